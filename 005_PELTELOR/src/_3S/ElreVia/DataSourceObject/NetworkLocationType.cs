@@ -1,0 +1,14 @@
+namespace _3S.ElreVia.DataSourceObject
+{
+    /// <summary>
+    /// Placement rule relative to a PLC node, an address node, or either.
+    /// </summary>
+    public enum NetworkLocationType
+    {
+        DirectChildOfPlc,
+
+        DirectChildOfAddress,
+
+        DirectChildOfPlcOrAddress,
+    }
+}

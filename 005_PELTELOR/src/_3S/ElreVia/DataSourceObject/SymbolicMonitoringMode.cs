@@ -1,0 +1,11 @@
+namespace _3S.ElreVia.DataSourceObject
+{
+    /// <summary>
+    /// Simple is the zero value, so an unset field defaults to it.
+    /// </summary>
+    internal enum SymbolicMonitoringMode
+    {
+        Simple,
+        RegisterVarList,
+    }
+}

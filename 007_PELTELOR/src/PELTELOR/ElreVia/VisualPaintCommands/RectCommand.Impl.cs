@@ -1,0 +1,71 @@
+using System;
+using System.Drawing;
+using System.Security.Cryptography;
+
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.Projects;
+using PELTELOR.ElreVia.VisualEditor;
+using PELTELOR.ElreVia.Utilities;
+
+namespace PELTELOR.ElreVia.VisualPaintCommands
+{
+	/// <summary>
+	/// Offline rectangle command.
+    /// Implements IOfflinePositionablePaintCommand by calculation its surrounding rectangle and moving rectanlge when Drag & Drop an Offset is neccessary
+	/// </summary>
+	[Core.StorageVersion("3.3.0.0")]
+    [Core.Components.TypeGuid("{B46E2DFA-A2E8-4925-A396-78519D9E3439}")]
+    public class OfflineDrawRectCommand : DrawRectCommand, IOfflinePositionablePaintCommand
+	{
+        #region construction
+		/// <summary>
+		/// default ctor
+		/// </summary>
+		public OfflineDrawRectCommand() {}
+		
+		/// <summary>
+		/// initialisation ctor
+		/// </summary>
+		/// <param name="rh">read helper</param>
+		public OfflineDrawRectCommand(ReadHelper rh) : base(rh) {}
+
+		#endregion
+			
+		#region IOfflineCommand
+
+		/// <summary>
+		/// <see cref="ElreVia.VisualPaintCommands.IOfflineCommand.SurroundingRectangle" />
+		/// </summary>
+		public Rectangle SurroundingRectangle{ get{ return Rectangle;} }
+
+		/// <summary>
+		/// <see cref="ElreVia.VisualPaintCommands.IOfflineCommand.Scale" />
+		/// </summary>
+		public void Scale(Point ptRef, double x, double y)
+		{
+			Rectangle = OfflineRectCommandHelper.Scale(Rectangle, ptRef, x, y);
+		}
+
+		/// <summary>
+		/// <see cref="ElreVia.VisualPaintCommands.IOfflineCommand.Offset" />
+		/// </summary>
+		public void Offset(int x, int y)
+		{
+			Rectangle rNew = Rectangle;
+			rNew.Offset(x,y);
+			Rectangle = rNew;
+		}
+		#endregion
+		
+        #region Object overrides
+		/// <summary>
+        /// <see cref="Object.ToString" />
+        /// </summary>
+        public override string ToString()
+        {
+            return string.Format("OfflineDrawRectCommand:\n\t{0}", base.ToString());
+        }
+		#endregion
+	}
+}

@@ -1,0 +1,290 @@
+using System;
+using System.Xml.Linq;
+using System.Windows.Forms;
+using System.Drawing;
+
+using _3S.ElreVia;
+using _3S.ElreVia.Core;
+using _3S.ElreVia.Core.Objects;
+using _3S.ElreVia.Composer;
+
+using _3S.ElreVia.UI.OnlineUI;
+using _3S.ElreVia.UI.Controls;
+using _3S.ElreVia.UI.Utilities;
+
+namespace _3S.ElreVia.ComposerSequenceEditor
+{
+    /// <summary>
+    /// A cell which shows a jump reference to another sequence step
+    /// </summary>
+    class MSEJumpRefCell : MSETextCell, IMSEJumpRefCell
+    {
+        #region Members
+
+        /// <summary>
+        /// The Reference
+        /// </summary>
+        public IModuleReferenceObject m_RefModule;
+
+        /// <summary>
+        /// The Slot
+        /// </summary>
+        public IModuleSlotObject m_RefSlot;
+
+        /// <summary>
+        /// The font to be used for references
+        /// </summary>
+        public Font m_ReferenceFont;
+
+        /// <summary>
+        /// The Target Step
+        /// </summary>
+        public ISequenceStep m_TargetStep;
+
+        /// <summary>
+        /// The icon of the referenced modulbase (if target existing)
+        /// </summary>
+        public Bitmap m_RefIconBitmap;
+
+        #endregion
+
+        #region Construction/Destruction
+
+        /// <summary>
+        /// Initializes a new instance of an MSEJumpRefCell.
+        /// </summary>
+        /// <param name="mRO">The referenc</param>
+        /// <param name="mSO">The slot</param>
+        /// <param name="mS">The sequence</param>
+        /// <param name="Pa">The parent cell</param>
+        public void InitMSEJumpRefCell(IModuleReferenceObject mRO, IModuleSlotObject mSO, ISequenceStep mS, IMSECell Pa)
+        {
+            // Tooltip text and the hover repaint below only apply to hoverable cells.
+            this.m_bHoverable = true;
+
+            this.m_RefModule = mRO;
+            this.m_RefSlot = mSO;
+
+            // The font size is the reference size times the parent's Scale, in pixels. For
+            // example, 10 at scale 1.5 gives 15 px.
+            this.m_ReferenceFont = new Font(MSECellConstants.FontReference.FontFamily, MSECellConstants.FontReference.Size * m_Parent.Scale, MSECellConstants.FontReference.Style, GraphicsUnit.Pixel);
+            // This stays null when there is no reference or the reference has no target.
+            // ReferenceStep and the hover repaint depend on that.
+            this.m_TargetStep = null;
+
+            Bitmap b = null;
+            if (mRO != null)
+            {
+                this.m_sName = MSEH.CombineSubstrings(mRO.TargetPath, "../");
+
+
+                // This stays true unless the target resolves to a module with metadata. In that
+                // case the TargetMissing icon is used.
+                bool bTargetMissing = true;
+                if (mRO.Target != null)
+                {
+                    m_TargetStep = m_Parent.Sequence.ParentMSE.GetSequenceStep(mRO.Target);
+                    IModuleInstanceObject mIO = OH.Resolve<IModuleInstanceObject>(Common.PrimaryProject().Handle, mRO.Target.InstanceGuid);
+                    IModule mM = mIO.MetaData;
+                    if (mM != null)
+                    {
+                        b = mM.MetaData.SmallIcon.ToBitmap();
+                        bTargetMissing = false;
+                    }
+                }
+                if (bTargetMissing == true)
+                {
+                    b = MiscHelpers.LoadIcon("TargetMissing.ico").ToBitmap();
+                }
+            }
+            else
+            {
+                // Without a reference, the cell shows the slot. Its name is the slot's role, or
+                // empty when the slot has no declaration.
+                IModuleSlotDecl mSD = mSO.Declaration;
+                this.m_sName = (mSD != null) ? mSD.Role : string.Empty;
+
+                if (mSD == null)
+                {
+                    b = MiscHelpers.LoadIcon("Slot.ico").ToBitmap();
+                }
+                else
+                {
+                    // The icon is chosen by connection range. Max 1 with min 0 is optional, and
+                    // max 1 with min 1 is mandatory. Any other range gets the multi icon.
+                    if ((mSD.MaxConnections == 1) && (mSD.MinConnections == 0))
+                    {
+                        b = MiscHelpers.LoadIcon("Slot_Opt_Ref.ico").ToBitmap();
+                    }
+                    else
+                    {
+                        if ((mSD.MaxConnections == 1) && (mSD.MinConnections == 1))
+                        {
+                            b = MiscHelpers.LoadIcon("Slot_Mand_Ref.ico").ToBitmap();
+                        }
+                        else
+                        {
+                            b = MiscHelpers.LoadIcon("Slot_Multi_Ref.ico").ToBitmap();
+                        }
+                    }
+                }
+            }
+
+            // Shrink Bitmap
+            this.m_RefIconBitmap = new Bitmap((int)(this.m_ReferenceFont.Size * 1.2f), (int)(this.m_ReferenceFont.Size * 1.2f));
+            // The icon is drawn into a square bitmap 1.2 font sizes wide, e.g. 18 px for a 15 px
+            // font. When printing, the surface is switched to tenths of a millimetre first.
+            using (Graphics G = Graphics.FromImage(this.m_RefIconBitmap))
+            {
+                GraphicsUnit u = GraphicsUnit.Pixel;
+                if (this.m_Parent.Printing)
+                {
+                    G.PageUnit = GraphicsUnit.Millimeter;
+                    u = GraphicsUnit.Millimeter;
+                    G.PageScale = 0.1f;
+                }
+                G.DrawImage(b, this.m_RefIconBitmap.GetBounds(ref u));
+            }
+            // White pixels become transparent so the icon's white background shows the cell face.
+            this.m_RefIconBitmap.MakeTransparent(Color.White);
+            // Every branch above assigns b. Only the shrunk copy is kept, and Dispose frees it.
+            b.Dispose();
+            // Done Bitmap
+        }
+
+        public MSEJumpRefCell(IModuleReferenceObject mRO, IModuleSlotObject mSO, ISequenceStep mS, IMSECell Pa, Point SetLocation): 
+            base(mS, Pa)
+        {
+            // Init must run before AdaptTextBounds, which reads m_sName and m_ReferenceFont.
+            this.InitMSEJumpRefCell(mRO, mSO, mS, Pa);
+            this.AdaptTextBounds(SetLocation);
+        }
+
+        public override void Dispose(bool disposing)
+        {
+            base.Dispose(disposing);
+            // The font and bitmap are freed only on explicit disposal, not from a finalizer.
+            if (disposing == true)
+            {
+                if (this.m_RefIconBitmap != null)
+                {
+                    m_RefIconBitmap.Dispose();
+                }
+                if (this.m_ReferenceFont != null)
+                {
+                    this.m_ReferenceFont.Dispose();
+                }
+            }
+
+        }
+        #endregion
+
+        #region Overrides
+
+        protected override void DrawText(Graphics G, string str)
+        {
+            using (Brush b = new SolidBrush(MSECellConstants.ColorReference))
+            {
+                if (this.m_RefIconBitmap != null)
+                {
+                    // The icon is centred vertically: a 25 px cell and a 12 px icon give an offset
+                    // of 6. The text starts one icon width to the right.
+                    G.DrawImage(this.m_RefIconBitmap, this.AbsoluteLocation.X, this.AbsoluteLocation.Y + (this.m_Size.Height - m_RefIconBitmap.Height) / 2);
+                    G.DrawString(str, this.m_ReferenceFont, b, new Rectangle(this.AbsoluteLocation.X + (int)(this.m_ReferenceFont.Size * 1.2f), this.AbsoluteLocation.Y, this.m_Size.Width - (int)(this.m_ReferenceFont.Size * 1.2f), this.m_Size.Height));
+                }
+                else
+                {
+                    G.DrawString(str, this.m_ReferenceFont, b, this.AbsoluteBounds);
+                }
+            }
+        }
+
+        #endregion
+
+        #region IMSEDescriptionBox Members
+
+        public override void AdaptTextBounds(Point SetLocation)
+        {
+            // The ">> " prefix marks a jump. It is part of the fitted text, so it takes room from
+            // the name.
+            this.m_sToolTipText = ">> " + this.m_sName;
+            // The text is fitted to the tile width less 3 and the icon width, and to at most 2.4
+            // font sizes in height.
+            this.m_sText = MSEH.FitString(this.m_sToolTipText, this.m_Parent.Scaled(MSECellConstants.iTilesWidth - 3 - (int)(this.m_ReferenceFont.Size * 1.2f)), (int)(this.m_ReferenceFont.Size * 2.4f), this.m_ReferenceFont, out this.m_Size, this.m_Parent.Printing);
+            this.m_Size.Height = this.m_Size.Height + 1;
+            // The icon width is added back so the bounds cover both icon and text.
+            this.m_Size.Width = this.m_Size.Width + 1 + (int)(this.m_ReferenceFont.Size * 1.2f);
+            this.Location = new Point(SetLocation.X, SetLocation.Y);
+            this.Bounds = new Rectangle(this.Location.X, this.Location.Y, base.DisplayRectangle.Width, base.DisplayRectangle.Height);
+        }
+
+
+        /// <summary>
+        /// Entering or leaving repaints the whole control, and only when a target step exists. The
+        /// highlighted target step can lie outside this cell.
+        /// </summary>
+        protected override void OnMouseEnter(EventArgs e)
+        {
+            base.OnMouseEnter(e);
+            if (this.m_TargetStep != null)
+            {
+                this.Control.Repaint();
+            }
+        }
+        protected override void OnMouseLeave(EventArgs e)
+        {
+            base.OnMouseLeave(e);
+            if (this.m_TargetStep != null)
+            {
+                this.Control.Repaint();
+            }
+        }
+
+        #endregion
+
+        #region IMSEJumpRefCell Members
+
+        /// <summary>
+        /// Gets a pointer to the Slot
+        /// </summary>
+        public IModuleSlotObject Slot
+        {
+            get
+            {
+                return this.m_RefSlot;
+            }
+        }
+
+        /// <summary>
+        /// Gets a pointer to the Reference
+        /// </summary>
+        public IModuleReferenceObject ModuleReferenceObject
+        {
+            get
+            {
+                return this.m_RefModule;
+            }
+        }
+
+        /// <summary>
+        /// Gets a pointer to the Target sequence step
+        /// </summary>
+        public ISequenceStep ReferenceStep
+        {
+            get
+            {
+                return this.m_TargetStep;
+            }
+        }
+        #endregion
+
+        /// <summary>
+        /// Jump cells cannot be edited in place; the caller gets no box.
+        /// </summary>
+        public override bool InstanciateEditInputBox(out Control InputBox)
+        {
+            InputBox = null;
+            return false;
+        }
+    }
+}

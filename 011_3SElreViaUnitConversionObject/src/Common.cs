@@ -1,0 +1,33 @@
+using _3S.ElreVia.LibManObject;
+using _3S.ElreVia.Core.Components;
+using _3S.ElreVia.Core.LanguageModel;
+
+namespace _3S.ElreVia.UnitConversionObject
+{
+    /// <summary>
+    /// Define common properties
+    /// </summary>
+	abstract class Common
+	{
+		/// <summary>
+		/// Both properties query the instance factory on every access. Nothing is cached, and a
+		/// null result stays null through the cast.
+		/// </summary>
+		public static ILibraryLoader LibraryLoader
+		{
+			get
+			{
+				return (ILibraryLoader)ComponentManager.Singleton.InstanceFactory.GetSystemInstance(typeof(ILibraryLoader).FullName);
+			}
+		}
+
+		public static ICompilerVersionManager CompilerVersionManager
+		{
+			get { return (ICompilerVersionManager)ComponentManager.Singleton.InstanceFactory.GetSystemInstance(typeof(ICompilerVersionManager).FullName); }
+		}
+		public const string DataServerInstance = "DataServerInstance";
+		public static string GVL_DATASERVERINTERN = "__GVL_DataServer";
+
+	}
+
+}

@@ -1,0 +1,24 @@
+using System;
+
+using _3S.ElreVia.Core;
+using _3S.ElreVia.Core.Messages;
+
+namespace _3S.ElreVia.UnitConversionObject
+{
+    /// <summary>
+    /// Definition of current Compiler Version
+    /// </summary>
+    static class CompilerVersions
+	{
+		private static readonly Version V35_4 = new Version(3, 5, 4, 0);
+
+		internal static bool GE_V35_4
+		{
+			get
+			{
+				return (Version)Common.CompilerVersionManager.CompilerVersionToUse() >= V35_4;
+			}
+		}
+
+	}
+}

@@ -1,0 +1,43 @@
+using System.Drawing;
+using System.Windows.Forms;
+
+using _3S.ElreVia.Core;
+using _3S.ElreVia.Core.Components;
+using _3S.ElreVia.Core.Messages;
+using _3S.ElreVia.Utilities;
+namespace _3S.ElreVia.UnitConversionObject
+{
+    /// <summary>
+    /// For Message View
+    /// </summary>
+	[TypeGuid("{C742F80E-C663-4CF2-936B-978666811DD7}")]
+	public class UnitConversionMessageCategory : IMessageCategory
+	{
+		/// <summary>
+		/// value
+		/// </summary>
+		public static readonly IMessageCategory Singleton = new UnitConversionMessageCategory();
+
+		#region IMessageCategory Members
+
+		/// <summary>
+		/// Uses the same icon resource and display text as the factory, so messages appear under
+		/// the object's own name and icon.
+		/// </summary>
+		public Icon Icon
+		{
+			get 
+			{
+				string s = "_3S.ElreVia.UnitConversionObject.Resources.UnitConversion_Editor.ico";
+				return SystemInstances.Engine.ResourceManager.GetIcon(this.GetType(), s); 
+			}
+		}
+
+		public string Text
+		{
+			get{ return (Strings.UnitConversion); }
+		}
+
+		#endregion
+	}
+}

@@ -1,0 +1,10 @@
+namespace PELTELOR.ElreVia.POUObject
+{
+	/// <summary>
+	/// Declares no members, so it supplies no strings.
+	/// </summary>
+	internal class Strings
+	{
+	}
+
+}

@@ -1,0 +1,23 @@
+using _3S.ElreVia.DeviceObject;
+using _3S.ElreVia.Core.Objects;
+
+namespace _3S.ElreVia.ObjectCommands
+{
+	/// <summary>
+	/// IArchiveReporter that discards every warning and cancellation message passed to it.
+	/// </summary>
+	internal class ArchiveReporter : IArchiveReporter
+	{
+		public ArchiveReporter() { }
+
+		#region IArchiveReporter Members
+
+		///<summary> Allows optional handling of warning messages related to the current operation. Current implementation: does nothing.</summary>
+		public void Warn(string stMessage) { }
+
+		///<summary> Allows optional handling of an error that cancels the current operation. Current implementation: does nothing.</summary>
+		public void Cancel(string stMessage) { }
+
+		#endregion
+	}
+}

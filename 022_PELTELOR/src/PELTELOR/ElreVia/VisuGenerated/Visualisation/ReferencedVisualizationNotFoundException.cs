@@ -1,0 +1,7 @@
+namespace PELTELOR.ElreVia.VisuGenerated.Visualisation
+{
+	/// <summary/>
+	sealed class ReferencedVisualizationNotFoundException : VisuGeneratedException
+	{
+	}
+}

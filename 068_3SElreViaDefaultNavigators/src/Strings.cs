@@ -1,0 +1,14 @@
+using System;
+
+
+namespace _3S.ElreVia.DefaultNavigators
+{
+	/// <summary>
+	/// String resources.
+	/// </summary>
+	/// <since>2.2.0.0</since>
+	internal class Strings
+	{
+
+	}
+}

@@ -1,0 +1,25 @@
+using _3S.ElreVia.VisualElem;
+using _3S.ElreVia.VisualObject;
+
+namespace _3S.ElreVia.VisualEditor.Hotkeys
+{
+    /// <summary>
+    /// Implementation of the hotkey action factory.
+    /// </summary>
+    public class HotkeyActionFactory : IHotkeyActionFactory
+    {
+        /// <inheritdoc/>
+        public IExecuteMouseAction CreateMouseAction()
+        {
+            // Each call returns a new instance.
+            return new ExecuteMouseInputAction();
+        }
+
+        /// <inheritdoc/>
+        public IExecuteStandardAction CreateStandardAction(_3S.ElreVia.VisualElem.IInputAction inputAction)
+        {
+            // A null action throws ArgumentNullException from the action's constructor.
+            return new ExecuteStandardInputAction(inputAction);
+        }
+    }
+}

@@ -1,0 +1,11 @@
+namespace _3S.ElreVia.VisualObject.CodeGeneration
+{
+    using System;
+
+    public interface ILibraryInterfaceIds
+    {
+        String Visualization            { get; }
+        String VisualElement            { get;  }
+        String VisualizationDialog      { get;  }
+    }
+}

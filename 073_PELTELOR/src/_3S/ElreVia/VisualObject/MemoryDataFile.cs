@@ -1,0 +1,46 @@
+namespace _3S.ElreVia.VisualObject {
+	using System;
+	using System.IO;
+	using _3S.ElreVia.Core;
+	using _3S.ElreVia.Core.Objects;
+	using _3S.ElreVia.ApplicationObject;
+	using System.Diagnostics;
+	using _3S.ElreVia.Utilities;
+
+	/// <summary>
+	/// In memory representation of a data file. 
+	/// </summary>
+	internal class MemoryDataFile {
+		private Stream _stream;
+		private string _stFileName = String.Empty;
+
+		public MemoryDataFile(string stFileName, byte[] data) {
+			_stFileName = stFileName;
+			// Null or empty data leaves Stream null, so readers must handle a file without a
+			// stream.
+			if (data != null && data.Length > 0) {
+				_stream = new ChunkedMemoryStream(data);
+			}
+		}
+
+		public MemoryDataFile(string stFileName, Stream stream) {
+			Debug.Assert(stFileName != null, "stFileName != null");
+			Debug.Assert(stream != null, "stream != null");
+			_stFileName = stFileName;
+			// The caller's stream is kept as is, so both share its position and lifetime.
+			_stream = stream;
+		}
+
+		public string FileName {
+			get {
+				return _stFileName;
+			}
+		}
+
+		public Stream Stream {
+			get {
+				return _stream;
+			}
+		}
+	}
+}

@@ -1,0 +1,6 @@
+namespace PELTELOR.ElreVia.AlarmConfigurationObjects
+{
+	public partial class AlarmConfigurationObject
+	{
+	}
+}

@@ -1,0 +1,26 @@
+using System;
+using _3S.ElreVia.PropertyView;
+using _3S.ElreVia.InputAssistant;
+
+namespace _3S.ElreVia.SFCEditor
+{
+	/// <summary>
+	/// Hands out one editor, built once in the constructor, for every requested guid; the guid is
+	/// not used.
+	/// </summary>
+	public class InputAssistantTextBoxEditorFactory : IPropertyViewEditorFactory
+	{
+		InputAssistantTextBoxTreeTableViewEditor _editor;
+
+		public InputAssistantTextBoxEditorFactory( IInputAssistantCategory[] categories, bool bReadOnly, int nProjectHandle, Guid owningObjectGuid )
+		{
+			_editor = new InputAssistantTextBoxTreeTableViewEditor(categories, bReadOnly, nProjectHandle, owningObjectGuid);
+		}
+
+		public IPropertyViewEditor CreatePropertyViewEditor(Guid guid)
+		{
+			return _editor;
+		}
+		
+	}
+}

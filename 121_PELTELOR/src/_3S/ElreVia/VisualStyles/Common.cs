@@ -1,0 +1,86 @@
+using _3S.ElreVia.Core;
+using _3S.ElreVia.Core.Components;
+using _3S.ElreVia.Core.Options;
+using _3S.ElreVia.Core.Project;
+using _3S.ElreVia.Core.SystemMessaging;
+using _3S.ElreVia.ImagePool;
+using _3S.ElreVia.ImagePool.Images;
+using _3S.ElreVia.VisualElemRepository;
+using _3S.ElreVia.VisualElemRepository.Profiles;
+using _3S.ElreVia.VisualObject;
+using _3S.ElreVia.VisualStyles.Resources;
+using System.Resources;
+using _3S.ElreVia.Utilities;
+
+namespace _3S.ElreVia.VisualStyles
+{
+    public static class Common
+    {
+        #region Caching Elements
+
+        /// <summary>
+        /// Fetched from the instance factory on every access, not cached.
+        /// </summary>
+        public static IVisualizationProfileManager VisuProfileMgr
+        {
+            get { return (IVisualizationProfileManager)ComponentManager.Singleton.InstanceFactory.GetSystemInstance(typeof(IVisualizationProfileManager).FullName); }
+        }
+
+        private static IFeatureSettingsManager s_featureSettingsMgr;
+        /// <summary>
+        /// Cached only once found. While the service is unavailable, every access asks again and
+        /// returns null.
+        /// </summary>
+        private static IFeatureSettingsManager FeatureSettingsMgr
+        {
+            get
+            {
+                if (s_featureSettingsMgr == null && ComponentManager.Singleton.InstanceFactory.IsSystemInstanceAvailable(typeof(IFeatureSettingsManager).FullName))
+                    s_featureSettingsMgr = (IFeatureSettingsManager)ComponentManager.Singleton.InstanceFactory.GetSystemInstance(typeof(IFeatureSettingsManager).FullName);
+
+                return s_featureSettingsMgr;
+            }
+        }
+
+        /// <summary>
+        /// Enabled when no feature settings service exists. When one exists, the setting defaults
+        /// to false.
+        /// </summary>
+        public static bool EnableRepositoryDialog
+        {
+            get
+            {
+                IFeatureSettingsManager mgr = FeatureSettingsMgr;
+
+                return mgr == null || mgr.GetFeatureSettingValue("visualization-styles", "enable-repository-dialog", false);
+            }
+        }
+
+        /// <summary>
+        /// Off unless a feature settings service exists and turns it on. This default is the
+        /// opposite of EnableRepositoryDialog when no service exists.
+        /// </summary>
+        public static bool EnableSimplifiedStylesHandling
+        {
+            get
+            {
+                IFeatureSettingsManager mgr = FeatureSettingsMgr;
+
+                return mgr != null && mgr.GetFeatureSettingValue("visualization-styles", "enable-simplified-visualization-styles-handling", false);
+            }
+        }
+
+        public static IVisualElementRepository VisualElementRepository
+        {
+            get { return (IVisualElementRepository)ComponentManager.Singleton.InstanceFactory.GetSystemInstance(typeof(IVisualElementRepository).FullName); }
+        }
+
+        public static IVectorbasedImageConversionService VectorbasedImageConverter
+        {
+            // CreateInstance is called on every access.
+            get { return (IVectorbasedImageConversionService)ComponentManager.Singleton.CreateInstance(Guids.VectorBasedConverter); }
+        }
+
+        #endregion
+    }
+}

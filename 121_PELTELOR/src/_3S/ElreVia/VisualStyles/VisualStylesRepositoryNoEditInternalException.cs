@@ -1,0 +1,23 @@
+using System;
+using _3S.ElreVia.Utilities;
+
+namespace _3S.ElreVia.VisualStyles
+{
+	/// <summary>
+	/// Exception from the component repository indicating that there was a attempt to edit the internal repository
+	/// </summary>
+	public class VisualStylesRepositoryNoEditInternalException : VisualStylesRepositoryException
+	{
+		#region Constructor
+
+		/// <summary>
+		/// The message always comes from the NoEditInternalRepository resource, so callers pass
+		/// nothing.
+		/// </summary>
+		public VisualStylesRepositoryNoEditInternalException() : base(Resources.Strings.NoEditInternalRepository)
+		{
+		}
+
+		#endregion
+	}
+}

@@ -1,0 +1,28 @@
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Components;
+
+namespace PELTELOR.ElreVia.AlarmConfigurationObjects
+{
+	/// <summary>
+	/// Projects store these numbers, so keep every member's value unchanged when editing this list.
+	/// </summary>
+	[TypeGuid("{0B3D20BB-FB9F-4227-A983-449FA42FECF0}")]
+	[StorageVersion("3.4.3.0")]
+	public enum ObservationType
+	{
+		[ReleasedEnumMember]
+		Digital = 0,
+		[ReleasedEnumMember]
+		UpperLimit = 1,
+		[ReleasedEnumMember]
+		LowerLimit = 2,
+		[ReleasedEnumMember]
+		OutOfArea = 3,
+		[ReleasedEnumMember]
+		ForbiddenArea = 4,
+		[ReleasedEnumMember]
+		Change = 5,
+		[ReleasedEnumMember]
+		Event = 6,
+	}
+}

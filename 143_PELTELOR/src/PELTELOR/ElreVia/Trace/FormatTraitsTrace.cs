@@ -1,0 +1,5 @@
+using PELTELOR.ElreVia.Utilities;
+
+namespace PELTELOR.ElreVia.Trace
+{
+}

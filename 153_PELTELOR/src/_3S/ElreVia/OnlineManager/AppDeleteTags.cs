@@ -1,0 +1,27 @@
+using System.Windows.Forms;
+using _3S.ElreVia.Core;
+using _3S.ElreVia.Core.Commands;
+using _3S.ElreVia.Core.Logger;
+using _3S.ElreVia.Core.Object;
+using _3S.ElreVia.Core.Objects;
+using _3S.ElreVia.Core.Online;
+using _3S.ElreVia.DeviceObject;
+using _3S.ElreVia.PlcLogicObject;
+
+namespace _3S.ElreVia.OnlineManager
+{
+	#region enums
+
+	/// <summary>
+	/// Shared members have the same numbers as in AppCreateTags.
+	/// </summary>
+	internal enum AppDeleteTags : uint
+	{
+		Description = 129,
+		AppName = 16,
+		Result = 1,
+	}
+
+	#endregion
+		
+}

@@ -1,0 +1,36 @@
+using System;
+using System.Windows.Forms;
+using _3S.ElreVia.Core;
+using _3S.ElreVia.Core.Commands;
+using _3S.ElreVia.Core.Logger;
+using _3S.ElreVia.Core.Object;
+using _3S.ElreVia.Core.Objects;
+using _3S.ElreVia.Core.Online;
+using _3S.ElreVia.DeviceObject;
+using _3S.ElreVia.PlcLogicObject;
+
+namespace _3S.ElreVia.OnlineManager
+{
+
+	#region enums
+
+	/// <summary>
+	/// Error is 65407, like GlobalReplyTags.TAG_ERROR. The info fields 1 to 6 are numbered apart
+	/// from 16 and 129.
+	/// </summary>
+	internal enum AppReadInfoTags : uint
+	{
+		ApplicationDesc = 129,
+		ApplicationName = 16,
+		Info = 135,
+		Error = 65407,
+		ProjectName = 1,
+		Version = 2,
+		LastModification = 3,
+		Author = 4,
+		Description = 5,
+		Profile = 6
+	}
+
+	#endregion
+}

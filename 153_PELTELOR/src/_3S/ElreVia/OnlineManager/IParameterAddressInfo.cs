@@ -1,0 +1,24 @@
+using _3S.ElreVia.Core.LanguageModel;
+
+namespace _3S.ElreVia.OnlineManager
+{
+	/// <summary>
+	/// Address information of a device parameter.
+	/// </summary>
+	internal interface IParameterAddressInfo : IAddressInfo
+	{
+		int ModuleType { get; }
+
+		int ModuleInstance { get; }
+
+		long ParameterId { get; }
+
+		int BitOffset { get; }
+
+		int BitSize { get; }
+
+		string Type { get; }
+
+		ICompiledType CompiledType { get; }
+	}
+}

@@ -1,0 +1,25 @@
+using System.Windows.Forms;
+using _3S.ElreVia.Core;
+using _3S.ElreVia.Core.Commands;
+using _3S.ElreVia.Core.Logger;
+using _3S.ElreVia.Core.Object;
+using _3S.ElreVia.Core.Objects;
+using _3S.ElreVia.Core.Online;
+using _3S.ElreVia.DeviceObject;
+using _3S.ElreVia.PlcLogicObject;
+
+namespace _3S.ElreVia.OnlineManager
+{
+	#region enums
+
+	/// <summary>
+	/// Same 129/17 pair as the start, stop and reset tags.
+	/// </summary>
+	internal enum SingleCycleTags : uint
+	{
+		SingleCycleApplications = 129,
+		Application = 17,
+	}
+
+	#endregion
+}
