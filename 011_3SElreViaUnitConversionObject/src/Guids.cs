@@ -1,6 +1,6 @@
 using System;
 
-namespace _3S.ElreVia.UnitConversionObject
+namespace PELTELOR.ElreVia.UnitConversionObject
 {
     /// <summary>
     /// Represents Guid for Namespace and Objects

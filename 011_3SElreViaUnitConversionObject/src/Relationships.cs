@@ -1,10 +1,10 @@
 using System;
-using _3S.ElreVia.ApplicationObject;
-using _3S.ElreVia.Utilities;
-using _3S.ElreVia.Core.Objects;
-using _3S.ElreVia.Core.Language;
+using PELTELOR.ElreVia.ApplicationObject;
+using PELTELOR.ElreVia.Utilities;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.Language;
 
-namespace _3S.ElreVia.UnitConversionObject
+namespace PELTELOR.ElreVia.UnitConversionObject
 {
     internal abstract class Relationships
     {

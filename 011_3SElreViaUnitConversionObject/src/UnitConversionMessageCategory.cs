@@ -1,11 +1,11 @@
 using System.Drawing;
 using System.Windows.Forms;
 
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Core.Messages;
-using _3S.ElreVia.Utilities;
-namespace _3S.ElreVia.UnitConversionObject
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Messages;
+using PELTELOR.ElreVia.Utilities;
+namespace PELTELOR.ElreVia.UnitConversionObject
 {
     /// <summary>
     /// For Message View
@@ -28,7 +28,7 @@ namespace _3S.ElreVia.UnitConversionObject
 		{
 			get 
 			{
-				string s = "_3S.ElreVia.UnitConversionObject.Resources.UnitConversion_Editor.ico";
+				string s = "PELTELOR.ElreVia.UnitConversionObject.Resources.UnitConversion_Editor.ico";
 				return SystemInstances.Engine.ResourceManager.GetIcon(this.GetType(), s); 
 			}
 		}

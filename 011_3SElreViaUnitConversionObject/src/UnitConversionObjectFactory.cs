@@ -2,16 +2,16 @@ using System;
 using System.Windows.Forms;
 using System.Drawing;
 using System.Collections.Generic;
-using _3S.ElreVia.ApplicationObject;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Core.Messages;
-using _3S.ElreVia.Core.MessageView;
-using _3S.ElreVia.Core.Objects;
-using _3S.ElreVia.LibManObject;
-using _3S.ElreVia.Utilities;
+using PELTELOR.ElreVia.ApplicationObject;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Messages;
+using PELTELOR.ElreVia.Core.MessageView;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.LibManObject;
+using PELTELOR.ElreVia.Utilities;
 
-namespace _3S.ElreVia.UnitConversionObject
+namespace PELTELOR.ElreVia.UnitConversionObject
 {
     /// <summary>
     /// Foctory for ELREVIA UnitConvesionObjects
@@ -47,7 +47,7 @@ namespace _3S.ElreVia.UnitConversionObject
             get
             {
                 // The string must match the manifest name of the embedded icon in this assembly.
-                string s = "_3S.ElreVia.UnitConversionObject.Resources.UnitConversion_Editor.ico";
+                string s = "PELTELOR.ElreVia.UnitConversionObject.Resources.UnitConversion_Editor.ico";
                 return SystemInstances.Engine.ResourceManager.GetIcon(this.GetType(), s);
             }
         }
@@ -56,7 +56,7 @@ namespace _3S.ElreVia.UnitConversionObject
         {
             get 
             {
-                string s = "_3S.ElreVia.UnitConversionObject.Resources.UnitConversion_EditorLarge.ico";
+                string s = "PELTELOR.ElreVia.UnitConversionObject.Resources.UnitConversion_EditorLarge.ico";
                 return SystemInstances.Engine.ResourceManager.GetIcon(this.GetType(), s);
             }
         }

@@ -1,13 +1,13 @@
-using _3S.ElreVia.Core.Objects;
-using _3S.ElreVia.Core.Views;
-using _3S.ElreVia.LibManObject;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.Views;
+using PELTELOR.ElreVia.LibManObject;
 using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Resources;
 using System.Windows.Forms;
 
-namespace _3S.ElreVia.UnitConversionObject
+namespace PELTELOR.ElreVia.UnitConversionObject
 {
 	public class UnitConversionWizardPage : System.Windows.Forms.UserControl, IValidateableControl
 	{

@@ -1,16 +1,16 @@
 using System;
 using System.Linq;
 using System.Text;
-using _3S.ElreVia.Core.Services;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.Services;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Objects;
 using System.Runtime.InteropServices;
 using System.Runtime.ConstrainedExecution;
 using Microsoft.Win32.SafeHandles;
 using System.Diagnostics.CodeAnalysis;
 using System.IO;
 
-namespace _3S.ElreVia.DeletePlugInCache
+namespace PELTELOR.ElreVia.DeletePlugInCache
 {
     class Program
     {

@@ -1,9 +1,9 @@
 using System;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Commands;
-using _3S.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Commands;
+using PELTELOR.ElreVia.Core.Components;
 
-namespace _3S.ElreVia.EditCommands
+namespace PELTELOR.ElreVia.EditCommands
 {
 	/// <summary>
 	/// Represents the command category for the clipboard commands

@@ -1,11 +1,11 @@
 using System;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Commands;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Core.OnlineHelp;
-using _3S.ElreVia.Utilities;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Commands;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.OnlineHelp;
+using PELTELOR.ElreVia.Utilities;
 
-namespace _3S.ElreVia.EditCommands
+namespace PELTELOR.ElreVia.EditCommands
 {
 	/// <summary>
 	/// Represents a command which performs a copy operation.
@@ -81,7 +81,7 @@ namespace _3S.ElreVia.EditCommands
                         // Enabled by a selection of at least one character.
                         return (textbox.SelectionLength > 0);
                     }
-                    else if (oEditor.GetType().FullName == "_3S.ElreVia.Controls.Controls.SynEdControl")
+                    else if (oEditor.GetType().FullName == "PELTELOR.ElreVia.Controls.Controls.SynEdControl")
                     {
                         // Looked up by name through reflection. A renamed CanCopy makes
                         // GetProperty return null.
@@ -105,7 +105,7 @@ namespace _3S.ElreVia.EditCommands
                     // Return here so the view does not copy as well.
                     return;
                 }
-                else if (oEditor.GetType().FullName == "_3S.ElreVia.Controls.Controls.SynEdControl")
+                else if (oEditor.GetType().FullName == "PELTELOR.ElreVia.Controls.Controls.SynEdControl")
                 {
                     // syntax edit control
                     oEditor.GetType().GetMethod("Copy").Invoke(oEditor, null);
@@ -118,7 +118,7 @@ namespace _3S.ElreVia.EditCommands
 
         public System.Drawing.Icon SmallIcon
         {
-            get { return SystemInstances.Engine.ResourceManager.GetIcon(this.GetType(), "_3S.ElreVia.EditCommands.Resources.EditCopy.ico"); }
+            get { return SystemInstances.Engine.ResourceManager.GetIcon(this.GetType(), "PELTELOR.ElreVia.EditCommands.Resources.EditCopy.ico"); }
         }
 		#endregion
 

@@ -1,11 +1,11 @@
 using System;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Commands;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Core.OnlineHelp;
-using _3S.ElreVia.Utilities;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Commands;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.OnlineHelp;
+using PELTELOR.ElreVia.Utilities;
 
-namespace _3S.ElreVia.EditCommands
+namespace PELTELOR.ElreVia.EditCommands
 {
 	/// <summary>
 	/// Represents a command which is able to execute an Cut.
@@ -95,7 +95,7 @@ namespace _3S.ElreVia.EditCommands
                         // standard textbox
                         return (textbox.SelectionLength > 0);
                     }
-                    else if (oEditor.GetType().FullName == "_3S.ElreVia.Controls.Controls.SynEdControl")
+                    else if (oEditor.GetType().FullName == "PELTELOR.ElreVia.Controls.Controls.SynEdControl")
                     {
                         // Looked up by name through reflection. If CanCut is renamed on the
                         // editor, GetProperty returns null and this getter throws.
@@ -123,7 +123,7 @@ namespace _3S.ElreVia.EditCommands
                     // Return here so the view does not also receive the cut.
                     return;
                 }
-                else if (oEditor.GetType().FullName == "_3S.ElreVia.Controls.Controls.SynEdControl")
+                else if (oEditor.GetType().FullName == "PELTELOR.ElreVia.Controls.Controls.SynEdControl")
                 {
                     // syntax edit control
                     oEditor.GetType().GetMethod("Cut").Invoke(oEditor, null);
@@ -154,7 +154,7 @@ namespace _3S.ElreVia.EditCommands
         /// </summary>
         public System.Drawing.Icon SmallIcon
         {
-            get { return SystemInstances.Engine.ResourceManager.GetIcon(this.GetType(), "_3S.ElreVia.EditCommands.Resources.EditCut.ico"); }
+            get { return SystemInstances.Engine.ResourceManager.GetIcon(this.GetType(), "PELTELOR.ElreVia.EditCommands.Resources.EditCut.ico"); }
         }
 
         /// <summary>

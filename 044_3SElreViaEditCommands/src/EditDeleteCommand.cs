@@ -1,11 +1,11 @@
 using System;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Commands;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Core.OnlineHelp;
-using _3S.ElreVia.Utilities;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Commands;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.OnlineHelp;
+using PELTELOR.ElreVia.Utilities;
 
-namespace _3S.ElreVia.EditCommands
+namespace PELTELOR.ElreVia.EditCommands
 {
 	/// <summary>
 	/// Delete sits in the clipboard category, so it counts toward AnyEnabled and toward the
@@ -78,7 +78,7 @@ namespace _3S.ElreVia.EditCommands
                         // Needs a non-empty selection, the same as cut and copy.
                         return (textbox.SelectionLength > 0);
                     }
-                    else if (oEditor.GetType().FullName == "_3S.ElreVia.Controls.Controls.SynEdControl")
+                    else if (oEditor.GetType().FullName == "PELTELOR.ElreVia.Controls.Controls.SynEdControl")
                     {
                         return (bool)oEditor.GetType().GetProperty("CanDelete").GetGetMethod().Invoke(oEditor, null);
                     }
@@ -103,7 +103,7 @@ namespace _3S.ElreVia.EditCommands
                     // view while a text box holds focus.
                     return;
                 }
-                else if (oEditor.GetType().FullName == "_3S.ElreVia.Controls.Controls.SynEdControl")
+                else if (oEditor.GetType().FullName == "PELTELOR.ElreVia.Controls.Controls.SynEdControl")
                 {
                     // The syntax editor's Delete method is found by name through reflection.
                     oEditor.GetType().GetMethod("Delete").Invoke(oEditor, null);
@@ -116,7 +116,7 @@ namespace _3S.ElreVia.EditCommands
 
         public System.Drawing.Icon SmallIcon
         {
-            get { return SystemInstances.Engine.ResourceManager.GetIcon(this.GetType(), "_3S.ElreVia.EditCommands.Resources.EditDelete.ico"); }
+            get { return SystemInstances.Engine.ResourceManager.GetIcon(this.GetType(), "PELTELOR.ElreVia.EditCommands.Resources.EditDelete.ico"); }
         }
         #endregion
 

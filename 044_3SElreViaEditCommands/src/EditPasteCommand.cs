@@ -1,11 +1,11 @@
 using System;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Commands;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Core.OnlineHelp;
-using _3S.ElreVia.Utilities;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Commands;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.OnlineHelp;
+using PELTELOR.ElreVia.Utilities;
 
-namespace _3S.ElreVia.EditCommands
+namespace PELTELOR.ElreVia.EditCommands
 {
 	/// <summary>
 	/// Represents a command which is able to execute a Paste.
@@ -82,7 +82,7 @@ namespace _3S.ElreVia.EditCommands
                         // currently holds.
                         return true;
                     }
-                    else if (oEditor.GetType().FullName == "_3S.ElreVia.Controls.Controls.SynEdControl")
+                    else if (oEditor.GetType().FullName == "PELTELOR.ElreVia.Controls.Controls.SynEdControl")
                     {
                         // Looked up by name through reflection. A renamed CanPaste makes
                         // GetProperty return null and this getter throw.
@@ -105,7 +105,7 @@ namespace _3S.ElreVia.EditCommands
                     // Return here so the active view does not paste a second time.
                     return;
                 }
-                else if (oEditor.GetType().FullName == "_3S.ElreVia.Controls.Controls.SynEdControl")
+                else if (oEditor.GetType().FullName == "PELTELOR.ElreVia.Controls.Controls.SynEdControl")
                 {
                     oEditor.GetType().GetMethod("Paste").Invoke(oEditor, null);
                     return;
@@ -117,7 +117,7 @@ namespace _3S.ElreVia.EditCommands
 
         public System.Drawing.Icon SmallIcon
         {
-            get { return SystemInstances.Engine.ResourceManager.GetIcon(this.GetType(), "_3S.ElreVia.EditCommands.Resources.EditPaste.ico"); }
+            get { return SystemInstances.Engine.ResourceManager.GetIcon(this.GetType(), "PELTELOR.ElreVia.EditCommands.Resources.EditPaste.ico"); }
         }
         #endregion
 

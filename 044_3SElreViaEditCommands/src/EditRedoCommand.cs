@@ -1,11 +1,11 @@
 using System;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Commands;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Core.OnlineHelp;
-using _3S.ElreVia.Utilities;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Commands;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.OnlineHelp;
+using PELTELOR.ElreVia.Utilities;
 
-namespace _3S.ElreVia.EditCommands
+namespace PELTELOR.ElreVia.EditCommands
 {
 	/// <summary>
 	/// Represents a command which is able to execute a Redo.
@@ -91,7 +91,7 @@ namespace _3S.ElreVia.EditCommands
                 {
                     // Matched by full type name and called through reflection. If CanRedo is
                     // renamed on the editor, GetProperty returns null and this getter throws.
-                    if (oEditor.GetType().FullName == "_3S.ElreVia.Controls.Controls.SynEdControl") { 
+                    if (oEditor.GetType().FullName == "PELTELOR.ElreVia.Controls.Controls.SynEdControl") { 
                         return (bool)oEditor.GetType().GetProperty("CanRedo").GetGetMethod().Invoke(oEditor, null);
                     }
                 }
@@ -110,7 +110,7 @@ namespace _3S.ElreVia.EditCommands
             // directly.
             object oEditor = StandardCommandHelper.GetFocusedTextEditorIfHandlesCmdDirectly(Guid);
             if (oEditor != null) {
-                if (oEditor.GetType().FullName == "_3S.ElreVia.Controls.Controls.SynEdControl") {
+                if (oEditor.GetType().FullName == "PELTELOR.ElreVia.Controls.Controls.SynEdControl") {
                     oEditor.GetType().GetMethod("Redo").Invoke(oEditor, null);
                     // Return here so the view does not redo a second time.
                     return;
@@ -141,7 +141,7 @@ namespace _3S.ElreVia.EditCommands
         /// </summary>
         public System.Drawing.Icon SmallIcon
         {
-            get { return SystemInstances.Engine.ResourceManager.GetIcon(this.GetType(), "_3S.ElreVia.EditCommands.Resources.EditRedo.ico"); }
+            get { return SystemInstances.Engine.ResourceManager.GetIcon(this.GetType(), "PELTELOR.ElreVia.EditCommands.Resources.EditRedo.ico"); }
         }
 
         /// <summary>

@@ -1,11 +1,11 @@
 using System;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Commands;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Core.OnlineHelp;
-using _3S.ElreVia.Utilities;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Commands;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.OnlineHelp;
+using PELTELOR.ElreVia.Utilities;
 
-namespace _3S.ElreVia.EditCommands
+namespace PELTELOR.ElreVia.EditCommands
 {
 	/// <summary>
 	/// A focused text box always enables this command, and it sits in the clipboard category. So
@@ -81,7 +81,7 @@ namespace _3S.ElreVia.EditCommands
                         // A focused text box always allows select all, even when it holds no text.
                         return true;
                     }
-                    else if (oEditor.GetType().FullName == "_3S.ElreVia.Controls.Controls.SynEdControl")
+                    else if (oEditor.GetType().FullName == "PELTELOR.ElreVia.Controls.Controls.SynEdControl")
                     {
                         // Looked up by name through reflection. A renamed CanSelectAll makes
                         // GetProperty return null.
@@ -103,7 +103,7 @@ namespace _3S.ElreVia.EditCommands
                     textbox.SelectAll();
                     return;
                 }
-                else if (oEditor.GetType().FullName == "_3S.ElreVia.Controls.Controls.SynEdControl")
+                else if (oEditor.GetType().FullName == "PELTELOR.ElreVia.Controls.Controls.SynEdControl")
                 {
                     oEditor.GetType().GetMethod("SelectAll").Invoke(oEditor, null);
                     return;

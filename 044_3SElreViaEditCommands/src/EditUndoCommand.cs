@@ -1,11 +1,11 @@
 using System;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Commands;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Core.OnlineHelp;
-using _3S.ElreVia.Utilities;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Commands;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.OnlineHelp;
+using PELTELOR.ElreVia.Utilities;
 
-namespace _3S.ElreVia.EditCommands
+namespace PELTELOR.ElreVia.EditCommands
 {
 	/// <summary>
 	/// Represents a command which is able to execute an Undo.
@@ -95,7 +95,7 @@ namespace _3S.ElreVia.EditCommands
                         // handle as standard text control
                         return textbox.CanUndo;
                     }
-                    else if (oEditor.GetType().FullName == "_3S.ElreVia.Controls.Controls.SynEdControl") {
+                    else if (oEditor.GetType().FullName == "PELTELOR.ElreVia.Controls.Controls.SynEdControl") {
                         return (bool)oEditor.GetType().GetProperty("CanUndo").GetGetMethod().Invoke(oEditor, null);
                     }
                 }
@@ -121,7 +121,7 @@ namespace _3S.ElreVia.EditCommands
                     // Return here so the active view does not undo a second time.
                     return;
                 }
-                else if (oEditor.GetType().FullName == "_3S.ElreVia.Controls.Controls.SynEdControl") {
+                else if (oEditor.GetType().FullName == "PELTELOR.ElreVia.Controls.Controls.SynEdControl") {
                     oEditor.GetType().GetMethod("Undo").Invoke(oEditor, null);
                     return;
                 }
@@ -152,7 +152,7 @@ namespace _3S.ElreVia.EditCommands
         /// </summary>
         public System.Drawing.Icon SmallIcon
         {
-            get { return SystemInstances.Engine.ResourceManager.GetIcon(this.GetType(), "_3S.ElreVia.EditCommands.Resources.EditUndo.ico"); }
+            get { return SystemInstances.Engine.ResourceManager.GetIcon(this.GetType(), "PELTELOR.ElreVia.EditCommands.Resources.EditUndo.ico"); }
         }
 
         /// <summary>

@@ -1,11 +1,11 @@
 using System;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Commands;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Core.Views;
-using _3S.ElreVia.Utilities;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Commands;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Views;
+using PELTELOR.ElreVia.Utilities;
 
-namespace _3S.ElreVia.EditCommands
+namespace PELTELOR.ElreVia.EditCommands
 {
 	/// <summary>
 	/// Holds only static members and is abstract, so it is never instantiated.
@@ -76,7 +76,7 @@ namespace _3S.ElreVia.EditCommands
                     // The first matching focused control decides. For the syntax editor,
                     // suppression is read from its parent, and a suppressed editor ends the search
                     // with null.
-                    if (control.GetType().FullName == "_3S.ElreVia.Controls.Controls.SynEdControl") {
+                    if (control.GetType().FullName == "PELTELOR.ElreVia.Controls.Controls.SynEdControl") {
                         ISuppressStandardControlHandling ctrlContainer = control.Parent as ISuppressStandardControlHandling;
                         if ((ctrlContainer != null) && ctrlContainer.HandleStandardCommandByView(cmdGuid))
                             return null;

@@ -1,6 +1,6 @@
-using _3S.ElreVia.Core;
+using PELTELOR.ElreVia.Core;
 
-namespace _3S.ElreVia.EditCommands
+namespace PELTELOR.ElreVia.EditCommands
 {
     /// <summary>
     /// Serves only as the type key for resource lookups and has no members of its own.

@@ -1,10 +1,10 @@
 using System;
-using _3S.ElreVia.Utilities;
-using _3S.ElreVia.Scripting;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Core.Objects;
-using _3S.ElreVia.Composer;
+using PELTELOR.ElreVia.Utilities;
+using PELTELOR.ElreVia.Scripting;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Composer;
 
 namespace ApplicationComposerDeviceDiagnosis
 {

@@ -2,8 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
-using _3S.ElreVia.Composer;
-using _3S.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Composer;
+using PELTELOR.ElreVia.Core.Objects;
 using System.Drawing;
 
 namespace ApplicationComposerDeviceDiagnosis

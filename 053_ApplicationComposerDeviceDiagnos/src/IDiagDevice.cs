@@ -1,6 +1,6 @@
-using _3S.ElreVia.Composer;
-using _3S.ElreVia.Core.Objects;
-using _3S.ElreVia.DeviceObject;
+using PELTELOR.ElreVia.Composer;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.DeviceObject;
 using System;
 using System.Collections.Generic;
 

@@ -1,4 +1,4 @@
-using _3S.ElreVia.Composer;
+using PELTELOR.ElreVia.Composer;
 using System.Collections.Generic;
 
 namespace ApplicationComposerDeviceDiagnosis

@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
-using _3S.ElreVia.Composer;
-using _3S.ElreVia.VisualObject;
-using _3S.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Composer;
+using PELTELOR.ElreVia.VisualObject;
+using PELTELOR.ElreVia.Core.Components;
 
 namespace ApplicationComposerDeviceDiagnosis
 {

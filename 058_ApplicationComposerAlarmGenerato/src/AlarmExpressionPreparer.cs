@@ -1,11 +1,11 @@
 using System;
-using _3S.ElreVia.Composer;
-using _3S.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.Composer;
+using PELTELOR.ElreVia.Core.LanguageModel;
 using ACH;
-using _3S.ElreVia.LanguageModelUtilities;
-using _3S.ElreVia.Core;
+using PELTELOR.ElreVia.LanguageModelUtilities;
+using PELTELOR.ElreVia.Core;
 using ACH.Helpers;
-using ILib = _3S.ElreVia.Core.LanguageModel;
+using ILib = PELTELOR.ElreVia.Core.LanguageModel;
 
 namespace ApplicationComposerAlarmGenerator
 {
@@ -170,7 +170,7 @@ namespace ApplicationComposerAlarmGenerator
 			// as unsupported.
 			switch (lv.KindOf)
 			{
-				case _3S.ElreVia.Core.LanguageModel.KindOfLiteral.STRING:
+				case PELTELOR.ElreVia.Core.LanguageModel.KindOfLiteral.STRING:
 					return lv.String;
 				case KindOfLiteral.BOOL:
 					return converter.GetBoolean(lv.Bool);

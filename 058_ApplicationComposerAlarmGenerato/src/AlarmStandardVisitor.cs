@@ -1,9 +1,9 @@
 using System;
 
-using _3S.ElreVia.Core.LanguageModel;
-using _3S.ElreVia.Composer;
-using _3S.ElreVia.Core;
-using ILib = _3S.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.Composer;
+using PELTELOR.ElreVia.Core;
+using ILib = PELTELOR.ElreVia.Core.LanguageModel;
 
 
 namespace ApplicationComposerAlarmGenerator

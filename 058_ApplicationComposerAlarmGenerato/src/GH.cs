@@ -1,10 +1,10 @@
 using System;
 using System.Collections.Generic;
-using _3S.ElreVia.Core.Objects;
-using _3S.ElreVia.Utilities;
-using _3S.ElreVia.LanguageModelUtilities;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Utilities;
+using PELTELOR.ElreVia.LanguageModelUtilities;
 using System.Reflection;
-using _3S.ElreVia.Composer;
+using PELTELOR.ElreVia.Composer;
 
 namespace ApplicationComposerAlarmGenerator
 {
@@ -37,7 +37,7 @@ namespace ApplicationComposerAlarmGenerator
 		{
 			get
 			{
-				return _3S.ElreVia.Core.SystemInstances.Engine.Projects.PrimaryProject.Handle;
+				return PELTELOR.ElreVia.Core.SystemInstances.Engine.Projects.PrimaryProject.Handle;
 			}
 		}
 		/// <summary>
@@ -246,18 +246,18 @@ namespace ApplicationComposerAlarmGenerator
 			get
 			{
 				// This is null if the object manager does not implement IObjectManager13.
-				return _3S.ElreVia.Core.SystemInstances.ObjectMgr as IObjectManager13;
+				return PELTELOR.ElreVia.Core.SystemInstances.ObjectMgr as IObjectManager13;
 			}
 		}
 		/// <summary>
 		/// Instantiate an object using the ComponentManager instance
 		/// </summary>
-		/// <typeparam name="T">Type of the object to be created, should be derived from _3S.ElreVia.Core.Components.IComponent</typeparam>
+		/// <typeparam name="T">Type of the object to be created, should be derived from PELTELOR.ElreVia.Core.Components.IComponent</typeparam>
 		/// <param name="gd">Guid of the object to be created</param>
 		/// <returns>The created object</returns>
 		public static T CreateInstance<T>(Guid gd)
 		{
-			object o = _3S.ElreVia.Core.Components.ComponentManager.Singleton.CreateInstance(gd);
+			object o = PELTELOR.ElreVia.Core.Components.ComponentManager.Singleton.CreateInstance(gd);
 			// A created object of the wrong type yields default(T) instead of a cast exception.
 			if (!typeof(T).IsAssignableFrom(o.GetType()))
 				return default(T);
@@ -273,7 +273,7 @@ namespace ApplicationComposerAlarmGenerator
 		public static T Resolve<T>(int nProj, Guid gd)
 		{
 			// This is read access only. For changes, use ResolveW and then Commit.
-			IMetaObject mo = _3S.ElreVia.Core.SystemInstances.ObjectMgr.GetObjectToRead(nProj, gd);
+			IMetaObject mo = PELTELOR.ElreVia.Core.SystemInstances.ObjectMgr.GetObjectToRead(nProj, gd);
 			if (mo == null || !(mo.Object is T))
 				return default(T);
 			return (T)mo.Object;
@@ -287,7 +287,7 @@ namespace ApplicationComposerAlarmGenerator
 		/// <returns>The object or null</returns>
 		public static T ResolveW<T>(int nProj, Guid gd)
 		{
-			IMetaObject mo = _3S.ElreVia.Core.SystemInstances.ObjectMgr.GetObjectToModify(nProj, gd);
+			IMetaObject mo = PELTELOR.ElreVia.Core.SystemInstances.ObjectMgr.GetObjectToModify(nProj, gd);
 			if (mo == null || !(mo.Object is T))
 				return default(T);
 			return (T)mo.Object;
@@ -299,7 +299,7 @@ namespace ApplicationComposerAlarmGenerator
 		public static void Commit(IObject o)
 		{
 			// This writes back an object obtained through ResolveW.
-			_3S.ElreVia.Core.SystemInstances.ObjectMgr.SetObject(o.MetaObject, true, null);
+			PELTELOR.ElreVia.Core.SystemInstances.ObjectMgr.SetObject(o.MetaObject, true, null);
 		}
 		/// <summary>
 		/// Case insensitive comparison
@@ -336,21 +336,21 @@ namespace ApplicationComposerAlarmGenerator
 		/// <param name="textRef">text reference</param>
 		/// <param name="tlo">out parameter</param>
 		/// <returns>The text list -or null</returns>
-		public static _3S.ElreVia.TextList.ITextListRow GetTextListRow(int nProj, _3S.ElreVia.Composer.ITextRef textRef, out _3S.ElreVia.TextList.ITextListObject tlo)
+		public static PELTELOR.ElreVia.TextList.ITextListRow GetTextListRow(int nProj, PELTELOR.ElreVia.Composer.ITextRef textRef, out PELTELOR.ElreVia.TextList.ITextListObject tlo)
 		{
 			foreach (Guid gd in OM.GetAllObjects(nProj))
 			{
 				IMetaObjectStub moStub = ApplicationComposerAlarmGenerator.GH.OM.GetMetaObjectStub(nProj, gd);
 				// Text lists are matched by type and then by case-insensitive name. The first list
 				// holding a matching row ID wins, and tlo refers to that list.
-				if (!typeof(_3S.ElreVia.TextList.ITextListObject).IsAssignableFrom(moStub.ObjectType))
+				if (!typeof(PELTELOR.ElreVia.TextList.ITextListObject).IsAssignableFrom(moStub.ObjectType))
 					continue;
 				if (!StrEqIC(moStub.Name, textRef.TextlistName))
 					continue;
-				tlo = ApplicationComposerAlarmGenerator.GH.Resolve<_3S.ElreVia.TextList.ITextListObject>(nProj, gd);
+				tlo = ApplicationComposerAlarmGenerator.GH.Resolve<PELTELOR.ElreVia.TextList.ITextListObject>(nProj, gd);
 				for (int i = 0; i < tlo.Count; i++)
 				{
-					_3S.ElreVia.TextList.ITextListRow row = tlo.GetTextListRowAt(i);
+					PELTELOR.ElreVia.TextList.ITextListRow row = tlo.GetTextListRowAt(i);
 					if (StrEqIC(row.ID, textRef.Id))
 						return row;
 				}

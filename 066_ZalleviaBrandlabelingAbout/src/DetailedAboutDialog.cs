@@ -7,8 +7,8 @@ using System.Windows.Forms;
 using System.Text;
 using System.IO;
 using System.Reflection;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Components;
 
 namespace Zallevia.Brandlabeling.About
 {

@@ -1,9 +1,9 @@
 using System;
 using System.Text;
-using _3S.ElreVia.Core.Commands;
-using _3S.ElreVia.Core.SystemInstances;
-using _3S.ElreVia.PInvoke;
-using _3S.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Commands;
+using PELTELOR.ElreVia.Core.SystemInstances;
+using PELTELOR.ElreVia.PInvoke;
+using PELTELOR.ElreVia.Core.Components;
 using System.Drawing;
 
 namespace Zallevia.Brandlabeling.About

@@ -2,16 +2,16 @@ using System;
 using System.Collections;
 using System.Diagnostics;
 using System.Drawing;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Core.Objects;
-using _3S.ElreVia.Core.Online;
-using _3S.ElreVia.Core.System;
-using _3S.ElreVia.Core.Views;
-using _3S.ElreVia.NavigatorControl;
-using _3S.ElreVia.SourceControl;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.Online;
+using PELTELOR.ElreVia.Core.System;
+using PELTELOR.ElreVia.Core.Views;
+using PELTELOR.ElreVia.NavigatorControl;
+using PELTELOR.ElreVia.SourceControl;
 
-namespace _3S.ElreVia.DefaultNavigators
+namespace PELTELOR.ElreVia.DefaultNavigators
 {
 	#region Navigator factory base
 
@@ -222,8 +222,8 @@ namespace _3S.ElreVia.DefaultNavigators
 				INavigatorControl nc = wr.Target as INavigatorControl;
 				if (nc != null && project.Handle == nc.ProjectHandle) {
 					// Update only visible objects
-					Guid[] guidsVisible = Array.ConvertAll<_3S.ElreVia.Core.Objects.ISVNode, System.Guid>(nc.AllSVNodes,
-						(Converter<_3S.ElreVia.Core.Objects.ISVNode, System.Guid>)delegate(_3S.ElreVia.Core.Objects.ISVNode svNode) {
+					Guid[] guidsVisible = Array.ConvertAll<PELTELOR.ElreVia.Core.Objects.ISVNode, System.Guid>(nc.AllSVNodes,
+						(Converter<PELTELOR.ElreVia.Core.Objects.ISVNode, System.Guid>)delegate(PELTELOR.ElreVia.Core.Objects.ISVNode svNode) {
 						return svNode.ObjectGuid;
 					} );
 					nc.UpdateNodes((Guid[])guidsVisible);

@@ -2,17 +2,17 @@ using System;
 using System.Windows.Forms;
 using System.Diagnostics;
 using System.Drawing;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Objects;
-using _3S.ElreVia.Core.Commands;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Core.UndoManager;
-using _3S.ElreVia.Core.Application;
-using _3S.ElreVia.NavigatorControl;
-using _3S.ElreVia.Core.OnlineHelp;
-using _3S.ElreVia.TaskConfig;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.Commands;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.UndoManager;
+using PELTELOR.ElreVia.Core.Application;
+using PELTELOR.ElreVia.NavigatorControl;
+using PELTELOR.ElreVia.Core.OnlineHelp;
+using PELTELOR.ElreVia.TaskConfig;
 
-namespace _3S.ElreVia.DefaultNavigators
+namespace PELTELOR.ElreVia.DefaultNavigators
 {
 	#region Command: AddFolderCommand
 
@@ -68,7 +68,7 @@ namespace _3S.ElreVia.DefaultNavigators
 		{
 			get
 			{
-				return SystemInstances.Engine.ResourceManager.GetIcon(GetType(), "_3S.ElreVia.DefaultNavigators.Resources.FolderLarge.ico");
+				return SystemInstances.Engine.ResourceManager.GetIcon(GetType(), "PELTELOR.ElreVia.DefaultNavigators.Resources.FolderLarge.ico");
 			}
 		}
 
@@ -161,7 +161,7 @@ namespace _3S.ElreVia.DefaultNavigators
 		{
 			get
 			{
-				return SystemInstances.Engine.ResourceManager.GetIcon(GetType(), "_3S.ElreVia.DefaultNavigators.Resources.FolderSmall.ico");
+				return SystemInstances.Engine.ResourceManager.GetIcon(GetType(), "PELTELOR.ElreVia.DefaultNavigators.Resources.FolderSmall.ico");
 			}
 		}
 

@@ -2,10 +2,10 @@ using System;
 using System.Windows.Forms;
 using System.Text;
 
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.OnlineHelp;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.OnlineHelp;
 
-namespace _3S.ElreVia.DefaultNavigators
+namespace PELTELOR.ElreVia.DefaultNavigators
 {
 	#region Dialog: AddFolderDialog
 

@@ -1,12 +1,12 @@
 using System;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Core.Objects;
-using _3S.ElreVia.Core.Online;
-using _3S.ElreVia.Core.Views;
-using _3S.ElreVia.DeviceObject;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.Online;
+using PELTELOR.ElreVia.Core.Views;
+using PELTELOR.ElreVia.DeviceObject;
 
-namespace _3S.ElreVia.DefaultNavigators
+namespace PELTELOR.ElreVia.DefaultNavigators
 {
 	/// <summary>
 	/// Factory class for device navigator.
@@ -21,8 +21,8 @@ namespace _3S.ElreVia.DefaultNavigators
 		/// state and module status.
 		/// </summary>
 		public DeviceNavigatorFactory()
-			: base("Device_Name", "Device_Description", "_3S.ElreVia.DefaultNavigators.Resources.DevicesSmall.ico",
-				"_3S.ElreVia.DefaultNavigators.Resources.DevicesLarge.ico", DockingPosition.Left,
+			: base("Device_Name", "Device_Description", "PELTELOR.ElreVia.DefaultNavigators.Resources.DevicesSmall.ico",
+				"PELTELOR.ElreVia.DefaultNavigators.Resources.DevicesLarge.ico", DockingPosition.Left,
 				(new Guid("{D9B2B2CC-EA99-4c3b-AA42-1E5C49E65B84}")), false,
 				Filter.Devices, (new Guid("{D9B2B2CC-EA99-4c3b-AA42-1E5C49E65B84}")))
 		{

@@ -1,4 +1,4 @@
-namespace _3S.ElreVia.DefaultNavigators
+namespace PELTELOR.ElreVia.DefaultNavigators
 {
 	/// <summary>
 	/// Specifies the type of objects to be displayed in corresponding default views.

@@ -1,9 +1,9 @@
 using System;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Objects;
 
-namespace _3S.ElreVia.DefaultNavigators
+namespace PELTELOR.ElreVia.DefaultNavigators
 {
 	/// <summary>
 	/// Object representing a folder.
@@ -18,8 +18,8 @@ namespace _3S.ElreVia.DefaultNavigators
 		/// <summary>
 		/// Reports 0 for any parent and children.
 		/// </summary>
-		public int CheckRelationships(_3S.ElreVia.Core.Objects.IObject parentObject,
-			_3S.ElreVia.Core.Objects.IObject[] childObjects)
+		public int CheckRelationships(PELTELOR.ElreVia.Core.Objects.IObject parentObject,
+			PELTELOR.ElreVia.Core.Objects.IObject[] childObjects)
 		{
 			return 0;
 		}
@@ -125,7 +125,7 @@ namespace _3S.ElreVia.DefaultNavigators
         /// <summary>
         /// Accepted only as a top-level object, that is, when the parent is null.
         /// </summary>
-        public bool AcceptsParentObject(_3S.ElreVia.Core.Objects.IObject parentObject)
+        public bool AcceptsParentObject(PELTELOR.ElreVia.Core.Objects.IObject parentObject)
         {
             return parentObject == null;
         }

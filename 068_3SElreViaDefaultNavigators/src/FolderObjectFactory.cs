@@ -1,13 +1,13 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Core.Objects;
-using IObject = _3S.ElreVia.Core.Objects.IObject;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Objects;
+using IObject = PELTELOR.ElreVia.Core.Objects.IObject;
 
 
-namespace _3S.ElreVia.DefaultNavigators
+namespace PELTELOR.ElreVia.DefaultNavigators
 {
 	/// <summary>
 	/// Factory for folder that represent a graphical grouping in a project.
@@ -32,7 +32,7 @@ namespace _3S.ElreVia.DefaultNavigators
 			{
 				// The icon is loaded from resources on every get and is not cached.
 				return SystemInstances.Engine.ResourceManager.GetIcon(GetType(),
-					"_3S.ElreVia.DefaultNavigators.Resources.FolderLarge.ico");
+					"PELTELOR.ElreVia.DefaultNavigators.Resources.FolderLarge.ico");
 			}
 		}
 
@@ -109,7 +109,7 @@ namespace _3S.ElreVia.DefaultNavigators
 			get
 			{
 				return SystemInstances.Engine.ResourceManager.GetIcon(GetType(),
-					"_3S.ElreVia.DefaultNavigators.Resources.FolderSmall.ico");
+					"PELTELOR.ElreVia.DefaultNavigators.Resources.FolderSmall.ico");
 			}
 		}
 

@@ -1,8 +1,8 @@
 using System;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Core.Views;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Views;
 
-namespace _3S.ElreVia.DefaultNavigators
+namespace PELTELOR.ElreVia.DefaultNavigators
 {
 	/// <summary>
 	/// Factory class for POU navigator.
@@ -16,8 +16,8 @@ namespace _3S.ElreVia.DefaultNavigators
 		/// so online state changes do not refresh it.
 		/// </summary>
 		public POUsNavigatorFactory()
-			: base("POUs_Name", "POUs_Description", "_3S.ElreVia.DefaultNavigators.Resources.POUsSmall.ico",
-				"_3S.ElreVia.DefaultNavigators.Resources.POUsLarge.ico", DockingPosition.Left,
+			: base("POUs_Name", "POUs_Description", "PELTELOR.ElreVia.DefaultNavigators.Resources.POUsSmall.ico",
+				"PELTELOR.ElreVia.DefaultNavigators.Resources.POUsLarge.ico", DockingPosition.Left,
 				(new Guid("{21AF5390-2942-461a-BF89-951AAF6999F1}")), false,
 				Filter.POUs, (new Guid("{21AF5390-2942-461a-BF89-951AAF6999F1}")))
 		{

@@ -1,20 +1,20 @@
 using System;
 using System.Text;
 using System.Drawing;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Commands;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.NavigatorControl;
-using _3S.ElreVia.Core.OnlineHelp;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Commands;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.NavigatorControl;
+using PELTELOR.ElreVia.Core.OnlineHelp;
 
-namespace _3S.ElreVia.DefaultNavigators
+namespace PELTELOR.ElreVia.DefaultNavigators
 {
 	#region Command: ViewDevicesCommand
 	#region Class Doc
 	/// <summary>
 	/// Opens a tool window, that shows a compact view of the devices in the primary project.
 	/// </summary>
-	/// <seealso cref="_3S.ElreVia.Core.Commands.AbstractCommand"/>
+	/// <seealso cref="PELTELOR.ElreVia.Core.Commands.AbstractCommand"/>
 	#endregion
 	[TypeGuid("{954125EC-3A22-4054-84FB-10609B9F1F5C}")]
 	[AssociatedOnlineHelpTopic("core.defaultNavigators.View.chm::/Devices_View.htm")]
@@ -38,7 +38,7 @@ namespace _3S.ElreVia.DefaultNavigators
 		public override Icon LargeIcon
 		{
 			// The string has to match the embedded resource name exactly.
-			get { return SystemInstances.Engine.ResourceManager.GetIcon(GetType(), "_3S.ElreVia.DefaultNavigators.Resources.DevicesLarge.ico"); }
+			get { return SystemInstances.Engine.ResourceManager.GetIcon(GetType(), "PELTELOR.ElreVia.DefaultNavigators.Resources.DevicesLarge.ico"); }
 		}
 
 		/// <summary> Gets the description for this command.</summary>
@@ -59,7 +59,7 @@ namespace _3S.ElreVia.DefaultNavigators
 		/// <value>The icon.</value>
 		public override Icon SmallIcon
 		{
-			get { return SystemInstances.Engine.ResourceManager.GetIcon(GetType(), "_3S.ElreVia.DefaultNavigators.Resources.DevicesSmall.ico"); }
+			get { return SystemInstances.Engine.ResourceManager.GetIcon(GetType(), "PELTELOR.ElreVia.DefaultNavigators.Resources.DevicesSmall.ico"); }
 		}
 
 

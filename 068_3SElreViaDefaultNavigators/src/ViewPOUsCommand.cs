@@ -1,24 +1,24 @@
 using System;
 using System.Text;
 using System.Drawing;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Commands;
-using _3S.ElreVia.Core.UndoManager;
-using _3S.ElreVia.Core.Objects;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Core.Persistence;
-using _3S.ElreVia.NavigatorControl;
-using _3S.ElreVia.Core.Application;
-using _3S.ElreVia.Core.OnlineHelp;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Commands;
+using PELTELOR.ElreVia.Core.UndoManager;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Persistence;
+using PELTELOR.ElreVia.NavigatorControl;
+using PELTELOR.ElreVia.Core.Application;
+using PELTELOR.ElreVia.Core.OnlineHelp;
 
-namespace _3S.ElreVia.DefaultNavigators
+namespace PELTELOR.ElreVia.DefaultNavigators
 {
 	#region Command: ViewPOUsCommand
 	#region Class Doc
 	/// <summary>
 	/// Opens a tool window, that shows a compact view of the POUs in the primary project.
 	/// </summary>
-	/// <seealso cref="_3S.ElreVia.Core.Commands.AbstractCommand"/>
+	/// <seealso cref="PELTELOR.ElreVia.Core.Commands.AbstractCommand"/>
 	#endregion
 	[TypeGuid("{92D4EBF6-B699-42ee-AC5E-3C533024EB69}")]
 	[AssociatedOnlineHelpTopic("core.defaultNavigators.View.chm::/POUs_View.htm")]
@@ -43,7 +43,7 @@ namespace _3S.ElreVia.DefaultNavigators
 		{
 			// The name must match the embedded resource path exactly, including the namespace
 			// prefix.
-			get { return SystemInstances.Engine.ResourceManager.GetIcon(GetType(), "_3S.ElreVia.DefaultNavigators.Resources.POUsLarge.ico"); }
+			get { return SystemInstances.Engine.ResourceManager.GetIcon(GetType(), "PELTELOR.ElreVia.DefaultNavigators.Resources.POUsLarge.ico"); }
 		}
 
 		/// <summary>Gets the description for this command.</summary>
@@ -64,7 +64,7 @@ namespace _3S.ElreVia.DefaultNavigators
 		/// <value>The icon.</value>
 		public override Icon SmallIcon
 		{
-			get { return SystemInstances.Engine.ResourceManager.GetIcon(GetType(), "_3S.ElreVia.DefaultNavigators.Resources.POUsSmall.ico"); }
+			get { return SystemInstances.Engine.ResourceManager.GetIcon(GetType(), "PELTELOR.ElreVia.DefaultNavigators.Resources.POUsSmall.ico"); }
 		}
 
 		/// <summary>

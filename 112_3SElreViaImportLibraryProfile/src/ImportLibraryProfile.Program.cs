@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 
-namespace _3S.ElreVia.ImportLibraryProfile
+namespace PELTELOR.ElreVia.ImportLibraryProfile
 {
 	class Program
 	{

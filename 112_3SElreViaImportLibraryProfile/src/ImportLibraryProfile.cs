@@ -4,7 +4,7 @@ using System.IO;
 using System.Text;
 using System.Xml;
 
-namespace _3S.ElreVia.ImportLibraryProfile
+namespace PELTELOR.ElreVia.ImportLibraryProfile
 {
 	#region LibraryProfileManagement
 

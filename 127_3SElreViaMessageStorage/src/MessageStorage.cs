@@ -1,16 +1,16 @@
 using System.Diagnostics;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Core.Messages;
-using _3S.ElreVia.Core.Objects;
-using _3S.ElreVia.Utilities;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Messages;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Utilities;
 
-namespace _3S.ElreVia.MessageStorage
+namespace PELTELOR.ElreVia.MessageStorage
 {
 	/// <summary>
 	/// Message storage.
 	/// </summary>
-	[SystemInterface("_3S.ElreVia.Core.Messages.IMessageStorage")]
+	[SystemInterface("PELTELOR.ElreVia.Core.Messages.IMessageStorage")]
 	[TypeGuid("{F321F4AB-798E-45b7-9812-0739A4BE85CC}")]
 	public class MessageStorage : IMessageStorage
 	{

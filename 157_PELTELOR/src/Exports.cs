@@ -1,10 +1,10 @@
 using System;
 
 using System.Windows.Forms;
-using _3S.ElreVia.Device;
-using _3S.ElreVia.DeviceEditor;
-using _3S.ElreVia.DeviceObject;
-using _3S.ElreVia.DeviceScan;
-using _3S.ElreVia.Ethercat;
+using PELTELOR.ElreVia.Device;
+using PELTELOR.ElreVia.DeviceEditor;
+using PELTELOR.ElreVia.DeviceObject;
+using PELTELOR.ElreVia.DeviceScan;
+using PELTELOR.ElreVia.Ethercat;
 
 [assembly: System.CLSCompliant(true)]

@@ -1,5 +1,5 @@
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Utilities;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Utilities;
 using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Text;

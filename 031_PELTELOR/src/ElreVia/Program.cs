@@ -9,13 +9,13 @@ using System.Threading;
 using System.Windows.Forms;
 using ELREVIA.Forms;
 using Microsoft.Win32.SafeHandles;
-using _3S.ElreVia.CodeMeter;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Core.Licensing;
-using _3S.ElreVia.Core.Messages;
-using _3S.ElreVia.Core.Views;
-using _3S.ElreVia.Utilities;
+using PELTELOR.ElreVia.CodeMeter;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Licensing;
+using PELTELOR.ElreVia.Core.Messages;
+using PELTELOR.ElreVia.Core.Views;
+using PELTELOR.ElreVia.Utilities;
 
 namespace ElreVia
 {

@@ -1,13 +1,13 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
-using _3S.ElreVia.DeviceObject;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Alignment;
-using _3S.ElreVia.Core.LanguageModel;
-using _3S.ElreVia.Core.OnlineHelp;
+using PELTELOR.ElreVia.DeviceObject;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Alignment;
+using PELTELOR.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.Core.OnlineHelp;
 
-namespace _3S.ElreVia.DeviceEditorSoftMotion
+namespace PELTELOR.ElreVia.DeviceEditorSoftMotion
 {
 	[AssociatedOnlineHelpTopic("core_SoftMotion.chm::/device_softmotion_configuration.htm")]
     class EncoderPage : System.Windows.Forms.UserControl, ISMEditorPage
@@ -32,7 +32,7 @@ namespace _3S.ElreVia.DeviceEditorSoftMotion
 		private System.Windows.Forms.ComboBox cbBitWidth;
 		private System.Windows.Forms.Label lBitWidth;
 		private System.Windows.Forms.GroupBox gbMapping;
-        private _3S.ElreVia.DeviceEditorSoftMotion.OnlineControl oc;
+        private PELTELOR.ElreVia.DeviceEditorSoftMotion.OnlineControl oc;
         private ScalingSettings_Encoder m_scalingEncoder;
 		private ErrorProvider epPositionPeriod;
 		private bool m_bIsHidden;
@@ -412,11 +412,11 @@ namespace _3S.ElreVia.DeviceEditorSoftMotion
             this.rbLinear = new System.Windows.Forms.RadioButton();
             this.rbRotary = new System.Windows.Forms.RadioButton();
             this.gbScaling = new System.Windows.Forms.GroupBox();
-            this.m_scalingEncoder = new _3S.ElreVia.DeviceEditorSoftMotion.ScalingSettings_Encoder();
-            this.m_scalingDrive = new _3S.ElreVia.DeviceEditorSoftMotion.ScalingSettings_ScalingInDrive();
+            this.m_scalingEncoder = new PELTELOR.ElreVia.DeviceEditorSoftMotion.ScalingSettings_Encoder();
+            this.m_scalingDrive = new PELTELOR.ElreVia.DeviceEditorSoftMotion.ScalingSettings_ScalingInDrive();
             this.gbMapping = new System.Windows.Forms.GroupBox();
-            this.m_mappingControl = new _3S.ElreVia.DeviceEditorSoftMotion.MappingControl();
-            this.oc = new _3S.ElreVia.DeviceEditorSoftMotion.OnlineControl();
+            this.m_mappingControl = new PELTELOR.ElreVia.DeviceEditorSoftMotion.MappingControl();
+            this.oc = new PELTELOR.ElreVia.DeviceEditorSoftMotion.OnlineControl();
             this.epPositionPeriod = new System.Windows.Forms.ErrorProvider(this.components);
             this.gbGeneralSettings.SuspendLayout();
             this.gbRotarySettings.SuspendLayout();

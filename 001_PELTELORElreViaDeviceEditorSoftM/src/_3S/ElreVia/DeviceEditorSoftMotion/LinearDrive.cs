@@ -1,4 +1,4 @@
-namespace _3S.ElreVia.DeviceEditorSoftMotion
+namespace PELTELOR.ElreVia.DeviceEditorSoftMotion
 {
     using System.Drawing;
     using System.ComponentModel;

@@ -5,31 +5,31 @@ using System.Diagnostics;
 using System.Windows.Forms;
 using System.Drawing;
 
-using _3S.ElreVia;
-using _3S.ElreVia.Core.LanguageModel;
-using _3S.ElreVia.Core.Objects;
-using _3S.ElreVia.SFCObject;
-using _3S.ElreVia.STObject;
-using _3S.ElreVia.ActionObject;
-using _3S.ElreVia.TransitionObject;
-using _3S.ElreVia.Utilities;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.NWLObject;
-using _3S.ElreVia.CFCObject;
-using _3S.ElreVia.DUTObject;
-using _3S.ElreVia.ImplementationObject;
-using _3S.ElreVia.MethodObject;
-using _3S.ElreVia.DeviceObject;
-using _3S.ElreVia.GVLObject;
-using _3S.ElreVia.TaskConfig;
-using _3S.ElreVia.ApplicationObject;
-using _3S.ElreVia.InterfaceObject;
-using _3S.ElreVia.PropertyObject;
-using _3S.ElreVia.VarDeclObject;
-using _3S.ElreVia.POUObject;
-using _3S.ElreVia.LibManObject;
+using PELTELOR.ElreVia;
+using PELTELOR.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.SFCObject;
+using PELTELOR.ElreVia.STObject;
+using PELTELOR.ElreVia.ActionObject;
+using PELTELOR.ElreVia.TransitionObject;
+using PELTELOR.ElreVia.Utilities;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.NWLObject;
+using PELTELOR.ElreVia.CFCObject;
+using PELTELOR.ElreVia.DUTObject;
+using PELTELOR.ElreVia.ImplementationObject;
+using PELTELOR.ElreVia.MethodObject;
+using PELTELOR.ElreVia.DeviceObject;
+using PELTELOR.ElreVia.GVLObject;
+using PELTELOR.ElreVia.TaskConfig;
+using PELTELOR.ElreVia.ApplicationObject;
+using PELTELOR.ElreVia.InterfaceObject;
+using PELTELOR.ElreVia.PropertyObject;
+using PELTELOR.ElreVia.VarDeclObject;
+using PELTELOR.ElreVia.POUObject;
+using PELTELOR.ElreVia.LibManObject;
 
-namespace _3S.ElreVia.PLCopenXML
+namespace PELTELOR.ElreVia.PLCopenXML
 {
     /// <summary>
     /// Base class for every node in the export tree. Each node wraps one project object, found by

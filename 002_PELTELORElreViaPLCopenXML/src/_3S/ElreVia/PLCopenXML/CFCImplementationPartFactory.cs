@@ -4,14 +4,14 @@ using System.Diagnostics;
 using System.Drawing;
 using System.Xml;
 
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Core.LanguageModel;
-using _3S.ElreVia.Utilities;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.Utilities;
 
-using _3S.ElreVia.CFCObject;
+using PELTELOR.ElreVia.CFCObject;
 
-namespace _3S.ElreVia.PLCopenXML
+namespace PELTELOR.ElreVia.PLCopenXML
 {
     #region CFCImplementationPartFactory
 

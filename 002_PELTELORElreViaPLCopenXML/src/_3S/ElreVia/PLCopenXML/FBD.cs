@@ -2,17 +2,17 @@ using System;
 using System.Xml;
 using System.Collections.Generic;
 
-using _3S.ElreVia.PLCopenXML;
-using _3S.ElreVia.PLCopenXML.Ladder;
-using _3S.ElreVia.Utilities;
+using PELTELOR.ElreVia.PLCopenXML;
+using PELTELOR.ElreVia.PLCopenXML.Ladder;
+using PELTELOR.ElreVia.Utilities;
 
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.LanguageModel;
 
-using _3S.ElreVia.NWLObject;
+using PELTELOR.ElreVia.NWLObject;
 
-namespace _3S.ElreVia.PLCopenXML
+namespace PELTELOR.ElreVia.PLCopenXML
 {
 	#region FBD - toplevel class for representing an FBD implementation
 

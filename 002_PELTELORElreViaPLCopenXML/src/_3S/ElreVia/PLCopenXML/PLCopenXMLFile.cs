@@ -3,10 +3,10 @@ using System.IO;
 using System.Reflection;
 using System.Xml;
 using System.Xml.Schema;
-using _3S.ElreVia.PLCopenXML.Properties;
-using _3S.ElreVia.Utilities;
+using PELTELOR.ElreVia.PLCopenXML.Properties;
+using PELTELOR.ElreVia.Utilities;
 
-namespace _3S.ElreVia.PLCopenXML
+namespace PELTELOR.ElreVia.PLCopenXML
 {
     /// <summary>
     /// Parsed import file. The constructor validates the whole stream against the bundled schema
@@ -29,7 +29,7 @@ namespace _3S.ElreVia.PLCopenXML
                 // The schema is an embedded resource. Renaming it or moving its namespace makes
                 // every import fail here.
                 using (XmlTextReader schemaReader = new XmlTextReader(Assembly.GetExecutingAssembly()
-                    .GetManifestResourceStream("_3S.ElreVia.PLCopenXML.Schemas.tc6_xml_v20.xsd")))
+                    .GetManifestResourceStream("PELTELOR.ElreVia.PLCopenXML.Schemas.tc6_xml_v20.xsd")))
                 {
                     XmlReaderSettings settings = new XmlReaderSettings();
                     settings.ValidationType = ValidationType.Schema;

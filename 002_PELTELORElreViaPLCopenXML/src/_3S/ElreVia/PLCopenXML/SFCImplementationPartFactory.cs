@@ -1,6 +1,6 @@
-using _3S.ElreVia.SFCObject;
-using _3S.ElreVia.TextDocument;
-using _3S.ElreVia.Utilities;
+using PELTELOR.ElreVia.SFCObject;
+using PELTELOR.ElreVia.TextDocument;
+using PELTELOR.ElreVia.Utilities;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -8,7 +8,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Xml;
 
-namespace _3S.ElreVia.PLCopenXML
+namespace PELTELOR.ElreVia.PLCopenXML
 {
     /// <summary>
     /// Wraps the chart element built for one exchange element.
@@ -576,14 +576,14 @@ namespace _3S.ElreVia.PLCopenXML
 
         public SFCImplementationPart CreateImplementationPart(VendorElement vendorElement)
         {
-            _reporter.ReportWarning(_3S.ElreVia.PLCopenXML.Properties.Resources.ImportWarning_SFC_VendorElementIgnored);
+            _reporter.ReportWarning(PELTELOR.ElreVia.PLCopenXML.Properties.Resources.ImportWarning_SFC_VendorElementIgnored);
             _pending.Remove(vendorElement.LocalId);
             return null;
         }
 
         public SFCImplementationPart CreateImplementationPart(Block block)
         {
-            _reporter.ReportWarning(_3S.ElreVia.PLCopenXML.Properties.Resources.ImportWarning_SFC_BlockIgnored);
+            _reporter.ReportWarning(PELTELOR.ElreVia.PLCopenXML.Properties.Resources.ImportWarning_SFC_BlockIgnored);
             _pending.Remove(block.LocalId);
             return null;
         }
@@ -600,35 +600,35 @@ namespace _3S.ElreVia.PLCopenXML
 
         public SFCImplementationPart CreateImplementationPart(OutVariable outVariable)
         {
-            _reporter.ReportWarning(_3S.ElreVia.PLCopenXML.Properties.Resources.ImportWarning_SFC_OutVariableIgnored);
+            _reporter.ReportWarning(PELTELOR.ElreVia.PLCopenXML.Properties.Resources.ImportWarning_SFC_OutVariableIgnored);
             _pending.Remove(outVariable.LocalId);
             return null;
         }
 
         public SFCImplementationPart CreateImplementationPart(InOutVariable inOutVariable)
         {
-            _reporter.ReportWarning(_3S.ElreVia.PLCopenXML.Properties.Resources.ImportWarning_SFC_InOutVariableIgnored);
+            _reporter.ReportWarning(PELTELOR.ElreVia.PLCopenXML.Properties.Resources.ImportWarning_SFC_InOutVariableIgnored);
             _pending.Remove(inOutVariable.LocalId);
             return null;
         }
 
         public SFCImplementationPart CreateImplementationPart(Label label)
         {
-            _reporter.ReportWarning(_3S.ElreVia.PLCopenXML.Properties.Resources.ImportWarning_SFC_LabelIgnored);
+            _reporter.ReportWarning(PELTELOR.ElreVia.PLCopenXML.Properties.Resources.ImportWarning_SFC_LabelIgnored);
             _pending.Remove(label.LocalId);
             return null;
         }
 
         public SFCImplementationPart CreateImplementationPart(Jump jump)
         {
-            _reporter.ReportWarning(_3S.ElreVia.PLCopenXML.Properties.Resources.ImportWarning_SFC_JumpIgnored);
+            _reporter.ReportWarning(PELTELOR.ElreVia.PLCopenXML.Properties.Resources.ImportWarning_SFC_JumpIgnored);
             _pending.Remove(jump.LocalId);
             return null;
         }
 
         public SFCImplementationPart CreateImplementationPart(Return ret)
         {
-            _reporter.ReportWarning(_3S.ElreVia.PLCopenXML.Properties.Resources.ImportWarning_SFC_ReturnIgnored);
+            _reporter.ReportWarning(PELTELOR.ElreVia.PLCopenXML.Properties.Resources.ImportWarning_SFC_ReturnIgnored);
             _pending.Remove(ret.LocalId);
             return null;
         }
@@ -800,7 +800,7 @@ namespace _3S.ElreVia.PLCopenXML
             {
                 // A convergence without a reachable divergence is warned about and dropped;
                 // nothing goes into results or containers.
-                _reporter.ReportWarning(string.Format(_3S.ElreVia.PLCopenXML.Properties.Resources.ImportWarning_SFC_NoDivergenceForConvergence));
+                _reporter.ReportWarning(string.Format(PELTELOR.ElreVia.PLCopenXML.Properties.Resources.ImportWarning_SFC_NoDivergenceForConvergence));
             }
 
 
@@ -809,28 +809,28 @@ namespace _3S.ElreVia.PLCopenXML
 
         public SFCImplementationPart CreateImplementationPart(Coil coil)
         {
-            _reporter.ReportWarning(_3S.ElreVia.PLCopenXML.Properties.Resources.ImportWarning_SFC_CoilIgnored);
+            _reporter.ReportWarning(PELTELOR.ElreVia.PLCopenXML.Properties.Resources.ImportWarning_SFC_CoilIgnored);
             _pending.Remove(coil.LocalId);
             return null;
         }
 
         public SFCImplementationPart CreateImplementationPart(Contact contact)
         {
-            _reporter.ReportWarning(_3S.ElreVia.PLCopenXML.Properties.Resources.ImportWarning_SFC_ContactIgnored);
+            _reporter.ReportWarning(PELTELOR.ElreVia.PLCopenXML.Properties.Resources.ImportWarning_SFC_ContactIgnored);
             _pending.Remove(contact.LocalId);
             return null;
         }
 
         public SFCImplementationPart CreateImplementationPart(LeftPowerRail leftPowerRail)
         {
-            _reporter.ReportWarning(_3S.ElreVia.PLCopenXML.Properties.Resources.ImportWarning_SFC_LeftPowerRailIgnored);
+            _reporter.ReportWarning(PELTELOR.ElreVia.PLCopenXML.Properties.Resources.ImportWarning_SFC_LeftPowerRailIgnored);
             _pending.Remove(leftPowerRail.LocalId);
             return null;
         }
 
         public SFCImplementationPart CreateImplementationPart(RightPowerRail rightPowerRail)
         {
-            _reporter.ReportWarning(_3S.ElreVia.PLCopenXML.Properties.Resources.ImportWarning_SFC_RightPowerRailIgnored);
+            _reporter.ReportWarning(PELTELOR.ElreVia.PLCopenXML.Properties.Resources.ImportWarning_SFC_RightPowerRailIgnored);
             _pending.Remove(rightPowerRail.LocalId);
             return null;
         }

@@ -2,14 +2,14 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using System.Windows.Forms;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.LanguageModel;
-using _3S.ElreVia.Core.Objects;
-using _3S.ElreVia.Utilities;
-using _3S.ElreVia.VisualObject;
-using _3S.ElreVia.DataSourceObject.CodeGeneration;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Utilities;
+using PELTELOR.ElreVia.VisualObject;
+using PELTELOR.ElreVia.DataSourceObject.CodeGeneration;
 
-namespace _3S.ElreVia.DataSourceObject
+namespace PELTELOR.ElreVia.DataSourceObject
 {
     internal interface ICompilerelevantUpdateable
     {

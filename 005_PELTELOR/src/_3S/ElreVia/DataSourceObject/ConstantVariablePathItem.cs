@@ -1,14 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.LanguageModel;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Utilities;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Utilities;
 using System.Diagnostics;
-using _3S.ElreVia.DataSourceObject.CodeGeneration;
+using PELTELOR.ElreVia.DataSourceObject.CodeGeneration;
 
-namespace _3S.ElreVia.DataSourceObject
+namespace PELTELOR.ElreVia.DataSourceObject
 {
 	/// <summary>
 	/// Data-source item for a constant. The value is held in the address info, no declarations or

@@ -5,16 +5,16 @@ using System.Diagnostics;
 using System.Drawing;
 using System.Xml;
 using _3S.Utilities;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Core.Messages;
-using _3S.ElreVia.Core.Objects;
-using _3S.ElreVia.Core.LanguageModel;
-using _3S.ElreVia.ApplicationObject;
-using _3S.ElreVia.DataSourceObject.Obsolete;
-using _3S.ElreVia.DataSourceObject.CodeGeneration;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Messages;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.ApplicationObject;
+using PELTELOR.ElreVia.DataSourceObject.Obsolete;
+using PELTELOR.ElreVia.DataSourceObject.CodeGeneration;
 
-namespace _3S.ElreVia.DataSourceObject
+namespace PELTELOR.ElreVia.DataSourceObject
 {
     /// <summary>
     /// The DataSourceSelection object containes the selection of the symbol configuration of a project or library.

@@ -1,4 +1,4 @@
-namespace _3S.ElreVia.DataSourceObject
+namespace PELTELOR.ElreVia.DataSourceObject
 {
     /// <summary>
     /// Placement rule relative to a PLC node, an address node, or either.

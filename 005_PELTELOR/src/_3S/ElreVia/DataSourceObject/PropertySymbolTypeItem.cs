@@ -1,13 +1,13 @@
 using System;
 using System.Text;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Core.Objects;
-using _3S.ElreVia.VisualObject;
-using _3S.ElreVia.Core.LanguageModel;
-using _3S.ElreVia.DataSourceObject.CodeGeneration;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.VisualObject;
+using PELTELOR.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.DataSourceObject.CodeGeneration;
 
-namespace _3S.ElreVia.DataSourceObject
+namespace PELTELOR.ElreVia.DataSourceObject
 {
     [TypeGuid("{3ED34E0C-32AC-4ded-9AAA-A5B5BF8E0206}")]
     [StorageVersion("3.4.1.0")]

@@ -1,11 +1,11 @@
 using System;
 using System.Diagnostics;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.VisualObject;
-using _3S.ElreVia.Utilities;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.VisualObject;
+using PELTELOR.ElreVia.Utilities;
 
-namespace _3S.ElreVia.DataSourceObject
+namespace PELTELOR.ElreVia.DataSourceObject
 {
     /// <summary>
     /// Root node with the fixed name DataTypes and the data-type icon.
@@ -44,7 +44,7 @@ namespace _3S.ElreVia.DataSourceObject
         /// Loaded once by the static initializer and shared by all instances. An exception here
         /// makes the whole type unusable.
         /// </summary>
-        internal static readonly System.Drawing.Icon SYMBOL_TYPE_ROOT_ICON = SystemInstances.Engine.ResourceManager.GetIcon(typeof(SymbolTypeRootDataSourceItem), "_3S.ElreVia.DataSourceObject.Resources.DUTSmall.ico");
+        internal static readonly System.Drawing.Icon SYMBOL_TYPE_ROOT_ICON = SystemInstances.Engine.ResourceManager.GetIcon(typeof(SymbolTypeRootDataSourceItem), "PELTELOR.ElreVia.DataSourceObject.Resources.DUTSmall.ico");
 
         #region IDataSourceItem Members
 

@@ -1,4 +1,4 @@
-namespace _3S.ElreVia.DataSourceObject
+namespace PELTELOR.ElreVia.DataSourceObject
 {
     /// <summary>
     /// Simple is the zero value, so an unset field defaults to it.

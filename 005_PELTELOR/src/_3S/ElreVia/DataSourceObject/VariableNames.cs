@@ -1,4 +1,4 @@
-namespace _3S.ElreVia.DataSourceObject
+namespace PELTELOR.ElreVia.DataSourceObject
 {
     /// <summary>
     /// Public constants are copied into referencing assemblies at build time, so changing a value

@@ -2,14 +2,14 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.DeviceObject;
-using _3S.ElreVia.IniFiles;
-using _3S.ElreVia.DeviceEditorCIP.EtherNetIP;
-using _3S.ElreVia.DeviceEditorCIP.DeviceNet;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.DeviceObject;
+using PELTELOR.ElreVia.IniFiles;
+using PELTELOR.ElreVia.DeviceEditorCIP.EtherNetIP;
+using PELTELOR.ElreVia.DeviceEditorCIP.DeviceNet;
 
 
-namespace _3S.ElreVia.DeviceEditorCIP
+namespace PELTELOR.ElreVia.DeviceEditorCIP
 {
     /// <summary>
     /// Parses the device's EDS file once, in the constructor, into parameter, group and assembly

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-namespace _3S.ElreVia.DeviceEditorCIP
+namespace PELTELOR.ElreVia.DeviceEditorCIP
 {
     public class CIPParameterGroup
     {

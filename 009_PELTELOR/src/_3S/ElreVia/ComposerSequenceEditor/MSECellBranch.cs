@@ -2,7 +2,7 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 
-namespace _3S.ElreVia.ComposerSequenceEditor
+namespace PELTELOR.ElreVia.ComposerSequenceEditor
 {
 
 	/// <summary>

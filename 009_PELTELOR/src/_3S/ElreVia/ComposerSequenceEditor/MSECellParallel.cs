@@ -1,8 +1,8 @@
 using System.Drawing;
 using System.Windows.Forms;
-using _3S.ElreVia.Composer;
+using PELTELOR.ElreVia.Composer;
 
-namespace _3S.ElreVia.ComposerSequenceEditor
+namespace PELTELOR.ElreVia.ComposerSequenceEditor
 {
 	/// <summary>
 	/// Parallel, with circle geometry

@@ -1,7 +1,7 @@
 using System.Drawing;
 using System.Windows.Forms;
 
-namespace _3S.ElreVia.ComposerSequenceEditor
+namespace PELTELOR.ElreVia.ComposerSequenceEditor
 {
 	/// <summary>
 	/// Standard tile, with one point for "from".

@@ -2,21 +2,21 @@ using _3SApplicationComposer;
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using _3S.ElreVia.Core.Objects;
-using _3S.ElreVia.Core.Settings;
-using _3S.ElreVia.Core.Application;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.Settings;
+using PELTELOR.ElreVia.Core.Application;
 using System.Drawing;
-using _3S.ElreVia.Composer;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Project;
-using _3S.ElreVia.Core.Commands;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Utilities;
-using _3S.ElreVia.ModuleStepExtension.ComposerH;
-using _3S.ElreVia.ModuleStepExtension;
+using PELTELOR.ElreVia.Composer;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Project;
+using PELTELOR.ElreVia.Core.Commands;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Utilities;
+using PELTELOR.ElreVia.ModuleStepExtension.ComposerH;
+using PELTELOR.ElreVia.ModuleStepExtension;
 
 
-namespace _3S.ElreVia.ComposerSequenceEditor {
+namespace PELTELOR.ElreVia.ComposerSequenceEditor {
     public class ModuleStepEditorFactory : IModuleInstanceSubeditorFactory2 {
         public static Guid TheGuid {
             // Identifies this subeditor. A new Guid is built on each read, but its value never
@@ -75,7 +75,7 @@ namespace _3S.ElreVia.ComposerSequenceEditor {
 		#endregion
 	}
 
-    public class MSEPrinter : _3S.ElreVia.Core.Printing.IPrintPainterEx
+    public class MSEPrinter : PELTELOR.ElreVia.Core.Printing.IPrintPainterEx
     {
         public MSEPrinter(IEnumerable<ISequenceStep> Sequence, IModuleStepEditor MSE)
         {
@@ -85,12 +85,12 @@ namespace _3S.ElreVia.ComposerSequenceEditor {
             // the editor's on-screen control.
             m_MSEControl = new MSEGfxControl(m_MSE, true, 2);
             m_MSEControl.FillControlWithSequence(m_Sequence);
-            m_GfxPrinter = new _3S.ElreVia.Controls.Controls.GfxEdPrint(m_MSEControl.GfxControl);
+            m_GfxPrinter = new PELTELOR.ElreVia.Controls.Controls.GfxEdPrint(m_MSEControl.GfxControl);
         }
 
         #region IPrintPainterEx Members
 
-        public bool PrintPage(_3S.ElreVia.Core.Printing.IPrintContext ctx, out int nConsumedHeight)
+        public bool PrintPage(PELTELOR.ElreVia.Core.Printing.IPrintContext ctx, out int nConsumedHeight)
         {
             int iPageCnt;
             int iExtPageCnt;
@@ -120,7 +120,7 @@ namespace _3S.ElreVia.ComposerSequenceEditor {
         private IEnumerable<ISequenceStep> m_Sequence;
         private IModuleStepEditor m_MSE;
         private MSEGfxControl m_MSEControl;
-        private _3S.ElreVia.Controls.Controls.GfxEdPrint m_GfxPrinter;
+        private PELTELOR.ElreVia.Controls.Controls.GfxEdPrint m_GfxPrinter;
     }
 
     #region Commands

@@ -2,15 +2,15 @@ using System.Xml.Linq;
 using System.Windows.Forms;
 using System.Drawing;
 
-using _3S.ElreVia;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Objects;
-using _3S.ElreVia.Composer;
+using PELTELOR.ElreVia;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Composer;
 
-using _3S.ElreVia.UI.OnlineUI;
+using PELTELOR.ElreVia.UI.OnlineUI;
 
 
-namespace _3S.ElreVia.ComposerSequenceEditor
+namespace PELTELOR.ElreVia.ComposerSequenceEditor
 {
     /// <summary>
     /// A cell which shows the mapping of an IO

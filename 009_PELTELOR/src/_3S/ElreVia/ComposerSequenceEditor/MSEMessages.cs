@@ -1,18 +1,18 @@
 using System;
 using System.Windows.Forms;
 using System.Drawing;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Core.Messages;
-using _3S.ElreVia.Core.Objects;
-using _3S.ElreVia.Composer;
-using _3S.ElreVia.Utilities;
-using _3S.ElreVia.Controls;
-using _3S.ElreVia.OnlineUI;
-using _3S.ElreVia.Core.UndoManager;
-using _3S.ElreVia.Core.SystemInstances;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Messages;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Composer;
+using PELTELOR.ElreVia.Utilities;
+using PELTELOR.ElreVia.Controls;
+using PELTELOR.ElreVia.OnlineUI;
+using PELTELOR.ElreVia.Core.UndoManager;
+using PELTELOR.ElreVia.Core.SystemInstances;
 
-namespace _3S.ElreVia.ComposerSequenceEditor
+namespace PELTELOR.ElreVia.ComposerSequenceEditor
 {
     /// <summary>
     /// Helpers that post an error under the MSE message category. Position, offset and length are

@@ -2,11 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
-using _3S.ElreVia.Core.UndoManager;
-using _3S.ElreVia.Core.Objects;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Utilities;
-namespace _3S.ElreVia.ComposerSequenceEditor
+using PELTELOR.ElreVia.Core.UndoManager;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Utilities;
+namespace PELTELOR.ElreVia.ComposerSequenceEditor
 {
     internal static class StdCommandsH
     {

@@ -1,15 +1,15 @@
 using System;
 using System.Collections.Generic;
-using _3S.ElreVia.Core.Objects;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.TaskConfig;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Core.SystemInstances;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.TaskConfig;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.SystemInstances;
 using System.Xml.Serialization;
 using System.Collections;
-using _3S.ElreVia.Utilities;
+using PELTELOR.ElreVia.Utilities;
 
-namespace _3S.ElreVia.TaskObject
+namespace PELTELOR.ElreVia.TaskObject
 {
 	[TypeGuid("{04BB3B2B-24BE-4b8c-9087-95A8FB0C8C58}")]
     [StorageVersion("3.3.0.0")]

@@ -1,14 +1,14 @@
 using System;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Refactoring;
-using _3S.ElreVia.Core.Objects;
-using _3S.ElreVia.TaskConfig;
-using _3S.ElreVia.Core.SystemInstances;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.POUObject;
-using _3S.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Refactoring;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.TaskConfig;
+using PELTELOR.ElreVia.Core.SystemInstances;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.POUObject;
+using PELTELOR.ElreVia.Core.LanguageModel;
 
-namespace _3S.ElreVia.TaskObject
+namespace PELTELOR.ElreVia.TaskObject
 {
     /// <summary>
     /// Keeps a task's program-call names in step when a program signature is renamed.

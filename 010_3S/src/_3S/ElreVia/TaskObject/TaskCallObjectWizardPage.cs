@@ -1,15 +1,15 @@
 using System.Windows.Forms;
-using _3S.ElreVia.TaskConfig;
-using _3S.ElreVia.Core.SystemInstances;
+using PELTELOR.ElreVia.TaskConfig;
+using PELTELOR.ElreVia.Core.SystemInstances;
 using System;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.InputAssistant;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.InputAssistant;
 using System.Diagnostics;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Core.LanguageModel;
-using _3S.ElreVia.Core.OnlineHelp;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.Core.OnlineHelp;
 
-namespace _3S.ElreVia.TaskObject
+namespace PELTELOR.ElreVia.TaskObject
 {
 	[AssociatedOnlineHelpTopic("core.taskconfigeditor.editor.chm::/Task_Editor.htm")]
 	public class TaskCallObjectWizardPage : UserControl

@@ -1,13 +1,13 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Core.Objects;
-using _3S.ElreVia.Core.SystemInstances;
-using _3S.ElreVia.TaskConfig;
-using _3S.ElreVia.Utilities;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.SystemInstances;
+using PELTELOR.ElreVia.TaskConfig;
+using PELTELOR.ElreVia.Utilities;
 
-namespace _3S.ElreVia.TaskObject
+namespace PELTELOR.ElreVia.TaskObject
 {
 	/// <summary>
 	/// Creates task objects and, once one exists, fills in a kind and defaults from the target's
@@ -35,12 +35,12 @@ namespace _3S.ElreVia.TaskObject
 
 		public Icon SmallIcon
 		{
-			get { return SystemInstances.Engine.ResourceManager.GetIcon(GetType(), @"_3S.ElreVia.TaskObject.TaskObjectSmallIcon.ico"); }
+			get { return SystemInstances.Engine.ResourceManager.GetIcon(GetType(), @"PELTELOR.ElreVia.TaskObject.TaskObjectSmallIcon.ico"); }
 		}
 
 		public Icon LargeIcon
 		{
-			get { return SystemInstances.Engine.ResourceManager.GetIcon(GetType(), @"_3S.ElreVia.TaskObject.TaskObjectLargeIcon.ico"); }
+			get { return SystemInstances.Engine.ResourceManager.GetIcon(GetType(), @"PELTELOR.ElreVia.TaskObject.TaskObjectLargeIcon.ico"); }
 		}
 
 		public Control WizardPage

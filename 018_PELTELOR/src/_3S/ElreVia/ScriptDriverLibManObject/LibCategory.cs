@@ -1,10 +1,10 @@
-using _3S.ElreVia.ProjectInfoObject;
-using _3S.ElreVia.ScriptEngine;
-using _3S.ElreVia.ScriptEngine.BasicFunctionality;
+using PELTELOR.ElreVia.ProjectInfoObject;
+using PELTELOR.ElreVia.ScriptEngine;
+using PELTELOR.ElreVia.ScriptEngine.BasicFunctionality;
 using System;
 using System.Globalization;
 
-namespace _3S.ElreVia.ScriptDriverLibManObject
+namespace PELTELOR.ElreVia.ScriptDriverLibManObject
 {
 	/// <summary>
 	/// Script wrapper for ILibraryCategory. Identity is the category Guid. Ordering is by default

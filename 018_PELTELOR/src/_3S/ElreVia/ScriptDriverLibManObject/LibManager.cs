@@ -1,12 +1,12 @@
 using System;
 using System.Collections.Generic;
-using _3S.ElreVia.LibManObject;
-using _3S.ElreVia.ProjectInfoObject;
-using _3S.ElreVia.ScriptEngine;
-using _3S.ElreVia.ScriptEngine.BasicFunctionality;
+using PELTELOR.ElreVia.LibManObject;
+using PELTELOR.ElreVia.ProjectInfoObject;
+using PELTELOR.ElreVia.ScriptEngine;
+using PELTELOR.ElreVia.ScriptEngine.BasicFunctionality;
 using System.IO;
 
-namespace _3S.ElreVia.ScriptDriverLibManObject
+namespace PELTELOR.ElreVia.ScriptDriverLibManObject
 {
 	/// <summary>
 	/// Script-facing front end over Common.LibraryManager and LibraryManager2. Results are wrapped

@@ -1,8 +1,8 @@
 using System;
-using _3S.ElreVia.LibManObject;
-using _3S.ElreVia.ScriptEngine.BasicFunctionality;
+using PELTELOR.ElreVia.LibManObject;
+using PELTELOR.ElreVia.ScriptEngine.BasicFunctionality;
 
-namespace _3S.ElreVia.ScriptDriverLibManObject
+namespace PELTELOR.ElreVia.ScriptDriverLibManObject
 {
 	/// <summary>
 	/// Script wrapper for IManagedLibraryRepository. Equality and hash code go to the wrapped

@@ -1,10 +1,10 @@
 using System;
 using System.Collections.Generic;
-using _3S.ElreVia.LibManObject;
-using _3S.ElreVia.ScriptEngine;
-using _3S.ElreVia.ScriptEngine.BasicFunctionality;
+using PELTELOR.ElreVia.LibManObject;
+using PELTELOR.ElreVia.ScriptEngine;
+using PELTELOR.ElreVia.ScriptEngine.BasicFunctionality;
 
-namespace _3S.ElreVia.ScriptDriverLibManObject
+namespace PELTELOR.ElreVia.ScriptDriverLibManObject
 {
 	/// <summary>
 	/// Script wrapper for IManagedLibrary. Equality and hash code go to the wrapped library, so two

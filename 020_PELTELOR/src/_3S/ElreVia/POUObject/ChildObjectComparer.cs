@@ -1,7 +1,7 @@
 using System.Collections.Generic;
-using _3S.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.Objects;
 
-namespace _3S.ElreVia.POUObject
+namespace PELTELOR.ElreVia.POUObject
 {
     /// <summary>
     /// Sorted by name.

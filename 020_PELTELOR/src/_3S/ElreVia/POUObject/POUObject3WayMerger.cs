@@ -1,11 +1,11 @@
 using System;
-using _3S.ElreVia.Core.Objects;
-using _3S.ElreVia.Core.Reporting;
-using _3S.ElreVia.Core.Xml;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.ProjectCompare;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.Reporting;
+using PELTELOR.ElreVia.Core.Xml;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.ProjectCompare;
 
-namespace _3S.ElreVia.POUObject
+namespace PELTELOR.ElreVia.POUObject
 {
     /// <summary>
     /// Plugs unit objects into three-way merge. Every call is passed on to the generic

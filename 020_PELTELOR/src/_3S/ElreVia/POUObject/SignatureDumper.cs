@@ -1,9 +1,9 @@
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.LanguageModel;
 using System;
 using System.Text;
 
-namespace _3S.ElreVia.POUObject
+namespace PELTELOR.ElreVia.POUObject
 {
     /// <summary>
     /// Writes a unit's signature as declaration text: attributes, comment, header line, then the

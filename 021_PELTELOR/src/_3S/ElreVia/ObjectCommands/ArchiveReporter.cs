@@ -1,7 +1,7 @@
-using _3S.ElreVia.DeviceObject;
-using _3S.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.DeviceObject;
+using PELTELOR.ElreVia.Core.Objects;
 
-namespace _3S.ElreVia.ObjectCommands
+namespace PELTELOR.ElreVia.ObjectCommands
 {
 	/// <summary>
 	/// IArchiveReporter that discards every warning and cancellation message passed to it.

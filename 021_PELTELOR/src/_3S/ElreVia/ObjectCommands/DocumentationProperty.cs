@@ -1,16 +1,16 @@
 using System;
 using System.Xml.XPath;
 using System.Windows.Forms;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Core.Editors;
-using _3S.ElreVia.Core.Objects;
-using _3S.ElreVia.Core.Projects;
-using _3S.ElreVia.Controls;
-using _3S.ElreVia.Utilities;
-using _3S.ElreVia.DeviceObject;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Editors;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.Projects;
+using PELTELOR.ElreVia.Controls;
+using PELTELOR.ElreVia.Utilities;
+using PELTELOR.ElreVia.DeviceObject;
 
-namespace _3S.ElreVia.ObjectCommands
+namespace PELTELOR.ElreVia.ObjectCommands
 {
 /// <summary>
 /// The type guid identifies this property on an object. The static Guid property reads it back for

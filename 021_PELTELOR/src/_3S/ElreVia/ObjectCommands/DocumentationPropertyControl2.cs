@@ -6,16 +6,16 @@ using System.Diagnostics;
 using System.Windows.Forms;
 using System.Xml.XPath;
 
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Core.Objects;
-using _3S.ElreVia.Core.Views;
-using _3S.ElreVia.Controls;
-using _3S.ElreVia;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.Views;
+using PELTELOR.ElreVia.Controls;
+using PELTELOR.ElreVia;
 
-using _3S.ElreVia.ObjectCommands;
+using PELTELOR.ElreVia.ObjectCommands;
 
-namespace _3S.ElreVia.ObjectCommands
+namespace PELTELOR.ElreVia.ObjectCommands
 {
     /// <summary>
     /// Properties page holding a single text box for the DocumentationProperty of the edited

@@ -1,8 +1,8 @@
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Messages;
-using _3S.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Messages;
+using PELTELOR.ElreVia.Core.Objects;
 
-namespace _3S.ElreVia.ObjectCommands
+namespace PELTELOR.ElreVia.ObjectCommands
 {
 	/// <summary>
 	/// Status line shown during import, with Text severity. Length 0, Position -1, an empty

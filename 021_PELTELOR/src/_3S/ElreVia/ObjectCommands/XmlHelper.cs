@@ -1,7 +1,7 @@
 using System;
 using System.Xml;
 
-namespace  _3S.ElreVia.ObjectCommands
+namespace  PELTELOR.ElreVia.ObjectCommands
 {
 	internal static class XmlHelper
 	{

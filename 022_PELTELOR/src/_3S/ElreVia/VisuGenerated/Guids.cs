@@ -1,7 +1,7 @@
 using System;
-using _3S.ElreVia.Core.Object;
+using PELTELOR.ElreVia.Core.Object;
 
-namespace _3S.ElreVia.VisuGenerated
+namespace PELTELOR.ElreVia.VisuGenerated
 {
     static class Guids
     {

@@ -1,10 +1,10 @@
 using System;
 using System.Collections.Generic;
-using _3S.ElreVia.VisualElem;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.VisualElem;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.LanguageModel;
 
-namespace _3S.ElreVia.VisuGenerated
+namespace PELTELOR.ElreVia.VisuGenerated
 {
     /// <summary>
     /// Reports whether a name from the local frame parameters appears inside square brackets of an

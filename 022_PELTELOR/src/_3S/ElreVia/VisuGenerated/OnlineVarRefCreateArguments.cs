@@ -1,10 +1,10 @@
 using System;
 using System.Diagnostics;
-using _3S.ElreVia.Core.LanguageModel;
-using _3S.ElreVia.OnlineExpressionInterpreter;
-using _3S.ElreVia.VisuGenerated.PluginAccess;
+using PELTELOR.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.OnlineExpressionInterpreter;
+using PELTELOR.ElreVia.VisuGenerated.PluginAccess;
 
-namespace _3S.ElreVia.VisuGenerated
+namespace PELTELOR.ElreVia.VisuGenerated
 {
     [DebuggerDisplay("OnlineVarRefCreateArgs: {_stVariable}")]
     class OnlineVarRefCreateArguments : IOnlineVarRefCreateArguments

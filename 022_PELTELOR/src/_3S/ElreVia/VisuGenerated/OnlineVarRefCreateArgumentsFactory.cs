@@ -1,9 +1,9 @@
 using System;
-using _3S.ElreVia.OnlineExpressionInterpreter;
-using _3S.ElreVia.Core.LanguageModel;
-using _3S.ElreVia.Core.Components;
+using PELTELOR.ElreVia.OnlineExpressionInterpreter;
+using PELTELOR.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.Core.Components;
 
-namespace _3S.ElreVia.VisuGenerated
+namespace PELTELOR.ElreVia.VisuGenerated
 {
     [TypeGuid("{1E9011EE-880F-4362-81A5-3A06F7AF69B4}")]
     public class OnlineVarRefCreateArgumentsFactory : IOnlineVarRefCreateArgumentsFactory

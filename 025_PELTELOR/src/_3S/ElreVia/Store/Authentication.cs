@@ -2,7 +2,7 @@ using System;
 using System.Text;
 using System.Runtime.InteropServices;
 
-namespace _3S.ElreVia.Store
+namespace PELTELOR.ElreVia.Store
 {
     static class Authentication
     {

@@ -1,7 +1,7 @@
 using System;
 using System.Net;
 
-namespace _3S.ElreVia.Store
+namespace PELTELOR.ElreVia.Store
 {
     static class ProxyInformation
     {

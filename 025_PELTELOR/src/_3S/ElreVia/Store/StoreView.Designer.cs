@@ -1,4 +1,4 @@
-namespace _3S.ElreVia.Store
+namespace PELTELOR.ElreVia.Store
 {
     partial class StoreView
     {

@@ -2,19 +2,19 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using TD.SandBar;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Core.Views;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Views;
 using System.IO;
 using System.Net.NetworkInformation;
 using System.Runtime.InteropServices;
-using _3S.ElreVia.Core.Commands;
+using PELTELOR.ElreVia.Core.Commands;
 using System.Reflection;
-using _3S.ElreVia.Core.Log;
+using PELTELOR.ElreVia.Core.Log;
 using System.ComponentModel;
 using System.Text;
 
-namespace _3S.ElreVia.Store
+namespace PELTELOR.ElreVia.Store
 {
     /// <summary>
     /// Component for ElreVia Online Store.
@@ -120,9 +120,9 @@ namespace _3S.ElreVia.Store
 
         public string Description { get { return Strings.ElreViaOnlineStore; } }
 
-        public System.Drawing.Icon SmallIcon { get { return _3S.ElreVia.Core.SystemInstances.Engine.ResourceManager.GetIcon(GetType(), "_3S.ElreVia.Store.Resources.StoreSmall.ico"); } }
+        public System.Drawing.Icon SmallIcon { get { return PELTELOR.ElreVia.Core.SystemInstances.Engine.ResourceManager.GetIcon(GetType(), "PELTELOR.ElreVia.Store.Resources.StoreSmall.ico"); } }
 
-        public System.Drawing.Icon LargeIcon { get { return _3S.ElreVia.Core.SystemInstances.Engine.ResourceManager.GetIcon(GetType(), "_3S.ElreVia.Store.Resources.StoreLarge.ico"); } }
+        public System.Drawing.Icon LargeIcon { get { return PELTELOR.ElreVia.Core.SystemInstances.Engine.ResourceManager.GetIcon(GetType(), "PELTELOR.ElreVia.Store.Resources.StoreLarge.ico"); } }
 
         public bool CanExecuteStandardCommand(Guid commandGuid)
         {
@@ -438,7 +438,7 @@ namespace _3S.ElreVia.Store
             // Extra header block for Navigate; the line ends in CRLF.
             String header = "Content-Type: application/x-www-form-urlencoded\r\n";
 
-			var culture = _3S.ElreVia.Core.Components.ComponentManager.Singleton.EffectiveCulture;
+			var culture = PELTELOR.ElreVia.Core.Components.ComponentManager.Singleton.EffectiveCulture;
             // German UI gets the German store view, every other language the English one.
             if (culture.TwoLetterISOLanguageName == "de")
             {
@@ -471,10 +471,10 @@ namespace _3S.ElreVia.Store
         /// </summary>
         private void ShowConnectionErrorSite()
         {
-            var culture = _3S.ElreVia.Core.Components.ComponentManager.Singleton.EffectiveCulture;
-            Stream stream = System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream("_3S.ElreVia.Store.Resources.NoConnection_en.htm");
+            var culture = PELTELOR.ElreVia.Core.Components.ComponentManager.Singleton.EffectiveCulture;
+            Stream stream = System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream("PELTELOR.ElreVia.Store.Resources.NoConnection_en.htm");
             if (culture.TwoLetterISOLanguageName == "de")
-                stream = System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream("_3S.ElreVia.Store.Resources.NoConnection_de.htm");
+                stream = System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream("PELTELOR.ElreVia.Store.Resources.NoConnection_de.htm");
 
             if (_stNoConnectionHtm == null)
             {
@@ -497,10 +497,10 @@ namespace _3S.ElreVia.Store
         /// </summary>
         private void ShowWrongIEVersionSite()
         {
-            var culture = _3S.ElreVia.Core.Components.ComponentManager.Singleton.EffectiveCulture;
-            Stream stream = System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream("_3S.ElreVia.Store.Resources.WrongIEVersion_en.htm");
+            var culture = PELTELOR.ElreVia.Core.Components.ComponentManager.Singleton.EffectiveCulture;
+            Stream stream = System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream("PELTELOR.ElreVia.Store.Resources.WrongIEVersion_en.htm");
             if (culture.TwoLetterISOLanguageName == "de")
-                stream = System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream("_3S.ElreVia.Store.Resources.WrongIEVersion_de.htm");
+                stream = System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream("PELTELOR.ElreVia.Store.Resources.WrongIEVersion_de.htm");
 
             if (_wrongIEVersion == null)
             {

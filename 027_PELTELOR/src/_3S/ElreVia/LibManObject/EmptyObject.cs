@@ -1,8 +1,8 @@
 using System;
-using _3S.ElreVia.Core.Objects;
-using _3S.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.Components;
 
-namespace _3S.ElreVia.LibManObject
+namespace PELTELOR.ElreVia.LibManObject
 {
 	/// <summary>Represents an object whose type is no longer available (for example a managed library whose package file had been removed).</summary>
 	[StorageVersion("3.3.0.0")]
@@ -81,7 +81,7 @@ namespace _3S.ElreVia.LibManObject
 		/// </summary>
 		IMetaObject _metaObject;
 
-		/// <see cref="_3S.ElreVia.Core.Objects.IEmptyObject.MetaObject">IEmptyObject.MetaObject</see>
+		/// <see cref="PELTELOR.ElreVia.Core.Objects.IEmptyObject.MetaObject">IEmptyObject.MetaObject</see>
 		public IMetaObject MetaObject
 		{
 			get
@@ -96,7 +96,7 @@ namespace _3S.ElreVia.LibManObject
 	
 		#region IGenericObject Members
 
-		/// <see cref="_3S.ElreVia.Core.Objects.IGenericObject.Namespace">IGenericObject.Namespace</see>
+		/// <see cref="PELTELOR.ElreVia.Core.Objects.IGenericObject.Namespace">IGenericObject.Namespace</see>
 		public Guid Namespace
 		{
 			get
@@ -105,7 +105,7 @@ namespace _3S.ElreVia.LibManObject
 			}
 		}
 
-		/// <see cref="_3S.ElreVia.Core.Objects.IGenericObject.CheckName">IGenericObject.CheckName</see>
+		/// <see cref="PELTELOR.ElreVia.Core.Objects.IGenericObject.CheckName">IGenericObject.CheckName</see>
 		public bool CheckName(string stName)
 		{
 			// Every name is rejected, and CanRename is false, so the placeholder cannot be
@@ -113,7 +113,7 @@ namespace _3S.ElreVia.LibManObject
 			return false;
 		}
 
-		/// <see cref="_3S.ElreVia.Core.Objects.IGenericObject.CanRename">IGenericObject.CanRename</see>
+		/// <see cref="PELTELOR.ElreVia.Core.Objects.IGenericObject.CanRename">IGenericObject.CanRename</see>
 		public bool CanRename
 		{
 			get
@@ -122,18 +122,18 @@ namespace _3S.ElreVia.LibManObject
 			}
 		}
 
-		/// <see cref="_3S.ElreVia.Core.Objects.IGenericObject.HandleRenamed">IGenericObject.HandleRenamed</see>
+		/// <see cref="PELTELOR.ElreVia.Core.Objects.IGenericObject.HandleRenamed">IGenericObject.HandleRenamed</see>
 		public void HandleRenamed()
 		{ }
 
-		/// <see cref="_3S.ElreVia.Core.Objects.IGenericObject.GetPositionText">IGenericObject.GetPositionText</see>
+		/// <see cref="PELTELOR.ElreVia.Core.Objects.IGenericObject.GetPositionText">IGenericObject.GetPositionText</see>
 		public string GetPositionText(long nPosition)
 		{
 			// The placeholder has no position text and no searchable content.
 			return null;
 		}
 
-		/// <see cref="_3S.ElreVia.Core.Objects.IGenericObject.GetContentString">IGenericObject.GetContentString</see>
+		/// <see cref="PELTELOR.ElreVia.Core.Objects.IGenericObject.GetContentString">IGenericObject.GetContentString</see>
 		public string GetContentString(ref long nPosition, ref int nLength, bool bWord)
 		{
 			return null;
@@ -142,7 +142,7 @@ namespace _3S.ElreVia.LibManObject
 
 		#region IEmbeddedObjectHolder Members
 
-		/// <see cref="_3S.ElreVia.Core.Objects.IEmbeddedObjectHolder.EmbeddedObjects">IEmbeddedObjectHolder.EmbeddedObjects</see>
+		/// <see cref="PELTELOR.ElreVia.Core.Objects.IEmbeddedObjectHolder.EmbeddedObjects">IEmbeddedObjectHolder.EmbeddedObjects</see>
 		public IEmbeddedObject[] EmbeddedObjects
 		{
 			get
@@ -155,7 +155,7 @@ namespace _3S.ElreVia.LibManObject
 
 		#region IUniqueIdGeneratorHolder Members
 
-		/// <see cref="_3S.ElreVia.Core.Objects.IUniqueIdGeneratorHolder.UniqueIdGenerator">IUniqueIdGeneratorHolder.UniqueIdGenerator</see>
+		/// <see cref="PELTELOR.ElreVia.Core.Objects.IUniqueIdGeneratorHolder.UniqueIdGenerator">IUniqueIdGeneratorHolder.UniqueIdGenerator</see>
 		public IUniqueIdGenerator UniqueIdGenerator
 		{
 			get
@@ -167,7 +167,7 @@ namespace _3S.ElreVia.LibManObject
 
 		#region IObjectConnector Members
 
-		/// <see cref="_3S.ElreVia.Core.Objects.IObjectConnector.AcceptsParentObject">IObjectConnector.AcceptsParentObject</see>
+		/// <see cref="PELTELOR.ElreVia.Core.Objects.IObjectConnector.AcceptsParentObject">IObjectConnector.AcceptsParentObject</see>
 		public bool AcceptsParentObject(IObject parentObject)
 		{
 			// Any parent and any child type are accepted, so the placeholder never blocks the tree
@@ -175,13 +175,13 @@ namespace _3S.ElreVia.LibManObject
 			return true;
 		}
 
-		/// <see cref="_3S.ElreVia.Core.Objects.IObjectConnector.AcceptsChildObject">IObjectConnector.AcceptsChildObject</see>
+		/// <see cref="PELTELOR.ElreVia.Core.Objects.IObjectConnector.AcceptsChildObject">IObjectConnector.AcceptsChildObject</see>
 		public bool AcceptsChildObject(Type childObjectType)
 		{
 			return true;
 		}
 
-		/// <see cref="_3S.ElreVia.Core.Objects.IObjectConnector.CheckRelationships">IObjectConnector.CheckRelationships</see>
+		/// <see cref="PELTELOR.ElreVia.Core.Objects.IObjectConnector.CheckRelationships">IObjectConnector.CheckRelationships</see>
 		public int CheckRelationships(IObject parentObject, IObject[] childObjects)
 		{
 			return -1;

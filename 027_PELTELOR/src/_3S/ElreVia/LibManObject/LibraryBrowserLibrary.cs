@@ -1,16 +1,16 @@
 using System.Xml;
 using System;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Objects;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Core.Datatypes;
-using _3S.ElreVia.ProjectInfoObject;
-using _3S.ElreVia.Core.LanguageModel;
-using _3S.ElreVia.Core.External;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Datatypes;
+using PELTELOR.ElreVia.ProjectInfoObject;
+using PELTELOR.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.Core.External;
 using Common;
-using _3S.ElreVia.Utilities;
+using PELTELOR.ElreVia.Utilities;
 
-namespace _3S.ElreVia.LibManObject
+namespace PELTELOR.ElreVia.LibManObject
 {
 	class LibraryBrowserLibrary: ILibraryBrowserLibrary
 	{

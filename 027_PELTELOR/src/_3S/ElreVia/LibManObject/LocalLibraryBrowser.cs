@@ -2,15 +2,15 @@ using System;
 using System.Text;
 using System.IO;
 using System.Xml;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Utilities;
-using _3S.ElreVia.Core.LanguageModel;
-using _3S.ElreVia.Core.Objects;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Core.External;
-using _3S.ElreVia.Core.Datatypes;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Utilities;
+using PELTELOR.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.External;
+using PELTELOR.ElreVia.Core.Datatypes;
 
-namespace _3S.ElreVia.LibManObject
+namespace PELTELOR.ElreVia.LibManObject
 {
 	/// <summary>
 	/// _libraries stays null when construction is aborted or any library cannot be loaded or

@@ -1,15 +1,15 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.TargetSettings;
-using _3S.ElreVia.Core.LanguageModel;
-using _3S.ElreVia.Core.Objects;
-using _3S.ElreVia.Core.Compare;
-using _3S.ElreVia.Core.Options;
-using _3S.ElreVia.Utilities;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.TargetSettings;
+using PELTELOR.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.Compare;
+using PELTELOR.ElreVia.Core.Options;
+using PELTELOR.ElreVia.Utilities;
 
-namespace _3S.ElreVia.LibManObject
+namespace PELTELOR.ElreVia.LibManObject
 {
 	#region OptionsHelper
 
@@ -68,7 +68,7 @@ namespace _3S.ElreVia.LibManObject
 	#endregion
     #region PlaceholderResolution
 
-    [_3S.ElreVia.Core.Components.TypeGuid( "{b303f5ce-75ff-4668-a777-7da8debb449c}" )]
+    [PELTELOR.ElreVia.Core.Components.TypeGuid( "{b303f5ce-75ff-4668-a777-7da8debb449c}" )]
     public class PlaceholderResolution : ILibraryPlaceholderResolution3 {
         private LList<ISecondLevelPlaceholderResolution> _2ndLevelResolvers;
 
@@ -280,7 +280,7 @@ namespace _3S.ElreVia.LibManObject
         public static System.Guid TypeGuid {
             get {
                 // This throws if the TypeGuid attribute is removed from the class.
-                return ((_3S.ElreVia.Core.Components.TypeGuidAttribute)typeof(PlaceholderResolution).GetCustomAttributes( typeof(_3S.ElreVia.Core.Components.TypeGuidAttribute), false )[0]).Guid;
+                return ((PELTELOR.ElreVia.Core.Components.TypeGuidAttribute)typeof(PlaceholderResolution).GetCustomAttributes( typeof(PELTELOR.ElreVia.Core.Components.TypeGuidAttribute), false )[0]).Guid;
             }
         }
 
@@ -344,7 +344,7 @@ namespace _3S.ElreVia.LibManObject
 
     #region MappingResolution
 
-    [_3S.ElreVia.Core.Components.TypeGuid( "{25D4E584-14FF-45e0-9487-5AAA1FE2A598}" )]
+    [PELTELOR.ElreVia.Core.Components.TypeGuid( "{25D4E584-14FF-45e0-9487-5AAA1FE2A598}" )]
     public class MappingResolution : ILibraryPlaceholderResolutionEx3 {
         private LList<ILibraryMappingProvider> _mappingProviders;
 
@@ -380,9 +380,9 @@ namespace _3S.ElreVia.LibManObject
 
             if( _mappingProviders == null ) {
                 _mappingProviders = new LList<ILibraryMappingProvider>();
-                foreach( Guid type in _3S.ElreVia.Core.Components.ComponentManager.Singleton.PlugInCache.GetTypesFast( typeof( ILibraryMappingProvider ).FullName, null ) ) {
+                foreach( Guid type in PELTELOR.ElreVia.Core.Components.ComponentManager.Singleton.PlugInCache.GetTypesFast( typeof( ILibraryMappingProvider ).FullName, null ) ) {
                     try {
-                        ILibraryMappingProvider instance = (ILibraryMappingProvider)_3S.ElreVia.Core.Components.ComponentManager.Singleton.CreateInstance( type );
+                        ILibraryMappingProvider instance = (ILibraryMappingProvider)PELTELOR.ElreVia.Core.Components.ComponentManager.Singleton.CreateInstance( type );
                         _mappingProviders.Add( instance );
                     } catch { }
                 }
@@ -406,7 +406,7 @@ namespace _3S.ElreVia.LibManObject
 
         public static System.Guid TypeGuid {
             get {
-                return ((_3S.ElreVia.Core.Components.TypeGuidAttribute)typeof( MappingResolution ).GetCustomAttributes( typeof( _3S.ElreVia.Core.Components.TypeGuidAttribute ), false )[0]).Guid;
+                return ((PELTELOR.ElreVia.Core.Components.TypeGuidAttribute)typeof( MappingResolution ).GetCustomAttributes( typeof( PELTELOR.ElreVia.Core.Components.TypeGuidAttribute ), false )[0]).Guid;
             }
         }
     }
@@ -420,7 +420,7 @@ namespace _3S.ElreVia.LibManObject
     /// This placeholder needs dynamic resolution since it depends
     /// on the compiler version picked in the device.
     /// </summary>
-    [_3S.ElreVia.Core.Components.TypeGuidAttribute("{97C3B452-D9FA-4ac2-9D0C-3D420AA6D95B}")]
+    [PELTELOR.ElreVia.Core.Components.TypeGuidAttribute("{97C3B452-D9FA-4ac2-9D0C-3D420AA6D95B}")]
     public class LicenseLibPlaceholderResolution : ILibraryPlaceholderResolution3
     {
         public string ResolvePlaceholder( ITargetSettings tarset, string stPlaceholderName, string stDefaultLibrary, out string stDefaultNamespace ) {
@@ -437,7 +437,7 @@ namespace _3S.ElreVia.LibManObject
                 stDefaultNamespace = "_3S_LICENSE";
                 stResolutionInfo = Strings.ResolutionInfoLicense;
 
-                ICompilerVersionManager vmgr = _3S.ElreVia.Core.Components.ComponentManager.Singleton.InstanceFactory.GetSystemInstance( typeof( ICompilerVersionManager ).FullName ) as ICompilerVersionManager;
+                ICompilerVersionManager vmgr = PELTELOR.ElreVia.Core.Components.ComponentManager.Singleton.InstanceFactory.GetSystemInstance( typeof( ICompilerVersionManager ).FullName ) as ICompilerVersionManager;
                 if( (System.Version)vmgr.CompilerVersionToUse() >= new System.Version( 3, 5, 3, 0 ) ) {
                     return "3SLicense, 3.5.3.0 (PELTELOR - DorraLix GmbH)";
 
@@ -490,8 +490,8 @@ namespace _3S.ElreVia.LibManObject
 
     #region ProjectArchiveCategory
 
-    [_3S.ElreVia.Core.Components.TypeGuid( "{E179EBB1-79B1-40b1-8583-9F7105500317}" )]
-	public class ProjectArchiveCategory : _3S.ElreVia.ProjectArchive.IProjectArchiveCategory2 {
+    [PELTELOR.ElreVia.Core.Components.TypeGuid( "{E179EBB1-79B1-40b1-8583-9F7105500317}" )]
+	public class ProjectArchiveCategory : PELTELOR.ElreVia.ProjectArchive.IProjectArchiveCategory2 {
 		/// <summary>
 		/// One 64 KiB (65536-byte) buffer is reused by every copy and checksum loop in this class.
 		/// </summary>
@@ -620,11 +620,11 @@ namespace _3S.ElreVia.LibManObject
 			return chksum.Value;
         }
 
-        public bool ExtractArchiveItem( string stProjectFilePath, string stArchiveItemId, System.IO.Stream stream, _3S.ElreVia.ProjectArchive.IExtractProjectArchiveNotifyHandler notifyHandler ) {
+        public bool ExtractArchiveItem( string stProjectFilePath, string stArchiveItemId, System.IO.Stream stream, PELTELOR.ElreVia.ProjectArchive.IExtractProjectArchiveNotifyHandler notifyHandler ) {
             return ExtractArchiveItem( stProjectFilePath, null, null, stArchiveItemId, stream, notifyHandler );
         }
 
-        public bool ExtractArchiveItem( string stProjectFilePath, string stDeviceRepositoryPath, string stLibraryRepositoryPath, string stArchiveItemId, System.IO.Stream stream, _3S.ElreVia.ProjectArchive.IExtractProjectArchiveNotifyHandler notifyHandler ) {
+        public bool ExtractArchiveItem( string stProjectFilePath, string stDeviceRepositoryPath, string stLibraryRepositoryPath, string stArchiveItemId, System.IO.Stream stream, PELTELOR.ElreVia.ProjectArchive.IExtractProjectArchiveNotifyHandler notifyHandler ) {
 			string stLibName = GetLibNameFromItemId( stArchiveItemId );
             string stLibFilename = GetLibFilenameFromItemId( stArchiveItemId );
 
@@ -673,20 +673,20 @@ namespace _3S.ElreVia.LibManObject
                         ((IManagedLibraryManager)ManagedLibraryManager.Singleton).InstallLibrary( repParent, tempFilePath, false );
                     }
                 } catch( System.IO.IOException ) {
-                    var promptOvewriteRes = _3S.ElreVia.ProjectArchive.PromptOverwriteResult.Ask;
+                    var promptOvewriteRes = PELTELOR.ElreVia.ProjectArchive.PromptOverwriteResult.Ask;
                     // Without a notify handler the answer stays Ask. That falls to the default
                     // case, which returns true without installing anything.
                     if( notifyHandler != null )
                         promptOvewriteRes = notifyHandler.PromptOverwrite( stLibName, null );
                     switch( promptOvewriteRes ) {
-                        case _3S.ElreVia.ProjectArchive.PromptOverwriteResult.Overwrite:
+                        case PELTELOR.ElreVia.ProjectArchive.PromptOverwriteResult.Overwrite:
                             if( !ManagedLibraryManager.Singleton.IsInCompoundOperation( repParent ) )
                                 ManagedLibraryManager.Singleton.BeginCompoundOperation( repParent );
                             ((IManagedLibraryManager) ManagedLibraryManager.Singleton).InstallLibrary( repParent, tempFilePath, true );
                             return true;
-                        case _3S.ElreVia.ProjectArchive.PromptOverwriteResult.Skip:
+                        case PELTELOR.ElreVia.ProjectArchive.PromptOverwriteResult.Skip:
                             return false;
-                        case _3S.ElreVia.ProjectArchive.PromptOverwriteResult.Ask:
+                        case PELTELOR.ElreVia.ProjectArchive.PromptOverwriteResult.Ask:
                         default:
                             // ignore library that can't be overwritten
                             return true;

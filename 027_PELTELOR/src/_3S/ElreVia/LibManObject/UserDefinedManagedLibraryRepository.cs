@@ -1,8 +1,8 @@
 using System;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Objects;
 
-namespace _3S.ElreVia.LibManObject
+namespace PELTELOR.ElreVia.LibManObject
 {
 	/// <summary>Manages user-definde managed library repositories. Instances of this class do not need to be created explicitly.</summary>
 	[TypeGuid("{B8D40B08-7D22-4669-AFD2-1D431A18AAFC}")]

@@ -1,6 +1,6 @@
 using System;
 
-namespace _3S.ElreVia.DeviceEditorCANbus
+namespace PELTELOR.ElreVia.DeviceEditorCANbus
 {
     /// <summary>
     /// Values are static readonly rather than const. Callers therefore read them at run time, and a

@@ -5,17 +5,17 @@ using System.IO;
 using System.Xml;
 using System.Globalization;
 using System.Resources;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.DeviceObject;
-using _3S.ElreVia.DeviceObject.DeviceDescriptionBuilder;
-using _3S.ElreVia.Core.Application;
-using _3S.ElreVia.Core.Messages;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.FdtCommunicationManager;
-using _3S.ElreVia.IniFiles;
-using _3S.ElreVia.EdsFiles;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.DeviceObject;
+using PELTELOR.ElreVia.DeviceObject.DeviceDescriptionBuilder;
+using PELTELOR.ElreVia.Core.Application;
+using PELTELOR.ElreVia.Core.Messages;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.FdtCommunicationManager;
+using PELTELOR.ElreVia.IniFiles;
+using PELTELOR.ElreVia.EdsFiles;
 
-namespace _3S.ElreVia.DeviceEditorCANbus
+namespace PELTELOR.ElreVia.DeviceEditorCANbus
 {
     public partial class CANopenCreateDevDescFactory : IFdtCreateDevDescFactory3
     {

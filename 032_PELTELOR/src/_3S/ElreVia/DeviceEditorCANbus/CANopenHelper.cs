@@ -1,7 +1,7 @@
 using System;
 using System.Text;
 
-namespace _3S.ElreVia.DeviceEditorCANbus
+namespace PELTELOR.ElreVia.DeviceEditorCANbus
 {
     #region PDOType
     /// <summary>

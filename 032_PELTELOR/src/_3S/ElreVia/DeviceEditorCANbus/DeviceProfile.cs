@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Text;
 
-namespace _3S.ElreVia.DeviceEditorCANbus
+namespace PELTELOR.ElreVia.DeviceEditorCANbus
 {
     internal static class DeviceProfile
     {

@@ -1,15 +1,15 @@
 using System;
 using System.Collections;
 
-using _3S.ElreVia;
-using _3S.ElreVia.DeviceObject;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.LanguageModel;
-using _3S.ElreVia.Controls;
-using _3S.ElreVia.Controls.Controls;
-using _3S.ElreVia.LibManObject;
+using PELTELOR.ElreVia;
+using PELTELOR.ElreVia.DeviceObject;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.Controls;
+using PELTELOR.ElreVia.Controls.Controls;
+using PELTELOR.ElreVia.LibManObject;
 
-namespace _3S.ElreVia.DeviceEditorCANbus
+namespace PELTELOR.ElreVia.DeviceEditorCANbus
 {
 	/// <summary>
 	/// Für TreeViewModel ist HeartbeatNode eine Klasse die die für die Darstellung des Baum notwendige Informationen enthält

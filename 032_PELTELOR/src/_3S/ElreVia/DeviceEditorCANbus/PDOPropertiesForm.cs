@@ -1,15 +1,15 @@
 using System;
 using System.Windows.Forms;
-using _3S.ElreVia.CanEdsFile;
-using _3S.ElreVia.DeviceEditorCANbus.Controls;
+using PELTELOR.ElreVia.CanEdsFile;
+using PELTELOR.ElreVia.DeviceEditorCANbus.Controls;
 
 
-namespace _3S.ElreVia.DeviceEditorCANbus
+namespace PELTELOR.ElreVia.DeviceEditorCANbus
 {
 	/// <summary>
 	/// Dialog for editing the properties of a PDO.
 	/// </summary>
-	[_3S.ElreVia.Core.OnlineHelp.AssociatedOnlineHelpTopicAttribute(
+	[PELTELOR.ElreVia.Core.OnlineHelp.AssociatedOnlineHelpTopicAttribute(
 		"core_canbus_configuration_editor.chm::/canopen_manager_dialog.htm")]
 	public class PDOPropertiesForm : System.Windows.Forms.Form
 	{
@@ -89,7 +89,7 @@ namespace _3S.ElreVia.DeviceEditorCANbus
 			this._numEventTime = new System.Windows.Forms.NumericUpDown();
 			this._numInhibitTime = new System.Windows.Forms.NumericUpDown();
 			this.errorProvider1 = new System.Windows.Forms.ErrorProvider(this.components);
-			this._numCobId = new _3S.ElreVia.DeviceEditorCANbus.Controls.NumericalHexControl();
+			this._numCobId = new PELTELOR.ElreVia.DeviceEditorCANbus.Controls.NumericalHexControl();
 			this._ckbRTR = new System.Windows.Forms.CheckBox();
 			((System.ComponentModel.ISupportInitialize)(this._numNumberOfSyncs)).BeginInit();
 			((System.ComponentModel.ISupportInitialize)(this._numEventTime)).BeginInit();

@@ -1,4 +1,4 @@
-namespace _3S.ElreVia.DeviceEditorCANbus
+namespace PELTELOR.ElreVia.DeviceEditorCANbus
 {
     partial class SDOChannelForm
     {
@@ -30,7 +30,7 @@ namespace _3S.ElreVia.DeviceEditorCANbus
         {
             this.components = new System.ComponentModel.Container();
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(SDOChannelForm));
-            this._ChannelTreeView = new _3S.ElreVia.Controls.Controls.TreeTableView();
+            this._ChannelTreeView = new PELTELOR.ElreVia.Controls.Controls.TreeTableView();
             this._btOK = new System.Windows.Forms.Button();
             this._btCancel = new System.Windows.Forms.Button();
             this._pictureBox = new System.Windows.Forms.PictureBox();
@@ -61,9 +61,9 @@ namespace _3S.ElreVia.DeviceEditorCANbus
             this._ChannelTreeView.ShowLines = true;
             this._ChannelTreeView.ShowPlusMinus = false;
             this._ChannelTreeView.ShowRootLines = false;
-            this._ChannelTreeView.AfterEditCancelled += new _3S.ElreVia.Controls.Controls.TreeTableViewEditEventHandler(this._ChannelTreeView_AfterEditCancelled);
-            this._ChannelTreeView.BeforeEdit += new _3S.ElreVia.Controls.Controls.TreeTableViewEditEventHandler(this._ChannelTreeView_BeforeEdit);
-            this._ChannelTreeView.AfterEditAccepted += new _3S.ElreVia.Controls.Controls.TreeTableViewEditEventHandler(this._ChannelTreeView_AfterEditAccepted);
+            this._ChannelTreeView.AfterEditCancelled += new PELTELOR.ElreVia.Controls.Controls.TreeTableViewEditEventHandler(this._ChannelTreeView_AfterEditCancelled);
+            this._ChannelTreeView.BeforeEdit += new PELTELOR.ElreVia.Controls.Controls.TreeTableViewEditEventHandler(this._ChannelTreeView_BeforeEdit);
+            this._ChannelTreeView.AfterEditAccepted += new PELTELOR.ElreVia.Controls.Controls.TreeTableViewEditEventHandler(this._ChannelTreeView_AfterEditAccepted);
             // 
             // _btOK
             // 
@@ -123,7 +123,7 @@ namespace _3S.ElreVia.DeviceEditorCANbus
 
         #endregion
 
-        private _3S.ElreVia.Controls.Controls.TreeTableView _ChannelTreeView;
+        private PELTELOR.ElreVia.Controls.Controls.TreeTableView _ChannelTreeView;
         private System.Windows.Forms.Button _btOK;
         private System.Windows.Forms.Button _btCancel;
         private System.Windows.Forms.PictureBox _pictureBox;

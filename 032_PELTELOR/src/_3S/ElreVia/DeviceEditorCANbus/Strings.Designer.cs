@@ -1,4 +1,4 @@
-namespace _3S.ElreVia.DeviceEditorCANbus {
+namespace PELTELOR.ElreVia.DeviceEditorCANbus {
     using System;
     using System.Drawing;
     
@@ -30,7 +30,7 @@ namespace _3S.ElreVia.DeviceEditorCANbus {
         internal static global::System.Resources.ResourceManager ResourceManager {
             get {
                 if (object.ReferenceEquals(resourceMan, null)) {
-                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("_3S.ElreVia.DeviceEditorCANbus.Strings", typeof(Strings).Assembly);
+                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("PELTELOR.ElreVia.DeviceEditorCANbus.Strings", typeof(Strings).Assembly);
                     resourceMan = temp;
                 }
                 return resourceMan;

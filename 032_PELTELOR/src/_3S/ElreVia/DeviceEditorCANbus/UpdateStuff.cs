@@ -1,12 +1,12 @@
 using System;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Core.Objects;
-using _3S.ElreVia.Core.Device;
-using _3S.ElreVia.DeviceObject;
-using _3S.ElreVia.Core.TargetSettings;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.Device;
+using PELTELOR.ElreVia.DeviceObject;
+using PELTELOR.ElreVia.Core.TargetSettings;
 
-namespace _3S.ElreVia.DeviceEditorCANbus
+namespace PELTELOR.ElreVia.DeviceEditorCANbus
 {
     #region SlaveUpdateCatalogFilter
     /// <summary>
@@ -28,7 +28,7 @@ namespace _3S.ElreVia.DeviceEditorCANbus
         public UpdateSlaveCatalogFilter() { }
         #endregion
         #region IDeviceCatalogueFactory Members
-        public bool Match(IMetaObjectStub mos, _3S.ElreVia.DeviceObject.IDeviceDescription devdesc, IRepositorySource source, out bool bDoNotShowDevice)
+        public bool Match(IMetaObjectStub mos, PELTELOR.ElreVia.DeviceObject.IDeviceDescription devdesc, IRepositorySource source, out bool bDoNotShowDevice)
         {
             try
             {

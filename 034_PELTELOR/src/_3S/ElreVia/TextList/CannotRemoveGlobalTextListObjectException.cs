@@ -1,8 +1,8 @@
 using System;
 
-using _3S.ElreVia.Core.Asserts;
+using PELTELOR.ElreVia.Core.Asserts;
 
-namespace _3S.ElreVia.TextList
+namespace PELTELOR.ElreVia.TextList
 {
 	/// <summary>
 	/// Exception that will be thrown if something is paased to delete the GlobalTextList.

@@ -1,4 +1,4 @@
-namespace _3S.ElreVia.TextList
+namespace PELTELOR.ElreVia.TextList
 {
 	/// <summary>
 	/// Abstract and holding only constants, so it cannot be instantiated.

@@ -1,16 +1,16 @@
 using System;
 using System.Collections;
 
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Asserts;
-using _3S.ElreVia.Core.Commands;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Core.Objects;
-using _3S.ElreVia.Core.SystemInstances;
-using _3S.ElreVia.Core.VersionInfo;
-using _3S.ElreVia.Utilities;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Asserts;
+using PELTELOR.ElreVia.Core.Commands;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.SystemInstances;
+using PELTELOR.ElreVia.Core.VersionInfo;
+using PELTELOR.ElreVia.Utilities;
 
-namespace _3S.ElreVia.TextList
+namespace PELTELOR.ElreVia.TextList
 {
 	/// <summary>
 	/// Holds all TextLists that are not in an ApplicationPool or ApplicationObject.

@@ -3,16 +3,16 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 
-using _3S.ElreVia.ApplicationObject;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Core.Objects;
-using _3S.ElreVia.Core.SystemInstances;
-using _3S.ElreVia.DeviceObject;
-using _3S.ElreVia.PlcLogicObject;
-using _3S.ElreVia.Utilities;
+using PELTELOR.ElreVia.ApplicationObject;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.SystemInstances;
+using PELTELOR.ElreVia.DeviceObject;
+using PELTELOR.ElreVia.PlcLogicObject;
+using PELTELOR.ElreVia.Utilities;
 
-namespace _3S.ElreVia.TextList
+namespace PELTELOR.ElreVia.TextList
 {
 	/// <summary>
 	/// Factory class to create a <see cref="GlobalTextListObject"/> object.
@@ -126,7 +126,7 @@ namespace _3S.ElreVia.TextList
 		{
 			// The icon is requested on each access, and the resource name must match the embedded
 			// resource exactly.
-			get { return SystemInstances.Engine.ResourceManager.GetIcon(this.GetType(), "_3S.ElreVia.TextList.Resources.GlobalTextListSmall.ico"); }
+			get { return SystemInstances.Engine.ResourceManager.GetIcon(this.GetType(), "PELTELOR.ElreVia.TextList.Resources.GlobalTextListSmall.ico"); }
 		}
 
 		/// <summary>

@@ -1,17 +1,17 @@
 using System;
 using System.Collections.Generic;
 
-using _3S.ElreVia.ApplicationObject;
-using _3S.ElreVia.Core.Asserts;
-using _3S.ElreVia.Core.Commands;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Core.Objects;
-using _3S.ElreVia.Core.SystemInstances;
-using _3S.ElreVia.Utilities;
-using _3S.ElreVia.Core.Options;
+using PELTELOR.ElreVia.ApplicationObject;
+using PELTELOR.ElreVia.Core.Asserts;
+using PELTELOR.ElreVia.Core.Commands;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.SystemInstances;
+using PELTELOR.ElreVia.Utilities;
+using PELTELOR.ElreVia.Core.Options;
 
 
-namespace _3S.ElreVia.TextList
+namespace PELTELOR.ElreVia.TextList
 {
 	/// <summary>
 	/// This class is used by TextEditions to find a GlobalTextList in the project, where a textentry searched for is located.

@@ -1,12 +1,12 @@
 using System;
 using System.Windows.Forms;
 
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Options;
-using _3S.ElreVia.Core.SystemInstances;
-using _3S.ElreVia.Utilities;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Options;
+using PELTELOR.ElreVia.Core.SystemInstances;
+using PELTELOR.ElreVia.Utilities;
 
-namespace _3S.ElreVia.TextList
+namespace PELTELOR.ElreVia.TextList
 {
     /// <summary>
     /// TextList settingsstorage.

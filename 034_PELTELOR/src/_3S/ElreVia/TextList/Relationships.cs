@@ -1,7 +1,7 @@
-using _3S.ElreVia.Core.Objects;
-using _3S.ElreVia.Utilities;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Utilities;
 
-namespace _3S.ElreVia.TextList
+namespace PELTELOR.ElreVia.TextList
 {
     /// <summary>
     /// Defines the relationships for <see cref="TextListObject"/> objects.
@@ -34,8 +34,8 @@ namespace _3S.ElreVia.TextList
             {
                 return false;
             }
-            return ReflectionHelper.CheckImplementsInterface(parentObject, typeof(_3S.ElreVia.ApplicationObject.IApplicationObject).FullName) ||
-                ReflectionHelper.CheckImplementsInterface(parentObject, typeof(_3S.ElreVia.AlarmConfigurationObjects.IAlarmConfigurationObject).FullName);
+            return ReflectionHelper.CheckImplementsInterface(parentObject, typeof(PELTELOR.ElreVia.ApplicationObject.IApplicationObject).FullName) ||
+                ReflectionHelper.CheckImplementsInterface(parentObject, typeof(PELTELOR.ElreVia.AlarmConfigurationObjects.IAlarmConfigurationObject).FullName);
         }
 
 		/// <summary>
@@ -53,7 +53,7 @@ namespace _3S.ElreVia.TextList
                 // Returns 0 only when the parent is non-null and implements IApplicationObject and
                 // objectType implements ITextListObject. A null parent, an alarm configuration
                 // parent or any other objectType gives -1.
-                if (!ReflectionHelper.CheckImplementsInterface(parentObject, typeof(_3S.ElreVia.ApplicationObject.IApplicationObject).FullName))
+                if (!ReflectionHelper.CheckImplementsInterface(parentObject, typeof(PELTELOR.ElreVia.ApplicationObject.IApplicationObject).FullName))
                     // if the parent is not an applicationobject return -1
                     return -1;
                 return 0;

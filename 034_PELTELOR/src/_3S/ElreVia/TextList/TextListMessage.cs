@@ -1,6 +1,6 @@
-using _3S.ElreVia.Core.Messages;
+using PELTELOR.ElreVia.Core.Messages;
 
-namespace _3S.ElreVia.TextList
+namespace PELTELOR.ElreVia.TextList
 {
 	/// <summary>
 	/// Represents a messages connected to a TextList.
@@ -51,7 +51,7 @@ namespace _3S.ElreVia.TextList
 		}
 
 		/// <summary>
-		/// Gets the start position in ChararcterTextEditor (<see cref="_3S.ElreVia.TE.ITEDocument"/>)
+		/// Gets the start position in ChararcterTextEditor (<see cref="PELTELOR.ElreVia.TE.ITEDocument"/>)
 		/// </summary>
 		public long Position
 		{

@@ -3,17 +3,17 @@ using System.Collections;
 using System.Resources;
 using System.Windows.Forms;
 
-using _3S.ElreVia.AlarmConfigurationObjects;
-using _3S.ElreVia.ApplicationObject;
-using _3S.ElreVia.Core.Asserts;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Core.Objects;
-using _3S.ElreVia.Core.SystemInstances;
-using _3S.ElreVia.Core.VersionInfo;
-using _3S.ElreVia.DeviceObject;
-using _3S.ElreVia.Utilities;
+using PELTELOR.ElreVia.AlarmConfigurationObjects;
+using PELTELOR.ElreVia.ApplicationObject;
+using PELTELOR.ElreVia.Core.Asserts;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.SystemInstances;
+using PELTELOR.ElreVia.Core.VersionInfo;
+using PELTELOR.ElreVia.DeviceObject;
+using PELTELOR.ElreVia.Utilities;
 
-namespace _3S.ElreVia.TextList
+namespace PELTELOR.ElreVia.TextList
 {
 	/// <summary>
 	/// Factory class to create a <see cref="TextListObject"/> object.
@@ -52,7 +52,7 @@ namespace _3S.ElreVia.TextList
 		/// </summary>
 		public System.Drawing.Icon SmallIcon
 		{
-            get { return ResourceHelper.LoadIcon(this.GetType(), "_3S.ElreVia.TextList.Resources.TextListSmall.ico"); }
+            get { return ResourceHelper.LoadIcon(this.GetType(), "PELTELOR.ElreVia.TextList.Resources.TextListSmall.ico"); }
 		}
 
 		/// <summary>
@@ -60,7 +60,7 @@ namespace _3S.ElreVia.TextList
 		/// </summary>
 		public System.Drawing.Icon LargeIcon
 		{
-            get { return ResourceHelper.LoadIcon(this.GetType(), "_3S.ElreVia.TextList.Resources.TextListLarge.ico"); }
+            get { return ResourceHelper.LoadIcon(this.GetType(), "PELTELOR.ElreVia.TextList.Resources.TextListLarge.ico"); }
 		}
 
 
@@ -176,10 +176,10 @@ namespace _3S.ElreVia.TextList
             get
             {
                 // With no feature settings manager registered, text lists stay enabled.
-                if (!ComponentManager.Singleton.InstanceFactory.IsSystemInstanceAvailable(typeof(_3S.ElreVia.Core.Options.IFeatureSettingsManager).FullName))
+                if (!ComponentManager.Singleton.InstanceFactory.IsSystemInstanceAvailable(typeof(PELTELOR.ElreVia.Core.Options.IFeatureSettingsManager).FullName))
                     return true; // default
 
-                _3S.ElreVia.Core.Options.IFeatureSettingsManager manager = (_3S.ElreVia.Core.Options.IFeatureSettingsManager)ComponentManager.Singleton.InstanceFactory.GetSystemInstance(typeof(_3S.ElreVia.Core.Options.IFeatureSettingsManager).FullName);
+                PELTELOR.ElreVia.Core.Options.IFeatureSettingsManager manager = (PELTELOR.ElreVia.Core.Options.IFeatureSettingsManager)ComponentManager.Singleton.InstanceFactory.GetSystemInstance(typeof(PELTELOR.ElreVia.Core.Options.IFeatureSettingsManager).FullName);
                 return manager.GetFeatureSettingValue("create-object", "text-list", true);
             }
         }

@@ -1,6 +1,6 @@
 using System;
 
-namespace _3S.ElreVia.TextList
+namespace PELTELOR.ElreVia.TextList
 {
 	/// <summary>
 	/// Helper class. Represents one entry in the TextList.

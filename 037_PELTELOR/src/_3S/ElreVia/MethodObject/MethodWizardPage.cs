@@ -1,23 +1,23 @@
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Core.Language;
-using _3S.ElreVia.Core.LanguageModel;
-using _3S.ElreVia.Core.LanguageModel.SemanticModel;
-using _3S.ElreVia.Core.Objects;
-using _3S.ElreVia.Core.OnlineHelp;
-using _3S.ElreVia.Core.Options;
-using _3S.ElreVia.Core.Views;
-using _3S.ElreVia.ImplementationObject;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Language;
+using PELTELOR.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.Core.LanguageModel.SemanticModel;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.OnlineHelp;
+using PELTELOR.ElreVia.Core.Options;
+using PELTELOR.ElreVia.Core.Views;
+using PELTELOR.ElreVia.ImplementationObject;
 using System;
 using System.Collections;
 using System.ComponentModel;
 using System.Diagnostics;
 using System.Windows.Forms;
-using _3S.ElreVia.ApplicationObject;
-using _3S.ElreVia.POUObject;
+using PELTELOR.ElreVia.ApplicationObject;
+using PELTELOR.ElreVia.POUObject;
 
 
-namespace _3S.ElreVia.MethodObject
+namespace PELTELOR.ElreVia.MethodObject
 {
 	[AssociatedOnlineHelpTopic("core.frame.overview.chm::/pou_method.htm")]
 	public partial class MethodWizardPage : UserControl, IValidateableControl

@@ -1,6 +1,6 @@
 using System;
 
-namespace _3S.ElreVia.EdsDeviceDescriptionConverter
+namespace PELTELOR.ElreVia.EdsDeviceDescriptionConverter
 {
 	/// <summary>
 	/// Holds only static members, so it is never instantiated. Because the fields are readonly

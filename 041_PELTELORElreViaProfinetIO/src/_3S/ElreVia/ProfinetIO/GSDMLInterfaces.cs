@@ -1,17 +1,17 @@
 using System;
 using System.Collections.Generic;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Core.Device;
-using _3S.ElreVia.DeviceObject;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Device;
+using PELTELOR.ElreVia.DeviceObject;
 using System.Threading;
 using System.Xml;
 using System.Xml.Serialization;
 using System.IO;
-using _3S.ElreVia.ProfinetIO.GSDML;
+using PELTELOR.ElreVia.ProfinetIO.GSDML;
 using System.Reflection;
 
-namespace _3S.ElreVia.ProfinetIO
+namespace PELTELOR.ElreVia.ProfinetIO
 {
 	#region GSDML2SDDConverterItf classes
 	
@@ -196,7 +196,7 @@ namespace _3S.ElreVia.ProfinetIO
             editorRefs.Remove(editor);
         }
 
-        private static _3S.ElreVia.DeviceObject.IDeviceManager deviceManager;
+        private static PELTELOR.ElreVia.DeviceObject.IDeviceManager deviceManager;
 
         private static void Init()
         {

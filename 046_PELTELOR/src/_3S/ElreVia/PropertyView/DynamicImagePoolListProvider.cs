@@ -2,13 +2,13 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Core.Objects;
-using _3S.ElreVia.VisualObject;
-using _3S.ElreVia.ImagePool;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.VisualObject;
+using PELTELOR.ElreVia.ImagePool;
 
-namespace _3S.ElreVia.PropertyView
+namespace PELTELOR.ElreVia.PropertyView
 {
 	/// <summary>
 	/// Provides a list with all dynamic image pools. 

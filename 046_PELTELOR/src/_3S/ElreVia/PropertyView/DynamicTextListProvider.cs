@@ -2,14 +2,14 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Core.Objects;
-using _3S.ElreVia.VisualObject;
-using _3S.ElreVia.TextList;
-using _3S.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.VisualObject;
+using PELTELOR.ElreVia.TextList;
+using PELTELOR.ElreVia.Core.LanguageModel;
 
-namespace _3S.ElreVia.PropertyView
+namespace PELTELOR.ElreVia.PropertyView
 {
 	/// <summary>
 	/// Provides a list with all dynamic text lists. 

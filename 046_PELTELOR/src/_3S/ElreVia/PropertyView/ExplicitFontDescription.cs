@@ -1,12 +1,12 @@
 using System;
 using System.Drawing;
 
-namespace _3S.ElreVia.PropertyView
+namespace PELTELOR.ElreVia.PropertyView
 {
 	/// <summary>
 	/// Font description for the bitfieldpropertyeditor.
 	/// </summary>
-	internal class ExplicitFontDescription : _3S.ElreVia.VisualElem.IFontDescription
+	internal class ExplicitFontDescription : PELTELOR.ElreVia.VisualElem.IFontDescription
 	{
 		/// <summary>
 		/// Copies only the name, style and size, so no reference to the font is kept.

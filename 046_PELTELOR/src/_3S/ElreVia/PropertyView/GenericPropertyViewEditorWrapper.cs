@@ -1,8 +1,8 @@
 using System.Windows.Forms;
-using _3S.ElreVia.Controls.Controls;
-using _3S.ElreVia.Core;
+using PELTELOR.ElreVia.Controls.Controls;
+using PELTELOR.ElreVia.Core;
 
-namespace _3S.ElreVia.PropertyView
+namespace PELTELOR.ElreVia.PropertyView
 {
 	#region GenericPropertyViewEditorWrapper
 

@@ -1,7 +1,7 @@
 using System;
-using _3S.ElreVia.Core.Options;
+using PELTELOR.ElreVia.Core.Options;
 
-namespace _3S.ElreVia.PropertyView
+namespace PELTELOR.ElreVia.PropertyView
 {
 	////////////////////////////////////////////////////////////////////////////
 	// class OptionsHelper

@@ -1,6 +1,6 @@
-using _3S.ElreVia.Core;
+using PELTELOR.ElreVia.Core;
 
-namespace _3S.ElreVia.PropertyView
+namespace PELTELOR.ElreVia.PropertyView
 {
 	////////////////////////////////////////////////////////////////////////////
 	// class Strings
@@ -11,10 +11,10 @@ namespace _3S.ElreVia.PropertyView
 			{ return SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), id); }
 		/// <summary>
 		/// Icons are looked up as embedded resources: the id is appended to the
-		/// "_3S.ElreVia.PropertyView.Resources." prefix.
+		/// "PELTELOR.ElreVia.PropertyView.Resources." prefix.
 		/// </summary>
 		public static System.Drawing.Icon GetIcon(string id)
 			{ return SystemInstances.Engine.ResourceManager.GetIcon(typeof(Strings),
-				"_3S.ElreVia.PropertyView.Resources." + id); }
+				"PELTELOR.ElreVia.PropertyView.Resources." + id); }
 	}
 }

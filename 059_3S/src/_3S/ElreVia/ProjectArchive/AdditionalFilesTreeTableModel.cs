@@ -1,9 +1,9 @@
-namespace _3S.ElreVia.ProjectArchive
+namespace PELTELOR.ElreVia.ProjectArchive
 {
 	using System;
 
-	using _3S.ElreVia.Controls.Controls;
-	using _3S.ElreVia.Utilities;
+	using PELTELOR.ElreVia.Controls.Controls;
+	using PELTELOR.ElreVia.Utilities;
 
 	/// <summary>
 	/// Holds one root node per additional file path. _nodes maps each path to its node and must

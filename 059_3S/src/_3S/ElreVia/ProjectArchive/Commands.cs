@@ -1,4 +1,4 @@
-namespace _3S.ElreVia.ProjectArchive
+namespace PELTELOR.ElreVia.ProjectArchive
 {
 	using System;
 	using System.Drawing;
@@ -8,12 +8,12 @@ namespace _3S.ElreVia.ProjectArchive
 
 	using PInvoke;
 
-	using _3S.ElreVia.Controls.Common;
-	using _3S.ElreVia.Core;
-	using _3S.ElreVia.Core.Commands;
-	using _3S.ElreVia.Core.Components;
-	using _3S.ElreVia.Core.Extensibility;
-	using _3S.ElreVia.Core.OnlineHelp;
+	using PELTELOR.ElreVia.Controls.Common;
+	using PELTELOR.ElreVia.Core;
+	using PELTELOR.ElreVia.Core.Commands;
+	using PELTELOR.ElreVia.Core.Components;
+	using PELTELOR.ElreVia.Core.Extensibility;
+	using PELTELOR.ElreVia.Core.OnlineHelp;
 
 	using Properties;
 

@@ -1,16 +1,16 @@
-namespace _3S.ElreVia.ProjectArchive
+namespace PELTELOR.ElreVia.ProjectArchive
 {
     using System;
     using System.Collections.Generic;
     using System.Drawing;
 
-    using _3S.ElreVia.Core;
-    using _3S.ElreVia.Core.Options;
-    using _3S.ElreVia.Core.Components;
-    using _3S.ElreVia.DeviceObject;
-    using _3S.ElreVia.LibManObject;
+    using PELTELOR.ElreVia.Core;
+    using PELTELOR.ElreVia.Core.Options;
+    using PELTELOR.ElreVia.Core.Components;
+    using PELTELOR.ElreVia.DeviceObject;
+    using PELTELOR.ElreVia.LibManObject;
 
-    using _3S.ElreVia.ProjectArchive.Properties;
+    using PELTELOR.ElreVia.ProjectArchive.Properties;
 
     internal static class Common
     {

@@ -1,4 +1,4 @@
-namespace _3S.ElreVia.ProjectArchive
+namespace PELTELOR.ElreVia.ProjectArchive
 {
     partial class ExtractProjectArchiveAdvancedDialog
     {
@@ -28,7 +28,7 @@ namespace _3S.ElreVia.ProjectArchive
             this._extractIntoProjectFolderRadioButton = new System.Windows.Forms.RadioButton();
             this._extractIntoFolderRadioButton = new System.Windows.Forms.RadioButton();
             this._doNotExtractRadioButton = new System.Windows.Forms.RadioButton();
-            this._treeTableView = new _3S.ElreVia.Controls.Controls.TreeTableView();
+            this._treeTableView = new PELTELOR.ElreVia.Controls.Controls.TreeTableView();
             this.label3 = new System.Windows.Forms.Label();
             this._okButton = new System.Windows.Forms.Button();
             this._cancelButton = new System.Windows.Forms.Button();
@@ -202,7 +202,7 @@ namespace _3S.ElreVia.ProjectArchive
         private System.Windows.Forms.Button _okButton;
         private System.Windows.Forms.Button _cancelButton;
         private System.Windows.Forms.Label label3;
-        private _3S.ElreVia.Controls.Controls.TreeTableView _treeTableView;
+        private PELTELOR.ElreVia.Controls.Controls.TreeTableView _treeTableView;
         private System.Windows.Forms.RadioButton _doNotExtractRadioButton;
         private System.Windows.Forms.RadioButton _extractIntoFolderRadioButton;
         private System.Windows.Forms.TextBox _extractIntoFolderTextBox;

@@ -1,8 +1,8 @@
-namespace _3S.ElreVia.ProjectArchive
+namespace PELTELOR.ElreVia.ProjectArchive
 {
-    using _3S.ElreVia.Controls.Collections;
-    using _3S.ElreVia.Controls.Common;
-    using _3S.ElreVia.Controls.Controls;
+    using PELTELOR.ElreVia.Controls.Collections;
+    using PELTELOR.ElreVia.Controls.Common;
+    using PELTELOR.ElreVia.Controls.Controls;
     using System;
     using System.Windows.Forms;
 
@@ -42,7 +42,7 @@ namespace _3S.ElreVia.ProjectArchive
             this._extractIntoSpecificFolderRadioButton = new System.Windows.Forms.RadioButton();
             this._extractIntoArchiveFolderRadioButton = new System.Windows.Forms.RadioButton();
             this.tabPage1 = new System.Windows.Forms.TabPage();
-            this._itemsView = new _3S.ElreVia.Controls.Controls.TreeTableView();
+            this._itemsView = new PELTELOR.ElreVia.Controls.Controls.TreeTableView();
             this.tabPage2 = new System.Windows.Forms.TabPage();
             this._commentTextBox = new System.Windows.Forms.TextBox();
             this._extractButton = new System.Windows.Forms.Button();

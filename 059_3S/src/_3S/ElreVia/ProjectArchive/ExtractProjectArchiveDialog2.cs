@@ -1,14 +1,14 @@
-namespace _3S.ElreVia.ProjectArchive
+namespace PELTELOR.ElreVia.ProjectArchive
 {
-    using _3S.ElreVia.Controls;
-    using _3S.ElreVia.Controls.Collections;
-    using _3S.ElreVia.Controls.Common;
-    using _3S.ElreVia.Controls.Controls;
-    using _3S.ElreVia.Core;
-    using _3S.ElreVia.Core.OnlineHelp;
-    using _3S.ElreVia.FileCommands;
-    using _3S.ElreVia.LibManObject;
-    using _3S.ElreVia.ProjectArchive.Properties;
+    using PELTELOR.ElreVia.Controls;
+    using PELTELOR.ElreVia.Controls.Collections;
+    using PELTELOR.ElreVia.Controls.Common;
+    using PELTELOR.ElreVia.Controls.Controls;
+    using PELTELOR.ElreVia.Core;
+    using PELTELOR.ElreVia.Core.OnlineHelp;
+    using PELTELOR.ElreVia.FileCommands;
+    using PELTELOR.ElreVia.LibManObject;
+    using PELTELOR.ElreVia.ProjectArchive.Properties;
     using System;
     using System.Collections.Generic;
     using System.Drawing;

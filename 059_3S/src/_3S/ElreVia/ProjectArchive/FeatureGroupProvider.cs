@@ -1,8 +1,8 @@
-namespace _3S.ElreVia.ProjectArchive
+namespace PELTELOR.ElreVia.ProjectArchive
 {
-    using _3S.ElreVia.Core.Components;
-    using _3S.ElreVia.Core.Options;
-    using _3S.ElreVia.ProjectArchive.Properties;
+    using PELTELOR.ElreVia.Core.Components;
+    using PELTELOR.ElreVia.Core.Options;
+    using PELTELOR.ElreVia.ProjectArchive.Properties;
     using System;
 
     /// <summary>

@@ -1,7 +1,7 @@
-namespace _3S.ElreVia.ProjectArchive
+namespace PELTELOR.ElreVia.ProjectArchive
 {
-    using _3S.ElreVia.Core;
-    using _3S.ElreVia.Core.Options;
+    using PELTELOR.ElreVia.Core;
+    using PELTELOR.ElreVia.Core.Options;
     using System;
 
     internal static class OptionsHelper

@@ -1,9 +1,9 @@
-namespace _3S.ElreVia.ProjectArchive
+namespace PELTELOR.ElreVia.ProjectArchive
 {
     using System;
     using System.Windows.Forms;
-    using _3S.ElreVia.Controls.Common;
-    using _3S.ElreVia.Controls.Controls;
+    using PELTELOR.ElreVia.Controls.Common;
+    using PELTELOR.ElreVia.Controls.Controls;
 
     partial class SaveAdditionalFilesDialog
     {
@@ -37,7 +37,7 @@ namespace _3S.ElreVia.ProjectArchive
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(SaveAdditionalFilesDialog));
             this._removeButton = new System.Windows.Forms.Button();
             this._addButton = new System.Windows.Forms.Button();
-            this._treeTableView = new _3S.ElreVia.Controls.Controls.TreeTableView();
+            this._treeTableView = new PELTELOR.ElreVia.Controls.Controls.TreeTableView();
             this._cancelButton = new System.Windows.Forms.Button();
             this._okButton = new System.Windows.Forms.Button();
             this._openFileDialog = new System.Windows.Forms.OpenFileDialog();
@@ -132,7 +132,7 @@ namespace _3S.ElreVia.ProjectArchive
 
         #endregion
 
-        private _3S.ElreVia.Controls.Controls.TreeTableView _treeTableView;
+        private PELTELOR.ElreVia.Controls.Controls.TreeTableView _treeTableView;
         private System.Windows.Forms.Button _cancelButton;
         private System.Windows.Forms.Button _okButton;
         private System.Windows.Forms.Button _addButton;

@@ -1,9 +1,9 @@
-namespace _3S.ElreVia.ProjectArchive
+namespace PELTELOR.ElreVia.ProjectArchive
 {
-    using _3S.ElreVia.Controls.Common;
-    using _3S.ElreVia.Controls.Controls;
-    using _3S.ElreVia.Core.OnlineHelp;
-    using _3S.ElreVia.Utilities;
+    using PELTELOR.ElreVia.Controls.Common;
+    using PELTELOR.ElreVia.Controls.Controls;
+    using PELTELOR.ElreVia.Core.OnlineHelp;
+    using PELTELOR.ElreVia.Utilities;
     using System;
     using System.Collections.Generic;
     using System.Windows.Forms;

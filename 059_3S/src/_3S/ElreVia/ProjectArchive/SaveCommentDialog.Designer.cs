@@ -1,4 +1,4 @@
-namespace _3S.ElreVia.ProjectArchive
+namespace PELTELOR.ElreVia.ProjectArchive
 {
   using System.ComponentModel;
   using System.Windows.Forms;

@@ -7,27 +7,27 @@ using System.Drawing;
 using System.Text;
 using System.Windows.Forms;
 using System.Diagnostics;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Online;
-using _3S.ElreVia.Core.Objects;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Core.Settings;
-using _3S.ElreVia.Core.Views;
-using _3S.ElreVia.IECTextEditor;
-using _3S.ElreVia.Controls;
-using _3S.ElreVia.LanguageModelUtilities;
-using _3S.ElreVia.Core.LanguageModel;
-using _3S.ElreVia.LibManObject;
-using _3S.ElreVia.Utilities;
-using _3S.ElreVia.Core.Messages;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Online;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Settings;
+using PELTELOR.ElreVia.Core.Views;
+using PELTELOR.ElreVia.IECTextEditor;
+using PELTELOR.ElreVia.Controls;
+using PELTELOR.ElreVia.LanguageModelUtilities;
+using PELTELOR.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.LibManObject;
+using PELTELOR.ElreVia.Utilities;
+using PELTELOR.ElreVia.Core.Messages;
 
-namespace _3S.ElreVia.Breakpoints
+namespace PELTELOR.ElreVia.Breakpoints
 {
 	/// <summary>
 	/// Dialog to create breakpoints in a POU.
 	/// Use member Breakpoint to get the breakpoint to be created/edited.
 	/// </summary>
-	[global::_3S.ElreVia.Core.OnlineHelp.AssociatedOnlineHelpTopic(@"core.Breakpoints.Breakpoints.chm::/New_Breakpoint.htm")]
+	[global::PELTELOR.ElreVia.Core.OnlineHelp.AssociatedOnlineHelpTopic(@"core.Breakpoints.Breakpoints.chm::/New_Breakpoint.htm")]
 	public class BreakpointDialog : System.Windows.Forms.Form
 	{
 		#region fields
@@ -757,7 +757,7 @@ namespace _3S.ElreVia.Breakpoints
 				IMetaObjectStub mos = SystemInstances.ObjectMgr.GetMetaObjectStub(nProjectHandle, guid);
 				Debug.Assert(mos != null);
 
-				if(typeof(global::_3S.ElreVia.ApplicationObject.IApplicationObject).IsAssignableFrom(mos.ObjectType))
+				if(typeof(global::PELTELOR.ElreVia.ApplicationObject.IApplicationObject).IsAssignableFrom(mos.ObjectType))
 				{
 					collToFill.Add(guid);
 				}
@@ -775,7 +775,7 @@ namespace _3S.ElreVia.Breakpoints
 
 			StringBuilder sb = new StringBuilder(mos.Name);
 
-			if(typeof(global::_3S.ElreVia.ApplicationObject.IApplicationObject).IsAssignableFrom(mos.ObjectType))
+			if(typeof(global::PELTELOR.ElreVia.ApplicationObject.IApplicationObject).IsAssignableFrom(mos.ObjectType))
 			{
 				Guid guid = GetResObjectGuid(mos.ProjectHandle, mos.ObjectGuid);
 
@@ -790,8 +790,8 @@ namespace _3S.ElreVia.Breakpoints
 					mos = SystemInstances.ObjectMgr.GetMetaObjectStub(mos.ProjectHandle, mos.ParentObjectGuid);
 					Debug.Assert(mos != null);
 
-					if(typeof(global::_3S.ElreVia.PlcLogicObject.IPlcLogicObject).IsAssignableFrom(mos.ObjectType)
-						|| typeof(global::_3S.ElreVia.ApplicationObject.IApplicationObject).IsAssignableFrom(mos.ObjectType))
+					if(typeof(global::PELTELOR.ElreVia.PlcLogicObject.IPlcLogicObject).IsAssignableFrom(mos.ObjectType)
+						|| typeof(global::PELTELOR.ElreVia.ApplicationObject.IApplicationObject).IsAssignableFrom(mos.ObjectType))
 					{
 						break;
 					}
@@ -816,7 +816,7 @@ namespace _3S.ElreVia.Breakpoints
 				mos = SystemInstances.ObjectMgr.GetMetaObjectStub(nProjectHandle, mos.ParentObjectGuid);
 				Debug.Assert(mos != null);
 
-				if(typeof(global::_3S.ElreVia.PlcLogicObject.IPlcLogicObject).IsAssignableFrom(mos.ObjectType))
+				if(typeof(global::PELTELOR.ElreVia.PlcLogicObject.IPlcLogicObject).IsAssignableFrom(mos.ObjectType))
 					return mos.ObjectGuid;
 			}
 
@@ -1172,12 +1172,12 @@ namespace _3S.ElreVia.Breakpoints
 						return false;
 					}
 					IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToRead(_application.ProjectHandle, onlineDev.DeviceObjectGuid);
-					global::_3S.ElreVia.DeviceObject.IDeviceObject dev = mo.Object as global::_3S.ElreVia.DeviceObject.IDeviceObject;
+					global::PELTELOR.ElreVia.DeviceObject.IDeviceObject dev = mo.Object as global::PELTELOR.ElreVia.DeviceObject.IDeviceObject;
 					if(dev == null)
 					{
 						return false;
 					}
-					global::_3S.ElreVia.Core.Device.IDeviceIdentification id = dev.DeviceIdentification;
+					global::PELTELOR.ElreVia.Core.Device.IDeviceIdentification id = dev.DeviceIdentification;
 					System.Version version;
 					if(!System.Version.TryParse(id.Version, out version))
 					{

@@ -1,7 +1,7 @@
 using System;
-using _3S.ElreVia.Core;
+using PELTELOR.ElreVia.Core;
 
-namespace _3S.ElreVia.PackageManagement
+namespace PELTELOR.ElreVia.PackageManagement
 {
     /// <summary>
     /// Reports that a deselected component is still required by another. Both components are kept
@@ -48,7 +48,7 @@ namespace _3S.ElreVia.PackageManagement
                 // the context's package.
                 IComponent deselected = _context.Package.FindComponent(_nDeselected);
                 IComponent requiredBy = _context.Package.FindComponent(_nRequiredBy);
-                return string.Format(_3S.ElreVia.PackageManagement.Properties.Resources.RequirementNotFulfilled,
+                return string.Format(PELTELOR.ElreVia.PackageManagement.Properties.Resources.RequirementNotFulfilled,
                     deselected.Name.LocalizedString, requiredBy.Name.LocalizedString);
             }
         }

@@ -1,13 +1,13 @@
 using System;
 using System.Collections.Generic;
-using _3S.ElreVia.Core.Builder;
-using _3S.ElreVia.Core.Xml;
+using PELTELOR.ElreVia.Core.Builder;
+using PELTELOR.ElreVia.Core.Xml;
 using System.Xml;
 using System.Windows.Forms;
 using System.ComponentModel;
-using _3S.ElreVia.Core.OnlineHelp;
+using PELTELOR.ElreVia.Core.OnlineHelp;
 
-namespace _3S.ElreVia.PackageManagement
+namespace PELTELOR.ElreVia.PackageManagement
 {
     /// <summary>
     /// Imports a library profile file carried in the package into the library manager.
@@ -41,7 +41,7 @@ namespace _3S.ElreVia.PackageManagement
 
         public override string GetKindText()
         {
-            return _3S.ElreVia.PackageManagement.Properties.Resources.LibraryProfileItem;
+            return PELTELOR.ElreVia.PackageManagement.Properties.Resources.LibraryProfileItem;
         }
 
         #endregion
@@ -103,16 +103,16 @@ namespace _3S.ElreVia.PackageManagement
         /// </summary>
         public override string GetTargetChecksum(IPackageInstallationContext context)
         {
-            _3S.ElreVia.LibManObject.IManagedLibraryManager managedLibMgr = Common.GetManagedLibraryMgr(_env);
+            PELTELOR.ElreVia.LibManObject.IManagedLibraryManager managedLibMgr = Common.GetManagedLibraryMgr(_env);
 
             if (managedLibMgr.RepositoryCount > 0)
             {
-                _3S.ElreVia.LibManObject.IManagedLibraryRepository mgdLibRep = managedLibMgr.GetRepository(0);
+                PELTELOR.ElreVia.LibManObject.IManagedLibraryRepository mgdLibRep = managedLibMgr.GetRepository(0);
                 try
                 {
                     using (System.IO.FileStream targetFileStream = new System.IO.FileStream(this.Path.ExtractedLocalPath, System.IO.FileMode.Open))
                     {
-                        using (System.IO.Stream originalProfileStream = ((_3S.ElreVia.LibManObject.IManagedLibraryRepository3)mgdLibRep).OpenLibraryProfileStream())
+                        using (System.IO.Stream originalProfileStream = ((PELTELOR.ElreVia.LibManObject.IManagedLibraryRepository3)mgdLibRep).OpenLibraryProfileStream())
                         {
                             List<string> originalProfile = new List<string>();
                             originalProfile.AddRange(LoadProfile(originalProfileStream));
@@ -139,14 +139,14 @@ namespace _3S.ElreVia.PackageManagement
 
         public override void CreateTarget(IPackageInstallationContext context, out bool bNeedRestart)
         {
-            _3S.ElreVia.LibManObject.IManagedLibraryManager managedLibMgr = Common.GetManagedLibraryMgr(_env);
+            PELTELOR.ElreVia.LibManObject.IManagedLibraryManager managedLibMgr = Common.GetManagedLibraryMgr(_env);
 
             // Managers without IManagedLibraryManager5 import nothing, and no error is raised.
-            if (managedLibMgr is _3S.ElreVia.LibManObject.IManagedLibraryManager5)
+            if (managedLibMgr is PELTELOR.ElreVia.LibManObject.IManagedLibraryManager5)
             {
                 using (System.IO.FileStream profileFile = new System.IO.FileStream(this.Path.ExtractedLocalPath, System.IO.FileMode.Open))
                 {
-                    ((_3S.ElreVia.LibManObject.IManagedLibraryManager5)managedLibMgr).LibraryProfileMgr.Import(profileFile, ImportOverwriteListener);
+                    ((PELTELOR.ElreVia.LibManObject.IManagedLibraryManager5)managedLibMgr).LibraryProfileMgr.Import(profileFile, ImportOverwriteListener);
                 }
             }
             bNeedRestart = false;
@@ -163,7 +163,7 @@ namespace _3S.ElreVia.PackageManagement
         }
 
         //Always overwrite
-        private static bool ImportOverwriteListener(_3S.ElreVia.LibManObject.ILibraryProfileEntry existingEntry, _3S.ElreVia.LibManObject.ILibraryProfileEntry newEntry)
+        private static bool ImportOverwriteListener(PELTELOR.ElreVia.LibManObject.ILibraryProfileEntry existingEntry, PELTELOR.ElreVia.LibManObject.ILibraryProfileEntry newEntry)
         {
             return true;
         }

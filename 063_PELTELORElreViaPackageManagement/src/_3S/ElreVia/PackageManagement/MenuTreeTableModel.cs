@@ -1,4 +1,4 @@
-namespace _3S.ElreVia.PackageManagement
+namespace PELTELOR.ElreVia.PackageManagement
 {
 	#region Using Directives
 
@@ -7,10 +7,10 @@ namespace _3S.ElreVia.PackageManagement
 	using System.Globalization;
 	using System.Windows.Forms;
 
-	using _3S.ElreVia.Controls.Controls;
-	using _3S.ElreVia.Core;
-	using _3S.ElreVia.Core.Engine;
-	using _3S.ElreVia.Core.Views;
+	using PELTELOR.ElreVia.Controls.Controls;
+	using PELTELOR.ElreVia.Core;
+	using PELTELOR.ElreVia.Core.Engine;
+	using PELTELOR.ElreVia.Core.Views;
 
 	#endregion
 

@@ -6,17 +6,17 @@ using System.Xml;
 using System.Drawing.Design;
 using System.Xml.XPath;
 using System.IO;
-using _3S.ElreVia.Core.Builder;
+using PELTELOR.ElreVia.Core.Builder;
 using System.ComponentModel;
-using _3S.ElreVia.Core;
+using PELTELOR.ElreVia.Core;
 using System.Runtime.InteropServices;
-using _3S.ElreVia.Core.Objects;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Core.Remoting;
-using _3S.ElreVia.Core.OnlineHelp;
-using _3S.ElreVia.Core.Options;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Remoting;
+using PELTELOR.ElreVia.Core.OnlineHelp;
+using PELTELOR.ElreVia.Core.Options;
 
-namespace _3S.ElreVia.PackageManagement
+namespace PELTELOR.ElreVia.PackageManagement
 {
     /// <summary>
     /// An option setting from a package. Key is a backslash path whose first segment names an
@@ -84,7 +84,7 @@ namespace _3S.ElreVia.PackageManagement
 
         public override string GetKindText()
         {
-            return _3S.ElreVia.PackageManagement.Properties.Resources.OptionItem;
+            return PELTELOR.ElreVia.PackageManagement.Properties.Resources.OptionItem;
         }
 
         public override string GetDataText()
@@ -212,7 +212,7 @@ namespace _3S.ElreVia.PackageManagement
             }
             // For AllUsers, the value is also written into every other user's option file. Remove
             // drops only the first exact match of the current user name.
-            if (stRootKey == "AllUsers" && _3S.ElreVia.Core.SystemInstances.Engine is IEngine7)
+            if (stRootKey == "AllUsers" && PELTELOR.ElreVia.Core.SystemInstances.Engine is IEngine7)
             {
                 List<string> users = new List<string>();
                 users.AddRange(Common.EnumerateUsers());
@@ -327,14 +327,14 @@ namespace _3S.ElreVia.PackageManagement
         {
             string[] splittedKey = _stOptionKey.Split(new string[] { @"\" }, StringSplitOptions.None);
             string stRootKey = splittedKey[0];
-            if (stRootKey == "AllUsers" && _3S.ElreVia.Core.SystemInstances.Engine is IEngine7)
+            if (stRootKey == "AllUsers" && PELTELOR.ElreVia.Core.SystemInstances.Engine is IEngine7)
             {
                 List<string> users = new List<string>();
                 users.AddRange(Common.EnumerateUsers());
                 users.Remove(Environment.UserName);
                 foreach (string user in users)
                 {
-                    string fileFullName = ((IEngine7)_3S.ElreVia.Core.SystemInstances.Engine).GetUserOptionFilePath(user);
+                    string fileFullName = ((IEngine7)PELTELOR.ElreVia.Core.SystemInstances.Engine).GetUserOptionFilePath(user);
                     if (fileFullName != null && !Common.WriteAccess(fileFullName))
                     {
                         return true;

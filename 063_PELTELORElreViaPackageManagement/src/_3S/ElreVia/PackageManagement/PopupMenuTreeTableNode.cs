@@ -1,14 +1,14 @@
-namespace _3S.ElreVia.PackageManagement
+namespace PELTELOR.ElreVia.PackageManagement
 {
 	#region Using Directives
 
 	using System;
 
-	using _3S.ElreVia.Controls;
-	using _3S.ElreVia.Controls.Controls;
-	using _3S.ElreVia.Core;
-	using _3S.ElreVia.Core.Views;
-	using _3S.ElreVia.Utilities;
+	using PELTELOR.ElreVia.Controls;
+	using PELTELOR.ElreVia.Controls.Controls;
+	using PELTELOR.ElreVia.Core;
+	using PELTELOR.ElreVia.Core.Views;
+	using PELTELOR.ElreVia.Utilities;
 
 	#endregion
 
@@ -47,7 +47,7 @@ namespace _3S.ElreVia.PackageManagement
 		/// </summary>
 		static PopupMenuTreeTableNode()
 		{
-			System.Drawing.Icon icon = SystemInstances.Engine.ResourceManager.GetIcon(typeof(PopupMenuTreeTableNode), "_3S.ElreVia.PackageManagement.Resources.PopupMenu.ico");
+			System.Drawing.Icon icon = SystemInstances.Engine.ResourceManager.GetIcon(typeof(PopupMenuTreeTableNode), "PELTELOR.ElreVia.PackageManagement.Resources.PopupMenu.ico");
 			IMAGE = System.Drawing.Bitmap.FromHicon(icon.Handle);
 		}
 

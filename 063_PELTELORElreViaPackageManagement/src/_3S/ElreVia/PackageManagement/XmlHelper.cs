@@ -7,7 +7,7 @@ using System.Windows.Forms;
 using System.Drawing;
 using System.Globalization;
 
-namespace _3S.ElreVia.PackageManagement
+namespace PELTELOR.ElreVia.PackageManagement
 {
     /// <summary>
     /// <para>Provides auxiliary methods for reading XML files.</para>
@@ -26,7 +26,7 @@ namespace _3S.ElreVia.PackageManagement
             if (element.HasAttributes)
             {
                 // Only the first attribute is named, however many there are.
-                throw new XmlSchemaException(string.Format(_3S.ElreVia.PackageManagement.Properties.Resources.UnknownAttribute,
+                throw new XmlSchemaException(string.Format(PELTELOR.ElreVia.PackageManagement.Properties.Resources.UnknownAttribute,
                     element.Attributes[0].Name, element.Name)
                 );
             }
@@ -51,14 +51,14 @@ namespace _3S.ElreVia.PackageManagement
                     {
                         // The stray text goes into the message where an element name would
                         // otherwise appear.
-                        throw new XmlSchemaException(string.Format(_3S.ElreVia.PackageManagement.Properties.Resources.UnknownElement,
+                        throw new XmlSchemaException(string.Format(PELTELOR.ElreVia.PackageManagement.Properties.Resources.UnknownElement,
                             child.InnerText, element.Name));
                     }
                     // Matches the qualified name, prefix included, with case-sensitive comparison.
                     if (child.NodeType == XmlNodeType.Element &&
                         Array.IndexOf(names, child.Name) < 0)
                     {
-                        throw new XmlSchemaException(string.Format(_3S.ElreVia.PackageManagement.Properties.Resources.UnknownElement,
+                        throw new XmlSchemaException(string.Format(PELTELOR.ElreVia.PackageManagement.Properties.Resources.UnknownElement,
                             child.Name, element.Name));
                     }
                 }
@@ -69,7 +69,7 @@ namespace _3S.ElreVia.PackageManagement
                 {
                     if (child.NodeType == XmlNodeType.Element)
                     {
-                        throw new XmlSchemaException(string.Format(_3S.ElreVia.PackageManagement.Properties.Resources.UnknownElement,
+                        throw new XmlSchemaException(string.Format(PELTELOR.ElreVia.PackageManagement.Properties.Resources.UnknownElement,
                             child.Name, element.Name));
                     }
                 }
@@ -91,7 +91,7 @@ namespace _3S.ElreVia.PackageManagement
             {
                 if (Array.IndexOf(names, attribute.LocalName) < 0)
                 {
-                    throw new XmlSchemaException(string.Format(_3S.ElreVia.PackageManagement.Properties.Resources.UnknownAttribute,
+                    throw new XmlSchemaException(string.Format(PELTELOR.ElreVia.PackageManagement.Properties.Resources.UnknownAttribute,
                         attribute.Name, element.Name));
                 }
             }
@@ -118,7 +118,7 @@ namespace _3S.ElreVia.PackageManagement
                     }
                     else
                     {
-                        throw new XmlSchemaException(string.Format(_3S.ElreVia.PackageManagement.Properties.Resources.DuplicateElement,
+                        throw new XmlSchemaException(string.Format(PELTELOR.ElreVia.PackageManagement.Properties.Resources.DuplicateElement,
                             element.Name, stName));
                     }
                 }
@@ -131,7 +131,7 @@ namespace _3S.ElreVia.PackageManagement
             XmlElement single = GetOptionalSingleElement(element, stName);
             if (single == null)
             {
-                throw new XmlSchemaException(string.Format(_3S.ElreVia.PackageManagement.Properties.Resources.MissingElement,
+                throw new XmlSchemaException(string.Format(PELTELOR.ElreVia.PackageManagement.Properties.Resources.MissingElement,
                     stName, element.Name));
             }
             return single;
@@ -163,7 +163,7 @@ namespace _3S.ElreVia.PackageManagement
             XmlElement[] multiple = GetOptionalMultipleElements(element, stName);
             if (multiple.Length == 0)
             {
-                throw new XmlSchemaException(string.Format(_3S.ElreVia.PackageManagement.Properties.Resources.MissingElement,
+                throw new XmlSchemaException(string.Format(PELTELOR.ElreVia.PackageManagement.Properties.Resources.MissingElement,
                     stName, element.Name));
             }
             return multiple;
@@ -189,7 +189,7 @@ namespace _3S.ElreVia.PackageManagement
             }
             catch
             {
-                throw new XmlSchemaException(string.Format(_3S.ElreVia.PackageManagement.Properties.Resources.ElementIsNotAGuid,
+                throw new XmlSchemaException(string.Format(PELTELOR.ElreVia.PackageManagement.Properties.Resources.ElementIsNotAGuid,
                     stName));
             }
         }
@@ -204,7 +204,7 @@ namespace _3S.ElreVia.PackageManagement
             }
             catch
             {
-                throw new XmlSchemaException(string.Format(_3S.ElreVia.PackageManagement.Properties.Resources.ElementIsNotAGuid,
+                throw new XmlSchemaException(string.Format(PELTELOR.ElreVia.PackageManagement.Properties.Resources.ElementIsNotAGuid,
                     stName));
             }
         }
@@ -227,7 +227,7 @@ namespace _3S.ElreVia.PackageManagement
             }
             catch
             {
-                throw new XmlSchemaException(string.Format(_3S.ElreVia.PackageManagement.Properties.Resources.ElementIsNotAnInt,
+                throw new XmlSchemaException(string.Format(PELTELOR.ElreVia.PackageManagement.Properties.Resources.ElementIsNotAnInt,
                     name));
             }
         }
@@ -250,7 +250,7 @@ namespace _3S.ElreVia.PackageManagement
             }
             catch
             {
-                throw new XmlSchemaException(string.Format(_3S.ElreVia.PackageManagement.Properties.Resources.ElementIsNotAnInt,
+                throw new XmlSchemaException(string.Format(PELTELOR.ElreVia.PackageManagement.Properties.Resources.ElementIsNotAnInt,
                     name));
             }
         }
@@ -265,7 +265,7 @@ namespace _3S.ElreVia.PackageManagement
             }
             catch
             {
-                throw new XmlSchemaException(string.Format(_3S.ElreVia.PackageManagement.Properties.Resources.ElementIsNotAnInt,
+                throw new XmlSchemaException(string.Format(PELTELOR.ElreVia.PackageManagement.Properties.Resources.ElementIsNotAnInt,
                     name));
             }
         }
@@ -287,7 +287,7 @@ namespace _3S.ElreVia.PackageManagement
             }
             catch
             {
-                throw new XmlSchemaException(string.Format(_3S.ElreVia.PackageManagement.Properties.Resources.ElementIsNotAVersion,
+                throw new XmlSchemaException(string.Format(PELTELOR.ElreVia.PackageManagement.Properties.Resources.ElementIsNotAVersion,
                     stName));
             }
         }
@@ -317,7 +317,7 @@ namespace _3S.ElreVia.PackageManagement
             }
             catch
             {
-                throw new XmlSchemaException(string.Format(_3S.ElreVia.PackageManagement.Properties.Resources.ElementIsNotAVersion,
+                throw new XmlSchemaException(string.Format(PELTELOR.ElreVia.PackageManagement.Properties.Resources.ElementIsNotAVersion,
                     stName));
             }
         }
@@ -334,7 +334,7 @@ namespace _3S.ElreVia.PackageManagement
             }
             catch
             {
-                throw new XmlSchemaException(string.Format(_3S.ElreVia.PackageManagement.Properties.Resources.ElementIsNotAShortcut,
+                throw new XmlSchemaException(string.Format(PELTELOR.ElreVia.PackageManagement.Properties.Resources.ElementIsNotAShortcut,
                     stName));
 
             }
@@ -356,7 +356,7 @@ namespace _3S.ElreVia.PackageManagement
             }
             catch
             {
-                throw new XmlSchemaException(string.Format(_3S.ElreVia.PackageManagement.Properties.Resources.ElementIsNotABool,
+                throw new XmlSchemaException(string.Format(PELTELOR.ElreVia.PackageManagement.Properties.Resources.ElementIsNotABool,
                     stName));
             }
         }
@@ -429,7 +429,7 @@ namespace _3S.ElreVia.PackageManagement
             }
             catch
             {
-                throw new XmlSchemaException(string.Format(_3S.ElreVia.PackageManagement.Properties.Resources.AttributeNotABoolean,
+                throw new XmlSchemaException(string.Format(PELTELOR.ElreVia.PackageManagement.Properties.Resources.AttributeNotABoolean,
                     stAttribute, element.Name));
             }
         }
@@ -446,7 +446,7 @@ namespace _3S.ElreVia.PackageManagement
             }
             if (!element.HasAttribute(stAttribute))
             {
-                throw new XmlSchemaException(string.Format(_3S.ElreVia.PackageManagement.Properties.Resources.MissingAttribute,
+                throw new XmlSchemaException(string.Format(PELTELOR.ElreVia.PackageManagement.Properties.Resources.MissingAttribute,
                     stAttribute, element.Name));
             }
             return element.GetAttribute(stAttribute);
@@ -465,7 +465,7 @@ namespace _3S.ElreVia.PackageManagement
             }
             catch
             {
-                throw new XmlSchemaException(string.Format(_3S.ElreVia.PackageManagement.Properties.Resources.AttributeIsNotACulture,
+                throw new XmlSchemaException(string.Format(PELTELOR.ElreVia.PackageManagement.Properties.Resources.AttributeIsNotACulture,
                     stAttribute, element.Name));
             }
         }
@@ -486,7 +486,7 @@ namespace _3S.ElreVia.PackageManagement
             }
             catch
             {
-                throw new XmlSchemaException(string.Format(_3S.ElreVia.PackageManagement.Properties.Resources.ElementIsNotACulture,
+                throw new XmlSchemaException(string.Format(PELTELOR.ElreVia.PackageManagement.Properties.Resources.ElementIsNotACulture,
                     stName));
             }
         }

@@ -1,4 +1,4 @@
-namespace _3S.ElreVia.VisualElem {
+namespace PELTELOR.ElreVia.VisualElem {
     using System;
     using System.Drawing;
     using System.Windows.Forms;
@@ -9,14 +9,14 @@ namespace _3S.ElreVia.VisualElem {
     using System.Collections.Generic;
     using System.IO;
 
-    using _3S.ElreVia.Core;
-    using _3S.ElreVia.Core.Objects;
-    using _3S.ElreVia.PropertyView;
-    using _3S.ElreVia.Core.SubProcess;
-    using _3S.ElreVia.Core.Components;
-    using _3S.ElreVia.VisualElementRepository;
-    using _3S.ElreVia.VisuGenerated;
-    using _3S.ElreVia.Fplot;
+    using PELTELOR.ElreVia.Core;
+    using PELTELOR.ElreVia.Core.Objects;
+    using PELTELOR.ElreVia.PropertyView;
+    using PELTELOR.ElreVia.Core.SubProcess;
+    using PELTELOR.ElreVia.Core.Components;
+    using PELTELOR.ElreVia.VisualElementRepository;
+    using PELTELOR.ElreVia.VisuGenerated;
+    using PELTELOR.ElreVia.Fplot;
 
     /// <summary>
     /// Class represents a visual element in the structure description language.

@@ -5,15 +5,15 @@ using System.Drawing;
 using System.Text;
 using System.Xml;
 using System.Diagnostics;
-using _3S.ElreVia.Core.Objects;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Controls;
-using _3S.ElreVia.Controls.Controls;
-using _3S.ElreVia.Utilities;
-using _3S.ElreVia.VisuGenerated;
-using _3S.ElreVia.ConvertedIECCode;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Controls;
+using PELTELOR.ElreVia.Controls.Controls;
+using PELTELOR.ElreVia.Utilities;
+using PELTELOR.ElreVia.VisuGenerated;
+using PELTELOR.ElreVia.ConvertedIECCode;
 
-namespace _3S.ElreVia.VisualElem
+namespace PELTELOR.ElreVia.VisualElem
 {
     /// <summary>
     /// A control for the configuration of the CloseDialogAction
@@ -218,7 +218,7 @@ namespace _3S.ElreVia.VisualElem
     /// <summary>
     /// An input action to close a dialog
     /// </summary>
-    [_3S.ElreVia.Core.Components.TypeGuid("{5D84B30D-2B79-4065-9DE4-596597FC09B4}")]
+    [PELTELOR.ElreVia.Core.Components.TypeGuid("{5D84B30D-2B79-4065-9DE4-596597FC09B4}")]
     [StorageVersion("3.3.0.0")]
     public class InputCloseDialogAction : GenericObject2, IInputAction, IInputActionReferencesVisualizations, IInputActionHasDeclaration, IInputActionHasDeclaration2, IFindReplace,
                                             IIntegratedVisuInputAction, IInputAction2, IInputActionHasDeclaration3, IInputAction3, IInputAction4
@@ -915,7 +915,7 @@ namespace _3S.ElreVia.VisualElem
     /// <summary>
     /// Factory to create instances of the above IInputAction, IInputActionControl and IActionFactory to the VisualElements plugin.
     /// </summary>
-    [_3S.ElreVia.Core.Components.TypeGuid("{712169A9-4CFD-40d0-9247-938889F997D4}")]
+    [PELTELOR.ElreVia.Core.Components.TypeGuid("{712169A9-4CFD-40d0-9247-938889F997D4}")]
     public class InputCloseDialogActionFactory : IInputActionFactory2
     {
         /// <summary>
@@ -983,7 +983,7 @@ namespace _3S.ElreVia.VisualElem
         /// </summary>
         public Icon SmallIcon
         {
-            get { return Core.SystemInstances.Engine.ResourceManager.GetIcon(this.GetType(), "_3S.ElreVia.VisualElem.Resources.ExecuteSmall.ico"); }
+            get { return Core.SystemInstances.Engine.ResourceManager.GetIcon(this.GetType(), "PELTELOR.ElreVia.VisualElem.Resources.ExecuteSmall.ico"); }
         }
 
 

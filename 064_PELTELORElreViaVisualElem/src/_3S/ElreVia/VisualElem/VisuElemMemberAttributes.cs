@@ -1,6 +1,6 @@
 using System;
 
-namespace _3S.ElreVia.VisualElem
+namespace PELTELOR.ElreVia.VisualElem
 {
     /// <summary>
     /// Keys are the string values, not the field names, and several differ from their field names:

@@ -1,16 +1,16 @@
-namespace _3S.ElreVia.VisualElem{
-public partial class GenericVisualElem:_3S.ElreVia.Core.Objects.GenericObject2,_3S.ElreVia.VisualElem.IVisualElem17,
-_3S.ElreVia.VisualElem.IVisualElem16,
-_3S.ElreVia.VisualElem.IVisualElem15,
-_3S.ElreVia.VisualElem.IVisualElem14,
-_3S.ElreVia.VisualElem.IVisualElem13,
-_3S.ElreVia.VisualElem.IVisualElem12,_3S.ElreVia.VisualElem.IVisualElem11,_3S.ElreVia.VisualElem.IVisualElem10,_3S.ElreVia.VisualElem.IVisualElem9,_3S.ElreVia.VisualElem.IVisualElem8,_3S.ElreVia.VisualElem.IVisualElem7,_3S.ElreVia.VisualElem.IVisualElem6,_3S.ElreVia.VisualElem.IVisualElem5,_3S.ElreVia.VisualElem.IVisualElem4,_3S.ElreVia.VisualElem.IVisualElem3,_3S.ElreVia.VisualElem.IVisualElem2,_3S.ElreVia.VisualElem.IVisualElem,_3S.ElreVia.VisualElem.IVisualElemMemberProvider,_3S.ElreVia.VisualElem.IVisualElemSpecialPainting{
-abstract internal partial class VisualElem:_3S.ElreVia.Core.Objects.GenericObject2{
+namespace PELTELOR.ElreVia.VisualElem{
+public partial class GenericVisualElem:PELTELOR.ElreVia.Core.Objects.GenericObject2,PELTELOR.ElreVia.VisualElem.IVisualElem17,
+PELTELOR.ElreVia.VisualElem.IVisualElem16,
+PELTELOR.ElreVia.VisualElem.IVisualElem15,
+PELTELOR.ElreVia.VisualElem.IVisualElem14,
+PELTELOR.ElreVia.VisualElem.IVisualElem13,
+PELTELOR.ElreVia.VisualElem.IVisualElem12,PELTELOR.ElreVia.VisualElem.IVisualElem11,PELTELOR.ElreVia.VisualElem.IVisualElem10,PELTELOR.ElreVia.VisualElem.IVisualElem9,PELTELOR.ElreVia.VisualElem.IVisualElem8,PELTELOR.ElreVia.VisualElem.IVisualElem7,PELTELOR.ElreVia.VisualElem.IVisualElem6,PELTELOR.ElreVia.VisualElem.IVisualElem5,PELTELOR.ElreVia.VisualElem.IVisualElem4,PELTELOR.ElreVia.VisualElem.IVisualElem3,PELTELOR.ElreVia.VisualElem.IVisualElem2,PELTELOR.ElreVia.VisualElem.IVisualElem,PELTELOR.ElreVia.VisualElem.IVisualElemMemberProvider,PELTELOR.ElreVia.VisualElem.IVisualElemSpecialPainting{
+abstract internal partial class VisualElem:PELTELOR.ElreVia.Core.Objects.GenericObject2{
 #region
 public enum RectEditPoint{TopLeft,Top,TopRight,Right,BottomRight,Bottom,BottomLeft,Left,NumPointsInRect}
 #endregion
 #region
-private bool HandleMouseForRectEdit(System.Windows.Forms.Control control,_3S.ElreVia.VisualElem.MessageType mtType,int x,int y){
+private bool HandleMouseForRectEdit(System.Windows.Forms.Control control,PELTELOR.ElreVia.VisualElem.MessageType mtType,int x,int y){
 bool bRet=false;
 // No handle was grabbed, so there is nothing to edit and the gesture counts as finished.
 if(_nModifyPoint < 0)
@@ -370,12 +370,12 @@ _pCenter=new System.Drawing.Point(150 / 2,30/ 2);
 UpdateCenterNodes();
 }
 }
-public override void Invalidate(_3S.ElreVia.VisualElem.InvalidationFlags ifFlags){}
-public override bool HandleMouseInElement(System.Windows.Forms.Control control,_3S.ElreVia.VisualElem.MessageType mtType,int x,int y){
+public override void Invalidate(PELTELOR.ElreVia.VisualElem.InvalidationFlags ifFlags){}
+public override bool HandleMouseInElement(System.Windows.Forms.Control control,PELTELOR.ElreVia.VisualElem.MessageType mtType,int x,int y){
 System.Diagnostics.Debug.Assert(false,"should not be called, case rectangle is handled in base class");
 return false;
 }
-public override bool HandleMouseOnCreate(System.Windows.Forms.Control control,_3S.ElreVia.VisualElem.MessageType mtType,int x,int y){
+public override bool HandleMouseOnCreate(System.Windows.Forms.Control control,PELTELOR.ElreVia.VisualElem.MessageType mtType,int x,int y){
 bool bRet=false;
 // Snapping hinzu
 int nXx=x;
@@ -654,19 +654,19 @@ return true;
 }
 }
 static System.Drawing.Rectangle s_rRect=System.Drawing.Rectangle.Empty;
-_3S.ElreVia.PropertyView.IPropertyViewItem PiX{get{
+PELTELOR.ElreVia.PropertyView.IPropertyViewItem PiX{get{
 return GetPropertyViewItem(_vemX);
 }
 }
-_3S.ElreVia.PropertyView.IPropertyViewItem PiY{get{
+PELTELOR.ElreVia.PropertyView.IPropertyViewItem PiY{get{
 return GetPropertyViewItem(_vemY);
 }
 }
-_3S.ElreVia.PropertyView.IPropertyViewItem PiWidth{get{
+PELTELOR.ElreVia.PropertyView.IPropertyViewItem PiWidth{get{
 return GetPropertyViewItem(_vemWidth);
 }
 }
-_3S.ElreVia.PropertyView.IPropertyViewItem PiHeight{get{
+PELTELOR.ElreVia.PropertyView.IPropertyViewItem PiHeight{get{
 return GetPropertyViewItem(_vemHeight);
 }
 }

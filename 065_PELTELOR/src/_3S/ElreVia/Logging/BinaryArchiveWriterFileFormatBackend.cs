@@ -1,9 +1,9 @@
 using System.Text;
 using System.IO;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Objects;
 
-namespace _3S.ElreVia.Logging
+namespace PELTELOR.ElreVia.Logging
 {
 	/// <summary>
 	/// File format backend using the archivin framework.

@@ -1,9 +1,9 @@
 using System;
 using System.Text;
 using System.IO;
-using _3S.ElreVia.Core;
+using PELTELOR.ElreVia.Core;
 
-namespace _3S.ElreVia.Logging
+namespace PELTELOR.ElreVia.Logging
 {
 	/// <summary>
 	/// File format backend using a compact binary file format.

@@ -1,9 +1,9 @@
 using System;
 using System.Diagnostics;
 using System.IO;
-using _3S.ElreVia.Core;
+using PELTELOR.ElreVia.Core;
 
-namespace _3S.ElreVia.Logging
+namespace PELTELOR.ElreVia.Logging
 {
 	/// <summary>
 	/// Provides common implementation for backends, that write a file with custom specific format, 

@@ -1,4 +1,4 @@
-namespace _3S.ElreVia.Logging
+namespace PELTELOR.ElreVia.Logging
 {
 	public class IdManager
 	{

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Diagnostics;
 
-namespace _3S.ElreVia.Logging
+namespace PELTELOR.ElreVia.Logging
 {
 	/// <summary>
 	/// Index file layout is version 0, a reserved int written as 0 and skipped on read, the record

@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 
-namespace _3S.ElreVia.Logging
+namespace PELTELOR.ElreVia.Logging
 {
 	/// <summary>
 	/// Stores the number of <see cref="ILogEntry"/> and the first timestamp for a <see cref="ILogEntry"/> container.

@@ -2,10 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Diagnostics;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Components;
 
-namespace _3S.ElreVia.Logging
+namespace PELTELOR.ElreVia.Logging
 {
 	/// <summary>
 	/// This backend can store its data in auxiliary files of the current primary project. 
@@ -346,7 +346,7 @@ namespace _3S.ElreVia.Logging
 			// keeps subcategories of one category in separate files.
 			string result = Utilities.GetCategoryGuid(category).ToString("N");
 			if (category.SubCategory != null)
-				result += _3S.ElreVia.Utilities.EscapeHelper.EscapePathChars(category.SubCategory.ComparisonKey);
+				result += PELTELOR.ElreVia.Utilities.EscapeHelper.EscapePathChars(category.SubCategory.ComparisonKey);
 			return result;
 		}
 

@@ -3,13 +3,13 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Text;
 
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Core.LanguageModel;
-using _3S.ElreVia.Core.TargetSettings;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.Core.TargetSettings;
 
-using _3S.ElreVia.Utilities;
+using PELTELOR.ElreVia.Utilities;
 
-namespace _3S.ElreVia.CodexPIC {
+namespace PELTELOR.ElreVia.CodexPIC {
 	[TypeGuid("{4A389178-0560-4fa8-8F8A-4731EF322DEC}")]
 	public class CodexPIC : IRiscBackEnd6 {
 		public CodexPIC() { }

@@ -1,9 +1,9 @@
-namespace _3S.ElreVia.DeviceEditorProfibus
+namespace PELTELOR.ElreVia.DeviceEditorProfibus
 {
 	using System;
 
-	using _3S.ElreVia.Controls;
-	using _3S.ElreVia.Controls.Controls;
+	using PELTELOR.ElreVia.Controls;
+	using PELTELOR.ElreVia.Controls.Controls;
 
 	/// <summary>
 	/// Our own TreeModel to dispaly a ISlaveUsrPrm

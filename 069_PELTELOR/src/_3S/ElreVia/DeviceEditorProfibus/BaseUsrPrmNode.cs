@@ -1,9 +1,9 @@
-namespace _3S.ElreVia.DeviceEditorProfibus
+namespace PELTELOR.ElreVia.DeviceEditorProfibus
 {
 	using System;
 
-	using _3S.ElreVia.Controls;
-	using _3S.ElreVia.Controls.Controls;
+	using PELTELOR.ElreVia.Controls;
+	using PELTELOR.ElreVia.Controls.Controls;
 
 	/// <summary>
 	/// Defines properties and methods, which are used by DPSlaveUsrPrmTreeModel

@@ -1,11 +1,11 @@
-namespace _3S.ElreVia.DeviceEditorProfibus
+namespace PELTELOR.ElreVia.DeviceEditorProfibus
 {
 	using System;
 	using System.Windows.Forms;
 
-	using _3S.ElreVia.Core;
-	using _3S.ElreVia.Controls;
-	using _3S.ElreVia.Controls.Controls;
+	using PELTELOR.ElreVia.Core;
+	using PELTELOR.ElreVia.Controls;
+	using PELTELOR.ElreVia.Controls.Controls;
 
 	/// <summary>
 	/// Our own TreeModel to dispaly a ISlaveExtUsrPrm

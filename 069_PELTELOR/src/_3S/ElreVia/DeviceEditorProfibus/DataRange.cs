@@ -1,4 +1,4 @@
-namespace _3S.ElreVia.DeviceEditorProfibus
+namespace PELTELOR.ElreVia.DeviceEditorProfibus
 {
 	class DataRange
 	{

@@ -1,14 +1,14 @@
 using System.Diagnostics;
 
-namespace _3S.ElreVia.DeviceEditorProfibus
+namespace PELTELOR.ElreVia.DeviceEditorProfibus
 {
 	using System;
 	using System.Collections;
 	using System.Collections.Generic;
 
-	using _3S.ElreVia.Controls;
-	using _3S.ElreVia.Controls.Controls;
-	using _3S.ElreVia.Core;
+	using PELTELOR.ElreVia.Controls;
+	using PELTELOR.ElreVia.Controls.Controls;
+	using PELTELOR.ElreVia.Core;
 
 	/// <summary>
 	/// A node for a tree in the corresponding TreeModel.

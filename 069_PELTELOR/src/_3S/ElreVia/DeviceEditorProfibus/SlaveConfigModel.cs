@@ -1,9 +1,9 @@
 using System;
-using _3S.ElreVia.DeviceObject;
-using _3S.ElreVia.DeviceEditorProfibus.Data;
-using _3S.ElreVia.DeviceEditorProfibus.Util;
+using PELTELOR.ElreVia.DeviceObject;
+using PELTELOR.ElreVia.DeviceEditorProfibus.Data;
+using PELTELOR.ElreVia.DeviceEditorProfibus.Util;
 
-namespace _3S.ElreVia.DeviceEditorProfibus
+namespace PELTELOR.ElreVia.DeviceEditorProfibus
 {
     // CAUTION: The GUI updates the WatchdogTime property as soon as the user moves that slider or presses a arrow button.
     //          This will occur for each discrete step. The timer reload factors that correspond to the watchdog time

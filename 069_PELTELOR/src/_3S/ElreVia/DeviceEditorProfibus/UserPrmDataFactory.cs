@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-namespace _3S.ElreVia.DeviceEditorProfibus
+namespace PELTELOR.ElreVia.DeviceEditorProfibus
 {
 	class UserPrmDataFactory
 	{

@@ -1,10 +1,10 @@
-namespace _3S.ElreVia.DeviceEditorProfibus
+namespace PELTELOR.ElreVia.DeviceEditorProfibus
 {
 	using System;
 
-	using _3S.ElreVia.Controls;
-	using _3S.ElreVia.Controls.Controls;
-	using _3S.ElreVia.DeviceObject;
+	using PELTELOR.ElreVia.Controls;
+	using PELTELOR.ElreVia.Controls.Controls;
+	using PELTELOR.ElreVia.DeviceObject;
 
 	class UsrPrmContainer : IUsrPrmContainer
 	{

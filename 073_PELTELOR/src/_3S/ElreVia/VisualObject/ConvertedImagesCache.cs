@@ -1,4 +1,4 @@
-namespace _3S.ElreVia.VisualObject {
+namespace PELTELOR.ElreVia.VisualObject {
 	using System;
 	using System.Collections.Generic;
 	using System.Drawing;
@@ -7,11 +7,11 @@ namespace _3S.ElreVia.VisualObject {
 	using System.Text;
 	using System.Diagnostics;
 	
-	using _3S.ElreVia.Compression.Zip;
-	using _3S.ElreVia.Core.External;
-	using _3S.ElreVia.ImagePool;
-	using _3S.ElreVia.Utilities;
-	using _3S.ElreVia.Core;
+	using PELTELOR.ElreVia.Compression.Zip;
+	using PELTELOR.ElreVia.Core.External;
+	using PELTELOR.ElreVia.ImagePool;
+	using PELTELOR.ElreVia.Utilities;
+	using PELTELOR.ElreVia.Core;
 
 	
 

@@ -1,5 +1,5 @@
-namespace _3S.ElreVia.VisualObject {
-	using _3S.ElreVia.Core.Online;
+namespace PELTELOR.ElreVia.VisualObject {
+	using PELTELOR.ElreVia.Core.Online;
 	
 	/// <summary>
 	/// This class takes the state information when the

@@ -1,4 +1,4 @@
-namespace _3S.ElreVia.VisualObject
+namespace PELTELOR.ElreVia.VisualObject
 {
     /// <summary>
     /// Class containing constants for huristic capacity prediction of visualizations.

@@ -1,9 +1,9 @@
-namespace _3S.ElreVia.VisualObject
+namespace PELTELOR.ElreVia.VisualObject
 {
     using System;
     using System.Collections.Generic;
-    using _3S.ElreVia.Core.LanguageModel;
-    using _3S.ElreVia.VisualObject.CodeGeneration;
+    using PELTELOR.ElreVia.Core.LanguageModel;
+    using PELTELOR.ElreVia.VisualObject.CodeGeneration;
 
     /// <summary>
     /// Represents the interface for providers of structured (visualization) parsing messages.

@@ -1,7 +1,7 @@
-namespace _3S.ElreVia.VisualObject
+namespace PELTELOR.ElreVia.VisualObject
 {
     using System.Collections.Generic;
-    using _3S.ElreVia.LibManObject;
+    using PELTELOR.ElreVia.LibManObject;
 
     /// <summary>
     /// Represents the interface for searching library manager nodes.

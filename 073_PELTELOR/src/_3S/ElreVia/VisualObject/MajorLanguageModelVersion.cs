@@ -1,4 +1,4 @@
-namespace _3S.ElreVia.VisualObject
+namespace PELTELOR.ElreVia.VisualObject
 {
     /// <summary>
     /// Defines possible major language model versions.

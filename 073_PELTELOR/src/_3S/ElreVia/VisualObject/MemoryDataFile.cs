@@ -1,11 +1,11 @@
-namespace _3S.ElreVia.VisualObject {
+namespace PELTELOR.ElreVia.VisualObject {
 	using System;
 	using System.IO;
-	using _3S.ElreVia.Core;
-	using _3S.ElreVia.Core.Objects;
-	using _3S.ElreVia.ApplicationObject;
+	using PELTELOR.ElreVia.Core;
+	using PELTELOR.ElreVia.Core.Objects;
+	using PELTELOR.ElreVia.ApplicationObject;
 	using System.Diagnostics;
-	using _3S.ElreVia.Utilities;
+	using PELTELOR.ElreVia.Utilities;
 
 	/// <summary>
 	/// In memory representation of a data file. 

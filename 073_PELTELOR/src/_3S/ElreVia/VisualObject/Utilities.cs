@@ -8,35 +8,35 @@ using System.Reflection;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Xml.XPath;
-using _3S.ElreVia.ApplicationObject;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Core.Device;
-using _3S.ElreVia.Core.External;
-using _3S.ElreVia.Core.LanguageModel;
-using _3S.ElreVia.Core.Messages;
-using _3S.ElreVia.Core.Objects;
-using _3S.ElreVia.DataSourceObject;
-using _3S.ElreVia.DeviceObject;
-using _3S.ElreVia.ImagePool;
-using _3S.ElreVia.OnlineCommands;
-using _3S.ElreVia.PlcLogicObject;
-using _3S.ElreVia.TaskConfig;
-using _3S.ElreVia.TextList;
-using _3S.ElreVia.UnitConversionObject;
-using _3S.ElreVia.Utilities;
-using _3S.ElreVia.VarDeclObject;
-using _3S.ElreVia.VisualElem;
-using _3S.ElreVia.VisualElemRepository;
-using _3S.ElreVia.VisualElemRepository.Profiles;
-using _3S.ElreVia.VisualGenerated;
-using _3S.ElreVia.VisualObject;
-using _3S.ElreVia.VisualObject.CodeGeneration;
-using _3S.ElreVia.VisualPaintCommands;
-using _3S.ElreVia.VisualStyles;
-using _3S.ElreVia.Controls;
+using PELTELOR.ElreVia.ApplicationObject;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Device;
+using PELTELOR.ElreVia.Core.External;
+using PELTELOR.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.Core.Messages;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.DataSourceObject;
+using PELTELOR.ElreVia.DeviceObject;
+using PELTELOR.ElreVia.ImagePool;
+using PELTELOR.ElreVia.OnlineCommands;
+using PELTELOR.ElreVia.PlcLogicObject;
+using PELTELOR.ElreVia.TaskConfig;
+using PELTELOR.ElreVia.TextList;
+using PELTELOR.ElreVia.UnitConversionObject;
+using PELTELOR.ElreVia.Utilities;
+using PELTELOR.ElreVia.VarDeclObject;
+using PELTELOR.ElreVia.VisualElem;
+using PELTELOR.ElreVia.VisualElemRepository;
+using PELTELOR.ElreVia.VisualElemRepository.Profiles;
+using PELTELOR.ElreVia.VisualGenerated;
+using PELTELOR.ElreVia.VisualObject;
+using PELTELOR.ElreVia.VisualObject.CodeGeneration;
+using PELTELOR.ElreVia.VisualPaintCommands;
+using PELTELOR.ElreVia.VisualStyles;
+using PELTELOR.ElreVia.Controls;
 
-namespace _3S.ElreVia.VisualObject
+namespace PELTELOR.ElreVia.VisualObject
 {
     /// <summary>
     /// Summary description for Utilities.
@@ -139,17 +139,17 @@ namespace _3S.ElreVia.VisualObject
 		/// Try to find file reference in the following order :
 		/// 	First Hop: search the id in whole project
 		/// </summary>
-        public static _3S.ElreVia.Core.External.IFileReference GetFileReferenceById(string stFileId, int nProjectHandle, Guid objectGuid)
+        public static PELTELOR.ElreVia.Core.External.IFileReference GetFileReferenceById(string stFileId, int nProjectHandle, Guid objectGuid)
         {
             // Null or empty ids return null without asking the file reference manager.
             if ((stFileId == null) || (stFileId.Length == 0))
                 return null;
 
-            _3S.ElreVia.Core.External.IFileReference fileReference = null;
+            PELTELOR.ElreVia.Core.External.IFileReference fileReference = null;
             try
             {
                 // Any exception from the manager is turned into a null result.
-                fileReference = _3S.ElreVia.Core.SystemInstances.Engine.FileReferenceManager.CreateExternalFile(
+                fileReference = PELTELOR.ElreVia.Core.SystemInstances.Engine.FileReferenceManager.CreateExternalFile(
                         stFileId,
                         nProjectHandle,
                         objectGuid,
@@ -166,8 +166,8 @@ namespace _3S.ElreVia.VisualObject
             return fileReference;
         }
 
-        public static _3S.ElreVia.Core.External.IFileReference GetFileReferenceByItem(
-            _3S.ElreVia.ImagePool.IImagePoolItem item, 
+        public static PELTELOR.ElreVia.Core.External.IFileReference GetFileReferenceByItem(
+            PELTELOR.ElreVia.ImagePool.IImagePoolItem item, 
             int nProjectHandle, 
             Guid objectGuid)
         {
@@ -175,7 +175,7 @@ namespace _3S.ElreVia.VisualObject
             if ((item == null) || (item.FileID == null) || (item.FileID.Length == 0))
                 return null;
 
-           _3S.ElreVia.Core.External.IFileReference fileReference = GetFileReferenceById(item.FileID, nProjectHandle, objectGuid);
+           PELTELOR.ElreVia.Core.External.IFileReference fileReference = GetFileReferenceById(item.FileID, nProjectHandle, objectGuid);
             if (fileReference == null)
             {
                 // In case we could not find the file we consider it to be  a file
@@ -490,7 +490,7 @@ namespace _3S.ElreVia.VisualObject
         /// </summary>
         public static IImagePoolObject GetImagePoolFromId(string stBmpId, int iProjHandleSearching, System.Guid gdObjSearching)
         {
-            IImagePoolSearcher imagePoolSarcher = (IImagePoolSearcher)_3S.ElreVia.Core.Components.ComponentManager.Singleton.CreateInstance(Guids.ImagePoolSearcher);
+            IImagePoolSearcher imagePoolSarcher = (IImagePoolSearcher)PELTELOR.ElreVia.Core.Components.ComponentManager.Singleton.CreateInstance(Guids.ImagePoolSearcher);
             // override user preference -> need to include disabled 
             imagePoolSarcher.Initialize(iProjHandleSearching, gdObjSearching, false);
 

@@ -1,4 +1,4 @@
-namespace _3S.ElreVia.VisualObject
+namespace PELTELOR.ElreVia.VisualObject
 {
     /// <summary>
     /// Enumeration that provides information about what was done when added a new pou call to

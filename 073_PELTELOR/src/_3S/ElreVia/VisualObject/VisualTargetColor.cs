@@ -1,10 +1,10 @@
 using System;
-using _3S.ElreVia.VisualObject;
+using PELTELOR.ElreVia.VisualObject;
 
-using _3S.ElreVia.Core.TargetSettings;
+using PELTELOR.ElreVia.Core.TargetSettings;
 using System.Globalization;
 
-namespace _3S.ElreVia.VisualObject
+namespace PELTELOR.ElreVia.VisualObject
 {
     /// <summary>
     /// Holds a 32-bit ARGB colour. Alpha is forced to 0xFF whenever parsing succeeds.

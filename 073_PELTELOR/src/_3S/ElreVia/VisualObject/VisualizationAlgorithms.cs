@@ -1,11 +1,11 @@
-namespace _3S.ElreVia.VisualObject {
+namespace PELTELOR.ElreVia.VisualObject {
 	using System;
-	using _3S.ElreVia.VisualObject.CodeGeneration;
-	using _3S.ElreVia.VisualObject.CodeGeneration.Obsolete;
-	using _3S.ElreVia.Core.Objects;
-	using _3S.ElreVia.ApplicationObject;
-	using _3S.ElreVia.Core;
-	using _3S.ElreVia.Core.Components;
+	using PELTELOR.ElreVia.VisualObject.CodeGeneration;
+	using PELTELOR.ElreVia.VisualObject.CodeGeneration.Obsolete;
+	using PELTELOR.ElreVia.Core.Objects;
+	using PELTELOR.ElreVia.ApplicationObject;
+	using PELTELOR.ElreVia.Core;
+	using PELTELOR.ElreVia.Core.Components;
     
 	#region Default console helper
 	/// <summary>

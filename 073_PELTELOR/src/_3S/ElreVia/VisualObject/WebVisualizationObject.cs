@@ -1,20 +1,20 @@
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.LanguageModel;
-using _3S.ElreVia.Core.Objects;
-using _3S.ElreVia.VisualObject.CodeGeneration;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.VisualObject.CodeGeneration;
 using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Drawing.Design;
 using System.Windows.Forms.Design;
-using _3S.ElreVia.Core.Device;
+using PELTELOR.ElreVia.Core.Device;
 
-namespace _3S.ElreVia.VisualObject
+namespace PELTELOR.ElreVia.VisualObject
 {
 	/// <summary>
 	/// Resolution mechanism for the library placeholder "CmpTargetVisu".
 	/// </summary>
-	[_3S.ElreVia.Core.Components.TypeGuidAttribute("{26CB9457-8EDB-4537-8BD2-170C3DE77D60}")]
+	[PELTELOR.ElreVia.Core.Components.TypeGuidAttribute("{26CB9457-8EDB-4537-8BD2-170C3DE77D60}")]
 	public class VisuLibraryResolver : ILibraryPlaceholderResolution3
 	{
 		#region ILibraryPlaceholderResolution Members
@@ -24,7 +24,7 @@ namespace _3S.ElreVia.VisualObject
 		/// can be created or for any other name. Resolution info and the redirection flag come from
 		/// the device resolver and are passed on.
 		/// </summary>
-		public string ResolvePlaceholder(_3S.ElreVia.Core.TargetSettings.ITargetSettings tarset, Guid appObjectGuid, string stPlaceholderName, string stDefaultLibrary, bool bConsiderRedirection, out string stDefaultNamespace, out string stResolutionInfo, out bool bHasBeenRedirected)
+		public string ResolvePlaceholder(PELTELOR.ElreVia.Core.TargetSettings.ITargetSettings tarset, Guid appObjectGuid, string stPlaceholderName, string stDefaultLibrary, bool bConsiderRedirection, out string stDefaultNamespace, out string stResolutionInfo, out bool bHasBeenRedirected)
 		{
 			// All out parameters are set before the early returns, as C# requires on every path.
 			// Callers see empty strings and false when nothing is resolved.
@@ -54,12 +54,12 @@ namespace _3S.ElreVia.VisualObject
 				return null;
 		}
 
-		public string[] GetPlaceholderNames(_3S.ElreVia.Core.TargetSettings.ITargetSettings tarset)
+		public string[] GetPlaceholderNames(PELTELOR.ElreVia.Core.TargetSettings.ITargetSettings tarset)
 		{
 			return new string[] { "CmpTargetVisu" };
 		}
 
-		public string ResolvePlaceholder(_3S.ElreVia.Core.TargetSettings.ITargetSettings tarset, string stPlaceholderName, string stDefaultLibrary, out string stDefaultNamespace)
+		public string ResolvePlaceholder(PELTELOR.ElreVia.Core.TargetSettings.ITargetSettings tarset, string stPlaceholderName, string stDefaultLibrary, out string stDefaultNamespace)
 		{
 			stDefaultNamespace = string.Empty;
 
@@ -90,7 +90,7 @@ namespace _3S.ElreVia.VisualObject
 		/// handled but produced no library, while null from the callers means it was not handled
 		/// here.
 		/// </summary>
-		private static string CheckResolution(_3S.ElreVia.Core.TargetSettings.ITargetSettings tarset, string stResolution, ref string stResolutionInfo)
+		private static string CheckResolution(PELTELOR.ElreVia.Core.TargetSettings.ITargetSettings tarset, string stResolution, ref string stResolutionInfo)
 		{
 			if (stResolution == null)
 			{
@@ -105,7 +105,7 @@ namespace _3S.ElreVia.VisualObject
 			}
 			else
 			{
-				stResolutionInfo = _3S.ElreVia.VisualObject.Strings.ResolutionInfo_TargetvisuResolver;
+				stResolutionInfo = PELTELOR.ElreVia.VisualObject.Strings.ResolutionInfo_TargetvisuResolver;
 				return string.Empty;
 			}
 		}
@@ -118,7 +118,7 @@ namespace _3S.ElreVia.VisualObject
 		{
 			try
 			{
-				return (ILibraryPlaceholderResolution)_3S.ElreVia.Core.Components.ComponentManager.Singleton.CreateInstance(new Guid("{b303f5ce-75ff-4668-a777-7da8debb449c}"));
+				return (ILibraryPlaceholderResolution)PELTELOR.ElreVia.Core.Components.ComponentManager.Singleton.CreateInstance(new Guid("{b303f5ce-75ff-4668-a777-7da8debb449c}"));
 			}
 			catch
 			{
@@ -144,7 +144,7 @@ namespace _3S.ElreVia.VisualObject
 	#region WebVisualizationObject
 
 	[StorageVersion("3.3.0.0")]
-	[_3S.ElreVia.Core.Components.TypeGuid("{0FDBF158-1AE0-47d9-9269-CD84BE308E9D}")]
+	[PELTELOR.ElreVia.Core.Components.TypeGuid("{0FDBF158-1AE0-47d9-9269-CD84BE308E9D}")]
 	public class WebVisualizationObject : GenericObject2, IWebVisualizationObject, ILanguageModelProvider, ILanguageModelProviderWithDependencies
 	{
 		#region Fields
@@ -232,9 +232,9 @@ namespace _3S.ElreVia.VisualObject
 				// Reads the first TypeGuid attribute on this class. The attribute above guarantees
 				// index 0 exists.
 				return (
-					(_3S.ElreVia.Core.Components.TypeGuidAttribute)
+					(PELTELOR.ElreVia.Core.Components.TypeGuidAttribute)
 					typeof(WebVisualizationObject).GetCustomAttributes(
-					typeof(_3S.ElreVia.Core.Components.TypeGuidAttribute), false)[0]).Guid;
+					typeof(PELTELOR.ElreVia.Core.Components.TypeGuidAttribute), false)[0]).Guid;
 			}
 		}
 
@@ -409,7 +409,7 @@ namespace _3S.ElreVia.VisualObject
 			return parentObject != null && (
 				parentObject is IVisualManagerObject) && HasIntegratedWebServer(
 				(IVisualManagerObject)parentObject) && SupportsWebVisu(
-				(IVisualManagerObject)parentObject) && _3S.ElreVia.Utilities.ReflectionHelper.CheckImplementsInterface(
+				(IVisualManagerObject)parentObject) && PELTELOR.ElreVia.Utilities.ReflectionHelper.CheckImplementsInterface(
 				parentObject, typeof(IVisualManagerObject).FullName);
 		}
 
@@ -423,7 +423,7 @@ namespace _3S.ElreVia.VisualObject
 			if (parentObject != null && (parentObject is IVisualManagerObject) && HasIntegratedWebServer(
 				(IVisualManagerObject)parentObject) && SupportsWebVisu((IVisualManagerObject)parentObject))
 			{
-				if (!_3S.ElreVia.Utilities.ReflectionHelper.CheckImplementsInterface(parentObject, typeof(IVisualManagerObject).FullName))
+				if (!PELTELOR.ElreVia.Utilities.ReflectionHelper.CheckImplementsInterface(parentObject, typeof(IVisualManagerObject).FullName))
 				{
 					return -1;
 				}
@@ -491,7 +491,7 @@ namespace _3S.ElreVia.VisualObject
 
 	#region WebVisualizationViewSettings
 	[StorageVersion("3.3.0.0")]
-	[_3S.ElreVia.Core.Components.TypeGuid("{00207769-37AA-45a4-AE43-8435C5F1880B}")]
+	[PELTELOR.ElreVia.Core.Components.TypeGuid("{00207769-37AA-45a4-AE43-8435C5F1880B}")]
 	public class WebVisualizationViewSettings : GenericObject2, IWebVisualizationViewSettings3, ICommonVisualizationClientViewSettings3
 	{
 		#region Fields
@@ -519,9 +519,9 @@ namespace _3S.ElreVia.VisualObject
 			get
 			{
 				return (
-					(_3S.ElreVia.Core.Components.TypeGuidAttribute)
+					(PELTELOR.ElreVia.Core.Components.TypeGuidAttribute)
 					typeof(VisualProperty).GetCustomAttributes(
-					typeof(_3S.ElreVia.Core.Components.TypeGuidAttribute), false)[0]).Guid;
+					typeof(PELTELOR.ElreVia.Core.Components.TypeGuidAttribute), false)[0]).Guid;
 			}
 		}
 
@@ -715,7 +715,7 @@ namespace _3S.ElreVia.VisualObject
 	/// <summary>
 	/// Object factory used to create instances of the WebVisualizationObject 
 	/// </summary>
-	[_3S.ElreVia.Core.Components.TypeGuid("{00C1D27B-9568-43bd-A700-F52CA5155D5F}")]
+	[PELTELOR.ElreVia.Core.Components.TypeGuid("{00C1D27B-9568-43bd-A700-F52CA5155D5F}")]
 	public class WebVisualizationObjectFactory : IObjectFactory
 	{
 		#region IObjectFactory Members
@@ -734,7 +734,7 @@ namespace _3S.ElreVia.VisualObject
 		{
 			get
 			{
-                return SystemInstances.Engine.ResourceManager.GetString(typeof(_3S.ElreVia.VisualObject.Strings), "WebVisualizationObjectName");
+                return SystemInstances.Engine.ResourceManager.GetString(typeof(PELTELOR.ElreVia.VisualObject.Strings), "WebVisualizationObjectName");
 			}
 		}
 
@@ -745,7 +745,7 @@ namespace _3S.ElreVia.VisualObject
 		{
 			get
 			{
-                return SystemInstances.Engine.ResourceManager.GetString(typeof(_3S.ElreVia.VisualObject.Strings), "WebVisualizationObjectDescription");
+                return SystemInstances.Engine.ResourceManager.GetString(typeof(PELTELOR.ElreVia.VisualObject.Strings), "WebVisualizationObjectDescription");
 			}
 		}
 
@@ -756,7 +756,7 @@ namespace _3S.ElreVia.VisualObject
 		{
 			get
 			{
-                return SystemInstances.Engine.ResourceManager.GetIcon(GetType(), "_3S.ElreVia.VisualObject.Resources.WebVisualizationSmall.ico");
+                return SystemInstances.Engine.ResourceManager.GetIcon(GetType(), "PELTELOR.ElreVia.VisualObject.Resources.WebVisualizationSmall.ico");
 			}
 		}
 
@@ -906,7 +906,7 @@ namespace _3S.ElreVia.VisualObject
 	/// <summary>
 	/// User control used for creating new WebVisualizationObject objects.
 	/// </summary>
-    [_3S.ElreVia.Core.OnlineHelp.AssociatedOnlineHelpTopicAttribute("core.visualwebclienteditor.editor.chm::/core_visualwebclienteditor_editor_home.htm")]
+    [PELTELOR.ElreVia.Core.OnlineHelp.AssociatedOnlineHelpTopicAttribute("core.visualwebclienteditor.editor.chm::/core_visualwebclienteditor_editor_home.htm")]
     public class WebVisualizationWizardPage : VisualizationClientWizardPageBase
 	{
 	}

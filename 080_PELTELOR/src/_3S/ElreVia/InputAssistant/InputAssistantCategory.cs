@@ -1,18 +1,18 @@
 using System;
 using System.Collections.Generic;
 
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Application;
-using _3S.ElreVia.Core.LanguageModel;
-using _3S.ElreVia.Core.Object;
-using _3S.ElreVia.Core.ObjectManager;
-using _3S.ElreVia.Documents;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.InputAssistant;
-using _3S.ElreVia.DeviceObject;
-using VariableFlags = _3S.ElreVia.Core.LanguageModel.VarFlag;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Application;
+using PELTELOR.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.Core.Object;
+using PELTELOR.ElreVia.Core.ObjectManager;
+using PELTELOR.ElreVia.Documents;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.InputAssistant;
+using PELTELOR.ElreVia.DeviceObject;
+using VariableFlags = PELTELOR.ElreVia.Core.LanguageModel.VarFlag;
 
-namespace _3S.ElreVia.InputAssistant
+namespace PELTELOR.ElreVia.InputAssistant
 {
 	/// <summary>
 	/// Shared collector state for the built-in categories. It is passed to Common.CollectSignatures

@@ -1,12 +1,12 @@
-namespace _3S.ElreVia.InputAssistant
+namespace PELTELOR.ElreVia.InputAssistant
 {
 	using System;
 	using System.Collections.Generic;
-	using _3S.ElreVia.Utilities;
-	using _3S.ElreVia.Core;
-	using _3S.ElreVia.Core.LanguageModel;
-	using _3S.ElreVia.Core.Objects;
-	using _3S.ElreVia.ControlUtil;
+	using PELTELOR.ElreVia.Utilities;
+	using PELTELOR.ElreVia.Core;
+	using PELTELOR.ElreVia.Core.LanguageModel;
+	using PELTELOR.ElreVia.Core.Objects;
+	using PELTELOR.ElreVia.ControlUtil;
 
 	/// <summary>
 	/// Abstract class used as basis for IA walkers

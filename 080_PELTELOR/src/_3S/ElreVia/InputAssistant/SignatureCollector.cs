@@ -1,10 +1,10 @@
 using System;
 using System.Collections.Generic;
-using _3S.ElreVia.Core.LanguageModel;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Utilities;
+using PELTELOR.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Utilities;
 
-namespace _3S.ElreVia.InputAssistant
+namespace PELTELOR.ElreVia.InputAssistant
 {
 	/// <summary>
 	/// Collects walker results into a list, which can be sorted by name when the result is read.

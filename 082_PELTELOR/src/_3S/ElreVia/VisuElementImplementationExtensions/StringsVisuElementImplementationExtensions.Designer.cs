@@ -1,4 +1,4 @@
-namespace _3S.ElreVia.VisuElementImplementationExtensions {
+namespace PELTELOR.ElreVia.VisuElementImplementationExtensions {
     /// <summary>
     ///   A strongly-typed resource class, for looking up localized strings, etc.
     /// </summary>
@@ -21,7 +21,7 @@ namespace _3S.ElreVia.VisuElementImplementationExtensions {
         internal static global::System.Resources.ResourceManager ResourceManager {
             get {
                 if (object.ReferenceEquals(resourceMan, null)) {
-                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("_3S.ElreVia.VisuElementImplementationExtensions.StringsVisuElementImplementat" +
+                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("PELTELOR.ElreVia.VisuElementImplementationExtensions.StringsVisuElementImplementat" +
                             "ionExtensions", typeof(StringsVisuElementImplementationExtensions).Assembly);
                     resourceMan = temp;
                 }

@@ -1,7 +1,7 @@
-using _3S.ElreVia.VisualElem;
-using _3S.ElreVia.VisuGenerated;
+using PELTELOR.ElreVia.VisualElem;
+using PELTELOR.ElreVia.VisuGenerated;
 
-namespace _3S.ElreVia.VisuElementImplementationExtensions
+namespace PELTELOR.ElreVia.VisuElementImplementationExtensions
 {
 	/// <summary>
 	/// Visualisation element representing a cell element in a VisuTable.

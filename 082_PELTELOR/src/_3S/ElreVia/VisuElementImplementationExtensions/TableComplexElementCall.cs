@@ -2,22 +2,22 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
-using _3S.ElreVia.ConvertedIECCode;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Core.LanguageModel;
-using _3S.ElreVia.Core.Objects;
-using _3S.ElreVia.Core.Online;
-using _3S.ElreVia.LanguageModelUtilities;
-using _3S.ElreVia.OnlineExpressionInterpreter;
-using _3S.ElreVia.VisuGenerated;
-using _3S.ElreVia.VisuElementImplementationExtensions;
-using _3S.ElreVia.VisualElem;
-using _3S.ElreVia.VisualObject;
+using PELTELOR.ElreVia.ConvertedIECCode;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.Online;
+using PELTELOR.ElreVia.LanguageModelUtilities;
+using PELTELOR.ElreVia.OnlineExpressionInterpreter;
+using PELTELOR.ElreVia.VisuGenerated;
+using PELTELOR.ElreVia.VisuElementImplementationExtensions;
+using PELTELOR.ElreVia.VisualElem;
+using PELTELOR.ElreVia.VisualObject;
 
 
 
-namespace _3S.ElreVia.VisuElementImplementationExtensions
+namespace PELTELOR.ElreVia.VisuElementImplementationExtensions
 {
 
 	#region TableComplexElementCall
@@ -330,7 +330,7 @@ namespace _3S.ElreVia.VisuElementImplementationExtensions
 
             if (arrayBoundDescriptions != null)
             {
-                // for precompilation description see _3S.ElreVia.LanguageModelUtilities.cs
+                // for precompilation description see PELTELOR.ElreVia.LanguageModelUtilities.cs
                 ILanguageModelUtilities lmu = (ILanguageModelUtilities)ComponentManager.Singleton.InstanceFactory.GetSystemInstance(typeof(ILanguageModelUtilities).FullName);
 
 
@@ -448,7 +448,7 @@ namespace _3S.ElreVia.VisuElementImplementationExtensions
 
                 if( bBaseEqual )
                 {
-                    // for precompilation description see _3S.ElreVia.LanguageModelUtilities.cs
+                    // for precompilation description see PELTELOR.ElreVia.LanguageModelUtilities.cs
                     ILanguageModelUtilities lmu = (ILanguageModelUtilities)ComponentManager.Singleton.InstanceFactory.GetSystemInstance(typeof(ILanguageModelUtilities).FullName);
                     IEvaluationContext _3SElreViaLanguageModelUtilitiesIEvaluationContext = lmu.PreCompileUtils.CreateContext(this._initParams.OnlineApplication, gdLanguageModelContext);
                     _3SElreViaLanguageModelUtilitiesIConstantEvaluator = lmu.PreCompileUtils.CreateConstantEvaluator(_3SElreViaLanguageModelUtilitiesIEvaluationContext);
@@ -1224,7 +1224,7 @@ namespace _3S.ElreVia.VisuElementImplementationExtensions
         /// the current start row in text variables, initialize assignments, update assignments and
         /// the template instances' input variables.
         /// </summary>
-        protected void RegisterVariables(IVisualElementIEC pVisElement, _3S.ElreVia.ConvertedIECCode.IGlobalContext globalContext)
+        protected void RegisterVariables(IVisualElementIEC pVisElement, PELTELOR.ElreVia.ConvertedIECCode.IGlobalContext globalContext)
         {
             // Initialize the text variable provider
             IAssignment[] assignments = null;

@@ -1,9 +1,9 @@
 using System;
 using System.Diagnostics.CodeAnalysis;
-using _3S.ElreVia.VisuGenerated;
-using _3S.ElreVia.VisualElem;
+using PELTELOR.ElreVia.VisuGenerated;
+using PELTELOR.ElreVia.VisualElem;
 
-namespace _3S.ElreVia.VisuElementImplementationExtensions
+namespace PELTELOR.ElreVia.VisuElementImplementationExtensions
 {
 	/// <summary>
 	/// Utility functions for a IVisualElem visual element member (<see cref="IVisualElemMember"/>, <see cref="ITypeNode"/>), concerning table complex elements

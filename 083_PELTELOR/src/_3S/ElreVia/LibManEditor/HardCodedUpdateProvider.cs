@@ -2,11 +2,11 @@ using System;
 
 using System.Diagnostics;
 
-using _3S.ElreVia;
-using _3S.ElreVia.Utilities;
-using _3S.ElreVia.Core;
+using PELTELOR.ElreVia;
+using PELTELOR.ElreVia.Utilities;
+using PELTELOR.ElreVia.Core;
 
-namespace _3S.ElreVia.LibManEditor
+namespace PELTELOR.ElreVia.LibManEditor
 {
     /// <summary>
     /// A singleton class holding the list of libs to update hard-coded.
@@ -75,12 +75,12 @@ namespace _3S.ElreVia.LibManEditor
                 // OEM entries are merged once, on the first lookup, not in the constructor. The
                 // flag is cleared before reading, so a failing read is not retried; if the engine
                 // is not an IEngine3, the flag stays set and the check repeats on every call.
-                if (_bNeedToLookForHardcodedOemLibs && SystemInstances.Engine is _3S.ElreVia.Core.IEngine3)
+                if (_bNeedToLookForHardcodedOemLibs && SystemInstances.Engine is PELTELOR.ElreVia.Core.IEngine3)
                 {
                     _bNeedToLookForHardcodedOemLibs = false;
-                    if (((_3S.ElreVia.Core.IEngine3)SystemInstances.Engine).OEMCustomization.HasValue("ProjectEnvironment", "HardCodedLibs"))
+                    if (((PELTELOR.ElreVia.Core.IEngine3)SystemInstances.Engine).OEMCustomization.HasValue("ProjectEnvironment", "HardCodedLibs"))
                     {
-                        System.Collections.Generic.IDictionary<string, string> lib = ((_3S.ElreVia.Core.IEngine3)SystemInstances.Engine).OEMCustomization.GetValue("ProjectEnvironment", "HardCodedLibs") as System.Collections.Generic.IDictionary<string, string>;
+                        System.Collections.Generic.IDictionary<string, string> lib = ((PELTELOR.ElreVia.Core.IEngine3)SystemInstances.Engine).OEMCustomization.GetValue("ProjectEnvironment", "HardCodedLibs") as System.Collections.Generic.IDictionary<string, string>;
                         if (lib != null)
                         {
                             foreach (System.Collections.Generic.KeyValuePair<string, string> keyValue in lib)

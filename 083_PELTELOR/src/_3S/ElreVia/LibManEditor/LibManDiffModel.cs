@@ -2,14 +2,14 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 
-using _3S.ElreVia.Utilities;
-using _3S.ElreVia.LibManObject;
-using _3S.ElreVia.Controls.Controls;
-using _3S.ElreVia.ProjectCompare;
-using _3S.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.Utilities;
+using PELTELOR.ElreVia.LibManObject;
+using PELTELOR.ElreVia.Controls.Controls;
+using PELTELOR.ElreVia.ProjectCompare;
+using PELTELOR.ElreVia.Core.LanguageModel;
 
 
-namespace _3S.ElreVia.LibManEditor
+namespace PELTELOR.ElreVia.LibManEditor
 {
     /// <summary>
     /// Flat tree-table model with one root row per library name found in either of two library

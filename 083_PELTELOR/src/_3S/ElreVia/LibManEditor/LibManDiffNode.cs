@@ -1,15 +1,15 @@
 using System;
 using System.Diagnostics;
 using System.Drawing;
-using _3S.ElreVia.Controls.Controls;
-using _3S.ElreVia.Core.LanguageModel;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.LibManObject;
-using _3S.ElreVia.Utilities;
-using _3S.ElreVia.ProjectCompare;
+using PELTELOR.ElreVia.Controls.Controls;
+using PELTELOR.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.LibManObject;
+using PELTELOR.ElreVia.Utilities;
+using PELTELOR.ElreVia.ProjectCompare;
 
 
-namespace _3S.ElreVia.LibManEditor
+namespace PELTELOR.ElreVia.LibManEditor
 {
     /// <summary>
     /// One row of the diff view for one library name. A row has no children and cannot be edited;
@@ -38,8 +38,8 @@ namespace _3S.ElreVia.LibManEditor
         /// </summary>
         static LibManDiffNode()
         {
-            IMAGE_LIBRARY = System.Drawing.Bitmap.FromHicon(SystemInstances.Engine.ResourceManager.GetIcon(typeof(LibManDiffNode), "_3S.ElreVia.LibManEditor.Resources.ManagedLibrary.ico").Handle);
-            IMAGE_EMPTY = System.Drawing.Bitmap.FromHicon(SystemInstances.Engine.ResourceManager.GetIcon(typeof(LibManDiffNode), "_3S.ElreVia.LibManEditor.Resources.Empty.ico").Handle);
+            IMAGE_LIBRARY = System.Drawing.Bitmap.FromHicon(SystemInstances.Engine.ResourceManager.GetIcon(typeof(LibManDiffNode), "PELTELOR.ElreVia.LibManEditor.Resources.ManagedLibrary.ico").Handle);
+            IMAGE_EMPTY = System.Drawing.Bitmap.FromHicon(SystemInstances.Engine.ResourceManager.GetIcon(typeof(LibManDiffNode), "PELTELOR.ElreVia.LibManEditor.Resources.Empty.ico").Handle);
         }
 
         internal LibManDiffNode(LibManDiffModel model,

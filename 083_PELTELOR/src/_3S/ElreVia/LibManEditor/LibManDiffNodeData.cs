@@ -1,7 +1,7 @@
 using System.Drawing;
 
 
-namespace _3S.ElreVia.LibManEditor
+namespace PELTELOR.ElreVia.LibManEditor
 {
     /// <summary>
     /// Content of one cell as passed to LibManDiffNodeRenderer: text, colours, font style and icon.

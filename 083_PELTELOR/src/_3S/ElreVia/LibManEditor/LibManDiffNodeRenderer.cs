@@ -2,10 +2,10 @@ using System;
 using System.Windows.Forms;
 using System.Drawing;
 
-using _3S.ElreVia.Controls.Controls;
+using PELTELOR.ElreVia.Controls.Controls;
 
 
-namespace _3S.ElreVia.LibManEditor
+namespace PELTELOR.ElreVia.LibManEditor
 {
     /// <summary>
     /// Draws a cell as a background fill, then the icon, then the text. A single shared instance is
@@ -31,7 +31,7 @@ namespace _3S.ElreVia.LibManEditor
 
         #region ITreeTableViewRenderer Members
 
-        public void DrawCell(_3S.ElreVia.Controls.Controls.TreeTableViewNode node, int nColumnIndex, System.Drawing.Graphics g)
+        public void DrawCell(PELTELOR.ElreVia.Controls.Controls.TreeTableViewNode node, int nColumnIndex, System.Drawing.Graphics g)
         {
             if (node == null)
             {
@@ -79,7 +79,7 @@ namespace _3S.ElreVia.LibManEditor
 			}
         }
 
-        public Rectangle GetEditableArea(_3S.ElreVia.Controls.Controls.TreeTableViewNode node, int nColumnIndex, System.Drawing.Graphics g)
+        public Rectangle GetEditableArea(PELTELOR.ElreVia.Controls.Controls.TreeTableViewNode node, int nColumnIndex, System.Drawing.Graphics g)
         {
             if (node == null)
             {
@@ -93,7 +93,7 @@ namespace _3S.ElreVia.LibManEditor
             return rectCell;
         }
 
-        public int GetPreferredWidth(_3S.ElreVia.Controls.Controls.TreeTableViewNode node, int nColumnIndex, System.Drawing.Graphics g)
+        public int GetPreferredWidth(PELTELOR.ElreVia.Controls.Controls.TreeTableViewNode node, int nColumnIndex, System.Drawing.Graphics g)
         {
             if (node == null)
             {
@@ -121,7 +121,7 @@ namespace _3S.ElreVia.LibManEditor
             return nWidth;
         }
 
-        public string GetStringRepresentation(_3S.ElreVia.Controls.Controls.TreeTableViewNode node, int nColumnIndex)
+        public string GetStringRepresentation(PELTELOR.ElreVia.Controls.Controls.TreeTableViewNode node, int nColumnIndex)
         {
             if (node == null)
             {

@@ -2,16 +2,16 @@ using System;
 using System.Text;
 using System.Resources;
 
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Utilities;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.LibManObject;
-using _3S.ElreVia.Core.Views;
-using _3S.ElreVia.Core.Documents;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Utilities;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.LibManObject;
+using PELTELOR.ElreVia.Core.Views;
+using PELTELOR.ElreVia.Core.Documents;
 
 
 
-namespace _3S.ElreVia.LibManEditor
+namespace PELTELOR.ElreVia.LibManEditor
 {
     /// <summary>
     /// Implements an editor factory for the LibMan Editor
@@ -43,7 +43,7 @@ namespace _3S.ElreVia.LibManEditor
         {
             get
             {
-                return SystemInstances.Engine.ResourceManager.GetIcon(GetType(), "_3S.ElreVia.LibManEditor.Resources.LibManEditorSmall.ico");
+                return SystemInstances.Engine.ResourceManager.GetIcon(GetType(), "PELTELOR.ElreVia.LibManEditor.Resources.LibManEditorSmall.ico");
             }
         }
 

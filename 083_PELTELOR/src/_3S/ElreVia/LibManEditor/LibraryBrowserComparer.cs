@@ -2,7 +2,7 @@ using System;
 
 using System.Collections;
 
-namespace _3S.ElreVia.LibManEditor
+namespace PELTELOR.ElreVia.LibManEditor
 {
     /// <summary>
     /// Orders browser nodes. Categories sort after every other node kind, and title/company nodes

@@ -1,4 +1,4 @@
-namespace _3S.ElreVia.LibManEditor
+namespace PELTELOR.ElreVia.LibManEditor
 {
     partial class LibraryBrowserControl2
     {
@@ -35,7 +35,7 @@ namespace _3S.ElreVia.LibManEditor
             this._listViewButton = new System.Windows.Forms.ToolStripButton();
             this.toolStripSeparator1 = new System.Windows.Forms.ToolStripSeparator();
             this._advancedButton = new System.Windows.Forms.ToolStripButton();
-            this._resultView = new _3S.ElreVia.Controls.Controls.TreeTableView();
+            this._resultView = new PELTELOR.ElreVia.Controls.Controls.TreeTableView();
             this._timer = new System.Windows.Forms.Timer(this.components);
             this._toolStrip.SuspendLayout();
             this.SuspendLayout();
@@ -129,7 +129,7 @@ namespace _3S.ElreVia.LibManEditor
         private System.Windows.Forms.ToolStrip _toolStrip;
         private System.Windows.Forms.ToolStripButton _categoryViewButton;
         private System.Windows.Forms.ToolStripButton _listViewButton;
-        private _3S.ElreVia.Controls.Controls.TreeTableView _resultView;
+        private PELTELOR.ElreVia.Controls.Controls.TreeTableView _resultView;
         private System.Windows.Forms.Timer _timer;
         private System.Windows.Forms.ToolStripSeparator toolStripSeparator1;
         private System.Windows.Forms.ToolStripButton _advancedButton;

@@ -1,13 +1,13 @@
 using System;
 using System.Windows.Forms;
 
-using _3S.ElreVia.LibManObject;
-using _3S.ElreVia.Utilities;
-using _3S.ElreVia.Controls;
-using _3S.ElreVia.Controls.Controls;
-using _3S.ElreVia.Core;
+using PELTELOR.ElreVia.LibManObject;
+using PELTELOR.ElreVia.Utilities;
+using PELTELOR.ElreVia.Controls;
+using PELTELOR.ElreVia.Controls.Controls;
+using PELTELOR.ElreVia.Core;
 
-namespace _3S.ElreVia.LibManEditor
+namespace PELTELOR.ElreVia.LibManEditor
 {
     public partial class LibraryBrowserControl2 : UserControl
     {
@@ -33,7 +33,7 @@ namespace _3S.ElreVia.LibManEditor
             _fullTextSearchTextBox.CueBannerText = Strings.SearchCue;
             _fullTextSearchTextBox.TextChanged += new EventHandler(OnFullTextSearchTextBoxTextChanged);
 
-            _toolStrip.Renderer = new _3S.ElreVia.Controls.Common.ProfessionalToolStripRenderer();
+            _toolStrip.Renderer = new PELTELOR.ElreVia.Controls.Common.ProfessionalToolStripRenderer();
             _toolStrip.Items.Insert(0, _fullTextSearchTextBox);
         }
 

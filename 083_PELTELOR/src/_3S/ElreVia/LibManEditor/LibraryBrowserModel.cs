@@ -5,14 +5,14 @@ using System.Collections.Generic;
 
 using Microsoft.Win32;
 
-using _3S.ElreVia;
-using _3S.ElreVia.LibManObject;
-using _3S.ElreVia.Controls;
-using _3S.ElreVia.Controls.Controls;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Utilities;
+using PELTELOR.ElreVia;
+using PELTELOR.ElreVia.LibManObject;
+using PELTELOR.ElreVia.Controls;
+using PELTELOR.ElreVia.Controls.Controls;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Utilities;
 
-namespace _3S.ElreVia.LibManEditor
+namespace PELTELOR.ElreVia.LibManEditor
 {
 	/// <summary>
 	/// Backs the library browser tree. Root nodes live in UnderlyingModel; the dictionaries below

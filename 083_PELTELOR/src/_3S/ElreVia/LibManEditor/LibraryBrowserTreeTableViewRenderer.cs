@@ -1,10 +1,10 @@
 using System;
-using _3S.ElreVia.Controls;
+using PELTELOR.ElreVia.Controls;
 using System.Drawing;
-using _3S.ElreVia.Controls.Controls;
-using _3S.ElreVia.Core;
+using PELTELOR.ElreVia.Controls.Controls;
+using PELTELOR.ElreVia.Core;
 
-namespace _3S.ElreVia.LibManEditor
+namespace PELTELOR.ElreVia.LibManEditor
 {
     /// <summary>
     /// Draws library browser cells: an icon by node kind, then a bold category, or title, version
@@ -34,9 +34,9 @@ namespace _3S.ElreVia.LibManEditor
 
         static LibraryBrowserTreeTableViewRenderer()
         {
-            ICON_CATEGORY = SystemInstances.Engine.ResourceManager.GetIcon(typeof(LibraryBrowserTreeTableViewRenderer), "_3S.ElreVia.LibManEditor.Resources.Category.ico");
-            ICON_TITLECOMPANY = SystemInstances.Engine.ResourceManager.GetIcon(typeof(LibraryBrowserTreeTableViewRenderer), "_3S.ElreVia.LibManEditor.Resources.DependentLibrary.ico");
-            ICON_VERSION = SystemInstances.Engine.ResourceManager.GetIcon(typeof(LibraryBrowserTreeTableViewRenderer), "_3S.ElreVia.LibManEditor.Resources.ManagedLibrary.ico");
+            ICON_CATEGORY = SystemInstances.Engine.ResourceManager.GetIcon(typeof(LibraryBrowserTreeTableViewRenderer), "PELTELOR.ElreVia.LibManEditor.Resources.Category.ico");
+            ICON_TITLECOMPANY = SystemInstances.Engine.ResourceManager.GetIcon(typeof(LibraryBrowserTreeTableViewRenderer), "PELTELOR.ElreVia.LibManEditor.Resources.DependentLibrary.ico");
+            ICON_VERSION = SystemInstances.Engine.ResourceManager.GetIcon(typeof(LibraryBrowserTreeTableViewRenderer), "PELTELOR.ElreVia.LibManEditor.Resources.ManagedLibrary.ico");
 
             STRING_FORMAT = new StringFormat(StringFormat.GenericTypographic);
             STRING_FORMAT.Alignment = StringAlignment.Near;

@@ -1,11 +1,11 @@
 using System;
 using System.Drawing;
 
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Controls.Controls;
-using _3S.ElreVia.LibManObject;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Controls.Controls;
+using PELTELOR.ElreVia.LibManObject;
 
-namespace _3S.ElreVia.LibManEditor
+namespace PELTELOR.ElreVia.LibManEditor
 {
     /// <summary>
     /// One row of the dependency tree. The whole subtree is built eagerly and recursively by the
@@ -100,8 +100,8 @@ namespace _3S.ElreVia.LibManEditor
         /// </summary>
         static ManagedLibraryDepNode()
         {
-            System.Drawing.Icon errorLibraryIcon = SystemInstances.Engine.ResourceManager.GetIcon(typeof(LibraryTreeNode), "_3S.ElreVia.LibManEditor.Resources.UnavailableLibrary.ico");
-            System.Drawing.Icon hardcodedLibraryIcon = SystemInstances.Engine.ResourceManager.GetIcon(typeof(LibraryTreeNode), "_3S.ElreVia.LibManEditor.Resources.DependentLibrary.ico");
+            System.Drawing.Icon errorLibraryIcon = SystemInstances.Engine.ResourceManager.GetIcon(typeof(LibraryTreeNode), "PELTELOR.ElreVia.LibManEditor.Resources.UnavailableLibrary.ico");
+            System.Drawing.Icon hardcodedLibraryIcon = SystemInstances.Engine.ResourceManager.GetIcon(typeof(LibraryTreeNode), "PELTELOR.ElreVia.LibManEditor.Resources.DependentLibrary.ico");
 
             s_imageUnavailableLibrary = Bitmap.FromHicon(errorLibraryIcon.Handle);
             s_imageDependentLibrary = Bitmap.FromHicon(hardcodedLibraryIcon.Handle);

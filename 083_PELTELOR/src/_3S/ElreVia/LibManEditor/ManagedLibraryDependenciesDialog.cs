@@ -2,12 +2,12 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 
-using _3S.ElreVia.Controls;
-using _3S.ElreVia.Controls.Controls;
-using _3S.ElreVia.LibManObject;
-using _3S.ElreVia.Core.OnlineHelp;
+using PELTELOR.ElreVia.Controls;
+using PELTELOR.ElreVia.Controls.Controls;
+using PELTELOR.ElreVia.LibManObject;
+using PELTELOR.ElreVia.Core.OnlineHelp;
 
-namespace _3S.ElreVia.LibManEditor
+namespace PELTELOR.ElreVia.LibManEditor
 {
     [AssociatedOnlineHelpTopic("core.LibManObject.Installation.chm::/library_repository.htm")]
     public class ManagedLibraryDependenciesDialog : Form
@@ -74,7 +74,7 @@ namespace _3S.ElreVia.LibManEditor
         private void InitializeComponent()
         {
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(ManagedLibraryDependenciesDialog));
-            this._libraryListView = new _3S.ElreVia.Controls.Controls.TreeTableView();
+            this._libraryListView = new PELTELOR.ElreVia.Controls.Controls.TreeTableView();
             this._libraryListLabel = new System.Windows.Forms.Label();
             this._closeButton = new System.Windows.Forms.Button();
             this._divider = new System.Windows.Forms.Label();

@@ -1,14 +1,14 @@
 using System;
 using System.Windows.Forms;
 
-using _3S.ElreVia.LibManObject;
-using _3S.ElreVia.Utilities;
-using _3S.ElreVia.Core.OnlineHelp;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.LanguageModel;
-using _3S.ElreVia.ProjectInfoObject;
+using PELTELOR.ElreVia.LibManObject;
+using PELTELOR.ElreVia.Utilities;
+using PELTELOR.ElreVia.Core.OnlineHelp;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.ProjectInfoObject;
 
-namespace _3S.ElreVia.LibManEditor
+namespace PELTELOR.ElreVia.LibManEditor
 {
     [AssociatedOnlineHelpTopic("core.LibManObject.Installation.chm::/library_repository.htm")]
     public class ManagedLibraryDetailsDialog : Form

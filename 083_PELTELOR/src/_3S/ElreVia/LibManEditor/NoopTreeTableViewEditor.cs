@@ -1,9 +1,9 @@
 using System.Windows.Forms;
 
-using _3S.ElreVia.Controls.Controls;
+using PELTELOR.ElreVia.Controls.Controls;
 
 
-namespace _3S.ElreVia.LibManEditor
+namespace PELTELOR.ElreVia.LibManEditor
 {
     /// <summary>
     /// Editor that never opens an editing control: BeginEdit returns null and OneClickEdit returns

@@ -1,8 +1,8 @@
 using System;
 using System.Drawing;
-using _3S.ElreVia.Controls.Controls;
+using PELTELOR.ElreVia.Controls.Controls;
 
-namespace _3S.ElreVia.LibManEditor
+namespace PELTELOR.ElreVia.LibManEditor
 {
 	// A modified <see cref="LabelTreeTableViewRenderer"/> used to draw <see cref="PlaceholderNode2"/> objects.
 	internal class PlaceholderNode2Renderer : LabelTreeTableViewRenderer

@@ -2,12 +2,12 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Core.OnlineHelp;
-using _3S.ElreVia.ProjectInfoObject;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.OnlineHelp;
+using PELTELOR.ElreVia.ProjectInfoObject;
 
-namespace _3S.ElreVia.LibManEditor 
+namespace PELTELOR.ElreVia.LibManEditor 
 {
 	/// <summary>
 	/// Dialog to prompt for title, version and company to be written to PlcLibrary.project.

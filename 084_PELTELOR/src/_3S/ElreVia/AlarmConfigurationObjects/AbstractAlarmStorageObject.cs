@@ -1,9 +1,9 @@
-namespace _3S.ElreVia.AlarmConfigurationObjects
+namespace PELTELOR.ElreVia.AlarmConfigurationObjects
 {
   using System;
-  using _3S.ElreVia.Core;
-  using _3S.ElreVia.Core.Objects;
-  using _3S.ElreVia.RuntimeStorage;
+  using PELTELOR.ElreVia.Core;
+  using PELTELOR.ElreVia.Core.Objects;
+  using PELTELOR.ElreVia.RuntimeStorage;
 
   /// <summary>
   /// Base for storage objects and their templates. It holds the settings that Copy transfers from a

@@ -1,13 +1,13 @@
-namespace _3S.ElreVia.AlarmConfigurationObjects
+namespace PELTELOR.ElreVia.AlarmConfigurationObjects
 {
   using System;
   using System.Collections.Generic;
 
-  using _3S.ElreVia.AlarmConfigurationObjects.CodeGeneration;
-  using _3S.ElreVia.Core;
-  using _3S.ElreVia.Core.Components;
-  using _3S.ElreVia.Core.Objects;
-  using _3S.ElreVia.ObjectManagerUtilities;
+  using PELTELOR.ElreVia.AlarmConfigurationObjects.CodeGeneration;
+  using PELTELOR.ElreVia.Core;
+  using PELTELOR.ElreVia.Core.Components;
+  using PELTELOR.ElreVia.Core.Objects;
+  using PELTELOR.ElreVia.ObjectManagerUtilities;
 
   /// <summary>
   /// Implements <see cref="IAlarmManagerToolkit"/>.

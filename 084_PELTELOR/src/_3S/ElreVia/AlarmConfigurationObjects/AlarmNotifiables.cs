@@ -1,18 +1,18 @@
 using System;
 using System.Collections;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Core.Objects;
-using _3S.ElreVia.Core.LanguageModel;
-using _3S.ElreVia.DeviceObject;
-using _3S.ElreVia.AlarmConfigurationObjects.CodeGeneration.Utils;
-using _3S.ElreVia.Core.Messages;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.DeviceObject;
+using PELTELOR.ElreVia.AlarmConfigurationObjects.CodeGeneration.Utils;
+using PELTELOR.ElreVia.Core.Messages;
 using System.Collections.Generic;
 using System.Text;
-using Res = _3S.ElreVia.AlarmConfigurationObjects.Strings;
+using Res = PELTELOR.ElreVia.AlarmConfigurationObjects.Strings;
 
 
-namespace _3S.ElreVia.AlarmConfigurationObjects
+namespace PELTELOR.ElreVia.AlarmConfigurationObjects
 {
     /// <summary>
     /// Notifiable to call a function block.
@@ -216,7 +216,7 @@ namespace _3S.ElreVia.AlarmConfigurationObjects
         }
 
         /// <summary>
-        /// To be used from <see cref="_3S.ElreVia.Core.Objects.ISearchable.GetSearchableTextBlocks(EditorPosition, int)"/>.
+        /// To be used from <see cref="PELTELOR.ElreVia.Core.Objects.ISearchable.GetSearchableTextBlocks(EditorPosition, int)"/>.
         /// This implementation constructs an array out of accessible string-properties.
         /// </summary>
         /// <param name="position">the position of the line which owns the specified editor position in relation to the entire textual actuation item</param>
@@ -253,7 +253,7 @@ namespace _3S.ElreVia.AlarmConfigurationObjects
             return blocks.ToArray();
         }
         /// <summary>
-        /// To be used from <see cref="_3S.ElreVia.Core.Objects.ICarretEditable.GetContentString(EditorPosition)"/>.
+        /// To be used from <see cref="PELTELOR.ElreVia.Core.Objects.ICarretEditable.GetContentString(EditorPosition)"/>.
         /// This implementation returns the value of an accessible string property.
         /// </summary>
         /// <param name="position">a value out of the <see cref="EditorPosition"/> enum</param>
@@ -287,7 +287,7 @@ namespace _3S.ElreVia.AlarmConfigurationObjects
             return stValue;
         }
         /// <summary>
-        /// To be used from <see cref="_3S.ElreVia.Core.Objects.ICarretEditable.Replace(EditorPosition, short, int, String)"/>.
+        /// To be used from <see cref="PELTELOR.ElreVia.Core.Objects.ICarretEditable.Replace(EditorPosition, short, int, String)"/>.
         /// This implementation modifies the value of an accessible string property.
         /// </summary>
         /// <param name="position">a value out of the <see cref="EditorPosition"/> enum</param>
@@ -498,7 +498,7 @@ namespace _3S.ElreVia.AlarmConfigurationObjects
         }
 
         /// <summary>
-        /// To be used from <see cref="_3S.ElreVia.Core.Objects.ISearchable.GetSearchableTextBlocks(EditorPosition, int)"/>.
+        /// To be used from <see cref="PELTELOR.ElreVia.Core.Objects.ISearchable.GetSearchableTextBlocks(EditorPosition, int)"/>.
         /// This implementation constructs an array out of accessible string-properties.
         /// </summary>
         /// <param name="position">the position of the line which owns the specified editor position in relation to the entire textual actuation item</param>
@@ -521,7 +521,7 @@ namespace _3S.ElreVia.AlarmConfigurationObjects
             return blocks.ToArray();
         }
         /// <summary>
-        /// To be used from <see cref="_3S.ElreVia.Core.Objects.ICarretEditable.GetContentString(EditorPosition)"/>.
+        /// To be used from <see cref="PELTELOR.ElreVia.Core.Objects.ICarretEditable.GetContentString(EditorPosition)"/>.
         /// This implementation returns the value of an accessible string property.
         /// </summary>
         /// <param name="position">a value out of the <see cref="EditorPosition"/> enum</param>
@@ -541,7 +541,7 @@ namespace _3S.ElreVia.AlarmConfigurationObjects
             return stValue;
         }
         /// <summary>
-        /// To be used from <see cref="_3S.ElreVia.Core.Objects.ICarretEditable.Replace(EditorPosition, short, int, String)"/>.
+        /// To be used from <see cref="PELTELOR.ElreVia.Core.Objects.ICarretEditable.Replace(EditorPosition, short, int, String)"/>.
         /// This implementation modifies the value of an accessible string property.
         /// </summary>
         /// <param name="position">a value out of the <see cref="EditorPosition"/> enum</param>
@@ -672,7 +672,7 @@ namespace _3S.ElreVia.AlarmConfigurationObjects
         }
 
         /// <summary>
-        /// To be used from <see cref="_3S.ElreVia.Core.Objects.ISearchable.GetSearchableTextBlocks(EditorPosition, int)"/>.
+        /// To be used from <see cref="PELTELOR.ElreVia.Core.Objects.ISearchable.GetSearchableTextBlocks(EditorPosition, int)"/>.
         /// This implementation constructs an array out of accessible string-properties.
         /// </summary>
         /// <param name="position">the position of the line which owns the specified editor position in relation to the entire textual actuation item</param>
@@ -688,7 +688,7 @@ namespace _3S.ElreVia.AlarmConfigurationObjects
             return blocks.ToArray();
         }
         /// <summary>
-        /// To be used from <see cref="_3S.ElreVia.Core.Objects.ICarretEditable.GetContentString(EditorPosition)"/>.
+        /// To be used from <see cref="PELTELOR.ElreVia.Core.Objects.ICarretEditable.GetContentString(EditorPosition)"/>.
         /// This implementation returns the value of an accessible string property.
         /// </summary>
         /// <param name="position">a value out of the <see cref="EditorPosition"/> enum</param>
@@ -704,7 +704,7 @@ namespace _3S.ElreVia.AlarmConfigurationObjects
             return stValue;
         }
         /// <summary>
-        /// To be used from <see cref="_3S.ElreVia.Core.Objects.ICarretEditable.Replace(EditorPosition, short, int, String)"/>.
+        /// To be used from <see cref="PELTELOR.ElreVia.Core.Objects.ICarretEditable.Replace(EditorPosition, short, int, String)"/>.
         /// This implementation modifies the value of an accessible string property.
         /// </summary>
         /// <param name="position">a value out of the <see cref="EditorPosition"/> enum</param>
@@ -802,7 +802,7 @@ namespace _3S.ElreVia.AlarmConfigurationObjects
         }
 
         /// <summary>
-        /// To be used from <see cref="_3S.ElreVia.Core.Objects.ISearchable.GetSearchableTextBlocks(EditorPosition, int)"/>.
+        /// To be used from <see cref="PELTELOR.ElreVia.Core.Objects.ISearchable.GetSearchableTextBlocks(EditorPosition, int)"/>.
         /// This implementation constructs an array out of accessible string-properties.
         /// </summary>
         /// <param name="position">the position of the line which owns the specified editor position in relation to the entire textual actuation item</param>
@@ -822,7 +822,7 @@ namespace _3S.ElreVia.AlarmConfigurationObjects
             return blocks.ToArray();
         }
         /// <summary>
-        /// To be used from <see cref="_3S.ElreVia.Core.Objects.ICarretEditable.GetContentString(EditorPosition)"/>.
+        /// To be used from <see cref="PELTELOR.ElreVia.Core.Objects.ICarretEditable.GetContentString(EditorPosition)"/>.
         /// This implementation returns the value of an accessible string property.
         /// </summary>
         /// <param name="position">a value out of the <see cref="EditorPosition"/> enum</param>
@@ -842,7 +842,7 @@ namespace _3S.ElreVia.AlarmConfigurationObjects
             return stValue;
         }
         /// <summary>
-        /// To be used from <see cref="_3S.ElreVia.Core.Objects.ICarretEditable.Replace(EditorPosition, short, int, String)"/>.
+        /// To be used from <see cref="PELTELOR.ElreVia.Core.Objects.ICarretEditable.Replace(EditorPosition, short, int, String)"/>.
         /// This implementation modifies the value of an accessible string property.
         /// </summary>
         /// <param name="position">a value out of the <see cref="EditorPosition"/> enum</param>

@@ -1,4 +1,4 @@
-namespace _3S.ElreVia.AlarmConfigurationObjects
+namespace PELTELOR.ElreVia.AlarmConfigurationObjects
 {
   using System;
   using System.Collections.Generic;
@@ -6,12 +6,12 @@ namespace _3S.ElreVia.AlarmConfigurationObjects
   using System.Reflection;
   using System.Windows.Forms;
 
-  using _3S.ElreVia.AlarmConfigurationObjects.CodeGeneration;
-  using _3S.ElreVia.Core;
-  using _3S.ElreVia.Core.LanguageModel;
-  using _3S.ElreVia.Core.Objects;
-  using _3S.ElreVia.Core.Online;
-  using _3S.ElreVia.DeviceObject;
+  using PELTELOR.ElreVia.AlarmConfigurationObjects.CodeGeneration;
+  using PELTELOR.ElreVia.Core;
+  using PELTELOR.ElreVia.Core.LanguageModel;
+  using PELTELOR.ElreVia.Core.Objects;
+  using PELTELOR.ElreVia.Core.Online;
+  using PELTELOR.ElreVia.DeviceObject;
 
   /// <summary>
   /// Describes an alarm storage where corresponding alarm/event data is stored in a sqllite-database file (on device side).
@@ -332,7 +332,7 @@ namespace _3S.ElreVia.AlarmConfigurationObjects
       Assembly assembly = Assembly.GetAssembly(GetType());
       // Embedded empty database that is uploaded when the device has none. The name must match the
       // manifest resource name.
-      Stream stream = assembly.GetManifestResourceStream("_3S.ElreVia.AlarmConfigurationObjects.Resources.AlarmStorage.sqlite");
+      Stream stream = assembly.GetManifestResourceStream("PELTELOR.ElreVia.AlarmConfigurationObjects.Resources.AlarmStorage.sqlite");
 
       string stSubdirectory = string.Empty;
       if (!string.IsNullOrEmpty(Subdirectory))

@@ -1,12 +1,12 @@
-namespace _3S.ElreVia.AlarmConfigurationObjects
+namespace PELTELOR.ElreVia.AlarmConfigurationObjects
 {
   using System;
   using System.Drawing;
 
-  using _3S.ElreVia.Core;
-  using _3S.ElreVia.Core.Components;
-  using _3S.ElreVia.Core.Objects;
-  using _3S.ElreVia.DeviceObject;
+  using PELTELOR.ElreVia.Core;
+  using PELTELOR.ElreVia.Core.Components;
+  using PELTELOR.ElreVia.Core.Objects;
+  using PELTELOR.ElreVia.DeviceObject;
 
   /// <summary>
   /// Factory for <see cref="DatabaseFileAlarmStorageObject"/> objects.
@@ -59,7 +59,7 @@ namespace _3S.ElreVia.AlarmConfigurationObjects
       {
         // Manifest resource name of the embedded icon. It has to follow any rename of the
         // resource.
-        return SystemInstances.Engine.ResourceManager.GetIcon(GetType(), "_3S.ElreVia.AlarmConfigurationObjects.Resources.AlarmStorageFilesystemSmall.ico");
+        return SystemInstances.Engine.ResourceManager.GetIcon(GetType(), "PELTELOR.ElreVia.AlarmConfigurationObjects.Resources.AlarmStorageFilesystemSmall.ico");
       }
     }
 

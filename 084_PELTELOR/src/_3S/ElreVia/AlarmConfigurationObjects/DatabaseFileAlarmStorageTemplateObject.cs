@@ -1,10 +1,10 @@
-namespace _3S.ElreVia.AlarmConfigurationObjects
+namespace PELTELOR.ElreVia.AlarmConfigurationObjects
 {
   using System;
 
-  using _3S.ElreVia.Core;
-  using _3S.ElreVia.Core.Components;
-  using _3S.ElreVia.Core.Objects;
+  using PELTELOR.ElreVia.Core;
+  using PELTELOR.ElreVia.Core.Components;
+  using PELTELOR.ElreVia.Core.Objects;
 
   /// <summary>
   /// Template object for IDatabaseFileAlarmStorageObject. Allows e.g. predefined storage objects to be bound to archives within Alarm Event Logging settings.

@@ -1,11 +1,11 @@
-namespace _3S.ElreVia.AlarmConfigurationObjects
+namespace PELTELOR.ElreVia.AlarmConfigurationObjects
 {
   using System;
   using System.Drawing;
 
-  using _3S.ElreVia.Core;
-  using _3S.ElreVia.Core.Components;
-  using _3S.ElreVia.Core.Objects;
+  using PELTELOR.ElreVia.Core;
+  using PELTELOR.ElreVia.Core.Components;
+  using PELTELOR.ElreVia.Core.Objects;
 
   /// <summary>
   /// Factory for <see cref="DatabaseFileAlarmStorageTemplateObject"/> objects.
@@ -59,7 +59,7 @@ namespace _3S.ElreVia.AlarmConfigurationObjects
       {
         // This is the manifest resource name of the embedded icon, so it must be updated if the
         // resource file or its namespace changes.
-        return SystemInstances.Engine.ResourceManager.GetIcon(GetType(), "_3S.ElreVia.AlarmConfigurationObjects.Resources.AlarmStorageTemplateSmall.ico");
+        return SystemInstances.Engine.ResourceManager.GetIcon(GetType(), "PELTELOR.ElreVia.AlarmConfigurationObjects.Resources.AlarmStorageTemplateSmall.ico");
       }
     }
 

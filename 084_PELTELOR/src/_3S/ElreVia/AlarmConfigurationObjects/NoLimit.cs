@@ -1,11 +1,11 @@
-namespace _3S.ElreVia.AlarmConfigurationObjects
+namespace PELTELOR.ElreVia.AlarmConfigurationObjects
 {
   using System;
 
-  using _3S.ElreVia.Core;
-  using _3S.ElreVia.Core.Components;
-  using _3S.ElreVia.Core.Objects;
-  using _3S.ElreVia.RuntimeStorage;
+  using PELTELOR.ElreVia.Core;
+  using PELTELOR.ElreVia.Core.Components;
+  using PELTELOR.ElreVia.Core.Objects;
+  using PELTELOR.ElreVia.RuntimeStorage;
 
   /// <summary>
   /// Determines that storage size or record count is unlimited.

@@ -1,14 +1,14 @@
 using System;
 using System.Text;
-using _3S.ElreVia.Core.Commands;
-using _3S.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Commands;
+using PELTELOR.ElreVia.Core.Components;
 using System.Drawing;
-using _3S.ElreVia.Core.LanguageModel;
-using _3S.ElreVia.Core.Objects;
-using _3S.ElreVia.VarDeclObject;
-using _3S.ElreVia.Core.SystemInstances;
+using PELTELOR.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.VarDeclObject;
+using PELTELOR.ElreVia.Core.SystemInstances;
 
-namespace _3S.ElreVia.GVLEditor
+namespace PELTELOR.ElreVia.GVLEditor
 {
 	[TypeGuid("{76FAD7FD-C8AB-417e-9A60-67FCA40BAEDA}")]
 	public class AddAllInstancePaths : IStandardCommand

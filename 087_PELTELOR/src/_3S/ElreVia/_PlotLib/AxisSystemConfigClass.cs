@@ -6,7 +6,7 @@ using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 using System.Collections;
 
-namespace _3S.ElreVia._PlotLib
+namespace PELTELOR.ElreVia._PlotLib
 {
 	#region AxisSystemConfigClass
 

@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Drawing;
 
-namespace _3S.ElreVia._PlotLib
+namespace PELTELOR.ElreVia._PlotLib
 {
 	/// <summary>
 	/// Summary description for SubDivisionConfigClass.

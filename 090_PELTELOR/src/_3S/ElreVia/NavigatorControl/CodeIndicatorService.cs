@@ -1,21 +1,21 @@
 using System;
 using System.Collections.Generic;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.LanguageModel;
-using _3S.ElreVia.Core.Objects;
-using _3S.ElreVia.Core.Online;
-using _3S.ElreVia.Core.Views;
-using _3S.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.Online;
+using PELTELOR.ElreVia.Core.Views;
+using PELTELOR.ElreVia.Core.Components;
 
-using _3S.ElreVia.ActionObject;
-using _3S.ElreVia.Controls;
-using _3S.ElreVia.POUObject;
-using _3S.ElreVia.MethodObject;
+using PELTELOR.ElreVia.ActionObject;
+using PELTELOR.ElreVia.Controls;
+using PELTELOR.ElreVia.POUObject;
+using PELTELOR.ElreVia.MethodObject;
 
-namespace _3S.ElreVia.NavigatorControl
+namespace PELTELOR.ElreVia.NavigatorControl
 {
 	[TypeGuid("{EDAB3529-A011-43CA-9C55-1812308D0F86}")]
-	[SystemInterface("_3S.ElreVia.NavigatorControl.ICodeIndicatorService")]
+	[SystemInterface("PELTELOR.ElreVia.NavigatorControl.ICodeIndicatorService")]
 	public class CodeIndicatorService: ICodeIndicatorService
 	{
 		/// <summary>

@@ -1,8 +1,8 @@
 using System;
-using _3S.ElreVia.Controls.Controls;
-using _3S.ElreVia.Utilities;
+using PELTELOR.ElreVia.Controls.Controls;
+using PELTELOR.ElreVia.Utilities;
 
-namespace _3S.ElreVia.NavigatorControl
+namespace PELTELOR.ElreVia.NavigatorControl
 {
 	/// <summary>
 	/// Flat, case-insensitive name search over the project tree. The candidate list is taken once,

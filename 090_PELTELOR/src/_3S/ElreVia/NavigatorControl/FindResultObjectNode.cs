@@ -1,7 +1,7 @@
 using System;
-using _3S.ElreVia.Controls.Controls;
+using PELTELOR.ElreVia.Controls.Controls;
 
-namespace _3S.ElreVia.NavigatorControl
+namespace PELTELOR.ElreVia.NavigatorControl
 {
 	/// <summary>
 	/// Read-only leaf wrapper with no parent and no children, which keeps the result list flat.

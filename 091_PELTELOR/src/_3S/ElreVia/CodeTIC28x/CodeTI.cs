@@ -1,14 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.LanguageModel;
-using _3S.ElreVia.Utilities;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Core.SystemInstances;
-using _3S.ElreVia.Core.TargetSettings;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.Utilities;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.SystemInstances;
+using PELTELOR.ElreVia.Core.TargetSettings;
 
-namespace _3S.ElreVia.CodeTIC28x
+namespace PELTELOR.ElreVia.CodeTIC28x
 {
 	/// <summary>
 	/// Code generator for the TIC28x target. The adapter walks the parse tree and calls back into
@@ -17,7 +17,7 @@ namespace _3S.ElreVia.CodeTIC28x
 	/// model are checked to be even and halved before they reach the CPU helpers, e.g. byte offset
 	/// 12 becomes word offset 6.
 	/// </summary>
-	[_3S.ElreVia.Core.Components.TypeGuid("{1D2A1DF9-0C8C-4f08-98C9-BA61A692CA2A}")]
+	[PELTELOR.ElreVia.Core.Components.TypeGuid("{1D2A1DF9-0C8C-4f08-98C9-BA61A692CA2A}")]
 	public class CodeTI : ICodegenerator4
 	{
 		#region Accessors
@@ -237,7 +237,7 @@ namespace _3S.ElreVia.CodeTIC28x
 		public void Initialize(ICodeAdapter adapter, IScope globalScope)
 		{
 			m_compman = ComponentManager.Singleton.InstanceFactory.GetSystemInstance(typeof(ICompilerVersionManager).FullName) as ICompilerVersionManager;
-			_adapter = adapter as _3S.ElreVia.Core.LanguageModel.ICodeAdapter2;
+			_adapter = adapter as PELTELOR.ElreVia.Core.LanguageModel.ICodeAdapter2;
 			_scope = globalScope;
 			// The CPU takes the DP addressing flag as it is now; a later Setup does not change it.
 			_cpu = new CPUTIC28x(_adapter, this, _bDPRegisterAddressing);
@@ -700,18 +700,18 @@ namespace _3S.ElreVia.CodeTIC28x
 
 		private bool IsLikeScalar(ICompiledType type)
 		{
-			if (!(this.Adapter is _3S.ElreVia.Core.LanguageModel.ICodeAdapter4))
+			if (!(this.Adapter is PELTELOR.ElreVia.Core.LanguageModel.ICodeAdapter4))
 			{
 				return false;
 			}
 
-			_3S.ElreVia.Core.LanguageModel.ICodeAdapter4 adapter = this.Adapter as _3S.ElreVia.Core.LanguageModel.ICodeAdapter4;
+			PELTELOR.ElreVia.Core.LanguageModel.ICodeAdapter4 adapter = this.Adapter as PELTELOR.ElreVia.Core.LanguageModel.ICodeAdapter4;
 			return adapter.IsLikeScalar(type);
 		}
 		#endregion
 
 		#region Call
-		public void GenerateCallInstanceAccess(_3S.ElreVia.Core.LanguageModel.ICallInstanceExpression callinstexp)
+		public void GenerateCallInstanceAccess(PELTELOR.ElreVia.Core.LanguageModel.ICallInstanceExpression callinstexp)
 		{
 			// The write side pins the instance pointer in RegTemp2 and records it in the
 			// expression; the read side copies it back to Accu. GenerateCall2 frees RegTemp2 after
@@ -729,7 +729,7 @@ namespace _3S.ElreVia.CodeTIC28x
 			}
 		}
 
-		public void GenerateCall2(_3S.ElreVia.Core.LanguageModel.ICallExpression call, ISignature signToCall, KindOfCall calltype, IExpression expCallTarget, IAssignmentExpression expInstanceAssignment)
+		public void GenerateCall2(PELTELOR.ElreVia.Core.LanguageModel.ICallExpression call, ISignature signToCall, KindOfCall calltype, IExpression expCallTarget, IAssignmentExpression expInstanceAssignment)
 		{
 			// Function calls, and calls without an instance assignment, take the plain path.
 			if (expInstanceAssignment == null || calltype == KindOfCall.FunctionCall)
@@ -761,9 +761,9 @@ namespace _3S.ElreVia.CodeTIC28x
 
 			switch (calltype)
 			{
-				case (_3S.ElreVia.Core.LanguageModel.KindOfCall.InstanceCall):
-				case (_3S.ElreVia.Core.LanguageModel.KindOfCall.Method):
-				case (_3S.ElreVia.Core.LanguageModel.KindOfCall.FuncBlockOut):
+				case (PELTELOR.ElreVia.Core.LanguageModel.KindOfCall.InstanceCall):
+				case (PELTELOR.ElreVia.Core.LanguageModel.KindOfCall.Method):
+				case (PELTELOR.ElreVia.Core.LanguageModel.KindOfCall.FuncBlockOut):
 				{
 					// Reserves the signature's stack area before the inputs are written into it.
 					// CodeClearStack releases it only after the outputs and the result have been
@@ -4067,11 +4067,11 @@ namespace _3S.ElreVia.CodeTIC28x
 		}
 
 
-		private bool IsIntermediateResult(_3S.ElreVia.Core.LanguageModel.IExpression expr)
+		private bool IsIntermediateResult(PELTELOR.ElreVia.Core.LanguageModel.IExpression expr)
 		{
-			if (bVersionGreaterEqualV35100 && this.Adapter is _3S.ElreVia.Core.LanguageModel.ICodeAdapter6)
+			if (bVersionGreaterEqualV35100 && this.Adapter is PELTELOR.ElreVia.Core.LanguageModel.ICodeAdapter6)
 			{
-                                object o = ((_3S.ElreVia.Core.LanguageModel.ICodeAdapter6)(object)Adapter).GetExpressionProperty(_3S.ElreVia.Core.LanguageModel.ExpressionProperties.IntermediateResult, expr);
+                                object o = ((PELTELOR.ElreVia.Core.LanguageModel.ICodeAdapter6)(object)Adapter).GetExpressionProperty(PELTELOR.ElreVia.Core.LanguageModel.ExpressionProperties.IntermediateResult, expr);
                                 if (o != null && o is bool)
                                 {
                                         return (bool)o;

@@ -1,10 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Objects;
 
-namespace _3S.ElreVia.CodeTIC28x
+namespace PELTELOR.ElreVia.CodeTIC28x
 {
     public class Label
     {
@@ -57,16 +57,16 @@ namespace _3S.ElreVia.CodeTIC28x
     }
 
     [StorageVersion("3.4.0.0")]
-    [_3S.ElreVia.Core.Components.TypeGuid("{051DF90F-9A55-485e-A7A1-0895BE0910DF}")]
-    public class CompiledCode : GenericObject2, _3S.ElreVia.Core.LanguageModel.ICompiledCode3, ICloneable
+    [PELTELOR.ElreVia.Core.Components.TypeGuid("{051DF90F-9A55-485e-A7A1-0895BE0910DF}")]
+    public class CompiledCode : GenericObject2, PELTELOR.ElreVia.Core.LanguageModel.ICompiledCode3, ICloneable
     {   
         #region Members
-        //Member of _3S.ElreVia.Core.LanguageModel.ICompiledCode - start
+        //Member of PELTELOR.ElreVia.Core.LanguageModel.ICompiledCode - start
 	    private CodeTI _codeTI;
 
         [DefaultSerialization("DataLocation")]
         [StorageVersion("3.4.0.0")]
-        private _3S.ElreVia.Core.LanguageModel.IDataLocation _dataloc;
+        private PELTELOR.ElreVia.Core.LanguageModel.IDataLocation _dataloc;
 
         [DefaultSerialization("RelocationList")]
         [StorageVersion("3.4.0.0")]
@@ -87,13 +87,13 @@ namespace _3S.ElreVia.CodeTIC28x
                 _msCodeStream = new System.IO.MemoryStream(value);
             }
         }
-	    //Member of _3S.ElreVia.Core.LanguageModel.ICompiledCode - end
+	    //Member of PELTELOR.ElreVia.Core.LanguageModel.ICompiledCode - end
 
 	    private List<CompiledCodeEntry> _alCompiledEntries = new List<CompiledCodeEntry>();
         private Dictionary<string, Label> _htLabels = new Dictionary<string,Label>();
-        private _3S.ElreVia.Core.LanguageModel.ICodeAdapter2 _adapter;
+        private PELTELOR.ElreVia.Core.LanguageModel.ICodeAdapter2 _adapter;
         private System.IO.MemoryStream _msCodeStream;
-        private _3S.ElreVia.Core.LanguageModel.IBreakpoint _BreakpointToAdd;
+        private PELTELOR.ElreVia.Core.LanguageModel.IBreakpoint _BreakpointToAdd;
         #endregion
 
         #region Construction
@@ -107,7 +107,7 @@ namespace _3S.ElreVia.CodeTIC28x
         /// <summary>
         /// Standard ctor
         /// </summary>
-        public CompiledCode(CodeTI codeTI, _3S.ElreVia.Core.LanguageModel.ICodeAdapter2 adapter)
+        public CompiledCode(CodeTI codeTI, PELTELOR.ElreVia.Core.LanguageModel.ICodeAdapter2 adapter)
         {
             _codeTI = codeTI;
             _adapter = adapter; 
@@ -148,9 +148,9 @@ namespace _3S.ElreVia.CodeTIC28x
         }
         #endregion
 
-        #region _3S.ElreVia.Core.LanguageModel.ICompiledCode support
-        //Member of _3S.ElreVia.Core.LanguageModel.ICompiledCode2 - start
-	    public _3S.ElreVia.Core.LanguageModel.IRelocationList RelocationList
+        #region PELTELOR.ElreVia.Core.LanguageModel.ICompiledCode support
+        //Member of PELTELOR.ElreVia.Core.LanguageModel.ICompiledCode2 - start
+	    public PELTELOR.ElreVia.Core.LanguageModel.IRelocationList RelocationList
         {
             get { return _rlRelocationList; }
         }
@@ -162,7 +162,7 @@ namespace _3S.ElreVia.CodeTIC28x
             binwriter.Write(_msCodeStream.ToArray());
         }
 
-        public _3S.ElreVia.Core.LanguageModel.IDataLocation Location
+        public PELTELOR.ElreVia.Core.LanguageModel.IDataLocation Location
         {
             get
             {
@@ -185,9 +185,9 @@ namespace _3S.ElreVia.CodeTIC28x
             // code, so a reader must seek first.
             return _msCodeStream;
         }
-	    //Member of _3S.ElreVia.Core.LanguageModel.ICompiledCode2 - end
+	    //Member of PELTELOR.ElreVia.Core.LanguageModel.ICompiledCode2 - end
 
-        //Member of _3S.ElreVia.Core.LanguageModel.ICompiledCode3 - start
+        //Member of PELTELOR.ElreVia.Core.LanguageModel.ICompiledCode3 - start
         public Int32 AppendEntry(CompiledCodeEntry entry)
         {
             // A pending breakpoint attaches to the next entry whose IsInstruction is true and is
@@ -242,20 +242,20 @@ namespace _3S.ElreVia.CodeTIC28x
             return stLabel;
         }
 
-        public void DefineBreakpoint(_3S.ElreVia.Core.LanguageModel.IExprement expr)
+        public void DefineBreakpoint(PELTELOR.ElreVia.Core.LanguageModel.IExprement expr)
         {
             // Call expressions get a call breakpoint; every other expression goes through the
             // adapter. A breakpoint not yet attached is replaced.
-            if (expr is _3S.ElreVia.Core.LanguageModel.ICallExpression2)
+            if (expr is PELTELOR.ElreVia.Core.LanguageModel.ICallExpression2)
             {
-                _BreakpointToAdd = (expr as _3S.ElreVia.Core.LanguageModel.ICallExpression2).SetCallBreakpoint(0, 0);
+                _BreakpointToAdd = (expr as PELTELOR.ElreVia.Core.LanguageModel.ICallExpression2).SetCallBreakpoint(0, 0);
             }
             else
             {
                 _BreakpointToAdd = _adapter.SetBreakpoint(expr, 0, 0);
             }
         }
-        //Member of _3S.ElreVia.Core.LanguageModel.ICompiledCode3 - end
+        //Member of PELTELOR.ElreVia.Core.LanguageModel.ICompiledCode3 - end
         #endregion
 
         #region Method generation
@@ -326,7 +326,7 @@ namespace _3S.ElreVia.CodeTIC28x
             }
         }
 
-        public void Generate(_3S.ElreVia.Core.LanguageModel.ICompiledPOU cpou, bool bKeepCodeList)
+        public void Generate(PELTELOR.ElreVia.Core.LanguageModel.ICompiledPOU cpou, bool bKeepCodeList)
         {
 
             // Order matters. Removing NOPs changes entry sizes, and branch shortening measures
@@ -344,7 +344,7 @@ namespace _3S.ElreVia.CodeTIC28x
             _msCodeStream = new System.IO.MemoryStream();
             System.IO.BinaryWriter bw = new System.IO.BinaryWriter(_msCodeStream);
 
-            _3S.ElreVia.Core.LanguageModel.IBreakpoint bp;
+            PELTELOR.ElreVia.Core.LanguageModel.IBreakpoint bp;
             foreach (CompiledCodeEntry cce in _alCompiledEntries)
             {
                 // A negative delay-slot count stops generation at this entry.
@@ -510,14 +510,14 @@ namespace _3S.ElreVia.CodeTIC28x
         public abstract bool ResolveLabel(Int32 nDistance, string stLabel, CodeTI codeTI);
         public abstract void AddRelocation(RelocationList rl, Int32 nCurrentOffset);
         public abstract void AddBreakpointSuccessors(Int32 nCurrentOffset);
-        public abstract _3S.ElreVia.Core.LanguageModel.IBreakpoint Breakpoint { get; set; }
+        public abstract PELTELOR.ElreVia.Core.LanguageModel.IBreakpoint Breakpoint { get; set; }
         public abstract string ErrorMessage { get; }
     }
 
     public class Instruction16 : CompiledCodeEntry
     {
         private UInt16 _usInstruction;
-        private _3S.ElreVia.Core.LanguageModel.IBreakpoint _Breakpoint;
+        private PELTELOR.ElreVia.Core.LanguageModel.IBreakpoint _Breakpoint;
         private bool _bFPUInstruction;
         private SByte _byDelaySlots;
 
@@ -590,7 +590,7 @@ namespace _3S.ElreVia.CodeTIC28x
             _Breakpoint.AddAssemblySuccessor(nCurrentOffset + (Int32)(this.CodeSize));
         }
 
-        public override _3S.ElreVia.Core.LanguageModel.IBreakpoint Breakpoint
+        public override PELTELOR.ElreVia.Core.LanguageModel.IBreakpoint Breakpoint
         {
             get
             {
@@ -617,7 +617,7 @@ namespace _3S.ElreVia.CodeTIC28x
     public class Instruction32 : CompiledCodeEntry
     {
         private UInt32 _uiInstruction;
-        private _3S.ElreVia.Core.LanguageModel.IBreakpoint _Breakpoint;
+        private PELTELOR.ElreVia.Core.LanguageModel.IBreakpoint _Breakpoint;
         /// <summary>
         /// -1 means no relocation. SetRelocation assigns an area.
         /// </summary>
@@ -702,7 +702,7 @@ namespace _3S.ElreVia.CodeTIC28x
             _Breakpoint.AddAssemblySuccessor(nCurrentOffset + (Int32)(this.CodeSize) + (Int32)(_byBPSuccessorDisplacement));
         }
 
-        public override _3S.ElreVia.Core.LanguageModel.IBreakpoint Breakpoint
+        public override PELTELOR.ElreVia.Core.LanguageModel.IBreakpoint Breakpoint
         {
             get
             {
@@ -735,7 +735,7 @@ namespace _3S.ElreVia.CodeTIC28x
 
     public class BranchInstruction : CompiledCodeEntry
     {
-        private _3S.ElreVia.Core.LanguageModel.IBreakpoint _Breakpoint;
+        private PELTELOR.ElreVia.Core.LanguageModel.IBreakpoint _Breakpoint;
         private UInt32 _uiInstruction;
         private bool _bShort;
         private TICondition _condition = TICondition.VOID;
@@ -853,7 +853,7 @@ namespace _3S.ElreVia.CodeTIC28x
             _Breakpoint.AddAssemblySuccessor(nCurrentOffset + _nDistance);
         }
 
-        public override _3S.ElreVia.Core.LanguageModel.IBreakpoint Breakpoint
+        public override PELTELOR.ElreVia.Core.LanguageModel.IBreakpoint Breakpoint
         {
             get
             {
@@ -968,7 +968,7 @@ namespace _3S.ElreVia.CodeTIC28x
         {
         }
 
-        public override _3S.ElreVia.Core.LanguageModel.IBreakpoint Breakpoint
+        public override PELTELOR.ElreVia.Core.LanguageModel.IBreakpoint Breakpoint
         {
             get
             {

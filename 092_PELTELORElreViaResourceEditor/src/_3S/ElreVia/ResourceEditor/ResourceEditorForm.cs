@@ -8,20 +8,20 @@ using System.Drawing;
 using System.Text;
 using System.Windows.Forms;
 
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Commands;
-using _3S.ElreVia.Core.Const;
-using _3S.ElreVia.Core.Objects;
-using _3S.ElreVia.Core.Online;
-using _3S.ElreVia.Core.Views;
-using _3S.ElreVia.Controls;
-using _3S.ElreVia.Controls.Controls;
-using _3S.ElreVia.Controls.Collections;
-using _3S.ElreVia.ResourceObject;
-using _3S.ElreVia.Core.TargetSettings;
-using _3S.ElreVia.Utilities;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Commands;
+using PELTELOR.ElreVia.Core.Const;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.Online;
+using PELTELOR.ElreVia.Core.Views;
+using PELTELOR.ElreVia.Controls;
+using PELTELOR.ElreVia.Controls.Controls;
+using PELTELOR.ElreVia.Controls.Collections;
+using PELTELOR.ElreVia.ResourceObject;
+using PELTELOR.ElreVia.Core.TargetSettings;
+using PELTELOR.ElreVia.Utilities;
 
-namespace _3S.ElreVia.ResourceEditor
+namespace PELTELOR.ElreVia.ResourceEditor
 {
 	#region Class ResourceEditorForm
 	public class ResourceEditorForm : System.Windows.Forms.Form, IEditor, IModalEditorView
@@ -45,9 +45,9 @@ namespace _3S.ElreVia.ResourceEditor
 		private System.Windows.Forms.Button _okButton;
 		private System.Windows.Forms.Button _cancelButton;
 		private System.Windows.Forms.Button _applyButton;
-		private _3S.ElreVia.Controls.Controls.TabControl _tabControl;
-		private _3S.ElreVia.Controls.Controls.TabPage _communicationTabPage;
-		private _3S.ElreVia.Controls.Controls.TabPage _targetTabPage;
+		private PELTELOR.ElreVia.Controls.Controls.TabControl _tabControl;
+		private PELTELOR.ElreVia.Controls.Controls.TabPage _communicationTabPage;
+		private PELTELOR.ElreVia.Controls.Controls.TabPage _targetTabPage;
 		private System.Windows.Forms.Label _networkPathLabel;
 		private System.Windows.Forms.Panel _networkPathPanel;
 		private System.Windows.Forms.Button _setActivePathButton;
@@ -62,13 +62,13 @@ namespace _3S.ElreVia.ResourceEditor
 		private System.Windows.Forms.Button _addGatewayButton;
 		private System.Windows.Forms.RichTextBox _networkPathRichTextBox;
 		private System.Windows.Forms.Splitter _networkPathSplitter;
-		private _3S.ElreVia.Controls.Controls.AutoCompleteComboBox _networkPathComboBox;
+		private PELTELOR.ElreVia.Controls.Controls.AutoCompleteComboBox _networkPathComboBox;
 		private System.Windows.Forms.ImageList _networkImageList;
 		private System.Windows.Forms.CheckBox _promptNetworkPathAtLoginCheckBox;
 		private System.Windows.Forms.Button _addDeviceButton;
 		private System.Windows.Forms.Timer _updateTimer;
-		private _3S.ElreVia.Controls.Controls.TreeTableView _networkPathTreeTableView;
-		private _3S.ElreVia.Controls.Controls.TreeTableView _treeTableView;
+		private PELTELOR.ElreVia.Controls.Controls.TreeTableView _networkPathTreeTableView;
+		private PELTELOR.ElreVia.Controls.Controls.TreeTableView _treeTableView;
 		private System.Windows.Forms.ComboBox _cbTargetFileSelection;
 		private System.Windows.Forms.Label _labelConfiguration;
 		private System.ComponentModel.IContainer components;
@@ -240,10 +240,10 @@ namespace _3S.ElreVia.ResourceEditor
 			this._okButton = new System.Windows.Forms.Button();
 			this._cancelButton = new System.Windows.Forms.Button();
 			this._applyButton = new System.Windows.Forms.Button();
-			this._tabControl = new _3S.ElreVia.Controls.Controls.TabControl();
-			this._communicationTabPage = new _3S.ElreVia.Controls.Controls.TabPage();
+			this._tabControl = new PELTELOR.ElreVia.Controls.Controls.TabControl();
+			this._communicationTabPage = new PELTELOR.ElreVia.Controls.Controls.TabPage();
 			this._promptNetworkPathAtLoginCheckBox = new System.Windows.Forms.CheckBox();
-			this._networkPathComboBox = new _3S.ElreVia.Controls.Controls.AutoCompleteComboBox();
+			this._networkPathComboBox = new PELTELOR.ElreVia.Controls.Controls.AutoCompleteComboBox();
 			this._addDeviceButton = new System.Windows.Forms.Button();
 			this._scanNetworkButton = new System.Windows.Forms.Button();
 			this._deletePathButton = new System.Windows.Forms.Button();
@@ -251,15 +251,15 @@ namespace _3S.ElreVia.ResourceEditor
 			this._addGatewayButton = new System.Windows.Forms.Button();
 			this._setActivePathButton = new System.Windows.Forms.Button();
 			this._networkPathPanel = new System.Windows.Forms.Panel();
-			this._networkPathTreeTableView = new _3S.ElreVia.Controls.Controls.TreeTableView();
+			this._networkPathTreeTableView = new PELTELOR.ElreVia.Controls.Controls.TreeTableView();
 			this._networkPathSplitter = new System.Windows.Forms.Splitter();
 			this._networkPathRichTextBox = new System.Windows.Forms.RichTextBox();
 			this._networkPathLabel = new System.Windows.Forms.Label();
-			this._targetTabPage = new _3S.ElreVia.Controls.Controls.TabPage();
+			this._targetTabPage = new PELTELOR.ElreVia.Controls.Controls.TabPage();
 			this._targetConfigurationInfoButton = new System.Windows.Forms.Button();
 			this._loadFromControllerButton = new System.Windows.Forms.Button();
 			this._targetConfigurationPanel = new System.Windows.Forms.Panel();
-			this._treeTableView = new _3S.ElreVia.Controls.Controls.TreeTableView();
+			this._treeTableView = new PELTELOR.ElreVia.Controls.Controls.TreeTableView();
 			this._networkImageList = new System.Windows.Forms.ImageList(this.components);
 			this._errorTextLabel = new System.Windows.Forms.Label();
 			this._errorIconLabel = new System.Windows.Forms.Label();
@@ -372,7 +372,7 @@ namespace _3S.ElreVia.ResourceEditor
 			this._tabControl.SelectedTab = this._communicationTabPage;
 			this._tabControl.Size = ((System.Drawing.Size)(resources.GetObject("_tabControl.Size")));
 			this._tabControl.TabIndex = ((int)(resources.GetObject("_tabControl.TabIndex")));
-			this._tabControl.TabPages.AddRange(new _3S.ElreVia.Controls.Controls.TabPage[] {
+			this._tabControl.TabPages.AddRange(new PELTELOR.ElreVia.Controls.Controls.TabPage[] {
 																							   this._communicationTabPage,
 																							   this._targetTabPage});
 			this._tabControl.Text = resources.GetString("_tabControl.Text");

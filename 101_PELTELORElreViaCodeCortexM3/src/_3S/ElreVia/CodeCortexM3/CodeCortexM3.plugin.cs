@@ -1,8 +1,8 @@
-namespace _3S.ElreVia.CodeCortexM3
+namespace PELTELOR.ElreVia.CodeCortexM3
 {
-	using _3S.ElreVia.Core.Components;
-	using _3S.ElreVia.Core.LanguageModel;
-	using _3S.ElreVia.Utilities;
+	using PELTELOR.ElreVia.Core.Components;
+	using PELTELOR.ElreVia.Core.LanguageModel;
+	using PELTELOR.ElreVia.Utilities;
 
 	public partial class CodeCortexM3 : IRiscBackEnd6, IRiscBackEnd5, IRiscBackEnd4, IRiscBackEnd3, IRiscBackEnd2, IRiscBackEnd, IRiscBackEndDirectCall, ICodeRelocater2, ICodeRelocater, IRiscBackEndExceptionInfo
 	{

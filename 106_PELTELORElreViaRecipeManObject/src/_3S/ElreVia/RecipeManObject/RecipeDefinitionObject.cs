@@ -7,14 +7,14 @@ using System.IO;
 using System.Xml;
 using System.Text;
 
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Core.Objects;
-using _3S.ElreVia.Utilities;
-using _3S.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Utilities;
+using PELTELOR.ElreVia.Core.LanguageModel;
 
 
-namespace _3S.ElreVia.RecipeManObject
+namespace PELTELOR.ElreVia.RecipeManObject
 {
 	#region RecipeDefinitionObject
 	[StorageVersion("3.3.0.0")]

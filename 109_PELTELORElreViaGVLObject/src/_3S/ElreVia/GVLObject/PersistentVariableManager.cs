@@ -4,15 +4,15 @@ using System.IO;
 using System.Text;
 using System.Collections.Generic;
 
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.LanguageModel;
-using _3S.ElreVia.Core.Objects;//IArchiveReader, IArchiveWriter, IArchivable
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.ApplicationObject;
-using _3S.ElreVia.Utilities;
-using _3S.ElreVia.Core.Messages;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.Core.Objects;//IArchiveReader, IArchiveWriter, IArchivable
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.ApplicationObject;
+using PELTELOR.ElreVia.Utilities;
+using PELTELOR.ElreVia.Core.Messages;
 
-namespace _3S.ElreVia.GVLObject
+namespace PELTELOR.ElreVia.GVLObject
 {
     /// <summary>
     /// Verwaltung der Persistenten Variablen im Arbeitsspeicher
@@ -238,9 +238,9 @@ namespace _3S.ElreVia.GVLObject
             // Without arguments the text is not passed through string.Format, so braces in it stay
             // literal.
             if (args == null || args.Length == 0)
-                return SystemInstances.Engine.ResourceManager.GetString(typeof(_3S.ElreVia.GVLObject.Strings), st);
+                return SystemInstances.Engine.ResourceManager.GetString(typeof(PELTELOR.ElreVia.GVLObject.Strings), st);
             else
-                return string.Format(SystemInstances.Engine.ResourceManager.GetString(typeof(_3S.ElreVia.GVLObject.Strings), st), args);
+                return string.Format(SystemInstances.Engine.ResourceManager.GetString(typeof(PELTELOR.ElreVia.GVLObject.Strings), st), args);
         }
 
         /// <summary>
@@ -256,7 +256,7 @@ namespace _3S.ElreVia.GVLObject
             bListChanged = false;                                                   // hat sich die persistente Variablenaufstellung verändert
             
             // Without a compiler version manager every version flag below is false.
-            var varMgr = ComponentManager.Singleton.InstanceFactory.GetSystemInstance(typeof(_3S.ElreVia.Core.LanguageModel.ICompilerVersionManager).FullName) as _3S.ElreVia.Core.LanguageModel.ICompilerVersionManager;
+            var varMgr = ComponentManager.Singleton.InstanceFactory.GetSystemInstance(typeof(PELTELOR.ElreVia.Core.LanguageModel.ICompilerVersionManager).FullName) as PELTELOR.ElreVia.Core.LanguageModel.ICompilerVersionManager;
             var use_3_5_0_CRC = varMgr != null && varMgr.CompilerVersionToUse() >= new System.Version(3, 5, 0, 0);
             var use_3_5_1_CRC = varMgr != null && varMgr.CompilerVersionToUse() >= new System.Version(3, 5, 1, 0);
             var compilerHasIec6113Pointers = varMgr != null && varMgr.CompilerVersionToUse() >= new System.Version(3, 4, 5, 20);
@@ -639,17 +639,17 @@ namespace _3S.ElreVia.GVLObject
             }
         }
 
-        internal class MMessage : _3S.ElreVia.Core.Messages.IMessage
+        internal class MMessage : PELTELOR.ElreVia.Core.Messages.IMessage
         {
 
-            internal MMessage(_3S.ElreVia.Core.Objects.IMetaObject mopers, string stMessage, IVariable @var, Severity sev)
+            internal MMessage(PELTELOR.ElreVia.Core.Objects.IMetaObject mopers, string stMessage, IVariable @var, Severity sev)
             {
                 this._mopers = mopers;
                 this._stMessage = stMessage;
                 this._var = var;
                 this._severity = sev;
             }
-            private _3S.ElreVia.Core.Objects.IMetaObject _mopers = null;
+            private PELTELOR.ElreVia.Core.Objects.IMetaObject _mopers = null;
             private IVariable _var = null;
             private string _stMessage = string.Empty;
             private Severity _severity = Severity.Information;

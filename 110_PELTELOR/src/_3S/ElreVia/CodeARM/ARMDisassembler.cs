@@ -1,8 +1,8 @@
 using System;
 using System.Text;
-using _3S.ElreVia.Utilities;
+using PELTELOR.ElreVia.Utilities;
 
-namespace _3S.ElreVia.CodeARM
+namespace PELTELOR.ElreVia.CodeARM
 {
     /// <summary>
     /// Holds only static members; DisassembleInstruction is the single public entry point and

@@ -1,22 +1,22 @@
 using System;
-using _3S.ElreVia.Core.Commands;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Core.Generic;
-using _3S.ElreVia.Core.Object;
-using _3S.ElreVia.Core.PropertyPages;
-using _3S.ElreVia.Utilities;
+using PELTELOR.ElreVia.Core.Commands;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Generic;
+using PELTELOR.ElreVia.Core.Object;
+using PELTELOR.ElreVia.Core.PropertyPages;
+using PELTELOR.ElreVia.Utilities;
 using System.Collections.Generic;
-using _3S.ElreVia.ActionObject;
-using _3S.ElreVia.TransitionObject;
-using _3S.ElreVia.MethodObject;
-using _3S.ElreVia.PropertyObject;
-using _3S.ElreVia.POUObject;
-using _3S.ElreVia.VarDeclObject;
-using _3S.ElreVia.TextDocument;
-using _3S.ElreVia.ImplementationObject;
+using PELTELOR.ElreVia.ActionObject;
+using PELTELOR.ElreVia.TransitionObject;
+using PELTELOR.ElreVia.MethodObject;
+using PELTELOR.ElreVia.PropertyObject;
+using PELTELOR.ElreVia.POUObject;
+using PELTELOR.ElreVia.VarDeclObject;
+using PELTELOR.ElreVia.TextDocument;
+using PELTELOR.ElreVia.ImplementationObject;
 
 [assembly: CLSCompliant(true)]
-namespace _3S.ElreVia.NWLObject
+namespace PELTELOR.ElreVia.NWLObject
 {
 	[TypeGuid("{16114A4A-45CC-4888-A6E3-858C45812C30}")]
 	public class ElementExplorer : INWLElementExplorer, INWLItemVisitor2
@@ -494,7 +494,7 @@ namespace _3S.ElreVia.NWLObject
 
 		#region IBoxTreeVisitor4 Members
 
-		public _3S.ElreVia.Utilities.LDictionary<int, _3S.ElreVia.Utilities.LList<long>> BranchRefs
+		public PELTELOR.ElreVia.Utilities.LDictionary<int, PELTELOR.ElreVia.Utilities.LList<long>> BranchRefs
 		{
 			get
 			{

@@ -1,14 +1,14 @@
 using System;
 using System.Collections.Generic;
 
-using _3S.ElreVia.Core.LanguageModel;
-using _3S.ElreVia.LanguageModelUtilities;
-using _3S.ElreVia.Core.IOMapping;
-using _3S.ElreVia.Utilities;
+using PELTELOR.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.LanguageModelUtilities;
+using PELTELOR.ElreVia.Core.IOMapping;
+using PELTELOR.ElreVia.Utilities;
 
-using _3S.ElreVia.Core;
+using PELTELOR.ElreVia.Core;
 
-namespace _3S.ElreVia.NWLObject
+namespace PELTELOR.ElreVia.NWLObject
 {
     /// <summary>
     /// Expression visitor that leaves each visited node's tree in TopOfStack.btCurrent. A

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-namespace _3S.ElreVia.SFCObject
+namespace PELTELOR.ElreVia.SFCObject
 {
     class ActionComparer : System.Collections.Generic.IComparer<ISFCActionAssociation>
     {

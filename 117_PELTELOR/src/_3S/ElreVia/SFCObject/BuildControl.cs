@@ -2,14 +2,14 @@ using System;
 using System.Windows.Forms;
 using System.ComponentModel;
 
-using _3S.ElreVia.Core;
-using _3S.ElreVia.ActionObject;
-using _3S.ElreVia.ProjectInfoObject;
-using _3S.ElreVia.VarDeclObject;
-using _3S.ElreVia.Core.Objects;
-using _3S.ElreVia.Core.OnlineHelp;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.ActionObject;
+using PELTELOR.ElreVia.ProjectInfoObject;
+using PELTELOR.ElreVia.VarDeclObject;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.OnlineHelp;
 
-namespace _3S.ElreVia.SFCObject
+namespace PELTELOR.ElreVia.SFCObject
 {
 	/// <summary>
 	/// Library and code-generation settings page. Every edit is written straight into the provider

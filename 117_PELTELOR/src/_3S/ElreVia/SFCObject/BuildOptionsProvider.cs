@@ -1,4 +1,4 @@
-namespace _3S.ElreVia.SFCObject
+namespace PELTELOR.ElreVia.SFCObject
 {
 	/// <summary>
 	/// Backing store for BuildControl. Reload reads every property, and each edit sets one property

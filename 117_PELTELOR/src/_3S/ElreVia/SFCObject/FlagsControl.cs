@@ -5,10 +5,10 @@ using System.ComponentModel;
 using System.Diagnostics;
 using System.Resources;
 
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Controls.Controls;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Controls.Controls;
 
-namespace _3S.ElreVia.SFCObject
+namespace PELTELOR.ElreVia.SFCObject
 {
 	/// <summary>
 	/// Summary description for FlagsControl.
@@ -153,7 +153,7 @@ namespace _3S.ElreVia.SFCObject
 		private void InitializeComponent()
         {
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(FlagsControl));
-            this._flagsTreeTableView = new _3S.ElreVia.Controls.Controls.TreeTableView();
+            this._flagsTreeTableView = new PELTELOR.ElreVia.Controls.Controls.TreeTableView();
             this.SuspendLayout();
             // 
             // _flagsTreeTableView
@@ -178,7 +178,7 @@ namespace _3S.ElreVia.SFCObject
             this._flagsTreeTableView.ShowPlusMinus = false;
             this._flagsTreeTableView.ShowRootLines = false;
             this._flagsTreeTableView.SizeChanged += new System.EventHandler(this.OnSizeChanged);
-            this._flagsTreeTableView.BeforeEdit += new _3S.ElreVia.Controls.Controls.TreeTableViewEditEventHandler(this.OnParametersTreeBeforeEdit);
+            this._flagsTreeTableView.BeforeEdit += new PELTELOR.ElreVia.Controls.Controls.TreeTableViewEditEventHandler(this.OnParametersTreeBeforeEdit);
             // 
             // FlagsControl
             // 

@@ -1,10 +1,10 @@
 using System;
 using System.Windows.Forms;
-using _3S.ElreVia.Core;
+using PELTELOR.ElreVia.Core;
 
-using _3S.ElreVia.Controls.Controls;
+using PELTELOR.ElreVia.Controls.Controls;
 
-namespace _3S.ElreVia.SFCObject
+namespace PELTELOR.ElreVia.SFCObject
 {
     /// <summary>
     /// Flat table with one root row per provider flag and four columns: Use, Variable, Declare,

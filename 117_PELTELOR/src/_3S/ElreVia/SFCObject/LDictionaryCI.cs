@@ -1,7 +1,7 @@
 using System;
-using _3S.ElreVia.Utilities;
+using PELTELOR.ElreVia.Utilities;
 
-namespace _3S.ElreVia.SFCObject
+namespace PELTELOR.ElreVia.SFCObject
 {
 	/// <summary>
 	/// Keys are compared ordinally and without regard to case, so "Step1" and "STEP1" are the same

@@ -1,15 +1,15 @@
 using System;
 using System.ComponentModel;
 using System.Windows.Forms;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.ProjectInfoObject;
-using _3S.ElreVia.Core.Objects;
-using _3S.ElreVia.Core.OnlineHelp;
-using _3S.ElreVia.ActionObject;
-using _3S.ElreVia.VarDeclObject;
-using _3S.ElreVia.POUObject;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.ProjectInfoObject;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.OnlineHelp;
+using PELTELOR.ElreVia.ActionObject;
+using PELTELOR.ElreVia.VarDeclObject;
+using PELTELOR.ElreVia.POUObject;
 
-namespace _3S.ElreVia.SFCObject
+namespace PELTELOR.ElreVia.SFCObject
 {
     [AssociatedOnlineHelpTopic("core.SFCObject.Options.chm::/core_sfcobject_options_home.htm")]
     public class OptionControl : System.Windows.Forms.UserControl
@@ -49,9 +49,9 @@ namespace _3S.ElreVia.SFCObject
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(OptionControl));
             this.tabControl = new System.Windows.Forms.TabControl();
             this._flagsTabPage = new System.Windows.Forms.TabPage();
-            this._flagsControl = new _3S.ElreVia.SFCObject.FlagsControl();
+            this._flagsControl = new PELTELOR.ElreVia.SFCObject.FlagsControl();
             this._buildTabPage = new System.Windows.Forms.TabPage();
-            this._buildControl = new _3S.ElreVia.SFCObject.BuildControl();
+            this._buildControl = new PELTELOR.ElreVia.SFCObject.BuildControl();
             this._applyToAllButton = new System.Windows.Forms.Button();
             this.tabControl.SuspendLayout();
             this._flagsTabPage.SuspendLayout();

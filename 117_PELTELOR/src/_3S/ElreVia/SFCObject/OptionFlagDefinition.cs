@@ -1,7 +1,7 @@
 using System;
 using System.Windows.Forms;
 
-namespace _3S.ElreVia.SFCObject
+namespace PELTELOR.ElreVia.SFCObject
 {
 	/// <summary>
 	/// Buffers edits to one flag. Until a value is set, Use and Declare read through to

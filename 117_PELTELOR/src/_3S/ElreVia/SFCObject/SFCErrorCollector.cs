@@ -1,14 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
-using _3S.ElreVia.Utilities;
-using _3S.ElreVia.Core.ReferenceHandling;
+using PELTELOR.ElreVia.Utilities;
+using PELTELOR.ElreVia.Core.ReferenceHandling;
 
-using _3S.ElreVia.Core.LanguageModel;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Objects;
 
-namespace _3S.ElreVia.SFCObject
+namespace PELTELOR.ElreVia.SFCObject
 {
 #pragma warning disable 0618
     #region [Class: SFCErrorCollector]

@@ -1,4 +1,4 @@
-namespace _3S.ElreVia.SFCObject
+namespace PELTELOR.ElreVia.SFCObject
 {
     /// <summary>
     /// AddIds is 0, so it is the value of a mode that has not been set.

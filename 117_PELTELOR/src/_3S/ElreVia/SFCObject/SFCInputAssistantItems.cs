@@ -1,22 +1,22 @@
 using System;
 using System.Text;
-using _3S.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Components;
 using System.Diagnostics;
-using _3S.ElreVia.ProjectInfoObject;
-using _3S.ElreVia.Core.Commands;
-using _3S.ElreVia.Core.Objects;
-using _3S.ElreVia.Utilities;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.ProjectInfoObject;
+using PELTELOR.ElreVia.Core.Commands;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Utilities;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.LanguageModel;
 
-namespace _3S.ElreVia.SFCObject
+namespace PELTELOR.ElreVia.SFCObject
 {
 	/// <summary>
 	/// Lists the jump labels of the SFC implementation embedded in the object. Returns null when
 	/// the object embeds no SFC implementation.
 	/// </summary>
 	[TypeGuidAttribute("{7D940416-942F-460e-AABC-086AC7347B38}")]
-	public class SFCJumpLabelsInputAssistantCategory : _3S.ElreVia.InputAssistant.IInputAssistantCategory
+	public class SFCJumpLabelsInputAssistantCategory : PELTELOR.ElreVia.InputAssistant.IInputAssistantCategory
 	{
 		string _stName;
 
@@ -44,7 +44,7 @@ namespace _3S.ElreVia.SFCObject
 			get { return false; }
 		}
 
-		public _3S.ElreVia.InputAssistant.IInputAssistantItem[] GetItems(bool bStructuredView, int nProjectHandle, System.Guid objectGuid)
+		public PELTELOR.ElreVia.InputAssistant.IInputAssistantItem[] GetItems(bool bStructuredView, int nProjectHandle, System.Guid objectGuid)
 		{
 			IMetaObjectStub stub = SystemInstances.ObjectMgr.GetMetaObjectStub(nProjectHandle, objectGuid);
 			System.Type[] embeddedTypes = stub.EmbeddedObjectTypes;
@@ -74,7 +74,7 @@ namespace _3S.ElreVia.SFCObject
 	/// Offers the visible BOOL inputs of the SFCActionControl block as action qualifiers.
 	/// </summary>
 	[TypeGuidAttribute("{34EC8F59-E7F5-49ca-9CB3-12A62137035F}")]
-	public class QualifierInputAssistantCategory : _3S.ElreVia.InputAssistant.IInputAssistantCategory2
+	public class QualifierInputAssistantCategory : PELTELOR.ElreVia.InputAssistant.IInputAssistantCategory2
 	{
 		string _stName;
 
@@ -101,12 +101,12 @@ namespace _3S.ElreVia.SFCObject
 
 		#region IInputAssistantCategory2 Members
 
-		public bool GetFlag(_3S.ElreVia.InputAssistant.CategoryFlags cfFlag)
+		public bool GetFlag(PELTELOR.ElreVia.InputAssistant.CategoryFlags cfFlag)
 		{
 			return false;
 		}
 
-		public void SetFlag(_3S.ElreVia.InputAssistant.CategoryFlags cfFlag, bool bSetTrue)
+		public void SetFlag(PELTELOR.ElreVia.InputAssistant.CategoryFlags cfFlag, bool bSetTrue)
 		{
 
 		}
@@ -117,7 +117,7 @@ namespace _3S.ElreVia.SFCObject
 		/// </summary>
 		public bool IsEmpty(int nProjectHandle, Guid objectGuid)
 		{
-			_3S.ElreVia.InputAssistant.IInputAssistantItem[] items = GetItems(false, nProjectHandle, objectGuid);
+			PELTELOR.ElreVia.InputAssistant.IInputAssistantItem[] items = GetItems(false, nProjectHandle, objectGuid);
 			if (items == null || items.Length == 0)
 				return true;
 			return false;
@@ -142,9 +142,9 @@ namespace _3S.ElreVia.SFCObject
 			get { return false; }
 		}
 
-		public _3S.ElreVia.InputAssistant.IInputAssistantItem[] GetItems(bool bStructuredView, int nProjectHandle, System.Guid objectGuid)
+		public PELTELOR.ElreVia.InputAssistant.IInputAssistantItem[] GetItems(bool bStructuredView, int nProjectHandle, System.Guid objectGuid)
 		{
-			LList<_3S.ElreVia.InputAssistant.IInputAssistantItem> aaiList = new LList<_3S.ElreVia.InputAssistant.IInputAssistantItem>();
+			LList<PELTELOR.ElreVia.InputAssistant.IInputAssistantItem> aaiList = new LList<PELTELOR.ElreVia.InputAssistant.IInputAssistantItem>();
 
 			IPreCompileContext context = null;
 			SystemInstances.LanguageModelMgr.FindSignature(objectGuid, out context);
@@ -188,7 +188,7 @@ namespace _3S.ElreVia.SFCObject
 
 			// Returns null rather than an empty array when nothing matched, which IsEmpty treats
 			// the same way.
-			_3S.ElreVia.InputAssistant.IInputAssistantItem[] aaiArray = null;
+			PELTELOR.ElreVia.InputAssistant.IInputAssistantItem[] aaiArray = null;
 			if (aaiList.Count > 0)
 				aaiArray = aaiList.ToArray();
 
@@ -202,7 +202,7 @@ namespace _3S.ElreVia.SFCObject
     /// Lists the object's direct sub-objects by name and icon. The optional filter decides which of
     /// them are offered.
     /// </summary>
-    public class LocalObjectsInputAssistantCategory : _3S.ElreVia.InputAssistant.IInputAssistantCategory2
+    public class LocalObjectsInputAssistantCategory : PELTELOR.ElreVia.InputAssistant.IInputAssistantCategory2
 	{
 		public delegate bool ValidObjectDelegate(int nProjectHandle, Guid objectGuid);
 
@@ -233,19 +233,19 @@ namespace _3S.ElreVia.SFCObject
 
 		#region IInputAssistantCategory2 Members
 
-		public bool GetFlag(_3S.ElreVia.InputAssistant.CategoryFlags cfFlag)
+		public bool GetFlag(PELTELOR.ElreVia.InputAssistant.CategoryFlags cfFlag)
 		{
 			return false;
 		}
 
-		public void SetFlag(_3S.ElreVia.InputAssistant.CategoryFlags cfFlag, bool bSetTrue)
+		public void SetFlag(PELTELOR.ElreVia.InputAssistant.CategoryFlags cfFlag, bool bSetTrue)
 		{
 
 		}
 
 		public bool IsEmpty(int nProjectHandle, Guid objectGuid)
 		{
-			_3S.ElreVia.InputAssistant.IInputAssistantItem[] items = GetItems(false, nProjectHandle, objectGuid);
+			PELTELOR.ElreVia.InputAssistant.IInputAssistantItem[] items = GetItems(false, nProjectHandle, objectGuid);
 			if (items == null || items.Length == 0)
 				return true;
 			return false;
@@ -270,9 +270,9 @@ namespace _3S.ElreVia.SFCObject
 			get { return false; }
 		}
 
-		public _3S.ElreVia.InputAssistant.IInputAssistantItem[] GetItems(bool bStructuredView, int nProjectHandle, System.Guid objectGuid)
+		public PELTELOR.ElreVia.InputAssistant.IInputAssistantItem[] GetItems(bool bStructuredView, int nProjectHandle, System.Guid objectGuid)
 		{
-            LList<_3S.ElreVia.InputAssistant.IInputAssistantItem> aaiList = new LList<_3S.ElreVia.InputAssistant.IInputAssistantItem>();
+            LList<PELTELOR.ElreVia.InputAssistant.IInputAssistantItem> aaiList = new LList<PELTELOR.ElreVia.InputAssistant.IInputAssistantItem>();
 
 			IMetaObjectStub stub = SystemInstances.ObjectMgr.GetMetaObjectStub(nProjectHandle, objectGuid);
 

@@ -1,8 +1,8 @@
 using System.Text;
 using System.Drawing;
-using _3S.ElreVia.Core;
+using PELTELOR.ElreVia.Core;
 
-namespace _3S.ElreVia.SFCObject
+namespace PELTELOR.ElreVia.SFCObject
 {
 	abstract class Strings
 	{

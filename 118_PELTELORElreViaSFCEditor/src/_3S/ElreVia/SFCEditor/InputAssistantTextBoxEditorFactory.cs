@@ -1,8 +1,8 @@
 using System;
-using _3S.ElreVia.PropertyView;
-using _3S.ElreVia.InputAssistant;
+using PELTELOR.ElreVia.PropertyView;
+using PELTELOR.ElreVia.InputAssistant;
 
-namespace _3S.ElreVia.SFCEditor
+namespace PELTELOR.ElreVia.SFCEditor
 {
 	/// <summary>
 	/// Hands out one editor, built once in the constructor, for every requested guid; the guid is

@@ -2,19 +2,19 @@ using System;
 using System.Windows.Forms;
 using System.Drawing;
 using System.Diagnostics;
-using _3S.ElreVia;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Controls;
-using _3S.ElreVia.PropertyView;
-using _3S.ElreVia.IECTextEditor;
-using _3S.ElreVia.OnlineUI;
-using _3S.ElreVia.CommonUtility.GenericValue;
-using _3S.ElreVia.Core.LanguageModel;
-using _3S.ElreVia.InputAssistant;
-using _3S.ElreVia.CommonUtility;
+using PELTELOR.ElreVia;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Controls;
+using PELTELOR.ElreVia.PropertyView;
+using PELTELOR.ElreVia.IECTextEditor;
+using PELTELOR.ElreVia.OnlineUI;
+using PELTELOR.ElreVia.CommonUtility.GenericValue;
+using PELTELOR.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.InputAssistant;
+using PELTELOR.ElreVia.CommonUtility;
 
-namespace _3S.ElreVia.SFCEditor
+namespace PELTELOR.ElreVia.SFCEditor
 {
 	/// <summary>
 	/// Property-grid editor showing a single-line IEC text box. When input assistant categories
@@ -123,7 +123,7 @@ namespace _3S.ElreVia.SFCEditor
 
 			// Selection start and length are packed into one long, matching CombinePosition in
 			// GetPositionOffset.
-			_3S.ElreVia.Controls.Controls.ControlPositionHelper.SplitPosition( lPositionOffset, out nSelectionStart, out nSelectionLength);
+			PELTELOR.ElreVia.Controls.Controls.ControlPositionHelper.SplitPosition( lPositionOffset, out nSelectionStart, out nSelectionLength);
 
 			if( textBox != null )
 				textBox.Select(nSelectionStart, nSelectionLength);
@@ -141,7 +141,7 @@ namespace _3S.ElreVia.SFCEditor
 				nSelectionLength = textBox.SelectionLength;
 			}
 
-			return _3S.ElreVia.Controls.Controls.ControlPositionHelper.CombinePosition(nSelectionStart, nSelectionLength);
+			return PELTELOR.ElreVia.Controls.Controls.ControlPositionHelper.CombinePosition(nSelectionStart, nSelectionLength);
 		}
 		
 		/// <summary>

@@ -1,12 +1,12 @@
 using System;
-using _3S.ElreVia.Controls.Controls;
-using _3S.ElreVia.SFCObject;
-using _3S.ElreVia.CommonUtility.GenericValue;
+using PELTELOR.ElreVia.Controls.Controls;
+using PELTELOR.ElreVia.SFCObject;
+using PELTELOR.ElreVia.CommonUtility.GenericValue;
 using System.Drawing;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Utilities;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Utilities;
 
-namespace _3S.ElreVia.SFCEditor
+namespace PELTELOR.ElreVia.SFCEditor
 {
 	/// <summary>
 	/// Visits an SFC element tree and creates the drawn cells for each element, registering them

@@ -1,18 +1,18 @@
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Core.Options;
-using _3S.ElreVia.Core.Project;
-using _3S.ElreVia.Core.SystemMessaging;
-using _3S.ElreVia.ImagePool;
-using _3S.ElreVia.ImagePool.Images;
-using _3S.ElreVia.VisualElemRepository;
-using _3S.ElreVia.VisualElemRepository.Profiles;
-using _3S.ElreVia.VisualObject;
-using _3S.ElreVia.VisualStyles.Resources;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Options;
+using PELTELOR.ElreVia.Core.Project;
+using PELTELOR.ElreVia.Core.SystemMessaging;
+using PELTELOR.ElreVia.ImagePool;
+using PELTELOR.ElreVia.ImagePool.Images;
+using PELTELOR.ElreVia.VisualElemRepository;
+using PELTELOR.ElreVia.VisualElemRepository.Profiles;
+using PELTELOR.ElreVia.VisualObject;
+using PELTELOR.ElreVia.VisualStyles.Resources;
 using System.Resources;
-using _3S.ElreVia.Utilities;
+using PELTELOR.ElreVia.Utilities;
 
-namespace _3S.ElreVia.VisualStyles
+namespace PELTELOR.ElreVia.VisualStyles
 {
     public static class Common
     {

@@ -1,6 +1,6 @@
 using System.Windows.Forms;
 
-namespace _3S.ElreVia.VisualStyles
+namespace PELTELOR.ElreVia.VisualStyles
 {
     /// <summary>
     /// Edits one location and name. OK is enabled only for an absolute location and a valid name

@@ -2,12 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows.Forms;
-using _3S.ElreVia.Controls.Common;
-using _3S.ElreVia.Controls.Controls;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.VisualStyles.Resources;
+using PELTELOR.ElreVia.Controls.Common;
+using PELTELOR.ElreVia.Controls.Controls;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.VisualStyles.Resources;
 
-namespace _3S.ElreVia.VisualStyles
+namespace PELTELOR.ElreVia.VisualStyles
 {
     /// <summary>
     /// Lists repository locations and lets the user add, modify, remove and reorder them. Every
@@ -111,7 +111,7 @@ namespace _3S.ElreVia.VisualStyles
             this._addButton = new System.Windows.Forms.Button();
             this._modifyButton = new System.Windows.Forms.Button();
             this._removeButton = new System.Windows.Forms.Button();
-            this._repositoriesView = new _3S.ElreVia.Controls.Controls.TreeTableView();
+            this._repositoriesView = new PELTELOR.ElreVia.Controls.Controls.TreeTableView();
             this._divider = new System.Windows.Forms.Label();
             this._closeButton = new System.Windows.Forms.Button();
             this._moveUpButton = new System.Windows.Forms.Button();

@@ -1,6 +1,6 @@
 using System;
 
-namespace _3S.ElreVia.VisualStyles
+namespace PELTELOR.ElreVia.VisualStyles
 {
     /// <summary>
     /// Here are all the guids to commands that are created in the visualization style component

@@ -3,12 +3,12 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Windows.Forms;
-using _3S.ElreVia.VisualStyles.Resources;
-using _3S.ElreVia.Core.SystemMessaging;
-using _3S.ElreVia.Controls.Common;
-using _3S.ElreVia.Core;
+using PELTELOR.ElreVia.VisualStyles.Resources;
+using PELTELOR.ElreVia.Core.SystemMessaging;
+using PELTELOR.ElreVia.Controls.Common;
+using PELTELOR.ElreVia.Core;
 
-namespace _3S.ElreVia.VisualStyles
+namespace PELTELOR.ElreVia.VisualStyles
 {
     internal static class InstallationHelper
     {

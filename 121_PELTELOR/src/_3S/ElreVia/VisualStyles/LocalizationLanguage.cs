@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Resources;
 
-namespace _3S.ElreVia.VisualStyles
+namespace PELTELOR.ElreVia.VisualStyles
 {
 	/// <summary>
 	/// Texts of one language, keyed by identifier. Keys are unique, non-null and non-empty.

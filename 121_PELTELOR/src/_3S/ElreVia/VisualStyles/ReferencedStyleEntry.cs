@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 
-namespace _3S.ElreVia.VisualStyles
+namespace PELTELOR.ElreVia.VisualStyles
 {
     /// <summary>
     /// Implementation for the simple IReferencedStyleEntry interface.

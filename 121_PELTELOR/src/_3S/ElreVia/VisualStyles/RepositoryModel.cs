@@ -5,19 +5,19 @@ using System.Windows.Forms;
 using System.Drawing.Text;
 using System.Drawing.Drawing2D;
 using System.Drawing.Imaging;
-using _3S.ElreVia.Utilities;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Core.Commands;
-using _3S.ElreVia.Core.Extensibility;
-using _3S.ElreVia.Core.Projects;
-using _3S.ElreVia.Core.Settings;
-using _3S.ElreVia.Core.UI;
-using _3S.ElreVia.Core.Objects;
-using _3S.ElreVia.ImagePool;
-using _3S.ElreVia.Controls.Controls;
+using PELTELOR.ElreVia.Utilities;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Commands;
+using PELTELOR.ElreVia.Core.Extensibility;
+using PELTELOR.ElreVia.Core.Projects;
+using PELTELOR.ElreVia.Core.Settings;
+using PELTELOR.ElreVia.Core.UI;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.ImagePool;
+using PELTELOR.ElreVia.Controls.Controls;
 
-namespace _3S.ElreVia.VisualStyles
+namespace PELTELOR.ElreVia.VisualStyles
 {
 	/// <summary>
 	/// Tree-table model whose root nodes mirror Repository.Singleton.Sources one to one and in the

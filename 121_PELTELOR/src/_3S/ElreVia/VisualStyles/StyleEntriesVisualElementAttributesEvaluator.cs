@@ -2,10 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.VisualElemRepository;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.VisualElemRepository;
 
-namespace _3S.ElreVia.VisualStyles
+namespace PELTELOR.ElreVia.VisualStyles
 {
     [TypeGuid("{08C77AF1-81AE-481c-A350-839D6B136966}")]
     public class StyleEntriesVisualElementAttributesEvaluator : IStyleEntriesVisualElementAttributesEvaluator

@@ -1,7 +1,7 @@
 using System;
-using _3S.ElreVia.Utilities;
+using PELTELOR.ElreVia.Utilities;
 
-namespace _3S.ElreVia.VisualStyles
+namespace PELTELOR.ElreVia.VisualStyles
 {
 	/// <summary>Exception from the visualization styles manager indicating an invalid value</summary>
 	public class VisualStylesInvalidValueException : VisualStylesException

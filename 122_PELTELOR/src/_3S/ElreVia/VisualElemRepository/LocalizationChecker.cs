@@ -1,13 +1,13 @@
 using System;
 using System.Collections.Generic;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.LanguageModel;
-using _3S.ElreVia.VisualElem;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.VisualElem;
 using System.Diagnostics;
-using _3S.ElreVia.Core.Messages;
-using _3S.ElreVia.Core.SymbolConfiguration;
+using PELTELOR.ElreVia.Core.Messages;
+using PELTELOR.ElreVia.Core.SymbolConfiguration;
 
-namespace _3S.ElreVia.VisualElemRepository
+namespace PELTELOR.ElreVia.VisualElemRepository
 {
     /// <summary>
     /// This component checks, whether all (translatable) variables in the signature of an element
@@ -368,7 +368,7 @@ namespace _3S.ElreVia.VisualElemRepository
         {
             LocalizationResult resutl;
             TextLocalizationHelper loc = GetLocalizer(stLibraryId);
-            _3S.ElreVia.TextList.ITextListObject textList;
+            PELTELOR.ElreVia.TextList.ITextListObject textList;
             // Lookups always use the "Default" language.
             loc.GetLocalizedText(textId, DEFAULT_LANGUAGE, out textList, out resutl);
             switch (resutl)

@@ -1,17 +1,17 @@
 using System;
 using System.Diagnostics;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Core.LibraryManagement;
-using _3S.ElreVia.Core.ProjectArchive;
-using _3S.ElreVia.Core.Resources;
-using _3S.ElreVia.Core.TypeSystem;
-using _3S.ElreVia.DeviceCommunication;
-using _3S.ElreVia.Core.Objects;
-using _3S.ElreVia.Core.LanguageModel;
-using _3S.ElreVia.TextList;
-using _3S.ElreVia.VisualElemRepository.Profiles;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.LibraryManagement;
+using PELTELOR.ElreVia.Core.ProjectArchive;
+using PELTELOR.ElreVia.Core.Resources;
+using PELTELOR.ElreVia.Core.TypeSystem;
+using PELTELOR.ElreVia.DeviceCommunication;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.TextList;
+using PELTELOR.ElreVia.VisualElemRepository.Profiles;
 
-namespace _3S.ElreVia.VisualElemRepository
+namespace PELTELOR.ElreVia.VisualElemRepository
 {
     /// <summary>
     /// Base class of the private helper classes, which handle localization of signatures during compilation.

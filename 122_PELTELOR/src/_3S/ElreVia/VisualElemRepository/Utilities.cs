@@ -5,22 +5,22 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Text;
-using _3S.ElreVia;
-using _3S.ElreVia.Core.Objects;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Core.LanguageModel;
-using _3S.ElreVia.Core.Messages;
-using _3S.ElreVia.VisualObject;
-using _3S.ElreVia.VisualElem;
-using _3S.ElreVia.VisualElemRepository.Profiles;
-using _3S.ElreVia.LibManObject;
-using _3S.ElreVia.ObjectManagerUtilities;
-using _3S.ElreVia.ProjectInfoObject;
-using _3S.ElreVia.TextList;
-using _3S.ElreVia.Controls;
+using PELTELOR.ElreVia;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.Core.Messages;
+using PELTELOR.ElreVia.VisualObject;
+using PELTELOR.ElreVia.VisualElem;
+using PELTELOR.ElreVia.VisualElemRepository.Profiles;
+using PELTELOR.ElreVia.LibManObject;
+using PELTELOR.ElreVia.ObjectManagerUtilities;
+using PELTELOR.ElreVia.ProjectInfoObject;
+using PELTELOR.ElreVia.TextList;
+using PELTELOR.ElreVia.Controls;
 
-namespace _3S.ElreVia.VisualElemRepository
+namespace PELTELOR.ElreVia.VisualElemRepository
 {
 	/// <summary>
 	/// Utilities class.
@@ -80,7 +80,7 @@ namespace _3S.ElreVia.VisualElemRepository
 		/// </summary>
 		/// <param name="stProfileName">name of oem book or oem element category (this is the primary key)</param>
 		/// <param name="bExtension">true if it is an oem element and false if it is an oem book</param>
-		/// <param name="nType">see <see cref="_3S.ElreVia.VisualElemRepository.Profiles.SingleOemBookInformation"/>._Type or <see cref="_3S.ElreVia.VisualElemRepository.Profiles.SingleOemElementInformation"/>._Type</param>
+		/// <param name="nType">see <see cref="PELTELOR.ElreVia.VisualElemRepository.Profiles.SingleOemBookInformation"/>._Type or <see cref="PELTELOR.ElreVia.VisualElemRepository.Profiles.SingleOemElementInformation"/>._Type</param>
 		public static void CheckProfileNameAndThrow(string stProfileName, bool bExtension, int nType)
 		{
 			Exception ex = CheckProfileName(stProfileName, bExtension, nType);
@@ -94,7 +94,7 @@ namespace _3S.ElreVia.VisualElemRepository
 		/// <returns>the exception which should be thrown. Or null if everything is fine.</returns>
 		/// <param name="stProfileName">name of oem book or oem element category (this is the primary key)</param>
 		/// <param name="bExtension">true if it is an oem element and false if it is an oem book</param>
-		/// <param name="nType">see <see cref="_3S.ElreVia.VisualElemRepository.Profiles.SingleOemBookInformation"/>._Type or <see cref="_3S.ElreVia.VisualElemRepository.Profiles.SingleOemElementInformation"/>._Type</param>
+		/// <param name="nType">see <see cref="PELTELOR.ElreVia.VisualElemRepository.Profiles.SingleOemBookInformation"/>._Type or <see cref="PELTELOR.ElreVia.VisualElemRepository.Profiles.SingleOemElementInformation"/>._Type</param>
 		public static Exception CheckProfileName(string stProfileName, bool bExtension, int nType)
 		{
 			// Null is reported with ArgumentNullException rather than InvalidProfileNameException,
@@ -132,7 +132,7 @@ namespace _3S.ElreVia.VisualElemRepository
 
 		/// <summary>
 		/// Try to find a library corresponding to the given displayed name.
-		/// Contrary to <see cref="_3S.ElreVia.LibManObject.IManagedLibraryRepository.GetLibrary"/> it does not
+		/// Contrary to <see cref="PELTELOR.ElreVia.LibManObject.IManagedLibraryRepository.GetLibrary"/> it does not
 		/// consider the major and minor version information.
 		/// </summary>
 		/// <returns>The managed library that was found or null</returns>

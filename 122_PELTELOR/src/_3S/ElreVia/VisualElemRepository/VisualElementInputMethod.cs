@@ -1,10 +1,10 @@
 using System;
 using System.Collections;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Objects;
 
 
-namespace _3S.ElreVia.VisualElemRepository
+namespace PELTELOR.ElreVia.VisualElemRepository
 {
    /// <summary>
    /// One callable method of an input, with its parameters and, if it is an event method, the event

@@ -1,11 +1,11 @@
 using System.Collections;
 using System.Collections.Generic;
-using _3S.ElreVia.VisualElem;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.VisualElem;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Objects;
 
 
-namespace _3S.ElreVia.VisualElemRepository
+namespace PELTELOR.ElreVia.VisualElemRepository
 {
    /// <summary>
    /// Stored form of one input, kept inside AllInputsPersistentInfo. Fields are saved under their

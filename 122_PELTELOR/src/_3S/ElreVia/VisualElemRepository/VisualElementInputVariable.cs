@@ -1,10 +1,10 @@
 using System;
 using System.Collections;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Objects;
 
 
-namespace _3S.ElreVia.VisualElemRepository
+namespace PELTELOR.ElreVia.VisualElemRepository
 {
    /// <summary>
    /// Name, type and operator have no setters, so they come only from this constructor or from
@@ -20,7 +20,7 @@ namespace _3S.ElreVia.VisualElemRepository
       [DefaultSerialization("Type"), StorageVersion("3.3.0.0")]
       string _stType;
       [DefaultSerialization("Operator"), StorageVersion("3.3.0.0")]
-      _3S.ElreVia.Core.LanguageModel.Operator _op;
+      PELTELOR.ElreVia.Core.LanguageModel.Operator _op;
       [DefaultSerialization("Attributes"), StorageVersion("3.3.0.0")]
       CaseInsensitiveHashtable _htAttributes = new CaseInsensitiveHashtable();
       #endregion
@@ -29,7 +29,7 @@ namespace _3S.ElreVia.VisualElemRepository
       public VisualElementInputVariable()
       {}
       public VisualElementInputVariable(string stName, string stType,
-         _3S.ElreVia.Core.LanguageModel.Operator op, Hashtable htAttrs)
+         PELTELOR.ElreVia.Core.LanguageModel.Operator op, Hashtable htAttrs)
       {
          // Name and type must be non-null and non-empty, and htAttrs must be non-null.
          if(stName == null)
@@ -65,7 +65,7 @@ namespace _3S.ElreVia.VisualElemRepository
       {
          get{ return _stType; }
       }
-      public _3S.ElreVia.Core.LanguageModel.Operator VariableType
+      public PELTELOR.ElreVia.Core.LanguageModel.Operator VariableType
       {
          get { return _op; }
       }

@@ -2,14 +2,14 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Core.Objects;
-using _3S.ElreVia.Core.OnlineHelp;
-using _3S.ElreVia.Core.Views;
-using _3S.ElreVia.DeviceObject;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.OnlineHelp;
+using PELTELOR.ElreVia.Core.Views;
+using PELTELOR.ElreVia.DeviceObject;
 
-namespace _3S.ElreVia.ApplicationObject
+namespace PELTELOR.ElreVia.ApplicationObject
 {
 	/// <summary>
 	/// Application object factory.
@@ -37,7 +37,7 @@ namespace _3S.ElreVia.ApplicationObject
 		{
 			get 
 			{
-				return SystemInstances.Engine.ResourceManager.GetIcon(GetType(), "_3S.ElreVia.ApplicationObject.Resources.ApplicationLarge.ico");
+				return SystemInstances.Engine.ResourceManager.GetIcon(GetType(), "PELTELOR.ElreVia.ApplicationObject.Resources.ApplicationLarge.ico");
 			}
 		}
 
@@ -128,7 +128,7 @@ namespace _3S.ElreVia.ApplicationObject
 		{
 			get 
 			{
-				return SystemInstances.Engine.ResourceManager.GetIcon(GetType(), "_3S.ElreVia.ApplicationObject.Resources.ApplicationSmall.ico");			
+				return SystemInstances.Engine.ResourceManager.GetIcon(GetType(), "PELTELOR.ElreVia.ApplicationObject.Resources.ApplicationSmall.ico");			
 			}
 		}
 

@@ -1,15 +1,15 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Core.Objects;
-using _3S.ElreVia.Core.Online;
-using _3S.ElreVia.Core.OnlineHelp;
-using _3S.ElreVia.Core.Views;
-using _3S.ElreVia.DeviceObject;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.Online;
+using PELTELOR.ElreVia.Core.OnlineHelp;
+using PELTELOR.ElreVia.Core.Views;
+using PELTELOR.ElreVia.DeviceObject;
 
-namespace _3S.ElreVia.ApplicationObject
+namespace PELTELOR.ElreVia.ApplicationObject
 {
 	/// <summary>
 	/// Edits the boot application settings directly on the application object. There is nothing
@@ -304,7 +304,7 @@ namespace _3S.ElreVia.ApplicationObject
 			{
 				return SystemInstances.Engine.ResourceManager.GetIcon(
 					GetType(),
-					"_3S.ElreVia.ApplicationObject.Resources.ApplicationSmall.ico");
+					"PELTELOR.ElreVia.ApplicationObject.Resources.ApplicationSmall.ico");
 			}
 		}
 

@@ -2,13 +2,13 @@ using System;
 using System.Text;
 using System.Drawing;
 
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Objects;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Core.Views;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Views;
 
 
-namespace _3S.ElreVia.ApplicationObject
+namespace PELTELOR.ElreVia.ApplicationObject
 {
 	/// <summary>
 	/// Type id under which this factory is registered.
@@ -69,7 +69,7 @@ namespace _3S.ElreVia.ApplicationObject
 		{
 			get
 			{
-				return SystemInstances.Engine.ResourceManager.GetIcon(this.GetType(), "_3S.ElreVia.ApplicationObject.Resources.ApplicationSmall.ico");
+				return SystemInstances.Engine.ResourceManager.GetIcon(this.GetType(), "PELTELOR.ElreVia.ApplicationObject.Resources.ApplicationSmall.ico");
 			}
 		}
 

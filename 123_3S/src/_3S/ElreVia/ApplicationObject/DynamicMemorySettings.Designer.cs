@@ -1,4 +1,4 @@
-namespace _3S.ElreVia.ApplicationObject
+namespace PELTELOR.ElreVia.ApplicationObject
 {
 	partial class DynamicMemorySettings
 	{
@@ -168,7 +168,7 @@ namespace _3S.ElreVia.ApplicationObject
 
 		#endregion
 
-		private _3S.ElreVia.Core.Objects.IEditor _editor;
+		private PELTELOR.ElreVia.Core.Objects.IEditor _editor;
 		private bool _bReloadActive = false;
 		private System.Windows.Forms.CheckBox _cbSupport;
 		private System.Windows.Forms.TextBox _tbSize;

@@ -1,10 +1,10 @@
 using System;
 using System.Windows.Forms;
 
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Views;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Views;
 
-namespace _3S.ElreVia.ApplicationObject
+namespace PELTELOR.ElreVia.ApplicationObject
 {
 	public partial class DynamicMemorySettings : UserControl, IPropertiesEditorView, Core.Objects.IEditor
 	{

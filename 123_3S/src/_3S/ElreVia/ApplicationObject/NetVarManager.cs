@@ -3,14 +3,14 @@ using System.Collections;
 using System.Resources;
 using System.Runtime.InteropServices;
 
-using _3S.ElreVia.Core;
-using _3S.ElreVia.GVLObject;
-using _3S.ElreVia.Core.LanguageModel;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Utilities;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.GVLObject;
+using PELTELOR.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Utilities;
 
 
-namespace _3S.ElreVia.ApplicationObject
+namespace PELTELOR.ElreVia.ApplicationObject
 {
 	#region class NetVarManager
 	public class NetVarManager

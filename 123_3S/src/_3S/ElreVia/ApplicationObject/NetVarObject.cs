@@ -1,13 +1,13 @@
 using System;
 
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.SystemObjects;
-using _3S.ElreVia.Core.Objects;
-using _3S.ElreVia.GVLObject;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.SystemObjects;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.GVLObject;
 using Utilities;
 
 
-namespace _3S.ElreVia.ApplicationObject
+namespace PELTELOR.ElreVia.ApplicationObject
 {	
 	/// <summary>
 	/// Holds the network variable settings of one object, together with its application and its

@@ -2,11 +2,11 @@ using System;
 
 using System.Text;
 
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.LanguageModel;
 
 
-namespace _3S.ElreVia.CodeSH
+namespace PELTELOR.ElreVia.CodeSH
 {
 	/// <summary>
 	/// Class for disassembly of SH opcodes, (to be) used by concrete implementation for a specific device

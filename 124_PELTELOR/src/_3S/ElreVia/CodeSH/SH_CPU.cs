@@ -1,4 +1,4 @@
-namespace _3S.ElreVia.CodeSH
+namespace PELTELOR.ElreVia.CodeSH
 {
 	/// <summary>
 	/// The disassembler compares these values with &gt;=, so the numeric order decides which

@@ -4,14 +4,14 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 using System.IO;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Controls.Forms;
-using _3S.ElreVia.Controls.Controls;
-using _3S.ElreVia.PackageManagement;
-using IComponent = _3S.ElreVia.PackageManagement.IComponent;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Controls.Forms;
+using PELTELOR.ElreVia.Controls.Controls;
+using PELTELOR.ElreVia.PackageManagement;
+using IComponent = PELTELOR.ElreVia.PackageManagement.IComponent;
 
-namespace _3S.ElreVia.PackageManagementUI
+namespace PELTELOR.ElreVia.PackageManagementUI
 {
     /// <summary>
     /// Wizard that walks through licence, setup type, components, target profiles and directories,
@@ -35,31 +35,31 @@ namespace _3S.ElreVia.PackageManagementUI
         private WizardPage _nextPage;
 
         private System.ComponentModel.IContainer components;
-        private _3S.ElreVia.Controls.Controls.WizardPage _licenseAgreementPage;
+        private PELTELOR.ElreVia.Controls.Controls.WizardPage _licenseAgreementPage;
         private System.Windows.Forms.CheckBox _acceptLicenseAgreementCheckBox;
-        private _3S.ElreVia.Controls.Controls.WizardPage _setupTypePage;
+        private PELTELOR.ElreVia.Controls.Controls.WizardPage _setupTypePage;
         private System.Windows.Forms.RadioButton _completeSetupRadioButton;
         private System.Windows.Forms.RadioButton _customizedSetupRadioButton;
         private System.Windows.Forms.RadioButton _typicalSetupRadioButton;
-        private _3S.ElreVia.Controls.Controls.WizardPage _componentSelectionPage;
-        private _3S.ElreVia.Controls.Controls.WizardPage _targetProfileSelectionPage;
-        private _3S.ElreVia.Controls.Controls.WizardPage _directoriesPage;
-        private _3S.ElreVia.Controls.Controls.WizardPage _progressPage;
+        private PELTELOR.ElreVia.Controls.Controls.WizardPage _componentSelectionPage;
+        private PELTELOR.ElreVia.Controls.Controls.WizardPage _targetProfileSelectionPage;
+        private PELTELOR.ElreVia.Controls.Controls.WizardPage _directoriesPage;
+        private PELTELOR.ElreVia.Controls.Controls.WizardPage _progressPage;
         private System.Windows.Forms.ProgressBar _itemProgressBar;
         private System.Windows.Forms.Label _currentItemLabel;
         private System.Windows.Forms.Label _currentComponentLabel;
         private System.Windows.Forms.ProgressBar _componentProgressBar;
-        private _3S.ElreVia.Controls.Controls.WizardPage _setupCancelledPage;
-        private _3S.ElreVia.Controls.Controls.WizardPage _setupCompletedPage;
+        private PELTELOR.ElreVia.Controls.Controls.WizardPage _setupCancelledPage;
+        private PELTELOR.ElreVia.Controls.Controls.WizardPage _setupCompletedPage;
         private System.Windows.Forms.Label _restartLabel;
         private System.Windows.Forms.RichTextBox _readMeRichTextBox;
         private System.Windows.Forms.WebBrowser _licenseAgreementWebBrowser;
         private System.Windows.Forms.Timer _startInstallationTimer;
-        private _3S.ElreVia.Controls.Controls.TreeTableView _componentTreeView;
+        private PELTELOR.ElreVia.Controls.Controls.TreeTableView _componentTreeView;
         private System.Windows.Forms.Label _componentDescriptionLabel;
-        private _3S.ElreVia.Controls.Controls.TreeTableView _targetProfileList;
+        private PELTELOR.ElreVia.Controls.Controls.TreeTableView _targetProfileList;
         private System.Windows.Forms.Label _directoryDescriptionLabel;
-        private _3S.ElreVia.Controls.Controls.TreeTableView _directoryList;
+        private PELTELOR.ElreVia.Controls.Controls.TreeTableView _directoryList;
         private System.Windows.Forms.Label _customizedSetupDescriptionLabel;
         #endregion
 
@@ -730,27 +730,27 @@ namespace _3S.ElreVia.PackageManagementUI
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(InstallationWizardDialog));
             this._componentDescriptionLabel = new System.Windows.Forms.Label();
             this._customizedSetupDescriptionLabel = new System.Windows.Forms.Label();
-            this._licenseAgreementPage = new _3S.ElreVia.Controls.Controls.WizardPage();
+            this._licenseAgreementPage = new PELTELOR.ElreVia.Controls.Controls.WizardPage();
             this._licenseAgreementWebBrowser = new System.Windows.Forms.WebBrowser();
             this._acceptLicenseAgreementCheckBox = new System.Windows.Forms.CheckBox();
-            this._setupTypePage = new _3S.ElreVia.Controls.Controls.WizardPage();
+            this._setupTypePage = new PELTELOR.ElreVia.Controls.Controls.WizardPage();
             this._customizedSetupRadioButton = new System.Windows.Forms.RadioButton();
             this._typicalSetupRadioButton = new System.Windows.Forms.RadioButton();
             this._completeSetupRadioButton = new System.Windows.Forms.RadioButton();
-            this._componentSelectionPage = new _3S.ElreVia.Controls.Controls.WizardPage();
-            this._componentTreeView = new _3S.ElreVia.Controls.Controls.TreeTableView();
-            this._targetProfileSelectionPage = new _3S.ElreVia.Controls.Controls.WizardPage();
-            this._targetProfileList = new _3S.ElreVia.Controls.Controls.TreeTableView();
-            this._directoriesPage = new _3S.ElreVia.Controls.Controls.WizardPage();
+            this._componentSelectionPage = new PELTELOR.ElreVia.Controls.Controls.WizardPage();
+            this._componentTreeView = new PELTELOR.ElreVia.Controls.Controls.TreeTableView();
+            this._targetProfileSelectionPage = new PELTELOR.ElreVia.Controls.Controls.WizardPage();
+            this._targetProfileList = new PELTELOR.ElreVia.Controls.Controls.TreeTableView();
+            this._directoriesPage = new PELTELOR.ElreVia.Controls.Controls.WizardPage();
             this._directoryDescriptionLabel = new System.Windows.Forms.Label();
-            this._directoryList = new _3S.ElreVia.Controls.Controls.TreeTableView();
-            this._progressPage = new _3S.ElreVia.Controls.Controls.WizardPage();
+            this._directoryList = new PELTELOR.ElreVia.Controls.Controls.TreeTableView();
+            this._progressPage = new PELTELOR.ElreVia.Controls.Controls.WizardPage();
             this._itemProgressBar = new System.Windows.Forms.ProgressBar();
             this._currentItemLabel = new System.Windows.Forms.Label();
             this._currentComponentLabel = new System.Windows.Forms.Label();
             this._componentProgressBar = new System.Windows.Forms.ProgressBar();
-            this._setupCancelledPage = new _3S.ElreVia.Controls.Controls.WizardPage();
-            this._setupCompletedPage = new _3S.ElreVia.Controls.Controls.WizardPage();
+            this._setupCancelledPage = new PELTELOR.ElreVia.Controls.Controls.WizardPage();
+            this._setupCompletedPage = new PELTELOR.ElreVia.Controls.Controls.WizardPage();
             this._readMeRichTextBox = new System.Windows.Forms.RichTextBox();
             this._restartLabel = new System.Windows.Forms.Label();
             this._startInstallationTimer = new System.Windows.Forms.Timer(this.components);
@@ -775,7 +775,7 @@ namespace _3S.ElreVia.PackageManagementUI
             this.wizardControl.Picture = Properties.Resources.Bmp_Maintain;
             this.wizardControl.SelectedIndex = 0;
             resources.ApplyResources(this.wizardControl, "wizardControl");
-            this.wizardControl.WizardPages.AddRange(new _3S.ElreVia.Controls.Controls.WizardPage[] {
+            this.wizardControl.WizardPages.AddRange(new PELTELOR.ElreVia.Controls.Controls.WizardPage[] {
                 this._licenseAgreementPage,
                 this._setupTypePage,
                 this._componentSelectionPage,
@@ -858,7 +858,7 @@ namespace _3S.ElreVia.PackageManagementUI
             this._setupTypePage.Controls.Add(this._completeSetupRadioButton);
             this._setupTypePage.FullPage = false;
             this._setupTypePage.Name = "_setupTypePage";
-            ((_3S.ElreVia.Controls.Controls.TabPage)this._setupTypePage).Selected = false;
+            ((PELTELOR.ElreVia.Controls.Controls.TabPage)this._setupTypePage).Selected = false;
             // 
             // _customizedSetupRadioButton
             // 
@@ -890,7 +890,7 @@ namespace _3S.ElreVia.PackageManagementUI
             this._componentSelectionPage.Controls.Add(this._componentTreeView);
             this._componentSelectionPage.FullPage = false;
             this._componentSelectionPage.Name = "_componentSelectionPage";
-            ((_3S.ElreVia.Controls.Controls.TabPage)this._componentSelectionPage).Selected = false;
+            ((PELTELOR.ElreVia.Controls.Controls.TabPage)this._componentSelectionPage).Selected = false;
             // 
             // _componentTreeView
             // 
@@ -925,7 +925,7 @@ namespace _3S.ElreVia.PackageManagementUI
             this._targetProfileSelectionPage.Controls.Add(this._targetProfileList);
             this._targetProfileSelectionPage.FullPage = false;
             this._targetProfileSelectionPage.Name = "_targetProfileSelectionPage";
-            ((_3S.ElreVia.Controls.Controls.TabPage)this._targetProfileSelectionPage).Selected = false;
+            ((PELTELOR.ElreVia.Controls.Controls.TabPage)this._targetProfileSelectionPage).Selected = false;
             // 
             // _targetProfileList
             // 
@@ -960,7 +960,7 @@ namespace _3S.ElreVia.PackageManagementUI
             this._directoriesPage.Controls.Add(this._directoryList);
             this._directoriesPage.FullPage = false;
             this._directoriesPage.Name = "_directoriesPage";
-            ((_3S.ElreVia.Controls.Controls.TabPage)this._directoriesPage).Selected = false;
+            ((PELTELOR.ElreVia.Controls.Controls.TabPage)this._directoriesPage).Selected = false;
             // 
             // _directoryDescriptionLabel
             // 
@@ -1004,7 +1004,7 @@ namespace _3S.ElreVia.PackageManagementUI
             this._progressPage.Controls.Add(this._componentProgressBar);
             this._progressPage.FullPage = false;
             this._progressPage.Name = "_progressPage";
-            ((_3S.ElreVia.Controls.Controls.TabPage)this._progressPage).Selected = false;
+            ((PELTELOR.ElreVia.Controls.Controls.TabPage)this._progressPage).Selected = false;
             // 
             // _itemProgressBar
             // 
@@ -1032,7 +1032,7 @@ namespace _3S.ElreVia.PackageManagementUI
             this._setupCancelledPage.Controls.Add(label7);
             this._setupCancelledPage.FullPage = false;
             this._setupCancelledPage.Name = "_setupCancelledPage";
-            ((_3S.ElreVia.Controls.Controls.TabPage)this._setupCancelledPage).Selected = false;
+            ((PELTELOR.ElreVia.Controls.Controls.TabPage)this._setupCancelledPage).Selected = false;
             // 
             // _setupCompletedPage
             // 
@@ -1042,7 +1042,7 @@ namespace _3S.ElreVia.PackageManagementUI
             this._setupCompletedPage.Controls.Add(label8);
             this._setupCompletedPage.FullPage = false;
             this._setupCompletedPage.Name = "_setupCompletedPage";
-            ((_3S.ElreVia.Controls.Controls.TabPage)this._setupCompletedPage).Selected = false;
+            ((PELTELOR.ElreVia.Controls.Controls.TabPage)this._setupCompletedPage).Selected = false;
             // 
             // _readMeRichTextBox
             // 

@@ -3,13 +3,13 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
-using _3S.ElreVia.Controls.Controls;
-using _3S.ElreVia.Controls.Forms;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Engine;
-using _3S.ElreVia.PackageManagement;
+using PELTELOR.ElreVia.Controls.Controls;
+using PELTELOR.ElreVia.Controls.Forms;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Engine;
+using PELTELOR.ElreVia.PackageManagement;
 
-namespace _3S.ElreVia.PackageManagementUI {
+namespace PELTELOR.ElreVia.PackageManagementUI {
     /// <summary>
     /// Confirms, then uninstalls each context in turn, then reports whether a restart is needed.
     /// </summary>
@@ -136,7 +136,7 @@ namespace _3S.ElreVia.PackageManagementUI {
             wizardControl.SelectedIndex = wizardControl.WizardPages.Count - 1; // Go to completited page...
         }
 
-        void OnComponentProgress(object sender, global::_3S.ElreVia.PackageManagement.ComponentProgressEventArgs e) {
+        void OnComponentProgress(object sender, global::PELTELOR.ElreVia.PackageManagement.ComponentProgressEventArgs e) {
             _currentComponentLabel.Text = e.CurrentComponent;
 
             _componentProgressBar.Minimum = 0;
@@ -149,7 +149,7 @@ namespace _3S.ElreVia.PackageManagementUI {
             Application.DoEvents(); // To update dialog...
         }
 
-        void OnItemProgress(object sender, global::_3S.ElreVia.PackageManagement.ItemProgressEventArgs e) {
+        void OnItemProgress(object sender, global::PELTELOR.ElreVia.PackageManagement.ItemProgressEventArgs e) {
             _currentComponentLabel.Text = e.CurrentComponent;
             _currentItemLabel.Text = e.CurrentItem;
 
@@ -185,9 +185,9 @@ namespace _3S.ElreVia.PackageManagementUI {
         private System.Windows.Forms.Label _currentItemLabel;
         private System.Windows.Forms.ProgressBar _itemProgressBar;
         private System.Windows.Forms.Label _restartLabel;
-        private _3S.ElreVia.Controls.Controls.WizardPage _confirmPage;
-        private _3S.ElreVia.Controls.Controls.WizardPage _progressPage;
-        private _3S.ElreVia.Controls.Controls.WizardPage _completedPage;
+        private PELTELOR.ElreVia.Controls.Controls.WizardPage _confirmPage;
+        private PELTELOR.ElreVia.Controls.Controls.WizardPage _progressPage;
+        private PELTELOR.ElreVia.Controls.Controls.WizardPage _completedPage;
 
         /// <summary>
         /// Required method for Designer support - do not modify
@@ -196,13 +196,13 @@ namespace _3S.ElreVia.PackageManagementUI {
         private void InitializeComponent() {
 			this.components = new System.ComponentModel.Container();
 			System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(UninstallationWizardDialog));
-			this._confirmPage = new _3S.ElreVia.Controls.Controls.WizardPage();
-			this._progressPage = new _3S.ElreVia.Controls.Controls.WizardPage();
+			this._confirmPage = new PELTELOR.ElreVia.Controls.Controls.WizardPage();
+			this._progressPage = new PELTELOR.ElreVia.Controls.Controls.WizardPage();
 			this._itemProgressBar = new System.Windows.Forms.ProgressBar();
 			this._currentItemLabel = new System.Windows.Forms.Label();
 			this._currentComponentLabel = new System.Windows.Forms.Label();
 			this._componentProgressBar = new System.Windows.Forms.ProgressBar();
-			this._completedPage = new _3S.ElreVia.Controls.Controls.WizardPage();
+			this._completedPage = new PELTELOR.ElreVia.Controls.Controls.WizardPage();
 			this._restartLabel = new System.Windows.Forms.Label();
 			this._startInstallationTimer = new System.Windows.Forms.Timer(this.components);
 			System.Windows.Forms.Label label1 = new System.Windows.Forms.Label();
@@ -214,10 +214,10 @@ namespace _3S.ElreVia.PackageManagementUI {
 			// 
 			// wizardControl
 			// 
-			this.wizardControl.Picture = global::_3S.ElreVia.PackageManagementUI.Properties.Resources.Bmp_Maintain;
+			this.wizardControl.Picture = global::PELTELOR.ElreVia.PackageManagementUI.Properties.Resources.Bmp_Maintain;
 			this.wizardControl.SelectedIndex = 0;
 			resources.ApplyResources(this.wizardControl, "wizardControl");
-			this.wizardControl.WizardPages.AddRange(new _3S.ElreVia.Controls.Controls.WizardPage[] {
+			this.wizardControl.WizardPages.AddRange(new PELTELOR.ElreVia.Controls.Controls.WizardPage[] {
             this._confirmPage,
             this._progressPage,
             this._completedPage});
@@ -299,7 +299,7 @@ namespace _3S.ElreVia.PackageManagementUI {
 			this.MinimizeBox = false;
 			this.Name = "UninstallationWizardDialog";
 			this.ShowInTaskbar = false;
-			this.TitleMode = _3S.ElreVia.Controls.Forms.WizardDialog.TitleModes.None;
+			this.TitleMode = PELTELOR.ElreVia.Controls.Forms.WizardDialog.TitleModes.None;
 			this._confirmPage.ResumeLayout(false);
 			this._progressPage.ResumeLayout(false);
 			this._completedPage.ResumeLayout(false);

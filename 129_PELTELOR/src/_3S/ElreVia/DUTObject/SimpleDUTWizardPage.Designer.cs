@@ -4,22 +4,22 @@ using System.Diagnostics;
 using System.Drawing;
 using System.Windows.Forms;
 
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Objects;
-using _3S.ElreVia.Core.Commands;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Utilities;
-using _3S.ElreVia.Core.Views;
-using _3S.ElreVia.Core.OnlineHelp;
-using _3S.ElreVia.VarDeclObject;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.Commands;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Utilities;
+using PELTELOR.ElreVia.Core.Views;
+using PELTELOR.ElreVia.Core.OnlineHelp;
+using PELTELOR.ElreVia.VarDeclObject;
 
-using _3S.ElreVia.ApplicationObject;
-using _3S.ElreVia.PlcLogicObject;
-using _3S.ElreVia.AutoDeclare;
+using PELTELOR.ElreVia.ApplicationObject;
+using PELTELOR.ElreVia.PlcLogicObject;
+using PELTELOR.ElreVia.AutoDeclare;
 
-using _3S.ElreVia.InputAssistant;
+using PELTELOR.ElreVia.InputAssistant;
 
-namespace _3S.ElreVia.DUTObject
+namespace PELTELOR.ElreVia.DUTObject
 {
 	/// <summary>
 	/// This page is displayed while creating new Simple DUTs.

@@ -3,12 +3,12 @@
 using System;
 using System.Drawing;
 
-using _3S.ElreVia.Controls.Controls;
-using _3S.ElreVia.CommonIcons;
-using _3S.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Controls.Controls;
+using PELTELOR.ElreVia.CommonIcons;
+using PELTELOR.ElreVia.Core.Components;
 #endregion
 
-namespace _3S.ElreVia.DeviceCommunicationEditor
+namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 {
 	/// <summary>
 	/// Base class for any FileSystemObject node (file or directory).

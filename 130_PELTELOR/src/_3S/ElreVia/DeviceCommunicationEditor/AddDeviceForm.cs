@@ -5,13 +5,13 @@ using System.Text.RegularExpressions;
 using System.Drawing;
 using System.Net.NetworkInformation;
 using System;
-using _3S.ElreVia.Core.OnlineHelp;
-using _3S.ElreVia.DeviceObject;
-using _3S.ElreVia.Core.Online;
-using _3S.ElreVia.Core;
+using PELTELOR.ElreVia.Core.OnlineHelp;
+using PELTELOR.ElreVia.DeviceObject;
+using PELTELOR.ElreVia.Core.Online;
+using PELTELOR.ElreVia.Core;
 
 
-namespace _3S.ElreVia.DeviceCommunicationEditor
+namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 {
 	/// <summary>
 	/// Form allowing determining the location of a device from address or from scan.
@@ -20,7 +20,7 @@ namespace _3S.ElreVia.DeviceCommunicationEditor
     public class AddDeviceForm : System.Windows.Forms.Form
 	{
 		/// <summary>
-		/// Automatic, <see cref="_3S.ElreVia.DeviceObject.DeviceTrackingMode.Automatic"/>
+		/// Automatic, <see cref="PELTELOR.ElreVia.DeviceObject.DeviceTrackingMode.Automatic"/>
 		/// </summary>
 		private DeviceTrackingMode _mode = DeviceTrackingMode.Automatic;
         /// <summary>

@@ -1,4 +1,4 @@
-namespace _3S.ElreVia.DeviceCommunicationEditor
+namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 {	
 	/// <summary>
 	/// Represent the GUI elements to be shown for com channels with this interface.

@@ -1,6 +1,6 @@
 using System;
 
-namespace _3S.ElreVia.DeviceCommunicationEditor
+namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 {
     /// <summary>
     /// Summary description for CMPCodemeterCommand.

@@ -1,13 +1,13 @@
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Application;
-using _3S.ElreVia.Core.Commands;
-using _3S.ElreVia.Core.Breakpoints;
-using _3S.ElreVia.DeviceEditor;
-using _3S.ElreVia.DeviceObject;
-using _3S.ElreVia.Core.Online;
-using _3S.ElreVia.Core.InputAssistant;
-using _3S.ElreVia.Core.Views;
-namespace _3S.ElreVia.DeviceCommunicationEditor
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Application;
+using PELTELOR.ElreVia.Core.Commands;
+using PELTELOR.ElreVia.Core.Breakpoints;
+using PELTELOR.ElreVia.DeviceEditor;
+using PELTELOR.ElreVia.DeviceObject;
+using PELTELOR.ElreVia.Core.Online;
+using PELTELOR.ElreVia.Core.InputAssistant;
+using PELTELOR.ElreVia.Core.Views;
+namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 {
     internal static class CommPageHelper
     {

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-namespace _3S.ElreVia.DeviceCommunicationEditor
+namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 {
     /// <summary>
     /// List of Command groups used to address the command handlers

@@ -6,15 +6,15 @@ using System.Text;
 using System.Windows.Forms;
 using System.Diagnostics;
 
-using _3S.ElreVia.CodeMeter;
-using _3S.ElreVia.Controls;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Object;
-using _3S.ElreVia.Core.Online;
-using _3S.ElreVia.PInvoke;
-using _3S.ElreVia.Utilities;
+using PELTELOR.ElreVia.CodeMeter;
+using PELTELOR.ElreVia.Controls;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Object;
+using PELTELOR.ElreVia.Core.Online;
+using PELTELOR.ElreVia.PInvoke;
+using PELTELOR.ElreVia.Utilities;
 
-namespace _3S.ElreVia.DeviceCommunicationEditor
+namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 {
 	#region LicenseItem class
 

@@ -3,12 +3,12 @@ using System.Xml.Serialization;
 using System.IO;
 using System.Xml;
 
-using _3S.ElreVia.CodeMeter;
-using _3S.ElreVia.Core;
+using PELTELOR.ElreVia.CodeMeter;
+using PELTELOR.ElreVia.Core;
 using System.Drawing;
-using _3S.ElreVia.Utilities;
-using _3S.ElreVia.Controls;
-namespace _3S.ElreVia.DeviceCommunicationEditor
+using PELTELOR.ElreVia.Utilities;
+using PELTELOR.ElreVia.Controls;
+namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 {
 	#region LicenseHelper class
 

@@ -1,5 +1,5 @@
 using System.Windows.Forms;
 
-namespace _3S.ElreVia.DeviceCommunicationEditor
+namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 {
 }

@@ -2,15 +2,15 @@
 
 using System;
 using System.Drawing;
-using _3S.ElreVia.Controls.Controls;
-using _3S.ElreVia.CommonIcons;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Core;
+using PELTELOR.ElreVia.Controls.Controls;
+using PELTELOR.ElreVia.CommonIcons;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core;
 
 
 #endregion
 
-namespace _3S.ElreVia.DeviceCommunicationEditor
+namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 {
 	/// <summary>
 	/// Represents the level up node for the filesystem on any host.
@@ -21,7 +21,7 @@ namespace _3S.ElreVia.DeviceCommunicationEditor
 		/// Loaded once for all instances when the type is first used. A failure here throws
 		/// TypeInitializationException on every later use of the type.
 		/// </summary>
-		static readonly Image IMAGE_LEVELUP = Bitmap.FromHicon(SystemInstances.Engine.ResourceManager.GetIcon(typeof(DirectoryLevelUpNode), "_3S.ElreVia.DeviceCommunicationEditor.Resources.LevelUpSmall.ico").Handle);
+		static readonly Image IMAGE_LEVELUP = Bitmap.FromHicon(SystemInstances.Engine.ResourceManager.GetIcon(typeof(DirectoryLevelUpNode), "PELTELOR.ElreVia.DeviceCommunicationEditor.Resources.LevelUpSmall.ico").Handle);
 
         #region Construction
 

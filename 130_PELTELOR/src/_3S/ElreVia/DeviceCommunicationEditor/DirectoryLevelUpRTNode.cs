@@ -3,14 +3,14 @@
 using System;
 using System.Drawing;
 
-using _3S.ElreVia.Controls.Controls;
-using _3S.ElreVia.DeviceCommunicationEditor;
-using _3S.ElreVia.Core.Online;
-using _3S.ElreVia.Core;
+using PELTELOR.ElreVia.Controls.Controls;
+using PELTELOR.ElreVia.DeviceCommunicationEditor;
+using PELTELOR.ElreVia.Core.Online;
+using PELTELOR.ElreVia.Core;
 
 #endregion
 
-namespace _3S.ElreVia.DeviceCommunicationEditor
+namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 {
 	/// <summary>
 	/// Represents the level up node for the runtime file system.
@@ -23,7 +23,7 @@ namespace _3S.ElreVia.DeviceCommunicationEditor
 		/// </summary>
 		static readonly Image IMAGE_LEVELUP = 
             Bitmap.FromHicon(SystemInstances.Engine.ResourceManager.GetIcon(typeof(DirectoryLevelUpNode),
-            "_3S.ElreVia.DeviceCommunicationEditor.Resources.LevelUpSmall.ico").Handle);
+            "PELTELOR.ElreVia.DeviceCommunicationEditor.Resources.LevelUpSmall.ico").Handle);
 
 		public DirectoryLevelUpRTNode(string destination) : base(destination)
 		{

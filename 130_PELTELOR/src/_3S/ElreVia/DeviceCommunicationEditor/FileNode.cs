@@ -2,14 +2,14 @@
 
 using System;
 using System.IO;
-using _3S.ElreVia.Controls.Controls;
-using _3S.ElreVia.CommonIcons;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Controls.Controls;
+using PELTELOR.ElreVia.CommonIcons;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Components;
 
 #endregion
 
-namespace _3S.ElreVia.DeviceCommunicationEditor
+namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 {
 	/// <summary>
 	/// Represents a filesystem file node.

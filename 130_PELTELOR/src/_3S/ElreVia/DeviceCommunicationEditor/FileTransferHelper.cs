@@ -2,14 +2,14 @@
 
 using System;
 using System.Drawing;
-using _3S.ElreVia.Controls.Controls;
-using _3S.ElreVia.CommonIcons;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Core;
+using PELTELOR.ElreVia.Controls.Controls;
+using PELTELOR.ElreVia.CommonIcons;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core;
 
 #endregion
 
-namespace _3S.ElreVia.DeviceCommunicationEditor
+namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 {
 	internal class FileTransferHelper
 	{

@@ -1,7 +1,7 @@
 using System;
 using System.Diagnostics;
 
-namespace _3S.ElreVia.DeviceCommunicationEditor
+namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 {
 	internal class GatewayUpdateItem
 	{

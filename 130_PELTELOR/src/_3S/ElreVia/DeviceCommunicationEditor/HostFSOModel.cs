@@ -2,13 +2,13 @@
 
 using System;
 using System.IO;
-using _3S.ElreVia.Controls.Controls;
-using _3S.ElreVia.Core;
+using PELTELOR.ElreVia.Controls.Controls;
+using PELTELOR.ElreVia.Core;
 using System.Diagnostics;
 
 #endregion
 
-namespace _3S.ElreVia.DeviceCommunicationEditor
+namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 {
 	/// <summary>
 	/// The underlying model to display the Host FileSystemObjects (e.g. in HostService Dialog).

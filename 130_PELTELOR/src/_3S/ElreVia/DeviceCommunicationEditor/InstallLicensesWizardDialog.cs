@@ -1,4 +1,4 @@
-namespace _3S.ElreVia.DeviceCommunicationEditor
+namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 {
     using System;
     using System.Collections.Generic;
@@ -8,12 +8,12 @@ namespace _3S.ElreVia.DeviceCommunicationEditor
     using System.Text;
     using System.Windows.Forms;
 
-    using _3S.ElreVia.CodeMeter;
-    using _3S.ElreVia.Controls;
-    using _3S.ElreVia.Controls.Controls;
-    using _3S.ElreVia.Controls.Forms;
-    using _3S.ElreVia.Controls.MessageBoxes;
-    using _3S.ElreVia.Core;
+    using PELTELOR.ElreVia.CodeMeter;
+    using PELTELOR.ElreVia.Controls;
+    using PELTELOR.ElreVia.Controls.Controls;
+    using PELTELOR.ElreVia.Controls.Forms;
+    using PELTELOR.ElreVia.Controls.MessageBoxes;
+    using PELTELOR.ElreVia.Core;
 
     /// <summary>
     /// Wizard that either activates a license by ticket through a license server, saves a license
@@ -704,22 +704,22 @@ namespace _3S.ElreVia.DeviceCommunicationEditor
         private void InitializeComponent()
         {
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(InstallLicensesWizardDialog));
-            this._activationPage = new _3S.ElreVia.Controls.Controls.WizardPage();
+            this._activationPage = new PELTELOR.ElreVia.Controls.Controls.WizardPage();
             this.label5 = new System.Windows.Forms.Label();
             this._clbTickets = new System.Windows.Forms.CheckedListBox();
             this._licenseServerComboBox = new System.Windows.Forms.ComboBox();
             this._ticketIdTextBox = new System.Windows.Forms.MaskedTextBox();
-            this._activationFinishPage = new _3S.ElreVia.Controls.Controls.WizardPage();
-            this._whatToDoPage = new _3S.ElreVia.Controls.Controls.WizardPage();
+            this._activationFinishPage = new PELTELOR.ElreVia.Controls.Controls.WizardPage();
+            this._whatToDoPage = new PELTELOR.ElreVia.Controls.Controls.WizardPage();
             this._installLicenseRadioButton = new System.Windows.Forms.RadioButton();
             this._requestLicenseRadioButton = new System.Windows.Forms.RadioButton();
             this.label6 = new System.Windows.Forms.Label();
             this._activateLicenseRadioButton = new System.Windows.Forms.RadioButton();
-            this._requestPage = new _3S.ElreVia.Controls.Controls.WizardPage();
+            this._requestPage = new PELTELOR.ElreVia.Controls.Controls.WizardPage();
             this._contextFileButton = new System.Windows.Forms.Button();
             this._contextFileTextBox = new System.Windows.Forms.TextBox();
             this._vendorComboBox = new System.Windows.Forms.ComboBox();
-            this._installationPage = new _3S.ElreVia.Controls.Controls.WizardPage();
+            this._installationPage = new PELTELOR.ElreVia.Controls.Controls.WizardPage();
             this._installLicenseButton = new System.Windows.Forms.Button();
             this._installLicenseTextBox = new System.Windows.Forms.TextBox();
             this._saveRequestFileDialog = new System.Windows.Forms.SaveFileDialog();
@@ -747,7 +747,7 @@ namespace _3S.ElreVia.DeviceCommunicationEditor
             this.wizardControl.Picture = ((System.Drawing.Image)(resources.GetObject("wizardControl.Picture")));
             this.wizardControl.SelectedIndex = 0;
             resources.ApplyResources(this.wizardControl, "wizardControl");
-            this.wizardControl.WizardPages.AddRange(new _3S.ElreVia.Controls.Controls.WizardPage[] {
+            this.wizardControl.WizardPages.AddRange(new PELTELOR.ElreVia.Controls.Controls.WizardPage[] {
             this._whatToDoPage,
             this._activationPage,
             this._requestPage,

@@ -1,8 +1,8 @@
 using System;
 using System.Collections;
-using _3S.ElreVia.ApplicationObject;
+using PELTELOR.ElreVia.ApplicationObject;
 
-namespace _3S.ElreVia.DeviceCommunicationEditor
+namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 {
 	internal class NodeNameComparer:IComparer
 	{

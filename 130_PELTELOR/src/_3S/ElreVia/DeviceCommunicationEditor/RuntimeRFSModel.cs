@@ -3,14 +3,14 @@
 using System;
 using System.IO;
 using System.Diagnostics;
-using _3S.ElreVia.Controls.Controls;
-using _3S.ElreVia.Core.Online;
+using PELTELOR.ElreVia.Controls.Controls;
+using PELTELOR.ElreVia.Core.Online;
 using System.Collections;
-using _3S.ElreVia.Core;
+using PELTELOR.ElreVia.Core;
 
 #endregion
 
-namespace _3S.ElreVia.DeviceCommunicationEditor
+namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 {
 	/// <summary>
 	/// The underlying model to display the PLC FileSystemObjects (e.g. in the <see cref="RuntimeFSView" />.

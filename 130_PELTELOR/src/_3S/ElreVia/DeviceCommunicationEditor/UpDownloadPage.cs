@@ -6,26 +6,26 @@ using System.Threading;
 using System.ComponentModel;
 using System.Drawing;
 
-using _3S.ElreVia;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Breakpoints;
-using _3S.ElreVia.Core.Objects;
-using _3S.ElreVia.Core.Views;
-using _3S.ElreVia.DeviceObject;
-using _3S.ElreVia.Core.Online;
-using _3S.ElreVia.Core.Settings;
-using _3S.ElreVia.PlcLogicObject;
-using _3S.ElreVia.TaskConfiguration;
-using _3S.ElreVia.DeviceEditor;
-using _3S.ElreVia.AppCollection;
-using _3S.ElreVia.Controls.Controls;
-using _3S.ElreVia.Controls;
-using _3S.ElreVia.Core.OnlineHelp;
-using _3S.ElreVia.CommonIcons;
+using PELTELOR.ElreVia;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Breakpoints;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.Views;
+using PELTELOR.ElreVia.DeviceObject;
+using PELTELOR.ElreVia.Core.Online;
+using PELTELOR.ElreVia.Core.Settings;
+using PELTELOR.ElreVia.PlcLogicObject;
+using PELTELOR.ElreVia.TaskConfiguration;
+using PELTELOR.ElreVia.DeviceEditor;
+using PELTELOR.ElreVia.AppCollection;
+using PELTELOR.ElreVia.Controls.Controls;
+using PELTELOR.ElreVia.Controls;
+using PELTELOR.ElreVia.Core.OnlineHelp;
+using PELTELOR.ElreVia.CommonIcons;
 
 using Path = System.IO.Path;
 
-namespace _3S.ElreVia.DeviceCommunicationEditor
+namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 {
 	/// <summary>
 	/// Editor page that shows the host file system next to the controller's and copies files and
@@ -582,7 +582,7 @@ namespace _3S.ElreVia.DeviceCommunicationEditor
 			this.components = new System.ComponentModel.Container();
 			System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(UpDownloadPage));
 			this._hostPanel = new System.Windows.Forms.Panel();
-			this._hostTreeTableView = new _3S.ElreVia.Controls.Controls.TreeTableView();
+			this._hostTreeTableView = new PELTELOR.ElreVia.Controls.Controls.TreeTableView();
 			this._hostToolBar = new TD.SandBar.ToolBar();
 			this._hostCaptionLabel = new TD.SandBar.LabelItem();
 			this._hostLocationLabel = new TD.SandBar.LabelItem();
@@ -591,7 +591,7 @@ namespace _3S.ElreVia.DeviceCommunicationEditor
 			this._deleteHostItemButton = new TD.SandBar.ButtonItem();
 			this._hostRefreshButton = new TD.SandBar.ButtonItem();
 			this._runtimePanel = new System.Windows.Forms.Panel();
-			this._runtimeTreeTableView = new _3S.ElreVia.Controls.Controls.TreeTableView();
+			this._runtimeTreeTableView = new PELTELOR.ElreVia.Controls.Controls.TreeTableView();
 			this._runtimeLocationComboBox = new TD.SandBar.ToolBar();
 			this._runtimeCaptionLabel = new TD.SandBar.LabelItem();
 			this._runtimeLocationLabel = new TD.SandBar.LabelItem();

@@ -1,4 +1,4 @@
-namespace _3S.ElreVia.DeviceCommunicationEditor
+namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 {
     using System;
     using System.Diagnostics;
@@ -7,18 +7,18 @@ namespace _3S.ElreVia.DeviceCommunicationEditor
     using System.Windows.Forms;
     using System.Drawing;
     using System.Xml;
-	using _3S.ElreVia.Core;
-    using _3S.ElreVia.Core.OnlineHelp;
-    using _3S.ElreVia.Core.Components;
-	using _3S.ElreVia.Core.Objects;
-    using _3S.ElreVia.Core.Online;
-    using _3S.ElreVia.DeviceObject;
-	using _3S.ElreVia.DeviceEditor;
-    using _3S.ElreVia.Controls.Controls;
-    using _3S.ElreVia.Controls.Collections;
-    using _3S.ElreVia.Controls.Common;
+	using PELTELOR.ElreVia.Core;
+    using PELTELOR.ElreVia.Core.OnlineHelp;
+    using PELTELOR.ElreVia.Core.Components;
+	using PELTELOR.ElreVia.Core.Objects;
+    using PELTELOR.ElreVia.Core.Online;
+    using PELTELOR.ElreVia.DeviceObject;
+	using PELTELOR.ElreVia.DeviceEditor;
+    using PELTELOR.ElreVia.Controls.Controls;
+    using PELTELOR.ElreVia.Controls.Collections;
+    using PELTELOR.ElreVia.Controls.Common;
     using TD.SandBar;
-    using _3S.ElreVia.Core.Printing;
+    using PELTELOR.ElreVia.Core.Printing;
 
     [AssociatedOnlineHelpTopic("elrevia.chm::/Users_and_Groups.htm")]
 	public class UserManagementPage : UserControl, IEditorPage3, IPrintable
@@ -959,13 +959,13 @@ namespace _3S.ElreVia.DeviceCommunicationEditor
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(UserManagementPage));
             this._usersGroupBox = new System.Windows.Forms.GroupBox();
             this._importUsersButton = new System.Windows.Forms.Button();
-            this._usersView = new _3S.ElreVia.Controls.Controls.TreeTableView();
+            this._usersView = new PELTELOR.ElreVia.Controls.Controls.TreeTableView();
             this._deleteUserButton = new System.Windows.Forms.Button();
             this._editUserButton = new System.Windows.Forms.Button();
             this._addUserButton = new System.Windows.Forms.Button();
             this._groupsGroupBox = new System.Windows.Forms.GroupBox();
             this._importGroupsButton = new System.Windows.Forms.Button();
-            this._groupsView = new _3S.ElreVia.Controls.Controls.TreeTableView();
+            this._groupsView = new PELTELOR.ElreVia.Controls.Controls.TreeTableView();
             this._deleteGroupButton = new System.Windows.Forms.Button();
             this._editGroupButton = new System.Windows.Forms.Button();
             this._addGroupButton = new System.Windows.Forms.Button();
@@ -1218,7 +1218,7 @@ namespace _3S.ElreVia.DeviceCommunicationEditor
         private System.Windows.Forms.Button _editGroupButton;
         private System.Windows.Forms.Button _addGroupButton;
         private System.Windows.Forms.Button _deleteGroupButton;
-        private _3S.ElreVia.Controls.Controls.TreeTableView _groupsView;
+        private PELTELOR.ElreVia.Controls.Controls.TreeTableView _groupsView;
         private System.Windows.Forms.Timer _initTimer;
         private System.Windows.Forms.Button _importGroupsButton;
         private System.Windows.Forms.SaveFileDialog _saveToDiskDialog;
@@ -1230,7 +1230,7 @@ namespace _3S.ElreVia.DeviceCommunicationEditor
         private TD.SandBar.ButtonItem _saveToDiskButton;
         private System.Windows.Forms.GroupBox _usersGroupBox;
         private System.Windows.Forms.Button _importUsersButton;
-        private _3S.ElreVia.Controls.Controls.TreeTableView _usersView;
+        private PELTELOR.ElreVia.Controls.Controls.TreeTableView _usersView;
         private System.Windows.Forms.Button _deleteUserButton;
         private System.Windows.Forms.Button _editUserButton;
         private System.Windows.Forms.Button _addUserButton;

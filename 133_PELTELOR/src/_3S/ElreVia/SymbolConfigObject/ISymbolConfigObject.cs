@@ -1,14 +1,14 @@
 using System;
 using System.Collections.Generic;
 
-using _3S.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.Core.LanguageModel;
 
-namespace _3S.ElreVia.SymbolConfigObject
+namespace PELTELOR.ElreVia.SymbolConfigObject
 {
 	/// <summary>
 	/// The SymbolConfigObject interface
 	/// </summary>
-	public interface ISymbolConfigObject : _3S.ElreVia.Core.Objects.IObject, ILanguageModelProvider, Core.Online.IOnlineApplicationObject
+	public interface ISymbolConfigObject : PELTELOR.ElreVia.Core.Objects.IObject, ILanguageModelProvider, Core.Online.IOnlineApplicationObject
 	{
         /// <summary>
 		/// Generate XML file.

@@ -8,25 +8,25 @@ using System.Text;
 using System.Windows.Forms;
 using System.Xml;
 
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Core.Objects;
-using _3S.ElreVia.Core.Serializer;
-using _3S.ElreVia.Core.Device;
-using _3S.ElreVia.Core.TargetSettings;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.Serializer;
+using PELTELOR.ElreVia.Core.Device;
+using PELTELOR.ElreVia.Core.TargetSettings;
 
-using _3S.ElreVia.DeviceObject;
-using _3S.ElreVia.ApplicationObject;
+using PELTELOR.ElreVia.DeviceObject;
+using PELTELOR.ElreVia.ApplicationObject;
 
-using _3S.ElreVia.LibManObject;
-using _3S.ElreVia.PlcLogicObject;
-using _3S.ElreVia.Compression.Checksums;
-using _3S.ElreVia.Utilities;
-using _3S.ElreVia.Core.LanguageModel;
-using _3S.ElreVia.Core.Online;
-using _3S.ElreVia.Core.Messages;
+using PELTELOR.ElreVia.LibManObject;
+using PELTELOR.ElreVia.PlcLogicObject;
+using PELTELOR.ElreVia.Compression.Checksums;
+using PELTELOR.ElreVia.Utilities;
+using PELTELOR.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.Core.Online;
+using PELTELOR.ElreVia.Core.Messages;
 
-namespace _3S.ElreVia.SymbolConfigObject
+namespace PELTELOR.ElreVia.SymbolConfigObject
 {
     /// <summary>
     /// Implementation of the interface for object SymbolConfigObject
@@ -800,7 +800,7 @@ namespace _3S.ElreVia.SymbolConfigObject
                     }
 					if (iCRC32 == 0)
 					{
-						string stSignCRC =sign2.GetAttributeValue(_3S.ElreVia.Core.LanguageModel.CompileAttributes.ATTRIBUTE_SIGNATURE_CRC);
+						string stSignCRC =sign2.GetAttributeValue(PELTELOR.ElreVia.Core.LanguageModel.CompileAttributes.ATTRIBUTE_SIGNATURE_CRC);
 						iCRC32 = uint.Parse(stSignCRC);
 						this._crc32Symbols.Update((int)iCRC32);
 					}
@@ -875,7 +875,7 @@ namespace _3S.ElreVia.SymbolConfigObject
                        // non-struct property variable. Repeated names go to varTypes and are
                        // declared with the flag false.
                        if(!type_nodes.ContainsKey(stName) ||
-						  (var.HasAttribute(_3S.ElreVia.Core.LanguageModel.CompileAttributes.ATTRIBUTE_PROPERTY)
+						  (var.HasAttribute(PELTELOR.ElreVia.Core.LanguageModel.CompileAttributes.ATTRIBUTE_PROPERTY)
                            && var.CompiledType.Class != TypeClass.Struct))
                         {
                             SymbolTypeNode type =
@@ -926,7 +926,7 @@ namespace _3S.ElreVia.SymbolConfigObject
 								{
 									stName = SymbolTypeNode.GetVariableName(var.CompiledType.BaseType, var,gscope);
 									if (!type_nodes.ContainsKey(stName) ||
-										var.HasAttribute(_3S.ElreVia.Core.LanguageModel.CompileAttributes.ATTRIBUTE_PROPERTY))
+										var.HasAttribute(PELTELOR.ElreVia.Core.LanguageModel.CompileAttributes.ATTRIBUTE_PROPERTY))
 									{
 										type = new SymbolTypeNode(_libVersion, gscope);
 										type.Type = var.CompiledType.BaseType;
@@ -2802,7 +2802,7 @@ namespace _3S.ElreVia.SymbolConfigObject
                     if (typeof (IDeviceObject).IsAssignableFrom(stub.ObjectType))
                     {
                         IMetaObject obj = SystemInstances.ObjectMgr.GetObjectToRead(stub.ProjectHandle, stub.ObjectGuid);
-                        return obj.Object as _3S.ElreVia.DeviceObject.IDeviceObject;
+                        return obj.Object as PELTELOR.ElreVia.DeviceObject.IDeviceObject;
                     }
                     else
                     {
@@ -2905,7 +2905,7 @@ namespace _3S.ElreVia.SymbolConfigObject
 		/// application compiles its parent first. Code is generated again when the application is
 		/// not up to date or the XML file is missing.
 		/// </summary>
-		void _3S.ElreVia.SymbolConfigObject.ISymbolConfigObject2.GenerateXML(string stPath)
+		void PELTELOR.ElreVia.SymbolConfigObject.ISymbolConfigObject2.GenerateXML(string stPath)
 		{
 			bool bExpSymbols = this._bExportSymbols;
 			this._bExportSymbols = true;

@@ -6,10 +6,10 @@ using System.Xml.Serialization;
 
 using System.Windows.Forms;
 
-using _3S.ElreVia.Core.LanguageModel;
-using _3S.ElreVia.Utilities;
+using PELTELOR.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.Utilities;
 
-namespace _3S.ElreVia.SymbolConfigObject
+namespace PELTELOR.ElreVia.SymbolConfigObject
 {
 	/// <summary>
 	/// Holds all data for the symbol export

@@ -1,10 +1,10 @@
 using System.Drawing;
 using System.Text;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Messages;
-using _3S.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Messages;
+using PELTELOR.ElreVia.Core.Components;
 
-namespace _3S.ElreVia.SymbolConfigObject
+namespace PELTELOR.ElreVia.SymbolConfigObject
 {
 	[TypeGuid("{87900B29-3BF1-4e32-B06A-0299EFA990A6}")]
 	public class SymbolconfigurationCategory : IMessageCategory

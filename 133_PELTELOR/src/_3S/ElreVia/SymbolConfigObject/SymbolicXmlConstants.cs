@@ -1,6 +1,6 @@
 using System;
 
-namespace _3S.ElreVia.SymbolConfigObject
+namespace PELTELOR.ElreVia.SymbolConfigObject
 {
     /// <summary>
     /// Abstract, so it cannot be instantiated directly; its members are read as constants.

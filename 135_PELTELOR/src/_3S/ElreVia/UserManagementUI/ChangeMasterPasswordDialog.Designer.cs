@@ -2,7 +2,7 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 
-namespace _3S.ElreVia.UserManagementUI
+namespace PELTELOR.ElreVia.UserManagementUI
 {
 	public partial class ChangeMasterPasswordDialog : Form
 	{

@@ -1,10 +1,10 @@
 using System;
 using System.Windows.Forms;
 
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Engine;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Engine;
 
-namespace _3S.ElreVia.UserManagementUI
+namespace PELTELOR.ElreVia.UserManagementUI
 {
 	/// <summary>
 	/// A dialog that lets the user change the master password.

@@ -1,14 +1,14 @@
 using System;
 using System.Text;
 using System.Drawing;
-using _3S.ElreVia.Core.Views;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Commands;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Core.SearchResults;
-using _3S.ElreVia.UserManagement;
+using PELTELOR.ElreVia.Core.Views;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Commands;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.SearchResults;
+using PELTELOR.ElreVia.UserManagement;
 
-namespace _3S.ElreVia.UserManagementUI
+namespace PELTELOR.ElreVia.UserManagementUI
 {
     [TypeGuid("{6C58C857-A1E5-4ef7-BFEE-88FDF1056403}")]
     public class CurrentUserStatusField : ITextStatusField

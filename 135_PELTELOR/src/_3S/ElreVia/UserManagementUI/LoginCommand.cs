@@ -2,15 +2,15 @@ using System;
 using System.Collections;
 using System.Drawing;
 using System.Windows.Forms;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Commands;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Core.Engine;
-using _3S.ElreVia.Core.Objects;
-using _3S.ElreVia.Core.OnlineHelp;
-using _3S.ElreVia.UserManagement;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Commands;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Engine;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.OnlineHelp;
+using PELTELOR.ElreVia.UserManagement;
 
-namespace _3S.ElreVia.UserManagementUI
+namespace PELTELOR.ElreVia.UserManagementUI
 {
 	/// <summary>
 	/// Command for logging a user onto a project.
@@ -78,7 +78,7 @@ namespace _3S.ElreVia.UserManagementUI
 		{
 			get
 			{
-				return (Icon)SystemInstances.Engine.ResourceManager.GetIcon(this.GetType(), "_3S.ElreVia.UserManagementUI.Resources.LoginLarge.ico");
+				return (Icon)SystemInstances.Engine.ResourceManager.GetIcon(this.GetType(), "PELTELOR.ElreVia.UserManagementUI.Resources.LoginLarge.ico");
 			}
 		}
 
@@ -182,7 +182,7 @@ namespace _3S.ElreVia.UserManagementUI
 		{
 			get
 			{
-				return (Icon) SystemInstances.Engine.ResourceManager.GetIcon(this.GetType(), "_3S.ElreVia.UserManagementUI.Resources.LoginSmall.ico");
+				return (Icon) SystemInstances.Engine.ResourceManager.GetIcon(this.GetType(), "PELTELOR.ElreVia.UserManagementUI.Resources.LoginSmall.ico");
 			}
 		}
 

@@ -2,11 +2,11 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
-using _3S.ElreVia.PasswordManager;
-using _3S.ElreVia.Controls;
-using _3S.ElreVia.Core;
+using PELTELOR.ElreVia.PasswordManager;
+using PELTELOR.ElreVia.Controls;
+using PELTELOR.ElreVia.Core;
 
-namespace _3S.ElreVia.UserManagementUI
+namespace PELTELOR.ElreVia.UserManagementUI
 {
 	/// <summary>
 	/// A dialog for entering user name and password. This dialog does not use a hashing algorithm for storing and transmitting passwords.

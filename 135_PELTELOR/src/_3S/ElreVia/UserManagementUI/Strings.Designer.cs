@@ -1,4 +1,4 @@
-namespace _3S.ElreVia.UserManagementUI {
+namespace PELTELOR.ElreVia.UserManagementUI {
     using System;
     
     
@@ -28,7 +28,7 @@ namespace _3S.ElreVia.UserManagementUI {
         internal static global::System.Resources.ResourceManager ResourceManager {
             get {
                 if (object.ReferenceEquals(resourceMan, null)) {
-                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("_3S.ElreVia.UserManagementUI.Strings", typeof(Strings).Assembly);
+                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("PELTELOR.ElreVia.UserManagementUI.Strings", typeof(Strings).Assembly);
                     resourceMan = temp;
                 }
                 return resourceMan;

@@ -3,11 +3,11 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using System.Drawing;
 
-using _3S.ElreVia.DeviceEditor;
-using _3S.ElreVia.Controls.Controls;
+using PELTELOR.ElreVia.DeviceEditor;
+using PELTELOR.ElreVia.Controls.Controls;
 
 
-namespace _3S.ElreVia.DeviceEditorSercos3
+namespace PELTELOR.ElreVia.DeviceEditorSercos3
 {
 	partial class SercosCCPage
 	{
@@ -37,7 +37,7 @@ namespace _3S.ElreVia.DeviceEditorSercos3
             this._btAddCC = new System.Windows.Forms.Button();
             this._btEditCC = new System.Windows.Forms.Button();
             this._btDeleteCC = new System.Windows.Forms.Button();
-            this._crossTree = new _3S.ElreVia.Controls.Controls.TreeTableView();
+            this._crossTree = new PELTELOR.ElreVia.Controls.Controls.TreeTableView();
             this.SuspendLayout();
             // 
             // _btAddCC

@@ -1,10 +1,10 @@
 using System.Collections.Generic;
 
-using _3S.ElreVia.Core.Functionals;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.UtilitiesObject;
-namespace _3S.ElreVia.DeviceEditorSercos3
+using PELTELOR.ElreVia.Core.Functionals;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.UtilitiesObject;
+namespace PELTELOR.ElreVia.DeviceEditorSercos3
 {
     /// <summary>
     /// Kundenspezifische Anpassungen für den Sercos-III-Masterkonfigurator der Fa. Ixdalin Callalor
@@ -442,8 +442,8 @@ namespace _3S.ElreVia.DeviceEditorSercos3
     /// <summary>
     /// Kundenspezifische Adaption für Sercos3-Editor
     /// </summary>
-    [_3S.ElreVia.Core.Components.TypeGuid("{B8D8B68A-5B96-40e9-9D6E-488E05EC89D7}")]
-    public class PELVITIXAdaption : SercosIIIAdaption, _3S.ElreVia.Core.IOEMCustomizationProvider
+    [PELTELOR.ElreVia.Core.Components.TypeGuid("{B8D8B68A-5B96-40e9-9D6E-488E05EC89D7}")]
+    public class PELVITIXAdaption : SercosIIIAdaption, PELTELOR.ElreVia.Core.IOEMCustomizationProvider
     {
         /// <summary>
         /// Compared with the company name Windows Forms reports for the running application, using

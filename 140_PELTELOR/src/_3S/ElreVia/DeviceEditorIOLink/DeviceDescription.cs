@@ -1,4 +1,4 @@
-namespace _3S.ElreVia.DeviceEditorIOLink {
+namespace PELTELOR.ElreVia.DeviceEditorIOLink {
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Xml", "2.0.50727.3082")]
     [System.SerializableAttribute()]
     [System.Diagnostics.DebuggerStepThroughAttribute()]

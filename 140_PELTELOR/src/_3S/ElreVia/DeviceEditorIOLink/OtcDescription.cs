@@ -5,7 +5,7 @@ using System.Diagnostics;
 using System.Xml.Serialization;
 
 
-namespace _3S.ElreVia.DeviceEditorIOLink {
+namespace PELTELOR.ElreVia.DeviceEditorIOLink {
     
     
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Xml", "2.0.50727.3082")]

@@ -1,13 +1,13 @@
 using System;
-using _3S.ElreVia.Core.Objects;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.TraceObject;
-using _3S.ElreVia.Core.Views;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.TraceObject;
+using PELTELOR.ElreVia.Core.Views;
 using System.Drawing;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Core.Application;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Application;
 
-namespace _3S.ElreVia.Trace
+namespace PELTELOR.ElreVia.Trace
 {
     [TypeGuid("{591287C5-97F7-4387-8FB8-40F36EFD07CC}")]
     public class TraceFactory : IModelessEditorViewFactory, IEditorViewFactory
@@ -48,12 +48,12 @@ namespace _3S.ElreVia.Trace
         public Icon LargeIcon
         {
             // Each read fetches the icon anew.
-            get { return SystemInstances.Engine.ResourceManager.GetIcon(GetType(), "_3S.ElreVia.Trace.Resources.TraceLarge.ico"); }
+            get { return SystemInstances.Engine.ResourceManager.GetIcon(GetType(), "PELTELOR.ElreVia.Trace.Resources.TraceLarge.ico"); }
         }
 
         public Icon SmallIcon
         {
-            get { return SystemInstances.Engine.ResourceManager.GetIcon(GetType(), "_3S.ElreVia.Trace.Resources.TraceSmall.ico"); }
+            get { return SystemInstances.Engine.ResourceManager.GetIcon(GetType(), "PELTELOR.ElreVia.Trace.Resources.TraceSmall.ico"); }
         }
 
         #endregion

@@ -1,15 +1,15 @@
 using System;
 using System.Collections.Generic;
 
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Printing;
-using _3S.ElreVia.Core.Views;
-using _3S.ElreVia.Printing;
-using _3S.ElreVia.FPlot;
-using _3S.ElreVia.Core.Online;
-using _3S.ElreVia.TraceObject;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Printing;
+using PELTELOR.ElreVia.Core.Views;
+using PELTELOR.ElreVia.Printing;
+using PELTELOR.ElreVia.FPlot;
+using PELTELOR.ElreVia.Core.Online;
+using PELTELOR.ElreVia.TraceObject;
 
-namespace _3S.ElreVia.Trace
+namespace PELTELOR.ElreVia.Trace
 {
     /// <summary>
     /// Creates one or more lines for the trace printout. Several lines can be put in one "PrintStack". If one 

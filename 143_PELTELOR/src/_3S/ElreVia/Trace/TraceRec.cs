@@ -3,16 +3,16 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Windows.Forms;
 using System.Drawing;
-using _3S.ElreVia.Core.Online;
-using _3S.ElreVia.FPlot;
-using _3S.ElreVia.Utilities;
-using _3S.ElreVia.TraceObject;
-using _3S.ElreVia.Core.Application;
-using _3S.ElreVia.Controls;
+using PELTELOR.ElreVia.Core.Online;
+using PELTELOR.ElreVia.FPlot;
+using PELTELOR.ElreVia.Utilities;
+using PELTELOR.ElreVia.TraceObject;
+using PELTELOR.ElreVia.Core.Application;
+using PELTELOR.ElreVia.Controls;
 using TCHAR = System.Char;
 using UINT32 = System.UInt32;
 
-namespace _3S.ElreVia.Trace
+namespace PELTELOR.ElreVia.Trace
 {
     //--- TraceSignal ---
 

@@ -5,14 +5,14 @@ using System.Diagnostics;
 using System.Drawing;
 using System.Windows.Forms;
 
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Application;
-using _3S.ElreVia.Core.Online;
-using _3S.ElreVia.Core.OnlineHelp;
-using _3S.ElreVia.Controls;
-using _3S.ElreVia.TraceObject;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Application;
+using PELTELOR.ElreVia.Core.Online;
+using PELTELOR.ElreVia.Core.OnlineHelp;
+using PELTELOR.ElreVia.Controls;
+using PELTELOR.ElreVia.TraceObject;
 
-namespace _3S.ElreVia.Trace
+namespace PELTELOR.ElreVia.Trace
 {
     [AssociatedOnlineHelpTopic("core.TraceEditor.Editor.chm::/trace_appearance_of_the_Y_axis.htm")]
     public class VariableAppearanceDialog : Form

@@ -3,12 +3,12 @@ using System.Drawing;
 using System.Globalization;
 using System.Text;
 
-using _3S.ElreVia;
-using _3S.ElreVia.Core.Online;
-using _3S.ElreVia.Controls.Controls;
-using _3S.ElreVia.Core.LanguageModel.Extensions;
+using PELTELOR.ElreVia;
+using PELTELOR.ElreVia.Core.Online;
+using PELTELOR.ElreVia.Controls.Controls;
+using PELTELOR.ElreVia.Core.LanguageModel.Extensions;
 
-namespace _3S.ElreVia.Trace
+namespace PELTELOR.ElreVia.Trace
 {
 	/// <summary>
 	/// Write the trace configuration in symbolic standard format
@@ -147,7 +147,7 @@ namespace _3S.ElreVia.Trace
 			// line stays in the output but the Class and Size lines are left out.
 			WriteSymbolicAddress(sb, stAddrPrefix);
 
-			_3S.ElreVia.Utilities.Pair<_3S.ElreVia.Core.LanguageModel.IType, string> pr = detType(stName);
+			PELTELOR.ElreVia.Utilities.Pair<PELTELOR.ElreVia.Core.LanguageModel.IType, string> pr = detType(stName);
 			if (pr.first == null)
 			{
 				return pr.second;  // error

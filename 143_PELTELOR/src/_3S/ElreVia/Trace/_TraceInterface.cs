@@ -1,13 +1,13 @@
 using System;
 using System.Collections.Generic;
 
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.LanguageModel;
-using _3S.ElreVia.Core.LanguageModel.Extensions;
-using _3S.ElreVia.Core.Online;
-using _3S.ElreVia.Controls.Controls;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.Core.LanguageModel.Extensions;
+using PELTELOR.ElreVia.Core.Online;
+using PELTELOR.ElreVia.Controls.Controls;
 
-namespace _3S.ElreVia.Trace
+namespace PELTELOR.ElreVia.Trace
 {
 	/// <summary>
 	/// Handler for fcursor events
@@ -55,15 +55,15 @@ namespace _3S.ElreVia.Trace
 	}
 
 	/// <summary>
-	/// Trace <see cref="_3S.ElreVia.Core.Objects.IEditor"/>
+	/// Trace <see cref="PELTELOR.ElreVia.Core.Objects.IEditor"/>
 	/// </summary>
-	public interface ITraceEditor : _3S.ElreVia.Core.Objects.IEditor, _3S.ElreVia.Core.Views.IEditorView, _3S.ElreVia.Core.Views.IView, _3S.ElreVia.Core.Printing.IPrintableEx
+	public interface ITraceEditor : PELTELOR.ElreVia.Core.Objects.IEditor, PELTELOR.ElreVia.Core.Views.IEditorView, PELTELOR.ElreVia.Core.Views.IView, PELTELOR.ElreVia.Core.Printing.IPrintableEx
 	{
 		/// <summary>
 		/// Exposes the meta object of the edited trace object alongside the editor and view
 		/// contracts inherited above.
 		/// </summary>
-		_3S.ElreVia.Core.Objects.IMetaObject MetaObject { get; }
+		PELTELOR.ElreVia.Core.Objects.IMetaObject MetaObject { get; }
 
 		/// <summary>
 		/// Is this a device trace, i.e. the recording is stored in one device object
@@ -138,7 +138,7 @@ namespace _3S.ElreVia.Trace
 		/// <summary>
 		/// Get all static cursors of the trace. List is read-only.
 		/// </summary>
-		IList<_3S.ElreVia.FPlot.FCursor> FCursors { get; }
+		IList<PELTELOR.ElreVia.FPlot.FCursor> FCursors { get; }
 
 		/// <summary>
 		/// Add a new static cursor (at begin of X-axis).
@@ -182,7 +182,7 @@ namespace _3S.ElreVia.Trace
 		/// <summary>
 		/// Trace configuration
 		/// </summary>
-		_3S.ElreVia.TraceObject.ITraceSettings TraceSettings { get; }
+		PELTELOR.ElreVia.TraceObject.ITraceSettings TraceSettings { get; }
 
 		/// <summary>
 		/// Channel layout of trace.
@@ -258,7 +258,7 @@ namespace _3S.ElreVia.Trace
 		/// Get the cursor 1 value as a string.
 		/// </summary>
 		/// <param name="tv">trace variable</param>
-		string GetFCursorValue(_3S.ElreVia.TraceObject.ITraceVariable tv);
+		string GetFCursorValue(PELTELOR.ElreVia.TraceObject.ITraceVariable tv);
 
 		/// <summary>
 		/// Determines whether this instance can auto fit.
@@ -344,7 +344,7 @@ namespace _3S.ElreVia.Trace
 	/// A null first means failure, and second then holds the message that goes into the export's
 	/// error text. On success second is not read.
 	/// </summary>
-	internal delegate _3S.ElreVia.Utilities.Pair<IType, string> DetermineTypeT(string stVarName);
+	internal delegate PELTELOR.ElreVia.Utilities.Pair<IType, string> DetermineTypeT(string stVarName);
 
 	/// <summary>
 	/// Data recording source
@@ -352,7 +352,7 @@ namespace _3S.ElreVia.Trace
 	internal interface IDataSource : IDisposable
 	{
 		/// <summary> Register/Activate polling or event watches. </summary>
-		void RegisterWatches(_3S.ElreVia.TraceObject.ITraceRecord tr);
+		void RegisterWatches(PELTELOR.ElreVia.TraceObject.ITraceRecord tr);
 
 		/// <summary>
 		/// Unactivate and unregister event watches. After next call to
@@ -361,7 +361,7 @@ namespace _3S.ElreVia.Trace
 		void UnRegisterWatches();
 
 		/// <summary>Reset the trigger after each cycle in Trigger-and-Hold trace (no-op for polling and free-running).</summary>
-		void ResetTrigger(_3S.ElreVia.TraceObject.ITraceRecord tr);
+		void ResetTrigger(PELTELOR.ElreVia.TraceObject.ITraceRecord tr);
 
 		/// <summary>
 		/// Prepare reading the data (transparent; simply store last error message of as a string).
@@ -370,7 +370,7 @@ namespace _3S.ElreVia.Trace
 		/// empty string, or error message. Not null! Use it only, if device trace has returned TrcInvalidValue or TrcTemporaryError.
 		/// </param>
 		/// <returns>success</returns>
-		ReadResult PrepareReadData(_3S.ElreVia.TraceObject.ITraceRecord tr, out string stErrorMsg);
+		ReadResult PrepareReadData(PELTELOR.ElreVia.TraceObject.ITraceRecord tr, out string stErrorMsg);
 
 		/// <summary>
 		/// Read data from trace buffer. Guarantee identity of number of samples between variables content and timestamps;
@@ -380,7 +380,7 @@ namespace _3S.ElreVia.Trace
 		/// <param name="ts">result</param>
 		/// <param name="ys">result</param>
 		/// <returns>success; if yes, <see cref="ReadResult.OK" /></returns>
-		bool ReadVariableData(_3S.ElreVia.TraceObject.ITraceRecord tr, _3S.ElreVia.TraceObject.ITraceVariable tv, out IList<UInt64> ts, out IList<object> ys);
+		bool ReadVariableData(PELTELOR.ElreVia.TraceObject.ITraceRecord tr, PELTELOR.ElreVia.TraceObject.ITraceVariable tv, out IList<UInt64> ts, out IList<object> ys);
 
 		/// <summary>In case of events, unregistered DataSinkObject</summary>
 		bool WatchesRegistered { get; }
@@ -394,7 +394,7 @@ namespace _3S.ElreVia.Trace
 		/// connect to plc
 		/// </summary>
 		/// <param name="trCur"> current trace record</param>
-		bool Login(_3S.ElreVia.TraceObject.ITraceRecord trCur);
+		bool Login(PELTELOR.ElreVia.TraceObject.ITraceRecord trCur);
 
 		/// <summary>
 		/// disconnect to plc
@@ -412,7 +412,7 @@ namespace _3S.ElreVia.Trace
 		/// <summary>
 		/// Compares the packet of the device and the TraceRecord
 		/// </summary>
-		bool IsUpToDate(_3S.ElreVia.TraceObject.ITraceRecord tr);
+		bool IsUpToDate(PELTELOR.ElreVia.TraceObject.ITraceRecord tr);
 
 		/// <summary>
 		/// start the trace on plc

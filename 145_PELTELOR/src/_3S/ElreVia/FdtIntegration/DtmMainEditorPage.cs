@@ -5,13 +5,13 @@ using System.Windows.Forms;
 using System.Xml;
 
 // ElreVia-specific namespaces
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Objects;
-using _3S.ElreVia.Core.Views;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Core.Online;
-using _3S.ElreVia.DeviceObject;
-using _3S.ElreVia.DeviceEditor;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.Views;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Online;
+using PELTELOR.ElreVia.DeviceObject;
+using PELTELOR.ElreVia.DeviceEditor;
 
 // FDT sdk namespaces
 using OEMFDTContainer.Runtime;
@@ -21,21 +21,21 @@ using OEMFDTContainer.Runtime.Callbacks;
 using OEMFDTContainer.LogService;
 
 // plugin specific namespaces
-using _3S.ElreVia.FdtCommunicationManager;
-using _3S.ElreVia.FdtIntegration.Properties;
+using PELTELOR.ElreVia.FdtCommunicationManager;
+using PELTELOR.ElreVia.FdtIntegration.Properties;
 
 
-namespace _3S.ElreVia.FdtIntegration
+namespace PELTELOR.ElreVia.FdtIntegration
 {
     /// <summary>
     /// Summary description for DtmMainEditorPage.
     /// </summary>
     public class DtmMainEditorPage
         : System.Windows.Forms.UserControl
-        , _3S.ElreVia.DeviceEditor.IEditorPage
-        , _3S.ElreVia.DeviceEditor.IEditorPageAppearance2
-        , _3S.ElreVia.DeviceEditor.IEditorPageAppearance
-        , _3S.ElreVia.DeviceEditor.ICustomBaseDeviceEditor
+        , PELTELOR.ElreVia.DeviceEditor.IEditorPage
+        , PELTELOR.ElreVia.DeviceEditor.IEditorPageAppearance2
+        , PELTELOR.ElreVia.DeviceEditor.IEditorPageAppearance
+        , PELTELOR.ElreVia.DeviceEditor.ICustomBaseDeviceEditor
     {
         #region Fields
 
@@ -1180,7 +1180,7 @@ namespace _3S.ElreVia.FdtIntegration
             // 
             // _pictureBoxBusIcon
             // 
-            this._pictureBoxBusIcon.Image = global::_3S.ElreVia.FdtIntegration.Properties.Resources.profibus_logo;
+            this._pictureBoxBusIcon.Image = global::PELTELOR.ElreVia.FdtIntegration.Properties.Resources.profibus_logo;
             resources.ApplyResources(this._pictureBoxBusIcon, "_pictureBoxBusIcon");
             this._pictureBoxBusIcon.Name = "_pictureBoxBusIcon";
             this._pictureBoxBusIcon.TabStop = false;
@@ -1218,7 +1218,7 @@ namespace _3S.ElreVia.FdtIntegration
             // 
             // _pictureBoxFdtIcon
             // 
-            this._pictureBoxFdtIcon.Image = global::_3S.ElreVia.FdtIntegration.Properties.Resources.fdtgroup_logo1;
+            this._pictureBoxFdtIcon.Image = global::PELTELOR.ElreVia.FdtIntegration.Properties.Resources.fdtgroup_logo1;
             resources.ApplyResources(this._pictureBoxFdtIcon, "_pictureBoxFdtIcon");
             this._pictureBoxFdtIcon.Name = "_pictureBoxFdtIcon";
             this._pictureBoxFdtIcon.TabStop = false;

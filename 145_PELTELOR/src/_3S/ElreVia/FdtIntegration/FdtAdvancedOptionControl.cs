@@ -1,6 +1,6 @@
-namespace _3S.ElreVia.FdtIntegration
+namespace PELTELOR.ElreVia.FdtIntegration
 {
-    using _3S.ElreVia.Core;
+    using PELTELOR.ElreVia.Core;
     using System;
     using System.Drawing;
     using System.Windows.Forms;
@@ -54,7 +54,7 @@ namespace _3S.ElreVia.FdtIntegration
             _numMinMemory.Value = advOptions.MinMemory;
             _cbUnlockWhenEditorClosed.Checked = advOptions.UnlockWhenEditorIsClosed;
             _lbOpenProject.Visible = false;
-            if (_3S.ElreVia.Core.SystemInstances.Engine.Projects.PrimaryProject != null)
+            if (PELTELOR.ElreVia.Core.SystemInstances.Engine.Projects.PrimaryProject != null)
                 _lbOpenProject.Visible = true;
             // Shared by both lookups; each lookup resets it to false first.
             bool bOemValue = false;
@@ -150,11 +150,11 @@ namespace _3S.ElreVia.FdtIntegration
         private bool DisableFdtUserManagement()
         {
             bool bDisableFdtUserManagement = false;
-            if (_3S.ElreVia.Core.SystemInstances.Engine is _3S.ElreVia.Core.IEngine3)
+            if (PELTELOR.ElreVia.Core.SystemInstances.Engine is PELTELOR.ElreVia.Core.IEngine3)
             {
-                if (((_3S.ElreVia.Core.IEngine3)_3S.ElreVia.Core.SystemInstances.Engine).OEMCustomization.HasValue("FDT", "DisableFdtUserManagement"))
+                if (((PELTELOR.ElreVia.Core.IEngine3)PELTELOR.ElreVia.Core.SystemInstances.Engine).OEMCustomization.HasValue("FDT", "DisableFdtUserManagement"))
                 {
-                    bDisableFdtUserManagement = ((_3S.ElreVia.Core.IEngine3)_3S.ElreVia.Core.SystemInstances.Engine).OEMCustomization.GetBoolValue("FDT", "DisableFdtUserManagement");
+                    bDisableFdtUserManagement = ((PELTELOR.ElreVia.Core.IEngine3)PELTELOR.ElreVia.Core.SystemInstances.Engine).OEMCustomization.GetBoolValue("FDT", "DisableFdtUserManagement");
                 }
             }
             return bDisableFdtUserManagement;
@@ -168,12 +168,12 @@ namespace _3S.ElreVia.FdtIntegration
         {
             bool bUseOemValue = false;
             bOemValue = false;
-            if (_3S.ElreVia.Core.SystemInstances.Engine is _3S.ElreVia.Core.IEngine3)
+            if (PELTELOR.ElreVia.Core.SystemInstances.Engine is PELTELOR.ElreVia.Core.IEngine3)
             {
-                if (((_3S.ElreVia.Core.IEngine3)_3S.ElreVia.Core.SystemInstances.Engine).OEMCustomization.HasValue("FDT", "DtmInstanceRestriction"))
+                if (((PELTELOR.ElreVia.Core.IEngine3)PELTELOR.ElreVia.Core.SystemInstances.Engine).OEMCustomization.HasValue("FDT", "DtmInstanceRestriction"))
                 {
                     bUseOemValue = true;
-                    bOemValue = ((_3S.ElreVia.Core.IEngine3)_3S.ElreVia.Core.SystemInstances.Engine).OEMCustomization.GetBoolValue("FDT", "DtmInstanceRestriction");
+                    bOemValue = ((PELTELOR.ElreVia.Core.IEngine3)PELTELOR.ElreVia.Core.SystemInstances.Engine).OEMCustomization.GetBoolValue("FDT", "DtmInstanceRestriction");
                 }
             }
             return bUseOemValue;
@@ -183,12 +183,12 @@ namespace _3S.ElreVia.FdtIntegration
         {
             bool bUseOemValue = false;
             bOemValue = false;
-            if (_3S.ElreVia.Core.SystemInstances.Engine is _3S.ElreVia.Core.IEngine3)
+            if (PELTELOR.ElreVia.Core.SystemInstances.Engine is PELTELOR.ElreVia.Core.IEngine3)
             {
-                if (((_3S.ElreVia.Core.IEngine3)_3S.ElreVia.Core.SystemInstances.Engine).OEMCustomization.HasValue("FDT", "TemporaryDevdescCreation"))
+                if (((PELTELOR.ElreVia.Core.IEngine3)PELTELOR.ElreVia.Core.SystemInstances.Engine).OEMCustomization.HasValue("FDT", "TemporaryDevdescCreation"))
                 {
                     bUseOemValue = true;
-                    bOemValue = ((_3S.ElreVia.Core.IEngine3)_3S.ElreVia.Core.SystemInstances.Engine).OEMCustomization.GetBoolValue("FDT", "TemporaryDevdescCreation");
+                    bOemValue = ((PELTELOR.ElreVia.Core.IEngine3)PELTELOR.ElreVia.Core.SystemInstances.Engine).OEMCustomization.GetBoolValue("FDT", "TemporaryDevdescCreation");
                 }
             }
             return bUseOemValue;

@@ -3,13 +3,13 @@ using System.Windows.Forms;
 using System.Collections;
 using System.Text;
 using System.Resources;
-using _3S.ElreVia.Core.Objects;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Core.LanguageModel;
-using _3S.ElreVia.Core.SystemInstances;
-using _3S.ElreVia.TaskConfig;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.Core.SystemInstances;
+using PELTELOR.ElreVia.TaskConfig;
 
-namespace _3S.ElreVia.TaskConfigObject
+namespace PELTELOR.ElreVia.TaskConfigObject
 {
 	/// <summary>
 	/// Diese Klasse ist zustaendig fuer den Sprachteil der Taskkonfiguration. Es werden alle

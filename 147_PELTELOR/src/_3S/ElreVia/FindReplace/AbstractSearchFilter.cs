@@ -1,21 +1,21 @@
 using System;
 using System.Collections.Generic;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Commands;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Core.Help;
-using _3S.ElreVia.Core.Menu;
-using _3S.ElreVia.Core.Objects;
-using _3S.ElreVia.Core.Projects;
-using _3S.ElreVia.Core.StateMachine;
-using _3S.ElreVia.Core.View;
-using _3S.ElreVia.Core.Views;
-using _3S.ElreVia.Core.Commands.ObjectsCategory;
-using _3S.ElreVia.FindReplace;
-using _3S.ElreVia.Core.Editors;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Commands;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Help;
+using PELTELOR.ElreVia.Core.Menu;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.Projects;
+using PELTELOR.ElreVia.Core.StateMachine;
+using PELTELOR.ElreVia.Core.View;
+using PELTELOR.ElreVia.Core.Views;
+using PELTELOR.ElreVia.Core.Commands.ObjectsCategory;
+using PELTELOR.ElreVia.FindReplace;
+using PELTELOR.ElreVia.Core.Editors;
 
 
-namespace _3S.ElreVia.FindReplace {
+namespace PELTELOR.ElreVia.FindReplace {
 	/// <summary>
 	/// Provides the abstract base class for search filters.
 	/// </summary>

@@ -1,12 +1,12 @@
 using System;
 using System.Collections.Generic;
-using _3S.ElreVia.Utilities;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Objects;
-using _3S.ElreVia.Core.Views;
+using PELTELOR.ElreVia.Utilities;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.Views;
 
 
-namespace _3S.ElreVia.FindReplace {
+namespace PELTELOR.ElreVia.FindReplace {
 	/// <summary>
 	/// List of objects to include in search and replace actions. The search filter selects the objects.
 	/// </summary>

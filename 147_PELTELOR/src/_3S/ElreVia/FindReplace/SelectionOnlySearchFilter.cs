@@ -1,16 +1,16 @@
 using System;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Commands;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Core.Help;
-using _3S.ElreVia.Core.Objects;
-using _3S.ElreVia.Core.View;
-using _3S.ElreVia.Core.Views;
-using _3S.ElreVia.Core.Commands.ObjectsCategory;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Commands;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Help;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.View;
+using PELTELOR.ElreVia.Core.Views;
+using PELTELOR.ElreVia.Core.Commands.ObjectsCategory;
 using System.Diagnostics;
 
 
-namespace _3S.ElreVia.FindReplace {
+namespace PELTELOR.ElreVia.FindReplace {
 	/// <summary>
 	/// Filter to search in selected text parts (e.g. selected words or expressions in source code).
 	/// </summary>

@@ -1,17 +1,17 @@
 using System;
 using System.Text.RegularExpressions;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Core.Help;
-using _3S.ElreVia.Core.Objects;
-using _3S.ElreVia.Core.View;
-using _3S.ElreVia.Core.Views;
-using _3S.ElreVia.Core.Commands.ObjectsCategory;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Help;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.View;
+using PELTELOR.ElreVia.Core.Views;
+using PELTELOR.ElreVia.Core.Commands.ObjectsCategory;
 using System.Diagnostics;
-using _3S.ElreVia.Utilities;
+using PELTELOR.ElreVia.Utilities;
 
 
-namespace _3S.ElreVia.FindReplace {
+namespace PELTELOR.ElreVia.FindReplace {
 	/// <summary>
 	/// Filter to search in user-defined areas (e.g. all POUs, but no VARs).
 	/// </summary>

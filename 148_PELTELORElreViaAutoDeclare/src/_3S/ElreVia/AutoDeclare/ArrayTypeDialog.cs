@@ -5,10 +5,10 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.LanguageModel;
 
-namespace _3S.ElreVia.AutoDeclare
+namespace PELTELOR.ElreVia.AutoDeclare
 {
 	public partial class ArrayTypeDialog : Form
 	{
@@ -318,7 +318,7 @@ namespace _3S.ElreVia.AutoDeclare
 			System.Windows.Forms.Label label6 = new System.Windows.Forms.Label();
 			System.Windows.Forms.Label label7 = new System.Windows.Forms.Label();
 			System.Windows.Forms.GroupBox groupBox2 = new System.Windows.Forms.GroupBox();
-			System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(global::_3S.ElreVia.AutoDeclare.ArrayTypeDialog));
+			System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(global::PELTELOR.ElreVia.AutoDeclare.ArrayTypeDialog));
 			this._baseTypeButton = new System.Windows.Forms.Button();
 			this._baseTypeTextBox = new System.Windows.Forms.TextBox();
 			this._dim2ToTextBox = new System.Windows.Forms.TextBox();

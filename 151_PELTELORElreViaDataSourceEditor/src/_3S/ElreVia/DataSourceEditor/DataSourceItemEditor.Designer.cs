@@ -1,25 +1,25 @@
 using System;
-using _3S.ElreVia.Controls.Controls;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Core.Objects;
-using _3S.ElreVia.Controls.Collections;
-using _3S.ElreVia.DataSourceObject;
+using PELTELOR.ElreVia.Controls.Controls;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Controls.Collections;
+using PELTELOR.ElreVia.DataSourceObject;
 using System.Xml;
 using TD.SandBar;
 using System.Diagnostics;
-using _3S.ElreVia.Core.OnlineHelp;
+using PELTELOR.ElreVia.Core.OnlineHelp;
 using System.Collections;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
-using _3S.ElreVia.Core.SystemManagement;
-using _3S.ElreVia.ObjectManagerUtilities;
-using _3S.ElreVia.ApplicationObject;
+using PELTELOR.ElreVia.Core.SystemManagement;
+using PELTELOR.ElreVia.ObjectManagerUtilities;
+using PELTELOR.ElreVia.ApplicationObject;
 using ToolBar = TD.SandBar.ToolBar;
 
-namespace _3S.ElreVia.DataSourceEditor
+namespace PELTELOR.ElreVia.DataSourceEditor
 {
 	/// <summary>
 	/// Summary description for DataSourceItemEditor.
@@ -120,14 +120,14 @@ namespace _3S.ElreVia.DataSourceEditor
 			this._providerRefreshButton.BeginGroup = true;
 			this._providerRefreshButton.Enabled = true;
 			this._providerRefreshButton.Text = Strings.Refresh;
-			this._providerRefreshButton.Icon = SystemInstances.Engine.ResourceManager.GetIcon(GetType(), "_3S.ElreVia.DataSourceEditor.Resources.RefreshSmall.ico");
+			this._providerRefreshButton.Icon = SystemInstances.Engine.ResourceManager.GetIcon(GetType(), "PELTELOR.ElreVia.DataSourceEditor.Resources.RefreshSmall.ico");
 			this._providerRefreshButton.Activate += new System.EventHandler(this.OnRefreshClick);
 			this._providerRefreshButton.ToolTipText = Strings.RefreshTooltip;
 
 			this._providerRebindButton = new ButtonItem();
 			this._providerRebindButton.Enabled = true;
 			this._providerRebindButton.Text = Strings.Rebind;
-			this._providerRebindButton.Icon = SystemInstances.Engine.ResourceManager.GetIcon(GetType(), "_3S.ElreVia.DataSourceEditor.Resources.DataSourceSmall.ico");
+			this._providerRebindButton.Icon = SystemInstances.Engine.ResourceManager.GetIcon(GetType(), "PELTELOR.ElreVia.DataSourceEditor.Resources.DataSourceSmall.ico");
 			this._providerRebindButton.Activate += new System.EventHandler(this.OnRebindClick);
 			this._providerRebindButton.ToolTipText = Strings.RebindTooltip;
 
@@ -152,7 +152,7 @@ namespace _3S.ElreVia.DataSourceEditor
 			this._selectionUpdateByDefaultButton.BeginGroup = true;
 			this._selectionUpdateByDefaultButton.Enabled = true;
 			this._selectionUpdateByDefaultButton.Text = Strings.UpdateByDefault;
-			this._selectionUpdateByDefaultButton.Icon = SystemInstances.Engine.ResourceManager.GetIcon(GetType(), "_3S.ElreVia.DataSourceEditor.Resources.UpdateByDefault.ico");
+			this._selectionUpdateByDefaultButton.Icon = SystemInstances.Engine.ResourceManager.GetIcon(GetType(), "PELTELOR.ElreVia.DataSourceEditor.Resources.UpdateByDefault.ico");
 			this._selectionUpdateByDefaultButton.Activate += new System.EventHandler(this.OnUpdateByDefaultButtonClick);
 			this._selectionUpdateByDefaultButton.ToolTipText = Strings.UpdateDefaultTooltip;
 			this._selectionToolbar = new ToolBar();

@@ -2,12 +2,12 @@ using System;
 using System.Collections;
 using System.IO;
 
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Core.LanguageModel;
-using _3S.ElreVia.Core.TargetSettings;
-using _3S.ElreVia.Utilities;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.Core.TargetSettings;
+using PELTELOR.ElreVia.Utilities;
 
-namespace _3S.ElreVia.CodeRX
+namespace PELTELOR.ElreVia.CodeRX
 {
 	[TypeGuid("{6CBEEF4A-08EC-4110-828B-14BE8A10332D}")]
 	public class CodeRX : IRiscBackEnd6
@@ -24,7 +24,7 @@ namespace _3S.ElreVia.CodeRX
 
 		#region Context
 		private IRiscFrontEnd m_frontend;
-		private _3S.ElreVia.Core.LanguageModel.ICodeAdapter m_adapter;
+		private PELTELOR.ElreVia.Core.LanguageModel.ICodeAdapter m_adapter;
 		private IScope m_scope;
 		private IRiscCompiledCode3 m_code;
 		private IRegisterManager2 m_RegMan;
@@ -64,7 +64,7 @@ namespace _3S.ElreVia.CodeRX
 
 		private static System.Version s_v35350 = new System.Version(3, 5, 3, 50);
 		private static System.Version s_v35360 = new System.Version(3, 5, 3, 60);
-		private _3S.ElreVia.Core.LanguageModel.ICompilerVersionManager m_compman;
+		private PELTELOR.ElreVia.Core.LanguageModel.ICompilerVersionManager m_compman;
 		/// <summary>
 		/// Without a version manager, both checks report false and the older code forms are used.
 		/// </summary>
@@ -73,7 +73,7 @@ namespace _3S.ElreVia.CodeRX
 		#region IRiscBackEnd2 Members
 
 		/// <summary>Set Backend parameters.  This function is called before the other methods </summary>
-		public void Setup(_3S.ElreVia.Core.TargetSettings.ITargetSettings targetSettings)
+		public void Setup(PELTELOR.ElreVia.Core.TargetSettings.ITargetSettings targetSettings)
 		{
 			_bMotorolaByteOrder = targetSettings.GetBoolValue(CGConstants.TRG_MOTOROLABYTEORDER, false);
 		}
@@ -84,7 +84,7 @@ namespace _3S.ElreVia.CodeRX
 		/// <param name="scope">Global scope, references to functions can be resolved</param>
 		public void Initialize(IRiscFrontEnd frontend, ICodeAdapter adapter, IScope scope)
 		{
-			m_compman = _3S.ElreVia.Core.Components.ComponentManager.Singleton.InstanceFactory.GetSystemInstance(typeof(_3S.ElreVia.Core.LanguageModel.ICompilerVersionManager).FullName) as _3S.ElreVia.Core.LanguageModel.ICompilerVersionManager;
+			m_compman = PELTELOR.ElreVia.Core.Components.ComponentManager.Singleton.InstanceFactory.GetSystemInstance(typeof(PELTELOR.ElreVia.Core.LanguageModel.ICompilerVersionManager).FullName) as PELTELOR.ElreVia.Core.LanguageModel.ICompilerVersionManager;
 
 			m_frontend = frontend;
 			m_adapter = adapter;
@@ -1773,7 +1773,7 @@ namespace _3S.ElreVia.CodeRX
 		/// <summary>returns true if access needs register operations.</summary>
 		/// <param name="tc">type of variable to be read or written</param>
 		/// <param name="access">read / write mode.</param>
-		public bool HasDirectAccess(TypeClass tc, _3S.ElreVia.Core.LanguageModel.Access access)
+		public bool HasDirectAccess(TypeClass tc, PELTELOR.ElreVia.Core.LanguageModel.Access access)
 		{
 			return true;
 		}
@@ -1783,7 +1783,7 @@ namespace _3S.ElreVia.CodeRX
 		/// <param name="RegDest">destination register</param>
 		/// <param name="access">read / write mode</param>
 		/// <param name="nBitNr">bit number to access</param>
-		public void CodeRegisterBitAccess(IRegister RegSrc, IRegister RegDest, _3S.ElreVia.Core.LanguageModel.Access access, int nBitNr)
+		public void CodeRegisterBitAccess(IRegister RegSrc, IRegister RegDest, PELTELOR.ElreVia.Core.LanguageModel.Access access, int nBitNr)
 		{
 			Assert(false, "Direct memory access possible for bit access");
 		}
@@ -1793,7 +1793,7 @@ namespace _3S.ElreVia.CodeRX
 		/// <param name="RegDest">destination register</param>
 		/// <param name="access">read / write mode</param>
 		/// <param name="nBitNr">bit number to access</param>
-		public void CodeMemoryBitAccess(IRegister RegSrc, IRegister RegDest, _3S.ElreVia.Core.LanguageModel.Access access, int nBitNr)
+		public void CodeMemoryBitAccess(IRegister RegSrc, IRegister RegDest, PELTELOR.ElreVia.Core.LanguageModel.Access access, int nBitNr)
 		{
 			Assert(false, "Use of obsolete function CodeMemoryBitAccess");
 		}
@@ -1857,7 +1857,7 @@ namespace _3S.ElreVia.CodeRX
 		/// <param name="access">read / write mode</param>
 		/// <param name="nBitNr">bit number to access</param>
 		/// <param name="tc">type of base variable</param>
-		public void CodeMemoryBitAccess(IRegister RegSrc, IRegister RegDest, _3S.ElreVia.Core.LanguageModel.Access access, int nBitNr, TypeClass tc)
+		public void CodeMemoryBitAccess(IRegister RegSrc, IRegister RegDest, PELTELOR.ElreVia.Core.LanguageModel.Access access, int nBitNr, TypeClass tc)
 		{
 			int nTypeSize = m_adapter.GetTypeSize(tc);
 			Assert(nBitNr < 64 && nBitNr >= 0, "Bit number > 64");
@@ -3834,8 +3834,8 @@ namespace _3S.ElreVia.CodeRX
 			int areaGD = -1;
 			
 			// find fixed global data area index
-			_3S.ElreVia.Core.LanguageModel.IArea[] areas = (Adapter as _3S.ElreVia.Core.LanguageModel.ICodeAdapter3).GetAreasRecursive();
-			foreach (_3S.ElreVia.Core.LanguageModel.IArea area in areas)
+			PELTELOR.ElreVia.Core.LanguageModel.IArea[] areas = (Adapter as PELTELOR.ElreVia.Core.LanguageModel.ICodeAdapter3).GetAreasRecursive();
+			foreach (PELTELOR.ElreVia.Core.LanguageModel.IArea area in areas)
 			{
 				const int AD_Memory = 0x01;
 				if (((ushort)((int)area.Flags & AD_Memory)) != 0)

@@ -1,12 +1,12 @@
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Core.Objects;
-using _3S.ElreVia.Core.Online;
-using _3S.ElreVia.Core.Online.GwClient;
-using _3S.ElreVia.Utilities;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.Online;
+using PELTELOR.ElreVia.Core.Online.GwClient;
+using PELTELOR.ElreVia.Utilities;
 using System.Collections;
 
-namespace _3S.ElreVia.OnlineManager
+namespace PELTELOR.ElreVia.OnlineManager
 {
 	#region DeviceDescription
 
@@ -41,17 +41,17 @@ namespace _3S.ElreVia.OnlineManager
 		}
 
 		#region ITargetDescription Members
-		public _3S.ElreVia.Core.Online.ITargetIdent Ident
+		public PELTELOR.ElreVia.Core.Online.ITargetIdent Ident
 		{
 			get { return _ident; }
 		}
 
-		public _3S.ElreVia.Core.Online.IDeviceAddress Address
+		public PELTELOR.ElreVia.Core.Online.IDeviceAddress Address
 		{
 			get { return _addrDevice; }
 		}
 
-		public _3S.ElreVia.Core.Online.IDeviceAddress ParentAddress
+		public PELTELOR.ElreVia.Core.Online.IDeviceAddress ParentAddress
 		{
 			get { return _addrParent; }
 		}
@@ -91,15 +91,15 @@ namespace _3S.ElreVia.OnlineManager
 		[StorageVersion("3.3.0.0")]
 		[DefaultSerialization( "Ident" )]
 		[DefaultDuplication( DuplicationMethod.ReferenceShared )]
-		protected _3S.ElreVia.Core.Online.ITargetIdent _ident = new TargetIdent();
+		protected PELTELOR.ElreVia.Core.Online.ITargetIdent _ident = new TargetIdent();
 
 		[DefaultSerialization( "DeviceAddress" )]
 		[StorageVersion( "3.3.0.0" )]
-		protected _3S.ElreVia.Core.Online.IDeviceAddress _addrDevice;
+		protected PELTELOR.ElreVia.Core.Online.IDeviceAddress _addrDevice;
 
 		[StorageVersion( "3.3.0.0" )]
 		[DefaultSerialization( "ParentAddress" )]
-		protected _3S.ElreVia.Core.Online.IDeviceAddress _addrParent;
+		protected PELTELOR.ElreVia.Core.Online.IDeviceAddress _addrParent;
 
 		[StorageVersion( "3.3.0.0" )]
 		[DefaultSerialization( "Name" )]

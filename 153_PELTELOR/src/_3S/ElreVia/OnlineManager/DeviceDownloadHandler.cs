@@ -1,22 +1,22 @@
 using System;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Commands;
-using _3S.ElreVia.Core.DeviceObject;
-using _3S.ElreVia.Core.Errors;
-using _3S.ElreVia.Core.Logger;
-using _3S.ElreVia.Core.Object;
-using _3S.ElreVia.Core.Services;
-using _3S.ElreVia.DeviceObject;
-using _3S.ElreVia.PlcLogicObject;
-using _3S.ElreVia.Utilities;
-using _3S.ElreVia.Core.Online;
-using _3S.ElreVia.Core.LanguageModel;
-using _3S.ElreVia.PlcLogicObject.IECObjectCompiler;
-using _3S.ElreVia.Core.Telegrams;
-using _3S.ElreVia.Core.Profile;
-using _3S.ElreVia.Core.Retain.Advanced;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Commands;
+using PELTELOR.ElreVia.Core.DeviceObject;
+using PELTELOR.ElreVia.Core.Errors;
+using PELTELOR.ElreVia.Core.Logger;
+using PELTELOR.ElreVia.Core.Object;
+using PELTELOR.ElreVia.Core.Services;
+using PELTELOR.ElreVia.DeviceObject;
+using PELTELOR.ElreVia.PlcLogicObject;
+using PELTELOR.ElreVia.Utilities;
+using PELTELOR.ElreVia.Core.Online;
+using PELTELOR.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.PlcLogicObject.IECObjectCompiler;
+using PELTELOR.ElreVia.Core.Telegrams;
+using PELTELOR.ElreVia.Core.Profile;
+using PELTELOR.ElreVia.Core.Retain.Advanced;
 
-namespace _3S.ElreVia.OnlineManager
+namespace PELTELOR.ElreVia.OnlineManager
 {
 	#region enums
 

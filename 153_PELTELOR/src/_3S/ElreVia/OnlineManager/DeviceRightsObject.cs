@@ -1,10 +1,10 @@
 using System;
 using System.Collections.Generic;
 
-using _3S.ElreVia.Utilities;
-using _3S.ElreVia.Core.Online;
+using PELTELOR.ElreVia.Utilities;
+using PELTELOR.ElreVia.Core.Online;
 
-namespace _3S.ElreVia.OnlineManager
+namespace PELTELOR.ElreVia.OnlineManager
 {
 	/// <summary>
 	/// Represents an object of the user management.

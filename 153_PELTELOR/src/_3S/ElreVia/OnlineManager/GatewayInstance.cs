@@ -2,23 +2,23 @@ using System;
 using System.Runtime.InteropServices;
 using System.Diagnostics;
 
-using _3S.ElreVia.Utilities;
-using _3S.ElreVia.Core.Objects;
-using _3S.ElreVia.Core.Online;
-using _3S.ElreVia.Core.Online.GwClient;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Core.Storage;
-using _3S.ElreVia.CodeMeter;
+using PELTELOR.ElreVia.Utilities;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.Online;
+using PELTELOR.ElreVia.Core.Online.GwClient;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Storage;
+using PELTELOR.ElreVia.CodeMeter;
 
-namespace _3S.ElreVia.OnlineManager
+namespace PELTELOR.ElreVia.OnlineManager
 {
 	#region [Class] GatewayInstance
 	
 	/// <summary>
 	/// Instanz eines Gateways bzw. Konfigurationsdatensatz.
-	/// Stellt eine Erweiterung von <see cref="_3S.ElreVia.Core.Online.IGateway2"/>.
-	/// Implementiert die Schnittstelle <see cref="_3S.ElreVia.Core.Objects.IGenericObject"/>.
+	/// Stellt eine Erweiterung von <see cref="PELTELOR.ElreVia.Core.Online.IGateway2"/>.
+	/// Implementiert die Schnittstelle <see cref="PELTELOR.ElreVia.Core.Objects.IGenericObject"/>.
 	/// </summary>
 	[TypeGuid( "{E9E823C7-C4AB-4e1d-9D15-F2E9B8B9336F}" )]
 	[StorageVersion( "3.3.0.0" )]
@@ -668,7 +668,7 @@ namespace _3S.ElreVia.OnlineManager
 						pendingResult.SetCompleted( false, connectExceptionResult );
 
 						if ( pendingResult.Callback != null )
-							_3S.ElreVia.Core.SystemInstances.Engine.InvokeInPrimaryThread( pendingResult.Callback, new object[] { pendingResult }, true );
+							PELTELOR.ElreVia.Core.SystemInstances.Engine.InvokeInPrimaryThread( pendingResult.Callback, new object[] { pendingResult }, true );
 					}
 					catch ( Exception ex )
 					{
@@ -790,7 +790,7 @@ namespace _3S.ElreVia.OnlineManager
 					// The caller's AsyncCallback is invoked on the primary thread with the result
 					// object.
 					if ( result.Callback != null )
-						_3S.ElreVia.Core.SystemInstances.Engine.InvokeInPrimaryThread( result.Callback, new object[] { result }, true );
+						PELTELOR.ElreVia.Core.SystemInstances.Engine.InvokeInPrimaryThread( result.Callback, new object[] { result }, true );
 				}
 			}
 			catch ( Exception e )
@@ -813,7 +813,7 @@ namespace _3S.ElreVia.OnlineManager
 		/// </summary>
 		/// <param name="addrDevice">The device to connect the message channel to.</param>
 		/// <returns>An object of the IChannel interface that represents the connection.</returns>
-		/// <exception cref="_3S.ElreVia.Core.Online.GWNotConnectedException">If the gateway is not connected.</exception>
+		/// <exception cref="PELTELOR.ElreVia.Core.Online.GWNotConnectedException">If the gateway is not connected.</exception>
 		internal IChannel OpenChannel( IDeviceAddress addrDevice )
 		{
 			IChannel channel;

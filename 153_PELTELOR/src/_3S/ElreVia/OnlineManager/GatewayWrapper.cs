@@ -1,9 +1,9 @@
 using System;
-using _3S.ElreVia.Core.Online;
-using _3S.ElreVia.Core.Online.GwClient;
-using _3S.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Online;
+using PELTELOR.ElreVia.Core.Online.GwClient;
+using PELTELOR.ElreVia.Core;
 
-namespace _3S.ElreVia.OnlineManager
+namespace PELTELOR.ElreVia.OnlineManager
 {
 	/// <summary>
 	/// The connected state is kept by this wrapper and covers only calls made through it.
@@ -40,7 +40,7 @@ namespace _3S.ElreVia.OnlineManager
 			set { _gwInstance.DriverGuid = value; }
 		}
 
-		public _3S.ElreVia.Core.Online.IGatewayParams DriverParameters
+		public PELTELOR.ElreVia.Core.Online.IGatewayParams DriverParameters
 		{
 			get { return _gwInstance.DriverParameters; }
 			set { _gwInstance.DriverParameters = value; }
@@ -50,7 +50,7 @@ namespace _3S.ElreVia.OnlineManager
 
 		#region implement IGateway4Wrapper
 
-		public bool Matches(System.Guid guidDriver, _3S.ElreVia.Core.Online.IGatewayParams parameters)
+		public bool Matches(System.Guid guidDriver, PELTELOR.ElreVia.Core.Online.IGatewayParams parameters)
 		{
 			return _gwInstance.Matches(guidDriver, parameters);
 		}
@@ -123,7 +123,7 @@ namespace _3S.ElreVia.OnlineManager
 			}
 		}
 
-		public System.IAsyncResult BeginEnumDevices(_3S.ElreVia.Core.Online.EnumDevicesCallback deviceCallback, System.AsyncCallback asyncCallback, object state)
+		public System.IAsyncResult BeginEnumDevices(PELTELOR.ElreVia.Core.Online.EnumDevicesCallback deviceCallback, System.AsyncCallback asyncCallback, object state)
 		{
 			return _gwInstance.BeginEnumDevices(deviceCallback, asyncCallback, state);
 		}
@@ -197,7 +197,7 @@ namespace _3S.ElreVia.OnlineManager
 				return ((IGateway2)_gwInstance).BeginResolveBlockDriverAddress(blkDrvType, byBlkDrvFlags, byAddrBitLength, byAddress,
 					deviceCallback, (AsyncCallback)asyncCallback, state);
 
-			throw new Exception(_3S.ElreVia.OnlineManager.Strings.ErrNotSupported);
+			throw new Exception(PELTELOR.ElreVia.OnlineManager.Strings.ErrNotSupported);
 		}
 
 		public void EndResolveBlockDriverAddress(System.IAsyncResult asyncResult)
@@ -208,7 +208,7 @@ namespace _3S.ElreVia.OnlineManager
 				return;
 			}
 
-			throw new Exception(_3S.ElreVia.OnlineManager.Strings.ErrNotSupported);
+			throw new Exception(PELTELOR.ElreVia.OnlineManager.Strings.ErrNotSupported);
 		}
 
 		public IAsyncResult BeginResolveAddress(byte byAddrComponentLength, byte[] byAddress, EnumDevicesCallback deviceCallback, AsyncCallback asyncCallback, object state)
@@ -218,7 +218,7 @@ namespace _3S.ElreVia.OnlineManager
 					byAddress, deviceCallback, (AsyncCallback)asyncCallback, state);
 
 
-			throw new Exception(_3S.ElreVia.OnlineManager.Strings.ErrNotSupported);
+			throw new Exception(PELTELOR.ElreVia.OnlineManager.Strings.ErrNotSupported);
 		}
 
 		public void EndResolveAddress(IAsyncResult asyncResult)
@@ -229,7 +229,7 @@ namespace _3S.ElreVia.OnlineManager
 				return;
 			}
 
-			throw new Exception(_3S.ElreVia.OnlineManager.Strings.ErrNotSupported);
+			throw new Exception(PELTELOR.ElreVia.OnlineManager.Strings.ErrNotSupported);
 		}
 
 		/// <summary>

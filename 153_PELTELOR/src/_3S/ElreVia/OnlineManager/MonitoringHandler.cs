@@ -1,19 +1,19 @@
 using System;
-using _3S.ElreVia.Core.Devices;
-using _3S.ElreVia.Core.Online;
-using _3S.ElreVia.Core.Commands;
-using _3S.ElreVia.Core.Object;
-using _3S.ElreVia.Core.Objects;
-using _3S.ElreVia.Core.LanguageModel;
-using _3S.ElreVia.Core.Logger;
-using _3S.ElreVia.DeviceObject;
-using _3S.ElreVia.PlcLogicObject;
+using PELTELOR.ElreVia.Core.Devices;
+using PELTELOR.ElreVia.Core.Online;
+using PELTELOR.ElreVia.Core.Commands;
+using PELTELOR.ElreVia.Core.Object;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.Core.Logger;
+using PELTELOR.ElreVia.DeviceObject;
+using PELTELOR.ElreVia.PlcLogicObject;
 using System.Windows.Forms;
 using System.Collections.Generic;
-using _3S.ElreVia.Utilities;
-using _3S.ElreVia.Core;
+using PELTELOR.ElreVia.Utilities;
+using PELTELOR.ElreVia.Core;
 
-namespace _3S.ElreVia.OnlineManager
+namespace PELTELOR.ElreVia.OnlineManager
 {
 	/// <summary>
 	/// Write is 0, so the default value of this enum means a plain write.

@@ -1,28 +1,28 @@
 using System;
-using _3S.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.Core.LanguageModel;
 using System.IO;
-using _3S.ElreVia.Core.Online;
+using PELTELOR.ElreVia.Core.Online;
 using System.Diagnostics;
-using _3S.ElreVia.CodeMeter;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Breakpoints;
-using _3S.ElreVia.Core.Objects;
-using _3S.ElreVia.Core.TargetSettings;
-using _3S.ElreVia.Devices;
-using _3S.ElreVia.DeviceObject;
-using _3S.ElreVia.OnlineCommands;
+using PELTELOR.ElreVia.CodeMeter;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Breakpoints;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.TargetSettings;
+using PELTELOR.ElreVia.Devices;
+using PELTELOR.ElreVia.DeviceObject;
+using PELTELOR.ElreVia.OnlineCommands;
 using System.Collections.Generic;
-using _3S.ElreVia.Utilities;
+using PELTELOR.ElreVia.Utilities;
 using System.Runtime.InteropServices;
-using _3S.ElreVia.Utilities.EventArguments;
-using _3S.ElreVia.Utilities.Logging;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Utilities.LocalizationMgmt;
+using PELTELOR.ElreVia.Utilities.EventArguments;
+using PELTELOR.ElreVia.Utilities.Logging;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Utilities.LocalizationMgmt;
 using System.Security.Cryptography;
 using System.Threading;
 
 
-namespace _3S.ElreVia.OnlineManager 
+namespace PELTELOR.ElreVia.OnlineManager 
 {
     public partial class OnlineApplication : IOnlineApplication17, IDisposable
 	{
@@ -760,7 +760,7 @@ namespace _3S.ElreVia.OnlineManager
             IDeviceObject device = GetDeviceObjectFromGuid(this.DeviceGuid);
 
             //Determine whether compact download is supported
-            ITargetSettings _targetSettings = _3S.ElreVia.Core.SystemInstances.TargetSettingsMgr.Settings.GetTargetSettingsById(device.DeviceIdentification);
+            ITargetSettings _targetSettings = PELTELOR.ElreVia.Core.SystemInstances.TargetSettingsMgr.Settings.GetTargetSettingsById(device.DeviceIdentification);
             bool _bCompactDownloadSupported = false;
             if (_targetSettings != null)
             {
@@ -783,7 +783,7 @@ namespace _3S.ElreVia.OnlineManager
                 CompactDownloadStream downloadStream = new CompactDownloadStream(writer);
                 try
                 {
-                    IDownloadInfo _downloadInfo = ((ILanguageModelManager4) _3S.ElreVia.Core.SystemInstances.LanguageModelMgr).GetOfflineBootProjectInfo(this.ApplicationGuid);
+                    IDownloadInfo _downloadInfo = ((ILanguageModelManager4) PELTELOR.ElreVia.Core.SystemInstances.LanguageModelMgr).GetOfflineBootProjectInfo(this.ApplicationGuid);
                     downloadStream.Generate(applObj5,
                         device.DeviceIdentification, bBigEndian, _downloadInfo);
                 }

@@ -1,7 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
 
-namespace _3S.ElreVia.OnlineManager
+namespace PELTELOR.ElreVia.OnlineManager
 {
 	#region enum definitions
 

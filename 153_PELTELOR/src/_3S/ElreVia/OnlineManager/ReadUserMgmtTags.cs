@@ -1,14 +1,14 @@
-using _3S.ElreVia.Core.Logger;
-using _3S.ElreVia.Core.Object;
-using _3S.ElreVia.Core.Objects;
-using _3S.ElreVia.Core.Online;
-using _3S.ElreVia.DeviceObject;
-using _3S.ElreVia.PlcLogicObject;
-using _3S.ElreVia.Utilities.Cryptography;
+using PELTELOR.ElreVia.Core.Logger;
+using PELTELOR.ElreVia.Core.Object;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.Online;
+using PELTELOR.ElreVia.DeviceObject;
+using PELTELOR.ElreVia.PlcLogicObject;
+using PELTELOR.ElreVia.Utilities.Cryptography;
 using System.Windows.Forms;
-using _3S.ElreVia.Core.UsersAndRights;
+using PELTELOR.ElreVia.Core.UsersAndRights;
 
-namespace _3S.ElreVia.OnlineManager
+namespace PELTELOR.ElreVia.OnlineManager
 {
 	#region enums
 

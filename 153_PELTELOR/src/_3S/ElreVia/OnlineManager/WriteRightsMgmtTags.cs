@@ -1,6 +1,6 @@
 using System;
 
-namespace _3S.ElreVia.OnlineManager
+namespace PELTELOR.ElreVia.OnlineManager
 {
 	#region enums
 

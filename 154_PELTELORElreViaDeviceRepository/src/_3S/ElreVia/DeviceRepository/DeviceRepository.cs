@@ -7,25 +7,25 @@ using System.Xml;
 using System.Xml.Serialization;
 using System.Diagnostics;
 
-using _3S.ElreVia;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Utilities;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Core.Device;
-using _3S.ElreVia.Controls;
-using _3S.ElreVia.Controls.Controls;
-using _3S.ElreVia.FdtCommunicationManager;
-using _3S.ElreVia.IniFiles;
-using _3S.ElreVia.DeviceObject;
+using PELTELOR.ElreVia;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Utilities;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Device;
+using PELTELOR.ElreVia.Controls;
+using PELTELOR.ElreVia.Controls.Controls;
+using PELTELOR.ElreVia.FdtCommunicationManager;
+using PELTELOR.ElreVia.IniFiles;
+using PELTELOR.ElreVia.DeviceObject;
 
-namespace _3S.ElreVia.DeviceRepository
+namespace PELTELOR.ElreVia.DeviceRepository
 {
 	/// <summary>
 	/// This repository keeps in-memory caches of device and vendor descriptions over one or more
 	/// file: sources, and a devicecache.xml per source folder. Every public entry point initializes
 	/// lazily.
 	/// </summary>
-	[SystemInterface("_3S.ElreVia.DeviceObject.IDeviceRepository")]
+	[SystemInterface("PELTELOR.ElreVia.DeviceObject.IDeviceRepository")]
 	[TypeGuid("{07710466-08C3-40fb-9676-E4A3AEF77B77}")]
 	public class DeviceRepository : DeviceObject.IDeviceRepository3
 	{
@@ -1097,20 +1097,20 @@ namespace _3S.ElreVia.DeviceRepository
 						{
 							try
 							{
-								XmlSerializer serializer = new XmlSerializer(typeof(_3S.ElreVia.DeviceRepository.DeviceCacheClass.DeviceCacheDescription));
+								XmlSerializer serializer = new XmlSerializer(typeof(PELTELOR.ElreVia.DeviceRepository.DeviceCacheClass.DeviceCacheDescription));
 
 								Encoding encoding = Encoding.UTF8;
 								XmlTextWriter writer = new XmlTextWriter(stream, encoding);
 								writer.Formatting = Formatting.Indented;
 
-								_3S.ElreVia.DeviceRepository.DeviceCacheClass.DeviceCacheDescription cache = new _3S.ElreVia.DeviceRepository.DeviceCacheClass.DeviceCacheDescription();
+								PELTELOR.ElreVia.DeviceRepository.DeviceCacheClass.DeviceCacheDescription cache = new PELTELOR.ElreVia.DeviceRepository.DeviceCacheClass.DeviceCacheDescription();
 
 								// Fill cache
 								IDeviceCollection coll = _deviceCache.GetDevices(src);
 
 								// Every cached description gets an entry. Those that are not
 								// DeviceDescription stay as empty entries.
-								cache.Devices = new _3S.ElreVia.DeviceRepository.DeviceCacheClass.DeviceCacheDescriptionDevices[coll.Count];
+								cache.Devices = new PELTELOR.ElreVia.DeviceRepository.DeviceCacheClass.DeviceCacheDescriptionDevices[coll.Count];
 								int i = 0;
 								foreach (IDeviceDescription desc in coll)
 								{
@@ -1119,7 +1119,7 @@ namespace _3S.ElreVia.DeviceRepository
 									// ExportForDeviceCache calls.
 									LList<StringRef> liStrings = new LList<StringRef>();
 									FileTypeNameSpace NamespaceFiles = new FileTypeNameSpace();
-									_3S.ElreVia.DeviceRepository.DeviceCacheClass.DeviceCacheDescriptionDevices DCD = new _3S.ElreVia.DeviceRepository.DeviceCacheClass.DeviceCacheDescriptionDevices();
+									PELTELOR.ElreVia.DeviceRepository.DeviceCacheClass.DeviceCacheDescriptionDevices DCD = new PELTELOR.ElreVia.DeviceRepository.DeviceCacheClass.DeviceCacheDescriptionDevices();
 									cache.Devices[i] = DCD;
 
 									if (desc is DeviceDescription)
@@ -1129,7 +1129,7 @@ namespace _3S.ElreVia.DeviceRepository
 										DeviceDescription devdesc = (DeviceDescription)desc;
 										DeviceCollection allmodules = devdesc.DevicesInSameContext;
 
-										DCD.ImportPluginVersion = new _3S.ElreVia.DeviceRepository.DeviceCacheClass.DeviceCacheDescriptionDevicesImportPluginVersion();
+										DCD.ImportPluginVersion = new PELTELOR.ElreVia.DeviceRepository.DeviceCacheClass.DeviceCacheDescriptionDevicesImportPluginVersion();
 										DCD.ImportPluginVersion.Value = devdesc.ImportPluginVersion.ToString();
 										// The invalid flag is persisted so that a description
 										// needing reimport stays marked across restarts.
@@ -1138,7 +1138,7 @@ namespace _3S.ElreVia.DeviceRepository
 										// External Converter Plugin (new, UserdefinedDDA-Device)
 										if (devdesc.ExternalConverterPluginVersionSpecified)
 										{
-											DCD.ExternalConverterPluginVersion = new _3S.ElreVia.DeviceRepository.DeviceCacheClass.DeviceCacheDescriptionDevicesExternalConverterPluginVersion();
+											DCD.ExternalConverterPluginVersion = new PELTELOR.ElreVia.DeviceRepository.DeviceCacheClass.DeviceCacheDescriptionDevicesExternalConverterPluginVersion();
 											// An invalid external converter is stored with an
 											// empty version string, plus the flag.
 											if (devdesc.ExternalConverterInvalid)
@@ -1150,16 +1150,16 @@ namespace _3S.ElreVia.DeviceRepository
 
 										if (allmodules.Count > 0)
 										{
-											DCD.Modules = new _3S.ElreVia.DeviceRepository.DeviceCacheClass.DeviceCacheDescriptionDevicesModule[allmodules.Count];
+											DCD.Modules = new PELTELOR.ElreVia.DeviceRepository.DeviceCacheClass.DeviceCacheDescriptionDevicesModule[allmodules.Count];
 											int j = 0;
 											foreach (ModuleDescription desc1 in allmodules)
 											{
-												_3S.ElreVia.DeviceRepository.DeviceCacheClass.DeviceCacheDescriptionDevicesModule DCDM = new _3S.ElreVia.DeviceRepository.DeviceCacheClass.DeviceCacheDescriptionDevicesModule();
+												PELTELOR.ElreVia.DeviceRepository.DeviceCacheClass.DeviceCacheDescriptionDevicesModule DCDM = new PELTELOR.ElreVia.DeviceRepository.DeviceCacheClass.DeviceCacheDescriptionDevicesModule();
 												DCDM.hideInCatalogue = desc1.HideInCatalogue;
 												DCD.Modules[j] = DCDM;
 
 												// mandatory items
-												_3S.ElreVia.DeviceRepository.DeviceCacheClass.DeviceCacheDescriptionDevicesDeviceDeviceInfo DD2 = new _3S.ElreVia.DeviceRepository.DeviceCacheClass.DeviceCacheDescriptionDevicesDeviceDeviceInfo();
+												PELTELOR.ElreVia.DeviceRepository.DeviceCacheClass.DeviceCacheDescriptionDevicesDeviceDeviceInfo DD2 = new PELTELOR.ElreVia.DeviceRepository.DeviceCacheClass.DeviceCacheDescriptionDevicesDeviceDeviceInfo();
 												DCDM.DeviceInfo = DD2;
 												DeviceInfo di = (DeviceInfo)desc1.DeviceInfo;
 												if (di != null)
@@ -1174,7 +1174,7 @@ namespace _3S.ElreVia.DeviceRepository
 											}
 										}
 
-										DCD.Device = new _3S.ElreVia.DeviceRepository.DeviceCacheClass.DeviceCacheDescriptionDevicesDevice();
+										DCD.Device = new PELTELOR.ElreVia.DeviceRepository.DeviceCacheClass.DeviceCacheDescriptionDevicesDevice();
 
 										// mandatory items
 										DCD.Device.hideInCatalogue = desc.HideInCatalogue;
@@ -1188,7 +1188,7 @@ namespace _3S.ElreVia.DeviceRepository
 											int kfunctionals = 0;
 											foreach (KeyValuePair<Guid, string> fco in devdesc.FuncChildObjects)
 											{
-												_3S.ElreVia.DeviceRepository.DeviceCacheClass.ChildObjectType CFType = new _3S.ElreVia.DeviceRepository.DeviceCacheClass.ChildObjectType();
+												PELTELOR.ElreVia.DeviceRepository.DeviceCacheClass.ChildObjectType CFType = new PELTELOR.ElreVia.DeviceRepository.DeviceCacheClass.ChildObjectType();
 												CFType.ObjectGuid = fco.Key.ToString();
 												CFType.ObjectName = fco.Value.ToString();
 												DCD.Device.Functional[kfunctionals++] = CFType;
@@ -1196,7 +1196,7 @@ namespace _3S.ElreVia.DeviceRepository
 
 											foreach (KeyValuePair<string, string> kvp in devdesc.FuncAttributes)
 											{
-												_3S.ElreVia.DeviceRepository.DeviceCacheClass.DeviceCacheDescriptionDevicesDeviceAttribute attribute = new _3S.ElreVia.DeviceRepository.DeviceCacheClass.DeviceCacheDescriptionDevicesDeviceAttribute();
+												PELTELOR.ElreVia.DeviceRepository.DeviceCacheClass.DeviceCacheDescriptionDevicesDeviceAttribute attribute = new PELTELOR.ElreVia.DeviceRepository.DeviceCacheClass.DeviceCacheDescriptionDevicesDeviceAttribute();
 												attribute.name = (string)kvp.Key.ToString();
 												attribute.Value = (string)kvp.Value.ToString();
 												DCD.Device.Functional[kfunctionals++] = attribute;
@@ -1211,25 +1211,25 @@ namespace _3S.ElreVia.DeviceRepository
 
 										if (devdesc.DependentDeviceList.Count > 0)
 										{
-											DCD.Device.DependentDevice = new _3S.ElreVia.DeviceRepository.DeviceCacheClass.DeviceCacheDescriptionDevicesDeviceDependentDevice();
+											DCD.Device.DependentDevice = new PELTELOR.ElreVia.DeviceRepository.DeviceCacheClass.DeviceCacheDescriptionDevicesDeviceDependentDevice();
 											DCD.Device.DependentDevice.AutoInsertDependentDevices = devdesc.AutoInsertDependentDevices;
-											DCD.Device.DependentDevice.DeviceIdentification = new _3S.ElreVia.DeviceRepository.DeviceCacheClass.DeviceCacheDescriptionDevicesDeviceDependentDeviceDeviceIdentification[devdesc.DependentDeviceList.Count];
+											DCD.Device.DependentDevice.DeviceIdentification = new PELTELOR.ElreVia.DeviceRepository.DeviceCacheClass.DeviceCacheDescriptionDevicesDeviceDependentDeviceDeviceIdentification[devdesc.DependentDeviceList.Count];
 											for (int k = 0; k < devdesc.DependentDeviceList.Count; k++)
 											{
-												DCD.Device.DependentDevice.DeviceIdentification[k] = new _3S.ElreVia.DeviceRepository.DeviceCacheClass.DeviceCacheDescriptionDevicesDeviceDependentDeviceDeviceIdentification();
+												DCD.Device.DependentDevice.DeviceIdentification[k] = new PELTELOR.ElreVia.DeviceRepository.DeviceCacheClass.DeviceCacheDescriptionDevicesDeviceDependentDeviceDeviceIdentification();
 												DCD.Device.DependentDevice.DeviceIdentification[k].Type = (int)(devdesc.DependentDeviceList[k].Type);
 												DCD.Device.DependentDevice.DeviceIdentification[k].Id = (string)(devdesc.DependentDeviceList[k].Id);
 												DCD.Device.DependentDevice.DeviceIdentification[k].Version = (string)(devdesc.DependentDeviceList[k].Version);
 											}
 										}
 
-										_3S.ElreVia.DeviceRepository.DeviceCacheClass.DeviceCacheDescriptionDevicesDeviceDeviceIdentification DI = new _3S.ElreVia.DeviceRepository.DeviceCacheClass.DeviceCacheDescriptionDevicesDeviceDeviceIdentification();
+										PELTELOR.ElreVia.DeviceRepository.DeviceCacheClass.DeviceCacheDescriptionDevicesDeviceDeviceIdentification DI = new PELTELOR.ElreVia.DeviceRepository.DeviceCacheClass.DeviceCacheDescriptionDevicesDeviceDeviceIdentification();
 										DCD.Device.DeviceIdentification = DI;
 										DI.Id = (string)desc.DeviceIdentification.Id;
 										DI.Type = (int)(desc.DeviceIdentification.Type);
 										DI.Version = (string)(desc.DeviceIdentification.Version);
 
-										_3S.ElreVia.DeviceRepository.DeviceCacheClass.DeviceCacheDescriptionDevicesDeviceDeviceInfo DD = new _3S.ElreVia.DeviceRepository.DeviceCacheClass.DeviceCacheDescriptionDevicesDeviceDeviceInfo();
+										PELTELOR.ElreVia.DeviceRepository.DeviceCacheClass.DeviceCacheDescriptionDevicesDeviceDeviceInfo DD = new PELTELOR.ElreVia.DeviceRepository.DeviceCacheClass.DeviceCacheDescriptionDevicesDeviceDeviceInfo();
 										DCD.Device.DeviceInfo = DD;
 										DeviceInfo di1 = (DeviceInfo)desc.DeviceInfo;
 										di1.ExportForDeviceCache(DD, NamespaceFiles, liStrings);
@@ -1242,21 +1242,21 @@ namespace _3S.ElreVia.DeviceRepository
 
 										if (NamespaceFiles.languages.Count > 0)
 										{
-											DCD.Files = new _3S.ElreVia.DeviceRepository.DeviceCacheClass.DeviceCacheDescriptionDevicesFiles();
+											DCD.Files = new PELTELOR.ElreVia.DeviceRepository.DeviceCacheClass.DeviceCacheDescriptionDevicesFiles();
 											DCD.Files.@namespace = NamespaceFiles.stNameSpace;
-											DCD.Files.Language = new _3S.ElreVia.DeviceRepository.DeviceCacheClass.DeviceCacheDescriptionDevicesFilesLanguage[NamespaceFiles.languages.Count];
+											DCD.Files.Language = new PELTELOR.ElreVia.DeviceRepository.DeviceCacheClass.DeviceCacheDescriptionDevicesFilesLanguage[NamespaceFiles.languages.Count];
 
 											int ifileslang = 0;
 											foreach (FileTypeLanguageList filetypelist in NamespaceFiles.languages)
 											{
-												DCD.Files.Language[ifileslang] = new _3S.ElreVia.DeviceRepository.DeviceCacheClass.DeviceCacheDescriptionDevicesFilesLanguage();
+												DCD.Files.Language[ifileslang] = new PELTELOR.ElreVia.DeviceRepository.DeviceCacheClass.DeviceCacheDescriptionDevicesFilesLanguage();
 												DCD.Files.Language[ifileslang].lang = filetypelist.stLanguage;
-												_3S.ElreVia.DeviceRepository.DeviceCacheClass.FileType[] arrayFiles = new _3S.ElreVia.DeviceRepository.DeviceCacheClass.FileType[filetypelist.filelist.Count];
+												PELTELOR.ElreVia.DeviceRepository.DeviceCacheClass.FileType[] arrayFiles = new PELTELOR.ElreVia.DeviceRepository.DeviceCacheClass.FileType[filetypelist.filelist.Count];
 												DCD.Files.Language[ifileslang].File = arrayFiles;
 												int ifile = 0;
-												foreach (_3S.ElreVia.DeviceRepository.DeviceCacheClass.FileType filetype in filetypelist.filelist)
+												foreach (PELTELOR.ElreVia.DeviceRepository.DeviceCacheClass.FileType filetype in filetypelist.filelist)
 												{
-													arrayFiles[ifile] = new _3S.ElreVia.DeviceRepository.DeviceCacheClass.FileType();
+													arrayFiles[ifile] = new PELTELOR.ElreVia.DeviceRepository.DeviceCacheClass.FileType();
 													arrayFiles[ifile].fileref = filetype.fileref;
 													arrayFiles[ifile].identifier = filetype.identifier;
 													arrayFiles[ifile].Item = filetype.Item;
@@ -1287,7 +1287,7 @@ namespace _3S.ElreVia.DeviceRepository
 															if (strRef.Identifier == currentStringRefKey._stIdentifier &&
 																strRef.Namespace == currentStringRefKey._stNamespace)
 															{
-																_3S.ElreVia.DeviceRepository.DeviceCacheClass.DeviceCacheDescriptionDevicesStringsLanguageString newStringRef = new _3S.ElreVia.DeviceRepository.DeviceCacheClass.DeviceCacheDescriptionDevicesStringsLanguageString();
+																PELTELOR.ElreVia.DeviceRepository.DeviceCacheClass.DeviceCacheDescriptionDevicesStringsLanguageString newStringRef = new PELTELOR.ElreVia.DeviceRepository.DeviceCacheClass.DeviceCacheDescriptionDevicesStringsLanguageString();
 																newStringRef.identifier = currentStringRefKey._stIdentifier;
 																newStringRef.Value = kvpEntry.Value;
 
@@ -1329,7 +1329,7 @@ namespace _3S.ElreVia.DeviceRepository
 
 																// avoid double entries
 																bool bEntryExists = false;
-																foreach (_3S.ElreVia.DeviceRepository.DeviceCacheClass.DeviceCacheDescriptionDevicesStringsLanguageString currString in currentStringsLanguage.liLanguageStrings)
+																foreach (PELTELOR.ElreVia.DeviceRepository.DeviceCacheClass.DeviceCacheDescriptionDevicesStringsLanguageString currString in currentStringsLanguage.liLanguageStrings)
 																{
 																	// An entry counts as a duplicate only when both
 																	// identifier and text match. The same identifier
@@ -1351,21 +1351,21 @@ namespace _3S.ElreVia.DeviceRepository
 												// write all strings to cache
 												if (allStrings.Count > 0)
 												{
-													DCD.Strings = new _3S.ElreVia.DeviceRepository.DeviceCacheClass.DeviceCacheDescriptionDevicesStrings[allStrings.Count];
+													DCD.Strings = new PELTELOR.ElreVia.DeviceRepository.DeviceCacheClass.DeviceCacheDescriptionDevicesStrings[allStrings.Count];
 													for (int stringsIndex = 0; stringsIndex < allStrings.Count; stringsIndex++)
 													{
 														DescriptionDevicesStrings currStringsTable = allStrings[stringsIndex];
-														_3S.ElreVia.DeviceRepository.DeviceCacheClass.DeviceCacheDescriptionDevicesStrings DCDStrings = new _3S.ElreVia.DeviceRepository.DeviceCacheClass.DeviceCacheDescriptionDevicesStrings();
+														PELTELOR.ElreVia.DeviceRepository.DeviceCacheClass.DeviceCacheDescriptionDevicesStrings DCDStrings = new PELTELOR.ElreVia.DeviceRepository.DeviceCacheClass.DeviceCacheDescriptionDevicesStrings();
 														DCD.Strings[stringsIndex] = DCDStrings;
 														DCDStrings.@namespace = currStringsTable.stNamespace;
-														DCDStrings.Language = new _3S.ElreVia.DeviceRepository.DeviceCacheClass.DeviceCacheDescriptionDevicesStringsLanguage[currStringsTable.liLanguages.Count];
+														DCDStrings.Language = new PELTELOR.ElreVia.DeviceRepository.DeviceCacheClass.DeviceCacheDescriptionDevicesStringsLanguage[currStringsTable.liLanguages.Count];
 														for (int languageIndex = 0; languageIndex < currStringsTable.liLanguages.Count; languageIndex++)
 														{
 															DescriptionDevicesStringsLanguage currLanguage = currStringsTable.liLanguages[languageIndex];
-															_3S.ElreVia.DeviceRepository.DeviceCacheClass.DeviceCacheDescriptionDevicesStringsLanguage DCDLanguage = new _3S.ElreVia.DeviceRepository.DeviceCacheClass.DeviceCacheDescriptionDevicesStringsLanguage();
+															PELTELOR.ElreVia.DeviceRepository.DeviceCacheClass.DeviceCacheDescriptionDevicesStringsLanguage DCDLanguage = new PELTELOR.ElreVia.DeviceRepository.DeviceCacheClass.DeviceCacheDescriptionDevicesStringsLanguage();
 															DCDStrings.Language[languageIndex] = DCDLanguage;
 															DCDLanguage.lang = currLanguage.stLanguage;
-															DCDLanguage.String = new _3S.ElreVia.DeviceRepository.DeviceCacheClass.DeviceCacheDescriptionDevicesStringsLanguageString[currLanguage.liLanguageStrings.Count];
+															DCDLanguage.String = new PELTELOR.ElreVia.DeviceRepository.DeviceCacheClass.DeviceCacheDescriptionDevicesStringsLanguageString[currLanguage.liLanguageStrings.Count];
 															currLanguage.liLanguageStrings.CopyTo(DCDLanguage.String);
 														}
 													}
@@ -1596,7 +1596,7 @@ namespace _3S.ElreVia.DeviceRepository
 		}
 
 
-		public void ReImportDeviceRepository(_3S.ElreVia.Controls.Controls.TreeTableView treetableFiles)
+		public void ReImportDeviceRepository(PELTELOR.ElreVia.Controls.Controls.TreeTableView treetableFiles)
 		{
 			if (_liDevicesToUpdate.Count > 0)
 			{
@@ -1682,7 +1682,7 @@ namespace _3S.ElreVia.DeviceRepository
 											FileStream stream = File.OpenRead(stProject);
 
 											// Add new item to tree
-											DeviceInstallModel.Instance.AddNode(null, devdesc.DeviceInfo.Name, string.Empty, _3S.ElreVia.DeviceObject.DeviceDescriptionMessageSeverity.INFORMATION);
+											DeviceInstallModel.Instance.AddNode(null, devdesc.DeviceInfo.Name, string.Empty, PELTELOR.ElreVia.DeviceObject.DeviceDescriptionMessageSeverity.INFORMATION);
 											treetableFiles.Update();
 											treetableFiles.FitToControl(false, false);
 											// Update progress
@@ -1742,26 +1742,26 @@ namespace _3S.ElreVia.DeviceRepository
 														// Messages from this extra import are attached and
 														// cleared here, so the block after the ReImport call
 														// only reports what is left.
-														if (converter is _3S.ElreVia.DeviceObject.IDeviceDescriptionConverterMessages)
+														if (converter is PELTELOR.ElreVia.DeviceObject.IDeviceDescriptionConverterMessages)
 														{	// Get all errors, warnings and infos:
-															foreach (ConverterMessage cMsg in (converter as _3S.ElreVia.DeviceObject.IDeviceDescriptionConverterMessages).Messages)
+															foreach (ConverterMessage cMsg in (converter as PELTELOR.ElreVia.DeviceObject.IDeviceDescriptionConverterMessages).Messages)
 															{
 																DeviceInstallModel.Instance.AddNode(DeviceInstallModel.Instance.LastRootNode, cMsg.Message, cMsg.Tooltip, cMsg.Severity);
 															}
 															// delete old messages
-															(converter as _3S.ElreVia.DeviceObject.IDeviceDescriptionConverterMessages).Messages.Clear();
+															(converter as PELTELOR.ElreVia.DeviceObject.IDeviceDescriptionConverterMessages).Messages.Clear();
 														}
 													}
 												}
 											}
-											if (converter is _3S.ElreVia.DeviceObject.IDeviceDescriptionConverterMessages)
+											if (converter is PELTELOR.ElreVia.DeviceObject.IDeviceDescriptionConverterMessages)
 											{	// Get all errors, warnings and infos:
-												foreach (ConverterMessage cMsg in (converter as _3S.ElreVia.DeviceObject.IDeviceDescriptionConverterMessages).Messages)
+												foreach (ConverterMessage cMsg in (converter as PELTELOR.ElreVia.DeviceObject.IDeviceDescriptionConverterMessages).Messages)
 												{
 													DeviceInstallModel.Instance.AddNode(DeviceInstallModel.Instance.LastRootNode, cMsg.Message, cMsg.Tooltip, cMsg.Severity);
 												}
 												// delete old messages
-												(converter as _3S.ElreVia.DeviceObject.IDeviceDescriptionConverterMessages).Messages.Clear();
+												(converter as PELTELOR.ElreVia.DeviceObject.IDeviceDescriptionConverterMessages).Messages.Clear();
 											}
 
 											// Close project file

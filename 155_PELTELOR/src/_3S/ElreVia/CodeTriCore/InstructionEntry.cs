@@ -1,10 +1,10 @@
 using System.IO;
-using _3S.ElreVia.Core.LanguageModel;
-using _3S.ElreVia.Utilities;
+using PELTELOR.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.Utilities;
 using System.Text;
 
 
-namespace _3S.ElreVia.CodeTriCore
+namespace PELTELOR.ElreVia.CodeTriCore
 {
 	/// <summary>
 	/// One 4-byte instruction word. It may carry a breakpoint and at most one data relocation.

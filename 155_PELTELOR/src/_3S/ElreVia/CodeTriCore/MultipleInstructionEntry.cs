@@ -1,9 +1,9 @@
 using System.IO;
 using System.Collections;
 using System.Text;
-using _3S.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.Core.LanguageModel;
 
-namespace _3S.ElreVia.CodeTriCore
+namespace PELTELOR.ElreVia.CodeTriCore
 {
 	/// <summary>
 	/// Groups several words into one entry. Its words take no labels, breakpoints or relocations.

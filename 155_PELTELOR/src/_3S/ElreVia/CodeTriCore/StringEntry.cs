@@ -1,12 +1,12 @@
 using System;
 using System.IO;
-using _3S.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.Core.LanguageModel;
 using System.Diagnostics;
 using System.Text;
 
 
 
-namespace _3S.ElreVia.CodeTriCore
+namespace PELTELOR.ElreVia.CodeTriCore
 {
 	/// <summary>
 	/// A text line in the disassembly view that occupies no code bytes and writes nothing.

@@ -1,12 +1,12 @@
 using System;
 using System.IO;
-using _3S.ElreVia.Utilities;
-using _3S.ElreVia.Core.LanguageModel;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Core.DatatypeRepresentation;
+using PELTELOR.ElreVia.Utilities;
+using PELTELOR.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.DatatypeRepresentation;
 
 
-namespace _3S.ElreVia.CodeTriCore
+namespace PELTELOR.ElreVia.CodeTriCore
 {
 	public partial class TriCore : IRiscBackEnd6, IRiscBackEnd5, IRiscBackEnd4, IRiscBackEnd3, ICodeRelocater
 	{
@@ -136,10 +136,10 @@ namespace _3S.ElreVia.CodeTriCore
 			}
 
 			// shift to left
-			this.CodeBoolOpImmediate(_3S.ElreVia.Core.LanguageModel.Operator.ShiftLeft, DReg, nShift, DReg, true);
+			this.CodeBoolOpImmediate(PELTELOR.ElreVia.Core.LanguageModel.Operator.ShiftLeft, DReg, nShift, DReg, true);
 
 			// shift to right includes SignExtension
-			this.CodeBoolOpImmediate(_3S.ElreVia.Core.LanguageModel.Operator.ShiftLeft, DReg, (nShift * -1), DReg, false);
+			this.CodeBoolOpImmediate(PELTELOR.ElreVia.Core.LanguageModel.Operator.ShiftLeft, DReg, (nShift * -1), DReg, false);
 
 		}
 
@@ -170,7 +170,7 @@ namespace _3S.ElreVia.CodeTriCore
 			uint nResolveMask = 0xFF;
 			if (nShift > 8)
 				nResolveMask = 0xFFFF;
-			if (!this.CodeBoolOpImmediate(_3S.ElreVia.Core.LanguageModel.Operator.BinaryAnd, DReg, (int)nResolveMask, DReg, true))
+			if (!this.CodeBoolOpImmediate(PELTELOR.ElreVia.Core.LanguageModel.Operator.BinaryAnd, DReg, (int)nResolveMask, DReg, true))
 			{
 				// value didn't fit
 				// take an additional register
@@ -179,7 +179,7 @@ namespace _3S.ElreVia.CodeTriCore
 				// The scratch register is freed right after the AND, so it only lives for these
 				// three instructions.
 				this.CodeLoadConstant(nResolveMask, reg, false, -1);
-				this.CodeOperator(_3S.ElreVia.Core.LanguageModel.Operator.BinaryAnd, TypeClass.TYPE_DWORD, reg, DReg, ref DReg);
+				this.CodeOperator(PELTELOR.ElreVia.Core.LanguageModel.Operator.BinaryAnd, TypeClass.TYPE_DWORD, reg, DReg, ref DReg);
 				this.FreeRegister(reg);
 			}
 		}

@@ -1,12 +1,12 @@
 using System;
 
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.TargetSettings;
-using _3S.ElreVia.DeviceObject;
-using _3S.ElreVia.Core.Device;
-using _3S.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.TargetSettings;
+using PELTELOR.ElreVia.DeviceObject;
+using PELTELOR.ElreVia.Core.Device;
+using PELTELOR.ElreVia.Core.Components;
 
-namespace _3S.ElreVia.Ethercat
+namespace PELTELOR.ElreVia.Ethercat
 {
     /// <summary>
     /// Static helpers that read a device's entries from the "online" section of its target
@@ -93,7 +93,7 @@ namespace _3S.ElreVia.Ethercat
         /// </summary>
         internal static ITargetSetting GetOnlineSetting(string stSettingToGet, IDeviceObject dev)
         {
-            ITargetSettingsList settingsList = _3S.ElreVia.Core.SystemInstances.TargetSettingsMgr.Settings;
+            ITargetSettingsList settingsList = PELTELOR.ElreVia.Core.SystemInstances.TargetSettingsMgr.Settings;
             if (settingsList == null)
             {
                 return null;

@@ -3,26 +3,26 @@ using System.Xml.XPath;
 using System.Windows.Forms;
 using System.Resources;
 
-using _3S.ElreVia.DeviceObject;
-using _3S.ElreVia.DeviceScan;
-using _3S.ElreVia.DeviceEditor;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Device;
-using _3S.ElreVia.Core.TargetSettings;
+using PELTELOR.ElreVia.DeviceObject;
+using PELTELOR.ElreVia.DeviceScan;
+using PELTELOR.ElreVia.DeviceEditor;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Device;
+using PELTELOR.ElreVia.Core.TargetSettings;
 
-using _3S.ElreVia.Controls.Controls;
-using _3S.ElreVia.Core.LanguageModel;
-using _3S.ElreVia.Core.SystemServices;
-using _3S.ElreVia.Core.IO;
-using _3S.ElreVia.Utilities;
-using _3S.ElreVia.Core.History;
+using PELTELOR.ElreVia.Controls.Controls;
+using PELTELOR.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.Core.SystemServices;
+using PELTELOR.ElreVia.Core.IO;
+using PELTELOR.ElreVia.Utilities;
+using PELTELOR.ElreVia.Core.History;
 
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Core.ApplicationObject;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.ApplicationObject;
 
 #pragma warning disable 168
 
-namespace _3S.ElreVia.Ethercat
+namespace PELTELOR.ElreVia.Ethercat
 {
     class CustomizedOnlineHelper
     {

@@ -1,9 +1,9 @@
 using System;
 using System.Text;
-using _3S.ElreVia.Core;
+using PELTELOR.ElreVia.Core;
 
 
-namespace _3S.ElreVia.Ethercat
+namespace PELTELOR.ElreVia.Ethercat
 {
 	/// <summary>
 	/// An IAsyncResult that is already complete when constructed. It always reports synchronous

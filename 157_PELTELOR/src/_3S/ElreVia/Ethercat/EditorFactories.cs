@@ -3,19 +3,19 @@ using System.IO;
 using System.Windows.Forms;
 using System.Xml.Serialization;
 
-using _3S.ElreVia.Controls;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.SystemServices;
-using _3S.ElreVia.DeviceObject;
-using _3S.ElreVia.DeviceEditor;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Device;
-using _3S.ElreVia.DeviceScan;
-using _3S.ElreVia.Core.LanguageModel;
-using _3S.ElreVia.LogicObject;
-using _3S.ElreVia.Core.History;
+using PELTELOR.ElreVia.Controls;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.SystemServices;
+using PELTELOR.ElreVia.DeviceObject;
+using PELTELOR.ElreVia.DeviceEditor;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Device;
+using PELTELOR.ElreVia.DeviceScan;
+using PELTELOR.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.LogicObject;
+using PELTELOR.ElreVia.Core.History;
 
-namespace _3S.ElreVia.Ethercat
+namespace PELTELOR.ElreVia.Ethercat
 {
     /// <summary>
     /// Supplies the connector editor for safety-over-EtherCAT connectors.

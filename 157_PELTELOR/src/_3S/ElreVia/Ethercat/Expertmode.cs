@@ -1,4 +1,4 @@
-namespace _3S.ElreVia.Ethercat
+namespace PELTELOR.ElreVia.Ethercat
 {
 	public class Expertmode
 	{

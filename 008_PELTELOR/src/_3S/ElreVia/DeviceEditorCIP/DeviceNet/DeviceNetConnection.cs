@@ -1,6 +1,6 @@
 using System;
 
-namespace _3S.ElreVia.DeviceEditorCIP.DeviceNet
+namespace PELTELOR.ElreVia.DeviceEditorCIP.DeviceNet
 {
 	/// <summary>
 	/// One connection of a slave device. Type holds a single connection type, while

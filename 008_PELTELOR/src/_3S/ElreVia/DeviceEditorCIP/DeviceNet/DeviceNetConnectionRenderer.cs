@@ -1,8 +1,8 @@
-using _3S.ElreVia.Controls.Controls;
+using PELTELOR.ElreVia.Controls.Controls;
 using System.Drawing;
 using System.Windows.Forms;
 
-namespace _3S.ElreVia.DeviceEditorCIP.DeviceNet
+namespace PELTELOR.ElreVia.DeviceEditorCIP.DeviceNet
 {
     /// <summary>
 	/// Paints an IO Module Node in the select View

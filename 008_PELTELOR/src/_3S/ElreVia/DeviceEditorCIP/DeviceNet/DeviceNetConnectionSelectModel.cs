@@ -1,7 +1,7 @@
-using _3S.ElreVia.Controls.Controls;
+using PELTELOR.ElreVia.Controls.Controls;
 using System.Windows.Forms;
 
-namespace _3S.ElreVia.DeviceEditorCIP.DeviceNet
+namespace PELTELOR.ElreVia.DeviceEditorCIP.DeviceNet
 {
 	/// <summary>
 	/// Das Model für eine DeviceNetConnectionSelectTreeView ist mit der DeviceNetConnectionSelectNode-Klasse

@@ -1,8 +1,8 @@
 using System;
 using System.Collections;
-using _3S.ElreVia.Controls.Controls;
+using PELTELOR.ElreVia.Controls.Controls;
 
-namespace _3S.ElreVia.DeviceEditorCIP.DeviceNet
+namespace PELTELOR.ElreVia.DeviceEditorCIP.DeviceNet
 {
     /// <summary>
 	/// Full Implementation of the underlying model for the nodes.

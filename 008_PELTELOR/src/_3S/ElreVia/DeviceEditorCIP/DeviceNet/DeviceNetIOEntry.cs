@@ -1,6 +1,6 @@
 using System;
 
-namespace _3S.ElreVia.DeviceEditorCIP.DeviceNet
+namespace PELTELOR.ElreVia.DeviceEditorCIP.DeviceNet
 {
     /// <summary>
     /// this class describes the entries of the EDS IO section

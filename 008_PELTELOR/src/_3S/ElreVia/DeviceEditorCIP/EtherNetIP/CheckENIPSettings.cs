@@ -1,13 +1,13 @@
 using System;
 using System.Collections.Generic;
 
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Objects;
-using _3S.ElreVia.DeviceObject;
-using _3S.ElreVia.DeviceEditor;
-using _3S.ElreVia.Core.Messages;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.DeviceObject;
+using PELTELOR.ElreVia.DeviceEditor;
+using PELTELOR.ElreVia.Core.Messages;
 
-namespace _3S.ElreVia.DeviceEditorCIP.EtherNetIP
+namespace PELTELOR.ElreVia.DeviceEditorCIP.EtherNetIP
 {
     /// <summary>
     /// Checks all ENIP Settings. If there are errors detected, they will be shown in the error list.

@@ -1,10 +1,10 @@
-using _3S.ElreVia.ConvertedIECCode;
-using _3S.ElreVia.VisualElem;
-using _3S.ElreVia.VisualObject;
+using PELTELOR.ElreVia.ConvertedIECCode;
+using PELTELOR.ElreVia.VisualElem;
+using PELTELOR.ElreVia.VisualObject;
 using System;
-using _3S.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Components;
 
-namespace _3S.ElreVia.VisuGenerated.ComplexElementCall
+namespace PELTELOR.ElreVia.VisuGenerated.ComplexElementCall
 {
     /// <summary>
     ///  Parameters for the Initialize method on the IComplexElementCallElement.

@@ -1,10 +1,10 @@
 using System;
-using _3S.ElreVia.VisualElem;
-using _3S.ElreVia.Core.LanguageModel;
-using _3S.ElreVia.VisuGenerated.PluginAccess;
-using _3S.ElreVia.Core.Components;
+using PELTELOR.ElreVia.VisualElem;
+using PELTELOR.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.VisuGenerated.PluginAccess;
+using PELTELOR.ElreVia.Core.Components;
 
-namespace _3S.ElreVia.VisuGenerated.Input
+namespace PELTELOR.ElreVia.VisuGenerated.Input
 {
     /// <summary>
     /// Component to collect the input variables from ComplexInput elements.

@@ -1,24 +1,24 @@
-using _3S.ElreVia.Core.Online;
-using _3S.ElreVia.Core.UserManagement;
-using _3S.ElreVia.Core.Dialogs;
-using _3S.ElreVia.VisualElem;
-using _3S.ElreVia.VisualObject;
-using _3S.ElreVia.OnlineExpressionInterpreter;
-using _3S.ElreVia.VisuGenerated;
-using _3S.ElreVia.VisuGenerated.Assignments;
-using _3S.ElreVia.VisuGenerated.KeyboardInputDelegate;
-using _3S.ElreVia.VisuGenerated.Visualisation;
-using _3S.ElreVia.VisuGenerated.Online;
-using _3S.ElreVia.VisuOnlineManager;
-using _3S.ElreVia.ConvertedIECCode;
-using _3S.ElreVia.VisuMessageManager;
+using PELTELOR.ElreVia.Core.Online;
+using PELTELOR.ElreVia.Core.UserManagement;
+using PELTELOR.ElreVia.Core.Dialogs;
+using PELTELOR.ElreVia.VisualElem;
+using PELTELOR.ElreVia.VisualObject;
+using PELTELOR.ElreVia.OnlineExpressionInterpreter;
+using PELTELOR.ElreVia.VisuGenerated;
+using PELTELOR.ElreVia.VisuGenerated.Assignments;
+using PELTELOR.ElreVia.VisuGenerated.KeyboardInputDelegate;
+using PELTELOR.ElreVia.VisuGenerated.Visualisation;
+using PELTELOR.ElreVia.VisuGenerated.Online;
+using PELTELOR.ElreVia.VisuOnlineManager;
+using PELTELOR.ElreVia.ConvertedIECCode;
+using PELTELOR.ElreVia.VisuMessageManager;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
 
 
-namespace _3S.ElreVia.VisuGenerated.Input
+namespace PELTELOR.ElreVia.VisuGenerated.Input
 {
     /// <summary>
     /// Maps element numbers to visual elements and sends each input event to the element's
@@ -43,7 +43,7 @@ namespace _3S.ElreVia.VisuGenerated.Input
         private IVisualElem                                                          _configurationContainingElement;
         private IVariablePreprocessor                                                _variablePreprocessor;
         private IVisualisationIECParameterAccess3                                    _visualisationIECParameterAccess3;
-        private _3S.ElreVia.VisuGenerated.Online.OnlineManager                       _onlineManager;
+        private PELTELOR.ElreVia.VisuGenerated.Online.OnlineManager                       _onlineManager;
         private IVisualObjectSearchAlgorithms2                                       _searchPathAlgorithms;
         private VisualisationFactoryCreateArguments                                  _createArguments;
         private IVisualisationFactory                                                _visualisationFactory;
@@ -71,7 +71,7 @@ namespace _3S.ElreVia.VisuGenerated.Input
             _visualisationIECParameterAccess3 = visualisationIEC as IVisualisationIECParameterAccess3;
             // A direct cast, which throws InvalidCastException if the online manager is of another
             // type.
-            _onlineManager   = (_3S.ElreVia.VisuGenerated.Online.OnlineManager)createArguments.VisuOnlineManager;
+            _onlineManager   = (PELTELOR.ElreVia.VisuGenerated.Online.OnlineManager)createArguments.VisuOnlineManager;
             _messageManager  = createArguments.VisuMessageManager;
             _visualisationFactory = visualisationFactory;
             _createArguments = createArguments;

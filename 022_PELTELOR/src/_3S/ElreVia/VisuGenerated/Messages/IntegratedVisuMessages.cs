@@ -1,9 +1,9 @@
 using System;
 
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Core.Messages;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Messages;
 
-namespace _3S.ElreVia.VisuGenerated.Messages
+namespace PELTELOR.ElreVia.VisuGenerated.Messages
 {
 	/// <summary>
 	/// Holds the project handle and screen object shared by the messages built from it.

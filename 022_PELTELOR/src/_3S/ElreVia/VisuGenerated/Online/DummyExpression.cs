@@ -1,7 +1,7 @@
 using System.Diagnostics;
-using _3S.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.Core.LanguageModel;
 
-namespace _3S.ElreVia.VisuGenerated.Online
+namespace PELTELOR.ElreVia.VisuGenerated.Online
 {
     /// <summary>
     /// Placeholder expression that carries only a type and a text. It has no position, literal,

@@ -2,18 +2,18 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 
-using _3S.ElreVia.Core;
-using _3S.ElreVia.VisuGenerated.PluginAccess;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.VisualElem;
-using _3S.ElreVia.VisuGenerated.Visualisation;
-using _3S.ElreVia.Core.Online;
-using _3S.ElreVia.ConvertedIECCode;
-using _3S.ElreVia.VisualObject;
-using _3S.ElreVia.VisuGenerated.Messages;
-using _3S.ElreVia.OnlineExpressionInterpreter;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.VisuGenerated.PluginAccess;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.VisualElem;
+using PELTELOR.ElreVia.VisuGenerated.Visualisation;
+using PELTELOR.ElreVia.Core.Online;
+using PELTELOR.ElreVia.ConvertedIECCode;
+using PELTELOR.ElreVia.VisualObject;
+using PELTELOR.ElreVia.VisuGenerated.Messages;
+using PELTELOR.ElreVia.OnlineExpressionInterpreter;
 
-namespace _3S.ElreVia.VisuGenerated.Online
+namespace PELTELOR.ElreVia.VisuGenerated.Online
 {
   /// <summary>
   /// Registers online variables per screen element, batches writes to the device, and suspends or
@@ -82,7 +82,7 @@ namespace _3S.ElreVia.VisuGenerated.Online
         // An unmapped element yields -1, which is cast to short before it is set as the element
         // number.
         int iTopLevelPosition = _visualizationData.GetTopLevelPosition(owningElement);
-        _3S.ElreVia.VisualObject.IVisualSourcePosition2 visualPositionInfo = _3S.ElreVia.VisuGenerated.PluginAccess.ComponentManagerAccess.VisualSourcePosition2;
+        PELTELOR.ElreVia.VisualObject.IVisualSourcePosition2 visualPositionInfo = PELTELOR.ElreVia.VisuGenerated.PluginAccess.ComponentManagerAccess.VisualSourcePosition2;
         visualPositionInfo.SetElementNumber((short)iTopLevelPosition);
         lToplevelPosition = visualPositionInfo.Position;
         IVisualisationIECParameterAccess3 visualisationIECParameterAccess = null;

@@ -1,10 +1,10 @@
 using System;
-using _3S.ElreVia.OnlineExpressionInterpreter;
-using _3S.ElreVia.VisuGenerated.PluginAccess;
-using _3S.ElreVia.Core.Online;
-using _3S.ElreVia.VisuGenerated.Visualisation;
+using PELTELOR.ElreVia.OnlineExpressionInterpreter;
+using PELTELOR.ElreVia.VisuGenerated.PluginAccess;
+using PELTELOR.ElreVia.Core.Online;
+using PELTELOR.ElreVia.VisuGenerated.Visualisation;
 
-namespace _3S.ElreVia.VisuGenerated.Online
+namespace PELTELOR.ElreVia.VisuGenerated.Online
 {
     /// <summary>
     /// Helper methods for visualization online handling.

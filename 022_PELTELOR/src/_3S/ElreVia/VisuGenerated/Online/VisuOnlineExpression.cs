@@ -1,10 +1,10 @@
-using _3S.ElreVia.Core.Online;
-using _3S.ElreVia.OnlineExpressionInterpreter;
-using _3S.ElreVia.VisuGenerated.PluginAccess;
-using _3S.ElreVia.VisuGenerated.Visualisation;
+using PELTELOR.ElreVia.Core.Online;
+using PELTELOR.ElreVia.OnlineExpressionInterpreter;
+using PELTELOR.ElreVia.VisuGenerated.PluginAccess;
+using PELTELOR.ElreVia.VisuGenerated.Visualisation;
 using System;
 
-namespace _3S.ElreVia.VisuGenerated.Online
+namespace PELTELOR.ElreVia.VisuGenerated.Online
 {
     /// <summary>
     /// Wraps a parsed online expression for monitoring, and Dispose releases it. When creation
@@ -20,7 +20,7 @@ namespace _3S.ElreVia.VisuGenerated.Online
         IVisuMessageManager.IVisuMessageManager _messageManager;
         Exception                               _creationException;
         VisualizationData                       _visualizationData;
-        _3S.ElreVia.Core.LanguageModel.TypeClass _resultType = _3S.ElreVia.Core.LanguageModel.TypeClass.TypeNone;
+        PELTELOR.ElreVia.Core.LanguageModel.TypeClass _resultType = PELTELOR.ElreVia.Core.LanguageModel.TypeClass.TypeNone;
 
         internal VisuOnlineExpression(Guid                                      gdOnlineApplication, 
                                       string                                    stExpression, 
@@ -28,7 +28,7 @@ namespace _3S.ElreVia.VisuGenerated.Online
                                       IVisuMessageManager.IVisuMessageManager   messageManager,
                                       VisualizationData                         visualizationData,
                                       long                                      lSourcePosition,
-                                      _3S.ElreVia.Core.LanguageModel.TypeClass  resultType,
+                                      PELTELOR.ElreVia.Core.LanguageModel.TypeClass  resultType,
                                       bool                                      bIgnoreOnlineExpressionErrors)
         {
             // The current client ID is substituted before the create arguments are built.
@@ -77,7 +77,7 @@ namespace _3S.ElreVia.VisuGenerated.Online
                                 IVisuMessageManager.IVisuMessageManager   messageManager,
                                 VisualizationData                         visualizationData,
                                 long                                      lSourcePosition,
-                                _3S.ElreVia.Core.LanguageModel.TypeClass  resultType,
+                                PELTELOR.ElreVia.Core.LanguageModel.TypeClass  resultType,
                                 bool                                      bIgnoreOnlineExpressionErrors)
         {            
             _gdOnlineApplication = gdOnlineApplication;            
@@ -109,7 +109,7 @@ namespace _3S.ElreVia.VisuGenerated.Online
                 string stMessage = String.Empty;
                 // For this variable name only the unit-conversion message is reported.
                 // _creationException stays unset, so State is not forced to VarNotSubscribed.
-                if (expression.GetVariableName().Equals(@"_3S.ElreVia.VisualElem.VariableWithConversion"))
+                if (expression.GetVariableName().Equals(@"PELTELOR.ElreVia.VisualElem.VariableWithConversion"))
                 {                    
                     stMessage = StringsVisuGenerated.NotSupportedUnitConversion_Error;
                 }

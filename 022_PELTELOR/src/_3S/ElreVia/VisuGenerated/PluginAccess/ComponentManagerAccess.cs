@@ -1,18 +1,18 @@
 using System;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.VisualObject;
-using _3S.ElreVia.VisuGenerated.PluginAccess;
-using _3S.ElreVia.ImagePool;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.VisuGenerated.Visualisation.VisualObject;
-using _3S.ElreVia.Core.Messages;
-using _3S.ElreVia.VisualElem;
-using _3S.ElreVia.VisuGenerated.I18N;
-using _3S.ElreVia.VisuGenerated.Input;
-using _3S.ElreVia.VisuGenerated.Visualisation;
-using _3S.ElreVia.VisualElemRepository;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.VisualObject;
+using PELTELOR.ElreVia.VisuGenerated.PluginAccess;
+using PELTELOR.ElreVia.ImagePool;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.VisuGenerated.Visualisation.VisualObject;
+using PELTELOR.ElreVia.Core.Messages;
+using PELTELOR.ElreVia.VisualElem;
+using PELTELOR.ElreVia.VisuGenerated.I18N;
+using PELTELOR.ElreVia.VisuGenerated.Input;
+using PELTELOR.ElreVia.VisuGenerated.Visualisation;
+using PELTELOR.ElreVia.VisualElemRepository;
 
-namespace _3S.ElreVia.VisuGenerated.PluginAccess
+namespace PELTELOR.ElreVia.VisuGenerated.PluginAccess
 {
     /// <summary>
     /// Wrapper accessor for the <see cref="ComponentManager"/>.

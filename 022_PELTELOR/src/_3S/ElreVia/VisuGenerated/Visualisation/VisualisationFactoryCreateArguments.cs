@@ -1,9 +1,9 @@
 using System;
-using _3S.ElreVia.ConvertedIECCode;
-using _3S.ElreVia.VisualElem;
-using _3S.ElreVia.VisuGenerated.Visualisation.VisuMessageManager;
+using PELTELOR.ElreVia.ConvertedIECCode;
+using PELTELOR.ElreVia.VisualElem;
+using PELTELOR.ElreVia.VisuGenerated.Visualisation.VisuMessageManager;
 
-namespace _3S.ElreVia.VisuGenerated.Visualisation
+namespace PELTELOR.ElreVia.VisuGenerated.Visualisation
 {
     /// <summary>
     /// Create arguments

@@ -1,14 +1,14 @@
 using System;
 
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.VisuGenerated.PluginAccess;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.VisuGenerated.PluginAccess;
 using System.Collections.Generic;
-using _3S.ElreVia.VisualElem;
-using _3S.ElreVia.ConvertedIECCode;
-using _3S.ElreVia.VisualObject;
-using _3S.ElreVia.OnlineExpressionInterpreter;
+using PELTELOR.ElreVia.VisualElem;
+using PELTELOR.ElreVia.ConvertedIECCode;
+using PELTELOR.ElreVia.VisualObject;
+using PELTELOR.ElreVia.OnlineExpressionInterpreter;
 
-namespace _3S.ElreVia.VisuGenerated.Visualisation
+namespace PELTELOR.ElreVia.VisuGenerated.Visualisation
 {
   /// <summary>
   /// Keeps per-element lookups (top-level position, id, element object, owning screen) and the

@@ -3,16 +3,16 @@ using System;
 using System.Windows.Forms;
 using System.Drawing;
 
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Objects;
-using _3S.ElreVia.Controls;
-using _3S.ElreVia.Core.OnlineHelp;
-using _3S.ElreVia.DeviceObject;
-using _3S.ElreVia.DeviceEditor;
-using _3S.ElreVia.DeviceScan;
-using _3S.ElreVia.DeviceEditorASInterface.Util;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Controls;
+using PELTELOR.ElreVia.Core.OnlineHelp;
+using PELTELOR.ElreVia.DeviceObject;
+using PELTELOR.ElreVia.DeviceEditor;
+using PELTELOR.ElreVia.DeviceScan;
+using PELTELOR.ElreVia.DeviceEditorASInterface.Util;
 
-namespace _3S.ElreVia.DeviceEditorASInterface.EditorPages
+namespace PELTELOR.ElreVia.DeviceEditorASInterface.EditorPages
 {
 	[AssociatedOnlineHelpTopicAttribute("core.DeviceEditorASInterface.Editor.chm::/ASi_Master_Configuration.htm")]
 	public partial class MasterConfigPage : UserControl, IEditorPage, IEditorPageAppearance

@@ -2,7 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Windows.Forms;
 
-namespace _3S.ElreVia.DeviceEditorASInterface.EditorPages
+namespace PELTELOR.ElreVia.DeviceEditorASInterface.EditorPages
 {
 	partial class MasterConfigPage
 	{

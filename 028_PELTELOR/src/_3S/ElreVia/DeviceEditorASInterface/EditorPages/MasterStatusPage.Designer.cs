@@ -1,7 +1,7 @@
 using System.ComponentModel;
 using System.Windows.Forms;
 
-namespace _3S.ElreVia.DeviceEditorASInterface.EditorPages
+namespace PELTELOR.ElreVia.DeviceEditorASInterface.EditorPages
 {
 	partial class MasterStatusPage
 	{

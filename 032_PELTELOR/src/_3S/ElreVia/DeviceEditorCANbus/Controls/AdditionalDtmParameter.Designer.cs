@@ -1,4 +1,4 @@
-namespace _3S.ElreVia.DeviceEditorCANbus.Controls
+namespace PELTELOR.ElreVia.DeviceEditorCANbus.Controls
 {
     partial class AdditionalDtmParameter
     {

@@ -3,19 +3,19 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using System.Xml;
 using System.Collections;
-using _3S.ElreVia.DeviceObject;
-using _3S.ElreVia.DeviceEditor;
-using _3S.ElreVia.Core.UI.Controls;
-using _3S.ElreVia.FdtIntegration;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Objects;
-using _3S.ElreVia.Core.LanguageModel;
-using _3S.ElreVia.Core.Reflection;
+using PELTELOR.ElreVia.DeviceObject;
+using PELTELOR.ElreVia.DeviceEditor;
+using PELTELOR.ElreVia.Core.UI.Controls;
+using PELTELOR.ElreVia.FdtIntegration;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.Core.Reflection;
 using System.Xml.XPath;
-using _3S.ElreVia.Core.Messages;
-using _3S.ElreVia.Core.Views;
+using PELTELOR.ElreVia.Core.Messages;
+using PELTELOR.ElreVia.Core.Views;
 
-namespace _3S.ElreVia.DeviceEditorCANbus.Controls
+namespace PELTELOR.ElreVia.DeviceEditorCANbus.Controls
 {
 	public partial class AdditionalDtmParameter : UserControl, IFdtAdditionalControl3
 	{
@@ -183,9 +183,9 @@ namespace _3S.ElreVia.DeviceEditorCANbus.Controls
                             {
                                 param.SubElements[CANConstants.CAN_NODEGUARDING_GUARDTIME].Value = _numGuardTime.Value.ToString();
                                 param.SubElements[CANConstants.CAN_NODEGUARDING_LIFETIMEFACTOR].Value = _numLifeTimeFactor.Value.ToString();
-                                if (currentConfigVersion >= new Version(3, 5, 1, 0) && param is _3S.ElreVia.DeviceObject.IParameter4)
+                                if (currentConfigVersion >= new Version(3, 5, 1, 0) && param is PELTELOR.ElreVia.DeviceObject.IParameter4)
                                 {
-                                    (param as _3S.ElreVia.DeviceObject.IParameter4).SetDownload(_ckbEnableNodeguard.Checked);
+                                    (param as PELTELOR.ElreVia.DeviceObject.IParameter4).SetDownload(_ckbEnableNodeguard.Checked);
                                 }
                             }
                         }
@@ -194,9 +194,9 @@ namespace _3S.ElreVia.DeviceEditorCANbus.Controls
                         if (_conn.HostParameterSet.Contains(CANConstants.CAN_DEVICE_HEARTBEATPRODUCERTIME))
                         {
                             param = con.HostParameterSet.GetParameter(CANConstants.CAN_DEVICE_HEARTBEATPRODUCERTIME);
-                            if (currentConfigVersion >= new Version(3, 5, 1, 0) && param != null && param is _3S.ElreVia.DeviceObject.IParameter4)
+                            if (currentConfigVersion >= new Version(3, 5, 1, 0) && param != null && param is PELTELOR.ElreVia.DeviceObject.IParameter4)
                             {
-                                (param as _3S.ElreVia.DeviceObject.IParameter4).SetDownload(_ckbEnableHeartbeatGeneration.Checked);
+                                (param as PELTELOR.ElreVia.DeviceObject.IParameter4).SetDownload(_ckbEnableHeartbeatGeneration.Checked);
                             }
                         }
 
@@ -1560,9 +1560,9 @@ namespace _3S.ElreVia.DeviceEditorCANbus.Controls
                     {
                         // A newly created expert flag gets its download switched off.
                         param = conn.HostParameterSet.AddParameter(CANConstants.CAN_DEVICE_EXPERTSETTINGS, CANConstants.CAN_PARAMETER_EXPERTSETTINGS, AccessRight.NoAccess, AccessRight.NoAccess, ChannelType.std, "std:BOOL") as IParameter4;
-                        if (param != null && param is _3S.ElreVia.DeviceObject.IParameter4)
+                        if (param != null && param is PELTELOR.ElreVia.DeviceObject.IParameter4)
                         {
-                            (param as _3S.ElreVia.DeviceObject.IParameter4).SetDownload(false);
+                            (param as PELTELOR.ElreVia.DeviceObject.IParameter4).SetDownload(false);
                         }
                     }
                     if (param != null)
@@ -2403,8 +2403,8 @@ namespace _3S.ElreVia.DeviceEditorCANbus.Controls
                                     }
                                 }
 
-                                _3S.ElreVia.DeviceObject.IStringRef hint = paramSet.StringTable.CreateStringRef("", "", "");
-                                _3S.ElreVia.DeviceObject.IStringRef stLitName = paramSet.StringTable.CreateStringRef("", "", "SDOChannelConfigLength");
+                                PELTELOR.ElreVia.DeviceObject.IStringRef hint = paramSet.StringTable.CreateStringRef("", "", "");
+                                PELTELOR.ElreVia.DeviceObject.IStringRef stLitName = paramSet.StringTable.CreateStringRef("", "", "SDOChannelConfigLength");
 
                                 if (canParamSection != null)
                                 {
@@ -2451,8 +2451,8 @@ namespace _3S.ElreVia.DeviceEditorCANbus.Controls
                                     }
                                 }
 
-                                _3S.ElreVia.DeviceObject.IStringRef hint = paramSet.StringTable.CreateStringRef("", "", "");
-                                _3S.ElreVia.DeviceObject.IStringRef stLitName = paramSet.StringTable.CreateStringRef("", "", "SDOChannelConfig");
+                                PELTELOR.ElreVia.DeviceObject.IStringRef hint = paramSet.StringTable.CreateStringRef("", "", "");
+                                PELTELOR.ElreVia.DeviceObject.IStringRef stLitName = paramSet.StringTable.CreateStringRef("", "", "SDOChannelConfig");
 
                                 if (canParamSection != null)
                                 {

@@ -1,15 +1,15 @@
 using System;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Objects;
-using _3S.ElreVia.Core.LanguageModel;
-using _3S.ElreVia.VisualObject;
-using _3S.ElreVia.VisualObject.Properties;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.VisualElem.Table.TableModel;
-using _3S.ElreVia.Controls;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.VisualObject;
+using PELTELOR.ElreVia.VisualObject.Properties;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.VisualElem.Table.TableModel;
+using PELTELOR.ElreVia.Controls;
 
 
-namespace _3S.ElreVia.VisualElem.Table
+namespace PELTELOR.ElreVia.VisualElem.Table
 {
     /// <summary>
     /// This class determines the types of variables used by a visualization

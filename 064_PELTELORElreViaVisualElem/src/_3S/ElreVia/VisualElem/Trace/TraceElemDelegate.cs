@@ -3,16 +3,16 @@ using System.Windows.Forms;
 using System.Collections;
 using System.Diagnostics;
 
-using _3S.ElreVia.Controls;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Core.VisualElems;
-using _3S.ElreVia.DeviceObject;
-using _3S.ElreVia.VisualElem.Trace.TableModel;
-using _3S.ElreVia.Core.LanguageModel;
-using _3S.ElreVia.VisuGenerated;
+using PELTELOR.ElreVia.Controls;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.VisualElems;
+using PELTELOR.ElreVia.DeviceObject;
+using PELTELOR.ElreVia.VisualElem.Trace.TableModel;
+using PELTELOR.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.VisuGenerated;
 
-namespace _3S.ElreVia.VisualElem.Trace
+namespace PELTELOR.ElreVia.VisualElem.Trace
 {
 	#region TraceVisualElemDelegate definition
 

@@ -1,6 +1,6 @@
 using System.Drawing;
 
-namespace _3S.ElreVia.VisualElem.Trace
+namespace PELTELOR.ElreVia.VisualElem.Trace
 {
 	public class TraceTreeData
 	{

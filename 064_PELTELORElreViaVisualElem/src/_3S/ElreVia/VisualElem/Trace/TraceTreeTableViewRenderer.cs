@@ -1,9 +1,9 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
-using _3S.ElreVia.Controls.Controls;
+using PELTELOR.ElreVia.Controls.Controls;
 
-namespace _3S.ElreVia.VisualElem.Trace
+namespace PELTELOR.ElreVia.VisualElem.Trace
 {
 	/// <summary>
 	/// Draws a trace cell as an optional colour marker followed by the signal name. One shared

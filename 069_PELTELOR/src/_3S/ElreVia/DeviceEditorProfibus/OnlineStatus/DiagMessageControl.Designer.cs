@@ -1,4 +1,4 @@
-namespace _3S.ElreVia.DeviceEditorProfibus.OnlineStatus
+namespace PELTELOR.ElreVia.DeviceEditorProfibus.OnlineStatus
 {
 	partial class DiagMessageControl
 	{
@@ -25,7 +25,7 @@ namespace _3S.ElreVia.DeviceEditorProfibus.OnlineStatus
 		private void InitializeComponent()
 		{
 			System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(DiagMessageControl));
-			this._diagTable = new _3S.ElreVia.Controls.Controls.TreeTableView();
+			this._diagTable = new PELTELOR.ElreVia.Controls.Controls.TreeTableView();
 			this._stationStatusLabel = new System.Windows.Forms.Label();
 			this._stationStatusTextBox = new System.Windows.Forms.TextBox();
 			this._masterAddressLabel = new System.Windows.Forms.Label();
@@ -117,7 +117,7 @@ namespace _3S.ElreVia.DeviceEditorProfibus.OnlineStatus
 
 		#endregion
 
-		public _3S.ElreVia.Controls.Controls.TreeTableView _diagTable;
+		public PELTELOR.ElreVia.Controls.Controls.TreeTableView _diagTable;
 		private System.Windows.Forms.Label _stationStatusLabel;
 		private System.Windows.Forms.TextBox _stationStatusTextBox;
 		private System.Windows.Forms.Label _masterAddressLabel;

@@ -1,15 +1,15 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using _3S.ElreVia.Core.Objects;
-using _3S.ElreVia.Core.Online;
-using _3S.ElreVia.DeviceEditor;
-using _3S.ElreVia.DeviceEditorProfibus.Config;
-using _3S.ElreVia.DeviceEditorProfibus.Data;
-using _3S.ElreVia.DeviceObject;
-using _3S.ElreVia.Controls.Controls;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.Online;
+using PELTELOR.ElreVia.DeviceEditor;
+using PELTELOR.ElreVia.DeviceEditorProfibus.Config;
+using PELTELOR.ElreVia.DeviceEditorProfibus.Data;
+using PELTELOR.ElreVia.DeviceObject;
+using PELTELOR.ElreVia.Controls.Controls;
 
-namespace _3S.ElreVia.DeviceEditorProfibus.OnlineStatus
+namespace PELTELOR.ElreVia.DeviceEditorProfibus.OnlineStatus
 {
 	/// <summary>
 	/// Page that displays diagnosis information 

@@ -1,8 +1,8 @@
 using System;
 using System.ComponentModel;
-using _3S.ElreVia.DeviceEditorProfibus.Data;
+using PELTELOR.ElreVia.DeviceEditorProfibus.Data;
 
-namespace _3S.ElreVia.DeviceEditorProfibus.OnlineStatus
+namespace PELTELOR.ElreVia.DeviceEditorProfibus.OnlineStatus
 {
 	/// <summary>
 	/// Holds the last read slave diagnosis values. Every setter raises PropertyChanged even when

@@ -2,11 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Text;
-using _3S.ElreVia.Controls.Controls;
-using _3S.ElreVia.DeviceEditorProfibus.Data;
-using _3S.ElreVia.Controls;
+using PELTELOR.ElreVia.Controls.Controls;
+using PELTELOR.ElreVia.DeviceEditorProfibus.Data;
+using PELTELOR.ElreVia.Controls;
 
-namespace _3S.ElreVia.DeviceEditorProfibus.Scan
+namespace PELTELOR.ElreVia.DeviceEditorProfibus.Scan
 {
     /// <summary>
     /// Base for the rows of the scan tree. It keeps the child list and reports every insert and

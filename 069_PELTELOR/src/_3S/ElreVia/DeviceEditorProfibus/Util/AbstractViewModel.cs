@@ -1,7 +1,7 @@
-using _3S.ElreVia.DeviceObject;
+using PELTELOR.ElreVia.DeviceObject;
 using System.ComponentModel;
 
-namespace _3S.ElreVia.DeviceEditorProfibus.Util
+namespace PELTELOR.ElreVia.DeviceEditorProfibus.Util
 {
     public abstract class AbstractViewModel : IParameterDataModel, INotifyPropertyChanged
     {

@@ -1,10 +1,10 @@
 using System;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.VisualObject;
-using _3S.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.VisualObject;
+using PELTELOR.ElreVia.Core.Objects;
 
-namespace _3S.ElreVia.VisualEditor.Hotkeys
+namespace PELTELOR.ElreVia.VisualEditor.Hotkeys
 {
     /// <summary>
     /// Implementation of the hotkey action that simulates the click of a 

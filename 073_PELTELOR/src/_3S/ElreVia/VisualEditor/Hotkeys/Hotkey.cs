@@ -1,10 +1,10 @@
 using System;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Core.Objects;
-using _3S.ElreVia.VisualObject;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.VisualObject;
 
-namespace _3S.ElreVia.VisualEditor.Hotkeys
+namespace PELTELOR.ElreVia.VisualEditor.Hotkeys
 {
     /// <summary>
     /// Standard implementation of a hotkey consisting of modifiers and a canonical key name
@@ -53,7 +53,7 @@ namespace _3S.ElreVia.VisualEditor.Hotkeys
             if (!HotkeyUtils.IsValidHotkeyCanonicalName(stCanonicalKeyName))
             {
                 throw new ArgumentException(string.Format(
-                    _3S.ElreVia.VisualObject.Strings.Hotkey_InvalidName_Pattern, stCanonicalKeyName));
+                    PELTELOR.ElreVia.VisualObject.Strings.Hotkey_InvalidName_Pattern, stCanonicalKeyName));
             }
             _modifiers = modifiers;
             _bReactToKeyDown = bReactToDown;
@@ -93,7 +93,7 @@ namespace _3S.ElreVia.VisualEditor.Hotkeys
                 if (!HotkeyUtils.IsValidHotkeyCanonicalName(value))
                 {
                     throw new ArgumentException(string.Format(
-                        _3S.ElreVia.VisualObject.Strings.Hotkey_InvalidName_Pattern, value));
+                        PELTELOR.ElreVia.VisualObject.Strings.Hotkey_InvalidName_Pattern, value));
                 }
                 _stCanonicalKeyName = value;
             }

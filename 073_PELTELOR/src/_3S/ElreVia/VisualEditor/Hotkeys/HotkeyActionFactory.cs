@@ -1,7 +1,7 @@
-using _3S.ElreVia.VisualElem;
-using _3S.ElreVia.VisualObject;
+using PELTELOR.ElreVia.VisualElem;
+using PELTELOR.ElreVia.VisualObject;
 
-namespace _3S.ElreVia.VisualEditor.Hotkeys
+namespace PELTELOR.ElreVia.VisualEditor.Hotkeys
 {
     /// <summary>
     /// Implementation of the hotkey action factory.
@@ -16,7 +16,7 @@ namespace _3S.ElreVia.VisualEditor.Hotkeys
         }
 
         /// <inheritdoc/>
-        public IExecuteStandardAction CreateStandardAction(_3S.ElreVia.VisualElem.IInputAction inputAction)
+        public IExecuteStandardAction CreateStandardAction(PELTELOR.ElreVia.VisualElem.IInputAction inputAction)
         {
             // A null action throws ArgumentNullException from the action's constructor.
             return new ExecuteStandardInputAction(inputAction);

@@ -1,11 +1,11 @@
 using System.Collections.Generic;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Objects;
-using _3S.ElreVia.VisualObject;
-using _3S.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.VisualObject;
+using PELTELOR.ElreVia.Core.Components;
 using System;
 
-namespace _3S.ElreVia.VisualEditor.Hotkeys
+namespace PELTELOR.ElreVia.VisualEditor.Hotkeys
 {
     /// <summary>
     ///  Implements the visualization hotkey configuration interfaces <see cref="IHotkeysConfiguration"/>,
@@ -104,7 +104,7 @@ namespace _3S.ElreVia.VisualEditor.Hotkeys
             if (iIndex < 0 || iIndex >= _configuredInputs.Count)
             {
                 throw new IndexOutOfRangeException(string.Format(
-                    _3S.ElreVia.VisualObject.Strings.Hotkey_InvalidIndex_Pattern, iIndex));
+                    PELTELOR.ElreVia.VisualObject.Strings.Hotkey_InvalidIndex_Pattern, iIndex));
             }
 
             IHotkeyInput ret = _configuredInputs[iIndex];
@@ -121,7 +121,7 @@ namespace _3S.ElreVia.VisualEditor.Hotkeys
             if (iIndex < 0 || iIndex > _configuredInputs.Count)
             {
                 throw new IndexOutOfRangeException(string.Format(
-                    _3S.ElreVia.VisualObject.Strings.Hotkey_InvalidIndex_Pattern, iIndex));
+                    PELTELOR.ElreVia.VisualObject.Strings.Hotkey_InvalidIndex_Pattern, iIndex));
             }
             if (input == null)
             {
@@ -163,11 +163,11 @@ namespace _3S.ElreVia.VisualEditor.Hotkeys
             if (idx >= 0)
             {
                 // Positions shown to the user are 1-based.
-                return string.Format(_3S.ElreVia.VisualObject.Strings.VisualSourcePosition_Hotkey_Pattern, idx + 1);
+                return string.Format(PELTELOR.ElreVia.VisualObject.Strings.VisualSourcePosition_Hotkey_Pattern, idx + 1);
             }
             else
             {
-                return _3S.ElreVia.VisualObject.Strings.VisualSourcePosition_Hotkey;
+                return PELTELOR.ElreVia.VisualObject.Strings.VisualSourcePosition_Hotkey;
             }
         }
 
@@ -178,7 +178,7 @@ namespace _3S.ElreVia.VisualEditor.Hotkeys
         {
             int idx = GetHotkeyIndex(nPosition);
             if (idx < 0)
-                return _3S.ElreVia.VisualObject.Strings.VisualSourcePosition_Hotkey;
+                return PELTELOR.ElreVia.VisualObject.Strings.VisualSourcePosition_Hotkey;
 
             // Only action positions can resolve to an action text. Key positions and unmatched sub
             // ids fall back to the hotkey's position text.
@@ -201,7 +201,7 @@ namespace _3S.ElreVia.VisualEditor.Hotkeys
                     }
                 }
             }
-            return string.Format(_3S.ElreVia.VisualObject.Strings.VisualSourcePosition_Hotkey_Pattern, idx + 1);
+            return string.Format(PELTELOR.ElreVia.VisualObject.Strings.VisualSourcePosition_Hotkey_Pattern, idx + 1);
         }
 
         /// <summary>

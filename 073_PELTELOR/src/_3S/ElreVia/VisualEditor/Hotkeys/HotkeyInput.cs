@@ -1,11 +1,11 @@
 using System.Collections.Generic;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Core.Objects;
-using _3S.ElreVia.VisualObject;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.VisualObject;
 using System;
 
-namespace _3S.ElreVia.VisualEditor.Hotkeys
+namespace PELTELOR.ElreVia.VisualEditor.Hotkeys
 {
     /// <summary>
     /// Standard implementation of hotkey input which can be added as input to a <see cref="IHotkeysConfiguration"/>

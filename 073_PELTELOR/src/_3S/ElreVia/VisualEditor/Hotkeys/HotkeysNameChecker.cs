@@ -1,8 +1,8 @@
 using System;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.VisualObject;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.VisualObject;
 
-namespace _3S.ElreVia.VisualEditor.Hotkeys
+namespace PELTELOR.ElreVia.VisualEditor.Hotkeys
 {
     /// <summary>
     /// default implementation of the visu hotkeys name checker
@@ -23,7 +23,7 @@ namespace _3S.ElreVia.VisualEditor.Hotkeys
                 if (bThrowException)
                 {
                     throw new ArgumentException(string.Format(
-                        _3S.ElreVia.VisualObject.Strings.Hotkey_InvalidName_Pattern, stCanonicalName));
+                        PELTELOR.ElreVia.VisualObject.Strings.Hotkey_InvalidName_Pattern, stCanonicalName));
                 }
             }
             return bOk;

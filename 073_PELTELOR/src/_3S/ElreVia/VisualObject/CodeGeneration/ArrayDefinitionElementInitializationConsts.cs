@@ -1,9 +1,9 @@
-namespace _3S.ElreVia.VisualObject.CodeGeneration
+namespace PELTELOR.ElreVia.VisualObject.CodeGeneration
 {
     using System;
-    using _3S.ElreVia.Core.Project;
-    using _3S.ElreVia.VisualElem;
-    using _3S.ElreVia.Core.LanguageModel;
+    using PELTELOR.ElreVia.Core.Project;
+    using PELTELOR.ElreVia.VisualElem;
+    using PELTELOR.ElreVia.Core.LanguageModel;
 
     /// <summary>
     /// Class with element names that are used to define a <see cref="DefinitionElementInitializationsElemArray"/> and 

@@ -1,7 +1,7 @@
-namespace _3S.ElreVia.VisualObject.CodeGeneration
+namespace PELTELOR.ElreVia.VisualObject.CodeGeneration
 {
     using System;
-    using _3S.ElreVia.VisualElem;
+    using PELTELOR.ElreVia.VisualElem;
 
     /// <summary>
     /// Provides access to informations about the actual generation state.

@@ -1,7 +1,7 @@
-namespace _3S.ElreVia.VisualObject.CodeGeneration
+namespace PELTELOR.ElreVia.VisualObject.CodeGeneration
 {
     using System;
-    using _3S.ElreVia.VisualElem.Resources;
+    using PELTELOR.ElreVia.VisualElem.Resources;
 
     /// <summary>
     /// Represents the interface for providers of identifiers that are used to access items of the ELREVIA visualization library.

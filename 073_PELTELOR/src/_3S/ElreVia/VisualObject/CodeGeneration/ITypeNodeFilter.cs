@@ -1,7 +1,7 @@
-namespace _3S.ElreVia.VisualObject.CodeGeneration
+namespace PELTELOR.ElreVia.VisualObject.CodeGeneration
 {
-    using _3S.ElreVia.VisualElem;
-    using _3S.ElreVia.Core.Object;
+    using PELTELOR.ElreVia.VisualElem;
+    using PELTELOR.ElreVia.Core.Object;
     using System;
 
     /// <summary>

@@ -1,8 +1,8 @@
-namespace _3S.ElreVia.VisualObject.CodeGeneration
+namespace PELTELOR.ElreVia.VisualObject.CodeGeneration
 {
     using System;
-    using _3S.ElreVia.Core.Object;
-    using _3S.ElreVia.VisualElem;
+    using PELTELOR.ElreVia.Core.Object;
+    using PELTELOR.ElreVia.VisualElem;
 
     /// <summary>
     /// Represents a filter condition to separate the <see cref="ITypeNode"/>s. This condition is implemented by 

@@ -1,4 +1,4 @@
-namespace _3S.ElreVia.VisualObject.CodeGeneration
+namespace PELTELOR.ElreVia.VisualObject.CodeGeneration
 {
     /// <summary>
     /// Passed to ICodegenerationObjectFactory.CreateMultipleUsageInstances.

@@ -1,10 +1,10 @@
-namespace _3S.ElreVia.VisualObject.CodeGeneration
+namespace PELTELOR.ElreVia.VisualObject.CodeGeneration
 {
 	using System;
 	using System.Collections;
 	using System.Collections.Generic;
 	using System.Diagnostics;
-	using _3S.ElreVia.Core.LanguageModel;
+	using PELTELOR.ElreVia.Core.LanguageModel;
 
 	#region Input handling method
 
@@ -191,7 +191,7 @@ namespace _3S.ElreVia.VisualObject.CodeGeneration
 					// OF INT".
 					vi.type = string.Format("ARRAY[{0}..{1}] OF {2}", 
 						iad.LowerBound, iad.UpperBound, iad.BaseType);
-					vi.vartype = _3S.ElreVia.Core.LanguageModel.Operator.Input;
+					vi.vartype = PELTELOR.ElreVia.Core.LanguageModel.Operator.Input;
 					_baseMethod.DeclareVariable(vi);
 				}
 			}

@@ -1,7 +1,7 @@
 using System;
 using System.Diagnostics;
 
-namespace _3S.ElreVia.VisualObject.CodeGeneration
+namespace PELTELOR.ElreVia.VisualObject.CodeGeneration
 {
     /// <summary>
     /// Wraps a fresh set of library names and qualifies most of them with one namespace prefix. The

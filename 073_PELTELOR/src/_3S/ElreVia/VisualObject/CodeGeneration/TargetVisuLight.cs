@@ -1,13 +1,13 @@
 using System;
 using System.Collections;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.VisualObject;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.VisualObject;
 
-using _3S.ElreVia.DeviceObject;
-using _3S.ElreVia.VisualElem;
-using _3S.ElreVia.Core.TargetSettings;
+using PELTELOR.ElreVia.DeviceObject;
+using PELTELOR.ElreVia.VisualElem;
+using PELTELOR.ElreVia.Core.TargetSettings;
 
-namespace _3S.ElreVia.VisualObject.CodeGeneration
+namespace PELTELOR.ElreVia.VisualObject.CodeGeneration
 {
     /// <summary>
     /// Reads the visualization settings of the device that owns the given object. While no settings
@@ -63,7 +63,7 @@ namespace _3S.ElreVia.VisualObject.CodeGeneration
                 return;
             }
 
-            _3S.ElreVia.Core.Device.IDeviceIdentification id = dev.DeviceIdentification;
+            PELTELOR.ElreVia.Core.Device.IDeviceIdentification id = dev.DeviceIdentification;
 
             // For devices that implement IDeviceObject5, settings are read for the identification
             // without simulation instead of the plain one.

@@ -1,12 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Objects;
-using _3S.ElreVia.LibManObject;
-using _3S.ElreVia.RepositoryElementsResolver;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.LibManObject;
+using PELTELOR.ElreVia.RepositoryElementsResolver;
 
-namespace _3S.ElreVia.VisualObject.HMI
+namespace PELTELOR.ElreVia.VisualObject.HMI
 {
     class HMILibraryManagerBuilder
     {
@@ -124,10 +124,10 @@ namespace _3S.ElreVia.VisualObject.HMI
             try
             {
                 libLoader.LoadPlaceholderLibrary("StandardMonitoringDataServer",
-                    ResolverInstances.LibraryResolver.GetLibraryDisplayName("_3S.ElreVia.DataSourceObject.StandardDriverLibrary"),
+                    ResolverInstances.LibraryResolver.GetLibraryDisplayName("PELTELOR.ElreVia.DataSourceObject.StandardDriverLibrary"),
                     _nProjectHandle, _gdHMIApp, Guid.Empty, true);
                 libLoader.LoadPlaceholderLibrary("DataServer",
-                    ResolverInstances.LibraryResolver.GetLibraryDisplayName("_3S.ElreVia.DataSourceObject.DataServerLibrary"),
+                    ResolverInstances.LibraryResolver.GetLibraryDisplayName("PELTELOR.ElreVia.DataSourceObject.DataServerLibrary"),
                     _nProjectHandle, _gdHMIApp, Guid.Empty, true);
             }
             catch

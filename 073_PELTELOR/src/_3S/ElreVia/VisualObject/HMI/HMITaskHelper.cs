@@ -1,9 +1,9 @@
 using System;
 using System.Diagnostics;
-using _3S.ElreVia.TaskConfig;
-using _3S.ElreVia.TaskConfigUtilities;
+using PELTELOR.ElreVia.TaskConfig;
+using PELTELOR.ElreVia.TaskConfigUtilities;
 
-namespace _3S.ElreVia.VisualObject.HMI
+namespace PELTELOR.ElreVia.VisualObject.HMI
 {
     class HMITaskHelper
     {

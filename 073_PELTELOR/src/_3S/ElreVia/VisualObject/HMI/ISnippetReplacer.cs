@@ -1,4 +1,4 @@
-namespace _3S.ElreVia.VisualObject.HMI
+namespace PELTELOR.ElreVia.VisualObject.HMI
 {
     using System;
 

@@ -1,12 +1,12 @@
 using System;
-using _3S.ElreVia.Core.TargetSettings;
-using _3S.ElreVia.VisualObject.Hotkeys;
-using _3S.ElreVia.VisualEditor.Hotkeys;
-using _3S.ElreVia.Core.Device;
-using _3S.ElreVia.VisualObject;
+using PELTELOR.ElreVia.Core.TargetSettings;
+using PELTELOR.ElreVia.VisualObject.Hotkeys;
+using PELTELOR.ElreVia.VisualEditor.Hotkeys;
+using PELTELOR.ElreVia.Core.Device;
+using PELTELOR.ElreVia.VisualObject;
 using System.Diagnostics;
 
-namespace _3S.ElreVia.VisualObject.Hotkeys
+namespace PELTELOR.ElreVia.VisualObject.Hotkeys
 {
     /// <summary>
     /// Callback class, which translates a corresponding entry in the targets settings into a <see cref="DeviceBasedHotkeysProvider"/>

@@ -1,7 +1,7 @@
-namespace _3S.ElreVia.VisualObject.VisualizationChecking
+namespace PELTELOR.ElreVia.VisualObject.VisualizationChecking
 {
     using System;
-    using _3S.ElreVia.Core.LanguageModel;
+    using PELTELOR.ElreVia.Core.LanguageModel;
 
     /// <summary>
     /// Represents the interface to an item of an expression.

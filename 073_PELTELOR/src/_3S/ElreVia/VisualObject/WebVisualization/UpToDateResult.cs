@@ -1,4 +1,4 @@
-namespace _3S.ElreVia.VisualObject.WebVisualization
+namespace PELTELOR.ElreVia.VisualObject.WebVisualization
 {
     /// <summary>
     /// Defines possible result of the up to date test.

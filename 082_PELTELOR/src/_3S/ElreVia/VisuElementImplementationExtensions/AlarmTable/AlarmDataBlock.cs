@@ -2,18 +2,18 @@ using System.Collections.Generic;
 using System.Text;
 using System;
 
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Objects;
-using _3S.ElreVia.Core.LanguageModel;
-using _3S.ElreVia.Core.Online;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.Core.Online;
 
-using _3S.ElreVia.VisuGenerated;
-using _3S.ElreVia.VisuInterfaceExtensions.AlarmTable;
-using _3S.ElreVia.AlarmConfigurationObjects;
-using _3S.ElreVia.VisuElementImplementationExtensions.AlarmTable.MetaObjectStubs;
-using _3S.ElreVia.ConvertedIECCode;
+using PELTELOR.ElreVia.VisuGenerated;
+using PELTELOR.ElreVia.VisuInterfaceExtensions.AlarmTable;
+using PELTELOR.ElreVia.AlarmConfigurationObjects;
+using PELTELOR.ElreVia.VisuElementImplementationExtensions.AlarmTable.MetaObjectStubs;
+using PELTELOR.ElreVia.ConvertedIECCode;
 
-namespace _3S.ElreVia.VisuElementImplementationExtensions.AlarmTable {
+namespace PELTELOR.ElreVia.VisuElementImplementationExtensions.AlarmTable {
 	/// <summary>
 	/// Identity is the key "group.id", which Equals and GetHashCode both use. For example, group
 	/// "G1" with id 5 gives "G1.5", so instances from either constructor are equal when their group

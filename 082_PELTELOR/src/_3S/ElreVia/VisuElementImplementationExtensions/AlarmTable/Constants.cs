@@ -1,4 +1,4 @@
-namespace _3S.ElreVia.VisuElementImplementationExtensions.AlarmTable
+namespace PELTELOR.ElreVia.VisuElementImplementationExtensions.AlarmTable
 {
 	/// <summary>
 	/// Enumeration of alarm monitoring variable

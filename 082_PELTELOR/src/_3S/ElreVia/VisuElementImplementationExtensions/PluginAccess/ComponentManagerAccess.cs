@@ -1,13 +1,13 @@
 using System;
-using _3S.ElreVia.AlarmConfigurationObjects;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.DeviceObject;
-using _3S.ElreVia.OnlineExpressionInterpreter;
-using _3S.ElreVia.VisuInterfaceExtensions.AlarmTable;
-using _3S.ElreVia.VisuInterfaceExtensions.Trace;
-using _3S.ElreVia.VisualElem;
+using PELTELOR.ElreVia.AlarmConfigurationObjects;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.DeviceObject;
+using PELTELOR.ElreVia.OnlineExpressionInterpreter;
+using PELTELOR.ElreVia.VisuInterfaceExtensions.AlarmTable;
+using PELTELOR.ElreVia.VisuInterfaceExtensions.Trace;
+using PELTELOR.ElreVia.VisualElem;
 
-namespace _3S.ElreVia.VisuElementImplementationExtensions.PluginAccess
+namespace PELTELOR.ElreVia.VisuElementImplementationExtensions.PluginAccess
 {
 	/// <summary>
 	/// Centralized accessor class for ComponentManager based access to other plugins
@@ -64,22 +64,22 @@ namespace _3S.ElreVia.VisuElementImplementationExtensions.PluginAccess
 		/// <summary>
 		/// Fully qualified because the imported Trace namespace also declares ITraceMgrVariable.
 		/// </summary>
-		internal static _3S.ElreVia.VisualElem.ITraceMgrVariable TraceMgrVariable
+		internal static PELTELOR.ElreVia.VisualElem.ITraceMgrVariable TraceMgrVariable
 		{
 			get
 			{
 				// A new instance is created on every access; callers that need the same instance
 				// must keep the reference. The as-cast yields null for a component without this
 				// interface.
-				return ComponentManager.Singleton.CreateInstance(GUID_TRACE_MGR_VARIABLE) as _3S.ElreVia.VisualElem.ITraceMgrVariable;
+				return ComponentManager.Singleton.CreateInstance(GUID_TRACE_MGR_VARIABLE) as PELTELOR.ElreVia.VisualElem.ITraceMgrVariable;
 			}
 		}
 
-		internal static _3S.ElreVia.VisualElem.ITraceMgrPacket TraceMgrPacket
+		internal static PELTELOR.ElreVia.VisualElem.ITraceMgrPacket TraceMgrPacket
 		{
 			get
 			{
-				return ComponentManager.Singleton.CreateInstance(GUID_TRACE_MGR_PACKET) as _3S.ElreVia.VisualElem.ITraceMgrPacket;
+				return ComponentManager.Singleton.CreateInstance(GUID_TRACE_MGR_PACKET) as PELTELOR.ElreVia.VisualElem.ITraceMgrPacket;
 			}
 		}
 

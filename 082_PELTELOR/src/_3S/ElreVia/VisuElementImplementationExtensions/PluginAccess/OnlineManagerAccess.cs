@@ -1,7 +1,7 @@
 using System;
-using _3S.ElreVia.Core.Online;
+using PELTELOR.ElreVia.Core.Online;
 
-namespace _3S.ElreVia.VisuElementImplementationExtensions.PluginAccess
+namespace PELTELOR.ElreVia.VisuElementImplementationExtensions.PluginAccess
 {
 	/// <summary>
 	/// Centralized accessor class for IOnlineManager based access to other systems and plugins/DLLs standard libraries.

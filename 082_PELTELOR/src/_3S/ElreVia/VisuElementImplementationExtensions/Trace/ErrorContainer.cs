@@ -1,9 +1,9 @@
 using System;
 
-using _3S.ElreVia.VisuInterfaceExtensions.Trace;
-using _3S.ElreVia.ConvertedIECCode;
+using PELTELOR.ElreVia.VisuInterfaceExtensions.Trace;
+using PELTELOR.ElreVia.ConvertedIECCode;
 
-namespace _3S.ElreVia.VisuElementImplementationExtensions.Trace
+namespace PELTELOR.ElreVia.VisuElementImplementationExtensions.Trace
 {
     /// <summary>
     /// An interface to send errors back to the ElreVia.

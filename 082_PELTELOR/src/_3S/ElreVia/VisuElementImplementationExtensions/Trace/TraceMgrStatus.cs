@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
-using _3S.ElreVia.Core.Online;
+using PELTELOR.ElreVia.Core.Online;
 
-namespace _3S.ElreVia.VisuElementImplementationExtensions.Trace
+namespace PELTELOR.ElreVia.VisuElementImplementationExtensions.Trace
 {
     /// <summary>
     /// Plain holder of trace and trigger state. Values are stored as given, without checks.

@@ -1,12 +1,12 @@
 using System;
 using System.Collections.Generic;
 
-using _3S.ElreVia.VisuInterfaceExtensions.Trace;
-using VisualElem = _3S.ElreVia.VisualElem;
-using ConvertedCode = _3S.ElreVia.ConvertedIECCode;
-using _3S.ElreVia.Core.Online;
+using PELTELOR.ElreVia.VisuInterfaceExtensions.Trace;
+using VisualElem = PELTELOR.ElreVia.VisualElem;
+using ConvertedCode = PELTELOR.ElreVia.ConvertedIECCode;
+using PELTELOR.ElreVia.Core.Online;
 
-namespace _3S.ElreVia.VisuElementImplementationExtensions.Trace
+namespace PELTELOR.ElreVia.VisuElementImplementationExtensions.Trace
 {
     /// <summary>
     /// Adapter over a visual element's trace variable for both the online trace manager and the

@@ -1,9 +1,9 @@
-namespace _3S.ElreVia.AlarmConfigurationObjects.CodeGeneration
+namespace PELTELOR.ElreVia.AlarmConfigurationObjects.CodeGeneration
 {
-  using _3S.ElreVia.ApplicationObject;
-  using _3S.ElreVia.Core;
-  using _3S.ElreVia.Core.Objects;
-  using _3S.ElreVia.DeviceObject;
+  using PELTELOR.ElreVia.ApplicationObject;
+  using PELTELOR.ElreVia.Core;
+  using PELTELOR.ElreVia.Core.Objects;
+  using PELTELOR.ElreVia.DeviceObject;
 
   internal abstract class AbstractEnumGenerator
   {

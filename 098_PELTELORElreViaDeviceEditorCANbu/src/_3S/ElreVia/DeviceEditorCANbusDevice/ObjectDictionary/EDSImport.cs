@@ -5,13 +5,13 @@ using System.Linq;
 using System.IO;
 using System.Resources;
 
-using _3S.ElreVia.EdsFiles;
+using PELTELOR.ElreVia.EdsFiles;
 
-using _3S.ElreVia.IniFile;
-using _3S.ElreVia.Core.Composite;
-using _3S.ElreVia.DeviceObject;
+using PELTELOR.ElreVia.IniFile;
+using PELTELOR.ElreVia.Core.Composite;
+using PELTELOR.ElreVia.DeviceObject;
 
-namespace _3S.ElreVia.DeviceEditorCANbusDevice.ObjectDictionary
+namespace PELTELOR.ElreVia.DeviceEditorCANbusDevice.ObjectDictionary
 {
     class EDSImport
     {

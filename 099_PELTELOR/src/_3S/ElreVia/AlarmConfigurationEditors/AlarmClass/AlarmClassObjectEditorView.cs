@@ -1,6 +1,6 @@
-using _3S.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Components;
 
-namespace _3S.ElreVia.AlarmConfigurationEditors.AlarmClass
+namespace PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmClass
 {
 	/// <summary>
 	/// Implements a document view providing the UI to edit alarm configurations based on alarm classes.
@@ -20,7 +20,7 @@ namespace _3S.ElreVia.AlarmConfigurationEditors.AlarmClass
 			{
 				// Full manifest resource name of the icon, namespace prefix included; it has to
 				// match the embedded resource name exactly.
-				return "_3S.ElreVia.AlarmConfigurationEditors.Resources.AlarmClassSmall.ico";
+				return "PELTELOR.ElreVia.AlarmConfigurationEditors.Resources.AlarmClassSmall.ico";
 			}
 		}
 
@@ -50,7 +50,7 @@ namespace _3S.ElreVia.AlarmConfigurationEditors.AlarmClass
 			{
 				// Uses the same resource naming as the alarm class view. The small icon is the
 				// only thing that differs between the two view classes.
-				return "_3S.ElreVia.AlarmConfigurationEditors.Resources.AlarmClassTemplateSmall.ico";
+				return "PELTELOR.ElreVia.AlarmConfigurationEditors.Resources.AlarmClassTemplateSmall.ico";
 			}
 		}
 

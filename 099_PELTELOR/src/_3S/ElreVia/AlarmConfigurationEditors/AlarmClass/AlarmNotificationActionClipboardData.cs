@@ -1,11 +1,11 @@
 using System;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Core.Objects;
-using _3S.ElreVia.AlarmConfigurationEditors.Common;
-using _3S.ElreVia.AlarmConfigurationObjects;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.AlarmConfigurationEditors.Common;
+using PELTELOR.ElreVia.AlarmConfigurationObjects;
 
-namespace _3S.ElreVia.AlarmConfigurationEditors.AlarmClass
+namespace PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmClass
 {
 	/// <summary>
 	/// Provides storage for <see cref="IAlarmNotificationAction"/> objects.

@@ -1,11 +1,11 @@
 using System;
 using System.Collections.Generic;
-using _3S.ElreVia.AlarmConfigurationEditors.Common;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Core.LanguageModel;
-using _3S.ElreVia.InputAssistant;
+using PELTELOR.ElreVia.AlarmConfigurationEditors.Common;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.InputAssistant;
 
-namespace _3S.ElreVia.AlarmConfigurationEditors.AlarmGroup
+namespace PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmGroup
 {
     /// <summary>
     /// Supplies the category sets for the alarm editors' expression fields. Picker sets hold only

@@ -1,9 +1,9 @@
-using _3S.ElreVia.AlarmConfigurationObjects;
-using _3S.ElreVia.AlarmConfigurationEditors.AlarmClass;
-using _3S.ElreVia.AlarmConfigurationEditors.AlarmClass.TableModels;
-using _3S.ElreVia.Controls.Controls;
+using PELTELOR.ElreVia.AlarmConfigurationObjects;
+using PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmClass;
+using PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmClass.TableModels;
+using PELTELOR.ElreVia.Controls.Controls;
 
-namespace _3S.ElreVia.AlarmConfigurationEditors.Common
+namespace PELTELOR.ElreVia.AlarmConfigurationEditors.Common
 {
 	/// <summary>
 	/// Acts as base class for alarm state nodes occuring in the table models of the alarm class object editor.

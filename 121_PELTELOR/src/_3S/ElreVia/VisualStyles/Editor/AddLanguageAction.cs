@@ -1,7 +1,7 @@
-using _3S.ElreVia.Utilities;
-using _3S.ElreVia.Core.Commanding;
+using PELTELOR.ElreVia.Utilities;
+using PELTELOR.ElreVia.Core.Commanding;
 
-namespace _3S.ElreVia.VisualStyles.Editor
+namespace PELTELOR.ElreVia.VisualStyles.Editor
 {
     /// <summary>
     /// Undoable addition of a language, optionally filled with the texts of an existing language.

@@ -1,7 +1,7 @@
-using _3S.ElreVia.Core.Commanding;
-using _3S.ElreVia.Utilities;
+using PELTELOR.ElreVia.Core.Commanding;
+using PELTELOR.ElreVia.Utilities;
 
-namespace _3S.ElreVia.VisualStyles.Editor
+namespace PELTELOR.ElreVia.VisualStyles.Editor
 {
     /// <summary>
     /// Undoable change of one language text of one row. Each redo records the text it replaces, so

@@ -1,8 +1,8 @@
-using _3S.ElreVia.VisualStyles.Resources;
+using PELTELOR.ElreVia.VisualStyles.Resources;
 using System;
-using _3S.ElreVia.Core.Commanding;
+using PELTELOR.ElreVia.Core.Commanding;
 
-namespace _3S.ElreVia.VisualStyles.Editor
+namespace PELTELOR.ElreVia.VisualStyles.Editor
 {
     /// <summary>
     /// Undoable insertion of a new key with one text per language. Redo returns the key to the

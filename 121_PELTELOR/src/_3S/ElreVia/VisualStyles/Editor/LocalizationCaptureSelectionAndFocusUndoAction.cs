@@ -1,4 +1,4 @@
-namespace _3S.ElreVia.VisualStyles.Editor
+namespace PELTELOR.ElreVia.VisualStyles.Editor
 {
     /// <summary>
     /// Used for complex operations needing undo/redo. Captures the control's current selection state. Undo reset the state

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
-using _3S.ElreVia.Core.Commanding;
+using PELTELOR.ElreVia.Core.Commanding;
 
-namespace _3S.ElreVia.VisualStyles.Editor
+namespace PELTELOR.ElreVia.VisualStyles.Editor
 {
     /// <summary>
     /// Base class containing most functionality of localization control actions for storing selection and focus state.

@@ -1,8 +1,8 @@
 using System.Collections.Generic;
-using _3S.ElreVia.Utilities;
-using _3S.ElreVia.Core.Commanding;
+using PELTELOR.ElreVia.Utilities;
+using PELTELOR.ElreVia.Core.Commanding;
 
-namespace _3S.ElreVia.VisualStyles.Editor
+namespace PELTELOR.ElreVia.VisualStyles.Editor
 {
     /// <summary>
     /// Undoable removal of a language. Redo keeps its texts so that undo can restore them.

@@ -1,11 +1,11 @@
 using System;
 using System.Text;
-using _3S.ElreVia.LibManObject;
-using _3S.ElreVia.Core.Objects;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Components;
+using PELTELOR.ElreVia.LibManObject;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Components;
 
-namespace _3S.ElreVia.VisualElemRepository.Profiles
+namespace PELTELOR.ElreVia.VisualElemRepository.Profiles
 {
 	/// <summary>
 	/// Represents a library used by the visualization or repository, resp., mainly consisting of a title, version and company.

@@ -3,19 +3,19 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Runtime.InteropServices;
-using _3S.ElreVia.Core.TargetSettings;
-using _3S.ElreVia.Core.LanguageModel;
-using _3S.ElreVia.VisualElemRepository;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.VisualObject;
-using _3S.ElreVia.ApplicationObject;
-using _3S.ElreVia.Core.Objects;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.VisuElementToolkit;
-using _3S.ElreVia.POUObject;
-using _3S.ElreVia.STObject;
+using PELTELOR.ElreVia.Core.TargetSettings;
+using PELTELOR.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.VisualElemRepository;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.VisualObject;
+using PELTELOR.ElreVia.ApplicationObject;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.VisuElementToolkit;
+using PELTELOR.ElreVia.POUObject;
+using PELTELOR.ElreVia.STObject;
 
-namespace _3S.ElreVia.VisualElemRepository.Profiles
+namespace PELTELOR.ElreVia.VisualElemRepository.Profiles
 {
 	/// <summary>
 	/// Resolves placeholders from the active visualization profile, then from its active
@@ -113,9 +113,9 @@ namespace _3S.ElreVia.VisualElemRepository.Profiles
 				}
 
 				bool applicationFound = false;
-				foreach (Guid guid in _3S.ElreVia.Core.SystemInstances.ObjectMgr.GetAllObjects(_projectHandle))
+				foreach (Guid guid in PELTELOR.ElreVia.Core.SystemInstances.ObjectMgr.GetAllObjects(_projectHandle))
 				{
-					IMetaObjectStub mos = _3S.ElreVia.Core.SystemInstances.ObjectMgr.GetMetaObjectStub(_projectHandle, guid);
+					IMetaObjectStub mos = PELTELOR.ElreVia.Core.SystemInstances.ObjectMgr.GetMetaObjectStub(_projectHandle, guid);
 					if (typeof(IApplicationObject).IsAssignableFrom(mos.ObjectType))
 					{
 						applicationFound = true;
@@ -151,7 +151,7 @@ namespace _3S.ElreVia.VisualElemRepository.Profiles
 
 				foreach (Guid guid in mos.SubObjectGuids)
 				{
-					IMetaObjectStub mosSubObj = _3S.ElreVia.Core.SystemInstances.ObjectMgr.GetMetaObjectStub(mos.ProjectHandle, guid);
+					IMetaObjectStub mosSubObj = PELTELOR.ElreVia.Core.SystemInstances.ObjectMgr.GetMetaObjectStub(mos.ProjectHandle, guid);
 					if (typeof(IVisualManagerObject).IsAssignableFrom(mosSubObj.ObjectType))
 						return true;
 				}

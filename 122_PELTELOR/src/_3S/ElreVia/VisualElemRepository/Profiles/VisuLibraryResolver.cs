@@ -1,11 +1,11 @@
 using System;
-using _3S.ElreVia.Core.LanguageModel;
-using _3S.ElreVia.VisuElementToolkit;
-using _3S.ElreVia.Core.TargetSettings;
-using _3S.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.VisuElementToolkit;
+using PELTELOR.ElreVia.Core.TargetSettings;
+using PELTELOR.ElreVia.Core.Components;
 using System.Runtime.InteropServices;
 
-namespace _3S.ElreVia.VisualElemRepository.Profiles
+namespace PELTELOR.ElreVia.VisualElemRepository.Profiles
 {
 	/// <summary>
 	/// Resolves the visualization library placeholders respecting the active visualization profile.

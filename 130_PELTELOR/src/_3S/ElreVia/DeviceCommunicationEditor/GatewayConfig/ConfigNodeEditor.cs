@@ -1,12 +1,12 @@
 using System;
 
-using _3S.ElreVia.Controls.Controls;
-using _3S.ElreVia.Core.Online.GwClient;
-using _3S.ElreVia.Core.Device;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Utilities.NumericalSort;
+using PELTELOR.ElreVia.Controls.Controls;
+using PELTELOR.ElreVia.Core.Online.GwClient;
+using PELTELOR.ElreVia.Core.Device;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Utilities.NumericalSort;
 
-namespace _3S.ElreVia.DeviceCommunicationEditor.GatewayConfig
+namespace PELTELOR.ElreVia.DeviceCommunicationEditor.GatewayConfig
 {
     /// <summary>
     /// implementation of TVL editor ITreeTableViewEditor
@@ -31,7 +31,7 @@ namespace _3S.ElreVia.DeviceCommunicationEditor.GatewayConfig
         /// <summary>
         /// when editing was successful the update is perfomed
         /// </summary>
-        public object AcceptEdit(_3S.ElreVia.Controls.Controls.TreeTableViewNode node, System.Windows.Forms.Control control)
+        public object AcceptEdit(PELTELOR.ElreVia.Controls.Controls.TreeTableViewNode node, System.Windows.Forms.Control control)
         {
             // The flag is cleared before the cell data is read, so it is reset even if that read
             // throws.
@@ -123,7 +123,7 @@ namespace _3S.ElreVia.DeviceCommunicationEditor.GatewayConfig
             return null;
         }
 
-        public bool OneClickEdit(_3S.ElreVia.Controls.Controls.TreeTableViewNode node, int nColumnIndex)
+        public bool OneClickEdit(PELTELOR.ElreVia.Controls.Controls.TreeTableViewNode node, int nColumnIndex)
         {
             //double click is needed
             return false;

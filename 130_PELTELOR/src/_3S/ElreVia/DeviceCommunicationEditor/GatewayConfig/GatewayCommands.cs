@@ -1,14 +1,14 @@
 using System;
 using System.Windows.Forms;
-using _3S.ElreVia.Core.Commands;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Core.OnlineHelp;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.DeviceCommunication.GatewayConfig;
-using _3S.ElreVia.DeviceManagement;
-using _3S.ElreVia.DeviceCommunication;
+using PELTELOR.ElreVia.Core.Commands;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.OnlineHelp;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.DeviceCommunication.GatewayConfig;
+using PELTELOR.ElreVia.DeviceManagement;
+using PELTELOR.ElreVia.DeviceCommunication;
 
-namespace _3S.ElreVia.DeviceCommunicationEditor.GatewayConfig
+namespace PELTELOR.ElreVia.DeviceCommunicationEditor.GatewayConfig
 {
     /// <summary>
     /// Command that adds a setting below the selected gateway or subnet node. The GUID in this

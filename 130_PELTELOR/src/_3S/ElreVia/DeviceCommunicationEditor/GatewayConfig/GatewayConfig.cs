@@ -1,11 +1,11 @@
 using System;
 using System.Collections.Generic;
 
-using _3S.ElreVia.Core.Online.GwClient;
+using PELTELOR.ElreVia.Core.Online.GwClient;
 using System.Net;
-using _3S.ElreVia.Core.Device;
+using PELTELOR.ElreVia.Core.Device;
 
-namespace _3S.ElreVia.DeviceCommunicationEditor.GatewayConfig
+namespace PELTELOR.ElreVia.DeviceCommunicationEditor.GatewayConfig
 {
     #region GatewayInterfaceSetting
     /// <summary>

@@ -4,11 +4,11 @@ using System.Data;
 using System.Drawing;
 using System.Text;
 using System.Windows.Forms;
-using _3S.ElreVia.DeviceCommunication.GatewayConfig;
-using _3S.ElreVia.Core.OnlineHelp;
-using _3S.ElreVia.Core;
+using PELTELOR.ElreVia.DeviceCommunication.GatewayConfig;
+using PELTELOR.ElreVia.Core.OnlineHelp;
+using PELTELOR.ElreVia.Core;
 
-namespace _3S.ElreVia.DeviceCommunicationEditor.GatewayConfig
+namespace PELTELOR.ElreVia.DeviceCommunicationEditor.GatewayConfig
 {
     [AssociatedOnlineHelpTopic("elrevia.chm::/connect_to_local_gateway.htm")]
     public class GatewayConfigForm : Form
@@ -87,8 +87,8 @@ namespace _3S.ElreVia.DeviceCommunicationEditor.GatewayConfig
             this._driverTabPage = new System.Windows.Forms.TabPage();
             this._routerTabPage = new System.Windows.Forms.TabPage();
             this._tabControl = new System.Windows.Forms.TabControl();
-            this._routerPage = new _3S.ElreVia.DeviceCommunicationEditor.GatewayConfig.RouterPage();
-            this._driverPage = new _3S.ElreVia.DeviceCommunicationEditor.GatewayConfig.BlockDriverPage();
+            this._routerPage = new PELTELOR.ElreVia.DeviceCommunicationEditor.GatewayConfig.RouterPage();
+            this._driverPage = new PELTELOR.ElreVia.DeviceCommunicationEditor.GatewayConfig.BlockDriverPage();
             ((System.ComponentModel.ISupportInitialize)(this._errorProvider)).BeginInit();
             this._driverTabPage.SuspendLayout();
             this._routerTabPage.SuspendLayout();

@@ -2,15 +2,15 @@ using System;
 using System.Net;
 using System.Collections.Generic;
 using System.Linq;
-using _3S.ElreVia.Core.Online;
-using _3S.ElreVia.Core.Online.GwClient;
+using PELTELOR.ElreVia.Core.Online;
+using PELTELOR.ElreVia.Core.Online.GwClient;
 using System.IO;
 using System.Windows.Forms;
-using _3S.ElreVia.Core;
+using PELTELOR.ElreVia.Core;
 using System.Diagnostics;
 using System.Net.NetworkInformation;
 
-namespace _3S.ElreVia.DeviceCommunicationEditor.GatewayConfig
+namespace PELTELOR.ElreVia.DeviceCommunicationEditor.GatewayConfig
 {
   /// <summary>
   /// Holds the driver and router lists read from one gateway and keeps router driver references

@@ -2,12 +2,12 @@ using System;
 using System.Net.NetworkInformation;
 using System.Net;
 
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Online;
-using _3S.ElreVia.Core.Online.GwClient;
-using _3S.ElreVia.Core.Device;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Online;
+using PELTELOR.ElreVia.Core.Online.GwClient;
+using PELTELOR.ElreVia.Core.Device;
 
-namespace _3S.ElreVia.DeviceCommunicationEditor.GatewayConfig
+namespace PELTELOR.ElreVia.DeviceCommunicationEditor.GatewayConfig
 {
     class OnlineDeviceFactory
     {

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
-using _3S.ElreVia.DeviceCommunication.GatewayConfig;
+using PELTELOR.ElreVia.DeviceCommunication.GatewayConfig;
 
-namespace _3S.ElreVia.DeviceCommunicationEditor.GatewayConfig
+namespace PELTELOR.ElreVia.DeviceCommunicationEditor.GatewayConfig
 {
     /// <summary>
     /// Sorts router instances by ascending InstanceNr. Equal numbers compare as 0. Neither argument

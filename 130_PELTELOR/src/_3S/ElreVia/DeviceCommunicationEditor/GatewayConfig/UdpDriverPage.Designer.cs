@@ -1,6 +1,6 @@
-using _3S.ElreVia.DeviceCommunication.GatewayConfig;
+using PELTELOR.ElreVia.DeviceCommunication.GatewayConfig;
 
-namespace _3S.ElreVia.DeviceCommunicationEditor.GatewayConfig
+namespace PELTELOR.ElreVia.DeviceCommunicationEditor.GatewayConfig
 {
     public class UdpDriverPage : System.Windows.Forms.UserControl
     {
@@ -44,9 +44,9 @@ namespace _3S.ElreVia.DeviceCommunicationEditor.GatewayConfig
             System.Windows.Forms.Label pppRemoteAddressLabel;
             this.udpDrvBindingSource = new System.Windows.Forms.BindingSource(this.components);
             this.nameTextBox = new System.Windows.Forms.TextBox();
-            this.ipAddressControl = new _3S.ElreVia.Controls.Controls.IPAddressControl();
-            this.networkMaskControl = new _3S.ElreVia.Controls.Controls.IPAddressControl();
-            this.remoteAddressControl = new _3S.ElreVia.Controls.Controls.IPAddressControl();
+            this.ipAddressControl = new PELTELOR.ElreVia.Controls.Controls.IPAddressControl();
+            this.networkMaskControl = new PELTELOR.ElreVia.Controls.Controls.IPAddressControl();
+            this.remoteAddressControl = new PELTELOR.ElreVia.Controls.Controls.IPAddressControl();
             this.errorProvider = new System.Windows.Forms.ErrorProvider(this.components);
             this.portIndexNumericUpDown = new System.Windows.Forms.NumericUpDown();
             ipAddressLabel = new System.Windows.Forms.Label();
@@ -86,7 +86,7 @@ namespace _3S.ElreVia.DeviceCommunicationEditor.GatewayConfig
             // 
             // udpDrvBindingSource
             // 
-            this.udpDrvBindingSource.DataSource = typeof(global::_3S.ElreVia.DeviceCommunication.GatewayConfig.UdpDrv);
+            this.udpDrvBindingSource.DataSource = typeof(global::PELTELOR.ElreVia.DeviceCommunication.GatewayConfig.UdpDrv);
             // 
             // nameTextBox
             // 
@@ -190,9 +190,9 @@ namespace _3S.ElreVia.DeviceCommunicationEditor.GatewayConfig
         private UdpDrv _udpDrv;
         private System.Windows.Forms.BindingSource udpDrvBindingSource;
         private System.Windows.Forms.TextBox nameTextBox;
-        private _3S.ElreVia.Controls.Controls.IPAddressControl ipAddressControl;
-        private _3S.ElreVia.Controls.Controls.IPAddressControl networkMaskControl;
-        private _3S.ElreVia.Controls.Controls.IPAddressControl remoteAddressControl;
+        private PELTELOR.ElreVia.Controls.Controls.IPAddressControl ipAddressControl;
+        private PELTELOR.ElreVia.Controls.Controls.IPAddressControl networkMaskControl;
+        private PELTELOR.ElreVia.Controls.Controls.IPAddressControl remoteAddressControl;
         private System.Windows.Forms.ErrorProvider errorProvider;
         private System.Windows.Forms.NumericUpDown portIndexNumericUpDown;
     }

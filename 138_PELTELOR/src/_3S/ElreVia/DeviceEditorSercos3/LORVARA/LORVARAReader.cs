@@ -5,7 +5,7 @@ using System.CodeDom.Compiler;
 using System.Collections;
 using System.ComponentModel;
 
-namespace _3S.ElreVia.DeviceEditorSercos3.LORVARA {
+namespace PELTELOR.ElreVia.DeviceEditorSercos3.LORVARA {
 	#pragma warning disable 1591
 
 	/// <summary>

@@ -2,13 +2,13 @@ using System;
 using System.Text;
 using System.Drawing;
 using System.Windows.Forms;
-using _3S.ElreVia.Controls.Controls;
-using _3S.ElreVia.DeviceEditorIOLink.Resources;
-using _3S.ElreVia.DeviceEditorIOLink.IODD_generic;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.DeviceEditorIOLink.Events;
+using PELTELOR.ElreVia.Controls.Controls;
+using PELTELOR.ElreVia.DeviceEditorIOLink.Resources;
+using PELTELOR.ElreVia.DeviceEditorIOLink.IODD_generic;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.DeviceEditorIOLink.Events;
 
-namespace _3S.ElreVia.DeviceEditorIOLink.Editor
+namespace PELTELOR.ElreVia.DeviceEditorIOLink.Editor
 {
     /// <summary>
     /// Renders IOLink tree table cells. Only cells holding a VariableNode are drawn, and only the

@@ -1,10 +1,10 @@
 using System.Drawing;
 
-using _3S.ElreVia.Controls.Controls;
-using _3S.ElreVia.DeviceEditorIOLink.IODD_generic;
-using _3S.ElreVia.DeviceEditorIOLink.Resources;
+using PELTELOR.ElreVia.Controls.Controls;
+using PELTELOR.ElreVia.DeviceEditorIOLink.IODD_generic;
+using PELTELOR.ElreVia.DeviceEditorIOLink.Resources;
 
-namespace _3S.ElreVia.DeviceEditorIOLink.Editor
+namespace PELTELOR.ElreVia.DeviceEditorIOLink.Editor
 {
     /// <summary>
     /// Tree node for an IODD menu, shown with a folder icon and its localized name.

@@ -2,9 +2,9 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
-using _3S.ElreVia.DeviceEditorIOLink.Resources;
+using PELTELOR.ElreVia.DeviceEditorIOLink.Resources;
 
-namespace _3S.ElreVia.DeviceEditorIOLink.Editor
+namespace PELTELOR.ElreVia.DeviceEditorIOLink.Editor
 {
     /// <summary>
     /// This ViewEditor allows the user to set a value directly as well as

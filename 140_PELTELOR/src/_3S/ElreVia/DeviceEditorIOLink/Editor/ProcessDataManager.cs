@@ -1,15 +1,15 @@
 using System;
 using System.Collections.Generic;
 using System.Resources;
-using _3S.ElreVia.DeviceObject;
-using _3S.ElreVia.Core.PlugIns;
-using _3S.ElreVia.DeviceEditor;
-using _3S.ElreVia.Core.Objects;
-using _3S.ElreVia.Core.Commands;
-using _3S.ElreVia.DeviceEditorIOLink.Editor;
-using _3S.ElreVia.Core;
+using PELTELOR.ElreVia.DeviceObject;
+using PELTELOR.ElreVia.Core.PlugIns;
+using PELTELOR.ElreVia.DeviceEditor;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.Commands;
+using PELTELOR.ElreVia.DeviceEditorIOLink.Editor;
+using PELTELOR.ElreVia.Core;
 
-namespace _3S.ElreVia.DeviceEditorIOLink.Editor
+namespace PELTELOR.ElreVia.DeviceEditorIOLink.Editor
 {
     /// <summary>
     /// Manages the IO-Parameter and IO-variables of the device parameters copy 

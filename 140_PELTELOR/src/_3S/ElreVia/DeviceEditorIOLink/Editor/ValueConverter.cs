@@ -1,10 +1,10 @@
 using System;
 using System.Linq;
 using System.Text;
-using _3S.ElreVia.DeviceEditorIOLink.IODD_generic;
+using PELTELOR.ElreVia.DeviceEditorIOLink.IODD_generic;
 
 
-namespace _3S.ElreVia.DeviceEditorIOLink.Editor
+namespace PELTELOR.ElreVia.DeviceEditorIOLink.Editor
 {
     static class ValueConverter
     {

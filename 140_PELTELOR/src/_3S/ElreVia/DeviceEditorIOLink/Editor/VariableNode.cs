@@ -2,9 +2,9 @@ using System;
 using System.Drawing;
 using System.Text.RegularExpressions;
 
-using _3S.ElreVia.Controls.Controls;
+using PELTELOR.ElreVia.Controls.Controls;
 
-namespace _3S.ElreVia.DeviceEditorIOLink.Editor
+namespace PELTELOR.ElreVia.DeviceEditorIOLink.Editor
 {
     /// <summary>
     /// Tree table row for one variable instance. The constructor builds the whole subtree by

@@ -2,13 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 
-using _3S.ElreVia.DeviceObject;
-using _3S.ElreVia.DeviceEditor;
-using _3S.ElreVia.Core.OnlineHelp;
-using _3S.ElreVia.Core.Engine;
-using _3S.ElreVia.Core.Online;
+using PELTELOR.ElreVia.DeviceObject;
+using PELTELOR.ElreVia.DeviceEditor;
+using PELTELOR.ElreVia.Core.OnlineHelp;
+using PELTELOR.ElreVia.Core.Engine;
+using PELTELOR.ElreVia.Core.Online;
 
-namespace _3S.ElreVia.DeviceEditorIOLink.Events
+namespace PELTELOR.ElreVia.DeviceEditorIOLink.Events
 {
     /// <summary>
     /// Status page part that lists the device events of one port. With refresh on, it polls the

@@ -3,10 +3,10 @@ using System.Collections.Generic;
 using System.Text;
 using System.Windows.Forms;
 using System.ComponentModel;
-using _3S.ElreVia.DeviceObject;
-using _3S.ElreVia.Core.Online;
+using PELTELOR.ElreVia.DeviceObject;
+using PELTELOR.ElreVia.Core.Online;
 
-namespace _3S.ElreVia.DeviceEditorIOLink.Events
+namespace PELTELOR.ElreVia.DeviceEditorIOLink.Events
 {
     /// <summary>
     /// Parses logger info text of comma separated key=value pairs with integer values, e.g.

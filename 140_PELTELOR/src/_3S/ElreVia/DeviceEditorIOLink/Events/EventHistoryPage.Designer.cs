@@ -1,4 +1,4 @@
-namespace _3S.ElreVia.DeviceEditorIOLink.Events
+namespace PELTELOR.ElreVia.DeviceEditorIOLink.Events
 {
     partial class EventHistoryPage
     {

@@ -3,11 +3,11 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 
-using _3S.ElreVia.DeviceObject;
-using _3S.ElreVia.Core.Engine;
-using _3S.ElreVia.Core.Online;
+using PELTELOR.ElreVia.DeviceObject;
+using PELTELOR.ElreVia.Core.Engine;
+using PELTELOR.ElreVia.Core.Online;
 
-namespace _3S.ElreVia.DeviceEditorIOLink.Events
+namespace PELTELOR.ElreVia.DeviceEditorIOLink.Events
 {
     public partial class EventHistoryPage : UserControl
     {

@@ -5,7 +5,7 @@ using System.Diagnostics;
 using System.Xml.Serialization;
 
 
-namespace _3S.ElreVia.DeviceEditorIOLink.IODD_101 {
+namespace PELTELOR.ElreVia.DeviceEditorIOLink.IODD_101 {
     
     
     [System.CodeDom.Compiler.GeneratedCodeAttribute("wscf", "0.7.6319.1")]

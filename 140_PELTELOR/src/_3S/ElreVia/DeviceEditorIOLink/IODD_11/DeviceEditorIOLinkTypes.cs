@@ -1,9 +1,9 @@
 using System;
 using System.Xml;
-using _3S.ElreVia.Core.Online;
-using _3S.ElreVia.DeviceEditorIOLink.Services;
+using PELTELOR.ElreVia.Core.Online;
+using PELTELOR.ElreVia.DeviceEditorIOLink.Services;
 
-namespace _3S.ElreVia.DeviceEditorIOLink.IODD_11
+namespace PELTELOR.ElreVia.DeviceEditorIOLink.IODD_11
 {
 	
 	[System.Serializable]
@@ -93,7 +93,7 @@ namespace _3S.ElreVia.DeviceEditorIOLink.IODD_11
 	}
 }
 
-namespace _3S.ElreVia.DeviceEditorIOLink.IODD_generic
+namespace PELTELOR.ElreVia.DeviceEditorIOLink.IODD_generic
 {
 	public enum AccessRightsT
 	{

@@ -1,6 +1,6 @@
-using _3S.ElreVia.Core.Online;
+using PELTELOR.ElreVia.Core.Online;
 
-namespace _3S.ElreVia.DeviceEditorIOLink.Services
+namespace PELTELOR.ElreVia.DeviceEditorIOLink.Services
 {
 	public enum BlockParameterState
 	{

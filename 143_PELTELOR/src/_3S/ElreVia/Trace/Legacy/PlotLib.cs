@@ -1,4 +1,4 @@
-namespace _3S.ElreVia.Trace.Legacy
+namespace PELTELOR.ElreVia.Trace.Legacy
 {
 	/// <summary>
 	/// Legacy constants defined in resource header file

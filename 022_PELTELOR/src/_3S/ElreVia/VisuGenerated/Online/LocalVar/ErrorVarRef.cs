@@ -1,8 +1,8 @@
-using _3S.ElreVia.Core.LanguageModel;
-using _3S.ElreVia.Core.Online;
+using PELTELOR.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.Core.Online;
 using System;
 
-namespace _3S.ElreVia.VisuGenerated.Online.LocalVar
+namespace PELTELOR.ElreVia.VisuGenerated.Online.LocalVar
 {
     /// <summary>
     /// Placeholder reference that is always INVALID and never forced. Every value property throws

@@ -1,8 +1,8 @@
-using _3S.ElreVia.Core.LanguageModel;
-using _3S.ElreVia.Core.Online;
-using _3S.ElreVia.ConvertedIECCode;
+using PELTELOR.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.Core.Online;
+using PELTELOR.ElreVia.ConvertedIECCode;
 
-namespace _3S.ElreVia.VisuGenerated.Online.LocalVar
+namespace PELTELOR.ElreVia.VisuGenerated.Online.LocalVar
 {
     /// <summary>
     /// Stands in for a variable that cannot be used. It always reports not good and INVALID, and

@@ -1,10 +1,10 @@
 using System;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Core.Online;
-using _3S.ElreVia.OnlineExpressionInterpreter;
-using _3S.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Online;
+using PELTELOR.ElreVia.OnlineExpressionInterpreter;
+using PELTELOR.ElreVia.Core.LanguageModel;
 
-namespace _3S.ElreVia.VisuGenerated.Online.LocalVar
+namespace PELTELOR.ElreVia.VisuGenerated.Online.LocalVar
 {
     /// <summary>
     /// Online variable reference over an online expression. Each change of that expression is

@@ -1,11 +1,11 @@
 using System;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Core.Online;
-using _3S.ElreVia.ConvertedIECCode;
-using _3S.ElreVia.OnlineExpressionInterpreter;
-using _3S.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Online;
+using PELTELOR.ElreVia.ConvertedIECCode;
+using PELTELOR.ElreVia.OnlineExpressionInterpreter;
+using PELTELOR.ElreVia.Core.LanguageModel;
 
-namespace _3S.ElreVia.VisuGenerated.Online.LocalVar
+namespace PELTELOR.ElreVia.VisuGenerated.Online.LocalVar
 {
     /// <summary>
     /// Read-only view of one online expression. State and value come live from that expression, and

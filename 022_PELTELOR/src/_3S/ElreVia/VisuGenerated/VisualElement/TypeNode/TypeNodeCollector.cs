@@ -4,21 +4,21 @@ using System.Diagnostics;
 using System.IO;
 using System.Collections;
 using System.Drawing;
-using _3S.ElreVia.VisualElem;
-using _3S.ElreVia.VisualObject;
-using _3S.ElreVia.VisuGenerated.Assignments;
-using _3S.ElreVia.VisuGenerated.VisualElement.TypeNode;
-using _3S.ElreVia.VisuGenerated.Visualisation;
-using _3S.ElreVia.VisuGenerated;
-using _3S.ElreVia.ConvertedIECCode;
-using _3S.ElreVia.VisuGenerated.PluginAccess;
-using _3S.ElreVia.VisualElemRepository.Profiles;
-using _3S.ElreVia.VisuGenerated.VisualElement;
+using PELTELOR.ElreVia.VisualElem;
+using PELTELOR.ElreVia.VisualObject;
+using PELTELOR.ElreVia.VisuGenerated.Assignments;
+using PELTELOR.ElreVia.VisuGenerated.VisualElement.TypeNode;
+using PELTELOR.ElreVia.VisuGenerated.Visualisation;
+using PELTELOR.ElreVia.VisuGenerated;
+using PELTELOR.ElreVia.ConvertedIECCode;
+using PELTELOR.ElreVia.VisuGenerated.PluginAccess;
+using PELTELOR.ElreVia.VisualElemRepository.Profiles;
+using PELTELOR.ElreVia.VisuGenerated.VisualElement;
 
-namespace _3S.ElreVia.VisuGenerated.VisualElement.TypeNode
+namespace PELTELOR.ElreVia.VisuGenerated.VisualElement.TypeNode
 {
     /// <summary>
-    /// Base class for all classes that should be used to collect paths and values for the type node of a <see cref="_3S.ElreVia.VisualElem.IVisualElem"></see>.
+    /// Base class for all classes that should be used to collect paths and values for the type node of a <see cref="PELTELOR.ElreVia.VisualElem.IVisualElem"></see>.
     /// </summary>
     public abstract class TypeNodeCollector : ITypeNodeVisitor, ITypeNodeCollector 
     {
@@ -32,7 +32,7 @@ namespace _3S.ElreVia.VisuGenerated.VisualElement.TypeNode
         /// </summary>
         protected List<IAssignment> _initializeAssignments;
         /// <summary>
-        /// Data holding all arguments being provided to <see cref="_3S.ElreVia.VisuGenerated.Visualisation.VisualisationFactory.Create(_3S.ElreVia.VisualElem.IVisualElem, IVisualisationFactoryCreateArguments)"/>.
+        /// Data holding all arguments being provided to <see cref="PELTELOR.ElreVia.VisuGenerated.Visualisation.VisualisationFactory.Create(PELTELOR.ElreVia.VisualElem.IVisualElem, IVisualisationFactoryCreateArguments)"/>.
         /// </summary>
         protected VisualisationFactoryCreateArguments _createArguments;
         /// <summary>
@@ -908,7 +908,7 @@ namespace _3S.ElreVia.VisuGenerated.VisualElement.TypeNode
         /// </summary>
         private IVisualizationStyle GetStyleIfAvailable()
         {
-            return _3S.ElreVia.VisuGenerated.Utilities.GetStyleIfAvailable(_createArguments);
+            return PELTELOR.ElreVia.VisuGenerated.Utilities.GetStyleIfAvailable(_createArguments);
         }
 
         /// <summary>
@@ -1023,7 +1023,7 @@ namespace _3S.ElreVia.VisuGenerated.VisualElement.TypeNode
         }
 
         /// <summary>
-        /// Collects assignments (<see cref="IAssignment"/> or <see cref="IUpdateAssignment"/>) for initializing or updating members of a Visualization's <see cref="_3S.ElreVia.VisualElem.IVisualElem"/> instance.
+        /// Collects assignments (<see cref="IAssignment"/> or <see cref="IUpdateAssignment"/>) for initializing or updating members of a Visualization's <see cref="PELTELOR.ElreVia.VisualElem.IVisualElem"/> instance.
         /// </summary>
         /// <param name="typeNodeTree">The <see cref="ITypeNodeTree"/> of a <see cref="IVisualElem"/>.</param>
         /// <param name="iTopLevelPosition"><see cref="TopLevelPosition"/>'s position.</param>
@@ -1036,7 +1036,7 @@ namespace _3S.ElreVia.VisuGenerated.VisualElement.TypeNode
         }
 
         /// <summary>
-        /// Collects assignments (<see cref="IAssignment"/> or <see cref="IUpdateAssignment"/>) for initializing or updating members of a Visualization's <see cref="_3S.ElreVia.VisualElem.IVisualElem"/> instance.
+        /// Collects assignments (<see cref="IAssignment"/> or <see cref="IUpdateAssignment"/>) for initializing or updating members of a Visualization's <see cref="PELTELOR.ElreVia.VisualElem.IVisualElem"/> instance.
         /// </summary>
         /// <param name="typeNodeTree">The <see cref="ITypeNodeTree"/> of the <see cref="IVisualElem"/>.</param>
         /// <param name="iTopLevelPosition"><see cref="TopLevelPosition"/>'s position.</param>

@@ -1,7 +1,7 @@
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Options;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Options;
 
-namespace _3S.ElreVia.VisualElem.Trace.Appearance
+namespace PELTELOR.ElreVia.VisualElem.Trace.Appearance
 {
 	internal static class UserOptions
 	{

@@ -3,17 +3,17 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 
-using _3S.ElreVia.InputAssistant;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.TraceObject;
-using _3S.ElreVia.Core.LanguageModel;
-using _3S.ElreVia.Core.Application;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.DeviceObject;
-using _3S.ElreVia.Core.VisualElems;
-using _3S.ElreVia.ProjectInfo;
+using PELTELOR.ElreVia.InputAssistant;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.TraceObject;
+using PELTELOR.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.Core.Application;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.DeviceObject;
+using PELTELOR.ElreVia.Core.VisualElems;
+using PELTELOR.ElreVia.ProjectInfo;
 
-namespace _3S.ElreVia.VisualElem.Trace.Common
+namespace PELTELOR.ElreVia.VisualElem.Trace.Common
 {
 	/// <summary>
 	/// Controlling logic which shall be used by all Visual Tracing views (Trace and Properties in ICE).

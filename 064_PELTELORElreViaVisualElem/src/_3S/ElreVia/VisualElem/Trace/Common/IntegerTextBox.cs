@@ -1,7 +1,7 @@
 using System.Windows.Forms;
 
 
-namespace _3S.ElreVia.VisualElem.Trace.Common
+namespace PELTELOR.ElreVia.VisualElem.Trace.Common
 {
 	public class IntegerTextBox : TextBox
 	{

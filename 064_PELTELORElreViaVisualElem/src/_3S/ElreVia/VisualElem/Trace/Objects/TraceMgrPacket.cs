@@ -1,13 +1,13 @@
 using System.Collections.Generic;
 
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Core.Objects;
-using _3S.ElreVia.Core.References;
-using _3S.ElreVia.Core.Serialization;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.References;
+using PELTELOR.ElreVia.Core.Serialization;
 using System.Collections;
 
-namespace _3S.ElreVia.VisualElem.Trace.Objects
+namespace PELTELOR.ElreVia.VisualElem.Trace.Objects
 {
 	/// <summary>
 	/// Persisted trace settings plus their variable list. A packet built directly keeps the field

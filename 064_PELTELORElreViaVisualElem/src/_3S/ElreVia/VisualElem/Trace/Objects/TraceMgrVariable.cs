@@ -1,11 +1,11 @@
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Core.Objects;
-using _3S.ElreVia.Core.References;
-using _3S.ElreVia.Core.Serialization;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.References;
+using PELTELOR.ElreVia.Core.Serialization;
 using System.Drawing;
 
-namespace _3S.ElreVia.VisualElem.Trace.Objects
+namespace PELTELOR.ElreVia.VisualElem.Trace.Objects
 {
     /// <summary>
     /// One traced variable's graph and warning-limit settings. Plain colours are held as ARGB

@@ -5,19 +5,19 @@ using System.Diagnostics;
 using System.Drawing;
 using System.Windows.Forms;
 
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Objects;
-using _3S.ElreVia.Controls;
-using _3S.ElreVia.Controls.Controls;
-using _3S.ElreVia.InputAssistant;
-using _3S.ElreVia.IECTextEditor;
-using _3S.ElreVia.TaskConfig;
-using _3S.ElreVia.VisualElem.Trace.Common;
-using _3S.ElreVia.VisualElem.Trace.Record;
-using _3S.ElreVia.Core.LanguageModel;
-using _3S.ElreVia.Core.OnlineHelp;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Controls;
+using PELTELOR.ElreVia.Controls.Controls;
+using PELTELOR.ElreVia.InputAssistant;
+using PELTELOR.ElreVia.IECTextEditor;
+using PELTELOR.ElreVia.TaskConfig;
+using PELTELOR.ElreVia.VisualElem.Trace.Common;
+using PELTELOR.ElreVia.VisualElem.Trace.Record;
+using PELTELOR.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.Core.OnlineHelp;
 
-namespace _3S.ElreVia.VisualElem.Trace.Record
+namespace PELTELOR.ElreVia.VisualElem.Trace.Record
 {
     /// <summary>
     /// This userControl shows settings needed for containing trace within contained plc-program or -library
@@ -50,12 +50,12 @@ namespace _3S.ElreVia.VisualElem.Trace.Record
         private Dictionary<TriggerEdge, string> _htTriggerEdgeIconNames = null;
 
         private System.Windows.Forms.Panel _panelTriggerVariable;
-        private _3S.ElreVia.VisualElem.Trace.Common.IntegerTextBox _tbPostTrigger;
+        private PELTELOR.ElreVia.VisualElem.Trace.Common.IntegerTextBox _tbPostTrigger;
         private System.Windows.Forms.Label _lbPostTrigger;
         private System.Windows.Forms.Label _labelTriggerLevel;
-        private _3S.ElreVia.Controls.Controls.IconComboBox _cmbTriggerEdge;
+        private PELTELOR.ElreVia.Controls.Controls.IconComboBox _cmbTriggerEdge;
         private System.Windows.Forms.Label _labelTriggerEdge;
-        private _3S.ElreVia.Controls.Controls.IconComboBox _cmbTask;
+        private PELTELOR.ElreVia.Controls.Controls.IconComboBox _cmbTask;
         private System.Windows.Forms.Label _TaskLabel;
         private System.Windows.Forms.Button _btLaunchInputAssistantTrigger;
         private System.Windows.Forms.Button _btAppearance;
@@ -109,9 +109,9 @@ namespace _3S.ElreVia.VisualElem.Trace.Record
 
             // These are embedded resource names, looked up through the engine's resource manager
             // relative to this type.
-            _htTriggerEdgeIconNames.Add(TriggerEdge.Positive, "_3S.ElreVia.VisualElem.Resources.EdgeRaising.ico");
-            _htTriggerEdgeIconNames.Add(TriggerEdge.Negative, "_3S.ElreVia.VisualElem.Resources.EdgeFalling.ico");
-            _htTriggerEdgeIconNames.Add(TriggerEdge.Both, "_3S.ElreVia.VisualElem.Resources.EdgeBoth.ico");
+            _htTriggerEdgeIconNames.Add(TriggerEdge.Positive, "PELTELOR.ElreVia.VisualElem.Resources.EdgeRaising.ico");
+            _htTriggerEdgeIconNames.Add(TriggerEdge.Negative, "PELTELOR.ElreVia.VisualElem.Resources.EdgeFalling.ico");
+            _htTriggerEdgeIconNames.Add(TriggerEdge.Both, "PELTELOR.ElreVia.VisualElem.Resources.EdgeBoth.ico");
 
         }
 
@@ -142,9 +142,9 @@ namespace _3S.ElreVia.VisualElem.Trace.Record
             this._panelTriggerVariable = new System.Windows.Forms.Panel();
             this._lbPostTrigger = new System.Windows.Forms.Label();
             this._labelTriggerLevel = new System.Windows.Forms.Label();
-            this._cmbTriggerEdge = new _3S.ElreVia.Controls.Controls.IconComboBox();
+            this._cmbTriggerEdge = new PELTELOR.ElreVia.Controls.Controls.IconComboBox();
             this._labelTriggerEdge = new System.Windows.Forms.Label();
-            this._cmbTask = new _3S.ElreVia.Controls.Controls.IconComboBox();
+            this._cmbTask = new PELTELOR.ElreVia.Controls.Controls.IconComboBox();
             this._TaskLabel = new System.Windows.Forms.Label();
             this._btLaunchInputAssistantTrigger = new System.Windows.Forms.Button();
             this._btAppearance = new System.Windows.Forms.Button();
@@ -163,7 +163,7 @@ namespace _3S.ElreVia.VisualElem.Trace.Record
             this._comboBoxResolution = new System.Windows.Forms.ComboBox();
             this._labelResolution = new System.Windows.Forms.Label();
             this._checkBoxAutostart = new System.Windows.Forms.CheckBox();
-            this._tbPostTrigger = new _3S.ElreVia.VisualElem.Trace.Common.IntegerTextBox();
+            this._tbPostTrigger = new PELTELOR.ElreVia.VisualElem.Trace.Common.IntegerTextBox();
             this._labelRecordCondition = new System.Windows.Forms.Label();
             this._errorProvider = new System.Windows.Forms.ErrorProvider(this.components);
             this.m_tt = new System.Windows.Forms.ToolTip(this.components);
@@ -747,7 +747,7 @@ namespace _3S.ElreVia.VisualElem.Trace.Record
             {
                 // One icon is loaded and shared by every task entry.
                 _cmbTask.Items.Clear();
-                Icon icon = SystemInstances.Engine.ResourceManager.GetIcon(GetType(), "_3S.ElreVia.VisualElem.Resources.TaskSmall.ico");
+                Icon icon = SystemInstances.Engine.ResourceManager.GetIcon(GetType(), "PELTELOR.ElreVia.VisualElem.Resources.TaskSmall.ico");
 
                 IconComboBoxItem itemToAdd;
                 foreach (IObject task in allTasks)

@@ -1,7 +1,7 @@
 using System.Windows.Forms;
-using _3S.ElreVia.Controls.Controls;
+using PELTELOR.ElreVia.Controls.Controls;
 
-namespace _3S.ElreVia.VisualElem.Trace.TableModel
+namespace PELTELOR.ElreVia.VisualElem.Trace.TableModel
 {
 	internal sealed class RecordNodeTreeTableViewEditor : TextBoxTreeTableViewEditor
 	{

@@ -1,4 +1,4 @@
-namespace _3S.ElreVia.VisualObject.CodeGeneration.Obsolete
+namespace PELTELOR.ElreVia.VisualObject.CodeGeneration.Obsolete
 {
     /// <summary>
     /// Represents an element of the code generator that may be visited by a visitor.

@@ -1,4 +1,4 @@
-namespace _3S.ElreVia.VisualObject.CodeGeneration.Obsolete
+namespace PELTELOR.ElreVia.VisualObject.CodeGeneration.Obsolete
 {
     /// <summary>
     /// Represents the visitor pattern for generation of code.

@@ -1,9 +1,9 @@
-namespace _3S.ElreVia.VisualObject.WebVisualization.AddressInfo
+namespace PELTELOR.ElreVia.VisualObject.WebVisualization.AddressInfo
 {
     using System;
     using System.Xml;
-    using _3S.ElreVia.Core.LanguageModel;
-    using _3S.ElreVia.VisualElem;
+    using PELTELOR.ElreVia.Core.LanguageModel;
+    using PELTELOR.ElreVia.VisualElem;
 
     /// <summary>
     /// Represents an interface that is able to cover adress information an generates an Xml snippet containing all

@@ -1,8 +1,8 @@
-namespace _3S.ElreVia.VisualObject.WebVisualization.Token
+namespace PELTELOR.ElreVia.VisualObject.WebVisualization.Token
 {
     using System;
     using System.Collections.Generic;
-    using _3S.ElreVia.VisualElem;
+    using PELTELOR.ElreVia.VisualElem;
 
     /// <summary>
     /// Represents a interface a parsed expression with all its tokens. 

@@ -1,7 +1,7 @@
-namespace _3S.ElreVia.VisualObject.WebVisualization.Xml
+namespace PELTELOR.ElreVia.VisualObject.WebVisualization.Xml
 {
     using System.Xml;
-    using _3S.ElreVia.VisualElem;
+    using PELTELOR.ElreVia.VisualElem;
 
     /// <summary>
     /// Represents an EndElement for an Xml snippet.

@@ -1,8 +1,8 @@
-namespace _3S.ElreVia.VisualObject.WebVisualization.Xml
+namespace PELTELOR.ElreVia.VisualObject.WebVisualization.Xml
 {
     using System;
     using System.Xml;
-    using _3S.ElreVia.VisualElem;
+    using PELTELOR.ElreVia.VisualElem;
 
     /// <summary>
     /// Represents an StartElement in an xml snippet.

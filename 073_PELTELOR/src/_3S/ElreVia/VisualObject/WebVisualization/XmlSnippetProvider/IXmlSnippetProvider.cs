@@ -1,4 +1,4 @@
-namespace _3S.ElreVia.VisualObject.WebVisualization.XmlSnippetProvider
+namespace PELTELOR.ElreVia.VisualObject.WebVisualization.XmlSnippetProvider
 {
     using System.Xml;
 
@@ -12,7 +12,7 @@ namespace _3S.ElreVia.VisualObject.WebVisualization.XmlSnippetProvider
         /// Adds the specified Xml snippet.
         /// </summary>
         /// <param name="xmlSnippet">The XML snippet.</param>
-        void Add(_3S.ElreVia.VisualElem.IXmlSnippet xmlSnippet);
+        void Add(PELTELOR.ElreVia.VisualElem.IXmlSnippet xmlSnippet);
 
         /// <summary>
         /// Appends the XML snippet.

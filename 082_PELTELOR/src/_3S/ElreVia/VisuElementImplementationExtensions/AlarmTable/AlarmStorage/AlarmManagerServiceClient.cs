@@ -1,19 +1,19 @@
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Core.LanguageModel;
-using _3S.ElreVia.Core.Online;
-using _3S.ElreVia.ConvertedIECCode;
-using _3S.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.Core.Online;
+using PELTELOR.ElreVia.ConvertedIECCode;
+using PELTELOR.ElreVia.Core.Objects;
 
-using _3S.ElreVia.VisuGenerated;
-using _3S.ElreVia.VisuInterfaceExtensions.AlarmTable;
-using _3S.ElreVia.VisualElem;
-using _3S.ElreVia.AlarmConfigurationObjects;
+using PELTELOR.ElreVia.VisuGenerated;
+using PELTELOR.ElreVia.VisuInterfaceExtensions.AlarmTable;
+using PELTELOR.ElreVia.VisualElem;
+using PELTELOR.ElreVia.AlarmConfigurationObjects;
 using System.Collections.Generic;
 using System.Text;
 using System;
 
-namespace _3S.ElreVia.VisuElementImplementationExtensions.AlarmTable.AlarmStorage {
+namespace PELTELOR.ElreVia.VisuElementImplementationExtensions.AlarmTable.AlarmStorage {
 	[TypeGuid("{AEB31D26-0885-4732-B22B-8A700E111015}")]
 	public sealed class AlarmManagerServiceClient : IAlarmManagerServiceClient2 {
 		internal const int COMMAND_GROUP_ALARM_MANAGER = 24;
@@ -102,11 +102,11 @@ namespace _3S.ElreVia.VisuElementImplementationExtensions.AlarmTable.AlarmStorag
 			ITaggedServiceWriter taggedServiceWriter = _onlineDevice.CreateService(AlarmManagerServiceClient.COMMAND_GROUP_ALARM_MANAGER, 130);
 
 			AddFilterCriteria(taggedServiceWriter);
-			IDataNodeWriter dataNodeWriterRange = ((IComplexNodeWriter) taggedServiceWriter).AddDataTag(5, global::_3S.ElreVia.Core.Online.ContentAlignment.Align40);
+			IDataNodeWriter dataNodeWriterRange = ((IComplexNodeWriter) taggedServiceWriter).AddDataTag(5, global::PELTELOR.ElreVia.Core.Online.ContentAlignment.Align40);
 			dataNodeWriterRange.Write(alarmTableElementCallParam.Get_irowstoskip());
 			dataNodeWriterRange.Write(alarmTableElementCallParam.Get_imaxrowstoread());
 			if(alarmTableElementCallParam.Get_browidvalid()) {
-				IDataNodeWriter dataNodeWriterRow = ((IComplexNodeWriter) taggedServiceWriter).AddDataTag(6, global::_3S.ElreVia.Core.Online.ContentAlignment.Align40);
+				IDataNodeWriter dataNodeWriterRow = ((IComplexNodeWriter) taggedServiceWriter).AddDataTag(6, global::PELTELOR.ElreVia.Core.Online.ContentAlignment.Align40);
 				dataNodeWriterRow.Write(alarmTableElementCallParam.Get_dirowid());
 			}
 
@@ -206,7 +206,7 @@ namespace _3S.ElreVia.VisuElementImplementationExtensions.AlarmTable.AlarmStorag
 		/// the setting resolves to a fixed list; a pointer setting or a null result omits the tag.
 		/// </summary>
 		private void AddFilterCriteria(ITaggedServiceWriter writer) {
-			IDataNodeWriter appFilterWriter = ((IComplexNodeWriter) writer).AddDataTag(1, global::_3S.ElreVia.Core.Online.ContentAlignment.Align40);
+			IDataNodeWriter appFilterWriter = ((IComplexNodeWriter) writer).AddDataTag(1, global::PELTELOR.ElreVia.Core.Online.ContentAlignment.Align40);
 			int iCount = 0;
 			appFilterWriter.Write(_mosAppl.Name, Encoding.ASCII);
 			appFilterWriter.AlignWithFillByte((byte) 0);
@@ -216,7 +216,7 @@ namespace _3S.ElreVia.VisuElementImplementationExtensions.AlarmTable.AlarmStorag
 			string groupstring = _alarmTableComplexElementDelegate.GetAlarmGroups();
 			_alarmManagerToolkit.DetermineAlarmGroups(groupstring, _mosAppl, out alarmGroups, out bAlarmGroupIsPointer);
 			if(!bAlarmGroupIsPointer && null != alarmGroups) {
-				IDataNodeWriter groupFilterWriter = ((IComplexNodeWriter) writer).AddDataTag(2, global::_3S.ElreVia.Core.Online.ContentAlignment.Align40);
+				IDataNodeWriter groupFilterWriter = ((IComplexNodeWriter) writer).AddDataTag(2, global::PELTELOR.ElreVia.Core.Online.ContentAlignment.Align40);
 				iCount = alarmGroups.Length;
 				groupFilterWriter.Write(iCount);
 				for(int i = 0; i < iCount; i++) {
@@ -229,7 +229,7 @@ namespace _3S.ElreVia.VisuElementImplementationExtensions.AlarmTable.AlarmStorag
 			groupstring = _alarmTableComplexElementDelegate.GetAlarmClasses();
 			_alarmManagerToolkit.DetermineAlarmClasses(groupstring, _mosAppl, out alarmClasses, out bAlarmClassIsPointer);
 			if(!bAlarmClassIsPointer && null != alarmClasses) {
-				IDataNodeWriter classFilterWriter = ((IComplexNodeWriter) writer).AddDataTag(3, global::_3S.ElreVia.Core.Online.ContentAlignment.Align40);
+				IDataNodeWriter classFilterWriter = ((IComplexNodeWriter) writer).AddDataTag(3, global::PELTELOR.ElreVia.Core.Online.ContentAlignment.Align40);
 				iCount = alarmClasses.Length;
 				classFilterWriter.Write(iCount);
 				for(int i = 0; i < iCount; i++) {
@@ -242,7 +242,7 @@ namespace _3S.ElreVia.VisuElementImplementationExtensions.AlarmTable.AlarmStorag
 			// The range 0..255 matches every priority, so tag 4 is omitted for it. Otherwise two
 			// bytes are sent, padded with zeros.
 			if((0 != byPriorityFrom || 255 != byPriorityTo)) {
-				IDataNodeWriter priorityRangeWriter = ((IComplexNodeWriter) writer).AddDataTag(4, global::_3S.ElreVia.Core.Online.ContentAlignment.Align40);
+				IDataNodeWriter priorityRangeWriter = ((IComplexNodeWriter) writer).AddDataTag(4, global::PELTELOR.ElreVia.Core.Online.ContentAlignment.Align40);
 				priorityRangeWriter.Write(byPriorityFrom);
 				priorityRangeWriter.Write(byPriorityTo);
 

@@ -1,4 +1,4 @@
-namespace _3S.ElreVia.VisuElementImplementationExtensions.AlarmTable.AlarmStorage
+namespace PELTELOR.ElreVia.VisuElementImplementationExtensions.AlarmTable.AlarmStorage
 {
 	/// <summary>
 	/// Constants for the alarm table service

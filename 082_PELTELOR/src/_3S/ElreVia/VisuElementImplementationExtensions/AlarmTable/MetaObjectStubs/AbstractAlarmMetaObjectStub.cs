@@ -1,9 +1,9 @@
-using _3S.ElreVia.Core.LanguageModel;
-using _3S.ElreVia.VisuGenerated;
-using _3S.ElreVia.ConvertedIECCode;
-using _3S.ElreVia.VisuInterfaceExtensions.AlarmTable;
+using PELTELOR.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.VisuGenerated;
+using PELTELOR.ElreVia.ConvertedIECCode;
+using PELTELOR.ElreVia.VisuInterfaceExtensions.AlarmTable;
 
-namespace _3S.ElreVia.VisuElementImplementationExtensions.AlarmTable.MetaObjectStubs {
+namespace PELTELOR.ElreVia.VisuElementImplementationExtensions.AlarmTable.MetaObjectStubs {
 	internal abstract class AbstractAlarmMetaObjectStub {
 		protected long _uiID;
 

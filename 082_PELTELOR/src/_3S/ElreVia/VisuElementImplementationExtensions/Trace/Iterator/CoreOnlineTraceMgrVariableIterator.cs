@@ -1,6 +1,6 @@
-using _3S.ElreVia.VisuInterfaceExtensions.Trace;
+using PELTELOR.ElreVia.VisuInterfaceExtensions.Trace;
 
-namespace _3S.ElreVia.VisuElementImplementationExtensions.Trace.Iterator
+namespace PELTELOR.ElreVia.VisuElementImplementationExtensions.Trace.Iterator
 {
     /// <summary>
     /// Iterator based on ITraceMgrVariable[]

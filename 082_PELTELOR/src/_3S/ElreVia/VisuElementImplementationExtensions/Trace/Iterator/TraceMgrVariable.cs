@@ -1,7 +1,7 @@
-using _3S.ElreVia.VisuInterfaceExtensions.Trace;
-using _3S.ElreVia.ConvertedIECCode;
+using PELTELOR.ElreVia.VisuInterfaceExtensions.Trace;
+using PELTELOR.ElreVia.ConvertedIECCode;
 
-namespace _3S.ElreVia.VisuElementImplementationExtensions.Trace.Iterator
+namespace PELTELOR.ElreVia.VisuElementImplementationExtensions.Trace.Iterator
 {
     /// <summary>
     /// Read-only view of a Core.Online.ITraceMgrVariable. Each getter reads the wrapped variable

@@ -1,6 +1,6 @@
-using _3S.ElreVia.VisuInterfaceExtensions.Trace;
+using PELTELOR.ElreVia.VisuInterfaceExtensions.Trace;
 
-namespace _3S.ElreVia.VisuElementImplementationExtensions.Trace.Iterator
+namespace PELTELOR.ElreVia.VisuElementImplementationExtensions.Trace.Iterator
 {
     /// <summary>
     /// Iterator based on ITraceMgrVariable[]
@@ -57,7 +57,7 @@ namespace _3S.ElreVia.VisuElementImplementationExtensions.Trace.Iterator
             // Each call makes a fresh wrapper with no application stub, so its tmiVariableInfo
             // cannot be read. Its buffers, handle and y-axis start empty and are not shared with
             // wrappers from earlier calls for the same index.
-            return new _3S.ElreVia.VisuElementImplementationExtensions.Trace.TraceMgrVariable(_variables[iIndex], null, _initParams, _visualElem, _traceComplexElementCall2);
+            return new PELTELOR.ElreVia.VisuElementImplementationExtensions.Trace.TraceMgrVariable(_variables[iIndex], null, _initParams, _visualElem, _traceComplexElementCall2);
         }
 
         #endregion

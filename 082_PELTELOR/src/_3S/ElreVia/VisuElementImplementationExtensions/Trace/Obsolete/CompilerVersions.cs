@@ -1,12 +1,12 @@
 #region Using directives
 
 using System;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.LanguageModel;
 
 #endregion
 
-namespace _3S.ElreVia.VisuElementImplementationExtensions.Trace.Obsolete
+namespace PELTELOR.ElreVia.VisuElementImplementationExtensions.Trace.Obsolete
 {
     ///<summary>
     /// The trace element system uses the compiler versions.

@@ -2,12 +2,12 @@ using System;
 using System.Drawing;
 using System.Collections;
 
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.VisuInterfaceExtensions.Trace;
-using _3S.ElreVia._PlotLib;
-using _3S.ElreVia.ConvertedIECCode;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.VisuInterfaceExtensions.Trace;
+using PELTELOR.ElreVia._PlotLib;
+using PELTELOR.ElreVia.ConvertedIECCode;
 
-namespace _3S.ElreVia.VisuElementImplementationExtensions.Trace.Obsolete
+namespace PELTELOR.ElreVia.VisuElementImplementationExtensions.Trace.Obsolete
 {
     /// <summary>
     /// The (only) implementation of the PlotLib interface.

@@ -1,19 +1,19 @@
 using System;
 using System.Diagnostics;
-using _3S.ElreVia.Core.Components;
-using _3S.ElreVia.Core.Online;
-using _3S.ElreVia.Core.Objects;
-using _3S.ElreVia.Core.LanguageModel;
-using _3S.ElreVia.VisualElem;
-using _3S.ElreVia.VisuGenerated;
-using _3S.ElreVia.ConvertedIECCode;
-using _3S.ElreVia.DeviceObject;
-using _3S.ElreVia.VisuElementImplementationExtensions.Trace.Implementation.ElementCalls;
-using _3S.ElreVia.VisuElementImplementationExtensions.PluginAccess;
-using _3S.ElreVia.Core;
-using _3S.ElreVia.TraceObject;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Online;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.VisualElem;
+using PELTELOR.ElreVia.VisuGenerated;
+using PELTELOR.ElreVia.ConvertedIECCode;
+using PELTELOR.ElreVia.DeviceObject;
+using PELTELOR.ElreVia.VisuElementImplementationExtensions.Trace.Implementation.ElementCalls;
+using PELTELOR.ElreVia.VisuElementImplementationExtensions.PluginAccess;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.TraceObject;
 
-namespace _3S.ElreVia.VisuElementImplementationExtensions.Trace.Obsolete
+namespace PELTELOR.ElreVia.VisuElementImplementationExtensions.Trace.Obsolete
 {
     [TypeGuid("{33A9F00F-4C4B-40f8-A4D1-8F3BEBD53D88}")]
     sealed class TraceComplexElementCallDelegate : VisuInterfaceExtensions.Trace.ITraceComplexElementCallDelegate

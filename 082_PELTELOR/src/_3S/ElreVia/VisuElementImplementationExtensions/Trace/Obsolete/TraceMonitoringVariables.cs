@@ -1,14 +1,14 @@
 #region Using directives
 
 using System;
-using _3S.ElreVia.VisuGenerated;
-using _3S.ElreVia.VisuInterfaceExtensions.Trace;
-using _3S.ElreVia.TraceObject;
-using _3S.ElreVia.ConvertedIECCode;
+using PELTELOR.ElreVia.VisuGenerated;
+using PELTELOR.ElreVia.VisuInterfaceExtensions.Trace;
+using PELTELOR.ElreVia.TraceObject;
+using PELTELOR.ElreVia.ConvertedIECCode;
 
 #endregion
 
-namespace _3S.ElreVia.VisuElementImplementationExtensions.Trace.Obsolete
+namespace PELTELOR.ElreVia.VisuElementImplementationExtensions.Trace.Obsolete
 {
     ///<summary>
     /// Handles the variables for the trace display: Timestamps, variables, ...

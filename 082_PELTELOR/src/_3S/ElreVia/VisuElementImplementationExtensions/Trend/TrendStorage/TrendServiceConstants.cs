@@ -1,4 +1,4 @@
-namespace _3S.ElreVia.VisuElementImplementationExtensions.Trend.TrendStorage
+namespace PELTELOR.ElreVia.VisuElementImplementationExtensions.Trend.TrendStorage
 {
 	/// <summary>
 	/// Constants for the TrendStorage client service

@@ -3,10 +3,10 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 
-using _3S.ElreVia.Core;
-using _3S.ElreVia.InputAssistant;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.InputAssistant;
 
-namespace _3S.ElreVia.AlarmConfigurationEditors.AlarmClass.InputAssistant
+namespace PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmClass.InputAssistant
 {
 	/// <summary>
 	/// Provides memeber info about a placeholder beeing an item in an input assistant category.
@@ -48,7 +48,7 @@ namespace _3S.ElreVia.AlarmConfigurationEditors.AlarmClass.InputAssistant
 			{
 				// The icon is fetched from the resource manager on every access, relative to this
 				// type's assembly; nothing is cached in this class.
-				return SystemInstances.Engine.ResourceManager.GetIcon(GetType(), "_3S.ElreVia.AlarmConfigurationEditors.Resources.Placeholder.ico");
+				return SystemInstances.Engine.ResourceManager.GetIcon(GetType(), "PELTELOR.ElreVia.AlarmConfigurationEditors.Resources.Placeholder.ico");
 			}
 		} // Icon
 		

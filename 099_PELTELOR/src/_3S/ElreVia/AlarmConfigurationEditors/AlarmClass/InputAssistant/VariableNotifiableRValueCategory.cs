@@ -1,9 +1,9 @@
 using System;
 
-using _3S.ElreVia.InputAssistant;
-using _3S.ElreVia.AlarmConfigurationObjects;
+using PELTELOR.ElreVia.InputAssistant;
+using PELTELOR.ElreVia.AlarmConfigurationObjects;
 
-namespace _3S.ElreVia.AlarmConfigurationEditors.AlarmClass.InputAssistant
+namespace PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmClass.InputAssistant
 {
 	/// <summary>
 	/// Provides input assistant category for r-values of variable notifiables.

@@ -2,12 +2,12 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 
-using _3S.ElreVia.AlarmConfigurationEditors.Common.Renderer;
-using _3S.ElreVia.AlarmConfigurationEditors.AlarmClass.TableModels;
-using _3S.ElreVia.Controls.Controls;
-using _3S.ElreVia.AlarmConfigurationObjects;
+using PELTELOR.ElreVia.AlarmConfigurationEditors.Common.Renderer;
+using PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmClass.TableModels;
+using PELTELOR.ElreVia.Controls.Controls;
+using PELTELOR.ElreVia.AlarmConfigurationObjects;
 
-namespace _3S.ElreVia.AlarmConfigurationEditors.AlarmClass.Renderer
+namespace PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmClass.Renderer
 {
 	/// <summary>
 	/// Tree table view renderer which can determines the preferred width from another nodes render if the own

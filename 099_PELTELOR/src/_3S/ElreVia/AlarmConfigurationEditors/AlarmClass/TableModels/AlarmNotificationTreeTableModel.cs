@@ -4,17 +4,17 @@ using System.Drawing;
 using System.Reflection;
 using System.Windows.Forms;
 
-using _3S.ElreVia.InputAssistant;
-using _3S.ElreVia.Controls.Controls;
-using _3S.ElreVia.AlarmConfigurationObjects;
-using _3S.ElreVia.AlarmConfigurationEditors.Common;
-using _3S.ElreVia.AlarmConfigurationEditors.Common.Renderer;
-using _3S.ElreVia.AlarmConfigurationEditors.AlarmClass.Renderer;
+using PELTELOR.ElreVia.InputAssistant;
+using PELTELOR.ElreVia.Controls.Controls;
+using PELTELOR.ElreVia.AlarmConfigurationObjects;
+using PELTELOR.ElreVia.AlarmConfigurationEditors.Common;
+using PELTELOR.ElreVia.AlarmConfigurationEditors.Common.Renderer;
+using PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmClass.Renderer;
 
-using _3S.ElreVia.Core;
-using _3S.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Objects;
 
-namespace _3S.ElreVia.AlarmConfigurationEditors.AlarmClass.TableModels
+namespace PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmClass.TableModels
 {
 	/// <summary>
 	/// Model for data contained in notification sub tables.
@@ -146,7 +146,7 @@ namespace _3S.ElreVia.AlarmConfigurationEditors.AlarmClass.TableModels
 			// icon. The editor later matches the current value by that name.
 			for (int i = 0; i < possibleNotifiables.Length; i++)
 			{
-				comboBoxItems.Add(new _3S.ElreVia.Controls.Controls.IconComboBoxItem(((IConfigurable) possibleNotifiables[i]).Name, DetermineIcon(possibleNotifiables[i]), possibleNotifiables[i]));
+				comboBoxItems.Add(new PELTELOR.ElreVia.Controls.Controls.IconComboBoxItem(((IConfigurable) possibleNotifiables[i]).Name, DetermineIcon(possibleNotifiables[i]), possibleNotifiables[i]));
 				
 			}
 		
@@ -302,7 +302,7 @@ namespace _3S.ElreVia.AlarmConfigurationEditors.AlarmClass.TableModels
 			if (null != stIconName)
 			{
 				// Icon names in the map are relative; the resource namespace prefix is added here.
-				icon = SystemInstances.Engine.ResourceManager.GetIcon(typeof (AlarmNotificationTreeTableModel), "_3S.ElreVia.AlarmConfigurationEditors.Resources." + stIconName);
+				icon = SystemInstances.Engine.ResourceManager.GetIcon(typeof (AlarmNotificationTreeTableModel), "PELTELOR.ElreVia.AlarmConfigurationEditors.Resources." + stIconName);
 			}
 
 			return icon;

@@ -1,7 +1,7 @@
-using _3S.ElreVia.AlarmConfigurationObjects;
-using _3S.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.AlarmConfigurationObjects;
+using PELTELOR.ElreVia.Core.Objects;
 
-namespace _3S.ElreVia.AlarmConfigurationEditors.AlarmGroup.Actions
+namespace PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmGroup.Actions
 {
 	/// <summary>
 	/// Defines an undoable action for changing an alarm storage in an alarm group object.
@@ -40,7 +40,7 @@ namespace _3S.ElreVia.AlarmConfigurationEditors.AlarmGroup.Actions
 					newAlarmStorage = _newAlarmStorage.MetaObject.Name;
 				}
 
-				description = string.Format(_3S.ElreVia.AlarmConfigurationEditors.AlarmGroup.Strings.ChangeAlarmStorageAction_Description, oldAlarmStorage, newAlarmStorage);
+				description = string.Format(PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmGroup.Strings.ChangeAlarmStorageAction_Description, oldAlarmStorage, newAlarmStorage);
 
 				return description;
 			}

@@ -1,7 +1,7 @@
-using _3S.ElreVia.AlarmConfigurationObjects;
-using _3S.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.AlarmConfigurationObjects;
+using PELTELOR.ElreVia.Core.Objects;
 
-namespace _3S.ElreVia.AlarmConfigurationEditors.AlarmGroup.Actions
+namespace PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmGroup.Actions
 {
 	/// <summary>
 	/// Defines an undoable action for changing a deactivation in an alarm group object editor.

@@ -1,9 +1,9 @@
 using System.Drawing;
 using System.Windows.Forms;
 
-using _3S.ElreVia.Controls.Controls;
+using PELTELOR.ElreVia.Controls.Controls;
 
-namespace _3S.ElreVia.AlarmConfigurationEditors.Common.Renderer
+namespace PELTELOR.ElreVia.AlarmConfigurationEditors.Common.Renderer
 {
 	/// <summary>
 	/// Serves as base class for tree table view renderer which preserve column widths.

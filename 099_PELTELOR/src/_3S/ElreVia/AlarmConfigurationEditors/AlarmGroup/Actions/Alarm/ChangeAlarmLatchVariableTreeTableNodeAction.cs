@@ -1,8 +1,8 @@
-using _3S.ElreVia.AlarmConfigurationEditors.AlarmGroup.TableModels;
-using _3S.ElreVia.AlarmConfigurationObjects;
-using _3S.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmGroup.TableModels;
+using PELTELOR.ElreVia.AlarmConfigurationObjects;
+using PELTELOR.ElreVia.Core.Objects;
 
-namespace _3S.ElreVia.AlarmConfigurationEditors.AlarmGroup.Actions.Alarm
+namespace PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmGroup.Actions.Alarm
 {
 	/// <summary>
 	/// Defines an undoable action for changing a latch variable in an alarm tree table node.
@@ -76,7 +76,7 @@ namespace _3S.ElreVia.AlarmConfigurationEditors.AlarmGroup.Actions.Alarm
 			{
 				// The latch number 1 or 2 is the first format argument, ahead of the old and new
 				// names.
-				string description = string.Format(_3S.ElreVia.AlarmConfigurationEditors.AlarmGroup.Strings.ChangeAlarmLatchVariableAction_Description, _byWhichLatchVar, _stOldLatchVariable, _stNewLatchVariable);
+				string description = string.Format(PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmGroup.Strings.ChangeAlarmLatchVariableAction_Description, _byWhichLatchVar, _stOldLatchVariable, _stNewLatchVariable);
 
 				return description;
 			}

@@ -1,8 +1,8 @@
-using _3S.ElreVia.AlarmConfigurationEditors.AlarmGroup.TableModels;
-using _3S.ElreVia.AlarmConfigurationObjects;
-using _3S.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmGroup.TableModels;
+using PELTELOR.ElreVia.AlarmConfigurationObjects;
+using PELTELOR.ElreVia.Core.Objects;
 
-namespace _3S.ElreVia.AlarmConfigurationEditors.AlarmGroup.Actions.Alarm
+namespace PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmGroup.Actions.Alarm
 {
 	/// <summary>
 	/// Defines an undoable action for changing a minimal pending time in an alarm tree table node.
@@ -54,7 +54,7 @@ namespace _3S.ElreVia.AlarmConfigurationEditors.AlarmGroup.Actions.Alarm
 			get
 			{
 				// A null time is formatted as an empty string in the text.
-				string description = string.Format(_3S.ElreVia.AlarmConfigurationEditors.AlarmGroup.Strings.ChangeMinPendingTimeAction_Description, _stOldMinPendingTime, _stNewMinPendingTime);
+				string description = string.Format(PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmGroup.Strings.ChangeMinPendingTimeAction_Description, _stOldMinPendingTime, _stNewMinPendingTime);
 
 				return description;
 			}

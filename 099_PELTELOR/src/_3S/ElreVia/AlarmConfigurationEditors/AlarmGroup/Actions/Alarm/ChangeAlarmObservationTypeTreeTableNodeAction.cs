@@ -1,9 +1,9 @@
 using System.Collections.Generic;
-using _3S.ElreVia.AlarmConfigurationEditors.AlarmGroup.TableModels;
-using _3S.ElreVia.AlarmConfigurationObjects;
-using _3S.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmGroup.TableModels;
+using PELTELOR.ElreVia.AlarmConfigurationObjects;
+using PELTELOR.ElreVia.Core.Objects;
 
-namespace _3S.ElreVia.AlarmConfigurationEditors.AlarmGroup.Actions.Alarm
+namespace PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmGroup.Actions.Alarm
 {
 	/// <summary>
 	/// Defines an undoable action for changing an observation type in an alarm tree table node.

@@ -1,8 +1,8 @@
-using _3S.ElreVia.AlarmConfigurationEditors.AlarmGroup.TableModels;
-using _3S.ElreVia.AlarmConfigurationObjects;
-using _3S.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmGroup.TableModels;
+using PELTELOR.ElreVia.AlarmConfigurationObjects;
+using PELTELOR.ElreVia.Core.Objects;
 
-namespace _3S.ElreVia.AlarmConfigurationEditors.AlarmGroup.Actions.Alarm
+namespace PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmGroup.Actions.Alarm
 {
 	/// <summary>
 	/// Defines an undoable action for changing a higher prio alarm in an alarm tree table node.
@@ -61,7 +61,7 @@ namespace _3S.ElreVia.AlarmConfigurationEditors.AlarmGroup.Actions.Alarm
 		{
 			get
 			{
-				string description = string.Format(_3S.ElreVia.AlarmConfigurationEditors.AlarmGroup.Strings.ChangeHigherPrioAlarmAction_Description, _stOldHigherPrioAlarm, _stNewHigherPrioAlarm);
+				string description = string.Format(PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmGroup.Strings.ChangeHigherPrioAlarmAction_Description, _stOldHigherPrioAlarm, _stNewHigherPrioAlarm);
 
 				return description;
 			}

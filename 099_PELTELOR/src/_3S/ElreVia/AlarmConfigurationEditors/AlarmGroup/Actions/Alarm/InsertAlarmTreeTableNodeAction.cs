@@ -1,8 +1,8 @@
-using _3S.ElreVia.AlarmConfigurationEditors.AlarmGroup.TableModels;
-using _3S.ElreVia.AlarmConfigurationObjects;
-using _3S.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmGroup.TableModels;
+using PELTELOR.ElreVia.AlarmConfigurationObjects;
+using PELTELOR.ElreVia.Core.Objects;
 
-namespace _3S.ElreVia.AlarmConfigurationEditors.AlarmGroup.Actions.Alarm
+namespace PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmGroup.Actions.Alarm
 {
 	/// <summary>
 	/// Defines an undoable action for inserting an alarm into an alarm tree table node.
@@ -69,7 +69,7 @@ namespace _3S.ElreVia.AlarmConfigurationEditors.AlarmGroup.Actions.Alarm
 		{
 			get
 			{
-				string result = _3S.ElreVia.AlarmConfigurationEditors.AlarmGroup.Strings.InsertAlarmTreeTableNodeAction_Description;
+				string result = PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmGroup.Strings.InsertAlarmTreeTableNodeAction_Description;
 
 				return result;
 			}
