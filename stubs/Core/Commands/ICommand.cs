@@ -1,0 +1,46 @@
+// Part of the stand-in for the platform: the commands that the parts offer, their categories, and
+// the exception for a wrong number of batch arguments. The main frame lists each command in the
+// menu of its category; picking it runs ExecuteBatch(CreateBatchArguments()).
+using System;
+using System.Drawing;
+
+namespace PELTELOR.ElreVia.Core.Commands
+{
+    public interface ICommand
+    {
+        Guid Category { get; }
+        string Name { get; }
+        string Description { get; }
+        string ToolTipText { get; }
+        Icon SmallIcon { get; }
+        Icon LargeIcon { get; }
+        bool Enabled { get; }
+        string[] BatchCommand { get; }
+
+        /// <summary>Asks the user for the command's arguments; null cancels.</summary>
+        string[] CreateBatchArguments();
+
+        void ExecuteBatch(string[] arguments);
+        void AddedToUI();
+        void RemovedFromUI();
+    }
+
+    public interface IStandardCommand : ICommand
+    {
+        bool IsVisible(bool bContextMenu);
+    }
+
+    public interface ICommandCategory
+    {
+        string Text { get; }
+        string Description { get; }
+    }
+
+    public class BatchTooManyArgumentsException : ArgumentException
+    {
+        public BatchTooManyArgumentsException(string[] batchCommand, int nGiven, int nExpected)
+            : base(string.Format("The command '{0}' takes {2} argument(s); {1} were given.", string.Join(" ", batchCommand ?? new string[0]), nGiven, nExpected))
+        {
+        }
+    }
+}

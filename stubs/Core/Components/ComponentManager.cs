@@ -1,0 +1,170 @@
+// Part of the stand-in for the platform: the component manager. It reads the profiles shipped beside
+// the program (Profiles/<name>.profile, one plug-in assembly a line), loads the listed plug-ins,
+// creates instances by [TypeGuid] and one system instance for each [SystemInterface] class.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using PELTELOR.ElreVia.Core.Licensing;
+
+namespace PELTELOR.ElreVia.Core.Components
+{
+    public delegate void CreateSystemInstancesCallback(PlugInName name, Guid typeGuid, int nCurrentType, int nTotalTypes);
+
+    public delegate void InitializePlugInCacheCallback(string stPlugIn, int nCurrent, int nTotal);
+
+    public class ComponentManager
+    {
+        private static ComponentManager s_singleton;
+        private readonly ProfileList _profiles;
+        private readonly PlugInCache _cache = new PlugInCache();
+        private readonly InstanceFactory _factory;
+        private Profile _activeProfile;
+
+        public ComponentManager()
+        {
+            s_singleton = this;
+            SameStartupCultureAsOS = true;
+            SpecificStartupCulture = CultureInfo.CurrentUICulture;
+            _profiles = new ProfileList(Path.Combine(RootFolder, "Profiles"));
+            _factory = new InstanceFactory(this);
+        }
+
+        public static ComponentManager Singleton
+        {
+            get { return s_singleton; }
+        }
+
+        /// <summary>The program's folder, where the plug-ins and the profiles lie.</summary>
+        public string RootFolder
+        {
+            get { return AppDomain.CurrentDomain.BaseDirectory; }
+        }
+
+        public ProfileList ProfileList
+        {
+            get { return _profiles; }
+        }
+
+        public PlugInCache PlugInCache
+        {
+            get { return _cache; }
+        }
+
+        public IInstanceFactory InstanceFactory
+        {
+            get { return _factory; }
+        }
+
+        public Profile ActiveProfile
+        {
+            get { return _activeProfile; }
+        }
+
+        /// <summary>Setting an unknown name throws an ArgumentException.</summary>
+        public string ActiveProfileName
+        {
+            get { return _activeProfile == null ? null : _activeProfile.Name; }
+            set
+            {
+                Profile profile = _profiles.GetProfile(value);
+                if (profile == null)
+                    throw new ArgumentException("Unknown profile: " + value);
+                _activeProfile = profile;
+            }
+        }
+
+        public bool SameStartupCultureAsOS { get; set; }
+
+        public CultureInfo SpecificStartupCulture { get; set; }
+
+        public CultureInfo CultureOverride { get; set; }
+
+        public event UnhandledExceptionEventHandler UnhandledException;
+
+        /// <summary>
+        /// Loads every plug-in that a profile lists and asks the reporter about those that carry
+        /// licence data. Those without a licence are disabled when the reporter says so.
+        /// </summary>
+        public void InitializePlugInCache(InitializePlugInCacheCallback callback, ILicensingInitializationReporter reporter, out bool bExit)
+        {
+            bExit = false;
+            List<ProfileEntry> entries = _profiles.AllEntries().ToList();
+            List<PlugInInformation> unlicensed = new List<PlugInInformation>();
+            for (int i = 0; i < entries.Count; i++)
+            {
+                if (callback != null)
+                    callback(entries[i].AssemblyName, i, entries.Count);
+                PlugInInformation info = _cache.Load(RootFolder, entries[i]);
+                if (info != null && info.LicenseProtectionData.Length > 0 && reporter != null && !reporter.CheckLicense(info))
+                    unlicensed.Add(info);
+            }
+            if (unlicensed.Count > 0 && reporter != null && reporter.ReportMissingLicenses(unlicensed))
+            {
+                foreach (PlugInInformation info in unlicensed)
+                    _cache.Disable(info);
+            }
+        }
+
+        /// <summary>Creates one instance of each [SystemInterface] class of the active profile.</summary>
+        public void CreateSystemInstances(CreateSystemInstancesCallback callback)
+        {
+            List<TypeInformation> types = GetSystemTypes().ToList();
+            for (int i = 0; i < types.Count; i++)
+            {
+                if (callback != null)
+                    callback(types[i].PlugIn == null ? null : types[i].PlugIn.Name, types[i].TypeGuid, i, types.Count);
+                _factory.GetSystemInstance(types[i].SystemItf);
+            }
+            if (callback != null)
+                callback(null, Guid.Empty, types.Count, types.Count);
+            AllSystemInstancesCreated?.Invoke(this, EventArgs.Empty);
+        }
+
+        public event EventHandler AllSystemInstancesCreated;
+
+        /// <summary>The system types of the platform and of the active profile's plug-ins.</summary>
+        public IEnumerable<TypeInformation> GetSystemTypes()
+        {
+            return ActiveTypes().Where(t => t.SystemItf != null);
+        }
+
+        internal IEnumerable<TypeInformation> ActiveTypes()
+        {
+            return _cache.Types.Where(t => t.PlugIn == null || _activeProfile == null || _activeProfile.Contains(t.PlugIn));
+        }
+
+        public object CreateInstance(Guid typeGuid)
+        {
+            TypeInformation info = ActiveTypes().FirstOrDefault(t => t.TypeGuid == typeGuid);
+            if (info == null)
+                throw new ArgumentException("No type with the GUID " + typeGuid.ToString("B") + " is loaded.");
+            return Activator.CreateInstance(info.Type, true);
+        }
+
+        public Type GetPlugInType(Guid typeGuid)
+        {
+            TypeInformation info = ActiveTypes().FirstOrDefault(t => t.TypeGuid == typeGuid);
+            return info == null ? null : info.Type;
+        }
+
+        public void NotifyUnhandledException(UnhandledExceptionEventArgs e)
+        {
+            UnhandledException?.Invoke(this, e);
+        }
+    }
+
+    public class ComponentManager3 : ComponentManager
+    {
+    }
+
+    public class ComponentManager4 : ComponentManager3
+    {
+    }
+
+    public class ComponentManager5 : ComponentManager4
+    {
+    }
+}

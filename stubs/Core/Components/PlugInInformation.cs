@@ -1,0 +1,70 @@
+// Part of the stand-in for the platform: the name and the information of a loaded plug-in.
+using System;
+using System.Linq;
+using System.Reflection;
+using System.Security.Cryptography;
+using System.Text;
+
+namespace PELTELOR.ElreVia.Core.Components
+{
+    public class PlugInName
+    {
+        public PlugInName(Guid guid, Version version)
+        {
+            Guid = guid;
+            Version = version;
+        }
+
+        public Guid Guid { get; private set; }
+        public Version Version { get; private set; }
+
+        public override bool Equals(object obj)
+        {
+            PlugInName other = obj as PlugInName;
+            return other != null && other.Guid == Guid && Equals(other.Version, Version);
+        }
+
+        public override int GetHashCode()
+        {
+            return Guid.GetHashCode();
+        }
+
+        public override string ToString()
+        {
+            return Guid.ToString("B") + " " + Version;
+        }
+    }
+
+    public class PlugInInformation
+    {
+        internal PlugInInformation(Assembly assembly, string[] licenseData)
+        {
+            AssemblyName = assembly.GetName().Name;
+            Name = new PlugInName(GuidOf(assembly), assembly.GetName().Version);
+            AssemblyTitleAttribute title = assembly.GetCustomAttributes(typeof(AssemblyTitleAttribute), false).OfType<AssemblyTitleAttribute>().FirstOrDefault();
+            AssemblyDescriptionAttribute description = assembly.GetCustomAttributes(typeof(AssemblyDescriptionAttribute), false).OfType<AssemblyDescriptionAttribute>().FirstOrDefault();
+            AssemblyCompanyAttribute company = assembly.GetCustomAttributes(typeof(AssemblyCompanyAttribute), false).OfType<AssemblyCompanyAttribute>().FirstOrDefault();
+            Title = title != null && title.Title.Length > 0 ? title.Title : AssemblyName;
+            Description = description != null ? description.Description : string.Empty;
+            Company = company != null ? company.Company : string.Empty;
+            LicenseProtectionData = licenseData ?? new string[0];
+        }
+
+        /// <summary>The assembly's [Guid], else a GUID made from its name.</summary>
+        private static Guid GuidOf(Assembly assembly)
+        {
+            object[] attrs = assembly.GetCustomAttributes(typeof(System.Runtime.InteropServices.GuidAttribute), false);
+            if (attrs.Length > 0)
+                return new Guid(((System.Runtime.InteropServices.GuidAttribute)attrs[0]).Value);
+            using (MD5 md5 = MD5.Create())
+                return new Guid(md5.ComputeHash(Encoding.UTF8.GetBytes(assembly.GetName().Name)));
+        }
+
+        public PlugInName Name { get; private set; }
+        public string AssemblyName { get; private set; }
+        public string Title { get; private set; }
+        public string Description { get; private set; }
+        public string Company { get; private set; }
+        public string[] LicenseProtectionData { get; private set; }
+    }
+}

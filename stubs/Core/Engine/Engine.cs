@@ -1,0 +1,102 @@
+// Part of the stand-in for the platform: the engine, the system instance behind SystemInstances.Engine.
+// It holds the frame, the message service (message boxes, until the start sets another), the
+// resource manager and the command-line manager, and raises the ready and exit events.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Forms;
+using PELTELOR.ElreVia.Core.Commands;
+using PELTELOR.ElreVia.Core.Views;
+using PELTELOR.ElreVia.Utilities;
+
+namespace PELTELOR.ElreVia.Core.Engine
+{
+    [SystemInterface("PELTELOR.ElreVia.Core.IEngine")]
+    [TypeGuid("{6A1E2B3C-0D4F-4E5A-9B6C-7D8E9F0A1B2C}")]
+    public class Engine : IEngine9
+    {
+        private IFrame _frame;
+        private IMessageService _messageService;
+        private readonly ResourceManager _resourceManager = new ResourceManager();
+        private CommandLineManager _commandLineManager;
+        private bool _bShutDown;
+
+        public event EngineStateHandler UIReady;
+        public event EngineStateHandler ConsoleReady;
+        public event EngineStateHandler Exiting;
+
+        public void Initialize()
+        {
+            Initialize(null, null, null);
+        }
+
+        public void Initialize(List<ICommandLineSwitchDescription> switches, List<ICommandLineOptionDescription> options, object reserved)
+        {
+            IEnumerable<ICommandLineDescription> descriptions = (switches ?? new List<ICommandLineSwitchDescription>()).Cast<ICommandLineDescription>()
+                .Concat((options ?? new List<ICommandLineOptionDescription>()).Cast<ICommandLineDescription>());
+            _commandLineManager = new CommandLineManager(new CommandLine(), descriptions);
+            if (_messageService == null)
+                _messageService = new WindowMessageService();
+        }
+
+        public ICommandLineManager CommandLineManager
+        {
+            get { return _commandLineManager ?? (_commandLineManager = new CommandLineManager(new CommandLine(), null)); }
+        }
+
+        /// <summary>Setting the frame raises UIReady once its window has been shown.</summary>
+        public IFrame Frame
+        {
+            get { return _frame; }
+            set
+            {
+                _frame = value;
+                if (_frame != null)
+                    _frame.Form.Shown += (s, e) => UIReady?.Invoke();
+            }
+        }
+
+        public IMessageService MessageService
+        {
+            get { return _messageService ?? (_messageService = new WindowMessageService()); }
+        }
+
+        public void SetMessageService(IMessageService messageService)
+        {
+            _messageService = messageService;
+        }
+
+        public IResourceManager ResourceManager
+        {
+            get { return _resourceManager; }
+        }
+
+        public void ReportConsoleReady()
+        {
+            ConsoleReady?.Invoke();
+        }
+
+        /// <summary>Runs the delegate on the frame's thread where there is a frame, else here.</summary>
+        public object InvokeInPrimaryThread(Delegate method, object[] args, bool bSynchronous)
+        {
+            Form form = _frame == null ? null : _frame.Form;
+            if (form != null && form.IsHandleCreated && form.InvokeRequired)
+            {
+                if (bSynchronous)
+                    return form.Invoke(method, args);
+                form.BeginInvoke(method, args);
+                return null;
+            }
+            return method.DynamicInvoke(args);
+        }
+
+        /// <summary>Raises Exiting once; later calls do nothing.</summary>
+        public void Shutdown()
+        {
+            if (_bShutDown)
+                return;
+            _bShutDown = true;
+            Exiting?.Invoke();
+        }
+    }
+}

@@ -1,0 +1,61 @@
+// Part of the stand-in for the platform: the engine interface family (the engine is
+// PELTELOR.ElreVia.Core.Engine.Engine in stubs/Core/Engine).
+using System;
+using System.Collections.Generic;
+using PELTELOR.ElreVia.Core.Commands;
+using PELTELOR.ElreVia.Core.Views;
+
+namespace PELTELOR.ElreVia.Core
+{
+    public delegate void EngineStateHandler();
+
+    public interface IEngine
+    {
+        void Initialize();
+        void Shutdown();
+        IFrame Frame { get; set; }
+        IMessageService MessageService { get; }
+        IResourceManager ResourceManager { get; }
+        object InvokeInPrimaryThread(Delegate method, object[] args, bool bSynchronous);
+        event EngineStateHandler UIReady;
+        event EngineStateHandler Exiting;
+    }
+
+    public interface IEngine2 : IEngine
+    {
+        void SetMessageService(IMessageService messageService);
+    }
+
+    public interface IEngine3 : IEngine2
+    {
+    }
+
+    public interface IEngine4 : IEngine3
+    {
+    }
+
+    public interface IEngine5 : IEngine4
+    {
+    }
+
+    public interface IEngine6 : IEngine5
+    {
+    }
+
+    public interface IEngine7 : IEngine6
+    {
+        /// <summary>Tells the engine that the console start is ready to take work.</summary>
+        void ReportConsoleReady();
+        event EngineStateHandler ConsoleReady;
+    }
+
+    public interface IEngine8 : IEngine7
+    {
+    }
+
+    public interface IEngine9 : IEngine8
+    {
+        void Initialize(List<ICommandLineSwitchDescription> switches, List<ICommandLineOptionDescription> options, object reserved);
+        ICommandLineManager CommandLineManager { get; }
+    }
+}

@@ -1,0 +1,16 @@
+// Part of the stand-in for the platform: names the help topic of a class.
+using System;
+
+namespace PELTELOR.ElreVia.Core.OnlineHelp
+{
+    [AttributeUsage(AttributeTargets.All, AllowMultiple = false)]
+    public class AssociatedOnlineHelpTopicAttribute : Attribute
+    {
+        public AssociatedOnlineHelpTopicAttribute(string stTopic)
+        {
+            Topic = stTopic;
+        }
+
+        public string Topic { get; private set; }
+    }
+}

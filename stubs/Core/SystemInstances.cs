@@ -1,0 +1,35 @@
+// Part of the stand-in for the platform: static access to the system instances that the component
+// manager created for the active profile.
+using System.Windows.Forms;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Messages;
+
+namespace PELTELOR.ElreVia.Core
+{
+    public static class SystemInstances
+    {
+        public static object Get(string stInterface)
+        {
+            return ComponentManager.Singleton.InstanceFactory.GetSystemInstance(stInterface);
+        }
+
+        public static IEngine Engine
+        {
+            get { return (IEngine)Get("PELTELOR.ElreVia.Core.IEngine"); }
+        }
+
+        public static IMessageStorage MessageStorage
+        {
+            get { return (IMessageStorage)Get("PELTELOR.ElreVia.Core.Messages.IMessageStorage"); }
+        }
+
+        public static Form FrameForm
+        {
+            get
+            {
+                IEngine engine = Engine;
+                return engine != null && engine.Frame != null ? engine.Frame.Form : null;
+            }
+        }
+    }
+}

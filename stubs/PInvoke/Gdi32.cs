@@ -1,0 +1,40 @@
+// Part of the stand-in for the platform: the platform's GDI wrapper. gdi32.dll doesn't exist here, so
+// a display context is a System.Drawing graphics of the screen's size, and BitBlt from the display
+// copies the real screen (the X display) into the target.
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Windows.Forms;
+
+namespace PELTELOR.ElreVia.PInvoke
+{
+    public static class Gdi32
+    {
+        private static readonly Dictionary<IntPtr, Graphics> s_displayContexts = new Dictionary<IntPtr, Graphics>();
+
+        public static IntPtr CreateDC(string lpszDriver, string lpszDevice, string lpszOutput, IntPtr lpInitData)
+        {
+            Rectangle bounds = Screen.PrimaryScreen.Bounds;
+            Graphics g = Graphics.FromImage(new Bitmap(Math.Max(1, bounds.Width), Math.Max(1, bounds.Height)));
+            IntPtr hdc = g.GetHdc();
+            lock (s_displayContexts)
+                s_displayContexts[hdc] = g;
+            return hdc;
+        }
+
+        /// <summary>Copies the screen area at (xSrc, ySrc) into the target context at (x, y).</summary>
+        public static bool BitBlt(IntPtr hdcDest, int x, int y, int nWidth, int nHeight, IntPtr hdcSrc, int xSrc, int ySrc, int dwRop)
+        {
+            try
+            {
+                using (Graphics g = Graphics.FromHdc(hdcDest))
+                    g.CopyFromScreen(xSrc, ySrc, x, y, new Size(nWidth, nHeight));
+                return true;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+        }
+    }
+}

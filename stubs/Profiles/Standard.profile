@@ -1,0 +1,3 @@
+# Profile "Standard": the plug-in assemblies that the program loads, one a line, from its folder.
+# A line may give the plug-in's licence data after a '|', its fields separated by ';'.
+PELTELOR.ElreVia.CodeMeter
