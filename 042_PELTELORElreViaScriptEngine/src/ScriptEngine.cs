@@ -148,7 +148,7 @@ namespace PELTELOR.ElreVia.ScriptEngine
 
         public IList<object> CreatePythonList()
         {
-            List pyList = new List();
+            PythonList pyList = new PythonList();
             pyList.__init__();
             return pyList;
         }
@@ -553,7 +553,7 @@ namespace PELTELOR.ElreVia.ScriptEngine
         /// <summary>
         /// Creates an IComparable instance from Start, Stop, and Step objects
         /// </summary>
-        public IComparable CreateSlice(object start, object stop, object step)
+        public object CreateSlice(object start, object stop, object step)
         { return new Slice(start, stop, step); }
 
         /// <summary>

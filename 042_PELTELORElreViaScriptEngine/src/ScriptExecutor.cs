@@ -21,7 +21,6 @@ using Microsoft.Scripting.Utils;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Messages;
-using PELTELOR.ElreVia.Core.Messages.TextParsing;
 using Severity = PELTELOR.ElreVia.Core.Messages.Severity;
 
 namespace PELTELOR.ElreVia.ScriptEngine
@@ -57,7 +56,6 @@ namespace PELTELOR.ElreVia.ScriptEngine
 					{"WarnPy3k", ScriptingRuntimeHelpers.True},
 					{"BytesWarning", ScriptingRuntimeHelpers.True},
 					{"IndentationInconsistencySeverity", Microsoft.Scripting.Severity.Warning},
-					{"DivisionOptions", PythonDivisionOptions.Warn},
 					{"WarningFilters", new string[]{"all"}},
 					{"LightweightScopes", ScriptingRuntimeHelpers.True},
 					{"ExceptionDetail", ScriptingRuntimeHelpers.True},
@@ -74,7 +72,6 @@ namespace PELTELOR.ElreVia.ScriptEngine
 					{"WarnPy3k", ScriptingRuntimeHelpers.True},
 					{"BytesWarning", ScriptingRuntimeHelpers.True},
 					{"IndentationInconsistencySeverity", Microsoft.Scripting.Severity.Warning},
-					{"DivisionOptions", PythonDivisionOptions.Warn},
                     {"LightweightScopes", ScriptingRuntimeHelpers.True},
 				};
 
@@ -717,7 +714,7 @@ namespace PELTELOR.ElreVia.ScriptEngine
 	    private void AddScriptMessage(IMessage result)
 	    {
 		    SystemInstances.MessageStorage.AddMessage (ScriptMessageCategory, result);
-	        if (_bTraceActive)
+	        if (_bTraceActive && SystemInstances.Engine.Frame != null)
 	            System.Windows.Forms.Application.DoEvents();
 	    }
 

@@ -6,6 +6,7 @@
 using System;
 using PELTELOR.ElreVia.Core.Messages;
 using Microsoft.Scripting;
+using Severity = PELTELOR.ElreVia.Core.Messages.Severity;
 
 namespace PELTELOR.ElreVia.ScriptEngine
 {

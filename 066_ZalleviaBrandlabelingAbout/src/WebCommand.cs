@@ -1,7 +1,7 @@
 using System;
 using System.Text;
 using PELTELOR.ElreVia.Core.Commands;
-using PELTELOR.ElreVia.Core.SystemInstances;
+using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.PInvoke;
 using PELTELOR.ElreVia.Core.Components;
 using System.Drawing;

@@ -76,6 +76,7 @@ namespace PELTELOR.ElreVia.XmlArchive
 			} while (xmlReader.NodeType != XmlNodeType.Element);
 
 			object obj;
+			int nDepth = xmlReader.Depth;
 
 			switch (xmlReader.Name)
 			{
@@ -103,6 +104,11 @@ namespace PELTELOR.ElreVia.XmlArchive
 				// An unknown element name is a schema error, not something to skip.
 				default:			throw new XmlSchemaException();
 			}
+
+			// A value left unread (its type is missing while throwing is off) is skipped as a
+			// whole, so that the next Read starts after it and the reader stays in step.
+			if (xmlReader.NodeType == XmlNodeType.Element && !xmlReader.IsEmptyElement && xmlReader.Depth == nDepth)
+				xmlReader.ReadSubtree().Close();
 
 			bEnd = false;
 			return obj;

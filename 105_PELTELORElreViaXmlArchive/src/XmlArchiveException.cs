@@ -149,6 +149,14 @@ namespace PELTELOR.ElreVia.XmlArchive
 		}
 
 		/// <summary>
+		/// Constructor for a schema error whose text is not at hand
+		/// </summary>
+		public XmlSchemaException ()
+			: this (null)
+		{
+		}
+
+		/// <summary>
 		/// The invalid schema
 		/// </summary>
 		public string OuterXml

@@ -16,7 +16,12 @@ namespace PELTELOR.ElreVia.Core
         IFrame Frame { get; set; }
         IMessageService MessageService { get; }
         IResourceManager ResourceManager { get; }
+        IProjectManager Projects { get; }
         object InvokeInPrimaryThread(Delegate method, object[] args, bool bSynchronous);
+        /// <summary>The folder of the user's settings files (the option files among them).</summary>
+        string SettingsFolder { get; }
+        /// <summary>Starts a lengthy operation; its progress is told to the returned callback.</summary>
+        IProgressCallback StartLengthyOperation();
         event EngineStateHandler UIReady;
         event EngineStateHandler Exiting;
     }
@@ -28,6 +33,8 @@ namespace PELTELOR.ElreVia.Core
 
     public interface IEngine3 : IEngine2
     {
+        /// <summary>The OEM values of the loaded customization providers.</summary>
+        IOEMCustomization OEMCustomization { get; }
     }
 
     public interface IEngine4 : IEngine3
@@ -46,6 +53,8 @@ namespace PELTELOR.ElreVia.Core
     {
         /// <summary>Tells the engine that the console start is ready to take work.</summary>
         void ReportConsoleReady();
+        /// <summary>The file that holds the user options (OptionRoot.User) of the named user.</summary>
+        string GetUserOptionFilePath(string stUser);
         event EngineStateHandler ConsoleReady;
     }
 

@@ -18,9 +18,19 @@ namespace PELTELOR.ElreVia.Core
             get { return (IEngine)Get("PELTELOR.ElreVia.Core.IEngine"); }
         }
 
+        public static PELTELOR.ElreVia.Core.Objects.IObjectManager ObjectMgr
+        {
+            get { return (PELTELOR.ElreVia.Core.Objects.IObjectManager)Get("PELTELOR.ElreVia.Core.Objects.IObjectManager"); }
+        }
+
         public static IMessageStorage MessageStorage
         {
             get { return (IMessageStorage)Get("PELTELOR.ElreVia.Core.Messages.IMessageStorage"); }
+        }
+
+        public static Options.IOptionStorage OptionStorage
+        {
+            get { return (Options.IOptionStorage)Get("PELTELOR.ElreVia.Core.Options.IOptionStorage"); }
         }
 
         public static Form FrameForm

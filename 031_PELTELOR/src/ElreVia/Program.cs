@@ -7,7 +7,7 @@ using System.Runtime.InteropServices.ComTypes;
 using System.Text;
 using System.Threading;
 using System.Windows.Forms;
-using ELREVIA.Forms;
+using PELTELOR.ElreVia.Main;
 using Microsoft.Win32.SafeHandles;
 using PELTELOR.ElreVia.CodeMeter;
 using PELTELOR.ElreVia.Core;

@@ -9,5 +9,10 @@ namespace PELTELOR.ElreVia.Controls.MessageBoxes
         {
             MessageBox.Show(stMessage, Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Error);
         }
+
+        public static void Information(string stMessage)
+        {
+            MessageBox.Show(stMessage, Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Information);
+        }
     }
 }

@@ -36,6 +36,14 @@ namespace PELTELOR.ElreVia.Core.Commands
         string Description { get; }
     }
 
+    public class BatchTooFewArgumentsException : ArgumentException
+    {
+        public BatchTooFewArgumentsException(string[] batchCommand, int nGiven, int nExpected)
+            : base(string.Format("The command '{0}' takes {2} argument(s); {1} were given.", string.Join(" ", batchCommand ?? new string[0]), nGiven, nExpected))
+        {
+        }
+    }
+
     public class BatchTooManyArgumentsException : ArgumentException
     {
         public BatchTooManyArgumentsException(string[] batchCommand, int nGiven, int nExpected)

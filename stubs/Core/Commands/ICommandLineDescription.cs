@@ -1,6 +1,7 @@
 // Part of the stand-in for the platform: the descriptions of command-line switches and options.
 // Parts describe theirs by [TypeGuid] classes; the start hands its own to IEngine9.Initialize.
 using System.Collections.Generic;
+using PELTELOR.ElreVia.Core.Components;
 
 namespace PELTELOR.ElreVia.Core.Commands
 {

@@ -43,6 +43,18 @@ namespace PELTELOR.ElreVia.Core.Components
             get { return AppDomain.CurrentDomain.BaseDirectory; }
         }
 
+        /// <summary>The folder of the platform's common assemblies: the program's folder here.</summary>
+        public string CommonFolder
+        {
+            get { return RootFolder; }
+        }
+
+        /// <summary>The folder of the plug-ins: the program's folder here.</summary>
+        public string PlugInsFolder
+        {
+            get { return RootFolder; }
+        }
+
         public ProfileList ProfileList
         {
             get { return _profiles; }
@@ -148,6 +160,15 @@ namespace PELTELOR.ElreVia.Core.Components
         {
             TypeInformation info = ActiveTypes().FirstOrDefault(t => t.TypeGuid == typeGuid);
             return info == null ? null : info.Type;
+        }
+
+        /// <summary>Like GetPlugInType(Guid); an unknown GUID throws an ArgumentException if bThrowIfMissing.</summary>
+        public Type GetPlugInType(Guid typeGuid, bool bThrowIfMissing)
+        {
+            Type type = GetPlugInType(typeGuid);
+            if (type == null && bThrowIfMissing)
+                throw new ArgumentException("No type with the GUID " + typeGuid.ToString("B") + " is loaded.");
+            return type;
         }
 
         public void NotifyUnhandledException(UnhandledExceptionEventArgs e)

@@ -104,9 +104,20 @@ namespace PELTELOR.ElreVia.Core.Components
                 .Select(t => t.TypeGuid).ToList();
         }
 
+        public IEnumerable<Guid> GetTypesFast(string stInterface)
+        {
+            return GetTypesFast(stInterface, null);
+        }
+
         public TypeInformation GetTypeInformation(Guid typeGuid)
         {
             return Types.FirstOrDefault(t => t.TypeGuid == typeGuid);
+        }
+
+        /// <summary>Every loaded plug-in has one version, so the constraint selects nothing more.</summary>
+        public TypeInformation GetTypeInformation(Guid typeGuid, VersionConstraint constraint)
+        {
+            return GetTypeInformation(typeGuid);
         }
     }
 
@@ -126,6 +137,12 @@ namespace PELTELOR.ElreVia.Core.Components
         public string TypeName { get { return Type.FullName; } }
         public string AssemblyName { get { return Type.Assembly.GetName().Name; } }
         internal PlugInInformation PlugIn { get; private set; }
+
+        /// <summary>The plug-in that holds the type, or null for a type of the platform.</summary>
+        public OwningComponent OwningComponent
+        {
+            get { return PlugIn == null ? null : new OwningPlugInComponent(PlugIn.Name); }
+        }
 
         internal bool Implements(string stTypeName)
         {

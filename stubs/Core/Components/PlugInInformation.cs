@@ -66,5 +66,11 @@ namespace PELTELOR.ElreVia.Core.Components
         public string Description { get; private set; }
         public string Company { get; private set; }
         public string[] LicenseProtectionData { get; private set; }
+
+        /// <summary>The [TypeGuid] types of the plug-in as the cache holds them.</summary>
+        public TypeInformation[] TypeInfos
+        {
+            get { return ComponentManager.Singleton.PlugInCache.Types.Where(t => t.PlugIn == this).ToArray(); }
+        }
     }
 }

@@ -43,6 +43,13 @@ namespace PELTELOR.ElreVia.Core.Components
             bool listed = ComponentManager.Singleton.PlugInCache.PlugIns.Any(p => p.Name.Guid == plugInGuid && Contains(p));
             return listed ? new NewestVersionConstraint() : null;
         }
+
+        /// <summary>Whether a plug-in was added to the profile as an extension. A profile file here
+        /// lists its plug-ins only, none of them as an extension.</summary>
+        public bool IsExtension(Guid plugInGuid)
+        {
+            return false;
+        }
     }
 
     public class ProfileList
@@ -102,5 +109,21 @@ namespace PELTELOR.ElreVia.Core.Components
 
     public class NewestVersionConstraint : VersionConstraint
     {
+    }
+
+    /// <summary>Exactly one version of a plug-in.</summary>
+    public class ExactVersionConstraint : VersionConstraint
+    {
+        public ExactVersionConstraint(Version version)
+        {
+            Version = version;
+        }
+
+        public Version Version { get; private set; }
+
+        public override Version FindVersionFast(IEnumerable<Version> versions)
+        {
+            return versions == null ? null : versions.FirstOrDefault(v => v == Version);
+        }
     }
 }

@@ -8,6 +8,7 @@ using System.Windows.Forms;
 using PELTELOR.ElreVia.Core.Commands;
 using PELTELOR.ElreVia.Core.Views;
 using PELTELOR.ElreVia.Utilities;
+using PELTELOR.ElreVia.Core.Components;
 
 namespace PELTELOR.ElreVia.Core.Engine
 {
@@ -18,6 +19,7 @@ namespace PELTELOR.ElreVia.Core.Engine
         private IFrame _frame;
         private IMessageService _messageService;
         private readonly ResourceManager _resourceManager = new ResourceManager();
+        private readonly OEMCustomization _oemCustomization = new OEMCustomization();
         private CommandLineManager _commandLineManager;
         private bool _bShutDown;
 
@@ -37,6 +39,18 @@ namespace PELTELOR.ElreVia.Core.Engine
             _commandLineManager = new CommandLineManager(new CommandLine(), descriptions);
             if (_messageService == null)
                 _messageService = new WindowMessageService();
+            OptionFiles.Load(SettingsFolder);
+        }
+
+        /// <summary>Under the user's application data, named for the product (see OptionFiles).</summary>
+        public string SettingsFolder
+        {
+            get { return OptionFiles.GetSettingsFolder(_oemCustomization); }
+        }
+
+        public string GetUserOptionFilePath(string stUser)
+        {
+            return OptionFiles.GetUserOptionFilePath(SettingsFolder, stUser);
         }
 
         public ICommandLineManager CommandLineManager
@@ -66,9 +80,16 @@ namespace PELTELOR.ElreVia.Core.Engine
             _messageService = messageService;
         }
 
+        public IProjectManager Projects { get; } = new ProjectManager();
+
         public IResourceManager ResourceManager
         {
             get { return _resourceManager; }
+        }
+
+        public IOEMCustomization OEMCustomization
+        {
+            get { return _oemCustomization; }
         }
 
         public void ReportConsoleReady()
@@ -90,13 +111,19 @@ namespace PELTELOR.ElreVia.Core.Engine
             return method.DynamicInvoke(args);
         }
 
-        /// <summary>Raises Exiting once; later calls do nothing.</summary>
+        public IProgressCallback StartLengthyOperation()
+        {
+            return new ProgressCallback();
+        }
+
+        /// <summary>Raises Exiting once, then saves the options; later calls do nothing.</summary>
         public void Shutdown()
         {
             if (_bShutDown)
                 return;
             _bShutDown = true;
             Exiting?.Invoke();
+            OptionFiles.Save(SettingsFolder);
         }
     }
 }

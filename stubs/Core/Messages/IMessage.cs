@@ -3,13 +3,16 @@ using System.Drawing;
 
 namespace PELTELOR.ElreVia.Core.Messages
 {
-    public enum Severity
+    // A bit mask: the message storage filters by any overlapping bit, and a lower value is the more
+    // severe. Its base type takes both (Severity)~0 and (Severity)uint.MaxValue as "every severity".
+    [System.Flags]
+    public enum Severity : long
     {
-        FatalError,
-        Error,
-        Warning,
-        Info,
-        Text
+        FatalError = 0x01,
+        Error = 0x02,
+        Warning = 0x04,
+        Info = 0x08,
+        Text = 0x10
     }
 
     public interface IMessage

@@ -19,7 +19,11 @@ namespace PELTELOR.ElreVia.Core.Views
 
         public MainFrame()
         {
-            Text = Application.ProductName;
+            // The product's name and icon come from the OEM customization (a brand-label provider).
+            IOEMCustomization oem = SystemInstances.Engine is IEngine3 ? ((IEngine3)SystemInstances.Engine).OEMCustomization : null;
+            Text = oem != null ? oem.ProductName : Application.ProductName;
+            if (oem != null && oem.GetValue(null, "Icon") is System.Drawing.Icon)
+                Icon = (System.Drawing.Icon)oem.GetValue(null, "Icon");
             Width = 1024;
             Height = 768;
             _viewArea.Dock = DockStyle.Fill;
@@ -29,6 +33,25 @@ namespace PELTELOR.ElreVia.Core.Views
             MainMenuStrip = _menu;
             _status.Items.Add(new ToolStripStatusLabel(ComponentManager.Singleton.ActiveProfileName ?? string.Empty));
             BuildMenus();
+            AddOptionsMenu();
+        }
+
+        /// <summary>Tools > Options... opens the options dialog with the option editors of the loaded parts.</summary>
+        private void AddOptionsMenu()
+        {
+            ToolStripMenuItem tools = Menus.FirstOrDefault(m => m.Text == "Tools");
+            if (tools == null)
+            {
+                tools = new ToolStripMenuItem("Tools");
+                _menu.Items.Add(tools);
+            }
+            ToolStripMenuItem item = new ToolStripMenuItem("Options...");
+            item.Click += (s, e) =>
+            {
+                using (OptionsDialog dialog = new OptionsDialog())
+                    dialog.ShowDialog(this);
+            };
+            tools.DropDownItems.Add(item);
         }
 
         public Form Form

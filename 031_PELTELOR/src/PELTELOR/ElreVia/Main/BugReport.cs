@@ -18,6 +18,7 @@ using PELTELOR.ElreVia.PInvoke;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Compression;
+using Kernel32 = ElreVia.Kernel32;
 
 #endregion
 

@@ -22,6 +22,8 @@ using PELTELOR.ElreVia.PInvoke;
 using PELTELOR.ElreVia.Utilities;
 
 using Debug = System.Diagnostics.Debug;
+using ElreVia;
+using Kernel32 = ElreVia.Kernel32;
 
 namespace PELTELOR.ElreVia.Main
 {
@@ -567,11 +569,12 @@ namespace PELTELOR.ElreVia.Main
                     msgText);
             }
 
-            if (message.Severity == Severity.Info)
+            if (message.Severity == Severity.Text)
             {
                 TypeGuidAttribute attr = TypeGuidAttribute.FromObject(category);
-                // Info messages from the script message category go to standard output as bare
-                // text; every other message goes to standard error with category and severity.
+                // Text messages from the script message category (a script's standard output) go
+                // to standard output as bare text; every other message goes to standard error with
+                // category and severity.
                 if (attr != null && GUID_SCRIPTMESSAGECATEGORY.Equals(attr.Guid))
                 {
                     Console.WriteLine(msgText);

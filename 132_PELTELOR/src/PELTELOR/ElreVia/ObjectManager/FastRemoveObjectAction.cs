@@ -3,7 +3,6 @@ using System;
 using System.Diagnostics;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.ResourceManager;
 using PELTELOR.ElreVia.ObjectManager;
 using PELTELOR.ElreVia.Utilities;
 #endregion

@@ -2,9 +2,7 @@ using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.DeviceObject;
-using PELTELOR.ElreVia.Composer;
 
-using PELTELOR.ElreVia.Core.Attributes;
 using PELTELOR.ElreVia.Utilities;
 
 using System;

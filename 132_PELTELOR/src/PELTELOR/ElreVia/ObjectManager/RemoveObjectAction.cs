@@ -1,6 +1,5 @@
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.ResourceManager;
 using PELTELOR.ElreVia.Utilities;
 using System;
 using System.Collections.Generic;

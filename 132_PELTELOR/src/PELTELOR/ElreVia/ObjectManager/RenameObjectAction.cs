@@ -4,7 +4,6 @@ using System.Text;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.ObjectManager;
-using PELTELOR.ElreVia.Core.ResourceManager;
 
 namespace PELTELOR.ElreVia.ObjectManager
 {

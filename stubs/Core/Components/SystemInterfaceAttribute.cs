@@ -2,7 +2,7 @@
 // system instance at start, handed out under the name of the interface it serves.
 using System;
 
-namespace PELTELOR.ElreVia.Core
+namespace PELTELOR.ElreVia.Core.Components
 {
     [AttributeUsage(AttributeTargets.Class, Inherited = false)]
     public class SystemInterfaceAttribute : Attribute

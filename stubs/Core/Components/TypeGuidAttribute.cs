@@ -1,7 +1,7 @@
 // Part of the stand-in for the platform: the attribute that gives a plug-in class its type GUID.
 using System;
 
-namespace PELTELOR.ElreVia.Core
+namespace PELTELOR.ElreVia.Core.Components
 {
     [AttributeUsage(AttributeTargets.Class | AttributeTargets.Interface | AttributeTargets.Struct | AttributeTargets.Enum, Inherited = false)]
     public class TypeGuidAttribute : Attribute

@@ -1,0 +1,197 @@
+// Part of the stand-in for the platform: a view that shows a tree table model, one row a node (the
+// children indented below their parent) and one column a model column, with each cell's text from
+// its column renderer. Built on a ListView in details mode (PELTELOR.ElreVia.Controls.Controls).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Forms;
+
+namespace PELTELOR.ElreVia.Controls.Controls
+{
+    public class TreeTableView : UserControl
+    {
+        private readonly ListView _listView = new ListView();
+        private readonly List<TreeTableViewNode> _nodes = new List<TreeTableViewNode>();
+        private readonly Dictionary<ITreeTableNode, TreeTableViewNode> _viewNodes = new Dictionary<ITreeTableNode, TreeTableViewNode>();
+        private readonly HashSet<ITreeTableNode> _collapsed = new HashSet<ITreeTableNode>();
+        private ITreeTableModel _model;
+        private int _nUpdateCount;
+
+        public TreeTableView()
+        {
+            _listView.Dock = DockStyle.Fill;
+            _listView.View = View.Details;
+            _listView.FullRowSelect = true;
+            _listView.BorderStyle = BorderStyle.None;
+            _listView.SelectedIndexChanged += (s, e) => SelectionChanged?.Invoke(this, EventArgs.Empty);
+            _listView.DoubleClick += (s, e) => OnDoubleClick(e);
+            Controls.Add(_listView);
+            Indent = 20;
+        }
+
+        public event EventHandler SelectionChanged;
+
+        public ITreeTableModel Model
+        {
+            get { return _model; }
+            set
+            {
+                if (_model != null)
+                {
+                    _model.Changed -= OnModelChanged;
+                    _model.Inserted -= OnModelChanged;
+                    _model.Removed -= OnModelChanged;
+                    _model.StructureChanged -= OnModelChanged;
+                    _model.ColumnsChanged -= OnColumnsChanged;
+                }
+                _model = value;
+                _collapsed.Clear();
+                if (_model != null)
+                {
+                    _model.Changed += OnModelChanged;
+                    _model.Inserted += OnModelChanged;
+                    _model.Removed += OnModelChanged;
+                    _model.StructureChanged += OnModelChanged;
+                    _model.ColumnsChanged += OnColumnsChanged;
+                }
+                RebuildColumns();
+                Rebuild();
+            }
+        }
+
+        #region Look and behaviour
+
+        public bool GridLines { get { return _listView.GridLines; } set { _listView.GridLines = value; } }
+        public ColumnHeaderStyle HeaderStyle { get { return _listView.HeaderStyle; } set { _listView.HeaderStyle = value; } }
+        public bool HideSelection { get { return _listView.HideSelection; } set { _listView.HideSelection = value; } }
+        public bool MultiSelect { get { return _listView.MultiSelect; } set { _listView.MultiSelect = value; } }
+        public bool Scrollable { get { return _listView.Scrollable; } set { _listView.Scrollable = value; } }
+        /// <summary>Spaces of indentation per level, in pixels.</summary>
+        public int Indent { get; set; }
+        public bool ShowLines { get; set; }
+        public bool ShowPlusMinus { get; set; }
+        public bool ShowRootLines { get; set; }
+        public bool ReadOnly { get; set; }
+        public bool ImmediateEdit { get; set; }
+        public bool OpenEditOnDblClk { get; set; }
+        public bool ForceFocusOnClick { get; set; }
+        public bool KeepColumnWidthsAdjusted { get; set; }
+        public bool DoNotShrinkColumnsAutomatically { get; set; }
+
+        #endregion
+
+        #region Nodes
+
+        /// <summary>The rows of the root nodes.</summary>
+        public IList<TreeTableViewNode> Nodes
+        {
+            get { return _nodes; }
+        }
+
+        public IList<TreeTableViewNode> SelectedNodes
+        {
+            get { return _listView.SelectedItems.Cast<ListViewItem>().Select(i => (TreeTableViewNode)i.Tag).ToList(); }
+        }
+
+        /// <summary>The row of a model node, null if it is not shown.</summary>
+        public TreeTableViewNode GetViewNode(ITreeTableNode modelNode)
+        {
+            TreeTableViewNode node;
+            return modelNode != null && _viewNodes.TryGetValue(modelNode, out node) ? node : null;
+        }
+
+        public ITreeTableNode GetModelNode(TreeTableViewNode viewNode)
+        {
+            return viewNode == null ? null : viewNode.ModelNode;
+        }
+
+        public void BeginUpdate()
+        {
+            _nUpdateCount++;
+        }
+
+        public void EndUpdate()
+        {
+            if (_nUpdateCount > 0 && --_nUpdateCount == 0)
+                Rebuild();
+        }
+
+        #endregion
+
+        private void OnModelChanged(object sender, TreeTableModelEventArgs e)
+        {
+            Rebuild();
+        }
+
+        private void OnColumnsChanged(object sender, EventArgs e)
+        {
+            RebuildColumns();
+            Rebuild();
+        }
+
+        private void RebuildColumns()
+        {
+            _listView.Columns.Clear();
+            if (_model == null)
+                return;
+            for (int i = 0; i < _model.ColumnCount; i++)
+                _listView.Columns.Add(_model.GetColumnName(i), 150, _model.GetColumnAlignment(i));
+        }
+
+        /// <summary>Shows the model's nodes again, keeping which nodes were collapsed.</summary>
+        internal void Rebuild()
+        {
+            if (_nUpdateCount > 0)
+                return;
+            foreach (TreeTableViewNode node in _viewNodes.Values)
+            {
+                if (!node.Expanded)
+                    _collapsed.Add(node.ModelNode);
+            }
+            _nodes.Clear();
+            _viewNodes.Clear();
+            _listView.BeginUpdate();
+            _listView.Items.Clear();
+            if (_model != null && _model.Sentinel != null)
+            {
+                ITreeTableNode sentinel = _model.Sentinel;
+                for (int i = 0; i < sentinel.ChildCount; i++)
+                    _nodes.Add(AddRow(null, sentinel.GetChild(i), true));
+            }
+            _listView.EndUpdate();
+        }
+
+        private TreeTableViewNode AddRow(TreeTableViewNode parent, ITreeTableNode modelNode, bool bVisible)
+        {
+            TreeTableViewNode node = new TreeTableViewNode(this, parent, modelNode);
+            if (_collapsed.Contains(modelNode))
+                node.Expanded = false;
+            _viewNodes[modelNode] = node;
+            if (bVisible)
+            {
+                ListViewItem item = new ListViewItem { Tag = node };
+                for (int i = 0; i < _model.ColumnCount; i++)
+                {
+                    string stText = CellText(node, i);
+                    if (i == 0)
+                        item.Text = new string(' ', node.Level * Math.Max(1, Indent / 5)) + stText;
+                    else
+                        item.SubItems.Add(stText);
+                }
+                _listView.Items.Add(item);
+            }
+            for (int i = 0; i < modelNode.ChildCount; i++)
+                node.Nodes.Add(AddRow(node, modelNode.GetChild(i), bVisible && node.Expanded));
+            return node;
+        }
+
+        private string CellText(TreeTableViewNode node, int nColumnIndex)
+        {
+            ITreeTableViewRenderer renderer = _model.GetColumnRenderer(nColumnIndex);
+            if (renderer != null)
+                return renderer.GetStringRepresentation(node, nColumnIndex) ?? string.Empty;
+            object value = node.ModelNode.GetValue(nColumnIndex);
+            return value == null ? string.Empty : value.ToString();
+        }
+    }
+}

@@ -1,0 +1,51 @@
+// Part of the stand-in for the platform: how GenericObject2.Clone copies a field.
+using System;
+
+namespace PELTELOR.ElreVia.Core.Objects
+{
+    public enum DuplicationMethod
+    {
+        /// <summary>The clone gets a deep copy (ICloneable.Clone of the value, arrays and
+        /// collections item by item).</summary>
+        Deep,
+        /// <summary>The same as Deep.</summary>
+        Clone,
+        /// <summary>The clone gets the same reference (value types are copied as they are).</summary>
+        Shallow,
+        /// <summary>The same as Shallow.</summary>
+        Reference,
+        /// <summary>The same as Shallow.</summary>
+        ReferenceCopy,
+        /// <summary>The same as Shallow.</summary>
+        Copy,
+        /// <summary>The same as Shallow.</summary>
+        ByValue,
+        /// <summary>The same as Shallow.</summary>
+        Value,
+        /// <summary>The clone keeps the value that its constructor gave.</summary>
+        NeverDuplicate,
+        /// <summary>The same as NeverDuplicate.</summary>
+        None,
+        /// <summary>The same as NeverDuplicate.</summary>
+        Ignore,
+        /// <summary>The same as NeverDuplicate.</summary>
+        Never
+    }
+
+    /// <summary>How GenericObject2.Clone copies the field; a field without it is copied Shallow.</summary>
+    [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property, AllowMultiple = false, Inherited = true)]
+    public class DefaultDuplicationAttribute : Attribute
+    {
+        private readonly DuplicationMethod _method;
+
+        public DefaultDuplicationAttribute(DuplicationMethod method)
+        {
+            _method = method;
+        }
+
+        public DuplicationMethod Method
+        {
+            get { return _method; }
+        }
+    }
+}

@@ -1,0 +1,62 @@
+// Part of the stand-in for the platform: the meta object that the object manager keeps for each object
+// of a project (name, parent, children, properties, the object itself), and its stub, the part of it
+// that is known without loading the object.
+using System;
+
+namespace PELTELOR.ElreVia.Core.Objects
+{
+    public interface IMetaObjectStub
+    {
+        int ProjectHandle { get; }
+
+        Guid ObjectGuid { get; }
+
+        Guid ParentObjectGuid { get; }
+
+        string Name { get; }
+
+        Type ObjectType { get; }
+
+        Type[] EmbeddedObjectTypes { get; }
+
+        Guid[] SubObjectGuids { get; }
+
+        /// <summary>The position among the parent's children, -1 where they are sorted.</summary>
+        int Index { get; }
+
+        bool OrderedSubObjects { get; }
+
+        IObjectProperty[] Properties { get; }
+
+        IObjectProperty GetProperty(Guid propertyGuid);
+    }
+
+    public interface IMetaObject : IMetaObjectStub, IDisposable
+    {
+        /// <summary>The object; loaded on first access.</summary>
+        IObject Object { get; }
+
+        bool IsToModify { get; }
+
+        Guid Namespace { get; }
+
+        void AddProperty(IObjectProperty property);
+
+        void RemoveProperty(Guid propertyGuid);
+    }
+
+    public interface IMetaObject2 : IMetaObject
+    {
+        bool IsObjectLoaded { get; }
+    }
+
+    public interface IMetaObject3 : IMetaObject2
+    {
+        long TimeStamp { get; }
+    }
+
+    public interface IMetaObject4 : IMetaObject3
+    {
+        int ModificationCounter { get; }
+    }
+}

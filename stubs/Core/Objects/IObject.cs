@@ -1,0 +1,74 @@
+// Part of the stand-in for the platform: the objects that the object manager stores in a project
+// (IObject), and the kinds of them that the object manager treats apart (folders, unknown objects,
+// objects with ordered children), with their embedded objects and unique id generators.
+using System;
+using PELTELOR.ElreVia.Core.Components;
+
+namespace PELTELOR.ElreVia.Core.Objects
+{
+    /// <summary>A storable, cloneable object (GenericObject2 gives both).</summary>
+    public interface IGenericObject : IArchivable, ICloneable
+    {
+    }
+
+    public interface IObject : IGenericObject
+    {
+        /// <summary>The meta object (name, parent, properties) that the object manager set.</summary>
+        IMetaObject MetaObject { get; set; }
+
+        /// <summary>0 if the parent and the children fit this object; otherwise an error code.</summary>
+        int CheckRelationships(IObject parentObject, IObject[] childObjects);
+
+        bool CanRename { get; }
+
+        bool CheckName(string stName);
+
+        bool AcceptsParentObject(IObject parentObject);
+
+        bool AcceptsChildObject(Type childObjectType);
+
+        /// <summary>The namespace in which the names of the children must be unique.</summary>
+        Guid Namespace { get; }
+
+        void HandleRenamed();
+
+        string GetPositionText(long nPosition);
+
+        string GetContentString(ref long nPosition, ref int nLength, bool bWord);
+
+        IEmbeddedObject[] EmbeddedObjects { get; }
+
+        IUniqueIdGenerator UniqueIdGenerator { get; }
+    }
+
+    /// <summary>An object stored within another one (its type is listed in the meta object).</summary>
+    public interface IEmbeddedObject : IGenericObject
+    {
+    }
+
+    public interface IUniqueIdGenerator
+    {
+        long GetNext(bool bUpdateCounter);
+    }
+
+    /// <summary>A folder: it groups objects in the structured view whose GUID it holds.</summary>
+    public interface IFolderObject : IObject
+    {
+        Guid StructuredViewGuid { get; set; }
+    }
+
+    /// <summary>The placeholder of an object that couldn't be loaded.</summary>
+    public interface IUnknownObject : IObject
+    {
+    }
+
+    /// <summary>An object whose children keep the order in which they were added (else they are sorted).</summary>
+    public interface IOrderedSubObjects
+    {
+    }
+
+    /// <summary>A property that a meta object holds under the TypeGuid of the property's class.</summary>
+    public interface IObjectProperty : IGenericObject
+    {
+    }
+}

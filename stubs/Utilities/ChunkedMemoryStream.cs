@@ -1,0 +1,23 @@
+// Part of the stand-in for the platform: ChunkedMemoryStream, the platform's memory stream for
+// large data (here a MemoryStream that can grow and be read back).
+using System.IO;
+
+namespace PELTELOR.ElreVia.Utilities
+{
+    public class ChunkedMemoryStream : MemoryStream
+    {
+        public ChunkedMemoryStream()
+        {
+        }
+
+        /// <summary>A stream holding a copy of the data, positioned at its start (writable, growable).</summary>
+        public ChunkedMemoryStream(byte[] data)
+        {
+            if (data != null)
+            {
+                Write(data, 0, data.Length);
+                Position = 0;
+            }
+        }
+    }
+}

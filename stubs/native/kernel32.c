@@ -1,0 +1,52 @@
+/* Part of the stand-in for the platform: the console calls of kernel32.dll that the program's console
+ * start makes (--noUI), for Mono on Linux, where the process's console is its inherited standard
+ * streams. Mapped by the <dllmap> entries in bin/ElreVia.exe.config. */
+#include <limits.h>
+#include <stdlib.h>
+#include <string.h>
+#include <unistd.h>
+
+/* Standard handle types of Windows: input -10, output -11, error -12. */
+static int fd_of(int std_handle)
+{
+    return std_handle == -10 ? 0 : std_handle == -11 ? 1 : std_handle == -12 ? 2 : -1;
+}
+
+/* Attaching to the parent's console succeeds where a standard stream is a terminal. */
+int AttachConsole(int process_id)
+{
+    (void)process_id;
+    return isatty(0) || isatty(1) || isatty(2);
+}
+
+/* The process keeps its standard streams as its console. */
+int AllocConsole(void)
+{
+    return 1;
+}
+
+/* A handle of its own to the standard stream (a duplicate), or -1. */
+long GetStdHandle(int std_handle)
+{
+    int fd = fd_of(std_handle);
+    return fd < 0 ? -1 : dup(fd);
+}
+
+/* Puts the stream that the handle refers to back as the standard stream. */
+int SetStdHandle(int std_handle, long handle)
+{
+    int fd = fd_of(std_handle);
+    return fd >= 0 && handle >= 0 && dup2((int)handle, fd) >= 0;
+}
+
+/* The full path of a file; the return is its length, or the size needed where the buffer is short. */
+unsigned int GetLongPathName(const char *short_path, char *long_path, unsigned int buffer_size)
+{
+    char resolved[PATH_MAX];
+    const char *path = realpath(short_path, resolved) ? resolved : short_path;
+    size_t len = strlen(path);
+    if (len + 1 > buffer_size)
+        return (unsigned int)(len + 1);
+    memcpy(long_path, path, len + 1);
+    return (unsigned int)len;
+}
