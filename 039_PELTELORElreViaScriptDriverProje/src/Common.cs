@@ -3,7 +3,6 @@ using System.IO;
 using System.Collections.Generic;
 using System.Linq;
 using PELTELOR.ElreVia.ScriptEngine;
-using PELTELOR.ElreVia.ScriptEngine.PLCOpenXML;
 using PELTELOR.ElreVia.Core.Commands;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Objects;
@@ -276,6 +275,17 @@ namespace PELTELOR.ElreVia.ScriptDriverProjects
                 {
                     throw new InvalidOperationException(Resource1.ObjectManagerMustImplementObjectManager2);
                 }
+            }
+        }
+
+        /// <summary>
+        /// Accesses the engine's project manager.
+        /// </summary>
+        internal static IProjectManager Projects
+        {
+            get
+            {
+                return Core.SystemInstances.Engine.Projects;
             }
         }
 

@@ -207,6 +207,12 @@ namespace PELTELOR.ElreVia.ScriptDriverProjects
             : base(originalservice)
         { }
 
+        public bool Silent
+        {
+            get { return OriginalService.Silent; }
+            set { OriginalService.Silent = value; }
+        }
+
         public void ErrorWithDetails(string stMessage, EventHandler detailsClickHandler, EventArgs detailsClickArgs)
         {
             this.ErrorMessage = stMessage;

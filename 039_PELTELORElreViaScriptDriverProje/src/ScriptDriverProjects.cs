@@ -5,12 +5,8 @@ using System.Collections.Generic;
 using System.ComponentModel;
 
 using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.Core.Settings;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Core.Command;
-using PELTELOR.ElreVia.ApplicationComposer;
-using PELTELOR.ElreVia.ObjectCommands;
 using PELTELOR.ElreVia.ProjectArchive;
 using PELTELOR.ElreVia.ProjectInfoObject;
 using PELTELOR.ElreVia.ScriptEngine;
@@ -46,7 +42,7 @@ namespace PELTELOR.ElreVia.ScriptDriverProjects
         {
             // Each callback builds a new script project and object from the handle and Guid it is
             // given. Nothing is kept between calls.
-            IScriptProject prj = ScriptDriverProjects.Instance.CreateScriptProject(nProjectHandle);
+            IExtendedObject<IScriptProject> prj = ScriptDriverProjects.Instance.CreateScriptProject(nProjectHandle);
             IExtendedObject<IScriptObject> obj = ScriptDriverProjects.Instance.CreateScriptObject(prj, objectGuid);
             ConflictResolve resolve = _python.resolve_conflict(obj);
             return resolve;
@@ -54,14 +50,14 @@ namespace PELTELOR.ElreVia.ScriptDriverProjects
 
         public void ReportAdded(int nProjectHandle, Guid objectGuid)
         {
-            IScriptProject prj = ScriptDriverProjects.Instance.CreateScriptProject(nProjectHandle);
+            IExtendedObject<IScriptProject> prj = ScriptDriverProjects.Instance.CreateScriptProject(nProjectHandle);
             IExtendedObject<IScriptObject> obj = ScriptDriverProjects.Instance.CreateScriptObject(prj, objectGuid);
             _python.added(obj);
         }
 
         public void ReportReplaced(int nProjectHandle, Guid objectGuid)
         {
-            IScriptProject prj = ScriptDriverProjects.Instance.CreateScriptProject(nProjectHandle);
+            IExtendedObject<IScriptProject> prj = ScriptDriverProjects.Instance.CreateScriptProject(nProjectHandle);
             IExtendedObject<IScriptObject> obj = ScriptDriverProjects.Instance.CreateScriptObject(prj, objectGuid);
             _python.replaced(obj);
         }
@@ -91,14 +87,14 @@ namespace PELTELOR.ElreVia.ScriptDriverProjects
 
         public void ReportError(int nProjectHandle, Guid objectGuid, string stMessage)
         {
-            IScriptProject prj = ScriptDriverProjects.Instance.CreateScriptProject(nProjectHandle);
+            IExtendedObject<IScriptProject> prj = ScriptDriverProjects.Instance.CreateScriptProject(nProjectHandle);
             IExtendedObject<IScriptObject> obj = ScriptDriverProjects.Instance.CreateScriptObject(prj, objectGuid);
             _python.error(obj, stMessage);
         }
 
         public void ReportWarning(int nProjectHandle, Guid objectGuid, string stMessage)
         {
-            IScriptProject prj = ScriptDriverProjects.Instance.CreateScriptProject(nProjectHandle);
+            IExtendedObject<IScriptProject> prj = ScriptDriverProjects.Instance.CreateScriptProject(nProjectHandle);
             IExtendedObject<IScriptObject> obj = ScriptDriverProjects.Instance.CreateScriptObject(prj, objectGuid);
             _python.warning(obj, stMessage);
         }

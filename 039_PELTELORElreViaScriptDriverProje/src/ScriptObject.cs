@@ -5,7 +5,6 @@ using System.Text;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.ObjectCommands;
 using PELTELOR.ElreVia.ScriptEngine;
 using PELTELOR.ElreVia.ScriptEngine.BasicFunctionality;
 
@@ -244,7 +243,7 @@ namespace PELTELOR.ElreVia.ScriptDriverProjects
                 {
                     throw new Exception(messageService.ErrorMessage);
                 }
-                return result;
+                return (NativeImportResult)result;
             }
         }
 

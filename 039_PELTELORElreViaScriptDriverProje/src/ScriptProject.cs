@@ -6,12 +6,13 @@ using System.IO;
 
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.Commands;
 
 using SI = PELTELOR.ElreVia.Core.SystemInstances;
 using PELTELOR.ElreVia.Core.Components;
 
+using PELTELOR.ElreVia.ScriptEngine;
 using PELTELOR.ElreVia.ScriptEngine.BasicFunctionality;
-using PELTELOR.ElreVia.ObjectCommands;
 using PELTELOR.ElreVia.PLCopenXML;
 
 using PELTELOR.ElreVia.UserManagement;
@@ -240,7 +241,7 @@ namespace PELTELOR.ElreVia.ScriptDriverProjects
                 NativeXmlImportResult result = service.Import(this.handle, filenames, effilter, reporter);
                 if (!String.IsNullOrEmpty(messageService.ErrorMessage))
                     throw new Exception(messageService.ErrorMessage);
-                return result;
+                return (NativeImportResult)result;
             }
         }
 

@@ -7,7 +7,7 @@ using PELTELOR.ElreVia.ProjectInfoObject;
 using PELTELOR.ElreVia.ScriptEngine.BasicFunctionality;
 using System.Diagnostics;
 using System.Linq;
-using PELTELOR.ElreVia.ScriptDriverProjects.Common;
+using static PELTELOR.ElreVia.ScriptDriverProjects.Common;
 
 namespace PELTELOR.ElreVia.ScriptDriverProjects
 {

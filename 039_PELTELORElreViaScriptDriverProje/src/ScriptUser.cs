@@ -240,12 +240,12 @@ namespace PELTELOR.ElreVia.ScriptDriverProjects
         /// </summary>
         public void add_to( ScriptEngine.BasicFunctionality.IScriptGroup parent )
         {
-            parent.member += this;
+            parent.add_member(this);
         }
 
         public void remove_from( ScriptEngine.BasicFunctionality.IScriptGroup parent )
         {
-            parent.member -= this;
+            parent.remove_member(this);
         }
 
         #endregion

@@ -15,9 +15,9 @@ namespace PELTELOR.ElreVia.ScriptEngine
         internal static void Error(string stMessage, string stMessageKey, params object[] messageArguments)
         {
             IMessageService service = SystemInstances.Engine.MessageService;
-            IMessageService2 service2 = service as IMessageService2;
-            if (service2 != null)
-                service2.Error(stMessage, stMessageKey, messageArguments);
+            IMessageService3 service3 = service as IMessageService3;
+            if (service3 != null)
+                service3.Error(stMessage, stMessageKey, messageArguments);
             else
                 service.Error(stMessage);
         }

@@ -102,7 +102,7 @@ namespace PELTELOR.ElreVia.ScriptDriverSystem
 
 		public short position_offset
 		{
-			get { return _message.PositionOffset; }
+			get { return _message is PELTELOR.ElreVia.Core.Messages.IMessage2 ? (_message as PELTELOR.ElreVia.Core.Messages.IMessage2).PositionOffset : (short)0; }
 		}
 
 		public short length

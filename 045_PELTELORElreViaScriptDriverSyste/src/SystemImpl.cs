@@ -28,8 +28,8 @@ namespace PELTELOR.ElreVia.ScriptDriverSystem
 		/// The prompt_handling setter rejects any value that has a bit set outside this
 		/// combination.
 		/// </summary>
-		private const PromptHandling VALID_FLAGS = PromptHandling.YesNo | PromptHandling.OkCancel |
-		                                           PromptHandling.AbortRetryIgnore | PromptHandling.RetryCancel | PromptHandling.NoUi;
+		private const PromptHandling VALID_FLAGS = PromptHandling.Log | PromptHandling.MessageService | PromptHandling.MessageKeyInLog |
+		                                           PromptHandling.ConsoleOutput | PromptHandling.MessageServiceOrNothing | PromptHandling.NoUi;
 
 		/// <summary>
 		/// One shared empty result, returned when the category guid matches no active category.
@@ -90,7 +90,7 @@ namespace PELTELOR.ElreVia.ScriptDriverSystem
 				return;
 			}
 
-			Guid guidObj = obj.guid;
+			Guid guidObj = ((IScriptObject) obj).guid;
 			Executor.AddScriptMessage(severity, stMessage, obj.handle, guidObj, position, length);
 		}
 

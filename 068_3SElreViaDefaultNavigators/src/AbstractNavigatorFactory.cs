@@ -6,7 +6,6 @@ using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Online;
-using PELTELOR.ElreVia.Core.System;
 using PELTELOR.ElreVia.Core.Views;
 using PELTELOR.ElreVia.NavigatorControl;
 using PELTELOR.ElreVia.SourceControl;

@@ -6,8 +6,6 @@ using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Commands;
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Core.UndoManager;
-using PELTELOR.ElreVia.Core.Application;
 using PELTELOR.ElreVia.NavigatorControl;
 using PELTELOR.ElreVia.Core.OnlineHelp;
 using PELTELOR.ElreVia.TaskConfig;

@@ -3,12 +3,9 @@ using System.Text;
 using System.Drawing;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Commands;
-using PELTELOR.ElreVia.Core.UndoManager;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Core.Persistence;
 using PELTELOR.ElreVia.NavigatorControl;
-using PELTELOR.ElreVia.Core.Application;
 using PELTELOR.ElreVia.Core.OnlineHelp;
 
 namespace PELTELOR.ElreVia.DefaultNavigators

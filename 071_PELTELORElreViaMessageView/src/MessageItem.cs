@@ -349,7 +349,7 @@ namespace PELTELOR.ElreVia.MessageView
 				if (view != null)
 				{
 					// Select source position. Use embedded object path as offset.
-					long nPosition = PositionHelper.CombinePosition(_message.Position, _message.PositionOffset);
+					long nPosition = PositionHelper.CombinePosition(_message.Position, (_message is IMessage2) ? ((IMessage2)_message).PositionOffset : (short)0);
 					// The selection starts at the message position combined with its offset, and
 					// the length is narrowed to int.
 					view.Select(nPosition, (int)_message.Length);

@@ -6,11 +6,8 @@ using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Messages;
 using PELTELOR.ElreVia.Core.Views;
 using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.Core.UndoRedo;
 using PELTELOR.ElreVia.Core.Commands;
-using PELTELOR.ElreVia.Core.Extensions;
 using PELTELOR.ElreVia.Utilities;
-using PELTELOR.ElreVia.Core.Plugins;
 using PELTELOR.ElreVia.Controls.Controls;
 
 namespace PELTELOR.ElreVia.MessageView

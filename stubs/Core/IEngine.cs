@@ -17,6 +17,10 @@ namespace PELTELOR.ElreVia.Core
         IMessageService MessageService { get; }
         IResourceManager ResourceManager { get; }
         IProjectManager Projects { get; }
+        /// <summary>The open editors of the objects.</summary>
+        IEditorManager EditorManager { get; }
+        /// <summary>The commands of the loaded parts, by TypeGuid.</summary>
+        ICommandManager CommandManager { get; }
         object InvokeInPrimaryThread(Delegate method, object[] args, bool bSynchronous);
         /// <summary>The folder of the user's settings files (the option files among them).</summary>
         string SettingsFolder { get; }
@@ -29,6 +33,9 @@ namespace PELTELOR.ElreVia.Core
     public interface IEngine2 : IEngine
     {
         void SetMessageService(IMessageService messageService);
+
+        /// <summary>The exception that denies the access to the object, or null where it is allowed.</summary>
+        System.Exception CheckObjectAccess(int nProjectHandle, System.Guid objectGuid, ObjectPermissionKind kind);
     }
 
     public interface IEngine3 : IEngine2

@@ -11,7 +11,11 @@ namespace PELTELOR.ElreVia.Core
         YesNo,
         YesNoCancel,
         RetryCancel,
-        AbortRetryIgnore
+        AbortRetryIgnore,
+        /// <summary>Yes and No, with a choice for each item (the items' selection).</summary>
+        YesNoAll,
+        OkOnly = OK,
+        OkCancel = OKCancel
     }
 
     public enum PromptResult
@@ -22,7 +26,8 @@ namespace PELTELOR.ElreVia.Core
         No,
         Retry,
         Abort,
-        Ignore
+        Ignore,
+        Ok = OK
     }
 
     public interface IMessageService
@@ -32,11 +37,15 @@ namespace PELTELOR.ElreVia.Core
         void Information(string stMessage);
         PromptResult Prompt(string stMessage, PromptChoice choice, PromptResult defaultResult);
         PromptResult Prompt(string stMessage, object[] items, PromptChoice choice, PromptResult defaultResult, out bool[] selection);
+    }
+
+    public interface IMessageService2 : IMessageService
+    {
         PromptResult Prompt(string stMessage, PromptChoice choice, PromptResult defaultResult, string stStoreResultText, string stStoredResultKey);
         void ResetStoredResult(string stStoredResultKey);
     }
 
-    public interface IMessageService2 : IMessageService
+    public interface IMessageService3 : IMessageService2
     {
         void Error(string stMessage, string stMessageKey, params object[] messageArguments);
         void Warning(string stMessage, string stMessageKey, params object[] messageArguments);
@@ -46,12 +55,12 @@ namespace PELTELOR.ElreVia.Core
         PromptResult Prompt(string stMessage, PromptChoice choice, PromptResult defaultResult, string stStoreResultText, string stStoredResultKey, string stMessageKey, params object[] messageArguments);
     }
 
-    public interface IMessageService3 : IMessageService2
+    public interface IMessageService4 : IMessageService3
     {
         int MultipleChoicePrompt(string stMessage, string[] options, int nInitialSelection, bool bCancellable, string stMessageKey, params object[] messageArguments);
     }
 
-    public interface IMessageService4 : IMessageService3
+    public interface IMessageService5 : IMessageService4, ISilencableMessageService
     {
         void ErrorWithDetails(string stMessage, EventHandler detailsClickHandler, EventArgs detailsClickArgs, string stMessageKey, params object[] messageArguments);
         void WarningWithDetails(string stMessage, EventHandler detailsClickHandler, EventArgs detailsClickArgs, string stMessageKey, params object[] messageArguments);
@@ -60,10 +69,6 @@ namespace PELTELOR.ElreVia.Core
         PromptResult PromptWithDetails(string stMessage, object[] items, PromptChoice choice, PromptResult defaultResult, out bool[] selection, EventHandler detailsClickHandler, EventArgs detailsClickArgs, string stMessageKey, params object[] messageArguments);
         PromptResult PromptWithDetails(string stMessage, PromptChoice choice, PromptResult defaultResult, string stStoreResultText, string stStoredResultKey, EventHandler detailsClickHandler, EventArgs detailsClickArgs, string stMessageKey, params object[] messageArguments);
         int MultipleChoicePromptWithDetails(string stMessage, string[] options, int nInitialSelection, bool bCancellable, EventHandler detailsClickHandler, EventArgs detailsClickArgs, string stMessageKey, params object[] messageArguments);
-    }
-
-    public interface IMessageService5 : IMessageService4, ISilencableMessageService
-    {
         void ErrorWithDetails(string stMessage, EventHandler detailsClickHandler, EventArgs detailsClickArgs);
         void WarningWithDetails(string stMessage, EventHandler detailsClickHandler, EventArgs detailsClickArgs);
         void InformationWithDetails(string stMessage, EventHandler detailsClickHandler, EventArgs detailsClickArgs);

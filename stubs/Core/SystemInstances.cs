@@ -28,9 +28,19 @@ namespace PELTELOR.ElreVia.Core
             get { return (IMessageStorage)Get("PELTELOR.ElreVia.Core.Messages.IMessageStorage"); }
         }
 
+        public static Online.IOnlineManager OnlineMgr
+        {
+            get { return (Online.IOnlineManager)Get("PELTELOR.ElreVia.Core.Online.IOnlineManager"); }
+        }
+
         public static Options.IOptionStorage OptionStorage
         {
             get { return (Options.IOptionStorage)Get("PELTELOR.ElreVia.Core.Options.IOptionStorage"); }
+        }
+
+        public static LanguageModel.ILanguageModelManager LanguageModelMgr
+        {
+            get { return (LanguageModel.ILanguageModelManager)Get("PELTELOR.ElreVia.Core.LanguageModel.ILanguageModelManager"); }
         }
 
         public static Form FrameForm

@@ -6,5 +6,26 @@ namespace PELTELOR.ElreVia.DeviceObject
 {
     public interface IDeviceObject : IObject
     {
+        /// <summary>What the device description says about the device (its name among it).</summary>
+        IDeviceInfo DeviceInfo { get; }
+
+        bool Disable { get; }
+
+        /// <summary>Excluded from the build.</summary>
+        bool Exclude { get; }
+    }
+
+    public interface IDeviceObject2 : IDeviceObject
+    {
+        IDriverInfo DriverInfo { get; }
+    }
+
+    public interface IDeviceObject3 : IDeviceObject2
+    {
+    }
+
+    public interface IDeviceObject4 : IDeviceObject3
+    {
+        bool SimulationMode { get; }
     }
 }

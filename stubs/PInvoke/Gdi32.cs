@@ -17,6 +17,9 @@ namespace PELTELOR.ElreVia.PInvoke
             Rectangle bounds = Screen.PrimaryScreen.Bounds;
             Graphics g = Graphics.FromImage(new Bitmap(Math.Max(1, bounds.Width), Math.Max(1, bounds.Height)));
             IntPtr hdc = g.GetHdc();
+            // The context stays usable through the handle; released here so that the graphics is
+            // not left busy.
+            g.ReleaseHdc(hdc);
             lock (s_displayContexts)
                 s_displayContexts[hdc] = g;
             return hdc;

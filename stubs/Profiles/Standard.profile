@@ -7,3 +7,7 @@ Zallevia.Brandlabeling.About
 PELTELOR.ElreVia.ScriptEngine
 PELTELOR.ElreVia.OptionStorage
 PELTELOR.ElreVia.ObjectManagerUtilities
+PELTELOR.ElreVia.ObjectManager
+PELTELOR.ElreVia.ObjectCommands
+PELTELOR.ElreVia.DefaultNavigators
+PELTELOR.ElreVia.ScriptDriverSystem

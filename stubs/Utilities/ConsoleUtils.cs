@@ -12,13 +12,20 @@ namespace PELTELOR.ElreVia.Utilities
         {
             HandlingOwnKeyChange,
             KeyForbidden,
-            SubmitWasPerformed
+            SubmitWasPerformed,
+            /// <summary>The handler ends the read; ReadLine returns null.</summary>
+            Terminate
         }
 
         /// <summary>
         /// Returns the line, or null when the read is cancellable and Escape (or the end of the
         /// input) cancels it. Characters that the filter refuses are dropped.
         /// </summary>
+        public static string ReadLine(bool bCancellable, Func<char, bool> filter, bool bEchoHidden)
+        {
+            return ReadLine(bCancellable, filter, bEchoHidden, null);
+        }
+
         public static string ReadLine(bool bCancellable, Func<char, bool> filter, bool bEchoHidden, Func<StringBuilder, ConsoleKeyInfo, ProcessState> keyHandler)
         {
             StringBuilder buffer = new StringBuilder();
@@ -29,8 +36,9 @@ namespace PELTELOR.ElreVia.Utilities
                     return bCancellable ? null : string.Empty;
                 foreach (char c in stLine)
                 {
-                    if (Accept(buffer, new ConsoleKeyInfo(c, 0, false, false, false), filter, keyHandler))
-                        return buffer.ToString();
+                    bool bTerminate;
+                    if (Accept(buffer, new ConsoleKeyInfo(c, 0, false, false, false), filter, keyHandler, out bTerminate))
+                        return bTerminate ? null : buffer.ToString();
                 }
                 return buffer.ToString();
             }
@@ -57,23 +65,30 @@ namespace PELTELOR.ElreVia.Utilities
                     continue;
                 }
                 int nBefore = buffer.Length;
-                bool bSubmit = Accept(buffer, key, filter, keyHandler);
+                bool bTerminate;
+                bool bSubmit = Accept(buffer, key, filter, keyHandler, out bTerminate);
                 if (!bEchoHidden && buffer.Length > nBefore)
                     Console.Write(buffer.ToString(nBefore, buffer.Length - nBefore));
                 if (bSubmit)
                 {
                     Console.WriteLine();
-                    return buffer.ToString();
+                    return bTerminate ? null : buffer.ToString();
                 }
             }
         }
 
-        /// <summary>Applies one key; true where the handler submitted the line.</summary>
-        private static bool Accept(StringBuilder buffer, ConsoleKeyInfo key, Func<char, bool> filter, Func<StringBuilder, ConsoleKeyInfo, ProcessState> keyHandler)
+        /// <summary>Applies one key; true where the handler submitted the line or ended the read (bTerminate).</summary>
+        private static bool Accept(StringBuilder buffer, ConsoleKeyInfo key, Func<char, bool> filter, Func<StringBuilder, ConsoleKeyInfo, ProcessState> keyHandler, out bool bTerminate)
         {
+            bTerminate = false;
             if (keyHandler != null)
             {
                 ProcessState state = keyHandler(buffer, key);
+                if (state == ProcessState.Terminate)
+                {
+                    bTerminate = true;
+                    return true;
+                }
                 if (state == ProcessState.SubmitWasPerformed)
                     return true;
                 if (state == ProcessState.KeyForbidden)

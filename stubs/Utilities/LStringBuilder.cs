@@ -41,6 +41,22 @@ namespace PELTELOR.ElreVia.Utilities
             return this;
         }
 
+        public LStringBuilder Append(char value, int repeatCount)
+        {
+            _sb.Append(value, repeatCount);
+            return this;
+        }
+
+        public LStringBuilder AppendLine()
+        {
+            return Append(System.Environment.NewLine);
+        }
+
+        public LStringBuilder AppendLine(string value)
+        {
+            return Append(value).Append(System.Environment.NewLine);
+        }
+
         public LStringBuilder Append(char value)
         {
             _sb.Append(value);

@@ -48,6 +48,10 @@ namespace Program.Tests
 
             public string Text { get; private set; }
             public Severity Severity { get; private set; }
+            public int ProjectHandle { get { return -1; } }
+            public Guid ObjectGuid { get { return Guid.Empty; } }
+            public long Position { get { return -1; } }
+            public short Length { get { return 0; } }
         }
 
         private readonly List<string> _events = new List<string>();

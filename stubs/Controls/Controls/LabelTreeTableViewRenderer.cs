@@ -12,6 +12,9 @@ namespace PELTELOR.ElreVia.Controls.Controls
 
         private readonly bool _bMultiLine;
 
+        /// <summary>Centers a text in a rectangle, for derived renderers.</summary>
+        protected static readonly StringFormat _centerFormat = new StringFormat { Alignment = StringAlignment.Center, LineAlignment = StringAlignment.Center };
+
         public LabelTreeTableViewRenderer(bool bMultiLine)
         {
             _bMultiLine = bMultiLine;

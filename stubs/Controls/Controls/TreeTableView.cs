@@ -8,10 +8,10 @@ using System.Windows.Forms;
 
 namespace PELTELOR.ElreVia.Controls.Controls
 {
-    public class TreeTableView : UserControl
+    public partial class TreeTableView : UserControl
     {
         private readonly ListView _listView = new ListView();
-        private readonly List<TreeTableViewNode> _nodes = new List<TreeTableViewNode>();
+        private readonly TreeTableViewNodeCollection _nodes = new TreeTableViewNodeCollection();
         private readonly Dictionary<ITreeTableNode, TreeTableViewNode> _viewNodes = new Dictionary<ITreeTableNode, TreeTableViewNode>();
         private readonly HashSet<ITreeTableNode> _collapsed = new HashSet<ITreeTableNode>();
         private ITreeTableModel _model;
@@ -83,7 +83,7 @@ namespace PELTELOR.ElreVia.Controls.Controls
         #region Nodes
 
         /// <summary>The rows of the root nodes.</summary>
-        public IList<TreeTableViewNode> Nodes
+        public TreeTableViewNodeCollection Nodes
         {
             get { return _nodes; }
         }

@@ -1,12 +1,13 @@
 // Part of the stand-in for the platform: a row of a tree table view, shown for one node of its model
 // (PELTELOR.ElreVia.Controls.Controls).
 using System.Collections.Generic;
+using System.Windows.Forms;
 
 namespace PELTELOR.ElreVia.Controls.Controls
 {
-    public class TreeTableViewNode
+    public partial class TreeTableViewNode
     {
-        private readonly List<TreeTableViewNode> _nodes = new List<TreeTableViewNode>();
+        private readonly TreeTableViewNodeCollection _nodes = new TreeTableViewNodeCollection();
 
         internal TreeTableViewNode(TreeTableView view, TreeTableViewNode parent, ITreeTableNode modelNode)
         {
@@ -21,7 +22,7 @@ namespace PELTELOR.ElreVia.Controls.Controls
         internal ITreeTableNode ModelNode { get; private set; }
 
         /// <summary>The child rows.</summary>
-        public IList<TreeTableViewNode> Nodes
+        public TreeTableViewNodeCollection Nodes
         {
             get { return _nodes; }
         }
@@ -61,6 +62,12 @@ namespace PELTELOR.ElreVia.Controls.Controls
         public bool Selected
         {
             get { return View.SelectedNodes.Contains(this); }
+            set
+            {
+                ListViewItem item = View.FindItem(this);
+                if (item != null)
+                    item.Selected = value;
+            }
         }
     }
 }

@@ -44,6 +44,23 @@ namespace PELTELOR.ElreVia.Core.Commands
         }
     }
 
+    /// <summary>A command that needs the user interface was run where there is none (batch).</summary>
+    public class BatchInteractiveException : InvalidOperationException
+    {
+        public BatchInteractiveException(string[] batchCommand)
+            : base(string.Format("The command '{0}' needs the user interface and can't be run in batch.", string.Join(" ", batchCommand ?? new string[0])))
+        {
+        }
+    }
+
+    public class BatchWrongArgumentTypeException : ArgumentException
+    {
+        public BatchWrongArgumentTypeException(string[] batchCommand, int nArgument, string stExpectedType)
+            : base(string.Format("Argument {1} of the command '{0}' must be of type {2}.", string.Join(" ", batchCommand ?? new string[0]), nArgument, stExpectedType))
+        {
+        }
+    }
+
     public class BatchTooManyArgumentsException : ArgumentException
     {
         public BatchTooManyArgumentsException(string[] batchCommand, int nGiven, int nExpected)

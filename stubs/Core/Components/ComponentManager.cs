@@ -60,6 +60,15 @@ namespace PELTELOR.ElreVia.Core.Components
             get { return _profiles; }
         }
 
+        /// <summary>The profiles of other installations that are known for information only (folder
+        /// InformationalProfiles beside the program; none where it doesn't exist).</summary>
+        public ProfileList InformationalProfileList
+        {
+            get { return _informationalProfiles ?? (_informationalProfiles = new ProfileList(Path.Combine(RootFolder, "InformationalProfiles"))); }
+        }
+
+        private ProfileList _informationalProfiles;
+
         public PlugInCache PlugInCache
         {
             get { return _cache; }

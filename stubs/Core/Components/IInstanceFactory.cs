@@ -9,5 +9,9 @@ namespace PELTELOR.ElreVia.Core.Components
         bool IsSystemInstanceAvailable(string stInterface);
         object GetSystemInstance(string stInterface);
         object CreateInstance(Guid typeGuid, object context);
+        object CreateInstance(Guid typeGuid);
+
+        /// <summary>The loaded type of the GUID; an unknown GUID gives null if bNullIfMissing, else an ArgumentException.</summary>
+        Type GetPlugInType(Guid typeGuid, VersionConstraint constraint, bool bNullIfMissing);
     }
 }

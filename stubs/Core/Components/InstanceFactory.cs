@@ -66,5 +66,15 @@ namespace PELTELOR.ElreVia.Core.Components
         {
             return _manager.CreateInstance(typeGuid);
         }
+
+        public object CreateInstance(Guid typeGuid)
+        {
+            return _manager.CreateInstance(typeGuid);
+        }
+
+        public Type GetPlugInType(Guid typeGuid, VersionConstraint constraint, bool bNullIfMissing)
+        {
+            return _manager.GetPlugInType(typeGuid, !bNullIfMissing);
+        }
     }
 }

@@ -109,6 +109,16 @@ namespace PELTELOR.ElreVia.Core.Components
             return GetTypesFast(stInterface, null);
         }
 
+        public Guid[] GetTypes(string stInterface, VersionConstraint constraint)
+        {
+            return GetTypesFast(stInterface, constraint).ToArray();
+        }
+
+        public Guid[] GetTypes(string stInterface)
+        {
+            return GetTypes(stInterface, null);
+        }
+
         public TypeInformation GetTypeInformation(Guid typeGuid)
         {
             return Types.FirstOrDefault(t => t.TypeGuid == typeGuid);

@@ -9,12 +9,15 @@ using System.Linq;
 
 namespace PELTELOR.ElreVia.Core.Components
 {
+    [Serializable]
     internal class ProfileEntry
     {
         internal string AssemblyName;
         internal string[] LicenseData;
     }
 
+    /// <summary>Serializable: a project stores the profile that it was saved with.</summary>
+    [Serializable]
     public class Profile
     {
         private readonly List<ProfileEntry> _entries;
@@ -68,7 +71,7 @@ namespace PELTELOR.ElreVia.Core.Components
             return Directory.GetFiles(_stFolder, "*.profile").Select(Path.GetFileNameWithoutExtension).OrderBy(s => s, StringComparer.OrdinalIgnoreCase).ToArray();
         }
 
-        internal Profile GetProfile(string stName)
+        public Profile GetProfile(string stName)
         {
             if (string.IsNullOrEmpty(stName) || !GetProfiles().Contains(stName))
                 return null;

@@ -80,13 +80,22 @@ namespace PELTELOR.ElreVia.Core.Engine
             _messageService = messageService;
         }
 
+        /// <summary>No user management is loaded, so no access is denied.</summary>
+        public Exception CheckObjectAccess(int nProjectHandle, Guid objectGuid, ObjectPermissionKind kind)
+        {
+            return null;
+        }
+
         public IProjectManager Projects { get; } = new ProjectManager();
+
+        public IEditorManager EditorManager { get; } = new EditorManager();
+
+        public ICommandManager CommandManager { get; } = new CommandManager();
 
         public IResourceManager ResourceManager
         {
             get { return _resourceManager; }
         }
-
         public IOEMCustomization OEMCustomization
         {
             get { return _oemCustomization; }

@@ -1,8 +1,259 @@
-// Part of the stand-in for the platform: the engine's project manager over the object manager.
+// Part of the stand-in for the platform: the engine's project manager over the object manager
+// (SystemInstances.ObjectMgr). A project is a file that the object manager loads from and saves to;
+// each open project gets its own working folder under the temporary folder.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using PELTELOR.ElreVia.Core.Objects;
+
 namespace PELTELOR.ElreVia.Core.Engine
 {
     public class ProjectManager : IProjectManager
     {
-        public IProject PrimaryProject { get; internal set; }
+        /// <summary>The file name extension of projects.</summary>
+        public const string PROJECT_EXTENSION = ".project";
+
+        private readonly List<Project> _projects = new List<Project>();
+        private IProject _primaryProject;
+
+        /// <summary>Setting another project raises BeforePrimaryProjectSwitched, PrimaryProjectSwitched
+        /// and AfterPrimaryProjectSwitched.</summary>
+        public IProject PrimaryProject
+        {
+            get { return _primaryProject; }
+            internal set
+            {
+                IProject oldProject = _primaryProject;
+                if (oldProject == value)
+                    return;
+                BeforePrimaryProjectSwitched?.Invoke(oldProject, value);
+                _primaryProject = value;
+                PrimaryProjectSwitched?.Invoke(oldProject, value);
+                AfterPrimaryProjectSwitched?.Invoke(oldProject, value);
+            }
+        }
+
+        public IProject[] Projects
+        {
+            get { return _projects.ToArray(); }
+        }
+
+        public IProject GetProjectByHandle(int nProjectHandle)
+        {
+            return _projects.FirstOrDefault(p => p.Handle == nProjectHandle);
+        }
+
+        public IProject GetProjectByPath(string stPath)
+        {
+            if (stPath == null)
+                throw new ArgumentNullException("stPath");
+            string stFullPath = System.IO.Path.GetFullPath(stPath);
+            return _projects.FirstOrDefault(p => string.Equals(p.Path, stFullPath, StringComparison.OrdinalIgnoreCase));
+        }
+
+        public IProject CreateProject(string stFolder, string stName, params Guid[] attributes)
+        {
+            if (stFolder == null)
+                throw new ArgumentNullException("stFolder");
+            if (string.IsNullOrEmpty(stName))
+                throw new ArgumentException("A project needs a name.", "stName");
+            string stPath = System.IO.Path.GetFullPath(System.IO.Path.Combine(stFolder,
+                System.IO.Path.HasExtension(stName) ? stName : stName + PROJECT_EXTENSION));
+            if (GetProjectByPath(stPath) != null)
+                throw new InvalidOperationException("The project '" + stPath + "' is open already.");
+            int nHandle = ObjectMgr.CreateProject(CreateWorkingFolder());
+            return Register(new Project(this, nHandle, stPath, attributes));
+        }
+
+        public IProject OpenProject(string stPath, params Guid[] attributes)
+        {
+            if (stPath == null)
+                throw new ArgumentNullException("stPath");
+            string stFullPath = System.IO.Path.GetFullPath(stPath);
+            if (GetProjectByPath(stFullPath) != null)
+                throw new InvalidOperationException("The project '" + stFullPath + "' is open already.");
+            int nHandle;
+            using (FileStream stream = File.OpenRead(stFullPath))
+            {
+                nHandle = ObjectMgr.LoadProject(stream, stFullPath, CreateWorkingFolder());
+            }
+            ObjectMgr.FinishLoadProject(nHandle);
+            return Register(new Project(this, nHandle, stFullPath, attributes));
+        }
+
+        public event PrimaryProjectSwitchedEventHandler BeforePrimaryProjectSwitched;
+
+        public event PrimaryProjectSwitchedEventHandler PrimaryProjectSwitched;
+
+        public event PrimaryProjectSwitchedEventHandler AfterPrimaryProjectSwitched;
+
+        private static IObjectManager ObjectMgr
+        {
+            get
+            {
+                IObjectManager objectMgr = SystemInstances.ObjectMgr;
+                if (objectMgr == null)
+                    throw new InvalidOperationException("No object manager is loaded.");
+                return objectMgr;
+            }
+        }
+
+        /// <summary>A new folder for the object manager's files of a project (it deletes the folder
+        /// when the project is closed).</summary>
+        private static string CreateWorkingFolder()
+        {
+            string stFolder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "ProjectWorkingFolders", Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(stFolder);
+            return stFolder;
+        }
+
+        private IProject Register(Project project)
+        {
+            _projects.Add(project);
+            if (project.Primary)
+            {
+                foreach (Project other in _projects.Where(p => p != project))
+                    other.Primary = false;
+                PrimaryProject = project;
+            }
+            return project;
+        }
+
+        private void Closed(Project project)
+        {
+            _projects.Remove(project);
+            if (PrimaryProject == project)
+                PrimaryProject = null;
+        }
+
+        private class Project : IProject5
+        {
+            private readonly ProjectManager _manager;
+            private readonly bool _bReadOnly;
+            private bool _bSetDirty;
+            private bool _bClosed;
+
+            internal Project(ProjectManager manager, int nHandle, string stPath, Guid[] attributes)
+            {
+                _manager = manager;
+                Handle = nHandle;
+                Path = stPath;
+                attributes = attributes ?? new Guid[0];
+                Primary = attributes.Contains(ProjectAttributes.Primary);
+                Library = attributes.Contains(ProjectAttributes.Library);
+                _bReadOnly = attributes.Contains(ProjectAttributes.ReadOnly);
+            }
+
+            public int Handle { get; private set; }
+
+            private string _stPath;
+
+            public string Path
+            {
+                get { return _stPath; }
+                set { _stPath = System.IO.Path.GetFullPath(value); }
+            }
+
+            public bool Library { get; private set; }
+
+            public bool ExplicitlySaved { get; set; }
+
+            public bool Primary { get; internal set; }
+
+            public bool ReadOnly
+            {
+                get { return _bReadOnly; }
+            }
+
+            public bool Dirty
+            {
+                get
+                {
+                    IUndoManager undoMgr = _bClosed ? null : ObjectMgr.GetUndoManager(Handle);
+                    return _bSetDirty || (undoMgr != null && undoMgr.Dirty);
+                }
+            }
+
+            public void SetDirty()
+            {
+                _bSetDirty = true;
+            }
+
+            public void Save()
+            {
+                SaveAs(Path);
+            }
+
+            /// <summary>Writes to a temporary file first, so that a failed save leaves the old file.</summary>
+            public void SaveAs(string stPath)
+            {
+                if (_bClosed)
+                    throw new InvalidOperationException("The project is closed.");
+                if (_bReadOnly)
+                    throw new InvalidOperationException("The project '" + Path + "' is read-only.");
+                string stFullPath = System.IO.Path.GetFullPath(stPath);
+                IProject other = _manager.GetProjectByPath(stFullPath);
+                if (other != null && other != this)
+                    throw new InvalidOperationException("The project '" + stFullPath + "' is open already.");
+                string stFolder = System.IO.Path.GetDirectoryName(stFullPath);
+                Directory.CreateDirectory(stFolder);
+                string stTempPath = stFullPath + ".tmp";
+                using (FileStream stream = File.Create(stTempPath))
+                {
+                    ObjectMgr.SaveProject(Handle, stream, stFullPath);
+                }
+                if (File.Exists(stFullPath))
+                    File.Delete(stFullPath);
+                File.Move(stTempPath, stFullPath);
+                Path = stFullPath;
+                _bSetDirty = false;
+            }
+
+            private Guid _activeApplication;
+            private ISVNode[] _selectedSVNodes;
+
+            /// <summary>Setting another application raises ActiveApplicationChanged.</summary>
+            public Guid ActiveApplication
+            {
+                get { return _activeApplication; }
+                set
+                {
+                    if (_activeApplication == value)
+                        return;
+                    _activeApplication = value;
+                    ActiveApplicationChanged?.Invoke(this);
+                }
+            }
+
+            public event ProjectChangedEventHandler ActiveApplicationChanged;
+
+            /// <summary>Setting raises SelectionChanged.</summary>
+            public ISVNode[] SelectedSVNodes
+            {
+                get { return _selectedSVNodes; }
+                set
+                {
+                    _selectedSVNodes = value;
+                    SelectionChanged?.Invoke(this);
+                }
+            }
+
+            public event ProjectChangedEventHandler SelectionChanged;
+
+            public bool GetProfile(ref PELTELOR.ElreVia.Core.Components.Profile profile, ref string stProfileName)
+            {
+                return ObjectMgr.GetProfile(Handle, out profile, out stProfileName);
+            }
+
+            public void Close()
+            {
+                if (_bClosed)
+                    return;
+                ObjectMgr.CloseProject(Handle);
+                _bClosed = true;
+                _manager.Closed(this);
+            }
+        }
     }
 }

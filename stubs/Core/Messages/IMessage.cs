@@ -8,10 +8,15 @@ namespace PELTELOR.ElreVia.Core.Messages
     [System.Flags]
     public enum Severity : long
     {
+        None = 0,
         FatalError = 0x01,
+        Fatal = FatalError,
+        Fatal_Error = FatalError,
         Error = 0x02,
         Warning = 0x04,
         Info = 0x08,
+        Information = Info,
+        Message = Info,
         Text = 0x10
     }
 
@@ -19,12 +24,33 @@ namespace PELTELOR.ElreVia.Core.Messages
     {
         string Text { get; }
         Severity Severity { get; }
+        /// <summary>The project the message refers to; negative for none.</summary>
+        int ProjectHandle { get; }
+        /// <summary>The object the message refers to; Guid.Empty for none.</summary>
+        System.Guid ObjectGuid { get; }
+        long Position { get; }
+        short Length { get; }
+    }
+
+    /// <summary>Called when the user asks for the details of a message.</summary>
+    public delegate void MessageDetailsHandler(IMessage message, object data);
+
+    public interface IMessage2 : IMessage
+    {
+        short PositionOffset { get; }
+        Color FontColor { get; }
+    }
+
+    public interface IMessage3 : IMessage2
+    {
+        MessageDetailsHandler DetailsHandler { get; }
+        object DetailsHandlerData { get; }
     }
 
     public interface IMessage4 : IMessage
     {
         string Prefix { get; }
-        int? Number { get; }
+        uint? Number { get; }
         Icon Icon { get; }
     }
 }

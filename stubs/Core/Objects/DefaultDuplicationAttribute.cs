@@ -13,6 +13,8 @@ namespace PELTELOR.ElreVia.Core.Objects
         /// <summary>The clone gets the same reference (value types are copied as they are).</summary>
         Shallow,
         /// <summary>The same as Shallow.</summary>
+        Share,
+        /// <summary>The same as Shallow.</summary>
         Reference,
         /// <summary>The same as Shallow.</summary>
         ReferenceCopy,

@@ -22,6 +22,13 @@ namespace PELTELOR.ElreVia.Core.Objects
         void Save(IArchivable2 rootObject, Profile profile, IArchiveReporter reporter);
 
         void Save(IArchivable2 obj, ISharedDataStorage sds, Profile profile, IArchiveReporter reporter);
+
+        /// <summary>Writes the object; values kept in the shared data storage are written once there.</summary>
+        void Save(IArchivable obj, ISharedDataStorage sds);
+
+        void Initialize(string stFileName, Encoding encoding, bool bOmitXMLDeclaration);
+
+        void Initialize(Stream stream, Encoding encoding, bool bOmitXMLDeclaration);
     }
 
     public interface IArchiveWriter4 : IArchiveWriter2

@@ -31,7 +31,7 @@ namespace PELTELOR.ElreVia.Core.Objects
         IObjectProperty GetProperty(Guid propertyGuid);
     }
 
-    public interface IMetaObject : IMetaObjectStub, IDisposable
+    public interface IMetaObject : IMetaObjectStub, IDisposable, IGenericObject
     {
         /// <summary>The object; loaded on first access.</summary>
         IObject Object { get; }

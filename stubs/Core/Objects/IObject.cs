@@ -65,6 +65,52 @@ namespace PELTELOR.ElreVia.Core.Objects
     /// <summary>An object whose children keep the order in which they were added (else they are sorted).</summary>
     public interface IOrderedSubObjects
     {
+        /// <summary>Puts the child at the index among the children (-1: at the end).</summary>
+        void AddChild(Guid childGuid, int nIndex);
+
+        void RemoveChild(IMetaObject childMetaObject);
+
+        /// <summary>The child's index, or -1 where it isn't a child.</summary>
+        int GetChildIndex(Guid childGuid);
+
+        bool AcceptsChildObject(Type childObjectType, int nIndex);
+    }
+
+    /// <summary>Ordered children that the object keeps itself; the object manager clears them before
+    /// the object is added.</summary>
+    public interface IOrderedSubObjects2 : IOrderedSubObjects
+    {
+        void ClearChildren();
+    }
+
+    public interface IObject2 : IObject
+    {
+        /// <summary>Whether the object may be added without a parent.</summary>
+        bool AcceptsTopLevel(int nProjectHandle);
+    }
+
+    /// <summary>An object that is never saved with the project.</summary>
+    public interface ITransientObject : IObject
+    {
+    }
+
+    /// <summary>An object whose shown name is a translated text instead of its stored name.</summary>
+    public interface IHasLocalizedDisplayName
+    {
+        string LocalizedDisplayName { get; }
+    }
+
+    /// <summary>An object that can take another one into itself (when pasted over it).</summary>
+    public interface IMergeableObject
+    {
+        /// <summary>A merger of obj into this object, or null where it can't be merged.</summary>
+        IObjectMerger CreateMerger(IObject obj);
+    }
+
+    /// <summary>The relationship check results (IObject.CheckRelationships); 0 is valid.</summary>
+    public static class RelationshipVerificationResult
+    {
+        public const int Valid = 0;
     }
 
     /// <summary>A property that a meta object holds under the TypeGuid of the property's class.</summary>

@@ -40,6 +40,25 @@ namespace PELTELOR.ElreVia.Core.Objects
         void ObjectCreated(int nProjectHandle, Guid objectGuid);
     }
 
+    /// <summary>A factory whose wizard page can be turned into batch arguments and back; the object is
+    /// created with Create(string[]) from those arguments.</summary>
+    public interface IObjectFactory2 : IObjectFactory
+    {
+        string[] CreateBatchArgumentsFromWizardPage(Control wizardPage);
+
+        void AssignBatchArgumentsToWizardPage(Control wizardPage, string[] stsArguments);
+
+        /// <summary>Called after the object created from the batch arguments was added to a project.</summary>
+        void ObjectCreated(int nProjectHandle, Guid objectGuid, string[] stsArguments);
+    }
+
+    /// <summary>A factory whose wizard page depends on the project and the parent object.</summary>
+    public interface IObjectFactory3 : IObjectFactory2
+    {
+        /// <summary>optParentObjectGuid is Guid.Empty where the new object has no parent object.</summary>
+        Control GetWizardPage(int projectHandle, Guid optParentObjectGuid);
+    }
+
     public interface IObjectFactoryManager
     {
         IObjectFactory[] Factories { get; }

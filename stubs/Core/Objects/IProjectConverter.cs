@@ -18,10 +18,21 @@ namespace PELTELOR.ElreVia.Core.Objects
         ProjectConversionResult Import(int nProjectHandle, Stream stream, string stStreamName);
     }
 
+    /// <summary>The kind of project that a converter makes.</summary>
+    public enum ProjectType
+    {
+        Standard,
+        Library,
+        Other
+    }
+
     public interface IProjectConverterFactory
     {
         Guid FactoryGuid { get; }
         string Name { get; }
+        /// <summary>The files it converts, as "Description|patterns|Description|patterns".</summary>
+        string FileFilter { get; }
+        ProjectType ProjectType { get; }
         IProjectConverter Create();
     }
 

@@ -50,6 +50,8 @@ namespace PELTELOR.ElreVia.Core.Objects
     public interface IProjectStructure
     {
         int ProjectHandle { get; }
+        /// <summary>The top-level nodes of the project.</summary>
+        IPSNode[] GetNodes();
         IPSNode FindNode(Guid objectGuid, bool bRecursive);
         IPSNode AddNode(Guid objectGuid, IObject obj, string stName);
         IPSNode AddNodeUnchecked(Guid objectGuid, IObject obj, string stName);
@@ -95,6 +97,8 @@ namespace PELTELOR.ElreVia.Core.Objects
 
     public interface IProjectStructure6 : IProjectStructure5
     {
+        /// <summary>Adds the virtual trees and tells each step of each object to the progress handler.</summary>
+        IEnumerable<IVirtualPSNodeAdditionResult<TVirtualPSNode>> AddMultipleObjects<TVirtualPSNode>(IEnumerable<IVirtualPSRoot<TVirtualPSNode>> roots, ObjectAdditionProgressHandler<TVirtualPSNode> progressHandler) where TVirtualPSNode : IVirtualPSNode;
     }
 
     /// <summary>An object to add, with its children, before it exists in the project.</summary>
@@ -140,6 +144,8 @@ namespace PELTELOR.ElreVia.Core.Objects
         IMetaObject MetaObject { get; }
         IObject Object { get; }
         string[] Path { get; }
+        bool IsRoot { get; }
+        Guid ParentSVNodeGuid { get; }
     }
 
     public interface IPSObjectStream

@@ -108,10 +108,9 @@ namespace PELTELOR.ElreVia.Core.Objects
         bool SetParentObject(Guid structuredView, Guid parentObject);
     }
 
+    /// <summary>IsRoot and ParentSVNodeGuid are declared by IPSObjectStreamEntry.</summary>
     public interface ISVObjectStreamEntry : IPSObjectStreamEntry
     {
-        bool IsRoot { get; }
-        Guid ParentSVNodeGuid { get; }
     }
 
     public interface ISVObjectStreamEntry2 : ISVObjectStreamEntry
@@ -274,6 +273,7 @@ namespace PELTELOR.ElreVia.Core.Objects
     public class SVNodesCopyingEventArgs : EventArgs
     {
         public SVNodesCopyingEventArgs(int nProjectHandle, Guid[] objectGuids) { ProjectHandle = nProjectHandle; ObjectGuids = objectGuids; }
+        public SVNodesCopyingEventArgs(int nProjectHandle, System.Collections.Generic.IEnumerable<Guid> objectGuids) : this(nProjectHandle, System.Linq.Enumerable.ToArray(objectGuids)) { }
         public int ProjectHandle { get; private set; }
         public Guid[] ObjectGuids { get; private set; }
         public bool Cancel { get; set; }

@@ -3,6 +3,7 @@
 // the object manager then throws it.
 using System;
 using System.IO;
+using PELTELOR.ElreVia.Core.Components;
 
 namespace PELTELOR.ElreVia.Core.Objects
 {
@@ -107,6 +108,35 @@ namespace PELTELOR.ElreVia.Core.Objects
         }
     }
 
+    /// <summary>A save for the versions of a storage profile.</summary>
+    public class ProjectSavingEventArgs2 : ProjectSavingEventArgs
+    {
+        public ProjectSavingEventArgs2(int nProjectHandle, Stream stream, string stStreamName, string stWorkingFolder, Profile profile, string stProfileName)
+            : base(nProjectHandle, stream, stStreamName, stWorkingFolder)
+        {
+            Profile = profile;
+            ProfileName = stProfileName;
+        }
+
+        public Profile Profile { get; private set; }
+
+        public string ProfileName { get; private set; }
+    }
+
+    public class ProjectSavedEventArgs2 : ProjectSavedEventArgs
+    {
+        public ProjectSavedEventArgs2(int nProjectHandle, Stream stream, string stStreamName, string stWorkingFolder, Profile profile, string stProfileName)
+            : base(nProjectHandle, stream, stStreamName, stWorkingFolder)
+        {
+            Profile = profile;
+            ProfileName = stProfileName;
+        }
+
+        public Profile Profile { get; private set; }
+
+        public string ProfileName { get; private set; }
+    }
+
     public class ProjectClosingEventArgs : ProjectEventArgs
     {
         public ProjectClosingEventArgs(int nProjectHandle)
@@ -150,6 +180,15 @@ namespace PELTELOR.ElreVia.Core.Objects
 
         /// <summary>The password a handler gives; null if none.</summary>
         public string Password { get; set; }
+
+        /// <summary>Gives the password to open the stream with.</summary>
+        public void Proceed(string stPassword)
+        {
+            Password = stPassword;
+        }
+
+        /// <summary>Set by a handler that refuses to give a password.</summary>
+        public Exception Exception { get; set; }
 
         public bool Cancel { get; set; }
     }
@@ -232,6 +271,12 @@ namespace PELTELOR.ElreVia.Core.Objects
         public int Index { get; private set; }
 
         public Exception Exception { get; set; }
+
+        /// <summary>Vetoes the addition: the object manager throws the exception.</summary>
+        public void Cancel(Exception exception)
+        {
+            Exception = exception;
+        }
     }
 
     public class ObjectAddingEventArgs2 : ObjectAddingEventArgs
@@ -458,6 +503,29 @@ namespace PELTELOR.ElreVia.Core.Objects
         }
     }
 
+    /// <summary>The warning about the object of a type whose data the storage profile can't keep whole.</summary>
+    public class LossOfDataWarningEventArgs2 : LossOfDataWarningEventArgs
+    {
+        public LossOfDataWarningEventArgs2(int nProjectHandle, Guid objectGuid, Type objectType)
+            : base(nProjectHandle, objectGuid, objectType == null ? null : objectType.FullName)
+        {
+            ObjectType = objectType;
+        }
+
+        public Type ObjectType { get; private set; }
+    }
+
+    public class UnserializableDataErrorEventArgs2 : UnserializableDataErrorEventArgs
+    {
+        public UnserializableDataErrorEventArgs2(int nProjectHandle, Guid objectGuid, Type objectType)
+            : base(nProjectHandle, objectGuid, objectType == null ? null : objectType.FullName)
+        {
+            ObjectType = objectType;
+        }
+
+        public Type ObjectType { get; private set; }
+    }
+
     public class UnknownDataWarningEventArgs : EventArgs
     {
         public UnknownDataWarningEventArgs(int nProjectHandle, Guid objectGuid)
@@ -485,8 +553,8 @@ namespace PELTELOR.ElreVia.Core.Objects
     public delegate void ObjectPropertyModifyingEventHandler(object sender, ObjectPropertyCancelEventArgs e);
     public delegate void ObjectPropertyModifiedEventHandler(object sender, ObjectPropertyEventArgs e);
 
-    /// <summary>Told when an undo or redo sets an object again; its result says whether to go on.</summary>
-    public delegate void UndoSetObjectNotificationHandler(int nProjectHandle, Guid objectGuid, bool bUndo);
+    /// <summary>Asked when an undo would set an object again; false refuses the undo.</summary>
+    public delegate bool UndoSetObjectNotificationHandler(int nProjectHandle, Guid objectGuid);
 
     #endregion
 }

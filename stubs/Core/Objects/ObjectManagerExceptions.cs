@@ -92,6 +92,13 @@ namespace PELTELOR.ElreVia.Core.Objects
         public CancelledByUserException() : base("Cancelled by the user.") { }
     }
 
+    /// <summary>An operation that was cancelled and needs no message.</summary>
+    public class SilentOperationCancelledException : Exception
+    {
+        public SilentOperationCancelledException() : base("The operation was cancelled.") { }
+        public SilentOperationCancelledException(string stMessage) : base(stMessage ?? "The operation was cancelled.") { }
+    }
+
     public class DongleRequiredException : Exception
     {
         public DongleRequiredException(string stStreamName, IDongleEncryption dongleEncryption) : base("The project '" + stStreamName + "' needs a registered dongle.")

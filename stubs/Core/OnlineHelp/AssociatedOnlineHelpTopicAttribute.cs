@@ -3,7 +3,7 @@ using System;
 
 namespace PELTELOR.ElreVia.Core.OnlineHelp
 {
-    [AttributeUsage(AttributeTargets.All, AllowMultiple = false)]
+    [AttributeUsage(AttributeTargets.All, AllowMultiple = true)]
     public class AssociatedOnlineHelpTopicAttribute : Attribute
     {
         public AssociatedOnlineHelpTopicAttribute(string stTopic)

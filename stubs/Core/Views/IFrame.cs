@@ -1,11 +1,79 @@
 // Part of the stand-in for the platform: the main frame (the stand-in is
 // PELTELOR.ElreVia.Core.Views.MainFrame).
+using System;
+using System.Drawing;
 using System.Windows.Forms;
 
 namespace PELTELOR.ElreVia.Core.Views
 {
+    /// <summary>Decides whether a command (by its TypeGuid) is offered in a context menu.</summary>
+    public delegate bool ContextMenuFilterCallback(Guid commandGuid);
+
     public interface IFrame
     {
         Form Form { get; }
+
+        /// <summary>The view in front, or null.</summary>
+        IView ActiveView { get; set; }
+
+        /// <summary>Opens the view of the factory with the given TypeGuid (or brings it to the front).</summary>
+        IView OpenView(Guid factoryGuid, string stInstanceArgs);
+
+        /// <summary>The view and editor view factories of the loaded parts.</summary>
+        IViewFactoryManager ViewFactoryManager { get; }
+
+        /// <summary>Opens an editor view of the object, made by the editor view factory with the given TypeGuid.</summary>
+        IEditorView OpenEditorView(PELTELOR.ElreVia.Core.Objects.IMetaObjectStub mos, Guid factoryGuid, string stInstanceArgs);
+
+        /// <summary>The open views of the factory with the given TypeGuid.</summary>
+        IView[] GetViews(Guid factoryGuid);
+
+        /// <summary>All open views.</summary>
+        IView[] GetViews();
+
+        /// <summary>Shows the view's caption again (it has changed).</summary>
+        void UpdateCaption(IView view);
+
+        /// <summary>Shows the context menu of the standard commands at a point of a control.</summary>
+        void DisplayContextMenu(Guid contextGuid, Guid[] commandGuids, ContextMenuFilterCallback filter, Control control, Point pt);
+    }
+
+    public interface IFrame2 : IFrame
+    {
+    }
+
+    public interface IFrame3 : IFrame2
+    {
+    }
+
+    public interface IFrame4 : IFrame3
+    {
+    }
+
+    public interface IFrame5 : IFrame4
+    {
+        /// <summary>What the frame knows about an open view (its factory), or null.</summary>
+        IViewInfo GetViewInfo(IView view);
+    }
+
+    public interface IFrame6 : IFrame5
+    {
+    }
+
+    public interface IFrame7 : IFrame6
+    {
+    }
+
+    public interface IFrame8 : IFrame7
+    {
+    }
+
+    public interface IFrame9 : IFrame8
+    {
+        /// <summary>Opens the view as OpenView(factoryGuid, stInstanceArgs); with bActivate it is brought to the front.</summary>
+        IView OpenView(Guid factoryGuid, string stInstanceArgs, bool bActivate);
+
+        /// <summary>Draws the user's eye to the view (its page title is marked until it is shown).</summary>
+        void FlashView(IView view);
     }
 }

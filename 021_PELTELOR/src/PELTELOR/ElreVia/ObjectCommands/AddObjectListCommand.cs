@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Commands;
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Core.IECProperties;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Utilities;
 
@@ -76,6 +75,15 @@ namespace PELTELOR.ElreVia.ObjectCommands
 		public string[] CreateBatchArguments(int nIndex)
 		{
 			return CreateBatchArguments(nIndex, true);
+		}
+
+		/// <summary>
+		/// A list command runs through its subcommands; the command itself takes no arguments
+		/// (null cancels).
+		/// </summary>
+		string[] ICommand.CreateBatchArguments()
+		{
+			return null;
 		}
 		#region ICommand Members
 

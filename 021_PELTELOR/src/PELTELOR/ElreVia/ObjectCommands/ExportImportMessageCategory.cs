@@ -2,12 +2,10 @@ using System;
 using System.Text;
 using System.Drawing;
 using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.Core.Attributes;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Commands;
 using PELTELOR.ElreVia.Core.Messages;
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.ObjectCommands.Properties;
 using PELTELOR.ElreVia.Utilities;
 
 namespace PELTELOR.ElreVia.ObjectCommands

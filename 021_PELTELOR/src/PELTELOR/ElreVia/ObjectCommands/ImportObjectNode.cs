@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
+using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Controls.Controls;
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.SystemInstances;
 using PELTELOR.ElreVia.Core.Components;
 using System.Drawing;
 using PELTELOR.ElreVia.Utilities;

@@ -1,8 +1,8 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
+using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Controls.Controls;
-using PELTELOR.ElreVia.Core.SystemInstances;
 
 namespace PELTELOR.ElreVia.ObjectCommands
 {

@@ -2,7 +2,6 @@ using System;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Commands;
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.ObjectCommands.Properties;
 
 namespace PELTELOR.ElreVia.ObjectCommands
 {

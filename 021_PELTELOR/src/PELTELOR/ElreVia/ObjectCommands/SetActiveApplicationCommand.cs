@@ -4,13 +4,11 @@ using System.Text;
 using System.Drawing;
 using PELTELOR.ElreVia.ApplicationObject;
 using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.Core.Attributes;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Commands;
 using PELTELOR.ElreVia.Core.Messages;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Utilities;
-using PELTELOR.ElreVia.ObjectCommands.Properties;
 using PELTELOR.ElreVia.Core.OnlineHelp;
 namespace PELTELOR.ElreVia.ObjectCommands
 {

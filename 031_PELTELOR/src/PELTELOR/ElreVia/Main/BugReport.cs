@@ -98,6 +98,14 @@ namespace PELTELOR.ElreVia.Main
 			}
 		}
 		/// <summary>
+		/// The text of the exception file: the exception and its inner exceptions.
+		/// </summary>
+		public string ExceptionText
+		{
+			get { return File.ReadAllText(_stExceptionFile); }
+		}
+
+		/// <summary>
 		/// Called upon UI completion to set user options.
 		/// </summary>
 		/// <param name="stUserDescription">The user's description of the exception.</param>

@@ -10,7 +10,6 @@ using PELTELOR.ElreVia.Core.Commands;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Online;
-using PELTELOR.ElreVia.Core.Resources;
 using PELTELOR.ElreVia.Core.Views;
 
 using PELTELOR.ElreVia.NavigatorControl;

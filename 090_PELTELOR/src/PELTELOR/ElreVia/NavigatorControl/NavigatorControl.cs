@@ -9,18 +9,12 @@ using System.Windows.Forms;
 using System.Diagnostics;
 
 using PELTELOR.ElreVia.Controls;
-using PELTELOR.ElreVia.Controls.Collections;
 using PELTELOR.ElreVia.Controls.Common;
-using PELTELOR.ElreVia.Controls.Adapters;
 using PELTELOR.ElreVia.Controls.Controls;
-using PELTELOR.ElreVia.Controls.Dialogs;
 
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Views;
-using PELTELOR.ElreVia.Core.Settings;
-using PELTELOR.ElreVia.Core.Dialogs;
-using PELTELOR.ElreVia.Core.DeviceObject;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.OnlineHelp;
 using PELTELOR.ElreVia.Core.LanguageModel;

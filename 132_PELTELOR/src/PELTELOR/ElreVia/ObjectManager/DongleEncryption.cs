@@ -98,7 +98,7 @@ namespace PELTELOR.ElreVia.ObjectManager
                 // The entry is stored only after CreateByID and Encrypt succeed, so a failure
                 // leaves the dongle unregistered.
                 _registeredDongleData[stId] =
-                    new DongleData(cmDongle.Info.SerialNumber, encryptedSecretData);
+                    new DongleData(cmDongle.Info.SerialNumber.ToString(), encryptedSecretData);
             }
         }
 

@@ -15,7 +15,7 @@ namespace PELTELOR.ElreVia.ObjectManager
 	/// <summary>
 	/// This class is meant to be an internal implememtation.
 	/// </summary>
-	internal class ProjectStructure:IProjectStructure6
+	internal partial class ProjectStructure:IProjectStructure6
 	{
 		#region member variables
 		private Project _project;

@@ -25,7 +25,9 @@ namespace PELTELOR.ElreVia.ObjectManager
 			{
 				LList<SVNode> children = new LList<SVNode>(_childNodes);
 				SVNode self = this as SVNode;
-				if (self != null && self.OrderedSubObjects)
+				// The node of an object that is being removed has no meta object any more; the order
+				// matters only where there are two children or more.
+				if (self != null && children.Count > 1 && SV.ObjectMgr.ExistsObject(SV.ProjectHandle, self.ObjectGuid) && self.OrderedSubObjects)
 					children.Sort((a, b) => a.Index.CompareTo(b.Index));
 				else
 					children.Sort((a, b) => string.Compare(a.Name, b.Name, StringComparison.OrdinalIgnoreCase));
@@ -55,6 +57,26 @@ namespace PELTELOR.ElreVia.ObjectManager
 				return;
 			_childNodes.Remove(node);
 			node.SetParent(null);
+		}
+
+		/// <summary>
+		/// Whether a pasted folder has its equal here: a child folder of the same name. Its guid is
+		/// given back, so that the children of the pasted folder go into the existing one.
+		/// </summary>
+		internal bool IsFolderExisting(PastedObject pasted, out Guid existingFolderGuid)
+		{
+			existingFolderGuid = Guid.Empty;
+			if (!(pasted.Object is IFolderObject))
+				return false;
+			foreach (SVNode child in _childNodes)
+			{
+				if (child.IsFolder && string.Equals(child.Name, pasted.Name, StringComparison.OrdinalIgnoreCase))
+				{
+					existingFolderGuid = child.ObjectGuid;
+					return true;
+				}
+			}
+			return false;
 		}
 
 		internal void ClearNodes()

@@ -234,6 +234,19 @@ namespace PELTELOR.ElreVia.ObjectManager
 			}
 		}
 
+		/// <summary>
+		/// The guid of the parent as the upstream handler is told it.
+		/// </summary>
+		internal Guid ParentGuid
+		{
+			get { return _parent != null ? _parent.NewGuid : _parentNode != null ? _parentNode.ObjectGuid : Guid.Empty; }
+		}
+
+		internal void DoneForSingleObject()
+		{
+			CallUpstreamHandler(ObjectAdditionProgressType.DoneForSingleObject);
+		}
+
 		public void WasAdded(Guid actualGuid)
 		{
 			System.Diagnostics.Debug.Assert(actualGuid != Guid.Empty);

@@ -1,7 +1,6 @@
 using System.Drawing;
 
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.SystemInstances;
 using PELTELOR.ElreVia.Controls.Controls;
 
 namespace PELTELOR.ElreVia.ObjectCommands.MultipleSelectionDialog

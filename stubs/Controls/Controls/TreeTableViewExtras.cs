@@ -1,0 +1,188 @@
+// Part of the stand-in for the platform: more of the tree table view (PELTELOR.ElreVia.Controls.Controls):
+// its node events, the selection, focus and expansion of its rows, a row's bounds, and nodes with tool tips.
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Linq;
+using System.Windows.Forms;
+
+namespace PELTELOR.ElreVia.Controls.Controls
+{
+    public class TreeTableViewNodeCollection : List<TreeTableViewNode>
+    {
+    }
+
+    /// <summary>A node that gives a tool tip for its cells.</summary>
+    public interface ITreeTableNode2 : ITreeTableNode
+    {
+        string GetToolTipText(int nColumnIndex);
+    }
+
+    public enum CellBoundsPortion
+    {
+        All,
+        Cell,
+        Text,
+        Data
+    }
+
+    public class TreeTableViewEventArgs : EventArgs
+    {
+        public TreeTableViewEventArgs(TreeTableViewNode node) { Node = node; }
+        public TreeTableViewNode Node { get; private set; }
+    }
+
+    public delegate void TreeTableViewEventHandler(object sender, TreeTableViewEventArgs e);
+
+    public class TreeTableViewEditEventArgs : TreeTableViewEventArgs
+    {
+        public TreeTableViewEditEventArgs(TreeTableViewNode node, int nColumnIndex) : base(node) { ColumnIndex = nColumnIndex; }
+        public int ColumnIndex { get; private set; }
+        public bool Cancel { get; set; }
+    }
+
+    public delegate void TreeTableViewEditEventHandler(object sender, TreeTableViewEditEventArgs e);
+
+    public class TreeTableViewDragEventArgs : EventArgs
+    {
+        public TreeTableViewDragEventArgs(TreeTableViewNode[] nodes, MouseButtons button) { Nodes = nodes; Button = button; }
+        public TreeTableViewNode[] Nodes { get; private set; }
+        public MouseButtons Button { get; private set; }
+    }
+
+    public delegate void TreeTableViewDragEventHandler(object sender, TreeTableViewDragEventArgs e);
+
+    public partial class TreeTableView
+    {
+        public event TreeTableViewEventHandler AfterExpand;
+        public event TreeTableViewEventHandler AfterCollapse;
+        public event TreeTableViewEditEventHandler BeforeEdit;
+        public event TreeTableViewDragEventHandler NodeDrag;
+        public new event EventHandler Scroll;
+
+        internal void RaiseAfterExpand(TreeTableViewNode node) { AfterExpand?.Invoke(this, new TreeTableViewEventArgs(node)); }
+        internal void RaiseAfterCollapse(TreeTableViewNode node) { AfterCollapse?.Invoke(this, new TreeTableViewEventArgs(node)); }
+
+        /// <summary>Asks BeforeEdit whether the cell may be edited.</summary>
+        protected bool OnBeforeEdit(TreeTableViewNode node, int nColumnIndex)
+        {
+            TreeTableViewEditEventArgs e = new TreeTableViewEditEventArgs(node, nColumnIndex);
+            BeforeEdit?.Invoke(this, e);
+            return !e.Cancel;
+        }
+
+        protected void OnNodeDrag(TreeTableViewNode[] nodes, MouseButtons button) { NodeDrag?.Invoke(this, new TreeTableViewDragEventArgs(nodes, button)); }
+        protected void OnScroll() { Scroll?.Invoke(this, EventArgs.Empty); }
+
+        internal ListViewItem FindItem(TreeTableViewNode node)
+        {
+            return _listView.Items.Cast<ListViewItem>().FirstOrDefault(item => item.Tag == node);
+        }
+
+        public TreeTableViewNode FocusedNode
+        {
+            get { return _listView.FocusedItem == null ? null : (TreeTableViewNode)_listView.FocusedItem.Tag; }
+        }
+
+        /// <summary>The row at the point of the view's client area, or null.</summary>
+        public TreeTableViewNode GetNodeAt(int x, int y)
+        {
+            Point point = _listView.PointToClient(PointToScreen(new Point(x, y)));
+            ListViewItem item = _listView.GetItemAt(point.X, point.Y);
+            return item == null ? null : (TreeTableViewNode)item.Tag;
+        }
+
+        public void DeselectAll()
+        {
+            _listView.SelectedItems.Clear();
+        }
+
+        public void ExpandAll()
+        {
+            SetExpandedAll(Nodes, true);
+            Rebuild();
+        }
+
+        public void CollapseAll()
+        {
+            SetExpandedAll(Nodes, false);
+            Rebuild();
+        }
+
+        internal static void SetExpandedAll(IEnumerable<TreeTableViewNode> nodes, bool bExpanded)
+        {
+            foreach (TreeTableViewNode node in nodes)
+            {
+                node.Expanded = bExpanded;
+                SetExpandedAll(node.Nodes, bExpanded);
+            }
+        }
+    }
+
+    public partial class TreeTableViewNode
+    {
+        private ListViewItem Item
+        {
+            get { return View.FindItem(this); }
+        }
+
+        /// <summary>Expands the parents, so that the row is shown, and scrolls to it.</summary>
+        public void EnsureVisible()
+        {
+            bool bChanged = false;
+            for (TreeTableViewNode parent = Parent; parent != null; parent = parent.Parent)
+            {
+                if (!parent.Expanded)
+                {
+                    parent.Expanded = true;
+                    bChanged = true;
+                }
+            }
+            if (bChanged)
+                View.Rebuild();
+            ListViewItem item = View.GetViewNode(ModelNode) == null ? null : View.GetViewNode(ModelNode).Item;
+            if (item != null)
+                item.EnsureVisible();
+        }
+
+        public void Toggle()
+        {
+            if (Expanded)
+                Collapse();
+            else
+                Expand();
+        }
+
+        public void CollapseAll()
+        {
+            TreeTableView.SetExpandedAll(new[] { this }, false);
+            View.Rebuild();
+        }
+
+        public bool Focused
+        {
+            get { ListViewItem item = Item; return item != null && item.Focused; }
+        }
+
+        public void Focus()
+        {
+            ListViewItem item = Item;
+            if (item != null)
+                item.Focused = true;
+        }
+
+        /// <summary>Focuses the row (a row has one focus, whatever the column).</summary>
+        public void Focus(int nColumnIndex)
+        {
+            Focus();
+        }
+
+        public Rectangle GetBounds(int nColumnIndex, CellBoundsPortion portion)
+        {
+            ListViewItem item = Item;
+            if (item == null)
+                return Rectangle.Empty;
+            return nColumnIndex == 0 ? item.Bounds : item.SubItems[nColumnIndex].Bounds;
+        }
+    }
+}

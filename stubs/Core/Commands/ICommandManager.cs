@@ -1,0 +1,38 @@
+// Part of the stand-in for the platform: the engine's command manager (SystemInstances.Engine.CommandManager);
+// the stand-in is PELTELOR.ElreVia.Core.Engine.CommandManager.
+using System;
+
+namespace PELTELOR.ElreVia.Core.Commands
+{
+    public interface ICommandManager
+    {
+        /// <summary>The command of the given TypeGuid, or null where no loaded part has it.</summary>
+        ICommand GetCommand(Guid commandGuid);
+
+        /// <summary>The commands of the loaded parts.</summary>
+        ICommand[] Commands { get; }
+
+        /// <summary>The command whose batch words (BatchCommand) begin the tokens, the longest such; null for none.</summary>
+        ICommand GetBatchCommand(string[] tokens);
+    }
+
+    public interface ICommandManager2 : ICommandManager
+    {
+        /// <summary>Runs a standard command as picking it in the menu does.</summary>
+        void ExecuteStandardCommand(Guid commandGuid, bool bContextMenu);
+
+        /// <summary>Runs the command in batch with the arguments; an unknown command is an ArgumentException.</summary>
+        void ExecuteCommand(Guid commandGuid, params string[] arguments);
+    }
+
+    public interface ICommandManager3 : ICommandManager2
+    {
+        bool GetCommandEnabled(Guid commandGuid);
+
+        bool IsCommandVisible(Guid commandGuid, bool bContextMenu);
+    }
+
+    public interface ICommandManager4 : ICommandManager3
+    {
+    }
+}

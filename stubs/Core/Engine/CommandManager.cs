@@ -1,0 +1,89 @@
+// Part of the stand-in for the platform: the command manager. It creates each command of the loaded
+// parts once, by its TypeGuid, and runs it as the frame's menu does.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using PELTELOR.ElreVia.Core.Commands;
+using PELTELOR.ElreVia.Core.Components;
+
+namespace PELTELOR.ElreVia.Core.Engine
+{
+    public class CommandManager : ICommandManager4
+    {
+        private readonly Dictionary<Guid, ICommand> _commands = new Dictionary<Guid, ICommand>();
+
+        public ICommand GetCommand(Guid commandGuid)
+        {
+            lock (_commands)
+            {
+                ICommand command;
+                if (!_commands.TryGetValue(commandGuid, out command))
+                {
+                    try
+                    {
+                        command = ComponentManager.Singleton.CreateInstance(commandGuid) as ICommand;
+                    }
+                    catch (ArgumentException)
+                    {
+                        command = null;
+                    }
+                    _commands[commandGuid] = command;
+                }
+                return command;
+            }
+        }
+
+        public ICommand[] Commands
+        {
+            get
+            {
+                return ComponentManager.Singleton.PlugInCache.GetTypesFast(typeof(ICommand).FullName, null)
+                    .Select(GetCommand).Where(c => c != null).ToArray();
+            }
+        }
+
+        public ICommand GetBatchCommand(string[] tokens)
+        {
+            if (tokens == null)
+                return null;
+            return Commands
+                .Where(c => c.BatchCommand != null && c.BatchCommand.Length > 0 && c.BatchCommand.Length <= tokens.Length
+                    && c.BatchCommand.Select((word, i) => string.Equals(word, tokens[i], StringComparison.OrdinalIgnoreCase)).All(b => b))
+                .OrderByDescending(c => c.BatchCommand.Length)
+                .FirstOrDefault();
+        }
+
+        public void ExecuteCommand(Guid commandGuid, params string[] arguments)
+        {
+            ICommand command = GetCommand(commandGuid);
+            if (command == null)
+                throw new ArgumentException("No command with the GUID " + commandGuid.ToString("B") + " is loaded.");
+            command.ExecuteBatch(arguments ?? new string[0]);
+        }
+
+        public void ExecuteStandardCommand(Guid commandGuid, bool bContextMenu)
+        {
+            ICommand command = GetCommand(commandGuid);
+            if (command == null || !GetCommandEnabled(commandGuid) || !IsCommandVisible(commandGuid, bContextMenu))
+                return;
+            string[] arguments = command.CreateBatchArguments();
+            if (arguments != null)
+                command.ExecuteBatch(arguments);
+        }
+
+        public bool GetCommandEnabled(Guid commandGuid)
+        {
+            ICommand command = GetCommand(commandGuid);
+            return command != null && command.Enabled;
+        }
+
+        public bool IsCommandVisible(Guid commandGuid, bool bContextMenu)
+        {
+            ICommand command = GetCommand(commandGuid);
+            if (command == null)
+                return false;
+            IStandardCommand standard = command as IStandardCommand;
+            return standard == null || standard.IsVisible(bContextMenu);
+        }
+    }
+}

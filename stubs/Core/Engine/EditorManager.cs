@@ -1,0 +1,47 @@
+// Part of the stand-in for the platform: the engine's editor manager; it keeps the editors that were
+// added until they are closed.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace PELTELOR.ElreVia.Core.Engine
+{
+    public class EditorManager : IEditorManager
+    {
+        private readonly List<IEditor> _editors = new List<IEditor>();
+
+        public IEditor[] GetEditors()
+        {
+            return _editors.ToArray();
+        }
+
+        public IEditor[] GetEditors(int nProjectHandle, Guid objectGuid)
+        {
+            return _editors.Where(e => e.ProjectHandle == nProjectHandle && e.ObjectGuid == objectGuid).ToArray();
+        }
+
+        public void AddEditor(IEditor editor)
+        {
+            if (editor == null)
+                throw new ArgumentNullException("editor");
+            if (!_editors.Contains(editor))
+                _editors.Add(editor);
+        }
+
+        public void SaveEditor(IEditor editor, bool bCommit)
+        {
+            editor.Save(bCommit);
+        }
+
+        public void SaveAllEditors(bool bCommit)
+        {
+            foreach (IEditor editor in _editors.ToArray())
+                editor.Save(bCommit);
+        }
+
+        public void CloseEditor(IEditor editor)
+        {
+            _editors.Remove(editor);
+        }
+    }
+}

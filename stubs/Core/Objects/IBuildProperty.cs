@@ -1,0 +1,9 @@
+// Part of the stand-in for the platform: the build property of an object (held by its meta object).
+namespace PELTELOR.ElreVia.Core.Objects
+{
+    public interface IBuildProperty : IObjectProperty
+    {
+        /// <summary>The object takes no part in the build.</summary>
+        bool ExcludeFromBuild { get; }
+    }
+}

@@ -1,0 +1,17 @@
+// Part of the stand-in for the platform: where a view may dock in the main frame.
+using System;
+
+namespace PELTELOR.ElreVia.Core.Views
+{
+    [Flags]
+    public enum DockingPosition
+    {
+        Left = 0x1,
+        Right = 0x2,
+        Top = 0x4,
+        Bottom = 0x8,
+        Float = 0x10,
+        Document = 0x20,
+        All = Left | Right | Top | Bottom | Float | Document
+    }
+}

@@ -1,0 +1,39 @@
+// Part of the stand-in for the platform: a view that edits one object (IEditorView) and its
+// factory, and the property pages of an object (IPropertiesEditorView), which the properties
+// dialog creates for every object type they accept.
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+using PELTELOR.ElreVia.Core.Objects;
+
+namespace PELTELOR.ElreVia.Core.Views
+{
+    public interface IEditorView : IEditor
+    {
+        Control Control { get; }
+
+        /// <summary>Selects the text at the (combined) position.</summary>
+        void Select(long nPosition, int nLength);
+    }
+
+    public interface IEditorViewFactory
+    {
+        string Name { get; }
+        string Description { get; }
+        Icon SmallIcon { get; }
+        Icon LargeIcon { get; }
+        /// <summary>Whether the view edits objects of the type (with editors of the embedded types).</summary>
+        bool AcceptsObjectType(Type objectType, Type[] embeddedObjectTypes);
+    }
+
+    public interface IPropertiesEditorView : IEditorView
+    {
+        /// <summary>The editor (the properties dialog) that holds the object of the page.</summary>
+        void Initialize(IEditor editor);
+    }
+
+    public interface IPropertiesEditorViewFactory : IEditorViewFactory
+    {
+        IPropertiesEditorView Create(IMetaObjectStub mos);
+    }
+}

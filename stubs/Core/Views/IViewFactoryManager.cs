@@ -1,0 +1,12 @@
+// Part of the stand-in for the platform: the frame's knowledge of the view and editor view factories
+// of the loaded parts (IFrame.ViewFactoryManager); the stand-in is in MainFrame.
+using System;
+
+namespace PELTELOR.ElreVia.Core.Views
+{
+    public interface IViewFactoryManager
+    {
+        /// <summary>The TypeGuid of the first editor view factory that accepts the object type, or Guid.Empty.</summary>
+        Guid GetDefaultEditorViewFactory(Type objectType, Type[] embeddedObjectTypes);
+    }
+}

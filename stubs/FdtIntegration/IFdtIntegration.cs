@@ -1,0 +1,25 @@
+// Part of the stand-in for the platform: the FDT integration service (a system instance that only
+// exists where an FDT part is loaded) and the features it answers for.
+using System;
+
+namespace PELTELOR.ElreVia.FdtIntegration
+{
+    public enum FdtFeature
+    {
+        ExportChangesOnly
+    }
+
+    public interface IFdtIntegration
+    {
+    }
+
+    public interface IFdtIntegration2 : IFdtIntegration
+    {
+    }
+
+    public interface IFdtIntegration3 : IFdtIntegration2
+    {
+        /// <summary>bool.TrueString or bool.FalseString, or another text where the object is no FDT object.</summary>
+        string CheckFdtFeatureSupport(FdtFeature feature, Guid objectGuid, bool bDefault, object parameter);
+    }
+}

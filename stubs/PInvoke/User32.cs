@@ -1,0 +1,56 @@
+// Part of the stand-in for the platform: the user32 calls that the parts make, done with Windows Forms
+// where this machine has no user32.
+using System;
+using System.Drawing;
+using System.Media;
+using System.Windows.Forms;
+
+namespace PELTELOR.ElreVia.PInvoke
+{
+    public static class WindowsMessages
+    {
+        public const uint WM_NCHITTEST = 0x0084;
+    }
+
+    public enum WindowsConstants
+    {
+        HTNOWHERE = 0,
+        HTCLIENT = 1,
+        HTVSCROLL = 7
+    }
+
+    public static class User32
+    {
+        /// <summary>Waits for the next window message: here a short sleep, after which the caller pumps the messages.</summary>
+        public static bool WaitMessage()
+        {
+            System.Threading.Thread.Sleep(1);
+            return true;
+        }
+
+        public static bool MessageBeep(uint uType)
+        {
+            SystemSounds.Beep.Play();
+            return true;
+        }
+
+        /// <summary>
+        /// WM_NCHITTEST: whether the screen point (x in the low word, y in the high word of lParam)
+        /// is on the window's vertical scroll bar, in its client area, or outside. Other messages: 0.
+        /// </summary>
+        public static int SendMessage(IntPtr hWnd, uint msg, int wParam, uint lParam)
+        {
+            Control control = Control.FromHandle(hWnd);
+            if (msg != WindowsMessages.WM_NCHITTEST || control == null)
+                return (int)WindowsConstants.HTNOWHERE;
+            Point point = control.PointToClient(new Point((short)(lParam & 0xFFFF), (short)(lParam >> 16)));
+            ScrollableControl scrollable = control as ScrollableControl;
+            bool bVScroll = scrollable != null && scrollable.VerticalScroll.Visible;
+            if (bVScroll && point.X >= control.ClientSize.Width && point.X < control.Width && point.Y >= 0 && point.Y < control.Height)
+                return (int)WindowsConstants.HTVSCROLL;
+            if (control.ClientRectangle.Contains(point))
+                return (int)WindowsConstants.HTCLIENT;
+            return (int)WindowsConstants.HTNOWHERE;
+        }
+    }
+}

@@ -1,0 +1,41 @@
+// Part of the stand-in for the platform: the project information object (ProjectInfoObject of
+// part 048), its versions and library categories, and the services that create them (part 056).
+using System;
+
+namespace PELTELOR.ElreVia.ProjectInfoObject
+{
+    public interface IVersion
+    {
+        int Major { get; }
+        int Minor { get; }
+        int Build { get; }
+        int Revision { get; }
+        Version ToVersion();
+    }
+
+    public interface ILibraryCategory
+    {
+        Guid Id { get; }
+        Guid ParentCategoryId { get; }
+        string DefaultName { get; }
+        IVersion Version { get; }
+    }
+
+    /// <summary>The properties of a project (title, version, company, ...), keyed by name.</summary>
+    public interface IProjectInfoObject : PELTELOR.ElreVia.Core.Objects.IObject
+    {
+        bool ContainsValue(string stKey);
+        object GetValue(string stKey);
+        void PutValue(string stKey, object value);
+        void RemoveValue(string stKey);
+        string[] Keys { get; }
+        bool GeneratePropertyAccessorFunctions { get; set; }
+    }
+
+    public interface IProjectInfoServices
+    {
+        IVersion CreateVersion(string version);
+        IVersion CreateVersion(Version version);
+        ILibraryCategory[] CreateLibraryCategoryArray(int size);
+    }
+}

@@ -1,0 +1,115 @@
+using System;
+using System.IO;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Commands;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Objects;
+using Xunit;
+
+namespace Program.Tests
+{
+    // Part 021 ObjectCommands: native XML export and import, through the services and commands
+    // that the program creates by their TypeGuid.
+    public class Part021_ObjectCommands
+    {
+        static readonly Guid ExportService = new Guid("{44080962-426F-4d1f-951A-FA5ADA0A0550}");
+        static readonly Guid ImportService = new Guid("{C8A8DDDB-A7E9-45e9-8BBF-512970C98725}");
+        static readonly Guid ExportCommand = new Guid("{2B5CA59B-BA1D-457d-8F49-0016A3F0E4D7}");
+        static readonly Guid ImportCommand = new Guid("{97F08523-FF6E-4c15-A0C3-C0084FC5FE55}");
+        static readonly Guid FolderObject = new Guid("{738BEA1E-99BB-4F04-90BB-A7A567E74E3A}");
+        static readonly Guid PouView = new Guid("{21AF5390-2942-461a-BF89-951AAF6999F1}");
+
+        static string NewFolder()
+        {
+            string stFolder = Path.Combine(Path.GetTempPath(), "p021_" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(stFolder);
+            return stFolder;
+        }
+
+        static Guid AddFolder(IProject project, string stName)
+        {
+            IObject folder = (IObject)ComponentManager.Singleton.CreateInstance(FolderObject);
+            return SystemInstances.ObjectMgr.AddObject(project.Handle, Guid.Empty, Guid.NewGuid(), folder, stName, -1);
+        }
+
+        static ISVNode Node(IProject project, Guid objectGuid)
+        {
+            return SystemInstances.ObjectMgr.GetStructuredView(project.Handle, PouView).GetNode(objectGuid);
+        }
+
+        [Fact]
+        public void ExportedObjectIsImportedEqualIntoAnotherProject()
+        {
+            Platform.Start();
+            string stFolder = NewFolder();
+            IProject source = SystemInstances.Engine.Projects.CreateProject(stFolder, "Source", ProjectAttributes.Primary);
+            Guid objectGuid = AddFolder(source, "Exported");
+            string stFile = Path.Combine(stFolder, "objects.export");
+
+            INativeXmlExportService2 export = (INativeXmlExportService2)ComponentManager.Singleton.CreateInstance(ExportService);
+            export.ErrorHandling = ErrorHandling.Throw;
+            export.Export(new[] { Node(source, objectGuid) }, stFile, false, null, null, null);
+            Assert.True(File.Exists(stFile));
+
+            IProject target = SystemInstances.Engine.Projects.CreateProject(stFolder, "Target", ProjectAttributes.Primary);
+            INativeXmlImportService2 import = (INativeXmlImportService2)ComponentManager.Singleton.CreateInstance(ImportService);
+            import.ErrorHandling = ErrorHandling.Throw;
+            NativeXmlImportResult result = import.Import(target.Handle, new[] { stFile }, entries => entries, null);
+
+            Assert.NotEqual(NativeXmlImportResult.Cancel, result);
+            Assert.NotEqual(NativeXmlImportResult.CompleteWithErrors, result);
+            Assert.True(SystemInstances.ObjectMgr.ExistsObject(target.Handle, objectGuid));
+            IMetaObject exported = SystemInstances.ObjectMgr.GetObjectToRead(source.Handle, objectGuid);
+            IMetaObject imported = SystemInstances.ObjectMgr.GetObjectToRead(target.Handle, objectGuid);
+            Assert.Equal(exported.Name, imported.Name);
+            Assert.Equal(exported.Object.GetType(), imported.Object.GetType());
+        }
+
+        [Fact]
+        public void ImportWhoseFilterKeepsNothingIsCancelled()
+        {
+            Platform.Start();
+            string stFolder = NewFolder();
+            IProject source = SystemInstances.Engine.Projects.CreateProject(stFolder, "Source", ProjectAttributes.Primary);
+            Guid objectGuid = AddFolder(source, "Dropped");
+            string stFile = Path.Combine(stFolder, "dropped.export");
+            INativeXmlExportService2 export = (INativeXmlExportService2)ComponentManager.Singleton.CreateInstance(ExportService);
+            export.Export(new[] { Node(source, objectGuid) }, stFile, false, null, null, null);
+
+            IProject target = SystemInstances.Engine.Projects.CreateProject(stFolder, "Target", ProjectAttributes.Primary);
+            INativeXmlImportService import = (INativeXmlImportService)ComponentManager.Singleton.CreateInstance(ImportService);
+            NativeXmlImportResult result = import.Import(target.Handle, new[] { stFile }, entries => new ISVObjectStreamEntry[0], null);
+
+            Assert.Equal(NativeXmlImportResult.Cancel, result);
+            Assert.False(SystemInstances.ObjectMgr.ExistsObject(target.Handle, objectGuid));
+        }
+
+        [Fact]
+        public void ExportOfNodesFromTwoProjectsIsRefused()
+        {
+            Platform.Start();
+            string stFolder = NewFolder();
+            IProject first = SystemInstances.Engine.Projects.CreateProject(stFolder, "First", ProjectAttributes.Primary);
+            ISVNode a = Node(first, AddFolder(first, "A"));
+            IProject second = SystemInstances.Engine.Projects.CreateProject(stFolder, "Second", ProjectAttributes.Primary);
+            ISVNode b = Node(second, AddFolder(second, "B"));
+
+            INativeXmlExportService export = (INativeXmlExportService)ComponentManager.Singleton.CreateInstance(ExportService);
+            string stFile = Path.Combine(stFolder, "two.export");
+            Assert.Throws<InvalidOperationException>(() => export.Export(new[] { a, b }, stFile, false, null, null, null));
+            Assert.False(File.Exists(stFile));
+        }
+
+        [Fact]
+        public void BatchCommandsCheckTheirArguments()
+        {
+            Platform.Start();
+            ICommand export = (ICommand)ComponentManager.Singleton.CreateInstance(ExportCommand);
+            ICommand import = (ICommand)ComponentManager.Singleton.CreateInstance(ImportCommand);
+            Assert.Equal(new[] { "project", "export" }, export.BatchCommand);
+            Assert.Throws<BatchTooManyArgumentsException>(() => export.ExecuteBatch(new[] { "true", "x" }));
+            Assert.Throws<BatchTooFewArgumentsException>(() => import.ExecuteBatch(new string[0]));
+            Assert.Throws<ArgumentNullException>(() => import.ExecuteBatch(null));
+        }
+    }
+}

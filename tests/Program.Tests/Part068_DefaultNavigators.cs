@@ -1,0 +1,131 @@
+using System;
+using System.IO;
+using System.Linq;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Commands;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.Views;
+using PELTELOR.ElreVia.NavigatorControl;
+using Xunit;
+
+namespace Program.Tests
+{
+    /// <summary>
+    /// Part 068, the default navigators: the POUs view opened by its View command in the frame shows
+    /// the folders of the open project; the folder object is stored with the project; the Add Folder
+    /// command needs a navigator in front. The navigator itself is the control of part 090.
+    /// </summary>
+    public class Part068_DefaultNavigators : IDisposable
+    {
+        private static readonly Guid GUID_VIEWPOUSCOMMAND = new Guid("{92D4EBF6-B699-42ee-AC5E-3C533024EB69}");
+        private static readonly Guid GUID_ADDFOLDERCOMMAND = new Guid("{10DE7ED7-34FE-4ac3-97D1-97ED66E7874E}");
+        private static readonly Guid GUID_FOLDEROBJECTFACTORY = new Guid("{BA66A801-C738-4176-B072-DFE26ACE36D3}");
+        private static readonly Guid GUID_POUSVIEW = new Guid("{21AF5390-2942-461a-BF89-951AAF6999F1}");
+
+        private readonly string _stFolder = Path.Combine(Path.GetTempPath(), "Part068_" + Guid.NewGuid().ToString("N"));
+        private MainFrame _frame;
+
+        public Part068_DefaultNavigators()
+        {
+            Platform.Start();
+            Directory.CreateDirectory(_stFolder);
+        }
+
+        public void Dispose()
+        {
+            foreach (IProject project in SystemInstances.Engine.Projects.Projects)
+                project.Close();
+            if (_frame != null)
+            {
+                SystemInstances.Engine.Frame = null;
+                _frame.Dispose();
+            }
+            Directory.Delete(_stFolder, true);
+        }
+
+        private static IObject NewFolder()
+        {
+            IObjectFactory factory = (IObjectFactory)ComponentManager.Singleton.CreateInstance(GUID_FOLDEROBJECTFACTORY);
+            return factory.Create();
+        }
+
+        /// <summary>Adds a folder to the POUs view of the project, as Add Folder does without a selection.</summary>
+        private static Guid AddFolder(int nProject, string stName)
+        {
+            IFolderObject folder = (IFolderObject)NewFolder();
+            folder.StructuredViewGuid = GUID_POUSVIEW;
+            Guid guid = Guid.NewGuid();
+            SystemInstances.ObjectMgr.GetStructuredView(nProject, GUID_POUSVIEW).AddObject(guid, folder, stName);
+            return guid;
+        }
+
+        [Fact]
+        public void PousViewOfTheFrameShowsAFolderAddedToTheProject()
+        {
+            _frame = new MainFrame();
+            SystemInstances.Engine.Frame = _frame;
+            IProject project = SystemInstances.Engine.Projects.CreateProject(_stFolder, "Navigators", ProjectAttributes.Primary);
+
+            ICommand viewPous = SystemInstances.Engine.CommandManager.GetCommand(GUID_VIEWPOUSCOMMAND);
+            Assert.True(viewPous.Enabled);
+            viewPous.ExecuteBatch(new string[0]);
+
+            INavigatorControl navigator = Assert.IsAssignableFrom<INavigatorControl>(_frame.ActiveView);
+            Assert.Equal(project.Handle, navigator.ProjectHandle);
+            Guid folder = AddFolder(project.Handle, "Library");
+            Assert.Contains(folder, navigator.AllSVNodes.Select(n => n.ObjectGuid));
+
+            // With the navigator in front and nothing selected, Add Folder may add to its top level.
+            Assert.True(SystemInstances.Engine.CommandManager.GetCommand(GUID_ADDFOLDERCOMMAND).Enabled);
+        }
+
+        [Fact]
+        public void FolderIsSavedAndOpenedWithItsStructuredView()
+        {
+            IProject project = SystemInstances.Engine.Projects.CreateProject(_stFolder, "Folders", ProjectAttributes.Primary);
+            Guid folder = AddFolder(project.Handle, "Library");
+            string stPath = project.Path;
+            project.Save();
+            project.Close();
+
+            IProject opened = SystemInstances.Engine.Projects.OpenProject(stPath, ProjectAttributes.Primary);
+            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToRead(opened.Handle, folder);
+            Assert.Equal("Library", mo.Name);
+            Assert.Equal(GUID_POUSVIEW, Assert.IsAssignableFrom<IFolderObject>(mo.Object).StructuredViewGuid);
+            Assert.NotNull(SystemInstances.ObjectMgr.GetStructuredView(opened.Handle, GUID_POUSVIEW).GetNode(folder));
+        }
+
+        [Theory]
+        [InlineData("Library", true)]
+        [InlineData(" a ", true)]
+        [InlineData("   ", false)]
+        [InlineData("", false)]
+        [InlineData(null, false)]
+        public void FolderNameNeedsAVisibleCharacter(string stName, bool bValid)
+        {
+            Assert.Equal(bValid, NewFolder().CheckName(stName));
+        }
+
+        [Fact]
+        public void FolderFitsOnlyAtTheTopLevel()
+        {
+            IObject folder = NewFolder();
+            Assert.True(folder.AcceptsParentObject(null));
+            Assert.False(folder.AcceptsParentObject(NewFolder()));
+        }
+
+        [Fact]
+        public void AddFolderNeedsANavigatorInFront()
+        {
+            IStandardCommand addFolder = (IStandardCommand)SystemInstances.Engine.CommandManager.GetCommand(GUID_ADDFOLDERCOMMAND);
+            SystemInstances.Engine.Projects.CreateProject(_stFolder, "NoNavigator", ProjectAttributes.Primary);
+            _frame = new MainFrame();
+            SystemInstances.Engine.Frame = _frame;
+
+            Assert.False(addFolder.Enabled);
+            Assert.False(addFolder.IsVisible(true));
+            Assert.True(addFolder.IsVisible(false));
+        }
+    }
+}

@@ -1,0 +1,161 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Objects;
+using Xunit;
+
+namespace Program.Tests
+{
+    /// <summary>
+    /// Part 132, the object manager (SystemInstances.ObjectMgr): objects are added, renamed and
+    /// removed with undo and redo; projects are created, saved, closed and opened again through the
+    /// engine's project manager, and the objects come back with their fields.
+    /// </summary>
+    public class Part132_ObjectManager : IDisposable
+    {
+        /// <summary>A stored object with fields, as the objects of the parts are.</summary>
+        [TypeGuid("{C5D1E0A2-3B47-4E8F-9A61-0F2B7D4C8E13}")]
+        [StorageVersion("3.3.0.0")]
+        public class Part132TestObject : GenericObject2, IObject
+        {
+            [DefaultSerialization("Text")]
+            [StorageVersion("3.3.0.0")]
+            public string Text;
+
+            [DefaultSerialization("Count")]
+            [StorageVersion("3.3.0.0")]
+            public int Count;
+
+            public IMetaObject MetaObject { get; set; }
+            public int CheckRelationships(IObject parentObject, IObject[] childObjects) { return 0; }
+            public bool CanRename { get { return true; } }
+            public bool CheckName(string stName) { return !string.IsNullOrEmpty(stName); }
+            public bool AcceptsParentObject(IObject parentObject) { return true; }
+            public bool AcceptsChildObject(Type childObjectType) { return true; }
+            public Guid Namespace { get { return Guid.Empty; } }
+            public void HandleRenamed() { }
+            public string GetPositionText(long nPosition) { return null; }
+            public string GetContentString(ref long nPosition, ref int nLength, bool bWord) { return null; }
+            public IEmbeddedObject[] EmbeddedObjects { get { return new IEmbeddedObject[0]; } }
+            public IUniqueIdGenerator UniqueIdGenerator { get { return null; } }
+        }
+
+        private readonly string _stFolder = Path.Combine(Path.GetTempPath(), "Part132_" + Guid.NewGuid().ToString("N"));
+
+        public Part132_ObjectManager()
+        {
+            Platform.Start();
+            // The test assembly is no plug-in of the profile: its object type is made known to the
+            // component manager as the types of a loaded plug-in are, so that the archive reader can
+            // create it again.
+            if (ComponentManager.Singleton.GetPlugInType(new Guid("{C5D1E0A2-3B47-4E8F-9A61-0F2B7D4C8E13}")) == null)
+            {
+                PlugInCache cache = ComponentManager.Singleton.PlugInCache;
+                typeof(PlugInCache).GetMethod("AddTypes", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(cache, new object[] { typeof(Part132TestObject).Assembly, null });
+            }
+            Directory.CreateDirectory(_stFolder);
+        }
+
+        public void Dispose()
+        {
+            foreach (IProject project in SystemInstances.Engine.Projects.Projects)
+                project.Close();
+            Directory.Delete(_stFolder, true);
+        }
+
+        private static IObjectManager ObjectMgr
+        {
+            get { return SystemInstances.ObjectMgr; }
+        }
+
+        private static Guid Add(int nProject, string stName, string stText, int nCount)
+        {
+            Part132TestObject obj = new Part132TestObject { Text = stText, Count = nCount };
+            return ObjectMgr.AddObject(nProject, Guid.Empty, Guid.NewGuid(), obj, stName, -1);
+        }
+
+        [Fact]
+        public void ObjectManagerIsTheSystemInstanceOfPart132()
+        {
+            Assert.Equal("PELTELOR.ElreVia.ObjectManager", ObjectMgr.GetType().Assembly.GetName().Name);
+        }
+
+        [Fact]
+        public void UndoAndRedoOfAnAddAndARename()
+        {
+            IProject project = SystemInstances.Engine.Projects.CreateProject(_stFolder, "UndoRedo", ProjectAttributes.Primary);
+            int h = project.Handle;
+            IUndoManager undo = ObjectMgr.GetUndoManager(h);
+
+            Guid g = Add(h, "First", "a", 1);
+            ObjectMgr.RenameObject(h, g, "Second");
+            Assert.Equal("Second", ObjectMgr.GetMetaObjectStub(h, g).Name);
+            Assert.True(project.Dirty);
+
+            undo.Undo();
+            Assert.Equal("First", ObjectMgr.GetMetaObjectStub(h, g).Name);
+            undo.Undo();
+            Assert.False(ObjectMgr.ExistsObject(h, g));
+
+            undo.Redo();
+            Assert.True(ObjectMgr.ExistsObject(h, g));
+            Assert.Equal("First", ObjectMgr.GetMetaObjectStub(h, g).Name);
+            Assert.Equal("a", ((Part132TestObject)ObjectMgr.GetObjectToRead(h, g).Object).Text);
+            undo.Redo();
+            Assert.Equal("Second", ObjectMgr.GetMetaObjectStub(h, g).Name);
+        }
+
+        [Fact]
+        public void SavedProjectOpensAgainWithTheObjectsAndTheirFields()
+        {
+            IProject project = SystemInstances.Engine.Projects.CreateProject(_stFolder, "RoundTrip", ProjectAttributes.Primary);
+            Guid g = Add(project.Handle, "Kept", "some text", 42);
+            Guid removed = Add(project.Handle, "Removed", "x", 0);
+            ObjectMgr.RemoveObject(project.Handle, removed);
+            string stPath = project.Path;
+            project.Save();
+            Assert.False(project.Dirty);
+            project.Close();
+            Assert.Null(SystemInstances.Engine.Projects.PrimaryProject);
+            Assert.False(ObjectMgr.ExistsProject(project.Handle));
+
+            IProject reopened = SystemInstances.Engine.Projects.OpenProject(stPath, ProjectAttributes.Primary);
+            Assert.Same(reopened, SystemInstances.Engine.Projects.PrimaryProject);
+            int h = reopened.Handle;
+            Assert.Equal(new[] { g }, ObjectMgr.GetAllObjects(h));
+            IMetaObject mo = ObjectMgr.GetObjectToRead(h, g);
+            Assert.Equal("Kept", mo.Name);
+            Part132TestObject obj = Assert.IsType<Part132TestObject>(mo.Object);
+            Assert.Equal("some text", obj.Text);
+            Assert.Equal(42, obj.Count);
+        }
+
+        [Fact]
+        public void TwoObjectsOfTheSameParentCantHaveOneName()
+        {
+            IProject project = SystemInstances.Engine.Projects.CreateProject(_stFolder, "Names");
+            Add(project.Handle, "Same", "a", 1);
+            Assert.ThrowsAny<Exception>(() => Add(project.Handle, "Same", "b", 2));
+            Guid other = Add(project.Handle, "Other", "c", 3);
+            Assert.ThrowsAny<Exception>(() => ObjectMgr.RenameObject(project.Handle, other, "Same"));
+            Assert.Equal("Other", ObjectMgr.GetMetaObjectStub(project.Handle, other).Name);
+        }
+
+        [Fact]
+        public void AProjectFileIsOpenedOnlyOnceAndAReadOnlyProjectIsNotSaved()
+        {
+            IProject project = SystemInstances.Engine.Projects.CreateProject(_stFolder, "Once");
+            project.Save();
+            Assert.Throws<InvalidOperationException>(() => SystemInstances.Engine.Projects.OpenProject(project.Path));
+            string stPath = project.Path;
+            project.Close();
+
+            IProject readOnly = SystemInstances.Engine.Projects.OpenProject(stPath, ProjectAttributes.ReadOnly);
+            Assert.Same(readOnly, SystemInstances.Engine.Projects.GetProjectByPath(stPath));
+            Assert.Throws<InvalidOperationException>(() => readOnly.Save());
+        }
+    }
+}
