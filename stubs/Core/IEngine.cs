@@ -21,7 +21,7 @@ namespace PELTELOR.ElreVia.Core
         IEditorManager EditorManager { get; }
         /// <summary>The commands of the loaded parts, by TypeGuid.</summary>
         ICommandManager CommandManager { get; }
-        object InvokeInPrimaryThread(Delegate method, object[] args, bool bSynchronous);
+        object InvokeInPrimaryThread(Delegate method, object[] args, bool bAsynchronous);
         /// <summary>The folder of the user's settings files (the option files among them).</summary>
         string SettingsFolder { get; }
         /// <summary>Starts a lengthy operation; its progress is told to the returned callback.</summary>

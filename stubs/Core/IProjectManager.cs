@@ -44,6 +44,15 @@ namespace PELTELOR.ElreVia.Core
         /// <summary>Raised when SelectedSVNodes is set.</summary>
         event ProjectChangedEventHandler SelectionChanged;
 
+        /// <summary>The identifier of a library project; empty for other projects.</summary>
+        string Id { get; }
+
+        /// <summary>Whether the project was created or opened with the attribute (ProjectAttributes).</summary>
+        bool HasAttribute(Guid attribute);
+
+        /// <summary>Raised when the project's file changes (SaveAs).</summary>
+        event ProjectChangedEventHandler PathChanged;
+
         /// <summary>The storage profile of the project (from the object manager); false if it has none.</summary>
         bool GetProfile(ref PELTELOR.ElreVia.Core.Components.Profile profile, ref string stProfileName);
     }

@@ -13,6 +13,12 @@ namespace PELTELOR.ElreVia.DeviceObject
 
         /// <summary>Excluded from the build.</summary>
         bool Exclude { get; }
+
+        /// <summary>The type, id and version of the device's description in the device repository.</summary>
+        IDeviceIdentification DeviceIdentification { get; }
+
+        /// <summary>The interfaces of the devices that may be inserted as child at the index.</summary>
+        string[] GetPossibleInterfacesForInsert(int nInsertPosition);
     }
 
     public interface IDeviceObject2 : IDeviceObject

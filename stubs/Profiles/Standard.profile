@@ -11,3 +11,7 @@ PELTELOR.ElreVia.ObjectManager
 PELTELOR.ElreVia.ObjectCommands
 PELTELOR.ElreVia.DefaultNavigators
 PELTELOR.ElreVia.ScriptDriverSystem
+PELTELOR.ElreVia.ScriptDriverProjects
+PELTELOR.ElreVia.MessageView
+PELTELOR.ElreVia.EditCommands
+PELTELOR.ElreVia.NavigatorControl

@@ -16,7 +16,9 @@ namespace Program.Tests
         static readonly Guid ImportService = new Guid("{C8A8DDDB-A7E9-45e9-8BBF-512970C98725}");
         static readonly Guid ExportCommand = new Guid("{2B5CA59B-BA1D-457d-8F49-0016A3F0E4D7}");
         static readonly Guid ImportCommand = new Guid("{97F08523-FF6E-4c15-A0C3-C0084FC5FE55}");
-        static readonly Guid FolderObject = new Guid("{738BEA1E-99BB-4F04-90BB-A7A567E74E3A}");
+        static readonly Guid FolderFactory = new Guid("{BA66A801-C738-4176-B072-DFE26ACE36D3}");
+        static readonly Guid AddObject = new Guid("{C03A1A6F-D66E-4bca-8866-E281F901CCE6}");
+        static readonly Guid SetActiveApplication = new Guid("{7E8C3A96-BBF1-441a-B6A2-AA0A08954A76}");
         static readonly Guid PouView = new Guid("{21AF5390-2942-461a-BF89-951AAF6999F1}");
 
         static string NewFolder()
@@ -28,8 +30,12 @@ namespace Program.Tests
 
         static Guid AddFolder(IProject project, string stName)
         {
-            IObject folder = (IObject)ComponentManager.Singleton.CreateInstance(FolderObject);
-            return SystemInstances.ObjectMgr.AddObject(project.Handle, Guid.Empty, Guid.NewGuid(), folder, stName, -1);
+            // as Add Folder does without a selection: the folder belongs to the POUs view
+            IFolderObject folder = (IFolderObject)((IObjectFactory)ComponentManager.Singleton.CreateInstance(FolderFactory)).Create();
+            folder.StructuredViewGuid = PouView;
+            Guid guid = Guid.NewGuid();
+            SystemInstances.ObjectMgr.GetStructuredView(project.Handle, PouView).AddObject(guid, folder, stName);
+            return guid;
         }
 
         static ISVNode Node(IProject project, Guid objectGuid)
@@ -98,6 +104,35 @@ namespace Program.Tests
             string stFile = Path.Combine(stFolder, "two.export");
             Assert.Throws<InvalidOperationException>(() => export.Export(new[] { a, b }, stFile, false, null, null, null));
             Assert.False(File.Exists(stFile));
+        }
+
+        [Fact]
+        public void AddObjectChecksItsFlagAndNeedsTheWindow()
+        {
+            // The loaded factories (folders) offer no wizard page, so the dialog lists none of them;
+            // here only the command's own checks before the dialog.
+            Platform.Start();
+            ICommand add = (ICommand)ComponentManager.Singleton.CreateInstance(AddObject);
+            Assert.Equal(new[] { "object", "add" }, add.BatchCommand);
+            Assert.Throws<BatchWrongArgumentTypeException>(() => add.ExecuteBatch(new[] { "maybe" }));
+            Assert.Throws<BatchTooManyArgumentsException>(() => add.ExecuteBatch(new[] { "true", "true" }));
+            if (SystemInstances.Engine.Frame == null)
+                Assert.Throws<BatchInteractiveException>(() => add.ExecuteBatch(new[] { "false" }));
+        }
+
+        [Fact]
+        public void SetActiveApplicationIsOfferedOnlyForApplications()
+        {
+            Platform.Start();
+            IProject project = SystemInstances.Engine.Projects.CreateProject(NewFolder(), "Active", ProjectAttributes.Primary);
+            ISVNode folder = Node(project, AddFolder(project, "NoApplication"));
+            project.SelectedSVNodes = new[] { folder };
+            ICommand command = (ICommand)ComponentManager.Singleton.CreateInstance(SetActiveApplication);
+
+            Assert.False(command.Enabled);
+            Assert.Throws<BatchTooManyArgumentsException>(() => command.ExecuteBatch(new[] { "x" }));
+            command.ExecuteBatch(new string[0]);
+            Assert.Equal(folder.ObjectGuid, project.ActiveApplication);
         }
 
         [Fact]

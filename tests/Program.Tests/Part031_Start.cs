@@ -36,12 +36,13 @@ namespace Program.Tests
         {
             Platform.Start();
             string[] commands = ComponentManager.Singleton.PlugInCache.GetTypesFast(typeof(ICommand).FullName, null)
-                .Select(g => ((ICommand)ComponentManager.Singleton.CreateInstance(g)).Name).ToArray();
+                .Select(g => (ICommand)ComponentManager.Singleton.CreateInstance(g))
+                .Where(c => !(c is IHasConditionalVisibility && ((IHasConditionalVisibility)c).Hidden)).Select(c => c.Name).ToArray();
             using (PELTELOR.ElreVia.Core.Views.MainFrame frame = (PELTELOR.ElreVia.Core.Views.MainFrame)ComponentManager.Singleton.CreateInstance(GUID_FRAME))
             {
                 string[] items = frame.Menus.SelectMany(m => m.DropDownItems.OfType<ToolStripItem>()).Select(i => i.Text).ToArray();
                 Assert.NotEmpty(commands);
-                Assert.Subset(items.ToHashSet(), commands.ToHashSet());
+                Assert.Empty(commands.Except(items));
             }
         }
 

@@ -18,14 +18,6 @@ namespace Program.Tests
     /// </summary>
     public class Part108_CodeMeter
     {
-        /// <summary>A type of this test assembly, which the test makes a licensed plug-in.</summary>
-        [TypeGuid("{3A0F5B0E-7C1D-4E8A-9A51-108108108108}")]
-        public class LicensedType
-        {
-        }
-
-        private static readonly Guid LICENSED_TYPE = new Guid("{3A0F5B0E-7C1D-4E8A-9A51-108108108108}");
-
         private static ILicensingInitializationReporter CreateReporter()
         {
             Type type = Assembly.Load("ElreVia").GetType("PELTELOR.ElreVia.Main.LicensingInitializationReporter", true);
@@ -107,6 +99,13 @@ namespace Program.Tests
             return rows;
         }
 
+        private static bool IsPlugInLoaded(string stAssemblyName)
+        {
+            PlugInCache cache = ComponentManager.Singleton.PlugInCache;
+            return cache.GetPlugInsFast().SelectMany(g => cache.GetPlugInVersionsFast(g).Select(v => cache.GetPlugInInformation(new PlugInName(g, v))))
+                .Any(i => i.AssemblyName == stAssemblyName);
+        }
+
         [Fact]
         public void LicensedPlugInIsRefusedListedAndThenLoadedAnywayOrDisabled()
         {
@@ -117,12 +116,12 @@ namespace Program.Tests
             Assert.NotNull(rows);
             Assert.Single(rows);
             Assert.StartsWith("Program.Tests", rows[0]);
-            Assert.NotNull(ComponentManager.Singleton.PlugInCache.GetTypeInformation(LICENSED_TYPE));
+            Assert.True(IsPlugInLoaded("Program.Tests"));
 
             // "Disable": the plug-in is refused again and kept out.
             rows = StartWithLicensedPlugIn("_retryButton");
             Assert.Single(rows);
-            Assert.Null(ComponentManager.Singleton.PlugInCache.GetTypeInformation(LICENSED_TYPE));
+            Assert.False(IsPlugInLoaded("Program.Tests"));
         }
 
         [Fact]

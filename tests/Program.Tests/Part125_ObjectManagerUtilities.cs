@@ -16,7 +16,7 @@ namespace Program.Tests
     /// the object manager (part 132). The tree is Rack / PLC / {App, Alpha}, Rack / Zed; its objects
     /// are the object manager's own UnknownObject, the one object type loaded with it.
     /// </summary>
-    public class Part125_ObjectManagerUtilities
+    public class Part125_ObjectManagerUtilities : IDisposable
     {
         private static readonly Guid GUID_UTILITIES = new Guid("{41892AE0-6612-4007-9931-DD544013765F}");
         private static readonly Guid GUID_UNKNOWN_OBJECT = new Guid("{5B880F90-ED88-492b-9DEC-5E72801AA77C}");
@@ -37,6 +37,12 @@ namespace Program.Tests
             _app = Add(_plc, "App");
             _alpha = Add(_plc, "Alpha");
             _zed = Add(_rack, "Zed");
+        }
+
+        public void Dispose()
+        {
+            // Closing the project also removes its working folder.
+            SystemInstances.ObjectMgr.CloseProject(_h);
         }
 
         private Guid Add(Guid parent, string stName)

@@ -35,13 +35,15 @@ namespace Program.Tests
             public bool CheckName(string stName) { return !string.IsNullOrEmpty(stName); }
             public bool AcceptsParentObject(IObject parentObject) { return true; }
             public bool AcceptsChildObject(Type childObjectType) { return true; }
-            public Guid Namespace { get { return Guid.Empty; } }
+            public Guid Namespace { get { return NamespaceGuid; } }
             public void HandleRenamed() { }
             public string GetPositionText(long nPosition) { return null; }
             public string GetContentString(ref long nPosition, ref int nLength, bool bWord) { return null; }
             public IEmbeddedObject[] EmbeddedObjects { get { return new IEmbeddedObject[0]; } }
             public IUniqueIdGenerator UniqueIdGenerator { get { return null; } }
         }
+
+        private static readonly Guid NamespaceGuid = new Guid("{2E6B9F40-8C1D-4A57-B3E2-6D0F1A9C7B55}");
 
         private readonly string _stFolder = Path.Combine(Path.GetTempPath(), "Part132_" + Guid.NewGuid().ToString("N"));
 
@@ -138,9 +140,10 @@ namespace Program.Tests
         {
             IProject project = SystemInstances.Engine.Projects.CreateProject(_stFolder, "Names");
             Add(project.Handle, "Same", "a", 1);
-            Assert.ThrowsAny<Exception>(() => Add(project.Handle, "Same", "b", 2));
+            Assert.Throws<ObjectNameNotUniqueException>(() => Add(project.Handle, "SAME", "b", 2));
             Guid other = Add(project.Handle, "Other", "c", 3);
-            Assert.ThrowsAny<Exception>(() => ObjectMgr.RenameObject(project.Handle, other, "Same"));
+            Assert.Throws<ObjectNameNotUniqueException>(() => ObjectMgr.RenameObject(project.Handle, other, "same"));
+            Assert.Throws<ObjectNameInvalidException>(() => ObjectMgr.RenameObject(project.Handle, other, ""));
             Assert.Equal("Other", ObjectMgr.GetMetaObjectStub(project.Handle, other).Name);
         }
 

@@ -138,7 +138,7 @@ namespace PELTELOR.ElreVia.Controls.Controls
                 _listView.Columns.Add(_model.GetColumnName(i), 150, _model.GetColumnAlignment(i));
         }
 
-        /// <summary>Shows the model's nodes again, keeping which nodes were collapsed.</summary>
+        /// <summary>Shows the model's nodes again, keeping which nodes were collapsed and which were selected.</summary>
         internal void Rebuild()
         {
             if (_nUpdateCount > 0)
@@ -147,7 +147,10 @@ namespace PELTELOR.ElreVia.Controls.Controls
             {
                 if (!node.Expanded)
                     _collapsed.Add(node.ModelNode);
+                else
+                    _collapsed.Remove(node.ModelNode);
             }
+            HashSet<ITreeTableNode> selected = new HashSet<ITreeTableNode>(SelectedNodes.Select(n => n.ModelNode));
             _nodes.Clear();
             _viewNodes.Clear();
             _listView.BeginUpdate();
@@ -158,6 +161,8 @@ namespace PELTELOR.ElreVia.Controls.Controls
                 for (int i = 0; i < sentinel.ChildCount; i++)
                     _nodes.Add(AddRow(null, sentinel.GetChild(i), true));
             }
+            foreach (ListViewItem item in _listView.Items)
+                item.Selected = selected.Contains(((TreeTableViewNode)item.Tag).ModelNode);
             _listView.EndUpdate();
         }
 

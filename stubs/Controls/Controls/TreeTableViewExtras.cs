@@ -23,7 +23,9 @@ namespace PELTELOR.ElreVia.Controls.Controls
         All,
         Cell,
         Text,
-        Data
+        Data,
+        /// <summary>The area that shows the cell's value.</summary>
+        Value
     }
 
     public class TreeTableViewEventArgs : EventArgs

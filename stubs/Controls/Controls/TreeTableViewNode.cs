@@ -28,7 +28,7 @@ namespace PELTELOR.ElreVia.Controls.Controls
         }
 
         /// <summary>The values of the model node, one per column of the model.</summary>
-        public object[] CellValues
+        public IList<object> CellValues
         {
             get
             {
@@ -47,16 +47,19 @@ namespace PELTELOR.ElreVia.Controls.Controls
 
         public bool Expanded { get; internal set; }
 
+        /// <summary>Shows the child rows; AfterExpand tells of it (with the row as it is shown now).</summary>
         public void Expand()
         {
             Expanded = true;
             View.Rebuild();
+            View.RaiseAfterExpand(View.GetViewNode(ModelNode) ?? this);
         }
 
         public void Collapse()
         {
             Expanded = false;
             View.Rebuild();
+            View.RaiseAfterCollapse(View.GetViewNode(ModelNode) ?? this);
         }
 
         public bool Selected

@@ -12,6 +12,9 @@ namespace PELTELOR.ElreVia.Core.Commands
         /// <summary>The commands of the loaded parts.</summary>
         ICommand[] Commands { get; }
 
+        /// <summary>The commands of the loaded parts that belong to the given command category.</summary>
+        ICommand[] GetCommands(Guid categoryGuid);
+
         /// <summary>The command whose batch words (BatchCommand) begin the tokens, the longest such; null for none.</summary>
         ICommand GetBatchCommand(string[] tokens);
     }

@@ -42,6 +42,11 @@ namespace PELTELOR.ElreVia.Core.Engine
             }
         }
 
+        public ICommand[] GetCommands(Guid categoryGuid)
+        {
+            return Commands.Where(c => c.Category == categoryGuid).ToArray();
+        }
+
         public ICommand GetBatchCommand(string[] tokens)
         {
             if (tokens == null)

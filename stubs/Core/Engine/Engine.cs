@@ -106,16 +106,31 @@ namespace PELTELOR.ElreVia.Core.Engine
             ConsoleReady?.Invoke();
         }
 
-        /// <summary>Runs the delegate on the frame's thread where there is a frame, else here.</summary>
-        public object InvokeInPrimaryThread(Delegate method, object[] args, bool bSynchronous)
+        /// <summary>
+        /// Runs the delegate on the frame's thread. Asynchronous calls are posted to the frame's
+        /// message loop (or run when the frame first shows); without a frame the delegate runs here.
+        /// </summary>
+        public object InvokeInPrimaryThread(Delegate method, object[] args, bool bAsynchronous)
         {
             Form form = _frame == null ? null : _frame.Form;
-            if (form != null && form.IsHandleCreated && form.InvokeRequired)
+            if (form != null && !form.IsDisposed)
             {
-                if (bSynchronous)
-                    return form.Invoke(method, args);
-                form.BeginInvoke(method, args);
-                return null;
+                if (form.IsHandleCreated)
+                {
+                    if (bAsynchronous)
+                    {
+                        form.BeginInvoke(method, args);
+                        return null;
+                    }
+                    return form.InvokeRequired ? form.Invoke(method, args) : method.DynamicInvoke(args);
+                }
+                if (bAsynchronous)
+                {
+                    EventHandler shown = null;
+                    shown = (s, e) => { form.Shown -= shown; method.DynamicInvoke(args); };
+                    form.Shown += shown;
+                    return null;
+                }
             }
             return method.DynamicInvoke(args);
         }

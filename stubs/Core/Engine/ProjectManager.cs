@@ -82,6 +82,26 @@ namespace PELTELOR.ElreVia.Core.Engine
             return Register(new Project(this, nHandle, stFullPath, attributes));
         }
 
+        public IProject ImportProject(string stPath, string stOutputPath, Guid converterFactoryGuid, params Guid[] attributes)
+        {
+            IProjectConverterFactory factory = ObjectMgr.ProjectConverterFactoryManager.GetFactory(converterFactoryGuid);
+            if (factory == null)
+                throw new ArgumentException("No project converter of the factory " + converterFactoryGuid + " is loaded.", "converterFactoryGuid");
+            string stFullOutputPath = System.IO.Path.GetFullPath(stOutputPath);
+            IProject project = CreateProject(System.IO.Path.GetDirectoryName(stFullOutputPath), System.IO.Path.GetFileName(stFullOutputPath), attributes);
+            ProjectConversionResult result;
+            using (FileStream stream = File.OpenRead(stPath))
+            {
+                result = factory.Create().Import(project.Handle, stream, stPath);
+            }
+            if (result != ProjectConversionResult.Succeeded)
+            {
+                project.Close();
+                throw new InvalidOperationException("The project '" + stPath + "' could not be converted (" + result + ").");
+            }
+            return project;
+        }
+
         public event PrimaryProjectSwitchedEventHandler BeforePrimaryProjectSwitched;
 
         public event PrimaryProjectSwitchedEventHandler PrimaryProjectSwitched;
@@ -140,6 +160,7 @@ namespace PELTELOR.ElreVia.Core.Engine
                 Handle = nHandle;
                 Path = stPath;
                 attributes = attributes ?? new Guid[0];
+                _attributes = attributes;
                 Primary = attributes.Contains(ProjectAttributes.Primary);
                 Library = attributes.Contains(ProjectAttributes.Library);
                 _bReadOnly = attributes.Contains(ProjectAttributes.ReadOnly);
@@ -152,10 +173,30 @@ namespace PELTELOR.ElreVia.Core.Engine
             public string Path
             {
                 get { return _stPath; }
-                set { _stPath = System.IO.Path.GetFullPath(value); }
+                set
+                {
+                    string stOld = _stPath;
+                    _stPath = System.IO.Path.GetFullPath(value);
+                    if (stOld != null && stOld != _stPath && PathChanged != null)
+                        PathChanged(this);
+                }
             }
 
             public bool Library { get; private set; }
+
+            private readonly Guid[] _attributes;
+
+            public string Id
+            {
+                get { return string.Empty; }
+            }
+
+            public bool HasAttribute(Guid attribute)
+            {
+                return _attributes.Contains(attribute);
+            }
+
+            public event ProjectChangedEventHandler PathChanged;
 
             public bool ExplicitlySaved { get; set; }
 

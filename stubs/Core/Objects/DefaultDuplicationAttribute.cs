@@ -24,13 +24,14 @@ namespace PELTELOR.ElreVia.Core.Objects
         ByValue,
         /// <summary>The same as Shallow.</summary>
         Value,
-        /// <summary>The clone keeps the value that its constructor gave.</summary>
+        /// <summary>The value itself is never duplicated: the clone gets it as it is, as with
+        /// Shallow (the object manager's modifiable clones keep their identity this way).</summary>
         NeverDuplicate,
-        /// <summary>The same as NeverDuplicate.</summary>
+        /// <summary>The clone keeps the value that its constructor gave.</summary>
         None,
-        /// <summary>The same as NeverDuplicate.</summary>
+        /// <summary>The same as None.</summary>
         Ignore,
-        /// <summary>The same as NeverDuplicate.</summary>
+        /// <summary>The same as None.</summary>
         Never
     }
 

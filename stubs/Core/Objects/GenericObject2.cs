@@ -285,7 +285,6 @@ namespace PELTELOR.ElreVia.Core.Objects
                 DuplicationMethod method = dd == null ? DuplicationMethod.Shallow : dd.Method;
                 switch (method)
                 {
-                    case DuplicationMethod.NeverDuplicate:
                     case DuplicationMethod.None:
                     case DuplicationMethod.Ignore:
                     case DuplicationMethod.Never:

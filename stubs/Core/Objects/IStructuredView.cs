@@ -189,8 +189,8 @@ namespace PELTELOR.ElreVia.Core.Objects
 
     public class StructuredViewCopyNodeEventArgs : EventArgs
     {
-        public StructuredViewCopyNodeEventArgs(ISVNode node) { Node = node; }
-        public ISVNode Node { get; private set; }
+        public StructuredViewCopyNodeEventArgs(ISVNode node) { SVNode = node; }
+        public ISVNode SVNode { get; private set; }
     }
 
     public class StructuredViewPasteNodeEventArgs : EventArgs
@@ -282,6 +282,11 @@ namespace PELTELOR.ElreVia.Core.Objects
     public class SVNodesDragDropEventArgs : EventArgs
     {
         public SVNodesDragDropEventArgs(int nProjectHandle, Guid[] objectGuids, Guid targetGuid) { ProjectHandle = nProjectHandle; ObjectGuids = objectGuids; TargetGuid = targetGuid; }
+        /// <summary>A drop of the data on the object (Guid.Empty: the top level); an interceptor may change Effects.</summary>
+        public SVNodesDragDropEventArgs(int nProjectHandle, Guid destinationGuid, System.Windows.Forms.IDataObject dataObject, System.Windows.Forms.DragDropEffects effects) { ProjectHandle = nProjectHandle; DestinationGuid = destinationGuid; TargetGuid = destinationGuid; DataObject = dataObject; Effects = effects; }
+        public Guid DestinationGuid { get; private set; }
+        public System.Windows.Forms.IDataObject DataObject { get; private set; }
+        public System.Windows.Forms.DragDropEffects Effects { get; set; }
         public int ProjectHandle { get; private set; }
         public Guid[] ObjectGuids { get; private set; }
         public Guid TargetGuid { get; private set; }

@@ -68,9 +68,11 @@ namespace PELTELOR.ElreVia.Core.Objects
 
         void EndCompoundAction();
 
-        void Undo();
+        /// <summary>Undoes the last step; the result of its last undone action (e.g. the guid of an object to select), or null.</summary>
+        object Undo();
 
-        void Redo();
+        /// <summary>Redoes the last undone step; the result of its last redone action, or null.</summary>
+        object Redo();
 
         bool CanUndo { get; }
 

@@ -12,6 +12,9 @@ namespace PELTELOR.ElreVia.Core.Views
     {
         Control Control { get; }
 
+        /// <summary>The editor of the view's object (mostly the view itself).</summary>
+        IEditor Editor { get; }
+
         /// <summary>Selects the text at the (combined) position.</summary>
         void Select(long nPosition, int nLength);
     }
@@ -26,8 +29,11 @@ namespace PELTELOR.ElreVia.Core.Views
         bool AcceptsObjectType(Type objectType, Type[] embeddedObjectTypes);
     }
 
-    public interface IPropertiesEditorView : IEditorView
+    /// <summary>A property page; it is no editor view (the pages of the parts give no Select).</summary>
+    public interface IPropertiesEditorView : IEditor
     {
+        Control Control { get; }
+
         /// <summary>The editor (the properties dialog) that holds the object of the page.</summary>
         void Initialize(IEditor editor);
     }

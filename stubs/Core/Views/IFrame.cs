@@ -36,10 +36,19 @@ namespace PELTELOR.ElreVia.Core.Views
 
         /// <summary>Shows the context menu of the standard commands at a point of a control.</summary>
         void DisplayContextMenu(Guid contextGuid, Guid[] commandGuids, ContextMenuFilterCallback filter, Control control, Point pt);
+
+        /// <summary>The editor view whose page is in front, or null; setting it brings its page to the front.</summary>
+        IEditorView EditorViewInFront { get; set; }
+
+        /// <summary>The icon of the object's type from the loaded object and editor view factories: with bBaseTypes
+        /// false only a factory of exactly that type, with true also one of a base type; null if none has one.</summary>
+        Icon GetIconForObject(PELTELOR.ElreVia.Core.Objects.IMetaObjectStub mos, bool bBaseTypes);
     }
 
     public interface IFrame2 : IFrame
     {
+        /// <summary>A composed image of the object (from complex-icon providers), or null.</summary>
+        Image GetComplexIconForObject(PELTELOR.ElreVia.Core.Objects.IMetaObjectStub mos, bool bBaseTypes);
     }
 
     public interface IFrame3 : IFrame2
@@ -66,6 +75,8 @@ namespace PELTELOR.ElreVia.Core.Views
 
     public interface IFrame8 : IFrame7
     {
+        /// <summary>Another view (or none) has come to the front.</summary>
+        event EventHandler ActiveViewChanged;
     }
 
     public interface IFrame9 : IFrame8

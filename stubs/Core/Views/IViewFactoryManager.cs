@@ -8,5 +8,8 @@ namespace PELTELOR.ElreVia.Core.Views
     {
         /// <summary>The TypeGuid of the first editor view factory that accepts the object type, or Guid.Empty.</summary>
         Guid GetDefaultEditorViewFactory(Type objectType, Type[] embeddedObjectTypes);
+
+        /// <summary>The TypeGuids of the view factories of the loaded parts.</summary>
+        Guid[] ViewFactories { get; }
     }
 }

@@ -35,6 +35,103 @@ namespace PELTELOR.ElreVia.Core.Views
             BuildMenus();
             AddStatusFields();
             AddOptionsMenu();
+            AddFileMenu();
+            _viewArea.SelectedIndexChanged += (s, e) =>
+            {
+                if (ActiveViewChanged != null)
+                    ActiveViewChanged(this, EventArgs.Empty);
+            };
+        }
+
+        public event EventHandler ActiveViewChanged;
+
+        /// <summary>File > New, Open, Save, Save As and Close work on the primary project through the
+        /// engine's project manager (and so through the object manager).</summary>
+        private void AddFileMenu()
+        {
+            ToolStripMenuItem file = Menus.FirstOrDefault(m => m.Text == "File");
+            if (file == null)
+            {
+                file = new ToolStripMenuItem("File");
+                _menu.Items.Insert(0, file);
+            }
+            ToolStripMenuItem save = new ToolStripMenuItem("Save Project", null, (s, e) => FileCommand(() => Projects.PrimaryProject.Save()));
+            ToolStripMenuItem saveAs = new ToolStripMenuItem("Save Project As...", null, (s, e) => FileCommand(() =>
+            {
+                string stPath = AskProjectFile(true);
+                if (stPath != null)
+                    Projects.PrimaryProject.SaveAs(stPath);
+            }));
+            ToolStripMenuItem close = new ToolStripMenuItem("Close Project", null, (s, e) => FileCommand(() => CloseProject()));
+            file.DropDownItems.Insert(0, new ToolStripMenuItem("New Project...", null, (s, e) => FileCommand(() =>
+            {
+                string stPath = AskProjectFile(true);
+                if (stPath != null && CloseProject())
+                    Projects.CreateProject(System.IO.Path.GetDirectoryName(stPath), System.IO.Path.GetFileName(stPath), ProjectAttributes.Primary).Save();
+            })));
+            file.DropDownItems.Insert(1, new ToolStripMenuItem("Open Project...", null, (s, e) => FileCommand(() =>
+            {
+                string stPath = AskProjectFile(false);
+                if (stPath != null && CloseProject())
+                    Projects.OpenProject(stPath, ProjectAttributes.Primary);
+            })));
+            file.DropDownItems.Insert(2, save);
+            file.DropDownItems.Insert(3, saveAs);
+            file.DropDownItems.Insert(4, close);
+            file.DropDownOpening += (s, e) =>
+            {
+                IProject primary = Projects.PrimaryProject;
+                save.Enabled = saveAs.Enabled = primary != null && !primary.ReadOnly;
+                close.Enabled = primary != null;
+            };
+        }
+
+        private static IProjectManager Projects
+        {
+            get { return SystemInstances.Engine.Projects; }
+        }
+
+        /// <summary>Closes the primary project, after asking whether to save its changes; false if the
+        /// user cancels.</summary>
+        private static bool CloseProject()
+        {
+            IProject primary = Projects.PrimaryProject;
+            if (primary == null)
+                return true;
+            if (primary.Dirty && !primary.ReadOnly)
+            {
+                PromptResult result = SystemInstances.Engine.MessageService.Prompt(
+                    "Save the changes of the project '" + System.IO.Path.GetFileNameWithoutExtension(primary.Path) + "'?",
+                    PromptChoice.YesNoCancel, PromptResult.Yes);
+                if (result == PromptResult.Cancel)
+                    return false;
+                if (result == PromptResult.Yes)
+                    primary.Save();
+            }
+            primary.Close();
+            return true;
+        }
+
+        private string AskProjectFile(bool bSave)
+        {
+            using (FileDialog dialog = bSave ? (FileDialog)new SaveFileDialog() : new OpenFileDialog())
+            {
+                dialog.Filter = "Projects (*" + Engine.ProjectManager.PROJECT_EXTENSION + ")|*" + Engine.ProjectManager.PROJECT_EXTENSION + "|All files (*.*)|*.*";
+                dialog.DefaultExt = Engine.ProjectManager.PROJECT_EXTENSION;
+                return dialog.ShowDialog(this) == DialogResult.OK ? dialog.FileName : null;
+            }
+        }
+
+        private static void FileCommand(Action action)
+        {
+            try
+            {
+                action();
+            }
+            catch (Exception e)
+            {
+                SystemInstances.Engine.MessageService.Error(e.Message);
+            }
         }
 
         /// <summary>Tools > Options... opens the options dialog with the option editors of the loaded parts.</summary>
@@ -193,6 +290,69 @@ namespace PELTELOR.ElreVia.Core.Views
                 }
                 return Guid.Empty;
             }
+
+            public Guid[] ViewFactories
+            {
+                get { return ComponentManager.Singleton.PlugInCache.GetTypesFast(typeof(IViewFactory).FullName, null).ToArray(); }
+            }
+        }
+
+        private readonly List<IEditorView> _editorViews = new List<IEditorView>();
+
+        /// <summary>The open editor view whose page is in front.</summary>
+        public IEditorView EditorViewInFront
+        {
+            get
+            {
+                TabPage page = _viewArea.SelectedTab;
+                return page == null ? null : _editorViews.FirstOrDefault(v => !v.Control.IsDisposed && v.Control.Parent == page);
+            }
+            set
+            {
+                TabPage page = value == null ? null : value.Control.Parent as TabPage;
+                if (page != null && _viewArea.TabPages.Contains(page))
+                    _viewArea.SelectedTab = page;
+            }
+        }
+
+        /// <summary>The small icon of an object factory, else of an editor view factory, for the object's type.</summary>
+        public System.Drawing.Icon GetIconForObject(PELTELOR.ElreVia.Core.Objects.IMetaObjectStub mos, bool bBaseTypes)
+        {
+            if (mos == null || mos.ObjectType == null)
+                return null;
+            foreach (Guid guid in ComponentManager.Singleton.PlugInCache.GetTypesFast(typeof(PELTELOR.ElreVia.Core.Objects.IObjectFactory).FullName, null))
+            {
+                PELTELOR.ElreVia.Core.Objects.IObjectFactory factory = CreateOrNull(guid) as PELTELOR.ElreVia.Core.Objects.IObjectFactory;
+                if (factory != null && factory.ObjectType != null && factory.SmallIcon != null
+                    && (factory.ObjectType == mos.ObjectType || (bBaseTypes && factory.ObjectType.IsAssignableFrom(mos.ObjectType))))
+                    return factory.SmallIcon;
+            }
+            foreach (Guid guid in ComponentManager.Singleton.PlugInCache.GetTypesFast(typeof(IEditorViewFactory).FullName, null))
+            {
+                IEditorViewFactory factory = CreateOrNull(guid) as IEditorViewFactory;
+                if (factory != null && factory.SmallIcon != null && factory.AcceptsObjectType(mos.ObjectType, mos.EmbeddedObjectTypes)
+                    && (bBaseTypes || guid == ViewFactoryManager.GetDefaultEditorViewFactory(mos.ObjectType, mos.EmbeddedObjectTypes)))
+                    return factory.SmallIcon;
+            }
+            return null;
+        }
+
+        /// <summary>The stand-in has no providers of composed images.</summary>
+        public System.Drawing.Image GetComplexIconForObject(PELTELOR.ElreVia.Core.Objects.IMetaObjectStub mos, bool bBaseTypes)
+        {
+            return null;
+        }
+
+        private static object CreateOrNull(Guid guid)
+        {
+            try
+            {
+                return ComponentManager.Singleton.CreateInstance(guid);
+            }
+            catch (Exception)
+            {
+                return null;
+            }
         }
 
         /// <summary>Opens an editor of the object as a page: its factory's Create() makes the view, which is set to the object.</summary>
@@ -208,6 +368,8 @@ namespace PELTELOR.ElreVia.Core.Views
             if (view == null)
                 return null;
             view.SetObject(mos.ProjectHandle, mos.ObjectGuid);
+            _editorViews.RemoveAll(v => v.Control.IsDisposed);
+            _editorViews.Add(view);
             OpenView(view.Control, mos.Name);
             return view;
         }
@@ -238,6 +400,32 @@ namespace PELTELOR.ElreVia.Core.Views
                 page.Text = "* " + view.Caption;
         }
 
+        /// <summary>Draws the field into the image of its label (drawing it first fixes its width).</summary>
+        private void DrawStatusField(ToolStripStatusLabel label)
+        {
+            IOwnerDrawnStatusField field = (IOwnerDrawnStatusField)label.Tag;
+            int nWidth;
+            System.Drawing.Bitmap bitmap;
+            do
+            {
+                nWidth = field.Width;
+                bitmap = new System.Drawing.Bitmap(nWidth, 20);
+                using (System.Drawing.Graphics g = System.Drawing.Graphics.FromImage(bitmap))
+                {
+                    g.Clear(_status.BackColor);
+                    field.Draw(g, new System.Drawing.Rectangle(0, 0, nWidth, 20));
+                }
+                if (nWidth != field.Width)
+                    bitmap.Dispose();
+            }
+            while (nWidth != field.Width);
+            System.Drawing.Image old = label.Image;
+            label.Width = nWidth;
+            label.Image = bitmap;
+            if (old != null)
+                old.Dispose();
+        }
+
         /// <summary>The owner-drawn status fields of the loaded parts, at the right of the status bar; each is
         /// drawn again when it needs it, shows its tooltip and runs its command on a double-click.</summary>
         private void AddStatusFields()
@@ -250,8 +438,8 @@ namespace PELTELOR.ElreVia.Core.Views
                 IOwnerDrawnStatusField field = ComponentManager.Singleton.CreateInstance(guid) as IOwnerDrawnStatusField;
                 if (field == null)
                     continue;
-                ToolStripStatusLabel label = new ToolStripStatusLabel { AutoSize = false, Width = field.Width, Tag = field, DoubleClickEnabled = true };
-                label.Paint += (s, e) => field.Draw(e.Graphics, new System.Drawing.Rectangle(System.Drawing.Point.Empty, label.Size));
+                ToolStripStatusLabel label = new ToolStripStatusLabel { AutoSize = false, Tag = field, DoubleClickEnabled = true, DisplayStyle = ToolStripItemDisplayStyle.Image, ImageScaling = ToolStripItemImageScaling.None };
+                DrawStatusField(label);
                 label.MouseEnter += (s, e) => label.ToolTipText = field.ToolTipText;
                 label.DoubleClick += (s, e) =>
                 {
@@ -270,9 +458,8 @@ namespace PELTELOR.ElreVia.Core.Views
                 {
                     IOwnerDrawnStatusField field = (IOwnerDrawnStatusField)label.Tag;
                     label.Visible = field.Visible;
-                    label.Width = field.Width;
                     if (field.NeedsRedraw)
-                        label.Invalidate();
+                        DrawStatusField(label);
                 }
             };
             timer.Start();

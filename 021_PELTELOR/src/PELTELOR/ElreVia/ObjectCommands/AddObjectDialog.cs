@@ -525,6 +525,33 @@ namespace PELTELOR.ElreVia.ObjectCommands
 			}
 		}
 
+		/// <summary>
+		/// Creates the object of the selected type below the item's node. On success the factory is
+		/// remembered for the next time; on failure the error is shown and the dialog stays open.
+		/// </summary>
+		private void DoAddObject()
+		{
+			if (_listView.SelectedItems.Count == 0)
+			{
+				this.DialogResult = DialogResult.None;
+				return;
+			}
+			ObjectTypeItem objectTypeItem = (ObjectTypeItem) _listView.SelectedItems[0].Tag;
+			IProject project = SystemInstances.Engine.Projects.PrimaryProject;
+			Control wizardPage = _wizardPanel.Controls.Count > 0 && _wizardPanel.Controls[0] != _pleaseSelectLabel ? _wizardPanel.Controls[0] : null;
+			try
+			{
+				_objectGuid = ObjectCommandHelper.AddObject (project.Handle, objectTypeItem.Factory, wizardPage, objectTypeItem.ParentSVNode);
+				OptionsHelper.SelectedObjectFactory = TypeGuidAttribute.FromObject (objectTypeItem.Factory).Guid;
+			}
+			catch (Exception ex)
+			{
+				_objectGuid = Guid.Empty;
+				this.DialogResult = DialogResult.None;
+				SystemInstances.Engine.MessageService.Error (ex.Message);
+			}
+		}
+
 		#endregion
 
 		#region IHasAssociatedOnlineHelpTopic implementation

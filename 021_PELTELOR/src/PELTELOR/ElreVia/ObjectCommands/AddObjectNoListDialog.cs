@@ -112,7 +112,7 @@ namespace PELTELOR.ElreVia.ObjectCommands
 				_objectFactory.Name);
 			_descriptionLabel.Text = _objectFactory.Description;
 			// Prefers the large icon, then the small one, else no picture.
-			_pictureBox.Image = _objectFactory.LargeIcon != null ? Image.FromHicon (_objectFactory.LargeIcon.Handle) : _objectFactory.SmallIcon != null ? Image.FromHicon (_objectFactory.SmallIcon.Handle) : null;
+			_pictureBox.Image = _objectFactory.LargeIcon != null ? _objectFactory.LargeIcon.ToBitmap () : _objectFactory.SmallIcon != null ? _objectFactory.SmallIcon.ToBitmap () : null;
 
 			// determine _selectedNonFolderParentObjectGuid
 			DeriveParentObjectGuid();
@@ -178,6 +178,25 @@ namespace PELTELOR.ElreVia.ObjectCommands
 			{
 				this._openButton.Enabled = this._cancelButton.Enabled = true;
 				this.Cursor = Cursors.Default;
+			}
+		}
+
+		/// <summary>
+		/// Creates the object with the factory below the selected node. On failure the error is shown
+		/// and the dialog stays open.
+		/// </summary>
+		private void DoAddObject()
+		{
+			Control wizardPage = _wizardPanel.Controls.Count > 0 ? _wizardPanel.Controls[0] : null;
+			try
+			{
+				_objectGuid = ObjectCommandHelper.AddObject (SystemInstances.Engine.Projects.PrimaryProject.Handle, _objectFactory, wizardPage, _selectedSVNode);
+			}
+			catch (Exception ex)
+			{
+				_objectGuid = Guid.Empty;
+				this.DialogResult = DialogResult.None;
+				SystemInstances.Engine.MessageService.Error (ex.Message);
 			}
 		}
 

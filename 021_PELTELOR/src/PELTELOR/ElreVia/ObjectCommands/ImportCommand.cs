@@ -308,7 +308,7 @@ namespace PELTELOR.ElreVia.ObjectCommands
 				bool[] aDoOverwrite;
 				// Every conflicting name is offered in one prompt, with Yes as the default. The
 				// flags come back in the same order as e.Conflicts.
-				PromptResult oResult = SystemInstances.Engine.MessageService.Prompt(SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "PromptImportConflict"), PromptChoice.YesNoAll, PromptResult.Yes, out aDoOverwrite, (object[])aNames);
+				PromptResult oResult = SystemInstances.Engine.MessageService.Prompt(SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "PromptImportConflict"), (object[])aNames, PromptChoice.YesNoAll, PromptResult.Yes, out aDoOverwrite);
 				// Cancel stops the rest of this paste.
 				if (oResult == PromptResult.Cancel)
 					e.Cancel = true;

@@ -324,6 +324,73 @@ namespace PELTELOR.ElreVia.ObjectCommands
             return false;
         }
 
+        /// <summary>
+        /// Determines whether the object of the entry may be inserted under the selected object (null:
+        /// at the project level). A device goes below the module instances node, below a device or
+        /// connector whose interfaces take it, or below a connector child of the selected device; if its
+        /// device description is not installed, stMissingDeviceDescription names it. Any other object
+        /// must accept the parent (at the project level: the top level) and the parent must accept it.
+        /// </summary>
+        private bool AcceptsParentObject(IPSObjectStreamEntry entry, IMetaObject selectedMetaObject, out string stMissingDeviceDescription)
+        {
+            stMissingDeviceDescription = null;
+            IObject obj = entry.Object;
+            if (obj == null)
+                return false;
+            IObject parentObject = selectedMetaObject != null ? selectedMetaObject.Object : null;
+
+            IDeviceObject device = obj as IDeviceObject;
+            if (device != null && parentObject != null)
+            {
+                if (TypeGuidAttribute.FromObject(parentObject) != null
+                    && TypeGuidAttribute.FromObject(parentObject).Guid == GUID_MODULENAVIGATORFACTORY)
+                    return true;
+
+                string stMissing;
+                if (parentObject is IDeviceObject)
+                {
+                    if (MatchDevice(device, (IDeviceObject)parentObject, out stMissing))
+                        return true;
+                    if (stMissing != null)
+                        stMissingDeviceDescription = stMissing;
+
+                    // directly at a connector (slot) below the selected device
+                    foreach (Guid childGuid in GetSubObjectGuids(selectedMetaObject.ObjectGuid))
+                    {
+                        IMetaObject child = SystemInstances.ObjectMgr.GetObjectToRead(ProjectHandle, childGuid);
+                        if (child != null && child.Object is IConnector
+                            && MatchConnector(device, (IConnector)child.Object, out stMissing))
+                        {
+                            stMissingDeviceDescription = null;
+                            return true;
+                        }
+                    }
+                    return false;
+                }
+                if (parentObject is IConnector)
+                {
+                    bool bMatch = MatchConnector(device, (IConnector)parentObject, out stMissing);
+                    stMissingDeviceDescription = stMissing;
+                    return bMatch;
+                }
+            }
+
+            IObjectRelationshipChecker checker = SystemInstances.ObjectMgr is IObjectManager13
+                ? ((IObjectManager13)SystemInstances.ObjectMgr).ObjectRelationshipChecker
+                : null;
+            bool bAccepted = checker != null
+                ? checker.AcceptsParentObject(ProjectHandle, obj, parentObject)
+                : obj.AcceptsParentObject(parentObject);
+            if (bAccepted && parentObject != null)
+            {
+                Type[] embeddedTypes = entry.MetaObject != null ? entry.MetaObject.EmbeddedObjectTypes : null;
+                bAccepted = checker != null
+                    ? checker.AcceptsChildObject(ProjectHandle, parentObject, obj.GetType(), embeddedTypes)
+                    : parentObject.AcceptsChildObject(obj.GetType());
+            }
+            return bAccepted;
+        }
+
         private static IDeviceRepository s_deviceRepository;
     }
 }

@@ -84,6 +84,66 @@ namespace PELTELOR.ElreVia.ObjectCommands
 		}
 
 		// ----------------------------------------------------------------
+		/// <summary>
+		/// Creates an object with the factory from its wizard page (a factory with batch arguments
+		/// creates it from the arguments of the page), adds it with the name in the factory's name
+		/// control below the structured view node (a folder node too; null: at the project level) and
+		/// tells the factory. Returns the GUID of the new object.
+		/// </summary>
+		public static Guid AddObject(int nProjectHandle, IObjectFactory factory, Control wizardPage, ISVNode parentSVNode)
+		{
+			if (factory == null)
+				throw new ArgumentNullException("factory");
+
+			string stName = factory.ObjectNameControl != null ? factory.ObjectNameControl.Text : null;
+			if (stName != null)
+				stName = stName.Trim();
+			if (string.IsNullOrEmpty(stName))
+				throw new ArgumentException(SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "ErrorEmptyObjectName"));
+
+			IObjectFactory2 factory2 = factory as IObjectFactory2;
+			string[] stsArguments = null;
+			IObject obj;
+			if (factory2 != null && wizardPage != null)
+			{
+				stsArguments = factory2.CreateBatchArgumentsFromWizardPage(wizardPage);
+				obj = factory.Create(stsArguments);
+			}
+			else
+			{
+				obj = factory.Create();
+			}
+			if (obj == null)
+				throw new InvalidOperationException(string.Format(SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "ErrorObjectNotCreated"), factory.Name));
+
+			Guid objectGuid = Guid.NewGuid();
+			if (parentSVNode is ISVNode2)
+			{
+				((ISVNode2)parentSVNode).AddObject(objectGuid, obj, stName, -1, out objectGuid);
+			}
+			else if (parentSVNode != null)
+			{
+				parentSVNode.AddObject(objectGuid, obj, stName, -1);
+			}
+			else if (obj is IFolderObject)
+			{
+				// a folder at the project level belongs to the POU view
+				((IFolderObject)obj).StructuredViewGuid = NativeXmlExportService.GUID_POU_VIEW;
+				SystemInstances.ObjectMgr.GetStructuredView(nProjectHandle, NativeXmlExportService.GUID_POU_VIEW).AddObject(objectGuid, obj, stName);
+			}
+			else
+			{
+				objectGuid = SystemInstances.ObjectMgr.AddObject(nProjectHandle, Guid.Empty, objectGuid, obj, stName, -1);
+			}
+
+			if (factory2 != null && stsArguments != null)
+				factory2.ObjectCreated(nProjectHandle, objectGuid, stsArguments);
+			else
+				factory.ObjectCreated(nProjectHandle, objectGuid);
+			return objectGuid;
+		}
+
+		// ----------------------------------------------------------------
 		private static Guid GetDefaultEditorViewFactory(IMetaObjectStub mos)
 		{
 			Debug.Assert(mos != null);

@@ -39,7 +39,7 @@ namespace PELTELOR.ElreVia.ObjectCommands
 			get
 			{
 				// The sub key is opened or created under the application root on every access.
-				IOptionKey rootKey = SystemInstances.OptionStorage.GetRootKey(OptionRoot.Application);
+				IOptionKey rootKey = SystemInstances.OptionStorage.GetRootKey(OptionRoot.User);
 				return rootKey.CreateSubKey(SUB_KEY);
 			}
 		}

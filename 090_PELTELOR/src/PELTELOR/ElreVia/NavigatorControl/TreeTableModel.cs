@@ -380,11 +380,10 @@ namespace PELTELOR.ElreVia.NavigatorControl
 				_renderingCallback(_control, stub, _renderingCallbackData, ref text, ref foreColor, ref backColor, ref fontStyle, ref decoratingIcons);
 		}
 
-		/// <summary>The rendering callback for the top level node, which has no object (a null stub).</summary>
+		/// <summary>The top level node has no object: the rendering callback (which draws objects by their
+		/// stub) is not asked, and the node keeps its own text, colours and font.</summary>
 		public void CallRenderingCallback(int nProjectHandle, ref string text, ref Color foreColor, ref Color backColor, ref FontStyle fontStyle, ref Icon[] decoratingIcons)
 		{
-			if (_renderingCallback != null)
-				_renderingCallback(_control, null, _renderingCallbackData, ref text, ref foreColor, ref backColor, ref fontStyle, ref decoratingIcons);
 		}
 
 		/// <summary>No part gives action buttons to the navigator's nodes: the arrays stay as they are.</summary>

@@ -141,10 +141,11 @@ namespace PELTELOR.ElreVia.ObjectManager
 			}
 		}
 
-		public void Undo()
+		public object Undo()
 		{
+			object lastResult = null;
 			if (!CanUndo)
-				return;
+				return lastResult;
 			Step step = _undoStack[_undoStack.Count - 1];
 			_undoStack.RemoveAt(_undoStack.Count - 1);
 			_bInUndo = true;
@@ -156,6 +157,7 @@ namespace PELTELOR.ElreVia.ObjectManager
 					UndoEventArgs before = new UndoEventArgs(action, null);
 					_project.HandleUndoMgrBeforeActionUndo(before);
 					object result = action.Undo();
+					lastResult = result;
 					UndoEventArgs e = new UndoEventArgs(action, result);
 					_project.HandleUndoMgrActionUndone(e);
 					if (ActionUndone != null)
@@ -167,12 +169,14 @@ namespace PELTELOR.ElreVia.ObjectManager
 				_bInUndo = false;
 			}
 			_redoStack.Add(step);
+			return lastResult;
 		}
 
-		public void Redo()
+		public object Redo()
 		{
+			object lastResult = null;
 			if (!CanRedo)
-				return;
+				return lastResult;
 			Step step = _redoStack[_redoStack.Count - 1];
 			_redoStack.RemoveAt(_redoStack.Count - 1);
 			_bInRedo = true;
@@ -182,6 +186,7 @@ namespace PELTELOR.ElreVia.ObjectManager
 				{
 					_project.HandleUndoMgrBeforeActionRedo(new UndoEventArgs(action, null));
 					object result = action.Redo();
+					lastResult = result;
 					UndoEventArgs e = new UndoEventArgs(action, result);
 					_project.HandleUndoMgrActionRedone(e);
 					if (ActionRedone != null)
@@ -193,6 +198,7 @@ namespace PELTELOR.ElreVia.ObjectManager
 				_bInRedo = false;
 			}
 			_undoStack.Add(step);
+			return lastResult;
 		}
 
 		public bool CanUndo

@@ -1,0 +1,130 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Messages;
+using PELTELOR.ElreVia.ScriptEngine;
+using Xunit;
+
+namespace Program.Tests
+{
+    /// <summary>
+    /// Part 039, the `projects` object of scripts: create, open, save, close a project; add folders;
+    /// find and walk its objects (through the object manager of part 132 and the folder of part 068).
+    /// </summary>
+    public class Part039_ScriptDriverProjects
+    {
+        private static readonly Guid ScriptCategoryGuid = new Guid("{194B48A9-AB51-43ae-B9A9-51D3EDAADDF3}");
+
+        /// <summary>A new folder with the script file; the script finds its folder in `folder`.</summary>
+        private static string Script(string stSource)
+        {
+            string stFolder = Path.Combine(Path.GetTempPath(), "part039_" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(stFolder);
+            string stPath = Path.Combine(stFolder, "job.py");
+            File.WriteAllText(stPath, "folder = r'" + stFolder + "'\n" + stSource);
+            return stPath;
+        }
+
+        /// <summary>Runs the script in an executor of the engine with all drivers; the texts it printed.</summary>
+        private static List<string> RunInProcess(string stSource)
+        {
+            Platform.Start();
+            IScriptExecutor executor = ((IScriptEngine)SystemInstances.Get(typeof(IScriptEngine).FullName)).CreateScriptExecutor();
+            executor.LoadDrivers();
+            List<string> texts = new List<string>();
+            MessageEventHandler handler = (category, message) =>
+            {
+                TypeGuidAttribute attribute = TypeGuidAttribute.FromObject(category);
+                if (attribute != null && attribute.Guid == ScriptCategoryGuid)
+                    texts.Add(message.Text);
+            };
+            SystemInstances.MessageStorage.MessageAdded += handler;
+            try
+            {
+                executor.ExecuteFile(Script(stSource));
+            }
+            finally
+            {
+                SystemInstances.MessageStorage.MessageAdded -= handler;
+            }
+            return texts;
+        }
+
+        [Fact]
+        public void ConsoleScriptCreatesProjectWithFolderSavesAndReopensIt()
+        {
+            string stScript = Script(
+                "from System.IO import Path\n" +
+                "path = Path.Combine(folder, 'Demo.project')\n" +
+                "proj = projects.create(path, True)\n" +
+                "proj.create_folder('Folder1')\n" +
+                "proj.save()\n" +
+                "proj.close()\n" +
+                "proj = projects.open(path)\n" +
+                "def walk(obj, depth):\n" +
+                "    for child in obj.get_children(False):\n" +
+                "        print('-' * depth + child.get_name(False) + (' [folder]' if child.is_folder else ''))\n" +
+                "        walk(child, depth + 1)\n" +
+                "print('project ' + Path.GetFileName(proj.path))\n" +
+                "walk(proj, 1)\n" +
+                "print('found %d' % len(proj.find('Folder1', True)))\n" +
+                "proj.close()\n");
+
+            Platform.Run run = Platform.RunProgram(60000, "--noUI", "--profile=Standard", "--runscript=" + stScript);
+
+            Assert.True(run.ExitCode == 0, run.Output + run.Error);
+            Assert.Contains("project Demo.project\n-Folder1 [folder]\nfound 1\n", run.Output.Replace("\r", ""));
+            Assert.True(File.Exists(Path.Combine(Path.GetDirectoryName(stScript), "Demo.project")));
+        }
+
+        [Fact]
+        public void ConsoleScriptErrorIsReportedWithItsLineAndFails()
+        {
+            string stScript = Script(
+                "proj = projects.create(folder + '/Err.project', True)\n" +
+                "proj.generate_runtime_system_files('', False, False)\n");
+
+            Platform.Run run = Platform.RunProgram(60000, "--noUI", "--profile=Standard", "--runscript=" + stScript);
+
+            Assert.Equal(1, run.ExitCode);
+            Assert.Contains("line 3", run.Error);
+            Assert.Contains("At least one of generate_m4 and generate_c has to be true!", run.Error);
+        }
+
+        [Fact]
+        public void CreatedProjectIsPrimaryUntilClosedAndOpensAgainFromItsFile()
+        {
+            List<string> texts = RunInProcess(
+                "proj = projects.create(folder + '/P.project', True)\n" +
+                "print(proj.primary, proj.library, len(proj.get_children(True)), len(proj.find('x', True)))\n" +
+                "proj.save()\n" +
+                "proj.close()\n" +
+                "print(projects.primary is None, len(projects.all))\n" +
+                "proj = projects.open(folder + '/P.project')\n" +
+                "print(proj.path.endswith('P.project'), proj.is_root, projects.primary is not None)\n" +
+                "proj.close()\n");
+
+            Assert.Equal(new[] { "True False 0 0", "True 0", "True True True" }, texts.ToArray());
+        }
+
+        [Fact]
+        public void ArchiveAndRuntimeFileCallsRefuseWhatTheyCannotDo()
+        {
+            List<string> texts = RunInProcess(
+                "proj = projects.create(folder + '/A.project', False)\n" +
+                "try:\n" +
+                "    proj.save_archive(folder + '/A.projectarchive')\n" +
+                "except Exception as e:\n" +
+                "    print(str(e))\n" +
+                "try:\n" +
+                "    proj.save_as_compiled_library(None)\n" +
+                "except Exception as e:\n" +
+                "    print(str(e))\n" +
+                "proj.close()\n");
+
+            Assert.Equal(new[] { "No project archive service is installed.", "This command only works for the primary project!" }, texts.ToArray());
+        }
+    }
+}

@@ -1,0 +1,137 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.Views;
+using PELTELOR.ElreVia.NavigatorControl;
+using Xunit;
+
+namespace Program.Tests
+{
+    /// <summary>
+    /// Part 090, the navigator control (created by its TypeGuid, as the navigators of 068 make it):
+    /// the tree of a project's structured view shows its folders and objects; a double click on an
+    /// object raises PerformAction (068's navigators run Edit Object on it), on a folder it opens or closes the folder.
+    /// </summary>
+    public class Part090_NavigatorControl : IDisposable
+    {
+        private static readonly Guid GUID_NAVIGATORCONTROL = new Guid("{37311807-6228-42fd-8258-23B4C2669F54}");
+        private static readonly Guid GUID_FOLDERFACTORY = new Guid("{BA66A801-C738-4176-B072-DFE26ACE36D3}");
+        private static readonly Guid GUID_POUSVIEW = new Guid("{21AF5390-2942-461a-BF89-951AAF6999F1}");
+
+        private readonly string _stFolder = Path.Combine(Path.GetTempPath(), "Part090_" + Guid.NewGuid().ToString("N"));
+        private readonly MainFrame _frame;
+        private IProject _project;
+
+        public Part090_NavigatorControl()
+        {
+            Platform.Start();
+            Directory.CreateDirectory(_stFolder);
+            // The program's frame gives the navigator the icons of the objects.
+            _frame = new MainFrame();
+            SystemInstances.Engine.Frame = _frame;
+            _project = SystemInstances.Engine.Projects.CreateProject(_stFolder, "Navigator", ProjectAttributes.Primary);
+        }
+
+        public void Dispose()
+        {
+            foreach (IProject project in SystemInstances.Engine.Projects.Projects)
+                project.Close();
+            SystemInstances.Engine.Frame = null;
+            _frame.Dispose();
+            Directory.Delete(_stFolder, true);
+        }
+
+        /// <summary>A folder of the POUs view at its top level.</summary>
+        private Guid AddFolder(string stName)
+        {
+            IFolderObject folder = (IFolderObject)((IObjectFactory)ComponentManager.Singleton.CreateInstance(GUID_FOLDERFACTORY)).Create();
+            folder.StructuredViewGuid = GUID_POUSVIEW;
+            Guid guid = Guid.NewGuid();
+            SystemInstances.ObjectMgr.GetStructuredView(_project.Handle, GUID_POUSVIEW).AddObject(guid, folder, stName);
+            return guid;
+        }
+
+        /// <summary>An object (the stored test object of part 132's tests) in the folder.</summary>
+        private Guid AddObject(Guid folder, string stName)
+        {
+            if (ComponentManager.Singleton.GetPlugInType(TypeGuidAttribute.FromType(typeof(Part132_ObjectManager.Part132TestObject)).Guid) == null)
+                typeof(PlugInCache).GetMethod("AddTypes", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(ComponentManager.Singleton.PlugInCache, new object[] { typeof(Part132_ObjectManager.Part132TestObject).Assembly, null });
+            Guid guid = Guid.NewGuid();
+            SystemInstances.ObjectMgr.GetStructuredView(_project.Handle, GUID_POUSVIEW).GetNode(folder).AddObject(guid, new Part132_ObjectManager.Part132TestObject(), stName, -1);
+            return guid;
+        }
+
+        /// <summary>The navigator of the POUs view of the project, shown in a window.</summary>
+        private INavigatorControl ShowNavigator()
+        {
+            INavigatorControl navigator = (INavigatorControl)ComponentManager.Singleton.CreateInstance(GUID_NAVIGATORCONTROL);
+            navigator.SetContent(_project.Handle, GUID_POUSVIEW, null, null);
+            _frame.OpenView(navigator.Control, "POUs");
+            _frame.Show();
+            Application.DoEvents();
+            return navigator;
+        }
+
+        /// <summary>A double click on the tree of the navigator, as the mouse gives it.</summary>
+        private static void DoubleClick(INavigatorControl navigator, Guid objectGuid)
+        {
+            navigator.SelectedSVNodes = new[] { SystemInstances.ObjectMgr.GetStructuredView(navigator.ProjectHandle, GUID_POUSVIEW).GetNode(objectGuid) };
+            Control tree = (Control)navigator.GetType().GetField("_treeTableView", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(navigator);
+            typeof(Control).GetMethod("OnDoubleClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(tree, new object[] { EventArgs.Empty });
+        }
+
+        [Fact]
+        public void TreeShowsTheFolderWithItsObjectAndADoubleClickOnTheObjectRaisesPerformAction()
+        {
+            Guid library = AddFolder("Library");
+            Guid program = AddObject(library, "Program");
+            INavigatorControl navigator = ShowNavigator();
+            // One row at the top, the project; the folder below it and the object in the folder.
+            Assert.Equal(1, navigator.TopLevelObjectCount);
+            Assert.Equal(new[] { library, program }.OrderBy(g => g), navigator.AllSVNodes.Select(n => n.ObjectGuid).OrderBy(g => g));
+
+            // The navigators of part 068 run the Edit Object command on PerformAction.
+            INavigatorControl performed = null;
+            navigator.PerformAction += (s, e) => performed = (INavigatorControl)s;
+            DoubleClick(navigator, program);
+            Assert.Same(navigator, performed);
+            Assert.Equal(program, performed.SelectedSVNodes.Single().ObjectGuid);
+        }
+
+        [Fact]
+        public void DoubleClickOnOneFolderOpensOrClosesItInsteadOfPerformingTheAction()
+        {
+            Guid library = AddFolder("Library");
+            AddObject(library, "Program");
+            INavigatorControl navigator = ShowNavigator();
+            int nPerformed = 0;
+            navigator.PerformAction += (s, e) => nPerformed++;
+
+            bool bExpanded = navigator.Expanded(library);
+            DoubleClick(navigator, library);
+            Assert.Equal(!bExpanded, navigator.Expanded(library));
+            DoubleClick(navigator, library);
+            Assert.Equal(bExpanded, navigator.Expanded(library));
+            Assert.Equal(0, nPerformed);
+        }
+
+        [Fact]
+        public void FolderAddedLaterAppearsAndARemovedOneGoes()
+        {
+            INavigatorControl navigator = ShowNavigator();
+            Assert.Empty(navigator.AllSVNodes);
+            Guid library = AddFolder("Library");
+            Application.DoEvents();
+            Assert.Contains(library, navigator.AllSVNodes.Select(n => n.ObjectGuid));
+
+            SystemInstances.ObjectMgr.RemoveObject(_project.Handle, library);
+            Application.DoEvents();
+            Assert.DoesNotContain(library, navigator.AllSVNodes.Select(n => n.ObjectGuid));
+        }
+    }
+}
