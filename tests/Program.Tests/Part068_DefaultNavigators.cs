@@ -65,6 +65,8 @@ namespace Program.Tests
         {
             _frame = new MainFrame();
             SystemInstances.Engine.Frame = _frame;
+            // The navigator follows the project once its window exists, as in the shown frame of the program.
+            _frame.Show();
             IProject project = SystemInstances.Engine.Projects.CreateProject(_stFolder, "Navigators", ProjectAttributes.Primary);
 
             ICommand viewPous = SystemInstances.Engine.CommandManager.GetCommand(GUID_VIEWPOUSCOMMAND);
@@ -126,6 +128,33 @@ namespace Program.Tests
             Assert.False(addFolder.Enabled);
             Assert.False(addFolder.IsVisible(true));
             Assert.True(addFolder.IsVisible(false));
+        }
+        [Fact]
+        public void AddFolderCommandAddsTheNamedFolderToThePousViewInFront()
+        {
+            _frame = new MainFrame();
+            SystemInstances.Engine.Frame = _frame;
+            _frame.Show();
+            IProject project = SystemInstances.Engine.Projects.CreateProject(_stFolder, "AddFolder", ProjectAttributes.Primary);
+            SystemInstances.Engine.CommandManager.GetCommand(GUID_VIEWPOUSCOMMAND).ExecuteBatch(new string[0]);
+            INavigatorControl navigator = Assert.IsAssignableFrom<INavigatorControl>(_frame.ActiveView);
+
+            // The dialog is answered as a user does: the name typed, then Enter (its accept button).
+            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 200 };
+            timer.Tick += (s, e) =>
+            {
+                System.Windows.Forms.Form dialog = System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>().FirstOrDefault(f => f.Modal);
+                if (dialog == null)
+                    return;
+                timer.Stop();
+                dialog.GetType().GetProperty("FolderName").SetValue(dialog, "Folder1", null);
+                ((System.Windows.Forms.IButtonControl)dialog.AcceptButton).PerformClick();
+            };
+            timer.Start();
+            _frame.Run(SystemInstances.Engine.CommandManager.GetCommand(GUID_ADDFOLDERCOMMAND));
+            timer.Dispose();
+
+            Assert.Contains("Folder1", navigator.AllSVNodes.Select(n => n.GetMetaObjectStub().Name));
         }
     }
 }

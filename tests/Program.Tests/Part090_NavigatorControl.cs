@@ -133,5 +133,16 @@ namespace Program.Tests
             Application.DoEvents();
             Assert.DoesNotContain(library, navigator.AllSVNodes.Select(n => n.ObjectGuid));
         }
+
+        [Fact]
+        public void CodeIndicatorServiceShowsNoStateBeforeACompileAndNeedsAStub()
+        {
+            // 068's navigators draw every node with the state of the system instance.
+            ICodeIndicatorService service = Assert.IsAssignableFrom<ICodeIndicatorService>(SystemInstances.Get(typeof(ICodeIndicatorService).FullName));
+            Assert.Equal("PELTELOR.ElreVia.NavigatorControl.CodeIndicatorService", service.GetType().FullName);
+            IMetaObjectStub folder = SystemInstances.ObjectMgr.GetMetaObjectStub(_project.Handle, AddFolder("Library"));
+            Assert.Equal(CodeIndicatorState.None, service.GetState(folder));
+            Assert.Throws<ArgumentNullException>(() => service.GetState(null));
+        }
     }
 }

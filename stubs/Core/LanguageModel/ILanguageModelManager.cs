@@ -22,9 +22,19 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
         /// <summary>A scanner over IEC text.</summary>
         IScanner CreateScanner(string stText, bool bVerbose, bool bWithComments, bool bWithWhitespaces, bool bWithPragmas);
+
+        /// <summary>The compile context of the application's last compile, null where there is none.</summary>
+        ICompileContext GetCompileContext(Guid applicationGuid);
+
+        /// <summary>Raised after an application has been compiled.</summary>
+        event CompileEventHandler AfterCompile;
     }
 
-    public interface ILanguageModelManager2 : ILanguageModelManager { }
+    public interface ILanguageModelManager2 : ILanguageModelManager
+    {
+        /// <summary>The reference context (the application as last downloaded), null where there is none.</summary>
+        ICompileContext GetReferenceContextIfAvailable(Guid applicationGuid);
+    }
     public interface ILanguageModelManager3 : ILanguageModelManager2 { }
     public interface ILanguageModelManager4 : ILanguageModelManager3 { }
     public interface ILanguageModelManager5 : ILanguageModelManager4 { }

@@ -55,6 +55,26 @@ namespace PELTELOR.ElreVia.Core.Online
 
     public delegate void ApplicationStateChangedEventHandler(object sender, OnlineEventArgs e);
 
+    public delegate void AfterApplicationDownloadEventHandler(object sender, OnlineEventArgs e);
+
+    public class OnlineDownloadEventArgs : OnlineEventArgs
+    {
+        public OnlineDownloadEventArgs(Guid guidObject) : base(guidObject)
+        {
+        }
+    }
+
+    public class OnlineDownloadEventArgs2 : OnlineDownloadEventArgs
+    {
+        public OnlineDownloadEventArgs2(Guid guidObject, Exception downloadException) : base(guidObject)
+        {
+            DownloadException = downloadException;
+        }
+
+        /// <summary>Why the download failed, null after a successful one.</summary>
+        public Exception DownloadException { get; private set; }
+    }
+
     public interface IOnlineManager
     {
         /// <summary>The online application of an application object, or null.</summary>
@@ -72,5 +92,10 @@ namespace PELTELOR.ElreVia.Core.Online
         event AfterDeviceLogoutEventHandler AfterDeviceLogout;
 
         event ApplicationStateChangedEventHandler ApplicationStateChanged;
+    }
+
+    public interface IOnlineManager2 : IOnlineManager
+    {
+        event AfterApplicationDownloadEventHandler AfterApplicationDownload;
     }
 }

@@ -315,7 +315,7 @@ namespace PELTELOR.ElreVia.NavigatorControl
 			if (_attachedStructuredView == null)
 				return;
 			_attachedStructuredView.NodeAdded += OnNodeAdded;
-			_attachedStructuredView.NodeRemoved += OnNodeStructureChanged;
+			_attachedStructuredView.NodeRemoved += OnNodeRemoved;
 			_attachedStructuredView.NodeMoved += OnNodeMoved;
 			_attachedStructuredView.NodeRenamed += OnNodeRenamed;
 			_attachedStructuredView.NodeModified += OnNodeModified;
@@ -326,7 +326,7 @@ namespace PELTELOR.ElreVia.NavigatorControl
 			if (_attachedStructuredView == null)
 				return;
 			_attachedStructuredView.NodeAdded -= OnNodeAdded;
-			_attachedStructuredView.NodeRemoved -= OnNodeStructureChanged;
+			_attachedStructuredView.NodeRemoved -= OnNodeRemoved;
 			_attachedStructuredView.NodeMoved -= OnNodeMoved;
 			_attachedStructuredView.NodeRenamed -= OnNodeRenamed;
 			_attachedStructuredView.NodeModified -= OnNodeModified;
@@ -352,9 +352,35 @@ namespace PELTELOR.ElreVia.NavigatorControl
 				ObjectNodeAdded(this, new ObjectNodeEventArgs(objectNode));
 		}
 
-		private void OnNodeStructureChanged(object sender, SVNodeEventArgs e)
+		/// <summary>The node of a removed object leaves the tree at once (its object can no longer be
+		/// drawn); a node not shown in place rebuilds the tree.</summary>
+		private void OnNodeRemoved(object sender, SVNodeEventArgs e)
 		{
-			_bRefillQueued = true;
+			ObjectNode objectNode = GetObjectNode(e.Node.ObjectGuid);
+			ITreeTableNode parent = (objectNode != null) ? objectNode.Parent : null;
+			int nIndex = (parent != null) ? parent.GetIndex(objectNode) : -1;
+			if (nIndex < 0 || _bRefillQueued)
+			{
+				_bRefillQueued = true;
+				return;
+			}
+			if (parent is ObjectNode)
+				((ObjectNode)parent).RemoveChildAt(nIndex);
+			else
+				((TopLevelNode)parent).RemoveChildAt(nIndex);
+			ForgetSubtree(objectNode);
+			RaiseRemoved(new TreeTableModelEventArgs(parent, nIndex, objectNode));
+		}
+
+		private void ForgetSubtree(ObjectNode objectNode)
+		{
+			for (int i = 0; i < objectNode.ChildCount; i++)
+			{
+				ObjectNode child = objectNode.GetChild(i) as ObjectNode;
+				if (child != null)
+					ForgetSubtree(child);
+			}
+			_objectNodes.Remove(objectNode.ObjectGuid);
 		}
 
 		private void OnNodeMoved(object sender, SVNodeMovedEventArgs e)
