@@ -147,8 +147,11 @@ namespace Program.Tests
                 if (dialog == null)
                     return;
                 timer.Stop();
-                dialog.GetType().GetProperty("FolderName").SetValue(dialog, "Folder1", null);
-                ((System.Windows.Forms.IButtonControl)dialog.AcceptButton).PerformClick();
+                // Keys go to the focused control: typing fills a text box, Enter clicks a focused button, else the accept button.
+                System.Windows.Forms.Control focused = dialog.ActiveControl;
+                if (focused is System.Windows.Forms.TextBoxBase)
+                    focused.Text = "Folder1";
+                ((System.Windows.Forms.IButtonControl)(focused as System.Windows.Forms.IButtonControl ?? dialog.AcceptButton)).PerformClick();
             };
             timer.Start();
             _frame.Run(SystemInstances.Engine.CommandManager.GetCommand(GUID_ADDFOLDERCOMMAND));
