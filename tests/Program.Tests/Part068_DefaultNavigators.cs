@@ -129,6 +129,7 @@ namespace Program.Tests
             Assert.False(addFolder.IsVisible(true));
             Assert.True(addFolder.IsVisible(false));
         }
+
         [Fact]
         public void AddFolderCommandAddsTheNamedFolderToThePousViewInFront()
         {

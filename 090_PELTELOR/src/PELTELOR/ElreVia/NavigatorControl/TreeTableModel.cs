@@ -308,6 +308,7 @@ namespace PELTELOR.ElreVia.NavigatorControl
 		public void AttachToEvents()
 		{
 			DetachFromEvents();
+			SystemInstances.Engine.Projects.PrimaryProjectSwitched += OnPrimaryProjectSwitched;
 			int nProjectHandle = GetEffectiveProjectHandle();
 			if (nProjectHandle < 0 || !SystemInstances.ObjectMgr.ExistsProject(nProjectHandle))
 				return;
@@ -323,6 +324,7 @@ namespace PELTELOR.ElreVia.NavigatorControl
 
 		public void DetachFromEvents()
 		{
+			SystemInstances.Engine.Projects.PrimaryProjectSwitched -= OnPrimaryProjectSwitched;
 			if (_attachedStructuredView == null)
 				return;
 			_attachedStructuredView.NodeAdded -= OnNodeAdded;
@@ -331,6 +333,15 @@ namespace PELTELOR.ElreVia.NavigatorControl
 			_attachedStructuredView.NodeRenamed -= OnNodeRenamed;
 			_attachedStructuredView.NodeModified -= OnNodeModified;
 			_attachedStructuredView = null;
+		}
+
+		/// <summary>A tree that follows the primary project listens to the new one and is built anew.</summary>
+		private void OnPrimaryProjectSwitched(IProject oldProject, IProject newProject)
+		{
+			if (_nProjectHandle >= 0)
+				return;
+			AttachToEvents();
+			_bRefillQueued = true;
 		}
 
 		private void OnNodeAdded(object sender, SVNodeEventArgs e)
