@@ -10,7 +10,7 @@ namespace Program.Tests
 {
     // Part 021 ObjectCommands: native XML export and import, through the services and commands
     // that the program creates by their TypeGuid.
-    public class Part021_ObjectCommands
+    public class Part021_ObjectCommands : IDisposable
     {
         static readonly Guid ExportService = new Guid("{44080962-426F-4d1f-951A-FA5ADA0A0550}");
         static readonly Guid ImportService = new Guid("{C8A8DDDB-A7E9-45e9-8BBF-512970C98725}");
@@ -20,6 +20,12 @@ namespace Program.Tests
         static readonly Guid AddObject = new Guid("{C03A1A6F-D66E-4bca-8866-E281F901CCE6}");
         static readonly Guid SetActiveApplication = new Guid("{7E8C3A96-BBF1-441a-B6A2-AA0A08954A76}");
         static readonly Guid PouView = new Guid("{21AF5390-2942-461a-BF89-951AAF6999F1}");
+
+        public void Dispose()
+        {
+            foreach (IProject project in SystemInstances.Engine.Projects.Projects)
+                project.Close();
+        }
 
         static string NewFolder()
         {
