@@ -910,7 +910,7 @@ namespace PELTELOR.ElreVia.Code386
             AddRelocation(iRealCode, iArea, iSkip);
         }
 
-        public void CodeLoadRelative(Register byRegDest, Register byRegBase, TypeClass tc, int nOffset, Register byRegIndex, int nScale)
+        public void CodeLoadRelative(Register byRegDest, Register byRegBase, TypeClass tc, int nOffset, Register byRegIndex = Register.NONE, int nScale = 0)
         {
             this.m_ms.SetLength(0);
             byte byRegBits = (byte)byRegDest;
@@ -1196,7 +1196,7 @@ namespace PELTELOR.ElreVia.Code386
             Code(byInstruction);
         }
 
-        public void CodeClearStack(int iSizeStackFrame, bool bCodegenStack)
+        public void CodeClearStack(int iSizeStackFrame, bool bCodegenStack = false)
         {
             // A size of 0 emits nothing. Otherwise the add esp changes the flags.
             if (iSizeStackFrame == 0) { return; }
@@ -1209,7 +1209,7 @@ namespace PELTELOR.ElreVia.Code386
             }
         }
 
-        public void CodeAllocateStack(int iSizeStackFrame, bool bCodegeStack)
+        public void CodeAllocateStack(int iSizeStackFrame, bool bCodegeStack = false)
         {
             if (iSizeStackFrame == 0) { return; }
             if (bCodegeStack) {
@@ -2073,7 +2073,7 @@ namespace PELTELOR.ElreVia.Code386
         /// Register value: EAX 0 fadd, ECX 1 fmul, EBX 3 fcomp, ESP 4 fsub, EBP 5 fsubr, ESI 6
         /// fdiv, EDI 7 fdivr.
         /// </summary>
-        public void CodeRegMemOp(Operator op, TypeClass tc, Register byRegDest, int iArea, int nOffset, OperatorFlags Flags)
+        public void CodeRegMemOp(Operator op, TypeClass tc, Register byRegDest, int iArea, int nOffset, OperatorFlags Flags = OperatorFlags.None)
         {
             this.DebugAssert((this.m_Adapter.GetTypeSize(tc) >= 4), "Invalid operand size");
 
@@ -2232,7 +2232,7 @@ namespace PELTELOR.ElreVia.Code386
         /// Register-relative form for 4-byte integer operands only, with byRegDest in the reg
         /// field.
         /// </summary>
-        public void CodeRegMemOp(Operator op, TypeClass tc, Register byRegDest, Register byRegBase, int nOffset, OperatorFlags Flags)
+        public void CodeRegMemOp(Operator op, TypeClass tc, Register byRegDest, Register byRegBase, int nOffset, OperatorFlags Flags = OperatorFlags.None)
         {
             this.DebugAssert((m_Adapter.GetTypeSize(tc) == 4), "Invalid operand size");
 

@@ -59,7 +59,10 @@ namespace PELTELOR.ElreVia.Code386
         Reset = 0x03,
 
         /// <summary>Unknown access type</summary>
-        NONE = 0xFF
+        NONE = 0xFF,
+
+        /// <summary>The name under which part of the code reads Read</summary>
+        ACCESS_READ = Read
     }
 
     /// <summary>
@@ -123,7 +126,14 @@ namespace PELTELOR.ElreVia.Code386
         FALSE = 0xF6,
 
         // Is True
-        TRUE = 0xF7
+        TRUE = 0xF7,
+
+        // The names part of the code reads these conditions under: jump where the flags say not
+        // equal (not zero) or equal (zero), and jump where bit 0 of the register is clear.
+        jne = NE,
+        jnz = NE,
+        Zero = EQ,
+        jz = FALSE
 
 
     }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using GuidPair = System.Collections.Generic.KeyValuePair<System.Guid,System.Type>;
-using Interfaces386;
 
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Components;

@@ -6,10 +6,7 @@ using System.Windows.Forms;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Utilities;
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Core.Reference;
-using PELTELOR.ElreVia.Core.StandardObjects;
 using PELTELOR.ElreVia.Core.LanguageModel;
-using PELTELOR.ElreVia.Core.FolderImplementation;
 
 namespace PELTELOR.ElreVia.Code386
 {

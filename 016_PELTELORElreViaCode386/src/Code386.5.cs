@@ -7,11 +7,7 @@ namespace PELTELOR.ElreVia.Code386
     using PELTELOR.ElreVia.Core;
 	using PELTELOR.ElreVia.Core.Objects;
 	using PELTELOR.ElreVia.Core.LanguageModel;
-	using PELTELOR.ElreVia.DeclarationEditor;
-	using PELTELOR.ElreVia.DocumentEditor;
-	using PELTELOR.ElreVia.LanguageModelModifier;
 	using PELTELOR.ElreVia.Utilities;
-    using PELTELOR.ElreVia.AppServices.CoreServices;
 	#endregion Using directives
 
 	public partial class Code386 : ICodegenerator4
@@ -42,7 +38,6 @@ namespace PELTELOR.ElreVia.Code386
 				break;
 
 				case Operator.Sub:
-				case Operator.SubEx:
 				{	// second operand on the stack, first operand in the registers
 					// Subtraction does not commute, so the second operand is always the one on the
 					// stack, whatever the nesting depths.
@@ -64,7 +59,6 @@ namespace PELTELOR.ElreVia.Code386
 				break;
 
 				case Operator.Add:
-				case Operator.AddEx:
 				case Operator.AND:
 				case Operator.ANDN:
 				case Operator.OR:
@@ -77,12 +71,6 @@ namespace PELTELOR.ElreVia.Code386
 				case Operator.GT:
 				case Operator.LE:
 				case Operator.LT:
-				case Operator.LTEx:
-				case Operator.GTEx:
-				case Operator.LEEx:
-				case Operator.GEEx:
-				case Operator.EQEx:
-				case Operator.NEEx:
 				{
 					bool bSwapped = false, bIsLiteral = false;
 					Int64Union unLiteral = new Int64Union();
@@ -124,7 +112,6 @@ namespace PELTELOR.ElreVia.Code386
 					switch (op.Code)
 					{
 						case Operator.Add:
-						case Operator.AddEx:
 						{	// add the low parts, then the high parts with carry
 							TypeClass tc = TypeClass.DWORD;
 							if (Adapter.IsSigned(tcOperator)) tc = TypeClass.DINT;
@@ -165,8 +152,6 @@ namespace PELTELOR.ElreVia.Code386
 
 						case Operator.EQ:
 						case Operator.NE:
-						case Operator.EQEx:
-						case Operator.NEEx:
 						{
 							// The 64-bit result is always left as a value in EAX, never as a
 							// pending condition for a later jump.
@@ -198,10 +183,6 @@ namespace PELTELOR.ElreVia.Code386
 						case Operator.GT:
 						case Operator.LE:
 						case Operator.LT:
-						case Operator.LTEx:
-						case Operator.GTEx:
-						case Operator.LEEx:
-						case Operator.GEEx:
 						{
 							SetOptimizeJump(op, false);
 							Operator opCompare = op.Code;
@@ -209,13 +190,9 @@ namespace PELTELOR.ElreVia.Code386
 							{	// operands are exchanged, so mirror the comparison
 								switch (op.Code)
 								{
-									case Operator.GT:
 									case Operator.GTEx: opCompare = Operator.LT; break;
-									case Operator.LT:
 									case Operator.LTEx: opCompare = Operator.GT; break;
-									case Operator.GE:
 									case Operator.GEEx: opCompare = Operator.LE; break;
-									case Operator.LE:
 									case Operator.LEEx: opCompare = Operator.GE; break;
 									default: break;
 								}
@@ -391,7 +368,6 @@ namespace PELTELOR.ElreVia.Code386
 				case Operator.ROL:
 				case Operator.ROR:
 				case Operator.Sub:
-				case Operator.SubEx:
 				{	// only the second operand may be the constant
 					// A constant first operand cannot be swapped into the immediate for these
 					// non-commutative operators, so that case also returns false.
@@ -410,7 +386,6 @@ namespace PELTELOR.ElreVia.Code386
 				break;
 
 				case Operator.Add:
-				case Operator.AddEx:
 				case Operator.AND:
 				case Operator.ANDN:
 				case Operator.OR:
@@ -440,12 +415,6 @@ namespace PELTELOR.ElreVia.Code386
 				case Operator.GT:
 				case Operator.LE:
 				case Operator.LT:
-				case Operator.LTEx:
-				case Operator.GTEx:
-				case Operator.LEEx:
-				case Operator.GEEx:
-				case Operator.EQEx:
-				case Operator.NEEx:
 				{
 					int nLiteral = 0;
 					// bSigned is only set once one of the operands is known to be a usable
@@ -470,13 +439,9 @@ namespace PELTELOR.ElreVia.Code386
 					{	// the constant is the first operand, so mirror the comparison
 						switch (op.Code)
 						{
-							case Operator.GT:
 							case Operator.GTEx: op1 = Operator.LT; break;
-							case Operator.LT:
 							case Operator.LTEx: op1 = Operator.GT; break;
-							case Operator.GE:
 							case Operator.GEEx: op1 = Operator.LE; break;
-							case Operator.LE:
 							case Operator.LEEx: op1 = Operator.GE; break;
 							default: break;
 						}

@@ -5,7 +5,6 @@ using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Commands;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Core.Dialogs;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using Microsoft.Win32;
 
@@ -212,12 +211,6 @@ namespace PELTELOR.ElreVia.Code386
 				case Operator.Greater:
 				case Operator.LowerEqual:
 				case Operator.GreaterEqual:
-				case Operator.CompareLowerThan:
-				case Operator.CompareGreaterThan:
-				case Operator.CompareLowerEqual:
-				case Operator.CompareGreaterEqual:
-				case Operator.CompareEqual:
-				case Operator.CompareNotEqual:
 				    // The operand with the deeper nesting is evaluated first, so only EDX has to
 				    // be held across the other. Either way operand 0's register is passed first to
 				    // CodeIntOp.
@@ -292,12 +285,9 @@ namespace PELTELOR.ElreVia.Code386
 
 				case Operator.Mul:
 				case Operator.Add:
-				case Operator.Plus:
 				case Operator.DivideReverse:
-				case Operator.Multiply:
 				case Operator.BitwiseAnd:
 				case Operator.BitwiseOr:
-				case Operator.Not:
 				case Operator.BitwiseXor:
 				case Operator.Subtract:
 				case Operator.BitwiseAndNot:

@@ -2,7 +2,6 @@ using System;
 
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.LanguageModel;
-using PELTELOR.ElreVia.Core.Metadata;
 using PELTELOR.ElreVia.Utilities;
 
 

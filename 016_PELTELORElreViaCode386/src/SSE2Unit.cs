@@ -139,7 +139,6 @@ namespace PELTELOR.ElreVia.Code386
             switch (op)
             {
                 case Operator.ADD:
-                case Operator.PLUS:
                     if (bSingle)
                     {
                         byte[] arrbyte19 = { 0xF3, 0x0F, 0x58, opByte2 };
@@ -153,7 +152,6 @@ namespace PELTELOR.ElreVia.Code386
                     break;
 
                 case Operator.SUB:
-                case Operator.MINUS:
                     if (bSingle)
                     {
                         byte[] arrbyte23 = { 0xF3, 0x0F, 0x5C, opByte2 };
@@ -167,7 +165,6 @@ namespace PELTELOR.ElreVia.Code386
                     break;
 
                 case Operator.MUL:
-                case Operator.TIMES:
                     if (bSingle)
                     {
                         byte[] arrbyte27 = { 0xF3, 0x0F, 0x59, opByte2 };
@@ -181,7 +178,6 @@ namespace PELTELOR.ElreVia.Code386
                     break;
 
                 case Operator.DIV:
-                case Operator.DIVIDE:
                     if (bSingle)
                     {
                         byte[] arrbyte31 = { 0xF3, 0x0F, 0x5E, opByte2 };
@@ -203,12 +199,6 @@ namespace PELTELOR.ElreVia.Code386
 				case Operator.GT:
 				case Operator.LE:
 				case Operator.GE:
-				case Operator.EQUAL:
-				case Operator.NOTEQUAL:
-				case Operator.LESS:
-				case Operator.GREATER:
-				case Operator.LESSEQUAL:
-				case Operator.GREATEREQUAL:
                     if (bSingle)
                     {
                         byte[] arrbyte33 = { 0x0F, 0x2F, opByte2 };
@@ -285,7 +275,7 @@ namespace PELTELOR.ElreVia.Code386
 
         // Register Operation Memory
         #region CodeRMemOp
-        public void CodeRMemOp(Operator op, TypeClass tc, XMMRegister RegDest, UInt16 usArea, Int32 nOffset)
+        public void CodeRMemOp(Operator op, TypeClass tc, XMMRegister RegDest, Int32 usArea, Int32 nOffset)
         {
             _codegen.DebugAssert(Adapter.IsReal(tc), "Invalid SSE type");
 
@@ -300,7 +290,6 @@ namespace PELTELOR.ElreVia.Code386
 			switch (op)
             {
                 case Operator.ADD:
-                case Operator.PLUS:
                     if (bDouble)
                     {
                         _bw.Write((Byte)0xF2);
@@ -316,7 +305,6 @@ namespace PELTELOR.ElreVia.Code386
                     break;
 
                 case Operator.SUB:
-                case Operator.MINUS:
                     if (bDouble)
                     {
                         _bw.Write((Byte)0xF2);
@@ -332,7 +320,6 @@ namespace PELTELOR.ElreVia.Code386
                     break;
 
                 case Operator.MUL:
-                case Operator.TIMES:
                     if (bDouble)
                     {
                         _bw.Write((Byte)0xF2);
@@ -348,7 +335,6 @@ namespace PELTELOR.ElreVia.Code386
                     break;
 
                 case Operator.DIV:
-                case Operator.DIVIDE:
                     if (bDouble)
                     {
                         _bw.Write((Byte)0xF2);
@@ -369,12 +355,6 @@ namespace PELTELOR.ElreVia.Code386
                 case Operator.GT:
                 case Operator.LE:
                 case Operator.GE:
-                case Operator.EQUAL:
-                case Operator.NOTEQUAL:
-                case Operator.LESS:
-                case Operator.GREATER:
-                case Operator.LESSEQUAL:
-                case Operator.GREATEREQUAL:
                     if (!bDouble)
                     {
                         _bw.Write((Byte)0x0F);

@@ -111,7 +111,7 @@ namespace PELTELOR.ElreVia.RepTool
 				ComponentManager mgr = new ComponentManager4();
 
 				bool profileNotFound = false;
-				mgr.InitializePlugInCache(null, new ConsoleLicensingInitializationReporter(UsesLicencedPlugin(cmdLine.Switches)), ref profileNotFound);
+				mgr.InitializePlugInCache(null, new ConsoleLicensingInitializationReporter(UsesLicencedPlugin(cmdLine.Switches)), out profileNotFound);
 
 				// This switch is looked at before action parsing, because the profile must be
 				// changed before it becomes active.
@@ -4045,7 +4045,7 @@ namespace PELTELOR.ElreVia.RepTool
                                 IManagedLibraryRepository repos = null;
                                 // This lookup builds the name as "libname,version(vendor)",
                                 // without the spaces used by the reduced-list code.
-                                IManagedLibrary requiredLib =  ManagedLibraryMgr.FindLibrary(libname + "," + version + "(" + vendor + ")", ref repos);
+                                IManagedLibrary requiredLib =  ManagedLibraryMgr.FindLibrary(libname + "," + version + "(" + vendor + ")", out repos);
                                 if(requiredLib == null)
                                 {
                                     LibraryRequiredByDevice.Add("The device " + stDeviceInfoName + " " + stDeviceIdVersion + " (" + stDeviceInfoVendor + ") requires as dependancy " + libname + " " + version);
@@ -4073,7 +4073,7 @@ namespace PELTELOR.ElreVia.RepTool
                                 IManagedLibraryRepository repos = null;
                                 // A placeholder counts as available only when its resolution is
                                 // found. Unresolved resolutions are reported instead.
-                                IManagedLibrary requiredLib =  ManagedLibraryMgr.FindLibrary(stPlaceholderString, ref repos);
+                                IManagedLibrary requiredLib =  ManagedLibraryMgr.FindLibrary(stPlaceholderString, out repos);
                                 if(requiredLib == null)
                                 {
                                     LibraryRequiredByDevice.Add("The device " + stDeviceInfoName + " " + stDeviceIdVersion + " (" + stDeviceInfoVendor + ") requires as dependancy " + stPlaceholderString);
@@ -4109,7 +4109,7 @@ namespace PELTELOR.ElreVia.RepTool
 	                        if (!requiredLibrary.StartsWith("#"))
 	                        {
 	                            IManagedLibraryRepository repos = null;
-	                            ManagedLibraryMgr.FindLibrary(requiredLibrary, ref repos);
+	                            ManagedLibraryMgr.FindLibrary(requiredLibrary, out repos);
 	                            if (repos == null)
 	                            {
 	                                LibraryRequiredByDevice.Add("The library " + lib.DisplayName + " " + lib.Version + " requires as dependancy " + requiredLibrary);
@@ -4391,7 +4391,7 @@ namespace PELTELOR.ElreVia.RepTool
 									}
 
 									// try to locate the identifier and check if data has changed
-									if (txtObj.ContainsText(item._stID, 0, ref nIdentifierIndex))
+									if (txtObj.ContainsText(item._stID, 0, out nIdentifierIndex))
 									{
 										// text contained
 										ITextListRow tlr = txtObj.GetTextListRowAt(nIdentifierIndex);

@@ -4,7 +4,6 @@ using System.Drawing;
 using PELTELOR.ElreVia.DeviceObject;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Core.Reflection;
 
 namespace PELTELOR.ElreVia.DeviceCategories
 {	

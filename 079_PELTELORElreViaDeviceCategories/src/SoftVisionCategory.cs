@@ -1,7 +1,6 @@
 using PELTELOR.ElreVia.DeviceObject;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Core.Reflection;
 
 namespace PELTELOR.ElreVia.DeviceCategories
 {	

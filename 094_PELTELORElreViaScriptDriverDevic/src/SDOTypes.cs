@@ -14,7 +14,6 @@ using PELTELOR.ElreVia.DeviceObject;
 using PELTELOR.ElreVia.Utilities;
 using PELTELOR.ElreVia.ScriptEngine;
 using PELTELOR.ElreVia.ScriptEngine.BasicFunctionality;
-using PELTELOR.ElreVia.Core.Compile;
 
 namespace PELTELOR.ElreVia.ScriptDriverDeviceObject
 {
@@ -533,7 +532,7 @@ namespace PELTELOR.ElreVia.ScriptDriverDeviceObject
         {
             if (other == null)
                 return false;
-            IScriptObject otherDev = other.device_object.BaseObject;
+            IScriptObject otherDev = other.get_device_object().BaseObject;
             if (otherDev == null)
                 return false;
             IScriptObject devObj = this._scriptDeviceObject.BaseObject;

@@ -2,14 +2,10 @@ using System.Linq;
 using PELTELOR.ElreVia.ScriptEngine;
 using PELTELOR.ElreVia.ScriptEngine.BasicFunctionality;
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Core.Global;
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.Udm.UdmEventsArgs;
-using PELTELOR.ElreVia.Core.Udm;
 using PELTELOR.ElreVia.DeviceObject;
 
 using LinqExt = PELTELOR.ElreVia.Utilities.Enumerable;
-using ForLoopExt = PELTELOR.ElreVia.Utilities.ForLoop;
 
 namespace PELTELOR.ElreVia.ScriptDriverDeviceObject
 {

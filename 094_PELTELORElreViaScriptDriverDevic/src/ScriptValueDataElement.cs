@@ -262,7 +262,7 @@ namespace PELTELOR.ElreVia.ScriptDriverDeviceObject
             if (element == null || !element.CanWatch)
                 throw new InvalidOperationException("Online access not possible!");
 
-            IScriptObject parent = parameter.device_object.BaseObject;
+            IScriptObject parent = parameter.get_device_object().BaseObject;
             if (SystemInstances.Engine.Projects.PrimaryProject == null || SystemInstances.Engine.Projects.PrimaryProject.Handle != parent.handle)
                 throw new InvalidOperationException("Online access only in primary project!");
 
@@ -307,7 +307,7 @@ namespace PELTELOR.ElreVia.ScriptDriverDeviceObject
             if (element == null || !element.CanWatch)
                 throw new InvalidOperationException("Online access not possible!");
 
-            IScriptObject parent = this.parameter.device_object.BaseObject;
+            IScriptObject parent = this.parameter.get_device_object().BaseObject;
             if (SystemInstances.Engine.Projects.PrimaryProject == null || 
                     SystemInstances.Engine.Projects.PrimaryProject.Handle != parent.handle)
                 throw new InvalidOperationException("Online access only in primary project!");

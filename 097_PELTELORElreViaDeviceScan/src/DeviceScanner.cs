@@ -496,7 +496,7 @@ namespace PELTELOR.ElreVia.DeviceScan
                             {
                                 //check type
                                 inserted = desc.DeviceIdentification;
-                                IDeviceInfo2 info = desc.DeviceInfo;
+                                IDeviceInfo2 info = desc.DeviceInfo as IDeviceInfo2;
 
                                 break;
                             }
@@ -529,7 +529,7 @@ namespace PELTELOR.ElreVia.DeviceScan
                                         {
                                             //check type
                                             inserted = desc2.DeviceIdentification;
-                                            IDeviceInfo2 info = desc2.DeviceInfo;
+                                            IDeviceInfo2 info = desc2.DeviceInfo as IDeviceInfo2;
 
                                             break;
                                         }

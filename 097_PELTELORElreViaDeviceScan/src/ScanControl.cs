@@ -9,7 +9,6 @@ using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Utilities;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Device;
-using PELTELOR.ElreVia.Core.SystemInstances;
 using PELTELOR.ElreVia.Controls.Controls;
 using PELTELOR.ElreVia.Core.Online;
 using PELTELOR.ElreVia.DeviceObject;
@@ -105,7 +104,7 @@ namespace PELTELOR.ElreVia.DeviceScan
 
 			foreach (Guid guid in metaobject.SubObjectGuids)
 			{
-				IMetaObject subObject = ObjectMgr.GetObjectToRead( metaobject.ProjectHandle, guid );
+				IMetaObject subObject = SystemInstances.ObjectMgr.GetObjectToRead( metaobject.ProjectHandle, guid );
 
 				if (subObject != null)
 				{

@@ -7,7 +7,7 @@ namespace PELTELOR.ElreVia.Codex86_64
 {
 	/// <summary>
 	/// Values are x86 condition codes. Added to 0x70 they give the short Jcc opcode, e.g. EQ gives
-	/// 0x74; after 0x0F, added to 0x80, they give the near form 0x0F 0x84. ALWAYS shares 0 with the
+	/// 0x74; after 0x0F, added to 0x80, they give the near form 0x0F 0x84. UNCONDITIONAL shares 0 with the
 	/// overflow code.
 	/// </summary>
 	public enum Condition : byte
@@ -15,7 +15,7 @@ namespace PELTELOR.ElreVia.Codex86_64
 		/// <summary>
 		/// No conditional jump
 		/// </summary>
-		ALWAYS = 0x0,
+		UNCONDITIONAL = 0x0,
 
         /// <summary>
         /// Equal

@@ -298,9 +298,9 @@ namespace PELTELOR.ElreVia.CodeCortexM3
                     // example, index 3 with scale 8 adds 24.
                     uint uInst;
                     uInst = 0xeb000000;
-                    this.SetRegN(ref uInst, RegDest);
-                    this.SetRegM(ref uInst, RegIndex);
-                    this.SetRegD(ref uInst, RegDest);
+                    SetRegN(ref uInst, RegDest);
+                    SetRegM(ref uInst, RegIndex);
+                    SetRegD(ref uInst, RegDest);
                     this.SetShift(ref uInst, ShiftType.LSL, shift);
                     this.AppendInstruction(uInst);
                 }

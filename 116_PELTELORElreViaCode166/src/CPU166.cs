@@ -839,7 +839,6 @@ namespace PELTELOR.ElreVia.Code166
 			switch (op)
 			{
 				case Operator.Add:
-				case Operator.Plus:
 					// Constants below 8 use the short #data3 form, and the high word then takes
 					// only the carry, or 0 for logic operations.
 					if (bDataValid3)
@@ -1092,7 +1091,6 @@ namespace PELTELOR.ElreVia.Code166
 			switch (op)
 			{
 				case Operator.Add:
-				case Operator.Plus:
 					AppendInstruction(OC.ADD_RM, Reg, usDPPPageOffset);
 					if (bHiWord)
 						AppendInstruction(OC.ADDC_RM, Reg.PartnerReg, (ushort)(usDPPPageOffset + 2));
@@ -1174,7 +1172,6 @@ namespace PELTELOR.ElreVia.Code166
 			switch (op)
 			{
 				case Operator.Add:
-				case Operator.Plus:
 					AppendInstruction(OC.ADD_RR, Reg0, Reg1);
 					if (bHiWord)
 						AppendInstruction(OC.ADDC_RR, Reg0.PartnerReg, Reg1.PartnerReg);
@@ -1252,7 +1249,6 @@ namespace PELTELOR.ElreVia.Code166
 
 				case Operator.Div:
 				case Operator.Mod:
-				case Operator.Divide:
 					if (!bHiWord)
 					{
 						if (op == Operator.Mod)

@@ -6,7 +6,6 @@ using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.Core.CritSec;
 namespace PELTELOR.ElreVia.Code166
 {
 	[TypeGuid("{EDE95C9D-95A9-47df-8BA9-D8B5DA4856A2}")]

@@ -5,7 +5,6 @@ namespace PELTELOR.ElreVia.CodeBlackfin
   using System.Diagnostics;
   using PELTELOR.ElreVia.Core.Components;
   using PELTELOR.ElreVia.Core.LanguageModel;
-  using PELTELOR.ElreVia.Core.Object;
   using PELTELOR.ElreVia.Core.TargetSettings;
   using PELTELOR.ElreVia.Utilities;
   using System.IO;

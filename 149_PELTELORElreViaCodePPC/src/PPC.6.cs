@@ -562,7 +562,7 @@ public partial class PPC : IRiscBackEnd6, IRiscBackEnd5, IRiscBackEnd4, IRiscBac
 		m_nStackPtrCurrent -= nSize;
 	}
 
-	private void CodeLoadConstant(uint ui, IRegister RegDest, bool bRelocate, int iArea){
+	private void CodeLoadConstant(uint ui, IRegister RegDest, bool bRelocate = false, int iArea = -1){
 		Assert(RegDest.Type == RegisterType.GPR, "Invalid register type");
 		Int32Union Union = Int32Union.Empty();
 		Union.m_uint = ui;

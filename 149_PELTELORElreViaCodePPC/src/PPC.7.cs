@@ -5,8 +5,6 @@ using System.Text;
 using PELTELOR.ElreVia;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.LanguageModel;
-using PELTELOR.ElreVia.Core.SourceManagement;
-using PELTELOR.ElreVia.Core.ParserManagement;
 using PELTELOR.ElreVia.Utilities;
 
 namespace PELTELOR.ElreVia.CodePPC
@@ -66,7 +64,7 @@ namespace PELTELOR.ElreVia.CodePPC
 			uint uiAddress = 0;
 			IBreakpoint bp;
 			ISourcePosition pos;
-			IExpression exp;
+			IExprement exp;
 
 			try
 			{

@@ -4,7 +4,6 @@ using System.Collections;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.LanguageModel;
-using PELTELOR.ElreVia.Core.Application;
 using PELTELOR.ElreVia.Core.TargetSettings;
 
 namespace PELTELOR.ElreVia.CodePPC
@@ -579,11 +578,11 @@ namespace PELTELOR.ElreVia.CodePPC
             CodeLoad(TypeClass.DWord, R_FP, null, 0, R_FP, -1);
             // The 8 extra bytes are the frame header pushed on entry.
             if (FitsInShort(m_nMaxStackFrame + 8))
-                CodeOperatorConst(Operator.Minus, TypeClass.DInt, R_SP, m_nMaxStackFrame + 8, ref R_SP, false);
+                CodeOperatorConst(Operator.Sub, TypeClass.DInt, R_SP, m_nMaxStackFrame + 8, ref R_SP, false);
             else
             {
                 CodeLoadConstant((uint)(m_nMaxStackFrame + 8), R_HELP);
-                CodeOperator(Operator.Minus, TypeClass.DInt, R_SP, R_HELP, ref R_SP);
+                CodeOperator(Operator.Sub, TypeClass.DInt, R_SP, R_HELP, ref R_SP);
             }
             // Only the constant table, which is data, may follow this blr.
             int nRetOffset = this.m_code.AppendEntry(new InstructionEntry(PPC_RET)); // last instruction must be a branch
@@ -634,14 +633,14 @@ namespace PELTELOR.ElreVia.CodePPC
                 constTableOffset += 12;
                 if (FitsInShort(constTableOffset + 4))
                 {
-                    bool bRes = CodeOperatorConst(Operator.Minus, TypeClass.DInt, R_CONSTANTTABLE,
+                    bool bRes = CodeOperatorConst(Operator.Sub, TypeClass.DInt, R_CONSTANTTABLE,
                                                     constTableOffset + 4, ref R_CONSTANTTABLE, false);
                     Assert(bRes, "Can't initialize constant table pointer");
                 }
                 else
                 {
                     CodeLoadConstant((uint)(constTableOffset + 12), R_HELP);
-                    CodeOperator(Operator.Minus, TypeClass.DInt, R_CONSTANTTABLE, R_HELP, ref R_CONSTANTTABLE);
+                    CodeOperator(Operator.Sub, TypeClass.DInt, R_CONSTANTTABLE, R_HELP, ref R_CONSTANTTABLE);
                 }
             }
 			m_CurrentInstructionEntry = null;

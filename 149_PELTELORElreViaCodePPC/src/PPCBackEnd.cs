@@ -5,9 +5,7 @@ using System.IO;
 
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.LanguageModel;
-using PELTELOR.ElreVia.Linker;
 using PELTELOR.ElreVia.Utilities;
-using PELTELOR.ElreVia.Utilities.BitWidth;
 
 namespace PELTELOR.ElreVia.CodePPC
 {

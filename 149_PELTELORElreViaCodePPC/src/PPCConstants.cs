@@ -6,7 +6,6 @@ using System.IO;
 
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.LanguageModel;
-using PELTELOR.ElreVia.Core.ParserManagement;
 using PELTELOR.ElreVia.Utilities;
 
 namespace PELTELOR.ElreVia.CodePPC

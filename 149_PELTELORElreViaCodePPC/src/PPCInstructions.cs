@@ -7,7 +7,6 @@ using System.Text;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.Utilities;
-using PELTELOR.ElreVia.Core.ParserManagement;
 
 namespace PELTELOR.ElreVia.CodePPC
 {

@@ -678,12 +678,6 @@ namespace PELTELOR.ElreVia.CodeMIPS
         case Operator.GT:
         case Operator.LE:
         case Operator.LT:
-        case Operator.Less:
-        case Operator.Greater:
-        case Operator.LessOrEqual:
-        case Operator.GreaterOrEqual:
-        case Operator.Equal:
-        case Operator.NotEqual:
         {
           TypeClass tcTemp = ((IType)op.Operands[0].Type.DeRefType).Class;
 
@@ -812,21 +806,18 @@ namespace PELTELOR.ElreVia.CodeMIPS
               stFunctionName = CGConstants.real32_div;
             return true;
           case Operator.EQ:
-          case Operator.Equal:
             if ( bIsLReal )
               stFunctionName =CGConstants.real64_eq;
             else
               stFunctionName = CGConstants.real32_eq;
             return true;
           case Operator.NE:
-          case Operator.NotEqual:
             if ( bIsLReal )
               stFunctionName = CGConstants.real64_ne;
             else
               stFunctionName = CGConstants.real32_ne;
             return true;
           case Operator.LT:
-          case Operator.Less:
             if ( bIsLReal )
               stFunctionName = CGConstants.real64_lt;
             else
@@ -851,21 +842,18 @@ namespace PELTELOR.ElreVia.CodeMIPS
               stFunctionName = CGConstants.real32_limit;
             return true;
           case Operator.LE:
-          case Operator.LessOrEqual:
             if ( bIsLReal )
               stFunctionName = CGConstants.real64_le;
             else
               stFunctionName = CGConstants.real32_le;
             return true;
           case Operator.GT:
-          case Operator.Greater:
             if ( bIsLReal )
               stFunctionName = CGConstants.real64_gt;
             else
               stFunctionName = CGConstants.real32_gt;
             return true;
           case Operator.GE:
-          case Operator.GreaterOrEqual:
             if ( bIsLReal )
               stFunctionName = CGConstants.real64_ge;
             else
@@ -1416,8 +1404,6 @@ namespace PELTELOR.ElreVia.CodeMIPS
       {
         case Operator.EQ:
         case Operator.NE:
-        case Operator.Equal:
-        case Operator.NotEqual:
           (m_code as IRiscCompiledCode).AppendEntry( new BranchInstruction( op, Adapter.IsSigned(tcOperands), Reg1, Reg2 ) );
           (m_code as IRiscCompiledCode).UseLabel( stLabel );
           m_globaldatainfo.Invalidate();
@@ -1920,12 +1906,6 @@ namespace PELTELOR.ElreVia.CodeMIPS
         case Operator.GT:
         case Operator.GE:
         case Operator.LE:
-        case Operator.Equal:
-        case Operator.NotEqual:
-        case Operator.Less:
-        case Operator.Greater:
-        case Operator.GreaterOrEqual:
-        case Operator.LessOrEqual:
             Assert(!Adapter.IsReal(tc), "Operator not defined for type");
             break;
         case Operator.SEL:
@@ -2048,8 +2028,6 @@ namespace PELTELOR.ElreVia.CodeMIPS
 
         case Operator.NE:
         case Operator.EQ:
-        case Operator.Equal:
-        case Operator.NotEqual:
           if ( Adapter.IsString(tc) )
           {
             FrontEnd.CodeStringCompare(op, tc, Reg1, Reg2, ref RegDest);
@@ -2078,10 +2056,6 @@ namespace PELTELOR.ElreVia.CodeMIPS
         case Operator.GT:
         case Operator.LE:
         case Operator.LT:
-        case Operator.Greater:
-        case Operator.GreaterOrEqual:
-        case Operator.LessOrEqual:
-        case Operator.Less:
         {
           if ( Adapter.IsString(tc) )
           {
@@ -2103,22 +2077,18 @@ namespace PELTELOR.ElreVia.CodeMIPS
           switch ( op )
           {
             case Operator.LT:
-            case Operator.Less:
               bInverse = false;
               bChange = false;
               break;
             case Operator.GT:
-            case Operator.Greater:
               bInverse = false;
               bChange = true;
               break;
             case Operator.GE:
-            case Operator.GreaterOrEqual:
               bInverse = true;
               bChange = false;
               break;
             case Operator.LE:
-            case Operator.LessOrEqual:
               bChange  = true;
               bInverse = true;
               break;
@@ -2422,8 +2392,6 @@ namespace PELTELOR.ElreVia.CodeMIPS
 
         case Operator.NE:
         case Operator.EQ:
-        case Operator.Equal:
-        case Operator.NotEqual:
         {
           if ( bIsLType)
             return false;
@@ -2447,10 +2415,6 @@ namespace PELTELOR.ElreVia.CodeMIPS
         case Operator.GT:
         case Operator.LE:
         case Operator.LT:
-        case Operator.Greater:
-        case Operator.GreaterOrEqual:
-        case Operator.LessOrEqual:
-        case Operator.Less:
         {
           if ( bIsLType)
             return false;
@@ -2463,22 +2427,18 @@ namespace PELTELOR.ElreVia.CodeMIPS
           switch ( op )
           {
             case Operator.LT:
-            case Operator.Less:
               bDec = false;
               bInverse = false;
               break;
             case Operator.GT:
-            case Operator.Greater:
               bDec = true;
               bInverse = true;
               break;
             case Operator.GE:
-            case Operator.GreaterOrEqual:
               bDec = false;
               bInverse = true;
               break;
             case Operator.LE:
-            case Operator.LessOrEqual:
               bDec  = true;
               bInverse = false;
               break;
@@ -3467,13 +3427,11 @@ namespace PELTELOR.ElreVia.CodeMIPS
           Set_op(ref uiInstruction, 4);
           break;
         case Operator.EQ:
-        case Operator.Equal:
           Set_op(ref uiInstruction, 4);
           Set_rs(ref uiInstruction, Reg1.Num);
           Set_rt(ref uiInstruction, Reg2.Num);
           break;
         case Operator.NE:
-        case Operator.NotEqual:
           Set_op(ref uiInstruction, 5);
           Set_rs(ref uiInstruction, Reg1.Num);
           Set_rt(ref uiInstruction, Reg2.Num);
@@ -3553,12 +3511,6 @@ namespace PELTELOR.ElreVia.CodeMIPS
         case Operator.NE:
         case Operator.GT:
         case Operator.GE:
-        case Operator.Less:
-        case Operator.LessOrEqual:
-        case Operator.Equal:
-        case Operator.NotEqual:
-        case Operator.Greater:
-        case Operator.GreaterOrEqual:
           // Conditional form: the negated condition skips 11 words past its delay slot, which is
           // exactly over the 10-instruction long jump. The whole sequence is therefore 12
           // instructions.

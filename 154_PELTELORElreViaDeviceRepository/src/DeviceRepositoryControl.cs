@@ -5,12 +5,7 @@ using System.Windows.Forms;
 using System.Diagnostics;
 
 using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.Core.Plugin;
-using PELTELOR.ElreVia.Core.Document;
-using PELTELOR.ElreVia.Core.FeatureSettings;
 using PELTELOR.ElreVia.DeviceObject;
-using PELTELOR.ElreVia.Deployment;
-using PELTELOR.ElreVia.Core.Object;
 using PELTELOR.ElreVia.Core.Device;
 using PELTELOR.ElreVia.Controls.Controls;
 using PELTELOR.ElreVia.Core.Components;

@@ -392,9 +392,8 @@ namespace PELTELOR.ElreVia.DeviceRepository
 					try
 					{
                         // Factories are asked in plug-in cache order and the loop stops at the
-                        // first match. bCurrentlyDevice is shared across all calls and never
-                        // reset, so if any factory asked so far sets it, the device is skipped
-                        // even when a factory matched it.
+                        // first match. Each factory sets bCurrentlyDevice, so the last factory
+                        // asked decides whether the device is skipped, even when it matched it.
                         bool bFactoryMatch = false;
 					    if (_alFactories.Count > 0)
 					    {
@@ -403,12 +402,12 @@ namespace PELTELOR.ElreVia.DeviceRepository
 						    {
 							    if (factory is IDeviceCatalogueFactory2)
 							    {
-								    bFactoryMatch = (factory as IDeviceCatalogueFactory2).Match(selMos, item.Device, item.Source, ref bCurrentlyDevice,
+								    bFactoryMatch = (factory as IDeviceCatalogueFactory2).Match(selMos, item.Device, item.Source, out bCurrentlyDevice,
 								        _addDeviceContext);
 							    }
 							    else
 							    {
-								    bFactoryMatch = factory.Match(selMos, item.Device, item.Source, ref bCurrentlyDevice);
+								    bFactoryMatch = factory.Match(selMos, item.Device, item.Source, out bCurrentlyDevice);
 							    }
 
 						        if (bFactoryMatch)

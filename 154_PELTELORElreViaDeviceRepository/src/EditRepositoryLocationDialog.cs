@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Windows.Forms;
 
 using PELTELOR.ElreVia;
-using PELTELOR.ElreVia.Core.Object;
 using PELTELOR.ElreVia.DeviceObject;
 
 namespace PELTELOR.ElreVia.DeviceRepository

@@ -7,19 +7,14 @@ using System.Windows.Forms;
 using System.Globalization;
 using PELTELOR.ElreVia.Utilities;
 using PELTELOR.ElreVia.DeviceRepository;
-using PELTELOR.ElreVia.LogicView;
 
 using System.Security.Cryptography.Xml;
 using System.Security.Cryptography;
-using PELTELOR.ElreVia.Control;
 using PELTELOR.ElreVia.ProjectArchive;
-using PELTELOR.ElreVia.ProjectArchive.ProjectSource;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.FdtCommunicationManager;
-using PELTELOR.ElreVia.Core.Command;
 using PELTELOR.ElreVia.Core.Device;
-using PELTELOR.ElreVia.Core.ToolsProxy;
 using PELTELOR.ElreVia.DeviceObject;
 
 

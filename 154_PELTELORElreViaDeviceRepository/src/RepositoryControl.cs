@@ -7,17 +7,12 @@ using System.Windows.Forms;
 using System.Xml;
 
 using PELTELOR.ElreVia;
-using PELTELOR.ElreVia.UtilityHelper;
-using PELTELOR.ElreVia.LocalizationUtilities;
 using PELTELOR.ElreVia.Utilities;
+using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Commands;
 using PELTELOR.ElreVia.Core.Device;
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.Compile;
-using PELTELOR.ElreVia.Core.SystemInstances;
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Core.Project;
-using PELTELOR.ElreVia.Core.Utilities;
 using PELTELOR.ElreVia.DeviceObject;
 using PELTELOR.ElreVia.Core.OnlineHelp;
 
@@ -603,7 +598,7 @@ namespace PELTELOR.ElreVia.DeviceRepository
 			}
 			else
 			{
-				_iconPictureBox.Image = Bitmap.FromHicon(Engine.ResourceManager.GetIcon(typeof(AbstractDeviceGroupNode), "PELTELOR.ElreVia.DeviceRepository.Images.DeviceIconLarge.ico").Handle);
+				_iconPictureBox.Image = Bitmap.FromHicon(SystemInstances.Engine.ResourceManager.GetIcon(typeof(AbstractDeviceGroupNode), "PELTELOR.ElreVia.DeviceRepository.Images.DeviceIconLarge.ico").Handle);
 			}			
 			
 			if (deviceImage != null)
@@ -619,7 +614,7 @@ namespace PELTELOR.ElreVia.DeviceRepository
 			}
 			else
 			{
-				_imagePictureBox.Image = Engine.ResourceManager.GetBitmap(this.GetType(), "PELTELOR.ElreVia.DeviceRepository.Images.DefaultDeviceBitmap.bmp");
+				_imagePictureBox.Image = SystemInstances.Engine.ResourceManager.GetBitmap(this.GetType(), "PELTELOR.ElreVia.DeviceRepository.Images.DefaultDeviceBitmap.bmp");
 			}			
 
 			// A default bitmap is always substituted, so the picture is always shown and the
@@ -635,7 +630,9 @@ namespace PELTELOR.ElreVia.DeviceRepository
 		/// </summary>
 		private void AddRichText(RichTextBox textBox, string stCaption, string stValue)
 		{
-			using (Font captionFont = new Font(Font, FontStyle.Bold))
+			// The caption font is not disposed here: Mono's RichTextBox keeps the font it is
+			// given and measures its text with it later.
+			Font captionFont = new Font(Font, FontStyle.Bold);
 			{
 				textBox.SelectionFont = captionFont;
 				textBox.SelectedText = stCaption + " ";

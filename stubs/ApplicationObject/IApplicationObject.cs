@@ -1,10 +1,19 @@
 // Part of the stand-in for the platform: IApplicationObject, the project object of an application
 // (its class ApplicationObject is in part 123).
+using System;
+using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.Core.Objects;
 
 namespace PELTELOR.ElreVia.ApplicationObject
 {
-    public interface IApplicationObject : IObject
+    public interface IApplicationObject : IObject, ILanguageModelProvider
     {
+        /// <summary>The GUID of the application on the device (the object's own).</summary>
+        Guid ApplicationGuid { get; }
     }
+
+    public interface IApplicationObject2 : IApplicationObject { }
+    public interface IApplicationObject3 : IApplicationObject2 { }
+    public interface IApplicationObject4 : IApplicationObject3 { }
+    public interface IApplicationObject5 : IApplicationObject4 { }
 }

@@ -10,6 +10,12 @@ namespace PELTELOR.ElreVia.Compression
         /// Packs each file under the entry name at the same index; a level of 6 or more packs
         /// smallest, lower levels fastest.
         /// </summary>
+        /// <summary>Packs each file under the entry name at the same index, smallest.</summary>
+        public static void Pack(string stArchive, string[] files, string[] entryNames)
+        {
+            Pack(stArchive, files, entryNames, 9);
+        }
+
         public static void Pack(string stArchive, string[] files, string[] entryNames, int nLevel)
         {
             if (File.Exists(stArchive))

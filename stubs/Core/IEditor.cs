@@ -1,10 +1,10 @@
 // Part of the stand-in for the platform: an editor of one object of a project (IEditor) and the
 // engine's editor manager (SystemInstances.Engine.EditorManager) that knows the open editors; the
-// stand-in is PELTELOR.ElreVia.Core.Engine.EditorManager.
+// stand-in is PELTELOR.ElreVia.Core.Engine.EditorManager. The parts name IEditor Core.Objects.IEditor.
 using System;
 using PELTELOR.ElreVia.Core.Objects;
 
-namespace PELTELOR.ElreVia.Core
+namespace PELTELOR.ElreVia.Core.Objects
 {
     public interface IEditor
     {
@@ -24,7 +24,10 @@ namespace PELTELOR.ElreVia.Core
         /// <summary>Shows the object again as it is stored now.</summary>
         void Reload();
     }
+}
 
+namespace PELTELOR.ElreVia.Core
+{
     public interface IEditorManager
     {
         /// <summary>Every open editor.</summary>

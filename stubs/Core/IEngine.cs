@@ -28,6 +28,8 @@ namespace PELTELOR.ElreVia.Core
         IProgressCallback StartLengthyOperation();
         event EngineStateHandler UIReady;
         event EngineStateHandler Exiting;
+        /// <summary>Gives the language model manager the language models of the project's objects again.</summary>
+        void UpdateLanguageModel(int nProjectHandle);
     }
 
     public interface IEngine2 : IEngine
@@ -36,6 +38,9 @@ namespace PELTELOR.ElreVia.Core
 
         /// <summary>The exception that denies the access to the object, or null where it is allowed.</summary>
         System.Exception CheckObjectAccess(int nProjectHandle, System.Guid objectGuid, ObjectPermissionKind kind);
+
+        /// <summary>Gives the language model manager the language model of the object again.</summary>
+        void UpdateLanguageModel(int nProjectHandle, System.Guid objectGuid);
     }
 
     public interface IEngine3 : IEngine2

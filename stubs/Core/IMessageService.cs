@@ -15,7 +15,8 @@ namespace PELTELOR.ElreVia.Core
         /// <summary>Yes and No, with a choice for each item (the items' selection).</summary>
         YesNoAll,
         OkOnly = OK,
-        OkCancel = OKCancel
+        OkCancel = OKCancel,
+        YESNO = YesNo
     }
 
     public enum PromptResult
@@ -27,7 +28,9 @@ namespace PELTELOR.ElreVia.Core
         Retry,
         Abort,
         Ignore,
-        Ok = OK
+        Ok = OK,
+        YES = Yes,
+        NO = No
     }
 
     public interface IMessageService

@@ -13,6 +13,12 @@ namespace PELTELOR.ElreVia.Core
             return ComponentManager.Singleton.InstanceFactory.GetSystemInstance(stInterface);
         }
 
+        /// <summary>The system instance of the interface T, or null.</summary>
+        public static T Get<T>() where T : class
+        {
+            return Get(typeof(T).FullName) as T;
+        }
+
         public static IEngine Engine
         {
             get { return (IEngine)Get("PELTELOR.ElreVia.Core.IEngine"); }
@@ -41,6 +47,11 @@ namespace PELTELOR.ElreVia.Core
         public static LanguageModel.ILanguageModelManager LanguageModelMgr
         {
             get { return (LanguageModel.ILanguageModelManager)Get("PELTELOR.ElreVia.Core.LanguageModel.ILanguageModelManager"); }
+        }
+
+        public static TargetSettings.ITargetSettingsManager TargetSettingsMgr
+        {
+            get { return (TargetSettings.ITargetSettingsManager)Get("PELTELOR.ElreVia.Core.TargetSettings.ITargetSettingsManager"); }
         }
 
         public static Form FrameForm

@@ -14,6 +14,17 @@ namespace PELTELOR.ElreVia.DeviceObject
 
     public interface IDriverInfo3 : IDriverInfo2
     {
+        /// <summary>The description allows scanning the bus below the device (Scan for Devices).</summary>
+        bool DeviceScanSupported { get; }
+
+        /// <summary>A scanned device can be made to identify itself (blink).</summary>
+        bool DeviceIdentifySupported { get; }
+
+        /// <summary>A scanned device can be given its address (nominate).</summary>
+        bool DeviceNominateSupported { get; }
+
+        /// <summary>A scanned device's description can be uploaded from it.</summary>
+        bool DeviceUploadDescriptionSupported { get; }
     }
 
     public interface IDriverInfo4 : IDriverInfo3

@@ -11,6 +11,8 @@ namespace PELTELOR.ElreVia.FdtIntegration
 
     public interface IFdtIntegration
     {
+        /// <summary>Lets the user pick device type managers and installs their descriptions; null where cancelled.</summary>
+        PELTELOR.ElreVia.Core.Device.IDeviceIdentification[] SelectAndInstallDtms(System.Windows.Forms.IWin32Window owner);
     }
 
     public interface IFdtIntegration2 : IFdtIntegration

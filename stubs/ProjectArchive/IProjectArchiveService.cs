@@ -37,6 +37,23 @@ namespace PELTELOR.ElreVia.ProjectArchive
         IEnumerable<string> GetArchiveItemIds(int nProjectHandle);
     }
 
+    /// <summary>A category that writes its items into the archive and restores them.</summary>
+    public interface IProjectArchiveCategory2 : IProjectArchiveCategory
+    {
+        string GetArchiveItemDisplayName(string stArchiveItemId);
+
+        void SaveArchiveItem(int nProjectHandle, string stArchiveItemId, Stream stream);
+
+        bool ExtractArchiveItem(string stProjectFilePath, string stArchiveItemId, Stream stream, IExtractProjectArchiveNotifyHandler notifyHandler);
+
+        bool ExtractArchiveItem(string stProjectFilePath, string stDeviceRepositoryPath, string stLibraryRepositoryPath, string stArchiveItemId, Stream stream, IExtractProjectArchiveNotifyHandler notifyHandler);
+
+        /// <summary>Called once the items of an extraction are restored.</summary>
+        void FinishArchiveItems(string stProjectFilePath, string[] stArchiveItemIds);
+
+        void FinishArchiveItems(string stProjectFilePath, string stDeviceRepositoryPath, string stLibraryRepositoryPath, string[] stArchiveItemIds);
+    }
+
     public interface IProjectArchiveItem
     {
         IProjectArchiveCategory Category { get; }

@@ -11,6 +11,7 @@ namespace PELTELOR.ElreVia.ProjectInfoObject
         int Build { get; }
         int Revision { get; }
         Version ToVersion();
+        void FromString(string stVersion);
     }
 
     public interface ILibraryCategory
@@ -19,6 +20,7 @@ namespace PELTELOR.ElreVia.ProjectInfoObject
         Guid ParentCategoryId { get; }
         string DefaultName { get; }
         IVersion Version { get; }
+        string GetLocalizedName(System.Globalization.CultureInfo cultureInfo, bool bReturnDefaultNameIfNotPresent);
     }
 
     /// <summary>The properties of a project (title, version, company, ...), keyed by name.</summary>

@@ -5,5 +5,6 @@ namespace PELTELOR.ElreVia.TaskConfig
 {
     public interface ITaskObject : IObject
     {
+        string Name { get; }
     }
 }

@@ -19,5 +19,12 @@ namespace PELTELOR.ElreVia.Utilities
                 Position = 0;
             }
         }
+
+        /// <summary>A stream holding a copy of nCount bytes of the data from nIndex, positioned at its start.</summary>
+        public ChunkedMemoryStream(byte[] data, int nIndex, int nCount)
+        {
+            Write(data, nIndex, nCount);
+            Position = 0;
+        }
     }
 }

@@ -2,6 +2,7 @@
 // (--name=value), switches (--name) and subjects (everything else). Names ignore case.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 
 namespace PELTELOR.ElreVia.Utilities
@@ -21,9 +22,15 @@ namespace PELTELOR.ElreVia.Utilities
         {
             foreach (string arg in args)
             {
-                if (arg.StartsWith("--") || arg.StartsWith("/"))
+                // "/name" is an option only where a path doesn't start with '/' (Windows).
+                if (arg.StartsWith("--") || (arg.StartsWith("/") && Path.DirectorySeparatorChar != '/'))
                 {
                     string stBody = arg.TrimStart('-', '/');
+                    if (stBody.Length == 0 || stBody[0] == '=')
+                    {
+                        Error = Error ?? string.Format("Invalid argument '{0}': the option has no name.", arg);
+                        continue;
+                    }
                     int nEquals = stBody.IndexOf('=');
                     if (nEquals < 0)
                         _switches.Add(stBody);
@@ -35,6 +42,20 @@ namespace PELTELOR.ElreVia.Utilities
                     _subjects.Add(arg);
                 }
             }
+        }
+
+        /// <summary>The program's arguments as one line (an argument with a space is quoted).</summary>
+        public static string CommandLineWithoutExeName
+        {
+            get { return string.Join(" ", Environment.GetCommandLineArgs().Skip(1).Select(a => a.Contains(" ") ? "\"" + a + "\"" : a)); }
+        }
+
+        /// <summary>The first argument that could not be read, or null.</summary>
+        public string Error { get; private set; }
+
+        public bool HasError
+        {
+            get { return Error != null; }
         }
 
         public string[] Options

@@ -111,7 +111,7 @@ namespace Program.Tests
             string stScript = Script(
                 "system.prompt_handling = PromptHandling.Log | PromptHandling.MessageServiceOrNothing\n" +
                 "system.prompt_answers['Part045.Key'] = PromptResult.Yes\n" +
-                "print('keyed', system.ui.prompt('Keyed?', PromptChoice.YesNo, PromptResult.No, None, None, 'Part045.Key'))\n" +
+                "print('keyed', system.ui.prompt('Keyed?', PromptChoice.YesNo, PromptResult.No, None, None, 'Part045.Key') == PromptResult.Yes)\n" +
                 "print('ok', system.ui.prompt('Only OK', PromptChoice.OK, PromptResult.Cancel) == PromptResult.OK)\n" +
                 "system.prompt_answers['Part045.Bad'] = 'maybe'\n" +
                 "try:\n" +
@@ -122,7 +122,7 @@ namespace Program.Tests
             Platform.Run run = Platform.RunProgram(60000, "--noUI", "--profile=Standard", "--runscript=" + stScript);
 
             Assert.True(run.ExitCode == 0, run.Output + run.Error);
-            Assert.Contains("keyed Yes", run.Output);
+            Assert.Contains("keyed True", run.Output);
             Assert.Contains("Only OK", run.Output + run.Error);
             Assert.Contains("ok True", run.Output);
             Assert.Contains("bad True", run.Output);

@@ -13,6 +13,12 @@ namespace PELTELOR.ElreVia.Controls.Controls
         string GetStringRepresentation(TreeTableViewNode node, int nColumnIndex);
     }
 
+    /// <summary>A renderer whose cells may show a tooltip.</summary>
+    public interface ITreeTableViewRenderer2 : ITreeTableViewRenderer
+    {
+        bool NeedsTooltip(TreeTableViewNode node, int nColumnIndex);
+    }
+
     public interface ITreeTableViewEditor
     {
         Control BeginEdit(TreeTableViewNode node, int nColumnIndex, char cImmediate, ref bool bEditComplete);

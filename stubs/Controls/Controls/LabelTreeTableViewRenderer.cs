@@ -30,6 +30,26 @@ namespace PELTELOR.ElreVia.Controls.Controls
             return new SolidBrush(node != null && node.View != null ? node.View.ForeColor : SystemColors.WindowText);
         }
 
+        protected virtual Brush GetBackColorBrush(TreeTableViewNode node, int nColumnIndex)
+        {
+            return new SolidBrush(node != null && node.View != null ? node.View.BackColor : SystemColors.Window);
+        }
+
+        /// <summary>The text of a cell value (empty for null).</summary>
+        protected static string ConvertToString(object value)
+        {
+            return value == null ? string.Empty : value.ToString();
+        }
+
+        /// <summary>The format of the column's text: its alignment, on one line.</summary>
+        protected static StringFormat GetStringFormat(TreeTableView view, int nColumnIndex)
+        {
+            StringFormat format = new StringFormat(StringFormatFlags.NoWrap) { LineAlignment = StringAlignment.Center, Trimming = StringTrimming.EllipsisCharacter };
+            HorizontalAlignment alignment = view.Model != null && nColumnIndex < view.Model.ColumnCount ? view.Model.GetColumnAlignment(nColumnIndex) : HorizontalAlignment.Left;
+            format.Alignment = alignment == HorizontalAlignment.Right ? StringAlignment.Far : alignment == HorizontalAlignment.Center ? StringAlignment.Center : StringAlignment.Near;
+            return format;
+        }
+
         /// <summary>The text of the value; the label of cell data that has one.</summary>
         public virtual string GetStringRepresentation(TreeTableViewNode node, int nColumnIndex)
         {

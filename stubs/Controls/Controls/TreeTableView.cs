@@ -25,6 +25,7 @@ namespace PELTELOR.ElreVia.Controls.Controls
             _listView.BorderStyle = BorderStyle.None;
             _listView.SelectedIndexChanged += (s, e) => SelectionChanged?.Invoke(this, EventArgs.Empty);
             _listView.DoubleClick += (s, e) => OnDoubleClick(e);
+            _listView.KeyDown += OnListViewKeyDown;
             Controls.Add(_listView);
             Indent = 20;
         }
@@ -77,6 +78,8 @@ namespace PELTELOR.ElreVia.Controls.Controls
         public bool ForceFocusOnClick { get; set; }
         public bool KeepColumnWidthsAdjusted { get; set; }
         public bool DoNotShrinkColumnsAutomatically { get; set; }
+        public bool NoSearchStrings { get; set; }
+        public bool ToggleOnDblClk { get; set; }
 
         #endregion
 
@@ -164,6 +167,9 @@ namespace PELTELOR.ElreVia.Controls.Controls
             foreach (ListViewItem item in _listView.Items)
                 item.Selected = selected.Contains(((TreeTableViewNode)item.Tag).ModelNode);
             _listView.EndUpdate();
+            // A selected node that is gone (removed from the model, or hidden) changes the selection.
+            if (_listView.SelectedItems.Count != selected.Count)
+                SelectionChanged?.Invoke(this, EventArgs.Empty);
         }
 
         private TreeTableViewNode AddRow(TreeTableViewNode parent, ITreeTableNode modelNode, bool bVisible)

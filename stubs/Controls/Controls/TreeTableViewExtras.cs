@@ -25,7 +25,13 @@ namespace PELTELOR.ElreVia.Controls.Controls
         Text,
         Data,
         /// <summary>The area that shows the cell's value.</summary>
-        Value
+        Value,
+        /// <summary>The area of a control that edits the cell.</summary>
+        EditControl,
+        /// <summary>The area of the cell's content (without the tree lines of the first column).</summary>
+        Content,
+        /// <summary>The area of the cell's label, its text and image.</summary>
+        LabelTextImage
     }
 
     public class TreeTableViewEventArgs : EventArgs
@@ -41,6 +47,8 @@ namespace PELTELOR.ElreVia.Controls.Controls
         public TreeTableViewEditEventArgs(TreeTableViewNode node, int nColumnIndex) : base(node) { ColumnIndex = nColumnIndex; }
         public int ColumnIndex { get; private set; }
         public bool Cancel { get; set; }
+        /// <summary>The value that the edit gives the cell.</summary>
+        public object Value { get; set; }
     }
 
     public delegate void TreeTableViewEditEventHandler(object sender, TreeTableViewEditEventArgs e);
@@ -59,6 +67,25 @@ namespace PELTELOR.ElreVia.Controls.Controls
         public event TreeTableViewEventHandler AfterExpand;
         public event TreeTableViewEventHandler AfterCollapse;
         public event TreeTableViewEditEventHandler BeforeEdit;
+        /// <summary>Raised when an edit of a cell ends, before its value is taken (Cancel refuses it).</summary>
+        public event TreeTableViewEditEventHandler AfterEdit;
+        /// <summary>Raised after the value of an edit was given to the model.</summary>
+        public event TreeTableViewEditEventHandler AfterEditAccepted;
+
+        /// <summary>The icons of the rows.</summary>
+        public ImageList SmallImageList
+        {
+            get { return _listView.SmallImageList; }
+            set { _listView.SmallImageList = value; }
+        }
+
+        /// <summary>Fits the column's width to its texts (bWithHeader: to the header's too).</summary>
+        public void AdjustColumnWidth(int nColumnIndex, bool bWithHeader)
+        {
+            if (nColumnIndex < 0 || nColumnIndex >= _listView.Columns.Count || _listView.Items.Count == 0)
+                return;
+            _listView.AutoResizeColumn(nColumnIndex, bWithHeader ? ColumnHeaderAutoResizeStyle.HeaderSize : ColumnHeaderAutoResizeStyle.ColumnContent);
+        }
         public event TreeTableViewDragEventHandler NodeDrag;
         public new event EventHandler Scroll;
 
@@ -126,6 +153,12 @@ namespace PELTELOR.ElreVia.Controls.Controls
         private ListViewItem Item
         {
             get { return View.FindItem(this); }
+        }
+
+        /// <summary>Shows the row and scrolls to it (a row is shown whole, whatever the column).</summary>
+        public void EnsureVisible(int nColumnIndex)
+        {
+            EnsureVisible();
         }
 
         /// <summary>Expands the parents, so that the row is shown, and scrolls to it.</summary>

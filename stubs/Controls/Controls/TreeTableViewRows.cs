@@ -1,7 +1,9 @@
 // Part of the stand-in for the platform: the rows of the tree table view by their number (as shown,
 // from the top), its columns and their widths, and a row's neighbours (PELTELOR.ElreVia.Controls.Controls).
 using System;
+using System.Collections.Generic;
 using System.Drawing;
+using System.Linq;
 using System.Windows.Forms;
 
 namespace PELTELOR.ElreVia.Controls.Controls
@@ -44,6 +46,71 @@ namespace PELTELOR.ElreVia.Controls.Controls
             return nRow >= 0 && nRow < _listView.Items.Count ? (TreeTableViewNode)_listView.Items[nRow].Tag : null;
         }
 
+        private HashSet<ITreeTableNode> _storedExpanded;
+
+        /// <summary>Right or '+' expands the focused row, Left or '-' collapses it.</summary>
+        private void OnListViewKeyDown(object sender, KeyEventArgs e)
+        {
+            TreeTableViewNode node = _listView.FocusedItem == null ? null : (TreeTableViewNode)_listView.FocusedItem.Tag;
+            if (node == null || node.Nodes.Count == 0)
+                return;
+            if ((e.KeyCode == Keys.Right || e.KeyCode == Keys.Add) && !node.Expanded)
+                node.Expand();
+            else if ((e.KeyCode == Keys.Left || e.KeyCode == Keys.Subtract) && node.Expanded)
+                node.Collapse();
+            else
+                return;
+            TreeTableViewNode shown = GetViewNode(node.ModelNode);
+            if (shown != null)
+            {
+                shown.Selected = true;
+                shown.Focus();
+            }
+            e.Handled = true;
+        }
+
+        /// <summary>The number of root rows; with bIncludeSubTrees the rows of all their descendants too.</summary>
+        public int GetNodeCount(bool bIncludeSubTrees)
+        {
+            return TreeTableViewNode.CountNodes(Nodes, bIncludeSubTrees);
+        }
+
+        /// <summary>Remembers which nodes are expanded.</summary>
+        public void StoreExpandedNodes()
+        {
+            _storedExpanded = new HashSet<ITreeTableNode>(_viewNodes.Values.Where(n => n.Expanded && n.Nodes.Count > 0).Select(n => n.ModelNode));
+        }
+
+        /// <summary>Expands again the nodes remembered by StoreExpandedNodes that are still shown.</summary>
+        public void RestoreExpandedNodes()
+        {
+            if (_storedExpanded == null)
+                return;
+            foreach (ITreeTableNode modelNode in _storedExpanded)
+            {
+                TreeTableViewNode node = GetViewNode(modelNode);
+                if (node != null)
+                    node.Expanded = true;
+            }
+            _storedExpanded = null;
+            Rebuild();
+        }
+
+        /// <summary>Shares the width of the view among the columns (the first column gets what the others leave).</summary>
+        public void FitToControl(bool bOnlyGrow, bool bWithHeader)
+        {
+            int nCount = _listView.Columns.Count;
+            if (nCount == 0)
+                return;
+            int nWidth = _listView.ClientSize.Width - SystemInformation.VerticalScrollBarWidth;
+            int nOthers = 0;
+            for (int i = 1; i < nCount; i++)
+                nOthers += _listView.Columns[i].Width;
+            int nFirst = Math.Max(nWidth - nOthers, 50);
+            if (!bOnlyGrow || nFirst > _listView.Columns[0].Width)
+                _listView.Columns[0].Width = nFirst;
+        }
+
         /// <summary>The row of a node, -1 if it is not shown.</summary>
         public int GetRowOfNode(TreeTableViewNode node)
         {
@@ -63,6 +130,23 @@ namespace PELTELOR.ElreVia.Controls.Controls
 
     public partial class TreeTableViewNode
     {
+        /// <summary>The number of child rows; with bIncludeSubTrees the rows of all descendants.</summary>
+        public int GetNodeCount(bool bIncludeSubTrees)
+        {
+            return CountNodes(Nodes, bIncludeSubTrees);
+        }
+
+        internal static int CountNodes(TreeTableViewNodeCollection nodes, bool bIncludeSubTrees)
+        {
+            int nCount = nodes.Count;
+            if (bIncludeSubTrees)
+            {
+                foreach (TreeTableViewNode node in nodes)
+                    nCount += CountNodes(node.Nodes, true);
+            }
+            return nCount;
+        }
+
         /// <summary>The row below this one, or null at the end.</summary>
         public TreeTableViewNode NextNode
         {

@@ -47,6 +47,16 @@ namespace PELTELOR.ElreVia.Core.Components
             return listed ? new NewestVersionConstraint() : null;
         }
 
+        /// <summary>Null takes the plug-in out of the profile; a constraint puts it in (any version
+        /// is taken, the newest).</summary>
+        public void SetVersionConstraint(Guid plugInGuid, VersionConstraint constraint)
+        {
+            PlugInInformation[] plugIns = ComponentManager.Singleton.PlugInCache.PlugIns.Where(p => p.Name.Guid == plugInGuid).ToArray();
+            _entries.RemoveAll(e => plugIns.Any(p => p.AssemblyName == e.AssemblyName));
+            if (constraint != null && plugIns.Length > 0)
+                _entries.Add(new ProfileEntry { AssemblyName = plugIns[0].AssemblyName, LicenseData = plugIns[0].LicenseProtectionData });
+        }
+
         /// <summary>Whether a plug-in was added to the profile as an extension. A profile file here
         /// lists its plug-ins only, none of them as an extension.</summary>
         public bool IsExtension(Guid plugInGuid)
@@ -76,6 +86,14 @@ namespace PELTELOR.ElreVia.Core.Components
             if (string.IsNullOrEmpty(stName) || !GetProfiles().Contains(stName))
                 return null;
             return new Profile(stName, Read(Path.Combine(_stFolder, stName + ".profile")));
+        }
+
+        /// <summary>Writes the profile's plug-ins to Profiles/&lt;name&gt;.profile.</summary>
+        public void SaveProfile(string stName, Profile profile)
+        {
+            Directory.CreateDirectory(_stFolder);
+            File.WriteAllLines(Path.Combine(_stFolder, stName + ".profile"), profile.Entries.Select(e =>
+                e.LicenseData.Length > 0 ? e.AssemblyName + " | " + string.Join(";", e.LicenseData) : e.AssemblyName));
         }
 
         internal IEnumerable<ProfileEntry> AllEntries()

@@ -8,7 +8,7 @@ using PELTELOR.ElreVia.Core.Components;
 
 namespace PELTELOR.ElreVia.Core.Engine
 {
-    public class CommandManager : ICommandManager4
+    public class CommandManager : ICommandManager7
     {
         private readonly Dictionary<Guid, ICommand> _commands = new Dictionary<Guid, ICommand>();
 
@@ -63,8 +63,21 @@ namespace PELTELOR.ElreVia.Core.Engine
             ICommand command = GetCommand(commandGuid);
             if (command == null)
                 throw new ArgumentException("No command with the GUID " + commandGuid.ToString("B") + " is loaded.");
-            command.ExecuteBatch(arguments ?? new string[0]);
+            try
+            {
+                command.ExecuteBatch(arguments ?? new string[0]);
+            }
+            catch (Exception exception)
+            {
+                // A handler that suppresses the message has taken the exception over; else it goes on to the caller.
+                CommandExceptionEventArgs e = new CommandExceptionEventArgs(commandGuid, exception);
+                CommandRaisedException?.Invoke(this, e);
+                if (!e.MessageSuppressed)
+                    throw;
+            }
         }
+
+        public event EventHandler<CommandExceptionEventArgs> CommandRaisedException;
 
         public void ExecuteStandardCommand(Guid commandGuid, bool bContextMenu)
         {

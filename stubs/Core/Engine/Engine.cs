@@ -80,6 +80,28 @@ namespace PELTELOR.ElreVia.Core.Engine
             _messageService = messageService;
         }
 
+        public void UpdateLanguageModel(int nProjectHandle)
+        {
+            Guid[] objectGuids = SystemInstances.ObjectMgr.GetAllObjects(nProjectHandle);
+            for (int i = 0; i < objectGuids.Length; i++)
+                PutLanguageModel(nProjectHandle, objectGuids[i], i == objectGuids.Length - 1);
+        }
+
+        public void UpdateLanguageModel(int nProjectHandle, Guid objectGuid)
+        {
+            PutLanguageModel(nProjectHandle, objectGuid, true);
+        }
+
+        /// <summary>Puts the language model of the object, where it gives one, into the language model manager.</summary>
+        private static void PutLanguageModel(int nProjectHandle, Guid objectGuid, bool bLast)
+        {
+            Objects.IMetaObjectStub mos = SystemInstances.ObjectMgr.GetMetaObjectStub(nProjectHandle, objectGuid);
+            if (SystemInstances.LanguageModelMgr == null || !typeof(LanguageModel.ILanguageModelProvider).IsAssignableFrom(mos.ObjectType))
+                return;
+            LanguageModel.ILanguageModelProvider provider = (LanguageModel.ILanguageModelProvider)SystemInstances.ObjectMgr.GetObjectToRead(nProjectHandle, objectGuid).Object;
+            SystemInstances.LanguageModelMgr.PutLanguageModel(provider, bLast);
+        }
+
         /// <summary>No user management is loaded, so no access is denied.</summary>
         public Exception CheckObjectAccess(int nProjectHandle, Guid objectGuid, ObjectPermissionKind kind)
         {

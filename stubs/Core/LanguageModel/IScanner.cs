@@ -1,11 +1,31 @@
 // Part of the stand-in for the platform: the scanner of IEC text, its tokens and the operators
-// (keywords) it tells apart.
+// (keywords, and the operators of expressions) it tells apart.
 namespace PELTELOR.ElreVia.Core.LanguageModel
 {
     public enum TokenType
     {
         EndOfText,
-        Operator
+        /// <summary>A keyword or the symbol of an operator or punctuation.</summary>
+        Operator,
+        Identifier,
+        /// <summary>Literals: integer (also typed, based, boolean), real, 'string', "wstring", T#/LTIME#, D#, DT#, TOD#.</summary>
+        Integer,
+        Real,
+        Char,
+        WChar,
+        Duration,
+        Date,
+        DateAndTime,
+        TimeOfDay,
+        /// <summary>Only where the scanner was asked for them.</summary>
+        Comment,
+        Whitespace,
+        Pragma,
+        /// <summary>For Match only: an identifier that may name a POU (no keyword).</summary>
+        POUName,
+
+        // Further spellings used by the parts.
+        KeyWord = Operator, Keyword = Operator, EOF = EndOfText, TOKEN_EOF = EndOfText, T_DURATION_CONST = Duration
     }
 
     public enum Operator
@@ -16,7 +36,305 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         FUNCTION,
         TYPE,
         STRUCT,
-        ENUM
+        ENUM,
+
+        // The operators of expressions and the further keywords; the code generators also pass their
+        // own machine-level operators. Further names in a line are the spellings of the same operator
+        // that the parts use.
+        EQ, Equal = EQ, EQUAL = EQ, Equals = EQ, CompareEqual = EQ, EQEx = EQ,
+        NE, NotEqual = NE, NOTEQUAL = NE, NEQ = NE, CompareNotEqual = NE, NEEx = NE,
+        LT, Less = LT, LESS = LT, Lower = LT, CompareLowerThan = LT, LTEx = LT,
+        LE, LessEqual = LE, LESSEQUAL = LE, LowerEqual = LE, CompareLowerEqual = LE, LEEx = LE,
+        GT, Greater = GT, GREATER = GT, CompareGreaterThan = GT, GTEx = GT,
+        GE, GreaterEqual = GE, GREATEREQUAL = GE, CompareGreaterEqual = GE, GEEx = GE,
+        ADD, Add = ADD, Plus = ADD, PLUS = ADD,
+        SUB, Sub = SUB, Subtract = SUB, MINUS = SUB,
+        MUL, Mul = MUL, Multiply = MUL, TIMES = MUL,
+        DIV, Div = DIV, Divide = DIV, DIVIDE = DIV,
+        MOD, Mod = MOD, Modulo = MOD,
+        AND, And = AND, BitwiseAnd = AND, and = AND,
+        OR, Or = OR, BitwiseOr = OR, or = OR,
+        XOR, ExclusiveOr = XOR, BitwiseXor = XOR,
+        ANDN, AndNot = ANDN, BitwiseAndNot = ANDN,
+        ORN, OrNot = ORN,
+        XORN, ExclusiveOrNot = XORN,
+        NOT, Not = NOT, BitwiseNegate = NOT,
+        NEG, Minus = NEG, negate = NEG,
+        SHL, ShiftLeft = SHL, shl = SHL,
+        SHR, ShiftRight = SHR, shr = SHR,
+        ROL, RotateLeft = ROL, rol = ROL,
+        ROR, RotateRight = ROR, ror = ROR,
+        MIN, min = MIN,
+        MAX, max = MAX,
+        ABS, abs = ABS,
+        SQRT, sqrt = SQRT,
+        LIMIT, limit = LIMIT,
+        SEL, Sel = SEL,
+        MUX, Mux = MUX,
+        EXPT, expt = EXPT,
+        EXP, exp = EXP,
+        LN, ln = LN,
+        LOG, log = LOG,
+        SIN, sin = SIN,
+        COS, cos = COS,
+        TAN, tan = TAN,
+        ASIN, arcsin = ASIN,
+        ACOS, arccos = ACOS,
+        ATAN, arctan = ATAN,
+        TRUNC,
+        ATAN2,
+        HYPOT,
+        REM,
+        INC,
+        DEC,
+        MULADD,
+        ADDFRAC,
+        SUBFRAC,
+        MULFRAC,
+        DIVFRAC,
+        ADR, Address = ADR,
+        AddToAddress,
+        Dereference,
+        Expression,
+        Parentheses, Precedence = Parentheses,
+        AndThen, ShortCircuitAND = AndThen,
+        OrElse, ShortCircuitOR = OrElse,
+        TestAndSet,
+        AssignConditional,
+        Successor,
+        Ini,
+        TIME, Time = TIME,
+        LTIME,
+        Tick,
+        NextTime,
+        GET_TIME,
+        GET_LTIME,
+        DivideReverse,
+        SubtractReverse,
+        ModuloReverse,
+        MultiplyReverse,
+        DivideUnsigned,
+        IF,
+        THEN,
+        ELSE, Else = ELSE,
+        ELSIF,
+        END_IF,
+        WHILE, While = WHILE, WhileDo = WHILE,
+        END_WHILE, EndWhile = END_WHILE,
+        REPEAT, Repeat = REPEAT,
+        UNTIL, Until = UNTIL,
+        END_REPEAT, EndRepeat = END_REPEAT,
+        FOR, ForTo = FOR,
+        TO,
+        BY,
+        DO,
+        END_FOR, EndFor = END_FOR,
+        CASE, Case = CASE,
+        OF, Of = OF,
+        CASE_ELSE,
+        END_CASE, EndCase = END_CASE,
+        END, End = END,
+        EXIT,
+        CONTINUE,
+        RETURN,
+        vbCall,
+        ePlusAssign,
+        METHOD,
+        ACTION,
+        PROPERTY,
+        FPU_ADD,
+        FPU_SUB,
+        FPU_MUL,
+        FPU_DIV,
+        FPU_ABS,
+        FPU_SQRT,
+        FPU_TRUNC,
+        FPU_MIN,
+        FPU_MAX,
+        FPU_LIMIT,
+        FPU_EQ,
+        FPU_NE,
+        FPU_LT,
+        FPU_LE,
+        FPU_GT,
+        FPU_GE,
+        FPU_SIN,
+        FPU_COS,
+        FPU_TAN,
+        FPU_ASIN,
+        FPU_ACOS,
+        FPU_ATAN,
+        FPU_EXP,
+        FPU_EXPT,
+        FPU_LN,
+        FPU_LOG,
+        CMP_EQ,
+        CMP_NE,
+        CMP_LT,
+        CMP_LE,
+        CMP_GT,
+        CMP_GE,
+        EQ_,
+        NE_,
+        LT_,
+        LE_,
+        GT_,
+        GE_,
+        EQ_ASSIGN,
+        NE_ASSIGN,
+        LT_ASSIGN,
+        LE_ASSIGN,
+        GT_ASSIGN,
+        GE_ASSIGN,
+        IFEQUAL,
+        IFNOTEQUAL,
+        IFLESS,
+        IFLESSEQUAL,
+        IFGREATER,
+        IFGREATEREQUAL,
+        ADD_WITH_CARRY,
+        SUB_WITH_CARRY,
+        MUL_WITH_CARRY,
+        DIV_WITH_CARRY,
+        AND_WITH_CARRY, AND_C = AND_WITH_CARRY,
+        OR_WITH_CARRY, OR_C = OR_WITH_CARRY,
+        XOR_WITH_CARRY, XOR_C = XOR_WITH_CARRY,
+        ADD_COND,
+        SUB_RET,
+        MUL_COND,
+        DIV_COND,
+        cadd,
+        csub,
+        cmul,
+        cdiv,
+        cmod,
+        ceq,
+        cne,
+        clt,
+        cle,
+        cgt,
+        cge,
+        bcadd,
+        bcsub,
+        bcmul,
+        bcdiv,
+        bceq,
+        bcne,
+        bclt,
+        bcle,
+        bcgt,
+        bcge,
+        /// <summary>The type of an expression (its own operator, no code).</summary>
+        @typeof,
+        // Operators of the RX back end: checked arithmetic, bitwise forms beside the boolean ones,
+        // comparisons that leave their result in a register, and its own jump sizes.
+        AddWithCheck,
+        SubWithCheck,
+        MulWithCheck,
+        DivWithCheck,
+        BAnd,
+        BOr,
+        BXor,
+        BNeg,
+        EQWithCompare,
+        NotEQWithCompare,
+        LTWithCompare,
+        LTOETWithCompare,
+        GTWithCompare,
+        GTOETWithCompare,
+        Relocate,
+        datetime_to_time,
+        ShortJump,
+        LongJump,
+        ShortJSR,
+        LongJSR,
+        // Operators of the Cortex-M3 back end that its switches tell apart from the plain ones.
+        AddEx, SubEx, MulEx, DivEx, EqEx, NeEx, LtEx, LeEx, GtEx, GeEx,
+        AddUnsigned, SubUnsigned, MulUnsigned,
+        Assign_Add, Assign_Sub, Assign_Mul, Assign_Div,
+        BinaryAnd, BinaryOr, BinaryXor, BoolAnd, BoolOr, BoolXor, LAnd, LOr, LXor, COMPLEMENT, Neg,
+        Cmp_Equal, Cmp_Equal_Not, Cmp_Less, Cmp_Less_Equal, Cmp_Greater, Cmp_Greater_Equal,
+        Compare_Eq, Compare_Ne, Compare_Lt, Compare_Le, Compare_Gt, Compare_Ge,
+        EQ2, NE2, LT2, LE2, GT2, GE2,
+        SelE, SelNE, SelL, SelLE, SelG, SelGE,
+        ADR_MATR_ELEMENT_OP, INITIAL_Op, Lea, MULTX, SUBTX, OVERLAPADD, CalcTaskTime, Call, FunctionCall, Swap,
+        // Operators of the PowerPC and MIPS back ends. Beside each arithmetic and bitwise operator they
+        // handle a second form of it in the same way (ADD_ASSIGN ... XOR_ASSIGN, and the comparisons
+        // CMP_EQ ... CMP_GE); their pointer increment, time base read and bit address operators.
+        ADD_ASSIGN,
+        SUB_ASSIGN,
+        MUL_ASSIGN,
+        DIV_ASSIGN,
+        AND_ASSIGN,
+        OR_ASSIGN,
+        XOR_ASSIGN,
+        /// <summary>Adds to the 32 bit value kept in the two halfwords at the address (offsets 2 and 6, or 0 and 4).</summary>
+        IncrementPointer,
+        ReadTimeBase,
+        HighWord,
+        MOVE,
+        MOVEREF,
+        SIZEOF,
+        INDEXOF,
+        BITADR,
+        // Operators of the TriCore back end that its switches tell apart from the plain ones: the
+        // second forms of the arithmetic, the comparisons it sets registers on, array bound checks,
+        // boolean and bit forms of the logic operators, and its own pointer and word operations.
+        AddChangeOp1, SubChangeOp1, MulChangeOp1, DivChangeOp1,
+        InPlaceAddition, InPlaceSubtraction, InPlaceMultiplication, InPlaceDivision,
+        Load_equal, Load_notEqual, Same, NotSame, Smaller, Larger, NotSmaller, NotLarger, In, NotIn,
+        CheckBoundsEQ, CheckBoundsNE, CheckBoundsLT, CheckBoundsLE, CheckBoundsGT, CheckBoundsGE,
+        And_bit, And_bool, Or_bit, Or_bool, Xor_bit, Xor_bool, Not_bit,
+        LoadFalse, Byte2WordCast, AddLow,
+        // Operators of the SH back end that its switches tell apart from the plain ones: the logical
+        // negation (beside the bitwise NOT) and a second form of LTIME.
+        BoolNot, LTime2,
+        // Operators of the C166 back end that its switches tell apart from the plain ones: the symbol
+        // and boolean forms of the logic operators, the second form of MUL, and the string comparisons.
+        XorSymbol, BoolxAndxBool, BoolxOrxBool, Times,
+        StringEqual, StringNotEqual, StringLessThan, StringLessEqual, StringGreaterThan, StringGreaterEqual,
+        // The further spellings of the operators above (aliases; they come last, so that no operator
+        // counts on from an alias).
+        FunctionBlockDeclaration = FUNCTION_BLOCK, Function = FUNCTION,
+        None = UnknownOrEmpty, Xor = XOR, NotEQ = NE, LTOET = LE, GTOET = GE, Min = MIN, Max = MAX, Abs = ABS,
+        ShiftL = SHL, ShiftR = SHR, Rol = ROL, Ror = ROR, Trunc = TRUNC, Limit = LIMIT,
+        acos = ACOS, asin = ASIN, atan = ATAN, get_time = GET_TIME, get_ltime = GET_LTIME,
+        Addition = ADD, Subtraction = SUB, Shl = SHL, Shr = SHR, Eq = EQ, Ne = NE, Lt = LT, Le = LE, Gt = GT, Ge = GE,
+        Equal_Not = NE, Less_Equal = LE, Greater_Equal = GE, Sqrt = SQRT, Sin = SIN, Cos = COS, Tan = TAN,
+        ASin = ASIN, ACos = ACOS, ATan = ATAN, Exp = EXP, Expt = EXPT, Ln = LN, Log = LOG, GetTIME = GET_TIME, GetLTIME = GET_LTIME,
+        SubAssign = SUB_ASSIGN, AddAssign = ADD_ASSIGN, MulAssign = MUL_ASSIGN, DivAssign = DIV_ASSIGN, GreaterOrEqual = GE, LessOrEqual = LE,
+        plus = ADD, minus = SUB, mul = MUL, div = DIV, mod = MOD, trunc = TRUNC, Truncate = TRUNC,
+        ASTERISK = MUL, SLASH = DIV, T_Power = EXPT, LTime = LTIME, Acos = ACOS, Asin = ASIN, Atan = ATAN,
+        bit_and = AND, bit_or = OR, bit_xor = XOR, bit_not = NOT,
+        rel_eq = EQ, rel_ne = NE, rel_lt = LT, rel_le = LE, rel_gt = GT, rel_ge = GE,
+        none = UnknownOrEmpty, UNKNOWN = UnknownOrEmpty, Nop = UnknownOrEmpty, MsgCtrl = TestAndSet, Increment = IncrementPointer,
+        Add_Assign = ADD_ASSIGN, AddFunction = ADD_ASSIGN, plc_arith_plus = ADD_ASSIGN, T_Plus = ADD_ASSIGN,
+        SubtractAssign = SUB_ASSIGN, Sub_Assign = SUB_ASSIGN, SubFunction = SUB_ASSIGN, plc_arith_minus = SUB_ASSIGN, T_Minus = SUB_ASSIGN,
+        Mul_Assign = MUL_ASSIGN, MulFunction = MUL_ASSIGN, plc_arith_mul = MUL_ASSIGN, T_Mul = MUL_ASSIGN,
+        DivFunction = DIV_ASSIGN, plc_arith_div = DIV_ASSIGN, T_Div = DIV_ASSIGN,
+        AndAssign = AND_ASSIGN, And_Assign = AND_ASSIGN, log_and = AND_ASSIGN, ANDW = AND_ASSIGN,
+        OrAssign = OR_ASSIGN, Or_Assign = OR_ASSIGN, log_or = OR_ASSIGN, ORW = OR_ASSIGN,
+        XorAssign = XOR_ASSIGN, Xor_Assign = XOR_ASSIGN, log_xor = XOR_ASSIGN, XORW = XOR_ASSIGN,
+        CompareEq = CMP_EQ, CmpEq = CMP_EQ, EqFunction = CMP_EQ, plc_arith_rel_eq = CMP_EQ, Equal2 = CMP_EQ,
+        CompareNe = CMP_NE, CmpNe = CMP_NE, NeFunction = CMP_NE, plc_arith_rel_ne = CMP_NE, NotEqual2 = CMP_NE,
+        CompareLt = CMP_LT, CmpLt = CMP_LT, LtFunction = CMP_LT, plc_arith_rel_lt = CMP_LT, Less2 = CMP_LT,
+        CompareLe = CMP_LE, CmpLe = CMP_LE, LeFunction = CMP_LE, plc_arith_rel_le = CMP_LE, LessEqual2 = CMP_LE,
+        CompareGt = CMP_GT, CmpGt = CMP_GT, GtFunction = CMP_GT, plc_arith_rel_gt = CMP_GT, Greater2 = CMP_GT,
+        CompareGe = CMP_GE, CmpGe = CMP_GE, GeFunction = CMP_GE, plc_arith_rel_ge = CMP_GE, GreaterEqual2 = CMP_GE,
+        // The TriCore back end's spellings.
+        Multiplication = MUL, Division = DIV, XOr = XOR, NotLess = GE, NotGreater = LE, Total_sub = SUB,
+        Load_lessOrEqual = LT, Load_greaterOrEqual = GE, CmpEqual = CMP_EQ, CmpNotEqual = CMP_NE,
+        CmpLess = CMP_LT, CmpLessEqual = CMP_LE, CmpGreater = CMP_GT, CmpGreaterEqual = CMP_GE,
+        Left = SHL, Right = SHR, Power = EXPT, CurTime = GET_TIME, CurLTime = GET_LTIME, Ltime = LTIME,
+        // The SH back end's spellings.
+        Multiplies = MUL, Divides = DIV, Binary_And = AND, Binary_Or = OR, Shiftl = SHL, Shiftr = SHR, Rotl = ROL, Rotr = ROR,
+        Add2 = ADD_ASSIGN, Subtract2 = SUB_ASSIGN, Multiplies2 = MUL_ASSIGN, Divides2 = DIV_ASSIGN,
+        Binary_And_EQ = AND_ASSIGN, Binary_Or_EQ = OR_ASSIGN, Xor_EQ = XOR_ASSIGN,
+        // The Blackfin back end's spellings.
+        eq = EQ, noteq = NE, lt = LT, lt_equal = LE, gt = GT, gt_equal = GE,
+        boolAND = AND, boolOR = OR, boolXOR = XOR, L_TIME = LTIME, truncate = TRUNC,
+        // The C166 back end's spellings (a function block's signature has the POU type BuildMetaClassEx).
+        GreaterThan = GT, LessThan = LT, UnaryNot = NOT, BuildMetaClassEx = FUNCTION_BLOCK
     }
 
     public interface IToken
@@ -24,12 +342,40 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         TokenType Type { get; }
     }
 
-    public interface IScanner
+    /// <summary>
+    /// The parts call GetNext in two forms, with ref and with out; one interface can't hold both,
+    /// so the out form is here and IScanner extends it.
+    /// </summary>
+    public interface IScannerBase
+    {
+        /// <summary>Reads the next token and gives its type (EndOfText at the end).</summary>
+        TokenType GetNext(out IToken token);
+    }
+
+    public interface IScanner : IScannerBase
     {
         /// <summary>Reads the next token into token and gives its type (EndOfText at the end).</summary>
         TokenType GetNext(ref IToken token);
 
         /// <summary>The operator of an operator token.</summary>
         Operator GetOperator(IToken token);
+
+        /// <summary>Scans the text from its start.</summary>
+        void Initialize(string stText);
+
+        /// <summary>The length of the token of the type that the next token is, 0 where it isn't one (then
+        /// the position stays); with bWholeText the text must hold nothing more.</summary>
+        int Match(TokenType type, bool bWholeText, out IToken token);
+
+        /// <summary>The milliseconds of a duration token; bError where its text can't be read.</summary>
+        void GetDuration(IToken token, ref uint unnDuration, ref bool bError);
+    }
+
+    public interface IScanner2 : IScanner { }
+
+    public interface IScanner3 : IScanner2
+    {
+        /// <summary>Whether identifiers may hold letters beyond ASCII.</summary>
+        bool SupportUnicodeIdentifiers { get; set; }
     }
 }

@@ -32,7 +32,10 @@ namespace PELTELOR.ElreVia.Core.Objects
         /// <summary>The same as None.</summary>
         Ignore,
         /// <summary>The same as None.</summary>
-        Never
+        Never,
+        /// <summary>The same as Deep: the stand-in's Clone makes the object manager's modifiable copies,
+        /// which must keep the value (a copy of their own).</summary>
+        Reset = Deep
     }
 
     /// <summary>How GenericObject2.Clone copies the field; a field without it is copied Shallow.</summary>

@@ -31,7 +31,13 @@ namespace PELTELOR.ElreVia.Core.Objects
         IObjectProperty GetProperty(Guid propertyGuid);
     }
 
-    public interface IMetaObject : IMetaObjectStub, IDisposable, IGenericObject
+    /// <summary>The handle of a loaded object.</summary>
+    public interface IObjectHandle
+    {
+        IObject Object { get; }
+    }
+
+    public interface IMetaObject : IMetaObjectStub, IDisposable, IGenericObject, IObjectHandle
     {
         /// <summary>The object; loaded on first access.</summary>
         IObject Object { get; }

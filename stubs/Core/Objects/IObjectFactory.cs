@@ -34,7 +34,7 @@ namespace PELTELOR.ElreVia.Core.Objects
 
         IObject Create();
 
-        IObject Create(string[] stBatchArguments);
+        IObject Create(params string[] stBatchArguments);
 
         /// <summary>Called after the object created by this factory was added to a project.</summary>
         void ObjectCreated(int nProjectHandle, Guid objectGuid);

@@ -145,6 +145,12 @@ namespace PELTELOR.ElreVia.Core.Objects
         }
 
         public Exception Exception { get; set; }
+
+        /// <summary>Stops the closing, with the reason.</summary>
+        public void Cancel(Exception exception)
+        {
+            Exception = exception;
+        }
     }
 
     public class ProjectClosedEventArgs : ProjectEventArgs
@@ -247,6 +253,12 @@ namespace PELTELOR.ElreVia.Core.Objects
 
         /// <summary>Set by a handler to refuse the change; the object manager throws it.</summary>
         public Exception Exception { get; set; }
+
+        /// <summary>Refuses the change with the exception.</summary>
+        public void Cancel(Exception exception)
+        {
+            Exception = exception;
+        }
     }
 
     public class ObjectAddingEventArgs : EventArgs

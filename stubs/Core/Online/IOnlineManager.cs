@@ -20,6 +20,51 @@ namespace PELTELOR.ElreVia.Core.Online
     /// <summary>An object of a project that runs as an application on a device.</summary>
     public interface IOnlineApplicationObject
     {
+        /// <summary>The GUID of the application on the device (mostly the object's own).</summary>
+        Guid ApplicationGuid { get; }
+
+        /// <summary>The application that this one is a child of, Guid.Empty for none.</summary>
+        Guid ParentApplicationGuid { get; }
+
+        /// <summary>The device object that runs the application, Guid.Empty for none.</summary>
+        Guid DeviceGuid { get; }
+
+        string Name { get; }
+    }
+
+    public interface IOnlineApplicationObject2 : IOnlineApplicationObject { }
+    public interface IOnlineApplicationObject3 : IOnlineApplicationObject2 { }
+    public interface IOnlineApplicationObject4 : IOnlineApplicationObject3 { }
+
+    public interface IOnlineApplicationObject5 : IOnlineApplicationObject4
+    {
+        /// <summary>When a boot application is created on the device.</summary>
+        IBootApplicationSettings BootApplicationSettings { get; }
+
+        /// <summary>Whether the device can create the boot application on a download.</summary>
+        bool TargetSupportsBootApplicationOnDownload { get; }
+    }
+
+    public interface IOnlineApplicationObject6 : IOnlineApplicationObject5 { }
+
+    public interface IOnlineApplicationObject7 : IOnlineApplicationObject6
+    {
+        bool TargetSupportsBootApplicationOnOnlineChange { get; }
+    }
+
+    /// <summary>An application that runs as child of another application.</summary>
+    public interface IChildOnlineApplicationObject
+    {
+    }
+
+    /// <summary>When the boot application of an application is created.</summary>
+    public interface IBootApplicationSettings
+    {
+        bool CreateBootApplicationOnDownload { get; set; }
+
+        bool CreateBootApplicationOnOnlineChange { get; set; }
+
+        bool RemindBootApplicationOnProjectClose { get; set; }
     }
 
     public interface IOnlineApplication
@@ -29,10 +74,74 @@ namespace PELTELOR.ElreVia.Core.Online
         ApplicationState ApplicationState { get; }
     }
 
+    public interface IOnlineApplication2 : IOnlineApplication { }
+    public interface IOnlineApplication3 : IOnlineApplication2 { }
+    public interface IOnlineApplication4 : IOnlineApplication3 { }
+    public interface IOnlineApplication5 : IOnlineApplication4 { }
+    public interface IOnlineApplication6 : IOnlineApplication5 { }
+    public interface IOnlineApplication7 : IOnlineApplication6 { }
+
+    public interface IOnlineApplication8 : IOnlineApplication7
+    {
+        /// <summary>Whether the device's boot application and archive are those of the project.</summary>
+        void CheckFileConsistency(out bool bBootProjectUpToDate, out bool bArchiveUpToDate);
+    }
+
+    public interface IOnlineApplication9 : IOnlineApplication8 { }
+    public interface IOnlineApplication10 : IOnlineApplication9 { }
+    public interface IOnlineApplication11 : IOnlineApplication10 { }
+    public interface IOnlineApplication12 : IOnlineApplication11 { }
+    public interface IOnlineApplication13 : IOnlineApplication12 { }
+    public interface IOnlineApplication14 : IOnlineApplication13 { }
+    public interface IOnlineApplication15 : IOnlineApplication14 { }
+    public interface IOnlineApplication16 : IOnlineApplication15 { }
+    public interface IOnlineApplication17 : IOnlineApplication16 { }
+
     public interface IOnlineDevice
     {
         bool IsConnected { get; }
+
+        void Connect();
+
+        void Disconnect();
+
+        /// <summary>A new request of the command of the command group.</summary>
+        ITaggedServiceWriter CreateService(long lCommandGroup, int nCommand);
+
+        /// <summary>Sends the request and waits for the reply.</summary>
+        IServiceReader ExecuteService(IServiceWriter service);
+
+        IAsyncResult BeginExecuteService(IServiceWriter service, AsyncCallback callback, object state);
+
+        IServiceReader EndExecuteService(IAsyncResult result);
     }
+
+    public interface IOnlineDevice2 : IOnlineDevice { }
+
+    public interface IOnlineDevice3 : IOnlineDevice2
+    {
+        /// <summary>Connects for the user (any object), who shares the connection with others.</summary>
+        void SharedConnect(object user);
+
+        /// <summary>Ends the user's share; the last user's disconnect closes the connection.</summary>
+        void SharedDisconnect(object user);
+
+        void WriteVariables(IOnlineVarRef[] varRefs);
+    }
+
+    public interface IOnlineDevice4 : IOnlineDevice3 { }
+    public interface IOnlineDevice5 : IOnlineDevice4 { }
+    public interface IOnlineDevice6 : IOnlineDevice5 { }
+    public interface IOnlineDevice7 : IOnlineDevice6 { }
+    public interface IOnlineDevice8 : IOnlineDevice7 { }
+    public interface IOnlineDevice9 : IOnlineDevice8 { }
+    public interface IOnlineDevice10 : IOnlineDevice9 { }
+    public interface IOnlineDevice11 : IOnlineDevice10 { }
+    public interface IOnlineDevice12 : IOnlineDevice11 { }
+    public interface IOnlineDevice13 : IOnlineDevice12 { }
+    public interface IOnlineDevice14 : IOnlineDevice13 { }
+    public interface IOnlineDevice15 : IOnlineDevice14 { }
+    public interface IOnlineDevice16 : IOnlineDevice15 { }
 
     public class OnlineEventArgs : EventArgs
     {
@@ -56,6 +165,20 @@ namespace PELTELOR.ElreVia.Core.Online
     public delegate void ApplicationStateChangedEventHandler(object sender, OnlineEventArgs e);
 
     public delegate void AfterApplicationDownloadEventHandler(object sender, OnlineEventArgs e);
+
+    /// <summary>The arguments of an event before a change that a handler can stop by setting an exception.</summary>
+    public class OnlineCancelEventArgs : EventArgs
+    {
+        public OnlineCancelEventArgs(Guid objectGuid)
+        {
+            ObjectGuid = objectGuid;
+        }
+
+        public Guid ObjectGuid { get; private set; }
+
+        /// <summary>Why the change is cancelled; null lets it go on.</summary>
+        public Exception Exception { get; set; }
+    }
 
     public class OnlineDownloadEventArgs : OnlineEventArgs
     {
@@ -83,6 +206,12 @@ namespace PELTELOR.ElreVia.Core.Online
         /// <summary>The online device of a device object, or null.</summary>
         IOnlineDevice GetOnlineDevice(Guid guidDevice);
 
+        /// <summary>The online device of a device object, made for it where there is none yet; null where it can't be reached.</summary>
+        IOnlineDevice CreateOnlineDevice(Guid guidDevice);
+
+        /// <summary>The gateway of the guid, or null.</summary>
+        IGateway GetGateway(Guid guidGateway);
+
         event AfterApplicationLoginEventHandler AfterApplicationLogin;
 
         event AfterApplicationLogoutEventHandler AfterApplicationLogout;
@@ -98,4 +227,13 @@ namespace PELTELOR.ElreVia.Core.Online
     {
         event AfterApplicationDownloadEventHandler AfterApplicationDownload;
     }
+
+    public interface IOnlineManager3 : IOnlineManager2 { }
+    public interface IOnlineManager4 : IOnlineManager3 { }
+    public interface IOnlineManager5 : IOnlineManager4 { }
+    public interface IOnlineManager6 : IOnlineManager5 { }
+    public interface IOnlineManager7 : IOnlineManager6 { }
+    public interface IOnlineManager8 : IOnlineManager7 { }
+    public interface IOnlineManager9 : IOnlineManager8 { }
+    public interface IOnlineManager10 : IOnlineManager9 { }
 }

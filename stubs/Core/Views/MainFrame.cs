@@ -36,6 +36,7 @@ namespace PELTELOR.ElreVia.Core.Views
             AddStatusFields();
             AddOptionsMenu();
             AddFileMenu();
+            AddPropertiesMenu();
             _viewArea.SelectedIndexChanged += (s, e) =>
             {
                 if (ActiveViewChanged != null)
@@ -152,6 +153,55 @@ namespace PELTELOR.ElreVia.Core.Views
             tools.DropDownItems.Add(item);
         }
 
+        /// <summary>The command category of the object commands (the Object menu).</summary>
+        private static readonly Guid GUID_OBJECTCOMMANDCATEGORY = new Guid("{02ABB186-7154-49dd-9B61-6357AC0D60EE}");
+
+        /// <summary>Object > Properties... opens the Properties dialog of the object selected in the primary
+        /// project (by a navigator; its context menu offers it too).</summary>
+        private void AddPropertiesMenu()
+        {
+            ToolStripMenuItem menu;
+            if (!_categoryMenus.TryGetValue(GUID_OBJECTCOMMANDCATEGORY, out menu))
+            {
+                menu = new ToolStripMenuItem("Object");
+                _categoryMenus[GUID_OBJECTCOMMANDCATEGORY] = menu;
+                _menu.Items.Add(menu);
+            }
+            ToolStripMenuItem item = new ToolStripMenuItem("Properties...", null, (s, e) => ShowProperties());
+            menu.DropDownItems.Add(item);
+            menu.DropDownOpening += (s, e) => item.Enabled = SelectedObject != null;
+        }
+
+        /// <summary>The object of the one node selected in the primary project, or null.</summary>
+        private PELTELOR.ElreVia.Core.Objects.IMetaObjectStub SelectedObject
+        {
+            get
+            {
+                IProject primary = Projects.PrimaryProject;
+                PELTELOR.ElreVia.Core.Objects.ISVNode[] nodes = primary == null ? null : primary.SelectedSVNodes;
+                if (nodes == null || nodes.Length != 1 || nodes[0].IsFolder)
+                    return null;
+                return nodes[0].GetMetaObjectStub();
+            }
+        }
+
+        /// <summary>Shows the Properties dialog of the selected object.</summary>
+        public void ShowProperties()
+        {
+            PELTELOR.ElreVia.Core.Objects.IMetaObjectStub mos = SelectedObject;
+            if (mos == null)
+                return;
+            try
+            {
+                using (PropertiesDialog dialog = new PropertiesDialog(mos.ProjectHandle, mos.ObjectGuid))
+                    dialog.ShowDialog(this);
+            }
+            catch (Exception e)
+            {
+                SystemInstances.Engine.MessageService.Error(e.Message);
+            }
+        }
+
         public Form Form
         {
             get { return this; }
@@ -163,9 +213,12 @@ namespace PELTELOR.ElreVia.Core.Views
             get { return _menu.Items.OfType<ToolStripMenuItem>(); }
         }
 
+        /// <summary>The menu of each command category.</summary>
+        private readonly Dictionary<Guid, ToolStripMenuItem> _categoryMenus = new Dictionary<Guid, ToolStripMenuItem>();
+
         private void BuildMenus()
         {
-            Dictionary<Guid, ToolStripMenuItem> menus = new Dictionary<Guid, ToolStripMenuItem>();
+            Dictionary<Guid, ToolStripMenuItem> menus = _categoryMenus;
             foreach (Guid guid in ComponentManager.Singleton.PlugInCache.GetTypesFast(typeof(ICommand).FullName, null))
             {
                 ICommand command;
@@ -503,6 +556,12 @@ namespace PELTELOR.ElreVia.Core.Views
                 ToolStripMenuItem entry = new ToolStripMenuItem(item.Text) { Enabled = command.Enabled };
                 entry.Click += (s, e) => Run(command);
                 menu.Items.Add(entry);
+            }
+            if (SelectedObject != null)
+            {
+                if (menu.Items.Count > 0)
+                    menu.Items.Add(new ToolStripSeparator());
+                menu.Items.Add(new ToolStripMenuItem("Properties...", null, (s, e) => ShowProperties()));
             }
             if (menu.Items.Count > 0)
                 menu.Show(control, pt);

@@ -323,11 +323,11 @@ namespace PELTELOR.ElreVia.CodeARM
         }
 
         /// <summary>
-        /// CMP and CMN write no destination, so they print as Rn followed by the second operand.
+        /// TST, TEQ, CMP and CMN write no destination, so they print as Rn followed by the second operand.
         /// </summary>
         private static bool OpcodeUsesOnlyNRegister(byte byOpcode)
         {
-            return ((byOpcode == 0x0A) || (byOpcode == 0x0B));
+            return ((byOpcode >= 0x08) && (byOpcode <= 0x0B));
         }
 
         /// <summary>
@@ -972,7 +972,8 @@ namespace PELTELOR.ElreVia.CodeARM
                 strUpdateS1 = "!";
             }
             string strUpdateS2 = string.Empty;
-            if(bBit21)
+            // Bit 22 (S) adds "^" after the register mask.
+            if(BitHelper.GetBits(uiInstruction, 22, 1) == 1)
             {
                 strUpdateS2 = "^";
             }

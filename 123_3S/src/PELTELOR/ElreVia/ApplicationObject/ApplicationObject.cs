@@ -21,7 +21,6 @@ using PELTELOR.ElreVia.GVLObject;
 using PELTELOR.ElreVia.TaskConfig;
 using PELTELOR.ElreVia.PlcLogicObject;
 using PELTELOR.ElreVia.NVLObject;
-using PELTELOR.ElreVia.ResourceObject;
 
 
 namespace PELTELOR.ElreVia.ApplicationObject
@@ -72,13 +71,13 @@ namespace PELTELOR.ElreVia.ApplicationObject
       /// <summary>
       /// GUID of the POU namespace
       /// </summary>
-      private static readonly Guid GUID_POUNAMESPACE;
+      private static readonly Guid GUID_POUNAMESPACE = new Guid("{E5B60C93-5445-4e40-ADA9-CD9C005549B4}");
 
-      private static readonly Guid GUID_GENERICINTERFACEEXTENSIONPROVIDER;
+      private static readonly Guid GUID_GENERICINTERFACEEXTENSIONPROVIDER = new Guid("{BB638AD5-B61D-4e5e-AF2A-C68E0100BFEB}");
 
-      private static readonly Guid GUID_PLACEHOLDERRESOLUTION;
+      private static readonly Guid GUID_PLACEHOLDERRESOLUTION = new Guid("{b303f5ce-75ff-4668-a777-7da8debb449c}");
 
-      private static readonly Guid GUID_MANAGEDLIBRARYMANAGER;
+      private static readonly Guid GUID_MANAGEDLIBRARYMANAGER = new Guid("{2846AD45-4AB1-4511-8FB7-FA0376C588D6}");
 
       private bool _bBootProjectUpToDate = true;
 
@@ -202,7 +201,7 @@ namespace PELTELOR.ElreVia.ApplicationObject
                   // application is treated as up to date, so no close prompt follows.
                   if (application.IsLoggedIn)
                   {
-                     application.CheckFileConsistency(ref _bBootProjectUpToDate, ref bCreationDataCanceled);
+                     application.CheckFileConsistency(out _bBootProjectUpToDate, out bCreationDataCanceled);
                   }
                }
                catch
@@ -667,7 +666,7 @@ namespace PELTELOR.ElreVia.ApplicationObject
                alGuidPool.Add(nvl.guidTaskSlot);
 
                bool bImportFromFile = false;
-               nvl.GetImportFromFile(ref bImportFromFile);
+               nvl.GetImportFromFile(out bImportFromFile);
                // An NVL counts as an error when it has no netvar properties, or when it is not
                // imported from file and has no sender GVL. The error is still written to the model
                // so it can be reported.

@@ -6,10 +6,7 @@ using System.IO;
 
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.LanguageModelEngine;
-using PELTELOR.ElreVia.Core.SystemInstances;
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.Project;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.Core.Device;
 using PELTELOR.ElreVia.TaskConfig;
@@ -379,7 +376,7 @@ namespace PELTELOR.ElreVia.ApplicationObject
 				return false;
 
 			bool bError = false;
-			s_scanner.GetDuration(s_token, ref unnDuration, out bError);
+			s_scanner.GetDuration(s_token, ref unnDuration, ref bError);
 			if (bError == true)		// format not in the shortest form
 				return false;
 

@@ -778,7 +778,7 @@ namespace PELTELOR.ElreVia.ApplicationObject
 						}
 						
 						string stValue = string.Empty;			
-						if(!nwVarProps.GetParameterValue(nwParam.Name, ref stValue))
+						if(!nwVarProps.GetParameterValue(nwParam.Name, out stValue))
 						{
 							stValue = nwParam.DefaultValue;
 						}

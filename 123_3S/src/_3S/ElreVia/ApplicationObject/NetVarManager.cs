@@ -64,7 +64,7 @@ namespace PELTELOR.ElreVia.ApplicationObject
 		{
 			stError = string.Empty;
 			IPreCompileContext preCompileContext = null;
-			ISignature nwObjectSignature = SystemInstances.LanguageModelMgr.FindSignature(nwObject.ObjectGuid, ref preCompileContext);
+			ISignature nwObjectSignature = SystemInstances.LanguageModelMgr.FindSignature(nwObject.ObjectGuid, out preCompileContext);
 			if (nwObjectSignature == null || preCompileContext == null)
 			{
 				stError = Helper.I18N("NwVarsInternalError");
@@ -240,7 +240,7 @@ namespace PELTELOR.ElreVia.ApplicationObject
 					if (param.Signature == nvmSign && param.IsUniqueTaskId())
 					{
 						string val = string.Empty;
-						if (!_nwProps.GetParameterValue(param.Name, ref val))
+						if (!_nwProps.GetParameterValue(param.Name, out val))
 							val = param.DefaultValue;
 						// If the parameter has no value in the properties, the library default is
 						// used. int.Parse throws when the text is not an integer.
@@ -284,9 +284,9 @@ namespace PELTELOR.ElreVia.ApplicationObject
 				if (param.Signature == nvmSign)
 				{
 					string val1 = string.Empty;
-					_nwProps.GetParameterValue(param.Name, ref val1);
+					_nwProps.GetParameterValue(param.Name, out val1);
 					string val2 = string.Empty;
-					nwProps.GetParameterValue(param.Name, ref val2);
+					nwProps.GetParameterValue(param.Name, out val2);
 					if (val1 != val2)
 						return false;
 				}

@@ -1,10 +1,8 @@
 using System;
 
 using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.Core.SystemObjects;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.GVLObject;
-using Utilities;
 
 
 namespace PELTELOR.ElreVia.ApplicationObject

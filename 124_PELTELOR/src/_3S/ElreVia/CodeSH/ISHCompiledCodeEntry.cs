@@ -22,7 +22,9 @@ namespace PELTELOR.ElreVia.CodeSH
 	{
 		SH_Unknown = 0,
 		SH_16Bit = 2,
-		SH_32Bit = 4
+		SH_32Bit = 4,
+		SHT_INTEGER16 = SH_16Bit,
+		SHT_INTEGER32 = SH_32Bit
 	}
 
 	public interface ISHCompiledCodeEntry : IRiscCompiledCodeEntry

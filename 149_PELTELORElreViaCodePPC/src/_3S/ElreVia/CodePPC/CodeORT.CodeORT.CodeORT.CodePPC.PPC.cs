@@ -3,7 +3,6 @@ using System.Collections;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Utilities.FileLoaders;
 using PELTELOR.ElreVia.Utilities;
 using UNSIGNED = System.UInt32;
 

@@ -1523,7 +1523,7 @@ namespace PELTELOR.ElreVia.CodeRX
 		/// <param name="stLabel">destination label</param>
 		public void CodeJump(string stLabel)
 		{
-			this.AppendInstruction(new BranchInstruction(Operator.Assign, false));
+			this.AppendInstruction(new BranchInstruction(Operator.None, false));
 			m_code.UseLabel(stLabel);
 		}
 

@@ -5,7 +5,6 @@ using PELTELOR.ElreVia.Core.Online;
 using System.Threading;
 
 using System.Diagnostics;
-using PELTELOR.ElreVia.Core.SystemInstances.Engine;
 
 namespace PELTELOR.ElreVia.OnlineManager
 {

@@ -18,7 +18,6 @@ namespace PELTELOR.ElreVia.OnlineManager
     using PELTELOR.ElreVia.Core.LanguageModel;
     using PELTELOR.ElreVia.ProjectInfoObject;
     using PELTELOR.ElreVia.ApplicationObject;
-    using PELTELOR.ElreVia.OnlineCommands;
     using PELTELOR.ElreVia.Utilities;
     using PELTELOR.ElreVia.CodeMeter;
     #endregion

@@ -4,7 +4,6 @@ using System.IO;
 using System.Text;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Online;
-using PELTELOR.ElreVia.Core.Project;
 using PELTELOR.ElreVia.Core;
 
 

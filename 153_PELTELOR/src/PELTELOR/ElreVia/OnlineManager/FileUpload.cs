@@ -1,7 +1,6 @@
 using PELTELOR.ElreVia.Core.Online;
 using System.IO;
 using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.Core.Lmx;
 using System;
 using System.Text;
 

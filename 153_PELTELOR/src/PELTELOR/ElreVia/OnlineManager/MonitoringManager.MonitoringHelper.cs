@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using PELTELOR.ElreVia.Core.Online;
-using PELTELOR.ElreVia.Core.Log;
 using PELTELOR.ElreVia.Utilities;
 
 namespace PELTELOR.ElreVia.OnlineManager

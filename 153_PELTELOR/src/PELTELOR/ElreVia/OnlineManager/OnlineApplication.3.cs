@@ -5,16 +5,10 @@ using System.Diagnostics;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.Core.Online;
-using PELTELOR.ElreVia.Core.SystemInstances;
 using PELTELOR.ElreVia.Utilities;
-using PELTELOR.ElreVia.LanguageModelUtilities.Helper;
 using PELTELOR.ElreVia.Core.Device;
-using PELTELOR.ElreVia.Core.SettingsManagement;
-using PELTELOR.ElreVia.OnlineCommands;
 using PELTELOR.ElreVia.DeviceObject;
-using PELTELOR.ElreVia.DeviceObject.Modules;
 using PELTELOR.ElreVia.OnlineUI;
-using LRESULT = PELTELOR.ElreVia.PInvoke.LRESULT;
 
 #pragma warning disable 1591
 

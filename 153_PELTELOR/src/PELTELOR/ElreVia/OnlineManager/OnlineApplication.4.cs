@@ -12,8 +12,6 @@ namespace PELTELOR.ElreVia.OnlineManager
 	using PELTELOR.ElreVia.PlcLogicObject;
 	
 	using PELTELOR.ElreVia.Utilities;
-	using PELTELOR.ElreVia.Logging;
-	using PELTELOR.ElreVia.Online.OnlineUI;
 	
 	public partial class OnlineApplication : IOnlineApplication17
 	{

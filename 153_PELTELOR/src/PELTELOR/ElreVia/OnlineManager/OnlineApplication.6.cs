@@ -11,10 +11,8 @@ using PELTELOR.ElreVia.Core.TargetSettings;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Online;
-using PELTELOR.ElreVia.Core.Project;
 using PELTELOR.ElreVia.Breakpoints;
 using PELTELOR.ElreVia.ApplicationObject;
-using PELTELOR.ElreVia.LogicObject;
 using PELTELOR.ElreVia.DeviceObject;
 using PELTELOR.ElreVia.Utilities;
 

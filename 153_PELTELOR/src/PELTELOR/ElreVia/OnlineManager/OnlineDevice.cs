@@ -4,7 +4,6 @@ using PELTELOR.ElreVia.Utilities;
 using System.IO;
 using System.Text;
 using PELTELOR.ElreVia.Core.Online.GwClient;
-using PELTELOR.ElreVia.DeviceCommunicationEditor;
 using PELTELOR.ElreVia.DeviceObject;
 
 using PELTELOR.ElreVia.Core;

@@ -11,12 +11,10 @@ using PELTELOR.ElreVia.Core.Online;
 using PELTELOR.ElreVia.Core.Options;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.LanguageModel;
-using PELTELOR.ElreVia.PlcLogic;
 using PELTELOR.ElreVia.DeviceObject;
 using PELTELOR.ElreVia.Utilities;
 using PELTELOR.ElreVia.OnlineUI;
 using PELTELOR.ElreVia.Core.Views;
-using PELTELOR.ElreVia.Logging;
 
 using WeakMulticastBeforeDeviceLoginEventHandler = PELTELOR.ElreVia.Utilities.WeakMulticastDelegate;
 using WeakMulticastAfterDeviceLoginEventHandler = PELTELOR.ElreVia.Utilities.WeakMulticastDelegate;

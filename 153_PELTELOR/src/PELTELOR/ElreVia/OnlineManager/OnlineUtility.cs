@@ -21,30 +21,30 @@ namespace PELTELOR.ElreVia.OnlineManager
 			get { return (IDeviceRepository)ComponentManager.Singleton.InstanceFactory.GetSystemInstance(typeof(PELTELOR.ElreVia.DeviceObject.IDeviceRepository).FullName); }
 		}
 
-		internal static void ThrowResultException(PELTELOR.ElreVia.Core.Online.ERROR errResult)
+		internal static void ThrowResultException(ERROR errResult)
 		{
 			switch (errResult)
 			{
 				// Ok is the only value that returns. Every other code throws, so callers can pass
 				// any result without checking it first.
-				case PELTELOR.ElreVia.Core.Online.ERROR.Ok: return;
-				case PELTELOR.ElreVia.Core.Online.ERROR.NetFailed: throw new PELTELOR.ElreVia.Core.Online.OnlineManagerException(Strings.ErrNetFailed);
-				case PELTELOR.ElreVia.Core.Online.ERROR.NetMsgSize: throw new PELTELOR.ElreVia.Core.Online.OnlineManagerException(Strings.ErrNetMsgSize);
-				case PELTELOR.ElreVia.Core.Online.ERROR.NetNoRoute: throw new PELTELOR.ElreVia.Core.Online.OnlineManagerException(Strings.ErrNetNoRoute);
-				case PELTELOR.ElreVia.Core.Online.ERROR.NetNotConnected: throw new PELTELOR.ElreVia.Core.Online.OnlineManagerException(Strings.ErrNetNotConnected);
-				case PELTELOR.ElreVia.Core.Online.ERROR.NetPkgInvalid: throw new PELTELOR.ElreVia.Core.Online.OnlineManagerException(Strings.ErrNetInvalidPkg);
-				case PELTELOR.ElreVia.Core.Online.ERROR.NetTimeout: throw new PELTELOR.ElreVia.Core.Online.OnlineManagerException(Strings.ErrNetTimeout);
-				case PELTELOR.ElreVia.Core.Online.ERROR.NetProtocolid: throw new PELTELOR.ElreVia.Core.Online.OnlineManagerException(Strings.ErrNetProtocolID);
-				case PELTELOR.ElreVia.Core.Online.ERROR.AppNotCreated: throw new PELTELOR.ElreVia.Core.Online.AppInvalidException(Strings.AppInvalidException, "");
-				case PELTELOR.ElreVia.Core.Online.ERROR.L7UnknownCmdGrp: throw new PELTELOR.ElreVia.Core.Online.UnknownCommandException(Strings.L7UnknownCmdException, true);
-				case PELTELOR.ElreVia.Core.Online.ERROR.L7UnknownCmd: throw new PELTELOR.ElreVia.Core.Online.UnknownCommandException(Strings.L7UnknownCmdException, false);
-				case PELTELOR.ElreVia.Core.Online.ERROR.AppBPConditionTooComplex: throw new PELTELOR.ElreVia.Core.Online.OnlineManagerException(Strings.BreakpointConditionTooComplex);
-				case PELTELOR.ElreVia.Core.Online.ERROR.AppBPBreakpointNotSet: throw new PELTELOR.ElreVia.Core.Online.OnlineManagerException(Strings.BreakpointNotSet);
+				case ERROR.Ok: return;
+				case ERROR.NetFailed: throw new PELTELOR.ElreVia.Core.Online.OnlineManagerException(Strings.ErrNetFailed);
+				case ERROR.NetMsgSize: throw new PELTELOR.ElreVia.Core.Online.OnlineManagerException(Strings.ErrNetMsgSize);
+				case ERROR.NetNoRoute: throw new PELTELOR.ElreVia.Core.Online.OnlineManagerException(Strings.ErrNetNoRoute);
+				case ERROR.NetNotConnected: throw new PELTELOR.ElreVia.Core.Online.OnlineManagerException(Strings.ErrNetNotConnected);
+				case ERROR.NetPkgInvalid: throw new PELTELOR.ElreVia.Core.Online.OnlineManagerException(Strings.ErrNetInvalidPkg);
+				case ERROR.NetTimeout: throw new PELTELOR.ElreVia.Core.Online.OnlineManagerException(Strings.ErrNetTimeout);
+				case ERROR.NetProtocolid: throw new PELTELOR.ElreVia.Core.Online.OnlineManagerException(Strings.ErrNetProtocolID);
+				case ERROR.AppNotCreated: throw new PELTELOR.ElreVia.Core.Online.AppInvalidException(Strings.AppInvalidException, "");
+				case ERROR.L7UnknownCmdGrp: throw new PELTELOR.ElreVia.Core.Online.UnknownCommandException(Strings.L7UnknownCmdException, true);
+				case ERROR.L7UnknownCmd: throw new PELTELOR.ElreVia.Core.Online.UnknownCommandException(Strings.L7UnknownCmdException, false);
+				case ERROR.AppBPConditionTooComplex: throw new PELTELOR.ElreVia.Core.Online.OnlineManagerException(Strings.BreakpointConditionTooComplex);
+				case ERROR.AppBPBreakpointNotSet: throw new PELTELOR.ElreVia.Core.Online.OnlineManagerException(Strings.BreakpointNotSet);
 				default:
 					// Passing an int only works while ERROR's underlying type is int, since
 					// Enum.IsDefined throws when the value's type differs.
-					if (System.Enum.IsDefined(typeof(PELTELOR.ElreVia.Core.Online.ERROR), (int)errResult))
-						throw new PELTELOR.ElreVia.Core.Online.OnlineManagerException(string.Format(Strings.CommunicationErrorByName, System.Enum.GetName(typeof(PELTELOR.ElreVia.Core.Online.ERROR), errResult), errResult));
+					if (System.Enum.IsDefined(typeof(ERROR), (int)errResult))
+						throw new PELTELOR.ElreVia.Core.Online.OnlineManagerException(string.Format(Strings.CommunicationErrorByName, System.Enum.GetName(typeof(ERROR), errResult), errResult));
 					else
 						throw new PELTELOR.ElreVia.Core.Online.OnlineManagerException(string.Format(Strings.CommunicationErrorByNumber, (int)errResult));
 			}

@@ -1,20 +1,11 @@
 using System;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Commands;
-using PELTELOR.ElreVia.Core.DeviceObject;
-using PELTELOR.ElreVia.Core.Errors;
-using PELTELOR.ElreVia.Core.Logger;
-using PELTELOR.ElreVia.Core.Object;
-using PELTELOR.ElreVia.Core.Services;
 using PELTELOR.ElreVia.DeviceObject;
 using PELTELOR.ElreVia.PlcLogicObject;
 using PELTELOR.ElreVia.Utilities;
 using PELTELOR.ElreVia.Core.Online;
 using PELTELOR.ElreVia.Core.LanguageModel;
-using PELTELOR.ElreVia.PlcLogicObject.IECObjectCompiler;
-using PELTELOR.ElreVia.Core.Telegrams;
-using PELTELOR.ElreVia.Core.Profile;
-using PELTELOR.ElreVia.Core.Retain.Advanced;
 
 namespace PELTELOR.ElreVia.OnlineManager
 {

@@ -8,7 +8,6 @@ using PELTELOR.ElreVia.Core.Online;
 using PELTELOR.ElreVia.Core.Online.GwClient;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Core.Storage;
 using PELTELOR.ElreVia.CodeMeter;
 
 namespace PELTELOR.ElreVia.OnlineManager

@@ -5,7 +5,6 @@ using PELTELOR.ElreVia.DeviceObject;
 using PELTELOR.ElreVia.Core.Online;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Utilities;
-using PELTELOR.ElreVia.Utilities.Serialization;
 
 namespace PELTELOR.ElreVia.OnlineManager
 {

@@ -1,11 +1,9 @@
 using System;
 using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.Core.Application;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.TargetSettings;
 using PELTELOR.ElreVia.DeviceObject;
 using PELTELOR.ElreVia.Core.Device;
-using PELTELOR.ElreVia.Core.Object;
 
 namespace PELTELOR.ElreVia.OnlineManager
 {

@@ -1,12 +1,9 @@
 using System;
 using PELTELOR.ElreVia.Core.Online;
 using PELTELOR.ElreVia.Core.Commands;
-using PELTELOR.ElreVia.Core.Object;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.DeviceObject;
-using PELTELOR.ElreVia.Core.Logger;
 using PELTELOR.ElreVia.PlcLogicObject;
-using PELTELOR.ElreVia.Core.UsersAndRights;
 
 namespace PELTELOR.ElreVia.OnlineManager
 {

@@ -1,12 +1,8 @@
-using PELTELOR.ElreVia.Core.Logger;
-using PELTELOR.ElreVia.Core.Object;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Online;
 using PELTELOR.ElreVia.DeviceObject;
 using PELTELOR.ElreVia.PlcLogicObject;
-using PELTELOR.ElreVia.Utilities.Cryptography;
 using System.Windows.Forms;
-using PELTELOR.ElreVia.Core.UsersAndRights;
 
 namespace PELTELOR.ElreVia.OnlineManager
 {

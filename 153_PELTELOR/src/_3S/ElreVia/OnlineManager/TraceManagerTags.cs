@@ -1,11 +1,8 @@
 using PELTELOR.ElreVia.Core.Commands;
-using PELTELOR.ElreVia.Core.Logger;
-using PELTELOR.ElreVia.Core.Object;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Online;
 using PELTELOR.ElreVia.DeviceObject;
 using PELTELOR.ElreVia.PlcLogicObject;
-using PELTELOR.ElreVia.Core.Profile;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.Core;
 

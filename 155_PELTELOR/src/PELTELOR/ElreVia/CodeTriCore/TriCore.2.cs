@@ -3,15 +3,8 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 
 using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.Core.Resources;
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Core.Config;
-using PELTELOR.ElreVia.Core.Documents;
 using PELTELOR.ElreVia.Core.LanguageModel;
-using PELTELOR.ElreVia.Core.Progress;
-using PELTELOR.ElreVia.Core.Project;
-using PELTELOR.ElreVia.Core.PLCInterface;
-using PELTELOR.ElreVia.Core.Setup;
 using PELTELOR.ElreVia.Utilities;
 
 #pragma warning disable
@@ -121,8 +114,6 @@ namespace PELTELOR.ElreVia.CodeTriCore
 						case Operator.Equal: case Operator.NotEqual: case Operator.LessEqual:
 						case Operator.Greater: case Operator.GreaterEqual:
 						case Operator.AddAssign: case Operator.SubAssign: case Operator.MulAssign: case Operator.DivAssign:
-						case Operator.LT: case Operator.GT: case Operator.LE: case Operator.GE:
-						case Operator.EQ: case Operator.NE:
 							return false;
 						default:
 							break;
@@ -187,15 +178,12 @@ namespace PELTELOR.ElreVia.CodeTriCore
 						stFunctionName = bLReal ? CGConstants.real64_div : CGConstants.real32_div;
 						return true;
 					case Operator.Equal:
-					case Operator.EQ:
 						stFunctionName = bLReal ? CGConstants.real64_eq : CGConstants.real32_eq;
 						return true;
 					case Operator.NotEqual:
-					case Operator.NE:
 						stFunctionName = bLReal ? CGConstants.real64_ne : CGConstants.real32_ne;
 						return true;
 					case Operator.Less:
-					case Operator.LT:
 						stFunctionName = bLReal ? CGConstants.real64_lt : CGConstants.real32_lt;
 						return true;
 					case Operator.Min:
@@ -208,15 +196,12 @@ namespace PELTELOR.ElreVia.CodeTriCore
 						stFunctionName = bLReal ? CGConstants.real64_limit : CGConstants.real32_limit;
 						return true;
 					case Operator.LessEqual:
-					case Operator.LE:
 						stFunctionName = bLReal ? CGConstants.real64_le : CGConstants.real32_le;
 						return true;
 					case Operator.Greater:
-					case Operator.GT:
 						stFunctionName = bLReal ? CGConstants.real64_gt : CGConstants.real32_gt;
 						return true;
 					case Operator.GreaterEqual:
-					case Operator.GE:
 						stFunctionName = bLReal ? CGConstants.real64_ge : CGConstants.real32_ge;
 						return true;
 					default:
@@ -306,22 +291,22 @@ namespace PELTELOR.ElreVia.CodeTriCore
 						case Operator.Not:
 							stFunctionName = CGConstants.uint64_not;
 							return true;
-						case Operator.Equal: case Operator.EQ:
+						case Operator.Equal:
 							stFunctionName = bSigned ? CGConstants.int64_eq : CGConstants.uint64_eq;
 							return true;
-						case Operator.NotEqual: case Operator.NE:
+						case Operator.NotEqual:
 							stFunctionName = bSigned ? CGConstants.int64_ne : CGConstants.uint64_ne;
 							return true;
-						case Operator.Less: case Operator.LT:
+						case Operator.Less:
 							stFunctionName = bSigned ? CGConstants.int64_lt : CGConstants.uint64_lt;
 							return true;
-						case Operator.LessEqual: case Operator.LE:
+						case Operator.LessEqual:
 							stFunctionName = bSigned ? CGConstants.int64_le : CGConstants.uint64_le;
 							return true;
-						case Operator.Greater: case Operator.GT:
+						case Operator.Greater:
 							stFunctionName = bSigned ? CGConstants.int64_gt : CGConstants.uint64_gt;
 							return true;
-						case Operator.GreaterEqual: case Operator.GE:
+						case Operator.GreaterEqual:
 							stFunctionName = bSigned ? CGConstants.int64_ge : CGConstants.uint64_ge;
 							return true;
 						// Abs of an unsigned 64-bit value needs no routine, so it returns false

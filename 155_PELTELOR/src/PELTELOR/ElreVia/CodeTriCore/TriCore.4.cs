@@ -1,22 +1,9 @@
 using System.Resources;
 using PELTELOR.ElreVia;
 using PELTELOR.ElreVia.Core.LanguageModel;
-using PELTELOR.ElreVia.Core.Controller;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreViaControl;
-using PELTELOR.ElreVia.Core.VisualStyle;
-using PELTELOR.ElreVia.Core.Debugging;
-using PELTELOR.ElreVia.Core.Member;
-using PELTELOR.ElreVia.Core.PropertyEditor;
-using PELTELOR.ElreVia.Core.Project;
-using PELTELOR.ElreVia.Core.ProjectSettings;
-using PELTELOR.ElreVia.Core.ActionManager;
-using PELTELOR.ElreVia.Core.Tips;
-using PELTELOR.ElreVia.Control;
-using PELTELOR.ElreVia.LanguageModelUtil;
 using PELTELOR.ElreVia.DeviceObject;
-using PELTELOR.Utilities;
 using PELTELOR.ElreVia.Utilities;
 
 namespace PELTELOR.ElreVia.CodeTriCore

@@ -105,13 +105,13 @@ namespace PELTELOR.ElreVia.CodeTriCore
 						uiBaseMask = 0xFFFFFF00;
 						break;
 					case 10:
-						uiBaseMask = 0xFFFFFC00;
+						uiBaseMask = 0xFFFFFE00;
 						break;
 					case 15:
-						uiBaseMask = 0xFFFF8000;
+						uiBaseMask = 0xFFFFC000;
 						break;
 					case 16:
-						uiBaseMask = 0xFFFF0000;
+						uiBaseMask = 0xFFFF8000;
 						break;
 					case 24:
 						// A 24-bit signed field accepts -8388608..8388607.
@@ -208,7 +208,7 @@ namespace PELTELOR.ElreVia.CodeTriCore
 			IRegister iRegOpB2;
 
 			if (bVersionGreaterEqualV3520) {
-				ChangeAllOperandsToDRegs(RegOpA, RegOpB, RegDest, out iRegOpA2, out iRegOpB, out iRegOpA);
+				ChangeAllOperandsToDRegs(RegOpA, RegOpB, RegDest, ref iRegOpA2, ref iRegOpB, ref iRegOpA);
 			} else if (!IsDataRegister(RegOpA) || !IsDataRegister(RegOpB) || !IsDataRegister(RegDest)) {
 				Adapter.AddError(UserErrorMessages.LoadString("NoPointersAllowed", Adapter.GetOperatorText(Operator.Div)));
 				return;
@@ -343,7 +343,7 @@ namespace PELTELOR.ElreVia.CodeTriCore
 			//This must be done because it is the only way to make logical OR
 			//or bitwise AND, OR, XOR
 			if (bVersionGreaterEqualV3520) {
-				ChangeAllOperandsToDRegs(RegOpA, RegOpB, RegDest, out iRegOpA2, out iRegOpB, out iRegOpA);
+				ChangeAllOperandsToDRegs(RegOpA, RegOpB, RegDest, ref iRegOpA2, ref iRegOpB, ref iRegOpA);
 			} else if (!IsDataRegister(RegOpA) || !IsDataRegister(RegOpB) || !IsDataRegister(RegDest)) {
 				Adapter.AddError(UserErrorMessages.LoadString("NoPointersAllowed", Adapter.GetOperatorText(op)));
 				return;
@@ -530,7 +530,7 @@ namespace PELTELOR.ElreVia.CodeTriCore
 
 			//This must be done because it is the only way to make
 			//SeqNotEqual and SeqGreaterOrEqual
-			Change1stOperandAndDestToDRegs(RegOpA, RegDest, out iRegOpA, out iRegDest);
+			Change1stOperandAndDestToDRegs(RegOpA, RegDest, ref iRegOpA, ref iRegDest);
 
 			Set_op1(ref uiInstr, (uint)Tricore_OP1.RC);
 			SetOperandsInInstruction(iRegOpA, null, iRegDest, ref uiInstr);
@@ -584,7 +584,7 @@ namespace PELTELOR.ElreVia.CodeTriCore
 			IRegister iRegOpA = RegOpA;
 
 			if (bVersionGreaterEqualV3520) {
-				Change1stOperandAndDestToDRegs(RegOpA, RegDest, out iRegOpA, out iRegDest);
+				Change1stOperandAndDestToDRegs(RegOpA, RegDest, ref iRegOpA, ref iRegDest);
 			} else if (!IsDataRegister(RegOpA) || !IsDataRegister(RegDest)) {
 				Adapter.AddError(UserErrorMessages.LoadString("NoPointersAllowed", Adapter.GetOperatorText(op)));
 				return false;
@@ -677,7 +677,7 @@ namespace PELTELOR.ElreVia.CodeTriCore
 			IRegister iRegDest = RegDest;
 			IRegister iRegSrc = RegSrc;
 			if (bVersionGreaterEqualV3520) {
-				Change1stOperandAndDestToDRegs(RegSrc, RegDest, out iRegSrc, out iRegDest);
+				Change1stOperandAndDestToDRegs(RegSrc, RegDest, ref iRegSrc, ref iRegDest);
 			} else if (!IsDataRegister(RegSrc) || !IsDataRegister(RegDest)) {
 				Adapter.AddError(UserErrorMessages.LoadString("NoPointersAllowed", "ExtractBits"));
 				return;
@@ -716,7 +716,7 @@ namespace PELTELOR.ElreVia.CodeTriCore
 			IRegister iRegOpB = RegOpB;
 
 			if (bVersionGreaterEqualV3520) {
-				ChangeAllOperandsToDRegs(RegOpA, RegOpB, RegDest, out iRegOpA, out iRegOpB, out iRegDest);
+				ChangeAllOperandsToDRegs(RegOpA, RegOpB, RegDest, ref iRegOpA, ref iRegOpB, ref iRegDest);
 			} else if (!IsDataRegister(RegOpA) || !IsDataRegister(RegOpB) || !IsDataRegister(RegDest)) {
 				Adapter.AddError(UserErrorMessages.LoadString("NoPointersAllowed", "InsertBits"));
 				return;
@@ -797,7 +797,7 @@ namespace PELTELOR.ElreVia.CodeTriCore
 			// Before V3520 any non-data operand is reported as an error. From V3520 the operands
 			// are converted and must pass through CleanUpAllDRegOperands.
 			if (bVersionGreaterEqualV3520) {
-				ChangeAllOperandsToDRegs(RegOpA, RegOpB, RegDest, out iRegOpA, out iRegOpB, out iRegDest);
+				ChangeAllOperandsToDRegs(RegOpA, RegOpB, RegDest, ref iRegOpA, ref iRegOpB, ref iRegDest);
 			} else if (!IsDataRegister(RegOpA) || !IsDataRegister(RegOpB) || !IsDataRegister(RegDest)) {
 				Adapter.AddError(UserErrorMessages.LoadString("NoPointersAllowed", Adapter.GetOperatorText(Operator.Total_sub)));
 				return;

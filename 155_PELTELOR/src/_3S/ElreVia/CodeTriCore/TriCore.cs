@@ -3,7 +3,6 @@ using System.IO;
 using PELTELOR.ElreVia.Utilities;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Core.DatatypeRepresentation;
 
 
 namespace PELTELOR.ElreVia.CodeTriCore

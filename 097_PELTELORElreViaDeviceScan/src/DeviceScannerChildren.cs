@@ -1,0 +1,69 @@
+using System;
+using System.Collections.Generic;
+
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.DeviceObject;
+using PELTELOR.ElreVia.Utilities;
+
+namespace PELTELOR.ElreVia.DeviceScan
+{
+    public partial class DeviceScanner
+    {
+        /// <summary>
+        /// Lists the children of a device or explicit connector with the adapter that holds each:
+        /// first the modules of the adapters of its hosting connectors, in slot order (an empty slot
+        /// as Guid.Empty), then its other sub objects (explicit connectors and the like) without an
+        /// adapter. The connectors of a device that are objects of their own hold their children
+        /// themselves, so they are not searched here.
+        /// </summary>
+        private static void FillChildrenList(IMetaObject parent, LList<GuidList> alGuidList)
+        {
+            alGuidList.Clear();
+
+            List<IConnector> connectors = new List<IConnector>();
+            if (parent.Object is IDeviceObject)
+            {
+                foreach (IConnector conn in (parent.Object as IDeviceObject).Connectors)
+                {
+                    if (!conn.IsExplicit)
+                    {
+                        connectors.Add(conn);
+                    }
+                }
+            }
+            else if (parent.Object is IExplicitConnector)
+            {
+                connectors.Add((IExplicitConnector)parent.Object);
+            }
+
+            LHashSet<Guid> listed = new LHashSet<Guid>();
+            foreach (IConnector conn in connectors)
+            {
+                if (conn.ConnectorRole == ConnectorRole.ConnectorRoleClient || conn.Adapters == null)
+                {
+                    continue;
+                }
+
+                foreach (IAdapter adapter in conn.Adapters)
+                {
+                    foreach (Guid guidModule in adapter.Modules)
+                    {
+                        alGuidList.Add(new GuidList(guidModule, adapter));
+                        listed.Add(guidModule);
+                    }
+                }
+            }
+
+            if (parent.SubObjectGuids != null)
+            {
+                foreach (Guid guidChild in parent.SubObjectGuids)
+                {
+                    if (!listed.Contains(guidChild))
+                    {
+                        alGuidList.Add(new GuidList(guidChild, null));
+                    }
+                }
+            }
+        }
+    }
+}

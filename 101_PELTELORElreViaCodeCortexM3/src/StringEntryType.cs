@@ -1,0 +1,8 @@
+namespace PELTELOR.ElreVia.CodeCortexM3
+{
+    internal enum StringEntryType : byte
+    {
+        Comment,
+        Error
+    }
+}

@@ -1,0 +1,21 @@
+// Part of the stand-in for the platform: the later versions of the engine's command manager, in the
+// namespace where the parts name them (PELTELOR.ElreVia.Core); the earlier ones are in Core.Commands.
+using System;
+using PELTELOR.ElreVia.Core.Commands;
+
+namespace PELTELOR.ElreVia.Core
+{
+    public interface ICommandManager5 : ICommandManager4
+    {
+    }
+
+    public interface ICommandManager6 : ICommandManager5
+    {
+    }
+
+    public interface ICommandManager7 : ICommandManager6
+    {
+        /// <summary>Raised when a command run by ExecuteCommand throws; a handler may take the exception over.</summary>
+        event EventHandler<CommandExceptionEventArgs> CommandRaisedException;
+    }
+}

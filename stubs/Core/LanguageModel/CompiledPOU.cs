@@ -1,0 +1,105 @@
+// Part of the stand-in for the platform: a POU as the compiler hands it to a code generator (its
+// signature, its body, the compiled code the code generator makes) and the signature with its variables.
+using System.Collections.Generic;
+
+namespace PELTELOR.ElreVia.Core.LanguageModel
+{
+    /// <summary>A variable of a signature, at an offset of the POU's frame.</summary>
+    public class Variable : IVariable
+    {
+        public Variable(string stName, TypeClass tc, int nOffset)
+        {
+            Name = stName;
+            CompiledType = new CompiledType(tc);
+            DataLocation = new DataLocation(0, nOffset, true);
+        }
+
+        public string Name { get; private set; }
+        public string OrgName { get { return Name; } }
+        public IType Type { get { return null; } }
+        public object Address { get { return null; } }
+        public IExpression Initial { get { return null; } }
+        public bool HasAttribute(string stAttribute) { return false; }
+        public string GetAttributeValue(string stAttribute) { return null; }
+        public ICompiledType CompiledType { get; private set; }
+        public IDataLocation DataLocation { get; private set; }
+    }
+
+    public class Signature : ISignature
+    {
+        private readonly HashSet<string> m_attributes = new HashSet<string>();
+
+        public Signature(int nId, string stName, Operator pouType, int nSize, params Variable[] outputs)
+        {
+            Id = nId;
+            Name = stName;
+            POUType = pouType;
+            Size = nSize;
+            CalleeSize = nSize;
+            Outputs = outputs;
+        }
+
+        public int Id { get; private set; }
+        public string Name { get; private set; }
+        public Operator POUType { get; private set; }
+        public int Size { get; private set; }
+        public int CalleeSize { get; private set; }
+        public IVariable[] Outputs { get; private set; }
+        public SignatureFlag Flags { get; set; }
+        public System.Guid ObjectGuid { get; set; }
+        public IVariable[] Inputs { get { return new IVariable[0]; } }
+        public IVariable[] All { get { return Outputs; } }
+        public IDataLocation FPDataLocation { get; set; }
+
+        public bool GetFlag(SignatureFlag flag)
+        {
+            return (Flags & flag) == flag && flag != SignatureFlag.None;
+        }
+
+        public void AddAttribute(string stAttribute)
+        {
+            m_attributes.Add(stAttribute);
+        }
+
+        public bool HasAttribute(string stAttribute)
+        {
+            return m_attributes.Contains(stAttribute);
+        }
+
+        public string GetAttributeValue(string stAttribute)
+        {
+            return HasAttribute(stAttribute) ? string.Empty : null;
+        }
+    }
+
+    public class CompiledPOU : ICompiledPOU5
+    {
+        /// <summary>The POU of the signature, with its body.</summary>
+        public CompiledPOU(Signature signature, IStatement body)
+        {
+            Signature = signature;
+            ParseTree = body;
+        }
+
+        public Signature Signature { get; private set; }
+        public string Name { get { return Signature.Name; } }
+        public int SignatureId { get { return Signature.Id; } }
+        public IStatement ParseTree { get; private set; }
+        public ICompiledCode CompiledCode { get; set; }
+        public int ScratchSize { get; set; }
+        public long Checksum { get { return 0; } }
+        public int CodeGeneratorStackSize { get; set; }
+        public CompiledPOUFlags Flags { get; set; }
+
+        public bool GetFlag(CompiledPOUFlags flag)
+        {
+            return (Flags & flag) == flag && flag != CompiledPOUFlags.None;
+        }
+
+        /// <summary>The stand-in keeps no source positions.</summary>
+        public ISourcePosition GetSourcePositionOfBreakpoint(IBreakpoint bp)
+        {
+            return null;
+        }
+    }
+}

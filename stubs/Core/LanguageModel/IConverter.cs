@@ -1,0 +1,31 @@
+// Part of the stand-in for the platform: the language model's converters between values and IEC
+// literals (ILanguageModelManager.GetConverterFromIEC/GetConverterToIEC).
+namespace PELTELOR.ElreVia.Core.LanguageModel
+{
+    /// <summary>How a converter writes integers: decimal (Decimal, Full) or 16#... (Hexadecimal).</summary>
+    public enum DisplayMode
+    {
+        Decimal,
+        Hexadecimal,
+        Full
+    }
+
+    public interface IConverterFromIEC
+    {
+        /// <summary>
+        /// The value of an IEC literal and its type class. Integers, bits and booleans come as the
+        /// type's .NET integer (DINT int, UINT ushort, BOOL bool; an untyped integer is DINT, or LINT
+        /// or ULINT where it doesn't fit), reals as double (REAL# float), strings as string, TIME as
+        /// uint milliseconds, LTIME as ulong nanoseconds, DATE and DT as uint seconds since
+        /// 1970-01-01, TOD as uint milliseconds since midnight. A text that is no literal, or a value
+        /// out of its type's range, throws a FormatException.
+        /// </summary>
+        void GetLiteralValue(string stLiteral, ref object value, ref TypeClass typeClass);
+    }
+
+    public interface IConverterToIEC
+    {
+        /// <summary>The IEC literal of the value as the type class gives it (the value in the form GetLiteralValue gives).</summary>
+        string GetLiteralText(object value, TypeClass typeClass);
+    }
+}

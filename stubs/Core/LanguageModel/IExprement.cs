@@ -1,0 +1,18 @@
+// Part of the stand-in for the platform: an element of a POU's parse tree (statement or expression).
+namespace PELTELOR.ElreVia.Core.LanguageModel
+{
+    public interface IExprement
+    {
+        /// <summary>Reports an error at the element.</summary>
+        void AddError(string stError);
+        /// <summary>Makes the element a breakpoint position at nOffset of the code.</summary>
+        IBreakpoint SetBreakpoint(int nOffset, byte bySize);
+        /// <summary>What a code generator keeps on the element.</summary>
+        ICodeGeneratorAttributes CGAttributes { get; set; }
+    }
+
+    /// <summary>The attributes that a code generator keeps on a parse tree element.</summary>
+    public interface ICodeGeneratorAttributes
+    {
+    }
+}

@@ -1,0 +1,10 @@
+// Part of the stand-in for the platform: an object that gives the language model manager a part of the
+// language model (an XML description of the application, its device and the code it adds).
+namespace PELTELOR.ElreVia.Core.LanguageModel
+{
+    public interface ILanguageModelProvider
+    {
+        /// <summary>The object's language model as XML; an empty string where it adds none.</summary>
+        string GetLanguageModel();
+    }
+}

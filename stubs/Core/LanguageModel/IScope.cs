@@ -1,0 +1,10 @@
+// Part of the stand-in for the platform: the language model's IScope.
+
+namespace PELTELOR.ElreVia.Core.LanguageModel
+{
+    public interface IScope
+    {
+        /// <summary>The signatures of the name that the scope sees, null where there is none.</summary>
+        ISignature[] FindSignature(string stName);
+    }
+}

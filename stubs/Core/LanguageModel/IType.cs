@@ -1,0 +1,64 @@
+// Part of the stand-in for the platform: the language model's declared data type of a variable, and its kinds (array, string, user-defined, enumeration, subrange).
+
+namespace PELTELOR.ElreVia.Core.LanguageModel
+{
+
+    public interface IType
+    {
+        TypeClass Class { get; }
+    }
+
+    public interface IArrayDimension
+    {
+        IExpression LowerBorder { get; }
+
+        IExpression UpperBorder { get; }
+    }
+
+    public interface IArrayType : IType
+    {
+        IArrayDimension[] Dimensions { get; }
+
+        /// <summary>The type of the elements.</summary>
+        IType Base { get; }
+    }
+
+    public interface IStringType : IType
+    {
+        /// <summary>The length of STRING(n), null where none is given.</summary>
+        IExpression LengthExpression { get; }
+    }
+
+    public interface IWStringType : IType
+    {
+        IExpression LengthExpression { get; }
+    }
+
+    public interface IUserdefType : IType
+    {
+    }
+
+    public interface IUserdefType2 : IUserdefType
+    {
+        /// <summary>The expression that names the type.</summary>
+        IExpression NameExpression { get; }
+    }
+
+    public interface IEnumType : IType
+    {
+    }
+
+    public interface IEnumType2 : IEnumType
+    {
+        IType BaseType { get; }
+    }
+
+    public interface ISubrangeType : IType
+    {
+    }
+
+    public interface ISubrangeType2 : ISubrangeType
+    {
+        IType BaseType { get; }
+    }
+}

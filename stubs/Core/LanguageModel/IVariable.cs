@@ -1,0 +1,31 @@
+// Part of the stand-in for the platform: a variable of a signature of the language model.
+
+namespace PELTELOR.ElreVia.Core.LanguageModel
+{
+
+    public interface IVariable
+    {
+        string Name { get; }
+
+        /// <summary>The name as it was written.</summary>
+        string OrgName { get; }
+
+        IType Type { get; }
+
+        /// <summary>The direct address (AT %...), null where there is none.</summary>
+        object Address { get; }
+
+        /// <summary>The initial value, null where there is none.</summary>
+        IExpression Initial { get; }
+
+        bool HasAttribute(string stAttribute);
+
+        string GetAttributeValue(string stAttribute);
+
+        /// <summary>The compiled type of the variable.</summary>
+        ICompiledType CompiledType { get; }
+
+        /// <summary>Where the variable lies in its POU's frame or data area.</summary>
+        IDataLocation DataLocation { get; }
+    }
+}

@@ -1,0 +1,347 @@
+// Part of the stand-in for the platform: the language model's scanner of IEC 61131-3 text
+// (ILanguageModelManager.CreateScanner): keywords and operator symbols, identifiers, literals,
+// comments, pragmas and whitespace.
+using System;
+using System.Collections.Generic;
+
+namespace PELTELOR.ElreVia.Core.LanguageModel
+{
+    /// <summary>A token: its type and its text at its offset in the scanned text.</summary>
+    internal class IecToken : IToken
+    {
+        internal IecToken(TokenType type, string stText, int nOffset)
+        {
+            Type = type;
+            Text = stText;
+            Offset = nOffset;
+        }
+
+        public TokenType Type { get; private set; }
+
+        internal string Text { get; private set; }
+
+        internal int Offset { get; private set; }
+    }
+
+    internal class IecScanner : IScanner
+    {
+        /// <summary>The reserved words of IEC 61131-3 (3rd edition), elementary type names among them; case is ignored.</summary>
+        private static readonly HashSet<string> KEYWORDS = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
+        {
+            "ABSTRACT", "ACTION", "END_ACTION", "AND", "ARRAY", "AT", "BY", "CASE", "END_CASE", "CLASS", "END_CLASS",
+            "CONFIGURATION", "END_CONFIGURATION", "CONSTANT", "CONTINUE", "DO", "ELSE", "ELSIF", "EN", "ENO", "EXIT",
+            "EXTENDS", "FALSE", "FINAL", "FOR", "END_FOR", "FROM", "FUNCTION", "END_FUNCTION", "FUNCTION_BLOCK",
+            "END_FUNCTION_BLOCK", "IF", "END_IF", "IMPLEMENTS", "INITIAL_STEP", "INTERFACE", "END_INTERFACE", "INTERNAL",
+            "INTERVAL", "METHOD", "END_METHOD", "MOD", "NAMESPACE", "END_NAMESPACE", "NON_RETAIN", "NOT", "NULL", "OF",
+            "ON", "OR", "OVERLAP", "OVERRIDE", "PRIORITY", "PRIVATE", "PROGRAM", "END_PROGRAM", "PROPERTY", "END_PROPERTY",
+            "PROTECTED", "PUBLIC", "READ_ONLY", "READ_WRITE", "REF", "REF_TO", "REFERENCE", "POINTER", "REPEAT", "END_REPEAT",
+            "RESOURCE", "END_RESOURCE", "RETAIN", "RETURN", "SINGLE", "STEP", "END_STEP", "STRUCT", "END_STRUCT", "SUPER",
+            "TASK", "THEN", "THIS", "TO", "TRANSITION", "END_TRANSITION", "TRUE", "TYPE", "END_TYPE", "UNTIL", "USING",
+            "VAR", "END_VAR", "VAR_ACCESS", "VAR_CONFIG", "VAR_EXTERNAL", "VAR_GLOBAL", "VAR_INPUT", "VAR_IN_OUT",
+            "VAR_OUTPUT", "VAR_TEMP", "VAR_STAT", "VAR_INST", "WHILE", "END_WHILE", "WITH", "XOR",
+            "BOOL", "SINT", "INT", "DINT", "LINT", "USINT", "UINT", "UDINT", "ULINT", "REAL", "LREAL", "BYTE", "WORD",
+            "DWORD", "LWORD", "STRING", "WSTRING", "CHAR", "WCHAR", "TIME", "LTIME", "DATE", "LDATE", "TIME_OF_DAY", "TOD",
+            "LTIME_OF_DAY", "LTOD", "DATE_AND_TIME", "DT", "LDATE_AND_TIME", "LDT", "ANY", "ANY_DERIVED", "ANY_ELEMENTARY",
+            "ANY_MAGNITUDE", "ANY_NUM", "ANY_REAL", "ANY_INT", "ANY_UNSIGNED", "ANY_SIGNED", "ANY_DURATION", "ANY_BIT",
+            "ANY_CHARS", "ANY_STRING", "ANY_CHAR", "ANY_DATE"
+        };
+
+        /// <summary>The type names that may prefix a literal (TYPE#value), and the token each gives.</summary>
+        private static readonly Dictionary<string, TokenType> LITERAL_PREFIXES = new Dictionary<string, TokenType>(StringComparer.OrdinalIgnoreCase)
+        {
+            { "BOOL", TokenType.Integer }, { "SINT", TokenType.Integer }, { "INT", TokenType.Integer }, { "DINT", TokenType.Integer },
+            { "LINT", TokenType.Integer }, { "USINT", TokenType.Integer }, { "UINT", TokenType.Integer }, { "UDINT", TokenType.Integer },
+            { "ULINT", TokenType.Integer }, { "BYTE", TokenType.Integer }, { "WORD", TokenType.Integer }, { "DWORD", TokenType.Integer },
+            { "LWORD", TokenType.Integer }, { "REAL", TokenType.Real }, { "LREAL", TokenType.Real },
+            { "STRING", TokenType.Char }, { "WSTRING", TokenType.WChar },
+            { "T", TokenType.Duration }, { "TIME", TokenType.Duration }, { "LT", TokenType.Duration }, { "LTIME", TokenType.Duration },
+            { "D", TokenType.Date }, { "DATE", TokenType.Date },
+            { "DT", TokenType.DateAndTime }, { "DATE_AND_TIME", TokenType.DateAndTime },
+            { "TOD", TokenType.TimeOfDay }, { "TIME_OF_DAY", TokenType.TimeOfDay }
+        };
+
+        /// <summary>The operator symbols of more than one character, longest first.</summary>
+        private static readonly string[] SYMBOLS = { "**", ":=", "=>", "<=", ">=", "<>", ".." };
+
+        /// <summary>The operators of the symbols that the Operator enum names.</summary>
+        private static readonly Dictionary<string, Operator> SYMBOL_OPERATORS = new Dictionary<string, Operator>
+        {
+            { "=", Operator.EQ }, { "<>", Operator.NE }, { "<", Operator.LT }, { "<=", Operator.LE }, { ">", Operator.GT },
+            { ">=", Operator.GE }, { "+", Operator.ADD }, { "-", Operator.SUB }, { "*", Operator.MUL }, { "/", Operator.DIV },
+            { "**", Operator.EXPT }, { "&", Operator.AND }
+        };
+
+        private string _stText;
+        private readonly bool _bWithComments;
+        private readonly bool _bWithWhitespaces;
+        private readonly bool _bWithPragmas;
+        private int _nPos;
+
+        internal IecScanner(string stText, bool bWithComments, bool bWithWhitespaces, bool bWithPragmas)
+        {
+            _stText = stText ?? string.Empty;
+            _bWithComments = bWithComments;
+            _bWithWhitespaces = bWithWhitespaces;
+            _bWithPragmas = bWithPragmas;
+        }
+
+        internal static bool IsKeyword(string stWord)
+        {
+            return KEYWORDS.Contains(stWord);
+        }
+
+        public TokenType GetNext(ref IToken token)
+        {
+            token = Next();
+            return token.Type;
+        }
+
+        TokenType IScannerBase.GetNext(out IToken token)
+        {
+            token = Next();
+            return token.Type;
+        }
+
+        /// <summary>The keyword's or symbol's operator; UnknownOrEmpty for other tokens and for operators the enum doesn't name.</summary>
+        public Operator GetOperator(IToken token)
+        {
+            IecToken iecToken = token as IecToken;
+            if (iecToken == null || iecToken.Type != TokenType.Operator)
+                return Operator.UnknownOrEmpty;
+            Operator op;
+            if (SYMBOL_OPERATORS.TryGetValue(iecToken.Text, out op))
+                return op;
+            string stUpper = iecToken.Text.ToUpperInvariant();
+            if (char.IsLetter(stUpper[0]) && Enum.TryParse(stUpper, false, out op))
+                return op;
+            return Operator.UnknownOrEmpty;
+        }
+
+        public void Initialize(string stText)
+        {
+            _stText = stText ?? string.Empty;
+            _nPos = 0;
+        }
+
+        public int Match(TokenType type, bool bWholeText, out IToken token)
+        {
+            int nPos = _nPos;
+            IecToken next = Next();
+            token = next;
+            bool bMatch = type == TokenType.POUName ? next.Type == TokenType.Identifier : next.Type == type;
+            if (bMatch && bWholeText)
+            {
+                int nEnd = _nPos;
+                bMatch = Next().Type == TokenType.EndOfText;
+                _nPos = nEnd;
+            }
+            if (!bMatch)
+            {
+                _nPos = nPos;
+                return 0;
+            }
+            return next.Text.Length;
+        }
+
+        /// <summary>T#1d2h3m4s5ms (also TIME#, LT#, fractions of the last unit): the duration in milliseconds.</summary>
+        public void GetDuration(IToken token, ref uint unnDuration, ref bool bError)
+        {
+            IecToken iecToken = token as IecToken;
+            bError = true;
+            if (iecToken == null || iecToken.Type != TokenType.Duration)
+                return;
+            string stValue = iecToken.Text.Substring(iecToken.Text.IndexOf('#') + 1).Replace("_", string.Empty).ToLowerInvariant();
+            System.Text.RegularExpressions.Match match = System.Text.RegularExpressions.Regex.Match(stValue, @"^(?:(\d+(?:\.\d+)?)d)?(?:(\d+(?:\.\d+)?)h)?(?:(\d+(?:\.\d+)?)m(?!s))?(?:(\d+(?:\.\d+)?)s)?(?:(\d+(?:\.\d+)?)ms)?$");
+            if (!match.Success || stValue.Length == 0)
+                return;
+            double[] factors = { 86400000.0, 3600000.0, 60000.0, 1000.0, 1.0 };
+            double dMs = 0;
+            for (int i = 0; i < factors.Length; i++)
+            {
+                if (match.Groups[i + 1].Success)
+                    dMs += double.Parse(match.Groups[i + 1].Value, System.Globalization.CultureInfo.InvariantCulture) * factors[i];
+            }
+            if (dMs > uint.MaxValue)
+                return;
+            unnDuration = (uint)dMs;
+            bError = false;
+        }
+
+        private char At(int nPos)
+        {
+            return nPos < _stText.Length ? _stText[nPos] : '\0';
+        }
+
+        private IecToken Next()
+        {
+            while (true)
+            {
+                int nStart = _nPos;
+                if (nStart >= _stText.Length)
+                    return new IecToken(TokenType.EndOfText, string.Empty, _stText.Length);
+                char c = _stText[nStart];
+                TokenType type;
+                bool bReturn = true;
+                if (char.IsWhiteSpace(c))
+                {
+                    while (_nPos < _stText.Length && char.IsWhiteSpace(_stText[_nPos]))
+                        _nPos++;
+                    type = TokenType.Whitespace;
+                    bReturn = _bWithWhitespaces;
+                }
+                else if (c == '(' && At(nStart + 1) == '*')
+                {
+                    SkipBlockComment();
+                    type = TokenType.Comment;
+                    bReturn = _bWithComments;
+                }
+                else if (c == '/' && At(nStart + 1) == '/')
+                {
+                    while (_nPos < _stText.Length && _stText[_nPos] != '\n' && _stText[_nPos] != '\r')
+                        _nPos++;
+                    type = TokenType.Comment;
+                    bReturn = _bWithComments;
+                }
+                else if (c == '{')
+                {
+                    int nEnd = _stText.IndexOf('}', nStart);
+                    _nPos = nEnd < 0 ? _stText.Length : nEnd + 1;
+                    type = TokenType.Pragma;
+                    bReturn = _bWithPragmas;
+                }
+                else if (char.IsLetter(c) || c == '_')
+                    type = ScanWord();
+                else if (char.IsDigit(c))
+                    type = ScanNumber();
+                else if (c == '\'' || c == '"')
+                {
+                    ScanString(c);
+                    type = c == '\'' ? TokenType.Char : TokenType.WChar;
+                }
+                else
+                {
+                    string stSymbol = Array.Find(SYMBOLS, s => string.CompareOrdinal(_stText, nStart, s, 0, s.Length) == 0);
+                    _nPos += stSymbol != null ? stSymbol.Length : 1;
+                    type = TokenType.Operator;
+                }
+                if (bReturn)
+                    return new IecToken(type, _stText.Substring(nStart, _nPos - nStart), nStart);
+            }
+        }
+
+        /// <summary>(* ... *), nested ones inside; an open comment runs to the end.</summary>
+        private void SkipBlockComment()
+        {
+            int nDepth = 0;
+            while (_nPos < _stText.Length)
+            {
+                if (_stText[_nPos] == '(' && At(_nPos + 1) == '*')
+                {
+                    nDepth++;
+                    _nPos += 2;
+                }
+                else if (_stText[_nPos] == '*' && At(_nPos + 1) == ')')
+                {
+                    _nPos += 2;
+                    if (--nDepth == 0)
+                        return;
+                }
+                else
+                    _nPos++;
+            }
+        }
+
+        /// <summary>An identifier, a keyword, or a typed literal (INT#5, T#1s, STRING#'a').</summary>
+        private TokenType ScanWord()
+        {
+            int nStart = _nPos;
+            while (_nPos < _stText.Length && (char.IsLetterOrDigit(_stText[_nPos]) || _stText[_nPos] == '_'))
+                _nPos++;
+            string stWord = _stText.Substring(nStart, _nPos - nStart);
+            TokenType literal;
+            if (At(_nPos) == '#' && LITERAL_PREFIXES.TryGetValue(stWord, out literal))
+            {
+                _nPos++;
+                ScanLiteralBody(literal);
+                return literal;
+            }
+            return IsKeyword(stWord) ? TokenType.Operator : TokenType.Identifier;
+        }
+
+        private void ScanLiteralBody(TokenType literal)
+        {
+            switch (literal)
+            {
+                case TokenType.Char:
+                case TokenType.WChar:
+                    if (At(_nPos) == '\'' || At(_nPos) == '"')
+                        ScanString(At(_nPos));
+                    break;
+                case TokenType.Integer:
+                case TokenType.Real:
+                    if (At(_nPos) == '+' || At(_nPos) == '-')
+                        _nPos++;
+                    if (char.IsDigit(At(_nPos)))
+                        ScanNumber();
+                    else
+                        while (char.IsLetter(At(_nPos)))
+                            _nPos++;
+                    break;
+                default:
+                    // Durations (1d2h3m4s5ms, -1.5s), dates (2024-01-31), date and time (2024-01-31-12:00:00.5), times of day.
+                    if (At(_nPos) == '-' || At(_nPos) == '+')
+                        _nPos++;
+                    while (char.IsLetterOrDigit(At(_nPos)) || At(_nPos) == '_' || At(_nPos) == ':'
+                        || ((At(_nPos) == '.' || At(_nPos) == '-') && char.IsDigit(At(_nPos + 1))))
+                        _nPos++;
+                    break;
+            }
+        }
+
+        /// <summary>123, 1_000, 16#FF, 2#1010, 1.5, 1.0E-3.</summary>
+        private TokenType ScanNumber()
+        {
+            while (char.IsDigit(At(_nPos)) || At(_nPos) == '_')
+                _nPos++;
+            if (At(_nPos) == '#')
+            {
+                _nPos++;
+                while (Uri.IsHexDigit(At(_nPos)) || At(_nPos) == '_')
+                    _nPos++;
+                return TokenType.Integer;
+            }
+            TokenType type = TokenType.Integer;
+            if (At(_nPos) == '.' && char.IsDigit(At(_nPos + 1)))
+            {
+                _nPos++;
+                while (char.IsDigit(At(_nPos)) || At(_nPos) == '_')
+                    _nPos++;
+                type = TokenType.Real;
+            }
+            if ((At(_nPos) == 'E' || At(_nPos) == 'e')
+                && (char.IsDigit(At(_nPos + 1)) || ((At(_nPos + 1) == '+' || At(_nPos + 1) == '-') && char.IsDigit(At(_nPos + 2)))))
+            {
+                _nPos += 2;
+                while (char.IsDigit(At(_nPos)))
+                    _nPos++;
+                type = TokenType.Real;
+            }
+            return type;
+        }
+
+        /// <summary>A string up to its closing quote; $ escapes the next character. An open string runs to the end.</summary>
+        private void ScanString(char cQuote)
+        {
+            _nPos++;
+            while (_nPos < _stText.Length)
+            {
+                char c = _stText[_nPos++];
+                if (c == '$')
+                    _nPos++;
+                else if (c == cQuote)
+                    return;
+            }
+            _nPos = _stText.Length;
+        }
+    }
+}

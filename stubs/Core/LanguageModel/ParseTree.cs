@@ -1,0 +1,455 @@
+// Part of the stand-in for the platform: the language model's parse tree as the compiler hands it to a
+// code generator: typed expressions (variables with their data locations, literals, operators,
+// assignments, calls) and statements (sequences, expression statements, jumps, labels, IF lowered to a
+// conditional jump), with their breakpoint positions and code generator attributes.
+using System.Collections.Generic;
+using System.Linq;
+
+namespace PELTELOR.ElreVia.Core.LanguageModel
+{
+    /// <summary>An elementary type of the compiled POU (a compiled type is also the declared type).</summary>
+    public class CompiledType : ICompiledType, IType
+    {
+        public CompiledType(TypeClass tc)
+        {
+            Class = tc;
+        }
+
+        public TypeClass Class { get; private set; }
+
+        /// <summary>The stand-in's types are no references.</summary>
+        public ICompiledType DeRefType
+        {
+            get { return this; }
+        }
+
+        public int Size(IScope scope)
+        {
+            return CodeAdapter.TypeSize(Class);
+        }
+    }
+
+    public class Scope : IScope
+    {
+        /// <summary>The signatures that the scope sees (the POUs linked into the application).</summary>
+        public readonly List<ISignature> Signatures = new List<ISignature>();
+
+        public ISignature[] FindSignature(string stName)
+        {
+            ISignature[] found = Signatures.Where(sign => sign.Name == stName).ToArray();
+            return found.Length > 0 ? found : null;
+        }
+    }
+
+    public class DataLocation : IDataLocation
+    {
+        /// <summary>A variable at nOffset of the POU's frame (IsRelativ), or at address nOffset of data area iArea.</summary>
+        public DataLocation(int iArea, int nOffset, bool bRelative)
+        {
+            Area = iArea;
+            Offset = nOffset;
+            IsRelativ = bRelative;
+        }
+
+        public int Area { get; private set; }
+        public int Offset { get; private set; }
+        public bool IsRelativ { get; private set; }
+    }
+
+    public class AccessMode : IAccessMode
+    {
+        private readonly AccessModeFlags m_flags;
+
+        public AccessMode(AccessModeFlags flags)
+        {
+            m_flags = flags;
+        }
+
+        public bool GetAccessMode(AccessModeFlags amf)
+        {
+            return (m_flags & amf) == amf;
+        }
+    }
+
+    /// <summary>A breakpoint position: its code offset and the offsets that can run next.</summary>
+    public class Breakpoint : IBreakpoint
+    {
+        private readonly List<int> m_successors = new List<int>();
+
+        public int Offset { get; set; }
+
+        public void AddAssemblySuccessor(int nOffset)
+        {
+            m_successors.Add(nOffset);
+        }
+
+        public int[] AssemblySuccessors
+        {
+            get { return m_successors.ToArray(); }
+        }
+    }
+
+    /// <summary>The breakpoint positions of a POU's code.</summary>
+    public class BreakpointList : IBreakpointList2
+    {
+        private readonly List<IBreakpoint> m_breakpoints;
+
+        public BreakpointList(IEnumerable<IBreakpoint> breakpoints)
+        {
+            m_breakpoints = breakpoints.ToList();
+        }
+
+        public IBreakpoint GetByCodePosition(int nOffset)
+        {
+            return m_breakpoints.FirstOrDefault(bp => bp.Offset == nOffset);
+        }
+    }
+
+    public abstract class ParseTreeElement : IExprement
+    {
+        private readonly List<string> m_errors = new List<string>();
+
+        /// <summary>The errors reported at the element.</summary>
+        public string[] Errors
+        {
+            get { return m_errors.ToArray(); }
+        }
+
+        public void AddError(string stError)
+        {
+            m_errors.Add(stError);
+        }
+
+        /// <summary>The breakpoint position of the element, null until the code generator sets one.</summary>
+        public IBreakpoint Breakpoint { get; private set; }
+
+        public IBreakpoint SetBreakpoint(int nOffset, byte bySize)
+        {
+            Breakpoint = new Breakpoint { Offset = nOffset };
+            return Breakpoint;
+        }
+
+        public ICodeGeneratorAttributes CGAttributes { get; set; }
+    }
+
+    public abstract class Expression : ParseTreeElement, IExpression
+    {
+        protected Expression(ICompiledType type)
+        {
+            Type = type;
+        }
+
+        public ICompiledType Type { get; protected set; }
+
+        public virtual IDataLocation DataLocation(IScope scope)
+        {
+            return null;
+        }
+
+        public virtual bool IsLiteral
+        {
+            get { return false; }
+        }
+
+        public virtual ILiteralValue Literal(IScope scope)
+        {
+            return null;
+        }
+
+        public int ScratchOffset { get; set; }
+
+        public IExpression Condition { get; set; }
+
+        /// <summary>The depth of the expression tree: 0 for a leaf, one more than its deepest operand for an operator.</summary>
+        public virtual int NestingDepth
+        {
+            get { return 0; }
+        }
+    }
+
+    public class VariableExpression : Expression, IVariableExpression
+    {
+        private readonly IDataLocation m_location;
+
+        public VariableExpression(string stName, TypeClass tc, IDataLocation location)
+            : base(new CompiledType(tc))
+        {
+            Name = stName;
+            m_location = location;
+            Access = AccessModeFlags.Read;
+        }
+
+        public string Name { get; private set; }
+
+        /// <summary>How the compiler accesses the variable: read, or written as the target of an assignment.</summary>
+        public AccessModeFlags Access { get; set; }
+
+        public override IDataLocation DataLocation(IScope scope)
+        {
+            return m_location;
+        }
+
+        public override string ToString()
+        {
+            return Name;
+        }
+    }
+
+    public class LiteralExpression : Expression, ILiteralExpression, ILiteralValue
+    {
+        private readonly object m_value;
+
+        /// <summary>A literal of the type: a bool, an integer, a floating point number or a string.</summary>
+        public LiteralExpression(TypeClass tc, object value)
+            : base(new CompiledType(tc))
+        {
+            m_value = value;
+        }
+
+        public ILiteralValue LiteralValue
+        {
+            get { return this; }
+        }
+
+        public override bool IsLiteral
+        {
+            get { return true; }
+        }
+
+        public override ILiteralValue Literal(IScope scope)
+        {
+            return this;
+        }
+
+        public KindOfLiteral KindOf
+        {
+            get
+            {
+                if (m_value is bool)
+                    return KindOfLiteral.Bool;
+                if (m_value is string)
+                    return KindOfLiteral.String;
+                if (m_value is float || m_value is double)
+                    return KindOfLiteral.Float;
+                return CodeAdapter.IsSignedType(Type.Class) ? KindOfLiteral.SignedInteger : KindOfLiteral.UnsignedInteger;
+            }
+        }
+
+        public bool Bool
+        {
+            get { return m_value is bool ? (bool)m_value : System.Convert.ToInt64(m_value) != 0; }
+        }
+
+        public long SignedLong
+        {
+            get { return System.Convert.ToInt64(m_value); }
+        }
+
+        public ulong UnsignedLong
+        {
+            get { return unchecked((ulong)System.Convert.ToInt64(m_value)); }
+        }
+
+        public double Float
+        {
+            get { return System.Convert.ToDouble(m_value); }
+        }
+
+        public string String
+        {
+            get { return m_value as string; }
+        }
+
+        public override string ToString()
+        {
+            return System.Convert.ToString(m_value, System.Globalization.CultureInfo.InvariantCulture);
+        }
+    }
+
+    public class OperatorExpression : Expression, IOperatorExpression
+    {
+        public OperatorExpression(Operator op, TypeClass tc, params IExpression[] operands)
+            : base(new CompiledType(tc))
+        {
+            Code = op;
+            Operands = operands;
+        }
+
+        public Operator Code { get; private set; }
+
+        public IExpression[] Operands { get; private set; }
+
+        public override int NestingDepth
+        {
+            get { return 1 + Operands.Select(o => o is Expression ? ((Expression)o).NestingDepth : 0).Max(); }
+        }
+
+        public override string ToString()
+        {
+            string stSymbol;
+            switch (Code)
+            {
+                case Operator.ADD: stSymbol = "+"; break;
+                case Operator.SUB: stSymbol = "-"; break;
+                case Operator.MUL: stSymbol = "*"; break;
+                case Operator.EQ: stSymbol = "="; break;
+                case Operator.NE: stSymbol = "<>"; break;
+                case Operator.LT: stSymbol = "<"; break;
+                case Operator.LE: stSymbol = "<="; break;
+                case Operator.GT: stSymbol = ">"; break;
+                case Operator.GE: stSymbol = ">="; break;
+                default: return Code.ToString().ToUpperInvariant() + "(" + string.Join(", ", Operands.Select(o => o.ToString())) + ")";
+            }
+            return string.Join(" " + stSymbol + " ", Operands.Select(o => o.ToString()));
+        }
+    }
+
+    public class AssignmentExpression : Expression, IAssignmentExpression
+    {
+        /// <summary>lvalue := rvalue; the variable is accessed for writing.</summary>
+        public AssignmentExpression(VariableExpression lvalue, IExpression rvalue)
+            : base(lvalue.Type)
+        {
+            lvalue.Access = AccessModeFlags.Write;
+            LValue = lvalue;
+            RValue = rvalue;
+        }
+
+        public IExpression LValue { get; private set; }
+
+        public IExpression RValue { get; private set; }
+
+        public override string ToString()
+        {
+            return LValue + " := " + RValue;
+        }
+    }
+
+    /// <summary>A call of the POU of the signature, at the code address of the callee variable.</summary>
+    public class CallExpression : Expression, ICallExpression
+    {
+        public CallExpression(Signature signature, KindOfCall kind, VariableExpression callee, params IAssignmentExpression[] inputs)
+            : base(new CompiledType(signature.Outputs.Length > 0 ? signature.Outputs[0].CompiledType.Class : TypeClass.Void))
+        {
+            Signature = signature;
+            Kind = kind;
+            Callee = callee;
+            InputAssigns = inputs;
+            OutputAssigns = new IAssignmentExpression[0];
+        }
+
+        public Signature Signature { get; private set; }
+
+        public KindOfCall Kind { get; private set; }
+
+        public IExpression Callee { get; private set; }
+
+        public IAssignmentExpression[] InputAssigns { get; private set; }
+
+        public IAssignmentExpression[] OutputAssigns { get; private set; }
+
+        public override string ToString()
+        {
+            return Callee + "()";
+        }
+    }
+
+    public abstract class Statement : ParseTreeElement, IStatement
+    {
+    }
+
+    public class SequenceStatement : Statement, ISequenceStatement
+    {
+        public SequenceStatement(params IStatement[] statements)
+        {
+            Statements = statements;
+        }
+
+        public IStatement[] Statements { get; protected set; }
+    }
+
+    public class ExpressionStatement : Statement, IExpressionStatement
+    {
+        public ExpressionStatement(IExpression expr)
+        {
+            Expr = expr;
+        }
+
+        public IExpression Expr { get; private set; }
+
+        public override string ToString()
+        {
+            return Expr + ";";
+        }
+    }
+
+    public class JumpStatement : Statement, IJumpStatement
+    {
+        /// <summary>A jump to the label, where the condition is true (always where it is null).</summary>
+        public JumpStatement(string stLabel, IExpression condition)
+        {
+            Label = stLabel;
+            Condition = condition;
+        }
+
+        public string Label { get; private set; }
+
+        public IExpression Condition { get; private set; }
+
+        public override string ToString()
+        {
+            return (Condition == null ? "JMP " : "JMPC " + Condition + " ") + Label;
+        }
+    }
+
+    public class LabelStatement : Statement, ILabelStatement
+    {
+        public LabelStatement(string stText)
+        {
+            Text = stText;
+        }
+
+        public string Text { get; private set; }
+    }
+
+    /// <summary>
+    /// IF condition THEN statements END_IF, as the compiler lowers it: a jump over the statements
+    /// where the condition is false (the comparison turned round, else NOT condition), then the
+    /// statements and the label of the end.
+    /// </summary>
+    public class IfStatement : SequenceStatement
+    {
+        private static int s_nCount;
+
+        public IfStatement(IExpression condition, params IStatement[] statements)
+        {
+            string stEnd = "IF_END_" + (++s_nCount);
+            List<IStatement> lowered = new List<IStatement>();
+            lowered.Add(new JumpStatement(stEnd, Negate(condition)));
+            lowered.AddRange(statements);
+            lowered.Add(new LabelStatement(stEnd));
+            Statements = lowered.ToArray();
+        }
+
+        private static IExpression Negate(IExpression condition)
+        {
+            IOperatorExpression op = condition as IOperatorExpression;
+            if (op != null && op.Operands.Length == 2)
+            {
+                Operator opInverse;
+                switch (op.Code)
+                {
+                    case Operator.EQ: opInverse = Operator.NE; break;
+                    case Operator.NE: opInverse = Operator.EQ; break;
+                    case Operator.LT: opInverse = Operator.GE; break;
+                    case Operator.GE: opInverse = Operator.LT; break;
+                    case Operator.GT: opInverse = Operator.LE; break;
+                    case Operator.LE: opInverse = Operator.GT; break;
+                    default: return new OperatorExpression(Operator.NOT, TypeClass.Bool, condition);
+                }
+                return new OperatorExpression(opInverse, TypeClass.Bool, op.Operands);
+            }
+            return new OperatorExpression(Operator.NOT, TypeClass.Bool, condition);
+        }
+    }
+}

@@ -1,0 +1,79 @@
+// Part of the stand-in for the platform: the language model's classes of data types.
+namespace PELTELOR.ElreVia.Core.LanguageModel
+{
+    /// <summary>
+    /// The class of a data type. The parts name the classes in several spellings; the further
+    /// spellings are aliases of the first names (same value).
+    /// </summary>
+    public enum TypeClass
+    {
+        Bool = 0,
+        Bit = 1,
+        Byte = 2,
+        Word = 3,
+        DWord = 4,
+        LWord = 5,
+        SInt = 6,
+        Int = 7,
+        DInt = 8,
+        LInt = 9,
+        USInt = 10,
+        UInt = 11,
+        UDInt = 12,
+        ULInt = 13,
+        Real = 14,
+        LReal = 15,
+        String = 16,
+        WString = 17,
+        Time = 18,
+        Date = 19,
+        DateAndTime = 20,
+        TimeOfDay = 21,
+        Pointer = 22,
+        Reference = 23,
+        Subrange = 24,
+        Enum = 25,
+        Array = 26,
+        ParamsList = 27,
+        Userdef = 28,
+        Namespace = 29,
+        Void = 30,
+        LTime = 31,
+        Bitstring = 32,
+        Any = 33,
+        None = 34,
+        /// <summary>Not a type of its own: the class of the operand that the caller takes it from.</summary>
+        DEFAULTCLASS = 35,
+        /// <summary>A single byte character (a value in a device scan reply).</summary>
+        CHAR = 36,
+
+        // Further spellings used by the parts.
+        BOOL = Bool, BIT = Bit, BYTE = Byte, WORD = Word, DWORD = DWord, LWORD = LWord,
+        SINT = SInt, INT = Int, DINT = DInt, LINT = LInt, USINT = USInt, UINT = UInt, UDINT = UDInt, ULINT = ULInt,
+        REAL = Real, LREAL = LReal, STRING = String, WSTRING = WString, TIME = Time, LTIME = LTime, DATE = Date,
+        DT = DateAndTime, DATE_AND_TIME = DateAndTime, TOD = TimeOfDay, POINTER = Pointer, REFERENCE = Reference,
+        ENUM = Enum, ARRAY = Array, VOID = Void, NONE = None,
+        Dword = DWord, Lword = LWord, UDint = UDInt, BitString = Bitstring,
+        T_BOOL = Bool, T_BIT = Bit, T_BYTE = Byte, T_WORD = Word, T_DWORD = DWord, T_LWORD = LWord,
+        T_SINT = SInt, T_INT = Int, T_DINT = DInt, T_LINT = LInt, T_USINT = USInt, T_UINT = UInt, T_UDINT = UDInt, T_ULINT = ULInt,
+        T_REAL = Real, T_LREAL = LReal, T_STRING = String, T_WSTRING = WString, T_TIME = Time, T_LTIME = LTime,
+        DATEANDTIME = DateAndTime, TIMEOFDAY = TimeOfDay,
+        Lreal = LReal, BOOL8 = Bool, TYPE_DINT = DInt, TYPE_DWORD = DWord, TYPE_POINTER = Pointer, TYPE_REFERENCE = Reference,
+        TYPE_USERDEF = Userdef, LTYPE = DInt, DXX = DInt, PXX = Pointer,
+        T_DATE = Date, T_DATEANDTIME = DateAndTime, T_TIMEOFDAY = TimeOfDay, T_REFERENCE = Reference, T_ENUM = Enum,
+        Double = LReal,
+        SINT8 = SInt, SINT16 = Int, SINT32 = DInt, UINT8 = USInt, UINT16 = UInt, UINT32 = UDInt, REAL32 = Real, REAL64 = LReal,
+        eDWORD = DWord, eLWORD = LWord, eREAL = Real, eLREAL = LReal, eREFERENCE = Reference,
+        T_BAD = bad, T_DT = DateAndTime, T_TOD = TimeOfDay, T_POINTER = Pointer, T_SUBRANGE = Subrange, T_ARRAY = Array, T_USERDEF = Userdef, T_VOID = Void,
+        CLASS_BYTE = Byte, CLASS_PTR = Pointer, ANY_BIT = Bit, Discrete = Bit, UnknownType = None, bad = None,
+        INT32 = DInt, TcInt64 = LInt, TcLTime = LTime, TcReal32 = Real, TcReal64 = LReal, TcString = String, TcTime = Time,
+        TcUlint = ULInt, TcUint64 = LWord, TcWstring = WString, UNKNOWN = None, TcNotAValue = None,
+        tcBIT = Bit, tcBOOL = Bool, tcBYTE = Byte, tcWORD = Word, tcDWORD = DWord, tcSINT = SInt, tcINT = Int, tcDINT = DInt,
+        tcUSINT = USInt, tcUINT = UInt, tcUDINT = UDInt, tcDATE = Date, tcDT = DateAndTime, tcTOD = TimeOfDay, tcTIME = Time,
+        tcENUM = Enum, tcREFERENCE = Reference,
+        c_real = Real, c_lreal = LReal, c_dword = DWord, c_null = None, T_CONST = None,
+        UInt16 = UInt, UInt32 = UDInt, UInt64 = ULInt, LDT = LInt,
+        // Classes that the MIPS back end names beside the elementary ones (it converts them as 32 bit values).
+        WChar = 37, BCD = 38, UIntBCD = 39, StringPtr = 40, UniPtr = 41, Int32 = 42
+    }
+}

@@ -1,0 +1,13 @@
+// Part of the stand-in for the platform: what the language model manager looks for at a source position.
+
+namespace PELTELOR.ElreVia.Core.LanguageModel
+{
+    public enum WhatToFind
+    {
+        /// <summary>The expression (statement) at the position.</summary>
+        WhatExpression,
+        FindExpression = WhatExpression,
+        EXPRESSION = WhatExpression,
+        FIND_LOCATED_EXPRESSION = WhatExpression
+    }
+}

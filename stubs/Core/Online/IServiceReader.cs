@@ -1,0 +1,59 @@
+// Part of the stand-in for the platform: the reply of an online service as a tree of tags (complex tags
+// hold tags, data tags hold values), read in the byte order of the target.
+using System;
+using System.Text;
+
+namespace PELTELOR.ElreVia.Core.Online
+{
+    public enum TargetByteOrder
+    {
+        LittleEndian,
+        /// <summary>Most significant byte first.</summary>
+        MostSignificant
+    }
+
+    public interface IServiceTagEnumerator
+    {
+        IServiceTagReader Current { get; }
+
+        bool MoveNext();
+    }
+
+    public interface IServiceReader
+    {
+        /// <summary>The top-level tags of the reply.</summary>
+        IServiceTagEnumerator GetEnumerator();
+
+        TargetByteOrder ByteOrder { get; }
+    }
+
+    public interface IServiceTagReader
+    {
+        /// <summary>The tags inside a complex tag.</summary>
+        IServiceTagEnumerator GetEnumerator();
+
+        int TagId { get; }
+
+        bool IsDataTag { get; }
+
+        /// <summary>The unread rest of the data tag.</summary>
+        byte[] ReadBytes();
+
+        byte ReadByte();
+
+        ushort ReadUShort();
+
+        short ReadShort();
+
+        uint ReadUInt();
+
+        int ReadInt();
+
+        long ReadLong();
+
+        ulong ReadULong();
+
+        /// <summary>A zero-terminated string.</summary>
+        string ReadString(Encoding encoding);
+    }
+}

@@ -1,0 +1,47 @@
+// Part of the stand-in for the platform: the request of an online service, written as a tree of tags
+// (complex tags hold tags, data tags hold values whose content is aligned as the tag says).
+using System;
+using System.Text;
+
+namespace PELTELOR.ElreVia.Core.Online
+{
+    public enum ContentAlignment
+    {
+        /// <summary>Content starts on a 4-byte boundary.</summary>
+        Align40,
+        /// <summary>Content starts 2 bytes after a 4-byte boundary.</summary>
+        Align42
+    }
+
+    public interface IServiceWriter
+    {
+    }
+
+    public interface IDataNodeWriter
+    {
+        void Write(byte[] b);
+        void Write(string st, Encoding encoding);
+        void Write(uint un);
+        void Write(int n);
+        void Write(long l);
+        void Write(ulong ul);
+        void Write(ushort us);
+        void Write(short s);
+        void Write(byte b);
+
+        /// <summary>Fills the content with the byte up to the tag's alignment.</summary>
+        void AlignWithFillByte(byte b);
+    }
+
+    public interface IComplexNodeWriter
+    {
+        IDataNodeWriter AddDataTag(int nTagId, ContentAlignment align);
+
+        IComplexNodeWriter AddComplexTag(int nTagId);
+    }
+
+    /// <summary>A service request (command group and command) with its tags.</summary>
+    public interface ITaggedServiceWriter : IServiceWriter, IComplexNodeWriter
+    {
+    }
+}

@@ -1,0 +1,15 @@
+// Part of the stand-in for the platform: the access rights of a device parameter (offline or online).
+using System;
+
+namespace PELTELOR.ElreVia.DeviceObject
+{
+    [Flags]
+    public enum AccessRight
+    {
+        None = 0,
+        Read = 1,
+        Write = 2,
+        ReadWrite = Read | Write,
+        Full = ReadWrite
+    }
+}

@@ -1,0 +1,59 @@
+// Part of the stand-in for the platform: the driver settings of a device or connector, read from its
+// description's DriverInfo (needsBusCycle; Scan supported, identify, nominate, uploadDescription).
+using System;
+using System.Xml;
+
+namespace PELTELOR.ElreVia.DeviceObject
+{
+    public class DeviceDriverInfo : IDriverInfo4
+    {
+        private readonly XmlElement _driverInfo;
+
+        /// <summary>driverInfo: the DriverInfo element, null where the description has none.</summary>
+        internal DeviceDriverInfo(XmlElement driverInfo)
+        {
+            _driverInfo = driverInfo;
+        }
+
+        private bool Flag(XmlElement element, string stAttribute)
+        {
+            return element != null && element.GetAttribute(stAttribute).ToLowerInvariant() == "true";
+        }
+
+        internal bool NeedsBusCycle
+        {
+            get { return Flag(_driverInfo, "needsBusCycle"); }
+        }
+
+        public bool DeviceScanSupported
+        {
+            get { return Flag(DeviceObject.Child(_driverInfo, "Scan"), "supported"); }
+        }
+
+        public bool DeviceIdentifySupported
+        {
+            get { return Flag(DeviceObject.Child(_driverInfo, "Scan"), "identify"); }
+        }
+
+        public bool DeviceNominateSupported
+        {
+            get { return Flag(DeviceObject.Child(_driverInfo, "Scan"), "nominate"); }
+        }
+
+        public bool DeviceUploadDescriptionSupported
+        {
+            get { return Flag(DeviceObject.Child(_driverInfo, "Scan"), "uploadDescription"); }
+        }
+
+        /// <summary>No application is chosen to update the device's I/Os.</summary>
+        public Guid IoApplication
+        {
+            get { return Guid.Empty; }
+        }
+
+        public bool UpdateIOsInStop
+        {
+            get { return false; }
+        }
+    }
+}

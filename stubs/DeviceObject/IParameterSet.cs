@@ -1,0 +1,71 @@
+// Part of the stand-in for the platform: the parameters of a device or of a connector, and their
+// sections.
+using System.Collections;
+
+namespace PELTELOR.ElreVia.DeviceObject
+{
+    /// <summary>The IParameter entries, in their order.</summary>
+    public interface IParameterSet : IEnumerable
+    {
+        int Count { get; }
+
+        IParameter this[int nIndex] { get; }
+
+        /// <summary>The parameter of the id, null where the set has none.</summary>
+        IParameter GetParameter(long lParameterId);
+
+        bool Contains(long lParameterId);
+    }
+
+    /// <summary>A named group of parameters, possibly inside another section.</summary>
+    public interface IParameterSection
+    {
+        string Name { get; }
+
+        /// <summary>The enclosing section, null at the top.</summary>
+        IParameterSection Section { get; }
+    }
+
+    public interface IParameter : IDataElement
+    {
+        long Id { get; }
+
+        AccessRight GetAccessRight(bool bOnline);
+
+        /// <summary>Downloaded with the I/O configuration.</summary>
+        bool Download { get; }
+
+        ChannelType ChannelType { get; }
+
+        /// <summary>The name of the parameter's data type.</summary>
+        string GetTypeString();
+
+        /// <summary>The section of the parameter, null for none.</summary>
+        IParameterSection Section { get; }
+    }
+
+    public interface IParameter2 : IParameter
+    {
+        DiagType DiagType { get; }
+    }
+
+    public interface IParameter3 : IParameter2 { }
+    public interface IParameter4 : IParameter3 { }
+    public interface IParameter5 : IParameter4 { }
+
+    public interface IParameter6 : IParameter5
+    {
+        /// <summary>The IEC type of the parameter.</summary>
+        string IecType { get; }
+    }
+
+    public interface IParameter7 : IParameter6 { }
+    public interface IParameter8 : IParameter7 { }
+    public interface IParameter9 : IParameter8 { }
+
+    public interface IParameter10 : IParameter9
+    {
+        /// <summary>The parameter type named in the device description.</summary>
+        string ParamType { get; }
+    }
+}

@@ -1,0 +1,21 @@
+// Part of the stand-in for the platform: a global variable list (implemented by part 109).
+using PELTELOR.ElreVia.Core.Objects;
+
+namespace PELTELOR.ElreVia.GVLObject
+{
+    public interface IGVLObject : IObject
+    {
+    }
+
+    public interface IGVLObject2 : IGVLObject
+    {
+        /// <summary>The list's network-variable settings, null where it has none.</summary>
+        INetVarProperties NetVarProperties { get; }
+    }
+
+    public interface IGVLObject3 : IGVLObject2
+    {
+        /// <summary>Reads the list again from the file it is linked to.</summary>
+        void UpdateFileLink();
+    }
+}

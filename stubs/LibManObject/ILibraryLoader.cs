@@ -1,0 +1,44 @@
+// Part of the stand-in for the platform: the library loader (a system instance; implemented by part
+// 027): it puts libraries and library placeholders into the library manager of an application.
+using System;
+
+namespace PELTELOR.ElreVia.LibManObject
+{
+    public interface ILibraryLoader
+    {
+    }
+
+    public interface ILibraryLoader2 : ILibraryLoader { }
+
+    public interface ILibraryLoader3 : ILibraryLoader2
+    {
+        /// <summary>Splits a display name "Title, Version (Company)"; false where it isn't one.</summary>
+        bool ParseDisplayName(string stDisplayName, out string stTitle, out string stVersion, out string stCompany);
+
+        /// <summary>The display names of the libraries of that title and company that the application references.</summary>
+        string[] GetReferencedLibraries(int nProjectHandle, Guid applicationObjectGuid, string stTitle, string stCompany);
+    }
+
+    public interface ILibraryLoader4 : ILibraryLoader3
+    {
+        void LoadLibrary(string stDisplayName, int nProjectHandle, Guid applicationObjectGuid, bool bSystemLibrary);
+    }
+
+    public interface ILibraryLoader5 : ILibraryLoader4 { }
+
+    public interface ILibraryLoader6 : ILibraryLoader5
+    {
+        /// <summary>Puts the placeholder into the application's library manager; the resolved library, or null.</summary>
+        string LoadPlaceholderLibrary(string stPlaceholderName, string stDefaultResolution, int nProjectHandle, Guid applicationObjectGuid, Guid resolverGuid, bool bSystemLibrary);
+
+        void UnloadSystemPlaceholderLibrary(string stPlaceholderName, int nProjectHandle, Guid applicationObjectGuid, Guid resolverGuid);
+    }
+
+    public interface ILibraryLoader7 : ILibraryLoader6 { }
+    public interface ILibraryLoader8 : ILibraryLoader7 { }
+
+    public interface ILibraryLoader9 : ILibraryLoader8
+    {
+        string LoadSystemPlaceholderLibrary(string stPlaceholderName, string stDefaultResolution, int nProjectHandle, Guid applicationObjectGuid, Guid resolverGuid, bool bLinkAll);
+    }
+}

@@ -1,0 +1,103 @@
+// Part of the stand-in for the platform: the visual element repository's interfaces (its system
+// instance is part 122's), as far as the repository tool installs and checks visual elements.
+using System.Collections;
+using System.Collections.Generic;
+using PELTELOR.ElreVia.Core.Messages;
+using PELTELOR.ElreVia.VisualElemRepository.Profiles;
+
+namespace PELTELOR.ElreVia.VisualElemRepository
+{
+    /// <summary>The result of comparing a profile's public element interface with the previous one's.
+    /// The second set of names is the one the repository's own check uses.</summary>
+    public enum CheckPublicElementInterfaceResult
+    {
+        CheckSuccesful,
+        IncompatibleVersions,
+        UpdateRequired,
+        IncompatibleInterface,
+        PublicPartsCombatible = CheckSuccesful,
+        VisualElementRepositoryPublicPartsCombatibleNewerVersion = IncompatibleVersions,
+        NewElementInterfaceInvalid = UpdateRequired,
+        VisualElementRepositoryPublicPartsNotCombatible = IncompatibleInterface
+    }
+
+    public interface IVisualElementRepository
+    {
+        IRepositorySourceCollection Sources { get; }
+        void BeginUpdate();
+        void EndUpdate();
+        void InstallElement(IRepositorySource repository, string stVisualizationProfile, string stLibrary, string stMainLibrary, string stElementPouName);
+        void UninstallElement(IRepositorySource repository, IVisualizationProfile profile, IVisualElementIdentification identification);
+    }
+
+    public interface IVisualElementRepository2 : IVisualElementRepository
+    {
+    }
+
+    public interface IVisualElementRepository3 : IVisualElementRepository2
+    {
+        void InstallElementInExtension(IRepositorySource repository, string stProfileNameToLink, string stCompany, string stExtension, string stVersion, string stLibrary, string stMainLibrary, string stElementPouName);
+    }
+
+    public interface IVisualElementRepository4 : IVisualElementRepository3
+    {
+        CheckPublicElementInterfaceResult CheckPublicElementInterface(IRepositorySource repository, string stProfile, string stPrevProfile);
+        string CreatePublicElementInterface(IRepositorySource repository, string stProfile, string stPrevProfile);
+    }
+
+    public interface IVisualElementRepository5 : IVisualElementRepository4
+    {
+        bool CheckProfile(IRepositorySource repository, string stProfile, out IEnumerable<IMessage> messages);
+    }
+
+    public interface IVisualElementRepository6 : IVisualElementRepository5
+    {
+        void UninstallElementFromExtension(IRepositorySource repository, IVisualizationProfile3 profileToLink, IVisualizationExtension extension, IVisualElementIdentification identification);
+    }
+
+    /// <summary>The repository locations, in their search order.</summary>
+    public interface IRepositorySourceCollection : ICollection
+    {
+        IRepositorySource this[int nIndex] { get; }
+        IRepositorySource AddRepositorySource(string stName, string stRootfolder, bool bInternal);
+        void RemoveRepositorySource(IRepositorySource src, bool bDestroy);
+        void MoveRepositorySource(IRepositorySource src, int iNewIndex);
+    }
+
+    public interface IRepositorySource
+    {
+        string Name { get; }
+    }
+
+    public interface IRepositorySource2 : IRepositorySource
+    {
+        IRepositoryProfile[] AvailableProfiles { get; }
+    }
+
+    public interface IRepositorySource3 : IRepositorySource2
+    {
+        IRepositoryProfile[] AvailableExtensions { get; }
+    }
+
+    /// <summary>A visualization profile with the elements installed for it in one repository.</summary>
+    public interface IRepositoryProfile
+    {
+        IVisualizationProfile Profile { get; }
+        IRepositoryContent2 Content { get; }
+    }
+
+    public interface IRepositoryContent
+    {
+        IVisualElementIdentification[] Elements { get; }
+    }
+
+    public interface IRepositoryContent2 : IRepositoryContent
+    {
+    }
+
+    public interface IVisualElementIdentification
+    {
+        string TypeName { get; }
+        string InstallationLibrary { get; }
+    }
+}

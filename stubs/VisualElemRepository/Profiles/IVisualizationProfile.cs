@@ -1,0 +1,34 @@
+// Part of the stand-in for the platform: visualization profiles and extensions (implemented by
+// part 122), as far as the repository tool reads them.
+using System;
+
+namespace PELTELOR.ElreVia.VisualElemRepository.Profiles
+{
+    public interface IVisualizationProfile
+    {
+        string Name { get; }
+        IVisualizationLibrary[] Libraries { get; }
+    }
+
+    public interface IVisualizationProfile2 : IVisualizationProfile
+    {
+    }
+
+    public interface IVisualizationProfile3 : IVisualizationProfile2
+    {
+        IRepositoryProfile RepositoryProfile { get; }
+    }
+
+    public interface IVisualizationExtension : IVisualizationProfile3
+    {
+        string DisplayName { get; }
+    }
+
+    /// <summary>A library that a visualization profile uses.</summary>
+    public interface IVisualizationLibrary
+    {
+        string Title { get; }
+        string Company { get; }
+        Version Version { get; }
+    }
+}

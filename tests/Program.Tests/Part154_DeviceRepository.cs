@@ -1,0 +1,393 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using System.Xml;
+using PELTELOR.ElreVia.Controls.Controls;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Commands;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Device;
+using PELTELOR.ElreVia.Core.Views;
+using PELTELOR.ElreVia.DeviceObject;
+using Xunit;
+
+namespace Program.Tests
+{
+    /// <summary>
+    /// Part 154, the device repository: descriptions installed into and uninstalled from the
+    /// repository, the device catalogue that files them under their categories, the Device
+    /// Repository dialog of the Devices menu. The tests use copies of the test descriptions with
+    /// ids of their own, so that the descriptions other tests install stay as they are.
+    /// </summary>
+    public class Part154_DeviceRepository : IDisposable
+    {
+        private static readonly Guid RepositoryCommandGuid = new Guid("{9790AD8B-5ECD-4840-8CCE-BE68AAF1D5E9}");
+        private static readonly Guid CatalogueGuid = new Guid("{4BB6CA9B-E6CF-4e9e-A78F-FABEA0310516}");
+        private static readonly Guid ModbusCategoryGuid = new Guid("{1576EB36-7E49-400e-9BA2-919CDFACE5C0}");
+        private static readonly Guid FieldbusCategoryGuid = new Guid("{8c798324-0957-4afd-8dd6-8d2d0752322d}");
+        private const BindingFlags Private = BindingFlags.Instance | BindingFlags.NonPublic;
+
+        private readonly string _stFolder = Path.Combine(Path.GetTempPath(), "part154_" + Guid.NewGuid().ToString("N"));
+        private readonly List<IDeviceIdentification> _installed = new List<IDeviceIdentification>();
+
+        public Part154_DeviceRepository()
+        {
+            Platform.Start();
+            Directory.CreateDirectory(_stFolder);
+        }
+
+        public void Dispose()
+        {
+            foreach (IDeviceIdentification id in _installed)
+            {
+                if (Repository.GetDevice(id) != null)
+                    Repository.RemoveDevice(id, null);
+            }
+            Directory.Delete(_stFolder, true);
+        }
+
+        private static IDeviceRepository3 Repository
+        {
+            get { return (IDeviceRepository3)SystemInstances.Get(typeof(IDeviceRepository).FullName); }
+        }
+
+        /// <summary>A copy of the test description with the id and device name; its identification.</summary>
+        private string Description(string stTestFile, string stId, string stName, out IDeviceIdentification id)
+        {
+            XmlDocument doc = new XmlDocument();
+            doc.Load(Path.Combine(Platform.BinFolder, "Data", "Devices", stTestFile + ".devdesc.xml"));
+            XmlElement device = doc.DocumentElement["Device"];
+            device["DeviceIdentification"]["Id"].InnerText = stId;
+            foreach (XmlElement text in doc.SelectNodes("//String[@identifier='DeviceName'] | //DeviceInfo/Name"))
+                text.InnerText = stName;
+            string stPath = Path.Combine(_stFolder, stId.Replace(' ', '_') + ".devdesc.xml");
+            doc.Save(stPath);
+            id = Repository.CreateDeviceIdentification(int.Parse(device["DeviceIdentification"]["Type"].InnerText), stId, "1.0.0.0");
+            _installed.Add(id);
+            return stPath;
+        }
+
+        /// <summary>The names of the rows from the top of the tree table down to the node (a top row has no parent).</summary>
+        private static string NodePath(ITreeTableNode node)
+        {
+            List<string> names = new List<string>();
+            for (; node != null; node = node.Parent)
+                names.Insert(0, Label(node));
+            return string.Join(" > ", names);
+        }
+
+        private static string Label(ITreeTableNode node)
+        {
+            // The cells of the name column are RepositoryIconLabelTreeTableViewCellData (image and label).
+            object value = node.GetValue(0);
+            PropertyInfo label = value == null ? null : value.GetType().GetProperty("Label");
+            return Convert.ToString(label != null ? label.GetValue(value) : value);
+        }
+
+        /// <summary>The paths of the rows whose name is the device name.</summary>
+        private static string[] DevicePaths(TreeTableView view, string stName)
+        {
+            List<string> paths = new List<string>();
+            Stack<ITreeTableNode> nodes = new Stack<ITreeTableNode>();
+            nodes.Push(view.Model.Sentinel);
+            while (nodes.Count > 0)
+            {
+                ITreeTableNode node = nodes.Pop();
+                for (int i = 0; i < node.ChildCount; i++)
+                    nodes.Push(node.GetChild(i));
+                if (node != view.Model.Sentinel && Label(node) == stName)
+                    paths.Add(NodePath(node));
+            }
+            return paths.ToArray();
+        }
+
+        private static Form OpenForm(Func<Form, bool> match)
+        {
+            return Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && match(f));
+        }
+
+        private static IEnumerable<Control> AllControls(Control control)
+        {
+            foreach (Control child in control.Controls)
+            {
+                yield return child;
+                foreach (Control grandChild in AllControls(child))
+                    yield return grandChild;
+            }
+        }
+
+        /// <summary>Clicks the button with the text (without '&amp;') once the message loop is free.</summary>
+        private static void Click(Form form, string stText)
+        {
+            Button button = AllControls(form).OfType<Button>().First(b => b.Text.Replace("&", "") == stText);
+            form.BeginInvoke((Action)(() => button.PerformClick()));
+        }
+
+        /// <summary>
+        /// Runs Devices > Device Repository... of the frame; each tick of a timer hands the open
+        /// dialog to step until it returns true. Closes the forms left open after 60 s.
+        /// </summary>
+        private static void RunRepositoryDialog(Func<Form, bool> step)
+        {
+            Stopwatch watch = Stopwatch.StartNew();
+            using (MainFrame frame = new MainFrame())
+            using (Timer timer = new Timer { Interval = 200 })
+            {
+                bool bBusy = false;
+                timer.Tick += (s, e) =>
+                {
+                    if (watch.ElapsedMilliseconds > 60000)
+                    {
+                        // The file dialog or message box left open first, then the dialog.
+                        timer.Stop();
+                        foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f != frame).Reverse().ToList())
+                            form.Close();
+                        return;
+                    }
+                    Form dialog = OpenForm(f => f.GetType().Name == "DeviceRepositoryDialog");
+                    if (bBusy || dialog == null)
+                        return;
+                    bBusy = true;
+                    try
+                    {
+                        if (step(dialog))
+                        {
+                            timer.Stop();
+                            dialog.Close();
+                        }
+                    }
+                    finally
+                    {
+                        bBusy = false;
+                    }
+                };
+                ToolStripMenuItem item = frame.Menus.SelectMany(m => m.DropDownItems.OfType<ToolStripMenuItem>())
+                    .First(i => i.Tag is ICommand && TypeGuidAttribute.FromType(i.Tag.GetType()).Guid == RepositoryCommandGuid);
+                // The command shows its dialog only in a program with a frame.
+                SystemInstances.Engine.Frame = frame;
+                try
+                {
+                    timer.Start();
+                    item.PerformClick();
+                    timer.Stop();
+                }
+                finally
+                {
+                    SystemInstances.Engine.Frame = null;
+                }
+            }
+            Assert.True(watch.ElapsedMilliseconds < 60000, "The Device Repository dialog did not run through in time.");
+        }
+
+        /// <summary>The model node of the row named stName, null for none.</summary>
+        private static ITreeTableNode FindNode(TreeTableView view, string stName)
+        {
+            Stack<ITreeTableNode> nodes = new Stack<ITreeTableNode>();
+            nodes.Push(view.Model.Sentinel);
+            while (nodes.Count > 0)
+            {
+                ITreeTableNode node = nodes.Pop();
+                for (int i = 0; i < node.ChildCount; i++)
+                    nodes.Push(node.GetChild(i));
+                if (node != view.Model.Sentinel && Label(node) == stName)
+                    return node;
+            }
+            return null;
+        }
+
+        private static T Field<T>(object owner, string stName)
+        {
+            return (T)owner.GetType().GetField(stName, Private).GetValue(owner);
+        }
+
+        [Fact]
+        public void InstalledDescriptionIsListedUnderItsCategoryAndUninstallRemovesIt()
+        {
+            IDeviceIdentification id;
+            string stFile = Description("TestModbusTcpMaster", "0154 0001", "Part154 Master", out id);
+
+            Assert.Equal(id, Repository.ImportDevice(stFile, null));
+
+            Assert.Contains(Repository.GetAllDevices().Cast<IDeviceDescription>(), d => d.DeviceIdentification.Equals(id));
+            using (Control control = ((IDeviceCatalogue)ComponentManager.Singleton.CreateInstance(CatalogueGuid)).Control)
+            {
+                ((IDeviceCatalogue)control).Filter = null;
+                // Part 079's categories: Fieldbus > Modbus > Modbus TCP Master (88).
+                string stCategories = string.Join(" > ", new[] { Repository.GetDeviceCategory(FieldbusCategoryGuid),
+                    Repository.GetDeviceCategory(ModbusCategoryGuid), Repository.GetDeviceCategory(88) }.Select(c => c.Name));
+                Assert.Equal(ModbusCategoryGuid, Repository.GetDeviceCategory(88).ParentDeviceCategory);
+                Assert.Equal(new[] { stCategories + " > Part154 Master" },
+                    DevicePaths(Field<TreeTableView>(control, "_devicesView"), "Part154 Master"));
+            }
+
+            Repository.RemoveDevice(id, null);
+
+            Assert.Null(Repository.GetDevice(id));
+            Assert.DoesNotContain(Repository.GetAllDevices().Cast<IDeviceDescription>(), d => d.DeviceIdentification.Equals(id));
+        }
+        [Fact]
+        public void RepositoryDialogInstallsAFileShowsItUnderItsCategoryAndUninstallsIt()
+        {
+            IDeviceIdentification id;
+            string stFile = Description("TestModbusTcpMaster", "0154 0002", "Part154 Dialog Master", out id);
+            string[] shown = null;
+            bool bRemovedFromTree = false;
+            int nStep = 0;
+
+            RunRepositoryDialog(dialog =>
+            {
+                TreeTableView tree = Field<TreeTableView>(dialog, "_treeTableView");
+                switch (nStep)
+                {
+                    case 0:
+                        Click(dialog, "Install...");
+                        nStep++;
+                        return false;
+                    case 1:
+                        {
+                            // The open file dialog: its file name box, then Open.
+                            Form open = OpenForm(f => f.Text == "Install Device Description");
+                            if (open == null)
+                                return false;
+                            AllControls(open).OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = stFile;
+                            Click(open, "Open");
+                            nStep++;
+                            return false;
+                        }
+                    case 2:
+                        {
+                            ITreeTableNode node = FindNode(tree, "Part154 Dialog Master");
+                            if (node == null)
+                                return false;
+                            shown = DevicePaths(tree, "Part154 Dialog Master");
+                            TreeTableViewNode row = tree.GetViewNode(node);
+                            row.EnsureVisible();
+                            tree.GetViewNode(node).Selected = true;
+                            Click(dialog, "Uninstall");
+                            nStep++;
+                            return false;
+                        }
+                    case 3:
+                        {
+                            Form prompt = OpenForm(f => f != dialog && AllControls(f).OfType<Button>().Any(b => b.Text.Replace("&", "") == "Yes"));
+                            if (prompt == null)
+                                return false;
+                            Click(prompt, "Yes");
+                            nStep++;
+                            return false;
+                        }
+                    default:
+                        bRemovedFromTree = FindNode(tree, "Part154 Dialog Master") == null;
+                        return bRemovedFromTree;
+                }
+            });
+
+            string stCategories = string.Join(" > ", new[] { Repository.GetDeviceCategory(FieldbusCategoryGuid),
+                Repository.GetDeviceCategory(ModbusCategoryGuid), Repository.GetDeviceCategory(88) }.Select(c => c.Name));
+            Assert.Equal(new[] { stCategories + " > Part154 Dialog Master" }, shown);
+            Assert.True(bRemovedFromTree);
+            Assert.Null(Repository.GetDevice(id));
+        }
+
+        [Fact]
+        public void SecondInstallOfTheSameIdAndVersionReplacesTheFirst()
+        {
+            IDeviceIdentification id;
+            string stFirst = Description("TestModbusTcpMaster", "0154 0003", "Part154 First", out id);
+            string stSecond = Description("TestModbusTcpMaster", "0154 0003", "Part154 Second", out id);
+            List<string> events = new List<string>();
+            DescriptionEventHandler installed = (s, e) => events.Add("installed " + e.DeviceIdentification.Id);
+            DescriptionEventHandler updated = (s, e) => events.Add("updated " + e.DeviceIdentification.Id);
+            Repository.DescriptionInstalled += installed;
+            Repository.DescriptionUpdated += updated;
+            try
+            {
+                Repository.ImportDevice(stFirst, null);
+                Repository.ImportDevice(stSecond, null);
+            }
+            finally
+            {
+                Repository.DescriptionInstalled -= installed;
+                Repository.DescriptionUpdated -= updated;
+            }
+
+            Assert.Equal(new[] { "installed 0154 0003", "updated 0154 0003" }, events);
+            Assert.Equal("Part154 Second", Repository.GetDevice(id).DeviceInfo.Name);
+            Assert.Single(Repository.GetAllDevices().Cast<IDeviceDescription>(), d => d.DeviceIdentification.Equals(id));
+        }
+
+        [Fact]
+        public void FileThatIsNoDeviceDescriptionIsRefusedAndNothingIsInstalled()
+        {
+            IDeviceIdentification id;
+            string stFile = Description("TestModbusTcpMaster", "0154 0004", "Part154 Broken", out id);
+            XmlDocument doc = new XmlDocument();
+            doc.Load(stFile);
+            XmlElement info = doc.DocumentElement["Device"]["DeviceInfo"];
+            info.ParentNode.RemoveChild(info);
+            doc.Save(stFile);
+            string stOther = System.IO.Path.Combine(_stFolder, "other.xml");
+            File.WriteAllText(stOther, "<VendorDescription><VendorId>1</VendorId></VendorDescription>");
+            int nCount = Repository.GetAllDevices().Count;
+
+            XmlException missingInfo = Assert.Throws<XmlException>(() => Repository.ImportDevice(stFile, null));
+            XmlException otherFormat = Assert.Throws<XmlException>(() => Repository.ImportDevice(stOther, null));
+
+            Assert.Contains("DeviceInfo", missingInfo.Message);
+            Assert.Contains("DeviceDescription", otherFormat.Message);
+            Assert.Null(Repository.GetDevice(id));
+            Assert.Equal(nCount, Repository.GetAllDevices().Count);
+        }
+
+        [Fact]
+        public void NewRepositoryReadsTheInstalledDescriptionsFromTheDeviceCache()
+        {
+            IDeviceIdentification plc, master;
+            Repository.ImportDevice(Description("TestPlc", "0154 0005", "Part154 Cached PLC", out plc), null);
+            Repository.ImportDevice(Description("TestModbusTcpMaster", "0154 0006", "Part154 Cached Master", out master), null);
+            string stCache = System.IO.Path.Combine(new Uri(Repository.Sources[0].LocationUrl).LocalPath, "devicecache.xml");
+            Assert.Contains("0154 0006", File.ReadAllText(stCache));
+
+            IDeviceRepository3 fresh = (IDeviceRepository3)ComponentManager.Singleton.CreateInstance(TypeGuidAttribute.FromObject(Repository).Guid);
+
+            IDeviceDescription9 cachedPlc = (IDeviceDescription9)fresh.GetDevice(plc);
+            IDeviceDescription cachedMaster = fresh.GetDevice(master);
+            Assert.Equal("Part154 Cached PLC", cachedPlc.DeviceInfo.Name);
+            Assert.Equal("true", cachedPlc.GetFunctionalAttribute("StdCommunicationLink"));
+            Assert.Equal("Test Vendor", cachedMaster.DeviceInfo.Vendor);
+            Assert.Equal(new[] { 88 }, cachedMaster.DeviceInfo.Categories);
+            Assert.Equal(new[] { "Common.PCI:Child", "Common.ModbusTCPMaster:Parent" },
+                cachedMaster.Connectors.Cast<IConnector>().Select(c => c.Interface + ":" + c.ConnectorRole));
+            // The device node comes from the installed file: its target settings are there.
+            Assert.NotNull(cachedPlc.GetExtendedSettings("TargetSettings", ""));
+        }
+
+        [Fact]
+        public void CatalogueFiltersMatchControllersAndDevicesOfAConnector()
+        {
+            IDeviceIdentification plc, master;
+            Repository.ImportDevice(Description("TestPlc", "0154 0007", "Part154 Filter PLC", out plc), null);
+            Repository.ImportDevice(Description("TestModbusTcpMaster", "0154 0008", "Part154 Filter Master", out master), null);
+            IDeviceCatalogue catalogue = (IDeviceCatalogue)ComponentManager.Singleton.CreateInstance(CatalogueGuid);
+            try
+            {
+                IDeviceCatalogueFilter plcs = catalogue.CreatePLCFilter();
+                IDeviceCatalogueFilter pci = catalogue.CreateChildConnectorFilter(new[] { "Common.PCI" });
+
+                Assert.True(plcs.Match(Repository.GetDevice(plc)));
+                Assert.False(plcs.Match(Repository.GetDevice(master)));
+                Assert.True(pci.Match(Repository.GetDevice(master)));
+                Assert.False(pci.Match(Repository.GetDevice(plc)));
+                Assert.False(catalogue.CreateChildConnectorFilter(null).Match(Repository.GetDevice(master)));
+            }
+            finally
+            {
+                catalogue.Control.Dispose();
+            }
+        }
+    }
+}
