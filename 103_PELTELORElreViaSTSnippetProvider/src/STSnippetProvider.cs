@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics;
 using System.Xml.Serialization;
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Instrumentation;
 using PELTELOR.ElreVia.TextDocument;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using System.Text;

@@ -54,6 +54,13 @@ namespace PELTELOR.ElreVia.Code166
 			m_adapter = adapter;
 		}
 
+		/// <summary>
+		/// Created by the archive reader through the TypeGuid; it fills the stored location and bytes.
+		/// </summary>
+		private CompiledCode()
+		{
+		}
+
 		public bool GenerateDisassembly(TextWriter tw)
 		{
 			if (m_uiPOUStartOffset == 0xFFFFFFFF)

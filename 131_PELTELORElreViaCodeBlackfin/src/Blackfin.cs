@@ -542,16 +542,12 @@ namespace PELTELOR.ElreVia.CodeBlackfin
           return (true);
 
         case Operator.L_TIME:
-        case Operator.LTIME:
           stFunctionName = CGConstants.get_ltime;
           return (true);
 
         case Operator.AND:
-        case Operator.boolAND:
         case Operator.OR:
-        case Operator.boolOR:
         case Operator.XOR:
-        case Operator.boolXOR:
         case Operator.NOT:
           return (false);
 
@@ -561,12 +557,6 @@ namespace PELTELOR.ElreVia.CodeBlackfin
         case Operator.gt:
         case Operator.lt_equal:
         case Operator.lt:
-        case Operator.LT:
-        case Operator.GT:
-        case Operator.LE:
-        case Operator.GE:
-        case Operator.EQ:
-        case Operator.NE:
           {
             // 64 bit integer comparisons are done by the front end
             TypeClass tcOperand = GetOperandTypeClass(op.Operands[0]);
@@ -700,7 +690,6 @@ namespace PELTELOR.ElreVia.CodeBlackfin
             return (true);
 
           case Operator.SUB:
-          case Operator.MINUS:
             if (bIsLReal)
               stFunctionName = CGConstants.real64_sub;
             else
@@ -709,7 +698,6 @@ namespace PELTELOR.ElreVia.CodeBlackfin
             return (true);
 
           case Operator.ADD:
-          case Operator.PLUS:
             if (bIsLReal)
               stFunctionName = CGConstants.real64_add;
             else
@@ -718,7 +706,6 @@ namespace PELTELOR.ElreVia.CodeBlackfin
             return (true);
 
           case Operator.MUL:
-          case Operator.TIMES:
             if (bIsLReal)
               stFunctionName = CGConstants.real64_mul;
             else
@@ -727,7 +714,6 @@ namespace PELTELOR.ElreVia.CodeBlackfin
             return (true);
 
           case Operator.DIV:
-          case Operator.DIVIDE:
             if (bIsLReal)
               stFunctionName = CGConstants.real64_div;
             else
@@ -736,7 +722,6 @@ namespace PELTELOR.ElreVia.CodeBlackfin
             return (true);
 
           case Operator.eq:
-          case Operator.EQ:
             if (bIsLReal)
               stFunctionName = CGConstants.real64_eq;
             else
@@ -745,7 +730,6 @@ namespace PELTELOR.ElreVia.CodeBlackfin
             return (true);
 
           case Operator.noteq:
-          case Operator.NE:
             if (bIsLReal)
               stFunctionName = CGConstants.real64_ne;
             else
@@ -754,7 +738,6 @@ namespace PELTELOR.ElreVia.CodeBlackfin
             return (true);
 
           case Operator.lt:
-          case Operator.LT:
             if (bIsLReal)
               stFunctionName = CGConstants.real64_lt;
             else
@@ -787,7 +770,6 @@ namespace PELTELOR.ElreVia.CodeBlackfin
             return (true);
 
           case Operator.lt_equal:
-          case Operator.LE:
             if (bIsLReal)
               stFunctionName = CGConstants.real64_le;
             else
@@ -796,7 +778,6 @@ namespace PELTELOR.ElreVia.CodeBlackfin
             return (true);
 
           case Operator.gt:
-          case Operator.GT:
             if (bIsLReal)
               stFunctionName = CGConstants.real64_gt;
             else
@@ -805,7 +786,6 @@ namespace PELTELOR.ElreVia.CodeBlackfin
             return (true);
 
           case Operator.gt_equal:
-          case Operator.GE:
             if (bIsLReal)
               stFunctionName = CGConstants.real64_ge;
             else
@@ -830,8 +810,7 @@ namespace PELTELOR.ElreVia.CodeBlackfin
       {
         switch (op.Code)
         {
-          case Operator.DIV:
-          case Operator.DIVIDE:	// ULINT/LINT
+          case Operator.DIV:	// ULINT/LINT
             stFunctionName = CGConstants.uint64_div;
             if (bIsSigned)
               stFunctionName = CGConstants.int64_div;
@@ -845,24 +824,21 @@ namespace PELTELOR.ElreVia.CodeBlackfin
 
             return (true);
 
-          case Operator.ADD:
-          case Operator.PLUS:	// ULINT/LINT
+          case Operator.ADD:	// ULINT/LINT
             stFunctionName = CGConstants.uint64_add;
             if (bIsSigned)
               stFunctionName = CGConstants.int64_add;
 
             return (true);
 
-          case Operator.SUB:
-          case Operator.MINUS:	// ULINT/LINT
+          case Operator.SUB:	// ULINT/LINT
             stFunctionName = CGConstants.uint64_sub;
             if (bIsSigned)
               stFunctionName = CGConstants.int64_sub;
 
             return (true);
 
-          case Operator.MUL:
-          case Operator.TIMES:	// ULINT/LINT
+          case Operator.MUL:	// ULINT/LINT
             stFunctionName = CGConstants.uint64_mul;
             if (bIsSigned)
               stFunctionName = CGConstants.int64_mul;
@@ -927,8 +903,7 @@ namespace PELTELOR.ElreVia.CodeBlackfin
 
       switch (op.Code)
       {
-        case Operator.DIV:
-        case Operator.DIVIDE:		// DINT/INT /UDINT/UINT/USINT/SINT
+        case Operator.DIV:	// DINT/INT /UDINT/UINT/USINT/SINT
           stFunctionName = CGConstants.uint32_div;
           if (bIsSigned)
             stFunctionName = CGConstants.int32_div;
@@ -1895,11 +1870,8 @@ namespace PELTELOR.ElreVia.CodeBlackfin
       switch (op)
       {
         case Operator.AND:
-        case Operator.boolAND:
         case Operator.OR:
-        case Operator.boolOR:
         case Operator.XOR:
-        case Operator.boolXOR:
         case Operator.NOT:
         case Operator.eq:
         case Operator.noteq:
@@ -1907,12 +1879,6 @@ namespace PELTELOR.ElreVia.CodeBlackfin
         case Operator.gt:
         case Operator.lt_equal:
         case Operator.lt:
-        case Operator.LT:
-        case Operator.GT:
-        case Operator.LE:
-        case Operator.GE:
-        case Operator.EQ:
-        case Operator.NE:
           if (Adapter.IsReal(tc))
           {
             Adapter.AddError(UserErrorMessages.LoadString("OpNotSupportedForReals", Adapter.GetOperatorText(op)));
@@ -2130,7 +2096,6 @@ namespace PELTELOR.ElreVia.CodeBlackfin
           FrontEnd.CodeSel(tc, RegOpA, RegOpB, RegDest);
           break;
         case Operator.ADD:
-        case Operator.PLUS:
           // POINTER_REG <= POINTER_REG + POINTER_REG or DATA_REG <= DATA_REG + DATA_REG
           if (IsDataRegister(RegOpA) && IsDataRegister(RegOpB) && IsDataRegister(RegDest))
           {
@@ -2165,7 +2130,6 @@ namespace PELTELOR.ElreVia.CodeBlackfin
           AppendInstruction(uiInstr);
           break;
         case Operator.SUB:
-        case Operator.MINUS:
           if (IsDataRegister(RegOpA) && IsDataRegister(RegOpB) && IsDataRegister(RegDest))
           {
             uiInstr = 0x5200;
@@ -2190,7 +2154,6 @@ namespace PELTELOR.ElreVia.CodeBlackfin
 
           break;
         case Operator.MUL:
-        case Operator.TIMES:
           IRegister RegTmpA = RegOpA;
           IRegister RegTmpB = RegOpB;
           IRegister RegTmpDest = RegDest;
@@ -2234,11 +2197,8 @@ namespace PELTELOR.ElreVia.CodeBlackfin
           CleanUpAllDRegOperands(RegOpA, RegOpB, RegDest, RegTmpA, RegTmpB, RegTmpDest, MOVE_TO_ORGDEST);
           break;
         case Operator.AND:
-        case Operator.boolAND:
         case Operator.OR:
-        case Operator.boolOR:
         case Operator.XOR:
-        case Operator.boolXOR:
           CodeBoolOpRegister(op, RegOpA, RegOpB, RegDest, true);
           if (Adapter.IsLType(tc))
           {
@@ -2252,12 +2212,6 @@ namespace PELTELOR.ElreVia.CodeBlackfin
         case Operator.gt:
         case Operator.lt_equal:
         case Operator.lt:
-        case Operator.LT:
-        case Operator.GT:
-        case Operator.LE:
-        case Operator.GE:
-        case Operator.EQ:
-        case Operator.NE:
           {
             IRegister RegDestTmp = RegDest;
             bool bIsDestTmp = false;
@@ -2391,10 +2345,8 @@ namespace PELTELOR.ElreVia.CodeBlackfin
       switch (op)
       {
         case Operator.ADD:
-        case Operator.PLUS:
           return this.CodeAddImmediate(RegOpA, lValue, RegDest);
         case Operator.SUB:
-        case Operator.MINUS:
           return this.CodeAddImmediate(RegOpA, lValue * -1, RegDest);
         case Operator.SHL:
           return this.CodeShiftImmediate(op, RegOpA, lValue, RegDest, true);
@@ -2406,12 +2358,6 @@ namespace PELTELOR.ElreVia.CodeBlackfin
         case Operator.gt:
         case Operator.lt_equal:
         case Operator.lt:
-        case Operator.LT:
-        case Operator.GT:
-        case Operator.LE:
-        case Operator.GE:
-        case Operator.EQ:
-        case Operator.NE:
           {
             IRegister RegDestTmp = RegDest;
             bool bSucceeded = false;
@@ -2442,7 +2388,6 @@ namespace PELTELOR.ElreVia.CodeBlackfin
             return (bSucceeded);
           }
         case Operator.DIV:
-        case Operator.DIVIDE:
           {
             if (bVersionGreaterEqualV3530 == true)
             {
@@ -2481,7 +2426,6 @@ namespace PELTELOR.ElreVia.CodeBlackfin
           }
           return false;
         case Operator.MUL:
-        case Operator.TIMES:
           {
             if (bVersionGreaterEqualV3530 == true)
             {
@@ -3956,8 +3900,6 @@ namespace PELTELOR.ElreVia.CodeBlackfin
       {
         case Operator.eq:
         case Operator.noteq:
-        case Operator.EQ:
-        case Operator.NE:
 
           if (IsDataRegister(Reg1) && IsDataRegister(Reg2))
           {
@@ -4001,8 +3943,6 @@ namespace PELTELOR.ElreVia.CodeBlackfin
           break;
         case Operator.gt_equal:
         case Operator.lt:
-        case Operator.LT:
-        case Operator.GE:
           if (IsDataRegister(Reg1) && IsDataRegister(Reg2))
           {
             uiInstr = (uint)(Adapter.IsSigned(tc) ? 0x00000880 : 0x00000980);
@@ -4038,8 +3978,6 @@ namespace PELTELOR.ElreVia.CodeBlackfin
           break;
         case Operator.gt:
         case Operator.lt_equal:
-        case Operator.GT:
-        case Operator.LE:
           if (IsDataRegister(Reg1) && IsDataRegister(Reg2))
           {
             uiInstr = (uint)(Adapter.IsSigned(tc) ? 0x00000900 : 0x00000A00);
@@ -4110,8 +4048,6 @@ namespace PELTELOR.ElreVia.CodeBlackfin
       {
         case Operator.eq:
         case Operator.noteq:
-        case Operator.EQ:
-        case Operator.NE:
           if (IsDataRegister(Reg))
           {
             uiInstr = 0x00000C00;
@@ -4134,8 +4070,6 @@ namespace PELTELOR.ElreVia.CodeBlackfin
           break;
         case Operator.gt_equal:
         case Operator.lt:
-        case Operator.LT:
-        case Operator.GE:
           if (IsDataRegister(Reg))
           {
             uiInstr = (uint)(bSigned ? 0x00000C80 : 0x00000D80);
@@ -4156,8 +4090,6 @@ namespace PELTELOR.ElreVia.CodeBlackfin
           break;
         case Operator.gt:
         case Operator.lt_equal:
-        case Operator.GT:
-        case Operator.LE:
           if (IsDataRegister(Reg))
           {
             uiInstr = (uint)(bSigned ? 0x00000D00 : 0x00000E00);
@@ -4252,15 +4184,12 @@ namespace PELTELOR.ElreVia.CodeBlackfin
       switch (op)
       {
         case Operator.AND:
-        case Operator.boolAND:
           uiInstr = 0x00005400;
           break;
         case Operator.OR:
-        case Operator.boolOR:
           uiInstr = 0x00005600;
           break;
         case Operator.XOR:
-        case Operator.boolXOR:
           uiInstr = 0x00005800;
           break;
         case Operator.NOT:
@@ -4998,12 +4927,6 @@ namespace PELTELOR.ElreVia.CodeBlackfin
         case Operator.gt:
         case Operator.lt_equal:
         case Operator.lt:
-        case Operator.LT:
-        case Operator.GT:
-        case Operator.LE:
-        case Operator.GE:
-        case Operator.EQ:
-        case Operator.NE:
           return (true);
       }
       return (false);

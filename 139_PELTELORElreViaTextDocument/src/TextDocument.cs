@@ -7,7 +7,6 @@ namespace PELTELOR.ElreVia.TextDocument
 	using System.Collections.Generic;
 
 	using PELTELOR.ElreVia.Core.Components;
-	using PELTELOR.ElreVia.Core.StorageManagement;
 	using PELTELOR.ElreVia.Core.Objects;
 	using System.Diagnostics;
 	using PELTELOR.ElreVia.Utilities;

@@ -4,7 +4,6 @@ using System.Diagnostics;
 using System.Linq;
 
 using PELTELOR.ElreVia.ImplementationObject;
-using PELTELOR.ElreVia.Core.SpecialObjects;
 using PELTELOR.ElreVia.TextDocument;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Components;
@@ -14,7 +13,6 @@ using PELTELOR.ElreVia.STSnippetProvider;
 using PELTELOR.ElreVia.Core;
 using System.Xml;
 using PELTELOR.ElreVia.Refactoring;
-using PELTELOR.ElreVia.LanguageModelUtilities;
 
 namespace PELTELOR.ElreVia.STObject
 {
@@ -31,7 +29,7 @@ namespace PELTELOR.ElreVia.STObject
 
 		[PELTELOR.ElreVia.Core.Objects.DefaultSerializationAttribute("TextDocument")]
 		[DefaultDuplication(DuplicationMethod.ReferenceReference)]
-		[PELTELOR.ElreVia.Core.StorageVersion("3.3.0.0")]
+		[PELTELOR.ElreVia.Core.Objects.StorageVersion("3.3.0.0")]
 		private PELTELOR.ElreVia.TextDocument.ITextDocument _textDocument;
 
 		#region constructor

@@ -30,3 +30,7 @@ PELTELOR.ElreVia.CodePPC
 PELTELOR.ElreVia.CodeMIPS
 PELTELOR.ElreVia.CodeTriCore
 PELTELOR.ElreVia.CodeSH
+PELTELOR.ElreVia.CodeBlackfin
+PELTELOR.ElreVia.Code166
+PELTELOR.ElreVia.TextDocument
+PELTELOR.ElreVia.CodeTIC28x

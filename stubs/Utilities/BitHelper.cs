@@ -44,6 +44,12 @@ namespace PELTELOR.ElreVia.Utilities
             return n >= lMin && n <= lMax;
         }
 
+        /// <summary>Whether the 32 bit value, read as signed, fits into a signed field of nBits bits.</summary>
+        public static bool FitsInSigned(uint ui, int nBits)
+        {
+            return FitsInSigned((int)ui, nBits);
+        }
+
         public static byte LoByte(ushort us) { return (byte)us; }
         public static byte HiByte(ushort us) { return (byte)(us >> 8); }
         public static ushort LoWord(uint ui) { return (ushort)ui; }

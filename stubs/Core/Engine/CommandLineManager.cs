@@ -15,6 +15,9 @@ namespace PELTELOR.ElreVia.Core.Engine
         private readonly CommandLine _cmdLine;
         private readonly List<ICommandLineDescription> _descriptions = new List<ICommandLineDescription>();
 
+        /// <summary>The platform's own arguments, which the script engine (042) reads and no part describes.</summary>
+        private static readonly string[] s_platformArguments = { "runscript", "scriptargs", "enablescripttracing" };
+
         internal CommandLineManager(CommandLine cmdLine, IEnumerable<ICommandLineDescription> descriptions)
         {
             _cmdLine = cmdLine;
@@ -45,10 +48,10 @@ namespace PELTELOR.ElreVia.Core.Engine
                     known.Add((ICommandLineDescription)ComponentManager.Singleton.CreateInstance(guid));
 
             List<string> errors = new List<string>();
-            foreach (string stSwitch in _cmdLine.Switches)
+            foreach (string stSwitch in _cmdLine.Switches.Except(s_platformArguments, StringComparer.OrdinalIgnoreCase))
                 if (!known.OfType<ICommandLineSwitchDescription>().Any(d => Is(d, stSwitch)))
                     errors.Add(string.Format("Unknown command-line switch '--{0}'.", stSwitch));
-            foreach (string stOption in _cmdLine.Options)
+            foreach (string stOption in _cmdLine.Options.Except(s_platformArguments, StringComparer.OrdinalIgnoreCase))
             {
                 ICommandLineOptionDescription description = known.OfType<ICommandLineOptionDescription>().FirstOrDefault(d => Is(d, stOption));
                 if (description == null)

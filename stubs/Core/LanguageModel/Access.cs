@@ -13,6 +13,6 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         SetIf,
 
         // Further spellings used by the parts.
-        SetBit = Set, ResetBit = Reset, Code = Read, Negated = SetReset, Get = Read
+        SetBit = Set, ResetBit = Reset, Code = Read, Negated = SetReset, Get = Read, ResetIf = Reset
     }
 }

@@ -50,6 +50,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         public IVariable[] Inputs { get { return new IVariable[0]; } }
         public IVariable[] All { get { return Outputs; } }
         public IDataLocation FPDataLocation { get; set; }
+        public int ParentSignatureId { get; set; }
 
         public bool GetFlag(SignatureFlag flag)
         {

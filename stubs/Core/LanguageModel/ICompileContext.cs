@@ -47,7 +47,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
     {
         None = 0,
         /// <summary>The POU's parameters lie in a segment of their own.</summary>
-        SeparateParamSegment = 0x01
+        SeparateParamSegment = 0x01,
+        /// <summary>The POU is an entry of system code (its prolog and epilog save more).</summary>
+        PROGLOC = 0x02
     }
 
     public interface ICompileContextCommon

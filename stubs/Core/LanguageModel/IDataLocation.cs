@@ -3,7 +3,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 {
     public interface IDataLocation
     {
-        int Area { get; }
+        ushort Area { get; }
         int Offset { get; }
         /// <summary>Whether Offset is relative to the frame rather than an address of the area.</summary>
         bool IsRelativ { get; }

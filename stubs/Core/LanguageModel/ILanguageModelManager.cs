@@ -56,6 +56,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
         /// <summary>Where the POU's data (a function's frame pointer) lies, null where it has none.</summary>
         IDataLocation FPDataLocation { get; }
+
+        /// <summary>The signature that a method's signature belongs to.</summary>
+        int ParentSignatureId { get; }
     }
 
     public interface ILanguageModelManager

@@ -24,6 +24,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         Boolean = Bool, eBool = Bool,
         Signed = SignedInteger, eSigned = SignedInteger,
         Unsigned = UnsignedInteger, eUnsigned = UnsignedInteger,
-        eFloat = Float
+        eFloat = Float,
+        Long = SignedInteger, ULong = UnsignedInteger
     }
 }

@@ -16,7 +16,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         // Further spellings used by the parts.
         Integer = Standard, Real = FPU,
         GPR = Standard, Gpr = Standard, FPR = FPU, Fpr = FPU, Float = FPU, Data = Standard, kData = Standard, Adr = Address, kAddress = Address,
-        GeneralRegister = Standard
+        GeneralRegister = Standard, Special = Standard
     }
 
     public interface IRegister

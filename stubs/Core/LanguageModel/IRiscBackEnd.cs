@@ -31,6 +31,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         void CodeLoad(TypeClass tc, IRegister RegBase, IRegister RegIndex, int nOffset, IRegister RegDest, int nScale);
         void CodeStore(TypeClass tc, IRegister RegBase, IRegister RegIndex, int nOffset, IRegister RegSrc, int nScale);
         void CodeLoadConstant(long l, TypeClass tc, IRegister RegDest);
+        /// <summary>Loads the address of the string constant, which the back end places, into RegDest.</summary>
+        void CodeLoadConstant(string st, TypeClass tc, IRegister RegDest);
         void CodeMove(IRegister RegSource, IRegister RegDest);
         void CodeOperator(Operator op, TypeClass tc, IRegister Reg1, IRegister Reg2, ref IRegister RegDest);
         /// <summary>False where the back end has no code for the operator with the constant.</summary>

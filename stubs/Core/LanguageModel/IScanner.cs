@@ -23,6 +23,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         Pragma,
         /// <summary>For Match only: an identifier that may name a POU (no keyword).</summary>
         POUName,
+        /// <summary>No token (the context of a line scanner after a line that leaves no token open).</summary>
+        None,
 
         // Further spellings used by the parts.
         KeyWord = Operator, Keyword = Operator, EOF = EndOfText, TOKEN_EOF = EndOfText, T_DURATION_CONST = Duration
@@ -289,10 +291,22 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         // Operators of the SH back end that its switches tell apart from the plain ones: the logical
         // negation (beside the bitwise NOT) and a second form of LTIME.
         BoolNot, LTime2,
+        // An operator of the xPIC back end that its switches tell apart from the plain one: the second
+        // form of MOD.
+        Mod2,
         // Operators of the C166 back end that its switches tell apart from the plain ones: the symbol
         // and boolean forms of the logic operators, the second form of MUL, and the string comparisons.
         XorSymbol, BoolxAndxBool, BoolxOrxBool, Times,
         StringEqual, StringNotEqual, StringLessThan, StringLessEqual, StringGreaterThan, StringGreaterEqual,
+        // Operators of the C28x back end that its switches tell apart from the plain ones: the
+        // comparisons with exchanged operands, unary plus and cast, its atomic add, the negation of
+        // the accumulator, memset, the long time stamp, the jump (its text names labels) and the POU
+        // type of a class.
+        EqualReverse, NotEqualReverse, LessReverse, LessEqualReverse, GreaterReverse, GreaterEqualReverse,
+        UnaryPlus, Cast, XADD, AccNot, MEMSET, GetLTimeStamp, Jump, Class,
+        // Keywords of declarations: the interface kind, the access specifiers and the variable sections.
+        INTERFACE, TRANSITION, PUBLIC, INTERNAL, PROTECTED, PRIVATE,
+        VAR, VAR_INPUT, VAR_OUTPUT, VAR_IN_OUT, END_VAR,
         // The further spellings of the operators above (aliases; they come last, so that no operator
         // counts on from an alias).
         FunctionBlockDeclaration = FUNCTION_BLOCK, Function = FUNCTION,
@@ -334,7 +348,25 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         eq = EQ, noteq = NE, lt = LT, lt_equal = LE, gt = GT, gt_equal = GE,
         boolAND = AND, boolOR = OR, boolXOR = XOR, L_TIME = LTIME, truncate = TRUNC,
         // The C166 back end's spellings (a function block's signature has the POU type BuildMetaClassEx).
-        GreaterThan = GT, LessThan = LT, UnaryNot = NOT, BuildMetaClassEx = FUNCTION_BLOCK
+        GreaterThan = GT, LessThan = LT, UnaryNot = NOT, BuildMetaClassEx = FUNCTION_BLOCK,
+        // The C28x back end's spellings (its CPU takes a reversed operation as the second form).
+        PlusReverse = ADD_ASSIGN, MinusReverse = SUB_ASSIGN, DivReverse = DivideReverse,
+        Eq_Compare = EqualReverse, Ne_Compare = NotEqualReverse, Lt_Compare = LessReverse,
+        Le_Compare = LessEqualReverse, Gt_Compare = GreaterReverse, Ge_Compare = GreaterEqualReverse,
+        AND_THEN = AndThen, OR_ELSE = OrElse, Inc = INC, Method = METHOD, Invalid = UnknownOrEmpty,
+        GetTimer = GET_TIME, GetLTimer = GET_LTIME,
+        // The xPIC back end's spellings.
+        Unequal = NE, Minimise = MIN, Maximise = MAX, SizeOf = SIZEOF, ExpT = EXPT, XAdd = XADD,
+        ArcTan = ATAN, ArcSin = ASIN, ArcCos = ACOS, TimeOf = TIME, LTimeOf = LTIME, LTimeOf2 = LTime2,
+        Sub2 = SUB_ASSIGN, Mul2 = MUL_ASSIGN, Div2 = DIV_ASSIGN, And2 = AND_ASSIGN, Or2 = OR_ASSIGN, Xor2 = XOR_ASSIGN,
+        Unequal2 = CMP_NE, LessOrEqual2 = CMP_LE, GreaterThan2 = CMP_GT, GreaterOrEqual2 = CMP_GE,
+        // The POU kinds of a declaration header and of a signature (POUType), the access specifiers and the
+        // variable sections, as the POU objects spell them. A function block's signature is its declaration.
+        Program = PROGRAM, ProName = PROGRAM, FunctionBlock = FUNCTION_BLOCK, FbName = FUNCTION_BLOCK,
+        Declaration = FUNCTION_BLOCK, FunName = FUNCTION, POU_FUNCTION = FUNCTION, Interface = INTERFACE,
+        IfName = INTERFACE, Action = ACTION, POU_ACTION = ACTION, Property = PROPERTY, Transition = TRANSITION,
+        Public = PUBLIC, Internal = INTERNAL, Protected = PROTECTED, Private = PRIVATE, Undefined = UnknownOrEmpty,
+        POUVAR_INPUT = VAR_INPUT, POUVAR_OUTPUT = VAR_OUTPUT, POUVAR_IN_OUT = VAR_IN_OUT, POUVAR_END = END_VAR
     }
 
     public interface IToken
@@ -359,6 +391,12 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
         /// <summary>The operator of an operator token.</summary>
         Operator GetOperator(IToken token);
+
+        /// <summary>The keyword of the operator (e.g. FUNCTION_BLOCK), or its symbol.</summary>
+        string GetOperatorText(Operator op);
+
+        /// <summary>The name of an identifier token as written.</summary>
+        string GetIdentifier(IToken token);
 
         /// <summary>Scans the text from its start.</summary>
         void Initialize(string stText);

@@ -117,6 +117,29 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             return Operator.UnknownOrEmpty;
         }
 
+        /// <summary>The keyword among the operator's names (aliases are no keywords), else its symbol; else its name.</summary>
+        public string GetOperatorText(Operator op)
+        {
+            foreach (string stName in Enum.GetNames(typeof(Operator)))
+            {
+                if (IsKeyword(stName) && (Operator)Enum.Parse(typeof(Operator), stName) == op)
+                    return stName;
+            }
+            foreach (KeyValuePair<string, Operator> symbol in SYMBOL_OPERATORS)
+            {
+                if (symbol.Value == op)
+                    return symbol.Key;
+            }
+            return op.ToString();
+        }
+
+        /// <summary>The identifier's text; null for other tokens.</summary>
+        public string GetIdentifier(IToken token)
+        {
+            IecToken iecToken = token as IecToken;
+            return iecToken != null && iecToken.Type == TokenType.Identifier ? iecToken.Text : null;
+        }
+
         public void Initialize(string stText)
         {
             _stText = stText ?? string.Empty;

@@ -17,12 +17,15 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         Action,
         /// <summary>A call through a computed address.</summary>
         Indirect,
+        /// <summary>A call of a function block that gives back its outputs (C28x).</summary>
+        FuncBlockOut,
 
         eFunction = ProgramCall, FUNCTION = ProgramCall,
         PROCEDURE = Function,
         eBlock = FunctionBlock,
         eMethod = Method, METHOD = Method,
         ACTION = Action,
-        eIndirect = Indirect
+        eIndirect = Indirect,
+        FunctionCall = Function, InstanceCall = FunctionBlock
     }
 }

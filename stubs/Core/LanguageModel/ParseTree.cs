@@ -41,18 +41,28 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         }
     }
 
-    public class DataLocation : IDataLocation
+    /// <summary>Stored with the compiled code that the linker placed there (hence its TypeGuid).</summary>
+    [PELTELOR.ElreVia.Core.Components.TypeGuid("{3B8F2D61-7C4E-4A95-B0D3-5E19A6C7F824}")]
+    public class DataLocation : PELTELOR.ElreVia.Core.Objects.GenericObject2, IDataLocation
     {
         /// <summary>A variable at nOffset of the POU's frame (IsRelativ), or at address nOffset of data area iArea.</summary>
         public DataLocation(int iArea, int nOffset, bool bRelative)
         {
-            Area = iArea;
+            Area = (ushort)iArea;
             Offset = nOffset;
             IsRelativ = bRelative;
         }
 
-        public int Area { get; private set; }
+        /// <summary>Created by the archive reader, which then fills the stored values.</summary>
+        private DataLocation()
+        {
+        }
+
+        [field: PELTELOR.ElreVia.Core.Objects.DefaultSerialization("Area")]
+        public ushort Area { get; private set; }
+        [field: PELTELOR.ElreVia.Core.Objects.DefaultSerialization("Offset")]
         public int Offset { get; private set; }
+        [field: PELTELOR.ElreVia.Core.Objects.DefaultSerialization("IsRelativ")]
         public bool IsRelativ { get; private set; }
     }
 

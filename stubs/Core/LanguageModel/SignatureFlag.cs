@@ -21,6 +21,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         /// <summary>The declaration is of a union.</summary>
         Union = 0x20,
         /// <summary>Code that the compiler inserts implicitly (inlined).</summary>
-        InlineImplicit = 0x40
+        InlineImplicit = 0x40,
+        /// <summary>The POU is called as system code: the caller saves its registers around the call (C28x).</summary>
+        UsesRetAddress = 0x80
     }
 }

@@ -73,6 +73,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         tcENUM = Enum, tcREFERENCE = Reference,
         c_real = Real, c_lreal = LReal, c_dword = DWord, c_null = None, T_CONST = None,
         UInt16 = UInt, UInt32 = UDInt, UInt64 = ULInt, LDT = LInt,
+        Dint = DInt, Sint = SInt, Usint = USInt, Uint = UInt, Udint = UDInt, Lint = LInt, Ulint = ULInt,
+        Ltime = LTime, Wstring = WString, TIME_OF_DAY = TimeOfDay,
         // Classes that the MIPS back end names beside the elementary ones (it converts them as 32 bit values).
         WChar = 37, BCD = 38, UIntBCD = 39, StringPtr = 40, UniPtr = 41, Int32 = 42
     }

@@ -19,6 +19,8 @@ namespace PELTELOR.ElreVia.Core.Objects
         /// <summary>The same as Shallow.</summary>
         ReferenceCopy,
         /// <summary>The same as Shallow.</summary>
+        ReferenceReference,
+        /// <summary>The same as Shallow.</summary>
         Copy,
         /// <summary>The same as Shallow.</summary>
         ByValue,
@@ -35,7 +37,9 @@ namespace PELTELOR.ElreVia.Core.Objects
         Never,
         /// <summary>The same as Deep: the stand-in's Clone makes the object manager's modifiable copies,
         /// which must keep the value (a copy of their own).</summary>
-        Reset = Deep
+        Reset = Deep,
+        /// <summary>The same as Shallow: the clone shares the referenced value.</summary>
+        ReferenceShared = Shallow
     }
 
     /// <summary>How GenericObject2.Clone copies the field; a field without it is copied Shallow.</summary>

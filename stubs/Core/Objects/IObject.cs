@@ -44,11 +44,33 @@ namespace PELTELOR.ElreVia.Core.Objects
     /// <summary>An object stored within another one (its type is listed in the meta object).</summary>
     public interface IEmbeddedObject : IGenericObject
     {
+        /// <summary>The object that holds this one.</summary>
+        IObject OwnerObject { get; set; }
+
+        /// <summary>Where the position lies (e.g. "line 3"), null where it isn't in this object.</summary>
+        string GetPositionText(long nPosition);
+
+        /// <summary>The text at the position (the word there with bWord); null where it isn't in this object.</summary>
+        string GetContentString(ref long nPosition, ref int nLength, bool bWord);
     }
 
     public interface IUniqueIdGenerator
     {
+        /// <summary>Forgets all used ids.</summary>
+        void Reset();
+
+        /// <summary>An id not used yet; with bUpdateCounter it counts as used from now on.</summary>
         long GetNext(bool bUpdateCounter);
+
+        /// <summary>Marks an id that was given out elsewhere as used.</summary>
+        void Use(long nId);
+
+        bool IsUsed(long nId);
+
+        /// <summary>Takes back the state that StoreToString gave.</summary>
+        void RestoreFromString(string stState);
+
+        string StoreToString();
     }
 
     /// <summary>A folder: it groups objects in the structured view whose GUID it holds.</summary>

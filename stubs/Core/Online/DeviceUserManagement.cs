@@ -1,6 +1,7 @@
 // Part of the stand-in for the platform: the users, groups and rights that a device keeps, read and
 // written by the online manager.
 using System;
+using System.Collections.Generic;
 
 namespace PELTELOR.ElreVia.Core.Online
 {
@@ -18,11 +19,11 @@ namespace PELTELOR.ElreVia.Core.Online
 
     public interface IDeviceUser { }
 
-    public interface IDeviceUserList { }
+    public interface IDeviceUserList : IEnumerable<IDeviceUser> { }
 
     public interface IDeviceGroup { }
 
-    public interface IDeviceGroupList { }
+    public interface IDeviceGroupList : IEnumerable<IDeviceGroup> { }
 
     public interface IDeviceRightsObject { }
 

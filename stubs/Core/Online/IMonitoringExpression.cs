@@ -7,6 +7,11 @@ namespace PELTELOR.ElreVia.Core.Online
 {
     public interface IMonitoringExpression
     {
+        /// <summary>Whether the value is forced on the device.</summary>
+        bool Forced { get; set; }
+
+        /// <summary>The value last read, as the device's bytes.</summary>
+        byte[] RawValue { get; set; }
     }
 
     public interface IMonitoringExpression2 : IMonitoringExpression { }

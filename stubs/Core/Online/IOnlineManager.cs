@@ -180,16 +180,40 @@ namespace PELTELOR.ElreVia.Core.Online
         public Exception Exception { get; set; }
     }
 
+    /// <summary>The arguments of the event before a download, which a handler can stop.</summary>
+    public class OnlineCancelDownloadEventArgs : OnlineCancelEventArgs
+    {
+        public OnlineCancelDownloadEventArgs(Guid objectGuid, KindOfDownloadCommand kindOf) : base(objectGuid)
+        {
+            KindOf = kindOf;
+        }
+
+        public KindOfDownloadCommand KindOf { get; private set; }
+    }
+
     public class OnlineDownloadEventArgs : OnlineEventArgs
     {
         public OnlineDownloadEventArgs(Guid guidObject) : base(guidObject)
         {
         }
+
+        public OnlineDownloadEventArgs(Guid guidObject, KindOfDownloadCommand kindOf) : base(guidObject)
+        {
+            KindOf = kindOf;
+        }
+
+        /// <summary>The kind of the download command concerned.</summary>
+        public KindOfDownloadCommand KindOf { get; private set; }
     }
 
     public class OnlineDownloadEventArgs2 : OnlineDownloadEventArgs
     {
         public OnlineDownloadEventArgs2(Guid guidObject, Exception downloadException) : base(guidObject)
+        {
+            DownloadException = downloadException;
+        }
+
+        public OnlineDownloadEventArgs2(Guid guidObject, KindOfDownloadCommand kindOf, Exception downloadException) : base(guidObject, kindOf)
         {
             DownloadException = downloadException;
         }

@@ -1,5 +1,6 @@
 // Part of the stand-in for the platform: a watch of an online variable (created by the online
 // manager or a device parameter) and its state.
+using System;
 using PELTELOR.ElreVia.Core.LanguageModel;
 
 namespace PELTELOR.ElreVia.Core.Online
@@ -8,7 +9,81 @@ namespace PELTELOR.ElreVia.Core.Online
     {
         Disconnected,
         Error,
-        Good
+        Good,
+        Unknown,
+        Valid,
+        Ok,
+        Invalid,
+        Void,
+        Offline,
+        NotLoggedIn,
+        NotMonitoredYet,
+        NotInScope,
+        Suspended,
+        MonitoringSuspended,
+        MonitoringNotPossible,
+        MonitoringNotSupported,
+        MonitoringResultError,
+        ServiceError,
+        BadVarRef,
+        BadInstancePath,
+        InvalidVarList,
+        InvalidIndex,
+        InvalidArea,
+        InvalidPointer,
+        InvalidIP,
+        InvalidBranchOffset,
+        BufferSizeExceeded,
+        ConsistencyError,
+        TaskInfoConsistenceError,
+        VarLengthTooLong,
+        NestingDepth,
+        UnsupportedDataType,
+        UnsupportedOperator,
+        OperationDenied,
+        Exception,
+        DivisionByZero,
+        StackOverflow,
+        StackUnderflow,
+        WrongFunction,
+        FunctionMonitorWrongFuncNr,
+        IoParam,
+        DevBufferSizeExceeded,
+        DevDivididionByZero,
+        DevException,
+        DevIndexInvalid,
+        DevInvalidArea,
+        DevInvalidBranchOffset,
+        DevInvalidInOutParameter,
+        DevNoApplication,
+        DevNoBP,
+        DevOperationDenied,
+        DevPointerWithoutValue,
+        DevStackOverflow,
+        DevStackUnderflow,
+        DevTooComplex,
+        DevUnsupportedOperator,
+        DevUnsupportedType
+    }
+
+    /// <summary>What a variable reference is (forced, a property call, not monitorable, ...).</summary>
+    [Flags]
+    public enum VarRefFlag
+    {
+        None = 0,
+        Forced = 1,
+        NotMonitorable = 2,
+        PropertyCall = 4,
+        CallCanBeActivated = 8,
+        PropertyGetActivated = 16,
+        TaskInfo = 32
+    }
+
+    public delegate void OnlineVarRefEventHandler(IOnlineVarRef varRef);
+
+    /// <summary>A variable reference of a flow value (whether the code was reached).</summary>
+    public interface IFlowVarRef : IVarRef
+    {
     }
 
     public interface IOnlineVarRef
@@ -26,4 +101,14 @@ namespace PELTELOR.ElreVia.Core.Online
         void SuspendMonitoring();
         void Release();
     }
+
+    public interface IOnlineVarRef2 : IOnlineVarRef { }
+
+    public interface IOnlineVarRef3 : IOnlineVarRef2 { }
+
+    public interface IOnlineVarRef4 : IOnlineVarRef3 { }
+
+    public interface IOnlineVarRef5 : IOnlineVarRef4 { }
+
+    public interface IOnlineVarRef6 : IOnlineVarRef5 { }
 }

@@ -9,7 +9,14 @@ namespace PELTELOR.ElreVia.Core.Online
     {
         LittleEndian,
         /// <summary>Most significant byte first.</summary>
-        MostSignificant
+        MostSignificant,
+        BigEndian = MostSignificant,
+        MotorolaBitOrder = MostSignificant,
+        msbToLsb = MostSignificant,
+        lsbToMsb = LittleEndian,
+        /// <summary>The byte order of this machine.</summary>
+        NativeByteOrder,
+        Undefined
     }
 
     public interface IServiceTagEnumerator
@@ -19,7 +26,17 @@ namespace PELTELOR.ElreVia.Core.Online
         bool MoveNext();
     }
 
-    public interface IServiceReader
+    /// <summary>The header of a service reply.</summary>
+    public interface IServiceHeader
+    {
+    }
+
+    /// <summary>Makes the reader of a service reply.</summary>
+    public interface IServiceReaderFactory
+    {
+    }
+
+    public interface IServiceReader : IDisposable
     {
         /// <summary>The top-level tags of the reply.</summary>
         IServiceTagEnumerator GetEnumerator();

@@ -17,6 +17,11 @@ namespace PELTELOR.ElreVia.Core.Online
     {
     }
 
+    /// <summary>A tag of a service request.</summary>
+    public interface IServiceNodeWriter
+    {
+    }
+
     public interface IDataNodeWriter
     {
         void Write(byte[] b);
@@ -38,6 +43,20 @@ namespace PELTELOR.ElreVia.Core.Online
         IDataNodeWriter AddDataTag(int nTagId, ContentAlignment align);
 
         IComplexNodeWriter AddComplexTag(int nTagId);
+    }
+
+    public interface IComplexNodeWriter2 : IComplexNodeWriter
+    {
+    }
+
+    /// <summary>A service request whose content the caller writes as it wants.</summary>
+    public interface ICustomServiceWriter : IServiceWriter, IDataNodeWriter
+    {
+    }
+
+    /// <summary>A plug-in that adds tags of its own to a download.</summary>
+    public interface ICustomDownloadTagProvider
+    {
     }
 
     /// <summary>A service request (command group and command) with its tags.</summary>

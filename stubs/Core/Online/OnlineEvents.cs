@@ -23,7 +23,7 @@ namespace PELTELOR.ElreVia.Core.Online
 
     public delegate void AfterApplicationDownload2EventHandler(object sender, OnlineEventArgs e);
 
-    public delegate void BeforeApplicationResetEventHandler(object sender, OnlineCancelEventArgs e);
+    public delegate void BeforeApplicationResetEventHandler(object sender, OnlineResetEventArgs e);
 
     public delegate void AfterApplicationResetEventHandler(object sender, OnlineResetEventArgs e);
 

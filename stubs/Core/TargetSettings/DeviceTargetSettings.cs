@@ -28,6 +28,11 @@ namespace PELTELOR.ElreVia.Core.TargetSettings
             return m_values.TryGetValue(stPath, out st) ? st : stDefault;
         }
 
+        public ITargetSectionList Sections
+        {
+            get { return TargetSection.FromPaths(m_values); }
+        }
+
         public bool GetBoolValue(string stPath, bool bDefault)
         {
             string st;

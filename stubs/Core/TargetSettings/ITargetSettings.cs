@@ -12,6 +12,9 @@ namespace PELTELOR.ElreVia.Core.TargetSettings
         string GetStringValue(string stPath, string stDefault);
 
         bool GetBoolValue(string stPath, bool bDefault);
+
+        /// <summary>The top sections of the settings.</summary>
+        ITargetSectionList Sections { get; }
     }
 
     public interface ITargetSettingsList

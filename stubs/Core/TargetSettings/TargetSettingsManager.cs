@@ -96,6 +96,11 @@ namespace PELTELOR.ElreVia.Core.TargetSettings
                 return Find(stPath) ?? stDefault;
             }
 
+            public ITargetSectionList Sections
+            {
+                get { return TargetSection.FromXml(_root); }
+            }
+
             public bool GetBoolValue(string stPath, bool bDefault)
             {
                 string stValue = Find(stPath);

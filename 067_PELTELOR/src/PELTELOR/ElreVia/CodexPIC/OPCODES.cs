@@ -20,7 +20,12 @@ namespace PELTELOR.ElreVia.CodexPIC
 		wsdec = 0x0B,
 		w_dec = 0x0C,
 		bsdec = 0x0D,
-		b_dec = 0x0E
+		b_dec = 0x0E,
+		// The spellings of the back end: the indexed access (no update), the pop (post-increment) and
+		// the push (pre-decrement).
+		d_index = d__,
+		d_postinc = d_inc,
+		d_predec = d_dec
 	}
 
 	/// <summary>

@@ -2990,7 +2990,7 @@ namespace PELTELOR.ElreVia.CodeTIC28x
             else
             {
                 CodeLoadConstant(R_XAR0_OFFSET, usWordOffset);
-                uiLoc = 0x90 + RegBase.Number;
+                uiLoc = (uint)(0x90 + RegBase.Number);
             }
             return (byte)uiLoc;
         }

@@ -518,9 +518,12 @@ namespace PELTELOR.ElreVia.CodeTIC28x
 							logicAddress = (int)uiInstructionAddress + ((short)lw*2);
 							return String.Format ("{0,-10}0x{1:X4},{2}  ({3:X8})", "BF", lw, Common.Cond(byte2lo), logicAddress);
 						case 0xD:
-							return String.Format ("{0,-10}0x{1:X4},{2}  ({3:X8})", "XB", lw, Common.Cond(byte2lo));
+							// XB and XCALL take the absolute program address 0x3F:pma as target.
+							logicAddress = 0x3F0000 | lw;
+							return String.Format ("{0,-10}0x{1:X4},{2}  ({3:X8})", "XB", lw, Common.Cond(byte2lo), logicAddress);
 						case 0xE:
-							return String.Format ("{0,-10}0x{1:X4},{2}  ({3:X8})", "XCALL", lw, Common.Cond(byte2lo));
+							logicAddress = 0x3F0000 | lw;
+							return String.Format ("{0,-10}0x{1:X4},{2}  ({3:X8})", "XCALL", lw, Common.Cond(byte2lo), logicAddress);
 					}
 					goto done;
 				case 0x76:

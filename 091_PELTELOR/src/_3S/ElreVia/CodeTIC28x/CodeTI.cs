@@ -5,7 +5,6 @@ using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.Utilities;
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Core.SystemInstances;
 using PELTELOR.ElreVia.Core.TargetSettings;
 
 namespace PELTELOR.ElreVia.CodeTIC28x
@@ -3863,7 +3862,7 @@ namespace PELTELOR.ElreVia.CodeTIC28x
 		#region CPU Specific functions
 		public static string I18N(string st)
 		{
-			return Engine.ResourceManager.GetString(typeof(Strings), st);
+			return SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), st);
 		}
 
 		public void Assert(bool bAssert, string stError)
@@ -4099,7 +4098,7 @@ namespace PELTELOR.ElreVia.CodeTIC28x
 			{
 				if (area.Index == nAreaIndex)
 				{
-					return area.StartAddress;
+					return (int)area.StartAddress;
 				}
 			}
 			// An unknown area index asserts and yields 0.

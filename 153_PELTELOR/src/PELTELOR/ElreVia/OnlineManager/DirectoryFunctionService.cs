@@ -388,30 +388,30 @@ namespace PELTELOR.ElreVia.OnlineManager
                         switch (handler.Error)
                         {
                             case ErrorCodes.Nmo_DcAccessError:
-                                str = ResourceManager.GetString(typeof(Strings), "InvalidFile");
+                                str = SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "InvalidFile");
                                 break;
                             case ErrorCodes.Nmo_DcInvalidId:
-                                str = ResourceManager.GetString(typeof(Strings), "CommunicationError");
+                                str = SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "CommunicationError");
                                 break;
                             case ErrorCodes.Nmo_DcInvalidResult:
-                                str = ResourceManager.GetString(typeof(Strings), "ErrInvalidResultPackage");
+                                str = SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "ErrInvalidResultPackage");
                                 break;
                             case ErrorCodes.Nmo_DcDuplicateFileTransfer:
-                                str = ResourceManager.GetString(typeof(Strings), "ErrFileTransferDuplicate");
+                                str = SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "ErrFileTransferDuplicate");
                                 break;
                             case ErrorCodes.Nmp_DcFileSize:
-                                str = ResourceManager.GetString(typeof(Strings), "FileSizeError");
+                                str = SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "FileSizeError");
                                 break;
                             case ErrorCodes.Nmp_DcFileCrc:
-                                str = ResourceManager.GetString(typeof(Strings), "FileCRCError");
+                                str = SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "FileCRCError");
                                 break;
                             // The literal code 770 has its own message. Any code not listed gets
                             // the generic DirectoryInfoFailed text.
                             case 770:
-                                str = ResourceManager.GetString(typeof(Strings), "ErrCmdGroupNotFound");
+                                str = SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "ErrCmdGroupNotFound");
                                 break;
                             default:
-                                str = ResourceManager.GetString(typeof(Strings), "DirectoryInfoFailed");
+                                str = SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "DirectoryInfoFailed");
                                 break;
                         }
                         handler.Exception = new Exception(str);
@@ -722,25 +722,25 @@ namespace PELTELOR.ElreVia.OnlineManager
                     switch (nError)
                     {
                         case ErrorCodes.Nmo_DcAccessError:
-                            str = ResourceManager.GetString(typeof(Strings), "InvalidFile");
+                            str = SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "InvalidFile");
                             break;
                         case ErrorCodes.Nmo_DcInvalidId:
-                            str = ResourceManager.GetString(typeof(Strings), "CommunicationError");
+                            str = SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "CommunicationError");
                             break;
                         case ErrorCodes.Nmo_DcInvalidResult:
-                            str = ResourceManager.GetString(typeof(Strings), "ErrInvalidResultPackage");
+                            str = SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "ErrInvalidResultPackage");
                             break;
                         case ErrorCodes.Nmo_DcDuplicateFileTransfer:
-                            str = ResourceManager.GetString(typeof(Strings), "ErrFileTransferDuplicate");
+                            str = SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "ErrFileTransferDuplicate");
                             break;
                         case ErrorCodes.Nmp_DcFileSize:
-                            str = ResourceManager.GetString(typeof(Strings), "FileSizeError");
+                            str = SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "FileSizeError");
                             break;
                         case ErrorCodes.Nmp_DcFileCrc:
-                            str = ResourceManager.GetString(typeof(Strings), "FileCRCError");
+                            str = SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "FileCRCError");
                             break;
                         default:
-                            str = ResourceManager.GetString(typeof(Strings), "RenameFailed");
+                            str = SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "RenameFailed");
                             break;
                     }
                     _handler.Exception = new Exception(str);
@@ -818,25 +818,25 @@ namespace PELTELOR.ElreVia.OnlineManager
                     switch (nError)
                     {
                         case ErrorCodes.Nmo_DcAccessError:
-                            str = ResourceManager.GetString(typeof(Strings), "InvalidFile");
+                            str = SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "InvalidFile");
                             break;
                         case ErrorCodes.Nmo_DcInvalidId:
-                            str = ResourceManager.GetString(typeof(Strings), "CommunicationError");
+                            str = SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "CommunicationError");
                             break;
                         case ErrorCodes.Nmo_DcInvalidResult:
-                            str = ResourceManager.GetString(typeof(Strings), "ErrInvalidResultPackage");
+                            str = SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "ErrInvalidResultPackage");
                             break;
                         case ErrorCodes.Nmo_DcDuplicateFileTransfer:
-                            str = ResourceManager.GetString(typeof(Strings), "ErrFileTransferDuplicate");
+                            str = SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "ErrFileTransferDuplicate");
                             break;
                         case ErrorCodes.Nmp_DcFileSize:
-                            str = ResourceManager.GetString(typeof(Strings), "FileSizeError");
+                            str = SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "FileSizeError");
                             break;
                         case ErrorCodes.Nmp_DcFileCrc:
-                            str = ResourceManager.GetString(typeof(Strings), "FileCRCError");
+                            str = SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "FileCRCError");
                             break;
                         default:
-                            str = ResourceManager.GetString(typeof(Strings), "CreateDirectoryFailed");
+                            str = SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "CreateDirectoryFailed");
                             break;
                     }
                     // Thrown inside the try, so it passes through the general catch below before
@@ -941,25 +941,25 @@ namespace PELTELOR.ElreVia.OnlineManager
                     switch (nError)
                     {
                         case ErrorCodes.Nmo_DcAccessError:
-                            str = ResourceManager.GetString(typeof(Strings), "InvalidFile");
+                            str = SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "InvalidFile");
                             break;
                         case ErrorCodes.Nmo_DcInvalidId:
-                            str = ResourceManager.GetString(typeof(Strings), "CommunicationError");
+                            str = SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "CommunicationError");
                             break;
                         case ErrorCodes.Nmo_DcInvalidResult:
-                            str = ResourceManager.GetString(typeof(Strings), "ErrInvalidResultPackage");
+                            str = SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "ErrInvalidResultPackage");
                             break;
                         case ErrorCodes.Nmo_DcDuplicateFileTransfer:
-                            str = ResourceManager.GetString(typeof(Strings), "ErrFileTransferDuplicate");
+                            str = SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "ErrFileTransferDuplicate");
                             break;
                         case ErrorCodes.Nmp_DcFileSize:
-                            str = ResourceManager.GetString(typeof(Strings), "FileSizeError");
+                            str = SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "FileSizeError");
                             break;
                         case ErrorCodes.Nmp_DcFileCrc:
-                            str = ResourceManager.GetString(typeof(Strings), "FileCRCError");
+                            str = SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "FileCRCError");
                             break;
                         default:
-                            str = ResourceManager.GetString(typeof(Strings), "RenameFailed");
+                            str = SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "RenameFailed");
                             break;
                     }
                     _handler.Exception = new Exception(str);

@@ -537,6 +537,11 @@ namespace PELTELOR.ElreVia.OnlineManager
 			get { return null; }
 		}
 
+		public IExpression Condition
+		{
+			get { return null; }
+		}
+
 		private ICompiledType _type;
 	}
 }

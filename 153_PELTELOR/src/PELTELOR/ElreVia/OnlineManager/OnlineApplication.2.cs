@@ -249,10 +249,10 @@ public unsafe partial class OnlineApplication : IOnlineApplication17, IOnlineApp
 			throw new ObjectDisposedException( this.GetType().Name );
 
 		// This handler runs before the reset is sent, even if the device later rejects it.
-		if ( az != null )
+		if ( BeforeApplicationReset != null )
 		{
 			OnlineResetEventArgs e = new OnlineResetEventArgs( ApplicationGuid, option );
-			az( this, e );
+			BeforeApplicationReset( this, e );
 		}
 
 		// Unlike Stop and SingleCycle, Reset does not require a login. It uses GetDevice and
@@ -279,10 +279,10 @@ public unsafe partial class OnlineApplication : IOnlineApplication17, IOnlineApp
 		}
 
 		// This handler and the state reset below run only if no error tag was returned.
-		if ( aw != null )
+		if ( AfterApplicationReset != null )
 		{
 			OnlineResetEventArgs e = new OnlineResetEventArgs( ApplicationGuid, option );
-			aw( this, e );
+			AfterApplicationReset( this, e );
 		}
 
 		ResetForceList();
@@ -305,68 +305,68 @@ public unsafe partial class OnlineApplication : IOnlineApplication17, IOnlineApp
 
 	public event BeforeApplicationLoginEventHandler BeforeApplicationLogin
 	{
-		add { af += value; }
-		remove { af -= value; }
+		add { _onApplicationBeforeLogin += value; }
+		remove { _onApplicationBeforeLogin -= value; }
 	}
 
 	public event AfterApplicationLoginEventHandler AfterApplicationLogin
 	{
-		add { ag += value; }
-		remove { ag -= value; }
+		add { _onApplicationAfterLogin += value; }
+		remove { _onApplicationAfterLogin -= value; }
 	}
 
 	public event BeforeApplicationLogoutEventHandler BeforeApplicationLogout
 	{
-		add { ah += value; }
-		remove { ah -= value; }
+		add { _onApplicationBeforeLogout += value; }
+		remove { _onApplicationBeforeLogout -= value; }
 	}
 
 	public event AfterApplicationLogoutEventHandler AfterApplicationLogout
 	{
-		add { aj += value; }
-		remove { aj -= value; }
+		add { _onApplicationAfterLogout += value; }
+		remove { _onApplicationAfterLogout -= value; }
 	}
 
 	public event ApplicationStateChangedEventHandler ApplicationStateChanged
 	{
-		add { ak += value; }
-		remove { ak -= value; }
+		add { _onApplicationStateChanged += value; }
+		remove { _onApplicationStateChanged -= value; }
 	}
 
 	public event OperatingStateChangedEventHandler OperatingStateChanged
 	{
-		add { al += value; }
-		remove { al -= value; }
+		add { _onOperatingStateChanged += value; }
+		remove { _onOperatingStateChanged -= value; }
 	}
 
 	public event CurrentPositionChangedEventHandler CurrentPositionChanged
 	{
-		add { am += value; }
-		remove { am -= value; }
+		add { _onCurrentPositionChanged += value; }
+		remove { _onCurrentPositionChanged -= value; }
 	}
 
 	public event BeforeApplicationDownloadEventHandler BeforeApplicationDownload
 	{
-		add { an += value; }
-		remove { an -= value; }
+		add { _onApplicationBeforeDownload += value; }
+		remove { _onApplicationBeforeDownload -= value; }
 	}
 
 	public event DuringApplicationDownloadEventHandler DuringApplicationDownload
 	{
-		add { ao += value; }
-		remove { ao -= value; }
+		add { _onApplicationDuringDownload += value; }
+		remove { _onApplicationDuringDownload -= value; }
 	}
 
 	public event AfterApplicationDownloadEventHandler AfterApplicationDownload
 	{
-		add { ap += value; }
-		remove { ap -= value; }
+		add { _onApplicationAfterDownload += value; }
+		remove { _onApplicationAfterDownload -= value; }
 	}
 
 	public event AfterApplicationDownload2EventHandler AfterApplicationDownload2
 	{
-		add { aq += value; }
-		remove { aq -= value; }
+		add { _onApplicationAfterDownload2 += value; }
+		remove { _onApplicationAfterDownload2 -= value; }
 	}
 
 	#endregion

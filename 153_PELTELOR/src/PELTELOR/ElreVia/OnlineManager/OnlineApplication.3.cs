@@ -182,7 +182,7 @@ namespace PELTELOR.ElreVia.OnlineManager
 				return;
 			try
 			{
-				IVarRef varRef = LanguageModelMgr.GetVarReference(stInstancePath);
+				IVarRef varRef = SystemInstances.LanguageModelMgr.GetVarReference(stInstancePath);
 				if (varRef != null && varRef.AddressInfo is IAbsoluteAddressInfo)
 				{
 					IAbsoluteAddressInfo addressInfo = varRef.AddressInfo as IAbsoluteAddressInfo;

@@ -344,10 +344,10 @@ namespace PELTELOR.ElreVia.OnlineManager
 				{
 					return;
 				}
-				if (this.ax != null)//raise event
+				if (this.BeforeMonitoringCycleStarting != null)//raise event
 				{
 					OnlineEventArgs args = new OnlineEventArgs(this.ApplicationGuid);
-					this.ax(this, args);
+					this.BeforeMonitoringCycleStarting(this, args);
 				}
 			}
 			// always read watch list before monitoring
@@ -632,10 +632,10 @@ namespace PELTELOR.ElreVia.OnlineManager
 						Debug.WriteLine(e);
 					}
 				}
-				else if (this.ay != null)//raise event
+				else if (this.AfterMonitoringCycleFinished != null)//raise event
 				{
 					OnlineEventArgs args = new OnlineEventArgs(this.ApplicationGuid);
-					this.ay(this, args);
+					this.AfterMonitoringCycleFinished(this, args);
 				}
 			}
 		}
@@ -843,10 +843,10 @@ namespace PELTELOR.ElreVia.OnlineManager
 
 		internal void OnBeforeDownload(ushort usCmd)
 		{
-			if (this.an != null)//raise event
+			if (this._onApplicationBeforeDownload != null)//raise event
 			{
 				OnlineCancelDownloadEventArgs args = new OnlineCancelDownloadEventArgs(this.ApplicationGuid, this.GetKindof(usCmd));
-				this.an(this, args);
+				this._onApplicationBeforeDownload(this, args);
 				// A handler vetoes the download by setting Exception, which is rethrown to the
 				// caller.
 				if (args.Exception != null)
@@ -855,26 +855,26 @@ namespace PELTELOR.ElreVia.OnlineManager
 		}
 		internal void OnDuringDownload(ushort usCmd, Exception ex)
 		{
-			if (this.ao != null)//raise event
+			if (this._onApplicationDuringDownload != null)//raise event
 			{
 				OnlineDownloadEventArgs2 args = new OnlineDownloadEventArgs2(this.ApplicationGuid, this.GetKindof(usCmd), ex);
-				this.ao(this, args);
+				this._onApplicationDuringDownload(this, args);
 			}
 		}
 		internal void OnAfterDownload(ushort usCmd, Exception ex)
 		{
-			if (this.ap != null)//raise event
+			if (this._onApplicationAfterDownload != null)//raise event
 			{
 				OnlineDownloadEventArgs2 args = new OnlineDownloadEventArgs2(this.ApplicationGuid, this.GetKindof(usCmd), ex);
-				this.ap(this, args);
+				this._onApplicationAfterDownload(this, args);
 			}
 		}
 		internal void OnAfterDownload2(ushort usCmd)
 		{
-			if (this.aq != null)//raise event
+			if (this._onApplicationAfterDownload2 != null)//raise event
 			{
 				OnlineDownloadEventArgs args = new OnlineDownloadEventArgs(this.ApplicationGuid, this.GetKindof(usCmd));
-				this.aq(this, args);
+				this._onApplicationAfterDownload2(this, args);
 			}
 		}
 	}

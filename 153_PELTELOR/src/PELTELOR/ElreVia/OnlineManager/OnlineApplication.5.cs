@@ -591,13 +591,13 @@ namespace PELTELOR.ElreVia.OnlineManager
                 _readStatusAsyncResult = null;
                 // Events are raised after all fields are updated, and only for values that
                 // changed.
-                if (OldAppState != _appState && ak != null)
-                    ak(this, new OnlineEventArgs(ApplicationGuid));
-                if (OldOpState != _opState && al != null)
-                    al(this, new OnlineEventArgs(ApplicationGuid));
-                if (!IDataLocationEquals(OldPosLoc, _dlCurrentPosition) && am != null)
+                if (OldAppState != _appState && _onApplicationStateChanged != null)
+                    _onApplicationStateChanged(this, new OnlineEventArgs(ApplicationGuid));
+                if (OldOpState != _opState && _onOperatingStateChanged != null)
+                    _onOperatingStateChanged(this, new OnlineEventArgs(ApplicationGuid));
+                if (!IDataLocationEquals(OldPosLoc, _dlCurrentPosition) && _onCurrentPositionChanged != null)
                 {
-                    am(this, new OnlineEventArgs(ApplicationGuid));
+                    _onCurrentPositionChanged(this, new OnlineEventArgs(ApplicationGuid));
                 }
             }
         }

@@ -249,10 +249,10 @@ namespace PELTELOR.ElreVia.OnlineManager
         {
             if (!bForced)
             {
-                if (ah != null)
+                if (_onApplicationBeforeLogout != null)
                 {
                     OnlineCancelEventArgs e = new OnlineCancelEventArgs(this.ApplicationGuid);
-                    ah(this, e);
+                    _onApplicationBeforeLogout(this, e);
                     if (e.Exception != null)
                         throw e.Exception;
                 }
@@ -304,8 +304,8 @@ namespace PELTELOR.ElreVia.OnlineManager
                 _monitoringAsyncResult = null;
                 _readStatusAsyncResult = null;
                 _flowAsyncResult = null;
-                if (aj != null)
-                    aj(this, new OnlineEventArgs(this.ApplicationGuid));
+                if (_onApplicationAfterLogout != null)
+                    _onApplicationAfterLogout(this, new OnlineEventArgs(this.ApplicationGuid));
 
                 // if last logout, stop the monitoring timer
                 if (MonitoringTimerController.ApplicationMonitoringTimer.Enabled
@@ -787,8 +787,8 @@ namespace PELTELOR.ElreVia.OnlineManager
 
         protected virtual void OnFlowControlEnabledChanged(EventArgs e)
         {
-            if (ba != null)
-                ba(this, e);
+            if (_eventHandler != null)
+                _eventHandler(this, e);
         }
 
         /// <summary>
@@ -801,27 +801,27 @@ namespace PELTELOR.ElreVia.OnlineManager
             add
             {
                 EventHandler oldValue;
-                EventHandler assumedValue = ba;
+                EventHandler assumedValue = _eventHandler;
                 EventHandler newValue;
                 do
                 {
                     oldValue = assumedValue;
                     newValue = (EventHandler)Delegate.Combine(oldValue, value);
                     assumedValue = System.Threading.Interlocked.CompareExchange<EventHandler>(
-                        ref ba, newValue, oldValue);
+                        ref _eventHandler, newValue, oldValue);
                 } while (assumedValue != oldValue);
             }
             remove
             {
                 EventHandler oldValue;
-                EventHandler assumedValue = ba;
+                EventHandler assumedValue = _eventHandler;
                 EventHandler newValue;
                 do
                 {
                     oldValue = assumedValue;
                     newValue = (EventHandler)Delegate.Remove(oldValue, value);
                     assumedValue = System.Threading.Interlocked.CompareExchange<EventHandler>(
-                        ref ba, newValue, oldValue);
+                        ref _eventHandler, newValue, oldValue);
                 } while (assumedValue != oldValue);
             }
         }

@@ -111,10 +111,10 @@ namespace PELTELOR.ElreVia.OnlineManager
 				if (this._appState != ApplicationState.Undefined)
 				{
 					this._appState = ApplicationState.Undefined;
-					if (this.ak != null)
+					if (this._onApplicationStateChanged != null)
 					{
 						// occurs ApplicationStateChanged-Event with modified Argument
-						this.ak(this, new OnlineEventArgs(ApplicationGuid));
+						this._onApplicationStateChanged(this, new OnlineEventArgs(ApplicationGuid));
 					}
 				}
 			}
@@ -197,10 +197,10 @@ namespace PELTELOR.ElreVia.OnlineManager
 				{
 					this._appState = ApplicationState.Undefined;
 
-					if (this.ak != null)
+					if (this._onApplicationStateChanged != null)
 					{
 						// occurs ApplicationStateChanged-Event with modified Argument
-						this.ak(this, new OnlineEventArgs(ApplicationGuid));
+						this._onApplicationStateChanged(this, new OnlineEventArgs(ApplicationGuid));
 					}
 				}
 			}
@@ -446,9 +446,9 @@ namespace PELTELOR.ElreVia.OnlineManager
 			// The event fires when anything was written, including flow values only.
 			if (Expressions.Count > 0 || bFlow)
 			{
-				if (this.at != null)
+				if (this.OnWritingVariables != null)
 				{
-					this.at(this, new OnlineEventArgs(ApplicationGuid));
+					this.OnWritingVariables(this, new OnlineEventArgs(ApplicationGuid));
 				}
 			}
 		}
@@ -517,9 +517,9 @@ namespace PELTELOR.ElreVia.OnlineManager
 				monexpr.PreparedValue = null;
 			}
 
-			if (Expressions.Count > 0 && this.ar != null)
+			if (Expressions.Count > 0 && this.OnForcingVariables != null)
 			{
-				this.ar(this, new OnlineEventArgs(ApplicationGuid));
+				this.OnForcingVariables(this, new OnlineEventArgs(ApplicationGuid));
 			}
 		}
 
@@ -577,9 +577,9 @@ namespace PELTELOR.ElreVia.OnlineManager
 			// The stored current debug position is dropped because it no longer holds once the
 			// application runs.
 			this._dlCurrentPosition = null;
-			if (this.am != null)
+			if (this._onCurrentPositionChanged != null)
 			{
-				this.am(this, new OnlineEventArgs(ApplicationGuid));
+				this._onCurrentPositionChanged(this, new OnlineEventArgs(ApplicationGuid));
 			}
 
 			// status update 

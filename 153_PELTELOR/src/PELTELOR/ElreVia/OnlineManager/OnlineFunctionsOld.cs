@@ -309,6 +309,8 @@ namespace PELTELOR.ElreVia.OnlineManager
 
 		public IBreakpoint Breakpoint { get { return null; } }
 
+		public IExpression Condition { get { return null; } }
+
 		public ICodeGeneratorAttributes CGAttributes { get { return null; } set { } }
 
 		public void AddError(string stError) { }

@@ -19,7 +19,8 @@ namespace PELTELOR.ElreVia.OnlineManager
 		AppName = 16,
 		AppAccess = 17,
 		ParentAppName = 18,
-		Result = 1
+		Result = 1,
+		ParentApp = ParentAppName,
 	}
 
 	#endregion

@@ -21,6 +21,9 @@ namespace PELTELOR.ElreVia.OnlineManager
 		ResAppInfo = 17,
 		PersistentInfo = 18,
 		NotSupported = 65407,
+		// Other names of the reply and the persistent info that the callers use.
+		AppLoginResult = Reply,
+		Persist = PersistentInfo,
 	}
 
 	#endregion

@@ -27,6 +27,13 @@ namespace PELTELOR.ElreVia.OnlineManager
 		DebugTaskIndex = 23,
 		Version = 24,
 		UserNotify = 25,
+		// The request of the status (application id, flags, count of breakpoints) and the parts of
+		// its reply (status, call stack entries).
+		AppId = 16,
+		AppFlags = 18,
+		BPCount = 26,
+		AppStatus = 27,
+		CallStackEntry = 131,
 	}
 
 	#endregion

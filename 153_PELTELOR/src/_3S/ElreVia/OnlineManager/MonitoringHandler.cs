@@ -98,6 +98,14 @@ namespace PELTELOR.ElreVia.OnlineManager
 		Division                 = 4,
 		Modulo                   = 5,
 		CastUnsignedToSigned     = 6,
+		// The operators of an address calculation (address, contents, component, subscript,
+		// dereference, call).
+		Address = 7,
+		Contents = 8,
+		Component = 9,
+		Subscript = 10,
+		Dereference = 11,
+		Call = 12,
 	}
 
 	/// <summary>
@@ -150,6 +158,31 @@ namespace PELTELOR.ElreVia.OnlineManager
 		PropertyCallInfo = 39,
 		FunctionCallData = 40,
 		FunctionParameterInfoData = 41,
+		// The tags of the address info writers: the read and write request, an application header,
+		// a container, and the parts of an address (component, bit access, dereference, stack
+		// relative address, index calculation, operator calculation, property, signed constant).
+		Read = 139,
+		Write = 140,
+		AppHeader = 141,
+		Container = 142,
+		Component = 143,
+		CrossReference = 144,
+		BitAccess = 145,
+		Dereference = 146,
+		StackRelativeAddress = 147,
+		IndexOffsetAddress = 148,
+		Calculation = 149,
+		ExtendedPouInstance = 150,
+		ExtendedProperty = 151,
+		Bitoffset = 42,
+		Dereferoffset = 43,
+		Stackaddress = 44,
+		ElementSizeIndex = 45,
+		IndexOffsetInfoIndex = 46,
+		IndexOffsetInfoElement = 47,
+		CalculationAddress = 48,
+		PropOffsetAddr = 49,
+		Lorvara = 50,
 	};
 
 	/// <summary>

@@ -145,7 +145,12 @@ namespace PELTELOR.ElreVia.OnlineManager
 		/// </summary>
 		AppCreateBootprojectFailed = 1292,
 		AppBPConditionTooComplex = 1293,
-		AppBPBreakpointNotSet = 1294
+		AppBPBreakpointNotSet = 1294,
+		// Other names of Ok that the callers use.
+		OK = Ok,
+		SUCCESS = Ok,
+		Success = Ok,
+		NoError = Ok,
 	};
 
 	#endregion

@@ -1,0 +1,13 @@
+// Part of the stand-in for the platform: the byte order of a target's code generator.
+namespace PELTELOR.ElreVia.Core.LanguageModel
+{
+    public enum ByteOrder
+    {
+        Intel,
+        Motorola,
+        IntelByteOrder = Intel,
+        MotorolaByteOrder = Motorola,
+        LittleEndian = Intel,
+        BigEndian = Motorola
+    }
+}

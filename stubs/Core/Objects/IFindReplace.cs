@@ -1,0 +1,34 @@
+// Part of the stand-in for the platform: an object (or embedded object) whose texts find and replace
+// search, as blocks of text whose line starts map back to positions of the object.
+namespace PELTELOR.ElreVia.Core.Objects
+{
+    /// <summary>A searched text: PositionIds[i] is the position id of the line that starts at
+    /// PositionOffsets[i] in Text.</summary>
+    public class SearchableTextBlock
+    {
+        public string Text;
+
+        public long[] PositionIds;
+
+        public int[] PositionOffsets;
+    }
+
+    public interface IFindReplace
+    {
+        /// <summary>The position shown to the user, null where it no longer exists.</summary>
+        string GetPositionText(long nPosition);
+
+        /// <summary>The text at the position (the word or line where nLength is 0, which then are set).</summary>
+        string GetContentString(ref long nPosition, ref int nLength, bool bWord);
+
+        SearchableTextBlock[] GetSearchableTextBlocks();
+
+        void Replace(long nPosition, int nLength, string stReplacement);
+    }
+
+    public interface IFindReplace2 : IFindReplace
+    {
+        /// <summary>The blocks with only the text of the selection searchable.</summary>
+        SearchableTextBlock[] GetSearchableTextBlocks(long nPosition, int nLength);
+    }
+}

@@ -1,0 +1,67 @@
+// Part of the stand-in for the platform: refactoring (renaming across the project) that the objects
+// take part in, the operations that it performs and the service that helps the objects with it
+// (PELTELOR.ElreVia.Refactoring).
+using System;
+using System.Collections.Generic;
+using PELTELOR.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.TextDocument;
+
+namespace PELTELOR.ElreVia.Refactoring
+{
+    public interface IRefactoringOperation
+    {
+    }
+
+    public interface IRefactoringRenameOperation : IRefactoringOperation
+    {
+    }
+
+    /// <summary>The operations performed together.</summary>
+    public interface IMultiRefactoringOperation : IEnumerable<IRefactoringOperation>
+    {
+        IRefactoringOperation this[int nIndex] { get; }
+    }
+
+    public class RefactoringExecutionPerformerEventArgs : EventArgs
+    {
+        private readonly IMultiRefactoringOperation _operation;
+
+        public RefactoringExecutionPerformerEventArgs(IMultiRefactoringOperation operation)
+        {
+            _operation = operation;
+        }
+
+        public IMultiRefactoringOperation Operation
+        {
+            get { return _operation; }
+        }
+    }
+
+    /// <summary>The cross references within one object that an operation changes.</summary>
+    public interface ICrossRefCollection : IEnumerable<ICrossReferenceNode>
+    {
+    }
+
+    public interface ISupportRefactoring
+    {
+        bool Supports(Type operation);
+
+        /// <summary>Changes the object at the cross references; true where it changed.</summary>
+        bool Perform(RefactoringExecutionPerformerEventArgs args, ICrossRefCollection crossReferences);
+    }
+
+    public interface IRefactoringHelper
+    {
+        /// <summary>The collection of the cross references that the operation changes.</summary>
+        ICrossRefCollection CreateCrossRefCollection(IEnumerable<ICrossReferenceNode> crossReferences, IRefactoringOperation operation);
+
+        /// <summary>Renames in the text of the object at the cross references; true where it changed.</summary>
+        bool PerformRenameInText(ICrossRefCollection crossReferences, IEmbeddedObject embeddedObject, ITextDocument textDocument);
+    }
+
+    public interface IRefactoringService
+    {
+        IRefactoringHelper Helper { get; }
+    }
+}
