@@ -609,7 +609,7 @@ using Utilities               = PELTELOR.ElreVia.Utilities;
 				string stBlockStart = GetDeclStringBlockStart(declaration);
 				string stBlockEnd = GetDeclStringBlockEnd(declaration);
 
-				// The block starts with the scope's enum name followed by " CONSTANT", " RETAIN"
+				// The block starts with the scope's block keyword followed by " CONSTANT", " RETAIN"
 				// and " PERSISTENT" as flagged, and ends with "END_VAR".
 				string stBlockDecl = String.Format("\n{0}\n{1}{2}", stBlockStart, stDecl, stBlockEnd);
 				if (!bIndented)
@@ -674,7 +674,11 @@ using Utilities               = PELTELOR.ElreVia.Utilities;
 		{
 			Debug.Assert(null != declaration);
 
-			string stAttr = declaration.Scope.ToString();
+			// The scope's block keyword (the enum's names are no keywords).
+			string stAttr = new Dictionary<VarDeclarationScope, string> { { VarDeclarationScope.Local, "VAR" }, { VarDeclarationScope.Input, "VAR_INPUT" },
+				{ VarDeclarationScope.Output, "VAR_OUTPUT" }, { VarDeclarationScope.InOut, "VAR_IN_OUT" }, { VarDeclarationScope.Global, "VAR_GLOBAL" },
+				{ VarDeclarationScope.External, "VAR_EXTERNAL" }, { VarDeclarationScope.Temp, "VAR_TEMP" }, { VarDeclarationScope.GlobalConfig, "VAR_CONFIG" },
+				{ VarDeclarationScope.GlobalAccess, "VAR_ACCESS" } }[declaration.Scope];
 			if (0 != (declaration.Flags & VarDeclarationFlags.Constant))
 			{
 				stAttr += " CONSTANT";

@@ -132,7 +132,7 @@ namespace PELTELOR.ElreVia.PropertyObject
 
             // Get first token
             IToken token;
-            TokenType nTokenType = scanner.Match(TokenType.Identifier, true, out token);
+            TokenType nTokenType = (TokenType)scanner.Match(TokenType.Identifier, true, out token);
 
             // Return successfully for identifiers matching the entire string
             return (nTokenType > 0);

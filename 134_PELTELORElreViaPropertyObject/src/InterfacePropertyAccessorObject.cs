@@ -10,7 +10,6 @@ using PELTELOR.ElreVia.ApplicationObject;
 using PELTELOR.ElreVia.PlcLogicObject;
 using PELTELOR.ElreVia.GVLObject;
 using PELTELOR.ElreVia.POUObject;
-using InputAssistant;
 
 namespace PELTELOR.ElreVia.PropertyObject
 {

@@ -1,6 +1,6 @@
 using System.Windows.Forms;
 
-using PELTELOR.ElreVia.Core.SystemInstances;
+using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Options;
 using PELTELOR.ElreVia.Core.LanguageModel;
 
@@ -38,7 +38,7 @@ namespace PELTELOR.ElreVia.PropertyObject
 		{
 			get
 			{
-				return OptionStorage.GetRootKey(OptionRoot.Srv).CreateSubKey(SUB_KEY);
+				return SystemInstances.OptionStorage.GetRootKey(OptionRoot.Srv).CreateSubKey(SUB_KEY);
 			}
 		}
 
@@ -46,7 +46,7 @@ namespace PELTELOR.ElreVia.PropertyObject
 		{
 			get
 			{
-				return OptionStorage.GetRootKey(OptionRoot.Srv).CreateSubKey(SUB_KEY_POU);
+				return SystemInstances.OptionStorage.GetRootKey(OptionRoot.Srv).CreateSubKey(SUB_KEY_POU);
 			}
 		}
 	}

@@ -10,7 +10,6 @@ using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Options;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.Core.Views;
-using PELTELOR.ElreVia.Core.SystemInstances;
 using PELTELOR.ElreVia.Core.OnlineHelp;
 using PELTELOR.ElreVia.Core.Objects;
 
@@ -190,7 +189,7 @@ namespace PELTELOR.ElreVia.PropertyObject
 
 			if (mgr.CompilerVersionToUse() >= v && _bPOUMethod)
 			{
-				IScanner scanner = LanguageModelMgr.CreateScanner(string.Empty, false, false, false, false);
+				IScanner scanner = SystemInstances.LanguageModelMgr.CreateScanner(string.Empty, false, false, false, false);
 				// The empty first entry stands for no access keyword.
 				_accessComboBox.Items.Add(string.Empty);
 				_accessComboBox.Items.Add(scanner.GetOperatorText(Operator.OP_PROPERTY_PUBLIC) + " ");
@@ -306,7 +305,7 @@ namespace PELTELOR.ElreVia.PropertyObject
 				string stName = _nameTextBox.Text.Trim();
 				if (!PropertyObject.CheckIdentifier(stName))
 				{
-					stMessage = Engine.ResourceManager.GetString(typeof(Strings), "NameMustBeIdentifier");
+					stMessage = SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "NameMustBeIdentifier");
 					failedControl = _nameTextBox;
 					return false;
 				}
@@ -314,7 +313,7 @@ namespace PELTELOR.ElreVia.PropertyObject
 				string stReturnType = _returnTypeTextBox.Text.Trim();
 				if (stReturnType.Length == 0)
 				{
-					stMessage = Engine.ResourceManager.GetString(typeof(Strings), "EmptyReturnType");
+					stMessage = SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "EmptyReturnType");
 					failedControl = _returnTypeTextBox;
 					return false;
 				}
@@ -324,7 +323,7 @@ namespace PELTELOR.ElreVia.PropertyObject
 			{
 				if (_languageComboBox.SelectedItem == null)
 				{
-					stMessage = Engine.ResourceManager.GetString(typeof(Strings), "NoLanguageSelected");
+					stMessage = SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "NoLanguageSelected");
 					failedControl = _languageComboBox;
 					return false;
 				}
@@ -344,7 +343,7 @@ namespace PELTELOR.ElreVia.PropertyObject
 		{
 			get
 			{
-				IProject proj = Engine.Projects.PrimaryProject;
+				IProject proj = SystemInstances.Engine.Projects.PrimaryProject;
 				System.Diagnostics.Debug.Assert(proj != null);
 				var nodes = proj.SelectedSVNodes;
 				if (nodes != null && nodes.Length == 1)
@@ -386,7 +385,7 @@ namespace PELTELOR.ElreVia.PropertyObject
 			if (stItf == null)
 				throw new ArgumentNullException("stItf");
 
-			IScanner scanner = LanguageModelMgr.CreateScanner(stItf, false, false, false, false);
+			IScanner scanner = SystemInstances.LanguageModelMgr.CreateScanner(stItf, false, false, false, false);
 			IToken token = null;
 			// Only text starting "PROPERTY name :" is parsed. Otherwise the return type box keeps
 			// its current text.
@@ -394,7 +393,7 @@ namespace PELTELOR.ElreVia.PropertyObject
 				&& scanner.GetNext(out token) == TokenType.Identifier
 				&& scanner.GetNext(out token) == TokenType.Operator && scanner.GetOperator(token) == Operator.OP_COLON)
 			{
-				IParser parser = LanguageModelMgr.CreateParser(scanner);
+				IParser parser = SystemInstances.LanguageModelMgr.CreateParser(scanner);
 				ICompiledType type = parser.ParseTypeDeclaration();
 
 				if (type != null)

@@ -13,6 +13,7 @@ using PELTELOR.ElreVia.STSnippetProvider;
 using PELTELOR.ElreVia.Core;
 using System.Xml;
 using PELTELOR.ElreVia.Refactoring;
+using PELTELOR.ElreVia.LanguageModelUtilities;
 
 namespace PELTELOR.ElreVia.STObject
 {

@@ -39,18 +39,18 @@ namespace PELTELOR.ElreVia.DeviceRepository
 			}
 		}
 
-		/// <summary>The last location of the dialog; the default location where none is stored.</summary>
+		/// <summary>The last location of the dialog (kept as text: an archive holds no drawing types); the default location where none is stored.</summary>
 		internal static Point DeviceRepositoryDialogWindowLocation
 		{
-			get { return OptionKey.HasValue(DIALOG_LOCATION, typeof(Point)) ? (Point)OptionKey[DIALOG_LOCATION] : new Point(100, 100); }
-			set { OptionKey[DIALOG_LOCATION] = value; }
+			get { return OptionKey.HasValue(DIALOG_LOCATION, typeof(string)) ? (Point)new PointConverter().ConvertFromInvariantString((string)OptionKey[DIALOG_LOCATION]) : new Point(100, 100); }
+			set { OptionKey[DIALOG_LOCATION] = new PointConverter().ConvertToInvariantString(value); }
 		}
 
-		/// <summary>The last size of the dialog; the size of its design where none is stored.</summary>
+		/// <summary>The last size of the dialog (kept as text); the size of its design where none is stored.</summary>
 		internal static Size DeviceRepositoryDialogWindowSize
 		{
-			get { return OptionKey.HasValue(DIALOG_SIZE, typeof(Size)) ? (Size)OptionKey[DIALOG_SIZE] : new Size(640, 480); }
-			set { OptionKey[DIALOG_SIZE] = value; }
+			get { return OptionKey.HasValue(DIALOG_SIZE, typeof(string)) ? (Size)new SizeConverter().ConvertFromInvariantString((string)OptionKey[DIALOG_SIZE]) : new Size(640, 480); }
+			set { OptionKey[DIALOG_SIZE] = new SizeConverter().ConvertToInvariantString(value); }
 		}
 
 		/// <summary>The vendor chosen last in the catalogue, null for all vendors.</summary>

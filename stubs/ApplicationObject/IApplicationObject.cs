@@ -10,6 +10,9 @@ namespace PELTELOR.ElreVia.ApplicationObject
     {
         /// <summary>The GUID of the application on the device (the object's own).</summary>
         Guid ApplicationGuid { get; }
+
+        /// <summary>The device (PLC) whose application this is.</summary>
+        Guid DeviceGuid { get; }
     }
 
     public interface IApplicationObject2 : IApplicationObject { }

@@ -5,7 +5,7 @@ using PELTELOR.ElreVia.Core.Objects;
 
 namespace PELTELOR.ElreVia.ImplementationObject
 {
-    public interface IImplementationObject : IEmbeddedObject
+    public interface IImplementationObject : IEmbeddedObject, PELTELOR.ElreVia.Core.LanguageModel.ILanguageModelSnippetProvider
     {
         /// <summary>The POU (or method, property, action) whose body this is.</summary>
         IObject OwnerObject { get; set; }

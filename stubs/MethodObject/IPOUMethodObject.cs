@@ -1,8 +1,25 @@
-// Part of the stand-in for the platform: a method of a function block or program (part 037's
-// POUMethodObject implements it). The parts only test object types against it.
+// Part of the stand-in for the platform: the methods of function blocks, programs and interfaces
+// (part 037's POUMethodObject and InterfaceMethodObject implement them).
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.ImplementationObject;
+using PELTELOR.ElreVia.VarDeclObject;
+
 namespace PELTELOR.ElreVia.MethodObject
 {
-    public interface IPOUMethodObject
+    public interface IMethodObject : IObject
+    {
+        /// <summary>The declaration part.</summary>
+        IVarDeclObject Interface { get; set; }
+
+        /// <summary>The body, null where the method has none (a method of an interface).</summary>
+        IImplementationObject Implementation { get; set; }
+    }
+
+    public interface IPOUMethodObject : IMethodObject
+    {
+    }
+
+    public interface IInterfaceMethodObject : IMethodObject
     {
     }
 }

@@ -34,3 +34,10 @@ PELTELOR.ElreVia.CodeBlackfin
 PELTELOR.ElreVia.Code166
 PELTELOR.ElreVia.TextDocument
 PELTELOR.ElreVia.CodeTIC28x
+PELTELOR.ElreVia.CodexPIC
+PELTELOR.ElreVia.STObject
+PELTELOR.ElreVia.STSnippetProvider
+PELTELOR.ElreVia.POUObject
+PELTELOR.ElreVia.MethodObject
+PELTELOR.ElreVia.InterfaceObject
+PELTELOR.ElreVia.PropertyObject

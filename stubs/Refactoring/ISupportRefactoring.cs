@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Generic;
 using PELTELOR.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.LanguageModelUtilities;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.TextDocument;
 
@@ -58,10 +59,19 @@ namespace PELTELOR.ElreVia.Refactoring
 
         /// <summary>Renames in the text of the object at the cross references; true where it changed.</summary>
         bool PerformRenameInText(ICrossRefCollection crossReferences, IEmbeddedObject embeddedObject, ITextDocument textDocument);
+
+        /// <summary>Whether one of the embedded objects (the parts of an object) supports the operation.</summary>
+        bool CheckRefactoringSupportForEmbeddedObjects(Type operation, params IEmbeddedObject[] embeddedObjects);
+
+        /// <summary>Performs the operation on the embedded objects; true where one of them changed.</summary>
+        bool PerformRefactoringForEmbeddedObjects(RefactoringExecutionPerformerEventArgs args, ICrossRefCollection crossReferences, params IEmbeddedObject[] embeddedObjects);
     }
 
     public interface IRefactoringService
     {
         IRefactoringHelper Helper { get; }
+
+        /// <summary>Makes the operations that a refactoring adds (see IProvideDependentRefactorings).</summary>
+        IRefactoringOperationFactories Factories { get; }
     }
 }

@@ -161,7 +161,7 @@ namespace PELTELOR.ElreVia.Core.Components
         {
             TypeInformation info = ActiveTypes().FirstOrDefault(t => t.TypeGuid == typeGuid);
             if (info == null)
-                throw new ArgumentException("No type with the GUID " + typeGuid.ToString("B") + " is loaded.");
+                throw new TypeNotFoundException("No type with the GUID " + typeGuid.ToString("B") + " is loaded.");
             return Activator.CreateInstance(info.Type, true);
         }
 

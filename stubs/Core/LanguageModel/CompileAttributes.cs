@@ -6,7 +6,35 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
     {
         /// <summary>The POU is a C++ function outside (no return value pointer is passed).</summary>
         public const string ATTRIBUTE_CPPEXTERNAL = "cpp-external";
+        /// <summary>How a property is monitored: 'variable' (through a watch variable) or 'call'.</summary>
+        public const string ATTRIBUTE_MONITORING = "monitoring";
         /// <summary>The POU is called like a C++ function (return value in registers).</summary>
         public const string ATTRIBUTE_CPPCOMPATIBLE = "cpp-compatible";
+        /// <summary>A variable of a signature that is a property (its Get and Set are the sub-signatures __Get<name>, __Set<name>).</summary>
+        public const string ATTRIBUTE_PROPERTY = "property";
+        /// <summary>The name of the object in the project tree, where it differs from the name in the declaration's header.</summary>
+        public const string ATTRIBUTE_OBJECT_NAME = "object_name";
+        /// <summary>Flags of the signature (a number).</summary>
+        public const string ATTRIBUTE_SIGNATURE_FLAG = "signatureflag";
+        /// <summary>The comment written with the declaration.</summary>
+        public const string ATTRIBUTE_COMMENT = "comment";
+        /// <summary>The documentation comment of the declaration.</summary>
+        public const string ATTRIBUTE_DOCUCOMMENT = "docucomment";
+        /// <summary>The POU is the implicit check of array bounds.</summary>
+        public const string ATTRIBUTE_CHECK_BOUNDS = "checkbounds";
+        /// <summary>The POU is the implicit check of DINT divisors.</summary>
+        public const string ATTRIBUTE_CHECK_DIV_INT32 = "checkdivint32";
+        /// <summary>The POU is the implicit check of LINT divisors.</summary>
+        public const string ATTRIBUTE_CHECK_DIV_INT64 = "checkdivint64";
+        /// <summary>The POU is the implicit check of REAL divisors.</summary>
+        public const string ATTRIBUTE_CHECK_DIV_REAL32 = "checkdivreal32";
+        /// <summary>The POU is the implicit check of LREAL divisors.</summary>
+        public const string ATTRIBUTE_CHECK_DIV_REAL64 = "checkdivreal64";
+        /// <summary>The POU is the implicit check of pointers.</summary>
+        public const string ATTRIBUTE_CHECK_POINTER = "checkpointer";
+        /// <summary>The POU is the implicit check of signed subranges.</summary>
+        public const string ATTRIBUTE_CHECK_RANGE_SIGNED = "checkrangesigned";
+        /// <summary>The POU is the implicit check of unsigned subranges.</summary>
+        public const string ATTRIBUTE_CHECK_RANGE_UNSIGNED = "checkrangeunsigned";
     }
 }

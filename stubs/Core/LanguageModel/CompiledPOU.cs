@@ -23,6 +23,10 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         public string GetAttributeValue(string stAttribute) { return null; }
         public ICompiledType CompiledType { get; private set; }
         public IDataLocation DataLocation { get; private set; }
+        public string Comment { get { return null; } }
+        /// <summary>A variable of the POU's frame: no input, constant or initialised one.</summary>
+        public bool GetFlag(VarFlag flag) { return false; }
+        public bool HasFlag(VarFlag flag) { return false; }
     }
 
     public class Signature : ISignature
@@ -41,6 +45,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
         public int Id { get; private set; }
         public string Name { get; private set; }
+        public string OrgName { get { return Name; } }
+        /// <summary>The code generators' signatures are the application's own.</summary>
+        public string LibraryPath { get { return string.Empty; } }
         public Operator POUType { get; private set; }
         public int Size { get; private set; }
         public int CalleeSize { get; private set; }
@@ -51,6 +58,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         public IVariable[] All { get { return Outputs; } }
         public IDataLocation FPDataLocation { get; set; }
         public int ParentSignatureId { get; set; }
+        public System.Guid ParentObjectGuid { get; set; }
 
         public bool GetFlag(SignatureFlag flag)
         {

@@ -6,8 +6,17 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
     {
         Read,
         Write,
-        Modify
+        Modify,
+        /// <summary>A call of the POU or method.</summary>
+        Execute
     }
+}
+
+// The cross references themselves are in the language model utilities' namespace, where the
+// objects that rename at them (part 077) name them.
+namespace PELTELOR.ElreVia.LanguageModelUtilities
+{
+    using PELTELOR.ElreVia.Core.LanguageModel;
 
     public interface IAccessInfo
     {

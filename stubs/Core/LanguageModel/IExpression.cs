@@ -8,6 +8,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         /// <summary>The type that a reference refers to; the type itself where it is no reference.</summary>
         ICompiledType DeRefType { get; }
 
+        /// <summary>The type that a reference, pointer or array is made of; null for other types.</summary>
+        ICompiledType BaseType { get; }
+
         /// <summary>The size of the type in bytes.</summary>
         int Size(IScope scope);
     }

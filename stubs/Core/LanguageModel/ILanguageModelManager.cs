@@ -18,8 +18,34 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         /// <summary>A scope within the signature of the object (Guid.Empty: the global scope).</summary>
         IPrecompileScope CreatePrecompileScope(Guid objectGuid);
 
+        /// <summary>The signature of the object, null where the context has none.</summary>
+        ISignature GetSignature(Guid objectGuid);
+
+        /// <summary>The signature of the (top level) name, case ignored; null where the context has none.</summary>
+        ISignature GetSignature(string stName);
+
+        /// <summary>The signatures of the object's children (methods, property accessors).</summary>
+        ISignature[] GetSubSignatures(Guid objectGuid);
+
+        /// <summary>The contexts of the libraries that the context uses.</summary>
+        IPreCompileContext[] LibraryContexts { get; }
+
+        /// <summary>The namespace of a library's context (empty for an application).</summary>
+        string Namespace { get; }
+
         /// <summary>What the context knows of the (qualified) identifier, seen from the object.</summary>
         IIdentifierInfo[] GetIdentifierInfo(Guid objectGuid, string stIdentifier);
+    }
+
+    public interface IPreCompileContext2 : IPreCompileContext
+    {
+    }
+
+    public interface IPreCompileContext3 : IPreCompileContext2
+    {
+        /// <summary>The namespace by which this context reaches the library's names (stDefault where it
+        /// doesn't use the library; empty where no namespace is needed).</summary>
+        string GetNamespaceOfLibrary(IPreCompileContext libraryContext, string stDefault);
     }
 
     public interface ISignature
@@ -46,6 +72,12 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
         string Name { get; }
 
+        /// <summary>The name as it was written.</summary>
+        string OrgName { get; }
+
+        /// <summary>The library project that declares the signature; empty where it is the application's own.</summary>
+        string LibraryPath { get; }
+
         /// <summary>The object that declares the signature.</summary>
         Guid ObjectGuid { get; }
 
@@ -59,15 +91,78 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
         /// <summary>The signature that a method's signature belongs to.</summary>
         int ParentSignatureId { get; }
+
+        /// <summary>The object above the declaring object (a method's function block).</summary>
+        Guid ParentObjectGuid { get; }
+    }
+
+    /// <summary>A signature with the base and the interfaces of its declaration (EXTENDS, IMPLEMENTS)
+    /// and its attributes.</summary>
+    public interface ISignature2 : ISignature
+    {
+        /// <summary>The base (EXTENDS) of a function block or interface, null where there is none.</summary>
+        IExpression BaseExpression { get; }
+
+        /// <summary>The interfaces that a function block IMPLEMENTS (or an interface EXTENDS after its first).</summary>
+        IExpression[] InterfaceExpressions { get; }
+
+        /// <summary>The names of the attributes ({attribute '...'} pragmas) of the declaration.</summary>
+        string[] Attributes { get; }
+
+        /// <summary>The variable of the name, case ignored; null where there is none.</summary>
+        IVariable this[string stName] { get; }
+    }
+
+    public class SignatureChangedEventArgs : EventArgs
+    {
+        public SignatureChangedEventArgs(ISignature oldSignature, ISignature newSignature)
+        {
+            OldSignature = oldSignature;
+            NewSignature = newSignature;
+        }
+
+        /// <summary>null where the signature is new.</summary>
+        public ISignature OldSignature { get; private set; }
+
+        public ISignature NewSignature { get; private set; }
+    }
+
+    public delegate void SignatureChangedEventHandler(object sender, SignatureChangedEventArgs e);
+
+    /// <summary>Parses IEC text that a scanner reads, from where the scanner stands.</summary>
+    public interface IParser
+    {
+        /// <summary>A variable (a.b[i]^) or a literal; null where the text doesn't start with one.</summary>
+        IExpression ParseOperand();
+
+        /// <summary>A data type (INT, STRING(80), ARRAY [0..9] OF T, POINTER TO T, a type's name, an
+        /// enumeration, STRUCT ... END_STRUCT); null where none comes.</summary>
+        ICompiledType ParseTypeDeclaration();
+    }
+
+    public interface IParser2 : IParser
+    {
+    }
+
+    public interface IParser3 : IParser2
+    {
+        /// <summary>The signature of a declaration (header and variable sections); null where the text is none.</summary>
+        ISignature ParseInterface();
     }
 
     public interface ILanguageModelManager
     {
+        /// <summary>A parser over the scanner's text.</summary>
+        IParser CreateParser(IScanner scanner);
+
         /// <summary>The signature of the object, null where the language model has none.</summary>
         ISignature FindSignature(Guid objectGuid, out IPreCompileContext context);
 
         /// <summary>A scanner over IEC text.</summary>
         IScanner CreateScanner(string stText, bool bVerbose, bool bWithComments, bool bWithWhitespaces, bool bWithPragmas);
+
+        /// <summary>A scanner over IEC text that gives neither comments, whitespace nor pragmas.</summary>
+        IScanner CreateScanner(string stText);
 
         /// <summary>The compile context of the application's last compile, null where there is none.</summary>
         ICompileContext GetCompileContext(Guid applicationGuid);
@@ -127,7 +222,14 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
     }
     public interface ILanguageModelManager4 : ILanguageModelManager3 { }
     public interface ILanguageModelManager5 : ILanguageModelManager4 { }
-    public interface ILanguageModelManager6 : ILanguageModelManager5 { }
+    public interface ILanguageModelManager6 : ILanguageModelManager5
+    {
+        /// <summary>Raised when a signature comes into a precompile context (an object's language model was put).</summary>
+        event SignatureChangedEventHandler SignatureInserted;
+
+        /// <summary>The application above the application, Guid.Empty where there is none.</summary>
+        Guid GetParentApplicationGuid(Guid applicationGuid);
+    }
     public interface ILanguageModelManager7 : ILanguageModelManager6 { }
     public interface ILanguageModelManager8 : ILanguageModelManager7 { }
 

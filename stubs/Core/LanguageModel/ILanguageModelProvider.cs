@@ -2,7 +2,7 @@
 // language model (an XML description of the application, its device and the code it adds).
 namespace PELTELOR.ElreVia.Core.LanguageModel
 {
-    public interface ILanguageModelProvider
+    public interface ILanguageModelProvider : PELTELOR.ElreVia.Core.Objects.IObject
     {
         /// <summary>The object's language model as XML; an empty string where it adds none.</summary>
         string GetLanguageModel();

@@ -12,4 +12,11 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         /// <summary>The signature that the expression names, searched globally; null where there is none.</summary>
         ISignature FindSignatureGlobal(IExpression nameExpression);
     }
+
+    public interface IPrecompileScope3 : IPrecompileScope2
+    {
+        /// <summary>As FindSignatureGlobal; stNamespace is the namespace of the library that holds the
+        /// signature, null or empty where it is not in a library.</summary>
+        ISignature FindSignatureGlobal(IExpression nameExpression, out string stNamespace);
+    }
 }

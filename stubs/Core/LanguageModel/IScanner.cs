@@ -23,11 +23,19 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         Pragma,
         /// <summary>For Match only: an identifier that may name a POU (no keyword).</summary>
         POUName,
-        /// <summary>No token (the context of a line scanner after a line that leaves no token open).</summary>
-        None,
 
-        // Further spellings used by the parts.
-        KeyWord = Operator, Keyword = Operator, EOF = EndOfText, TOKEN_EOF = EndOfText, T_DURATION_CONST = Duration
+        /// <summary>A line break; only where the scanner is verbose.</summary>
+        NewLine,
+        /// <summary>A direct address (%IX0.0, %MW4).</summary>
+        LocationOrDirectVariable,
+        /// <summary>An address left open for the configuration (%I*, %Q*).</summary>
+        Location,
+        /// <summary>Text that is no token (e.g. an identifier with several underlines in a row).</summary>
+        Error,
+
+        // Further spellings used by the parts. None: a line ends with no token open (line scanner).
+        KeyWord = Operator, Keyword = Operator, EOF = EndOfText, TOKEN_EOF = EndOfText, T_DURATION_CONST = Duration,
+        POUOPERATOR = Operator, EXT = EndOfText, Eos = EndOfText, K_Identifier = Identifier, None = EndOfText
     }
 
     public enum Operator
@@ -291,9 +299,6 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         // Operators of the SH back end that its switches tell apart from the plain ones: the logical
         // negation (beside the bitwise NOT) and a second form of LTIME.
         BoolNot, LTime2,
-        // An operator of the xPIC back end that its switches tell apart from the plain one: the second
-        // form of MOD.
-        Mod2,
         // Operators of the C166 back end that its switches tell apart from the plain ones: the symbol
         // and boolean forms of the logic operators, the second form of MUL, and the string comparisons.
         XorSymbol, BoolxAndxBool, BoolxOrxBool, Times,
@@ -307,6 +312,15 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         // Keywords of declarations: the interface kind, the access specifiers and the variable sections.
         INTERFACE, TRANSITION, PUBLIC, INTERNAL, PROTECTED, PRIVATE,
         VAR, VAR_INPUT, VAR_OUTPUT, VAR_IN_OUT, END_VAR,
+        // An operator of the xPIC back end that its switches tell apart from the plain one: the second
+        // form of MOD.
+        Mod2,
+        // Further keywords of declarations (POU headers, VAR blocks, TYPE) and the punctuation that the
+        // parser reads; a keyword's operator has the keyword's name.
+        NAMESPACE, END_STRUCT, END_TYPE, UNION, END_UNION, EXTENDS, IMPLEMENTS, VAR_GLOBAL, VAR_EXTERNAL, VAR_TEMP,
+        VAR_STAT, VAR_INST, VAR_CONFIG, VAR_ACCESS, CONSTANT, RETAIN, PERSISTENT, AT, ABSTRACT, FINAL, ARRAY, POINTER,
+        REFERENCE, REF_TO, COLON, COMMA, SEMICOLON, ASSIGN, LEFT_PAREN, RIGHT_PAREN, LEFT_BRACKET, RIGHT_BRACKET, DOT,
+        CARET, OUTPUT_ASSIGN, RANGE,
         // The further spellings of the operators above (aliases; they come last, so that no operator
         // counts on from an alias).
         FunctionBlockDeclaration = FUNCTION_BLOCK, Function = FUNCTION,
@@ -366,12 +380,32 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         Declaration = FUNCTION_BLOCK, FunName = FUNCTION, POU_FUNCTION = FUNCTION, Interface = INTERFACE,
         IfName = INTERFACE, Action = ACTION, POU_ACTION = ACTION, Property = PROPERTY, Transition = TRANSITION,
         Public = PUBLIC, Internal = INTERNAL, Protected = PROTECTED, Private = PRIVATE, Undefined = UnknownOrEmpty,
-        POUVAR_INPUT = VAR_INPUT, POUVAR_OUTPUT = VAR_OUTPUT, POUVAR_IN_OUT = VAR_IN_OUT, POUVAR_END = END_VAR
+        POUVAR_INPUT = VAR_INPUT, POUVAR_OUTPUT = VAR_OUTPUT, POUVAR_IN_OUT = VAR_IN_OUT, POUVAR_END = END_VAR,
+        // The further spellings of the declaration keywords and the punctuation (a property's keyword is
+        // also spelled SbLeftParenthesis).
+        FB = FUNCTION_BLOCK, OP_PROPERTY = PROPERTY, SbLeftParenthesis = PROPERTY, Namespace = NAMESPACE, DataUnit = TYPE,
+        Var = VAR, VarIn = VAR_INPUT, VarOut = VAR_OUTPUT, VarInOut = VAR_IN_OUT, VarGlobal = VAR_GLOBAL,
+        VarExternal = VAR_EXTERNAL, TempVar = VAR_TEMP, VarEnd = END_VAR, Constant = CONSTANT, Retain = RETAIN,
+        Persistent = PERSISTENT, VarAt = AT, Abstract = ABSTRACT, Unknown = UnknownOrEmpty,
+        ST_Public = PUBLIC, ReservedPublic = PUBLIC, OP_PROPERTY_PUBLIC = PUBLIC,
+        ST_Private = PRIVATE, ReservedPrivate = PRIVATE, OP_PROPERTY_PRIVATE = PRIVATE,
+        ST_Protected = PROTECTED, ReservedProtected = PROTECTED, OP_PROPERTY_PROTECTED = PROTECTED,
+        ST_Internal = INTERNAL, ReservedInternal = INTERNAL, OP_PROPERTY_INTERNAL = INTERNAL,
+        Colon = COLON, OP_COLON = COLON, Comma = COMMA, Semicolon = SEMICOLON, ColonEqual = ASSIGN
     }
 
     public interface IToken
     {
         TokenType Type { get; }
+
+        /// <summary>Where the token starts in the scanned text.</summary>
+        int SourceOffset { get; }
+
+        /// <summary>The length of the token's text.</summary>
+        int Length { get; }
+
+        /// <summary>The line (0 the first) in which the token starts.</summary>
+        int SourceLine { get; }
     }
 
     /// <summary>
@@ -392,21 +426,40 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         /// <summary>The operator of an operator token.</summary>
         Operator GetOperator(IToken token);
 
-        /// <summary>The keyword of the operator (e.g. FUNCTION_BLOCK), or its symbol.</summary>
-        string GetOperatorText(Operator op);
-
-        /// <summary>The name of an identifier token as written.</summary>
-        string GetIdentifier(IToken token);
-
         /// <summary>Scans the text from its start.</summary>
         void Initialize(string stText);
 
-        /// <summary>The length of the token of the type that the next token is, 0 where it isn't one (then
+        /// <summary>The length of the token of the type that the next token is, -1 where it isn't one (then
         /// the position stays); with bWholeText the text must hold nothing more.</summary>
         int Match(TokenType type, bool bWholeText, out IToken token);
 
         /// <summary>The milliseconds of a duration token; bError where its text can't be read.</summary>
         void GetDuration(IToken token, ref uint unnDuration, ref bool bError);
+
+        /// <summary>The keyword or symbol of the operator (PUBLIC, END_VAR, :=); empty where it has none.</summary>
+        string GetOperatorText(Operator op);
+
+        /// <summary>The token's text as it stands in the scanned text.</summary>
+        string GetTokenText(IToken token);
+
+        /// <summary>The name of an identifier token.</summary>
+        string GetIdentifier(IToken token);
+
+        /// <summary>What a pragma token holds between its braces.</summary>
+        string GetPragma(IToken token);
+
+        /// <summary>The value of a 'string' token ($ escapes resolved).</summary>
+        string GetSingleByteString(IToken token);
+
+        /// <summary>The next token read is this one again.</summary>
+        void SetPosition(IToken token);
+
+        /// <summary>Where the next token is read.</summary>
+        int SourceOffset { get; }
+
+        /// <summary>Whether identifiers may hold several underlines in a row (implicit variables); else
+        /// such a word is an Error token.</summary>
+        bool AllowMultipleUnderlines { get; set; }
     }
 
     public interface IScanner2 : IScanner { }

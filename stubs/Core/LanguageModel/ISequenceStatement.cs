@@ -6,6 +6,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
     public interface ISequenceStatement : IStatement
     {
         IStatement[] Statements { get; }
+
+        void AddStatement(IStatement statement);
     }
 
     public interface ISequenceStatement2 : ISequenceStatement

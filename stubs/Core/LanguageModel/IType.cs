@@ -23,6 +23,17 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         IType Base { get; }
     }
 
+    public interface IPointerType : IType
+    {
+        /// <summary>The type pointed to.</summary>
+        IType Base { get; }
+    }
+
+    public interface IReferenceType : IType
+    {
+        IType Base { get; }
+    }
+
     public interface IStringType : IType
     {
         /// <summary>The length of STRING(n), null where none is given.</summary>

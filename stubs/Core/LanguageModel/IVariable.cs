@@ -27,5 +27,31 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
         /// <summary>Where the variable lies in its POU's frame or data area.</summary>
         IDataLocation DataLocation { get; }
+
+        /// <summary>The comment written with the declaration, null where there is none.</summary>
+        string Comment { get; }
+
+        bool GetFlag(VarFlag flag);
+
+        bool HasFlag(VarFlag flag);
+    }
+
+    /// <summary>The section a variable is declared in.</summary>
+    public enum VarFlag
+    {
+        INPUT,
+        OUTPUT,
+        IN_OUT,
+        /// <summary>A constant (VAR CONSTANT).</summary>
+        IsConstant,
+        /// <summary>The declaration gives an initial value.</summary>
+        IsValueInited,
+        // Further spellings (last, so that no flag counts on from an alias).
+        Input = INPUT
+    }
+
+    public interface IVariable2 : IVariable
+    {
+        bool GetFlag(VarFlag flag);
     }
 }

@@ -48,13 +48,13 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             IScanner scanner = new IecScanner(stLiteral, false, false, false);
             IToken token = null;
             TokenType type = scanner.GetNext(ref token);
-            string stText = ((IecToken)token).Text;
+            string stText = ((Token)token).Text;
             bool bNegative = false;
             if (type == TokenType.Operator && (stText == "-" || stText == "+"))
             {
                 bNegative = stText == "-";
                 type = scanner.GetNext(ref token);
-                stText = ((IecToken)token).Text;
+                stText = ((Token)token).Text;
                 if (type != TokenType.Integer && type != TokenType.Real && type != TokenType.Duration)
                     throw NoLiteral(stLiteral);
             }

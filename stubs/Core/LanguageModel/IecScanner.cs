@@ -6,21 +6,35 @@ using System.Collections.Generic;
 
 namespace PELTELOR.ElreVia.Core.LanguageModel
 {
-    /// <summary>A token: its type and its text at its offset in the scanned text.</summary>
-    internal class IecToken : IToken
+    /// <summary>A token: its type and its text at its offset (and line) in the scanned text.</summary>
+    public class Token : IToken
     {
-        internal IecToken(TokenType type, string stText, int nOffset)
+        /// <summary>An empty token (the end of an empty text), which a scanner fills on GetNext.</summary>
+        public Token()
+            : this(TokenType.EndOfText, string.Empty, 0, 0)
+        {
+        }
+
+        internal Token(TokenType type, string stText, int nOffset, int nLine)
         {
             Type = type;
             Text = stText;
-            Offset = nOffset;
+            SourceOffset = nOffset;
+            SourceLine = nLine;
         }
 
         public TokenType Type { get; private set; }
 
         internal string Text { get; private set; }
 
-        internal int Offset { get; private set; }
+        public int SourceOffset { get; private set; }
+
+        public int Length
+        {
+            get { return Text.Length; }
+        }
+
+        public int SourceLine { get; private set; }
     }
 
     internal class IecScanner : IScanner
@@ -38,7 +52,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             "RESOURCE", "END_RESOURCE", "RETAIN", "RETURN", "SINGLE", "STEP", "END_STEP", "STRUCT", "END_STRUCT", "SUPER",
             "TASK", "THEN", "THIS", "TO", "TRANSITION", "END_TRANSITION", "TRUE", "TYPE", "END_TYPE", "UNTIL", "USING",
             "VAR", "END_VAR", "VAR_ACCESS", "VAR_CONFIG", "VAR_EXTERNAL", "VAR_GLOBAL", "VAR_INPUT", "VAR_IN_OUT",
-            "VAR_OUTPUT", "VAR_TEMP", "VAR_STAT", "VAR_INST", "WHILE", "END_WHILE", "WITH", "XOR",
+            "VAR_OUTPUT", "VAR_TEMP", "VAR_STAT", "VAR_INST", "WHILE", "END_WHILE", "WITH", "XOR", "PERSISTENT", "UNION",
+            "END_UNION",
             "BOOL", "SINT", "INT", "DINT", "LINT", "USINT", "UINT", "UDINT", "ULINT", "REAL", "LREAL", "BYTE", "WORD",
             "DWORD", "LWORD", "STRING", "WSTRING", "CHAR", "WCHAR", "TIME", "LTIME", "DATE", "LDATE", "TIME_OF_DAY", "TOD",
             "LTIME_OF_DAY", "LTOD", "DATE_AND_TIME", "DT", "LDATE_AND_TIME", "LDT", "ANY", "ANY_DERIVED", "ANY_ELEMENTARY",
@@ -68,21 +83,91 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         {
             { "=", Operator.EQ }, { "<>", Operator.NE }, { "<", Operator.LT }, { "<=", Operator.LE }, { ">", Operator.GT },
             { ">=", Operator.GE }, { "+", Operator.ADD }, { "-", Operator.SUB }, { "*", Operator.MUL }, { "/", Operator.DIV },
-            { "**", Operator.EXPT }, { "&", Operator.AND }
+            { "**", Operator.EXPT }, { "&", Operator.AND },
+            { ":", Operator.COLON }, { ",", Operator.COMMA }, { ";", Operator.SEMICOLON }, { ":=", Operator.ASSIGN },
+            { "(", Operator.LEFT_PAREN }, { ")", Operator.RIGHT_PAREN }, { "[", Operator.LEFT_BRACKET }, { "]", Operator.RIGHT_BRACKET },
+            { ".", Operator.DOT }, { "^", Operator.CARET }, { "=>", Operator.OUTPUT_ASSIGN }, { "..", Operator.RANGE }
         };
 
+        /// <summary>The keywords whose operator is spelled otherwise than the keyword.</summary>
+        private static readonly Dictionary<string, Operator> KEYWORD_OPERATORS = new Dictionary<string, Operator>(StringComparer.OrdinalIgnoreCase)
+        {
+            { "CLASS", Operator.Class }
+        };
+
+        /// <summary>The text of each operator that a keyword or symbol gives (GetOperatorText).</summary>
+        private static readonly Dictionary<Operator, string> OPERATOR_TEXTS = new Dictionary<Operator, string>();
+
+        static IecScanner()
+        {
+            foreach (KeyValuePair<string, Operator> symbol in SYMBOL_OPERATORS)
+                OPERATOR_TEXTS[symbol.Value] = symbol.Key;
+            foreach (string stKeyword in KEYWORDS)
+            {
+                Operator op = KeywordOperator(stKeyword);
+                if (op != Operator.UnknownOrEmpty && !OPERATOR_TEXTS.ContainsKey(op))
+                    OPERATOR_TEXTS[op] = stKeyword;
+            }
+        }
+
         private string _stText;
+        private readonly bool _bVerbose;
         private readonly bool _bWithComments;
         private readonly bool _bWithWhitespaces;
         private readonly bool _bWithPragmas;
         private int _nPos;
+        /// <summary>The offsets where the lines of the text start.</summary>
+        private readonly List<int> _lineStarts = new List<int>();
 
         internal IecScanner(string stText, bool bWithComments, bool bWithWhitespaces, bool bWithPragmas)
+            : this(stText, false, bWithComments, bWithWhitespaces, bWithPragmas)
         {
-            _stText = stText ?? string.Empty;
+        }
+
+        /// <summary>A verbose scanner gives each line break as a NewLine token (whitespace tokens then hold
+        /// no line break).</summary>
+        internal IecScanner(string stText, bool bVerbose, bool bWithComments, bool bWithWhitespaces, bool bWithPragmas)
+        {
+            _bVerbose = bVerbose;
             _bWithComments = bWithComments;
             _bWithWhitespaces = bWithWhitespaces;
             _bWithPragmas = bWithPragmas;
+            Initialize(stText);
+        }
+
+        public bool AllowMultipleUnderlines { get; set; }
+
+        public int SourceOffset
+        {
+            get { return _nPos; }
+        }
+
+        /// <summary>How deep the comment that the last token left open is nested (0: none open).</summary>
+        internal int OpenCommentDepth { get; private set; }
+
+        /// <summary>Whether the last token is a pragma that the text ends in.</summary>
+        internal bool OpenPragma { get; private set; }
+
+        /// <summary>A scanner over other text with the same settings.</summary>
+        internal IecScanner CreateLike(string stText)
+        {
+            return new IecScanner(stText, _bVerbose, _bWithComments, _bWithWhitespaces, _bWithPragmas);
+        }
+
+        /// <summary>Scanning goes on at the offset.</summary>
+        internal void SetOffset(int nOffset)
+        {
+            _nPos = nOffset;
+        }
+
+        private static Operator KeywordOperator(string stKeyword)
+        {
+            Operator op;
+            if (KEYWORD_OPERATORS.TryGetValue(stKeyword, out op))
+                return op;
+            if (Enum.TryParse(stKeyword.ToUpperInvariant(), false, out op))
+                return op;
+            return Operator.UnknownOrEmpty;
         }
 
         internal static bool IsKeyword(string stWord)
@@ -105,51 +190,114 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         /// <summary>The keyword's or symbol's operator; UnknownOrEmpty for other tokens and for operators the enum doesn't name.</summary>
         public Operator GetOperator(IToken token)
         {
-            IecToken iecToken = token as IecToken;
+            Token iecToken = token as Token;
             if (iecToken == null || iecToken.Type != TokenType.Operator)
                 return Operator.UnknownOrEmpty;
             Operator op;
             if (SYMBOL_OPERATORS.TryGetValue(iecToken.Text, out op))
                 return op;
-            string stUpper = iecToken.Text.ToUpperInvariant();
-            if (char.IsLetter(stUpper[0]) && Enum.TryParse(stUpper, false, out op))
-                return op;
+            if (char.IsLetter(iecToken.Text[0]))
+                return KeywordOperator(iecToken.Text);
             return Operator.UnknownOrEmpty;
         }
 
-        /// <summary>The keyword among the operator's names (aliases are no keywords), else its symbol; else its name.</summary>
+        /// <summary>The keyword or symbol of the operator; empty where it has none.</summary>
         public string GetOperatorText(Operator op)
         {
-            foreach (string stName in Enum.GetNames(typeof(Operator)))
-            {
-                if (IsKeyword(stName) && (Operator)Enum.Parse(typeof(Operator), stName) == op)
-                    return stName;
-            }
-            foreach (KeyValuePair<string, Operator> symbol in SYMBOL_OPERATORS)
-            {
-                if (symbol.Value == op)
-                    return symbol.Key;
-            }
-            return op.ToString();
+            string stText;
+            return OPERATOR_TEXTS.TryGetValue(op, out stText) ? stText : string.Empty;
+        }
+
+        public string GetTokenText(IToken token)
+        {
+            Token iecToken = token as Token;
+            return iecToken != null ? iecToken.Text : string.Empty;
         }
 
         /// <summary>The identifier's text; null for other tokens.</summary>
         public string GetIdentifier(IToken token)
         {
-            IecToken iecToken = token as IecToken;
+            Token iecToken = token as Token;
             return iecToken != null && iecToken.Type == TokenType.Identifier ? iecToken.Text : null;
+        }
+
+        public string GetPragma(IToken token)
+        {
+            string stText = GetTokenText(token);
+            if (stText.StartsWith("{"))
+                stText = stText.Substring(1);
+            if (stText.EndsWith("}"))
+                stText = stText.Substring(0, stText.Length - 1);
+            return stText;
+        }
+
+        /// <summary>$$, $', $L, $N, $P, $R, $T and $hh (a character code in hex) are read as what they stand for.</summary>
+        public string GetSingleByteString(IToken token)
+        {
+            string stText = GetTokenText(token);
+            int nStart = stText.IndexOf('\'');
+            if (nStart < 0)
+                return string.Empty;
+            int nEnd = stText.Length > nStart + 1 && stText[stText.Length - 1] == '\'' ? stText.Length - 1 : stText.Length;
+            System.Text.StringBuilder sb = new System.Text.StringBuilder();
+            for (int i = nStart + 1; i < nEnd; i++)
+            {
+                char c = stText[i];
+                if (c != '$' || i + 1 >= nEnd)
+                {
+                    sb.Append(c);
+                    continue;
+                }
+                char e = stText[++i];
+                switch (char.ToUpperInvariant(e))
+                {
+                    case 'L': case 'N': sb.Append('\n'); break;
+                    case 'P': sb.Append('\f'); break;
+                    case 'R': sb.Append('\r'); break;
+                    case 'T': sb.Append('\t'); break;
+                    default:
+                        if (Uri.IsHexDigit(e) && i + 1 < nEnd && Uri.IsHexDigit(stText[i + 1]))
+                        {
+                            sb.Append((char)Convert.ToInt32(stText.Substring(i, 2), 16));
+                            i++;
+                        }
+                        else
+                            sb.Append(e);
+                        break;
+                }
+            }
+            return sb.ToString();
+        }
+
+        public void SetPosition(IToken token)
+        {
+            _nPos = token.SourceOffset;
         }
 
         public void Initialize(string stText)
         {
             _stText = stText ?? string.Empty;
             _nPos = 0;
+            _lineStarts.Clear();
+            _lineStarts.Add(0);
+            for (int i = 0; i < _stText.Length; i++)
+            {
+                if (_stText[i] == '\n' || (_stText[i] == '\r' && At(i + 1) != '\n'))
+                    _lineStarts.Add(i + 1);
+            }
+        }
+
+        /// <summary>The line (0 the first) of the offset.</summary>
+        private int LineOf(int nOffset)
+        {
+            int nIndex = _lineStarts.BinarySearch(nOffset);
+            return nIndex >= 0 ? nIndex : ~nIndex - 1;
         }
 
         public int Match(TokenType type, bool bWholeText, out IToken token)
         {
             int nPos = _nPos;
-            IecToken next = Next();
+            Token next = Next();
             token = next;
             bool bMatch = type == TokenType.POUName ? next.Type == TokenType.Identifier : next.Type == type;
             if (bMatch && bWholeText)
@@ -161,7 +309,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             if (!bMatch)
             {
                 _nPos = nPos;
-                return 0;
+                return -1;
             }
             return next.Text.Length;
         }
@@ -169,7 +317,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         /// <summary>T#1d2h3m4s5ms (also TIME#, LT#, fractions of the last unit): the duration in milliseconds.</summary>
         public void GetDuration(IToken token, ref uint unnDuration, ref bool bError)
         {
-            IecToken iecToken = token as IecToken;
+            Token iecToken = token as Token;
             bError = true;
             if (iecToken == null || iecToken.Type != TokenType.Duration)
                 return;
@@ -195,26 +343,34 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             return nPos < _stText.Length ? _stText[nPos] : '\0';
         }
 
-        private IecToken Next()
+        private Token Next()
         {
+            OpenCommentDepth = 0;
+            OpenPragma = false;
             while (true)
             {
                 int nStart = _nPos;
                 if (nStart >= _stText.Length)
-                    return new IecToken(TokenType.EndOfText, string.Empty, _stText.Length);
+                    return new Token(TokenType.EndOfText, string.Empty, _stText.Length, LineOf(_stText.Length));
                 char c = _stText[nStart];
                 TokenType type;
                 bool bReturn = true;
-                if (char.IsWhiteSpace(c))
+                if (_bVerbose && (c == '\n' || c == '\r'))
                 {
-                    while (_nPos < _stText.Length && char.IsWhiteSpace(_stText[_nPos]))
+                    _nPos += c == '\r' && At(nStart + 1) == '\n' ? 2 : 1;
+                    type = TokenType.NewLine;
+                }
+                else if (char.IsWhiteSpace(c))
+                {
+                    while (_nPos < _stText.Length && char.IsWhiteSpace(_stText[_nPos])
+                        && !(_bVerbose && (_stText[_nPos] == '\n' || _stText[_nPos] == '\r')))
                         _nPos++;
                     type = TokenType.Whitespace;
                     bReturn = _bWithWhitespaces;
                 }
                 else if (c == '(' && At(nStart + 1) == '*')
                 {
-                    SkipBlockComment();
+                    OpenCommentDepth = SkipBlockComment(0);
                     type = TokenType.Comment;
                     bReturn = _bWithComments;
                 }
@@ -229,9 +385,12 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                 {
                     int nEnd = _stText.IndexOf('}', nStart);
                     _nPos = nEnd < 0 ? _stText.Length : nEnd + 1;
+                    OpenPragma = nEnd < 0;
                     type = TokenType.Pragma;
                     bReturn = _bWithPragmas;
                 }
+                else if (c == '%')
+                    type = ScanLocation();
                 else if (char.IsLetter(c) || c == '_')
                     type = ScanWord();
                 else if (char.IsDigit(c))
@@ -248,14 +407,35 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                     type = TokenType.Operator;
                 }
                 if (bReturn)
-                    return new IecToken(type, _stText.Substring(nStart, _nPos - nStart), nStart);
+                    return new Token(type, _stText.Substring(nStart, _nPos - nStart), nStart, LineOf(nStart));
             }
         }
 
-        /// <summary>(* ... *), nested ones inside; an open comment runs to the end.</summary>
-        private void SkipBlockComment()
+        /// <summary>%IX0.0, %QB4, %MW2; %I* is an address left open.</summary>
+        private TokenType ScanLocation()
         {
-            int nDepth = 0;
+            _nPos++;
+            if ("IQMiqm".IndexOf(At(_nPos)) < 0)
+                return TokenType.Operator;
+            _nPos++;
+            if ("XBWDLxbwdl".IndexOf(At(_nPos)) >= 0 && (char.IsDigit(At(_nPos + 1)) || At(_nPos + 1) == '*'))
+                _nPos++;
+            if (At(_nPos) == '*')
+            {
+                _nPos++;
+                return TokenType.Location;
+            }
+            if (!char.IsDigit(At(_nPos)))
+                return TokenType.Error;
+            while (char.IsDigit(At(_nPos)) || (At(_nPos) == '.' && char.IsDigit(At(_nPos + 1))))
+                _nPos++;
+            return TokenType.LocationOrDirectVariable;
+        }
+
+        /// <summary>(* ... *), nested ones inside, from the depth the scan starts at; an open comment runs to
+        /// the end. The depth it is left open at (0: closed).</summary>
+        internal int SkipBlockComment(int nDepth)
+        {
             while (_nPos < _stText.Length)
             {
                 if (_stText[_nPos] == '(' && At(_nPos + 1) == '*')
@@ -267,11 +447,12 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                 {
                     _nPos += 2;
                     if (--nDepth == 0)
-                        return;
+                        return 0;
                 }
                 else
                     _nPos++;
             }
+            return nDepth;
         }
 
         /// <summary>An identifier, a keyword, or a typed literal (INT#5, T#1s, STRING#'a').</summary>
@@ -288,7 +469,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                 ScanLiteralBody(literal);
                 return literal;
             }
-            return IsKeyword(stWord) ? TokenType.Operator : TokenType.Identifier;
+            if (IsKeyword(stWord))
+                return TokenType.Operator;
+            return !AllowMultipleUnderlines && stWord.Contains("__") ? TokenType.Error : TokenType.Identifier;
         }
 
         private void ScanLiteralBody(TokenType literal)

@@ -1,6 +1,7 @@
 // Part of the stand-in for the platform: the language model manager, the system instance behind
-// SystemInstances.LanguageModelMgr. Its scanner and literal converters work on IEC text; it
-// compiles nothing, so it has no signatures and no compile contexts.
+// SystemInstances.LanguageModelMgr. Its scanner, parser and literal converters work on IEC text; its
+// precompile contexts hold the signatures that the objects' declarations give; it compiles nothing, so it
+// has no compile contexts.
 using System;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Objects;
@@ -11,16 +12,106 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
     [TypeGuid("{5C0B8E1A-3F47-4D2B-9A61-2E7C4D8B9F10}")]
     public class LanguageModelManager : ILanguageModelManager17
     {
+        /// <summary>The signature in the precompile context of the object's application (of the objects outside
+        /// any application where it is in none).</summary>
         public ISignature FindSignature(Guid objectGuid, out IPreCompileContext context)
         {
             context = null;
+            IObjectManager objectManager = SystemInstances.ObjectMgr;
+            foreach (IProject project in SystemInstances.Engine.Projects.Projects)
+            {
+                if (!objectManager.ExistsObject(project.Handle, objectGuid))
+                    continue;
+                context = PreCompileContext.Build(ApplicationOf(project.Handle, objectGuid));
+                return ((PreCompileContext)context).GetSignature(objectGuid);
+            }
             return null;
         }
 
-        /// <summary>bVerbose has no effect on the stand-in's tokens.</summary>
+        public IParser CreateParser(IScanner scanner)
+        {
+            return new IecParser(scanner);
+        }
+
+        private SignatureChangedEventHandler _signatureInserted;
+        private bool _bObjectEventsAttached;
+        /// <summary>The signatures last read from each object, the old ones of SignatureInserted.</summary>
+        private readonly System.Collections.Generic.Dictionary<Guid, ISignature> _lastSignatures = new System.Collections.Generic.Dictionary<Guid, ISignature>();
+
+        /// <summary>Raised when an object that gives a language model is added or modified, with each
+        /// signature that its language model declares. The object manager's events are followed from the
+        /// first handler on.</summary>
+        public event SignatureChangedEventHandler SignatureInserted
+        {
+            add
+            {
+                if (!_bObjectEventsAttached && SystemInstances.ObjectMgr != null)
+                {
+                    SystemInstances.ObjectMgr.ObjectAdded += (sender, e) => OnObjectChanged(e);
+                    SystemInstances.ObjectMgr.ObjectModified += (sender, e) => OnObjectChanged(e);
+                    _bObjectEventsAttached = true;
+                }
+                _signatureInserted += value;
+            }
+            remove
+            {
+                _signatureInserted -= value;
+            }
+        }
+
+        private void OnObjectChanged(ObjectEventArgs e)
+        {
+            if (_signatureInserted == null)
+                return;
+            foreach (DeclaredSignature signature in PreCompileContext.ReadLanguageModel(e.ProjectHandle, e.ObjectGuid, ApplicationOf(e.ProjectHandle, e.ObjectGuid)))
+            {
+                ISignature oldSignature;
+                _lastSignatures.TryGetValue(signature.ObjectGuid, out oldSignature);
+                _lastSignatures[signature.ObjectGuid] = signature;
+                SignatureChangedEventHandler handler = _signatureInserted;
+                if (handler != null)
+                    handler(this, new SignatureChangedEventArgs(oldSignature, signature));
+            }
+        }
+
+        /// <summary>The application above the object, Guid.Empty where it is in none.</summary>
+        private static Guid ApplicationOf(int nProjectHandle, Guid objectGuid)
+        {
+            IObjectManager objectManager = SystemInstances.ObjectMgr;
+            for (Guid guid = objectManager.GetMetaObjectStub(nProjectHandle, objectGuid).ParentObjectGuid; guid != Guid.Empty; )
+            {
+                IMetaObjectStub mos = objectManager.GetMetaObjectStub(nProjectHandle, guid);
+                if (typeof(PELTELOR.ElreVia.ApplicationObject.IApplicationObject).IsAssignableFrom(mos.ObjectType))
+                    return guid;
+                guid = mos.ParentObjectGuid;
+            }
+            return Guid.Empty;
+        }
+
+        /// <summary>The parent object of the application in the open projects, where it is an application.</summary>
+        public Guid GetParentApplicationGuid(Guid applicationGuid)
+        {
+            IObjectManager objectManager = SystemInstances.ObjectMgr;
+            foreach (IProject project in SystemInstances.Engine.Projects.Projects)
+            {
+                if (!objectManager.ExistsObject(project.Handle, applicationGuid))
+                    continue;
+                Guid parent = objectManager.GetMetaObjectStub(project.Handle, applicationGuid).ParentObjectGuid;
+                if (parent != Guid.Empty && typeof(PELTELOR.ElreVia.ApplicationObject.IApplicationObject).IsAssignableFrom(objectManager.GetMetaObjectStub(project.Handle, parent).ObjectType))
+                    return parent;
+            }
+            return Guid.Empty;
+        }
+
+        /// <summary>A verbose scanner gives the line breaks as NewLine tokens.</summary>
         public IScanner CreateScanner(string stText, bool bVerbose, bool bWithComments, bool bWithWhitespaces, bool bWithPragmas)
         {
-            return new IecScanner(stText, bWithComments, bWithWhitespaces, bWithPragmas);
+            return new IecScanner(stText, bVerbose, bWithComments, bWithWhitespaces, bWithPragmas);
+        }
+
+        public IScanner CreateScanner(string stText)
+        {
+            return CreateScanner(stText, false, false, false, false);
         }
 
         public ICompileContext GetCompileContext(Guid applicationGuid)
@@ -76,9 +167,10 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         {
         }
 
+        /// <summary>Made from the objects' declarations as they are now.</summary>
         public IPreCompileContext GetPrecompileContext(Guid applicationGuid)
         {
-            return null;
+            return SystemInstances.ObjectMgr != null ? PreCompileContext.Build(applicationGuid) : null;
         }
 
         public string GetApplicationNameByGuid(Guid applicationGuid)

@@ -2,6 +2,7 @@
 // code generator: typed expressions (variables with their data locations, literals, operators,
 // assignments, calls) and statements (sequences, expression statements, jumps, labels, IF lowered to a
 // conditional jump), with their breakpoint positions and code generator attributes.
+using System;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -21,6 +22,11 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         public ICompiledType DeRefType
         {
             get { return this; }
+        }
+
+        public ICompiledType BaseType
+        {
+            get { return null; }
         }
 
         public int Size(IScope scope)
@@ -376,6 +382,14 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         }
 
         public IStatement[] Statements { get; protected set; }
+
+        public void AddStatement(IStatement statement)
+        {
+            IStatement[] statements = Statements ?? new IStatement[0];
+            Array.Resize(ref statements, statements.Length + 1);
+            statements[statements.Length - 1] = statement;
+            Statements = statements;
+        }
     }
 
     public class ExpressionStatement : Statement, IExpressionStatement

@@ -76,6 +76,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         Dint = DInt, Sint = SInt, Usint = USInt, Uint = UInt, Udint = UDInt, Lint = LInt, Ulint = ULInt,
         Ltime = LTime, Wstring = WString, TIME_OF_DAY = TimeOfDay,
         // Classes that the MIPS back end names beside the elementary ones (it converts them as 32 bit values).
-        WChar = 37, BCD = 38, UIntBCD = 39, StringPtr = 40, UniPtr = 41, Int32 = 42
+        WChar = 37, BCD = 38, UIntBCD = 39, StringPtr = 40, UniPtr = 41, Int32 = 42,
+        // The spellings of the POU objects' signature dumper.
+        _ARRAY = Array, _POINTER = Pointer, _USERDEFINED = Userdef, _REFERENCE = Reference
     }
 }

@@ -39,7 +39,17 @@ namespace PELTELOR.ElreVia.Core.Objects
         /// which must keep the value (a copy of their own).</summary>
         Reset = Deep,
         /// <summary>The same as Shallow: the clone shares the referenced value.</summary>
-        ReferenceShared = Shallow
+        ReferenceShared = Shallow,
+        /// <summary>The same as Shallow: the clone takes the value over.</summary>
+        Move = Shallow,
+        /// <summary>The same as Shallow: the value (e.g. an enum) is copied as it is.</summary>
+        AsObject = Shallow,
+        /// <summary>The same as Deep: the embedded object is copied with its owner.</summary>
+        Embed = Deep,
+        /// <summary>The same as None: the clone keeps its own (default) value.</summary>
+        ToDefaultValue = None,
+        /// <summary>The same as None.</summary>
+        DontClone = None
     }
 
     /// <summary>How GenericObject2.Clone copies the field; a field without it is copied Shallow.</summary>

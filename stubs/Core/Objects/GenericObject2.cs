@@ -67,7 +67,11 @@ namespace PELTELOR.ElreVia.Core.Objects
                     foreach (MemberInfo mi in t.GetFields(MEMBER_FLAGS).Cast<MemberInfo>().Concat(t.GetProperties(MEMBER_FLAGS)))
                     {
                         DefaultSerializationAttribute ds = (DefaultSerializationAttribute)Attribute.GetCustomAttribute(mi, typeof(DefaultSerializationAttribute));
-                        if (ds == null || members.Any(m => m.Name == ds.Name))
+                        if (ds == null)
+                            continue;
+                        // A derived class that stores a value under a name of its base class stores its own member.
+                        members.RemoveAll(m => m.Name == ds.Name && m.Member.DeclaringType != t);
+                        if (members.Any(m => m.Name == ds.Name))
                             continue;
                         StoredMember sm = new StoredMember();
                         sm.Name = ds.Name;

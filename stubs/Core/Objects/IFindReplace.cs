@@ -4,7 +4,7 @@ namespace PELTELOR.ElreVia.Core.Objects
 {
     /// <summary>A searched text: PositionIds[i] is the position id of the line that starts at
     /// PositionOffsets[i] in Text.</summary>
-    public class SearchableTextBlock
+    public struct SearchableTextBlock
     {
         public string Text;
 

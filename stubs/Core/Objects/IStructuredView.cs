@@ -267,6 +267,8 @@ namespace PELTELOR.ElreVia.Core.Objects
         public ArrayList ObjectsToPaste { get; set; }
         public int ProjectHandle { get; private set; }
         public Guid DestNodeGuid { get; private set; }
+        /// <summary>The node selected for the paste: the destination.</summary>
+        public Guid SelectedNodeGuid { get { return DestNodeGuid; } }
         public bool Cancel { get; set; }
     }
 

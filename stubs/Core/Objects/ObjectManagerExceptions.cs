@@ -87,11 +87,6 @@ namespace PELTELOR.ElreVia.Core.Objects
         public AuxiliaryFileException(Exception inner) : base("Auxiliary file error: " + inner.Message, inner) { }
     }
 
-    public class CancelledByUserException : Exception
-    {
-        public CancelledByUserException() : base("Cancelled by the user.") { }
-    }
-
     /// <summary>An operation that was cancelled and needs no message.</summary>
     public class SilentOperationCancelledException : Exception
     {

@@ -15,6 +15,12 @@ namespace PELTELOR.ElreVia.Core.Online
         IDeviceAddress CreateDeviceAddress(string stAddress);
     }
 
+    public interface IGatewayDriver2 : IGatewayDriver
+    {
+        /// <summary>How long a connect may take.</summary>
+        int ConnectionTimeoutSeconds { get; }
+    }
+
     public interface IGateway
     {
         Guid GatewayGuid { get; }

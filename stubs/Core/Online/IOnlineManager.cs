@@ -1,6 +1,7 @@
 // Part of the stand-in for the platform: the online manager (SystemInstances.OnlineMgr): the
 // applications and devices that the program is logged in to, and its login/state events.
 using System;
+using PELTELOR.ElreVia.Core.LanguageModel;
 
 namespace PELTELOR.ElreVia.Core.Online
 {
@@ -14,7 +15,12 @@ namespace PELTELOR.ElreVia.Core.Online
         Run,
         Load,
         MulticoreRun,
-        MulticoreStop
+        MulticoreStop,
+        Running = Run,
+        /// <summary>The device has no such application.</summary>
+        NotExisting,
+        /// <summary>Not read from the device yet.</summary>
+        Undefined
     }
 
     /// <summary>An object of a project that runs as an application on a device.</summary>
@@ -32,7 +38,11 @@ namespace PELTELOR.ElreVia.Core.Online
         string Name { get; }
     }
 
-    public interface IOnlineApplicationObject2 : IOnlineApplicationObject { }
+    public interface IOnlineApplicationObject2 : IOnlineApplicationObject
+    {
+        /// <summary>The name of the application on the device.</summary>
+        string ApplicationName { get; }
+    }
     public interface IOnlineApplicationObject3 : IOnlineApplicationObject2 { }
     public interface IOnlineApplicationObject4 : IOnlineApplicationObject3 { }
 
@@ -45,7 +55,15 @@ namespace PELTELOR.ElreVia.Core.Online
         bool TargetSupportsBootApplicationOnDownload { get; }
     }
 
-    public interface IOnlineApplicationObject6 : IOnlineApplicationObject5 { }
+    public interface IOnlineApplicationObject6 : IOnlineApplicationObject5
+    {
+        /// <summary>Whether the download is encrypted (with the firm and product code).</summary>
+        bool EncryptedDownload { get; }
+
+        uint FirmCode { get; }
+
+        uint ProductCode { get; }
+    }
 
     public interface IOnlineApplicationObject7 : IOnlineApplicationObject6
     {
@@ -55,6 +73,8 @@ namespace PELTELOR.ElreVia.Core.Online
     /// <summary>An application that runs as child of another application.</summary>
     public interface IChildOnlineApplicationObject
     {
+        /// <summary>Whether the application stays on the device when its parent is changed online.</summary>
+        bool KeepApplicationOnParentOnlineChange { get; }
     }
 
     /// <summary>When the boot application of an application is created.</summary>
@@ -72,13 +92,58 @@ namespace PELTELOR.ElreVia.Core.Online
         bool IsLoggedIn { get; }
 
         ApplicationState ApplicationState { get; }
+
+        /// <summary>The application object's guid.</summary>
+        Guid ApplicationGuid { get; }
+
+        /// <summary>The device that the application is logged in on, null where it is not.</summary>
+        IOnlineDevice OnlineDevice { get; }
+
+        /// <summary>The ids of the code and the data on the device.</summary>
+        Guid CodeId { get; }
+
+        Guid DataId { get; }
+
+        void Logout();
+
+        void AddMonitoringExpression(IMonitoringExpression monexp);
+
+        void RemoveMonitoringExpression(IMonitoringExpression monexp);
+
+        event BeforeApplicationLoginEventHandler BeforeApplicationLogin;
+
+        event AfterApplicationLoginEventHandler AfterApplicationLogin;
+
+        event BeforeApplicationLogoutEventHandler BeforeApplicationLogout;
+
+        event AfterApplicationLogoutEventHandler AfterApplicationLogout;
+
+        event ApplicationStateChangedEventHandler ApplicationStateChanged;
+
+        event OperatingStateChangedEventHandler OperatingStateChanged;
+
+        event CurrentPositionChangedEventHandler CurrentPositionChanged;
     }
 
-    public interface IOnlineApplication2 : IOnlineApplication { }
+    public interface IOnlineApplication2 : IOnlineApplication
+    {
+        event BeforeApplicationDownloadEventHandler BeforeApplicationDownload;
+
+        event DuringApplicationDownloadEventHandler DuringApplicationDownload;
+
+        event AfterApplicationDownloadEventHandler AfterApplicationDownload;
+    }
+
     public interface IOnlineApplication3 : IOnlineApplication2 { }
     public interface IOnlineApplication4 : IOnlineApplication3 { }
     public interface IOnlineApplication5 : IOnlineApplication4 { }
-    public interface IOnlineApplication6 : IOnlineApplication5 { }
+
+    public interface IOnlineApplication6 : IOnlineApplication5
+    {
+        event OnForcingVariablesEventHandler OnForcingVariables;
+
+        event OnWritingVariablesEventHandler OnWritingVariables;
+    }
     public interface IOnlineApplication7 : IOnlineApplication6 { }
 
     public interface IOnlineApplication8 : IOnlineApplication7
@@ -87,11 +152,30 @@ namespace PELTELOR.ElreVia.Core.Online
         void CheckFileConsistency(out bool bBootProjectUpToDate, out bool bArchiveUpToDate);
     }
 
-    public interface IOnlineApplication9 : IOnlineApplication8 { }
+    public interface IOnlineApplication9 : IOnlineApplication8
+    {
+        event AfterApplicationResetEventHandler AfterApplicationReset;
+
+        event BeforeOfflineBootApplicationEventHandler BeforeOfflineBootapplication;
+
+        event AfterOfflineBootApplicationEventHandler AfterOfflineBootapplication;
+    }
     public interface IOnlineApplication10 : IOnlineApplication9 { }
     public interface IOnlineApplication11 : IOnlineApplication10 { }
     public interface IOnlineApplication12 : IOnlineApplication11 { }
-    public interface IOnlineApplication13 : IOnlineApplication12 { }
+    public interface IOnlineApplication13 : IOnlineApplication12
+    {
+        event AfterApplicationDownload2EventHandler AfterApplicationDownload2;
+
+        /// <summary>Flow values: monitored where the code was reached.</summary>
+        void AddFlowExpression(IMonitoringExpression monexp);
+
+        void RemoveFlowExpression(IMonitoringExpression monexp);
+
+        void SuspendFlowExpression(IMonitoringExpression monexp);
+
+        void ResumeFlowExpression(IMonitoringExpression monexp);
+    }
     public interface IOnlineApplication14 : IOnlineApplication13 { }
     public interface IOnlineApplication15 : IOnlineApplication14 { }
     public interface IOnlineApplication16 : IOnlineApplication15 { }
@@ -100,6 +184,17 @@ namespace PELTELOR.ElreVia.Core.Online
     public interface IOnlineDevice
     {
         bool IsConnected { get; }
+
+        /// <summary>The session of the login on the device, 0 where there is none.</summary>
+        int SessionId { get; }
+
+        event BeforeDeviceLoginEventHandler BeforeDeviceLogin;
+
+        event AfterDeviceLoginEventHandler AfterDeviceLogin;
+
+        event BeforeDeviceLogoutEventHandler BeforeDeviceLogout;
+
+        event AfterDeviceLogoutEventHandler AfterDeviceLogout;
 
         void Connect();
 
@@ -116,7 +211,11 @@ namespace PELTELOR.ElreVia.Core.Online
         IServiceReader EndExecuteService(IAsyncResult result);
     }
 
-    public interface IOnlineDevice2 : IOnlineDevice { }
+    public interface IOnlineDevice2 : IOnlineDevice
+    {
+        /// <summary>How far a service sent with BeginExecuteService is.</summary>
+        void GetServiceStatus(IAsyncResult asyncres, out int nStatus, out byte byScalingFactor, out int nItemsComplete, out int nTotalItems);
+    }
 
     public interface IOnlineDevice3 : IOnlineDevice2
     {
@@ -130,17 +229,36 @@ namespace PELTELOR.ElreVia.Core.Online
     }
 
     public interface IOnlineDevice4 : IOnlineDevice3 { }
-    public interface IOnlineDevice5 : IOnlineDevice4 { }
+    public interface IOnlineDevice5 : IOnlineDevice4
+    {
+        void AddMonitoringExpression(IMonitoringExpression monexp);
+
+        /// <summary>Whether the target reported the property at login.</summary>
+        bool HasProperty(TargetProperties tarp);
+    }
     public interface IOnlineDevice6 : IOnlineDevice5 { }
     public interface IOnlineDevice7 : IOnlineDevice6 { }
     public interface IOnlineDevice8 : IOnlineDevice7 { }
     public interface IOnlineDevice9 : IOnlineDevice8 { }
-    public interface IOnlineDevice10 : IOnlineDevice9 { }
-    public interface IOnlineDevice11 : IOnlineDevice10 { }
+    public interface IOnlineDevice10 : IOnlineDevice9
+    {
+        Guid DeviceObjectGuid { get; }
+    }
+    public interface IOnlineDevice11 : IOnlineDevice10
+    {
+        /// <summary>Disconnects whoever still shares the connection.</summary>
+        void ForceDisconnect();
+    }
     public interface IOnlineDevice12 : IOnlineDevice11 { }
     public interface IOnlineDevice13 : IOnlineDevice12 { }
     public interface IOnlineDevice14 : IOnlineDevice13 { }
-    public interface IOnlineDevice15 : IOnlineDevice14 { }
+    public interface IOnlineDevice15 : IOnlineDevice14
+    {
+        bool AreStatusAndMonitoringUpdatesSuspended { get; }
+
+        /// <summary>The interval of monitoring, in ticks.</summary>
+        long MonitoringIntervalTicks { get; }
+    }
     public interface IOnlineDevice16 : IOnlineDevice15 { }
 
     public class OnlineEventArgs : EventArgs
@@ -236,6 +354,14 @@ namespace PELTELOR.ElreVia.Core.Online
         /// <summary>The gateway of the guid, or null.</summary>
         IGateway GetGateway(Guid guidGateway);
 
+        /// <summary>The driver of the guid among the gateway clients' drivers, or null.</summary>
+        IGatewayDriver GetGatewayDriver(Guid driverGuid);
+
+        /// <summary>A watch of the variable.</summary>
+        IOnlineVarRef CreateWatch(IVarRef varRef);
+
+        IMonitoringExpression[] GetMonitoringExpressions(IOnlineVarRef[] variables);
+
         event AfterApplicationLoginEventHandler AfterApplicationLogin;
 
         event AfterApplicationLogoutEventHandler AfterApplicationLogout;
@@ -250,6 +376,8 @@ namespace PELTELOR.ElreVia.Core.Online
     public interface IOnlineManager2 : IOnlineManager
     {
         event AfterApplicationDownloadEventHandler AfterApplicationDownload;
+
+        event BeforeApplicationDownloadEventHandler BeforeApplicationDownload;
     }
 
     public interface IOnlineManager3 : IOnlineManager2 { }
@@ -257,7 +385,11 @@ namespace PELTELOR.ElreVia.Core.Online
     public interface IOnlineManager5 : IOnlineManager4 { }
     public interface IOnlineManager6 : IOnlineManager5 { }
     public interface IOnlineManager7 : IOnlineManager6 { }
-    public interface IOnlineManager8 : IOnlineManager7 { }
+    public interface IOnlineManager8 : IOnlineManager7
+    {
+        /// <summary>Shows a notification that the runtime sent the user.</summary>
+        void SendUserNotification(IOnlineDevice onlDevice, string sCmpName, uint uiCmpId, int iClassID, int iErrorID, int iInfoID, string sText);
+    }
     public interface IOnlineManager9 : IOnlineManager8 { }
     public interface IOnlineManager10 : IOnlineManager9 { }
 }

@@ -84,6 +84,14 @@ namespace PELTELOR.ElreVia.Core.Online
     /// <summary>A variable reference of a flow value (whether the code was reached).</summary>
     public interface IFlowVarRef : IVarRef
     {
+        /// <summary>The breakpoint position whose flow the value is.</summary>
+        IBreakpoint Breakpoint { get; }
+
+        /// <summary>Whether the value is read (else written) at the position.</summary>
+        bool ReadAccess { get; }
+
+        /// <summary>Whether the code at the position was reached.</summary>
+        bool Reached { get; set; }
     }
 
     public interface IOnlineVarRef
@@ -100,15 +108,24 @@ namespace PELTELOR.ElreVia.Core.Online
         void ResumeMonitoring();
         void SuspendMonitoring();
         void Release();
+
+        event OnlineVarRefEventHandler Changed;
     }
 
     public interface IOnlineVarRef2 : IOnlineVarRef { }
 
-    public interface IOnlineVarRef3 : IOnlineVarRef2 { }
+    public interface IOnlineVarRef3 : IOnlineVarRef2
+    {
+        event OnChangingPreparedValuesEventHandler OnChangingPreparedValues;
+    }
 
     public interface IOnlineVarRef4 : IOnlineVarRef3 { }
 
-    public interface IOnlineVarRef5 : IOnlineVarRef4 { }
+    public interface IOnlineVarRef5 : IOnlineVarRef4
+    {
+        /// <summary>The expression as the watch list shows it.</summary>
+        string WatchListExpression { get; set; }
+    }
 
     public interface IOnlineVarRef6 : IOnlineVarRef5 { }
 }

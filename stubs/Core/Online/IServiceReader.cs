@@ -44,7 +44,13 @@ namespace PELTELOR.ElreVia.Core.Online
         TargetByteOrder ByteOrder { get; }
     }
 
-    public interface IServiceTagReader
+    /// <summary>A complex tag of a reply, whose tags are enumerated.</summary>
+    public interface IComplexNodeReader
+    {
+        IServiceTagEnumerator GetEnumerator();
+    }
+
+    public interface IServiceTagReader : IComplexNodeReader
     {
         /// <summary>The tags inside a complex tag.</summary>
         IServiceTagEnumerator GetEnumerator();

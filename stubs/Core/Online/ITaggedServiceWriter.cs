@@ -5,12 +5,24 @@ using System.Text;
 
 namespace PELTELOR.ElreVia.Core.Online
 {
-    public enum ContentAlignment
+    /// <summary>Where the content of a data tag starts: at Remainder modulo Modulus bytes.</summary>
+    public struct ContentAlignment
     {
         /// <summary>Content starts on a 4-byte boundary.</summary>
-        Align40,
+        public static readonly ContentAlignment Align40 = new ContentAlignment(4, 0);
+
         /// <summary>Content starts 2 bytes after a 4-byte boundary.</summary>
-        Align42
+        public static readonly ContentAlignment Align42 = new ContentAlignment(4, 2);
+
+        public ContentAlignment(int nModulus, int nRemainder)
+        {
+            Modulus = nModulus;
+            Remainder = nRemainder;
+        }
+
+        public int Modulus { get; private set; }
+
+        public int Remainder { get; private set; }
     }
 
     public interface IServiceWriter

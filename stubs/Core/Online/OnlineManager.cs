@@ -41,5 +41,22 @@ namespace PELTELOR.ElreVia.Core.Online
         public event ApplicationStateChangedEventHandler ApplicationStateChanged;
 
         public event AfterApplicationDownloadEventHandler AfterApplicationDownload;
+
+        public event BeforeApplicationDownloadEventHandler BeforeApplicationDownload;
+
+        public IGatewayDriver GetGatewayDriver(Guid driverGuid)
+        {
+            return null;
+        }
+
+        public IOnlineVarRef CreateWatch(PELTELOR.ElreVia.Core.LanguageModel.IVarRef varRef)
+        {
+            return null;
+        }
+
+        public IMonitoringExpression[] GetMonitoringExpressions(IOnlineVarRef[] variables)
+        {
+            return new IMonitoringExpression[0];
+        }
     }
 }

@@ -8,6 +8,13 @@ namespace PELTELOR.ElreVia.Core.Options
         Machine,
         MachineProject,
         User,
-        UserProject
+        UserProject,
+
+        /// <summary>The remembered settings of the POU wizards: the user's options.</summary>
+        Pou = User,
+
+        /// <summary>The method, property and POU wizards' remembered language (read beside the POU
+        /// wizard's key) and the interface wizard's choices for the project: the user's options.</summary>
+        HKCU = User, Srv = User, ProjectUser = UserProject
     }
 }

@@ -7,7 +7,6 @@ using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.CodeGeneration;
 using PELTELOR.ElreVia.VarDeclObject;
 using PELTELOR.ElreVia.ImplementationObject;
 using PELTELOR.ElreVia.MethodObject;

@@ -6,7 +6,6 @@ using System.Windows.Forms;
 
 
 using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.Core.Dialogs;
 using PELTELOR.ElreVia.Core.Views;
 using PELTELOR.ElreVia.Core.OnlineHelp;
 using PELTELOR.ElreVia.Core.Components;

@@ -1,7 +1,5 @@
 using System;
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.Reporting;
-using PELTELOR.ElreVia.Core.Xml;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.ProjectCompare;
 

@@ -88,12 +88,24 @@ namespace PELTELOR.ElreVia.ObjectCommands
 		/// Creates an object with the factory from its wizard page (a factory with batch arguments
 		/// creates it from the arguments of the page), adds it with the name in the factory's name
 		/// control below the structured view node (a folder node too; null: at the project level) and
-		/// tells the factory. Returns the GUID of the new object.
+		/// tells the factory. Returns the GUID of the new object. A wizard page that checks its input
+		/// (IValidateableControl) and finds it wrong gets the focus on the wrong control, and its
+		/// message is thrown; nothing is added.
 		/// </summary>
 		public static Guid AddObject(int nProjectHandle, IObjectFactory factory, Control wizardPage, ISVNode parentSVNode)
 		{
 			if (factory == null)
 				throw new ArgumentNullException("factory");
+
+			PELTELOR.ElreVia.Core.Views.IValidateableControl validateable = wizardPage as PELTELOR.ElreVia.Core.Views.IValidateableControl;
+			string stMessage = null;
+			Control failedControl = null;
+			if (validateable != null && !validateable.Validate(ref stMessage, ref failedControl))
+			{
+				if (failedControl != null)
+					failedControl.Focus();
+				throw new ArgumentException(stMessage);
+			}
 
 			string stName = factory.ObjectNameControl != null ? factory.ObjectNameControl.Text : null;
 			if (stName != null)

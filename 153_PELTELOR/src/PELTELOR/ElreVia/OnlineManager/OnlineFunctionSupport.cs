@@ -66,7 +66,7 @@ namespace PELTELOR.ElreVia.OnlineManager
 				{
 					int size = 0;
 					ISignedConstantAddressInfo constAddrInfo = funcAddrInfo.InputParameterAddressInfos[i] as ISignedConstantAddressInfo;
-					IntegerUnion info = new IntegerUnion();
+					Int64Union info = new Int64Union();
 					// A constant's size is the gap to the next parameter offset, or to
 					// ResultOffset for the last one. Example: offsets {0, 4, 6} with ResultOffset
 					// 8 give sizes 4, 2 and 2.

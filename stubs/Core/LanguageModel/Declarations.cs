@@ -1,0 +1,453 @@
+// Part of the stand-in for the platform: what the parser reads from declarations (IParser): the
+// signatures of POUs, methods, interfaces and data types, their variables, the declared data types and
+// the names and texts of expressions in them. Each gives its IEC text back as ToString.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace PELTELOR.ElreVia.Core.LanguageModel
+{
+    /// <summary>An expression kept as its text (an initial value, an array bound).</summary>
+    public class TextExpression : Expression, IExpression2
+    {
+        private readonly string _stText;
+
+        public TextExpression(string stText)
+            : base(null)
+        {
+            _stText = stText;
+        }
+
+        public ILiteralValue Literal(IPrecompileScope scope)
+        {
+            return null;
+        }
+
+        public override string ToString()
+        {
+            return _stText;
+        }
+    }
+
+    /// <summary>A (qualified) name: a.b.c, with indices and dereferences as written.</summary>
+    public class NameExpression : Expression, IExpression2
+    {
+        private readonly string _stText;
+
+        public NameExpression(string stText)
+            : base(null)
+        {
+            _stText = stText;
+        }
+
+        public ILiteralValue Literal(IPrecompileScope scope)
+        {
+            return null;
+        }
+
+        public override string ToString()
+        {
+            return _stText;
+        }
+    }
+
+    /// <summary>A declared data type; its text is its IEC declaration.</summary>
+    public class DeclaredType : IType, ICompiledType
+    {
+        private readonly string _stText;
+
+        public DeclaredType(TypeClass typeClass, string stText)
+        {
+            Class = typeClass;
+            _stText = stText;
+        }
+
+        public TypeClass Class { get; private set; }
+
+        public virtual ICompiledType DeRefType
+        {
+            get { return this; }
+        }
+
+        /// <summary>The type that an array, pointer or reference is made of; null for other types.</summary>
+        public virtual ICompiledType BaseType
+        {
+            get { return null; }
+        }
+
+        public virtual int Size(IScope scope)
+        {
+            return CodeAdapter.TypeSize(Class);
+        }
+
+        public override string ToString()
+        {
+            return _stText;
+        }
+    }
+
+    public class DeclaredStringType : DeclaredType, IStringType, IWStringType
+    {
+        public DeclaredStringType(TypeClass typeClass, string stText, IExpression length)
+            : base(typeClass, stText)
+        {
+            LengthExpression = length;
+        }
+
+        public IExpression LengthExpression { get; private set; }
+    }
+
+    public class DeclaredArrayDimension : IArrayDimension
+    {
+        public DeclaredArrayDimension(IExpression lower, IExpression upper)
+        {
+            LowerBorder = lower;
+            UpperBorder = upper;
+        }
+
+        public IExpression LowerBorder { get; private set; }
+
+        public IExpression UpperBorder { get; private set; }
+    }
+
+    public class DeclaredArrayType : DeclaredType, IArrayType
+    {
+        public DeclaredArrayType(IArrayDimension[] dimensions, IType baseType)
+            : base(TypeClass.Array, string.Format("ARRAY [{0}] OF {1}",
+                string.Join(", ", dimensions.Select(d => d.LowerBorder + ".." + d.UpperBorder)), baseType))
+        {
+            Dimensions = dimensions;
+            Base = baseType;
+        }
+
+        public IArrayDimension[] Dimensions { get; private set; }
+
+        public IType Base { get; private set; }
+
+        public override ICompiledType BaseType
+        {
+            get { return Base as ICompiledType; }
+        }
+
+        /// <summary>The elements times the size of one, where the bounds are numbers.</summary>
+        public override int Size(IScope scope)
+        {
+            long nCount = 1;
+            foreach (IArrayDimension dimension in Dimensions)
+            {
+                long nLower, nUpper;
+                if (!long.TryParse(dimension.LowerBorder.ToString(), out nLower) || !long.TryParse(dimension.UpperBorder.ToString(), out nUpper))
+                    return 0;
+                nCount *= nUpper - nLower + 1;
+            }
+            ICompiledType baseType = Base as ICompiledType;
+            return baseType != null ? (int)(nCount * baseType.Size(scope)) : 0;
+        }
+    }
+
+    /// <summary>POINTER TO, REFERENCE TO and REF_TO.</summary>
+    public class DeclaredPointerType : DeclaredType, IPointerType, IReferenceType
+    {
+        public DeclaredPointerType(TypeClass typeClass, string stKeyword, IType baseType)
+            : base(typeClass, stKeyword + " " + baseType)
+        {
+            Base = baseType;
+        }
+
+        public IType Base { get; private set; }
+
+        public override ICompiledType DeRefType
+        {
+            get { return Class == TypeClass.Reference && Base is ICompiledType ? (ICompiledType)Base : this; }
+        }
+
+        public override ICompiledType BaseType
+        {
+            get { return Base as ICompiledType; }
+        }
+    }
+
+    public class DeclaredUserdefType : DeclaredType, IUserdefType2
+    {
+        public DeclaredUserdefType(IExpression name)
+            : base(TypeClass.Userdef, name.ToString())
+        {
+            NameExpression = name;
+        }
+
+        public IExpression NameExpression { get; private set; }
+
+        /// <summary>The size of a type of the application is known only to a compiler.</summary>
+        public override int Size(IScope scope)
+        {
+            return 0;
+        }
+    }
+
+    /// <summary>An enumeration: (a, b := 5, c), with its base type where one is given.</summary>
+    public class DeclaredEnumType : DeclaredType, IEnumType2
+    {
+        public DeclaredEnumType(string stText, string[] values, IType baseType)
+            : base(TypeClass.Enum, stText)
+        {
+            Values = values;
+            BaseType = baseType;
+        }
+
+        /// <summary>The names of the values.</summary>
+        public string[] Values { get; private set; }
+
+        public IType BaseType { get; private set; }
+
+        public override int Size(IScope scope)
+        {
+            ICompiledType baseType = BaseType as ICompiledType;
+            return baseType != null ? baseType.Size(scope) : CodeAdapter.TypeSize(TypeClass.Int);
+        }
+    }
+
+    /// <summary>A subrange: INT (0..100).</summary>
+    public class DeclaredSubrangeType : DeclaredType, ISubrangeType2
+    {
+        public DeclaredSubrangeType(IType baseType, string stText)
+            : base(TypeClass.Subrange, stText)
+        {
+            BaseType = baseType;
+        }
+
+        public IType BaseType { get; private set; }
+
+        public override int Size(IScope scope)
+        {
+            return ((ICompiledType)BaseType).Size(scope);
+        }
+    }
+
+    /// <summary>STRUCT ... END_STRUCT or UNION ... END_UNION: the members are variables.</summary>
+    public class DeclaredStructType : DeclaredType
+    {
+        public DeclaredStructType(bool bUnion, DeclaredVariable[] members)
+            : base(TypeClass.Userdef, (bUnion ? "UNION" : "STRUCT") + " " + string.Concat(members.Select(m => m.OrgName + " : " + m.Type + "; ")) + (bUnion ? "END_UNION" : "END_STRUCT"))
+        {
+            IsUnion = bUnion;
+            Members = members;
+        }
+
+        public bool IsUnion { get; private set; }
+
+        public DeclaredVariable[] Members { get; private set; }
+
+        public override int Size(IScope scope)
+        {
+            IEnumerable<int> sizes = Members.Select(m => m.Type is ICompiledType ? ((ICompiledType)m.Type).Size(scope) : 0);
+            return IsUnion ? sizes.DefaultIfEmpty(0).Max() : sizes.Sum();
+        }
+    }
+
+    /// <summary>The attributes ({attribute 'name' := 'value'}) of a declaration; names ignore case.</summary>
+    public class DeclaredAttributes
+    {
+        private readonly List<KeyValuePair<string, string>> _attributes = new List<KeyValuePair<string, string>>();
+
+        public void Add(string stName, string stValue)
+        {
+            _attributes.Add(new KeyValuePair<string, string>(stName, stValue ?? string.Empty));
+        }
+
+        public string[] Names
+        {
+            get { return _attributes.Select(a => a.Key).ToArray(); }
+        }
+
+        public bool Has(string stName)
+        {
+            return _attributes.Any(a => string.Equals(a.Key, stName, StringComparison.OrdinalIgnoreCase));
+        }
+
+        /// <summary>null where the attribute isn't given.</summary>
+        public string Get(string stName)
+        {
+            foreach (KeyValuePair<string, string> attribute in _attributes)
+            {
+                if (string.Equals(attribute.Key, stName, StringComparison.OrdinalIgnoreCase))
+                    return attribute.Value;
+            }
+            return null;
+        }
+    }
+
+    public class DeclaredVariable : IVariable2
+    {
+        private readonly DeclaredAttributes _attributes;
+        private readonly HashSet<VarFlag> _flags;
+
+        public DeclaredVariable(string stOrgName, IType type, string stAddress, IExpression initial, DeclaredAttributes attributes, IEnumerable<VarFlag> flags)
+        {
+            OrgName = stOrgName;
+            Type = type;
+            Address = stAddress;
+            Initial = initial;
+            _attributes = attributes ?? new DeclaredAttributes();
+            _flags = new HashSet<VarFlag>(flags);
+        }
+
+        /// <summary>The name as the compiler compares it (upper case).</summary>
+        public string Name
+        {
+            get { return OrgName.ToUpperInvariant(); }
+        }
+
+        public string OrgName { get; private set; }
+
+        public IType Type { get; private set; }
+
+        public object Address { get; private set; }
+
+        public IExpression Initial { get; private set; }
+
+        public string Comment { get; internal set; }
+
+        public bool HasAttribute(string stAttribute)
+        {
+            return _attributes.Has(stAttribute);
+        }
+
+        public string GetAttributeValue(string stAttribute)
+        {
+            return _attributes.Get(stAttribute);
+        }
+
+        public ICompiledType CompiledType
+        {
+            get { return Type as ICompiledType; }
+        }
+
+        /// <summary>Only a compiler places variables.</summary>
+        public IDataLocation DataLocation
+        {
+            get { return null; }
+        }
+
+        public bool GetFlag(VarFlag flag)
+        {
+            return _flags.Contains(flag);
+        }
+
+        public bool HasFlag(VarFlag flag)
+        {
+            return _flags.Contains(flag);
+        }
+    }
+
+    /// <summary>The signature of a declaration: its header, base, interfaces, attributes and variables.</summary>
+    public class DeclaredSignature : ISignature2
+    {
+        private static int s_nNextId;
+
+        internal readonly List<DeclaredVariable> _variables = new List<DeclaredVariable>();
+        internal readonly List<IExpression> _interfaces = new List<IExpression>();
+        internal readonly DeclaredAttributes _attributes;
+
+        public DeclaredSignature(Operator pouType, string stOrgName, DeclaredAttributes attributes)
+        {
+            POUType = pouType;
+            OrgName = stOrgName;
+            _attributes = attributes ?? new DeclaredAttributes();
+            Id = System.Threading.Interlocked.Increment(ref s_nNextId);
+            LibraryPath = string.Empty;
+        }
+
+        public int Id { get; private set; }
+
+        public Operator POUType { get; private set; }
+
+        public string Name
+        {
+            get { return OrgName.ToUpperInvariant(); }
+        }
+
+        public string OrgName { get; private set; }
+
+        public string LibraryPath { get; internal set; }
+
+        public Guid ObjectGuid { get; internal set; }
+
+        public Guid ParentObjectGuid { get; internal set; }
+
+        public int ParentSignatureId { get; internal set; }
+
+        public IExpression BaseExpression { get; internal set; }
+
+        public IExpression[] InterfaceExpressions
+        {
+            get { return _interfaces.ToArray(); }
+        }
+
+        /// <summary>The declared type of a TYPE declaration (its structure, enumeration, alias or union).</summary>
+        public IType DeclaredType { get; internal set; }
+
+        internal SignatureFlag Flags { get; set; }
+
+        public bool GetFlag(SignatureFlag flag)
+        {
+            return (Flags & flag) == flag && flag != SignatureFlag.None;
+        }
+
+        public bool HasAttribute(string stAttribute)
+        {
+            return _attributes.Has(stAttribute);
+        }
+
+        public string GetAttributeValue(string stAttribute)
+        {
+            return _attributes.Get(stAttribute);
+        }
+
+        public string[] Attributes
+        {
+            get { return _attributes.Names; }
+        }
+
+        /// <summary>Only a compiler lays out frames.</summary>
+        public int Size
+        {
+            get { return 0; }
+        }
+
+        public int CalleeSize
+        {
+            get { return 0; }
+        }
+
+        public IDataLocation FPDataLocation
+        {
+            get { return null; }
+        }
+
+        public IVariable[] All
+        {
+            get { return _variables.ToArray(); }
+        }
+
+        public IVariable[] Inputs
+        {
+            get { return _variables.Where(v => v.GetFlag(VarFlag.INPUT) || v.GetFlag(VarFlag.IN_OUT)).ToArray(); }
+        }
+
+        /// <summary>The return value (the variable of the POU's name) first, then the VAR_OUTPUTs.</summary>
+        public IVariable[] Outputs
+        {
+            get { return _variables.Where(v => v.GetFlag(VarFlag.OUTPUT)).OrderBy(v => v.Name == Name ? 0 : 1).ToArray(); }
+        }
+
+        public IVariable this[string stName]
+        {
+            get { return _variables.FirstOrDefault(v => string.Equals(v.OrgName, stName, StringComparison.OrdinalIgnoreCase)); }
+        }
+
+        public override string ToString()
+        {
+            return OrgName;
+        }
+    }
+}

@@ -1,0 +1,8 @@
+// Part of the stand-in for the platform: an object whose code the compiler generates (its changes go
+// into the next build).
+namespace PELTELOR.ElreVia.Core.LanguageModel
+{
+    public interface IGenerateableObject
+    {
+    }
+}

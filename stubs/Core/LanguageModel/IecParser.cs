@@ -1,0 +1,579 @@
+// Part of the stand-in for the platform: the parser of IEC 61131-3 declarations
+// (ILanguageModelManager.CreateParser): POU headers (PROGRAM, FUNCTION_BLOCK with EXTENDS and
+// IMPLEMENTS, FUNCTION, METHOD, PROPERTY, INTERFACE, ACTION), VAR blocks, TYPE declarations (STRUCT,
+// UNION, enumerations, aliases, subranges, with EXTENDS), data types and operands.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+
+namespace PELTELOR.ElreVia.Core.LanguageModel
+{
+    internal class IecParser : IParser3
+    {
+        /// <summary>The elementary types and their classes.</summary>
+        private static readonly Dictionary<string, TypeClass> ELEMENTARY_TYPES = new Dictionary<string, TypeClass>(StringComparer.OrdinalIgnoreCase)
+        {
+            { "BOOL", TypeClass.Bool }, { "BYTE", TypeClass.Byte }, { "WORD", TypeClass.Word }, { "DWORD", TypeClass.DWord },
+            { "LWORD", TypeClass.LWord }, { "SINT", TypeClass.SInt }, { "INT", TypeClass.Int }, { "DINT", TypeClass.DInt },
+            { "LINT", TypeClass.LInt }, { "USINT", TypeClass.USInt }, { "UINT", TypeClass.UInt }, { "UDINT", TypeClass.UDInt },
+            { "ULINT", TypeClass.ULInt }, { "REAL", TypeClass.Real }, { "LREAL", TypeClass.LReal }, { "TIME", TypeClass.Time },
+            { "LTIME", TypeClass.LTime }, { "DATE", TypeClass.Date }, { "DATE_AND_TIME", TypeClass.DateAndTime }, { "DT", TypeClass.DateAndTime },
+            { "TIME_OF_DAY", TypeClass.TimeOfDay }, { "TOD", TypeClass.TimeOfDay }, { "STRING", TypeClass.String },
+            { "WSTRING", TypeClass.WString }, { "CHAR", TypeClass.CHAR }, { "WCHAR", TypeClass.WChar }, { "ANY", TypeClass.Any },
+            { "ANY_BIT", TypeClass.Bitstring }
+        };
+
+        private readonly IScanner _scanner;
+        /// <summary>The attributes of the pragmas read since the last declaration.</summary>
+        private DeclaredAttributes _pendingAttributes = new DeclaredAttributes();
+
+        internal IecParser(IScanner scanner)
+        {
+            if (scanner == null)
+                throw new ArgumentNullException("scanner");
+            _scanner = scanner;
+        }
+
+        #region Tokens
+
+        /// <summary>The next token that counts (no whitespace, line break or comment); attribute pragmas are
+        /// kept for the next declaration, other pragmas skipped.</summary>
+        private IToken Next()
+        {
+            IToken token;
+            while (true)
+            {
+                TokenType type = _scanner.GetNext(out token);
+                if (type == TokenType.Pragma)
+                    ReadAttribute(_scanner.GetPragma(token));
+                else if (type != TokenType.Whitespace && type != TokenType.Comment && type != TokenType.NewLine)
+                    return token;
+            }
+        }
+
+        private IToken Peek()
+        {
+            IToken token = Next();
+            _scanner.SetPosition(token);
+            return token;
+        }
+
+        private Operator Op(IToken token)
+        {
+            return token.Type == TokenType.Operator ? _scanner.GetOperator(token) : Operator.UnknownOrEmpty;
+        }
+
+        private bool IsOp(IToken token, Operator op)
+        {
+            return token.Type == TokenType.Operator && _scanner.GetOperator(token) == op;
+        }
+
+        /// <summary>Reads the operator where it comes next.</summary>
+        private bool Accept(Operator op)
+        {
+            IToken token = Next();
+            if (IsOp(token, op))
+                return true;
+            _scanner.SetPosition(token);
+            return false;
+        }
+
+        private string Text(IToken token)
+        {
+            return _scanner.GetTokenText(token);
+        }
+
+        /// <summary>A name (identifier; an implicit name with several underlines too), null where the token is none.</summary>
+        private string Name(IToken token)
+        {
+            return token.Type == TokenType.Identifier || (token.Type == TokenType.Error && char.IsLetter(Text(token).TrimStart('_').FirstOrDefault()))
+                ? Text(token) : null;
+        }
+
+        /// <summary>{attribute 'name'} or {attribute 'name' := 'value'}.</summary>
+        private void ReadAttribute(string stPragma)
+        {
+            IecScanner scanner = new IecScanner(stPragma, false, false, false);
+            IToken token;
+            if (((IScannerBase)scanner).GetNext(out token) != TokenType.Identifier
+                || !string.Equals(scanner.GetIdentifier(token), "attribute", StringComparison.OrdinalIgnoreCase))
+                return;
+            if (((IScannerBase)scanner).GetNext(out token) != TokenType.Char)
+                return;
+            string stName = scanner.GetSingleByteString(token);
+            string stValue = null;
+            if (((IScannerBase)scanner).GetNext(out token) == TokenType.Operator && scanner.GetOperator(token) == Operator.ASSIGN
+                && ((IScannerBase)scanner).GetNext(out token) == TokenType.Char)
+                stValue = scanner.GetSingleByteString(token);
+            _pendingAttributes.Add(stName, stValue);
+        }
+
+        private DeclaredAttributes TakeAttributes()
+        {
+            DeclaredAttributes attributes = _pendingAttributes;
+            _pendingAttributes = new DeclaredAttributes();
+            return attributes;
+        }
+
+        /// <summary>The text of the tokens up to (not with) one of the stop operators at bracket depth 0, the
+        /// tokens separated by a blank where the text has space between them; null where there is none.</summary>
+        private string ReadTextUntil(params Operator[] stops)
+        {
+            StringBuilder sb = new StringBuilder();
+            int nDepth = 0;
+            int nEnd = -1;
+            while (true)
+            {
+                IToken token = Next();
+                Operator op = Op(token);
+                if (token.Type == TokenType.EndOfText || (nDepth == 0 && Array.IndexOf(stops, op) >= 0) || op == Operator.END_VAR)
+                {
+                    _scanner.SetPosition(token);
+                    break;
+                }
+                if (op == Operator.LEFT_PAREN || op == Operator.LEFT_BRACKET)
+                    nDepth++;
+                else if (op == Operator.RIGHT_PAREN || op == Operator.RIGHT_BRACKET)
+                    nDepth--;
+                if (nEnd >= 0 && token.SourceOffset > nEnd)
+                    sb.Append(' ');
+                sb.Append(Text(token));
+                nEnd = token.SourceOffset + token.Length;
+            }
+            return sb.Length > 0 ? sb.ToString() : null;
+        }
+
+        /// <summary>a.b.c; null where no name comes.</summary>
+        private IExpression ReadQualifiedName()
+        {
+            string stName = Name(Next());
+            if (stName == null)
+                return null;
+            StringBuilder sb = new StringBuilder(stName);
+            while (Accept(Operator.DOT))
+            {
+                string stPart = Name(Next());
+                if (stPart == null)
+                    return null;
+                sb.Append('.').Append(stPart);
+            }
+            return new NameExpression(sb.ToString());
+        }
+
+        #endregion
+
+        #region IParser
+
+        /// <summary>A variable (a.b[i, j]^.c) or a literal; null where the text doesn't start with one.</summary>
+        public IExpression ParseOperand()
+        {
+            IToken token = Next();
+            switch (token.Type)
+            {
+                case TokenType.Integer:
+                case TokenType.Real:
+                case TokenType.Char:
+                case TokenType.WChar:
+                case TokenType.Duration:
+                case TokenType.Date:
+                case TokenType.DateAndTime:
+                case TokenType.TimeOfDay:
+                    return ParseLiteral(Text(token));
+                case TokenType.Operator:
+                    string stWord = Text(token).ToUpperInvariant();
+                    return stWord == "TRUE" || stWord == "FALSE" ? ParseLiteral(stWord) : null;
+            }
+            string stName = Name(token);
+            if (stName == null)
+                return null;
+            StringBuilder sb = new StringBuilder(stName);
+            while (true)
+            {
+                if (Accept(Operator.DOT))
+                {
+                    string stPart = Name(Next());
+                    if (stPart == null)
+                        return null;
+                    sb.Append('.').Append(stPart);
+                }
+                else if (Accept(Operator.LEFT_BRACKET))
+                {
+                    string stIndex = ReadTextUntil(Operator.RIGHT_BRACKET);
+                    if (stIndex == null || !Accept(Operator.RIGHT_BRACKET))
+                        return null;
+                    sb.Append('[').Append(stIndex).Append(']');
+                }
+                else if (Accept(Operator.CARET))
+                    sb.Append('^');
+                else
+                    return new NameExpression(sb.ToString());
+            }
+        }
+
+        private static IExpression ParseLiteral(string stLiteral)
+        {
+            object value = null;
+            TypeClass typeClass = TypeClass.None;
+            try
+            {
+                new IecLiteralConverter(DisplayMode.Decimal).GetLiteralValue(stLiteral, ref value, ref typeClass);
+            }
+            catch (Exception)
+            {
+                return new TextExpression(stLiteral);
+            }
+            return new LiteralExpression(typeClass, value);
+        }
+
+        /// <summary>A data type: elementary (with a subrange), STRING(n), ARRAY [..] OF, POINTER TO, REFERENCE TO,
+        /// REF_TO, an enumeration, STRUCT, UNION or a type's name; null where none comes.</summary>
+        public ICompiledType ParseTypeDeclaration()
+        {
+            return ParseType();
+        }
+
+        private DeclaredType ParseType()
+        {
+            IToken token = Next();
+            string stName = Name(token);
+            if (stName != null)
+            {
+                _scanner.SetPosition(token);
+                return new DeclaredUserdefType(ReadQualifiedName());
+            }
+            if (token.Type != TokenType.Operator)
+                return null;
+            string stWord = Text(token).ToUpperInvariant();
+            switch (Op(token))
+            {
+                case Operator.ARRAY:
+                    return ParseArray();
+                case Operator.POINTER:
+                case Operator.REFERENCE:
+                    if (!IsOp(Next(), Operator.TO))
+                        return null;
+                    DeclaredType baseType = ParseType();
+                    return baseType == null ? null : new DeclaredPointerType(Op(token) == Operator.POINTER ? TypeClass.Pointer : TypeClass.Reference, stWord + " TO", baseType);
+                case Operator.REF_TO:
+                    DeclaredType refType = ParseType();
+                    return refType == null ? null : new DeclaredPointerType(TypeClass.Reference, "REF_TO", refType);
+                case Operator.STRUCT:
+                case Operator.UNION:
+                    return ParseStruct(Op(token) == Operator.UNION);
+                case Operator.LEFT_PAREN:
+                    return ParseEnum();
+            }
+            TypeClass typeClass;
+            if (!ELEMENTARY_TYPES.TryGetValue(stWord, out typeClass))
+                return null;
+            if (typeClass == TypeClass.String || typeClass == TypeClass.WString)
+            {
+                // STRING(80) or STRING[80]
+                Operator close = Accept(Operator.LEFT_PAREN) ? Operator.RIGHT_PAREN : Accept(Operator.LEFT_BRACKET) ? Operator.RIGHT_BRACKET : Operator.UnknownOrEmpty;
+                if (close == Operator.UnknownOrEmpty)
+                    return new DeclaredStringType(typeClass, stWord, null);
+                string stLength = ReadTextUntil(close);
+                if (stLength == null || !Accept(close))
+                    return null;
+                return new DeclaredStringType(typeClass, string.Format("{0}({1})", stWord, stLength), new TextExpression(stLength));
+            }
+            DeclaredType elementary = new DeclaredType(typeClass, stWord);
+            if (Accept(Operator.LEFT_PAREN))
+            {
+                // A subrange: INT (0..100)
+                string stLower = ReadTextUntil(Operator.RANGE);
+                if (stLower == null || !Accept(Operator.RANGE))
+                    return null;
+                string stUpper = ReadTextUntil(Operator.RIGHT_PAREN);
+                if (stUpper == null || !Accept(Operator.RIGHT_PAREN))
+                    return null;
+                return new DeclaredSubrangeType(elementary, string.Format("{0}({1}..{2})", stWord, stLower, stUpper));
+            }
+            return elementary;
+        }
+
+        /// <summary>ARRAY [1..3, 0..9] OF type (* for a bound of variable length).</summary>
+        private DeclaredType ParseArray()
+        {
+            if (!Accept(Operator.LEFT_BRACKET))
+                return null;
+            List<IArrayDimension> dimensions = new List<IArrayDimension>();
+            do
+            {
+                string stLower = ReadTextUntil(Operator.RANGE, Operator.COMMA, Operator.RIGHT_BRACKET);
+                if (stLower == null)
+                    return null;
+                string stUpper = stLower;
+                if (Accept(Operator.RANGE))
+                {
+                    stUpper = ReadTextUntil(Operator.COMMA, Operator.RIGHT_BRACKET);
+                    if (stUpper == null)
+                        return null;
+                }
+                dimensions.Add(new DeclaredArrayDimension(new TextExpression(stLower), new TextExpression(stUpper)));
+            }
+            while (Accept(Operator.COMMA));
+            if (!Accept(Operator.RIGHT_BRACKET) || !Accept(Operator.OF))
+                return null;
+            DeclaredType baseType = ParseType();
+            return baseType == null ? null : new DeclaredArrayType(dimensions.ToArray(), baseType);
+        }
+
+        /// <summary>(a, b := 5, c) with the base type that may follow it; after the opening parenthesis.</summary>
+        private DeclaredType ParseEnum()
+        {
+            List<string> values = new List<string>();
+            List<string> texts = new List<string>();
+            do
+            {
+                string stValue = Name(Next());
+                if (stValue == null)
+                    return null;
+                values.Add(stValue);
+                if (Accept(Operator.ASSIGN))
+                {
+                    string stInit = ReadTextUntil(Operator.COMMA, Operator.RIGHT_PAREN);
+                    if (stInit == null)
+                        return null;
+                    texts.Add(stValue + " := " + stInit);
+                }
+                else
+                    texts.Add(stValue);
+            }
+            while (Accept(Operator.COMMA));
+            if (!Accept(Operator.RIGHT_PAREN))
+                return null;
+            string stText = "(" + string.Join(", ", texts) + ")";
+            DeclaredType baseType = null;
+            IToken next = Peek();
+            if (next.Type == TokenType.Operator && ELEMENTARY_TYPES.ContainsKey(Text(next)))
+            {
+                baseType = ParseType();
+                stText += " " + baseType;
+            }
+            return new DeclaredEnumType(stText, values.ToArray(), baseType);
+        }
+
+        /// <summary>The members up to END_STRUCT (END_UNION); after STRUCT (UNION).</summary>
+        private DeclaredType ParseStruct(bool bUnion)
+        {
+            List<DeclaredVariable> members = new List<DeclaredVariable>();
+            Operator end = bUnion ? Operator.END_UNION : Operator.END_STRUCT;
+            while (!Accept(end))
+            {
+                if (Peek().Type == TokenType.EndOfText || !ParseDeclaration(members, new VarFlag[0]))
+                    return null;
+            }
+            return new DeclaredStructType(bUnion, members.ToArray());
+        }
+
+        /// <summary>
+        /// name {, name} [AT address] : type [:= initial value] ; (with its attribute pragmas) into the list;
+        /// false where the text is no declaration (the rest of it up to the next ';' or END_VAR is skipped).
+        /// </summary>
+        private bool ParseDeclaration(List<DeclaredVariable> variables, VarFlag[] flags)
+        {
+            List<string> names = new List<string>();
+            string stAddress = null;
+            bool bOk = true;
+            do
+            {
+                string stName = Name(Next());
+                if (stName == null)
+                    bOk = false;
+                names.Add(stName);
+            }
+            while (bOk && Accept(Operator.COMMA));
+            if (bOk && Accept(Operator.AT))
+            {
+                IToken address = Next();
+                bOk = address.Type == TokenType.LocationOrDirectVariable || address.Type == TokenType.Location;
+                stAddress = Text(address);
+            }
+            DeclaredType type = bOk && Accept(Operator.COLON) ? ParseType() : null;
+            IExpression initial = null;
+            if (type != null && Accept(Operator.ASSIGN))
+            {
+                string stInitial = ReadTextUntil(Operator.SEMICOLON);
+                initial = stInitial != null ? new TextExpression(stInitial) : null;
+                bOk = initial != null;
+            }
+            DeclaredAttributes attributes = TakeAttributes();
+            if (type == null || !bOk || !Accept(Operator.SEMICOLON))
+            {
+                ReadTextUntil(Operator.SEMICOLON);
+                Accept(Operator.SEMICOLON);
+                return false;
+            }
+            List<VarFlag> varFlags = new List<VarFlag>(flags);
+            if (initial != null)
+                varFlags.Add(VarFlag.IsValueInited);
+            foreach (string stName in names)
+                variables.Add(new DeclaredVariable(stName, type, stAddress, initial, attributes, varFlags));
+            return true;
+        }
+
+        #endregion
+
+        #region IParser3
+
+        /// <summary>
+        /// The signature of a declaration: its header (with access specifiers, EXTENDS, IMPLEMENTS and the
+        /// return type), then its VAR blocks, or a TYPE declaration with its type's members. null where the text
+        /// doesn't start with a header; a declaration with errors gives what was read up to them.
+        /// </summary>
+        public ISignature ParseInterface()
+        {
+            _scanner.AllowMultipleUnderlines = true;
+            IToken token = Next();
+            Operator pouType = Op(token);
+            switch (pouType)
+            {
+                case Operator.PROGRAM:
+                case Operator.FUNCTION_BLOCK:
+                case Operator.FUNCTION:
+                case Operator.METHOD:
+                case Operator.PROPERTY:
+                case Operator.INTERFACE:
+                case Operator.ACTION:
+                case Operator.TRANSITION:
+                case Operator.Class:
+                case Operator.TYPE:
+                    break;
+                default:
+                    return null;
+            }
+            DeclaredAttributes attributes = TakeAttributes();
+
+            // Access specifiers and ABSTRACT, FINAL: kept as attributes of the signature.
+            for (IToken modifier = Peek(); ; modifier = Peek())
+            {
+                Operator op = Op(modifier);
+                if (op != Operator.PUBLIC && op != Operator.PRIVATE && op != Operator.PROTECTED && op != Operator.INTERNAL
+                    && op != Operator.ABSTRACT && op != Operator.FINAL)
+                    break;
+                Next();
+                attributes.Add(Text(modifier).ToLowerInvariant(), null);
+            }
+            string stName = Name(Next());
+            if (stName == null)
+                return null;
+            DeclaredSignature signature = new DeclaredSignature(pouType, stName, attributes);
+
+            if (pouType == Operator.TYPE)
+                return ParseTypeBody(signature);
+
+            if (Accept(Operator.EXTENDS))
+            {
+                signature.BaseExpression = ReadQualifiedName();
+                // An interface extends several interfaces: the first is its base, the others follow it.
+                while (pouType == Operator.INTERFACE && Accept(Operator.COMMA))
+                    AddName(signature._interfaces);
+            }
+            if (Accept(Operator.IMPLEMENTS))
+            {
+                do
+                    AddName(signature._interfaces);
+                while (Accept(Operator.COMMA));
+            }
+            if (Accept(Operator.COLON))
+            {
+                // The return value of a function, method or property is its first output, of its name.
+                DeclaredType returnType = ParseType();
+                if (returnType != null)
+                    signature._variables.Add(new DeclaredVariable(stName, returnType, null, null, null, new[] { VarFlag.OUTPUT }));
+            }
+            Accept(Operator.SEMICOLON);
+
+            while (ParseVarBlock(signature))
+            {
+            }
+            return signature;
+        }
+
+        private void AddName(List<IExpression> names)
+        {
+            IExpression name = ReadQualifiedName();
+            if (name != null)
+                names.Add(name);
+        }
+
+        /// <summary>A VAR block; false where none comes.</summary>
+        private bool ParseVarBlock(DeclaredSignature signature)
+        {
+            IToken token = Next();
+            List<VarFlag> flags = new List<VarFlag>();
+            switch (Op(token))
+            {
+                case Operator.VAR_INPUT:
+                    flags.Add(VarFlag.INPUT);
+                    break;
+                case Operator.VAR_OUTPUT:
+                    flags.Add(VarFlag.OUTPUT);
+                    break;
+                case Operator.VAR_IN_OUT:
+                    flags.Add(VarFlag.IN_OUT);
+                    break;
+                case Operator.VAR:
+                case Operator.VAR_TEMP:
+                case Operator.VAR_STAT:
+                case Operator.VAR_INST:
+                case Operator.VAR_GLOBAL:
+                case Operator.VAR_EXTERNAL:
+                case Operator.VAR_CONFIG:
+                case Operator.VAR_ACCESS:
+                    break;
+                default:
+                    _scanner.SetPosition(token);
+                    return false;
+            }
+            // CONSTANT, RETAIN, PERSISTENT, NON_RETAIN
+            while (true)
+            {
+                IToken qualifier = Peek();
+                if (IsOp(qualifier, Operator.CONSTANT))
+                    flags.Add(VarFlag.IsConstant);
+                else if (!IsOp(qualifier, Operator.RETAIN) && !IsOp(qualifier, Operator.PERSISTENT)
+                    && !(qualifier.Type == TokenType.Operator && string.Equals(Text(qualifier), "NON_RETAIN", StringComparison.OrdinalIgnoreCase)))
+                    break;
+                Next();
+            }
+            VarFlag[] blockFlags = flags.ToArray();
+            while (!Accept(Operator.END_VAR))
+            {
+                if (Peek().Type == TokenType.EndOfText)
+                    return false;
+                ParseDeclaration(signature._variables, blockFlags);
+            }
+            return true;
+        }
+
+        /// <summary>TYPE name [EXTENDS base] : type [;] END_TYPE, after the name.</summary>
+        private ISignature ParseTypeBody(DeclaredSignature signature)
+        {
+            if (Accept(Operator.EXTENDS))
+                signature.BaseExpression = ReadQualifiedName();
+            if (!Accept(Operator.COLON))
+                return signature;
+            DeclaredType type = ParseType();
+            signature.DeclaredType = type;
+            DeclaredStructType structType = type as DeclaredStructType;
+            if (structType != null)
+            {
+                signature._variables.AddRange(structType.Members);
+                if (structType.IsUnion)
+                    signature.Flags |= SignatureFlag.Union;
+            }
+            else if (type is DeclaredEnumType)
+                signature.Flags |= SignatureFlag.Enum;
+            else if (type != null)
+                signature.Flags |= SignatureFlag.Type;
+            Accept(Operator.SEMICOLON);
+            Accept(Operator.END_TYPE);
+            return signature;
+        }
+
+        #endregion
+    }
+}

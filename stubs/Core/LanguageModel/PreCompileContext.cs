@@ -1,0 +1,192 @@
+// Part of the stand-in for the platform: the precompile context of an application: the signatures that
+// the language models of its objects declare (POUs, interfaces, data types, with methods and property
+// accessors as the sub-signatures of their POU), read from the declarations with the parser. It is made
+// anew from the objects each time it is asked for, so it holds what the objects hold now.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Xml;
+using PELTELOR.ElreVia.Core.Objects;
+
+namespace PELTELOR.ElreVia.Core.LanguageModel
+{
+    internal class IdentifierInfo : IIdentifierInfo
+    {
+        internal IdentifierInfo(IType type)
+        {
+            Type = type;
+        }
+
+        public IType Type { get; private set; }
+    }
+
+    /// <summary>Names are looked up in the whole context (the stand-in has no libraries).</summary>
+    internal class PrecompileScope : IPrecompileScope3
+    {
+        private readonly PreCompileContext _context;
+
+        internal PrecompileScope(PreCompileContext context)
+        {
+            _context = context;
+        }
+
+        public ISignature FindSignatureGlobal(IExpression nameExpression)
+        {
+            return nameExpression == null ? null : _context.GetSignature(nameExpression.ToString());
+        }
+
+        public ISignature FindSignatureGlobal(IExpression nameExpression, out string stNamespace)
+        {
+            stNamespace = string.Empty;
+            return FindSignatureGlobal(nameExpression);
+        }
+    }
+
+    internal class PreCompileContext : IPreCompileContext3
+    {
+        private readonly List<DeclaredSignature> _signatures;
+
+        internal PreCompileContext(Guid applicationGuid, IEnumerable<DeclaredSignature> signatures)
+        {
+            ApplicationGuid = applicationGuid;
+            _signatures = signatures.ToList();
+        }
+
+        /// <summary>
+        /// The context of the application (Guid.Empty: the objects outside any application in the primary
+        /// project): the signatures of the objects below it and of those outside any application.
+        /// </summary>
+        internal static PreCompileContext Build(Guid applicationGuid)
+        {
+            List<DeclaredSignature> signatures = new List<DeclaredSignature>();
+            IObjectManager objectManager = SystemInstances.ObjectMgr;
+            IProjectManager projects = SystemInstances.Engine.Projects;
+            foreach (IProject project in projects.Projects)
+            {
+                if (applicationGuid == Guid.Empty ? !project.Primary : !objectManager.ExistsObject(project.Handle, applicationGuid))
+                    continue;
+                foreach (Guid objectGuid in objectManager.GetAllObjects(project.Handle))
+                    signatures.AddRange(ReadLanguageModel(project.Handle, objectGuid, applicationGuid));
+            }
+            return new PreCompileContext(applicationGuid, signatures);
+        }
+
+        /// <summary>The signatures in the object's language model that belong to the application (to none
+        /// where it is Guid.Empty; objects outside any application belong to every one).</summary>
+        internal static IEnumerable<DeclaredSignature> ReadLanguageModel(int nProjectHandle, Guid objectGuid, Guid applicationGuid)
+        {
+            IObjectManager objectManager = SystemInstances.ObjectMgr;
+            IMetaObjectStub mos = objectManager.GetMetaObjectStub(nProjectHandle, objectGuid);
+            if (mos == null || !typeof(ILanguageModelProvider).IsAssignableFrom(mos.ObjectType))
+                return new DeclaredSignature[0];
+            string stLanguageModel;
+            try
+            {
+                stLanguageModel = ((ILanguageModelProvider)objectManager.GetObjectToRead(nProjectHandle, objectGuid).Object).GetLanguageModel();
+            }
+            catch (Exception)
+            {
+                // An object that can't give its language model now declares nothing.
+                return new DeclaredSignature[0];
+            }
+            return ReadLanguageModel(stLanguageModel, applicationGuid);
+        }
+
+        /// <summary>The pou and method elements of a language model: each one's interface parsed, with its
+        /// id (and the pou-id of a method as the parent).</summary>
+        internal static IEnumerable<DeclaredSignature> ReadLanguageModel(string stLanguageModel, Guid applicationGuid)
+        {
+            List<DeclaredSignature> signatures = new List<DeclaredSignature>();
+            if (string.IsNullOrEmpty(stLanguageModel))
+                return signatures;
+            XmlDocument document = new XmlDocument();
+            try
+            {
+                document.LoadXml(stLanguageModel);
+            }
+            catch (XmlException)
+            {
+                return signatures;
+            }
+            XmlElement root = document.DocumentElement;
+            string stApplication = root.GetAttribute("application-id");
+            if (stApplication.Length > 0 && (applicationGuid == Guid.Empty || new Guid(stApplication) != applicationGuid))
+                return signatures;
+            foreach (XmlElement element in root.ChildNodes.OfType<XmlElement>())
+            {
+                if (element.Name != "pou" && element.Name != "method")
+                    continue;
+                XmlElement declaration = element["interface"];
+                if (declaration == null)
+                    continue;
+                IecScanner scanner = new IecScanner(declaration.InnerText, false, false, false, true);
+                DeclaredSignature signature = new IecParser(scanner).ParseInterface() as DeclaredSignature;
+                if (signature == null)
+                    continue;
+                signature.ObjectGuid = XmlConvert.ToGuid(element.GetAttribute("id"));
+                if (element.HasAttribute("pou-id"))
+                    signature.ParentObjectGuid = XmlConvert.ToGuid(element.GetAttribute("pou-id"));
+                signatures.Add(signature);
+            }
+            return signatures;
+        }
+
+        public Guid ApplicationGuid { get; private set; }
+
+        /// <summary>The stand-in's contexts are the applications' own, no library's.</summary>
+        public string LibraryPath
+        {
+            get { return string.Empty; }
+        }
+
+        public string Namespace
+        {
+            get { return string.Empty; }
+        }
+
+        public IPreCompileContext[] LibraryContexts
+        {
+            get { return new IPreCompileContext[0]; }
+        }
+
+        /// <summary>The signatures of the POUs, interfaces and types (not those of methods and accessors).</summary>
+        public ISignature[] AllSignatures
+        {
+            get { return _signatures.Where(s => s.ParentObjectGuid == Guid.Empty).ToArray<ISignature>(); }
+        }
+
+        public IPrecompileScope CreatePrecompileScope(Guid objectGuid)
+        {
+            return new PrecompileScope(this);
+        }
+
+        public ISignature GetSignature(Guid objectGuid)
+        {
+            return _signatures.FirstOrDefault(s => s.ObjectGuid == objectGuid);
+        }
+
+        public ISignature GetSignature(string stName)
+        {
+            return _signatures.FirstOrDefault(s => s.ParentObjectGuid == Guid.Empty && string.Equals(s.OrgName, stName, StringComparison.OrdinalIgnoreCase));
+        }
+
+        public ISignature[] GetSubSignatures(Guid objectGuid)
+        {
+            return _signatures.Where(s => s.ParentObjectGuid == objectGuid).ToArray<ISignature>();
+        }
+
+        /// <summary>The variable of the name in the object's signature.</summary>
+        public IIdentifierInfo[] GetIdentifierInfo(Guid objectGuid, string stIdentifier)
+        {
+            ISignature2 signature = GetSignature(objectGuid) as ISignature2;
+            IVariable variable = signature != null ? signature[stIdentifier] : null;
+            return variable != null ? new IIdentifierInfo[] { new IdentifierInfo(variable.Type) } : new IIdentifierInfo[0];
+        }
+
+        /// <summary>An application's own names need no namespace.</summary>
+        public string GetNamespaceOfLibrary(IPreCompileContext libraryContext, string stDefault)
+        {
+            return libraryContext == null || libraryContext == this || string.IsNullOrEmpty(libraryContext.LibraryPath) ? string.Empty : stDefault;
+        }
+    }
+}

@@ -1,0 +1,9 @@
+// Part of the stand-in for the platform: an IEC interface (part 078 InterfaceObject implements it).
+using PELTELOR.ElreVia.Core.Objects;
+
+namespace PELTELOR.ElreVia.InterfaceObject
+{
+    public interface IInterfaceObject : IObject
+    {
+    }
+}

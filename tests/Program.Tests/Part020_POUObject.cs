@@ -1,0 +1,195 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using System.Xml.Linq;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Commands;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.Views;
+using PELTELOR.ElreVia.DeviceObject;
+using PELTELOR.ElreVia.POUObject;
+using PELTELOR.ElreVia.STObject;
+using PELTELOR.ElreVia.VarDeclObject;
+using Xunit;
+
+namespace Program.Tests
+{
+    // Part 020 POUObject: POUs under an Application, added by Add Object with the POU wizard or by
+    // the factory's batch arguments; their language model; the POUs for implicit checks.
+    public class Part020_POUObject : IDisposable
+    {
+        static readonly Guid AddDevice = new Guid("{B3FFC7BE-394A-4e9c-8E85-2FE445849EF6}");
+        static readonly Guid AddObjectList = new Guid("{A960311A-5FD0-4db6-8368-BD1CAF82E967}");
+        static readonly Guid DevicesView = new Guid("{D9B2B2CC-EA99-4c3b-AA42-1E5C49E65B84}");
+        static readonly Guid PouFactory = new Guid("{39C4ED2B-903C-464c-9041-7DF4ECEE9609}");
+        static readonly Guid CheckPouFactory = new Guid("{D4955C6E-C670-4d2e-8BDB-DD1CC034A9E4}");
+        static readonly Guid StFactory = new Guid("{CC393387-A21C-4f68-A3E3-84C36951965D}");
+
+        readonly string _stFolder = Path.Combine(Path.GetTempPath(), "p020_" + Guid.NewGuid().ToString("N"));
+        readonly IProject _project;
+        readonly Guid _app;
+        MainFrame _frame;
+
+        public Part020_POUObject()
+        {
+            Platform.Start();
+            Directory.CreateDirectory(_stFolder);
+            IDeviceRepository repository = (IDeviceRepository)SystemInstances.Get(typeof(IDeviceRepository).FullName);
+            repository.ImportDevice(Path.Combine(Platform.BinFolder, "Data", "Devices", "TestPlc.devdesc.xml"), null);
+            _project = SystemInstances.Engine.Projects.CreateProject(_stFolder, "POUs", ProjectAttributes.Primary);
+            ((ICommandManager2)SystemInstances.Engine.CommandManager).ExecuteCommand(AddDevice,
+                _project.Handle.ToString(), Guid.Empty.ToString(), "-1", "4096", "1000 0001", "1.0.0.0", "PLC");
+            _app = SystemInstances.ObjectMgr.GetAllObjects(_project.Handle, "Application").Single();
+        }
+
+        public void Dispose()
+        {
+            foreach (IProject project in SystemInstances.Engine.Projects.Projects)
+                project.Close();
+            if (_frame != null)
+            {
+                SystemInstances.Engine.Frame = null;
+                _frame.Dispose();
+            }
+            Directory.Delete(_stFolder, true);
+        }
+
+        string[] Children(Guid parent)
+        {
+            return SystemInstances.ObjectMgr.GetMetaObjectStub(_project.Handle, parent).SubObjectGuids
+                .Select(g => SystemInstances.ObjectMgr.GetMetaObjectStub(_project.Handle, g).Name).ToArray();
+        }
+
+        /// <summary>Adds a POU as the factory's batch arguments give it (ST body, level 0).</summary>
+        Guid AddPou(string stName, string stDeclaration)
+        {
+            IObjectFactory2 factory = (IObjectFactory2)ComponentManager.Singleton.CreateInstance(PouFactory);
+            string[] args = { Guid.Empty.ToString(), StFactory.ToString(), string.Empty, stDeclaration, "0" };
+            Guid guid = SystemInstances.ObjectMgr.AddObject(_project.Handle, _app, Guid.NewGuid(), factory.Create(args), stName, -1);
+            factory.ObjectCreated(_project.Handle, guid, args);
+            return guid;
+        }
+
+        static string Declaration(IMetaObject mo)
+        {
+            return ((ITextVarDeclObject)((IPOUObject)mo.Object).Interface).TextDocument.Text;
+        }
+
+        /// <summary>Selects the node and runs the entry of Add Object as the menu does; the dialog is answered by handler.</summary>
+        void RunAddObject(Guid selected, string stEntry, Action<Form> handler)
+        {
+            _frame = new MainFrame();
+            SystemInstances.Engine.Frame = _frame;
+            _project.SelectedSVNodes = new[] { SystemInstances.ObjectMgr.GetStructuredView(_project.Handle, DevicesView).GetNode(selected) };
+            IListCommand add = (IListCommand)ComponentManager.Singleton.CreateInstance(AddObjectList);
+            int nIndex = Array.IndexOf(add.Subcommands, stEntry);
+            Assert.True(nIndex >= 0, stEntry + " is offered");
+            Timer timer = new Timer { Interval = 200 };
+            timer.Tick += (s, e) =>
+            {
+                Form dialog = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal);
+                if (dialog != null)
+                    handler(dialog);
+            };
+            timer.Start();
+            add.ExecuteBatch(new[] { nIndex.ToString() });
+            timer.Dispose();
+        }
+
+        [Fact]
+        public void WizardRefusesANameThatIsNoIdentifierAndAddsNothing()
+        {
+            RecordingMessages messages = new RecordingMessages();
+            IMessageService original = SystemInstances.Engine.MessageService;
+            ((IEngine2)SystemInstances.Engine).SetMessageService(messages);
+            try
+            {
+                int nTries = 0;
+                RunAddObject(_app, "POU...", dialog =>
+                {
+                    // First the name is typed and OK pressed; the dialog stays, then it is cancelled.
+                    if (nTries++ == 0)
+                    {
+                        dialog.Controls.Find("_nameTextBox", true).Single().Text = "1abc";
+                        ((Button)dialog.AcceptButton).PerformClick();
+                    }
+                    else
+                        ((Button)dialog.CancelButton).PerformClick();
+                });
+            }
+            finally
+            {
+                ((IEngine2)SystemInstances.Engine).SetMessageService(original);
+            }
+
+            Assert.Equal(new[] { "The name must be an identifier." }, messages.Errors);
+            Assert.Empty(Children(_app));
+        }
+
+        [Fact]
+        public void ProgramFromBatchArgumentsGivesItsLanguageModelWithALineIdAtEachStatement()
+        {
+            Guid pou = AddPou("P", "PROGRAM P VAR x : INT; END_VAR");
+            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_project.Handle, pou);
+            ((ISTImplementationObject)((IPOUObject)mo.Object).Implementation).TextDocument.Text = "x := x + 1;\n(* a comment\n   on two lines *)\nx := 0;";
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+
+            string stModel = ((ILanguageModelProvider)SystemInstances.ObjectMgr.GetObjectToRead(_project.Handle, pou).Object).GetLanguageModel();
+
+            XElement model = XElement.Parse(stModel);
+            Assert.Equal("language-model", model.Name.LocalName);
+            Assert.Equal(_app, new Guid(model.Attribute("application-id").Value));
+            XElement element = model.Element("pou");
+            Assert.Equal("P", element.Attribute("name").Value);
+            Assert.Equal(pou, new Guid(element.Attribute("id").Value));
+            Assert.Contains("PROGRAM P VAR x : INT; END_VAR", element.Element("interface").Value);
+            string[] body = element.Element("body").Value.Split(new[] { "\r\n", "\n" }, StringSplitOptions.None);
+            Assert.Matches(@"^\{p \d+\}\s*x := x \+ 1;", body.Single(l => l.Contains("x := x + 1;")));
+            Assert.Matches(@"^\{p \d+\}\s*x := 0;", body.Single(l => l.Contains("x := 0;")));
+            Assert.DoesNotMatch(@"\{p \d+\}", body.Single(l => l.Contains("on two lines")));
+        }
+
+        [Fact]
+        public void ChecksAreAddedWithTheirDeclarations()
+        {
+            IObjectFactory factory = (IObjectFactory)ComponentManager.Singleton.CreateInstance(CheckPouFactory);
+            Assert.True(factory.AcceptsParentObject(SystemInstances.ObjectMgr.GetObjectToRead(_project.Handle, _app).Object));
+            foreach (string stBox in new[] { "_cbCheckBounds", "_cbCheckDivInt32" })
+                ((CheckBox)factory.WizardPage.Controls.Find(stBox, true).Single()).Checked = true;
+
+            // as Add Object adds it: create, add with the name of the name control, tell the factory
+            Guid first = SystemInstances.ObjectMgr.AddObject(_project.Handle, _app, Guid.NewGuid(), factory.Create(), factory.ObjectNameControl.Text, -1);
+            factory.ObjectCreated(_project.Handle, first);
+
+            Assert.Equal(new[] { "CheckBounds", "CheckDivDInt" }, Children(_app).OrderBy(n => n));
+            IMetaObject bounds = SystemInstances.ObjectMgr.GetObjectToRead(_project.Handle, first);
+            Assert.Contains("FUNCTION CheckBounds : DINT", Declaration(bounds));
+            Assert.Contains("index, lower, upper: DINT;", Declaration(bounds));
+            IMetaObject div = SystemInstances.ObjectMgr.GetObjectToRead(_project.Handle, SystemInstances.ObjectMgr.GetAllObjects(_project.Handle, "CheckDivDInt").Single());
+            Assert.Contains("FUNCTION CheckDivDInt : DINT", Declaration(div));
+            Assert.Contains("divisor:DINT;", Declaration(div));
+        }
+
+        class RecordingMessages : IMessageService
+        {
+            public readonly System.Collections.Generic.List<string> Errors = new System.Collections.Generic.List<string>();
+
+            public void Error(string stMessage) { Errors.Add(stMessage); }
+            public void Warning(string stMessage) { }
+            public void Information(string stMessage) { }
+            public PromptResult Prompt(string stMessage, PromptChoice choice, PromptResult defaultResult) { return defaultResult; }
+
+            public PromptResult Prompt(string stMessage, object[] items, PromptChoice choice, PromptResult defaultResult, out bool[] selection)
+            {
+                selection = new bool[items.Length];
+                return defaultResult;
+            }
+
+            public PromptResult Prompt(string stMessage, PromptChoice choice, PromptResult defaultResult, string stStoreResultText, string stStoredResultKey) { return defaultResult; }
+            public void ResetStoredResult(string stStoredResultKey) { }
+        }
+    }
+}

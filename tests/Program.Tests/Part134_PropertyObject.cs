@@ -1,0 +1,70 @@
+using System;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.PropertyObject;
+using PELTELOR.ElreVia.STObject;
+using PELTELOR.ElreVia.VarDeclObject;
+using Xunit;
+
+namespace Program.Tests
+{
+    // Part 134 PropertyObject: properties with their Get and Set accessors under function blocks,
+    // programs and interfaces, added by Add Object through the property and accessor factories.
+    public class Part134_PropertyObject : IDisposable
+    {
+        static readonly Guid PropertyFactory = new Guid("{60a0a79c-2599-4f02-8d16-43fb48c0a702}");
+
+        readonly LanguageObjectProject _p = new LanguageObjectProject();
+
+        public void Dispose()
+        {
+            _p.Dispose();
+        }
+
+        Guid AddProperty(Guid pou, string stName)
+        {
+            // the batch arguments of the property wizard: name slot, declaration, language
+            return _p.Add(PropertyFactory, pou, stName, Guid.Empty.ToString(), "PROPERTY " + stName + " : INT", LanguageObjectProject.StFactory.ToString());
+        }
+
+        [Fact]
+        public void PropertyOfAFunctionBlockKeepsGetSetAndDeclarationsAfterReopening()
+        {
+            Guid fb = _p.AddPou("FB1", "FUNCTION_BLOCK FB1\nVAR\nEND_VAR\n");
+            Guid property = AddProperty(fb, "P1");
+
+            _p.Reopen();
+
+            Assert.Equal(new[] { "P1" }, _p.Children(fb));
+            Assert.Equal(new[] { "Get", "Set" }, _p.Children(property));
+            Assert.Equal("PROPERTY P1 : INT", ((ITextVarDeclObject)((IPropertyObject)_p.Read(property).Object).Interface).TextDocument.Text);
+            IPropertyAccessorObject get = (IPropertyAccessorObject)_p.Read(_p.Child(property, "Get")).Object;
+            IPropertyAccessorObject set = (IPropertyAccessorObject)_p.Read(_p.Child(property, "Set")).Object;
+            Assert.True(get.IsGetAccessor);
+            Assert.False(set.IsGetAccessor);
+            Assert.Equal("VAR\r\nEND_VAR\r\n", ((ITextVarDeclObject)get.Interface).TextDocument.Text);
+            Assert.IsAssignableFrom<ISTImplementationObject>(set.Implementation);
+        }
+
+        [Fact]
+        public void AddObjectOffersPropertyUnderFunctionBlocksAndProgramsNotUnderTheApplication()
+        {
+            Guid fb = _p.AddPou("FB1", "FUNCTION_BLOCK FB1\nVAR\nEND_VAR\n");
+            Guid program = _p.AddPou("PRG", "PROGRAM PRG\nVAR\nEND_VAR\n");
+
+            Assert.Contains("Property...", _p.AddObjectEntries(fb));
+            Assert.Contains("Property...", _p.AddObjectEntries(program));
+            Assert.DoesNotContain("Property...", _p.AddObjectEntries(_p.Application));
+        }
+
+        [Fact]
+        public void AnAccessorIsOfferedOnlyWhereThePropertyLacksIt()
+        {
+            Guid property = AddProperty(_p.AddPou("FB1", "FUNCTION_BLOCK FB1\nVAR\nEND_VAR\n"), "P1");
+            SystemInstances.ObjectMgr.RemoveObject(_p.Project.Handle, _p.Child(property, "Get"));
+
+            string[] entries = _p.AddObjectEntries(property);
+            Assert.Contains("Get accessor...", entries);
+            Assert.DoesNotContain("Set accessor...", entries);
+        }
+    }
+}
