@@ -8,7 +8,6 @@ using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Views;
 using PELTELOR.ElreVia.Core.External;
-using PELTELOR.ElreVia.Core.Archiving;
 using PELTELOR.ElreVia.PInvoke;
 
 namespace PELTELOR.ElreVia.ExternalFileObject
@@ -83,7 +82,7 @@ namespace PELTELOR.ElreVia.ExternalFileObject
             }
             else
             {
-                string stText = String.Format(SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "ReferencedFileNotExisting"), fileRef.GetAbsolutePath(false));
+                string stText = String.Format(SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "ReferencedFileNotExisting"), mos.Name);
                 SystemInstances.Engine.MessageService.Error(stText);  
             }
 		}

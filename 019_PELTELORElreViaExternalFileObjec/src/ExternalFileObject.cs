@@ -4,8 +4,6 @@ using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.External;
-using PELTELOR.ElreVia.Core.Archiving;
-using PELTELOR.ElreVia.Core.Replace;
 
 namespace PELTELOR.ElreVia.ExternalFileObject
 {

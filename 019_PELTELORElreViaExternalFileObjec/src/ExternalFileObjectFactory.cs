@@ -3,7 +3,6 @@ using System.Windows.Forms;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Core.Archiving;
 using PELTELOR.ElreVia.Core.External;
 using PELTELOR.ElreVia.Core.Options;
 

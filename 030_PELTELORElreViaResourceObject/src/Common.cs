@@ -6,9 +6,6 @@ using PELTELOR.ElreVia.Core.Commands;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.Resources;
-using PELTELOR.ElreVia.Core.StreamSerialization;
-using PELTELOR.ElreVia.Core.Templates;
 
 
 namespace PELTELOR.ElreVia.ResourceObject

@@ -7,13 +7,8 @@ using System.Xml;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Commands;
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Core.IConnectionPoints;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.Ribbon;
-using PELTELOR.ElreVia.Core.StreamSerialization;
-using PELTELOR.ElreVia.Core.Stream;
-using PELTELOR.ElreVia.Core.Templates;
 using PELTELOR.ElreVia.DeviceObject;
 
 namespace PELTELOR.ElreVia.ResourceObject

@@ -21,7 +21,7 @@ using Utilities               = PELTELOR.ElreVia.Utilities;
 
 	#endregion // Using Directives
 
-	[PELTELOR.ElreVia.Core.StorageVersion("3.3.0.0")]
+	[PELTELOR.ElreVia.Core.Objects.StorageVersion("3.3.0.0")]
 	[Core.Components.TypeGuid("{A9ED5B7E-75C5-4651-AF16-D2C27E98CB94}")]
 	public class VarDeclObject 
 		: Core.Objects.GenericObject2,
@@ -68,7 +68,7 @@ using Utilities               = PELTELOR.ElreVia.Utilities;
 
 		[Core.Objects.DefaultSerialization("TextDocument")]
 		[Core.Objects.DefaultDuplication(Core.Objects.DuplicationMethod.Reference)]
-		[Core.StorageVersion("3.3.0.0")]
+		[Core.Objects.StorageVersion("3.3.0.0")]
 		private TextDocument.ITextDocument _textDocument;
 
 		private Objects.IObject _ownerObject;

@@ -11,12 +11,8 @@ using System.Media;
 using PELTELOR.ElreVia;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.TaskConfig;
-using PELTELOR.ElreVia.Core.Target;
-using PELTELOR.ElreVia.Core.TargetFileList;
-using PELTELOR.ElreVia.LogicObject;
 using PELTELOR.ElreVia.DeviceObject;
 using PELTELOR.ElreVia.ApplicationObject;
-using PELTELOR.ElreVia.Core.StandardLibraryList;
 using PELTELOR.ElreVia.Utilities;
 using PELTELOR.ElreVia.Core.TargetSettings;
 

@@ -17,8 +17,6 @@ using PELTELOR.ElreVia.Core.Device;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.Core.TargetSettings;
-using PELTELOR.ElreVia.Core.Instances;
-using PELTELOR.ElreVia.Core.Engine2;
 
 using PELTELOR.ElreVia.LibManObject;
 using PELTELOR.ElreVia.DeviceObject;
@@ -806,7 +804,7 @@ using PELTELOR.ElreVia.ProjectCompare;
             // do not. The first task seen keeps its priority, and each later one gets the error.
             if (_targetTaskInfo.ProhibitDuplicatePriorities)
             {
-                DeviceObject.IDeviceObject deviceObject = FindDeviceObject();
+                PELTELOR.ElreVia.DeviceObject.IDeviceObject deviceObject = FindDeviceObject();
                 List<ITaskObject> tasks = new List<ITaskObject>();
                 GetAllTasks(deviceObject.MetaObject, ref tasks);
 
@@ -1178,7 +1176,7 @@ using PELTELOR.ElreVia.ProjectCompare;
 	    /// Walks up the parent chain to the nearest device. Returns null when a parent cannot be
 	    /// read, or when the root is reached without finding one.
 	    /// </summary>
-	    protected DeviceObject.IDeviceObject FindDeviceObject()
+	    protected PELTELOR.ElreVia.DeviceObject.IDeviceObject FindDeviceObject()
 		{
 			int nProjectHandle  = _metaObject.ProjectHandle;
 			Guid guidParentObj = _metaObject.ParentObjectGuid;
@@ -1188,9 +1186,9 @@ using PELTELOR.ElreVia.ProjectCompare;
 				IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToRead(nProjectHandle, guidParentObj);
 				if (mo == null) return null;
 
-				if (mo.Object is DeviceObject.IDeviceObject)
+				if (mo.Object is PELTELOR.ElreVia.DeviceObject.IDeviceObject)
 				{
-					return mo.Object as DeviceObject.IDeviceObject;
+					return mo.Object as PELTELOR.ElreVia.DeviceObject.IDeviceObject;
 				}
 
 				guidParentObj = mo.ParentObjectGuid;
@@ -1200,7 +1198,7 @@ using PELTELOR.ElreVia.ProjectCompare;
       
 		private bool HasCycleControl()
 		{
-			DeviceObject.IDeviceObject device = FindDeviceObject();
+			PELTELOR.ElreVia.DeviceObject.IDeviceObject device = FindDeviceObject();
 			if (device == null) return false;
 
 			IDeviceIdentification devId = device.DeviceIdentification;
@@ -1214,7 +1212,7 @@ using PELTELOR.ElreVia.ProjectCompare;
 		}
         private bool HasByteSupport()
         {
-            DeviceObject.IDeviceObject device = FindDeviceObject();
+            PELTELOR.ElreVia.DeviceObject.IDeviceObject device = FindDeviceObject();
             if (device == null) return false;
 
             IDeviceIdentification devId = device.DeviceIdentification;
@@ -1240,7 +1238,7 @@ using PELTELOR.ElreVia.ProjectCompare;
 		/// </summary>
 		public NewTargetTaskInfo SetTargetTaskInfo()
 		{
-			DeviceObject.IDeviceObject device = FindDeviceObject();
+			PELTELOR.ElreVia.DeviceObject.IDeviceObject device = FindDeviceObject();
 
 			if (device == null)
 			{
@@ -1305,7 +1303,7 @@ using PELTELOR.ElreVia.ProjectCompare;
                 s_bProfilingPlugInMissing = true;
                 return false;
             }
-			DeviceObject.IDeviceObject device = FindDeviceObject();
+			PELTELOR.ElreVia.DeviceObject.IDeviceObject device = FindDeviceObject();
 			if (device == null) return false;
 			
 			IDeviceIdentification devId = device.DeviceIdentification;
@@ -1319,7 +1317,7 @@ using PELTELOR.ElreVia.ProjectCompare;
 
 		public bool Simplified()
 		{
-			DeviceObject.IDeviceObject device = FindDeviceObject();
+			PELTELOR.ElreVia.DeviceObject.IDeviceObject device = FindDeviceObject();
 			if (device == null) return false;
 
 			IDeviceIdentification devId = device.DeviceIdentification;

@@ -2,16 +2,11 @@ using System;
 using System.Text;
 using System.Collections;
 using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.Core.PlugIns;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Commands;
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.PlcLogic;
 using PELTELOR.ElreVia.ProjectCompare;
-using PELTELOR.ElreVia.LibraryManager;
-using PELTELOR.ElreVia.Devices;
 using PELTELOR.ElreVia.TaskConfig;
-using PELTELOR.Components.Device.Common;
 
 namespace PELTELOR.ElreVia.TaskConfigObject
 {

@@ -21,6 +21,8 @@ namespace PELTELOR.ElreVia.Core
         IEditorManager EditorManager { get; }
         /// <summary>The commands of the loaded parts, by TypeGuid.</summary>
         ICommandManager CommandManager { get; }
+        /// <summary>The files that the projects link or embed.</summary>
+        External.IFileReferenceManager FileReferenceManager { get; }
         object InvokeInPrimaryThread(Delegate method, object[] args, bool bAsynchronous);
         /// <summary>The folder of the user's settings files (the option files among them).</summary>
         string SettingsFolder { get; }

@@ -14,4 +14,10 @@ namespace PELTELOR.ElreVia.Core
         bool Aborting { get; }
         bool Finished { get; }
     }
+
+    public interface IProgressCallback2 : IProgressCallback
+    {
+        /// <summary>The progress of the task as the items done so far.</summary>
+        void TaskProgressAbsolute(string stItem, int nItemsCompleted);
+    }
 }

@@ -13,4 +13,43 @@ namespace PELTELOR.ElreVia.DeviceObject
         /// <summary>The device's address, null for none.</summary>
         IDeviceAddress Address { get; set; }
     }
+
+    /// <summary>How the address of a device is kept up to date when the device moves.</summary>
+    public enum DeviceTrackingMode
+    {
+        NoTracking,
+        TrackingOnDeviceName,
+        TrackingOnIPAddress
+    }
+
+    /// <summary>What a scan found out about the device.</summary>
+    public interface IScanInformation
+    {
+        /// <summary>"ip" or "ip:port", null where the scan gave none.</summary>
+        string IPAddressAndPort { get; }
+    }
+
+    public interface ICommunicationSettings2 : ICommunicationSettings
+    {
+        /// <summary>Whether online actions are confirmed before they run.</summary>
+        bool SecureOnlineMode { get; set; }
+    }
+
+    public interface ICommunicationSettings3 : ICommunicationSettings2 { }
+
+    public interface ICommunicationSettings4 : ICommunicationSettings3
+    {
+        /// <summary>The interval of monitoring, in milliseconds.</summary>
+        int MonitoringIntervalMsec { get; }
+    }
+
+    public interface ICommunicationSettings5 : ICommunicationSettings4
+    {
+        /// <summary>The name of the device on the network.</summary>
+        string Name { get; }
+
+        IScanInformation ScanInformation { get; }
+
+        DeviceTrackingMode TrackingMode { get; }
+    }
 }

@@ -10,6 +10,8 @@ namespace PELTELOR.ElreVia.DeviceObject
 
     public interface IDriverInfo2 : IDriverInfo
     {
+        /// <summary>The application whose task updates the I/Os of the device.</summary>
+        Guid IoApplication { get; }
     }
 
     public interface IDriverInfo3 : IDriverInfo2

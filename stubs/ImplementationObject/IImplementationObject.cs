@@ -7,8 +7,6 @@ namespace PELTELOR.ElreVia.ImplementationObject
 {
     public interface IImplementationObject : IEmbeddedObject, PELTELOR.ElreVia.Core.LanguageModel.ILanguageModelSnippetProvider
     {
-        /// <summary>The POU (or method, property, action) whose body this is.</summary>
-        IObject OwnerObject { get; set; }
     }
 
     public interface IImplementationObjectFactory

@@ -11,7 +11,9 @@ namespace PELTELOR.ElreVia.InputAssistant
     {
         None = 0,
         /// <summary>The category also lists what the last compile gave.</summary>
-        IncludeCompileRes = 0x01
+        IncludeCompileRes = 0x01,
+        /// <summary>The category's filter also holds for the entries below those it lists.</summary>
+        PropagateFilterToChildren = 0x02
     }
 
     public interface IInputAssistantCategory
@@ -26,7 +28,7 @@ namespace PELTELOR.ElreVia.InputAssistant
     }
 
     /// <summary>The user-defined types, limited to the POU kinds given.</summary>
-    public interface IStructuredTypesInputAssistantCategory : IInputAssistantCategory
+    public interface IStructuredTypesInputAssistantCategory : IInputAssistantCategory2
     {
         Operator[] POUTypes { get; set; }
     }

@@ -15,11 +15,15 @@ namespace PELTELOR.ElreVia.PInvoke
         /// <summary>
         /// Starts "xdg-open lpFile" in lpDirectory (the verb picks nothing here: the desktop's
         /// default action is taken). Returns a value above 32 when the opener was started, else
-        /// SE_ERR_FNF.
+        /// SE_ERR_FNF (also where lpFile is a file that doesn't exist).
         /// </summary>
         public static int ShellExecute(IntPtr hwnd, string lpOperation, string lpFile, string lpParameters, string lpDirectory, int nShowCmd)
         {
             if (string.IsNullOrEmpty(lpFile))
+                return SE_ERR_FNF;
+            // A file (no address with a scheme such as http://) must exist, as shell32 wants.
+            string stLocal = System.IO.Path.Combine(lpDirectory ?? Environment.CurrentDirectory, lpFile);
+            if (!lpFile.Contains("://") && !System.IO.File.Exists(stLocal) && !System.IO.Directory.Exists(stLocal))
                 return SE_ERR_FNF;
             ProcessStartInfo info = new ProcessStartInfo("xdg-open", "\"" + lpFile.Replace("\"", "\\\"") + "\"");
             info.UseShellExecute = false;

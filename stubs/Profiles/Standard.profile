@@ -41,3 +41,9 @@ PELTELOR.ElreVia.POUObject
 PELTELOR.ElreVia.MethodObject
 PELTELOR.ElreVia.InterfaceObject
 PELTELOR.ElreVia.PropertyObject
+PELTELOR.ElreVia.TextEditorBase
+PELTELOR.ElreVia.VarDeclObject
+PELTELOR.ElreVia.OnlineManager
+PELTELOR.ElreVia.DUTObject
+PELTELOR.ElreVia.ExternalFileObject
+PELTELOR.ElreVia.ResourceObject

@@ -27,9 +27,9 @@ namespace PELTELOR.ElreVia.PropertyObject
         bool IsGetAccessor { get; set; }
     }
 
-    public interface IInterfacePropertyAccessorObject : IObject
+    /// <summary>An accessor of an interface's property: a declaration only (its property declares
+    /// itself with the accessors it has, as with the accessors of a function block).</summary>
+    public interface IInterfacePropertyAccessorObject : IPropertyAccessorObject
     {
-        /// <summary>true: the Get accessor; false: the Set accessor.</summary>
-        bool IsGetAccessor { get; set; }
     }
 }

@@ -15,6 +15,36 @@ namespace PELTELOR.ElreVia.Utilities
             return (byte)((by >> nBit) & 1);
         }
 
+        public static sbyte GetBit(sbyte sby, int nBit)
+        {
+            return (sbyte)((sby >> nBit) & 1);
+        }
+
+        public static short GetBit(short s, int nBit)
+        {
+            return (short)((s >> nBit) & 1);
+        }
+
+        public static ushort GetBit(ushort us, int nBit)
+        {
+            return (ushort)((us >> nBit) & 1);
+        }
+
+        public static int GetBit(int n, int nBit)
+        {
+            return (n >> nBit) & 1;
+        }
+
+        public static long GetBit(long l, int nBit)
+        {
+            return (l >> nBit) & 1L;
+        }
+
+        public static ulong GetBit(ulong ul, int nBit)
+        {
+            return (ul >> nBit) & 1UL;
+        }
+
         /// <summary>nCount bits of ui from position nStart upwards, shifted down to bit 0.</summary>
         public static uint GetBits(uint ui, int nStart, int nCount)
         {

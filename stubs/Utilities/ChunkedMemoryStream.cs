@@ -20,6 +20,12 @@ namespace PELTELOR.ElreVia.Utilities
             }
         }
 
+        /// <summary>A stream over the buffer itself (writes go into it; it doesn't grow).</summary>
+        public ChunkedMemoryStream(byte[] buffer, bool bWritable)
+            : base(buffer, bWritable)
+        {
+        }
+
         /// <summary>A stream holding a copy of nCount bytes of the data from nIndex, positioned at its start.</summary>
         public ChunkedMemoryStream(byte[] data, int nIndex, int nCount)
         {

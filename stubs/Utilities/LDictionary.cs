@@ -15,6 +15,10 @@ namespace PELTELOR.ElreVia.Utilities
         {
         }
 
+        public LDictionary(int capacity, IEqualityComparer<TKey> comparer) : base(capacity, comparer)
+        {
+        }
+
         public LDictionary(IEqualityComparer<TKey> comparer)
             : base(comparer)
         {

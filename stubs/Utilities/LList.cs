@@ -18,5 +18,11 @@ namespace PELTELOR.ElreVia.Utilities
             : base(collection)
         {
         }
+
+        /// <summary>The items as a new array.</summary>
+        public T[] ToArr()
+        {
+            return ToArray();
+        }
     }
 }

@@ -26,6 +26,16 @@ namespace PELTELOR.ElreVia.Utilities
             return (ui >> 24) | ((ui >> 8) & 0xFF00) | ((ui << 8) & 0xFF0000) | (ui << 24);
         }
 
+        public short Swap(short s)
+        {
+            return (short)Swap((ushort)s);
+        }
+
+        public int Swap(int n)
+        {
+            return (int)Swap((uint)n);
+        }
+
         public ulong Swap(ulong ul)
         {
             if (!_bSwap)

@@ -27,6 +27,9 @@ namespace Program.Tests
         static readonly Guid PouFactory = new Guid("{39C4ED2B-903C-464c-9041-7DF4ECEE9609}");
         static readonly Guid CheckPouFactory = new Guid("{D4955C6E-C670-4d2e-8BDB-DD1CC034A9E4}");
         static readonly Guid StFactory = new Guid("{CC393387-A21C-4f68-A3E3-84C36951965D}");
+        static readonly Guid InterfaceFactory = new Guid("{BA500454-239A-4e1c-91E7-B63C8126B31B}");
+        static readonly Guid InterfaceMethodFactory = new Guid("{B97EC42F-F6F6-4807-B0D7-23504B1C801A}");
+        static readonly Guid ImplementInterfaces = new Guid("{33A0DD76-F43A-4e2c-BBC6-113810643A0A}");
 
         readonly string _stFolder = Path.Combine(Path.GetTempPath(), "p020_" + Guid.NewGuid().ToString("N"));
         readonly IProject _project;
@@ -63,14 +66,37 @@ namespace Program.Tests
                 .Select(g => SystemInstances.ObjectMgr.GetMetaObjectStub(_project.Handle, g).Name).ToArray();
         }
 
-        /// <summary>Adds a POU as the factory's batch arguments give it (ST body, level 0).</summary>
-        Guid AddPou(string stName, string stDeclaration)
+        /// <summary>Adds an object as its factory's batch arguments give it, as Add Object does.</summary>
+        Guid Add(Guid factoryGuid, Guid parent, string stName, params string[] args)
         {
-            IObjectFactory2 factory = (IObjectFactory2)ComponentManager.Singleton.CreateInstance(PouFactory);
-            string[] args = { Guid.Empty.ToString(), StFactory.ToString(), string.Empty, stDeclaration, "0" };
-            Guid guid = SystemInstances.ObjectMgr.AddObject(_project.Handle, _app, Guid.NewGuid(), factory.Create(args), stName, -1);
+            IObjectFactory2 factory = (IObjectFactory2)ComponentManager.Singleton.CreateInstance(factoryGuid);
+            Guid guid = SystemInstances.ObjectMgr.AddObject(_project.Handle, parent, Guid.NewGuid(), factory.Create(args), stName, -1);
             factory.ObjectCreated(_project.Handle, guid, args);
             return guid;
+        }
+
+        /// <summary>A POU under the Application with an ST body, level 0; methods of interfaces in ST.</summary>
+        Guid AddPou(string stName, string stDeclaration)
+        {
+            return Add(PouFactory, _app, stName, Guid.Empty.ToString(), StFactory.ToString(), StFactory.ToString(), stDeclaration, "0");
+        }
+
+        void SetDeclaration(Guid guid, string stDeclaration)
+        {
+            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_project.Handle, guid);
+            ((ITextVarDeclObject)((IPOUObject)mo.Object).Interface).TextDocument.Text = stDeclaration;
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+        }
+
+        ISVNode Node(Guid guid)
+        {
+            return SystemInstances.ObjectMgr.GetStructuredView(_project.Handle, DevicesView).GetNode(guid);
+        }
+
+        /// <summary>The control of the dialog with the name.</summary>
+        static T Find<T>(Form dialog, string stName) where T : Control
+        {
+            return (T)dialog.Controls.Find(stName, true).Single();
         }
 
         static string Declaration(IMetaObject mo)
@@ -78,15 +104,24 @@ namespace Program.Tests
             return ((ITextVarDeclObject)((IPOUObject)mo.Object).Interface).TextDocument.Text;
         }
 
-        /// <summary>Selects the node and runs the entry of Add Object as the menu does; the dialog is answered by handler.</summary>
+        /// <summary>Selects the node and runs the entry of Add Object as the menu does; its dialog is answered by handler.</summary>
         void RunAddObject(Guid selected, string stEntry, Action<Form> handler)
         {
-            _frame = new MainFrame();
-            SystemInstances.Engine.Frame = _frame;
-            _project.SelectedSVNodes = new[] { SystemInstances.ObjectMgr.GetStructuredView(_project.Handle, DevicesView).GetNode(selected) };
+            _project.SelectedSVNodes = new[] { Node(selected) };
             IListCommand add = (IListCommand)ComponentManager.Singleton.CreateInstance(AddObjectList);
             int nIndex = Array.IndexOf(add.Subcommands, stEntry);
             Assert.True(nIndex >= 0, stEntry + " is offered");
+            RunWithDialog(() => add.ExecuteBatch(new[] { nIndex.ToString() }), handler);
+        }
+
+        /// <summary>Runs the action in the frame; each modal dialog it opens is answered by handler.</summary>
+        void RunWithDialog(Action action, Action<Form> handler)
+        {
+            if (_frame == null)
+            {
+                _frame = new MainFrame();
+                SystemInstances.Engine.Frame = _frame;
+            }
             Timer timer = new Timer { Interval = 200 };
             timer.Tick += (s, e) =>
             {
@@ -95,8 +130,68 @@ namespace Program.Tests
                     handler(dialog);
             };
             timer.Start();
-            add.ExecuteBatch(new[] { nIndex.ToString() });
-            timer.Dispose();
+            try
+            {
+                action();
+            }
+            finally
+            {
+                timer.Dispose();
+            }
+        }
+
+        [Fact]
+        public void FunctionBlockWithMethodAndPropertyAddedInTheWindowStayAfterReopening()
+        {
+            RunAddObject(_app, "POU...", dialog =>
+            {
+                Find<TextBox>(dialog, "_nameTextBox").Text = "FB1";
+                Find<RadioButton>(dialog, "_functionBlockRadioButton").Checked = true;
+                ((Button)dialog.AcceptButton).PerformClick();
+            });
+            Guid fb = SystemInstances.ObjectMgr.GetAllObjects(_project.Handle, "FB1").Single();
+            RunAddObject(fb, "Method...", dialog => ((Button)dialog.AcceptButton).PerformClick());
+            RunAddObject(fb, "Property...", dialog =>
+            {
+                Find<TextBox>(dialog, "_returnTypeTextBox").Text = "INT";
+                ((Button)dialog.AcceptButton).PerformClick();
+            });
+            string stPath = _project.Path;
+            _project.Save();
+            _project.Close();
+
+            IProject reopened = SystemInstances.Engine.Projects.OpenProject(stPath, ProjectAttributes.Primary);
+            ISVNode node = SystemInstances.ObjectMgr.GetStructuredView(reopened.Handle, DevicesView).GetNode(fb);
+            Assert.Equal("FB1", node.GetMetaObjectStub().Name);
+            ISVNode[] children = node.Children.OrderBy(n => n.GetMetaObjectStub().Name).ToArray();
+            Assert.Equal(new[] { "METH", "Prop" }, children.Select(n => n.GetMetaObjectStub().Name));
+            Assert.Equal(new[] { "Get", "Set" }, children[1].Children.Select(n => n.GetMetaObjectStub().Name).OrderBy(n => n));
+            Assert.StartsWith("FUNCTION_BLOCK FB1", Declaration(SystemInstances.ObjectMgr.GetObjectToRead(reopened.Handle, fb)).TrimStart());
+        }
+
+        [Fact]
+        public void FunctionBlockGetsTheMethodsOfItsInterfaceAlsoWhenImplementsIsTypedLater()
+        {
+            Guid itf = Add(InterfaceFactory, _app, "ITF1", Guid.Empty.ToString(), "INTERFACE ITF1\n");
+            Add(InterfaceMethodFactory, itf, "M1", Guid.Empty.ToString(), "METHOD M1 : BOOL\nVAR_INPUT\n\ta : INT;\nEND_VAR\n");
+
+            Guid fb1 = AddPou("FB1", "FUNCTION_BLOCK FB1 IMPLEMENTS ITF1\nVAR\nEND_VAR\n");
+            Assert.Equal(new[] { "M1" }, Children(fb1));
+            Guid m1 = SystemInstances.ObjectMgr.GetMetaObjectStub(_project.Handle, fb1).SubObjectGuids.Single();
+            Assert.Contains("METHOD M1 : BOOL", ((ITextVarDeclObject)((PELTELOR.ElreVia.MethodObject.IPOUMethodObject)SystemInstances.ObjectMgr.GetObjectToRead(_project.Handle, m1).Object).Interface).TextDocument.Text);
+
+            Guid fb2 = AddPou("FB2", "FUNCTION_BLOCK FB2\nVAR\nEND_VAR\n");
+            Assert.Empty(Children(fb2));
+            SetDeclaration(fb2, "FUNCTION_BLOCK FB2 IMPLEMENTS ITF1\nVAR\nEND_VAR\n");
+            _project.SelectedSVNodes = new[] { Node(fb2) };
+            ICommand command = SystemInstances.Engine.CommandManager.GetCommand(ImplementInterfaces);
+            RunWithDialog(() =>
+            {
+                Assert.True(command.Enabled);
+                command.ExecuteBatch(new[] { "True" });
+            }, dialog => ((Button)dialog.AcceptButton).PerformClick());
+
+            Assert.Equal(new[] { "M1" }, Children(fb2));
         }
 
         [Fact]

@@ -42,7 +42,8 @@ namespace Program.Tests
             string stInterface = pou.Element("interface").Value;
             Assert.Contains("INTERFACE ITF1 EXTENDS ITF0", stInterface);
             Assert.Contains("{attribute 'property'}", stInterface);
-            Assert.Contains("P : INT;", stInterface);
+            Assert.Contains("{attribute 'get'}", stInterface);
+            Assert.Matches(@"P : INT\s*;", stInterface);
 
             XElement method = Model(m1).Element("method");
             Assert.Equal("M1", method.Attribute("name").Value);

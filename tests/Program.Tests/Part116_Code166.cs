@@ -44,6 +44,17 @@ namespace Program.Tests
             public ICompiledPOU GetCompiledPOU(Guid objectGuid) { return null; }
 
             public ICompiledPOU GetCompiledPOUById(int nSignatureId) { return nSignatureId == s_signG.Id ? m_pouG : null; }
+
+            // What the online manager asks of a compile context; the linked POU's context has no more.
+            public Guid ApplicationGuid { get { return Guid.Empty; } }
+            public ISignature[] AllSignatures { get { return new ISignature[] { s_signG }; } }
+            public ISignature GetSignature(Guid objectGuid) { return null; }
+            public ISignature GetSignature(string stName) { return null; }
+            public ISignature GetSignatureById(int nSignatureId) { return nSignatureId == s_signG.Id ? s_signG : null; }
+            public IScope CreateGlobalIScope() { return null; }
+            public IScope CreateIScope(int nSignatureId) { return null; }
+            public IBreakpoint GetBreakpointByCodePosition(int nArea, uint uiPosition, ref ICompiledPOU pou) { return null; }
+            public string[] InstancePaths(ISignature signature, out IVariable[] variables, out ISignature[] signatures) { variables = new IVariable[0]; signatures = new ISignature[0]; return new string[0]; }
         }
 
         private static byte[] Hex(string st)

@@ -430,6 +430,16 @@ namespace PELTELOR.ElreVia.Controls.Controls
                 OnChanged();
         }
 
+        /// <summary>Expands the collapsed folds that hide the line.</summary>
+        public void ExpandFoldsHiding(int nLine)
+        {
+            foreach (int nStart in new List<int>(_collapsed))
+            {
+                if (nStart < nLine && GetFoldEnd(nStart) >= nLine)
+                    ExpandFold(nStart);
+            }
+        }
+
         /// <summary>Whether a collapsed fold hides the line.</summary>
         public bool IsHidden(int nLine)
         {

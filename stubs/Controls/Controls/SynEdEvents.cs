@@ -43,15 +43,19 @@ namespace PELTELOR.ElreVia.Controls.Controls
 
     public delegate void LineChangeCommittedEventHandler(object sender, LineChangeCommittedEventArgs e);
 
-    /// <summary>The selected text is about to be dragged; Cancel keeps it from being dragged.</summary>
+    /// <summary>The selected text is about to be dragged; a handler may add data to DataObject, or cancel.</summary>
     public class BeginDragDropEventArgs : CancelEventArgs
     {
         public BeginDragDropEventArgs(string stText)
         {
             Text = stText;
+            DataObject = new System.Windows.Forms.DataObject(System.Windows.Forms.DataFormats.UnicodeText, stText);
         }
 
         public string Text { get; private set; }
+
+        /// <summary>The data dragged (the text, and what handlers add).</summary>
+        public System.Windows.Forms.DataObject DataObject { get; private set; }
     }
 
     /// <summary>Text is dropped at Offset; a handler may replace TextToDrop.</summary>

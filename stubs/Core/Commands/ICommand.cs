@@ -61,6 +61,15 @@ namespace PELTELOR.ElreVia.Core.Commands
         }
     }
 
+    /// <summary>A command failed while it ran in batch (the message tells why).</summary>
+    public class BatchExecutionException : InvalidOperationException
+    {
+        public BatchExecutionException(string[] batchCommand, string stMessage)
+            : base(string.Format("The command '{0}' failed: {1}", string.Join(" ", batchCommand ?? new string[0]), stMessage))
+        {
+        }
+    }
+
     public class BatchTooManyArgumentsException : ArgumentException
     {
         public BatchTooManyArgumentsException(string[] batchCommand, int nGiven, int nExpected)

@@ -97,14 +97,15 @@ namespace PELTELOR.ElreVia.Core.Components
         }
 
         /// <summary>The GUIDs of the loaded types that implement or derive from the named type.</summary>
-        public IEnumerable<Guid> GetTypesFast(string stInterface, VersionConstraint constraint)
+        /// <summary>An array, so that callers can take it as a list of either kind.</summary>
+        public Guid[] GetTypesFast(string stInterface, VersionConstraint constraint)
         {
             return ComponentManager.Singleton.ActiveTypes()
                 .Where(t => t.TypeGuid != Guid.Empty && t.Implements(stInterface))
-                .Select(t => t.TypeGuid).ToList();
+                .Select(t => t.TypeGuid).ToArray();
         }
 
-        public IEnumerable<Guid> GetTypesFast(string stInterface)
+        public Guid[] GetTypesFast(string stInterface)
         {
             return GetTypesFast(stInterface, null);
         }

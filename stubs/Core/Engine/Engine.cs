@@ -114,6 +114,11 @@ namespace PELTELOR.ElreVia.Core.Engine
 
         public ICommandManager CommandManager { get; } = new CommandManager();
 
+        public External.IFileReferenceManager FileReferenceManager
+        {
+            get { return External.FileReferenceManager.Singleton; }
+        }
+
         public IResourceManager ResourceManager
         {
             get { return _resourceManager; }

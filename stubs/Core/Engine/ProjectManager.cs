@@ -74,10 +74,12 @@ namespace PELTELOR.ElreVia.Core.Engine
             if (GetProjectByPath(stFullPath) != null)
                 throw new InvalidOperationException("The project '" + stFullPath + "' is open already.");
             int nHandle;
+            External.FileReferenceManager.Singleton.Load(stFullPath);
             using (FileStream stream = File.OpenRead(stFullPath))
             {
                 nHandle = ObjectMgr.LoadProject(stream, stFullPath, CreateWorkingFolder());
             }
+            External.FileReferenceManager.Singleton.Opened(stFullPath, nHandle);
             ObjectMgr.FinishLoadProject(nHandle);
             return Register(new Project(this, nHandle, stFullPath, attributes));
         }
@@ -247,6 +249,7 @@ namespace PELTELOR.ElreVia.Core.Engine
                 if (File.Exists(stFullPath))
                     File.Delete(stFullPath);
                 File.Move(stTempPath, stFullPath);
+                External.FileReferenceManager.Singleton.Save(Handle, stFullPath);
                 Path = stFullPath;
                 _bSetDirty = false;
             }
@@ -292,6 +295,7 @@ namespace PELTELOR.ElreVia.Core.Engine
                 if (_bClosed)
                     return;
                 ObjectMgr.CloseProject(Handle);
+                External.FileReferenceManager.Singleton.Closed(Handle);
                 _bClosed = true;
                 _manager.Closed(this);
             }

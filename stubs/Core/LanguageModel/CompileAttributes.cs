@@ -4,6 +4,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 {
     public static class CompileAttributes
     {
+        /// <summary>The CRC of a signature (a POU registered in the runtime).</summary>
+        public const string ATTRIBUTE_SIGNATURE_CRC = "signature_crc";
+
         /// <summary>The POU is a C++ function outside (no return value pointer is passed).</summary>
         public const string ATTRIBUTE_CPPEXTERNAL = "cpp-external";
         /// <summary>How a property is monitored: 'variable' (through a watch variable) or 'call'.</summary>

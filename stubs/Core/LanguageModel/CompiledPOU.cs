@@ -56,6 +56,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         public System.Guid ObjectGuid { get; set; }
         public IVariable[] Inputs { get { return new IVariable[0]; } }
         public IVariable[] All { get { return Outputs; } }
+        public IVariable[] Constant { get { return new IVariable[0]; } }
+        public IVariable this[string stName] { get { return System.Linq.Enumerable.FirstOrDefault(All, v => string.Equals(v.Name, stName, System.StringComparison.OrdinalIgnoreCase)); } }
+        public ISignature[] SubSignatures { get { return new ISignature[0]; } }
         public IDataLocation FPDataLocation { get; set; }
         public int ParentSignatureId { get; set; }
         public System.Guid ParentObjectGuid { get; set; }
@@ -99,6 +102,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         public long Checksum { get { return 0; } }
         public int CodeGeneratorStackSize { get; set; }
         public CompiledPOUFlags Flags { get; set; }
+        public IBreakpointList BreakpointList { get; set; }
 
         public bool GetFlag(CompiledPOUFlags flag)
         {

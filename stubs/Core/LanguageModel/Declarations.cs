@@ -80,6 +80,11 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             return CodeAdapter.TypeSize(Class);
         }
 
+        public bool IsInteger
+        {
+            get { return IntegerClasses.Is(Class); }
+        }
+
         public override string ToString()
         {
             return _stText;
@@ -108,6 +113,26 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         public IExpression LowerBorder { get; private set; }
 
         public IExpression UpperBorder { get; private set; }
+
+        /// <summary>The lower border as a number; bNoNumber where it is none (then 0).</summary>
+        public int LowerBorderInt(ref bool bNoNumber, IScope scope)
+        {
+            int nLower;
+            if (int.TryParse(LowerBorder.ToString(), out nLower))
+                return nLower;
+            bNoNumber = true;
+            return 0;
+        }
+
+        /// <summary>The number of indexes of the dimension; bNoNumber where a border is no number (then 0).</summary>
+        public int Range(ref bool bNoNumber, IScope scope)
+        {
+            int nLower, nUpper;
+            if (int.TryParse(LowerBorder.ToString(), out nLower) && int.TryParse(UpperBorder.ToString(), out nUpper))
+                return nUpper - nLower + 1;
+            bNoNumber = true;
+            return 0;
+        }
     }
 
     public class DeclaredArrayType : DeclaredType, IArrayType
@@ -176,6 +201,12 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         }
 
         public IExpression NameExpression { get; private set; }
+
+        /// <summary>Only a compiler gives types their signatures' ids.</summary>
+        public int SignatureId
+        {
+            get { return -1; }
+        }
 
         /// <summary>The size of a type of the application is known only to a compiler.</summary>
         public override int Size(IScope scope)
@@ -443,6 +474,18 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         public IVariable this[string stName]
         {
             get { return _variables.FirstOrDefault(v => string.Equals(v.OrgName, stName, StringComparison.OrdinalIgnoreCase)); }
+        }
+
+        /// <summary>The constants (VAR CONSTANT) of the declaration.</summary>
+        public IVariable[] Constant
+        {
+            get { return _variables.Where(v => v.HasFlag(VarFlag.IsConstant)).ToArray(); }
+        }
+
+        /// <summary>The signatures of the methods and properties: the stand-in's context keeps them by their object.</summary>
+        public ISignature[] SubSignatures
+        {
+            get { return new ISignature[0]; }
         }
 
         public override string ToString()

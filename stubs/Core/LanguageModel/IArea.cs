@@ -25,6 +25,18 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         int Size { get; }
     }
 
+    public interface IArea2 : IArea
+    {
+        /// <summary>The checksum of the area's layout.</summary>
+        uint Checksum { get; }
+    }
+
+    /// <summary>An area whose values the device keeps (retain, persistent).</summary>
+    public interface IPersistentArea : IArea
+    {
+        uint Checksum { get; }
+    }
+
     /// <summary>A data area of the stand-in compiler.</summary>
     public class Area : IArea
     {

@@ -19,5 +19,11 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
     public interface IBreakpointList2 : IBreakpointList
     {
+        /// <summary>The first breakpoint position of the POU, null where it has none.</summary>
+        IBreakpoint First { get; }
+
+        int Count { get; }
+
+        IBreakpoint this[int nIndex] { get; }
     }
 }

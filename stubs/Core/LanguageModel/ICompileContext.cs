@@ -6,6 +6,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 {
     public interface ICompiledPOU
     {
+        /// <summary>The breakpoint positions of the POU's code, null where none are kept.</summary>
+        IBreakpointList BreakpointList { get; }
+
         string Name { get; }
 
         /// <summary>The signature (declaration) of the POU.</summary>
@@ -56,6 +59,12 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
     {
         /// <summary>The compiled POU of the object, null where the context has none.</summary>
         ICompiledPOU GetCompiledPOU(Guid objectGuid);
+
+        /// <summary>The signature of the object, null where the context has none.</summary>
+        ISignature GetSignature(Guid objectGuid);
+
+        /// <summary>The signature of the name, null where the context has none.</summary>
+        ISignature GetSignature(string stName);
     }
 
     public interface ICompileContext : ICompileContextCommon
@@ -65,5 +74,59 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
         /// <summary>The compiled POU of the signature, null where the context has none.</summary>
         ICompiledPOU GetCompiledPOUById(int nSignatureId);
+
+        Guid ApplicationGuid { get; }
+
+        ISignature[] AllSignatures { get; }
+
+        ISignature GetSignatureById(int nSignatureId);
+
+        /// <summary>The scope of the global variables.</summary>
+        IScope CreateGlobalIScope();
+
+        /// <summary>The scope of the signature's variables.</summary>
+        IScope CreateIScope(int nSignatureId);
+
+        /// <summary>The breakpoint position at the code position of the area; its POU in pou.</summary>
+        IBreakpoint GetBreakpointByCodePosition(int nArea, uint uiPosition, ref ICompiledPOU pou);
+
+        /// <summary>The instance paths of the signature's instances, with the variables and signatures on each path.</summary>
+        string[] InstancePaths(ISignature signature, out IVariable[] variables, out ISignature[] signatures);
+    }
+
+    public interface ICompileContext2 : ICompileContext
+    {
+        IBreakpoint FindBreakpointByCodePosition(int nArea, uint uiPosition, bool bNearest, ref ICompiledPOU pou);
+    }
+
+    public interface ICompileContext3 : ICompileContext2 { }
+    public interface ICompileContext4 : ICompileContext3 { }
+
+    public interface ICompileContext5 : ICompileContext4
+    {
+        bool IsUpToDate(out bool bChanged);
+    }
+
+    public interface ICompileContext6 : ICompileContext5 { }
+    public interface ICompileContext7 : ICompileContext6 { }
+
+    public interface ICompileContext8 : ICompileContext7
+    {
+        /// <summary>The namespace of the library of the path.</summary>
+        string GetLibraryNamespace(string stLibraryPath);
+    }
+
+    public interface ICompileContext9 : ICompileContext8 { }
+    public interface ICompileContext10 : ICompileContext9 { }
+
+    public interface ICompileContext11 : ICompileContext10
+    {
+        /// <summary>The direct variable (%IX0.0, ...) at the address, null where there is none.</summary>
+        IDirectVariable FindDirectVariable(IAbsoluteAddressInfo address);
+    }
+
+    /// <summary>A direct variable (%I, %Q, %M); its text is its address.</summary>
+    public interface IDirectVariable
+    {
     }
 }

@@ -7,7 +7,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
     {
         Decimal,
         Hexadecimal,
-        Full
+        Full,
+        /// <summary>As Decimal (the display that older versions gave).</summary>
+        eCompatible = Decimal
     }
 
     public interface IConverterFromIEC

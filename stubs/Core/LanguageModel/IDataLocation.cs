@@ -7,5 +7,14 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         int Offset { get; }
         /// <summary>Whether Offset is relative to the frame rather than an address of the area.</summary>
         bool IsRelativ { get; }
+
+        /// <summary>Whether the location is a bit (of the byte at Offset).</summary>
+        bool IsBitLocation { get; }
+
+        /// <summary>The bit of a bit location.</summary>
+        byte BitNr { get; }
+
+        /// <summary>Whether the other location is the same place.</summary>
+        bool IsEqual(IDataLocation location);
     }
 }

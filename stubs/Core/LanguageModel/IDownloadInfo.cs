@@ -4,23 +4,87 @@ using System;
 
 namespace PELTELOR.ElreVia.Core.LanguageModel
 {
-    public interface ICodePiece { }
+    public interface ICodePiece
+    {
+        /// <summary>Where the code goes on the device.</summary>
+        IDataLocation Destination { get; }
 
-    public interface ICodePiece2 : ICodePiece { }
+        byte[] Code { get; }
+    }
 
-    public interface IExternalReference { }
+    public interface ICodePiece2 : ICodePiece
+    {
+        /// <summary>The bytes of the code that are sent.</summary>
+        int Length { get; }
+    }
 
-    public interface IDownloadInfo { }
+    /// <summary>A function of another application or of the runtime that the code calls.</summary>
+    public interface IExternalReference
+    {
+        string Name { get; }
 
-    public interface IDownloadInfo2 : IDownloadInfo { }
+        /// <summary>Where the device puts the function's address.</summary>
+        IDataLocation PointerLocation { get; }
+    }
 
-    public interface IDownloadInfo3 : IDownloadInfo2 { }
+    public interface IExternalReference2 : IExternalReference
+    {
+        uint CRC { get; }
 
-    public interface IDownloadInfo4 : IDownloadInfo3 { }
+        ISignature Signature { get; }
+    }
 
-    public interface IDownloadInfo5 : IDownloadInfo4 { }
+    public interface IDownloadInfo
+    {
+        Guid CodeId { get; }
 
-    public interface IDownloadInfo6 : IDownloadInfo5 { }
+        Guid DataId { get; }
+
+        IArea[] Areas { get; }
+
+        ICodePiece[] CodePieces { get; }
+
+        IExternalReference[] ExternalReferences { get; }
+
+        IDataLocation CodeInitLocation { get; }
+
+        IDataLocation GlobalInitPointerLocation { get; }
+
+        IDataLocation GlobalExitPointerLocation { get; }
+
+        IDataLocation RelocCodeLocation { get; }
+
+        IDataLocation DownloadPOUPointerLocation { get; }
+    }
+
+    public interface IDownloadInfo2 : IDownloadInfo
+    {
+        IDataLocation TargetInformationLocation { get; }
+    }
+
+    public interface IDownloadInfo3 : IDownloadInfo2
+    {
+        IDataLocation FunctionReferenceResolutionLocation { get; }
+
+        IExternalReference[] SystemApplicationReferences { get; }
+    }
+
+    public interface IDownloadInfo4 : IDownloadInfo3
+    {
+        IDataLocation SegmentInfoLocation { get; }
+    }
+
+    public interface IDownloadInfo5 : IDownloadInfo4
+    {
+        IDataLocation OnlineChange1Concurrent { get; }
+
+        IDataLocation OnlineChange2Repeatable { get; }
+    }
+
+    public interface IDownloadInfo6 : IDownloadInfo5
+    {
+        IDataLocation ApplicationInfoLocation { get; }
+    }
 
     public interface IApplicationContent { }
 }

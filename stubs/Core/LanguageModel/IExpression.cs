@@ -1,7 +1,7 @@
 // Part of the stand-in for the platform: a compiled IEC expression and its data type.
 namespace PELTELOR.ElreVia.Core.LanguageModel
 {
-    public interface ICompiledType
+    public interface ICompiledType : IType
     {
         TypeClass Class { get; }
 
@@ -13,6 +13,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
         /// <summary>The size of the type in bytes.</summary>
         int Size(IScope scope);
+
+        /// <summary>Whether the type is an integer type (signed, unsigned, bit string).</summary>
+        bool IsInteger { get; }
     }
 
     public interface IExpression : IExprement

@@ -94,6 +94,15 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
         /// <summary>The object above the declaring object (a method's function block).</summary>
         Guid ParentObjectGuid { get; }
+
+        /// <summary>The constants of the declaration (an enumeration's values among them).</summary>
+        IVariable[] Constant { get; }
+
+        /// <summary>The signatures of the methods and properties of the POU.</summary>
+        ISignature[] SubSignatures { get; }
+
+        /// <summary>The variable of the name, null where the declaration has none.</summary>
+        IVariable this[string stName] { get; }
     }
 
     /// <summary>A signature with the base and the interfaces of its declaration (EXTENDS, IMPLEMENTS)
@@ -142,6 +151,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
     public interface IParser2 : IParser
     {
+        /// <summary>An expression; null where the text doesn't start with one.</summary>
+        IExpression ParseExpression();
     }
 
     public interface IParser3 : IParser2
@@ -208,6 +219,36 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
         /// <summary>The precompile contexts of the loaded libraries.</summary>
         IPreCompileContext[] LibraryContexts { get; }
+
+        /// <summary>The reference to the variable of the instance path ("App.PLC_PRG.x"), null where there is none.</summary>
+        IVarRef GetVarReference(string stInstancePath);
+
+        /// <summary>The reference to the variable of the instance path in the application, null where there is none.</summary>
+        IVarRef GetVarReference(Guid applicationGuid, string stInstancePath);
+
+        /// <summary>Whether the bytes of the device can be read as a value of the type.</summary>
+        bool CanConvertRaw(byte[] raw, IType type, Guid applicationGuid, ByteOrder byteOrder);
+
+        /// <summary>The value of the type that the bytes of the device hold.</summary>
+        object ConvertRaw(byte[] raw, IType type, Guid applicationGuid, ByteOrder byteOrder);
+
+        /// <summary>The bytes of the value as the device holds a value of the type.</summary>
+        byte[] ConvertToRaw(object value, IType type, Guid applicationGuid, ByteOrder byteOrder);
+
+        /// <summary>Compiles the application and makes its code; false where that failed.</summary>
+        bool GenerateCode(Guid applicationGuid, bool bOnlineChange, bool bDownloadOnly);
+
+        /// <summary>The ids of the application's last download (data and code).</summary>
+        void GetDownloadIds(Guid applicationGuid, ref Guid guidData, ref Guid guidCode);
+
+        /// <summary>What a download of the application sends, null where there is no code.</summary>
+        IDownloadInfo GetDownloadInfo(Guid applicationGuid, bool bOnlineChange, bool bDownloadOnly);
+
+        /// <summary>Whether the code of the application is that of its objects.</summary>
+        bool IsUpToDate(Guid applicationGuid, out bool bChanged);
+
+        /// <summary>Takes the application's code as downloaded.</summary>
+        void UpdateDownloadContext(Guid applicationGuid);
     }
 
     public interface ILanguageModelManager2 : ILanguageModelManager
@@ -220,7 +261,14 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         /// <summary>The sizes of the data types, null where no compiler gives them.</summary>
         ITypeInfo TypeInfo { get; }
     }
-    public interface ILanguageModelManager4 : ILanguageModelManager3 { }
+    public interface ILanguageModelManager4 : ILanguageModelManager3
+    {
+        /// <summary>What a boot application of the application (as the project has it) holds.</summary>
+        IDownloadInfo GetOfflineBootProjectInfo(Guid applicationGuid);
+
+        /// <summary>What a boot application of the application (as downloaded) holds.</summary>
+        IDownloadInfo GetOnlineBootProjectInfo(Guid applicationGuid);
+    }
     public interface ILanguageModelManager5 : ILanguageModelManager4 { }
     public interface ILanguageModelManager6 : ILanguageModelManager5
     {
@@ -230,8 +278,16 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         /// <summary>The application above the application, Guid.Empty where there is none.</summary>
         Guid GetParentApplicationGuid(Guid applicationGuid);
     }
-    public interface ILanguageModelManager7 : ILanguageModelManager6 { }
-    public interface ILanguageModelManager8 : ILanguageModelManager7 { }
+    public interface ILanguageModelManager7 : ILanguageModelManager6
+    {
+        void UpdateDownloadContextSynchWriteContext(Guid applicationGuid);
+    }
+
+    public interface ILanguageModelManager8 : ILanguageModelManager7
+    {
+        /// <summary>Makes the code of the system application of the library; false where that failed.</summary>
+        bool GenerateCodeForSystemApp(Guid applicationGuid, string stLibraryId);
+    }
 
     public interface ILanguageModelManager9 : ILanguageModelManager8
     {
@@ -244,16 +300,33 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         /// <summary>Raised after libraries that were loaded later (lazily) came into the language model.</summary>
         event EventHandler AfterLazyLibraryLoad;
     }
-    public interface ILanguageModelManager11 : ILanguageModelManager10 { }
+    public interface ILanguageModelManager11 : ILanguageModelManager10
+    {
+        /// <summary>Keeps the downloaded code as that of the boot application.</summary>
+        void CreateBootDuplicate(Guid applicationGuid);
+
+        void UpdateDownloadContext(Guid applicationGuid, bool bOnlineChange);
+    }
     public interface ILanguageModelManager12 : ILanguageModelManager11 { }
     public interface ILanguageModelManager13 : ILanguageModelManager12 { }
     public interface ILanguageModelManager14 : ILanguageModelManager13 { }
-    public interface ILanguageModelManager15 : ILanguageModelManager14 { }
+    public interface ILanguageModelManager15 : ILanguageModelManager14
+    {
+        /// <summary>The content of an application read from the device's bytes.</summary>
+        IApplicationContent BuildApplicationContentFromUpload(byte[] content);
+    }
     public interface ILanguageModelManager16 : ILanguageModelManager15 { }
 
     public interface ILanguageModelManager17 : ILanguageModelManager16
     {
         /// <summary>Whether the object (or one of its parents) is excluded from the build.</summary>
         bool IsExcludedFromBuild(int nProjectHandle, Guid objectGuid);
+    }
+
+    public interface ILanguageModelManager18 : ILanguageModelManager17
+    {
+        void UpdateDownloadContextSynchWriteContext(Guid applicationGuid, bool bOnlineChange);
+
+        IApplicationContent BuildApplicationContentFromUpload(byte[] content, bool bMotorolaByteOrder);
     }
 }

@@ -25,6 +25,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         Signed = SignedInteger, eSigned = SignedInteger,
         Unsigned = UnsignedInteger, eUnsigned = UnsignedInteger,
         eFloat = Float,
-        Long = SignedInteger, ULong = UnsignedInteger
+        Long = SignedInteger, ULong = UnsignedInteger,
+        DecimalLiteral = SignedInteger, HexLiteral = UnsignedInteger, RealLiteral = Float, StringLiteral = String
     }
 }

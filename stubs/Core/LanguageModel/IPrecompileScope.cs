@@ -5,6 +5,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
     public interface IPrecompileScope
     {
+        /// <summary>The declaration of the name ("x" or "Sig.x"): the variable or constant, its signature
+        /// and the scope of the signature; false where there is none.</summary>
+        bool FindDeclaration(string stName, out IVariable variable, out ISignature signature, out IPrecompileScope scope);
     }
 
     public interface IPrecompileScope2 : IPrecompileScope

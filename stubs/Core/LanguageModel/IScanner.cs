@@ -375,10 +375,11 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         Sub2 = SUB_ASSIGN, Mul2 = MUL_ASSIGN, Div2 = DIV_ASSIGN, And2 = AND_ASSIGN, Or2 = OR_ASSIGN, Xor2 = XOR_ASSIGN,
         Unequal2 = CMP_NE, LessOrEqual2 = CMP_LE, GreaterThan2 = CMP_GT, GreaterOrEqual2 = CMP_GE,
         // The POU kinds of a declaration header and of a signature (POUType), the access specifiers and the
-        // variable sections, as the POU objects spell them. A function block's signature is its declaration.
+        // variable sections, as the POU objects spell them. A function block's signature is its declaration;
+        // the sub-POU kind with a return value (POU_ACTION) is the method.
         Program = PROGRAM, ProName = PROGRAM, FunctionBlock = FUNCTION_BLOCK, FbName = FUNCTION_BLOCK,
         Declaration = FUNCTION_BLOCK, FunName = FUNCTION, POU_FUNCTION = FUNCTION, Interface = INTERFACE,
-        IfName = INTERFACE, Action = ACTION, POU_ACTION = ACTION, Property = PROPERTY, Transition = TRANSITION,
+        IfName = INTERFACE, Action = ACTION, POU_ACTION = METHOD, Property = PROPERTY, Transition = TRANSITION,
         Public = PUBLIC, Internal = INTERNAL, Protected = PROTECTED, Private = PRIVATE, Undefined = UnknownOrEmpty,
         POUVAR_INPUT = VAR_INPUT, POUVAR_OUTPUT = VAR_OUTPUT, POUVAR_IN_OUT = VAR_IN_OUT, POUVAR_END = END_VAR,
         // The further spellings of the declaration keywords and the punctuation (a property's keyword is
@@ -391,7 +392,10 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         ST_Private = PRIVATE, ReservedPrivate = PRIVATE, OP_PROPERTY_PRIVATE = PRIVATE,
         ST_Protected = PROTECTED, ReservedProtected = PROTECTED, OP_PROPERTY_PROTECTED = PROTECTED,
         ST_Internal = INTERNAL, ReservedInternal = INTERNAL, OP_PROPERTY_INTERNAL = INTERNAL,
-        Colon = COLON, OP_COLON = COLON, Comma = COMMA, Semicolon = SEMICOLON, ColonEqual = ASSIGN
+        Colon = COLON, OP_COLON = COLON, Comma = COMMA, Semicolon = SEMICOLON, ColonEqual = ASSIGN,
+        // The kinds of POU and the address operators that the online manager reads.
+        Implementation = 10000, GlobalVariableList = 10001, OpContents = 10002, OpComponent = 10003, OpArrayRef = 10004,
+        OpAddress = ADR, OpDeref = Dereference, OpCall = Call
     }
 
     public interface IToken

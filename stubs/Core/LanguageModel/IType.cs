@@ -13,6 +13,10 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         IExpression LowerBorder { get; }
 
         IExpression UpperBorder { get; }
+
+        int LowerBorderInt(ref bool bNoNumber, IScope scope);
+
+        int Range(ref bool bNoNumber, IScope scope);
     }
 
     public interface IArrayType : IType
@@ -47,6 +51,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
     public interface IUserdefType : IType
     {
+        /// <summary>The signature of the type, -1 where none is known.</summary>
+        int SignatureId { get; }
     }
 
     public interface IUserdefType2 : IUserdefType

@@ -165,6 +165,12 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
         #region IParser
 
+        /// <summary>An expression; the stand-in's expressions are operands (a variable or a literal).</summary>
+        public IExpression ParseExpression()
+        {
+            return ParseOperand();
+        }
+
         /// <summary>A variable (a.b[i, j]^.c) or a literal; null where the text doesn't start with one.</summary>
         public IExpression ParseOperand()
         {

@@ -10,7 +10,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 {
     [SystemInterface("PELTELOR.ElreVia.Core.LanguageModel.ILanguageModelManager")]
     [TypeGuid("{5C0B8E1A-3F47-4D2B-9A61-2E7C4D8B9F10}")]
-    public class LanguageModelManager : ILanguageModelManager17
+    public partial class LanguageModelManager : ILanguageModelManager17
     {
         /// <summary>The signature in the precompile context of the object's application (of the objects outside
         /// any application where it is in none).</summary>

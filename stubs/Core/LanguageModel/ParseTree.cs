@@ -33,6 +33,28 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         {
             return CodeAdapter.TypeSize(Class);
         }
+
+        public bool IsInteger
+        {
+            get { return IntegerClasses.Is(Class); }
+        }
+    }
+
+    /// <summary>The integer classes: the signed and unsigned integers and the bit strings.</summary>
+    internal static class IntegerClasses
+    {
+        internal static bool Is(TypeClass tc)
+        {
+            switch (tc)
+            {
+                case TypeClass.SInt: case TypeClass.Int: case TypeClass.DInt: case TypeClass.LInt:
+                case TypeClass.USInt: case TypeClass.UInt: case TypeClass.UDInt: case TypeClass.ULInt:
+                case TypeClass.Byte: case TypeClass.Word: case TypeClass.DWord: case TypeClass.LWord:
+                    return true;
+                default:
+                    return false;
+            }
+        }
     }
 
     public class Scope : IScope
@@ -70,6 +92,16 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         public int Offset { get; private set; }
         [field: PELTELOR.ElreVia.Core.Objects.DefaultSerialization("IsRelativ")]
         public bool IsRelativ { get; private set; }
+
+        /// <summary>The stand-in's compiler places no bits.</summary>
+        public bool IsBitLocation { get { return false; } }
+        public byte BitNr { get { return 255; } }
+
+        public bool IsEqual(IDataLocation location)
+        {
+            return location != null && location.Area == Area && location.Offset == Offset && location.IsRelativ == IsRelativ
+                && location.IsBitLocation == IsBitLocation && location.BitNr == BitNr;
+        }
     }
 
     public class AccessMode : IAccessMode
@@ -118,6 +150,21 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         public IBreakpoint GetByCodePosition(int nOffset)
         {
             return m_breakpoints.FirstOrDefault(bp => bp.Offset == nOffset);
+        }
+
+        public IBreakpoint First
+        {
+            get { return m_breakpoints.FirstOrDefault(); }
+        }
+
+        public int Count
+        {
+            get { return m_breakpoints.Count; }
+        }
+
+        public IBreakpoint this[int nIndex]
+        {
+            get { return m_breakpoints[nIndex]; }
         }
     }
 

@@ -40,6 +40,27 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             stNamespace = string.Empty;
             return FindSignatureGlobal(nameExpression);
         }
+
+        public bool FindDeclaration(string stName, out IVariable variable, out ISignature signature, out IPrecompileScope scope)
+        {
+            variable = null;
+            signature = null;
+            scope = this;
+            int nDot = stName.LastIndexOf('.');
+            foreach (ISignature candidate in nDot < 0 ? _context.AllSignatures : new[] { _context.GetSignature(stName.Substring(0, nDot)) })
+            {
+                if (candidate == null)
+                    continue;
+                string stVariable = nDot < 0 ? stName : stName.Substring(nDot + 1);
+                variable = candidate.All.FirstOrDefault(v => string.Equals(v.OrgName, stVariable, StringComparison.OrdinalIgnoreCase));
+                if (variable != null)
+                {
+                    signature = candidate;
+                    return true;
+                }
+            }
+            return false;
+        }
     }
 
     internal class PreCompileContext : IPreCompileContext3

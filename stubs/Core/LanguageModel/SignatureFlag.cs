@@ -23,6 +23,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         /// <summary>Code that the compiler inserts implicitly (inlined).</summary>
         InlineImplicit = 0x40,
         /// <summary>The POU is called as system code: the caller saves its registers around the call (C28x).</summary>
-        UsesRetAddress = 0x80
+        UsesRetAddress = 0x80,
+        IsEnum = Enum
     }
 }

@@ -78,6 +78,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         // Classes that the MIPS back end names beside the elementary ones (it converts them as 32 bit values).
         WChar = 37, BCD = 38, UIntBCD = 39, StringPtr = 40, UniPtr = 41, Int32 = 42,
         // The spellings of the POU objects' signature dumper.
-        _ARRAY = Array, _POINTER = Pointer, _USERDEFINED = Userdef, _REFERENCE = Reference
+        _ARRAY = Array, _POINTER = Pointer, _USERDEFINED = Userdef, _REFERENCE = Reference,
+        // Further spellings used by the online manager; a structure's own class.
+        Struct = 43, STRUCT = Struct, BoolType = Bool, POINTER_TO = Pointer, cString = String, cWString = WString
     }
 }

@@ -13,14 +13,9 @@ namespace PELTELOR.ElreVia.Core.Objects
         public int[] PositionOffsets;
     }
 
+    /// <summary>Its position texts and contents come with the object (IObject, IEmbeddedObject).</summary>
     public interface IFindReplace
     {
-        /// <summary>The position shown to the user, null where it no longer exists.</summary>
-        string GetPositionText(long nPosition);
-
-        /// <summary>The text at the position (the word or line where nLength is 0, which then are set).</summary>
-        string GetContentString(ref long nPosition, ref int nLength, bool bWord);
-
         SearchableTextBlock[] GetSearchableTextBlocks();
 
         void Replace(long nPosition, int nLength, string stReplacement);

@@ -37,7 +37,13 @@ namespace PELTELOR.ElreVia.Core.Objects
         IObject Object { get; }
     }
 
-    public interface IMetaObject : IMetaObjectStub, IDisposable, IGenericObject, IObjectHandle
+    /// <summary>An object opened to read.</summary>
+    public interface IObjectRead
+    {
+        IObject Object { get; }
+    }
+
+    public interface IMetaObject : IMetaObjectStub, IDisposable, IGenericObject, IObjectHandle, IObjectRead
     {
         /// <summary>The object; loaded on first access.</summary>
         IObject Object { get; }

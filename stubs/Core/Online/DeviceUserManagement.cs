@@ -1,14 +1,29 @@
 // Part of the stand-in for the platform: the users, groups and rights that a device keeps, read and
 // written by the online manager.
 using System;
+using System.Xml;
 using System.Collections.Generic;
 
 namespace PELTELOR.ElreVia.Core.Online
 {
+    /// <summary>What a user, group or list of the device allows (and how it is kept).</summary>
     [Flags]
     public enum DeviceUserManagementFlags
     {
-        None = 0
+        None = 0,
+        Name = 0x1,
+        Write = 0x2,
+        Delete = 0x4,
+        AddMember = 0x8,
+        RemoveMember = 0x10,
+        UserNameEditable = 0x20,
+        UserDeletable = 0x40,
+        Encrypted = 0x80,
+        AdminUser = 0x100,
+        AdministratorGroup = 0x200,
+        GroupManagement = 0x400,
+        DownloadSupported = 0x800,
+        MaxPasswordLifetime = 0x1000
     }
 
     [Flags]
@@ -17,19 +32,48 @@ namespace PELTELOR.ElreVia.Core.Online
         None = 0
     }
 
-    public interface IDeviceUser { }
+    public interface IDeviceUser
+    {
+        DeviceUserManagementFlags Flags { get; }
+    }
 
-    public interface IDeviceUserList : IEnumerable<IDeviceUser> { }
+    public interface IDeviceUserList : IEnumerable<IDeviceUser>
+    {
+        /// <summary>The user of the name, null where there is none.</summary>
+        IDeviceUser this[string stName] { get; }
+    }
 
-    public interface IDeviceGroup { }
+    public interface IDeviceGroup
+    {
+        DeviceUserManagementFlags Flags { get; }
 
-    public interface IDeviceGroupList : IEnumerable<IDeviceGroup> { }
+        IList<string> UserMembers { get; }
 
-    public interface IDeviceRightsObject { }
+        IList<string> GroupMembers { get; }
+    }
 
-    public interface IDeviceRightsManagement { }
+    public interface IDeviceGroupList : IEnumerable<IDeviceGroup>
+    {
+        /// <summary>The group of the name, null where there is none.</summary>
+        IDeviceGroup this[string stName] { get; }
+    }
 
-    public interface IDeviceUserManagement { }
+    public interface IDeviceRightsObject
+    {
+        IDeviceRightsObject[] ChildObjects { get; }
+    }
+
+    public interface IDeviceRightsManagement
+    {
+        /// <summary>Reads the rights from the XML that the device gave.</summary>
+        void Load(XmlElement element);
+    }
+
+    public interface IDeviceUserManagement
+    {
+        /// <summary>Reads the users and groups from the XML that the device gave.</summary>
+        void Load(XmlElement element);
+    }
 
     public interface IDeviceUserManagement2 : IDeviceUserManagement { }
 }

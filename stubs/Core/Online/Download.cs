@@ -1,6 +1,7 @@
 // Part of the stand-in for the platform: what a download reports (signatures and versions that differ
 // between project and device, the kind of a download command) and the application's info.
 using System;
+using PELTELOR.ElreVia.Core.LanguageModel;
 
 namespace PELTELOR.ElreVia.Core.Online
 {
@@ -11,17 +12,49 @@ namespace PELTELOR.ElreVia.Core.Online
         Optional
     }
 
+    /// <summary>A signature (by its name) whose CRC on the device differs from the project's.</summary>
     public class SignatureMismatch
     {
+        public SignatureMismatch(string stName, uint uiSource, uint uiTarget)
+        {
+            Name = stName;
+            Source = uiSource;
+            Target = uiTarget;
+        }
+
+        public string Name { get; private set; }
+
+        public uint Source { get; private set; }
+
+        public uint Target { get; private set; }
     }
 
+    /// <summary>A library (by its name) whose version on the device differs from the project's.</summary>
     public class VersionMismatch
     {
+        public VersionMismatch(string stName, uint uiSource, uint uiTarget)
+        {
+            Name = stName;
+            Source = uiSource;
+            Target = uiTarget;
+        }
+
+        public string Name { get; private set; }
+
+        public uint Source { get; private set; }
+
+        public uint Target { get; private set; }
     }
 
     public interface IOnlineApplicationInfo { }
 
-    public interface ICallStackEntry { }
+    /// <summary>An entry of the call stack: where the POU stands and its instance.</summary>
+    public interface ICallStackEntry
+    {
+        IDataLocation LocationPOU { get; }
+
+        IDataLocation LocationInstance { get; }
+    }
 
     /// <summary>When a breakpoint with a hit count breaks.</summary>
     public enum HitCountCondition

@@ -1,6 +1,9 @@
 // Part of the stand-in for the platform: the trace manager of a device (its traces, their variables,
 // packets and state) and the factory of trace objects that it reads into.
 using System;
+using System.Collections.Generic;
+using PELTELOR.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.Utilities;
 
 namespace PELTELOR.ElreVia.Core.Online
 {
@@ -55,27 +58,149 @@ namespace PELTELOR.ElreVia.Core.Online
         Stopped
     }
 
-    public interface ITraceMgrVariable { }
+    /// <summary>A traced variable: its handle on the device, name, graph and warning settings, address.</summary>
+    public interface ITraceMgrVariable
+    {
+        int nHandle { get; set; }
+
+        string stVariableName { get; set; }
+
+        int nGraphType { get; set; }
+
+        int nGraphColor { get; set; }
+
+        bool bActivateMinWarning { get; set; }
+
+        float fMinWarningArea { get; set; }
+
+        int nMinColor { get; set; }
+
+        bool bActivateMaxWarning { get; set; }
+
+        float fMaxWarningArea { get; set; }
+
+        int nMaxColor { get; set; }
+
+        int nYAxis { get; set; }
+
+        ITraceMgrInfo tmiVariableInfo { get; }
+    }
 
     public interface ITraceMgrVariable2 : ITraceMgrVariable { }
 
-    public interface ITraceMgrVariable3 : ITraceMgrVariable2 { }
+    public interface ITraceMgrVariable3 : ITraceMgrVariable2
+    {
+        /// <summary>The time stamps and values read from the device.</summary>
+        List<ulong> TimeStampBuffer { get; }
 
-    public interface ITraceMgrPacket { }
+        List<object> ValueBuffer { get; }
+    }
 
-    public interface ITraceMgrPacket2 : ITraceMgrPacket { }
+    /// <summary>A trace on the device: its packet's settings, trigger, status and variables.</summary>
+    public interface ITraceMgrPacket
+    {
+        int nPacketHandle { get; set; }
 
-    public interface ITraceMgrPacket3 : ITraceMgrPacket2 { }
+        string stPacketName { get; set; }
 
-    public interface ITraceMgrInfo { }
+        string stComment { get; set; }
 
-    public interface ITraceMgrInfo2 : ITraceMgrInfo { }
+        string stApplicationName { get; set; }
 
-    public interface ITraceMgrInfo3 : ITraceMgrInfo2 { }
+        string stTaskName { get; set; }
 
-    public interface ITraceMgrStatus { }
+        uint uiEveryNCycles { get; set; }
 
-    public interface ITraceObjectFactory { }
+        uint uiBufferEntries { get; set; }
+
+        PacketFlags pfPacketFlags { get; set; }
+
+        string stCondition { get; set; }
+
+        ITraceMgrInfo tmiCondition { get; }
+
+        string stTriggerVariable { get; set; }
+
+        ITraceMgrInfo tmiTrigger { get; }
+
+        TriggerEdge teTriggerEdge { get; set; }
+
+        TriggerFlags tfTriggerFlags { get; set; }
+
+        byte byTriggerPosition { get; set; }
+
+        ITraceMgrStatus tmsStatus { get; }
+
+        ITraceMgrVariable[] Variables { get; set; }
+    }
+
+    public interface ITraceMgrPacket2 : ITraceMgrPacket
+    {
+        /// <summary>The trigger level as an IEC literal.</summary>
+        string TriggerLevel { get; set; }
+    }
+
+    public interface ITraceMgrPacket3 : ITraceMgrPacket2
+    {
+        uint uiPostTriggerSamples { get; set; }
+    }
+
+    /// <summary>Where a traced value lies on the device.</summary>
+    public interface ITraceMgrInfo
+    {
+        AddressFlags afAddressFlags { get; set; }
+
+        ushort usArea { get; set; }
+
+        uint uiOffset { get; set; }
+
+        uint uiAddress { get; set; }
+
+        uint uiParameterId { get; set; }
+
+        uint uiModuleType { get; set; }
+
+        uint uiInstance { get; set; }
+
+        uint uiSize { get; set; }
+
+        int nBitOffset { get; set; }
+
+        TypeClass tcTypeClass { get; set; }
+    }
+
+    public interface ITraceMgrInfo2 : ITraceMgrInfo
+    {
+        /// <summary>The monitoring service that reads the value.</summary>
+        byte[] MonitoringService { get; set; }
+    }
+
+    public interface ITraceMgrInfo3 : ITraceMgrInfo2
+    {
+        /// <summary>The byte code that reads the value.</summary>
+        LList<byte> Monitoring2ByteCode { get; set; }
+    }
+
+    public interface ITraceMgrStatus
+    {
+        PacketState psPacketState { get; set; }
+
+        TriggerState tsTriggerState { get; set; }
+
+        ulong ulTraceStartTimeStamp { get; set; }
+
+        ulong ulTriggerTimeStamp { get; set; }
+
+        DateTime dtTriggerStartDate { get; set; }
+    }
+
+    /// <summary>Makes the packets and variables that the trace manager reads from the device.</summary>
+    public interface ITraceObjectFactory
+    {
+        ITraceMgrPacket CreateTraceMgrPacket();
+
+        ITraceMgrVariable CreateTraceMgrVariable();
+    }
 
     public interface IDeviceTraceManager { }
 

@@ -7,10 +7,16 @@ namespace PELTELOR.ElreVia.Core.Online
     /// <summary>A device's address behind a gateway; ToString gives its text.</summary>
     public interface IDeviceAddress
     {
+        /// <summary>The address's components, 0 for an empty address.</summary>
+        int Length { get; }
     }
 
     public interface IGatewayDriver
     {
+        Guid DriverGuid { get; }
+
+        string Name { get; }
+
         /// <summary>The address of the text, null where the text is no address of this driver.</summary>
         IDeviceAddress CreateDeviceAddress(string stAddress);
     }
@@ -42,17 +48,42 @@ namespace PELTELOR.ElreVia.Core.Online
     /// <summary>Called once for each device that a scan or address resolution finds.</summary>
     public delegate void EnumDevicesCallback(ITargetDescription device, IAsyncResult asyncResult);
 
-    public interface IGateway2 : IGateway { }
+    public interface IGateway2 : IGateway
+    {
+        IAsyncResult BeginResolveBlockDriverAddress(BlockDriverType blkDrvType, byte byBlkDrvFlags, byte byAddrBitLength, byte[] byAddress, EnumDevicesCallback deviceCallback, AsyncCallback asyncCallback, object state);
+
+        void EndResolveBlockDriverAddress(IAsyncResult asyncResult);
+
+        IAsyncResult BeginResolveAddress(byte byAddrComponentLength, byte[] byAddress, EnumDevicesCallback deviceCallback, AsyncCallback asyncCallback, object state);
+
+        void EndResolveAddress(IAsyncResult asyncResult);
+    }
 
     /// <summary>The parameters of a gateway's driver, by parameter id.</summary>
     public interface IGatewayParams : ICloneable
     {
+        /// <summary>The value of the parameter, null where it has none.</summary>
+        object this[long lParamId] { get; set; }
+
+        long[] Ids { get; }
     }
 
-    public interface IGatewayConfigEditorFactory { }
+    /// <summary>Makes the editor of the configuration of a driver's gateways.</summary>
+    public interface IGatewayConfigEditorFactory
+    {
+        Guid DriverGuid { get; }
+    }
 
     /// <summary>A device that a gateway found (its name, address, identity).</summary>
-    public interface ITargetDescription { }
+    public interface ITargetDescription
+    {
+        IDeviceAddress Address { get; }
+
+        string Name { get; }
+
+        /// <summary>Whether the device stays in the gateway's cache.</summary>
+        bool LockToCache { get; set; }
+    }
 
     public interface ITargetDescription2 : ITargetDescription { }
 

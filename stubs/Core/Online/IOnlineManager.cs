@@ -357,6 +357,15 @@ namespace PELTELOR.ElreVia.Core.Online
         /// <summary>The driver of the guid among the gateway clients' drivers, or null.</summary>
         IGatewayDriver GetGatewayDriver(Guid driverGuid);
 
+        /// <summary>The gateways that the online manager keeps (in its options).</summary>
+        IGateway[] GetGateways();
+
+        /// <summary>Adds a gateway of the driver with its parameters (and keeps it in the options).</summary>
+        IGateway AddGateway(string stName, Guid guidDriver, IGatewayParams paramsDriver);
+
+        /// <summary>New, empty driver parameters.</summary>
+        IGatewayParams CreateGatewayParams();
+
         /// <summary>A watch of the variable.</summary>
         IOnlineVarRef CreateWatch(IVarRef varRef);
 

@@ -7,16 +7,16 @@ namespace PELTELOR.ElreVia.Core.Online
 {
     public enum TargetByteOrder
     {
-        LittleEndian,
+        LittleEndian = 0,
         /// <summary>Most significant byte first.</summary>
-        MostSignificant,
+        MostSignificant = 1,
         BigEndian = MostSignificant,
         MotorolaBitOrder = MostSignificant,
         msbToLsb = MostSignificant,
         lsbToMsb = LittleEndian,
         /// <summary>The byte order of this machine.</summary>
-        NativeByteOrder,
-        Undefined
+        NativeByteOrder = 2,
+        Undefined = 3
     }
 
     public interface IServiceTagEnumerator
@@ -29,6 +29,9 @@ namespace PELTELOR.ElreVia.Core.Online
     /// <summary>The header of a service reply.</summary>
     public interface IServiceHeader
     {
+        long CommandGroup { get; }
+
+        int Command { get; }
     }
 
     /// <summary>Makes the reader of a service reply.</summary>
@@ -36,8 +39,13 @@ namespace PELTELOR.ElreVia.Core.Online
     {
     }
 
-    public interface IServiceReader : IDisposable
+    /// <summary>A reply, which enumerates its top-level tags itself.</summary>
+    public interface IServiceReader : IDisposable, IServiceTagEnumerator
     {
+        IServiceHeader Header { get; }
+
+        void Close();
+
         /// <summary>The top-level tags of the reply.</summary>
         IServiceTagEnumerator GetEnumerator();
 
@@ -50,8 +58,15 @@ namespace PELTELOR.ElreVia.Core.Online
         IServiceTagEnumerator GetEnumerator();
     }
 
-    public interface IServiceTagReader : IComplexNodeReader
+    /// <summary>A tag of a reply; a complex tag enumerates its tags itself.</summary>
+    public interface IServiceTagReader : IComplexNodeReader, IServiceTagEnumerator
     {
+        /// <summary>The bytes of the tag's content.</summary>
+        int ContentSize { get; }
+
+        /// <summary>The bytes of the content not read yet.</summary>
+        int UnreadContentSize { get; }
+
         /// <summary>The tags inside a complex tag.</summary>
         IServiceTagEnumerator GetEnumerator();
 
@@ -61,6 +76,9 @@ namespace PELTELOR.ElreVia.Core.Online
 
         /// <summary>The unread rest of the data tag.</summary>
         byte[] ReadBytes();
+
+        /// <summary>The next nCount bytes of the data tag.</summary>
+        byte[] ReadBytes(int nCount);
 
         byte ReadByte();
 

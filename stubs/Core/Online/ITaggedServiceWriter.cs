@@ -1,12 +1,13 @@
 // Part of the stand-in for the platform: the request of an online service, written as a tree of tags
 // (complex tags hold tags, data tags hold values whose content is aligned as the tag says).
 using System;
+using System.IO;
 using System.Text;
 
 namespace PELTELOR.ElreVia.Core.Online
 {
     /// <summary>Where the content of a data tag starts: at Remainder modulo Modulus bytes.</summary>
-    public struct ContentAlignment
+    public class ContentAlignment
     {
         /// <summary>Content starts on a 4-byte boundary.</summary>
         public static readonly ContentAlignment Align40 = new ContentAlignment(4, 0);
@@ -20,23 +21,35 @@ namespace PELTELOR.ElreVia.Core.Online
             Remainder = nRemainder;
         }
 
-        public int Modulus { get; private set; }
+        public int Modulus { get; }
 
-        public int Remainder { get; private set; }
+        public int Remainder { get; }
     }
 
     public interface IServiceWriter
     {
+        /// <summary>Writes the request as it is sent.</summary>
+        void WriteTo(BinaryWriter writer);
     }
 
     /// <summary>A tag of a service request.</summary>
     public interface IServiceNodeWriter
     {
+        /// <summary>The bytes of the tag with its header.</summary>
+        int Size { get; }
+
+        /// <summary>The bytes that the request's buffer still holds for the tag's content.</summary>
+        int AvailableBytes { get; }
+
+        void WriteTo(BinaryWriter writer);
     }
 
-    public interface IDataNodeWriter
+    public interface IDataNodeWriter : IServiceNodeWriter
     {
         void Write(byte[] b);
+
+        /// <summary>Writes nCount bytes of the array from nOffset on.</summary>
+        void Write(byte[] b, int nOffset, int nCount);
         void Write(string st, Encoding encoding);
         void Write(uint un);
         void Write(int n);
@@ -50,8 +63,13 @@ namespace PELTELOR.ElreVia.Core.Online
         void AlignWithFillByte(byte b);
     }
 
-    public interface IComplexNodeWriter
+    public interface IComplexNodeWriter : IServiceNodeWriter
     {
+        /// <summary>The tags in the tag.</summary>
+        int Count { get; }
+
+        void RemoveAt(int nIndex);
+
         IDataNodeWriter AddDataTag(int nTagId, ContentAlignment align);
 
         IComplexNodeWriter AddComplexTag(int nTagId);
@@ -59,6 +77,7 @@ namespace PELTELOR.ElreVia.Core.Online
 
     public interface IComplexNodeWriter2 : IComplexNodeWriter
     {
+        TargetByteOrder ByteOrder { get; }
     }
 
     /// <summary>A service request whose content the caller writes as it wants.</summary>
@@ -69,10 +88,25 @@ namespace PELTELOR.ElreVia.Core.Online
     /// <summary>A plug-in that adds tags of its own to a download.</summary>
     public interface ICustomDownloadTagProvider
     {
+        /// <summary>The provider's id, in the high word of its tag.</summary>
+        ushort VendorSpecificTagID { get; }
+
+        /// <summary>Whether the provider wants the custom tags that the download already has.</summary>
+        bool ExistingDownloadTagsRequested { get; }
+
+        void SetExistingDownloadTags(BinaryWriter writer);
+
+        /// <summary>Writes the provider's tags from the index on; bFinished where it wrote all.</summary>
+        void GetCustomDownloadTag(IComplexNodeWriter writer, int nIndex, Guid applicationGuid, bool bOnlineChange, ref bool bFinished);
+
+        void SetDownloadResult(ushort usDownloadError);
     }
 
     /// <summary>A service request (command group and command) with its tags.</summary>
     public interface ITaggedServiceWriter : IServiceWriter, IComplexNodeWriter
     {
+        /// <summary>Writes the request as it is sent.</summary>
+        new void WriteTo(BinaryWriter writer);
+
     }
 }

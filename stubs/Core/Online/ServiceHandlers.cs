@@ -5,5 +5,15 @@ namespace PELTELOR.ElreVia.Core.Online
 {
     public interface IPLCShellServiceHandler { }
 
-    public interface IRuntimeNotificationHandler { }
+    /// <summary>Shows the notifications that the runtime of a device sends (by their severity).</summary>
+    public interface IRuntimeNotificationHandler
+    {
+        void Information(string sDialogText, string sCmpName, uint uiCmpId, int iClassID, int iErrorID, int iInfoID, string sInfoText);
+
+        void Warning(string sDialogText, string sCmpName, uint uiCmpId, int iClassID, int iErrorID, int iInfoID, string sInfoText);
+
+        void Error(string sDialogText, string sCmpName, uint uiCmpId, int iClassID, int iErrorID, int iInfoID, string sInfoText);
+
+        void Exception(string sDialogText, string sCmpName, uint uiCmpId, int iClassID, int iErrorID, int iInfoID, string sInfoText);
+    }
 }

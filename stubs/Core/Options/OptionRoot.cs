@@ -15,6 +15,12 @@ namespace PELTELOR.ElreVia.Core.Options
 
         /// <summary>The method, property and POU wizards' remembered language (read beside the POU
         /// wizard's key) and the interface wizard's choices for the project: the user's options.</summary>
-        HKCU = User, Srv = User, ProjectUser = UserProject
+        HKCU = User, Srv = User, ProjectUser = UserProject,
+
+        /// <summary>The text editors' view flags and fold states (kept beside the user's paths): the user's options.</summary>
+        PathsData = User,
+
+        /// <summary>The options of the plug-ins (the online manager's gateways): the user's options.</summary>
+        Plugin = User
     }
 }

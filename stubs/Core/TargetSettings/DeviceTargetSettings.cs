@@ -33,6 +33,11 @@ namespace PELTELOR.ElreVia.Core.TargetSettings
             get { return TargetSection.FromPaths(m_values); }
         }
 
+        public string GetCDATAValue(string stPath)
+        {
+            return GetStringValue(stPath, null);
+        }
+
         public bool GetBoolValue(string stPath, bool bDefault)
         {
             string st;

@@ -15,6 +15,9 @@ namespace PELTELOR.ElreVia.Core.TargetSettings
 
         /// <summary>The top sections of the settings.</summary>
         ITargetSectionList Sections { get; }
+
+        /// <summary>The text of the setting at the path (a CDATA section among it), null where there is none.</summary>
+        string GetCDATAValue(string stPath);
     }
 
     public interface ITargetSettingsList

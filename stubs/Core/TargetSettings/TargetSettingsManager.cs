@@ -101,6 +101,11 @@ namespace PELTELOR.ElreVia.Core.TargetSettings
                 get { return TargetSection.FromXml(_root); }
             }
 
+            public string GetCDATAValue(string stPath)
+            {
+                return Find(stPath);
+            }
+
             public bool GetBoolValue(string stPath, bool bDefault)
             {
                 string stValue = Find(stPath);

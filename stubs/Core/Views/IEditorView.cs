@@ -8,10 +8,8 @@ using PELTELOR.ElreVia.Core.Objects;
 
 namespace PELTELOR.ElreVia.Core.Views
 {
-    public interface IEditorView : IEditor
+    public interface IEditorView : IView, IEditor
     {
-        Control Control { get; }
-
         /// <summary>The editor of the view's object (mostly the view itself).</summary>
         IEditor Editor { get; }
 

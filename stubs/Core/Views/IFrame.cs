@@ -37,6 +37,15 @@ namespace PELTELOR.ElreVia.Core.Views
         /// <summary>Shows the context menu of the standard commands at a point of a control.</summary>
         void DisplayContextMenu(Guid contextGuid, Guid[] commandGuids, ContextMenuFilterCallback filter, Control control, Point pt);
 
+        /// <summary>Closes the view (or editor view), unless a handler of ViewClosing cancels.</summary>
+        void CloseView(IView view);
+
+        /// <summary>A view (or editor view) has been opened.</summary>
+        event ViewEventHandler ViewOpened;
+
+        /// <summary>A view (or editor view) has been closed.</summary>
+        event ViewEventHandler ViewClosed;
+
         /// <summary>The editor view whose page is in front, or null; setting it brings its page to the front.</summary>
         IEditorView EditorViewInFront { get; set; }
 
@@ -57,6 +66,8 @@ namespace PELTELOR.ElreVia.Core.Views
 
     public interface IFrame4 : IFrame3
     {
+        /// <summary>A view is about to close; a handler may cancel.</summary>
+        event ViewCancelEventHandler ViewClosing;
     }
 
     public interface IFrame5 : IFrame4

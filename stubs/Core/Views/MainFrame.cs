@@ -46,6 +46,37 @@ namespace PELTELOR.ElreVia.Core.Views
 
         public event EventHandler ActiveViewChanged;
 
+        public event ViewEventHandler ViewOpened;
+
+        public event ViewEventHandler ViewClosed;
+
+        public event ViewCancelEventHandler ViewClosing;
+
+        /// <summary>Closes the view's page, unless a handler of ViewClosing cancels; the view's control is disposed.</summary>
+        public void CloseView(IView view)
+        {
+            TabPage page = view == null ? null : view.Control.Parent as TabPage;
+            if (page == null || !_viewArea.TabPages.Contains(page))
+                return;
+            ViewCancelEventArgs e = new ViewCancelEventArgs(view);
+            if (ViewClosing != null)
+                ViewClosing(this, e);
+            if (e.Cancel)
+                return;
+            _viewArea.TabPages.Remove(page);
+            _views.RemoveAll(v => v.View == view);
+            _editorViews.RemoveAll(v => v == view);
+            if (ViewClosed != null)
+                ViewClosed(this, new ViewEventArgs(view));
+            page.Dispose();
+        }
+
+        private void OnViewOpened(IView view)
+        {
+            if (ViewOpened != null)
+                ViewOpened(this, new ViewEventArgs(view));
+        }
+
         /// <summary>File > New, Open, Save, Save As and Close work on the primary project through the
         /// engine's project manager (and so through the object manager).</summary>
         private void AddFileMenu()
@@ -245,7 +276,12 @@ namespace PELTELOR.ElreVia.Core.Views
                 item.Tag = command;
                 item.Click += (s, e) => Run(command);
                 menu.DropDownItems.Add(item);
-                menu.DropDownOpening += (s, e) => item.Enabled = command.Enabled;
+                menu.DropDownOpening += (s, e) =>
+                {
+                    item.Enabled = command.Enabled;
+                    if (command is IToggleCommand)
+                        item.Checked = ((IToggleCommand)command).Checked;
+                };
                 command.AddedToUI();
             }
         }
@@ -270,6 +306,7 @@ namespace PELTELOR.ElreVia.Core.Views
             try
             {
                 string[] arguments = command.CreateBatchArguments();
+                RestoreFocus();
                 if (arguments != null)
                     command.ExecuteBatch(arguments);
             }
@@ -277,6 +314,19 @@ namespace PELTELOR.ElreVia.Core.Views
             {
                 SystemInstances.Engine.MessageService.Error(e.Message);
             }
+        }
+
+        /// <summary>After a command's dialog the window takes the focus back, to the control that had it (as a
+        /// window manager does), so that the command runs on it.</summary>
+        private void RestoreFocus()
+        {
+            if (!Visible || ContainsFocus || ActiveControl == null)
+                return;
+            Control control = ActiveControl;
+            while (control is ContainerControl && ((ContainerControl)control).ActiveControl != null)
+                control = ((ContainerControl)control).ActiveControl;
+            Activate();
+            control.Focus();
         }
 
         /// <summary>Shows a control as a page of the view area and brings it to the front.</summary>
@@ -318,6 +368,7 @@ namespace PELTELOR.ElreVia.Core.Views
                 info = new ViewInfo { FactoryGuid = factoryGuid, View = view };
                 _views.Add(info);
                 OpenView(view.Control, view.Caption ?? factory.Name);
+                OnViewOpened(view);
             }
             else if (bActivate)
                 ActiveView = info.View;
@@ -408,7 +459,8 @@ namespace PELTELOR.ElreVia.Core.Views
             }
         }
 
-        /// <summary>Opens an editor of the object as a page: its factory's Create() makes the view, which is set to the object.</summary>
+        /// <summary>Opens an editor of the object as a page: its factory's Create() makes the view, which is set to the object
+        /// (an external editor view factory opens the object itself, and no view is made).</summary>
         public IEditorView OpenEditorView(PELTELOR.ElreVia.Core.Objects.IMetaObjectStub mos, Guid factoryGuid, string stInstanceArgs)
         {
             if (mos == null)
@@ -416,6 +468,11 @@ namespace PELTELOR.ElreVia.Core.Views
             if (factoryGuid == Guid.Empty)
                 factoryGuid = ViewFactoryManager.GetDefaultEditorViewFactory(mos.ObjectType, mos.EmbeddedObjectTypes);
             object factory = factoryGuid == Guid.Empty ? null : ComponentManager.Singleton.CreateInstance(factoryGuid);
+            if (factory is IExternalEditorViewFactory)
+            {
+                ((IExternalEditorViewFactory)factory).Create(mos);
+                return null;
+            }
             System.Reflection.MethodInfo create = factory == null ? null : factory.GetType().GetMethod("Create", Type.EmptyTypes);
             IEditorView view = create == null ? null : create.Invoke(factory, null) as IEditorView;
             if (view == null)
@@ -424,6 +481,7 @@ namespace PELTELOR.ElreVia.Core.Views
             _editorViews.RemoveAll(v => v.Control.IsDisposed);
             _editorViews.Add(view);
             OpenView(view.Control, mos.Name);
+            OnViewOpened(view);
             return view;
         }
 
@@ -484,11 +542,27 @@ namespace PELTELOR.ElreVia.Core.Views
         private void AddStatusFields()
         {
             List<ToolStripStatusLabel> labels = new List<ToolStripStatusLabel>();
+            List<ToolStripStatusLabel> textLabels = new List<ToolStripStatusLabel>();
             ((ToolStripStatusLabel)_status.Items[0]).Spring = true;
             _status.Items[0].TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
             foreach (Guid guid in ComponentManager.Singleton.PlugInCache.GetTypesFast(typeof(IStatusField).FullName, null))
             {
-                IOwnerDrawnStatusField field = ComponentManager.Singleton.CreateInstance(guid) as IOwnerDrawnStatusField;
+                object instance = ComponentManager.Singleton.CreateInstance(guid);
+                ITextStatusField textField = instance as ITextStatusField;
+                if (textField != null)
+                {
+                    // A text field shows its text; it is read again with the owner-drawn fields.
+                    ToolStripStatusLabel textLabel = new ToolStripStatusLabel { AutoSize = false, Width = textField.Width, Tag = textField, DoubleClickEnabled = true, Visible = false };
+                    textLabel.DoubleClick += (s, e) =>
+                    {
+                        if (textField.DoubleClickCommand != null)
+                            Run(textField.DoubleClickCommand);
+                    };
+                    _status.Items.Add(textLabel);
+                    textLabels.Add(textLabel);
+                    continue;
+                }
+                IOwnerDrawnStatusField field = instance as IOwnerDrawnStatusField;
                 if (field == null)
                     continue;
                 ToolStripStatusLabel label = new ToolStripStatusLabel { AutoSize = false, Tag = field, DoubleClickEnabled = true, DisplayStyle = ToolStripItemDisplayStyle.Image, ImageScaling = ToolStripItemImageScaling.None };
@@ -502,11 +576,19 @@ namespace PELTELOR.ElreVia.Core.Views
                 _status.Items.Add(label);
                 labels.Add(label);
             }
-            if (labels.Count == 0)
+            if (labels.Count == 0 && textLabels.Count == 0)
                 return;
             Timer timer = new Timer { Interval = 500 };
             timer.Tick += (s, e) =>
             {
+                foreach (ToolStripStatusLabel label in textLabels)
+                {
+                    ITextStatusField field = (ITextStatusField)label.Tag;
+                    label.Visible = field.Visible;
+                    label.Text = field.Text;
+                    label.ForeColor = field.ForeColor;
+                    label.BackColor = field.BackColor;
+                }
                 foreach (ToolStripStatusLabel label in labels)
                 {
                     IOwnerDrawnStatusField field = (IOwnerDrawnStatusField)label.Tag;

@@ -1,5 +1,5 @@
-// Part of the stand-in for the platform: the event of a view that is about to close, which a handler
-// can stop.
+// Part of the stand-in for the platform: the events of a view that is opened or closed, and of one
+// that is about to close, which a handler can stop.
 using System;
 using System.ComponentModel;
 
@@ -16,4 +16,16 @@ namespace PELTELOR.ElreVia.Core.Views
     }
 
     public delegate void ViewCancelEventHandler(object sender, ViewCancelEventArgs e);
+
+    public class ViewEventArgs : EventArgs
+    {
+        public ViewEventArgs(IView view)
+        {
+            View = view;
+        }
+
+        public IView View { get; private set; }
+    }
+
+    public delegate void ViewEventHandler(object sender, ViewEventArgs e);
 }

@@ -6,7 +6,6 @@ using System.Resources;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.LanguageModel;
-using PELTELOR.ElreVia.Core.SystemInstances;
 using PELTELOR.ElreVia.TaskConfig;
 
 namespace PELTELOR.ElreVia.TaskConfigObject

@@ -69,7 +69,7 @@ namespace PELTELOR.ElreVia.OnlineManager
         {
             IDataNodeWriter dataNode =
                 this.m_sw.AddDataTag(
-                    (uint)Monitoring2Tags.AppHeader,
+                    (int)Monitoring2Tags.AppHeader,
                     new ContentAlignment(4, 0));
             dataNode.Write((uint)iSessionId);
             dataNode.Write(gdDataId.ToByteArray());
@@ -90,7 +90,7 @@ namespace PELTELOR.ElreVia.OnlineManager
             }
 
             this.m_taglist = m_sw.AddDataTag(
-                (uint)tags, 
+                (int)tags, 
                 new ContentAlignment(4, 0));
         }
 

@@ -45,7 +45,7 @@ namespace PELTELOR.ElreVia.OnlineManager
             this.m_sw = this.m_onlDev.CreateService(
                 (uint) CommandGroups.Monitoring,
                 (int) TranslateCmd(cmd));
-            this.m_tagList = this.m_sw.AddComplexTag((uint) MonitoringTags.Container);
+            this.m_tagList = this.m_sw.AddComplexTag((int) MonitoringTags.Container);
         }
 
         private static MonitoringCommands TranslateCmd(EMonitoringServiceCmd cmd)
@@ -70,7 +70,7 @@ namespace PELTELOR.ElreVia.OnlineManager
         {
             IDataNodeWriter dataNode =
                 this.m_tagList.AddDataTag(
-                    (uint) MonitoringTags.AppHeader, 
+                    (int) MonitoringTags.AppHeader, 
                     new ContentAlignment(4, 0));
             // The session id is sent as its 32-bit pattern, so -1 goes out as 0xFFFFFFFF.
             dataNode.Write((uint) iSessionId);
@@ -95,7 +95,7 @@ namespace PELTELOR.ElreVia.OnlineManager
             {
                 IDataNodeWriter dataNode =
                     this.m_tagList.AddDataTag(
-                        (uint) 0x14, 
+                        (int) 0x14, 
                         new ContentAlignment(4, 0));
                 // Index of the tag just added, so that an EndOfBufferException while filling it
                 // can remove the partial entry. It stays -1 if AddDataTag itself throws, and then

@@ -375,8 +375,8 @@ namespace PELTELOR.ElreVia.OnlineManager
 
 			// GetDownloadIds fills the module id first and the application id second; only the
 			// application id goes into the header.
-			Guid appguid, modulguid;
-			SystemInstances.LanguageModelMgr.GetDownloadIds(this.ApplicationGuid, out modulguid, out appguid);
+			Guid appguid = Guid.Empty, modulguid = Guid.Empty;
+			SystemInstances.LanguageModelMgr.GetDownloadIds(this.ApplicationGuid, ref modulguid, ref appguid);
 
 			IMonitoringServiceWriter ms = MonH.CreateMonitoringServiceWriter(this.OnlineDevice);
 			// add read-header
@@ -529,7 +529,7 @@ namespace PELTELOR.ElreVia.OnlineManager
 					if ((ushort)result.Code != 0)
 					{
 						bResultsProcessed[vid] = true;
-						self.State = MonH.TranslateMonitoringError((ushort)result.Code);
+						self.State = MonH.TranslateMonitoringError(result.Code);
 					}
 					else if (result.Value.Length != msr.GetResultValueSize(self.VarRef.AddressInfo))
 					{

@@ -1662,7 +1662,7 @@ namespace PELTELOR.ElreVia.OnlineManager
             IMonitoringExpression expr = exprs[nVarId];
 
             // set corresponding value or error code
-            if (monRes.Code != ERROR.Ok)
+            if (monRes.Code != MonitoringErrorCode.OK)
             {
               bStateArrSuc[nVarId] = true;
               expr.State = MonH.TranslateMonitoringError(monRes.Code);
