@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Options;
-using PELTELOR.ElreVia.Core.Progress;
 using PELTELOR.ElreVia.Core.OnlineHelp;
 
 

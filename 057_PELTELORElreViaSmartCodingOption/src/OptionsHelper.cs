@@ -1,5 +1,4 @@
 using System;
-using PELTELOR.ElreVia.Core.Progress;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Options;
 

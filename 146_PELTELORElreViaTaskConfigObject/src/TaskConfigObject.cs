@@ -809,7 +809,7 @@ namespace PELTELOR.ElreVia.TaskConfigObject
 		public static string GenerateInterfaceCode(string stName, string stVariables, Guid guid)
 		{
 			System.Text.StringBuilder builder = new System.Text.StringBuilder();
-			builder.Append(TaskConfigObject.Implicit.GetMessageGuidPragma(guid));
+			builder.Append(Implicit.GetMessageGuidPragma(guid));
 			builder.Append(@"{implicit on}
 {attribute 'hide'}
 PROGRAM ");

@@ -47,3 +47,4 @@ PELTELOR.ElreVia.OnlineManager
 PELTELOR.ElreVia.DUTObject
 PELTELOR.ElreVia.ExternalFileObject
 PELTELOR.ElreVia.ResourceObject
+PELTELOR.ElreVia.TaskConfigObject

@@ -268,6 +268,48 @@ namespace Program.Tests
             Assert.Contains("divisor:DINT;", Declaration(div));
         }
 
+        [Fact]
+        public void BatchArgumentsNeedFiveEntriesAndAnIntegerLevel()
+        {
+            IObjectFactory2 factory = (IObjectFactory2)ComponentManager.Singleton.CreateInstance(PouFactory);
+            Assert.Throws<BatchTooFewArgumentsException>(() => factory.Create(new[] { "", StFactory.ToString(), "", "PROGRAM P" }));
+            Assert.Throws<BatchWrongArgumentTypeException>(() => factory.Create(new[] { "", StFactory.ToString(), "", "PROGRAM P", "POU" }));
+        }
+
+        [Fact]
+        public void LanguageModelNamesTheObjectWhoseHeaderNamesAnotherPou()
+        {
+            Guid pou = AddPou("Renamed", "PROGRAM P\nVAR\nEND_VAR\n");
+
+            string stModel = ((ILanguageModelProvider)SystemInstances.ObjectMgr.GetObjectToRead(_project.Handle, pou).Object).GetLanguageModel();
+
+            Assert.Contains("{attribute '" + CompileAttributes.ATTRIBUTE_OBJECT_NAME + "' := 'Renamed'}", XElement.Parse(stModel).Element("pou").Element("interface").Value);
+        }
+
+        [Fact]
+        public void ACheckThatTheApplicationHasIsNotOfferedAgain()
+        {
+            IObject app = SystemInstances.ObjectMgr.GetObjectToRead(_project.Handle, _app).Object;
+            IObjectFactory factory = (IObjectFactory)ComponentManager.Singleton.CreateInstance(CheckPouFactory);
+            Assert.True(factory.AcceptsParentObject(app));
+            ((CheckBox)factory.WizardPage.Controls.Find("_cbCheckBounds", true).Single()).Checked = true;
+            SystemInstances.ObjectMgr.AddObject(_project.Handle, _app, Guid.NewGuid(), factory.Create(), factory.ObjectNameControl.Text, -1);
+
+            IObjectFactory next = (IObjectFactory)ComponentManager.Singleton.CreateInstance(CheckPouFactory);
+            Assert.True(next.AcceptsParentObject(app));
+            Assert.False(next.WizardPage.Controls.Find("_cbCheckBounds", true).Single().Enabled);
+            Assert.True(next.WizardPage.Controls.Find("_cbCheckDivInt32", true).Single().Enabled);
+        }
+
+        [Fact]
+        public void ImplementInterfacesTakesOneFlag()
+        {
+            ICommand command = SystemInstances.Engine.CommandManager.GetCommand(ImplementInterfaces);
+            Assert.Equal(new[] { "object", "implementinterfaces" }, command.BatchCommand);
+            Assert.Throws<BatchWrongArgumentTypeException>(() => command.ExecuteBatch(new[] { "maybe" }));
+            Assert.Throws<BatchTooManyArgumentsException>(() => command.ExecuteBatch(new[] { "true", "true" }));
+        }
+
         class RecordingMessages : IMessageService
         {
             public readonly System.Collections.Generic.List<string> Errors = new System.Collections.Generic.List<string>();

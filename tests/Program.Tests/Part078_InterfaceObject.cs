@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Windows.Forms;
 using System.Xml.Linq;
+using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.Core.Objects;
@@ -49,9 +50,11 @@ namespace Program.Tests
             Assert.Equal("M1", method.Attribute("name").Value);
             Assert.Equal(itf, new Guid(method.Attribute("pou-id").Value));
             Assert.Contains("METHOD M1 : BOOL", method.Element("interface").Value);
-            XElement getter = Model(_p.Child(p, "Get")).Element("method");
-            Assert.Equal("__getP", getter.Attribute("name").Value);
-            Assert.Equal(itf, new Guid(getter.Attribute("pou-id").Value));
+
+            // the application's precompile context: ITF1 EXTENDS ITF0, with M1 and P's accessors below it
+            IPreCompileContext context = SystemInstances.LanguageModelMgr.GetPrecompileContext(_p.Application);
+            Assert.Equal("ITF0", ((ISignature2)context.GetSignature(itf)).BaseExpression.ToString());
+            Assert.Equal(new[] { "M1", "__getP", "__setP" }, context.GetSubSignatures(itf).Select(s => s.OrgName).OrderBy(s => s, StringComparer.Ordinal));
         }
 
         [Fact]

@@ -202,9 +202,9 @@ namespace Program.Tests
         {
             Assert.Equal(new[]
             {
-                Op(Operator.PROGRAM), T(TokenType.Identifier), Op(Operator.UnknownOrEmpty), Op(Operator.IF), T(TokenType.Identifier), Op(Operator.GE),
-                T(TokenType.Integer), Op(Operator.THEN), T(TokenType.Identifier), Op(Operator.UnknownOrEmpty), T(TokenType.Duration), Op(Operator.ADD), T(TokenType.Real),
-                Op(Operator.UnknownOrEmpty), T(TokenType.Char), T(TokenType.WChar), T(TokenType.Integer), T(TokenType.Date), T(TokenType.TimeOfDay)
+                Op(Operator.PROGRAM), T(TokenType.Identifier), Op(Operator.SEMICOLON), Op(Operator.IF), T(TokenType.Identifier), Op(Operator.GE),
+                T(TokenType.Integer), Op(Operator.THEN), T(TokenType.Identifier), Op(Operator.ASSIGN), T(TokenType.Duration), Op(Operator.ADD), T(TokenType.Real),
+                Op(Operator.SEMICOLON), T(TokenType.Char), T(TokenType.WChar), T(TokenType.Integer), T(TokenType.Date), T(TokenType.TimeOfDay)
             }, Tokens("PROGRAM prg (* a (* nested *) comment *) ; if x >= 16#FF THEN y := T#1m30s + 1.5E3; 'it$'s' \"w\" INT#-5 D#2024-01-31 TOD#12:00:00 // end", false));
 
             Assert.Equal(new[] { T(TokenType.Comment), T(TokenType.Identifier), T(TokenType.Comment) }, Tokens("(* c *) Drive_1 // c", true));

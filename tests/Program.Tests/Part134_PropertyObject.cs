@@ -12,6 +12,7 @@ namespace Program.Tests
     public class Part134_PropertyObject : IDisposable
     {
         static readonly Guid PropertyFactory = new Guid("{60a0a79c-2599-4f02-8d16-43fb48c0a702}");
+        static readonly Guid InterfaceFactory = new Guid("{BA500454-239A-4e1c-91E7-B63C8126B31B}");
 
         readonly LanguageObjectProject _p = new LanguageObjectProject();
 
@@ -41,18 +42,21 @@ namespace Program.Tests
             IPropertyAccessorObject set = (IPropertyAccessorObject)_p.Read(_p.Child(property, "Set")).Object;
             Assert.True(get.IsGetAccessor);
             Assert.False(set.IsGetAccessor);
-            Assert.Equal("VAR\r\nEND_VAR\r\n", ((ITextVarDeclObject)get.Interface).TextDocument.Text);
+            // the factory writes "VAR\r\nEND_VAR\r\n"; the text document keeps its lines with \n
+            Assert.Equal("VAR\nEND_VAR\n", ((ITextVarDeclObject)get.Interface).TextDocument.Text);
             Assert.IsAssignableFrom<ISTImplementationObject>(set.Implementation);
         }
 
         [Fact]
-        public void AddObjectOffersPropertyUnderFunctionBlocksAndProgramsNotUnderTheApplication()
+        public void AddObjectOffersPropertyUnderFunctionBlocksProgramsAndInterfacesNotUnderTheApplication()
         {
             Guid fb = _p.AddPou("FB1", "FUNCTION_BLOCK FB1\nVAR\nEND_VAR\n");
             Guid program = _p.AddPou("PRG", "PROGRAM PRG\nVAR\nEND_VAR\n");
+            Guid itf = _p.Add(InterfaceFactory, _p.Application, "ITF1", Guid.Empty.ToString(), "INTERFACE ITF1\n");
 
             Assert.Contains("Property...", _p.AddObjectEntries(fb));
             Assert.Contains("Property...", _p.AddObjectEntries(program));
+            Assert.Contains("Property...", _p.AddObjectEntries(itf));
             Assert.DoesNotContain("Property...", _p.AddObjectEntries(_p.Application));
         }
 

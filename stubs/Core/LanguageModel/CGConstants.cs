@@ -5,6 +5,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 {
     public static class CGConstants
     {
+        /// <summary>Whether the target addresses single bytes (else strings are WSTRING and pads words).</summary>
+        public const string TRG_BYTESUPPORT = "codegenerator\\bytesupport";
         public const string TRG_BREAKPOINT_SIZE = "codegenerator\\breakpoint-size";
         public const string TRG_C_CALLING_CONVENTION = "codegenerator\\c-calling-convention";
         public const string TRG_FPU = "codegenerator\\fpu";

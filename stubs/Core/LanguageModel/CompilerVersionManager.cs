@@ -11,10 +11,13 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
     /// </summary>
     [SystemInterface("PELTELOR.ElreVia.Core.LanguageModel.ICompilerVersionManager")]
     [TypeGuid("{3B8C2F4E-91D7-4A6B-8E25-C7F04D1A6B93}")]
-    public class CompilerVersionManager : ICompilerVersionManager
+    public class CompilerVersionManager : ICompilerVersionManager2
     {
         /// <summary>The version of the platform's compiler.</summary>
         public static readonly Version CompilerVersion = new Version(3, 5, 4, 0);
+
+        /// <summary>Never raised: the projects don't change their compiler version here.</summary>
+        public event CompilerVersionChangedEventHandler CompilerVersionChanged;
 
         public Version CompilerVersionToUse()
         {

@@ -52,7 +52,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         /// <summary>The POU's parameters lie in a segment of their own.</summary>
         SeparateParamSegment = 0x01,
         /// <summary>The POU is an entry of system code (its prolog and epilog save more).</summary>
-        PROGLOC = 0x02
+        PROGLOC = 0x02,
+        /// <summary>The POU has a body (not only its interface).</summary>
+        BodyExists = 0x04
     }
 
     public interface ICompileContextCommon

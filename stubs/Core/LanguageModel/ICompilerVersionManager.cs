@@ -7,4 +7,25 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
     {
         Version CompilerVersionToUse();
     }
+
+    public delegate void CompilerVersionChangedEventHandler(object sender, CompilerVersionChangedEventArgs e);
+
+    public class CompilerVersionChangedEventArgs : EventArgs
+    {
+        public CompilerVersionChangedEventArgs(Version previousCompilerVersion, Version newCompilerVersion)
+        {
+            PreviousCompilerVersion = previousCompilerVersion;
+            NewCompilerVersion = newCompilerVersion;
+        }
+
+        public Version PreviousCompilerVersion { get; private set; }
+
+        public Version NewCompilerVersion { get; private set; }
+    }
+
+    /// <summary>Tells when the primary project uses another compiler version.</summary>
+    public interface ICompilerVersionManager2 : ICompilerVersionManager
+    {
+        event CompilerVersionChangedEventHandler CompilerVersionChanged;
+    }
 }

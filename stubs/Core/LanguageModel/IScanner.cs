@@ -35,7 +35,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
         // Further spellings used by the parts. None: a line ends with no token open (line scanner).
         KeyWord = Operator, Keyword = Operator, EOF = EndOfText, TOKEN_EOF = EndOfText, T_DURATION_CONST = Duration,
-        POUOPERATOR = Operator, EXT = EndOfText, Eos = EndOfText, K_Identifier = Identifier, None = EndOfText
+        POUOPERATOR = Operator, EXT = EndOfText, Eos = EndOfText, K_Identifier = Identifier, None = EndOfText,
+        Time = Duration, LTime = Duration
     }
 
     public enum Operator
@@ -439,6 +440,16 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
         /// <summary>The milliseconds of a duration token; bError where its text can't be read.</summary>
         void GetDuration(IToken token, ref uint unnDuration, ref bool bError);
+
+        /// <summary>The nanoseconds of a duration token (units d, h, m, s, ms, us, ns); bError where its text can't be read.</summary>
+        void GetLDuration(IToken token, ref ulong ulnDuration, ref bool bError);
+
+        /// <summary>The value of an integer token (TYPE#, base# and sign read): its magnitude, and bNegative for a
+        /// minus sign; bError where its text can't be read or is too large.</summary>
+        void GetInteger(IToken token, ref ulong ulValue, ref bool bNegative, ref Operator op, ref bool bError);
+
+        /// <summary>Whether GetNext gives whitespace tokens.</summary>
+        bool IncludeWhitespaces { get; set; }
 
         /// <summary>The keyword or symbol of the operator (PUBLIC, END_VAR, :=); empty where it has none.</summary>
         string GetOperatorText(Operator op);

@@ -113,7 +113,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         private string _stText;
         private readonly bool _bVerbose;
         private readonly bool _bWithComments;
-        private readonly bool _bWithWhitespaces;
+        private bool _bWithWhitespaces;
         private readonly bool _bWithPragmas;
         private int _nPos;
         /// <summary>The offsets where the lines of the text start.</summary>
@@ -136,6 +136,12 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         }
 
         public bool AllowMultipleUnderlines { get; set; }
+
+        public bool IncludeWhitespaces
+        {
+            get { return _bWithWhitespaces; }
+            set { _bWithWhitespaces = value; }
+        }
 
         public int SourceOffset
         {
@@ -335,6 +341,66 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             if (dMs > uint.MaxValue)
                 return;
             unnDuration = (uint)dMs;
+            bError = false;
+        }
+
+        /// <summary>T#1d2h3m4s5ms6us7ns (also LTIME#, LT#): the duration in nanoseconds.</summary>
+        public void GetLDuration(IToken token, ref ulong ulnDuration, ref bool bError)
+        {
+            Token iecToken = token as Token;
+            bError = true;
+            if (iecToken == null || iecToken.Type != TokenType.Duration)
+                return;
+            string stValue = iecToken.Text.Substring(iecToken.Text.IndexOf('#') + 1).Replace("_", string.Empty).ToLowerInvariant();
+            System.Text.RegularExpressions.Match match = System.Text.RegularExpressions.Regex.Match(stValue,
+                @"^(?:(\d+(?:\.\d+)?)d)?(?:(\d+(?:\.\d+)?)h)?(?:(\d+(?:\.\d+)?)m(?![sn]))?(?:(\d+(?:\.\d+)?)s)?(?:(\d+(?:\.\d+)?)ms)?(?:(\d+(?:\.\d+)?)us)?(?:(\d+(?:\.\d+)?)ns)?$");
+            if (!match.Success || stValue.Length == 0)
+                return;
+            decimal[] factors = { 86400000000000m, 3600000000000m, 60000000000m, 1000000000m, 1000000m, 1000m, 1m };
+            decimal dNs = 0;
+            for (int i = 0; i < factors.Length; i++)
+            {
+                if (match.Groups[i + 1].Success)
+                    dNs += decimal.Parse(match.Groups[i + 1].Value, System.Globalization.CultureInfo.InvariantCulture) * factors[i];
+            }
+            if (dNs > ulong.MaxValue)
+                return;
+            ulnDuration = (ulong)dNs;
+            bError = false;
+        }
+
+        /// <summary>DINT#-5, 16#FF, 1_000, 2#1010: the magnitude and whether a minus sign stands before it.</summary>
+        public void GetInteger(IToken token, ref ulong ulValue, ref bool bNegative, ref Operator op, ref bool bError)
+        {
+            Token iecToken = token as Token;
+            bError = true;
+            if (iecToken == null || iecToken.Type != TokenType.Integer)
+                return;
+            string stValue = iecToken.Text.Replace("_", string.Empty);
+            int nHash = stValue.IndexOf('#');
+            if (nHash >= 0 && !char.IsDigit(stValue[0]))
+                stValue = stValue.Substring(nHash + 1);
+            bNegative = stValue.StartsWith("-");
+            stValue = stValue.TrimStart('+', '-');
+            int nBase = 10;
+            nHash = stValue.IndexOf('#');
+            if (nHash >= 0)
+            {
+                if (!int.TryParse(stValue.Substring(0, nHash), out nBase) || (nBase != 2 && nBase != 8 && nBase != 16))
+                    return;
+                stValue = stValue.Substring(nHash + 1);
+            }
+            if (stValue.Length == 0)
+                return;
+            ulong ulResult = 0;
+            foreach (char c in stValue)
+            {
+                int nDigit = Uri.IsHexDigit(c) ? Convert.ToInt32(c.ToString(), 16) : -1;
+                if (nDigit < 0 || nDigit >= nBase || ulResult > (ulong.MaxValue - (ulong)nDigit) / (ulong)nBase)
+                    return;
+                ulResult = ulResult * (ulong)nBase + (ulong)nDigit;
+            }
+            ulValue = ulResult;
             bError = false;
         }
 

@@ -10,6 +10,8 @@ namespace PELTELOR.ElreVia.Core.Objects
         /// <summary>As an ArrayList/Hashtable of its own type's items.</summary>
         NonGenericSimple,
         /// <summary>A list written as an array of its item type.</summary>
-        NonGenericSimpleArray
+        NonGenericSimpleArray,
+        /// <summary>The form that older versions read (as NonGenericComplex).</summary>
+        Compatibility = NonGenericComplex
     }
 }

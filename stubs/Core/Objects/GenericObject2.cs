@@ -15,7 +15,7 @@ namespace PELTELOR.ElreVia.Core.Objects
 
     public delegate void SetterDelegate(object target, object value);
 
-    public abstract class GenericObject2 : IArchivable5, ICloneable
+    public abstract class GenericObject2 : IArchivable5, ICloneable, IComparable
     {
         private const BindingFlags MEMBER_FLAGS = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
@@ -271,11 +271,43 @@ namespace PELTELOR.ElreVia.Core.Objects
 
         #endregion
 
+        #region IComparable
+
+        /// <summary>
+        /// 0 for an object of the same type whose stored values equal this one's; otherwise the order of
+        /// the type names, or of the first stored value that differs.
+        /// </summary>
+        public virtual int CompareTo(object obj)
+        {
+            if (obj == null)
+                return 1;
+            int nResult = string.CompareOrdinal(GetType().FullName, obj.GetType().FullName);
+            if (nResult != 0)
+                return nResult;
+            foreach (StoredMember member in GetStoredMembers(GetType()))
+            {
+                object mine = member.Get(this);
+                object other = member.Get(obj);
+                if (Equals(mine, other))
+                    continue;
+                if (mine is IComparable && other != null && mine.GetType() == other.GetType())
+                    nResult = ((IComparable)mine).CompareTo(other);
+                else
+                    nResult = string.CompareOrdinal(Convert.ToString(mine), Convert.ToString(other));
+                if (nResult != 0)
+                    return nResult;
+            }
+            return 0;
+        }
+
+        #endregion
+
         #region ICloneable
 
         /// <summary>
         /// A new instance of the same type (made by its parameterless constructor where it has one)
-        /// that gets each field as its [DefaultDuplication] says; then AfterClone is called on it.
+        /// that gets each field, and each property with [DefaultDuplication] (through its setter), as its
+        /// [DefaultDuplication] says; then AfterClone is called on it.
         /// </summary>
         public virtual object Clone()
         {
@@ -300,6 +332,34 @@ namespace PELTELOR.ElreVia.Core.Objects
                     default:
                         field.SetValue(clone, field.GetValue(this));
                         break;
+                }
+            }
+            // A property that carries [DefaultDuplication] is duplicated through its setter too, so that the
+            // clone's setter sees the value (e.g. takes the embedded object as the clone's own).
+            foreach (Type t in Hierarchy(type))
+            {
+                foreach (PropertyInfo property in t.GetProperties(MEMBER_FLAGS))
+                {
+                    DefaultDuplicationAttribute dd = (DefaultDuplicationAttribute)Attribute.GetCustomAttribute(property, typeof(DefaultDuplicationAttribute));
+                    if (dd == null || !property.CanRead || !property.CanWrite || property.GetIndexParameters().Length > 0)
+                        continue;
+                    object value;
+                    switch (dd.Method)
+                    {
+                        case DuplicationMethod.None:
+                        case DuplicationMethod.Ignore:
+                        case DuplicationMethod.Never:
+                            continue;
+                        case DuplicationMethod.Deep:
+                        case DuplicationMethod.Clone:
+                            value = DeepCopy(property.GetValue(this, null));
+                            break;
+                        default:
+                            value = property.GetValue(this, null);
+                            break;
+                    }
+                    if (value != null)
+                        property.SetValue(clone, value, null);
                 }
             }
             ((GenericObject2)clone).AfterClone();

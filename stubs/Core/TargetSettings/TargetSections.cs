@@ -40,6 +40,9 @@ namespace PELTELOR.ElreVia.Core.TargetSettings
 
         ITargetSectionList Sections { get; }
 
+        /// <summary>The sections within this one (the same as Sections).</summary>
+        ITargetSectionList SubSections { get; }
+
         ITargetSettingList Settings { get; }
     }
 
@@ -63,6 +66,11 @@ namespace PELTELOR.ElreVia.Core.TargetSettings
         public string Name { get; private set; }
 
         public ITargetSectionList Sections
+        {
+            get { return _sections; }
+        }
+
+        public ITargetSectionList SubSections
         {
             get { return _sections; }
         }

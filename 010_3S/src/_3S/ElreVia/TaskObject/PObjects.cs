@@ -4,7 +4,6 @@ using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.TaskConfig;
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Core.SystemInstances;
 using System.Xml.Serialization;
 using System.Collections;
 using PELTELOR.ElreVia.Utilities;

@@ -3,7 +3,6 @@ using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Refactoring;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.TaskConfig;
-using PELTELOR.ElreVia.Core.SystemInstances;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.POUObject;
 using PELTELOR.ElreVia.Core.LanguageModel;

@@ -1,6 +1,5 @@
 using System.Windows.Forms;
 using PELTELOR.ElreVia.TaskConfig;
-using PELTELOR.ElreVia.Core.SystemInstances;
 using System;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.InputAssistant;

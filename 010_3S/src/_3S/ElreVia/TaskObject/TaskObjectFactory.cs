@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.SystemInstances;
 using PELTELOR.ElreVia.TaskConfig;
 using PELTELOR.ElreVia.Utilities;
 

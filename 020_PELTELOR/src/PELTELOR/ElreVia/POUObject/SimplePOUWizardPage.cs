@@ -231,18 +231,18 @@ namespace PELTELOR.ElreVia.POUObject
 
 			IResourceManager rm = SystemInstances.Engine.ResourceManager;
 			_nameLabel.Text = rm.GetString(typeof(Strings), "SimpleName");
-			_nameLabel.Location = new Point(8, 11);
-			_nameLabel.Size = new Size(80, 17);
+			_nameLabel.Location = new Point(4, 7);
+			_nameLabel.Size = new Size(60, 17);
 			_nameLabel.Name = "_nameLabel";
 			_nameLabel.TabIndex = 0;
-			_nameTextBox.Location = new Point(96, 8);
-			_nameTextBox.Size = new Size(290, 20);
+			_nameTextBox.Location = new Point(70, 4);
+			_nameTextBox.Size = new Size(246, 20);
 			_nameTextBox.Name = "_nameTextBox";
 			_nameTextBox.TabIndex = 1;
 
 			_typeGroupBox.Text = rm.GetString(typeof(Strings), "SimpleType");
-			_typeGroupBox.Location = new Point(8, 36);
-			_typeGroupBox.Size = new Size(378, 124);
+			_typeGroupBox.Location = new Point(4, 30);
+			_typeGroupBox.Size = new Size(312, 124);
 			_typeGroupBox.Name = "_typeGroupBox";
 			_typeGroupBox.TabIndex = 2;
 			_programRadioButton.Text = rm.GetString(typeof(Strings), "SimpleProgram");
@@ -261,12 +261,12 @@ namespace PELTELOR.ElreVia.POUObject
 			_functionRadioButton.Name = "_functionRadioButton";
 			_functionRadioButton.TabIndex = 2;
 			_returnTypeLabel.Text = rm.GetString(typeof(Strings), "SimpleReturnType");
-			_returnTypeLabel.Location = new Point(28, 95);
-			_returnTypeLabel.Size = new Size(90, 17);
+			_returnTypeLabel.Location = new Point(24, 95);
+			_returnTypeLabel.Size = new Size(84, 17);
 			_returnTypeLabel.Name = "_returnTypeLabel";
 			_returnTypeLabel.TabIndex = 3;
-			_returnTypeTextBox.Location = new Point(120, 92);
-			_returnTypeTextBox.Size = new Size(244, 20);
+			_returnTypeTextBox.Location = new Point(110, 92);
+			_returnTypeTextBox.Size = new Size(194, 20);
 			_returnTypeTextBox.Name = "_returnTypeTextBox";
 			_returnTypeTextBox.TabIndex = 4;
 			_programRadioButton.CheckedChanged += new EventHandler(OnKindCheckedChanged);
@@ -279,14 +279,14 @@ namespace PELTELOR.ElreVia.POUObject
 			_typeGroupBox.Controls.Add(_returnTypeTextBox);
 
 			_languageLabel.Text = rm.GetString(typeof(Strings), "SimpleLanguage");
-			_languageLabel.Location = new Point(8, 171);
-			_languageLabel.Size = new Size(150, 17);
+			_languageLabel.Location = new Point(4, 165);
+			_languageLabel.Size = new Size(140, 17);
 			_languageLabel.Name = "_languageLabel";
 			_languageLabel.TabIndex = 3;
 			_languageComboBox.DropDownStyle = ComboBoxStyle.DropDownList;
 			_languageComboBox.Sorted = true;
-			_languageComboBox.Location = new Point(160, 168);
-			_languageComboBox.Size = new Size(226, 21);
+			_languageComboBox.Location = new Point(146, 162);
+			_languageComboBox.Size = new Size(170, 21);
 			_languageComboBox.Name = "_languageComboBox";
 			_languageComboBox.TabIndex = 4;
 
@@ -296,7 +296,7 @@ namespace PELTELOR.ElreVia.POUObject
 			Controls.Add(_languageLabel);
 			Controls.Add(_languageComboBox);
 			Name = "SimplePOUWizardPage";
-			Size = new Size(394, 198);
+			Size = new Size(320, 190);
 			_typeGroupBox.ResumeLayout(false);
 			ResumeLayout(false);
 		}

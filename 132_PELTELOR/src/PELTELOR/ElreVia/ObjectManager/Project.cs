@@ -1690,6 +1690,8 @@ namespace PELTELOR.ElreVia.ObjectManager
                 throw ex;
 
             mo.Name = stNewName;
+            // The object follows its new name (e.g. a POU's declaration header) and is saved with it.
+            mo.Object.HandleRenamed();
             bool bUndone;
             SaveMetaObject(mo, true, -1L, out bUndone);
         }

@@ -77,7 +77,7 @@ namespace PELTELOR.ElreVia.TaskConfigObject
  		/// <summary>
 		/// Scanner used to check identifiers, durations, ...
 		/// </summary>
-		private static IScanner s_scanner = LanguageModelMgr.CreateScanner("", false, false, false, false);
+		private static IScanner s_scanner = Core.SystemInstances.LanguageModelMgr.CreateScanner("", false, false, false, false);
 
        /// <summary>
 		/// The script snippet description for the KIND_OF_TASK_ENUM variable. The IEC kind of types
@@ -505,7 +505,7 @@ namespace PELTELOR.ElreVia.TaskConfigObject
 			if (task.POUs.Count == 0 && !bWatchDogTask)
 			{
 				sb.Append(GetPositionPragma(PositionInfo.Structbegin));
-				string stWarning = Engine.ResourceManager.GetString(typeof(Resources), "WrnNoPouDefined");
+				string stWarning = Core.SystemInstances.Engine.ResourceManager.GetString(typeof(Resources), "WrnNoPouDefined");
 				stWarning = string.Format(stWarning, task.Name);
 				string sTmp = GetWarningPragma(stWarning);
 				sb.Append(sTmp);
@@ -538,7 +538,7 @@ namespace PELTELOR.ElreVia.TaskConfigObject
 					if(bIntervalZero)
 					{
 						sb.Append(GetPositionPragma(PositionInfo.Interval));
-						string stWarning = Engine.ResourceManager.GetString(typeof(Resources), "WrnTaskIntervalZero");
+						string stWarning = Core.SystemInstances.Engine.ResourceManager.GetString(typeof(Resources), "WrnTaskIntervalZero");
 						stWarning = string.Format(stWarning, task.Name);
 						string sTmp = GetWarningPragma(stWarning);
 						sb.Append(sTmp);

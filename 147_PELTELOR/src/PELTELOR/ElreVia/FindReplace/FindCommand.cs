@@ -5,9 +5,7 @@ using System.ComponentModel;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Commands;
-using PELTELOR.ElreVia.Core.Documents;
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.Parameters;
 using PELTELOR.ElreVia.Core.Views;
 using PELTELOR.ElreVia.Core.OnlineHelp;
 

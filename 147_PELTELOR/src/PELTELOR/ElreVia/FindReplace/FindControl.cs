@@ -9,9 +9,7 @@ namespace PELTELOR.ElreVia.FindReplace
 	using PELTELOR.ElreVia.Core;
 	using PELTELOR.ElreVia.Core.Objects;
 	using PELTELOR.ElreVia.Core.Views;
-	using PELTELOR.ElreVia.Core.EditorExtension;
 	using PELTELOR.ElreVia.OnlineUI;
-	using PELTELOR.ElreVia.Utilities.ResourceCommands;
 	using PELTELOR.ElreVia.Core.OnlineHelp;
 
 	[AssociatedOnlineHelpTopicAttribute(	@"core.FindReplace.FindReplace.chm::/find_command.htm")]

@@ -9,7 +9,6 @@ using System.Xml;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.SPI;
 using PELTELOR.ElreVia.Utilities;
 using PELTELOR.ElreVia.Core.Views;
 using PELTELOR.ElreVia.Core.Messages;

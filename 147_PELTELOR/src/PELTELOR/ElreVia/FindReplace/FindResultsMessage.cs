@@ -3,7 +3,6 @@ using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Messages;
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Core.HistoryManager;
 using PELTELOR.ElreVia.Utilities;
 
 namespace PELTELOR.ElreVia.FindReplace

@@ -1,6 +1,5 @@
 using System;
 using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.Core.HistoryManager;
 using PELTELOR.ElreVia.Core.Messages;
 using PELTELOR.ElreVia.Core.Components;
 using System.Drawing;

@@ -1,7 +1,6 @@
 using System;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Views;
-using PELTELOR.ElreVia.Utilities.ExceptionHandling;	
 using System.Windows.Forms;
 using System.Drawing;
 using PELTELOR.ElreVia.Core.Components;

@@ -7,8 +7,6 @@ using System.Diagnostics;
 using Core = PELTELOR.ElreVia.Core;
 
 using PELTELOR.ElreVia.Core.OnlineHelp;
-using PELTELOR.ElreVia.Core.Properties;
-using PELTELOR.ElreVia.Core.ResourceManager;
 using PELTELOR.ElreVia.Core.Views;
 
 namespace PELTELOR.ElreVia.FindReplace

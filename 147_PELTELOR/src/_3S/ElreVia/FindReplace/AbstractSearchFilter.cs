@@ -3,16 +3,9 @@ using System.Collections.Generic;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Commands;
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Core.Help;
-using PELTELOR.ElreVia.Core.Menu;
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.Projects;
-using PELTELOR.ElreVia.Core.StateMachine;
-using PELTELOR.ElreVia.Core.View;
 using PELTELOR.ElreVia.Core.Views;
-using PELTELOR.ElreVia.Core.Commands.ObjectsCategory;
 using PELTELOR.ElreVia.FindReplace;
-using PELTELOR.ElreVia.Core.Editors;
 
 
 namespace PELTELOR.ElreVia.FindReplace {

@@ -2,11 +2,8 @@ using System;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Commands;
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Core.Help;
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.View;
 using PELTELOR.ElreVia.Core.Views;
-using PELTELOR.ElreVia.Core.Commands.ObjectsCategory;
 using System.Diagnostics;
 
 

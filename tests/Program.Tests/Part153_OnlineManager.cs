@@ -1,0 +1,134 @@
+using System;
+using System.IO;
+using System.Linq;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Commands;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Online;
+using PELTELOR.ElreVia.Core.Views;
+using PELTELOR.ElreVia.DeviceObject;
+using PELTELOR.ElreVia.NavigatorControl;
+using PELTELOR.ElreVia.OnlineManager;
+using Xunit;
+
+namespace Program.Tests
+{
+    /// <summary>
+    /// Part 153, the online manager, as system instance IOnlineManager: the gateways it keeps in its
+    /// options (found by guid and name, added, removed), and the device navigator of part 068, which
+    /// follows the online manager's events and asks it for the online devices of the project's devices.
+    /// </summary>
+    public class Part153_OnlineManager : IDisposable
+    {
+        private static readonly Guid GUID_ADDDEVICE = new Guid("{B3FFC7BE-394A-4e9c-8E85-2FE445849EF6}");
+        private static readonly Guid GUID_VIEWDEVICES = new Guid("{954125EC-3A22-4054-84FB-10609B9F1F5C}");
+
+        private readonly string _stFolder = Path.Combine(Path.GetTempPath(), "Part153_" + Guid.NewGuid().ToString("N"));
+        private readonly IOnlineManager _mgr;
+        private MainFrame _frame;
+
+        public Part153_OnlineManager()
+        {
+            Platform.Start();
+            Directory.CreateDirectory(_stFolder);
+            _mgr = SystemInstances.OnlineMgr;
+        }
+
+        public void Dispose()
+        {
+            foreach (IGateway gateway in _mgr.GetGateways().Where(g => g.Name.StartsWith("Part153 ")))
+                ((OnlineManager)_mgr).RemoveGateway(gateway.GatewayGuid);
+            foreach (IProject project in SystemInstances.Engine.Projects.Projects)
+                project.Close();
+            if (_frame != null)
+            {
+                SystemInstances.Engine.Frame = null;
+                _frame.Dispose();
+            }
+            Directory.Delete(_stFolder, true);
+        }
+
+        /// <summary>A gateway of this machine (parameter 2 is its address), added through the online manager.</summary>
+        private IGateway AddLocalGateway(string stName)
+        {
+            IGatewayParams parameters = _mgr.CreateGatewayParams();
+            parameters[2] = "localhost";
+            return _mgr.AddGateway("Part153 " + stName, Guid.NewGuid(), parameters);
+        }
+
+        [Fact]
+        public void GatewayAddedIsFoundByItsGuidAndKeptInTheOptions()
+        {
+            Assert.IsType<OnlineManager>(_mgr);
+            IGateway added = AddLocalGateway("Local");
+
+            IGateway found = _mgr.GetGateway(added.GatewayGuid);
+            Assert.Equal("Part153 Local", found.Name);
+
+            // Another online manager reads the gateways from the options.
+            OnlineManager other = new OnlineManager();
+            GatewayWrapper kept = Assert.IsType<GatewayWrapper>(other.GetGateway(added.GatewayGuid));
+            Assert.Equal("Part153 Local", kept.Name);
+            Assert.Equal("localhost", kept.DriverParameters[2]);
+
+            ((OnlineManager)_mgr).RemoveGateway(added.GatewayGuid);
+            Assert.Null(_mgr.GetGateway(added.GatewayGuid));
+            Assert.Null(new OnlineManager().GetGateway(added.GatewayGuid));
+        }
+
+        [Fact]
+        public void GatewayIsFoundByItsExactNameAndNeverByTheEmptyGuid()
+        {
+            IGateway added = AddLocalGateway("Named");
+            OnlineManager mgr = (OnlineManager)_mgr;
+
+            Assert.Equal(added.GatewayGuid, mgr.GetGateway("Part153 Named").GatewayGuid);
+            Assert.Null(mgr.GetGateway("part153 named"));
+            Assert.Null(mgr.GetGateway((string)null));
+            Assert.Null(_mgr.GetGateway(Guid.Empty));
+        }
+
+        [Fact]
+        public void GatewayGuidIsUsedOnce()
+        {
+            IGateway added = AddLocalGateway("Once");
+            Assert.Throws<ArgumentException>(() => ((OnlineManager)_mgr).AddGateway("Part153 Twice", added.GatewayGuid, Guid.NewGuid(), _mgr.CreateGatewayParams()));
+            Assert.DoesNotContain(_mgr.GetGateways(), g => g.Name == "Part153 Twice");
+        }
+
+        [Fact]
+        public void GatewayParametersAreEqualWithTheSameValuesInAnyOrder()
+        {
+            IGatewayParams first = _mgr.CreateGatewayParams();
+            first[1] = "a";
+            first[2] = null;
+            IGatewayParams second = _mgr.CreateGatewayParams();
+            second[2] = null;
+            second[1] = "a";
+            Assert.True(((GatewayParams)first).Equals(second));
+
+            second[1] = "b";
+            Assert.False(((GatewayParams)first).Equals(second));
+        }
+
+        [Fact]
+        public void DevicesViewShowsThePlcOfTheProject()
+        {
+            IDeviceRepository repository = (IDeviceRepository)SystemInstances.Get(typeof(IDeviceRepository).FullName);
+            repository.ImportDevice(Path.Combine(Platform.BinFolder, "Data", "Devices", "TestPlc.devdesc.xml"), null);
+            _frame = new MainFrame();
+            SystemInstances.Engine.Frame = _frame;
+            _frame.Show();
+            IProject project = SystemInstances.Engine.Projects.CreateProject(_stFolder, "Devices", ProjectAttributes.Primary);
+            ((ICommandManager2)SystemInstances.Engine.CommandManager).ExecuteCommand(GUID_ADDDEVICE,
+                new[] { project.Handle.ToString(), Guid.Empty.ToString(), "-1", "4096", "1000 0001", "1.0.0.0", "PLC" });
+            Guid plc = SystemInstances.ObjectMgr.GetAllObjects(project.Handle, "PLC").Single();
+
+            SystemInstances.Engine.CommandManager.GetCommand(GUID_VIEWDEVICES).ExecuteBatch(new string[0]);
+
+            INavigatorControl navigator = Assert.IsAssignableFrom<INavigatorControl>(_frame.ActiveView);
+            Assert.Contains(plc, navigator.AllSVNodes.Select(n => n.ObjectGuid));
+            Assert.False(_mgr.GetOnlineDevice(plc).IsConnected);
+        }
+    }
+}
