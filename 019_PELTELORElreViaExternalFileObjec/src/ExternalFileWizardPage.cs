@@ -199,15 +199,15 @@ namespace PELTELOR.ElreVia.ExternalFileObject
 			// 
 			this._autoUpdateLabel.Location = new System.Drawing.Point(28, 71);
 			this._autoUpdateLabel.Name = "_autoUpdateLabel";
-			this._autoUpdateLabel.Size = new System.Drawing.Size(110, 17);
+			this._autoUpdateLabel.Size = new System.Drawing.Size(130, 17);
 			this._autoUpdateLabel.Text = SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "Wizard_AutoUpdate");
 			// 
 			// _autoUpdateComboBox
 			// 
 			this._autoUpdateComboBox.DropDownStyle = ComboBoxStyle.DropDownList;
-			this._autoUpdateComboBox.Location = new System.Drawing.Point(140, 68);
+			this._autoUpdateComboBox.Location = new System.Drawing.Point(160, 68);
 			this._autoUpdateComboBox.Name = "_autoUpdateComboBox";
-			this._autoUpdateComboBox.Size = new System.Drawing.Size(228, 21);
+			this._autoUpdateComboBox.Size = new System.Drawing.Size(208, 21);
 			this._autoUpdateComboBox.TabIndex = 2;
 			// 
 			// _staticRadioButton

@@ -57,7 +57,21 @@ namespace PELTELOR.ElreVia.Core
         bool GetProfile(ref PELTELOR.ElreVia.Core.Components.Profile profile, ref string stProfileName);
     }
 
-    public interface IProject5 : IProject
+    public interface IProject2 : IProject
+    {
+    }
+
+    public interface IProject3 : IProject2
+    {
+        /// <summary>Marks the project as changed, or as unchanged (e.g. after changes that only loading made).</summary>
+        void SetDirty(bool bDirty);
+    }
+
+    public interface IProject4 : IProject3
+    {
+    }
+
+    public interface IProject5 : IProject4
     {
         /// <summary>Set once the project was saved on purpose (by the user or a script).</summary>
         bool ExplicitlySaved { get; set; }

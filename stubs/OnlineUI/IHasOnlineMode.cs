@@ -7,10 +7,26 @@ namespace PELTELOR.ElreVia.OnlineUI
     public struct OnlineState
     {
         public Guid OnlineApplication { get; set; }
+
+        /// <summary>The instance whose values are shown (null: none chosen).</summary>
+        public string InstancePath { get; set; }
     }
 
     public interface IHasOnlineMode
     {
         OnlineState OnlineState { get; set; }
+
+        /// <summary>Lets the user choose the online state of the editor's object; false where cancelled.</summary>
+        bool SelectOnlineState(IOnlineUIServices uiServices, out OnlineState onlineState);
+    }
+
+    public interface IHasOnlineMode2 : IHasOnlineMode
+    {
+        /// <summary>Whether flow control is shown.</summary>
+        bool FlowControlEnabled { get; set; }
+    }
+
+    public interface IHasOnlineMode3 : IHasOnlineMode2
+    {
     }
 }

@@ -11,6 +11,8 @@ namespace PELTELOR.ElreVia.Refactoring
     {
         ISignature Signature { get; }
 
+        string OldName { get; }
+
         string NewName { get; }
     }
 

@@ -22,6 +22,9 @@ namespace PELTELOR.ElreVia.Refactoring
     public interface IMultiRefactoringOperation : IEnumerable<IRefactoringOperation>
     {
         IRefactoringOperation this[int nIndex] { get; }
+
+        /// <summary>The operations that are performed (those the user didn't deselect).</summary>
+        IEnumerable<IRefactoringOperation> SelectedSubOperations { get; }
     }
 
     public class RefactoringExecutionPerformerEventArgs : EventArgs
@@ -50,6 +53,15 @@ namespace PELTELOR.ElreVia.Refactoring
 
         /// <summary>Changes the object at the cross references; true where it changed.</summary>
         bool Perform(RefactoringExecutionPerformerEventArgs args, ICrossRefCollection crossReferences);
+    }
+
+    /// <summary>A plug-in that performs refactorings for objects of another part (which don't support them).</summary>
+    public interface ISupportExternalRefactoring
+    {
+        bool Supports(Type operation, Type objectType, Type[] embeddedObjectTypes);
+
+        /// <summary>Changes the object; true where it changed.</summary>
+        bool Perform(RefactoringExecutionPerformerEventArgs refactoringEvent, IMetaObject mo, ICrossRefCollection crossReferences);
     }
 
     public interface IRefactoringHelper

@@ -66,6 +66,14 @@ namespace PELTELOR.ElreVia.UserManagement
         DateTime LoginTime { get; }
     }
 
+    public interface ISession4 : ISession
+    {
+        /// <summary>Grants the session every permission until Demote (e.g. for changes that loading makes).</summary>
+        void Promote(object reason);
+
+        void Demote();
+    }
+
     public interface IUserAuthentication
     {
         bool CheckPassword(Guid userId, string stPassword);

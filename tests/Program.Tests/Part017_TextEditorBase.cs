@@ -182,6 +182,10 @@ namespace Program.Tests
             public void ExecuteStandardCommand(Guid commandGuid) { }
             public PELTELOR.ElreVia.Core.Objects.IEditor Editor { get { return this; } }
             public void Select(long nPosition, int nLength) { }
+            public void Mark(long nPosition, int nLength, object tag) { }
+            public void UnmarkAll(object tag) { }
+            public void GetSelection(out long nPosition, out int nLength) { nPosition = -1; nLength = 0; }
+            public int ComparePositions(long nPosition1, long nPosition2) { return nPosition1.CompareTo(nPosition2); }
             public Guid ObjectGuid { get { return _objectGuid; } }
             public int ProjectHandle { get { return 0; } }
             public void SetObject(int nProjectHandle, Guid objectGuid) { }

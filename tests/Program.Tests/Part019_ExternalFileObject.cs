@@ -17,6 +17,7 @@ namespace Program.Tests
     public class Part019_ExternalFileObject : IDisposable
     {
         static readonly Guid ExternalFileFactory = new Guid("{0A6DAFF5-1070-41c6-BD4E-BC13961A190B}");
+        static readonly Guid AddObjectList = new Guid("{A960311A-5FD0-4db6-8368-BD1CAF82E967}");
         static readonly Guid EditObject = new Guid("{42F6ACB9-BD6E-42e7-94BB-6E2A03973B83}");
         static readonly Guid POUsView = new Guid("{21AF5390-2942-461a-BF89-951AAF6999F1}");
 
@@ -98,6 +99,8 @@ namespace Program.Tests
         [Fact]
         public void EditHandsALinkedFilesPathToTheOpenerAndReportsADeletedOne()
         {
+            _project.SelectedSVNodes = new ISVNode[0];
+            Assert.Contains("External File...", ((IListCommand)ComponentManager.Singleton.CreateInstance(AddObjectList)).Subcommands);
             string stFile = NewFile("notes.txt", "linked");
             Guid guid = AddExternalFile(stFile, "_linkRadioButton");
 

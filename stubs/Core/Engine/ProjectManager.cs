@@ -223,6 +223,12 @@ namespace PELTELOR.ElreVia.Core.Engine
                 _bSetDirty = true;
             }
 
+            /// <summary>The flag that SetDirty sets; what the undo manager counts as done since the last save stays.</summary>
+            public void SetDirty(bool bDirty)
+            {
+                _bSetDirty = bDirty;
+            }
+
             public void Save()
             {
                 SaveAs(Path);
@@ -242,6 +248,8 @@ namespace PELTELOR.ElreVia.Core.Engine
                 string stFolder = System.IO.Path.GetDirectoryName(stFullPath);
                 Directory.CreateDirectory(stFolder);
                 string stTempPath = stFullPath + ".tmp";
+                // What the open editors hold goes into the objects first.
+                SystemInstances.Engine.EditorManager.SaveAllEditors(true);
                 using (FileStream stream = File.Create(stTempPath))
                 {
                     ObjectMgr.SaveProject(Handle, stream, stFullPath);

@@ -209,8 +209,9 @@ namespace PELTELOR.ElreVia.Core.External
 
             internal void DeleteEditCopy()
             {
-                if (File.Exists(EditCopyPath))
-                    File.Delete(EditCopyPath);
+                string stFolder = Path.GetDirectoryName(EditCopyPath);
+                if (Directory.Exists(stFolder))
+                    Directory.Delete(stFolder, true);
             }
 
             public void Release(Guid objectGuid)

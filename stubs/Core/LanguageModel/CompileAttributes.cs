@@ -7,6 +7,12 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         /// <summary>The CRC of a signature (a POU registered in the runtime).</summary>
         public const string ATTRIBUTE_SIGNATURE_CRC = "signature_crc";
 
+        /// <summary>The program is not offered for the calls of a task.</summary>
+        public const string ATTRIBUTE_HIDE_FROM_TASK_CONFIGURATION = "hide_for_taskconfiguration";
+
+        /// <summary>The signature or variable is hidden from the user interface (input assistant, lists).</summary>
+        public const string ATTRIBUTE_HIDE = "hide";
+
         /// <summary>The POU is a C++ function outside (no return value pointer is passed).</summary>
         public const string ATTRIBUTE_CPPEXTERNAL = "cpp-external";
         /// <summary>How a property is monitored: 'variable' (through a watch variable) or 'call'.</summary>

@@ -36,7 +36,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         // Further spellings used by the parts. None: a line ends with no token open (line scanner).
         KeyWord = Operator, Keyword = Operator, EOF = EndOfText, TOKEN_EOF = EndOfText, T_DURATION_CONST = Duration,
         POUOPERATOR = Operator, EXT = EndOfText, Eos = EndOfText, K_Identifier = Identifier, None = EndOfText,
-        Time = Duration, LTime = Duration
+        Time = Duration, LTime = Duration, EOS = EndOfText, Id = Identifier
     }
 
     public enum Operator
@@ -396,7 +396,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         Colon = COLON, OP_COLON = COLON, Comma = COMMA, Semicolon = SEMICOLON, ColonEqual = ASSIGN,
         // The kinds of POU and the address operators that the online manager reads.
         Implementation = 10000, GlobalVariableList = 10001, OpContents = 10002, OpComponent = 10003, OpArrayRef = 10004,
-        OpAddress = ADR, OpDeref = Dereference, OpCall = Call
+        OpAddress = ADR, OpDeref = Dereference, OpCall = Call,
+        // The POUs that a task can call (programs), as the input assistant's filter; no token is this.
+        StandardFBs = 10005, Nothing = UnknownOrEmpty
     }
 
     public interface IToken
@@ -453,6 +455,21 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
         /// <summary>The keyword or symbol of the operator (PUBLIC, END_VAR, :=); empty where it has none.</summary>
         string GetOperatorText(Operator op);
+
+        /// <summary>The text of the operator; with bShort the short spelling where it has one (TOD for TIME_OF_DAY).</summary>
+        string GetOperatorText(Operator op, bool bShort);
+
+        /// <summary>The elementary data types (BOOL, INT, TIME, ...).</summary>
+        Operator[] GetDataTypes();
+
+        /// <summary>The keywords of the language that are no data types.</summary>
+        Operator[] GetKeywords(IECLanguage language);
+
+        /// <summary>The operators of the language (arithmetic, comparison, logic).</summary>
+        Operator[] GetOperators(IECLanguage language);
+
+        /// <summary>The type conversions (INT_TO_REAL, ...).</summary>
+        string[] GetConversionOperators();
 
         /// <summary>The token's text as it stands in the scanned text.</summary>
         string GetTokenText(IToken token);

@@ -214,6 +214,72 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             return OPERATOR_TEXTS.TryGetValue(op, out stText) ? stText : string.Empty;
         }
 
+        /// <summary>The elementary type names, in the order the type list shows them.</summary>
+        private static readonly string[] DATA_TYPES = { "BOOL", "BYTE", "WORD", "DWORD", "LWORD", "SINT", "USINT", "INT", "UINT", "DINT",
+            "UDINT", "LINT", "ULINT", "REAL", "LREAL", "STRING", "WSTRING", "TIME", "LTIME", "DATE", "TIME_OF_DAY", "DATE_AND_TIME" };
+
+        /// <summary>The short spellings of type names.</summary>
+        private static readonly Dictionary<string, string> SHORT_TEXTS = new Dictionary<string, string>
+        {
+            { "TIME_OF_DAY", "TOD" }, { "DATE_AND_TIME", "DT" }
+        };
+
+        public string GetOperatorText(Operator op, bool bShort)
+        {
+            string stText = GetOperatorText(op);
+            string stShort;
+            return bShort && SHORT_TEXTS.TryGetValue(stText, out stShort) ? stShort : stText;
+        }
+
+        public Operator[] GetDataTypes()
+        {
+            List<Operator> ops = new List<Operator>();
+            foreach (string stType in DATA_TYPES)
+            {
+                Operator op = KeywordOperator(stType);
+                if (op != Operator.UnknownOrEmpty && !ops.Contains(op))
+                    ops.Add(op);
+            }
+            return ops.ToArray();
+        }
+
+        public Operator[] GetKeywords(IECLanguage language)
+        {
+            List<Operator> types = new List<Operator>(GetDataTypes());
+            List<Operator> ops = new List<Operator>();
+            foreach (string stKeyword in KEYWORDS)
+            {
+                Operator op = KeywordOperator(stKeyword);
+                if (op != Operator.UnknownOrEmpty && !types.Contains(op) && !ops.Contains(op) && !stKeyword.StartsWith("ANY", StringComparison.OrdinalIgnoreCase))
+                    ops.Add(op);
+            }
+            return ops.ToArray();
+        }
+
+        public Operator[] GetOperators(IECLanguage language)
+        {
+            List<Operator> ops = new List<Operator>();
+            foreach (string stOperator in new string[] { "=", "<>", "<", "<=", ">", ">=", "+", "-", "*", "/", "**" })
+                ops.Add(SYMBOL_OPERATORS[stOperator]);
+            foreach (string stOperator in new string[] { "AND", "OR", "XOR", "NOT", "MOD" })
+            {
+                Operator op = KeywordOperator(stOperator);
+                if (op != Operator.UnknownOrEmpty && !ops.Contains(op))
+                    ops.Add(op);
+            }
+            return ops.ToArray();
+        }
+
+        public string[] GetConversionOperators()
+        {
+            List<string> ops = new List<string>();
+            foreach (string stFrom in DATA_TYPES)
+                foreach (string stTo in DATA_TYPES)
+                    if (stFrom != stTo)
+                        ops.Add(stFrom + "_TO_" + stTo);
+            return ops.ToArray();
+        }
+
         public string GetTokenText(IToken token)
         {
             Token iecToken = token as Token;

@@ -49,7 +49,11 @@ namespace PELTELOR.ElreVia.Core.Objects
         /// <summary>The same as None: the clone keeps its own (default) value.</summary>
         ToDefaultValue = None,
         /// <summary>The same as None.</summary>
-        DontClone = None
+        DontClone = None,
+        /// <summary>The same as Deep: the value is copied (by its own Clone where it has one).</summary>
+        Default = Deep,
+        /// <summary>The same as NeverDuplicate: the clone gets the value as it is.</summary>
+        DoNotDuplicate = NeverDuplicate
     }
 
     /// <summary>How GenericObject2.Clone copies the field; a field without it is copied Shallow.</summary>

@@ -163,7 +163,12 @@ namespace PELTELOR.ElreVia.Core.Objects
         Remove,
         Modify,
         Move,
-        Rename
+        Rename,
+        /// <summary>An object was replaced by another (its children are not reported apart).</summary>
+        Replace,
+        Added = Add,
+        Moved = Move,
+        Replaced = Replace
     }
 
     public interface IPSChange

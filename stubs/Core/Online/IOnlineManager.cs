@@ -366,6 +366,9 @@ namespace PELTELOR.ElreVia.Core.Online
         /// <summary>New, empty driver parameters.</summary>
         IGatewayParams CreateGatewayParams();
 
+        /// <summary>The description of a device that a gateway found.</summary>
+        ITargetDescription CreateTargetDescription(IDeviceAddress addrDevice, IDeviceAddress addrParent, string stNodeName, string stTargetName);
+
         /// <summary>A watch of the variable.</summary>
         IOnlineVarRef CreateWatch(IVarRef varRef);
 
@@ -389,7 +392,12 @@ namespace PELTELOR.ElreVia.Core.Online
         event BeforeApplicationDownloadEventHandler BeforeApplicationDownload;
     }
 
-    public interface IOnlineManager3 : IOnlineManager2 { }
+    public interface IOnlineManager3 : IOnlineManager2
+    {
+        /// <summary>The description of a device that a gateway found, with its target identity and names.</summary>
+        ITargetDescription2 CreateTargetDescription2(IDeviceAddress addrDevice, IDeviceAddress addrParent, uint uiTargetType, uint uiTargetId,
+            uint uiTargetVersion, string stNodeName, string stDeviceName, string stVendorName);
+    }
     public interface IOnlineManager4 : IOnlineManager3 { }
     public interface IOnlineManager5 : IOnlineManager4 { }
     public interface IOnlineManager6 : IOnlineManager5 { }

@@ -118,6 +118,31 @@ namespace PELTELOR.ElreVia.Core.Online
         }
     }
 
+    /// <summary>Gateway parameters that a driver can't take (a value missing, a type unknown).</summary>
+    public class GWConnectParamsException : GWException
+    {
+        public enum Type
+        {
+            InvalidArgument,
+            Unknown
+        }
+
+        public GWConnectParamsException(string stMessage, Type type) : base(stMessage)
+        {
+            ErrorType = type;
+        }
+
+        public Type ErrorType { get; private set; }
+    }
+
+    /// <summary>A device that has no free channel left.</summary>
+    public class DeviceNoMoreChannelsException : OnlineManagerException
+    {
+        public DeviceNoMoreChannelsException(string stMessage) : base(stMessage)
+        {
+        }
+    }
+
     public class InvalidOnlineConfigException : OnlineManagerException
     {
         public InvalidOnlineConfigException(string stMessage) : base(stMessage)

@@ -8,13 +8,21 @@ using PELTELOR.ElreVia.Core.Objects;
 
 namespace PELTELOR.ElreVia.Core.Views
 {
-    public interface IEditorView : IView, IEditor
+    public interface IEditorView : IView, IEditor, IEditorPositionComparer
     {
         /// <summary>The editor of the view's object (mostly the view itself).</summary>
         IEditor Editor { get; }
 
         /// <summary>Selects the text at the (combined) position.</summary>
         void Select(long nPosition, int nLength);
+
+        /// <summary>Marks the text at the position (find results); the tag names the marks for UnmarkAll.</summary>
+        void Mark(long nPosition, int nLength, object tag);
+
+        void UnmarkAll(object tag);
+
+        /// <summary>The selection as a (combined) position and length; position -1: nothing selected.</summary>
+        void GetSelection(out long nPosition, out int nLength);
     }
 
     public interface IEditorViewFactory

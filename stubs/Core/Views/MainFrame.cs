@@ -63,6 +63,13 @@ namespace PELTELOR.ElreVia.Core.Views
                 ViewClosing(this, e);
             if (e.Cancel)
                 return;
+            // A closed editor's changes are saved to its object, and the editor manager forgets it.
+            IEditorView editorView = view as IEditorView;
+            if (editorView != null && _editorViews.Contains(editorView))
+            {
+                SystemInstances.Engine.EditorManager.SaveEditor(editorView.Editor, true);
+                SystemInstances.Engine.EditorManager.CloseEditor(editorView.Editor);
+            }
             _viewArea.TabPages.Remove(page);
             _views.RemoveAll(v => v.View == view);
             _editorViews.RemoveAll(v => v == view);
@@ -478,6 +485,8 @@ namespace PELTELOR.ElreVia.Core.Views
             if (view == null)
                 return null;
             view.SetObject(mos.ProjectHandle, mos.ObjectGuid);
+            view.Reload();
+            SystemInstances.Engine.EditorManager.AddEditor(view.Editor);
             _editorViews.RemoveAll(v => v.Control.IsDisposed);
             _editorViews.Add(view);
             OpenView(view.Control, mos.Name);

@@ -996,7 +996,7 @@ namespace PELTELOR.ElreVia.TaskObject
       IScanner scanner = SystemInstances.LanguageModelMgr.CreateScanner(stText, true, true, true, true);
       Debug.Assert(scanner != null);
       IToken token = null;
-      return scanner.Match(TokenType.Id, true, ref token) > 0;
+      return scanner.Match(TokenType.Id, true, out token) > 0;
     }
     #endregion
   }

@@ -280,7 +280,7 @@ namespace PELTELOR.ElreVia.TaskObject
 				_bInOnObjectLoaded = true;
 				IUserManagement user = ComponentManager.Singleton.InstanceFactory.GetSystemInstance(typeof(IUserManagement).FullName) as IUserManagement;
 				//Enable add to project structure
-				ISession4 session = user.GetSession(e.ProjectHandle) as ISession4;//session should always be availabel because that method called in a the open project thread.
+				ISession4 session = user != null ? user.GetSession(e.ProjectHandle) as ISession4 : null;//session should always be availabel because that method called in a the open project thread.
 				try
 				{
 					// Promoting the session enables adding to the project structure; it is demoted

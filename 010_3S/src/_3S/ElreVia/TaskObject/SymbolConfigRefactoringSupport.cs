@@ -67,7 +67,7 @@ namespace PELTELOR.ElreVia.TaskObject
                 IPouObject pou = pous[i];
                 if (pou.Name == sigRename.OldName)
                 {
-                    SystemInstances.LanguageModelMgr.FindSignature(sigRename.Signature.ObjectGuid, ref context);
+                    SystemInstances.LanguageModelMgr.FindSignature(sigRename.Signature.ObjectGuid, out context);
                     IMetaObjectStub tskStub = SystemInstances.ObjectMgr.GetMetaObjectStub(mo.ProjectHandle, mo.ParentObjectGuid);
                     // This is the object two levels above the task, found through the task's
                     // parent.

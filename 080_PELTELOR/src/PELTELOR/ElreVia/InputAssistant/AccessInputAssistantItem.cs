@@ -3,10 +3,8 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using PELTELOR.ElreVia.Core;
 using System.Drawing;
-using PELTELOR.ElreVia.Core.Commanding;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.Utilities;
-using PELTELOR.ElreVia.Core.Application;
 using PELTELOR.ElreVia.Core.Objects;
 
 namespace PELTELOR.ElreVia.InputAssistant

@@ -7,14 +7,11 @@ using System.Collections.Generic;
 using PELTELOR.ElreVia;
 using PELTELOR.ElreVia.Controls;
 using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.Core.Object;
 using PELTELOR.ElreVia.Core.LanguageModel;
-using PELTELOR.ElreVia.Core.LanguageModel.Parser;
 using PELTELOR.ElreVia.DeviceObject;
 using PELTELOR.ElreVia.LibManObject;
 using PELTELOR.ElreVia.InputAssistant;
 using PELTELOR.ElreVia.Utilities;
-using PELTELOR.ElreVia.WatchList;
 
 #endregion
 

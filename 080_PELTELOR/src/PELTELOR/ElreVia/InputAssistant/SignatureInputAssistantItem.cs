@@ -9,7 +9,6 @@ using PELTELOR.ElreVia.Utilities;
 
 #if DEBUG
 
-using PELTELOR.ElreVia.Core.Dialogs;
 
 #endif
 

@@ -8,7 +8,6 @@ using PELTELOR.ElreVia.Utilities;
 
 #if DEBUG
 
-using PELTELOR.ElreVia.Core.Dialogs;
 
 #endif
 

@@ -4,10 +4,8 @@ using System.Windows.Forms;
 using System.ComponentModel.Design;
 using PELTELOR.ElreVia.Core;
 using System.Drawing;
-using PELTELOR.ElreVia.Core.Commanding;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.Utilities;
-using PELTELOR.ElreVia.Core.Application;
 using PELTELOR.ElreVia.Core.Objects;
 
 namespace PELTELOR.ElreVia.InputAssistant {

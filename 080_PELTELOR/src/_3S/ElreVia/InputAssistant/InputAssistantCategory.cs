@@ -2,11 +2,7 @@ using System;
 using System.Collections.Generic;
 
 using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.Core.Application;
 using PELTELOR.ElreVia.Core.LanguageModel;
-using PELTELOR.ElreVia.Core.Object;
-using PELTELOR.ElreVia.Core.ObjectManager;
-using PELTELOR.ElreVia.Documents;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.InputAssistant;
 using PELTELOR.ElreVia.DeviceObject;

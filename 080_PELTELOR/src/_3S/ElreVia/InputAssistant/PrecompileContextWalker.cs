@@ -6,7 +6,7 @@ namespace PELTELOR.ElreVia.InputAssistant
 	using PELTELOR.ElreVia.Core;
 	using PELTELOR.ElreVia.Core.LanguageModel;
 	using PELTELOR.ElreVia.Core.Objects;
-	using PELTELOR.ElreVia.ControlUtil;
+
 
 	/// <summary>
 	/// Abstract class used as basis for IA walkers
