@@ -11,7 +11,6 @@ using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.OnlineHelp;
 using PELTELOR.ElreVia.Core.Printing;
-using PELTELOR.ElreVia.Core.SystemInstances;
 using PELTELOR.ElreVia.Core.Views;
 using PELTELOR.ElreVia.IECTextEditor;
 using PELTELOR.ElreVia.OnlineUI;
@@ -396,7 +395,7 @@ namespace PELTELOR.ElreVia.POUEditor
 		{
 			get
 			{
-				return ObjectMgr.GetMetaObjectStub(_nProjectHandle, _objectGuid).Name;
+				return SystemInstances.ObjectMgr.GetMetaObjectStub(_nProjectHandle, _objectGuid).Name;
 			}
 		}
 
@@ -408,7 +407,7 @@ namespace PELTELOR.ElreVia.POUEditor
 			get
 			{
 				return string.Format("{0}\r\n{1}",
-					ObjectMgr.GetFullName(_nProjectHandle, _objectGuid),
+					SystemInstances.ObjectMgr.GetFullName(_nProjectHandle, _objectGuid),
 					StringHelper.GetOnlineStateString(_onlineState.OnlineApplication, _onlineState.InstancePath));
 			}
 		}
@@ -477,7 +476,7 @@ namespace PELTELOR.ElreVia.POUEditor
 		public IMetaObject GetObjectToRead()
 		{
 			if (_metaObject == null)
-				_metaObject = ObjectMgr.GetObjectToRead(_nProjectHandle, _objectGuid);
+				_metaObject = SystemInstances.ObjectMgr.GetObjectToRead(_nProjectHandle, _objectGuid);
 			return _metaObject;
 		}
 
@@ -573,9 +572,9 @@ namespace PELTELOR.ElreVia.POUEditor
 
 			// Only a modifiable copy is written back. The cache is cleared afterwards, so the next
 			// read fetches the stored object again instead of the copy that was just handed over.
-			if (_metaObject != null && ObjectMgr.IsObjectToModify(_metaObject))
+			if (_metaObject != null && SystemInstances.ObjectMgr.IsObjectToModify(_metaObject))
 			{
-				ObjectMgr.SetObject(_metaObject, bCommit, Editor);
+				SystemInstances.ObjectMgr.SetObject(_metaObject, bCommit, Editor);
 				_metaObject = null;
 			}
 		}
@@ -593,7 +592,7 @@ namespace PELTELOR.ElreVia.POUEditor
 			// exception on the event args stops the loop.
 			try
 			{
-				IMetaObject metaObject = _metaObject != null ? _metaObject : ObjectMgr.GetObjectToRead(_nProjectHandle, _objectGuid);
+				IMetaObject metaObject = _metaObject != null ? _metaObject : SystemInstances.ObjectMgr.GetObjectToRead(_nProjectHandle, _objectGuid);
 				if (metaObject.Object is IGenerateableObject)
 				{
 					MetaObjectCancelEventArgs e = new MetaObjectCancelEventArgs(metaObject);
@@ -607,10 +606,10 @@ namespace PELTELOR.ElreVia.POUEditor
 				// The cached object is reused only when it is already a modifiable copy. A read
 				// copy is replaced by a fresh modifiable one, which is then cached so later calls
 				// and Save use the same instance.
-				if (_metaObject != null && ObjectMgr.IsObjectToModify(_metaObject))
+				if (_metaObject != null && SystemInstances.ObjectMgr.IsObjectToModify(_metaObject))
 					return _metaObject;
 
-				_metaObject = ObjectMgr.GetObjectToModify(_nProjectHandle, _objectGuid);
+				_metaObject = SystemInstances.ObjectMgr.GetObjectToModify(_nProjectHandle, _objectGuid);
 				return _metaObject;
 			}
 			catch
@@ -666,10 +665,10 @@ namespace PELTELOR.ElreVia.POUEditor
 
 		private void OnInfoBarHeaderClick(object sender, EventArgs e)
 		{
-			IMetaObjectStub pouStub = ObjectMgr.GetMetaObjectStub(_nProjectHandle, _objectGuid);
+			IMetaObjectStub pouStub = SystemInstances.ObjectMgr.GetMetaObjectStub(_nProjectHandle, _objectGuid);
 			Debug.Assert(pouStub != null);
 
-			Engine.Frame.OpenEditorView(pouStub, Guid.Empty, null);
+			SystemInstances.Engine.Frame.OpenEditorView(pouStub, Guid.Empty, null);
 		}
 #endregion
 
@@ -697,7 +696,7 @@ namespace PELTELOR.ElreVia.POUEditor
 			{
 				try
 				{
-					Engine.EditorManager.SaveEditor(Editor, true);
+					SystemInstances.Engine.EditorManager.SaveEditor(Editor, true);
 				}
 				catch
 				{}
@@ -751,7 +750,7 @@ namespace PELTELOR.ElreVia.POUEditor
 				// backup the value in a local variable
 				_onlineState = value;
 				// notify frame
-				Engine.Frame.UpdateCaption(this);
+				SystemInstances.Engine.Frame.UpdateCaption(this);
 			}
 		}
 

@@ -102,10 +102,9 @@ namespace PELTELOR.ElreVia.DefaultGatewayClient
 			for( int nIndex = 0; nIndex < paramDefs.nNumParams; nIndex++)
 			{
 				// The address is base + size × index. For example, with a 24-byte struct, index 2
-				// starts 48 bytes in. ToInt32 throws OverflowException for addresses that do not
-				// fit in 32 bits.
+				// starts 48 bytes in. ToInt64 keeps addresses that do not fit in 32 bits.
 				IntPtr                          pParamDefinition =
-					new IntPtr(paramDefs.pParams.ToInt32() + Marshal.SizeOf(typeof(PARAMETERDEFINITION)) * nIndex);
+					new IntPtr(paramDefs.pParams.ToInt64() + Marshal.SizeOf(typeof(PARAMETERDEFINITION)) * nIndex);
 				PARAMETERDEFINITION             paramDef = new PARAMETERDEFINITION();
 				paramDef = (PARAMETERDEFINITION)Marshal.PtrToStructure(pParamDefinition, typeof(PARAMETERDEFINITION));
 				_paramsDescription[nIndex] = new GatewayParamDescription(ref paramDef);

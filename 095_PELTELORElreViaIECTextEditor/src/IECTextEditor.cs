@@ -2064,8 +2064,8 @@ namespace PELTELOR.ElreVia.IECTextEditor
 				short shOffset = (short)(nOffset - textDocument.GetLineStartOffset(nLine));
 				long nPosition = PositionHelper.CombinePosition(nLineId, shOffset);
 				ISourcePosition sourcePosition = new MySourcePosition(this.ProjectHandle, this.ObjectGuid, nPosition, 0);
-				IPreCompileContext ppc;
-				IExprement expr = SystemInstances.LanguageModelMgr.FindExpressionAtSourcePosition(sourcePosition, WhatToFind.IdentifierInfos, out ppc);
+				IPreCompileContext ppc = null;
+				IExprement expr = SystemInstances.LanguageModelMgr.FindExpressionAtSourcePosition(sourcePosition, WhatToFind.IdentifierInfos, ref ppc);
 				if (expr == null || ppc == null)
 				{
 					return;
@@ -2654,8 +2654,8 @@ namespace PELTELOR.ElreVia.IECTextEditor
 
 			// get the expression at position
 			ISourcePosition sourcePosition = new MySourcePosition(this.ProjectHandle, this.ObjectGuid, nPosition, 0);
-			IPreCompileContext ppc;
-			IExprement expr = SystemInstances.LanguageModelMgr.FindExpressionAtSourcePosition(sourcePosition, WhatToFind.IdentifierInfos, out ppc);
+			IPreCompileContext ppc = null;
+			IExprement expr = SystemInstances.LanguageModelMgr.FindExpressionAtSourcePosition(sourcePosition, WhatToFind.IdentifierInfos, ref ppc);
 			if (expr == null || ppc == null)
 			{
 				return base.GetOnlineHelpKeyword();

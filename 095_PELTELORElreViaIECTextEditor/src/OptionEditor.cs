@@ -40,7 +40,7 @@ namespace PELTELOR.ElreVia.IECTextEditor
             {
                 // Resolved on every access rather than cached, so the text follows the resource
                 // manager's current lookup.
-                return Engine.ResourceManager.GetString(typeof(Strings), "OptionEditor_Description");
+                return SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "OptionEditor_Description");
             }
 		}
 
@@ -51,7 +51,7 @@ namespace PELTELOR.ElreVia.IECTextEditor
         {
             get
             {
-                return Engine.ResourceManager.GetString(typeof(Strings), "OptionEditor_Name");
+                return SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "OptionEditor_Name");
             }
         }
 
@@ -72,7 +72,7 @@ namespace PELTELOR.ElreVia.IECTextEditor
 		{
 			get
 			{
-                return Engine.ResourceManager.GetIcon(this.GetType(), "PELTELOR.ElreVia.IECTextEditor.Resources.TextEditor.ico");
+                return SystemInstances.Engine.ResourceManager.GetIcon(this.GetType(), "PELTELOR.ElreVia.IECTextEditor.Resources.TextEditor.ico");
 			}
 		}
 

@@ -40,7 +40,7 @@ namespace PELTELOR.ElreVia.IECTextEditor
 		{
 			get 
             {
-                return Engine.ResourceManager.GetString(typeof(Strings), "SyntaxHighlightingOptionEditor_Description");
+                return SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "SyntaxHighlightingOptionEditor_Description");
             }
 		}
 
@@ -51,7 +51,7 @@ namespace PELTELOR.ElreVia.IECTextEditor
         {
             get
             {
-                return Engine.ResourceManager.GetString(typeof(Strings), "SyntaxHighlightingOptionEditor_Name");
+                return SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "SyntaxHighlightingOptionEditor_Name");
             }
         }
 
@@ -72,7 +72,7 @@ namespace PELTELOR.ElreVia.IECTextEditor
 		{
 			get
 			{
-                return Engine.ResourceManager.GetIcon(this.GetType(), "PELTELOR.ElreVia.IECTextEditor.Resources.SyntaxHighlighting.ico");
+                return SystemInstances.Engine.ResourceManager.GetIcon(this.GetType(), "PELTELOR.ElreVia.IECTextEditor.Resources.SyntaxHighlighting.ico");
 			}
 		}
 

@@ -10,6 +10,7 @@ namespace PELTELOR.ElreVia.IECTextEditor
 	using PELTELOR.ElreVia.Utilities;
 	using PELTELOR.ElreVia.Core.Printing;
 	using PELTELOR.ElreVia.TextDocument;
+	using Token = PELTELOR.ElreVia.Controls.Controls.Token;
 
 	using System.IO;
 	using System.Diagnostics;

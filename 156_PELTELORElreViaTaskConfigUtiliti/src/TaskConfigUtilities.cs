@@ -5,11 +5,9 @@ using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Objects;
 
 using PELTELOR.ElreVia.TaskConfig;
-using PELTELOR.ElreVia.TaskConfig.ComponentRegistration;
 
 using PELTELOR.ElreVia.ApplicationObject;
 
-using PELTELOR.ElreVia.Core.Reporting;
 using PELTELOR.ElreVia.Core;
 
 using PELTELOR.ElreVia.ObjectManagerUtilities;

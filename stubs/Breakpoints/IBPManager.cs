@@ -1,5 +1,6 @@
 // Part of the stand-in for the platform: the breakpoint manager (system instance) and its breakpoints.
 using System;
+using System.Drawing;
 using PELTELOR.ElreVia.Core.Online;
 
 namespace PELTELOR.ElreVia.Breakpoints
@@ -17,6 +18,17 @@ namespace PELTELOR.ElreVia.Breakpoints
 
         /// <summary>The instance that the breakpoint stops in, null or empty for every instance.</summary>
         string InstancePath { get; }
+
+        /// <summary>The length of the statement at the position.</summary>
+        int Length { get; }
+
+        bool IsEnabled { get; }
+    }
+
+    /// <summary>Draws a breakpoint's mark in the editors' margins.</summary>
+    public interface IBPHelper
+    {
+        void PaintBreakpoint(IBP bp, Graphics g, Rectangle rect);
     }
 
     public interface IBPManager
@@ -29,5 +41,50 @@ namespace PELTELOR.ElreVia.Breakpoints
         void SetBreakpoint(IBP bp);
 
         void ClearBreakpoint(IBP bp);
+
+        /// <summary>The breakpoints of the application in the object (in the instance; every instance where null).</summary>
+        IBP[] GetBreakpoints(Guid applicationGuid, int nProjectHandle, Guid objectGuid, string stInstancePath);
+
+        /// <summary>Where a breakpoint can stand in the object's code (the compiled code's statements); false where none is known.</summary>
+        bool GetBreakpointPositions(int nProjectHandle, Guid objectGuid, out long[] positions, out int[] lengths);
+
+        /// <summary>The position of the object's implicit return (its end); false where it has none.</summary>
+        bool GetImplicitReturnPosition(int nProjectHandle, Guid objectGuid, out long nPosition, out int nLength);
+
+        /// <summary>Where the application halts; false where it doesn't.</summary>
+        bool GetCurrentStatement(Guid applicationGuid, out int nProjectHandle, out Guid objectGuid, out long nPosition, out int nLength, out string stInstancePath, out string stTask, out int nCurrentHitCount);
+
+        event BPEventHandler BreakpointSet;
+
+        event BPEventHandler BreakpointCleared;
+
+        event BPEventHandler BreakpointChanged;
+
+        event EventHandler CurrentStatementChanged;
     }
+
+    public interface IBPManager2 : IBPManager
+    {
+    }
+
+    public interface IBPManager3 : IBPManager2
+    {
+        /// <summary>The breakpoint positions of the object in the application's code.</summary>
+        bool GetBreakpointPositions(Guid guidApplication, int nProjectHandle, Guid objectGuid, out long[] positions, out int[] lengths);
+
+        /// <summary>The painter of the breakpoint marks; null: the editors draw their own.</summary>
+        IBPHelper CreateBreakpointHelper();
+    }
+
+    public class BPEventArgs : EventArgs
+    {
+        public BPEventArgs(IBP breakpoint)
+        {
+            Breakpoint = breakpoint;
+        }
+
+        public IBP Breakpoint { get; private set; }
+    }
+
+    public delegate void BPEventHandler(object sender, BPEventArgs e);
 }

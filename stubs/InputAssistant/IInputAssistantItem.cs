@@ -15,7 +15,10 @@ namespace PELTELOR.ElreVia.InputAssistant
         QualifiedOnly = 0x04,
         GVLPrefixIsDescription = 0x08,
         ItemFlagNormalVariable = 0x10,
-        InstancePath = 0x20
+        InstancePath = 0x20,
+        /// <summary>A global variable; with GVLPrefix its list's prefix goes before its name.</summary>
+        VariableGlobal = 0x40,
+        GVLPrefix = 0x80
     }
 
     /// <summary>What a variables category lists.</summary>
@@ -37,6 +40,7 @@ namespace PELTELOR.ElreVia.InputAssistant
         Icon Icon { get; }
         string Comment { get; }
         bool Selectable { get; }
+        string HtmlDocumentation { get; }
         IInputAssistantItem[] GetItems();
         /// <summary>Adds the entries reachable by the access path (e.g. "fb.") to items.</summary>
         void AddIntelliSenseItems(string stAccessPath, Dictionary<string, IInputAssistantItem> items);
@@ -44,7 +48,6 @@ namespace PELTELOR.ElreVia.InputAssistant
 
     public interface IInputAssistantItem2 : IInputAssistantItem
     {
-        string HtmlDocumentation { get; }
     }
 
     public interface IInputAssistantItem5 : IInputAssistantItem2
@@ -52,6 +55,8 @@ namespace PELTELOR.ElreVia.InputAssistant
         string Namespace { get; }
         string Origin { get; }
         bool GetFlag(ItemFlags itemFlag);
+        /// <summary>The prefix of the global variable list of a global variable.</summary>
+        string GVLPrefix { get; }
     }
 
     /// <summary>An entry shown with a picture (image pools).</summary>

@@ -4,12 +4,13 @@ using System;
 
 namespace PELTELOR.ElreVia.OnlineUI
 {
+    /// <summary>Fields, as the parts fill a declared (unassigned) state field by field.</summary>
     public struct OnlineState
     {
-        public Guid OnlineApplication { get; set; }
+        public Guid OnlineApplication;
 
         /// <summary>The instance whose values are shown (null: none chosen).</summary>
-        public string InstancePath { get; set; }
+        public string InstancePath;
     }
 
     public interface IHasOnlineMode

@@ -4,6 +4,13 @@ namespace PELTELOR.ElreVia.OnlineUI
 {
     public interface IOnlineUIServices
     {
+        /// <summary>Lets the user choose the application and instance in which the object is shown online; false where cancelled.</summary>
+        bool SelectOnlineState(int nProjectHandle, System.Guid objectGuid, out OnlineState onlineState);
+
+        /// <summary>Editors opened from here on (until EndPreselectOnlineState) show the given online state.</summary>
+        void BeginPreselectOnlineState(OnlineState onlineState);
+
+        void EndPreselectOnlineState();
     }
 
     public interface IOnlineUIServices2 : IOnlineUIServices { }

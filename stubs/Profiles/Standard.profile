@@ -48,3 +48,13 @@ PELTELOR.ElreVia.DUTObject
 PELTELOR.ElreVia.ExternalFileObject
 PELTELOR.ElreVia.ResourceObject
 PELTELOR.ElreVia.TaskConfigObject
+PELTELOR.ElreVia.TaskObject
+PELTELOR.ElreVia.TaskConfigUtilities
+PELTELOR.ElreVia.DefaultGatewayClient
+PELTELOR.ElreVia.FindReplace
+PELTELOR.ElreVia.Bookmarks
+PELTELOR.ElreVia.IECTextEditor
+PELTELOR.ElreVia.POUEditor
+PELTELOR.ElreVia.STEditor
+PELTELOR.ElreVia.PropertyEditor
+PELTELOR.ElreVia.SmartCodingOptions

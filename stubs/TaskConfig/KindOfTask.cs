@@ -1,6 +1,10 @@
 // Part of the stand-in for the platform: the kinds of a task (TaskConfig), under each of the names that the parts use.
+using PELTELOR.ElreVia.Core.Components;
+
 namespace PELTELOR.ElreVia.TaskConfig
 {
+    /// <summary>Stored with the tasks (by its TypeGuid).</summary>
+    [TypeGuid("{DB7032B3-7BD2-40DF-8B22-A12DB0D33756}")]
     public enum KindOfTask
     {
         UNSPEC = 0,

@@ -39,5 +39,24 @@ namespace PELTELOR.ElreVia.Utilities
                 i++;
             return i;
         }
+
+        /// <summary>The number of whitespace characters at the start of the text.</summary>
+        public static int GetLeadingWhitespace(string stText)
+        {
+            int i = 0;
+            while (i < stText.Length && char.IsWhiteSpace(stText[i]))
+                i++;
+            return i;
+        }
+
+        /// <summary>The number of whitespace characters at the end of the text (0 for an all-blank text, whose
+        /// whitespace GetLeadingWhitespace counts).</summary>
+        public static int GetTrailingWhitespace(string stText)
+        {
+            int i = stText.Length;
+            while (i > 0 && char.IsWhiteSpace(stText[i - 1]))
+                i--;
+            return i == 0 ? 0 : stText.Length - i;
+        }
     }
 }

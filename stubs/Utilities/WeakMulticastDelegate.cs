@@ -105,6 +105,36 @@ namespace PELTELOR.ElreVia.Utilities
             return result;
         }
 
+        /// <summary>Like Invoke, but a handler that throws doesn't keep the others from being called
+        /// (its exception is dropped); returns the last result of a handler that returned.</summary>
+        public object InvokeSafe(params object[] args)
+        {
+            List<KeyValuePair<object, MethodInfo>> calls = new List<KeyValuePair<object, MethodInfo>>();
+            lock (_entries)
+            {
+                foreach (Entry e in _entries)
+                {
+                    object target = e.Target != null ? e.Target.Target : null;
+                    if (e.Target == null || target != null)
+                        calls.Add(new KeyValuePair<object, MethodInfo>(target, e.Method));
+                }
+                Purge();
+            }
+
+            object result = null;
+            foreach (KeyValuePair<object, MethodInfo> call in calls)
+            {
+                try
+                {
+                    result = call.Value.Invoke(call.Key, args);
+                }
+                catch (TargetInvocationException)
+                {
+                }
+            }
+            return result;
+        }
+
         private void Purge()
         {
             _entries.RemoveAll(entry => entry.Target != null && !entry.Target.IsAlive);

@@ -1,9 +1,13 @@
 /* Part of the stand-in for the platform: the console calls of kernel32.dll that the program's console
  * start makes (--noUI), for Mono on Linux, where the process's console is its inherited standard
- * streams. Mapped by the <dllmap> entries in bin/ElreVia.exe.config. */
+ * streams; and LoadLibrary (part 029). Mapped by the <dllmap> entries in bin/ElreVia.exe.config and
+ * in the .dll.config of the part that calls it. */
+#include <dlfcn.h>
 #include <limits.h>
+#include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
+#include <strings.h>
 #include <unistd.h>
 
 /* Standard handle types of Windows: input -10, output -11, error -12. */
@@ -49,4 +53,20 @@ unsigned int GetLongPathName(const char *short_path, char *long_path, unsigned i
         return (unsigned int)(len + 1);
     memcpy(long_path, path, len + 1);
     return (unsigned int)len;
+}
+
+/* Loads a library by its path; a Windows library "Dir/Name.dll" that isn't there is this machine's
+ * "Dir/libName.so" (as the <dllmap> entries name the stand-ins). The handle, or 0. */
+void *LoadLibrary(const char *path)
+{
+    void *handle = dlopen(path, RTLD_NOW);
+    size_t len = strlen(path);
+    if (handle || len < 4 || strcasecmp(path + len - 4, ".dll") != 0)
+        return handle;
+    const char *slash = strrchr(path, '/');
+    size_t dir = slash ? (size_t)(slash - path + 1) : 0;
+    char mapped[PATH_MAX];
+    if (snprintf(mapped, sizeof mapped, "%.*slib%.*s.so", (int)dir, path, (int)(len - 4 - dir), path + dir) >= (int)sizeof mapped)
+        return NULL;
+    return dlopen(mapped, RTLD_NOW);
 }

@@ -6,7 +6,9 @@ using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Device;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.Core.Messages;
+using PELTELOR.ElreVia.Core.Online;
 using PELTELOR.ElreVia.DeviceObject;
+using PELTELOR.ElreVia.OnlineManager;
 using PELTELOR.ElreVia.ScriptEngine;
 using Xunit;
 
@@ -70,13 +72,19 @@ namespace Program.Tests
         [Fact]
         public void ScriptAddsDeviceSetsItUpSavesAndFindsItAgainAfterReopening()
         {
+            // The gateway on this machine, added through the online manager as the user adds one.
+            Platform.Start();
+            OnlineManager onlineMgr = (OnlineManager)SystemInstances.OnlineMgr;
+            IGatewayParams parameters = onlineMgr.CreateGatewayParams();
+            parameters[0] = "localhost";
+            IGateway gateway = onlineMgr.AddGateway("Part094 Local", onlineMgr.GetGatewayDrivers()[0].DriverGuid, parameters);
             List<string> texts = RunInProcess(
                 "path = folder + '/Dev.project'\n" +
                 "proj = projects.create(path, True)\n" +
                 PlcAdd +
                 "dev = proj.find('PLC', True)[0]\n" +
                 "dev.set_simulation_mode(True)\n" +
-                "dev.set_gateway_and_address('', '')\n" +
+                "dev.set_gateway_and_address('" + gateway.GatewayGuid + "', '0001')\n" +
                 "proj.save()\n" +
                 "proj.close()\n" +
                 "proj = projects.open(path)\n" +
@@ -91,12 +99,13 @@ namespace Program.Tests
                 "print(dev.is_device, dev.get_device_identification())\n" +
                 "print(dev.get_simulation_mode(), dev.get_gateway(), repr(dev.get_address()))\n" +
                 "proj.close()\n");
+            onlineMgr.RemoveGateway(gateway.GatewayGuid);
 
             Assert.Equal(new[]
             {
                 "PLC > Plc Logic > Application",
                 "True DeviceID(type=4096, Id='1000 0001', Version='1.0.0.0')",
-                "True 00000000-0000-0000-0000-000000000000 ''"
+                "True " + gateway.GatewayGuid + " '0001'"
             }, texts.ToArray());
         }
 

@@ -30,6 +30,7 @@ namespace PELTELOR.ElreVia.Core.Components
             SpecificStartupCulture = CultureInfo.CurrentUICulture;
             _profiles = new ProfileList(Path.Combine(RootFolder, "Profiles"));
             _factory = new InstanceFactory(this);
+            NativeStandIns.Load(RootFolder);
         }
 
         public static ComponentManager Singleton

@@ -80,8 +80,10 @@ namespace PELTELOR.ElreVia.Core.Engine
                 nHandle = ObjectMgr.LoadProject(stream, stFullPath, CreateWorkingFolder());
             }
             External.FileReferenceManager.Singleton.Opened(stFullPath, nHandle);
+            // The objects not loaded yet load in the opened (primary) project, as they do when it is used.
+            IProject project = Register(new Project(this, nHandle, stFullPath, attributes));
             ObjectMgr.FinishLoadProject(nHandle);
-            return Register(new Project(this, nHandle, stFullPath, attributes));
+            return project;
         }
 
         public IProject ImportProject(string stPath, string stOutputPath, Guid converterFactoryGuid, params Guid[] attributes)

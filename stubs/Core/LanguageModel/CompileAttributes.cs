@@ -21,6 +21,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         public const string ATTRIBUTE_CPPCOMPATIBLE = "cpp-compatible";
         /// <summary>A variable of a signature that is a property (its Get and Set are the sub-signatures __Get<name>, __Set<name>).</summary>
         public const string ATTRIBUTE_PROPERTY = "property";
+
+        /// <summary>A method that is an SFC transition.</summary>
+        public const string ATTRIBUTE_TRANSITION = "transition";
         /// <summary>The name of the object in the project tree, where it differs from the name in the declaration's header.</summary>
         public const string ATTRIBUTE_OBJECT_NAME = "object_name";
         /// <summary>Flags of the signature (a number).</summary>

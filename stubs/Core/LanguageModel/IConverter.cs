@@ -9,7 +9,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         Hexadecimal,
         Full,
         /// <summary>As Decimal (the display that older versions gave).</summary>
-        eCompatible = Decimal
+        eCompatible = Decimal,
+        /// <summary>The online options' display modes: as the type gives it, hexadecimal.</summary>
+        Default = Decimal, Hex = Hexadecimal
     }
 
     public interface IConverterFromIEC

@@ -9,6 +9,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         IBreakpoint SetBreakpoint(int nOffset, byte bySize);
         /// <summary>What a code generator keeps on the element.</summary>
         ICodeGeneratorAttributes CGAttributes { get; set; }
+
+        /// <summary>Where the element stands in its object's text; null where it has no place there.</summary>
+        ISourcePosition Position { get; }
     }
 
     /// <summary>The attributes that a code generator keeps on a parse tree element.</summary>

@@ -5,6 +5,32 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
     public interface IIdentifierInfo
     {
         IType Type { get; }
+
+        /// <summary>The name as it was declared.</summary>
+        string Name { get; }
+
+        string Comment { get; }
+
+        /// <summary>The variable that the identifier names, null where it names a signature.</summary>
+        IVariable Variable { get; }
+
+        /// <summary>The signature that declares the variable, or that the identifier names.</summary>
+        ISignature Signature { get; }
+    }
+
+    public interface IIdentifierInfo2 : IIdentifierInfo
+    {
+        /// <summary>The signature of the POU that holds the identifier.</summary>
+        ISignature ContainingSignature { get; }
+    }
+
+    /// <summary>What FindSubelements lists of an access path's members.</summary>
+    [System.Flags]
+    public enum FindSubelementsFlags
+    {
+        None = 0,
+        IncludeVariables = 1,
+        IncludeFunctionBlocks = 2
     }
 
     public interface ITypeInfo

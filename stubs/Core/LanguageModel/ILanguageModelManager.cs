@@ -35,6 +35,10 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
         /// <summary>What the context knows of the (qualified) identifier, seen from the object.</summary>
         IIdentifierInfo[] GetIdentifierInfo(Guid objectGuid, string stIdentifier);
+
+        /// <summary>The members of what the access path names, seen from the object; null where it names
+        /// nothing with members.</summary>
+        IIdentifierInfo[] FindSubelements(Guid objectGuid, string stAccessPath, FindSubelementsFlags flags, out bool bIsImplementation);
     }
 
     public interface IPreCompileContext2 : IPreCompileContext
@@ -185,6 +189,10 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         /// context of the position is given back in context.</summary>
         IExprement FindExpressionAtSourcePosition(ISourcePosition position, WhatToFind whatToFind, ref IPreCompileContext context);
 
+        /// <summary>The monitorable expressions in the code of the instance (inline monitoring), in the
+        /// application's compile context where none is given; null where nothing is compiled.</summary>
+        IVarRef[] GetAllVarReferences(string stInstancePath, ICompileContext compileContext);
+
         /// <summary>Reads IEC literals into values.</summary>
         IConverterFromIEC GetConverterFromIEC();
 
@@ -307,7 +315,11 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
         void UpdateDownloadContext(Guid applicationGuid, bool bOnlineChange);
     }
-    public interface ILanguageModelManager12 : ILanguageModelManager11 { }
+    public interface ILanguageModelManager12 : ILanguageModelManager11
+    {
+        /// <summary>The flow values (whether the code was reached) of the instance; null where nothing is compiled.</summary>
+        IVarRef[] GetAllFlowVarReferences(string stInstancePath, ICompileContext compileContext);
+    }
     public interface ILanguageModelManager13 : ILanguageModelManager12 { }
     public interface ILanguageModelManager14 : ILanguageModelManager13 { }
     public interface ILanguageModelManager15 : ILanguageModelManager14

@@ -32,11 +32,19 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         Location,
         /// <summary>Text that is no token (e.g. an identifier with several underlines in a row).</summary>
         Error,
+        /// <summary>The kinds of token that the IEC text editor prints apart (TRUE/FALSE, /// comments,
+        /// LTIME# literals); the stand-in scanners give Integer, Comment and Duration for them.</summary>
+        BOOLEAN,
+        DOC_COMMENT,
+        LTIME,
 
         // Further spellings used by the parts. None: a line ends with no token open (line scanner).
         KeyWord = Operator, Keyword = Operator, EOF = EndOfText, TOKEN_EOF = EndOfText, T_DURATION_CONST = Duration,
         POUOPERATOR = Operator, EXT = EndOfText, Eos = EndOfText, K_Identifier = Identifier, None = EndOfText,
-        Time = Duration, LTime = Duration, EOS = EndOfText, Id = Identifier
+        Time = Duration, LTime = Duration, EOS = EndOfText, Id = Identifier,
+        COMMENT = Comment, PRAGMA = Pragma, DATE = Date, DATE_AND_TIME = DateAndTime, DIRECT_VARIABLE = LocationOrDirectVariable,
+        VARIABLE = Location, DOUBLE_BYTE_STRING = WChar, SINGLE_BYTE_STRING = Char, DURATION = Duration, IDENTIFIER = Identifier,
+        INTEGER = Integer, KEYWORD = Operator, REAL = Real, TIME_OF_DAY = TimeOfDay, NEW_LINE = NewLine, WHITESPACE = Whitespace, ERROR = Error
     }
 
     public enum Operator
@@ -389,6 +397,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         Var = VAR, VarIn = VAR_INPUT, VarOut = VAR_OUTPUT, VarInOut = VAR_IN_OUT, VarGlobal = VAR_GLOBAL,
         VarExternal = VAR_EXTERNAL, TempVar = VAR_TEMP, VarEnd = END_VAR, Constant = CONSTANT, Retain = RETAIN,
         Persistent = PERSISTENT, VarAt = AT, Abstract = ABSTRACT, Unknown = UnknownOrEmpty,
+        Struct = STRUCT, VarConfig = VAR_CONFIG, VarAccess = VAR_ACCESS,
         ST_Public = PUBLIC, ReservedPublic = PUBLIC, OP_PROPERTY_PUBLIC = PUBLIC,
         ST_Private = PRIVATE, ReservedPrivate = PRIVATE, OP_PROPERTY_PRIVATE = PRIVATE,
         ST_Protected = PROTECTED, ReservedProtected = PROTECTED, OP_PROPERTY_PROTECTED = PROTECTED,

@@ -4,5 +4,12 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 {
     public interface ISourcePosition
     {
+        /// <summary>The id of the line (of the object's text document).</summary>
+        long Position { get; }
+
+        /// <summary>The offset in the line.</summary>
+        short PositionOffset { get; }
+
+        short Length { get; }
     }
 }

@@ -46,8 +46,14 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         IsConstant,
         /// <summary>The declaration gives an initial value.</summary>
         IsValueInited,
+        /// <summary>The sections and qualifiers that the IEC text editor's tooltips name.</summary>
+        Global,
+        Temp,
+        Persistent,
+        Retain,
+        RetainAndPersistent,
         // Further spellings (last, so that no flag counts on from an alias).
-        Input = INPUT
+        Input = INPUT, Output = OUTPUT, InOut = IN_OUT, Constant = IsConstant
     }
 
     public interface IVariable2 : IVariable

@@ -37,6 +37,11 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         public int SourceLine { get; private set; }
     }
 
+    /// <summary>An empty token to hand to GetNext (the IEC text editor's name for it).</summary>
+    public class TokenBase : Token
+    {
+    }
+
     internal class IecScanner : IScanner
     {
         /// <summary>The reserved words of IEC 61131-3 (3rd edition), elementary type names among them; case is ignored.</summary>

@@ -133,6 +133,17 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             return null;
         }
 
+        /// <summary>Nothing is compiled, so no code refers to variables.</summary>
+        public IVarRef[] GetAllVarReferences(string stInstancePath, ICompileContext compileContext)
+        {
+            return null;
+        }
+
+        public IVarRef[] GetAllFlowVarReferences(string stInstancePath, ICompileContext compileContext)
+        {
+            return null;
+        }
+
         public IConverterFromIEC GetConverterFromIEC()
         {
             return new IecLiteralConverter(DisplayMode.Decimal);

@@ -193,6 +193,12 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         }
 
         public ICodeGeneratorAttributes CGAttributes { get; set; }
+
+        /// <summary>The stand-in's parse trees keep no source positions.</summary>
+        public ISourcePosition Position
+        {
+            get { return null; }
+        }
     }
 
     public abstract class Expression : ParseTreeElement, IExpression

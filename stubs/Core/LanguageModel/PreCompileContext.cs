@@ -10,14 +10,32 @@ using PELTELOR.ElreVia.Core.Objects;
 
 namespace PELTELOR.ElreVia.Core.LanguageModel
 {
-    internal class IdentifierInfo : IIdentifierInfo
+    internal class IdentifierInfo : IIdentifierInfo2
     {
         internal IdentifierInfo(IType type)
         {
             Type = type;
         }
 
+        /// <summary>The variable of the signature.</summary>
+        internal IdentifierInfo(IVariable variable, ISignature signature)
+            : this(variable.Type)
+        {
+            Variable = variable;
+            Signature = signature;
+        }
+
         public IType Type { get; private set; }
+
+        public string Name { get { return Variable != null ? Variable.OrgName : Signature != null ? Signature.OrgName : null; } }
+
+        public string Comment { get { return Variable != null ? Variable.Comment : null; } }
+
+        public IVariable Variable { get; private set; }
+
+        public ISignature Signature { get; private set; }
+
+        public ISignature ContainingSignature { get { return Signature; } }
     }
 
     /// <summary>Names are looked up in the whole context (the stand-in has no libraries).</summary>
@@ -201,7 +219,27 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         {
             ISignature2 signature = GetSignature(objectGuid) as ISignature2;
             IVariable variable = signature != null ? signature[stIdentifier] : null;
-            return variable != null ? new IIdentifierInfo[] { new IdentifierInfo(variable.Type) } : new IIdentifierInfo[0];
+            return variable != null ? new IIdentifierInfo[] { new IdentifierInfo(variable, signature) } : new IIdentifierInfo[0];
+        }
+
+        /// <summary>
+        /// The members of what the access path ("fb." or "fb.inner") names, seen from the object: the
+        /// variables of the signature of its type (the object's own variables for an empty path); the
+        /// stand-in's members are all variables, whatever the flags. Null where the path names nothing
+        /// with members.
+        /// </summary>
+        public IIdentifierInfo[] FindSubelements(Guid objectGuid, string stAccessPath, FindSubelementsFlags flags, out bool bIsImplementation)
+        {
+            bIsImplementation = false;
+            ISignature signature = GetSignature(objectGuid);
+            foreach (string stPart in (stAccessPath ?? string.Empty).Trim().TrimEnd('.').Split(new[] { '.' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                IVariable variable = signature == null ? null : signature.All.FirstOrDefault(v => string.Equals(v.OrgName, stPart.Trim(), StringComparison.OrdinalIgnoreCase));
+                signature = variable != null ? (variable.Type == null ? null : GetSignature(variable.Type.ToString())) : GetSignature(stPart.Trim());
+            }
+            if (signature == null)
+                return null;
+            return signature.All.Select(v => (IIdentifierInfo)new IdentifierInfo(v, signature)).ToArray();
         }
 
         /// <summary>An application's own names need no namespace.</summary>

@@ -46,12 +46,14 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         DEFAULTCLASS = 35,
         /// <summary>A single byte character (a value in a device scan reply).</summary>
         CHAR = 36,
+        /// <summary>A property (its accessors' value).</summary>
+        Property = 37,
 
         // Further spellings used by the parts.
         BOOL = Bool, BIT = Bit, BYTE = Byte, WORD = Word, DWORD = DWord, LWORD = LWord,
         SINT = SInt, INT = Int, DINT = DInt, LINT = LInt, USINT = USInt, UINT = UInt, UDINT = UDInt, ULINT = ULInt,
         REAL = Real, LREAL = LReal, STRING = String, WSTRING = WString, TIME = Time, LTIME = LTime, DATE = Date,
-        DT = DateAndTime, DATE_AND_TIME = DateAndTime, TOD = TimeOfDay, POINTER = Pointer, REFERENCE = Reference,
+        SubRange = Subrange, DT = DateAndTime, DATE_AND_TIME = DateAndTime, TOD = TimeOfDay, POINTER = Pointer, REFERENCE = Reference,
         ENUM = Enum, ARRAY = Array, VOID = Void, NONE = None,
         Dword = DWord, Lword = LWord, UDint = UDInt, BitString = Bitstring,
         T_BOOL = Bool, T_BIT = Bit, T_BYTE = Byte, T_WORD = Word, T_DWORD = DWord, T_LWORD = LWord,

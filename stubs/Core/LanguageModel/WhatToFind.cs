@@ -8,6 +8,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         WhatExpression,
         FindExpression = WhatExpression,
         EXPRESSION = WhatExpression,
-        FIND_LOCATED_EXPRESSION = WhatExpression
+        FIND_LOCATED_EXPRESSION = WhatExpression,
+        /// <summary>The identifier at the position, whose identifier infos the caller asks for next.</summary>
+        IdentifierInfos = WhatExpression
     }
 }

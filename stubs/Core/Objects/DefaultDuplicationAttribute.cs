@@ -53,7 +53,9 @@ namespace PELTELOR.ElreVia.Core.Objects
         /// <summary>The same as Deep: the value is copied (by its own Clone where it has one).</summary>
         Default = Deep,
         /// <summary>The same as NeverDuplicate: the clone gets the value as it is.</summary>
-        DoNotDuplicate = NeverDuplicate
+        DoNotDuplicate = NeverDuplicate,
+        /// <summary>The same as NeverDuplicate.</summary>
+        NoDuplication = NeverDuplicate
     }
 
     /// <summary>How GenericObject2.Clone copies the field; a field without it is copied Shallow.</summary>

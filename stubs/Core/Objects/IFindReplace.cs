@@ -26,4 +26,10 @@ namespace PELTELOR.ElreVia.Core.Objects
         /// <summary>The blocks with only the text of the selection searchable.</summary>
         SearchableTextBlock[] GetSearchableTextBlocks(long nPosition, int nLength);
     }
+
+    public interface IFindReplace3 : IFindReplace2
+    {
+        /// <summary>Replaces as Replace does; a message where it couldn't (else null).</summary>
+        PELTELOR.ElreVia.Core.Messages.IMessage Replace2(long nPosition, int nLength, string stReplacement);
+    }
 }

@@ -69,6 +69,8 @@ namespace PELTELOR.ElreVia.Core.Objects
         void CopyToStream(IPSNode[] nodes, Stream stream, Guid archiveWriterGuid, bool bRecursive, EventHandler<PSNodeEventArgs> progressHandler);
         bool CanPasteFromStream(Stream stream, Guid archiveReaderGuid);
         void PasteFromStream(Stream stream, Guid archiveReaderGuid, EventHandler<PSPasteEventArgs> progressHandler, EventHandler<PSPasteConflictEventArgs> conflictHandler, EventHandler<PSPasteSkipEventArgs> skipHandler);
+        /// <summary>A transaction of changes has ended (find and replace reads it through IProjectStructure2).</summary>
+        event EventHandler<PSChangedEventArgs> TransactionCompleted;
     }
 
     public interface IProjectStructure3 : IProjectStructure2
@@ -76,7 +78,6 @@ namespace PELTELOR.ElreVia.Core.Objects
         void CopyToStream(IPSNode[] nodes, Stream stream, Guid archiveWriterGuid, Profile profile, string stProfileName, bool bRecursive, EventHandler<PSNodeEventArgs> progressHandler, IArchiveReporter archiveReporter);
         event EventHandler<PSStartEventArgs> ChangeStarted;
         event EventHandler<PSStartEventArgs> TransactionStarted;
-        event EventHandler<PSChangedEventArgs> TransactionCompleted;
         event EventHandler<PSQueryRollbackEventArgs> QueryRollback;
         event EventHandler<PSAbortEventArgs> TransactionAborted;
     }

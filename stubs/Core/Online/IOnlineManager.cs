@@ -162,7 +162,11 @@ namespace PELTELOR.ElreVia.Core.Online
     }
     public interface IOnlineApplication10 : IOnlineApplication9 { }
     public interface IOnlineApplication11 : IOnlineApplication10 { }
-    public interface IOnlineApplication12 : IOnlineApplication11 { }
+    public interface IOnlineApplication12 : IOnlineApplication11
+    {
+        /// <summary>Flow control: the values show where the code was reached.</summary>
+        bool FlowControlEnabled { get; set; }
+    }
     public interface IOnlineApplication13 : IOnlineApplication12
     {
         event AfterApplicationDownload2EventHandler AfterApplicationDownload2;
@@ -399,7 +403,14 @@ namespace PELTELOR.ElreVia.Core.Online
             uint uiTargetVersion, string stNodeName, string stDeviceName, string stVendorName);
     }
     public interface IOnlineManager4 : IOnlineManager3 { }
-    public interface IOnlineManager5 : IOnlineManager4 { }
+    public interface IOnlineManager5 : IOnlineManager4
+    {
+        event OnChangingPreparedValuesEventHandler OnChangingPreparedValues;
+
+        event OnWritingVariablesEventHandler OnWritingVariables;
+
+        event OnForcingVariablesEventHandler OnForcingVariables;
+    }
     public interface IOnlineManager6 : IOnlineManager5 { }
     public interface IOnlineManager7 : IOnlineManager6 { }
     public interface IOnlineManager8 : IOnlineManager7

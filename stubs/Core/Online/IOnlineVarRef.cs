@@ -63,7 +63,8 @@ namespace PELTELOR.ElreVia.Core.Online
         DevStackUnderflow,
         DevTooComplex,
         DevUnsupportedOperator,
-        DevUnsupportedType
+        DevUnsupportedType,
+        OK = Ok
     }
 
     /// <summary>What a variable reference is (forced, a property call, not monitorable, ...).</summary>
@@ -76,7 +77,13 @@ namespace PELTELOR.ElreVia.Core.Online
         PropertyCall = 4,
         CallCanBeActivated = 8,
         PropertyGetActivated = 16,
-        TaskInfo = 32
+        TaskInfo = 32,
+        /// <summary>How the expression is accessed where it stands in the code (inline monitoring).</summary>
+        SimpleWatchExpression = 64,
+        IsReadAccess = 128,
+        IsWrittenAccess = 256,
+        IsAssignmentAccess = 512,
+        IsPropertyAccess = 1024
     }
 
     public delegate void OnlineVarRefEventHandler(IOnlineVarRef varRef);
@@ -104,6 +111,9 @@ namespace PELTELOR.ElreVia.Core.Online
 
         /// <summary>The value that the next write sends.</summary>
         object PreparedValue { get; set; }
+
+        /// <summary>The bytes of the value last read.</summary>
+        byte[] RawValue { get; }
 
         void ResumeMonitoring();
         void SuspendMonitoring();

@@ -21,6 +21,16 @@ namespace PELTELOR.ElreVia.Core.Options
         PathsData = User,
 
         /// <summary>The options of the plug-ins (the online manager's gateways): the user's options.</summary>
-        Plugin = User
+        Plugin = User,
+
+        /// <summary>The window layout (the editors' splitter positions per object): the user's options.</summary>
+        LayoutProfile = User,
+
+        /// <summary>The text editors' option pages (part 095): the user's options.</summary>
+        Text = User,
+
+        /// <summary>The environment options (Smart coding), find and replace's remembered choices and the
+        /// bookmarks of the last projects: the user's options.</summary>
+        Environment = User, ElreVia = User, Projects = User
     }
 }

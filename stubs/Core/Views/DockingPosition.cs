@@ -11,6 +11,7 @@ namespace PELTELOR.ElreVia.Core.Views
         Top = 0x4,
         Bottom = 0x8,
         Float = 0x10,
+        Floating = Float,
         Document = 0x20,
         All = Left | Right | Top | Bottom | Float | Document
     }

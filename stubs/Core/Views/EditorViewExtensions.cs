@@ -49,7 +49,10 @@ namespace PELTELOR.ElreVia.Core.Views
     {
         Normal,
         Panel1Minimized,
-        Panel2Minimized
+        Panel2Minimized,
+
+        Panel1Min = Panel1Minimized,
+        Panel2Min = Panel2Minimized
     }
 
     public interface IViewHasMovableSplitter

@@ -52,6 +52,12 @@ namespace PELTELOR.ElreVia.Core.Views
         /// <summary>The icon of the object's type from the loaded object and editor view factories: with bBaseTypes
         /// false only a factory of exactly that type, with true also one of a base type; null if none has one.</summary>
         Icon GetIconForObject(PELTELOR.ElreVia.Core.Objects.IMetaObjectStub mos, bool bBaseTypes);
+
+        /// <summary>All open editor views.</summary>
+        IEditorView[] GetEditorViews();
+
+        /// <summary>The open editor views of the object (an empty array where there is none).</summary>
+        IEditorView[] GetEditorViews(PELTELOR.ElreVia.Core.Objects.IMetaObjectStub mos);
     }
 
     public interface IFrame2 : IFrame
@@ -97,5 +103,27 @@ namespace PELTELOR.ElreVia.Core.Views
 
         /// <summary>Draws the user's eye to the view (its page title is marked until it is shown).</summary>
         void FlashView(IView view);
+
+        /// <summary>Whether the open view is shown (Hidden: not in the frame).</summary>
+        ViewVisibility GetVisibility(IView view);
+    }
+
+    public enum ViewVisibility
+    {
+        Visible,
+        Hidden
+    }
+
+    public interface IFrame10 : IFrame9
+    {
+    }
+
+    /// <summary>A frame whose views may float in windows of their own.</summary>
+    public interface IFrame11 : IFrame10
+    {
+        /// <summary>The bounds of the view's floating window (bScreen: in screen coordinates); empty where it doesn't float.</summary>
+        Rectangle GetFloatingRectangle(IView view, bool bScreen);
+
+        void SetFloatingRectangle(IView view, Rectangle rectangle, bool bScreen);
     }
 }

@@ -70,6 +70,9 @@ namespace PELTELOR.ElreVia.Core.Views
                 SystemInstances.Engine.EditorManager.SaveEditor(editorView.Editor, true);
                 SystemInstances.Engine.EditorManager.CloseEditor(editorView.Editor);
             }
+            // Mono moves the active control of a removed page into the tab control, which fails where it was the last page.
+            if (_viewArea.TabPages.Count == 1)
+                _viewArea.SelectedIndex = -1;
             _viewArea.TabPages.Remove(page);
             _views.RemoveAll(v => v.View == view);
             _editorViews.RemoveAll(v => v == view);
@@ -402,6 +405,14 @@ namespace PELTELOR.ElreVia.Core.Views
                 return Guid.Empty;
             }
 
+            public IEditorViewFactory GetEditorViewFactory(Guid factoryGuid)
+            {
+                IEditorViewFactory factory = ComponentManager.Singleton.CreateInstance(factoryGuid) as IEditorViewFactory;
+                if (factory == null)
+                    throw new ArgumentException("No editor view factory with the GUID " + factoryGuid.ToString("B") + " is loaded.");
+                return factory;
+            }
+
             public Guid[] ViewFactories
             {
                 get { return ComponentManager.Singleton.PlugInCache.GetTypesFast(typeof(IViewFactory).FullName, null).ToArray(); }
@@ -492,6 +503,23 @@ namespace PELTELOR.ElreVia.Core.Views
             OpenView(view.Control, mos.Name);
             OnViewOpened(view);
             return view;
+        }
+
+        public IEditorView[] GetEditorViews()
+        {
+            return _editorViews.Where(v => !v.Control.IsDisposed).ToArray();
+        }
+
+        public IEditorView[] GetEditorViews(PELTELOR.ElreVia.Core.Objects.IMetaObjectStub mos)
+        {
+            return GetEditorViews().Where(v => v.Editor.ProjectHandle == mos.ProjectHandle && v.Editor.ObjectGuid == mos.ObjectGuid).ToArray();
+        }
+
+        /// <summary>A view is shown while its page is in the view area.</summary>
+        public ViewVisibility GetVisibility(IView view)
+        {
+            TabPage page = view == null ? null : view.Control.Parent as TabPage;
+            return page != null && _viewArea.TabPages.Contains(page) ? ViewVisibility.Visible : ViewVisibility.Hidden;
         }
 
         public IView[] GetViews(Guid factoryGuid)

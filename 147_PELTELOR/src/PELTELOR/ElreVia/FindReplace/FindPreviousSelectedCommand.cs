@@ -95,7 +95,7 @@ namespace PELTELOR.ElreVia.FindReplace
 				// The selection's offset and length are passed by reference to GetContentString,
 				// which may change them.
 				SystemInstances.Engine.Frame.EditorViewInFront.GetSelection(out offset, out length);
-				string selectedBlock = projObj.Object.GetContentString(ref offset, ref length);
+				string selectedBlock = projObj.Object.GetContentString(ref offset, ref length, true);
 				// An empty selection, or no content, leaves everything unchanged.
 				if (selectedBlock != null && selectedBlock.Length > 0)
                 {

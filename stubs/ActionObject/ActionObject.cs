@@ -1,0 +1,199 @@
+// Part of the stand-in for the platform: the action object {8AC092E5-...} (a body of its own below a
+// POU; PLCopen import creates it by this GUID) and its factory, which adds it under a POU with the
+// body of an implementation language (ST where none is named).
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.ImplementationObject;
+using PELTELOR.ElreVia.POUObject;
+
+namespace PELTELOR.ElreVia.ActionObject
+{
+    [TypeGuid("{8AC092E5-3128-4e26-9E7E-11016C6684F2}")]
+    [StorageVersion("3.3.0.0")]
+    public class ActionObject : GenericObject2, IActionObject2
+    {
+        private static readonly Guid GUID_POUNAMESPACE = new Guid("{E5B60C93-5445-4e40-ADA9-CD9C005549B4}");
+
+        private IImplementationObject _implementation;
+        private IMetaObject _metaObject;
+        private readonly IdGenerator _idGen = new IdGenerator();
+
+        /// <summary>The ids of the body's lines.</summary>
+        private class IdGenerator : Utilities.DefaultUniqueIdGenerator, IUniqueIdGenerator
+        {
+        }
+
+        [DefaultSerialization("UniqueIdGenerator")]
+        [StorageVersion("3.3.0.0")]
+        [DefaultDuplication(DuplicationMethod.None)]
+        private string UniqueIdGeneratorString
+        {
+            get { return _idGen.StoreToString(); }
+            set { _idGen.RestoreFromString(value); }
+        }
+
+        [DefaultDuplication(DuplicationMethod.Deep)]
+        [DefaultSerialization("Implementation")]
+        [StorageVersion("3.3.0.0")]
+        public IImplementationObject Implementation
+        {
+            get { return _implementation; }
+            set
+            {
+                _implementation = value;
+                if (_implementation != null)
+                    _implementation.OwnerObject = this;
+            }
+        }
+
+        public void SetImplementation(IImplementationObject implementation)
+        {
+            Implementation = implementation;
+        }
+
+        public IMetaObject MetaObject
+        {
+            get { return _metaObject; }
+            set { _metaObject = value; }
+        }
+
+        public int CheckRelationships(IObject parentObject, IObject[] childObjects)
+        {
+            return AcceptsParentObject(parentObject) && (childObjects == null || childObjects.Length == 0) ? 0 : 1;
+        }
+
+        public bool CanRename
+        {
+            get { return true; }
+        }
+
+        public bool CheckName(string stName)
+        {
+            return !string.IsNullOrEmpty(stName) && (char.IsLetter(stName[0]) || stName[0] == '_')
+                && Array.TrueForAll(stName.ToCharArray(), c => char.IsLetterOrDigit(c) || c == '_');
+        }
+
+        public bool AcceptsParentObject(IObject parentObject)
+        {
+            return parentObject is IPOUObject;
+        }
+
+        public bool AcceptsChildObject(Type childObjectType)
+        {
+            return false;
+        }
+
+        public Guid Namespace
+        {
+            get { return GUID_POUNAMESPACE; }
+        }
+
+        public void HandleRenamed()
+        {
+        }
+
+        public string GetPositionText(long nPosition)
+        {
+            return _implementation == null ? null : _implementation.GetPositionText(nPosition);
+        }
+
+        public string GetContentString(ref long nPosition, ref int nLength, bool bWord)
+        {
+            return _implementation == null ? null : _implementation.GetContentString(ref nPosition, ref nLength, bWord);
+        }
+
+        public IEmbeddedObject[] EmbeddedObjects
+        {
+            get { return _implementation == null ? new IEmbeddedObject[0] : new IEmbeddedObject[] { _implementation }; }
+        }
+
+        public IUniqueIdGenerator UniqueIdGenerator
+        {
+            get { return _idGen; }
+        }
+    }
+
+    [TypeGuid("{3B8E4F27-6A1D-4C59-B0E2-7D5F9A13C846}")]
+    public class ActionObjectFactory : IObjectFactory
+    {
+        private static readonly Guid GUID_STIMPLEMENTATIONFACTORY = new Guid("{CC393387-A21C-4f68-A3E3-84C36951965D}");
+
+        public string Name
+        {
+            get { return "Action"; }
+        }
+
+        public string Description
+        {
+            get { return "An action of a POU."; }
+        }
+
+        public Icon SmallIcon
+        {
+            get { return null; }
+        }
+
+        public Icon LargeIcon
+        {
+            get { return null; }
+        }
+
+        public Guid Namespace
+        {
+            get { return new Guid("{E5B60C93-5445-4e40-ADA9-CD9C005549B4}"); }
+        }
+
+        public Type ObjectType
+        {
+            get { return typeof(ActionObject); }
+        }
+
+        public Type[] EmbeddedObjectTypes
+        {
+            get { return null; }
+        }
+
+        public string ObjectBaseName
+        {
+            get { return "Action"; }
+        }
+
+        public Control WizardPage
+        {
+            get { return null; }
+        }
+
+        public Control ObjectNameControl
+        {
+            get { return null; }
+        }
+
+        public bool AcceptsParentObject(IObject parentObject)
+        {
+            return parentObject is IPOUObject;
+        }
+
+        public IObject Create()
+        {
+            return Create(new string[0]);
+        }
+
+        /// <summary>The argument is the GUID of the implementation factory of the body (none: ST).</summary>
+        public IObject Create(params string[] stBatchArguments)
+        {
+            Guid factoryGuid = stBatchArguments != null && stBatchArguments.Length > 0 && !string.IsNullOrEmpty(stBatchArguments[0])
+                ? new Guid(stBatchArguments[0]) : GUID_STIMPLEMENTATIONFACTORY;
+            IImplementationObjectFactory factory = (IImplementationObjectFactory)ComponentManager.Singleton.CreateInstance(factoryGuid);
+            ActionObject action = new ActionObject();
+            action.Implementation = factory.Create();
+            return action;
+        }
+
+        public void ObjectCreated(int nProjectHandle, Guid objectGuid)
+        {
+        }
+    }
+}

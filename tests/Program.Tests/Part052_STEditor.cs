@@ -1,0 +1,60 @@
+using System;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.Views;
+using Xunit;
+
+namespace Program.Tests
+{
+    /// <summary>
+    /// Part 052 STEditor: the ST factories open a method (declaration above, body below) and an action
+    /// (its body) of a function block in their editors, which save what is typed.
+    /// </summary>
+    public class Part052_STEditor : IDisposable
+    {
+        static readonly Guid PouMethodFactory = new Guid("{FE026DD4-7A8C-4957-8914-469AC267B966}");
+        static readonly Guid ActionFactory = new Guid("{3B8E4F27-6A1D-4C59-B0E2-7D5F9A13C846}");
+
+        readonly EditorFrame _f = new EditorFrame();
+
+        public void Dispose()
+        {
+            _f.Dispose();
+        }
+
+        [Fact]
+        public void AMethodOpensInItsEditorAndSaves()
+        {
+            Guid fb = _f.P.AddPou("FB1", "FUNCTION_BLOCK FB1\nVAR\nEND_VAR\n");
+            Guid method = _f.P.Add(PouMethodFactory, fb, "M1", Guid.Empty.ToString(), "METHOD M1 : INT\n", LanguageObjectProject.StFactory.ToString());
+            IEditorView view = _f.Open(method);
+            Assert.Equal("MethodEditor", view.GetType().Name);
+            Assert.Equal("FB1.M1", view.Caption);
+            Assert.Contains("METHOD M1 : INT", EditorFrame.Text(view.Panes[0]));
+            EditorFrame.Type(view.Panes[1], "M1 := 7;");
+            _f.Frame.CloseView(view);
+
+            _f.P.Reopen();
+            view = _f.Open(method);
+            Assert.Contains("M1 := 7;", EditorFrame.Text(view.Panes[1]));
+        }
+
+        [Fact]
+        public void AnActionOpensWithItsBodyAlone()
+        {
+            Guid fb = _f.P.AddPou("FB1", "FUNCTION_BLOCK FB1\nVAR\nEND_VAR\n");
+            IObjectFactory factory = (IObjectFactory)ComponentManager.Singleton.CreateInstance(ActionFactory);
+            Guid action = SystemInstances.ObjectMgr.AddObject(_f.P.Project.Handle, fb, Guid.NewGuid(), factory.Create(), "A1", -1);
+            IEditorView view = _f.Open(action);
+            Assert.Equal("ActionEditor", view.GetType().Name);
+            Assert.Single(view.Panes);
+            EditorFrame.Type(view.Panes[0], "x := 1;");
+            _f.Frame.CloseView(view);
+
+            _f.P.Reopen();
+            view = _f.Open(action);
+            Assert.Contains("x := 1;", EditorFrame.Text(view.Panes[0]));
+        }
+    }
+}

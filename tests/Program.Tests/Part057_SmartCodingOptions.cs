@@ -1,0 +1,82 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Options;
+using PELTELOR.ElreVia.Core.Views;
+using Xunit;
+
+namespace Program.Tests
+{
+    /// <summary>
+    /// Part 057, the Smart coding page of Tools > Options: its switches are stored in the user's
+    /// options, which the program saves at its end and reads at its next start.
+    /// </summary>
+    public class Part057_SmartCodingOptions
+    {
+        private const string SUB_KEY = "{24F0D403-55B9-41af-A07F-8C46BDAEEF8E}";
+
+        /// <summary>Opens Tools > Options at the Smart coding page; handler works on the page's check boxes.</summary>
+        private static void OnSmartCodingPage(Action<Func<string, CheckBox>> handler)
+        {
+            using (OptionsDialog dialog = new OptionsDialog())
+            {
+                int index = dialog.Editors.Select(e => e.Name).ToList().IndexOf("Smart coding");
+                Assert.True(index >= 0, "Smart coding is listed");
+                dialog.Show();
+                dialog.ShowEditor(index);
+                Application.DoEvents();
+                handler(stName => (CheckBox)dialog.Controls.Find(stName, true).Single());
+                ((Button)dialog.AcceptButton).PerformClick();
+                Assert.Equal(DialogResult.OK, dialog.DialogResult);
+            }
+        }
+
+        [Fact]
+        public void AutoDeclareTurnedOff_StaysOffAfterARestart()
+        {
+            Platform.Start();
+            string stOldConfig = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
+            string stConfig = Path.Combine(Path.GetTempPath(), "part057-" + Guid.NewGuid().ToString("N"));
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", stConfig);
+            IOptionKey user = SystemInstances.OptionStorage.GetRootKey(OptionRoot.User);
+            try
+            {
+                OnSmartCodingPage(box =>
+                {
+                    box("_enableAutoDeclareCheckBox").Checked = false;
+                    box("_enableIntelliSenseCheckBox").Checked = false;
+                    Assert.False(box("_enableCoolIntelliSenseCheckBox").Enabled);
+                });
+                Assert.Equal(false, user.OpenSubKey(SUB_KEY)["EnableAutoDeclare"]);
+
+                // Saved as the program saves its user options at its end; the program's next start
+                // reads them and saves them again at its end.
+                string stFile = ((IEngine7)SystemInstances.Engine).GetUserOptionFilePath(Environment.UserName);
+                Directory.CreateDirectory(Path.GetDirectoryName(stFile));
+                using (FileStream stream = File.Create(stFile))
+                    SystemInstances.OptionStorage.Save(OptionRoot.User, stream);
+                user.DeleteSubKey(SUB_KEY);
+                Platform.Run run = Platform.RunProgram(120000, "--noUI", "--profile=\"Standard\"");
+                Assert.True(run.ExitCode == 0, run.Output + run.Error);
+
+                // A start with the saved options shows the switch off.
+                using (FileStream stream = File.OpenRead(stFile))
+                    ((IOptionStorage2)SystemInstances.OptionStorage).Load(OptionRoot.User, stream);
+                OnSmartCodingPage(box =>
+                {
+                    Assert.False(box("_enableAutoDeclareCheckBox").Checked);
+                    Assert.True(box("_enableAutoFormatCheckBox").Checked);
+                });
+            }
+            finally
+            {
+                SystemInstances.OptionStorage.GetRootKey(OptionRoot.User).DeleteSubKey(SUB_KEY);
+                Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", stOldConfig);
+                if (Directory.Exists(stConfig))
+                    Directory.Delete(stConfig, true);
+            }
+        }
+    }
+}

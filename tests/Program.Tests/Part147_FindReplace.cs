@@ -1,0 +1,105 @@
+using System;
+using System.Linq;
+using System.Windows.Forms;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Commands;
+using PELTELOR.ElreVia.Core.Messages;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.Views;
+using PELTELOR.ElreVia.POUObject;
+using PELTELOR.ElreVia.STObject;
+using PELTELOR.ElreVia.VarDeclObject;
+using Xunit;
+
+namespace Program.Tests
+{
+    /// <summary>
+    /// Part 147, find and replace: the Find and Replace commands open their views in the frame; Find All
+    /// and Replace All there search the objects of the scope (the entire project) and list each place in
+    /// the find results of the message storage.
+    /// </summary>
+    public class Part147_FindReplace : IDisposable
+    {
+        private static readonly Guid FindCommand = new Guid("{6E684418-BFB4-4ff0-AB89-385AA724BB03}");
+        private static readonly Guid ReplaceCommand = new Guid("{1B03871F-4700-48c4-904F-ADCAA4A5BC6D}");
+
+        private readonly LanguageObjectProject _project = new LanguageObjectProject();
+        private readonly MainFrame _frame = new MainFrame();
+        private readonly Guid _fb;
+
+        public Part147_FindReplace()
+        {
+            SystemInstances.Engine.Frame = _frame;
+            _frame.Show();
+            _fb = _project.AddPou("FB", "FUNCTION_BLOCK FB\nVAR\n\tcounter : INT;\nEND_VAR\n");
+            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_project.Project.Handle, _fb);
+            ((ISTImplementationObject)((IPOUObject)mo.Object).Implementation).TextDocument.Text = "x := 1;\ncounter := counter + 1;";
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+        }
+
+        public void Dispose()
+        {
+            SystemInstances.Engine.Frame = null;
+            _frame.Dispose();
+            _project.Dispose();
+        }
+
+        /// <summary>Runs the command as the menu does; its view is the one in front.</summary>
+        private Control OpenView(Guid command)
+        {
+            ICommand cmd = SystemInstances.Engine.CommandManager.GetCommand(command);
+            cmd.ExecuteBatch(cmd.CreateBatchArguments());
+            return _frame.ActiveView.Control;
+        }
+
+        private static void Type(Control view, string stName, string stText)
+        {
+            view.Controls.Find(stName, true).Single().Text = stText;
+        }
+
+        private static void Click(Control view, string stName)
+        {
+            Button button = (Button)view.Controls.Find(stName, true).Single();
+            Assert.True(button.Enabled, stName);
+            button.PerformClick();
+        }
+
+        private static IMessage[] Results(string stSearch)
+        {
+            IMessageCategory category = SystemInstances.MessageStorage.Categories.Single(c => c.Text != null && c.Text.StartsWith(stSearch));
+            return SystemInstances.MessageStorage.GetMessages(category);
+        }
+
+        private string Declaration()
+        {
+            return ((ITextVarDeclObject)((IPOUObject)_project.Read(_fb).Object).Interface).TextDocument.Text;
+        }
+
+        private string Body()
+        {
+            return ((ISTImplementationObject)((IPOUObject)_project.Read(_fb).Object).Implementation).TextDocument.Text;
+        }
+
+        [Fact]
+        public void FindAllListsDeclarationAndBody_ReplaceAllReplacesThem()
+        {
+            Control find = OpenView(FindCommand);
+            Type(find, "_findWhatComboBox", "counter");
+            Click(find, "_findAllButton");
+            IMessage[] results = Results("Find 'counter'");
+            Assert.Equal("FindResults1MessageCategory", SystemInstances.MessageStorage.Categories.Single(c => c.Text == "Find 'counter' (Entire project)").GetType().Name);
+            IMessage[] places = results.Where(m => m.ObjectGuid == _fb).ToArray();
+            Assert.Equal(new[] { "\tcounter : INT;", "counter := counter + 1;", "counter := counter + 1;" }, places.Select(m => m.Text));
+            Assert.Equal(new short[] { 1, 0, 11 }, places.Select(m => (short)m.GetType().GetProperty("PositionOffset").GetValue(m)));
+            Assert.Equal("3 occurrence(s) found in 1 of 1 object(s) searched", results.Last().Text);
+
+            Control replace = OpenView(ReplaceCommand);
+            Assert.Equal("counter", replace.Controls.Find("_findWhatComboBox", true).Single().Text);
+            Type(replace, "_replaceWithComboBox", "count");
+            Click(replace, "_replaceAllButton");
+            Assert.Equal(3, Results("Replace 'counter' with 'count'").Count(m => m.ObjectGuid == _fb));
+            Assert.Equal("FUNCTION_BLOCK FB\nVAR\n\tcount : INT;\nEND_VAR\n", Declaration());
+            Assert.Equal("x := 1;\ncount := count + 1;", Body());
+        }
+    }
+}
