@@ -40,7 +40,7 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void GatewayOnThisMachineConnectsAndResolvesTheStandInDeviceAtItsAddressOnly()
+        public void GatewayOnThisMachineConnectsAndFindsTheStandInDeviceAtItsAddressOnly()
         {
             IGatewayClient client = Client();
             GatewayDriver driver = (GatewayDriver)client.GetGatewayDrivers()[0];
@@ -52,7 +52,9 @@ namespace Program.Tests
             EnumDevicesCallback callback = (device, result) => found.Add(device.Address + " " + device.Name);
             connection.EndResolveAddress(connection.BeginResolveAddress(2, new byte[] { 0x00, 0x01 }, callback, null, null));
             connection.EndResolveAddress(connection.BeginResolveAddress(2, new byte[] { 0x00, 0x02 }, callback, null, null));
-            Assert.Equal(new[] { "0001 " + System.Net.Dns.GetHostName() }, found.ToArray());
+            connection.EndEnumDevices(connection.BeginEnumDevices(callback, null, null));
+            string stDevice = "0001 " + System.Net.Dns.GetHostName();
+            Assert.Equal(new[] { stDevice, stDevice }, found.ToArray());
 
             connection.EndDisconnect(connection.BeginDisconnect(null, null));
             Assert.False(connection.IsConnected);

@@ -114,10 +114,19 @@ namespace Program.Tests
                 Assert.True(dialog.SavePages());
             }
             IOptionKey key = SystemInstances.OptionStorage.GetRootKey(OptionRoot.User).CreateSubKey("{E364D5B6-081C-495e-B183-7B798ACF5144}");
-            Assert.Equal(7, key["TabSize"]);
-            Assert.Equal(false, key["NoTabs"]);
-            Assert.Equal(Color.FromArgb(255, 10, 20, 30).ToArgb(), key["KeywordForegroundColor"]);
-            Assert.Equal((int)FontStyle.Bold, key["KeywordFontStyle"]);
+            try
+            {
+                Assert.Equal(7, key["TabSize"]);
+                Assert.Equal(false, key["NoTabs"]);
+                Assert.Equal(Color.FromArgb(255, 10, 20, 30).ToArgb(), key["KeywordForegroundColor"]);
+                Assert.Equal((int)FontStyle.Bold, key["KeywordFontStyle"]);
+            }
+            finally
+            {
+                // The options of the test process are shared by the tests that run after this one.
+                foreach (string stName in new[] { "TabSize", "NoTabs", "KeywordForegroundColor", "KeywordBackgroundColor", "KeywordFontStyle" })
+                    key.DeleteValue(stName);
+            }
         }
 
         static ITextDocument Body(IMetaObject mo)

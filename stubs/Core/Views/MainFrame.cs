@@ -39,6 +39,9 @@ namespace PELTELOR.ElreVia.Core.Views
             AddPropertiesMenu();
             _viewArea.SelectedIndexChanged += (s, e) =>
             {
+                IEditorView editorView = EditorViewOfPage(_viewArea.SelectedTab);
+                if (editorView != null)
+                    _lastEditorViewInFront = editorView;
                 if (ActiveViewChanged != null)
                     ActiveViewChanged(this, EventArgs.Empty);
             };
@@ -421,13 +424,25 @@ namespace PELTELOR.ElreVia.Core.Views
 
         private readonly List<IEditorView> _editorViews = new List<IEditorView>();
 
-        /// <summary>The open editor view whose page is in front.</summary>
+        private IEditorView _lastEditorViewInFront;
+
+        private IEditorView EditorViewOfPage(TabPage page)
+        {
+            return page == null ? null : _editorViews.FirstOrDefault(v => !v.Control.IsDisposed && v.Control.Parent == page);
+        }
+
+        /// <summary>The open editor view whose page is in front; while the page of a view (find, messages) is in
+        /// front, the editor view that was in front last, as the editors stay in front beside the docked views.</summary>
         public IEditorView EditorViewInFront
         {
             get
             {
                 TabPage page = _viewArea.SelectedTab;
-                return page == null ? null : _editorViews.FirstOrDefault(v => !v.Control.IsDisposed && v.Control.Parent == page);
+                IEditorView editorView = EditorViewOfPage(page);
+                if (editorView == null && page != null && _views.Any(v => v.View.Control.Parent == page)
+                    && _editorViews.Contains(_lastEditorViewInFront) && !_lastEditorViewInFront.Control.IsDisposed)
+                    editorView = _lastEditorViewInFront;
+                return editorView;
             }
             set
             {
