@@ -10,8 +10,8 @@ using Xunit;
 namespace Program.Tests
 {
     /// <summary>
-    /// Part 057, the Smart coding page of Tools > Options: its switches are stored in the user's
-    /// options, which the program saves at its end and reads at its next start.
+    /// Part 057, the Smart coding page of Tools > Options: its switches are stored in the environment
+    /// (machine) options, which the program saves at its end and reads at its next start.
     /// </summary>
     public class Part057_SmartCodingOptions
     {
@@ -40,7 +40,7 @@ namespace Program.Tests
             string stOldConfig = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
             string stConfig = Path.Combine(Path.GetTempPath(), "part057-" + Guid.NewGuid().ToString("N"));
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", stConfig);
-            IOptionKey user = SystemInstances.OptionStorage.GetRootKey(OptionRoot.User);
+            IOptionKey environment = SystemInstances.OptionStorage.GetRootKey(OptionRoot.Environment);
             try
             {
                 OnSmartCodingPage(box =>
@@ -49,21 +49,21 @@ namespace Program.Tests
                     box("_enableIntelliSenseCheckBox").Checked = false;
                     Assert.False(box("_enableCoolIntelliSenseCheckBox").Enabled);
                 });
-                Assert.Equal(false, user.OpenSubKey(SUB_KEY)["EnableAutoDeclare"]);
+                Assert.Equal(false, environment.OpenSubKey(SUB_KEY)["EnableAutoDeclare"]);
 
-                // Saved as the program saves its user options at its end; the program's next start
-                // reads them and saves them again at its end.
-                string stFile = ((IEngine7)SystemInstances.Engine).GetUserOptionFilePath(Environment.UserName);
+                // Saved as the program saves its machine options at its end (beside the user's); the
+                // program's next start reads them and saves them again at its end.
+                string stFile = Path.Combine(Path.GetDirectoryName(((IEngine7)SystemInstances.Engine).GetUserOptionFilePath(Environment.UserName)), "Machine.opt");
                 Directory.CreateDirectory(Path.GetDirectoryName(stFile));
                 using (FileStream stream = File.Create(stFile))
-                    SystemInstances.OptionStorage.Save(OptionRoot.User, stream);
-                user.DeleteSubKey(SUB_KEY);
+                    SystemInstances.OptionStorage.Save(OptionRoot.Environment, stream);
+                environment.DeleteSubKey(SUB_KEY);
                 Platform.Run run = Platform.RunProgram(120000, "--noUI", "--profile=\"Standard\"");
                 Assert.True(run.ExitCode == 0, run.Output + run.Error);
 
                 // A start with the saved options shows the switch off.
                 using (FileStream stream = File.OpenRead(stFile))
-                    ((IOptionStorage2)SystemInstances.OptionStorage).Load(OptionRoot.User, stream);
+                    ((IOptionStorage2)SystemInstances.OptionStorage).Load(OptionRoot.Environment, stream);
                 OnSmartCodingPage(box =>
                 {
                     Assert.False(box("_enableAutoDeclareCheckBox").Checked);
@@ -72,7 +72,7 @@ namespace Program.Tests
             }
             finally
             {
-                SystemInstances.OptionStorage.GetRootKey(OptionRoot.User).DeleteSubKey(SUB_KEY);
+                SystemInstances.OptionStorage.GetRootKey(OptionRoot.Environment).DeleteSubKey(SUB_KEY);
                 Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", stOldConfig);
                 if (Directory.Exists(stConfig))
                     Directory.Delete(stConfig, true);

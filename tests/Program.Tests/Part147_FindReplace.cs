@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Windows.Forms;
+using PELTELOR.ElreVia.Controls.Controls;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Commands;
 using PELTELOR.ElreVia.Core.Messages;
@@ -25,10 +26,14 @@ namespace Program.Tests
 
         private readonly LanguageObjectProject _project = new LanguageObjectProject();
         private readonly MainFrame _frame = new MainFrame();
+        private readonly MessageRecorder _messages = new MessageRecorder();
+        private readonly IMessageService _originalMessages;
         private readonly Guid _fb;
 
         public Part147_FindReplace()
         {
+            _originalMessages = SystemInstances.Engine.MessageService;
+            ((IEngine2)SystemInstances.Engine).SetMessageService(_messages);
             SystemInstances.Engine.Frame = _frame;
             _frame.Show();
             _fb = _project.AddPou("FB", "FUNCTION_BLOCK FB\nVAR\n\tcounter : INT;\nEND_VAR\n");
@@ -39,6 +44,7 @@ namespace Program.Tests
 
         public void Dispose()
         {
+            ((IEngine2)SystemInstances.Engine).SetMessageService(_originalMessages);
             SystemInstances.Engine.Frame = null;
             _frame.Dispose();
             _project.Dispose();
@@ -78,6 +84,46 @@ namespace Program.Tests
         private string Body()
         {
             return ((ISTImplementationObject)((IPOUObject)_project.Read(_fb).Object).Implementation).TextDocument.Text;
+        }
+
+        private static System.Collections.Generic.IEnumerable<Control> Descendants(Control control)
+        {
+            foreach (Control child in control.Controls)
+            {
+                yield return child;
+                foreach (Control grandChild in Descendants(child))
+                    yield return grandChild;
+            }
+        }
+
+        /// <summary>Clicks the button of the view, brought to the front first as a click on its page does.</summary>
+        private void ClickInFront(IView view, string stName)
+        {
+            _frame.ActiveView = view;
+            Click(view.Control, stName);
+        }
+
+        [Fact]
+        public void FindNextSelectsEachPlaceInTheEditor_AndTellsWhenItIsBackAtTheStart()
+        {
+            OpenView(FindCommand);
+            IView find = _frame.ActiveView;
+            Type(find.Control, "_findWhatComboBox", "counter");
+            ClickInFront(find, "_findNextButton");
+            SynEdControl[] editors = Descendants(_frame.EditorViewInFront.Control).OfType<SynEdControl>().ToArray();
+            SynEdControl declaration = editors.Single(e => e.Text.StartsWith("FUNCTION_BLOCK"));
+            SynEdControl body = editors.Single(e => e.Text.StartsWith("x := 1;"));
+            Assert.Equal("counter", declaration.SelectedText);
+            Assert.Equal(declaration.Buffer.GetLineStartOffset(2) + 1, declaration.CaretPosition);
+
+            ClickInFront(find, "_findNextButton");
+            Assert.Equal("counter", body.SelectedText);
+            Assert.Equal(body.Buffer.GetLineStartOffset(1), body.CaretPosition);
+            ClickInFront(find, "_findNextButton");
+            Assert.Equal(body.Buffer.GetLineStartOffset(1) + 11, body.CaretPosition);
+            Assert.Empty(_messages.Informations);
+            ClickInFront(find, "_findNextButton");
+            Assert.Equal(new[] { "The search has reached its starting point." }, _messages.Informations);
         }
 
         [Fact]

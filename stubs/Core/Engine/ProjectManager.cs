@@ -304,6 +304,15 @@ namespace PELTELOR.ElreVia.Core.Engine
             {
                 if (_bClosed)
                     return;
+                // The editors of the project's objects close with it (their views in the frame too).
+                foreach (IEditor editor in SystemInstances.Engine.EditorManager.GetEditors().Where(e => e.ProjectHandle == Handle))
+                {
+                    Views.IFrame frame = SystemInstances.Engine.Frame;
+                    if (editor is Views.IEditorView && frame != null && frame.GetEditorViews().Contains((Views.IEditorView)editor))
+                        frame.CloseView((Views.IEditorView)editor);
+                    else
+                        SystemInstances.Engine.EditorManager.CloseEditor(editor);
+                }
                 ObjectMgr.CloseProject(Handle);
                 External.FileReferenceManager.Singleton.Closed(Handle);
                 _bClosed = true;

@@ -29,8 +29,11 @@ namespace PELTELOR.ElreVia.Core.Options
         /// <summary>The text editors' option pages (part 095): the user's options.</summary>
         Text = User,
 
-        /// <summary>The environment options (Smart coding), find and replace's remembered choices and the
-        /// bookmarks of the last projects: the user's options.</summary>
-        Environment = User, ElreVia = User, Projects = User
+        /// <summary>Find and replace's remembered choices and the bookmarks of the last projects: the user's options.</summary>
+        ElreVia = User, Projects = User,
+
+        /// <summary>The environment options (the Smart coding page): the machine's options, where the IEC text
+        /// editor reads the Smart coding switches.</summary>
+        Environment = Machine
     }
 }
