@@ -121,6 +121,28 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void MouseOverTheTreeRightAfterTheProjectClosesRedrawsNoNodeOfIt()
+        {
+            // A navigator with no project of its own follows the primary project.
+            INavigatorControl navigator = (INavigatorControl)ComponentManager.Singleton.CreateInstance(GUID_NAVIGATORCONTROL);
+            navigator.SetContent(-1, GUID_POUSVIEW, null, null);
+            _frame.OpenView(navigator.Control, "POUs");
+            _frame.Show();
+            Guid library = AddFolder("Library");
+            Application.DoEvents();
+            object model = navigator.GetType().GetField("_model", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(navigator);
+            MethodInfo setHoveredNode = model.GetType().GetMethod("SetHoveredNode");
+            setHoveredNode.Invoke(model, new[] { model.GetType().GetMethod("GetObjectNode").Invoke(model, new object[] { library }) });
+
+            _project.Close();
+            // The mouse leaves the node before the program is idle again.
+            setHoveredNode.Invoke(model, new object[] { null });
+            Application.DoEvents();
+
+            Assert.Empty(navigator.AllSVNodes);
+        }
+
+        [Fact]
         public void FolderAddedLaterAppearsAndARemovedOneGoes()
         {
             INavigatorControl navigator = ShowNavigator();

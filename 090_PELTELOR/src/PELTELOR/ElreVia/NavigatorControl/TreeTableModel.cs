@@ -204,6 +204,8 @@ namespace PELTELOR.ElreVia.NavigatorControl
 				_queuedNodesToUpdate.Clear();
 				_objectNodes.Clear();
 				_topLevelNode = null;
+				// The hovered node belongs to the old tree; its object may be gone.
+				_hoveredNode = null;
 				UnderlyingModel.ClearRootNodes();
 				int nProjectHandle = GetEffectiveProjectHandle();
 				IProjectModel projectModel = (nProjectHandle >= 0 && SystemInstances.ObjectMgr.ExistsProject(nProjectHandle)) ? ProjectModel : null;
@@ -335,13 +337,15 @@ namespace PELTELOR.ElreVia.NavigatorControl
 			_attachedStructuredView = null;
 		}
 
-		/// <summary>A tree that follows the primary project listens to the new one and is built anew.</summary>
+		/// <summary>A tree that follows the primary project listens to the new one and is built anew at once:
+		/// the old tree's objects are gone, and a mouse move would draw them.</summary>
 		private void OnPrimaryProjectSwitched(IProject oldProject, IProject newProject)
 		{
 			if (_nProjectHandle >= 0)
 				return;
 			AttachToEvents();
 			_bRefillQueued = true;
+			ProcessQueuedNodesToUpdate();
 		}
 
 		private void OnNodeAdded(object sender, SVNodeEventArgs e)
