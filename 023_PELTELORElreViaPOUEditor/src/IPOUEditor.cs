@@ -9,5 +9,7 @@ namespace PELTELOR.ElreVia.POUEditor
 	{
 		/// <summary>Sets the sub editor of the implementation; must be called before the editor is used.</summary>
 		void Initialize(IEditorView implementationEditorView);
+
+		IEditorView ImplementationEditorView { get; }
 	}
 }

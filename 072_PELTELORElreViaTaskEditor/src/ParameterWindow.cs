@@ -6,10 +6,8 @@ using System.Windows.Forms;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Views;
-using PELTELOR.ElreVia.Core.Application;
 using PELTELOR.ElreVia.TaskConfig;
 using PELTELOR.ElreVia.Controls;
-using PELTELOR.ElreVia.Controls.Collections;
 using PELTELOR.ElreVia.Controls.Menus;
 using PELTELOR.ElreVia.Controls.Controls;
 

@@ -3,15 +3,14 @@ using System;
 using PELTELOR.ElreVia;
 using PELTELOR.ElreVia.Controls.Controls;
 using PELTELOR.ElreVia.Core;
+using static PELTELOR.ElreVia.Core.SystemInstances;
 using PELTELOR.ElreVia.Core.Online;
 using PELTELOR.ElreVia.TaskConfig;
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.SystemInstances;
 using PELTELOR.ElreVia.Core.Views;
 using System.Drawing;
 using System.Windows.Forms;
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Core.Document;
 using PELTELOR.ElreVia.Core.LanguageModel;
 #endregion
 

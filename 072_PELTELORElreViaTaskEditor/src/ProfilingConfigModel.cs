@@ -1,9 +1,9 @@
 using System;
+using static PELTELOR.ElreVia.Core.SystemInstances;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Controls.Controls;
 using PELTELOR.ElreVia.TaskConfig;
 using System.Windows.Forms;
-using PELTELOR.ElreVia.Core.SystemInstances;
 
 namespace PELTELOR.ElreVia.TaskEditor
 {

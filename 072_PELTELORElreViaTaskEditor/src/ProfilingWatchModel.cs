@@ -5,7 +5,6 @@ using PELTELOR.ElreVia.Controls;
 using System.Windows.Forms;
 using PELTELOR.ElreVia.Controls.Controls;
 using PELTELOR.ElreVia.Core.Online;
-using PELTELOR.ElreVia.Utilities.Strings;
 using PELTELOR.ElreVia.Core.LanguageModel;
 
 namespace PELTELOR.ElreVia.TaskEditor

@@ -3,13 +3,13 @@ using System;
 using PELTELOR.ElreVia;
 using PELTELOR.ElreVia.Controls.Controls;
 using PELTELOR.ElreVia.Core;
+using static PELTELOR.ElreVia.Core.SystemInstances;
 using PELTELOR.ElreVia.Core.Online;
 using System.Drawing;
 using System.Collections;
 using PELTELOR.ElreVia.Core.Views;
 using PELTELOR.ElreVia.TaskConfig;
 using PELTELOR.ElreVia.Core.LanguageModel;
-using PELTELOR.ElreVia.Core.SystemInstances;
 #endregion
 
 namespace PELTELOR.ElreVia.TaskEditor
@@ -66,10 +66,10 @@ namespace PELTELOR.ElreVia.TaskEditor
 		{
 			System.Drawing.Icon icon;
 			icon = Engine.ResourceManager.GetIcon(typeof(ProfilingWatchNode), "PELTELOR.ElreVia.TaskEditor.Resources.ProfilerTimingIcon.ico");
-			IMAGE_TIMING = Image.FromHicon(icon.Handle);			
+			IMAGE_TIMING = Bitmap.FromHicon(icon.Handle);			
 					
 			icon = Engine.ResourceManager.GetIcon(typeof(ProfilingWatchNode), "PELTELOR.ElreVia.TaskEditor.Resources.ProfilerCoverageIcon.ico"); 
-			IMAGE_COVERAGE = Image.FromHicon(icon.Handle);
+			IMAGE_COVERAGE = Bitmap.FromHicon(icon.Handle);
 		}
 
 		private string _stCoverage = string.Empty;

@@ -573,7 +573,7 @@ namespace PELTELOR.ElreVia.TaskEditor
 				IScanner scanner = SystemInstances.LanguageModelMgr.CreateScanner(snippet, false, false, false, false);
 				Debug.Assert(scanner != null);
 
-				IToken token = new IToken();
+				IToken token = null;
 				Operator  op = Operator.NONE;
 				// Scanning stops at the first operator token. A declaration with no operator token
 				// leaves op at NONE and is rejected.
@@ -636,7 +636,7 @@ namespace PELTELOR.ElreVia.TaskEditor
 				IScanner scanner = SystemInstances.LanguageModelMgr.CreateScanner(snippet, false, false, false, false);
 				Debug.Assert(scanner != null);
 
-				IToken token = new IToken();
+				IToken token = null;
 				Operator op = Operator.NONE;
 				while (scanner.GetNext(ref token) !=  TokenType.EOF)
 				{
@@ -738,7 +738,7 @@ namespace PELTELOR.ElreVia.TaskEditor
 			if (!string.IsNullOrEmpty(tickVal))
 			{
 				uint cycValue = 0;
-				if (itaskChecker3.ScanDurationUs(tickVal, ref cycValue))
+				if (itaskChecker3.ScanDurationUs(tickVal, out cycValue))
 					_iecInterval.SystemTickUs = cycValue;
 			}
 

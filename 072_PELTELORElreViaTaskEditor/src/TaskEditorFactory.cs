@@ -5,7 +5,6 @@ using System.Drawing;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Views;
-using PELTELOR.ElreVia.Core.Application;
 using PELTELOR.ElreVia.Core;
 
 namespace PELTELOR.ElreVia.TaskEditor

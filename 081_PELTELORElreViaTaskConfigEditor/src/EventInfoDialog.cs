@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using PELTELOR.ElreVia.DeviceObject;
 using PELTELOR.ElreVia.TaskConfig;
-using PELTELOR.ElreVia.Core.SysConfObject;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.POUObject;

@@ -1,10 +1,8 @@
 using System;
 using PELTELOR.ElreVia.Controls.Controls;
-using PELTELOR.ElreVia.Controls.Utilities;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Commands;
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Core.Interfaces;
 using PELTELOR.ElreVia.Core.Views;
 using PELTELOR.ElreVia.ApplicationObject;
 using PELTELOR.ElreVia.GVLObject;

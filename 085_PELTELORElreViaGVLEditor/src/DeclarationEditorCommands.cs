@@ -1,18 +1,15 @@
 using System;
 using System.Text;
 using PELTELOR.ElreVia.Controls.Controls;
-using PELTELOR.ElreVia.Controls.Utilities;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Commands;
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Core.Interfaces;
 using PELTELOR.ElreVia.Core.Views;
 using PELTELOR.ElreVia.ApplicationObject;
 using PELTELOR.ElreVia.GVLObject;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Utilities;
 using PELTELOR.ElreVia.Core.Online;
-using PELTELOR.ElreVia.Core.SettingsStorage;
 using PELTELOR.ElreVia.OnlineUI;
 
 namespace PELTELOR.ElreVia.GVLEditor

@@ -544,7 +544,7 @@ namespace PELTELOR.ElreVia.GVLEditor
 			foreach (ApplicationObject.INetVarParameter varParam in aVarParam)
 			{
 				string stParamValue = string.Empty;
-				if (gvlObject.NetVarProperties.GetParameterValue(varParam.Name, ref stParamValue))
+				if (gvlObject.NetVarProperties.GetParameterValue(varParam.Name, out stParamValue))
 					varParam.Value = stParamValue;
 					
 			}

@@ -22,7 +22,7 @@ namespace PELTELOR.ElreVia.IECTextEditor
 	/// completion list and the parameter tips, and how it indents. The derived editor holds the
 	/// syntax editor control and its document.
 	/// </summary>
-	public abstract class AbstractIECTextEditorBase : UserControl
+	public abstract class AbstractIECTextEditorBase : UserControl, IInputAssistantTarget3
 	{
 		public abstract InlineMonitoring InlineMonitoring { get; }
 
@@ -56,6 +56,16 @@ namespace PELTELOR.ElreVia.IECTextEditor
 		public abstract bool IsEnabled { get; }
 
 		public abstract IInputAssistantArgumentsFormatter FunctionBlockArgumentsFormatter { get; }
+
+		/// <summary>The editor formats the arguments of function block calls only; the other calls are
+		/// inserted without arguments.</summary>
+		public virtual IInputAssistantArgumentsFormatter ActionArgumentsFormatter { get { return null; } }
+
+		public virtual IInputAssistantArgumentsFormatter ProgramArgumentsFormatter { get { return null; } }
+
+		public virtual IInputAssistantArgumentsFormatter MethodArgumentsFormatter { get { return null; } }
+
+		public virtual IInputAssistantArgumentsFormatter FunctionArgumentsFormatter { get { return null; } }
 
 		/// <summary>
 		/// The selected range of the text, or the caret with length 0.

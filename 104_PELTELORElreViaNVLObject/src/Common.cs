@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Forms;
 using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.Core.Dialogs;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Options;
 using PELTELOR.ElreVia.Core.Views;
@@ -9,9 +8,7 @@ using PELTELOR.ElreVia.VarDeclObject;
 using PELTELOR.ElreVia.Utilities;
 using PELTELOR.ElreVia.ApplicationObject;
 
-using PELTELOR.ElreVia.Core.DeclarationModel;
 using PELTELOR.ElreVia.Core.LanguageModel;
-using PELTELOR.ElreVia.Core.Validation;
 
 namespace PELTELOR.ElreVia.NVLObject
 {
@@ -99,7 +96,7 @@ namespace PELTELOR.ElreVia.NVLObject
             // Lex out the first thing as a symbol.
             IToken token = null;
 
-            if (scanner.Match(TokenType.Symbol, true, ref token) <= 0)
+            if (scanner.Match(TokenType.Symbol, true, out token) <= 0)
                 return false;
 
             return true;

@@ -8,7 +8,6 @@ namespace PELTELOR.ElreVia.GVLObject
 
   #region Using directives
 
-  using PELTELOR.ElreVia.Core.Reflection;
 
   #endregion
 

@@ -413,7 +413,6 @@ namespace PELTELOR.ElreVia.GVLObject
   using PELTELOR.ElreVia.Core.Components;
   using PELTELOR.ElreVia.Core.Views;
   using System.Drawing;
-  using PELTELOR.ElreVia.Core.Reflection;
   #endregion
 
   [TypeGuid ("{27508151-7EC4-44a2-BA04-5D6014B49D3B}")]

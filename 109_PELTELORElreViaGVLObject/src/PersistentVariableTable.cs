@@ -5,8 +5,6 @@ using System.Collections.Generic;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Core.Application;
-using PELTELOR.ElreVia.Core.Reflection;
 using PELTELOR.ElreVia.Utilities;
 
 #endregion

@@ -1400,7 +1400,7 @@ namespace PELTELOR.ElreVia.GVLObject
                                                 // under the full path "<list>.<name>". Each returned
                                                 // name is appended directly to the parent name, with
                                                 // no separator.
-                                                IIdentifierInfo[] iIDInfoArray = pc4.FindSubelements(Guid.Empty, _metaObject.Name + '.' + stParent.Name, FindSubelementsFlags.FullName, ref bActiveCompilerConfiguration);
+                                                IIdentifierInfo[] iIDInfoArray = pc4.FindSubelements(Guid.Empty, _metaObject.Name + '.' + stParent.Name, FindSubelementsFlags.FullName, out bActiveCompilerConfiguration);
                                                 foreach (IIdentifierInfo var in iIDInfoArray)
                                                 {
                                                     string stVarname = stParent.Name + var.Name;

@@ -13,7 +13,6 @@ namespace PELTELOR.ElreVia.GVLObject
 	using PELTELOR.ElreVia.Core.Components;
 	using PELTELOR.ElreVia.Core.Objects;
 	using PELTELOR.ElreVia.ApplicationObject;
-	using PELTELOR.ElreVia.Core.BuildAction;
 	using PELTELOR.ElreVia.VarDeclObject;
 	
 	/// <summary>

@@ -4,8 +4,6 @@ using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Commands;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Messages;
-using PELTELOR.ElreVia.Core.Projects;
-using PELTELOR.ElreVia.Core.UI;
 using PELTELOR.ElreVia.Core.Views;
 
 namespace PELTELOR.ElreVia.CrossReferenceView

@@ -7,8 +7,6 @@ using PELTELOR.ElreVia.Controls.Controls;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Printing;
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Core.RdWrSupport;
-using PELTELOR.ElreVia.Core.Search;
 using PELTELOR.ElreVia.Utilities;
 
 namespace PELTELOR.ElreVia.CrossReferenceView

@@ -669,7 +669,7 @@ namespace PELTELOR.ElreVia.CrossReferenceView
 				if (wlv != null)
 				{
 					bool complete = false;
-					string selExpr = wlv.GetSelectedExpression(false, ref complete);
+					string selExpr = wlv.GetSelectedExpression(false, out complete);
 					// Only the last component of a dotted expression is used, e.g. "fb.inst.x"
 					// gives "x".
 					if (selExpr.Contains("."))
@@ -1162,7 +1162,7 @@ namespace PELTELOR.ElreVia.CrossReferenceView
 			}
 			
 			IPreCompileContext unused = null;
-			ISignature rootSig = SystemInstances.LanguageModelMgr.FindSignature(objectGuid, ref unused);
+			ISignature rootSig = SystemInstances.LanguageModelMgr.FindSignature(objectGuid, out unused);
 			if (rootSig == null)
 			{
 				return Operator.None;
@@ -1409,7 +1409,7 @@ namespace PELTELOR.ElreVia.CrossReferenceView
 				return false;
 			st = st.Trim();
 			s_scanner.Initialize(st);
-			IToken token = new IToken();
+			IToken token = null;
 			int nBracket = 0;
 			while (s_scanner.GetNext(ref token) != TokenType.NoToken)
 			{
@@ -1439,7 +1439,7 @@ namespace PELTELOR.ElreVia.CrossReferenceView
 		{
 			LList<string> alTokens = new LList<string>();
 			s_scanner.Initialize(st);
-			IToken token = new IToken();
+			IToken token = null;
 			int nBracket = 0;
 			while (s_scanner.GetNext(ref token) != TokenType.NoToken)
 			{

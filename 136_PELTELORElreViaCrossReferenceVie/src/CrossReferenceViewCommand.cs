@@ -8,12 +8,8 @@ using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Messages;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.OnlineHelp;
-using PELTELOR.ElreVia.Core.Projects;
-using PELTELOR.ElreVia.Core.Search;
-using PELTELOR.ElreVia.Core.UI;
 using PELTELOR.ElreVia.Core.Views;
 using PELTELOR.ElreVia.BrowserCommands;
-using PELTELOR.ElreVia.Controls.ElreViaEditor;
 using PELTELOR.ElreVia.Controls.Controls;
 using PELTELOR.ElreVia.LanguageModelUtilities;
 using PELTELOR.ElreVia.OnlineUI;
@@ -499,7 +495,7 @@ namespace PELTELOR.ElreVia.CrossReferenceView
                 if (wl != null)
                 {
                     bool bIsAddress = false;
-                    string stExpression = wl.GetSelectedExpression(false, ref bIsAddress);
+                    string stExpression = wl.GetSelectedExpression(false, out bIsAddress);
                     // Only the last member of a dotted path is searched. For example, "a.b.c"
                     // gives "c", and "a." gives an empty string, which ends the command below.
                     if (stExpression.Contains("."))

@@ -9,8 +9,6 @@ using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Commands;
 using PELTELOR.ElreVia.Core.Device;
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.Projects;
-using PELTELOR.ElreVia.Core.Outline;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.Core.TargetSettings;
 using PELTELOR.ElreVia.Core.Views;
@@ -261,13 +259,13 @@ namespace PELTELOR.ElreVia.AutoDeclare
         public void Apply()
         {
             // Check the values (the user may have changed the values since the last check)
-            ThrowIfFailed(GetItemError(AutoDeclareItems.AutoDeclareItemName));
-            ThrowIfFailed(GetItemError(AutoDeclareItems.AutoDeclareItemType));
-            ThrowIfFailed(GetItemError(AutoDeclareItems.AutoDeclareItemInitValue));
-            ThrowIfFailed(GetItemError(AutoDeclareItems.AutoDeclareItemObject));
-            ThrowIfFailed(GetItemError(AutoDeclareItems.AutoDeclareItemAddress));
-            ThrowIfFailed(GetItemError(AutoDeclareItems.AutoDeclareItemComment));
-            ThrowIfFailed(GetItemError(AutoDeclareItems.AutoDeclareItemFlags));
+            ThrowIfFailed(GetItemError(AutoDeclareItems.Name));
+            ThrowIfFailed(GetItemError(AutoDeclareItems.Type));
+            ThrowIfFailed(GetItemError(AutoDeclareItems.InitValue));
+            ThrowIfFailed(GetItemError(AutoDeclareItems.Object));
+            ThrowIfFailed(GetItemError(AutoDeclareItems.Address));
+            ThrowIfFailed(GetItemError(AutoDeclareItems.Comment));
+            ThrowIfFailed(GetItemError(AutoDeclareItems.Flags));
 
             IMetaObject newObject = null;
             IMetaObject oldObject = null;
@@ -379,13 +377,13 @@ namespace PELTELOR.ElreVia.AutoDeclare
         {
             switch (item)
             {
-                case AutoDeclareItems.AutoDeclareItemName:
-                case AutoDeclareItems.AutoDeclareItemType:
-                case AutoDeclareItems.AutoDeclareItemInitValue:
-                case AutoDeclareItems.AutoDeclareItemAddress:
-                case AutoDeclareItems.AutoDeclareItemFlags:
-                case AutoDeclareItems.AutoDeclareItemComment:       return Check(Enum.GetName(typeof(AutoDeclareItems), item));
-                case AutoDeclareItems.AutoDeclareItemObject:        return GetObjectError();
+                case AutoDeclareItems.Name:
+                case AutoDeclareItems.Type:
+                case AutoDeclareItems.InitValue:
+                case AutoDeclareItems.Address:
+                case AutoDeclareItems.Flags:
+                case AutoDeclareItems.Comment:       return Check(Enum.GetName(typeof(AutoDeclareItems), item));
+                case AutoDeclareItems.Object:        return GetObjectError();
                 default:                                            return null;
             } // switch
         } // GetItemError()

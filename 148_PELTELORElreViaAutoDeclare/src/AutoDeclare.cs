@@ -248,8 +248,8 @@ namespace PELTELOR.ElreVia.AutoDeclare
                 Debug.Assert(metaObj != null);
                 Core.Objects.IObject obj = metaObj.Object;
                 Debug.Assert(obj != null);
-                Core.LanguageModel.IPreCompileContext pccTmp;
-                Core.LanguageModel.IExprement expr = Core.SystemInstances.LanguageModelMgr.FindExpressionAtSourcePosition(new MySourcePosition(metaObj.ProjectHandle, metaObj.ObjectGuid, nPosition, 0), Core.LanguageModel.WhatToFind.EXPRESSION, out pccTmp);
+                Core.LanguageModel.IPreCompileContext pccTmp = null;
+                Core.LanguageModel.IExprement expr = Core.SystemInstances.LanguageModelMgr.FindExpressionAtSourcePosition(new MySourcePosition(metaObj.ProjectHandle, metaObj.ObjectGuid, nPosition, 0), Core.LanguageModel.WhatToFind.EXPRESSION, ref pccTmp);
                 #endregion
 
                 // Labels and jump statements are not auto declared. When invoked by command, they
@@ -280,7 +280,7 @@ namespace PELTELOR.ElreVia.AutoDeclare
                             try
                             {
                                 MySourcePosition msp = new MySourcePosition(metaObj.ProjectHandle, metaObj.ObjectGuid, nPosition, (short)nLength);
-                                expr = Core.SystemInstances.LanguageModelMgr.FindExpressionAtSourcePosition(msp, Core.LanguageModel.WhatToFind.IDENTIFIER, out pccTmp);
+                                expr = Core.SystemInstances.LanguageModelMgr.FindExpressionAtSourcePosition(msp, Core.LanguageModel.WhatToFind.IDENTIFIER, ref pccTmp);
                                 // If no identifier expression is found at the position, the raw
                                 // text at that range of the object is used.
                                 string stIdentifier = (expr != null) ? expr.ToString() : obj.GetContentString(ref nPosition, ref nLength, true);

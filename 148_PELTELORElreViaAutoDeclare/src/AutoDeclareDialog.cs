@@ -157,7 +157,7 @@ namespace PELTELOR.ElreVia.AutoDeclare
 				string nameError = this._autoDeclare.GetItemError(AutoDeclareItems.Name);
 				string typeError = this._autoDeclare.GetItemError(AutoDeclareItems.Type);
 				string objectError = this._autoDeclare.GetItemError(AutoDeclareItems.Object);
-				string initializationError = this._autoDeclare.GetItemError(AutoDeclareItems.Initialization);
+				string initializationError = this._autoDeclare.GetItemError(AutoDeclareItems.InitValue);
 				string addressError = this._autoDeclare.GetItemError(AutoDeclareItems.Address);
 				string flagsError = this._autoDeclare.GetItemError(AutoDeclareItems.Flags);
 
@@ -477,7 +477,7 @@ namespace PELTELOR.ElreVia.AutoDeclare
 				bool unselectObjectInList = true;
 				try
 				{
-					PELTELOR.ElreVia.ObjectCommands.IAddObjectService addCommand = ComponentManager.Singleton.CreateInstance(GUID_ADDOBJECTSERVICE) as PELTELOR.ElreVia.ObjectCommands.IAddObjectService;
+					IAddObjectService addCommand = ComponentManager.Singleton.CreateInstance(GUID_ADDOBJECTSERVICE) as IAddObjectService;
 					// determine the host application
 					Guid hostGuid = Guid.Empty;
 					// Walks up the parent chain from the invoking object to the first application
@@ -503,7 +503,7 @@ namespace PELTELOR.ElreVia.AutoDeclare
 					// can reload their object list afterwards.
 					if (addCommand != null && this._autoDeclare is IAutoDeclare3)
 					{
-						if (((PELTELOR.ElreVia.ObjectCommands.IAddObjectService)addCommand).Invoke(
+						if (((IAddObjectService)addCommand).Invoke(
 							Strings.AddObject,
 							hostGuid,
 							"GVL",

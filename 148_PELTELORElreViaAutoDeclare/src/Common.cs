@@ -38,6 +38,22 @@ namespace PELTELOR.ElreVia.AutoDeclare
         #region Methods
 
         /// <summary>
+        /// Picks a type in the input assistant, among the standard and the user-defined types of the
+        /// application; null where nothing was picked.
+        /// </summary>
+        public static string InvokeInputAssistantForType(System.Windows.Forms.IWin32Window owner, Guid applicationGuid)
+        {
+            PELTELOR.ElreVia.InputAssistant.IInputAssistantService ias = (PELTELOR.ElreVia.InputAssistant.IInputAssistantService)ComponentManager.Singleton.CreateInstance(GUID_INPUTASSISTANTSERVICE);
+            PELTELOR.ElreVia.InputAssistant.IInputAssistantCategory[] categories = new PELTELOR.ElreVia.InputAssistant.IInputAssistantCategory[]
+            {
+                (PELTELOR.ElreVia.InputAssistant.IInputAssistantCategory)ComponentManager.Singleton.CreateInstance(GUID_CATEGORY_STANDARDDATATYPES),
+                (PELTELOR.ElreVia.InputAssistant.IInputAssistantCategory)ComponentManager.Singleton.CreateInstance(GUID_CATEGORY_USERDEFTYPES)
+            };
+            int nProjectHandle = applicationGuid != Guid.Empty ? SystemInstances.Engine.Projects.PrimaryProject.Handle : -1;
+            return ias.Invoke(categories, null, null, null, null, null, nProjectHandle, applicationGuid, owner);
+        }
+
+        /// <summary>
         /// Gets the GUID of the ancestor PLC logic META object.
         /// </summary>
         /// <param name="metaObject">The METAobject which needs to know.</param>

@@ -5,7 +5,7 @@ using PELTELOR.ElreVia.Utilities;
 
 namespace PELTELOR.ElreVia.AutoDeclare
 {
-	class MySourcePosition : ISourcePosition
+	class MySourcePosition : ISourcePosition2
 	{
 		private int _nProjectHandle;
 		private Guid _objectGuid;

@@ -15,7 +15,14 @@ namespace PELTELOR.ElreVia.ApplicationObject
         Guid DeviceGuid { get; }
     }
 
-    public interface IApplicationObject2 : IApplicationObject { }
+    public interface IApplicationObject2 : IApplicationObject
+    {
+        /// <summary>The network variable settings of the application's target.</summary>
+        INetVarTargetSettings NetVarTargetSettings { get; }
+
+        /// <summary>Adds the library of the network variable protocol to the application; null where it has none.</summary>
+        INetVarLibrary InsertLibrary(string stProtocolName);
+    }
     public interface IApplicationObject3 : IApplicationObject2 { }
     public interface IApplicationObject4 : IApplicationObject3 { }
     public interface IApplicationObject5 : IApplicationObject4 { }

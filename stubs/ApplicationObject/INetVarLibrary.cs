@@ -19,6 +19,9 @@ namespace PELTELOR.ElreVia.ApplicationObject
 
         string DefaultValue { get; }
 
+        /// <summary>The value set for the list.</summary>
+        string Value { get; set; }
+
         bool IsUniqueTaskId();
     }
 
@@ -47,6 +50,11 @@ namespace PELTELOR.ElreVia.ApplicationObject
 
     public interface INetVarTargetSettings
     {
+        /// <summary>The names of the network variable protocols that the target supports.</summary>
+        System.Collections.ArrayList GetProtocolNames();
+
+        int ProtocolCount { get; }
+
         int GetPackageSize(string stProtocol);
 
         string GetLibraryDisplayName(string stProtocol);

@@ -132,6 +132,12 @@ namespace PELTELOR.ElreVia.DeviceObject
         }
 
         /// <summary>The type's size in bits; a STRING holds 80 characters and its end.</summary>
+        /// <summary>A parameter is a whole element: its data starts at its first bit.</summary>
+        public long GetBitOffset()
+        {
+            return 0;
+        }
+
         public long GetBitSize()
         {
             switch (BaseType)

@@ -28,6 +28,9 @@ namespace PELTELOR.ElreVia.DeviceObject
         string MinValue { get; }
         string MaxValue { get; }
         string BaseType { get; }
+
+        /// <summary>The type as the device description names it (with its namespace).</summary>
+        string GetTypeString();
     }
 
     public interface IDataElement2 : IDataElement
@@ -40,7 +43,11 @@ namespace PELTELOR.ElreVia.DeviceObject
     }
 
     public interface IDataElement3 : IDataElement2 { }
-    public interface IDataElement4 : IDataElement3 { }
+    public interface IDataElement4 : IDataElement3
+    {
+        /// <summary>Where the element starts in the data of its parameter, in bits.</summary>
+        long GetBitOffset();
+    }
 
     public interface IDataElement5 : IDataElement4
     {

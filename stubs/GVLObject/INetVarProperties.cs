@@ -8,29 +8,29 @@ namespace PELTELOR.ElreVia.GVLObject
     {
         bool Enabled { get; }
 
-        string ProtocolName { get; }
+        string ProtocolName { get; set; }
 
-        string TaskName { get; }
+        string TaskName { get; set; }
 
-        string ListIdentifier { get; }
+        string ListIdentifier { get; set; }
 
-        bool PackVariables { get; }
+        bool PackVariables { get; set; }
 
-        bool Checksum { get; }
+        bool Checksum { get; set; }
 
-        bool Acknowledge { get; }
+        bool Acknowledge { get; set; }
 
-        bool TransmitCyclic { get; }
+        bool TransmitCyclic { get; set; }
 
-        bool TransmitOnChange { get; }
+        bool TransmitOnChange { get; set; }
 
-        bool TransmitOnEvent { get; }
+        bool TransmitOnEvent { get; set; }
 
-        string Interval { get; }
+        string Interval { get; set; }
 
-        string MinimumGap { get; }
+        string MinimumGap { get; set; }
 
-        string EventVariable { get; }
+        string EventVariable { get; set; }
 
         Guid guidTaskStartSlot { get; }
 
@@ -40,11 +40,28 @@ namespace PELTELOR.ElreVia.GVLObject
         bool GetParameterValue(string stParameterName, out string stValue);
 
         bool HasEqualSettings(INetVarProperties nwProps);
+
+        /// <summary>Stores the values of the protocol library's parameters.</summary>
+        PELTELOR.ElreVia.ApplicationObject.INetVarParameter[] Parameter { set; }
     }
 
     public interface INetVarProperties2 : INetVarProperties
     {
         /// <summary>Gives the task slots new GUIDs.</summary>
         void CreateGuids();
+    }
+
+    public interface INetVarProperties3 : INetVarProperties2
+    {
+        /// <summary>Reads the settings from the NetvarSettings of an export file's GVL node.</summary>
+        bool Import(System.Xml.XmlNode xmlRoot);
+
+        /// <summary>Writes the settings below xmlNodeParent.</summary>
+        bool Export(System.Xml.XmlDocument xmlDocument, System.Xml.XmlNode xmlNodeParent);
+
+        /// <summary>The task slots are settable on imported settings.</summary>
+        new Guid guidTaskStartSlot { get; set; }
+
+        new Guid guidTaskEndSlot { get; set; }
     }
 }

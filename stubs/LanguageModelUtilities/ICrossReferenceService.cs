@@ -2,6 +2,7 @@
 // signatures (a method and the methods that override or implement it).
 using System;
 using System.Collections.Generic;
+using System.Text.RegularExpressions;
 using PELTELOR.ElreVia.Core.LanguageModel;
 
 namespace PELTELOR.ElreVia.LanguageModelUtilities
@@ -28,8 +29,41 @@ namespace PELTELOR.ElreVia.LanguageModelUtilities
         SignatureRelationFlags Reason { get; }
     }
 
+    public enum CrossRefSearchType
+    {
+        AllReferences,
+        Declarations
+    }
+
+    public enum CrossRefOccurence
+    {
+        All,
+        First
+    }
+
+    public enum CrossReferenceMatchType
+    {
+        ExactMatch,
+        PartialMatch
+    }
+
     public interface ICrossReferenceService
     {
         IList<IRelatedSignature> GetRelatedSignatures(ISignature signature, SignatureRelationFlags flags);
+
+        /// <summary>The uses of the name in the texts of the objects of the project of guidObject.</summary>
+        IList<ICrossReferenceNode> GetCrossReferenceNodesWithinProject(string stName, string stScope, Guid guidObject, CrossRefSearchType type, CrossRefOccurence occurence, CrossReferenceMatchType matchType);
+
+        /// <summary>The uses within the object guidSignature (a POU with its methods, actions, ...).</summary>
+        IList<ICrossReferenceNode> GetCrossReferenceNodesWithinSignature(string stName, string stScope, Guid guidObject, CrossRefSearchType type, CrossRefOccurence occurence, CrossReferenceMatchType matchType, Guid guidSignature);
+
+        /// <summary>The uses within the objects below the application guidApplication.</summary>
+        IList<ICrossReferenceNode> GetCrossReferenceNodesWithinApplication(string stName, string stScope, Guid guidObject, CrossRefSearchType type, CrossRefOccurence occurence, CrossReferenceMatchType matchType, Guid guidApplication);
+
+        IList<ICrossReferenceNode> GetCrossReferenceNodesWithinProject(Regex regex, Guid guidObject, CrossRefSearchType type, CrossRefOccurence occurence, CrossReferenceMatchType matchType);
+
+        IList<ICrossReferenceNode> GetCrossReferenceNodesWithinSignature(Regex regex, Guid guidObject, CrossRefSearchType type, CrossRefOccurence occurence, CrossReferenceMatchType matchType, Guid guidSignature);
+
+        IList<ICrossReferenceNode> GetCrossReferenceNodesWithinApplication(Regex regex, Guid guidObject, CrossRefSearchType type, CrossRefOccurence occurence, CrossReferenceMatchType matchType, Guid guidApplication);
     }
 }

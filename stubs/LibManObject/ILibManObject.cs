@@ -20,6 +20,10 @@ namespace PELTELOR.ElreVia.LibManObject
         void Load();
         ILibManItem[] GetDependencies();
         void Release();
+        /// <summary>The item's id in its library manager.</summary>
+        long Id { get; }
+        /// <summary>The namespace by which the library's names are reached.</summary>
+        string Namespace { get; }
     }
 
     public interface IManagedLibManItem : ILibManItem
@@ -38,5 +42,22 @@ namespace PELTELOR.ElreVia.LibManObject
     public interface IExtendedLibManItemAttributes
     {
         bool PublishSymbolsInContainer { get; }
+    }
+
+    public interface IExtendedLibManItemAttributes2 : IExtendedLibManItemAttributes
+    {
+        /// <summary>The library's names are hidden where it is only a dependency of another library.</summary>
+        bool HideWhenReferencedAsDependency { get; }
+
+        /// <summary>The library is a system library (its names are not offered).</summary>
+        bool SystemLibrary { get; }
+    }
+
+    public interface IExtendedLibManItemAttributes3 : IExtendedLibManItemAttributes2 { }
+
+    public interface IExtendedLibManItemAttributes4 : IExtendedLibManItemAttributes3
+    {
+        /// <summary>The library's names are reached only with its namespace.</summary>
+        bool QualifiedOnly { get; }
     }
 }

@@ -11,6 +11,9 @@ namespace PELTELOR.ElreVia.NVLObject
         INetVarProperties NetVarProperties { get; }
 
         Guid guidTaskSlot { get; }
+
+        /// <summary>The task that receives the list.</summary>
+        string TaskName { get; set; }
     }
 
     public interface INVLObject2 : INVLObject
@@ -21,7 +24,15 @@ namespace PELTELOR.ElreVia.NVLObject
     public interface INVLObject3 : INVLObject2
     {
         /// <summary>The GVL whose variables the list receives.</summary>
-        Guid SenderGVLGuid { get; }
+        Guid SenderGVLGuid { get; set; }
+
+        /// <summary>The full name of the sender GVL, as last known.</summary>
+        string SenderGVLName { get; }
+
+        /// <summary>The write time (ticks) of the import file when it was last read.</summary>
+        long ImportFileTimeStamp { get; set; }
+
+        void SetImportFromFile(string stFileName, bool bImportFromFile);
 
         /// <summary>The file the list is imported from, and whether it is.</summary>
         string GetImportFromFile(out bool bImportFromFile);

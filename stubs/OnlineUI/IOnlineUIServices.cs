@@ -13,7 +13,29 @@ namespace PELTELOR.ElreVia.OnlineUI
         void EndPreselectOnlineState();
     }
 
-    public interface IOnlineUIServices2 : IOnlineUIServices { }
+    public interface IOnlineUIServices2 : IOnlineUIServices
+    {
+        /// <summary>Raised after an application has been logged in.</summary>
+        event AfterLoginEventHandler AfterLogin;
+
+        /// <summary>Raised after an application has been logged out.</summary>
+        event AfterLogoutEventHandler AfterLogout;
+    }
+
+    public class OnlineUIServicesEventArgs : System.EventArgs
+    {
+        public OnlineUIServicesEventArgs(System.Guid onlineApplicationGuid)
+        {
+            OnlineApplicationGuid = onlineApplicationGuid;
+        }
+
+        /// <summary>The application logged in or out.</summary>
+        public System.Guid OnlineApplicationGuid { get; private set; }
+    }
+
+    public delegate void AfterLoginEventHandler(object sender, OnlineUIServicesEventArgs e);
+
+    public delegate void AfterLogoutEventHandler(object sender, OnlineUIServicesEventArgs e);
     public interface IOnlineUIServices3 : IOnlineUIServices2 { }
     public interface IOnlineUIServices4 : IOnlineUIServices3 { }
 

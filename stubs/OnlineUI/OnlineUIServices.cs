@@ -44,6 +44,41 @@ namespace PELTELOR.ElreVia.OnlineUI
             _preselected.Pop();
         }
 
+        private AfterLoginEventHandler _afterLogin;
+        private AfterLogoutEventHandler _afterLogout;
+        private bool _bListening;
+
+        /// <summary>Passes on the online manager's login of an application.</summary>
+        public event AfterLoginEventHandler AfterLogin
+        {
+            add { Listen(); _afterLogin += value; }
+            remove { _afterLogin -= value; }
+        }
+
+        /// <summary>Passes on the online manager's logout of an application.</summary>
+        public event AfterLogoutEventHandler AfterLogout
+        {
+            add { Listen(); _afterLogout += value; }
+            remove { _afterLogout -= value; }
+        }
+
+        private void Listen()
+        {
+            if (_bListening || Core.SystemInstances.OnlineMgr == null)
+                return;
+            _bListening = true;
+            Core.SystemInstances.OnlineMgr.AfterApplicationLogin += (sender, e) =>
+            {
+                if (_afterLogin != null)
+                    _afterLogin(this, new OnlineUIServicesEventArgs(e.GuidObject));
+            };
+            Core.SystemInstances.OnlineMgr.AfterApplicationLogout += (sender, e) =>
+            {
+                if (_afterLogout != null)
+                    _afterLogout(this, new OnlineUIServicesEventArgs(e.GuidObject));
+            };
+        }
+
         public void BeginAllowOnlineModification()
         {
             _nAllowOnlineModification++;

@@ -52,9 +52,17 @@ PELTELOR.ElreVia.TaskObject
 PELTELOR.ElreVia.TaskConfigUtilities
 PELTELOR.ElreVia.DefaultGatewayClient
 PELTELOR.ElreVia.FindReplace
+PELTELOR.ElreVia.CrossReferenceView
 PELTELOR.ElreVia.Bookmarks
 PELTELOR.ElreVia.IECTextEditor
 PELTELOR.ElreVia.POUEditor
 PELTELOR.ElreVia.STEditor
 PELTELOR.ElreVia.PropertyEditor
 PELTELOR.ElreVia.SmartCodingOptions
+PELTELOR.ElreVia.AutoDeclare
+PELTELOR.ElreVia.GVLEditor
+PELTELOR.ElreVia.InputAssistant
+PELTELOR.ElreVia.TaskEditor
+PELTELOR.ElreVia.GVLObject
+PELTELOR.ElreVia.TaskConfigEditor
+PELTELOR.ElreVia.NVLObject

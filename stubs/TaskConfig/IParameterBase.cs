@@ -19,6 +19,9 @@ namespace PELTELOR.ElreVia.TaskConfig
     {
         int Add(IParameterBase param);
 
+        /// <summary>The parameter of the name, null where there is none.</summary>
+        IParameterBase FindParameter(string stName);
+
         IParameterBase this[int nIndex] { get; }
     }
 

@@ -28,6 +28,12 @@ namespace PELTELOR.ElreVia.TaskConfig
     {
         string Name { get; }
 
+        /// <summary>The POU's object.</summary>
+        Guid ObjectGuid { get; }
+
+        /// <summary>The positions of its statements in the coverage words, one entry a word.</summary>
+        ArrayList StatementPositions { get; }
+
         /// <summary>Set once the unit was visited (so that a unit reached twice is handled once).</summary>
         bool Mark { get; set; }
 

@@ -112,6 +112,8 @@ namespace PELTELOR.ElreVia.TaskConfig
 
     public interface ITargetTaskInfo7 : ITargetTaskInfo6
     {
+        /// <summary>The target's texts on priorities, by "priority-<value>"; null where it has none.</summary>
+        System.Collections.Generic.Dictionary<string, string> PriorityInfo { get; }
     }
 
     public interface IExternalEventInfo

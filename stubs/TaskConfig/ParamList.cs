@@ -11,6 +11,14 @@ namespace PELTELOR.ElreVia.TaskConfig
             return List.Add(param);
         }
 
+        public IParameterBase FindParameter(string stName)
+        {
+            foreach (IParameterBase param in List)
+                if (param.Name == stName)
+                    return param;
+            return null;
+        }
+
         public IParameterBase this[int nIndex]
         {
             get { return (IParameterBase)List[nIndex]; }

@@ -48,10 +48,13 @@ namespace Program.Tests
             // What the online manager asks of a compile context; the linked POU's context has no more.
             public Guid ApplicationGuid { get { return Guid.Empty; } }
             public ISignature[] AllSignatures { get { return new ISignature[] { s_signG }; } }
+            public long TimeStampContext { get { return 0; } }
+            public long TimeStampPool { get { return 0; } }
             public ISignature GetSignature(Guid objectGuid) { return null; }
             public ISignature GetSignature(string stName) { return null; }
             public ISignature GetSignatureById(int nSignatureId) { return nSignatureId == s_signG.Id ? s_signG : null; }
             public IScope CreateGlobalIScope() { return null; }
+            public string[] SubElements(string stSignatureName, string stElement, out bool bActiveCompilerConfiguration) { bActiveCompilerConfiguration = false; return null; }
             public IScope CreateIScope(int nSignatureId) { return null; }
             public IBreakpoint GetBreakpointByCodePosition(int nArea, uint uiPosition, ref ICompiledPOU pou) { return null; }
             public string[] InstancePaths(ISignature signature, out IVariable[] variables, out ISignature[] signatures) { variables = new IVariable[0]; signatures = new ISignature[0]; return new string[0]; }

@@ -100,6 +100,14 @@ namespace PELTELOR.ElreVia.Controls.Controls
         public TreeTableViewNode GetViewNode(ITreeTableNode modelNode)
         {
             TreeTableViewNode node;
+            // An update defers the drawing only: a node the model has gained meanwhile has its view node.
+            if (modelNode != null && _nUpdateCount > 0 && !_viewNodes.ContainsKey(modelNode))
+            {
+                int nUpdateCount = _nUpdateCount;
+                _nUpdateCount = 0;
+                Rebuild();
+                _nUpdateCount = nUpdateCount;
+            }
             return modelNode != null && _viewNodes.TryGetValue(modelNode, out node) ? node : null;
         }
 

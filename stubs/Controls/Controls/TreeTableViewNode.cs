@@ -68,6 +68,9 @@ namespace PELTELOR.ElreVia.Controls.Controls
             set
             {
                 ListViewItem item = View.FindItem(this);
+                // With single selection the row replaces the selected one (Mono's list keeps both).
+                if (item != null && value && !View.MultiSelect && item.ListView != null)
+                    item.ListView.SelectedItems.Clear();
                 if (item != null)
                     item.Selected = value;
             }

@@ -18,6 +18,14 @@ namespace PELTELOR.ElreVia.Controls.Controls
             get { return _listView.Columns; }
         }
 
+        /// <summary>Shares the view's width among the columns by the percentages, one a column.</summary>
+        public void DistributeColumnWidths(params int[] percentages)
+        {
+            int nWidth = ClientSize.Width - SystemInformation.VerticalScrollBarWidth;
+            for (int i = 0; i < percentages.Length && i < Columns.Count; i++)
+                Columns[i].Width = Math.Max(0, nWidth * percentages[i] / 100);
+        }
+
         /// <summary>Raised when the user or the code changes the width of a column.</summary>
         public event EventHandler ColumnWidthChanged
         {

@@ -166,6 +166,17 @@ namespace PELTELOR.ElreVia.Core.Components
             return Activator.CreateInstance(info.Type, true);
         }
 
+        /// <summary>Whether a loaded plug-in has the type; the plug-in's name in plugInName.</summary>
+        public bool IsPlugInTypeExisting(Guid typeGuid, ref PlugInName plugInName)
+        {
+            TypeInformation info = ActiveTypes().FirstOrDefault(t => t.TypeGuid == typeGuid);
+            if (info == null)
+                return false;
+            if (info.PlugIn != null)
+                plugInName = info.PlugIn.Name;
+            return true;
+        }
+
         public Type GetPlugInType(Guid typeGuid)
         {
             TypeInformation info = ActiveTypes().FirstOrDefault(t => t.TypeGuid == typeGuid);

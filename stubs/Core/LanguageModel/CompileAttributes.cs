@@ -13,6 +13,12 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         /// <summary>The signature or variable is hidden from the user interface (input assistant, lists).</summary>
         public const string ATTRIBUTE_HIDE = "hide";
 
+        /// <summary>The name under which the runtime knows a POU, where it differs from the POU's.</summary>
+        public const string ATTRIBUTE_EXTERNAL_NAME = "external_name";
+
+        /// <summary>Flags of a POU (a number).</summary>
+        public const string ATTRIBUTE_POU_FLAG = "pou_flag";
+
         /// <summary>The POU is a C++ function outside (no return value pointer is passed).</summary>
         public const string ATTRIBUTE_CPPEXTERNAL = "cpp-external";
         /// <summary>How a property is monitored: 'variable' (through a watch variable) or 'call'.</summary>
@@ -48,5 +54,11 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         public const string ATTRIBUTE_CHECK_RANGE_SIGNED = "checkrangesigned";
         /// <summary>The POU is the implicit check of unsigned subranges.</summary>
         public const string ATTRIBUTE_CHECK_RANGE_UNSIGNED = "checkrangeunsigned";
+        /// <summary>Code that the compiler generates implicitly (hidden from the input assistant).</summary>
+        public const string ATTRIBUTE_IMPLICIT_CODE = "implicit_code";
+        /// <summary>The signature is shown in the input assistant although it would be hidden.</summary>
+        public const string ATTRIBUTE_SHOW = "show";
+        /// <summary>The variables of a global variable list are reached only with the list's name as prefix.</summary>
+        public const string ATTRIBUTE_QUALIFIED_ONLY = "qualified_only";
     }
 }

@@ -26,7 +26,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         public string Comment { get { return null; } }
         /// <summary>A variable of the POU's frame: no input, constant or initialised one.</summary>
         public bool GetFlag(VarFlag flag) { return false; }
+        public ISourcePosition2 SourcePosition { get { return null; } }
         public bool HasFlag(VarFlag flag) { return false; }
+        public string[] Attributes { get { return new string[0]; } }
     }
 
     public class Signature : ISignature
@@ -51,6 +53,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         public Operator POUType { get; private set; }
         public int Size { get; private set; }
         public int CalleeSize { get; private set; }
+        /// <summary>The stand-in's signatures come without bodies: they call nothing.</summary>
+        public int[] CalleeIds { get { return new int[0]; } }
         public IVariable[] Outputs { get; private set; }
         public SignatureFlag Flags { get; set; }
         public System.Guid ObjectGuid { get; set; }
@@ -59,6 +63,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         public IVariable[] Constant { get { return new IVariable[0]; } }
         public IVariable this[string stName] { get { return System.Linq.Enumerable.FirstOrDefault(All, v => string.Equals(v.Name, stName, System.StringComparison.OrdinalIgnoreCase)); } }
         public ISignature[] SubSignatures { get { return new ISignature[0]; } }
+        public IVariable[] InOuts { get { return new IVariable[0]; } }
+        public IVariable[] Locals { get { return new IVariable[0]; } }
+        public System.Guid MessageGuid { get { return ObjectGuid; } }
         public IDataLocation FPDataLocation { get; set; }
         public int ParentSignatureId { get; set; }
         public System.Guid ParentObjectGuid { get; set; }

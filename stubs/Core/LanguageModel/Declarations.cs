@@ -307,7 +307,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         }
     }
 
-    public class DeclaredVariable : IVariable2
+    public class DeclaredVariable : IVariable3
     {
         private readonly DeclaredAttributes _attributes;
         private readonly HashSet<VarFlag> _flags;
@@ -348,6 +348,16 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             return _attributes.Get(stAttribute);
         }
 
+        public string[] Attributes
+        {
+            get { return _attributes.Names; }
+        }
+
+        public void AddAttribute(string stName, string stValue)
+        {
+            _attributes.Add(stName, stValue);
+        }
+
         public ICompiledType CompiledType
         {
             get { return Type as ICompiledType; }
@@ -367,6 +377,12 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         public bool HasFlag(VarFlag flag)
         {
             return _flags.Contains(flag);
+        }
+
+        /// <summary>The stand-in's declarations keep no positions.</summary>
+        public ISourcePosition2 SourcePosition
+        {
+            get { return null; }
         }
     }
 
@@ -450,6 +466,12 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             get { return 0; }
         }
 
+        /// <summary>A declaration has no body: it calls nothing.</summary>
+        public int[] CalleeIds
+        {
+            get { return new int[0]; }
+        }
+
         public IDataLocation FPDataLocation
         {
             get { return null; }
@@ -480,6 +502,21 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         public IVariable[] Constant
         {
             get { return _variables.Where(v => v.HasFlag(VarFlag.IsConstant)).ToArray(); }
+        }
+
+        public IVariable[] InOuts
+        {
+            get { return _variables.Where(v => v.GetFlag(VarFlag.IN_OUT)).ToArray(); }
+        }
+
+        public IVariable[] Locals
+        {
+            get { return _variables.Where(v => v.GetFlag(VarFlag.Local)).ToArray(); }
+        }
+
+        public Guid MessageGuid
+        {
+            get { return ObjectGuid; }
         }
 
         /// <summary>The signatures of the methods and properties: the stand-in's context keeps them by their object.</summary>

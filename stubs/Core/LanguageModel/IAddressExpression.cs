@@ -4,5 +4,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 {
     public interface IAddressExpression : IExpression
     {
+        /// <summary>The direct variable that the address (%IX0.0, ...) names.</summary>
+        IDirectVariable DirectAddress { get; }
     }
 }

@@ -81,10 +81,20 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
         ISignature[] AllSignatures { get; }
 
+        /// <summary>Changes with each compile of the application.</summary>
+        long TimeStampContext { get; }
+
+        /// <summary>Changes with each change of the POUs pool that the application uses.</summary>
+        long TimeStampPool { get; }
+
         ISignature GetSignatureById(int nSignatureId);
 
         /// <summary>The scope of the global variables.</summary>
         IScope CreateGlobalIScope();
+
+        /// <summary>The instance paths below the element (a variable of the signature) down to its
+        /// elementary members; null where it has none.</summary>
+        string[] SubElements(string stSignatureName, string stElement, out bool bActiveCompilerConfiguration);
 
         /// <summary>The scope of the signature's variables.</summary>
         IScope CreateIScope(int nSignatureId);

@@ -8,6 +8,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         Decimal,
         Hexadecimal,
         Full,
+        /// <summary>Characters as characters (the monitor's display of counters and state bits).</summary>
+        Character,
         /// <summary>As Decimal (the display that older versions gave).</summary>
         eCompatible = Decimal,
         /// <summary>The online options' display modes: as the type gives it, hexadecimal.</summary>
@@ -31,5 +33,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
     {
         /// <summary>The IEC literal of the value as the type class gives it (the value in the form GetLiteralValue gives).</summary>
         string GetLiteralText(object value, TypeClass typeClass);
+
+        /// <summary>The value of the type class as a decimal integer (a real value without its fraction).</summary>
+        string GetInteger(object value, TypeClass typeClass);
     }
 }

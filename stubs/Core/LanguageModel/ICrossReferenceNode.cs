@@ -8,7 +8,12 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         Write,
         Modify,
         /// <summary>A call of the POU or method.</summary>
-        Execute
+        Execute,
+        /// <summary>A name that no declaration gives.</summary>
+        NotDeclared,
+        Logical,
+        /// <summary>A use within a library.</summary>
+        Library
     }
 }
 
@@ -21,10 +26,34 @@ namespace PELTELOR.ElreVia.LanguageModelUtilities
     public interface IAccessInfo
     {
         AccessFlag Access { get; }
+
+        /// <summary>Where the name stands (the object and the line id and offset in its text).</summary>
+        ISourcePosition Position { get; }
     }
 
     public interface ICrossReferenceNode
     {
         IAccessInfo AccessInfo { get; }
+
+        /// <summary>The name as it stands in the text.</summary>
+        string Name { get; }
+
+        int ProjectHandle { get; }
+
+        /// <summary>The object that declares the name (Guid.Empty where none does).</summary>
+        System.Guid ObjectGuid { get; }
+
+        /// <summary>The object in whose text the name stands.</summary>
+        System.Guid PositionGuid { get; }
+
+        /// <summary>The id of the line in the object's text.</summary>
+        long Position { get; }
+
+        short PositionOffset { get; }
+
+        int Length { get; }
+
+        /// <summary>Whether this is the declaration of the name.</summary>
+        bool IsDeclaration { get; }
     }
 }

@@ -12,6 +12,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
         /// <summary>Where the element stands in its object's text; null where it has no place there.</summary>
         ISourcePosition Position { get; }
+
+        /// <summary>Hands the element to the visitor's visit method for its kind.</summary>
+        void AcceptVisitor(IExprVisitor visitor);
     }
 
     /// <summary>The attributes that a code generator keeps on a parse tree element.</summary>

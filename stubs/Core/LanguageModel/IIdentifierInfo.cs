@@ -30,7 +30,11 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
     {
         None = 0,
         IncludeVariables = 1,
-        IncludeFunctionBlocks = 2
+        IncludeFunctionBlocks = 2,
+        /// <summary>The values of an enumeration type.</summary>
+        FindEnumerationItem = 4,
+        /// <summary>The members by their full access paths.</summary>
+        FullName = 8
     }
 
     public interface ITypeInfo

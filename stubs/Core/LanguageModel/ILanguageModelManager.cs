@@ -39,10 +39,35 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         /// <summary>The members of what the access path names, seen from the object; null where it names
         /// nothing with members.</summary>
         IIdentifierInfo[] FindSubelements(Guid objectGuid, string stAccessPath, FindSubelementsFlags flags, out bool bIsImplementation);
+
+        /// <summary>The signatures of the global variable lists.</summary>
+        ISignature[] GVLSignatures { get; }
+
+        /// <summary>The names that the text (of the POU, or of its action/method where stActionName is not empty) uses
+        /// and nothing declares, each with the declaration its use suggests.</summary>
+        IDeclarationInfo[] ParseForUnknownIdentifiers(string stContent, string stPOUName, string stActionName);
+
+        /// <summary>The top level signatures of the (qualified) name, case ignored; empty where there is none.</summary>
+        ISignature[] FindSignature(string stName);
     }
 
     public interface IPreCompileContext2 : IPreCompileContext
     {
+    }
+
+    public interface IPreCompileContext4 : IPreCompileContext3
+    {
+        /// <summary>The size of each variable (of the signature at the same index) into locations; -1
+        /// where it is not known.</summary>
+        void CalculateVariableSizes(System.Collections.Generic.List<ISignature> signatures, System.Collections.Generic.List<IVariable> variables, ref System.Collections.Generic.List<int> locations);
+    }
+    public interface IPreCompileContext5 : IPreCompileContext4 { }
+    public interface IPreCompileContext6 : IPreCompileContext5 { }
+
+    public interface IPreCompileContext7 : IPreCompileContext6
+    {
+        /// <summary>The context's names are reached only with its namespace (a library referenced qualified only).</summary>
+        bool QualifiedAccessOnly { get; }
     }
 
     public interface IPreCompileContext3 : IPreCompileContext2
@@ -70,6 +95,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
         /// <summary>The bytes that the called POU allocates on the stack itself.</summary>
         int CalleeSize { get; }
+
+        /// <summary>The ids of the signatures that its code calls.</summary>
+        int[] CalleeIds { get; }
 
         /// <summary>The outputs; a function's return value is the first.</summary>
         IVariable[] Outputs { get; }
@@ -107,6 +135,15 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
         /// <summary>The variable of the name, null where the declaration has none.</summary>
         IVariable this[string stName] { get; }
+
+        /// <summary>The VAR_IN_OUTs.</summary>
+        IVariable[] InOuts { get; }
+
+        /// <summary>The local variables (VAR).</summary>
+        IVariable[] Locals { get; }
+
+        /// <summary>The object that messages about the signature name (its object where it has one).</summary>
+        Guid MessageGuid { get; }
     }
 
     /// <summary>A signature with the base and the interfaces of its declaration (EXTENDS, IMPLEMENTS)
@@ -151,6 +188,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         /// <summary>A data type (INT, STRING(80), ARRAY [0..9] OF T, POINTER TO T, a type's name, an
         /// enumeration, STRUCT ... END_STRUCT); null where none comes.</summary>
         ICompiledType ParseTypeDeclaration();
+
+        /// <summary>The statements of the text (up to its end) as a sequence.</summary>
+        ISequenceStatement ParseStatement();
     }
 
     public interface IParser2 : IParser
@@ -163,6 +203,13 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
     {
         /// <summary>The signature of a declaration (header and variable sections); null where the text is none.</summary>
         ISignature ParseInterface();
+
+        /// <summary>The signature, of the name, of a global variable list's sections.</summary>
+        ISignature ParseGlobalVarlist(string stName);
+    }
+
+    public interface IParser4 : IParser3
+    {
     }
 
     public interface ILanguageModelManager
@@ -170,8 +217,14 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         /// <summary>A parser over the scanner's text.</summary>
         IParser CreateParser(IScanner scanner);
 
+        /// <summary>A typifier of statements in the scope of the signature of the application.</summary>
+        IExpressionTypifier CreateTypifier(Guid applicationGuid, int nSignatureId);
+
         /// <summary>The signature of the object, null where the language model has none.</summary>
         ISignature FindSignature(Guid objectGuid, out IPreCompileContext context);
+
+        /// <summary>The signatures that the name means, seen from the object.</summary>
+        ISignature[] FindSignaturesByName(int nProjectHandle, Guid objectGuid, string stName);
 
         /// <summary>A scanner over IEC text.</summary>
         IScanner CreateScanner(string stText, bool bVerbose, bool bWithComments, bool bWithWhitespaces, bool bWithPragmas);
@@ -205,6 +258,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         /// <summary>Raised before an application is compiled.</summary>
         event CompileEventHandler BeforeCompile;
 
+        /// <summary>Raised before the language model is cleared.</summary>
+        event EventHandler BeforeClearAll;
+
         /// <summary>Takes the language model of the provider (an object) into the application's model.</summary>
         void PutLanguageModel(ILanguageModelProvider languageModelProvider, bool bLast);
 
@@ -224,6 +280,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         string GetApplicationNameByGuid(Guid applicationGuid);
 
         ISignature[] AllPrecompiledSignatures(bool bWithLibraries, bool bWithImplicit);
+
+        /// <summary>The precompile contexts of the applications (and of the libraries where bWithLibraries).</summary>
+        IPreCompileContext[] AllPreCompileContexts(bool bWithLibraries, bool bWithImplicit);
 
         /// <summary>The precompile contexts of the loaded libraries.</summary>
         IPreCompileContext[] LibraryContexts { get; }
@@ -268,6 +327,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
     {
         /// <summary>The sizes of the data types, null where no compiler gives them.</summary>
         ITypeInfo TypeInfo { get; }
+
+        /// <summary>Raised when the compiler has placed an application's variables.</summary>
+        event CompileEventHandler AfterLocation;
     }
     public interface ILanguageModelManager4 : ILanguageModelManager3
     {
@@ -301,6 +363,24 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
     {
         /// <summary>The libraries whose loading is still queued.</summary>
         int PendingLibrariesInLoadQueue { get; }
+
+        /// <summary>Makes the precompile contexts of the libraries whose loading is queued.</summary>
+        void ProcessQueuedLibraryPreCompileContexts(bool bWait);
+
+        /// <summary>The signatures that the name means, seen from the object of the application.</summary>
+        ISignature[] FindSignaturesByName(int nProjectHandle, Guid applicationGuid, Guid objectGuid, string stName);
+
+        /// <summary>The signature of the base (EXTENDS) of the function block or interface, null where it has none.</summary>
+        ISignature2 GetBaseSignature(ISignature signature, Guid applicationGuid);
+
+        /// <summary>As above, in the context of the signature's own application.</summary>
+        ISignature2 GetBaseSignature(ISignature signature);
+
+        /// <summary>The variables of the signature and of its bases (own ones first).</summary>
+        IVariable2[] GetAllVariables(ISignature2 signature, Guid applicationGuid);
+
+        /// <summary>The methods of the signature and of its bases (own ones first; an overridden one once).</summary>
+        ISignature[] GetAllMethods(ISignature2 signature, Guid applicationGuid);
     }
 
     public interface ILanguageModelManager10 : ILanguageModelManager9
@@ -340,5 +420,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         void UpdateDownloadContextSynchWriteContext(Guid applicationGuid, bool bOnlineChange);
 
         IApplicationContent BuildApplicationContentFromUpload(byte[] content, bool bMotorolaByteOrder);
+
+        string GetApplicationNameByGuid(Guid applicationGuid, bool bWithProject);
     }
 }

@@ -23,7 +23,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
         Boolean = Bool, eBool = Bool,
         Signed = SignedInteger, eSigned = SignedInteger,
-        Unsigned = UnsignedInteger, eUnsigned = UnsignedInteger,
+        Unsigned = UnsignedInteger, eUnsigned = UnsignedInteger, AnyUnsigned = UnsignedInteger,
         eFloat = Float,
         Long = SignedInteger, ULong = UnsignedInteger,
         DecimalLiteral = SignedInteger, HexLiteral = UnsignedInteger, RealLiteral = Float, StringLiteral = String

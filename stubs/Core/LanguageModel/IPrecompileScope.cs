@@ -8,6 +8,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         /// <summary>The declaration of the name ("x" or "Sig.x"): the variable or constant, its signature
         /// and the scope of the signature; false where there is none.</summary>
         bool FindDeclaration(string stName, out IVariable variable, out ISignature signature, out IPrecompileScope scope);
+
+        /// <summary>The top level signature of the name, null where there is none.</summary>
+        ISignature FindSignatureGlobal(string stName);
     }
 
     public interface IPrecompileScope2 : IPrecompileScope
@@ -21,5 +24,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         /// <summary>As FindSignatureGlobal; stNamespace is the namespace of the library that holds the
         /// signature, null or empty where it is not in a library.</summary>
         ISignature FindSignatureGlobal(IExpression nameExpression, out string stNamespace);
+    }
+
+    public interface IPrecompileScope4 : IPrecompileScope3
+    {
     }
 }

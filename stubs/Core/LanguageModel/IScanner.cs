@@ -4,7 +4,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 {
     public enum TokenType
     {
-        EndOfText,
+        EndOfText, NoToken = EndOfText,
         /// <summary>A keyword or the symbol of an operator or punctuation.</summary>
         Operator,
         Identifier,
@@ -40,11 +40,13 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
         // Further spellings used by the parts. None: a line ends with no token open (line scanner).
         KeyWord = Operator, Keyword = Operator, EOF = EndOfText, TOKEN_EOF = EndOfText, T_DURATION_CONST = Duration,
-        POUOPERATOR = Operator, EXT = EndOfText, Eos = EndOfText, K_Identifier = Identifier, None = EndOfText,
-        Time = Duration, LTime = Duration, EOS = EndOfText, Id = Identifier,
+        POUOPERATOR = Operator, OPERATOR = Operator, EXT = EndOfText, Eos = EndOfText, K_Identifier = Identifier, None = EndOfText,
+        Time = Duration, LTime = Duration, EOS = EndOfText, Id = Identifier, Symbol = Identifier,
         COMMENT = Comment, PRAGMA = Pragma, DATE = Date, DATE_AND_TIME = DateAndTime, DIRECT_VARIABLE = LocationOrDirectVariable,
         VARIABLE = Location, DOUBLE_BYTE_STRING = WChar, SINGLE_BYTE_STRING = Char, DURATION = Duration, IDENTIFIER = Identifier,
-        INTEGER = Integer, KEYWORD = Operator, REAL = Real, TIME_OF_DAY = TimeOfDay, NEW_LINE = NewLine, WHITESPACE = Whitespace, ERROR = Error
+        INTEGER = Integer, KEYWORD = Operator, REAL = Real, TIME_OF_DAY = TimeOfDay, NEW_LINE = NewLine, WHITESPACE = Whitespace, ERROR = Error,
+        IntegerType = Integer, RealLiteral = Real, StringLiteral = Char, WStringLiteral = WChar, TimeLiteral = Duration, LTimeLiteral = Duration,
+        TimeOfDayLiteral = TimeOfDay, DateAndTimeLiteral = DateAndTime, BoolLiteral = BOOLEAN
     }
 
     public enum Operator
@@ -330,10 +332,17 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         VAR_STAT, VAR_INST, VAR_CONFIG, VAR_ACCESS, CONSTANT, RETAIN, PERSISTENT, AT, ABSTRACT, FINAL, ARRAY, POINTER,
         REFERENCE, REF_TO, COLON, COMMA, SEMICOLON, ASSIGN, LEFT_PAREN, RIGHT_PAREN, LEFT_BRACKET, RIGHT_BRACKET, DOT,
         CARET, OUTPUT_ASSIGN, RANGE,
+        // Keywords that the input assistant filters (the further keywords of types and expressions, the
+        // pragma-like operators of calls) and the POU kind of a variable group.
+        UNICODESTRING, UNICODECHAR, X_POINTERTO, X_ANY, NULL, SUPER, NonStrict, PARAM, PARAMTYPE, T_EN, IS, T_ENO,
+        VariableBlock,
+        // The elementary data types (the type list of the input assistant names them by their operators).
+        BOOL, BYTE, WORD, DWORD, LWORD, SINT, USINT, INT, UINT, DINT, UDINT, LINT, ULINT, REAL, LREAL, STRING, WSTRING,
+        DATE, TIME_OF_DAY, DATE_AND_TIME,
         // The further spellings of the operators above (aliases; they come last, so that no operator
         // counts on from an alias).
-        FunctionBlockDeclaration = FUNCTION_BLOCK, Function = FUNCTION,
-        None = UnknownOrEmpty, Xor = XOR, NotEQ = NE, LTOET = LE, GTOET = GE, Min = MIN, Max = MAX, Abs = ABS,
+        FunctionBlockDeclaration = FUNCTION_BLOCK, FUNCITONBLOCK = FUNCTION_BLOCK, Function = FUNCTION,
+        None = UnknownOrEmpty, NONE = UnknownOrEmpty, StructuredType = STRUCT, Xor = XOR, NotEQ = NE, LTOET = LE, GTOET = GE, Min = MIN, Max = MAX, Abs = ABS,
         ShiftL = SHL, ShiftR = SHR, Rol = ROL, Ror = ROR, Trunc = TRUNC, Limit = LIMIT,
         acos = ACOS, asin = ASIN, atan = ATAN, get_time = GET_TIME, get_ltime = GET_LTIME,
         Addition = ADD, Subtraction = SUB, Shl = SHL, Shr = SHR, Eq = EQ, Ne = NE, Lt = LT, Le = LE, Gt = GT, Ge = GE,
@@ -407,7 +416,14 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         Implementation = 10000, GlobalVariableList = 10001, OpContents = 10002, OpComponent = 10003, OpArrayRef = 10004,
         OpAddress = ADR, OpDeref = Dereference, OpCall = Call,
         // The POUs that a task can call (programs), as the input assistant's filter; no token is this.
-        StandardFBs = 10005, Nothing = UnknownOrEmpty
+        StandardFBs = 10005, Nothing = UnknownOrEmpty,
+        // The input assistant's spellings.
+        REFERENCETO = REF_TO, X_POINTER = POINTER, X_ARRAY = ARRAY, CALL = Call, GlobalVarList = GlobalVariableList, Structure = STRUCT,
+        // The 64 bit data types that auto declare offers only where the target has them; the kinds of a signature it tells apart.
+        BTL_LWORD = 10006, BTL_LINT = 10007, BTL_ULINT = 10008, BTL_LREAL = 10009, BTL_LTIME = LTIME, UserDUT = TYPE, GVAR = GlobalVariableList,
+        // The cross reference view's names of the index brackets and the member access, and the kind of
+        // POU that a compiler directive is (no object of the stand-in is one).
+        Subscript = LEFT_BRACKET, Selection = RIGHT_BRACKET, QualifiedAccess = DOT, Directive = 10010
     }
 
     public interface IToken
@@ -454,6 +470,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
         /// <summary>The nanoseconds of a duration token (units d, h, m, s, ms, us, ns); bError where its text can't be read.</summary>
         void GetLDuration(IToken token, ref ulong ulnDuration, ref bool bError);
+
+        /// <summary>The value of a real token (TYPE# read); bError where its text can't be read.</summary>
+        void GetReal(IToken token, ref double dValue, ref Operator op, ref bool bError);
 
         /// <summary>The value of an integer token (TYPE#, base# and sign read): its magnitude, and bNegative for a
         /// minus sign; bError where its text can't be read or is too large.</summary>

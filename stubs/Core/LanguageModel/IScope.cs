@@ -2,6 +2,12 @@
 
 namespace PELTELOR.ElreVia.Core.LanguageModel
 {
+    public interface IScope2 : IScope
+    {
+        /// <summary>The signatures of the name expression that the scope sees, null where there is none.</summary>
+        ISignature[] FindSignature(IExpression nameExpression);
+    }
+
     public interface IScope
     {
         /// <summary>The signatures of the name that the scope sees, null where there is none.</summary>

@@ -8,6 +8,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         IStatement[] Statements { get; }
 
         void AddStatement(IStatement statement);
+
+        /// <summary>Puts the statement at the index, in front of the one there.</summary>
+        void InsertStatement(int nIndex, IStatement statement);
     }
 
     public interface ISequenceStatement2 : ISequenceStatement

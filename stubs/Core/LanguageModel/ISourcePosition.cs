@@ -11,5 +11,14 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         short PositionOffset { get; }
 
         short Length { get; }
+
+        /// <summary>The line id and offset combined (see PositionHelper.CombinePosition).</summary>
+        long PositionCombination { get; }
+    }
+
+    /// <summary>A source position with the object whose text it is in.</summary>
+    public interface ISourcePosition2 : ISourcePosition
+    {
+        System.Guid ObjectGuid { get; }
     }
 }

@@ -34,6 +34,12 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         bool GetFlag(VarFlag flag);
 
         bool HasFlag(VarFlag flag);
+
+        /// <summary>Where the variable is declared, null where that isn't known.</summary>
+        ISourcePosition2 SourcePosition { get; }
+
+        /// <summary>The names of the variable's attributes.</summary>
+        string[] Attributes { get; }
     }
 
     /// <summary>The section a variable is declared in.</summary>
@@ -52,12 +58,25 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         Persistent,
         Retain,
         RetainAndPersistent,
+        /// <summary>The sections and kinds that the input assistant tells apart.</summary>
+        Local, Static, External, Return_Value, ExitVariable, Alias, Enum, File,
+        /// <summary>The sections that auto declare tells apart besides.</summary>
+        VAR_CONFIG, VAR_ACCESS,
         // Further spellings (last, so that no flag counts on from an alias).
-        Input = INPUT, Output = OUTPUT, InOut = IN_OUT, Constant = IsConstant
+        Input = INPUT, Output = OUTPUT, InOut = IN_OUT, Constant = IsConstant,
+        VarInput = INPUT, VarOutput = OUTPUT, VarInOut = IN_OUT, In_Out = IN_OUT,
+        VAR_INPUT = INPUT, VAR_OUTPUT = OUTPUT, VAR_IN_OUT = IN_OUT, VAR_GLOBAL = Global, VAR_CONSTANT = IsConstant, CONSTANT = IsConstant,
+        VAR_PERSISTENT = Persistent, VAR_RETAIN = Retain
     }
 
     public interface IVariable2 : IVariable
     {
         bool GetFlag(VarFlag flag);
+
+        void AddAttribute(string stName, string stValue);
+    }
+
+    public interface IVariable3 : IVariable2
+    {
     }
 }

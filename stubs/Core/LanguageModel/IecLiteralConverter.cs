@@ -325,6 +325,30 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
         #region IConverterToIEC
 
+        public string GetInteger(object value, TypeClass typeClass)
+        {
+            CultureInfo inv = CultureInfo.InvariantCulture;
+            switch (typeClass)
+            {
+                case TypeClass.USInt:
+                case TypeClass.Byte:
+                case TypeClass.UInt:
+                case TypeClass.Word:
+                case TypeClass.UDInt:
+                case TypeClass.DWord:
+                case TypeClass.ULInt:
+                case TypeClass.LWord:
+                case TypeClass.Time:
+                case TypeClass.LTime:
+                    return Convert.ToUInt64(value, inv).ToString(inv);
+                case TypeClass.Real:
+                case TypeClass.LReal:
+                    return Math.Truncate(Convert.ToDouble(value, inv)).ToString(inv);
+                default:
+                    return Convert.ToInt64(value, inv).ToString(inv);
+            }
+        }
+
         public string GetLiteralText(object value, TypeClass typeClass)
         {
             if (value == null)

@@ -9,7 +9,7 @@ using System.Text;
 
 namespace PELTELOR.ElreVia.Core.LanguageModel
 {
-    internal class IecParser : IParser3
+    internal class IecParser : IParser4
     {
         /// <summary>The elementary types and their classes.</summary>
         private static readonly Dictionary<string, TypeClass> ELEMENTARY_TYPES = new Dictionary<string, TypeClass>(StringComparer.OrdinalIgnoreCase)
@@ -164,6 +164,42 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         #endregion
 
         #region IParser
+
+        /// <summary>The statements up to the end of the text, each kept as its text: they end at a ';' outside
+        /// of IF, CASE, FOR, WHILE and REPEAT; a text of comments alone is a statement too. Pragmas are
+        /// left out.</summary>
+        public ISequenceStatement ParseStatement()
+        {
+            List<IStatement> statements = new List<IStatement>();
+            StringBuilder sb = new StringBuilder();
+            int nDepth = 0;
+            IToken token;
+            TokenType type;
+            while ((type = _scanner.GetNext(out token)) != TokenType.EndOfText)
+            {
+                if (type == TokenType.Pragma)
+                    continue;
+                string stText = Text(token);
+                if (type == TokenType.Operator)
+                {
+                    string stWord = stText.ToUpperInvariant();
+                    if (stWord == "IF" || stWord == "CASE" || stWord == "FOR" || stWord == "WHILE" || stWord == "REPEAT")
+                        nDepth++;
+                    else if (stWord.StartsWith("END_") && nDepth > 0)
+                        nDepth--;
+                    else if (stWord == ";" && nDepth == 0)
+                    {
+                        statements.Add(new ExpressionStatement(new TextExpression(sb.ToString().Trim())));
+                        sb.Clear();
+                        continue;
+                    }
+                }
+                sb.Append(stText);
+            }
+            if (sb.ToString().Trim().Length > 0)
+                statements.Add(new ExpressionStatement(new TextExpression(sb.ToString().Trim())));
+            return new SequenceStatement(statements.ToArray());
+        }
 
         /// <summary>An expression; the stand-in's expressions are operands (a variable or a literal).</summary>
         public IExpression ParseExpression()
@@ -429,6 +465,16 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         /// return type), then its VAR blocks, or a TYPE declaration with its type's members. null where the text
         /// doesn't start with a header; a declaration with errors gives what was read up to them.
         /// </summary>
+        public ISignature ParseGlobalVarlist(string stName)
+        {
+            _scanner.AllowMultipleUnderlines = true;
+            DeclaredSignature signature = new DeclaredSignature(Operator.VAR_GLOBAL, stName, TakeAttributes());
+            while (ParseVarBlock(signature))
+            {
+            }
+            return signature;
+        }
+
         public ISignature ParseInterface()
         {
             _scanner.AllowMultipleUnderlines = true;
@@ -488,7 +534,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                 // The return value of a function, method or property is its first output, of its name.
                 DeclaredType returnType = ParseType();
                 if (returnType != null)
-                    signature._variables.Add(new DeclaredVariable(stName, returnType, null, null, null, new[] { VarFlag.OUTPUT }));
+                    signature._variables.Add(new DeclaredVariable(stName, returnType, null, null, null, new[] { VarFlag.OUTPUT, VarFlag.Return_Value }));
             }
             Accept(Operator.SEMICOLON);
 
@@ -522,11 +568,21 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                     flags.Add(VarFlag.IN_OUT);
                     break;
                 case Operator.VAR:
+                    flags.Add(VarFlag.Local);
+                    break;
                 case Operator.VAR_TEMP:
+                    flags.Add(VarFlag.Temp);
+                    break;
                 case Operator.VAR_STAT:
-                case Operator.VAR_INST:
+                    flags.Add(VarFlag.Static);
+                    break;
                 case Operator.VAR_GLOBAL:
+                    flags.Add(VarFlag.Global);
+                    break;
                 case Operator.VAR_EXTERNAL:
+                    flags.Add(VarFlag.External);
+                    break;
+                case Operator.VAR_INST:
                 case Operator.VAR_CONFIG:
                 case Operator.VAR_ACCESS:
                     break;
@@ -540,6 +596,10 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                 IToken qualifier = Peek();
                 if (IsOp(qualifier, Operator.CONSTANT))
                     flags.Add(VarFlag.IsConstant);
+                else if (IsOp(qualifier, Operator.RETAIN))
+                    flags.Add(VarFlag.Retain);
+                else if (IsOp(qualifier, Operator.PERSISTENT))
+                    flags.Add(VarFlag.Persistent);
                 else if (!IsOp(qualifier, Operator.RETAIN) && !IsOp(qualifier, Operator.PERSISTENT)
                     && !(qualifier.Type == TokenType.Operator && string.Equals(Text(qualifier), "NON_RETAIN", StringComparison.OrdinalIgnoreCase)))
                     break;

@@ -181,6 +181,11 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             return Operator.UnknownOrEmpty;
         }
 
+        internal static bool IsDataType(string stWord)
+        {
+            return Array.IndexOf(DATA_TYPES, stWord.ToUpperInvariant()) >= 0;
+        }
+
         internal static bool IsKeyword(string stWord)
         {
             return KEYWORDS.Contains(stWord);
@@ -437,6 +442,21 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             if (dNs > ulong.MaxValue)
                 return;
             ulnDuration = (ulong)dNs;
+            bError = false;
+        }
+
+        /// <summary>REAL#1.5, LREAL#-2, 1.0E-3: the value of a real or integer token.</summary>
+        public void GetReal(IToken token, ref double dValue, ref Operator op, ref bool bError)
+        {
+            Token iecToken = token as Token;
+            bError = true;
+            if (iecToken == null || (iecToken.Type != TokenType.Real && iecToken.Type != TokenType.Integer))
+                return;
+            string stValue = iecToken.Text.Substring(iecToken.Text.IndexOf('#') + 1).Replace("_", string.Empty);
+            double d;
+            if (!double.TryParse(stValue, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out d))
+                return;
+            dValue = d;
             bError = false;
         }
 

@@ -20,6 +20,11 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
         public bool GenerateCode(Guid applicationGuid, bool bOnlineChange, bool bDownloadOnly)
         {
+            // The objects that prepare the application for a compile (file links, network variables,
+            // persistent lists) do so now; the stand-in then makes no code.
+            CompileEventHandler beforeCompile = BeforeCompile;
+            if (beforeCompile != null)
+                beforeCompile(this, new BeforeCompileEventArgs(applicationGuid));
             return false;
         }
 

@@ -33,6 +33,11 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             return new IecParser(scanner);
         }
 
+        public IExpressionTypifier CreateTypifier(Guid applicationGuid, int nSignatureId)
+        {
+            return new ExpressionTypifier();
+        }
+
         private SignatureChangedEventHandler _signatureInserted;
         private bool _bObjectEventsAttached;
         /// <summary>The signatures last read from each object, the old ones of SignatureInserted.</summary>
@@ -127,10 +132,10 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         /// <summary>Never raised: nothing is compiled.</summary>
         public event CompileEventHandler AfterCompile;
 
-        /// <summary>Nothing is compiled, so there is no expression at any position.</summary>
+        /// <summary>The statement (the line) or the identifier at the position, read from the object's text.</summary>
         public IExprement FindExpressionAtSourcePosition(ISourcePosition position, WhatToFind whatToFind, ref IPreCompileContext context)
         {
-            return null;
+            return FindSourceText(position, whatToFind, ref context);
         }
 
         /// <summary>Nothing is compiled, so no code refers to variables.</summary>
@@ -154,8 +159,14 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             return new IecLiteralConverter(displayMode);
         }
 
-        /// <summary>Never raised: nothing is compiled.</summary>
+        /// <summary>Raised by GenerateCode, before the stand-in (which makes no code) gives up.</summary>
         public event CompileEventHandler BeforeCompile;
+
+        /// <summary>Never raised: nothing is compiled, so no variables are placed.</summary>
+        public event CompileEventHandler AfterLocation;
+
+        /// <summary>Never raised: the stand-in keeps no language model to clear.</summary>
+        public event EventHandler BeforeClearAll;
 
         /// <summary>Never raised: no libraries are loaded into a language model.</summary>
         public event EventHandler AfterLazyLibraryLoad;
@@ -207,6 +218,11 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         public int PendingLibrariesInLoadQueue
         {
             get { return 0; }
+        }
+
+        /// <summary>No libraries are loaded, so none is queued.</summary>
+        public void ProcessQueuedLibraryPreCompileContexts(bool bWait)
+        {
         }
 
         /// <summary>The object or one of its parents has the build property "exclude from build".</summary>

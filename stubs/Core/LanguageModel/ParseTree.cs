@@ -194,6 +194,23 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
         public ICodeGeneratorAttributes CGAttributes { get; set; }
 
+        /// <summary>Calls the visitor's public visit method whose parameter is the most derived of the
+        /// element's interfaces; nothing where the visitor has none for it.</summary>
+        public void AcceptVisitor(IExprVisitor visitor)
+        {
+            System.Reflection.MethodInfo best = null;
+            foreach (System.Reflection.MethodInfo method in visitor.GetType().GetMethods())
+            {
+                System.Reflection.ParameterInfo[] parameters = method.GetParameters();
+                if (method.Name != "visit" || parameters.Length != 1 || !parameters[0].ParameterType.IsInstanceOfType(this))
+                    continue;
+                if (best == null || best.GetParameters()[0].ParameterType.IsAssignableFrom(parameters[0].ParameterType))
+                    best = method;
+            }
+            if (best != null)
+                best.Invoke(visitor, new object[] { this });
+        }
+
         /// <summary>The stand-in's parse trees keep no source positions.</summary>
         public ISourcePosition Position
         {
@@ -442,6 +459,13 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             Array.Resize(ref statements, statements.Length + 1);
             statements[statements.Length - 1] = statement;
             Statements = statements;
+        }
+
+        public void InsertStatement(int nIndex, IStatement statement)
+        {
+            List<IStatement> statements = new List<IStatement>(Statements ?? new IStatement[0]);
+            statements.Insert(nIndex, statement);
+            Statements = statements.ToArray();
         }
     }
 

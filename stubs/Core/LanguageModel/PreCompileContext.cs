@@ -39,7 +39,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
     }
 
     /// <summary>Names are looked up in the whole context (the stand-in has no libraries).</summary>
-    internal class PrecompileScope : IPrecompileScope3
+    internal class PrecompileScope : IPrecompileScope4
     {
         private readonly PreCompileContext _context;
 
@@ -51,6 +51,11 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         public ISignature FindSignatureGlobal(IExpression nameExpression)
         {
             return nameExpression == null ? null : _context.GetSignature(nameExpression.ToString());
+        }
+
+        public ISignature FindSignatureGlobal(string stName)
+        {
+            return _context.GetSignature(stName);
         }
 
         public ISignature FindSignatureGlobal(IExpression nameExpression, out string stNamespace)
@@ -81,7 +86,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         }
     }
 
-    internal class PreCompileContext : IPreCompileContext3
+    internal partial class PreCompileContext : IPreCompileContext7
     {
         private readonly List<DeclaredSignature> _signatures;
 
@@ -207,6 +212,17 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         public ISignature GetSignature(string stName)
         {
             return _signatures.FirstOrDefault(s => s.ParentObjectGuid == Guid.Empty && string.Equals(s.OrgName, stName, StringComparison.OrdinalIgnoreCase));
+        }
+
+        public ISignature[] FindSignature(string stName)
+        {
+            return _signatures.Where(s => s.ParentObjectGuid == Guid.Empty && string.Equals(s.OrgName, stName, StringComparison.OrdinalIgnoreCase)).ToArray<ISignature>();
+        }
+
+        /// <summary>An application's names are reached without a namespace.</summary>
+        public bool QualifiedAccessOnly
+        {
+            get { return false; }
         }
 
         public ISignature[] GetSubSignatures(Guid objectGuid)

@@ -24,6 +24,10 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         InlineImplicit = 0x40,
         /// <summary>The POU is called as system code: the caller saves its registers around the call (C28x).</summary>
         UsesRetAddress = 0x80,
-        IsEnum = Enum
+        // The flags that the input assistant reads.
+        Alias = 0x100, ControlPoint = 0x200, GeneratedAlwaysFalse = 0x400, Implemented = 0x800, Internal = 0x1000,
+        IsParaList = 0x2000, IsTopLevel = 0x4000, Library = 0x8000, Local = 0x10000, MethodIsImplementingInterface = 0x20000,
+        MethodIsInherited = 0x40000, Private = 0x80000, PropertyCall = 0x100000, Retain = 0x200000, VarGroup = 0x400000,
+        IsEnum = Enum, Enumeration = Enum
     }
 }

@@ -50,6 +50,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         Property = 37,
 
         // Further spellings used by the parts.
+        UserDef = Userdef, BTL_DWORD = DWord, BTL_LWORD = LWord, BTL_DINT = DInt, BTL_LINT = LInt, BTL_UDINT = UDInt, BTL_ULINT = ULInt,
+        BTL_TIME = Time, BTL_LTIME = LTime, BTL_REAL = Real, BTL_LREAL = LReal,
         BOOL = Bool, BIT = Bit, BYTE = Byte, WORD = Word, DWORD = DWord, LWORD = LWord,
         SINT = SInt, INT = Int, DINT = DInt, LINT = LInt, USINT = USInt, UINT = UInt, UDINT = UDInt, ULINT = ULInt,
         REAL = Real, LREAL = LReal, STRING = String, WSTRING = WString, TIME = Time, LTIME = LTime, DATE = Date,
@@ -82,6 +84,12 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         // The spellings of the POU objects' signature dumper.
         _ARRAY = Array, _POINTER = Pointer, _USERDEFINED = Userdef, _REFERENCE = Reference,
         // Further spellings used by the online manager; a structure's own class.
-        Struct = 43, STRUCT = Struct, BoolType = Bool, POINTER_TO = Pointer, cString = String, cWString = WString
+        Struct = 43, STRUCT = Struct, Strukt = Struct, BoolType = Bool, POINTER_TO = Pointer, cString = String, cWString = WString,
+        // The input assistant's classes: a union, the elementary (IEC) types as a group, and the POU kinds of an instance's type.
+        Union = 44, TypIec = 45, FunctionBlock = 46, Program = 47,
+        PLC_BLK_USERDEF = Userdef, UserDefined = Userdef, TypPou = Userdef, TypArray = Array,
+        // The class of an event variable (the events that a task is triggered by).
+        Event = 48, EVENT = Event,
+        TC_NONE = None, TC_FLOAT = Real, TC_REAL = Real
     }
 }

@@ -10,6 +10,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         EXPRESSION = WhatExpression,
         FIND_LOCATED_EXPRESSION = WhatExpression,
         /// <summary>The identifier at the position, whose identifier infos the caller asks for next.</summary>
-        IdentifierInfos = WhatExpression
+        IdentifierInfos = WhatExpression,
+        /// <summary>The identifier at the position (the word there, where the position has no length).</summary>
+        IDENTIFIER = WhatExpression + 1
     }
 }

@@ -91,6 +91,9 @@ namespace PELTELOR.ElreVia.Core.Online
     {
         bool IsLoggedIn { get; }
 
+        /// <summary>Writes the prepared values of the variables into the application.</summary>
+        void WriteVariables(IOnlineVarRef[] varRefs);
+
         ApplicationState ApplicationState { get; }
 
         /// <summary>The application object's guid.</summary>

@@ -64,6 +64,8 @@ namespace PELTELOR.ElreVia.Core.Online
         DevTooComplex,
         DevUnsupportedOperator,
         DevUnsupportedType,
+        /// <summary>Created, but not read yet.</summary>
+        Idle,
         OK = Ok
     }
 

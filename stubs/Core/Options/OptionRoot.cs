@@ -34,6 +34,10 @@ namespace PELTELOR.ElreVia.Core.Options
 
         /// <summary>The environment options (the Smart coding page): the machine's options, where the IEC text
         /// editor reads the Smart coding switches.</summary>
-        Environment = Machine
+        Environment = Machine,
+
+        /// <summary>The Smart coding switches that the cross reference view reads (part 136), kept where the
+        /// Smart coding page writes them: the machine's options, as Environment.</summary>
+        UserOptions = Machine
     }
 }

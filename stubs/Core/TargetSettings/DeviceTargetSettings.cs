@@ -33,9 +33,10 @@ namespace PELTELOR.ElreVia.Core.TargetSettings
             get { return TargetSection.FromPaths(m_values); }
         }
 
+        /// <summary>The text of the setting; empty where there is none.</summary>
         public string GetCDATAValue(string stPath)
         {
-            return GetStringValue(stPath, null);
+            return GetStringValue(stPath, string.Empty);
         }
 
         public bool GetBoolValue(string stPath, bool bDefault)

@@ -101,9 +101,10 @@ namespace PELTELOR.ElreVia.Core.TargetSettings
                 get { return TargetSection.FromXml(_root); }
             }
 
+            /// <summary>The text of the setting; empty where there is none.</summary>
             public string GetCDATAValue(string stPath)
             {
-                return Find(stPath);
+                return Find(stPath) ?? string.Empty;
             }
 
             public bool GetBoolValue(string stPath, bool bDefault)

@@ -474,10 +474,13 @@ namespace PELTELOR.ElreVia.Core.Views
             return null;
         }
 
-        /// <summary>The stand-in has no providers of composed images.</summary>
+        /// <summary>The image that the object's default editor view factory draws from the object's state, where
+        /// that factory draws one (IHasDynamicComplexIcons); else null.</summary>
         public System.Drawing.Image GetComplexIconForObject(PELTELOR.ElreVia.Core.Objects.IMetaObjectStub mos, bool bBaseTypes)
         {
-            return null;
+            Guid factoryGuid = ViewFactoryManager.GetDefaultEditorViewFactory(mos.ObjectType, mos.EmbeddedObjectTypes);
+            IHasDynamicComplexIcons factory = factoryGuid == Guid.Empty ? null : CreateOrNull(factoryGuid) as IHasDynamicComplexIcons;
+            return factory != null ? factory.GetSmallComplexIcon(mos) : null;
         }
 
         private static object CreateOrNull(Guid guid)

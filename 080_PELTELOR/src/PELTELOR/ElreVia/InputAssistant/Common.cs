@@ -1174,7 +1174,7 @@ namespace PELTELOR.ElreVia.InputAssistant
                                     continue;                       //there is no possibility to check the project information => skip item
                                 bool bFound = false;
                                 IManagedLibraryRepository repository = null;
-                                IManagedLibrary lib2 = ManagedLibraryMgr.FindLibrary(libraryPath, ref repository);
+                                IManagedLibrary lib2 = ManagedLibraryMgr.FindLibrary(libraryPath, out repository);
                                 if (lib2 != null && lib2.ProjectInfo != null)
                                 {
                                     object val = null;

@@ -10,6 +10,7 @@ using PELTELOR.ElreVia.Core.OnlineHelp;
 using PELTELOR.ElreVia.Core.Views;
 using System.Diagnostics;
 using PELTELOR.ElreVia.Utilities;
+using PELTELOR.ElreVia.WatchList;
 
 namespace PELTELOR.ElreVia.InputAssistant
 {

@@ -880,7 +880,6 @@ namespace PELTELOR.ElreVia.InputAssistant
 			// _okButton
 			// 
 			resources.ApplyResources(this._okButton, "_okButton");
-			this._okButton.DialogResult = System.Windows.Forms.DialogResult.OK;
 			this._okButton.Name = "_okButton";
 			this._okButton.Click += new System.EventHandler(this.OnOkButtonClick);
 			// 
@@ -1381,10 +1380,11 @@ namespace PELTELOR.ElreVia.InputAssistant
 
 		private void OnOkButtonClick(object sender, System.EventArgs e)
 		{
-			// The OK button carries DialogResult.OK. Resetting it to None keeps the dialog open
-			// when nothing was inserted.
-			if (!InsertIntoTarget())
-				DialogResult = DialogResult.None;
+			// The dialog closes with OK once something was inserted and stays open otherwise. (The
+			// button carries no DialogResult: Mono closes a modal form as soon as a button sets it,
+			// before this handler runs.)
+			if (InsertIntoTarget())
+				DialogResult = DialogResult.OK;
 		}
 
 		/// <summary>

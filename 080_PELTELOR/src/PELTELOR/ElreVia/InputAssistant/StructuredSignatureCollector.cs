@@ -350,7 +350,7 @@ namespace PELTELOR.ElreVia.InputAssistant
 			bool bTopLevel = _iasScope.IsTopLevel(pcc, signature, _signCurrent, false);
 
 			IVariable2[] variables = _iasScope.GetAllVariables(signature, pcc.ApplicationGuid);
-			string stPOUType = signature.POUType;
+			string stPOUType = signature.POUType.ToString();
 			bool bIOConfigGVL = Common.IsIOConfigGVL(signature);
 			if (variables != null && variables.Length > 0)
 			{

@@ -218,7 +218,7 @@ namespace PELTELOR.ElreVia.InputAssistant {
 
         public override IDirectVariable Address
         {
-            get { return _variable.Address; }
+            get { return _variable.Address as IDirectVariable; }
         }
         #endregion
 

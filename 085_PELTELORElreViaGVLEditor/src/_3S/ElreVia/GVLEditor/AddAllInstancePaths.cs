@@ -4,9 +4,9 @@ using PELTELOR.ElreVia.Core.Commands;
 using PELTELOR.ElreVia.Core.Components;
 using System.Drawing;
 using PELTELOR.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.VarDeclObject;
-using PELTELOR.ElreVia.Core.SystemInstances;
 
 namespace PELTELOR.ElreVia.GVLEditor
 {
@@ -47,12 +47,12 @@ namespace PELTELOR.ElreVia.GVLEditor
 
 		public string Name
 		{
-			get { return Engine.ResourceManager.GetString(typeof(Strings), "Command_AddAllInstancePaths_Name"); }
+			get { return SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "Command_AddAllInstancePaths_Name"); }
 		}
 
 		public string Description
 		{
-			get { return Engine.ResourceManager.GetString(typeof(Strings), "Command_AddAllInstancePaths_Desc"); }
+			get { return SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "Command_AddAllInstancePaths_Desc"); }
 		}
 
 		public string ToolTipText
@@ -85,6 +85,71 @@ namespace PELTELOR.ElreVia.GVLEditor
 		public string[] BatchCommand
 		{
 			get { return BATCH_COMMAND; }
+		}
+
+		/// <summary>
+		/// Declares in the edited persistent list each persistent variable of the application's
+		/// programs and of the function block instances inside them, by its instance path. Paths
+		/// the list already declares are left as they are.
+		/// </summary>
+		public void ExecuteBatch(string[] arguments)
+		{
+			if (arguments == null)
+				throw new ArgumentNullException("arguments");
+			if (arguments.Length > 0)
+				throw new BatchTooManyArgumentsException(BATCH_COMMAND, arguments.Length, 0);
+
+			IMetaObject metaObject = Common.GetPersistentObjectEditedToModify();
+			if (metaObject == null)
+				return;
+			IVarDeclObject varDeclObject = ((GVLObject.IGVLObject)metaObject.Object).Interface;
+			IPreCompileContext context = SystemInstances.LanguageModelMgr.GetPrecompileContext(GetApplicationGuid(metaObject.ProjectHandle, metaObject.ParentObjectGuid));
+			if (varDeclObject == null || context == null)
+				return;
+
+			string stDeclared = varDeclObject is ITextVarDeclObject ? ((ITextVarDeclObject)varDeclObject).TextDocument.Text : string.Empty;
+			foreach (ISignature signature in context.AllSignatures)
+			{
+				if (signature.POUType == Operator.PROGRAM)
+					AddInstancePaths(context, signature, signature.OrgName, varDeclObject, ref stDeclared, 0);
+			}
+		}
+
+		/// <summary>The instance's persistent variables, then those of the function block instances in it.</summary>
+		private static void AddInstancePaths(IPreCompileContext context, ISignature signature, string stPath, IVarDeclObject varDeclObject, ref string stDeclared, int nDepth)
+		{
+			// A function block that (wrongly) holds an instance of itself would never end.
+			if (nDepth > 32)
+				return;
+			foreach (IVariable var in signature.All)
+			{
+				string stInstancePath = stPath + "." + var.OrgName;
+				if (var.HasFlag(VarFlag.Persistent))
+				{
+					if (!System.Text.RegularExpressions.Regex.IsMatch(stDeclared, @"(?<![\w.])" + System.Text.RegularExpressions.Regex.Escape(stInstancePath) + @"\s*:", System.Text.RegularExpressions.RegexOptions.IgnoreCase))
+					{
+						varDeclObject.Declare(new MyVarDeclaration(stInstancePath, var, var.OrgName));
+						stDeclared += "\n" + stInstancePath + ":";
+					}
+					continue;
+				}
+				ISignature fbSignature = var.Type != null ? context.GetSignature(var.Type.ToString()) : null;
+				if (fbSignature != null && fbSignature.POUType == Operator.FUNCTION_BLOCK)
+					AddInstancePaths(context, fbSignature, stInstancePath, varDeclObject, ref stDeclared, nDepth + 1);
+			}
+		}
+
+		/// <summary>The application above the object, Guid.Empty where it is in none.</summary>
+		private static Guid GetApplicationGuid(int nProjectHandle, Guid objectGuid)
+		{
+			for (Guid guid = objectGuid; guid != Guid.Empty; )
+			{
+				IMetaObjectStub mos = SystemInstances.ObjectMgr.GetMetaObjectStub(nProjectHandle, guid);
+				if (typeof(PELTELOR.ElreVia.ApplicationObject.IApplicationObject).IsAssignableFrom(mos.ObjectType))
+					return guid;
+				guid = mos.ParentObjectGuid;
+			}
+			return Guid.Empty;
 		}
 
 		#endregion
@@ -143,7 +208,7 @@ namespace PELTELOR.ElreVia.GVLEditor
 
 		public string Comment
 		{
-			get { return Engine.ResourceManager.GetString(typeof(Strings), "InstPathComment"); }
+			get { return SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "InstPathComment"); }
 		}
 
 		public VarDeclarationFlags Flags

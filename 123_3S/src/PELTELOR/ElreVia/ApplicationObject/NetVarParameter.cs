@@ -50,6 +50,17 @@ namespace PELTELOR.ElreVia.ApplicationObject
 			get { return _variable.GetAttributeValue(NETVARATTR_DEFAULTVALUE); }
 		}
 
+		private string _stValue;
+
+		/// <summary>
+		/// The value set for the list; the default value until one is set.
+		/// </summary>
+		public string Value
+		{
+			get { return _stValue ?? DefaultValue; }
+			set { _stValue = value; }
+		}
+
 		/// <summary>
 		/// The input that takes the id of the task, which must be unique among the lists.
 		/// </summary>

@@ -1,0 +1,26 @@
+// Part of the stand-in for the platform: the combo box that completes typed text from its items.
+using System;
+using System.Windows.Forms;
+
+namespace PELTELOR.ElreVia.Controls.Controls
+{
+    public class AutoCompleteComboBox : ComboBox
+    {
+        private string _stLastText = string.Empty;
+
+        public AutoCompleteComboBox()
+        {
+            AutoCompleteMode = AutoCompleteMode.SuggestAppend;
+            AutoCompleteSource = AutoCompleteSource.ListItems;
+        }
+
+        /// <summary>Raised only where the text changes (Mono's combo box also raises it when its items are cleared).</summary>
+        protected override void OnTextChanged(EventArgs e)
+        {
+            if (Text == _stLastText)
+                return;
+            _stLastText = Text;
+            base.OnTextChanged(e);
+        }
+    }
+}

@@ -1,0 +1,57 @@
+// Part of the stand-in for the platform: a popup menu of menu commands, shown at a screen point until
+// the user picks one.
+using System.Collections.Generic;
+using System.Drawing;
+using System.Windows.Forms;
+
+namespace PELTELOR.ElreVia.Controls.Menus
+{
+    public class MenuCommand
+    {
+        public MenuCommand(string stText)
+        {
+            Text = stText;
+            Enabled = true;
+        }
+
+        public string Text { get; set; }
+
+        public bool Enabled { get; set; }
+
+        /// <summary>Shown with a check mark.</summary>
+        public bool Checked { get; set; }
+    }
+
+    public class PopupMenu
+    {
+        private readonly List<MenuCommand> _commands = new List<MenuCommand>();
+
+        public List<MenuCommand> MenuCommands
+        {
+            get { return _commands; }
+        }
+
+        /// <summary>Shows the menu at the screen point; the command picked, null where none is.</summary>
+        public MenuCommand TrackPopup(Point screenPoint)
+        {
+            MenuCommand picked = null;
+            using (ContextMenuStrip menu = new ContextMenuStrip())
+            {
+                foreach (MenuCommand command in _commands)
+                {
+                    MenuCommand current = command;
+                    ToolStripMenuItem item = (ToolStripMenuItem)menu.Items.Add(command.Text, null, (sender, e) => picked = current);
+                    item.Checked = command.Checked;
+                    item.Enabled = command.Enabled;
+                }
+                bool bClosed = false;
+                menu.Closed += (sender, e) => bClosed = true;
+                menu.Show(screenPoint);
+                while (!bClosed && menu.Visible)
+                    Application.DoEvents();
+                Application.DoEvents();
+            }
+            return picked;
+        }
+    }
+}

@@ -1,0 +1,15 @@
+// Part of the stand-in for the platform: an IF statement and its ELSIF branches.
+namespace PELTELOR.ElreVia.Core.LanguageModel
+{
+    public interface IIfStatement : IStatement
+    {
+        IStatement IfThen { get; }
+        IElseIf[] ElseIf { get; }
+        IStatement IfElse { get; }
+    }
+
+    public interface IElseIf
+    {
+        IStatement Controlled { get; }
+    }
+}

@@ -1,0 +1,7 @@
+// Part of the stand-in for the platform: the language model's IReturnStatement.
+namespace PELTELOR.ElreVia.Core.LanguageModel
+{
+    public interface IReturnStatement : IStatement
+    {
+    }
+}

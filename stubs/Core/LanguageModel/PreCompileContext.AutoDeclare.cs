@@ -1,0 +1,121 @@
+// Part of the stand-in for the platform: what the precompile context tells auto declare: the global variable
+// lists and the names that a text uses and nothing declares, with the type that
+// their use suggests (the other side of an assignment or comparison: a literal's type, a variable's type).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace PELTELOR.ElreVia.Core.LanguageModel
+{
+    internal partial class PreCompileContext
+    {
+        private static readonly string[] OPERATOR_NEIGHBOURS = { ":=", "+", "-", "*", "/", "=", "<>", "<", ">", "<=", ">=" };
+
+        public ISignature[] GVLSignatures
+        {
+            get { return _signatures.Where(s => s.POUType == Operator.GlobalVariableList).ToArray<ISignature>(); }
+        }
+
+        public IDeclarationInfo[] ParseForUnknownIdentifiers(string stContent, string stPOUName, string stActionName)
+        {
+            List<IDeclarationInfo> unknown = new List<IDeclarationInfo>();
+            if (string.IsNullOrEmpty(stContent))
+                return unknown.ToArray();
+            List<IVariable> known = new List<IVariable>();
+            ISignature pou = string.IsNullOrEmpty(stPOUName) ? null : GetSignature(stPOUName);
+            Guid objectGuid = Guid.Empty;
+            if (pou != null)
+            {
+                known.AddRange(pou.All);
+                objectGuid = pou.ObjectGuid;
+                foreach (ISignature sub in GetSubSignatures(pou.ObjectGuid))
+                {
+                    if (string.Equals(sub.OrgName, stActionName, StringComparison.OrdinalIgnoreCase))
+                    {
+                        known.AddRange(sub.All);
+                        objectGuid = sub.ObjectGuid;
+                    }
+                }
+            }
+            foreach (ISignature gvl in GVLSignatures)
+                known.AddRange(gvl.All);
+
+            IecScanner scanner = new IecScanner(stContent, false, false, false, false);
+            List<IToken> tokens = new List<IToken>();
+            IToken token = null;
+            while (scanner.GetNext(ref token) != TokenType.EndOfText)
+                tokens.Add(token);
+            for (int i = 0; i < tokens.Count; i++)
+            {
+                string stName = scanner.GetIdentifier(tokens[i]);
+                if (stName == null || TextAt(scanner, tokens, i - 1) == "." || TextAt(scanner, tokens, i + 1) == "(" || TextAt(scanner, tokens, i + 1) == "#"
+                    || IecScanner.IsDataType(stName) || stName.IndexOf("_TO_", StringComparison.OrdinalIgnoreCase) > 0 || GetSignature(stName) != null
+                    || FindVariable(known, stName) != null || unknown.Any(d => string.Equals(d.Name, stName, StringComparison.OrdinalIgnoreCase)))
+                    continue;
+                IType type = null;
+                if (Array.IndexOf(OPERATOR_NEIGHBOURS, TextAt(scanner, tokens, i + 1)) >= 0)
+                    type = TypeOf(scanner, tokens, i + 2, known);
+                if (type == null && Array.IndexOf(OPERATOR_NEIGHBOURS, TextAt(scanner, tokens, i - 1)) >= 0)
+                    type = TypeOf(scanner, tokens, i - 2, known);
+                unknown.Add(new UnknownIdentifier(stName, type, objectGuid));
+            }
+            return unknown.ToArray();
+        }
+
+        private static string TextAt(IecScanner scanner, List<IToken> tokens, int i)
+        {
+            return i >= 0 && i < tokens.Count ? scanner.GetTokenText(tokens[i]) : null;
+        }
+
+        private static IVariable FindVariable(List<IVariable> variables, string stName)
+        {
+            return variables.FirstOrDefault(v => string.Equals(v.OrgName, stName, StringComparison.OrdinalIgnoreCase));
+        }
+
+        /// <summary>The type of the literal or declared variable at the token, null where it has none.</summary>
+        private static IType TypeOf(IecScanner scanner, List<IToken> tokens, int i, List<IVariable> known)
+        {
+            if (i < 0 || i >= tokens.Count)
+                return null;
+            string stText = scanner.GetTokenText(tokens[i]);
+            switch (tokens[i].Type)
+            {
+                case TokenType.Integer: return new DeclaredType(TypeClass.Int, "INT");
+                case TokenType.Real: return new DeclaredType(TypeClass.Real, "REAL");
+                case TokenType.Char: return new DeclaredType(TypeClass.String, "STRING");
+                case TokenType.WChar: return new DeclaredType(TypeClass.WString, "WSTRING");
+                case TokenType.Duration: return new DeclaredType(TypeClass.Time, "TIME");
+                case TokenType.Date: return new DeclaredType(TypeClass.Date, "DATE");
+                case TokenType.DateAndTime: return new DeclaredType(TypeClass.DateAndTime, "DT");
+                case TokenType.TimeOfDay: return new DeclaredType(TypeClass.TimeOfDay, "TOD");
+                case TokenType.Identifier:
+                    IVariable variable = FindVariable(known, stText);
+                    return variable != null ? variable.Type : null;
+            }
+            return string.Equals(stText, "TRUE", StringComparison.OrdinalIgnoreCase) || string.Equals(stText, "FALSE", StringComparison.OrdinalIgnoreCase)
+                ? new DeclaredType(TypeClass.Bool, "BOOL") : null;
+        }
+
+        private class UnknownIdentifier : IDeclarationInfo
+        {
+            internal UnknownIdentifier(string stName, IType derivedType, Guid objectGuid)
+            {
+                Name = stName;
+                DerivedType = derivedType;
+                ObjectGuid = objectGuid;
+            }
+
+            public string Name { get; private set; }
+
+            public Guid ObjectGuid { get; private set; }
+
+            /// <summary>A name used in a body is offered as a local variable.</summary>
+            public VarFlag VarFlag
+            {
+                get { return VarFlag.Local; }
+            }
+
+            public IType DerivedType { get; private set; }
+        }
+    }
+}

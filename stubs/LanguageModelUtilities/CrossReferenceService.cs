@@ -1,0 +1,248 @@
+// Part of the stand-in for the platform: the compiler's cross reference service, which finds the
+// reads and writes of a name in the texts of the objects (their declarations and bodies, as find and
+// replace searches them) with the object and the position.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.RegularExpressions;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Utilities;
+
+namespace PELTELOR.ElreVia.LanguageModelUtilities
+{
+    [TypeGuid("{46B78F02-D871-41DF-A993-382AFF8FC20C}")]
+    public class CrossReferenceService : ICrossReferenceService
+    {
+        private static readonly Regex s_token = new Regex(@"\(\*.*?\*\)|/\*.*?\*/|//[^\n]*|'[^']*'|""[^""]*""|[A-Za-z_][A-Za-z0-9_]*|:=|=>|[:;]", RegexOptions.Singleline);
+
+        /// <summary>The stand-in compiler knows no inheritance between signatures: none are related.</summary>
+        public IList<IRelatedSignature> GetRelatedSignatures(ISignature signature, SignatureRelationFlags flags)
+        {
+            return new List<IRelatedSignature>();
+        }
+
+        public IList<ICrossReferenceNode> GetCrossReferenceNodesWithinProject(string stName, string stScope, Guid guidObject, CrossRefSearchType type, CrossRefOccurence occurence, CrossReferenceMatchType matchType)
+        {
+            int nProject = ProjectOf(guidObject);
+            return Collect(nProject, SystemInstances.ObjectMgr.GetAllObjects(nProject), Matcher(stName), type);
+        }
+
+        public IList<ICrossReferenceNode> GetCrossReferenceNodesWithinSignature(string stName, string stScope, Guid guidObject, CrossRefSearchType type, CrossRefOccurence occurence, CrossReferenceMatchType matchType, Guid guidSignature)
+        {
+            int nProject = ProjectOf(guidSignature);
+            return Collect(nProject, Below(nProject, guidSignature), Matcher(stName), type);
+        }
+
+        public IList<ICrossReferenceNode> GetCrossReferenceNodesWithinApplication(string stName, string stScope, Guid guidObject, CrossRefSearchType type, CrossRefOccurence occurence, CrossReferenceMatchType matchType, Guid guidApplication)
+        {
+            int nProject = ProjectOf(guidApplication);
+            return Collect(nProject, Below(nProject, guidApplication), Matcher(stName), type);
+        }
+
+        public IList<ICrossReferenceNode> GetCrossReferenceNodesWithinProject(Regex regex, Guid guidObject, CrossRefSearchType type, CrossRefOccurence occurence, CrossReferenceMatchType matchType)
+        {
+            int nProject = ProjectOf(guidObject);
+            return Collect(nProject, SystemInstances.ObjectMgr.GetAllObjects(nProject), Matcher(regex), type);
+        }
+
+        public IList<ICrossReferenceNode> GetCrossReferenceNodesWithinSignature(Regex regex, Guid guidObject, CrossRefSearchType type, CrossRefOccurence occurence, CrossReferenceMatchType matchType, Guid guidSignature)
+        {
+            int nProject = ProjectOf(guidSignature);
+            return Collect(nProject, Below(nProject, guidSignature), Matcher(regex), type);
+        }
+
+        public IList<ICrossReferenceNode> GetCrossReferenceNodesWithinApplication(Regex regex, Guid guidObject, CrossRefSearchType type, CrossRefOccurence occurence, CrossReferenceMatchType matchType, Guid guidApplication)
+        {
+            int nProject = ProjectOf(guidApplication);
+            return Collect(nProject, Below(nProject, guidApplication), Matcher(regex), type);
+        }
+
+        private static Func<string, bool> Matcher(string stName)
+        {
+            return st => string.Equals(st, stName, StringComparison.OrdinalIgnoreCase);
+        }
+
+        private static Func<string, bool> Matcher(Regex regex)
+        {
+            return st =>
+            {
+                Match m = regex.Match(st);
+                return m.Success && m.Length == st.Length;
+            };
+        }
+
+        /// <summary>The project that holds the object; the primary project for none.</summary>
+        private static int ProjectOf(Guid guidObject)
+        {
+            IProject primary = SystemInstances.Engine.Projects.PrimaryProject;
+            if (guidObject != Guid.Empty)
+            {
+                foreach (IProject project in SystemInstances.Engine.Projects.Projects)
+                {
+                    if (SystemInstances.ObjectMgr.ExistsObject(project.Handle, guidObject))
+                        return project.Handle;
+                }
+            }
+            return primary != null ? primary.Handle : -1;
+        }
+
+        /// <summary>The object and all objects below it.</summary>
+        private static IEnumerable<Guid> Below(int nProjectHandle, Guid guidObject)
+        {
+            if (nProjectHandle < 0 || !SystemInstances.ObjectMgr.ExistsObject(nProjectHandle, guidObject))
+                yield break;
+            yield return guidObject;
+            foreach (Guid sub in SystemInstances.ObjectMgr.GetMetaObjectStub(nProjectHandle, guidObject).SubObjectGuids)
+            {
+                foreach (Guid guid in Below(nProjectHandle, sub))
+                    yield return guid;
+            }
+        }
+
+        /// <summary>
+        /// The uses of the matching names in the texts of the objects. In a VAR section a name before
+        /// the ':' is declared (counted as a write, the declaration of the name); the other names are
+        /// reads, those before ':=' writes. Each use names the object declaring it: the object of the
+        /// text or the nearest object above it with a declaration of the name, else any object of the
+        /// search with one (a global variable list).
+        /// </summary>
+        internal IList<ICrossReferenceNode> Collect(int nProjectHandle, IEnumerable<Guid> objectGuids, Func<string, bool> match, CrossRefSearchType type)
+        {
+            List<CrossReferenceNode> nodes = new List<CrossReferenceNode>();
+            if (nProjectHandle < 0)
+                return new List<ICrossReferenceNode>();
+            foreach (Guid guid in objectGuids)
+            {
+                IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToRead(nProjectHandle, guid);
+                IFindReplace fr = mo != null ? mo.Object as IFindReplace : null;
+                if (fr == null)
+                    continue;
+                foreach (SearchableTextBlock block in fr.GetSearchableTextBlocks() ?? new SearchableTextBlock[0])
+                    Scan(nProjectHandle, guid, block, match, nodes);
+            }
+            foreach (CrossReferenceNode node in nodes)
+                node.ObjectGuid = DeclaringObject(nProjectHandle, node, nodes);
+            return nodes.Where(n => type != CrossRefSearchType.Declarations || n.IsDeclaration).Cast<ICrossReferenceNode>().ToList();
+        }
+
+        private static void Scan(int nProjectHandle, Guid guidObject, SearchableTextBlock block, Func<string, bool> match, List<CrossReferenceNode> nodes)
+        {
+            if (block.Text == null || block.PositionOffsets == null || block.PositionOffsets.Length == 0)
+                return;
+            bool bInVar = false;
+            bool bAfterColon = false;
+            List<Match> tokens = s_token.Matches(block.Text).Cast<Match>().ToList();
+            for (int i = 0; i < tokens.Count; i++)
+            {
+                string st = tokens[i].Value;
+                string stUpper = st.ToUpperInvariant();
+                if (stUpper.StartsWith("VAR") && (stUpper.Length == 3 || stUpper[3] == '_'))
+                {
+                    bInVar = true;
+                    bAfterColon = false;
+                    continue;
+                }
+                if (stUpper == "END_VAR")
+                {
+                    bInVar = false;
+                    continue;
+                }
+                if (st == ":")
+                    bAfterColon = true;
+                else if (st == ";")
+                    bAfterColon = false;
+                if (!(char.IsLetter(st[0]) || st[0] == '_') || !match(st))
+                    continue;
+                bool bDeclaration = bInVar && !bAfterColon;
+                bool bWrite = bDeclaration || (!bInVar && i + 1 < tokens.Count && tokens[i + 1].Value == ":=");
+                int nLine = Array.FindLastIndex(block.PositionOffsets, n => n <= tokens[i].Index);
+                if (nLine < 0)
+                    continue;
+                nodes.Add(new CrossReferenceNode(nProjectHandle, guidObject, st, block.PositionIds[nLine],
+                    (short)(tokens[i].Index - block.PositionOffsets[nLine]), bWrite ? AccessFlag.Write : AccessFlag.Read, bDeclaration));
+            }
+        }
+
+        private static Guid DeclaringObject(int nProjectHandle, CrossReferenceNode node, List<CrossReferenceNode> nodes)
+        {
+            Func<Guid, bool> declares = g => nodes.Any(n => n.IsDeclaration && n.PositionGuid == g && string.Equals(n.Name, node.Name, StringComparison.OrdinalIgnoreCase));
+            for (Guid guid = node.PositionGuid; guid != Guid.Empty && SystemInstances.ObjectMgr.ExistsObject(nProjectHandle, guid);
+                 guid = SystemInstances.ObjectMgr.GetMetaObjectStub(nProjectHandle, guid).ParentObjectGuid)
+            {
+                if (declares(guid))
+                    return guid;
+            }
+            CrossReferenceNode global = nodes.FirstOrDefault(n => n.IsDeclaration && string.Equals(n.Name, node.Name, StringComparison.OrdinalIgnoreCase));
+            return global != null ? global.PositionGuid : Guid.Empty;
+        }
+
+        private class SourcePosition : ISourcePosition
+        {
+            public SourcePosition(long nPosition, short nOffset, short nLength)
+            {
+                Position = nPosition;
+                PositionOffset = nOffset;
+                Length = nLength;
+            }
+
+            public long Position { get; private set; }
+
+            public short PositionOffset { get; private set; }
+
+            public short Length { get; private set; }
+
+            public long PositionCombination
+            {
+                get { return PositionHelper.CombinePosition(Position, PositionOffset); }
+            }
+        }
+
+        private class CrossReferenceNode : ICrossReferenceNode, IAccessInfo
+        {
+            public CrossReferenceNode(int nProjectHandle, Guid guidPosition, string stName, long nPosition, short nOffset, AccessFlag access, bool bDeclaration)
+            {
+                ProjectHandle = nProjectHandle;
+                PositionGuid = guidPosition;
+                Name = stName;
+                Position = nPosition;
+                PositionOffset = nOffset;
+                Access = access;
+                IsDeclaration = bDeclaration;
+            }
+
+            public IAccessInfo AccessInfo
+            {
+                get { return this; }
+            }
+
+            public AccessFlag Access { get; private set; }
+
+            ISourcePosition IAccessInfo.Position
+            {
+                get { return new SourcePosition(Position, PositionOffset, (short)Length); }
+            }
+
+            public string Name { get; private set; }
+
+            public int ProjectHandle { get; private set; }
+
+            public Guid ObjectGuid { get; set; }
+
+            public Guid PositionGuid { get; private set; }
+
+            public long Position { get; private set; }
+
+            public short PositionOffset { get; private set; }
+
+            public int Length
+            {
+                get { return Name.Length; }
+            }
+
+            public bool IsDeclaration { get; private set; }
+        }
+    }
+}

@@ -1,0 +1,320 @@
+// Part of the stand-in for the platform: the refactoring service (its helper that the objects rename
+// their texts with, the factories of the operations) and its Rename command, which renames a name
+// at all its cross references in the primary project (PELTELOR.ElreVia.Refactoring).
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Linq;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Commands;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.LanguageModelUtilities;
+using PELTELOR.ElreVia.TextDocument;
+
+namespace PELTELOR.ElreVia.Refactoring
+{
+    [SystemInterface("PELTELOR.ElreVia.Refactoring.IRefactoringService")]
+    [TypeGuid("{6C0E8A31-2D4B-4F7E-9B55-3A1E7D2C9F40}")]
+    public class RefactoringService : IRefactoringService, IRefactoringHelper, IRefactoringOperationFactories
+    {
+        public IRefactoringHelper Helper
+        {
+            get { return this; }
+        }
+
+        public IRefactoringOperationFactories Factories
+        {
+            get { return this; }
+        }
+
+        /// <summary>
+        /// Renames the name at each of its cross references in the project: each object whose text
+        /// holds one of them renames there (ISupportRefactoring), others are replaced in their
+        /// searchable text. Returns the number of objects changed.
+        /// </summary>
+        public int Rename(int nProjectHandle, string stOldName, string stNewName)
+        {
+            CrossReferenceService crossRefs = new CrossReferenceService();
+            IList<ICrossReferenceNode> nodes = crossRefs.Collect(nProjectHandle, SystemInstances.ObjectMgr.GetAllObjects(nProjectHandle),
+                st => string.Equals(st, stOldName, StringComparison.OrdinalIgnoreCase), CrossRefSearchType.AllReferences);
+            RenameVariableOperation operation = new RenameVariableOperation(stOldName, stNewName);
+            RefactoringExecutionPerformerEventArgs args = new RefactoringExecutionPerformerEventArgs(new RenameRefactoring.MultiRefactoringOperation(operation));
+            int nChanged = 0;
+            foreach (IGrouping<Guid, ICrossReferenceNode> group in nodes.GroupBy(n => n.PositionGuid))
+            {
+                IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(nProjectHandle, group.Key);
+                CrossRefCollection collection = new CrossRefCollection(group, operation);
+                bool bChanged = false;
+                ISupportRefactoring support = mo.Object as ISupportRefactoring;
+                if (support != null && support.Supports(operation.GetType()))
+                {
+                    bChanged = support.Perform(args, collection);
+                }
+                else if (mo.Object is IFindReplace)
+                {
+                    // From the last place back, so that the places before keep their offsets.
+                    foreach (ICrossReferenceNode node in group.OrderByDescending(n => n.Position).ThenByDescending(n => n.PositionOffset))
+                        ((IFindReplace)mo.Object).Replace(node.AccessInfo.Position.PositionCombination, node.Length, stNewName);
+                    bChanged = true;
+                }
+                SystemInstances.ObjectMgr.SetObject(mo, bChanged, null);
+                if (bChanged)
+                    nChanged++;
+            }
+            return nChanged;
+        }
+
+        #region IRefactoringHelper
+
+        public ICrossRefCollection CreateCrossRefCollection(IEnumerable<ICrossReferenceNode> crossReferences, IRefactoringOperation operation)
+        {
+            return new CrossRefCollection(crossReferences, operation);
+        }
+
+        /// <summary>Replaces the old name by the new one at each cross reference that stands in the text.</summary>
+        public bool PerformRenameInText(ICrossRefCollection crossReferences, IEmbeddedObject embeddedObject, ITextDocument textDocument)
+        {
+            CrossRefCollection collection = crossReferences as CrossRefCollection;
+            string stOldName, stNewName;
+            if (collection == null || textDocument == null || !GetNames(collection.Operation, out stOldName, out stNewName))
+                return false;
+            bool bChanged = false;
+            foreach (ICrossReferenceNode node in collection.OrderByDescending(n => textDocument.FindLineById(n.Position)).ThenByDescending(n => n.PositionOffset))
+            {
+                int nLine = textDocument.FindLineById(node.Position);
+                if (nLine < 0)
+                    continue;
+                int nOffset = textDocument.GetLineStartOffset(nLine) + node.PositionOffset;
+                if (nOffset + stOldName.Length > textDocument.Length
+                    || !string.Equals(textDocument.GetText(nOffset, stOldName.Length), stOldName, StringComparison.OrdinalIgnoreCase))
+                    continue;
+                textDocument.Remove(nOffset, stOldName.Length);
+                textDocument.Insert(nOffset, stNewName);
+                bChanged = true;
+            }
+            return bChanged;
+        }
+
+        public bool CheckRefactoringSupportForEmbeddedObjects(Type operation, params IEmbeddedObject[] embeddedObjects)
+        {
+            return embeddedObjects.OfType<ISupportRefactoring>().Any(s => s.Supports(operation));
+        }
+
+        public bool PerformRefactoringForEmbeddedObjects(RefactoringExecutionPerformerEventArgs args, ICrossRefCollection crossReferences, params IEmbeddedObject[] embeddedObjects)
+        {
+            bool bChanged = false;
+            foreach (ISupportRefactoring support in embeddedObjects.OfType<ISupportRefactoring>())
+            {
+                if (args.Operation.Any(op => support.Supports(op.GetType())))
+                    bChanged |= support.Perform(args, crossReferences);
+            }
+            return bChanged;
+        }
+
+        #endregion
+
+        #region IRefactoringOperationFactories
+
+        public IRefactoringRenameSignatureOperation CreateRenameSignatureOperation(ISignature signature, SignatureRelationFlags reason, string stNewName)
+        {
+            return new RenameRefactoring.RenameSignatureOperation(signature, signature.Name, stNewName);
+        }
+
+        public IRefactoringRenamePropertyOperation CreateRenamePropertyOperation(Guid pouGuid, string stOldName, SignatureRelationFlags reason, string stNewName)
+        {
+            IPreCompileContext context;
+            return new RenamePropertyOperation(SystemInstances.LanguageModelMgr.FindSignature(pouGuid, out context), stOldName, stNewName);
+        }
+
+        #endregion
+
+        private static bool GetNames(IRefactoringOperation operation, out string stOldName, out string stNewName)
+        {
+            stOldName = stNewName = null;
+            if (operation is RenameVariableOperation)
+            {
+                stOldName = ((RenameVariableOperation)operation).OldName;
+                stNewName = ((RenameVariableOperation)operation).NewName;
+            }
+            else if (operation is IRefactoringRenameSignatureOperation)
+            {
+                stOldName = ((IRefactoringRenameSignatureOperation)operation).OldName;
+                stNewName = ((IRefactoringRenameSignatureOperation)operation).NewName;
+            }
+            else if (operation is IRefactoringRenamePropertyOperation)
+            {
+                stOldName = ((IRefactoringRenamePropertyOperation)operation).OldName;
+                stNewName = ((IRefactoringRenamePropertyOperation)operation).NewName;
+            }
+            return stOldName != null;
+        }
+
+        /// <summary>The rename of a variable (or any name) at its cross references.</summary>
+        public class RenameVariableOperation : IRefactoringRenameOperation
+        {
+            public RenameVariableOperation(string stOldName, string stNewName)
+            {
+                OldName = stOldName;
+                NewName = stNewName;
+            }
+
+            public string OldName { get; private set; }
+
+            public string NewName { get; private set; }
+        }
+
+        private class RenamePropertyOperation : IRefactoringRenamePropertyOperation
+        {
+            public RenamePropertyOperation(ISignature signature, string stOldName, string stNewName)
+            {
+                Signature = signature;
+                OldName = stOldName;
+                NewName = stNewName;
+            }
+
+            public ISignature Signature { get; private set; }
+
+            public string OldName { get; private set; }
+
+            public string NewName { get; private set; }
+
+            public ISignature Getter
+            {
+                get { return null; }
+            }
+
+            public ISignature Setter
+            {
+                get { return null; }
+            }
+        }
+
+        private class CrossRefCollection : ICrossRefCollection
+        {
+            private readonly List<ICrossReferenceNode> _nodes;
+
+            public CrossRefCollection(IEnumerable<ICrossReferenceNode> nodes, IRefactoringOperation operation)
+            {
+                _nodes = nodes.ToList();
+                Operation = operation;
+            }
+
+            public IRefactoringOperation Operation { get; private set; }
+
+            public IEnumerator<ICrossReferenceNode> GetEnumerator()
+            {
+                return _nodes.GetEnumerator();
+            }
+
+            IEnumerator IEnumerable.GetEnumerator()
+            {
+                return GetEnumerator();
+            }
+        }
+    }
+
+    /// <summary>
+    /// Refactoring > Rename: renames a name (the identifier at the editor's selection) in the primary
+    /// project. Batch: refactoring rename &lt;old name&gt; &lt;new name&gt;.
+    /// </summary>
+    [TypeGuid("{3B7F1C52-8E0A-4D19-A6C4-5F2B9E8D1A73}")]
+    public class RenameCommand : IStandardCommand
+    {
+        private static readonly string[] BATCH_COMMAND = new string[] { "refactoring", "rename" };
+
+        public Guid Category
+        {
+            get { return new Guid("{17416da3-1630-4ab1-b220-0325594825f3}"); }
+        }
+
+        public string Name
+        {
+            get { return "Rename"; }
+        }
+
+        public string Description
+        {
+            get { return "Renames a name at all its references in the project."; }
+        }
+
+        public string ToolTipText
+        {
+            get { return Name; }
+        }
+
+        public Icon SmallIcon
+        {
+            get { return null; }
+        }
+
+        public Icon LargeIcon
+        {
+            get { return null; }
+        }
+
+        public bool Enabled
+        {
+            get { return SystemInstances.Engine.Projects.PrimaryProject != null; }
+        }
+
+        public string[] BatchCommand
+        {
+            get { return BATCH_COMMAND; }
+        }
+
+        public bool IsVisible(bool bContextMenu)
+        {
+            return true;
+        }
+
+        /// <summary>The identifier at the selection of the editor in front and the new name the user gives.</summary>
+        public string[] CreateBatchArguments()
+        {
+            if (SystemInstances.Engine.Frame == null || SystemInstances.Engine.Frame.EditorViewInFront == null)
+                return null;
+            long nPos;
+            int nLength;
+            SystemInstances.Engine.Frame.EditorViewInFront.GetSelection(out nPos, out nLength);
+            IMetaObject mo = SystemInstances.Engine.Frame.EditorViewInFront.Editor.GetObjectToRead();
+            string stOldName = mo != null ? mo.Object.GetContentString(ref nPos, ref nLength, true) : null;
+            if (string.IsNullOrEmpty(stOldName))
+                return null;
+            using (System.Windows.Forms.Form form = new System.Windows.Forms.Form())
+            {
+                System.Windows.Forms.TextBox box = new System.Windows.Forms.TextBox { Text = stOldName, Dock = System.Windows.Forms.DockStyle.Top };
+                System.Windows.Forms.Button ok = new System.Windows.Forms.Button { Text = "OK", DialogResult = System.Windows.Forms.DialogResult.OK, Dock = System.Windows.Forms.DockStyle.Bottom };
+                form.Text = Name;
+                form.Controls.Add(box);
+                form.Controls.Add(ok);
+                form.AcceptButton = ok;
+                form.ClientSize = new Size(300, box.Height + ok.Height);
+                if (form.ShowDialog() != System.Windows.Forms.DialogResult.OK || box.Text.Trim() == stOldName)
+                    return null;
+                return new string[] { stOldName, box.Text.Trim() };
+            }
+        }
+
+        public void ExecuteBatch(string[] arguments)
+        {
+            if (arguments == null)
+                throw new ArgumentNullException("arguments");
+            if (arguments.Length < 2)
+                throw new BatchTooFewArgumentsException(BATCH_COMMAND, arguments.Length, 2);
+            if (arguments.Length > 2)
+                throw new BatchTooManyArgumentsException(BATCH_COMMAND, arguments.Length, 2);
+            IRefactoringService service = (IRefactoringService)ComponentManager.Singleton.InstanceFactory.GetSystemInstance(typeof(IRefactoringService).FullName);
+            ((RefactoringService)service).Rename(SystemInstances.Engine.Projects.PrimaryProject.Handle, arguments[0], arguments[1]);
+        }
+
+        public void AddedToUI()
+        {
+        }
+
+        public void RemovedFromUI()
+        {
+        }
+    }
+}

@@ -1,0 +1,145 @@
+// Part of the stand-in for the platform: the TD.SandBar toolbar with buttons and combo boxes that the
+// parts' views put above their contents, built on Windows Forms' ToolStrip.
+using System;
+using System.Windows.Forms;
+
+namespace TD.SandBar
+{
+    public enum ToolBarOverflow
+    {
+        None,
+        WhenCustom,
+        Show
+    }
+
+    public class WhidbeyRenderer
+    {
+    }
+
+    public class ButtonItem : ToolbarItemBase
+    {
+        private ToolStripButton _button;
+
+        internal ToolStripItem CreateToolbarItem()
+        {
+            _button = new ToolStripButton(Text, Image ?? (Icon != null ? Icon.ToBitmap() : null));
+            _button.DisplayStyle = _button.Image != null ? ToolStripItemDisplayStyle.Image : ToolStripItemDisplayStyle.Text;
+            _button.ToolTipText = Text;
+            _button.Enabled = Enabled;
+            _button.Click += (s, e) => OnActivate(EventArgs.Empty);
+            return _button;
+        }
+
+        public new bool Enabled
+        {
+            get { return base.Enabled; }
+            set
+            {
+                base.Enabled = value;
+                if (_button != null)
+                    _button.Enabled = value;
+            }
+        }
+
+        /// <summary>Runs the button's action as a click does.</summary>
+        public void PerformClick()
+        {
+            if (Enabled)
+                OnActivate(EventArgs.Empty);
+        }
+    }
+
+    public class ComboBoxItem : ToolbarItemBase
+    {
+        private readonly ComboBox _comboBox = new ComboBox();
+
+        public int ControlHeight { get; set; }
+
+        public int MinimumControlWidth
+        {
+            get { return _comboBox.Width; }
+            set { _comboBox.Width = value; }
+        }
+
+        public ComboBoxStyle DropDownStyle
+        {
+            get { return _comboBox.DropDownStyle; }
+            set { _comboBox.DropDownStyle = value; }
+        }
+
+        public ComboBox ComboBox
+        {
+            get { return _comboBox; }
+        }
+
+        public string ControlText
+        {
+            get { return _comboBox.Text; }
+            set { _comboBox.Text = value; }
+        }
+
+        internal ToolStripItem CreateToolbarItem()
+        {
+            return new ToolStripControlHost(_comboBox);
+        }
+    }
+
+    public class ToolBar : Control
+    {
+        private readonly ToolbarItemBaseCollection _items = new ToolbarItemBaseCollection();
+        private readonly ToolStrip _strip = new ToolStrip();
+        private bool _bFilled;
+
+        public ToolBar()
+        {
+            Dock = DockStyle.Top;
+            _strip.Dock = DockStyle.Fill;
+            _strip.GripStyle = ToolStripGripStyle.Hidden;
+            Controls.Add(_strip);
+            Height = _strip.PreferredSize.Height + 4;
+        }
+
+        public Guid Guid { get; set; }
+
+        public ToolBarOverflow Overflow { get; set; }
+
+        public WhidbeyRenderer Renderer { get; set; }
+
+        public ToolbarItemBaseCollection Items
+        {
+            get { return _items; }
+        }
+
+        /// <summary>The designer adds the items before the bar to its form: the strip is filled then.</summary>
+        protected override void OnParentChanged(EventArgs e)
+        {
+            base.OnParentChanged(e);
+            Fill();
+        }
+
+        protected override void OnCreateControl()
+        {
+            base.OnCreateControl();
+            Fill();
+        }
+
+        private void Fill()
+        {
+            if (_bFilled)
+                return;
+            _bFilled = true;
+            foreach (ToolbarItemBase item in _items)
+            {
+                if (!item.Visible)
+                    continue;
+                if (item.BeginGroup && _strip.Items.Count > 0)
+                    _strip.Items.Add(new ToolStripSeparator());
+                if (item is ButtonItem)
+                    _strip.Items.Add(((ButtonItem)item).CreateToolbarItem());
+                else if (item is ComboBoxItem)
+                    _strip.Items.Add(((ComboBoxItem)item).CreateToolbarItem());
+            }
+            Height = _strip.PreferredSize.Height + 4;
+        }
+    }
+}

@@ -1,0 +1,98 @@
+using System;
+using System.Linq;
+using System.Windows.Forms;
+using PELTELOR.ElreVia.Controls.Controls;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.Views;
+using PELTELOR.ElreVia.InputAssistant;
+using PELTELOR.ElreVia.TaskConfig;
+using Xunit;
+
+namespace Program.Tests
+{
+    /// <summary>
+    /// Part 072 TaskEditor: a task's editor (kind, priority, interval, POU calls through the input
+    /// assistant) in the main frame.
+    /// </summary>
+    public class Part072_TaskEditor : IDisposable
+    {
+        readonly TaskEditorFrame _f = new TaskEditorFrame();
+
+        public void Dispose()
+        {
+            _f.Dispose();
+        }
+
+        /// <summary>Task Configuration with MainTask: cyclic, t#10ms, priority 1, no call yet; and PLC_PRG.</summary>
+        private Guid AddMainTask()
+        {
+            _f.P.AddPou("PLC_PRG", "PROGRAM PLC_PRG VAR x : INT; END_VAR");
+            Guid config = _f.P.Add(TaskProject.TaskConfigFactory, _f.P.Application, "Task Configuration");
+            Guid task = _f.P.Child(config, "Task");
+            SystemInstances.ObjectMgr.RenameObject(_f.P.Project.Handle, task, "MainTask");
+            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_f.P.Project.Handle, task);
+            ITaskObject taskObject = (ITaskObject)mo.Object;
+            taskObject.KindOf = KindOfTask.Cyclic;
+            taskObject.Interval = "t#10ms";
+            taskObject.Priority = "1";
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+            return task;
+        }
+
+        private static UserControl TaskWindow(IEditorView view)
+        {
+            return TaskEditorFrame.Field<UserControl>(view, "_taskWindow");
+        }
+
+        [Fact]
+        public void PriorityOutOfTheTargetsRangeShowsTheMessageBesideTheBox()
+        {
+            UserControl window = TaskWindow(_f.Open(AddMainTask()));
+            TextBox priority = TaskEditorFrame.Field<TextBox>(window, "tbPriority");
+            ErrorProvider errors = TaskEditorFrame.Field<ErrorProvider>(window, "errorProvider");
+            Assert.Equal("1", priority.Text);
+            Assert.Equal(string.Empty, errors.GetError(priority));
+
+            priority.Text = "99";
+            EditorFrame.Pump();
+
+            Assert.Equal("Priority out of range", errors.GetError(priority));
+            Assert.Equal(ErrorIconAlignment.MiddleRight, errors.GetIconAlignment(priority));
+        }
+
+        [Fact]
+        public void CallOfPLC_PRGPickedInTheInputAssistantIsKeptAfterReopening()
+        {
+            Guid task = AddMainTask();
+            UserControl window = TaskWindow(_f.Open(task));
+            string[] offered = null;
+            TaskEditorFrame.WithDialog("InputAssistantDialog", dialog =>
+            {
+                TaskEditorFrame.Field<TabControl>(dialog, "_tabControl").SelectedIndex = 1;
+                TaskEditorFrame.Field<CheckBox>(dialog, "_structuredViewCheckBox").Checked = false;
+                TreeTableView categories = TaskEditorFrame.Field<TreeTableView>(dialog, "_categoryView");
+                foreach (TreeTableViewNode node in categories.Nodes)
+                    node.Selected = ((IInputAssistantCategory)categories.GetModelNode(node).GetType().GetProperty("Category").GetValue(categories.GetModelNode(node), null)).Name == "Programs";
+                Application.DoEvents();
+                TreeTableView items = TaskEditorFrame.Field<TreeTableView>(dialog, "_itemsView");
+                Func<TreeTableViewNode, string> name = n => ((IInputAssistantItem)items.GetModelNode(n).GetType().GetProperty("Item").GetValue(items.GetModelNode(n), null)).Name;
+                offered = items.Nodes.Select(name).ToArray();
+                items.Nodes.First(n => name(n) == "PLC_PRG").Selected = true;
+                Application.DoEvents();
+                TaskEditorFrame.Field<Button>(dialog, "_okButton").PerformClick();
+            }, () => TaskEditorFrame.Field<ToolStripButton>(window, "_addPOUCallButton").PerformClick());
+            Assert.Contains("PLC_PRG", offered);
+            TreeTableView calls = TaskEditorFrame.Field<TreeTableView>(window, "_treeTableView");
+            Assert.Equal(new[] { "PLC_PRG" }, calls.Nodes.Select(n => n.CellValues[0]).ToArray());
+
+            _f.P.Reopen();
+
+            ITaskObject kept = _f.P.Read<ITaskObject>(task);
+            Assert.Equal(KindOfTask.Cyclic, kept.KindOf);
+            Assert.Equal("t#10ms", kept.Interval);
+            Assert.Equal("1", kept.Priority);
+            Assert.Equal("PLC_PRG", kept.POUs.Cast<IPouObject>().Single().Name);
+        }
+    }
+}

@@ -1,0 +1,116 @@
+using System;
+using System.Diagnostics;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using PELTELOR.ElreVia.Controls.Controls;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Commands;
+using PELTELOR.ElreVia.Core.Views;
+using PELTELOR.ElreVia.InputAssistant;
+using Xunit;
+
+namespace Program.Tests
+{
+    /// <summary>
+    /// Part 080 InputAssistant: the Input Assistant command on a function block's body opens the dialog
+    /// with the POU's variables, the declaration's with the standard types; the pick goes in at the caret.
+    /// </summary>
+    public class Part080_InputAssistant : IDisposable
+    {
+        private static readonly Guid GUID_INPUTASSISTANT = new Guid("{1C74F00C-6A9B-47b9-99BE-E74B1D767545}");
+        readonly EditorFrame _f = new EditorFrame();
+
+        public void Dispose()
+        {
+            _f.Dispose();
+        }
+
+        private static T Field<T>(object o, string stName)
+        {
+            return (T)o.GetType().GetField(stName, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
+        }
+
+        private static object Prop(object o, string stName)
+        {
+            return o.GetType().GetProperty(stName).GetValue(o, null);
+        }
+
+        private static string ItemName(TreeTableView view, TreeTableViewNode node)
+        {
+            return ((IInputAssistantItem)Prop(view.GetModelNode(node), "Item")).Name;
+        }
+
+        /// <summary>Runs the command on the focused pane; while its dialog is open, selects the item of the
+        /// category and presses OK. The names of the category's items are given back.</summary>
+        private string[] RunAndPick(SynEdControl synEd, string stCategory, string stItem)
+        {
+            Stopwatch watch = Stopwatch.StartNew();
+            while (!synEd.ContainsFocus && watch.ElapsedMilliseconds < 5000)
+            {
+                _f.Frame.Activate();
+                synEd.Focus();
+                EditorFrame.Pump();
+            }
+            Assert.True(((IStandardCommand)SystemInstances.Engine.CommandManager.GetCommand(GUID_INPUTASSISTANT)).Enabled);
+            string[] names = null;
+            Timer timer = new Timer { Interval = 300 };
+            timer.Tick += (s, e) =>
+            {
+                Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "InputAssistantDialog");
+                if (dialog == null)
+                    return;
+                timer.Stop();
+                try
+                {
+                    Field<TabControl>(dialog, "_tabControl").SelectedIndex = 1;
+                    Field<CheckBox>(dialog, "_structuredViewCheckBox").Checked = false;
+                    TreeTableView categories = Field<TreeTableView>(dialog, "_categoryView");
+                    foreach (TreeTableViewNode node in categories.Nodes)
+                        node.Selected = ((IInputAssistantCategory)Prop(categories.GetModelNode(node), "Category")).Name == stCategory;
+                    Application.DoEvents();
+                    TreeTableView items = Field<TreeTableView>(dialog, "_itemsView");
+                    names = items.Nodes.Select(n => ItemName(items, n)).ToArray();
+                    TreeTableViewNode pick = items.Nodes.FirstOrDefault(n => ItemName(items, n) == stItem);
+                    if (pick != null)
+                    {
+                        pick.Selected = true;
+                        Application.DoEvents();
+                        Field<Button>(dialog, "_okButton").PerformClick();
+                    }
+                    else
+                        dialog.Close();
+                }
+                catch (Exception)
+                {
+                    dialog.Close();
+                    throw;
+                }
+            };
+            timer.Start();
+            SystemInstances.Engine.CommandManager.GetCommand(GUID_INPUTASSISTANT).ExecuteBatch(new string[0]);
+            timer.Dispose();
+            return names;
+        }
+
+        [Fact]
+        public void TheBodyListsTheVariables_TheDeclarationTheStandardTypes_AndThePickGoesInAtTheCaret()
+        {
+            Guid fb = _f.P.AddPou("FB1", "FUNCTION_BLOCK FB1\nVAR\n\tcounter : INT;\nEND_VAR\n");
+            IEditorView view = _f.Open(fb);
+            SynEdControl body = EditorFrame.SynEd(view.Panes[1]);
+            EditorFrame.Type(view.Panes[1], " := 1;");
+            body.CaretPosition = 0;
+
+            string[] variables = RunAndPick(body, "Variables", "counter");
+            Assert.Contains("counter", variables);
+            Assert.StartsWith("counter := 1;", EditorFrame.Text(view.Panes[1]));
+
+            SynEdControl declaration = EditorFrame.SynEd(view.Panes[0]);
+            declaration.CaretPosition = declaration.Text.IndexOf("INT;");
+            string[] types = RunAndPick(declaration, "Standard Types", "BOOL");
+            Assert.Contains("INT", types);
+            Assert.Contains("counter : BOOLINT;", EditorFrame.Text(view.Panes[0]));
+        }
+    }
+}

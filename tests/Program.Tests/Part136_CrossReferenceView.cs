@@ -1,0 +1,131 @@
+using System;
+using System.Linq;
+using System.Windows.Forms;
+using PELTELOR.ElreVia.Controls.Controls;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Commands;
+using PELTELOR.ElreVia.Core.Messages;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.Views;
+using PELTELOR.ElreVia.POUObject;
+using PELTELOR.ElreVia.STObject;
+using PELTELOR.ElreVia.Utilities;
+using PELTELOR.ElreVia.VarDeclObject;
+using Xunit;
+
+namespace Program.Tests
+{
+    /// <summary>
+    /// Part 136, cross reference view, with the stand-in compiler's cross reference service and the
+    /// refactoring service's Rename: the uses of a name in a function block's declaration and body.
+    /// </summary>
+    public class Part136_CrossReferenceView : IDisposable
+    {
+        private static readonly Guid ViewCommand = new Guid("{5ED0375D-1278-4af6-B4C8-29BEAFF95F43}");
+        private static readonly Guid RenameCommand = new Guid("{3B7F1C52-8E0A-4D19-A6C4-5F2B9E8D1A73}");
+
+        private readonly LanguageObjectProject _project = new LanguageObjectProject();
+        private readonly MainFrame _frame = new MainFrame();
+        private readonly Guid _fb;
+
+        public Part136_CrossReferenceView()
+        {
+            SystemInstances.Engine.Frame = _frame;
+            _frame.Show();
+            _fb = _project.AddPou("FB", "FUNCTION_BLOCK FB\nVAR\n\tcounter : INT;\nEND_VAR\n");
+            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_project.Project.Handle, _fb);
+            ((ISTImplementationObject)((IPOUObject)mo.Object).Implementation).TextDocument.Text = "x := 1;\ncounter := counter + 1;";
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+        }
+
+        public void Dispose()
+        {
+            SystemInstances.Engine.Frame = null;
+            _frame.Dispose();
+            _project.Dispose();
+        }
+
+        private static void ClickTool(Control view, string stText)
+        {
+            ToolStripItem item = view.Controls.OfType<Control>().SelectMany(c => c.Controls.OfType<ToolStrip>())
+                .SelectMany(s => s.Items.OfType<ToolStripItem>()).Single(i => i.ToolTipText == stText);
+            Assert.True(item.Enabled, stText);
+            item.PerformClick();
+        }
+
+        private static System.Collections.Generic.IEnumerable<Control> Descendants(Control control)
+        {
+            foreach (Control child in control.Controls)
+            {
+                yield return child;
+                foreach (Control grandChild in Descendants(child))
+                    yield return grandChild;
+            }
+        }
+
+        /// <summary>The text editor of the declaration or body (by its start) in the editor in front.</summary>
+        private SynEdControl Editor(string stStart)
+        {
+            return Descendants(_frame.EditorViewInFront.Control).OfType<SynEdControl>().Single(e => e.Text.StartsWith(stStart));
+        }
+
+        private string[] Selections()
+        {
+            return new[] { Editor("FUNCTION_BLOCK").SelectedText, Editor("x := 1;").SelectedText };
+        }
+
+        [Fact]
+        public void CrossReferencesListReadsAndWrites_BrowseWalksThem_RenameChangesDeclarationAndBody()
+        {
+            ICommand view = SystemInstances.Engine.CommandManager.GetCommand(ViewCommand);
+            view.ExecuteBatch(view.CreateBatchArguments());
+            Control crossRefView = _frame.ActiveView.Control;
+            crossRefView.GetType().GetMethod("ShowCrossReferences").Invoke(crossRefView, new object[] { "counter", _project.Read(_fb) });
+
+            Console.WriteLine(string.Join("|", SystemInstances.MessageStorage.Categories.Select(c => c.Text)));
+            // The listing goes into the message view: each use with its object and position, then the count.
+            ClickTool(crossRefView, "Put into message view");
+            IMessageCategory category = SystemInstances.MessageStorage.Categories.Single(c => c.Text == "Cross References");
+            IMessage[] messages = SystemInstances.MessageStorage.GetMessages(category);
+            IMessage[] uses = messages.Where(m => m.ObjectGuid == _fb).ToArray();
+            Assert.Equal(3, uses.Length);
+            Assert.Equal(new[] { "Write", "Write", "Read" }, uses.Select(m => m.Text.Split(' ')[2]));
+            Assert.Equal(new short[] { 1, 0, 11 }, uses.Select(m =>
+            {
+                long nLine;
+                short nOffset;
+                PositionHelper.SplitPosition(m.Position, out nLine, out nOffset);
+                return nOffset;
+            }));
+            Assert.Equal("3 reference(s) of 'counter' found", messages.Last().Text);
+
+            // Next and Previous show each use in an editor of its object in turn: the declaration, then the body.
+            ClickTool(crossRefView, "Next");
+            Assert.Equal(new[] { "counter", "" }, Selections());
+            Assert.Equal(Editor("FUNCTION_BLOCK").Buffer.GetLineStartOffset(2) + 1, Editor("FUNCTION_BLOCK").CaretPosition);
+            ClickTool(crossRefView, "Next");
+            Assert.Equal(new[] { "", "counter" }, Selections());
+            Assert.Equal(Editor("x := 1;").Buffer.GetLineStartOffset(1), Editor("x := 1;").CaretPosition);
+            ClickTool(crossRefView, "Next");
+            Assert.Equal(Editor("x := 1;").Buffer.GetLineStartOffset(1) + 11, Editor("x := 1;").CaretPosition);
+            ClickTool(crossRefView, "Previous");
+            Assert.Equal(Editor("x := 1;").Buffer.GetLineStartOffset(1), Editor("x := 1;").CaretPosition);
+
+            SystemInstances.Engine.CommandManager.GetCommand(RenameCommand).ExecuteBatch(new[] { "counter", "total" });
+            IPOUObject pou = (IPOUObject)_project.Read(_fb).Object;
+            Assert.Equal("FUNCTION_BLOCK FB\nVAR\n\ttotal : INT;\nEND_VAR\n", ((ITextVarDeclObject)pou.Interface).TextDocument.Text);
+            Assert.Equal("x := 1;\ntotal := total + 1;", ((ISTImplementationObject)pou.Implementation).TextDocument.Text);
+        }
+
+        [Fact]
+        public void RenameLeavesCommentsStringsAndLongerNamesAlone()
+        {
+            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_project.Project.Handle, _fb);
+            ((ISTImplementationObject)((IPOUObject)mo.Object).Implementation).TextDocument.Text = "counter2 := COUNTER; (* counter *) s := 'counter';";
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+            SystemInstances.Engine.CommandManager.GetCommand(RenameCommand).ExecuteBatch(new[] { "counter", "total" });
+            IPOUObject pou = (IPOUObject)_project.Read(_fb).Object;
+            Assert.Equal("counter2 := total; (* counter *) s := 'counter';", ((ISTImplementationObject)pou.Implementation).TextDocument.Text);
+        }
+    }
+}

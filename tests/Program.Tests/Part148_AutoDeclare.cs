@@ -1,0 +1,90 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using PELTELOR.ElreVia.Controls.Controls;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Options;
+using PELTELOR.ElreVia.Core.Views;
+using Xunit;
+
+namespace Program.Tests
+{
+    /// <summary>
+    /// Part 148 AutoDeclare: leaving a body line that uses an undeclared name opens Auto Declare with
+    /// the name and the type its use suggests; OK declares it in the POU's VAR. Smart coding's switch
+    /// (read under the machine options) turns it off.
+    /// </summary>
+    public class Part148_AutoDeclare : IDisposable
+    {
+        private const string SMART_CODING = "{24F0D403-55B9-41af-A07F-8C46BDAEEF8E}";
+        readonly EditorFrame _f = new EditorFrame();
+
+        public void Dispose()
+        {
+            SystemInstances.OptionStorage.GetRootKey(OptionRoot.Machine).DeleteSubKey(SMART_CODING);
+            _f.Dispose();
+        }
+
+        private static T Field<T>(object o, string stName)
+        {
+            return (T)o.GetType().GetField(stName, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
+        }
+
+        /// <summary>Types the line at the end of the body and leaves it; the Auto Declare dialog shown
+        /// meanwhile (null where none) gets handler.</summary>
+        private Form LeaveBodyLine(IEditorView view, string stLine, Action<Form> handler)
+        {
+            Form shown = null;
+            Timer timer = new Timer { Interval = 100 };
+            timer.Tick += (s, e) =>
+            {
+                Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "AutoDeclareDialog" && f.Visible);
+                if (dialog == null)
+                    return;
+                timer.Stop();
+                shown = dialog;
+                handler(dialog);
+            };
+            timer.Start();
+            SynEdControl body = EditorFrame.SynEd(view.Panes[1]);
+            body.CaretPosition = body.Text.Length;
+            body.SelectedText = stLine + "\n";
+            body.CaretPosition = body.Text.Length;
+            EditorFrame.Pump();
+            timer.Dispose();
+            return shown;
+        }
+
+        [Fact]
+        public void LeavingALineWithAnUndeclaredName_OpensAutoDeclare_OKDeclaresItInVAR()
+        {
+            Guid fb = _f.P.AddPou("FB1", "FUNCTION_BLOCK FB1\nVAR\nEND_VAR\n");
+            IEditorView view = _f.Open(fb);
+            string stName = null, stType = null;
+            Form dialog = LeaveBodyLine(view, "counter := 5;", d =>
+            {
+                stName = Field<TextBox>(d, "_nameTextBox").Text;
+                stType = Field<ComboBox>(d, "_typeComboBox").Text;
+                Field<Button>(d, "_okButton").PerformClick();
+            });
+            Assert.NotNull(dialog);
+            Assert.Equal("counter", stName);
+            Assert.Equal("INT", stType);
+            string stDecl = ((PELTELOR.ElreVia.VarDeclObject.ITextVarDeclObject)_f.P.Read(fb).Object.EmbeddedObjects.First(o => o is PELTELOR.ElreVia.VarDeclObject.ITextVarDeclObject)).TextDocument.Text;
+            Assert.Matches(@"VAR\s+counter\s*:\s*INT;\s*END_VAR", stDecl);
+            Assert.Matches(@"VAR\s+counter\s*:\s*INT;\s*END_VAR", EditorFrame.Text(view.Panes[0]));
+        }
+
+        [Fact]
+        public void TurnedOffInSmartCoding_LeavingTheLineOpensNothing()
+        {
+            SystemInstances.OptionStorage.GetRootKey(OptionRoot.Machine).CreateSubKey(SMART_CODING)["EnableAutoDeclare"] = false;
+            Guid fb = _f.P.AddPou("FB1", "FUNCTION_BLOCK FB1\nVAR\nEND_VAR\n");
+            IEditorView view = _f.Open(fb);
+            Form dialog = LeaveBodyLine(view, "counter := 5;", d => Field<Button>(d, "_cancelButton").PerformClick());
+            Assert.Null(dialog);
+            Assert.DoesNotContain("counter", EditorFrame.Text(view.Panes[0]));
+        }
+    }
+}
