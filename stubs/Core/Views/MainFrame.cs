@@ -501,6 +501,13 @@ namespace PELTELOR.ElreVia.Core.Views
         {
             if (mos == null)
                 throw new ArgumentNullException("mos");
+            // An object already open in an editor has its page brought to the front.
+            IEditorView open = GetEditorViews(mos).FirstOrDefault();
+            if (open != null && open.Control.Parent is TabPage)
+            {
+                _viewArea.SelectedTab = (TabPage)open.Control.Parent;
+                return open;
+            }
             if (factoryGuid == Guid.Empty)
                 factoryGuid = ViewFactoryManager.GetDefaultEditorViewFactory(mos.ObjectType, mos.EmbeddedObjectTypes);
             object factory = factoryGuid == Guid.Empty ? null : ComponentManager.Singleton.CreateInstance(factoryGuid);
