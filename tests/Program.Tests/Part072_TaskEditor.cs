@@ -79,8 +79,12 @@ namespace Program.Tests
                 Func<TreeTableViewNode, string> name = n => ((IInputAssistantItem)items.GetModelNode(n).GetType().GetProperty("Item").GetValue(items.GetModelNode(n), null)).Name;
                 offered = items.Nodes.Select(name).ToArray();
                 items.Nodes.First(n => name(n) == "PLC_PRG").Selected = true;
+                TaskEditorFrame.Field<CheckBox>(dialog, "_argumentsCheckBox").Checked = false;
                 Application.DoEvents();
+                Assert.True(TaskEditorFrame.Field<Button>(dialog, "_okButton").Enabled, "OK enabled for PLC_PRG");
                 TaskEditorFrame.Field<Button>(dialog, "_okButton").PerformClick();
+                Application.DoEvents();
+                Assert.Equal(DialogResult.OK, dialog.DialogResult);
             }, () => TaskEditorFrame.Field<ToolStripButton>(window, "_addPOUCallButton").PerformClick());
             Assert.Contains("PLC_PRG", offered);
             TreeTableView calls = TaskEditorFrame.Field<TreeTableView>(window, "_treeTableView");

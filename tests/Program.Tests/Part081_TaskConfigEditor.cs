@@ -30,6 +30,8 @@ namespace Program.Tests
             Guid config = _f.P.AddMainTask();
             IEditorView view = _f.Open(config);
             UserControl events = TaskEditorFrame.Field<UserControl>(view, "_syseventsWindow");
+            TaskEditorFrame.Field<TabControl>(view, "_tabControl").SelectedTab = TaskEditorFrame.Field<TabPage>(view, "_syseventsTab");
+            EditorFrame.Pump();
 
             TaskEditorFrame.WithDialog("AddEventDialog", dialog =>
             {
@@ -37,7 +39,11 @@ namespace Program.Tests
                 Assert.Equal(((IImplementationObjectFactory)ComponentManager.Singleton.CreateInstance(LanguageObjectProject.StFactory)).Name,
                     TaskEditorFrame.Field<ComboBox>(dialog, "_cbLanguage").Text);
                 TaskEditorFrame.Field<TextBox>(dialog, "_tbFunctionName").Text = "OnStartDone";
-                TaskEditorFrame.Field<Button>(dialog, "_okButton").PerformClick();
+                Button ok = TaskEditorFrame.Field<Button>(dialog, "_okButton");
+                Assert.True(ok.Enabled, "OK enabled");
+                ok.PerformClick();
+                Application.DoEvents();
+                Assert.Equal(DialogResult.OK, dialog.DialogResult);
             }, () => TaskEditorFrame.Field<Button>(events, "_btnAdd").PerformClick());
             ((PELTELOR.ElreVia.Core.Objects.IEditor)view).Save(true);
 

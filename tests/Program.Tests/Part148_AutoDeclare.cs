@@ -70,9 +70,9 @@ namespace Program.Tests
             });
             Assert.NotNull(dialog);
             Assert.Equal("counter", stName);
-            Assert.Equal("INT", stType);
+            Assert.True(stType == "INT", stType);
             string stDecl = ((PELTELOR.ElreVia.VarDeclObject.ITextVarDeclObject)_f.P.Read(fb).Object.EmbeddedObjects.First(o => o is PELTELOR.ElreVia.VarDeclObject.ITextVarDeclObject)).TextDocument.Text;
-            Assert.Matches(@"VAR\s+counter\s*:\s*INT;\s*END_VAR", stDecl);
+            Assert.True(System.Text.RegularExpressions.Regex.IsMatch(stDecl, @"VAR\s+counter\s*:\s*INT;\s*END_VAR"), "object: " + stDecl);
             Assert.Matches(@"VAR\s+counter\s*:\s*INT;\s*END_VAR", EditorFrame.Text(view.Panes[0]));
         }
 

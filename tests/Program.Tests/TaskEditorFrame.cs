@@ -48,6 +48,7 @@ namespace Program.Tests
         /// <summary>While the action runs, completes the first dialog of the type that opens (closes it where that fails).</summary>
         public static void WithDialog(string stDialogType, Action<Form> complete, Action action)
         {
+            Exception failure = null;
             Timer timer = new Timer { Interval = 300 };
             timer.Tick += (s, e) =>
             {
@@ -59,15 +60,17 @@ namespace Program.Tests
                 {
                     complete(dialog);
                 }
-                catch (Exception)
+                catch (Exception e2)
                 {
+                    failure = e2;
                     dialog.Close();
-                    throw;
                 }
             };
             timer.Start();
             action();
             timer.Dispose();
+            if (failure != null)
+                throw new Exception("In the dialog: " + failure.Message, failure);
         }
     }
 }

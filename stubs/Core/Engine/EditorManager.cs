@@ -1,5 +1,5 @@
 // Part of the stand-in for the platform: the engine's editor manager; it keeps the editors that were
-// added until they are closed.
+// added until they are closed, and reloads an editor whose object another one (or a command) changed.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -10,6 +10,7 @@ namespace PELTELOR.ElreVia.Core.Engine
     public class EditorManager : IEditorManager
     {
         private readonly List<IEditor> _editors = new List<IEditor>();
+        private IObjectManager _objectManager;
 
         public IEditor[] GetEditors()
         {
@@ -27,6 +28,21 @@ namespace PELTELOR.ElreVia.Core.Engine
                 throw new ArgumentNullException("editor");
             if (!_editors.Contains(editor))
                 _editors.Add(editor);
+            if (_objectManager == null && SystemInstances.ObjectMgr != null)
+            {
+                _objectManager = SystemInstances.ObjectMgr;
+                _objectManager.ObjectModified += OnObjectModified;
+            }
+        }
+
+        /// <summary>The editors of the object, but the one that changed it, show it anew.</summary>
+        private void OnObjectModified(object sender, ObjectModifiedEventArgs e)
+        {
+            foreach (IEditor editor in GetEditors(e.ProjectHandle, e.ObjectGuid))
+            {
+                if (editor != e.Editor)
+                    editor.Reload();
+            }
         }
 
         public void SaveEditor(IEditor editor, bool bCommit)

@@ -380,10 +380,30 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         }
 
         /// <summary>The stand-in's declarations keep no positions.</summary>
-        public ISourcePosition2 SourcePosition
+        /// <summary>The line (0 the first) of the declaration's text where the variable's name stands; null
+        /// where the variable wasn't parsed from a text.</summary>
+        public ISourcePosition2 SourcePosition { get; internal set; }
+    }
+
+    /// <summary>A position in a declaration's text, as the stand-in's parser knows it: the line (its
+    /// index for the line id), no offset, the name's length.</summary>
+    internal class DeclaredSourcePosition : ISourcePosition2
+    {
+        public DeclaredSourcePosition(IToken token)
         {
-            get { return null; }
+            Position = token.SourceLine;
+            Length = (short)token.Length;
         }
+
+        public long Position { get; private set; }
+
+        public short PositionOffset { get { return 0; } }
+
+        public short Length { get; private set; }
+
+        public long PositionCombination { get { return Position; } }
+
+        public System.Guid ObjectGuid { get { return System.Guid.Empty; } }
     }
 
     /// <summary>The signature of a declaration: its header, base, interfaces, attributes and variables.</summary>

@@ -417,11 +417,14 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         private bool ParseDeclaration(List<DeclaredVariable> variables, VarFlag[] flags)
         {
             List<string> names = new List<string>();
+            List<IToken> nameTokens = new List<IToken>();
             string stAddress = null;
             bool bOk = true;
             do
             {
-                string stName = Name(Next());
+                IToken nameToken = Next();
+                nameTokens.Add(nameToken);
+                string stName = Name(nameToken);
                 if (stName == null)
                     bOk = false;
                 names.Add(stName);
@@ -451,8 +454,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             List<VarFlag> varFlags = new List<VarFlag>(flags);
             if (initial != null)
                 varFlags.Add(VarFlag.IsValueInited);
-            foreach (string stName in names)
-                variables.Add(new DeclaredVariable(stName, type, stAddress, initial, attributes, varFlags));
+            for (int i = 0; i < names.Count; i++)
+                variables.Add(new DeclaredVariable(names[i], type, stAddress, initial, attributes, varFlags) { SourcePosition = new DeclaredSourcePosition(nameTokens[i]) });
             return true;
         }
 
