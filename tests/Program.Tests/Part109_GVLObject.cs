@@ -60,32 +60,6 @@ namespace Program.Tests
             Assert.DoesNotContain("Network Variable List (Sender)...", _p.AddObjectEntries(_p.Application));
         }
 
-        [Fact(Skip = "The network-variable code of 123 inserts the protocol's library: the library manager and its placeholder resolver are not in the build yet.")]
-        public void SenderGvlsApplicationCarriesItsNetworkVariableCode()
-        {
-            Guid app = Part104_NVLObject.AddNetVarPlc(_p, "Sender");
-            _p.Add(TaskProject.TaskConfigFactory, app, "Task Configuration");
-            Guid gvl = _p.Add(SenderGvlFactory, app, "GVL_Send");
-            SetText(_p.Project, gvl, "VAR_GLOBAL\r\n\tg_rValue : REAL;\r\nEND_VAR");
-            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_p.Project.Handle, gvl);
-            NetVarProperties props = (NetVarProperties)((GVLObject)mo.Object).NetVarProperties;
-            props.ProtocolName = "UDP";
-            props.TaskName = "Task";
-            props.ListIdentifier = "3";
-            props.Interval = "T#20MS";
-            props.TransmitCyclic = true;
-            SystemInstances.ObjectMgr.SetObject(mo, true, null);
-
-            Assert.True(_p.Read<IGVLObject2>(gvl).NetVarProperties.Enabled);
-            // No dynamic memory: its implicit library needs the library manager, which is not in the build.
-            IMetaObject moApp = SystemInstances.ObjectMgr.GetObjectToModify(_p.Project.Handle, app);
-            ((ApplicationObject)moApp.Object).SizeForDynamicMemory = -1;
-            SystemInstances.ObjectMgr.SetObject(moApp, true, null);
-
-            string stModel = _p.Read<IApplicationObject>(app).GetLanguageModel();
-            Assert.Contains("GVL_Send", stModel);
-        }
-
         [Fact]
         public void GvlLinkedToAFileForWritingWritesItThereWhenTheApplicationIsCompiled()
         {

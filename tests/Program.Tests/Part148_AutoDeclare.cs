@@ -6,6 +6,7 @@ using PELTELOR.ElreVia.Controls.Controls;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Options;
 using PELTELOR.ElreVia.Core.Views;
+using PELTELOR.ElreVia.VarDeclObject;
 using Xunit;
 
 namespace Program.Tests
@@ -70,10 +71,11 @@ namespace Program.Tests
             });
             Assert.NotNull(dialog);
             Assert.Equal("counter", stName);
-            Assert.True(stType == "INT", stType);
-            string stDecl = ((PELTELOR.ElreVia.VarDeclObject.ITextVarDeclObject)_f.P.Read(fb).Object.EmbeddedObjects.First(o => o is PELTELOR.ElreVia.VarDeclObject.ITextVarDeclObject)).TextDocument.Text;
-            Assert.True(System.Text.RegularExpressions.Regex.IsMatch(stDecl, @"VAR\s+counter\s*:\s*INT;\s*END_VAR"), "object: " + stDecl);
-            Assert.Matches(@"VAR\s+counter\s*:\s*INT;\s*END_VAR", EditorFrame.Text(view.Panes[0]));
+            Assert.Equal("INT", stType);
+            // Declared in the object, and shown by its open editor.
+            string stDecl = ((ITextVarDeclObject)_f.P.Read(fb).Object.EmbeddedObjects.OfType<ITextVarDeclObject>().Single()).TextDocument.Text;
+            Assert.Matches(@"VAR\s+counter\s*:\s*INT;\s*END_VAR", stDecl);
+            Assert.Equal(stDecl, EditorFrame.Text(view.Panes[0]));
         }
 
         [Fact]

@@ -32,7 +32,8 @@ namespace PELTELOR.ElreVia.InputAssistant
 			string stQualifiedName = stQualifier.Length > 0 ? stQualifier + "." + signature.OrgName : signature.OrgName;
 			if (Selector.signatureCallback != null)
 			{
-				bool bSelectable = Selector.GetFlag(SelectorFlags.SignaturesSelectable);
+				// As in the structured list: a signature is picked where no variables are asked for.
+				bool bSelectable = Selector.variableCallback == null || Selector.GetFlag(SelectorFlags.SignaturesSelectable);
 				AddResult(new SignatureInputAssistantItem(_iasScope, iapcc, signature, null, signature.OrgName, stQualifiedName, bSelectable));
 			}
 			if (Selector.variableCallback != null)

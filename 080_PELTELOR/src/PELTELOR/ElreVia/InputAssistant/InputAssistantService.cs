@@ -25,9 +25,7 @@ namespace PELTELOR.ElreVia.InputAssistant
 			using (InputAssistantDialog dialog = new InputAssistantDialog())
 			{
 				dialog.Initialize(target, nProjectHandle, applicationGuid);
-				DialogResult r = dialog.ShowDialog(owner ?? SystemInstances.FrameForm);
-				Console.WriteLine("DBG080 " + r + " [" + target.Text + "]");
-				if (r != DialogResult.OK)
+				if (dialog.ShowDialog(owner ?? SystemInstances.FrameForm) != DialogResult.OK)
 					return null;
 			}
 			return target.Text;
