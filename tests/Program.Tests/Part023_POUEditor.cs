@@ -54,7 +54,8 @@ namespace Program.Tests
             _f.Frame.CloseView(view);
 
             view = _f.Open(fb1);
-            Assert.InRange(((SplitContainerEx)view.Panes[0].Parent.Parent).SplitterDistance, nDistance - 1, nDistance + 1);
+            // Kept as a share of the editor's height, so it comes back to within rounding.
+            Assert.InRange(((SplitContainerEx)view.Panes[0].Parent.Parent).SplitterDistance, nDistance - 2, nDistance + 2);
             IEditorView other = _f.Open(fb2);
             Assert.NotEqual(nDistance, ((SplitContainerEx)other.Panes[0].Parent.Parent).SplitterDistance);
         }

@@ -31,6 +31,8 @@ namespace PELTELOR.ElreVia.Core.Views
             Controls.Add(_menu);
             Controls.Add(_status);
             MainMenuStrip = _menu;
+            // The menus wrap into a second row rather than hide behind the window's edge.
+            _menu.LayoutStyle = ToolStripLayoutStyle.Flow;
             _status.Items.Add(new ToolStripStatusLabel(ComponentManager.Singleton.ActiveProfileName ?? string.Empty));
             BuildMenus();
             AddStatusFields();
