@@ -20,6 +20,7 @@ using PELTELOR.ElreVia.Utilities;
 using PELTELOR.ElreVia.Controls.Controls;
 using PELTELOR.ElreVia.Core.Printing;
 using PELTELOR.ElreVia.Breakpoints;
+using PELTELOR.ElreVia.POUEditor;
 
 namespace PELTELOR.ElreVia.PropertyEditor
 {
