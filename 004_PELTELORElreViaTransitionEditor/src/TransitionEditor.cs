@@ -14,7 +14,7 @@ using PELTELOR.ElreVia.Controls.Controls;
 using PELTELOR.ElreVia.OnlineUI;
 using PELTELOR.ElreVia.Breakpoints;
 using PELTELOR.ElreVia.Utilities;
-using PELTELOR.ElreVia.Utilities.Helper;
+using PELTELOR.ElreVia.POUEditor;
 
 using System.Diagnostics;
 using System.Drawing;

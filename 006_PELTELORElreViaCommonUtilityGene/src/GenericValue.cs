@@ -2,11 +2,9 @@ using System;
 using System.ComponentModel;
 using PELTELOR.ElreVia;
 using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.Core.Application;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Core.Dialogs;
 using PELTELOR.ElreVia.Utilities;
 
 namespace PELTELOR.ElreVia.CommonUtility.GenericValue

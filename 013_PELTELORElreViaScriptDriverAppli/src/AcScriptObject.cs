@@ -7,11 +7,6 @@ using PELTELOR.ElreVia.ScriptEngine;
 using PELTELOR.ElreVia.ScriptEngine.BasicFunctionality;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Device;
-using PELTELOR.ElreVia.Core.Device.ScriptSupport;
-using PELTELOR.ElreVia.ScriptEngine.Configuration;
-using PELTELOR.ElreVia.ScriptEngine.InterfaceImplementation.MessageImplementation;
-using PELTELOR.ElreVia.Core.ScriptSupport.ScriptModels;
-using PELTELOR.ElreVia.ApplicationComposer;
 using PELTELOR.ElreVia.Utilities;
 
 namespace PELTELOR.ElreVia.ScriptDriverApplicationComposer

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using PELTELOR.ElreVia.Composer;
 using PELTELOR.ElreVia.ScriptEngine.BasicFunctionality;
-using PELTELOR.ElreVia.ApplicationComposerAlarmGenerator;
+using ApplicationComposerAlarmGenerator;
 using PELTELOR.ElreVia.Utilities;
 
 namespace PELTELOR.ElreVia.ScriptDriverApplicationComposer

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using PELTELOR.ElreVia.Composer;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.Commands;
 using PELTELOR.ElreVia.ScriptEngine.BasicFunctionality;
 using PELTELOR.ElreVia.Utilities;
 

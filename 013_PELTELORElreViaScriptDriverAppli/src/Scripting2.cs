@@ -4,8 +4,6 @@ using System.Collections.Generic;
 using PELTELOR.ElreVia.Utilities;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.Project;
-using PELTELOR.ElreVia.ApplicationComposer;
 
 namespace PELTELOR.ElreVia.ScriptDriverApplicationComposer
 {

@@ -14,7 +14,6 @@ using PELTELOR.ElreVia.Core.Messages;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.DeviceObject;
-using PELTELOR.ElreVia.LanguageModelUtilitiesObject;
 using PELTELOR.ElreVia.LibManObject;
 using PELTELOR.ElreVia.ProjectInfoObject;
 using PELTELOR.ElreVia.Utilities;
@@ -255,7 +254,7 @@ namespace PELTELOR.ElreVia.BuildCommands
             IFileReference fileRef = null;
             try
             {
-                stLibraryId = this.LibraryLoader8.LoadTemporaryLibrary(lib, ManagedLibraryManager.GetFilePath(lib), ref fileRef);
+                stLibraryId = LibraryLoader8.LoadTemporaryLibrary(lib, ManagedLibraryManager.GetFilePath(lib), out fileRef);
                 IProject libraryProj = FindProjectById(stLibraryId);
                 if (libraryProj != null)
                 {
@@ -279,7 +278,7 @@ namespace PELTELOR.ElreVia.BuildCommands
                 // project or finding the context throws.
                 if (stLibraryId != null)
                 {
-                    this.LibraryLoader8.UnloadTemporaryLibrary(stLibraryId);
+                    LibraryLoader8.UnloadTemporaryLibrary(stLibraryId);
                 }
             }
         }

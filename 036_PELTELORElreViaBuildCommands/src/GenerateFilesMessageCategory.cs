@@ -1,6 +1,5 @@
 using System.Drawing;
 
-using Immo = PELTELOR.ElreVia.Core.Immortals;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Messages;

@@ -40,7 +40,7 @@ namespace PELTELOR.ElreVia.BuildCommands
 					IDataLocation dest = cp.Destination;
 					// Absolute address = area start + offset; its upper 16 bits go into a type 04
 					// record.
-					int nvalue = _dli.Areas[dest.Area].StartAddress + dest.Offset;
+					int nvalue = (int)(_dli.Areas[dest.Area].StartAddress + dest.Offset);
 					DumpHiAddress(BitHelper.HiWord((uint)nvalue));
 				}
 				if(!DumpCodePiece(cp))
@@ -59,7 +59,7 @@ namespace PELTELOR.ElreVia.BuildCommands
 		{
 			IDataLocation dest = cp.Destination;
 			byte[] bytes = cp.Code;
-			int nvalue = _dli.Areas[dest.Area].StartAddress + dest.Offset;
+			int nvalue = (int)(_dli.Areas[dest.Area].StartAddress + dest.Offset);
 			// 16 data bytes per record, with a shorter last record: 40 bytes give records of 16,
 			// 16 and 8.
 			for(int i = 0; i < cp.Code.Length; i += 16)
@@ -146,7 +146,7 @@ namespace PELTELOR.ElreVia.BuildCommands
 			// Uses the first area flagged LongMemory; if there is none, this fails.
 			foreach(IArea ar in _dli.Areas)
 			{
-				if((ushort)(ar.Flags & MemoryAreaFlags.LongMemory) == (ushort)MemoryAreaFlags.LongMemory)
+				if((ushort)(ar.Flags & AreaFlags.LongMemory) == (ushort)AreaFlags.LongMemory)
 				{
 					arow = ar;
 					break;

@@ -989,7 +989,7 @@ namespace PELTELOR.ElreVia.ProjectInfoObject
 	{
 		#region IGeneratedObjectProtector Members
 
-		public void CheckPermissionToModify(object editor, MetaObjectCancelEventArgs e)
+		public void CheckPermissionToModify(IEditor editor, MetaObjectCancelEventArgs e)
 		{
 			if (e == null)
 			{

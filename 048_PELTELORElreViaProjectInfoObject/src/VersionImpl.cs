@@ -4,9 +4,6 @@ using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Commands;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.Projects;
-using PELTELOR.ElreVia.Core.Exceptions;
-using PELTELOR.ElreVia.DeclarationEditor;
 using PELTELOR.ElreVia.POUObject;
 using PELTELOR.ElreVia.ImplementationObject;
 

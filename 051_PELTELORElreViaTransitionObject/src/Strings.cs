@@ -1,8 +1,8 @@
 #pragma warning disable 1591
 using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.Core.Reports;
+
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.SystemInstances;
+using static PELTELOR.ElreVia.Core.SystemInstances;
 
 namespace PELTELOR.ElreVia.TransitionObject
 {

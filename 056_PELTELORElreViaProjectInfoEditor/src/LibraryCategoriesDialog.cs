@@ -155,10 +155,9 @@ namespace PELTELOR.ElreVia.ProjectInfoEditor
 					bool[] selected;
 					// The returned flags line up by index with stNames and categoryIds.
 					if (SystemInstances.Engine.MessageService.Prompt(
-						stMessage,
+						stMessage, stNames,
 						PELTELOR.ElreVia.Core.PromptChoice.YesNo, PELTELOR.ElreVia.Core.PromptResult.Yes,
-						out selected,
-						stNames) != PromptResult.Yes)
+						out selected) != PromptResult.Yes)
 					{ return; }
 
 					for (int i = 0; i < categoryIds.Length; i++)

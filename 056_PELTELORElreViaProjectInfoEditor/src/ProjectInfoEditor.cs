@@ -957,9 +957,9 @@ namespace PELTELOR.ElreVia.ProjectInfoEditor
                     _systemCheckBox.Checked = (fi.Attributes & FileAttributes.System) != 0;
 
                     // version of ElreVia that saved the project
-                    Core.Components.Profile profile;
-                    string strDate;
-                    if(project.GetProfile(out profile, out strDate) && strDate != null)
+                    Core.Components.Profile profile = null;
+                    string strDate = null;
+                    if(project.GetProfile(ref profile, ref strDate) && strDate != null)
                         _lastSavedWithTextBox.Text = strDate;
                     else
                         _lastSavedWithTextBox.Text = "?";

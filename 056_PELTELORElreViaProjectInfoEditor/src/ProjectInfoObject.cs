@@ -11,7 +11,6 @@ using PELTELOR.ElreVia.ProjectInfoObject;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.SystemEvents;
 using PELTELOR.ElreVia.Core.Commands;
 using PELTELOR.ElreVia.Core.OnlineHelp;
 

@@ -7,7 +7,6 @@ using PELTELOR.ElreVia.Core.Commands;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.OnlineHelp;
-using PELTELOR.ElreVia.Core.SettingsCategory;
 namespace PELTELOR.ElreVia.WorkspaceEditor
 {
 	/// <summary>

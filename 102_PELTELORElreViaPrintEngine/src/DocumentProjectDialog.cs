@@ -17,9 +17,7 @@ using PELTELOR.ElreVia.Core.Printing;
 using PELTELOR.ElreVia.Core.OnlineHelp;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Views;
-using PELTELOR.ElreVia.Core.Owning;
 using PELTELOR.ElreVia.WorkspaceEditor;
-using PELTELOR.ElreVia.Core.Workspaces;
 using PELTELOR.ElreVia.NavigatorControl;
 using PELTELOR.ElreVia.Utilities;
 #endregion Using directives 
@@ -447,14 +445,14 @@ namespace PELTELOR.ElreVia.PrintEngine
 		{
 			ContextMenuStrip menu = new ContextMenuStrip();
 			menu.Renderer = new Controls.Common.ProfessionalToolStripRenderer ();
-			ToolStripItem item = menu.Items.Add(SystemInstances.Engine.ResourceManager.GetString(typeof (PrintEngine.Strings), "AllObjectTypes"));
+			ToolStripItem item = menu.Items.Add(SystemInstances.Engine.ResourceManager.GetString(typeof (Strings), "AllObjectTypes"));
 			// A null Tag means "all object types". SetCheck treats a null type the same way.
 			item.Tag = null;
 			item.Click += new EventHandler(OnSelectMenuItemClick);
 			menu.Items.Add("-");
 			foreach (string objectType in GetAllObjectTypes())
 			{
-				item = menu.Items.Add(string.Format(SystemInstances.Engine.ResourceManager.GetString(typeof(PrintEngine.Strings), "AllOfObjectType"), objectType));
+				item = menu.Items.Add(string.Format(SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "AllOfObjectType"), objectType));
 				item.Tag = objectType;
 				item.Click += new EventHandler(OnSelectMenuItemClick);
 			}
@@ -465,13 +463,13 @@ namespace PELTELOR.ElreVia.PrintEngine
 		{
 			ContextMenuStrip menu = new ContextMenuStrip();
 			menu.Renderer = new Controls.Common.ProfessionalToolStripRenderer ();
-			ToolStripItem item = menu.Items.Add(SystemInstances.Engine.ResourceManager.GetString(typeof (PrintEngine.Strings), "AllObjectTypes"));
+			ToolStripItem item = menu.Items.Add(SystemInstances.Engine.ResourceManager.GetString(typeof (Strings), "AllObjectTypes"));
 			item.Tag = null;
 			item.Click += new EventHandler(OnDeselectMenuItemClick);
 			menu.Items.Add("-");
 			foreach (string objectType in GetAllObjectTypes())
 			{
-				item = menu.Items.Add(string.Format(SystemInstances.Engine.ResourceManager.GetString(typeof(PrintEngine.Strings), "AllOfObjectType"), objectType));
+				item = menu.Items.Add(string.Format(SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "AllOfObjectType"), objectType));
 				item.Tag = objectType;
 				item.Click += new EventHandler(OnDeselectMenuItemClick);
 			}

@@ -154,7 +154,7 @@ namespace PELTELOR.ElreVia.PrintEngine
 			Text = stCaption;
 			// The dialog edits a clone, so Cancel leaves the caller's object untouched. The caller
 			// reads the edited copy through the HeaderFooter property.
-			_headerFooter = (HeaderFooter) ((GenericObject) headerFooter).Clone();
+			_headerFooter = (HeaderFooter) ((GenericObject2) headerFooter).Clone();
 			_nPreviewWidth = nPreviewWidth;
 			_previewControl.HeaderFooter = _headerFooter;
 			_previewControl.PreviewWidth = _nPreviewWidth;

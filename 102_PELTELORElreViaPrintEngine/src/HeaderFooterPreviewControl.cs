@@ -4,16 +4,8 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 using System.Diagnostics;
-using PELTELOR.ElreVia.Core.Application;
 using PELTELOR.ElreVia.Core.Commands;
-using PELTELOR.ElreVia.Core.Config;
-using PELTELOR.ElreVia.Core.LibraryManagement;
-using PELTELOR.ElreVia.Core.Object;
-using PELTELOR.ElreVia.Core.Projects;
 using PELTELOR.ElreVia.Core.Online;
-using PELTELOR.ElreVia.Core.Targets;
-using PELTELOR.ElreVia.Core.TargetSystem;
-using PELTELOR.ElreVia.Core.View;
 
 namespace PELTELOR.ElreVia.PrintEngine
 {

@@ -126,9 +126,9 @@ namespace PELTELOR.ElreVia.PrintEngine
     private static string GetProfileString()
     {
       IProject primaryProject = SystemInstances.Engine.Projects.PrimaryProject;
-      Profile profile;
-      string text;
-      if (primaryProject != null && primaryProject.GetProfile(out profile, out text) && text != null)
+      Profile profile = null;
+      string text = null;
+      if (primaryProject != null && primaryProject.GetProfile(ref profile, ref text) && text != null)
         return text;
       return "?";
     }

@@ -38,7 +38,7 @@ namespace PELTELOR.ElreVia.PrintEngine
       long lSelStart = -1;
       int nSelLength = 0;
       if (_bSelectionOnly)
-        _editorView.GetSelection(ref lSelStart, ref nSelLength);
+        _editorView.GetSelection(out lSelStart, out nSelLength);
       IPrintPainterEx printPainter = null;
       if (_editorView is IPrintable)
       {

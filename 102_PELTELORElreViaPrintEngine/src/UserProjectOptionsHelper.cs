@@ -1,14 +1,7 @@
 using System;
 using System.Runtime.Serialization.Formatters.Binary;
-using PELTELOR.ElreVia.Core.Application;
 using PELTELOR.ElreVia.Core.Commands;
-using PELTELOR.ElreVia.Core.Config;
-using PELTELOR.ElreVia.Core.LibraryManagement;
-using PELTELOR.ElreVia.Core.Object;
-using PELTELOR.ElreVia.Core.Projects;
 using PELTELOR.ElreVia.Core.Online;
-using PELTELOR.ElreVia.Core.Targets;
-using PELTELOR.ElreVia.Core.TargetSystem;
 
 using PELTELOR.ElreVia.Core.Options;
 

@@ -6,12 +6,9 @@ namespace PELTELOR.ElreVia.NWLObject
 
   using PELTELOR.ElreVia.ActionObject;
   using PELTELOR.ElreVia.Core;
-  using PELTELOR.ElreVia.Core.Document;
   using PELTELOR.ElreVia.Core.LanguageModel;
   using PELTELOR.ElreVia.Core.Messages;
   using PELTELOR.ElreVia.Core.Objects;
-  using PELTELOR.ElreVia.Core.Refactoring;
-  using PELTELOR.ElreVia.Core.Serializers;
   using PELTELOR.ElreVia.MethodObject;
   using PELTELOR.ElreVia.POUObject;
   using PELTELOR.ElreVia.PropertyObject;

@@ -119,7 +119,7 @@ namespace PELTELOR.ElreVia.NWLObject
 				il.PreFix="";
                 if (bInstancePointer)
                 {
-                    il.Operand = (IOperand)((GenericObject)ibtb.Instance).Clone();
+                    il.Operand = (IOperand)((GenericObject2)ibtb.Instance).Clone();
                     if (ibtb.CallType == Operator.MethodCall)
                     {
                         // Appends BoxType from its last '.', so instance "x" with BoxType "FB.M"
@@ -167,7 +167,7 @@ namespace PELTELOR.ElreVia.NWLObject
 							il.Operator=arrOutputParamNames[i];
 							il.PreFix="=>";
 							il.PostFix=",";
-							il.Operand=(IOperand)((GenericObject)outputs[i]).Clone();
+							il.Operand=(IOperand)((GenericObject2)outputs[i]).Clone();
 							_inwil.AppendILLine(il);
 						}
 					}
@@ -425,7 +425,7 @@ namespace PELTELOR.ElreVia.NWLObject
 				_bInputOfTheBoxIsNegated = false;
 			}
 
-			ils.Operand=(IOperand)((GenericObject)ibto.Operand).Clone();
+			ils.Operand=(IOperand)((GenericObject2)ibto.Operand).Clone();
 			_inwilLocal.AppendILLine(ils);
 			// Wenn Operand direkt in einer Klammer negiert vorliegt, Negation an Ende der Klammer anfügen.
             
@@ -471,7 +471,7 @@ namespace PELTELOR.ElreVia.NWLObject
 				il.Operator="ST";
 				il.PreFix="";
 				il.PostFix="";
-				il.Operand=(IOperand)((GenericObject)outputItem).Clone();
+				il.Operand=(IOperand)((GenericObject2)outputItem).Clone();
                 // Jump and return take precedence over set, reset and negation, and negation
                 // selects the negated conditional form. A return carries no operand.
                 if (outputItem.Flags.Jump)

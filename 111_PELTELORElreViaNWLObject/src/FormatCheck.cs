@@ -498,7 +498,7 @@ namespace PELTELOR.ElreVia.NWLObject
 	/// </summary>
 	public class RepairContext
 	{
-		public RepairContext(long lItemId, long IParentItemId, int nIndexInParent, GuessAction guessAction, string stHint)
+		public RepairContext(long lItemId, long IParentItemId, int nIndexInParent, GuessAction guessAction, string stHint = null)
 		{
 			_lItemId = lItemId;
 			_lParentItemId = IParentItemId;

@@ -40,6 +40,9 @@ namespace PELTELOR.ElreVia.NWLObject
         /// </summary>
         public const long NetworkTitle = BoxInConnector;            // network's title
         public const long NetworkLabel = BoxOutConnector;           // network's label (top right)
+        // the item itself, no element of it; the wire into it
+        public const long NoElement = Text;
+        public const long Wiring = 15 * BoxInConnector;
 
         // combine real item id with position type
         public static long Combine(long idItem, long positionType)

@@ -6,8 +6,8 @@ using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.Core.Messages;
+using static PELTELOR.ElreVia.Core.SystemInstances;
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.SystemInstances;
 using PELTELOR.ElreVia.ImplementationObject;
 using PELTELOR.ElreVia.Refactoring;
 using PELTELOR.ElreVia.Utilities;
@@ -1133,6 +1133,23 @@ namespace PELTELOR.ElreVia.NWLObject
             }
 
             return provider.Result;
+        }
+
+        // The platform's interfaces name the builder as ILanguageModelBuilder3 (and the declaration
+        // snippet also in a ref form); both go to the methods above.
+        ISequenceStatement IStructuredLanguageModelSnippetProviderBase.GetStructuredDeclarationSnippet(ILanguageModelBuilder3 builder, out Operator kind, out string name)
+        {
+            return GetStructuredDeclarationSnippet(builder, out kind, out name);
+        }
+
+        ISequenceStatement IStructuredLanguageModelSnippetProvider.GetStructuredDeclarationSnippet(ILanguageModelBuilder3 builder, ref Operator kind, ref string name)
+        {
+            return GetStructuredDeclarationSnippet(builder, out kind, out name);
+        }
+
+        ISequenceStatement IStructuredLanguageModelSnippetProvider.GetStructuredImplementationSnippet(ILanguageModelBuilder3 builder)
+        {
+            return GetStructuredImplementationSnippet(builder);
         }
 
 		#endregion

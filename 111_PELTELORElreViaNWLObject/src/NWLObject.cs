@@ -3,13 +3,7 @@ using System.Collections.Generic;
 
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.Languages;
-using PELTELOR.ElreVia.Core.Processing;
-using PELTELOR.ElreVia.Core.Compilation;
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Core.Devices;
-using PELTELOR.ElreVia.Core.Exceptions;
-using PELTELOR.ElreVia.NWLObject.BoxTree;
 using PELTELOR.ElreVia;
 using PELTELOR.ElreVia.Utilities;
 

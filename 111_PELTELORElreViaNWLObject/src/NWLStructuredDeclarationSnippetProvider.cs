@@ -2,10 +2,8 @@ using System;
 using System.Collections.Generic;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.LanguageModel;
-using PELTELOR.ElreVia.Core.LanguageModel.Helpers;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Utilities;
-using PELTELOR.ElreVia.Core.CmpSettings;
 using System.Diagnostics;
 
 namespace PELTELOR.ElreVia.NWLObject

@@ -609,7 +609,7 @@ namespace PELTELOR.ElreVia.NWLObject
 							
 							// The target is cloned, and its edge, reset, jump and return flags are
 							// cleared before the operator's own flags are set.
-							IOperand iopOut = (IOperand)((GenericObject)ill.Operand).Clone();
+							IOperand iopOut = (IOperand)((GenericObject2)ill.Operand).Clone();
                             IFlags2 f2=iopOut.Flags as IFlags2;
                             f2.Ftrig = false;
                             f2.Rtrig = false;

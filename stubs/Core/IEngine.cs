@@ -16,6 +16,8 @@ namespace PELTELOR.ElreVia.Core
         IFrame Frame { get; set; }
         IMessageService MessageService { get; }
         IResourceManager ResourceManager { get; }
+        /// <summary>The component manager that loaded the plug-ins.</summary>
+        PELTELOR.ElreVia.Core.Components.ComponentManager ComponentManager { get; }
         IProjectManager Projects { get; }
         /// <summary>The open editors of the objects.</summary>
         IEditorManager EditorManager { get; }
@@ -53,6 +55,11 @@ namespace PELTELOR.ElreVia.Core
 
     public interface IEngine4 : IEngine3
     {
+        /// <summary>A clean of all applications starts: the language models that follow are put anew.</summary>
+        void BeginCleanAll();
+
+        /// <summary>The clean of all applications has ended.</summary>
+        void EndCleanAll();
     }
 
     public interface IEngine5 : IEngine4
@@ -74,6 +81,7 @@ namespace PELTELOR.ElreVia.Core
 
     public interface IEngine8 : IEngine7
     {
+        ITemporaryFileService TemporaryFileService { get; }
     }
 
     public interface IEngine9 : IEngine8

@@ -243,6 +243,22 @@ namespace PELTELOR.ElreVia.LanguageModelUtilities
             }
 
             public bool IsDeclaration { get; private set; }
+
+            /// <summary>The service finds the plain name only.</summary>
+            public CrossReferenceMatchType MatchType
+            {
+                get { return CrossReferenceMatchType.Simple; }
+            }
+
+            public IIdentifierInfo IdentifierInfo
+            {
+                get { return null; }
+            }
+
+            public IIdentifierInfo ShadowConflictIdentifierInfo
+            {
+                get { return null; }
+            }
         }
     }
 }

@@ -44,7 +44,12 @@ namespace PELTELOR.ElreVia.LanguageModelUtilities
     public enum CrossReferenceMatchType
     {
         ExactMatch,
-        PartialMatch
+        PartialMatch,
+        /// <summary>How a found use matches the renamed name (flags): by its plain name, by a name that
+        /// needs the namespace, or shadowed by another declaration (part 111 renames by them).</summary>
+        Simple = 4,
+        Extended = 8,
+        Shadow = 16
     }
 
     public interface ICrossReferenceService

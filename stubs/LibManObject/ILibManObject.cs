@@ -1,21 +1,34 @@
 // Part of the stand-in for the platform: the library manager object and its library references
 // (implemented by part 027).
+using System;
 using System.Collections;
+using System.Collections.Generic;
+using PELTELOR.ElreVia.Core.External;
+using PELTELOR.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.Core.Objects;
 
 namespace PELTELOR.ElreVia.LibManObject
 {
     /// <summary>Enumerates its items (ILibManItem).</summary>
-    public interface ILibManObject : IEnumerable
+    public interface ILibManObject : IEnumerable, IObject
     {
         ILibManItem this[int nIndex] { get; }
         int Add(ILibManItem item);
         void RemoveAt(int nIndex);
         ILibManItem CreateManagedLibManItem(IManagedLibrary managedLibrary);
         ILibManItem[] GetAllLibraries(bool bRecurse);
+        /// <summary>The item of that id, or null.</summary>
+        ILibManItem Find(long nItemId);
+        void Remove(ILibManItem item);
     }
 
-    public interface ILibManItem
+    public interface ILibManItem : ICloneable
     {
+        /// <summary>The library project file that the item refers to, once loaded.</summary>
+        IFileReference FileReference { get; }
+        bool SystemLibrary { get; }
+        event EventHandler Changed;
+        event EventHandler ContentChanged;
         string Name { get; }
         void Load();
         ILibManItem[] GetDependencies();
@@ -33,7 +46,8 @@ namespace PELTELOR.ElreVia.LibManObject
 
     public interface IPlaceholderLibManItem : ILibManItem
     {
-        string DefaultResolution { get; }
+        string PlaceholderName { get; }
+        string DefaultResolution { get; set; }
 
         /// <summary>The library that the placeholder resolves to, null where it resolves to none.</summary>
         IManagedLibrary EffectiveResolution { get; }
@@ -42,18 +56,85 @@ namespace PELTELOR.ElreVia.LibManObject
     public interface IExtendedLibManItemAttributes
     {
         bool PublishSymbolsInContainer { get; }
+        bool HideWhenReferencedAsDependency { get; }
     }
 
     public interface IExtendedLibManItemAttributes2 : IExtendedLibManItemAttributes
     {
-        /// <summary>The library's names are hidden where it is only a dependency of another library.</summary>
-        bool HideWhenReferencedAsDependency { get; }
-
         /// <summary>The library is a system library (its names are not offered).</summary>
-        bool SystemLibrary { get; }
+        new bool SystemLibrary { get; set; }
     }
 
     public interface IExtendedLibManItemAttributes3 : IExtendedLibManItemAttributes2 { }
+
+    public interface ILibManObject2 : ILibManObject
+    {
+        ILibManItem CreateManagedLibManItem(string stName, long nItemId);
+    }
+
+    public interface ILibManObject3 : ILibManObject2
+    {
+        ILibManItem CreatePlaceholderLibManItem(string stPlaceholderName, string stDefaultResolution, long nItemId);
+    }
+
+    public interface ILibManObject4 : ILibManObject3 { }
+
+    public interface ILibManObject5 : ILibManObject4
+    {
+        IPlaceholderRedirection PlaceholderRedirection { get; }
+    }
+    public interface ILibManObject6 : ILibManObject5 { }
+    public interface ILibManObject7 : ILibManObject6 { }
+
+    public interface ILibManItem2 : ILibManItem
+    {
+        /// <summary>Loads the library; the exception where that failed, else null.</summary>
+        Exception TryLoad();
+    }
+
+    public interface ILibManItem3 : ILibManItem2
+    {
+        /// <summary>The values given to the library's parameters, by parameter name.</summary>
+        Dictionary<string, IExpression> GetParameterValues();
+    }
+
+    public interface ILibManItem4 : ILibManItem3
+    {
+        Exception TryLoad(ILibraryResolutionContext ctx);
+        Dictionary<string, IExpression> GetParameterValues(ILibraryResolutionContext ctx);
+    }
+
+    public interface ILibManItem5 : ILibManItem4
+    {
+        ILibManItem[] GetDependencies(ILibraryResolutionContext ctx);
+        object Clone(ILibraryResolutionContext ctx);
+    }
+
+    public interface IManagedLibManItem2 : IManagedLibManItem
+    {
+        IManagedLibrary GetManagedLibrary(ILibraryResolutionContext ctx);
+    }
+
+    public interface IPlaceholderLibManItem2 : IPlaceholderLibManItem
+    {
+        /// <summary>The resolver plug-in that resolves the placeholder.</summary>
+        Guid ResolverGuid { get; set; }
+    }
+    public interface IPlaceholderLibManItem3 : IPlaceholderLibManItem2 { }
+    public interface IPlaceholderLibManItem4 : IPlaceholderLibManItem3 { }
+
+    /// <summary>A reference to a library project by its file (not installed in a repository).</summary>
+    public interface IUnmanagedLibManItem : ILibManItem
+    {
+        string Path { get; }
+    }
+
+    /// <summary>A reference to a library converted from an older format.</summary>
+    public interface IConvertedLibManItem : ILibManItem
+    {
+        string Path { get; }
+        Guid ProjectConverterFactoryGuid { get; }
+    }
 
     public interface IExtendedLibManItemAttributes4 : IExtendedLibManItemAttributes3
     {

@@ -35,10 +35,24 @@ namespace PELTELOR.ElreVia.LibManObject
     }
 
     public interface ILibraryLoader7 : ILibraryLoader6 { }
-    public interface ILibraryLoader8 : ILibraryLoader7 { }
+    public interface ILibraryLoader8 : ILibraryLoader7
+    {
+        /// <summary>Loads a copy of the installed library (its file at stPath) as a project of its own; its
+        /// library id, for UnloadTemporaryLibrary.</summary>
+        string LoadTemporaryLibrary(IManagedLibrary library, string stPath, out PELTELOR.ElreVia.Core.External.IFileReference fr);
+
+        void UnloadTemporaryLibrary(string stTemporaryLibraryId);
+    }
 
     public interface ILibraryLoader9 : ILibraryLoader8
     {
         string LoadSystemPlaceholderLibrary(string stPlaceholderName, string stDefaultResolution, int nProjectHandle, Guid applicationObjectGuid, Guid resolverGuid, bool bLinkAll);
     }
+}
+
+namespace PELTELOR.ElreVia.LibManObject
+{
+    public interface ILibraryLoader10 : ILibraryLoader9 { }
+    public interface ILibraryLoader11 : ILibraryLoader10 { }
+    public interface ILibraryLoader12 : ILibraryLoader11 { }
 }

@@ -17,3 +17,20 @@ namespace PELTELOR.ElreVia.LibManObject
         string ResolvePlaceholder(Guid applicationObjectGuid, string stPlaceholderName, string stDefaultLibrary, out string stDefaultNamespace);
     }
 }
+
+namespace PELTELOR.ElreVia.LibManObject
+{
+    public interface ILibraryPlaceholderResolution2 : ILibraryPlaceholderResolution { }
+
+    public interface ILibraryPlaceholderResolution3 : ILibraryPlaceholderResolution2
+    {
+        /// <summary>Also with the application's redirections (where bConsiderRedirection), and what resolved it.</summary>
+        string ResolvePlaceholder(ITargetSettings tarset, Guid appObjectGuid, string stPlaceholderName, string stDefaultLibrary, bool bConsiderRedirection, out string stDefaultNamespace, out string stResolutionInfo, out bool bHasBeenRedirected);
+    }
+
+    public interface ILibraryPlaceholderResolutionEx2 : ILibraryPlaceholderResolutionEx
+    {
+        string ResolvePlaceholder(Guid applicationObjectGuid, string stPlaceholderName, string stDefaultLibrary, out string stDefaultNamespace, out string stResolutionInfo);
+    }
+    public interface ILibraryPlaceholderResolutionEx3 : ILibraryPlaceholderResolutionEx2 { }
+}

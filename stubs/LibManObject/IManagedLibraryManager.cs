@@ -8,6 +8,7 @@ namespace PELTELOR.ElreVia.LibManObject
     public interface IManagedLibraryManager
     {
         int RepositoryCount { get; }
+        IManagedLibraryRepository GetRepository(int nIndex);
         IManagedLibraryRepository[] GetAllRepositories();
         IManagedLibraryRepository InsertRepository(int nIndex, string stRootFolder, string stName);
         void RemoveRepository(IManagedLibraryRepository repos, bool bDestroy);
@@ -20,10 +21,19 @@ namespace PELTELOR.ElreVia.LibManObject
         void UninstallLibrary(IManagedLibraryRepository repos, IManagedLibrary library);
         IManagedLibrary FindLibrary(string stDisplayName, out IManagedLibraryRepository repos);
         string GetFilePath(IManagedLibrary managedLibrary);
+        /// <summary>Whether the folder holds a consistent repository; what is wrong where it doesn't.</summary>
+        bool CheckConsistency(string stRootPath, out string[] messages);
     }
 
     public interface IManagedLibraryManager2 : IManagedLibraryManager
     {
         ILibraryCategory GetLibraryCategory(Guid categoryId);
+        ILibraryCategory[] GetAllLibraryCategories(bool bTopLevelOnly);
+
+        /// <summary>The mapping of unmanaged libraries (source file) to managed ones (target).</summary>
+        string[] GetLibraryMappingSources();
+        bool GetLibraryMappingTarget(string stMappingSource, out string stMappingTarget);
+        void SetLibraryMappingTarget(string stMappingSource, string stMappingTarget);
+        void RemoveLibraryMappingTarget(string stLibrary);
     }
 }

@@ -25,6 +25,19 @@ namespace PELTELOR.ElreVia.PInvoke
             return hdc;
         }
 
+        /// <summary>The bytes of an enhanced metafile. There are no GDI metafile handles here (System.Drawing
+        /// under Mono records no EMF records), so there are no bytes to give: 0.</summary>
+        public static uint GetEnhMetaFileBits(IntPtr hemf, uint cbBuffer, byte[] lpbBuffer)
+        {
+            return 0;
+        }
+
+        /// <summary>No GDI metafile handle exists here to delete: false.</summary>
+        public static bool DeleteEnhMetaFile(IntPtr hemf)
+        {
+            return false;
+        }
+
         /// <summary>Copies the screen area at (xSrc, ySrc) into the target context at (x, y).</summary>
         public static bool BitBlt(IntPtr hdcDest, int x, int y, int nWidth, int nHeight, IntPtr hdcSrc, int xSrc, int ySrc, int dwRop)
         {

@@ -7,6 +7,12 @@ namespace PELTELOR.ElreVia.PInvoke
 {
     public static class Mapi32
     {
+        public const uint SUCCESS_SUCCESS = 0;
+        public const uint MAPI_USER_ABORT = 1;
+        public const uint MAPI_ORIG = 0;
+        public const uint MAPI_LOGON_UI = 0x00000001;
+        public const uint MAPI_DIALOG = 0x00000008;
+
         [DllImport("mapi32.dll")]
         public static extern uint MAPIInitialize(IntPtr lpMapiInit);
 

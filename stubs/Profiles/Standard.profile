@@ -36,6 +36,7 @@ PELTELOR.ElreVia.TextDocument
 PELTELOR.ElreVia.CodeTIC28x
 PELTELOR.ElreVia.CodexPIC
 PELTELOR.ElreVia.STObject
+PELTELOR.ElreVia.NWLObject
 PELTELOR.ElreVia.STSnippetProvider
 PELTELOR.ElreVia.POUObject
 PELTELOR.ElreVia.MethodObject
@@ -56,6 +57,8 @@ PELTELOR.ElreVia.CrossReferenceView
 PELTELOR.ElreVia.Bookmarks
 PELTELOR.ElreVia.IECTextEditor
 PELTELOR.ElreVia.POUEditor
+PELTELOR.ElreVia.TransitionObject
+PELTELOR.ElreVia.TransitionEditor
 PELTELOR.ElreVia.STEditor
 PELTELOR.ElreVia.PropertyEditor
 PELTELOR.ElreVia.SmartCodingOptions
@@ -66,3 +69,13 @@ PELTELOR.ElreVia.TaskEditor
 PELTELOR.ElreVia.GVLObject
 PELTELOR.ElreVia.TaskConfigEditor
 PELTELOR.ElreVia.NVLObject
+PELTELOR.ElreVia.BuildCommands
+PELTELOR.ElreVia.PrintEngine
+PELTELOR.ElreVia.ProjectInfoObject
+PELTELOR.ElreVia.ProjectInfoEditor
+PELTELOR.ElreVia.WorkspaceEditor
+PELTELOR.ElreVia.Logging
+PELTELOR.ElreVia.ProjectArchive
+PELTELOR.ElreVia.LibManObject
+ApplicationComposerAlarmGenerator
+PELTELOR.ElreVia.ScriptDriverApplicationComposer

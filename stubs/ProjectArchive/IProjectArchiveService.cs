@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Windows.Forms;
 
 namespace PELTELOR.ElreVia.ProjectArchive
 {
@@ -11,14 +12,19 @@ namespace PELTELOR.ElreVia.ProjectArchive
         Yes,
         YesToAll,
         No,
-        Cancel
+        Cancel,
+        /// <summary>The answers of the library archive category (part 027): ask, overwrite, skip.</summary>
+        Ask,
+        Overwrite,
+        Skip
     }
 
     public enum PromptErrorResult
     {
         Retry,
         Ignore,
-        Abort
+        Abort,
+        Cancel
     }
 
     /// <summary>Answers the questions of an archive extraction.</summary>
@@ -35,6 +41,14 @@ namespace PELTELOR.ElreVia.ProjectArchive
         string Description { get; }
         bool SelectByDefault { get; }
         IEnumerable<string> GetArchiveItemIds(int nProjectHandle);
+
+        string GetArchiveItemDisplayName(string stArchiveItemId);
+
+        void SaveArchiveItem(int nProjectHandle, string stArchiveItemId, Stream stream);
+
+        bool ExtractArchiveItem(string stProjectFilePath, string stArchiveItemId, Stream stream, IExtractProjectArchiveNotifyHandler notifyHandler);
+
+        void FinishArchiveItems(string stProjectFilePath, string[] stArchiveItemIds);
     }
 
     /// <summary>A category that writes its items into the archive and restores them.</summary>
@@ -65,5 +79,32 @@ namespace PELTELOR.ElreVia.ProjectArchive
         bool CreateArchiveFile(int nProjectHandle, bool bIncludeProjectFile, IEnumerable<IProjectArchiveItem> items, IEnumerable<string> additionalFiles, string stComment, Stream archiveStream);
         void LoadArchiveFile(Stream archiveStream, out string stProjectName, out IEnumerable<IProjectArchiveItem> items, out IEnumerable<string> additionalFiles, out string stComment);
         bool ExtractArchiveFile(Stream archiveStream, string stProjectFilePath, IEnumerable<IProjectArchiveItem> items, IDictionary<string, string> additionalFiles, IExtractProjectArchiveNotifyHandler notifyHandler);
+    }
+
+    /// <summary>The service with its dialogs: choosing what to save and what to extract.</summary>
+    public interface IProjectArchiveService2 : IProjectArchiveService
+    {
+        DialogResult SelectArchiveContentsToSave(IWin32Window owner, int nProjectHandle, Guid persistenceGuid, out bool bIncludeProjectFile, out IEnumerable<IProjectArchiveItem> items, out IEnumerable<string> additionalFiles, out string stComment, out string stArchiveFileName, out bool bSendMail);
+        DialogResult SelectArchiveContentsToExtract(IWin32Window owner, string stProjectName, IEnumerable<IProjectArchiveItem> items, IEnumerable<string> additionalFiles, string stComment, out string stProjectFilePathToExtract, out IEnumerable<IProjectArchiveItem> itemsToExtract, out IDictionary<string, string> additionalFilesToExtract);
+        void GetArchiveItemContent(IProjectArchiveItem item, Stream archiveStream, out Stream dataStream);
+    }
+
+    /// <summary>Adds the compact archive of one PLC.</summary>
+    public interface IProjectArchiveService3 : IProjectArchiveService2
+    {
+        bool CreateCompactPlcArchiveFile(int nProjectHandle, Guid guidPlcToArchive, List<Guid> objectsToRemove, bool bIncludeProjectFile, IEnumerable<IProjectArchiveItem> items, string stComment, Stream archiveStream);
+    }
+
+    /// <summary>Adds the device and library repositories that an extraction writes into.</summary>
+    public interface IProjectArchiveService4 : IProjectArchiveService3
+    {
+        DialogResult SelectArchiveContentsToExtract(IWin32Window owner, string stProjectName, IEnumerable<IProjectArchiveItem> items, IEnumerable<string> additionalFiles, string stComment, out string stProjectFilePathToExtract, out string stDeviceRepositoryPath, out string stLibraryRepositoryPath, out IEnumerable<IProjectArchiveItem> itemsToExtract, out IDictionary<string, string> additionalFilesToExtract);
+        bool ExtractArchiveFile(Stream archiveStream, string stProjectFilePath, string stDeviceRepositoryPath, string stLibraryRepositoryPath, IEnumerable<IProjectArchiveItem> items, IDictionary<string, string> additionalFiles, IExtractProjectArchiveNotifyHandler notifyHandler);
+    }
+
+    /// <summary>Adds the archive file's name to the extraction dialog.</summary>
+    public interface IProjectArchiveService5 : IProjectArchiveService4
+    {
+        DialogResult SelectArchiveContentsToExtract(IWin32Window owner, string archiveFile, string stProjectName, IEnumerable<IProjectArchiveItem> items, IEnumerable<string> additionalFiles, string stComment, out string stProjectFilePathToExtract, out string stDeviceRepositoryPath, out string stLibraryRepositoryPath, out IEnumerable<IProjectArchiveItem> itemsToExtract, out IDictionary<string, string> additionalFilesToExtract);
     }
 }

@@ -12,6 +12,7 @@ namespace PELTELOR.ElreVia.ProjectInfoObject
         int Revision { get; }
         Version ToVersion();
         void FromString(string stVersion);
+        void FromVersion(Version version);
     }
 
     public interface ILibraryCategory
@@ -32,6 +33,12 @@ namespace PELTELOR.ElreVia.ProjectInfoObject
         void RemoveValue(string stKey);
         string[] Keys { get; }
         bool GeneratePropertyAccessorFunctions { get; set; }
+    }
+
+    /// <summary>Tells the generated accessor functions (GetTitle, ...) of the object apart.</summary>
+    public interface IProjectInfoObject2 : IProjectInfoObject
+    {
+        bool IsPropertyAccessor(Guid guid);
     }
 
     public interface IProjectInfoServices

@@ -16,6 +16,9 @@ namespace PELTELOR.ElreVia.Refactoring
 
     public interface IRefactoringRenameOperation : IRefactoringOperation
     {
+        string OldName { get; }
+
+        string NewName { get; }
     }
 
     /// <summary>The operations performed together.</summary>
@@ -45,6 +48,11 @@ namespace PELTELOR.ElreVia.Refactoring
     /// <summary>The cross references within one object that an operation changes.</summary>
     public interface ICrossRefCollection : IEnumerable<ICrossReferenceNode>
     {
+        /// <summary>The operation performed at the cross reference.</summary>
+        IRefactoringOperation this[ICrossReferenceNode node] { get; }
+
+        /// <summary>The cross references grouped by the line id of their position.</summary>
+        IDictionary<long, ICrossRefCollection> SplitByPositionId();
     }
 
     public interface ISupportRefactoring

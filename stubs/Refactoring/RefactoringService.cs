@@ -204,6 +204,17 @@ namespace PELTELOR.ElreVia.Refactoring
 
             public IRefactoringOperation Operation { get; private set; }
 
+            public IRefactoringOperation this[ICrossReferenceNode node]
+            {
+                get { return _nodes.Contains(node) ? Operation : null; }
+            }
+
+            public IDictionary<long, ICrossRefCollection> SplitByPositionId()
+            {
+                return _nodes.GroupBy(node => node.Position)
+                    .ToDictionary(group => group.Key, group => (ICrossRefCollection)new CrossRefCollection(group, Operation));
+            }
+
             public IEnumerator<ICrossReferenceNode> GetEnumerator()
             {
                 return _nodes.GetEnumerator();

@@ -11,6 +11,8 @@ namespace PELTELOR.ElreVia.TextList
         int Count { get; }
         ITextListRow GetTextListRowAt(int nRow);
         bool ContainsText(string stText, int nColumnIndex, out int nPos);
+        /// <summary>The text of the row in the language's column (the default where the language has none).</summary>
+        string GetTextFromID(string stID, string stLanguage);
     }
 
     public interface IGlobalTextListObject : ITextListObject

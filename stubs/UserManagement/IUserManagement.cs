@@ -64,6 +64,8 @@ namespace PELTELOR.ElreVia.UserManagement
         void Login(string stUserName, string stPassword);
         void Logout();
         DateTime LoginTime { get; }
+        /// <summary>The id of the user logged on in the session.</summary>
+        Guid LoggedOnUserId { get; }
     }
 
     public interface ISession4 : ISession

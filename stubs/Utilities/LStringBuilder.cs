@@ -35,6 +35,12 @@ namespace PELTELOR.ElreVia.Utilities
             set { _sb[index] = value; }
         }
 
+        public LStringBuilder Remove(int startIndex, int length)
+        {
+            _sb.Remove(startIndex, length);
+            return this;
+        }
+
         public LStringBuilder Append(string value)
         {
             _sb.Append(value);

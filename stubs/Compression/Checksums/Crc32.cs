@@ -26,6 +26,11 @@ namespace PELTELOR.ElreVia.Compression.Checksums
             get { return _crc; }
         }
 
+        public void Update(byte[] buffer)
+        {
+            Update(buffer, 0, buffer.Length);
+        }
+
         public void Update(byte[] buffer, int nOffset, int nCount)
         {
             uint c = _crc ^ 0xFFFFFFFF;

@@ -22,6 +22,14 @@ namespace PELTELOR.ElreVia.Controls.Common
             }
         }
 
+        /// <summary>Gives the form the size that StoreState kept for the guid, if any; its place stays.</summary>
+        public static void RestoreState(Form form, Guid restorationGuid)
+        {
+            Rectangle bounds;
+            if (form != null && s_bounds.TryGetValue(restorationGuid, out bounds))
+                form.Size = bounds.Size;
+        }
+
         public static void StoreState(Form form, Guid restorationGuid)
         {
             if (form != null)

@@ -10,6 +10,9 @@ namespace PELTELOR.ElreVia.Controls.Controls
         /// <summary>Draws the value's text in the regular style.</summary>
         public static readonly LabelTreeTableViewRenderer NormalString = new LabelTreeTableViewRenderer(false);
 
+        /// <summary>Draws a file path as text.</summary>
+        public static readonly LabelTreeTableViewRenderer PathString = new LabelTreeTableViewRenderer(false);
+
         private readonly bool _bMultiLine;
 
         /// <summary>Centers a text in a rectangle, for derived renderers.</summary>
@@ -35,8 +38,8 @@ namespace PELTELOR.ElreVia.Controls.Controls
             return new SolidBrush(node != null && node.View != null ? node.View.BackColor : SystemColors.Window);
         }
 
-        /// <summary>The text of a cell value (empty for null).</summary>
-        protected static string ConvertToString(object value)
+        /// <summary>The text of a cell value (empty for null); derived renderers give their own.</summary>
+        protected virtual string ConvertToString(object value)
         {
             return value == null ? string.Empty : value.ToString();
         }
@@ -54,12 +57,10 @@ namespace PELTELOR.ElreVia.Controls.Controls
         public virtual string GetStringRepresentation(TreeTableViewNode node, int nColumnIndex)
         {
             object value = node.CellValues[nColumnIndex];
-            if (value == null)
-                return string.Empty;
             IconLabelTreeTableViewCellData data = value as IconLabelTreeTableViewCellData;
             if (data != null)
                 return data.Label ?? string.Empty;
-            string st = value.ToString();
+            string st = ConvertToString(value);
             return _bMultiLine ? st : st.Replace("\r", " ").Replace("\n", " ");
         }
 

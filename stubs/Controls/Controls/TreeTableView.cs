@@ -28,6 +28,7 @@ namespace PELTELOR.ElreVia.Controls.Controls
             _listView.KeyDown += OnListViewKeyDown;
             Controls.Add(_listView);
             Indent = 20;
+            _nodes.Owner = this;
         }
 
         public event EventHandler SelectionChanged;

@@ -10,6 +10,16 @@ namespace PELTELOR.ElreVia.Controls.Controls
 {
     public class TreeTableViewNodeCollection : List<TreeTableViewNode>
     {
+        /// <summary>The view whose top rows these are (null for the child rows of a node).</summary>
+        internal TreeTableView Owner { get; set; }
+
+        /// <summary>A row of its own (made without a model) added to a view's top rows shows there.</summary>
+        public new void Add(TreeTableViewNode node)
+        {
+            base.Add(node);
+            if (Owner != null && node != null && node.ModelNode == null)
+                Owner.AddUnboundRow(node);
+        }
     }
 
     /// <summary>A node that gives a tool tip for its cells.</summary>
@@ -31,7 +41,11 @@ namespace PELTELOR.ElreVia.Controls.Controls
         /// <summary>The area of the cell's content (without the tree lines of the first column).</summary>
         Content,
         /// <summary>The area of the cell's label, its text and image.</summary>
-        LabelTextImage
+        LabelTextImage,
+        /// <summary>The whole row but the plus/minus sign of the tree.</summary>
+        FullRowExceptPlusMinus,
+        /// <summary>The same as Content.</summary>
+        ContentBounds = Content
     }
 
     public class TreeTableViewEventArgs : EventArgs

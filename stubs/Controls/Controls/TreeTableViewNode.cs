@@ -17,7 +17,16 @@ namespace PELTELOR.ElreVia.Controls.Controls
             Expanded = true;
         }
 
-        public TreeTableView View { get; private set; }
+        /// <summary>A row of its own, not shown for a model node: its cell values are what it is given
+        /// (CellValues); it shows once it is added to a view's Nodes.</summary>
+        public TreeTableViewNode()
+        {
+            Expanded = true;
+        }
+
+        private readonly List<object> _cellValues = new List<object>();
+
+        public TreeTableView View { get; internal set; }
         public TreeTableViewNode Parent { get; private set; }
         internal ITreeTableNode ModelNode { get; private set; }
 
@@ -32,12 +41,20 @@ namespace PELTELOR.ElreVia.Controls.Controls
         {
             get
             {
+                if (ModelNode == null)
+                    return _cellValues;
                 int nColumns = View.Model == null ? 0 : View.Model.ColumnCount;
                 object[] values = new object[nColumns];
                 for (int i = 0; i < nColumns; i++)
                     values[i] = ModelNode.GetValue(i);
                 return values;
             }
+        }
+
+        /// <summary>The row's position among its siblings (the top rows of the view for a top row).</summary>
+        public int Index
+        {
+            get { return (Parent != null ? Parent.Nodes : View.Nodes).IndexOf(this); }
         }
 
         public int Level

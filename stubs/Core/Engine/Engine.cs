@@ -80,6 +80,20 @@ namespace PELTELOR.ElreVia.Core.Engine
             _messageService = messageService;
         }
 
+        /// <summary>The cleans of all applications that have begun and not ended; the stand-in's language
+        /// model manager keeps nothing that waits for their end.</summary>
+        private int _nCleanAll;
+
+        public void BeginCleanAll()
+        {
+            _nCleanAll++;
+        }
+
+        public void EndCleanAll()
+        {
+            _nCleanAll--;
+        }
+
         public void UpdateLanguageModel(int nProjectHandle)
         {
             Guid[] objectGuids = SystemInstances.ObjectMgr.GetAllObjects(nProjectHandle);
@@ -117,6 +131,11 @@ namespace PELTELOR.ElreVia.Core.Engine
         public External.IFileReferenceManager FileReferenceManager
         {
             get { return External.FileReferenceManager.Singleton; }
+        }
+
+        public PELTELOR.ElreVia.Core.Components.ComponentManager ComponentManager
+        {
+            get { return PELTELOR.ElreVia.Core.Components.ComponentManager.Singleton; }
         }
 
         public IResourceManager ResourceManager
@@ -166,6 +185,13 @@ namespace PELTELOR.ElreVia.Core.Engine
         {
             return new ProgressCallback();
         }
+
+        public ITemporaryFileService TemporaryFileService
+        {
+            get { return _temporaryFileService; }
+        }
+
+        private readonly ITemporaryFileService _temporaryFileService = new TemporaryFileService();
 
         /// <summary>Raises Exiting once, then saves the options; later calls do nothing.</summary>
         public void Shutdown()

@@ -63,7 +63,54 @@ namespace PELTELOR.ElreVia.Core.Engine
             if (GetProjectByPath(stPath) != null)
                 throw new InvalidOperationException("The project '" + stPath + "' is open already.");
             int nHandle = ObjectMgr.CreateProject(CreateWorkingFolder());
-            return Register(new Project(this, nHandle, stPath, attributes));
+            IProject project = Register(new Project(this, nHandle, stPath, attributes));
+            AddProjectObjects(nHandle);
+            return project;
+        }
+
+        /// <summary>The objects of every new project (object GUID, type GUID): the project information
+        /// and the workspace object of the project settings; a type that no loaded part has is left out.
+        /// They are no undoable step of the new project.</summary>
+        private static readonly Guid[][] PROJECT_OBJECTS = new Guid[][]
+        {
+            new Guid[] { new Guid("{11C0FC3A-9BCF-4dd8-AC38-EFB93363E521}"), new Guid("{085AFE48-C5D8-4ea5-AB0D-B35701FA6009}") },
+            new Guid[] { new Guid("{6470A90F-B7CB-43ac-9AE5-94B2338B4573}"), new Guid("{8753FE6F-4A22-4320-8103-E553C4FC8E04}") }
+        };
+
+        private static readonly string[] PROJECT_OBJECT_NAMES = new string[] { "Project Information", "Project Settings" };
+
+        /// <summary>The user options that the project settings (part 093) keep in the workspace object come
+        /// back with the project.</summary>
+        private static void LoadProjectSettings(int nHandle)
+        {
+            Guid workspaceObjectGuid = PROJECT_OBJECTS[1][0];
+            if (SystemInstances.OptionStorage == null || !ObjectMgr.ExistsObject(nHandle, workspaceObjectGuid))
+                return;
+            WorkspaceObject.IWorkspaceObject workspaceObject = ObjectMgr.GetObjectToRead(nHandle, workspaceObjectGuid).Object as WorkspaceObject.IWorkspaceObject;
+            if (workspaceObject == null || workspaceObject.OptionData == null)
+                return;
+            using (MemoryStream stream = new MemoryStream(workspaceObject.OptionData))
+            {
+                SystemInstances.OptionStorage.Load(Options.OptionRoot.User, stream);
+            }
+        }
+
+        private static void AddProjectObjects(int nHandle)
+        {
+            for (int i = 0; i < PROJECT_OBJECTS.Length; i++)
+            {
+                Guid[] objectAndType = PROJECT_OBJECTS[i];
+                if (ObjectMgr.ExistsObject(nHandle, objectAndType[0]))
+                    continue;
+                PELTELOR.ElreVia.Core.Components.PlugInName plugInName = null;
+                if (!PELTELOR.ElreVia.Core.Components.ComponentManager.Singleton.IsPlugInTypeExisting(objectAndType[1], ref plugInName))
+                    continue;
+                IObject obj = (IObject)PELTELOR.ElreVia.Core.Components.ComponentManager.Singleton.CreateInstance(objectAndType[1]);
+                ObjectMgr.AddObject(nHandle, Guid.Empty, objectAndType[0], obj, PROJECT_OBJECT_NAMES[i], -1);
+            }
+            IUndoManager undoMgr = ObjectMgr.GetUndoManager(nHandle);
+            if (undoMgr != null)
+                undoMgr.Clear();
         }
 
         public IProject OpenProject(string stPath, params Guid[] attributes)
@@ -83,6 +130,8 @@ namespace PELTELOR.ElreVia.Core.Engine
             // The objects not loaded yet load in the opened (primary) project, as they do when it is used.
             IProject project = Register(new Project(this, nHandle, stFullPath, attributes));
             ObjectMgr.FinishLoadProject(nHandle);
+            AddProjectObjects(nHandle);
+            LoadProjectSettings(nHandle);
             return project;
         }
 

@@ -126,6 +126,9 @@ namespace PELTELOR.ElreVia.Core.External
 
             public string Id { get; private set; }
 
+            /// <summary>The stand-in watches no files, so it never raises it.</summary>
+            public event EventHandler<FileReferenceEventArgs> DataChanged;
+
             internal int ProjectHandle { get; set; }
 
             /// <summary>The project file from which the reference was read, until the project has its handle.</summary>

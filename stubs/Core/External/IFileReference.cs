@@ -29,6 +29,15 @@ namespace PELTELOR.ElreVia.Core.External
 
         /// <summary>The object no longer uses the reference.</summary>
         void Release(Guid objectGuid);
+
+        /// <summary>The referenced file's data changed.</summary>
+        event EventHandler<FileReferenceEventArgs> DataChanged;
+    }
+
+    public class FileReferenceEventArgs : EventArgs
+    {
+        public FileReferenceEventArgs(IFileReference fileReference) { FileReference = fileReference; }
+        public IFileReference FileReference { get; private set; }
     }
 
     public interface IFileReferenceManager

@@ -10,6 +10,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         public const string TRG_BREAKPOINT_SIZE = "codegenerator\\breakpoint-size";
         public const string TRG_C_CALLING_CONVENTION = "codegenerator\\c-calling-convention";
         public const string TRG_FPU = "codegenerator\\fpu";
+        /// <summary>Whether the target takes its code as a hex file (Build > Generate hex file).</summary>
+        public const string TRG_HEXFILE = "codegenerator\\hexfile";
         public const string TRG_MISALIGNED_ACCESS = "codegenerator\\misaligned-access";
         public const string TRG_MOTOROLABYTEORDER = "codegenerator\\motorola-byteorder";
         public const string TRG_RESERVED_REGISTERS = "codegenerator\\reserved-registers";

@@ -4,6 +4,12 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 {
     public static class CompileAttributes
     {
+        /// <summary>A global variable list holding a library's parameters.</summary>
+        public const string ATTRIBUTE_PARAMETERLIST = "parameterlist";
+
+        /// <summary>A library's names are reached only with its namespace.</summary>
+        public const string ATTRIBUTE_QUALIFIED_ACCESS_ONLY = "qualified_only";
+
         /// <summary>The CRC of a signature (a POU registered in the runtime).</summary>
         public const string ATTRIBUTE_SIGNATURE_CRC = "signature_crc";
 

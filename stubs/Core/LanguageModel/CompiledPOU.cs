@@ -64,6 +64,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         public IVariable this[string stName] { get { return System.Linq.Enumerable.FirstOrDefault(All, v => string.Equals(v.Name, stName, System.StringComparison.OrdinalIgnoreCase)); } }
         public ISignature[] SubSignatures { get { return new ISignature[0]; } }
         public IVariable[] InOuts { get { return new IVariable[0]; } }
+        public IVariable[] AllInputs { get { return Inputs; } }
+        public IVariable[] AllOutputs { get { return Outputs; } }
         public IVariable[] Locals { get { return new IVariable[0]; } }
         public System.Guid MessageGuid { get { return ObjectGuid; } }
         public IDataLocation FPDataLocation { get; set; }

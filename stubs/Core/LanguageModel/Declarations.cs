@@ -29,8 +29,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         }
     }
 
-    /// <summary>A (qualified) name: a.b.c, with indices and dereferences as written.</summary>
-    public class NameExpression : Expression, IExpression2
+    /// <summary>A (qualified) name: a.b.c, with indices and dereferences as written (a variable access).</summary>
+    public class NameExpression : Expression, IExpression2, IVariableExpression
     {
         private readonly string _stText;
 
@@ -527,6 +527,17 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         public IVariable[] InOuts
         {
             get { return _variables.Where(v => v.GetFlag(VarFlag.IN_OUT)).ToArray(); }
+        }
+
+        /// <summary>Inputs holds the VAR_IN_OUTs already.</summary>
+        public IVariable[] AllInputs
+        {
+            get { return Inputs; }
+        }
+
+        public IVariable[] AllOutputs
+        {
+            get { return Outputs.Concat(InOuts).ToArray(); }
         }
 
         public IVariable[] Locals

@@ -11,7 +11,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         /// <summary>The area holds global variables (memory).</summary>
         VG = 0x01,
         /// <summary>The area holds instances of function blocks and programs.</summary>
-        Instance = 0x02
+        Instance = 0x02,
+        /// <summary>The area keeps its content over a restart (the boot application goes there).</summary>
+        LongMemory = 0x20
     }
 
     public interface IArea

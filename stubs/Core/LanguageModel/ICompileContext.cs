@@ -119,7 +119,21 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         bool IsUpToDate(out bool bChanged);
     }
 
-    public interface ICompileContext6 : ICompileContext5 { }
+    public interface ICompileContext6 : ICompileContext5
+    {
+        /// <summary>The memory manager of the area (by its index), null where the area has none.</summary>
+        IMemoryManager GetMemoryManager(ushort usArea);
+    }
+
+    /// <summary>How much of an area the compiler has allocated.</summary>
+    public interface IMemoryManager
+    {
+        /// <summary>The area's bytes.</summary>
+        int Size { get; }
+
+        /// <summary>The bytes allocated from the start of the area.</summary>
+        int SizeAllocated { get; }
+    }
     public interface ICompileContext7 : ICompileContext6 { }
 
     public interface ICompileContext8 : ICompileContext7

@@ -28,4 +28,10 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
     {
         event CompilerVersionChangedEventHandler CompilerVersionChanged;
     }
+
+    /// <summary>The compiler version of a project other than the primary one (none of the stand-in's is).</summary>
+    public interface ICompilerVersionManager4 : ICompilerVersionManager2
+    {
+        Version CompilerVersionToUse(int nProjectHandle);
+    }
 }

@@ -37,4 +37,12 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         /// <summary>The value of the type class as a decimal integer (a real value without its fraction).</summary>
         string GetInteger(object value, TypeClass typeClass);
     }
+
+    public interface IConverterToIEC3 : IConverterToIEC
+    {
+        string GetBoolean(bool bValue);
+
+        /// <summary>The IEC literal of the floating point value as the type class (REAL, LREAL) gives it.</summary>
+        string GetReal(double dValue, TypeClass typeClass);
+    }
 }

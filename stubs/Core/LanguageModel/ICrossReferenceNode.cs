@@ -13,7 +13,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         NotDeclared,
         Logical,
         /// <summary>A use within a library.</summary>
-        Library
+        Library,
+        /// <summary>The name of an event (of a function block), which a rename leaves as it is.</summary>
+        Event
     }
 }
 
@@ -55,5 +57,14 @@ namespace PELTELOR.ElreVia.LanguageModelUtilities
 
         /// <summary>Whether this is the declaration of the name.</summary>
         bool IsDeclaration { get; }
+
+        /// <summary>How the use matches the name that is looked for.</summary>
+        CrossReferenceMatchType MatchType { get; }
+
+        /// <summary>The declaration that the use names, null where it is not known.</summary>
+        IIdentifierInfo IdentifierInfo { get; }
+
+        /// <summary>The declaration that shadows the name at the use, null where none does.</summary>
+        IIdentifierInfo ShadowConflictIdentifierInfo { get; }
     }
 }

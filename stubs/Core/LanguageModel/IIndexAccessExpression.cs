@@ -3,5 +3,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 {
     public interface IIndexAccessExpression : IExpression
     {
+        /// <summary>The index expressions.</summary>
+        IExpression[] Accesses { get; }
     }
 }

@@ -118,6 +118,12 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
         IVariable[] Inputs { get; }
 
+        /// <summary>The inputs and the VAR_IN_OUTs.</summary>
+        IVariable[] AllInputs { get; }
+
+        /// <summary>The outputs and the VAR_IN_OUTs.</summary>
+        IVariable[] AllOutputs { get; }
+
         /// <summary>Where the POU's data (a function's frame pointer) lies, null where it has none.</summary>
         IDataLocation FPDataLocation { get; }
 
@@ -267,6 +273,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         /// <summary>Drops the language model that the object gave.</summary>
         void RemoveLanguageModelOfObject(int nProjectHandle, Guid objectGuid);
 
+        /// <summary>Removes the language models of the library project of that id.</summary>
+        void RemoveLanguageModelOfProject(string stProjectId);
+
         /// <summary>The next build of the application compiles all of it.</summary>
         void ForceRebuildAll(Guid applicationGuid);
 
@@ -316,6 +325,16 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
         /// <summary>Takes the application's code as downloaded.</summary>
         void UpdateDownloadContext(Guid applicationGuid);
+
+        /// <summary>Compiles the application (Guid.Empty: the objects outside any application) and writes
+        /// the result to the build messages; false where it has errors.</summary>
+        bool Compile(Guid applicationGuid);
+
+        /// <summary>Forgets the compile results of all applications.</summary>
+        void ClearAll();
+
+        /// <summary>The messages of the application's last compile, null where it was not compiled.</summary>
+        PELTELOR.ElreVia.Core.Messages.IMessage[] GetCompilerMessages(Guid applicationGuid);
     }
 
     public interface ILanguageModelManager2 : ILanguageModelManager
@@ -339,7 +358,20 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         /// <summary>What a boot application of the application (as downloaded) holds.</summary>
         IDownloadInfo GetOnlineBootProjectInfo(Guid applicationGuid);
     }
-    public interface ILanguageModelManager5 : ILanguageModelManager4 { }
+    public interface ILanguageModelManager5 : ILanguageModelManager4
+    {
+        /// <summary>Raised after the language model was cleared.</summary>
+        event EventHandler AfterClearAll;
+
+        /// <summary>With bUpdate false, the compile contexts aren't brought up to date at once.</summary>
+        void RemoveLanguageModelOfObject(int nProjectHandle, Guid objectGuid, bool bUpdate);
+
+        /// <summary>The precompile context of a compiled library, read from its archive.</summary>
+        void SetLibraryPreCompileContextFromArchive(PELTELOR.ElreVia.Core.Objects.IArchiveReader archiveReader, string stLibraryId);
+
+        /// <summary>Writes the precompile context (of a project saved as compiled library).</summary>
+        void SavePreCompileContextToArchive(IPreCompileContext2 context, PELTELOR.ElreVia.Core.Objects.IArchiveWriter archiveWriter);
+    }
     public interface ILanguageModelManager6 : ILanguageModelManager5
     {
         /// <summary>Raised when a signature comes into a precompile context (an object's language model was put).</summary>
@@ -355,12 +387,20 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
     public interface ILanguageModelManager8 : ILanguageModelManager7
     {
+        void SetLibraryPreCompileContextFromArchive(PELTELOR.ElreVia.Core.Objects.IArchiveReader2 archiveReader, string stLibraryId, PELTELOR.ElreVia.Core.Objects.ISharedDataStorage sharedDataStorage);
+
+        void SavePreCompileContextToArchive(IPreCompileContext2 context, PELTELOR.ElreVia.Core.Objects.IArchiveWriter2 archiveWriter, PELTELOR.ElreVia.Core.Objects.ISharedDataStorage sharedDataStorage, PELTELOR.ElreVia.Core.Components.Profile profile, PELTELOR.ElreVia.Core.Objects.IArchiveReporter reporter);
+
         /// <summary>Makes the code of the system application of the library; false where that failed.</summary>
         bool GenerateCodeForSystemApp(Guid applicationGuid, string stLibraryId);
     }
 
     public interface ILanguageModelManager9 : ILanguageModelManager8
     {
+        /// <summary>Queues the reading of a compiled library's precompile context; the handler is called with
+        /// callerData when it is done.</summary>
+        void EnqueueSetLibraryPreCompileContextFromArchive(System.IO.Stream stream, Guid readerClassId, string stLibraryId, PELTELOR.ElreVia.Core.Objects.ISharedDataStorage sharedDataStorage, SetLibraryPreCompileContextCompletionHandler completionHandler, object callerData);
+
         /// <summary>The libraries whose loading is still queued.</summary>
         int PendingLibrariesInLoadQueue { get; }
 
@@ -390,6 +430,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
     }
     public interface ILanguageModelManager11 : ILanguageModelManager10
     {
+        /// <summary>Raised on idle, in slices, after a queued library's precompile context was read.</summary>
+        event EventHandler<SetLibraryPreCompileContextCompletionPostProcessEventArgs> SetLibraryPreCompileContextCompletionPostProcess;
+
         /// <summary>Keeps the downloaded code as that of the boot application.</summary>
         void CreateBootDuplicate(Guid applicationGuid);
 
@@ -407,10 +450,17 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         /// <summary>The content of an application read from the device's bytes.</summary>
         IApplicationContent BuildApplicationContentFromUpload(byte[] content);
     }
-    public interface ILanguageModelManager16 : ILanguageModelManager15 { }
+    public interface ILanguageModelManager16 : ILanguageModelManager15
+    {
+        /// <summary>A builder of structured language models; null where the compiler has none.</summary>
+        ILanguageModelBuilder CreateLanguageModelBuilder();
+    }
 
     public interface ILanguageModelManager17 : ILanguageModelManager16
     {
+        /// <summary>What the newer version of a library changes incompatibly in its interface, or null.</summary>
+        PELTELOR.ElreVia.Core.Messages.IMessage[] CheckInterfaceLibraryCompatibility(IPreCompileContext olderContext, IPreCompileContext newerContext);
+
         /// <summary>Whether the object (or one of its parents) is excluded from the build.</summary>
         bool IsExcludedFromBuild(int nProjectHandle, Guid objectGuid);
     }
@@ -422,5 +472,14 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         IApplicationContent BuildApplicationContentFromUpload(byte[] content, bool bMotorolaByteOrder);
 
         string GetApplicationNameByGuid(Guid applicationGuid, bool bWithProject);
+    }
+
+    public interface ILanguageModelManager19 : ILanguageModelManager18 { }
+
+    public interface ILanguageModelManager20 : ILanguageModelManager19
+    {
+        /// <summary>What keeps code made against the caller's context (an older library version) from
+        /// working with the callee's (the newer one), as error messages.</summary>
+        PELTELOR.ElreVia.Core.Messages.IMessage[] CheckLibraryCompatibility(IPreCompileContext caller, IPreCompileContext callee, bool bWarnings);
     }
 }

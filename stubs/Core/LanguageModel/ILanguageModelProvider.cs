@@ -8,3 +8,12 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         string GetLanguageModel();
     }
 }
+
+namespace PELTELOR.ElreVia.Core.LanguageModel
+{
+    /// <summary>A provider whose language model needs the object's context (its project) to be made.</summary>
+    public interface ILanguageModelProvider2 : ILanguageModelProvider
+    {
+        bool NeedsContextForLanguageModelProvision { get; }
+    }
+}

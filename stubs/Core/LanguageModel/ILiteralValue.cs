@@ -26,6 +26,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         Unsigned = UnsignedInteger, eUnsigned = UnsignedInteger, AnyUnsigned = UnsignedInteger,
         eFloat = Float,
         Long = SignedInteger, ULong = UnsignedInteger,
+        BOOL = Bool, SIGNED = SignedInteger, UNSIGNED = UnsignedInteger, FLOAT = Float, STRING = String,
         DecimalLiteral = SignedInteger, HexLiteral = UnsignedInteger, RealLiteral = Float, StringLiteral = String
     }
 }

@@ -29,4 +29,10 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
     public interface IPrecompileScope4 : IPrecompileScope3
     {
     }
+
+    public interface IPrecompileScope5 : IPrecompileScope4
+    {
+        /// <summary>The declarations that the operand text names.</summary>
+        IIdentifierInfo[] GetIdentifierInfo(string stExpression);
+    }
 }

@@ -46,7 +46,10 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         VARIABLE = Location, DOUBLE_BYTE_STRING = WChar, SINGLE_BYTE_STRING = Char, DURATION = Duration, IDENTIFIER = Identifier,
         INTEGER = Integer, KEYWORD = Operator, REAL = Real, TIME_OF_DAY = TimeOfDay, NEW_LINE = NewLine, WHITESPACE = Whitespace, ERROR = Error,
         IntegerType = Integer, RealLiteral = Real, StringLiteral = Char, WStringLiteral = WChar, TimeLiteral = Duration, LTimeLiteral = Duration,
-        TimeOfDayLiteral = TimeOfDay, DateAndTimeLiteral = DateAndTime, BoolLiteral = BOOLEAN
+        TimeOfDayLiteral = TimeOfDay, DateAndTimeLiteral = DateAndTime, BoolLiteral = BOOLEAN,
+        // The network languages' spellings (part 111): the end of the text, literals, the ':=' operator.
+        EndOfInput = EndOfText, EndOfStream = EndOfText, NoIdentifier = EndOfText, FloatLiteral = Real, Ident = Identifier,
+        IntegerLiteral = Integer, WideStringLiteral = WChar, Assign = Operator, AssignOperator = Operator
     }
 
     public enum Operator
@@ -423,7 +426,11 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         BTL_LWORD = 10006, BTL_LINT = 10007, BTL_ULINT = 10008, BTL_LREAL = 10009, BTL_LTIME = LTIME, UserDUT = TYPE, GVAR = GlobalVariableList,
         // The cross reference view's names of the index brackets and the member access, and the kind of
         // POU that a compiler directive is (no object of the stand-in is one).
-        Subscript = LEFT_BRACKET, Selection = RIGHT_BRACKET, QualifiedAccess = DOT, Directive = 10010
+        Subscript = LEFT_BRACKET, Selection = RIGHT_BRACKET, QualifiedAccess = DOT, Directive = 10010,
+        // The network languages' calls, assignments and IL operators (part 111).
+        MethodCall = 10011, MemberCall, New, Name, FBCall, PropAccess, ProgramCall, InstanceCall, Inline, Assignment, OutputAssignment,
+        AssignParameter, Set, Reset, JumpIfFalse, Instance, ExternalFunctionCall, Conv, CallEnd, CallAction, CALLCND,
+        Return = RETURN, Ret = RETURN, Jmp = Jump, LimitValue = LIMIT, SelectValue = SEL, Empty = UnknownOrEmpty
     }
 
     public interface IToken
@@ -438,6 +445,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
         /// <summary>The line (0 the first) in which the token starts.</summary>
         int SourceLine { get; }
+
+        /// <summary>The position of the token (its offset in the scanned text).</summary>
+        long Position { get; }
     }
 
     /// <summary>
@@ -468,6 +478,10 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         /// <summary>The milliseconds of a duration token; bError where its text can't be read.</summary>
         void GetDuration(IToken token, ref uint unnDuration, ref bool bError);
 
+        /// <summary>The types of a conversion's name (X_TO_Y, also BCD_TO_X and X_TO_BCD) as operators;
+        /// they stay as they are where the token is no conversion.</summary>
+        void GetConversion(IToken token, ref Operator opOrigType, ref Operator opTargetType);
+
         /// <summary>The nanoseconds of a duration token (units d, h, m, s, ms, us, ns); bError where its text can't be read.</summary>
         void GetLDuration(IToken token, ref ulong ulnDuration, ref bool bError);
 
@@ -477,6 +491,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         /// <summary>The value of an integer token (TYPE#, base# and sign read): its magnitude, and bNegative for a
         /// minus sign; bError where its text can't be read or is too large.</summary>
         void GetInteger(IToken token, ref ulong ulValue, ref bool bNegative, ref Operator op, ref bool bError);
+
+        /// <summary>The value of a boolean literal token (TRUE, FALSE, BOOL#1, BOOL#0).</summary>
+        bool GetBoolean(IToken token);
 
         /// <summary>Whether GetNext gives whitespace tokens.</summary>
         bool IncludeWhitespaces { get; set; }

@@ -2,6 +2,7 @@
 // a builder that the compiler hands to the objects, the model and its POUs that they build with it,
 // and the objects and embedded objects that give their parts in this form.
 using System;
+using System.Collections.Generic;
 
 namespace PELTELOR.ElreVia.Core.LanguageModel
 {
@@ -9,6 +10,49 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
     public interface ILanguageModel
     {
         void AddPou(ILMPOU pou);
+
+        /// <summary>The libraries that a library manager's model references.</summary>
+        ILMLibraryList LMLibraryList { get; set; }
+    }
+
+    /// <summary>The values of a library's parameters.</summary>
+    public interface ILibParameterTable
+    {
+        void AddParameter(string stName, string stValue);
+    }
+
+    /// <summary>A placeholder of a library list.</summary>
+    public interface ILibraryPlaceholder
+    {
+    }
+
+    public interface ILibraryPlaceholder2 : ILibraryPlaceholder
+    {
+        /// <summary>The names are reached only with the namespace, in this reference only.</summary>
+        bool QualifiedOnlyLocal { get; set; }
+    }
+
+    public interface ILMPlaceholderInfo
+    {
+        ILibParameterTable ParamTable { get; set; }
+        ILibraryPlaceholder PlaceholderInfo { get; }
+    }
+
+    public interface ILMLibraryInfo
+    {
+        ILibParameterTable ParamTable { get; set; }
+        bool SystemApplication { get; set; }
+    }
+
+    public interface ILMLibraryInfo2 : ILMLibraryInfo
+    {
+        bool QualifiedOnlyLocal { get; set; }
+    }
+
+    public interface ILMLibraryList
+    {
+        void AddPlaceholderInfo(ILMPlaceholderInfo placeholderInfo);
+        void AddLibraryInfo(ILMLibraryInfo libraryInfo);
     }
 
     /// <summary>A POU of a structured language model.</summary>
@@ -32,6 +76,14 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         ILanguageModel CreateLanguageModel(Guid guid1, Guid guid2, Guid objectGuid, string stLibraryId);
 
         ILMPOU CreatePou(string stName, Guid objectGuid);
+
+        ILMLibraryList CreateLibraryList(Guid libManObjectGuid);
+
+        ILMPlaceholderInfo CreateLibraryPlaceholder(string stName, string stDefaultLibraryId, string stNamespace, bool bPublishSymbols, bool bLinkAll, bool bSimulationLink, Guid resolverGuid);
+
+        ILibParameterTable CreateLibraryParameterTable();
+
+        ILMLibraryInfo CreateLibInfo(string stLibraryId, string stDefaultNamespace, string stNamespace, bool bSystem, bool bPublishSymbols, bool bLinkAll, bool bSimulationLink, bool bQualifiedAccessOnly);
     }
 
     public interface ILanguageModelBuilder3 : ILanguageModelBuilder
@@ -40,10 +92,65 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         /// <summary>The declarations of the text; bImplicit for declarations that the object adds itself.</summary>
         ISequenceStatement ParseInterfaceSnippet(string stText, bool bImplicit);
 
-        ISequenceStatement ParseSTSnippet(string stText, bool bImplicit);
+        ISequenceStatement2 ParseSTSnippet(string stText, bool bImplicit);
 
         /// <summary>The pragma statement {stPragma} (e.g. attribute 'no_check').</summary>
         IStatement CreatePragmaStatement2(ISourcePosition position, string stPragma);
+
+        // The builder's parts that the network languages' structured snippets use (part 111).
+        new ISequenceStatement2 CreateSequenceStatement(ISourcePosition position);
+
+        IExprementPosition CreateExprementPosition(long lPosition);
+
+        IExpression ParseExpression(string stText, bool bImplicit);
+
+        IExpression ParseExpression(ISourcePosition position, string stText, bool bImplicit);
+
+        ICompiledType ParseType(string stType);
+
+        ICompiledType ParseType(string stType, bool bImplicit);
+
+        IOperatorExpression CreateOperatorExpression(ISourcePosition position, Operator op, List<IExpression> operands);
+
+        IOperatorExpression CreateOperatorExpression(ISourcePosition position, Operator op, IExpression operand);
+
+        IConversionExpression CreateConversionExpression(ISourcePosition position, TypeClass from, TypeClass to, IExpression expression);
+
+        IVariableExpression2 CreateVariableExpression(ISourcePosition position, string stName);
+
+        IExpression CreateCompoAccessExpression(ISourcePosition position, IExpression expression, IVariableExpression2 member);
+
+        IAssignmentExpression CreateAssignmentExpression(ISourcePosition position, IExpression lhs, IExpression rhs, Operator op);
+
+        IPragmaStatement CreatePragmaAttributeStatement(ISourcePosition position, string stName, string stValue);
+
+        IExpressionStatement CreateExpressionStatement(IExpression expression);
+
+        ILabelStatement CreateLabelStatement(ISourcePosition position, string stLabel);
+
+        IIfStatement CreateIfStatement(ISourcePosition position, IExpression condition, ISequenceStatement2 thenBlock);
+
+        IIfStatement CreateIfStatement(ISourcePosition position, IExpression condition, ISequenceStatement2 thenBlock, ISequenceStatement2 elseBlock);
+
+        IStatement CreateVariableDeclarationStatement(ISourcePosition position, string stName, ICompiledType type, IExpression initValue, IExpression address);
+
+        IVariableDeclarationListStatement CreateVariableDeclarationListStatement(ISourcePosition position, VarFlag flag, ISequenceStatement declarations);
+
+        ICallExpression2 CreateCallExpression(ISourcePosition position, IExpression callee, IExpression instance, IExpression target, List<IAssignmentExpression> inputs, List<IAssignmentExpression> outputs);
+
+        IVariableReference CreateVariableReference(ISourcePosition position, IExpression expression);
+
+        IHasTypeExpression CreateHasTypeExpression(ISourcePosition position, IVariableReference reference, ICompiledType type);
+
+        IStatement CreatePragmaAssertion(ISourcePosition position, IExpression condition, string stMessage);
+
+        IReturnStatement CreateReturnStatement(ISourcePosition position, IExpression condition);
+
+        IJumpStatement CreateJumpStatement(ISourcePosition position, IExpression condition, string stLabel);
+
+        IBaseExpression CreateSuperExpression(ISourcePosition position);
+
+        IThisExpression CreateThisExpression(ISourcePosition position);
     }
 
     public interface IStructuredLanguageModelProvider : ILanguageModelProvider

@@ -66,7 +66,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         Input = INPUT, Output = OUTPUT, InOut = IN_OUT, Constant = IsConstant,
         VarInput = INPUT, VarOutput = OUTPUT, VarInOut = IN_OUT, In_Out = IN_OUT,
         VAR_INPUT = INPUT, VAR_OUTPUT = OUTPUT, VAR_IN_OUT = IN_OUT, VAR_GLOBAL = Global, VAR_CONSTANT = IsConstant, CONSTANT = IsConstant,
-        VAR_PERSISTENT = Persistent, VAR_RETAIN = Retain
+        VAR_PERSISTENT = Persistent, VAR_RETAIN = Retain, RETURN = Return_Value
     }
 
     public interface IVariable2 : IVariable

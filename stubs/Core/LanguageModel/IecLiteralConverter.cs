@@ -7,7 +7,7 @@ using System.Text;
 
 namespace PELTELOR.ElreVia.Core.LanguageModel
 {
-    internal class IecLiteralConverter : IConverterFromIEC, IConverterToIEC
+    internal class IecLiteralConverter : IConverterFromIEC, IConverterToIEC, IConverterToIEC3
     {
         private static readonly DateTime EPOCH = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
         private const decimal NS_PER_MS = 1000000m;
@@ -347,6 +347,16 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                 default:
                     return Convert.ToInt64(value, inv).ToString(inv);
             }
+        }
+
+        public string GetBoolean(bool bValue)
+        {
+            return GetLiteralText(bValue, TypeClass.Bool);
+        }
+
+        public string GetReal(double dValue, TypeClass typeClass)
+        {
+            return GetLiteralText(dValue, typeClass);
         }
 
         public string GetLiteralText(object value, TypeClass typeClass)

@@ -35,6 +35,11 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         }
 
         public int SourceLine { get; private set; }
+
+        public long Position
+        {
+            get { return SourceOffset; }
+        }
     }
 
     /// <summary>An empty token to hand to GetNext (the IEC text editor's name for it).</summary>
@@ -396,6 +401,22 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             return next.Text.Length;
         }
 
+        public void GetConversion(IToken token, ref Operator opOrigType, ref Operator opTargetType)
+        {
+            Token iecToken = token as Token;
+            if (iecToken == null || iecToken.Type != TokenType.Identifier)
+                return;
+            int nTo = iecToken.Text.IndexOf("_TO_", StringComparison.OrdinalIgnoreCase);
+            Operator opOrig, opTarget;
+            if (nTo > 0
+                && Enum.TryParse(iecToken.Text.Substring(0, nTo), true, out opOrig)
+                && Enum.TryParse(iecToken.Text.Substring(nTo + 4), true, out opTarget))
+            {
+                opOrigType = opOrig;
+                opTargetType = opTarget;
+            }
+        }
+
         /// <summary>T#1d2h3m4s5ms (also TIME#, LT#, fractions of the last unit): the duration in milliseconds.</summary>
         public void GetDuration(IToken token, ref uint unnDuration, ref bool bError)
         {
@@ -461,6 +482,18 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         }
 
         /// <summary>DINT#-5, 16#FF, 1_000, 2#1010: the magnitude and whether a minus sign stands before it.</summary>
+        public bool GetBoolean(IToken token)
+        {
+            Token iecToken = token as Token;
+            if (iecToken == null)
+                return false;
+            string stValue = iecToken.Text.ToUpperInvariant();
+            int nHash = stValue.IndexOf('#');
+            if (nHash >= 0)
+                stValue = stValue.Substring(nHash + 1);
+            return stValue == "TRUE" || stValue == "1";
+        }
+
         public void GetInteger(IToken token, ref ulong ulValue, ref bool bNegative, ref Operator op, ref bool bError)
         {
             Token iecToken = token as Token;

@@ -114,6 +114,12 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             return new IecScanner(stText, bVerbose, bWithComments, bWithWhitespaces, bWithPragmas);
         }
 
+        /// <summary>The stand-in compiler builds no structured language models.</summary>
+        public ILanguageModelBuilder CreateLanguageModelBuilder()
+        {
+            return null;
+        }
+
         public IScanner CreateScanner(string stText)
         {
             return CreateScanner(stText, false, false, false, false);
@@ -179,6 +185,53 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
         public void RemoveLanguageModelOfObject(int nProjectHandle, Guid objectGuid)
         {
+        }
+
+        public void RemoveLanguageModelOfObject(int nProjectHandle, Guid objectGuid, bool bUpdate)
+        {
+        }
+
+        public void RemoveLanguageModelOfProject(string stProjectId)
+        {
+        }
+
+        /// <summary>Never raised: the stand-in keeps no language model to clear.</summary>
+        public event EventHandler AfterClearAll;
+
+        /// <summary>Raised by nobody: the stand-in reads no compiled library's precompile context.</summary>
+        public event EventHandler<SetLibraryPreCompileContextCompletionPostProcessEventArgs> SetLibraryPreCompileContextCompletionPostProcess;
+
+        /// <summary>The stand-in has no archive form of a precompile context: compiled libraries can be neither
+        /// read nor written.</summary>
+        public void SetLibraryPreCompileContextFromArchive(IArchiveReader archiveReader, string stLibraryId)
+        {
+            throw new NotSupportedException("The stand-in compiler reads no compiled libraries.");
+        }
+
+        public void SetLibraryPreCompileContextFromArchive(IArchiveReader2 archiveReader, string stLibraryId, ISharedDataStorage sharedDataStorage)
+        {
+            throw new NotSupportedException("The stand-in compiler reads no compiled libraries.");
+        }
+
+        public void EnqueueSetLibraryPreCompileContextFromArchive(System.IO.Stream stream, Guid readerClassId, string stLibraryId, ISharedDataStorage sharedDataStorage, SetLibraryPreCompileContextCompletionHandler completionHandler, object callerData)
+        {
+            throw new NotSupportedException("The stand-in compiler reads no compiled libraries.");
+        }
+
+        public void SavePreCompileContextToArchive(IPreCompileContext2 context, IArchiveWriter archiveWriter)
+        {
+            throw new NotSupportedException("The stand-in compiler writes no compiled libraries.");
+        }
+
+        public void SavePreCompileContextToArchive(IPreCompileContext2 context, IArchiveWriter2 archiveWriter, ISharedDataStorage sharedDataStorage, Profile profile, IArchiveReporter reporter)
+        {
+            throw new NotSupportedException("The stand-in compiler writes no compiled libraries.");
+        }
+
+        /// <summary>The stand-in compares no library interfaces (it compiles nothing): no messages.</summary>
+        public PELTELOR.ElreVia.Core.Messages.IMessage[] CheckInterfaceLibraryCompatibility(IPreCompileContext olderContext, IPreCompileContext newerContext)
+        {
+            return null;
         }
 
         public void ForceRebuildAll(Guid applicationGuid)

@@ -297,6 +297,16 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             get { return this; }
         }
 
+        public TypeClass ConstantType
+        {
+            get { return Type.Class; }
+        }
+
+        public long LongValue
+        {
+            get { return SignedLong; }
+        }
+
         public override bool IsLiteral
         {
             get { return true; }

@@ -90,6 +90,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         PLC_BLK_USERDEF = Userdef, UserDefined = Userdef, TypPou = Userdef, TypArray = Array,
         // The class of an event variable (the events that a task is triggered by).
         Event = 48, EVENT = Event,
+        /// <summary>The class of a function block's instance (part 111 names it): a user-defined type.</summary>
+        FB = Userdef,
         TC_NONE = None, TC_FLOAT = Real, TC_REAL = Real
     }
 }

@@ -13,6 +13,7 @@ namespace PELTELOR.ElreVia.Core.Messages
         Fatal = FatalError,
         Fatal_Error = FatalError,
         Error = 0x02,
+        Exception = FatalError,
         Warning = 0x04,
         Info = 0x08,
         Information = Info,

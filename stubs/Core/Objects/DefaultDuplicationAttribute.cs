@@ -9,6 +9,8 @@ namespace PELTELOR.ElreVia.Core.Objects
         /// collections item by item).</summary>
         Deep,
         /// <summary>The same as Deep.</summary>
+        Deeply = Deep,
+        /// <summary>The same as Deep.</summary>
         Clone,
         /// <summary>The clone gets the same reference (value types are copied as they are).</summary>
         Shallow,
@@ -55,7 +57,27 @@ namespace PELTELOR.ElreVia.Core.Objects
         /// <summary>The same as NeverDuplicate: the clone gets the value as it is.</summary>
         DoNotDuplicate = NeverDuplicate,
         /// <summary>The same as NeverDuplicate.</summary>
-        NoDuplication = NeverDuplicate
+        NoDuplication = NeverDuplicate,
+        /// <summary>The same as Deep: the clone gets a copy of its own.</summary>
+        NewClone = Deep,
+        /// <summary>The same as Deep: the clone gets a copy of the referenced value.</summary>
+        Dereference = Deep,
+        /// <summary>The same as Deep.</summary>
+        Standard = Deep,
+        /// <summary>The same as Shallow: the field's value is copied as it is.</summary>
+        Memberwise = Shallow,
+        /// <summary>The same as Shallow: a plain value (string, number, flag) is copied as it is.</summary>
+        Generic = Shallow,
+        /// <summary>The same as Shallow: the value is kept as it is.</summary>
+        Keep = Shallow,
+        /// <summary>The same as Shallow: the value (a number or string) is copied as it is.</summary>
+        Required = Shallow,
+        /// <summary>The same as Shallow: the value is copied as it is.</summary>
+        CopyValue = Shallow,
+        /// <summary>The same as Shallow: no method named, as a field without the attribute.</summary>
+        Undefined = Shallow,
+        /// <summary>The same as Deep: the default method, a copy of its own.</summary>
+        AlwaysUseDefault = Deep
     }
 
     /// <summary>How GenericObject2.Clone copies the field; a field without it is copied Shallow.</summary>
@@ -63,6 +85,12 @@ namespace PELTELOR.ElreVia.Core.Objects
     public class DefaultDuplicationAttribute : Attribute
     {
         private readonly DuplicationMethod _method;
+
+        /// <summary>The default method (Deep).</summary>
+        public DefaultDuplicationAttribute()
+            : this(DuplicationMethod.Default)
+        {
+        }
 
         public DefaultDuplicationAttribute(DuplicationMethod method)
         {

@@ -5,5 +5,8 @@ namespace PELTELOR.ElreVia.Core.Objects
     {
         /// <summary>The object takes no part in the build.</summary>
         bool ExcludeFromBuild { get; }
+
+        /// <summary>The object's code may call system functions (the generated accessor functions of 048).</summary>
+        bool EnableSystemCall { get; set; }
     }
 }

@@ -15,6 +15,22 @@ namespace PELTELOR.ElreVia.Core.Objects
 
         /// <summary>Set by a hook that refuses the change (null: allowed).</summary>
         public Exception Exception { get; set; }
+
+        public int ProjectHandle
+        {
+            get { return MetaObject.ProjectHandle; }
+        }
+
+        public Guid ObjectGuid
+        {
+            get { return MetaObject.ObjectGuid; }
+        }
+
+        /// <summary>Refuses the change with the exception.</summary>
+        public void Cancel(Exception exception)
+        {
+            Exception = exception;
+        }
     }
 
     public interface IGeneratedObjectProtector

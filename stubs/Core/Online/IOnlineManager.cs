@@ -164,7 +164,11 @@ namespace PELTELOR.ElreVia.Core.Online
         event AfterOfflineBootApplicationEventHandler AfterOfflineBootapplication;
     }
     public interface IOnlineApplication10 : IOnlineApplication9 { }
-    public interface IOnlineApplication11 : IOnlineApplication10 { }
+    public interface IOnlineApplication11 : IOnlineApplication10
+    {
+        /// <summary>Writes the services that create the application as a boot application, for a hex file.</summary>
+        void StreamDownloadCommandForHexFile(System.IO.BinaryWriter writer);
+    }
     public interface IOnlineApplication12 : IOnlineApplication11
     {
         /// <summary>Flow control: the values show where the code was reached.</summary>
@@ -404,6 +408,9 @@ namespace PELTELOR.ElreVia.Core.Online
         /// <summary>The description of a device that a gateway found, with its target identity and names.</summary>
         ITargetDescription2 CreateTargetDescription2(IDeviceAddress addrDevice, IDeviceAddress addrParent, uint uiTargetType, uint uiTargetId,
             uint uiTargetVersion, string stNodeName, string stDeviceName, string stVendorName);
+
+        /// <summary>The applications that are logged in (without the hidden ones where bIgnoreHidden).</summary>
+        IOnlineApplication[] GetLoggedInApplications(bool bIgnoreHidden);
     }
     public interface IOnlineManager4 : IOnlineManager3 { }
     public interface IOnlineManager5 : IOnlineManager4

@@ -38,6 +38,19 @@ namespace PELTELOR.ElreVia.Core.Options
 
         /// <summary>The Smart coding switches that the cross reference view reads (part 136), kept where the
         /// Smart coding page writes them: the machine's options, as Environment.</summary>
-        UserOptions = Machine
+        UserOptions = Machine,
+
+        /// <summary>The transition wizard's remembered language (read beside the POU wizard's key): the user's
+        /// options, as Pou.</summary>
+        ProjectOptions = User,
+
+        /// <summary>The network languages' options (part 111): the user's options.</summary>
+        Custom = User,
+
+        /// <summary>The project archive's remembered choices (part 059): the user's options.</summary>
+        UserMachine = User,
+
+        /// <summary>The library options page (part 027), listed under Tools: the user's options.</summary>
+        Tools = User
     }
 }

@@ -13,6 +13,8 @@ namespace PELTELOR.ElreVia.Core.Views
         Float = 0x10,
         Floating = Float,
         Document = 0x20,
+        /// <summary>A page among the documents (the transition editor's name for it).</summary>
+        Tabbed = Document,
         All = Left | Right | Top | Bottom | Float | Document
     }
 }

@@ -58,6 +58,9 @@ namespace PELTELOR.ElreVia.Core.Views
 
         /// <summary>The open editor views of the object (an empty array where there is none).</summary>
         IEditorView[] GetEditorViews(PELTELOR.ElreVia.Core.Objects.IMetaObjectStub mos);
+
+        /// <summary>The open editor views of the object of the project.</summary>
+        IEditorView[] GetEditorViews(int nProjectHandle, Guid objectGuid);
     }
 
     public interface IFrame2 : IFrame

@@ -9,6 +9,9 @@ namespace PELTELOR.ElreVia.Core.Views
         /// <summary>The TypeGuid of the first editor view factory that accepts the object type, or Guid.Empty.</summary>
         Guid GetDefaultEditorViewFactory(Type objectType, Type[] embeddedObjectTypes);
 
+        /// <summary>The TypeGuids of all editor view factories that accept the object type.</summary>
+        Guid[] GetEditorViewFactories(Type objectType, Type[] embeddedObjectTypes);
+
         /// <summary>The editor view factory with the TypeGuid; throws where none is loaded.</summary>
         IEditorViewFactory GetEditorViewFactory(Guid factoryGuid);
 

@@ -410,6 +410,18 @@ namespace PELTELOR.ElreVia.Core.Views
                 return Guid.Empty;
             }
 
+            public Guid[] GetEditorViewFactories(Type objectType, Type[] embeddedObjectTypes)
+            {
+                List<Guid> factories = new List<Guid>();
+                foreach (Guid guid in ComponentManager.Singleton.PlugInCache.GetTypesFast(typeof(IEditorViewFactory).FullName, null))
+                {
+                    IEditorViewFactory factory = ComponentManager.Singleton.CreateInstance(guid) as IEditorViewFactory;
+                    if (factory != null && factory.AcceptsObjectType(objectType, embeddedObjectTypes))
+                        factories.Add(guid);
+                }
+                return factories.ToArray();
+            }
+
             public IEditorViewFactory GetEditorViewFactory(Guid factoryGuid)
             {
                 IEditorViewFactory factory = ComponentManager.Singleton.CreateInstance(factoryGuid) as IEditorViewFactory;
@@ -519,7 +531,13 @@ namespace PELTELOR.ElreVia.Core.Views
                 return null;
             }
             System.Reflection.MethodInfo create = factory == null ? null : factory.GetType().GetMethod("Create", Type.EmptyTypes);
-            IEditorView view = create == null ? null : create.Invoke(factory, null) as IEditorView;
+            object created = create == null ? null : create.Invoke(factory, null);
+            if (created is IModalEditorView)
+            {
+                ShowModalEditorView((IModalEditorView)created, mos);
+                return null;
+            }
+            IEditorView view = created as IEditorView;
             if (view == null)
                 return null;
             view.SetObject(mos.ProjectHandle, mos.ObjectGuid);
@@ -532,6 +550,28 @@ namespace PELTELOR.ElreVia.Core.Views
             return view;
         }
 
+        /// <summary>A modal editor view (a dialog) edits the object while it is shown; OK takes the object to
+        /// modify and saves what the dialog holds into it, Cancel saves without commit.</summary>
+        private void ShowModalEditorView(IModalEditorView modal, PELTELOR.ElreVia.Core.Objects.IMetaObjectStub mos)
+        {
+            PELTELOR.ElreVia.Core.Objects.IEditor editor = modal.Editor;
+            editor.SetObject(mos.ProjectHandle, mos.ObjectGuid);
+            editor.Reload();
+            SystemInstances.Engine.EditorManager.AddEditor(editor);
+            try
+            {
+                bool bCommit = modal.Form.ShowDialog(this) == DialogResult.OK;
+                if (bCommit)
+                    editor.GetObjectToModify();
+                SystemInstances.Engine.EditorManager.SaveEditor(editor, bCommit);
+            }
+            finally
+            {
+                SystemInstances.Engine.EditorManager.CloseEditor(editor);
+                modal.Form.Dispose();
+            }
+        }
+
         public IEditorView[] GetEditorViews()
         {
             return _editorViews.Where(v => !v.Control.IsDisposed).ToArray();
@@ -540,6 +580,11 @@ namespace PELTELOR.ElreVia.Core.Views
         public IEditorView[] GetEditorViews(PELTELOR.ElreVia.Core.Objects.IMetaObjectStub mos)
         {
             return GetEditorViews().Where(v => v.Editor.ProjectHandle == mos.ProjectHandle && v.Editor.ObjectGuid == mos.ObjectGuid).ToArray();
+        }
+
+        public IEditorView[] GetEditorViews(int nProjectHandle, Guid objectGuid)
+        {
+            return GetEditorViews().Where(v => v.Editor.ProjectHandle == nProjectHandle && v.Editor.ObjectGuid == objectGuid).ToArray();
         }
 
         /// <summary>A view is shown while its page is in the view area.</summary>

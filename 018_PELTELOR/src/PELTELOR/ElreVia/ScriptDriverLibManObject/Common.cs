@@ -4,7 +4,6 @@ namespace PELTELOR.ElreVia.ScriptDriverLibManObject
     using System;
 
     using PELTELOR.ElreVia.Core.Components;
-    using PELTELOR.ElreVia.Core.SystemInstances;
     using PELTELOR.ElreVia.LibManObject;
     using PELTELOR.ElreVia.ScriptEngine;
 

@@ -4,7 +4,7 @@ namespace PELTELOR.ElreVia.ScriptDriverLibManObject
     using System;
 
     using PELTELOR.ElreVia.Core.Objects;
-    using PELTELOR.ElreVia.Core.SystemInstances;
+    using static PELTELOR.ElreVia.Core.SystemInstances;
     using PELTELOR.ElreVia.LibManObject;
     using PELTELOR.ElreVia.ScriptEngine;
     using PELTELOR.ElreVia.ScriptEngine.BasicFunctionality;

@@ -6,7 +6,7 @@ namespace PELTELOR.ElreVia.ScriptDriverLibManObject
     using System.Collections.Generic;	
 	
 	using PELTELOR.ElreVia.Core.Components;
-    using PELTELOR.ElreVia.Core.SystemInstances;
+	using static PELTELOR.ElreVia.Core.SystemInstances;
 	using PELTELOR.ElreVia.ProjectInfoObject;
     using PELTELOR.ElreVia.ScriptEngine;
     using PELTELOR.ElreVia.ScriptEngine.BasicFunctionality;

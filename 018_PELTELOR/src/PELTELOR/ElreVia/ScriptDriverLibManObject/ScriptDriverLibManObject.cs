@@ -4,7 +4,6 @@ namespace PELTELOR.ElreVia.ScriptDriverLibManObject
 	
 	
 	using PELTELOR.ElreVia.Core.Components;
-	using PELTELOR.ElreVia.Core.SystemInstances;
 	using LM = PELTELOR.ElreVia.LibManObject;
 	using PI = PELTELOR.ElreVia.ProjectInfoObject;
 	using PELTELOR.ElreVia.ScriptEngine;

@@ -5,7 +5,7 @@ namespace PELTELOR.ElreVia.ScriptDriverLibManObject
     using System.Collections.Generic;
 
     using PELTELOR.ElreVia.Core.Objects;
-    using PELTELOR.ElreVia.Core.SystemInstances;
+    using static PELTELOR.ElreVia.Core.SystemInstances;
     using PELTELOR.ElreVia.LibManObject;
     using PELTELOR.ElreVia.ScriptEngine.BasicFunctionality;
     #endregion

@@ -7,6 +7,7 @@ using System.Text;
 using System.Threading;
 using System.Xml;
 using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Controls;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.External;
 using PELTELOR.ElreVia.Core.LanguageModel;

@@ -7,12 +7,10 @@ using System.IO;
 using PELTELOR.ElreVia;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.ApplicationProcessing;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.PlcLogicObject;
 using PELTELOR.ElreVia.ApplicationObject;
-using PELTELOR.ElreVia.Core.BuildInformation;
 using PELTELOR.ElreVia.Utilities;
 
 namespace PELTELOR.ElreVia.LibManObject

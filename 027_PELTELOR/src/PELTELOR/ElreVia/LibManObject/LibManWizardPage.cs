@@ -3,9 +3,7 @@ using System.Windows.Forms;
 
 using PELTELOR.ElreVia.Core.Engine;
 using PELTELOR.ElreVia.Core.LanguageModel;
-using PELTELOR.ElreVia.Core.ObjectEditor;
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.Project;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Commands;
 using PELTELOR.ElreVia.Core.Views;

@@ -1,12 +1,10 @@
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Device;
-using PELTELOR.ElreVia.Core.Diagnostics;
 using PELTELOR.ElreVia.Core.External;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.Core.Messages;
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.Progress;
 using PELTELOR.ElreVia.Core.TargetSettings;
 using PELTELOR.ElreVia.Core.Views;
 using PELTELOR.ElreVia.ProjectInfoObject;
@@ -19,7 +17,6 @@ using System.Text;
 using System.Windows.Forms;
 using System.Xml;
 using PELTELOR.ElreVia.CodeMeter;
-using PELTELOR.ElreVia.LibManObject.Services;
 
 namespace PELTELOR.ElreVia.LibManObject
 {
@@ -1495,7 +1492,7 @@ namespace PELTELOR.ElreVia.LibManObject
                     // Every GetObjectToModify is paired with SetObject in a finally block, so the
                     // object is written back even when creating or adding the item throws.
                     if (metaObject != null)
-                        SystemInstances.ObjectMgr.SetObject(metaObject, true);
+                        SystemInstances.ObjectMgr.SetObject(metaObject, true, null);
                 }
             }
             else if (pLib is AbstractLibManItem && bLinkAllContent != ((AbstractLibManItem)pLib).LinkAllContent)
@@ -1514,7 +1511,7 @@ namespace PELTELOR.ElreVia.LibManObject
                 finally
                 {
                     if (metaObject != null)
-                        SystemInstances.ObjectMgr.SetObject(metaObject, true);
+                        SystemInstances.ObjectMgr.SetObject(metaObject, true, null);
                 }
             }
         }
@@ -1551,7 +1548,7 @@ namespace PELTELOR.ElreVia.LibManObject
             finally
             {
                 if (metaObject != null)
-                    SystemInstances.ObjectMgr.SetObject(metaObject, true);
+                    SystemInstances.ObjectMgr.SetObject(metaObject, true, null);
             }
         }
 
@@ -2171,7 +2168,7 @@ namespace PELTELOR.ElreVia.LibManObject
                 finally
                 {
                     if (metaObject != null)
-                        SystemInstances.ObjectMgr.SetObject(metaObject, true);
+                        SystemInstances.ObjectMgr.SetObject(metaObject, true, null);
                 }
             }
             return null;
@@ -2220,7 +2217,7 @@ namespace PELTELOR.ElreVia.LibManObject
             finally
             {
                 if (metaObject != null)
-                    SystemInstances.ObjectMgr.SetObject(metaObject, true);
+                    SystemInstances.ObjectMgr.SetObject(metaObject, true, null);
             }
         }
 

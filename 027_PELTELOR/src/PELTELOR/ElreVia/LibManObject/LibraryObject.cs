@@ -297,7 +297,7 @@ namespace PELTELOR.ElreVia.LibManObject
 		{
 			LibraryList list = new LibraryList();
 			for(int i = 0; i < this.Count; i++)
-				list.Add(((GenericObject)this[i]).Clone());
+				list.Add(((GenericObject2)this[i]).Clone());
 			return list;
 		}
 

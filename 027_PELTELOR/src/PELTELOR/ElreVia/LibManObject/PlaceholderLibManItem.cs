@@ -13,14 +13,14 @@ namespace PELTELOR.ElreVia.LibManObject
   /// library through a resolver. Equality and hashing use only the placeholder name.
   /// </summary>
   [__CC.TypeGuid("{4723EBE7-5BFC-43c6-BE6B-5097002EF6B4}")]
-  [__CO.StorageVersion("3.3.0.0")]
+  [__OB.StorageVersion("3.3.0.0")]
   public class PlaceholderLibManItem : AbstractLibManItem, IPlaceholderLibManItem4
   {
     [__OB.DefaultSerialization("PlaceholderName")]
-    [__CO.StorageVersion("3.3.0.0")]
+    [__OB.StorageVersion("3.3.0.0")]
     [__OB.DefaultDuplication(__OB.DuplicationMethod.Copy)]
     private string _stPlaceholderName;
-    [__CO.StorageVersion("3.3.0.0")]
+    [__OB.StorageVersion("3.3.0.0")]
     [__OB.DefaultDuplication(__OB.DuplicationMethod.Copy)]
     [__OB.DefaultSerialization("ResolverGuid")]
     private Guid _resolverGuid = PlaceholderResolution.TypeGuid;
@@ -64,7 +64,7 @@ namespace PELTELOR.ElreVia.LibManObject
 
     [__OB.DefaultSerialization("DefaultResolution")]
     [__OB.DefaultDuplication(__OB.DuplicationMethod.Copy)]
-    [__CO.StorageVersion("3.3.0.0")]
+    [__OB.StorageVersion("3.3.0.0")]
     public string DefaultResolution
     {
       get
@@ -319,7 +319,7 @@ namespace PELTELOR.ElreVia.LibManObject
         {
           if (string.Compare(preCompileContext.LibraryPath, str, true) == 0)
           {
-            foreach (__LM.ISignature signature in ((__LM.ICompileContextCommon) preCompileContext).GVLSignatures)
+            foreach (__LM.ISignature signature in preCompileContext.GVLSignatures)
             {
               if (signature.HasAttribute(__LM.CompileAttributes.ATTRIBUTE_PARAMETERLIST))
               {
@@ -355,7 +355,7 @@ namespace PELTELOR.ElreVia.LibManObject
       {
         if (string.Compare(preCompileContext.LibraryPath, str, true) == 0)
         {
-          foreach (__LM.ISignature signature in ((__LM.ICompileContextCommon) preCompileContext).GVLSignatures)
+          foreach (__LM.ISignature signature in preCompileContext.GVLSignatures)
           {
             if (signature.HasAttribute(__LM.CompileAttributes.ATTRIBUTE_PARAMETERLIST))
             {

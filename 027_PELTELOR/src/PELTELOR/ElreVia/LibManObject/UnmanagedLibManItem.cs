@@ -1,6 +1,7 @@
 using System;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.Components;
 using System.IO;
 
 namespace PELTELOR.ElreVia.LibManObject

@@ -3,11 +3,9 @@ using System;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Core.Datatypes;
 using PELTELOR.ElreVia.ProjectInfoObject;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.Core.External;
-using Common;
 using PELTELOR.ElreVia.Utilities;
 
 namespace PELTELOR.ElreVia.LibManObject
@@ -85,7 +83,7 @@ namespace PELTELOR.ElreVia.LibManObject
 				try
 				{
 					IFileReference fileReference;
-					tempProjectId = LibraryLoader.LoadTemporaryLibrary(library, stPath, out fileReference);
+					tempProjectId = Common.LibraryLoader.LoadTemporaryLibrary(library, stPath, out fileReference);
 					IProject tempProject = null;
 					foreach (IProject p in SystemInstances.Engine.Projects.Projects)
 					{
@@ -117,7 +115,7 @@ namespace PELTELOR.ElreVia.LibManObject
 					// The temporary library is unloaded in every case, including when node
 					// extraction throws.
 					if (tempProjectId != null)
-						LibraryLoader.UnloadTemporaryLibrary(tempProjectId);
+						Common.LibraryLoader.UnloadTemporaryLibrary(tempProjectId);
 				}
 			}
 			// After this point _nodes is never null, so Save and consumers of Nodes can iterate

@@ -3,12 +3,12 @@ using System.Text;
 using System.IO;
 using System.Xml;
 using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Controls;
 using PELTELOR.ElreVia.Utilities;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.External;
-using PELTELOR.ElreVia.Core.Datatypes;
 
 namespace PELTELOR.ElreVia.LibManObject
 {

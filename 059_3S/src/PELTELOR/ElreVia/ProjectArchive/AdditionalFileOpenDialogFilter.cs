@@ -2,6 +2,7 @@ using System;
 
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Commands;
 using System.Windows.Forms;
 using PELTELOR.ElreVia.FileCommands;
 using PELTELOR.ElreVia.Core.OnlineHelp;

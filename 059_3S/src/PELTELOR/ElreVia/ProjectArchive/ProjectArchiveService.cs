@@ -29,7 +29,9 @@ namespace PELTELOR.ElreVia.ProjectArchive {
         static ProjectArchiveService() {
             char[] invalidFileNameChars = Path.GetInvalidFileNameChars();
             s_escapeChars = new char[invalidFileNameChars.Length + 1];
-            s_escapeChars[s_escapeChars.Length - 1] = '%';
+            // '%' first, so the "%xx" of the other characters are not escaped a second time.
+            s_escapeChars[0] = '%';
+            invalidFileNameChars.CopyTo(s_escapeChars, 1);
         }
 
         #region IProjectArchiveService2 Members

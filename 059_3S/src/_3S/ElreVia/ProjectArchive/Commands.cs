@@ -12,7 +12,6 @@ namespace PELTELOR.ElreVia.ProjectArchive
 	using PELTELOR.ElreVia.Core;
 	using PELTELOR.ElreVia.Core.Commands;
 	using PELTELOR.ElreVia.Core.Components;
-	using PELTELOR.ElreVia.Core.Extensibility;
 	using PELTELOR.ElreVia.Core.OnlineHelp;
 
 	using Properties;

@@ -1,6 +1,5 @@
 namespace PELTELOR.ElreVia.ProjectArchive
 {
-    using PELTELOR.ElreVia.Controls.Collections;
     using PELTELOR.ElreVia.Controls.Common;
     using PELTELOR.ElreVia.Controls.Controls;
     using System;

@@ -1,7 +1,6 @@
 namespace PELTELOR.ElreVia.ProjectArchive
 {
     using PELTELOR.ElreVia.Controls;
-    using PELTELOR.ElreVia.Controls.Collections;
     using PELTELOR.ElreVia.Controls.Common;
     using PELTELOR.ElreVia.Controls.Controls;
     using PELTELOR.ElreVia.Core;

@@ -124,15 +124,15 @@ namespace PELTELOR.ElreVia.Logging
 				writer.Write(5);
 				WriteObjectUserPositionLogEntry((ObjectUserPositionLogEntry) entry, writer);
 			}
-			else if (entry is ObjectLogEntry)
-			{
-				writer.Write(2);
-				WriteObjectLogEntry((ObjectLogEntry) entry, writer);
-			}
 			else if (entry is ObjectPositionLogEntry)
 			{
 				writer.Write(3);
 				WriteObjectPositionLogEntry((ObjectPositionLogEntry)entry, writer);
+			}
+			else if (entry is ObjectLogEntry)
+			{
+				writer.Write(2);
+				WriteObjectLogEntry((ObjectLogEntry) entry, writer);
 			}
 		}
 

@@ -1,9 +1,6 @@
 using System;
 using PELTELOR.ElreVia.Core.Commands;
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Core.Generic;
-using PELTELOR.ElreVia.Core.Object;
-using PELTELOR.ElreVia.Core.PropertyPages;
 using PELTELOR.ElreVia.Utilities;
 using System.Collections.Generic;
 using PELTELOR.ElreVia.ActionObject;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.LanguageModelUtilities;
-using PELTELOR.ElreVia.Core.IOMapping;
 using PELTELOR.ElreVia.Utilities;
 
 using PELTELOR.ElreVia.Core;

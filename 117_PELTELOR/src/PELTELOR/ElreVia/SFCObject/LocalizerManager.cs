@@ -1,10 +1,6 @@
 using System;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Core.Application;
-using PELTELOR.ElreVia.Core.ProjectHandling;
-using PELTELOR.ElreVia.Core.SystemServices;
-using PELTELOR.ElreVia.Core.Storage;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Utilities;
 

@@ -1,9 +1,7 @@
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.Reflection;
 using PELTELOR.ElreVia.Core.Options;
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Compiler;
 
 namespace PELTELOR.ElreVia.SFCObject
 {

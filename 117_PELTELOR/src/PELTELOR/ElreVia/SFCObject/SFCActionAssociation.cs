@@ -1,8 +1,6 @@
 using System;
 using PELTELOR.ElreVia.Utilities;
-using PELTELOR.ElreVia.Core.Reporting;
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Core.StorageObject;
 using PELTELOR.ElreVia.Core.Objects;
 
 namespace PELTELOR.ElreVia.SFCObject

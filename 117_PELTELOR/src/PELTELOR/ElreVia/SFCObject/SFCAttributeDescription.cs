@@ -1,6 +1,5 @@
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.Storage;
 using PELTELOR.ElreVia.Core.Components;
 
 namespace PELTELOR.ElreVia.SFCObject

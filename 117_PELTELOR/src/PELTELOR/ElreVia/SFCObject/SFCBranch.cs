@@ -1,5 +1,4 @@
 using System;
-using PELTELOR.ElreVia.Core.Reporting;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.CommonUtility.GenericValue;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using PELTELOR.ElreVia.Core.Reporting;
 using PELTELOR.ElreVia.Core.Objects;
 
 namespace PELTELOR.ElreVia.SFCObject
@@ -10,11 +9,11 @@ namespace PELTELOR.ElreVia.SFCObject
 	/// its own Id.
 	/// </summary>
 	[PELTELOR.ElreVia.Core.Components.TypeGuid("{CDD02D54-BE65-422d-9C4D-1389345678DD}")]
-	[PELTELOR.ElreVia.Core.StorageVersion("3.3.0.0")]
+	[PELTELOR.ElreVia.Core.Objects.StorageVersion("3.3.0.0")]
 	public abstract class SFCContainer : SFCElement, ISFCContainer
 	{
         [PELTELOR.ElreVia.Core.Objects.DefaultDuplication(PELTELOR.ElreVia.Core.Objects.DuplicationMethod.AlwaysUseDefault)]
-        [PELTELOR.ElreVia.Core.StorageVersion("3.3.0.0")]
+        [PELTELOR.ElreVia.Core.Objects.StorageVersion("3.3.0.0")]
         [PELTELOR.ElreVia.Core.Objects.DefaultSerialization("ElementList")]
 		protected SFCElementList _elementList = new SFCElementList();
 

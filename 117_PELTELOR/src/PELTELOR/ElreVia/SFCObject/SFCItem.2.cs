@@ -1,9 +1,7 @@
-using PELTELOR.ElreVia.Core.Reporting;
 using PELTELOR.ElreVia.Utilities;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.InputAssistant;
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Core.StorageObject;
 
 namespace PELTELOR.ElreVia.SFCObject
 {

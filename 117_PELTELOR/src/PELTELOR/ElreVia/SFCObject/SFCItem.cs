@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.Storage;
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Core.SystemServices;
 using PELTELOR.ElreVia.Core.LanguageModel;
 
 using PELTELOR.ElreVia.ProjectInfoObject;

@@ -1,4 +1,3 @@
-using PELTELOR.ElreVia.Core.Reporting;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.CommonUtility.GenericValue;

@@ -1,6 +1,6 @@
 namespace PELTELOR.ElreVia.SFCObject {
 	using System;
-	using Common;
+	using static Common;
 
 	using PELTELOR.ElreVia.Core;
 	using PELTELOR.ElreVia.Core.Objects;

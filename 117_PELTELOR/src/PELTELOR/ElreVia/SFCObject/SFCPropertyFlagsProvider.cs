@@ -6,7 +6,7 @@ namespace PELTELOR.ElreVia.SFCObject
 	using PELTELOR.ElreVia.Core.Components;
 	using PELTELOR.ElreVia.Core.Objects;
 	using PELTELOR.ElreVia.Utilities;
-	using Common;
+	using static Common;
 
 	using Control = System.Windows.Forms.Control;
 

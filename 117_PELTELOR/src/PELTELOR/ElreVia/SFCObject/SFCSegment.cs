@@ -1,6 +1,4 @@
-using PELTELOR.ElreVia.Core.Reporting;
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Core.StorageObject;
 
 namespace PELTELOR.ElreVia.SFCObject
 {

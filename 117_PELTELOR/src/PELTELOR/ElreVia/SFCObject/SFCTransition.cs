@@ -1,15 +1,14 @@
-using PELTELOR.ElreVia.Core.Reporting;
 
 namespace PELTELOR.ElreVia.SFCObject
 {
     [PELTELOR.ElreVia.Core.Components.TypeGuid("{4ECB29E8-A90A-4646-84AC-2FF54215AB29}")]
-    [PELTELOR.ElreVia.Core.StorageVersion("3.3.0.0")]
+    [PELTELOR.ElreVia.Core.Objects.StorageVersion("3.3.0.0")]
     public class SFCTransition : SFCElement, ISFCTransition
     {
         /// <summary>
         /// Stored only from 3.4 on, so charts saved earlier load without a variable name.
         /// </summary>
-        [PELTELOR.ElreVia.Core.StorageVersion("3.4.0.0")]
+        [PELTELOR.ElreVia.Core.Objects.StorageVersion("3.4.0.0")]
         [PELTELOR.ElreVia.Core.Objects.DefaultSerialization("VariableName")]
         [PELTELOR.ElreVia.Core.Objects.DefaultDuplication(PELTELOR.ElreVia.Core.Objects.DuplicationMethod.Deep)]
         protected  string _stVariableName;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using PELTELOR.ElreVia.Utilities;
-using PELTELOR.ElreVia.Core.ReferenceHandling;
 
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.Core;

@@ -1,0 +1,96 @@
+using System;
+using System.IO;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.External;
+
+namespace PELTELOR.ElreVia.LibManObject
+{
+    public partial class LibraryLoader
+    {
+        /// <summary>
+        /// Loads the managed library (if not already loaded): opens its project read-only, a compiled
+        /// library with the language model of its archive. Returns the exception on failure, null on
+        /// success.
+        /// </summary>
+        internal Exception TryLoadLibrary(IManagedLibrary library, string stPath, string stProjectId, bool loadLMImmediately)
+        {
+            if (library == null)
+                throw new ArgumentNullException("library");
+            if (stPath == null)
+                throw new ArgumentNullException("stPath");
+            return TryLoadLibraryProject(stPath, library.DisplayName, Guid.Empty, loadLMImmediately);
+        }
+
+        /// <summary>Loads the library project of the file (an unmanaged library), if not already loaded.</summary>
+        internal Exception TryLoadLibrary(string stPath)
+        {
+            if (stPath == null)
+                throw new ArgumentNullException("stPath");
+            return TryLoadLibraryProject(stPath, Path.GetFileNameWithoutExtension(stPath), Guid.Empty, false);
+        }
+
+        /// <summary>Loads a library of another format, converted by the converter of the factory.</summary>
+        internal Exception TryLoadLibrary(string stPath, Guid converterFactoryGuid)
+        {
+            if (stPath == null)
+                throw new ArgumentNullException("stPath");
+            return TryLoadLibraryProject(stPath, Path.GetFileNameWithoutExtension(stPath), converterFactoryGuid, false);
+        }
+
+        private Exception TryLoadLibraryProject(string stPath, string stDisplayName, Guid converterFactoryGuid, bool loadLMImmediately)
+        {
+            stPath = Common.CanonicalizePath(stPath);
+            // A library already loaded, or being loaded further up (a dependency cycle), is not loaded again.
+            if (_projectHandles.ContainsKey(stPath) || _currentlyLoading.Contains(stPath))
+                return null;
+            if (!File.Exists(stPath))
+                return new FileNotFoundException(string.Format(Strings.CouldNotOpenLibrary, stDisplayName), stPath);
+            _currentlyLoading.Add(stPath);
+            IProject project = null;
+            try
+            {
+                bool bCompiled = IsCompiledLibrary(stPath);
+                Guid[] attributes = bCompiled
+                    ? new Guid[] { ProjectAttributes.Library, ProjectAttributes.CompiledLibrary, ProjectAttributes.ReadOnly }
+                    : new Guid[] { ProjectAttributes.Library, ProjectAttributes.ProvidesLanguageModel, ProjectAttributes.ReadOnly };
+                if (converterFactoryGuid != Guid.Empty)
+                {
+                    string stConverted = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString(), Path.GetFileNameWithoutExtension(stPath) + ".library");
+                    Directory.CreateDirectory(Path.GetDirectoryName(stConverted));
+                    project = SystemInstances.Engine.Projects.ImportProject(stPath, stConverted, converterFactoryGuid, attributes);
+                }
+                else
+                    project = SystemInstances.Engine.Projects.OpenProject(stPath, attributes);
+                if (bCompiled)
+                {
+                    ManagedLibraryNotLicensedException notLicensedException;
+                    ProvideLanguageModelForCompiledLibrary(project, stDisplayName, loadLMImmediately, out notLicensedException);
+                    if (notLicensedException != null)
+                    {
+                        project.Close();
+                        return notLicensedException;
+                    }
+                }
+                IProject primaryProject = SystemInstances.Engine.Projects.PrimaryProject;
+                IFileReference fr = primaryProject != null
+                    ? SystemInstances.Engine.FileReferenceManager.CreateExternalFile(null, primaryProject.Handle, Guid.Empty, false, Guid.Empty, stPath)
+                    : null;
+                if (fr != null)
+                    fr.DataChanged += OnFileReferenceDataChanged;
+                _projectHandles[stPath] = project.Handle;
+                _fileReferences[stPath] = fr;
+                return null;
+            }
+            catch (Exception ex)
+            {
+                if (project != null && !_projectHandles.ContainsKey(stPath))
+                    project.Close();
+                return ex;
+            }
+            finally
+            {
+                _currentlyLoading.Remove(stPath);
+            }
+        }
+    }
+}

@@ -1,0 +1,25 @@
+// Part of the stand-in for the platform: the application composer helpers for extensions (namespace
+// ACH): compile helpers; FindVar finds the variable that an instance path starts with in the
+// declaration of a function block (its signature in the precompile context of the primary project).
+using PELTELOR.ElreVia.Composer;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.LanguageModel;
+
+namespace ACH
+{
+    public static class CH
+    {
+        /// <summary>The variable of the block named by the path's first name, or null (also for an unknown block or no path).</summary>
+        public static IVariable FindVar(IDecl fb, IInstanceAccess access)
+        {
+            if (fb == null || access == null || access.Names.Count == 0)
+                return null;
+            IDeclPos pos = fb.Pos;
+            if (pos.ObjectGuid == System.Guid.Empty)
+                return null;
+            IPreCompileContext context = SystemInstances.LanguageModelMgr.GetPrecompileContext(System.Guid.Empty);
+            ISignature signature = context == null ? null : context.GetSignature(pos.ObjectGuid);
+            return signature == null ? null : signature[access.Names[0]];
+        }
+    }
+}

@@ -1,0 +1,92 @@
+// Part of the stand-in for the platform: the extension points of the application composer. An
+// extension ([TypeGuid] class) adds declaration sections to modules (its declaration creators read
+// them), sub-editors and data to module instances, generators, and views for scripts.
+using System;
+using System.Collections.Generic;
+
+namespace PELTELOR.ElreVia.Composer
+{
+    public interface IComposerExtension
+    {
+        IEnumerable<IInsertDeclSpec> InsertDeclSpecs { get; }
+        void SetDefaultModuleInstanceData(ISec defSec, IModuleInstanceObject mio);
+    }
+
+    public interface IComposerExtension2 : IComposerExtension
+    {
+        string ExtensionPrefix { get; }
+        IModuleInstanceSubeditorFactory[] SubeditorFactories { get; }
+        IModuleInstanceDataFactory[] InstanceDataFactories { get; }
+        IGeneratorFactory[] GeneratorFactories { get; }
+        /// <summary>The sections the extension declares and the creators that read them; null if none.</summary>
+        IDeclSpec DeclSpec { get; }
+        void SetComposerHelperClass(IComposerHelper helperClass);
+    }
+
+    public interface IComposerExtension3 : IComposerExtension2
+    {
+        IEnumerable<object> GetScriptObjectExtender(IModuleInstanceObject mio);
+        IEnumerable<object> GetScriptModuleExtender(IModule md);
+    }
+
+    public interface IModuleInstanceSubeditorFactory
+    {
+    }
+
+    public interface IModuleInstanceDataFactory
+    {
+    }
+
+    /// <summary>A generator that the composer's generate run creates and runs.</summary>
+    public interface IGeneratorFactory
+    {
+        string Name { get; }
+        IGenerator CreateGenerator();
+    }
+
+    public interface IGenerator
+    {
+        /// <summary>Generates for the module instances of the project.</summary>
+        void Generate(int nProjectHandle);
+    }
+
+    public interface IInsertDeclSpec
+    {
+    }
+
+    public interface IDeclSpec
+    {
+        IList<IExtensionDeclCreator> Creators { get; }
+    }
+
+    /// <summary>Reads the extension's declaration from a module declaration.</summary>
+    public interface IExtensionDeclCreator
+    {
+        string Id { get; }
+        IExtensionDecl Read(IMDecl mdcl);
+    }
+
+    /// <summary>A module declaration as written: the module, the function block implementing it, its sections.</summary>
+    public interface IMDecl
+    {
+        string Name { get; }
+        IDecl ImplementedBy { get; }
+        IList<ISec> Secs { get; }
+    }
+
+    /// <summary>A section "SEC Name [: Target] ... END_SEC" with its definitions and sub-sections.</summary>
+    public interface ISec
+    {
+        string Name { get; }
+        string Target { get; }
+        IList<IDef> Defs { get; }
+        IList<ISec> Secs { get; }
+    }
+
+    /// <summary>A definition "Name := Value;" of a section.</summary>
+    public interface IDef
+    {
+        string Name { get; }
+        string Value { get; }
+    }
+}

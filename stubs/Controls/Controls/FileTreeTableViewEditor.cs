@@ -1,0 +1,55 @@
+// Part of the stand-in for the platform: a cell editor that picks a file in an open-file dialog
+// (part 027's library mapping, part 121's style images).
+using System;
+using System.Windows.Forms;
+
+namespace PELTELOR.ElreVia.Controls.Controls
+{
+    public class FileTreeTableViewEditor : ITreeTableViewEditor
+    {
+        private readonly string _stFilter;
+        private readonly string _stTitle;
+
+        public FileTreeTableViewEditor(string stFilter, string stTitle)
+        {
+            _stFilter = stFilter;
+            _stTitle = stTitle;
+        }
+
+        /// <summary>The guid names the folder that the dialog remembers; the stand-in remembers none.</summary>
+        public FileTreeTableViewEditor(string stFilter, string stTitle, Guid lastFolderGuid)
+            : this(stFilter, stTitle)
+        {
+        }
+
+        /// <summary>A text box with the cell's path; the path the user picks in the dialog completes the edit.</summary>
+        public virtual Control BeginEdit(TreeTableViewNode node, int nColumnIndex, char cImmediate, ref bool bEditComplete)
+        {
+            TextBox textBox = new TextBox();
+            object value = node.CellValues[nColumnIndex];
+            textBox.Text = value == null ? string.Empty : value.ToString();
+            using (OpenFileDialog dialog = new OpenFileDialog())
+            {
+                dialog.Filter = _stFilter;
+                dialog.Title = _stTitle;
+                dialog.FileName = textBox.Text;
+                if (dialog.ShowDialog() == DialogResult.OK)
+                {
+                    textBox.Text = dialog.FileName;
+                    bEditComplete = true;
+                }
+            }
+            return textBox;
+        }
+
+        public virtual object AcceptEdit(TreeTableViewNode node, Control control)
+        {
+            return control.Text;
+        }
+
+        public virtual bool OneClickEdit(TreeTableViewNode node, int nColumnIndex)
+        {
+            return false;
+        }
+    }
+}

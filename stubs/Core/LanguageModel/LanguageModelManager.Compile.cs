@@ -1,0 +1,202 @@
+// Part of the stand-in for the platform: the compiler's build of an application, as far as the build
+// commands use it. It checks the bodies of the application's POUs and methods against the declarations
+// of its precompile context (a name that nothing declares is an error at its line) and writes the result
+// to the build messages; it makes no code. It also compares the signatures of two library versions.
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Xml;
+using PELTELOR.ElreVia.Core.Messages;
+using PELTELOR.ElreVia.Core.Objects;
+
+namespace PELTELOR.ElreVia.Core.LanguageModel
+{
+    public partial class LanguageModelManager : ILanguageModelManager20
+    {
+        /// <summary>The messages of each application's last compile.</summary>
+        private readonly Dictionary<Guid, IMessage[]> _compilerMessages = new Dictionary<Guid, IMessage[]>();
+
+        /// <summary>A line of a body starts with the pragma {p ID} that gives the line's id.</summary>
+        private static readonly Regex LINE_MARKER = new Regex(@"\{p (\d+)\}");
+
+        public bool Compile(Guid applicationGuid)
+        {
+            BeforeCompileEventArgs before = new BeforeCompileEventArgs(applicationGuid);
+            CompileEventHandler beforeCompile = BeforeCompile;
+            if (beforeCompile != null)
+                beforeCompile(this, before);
+
+            List<IMessage> messages = new List<IMessage>(before.Messages);
+            PreCompileContext context = PreCompileContext.Build(applicationGuid);
+            IObjectManager objectManager = SystemInstances.ObjectMgr;
+            foreach (IProject project in SystemInstances.Engine.Projects.Projects)
+            {
+                if (applicationGuid == Guid.Empty ? !project.Primary : !objectManager.ExistsObject(project.Handle, applicationGuid))
+                    continue;
+                foreach (Guid objectGuid in objectManager.GetAllObjects(project.Handle))
+                {
+                    if (!IsExcludedFromBuild(project.Handle, objectGuid))
+                        messages.AddRange(CheckBodies(context, project.Handle, objectGuid, applicationGuid));
+                }
+            }
+            _compilerMessages[applicationGuid] = messages.ToArray();
+
+            IMessageStorage storage = SystemInstances.MessageStorage;
+            BuildMessageCategory category = new BuildMessageCategory();
+            storage.ClearMessages(category);
+            string stApplication = applicationGuid == Guid.Empty ? string.Empty : GetApplicationNameByGuid(applicationGuid, true);
+            storage.AddMessage(category, new CompilerMessage(string.Format("------ Build started: Application: {0} -------", stApplication), Severity.Text));
+            foreach (IMessage message in messages)
+                storage.AddMessage(category, message);
+            int nErrors = messages.Count(m => (m.Severity & (Severity.Error | Severity.FatalError)) != 0);
+            int nWarnings = messages.Count(m => m.Severity == Severity.Warning);
+            storage.AddMessage(category, new CompilerMessage(string.Format("Compile complete -- {0} errors, {1} warnings", nErrors, nWarnings), Severity.Text));
+
+            CompileEventHandler afterCompile = AfterCompile;
+            if (afterCompile != null)
+                afterCompile(this, new CompileEventArgs(applicationGuid));
+            return nErrors == 0;
+        }
+
+        public void ClearAll()
+        {
+            EventHandler beforeClearAll = BeforeClearAll;
+            if (beforeClearAll != null)
+                beforeClearAll(this, EventArgs.Empty);
+            _compilerMessages.Clear();
+            SystemInstances.MessageStorage.ClearMessages(new BuildMessageCategory());
+        }
+
+        public IMessage[] GetCompilerMessages(Guid applicationGuid)
+        {
+            IMessage[] messages;
+            return _compilerMessages.TryGetValue(applicationGuid, out messages) ? messages : null;
+        }
+
+        /// <summary>An error for each name in the bodies of the object's language model that nothing
+        /// declares, at the line (and column) where it is used.</summary>
+        private static IEnumerable<IMessage> CheckBodies(PreCompileContext context, int nProjectHandle, Guid objectGuid, Guid applicationGuid)
+        {
+            List<IMessage> messages = new List<IMessage>();
+            IMetaObjectStub mos = SystemInstances.ObjectMgr.GetMetaObjectStub(nProjectHandle, objectGuid);
+            if (mos == null || !typeof(ILanguageModelProvider).IsAssignableFrom(mos.ObjectType))
+                return messages;
+            XmlDocument document = new XmlDocument();
+            try
+            {
+                document.LoadXml(((ILanguageModelProvider)SystemInstances.ObjectMgr.GetObjectToRead(nProjectHandle, objectGuid).Object).GetLanguageModel() ?? string.Empty);
+            }
+            catch (Exception)
+            {
+                return messages;
+            }
+            string stApplication = document.DocumentElement.GetAttribute("application-id");
+            if (stApplication.Length > 0 && (applicationGuid == Guid.Empty || new Guid(stApplication) != applicationGuid))
+                return messages;
+            foreach (XmlElement element in document.DocumentElement.ChildNodes.OfType<XmlElement>())
+            {
+                XmlElement body = element["body"];
+                if ((element.Name != "pou" && element.Name != "method") || body == null)
+                    continue;
+                ISignature signature = context.GetSignature(XmlConvert.ToGuid(element.GetAttribute("id")));
+                if (signature == null)
+                    continue;
+                ISignature parent = signature.ParentObjectGuid != Guid.Empty ? context.GetSignature(signature.ParentObjectGuid) : null;
+                string stPOU = parent != null ? parent.OrgName : signature.OrgName;
+                string stAction = parent != null ? signature.OrgName : null;
+                string[] lines = LINE_MARKER.Split(body.InnerText);
+                // Split gives the text before the first marker, then each line's id and its text.
+                for (int i = 1; i + 1 < lines.Length; i += 2)
+                {
+                    foreach (IDeclarationInfo unknown in context.ParseForUnknownIdentifiers(lines[i + 1], stPOU, stAction))
+                    {
+                        Match match = Regex.Match(lines[i + 1], @"\b" + Regex.Escape(unknown.Name) + @"\b", RegexOptions.IgnoreCase);
+                        messages.Add(new CompilerMessage(string.Format("Identifier '{0}' not defined", unknown.Name), Severity.Error,
+                            nProjectHandle, mos.ObjectGuid, long.Parse(lines[i]), (short)(match.Success ? match.Index : 0), (short)unknown.Name.Length));
+                    }
+                }
+            }
+            return messages;
+        }
+
+        public string GetApplicationNameByGuid(Guid applicationGuid, bool bWithProject)
+        {
+            foreach (IProject project in SystemInstances.Engine.Projects.Projects)
+            {
+                if (SystemInstances.ObjectMgr.ExistsObject(project.Handle, applicationGuid))
+                {
+                    string stName = SystemInstances.ObjectMgr.GetMetaObjectStub(project.Handle, applicationGuid).Name;
+                    return bWithProject ? System.IO.Path.GetFileNameWithoutExtension(project.Path) + "." + stName : stName;
+                }
+            }
+            return null;
+        }
+
+        /// <summary>Nothing is compiled from uploaded bytes.</summary>
+        public IApplicationContent BuildApplicationContentFromUpload(byte[] content, bool bMotorolaByteOrder)
+        {
+            return null;
+        }
+
+        public void UpdateDownloadContextSynchWriteContext(Guid applicationGuid, bool bOnlineChange)
+        {
+        }
+
+        /// <summary>An error for each POU of the caller's context that the callee lacks or declares with
+        /// other inputs, outputs or in-outs (name and type).</summary>
+        public IMessage[] CheckLibraryCompatibility(IPreCompileContext caller, IPreCompileContext callee, bool bWarnings)
+        {
+            List<IMessage> messages = new List<IMessage>();
+            foreach (ISignature signature in caller.AllSignatures)
+            {
+                ISignature other = callee.GetSignature(signature.OrgName);
+                if (other == null)
+                    messages.Add(new CompilerMessage(string.Format("'{0}' is missing in the newer version", signature.OrgName), Severity.Error));
+                else if (Parameters(signature) != Parameters(other))
+                    messages.Add(new CompilerMessage(string.Format("The interface of '{0}' has changed", signature.OrgName), Severity.Error));
+            }
+            return messages.ToArray();
+        }
+
+        private static string Parameters(ISignature signature)
+        {
+            return string.Join(";", signature.Inputs.Concat(signature.Outputs).Concat(signature.InOuts)
+                .Select(v => v.OrgName.ToUpperInvariant() + ":" + (v.Type == null ? string.Empty : v.Type.ToString().ToUpperInvariant())));
+        }
+
+        /// <summary>A message of the compiler, at a position of an object or at none.</summary>
+        private class CompilerMessage : IMessage2
+        {
+            internal CompilerMessage(string stText, Severity severity)
+                : this(stText, severity, -1, Guid.Empty, -1, -1, 0)
+            {
+            }
+
+            internal CompilerMessage(string stText, Severity severity, int nProjectHandle, Guid objectGuid, long lPosition, short nOffset, short nLength)
+            {
+                Text = stText;
+                Severity = severity;
+                ProjectHandle = nProjectHandle;
+                ObjectGuid = objectGuid;
+                Position = lPosition;
+                PositionOffset = nOffset;
+                Length = nLength;
+            }
+
+            public string Text { get; private set; }
+            public Severity Severity { get; private set; }
+            public int ProjectHandle { get; private set; }
+            public Guid ObjectGuid { get; private set; }
+            public long Position { get; private set; }
+            public short PositionOffset { get; private set; }
+            public short Length { get; private set; }
+
+            public Color FontColor
+            {
+                get { return Color.Empty; }
+            }
+        }
+    }
+}

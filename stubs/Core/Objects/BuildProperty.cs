@@ -1,0 +1,31 @@
+// Part of the stand-in for the platform: the build property {24568A24-...} of an object (kept by its
+// meta object and saved with it): whether the object is left out of the build, whether it may call
+// system functions.
+using PELTELOR.ElreVia.Core.Components;
+
+namespace PELTELOR.ElreVia.Core.Objects
+{
+    [TypeGuid("{24568A24-C491-472c-A21F-EE5D33859FAB}")]
+    [StorageVersion("3.3.0.0")]
+    public class BuildProperty : GenericObject2, IBuildProperty
+    {
+        [DefaultSerialization("ExcludeFromBuild")]
+        [StorageVersion("3.3.0.0")]
+        private bool _bExcludeFromBuild;
+
+        [DefaultSerialization("EnableSystemCall")]
+        [StorageVersion("3.3.0.0")]
+        private bool _bEnableSystemCall;
+
+        public bool ExcludeFromBuild
+        {
+            get { return _bExcludeFromBuild; }
+        }
+
+        public bool EnableSystemCall
+        {
+            get { return _bEnableSystemCall; }
+            set { _bEnableSystemCall = value; }
+        }
+    }
+}

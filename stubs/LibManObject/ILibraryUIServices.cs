@@ -1,0 +1,12 @@
+// Part of the stand-in for the platform: the library dialogs offered as a service (part 083's
+// LibraryUIServices).
+using System.Windows.Forms;
+
+namespace PELTELOR.ElreVia.LibManObject
+{
+    public interface ILibraryUIServices
+    {
+        /// <summary>The display name of the library the user picks, or null.</summary>
+        string SelectLibrary(IWin32Window owner, string stFilter, string stTitle);
+    }
+}

@@ -1,0 +1,42 @@
+// Part of the stand-in for the platform: the implicit flags of an SFC chart (SFCInit, SFCReset, ...) that
+// the SFC object (part 117) declares and uses; the value indexes the flag tables of part 117
+// (FlagDefinition.FLAGS_VARIABLE), 12 being their sentinel. The sfc... names are the same fourteen flags
+// as the SFC properties store them.
+namespace PELTELOR.ElreVia.SFCObject
+{
+    public enum Flags
+    {
+        EnableLimit = 0,
+        Init = 1,
+        Reset = 2,
+        QuitError = 3,
+        Pause = 4,
+        Error = 5,
+        Trans = 6,
+        ErrorStep = 7,
+        ErrorPOU = 8,
+        CurrentStep = 9,
+        Tip = 10,
+        TipMode = 11,
+        MaxFlags = 12,
+        ErrorAnalyzation = 13,
+        ErrorAnalyzationTable = 14,
+        SFCErrorAnalyzation = ErrorAnalyzation,
+        SFCErrorAnalyzationTable = ErrorAnalyzationTable,
+
+        sfcTransitionNameRelation = EnableLimit,
+        sfcFixIndentation = Init,
+        sfcExceptionReset = Reset,
+        sfcDependencies = QuitError,
+        sfcAliasSubCall = Pause,
+        sfcTransitionClassic = Error,
+        sfcOptimizeForCodegenerator = Trans,
+        sfcChangeNamingConvention = ErrorStep,
+        sfcSupervision = ErrorPOU,
+        sfcTransitionPrefix = CurrentStep,
+        sfcTransitionPostfix = Tip,
+        sfcWriteStepTimeElements = TipMode,
+        sfcErrorAnalyzation = ErrorAnalyzation,
+        sfcErrorAnalyzationTable = ErrorAnalyzationTable
+    }
+}

@@ -1,0 +1,59 @@
+// Part of the stand-in for the platform: a path of names (a device path, an instance path), kept as
+// its components and written with a separator.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace PELTELOR.ElreVia.Utilities
+{
+    public class DPath
+    {
+        private readonly List<string> m_components;
+
+        public DPath()
+        {
+            m_components = new List<string>();
+        }
+
+        public DPath(IEnumerable<string> components)
+        {
+            m_components = new List<string>(components);
+        }
+
+        /// <summary>The path of the text split at the separator; an empty text is the empty path.</summary>
+        public DPath(string stPath, char separator)
+        {
+            m_components = string.IsNullOrEmpty(stPath) ? new List<string>() : new List<string>(stPath.Split(separator));
+        }
+
+        public DPath(string stPath) : this(stPath, '.')
+        {
+        }
+
+        public IList<string> Components
+        {
+            get { return m_components; }
+        }
+
+        public string ToString(string stSeparator)
+        {
+            return string.Join(stSeparator, m_components);
+        }
+
+        public override string ToString()
+        {
+            return ToString(".");
+        }
+
+        public override bool Equals(object obj)
+        {
+            DPath other = obj as DPath;
+            return other != null && m_components.SequenceEqual(other.m_components);
+        }
+
+        public override int GetHashCode()
+        {
+            return ToString().GetHashCode();
+        }
+    }
+}

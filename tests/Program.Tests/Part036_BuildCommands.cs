@@ -1,0 +1,191 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using PELTELOR.ElreVia.BuildCommands;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Commands;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.Core.Messages;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.Views;
+using PELTELOR.ElreVia.POUObject;
+using PELTELOR.ElreVia.ScriptEngine;
+using PELTELOR.ElreVia.STObject;
+using Xunit;
+
+namespace Program.Tests
+{
+    /// <summary>
+    /// Part 036, the Build menu: build and clean through the script driver of part 039 (the stand-in
+    /// compiler checks the ST bodies and writes the Build messages), the commands in the Build menu and
+    /// in batch, and the Intel HEX records of HexFile.
+    /// </summary>
+    public class Part036_BuildCommands : IDisposable
+    {
+        private static readonly Guid BuildCategoryGuid = new Guid("{97F48D64-A2A3-4856-B640-75C046E37EA9}");
+
+        private readonly LanguageObjectProject _project = new LanguageObjectProject();
+
+        public void Dispose()
+        {
+            _project.Dispose();
+        }
+
+        private static IMessage[] BuildMessages()
+        {
+            IMessageCategory category = SystemInstances.MessageStorage.Categories.FirstOrDefault(c => TypeGuidAttribute.FromObject(c).Guid == BuildCategoryGuid);
+            return category == null ? new IMessage[0] : SystemInstances.MessageStorage.GetMessages(category);
+        }
+
+        private void SetBody(Guid pou, string stBody)
+        {
+            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_project.Project.Handle, pou);
+            ((ISTImplementationObject)((IPOUObject)mo.Object).Implementation).TextDocument.Text = stBody;
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+        }
+
+        /// <summary>Runs the script in an executor of the script engine with all drivers, as 039's tests do.</summary>
+        private static void RunScript(string stSource)
+        {
+            IScriptExecutor executor = ((IScriptEngine)SystemInstances.Get(typeof(IScriptEngine).FullName)).CreateScriptExecutor();
+            executor.LoadDrivers();
+            string stPath = Path.Combine(Path.GetTempPath(), "part036_" + Guid.NewGuid().ToString("N") + ".py");
+            File.WriteAllText(stPath, stSource);
+            try
+            {
+                executor.ExecuteFile(stPath);
+            }
+            finally
+            {
+                File.Delete(stPath);
+            }
+        }
+
+        [Fact]
+        public void ConsoleBuildReportsSuccessOrThePousErrorAndCleanAllClearsThem()
+        {
+            Guid pou = _project.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\n\tx : INT;\nEND_VAR\n");
+            SetBody(pou, "x := x + 1;");
+            const string stBuild = "projects.primary.find('Application', True)[0].build()\n";
+
+            RunScript(stBuild);
+            Assert.Equal("Compile complete -- 0 errors, 0 warnings", BuildMessages().Last().Text);
+
+            SetBody(pou, "x := 1;\nx := undeclared;");
+            RunScript(stBuild);
+            IMessage error = BuildMessages().Single(m => m.Severity == Severity.Error);
+            Assert.Equal("Identifier 'undeclared' not defined", error.Text);
+            Assert.Equal(pou, error.ObjectGuid);
+            Assert.Equal(5, ((IMessage2)error).PositionOffset);
+            Assert.Equal("Compile complete -- 1 errors, 0 warnings", BuildMessages().Last().Text);
+
+            RunScript("projects.primary.clean_all()\n");
+            Assert.Empty(BuildMessages());
+        }
+
+        [Fact]
+        public void BuildCommandsAreInTheBuildMenuAndInBatch()
+        {
+            string[][] batch = {
+                new[] { "project", "buildactiveapp" }, new[] { "project", "rebuildactiveapp" }, new[] { "project", "cleanactiveapp" },
+                new[] { "project", "cleanall" }, new[] { "project", "checkall" }, new[] { "project", "generatecodeactiveapp" },
+                new[] { "project", "generatehexfileactiveapp" }, new[] { "project", "checklibrarycompatibility" } };
+            Type[] types = { typeof(BuildActiveApplicationCommand), typeof(RebuildActiveApplicationCommand), typeof(CleanActiveApplicationCommand),
+                typeof(CleanAllCommand), typeof(CheckAll), typeof(GenerateCodeForActiveApplicationCommand),
+                typeof(GenerateHexFileForActiveApplicationCommand), typeof(CheckLibraryCompatibility) };
+            Assert.Equal(types, batch.Select(words => SystemInstances.Engine.CommandManager.GetBatchCommand(words).GetType()));
+
+            using (MainFrame frame = new MainFrame())
+            {
+                ToolStripMenuItem menu = frame.Menus.Single(m => m.Text == "Build");
+                Assert.Equal(types.Concat(new[] { typeof(GenerateRuntimeSystemFilesCommand) }).Select(t => t.Name).OrderBy(n => n),
+                    menu.DropDownItems.OfType<ToolStripMenuItem>().Select(i => i.Tag.GetType().Name).OrderBy(n => n));
+
+                // Picking Build in the menu builds the active application.
+                _project.Project.ActiveApplication = _project.Application;
+                menu.DropDownItems.OfType<ToolStripMenuItem>().Single(i => i.Tag is BuildActiveApplicationCommand).PerformClick();
+                Assert.Equal("Compile complete -- 0 errors, 0 warnings", BuildMessages().Last().Text);
+            }
+            Assert.Throws<BatchWrongArgumentTypeException>(() => new BuildActiveApplicationCommand().ExecuteBatch(new[] { "x" }));
+        }
+
+        [Fact]
+        public void ScriptGeneratesTheRuntimeSystemFilesOfThePoolsPous()
+        {
+            Guid fb = _project.Add(LanguageObjectProject.PouFactory, Guid.Empty, "Scale", Guid.Empty.ToString(), LanguageObjectProject.StFactory.ToString(),
+                string.Empty, "FUNCTION_BLOCK Scale\nVAR_INPUT\n\tin : INT;\nEND_VAR\nVAR_OUTPUT\n\tout : DINT;\nEND_VAR\n", "0");
+            string stFolder = Path.Combine(Path.GetDirectoryName(_project.Project.Path), "rts");
+
+            RunScript("projects.primary.generate_runtime_system_files('rts', True, True)\n");
+
+            string stName = Path.GetFileNameWithoutExtension(_project.Project.Path);
+            string stM4 = File.ReadAllText(Path.Combine(stFolder, stName + "Itf.m4"));
+            Assert.Contains("\tRTS_IEC_INT in;\t/* VAR_INPUT */\n\tRTS_IEC_DINT out;\t/* VAR_OUTPUT */\n} scale_struct;", stM4);
+            Assert.Contains("DEF_API(`void',`CDECL',`scale',`(scale_struct *p)',1,0,0)", stM4);
+            Assert.Contains("void CDECL CDECL_EXT scale(scale_struct *p)", File.ReadAllText(Path.Combine(stFolder, stName + ".c")));
+        }
+
+        private class Location : IDataLocation
+        {
+            public ushort Area { get; set; }
+            public int Offset { get; set; }
+            public bool IsRelativ { get { return false; } }
+            public bool IsBitLocation { get { return false; } }
+            public byte BitNr { get { return 0; } }
+            public bool IsEqual(IDataLocation location) { return location.Area == Area && location.Offset == Offset; }
+        }
+
+        private class CodePiece : ICodePiece2
+        {
+            public IDataLocation Destination { get; set; }
+            public byte[] Code { get; set; }
+            public int Length { get { return Code.Length; } }
+        }
+
+        /// <summary>The stand-in download info: the areas and code pieces only.</summary>
+        private class DownloadInfo : IDownloadInfo
+        {
+            public Guid CodeId { get { return Guid.Empty; } }
+            public Guid DataId { get { return Guid.Empty; } }
+            public IArea[] Areas { get; set; }
+            public ICodePiece[] CodePieces { get; set; }
+            public IExternalReference[] ExternalReferences { get { return new IExternalReference[0]; } }
+            public IDataLocation CodeInitLocation { get { return null; } }
+            public IDataLocation GlobalInitPointerLocation { get { return null; } }
+            public IDataLocation GlobalExitPointerLocation { get { return null; } }
+            public IDataLocation RelocCodeLocation { get { return null; } }
+            public IDataLocation DownloadPOUPointerLocation { get { return null; } }
+        }
+
+        [Fact]
+        public void HexFileWritesTheCodePiecesAsIntelHexRecordsWithValidChecksums()
+        {
+            byte[] first = Enumerable.Range(1, 20).Select(i => (byte)i).ToArray();
+            DownloadInfo dli = new DownloadInfo
+            {
+                Areas = new IArea[] { new Area(0, AreaFlags.None, 0x1FFF0, 0x100) },
+                CodePieces = new ICodePiece[] {
+                    new CodePiece { Destination = new Location { Area = 0, Offset = 0 }, Code = first },
+                    new CodePiece { Destination = new Location { Area = 0, Offset = 0x20 }, Code = new byte[] { 0xAB, 0xCD } } }
+            };
+            StringWriter writer = new StringWriter();
+
+            // The application has no online application here, so no boot project follows the code.
+            Assert.False(new HexFile(dli, null, Guid.NewGuid(), writer).Dump());
+
+            string[] lines = writer.ToString().Split(new[] { '\n', '\r' }, StringSplitOptions.RemoveEmptyEntries);
+            Assert.Equal(new[] {
+                ":020000040001F9", ":020000040001F9",
+                ":10FFF0000102030405060708090A0B0C0D0E0F1079",
+                ":020000040002F8", ":0400000011121314B2", ":02001000ABCD76" }, lines);
+            foreach (string line in lines)
+            {
+                byte[] bytes = Enumerable.Range(0, (line.Length - 1) / 2).Select(i => Convert.ToByte(line.Substring(1 + 2 * i, 2), 16)).ToArray();
+                Assert.Equal(0, bytes.Sum(b => b) % 256);
+            }
+        }
+    }
+}

@@ -1,0 +1,157 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Commands;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Messages;
+using PELTELOR.ElreVia.Core.Views;
+using PELTELOR.ElreVia.ScriptEngine;
+using Xunit;
+
+namespace Program.Tests
+{
+    /// <summary>
+    /// Parts 056 and 048: File > Project Information opens the dialog over the project's project
+    /// information object; what is typed there is what the scripts' get_project_info() reads, and
+    /// with the accessors on the project gets the generated functions (GetTitle, ...).
+    /// </summary>
+    public class Part056_ProjectInfoEditor : IDisposable
+    {
+        static readonly Guid ProjectInfoCommand = new Guid("{4581A3AE-8888-4afa-8C65-4DB81CB66597}");
+        static readonly Guid ScriptCategoryGuid = new Guid("{194B48A9-AB51-43ae-B9A9-51D3EDAADDF3}");
+
+        readonly string _stFolder = Path.Combine(Path.GetTempPath(), "p056_" + Guid.NewGuid().ToString("N"));
+        readonly MainFrame _frame;
+        readonly MessageRecorder _messages = new MessageRecorder();
+        readonly IMessageService _original;
+
+        public Part056_ProjectInfoEditor()
+        {
+            Platform.Start();
+            Directory.CreateDirectory(_stFolder);
+            _frame = new MainFrame();
+            SystemInstances.Engine.Frame = _frame;
+            _original = SystemInstances.Engine.MessageService;
+            ((IEngine2)SystemInstances.Engine).SetMessageService(_messages);
+        }
+
+        public void Dispose()
+        {
+            ((IEngine2)SystemInstances.Engine).SetMessageService(_original);
+            foreach (IProject project in SystemInstances.Engine.Projects.Projects)
+                project.Close();
+            SystemInstances.Engine.Frame = null;
+            _frame.Dispose();
+            Directory.Delete(_stFolder, true);
+        }
+
+        static T Field<T>(Form dialog, string stName)
+        {
+            return (T)dialog.GetType().GetField(stName, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dialog);
+        }
+
+        /// <summary>Runs the command as the menu does; its modal dialog is answered by handler.</summary>
+        static void RunWithDialog(ICommand command, Action<Form> handler)
+        {
+            Timer timer = new Timer { Interval = 200 };
+            timer.Tick += (s, e) =>
+            {
+                Form dialog = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal);
+                if (dialog != null)
+                    handler(dialog);
+            };
+            timer.Start();
+            try
+            {
+                command.ExecuteBatch(new string[0]);
+            }
+            finally
+            {
+                timer.Dispose();
+            }
+        }
+
+        /// <summary>Runs the script in an executor of the engine with all drivers; the texts it printed.</summary>
+        static List<string> RunScript(string stSource)
+        {
+            string stPath = Path.Combine(Path.GetTempPath(), "p056_" + Guid.NewGuid().ToString("N") + ".py");
+            File.WriteAllText(stPath, stSource);
+            IScriptExecutor executor = ((IScriptEngine)SystemInstances.Get(typeof(IScriptEngine).FullName)).CreateScriptExecutor();
+            executor.LoadDrivers();
+            List<string> texts = new List<string>();
+            MessageEventHandler handler = (category, message) =>
+            {
+                TypeGuidAttribute attribute = TypeGuidAttribute.FromObject(category);
+                if (attribute != null && attribute.Guid == ScriptCategoryGuid)
+                    texts.Add(message.Text);
+            };
+            SystemInstances.MessageStorage.MessageAdded += handler;
+            try
+            {
+                executor.ExecuteFile(stPath);
+            }
+            finally
+            {
+                SystemInstances.MessageStorage.MessageAdded -= handler;
+                File.Delete(stPath);
+            }
+            return texts;
+        }
+
+        [Fact]
+        public void ValuesTypedInProjectInformationAreReadByScriptsAndAccessorsAreGenerated()
+        {
+            IProject project = SystemInstances.Engine.Projects.CreateProject(_stFolder, "Info", ProjectAttributes.Primary);
+            ICommand command = (ICommand)ComponentManager.Singleton.CreateInstance(ProjectInfoCommand);
+            Assert.Equal(new[] { "file", "projectinfo" }, command.BatchCommand);
+
+            RunWithDialog(command, dialog =>
+            {
+                Field<TextBox>(dialog, "_titleTextBox").Text = "Line Control";
+                Field<TextBox>(dialog, "_companyTextBox").Text = "ACME";
+                Field<TextBox>(dialog, "_versionTextBox").Text = "1.2.3.4";
+                Field<CheckBox>(dialog, "_generateAccessorsCheckBox").Checked = true;
+                ((Button)dialog.AcceptButton).PerformClick();
+            });
+            project.Save();
+
+            List<string> texts = RunScript(
+                "info = projects.primary.get_project_info()\n" +
+                "print('%s|%s|%s|%s' % (info.title, info.company, info.version, info.generate_accessors))\n" +
+                "print(len(projects.primary.find('GetTitle', True)))\n");
+
+            Assert.Equal(new[] { "Line Control|ACME|1.2.3.4|True", "1" }, texts);
+        }
+
+        [Fact]
+        public void TitleWithAParenthesisIsRefusedAndTheDialogStaysOpen()
+        {
+            SystemInstances.Engine.Projects.CreateProject(_stFolder, "Refused", ProjectAttributes.Primary);
+            ICommand command = (ICommand)ComponentManager.Singleton.CreateInstance(ProjectInfoCommand);
+            List<bool> stayedOpen = new List<bool>();
+            RunWithDialog(command, dialog =>
+            {
+                TextBox title = Field<TextBox>(dialog, "_titleTextBox");
+                if (title.Text != "A(1)")
+                {
+                    title.Text = "A(1)";
+                    ((Button)dialog.AcceptButton).PerformClick();
+                    stayedOpen.Add(dialog.DialogResult == DialogResult.None);
+                }
+                else
+                {
+                    ((Button)dialog.CancelButton).PerformClick();
+                }
+            });
+
+            Assert.Equal(new[] { true }, stayedOpen);
+            Assert.Single(_messages.Errors);
+            List<string> texts = RunScript("print(projects.primary.get_project_info().title)\n");
+            Assert.Equal(new[] { "None" }, texts);
+        }
+    }
+}

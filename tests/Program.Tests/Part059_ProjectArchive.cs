@@ -1,0 +1,157 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Messages;
+using PELTELOR.ElreVia.ProjectArchive;
+using PELTELOR.ElreVia.ScriptEngine;
+using Xunit;
+
+namespace Program.Tests
+{
+    /// <summary>
+    /// Part 059, the project archive service behind the scripts' save_archive and open_archive
+    /// (part 039): a zip with the project and the items of the archive categories.
+    /// </summary>
+    public class Part059_ProjectArchive : IDisposable
+    {
+        private static readonly Guid ScriptCategoryGuid = new Guid("{194B48A9-AB51-43ae-B9A9-51D3EDAADDF3}");
+
+        /// <summary>An archive category whose items are texts kept by their ids.</summary>
+        [TypeGuid("{3C9A5E17-0B2D-4F6E-A8C1-7D4E2B9F6A03}")]
+        public class Part059TestCategory : IProjectArchiveCategory
+        {
+            internal static readonly Dictionary<string, string> Extracted = new Dictionary<string, string>();
+
+            public string Name { get { return "Part059 texts"; } }
+            public string Description { get { return Name; } }
+            public bool SelectByDefault { get { return false; } }
+            public IEnumerable<string> GetArchiveItemIds(int nProjectHandle) { return new string[0]; }
+            public string GetArchiveItemDisplayName(string stArchiveItemId) { return stArchiveItemId; }
+
+            public void SaveArchiveItem(int nProjectHandle, string stArchiveItemId, Stream stream)
+            {
+                byte[] data = Encoding.UTF8.GetBytes("text of " + stArchiveItemId);
+                stream.Write(data, 0, data.Length);
+            }
+
+            public bool ExtractArchiveItem(string stProjectFilePath, string stArchiveItemId, Stream stream, IExtractProjectArchiveNotifyHandler notifyHandler)
+            {
+                Extracted[stArchiveItemId] = new StreamReader(stream, Encoding.UTF8).ReadToEnd();
+                return true;
+            }
+
+            public void FinishArchiveItems(string stProjectFilePath, string[] stArchiveItemIds) { }
+        }
+
+        private class Item : IProjectArchiveItem
+        {
+            public IProjectArchiveCategory Category { get; set; }
+            public string Id { get; set; }
+        }
+
+        private readonly string _stFolder = Path.Combine(Path.GetTempPath(), "Part059_" + Guid.NewGuid().ToString("N"));
+
+        public Part059_ProjectArchive()
+        {
+            Platform.Start();
+            // The test assembly is no plug-in of the profile: its category is made known to the
+            // component manager, which the service asks for the categories of an archive's entries.
+            if (ComponentManager.Singleton.GetPlugInType(new Guid("{3C9A5E17-0B2D-4F6E-A8C1-7D4E2B9F6A03}")) == null)
+            {
+                PlugInCache cache = ComponentManager.Singleton.PlugInCache;
+                typeof(PlugInCache).GetMethod("AddTypes", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(cache, new object[] { typeof(Part059TestCategory).Assembly, null });
+            }
+            Directory.CreateDirectory(_stFolder);
+        }
+
+        public void Dispose()
+        {
+            foreach (IProject project in SystemInstances.Engine.Projects.Projects)
+                project.Close();
+            Directory.Delete(_stFolder, true);
+        }
+
+        /// <summary>Runs the script in an executor of the engine with all drivers; the texts it printed.</summary>
+        private List<string> RunInProcess(string stSource)
+        {
+            IScriptExecutor executor = ((IScriptEngine)SystemInstances.Get(typeof(IScriptEngine).FullName)).CreateScriptExecutor();
+            executor.LoadDrivers();
+            List<string> texts = new List<string>();
+            MessageEventHandler handler = (category, message) =>
+            {
+                TypeGuidAttribute attribute = TypeGuidAttribute.FromObject(category);
+                if (attribute != null && attribute.Guid == ScriptCategoryGuid)
+                    texts.Add(message.Text);
+            };
+            string stScript = Path.Combine(_stFolder, "job.py");
+            File.WriteAllText(stScript, "folder = r'" + _stFolder + "'\n" + stSource);
+            SystemInstances.MessageStorage.MessageAdded += handler;
+            try
+            {
+                executor.ExecuteFile(stScript);
+            }
+            finally
+            {
+                SystemInstances.MessageStorage.MessageAdded -= handler;
+            }
+            return texts;
+        }
+
+        [Fact]
+        public void SavedArchiveOpensElsewhereWithTheSameObjects()
+        {
+            List<string> texts = RunInProcess(
+                "from System.IO import Path, Directory\n" +
+                "p = projects.create(Path.Combine(folder, 'A.project'), True)\n" +
+                "f = p.create_folder('Folder1')\n" +
+                "f.create_folder('Inner')\n" +
+                "p.save()\n" +
+                "p.save_archive(Path.Combine(folder, 'A.projectarchive'))\n" +
+                "p.close()\n" +
+                "Directory.CreateDirectory(Path.Combine(folder, 'elsewhere'))\n" +
+                "q = projects.open_archive(Path.Combine(folder, 'A.projectarchive'), Path.Combine(folder, 'elsewhere', 'B.project'), True, None)\n" +
+                "print('opened ' + Path.GetFileName(q.path))\n" +
+                "print(', '.join([c.get_name(False) for c in q.find('Folder1', True)[0].get_children(False)]))\n" +
+                "print(', '.join([c.get_name(False) for c in q.get_children(False)]))\n");
+
+            Assert.Equal("opened B.project", texts[0]);
+            Assert.Equal("Inner", texts[1]);
+            Assert.Contains("Folder1", texts[2].Split(new[] { ", " }, StringSplitOptions.None));
+            Assert.True(File.Exists(Path.Combine(_stFolder, "elsewhere", "B.project")));
+        }
+
+        [Fact]
+        public void ItemIdsWithPercentAndInvalidFileNameCharsComeBackAsTheyWere()
+        {
+            IProject project = SystemInstances.Engine.Projects.CreateProject(_stFolder, "Items", ProjectAttributes.Primary);
+            ProjectArchiveService service = new ProjectArchiveService();
+            Part059TestCategory category = new Part059TestCategory();
+            string[] ids = { "50%/half", "plain" };
+            MemoryStream archive = new MemoryStream();
+
+            Assert.True(service.CreateArchiveFile(project.Handle, false, ids.Select(id => (IProjectArchiveItem)new Item { Category = category, Id = id }).ToList(), null, "a comment", archive));
+
+            using (ZipArchive zip = new ZipArchive(new MemoryStream(archive.ToArray()), ZipArchiveMode.Read))
+                Assert.Contains(@"{3c9a5e17-0b2d-4f6e-a8c1-7d4e2b9f6a03}\50%25%2Fhalf", zip.Entries.Select(e => e.FullName));
+            archive.Position = 0;
+            string stProjectName, stComment;
+            IEnumerable<IProjectArchiveItem> items;
+            IEnumerable<string> additionalFiles;
+            service.LoadArchiveFile(archive, out stProjectName, out items, out additionalFiles, out stComment);
+            Assert.Null(stProjectName);
+            Assert.Equal("a comment", stComment);
+            Assert.Equal(ids, items.Select(i => i.Id).ToArray());
+
+            archive.Position = 0;
+            Part059TestCategory.Extracted.Clear();
+            Assert.True(service.ExtractArchiveFile(archive, null, items, new Dictionary<string, string>(), null));
+            Assert.Equal("text of 50%/half", Part059TestCategory.Extracted["50%/half"]);
+        }
+    }
+}
