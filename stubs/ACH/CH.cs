@@ -17,9 +17,22 @@ namespace ACH
             IDeclPos pos = fb.Pos;
             if (pos.ObjectGuid == System.Guid.Empty)
                 return null;
-            IPreCompileContext context = SystemInstances.LanguageModelMgr.GetPrecompileContext(System.Guid.Empty);
+            IPreCompileContext context = ContextOf(pos.ProjectHandle, pos.ObjectGuid);
             ISignature signature = context == null ? null : context.GetSignature(pos.ObjectGuid);
             return signature == null ? null : signature[access.Names[0]];
+        }
+
+        /// <summary>The precompile context that holds the object's signature: that of the nearest ancestor
+        /// (an application) whose context has it, else the context outside any application.</summary>
+        public static IPreCompileContext ContextOf(int nProjectHandle, System.Guid objectGuid)
+        {
+            for (System.Guid guid = objectGuid; guid != System.Guid.Empty; guid = SystemInstances.ObjectMgr.GetMetaObjectStub(nProjectHandle, guid).ParentObjectGuid)
+            {
+                IPreCompileContext context = SystemInstances.LanguageModelMgr.GetPrecompileContext(guid);
+                if (context != null && context.GetSignature(objectGuid) != null)
+                    return context;
+            }
+            return SystemInstances.LanguageModelMgr.GetPrecompileContext(System.Guid.Empty);
         }
     }
 }

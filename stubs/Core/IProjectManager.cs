@@ -101,6 +101,9 @@ namespace PELTELOR.ElreVia.Core
         /// <summary>Opens the project file (ProjectAttributes say how it is used).</summary>
         IProject OpenProject(string stPath, params Guid[] attributes);
 
+        /// <summary>Opens the project file as the library project of that id (its Id).</summary>
+        IProject OpenProject(string stPath, string stId, params Guid[] attributes);
+
         /// <summary>Converts the foreign project file stPath with the converter of the factory into the
         /// new project stOutputPath.</summary>
         IProject ImportProject(string stPath, string stOutputPath, Guid converterFactoryGuid, params Guid[] attributes);

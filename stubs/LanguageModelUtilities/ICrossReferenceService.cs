@@ -49,7 +49,10 @@ namespace PELTELOR.ElreVia.LanguageModelUtilities
         /// needs the namespace, or shadowed by another declaration (part 111 renames by them).</summary>
         Simple = 4,
         Extended = 8,
-        Shadow = 16
+        Shadow = 16,
+        /// <summary>The SFC object's names of the same flags (part 117): the plain name, a part of a qualified
+        /// name, a shadowing declaration.</summary>
+        Full = Simple, NamePart = Extended, ShadowConflict = Shadow
     }
 
     public interface ICrossReferenceService

@@ -20,6 +20,9 @@ namespace PELTELOR.ElreVia.LibManObject
         /// <summary>The item of that id, or null.</summary>
         ILibManItem Find(long nItemId);
         void Remove(ILibManItem item);
+
+        /// <summary>Removes the item of the id.</summary>
+        void Remove(long nItemId);
     }
 
     public interface ILibManItem : ICloneable

@@ -6,6 +6,8 @@ namespace PELTELOR.ElreVia.LibManObject
 {
     public interface ILibraryLoader
     {
+        /// <summary>Puts the library of the display name into the library manager of the application.</summary>
+        void LoadLibrary(string stDisplayName, int nProjectHandle, Guid applicationObjectGuid, bool bSystemLibrary);
     }
 
     public interface ILibraryLoader2 : ILibraryLoader { }

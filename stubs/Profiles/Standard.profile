@@ -79,3 +79,4 @@ PELTELOR.ElreVia.ProjectArchive
 PELTELOR.ElreVia.LibManObject
 ApplicationComposerAlarmGenerator
 PELTELOR.ElreVia.ScriptDriverApplicationComposer
+PELTELOR.ElreVia.ScriptDriverLibManObject

@@ -1,7 +1,7 @@
 // Part of the stand-in for the platform: the implicit flags of an SFC chart (SFCInit, SFCReset, ...) that
 // the SFC object (part 117) declares and uses; the value indexes the flag tables of part 117
 // (FlagDefinition.FLAGS_VARIABLE), 12 being their sentinel. The sfc... names are the same fourteen flags
-// as the SFC properties store them.
+// as the SFC properties store them; the other spellings are those of part 117's collectors.
 namespace PELTELOR.ElreVia.SFCObject
 {
     public enum Flags
@@ -23,6 +23,15 @@ namespace PELTELOR.ElreVia.SFCObject
         ErrorAnalyzationTable = 14,
         SFCErrorAnalyzation = ErrorAnalyzation,
         SFCErrorAnalyzationTable = ErrorAnalyzationTable,
+
+        // The spellings of the implementation collector of part 117.
+        InitFlag = Init, ResetFlag = Reset, PauseFlag = Pause, QuitErrorFlag = QuitError,
+        SingleTip = Trans, TipEdge = Tip, ErrorTip = TipMode,
+
+        // The spellings of the declarations collector of part 117 (it declares each of the twelve once).
+        Timeout = EnableLimit, ActivateInit = Init, Restart = QuitError, Deactivate = Pause, Change = Trans,
+        DeactivateInit = ErrorStep, DeactivateReset = ErrorPOU, Compile = CurrentStep, Tips = Tip,
+        ActivateReset = TipMode, StepDeclAnalyze = ErrorAnalyzation, StepTableDeclAnalyze = ErrorAnalyzationTable,
 
         sfcTransitionNameRelation = EnableLimit,
         sfcFixIndentation = Init,

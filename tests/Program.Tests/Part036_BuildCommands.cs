@@ -68,7 +68,7 @@ namespace Program.Tests
         public void ConsoleBuildReportsSuccessOrThePousErrorAndCleanAllClearsThem()
         {
             Guid pou = _project.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\n\tx : INT;\nEND_VAR\n");
-            SetBody(pou, "x := x + 1;");
+            SetBody(pou, "IF x > 0 AND TRUE THEN\n\tx := x + 1; (* count *)\nELSE\n\tx := INT#0;\nEND_IF");
             const string stBuild = "projects.primary.find('Application', True)[0].build()\n";
 
             RunScript(stBuild);

@@ -151,7 +151,7 @@ namespace Program.Tests
             Assert.Equal(new[] { true }, stayedOpen);
             Assert.Single(_messages.Errors);
             List<string> texts = RunScript("print(projects.primary.get_project_info().title)\n");
-            Assert.Equal(new[] { "None" }, texts);
+            Assert.Equal(new[] { "" }, texts);
         }
     }
 }

@@ -109,8 +109,8 @@ namespace Program.Tests
             List<string> texts = RunInProcess(
                 "from System.IO import Path, Directory\n" +
                 "p = projects.create(Path.Combine(folder, 'A.project'), True)\n" +
-                "f = p.create_folder('Folder1')\n" +
-                "f.create_folder('Inner')\n" +
+                "p.create_folder('Folder1')\n" +
+                "p.find('Folder1', True)[0].create_folder('Inner')\n" +
                 "p.save()\n" +
                 "p.save_archive(Path.Combine(folder, 'A.projectarchive'))\n" +
                 "p.close()\n" +

@@ -34,7 +34,7 @@ namespace Program.Tests
             Directory.CreateDirectory(_stFolder);
             _frame = new MainFrame();
             SystemInstances.Engine.Frame = _frame;
-            _oldEolMarkers = TextEditorOptions["EolMarkers"];
+            _oldEolMarkers = TextEditorOptions.HasValue("EolMarkers", typeof(bool)) ? TextEditorOptions["EolMarkers"] : null;
         }
 
         public void Dispose()
@@ -81,7 +81,7 @@ namespace Program.Tests
             IProject project = SystemInstances.Engine.Projects.CreateProject(_stFolder, "Settings", ProjectAttributes.Primary);
             ICommand command = (ICommand)ComponentManager.Singleton.CreateInstance(WorkspaceCommand);
             Assert.True(((IStandardCommand)command).Enabled);
-            bool bNew = !(TextEditorOptions["EolMarkers"] as bool? ?? false);
+            bool bNew = !(_oldEolMarkers as bool? ?? false);
 
             Timer timer = new Timer { Interval = 200 };
             timer.Tick += (s, e) =>

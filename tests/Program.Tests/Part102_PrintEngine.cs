@@ -1,14 +1,15 @@
 using System;
 using System.Collections.Generic;
-using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Commands;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Options;
 using PELTELOR.ElreVia.Core.Views;
+using PELTELOR.ElreVia.NavigatorControl;
 using PELTELOR.ElreVia.PrintEngine;
 using PELTELOR.ElreVia.ScriptEngine;
 using Xunit;
@@ -83,19 +84,61 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void PrintPreviewOfAnStPou()
+        public void PrintPreviewOfAnStPouEndsInTheNoPrinterMessage()
         {
             Guid pou = _f.P.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\n\tx : INT;\nEND_VAR\n");
             _f.Open(pou);
+            Assert.True(SystemInstances.Engine.CommandManager.GetCommand(PrintPreview).Enabled);
             List<string> seen = WhenShown("OurPrintPreviewDialog", form => form.Close());
             ((ICommandManager2)SystemInstances.Engine.CommandManager).ExecuteStandardCommand(PrintPreview, false);
             EditorFrame.Pump();
-            Assert.Equal(new string[0], _messages.Errors);
-            Assert.Equal(new string[0], seen.ToArray());
+            // The page setup of the print document needs a printer: without one it is refused
+            // before any page is made, and the preview command shows the reason.
+            Assert.Equal(new[] { "No printers are installed." }, _messages.Errors);
+            Assert.DoesNotContain("OurPrintPreviewDialog", seen);
+        }
+
+        /// <summary>The navigator of the open Document dialog.</summary>
+        static INavigatorControl2 Navigator(Form dialog)
+        {
+            return (INavigatorControl2)typeof(DocumentProjectDialog).GetField("_navigator", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dialog);
         }
 
         [Fact]
-        public void DocumentOfTwoPous()
+        public void DocumentOfTwoPousIsChosenInItsDialogAndTheChoiceIsKept()
+        {
+            Guid p1 = _f.P.AddPou("P1", "PROGRAM P1\nVAR\n\tx : INT;\nEND_VAR\n");
+            Guid p2 = _f.P.AddPou("P2", "PROGRAM P2\nVAR\n\ty : INT;\nEND_VAR\n");
+            Guid[] listed = null;
+            List<string> printDialog = null;
+            WhenShown("DocumentProjectDialog", form =>
+            {
+                INavigatorControl2 navigator = Navigator(form);
+                listed = navigator.AllSVNodes.Select(n => n.ObjectGuid).ToArray();
+                navigator.CheckedSVNodes = navigator.AllSVNodes.Where(n => n.ObjectGuid == p1 || n.ObjectGuid == p2).ToArray();
+                printDialog = WhenShown("DialogForm", print => print.Close());
+                ((Button)form.AcceptButton).PerformClick();
+            });
+            SystemInstances.Engine.CommandManager.GetBatchCommand(new[] { "print", "document" }).ExecuteBatch(new string[0]);
+            Assert.Contains(p1, listed);
+            Assert.Contains(p2, listed);
+            Assert.Contains(_f.P.Application, listed);
+            // OK leads to the printer's dialog (cancelled here, so nothing is printed).
+            Assert.Contains("DialogForm", printDialog);
+            Assert.Equal(new string[0], _messages.Errors);
+
+            Guid[] checkedAgain = null;
+            WhenShown("DocumentProjectDialog", form =>
+            {
+                checkedAgain = Navigator(form).CheckedSVNodes.Select(n => n.ObjectGuid).ToArray();
+                form.Close();
+            });
+            SystemInstances.Engine.CommandManager.GetBatchCommand(new[] { "print", "document" }).ExecuteBatch(new string[0]);
+            Assert.Equal(new[] { p1, p2 }.OrderBy(g => g), checkedAgain.OrderBy(g => g));
+        }
+
+        [Fact]
+        public void ScriptDocumentOfTwoPousOpensThePrinterDialog()
         {
             _f.P.AddPou("P1", "PROGRAM P1\nVAR\n\tx : INT;\nEND_VAR\n");
             _f.P.AddPou("P2", "PROGRAM P2\nVAR\n\ty : INT;\nEND_VAR\n");
@@ -103,7 +146,7 @@ namespace Program.Tests
             IScriptExecutor executor = ((IScriptEngine)SystemInstances.Get(typeof(IScriptEngine).FullName)).CreateScriptExecutor();
             executor.LoadDrivers();
             string stPath = Path.Combine(Path.GetTempPath(), "part102_" + Guid.NewGuid().ToString("N") + ".py");
-            File.WriteAllText(stPath, "p = projects.primary\np.document([p.find('P1', True)[0], p.find('P2', True)[0]])\n");
+            File.WriteAllText(stPath, "p = projects.primary\np.document(p.find('P1', True)[0], p.find('P2', True)[0])\n");
             try
             {
                 executor.ExecuteFile(stPath);
@@ -112,8 +155,8 @@ namespace Program.Tests
             {
                 File.Delete(stPath);
             }
+            Assert.Contains("DialogForm", seen);
             Assert.Equal(new string[0], _messages.Errors);
-            Assert.Equal(new string[0], seen.ToArray());
         }
 
         [Fact]

@@ -1,10 +1,13 @@
 using System;
 using System.Linq;
+using System.Windows.Forms;
 using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Commands;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Options;
+using PELTELOR.ElreVia.Core.Views;
 using PELTELOR.ElreVia.ImplementationObject;
 using PELTELOR.ElreVia.NWLObject;
 using PELTELOR.ElreVia.POUObject;
@@ -20,13 +23,25 @@ namespace Program.Tests
     public class Part111_NWLObject : IDisposable
     {
         static readonly Guid FbdFactory = new Guid("{C2E2244B-C806-41b4-8AD3-7A0E25CE1393}");
+        static readonly Guid AddObjectList = new Guid("{A960311A-5FD0-4db6-8368-BD1CAF82E967}");
+        static readonly Guid DevicesView = new Guid("{D9B2B2CC-EA99-4c3b-AA42-1E5C49E65B84}");
+        static readonly Guid Rename = new Guid("{3B7F1C52-8E0A-4D19-A6C4-5F2B9E8D1A73}");
         const string OptionSubKey = "{E364D5B6-081C-495e-B183-7B798ACF5144}";
 
         readonly LanguageObjectProject _project = new LanguageObjectProject();
+        readonly MessageRecorder _messages = new MessageRecorder();
+        readonly IMessageService _original;
+
+        public Part111_NWLObject()
+        {
+            _original = SystemInstances.Engine.MessageService;
+            ((IEngine2)SystemInstances.Engine).SetMessageService(_messages);
+        }
 
         public void Dispose()
         {
             _project.Dispose();
+            ((IEngine2)SystemInstances.Engine).SetMessageService(_original);
         }
 
         static IOptionKey Options
@@ -64,7 +79,10 @@ namespace Program.Tests
             Assert.Equal("b", assign.Outputs.List.Single().OperandExpr);
 
             string stModel = ((ILanguageModelProvider)mo.Object).GetLanguageModel();
-            Assert.Matches(@"b\s*:=\s*a", stModel);
+            // the assignment with the ids of its operands as position pragmas
+            IOperand source = ((IBoxTreeOperand)assign.RValue).Operand;
+            IOperand target = assign.Outputs.List[0];
+            Assert.Contains("{p " + target.Id + "}b := {p " + source.Id + "}a;", stModel);
 
             network.ActivateIL(pou);
             Assert.True(network.ILActive);
@@ -72,22 +90,70 @@ namespace Program.Tests
                 .Select(i => network.GetILLine(i)).Select(l => (l.Operator + " " + l.Operand.OperandExpr).Trim()));
         }
 
-        [Fact]
-        public void PouWizardOffersTheThreeLanguages_AndFindReplaceReachTheBody()
+        /// <summary>Runs Add Object's entry for the Application in a frame; its modal dialog is answered by handler.</summary>
+        void RunAddObject(string stEntry, Action<Form> handler)
         {
-            string[] names = ComponentManager.Singleton.PlugInCache.GetTypesFast(typeof(IImplementationObjectFactory).FullName, null)
-                .Select(g => ((IImplementationObjectFactory)ComponentManager.Singleton.CreateInstance(g)).Name).ToArray();
-            Assert.Contains("Function Block Diagram (FBD)", names);
-            Assert.Contains("Ladder Logic Diagram (LD)", names);
-            Assert.Contains("Instruction List (IL)", names);
+            _project.Project.SelectedSVNodes = new[] { SystemInstances.ObjectMgr.GetStructuredView(_project.Project.Handle, DevicesView).GetNode(_project.Application) };
+            IListCommand add = (IListCommand)ComponentManager.Singleton.CreateInstance(AddObjectList);
+            int nIndex = Array.IndexOf(add.Subcommands, stEntry);
+            Assert.True(nIndex >= 0, stEntry + " is offered");
+            using (MainFrame frame = new MainFrame())
+            using (Timer timer = new Timer { Interval = 200 })
+            {
+                SystemInstances.Engine.Frame = frame;
+                timer.Tick += (s, e) =>
+                {
+                    Form dialog = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal);
+                    if (dialog != null)
+                        handler(dialog);
+                };
+                timer.Start();
+                try
+                {
+                    add.ExecuteBatch(new[] { nIndex.ToString() });
+                }
+                finally
+                {
+                    SystemInstances.Engine.Frame = null;
+                }
+            }
+        }
 
+        [Fact]
+        public void PouWizardOffersTheThreeLanguages_AndFindReplaceAndRenameReachTheBody()
+        {
+            string[] languages = null;
+            RunAddObject("POU...", dialog =>
+            {
+                ComboBox combo = (ComboBox)dialog.Controls.Find("_languageComboBox", true).Single();
+                languages = combo.Items.Cast<object>().Select(o => o.ToString()).ToArray();
+                combo.SelectedIndex = Array.IndexOf(languages, "Ladder Logic Diagram (LD)");
+                dialog.Controls.Find("_nameTextBox", true).Single().Text = "L1";
+                ((Button)dialog.AcceptButton).PerformClick();
+            });
+            Assert.Contains("Function Block Diagram (FBD)", languages);
+            Assert.Contains("Ladder Logic Diagram (LD)", languages);
+            Assert.Contains("Instruction List (IL)", languages);
+            Guid ld = SystemInstances.ObjectMgr.GetAllObjects(_project.Project.Handle, "L1").Single();
+            Assert.Equal("Ld", ((INWLImplementationObject)((IPOUObject)_project.Read(ld).Object).Implementation).DefaultViewMode);
+
+            // find and replace in the operand texts of the network
             Guid pou = AddFbdProgram();
             IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_project.Project.Handle, pou);
             INWLImplementationObject body = (INWLImplementationObject)((IPOUObject)mo.Object).Implementation;
-            SearchableTextBlock block = ((IFindReplace)body).GetSearchableTextBlocks().First(b => b.Text == "a");
+            SearchableTextBlock block = ((IFindReplace)body).GetSearchableTextBlocks().First(b => b.Text == "b");
             ((IFindReplace)body).Replace(block.PositionIds[0], 1, "c");
-            IBoxTreeAssign assign = (IBoxTreeAssign)body.GetNetwork(0).GetTree(0);
-            Assert.Equal("c", ((IBoxTreeOperand)assign.RValue).Operand.OperandExpr);
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+            Assert.Equal("c", ((IBoxTreeAssign)Body(pou).GetNetwork(0).GetTree(0)).Outputs.List[0].OperandExpr);
+
+            // Refactoring > Rename of a: in the declaration and in the network
+            ((ICommandManager2)SystemInstances.Engine.CommandManager).ExecuteCommand(Rename, "a", "x");
+            Assert.Equal("x", ((IBoxTreeOperand)((IBoxTreeAssign)Body(pou).GetNetwork(0).GetTree(0)).RValue).Operand.OperandExpr);
+        }
+
+        INWLImplementationObject Body(Guid pou)
+        {
+            return (INWLImplementationObject)((IPOUObject)_project.Read(pou).Object).Implementation;
         }
     }
 }

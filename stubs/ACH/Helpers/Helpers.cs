@@ -83,7 +83,7 @@ namespace ACH.Helpers
                     return (ILiteralValue)expression;
                 if (!(expression is IVariableExpression))
                     return null;
-                IPreCompileContext context = lmm.GetPrecompileContext(Guid.Empty);
+                IPreCompileContext context = ACH.CH.ContextOf(m_context.ProjectHandle, m_context.ObjectGuid);
                 if (context == null)
                     return null;
                 ISignature own = context.GetSignature(m_context.ObjectGuid);

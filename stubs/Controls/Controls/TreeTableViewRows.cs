@@ -119,6 +119,12 @@ namespace PELTELOR.ElreVia.Controls.Controls
                 _listView.Columns[0].Width = nFirst;
         }
 
+        /// <summary>The same fitted to the view; the stand-in fits the first column with bAllColumns too.</summary>
+        public void FitToControl(bool bOnlyGrow, bool bWithHeader, bool bAllColumns)
+        {
+            FitToControl(bOnlyGrow, bWithHeader);
+        }
+
         /// <summary>The row of a node, -1 if it is not shown.</summary>
         public int GetRowOfNode(TreeTableViewNode node)
         {

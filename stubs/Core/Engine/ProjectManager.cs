@@ -62,6 +62,8 @@ namespace PELTELOR.ElreVia.Core.Engine
                 System.IO.Path.HasExtension(stName) ? stName : stName + PROJECT_EXTENSION));
             if (GetProjectByPath(stPath) != null)
                 throw new InvalidOperationException("The project '" + stPath + "' is open already.");
+            // The project's folder exists from now on, as the project is saved there.
+            System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(stPath));
             int nHandle = ObjectMgr.CreateProject(CreateWorkingFolder());
             IProject project = Register(new Project(this, nHandle, stPath, attributes));
             AddProjectObjects(nHandle);
@@ -111,6 +113,13 @@ namespace PELTELOR.ElreVia.Core.Engine
             IUndoManager undoMgr = ObjectMgr.GetUndoManager(nHandle);
             if (undoMgr != null)
                 undoMgr.Clear();
+        }
+
+        public IProject OpenProject(string stPath, string stId, params Guid[] attributes)
+        {
+            Project project = (Project)OpenProject(stPath, attributes);
+            project.IdOfLibrary = stId;
+            return project;
         }
 
         public IProject OpenProject(string stPath, params Guid[] attributes)
@@ -239,9 +248,12 @@ namespace PELTELOR.ElreVia.Core.Engine
 
             private readonly Guid[] _attributes;
 
+            /// <summary>The id with which a library project was opened.</summary>
+            internal string IdOfLibrary { get; set; }
+
             public string Id
             {
-                get { return string.Empty; }
+                get { return IdOfLibrary ?? string.Empty; }
             }
 
             public bool HasAttribute(Guid attribute)

@@ -14,6 +14,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         HideInLibraryInfo = 0x10,
         GlobalStatic = 0x20,
         StInputAssistant = 0x40,
-        Library = 0x80
+        Library = 0x80,
+        /// <summary>Hidden from the list components (Intellisense) of the text editors.</summary>
+        Intellisense = 0x100
     }
 }

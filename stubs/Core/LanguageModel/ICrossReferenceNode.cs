@@ -15,7 +15,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         /// <summary>A use within a library.</summary>
         Library,
         /// <summary>The name of an event (of a function block), which a rename leaves as it is.</summary>
-        Event
+        Event,
+        /// <summary>The declaration of the name, which a rename of references leaves as it is (part 117).</summary>
+        Declaration
     }
 }
 

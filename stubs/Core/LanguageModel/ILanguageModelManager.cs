@@ -449,6 +449,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
     {
         /// <summary>The content of an application read from the device's bytes.</summary>
         IApplicationContent BuildApplicationContentFromUpload(byte[] content);
+
+        /// <summary>Whether the variable is hidden where the flags say (no variable counts as hidden).</summary>
+        bool IsHiddenVariable(IVariable var, GUIHidingFlags flags);
     }
     public interface ILanguageModelManager16 : ILanguageModelManager15
     {

@@ -49,7 +49,10 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         TimeOfDayLiteral = TimeOfDay, DateAndTimeLiteral = DateAndTime, BoolLiteral = BOOLEAN,
         // The network languages' spellings (part 111): the end of the text, literals, the ':=' operator.
         EndOfInput = EndOfText, EndOfStream = EndOfText, NoIdentifier = EndOfText, FloatLiteral = Real, Ident = Identifier,
-        IntegerLiteral = Integer, WideStringLiteral = WChar, Assign = Operator, AssignOperator = Operator
+        IntegerLiteral = Integer, WideStringLiteral = WChar, Assign = Operator, AssignOperator = Operator,
+        /// <summary>A comma of its own (the SFC qualifier parameters ask for it); the stand-in scanner gives
+        /// Operator for it.</summary>
+        Comma = 1000
     }
 
     public enum Operator

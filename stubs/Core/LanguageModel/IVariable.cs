@@ -62,6 +62,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         Local, Static, External, Return_Value, ExitVariable, Alias, Enum, File,
         /// <summary>The sections that auto declare tells apart besides.</summary>
         VAR_CONFIG, VAR_ACCESS,
+        /// <summary>A variable that the SFC chart declares implicitly (a step or transition flag).</summary>
+        AutomatImplicit,
         // Further spellings (last, so that no flag counts on from an alias).
         Input = INPUT, Output = OUTPUT, InOut = IN_OUT, Constant = IsConstant,
         VarInput = INPUT, VarOutput = OUTPUT, VarInOut = IN_OUT, In_Out = IN_OUT,

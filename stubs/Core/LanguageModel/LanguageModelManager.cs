@@ -28,6 +28,12 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             return null;
         }
 
+        /// <summary>No variable, or one with the attribute 'hide', is hidden everywhere.</summary>
+        public bool IsHiddenVariable(IVariable var, GUIHidingFlags flags)
+        {
+            return var == null || var.HasAttribute(CompileAttributes.ATTRIBUTE_HIDE);
+        }
+
         public IParser CreateParser(IScanner scanner)
         {
             return new IecParser(scanner);

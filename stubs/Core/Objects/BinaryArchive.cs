@@ -68,13 +68,30 @@ namespace PELTELOR.ElreVia.Core.Objects
                 throw new InvalidOperationException("No archive reader {0062BBB3-1CC2-4e64-B515-CAB76C9F7EBB} is loaded.");
         }
 
-        public void Initialize(string stFileName) { _reader.Initialize(stFileName); }
+        /// <summary>The stream given to Initialize; it is handed to the XML reader on the first Load or Fill,
+        /// as a binary reader reads nothing before (its callers may still place the stream).</summary>
+        private Stream _pendingStream;
 
-        public void Initialize(Stream stream) { _reader.Initialize(stream); }
+        private IArchiveReader Reader
+        {
+            get
+            {
+                if (_pendingStream != null)
+                {
+                    _reader.Initialize(_pendingStream);
+                    _pendingStream = null;
+                }
+                return _reader;
+            }
+        }
 
-        public IArchivable Load() { return _reader.Load(); }
+        public void Initialize(string stFileName) { _pendingStream = null; _reader.Initialize(stFileName); }
 
-        public void Fill(IArchivable obj) { _reader.Fill(obj); }
+        public void Initialize(Stream stream) { _pendingStream = stream; }
+
+        public IArchivable Load() { return Reader.Load(); }
+
+        public void Fill(IArchivable obj) { Reader.Fill(obj); }
 
         public bool ThrowIfTypeIsMissing
         {
@@ -84,13 +101,13 @@ namespace PELTELOR.ElreVia.Core.Objects
 
         public ISharedDataStorage CreateSharedDataStorage() { return new WholeArchiveSharedDataStorage(); }
 
-        public IArchivable Load(ISharedDataStorage sds) { return _reader.Load(); }
+        public IArchivable Load(ISharedDataStorage sds) { return Reader.Load(); }
 
-        public void Fill(IArchivable obj, ISharedDataStorage sds) { _reader.Fill(obj); }
+        public void Fill(IArchivable obj, ISharedDataStorage sds) { Reader.Fill(obj); }
 
-        public IArchivable Load(IArchiveReporter reporter) { return _reader.Load(); }
+        public IArchivable Load(IArchiveReporter reporter) { return Reader.Load(); }
 
-        public IArchivable Load(ISharedDataStorage sds, IArchiveReporter reporter) { return _reader.Load(); }
+        public IArchivable Load(ISharedDataStorage sds, IArchiveReporter reporter) { return Reader.Load(); }
     }
 
     [TypeGuid("{FC219EFA-AD09-425e-9F61-DD7D291245D0}")]

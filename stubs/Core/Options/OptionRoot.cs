@@ -51,6 +51,10 @@ namespace PELTELOR.ElreVia.Core.Options
         UserMachine = User,
 
         /// <summary>The library options page (part 027), listed under Tools: the user's options.</summary>
-        Tools = User
+        Tools = User,
+
+        /// <summary>The SFC object's option keys (part 117): the current user's options, the machine's (where its
+        /// option page writes them, as the common machine options) and the defaults of new projects.</summary>
+        CurrentUser = User, LocalMachine = Machine, CommonMachine = Machine, Default = ProjectDefaults
     }
 }

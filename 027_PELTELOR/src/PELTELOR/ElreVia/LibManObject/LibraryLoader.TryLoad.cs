@@ -18,7 +18,7 @@ namespace PELTELOR.ElreVia.LibManObject
                 throw new ArgumentNullException("library");
             if (stPath == null)
                 throw new ArgumentNullException("stPath");
-            return TryLoadLibraryProject(stPath, library.DisplayName, Guid.Empty, loadLMImmediately);
+            return TryLoadLibraryProject(stPath, stProjectId ?? library.DisplayName, Guid.Empty, loadLMImmediately);
         }
 
         /// <summary>Loads the library project of the file (an unmanaged library), if not already loaded.</summary>
@@ -37,15 +37,18 @@ namespace PELTELOR.ElreVia.LibManObject
             return TryLoadLibraryProject(stPath, Path.GetFileNameWithoutExtension(stPath), converterFactoryGuid, false);
         }
 
+        /// <summary>The project is opened with the id stDisplayName (the library's display name, or the
+        /// id of a temporary library).</summary>
         private Exception TryLoadLibraryProject(string stPath, string stDisplayName, Guid converterFactoryGuid, bool loadLMImmediately)
         {
-            stPath = Common.CanonicalizePath(stPath);
+            // The canonical path is the key of the loaded libraries, not a path of the file system.
+            string stKey = Common.CanonicalizePath(stPath);
             // A library already loaded, or being loaded further up (a dependency cycle), is not loaded again.
-            if (_projectHandles.ContainsKey(stPath) || _currentlyLoading.Contains(stPath))
+            if (_projectHandles.ContainsKey(stKey) || _currentlyLoading.Contains(stKey))
                 return null;
             if (!File.Exists(stPath))
                 return new FileNotFoundException(string.Format(Strings.CouldNotOpenLibrary, stDisplayName), stPath);
-            _currentlyLoading.Add(stPath);
+            _currentlyLoading.Add(stKey);
             IProject project = null;
             try
             {
@@ -60,7 +63,12 @@ namespace PELTELOR.ElreVia.LibManObject
                     project = SystemInstances.Engine.Projects.ImportProject(stPath, stConverted, converterFactoryGuid, attributes);
                 }
                 else
-                    project = SystemInstances.Engine.Projects.OpenProject(stPath, attributes);
+                {
+                    // A library project left open (by a library manager of the project before) is taken as it is.
+                    project = SystemInstances.Engine.Projects.GetProjectByPath(stPath);
+                    if (project == null || !project.Library)
+                        project = SystemInstances.Engine.Projects.OpenProject(stPath, stDisplayName, attributes);
+                }
                 if (bCompiled)
                 {
                     ManagedLibraryNotLicensedException notLicensedException;
@@ -77,19 +85,19 @@ namespace PELTELOR.ElreVia.LibManObject
                     : null;
                 if (fr != null)
                     fr.DataChanged += OnFileReferenceDataChanged;
-                _projectHandles[stPath] = project.Handle;
-                _fileReferences[stPath] = fr;
+                _projectHandles[stKey] = project.Handle;
+                _fileReferences[stKey] = fr;
                 return null;
             }
             catch (Exception ex)
             {
-                if (project != null && !_projectHandles.ContainsKey(stPath))
+                if (project != null && !_projectHandles.ContainsKey(stKey))
                     project.Close();
                 return ex;
             }
             finally
             {
-                _currentlyLoading.Remove(stPath);
+                _currentlyLoading.Remove(stKey);
             }
         }
     }

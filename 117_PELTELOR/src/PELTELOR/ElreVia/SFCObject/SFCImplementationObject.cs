@@ -1149,7 +1149,7 @@ namespace PELTELOR.ElreVia.SFCObject
             string stTitle = null;
             string stVersion = null;
             string stCompany = null;
-            libLoader6.ParseDisplayName(stLibMan, ref stTitle, ref stVersion, ref stCompany);
+            libLoader6.ParseDisplayName(stLibMan, out stTitle, out stVersion, out stCompany);
 
             if (guidParent != Guid.Empty)
             {
@@ -1237,7 +1237,7 @@ namespace PELTELOR.ElreVia.SFCObject
           if (!(libObj is IManagedLibManItem))
             continue;
 
-          libLoader6.ParseDisplayName(libObj.Name, ref stTitle2, ref stVersion, ref stCompany2);
+          libLoader6.ParseDisplayName(libObj.Name, out stTitle2, out stVersion, out stCompany2);
           if (string.Equals(stTitle, stTitle2, StringComparison.OrdinalIgnoreCase)
             && string.Equals(stCompany, stCompany2, StringComparison.OrdinalIgnoreCase))
           {

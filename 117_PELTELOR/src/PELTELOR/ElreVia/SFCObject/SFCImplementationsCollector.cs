@@ -4,6 +4,7 @@ using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Utilities;
+using OperatorType = PELTELOR.ElreVia.Core.LanguageModel.Operator;
 
 namespace PELTELOR.ElreVia.SFCObject
 {

@@ -47,6 +47,13 @@ namespace PELTELOR.ElreVia.SFCObject
 
 		public Icon Icon { get { return _icon; } }
 
+		public string Comment { get { return null; } }
+
+		/// <summary>A label has no members to reach by an access path.</summary>
+		public void AddIntelliSenseItems(string stAccessPath, System.Collections.Generic.Dictionary<string, IInputAssistantItem> items)
+		{
+		}
+
 		#endregion
 
 		private string _stLabel;

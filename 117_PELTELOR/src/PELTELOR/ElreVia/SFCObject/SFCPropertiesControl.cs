@@ -44,7 +44,7 @@ namespace PELTELOR.ElreVia.SFCObject
             this._flagsPage = new System.Windows.Forms.TabPage();
             this._flagsControl = new PELTELOR.ElreVia.SFCObject.FlagsControl();
             this._buildOptionsPage = new System.Windows.Forms.TabPage();
-            this._buildControl = new PELTELOR.ElreVia.Compiler.BuildControl();
+            this._buildControl = new PELTELOR.ElreVia.SFCObject.BuildControl();
             this._useDefaultsCheckBox = new System.Windows.Forms.CheckBox();
             this._tabControl.SuspendLayout();
             this._flagsPage.SuspendLayout();

@@ -44,6 +44,17 @@ namespace PELTELOR.ElreVia.SFCObject
 			get { return false; }
 		}
 
+		public bool Sorted
+		{
+			get { return false; }
+		}
+
+		public bool IsEmpty(int nProjectHandle, System.Guid objectGuid)
+		{
+			PELTELOR.ElreVia.InputAssistant.IInputAssistantItem[] items = GetItems(false, nProjectHandle, objectGuid);
+			return items == null || items.Length == 0;
+		}
+
 		public PELTELOR.ElreVia.InputAssistant.IInputAssistantItem[] GetItems(bool bStructuredView, int nProjectHandle, System.Guid objectGuid)
 		{
 			IMetaObjectStub stub = SystemInstances.ObjectMgr.GetMetaObjectStub(nProjectHandle, objectGuid);

@@ -1,0 +1,71 @@
+using System;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.POUObject;
+using PELTELOR.ElreVia.SFCObject;
+using Xunit;
+
+namespace Program.Tests
+{
+    /// <summary>
+    /// Part 117 SFCObject: a program in SFC, made by the POU wizard's batch arguments with the SFC
+    /// factory; its chart built with the element factory that the SFC editor and PLCopen import create;
+    /// its language model declares the step flags and transition conditions and reports the errors of
+    /// the chart.
+    /// </summary>
+    public class Part117_SFCObject : IDisposable
+    {
+        static readonly Guid SfcFactory = new Guid("{BA020298-5C00-4558-8DA5-551CFF5B4AA9}");
+        static readonly Guid ElementFactory = new Guid("{BAB5042C-F193-4f33-8783-01175F3B3267}");
+
+        readonly LanguageObjectProject _p = new LanguageObjectProject();
+
+        public void Dispose()
+        {
+            _p.Dispose();
+        }
+
+        static T Named<T>(T element, string stName) where T : ISFCElement
+        {
+            element.Name.Value.Value = stName;
+            return element;
+        }
+
+        /// <summary>A program P in SFC: Init, x &gt; 5, S1, TRUE, a jump to the label given.</summary>
+        string LanguageModelOfChart(string stJumpLabel)
+        {
+            Guid pou = _p.Add(LanguageObjectProject.PouFactory, _p.Application, "P", Guid.Empty.ToString(), SfcFactory.ToString(), string.Empty, "PROGRAM P\nVAR\n\tx : INT;\nEND_VAR\n", "0");
+            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_p.Project.Handle, pou);
+            ISFCSegment root = ((ISFCImplementationObject)((IPOUObject)mo.Object).Implementation).Root;
+            ISFCElementFactory factory = (ISFCElementFactory)ComponentManager.Singleton.CreateInstance(ElementFactory);
+            ISFCStep init = Named(factory.CreateStep(), "Init");
+            init.InitStep = true;
+            root.AppendElement(init);
+            root.AppendElement(Named(factory.CreateTransition(), "x > 5"));
+            root.AppendElement(Named(factory.CreateStep(), "S1"));
+            root.AppendElement(Named(factory.CreateTransition(), "TRUE"));
+            root.AppendElement(Named(factory.CreateJump(), stJumpLabel));
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+            return ((ILanguageModelProvider)_p.Read(pou).Object).GetLanguageModel();
+        }
+
+        [Fact]
+        public void TheLanguageModelDeclaresTheStepFlagsAndTheTransitionConditions()
+        {
+            string stModel = LanguageModelOfChart("Init");
+            Assert.Contains("Init", stModel);
+            Assert.Contains("S1", stModel);
+            Assert.Contains("x &gt; 5", stModel);
+            Assert.DoesNotContain("UndefinedLabel", stModel);
+        }
+
+        [Fact]
+        public void AJumpToALabelThatNoStepHasPutsUndefinedLabelIntoTheLanguageModel()
+        {
+            string stModel = LanguageModelOfChart("Nowhere");
+            Assert.Contains("UndefinedLabel: no step or branch has the label 'Nowhere'.", stModel);
+        }
+    }
+}
