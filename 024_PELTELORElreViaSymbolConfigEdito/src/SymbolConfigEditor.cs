@@ -46,7 +46,7 @@ namespace PELTELOR.ElreVia.SymbolConfigEditor
 		{
 			// Keeps this editor in step when the show options are changed elsewhere. All three
 			// flags are reapplied together.
-			if (e.PropertyName.Equals(OptionsHelper.SHOW_ALL) || e.PropertyName.Equals(OptionsHelper.SHOW_LIBRARIES))
+			if (e.PropertyName.Equals(OptionsHelper.SHOW_ALL) || e.PropertyName.Equals(OptionsHelper.SHOW_LIBRARIES) || e.PropertyName.Equals(OptionsHelper.SHOW_ATTRIBUTE_EXPORTED))
 			{
 				_pouModel.SetShowFlags(OptionsHelper.ShowLibraries, OptionsHelper.ShowAll, OptionsHelper.ShowAttributeExported);
 				RefreshViewButtons();

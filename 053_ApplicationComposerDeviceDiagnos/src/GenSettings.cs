@@ -52,7 +52,7 @@ namespace ApplicationComposerDeviceDiagnosis
 		/// This field has its own storage version, separate from the other settings.
 		/// </summary>
 		[StorageVersion("3.5.4.0")]
-		[DefaultSerialization("stStackTemp")]
+		[DefaultSerialization("stDetailsTemp")]
 		[DefaultDuplication(DuplicationMethod.Reference)]
 		[StorageIgnorable]
 		string m_stDetailsTemp;

@@ -71,10 +71,10 @@ namespace PELTELOR.ElreVia.VersionCompatibilityManager
             return strActiveProfileName;
         }
 
-        static Options.IOptionKey ProjectUserOptionKey
+        static Core.Options.IOptionKey ProjectUserOptionKey
         {
             // One fixed subkey under the current-user root, shared by every project.
-            get { return SystemInstances.OptionStorage.GetRootKey(Options.OptionRoot.CurrentUser).CreateSubKey(SUB_KEY); }
+            get { return SystemInstances.OptionStorage.GetRootKey(Core.Options.OptionRoot.CurrentUser).CreateSubKey(SUB_KEY); }
         }
         #endregion
     }

@@ -8,10 +8,7 @@ using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Online;
-using PELTELOR.ElreVia.Core.Online.CustomTools;
-using PELTELOR.ElreVia.Core.SystemInstances;
 using PELTELOR.ElreVia.Core.Views;
-using PELTELOR.ElreVia.IecTextEditorInterface;
 using PELTELOR.ElreVia.OnlineUI;
 using PELTELOR.ElreVia.Utilities;
 
@@ -1102,7 +1099,7 @@ namespace PELTELOR.ElreVia.Breakpoints
 				}
 				else
 				{
-					bp = comcon.GetBreakpointByCodePosition(dl.Area, (uint)dl.Offset, out cpou);
+					bp = comcon.GetBreakpointByCodePosition(dl.Area, (uint)dl.Offset, ref cpou);
 				}
 				if (bp != null && cpou != null)
 				{

@@ -11,7 +11,6 @@ namespace PELTELOR.ElreVia.Breakpoints
 	using PELTELOR.ElreVia.Core.LanguageModel;
 	using PELTELOR.ElreVia.LanguageModelUtilities;
 	using PELTELOR.ElreVia.Utilities;
-	using PELTELOR.ElreVia.Core.Object;
 	using PELTELOR.ElreVia.DeviceObject;
 	using PELTELOR.ElreVia.PlcLogicObject;
 

@@ -6,7 +6,6 @@ using System.Drawing;
 using TD.SandBar;
 using PELTELOR.ElreVia.ApplicationObject;
 using PELTELOR.ElreVia.Controls.Controls;
-using PELTELOR.ElreVia.Controls.Collections;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Objects;

@@ -3,20 +3,13 @@ using System.Collections;
 using System.Drawing;
 using System.Windows.Forms;
 using System.Diagnostics;
-using PELTELOR.ElreVia.Core.Properties;
-using PELTELOR.ElreVia.Core.UI;
 using PELTELOR.ElreVia.Core.Commands;
 using PELTELOR.ElreVia.Core.Views;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Online;
 using PELTELOR.ElreVia.Core.OnlineHelp;
-using PELTELOR.ElreVia.Core.EditorExtension;
-using PELTELOR.ElreVia.Core.Appearance;
-using PELTELOR.ElreVia.Core.Engineering;
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.SymbolConfiguration;
 using PELTELOR.ElreVia.Controls.Controls;
-using PELTELOR.ElreVia.Controls.Collections;
 using PELTELOR.ElreVia.Controls.Menus;
 
 namespace PELTELOR.ElreVia.Breakpoints

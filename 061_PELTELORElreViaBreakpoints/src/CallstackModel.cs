@@ -289,19 +289,19 @@ namespace PELTELOR.ElreVia.Breakpoints
                     ICompileContext2 comcon2 = comcon as ICompileContext2;
                     if (comcon2 != null)
                     {
-                        breakpoint = comcon2.FindBreakpointByCodePosition(po.Area, (uint)po.Offset, true, out cpou);
+                        breakpoint = comcon2.FindBreakpointByCodePosition(po.Area, (uint)po.Offset, true, ref cpou);
                     }
                 }
                 else
                 {
-                    breakpoint = comcon.GetBreakpointByCodePosition(po.Area, (uint)po.Offset, out cpou);
+                    breakpoint = comcon.GetBreakpointByCodePosition(po.Area, (uint)po.Offset, ref cpou);
 
                     if (breakpoint == null)
                     {
                         ICompileContext2 comcon2 = comcon as ICompileContext2;
                         if (comcon2 != null)
                         {
-                            breakpoint = comcon2.FindBreakpointByCodePosition(po.Area, (uint)po.Offset, true, out cpou);
+                            breakpoint = comcon2.FindBreakpointByCodePosition(po.Area, (uint)po.Offset, true, ref cpou);
                         }
                     }
                 }

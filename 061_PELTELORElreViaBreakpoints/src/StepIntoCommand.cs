@@ -8,15 +8,9 @@ using System.Windows.Forms;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Commands;
-using PELTELOR.ElreVia.Core.Extending;
 using PELTELOR.ElreVia.Core.Views;
-using PELTELOR.ElreVia.Core.Projects;
-using PELTELOR.ElreVia.Core.Targets;
-using PELTELOR.ElreVia.Core.Logging;
 using PELTELOR.ElreVia.Core.Online;
 using PELTELOR.ElreVia.Core.LanguageModel;
-using PELTELOR.ElreVia.Core.Controls;
-using PELTELOR.ElreVia.Core.DeviceComponent;
 
 
 using PELTELOR.ElreVia.Core.OnlineHelp;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Windows.Forms;
-using PELTELOR.ElreVia.Controls.Collections;
 using PELTELOR.ElreVia.Controls.Controls;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Objects;
@@ -338,7 +337,7 @@ namespace PELTELOR.ElreVia.ItemSelectionEditor
             if (ttv.SelectedNodes.Count < 1)
                 return null;
 
-            selectedNodes = ttv.SelectedNodes;
+            selectedNodes = new TreeTableViewNodeCollection(); selectedNodes.AddRange(ttv.SelectedNodes);
             List<IItem> items = new List<IItem>();
             foreach (TreeTableViewNode node in selectedNodes)
                 items.Add(((ItemNode)ttv.GetModelNode(node)).Item);

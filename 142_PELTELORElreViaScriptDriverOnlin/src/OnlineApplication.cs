@@ -304,7 +304,7 @@ namespace PELTELOR.ElreVia.ScriptDriverOnline
 		{
 			IOnlineVarRef onlineVarRef = GetVarRef(stExpression);
 
-			object valueToPrepare;
+			object valueToPrepare = null;
 
 			// A null or empty text clears the prepared value.
 			if (string.IsNullOrEmpty(stText))
@@ -321,10 +321,10 @@ namespace PELTELOR.ElreVia.ScriptDriverOnline
 			}
 			else
 			{
-				TypeClass typeClass;
+				TypeClass typeClass = default(TypeClass);
 				// Any other text is parsed as an IEC literal; the type class it yields is not
 				// used.
-				LanguageModelManager.GetConverterFromIEC().GetLiteralValue(stText, out valueToPrepare, out typeClass);
+				LanguageModelManager.GetConverterFromIEC().GetLiteralValue(stText, ref valueToPrepare, ref typeClass);
 			}
 
 			onlineVarRef.PreparedValue = valueToPrepare;
@@ -849,7 +849,7 @@ namespace PELTELOR.ElreVia.ScriptDriverOnline
 		/// <summary>
 		/// Guid of the source download command.
 		/// </summary>
-		private static readonly Guid SOURCE_DOWNLOAD_GUID = new Guid("{cf46872e-7cf6-484e-acee-f8b9da763449}");
+		private static readonly Guid SOURCE_DOWNLOAD_GUID = new Guid("{A196E6A7-B6D7-4BDC-A64C-D6EDD8166153}");
 
 		/// <summary>
 		/// Guid of the multiple download command.

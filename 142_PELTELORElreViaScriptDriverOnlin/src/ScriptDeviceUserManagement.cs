@@ -4,7 +4,6 @@ using System.Xml;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Online;
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.Persistence;
 using PELTELOR.ElreVia.DeviceObject;
 using PELTELOR.ElreVia.ScriptEngine.BasicFunctionality;
 

@@ -138,7 +138,7 @@ namespace PELTELOR.ElreVia.ScriptDriverOnline
 			if (device == null)
 			{
 				// With null, uses the device of the active application.
-				return ((IScriptOnlineApplication2) create_online_application(null)).online_device;
+				return ((IScriptOnlineApplication2) create_online_application(null)).get_online_device();
 			}
 			var currentContext = _executionStack.Peek();
 
@@ -166,7 +166,7 @@ namespace PELTELOR.ElreVia.ScriptDriverOnline
 			// Subscribe before storing so the manager can query the new value.
 			EnsureObjectManagerSubscription();
 			// A null password is stored as an empty string.
-			_defaultCredentials = new UserPasswordCredentials {Username = username, Password = password ?? ""};
+			_defaultCredentials = new UserPasswordCredentials(username, password ?? "");
 		}
 
 		public void set_specific_credentials(object target, string username, string password = null)
@@ -195,7 +195,7 @@ namespace PELTELOR.ElreVia.ScriptDriverOnline
 				_specificCredentials = new Dictionary<Tuple<int, Guid>, UserPasswordCredentials>();
 			}
 			// Replaces any earlier entry for the same device.
-			_specificCredentials[lookUpKey]  = new UserPasswordCredentials {Username = username, Password = password ?? ""};
+			_specificCredentials[lookUpKey]  = new UserPasswordCredentials(username, password ?? "");
 		}
 
 		/// <summary>

@@ -22,11 +22,11 @@ namespace ACH
             return signature == null ? null : signature[access.Names[0]];
         }
 
-        /// <summary>The precompile context that holds the object's signature: that of the nearest ancestor
+        /// <summary>The precompile context that holds the object's signature: that of its nearest ancestor
         /// (an application) whose context has it, else the context outside any application.</summary>
         public static IPreCompileContext ContextOf(int nProjectHandle, System.Guid objectGuid)
         {
-            for (System.Guid guid = objectGuid; guid != System.Guid.Empty; guid = SystemInstances.ObjectMgr.GetMetaObjectStub(nProjectHandle, guid).ParentObjectGuid)
+            for (System.Guid guid = SystemInstances.ObjectMgr.GetMetaObjectStub(nProjectHandle, objectGuid).ParentObjectGuid; guid != System.Guid.Empty; guid = SystemInstances.ObjectMgr.GetMetaObjectStub(nProjectHandle, guid).ParentObjectGuid)
             {
                 IPreCompileContext context = SystemInstances.LanguageModelMgr.GetPrecompileContext(guid);
                 if (context != null && context.GetSignature(objectGuid) != null)

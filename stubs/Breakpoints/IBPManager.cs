@@ -23,6 +23,31 @@ namespace PELTELOR.ElreVia.Breakpoints
         int Length { get; }
 
         bool IsEnabled { get; }
+
+        /// <summary>The tasks that the breakpoint stops in, null for every task.</summary>
+        string[] Tasks { get; }
+
+        HitCountCondition HitCountCondition { get; }
+
+        int HitCount { get; }
+
+        int CurrentHitCount { get; }
+
+        bool IsHit { get; }
+    }
+
+    /// <summary>A breakpoint that may be a watchpoint, with the image of its kind.</summary>
+    public interface IBP2 : IBP
+    {
+        bool Watchpoint { get; }
+
+        Image BPImage { get; }
+    }
+
+    /// <summary>A breakpoint with a condition.</summary>
+    public interface IBP3 : IBP2
+    {
+        string Condition { get; }
     }
 
     /// <summary>Draws a breakpoint's mark in the editors' margins.</summary>
@@ -38,7 +63,23 @@ namespace PELTELOR.ElreVia.Breakpoints
         IBP CreateBreakpoint(Guid applicationGuid, int nProjectHandle, Guid objectGuid, long nPosition, string stInstancePath, string[] tasks, HitCountCondition hitCountCondition, int nHitCount);
 
         /// <summary>Sets the breakpoint in the application (on the device where it is logged in).</summary>
-        void SetBreakpoint(IBP bp);
+        bool SetBreakpoint(IBP bp);
+
+        /// <summary>All breakpoints of all applications.</summary>
+        IBP[] GetBreakpoints();
+
+        /// <summary>Enables the breakpoint (on the device where its application is logged in).</summary>
+        bool EnableBreakpoint(IBP bp);
+
+        void DisableBreakpoint(IBP bp);
+
+        void StepInto(Guid applicationGuid);
+
+        void StepOver(Guid applicationGuid);
+
+        void StepOut(Guid applicationGuid);
+
+        void RunToCursor(Guid applicationGuid);
 
         void ClearBreakpoint(IBP bp);
 
@@ -65,6 +106,7 @@ namespace PELTELOR.ElreVia.Breakpoints
 
     public interface IBPManager2 : IBPManager
     {
+        IBP2 CreateBreakpoint(Guid applicationGuid, int nProjectHandle, Guid objectGuid, long nPosition, string stInstancePath, string[] tasks, HitCountCondition hitCountCondition, int nHitCount, bool bWatchpoint);
     }
 
     public interface IBPManager3 : IBPManager2
@@ -74,6 +116,8 @@ namespace PELTELOR.ElreVia.Breakpoints
 
         /// <summary>The painter of the breakpoint marks; null: the editors draw their own.</summary>
         IBPHelper CreateBreakpointHelper();
+
+        IBP3 CreateBreakpoint(Guid applicationGuid, int nProjectHandle, Guid objectGuid, long nPosition, string stInstancePath, string[] tasks, HitCountCondition hitCountCondition, int nHitCount, bool bWatchpoint, string stCondition);
     }
 
     public class BPEventArgs : EventArgs

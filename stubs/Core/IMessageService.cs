@@ -14,7 +14,7 @@ namespace PELTELOR.ElreVia.Core
         AbortRetryIgnore,
         /// <summary>Yes and No, with a choice for each item (the items' selection).</summary>
         YesNoAll,
-        OkOnly = OK, OKOnly = OK,
+        OkOnly = OK, OKOnly = OK, YES_NO_CANCEL = YesNoCancel,
         OkCancel = OKCancel,
         YESNO = YesNo
     }

@@ -48,6 +48,15 @@ namespace PELTELOR.ElreVia.DeviceObject
         [DefaultDuplication(DuplicationMethod.Deep)]
         private Dictionary<string, string> _values = new Dictionary<string, string>();
 
+        [DefaultSerialization("UserManagement")]
+        private string _stUserManagement;
+
+        public string UserManagement
+        {
+            get { return _stUserManagement; }
+            set { _stUserManagement = value; }
+        }
+
         [DefaultSerialization("Children")]
         [DefaultDuplication(DuplicationMethod.Deep)]
         private List<Guid> _children = new List<Guid>();

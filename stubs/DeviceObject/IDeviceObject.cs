@@ -64,7 +64,11 @@ namespace PELTELOR.ElreVia.DeviceObject
         /// <summary>The identification of the device itself, also while it is simulated.</summary>
         IDeviceIdentification DeviceIdentificationNoSimulation { get; }
     }
-    public interface IDeviceObject6 : IDeviceObject5 { }
+    public interface IDeviceObject6 : IDeviceObject5
+    {
+        /// <summary>The device's user management kept in the project (the XML of IDeviceUserManagement.Save).</summary>
+        string UserManagement { get; set; }
+    }
     public interface IDeviceObject7 : IDeviceObject6 { }
 
     public interface IDeviceObject8 : IDeviceObject7

@@ -198,6 +198,11 @@ namespace PELTELOR.ElreVia.LanguageModelUtilities
             {
                 get { return PositionHelper.CombinePosition(Position, PositionOffset); }
             }
+
+            /// <summary>The stand-in's reference positions name no object.</summary>
+            public int ProjectHandle { get { return -1; } }
+
+            public System.Guid ObjectGuid { get { return System.Guid.Empty; } }
         }
 
         private class CrossReferenceNode : ICrossReferenceNode, IAccessInfo

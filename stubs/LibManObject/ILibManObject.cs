@@ -23,6 +23,13 @@ namespace PELTELOR.ElreVia.LibManObject
 
         /// <summary>Removes the item of the id.</summary>
         void Remove(long nItemId);
+
+        bool Contains(ILibManItem item);
+        ILibManItem CreateUnmanagedLibManItem(string stPath);
+        ILibManItem CreateConvertedLibManItem(string stPath, Guid projectConverterFactoryGuid);
+
+        /// <summary>The content of an item has changed (it was loaded again).</summary>
+        event LibManItemEventHandler ItemContentChanged;
     }
 
     public interface ILibManItem : ICloneable
@@ -39,7 +46,7 @@ namespace PELTELOR.ElreVia.LibManObject
         /// <summary>The item's id in its library manager.</summary>
         long Id { get; }
         /// <summary>The namespace by which the library's names are reached.</summary>
-        string Namespace { get; }
+        string Namespace { get; set; }
     }
 
     public interface IManagedLibManItem : ILibManItem
@@ -58,8 +65,8 @@ namespace PELTELOR.ElreVia.LibManObject
 
     public interface IExtendedLibManItemAttributes
     {
-        bool PublishSymbolsInContainer { get; }
-        bool HideWhenReferencedAsDependency { get; }
+        bool PublishSymbolsInContainer { get; set; }
+        bool HideWhenReferencedAsDependency { get; set; }
     }
 
     public interface IExtendedLibManItemAttributes2 : IExtendedLibManItemAttributes
@@ -73,6 +80,8 @@ namespace PELTELOR.ElreVia.LibManObject
     public interface ILibManObject2 : ILibManObject
     {
         ILibManItem CreateManagedLibManItem(string stName, long nItemId);
+        ILibManItem CreateUnmanagedLibManItem(string stPath, long nItemId);
+        ILibManItem CreateConvertedLibManItem(string stPath, Guid projectConverterFactoryGuid, long nItemId);
     }
 
     public interface ILibManObject3 : ILibManObject2
@@ -123,8 +132,19 @@ namespace PELTELOR.ElreVia.LibManObject
         /// <summary>The resolver plug-in that resolves the placeholder.</summary>
         Guid ResolverGuid { get; set; }
     }
-    public interface IPlaceholderLibManItem3 : IPlaceholderLibManItem2 { }
-    public interface IPlaceholderLibManItem4 : IPlaceholderLibManItem3 { }
+    public interface IPlaceholderLibManItem3 : IPlaceholderLibManItem2
+    {
+        /// <summary>The placeholder needs no library (only a licence check).</summary>
+        bool ResolutionNotRequired { get; }
+    }
+
+    public interface IPlaceholderLibManItem4 : IPlaceholderLibManItem3
+    {
+        /// <summary>The library the placeholder resolves to without the application's redirections.</summary>
+        string EffectiveResolutionIgnoreRedirection { get; }
+        /// <summary>What resolved the placeholder.</summary>
+        string ResolutionInfo { get; }
+    }
 
     /// <summary>A reference to a library project by its file (not installed in a repository).</summary>
     public interface IUnmanagedLibManItem : ILibManItem
@@ -142,6 +162,6 @@ namespace PELTELOR.ElreVia.LibManObject
     public interface IExtendedLibManItemAttributes4 : IExtendedLibManItemAttributes3
     {
         /// <summary>The library's names are reached only with its namespace.</summary>
-        bool QualifiedOnly { get; }
+        bool QualifiedOnly { get; set; }
     }
 }

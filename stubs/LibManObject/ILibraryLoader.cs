@@ -10,7 +10,11 @@ namespace PELTELOR.ElreVia.LibManObject
         void LoadLibrary(string stDisplayName, int nProjectHandle, Guid applicationObjectGuid, bool bSystemLibrary);
     }
 
-    public interface ILibraryLoader2 : ILibraryLoader { }
+    public interface ILibraryLoader2 : ILibraryLoader
+    {
+        /// <summary>The handle of the loaded library project of the file, or -1.</summary>
+        int GetProjectHandle(string stPath);
+    }
 
     public interface ILibraryLoader3 : ILibraryLoader2
     {
@@ -26,7 +30,11 @@ namespace PELTELOR.ElreVia.LibManObject
         void LoadLibrary(string stDisplayName, int nProjectHandle, Guid applicationObjectGuid, bool bSystemLibrary);
     }
 
-    public interface ILibraryLoader5 : ILibraryLoader4 { }
+    public interface ILibraryLoader5 : ILibraryLoader4
+    {
+        /// <summary>Raised when all libraries of a project have loaded.</summary>
+        event LoadLibrariesEventHandler AfterLoadingAllLibraries;
+    }
 
     public interface ILibraryLoader6 : ILibraryLoader5
     {
@@ -56,5 +64,9 @@ namespace PELTELOR.ElreVia.LibManObject
 {
     public interface ILibraryLoader10 : ILibraryLoader9 { }
     public interface ILibraryLoader11 : ILibraryLoader10 { }
-    public interface ILibraryLoader12 : ILibraryLoader11 { }
+    public interface ILibraryLoader12 : ILibraryLoader11
+    {
+        Guid DefaultPlaceholderResolverTypeGuid { get; }
+        string ResolvePlaceholderLibrary(int projectHandle, Guid appObjectGuid, string placeholderName, string defaultResolution, bool considerRedirection, Guid resolverGuid, out string resolutionInfo, out bool hasBeenRedirected);
+    }
 }

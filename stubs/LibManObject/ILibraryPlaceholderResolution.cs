@@ -20,7 +20,11 @@ namespace PELTELOR.ElreVia.LibManObject
 
 namespace PELTELOR.ElreVia.LibManObject
 {
-    public interface ILibraryPlaceholderResolution2 : ILibraryPlaceholderResolution { }
+    public interface ILibraryPlaceholderResolution2 : ILibraryPlaceholderResolution
+    {
+        /// <summary>The placeholders that the resolver resolves for the target.</summary>
+        string[] GetPlaceholderNames(ITargetSettings tarset);
+    }
 
     public interface ILibraryPlaceholderResolution3 : ILibraryPlaceholderResolution2
     {

@@ -8,5 +8,8 @@ namespace PELTELOR.ElreVia.LibManObject
     {
         /// <summary>The display name of the library the user picks, or null.</summary>
         string SelectLibrary(IWin32Window owner, string stFilter, string stTitle);
+
+        /// <summary>Converts a library of another format with the converter and installs it into the repository; null where cancelled.</summary>
+        IManagedLibrary ConvertAndInstallLibrary(IWin32Window owner, IManagedLibraryRepository repos, string stPath, System.Guid converterFactoryGuid);
     }
 }

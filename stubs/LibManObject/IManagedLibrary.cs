@@ -29,5 +29,7 @@ namespace PELTELOR.ElreVia.LibManObject
         bool LicenseRequired { get; }
         bool GetRequiredLicenseInfo(out uint firmCode, out uint productCode);
         bool GetRequiredLicenseInfo(out uint firmCode, out uint productCode, out string activationUrl, out string activationMail);
+        /// <summary>Whether the licence the library needs is present.</summary>
+        bool CheckLicense();
     }
 }

@@ -23,6 +23,8 @@ namespace PELTELOR.ElreVia.LibManObject
         string GetFilePath(IManagedLibrary managedLibrary);
         /// <summary>Whether the folder holds a consistent repository; what is wrong where it doesn't.</summary>
         bool CheckConsistency(string stRootPath, out string[] messages);
+        /// <summary>The libraries of the repositories with their objects, for browsing and searching.</summary>
+        PELTELOR.ElreVia.Controls.ILibraryBrowser GetLibraryBrowser(PELTELOR.ElreVia.Core.IProgressCallback callback);
     }
 
     public interface IManagedLibraryManager2 : IManagedLibraryManager

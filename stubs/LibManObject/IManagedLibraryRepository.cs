@@ -7,6 +7,8 @@ namespace PELTELOR.ElreVia.LibManObject
         /// <summary>Setting it moves the repository to that folder.</summary>
         string RootFolder { get; set; }
         bool Editable { get; }
+        event ManagedLibraryEventHandler Installed;
+        event ManagedLibraryEventHandler Uninstalled;
     }
 
     public interface IManagedLibraryRepository2 : IManagedLibraryRepository

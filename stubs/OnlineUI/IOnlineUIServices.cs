@@ -36,7 +36,11 @@ namespace PELTELOR.ElreVia.OnlineUI
     public delegate void AfterLoginEventHandler(object sender, OnlineUIServicesEventArgs e);
 
     public delegate void AfterLogoutEventHandler(object sender, OnlineUIServicesEventArgs e);
-    public interface IOnlineUIServices3 : IOnlineUIServices2 { }
+    public interface IOnlineUIServices3 : IOnlineUIServices2
+    {
+        /// <summary>Takes the application, logged in by a script, as logged in in the user interface.</summary>
+        void Login(System.Guid applicationGuid);
+    }
     public interface IOnlineUIServices4 : IOnlineUIServices3 { }
 
     public interface IOnlineUIServices5 : IOnlineUIServices4

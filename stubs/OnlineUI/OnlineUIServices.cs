@@ -79,6 +79,15 @@ namespace PELTELOR.ElreVia.OnlineUI
             };
         }
 
+        /// <summary>The stand-in's user interface keeps no state of its own for logged-in applications: the
+        /// online manager's login is all there is; an application that is not logged in is an error.</summary>
+        public void Login(Guid applicationGuid)
+        {
+            Core.Online.IOnlineApplication application = Core.SystemInstances.OnlineMgr.GetApplication(applicationGuid);
+            if (application == null || !application.IsLoggedIn)
+                throw new InvalidOperationException("The application is not logged in.");
+        }
+
         public void BeginAllowOnlineModification()
         {
             _nAllowOnlineModification++;

@@ -59,6 +59,8 @@ PELTELOR.ElreVia.IECTextEditor
 PELTELOR.ElreVia.POUEditor
 PELTELOR.ElreVia.TransitionObject
 PELTELOR.ElreVia.TransitionEditor
+PELTELOR.ElreVia.CommonUtility.GenericValue
+PELTELOR.ElreVia.SFCObject
 PELTELOR.ElreVia.STEditor
 PELTELOR.ElreVia.PropertyEditor
 PELTELOR.ElreVia.SmartCodingOptions
@@ -77,6 +79,8 @@ PELTELOR.ElreVia.WorkspaceEditor
 PELTELOR.ElreVia.Logging
 PELTELOR.ElreVia.ProjectArchive
 PELTELOR.ElreVia.LibManObject
+PELTELOR.ElreVia.VersionCompatibilityManager
 ApplicationComposerAlarmGenerator
 PELTELOR.ElreVia.ScriptDriverApplicationComposer
 PELTELOR.ElreVia.ScriptDriverLibManObject
+PELTELOR.ElreVia.ItemSelectionEditor

@@ -6,10 +6,10 @@ namespace PELTELOR.ElreVia.ProjectInfoObject
 {
     public interface IVersion
     {
-        int Major { get; }
-        int Minor { get; }
-        int Build { get; }
-        int Revision { get; }
+        int Major { get; set; }
+        int Minor { get; set; }
+        int Build { get; set; }
+        int Revision { get; set; }
         Version ToVersion();
         void FromString(string stVersion);
         void FromVersion(Version version);

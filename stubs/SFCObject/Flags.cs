@@ -2,8 +2,12 @@
 // the SFC object (part 117) declares and uses; the value indexes the flag tables of part 117
 // (FlagDefinition.FLAGS_VARIABLE), 12 being their sentinel. The sfc... names are the same fourteen flags
 // as the SFC properties store them; the other spellings are those of part 117's collectors.
+using PELTELOR.ElreVia.Core.Components;
+
 namespace PELTELOR.ElreVia.SFCObject
 {
+    /// <summary>Stored as the keys of a chart's flag settings (hence its TypeGuid).</summary>
+    [TypeGuid("{82035399-0933-49BA-B96B-0F9B81745974}")]
     public enum Flags
     {
         EnableLimit = 0,

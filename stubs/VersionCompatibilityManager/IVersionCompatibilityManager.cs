@@ -9,6 +9,10 @@ namespace PELTELOR.ElreVia.VersionCompatibilityManager
         SUPPRESS_VERSION_COMPATIBILITY_MANAGER,
         ALWAYS_USE_NEWEST_VERSION,
         UPDATE_LMM_SILENT_MODE,
+        UPDATE_DEVICES_SILENT_MODE,
+        UPDATE_LIBRARIES_SILENT_MODE,
+        UPDATE_VISU_SILENT_MODE,
+        UPDATE_VISU_STYLES_SILENT_MODE,
         /// <summary>The names under which the scripting and compare parts ask for the newest version.</summary>
         OpensNewestCompatibleVersion = ALWAYS_USE_NEWEST_VERSION,
         Always = ALWAYS_USE_NEWEST_VERSION
@@ -17,5 +21,10 @@ namespace PELTELOR.ElreVia.VersionCompatibilityManager
     public interface IVersionCompatibilityManager
     {
         void SetVersionSelectionMode(VersionSelectionMode mode);
+    }
+
+    public interface IVersionCompatibilityManager2 : IVersionCompatibilityManager
+    {
+        void SetVersionUpdateFlags(VersionUpdateFlags flags);
     }
 }

@@ -6,6 +6,7 @@ using PELTELOR.ElreVia.Controls.Controls;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Views;
+using PELTELOR.ElreVia.IECTextEditor;
 using PELTELOR.ElreVia.NavigatorControl;
 using PELTELOR.ElreVia.OnlineUI;
 using PELTELOR.ElreVia.TransitionEditor;
@@ -46,8 +47,8 @@ namespace Program.Tests
         {
             Guid transition = Part051_TransitionObject.AddTransition(_f.P, "T1", "x > 5");
             IEditorView view = DoubleClick(transition);
-            ITransitionEditor editor = Assert.IsAssignableFrom<ITransitionEditor>(view);
-            Assert.Equal("STEditor", editor.ImplementationEditorView.GetType().Name);
+            Assert.Equal("TransitionEditor", view.GetType().Name);
+            Assert.IsAssignableFrom<IIECTextEditor>(((ITransitionEditor)view).ImplementationEditorView);
             Assert.Equal("x > 5", EditorFrame.Text(view.Control));
         }
 

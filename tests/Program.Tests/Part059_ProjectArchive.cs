@@ -8,6 +8,7 @@ using System.Text;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Messages;
+using PELTELOR.ElreVia.DeviceObject;
 using PELTELOR.ElreVia.ProjectArchive;
 using PELTELOR.ElreVia.ScriptEngine;
 using Xunit;
@@ -104,25 +105,47 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void SavedArchiveOpensElsewhereWithTheSameObjects()
+        public void SavedArchiveOpensElsewhereWithTheSameObjectsAndLibrary()
         {
+            IDeviceRepository devices = (IDeviceRepository)SystemInstances.Get(typeof(IDeviceRepository).FullName);
+            if (devices.GetDevice(devices.CreateDeviceIdentification(4096, "1000 0001", "1.0.0.0")) == null)
+                devices.ImportDevice(Path.Combine(Platform.BinFolder, "Data", "Devices", "TestPlc.devdesc.xml"), null);
             List<string> texts = RunInProcess(
                 "from System.IO import Path, Directory\n" +
-                "p = projects.create(Path.Combine(folder, 'A.project'), True)\n" +
-                "p.create_folder('Folder1')\n" +
-                "p.find('Folder1', True)[0].create_folder('Inner')\n" +
-                "p.save()\n" +
-                "p.save_archive(Path.Combine(folder, 'A.projectarchive'))\n" +
-                "p.close()\n" +
-                "Directory.CreateDirectory(Path.Combine(folder, 'elsewhere'))\n" +
-                "q = projects.open_archive(Path.Combine(folder, 'A.projectarchive'), Path.Combine(folder, 'elsewhere', 'B.project'), True, None)\n" +
-                "print('opened ' + Path.GetFileName(q.path))\n" +
-                "print(', '.join([c.get_name(False) for c in q.find('Folder1', True)[0].get_children(False)]))\n" +
-                "print(', '.join([c.get_name(False) for c in q.get_children(False)]))\n");
+                "lib = projects.create(Path.Combine(folder, 'ArchLib.library'), True)\n" +
+                "info = lib.get_project_info()\n" +
+                "info.title = 'ArchLib'\n" +
+                "info.company = 'Part059'\n" +
+                "info.version = '1.2.0.0'\n" +
+                "lib.save()\n" +
+                "lib.close()\n" +
+                "Directory.CreateDirectory(Path.Combine(folder, 'repo'))\n" +
+                "repo = librarymanager.insert_repository(Path.Combine(folder, 'repo'), 'Part059 ' + folder[-8:], 0)\n" +
+                "try:\n" +
+                "    librarymanager.install_library(Path.Combine(folder, 'ArchLib.library'), repo, True)\n" +
+                "    p = projects.create(Path.Combine(folder, 'A.project'), True)\n" +
+                "    p.add('PLC', 4096, '1000 0001', '1.0.0.0', None)\n" +
+                "    p.find('Application', True)[0].get_library_manager().add_library('ArchLib, 1.2.0.0 (Part059)')\n" +
+                "    p.create_folder('Folder1')\n" +
+                "    p.find('Folder1', True)[0].create_folder('Inner')\n" +
+                "    p.save()\n" +
+                "    p.save_archive(Path.Combine(folder, 'A.projectarchive'))\n" +
+                "    p.close()\n" +
+                "    librarymanager.uninstall_library(repo, librarymanager.get_library('ArchLib, 1.2.0.0 (Part059)', repo))\n" +
+                "    Directory.CreateDirectory(Path.Combine(folder, 'elsewhere'))\n" +
+                "    q = projects.open_archive(Path.Combine(folder, 'A.projectarchive'), Path.Combine(folder, 'elsewhere', 'B.project'), True, None)\n" +
+                "    print('opened ' + Path.GetFileName(q.path))\n" +
+                "    print(', '.join([c.get_name(False) for c in q.find('Folder1', True)[0].get_children(False)]))\n" +
+                "    print(', '.join(q.find('Application', True)[0].get_library_manager().get_libraries(False)))\n" +
+                "    print('installed ' + str(librarymanager.get_library('ArchLib, 1.2.0.0 (Part059)', repo)))\n" +
+                "    q.close()\n" +
+                "finally:\n" +
+                "    librarymanager.remove_repository(repo, False)\n");
 
             Assert.Equal("opened B.project", texts[0]);
             Assert.Equal("Inner", texts[1]);
-            Assert.Contains("Folder1", texts[2].Split(new[] { ", " }, StringSplitOptions.None));
+            Assert.Equal("ArchLib, 1.2.0.0 (Part059)", texts[2]);
+            Assert.Equal("installed ArchLib, 1.2.0.0 (Part059)", texts[3]);
             Assert.True(File.Exists(Path.Combine(_stFolder, "elsewhere", "B.project")));
         }
 

@@ -159,6 +159,33 @@ namespace Program.Tests
             Assert.Equal(new string[0], _messages.Errors);
         }
 
+        static IEnumerable<Control> Descendants(Control c)
+        {
+            foreach (Control child in c.Controls)
+            {
+                yield return child;
+                foreach (Control d in Descendants(child))
+                    yield return d;
+            }
+        }
+
+        [Fact]
+        public void PageSetupOpensItsPageInTheProjectSettingsWhichWithoutPrinterIsDisabled()
+        {
+            PrintOptionControl page = null;
+            List<string> seen = WhenShown("WorkspaceEditor", form =>
+            {
+                EditorFrame.Pump();
+                page = Descendants(form).OfType<PrintOptionControl>().FirstOrDefault();
+                form.DialogResult = DialogResult.Cancel;
+            });
+            SystemInstances.Engine.CommandManager.GetBatchCommand(new[] { "print", "pagesetup" }).ExecuteBatch(new string[0]);
+            Assert.Contains("WorkspaceEditor", seen);
+            Assert.NotNull(page);
+            Assert.False(page.Enabled);
+            Assert.Equal(new string[0], _messages.Errors);
+        }
+
         [Fact]
         public void PageSetupHeaderIsKeptInTheUserOptions()
         {

@@ -8,7 +8,6 @@ using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Options;
 using PELTELOR.ElreVia.Core.Views;
-using PELTELOR.ElreVia.ImplementationObject;
 using PELTELOR.ElreVia.NWLObject;
 using PELTELOR.ElreVia.POUObject;
 using Xunit;
@@ -41,6 +40,7 @@ namespace Program.Tests
         public void Dispose()
         {
             _project.Dispose();
+            Options["DefaultFBDContent"] = 0;
             ((IEngine2)SystemInstances.Engine).SetMessageService(_original);
         }
 

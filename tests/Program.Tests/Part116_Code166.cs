@@ -57,6 +57,9 @@ namespace Program.Tests
             public string[] SubElements(string stSignatureName, string stElement, out bool bActiveCompilerConfiguration) { bActiveCompilerConfiguration = false; return null; }
             public IScope CreateIScope(int nSignatureId) { return null; }
             public IBreakpoint GetBreakpointByCodePosition(int nArea, uint uiPosition, ref ICompiledPOU pou) { return null; }
+            public ICompiledPOU GetPOUByCodePosition(int nArea, uint uiPosition) { return null; }
+            public ICompiledPOU GetTaskSuccessor(ICompiledPOU cpou, ISignature sigTask) { return null; }
+            public ISignature[] GetSubSignatures(Guid objectGuid) { return new ISignature[0]; }
             public string[] InstancePaths(ISignature signature, out IVariable[] variables, out ISignature[] signatures) { variables = new IVariable[0]; signatures = new ISignature[0]; return new string[0]; }
         }
 

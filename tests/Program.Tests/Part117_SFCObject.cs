@@ -1,4 +1,5 @@
 using System;
+using System.Xml.Linq;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.LanguageModel;
@@ -54,18 +55,22 @@ namespace Program.Tests
         [Fact]
         public void TheLanguageModelDeclaresTheStepFlagsAndTheTransitionConditions()
         {
-            string stModel = LanguageModelOfChart("Init");
-            Assert.Contains("Init", stModel);
-            Assert.Contains("S1", stModel);
-            Assert.Contains("x &gt; 5", stModel);
-            Assert.DoesNotContain("UndefinedLabel", stModel);
+            XElement pou = XElement.Parse(LanguageModelOfChart("Init")).Element("pou");
+            string stInterface = pou.Element("interface").Value;
+            Assert.Contains("Init : IecSfc.SFCStepType := (_x := TRUE);", stInterface);
+            Assert.Contains("S1 : IecSfc.SFCStepType;", stInterface);
+            Assert.Contains("Init__to__S1 : BOOL;", stInterface);
+            string stBody = pou.Element("body").Value;
+            Assert.Contains("Init__to__S1 := x > 5;", stBody);
+            Assert.Contains("S1__to__Init := TRUE;", stBody);
+            Assert.DoesNotContain("UndefinedLabel", stBody);
         }
 
         [Fact]
         public void AJumpToALabelThatNoStepHasPutsUndefinedLabelIntoTheLanguageModel()
         {
             string stModel = LanguageModelOfChart("Nowhere");
-            Assert.Contains("UndefinedLabel: no step or branch has the label 'Nowhere'.", stModel);
+            Assert.Contains("{error 'UndefinedLabel: no step or branch has the label $'Nowhere$'.'}", stModel);
         }
     }
 }

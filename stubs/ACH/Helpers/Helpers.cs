@@ -64,6 +64,33 @@ namespace ACH.Helpers
             public Guid ObjectGuid { get; private set; }
         }
 
+        /// <summary>The signatures of the global variable lists of the project (their language models'
+        /// "global-interface" elements).</summary>
+        private static System.Collections.Generic.IEnumerable<ISignature> GlobalVarLists(int nProjectHandle)
+        {
+            ILanguageModelManager lmm = SystemInstances.LanguageModelMgr;
+            foreach (Guid guid in SystemInstances.ObjectMgr.GetAllObjects(nProjectHandle))
+            {
+                if (!typeof(ILanguageModelProvider).IsAssignableFrom(SystemInstances.ObjectMgr.GetMetaObjectStub(nProjectHandle, guid).ObjectType))
+                    continue;
+                System.Xml.XmlDocument document = new System.Xml.XmlDocument();
+                try
+                {
+                    document.LoadXml(((ILanguageModelProvider)SystemInstances.ObjectMgr.GetObjectToRead(nProjectHandle, guid).Object).GetLanguageModel());
+                }
+                catch (Exception)
+                {
+                    continue;
+                }
+                foreach (System.Xml.XmlElement element in document.DocumentElement.ChildNodes.OfType<System.Xml.XmlElement>())
+                {
+                    System.Xml.XmlElement declaration = element["interface"];
+                    if (element.Name == "global-interface" && declaration != null)
+                        yield return ((IParser3)lmm.CreateParser(lmm.CreateScanner(declaration.InnerText))).ParseGlobalVarlist(element.GetAttribute("name"));
+                }
+            }
+        }
+
         /// <summary>A literal, or the name of a constant (VAR CONSTANT) of the object or of a global variable list
         /// whose initial value is a literal.</summary>
         private class ConstantEvaluator : IConstantEvaluator
@@ -77,6 +104,13 @@ namespace ACH.Helpers
 
             public ILiteralValue Evaluate(string stExpression)
             {
+                return Evaluate(stExpression, new System.Collections.Generic.HashSet<string>(StringComparer.OrdinalIgnoreCase));
+            }
+
+            /// <summary>A constant's initial value is evaluated in turn (once a name, so that constants
+            /// defined by each other give null).</summary>
+            private ILiteralValue Evaluate(string stExpression, System.Collections.Generic.HashSet<string> seen)
+            {
                 ILanguageModelManager lmm = SystemInstances.LanguageModelMgr;
                 IExpression expression = lmm.CreateParser(lmm.CreateScanner(stExpression)).ParseOperand();
                 if (expression is ILiteralValue)
@@ -87,11 +121,12 @@ namespace ACH.Helpers
                 if (context == null)
                     return null;
                 ISignature own = context.GetSignature(m_context.ObjectGuid);
-                foreach (ISignature signature in new[] { own }.Concat(context.GVLSignatures).Where(s => s != null))
+                foreach (ISignature signature in new[] { own }.Concat(context.GVLSignatures).Concat(GlobalVarLists(m_context.ProjectHandle)).Where(s => s != null))
                 {
                     IVariable variable = signature[expression.ToString()];
-                    if (variable != null && variable.GetFlag(VarFlag.IsConstant))
-                        return variable.Initial as ILiteralValue;
+                    if (variable != null && variable.HasFlag(VarFlag.IsConstant))
+                        return variable.Initial == null || !seen.Add(expression.ToString()) ? null
+                            : variable.Initial as ILiteralValue ?? Evaluate(variable.Initial.ToString(), seen);
                 }
                 return null;
             }

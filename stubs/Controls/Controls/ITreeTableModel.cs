@@ -41,6 +41,12 @@ namespace PELTELOR.ElreVia.Controls.Controls
             Node = node;
         }
 
+        /// <summary>The node (the child of ParentNode) the event is about.</summary>
+        public ITreeTableNode Child
+        {
+            get { return Node; }
+        }
+
         public ITreeTableNode ParentNode { get; private set; }
         public int Index { get; private set; }
         public ITreeTableNode Node { get; private set; }

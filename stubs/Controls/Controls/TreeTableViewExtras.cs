@@ -45,7 +45,8 @@ namespace PELTELOR.ElreVia.Controls.Controls
         /// <summary>The whole row but the plus/minus sign of the tree.</summary>
         FullRowExceptPlusMinus,
         /// <summary>The same as Content.</summary>
-        ContentBounds = Content
+        ContentBounds = Content,
+        Full = All, PrimaryText = Text, EditValue = Value, EditableArea = EditControl
     }
 
     public class TreeTableViewEventArgs : EventArgs
@@ -125,6 +126,14 @@ namespace PELTELOR.ElreVia.Controls.Controls
         public TreeTableViewNode FocusedNode
         {
             get { return _listView.FocusedItem == null ? null : (TreeTableViewNode)_listView.FocusedItem.Tag; }
+        }
+
+        /// <summary>The focused row, and the column under the mouse in it (-1 where the mouse is on none).</summary>
+        public TreeTableViewNode GetFocusedNode(out int nColumnIndex)
+        {
+            ListViewHitTestInfo hit = _listView.HitTest(_listView.PointToClient(Cursor.Position));
+            nColumnIndex = hit.Item != null && hit.SubItem != null ? hit.Item.SubItems.IndexOf(hit.SubItem) : -1;
+            return FocusedNode;
         }
 
         /// <summary>The row at the point of the view's client area, or null.</summary>

@@ -65,11 +65,26 @@ namespace PELTELOR.ElreVia.Controls.Controls
         public bool Expanded { get; internal set; }
 
         /// <summary>Shows the child rows; AfterExpand tells of it (with the row as it is shown now).</summary>
+        /// <summary>Ends the edit of the cell (bCancel: drops the edited value). The stand-in view edits no
+        /// cells in place, so there is no edit to end.</summary>
+        public void EndEdit(int nColumnIndex, bool bCancel)
+        {
+        }
+
         public void Expand()
         {
             Expanded = true;
             View.Rebuild();
             View.RaiseAfterExpand(View.GetViewNode(ModelNode) ?? this);
+        }
+
+        /// <summary>Expands the row and all rows below it.</summary>
+        public void ExpandAll()
+        {
+            Expand();
+            TreeTableViewNode shown = View.GetViewNode(ModelNode) ?? this;
+            foreach (TreeTableViewNode child in shown.Nodes.ToArray())
+                child.ExpandAll();
         }
 
         public void Collapse()

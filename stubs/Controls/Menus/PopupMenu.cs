@@ -20,6 +20,9 @@ namespace PELTELOR.ElreVia.Controls.Menus
 
         /// <summary>Shown with a check mark.</summary>
         public bool Checked { get; set; }
+
+        /// <summary>What the menu's owner keeps on the command.</summary>
+        public object Tag { get; set; }
     }
 
     public class PopupMenu

@@ -70,7 +70,7 @@ namespace PELTELOR.ElreVia.Core.Engine
             return project;
         }
 
-        /// <summary>The objects of every new project (object GUID, type GUID): the project information
+        /// <summary>The objects that every new project gets (object GUID, type GUID): the project information
         /// and the workspace object of the project settings; a type that no loaded part has is left out.
         /// They are no undoable step of the new project.</summary>
         private static readonly Guid[][] PROJECT_OBJECTS = new Guid[][]
@@ -102,8 +102,6 @@ namespace PELTELOR.ElreVia.Core.Engine
             for (int i = 0; i < PROJECT_OBJECTS.Length; i++)
             {
                 Guid[] objectAndType = PROJECT_OBJECTS[i];
-                if (ObjectMgr.ExistsObject(nHandle, objectAndType[0]))
-                    continue;
                 PELTELOR.ElreVia.Core.Components.PlugInName plugInName = null;
                 if (!PELTELOR.ElreVia.Core.Components.ComponentManager.Singleton.IsPlugInTypeExisting(objectAndType[1], ref plugInName))
                     continue;
@@ -139,8 +137,9 @@ namespace PELTELOR.ElreVia.Core.Engine
             // The objects not loaded yet load in the opened (primary) project, as they do when it is used.
             IProject project = Register(new Project(this, nHandle, stFullPath, attributes));
             ObjectMgr.FinishLoadProject(nHandle);
-            AddProjectObjects(nHandle);
-            LoadProjectSettings(nHandle);
+            // Only the primary project's settings are the user's; a library opened beside it keeps its own.
+            if (project.Primary)
+                LoadProjectSettings(nHandle);
             return project;
         }
 

@@ -129,7 +129,13 @@ namespace PELTELOR.ElreVia.Core.External
             /// <summary>The stand-in watches no files, so it never raises it.</summary>
             public event EventHandler<FileReferenceEventArgs> DataChanged;
 
-            internal int ProjectHandle { get; set; }
+            public int ProjectHandle { get; internal set; }
+
+            public void Update()
+            {
+                if (Embedded && !Frozen && File.Exists(_stPath))
+                    SetCopy(File.ReadAllBytes(_stPath), File.GetLastWriteTimeUtc(_stPath));
+            }
 
             /// <summary>The project file from which the reference was read, until the project has its handle.</summary>
             internal string ProjectPath { get; set; }

@@ -9,6 +9,12 @@ namespace PELTELOR.ElreVia.Core.External
         /// <summary>The id under which the project stores the reference.</summary>
         string Id { get; }
 
+        /// <summary>The project the reference belongs to.</summary>
+        int ProjectHandle { get; }
+
+        /// <summary>Takes the file's content again into an embedded copy that is not frozen.</summary>
+        void Update();
+
         /// <summary>The file's path relative to the project's folder where it lies below it, else its full path.</summary>
         string RelativePath { get; }
 

@@ -19,6 +19,14 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         /// <summary>The signature or variable is hidden from the user interface (input assistant, lists).</summary>
         public const string ATTRIBUTE_HIDE = "hide";
 
+        /// <summary>The accessors of a property; the message of a library object (its object guid).</summary>
+        public const string ATTRIBUTE_GET = "get";
+        public const string ATTRIBUTE_SET = "set";
+        public const string ATTRIBUTE_MESSAGE_GUID = "message_guid";
+
+        /// <summary>A POU that a task calls each cycle (the task's implicit call).</summary>
+        public const string ATTRIBUTE_TASKCYCLE = "taskcycle";
+
         /// <summary>The name under which the runtime knows a POU, where it differs from the POU's.</summary>
         public const string ATTRIBUTE_EXTERNAL_NAME = "external_name";
 

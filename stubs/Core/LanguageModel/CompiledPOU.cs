@@ -87,6 +87,16 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             return m_attributes.Contains(stAttribute);
         }
 
+        /// <summary>The code generators' signatures extend nothing.</summary>
+        public int BaseSignatureId { get { return -1; } }
+
+        public int[] InterfaceIds { get { return new int[0]; } }
+
+        public ISignature GetSubSignature(string stName)
+        {
+            return System.Linq.Enumerable.FirstOrDefault(SubSignatures, s => string.Equals(s.Name, stName, System.StringComparison.OrdinalIgnoreCase));
+        }
+
         public string GetAttributeValue(string stAttribute)
         {
             return HasAttribute(stAttribute) ? string.Empty : null;
@@ -122,6 +132,13 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         public ISourcePosition GetSourcePositionOfBreakpoint(IBreakpoint bp)
         {
             return null;
+        }
+
+        public long TimeStamp { get; set; }
+
+        public ISourcePosition ImplicitReturnPosition
+        {
+            get { return null; }
         }
     }
 }

@@ -404,6 +404,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         public long PositionCombination { get { return Position; } }
 
         public System.Guid ObjectGuid { get { return System.Guid.Empty; } }
+
+        public int ProjectHandle { get { return -1; } }
     }
 
     /// <summary>The signature of a declaration: its header, base, interfaces, attributes and variables.</summary>
@@ -554,6 +556,23 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         public ISignature[] SubSignatures
         {
             get { return new ISignature[0]; }
+        }
+
+        /// <summary>The stand-in resolves no ids of bases and interfaces (it has their expressions).</summary>
+        public int BaseSignatureId
+        {
+            get { return -1; }
+        }
+
+        public int[] InterfaceIds
+        {
+            get { return new int[0]; }
+        }
+
+        /// <summary>None: the stand-in's context keeps the sub-signatures by their object.</summary>
+        public ISignature GetSubSignature(string stName)
+        {
+            return null;
         }
 
         public override string ToString()

@@ -4,5 +4,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 {
     public interface IBreakPointStatement : IStatement
     {
+        /// <summary>The combined source position of the breakpoint.</summary>
+        long BPPosition { get; }
     }
 }

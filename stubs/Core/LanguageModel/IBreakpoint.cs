@@ -9,12 +9,41 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         /// <summary>Adds a code offset that can run next (the following code, a jump's target).</summary>
         void AddAssemblySuccessor(int nOffset);
         int[] AssemblySuccessors { get; }
+
+        /// <summary>Where in the source the breakpoint's statement is.</summary>
+        ISourcePosition Position { get; }
+
+        /// <summary>The indexes (in the POU's breakpoint list) of the positions that can run next.</summary>
+        int[] Successors { get; }
+
+        /// <summary>The calls of the statement, where a step into stops next.</summary>
+        IStepInPosition[] StepInSuccessors { get; }
     }
 
-    public interface IBreakpointList
+    /// <summary>A call in a statement: what it calls and where a step out of it stops.</summary>
+    public interface IStepInPosition
+    {
+        KindOfCall KindOfCall { get; }
+
+        int SignatureId { get; }
+
+        IBreakpoint StepOutBreakpoint { get; }
+    }
+
+    public interface IBreakpointList : System.Collections.IEnumerable
     {
         /// <summary>The breakpoint position at the code offset, null where there is none.</summary>
         IBreakpoint GetByCodePosition(int nOffset);
+
+        int Count { get; }
+
+        IBreakpoint this[int nIndex] { get; }
+
+        /// <summary>The breakpoint position at the source position (line and offset), null where there is none.</summary>
+        IBreakpoint FindBySourcePosition(ISourcePosition position);
+
+        /// <summary>The call whose return address is the code offset (in pos) and the position it belongs to; null where there is none.</summary>
+        IBreakpoint GetByStepOutPosition(int nCodePosition, ref IStepInPosition pos);
     }
 
     public interface IBreakpointList2 : IBreakpointList

@@ -27,6 +27,12 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
         /// <summary>Where in the source the breakpoint position lies.</summary>
         ISourcePosition GetSourcePositionOfBreakpoint(IBreakpoint bp);
+
+        /// <summary>Changes with each compile of the POU.</summary>
+        long TimeStamp { get; }
+
+        /// <summary>The position of the POU's implicit return (its end), null where it has none.</summary>
+        ISourcePosition ImplicitReturnPosition { get; }
     }
 
     public interface ICompiledPOU2 : ICompiledPOU { }
@@ -104,6 +110,15 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
         /// <summary>The instance paths of the signature's instances, with the variables and signatures on each path.</summary>
         string[] InstancePaths(ISignature signature, out IVariable[] variables, out ISignature[] signatures);
+
+        /// <summary>The compiled POU whose code is at the code position of the area, null where there is none.</summary>
+        ICompiledPOU GetPOUByCodePosition(int nArea, uint uiPosition);
+
+        /// <summary>The POU that the task runs after the POU (where a step out of the task's last POU goes), null where there is none.</summary>
+        ICompiledPOU GetTaskSuccessor(ICompiledPOU cpou, ISignature sigTask);
+
+        /// <summary>The signatures of the object's children (methods, actions, property accessors).</summary>
+        ISignature[] GetSubSignatures(Guid objectGuid);
     }
 
     public interface ICompileContext2 : ICompileContext
@@ -143,7 +158,11 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
     }
 
     public interface ICompileContext9 : ICompileContext8 { }
-    public interface ICompileContext10 : ICompileContext9 { }
+    public interface ICompileContext10 : ICompileContext9
+    {
+        /// <summary>All signatures, the sub-signatures among them.</summary>
+        ISignature[] GetAllSignaturesFlatEx();
+    }
 
     public interface ICompileContext11 : ICompileContext10
     {

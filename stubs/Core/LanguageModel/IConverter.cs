@@ -13,7 +13,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         /// <summary>As Decimal (the display that older versions gave).</summary>
         eCompatible = Decimal,
         /// <summary>The online options' display modes: as the type gives it, hexadecimal.</summary>
-        Default = Decimal, Hex = Hexadecimal
+        Default = Decimal, Hex = Hexadecimal,
+        /// <summary>As Decimal, as scripts read values.</summary>
+        ExtendedRightJustified = Decimal
     }
 
     public interface IConverterFromIEC

@@ -7,8 +7,14 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         void TypifyStatement(IStatement statement);
     }
 
+    public interface IExpressionTypifier2 : IExpressionTypifier { }
+    public interface IExpressionTypifier3 : IExpressionTypifier2 { }
+    public interface IExpressionTypifier4 : IExpressionTypifier3 { }
+    public interface IExpressionTypifier5 : IExpressionTypifier4 { }
+    public interface IExpressionTypifier6 : IExpressionTypifier5 { }
+
     /// <summary>The stand-in keeps statements as their text (IParser.ParseStatement); it has no types to give them.</summary>
-    internal class ExpressionTypifier : IExpressionTypifier
+    internal class ExpressionTypifier : IExpressionTypifier6
     {
         public void TypifyStatement(IStatement statement)
         {

@@ -3,5 +3,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 {
     public interface IGlobalScopeExpression : IExpression
     {
+        /// <summary>The expression after the global scope operator.</summary>
+        IExpression Base { get; }
     }
 }

@@ -34,7 +34,13 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         /// <summary>The values of an enumeration type.</summary>
         FindEnumerationItem = 4,
         /// <summary>The members by their full access paths.</summary>
-        FullName = 8
+        FullName = 8,
+        /// <summary>All kinds of members.</summary>
+        SearchAll = IncludeVariables | IncludeFunctionBlocks | FindEnumerationItem,
+        /// <summary>Also the members of the base interfaces; also implicit members; not the placeholders of OO objects.</summary>
+        IncludeBaseInterfaces = 16,
+        Implicit = 32,
+        ExcludeOnlyOOPlaceholder = 64
     }
 
     public interface ITypeInfo

@@ -3,6 +3,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 {
     public interface IIfStatement : IStatement
     {
+        IExpression Condition { get; }
         IStatement IfThen { get; }
         IElseIf[] ElseIf { get; }
         IStatement IfElse { get; }
@@ -10,6 +11,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
     public interface IElseIf
     {
+        IExpression Condition { get; }
         IStatement Controlled { get; }
     }
 }

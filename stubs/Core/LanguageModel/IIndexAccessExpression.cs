@@ -5,5 +5,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
     {
         /// <summary>The index expressions.</summary>
         IExpression[] Accesses { get; }
+
+        /// <summary>The expression that is indexed.</summary>
+        IExpression Var { get; }
     }
 }

@@ -49,6 +49,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
         /// <summary>The top level signatures of the (qualified) name, case ignored; empty where there is none.</summary>
         ISignature[] FindSignature(string stName);
+
+        /// <summary>The compiled POU of the object, null where the context has none (the stand-in compiles nothing).</summary>
+        ICompiledPOU GetCompiledPOU(Guid objectGuid);
     }
 
     public interface IPreCompileContext2 : IPreCompileContext
@@ -150,6 +153,15 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
         /// <summary>The object that messages about the signature name (its object where it has one).</summary>
         Guid MessageGuid { get; }
+
+        /// <summary>The id of the signature that this one EXTENDS, -1 where there is none.</summary>
+        int BaseSignatureId { get; }
+
+        /// <summary>The ids of the interfaces that the signature IMPLEMENTS.</summary>
+        int[] InterfaceIds { get; }
+
+        /// <summary>The sub-signature (method, action, property) of the name, case ignored; null where there is none.</summary>
+        ISignature GetSubSignature(string stName);
     }
 
     /// <summary>A signature with the base and the interfaces of its declaration (EXTENDS, IMPLEMENTS)
@@ -184,6 +196,13 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
     }
 
     public delegate void SignatureChangedEventHandler(object sender, SignatureChangedEventArgs e);
+
+    /// <summary>A compiled POU of an application's compile context changed (after code generation).</summary>
+    public class CompiledPOUChangedEventArgs : EventArgs
+    {
+    }
+
+    public delegate void CompiledPOUChangedEventHandler(object sender, CompiledPOUChangedEventArgs e);
 
     /// <summary>Parses IEC text that a scanner reads, from where the scanner stands.</summary>
     public interface IParser
@@ -377,6 +396,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         /// <summary>Raised when a signature comes into a precompile context (an object's language model was put).</summary>
         event SignatureChangedEventHandler SignatureInserted;
 
+        /// <summary>Raised when a compiled POU changed (the stand-in compiles nothing, so never).</summary>
+        event CompiledPOUChangedEventHandler CompiledPOUChanged;
+
         /// <summary>The application above the application, Guid.Empty where there is none.</summary>
         Guid GetParentApplicationGuid(Guid applicationGuid);
     }
@@ -452,6 +474,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
         /// <summary>Whether the variable is hidden where the flags say (no variable counts as hidden).</summary>
         bool IsHiddenVariable(IVariable var, GUIHidingFlags flags);
+
+        /// <summary>Whether the signature is hidden where the flags say (no signature counts as hidden).</summary>
+        bool IsHiddenSignature(ISignature signature, GUIHidingFlags flags);
     }
     public interface ILanguageModelManager16 : ILanguageModelManager15
     {
@@ -484,5 +509,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         /// <summary>What keeps code made against the caller's context (an older library version) from
         /// working with the callee's (the newer one), as error messages.</summary>
         PELTELOR.ElreVia.Core.Messages.IMessage[] CheckLibraryCompatibility(IPreCompileContext caller, IPreCompileContext callee, bool bWarnings);
+
+        /// <summary>A typifier of expressions in the scope of the signature of the application (part 061 checks a breakpoint's condition with it).</summary>
+        IExpressionTypifier CreateTypifier(Guid applicationGuid, int nSignatureId, bool bUseReferenceContext, bool bReportErrors);
     }
 }

@@ -3,5 +3,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 {
     public interface IPragmaIfStatement : IStatement
     {
+        IExpression ConditionExpression { get; }
+        IStatement IfThenStatement { get; }
+        IElseIf[] ElseIfs { get; }
+        IStatement IfElseStatement { get; }
     }
 }

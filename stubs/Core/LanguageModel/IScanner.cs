@@ -433,7 +433,12 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         // The network languages' calls, assignments and IL operators (part 111).
         MethodCall = 10011, MemberCall, New, Name, FBCall, PropAccess, ProgramCall, InstanceCall, Inline, Assignment, OutputAssignment,
         AssignParameter, Set, Reset, JumpIfFalse, Instance, ExternalFunctionCall, Conv, CallEnd, CallAction, CALLCND,
-        Return = RETURN, Ret = RETURN, Jmp = Jump, LimitValue = LIMIT, SelectValue = SEL, Empty = UnknownOrEmpty
+        Return = RETURN, Ret = RETURN, Jmp = Jump, LimitValue = LIMIT, SelectValue = SEL, Empty = UnknownOrEmpty,
+        // The library manager editor's kinds of bodies of a signature, and a visualization's output variables.
+        FBBody = 10100, MethodBody, ProgramBody, ClassBody, InterfaceBody, Output = VAR_OUTPUT,
+        Type = TYPE, Global = GlobalVariableList, EnumType = ENUM, xEnumeration = ENUM,
+        // The kinds of signatures that the breakpoints (part 061) pass over or look into.
+        sNONE = UnknownOrEmpty, sInamespace = NAMESPACE, sITASK = 10200, sICONFIGURATION, sICASE, sIEXIT, ActionContainer
     }
 
     public interface IToken

@@ -14,6 +14,11 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
         /// <summary>The line id and offset combined (see PositionHelper.CombinePosition).</summary>
         long PositionCombination { get; }
+
+        /// <summary>The project of the object.</summary>
+        int ProjectHandle { get; }
+
+        System.Guid ObjectGuid { get; }
     }
 
     /// <summary>A source position with the object whose text it is in.</summary>

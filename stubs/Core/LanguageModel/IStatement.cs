@@ -3,5 +3,15 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 {
     public interface IStatement : IExprement
     {
+        bool GetFlag(StatementFlag flag);
+    }
+
+    /// <summary>What the compiler marks on a statement.</summary>
+    [System.Flags]
+    public enum StatementFlag
+    {
+        None = 0,
+        /// <summary>A single step can stop at the statement.</summary>
+        Step = 1
     }
 }

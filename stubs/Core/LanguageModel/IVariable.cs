@@ -68,7 +68,11 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         Input = INPUT, Output = OUTPUT, InOut = IN_OUT, Constant = IsConstant,
         VarInput = INPUT, VarOutput = OUTPUT, VarInOut = IN_OUT, In_Out = IN_OUT,
         VAR_INPUT = INPUT, VAR_OUTPUT = OUTPUT, VAR_IN_OUT = IN_OUT, VAR_GLOBAL = Global, VAR_CONSTANT = IsConstant, CONSTANT = IsConstant,
-        VAR_PERSISTENT = Persistent, VAR_RETAIN = Retain, RETURN = Return_Value
+        VAR_PERSISTENT = Persistent, VAR_RETAIN = Retain, RETURN = Return_Value,
+        // The library manager editor's names.
+        INOUT = IN_OUT, STATIC = Static, EXTERNAL = External, RETAIN = Retain, PERSISTENT = Persistent,
+        VF_INPUT = INPUT, VF_OUTPUT = OUTPUT, VF_INOUT = IN_OUT, VF_CONSTANT = IsConstant, Lib = Global,
+        VF_RESERVED = 1000, HF_NODEDIT = 1001
     }
 
     public interface IVariable2 : IVariable

@@ -19,6 +19,10 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         Indirect,
         /// <summary>A call of a function block that gives back its outputs (C28x).</summary>
         FuncBlockOut,
+        /// <summary>A call of an operator (read of a property, a type conversion).</summary>
+        OperatorCall,
+        /// <summary>A call of a method through an interface.</summary>
+        InterfaceCall,
 
         eFunction = ProgramCall, FUNCTION = ProgramCall,
         PROCEDURE = Function,
@@ -26,6 +30,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         eMethod = Method, METHOD = Method,
         ACTION = Action,
         eIndirect = Indirect,
-        FunctionCall = Function, InstanceCall = FunctionBlock
+        FunctionCall = Function, InstanceCall = FunctionBlock,
+        MethodCall = Method
     }
 }

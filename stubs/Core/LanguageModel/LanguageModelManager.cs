@@ -34,6 +34,11 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             return var == null || var.HasAttribute(CompileAttributes.ATTRIBUTE_HIDE);
         }
 
+        public bool IsHiddenSignature(ISignature signature, GUIHidingFlags flags)
+        {
+            return signature == null || signature.HasAttribute(CompileAttributes.ATTRIBUTE_HIDE);
+        }
+
         public IParser CreateParser(IScanner scanner)
         {
             return new IecParser(scanner);
@@ -44,7 +49,20 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             return new ExpressionTypifier();
         }
 
+        public IExpressionTypifier CreateTypifier(Guid applicationGuid, int nSignatureId, bool bUseReferenceContext, bool bReportErrors)
+        {
+            return new ExpressionTypifier();
+        }
+
         private SignatureChangedEventHandler _signatureInserted;
+
+        /// <summary>No code is compiled here, so no compiled POU ever changes.</summary>
+        public event CompiledPOUChangedEventHandler CompiledPOUChanged
+        {
+            add { }
+            remove { }
+        }
+
         private bool _bObjectEventsAttached;
         /// <summary>The signatures last read from each object, the old ones of SignatureInserted.</summary>
         private readonly System.Collections.Generic.Dictionary<Guid, ISignature> _lastSignatures = new System.Collections.Generic.Dictionary<Guid, ISignature>();
@@ -264,9 +282,20 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             return new ISignature[0];
         }
 
+        /// <summary>The contexts of the open library projects that give a language model (the libraries that
+        /// the library loader of part 027 loaded): each one's signatures, the project's id as its library path.</summary>
         public IPreCompileContext[] LibraryContexts
         {
-            get { return new IPreCompileContext[0]; }
+            get
+            {
+                if (SystemInstances.ObjectMgr == null)
+                    return new IPreCompileContext[0];
+                System.Collections.Generic.List<IPreCompileContext> contexts = new System.Collections.Generic.List<IPreCompileContext>();
+                foreach (IProject project in SystemInstances.Engine.Projects.Projects)
+                    if (project.Library && project.HasAttribute(ProjectAttributes.ProvidesLanguageModel) && !string.IsNullOrEmpty(project.Id))
+                        contexts.Add(PreCompileContext.BuildLibrary(project));
+                return contexts.ToArray();
+            }
         }
 
         public ITypeInfo TypeInfo

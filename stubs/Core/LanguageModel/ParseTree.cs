@@ -135,6 +135,19 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         {
             get { return m_successors.ToArray(); }
         }
+
+        /// <summary>The stand-in keeps no source positions.</summary>
+        public ISourcePosition Position { get; set; }
+
+        public int[] Successors
+        {
+            get { return new int[0]; }
+        }
+
+        public IStepInPosition[] StepInSuccessors
+        {
+            get { return new IStepInPosition[0]; }
+        }
     }
 
     /// <summary>The breakpoint positions of a POU's code.</summary>
@@ -165,6 +178,22 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         public IBreakpoint this[int nIndex]
         {
             get { return m_breakpoints[nIndex]; }
+        }
+
+        public IBreakpoint FindBySourcePosition(ISourcePosition position)
+        {
+            return m_breakpoints.FirstOrDefault(bp => bp.Position != null && bp.Position.Position == position.Position && bp.Position.PositionOffset == position.PositionOffset);
+        }
+
+        /// <summary>The stand-in's positions have no calls.</summary>
+        public IBreakpoint GetByStepOutPosition(int nCodePosition, ref IStepInPosition pos)
+        {
+            return null;
+        }
+
+        public System.Collections.IEnumerator GetEnumerator()
+        {
+            return m_breakpoints.GetEnumerator();
         }
     }
 
@@ -452,6 +481,11 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
     public abstract class Statement : ParseTreeElement, IStatement
     {
+        /// <summary>The stand-in compiler marks no statements.</summary>
+        public bool GetFlag(StatementFlag flag)
+        {
+            return false;
+        }
     }
 
     public class SequenceStatement : Statement, ISequenceStatement

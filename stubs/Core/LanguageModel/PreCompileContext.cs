@@ -177,10 +177,21 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
         public Guid ApplicationGuid { get; private set; }
 
-        /// <summary>The stand-in's contexts are the applications' own, no library's.</summary>
+        /// <summary>The library of a library's context (its project's id); empty for an application's.</summary>
         public string LibraryPath
         {
-            get { return string.Empty; }
+            get { return _stLibraryPath ?? string.Empty; }
+        }
+
+        private string _stLibraryPath;
+
+        /// <summary>The context of a library project: the signatures of its objects.</summary>
+        internal static PreCompileContext BuildLibrary(IProject project)
+        {
+            List<DeclaredSignature> signatures = new List<DeclaredSignature>();
+            foreach (Guid objectGuid in SystemInstances.ObjectMgr.GetAllObjects(project.Handle))
+                signatures.AddRange(ReadLanguageModel(project.Handle, objectGuid, Guid.Empty));
+            return new PreCompileContext(Guid.Empty, signatures) { _stLibraryPath = project.Id };
         }
 
         public string Namespace
@@ -217,6 +228,12 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         public ISignature[] FindSignature(string stName)
         {
             return _signatures.Where(s => s.ParentObjectGuid == Guid.Empty && string.Equals(s.OrgName, stName, StringComparison.OrdinalIgnoreCase)).ToArray<ISignature>();
+        }
+
+        /// <summary>The stand-in compiles no code: no POU of the context is compiled.</summary>
+        public ICompiledPOU GetCompiledPOU(Guid objectGuid)
+        {
+            return null;
         }
 
         /// <summary>An application's names are reached without a namespace.</summary>

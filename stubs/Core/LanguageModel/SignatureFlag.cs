@@ -5,7 +5,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 {
 
     [Flags]
-    public enum SignatureFlag
+    public enum SignatureFlag : long
     {
         None = 0,
         /// <summary>The POU may be called again while it runs; callers save their scratch registers.</summary>
@@ -28,6 +28,11 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         Alias = 0x100, ControlPoint = 0x200, GeneratedAlwaysFalse = 0x400, Implemented = 0x800, Internal = 0x1000,
         IsParaList = 0x2000, IsTopLevel = 0x4000, Library = 0x8000, Local = 0x10000, MethodIsImplementingInterface = 0x20000,
         MethodIsInherited = 0x40000, Private = 0x80000, PropertyCall = 0x100000, Retain = 0x200000, VarGroup = 0x400000,
-        IsEnum = Enum, Enumeration = Enum
+        IsEnum = Enum, Enumeration = Enum,
+        // The library manager editor's names: kinds of signatures, access and the reasons to hide one.
+        ENUM = Enum, UNION = Union, ALIAS = Alias, INTERNAL = Internal, PRIVATE = Private,
+        STRUCTURE = 0x800000, FINAL = 0x1000000, PROTECTED = 0x2000000, Function = 0x4000000, FunctionBlock = 0x8000000,
+        HF_AMETHOD = 0x10000000, HF_APROPERTY = 0x20000000, HF_DATATYPE = 0x40000000, HF_PROPERTY = 0x80000000L,
+        HF_NODEDITFB = 0x100000000L, HF_IMETHOD = 0x200000000L, HF_STRUCT = 0x400000000L
     }
 }

@@ -117,6 +117,12 @@ namespace PELTELOR.ElreVia.Core.Objects
             _stVersion = stVersion;
         }
 
+        /// <summary>Stored as ArrayList/Hashtable from the first version up to (not including) the second.</summary>
+        public StorageSaveAsNonGenericCollectionAttribute(string stFromVersion, string stToVersion)
+        {
+            _stVersion = stToVersion;
+        }
+
         public string Version
         {
             get { return _stVersion; }

@@ -50,7 +50,7 @@ namespace PELTELOR.ElreVia.Core.Online
     public delegate void ProvideCredentialsHandler(object sender, IProvideCredentialsArgs args);
 
     /// <summary>Credentials that logins use while the context lives.</summary>
-    public interface ITemporaryLoginCredentialsContext : IDisposable
+    public interface ITemporaryLoginCredentialsContext
     {
         /// <summary>Gives the credentials; false where the context has none for the question.</summary>
         bool QueryForCredentials(object sender, IProvideCredentialsArgs args);

@@ -35,17 +35,40 @@ namespace PELTELOR.ElreVia.Core.Online
     public interface IDeviceUser
     {
         DeviceUserManagementFlags Flags { get; }
+
+        string Name { get; set; }
+
+        void SetPassword(string stPassword);
+
+        string PasswordHash { get; set; }
     }
 
     public interface IDeviceUserList : IEnumerable<IDeviceUser>
     {
         /// <summary>The user of the name, null where there is none.</summary>
         IDeviceUser this[string stName] { get; }
+
+        IDeviceUser this[int index] { get; }
+
+        DeviceUserManagementFlags Flags { get; }
+
+        int Count { get; }
+
+        IDeviceUser Add(string stName);
+
+        bool Remove(string stName);
+
+        void Clear();
     }
 
     public interface IDeviceGroup
     {
         DeviceUserManagementFlags Flags { get; }
+
+        string Name { get; set; }
+
+        /// <summary>Whether the group would be its own member, through the new member.</summary>
+        bool CheckCyclicMembership(string stNewGroupMember);
 
         IList<string> UserMembers { get; }
 
@@ -56,6 +79,18 @@ namespace PELTELOR.ElreVia.Core.Online
     {
         /// <summary>The group of the name, null where there is none.</summary>
         IDeviceGroup this[string stName] { get; }
+
+        IDeviceGroup this[int index] { get; }
+
+        DeviceUserManagementFlags Flags { get; }
+
+        int Count { get; }
+
+        IDeviceGroup Add(string stName);
+
+        bool Remove(string stName);
+
+        void Clear();
     }
 
     public interface IDeviceRightsObject
@@ -73,6 +108,19 @@ namespace PELTELOR.ElreVia.Core.Online
     {
         /// <summary>Reads the users and groups from the XML that the device gave.</summary>
         void Load(XmlElement element);
+
+        IDeviceUserList UserList { get; }
+
+        IDeviceGroupList GroupList { get; }
+
+        /// <summary>Writes the users and groups as XML (the form that Load reads).</summary>
+        void Save(XmlWriter writer);
+
+        /// <summary>Reads the users and groups from the device.</summary>
+        void Upload();
+
+        /// <summary>Writes the users and groups to the device.</summary>
+        void Download();
     }
 
     public interface IDeviceUserManagement2 : IDeviceUserManagement { }

@@ -61,6 +61,14 @@ namespace PELTELOR.ElreVia.Core.Online
     {
         Disabled,
         AlwaysBreak,
-        EqualToBp
+        EqualToBp,
+        GreaterThanOrEqualTo,
+        MultipleOf,
+        /// <summary>The names that part 061 (breakpoints) uses.</summary>
+        None = Disabled, none = Disabled,
+        Always = AlwaysBreak, BreakAlways = AlwaysBreak,
+        EqualTo = EqualToBp, BreakEqual = EqualToBp,
+        BreakGreaterOrEqual = GreaterThanOrEqualTo,
+        BreakMultiple = MultipleOf
     }
 }

@@ -20,7 +20,17 @@ namespace PELTELOR.ElreVia.Core.Online
         /// <summary>The device has no such application.</summary>
         NotExisting,
         /// <summary>Not read from the device yet.</summary>
-        Undefined
+        Undefined,
+        /// <summary>The names that scripts (part 142) use: stopped, running; stopped while debugging, halted at a breakpoint.</summary>
+        Run_Stopped = Stop,
+        Run_Running = Run,
+        Debug_Stopped,
+        Breakpoint,
+        /// <summary>The names that part 061 (breakpoints) uses: halted at a breakpoint; stopped.</summary>
+        Halted = Breakpoint,
+        halt_on_bp = Breakpoint,
+        StoppedByBreakpoint = Breakpoint,
+        Stopped = Stop
     }
 
     /// <summary>An object of a project that runs as an application on a device.</summary>
@@ -111,6 +121,12 @@ namespace PELTELOR.ElreVia.Core.Online
 
         void AddMonitoringExpression(IMonitoringExpression monexp);
 
+        /// <summary>The variable references that have a prepared value.</summary>
+        IOnlineVarRef[] PreparedVarRefs { get; }
+
+        /// <summary>Forces the prepared values of the variables in the application.</summary>
+        void ForceVariables(IOnlineVarRef[] ovrs);
+
         void RemoveMonitoringExpression(IMonitoringExpression monexp);
 
         event BeforeApplicationLoginEventHandler BeforeApplicationLogin;
@@ -126,6 +142,30 @@ namespace PELTELOR.ElreVia.Core.Online
         event OperatingStateChangedEventHandler OperatingStateChanged;
 
         event CurrentPositionChangedEventHandler CurrentPositionChanged;
+
+        /// <summary>Where the application halts (code area and offset), null where it doesn't.</summary>
+        IDataLocation CurrentPosition { get; }
+
+        /// <summary>The call stack of the halted task, empty where it doesn't halt.</summary>
+        ICallStackEntry[] CallStack { get; }
+
+        /// <summary>The instance that the application halts in, null where the device named none.</summary>
+        string CurrentInstancePath { get; }
+
+        int CurrentHitCount { get; }
+
+        OperatingState OperatingState { get; }
+
+        void Start();
+
+        void SetPermanentBreakpoint(ICompiledPOU compiledPOU, IBreakpoint breakpoint, string stInstancePath, string[] tasks, HitCountCondition hitCountCondition, int nHitCount);
+
+        void ClearPermanentBreakpoint(ICompiledPOU cpou, IBreakpoint breakpoint);
+
+        /// <summary>A breakpoint that is cleared when it is reached (stepping, run to cursor).</summary>
+        void SetTemporaryBreakpoint(ICompiledPOU compiledPOU, IBreakpoint breakpoint, string stInstancePath, string[] tasks);
+
+        void SetNextStatement(IBreakpoint breakpoint, ICompiledPOU compiledPOU);
     }
 
     public interface IOnlineApplication2 : IOnlineApplication
@@ -139,7 +179,23 @@ namespace PELTELOR.ElreVia.Core.Online
 
     public interface IOnlineApplication3 : IOnlineApplication2 { }
     public interface IOnlineApplication4 : IOnlineApplication3 { }
-    public interface IOnlineApplication5 : IOnlineApplication4 { }
+    public interface IOnlineApplication5 : IOnlineApplication4
+    {
+        void Start();
+
+        void Stop();
+
+        void SingleCycle();
+
+        void Reset(ResetOption option);
+
+        OperatingState OperatingState { get; }
+
+        IOnlineVarRef[] GetForcedVarRefs();
+
+        /// <summary>Releases all forced values; false where some stay forced.</summary>
+        bool ReleaseForceValues();
+    }
 
     public interface IOnlineApplication6 : IOnlineApplication5
     {
@@ -190,7 +246,10 @@ namespace PELTELOR.ElreVia.Core.Online
     public interface IOnlineApplication14 : IOnlineApplication13 { }
     public interface IOnlineApplication15 : IOnlineApplication14 { }
     public interface IOnlineApplication16 : IOnlineApplication15 { }
-    public interface IOnlineApplication17 : IOnlineApplication16 { }
+    public interface IOnlineApplication17 : IOnlineApplication16
+    {
+        void SetConditionalBreakpoint(ICompiledPOU compiledPOU, IBreakpoint breakpoint, string stInstancePath, string[] tasks, HitCountCondition hitCountCondition, int nHitCount, string stCondition);
+    }
 
     public interface IOnlineDevice
     {
@@ -246,9 +305,19 @@ namespace PELTELOR.ElreVia.Core.Online
 
         /// <summary>Whether the target reported the property at login.</summary>
         bool HasProperty(TargetProperties tarp);
+
+        /// <summary>The user management of the device (read from it by Upload, written by Download).</summary>
+        IDeviceUserManagement CreateUserManagement();
     }
     public interface IOnlineDevice6 : IOnlineDevice5 { }
-    public interface IOnlineDevice7 : IOnlineDevice6 { }
+    public interface IOnlineDevice7 : IOnlineDevice6
+    {
+        /// <summary>Resets the device to its state as delivered.</summary>
+        void ResetOrigin();
+
+        /// <summary>The user that the device logged in, null where none.</summary>
+        string LoggedOnUsername { get; }
+    }
     public interface IOnlineDevice8 : IOnlineDevice7 { }
     public interface IOnlineDevice9 : IOnlineDevice8 { }
     public interface IOnlineDevice10 : IOnlineDevice9
@@ -394,6 +463,10 @@ namespace PELTELOR.ElreVia.Core.Online
         event AfterDeviceLogoutEventHandler AfterDeviceLogout;
 
         event ApplicationStateChangedEventHandler ApplicationStateChanged;
+
+        event OperatingStateChangedEventHandler OperatingStateChanged;
+
+        event CurrentPositionChangedEventHandler CurrentPositionChanged;
     }
 
     public interface IOnlineManager2 : IOnlineManager
@@ -421,7 +494,13 @@ namespace PELTELOR.ElreVia.Core.Online
 
         event OnForcingVariablesEventHandler OnForcingVariables;
     }
-    public interface IOnlineManager6 : IOnlineManager5 { }
+    public interface IOnlineManager6 : IOnlineManager5
+    {
+        /// <summary>Whether the device of the active application supports the feature.</summary>
+        bool CheckActiveApplicationFeatureSupport(OnlineFeatureEnum featureName);
+
+        bool CheckOnlineApplicationFeatureSupport(OnlineFeatureEnum featureName, IOnlineApplication onlineApplication);
+    }
     public interface IOnlineManager7 : IOnlineManager6 { }
     public interface IOnlineManager8 : IOnlineManager7
     {
@@ -429,5 +508,9 @@ namespace PELTELOR.ElreVia.Core.Online
         void SendUserNotification(IOnlineDevice onlDevice, string sCmpName, uint uiCmpId, int iClassID, int iErrorID, int iInfoID, string sText);
     }
     public interface IOnlineManager9 : IOnlineManager8 { }
-    public interface IOnlineManager10 : IOnlineManager9 { }
+    public interface IOnlineManager10 : IOnlineManager9
+    {
+        /// <summary>Logins ask the context for credentials first, until the returned object is disposed.</summary>
+        IDisposable SetTemporaryLoginCredentialsContext(ITemporaryLoginCredentialsContext context);
+    }
 }

@@ -66,7 +66,10 @@ namespace PELTELOR.ElreVia.Core.Online
         DevUnsupportedType,
         /// <summary>Created, but not read yet.</summary>
         Idle,
-        OK = Ok
+        OK = Ok,
+        /// <summary>A new value is being read (or a prepared one being set).</summary>
+        Refreshing,
+        Preparing
     }
 
     /// <summary>What a variable reference is (forced, a property call, not monitorable, ...).</summary>

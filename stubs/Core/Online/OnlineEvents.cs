@@ -64,6 +64,10 @@ namespace PELTELOR.ElreVia.Core.Online
     public enum OperatingState
     {
         Unknown = 0,
-        Debugging = 1
+        Debugging = 1,
+        /// <summary>A task halts at a breakpoint.</summary>
+        Breakpoint = 2,
+        /// <summary>The device runs an online change (OMS).</summary>
+        OMS = 4
     }
 }

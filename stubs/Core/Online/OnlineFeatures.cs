@@ -17,7 +17,12 @@ namespace PELTELOR.ElreVia.Core.Online
         WriteVariables,
         ForceVariables,
         CycleIndependentMonitoring,
-        FileTransfer
+        FileTransfer,
+        /// <summary>The names that part 061 (breakpoints) asks for.</summary>
+        BreakpointCreate,
+        BreakpointCondition,
+        RuntimeDebuggingSupport,
+        ProceedToLine
     }
 
     [Flags]
@@ -25,6 +30,8 @@ namespace PELTELOR.ElreVia.Core.Online
     {
         None = 0,
         ExtendedDataSupport = 1,
-        ValuesOnDemand = 2
+        ValuesOnDemand = 2,
+        /// <summary>The device can end a task halted at a breakpoint (no single cycle before a reset).</summary>
+        SoftKill = 4
     }
 }

@@ -55,6 +55,8 @@ namespace PELTELOR.ElreVia.Core.Options
 
         /// <summary>The SFC object's option keys (part 117): the current user's options, the machine's (where its
         /// option page writes them, as the common machine options) and the defaults of new projects.</summary>
-        CurrentUser = User, LocalMachine = Machine, CommonMachine = Machine, Default = ProjectDefaults
+        CurrentUser = User, LocalMachine = Machine, CommonMachine = Machine, Default = ProjectDefaults,
+
+        HomeDirectory = User, ProjectUserDirectory = UserProject
     }
 }

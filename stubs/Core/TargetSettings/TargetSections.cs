@@ -32,6 +32,8 @@ namespace PELTELOR.ElreVia.Core.TargetSettings
     {
         /// <summary>The setting of the name, null where there is none.</summary>
         ITargetSetting this[string stName] { get; }
+        ITargetSetting this[int nIndex] { get; }
+        int Count { get; }
     }
 
     public interface ITargetSection
@@ -50,6 +52,8 @@ namespace PELTELOR.ElreVia.Core.TargetSettings
     {
         /// <summary>The section of the name, null where there is none.</summary>
         ITargetSection this[string stName] { get; }
+        ITargetSection this[int nIndex] { get; }
+        int Count { get; }
     }
 
     /// <summary>A section and its settings, read from a description or made from setting paths.</summary>
@@ -139,6 +143,16 @@ namespace PELTELOR.ElreVia.Core.TargetSettings
             get { return _list.Find(s => string.Equals(s.Name, stName, StringComparison.OrdinalIgnoreCase)); }
         }
 
+        public ITargetSection this[int nIndex]
+        {
+            get { return _list[nIndex]; }
+        }
+
+        public int Count
+        {
+            get { return _list.Count; }
+        }
+
         public void Add(ITargetSection section)
         {
             _list.Add(section);
@@ -157,6 +171,16 @@ namespace PELTELOR.ElreVia.Core.TargetSettings
         public ITargetSetting this[string stName]
         {
             get { return _list.Find(s => string.Equals(s.Name, stName, StringComparison.OrdinalIgnoreCase)); }
+        }
+
+        public ITargetSetting this[int nIndex]
+        {
+            get { return _list[nIndex]; }
+        }
+
+        public int Count
+        {
+            get { return _list.Count; }
         }
 
         public void Add(ITargetSetting setting)

@@ -13,6 +13,9 @@ namespace PELTELOR.ElreVia.Core.Views
     {
         Form Form { get; }
 
+        /// <summary>The message service of the frame's window (the engine's).</summary>
+        PELTELOR.ElreVia.Core.IMessageService MessageService { get; }
+
         /// <summary>The view in front, or null.</summary>
         IView ActiveView { get; set; }
 

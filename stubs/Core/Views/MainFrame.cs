@@ -253,6 +253,11 @@ namespace PELTELOR.ElreVia.Core.Views
             get { return this; }
         }
 
+        public IMessageService MessageService
+        {
+            get { return SystemInstances.Engine.MessageService; }
+        }
+
         /// <summary>The menus, each with the names of its commands, as the window shows them.</summary>
         public IEnumerable<ToolStripMenuItem> Menus
         {
@@ -282,9 +287,14 @@ namespace PELTELOR.ElreVia.Core.Views
                 ToolStripMenuItem menu;
                 if (!menus.TryGetValue(command.Category, out menu))
                 {
-                    menu = new ToolStripMenuItem(CategoryText(command.Category));
+                    string stText = CategoryText(command.Category);
+                    menu = Menus.FirstOrDefault(m => m.Text == stText);
+                    if (menu == null)
+                    {
+                        menu = new ToolStripMenuItem(stText);
+                        _menu.Items.Add(menu);
+                    }
                     menus[command.Category] = menu;
-                    _menu.Items.Add(menu);
                 }
                 ToolStripMenuItem item = new ToolStripMenuItem(command.Name ?? command.GetType().Name);
                 item.ToolTipText = command.Description;

@@ -9,7 +9,8 @@ namespace TD.SandBar
     {
         None,
         WhenCustom,
-        Show
+        Show,
+        Hide
     }
 
     public class WhidbeyRenderer
@@ -67,6 +68,15 @@ namespace TD.SandBar
             set { _comboBox.DropDownStyle = value; }
         }
 
+        /// <summary>Whether the combo box takes the room left on the bar (kept; the strip does not stretch it).</summary>
+        public bool Stretch { get; set; }
+
+        /// <summary>The combo box's items (not the bar items of the base).</summary>
+        public new ComboBox.ObjectCollection Items
+        {
+            get { return _comboBox.Items; }
+        }
+
         public ComboBox ComboBox
         {
             get { return _comboBox; }
@@ -81,6 +91,29 @@ namespace TD.SandBar
         internal ToolStripItem CreateToolbarItem()
         {
             return new ToolStripControlHost(_comboBox);
+        }
+    }
+
+    /// <summary>A text on the bar; its text may change while the bar shows.</summary>
+    public class LabelItem : ToolbarItemBase
+    {
+        private ToolStripLabel _label;
+
+        internal ToolStripItem CreateToolbarItem()
+        {
+            _label = new ToolStripLabel(Text);
+            return _label;
+        }
+
+        public new string Text
+        {
+            get { return base.Text; }
+            set
+            {
+                base.Text = value;
+                if (_label != null)
+                    _label.Text = value;
+            }
         }
     }
 
@@ -138,6 +171,8 @@ namespace TD.SandBar
                     _strip.Items.Add(((ButtonItem)item).CreateToolbarItem());
                 else if (item is ComboBoxItem)
                     _strip.Items.Add(((ComboBoxItem)item).CreateToolbarItem());
+                else if (item is LabelItem)
+                    _strip.Items.Add(((LabelItem)item).CreateToolbarItem());
             }
             Height = _strip.PreferredSize.Height + 4;
         }

@@ -79,12 +79,10 @@ namespace PELTELOR.ElreVia.LibManObject
                         return notLicensedException;
                     }
                 }
+                // The reference to the library file is the primary project's (of none while it is being opened).
                 IProject primaryProject = SystemInstances.Engine.Projects.PrimaryProject;
-                IFileReference fr = primaryProject != null
-                    ? SystemInstances.Engine.FileReferenceManager.CreateExternalFile(null, primaryProject.Handle, Guid.Empty, false, Guid.Empty, stPath)
-                    : null;
-                if (fr != null)
-                    fr.DataChanged += OnFileReferenceDataChanged;
+                IFileReference fr = SystemInstances.Engine.FileReferenceManager.CreateExternalFile(null, primaryProject != null ? primaryProject.Handle : -1, Guid.Empty, false, Guid.Empty, stPath);
+                fr.DataChanged += OnFileReferenceDataChanged;
                 _projectHandles[stKey] = project.Handle;
                 _fileReferences[stKey] = fr;
                 return null;

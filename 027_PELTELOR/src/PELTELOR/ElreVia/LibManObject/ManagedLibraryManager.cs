@@ -23,6 +23,11 @@ namespace PELTELOR.ElreVia.LibManObject
             }
         }
 
+        PELTELOR.ElreVia.Controls.ILibraryBrowser IManagedLibraryManager9.GetLibraryBrowser(PELTELOR.ElreVia.Core.IProgressCallback callback, bool bNewestVersionsOnly)
+        {
+            return Singleton.GetLibraryBrowser(callback, bNewestVersionsOnly);
+        }
+
         int IManagedLibraryManager.RepositoryCount
         {
             get { return Singleton.RepositoryCount; }
@@ -91,6 +96,11 @@ namespace PELTELOR.ElreVia.LibManObject
         bool IManagedLibraryManager.CheckConsistency(string stRootPath, out string[] messages)
         {
             return Singleton.CheckConsistency(stRootPath, out messages);
+        }
+
+        PELTELOR.ElreVia.Controls.ILibraryBrowser IManagedLibraryManager.GetLibraryBrowser(PELTELOR.ElreVia.Core.IProgressCallback callback)
+        {
+            return Singleton.GetLibraryBrowser(callback);
         }
 
         PELTELOR.ElreVia.ProjectInfoObject.ILibraryCategory IManagedLibraryManager2.GetLibraryCategory(System.Guid categoryId)

@@ -11,7 +11,6 @@ using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Online;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Core.Settings;
 using PELTELOR.ElreVia.Core.Views;
 using PELTELOR.ElreVia.IECTextEditor;
 using PELTELOR.ElreVia.Controls;

@@ -222,7 +222,7 @@ namespace PELTELOR.ElreVia.Logging
 					short sOffset;
 					short sLength;
 					ReadObjectPositionLogEntryData(reader, out lPosition, out sOffset, out sLength);
-					return new ObjectPositionLogEntry(dtTimeStamp, stText, eSeverity, gdObjectId, 
+					return new ObjectPositionLogEntry(dtTimeStamp, stText, eSeverity, stObjectName, gdObjectId, 
 						lPosition, sOffset, sLength);
 				case 4:
 					ReadGlobalLogEntryData(reader, out eSeverity, out dtTimeStamp, out stText);

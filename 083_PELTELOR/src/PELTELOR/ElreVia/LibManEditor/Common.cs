@@ -1,3 +1,4 @@
+using PELTELOR.ElreVia.ProjectInfoObject;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -5,9 +5,6 @@ using System.Windows.Forms;
 
 using PELTELOR.ElreVia.Controls.Controls;
 using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.Core.CoreObjects;
-using PELTELOR.ElreVia.Core.Forms;
-using PELTELOR.ElreVia.Core.Project;
 using PELTELOR.ElreVia.Core.Views;
 using PELTELOR.ElreVia.LibManObject;
 using PELTELOR.ElreVia.Utilities;

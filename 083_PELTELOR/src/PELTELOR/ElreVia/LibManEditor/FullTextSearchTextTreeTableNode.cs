@@ -1,7 +1,6 @@
 using System;
 
 using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.Core.Project;
 using PELTELOR.ElreVia.LibManObject;
 using PELTELOR.ElreVia.Controls.Controls;
 

@@ -2,6 +2,7 @@ namespace PELTELOR.ElreVia.LibManEditor
 {
 	using PELTELOR.ElreVia.Core;
 	using PELTELOR.ElreVia.Utilities;
+	using PELTELOR.ElreVia.Controls;
 	using PELTELOR.ElreVia.Controls.Controls;
 	using PELTELOR.ElreVia.LibManObject;
 
@@ -304,6 +305,11 @@ namespace PELTELOR.ElreVia.LibManEditor
 
 		public void Finish()
 		{ }
+
+		public bool Finished
+		{
+			get { return !_aborting && _total > 0 && _current >= _total; }
+		}
 
 		/// <summary>
 		/// Replaces all rows with the progress text. The percentage truncates (37 of 150 gives 24)

@@ -1,3 +1,4 @@
+using PELTELOR.ElreVia.Core.Commands;
 using System;
 using System.ComponentModel;
 using System.Drawing;

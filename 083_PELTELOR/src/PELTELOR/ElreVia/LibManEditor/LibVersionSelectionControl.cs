@@ -8,7 +8,6 @@ using PELTELOR.ElreVia.Controls.Controls;
 using PELTELOR.ElreVia.LibManObject;
 using PELTELOR.ElreVia.Utilities;
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.Application;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.VersionCompatibilityManager;
 using PELTELOR.ElreVia.Core.Components;

@@ -1,4 +1,3 @@
-using PELTELOR.ElreVia.Core.Project;
 using System;
 using System.Collections;
 using System.Collections.Generic;

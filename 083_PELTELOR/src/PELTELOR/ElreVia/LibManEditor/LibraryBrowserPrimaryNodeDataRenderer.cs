@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Windows.Forms;
 
 using PELTELOR.ElreVia.Controls.Controls;
-using PELTELOR.ElreVia.Core.Project;
 using PELTELOR.ElreVia.Utilities;
 
 namespace PELTELOR.ElreVia.LibManEditor {

@@ -1,5 +1,5 @@
 #region Using Directives
-
+using PELTELOR.ElreVia.Core.External;
 using System;
 using System.ComponentModel;
 using System.Diagnostics;

@@ -1,12 +1,8 @@
 using System;
 using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.Core.Devices;
 using PELTELOR.ElreVia.Core.External;
-using PELTELOR.ElreVia.Core.LibraryManager;
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Devices;
 using PELTELOR.ElreVia.LibManObject;
-using INamedObject = PELTELOR.ElreVia.Core.Objects.INamedObject;
 
 namespace PELTELOR.ElreVia.LibManEditor
 {

@@ -7,7 +7,6 @@ using PELTELOR.ElreVia.Utilities;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.LibManObject;
 using PELTELOR.ElreVia.Core.Views;
-using PELTELOR.ElreVia.Core.Documents;
 
 
 

@@ -3,6 +3,7 @@ using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Options;
+using PELTELOR.ElreVia.WorkspaceObject;
 
 namespace PELTELOR.ElreVia.SFCObject
 {

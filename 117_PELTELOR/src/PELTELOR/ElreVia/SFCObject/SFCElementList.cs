@@ -1,11 +1,14 @@
 using System.Collections.ObjectModel;
+using PELTELOR.ElreVia.Core.Components;
 
 namespace PELTELOR.ElreVia.SFCObject
 {
 	/// <summary>
 	/// The ordered, stored children of a container; it tells when an element is added or removed
-	/// (a replaced element is removed, then the new one added).
+	/// (a replaced element is removed, then the new one added). Stored with its container (hence its
+	/// TypeGuid).
 	/// </summary>
+	[TypeGuid("{CBE0479D-DDCB-4973-A4EC-4E03D1135A2D}")]
 	public class SFCElementList : Collection<ISFCElement>
 	{
 		public event SFCElementEventHandler ElementAdded;

@@ -1,0 +1,16 @@
+// Part of the stand-in for the platform: the visualization profile manager (a system instance; part
+// 122's VisualProfileManager), as far as the library manager editor (part 083) asks it.
+using System;
+
+namespace PELTELOR.ElreVia.VisualElemRepository.Profiles
+{
+    public interface IVisualizationProfileManager
+    {
+    }
+
+    public interface IVisualizationProfileManager4 : IVisualizationProfileManager
+    {
+        /// <summary>Adds the libraries that the newest visualization profile needs to the application.</summary>
+        void AddNecessaryLibrariesFromNewestProfile(int nProjectHandle, Guid parentApplicationGuid);
+    }
+}

@@ -1,0 +1,38 @@
+// Part of the stand-in for the platform: the visualization object (part 073, not built) and its
+// interface service, as far as the library manager editor (part 083) reads visualizations.
+using PELTELOR.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.TextDocument;
+
+namespace PELTELOR.ElreVia.VisualObject
+{
+    public interface IVisualObject
+    {
+        /// <summary>The declaration of the visualization's interface variables.</summary>
+        ITextDocument Interface { get; }
+    }
+
+    /// <summary>The visual property of a visualization's object.</summary>
+    public interface IVisualProperty3
+    {
+        /// <summary>An internal visualization is not shown to library users.</summary>
+        bool Internal { get; }
+    }
+
+    public enum GetVariablesRequest
+    {
+        All
+    }
+
+    public interface IVisualInterfaceVariable
+    {
+        string Name { get; }
+        string Type { get; }
+        Operator VariableType { get; }
+    }
+
+    public interface IVisualInterfaceService
+    {
+        void Initialize(IVisualObject visualObject);
+        IVisualInterfaceVariable[] GetVariables(GetVariablesRequest request);
+    }
+}
