@@ -771,10 +771,10 @@ namespace PELTELOR.ElreVia.Breakpoints
 				ICompileContext comcon = Common.GetCompileContext(applicationGuid);
 				if (comcon == null)
 					return;
-				ICompiledPOU cpou;
+				ICompiledPOU cpou = null;
 				// If the current position has no breakpoint, no temporary breakpoints are set, but
 				// the application is still started.
-				IBreakpoint bp = comcon.GetBreakpointByCodePosition(onlappl.CurrentPosition.Area, (uint)onlappl.CurrentPosition.Offset, out cpou);
+				IBreakpoint bp = comcon.GetBreakpointByCodePosition(onlappl.CurrentPosition.Area, (uint)onlappl.CurrentPosition.Offset, ref cpou);
 				if (bp != null)
 					SetStepIntoBreakpoints(onlappl, comcon, cpou, bp);
 				onlappl.Start();
@@ -793,8 +793,8 @@ namespace PELTELOR.ElreVia.Breakpoints
 				ICompileContext comcon = Common.GetCompileContext(applicationGuid);
 				if (comcon == null)
 					return;
-				ICompiledPOU cpou;
-				IBreakpoint bp = comcon.GetBreakpointByCodePosition(onlappl.CurrentPosition.Area, (uint)onlappl.CurrentPosition.Offset, out cpou);
+				ICompiledPOU cpou = null;
+				IBreakpoint bp = comcon.GetBreakpointByCodePosition(onlappl.CurrentPosition.Area, (uint)onlappl.CurrentPosition.Offset, ref cpou);
 				if (bp != null)
 					SetStepOverBreakpoints(onlappl, comcon, cpou, bp);
 				onlappl.Start();

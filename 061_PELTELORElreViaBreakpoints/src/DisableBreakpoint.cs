@@ -17,7 +17,7 @@ namespace PELTELOR.ElreVia.Breakpoints
 	public class DisableBreakpoint : IStandardCommand
 	{
 		#region "IBatchableCommand"
-		private static readonly string[] BATCH_COMMAND = new string[] { "breakpoints", "enable" };
+		private static readonly string[] BATCH_COMMAND = new string[] { "breakpoints", "disable" };
 		public string[] CreateBatchArguments() {return new string[0];}
 		#endregion
 

@@ -297,10 +297,10 @@ namespace PELTELOR.ElreVia.Breakpoints
                     return false;
                 PELTELOR.ElreVia.Core.LanguageModel.ICompileContext theCompileContext = Common.GetCompileContext(Common.ActiveApplicationGuid);
 
-                PELTELOR.ElreVia.Core.LanguageModel.ICompiledPOU thePOU1, thePOU2;
+                PELTELOR.ElreVia.Core.LanguageModel.ICompiledPOU thePOU1 = null, thePOU2;
                 IBP theBP;
                 // Maps the halt position to its breakpoint and the compiled POU that contains it.
-                PELTELOR.ElreVia.Core.LanguageModel.IBreakpoint theBreakpoint = theCompileContext.GetBreakpointByCodePosition(theOnlineApplication.CurrentPosition.Area, (uint)theOnlineApplication.CurrentPosition.Offset, out thePOU1);
+                PELTELOR.ElreVia.Core.LanguageModel.IBreakpoint theBreakpoint = theCompileContext.GetBreakpointByCodePosition(theOnlineApplication.CurrentPosition.Area, (uint)theOnlineApplication.CurrentPosition.Offset, ref thePOU1);
                 PELTELOR.ElreVia.Core.LanguageModel.ICodegenerator2 iCodegenerator2 = theCompileContext.Codegenerator as PELTELOR.ElreVia.Core.LanguageModel.ICodegenerator2;
                 // The code generator must implement ICodegenerator2 and report support. Otherwise
                 // the command stays disabled even when all other conditions hold.

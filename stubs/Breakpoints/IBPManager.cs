@@ -81,6 +81,15 @@ namespace PELTELOR.ElreVia.Breakpoints
 
         void RunToCursor(Guid applicationGuid);
 
+        /// <summary>Whether the application halts where a step (or run to cursor) can go on from.</summary>
+        bool CanStepInto(Guid applicationGuid);
+
+        bool CanStepOver(Guid applicationGuid);
+
+        bool CanStepOut(Guid applicationGuid);
+
+        bool CanRunToCursor(Guid applicationGuid);
+
         void ClearBreakpoint(IBP bp);
 
         /// <summary>The breakpoints of the application in the object (in the instance; every instance where null).</summary>

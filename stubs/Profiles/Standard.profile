@@ -52,10 +52,12 @@ PELTELOR.ElreVia.TaskConfigObject
 PELTELOR.ElreVia.TaskObject
 PELTELOR.ElreVia.TaskConfigUtilities
 PELTELOR.ElreVia.DefaultGatewayClient
+PELTELOR.ElreVia.ScriptDriverOnline
 PELTELOR.ElreVia.FindReplace
 PELTELOR.ElreVia.CrossReferenceView
 PELTELOR.ElreVia.Bookmarks
 PELTELOR.ElreVia.IECTextEditor
+PELTELOR.ElreVia.Breakpoints
 PELTELOR.ElreVia.POUEditor
 PELTELOR.ElreVia.TransitionObject
 PELTELOR.ElreVia.TransitionEditor
@@ -79,6 +81,7 @@ PELTELOR.ElreVia.WorkspaceEditor
 PELTELOR.ElreVia.Logging
 PELTELOR.ElreVia.ProjectArchive
 PELTELOR.ElreVia.LibManObject
+PELTELOR.ElreVia.LibManEditor
 PELTELOR.ElreVia.VersionCompatibilityManager
 ApplicationComposerAlarmGenerator
 PELTELOR.ElreVia.ScriptDriverApplicationComposer

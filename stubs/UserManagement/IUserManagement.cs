@@ -1,6 +1,5 @@
 // Part of the stand-in for the platform: the user management of projects (users, groups, sessions,
-// permission checkers). No part supplies the service, so SystemInstances has none and its callers
-// report that user management is not available.
+// permission checkers). No part supplies the service: UserManagement.cs is its stand-in.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -8,11 +7,14 @@ using PELTELOR.ElreVia.Core;
 
 namespace PELTELOR.ElreVia.UserManagement
 {
+    /// <summary>The values are the choices of the permission editors (0 grant, 1 deny, 2 clear).</summary>
     public enum PermissionState
     {
-        NotSpecified,
-        Alllowed,
-        Denied
+        Granted = 0,
+        Denied = 1,
+        NotSpecified = 2,
+        Alllowed = Granted,
+        Cleared = NotSpecified
     }
 
     public interface IUser
@@ -41,6 +43,10 @@ namespace PELTELOR.ElreVia.UserManagement
     /// <summary>The users of a project, enumerable as IUser.</summary>
     public interface IUserList : IEnumerable
     {
+        event UserEventHandler Added;
+        event UserEventHandler Removed;
+        event UserEventHandler Changed;
+        IUser[] GetAll();
         IUser this[Guid id] { get; }
         IUser this[string stName] { get; }
         IUser Create(string stName);
@@ -51,6 +57,10 @@ namespace PELTELOR.ElreVia.UserManagement
     /// <summary>The groups of a project, enumerable as IGroup.</summary>
     public interface IGroupList : IEnumerable
     {
+        event GroupEventHandler Added;
+        event GroupEventHandler Removed;
+        event GroupEventHandler Changed;
+        IGroup[] GetAll();
         IGroup this[Guid id] { get; }
         IGroup this[string stName] { get; }
         IGroup Create(string stName);
@@ -66,6 +76,10 @@ namespace PELTELOR.ElreVia.UserManagement
         DateTime LoginTime { get; }
         /// <summary>The id of the user logged on in the session.</summary>
         Guid LoggedOnUserId { get; }
+        bool EnableMaxAuthenticationTrials { get; set; }
+        int MaxAuthenticationTrials { get; set; }
+        bool EnableMaxTimeOfInactivity { get; set; }
+        TimeSpan MaxTimeOfInactivity { get; set; }
     }
 
     public interface ISession4 : ISession
@@ -74,6 +88,9 @@ namespace PELTELOR.ElreVia.UserManagement
         void Promote(object reason);
 
         void Demote();
+
+        /// <summary>The user logged on, also while the session is promoted.</summary>
+        Guid NonPromotedLoggedOnUserId { get; }
     }
 
     public interface IUserAuthentication
@@ -85,17 +102,21 @@ namespace PELTELOR.ElreVia.UserManagement
     public interface IPermissionChecker
     {
         PermissionState GetPermissionState(Guid groupId, Guid permissionId, bool bResolveEffective);
+        IPermission[] GetAllPermissions();
+        void SetPermissionState(Guid[] groupIds, Guid[] permissionIds, PermissionState state);
     }
 
     public interface IObjectPermissionChecker : IPermissionChecker
     {
         Guid GetPermissionId(int nProjectHandle, Guid objectGuid, ObjectPermissionKind kind);
+        Guid GetObjectGuid(int nProjectHandle, Guid permissionId, out ObjectPermissionKind kind);
     }
 
     /// <summary>Creates a permission checker; its TypeGuid names the checker.</summary>
     public interface IPermissionCheckerFactory
     {
         IPermissionChecker Create();
+        string Name { get; }
     }
 
     public interface IUserManagement
@@ -107,7 +128,9 @@ namespace PELTELOR.ElreVia.UserManagement
         IUserAuthentication GetAuthentication(int nProjectHandle);
         bool CheckPermission(int nProjectHandle, IPermissionChecker checker, Guid permissionId, bool bSilent);
         bool CheckPermissionForGroup(int nProjectHandle, IPermissionChecker checker, Guid permissionId, Guid groupId);
-        IEnumerable<IPermissionCheckerFactory> GetAllPermissionCheckerFactories();
+        IPermissionCheckerFactory[] GetAllPermissionCheckerFactories();
+        /// <summary>Raised when an action needs a user with a permission; a handler logs one in or cancels.</summary>
+        event RequestAuthorizationEventHandler RequestAuthorization;
     }
 
     public interface IUserManagement2 : IUserManagement
@@ -120,6 +143,7 @@ namespace PELTELOR.ElreVia.UserManagement
         void EndTransaction();
         void SetPermissionState(IPermissionChecker checker, Guid groupId, Guid permissionId, PermissionState state);
         bool CheckSetPermissionState(IPermissionChecker checker, Guid groupId, Guid permissionId, PermissionState state, bool bSilent);
+        void SetPermissionState(IPermissionChecker checker, Guid[] groupIds, Guid[] permissionIds, PermissionState state);
     }
 
     public class UserNotExistingException : Exception

@@ -3,12 +3,20 @@
  * (the driver parameter "Address" must name this machine), and behind that gateway one plain stand-in
  * device kept in memory, which the address resolution and the network scan find. Operations complete
  * within their Begin call: connecting answers at once, a resolution calls its node callback for each
- * node found and then the completion callback. Mapped by the <dllmap> in the .dll.config of 029 and 153. */
+ * node found and then the completion callback. Mapped by the <dllmap> in the .dll.config of 029 and 153.
+ *
+ * The stand-in device answers the requests that the online manager (153) sends through a channel: a
+ * header (protocol id, header length, command group, command, session id, content length) and tags
+ * (id and length as multi-byte numbers, 7 bits a byte; ids with bit 0x80 hold other tags), all
+ * numbers low byte first. Its state is kept in memory: the device login, the applications with their
+ * state and their data areas (values). Each request is answered by a handler of the table `s_handlers`
+ * at the end; a request without one gets the "service not supported" tag. */
 #include <arpa/inet.h>
 #include <ifaddrs.h>
 #include <netdb.h>
 #include <netinet/in.h>
 #include <stdint.h>
+#include <stdlib.h>
 #include <string.h>
 #include <sys/socket.h>
 #include <uchar.h>
@@ -23,6 +31,7 @@ enum
     ERR_TIMEOUT = 5,
     ERR_PENDING = 10,
     ERR_INVALID_HANDLE = 20,
+    ERR_CHC_INVALID = 417,
     ERR_NET_NO_ROUTE = 259,
     ERR_GW_INVALID_CONN = 456,
     ERR_ALREADY_INITIALIZED = 6178
@@ -278,4 +287,472 @@ int BeginResolveAddress(uint8_t byAddrComponentLength, const uint8_t *byAddress,
 int EndResolveAddress(ASYNCRESULT *pAsyncResult)
 {
     return end_resolve(pAsyncResult);
+}
+
+int BeginResolveBlockDriverAddress(uint8_t byBlkDrvType, uint8_t byBlkDrvFlags, uint8_t byAddrBitLength, const uint8_t *byAddress, uint32_t hGateway, uint32_t dwUser, NODEINFOCALLBACK2 pfCallback, ASYNCRESULT *pAsyncRes)
+{
+    (void)byBlkDrvType;
+    (void)byBlkDrvFlags;
+    return resolve(hGateway, byAddrBitLength ? byAddress : NULL, (byAddrBitLength + 7) / 8, dwUser, pfCallback, pAsyncRes);
+}
+
+int EndResolveBlockDriverAddress(ASYNCRESULT *pAsyncResult)
+{
+    return end_resolve(pAsyncResult);
+}
+
+/* ---- Channels: one a gateway connection at a time per slot; the device has s_device.max_channels. */
+
+typedef struct
+{
+    int32_t nAddressType, nAddressOffset, nLength;
+    const uint8_t *pAddress;
+} PEERADDR;
+
+typedef struct
+{
+    uint32_t dwCommBufferSize;
+    char stChannelName[20];
+} CHANNELQOS;
+
+typedef struct
+{
+    uint8_t *data;
+    uint32_t nCount;
+} PDU;
+
+#define COMM_BUFFER_SIZE 65536u
+/* Byte order 2: 029 takes it as big endian, for which 153 swaps no bytes: the numbers arrive low byte first. */
+#define BYTE_ORDER_REPORTED 2
+static int s_channel_open[16];
+
+int BeginOpenChannel2(uint32_t hGateway, PEERADDR addrTo, CHANNELQOS qosChannel, uint32_t *phChannel, uint32_t *pdwCommBufferSize, uint8_t *pbyTargetByteOrder, ASYNCRESULT *pAsyncRes)
+{
+    (void)pAsyncRes;
+    if (!is_connected(hGateway))
+        return ERR_GW_INVALID_CONN;
+    if (addrTo.nLength * 2 != (int)sizeof s_device.address || memcmp(addrTo.pAddress, s_device.address, sizeof s_device.address))
+        return ERR_NET_NO_ROUTE;
+    for (int i = 0; i < s_device.max_channels; i++)
+        if (!s_channel_open[i])
+        {
+            s_channel_open[i] = 1;
+            *phChannel = (uint32_t)i + 1;
+            *pdwCommBufferSize = qosChannel.dwCommBufferSize < COMM_BUFFER_SIZE ? qosChannel.dwCommBufferSize : COMM_BUFFER_SIZE;
+            *pbyTargetByteOrder = BYTE_ORDER_REPORTED;
+            return ERR_OK;
+        }
+    return 391; /* no more channels */
+}
+
+/* Channels open within BeginOpenChannel2; nothing is left pending. */
+int EndOpenChannel(ASYNCRESULT *pAsyncRes, uint32_t *phChannel, uint32_t *pdwCommBufferSize, uint8_t *pbyTargetByteOrder)
+{
+    (void)pAsyncRes;
+    (void)phChannel;
+    (void)pdwCommBufferSize;
+    (void)pbyTargetByteOrder;
+    return ERR_INVALID_HANDLE;
+}
+
+static int channel_valid(uint32_t hChannel)
+{
+    return hChannel >= 1 && hChannel <= (uint32_t)s_device.max_channels && s_channel_open[hChannel - 1];
+}
+
+int BeginCloseChannel(uint32_t hGateway, uint32_t hChannel, ASYNCRESULT *pAsyncRes)
+{
+    (void)hGateway;
+    (void)pAsyncRes;
+    if (!channel_valid(hChannel))
+        return ERR_CHC_INVALID;
+    s_channel_open[hChannel - 1] = 0;
+    return ERR_TIMEOUT; /* any result but OK: the close is done (029 then waits for no callback) */
+}
+
+int EndCloseChannel(ASYNCRESULT *pAsyncRes)
+{
+    (void)pAsyncRes;
+    return ERR_OK;
+}
+
+/* ---- The requests: reading a header and tags. */
+
+typedef struct
+{
+    const uint8_t *p, *end;
+} span;
+
+static uint32_t get_mbui(span *s)
+{
+    uint32_t value = 0;
+    for (int shift = 0; s->p < s->end && shift < 35; shift += 7)
+    {
+        uint8_t b = *s->p++;
+        value |= (uint32_t)(b & 0x7F) << shift;
+        if (!(b & 0x80))
+            break;
+    }
+    return value;
+}
+
+/* The next tag of the span: its id and its content; 0 at the end. */
+static int next_tag(span *s, uint32_t *id, span *content)
+{
+    if (s->p >= s->end)
+        return 0;
+    *id = get_mbui(s);
+    uint32_t length = get_mbui(s);
+    if (length > (uint32_t)(s->end - s->p))
+        length = (uint32_t)(s->end - s->p);
+    content->p = s->p;
+    content->end = s->p + length;
+    s->p += length;
+    return 1;
+}
+
+/* The content of the first tag of the id in the span (empty where there is none). */
+static span find_tag(span s, uint32_t id)
+{
+    uint32_t found;
+    span content;
+    while (next_tag(&s, &found, &content))
+        if (found == id)
+            return content;
+    content.p = content.end = NULL;
+    return content;
+}
+
+static uint32_t get_u32(span *s)
+{
+    uint32_t v = 0;
+    for (int i = 0; i < 4 && s->p < s->end; i++)
+        v |= (uint32_t)*s->p++ << (8 * i);
+    return v;
+}
+
+static uint16_t get_u16(span *s)
+{
+    uint16_t v = 0;
+    for (int i = 0; i < 2 && s->p < s->end; i++)
+        v |= (uint16_t)(*s->p++ << (8 * i));
+    return v;
+}
+
+/* A string of the span up to its first zero byte, at most size-1 bytes. */
+static void get_string(span s, char *text, size_t size)
+{
+    size_t n = 0;
+    while (s.p < s.end && *s.p && n + 1 < size)
+        text[n++] = (char)*s.p++;
+    text[n] = 0;
+}
+
+/* ---- The replies: tags written with a four-byte length, filled in when the tag ends. */
+
+typedef struct
+{
+    uint8_t *buf;
+    uint32_t cap, len;
+} reply;
+
+static void put(reply *r, const void *data, uint32_t n)
+{
+    if (r->len + n <= r->cap)
+        memcpy(r->buf + r->len, data, n);
+    r->len += n;
+}
+
+static void put_u16(reply *r, uint16_t v)
+{
+    uint8_t b[2] = { (uint8_t)v, (uint8_t)(v >> 8) };
+    put(r, b, 2);
+}
+
+static void put_u32(reply *r, uint32_t v)
+{
+    uint8_t b[4] = { (uint8_t)v, (uint8_t)(v >> 8), (uint8_t)(v >> 16), (uint8_t)(v >> 24) };
+    put(r, b, 4);
+}
+
+static uint32_t begin_tag(reply *r, uint32_t id)
+{
+    do
+    {
+        uint8_t b = (uint8_t)(id & 0x7F);
+        id >>= 7;
+        if (id)
+            b |= 0x80;
+        put(r, &b, 1);
+    } while (id);
+    uint8_t length[4] = { 0x80, 0x80, 0x80, 0x00 };
+    put(r, length, 4);
+    return r->len;
+}
+
+static void end_tag(reply *r, uint32_t start)
+{
+    uint32_t n = r->len - start;
+    if (start > r->cap)
+        return;
+    for (int i = 0; i < 4; i++)
+        r->buf[start - 4 + i] = (uint8_t)(((n >> (7 * i)) & 0x7F) | (i < 3 ? 0x80 : 0));
+}
+
+static void put_u16_tag(reply *r, uint32_t id, uint16_t v)
+{
+    uint32_t t = begin_tag(r, id);
+    put_u16(r, v);
+    end_tag(r, t);
+}
+
+static void put_u32_tag(reply *r, uint32_t id, uint32_t v)
+{
+    uint32_t t = begin_tag(r, id);
+    put_u32(r, v);
+    end_tag(r, t);
+}
+
+/* A string as UTF-16 with its terminating zero, after the attribute flags (0). */
+static void put_wstring_tag(reply *r, uint32_t id, const char16_t *text)
+{
+    uint32_t t = begin_tag(r, id);
+    put_u32(r, 0);
+    do
+        put_u16(r, *text);
+    while (*text++);
+    end_tag(r, t);
+}
+
+static void put_string_tag(reply *r, uint32_t id, const char *text)
+{
+    uint32_t t = begin_tag(r, id);
+    put(r, text, (uint32_t)strlen(text) + 1);
+    end_tag(r, t);
+}
+
+/* ---- The state of the device. */
+
+enum
+{
+    E_OK = 0, E_FAILED = 1, E_PARAMETER = 2, E_NO_OBJECT = 16, E_DUPLICATE = 18, E_NOT_SUPPORTED = 24,
+    E_INVALID_SESSION = 28, E_VERSION_MISMATCH = 31, E_TYPE_MISMATCH = 32, E_ID_MISMATCH = 33
+};
+
+/* The application states as 153 numbers them (stubs/Core/Online ApplicationState). */
+enum { APP_STOP = 4, APP_RUN = 5 };
+
+#define MAX_APPS 8
+#define AREA_SIZE 4096
+
+typedef struct
+{
+    char name[64];
+    uint32_t session;          /* the application's login, 0 where logged out */
+    uint8_t code_id[16], data_id[16];
+    uint32_t state, op_state;
+    uint8_t data[AREA_SIZE];   /* the values of the application's variables */
+} app_t;
+
+static struct
+{
+    uint32_t session;          /* the device login, 0 where logged out */
+    uint32_t next_session;
+    app_t *apps[MAX_APPS];
+} s_state = { 0, 0x1001, { 0 } };
+
+static app_t *find_app(const char *name)
+{
+    for (int i = 0; i < MAX_APPS; i++)
+        if (s_state.apps[i] && !strcmp(s_state.apps[i]->name, name))
+            return s_state.apps[i];
+    return NULL;
+}
+
+static app_t *app_of_session(uint32_t session)
+{
+    for (int i = 0; i < MAX_APPS; i++)
+        if (s_state.apps[i] && s_state.apps[i]->session && s_state.apps[i]->session == session)
+            return s_state.apps[i];
+    return NULL;
+}
+
+/* ---- The handlers: one a command group and command. */
+
+typedef struct
+{
+    uint16_t group, cmd;
+    uint32_t session;
+    span content;
+} request;
+
+typedef void (*handler)(const request *rq, reply *rp);
+
+/* Device 1/1: the identification, compared with what the caller expects. */
+static void device_identify(const request *rq, reply *rp)
+{
+    span expected = find_tag(rq->content, 1);
+    uint32_t type = get_u32(&expected), id = get_u32(&expected), version = get_u32(&expected);
+    uint32_t t = begin_tag(rp, 1);
+    put_u32(rp, s_device.type);
+    put_u32(rp, s_device.id);
+    put_u32(rp, s_device.version);
+    end_tag(rp, t);
+    put_wstring_tag(rp, 2, DEVICE_NAME);
+    put_wstring_tag(rp, 3, VENDOR_NAME);
+    put_wstring_tag(rp, 4, s_device.node_name);
+    uint16_t error = E_OK;
+    if (expected.p && type != s_device.type)
+        error = E_TYPE_MISMATCH;
+    else if (expected.p && id != s_device.id)
+        error = E_ID_MISMATCH;
+    else if (expected.p && version != s_device.version)
+        error = E_VERSION_MISMATCH;
+    put_u16_tag(rp, 5, error);
+}
+
+/* Device 1/2: the login; the stand-in keeps no users yet, so every user is let in. */
+static void device_login(const request *rq, reply *rp)
+{
+    (void)rq;
+    if (!s_state.session)
+        s_state.session = s_state.next_session++;
+    uint32_t t = begin_tag(rp, 130);
+    put_u16_tag(rp, 32, E_OK);
+    put_u32_tag(rp, 33, s_state.session);
+    put_u32_tag(rp, 36, 0);
+    end_tag(rp, t);
+}
+
+/* Device 1/3: the logout. */
+static void device_logout(const request *rq, reply *rp)
+{
+    (void)rq;
+    s_state.session = 0;
+    put_u16_tag(rp, 1, E_OK);
+}
+
+/* Application 2/24: the names of the applications. */
+static void app_list(const request *rq, reply *rp)
+{
+    (void)rq;
+    uint32_t t = begin_tag(rp, 129);
+    for (int i = 0; i < MAX_APPS; i++)
+        if (s_state.apps[i])
+            put_string_tag(rp, 3, s_state.apps[i]->name);
+    end_tag(rp, t);
+}
+
+/* Application 2/1: the login to an application (tag 1 its name): its session and ids. */
+static void app_login(const request *rq, reply *rp)
+{
+    char name[64];
+    get_string(find_tag(rq->content, 1), name, sizeof name);
+    app_t *app = find_app(name);
+    uint32_t t = begin_tag(rp, 129);
+    uint32_t r = begin_tag(rp, 16);
+    put_u16(rp, app ? E_OK : E_NO_OBJECT);
+    if (app)
+    {
+        if (!app->session)
+            app->session = s_state.next_session++;
+        put_u32(rp, app->session);
+        put(rp, app->code_id, 16);
+        put(rp, app->data_id, 16);
+    }
+    end_tag(rp, r);
+    end_tag(rp, t);
+}
+
+static const struct
+{
+    uint16_t group, cmd;
+    handler fn;
+} s_handlers[] = {
+    { 1, 1, device_identify },
+    { 1, 2, device_login },
+    { 1, 3, device_logout },
+    { 2, 1, app_login },
+    { 2, 24, app_list },
+};
+
+/* ---- Sending a request: answered at once into the caller's reply buffer. */
+
+#define TAG_NOT_SUPPORTED 0xFF7F
+
+static int answer(const uint8_t *request_data, uint32_t n, reply *rp)
+{
+    span s = { request_data, request_data + n };
+    if (n < 16)
+        return ERR_PARAMETER;
+    span h = s;
+    uint16_t protocol = get_u16(&h), header_length = get_u16(&h);
+    request rq;
+    rq.group = get_u16(&h);
+    rq.cmd = get_u16(&h);
+    rq.session = get_u32(&h);
+    uint32_t content_length = get_u32(&h);
+    rq.content.p = request_data + 4 + header_length;
+    rq.content.end = rq.content.p + content_length;
+    if (rq.content.end > s.end)
+        return ERR_PARAMETER;
+
+    put_u16(rp, protocol);
+    put_u16(rp, 12);
+    put_u16(rp, (uint16_t)(rq.group | 0x80));
+    put_u16(rp, rq.cmd);
+    put_u32(rp, rq.session);
+    put_u32(rp, 0);
+    uint32_t start = rp->len;
+    handler fn = NULL;
+    for (size_t i = 0; i < sizeof s_handlers / sizeof s_handlers[0]; i++)
+        if (s_handlers[i].group == (rq.group & 0x7F) && s_handlers[i].cmd == rq.cmd)
+            fn = s_handlers[i].fn;
+    if (fn)
+        fn(&rq, rp);
+    else
+        put_u16_tag(rp, TAG_NOT_SUPPORTED, E_NOT_SUPPORTED);
+    uint32_t length = rp->len - start;
+    if (rp->len > rp->cap)
+        return 258; /* message too large */
+    for (int i = 0; i < 4; i++)
+        rp->buf[12 + i] = (uint8_t)(length >> (8 * i));
+    return ERR_OK;
+}
+
+int BeginSendRequest(uint32_t hGateway, uint32_t hChannel, PDU pduRequest, PDU *ppduResponse, ASYNCRESULT *pAsyncRes)
+{
+    if (!is_connected(hGateway))
+        return ERR_GW_INVALID_CONN;
+    if (!channel_valid(hChannel))
+        return ERR_CHC_INVALID;
+    pAsyncRes->ulRequestId = s_next_request++;
+    if (!ppduResponse->data)
+    {
+        ppduResponse->nCount = COMM_BUFFER_SIZE;
+        ppduResponse->data = malloc(COMM_BUFFER_SIZE);
+    }
+    reply rp = { ppduResponse->data, ppduResponse->nCount, 0 };
+    int result = answer(pduRequest.data, pduRequest.nCount, &rp);
+    ppduResponse->nCount = result == ERR_OK ? rp.len : 0;
+    return result;
+}
+
+/* Requests are answered within BeginSendRequest; nothing is left pending. */
+int EndSendRequest(ASYNCRESULT *pAsyncRes, PDU *ppduResp)
+{
+    (void)pAsyncRes;
+    (void)ppduResp;
+    return ERR_INVALID_HANDLE;
+}
+
+/* Every request is done: all of its items complete. */
+int GetRequestStatus(ASYNCRESULT *pAsyncRes, uint16_t *pwStatus, uint8_t *pbyScalingFactor, int32_t *pnItemsComplete, int32_t *pnTotalItems)
+{
+    (void)pAsyncRes;
+    *pwStatus = 0;
+    *pbyScalingFactor = 0;
+    *pnItemsComplete = 1;
+    *pnTotalItems = 1;
+    return ERR_OK;
 }

@@ -283,6 +283,10 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         /// <summary>Raised before an application is compiled.</summary>
         event CompileEventHandler BeforeCompile;
 
+        /// <summary>Raised while an application's code is generated: the handlers add language models of
+        /// their own to it.</summary>
+        event AddLanguageModelEventHandler AddLateLanguageModel;
+
         /// <summary>Raised before the language model is cleared.</summary>
         event EventHandler BeforeClearAll;
 

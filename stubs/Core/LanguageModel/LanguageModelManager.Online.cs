@@ -25,6 +25,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             CompileEventHandler beforeCompile = BeforeCompile;
             if (beforeCompile != null)
                 beforeCompile(this, new BeforeCompileEventArgs(applicationGuid));
+            AddLanguageModelEventHandler addLateLanguageModel = AddLateLanguageModel;
+            if (addLateLanguageModel != null)
+                addLateLanguageModel(this, new AddLanguageModelEventArgs(applicationGuid));
             return false;
         }
 

@@ -192,6 +192,10 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         /// <summary>Raised by GenerateCode, before the stand-in (which makes no code) gives up.</summary>
         public event CompileEventHandler BeforeCompile;
 
+        /// <summary>Raised by GenerateCode after BeforeCompile: the objects that add their own language models
+        /// to an application's code make them now (the stand-in codes none of them).</summary>
+        public event AddLanguageModelEventHandler AddLateLanguageModel;
+
         /// <summary>Never raised: nothing is compiled, so no variables are placed.</summary>
         public event CompileEventHandler AfterLocation;
 

@@ -77,7 +77,9 @@ namespace PELTELOR.ElreVia.Core.Objects
         /// <summary>The same as Shallow: no method named, as a field without the attribute.</summary>
         Undefined = Shallow,
         /// <summary>The same as Deep: the default method, a copy of its own.</summary>
-        AlwaysUseDefault = Deep
+        AlwaysUseDefault = Deep,
+        /// <summary>The same as Deep.</summary>
+        CompleteCopy = Deep
     }
 
     /// <summary>How GenericObject2.Clone copies the field; a field without it is copied Shallow.</summary>

@@ -119,6 +119,12 @@ namespace PELTELOR.ElreVia.Core.Online
 
         void Logout();
 
+        /// <summary>Logs in to the application on its device; false where the device refused (e.g. has no such application).</summary>
+        bool Login(bool bTest);
+
+        /// <summary>Generates the code and downloads it to the device (as an online change where asked).</summary>
+        void Download(bool bOnlineChange);
+
         void AddMonitoringExpression(IMonitoringExpression monexp);
 
         /// <summary>The variable references that have a prepared value.</summary>

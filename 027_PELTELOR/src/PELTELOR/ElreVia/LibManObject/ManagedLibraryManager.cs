@@ -23,6 +23,21 @@ namespace PELTELOR.ElreVia.LibManObject
             }
         }
 
+        string[] IManagedLibraryManager7.MoveBlacklistLibrariesIntoQuarantine(PELTELOR.ElreVia.Core.IProgressCallback callback)
+        {
+            return Singleton.MoveBlacklistLibrariesIntoQuarantine(callback);
+        }
+
+        void IManagedLibraryManager8.BeginCompoundOperation(IManagedLibraryRepository repos)
+        {
+            Singleton.BeginCompoundOperation(repos);
+        }
+
+        void IManagedLibraryManager8.EndCompoundOperation(IManagedLibraryRepository repos)
+        {
+            Singleton.EndCompoundOperation(repos);
+        }
+
         PELTELOR.ElreVia.Controls.ILibraryBrowser IManagedLibraryManager9.GetLibraryBrowser(PELTELOR.ElreVia.Core.IProgressCallback callback, bool bNewestVersionsOnly)
         {
             return Singleton.GetLibraryBrowser(callback, bNewestVersionsOnly);

@@ -710,7 +710,7 @@ namespace PELTELOR.ElreVia.Breakpoints
 			// The out-of-date hint is shown only while an instance path is in use and the language
 			// model is not up to date.
 			_outOfDateLabel.Visible = (_instancePathCheckBox.Checked
-										&& (!SystemInstances.LanguageModelMgr.IsUpToDate(_application.ObjectGuid, ref bDummy)));
+										&& (!SystemInstances.LanguageModelMgr.IsUpToDate(_application.ObjectGuid, out bDummy)));
 			_tasksCheckedListBox.Enabled = _tasksCheckBox.Checked;
 			_hitCountUpDown.Visible = _hitCountComboBox.SelectedIndex != IDX_BREAKALWAYS;
 			_okButton.Enabled = true;

@@ -16,6 +16,8 @@ namespace PELTELOR.ElreVia.LibManEditor
 		/// a whole.</summary>
 		Partial,
 		/// <summary>The term was found in the code and matches an identifier.</summary>
-		Exact
+		Exact,
+		/// <summary>No match (the row telling that nothing was found).</summary>
+		None
 	}
 }

@@ -6,7 +6,6 @@ using System.Resources;
 
 using PELTELOR.ElreVia.Controls.Controls;
 using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.Core.SystemInstances;
 using PELTELOR.ElreVia.UserManagement;
 
 namespace PELTELOR.ElreVia.UserManagementUI

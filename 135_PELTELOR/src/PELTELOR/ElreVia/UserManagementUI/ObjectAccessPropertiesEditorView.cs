@@ -8,7 +8,6 @@ namespace PELTELOR.ElreVia.UserManagementUI
 
 	using PELTELOR.ElreVia.Core;
 	using PELTELOR.ElreVia.Core.Components;
-	using PELTELOR.ElreVia.Core.Controls;
 	using PELTELOR.ElreVia.Core.Objects;
 	using PELTELOR.ElreVia.Core.Views;
 	using PELTELOR.ElreVia.UserManagement;

@@ -3,7 +3,6 @@ using System.Drawing;
 
 using PELTELOR.ElreVia.Controls.Controls;
 using PELTELOR.ElreVia.UserManagement;
-using PELTELOR.ElreVia.Core.SystemInstances;
 
 
 namespace PELTELOR.ElreVia.UserManagementUI

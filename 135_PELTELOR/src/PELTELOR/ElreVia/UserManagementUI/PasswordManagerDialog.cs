@@ -1,5 +1,4 @@
 using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.Core.SystemInstances;
 using PELTELOR.ElreVia.Controls.Controls;
 
 namespace PELTELOR.ElreVia.UserManagementUI

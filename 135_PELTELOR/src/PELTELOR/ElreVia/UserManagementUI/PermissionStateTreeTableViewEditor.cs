@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Forms;
 
-using PELTELOR.ElreVia.Core.SystemInstances;
 using PELTELOR.ElreVia.Controls.Controls;
 
 namespace PELTELOR.ElreVia.UserManagementUI

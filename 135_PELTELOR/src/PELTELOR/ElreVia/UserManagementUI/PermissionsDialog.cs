@@ -10,7 +10,6 @@ using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Controls;
 using PELTELOR.ElreVia.Controls.Controls;
 using PELTELOR.ElreVia.UserManagement;
-using PELTELOR.ElreVia.Controls.Collections;
 using PELTELOR.ElreVia.Core.OnlineHelp;
 
 #endregion

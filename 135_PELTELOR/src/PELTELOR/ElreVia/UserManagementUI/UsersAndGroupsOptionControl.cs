@@ -6,7 +6,7 @@ using PELTELOR.ElreVia.Controls.Controls;
 using System.Collections;
 using PELTELOR.ElreVia.Core.OnlineHelp;
 
-using Common = PELTELOR.ElreVia.UserManagement.Common;
+using Common = PELTELOR.ElreVia.UserManagementUI.Common;
 
 
 

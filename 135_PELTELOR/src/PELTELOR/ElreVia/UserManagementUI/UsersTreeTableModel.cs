@@ -5,7 +5,6 @@ using System.Windows.Forms;
 
 using PELTELOR.ElreVia.Controls.Controls;
 using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.Core.SystemInstances;
 using PELTELOR.ElreVia.UserManagement;
 
 namespace PELTELOR.ElreVia.UserManagementUI

@@ -5,7 +5,6 @@ using PELTELOR.ElreVia.Core.Views;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Commands;
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Core.SearchResults;
 using PELTELOR.ElreVia.UserManagement;
 
 namespace PELTELOR.ElreVia.UserManagementUI

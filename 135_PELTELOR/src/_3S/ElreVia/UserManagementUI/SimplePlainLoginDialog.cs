@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
-using PELTELOR.ElreVia.PasswordManager;
 using PELTELOR.ElreVia.Controls;
 using PELTELOR.ElreVia.Core;
 

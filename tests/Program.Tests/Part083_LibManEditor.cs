@@ -1,0 +1,123 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using PELTELOR.ElreVia.Controls.Controls;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Commands;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Options;
+using PELTELOR.ElreVia.Core.Views;
+using PELTELOR.ElreVia.LibManEditor;
+using PELTELOR.ElreVia.LibManObject;
+using Xunit;
+
+namespace Program.Tests
+{
+    /// <summary>
+    /// Part 083, the Library Manager editor: it lists the libraries of an application's library
+    /// manager, the Library Repository lists the installed ones, and its commands are in the menus
+    /// and in batch.
+    /// </summary>
+    public class Part083_LibManEditor : IDisposable
+    {
+        static readonly Guid LibraryRepositoryCommand = new Guid("{C748310A-0784-46c2-8475-0439C495869B}");
+
+        private readonly EditorFrame _frame;
+        private readonly string _stFolder = Path.Combine(Path.GetTempPath(), "Part083_" + Guid.NewGuid().ToString("N"));
+
+        public Part083_LibManEditor()
+        {
+            Platform.Start();
+            Directory.CreateDirectory(Path.Combine(_stFolder, "repo"));
+            _frame = new EditorFrame();
+        }
+
+        public void Dispose()
+        {
+            Part018_ScriptDriverLibMan.RunScript("for r in librarymanager.repositories:\n    if r.name == 'Part083':\n        librarymanager.remove_repository(r, False)\n");
+            _frame.Dispose();
+            Directory.Delete(_stFolder, true);
+        }
+
+        /// <summary>The texts of all cells of the model's nodes.</summary>
+        internal static List<string> Texts(ITreeTableModel model)
+        {
+            List<string> texts = new List<string>();
+            Collect(model.Sentinel, model.ColumnCount, texts);
+            return texts;
+        }
+
+        private static void Collect(ITreeTableNode node, int nColumns, List<string> texts)
+        {
+            for (int i = 0; i < node.ChildCount; i++)
+            {
+                ITreeTableNode child = node.GetChild(i);
+                for (int nColumn = 0; nColumn < nColumns; nColumn++)
+                    texts.Add(Convert.ToString(child.GetValue(nColumn)));
+                Collect(child, nColumns, texts);
+            }
+        }
+
+        private static T Field<T>(object owner, string stName)
+        {
+            return (T)owner.GetType().GetField(stName, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
+        }
+
+        [Fact]
+        public void TheEditorListsTheReferencedLibraryAndTheRepositoryShowsItInstalled()
+        {
+            string stLibrary = Path.Combine(_stFolder, "MyLib.library");
+            Part018_ScriptDriverLibMan.CreateLibrary(stLibrary);
+            Part018_ScriptDriverLibMan.RunScript("repo = librarymanager.insert_repository(r'" + Path.Combine(_stFolder, "repo") + "', 'Part083', -1)\n" +
+                "installed = librarymanager.install_library(r'" + stLibrary + "', repo, True)\n" +
+                "app = projects.primary.find('Application', True)[0]\n" +
+                "app.get_library_manager().add_library(installed.displayname)\n");
+            Guid libMan = _frame.P.Child(_frame.P.Application, "Library Administration");
+
+            // Opened as a double click in the navigator opens it: the editor of the Library Manager object.
+            LibManControl editor = Assert.IsType<LibManControl>(_frame.Open(libMan));
+            Assert.Contains("MyLib, 1.2.3.4 (ACME)", Texts(Field<TreeTableView>(editor, "_libraryTree").Model));
+
+            // installation libraryrepository: the repository dialog (where the feature setting enables it).
+            ((FeatureSettingsManager)SystemInstances.Get(typeof(IFeatureSettingsManager).FullName))
+                .SetFeatureSettingValue("library-management", "enable-repository-dialog", true);
+            ICommand command = SystemInstances.Engine.CommandManager.GetBatchCommand(new[] { "installation", "libraryrepository" });
+            Assert.IsType<LibraryRepositoryCommand>(command);
+            List<string> listed = null;
+            Timer timer = new Timer { Interval = 500 };
+            timer.Tick += (s, e) =>
+            {
+                LibraryRepositoryDialog dialog = Application.OpenForms.OfType<LibraryRepositoryDialog>().FirstOrDefault();
+                if (dialog == null)
+                    return;
+                timer.Stop();
+                LibraryBrowserControl browser = Field<LibraryBrowserControl>(dialog, "_browser");
+                listed = Texts(Field<TreeTableView>(browser, "_libraryView").Model);
+                dialog.Close();
+            };
+            timer.Start();
+            ((IStandardCommand)command).ExecuteBatch(new string[0]);
+            timer.Dispose();
+            Assert.Contains(listed, t => t.Contains("MyLib") && !t.Contains("Part083"));
+        }
+
+        [Fact]
+        public void TheLibraryManagerCommandsAreInTheMenuAndInBatch()
+        {
+            string[][] batch = { new[] { "libman", "add" }, new[] { "libman", "placeholders" }, new[] { "libman", "properties" },
+                new[] { "libman", "reload" }, new[] { "installation", "libraryrepository" } };
+            Type[] types = { typeof(AddManagedLibraryCommand), typeof(PlaceholdersCommand), typeof(PropertiesCommand),
+                typeof(TryToReloadLibraryCommand), typeof(LibraryRepositoryCommand) };
+            Assert.Equal(types, batch.Select(words => SystemInstances.Engine.CommandManager.GetBatchCommand(words).GetType()));
+
+            Type[] inMenus = _frame.Frame.Menus.SelectMany(m => m.DropDownItems.OfType<ToolStripMenuItem>()).Select(i => i.Tag.GetType()).ToArray();
+            Assert.All(types, t => Assert.Contains(t, inMenus));
+
+            // The commands on the editor's items need a Library Manager editor in front and take no arguments.
+            Assert.Throws<BatchTooManyArgumentsException>(() => new PlaceholdersCommand().ExecuteBatch(new[] { "x" }));
+        }
+    }
+}

@@ -1,0 +1,107 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Messages;
+using PELTELOR.ElreVia.Core.Online;
+using PELTELOR.ElreVia.OnlineManager;
+using PELTELOR.ElreVia.ScriptEngine;
+using Xunit;
+
+namespace Program.Tests
+{
+    /// <summary>
+    /// Part 142, the script object `online`: an application of the project logged in on the stand-in
+    /// device behind the gateway of this machine (stubs/native/GWClient.c), its values, and the
+    /// objects that are no application.
+    /// </summary>
+    public class Part142_ScriptDriverOnline : IDisposable
+    {
+        private static readonly Guid ScriptCategoryGuid = new Guid("{194B48A9-AB51-43ae-B9A9-51D3EDAADDF3}");
+
+        private readonly LanguageObjectProject _project = new LanguageObjectProject();
+        private IGateway _gateway;
+
+        public void Dispose()
+        {
+            if (_gateway != null)
+                ((OnlineManager)SystemInstances.OnlineMgr).RemoveGateway(_gateway.GatewayGuid);
+            _project.Dispose();
+        }
+
+        /// <summary>Runs the script in an executor with all drivers; the texts it printed.</summary>
+        private static List<string> RunScript(string stSource)
+        {
+            IScriptExecutor executor = ((IScriptEngine)SystemInstances.Get(typeof(IScriptEngine).FullName)).CreateScriptExecutor();
+            executor.LoadDrivers();
+            string stPath = Path.Combine(Path.GetTempPath(), "part142_" + Guid.NewGuid().ToString("N") + ".py");
+            File.WriteAllText(stPath, stSource);
+            List<string> texts = new List<string>();
+            MessageEventHandler handler = (category, message) =>
+            {
+                TypeGuidAttribute attribute = TypeGuidAttribute.FromObject(category);
+                if (attribute != null && attribute.Guid == ScriptCategoryGuid)
+                    texts.Add(message.Text);
+            };
+            SystemInstances.MessageStorage.MessageAdded += handler;
+            try
+            {
+                executor.ExecuteFile(stPath);
+            }
+            finally
+            {
+                SystemInstances.MessageStorage.MessageAdded -= handler;
+                File.Delete(stPath);
+            }
+            return texts;
+        }
+
+        [Fact]
+        public void ScriptLogsInStartsWritesReadsForcesAndLogsOut()
+        {
+            _project.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\n\tx : INT;\nEND_VAR\n");
+            OnlineManager onlineMgr = (OnlineManager)SystemInstances.OnlineMgr;
+            IGatewayParams parameters = onlineMgr.CreateGatewayParams();
+            parameters[0] = "localhost";
+            _gateway = onlineMgr.AddGateway("Part142 Local", onlineMgr.GetGatewayDrivers()[0].DriverGuid, parameters);
+
+            List<string> texts = RunScript(
+                "proj = projects.primary\n" +
+                "proj.find('PLC', True)[0].set_gateway_and_address('" + _gateway.GatewayGuid + "', '0001')\n" +
+                "app = online.create_online_application(proj.find('Application', True)[0])\n" +
+                "app.login(OnlineChangeOption.Never, True)\n" +
+                "print(app.is_logged_in, app.application_state)\n" +
+                "app.start()\n" +
+                "print(app.application_state)\n" +
+                "app.set_prepared_value('PLC_PRG.x', '42')\n" +
+                "app.write_prepared_values()\n" +
+                "print(app.read_value('PLC_PRG.x'))\n" +
+                "app.set_prepared_value('PLC_PRG.x', '7')\n" +
+                "app.force_prepared_values()\n" +
+                "print(app.read_value('PLC_PRG.x'), list(app.get_forced_expressions()))\n" +
+                "app.unforce_all_values()\n" +
+                "print(list(app.get_forced_expressions()))\n" +
+                "app.stop()\n" +
+                "print(app.application_state)\n" +
+                "app.logout()\n" +
+                "print(app.is_logged_in)\n");
+
+            Assert.Equal(new[] { "True Run_Stopped", "Run_Running", "42", "7 ['PLC_PRG.x']", "[]", "Run_Stopped", "False" }, texts.ToArray());
+        }
+
+        [Fact]
+        public void FolderIsNoApplication()
+        {
+            List<string> texts = RunScript(
+                "proj = projects.primary\n" +
+                "proj.find('Application', True)[0].create_folder('Folder')\n" +
+                "try:\n" +
+                "    online.create_online_application(proj.find('Folder', True)[0])\n" +
+                "except Exception as e:\n" +
+                "    print(str(e))\n");
+
+            Assert.Equal(new[] { "The given object is no application object." }, texts.ToArray());
+        }
+    }
+}
