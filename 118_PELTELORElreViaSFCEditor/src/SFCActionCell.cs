@@ -1,12 +1,10 @@
 using System;
 using PELTELOR.ElreVia.Controls.Controls;
 using PELTELOR.ElreVia.SFCObject;
-using PELTELOR.ElreVia.OnlineUi;
 using PELTELOR.ElreVia.Utilities;
 using PELTELOR.ElreVia.ToolBox;
 using PELTELOR.ElreVia.Controls;
 using PELTELOR.ElreVia.ObjectCommands;
-using PELTELOR.ElreVia.Core.Object;
 using System.Windows.Forms;
 using System.Drawing;
 

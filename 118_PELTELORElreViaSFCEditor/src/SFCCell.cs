@@ -2,8 +2,6 @@ using System;
 using System.Windows.Forms;
 using System.Drawing;
 
-using PELTELOR.ElreVia.Core.UndoBuffer;
-using PELTELOR.ElreVia.Core.Reflection;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.Core.Online;
 using PELTELOR.ElreVia.Controls;

@@ -9,7 +9,7 @@ using System.Windows.Forms;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.Text;
+
 using PELTELOR.ElreVia.ProjectCompare;
 using PELTELOR.ElreVia.SFCObject;
 using PELTELOR.ElreVia.Utilities;

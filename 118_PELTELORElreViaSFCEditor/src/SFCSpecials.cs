@@ -16,11 +16,8 @@ namespace PELTELOR.ElreVia.SFCEditor
 	using PELTELOR.ElreVia.Core;
 	using PELTELOR.ElreVia.Core.Components;
 	using PELTELOR.ElreVia.Core.Objects;
-	using PELTELOR.ElreVia.Core.Document;
 	using PELTELOR.ElreVia.Core.Online;
-	using PELTELOR.ElreVia.Core.ViewApi;
 	using PELTELOR.ElreVia.Core.LanguageModel;
-	using PELTELOR.ElreVia.Core.GUIManager;
 
 	/// <summary>
 	/// common functions for all "text" cells - like ALWAYS:, priority(...), descriptions...

@@ -4,7 +4,6 @@ using System.Windows.Forms;
 
 using PELTELOR.ElreVia.Controls;
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.EditorExtension;
 using PELTELOR.ElreVia.Utilities;
 
 using PELTELOR.ElreVia.SFCObject;

@@ -2,14 +2,11 @@ using System;
 using System.Windows.Forms;
 
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.Workspace;
-using PELTELOR.ElreVia.Core.EditorExtension;
 using PELTELOR.ElreVia.Core;
 
 using PELTELOR.ElreVia.POUObject;
 using PELTELOR.ElreVia.VarDeclObject;
 using PELTELOR.ElreVia.ImplementationObject;
-using PELTELOR.ElreVia.ActionEditor;
 using PELTELOR.ElreVia.ActionObject;
 using PELTELOR.ElreVia.SFCObject;
 using PELTELOR.ElreVia.PropertyObject;

@@ -11,6 +11,7 @@ using PELTELOR.ElreVia.Core.Commands;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Online;
+using PELTELOR.ElreVia.ApplicationObject;
 using PELTELOR.ElreVia.DeviceObject;
 
 namespace PELTELOR.ElreVia.OnlineCommands
@@ -69,7 +70,7 @@ namespace PELTELOR.ElreVia.OnlineCommands
             foreach (Guid guid in SystemInstances.ObjectMgr.GetAllObjects(nHandle))
             {
                 IMetaObjectStub stub = SystemInstances.ObjectMgr.GetMetaObjectStub(nHandle, guid);
-                if (typeof(IOnlineApplicationObject).IsAssignableFrom(stub.ObjectType) && DevicePrefixedName(nHandle, stub) == stName)
+                if (typeof(IApplicationObject).IsAssignableFrom(stub.ObjectType) && DevicePrefixedName(nHandle, stub) == stName)
                     return guid;
             }
             throw new ArgumentException("No application " + stName + " in the primary project.");
@@ -81,7 +82,7 @@ namespace PELTELOR.ElreVia.OnlineCommands
             for (Guid parent = stub.ParentObjectGuid; parent != Guid.Empty; parent = stub.ParentObjectGuid)
             {
                 stub = SystemInstances.ObjectMgr.GetMetaObjectStub(nHandle, parent);
-                if (typeof(IOnlineApplicationObject).IsAssignableFrom(stub.ObjectType) || typeof(IDeviceObject).IsAssignableFrom(stub.ObjectType))
+                if (typeof(IApplicationObject).IsAssignableFrom(stub.ObjectType) || typeof(IDeviceObject).IsAssignableFrom(stub.ObjectType))
                     stName = stub.Name + "." + stName;
             }
             return stName;

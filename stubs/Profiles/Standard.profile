@@ -87,3 +87,4 @@ ApplicationComposerAlarmGenerator
 PELTELOR.ElreVia.ScriptDriverApplicationComposer
 PELTELOR.ElreVia.ScriptDriverLibManObject
 PELTELOR.ElreVia.ItemSelectionEditor
+PELTELOR.ElreVia.UserManagementUI

@@ -12,4 +12,10 @@ namespace PELTELOR.ElreVia.UserManagement
         /// <summary>Whether the permissions dialog offers the permission.</summary>
         bool Editable { get; }
     }
+
+    public interface IPermission2 : IPermission
+    {
+        /// <summary>The target's name without its path, as the permissions dialog shows it.</summary>
+        string ShortTargetName { get; }
+    }
 }

@@ -36,8 +36,8 @@ namespace PELTELOR.ElreVia.UserManagement
         void AddMember(Guid memberId);
         void RemoveMember(Guid memberId);
         bool IsMember(Guid memberId);
-        IEnumerable<IUser> GetAllUserMembers(bool bRecursive);
-        IEnumerable<IGroup> GetAllGroupMembers();
+        IUser[] GetAllUserMembers(bool bRecursive);
+        IGroup[] GetAllGroupMembers();
     }
 
     /// <summary>The users of a project, enumerable as IUser.</summary>

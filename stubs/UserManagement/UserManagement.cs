@@ -342,7 +342,7 @@ namespace PELTELOR.ElreVia.UserManagement
                     || _members.Select(m => _list[m]).Any(g => g != null && g != this && g.IsMember(memberId));
             }
 
-            public IEnumerable<IUser> GetAllUserMembers(bool bRecursive)
+            public IUser[] GetAllUserMembers(bool bRecursive)
             {
                 if (IsEveryoneGroup)
                     return _list.Users.GetAll();
@@ -352,7 +352,7 @@ namespace PELTELOR.ElreVia.UserManagement
                 return users.Distinct().ToArray();
             }
 
-            public IEnumerable<IGroup> GetAllGroupMembers()
+            public IGroup[] GetAllGroupMembers()
             {
                 return _members.Select(m => _list[m]).Where(g => g != null).ToArray();
             }

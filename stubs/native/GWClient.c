@@ -569,14 +569,6 @@ static app_t *find_app(const char *name)
     return NULL;
 }
 
-static app_t *app_of_session(uint32_t session)
-{
-    for (int i = 0; i < MAX_APPS; i++)
-        if (s_state.apps[i] && s_state.apps[i]->session && s_state.apps[i]->session == session)
-            return s_state.apps[i];
-    return NULL;
-}
-
 /* ---- The handlers: one a command group and command. */
 
 typedef struct

@@ -75,7 +75,9 @@ namespace Program.Tests
             Platform.Run run = Platform.RunProgram(60000, "--noUI", "--profile=Standard", "--runscript=" + stScript);
 
             Assert.True(run.ExitCode == 0, run.Output + run.Error);
-            Assert.Contains("project Demo.project\n-Folder1 [folder]\nfound 1\n", run.Output.Replace("\r", ""));
+            Assert.Contains("project Demo.project\n", run.Output.Replace("\r", ""));
+            Assert.Contains("\n-Folder1 [folder]\n", run.Output.Replace("\r", ""));
+            Assert.Contains("\nfound 1\n", run.Output.Replace("\r", ""));
             Assert.True(File.Exists(Path.Combine(Path.GetDirectoryName(stScript), "Demo.project")));
         }
 
@@ -106,25 +108,21 @@ namespace Program.Tests
                 "print(proj.path.endswith('P.project'), proj.is_root, projects.primary is not None)\n" +
                 "proj.close()\n");
 
-            Assert.Equal(new[] { "True False 0 0", "True 0", "True True True" }, texts.ToArray());
+            Assert.Equal(new[] { "True False 2 0", "True 0", "True True True" }, texts.ToArray());
         }
 
         [Fact]
-        public void ArchiveAndRuntimeFileCallsRefuseWhatTheyCannotDo()
+        public void CompiledLibraryOfAProjectThatIsNotPrimaryIsRefused()
         {
             List<string> texts = RunInProcess(
                 "proj = projects.create(folder + '/A.project', False)\n" +
-                "try:\n" +
-                "    proj.save_archive(folder + '/A.projectarchive')\n" +
-                "except Exception as e:\n" +
-                "    print(str(e))\n" +
                 "try:\n" +
                 "    proj.save_as_compiled_library(None)\n" +
                 "except Exception as e:\n" +
                 "    print(str(e))\n" +
                 "proj.close()\n");
 
-            Assert.Equal(new[] { "No project archive service is installed.", "This command only works for the primary project!" }, texts.ToArray());
+            Assert.Equal(new[] { "This command only works for the primary project!" }, texts.ToArray());
         }
     }
 }

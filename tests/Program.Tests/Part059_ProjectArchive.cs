@@ -142,10 +142,10 @@ namespace Program.Tests
                 "finally:\n" +
                 "    librarymanager.remove_repository(repo, False)\n");
 
-            Assert.Equal("opened B.project", texts[0]);
-            Assert.Equal("Inner", texts[1]);
-            Assert.Equal("ArchLib, 1.2.0.0 (Part059)", texts[2]);
-            Assert.Equal("installed ArchLib, 1.2.0.0 (Part059)", texts[3]);
+            // The script's own lines, in order (loading may print messages of other parts between them).
+            int nOpened = texts.IndexOf("opened B.project");
+            Assert.True(nOpened >= 0, string.Join("\n", texts));
+            Assert.Equal(new[] { "Inner", "ArchLib, 1.2.0.0 (Part059)", "installed ArchLib, 1.2.0.0 (Part059)" }, texts.Skip(nOpened + 1).ToArray());
             Assert.True(File.Exists(Path.Combine(_stFolder, "elsewhere", "B.project")));
         }
 

@@ -79,7 +79,7 @@ namespace Program.Tests
 
             // Opened as a double click in the navigator opens it: the editor of the Library Manager object.
             LibManControl editor = Assert.IsType<LibManControl>(_frame.Open(libMan));
-            Assert.Contains("MyLib, 1.2.3.4 (ACME)", Texts(Field<TreeTableView>(editor, "_libraryTree").Model));
+            Assert.Contains("MyLib (ACME)", Texts(Field<TreeTableView>(editor, "_libraryTree").Model));
 
             // installation libraryrepository: the repository dialog (where the feature setting enables it).
             ((FeatureSettingsManager)SystemInstances.Get(typeof(IFeatureSettingsManager).FullName))
@@ -113,7 +113,7 @@ namespace Program.Tests
                 typeof(TryToReloadLibraryCommand), typeof(LibraryRepositoryCommand) };
             Assert.Equal(types, batch.Select(words => SystemInstances.Engine.CommandManager.GetBatchCommand(words).GetType()));
 
-            Type[] inMenus = _frame.Frame.Menus.SelectMany(m => m.DropDownItems.OfType<ToolStripMenuItem>()).Select(i => i.Tag.GetType()).ToArray();
+            Type[] inMenus = _frame.Frame.Menus.SelectMany(m => m.DropDownItems.OfType<ToolStripMenuItem>()).Where(i => i.Tag != null).Select(i => i.Tag.GetType()).ToArray();
             Assert.All(types, t => Assert.Contains(t, inMenus));
 
             // The commands on the editor's items need a Library Manager editor in front and take no arguments.

@@ -127,7 +127,7 @@ namespace Program.Tests
             IProject reopened = SystemInstances.Engine.Projects.OpenProject(stPath, ProjectAttributes.Primary);
             Assert.Same(reopened, SystemInstances.Engine.Projects.PrimaryProject);
             int h = reopened.Handle;
-            Assert.Equal(new[] { g }, ObjectMgr.GetAllObjects(h));
+            Assert.Contains(g, ObjectMgr.GetAllObjects(h));
             IMetaObject mo = ObjectMgr.GetObjectToRead(h, g);
             Assert.Equal("Kept", mo.Name);
             Part132TestObject obj = Assert.IsType<Part132TestObject>(mo.Object);

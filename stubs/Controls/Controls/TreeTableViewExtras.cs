@@ -46,7 +46,9 @@ namespace PELTELOR.ElreVia.Controls.Controls
         FullRowExceptPlusMinus,
         /// <summary>The same as Content.</summary>
         ContentBounds = Content,
-        Full = All, PrimaryText = Text, EditValue = Value, EditableArea = EditControl
+        Full = All, PrimaryText = Text, EditValue = Value, EditableArea = EditControl,
+        /// <summary>The cell, where an editor control or a drawn button (an icon) is placed.</summary>
+        Bounds = Cell, ButtonBounds = Cell
     }
 
     public class TreeTableViewEventArgs : EventArgs

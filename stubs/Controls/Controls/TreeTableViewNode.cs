@@ -71,6 +71,12 @@ namespace PELTELOR.ElreVia.Controls.Controls
         {
         }
 
+        /// <summary>Whether the cell is being edited in place: never in the stand-in view.</summary>
+        public bool IsEditing(int nColumnIndex)
+        {
+            return false;
+        }
+
         public void Expand()
         {
             Expanded = true;
@@ -99,7 +105,8 @@ namespace PELTELOR.ElreVia.Controls.Controls
             get { return View.SelectedNodes.Contains(this); }
             set
             {
-                ListViewItem item = View.FindItem(this);
+                // A row that the view has shown again since (an expand rebuilds the rows) selects its new row.
+                ListViewItem item = View.FindItem(this) ?? (ModelNode != null ? View.FindItem(View.GetViewNode(ModelNode)) : null);
                 // With single selection the row replaces the selected one (Mono's list keeps both).
                 if (item != null && value && !View.MultiSelect && item.ListView != null)
                     item.ListView.SelectedItems.Clear();

@@ -230,10 +230,73 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             return _signatures.Where(s => s.ParentObjectGuid == Guid.Empty && string.Equals(s.OrgName, stName, StringComparison.OrdinalIgnoreCase)).ToArray<ISignature>();
         }
 
-        /// <summary>The stand-in compiles no code: no POU of the context is compiled.</summary>
+        /// <summary>The stand-in makes no code; the POU's "compiled" form has a breakpoint position at each
+        /// line of its body that holds a statement (its line id, offset 0, the line's length). Null where the
+        /// object declares no POU or method with a body.</summary>
         public ICompiledPOU GetCompiledPOU(Guid objectGuid)
         {
+            ISignature signature = GetSignature(objectGuid);
+            if (signature == null)
+                return null;
+            foreach (IProject project in SystemInstances.Engine.Projects.Projects)
+            {
+                if (!SystemInstances.ObjectMgr.ExistsObject(project.Handle, objectGuid))
+                    continue;
+                IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToRead(project.Handle, objectGuid);
+                ILanguageModelProvider provider = mo.Object as ILanguageModelProvider;
+                XmlDocument document = new XmlDocument();
+                try
+                {
+                    document.LoadXml(provider == null ? string.Empty : provider.GetLanguageModel() ?? string.Empty);
+                }
+                catch (XmlException)
+                {
+                    return null;
+                }
+                foreach (XmlElement element in document.DocumentElement.ChildNodes.OfType<XmlElement>())
+                {
+                    XmlElement body = element["body"];
+                    if (body == null || XmlConvert.ToGuid(element.GetAttribute("id")) != objectGuid)
+                        continue;
+                    List<IBreakpoint> breakpoints = new List<IBreakpoint>();
+                    string[] lines = System.Text.RegularExpressions.Regex.Split(body.InnerText, @"\{p (\d+)\}");
+                    // Split gives the text before the first marker, then each line's id and its text.
+                    for (int i = 1; i + 1 < lines.Length; i += 2)
+                    {
+                        string stLine = lines[i + 1].Trim();
+                        if (stLine.Length == 0 || stLine.StartsWith("//"))
+                            continue;
+                        breakpoints.Add(new Breakpoint { Offset = breakpoints.Count, Position = new LineSourcePosition(project.Handle, objectGuid, long.Parse(lines[i]), (short)lines[i + 1].TrimEnd().Length) });
+                    }
+                    return new CompiledPOU(new Signature(signature.Id, signature.Name, signature.POUType, 0), null) { BreakpointList = new BreakpointList(breakpoints) };
+                }
+                return null;
+            }
             return null;
+        }
+
+        /// <summary>A line of an object's body as a source position.</summary>
+        private class LineSourcePosition : ISourcePosition
+        {
+            public LineSourcePosition(int nProjectHandle, Guid objectGuid, long nLineId, short nLength)
+            {
+                ProjectHandle = nProjectHandle;
+                ObjectGuid = objectGuid;
+                Position = nLineId;
+                Length = nLength;
+            }
+
+            public long Position { get; private set; }
+
+            public short PositionOffset { get { return 0; } }
+
+            public short Length { get; private set; }
+
+            public long PositionCombination { get { return PELTELOR.ElreVia.Utilities.PositionHelper.CombinePosition(Position, 0); } }
+
+            public int ProjectHandle { get; private set; }
+
+            public Guid ObjectGuid { get; private set; }
         }
 
         /// <summary>An application's names are reached without a namespace.</summary>

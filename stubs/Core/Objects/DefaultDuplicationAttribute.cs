@@ -78,6 +78,8 @@ namespace PELTELOR.ElreVia.Core.Objects
         Undefined = Shallow,
         /// <summary>The same as Deep: the default method, a copy of its own.</summary>
         AlwaysUseDefault = Deep,
+        /// <summary>The same as Shallow: the value (a flag) is copied as it is.</summary>
+        System = Shallow,
         /// <summary>The same as Deep.</summary>
         CompleteCopy = Deep
     }

@@ -11,6 +11,10 @@ namespace PELTELOR.ElreVia.Core.Objects
         void SetPermissionId(string stAccessKind, Guid permissionId);
         bool IsPermissionSpecified(Guid groupId, Guid permissionId);
         bool IsPermissionGranted(Guid groupId, Guid permissionId);
+        void GrantPermission(Guid groupId, Guid permissionId);
+        void DenyPermission(Guid groupId, Guid permissionId);
+        /// <summary>Makes the permission of the group not specified again.</summary>
+        void ClearPermission(Guid groupId, Guid permissionId);
     }
 
     public interface IObjectAccessProperty2 : IObjectAccessProperty

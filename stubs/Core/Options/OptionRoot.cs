@@ -10,6 +10,10 @@ namespace PELTELOR.ElreVia.Core.Options
         User,
         UserProject,
 
+        /// <summary>The Users and Groups page of the primary project's user management (part 135): listed
+        /// with the user's options, so that Project Settings (part 093) shows it.</summary>
+        Device = User,
+
         /// <summary>The remembered settings of the POU wizards: the user's options.</summary>
         Pou = User,
 

@@ -16,6 +16,9 @@ namespace PELTELOR.ElreVia.Core.Printing
 
         /// <summary>The rectangle left on this page.</summary>
         Rectangle ThisPageRect { get; set; }
+
+        /// <summary>The whole content area of a page.</summary>
+        Rectangle FullPageRect { get; }
     }
 
     public interface IPrintPainterEx

@@ -2142,7 +2142,7 @@ namespace PELTELOR.ElreVia.ObjectManager
             if (!stExtension.StartsWith("."))
                 stExtension = "." + stExtension;
 
-            return Path.Combine(_stWorkingFolder, stEntry + stExtension);
+            return Path.Combine(_stWorkingFolder, stEntry.ToLowerInvariant() + stExtension);
         }
 
         private string GetZipEntryPath(string stEntry, string stExtension)

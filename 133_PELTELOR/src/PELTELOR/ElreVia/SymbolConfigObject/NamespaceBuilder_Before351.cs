@@ -2,12 +2,10 @@ using System;
 using System.Diagnostics;
 
 using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.Core.Applications;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.LibManObject;
 using PELTELOR.ElreVia.Utilities;
-using PELTELOR.ElreVia.Core.Logging;
 
 namespace PELTELOR.ElreVia.SymbolConfigObject
 {

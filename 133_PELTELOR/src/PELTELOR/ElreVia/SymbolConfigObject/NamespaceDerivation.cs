@@ -5,7 +5,6 @@ using PELTELOR.ElreVia.LibManObject;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.AssemblyLoader;
 using PELTELOR.ElreVia.SymbolConfigObject;
 
 namespace PELTELOR.ElreVia.SymbolConfigObject

@@ -8,19 +8,11 @@ using System.Globalization;
 using PELTELOR.ElreVia.Utilities;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.LanguageModel;
-using PELTELOR.ElreVia.Core.NamedItem;
 using PELTELOR.ElreVia.Core.Online;
-using PELTELOR.ElreVia.Core.Project;
 using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.Core.Dialogs;
-using PELTELOR.ElreVia.Core.Reporting;
 
-using PELTELOR.ElreVia.SymbolConfiguration;
-using PELTELOR.ElreVia.BuildView;
 
 using PELTELOR.ElreVia.DeviceObject;
-using PELTELOR.ElreVia.OnlineHelper;
-using PELTELOR.ElreVia.PlcNetwork;
 
 using PELTELOR.ElreVia.Refactoring;
 

@@ -5,12 +5,8 @@ namespace PELTELOR.ElreVia.SymbolConfigObject
 	using System.Text;
 
 	using PELTELOR.ElreVia.Core.LanguageModel;
-	using PELTELOR.ElreVia.Core.Control;
-	using PELTELOR.ElreVia.Core.Documents;
 	using PELTELOR.ElreVia.Core.Messages;
-	using PELTELOR.ElreVia.Core.Object;
 	using PELTELOR.ElreVia.Utilities;
-	using PELTELOR.ElreVia.Core.SystemInstances;
 
 	using PELTELOR.ElreVia.LanguageModelUtilities;
 

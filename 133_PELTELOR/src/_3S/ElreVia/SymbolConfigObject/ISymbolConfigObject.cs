@@ -60,7 +60,7 @@ namespace PELTELOR.ElreVia.SymbolConfigObject
 		/// For each variable the datatype and the namespace is provided.
 		/// The namespace is given as array of strings like {'Publish','Prefix'}.
 		/// </summary>
-		void DeriveEffectiveState([Core.Serializer.XmlArrayItemTypeAttribute(typeof(SymbolConfigSignature))]out ISymbolConfigSignature[] toplevelSigns, [Core.Serializer.XmlArrayItemTypeAttribute(typeof(SymbolConfigSignature))]out ISymbolConfigSignature[] datatypeSigns);
+		void DeriveEffectiveState([Core.Serializer.XmlArrayItemTypeAttribute(typeof(SymbolSignature))]out ISymbolConfigSignature[] toplevelSigns, [Core.Serializer.XmlArrayItemTypeAttribute(typeof(SymbolSignature))]out ISymbolConfigSignature[] datatypeSigns);
 		/// <summary>
 		/// Returns only programs and program instances that are not hidden.
 		/// </summary>

@@ -2905,7 +2905,7 @@ namespace PELTELOR.ElreVia.SymbolConfigObject
 		/// application compiles its parent first. Code is generated again when the application is
 		/// not up to date or the XML file is missing.
 		/// </summary>
-		void PELTELOR.ElreVia.SymbolConfigObject.ISymbolConfigObject2.GenerateXML(string stPath)
+		public void GenerateXML(string stPath)
 		{
 			bool bExpSymbols = this._bExportSymbols;
 			this._bExportSymbols = true;

@@ -6,6 +6,7 @@ using System.Resources;
 
 using PELTELOR.ElreVia.Controls.Controls;
 using PELTELOR.ElreVia.Core;
+using static PELTELOR.ElreVia.Core.SystemInstances;
 using PELTELOR.ElreVia.UserManagement;
 
 namespace PELTELOR.ElreVia.UserManagementUI

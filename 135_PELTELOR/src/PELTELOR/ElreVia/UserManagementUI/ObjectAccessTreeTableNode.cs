@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 
 using PELTELOR.ElreVia.Controls.Controls;
+using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.UserManagement;
 
 

@@ -2,6 +2,7 @@ using System;
 using System.Windows.Forms;
 
 using PELTELOR.ElreVia.Controls.Controls;
+using static PELTELOR.ElreVia.Core.SystemInstances;
 
 namespace PELTELOR.ElreVia.UserManagementUI
 {

@@ -3,6 +3,7 @@ using System.Drawing;
 using System.Windows.Forms;
 
 using PELTELOR.ElreVia.Controls.Controls;
+using static PELTELOR.ElreVia.Core.SystemInstances;
 
 namespace PELTELOR.ElreVia.UserManagementUI
 {

@@ -3,6 +3,7 @@ using System.Drawing;
 using System.Resources;
 
 using PELTELOR.ElreVia.Core;
+using static PELTELOR.ElreVia.Core.SystemInstances;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Options;
 

@@ -1,0 +1,41 @@
+// Part of the stand-in for the platform: a view that offers properties to the property view (IPropertyViewModelProvider, IPropertyViewComparer, IPropertyViewFilter, PropertyViewModelEventArgs).
+using System;
+
+namespace PELTELOR.ElreVia.PropertyView
+{
+    public interface IPropertyViewComparer
+    {
+    }
+
+    public interface IPropertyViewFilter
+    {
+    }
+
+    public class PropertyViewModelEventArgs : EventArgs
+    {
+        private IPropertyViewNode[] _nodes;
+
+        public PropertyViewModelEventArgs(IPropertyViewNode[] nodes)
+        {
+            _nodes = nodes;
+        }
+
+        public IPropertyViewNode[] Nodes
+        {
+            get { return _nodes; }
+        }
+    }
+
+    public delegate void PropertyViewModelEventHandler(object sender, PropertyViewModelEventArgs e);
+
+    public interface IPropertyViewModelProvider
+    {
+        IPropertyViewNode GetPropertyRootNode();
+        string ProviderName { get; }
+        IPropertyViewNode[] PropertyRootNodes { get; }
+        IPropertyViewComparer PropertyComparer { get; }
+        IPropertyViewFilter PropertyFilter { get; }
+        event PropertyViewModelEventHandler ChangedProperties;
+        IPropertyView PropertyView { get; }
+    }
+}

@@ -1,0 +1,74 @@
+using System;
+using System.Linq;
+using System.Windows.Forms;
+using PELTELOR.ElreVia.Breakpoints;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.Online;
+using PELTELOR.ElreVia.Core.Views;
+using Xunit;
+
+namespace Program.Tests
+{
+    /// <summary>
+    /// Part 061 Breakpoints: the breakpoint manager is the program's system instance; a breakpoint made
+    /// in the New Breakpoint dialog (with a condition and a task) shows in the Breakpoints view and is
+    /// restored when the project is opened again.
+    /// </summary>
+    public class Part061_Breakpoints : IDisposable
+    {
+        static readonly Guid TaskConfigFactory = new Guid("{977AAA11-CA74-4883-9815-218B43EEE295}");
+
+        readonly EditorFrame _f = new EditorFrame();
+
+        public void Dispose()
+        {
+            _f.Dispose();
+        }
+
+        static T Field<T>(object o, string stName)
+        {
+            return (T)o.GetType().GetField(stName, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(o);
+        }
+
+        static IBPManager3 Manager
+        {
+            get { return (IBPManager3)ComponentManager.Singleton.InstanceFactory.GetSystemInstance(typeof(IBPManager).FullName); }
+        }
+
+        [Fact]
+        public void ABreakpointFromTheDialogShowsInTheViewAndComesBackWithTheProject()
+        {
+            Guid pou = _f.P.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\nx : INT;\nEND_VAR\n");
+            IEditorView editor = _f.Open(pou);
+            EditorFrame.Type(editor.Panes[1], "x := x + 1;");
+            _f.Frame.CloseView(editor);
+            _f.P.Add(TaskConfigFactory, _f.P.Application, "Task Configuration");
+
+            BreakpointDialog dialog = new BreakpointDialog();
+            dialog.Initialize(new ObjectId(_f.P.Project.Handle, _f.P.Application), null, true);
+            dialog.Show();
+            Assert.Equal(pou, ((ObjectId)Field<ComboBox>(dialog, "_pouComboBox").SelectedItem).ObjectGuid);
+            Assert.Equal(1, Field<ComboBox>(dialog, "_positionComboBox").Items.Count);
+            Field<CheckBox>(dialog, "_checkCondition").Checked = true;
+            Field<PELTELOR.ElreVia.IECTextEditor.ISingleLineIECTextEditor>(dialog, "_conditionIntellisense").Text = "x > 5";
+            Field<CheckBox>(dialog, "_tasksCheckBox").Checked = true;
+            Field<CheckedListBox>(dialog, "_tasksCheckedListBox").SetItemChecked(0, true);
+            Field<Button>(dialog, "_okButton").PerformClick();
+            Assert.Equal(DialogResult.OK, dialog.DialogResult);
+            Manager.SetBreakpoint(dialog.Breakpoint);
+
+            IView view = _f.Frame.OpenView(BreakpointViewFactory.TypeGuid, null);
+            IBP[] shown = (IBP[])typeof(BreakpointView).GetProperty("AllBreakpoints", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(view);
+            Assert.Same(dialog.Breakpoint, shown.Single());
+
+            _f.P.Reopen();
+            IBP3 restored = (IBP3)Manager.GetBreakpoints(_f.P.Application).Single();
+            Assert.Equal(pou, restored.ObjectGuid);
+            Assert.Equal("x > 5", restored.Condition);
+            Assert.Equal(new[] { "Task" }, restored.Tasks);
+            Assert.False(restored.IsEnabled);
+        }
+    }
+}
