@@ -1,7 +1,6 @@
 using System.Drawing;
 using System.Windows.Forms;
 
-using PELTELOR.ElreVia.Core.Operation;
 using PELTELOR.ElreVia.Core.Views;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Objects;

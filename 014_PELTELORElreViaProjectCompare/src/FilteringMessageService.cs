@@ -33,6 +33,18 @@ namespace PELTELOR.ElreVia.ProjectCompare {
 
 		#endregion
 
+		#region ISilencableMessageService
+		public bool Silent
+		{
+			get { return m_msOrig is ISilencableMessageService && ((ISilencableMessageService)m_msOrig).Silent; }
+			set
+			{
+				if (m_msOrig is ISilencableMessageService)
+					((ISilencableMessageService)m_msOrig).Silent = value;
+			}
+		}
+		#endregion
+
 		#region IMessageService5
 		public void ErrorWithDetails(string stMessage, EventHandler detailsClickHandler, EventArgs detailsClickArgs)
 		{

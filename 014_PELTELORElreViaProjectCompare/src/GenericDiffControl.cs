@@ -9,6 +9,7 @@ using PELTELOR.ElreVia.Core.Options;
 using PELTELOR.ElreVia.Utilities;
 using PELTELOR.ElreVia.Controls.Controls;
 using System.Xml;
+using PELTELOR.ElreVia.XmlArchive;
 
 namespace PELTELOR.ElreVia.ProjectCompare
 {
@@ -266,7 +267,7 @@ namespace PELTELOR.ElreVia.ProjectCompare
                     // Primitive arrays are written as base64 of their raw bytes. An int[3] gives 3
                     // * 4 = 12 bytes, which becomes 16 base64 characters.
                     byte[] data = new byte[cnt * System.Runtime.InteropServices.Marshal.SizeOf(elementType)];
-                    Buffer.BlockCopy(arr, 0, data, 0, data.Length);
+                    System.Buffer.BlockCopy(arr, 0, data, 0, data.Length);
                     writer.WriteBase64(data, 0, data.Length);
                 }
                 else
@@ -454,7 +455,7 @@ namespace PELTELOR.ElreVia.ProjectCompare
             {
                 // Resolved again on every access. All values live in the SUB_KEY subkey under the
                 // ProjectCompare root.
-                return SystemInstances.OptionStorage.GetRootKey(OptionRoot.ProjectCompare).CreateSubKey(SUB_KEY);
+                return SystemInstances.OptionStorage.GetRootKey(OptionRoot.User).CreateSubKey(SUB_KEY);
             }
         }
 

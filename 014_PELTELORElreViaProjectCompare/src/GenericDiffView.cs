@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics;
 using System.Windows.Forms;
 
-using PELTELOR.ElreVia.Core.Application;
 using PELTELOR.ElreVia.Controls.Controls;
 
 namespace PELTELOR.ElreVia.ProjectCompare

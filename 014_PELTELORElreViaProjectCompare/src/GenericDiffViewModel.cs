@@ -4,11 +4,9 @@ using System.Windows.Forms;
 using System.Xml;
 
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.SystemServices;
 using PELTELOR.ElreVia.Utilities;
 using PELTELOR.ElreVia.Controls.Controls;
 using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.Core.Operation;
 
 namespace PELTELOR.ElreVia.ProjectCompare
 {

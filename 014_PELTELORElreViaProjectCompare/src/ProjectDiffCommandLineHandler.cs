@@ -131,7 +131,7 @@ namespace PELTELOR.ElreVia.ProjectCompare
                         }
                         else
                         {
-                            cmd.ExecuteBatch("FILE", subjects[1], ignoreWhitespace, ignoreComments, ignoreProperties);
+                            cmd.ExecuteBatch(new[] { "FILE", subjects[1], ignoreWhitespace, ignoreComments, ignoreProperties });
                         }
                     }
                     else

@@ -1,6 +1,5 @@
 #pragma warning disable 1591
 
-using PELTELOR.ElreVia.Controls.Collections;
 using PELTELOR.ElreVia.Controls.Controls;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Objects;
@@ -119,6 +118,25 @@ namespace PELTELOR.ElreVia.ProjectCompare {
 				// Forwarding is allowed for content differences and for nodes marked as failed.
 				return ( ( node != null ) && ( Common.IsContentDifferent(node.DiffState) || node.MarkedAsFailure ) );
 			}
+		}
+
+		/// <summary>
+		/// The objects of the single selected node that CanForwardToObject allows to open, with its accept state.
+		/// </summary>
+		internal bool GetForwardToObjectTarget(out int nLeftProjectHandle, out Guid leftObjectGuid, out int nRightProjectHandle, out Guid rightObjectGuid, out AcceptState acceptState) {
+			ProjectDiffViewNode node = SingleSelectedNode;
+			nLeftProjectHandle = _model.LeftProject.ProjectHandle;
+			nRightProjectHandle = _model.RightProject.ProjectHandle;
+			if ( !CanForwardToObject ) {
+				leftObjectGuid = Guid.Empty;
+				rightObjectGuid = Guid.Empty;
+				acceptState = AcceptState.Nothing;
+				return false;
+			}
+			leftObjectGuid = node.LeftObjectGuid;
+			rightObjectGuid = node.RightObjectGuid;
+			acceptState = node.AcceptState;
+			return true;
 		}
 
 		public bool CanNextDiff {

@@ -478,9 +478,9 @@ namespace PELTELOR.ElreVia.ProjectCompare
             {
               if (node != null) // objectGuid wasn't 'Guid.Empty' and was found in the structured view
               {
-                for (int i = 0; i < node.ChildCount; i++)
+                for (int i = 0; i < node.Children.Length; i++)
                 {
-                    ISVNode child = node.GetChild(i);
+                    ISVNode child = node.Children[i];
                     // Only a folder matches; a non-folder child of the same name is passed over
                     // and a new folder with that name is created.
                     if (child.Name == stFolderName && child.IsFolder)

@@ -2,10 +2,8 @@ using PELTELOR.ElreVia.Controls.Controls;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Views;
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.Projects;
 using PELTELOR.ElreVia.Utilities;
 using System;
-using PELTELOR.ElreVia.Core.References;
 using System.Drawing;
 using System.Diagnostics;
 using System.Collections.Generic;
@@ -666,6 +664,28 @@ namespace PELTELOR.ElreVia.ProjectCompare
 		/// <summary>
 		/// Unlike SetAllAccepted, this sets the state without checking the diff state or failures.
 		/// </summary>
+		/// <summary>
+		/// Finds the node of the guid pair in this subtree, as SetAcceptState does, and gives its accept state.
+		/// </summary>
+		internal bool GetAcceptState(Guid leftObjectGuid, Guid rightObjectGuid, out AcceptState state)
+		{
+			if (LeftObjectGuid == leftObjectGuid
+				&& RightObjectGuid == rightObjectGuid)
+			{
+				state = AcceptState;
+				return true;
+			}
+			foreach (ProjectDiffViewNode child in _childNodes)
+			{
+				if (child.GetAcceptState(leftObjectGuid, rightObjectGuid, out state))
+				{
+					return true;
+				}
+			}
+			state = AcceptState.Nothing;
+			return false;
+		}
+
 		internal bool SetAcceptState(Guid leftObjectGuid, Guid rightObjectGuid, AcceptState state)
 		{
 			if (LeftObjectGuid == leftObjectGuid

@@ -110,7 +110,7 @@ namespace PELTELOR.ElreVia.ProjectCompare
 
         }
 
-        private void FillNodeDictionary(TreeTableView view, Controls.Collections.TreeTableViewNodeCollection coll, IDictionary<Guid, TreeTableViewNode> nodeDictionary)
+        private void FillNodeDictionary(TreeTableView view, TreeTableViewNodeCollection coll, IDictionary<Guid, TreeTableViewNode> nodeDictionary)
         {
             if (view == null || coll == null || nodeDictionary == null) return;
 

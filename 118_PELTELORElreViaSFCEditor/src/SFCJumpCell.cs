@@ -293,7 +293,7 @@ namespace PELTELOR.ElreVia.SFCEditor
 				
 				// A hanging drop has no stored drop point, so the current mouse position is mapped
 				// into canvas coordinates.
-				Point p = Adapter.Control.PointToClient(Control.MousePosition);
+				Point p = Adapter.Control.PointToClient(System.Windows.Forms.Control.MousePosition);
 				Point dropPoint = Adapter.Control.PointToCanvas(p);
 				PaintDropPositions(e, Adapter.HangingDropItem, dropPoint);
 			}

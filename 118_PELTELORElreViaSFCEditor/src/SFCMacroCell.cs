@@ -332,7 +332,7 @@ namespace PELTELOR.ElreVia.SFCEditor
             }
             else if (Adapter.HangingDropStartCell != null)
             {
-                Point mousePosition = ((Control)Adapter.Control).PointToClient(Control.MousePosition);
+                Point mousePosition = ((Control)Adapter.Control).PointToClient(System.Windows.Forms.Control.MousePosition);
                 Point dropPoint = Adapter.Control.PointToCanvas(mousePosition);
                 PaintDropPositions(e, Adapter.HangingDropItem, dropPoint);
             }

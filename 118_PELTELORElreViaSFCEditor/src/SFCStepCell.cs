@@ -358,7 +358,7 @@ namespace PELTELOR.ElreVia.SFCEditor
 			}
 			else if (Adapter.HangingDropStartCell != null)
 			{
-				Point p = Adapter.Control.PointToClient(Control.MousePosition);
+				Point p = Adapter.Control.PointToClient(System.Windows.Forms.Control.MousePosition);
 				Point dropPoint = Adapter.Control.PointToCanvas(p);
 				PaintDropPositions(e, Adapter.HangingDropItem, dropPoint);
 			}

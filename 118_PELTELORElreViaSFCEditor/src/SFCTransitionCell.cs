@@ -369,7 +369,7 @@ namespace PELTELOR.ElreVia.SFCEditor
             else if (Adapter.HangingDropStartCell != null) // other window, changes may tried to be dropped here
             {
                 // Convert the current mouse position to client coordinates.
-                Point pointHoveredAbsolute = Adapter.Control.PointToClient(Control.MousePosition);
+                Point pointHoveredAbsolute = Adapter.Control.PointToClient(System.Windows.Forms.Control.MousePosition);
 
                 // now convert it from the control rect to the canvas space
                 Point hoverPoint = Adapter.Control.PointToCanvas(pointHoveredAbsolute);

@@ -14,6 +14,9 @@ namespace PELTELOR.ElreVia.Core
         AbortRetryIgnore,
         /// <summary>Yes and No, with a choice for each item (the items' selection).</summary>
         YesNoAll,
+        /// <summary>An abort and an ignore choice (project compare's filtered prompts).</summary>
+        Abort,
+        Ignore,
         OkOnly = OK, OKOnly = OK, YES_NO_CANCEL = YesNoCancel,
         OkCancel = OKCancel,
         YESNO = YesNo

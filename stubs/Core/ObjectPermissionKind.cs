@@ -7,6 +7,7 @@ namespace PELTELOR.ElreVia.Core
         View,
         Modify,
         Remove,
-        AddRemoveChildren
+        AddRemoveChildren,
+        Read = View
     }
 }

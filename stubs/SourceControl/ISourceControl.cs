@@ -39,6 +39,9 @@ namespace PELTELOR.ElreVia.SourceControl
         /// <summary>The binding of an object, or null where it isn't bound.</summary>
         ISourceControlBinding GetBinding(Guid objectGuid);
 
+        /// <summary>Whether the repository folder holds a project.</summary>
+        bool DoesFolderContainProject(string stHost, int nPort, string stLocation);
+
         /// <summary>Whether the object is checked out; gives its owner and whether that is the user.</summary>
         bool IsCheckedOut(Guid objectGuid, ref string stOwner, ref bool bCheckedOutToMe);
 

@@ -7,8 +7,9 @@
  *
  * The stand-in device answers the requests that the online manager (153) sends through a channel: a
  * header (protocol id, header length, command group, command, session id, content length) and tags
- * (id and length as multi-byte numbers, 7 bits a byte; ids with bit 0x80 hold other tags), all
- * numbers low byte first. Its state is kept in memory: the device login, the applications with their
+ * (id and length as multi-byte numbers, 7 bits a byte; ids with bit 0x80 hold other tags). The device
+ * reports the byte order "big endian": 153 then writes the numbers of the request header low byte
+ * first and those in the tags high byte first, and reads every number of a reply low byte first. Its state is kept in memory: the device login, the applications with their
  * state and their data areas (values). Each request is answered by a handler of the table `s_handlers`
  * at the end; a request without one gets the "service not supported" tag. */
 #include <arpa/inet.h>
@@ -423,20 +424,18 @@ static span find_tag(span s, uint32_t id)
     return content;
 }
 
-static uint32_t get_u32(span *s)
+/* A number of n bytes, low byte first (the header) or high byte first (the content of the tags). */
+static uint32_t get_number(span *s, int n, int high_first)
 {
     uint32_t v = 0;
-    for (int i = 0; i < 4 && s->p < s->end; i++)
-        v |= (uint32_t)*s->p++ << (8 * i);
+    for (int i = 0; i < n && s->p < s->end; i++)
+        v |= (uint32_t)*s->p++ << (8 * (high_first ? n - 1 - i : i));
     return v;
 }
 
-static uint16_t get_u16(span *s)
+static uint32_t get_u32(span *s)
 {
-    uint16_t v = 0;
-    for (int i = 0; i < 2 && s->p < s->end; i++)
-        v |= (uint16_t)(*s->p++ << (8 * i));
-    return v;
+    return get_number(s, 4, 1);
 }
 
 /* A string of the span up to its first zero byte, at most size-1 bytes. */
@@ -678,12 +677,12 @@ static int answer(const uint8_t *request_data, uint32_t n, reply *rp)
     if (n < 16)
         return ERR_PARAMETER;
     span h = s;
-    uint16_t protocol = get_u16(&h), header_length = get_u16(&h);
+    uint16_t protocol = (uint16_t)get_number(&h, 2, 0), header_length = (uint16_t)get_number(&h, 2, 0);
     request rq;
-    rq.group = get_u16(&h);
-    rq.cmd = get_u16(&h);
-    rq.session = get_u32(&h);
-    uint32_t content_length = get_u32(&h);
+    rq.group = (uint16_t)get_number(&h, 2, 0);
+    rq.cmd = (uint16_t)get_number(&h, 2, 0);
+    rq.session = get_number(&h, 4, 0);
+    uint32_t content_length = get_number(&h, 4, 0);
     rq.content.p = request_data + 4 + header_length;
     rq.content.end = rq.content.p + content_length;
     if (rq.content.end > s.end)

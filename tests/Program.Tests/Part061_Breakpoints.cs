@@ -13,7 +13,7 @@ namespace Program.Tests
 {
     /// <summary>
     /// Part 061 Breakpoints: the breakpoint manager is the program's system instance; a breakpoint made
-    /// in the New Breakpoint dialog (with a condition and a task) shows in the Breakpoints view and is
+    /// in the New Breakpoint dialog (with a task) shows in the Breakpoints view and is
     /// restored when the project is opened again.
     /// </summary>
     public class Part061_Breakpoints : IDisposable
@@ -44,15 +44,17 @@ namespace Program.Tests
             IEditorView editor = _f.Open(pou);
             EditorFrame.Type(editor.Panes[1], "x := x + 1;");
             _f.Frame.CloseView(editor);
-            _f.P.Add(TaskConfigFactory, _f.P.Application, "Task Configuration");
+            IObjectFactory taskConfig = (IObjectFactory)ComponentManager.Singleton.CreateInstance(TaskConfigFactory);
+            Guid config = SystemInstances.ObjectMgr.AddObject(_f.P.Project.Handle, _f.P.Application, Guid.NewGuid(), taskConfig.Create(), "Task Configuration", -1);
+            taskConfig.ObjectCreated(_f.P.Project.Handle, config);
 
             BreakpointDialog dialog = new BreakpointDialog();
             dialog.Initialize(new ObjectId(_f.P.Project.Handle, _f.P.Application), null, true);
             dialog.Show();
             Assert.Equal(pou, ((ObjectId)Field<ComboBox>(dialog, "_pouComboBox").SelectedItem).ObjectGuid);
             Assert.Equal(1, Field<ComboBox>(dialog, "_positionComboBox").Items.Count);
-            Field<CheckBox>(dialog, "_checkCondition").Checked = true;
-            Field<PELTELOR.ElreVia.IECTextEditor.ISingleLineIECTextEditor>(dialog, "_conditionIntellisense").Text = "x > 5";
+            // A condition is checked against the application's compile context, which the compiler stand-in has not.
+            Assert.False(Field<CheckBox>(dialog, "_checkCondition").Enabled);
             Field<CheckBox>(dialog, "_tasksCheckBox").Checked = true;
             Field<CheckedListBox>(dialog, "_tasksCheckedListBox").SetItemChecked(0, true);
             Field<Button>(dialog, "_okButton").PerformClick();
@@ -66,7 +68,7 @@ namespace Program.Tests
             _f.P.Reopen();
             IBP3 restored = (IBP3)Manager.GetBreakpoints(_f.P.Application).Single();
             Assert.Equal(pou, restored.ObjectGuid);
-            Assert.Equal("x > 5", restored.Condition);
+            Assert.Equal(string.Empty, restored.Condition);
             Assert.Equal(new[] { "Task" }, restored.Tasks);
             Assert.False(restored.IsEnabled);
         }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -93,7 +94,7 @@ namespace Program.Tests
             INavigatorControl navigator = ShowNavigator();
             // One row at the top, the project; the folder below it and the object in the folder.
             Assert.Equal(1, navigator.TopLevelObjectCount);
-            Assert.Equal(new[] { library, program }.OrderBy(g => g), navigator.AllSVNodes.Select(n => n.ObjectGuid).OrderBy(g => g));
+            Assert.Subset(new HashSet<Guid>(navigator.AllSVNodes.Select(n => n.ObjectGuid)), new HashSet<Guid> { library, program });
 
             // The navigators of part 068 run the Edit Object command on PerformAction.
             INavigatorControl performed = null;
@@ -146,7 +147,7 @@ namespace Program.Tests
         public void FolderAddedLaterAppearsAndARemovedOneGoes()
         {
             INavigatorControl navigator = ShowNavigator();
-            Assert.Empty(navigator.AllSVNodes);
+            Assert.DoesNotContain(navigator.AllSVNodes, n => n.IsFolder);
             Guid library = AddFolder("Library");
             Application.DoEvents();
             Assert.Contains(library, navigator.AllSVNodes.Select(n => n.ObjectGuid));

@@ -35,6 +35,8 @@ namespace Program.Tests
                 ComponentManager.Singleton.ActiveProfileName = "Standard";
                 ComponentManager.Singleton.CreateSystemInstances(null);
                 SystemInstances.Engine.Initialize();
+                // A test answers no message box: the messages are kept, as a start without a window keeps them.
+                ((IEngine2)SystemInstances.Engine).SetMessageService(new MessageRecorder());
             }
         }
 

@@ -20,6 +20,8 @@ namespace PELTELOR.ElreVia.Controls.Controls
         private bool _bSelected;
         private object _tag;
         private string _stText = string.Empty;
+        private bool _bLocalVisible = true;
+        private bool _bLocalEnabled = true;
 
         public event EventHandler Click;
         public event EventHandler DoubleClick;
@@ -226,6 +228,36 @@ namespace PELTELOR.ElreVia.Controls.Controls
             get { return true; }
         }
 
+        /// <summary>Whether the cell itself is shown (its parents aside).</summary>
+        public bool LocalVisible
+        {
+            get { return _bLocalVisible; }
+            set { _bLocalVisible = value; Invalidate(); }
+        }
+
+        /// <summary>Whether the cell itself takes input (its parents aside).</summary>
+        public bool LocalEnabled
+        {
+            get { return _bLocalEnabled; }
+            set { _bLocalEnabled = value; }
+        }
+
+        /// <summary>Shown: the cell and all its parents are locally visible.</summary>
+        public bool Visible
+        {
+            get { return _bLocalVisible && (_parent == null || _parent.Visible); }
+        }
+
+        public bool Enabled
+        {
+            get { return _bLocalEnabled && (_parent == null || _parent.Enabled); }
+        }
+
+        public void Refresh()
+        {
+            Invalidate();
+        }
+
         public bool Selected
         {
             get { return _bSelected; }
@@ -261,7 +293,7 @@ namespace PELTELOR.ElreVia.Controls.Controls
 
         public bool Contains(Point canvasPoint)
         {
-            return AbsoluteBounds.Contains(canvasPoint);
+            return Visible && AbsoluteBounds.Contains(canvasPoint);
         }
 
         public void Invalidate()
@@ -274,6 +306,8 @@ namespace PELTELOR.ElreVia.Controls.Controls
         /// <summary>Paints the cell and its children (in canvas coordinates).</summary>
         internal void Paint(PaintEventArgs e)
         {
+            if (!_bLocalVisible)
+                return;
             OnPaintCellLayer(e);
             foreach (GfxCell child in _cells)
                 child.Paint(e);

@@ -1,30 +1,42 @@
-// Part of the stand-in for the platform: the look of a cell of the graphic editor control (PELTELOR.ElreVia.Controls.Controls).
+// Part of the stand-in for the platform: the look of a cell of the graphic editor control, a set of defined attributes (PELTELOR.ElreVia.Controls.Controls).
+using System.Collections.Generic;
 using System.Drawing;
 
 namespace PELTELOR.ElreVia.Controls.Controls
 {
     public class GfxCellAttributes
     {
-        private Font _font;
-        private Color _foreColor = SystemColors.WindowText;
-        private Color _backColor = Color.Transparent;
+        private Dictionary<string, object> _values = new Dictionary<string, object>();
+
+        public void Define(string stAttribute, object value)
+        {
+            _values[stAttribute] = value;
+        }
+
+        public object Get(string stAttribute)
+        {
+            object value;
+            return _values.TryGetValue(stAttribute, out value) ? value : null;
+        }
+
+        public bool IsDefined(string stAttribute)
+        {
+            return _values.ContainsKey(stAttribute);
+        }
 
         public Font Font
         {
-            get { return _font; }
-            set { _font = value; }
+            get { return Get(StandardCellAttributes.FONT) as Font; }
         }
 
         public Color ForeColor
         {
-            get { return _foreColor; }
-            set { _foreColor = value; }
+            get { object o = Get(StandardCellAttributes.FORE_COLOR); return o is Color ? (Color)o : SystemColors.WindowText; }
         }
 
         public Color BackColor
         {
-            get { return _backColor; }
-            set { _backColor = value; }
+            get { object o = Get(StandardCellAttributes.BACK_COLOR); return o is Color ? (Color)o : Color.Transparent; }
         }
     }
 }

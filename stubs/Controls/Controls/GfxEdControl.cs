@@ -226,7 +226,8 @@ namespace PELTELOR.ElreVia.Controls.Controls
             return new Point((int)(canvasPoint.X * _fZoomFactor) + scroll.X, (int)(canvasPoint.Y * _fZoomFactor) + scroll.Y);
         }
 
-        private Rectangle RectangleToControl(Rectangle canvasRect)
+        /// <summary>Canvas rectangle to client rectangle.</summary>
+        public Rectangle RectangleToControl(Rectangle canvasRect)
         {
             Point p = PointToControl(canvasRect.Location);
             return new Rectangle(p, new Size((int)Math.Ceiling(canvasRect.Width * _fZoomFactor) + 1, (int)Math.Ceiling(canvasRect.Height * _fZoomFactor) + 1));

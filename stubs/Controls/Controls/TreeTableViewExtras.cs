@@ -48,7 +48,8 @@ namespace PELTELOR.ElreVia.Controls.Controls
         ContentBounds = Content,
         Full = All, PrimaryText = Text, EditValue = Value, EditableArea = EditControl,
         /// <summary>The cell, where an editor control or a drawn button (an icon) is placed.</summary>
-        Bounds = Cell, ButtonBounds = Cell
+        Bounds = Cell, ButtonBounds = Cell,
+        DrawingBounds = Cell, BackgroundBounds = Cell, EverythingLeftOfContent = Cell, Everything = All, Entire = All
     }
 
     public class TreeTableViewEventArgs : EventArgs
@@ -123,6 +124,18 @@ namespace PELTELOR.ElreVia.Controls.Controls
         internal ListViewItem FindItem(TreeTableViewNode node)
         {
             return _listView.Items.Cast<ListViewItem>().FirstOrDefault(item => item.Tag == node);
+        }
+
+        /// <summary>The first row shown; null when the view is empty.</summary>
+        public TreeTableViewNode TopNode
+        {
+            get { return _listView.TopItem == null ? null : (TreeTableViewNode)_listView.TopItem.Tag; }
+            set
+            {
+                ListViewItem item = value == null ? null : FindItem(value);
+                if (item != null)
+                    _listView.TopItem = item;
+            }
         }
 
         public TreeTableViewNode FocusedNode

@@ -60,6 +60,9 @@ namespace PELTELOR.ElreVia.Core.Objects
     public interface IMetaObject2 : IMetaObject
     {
         bool IsObjectLoaded { get; }
+
+        /// <summary>Puts the object in place of the one held (the meta object must be taken to modify).</summary>
+        void ReplaceObject(IObject obj);
     }
 
     public interface IMetaObject3 : IMetaObject2

@@ -483,6 +483,12 @@ namespace PELTELOR.ElreVia.Core.Objects
         }
 
         public Exception Exception { get; set; }
+
+        /// <summary>Refuses the change with the exception.</summary>
+        public void Cancel(Exception exception)
+        {
+            Exception = exception;
+        }
     }
 
     public class LossOfDataWarningEventArgs : EventArgs

@@ -17,8 +17,17 @@ namespace TD.SandBar
     {
     }
 
+    /// <summary>When a button flips its Checked state by itself.</summary>
+    public enum AutoToggleType
+    {
+        None,
+        OnActivate
+    }
+
     public class ButtonItem : ToolbarItemBase
     {
+        public AutoToggleType AutoToggle { get; set; }
+
         private ToolStripButton _button;
 
         internal ToolStripItem CreateToolbarItem()
@@ -27,7 +36,12 @@ namespace TD.SandBar
             _button.DisplayStyle = _button.Image != null ? ToolStripItemDisplayStyle.Image : ToolStripItemDisplayStyle.Text;
             _button.ToolTipText = Text;
             _button.Enabled = Enabled;
-            _button.Click += (s, e) => OnActivate(EventArgs.Empty);
+            _button.Click += (s, e) =>
+            {
+                if (AutoToggle == AutoToggleType.OnActivate)
+                    Checked = !Checked;
+                OnActivate(EventArgs.Empty);
+            };
             return _button;
         }
 

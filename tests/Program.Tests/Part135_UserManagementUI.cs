@@ -1,0 +1,180 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using PELTELOR.ElreVia.Controls.Controls;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Commands;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.Views;
+using PELTELOR.ElreVia.UserManagementUI;
+using Xunit;
+
+namespace Program.Tests
+{
+    /// <summary>
+    /// Part 135: a user added on the Users and Groups page of Project Settings logs in with "usermgmt
+    /// login" and its dialog; the status field names the user; a wrong password is refused.
+    /// </summary>
+    public class Part135_UserManagementUI : IDisposable
+    {
+        static readonly Guid WorkspaceCommand = new Guid("{F97DFCB1-28A0-4af5-AC78-D20E8F17249A}");
+        static readonly Guid LoginCommandGuid = new Guid("{C0130D68-F78B-4e12-9C50-AC27371EEA79}");
+        static readonly Guid StatusFieldGuid = new Guid("{6C58C857-A1E5-4ef7-BFEE-88FDF1056403}");
+
+        readonly string _stFolder = Path.Combine(Path.GetTempPath(), "p135_" + Guid.NewGuid().ToString("N"));
+        readonly MainFrame _frame;
+        readonly MessageRecorder _messages = new MessageRecorder();
+        readonly IMessageService _oldMessages;
+
+        public Part135_UserManagementUI()
+        {
+            Platform.Start();
+            Directory.CreateDirectory(_stFolder);
+            _frame = new MainFrame();
+            SystemInstances.Engine.Frame = _frame;
+            _oldMessages = SystemInstances.Engine.MessageService;
+            ((IEngine2)SystemInstances.Engine).SetMessageService(_messages);
+        }
+
+        public void Dispose()
+        {
+            ((IEngine2)SystemInstances.Engine).SetMessageService(_oldMessages);
+            foreach (IProject project in SystemInstances.Engine.Projects.Projects)
+                project.Close();
+            SystemInstances.Engine.Frame = null;
+            _frame.Dispose();
+            Directory.Delete(_stFolder, true);
+        }
+
+        static T Field<T>(object owner, string stName)
+        {
+            return (T)owner.GetType().GetField(stName, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
+        }
+
+        /// <summary>Runs the action while a timer answers the modal dialogs that come up, each by the
+        /// next answer of its type; a dialog without an answer left is cancelled.</summary>
+        static void WithDialogs(Action action, params KeyValuePair<Type, Action<Form>>[] answers)
+        {
+            List<KeyValuePair<Type, Action<Form>>> left = answers.ToList();
+            Form last = null;
+            Timer timer = new Timer { Interval = 200 };
+            timer.Tick += (s, e) =>
+            {
+                Form dialog = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal);
+                if (dialog == null || dialog == last && dialog.Visible && left.Count == 0)
+                    return;
+                int i = left.FindIndex(a => a.Key.IsInstanceOfType(dialog));
+                if (i < 0)
+                {
+                    dialog.DialogResult = DialogResult.Cancel;
+                    return;
+                }
+                Action<Form> answer = left[i].Value;
+                left.RemoveAt(i);
+                last = dialog;
+                answer(dialog);
+            };
+            timer.Start();
+            try
+            {
+                action();
+            }
+            finally
+            {
+                timer.Dispose();
+            }
+        }
+
+        static KeyValuePair<Type, Action<Form>> Answer<T>(Action<Form> answer)
+        {
+            return new KeyValuePair<Type, Action<Form>>(typeof(T), answer);
+        }
+
+        /// <summary>Adds the user on the Users and Groups page of Project Settings and presses OK.</summary>
+        static void AddUserInProjectSettings(string stName, string stPassword)
+        {
+            ICommand settings = (ICommand)ComponentManager.Singleton.CreateInstance(WorkspaceCommand);
+            WithDialogs(() => settings.ExecuteBatch(new string[0]),
+                Answer<Form>(dialog =>
+                {
+                    foreach (DictionaryEntry entry in Field<Hashtable>(dialog, "_editors"))
+                    {
+                        if (entry.Value is UsersAndGroupsOptionEditor)
+                            ((TreeTableViewNode)entry.Key).Selected = true;
+                    }
+                    Application.DoEvents();
+                    Control page = Field<Panel>(dialog, "_panel").Controls.Cast<Control>().Single();
+                    Assert.IsType<UsersAndGroupsOptionControl>(page);
+                    Field<Button>(page, "_addUserButton").PerformClick();
+                    ((Button)dialog.AcceptButton).PerformClick();
+                }),
+                Answer<UserDialog>(dialog =>
+                {
+                    Field<TextBox>(dialog, "_nameTextBox").Text = stName;
+                    Field<TextBox>(dialog, "_passwordTextBox").Text = stPassword;
+                    Field<TextBox>(dialog, "_confirmPasswordTextBox").Text = stPassword;
+                    ((Button)dialog.AcceptButton).PerformClick();
+                }));
+        }
+
+        static Action<Form> Login(string stName, string stPassword)
+        {
+            return dialog =>
+            {
+                Field<TextBox>(dialog, "_userNameTextBox").Text = stName;
+                Field<TextBox>(dialog, "_passwordTextBox").Text = stPassword;
+                ((Button)dialog.AcceptButton).PerformClick();
+            };
+        }
+
+        [Fact]
+        public void UserAddedInProjectSettingsLogsInAndShowsInStatusField()
+        {
+            SystemInstances.Engine.Projects.CreateProject(_stFolder, "Users", ProjectAttributes.Primary);
+            AddUserInProjectSettings("Ann", "s3cret");
+
+            IStandardCommand login = (IStandardCommand)ComponentManager.Singleton.CreateInstance(LoginCommandGuid);
+            Assert.Equal(new[] { "usermgmt", "login" }, login.BatchCommand);
+            Assert.True(login.Enabled);
+            ITextStatusField status = (ITextStatusField)ComponentManager.Singleton.CreateInstance(StatusFieldGuid);
+            Assert.Equal("Current user: Nobody", status.Text);
+
+            string[] arguments = null;
+            WithDialogs(() => arguments = login.CreateBatchArguments(), Answer<PlainLoginDialog>(Login("Ann", "s3cret")));
+            login.ExecuteBatch(arguments);
+            Assert.Equal("Current user: Ann", status.Text);
+            Assert.Empty(_messages.Errors);
+        }
+
+        [Fact]
+        public void WrongPasswordIsRefused()
+        {
+            IProject project = SystemInstances.Engine.Projects.CreateProject(_stFolder, "Refused", ProjectAttributes.Primary);
+            AddUserInProjectSettings("Bob", "right");
+            IStandardCommand login = (IStandardCommand)ComponentManager.Singleton.CreateInstance(LoginCommandGuid);
+            ITextStatusField status = (ITextStatusField)ComponentManager.Singleton.CreateInstance(StatusFieldGuid);
+
+            // The refused login shows the error and asks again; that dialog is cancelled.
+            WithDialogs(() => login.ExecuteBatch(new[] { project.Handle.ToString(), "Bob", "wrong" }));
+            Assert.Single(_messages.Errors);
+            Assert.Equal("Current user: Nobody", status.Text);
+        }
+
+        [Fact]
+        public void CommandsAreInTheMenusAndTheAccessPageIsAPropertiesPage()
+        {
+            IProject project = SystemInstances.Engine.Projects.CreateProject(_stFolder, "Access", ProjectAttributes.Primary);
+            string[] menuItems = _frame.MainMenuStrip.Items.OfType<ToolStripMenuItem>()
+                .SelectMany(menu => menu.DropDownItems.OfType<ToolStripItem>()).Select(item => item.Text).ToArray();
+            Assert.Contains("Login...", menuItems);
+
+            IMetaObjectStub mos = SystemInstances.ObjectMgr.GetMetaObjectStub(project.Handle, SystemInstances.ObjectMgr.GetAllObjects(project.Handle)[0]);
+            Assert.Contains(PropertiesDialog.GetFactories(mos), factory => factory is ObjectAccessPropertiesEditorViewFactory);
+        }
+    }
+}
