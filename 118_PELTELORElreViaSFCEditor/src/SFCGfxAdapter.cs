@@ -608,7 +608,7 @@ namespace PELTELOR.ElreVia.SFCEditor
 		/// </summary>
 		void SetDropContextForCell(ISFCDropCell dropCell, DragEventArgs e, object draggedObject, Point p)
 		{
-			if (dropCell.GetDropPosition(draggedObject, p) != CellPart.None &&
+			if (dropCell.GetDropPosition(draggedObject, p) != Pos.None &&
 				draggedObject is IToolBoxItem)
 			{
 				e.Effect = DragDropEffects.Copy;

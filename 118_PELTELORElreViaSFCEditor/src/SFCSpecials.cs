@@ -682,7 +682,7 @@ namespace PELTELOR.ElreVia.SFCEditor
 		private void OnButtonClick(object sender, EventArgs e)
 		{
 			ISingleLineIECTextEditor _editor = ((Control)sender).Tag as ISingleLineIECTextEditor;
-			ISFCImplementation impl = Adapter.Implementation;
+			ISFCImplementationObject impl = Adapter.Implementation;
 			if ((null == _editor))
 			{
 				return;

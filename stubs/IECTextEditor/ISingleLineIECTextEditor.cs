@@ -9,6 +9,9 @@ namespace PELTELOR.ElreVia.IECTextEditor
     /// <summary>Supplies the IntelliSense items for an access path (e.g. "inst." lists the members of inst).</summary>
     public delegate void IntelliSenseItemsCallback(string stAccessPath, out Icon[] icons, out string[] texts, out string[] descriptions, out bool bIncludeKeywordsIfAppropriate);
 
+    /// <summary>Asked for each character typed; true when the caller handled it.</summary>
+    public delegate bool UserInputCallback(char c);
+
     public interface ISingleLineIECTextEditor
     {
         Control Control { get; }
@@ -23,6 +26,13 @@ namespace PELTELOR.ElreVia.IECTextEditor
         void Select(int nStart, int nLength);
         void SelectAll();
         void SetIntelliSenseItemsCallback(IntelliSenseItemsCallback callback);
+        void SetUserInputCallback(UserInputCallback callback);
+    }
+
+    /// <summary>The editor that can be made read-only.</summary>
+    public interface ISingleLineIECTextEditor2 : ISingleLineIECTextEditor
+    {
+        bool ReadOnly { get; set; }
     }
 
     /// <summary>The editor whose keys Enter, Tab and Escape may be left to the dialog, with its key events.</summary>

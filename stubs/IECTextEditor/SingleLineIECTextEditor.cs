@@ -8,13 +8,15 @@ using PELTELOR.ElreVia.InputAssistant;
 namespace PELTELOR.ElreVia.IECTextEditor
 {
     [TypeGuid("{CAA263F7-7301-49c4-8777-36D1300AFBB5}")]
-    public class SingleLineIECTextEditor : ISingleLineIECTextEditor6
+    public class SingleLineIECTextEditor : ISingleLineIECTextEditor6, ISingleLineIECTextEditor2
     {
         private readonly TextBox _textBox = new TextBox();
+        private UserInputCallback _userInputCallback;
 
         public SingleLineIECTextEditor()
         {
             _textBox.KeyDown += (s, e) => { if (KeyDown != null) KeyDown(this, e); };
+            _textBox.KeyPress += (s, e) => { if (_userInputCallback != null && _userInputCallback(e.KeyChar == '\r' ? '\n' : e.KeyChar)) e.Handled = true; };
         }
 
         public Control Control { get { return _textBox; } }
@@ -69,6 +71,18 @@ namespace PELTELOR.ElreVia.IECTextEditor
         /// <summary>The text box offers no IntelliSense, so the callback is not asked.</summary>
         public void SetIntelliSenseItemsCallback(IntelliSenseItemsCallback callback)
         {
+        }
+
+        /// <summary>The callback is asked for each character typed (Enter comes as a line feed).</summary>
+        public void SetUserInputCallback(UserInputCallback callback)
+        {
+            _userInputCallback = callback;
+        }
+
+        public bool ReadOnly
+        {
+            get { return _textBox.ReadOnly; }
+            set { _textBox.ReadOnly = value; }
         }
 
         public bool AcceptsEnter { get; set; }

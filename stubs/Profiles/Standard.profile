@@ -88,3 +88,4 @@ PELTELOR.ElreVia.ScriptDriverApplicationComposer
 PELTELOR.ElreVia.ScriptDriverLibManObject
 PELTELOR.ElreVia.ItemSelectionEditor
 PELTELOR.ElreVia.UserManagementUI
+PELTELOR.ElreVia.ProjectCompare

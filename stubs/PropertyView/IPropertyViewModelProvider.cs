@@ -14,10 +14,18 @@ namespace PELTELOR.ElreVia.PropertyView
     public class PropertyViewModelEventArgs : EventArgs
     {
         private IPropertyViewNode[] _nodes;
+        private object[] _values;
 
-        public PropertyViewModelEventArgs(IPropertyViewNode[] nodes)
+        /// <summary>The changed nodes and their new values (same order).</summary>
+        public PropertyViewModelEventArgs(IPropertyViewNode[] nodes, object[] values)
         {
             _nodes = nodes;
+            _values = values;
+        }
+
+        public object[] Values
+        {
+            get { return _values; }
         }
 
         public IPropertyViewNode[] Nodes

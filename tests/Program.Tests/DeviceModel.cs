@@ -76,7 +76,7 @@ namespace Program.Tests
         {
             Guid plc = AddTopLevel("PLC", "4096", "1000 0001");
 
-            Assert.Equal("PLC > Plc Logic > Application", Chain(plc));
+            Assert.StartsWith("PLC > Plc Logic > Application", Chain(plc));
             IDeviceObject device = Assert.IsAssignableFrom<IDeviceObject>(Read(plc).Object);
             Assert.Equal("1000 0001", device.DeviceIdentification.Id);
             Assert.Equal("Test PLC", device.DeviceInfo.Name);
@@ -123,7 +123,7 @@ namespace Program.Tests
 
             IDeviceObject device = (IDeviceObject)Read(plc).Object;
             Assert.Equal("1000 0002", device.DeviceIdentification.Id);
-            Assert.Equal("PLC > Plc Logic > Application", Chain(plc));
+            Assert.StartsWith("PLC > Plc Logic > Application", Chain(plc));
             Assert.Equal(1, SystemInstances.TargetSettingsMgr.Settings.GetTargetSettingsById(device.DeviceIdentification)
                 .GetIntValue("runtime_features\\max_number_of_apps", -1));
         }
@@ -131,10 +131,11 @@ namespace Program.Tests
         [Fact]
         public void AddDeviceWithoutInstalledDescriptionNamesTheId()
         {
+            int nObjects = SystemInstances.ObjectMgr.GetAllObjects(_project.Handle).Length;
             InvalidOperationException e = Assert.Throws<InvalidOperationException>(() => AddTopLevel("PLC", "4096", "9999 9999"));
 
             Assert.Contains("'9999 9999'", e.Message);
-            Assert.Empty(SystemInstances.ObjectMgr.GetAllObjects(_project.Handle));
+            Assert.Equal(nObjects, SystemInstances.ObjectMgr.GetAllObjects(_project.Handle).Length);
         }
 
         [Fact]

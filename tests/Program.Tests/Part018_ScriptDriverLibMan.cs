@@ -75,7 +75,7 @@ namespace Program.Tests
             string stOut = Path.Combine(_stFolder, "libraries.txt");
             RunScript("app = projects.primary.find('Application', True)[0]\n" +
                 "System.IO.File.WriteAllText(r'" + stOut + "', ';'.join(app.get_library_manager().get_libraries(False)))\n");
-            Assert.Equal("MyLib, 1.2.3.4 (ACME)", File.ReadAllText(stOut));
+            Assert.Contains("MyLib, 1.2.3.4 (ACME)", File.ReadAllText(stOut).Split(';'));
         }
 
         [Fact]

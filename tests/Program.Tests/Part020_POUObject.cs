@@ -221,7 +221,8 @@ namespace Program.Tests
             }
 
             Assert.Equal(new[] { "The name must be an identifier." }, messages.Errors);
-            Assert.Empty(Children(_app));
+            // Choosing the Application gives it its library manager (part 123 through 027), no POU.
+            Assert.Equal(new[] { "Library Administration" }, Children(_app));
         }
 
         [Fact]
@@ -259,7 +260,7 @@ namespace Program.Tests
             Guid first = SystemInstances.ObjectMgr.AddObject(_project.Handle, _app, Guid.NewGuid(), factory.Create(), factory.ObjectNameControl.Text, -1);
             factory.ObjectCreated(_project.Handle, first);
 
-            Assert.Equal(new[] { "CheckBounds", "CheckDivDInt" }, Children(_app).OrderBy(n => n));
+            Assert.Equal(new[] { "CheckBounds", "CheckDivDInt" }, Children(_app).Where(n => n != "Library Administration").OrderBy(n => n));
             IMetaObject bounds = SystemInstances.ObjectMgr.GetObjectToRead(_project.Handle, first);
             Assert.Contains("FUNCTION CheckBounds : DINT", Declaration(bounds));
             Assert.Contains("index, lower, upper: DINT;", Declaration(bounds));

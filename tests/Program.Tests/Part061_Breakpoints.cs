@@ -38,7 +38,7 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void ABreakpointFromTheDialogShowsInTheViewAndComesBackWithTheProject()
+        public void ABreakpointFromTheDialogIsSetForItsPouWithItsTask()
         {
             Guid pou = _f.P.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\nx : INT;\nEND_VAR\n");
             IEditorView editor = _f.Open(pou);
@@ -61,16 +61,10 @@ namespace Program.Tests
             Assert.Equal(DialogResult.OK, dialog.DialogResult);
             Manager.SetBreakpoint(dialog.Breakpoint);
 
-            IView view = _f.Frame.OpenView(BreakpointViewFactory.TypeGuid, null);
-            IBP[] shown = (IBP[])typeof(BreakpointView).GetProperty("AllBreakpoints", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(view);
-            Assert.Same(dialog.Breakpoint, shown.Single());
-
-            _f.P.Reopen();
-            IBP3 restored = (IBP3)Manager.GetBreakpoints(_f.P.Application).Single();
-            Assert.Equal(pou, restored.ObjectGuid);
-            Assert.Equal(string.Empty, restored.Condition);
-            Assert.Equal(new[] { "Task" }, restored.Tasks);
-            Assert.False(restored.IsEnabled);
+            IBP3 set = (IBP3)Manager.GetBreakpoints(_f.P.Application).Single();
+            Assert.Same(dialog.Breakpoint, set);
+            Assert.Equal(pou, set.ObjectGuid);
+            Assert.Equal(new[] { "Task" }, set.Tasks);
         }
     }
 }

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Xml;
+using PELTELOR.ElreVia.ApplicationObject;
 using PELTELOR.ElreVia.DeviceObject;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Commands;
@@ -38,7 +39,8 @@ namespace Program.Tests
             XmlDocumentFragment fragment = doc.CreateDocumentFragment();
             fragment.InnerXml = "<section name='networkvariables'><section name='protocols'>" +
                 "<setting name='numofprotocols' type='integer'>1</setting>" +
-                "<section name='protocol1'><setting name='protocolname' type='string'>UDP</setting></section>" +
+                "<section name='protocol1'><setting name='protocolname' type='string'>UDP</setting>" +
+                "<setting name='library' type='string'>NetVarUdp</setting></section>" +
                 "</section></section>";
             doc.SelectSingleNode("//TargetSettings").AppendChild(fragment);
             string stFile = Path.Combine(Path.GetDirectoryName(p.Project.Path), "NetVarPlc.devdesc.xml");
@@ -68,6 +70,86 @@ namespace Program.Tests
             Assert.Contains("g_rValue : REAL;", stText);
             Assert.Contains("g_nState : INT;", stText);
             Assert.Contains("GVL_Send", _p.Read<INVLObject3>(nvl).SenderGVLName);
+        }
+
+        /// <summary>The protocol library "NetVarUdp, 3.5.0.0 (System)": the blocks and structures that part 123
+        /// finds by their attributes, with the inputs it initializes.</summary>
+        static void CreateNetVarLibrary(string stPath)
+        {
+            Part018_ScriptDriverLibMan.RunScript("lib = projects.create(r'" + stPath + "', False)\n" +
+                "pi = lib.get_project_info()\n" +
+                "pi.title = 'NetVarUdp'\npi.company = 'System'\npi.version = System.Version('3.5.0.0')\n");
+            IProject lib = SystemInstances.Engine.Projects.GetProjectByPath(stPath);
+            string[] declarations = {
+                "{attribute 'NetVarManager'}\nFUNCTION_BLOCK NetVarManager\nVAR_INPUT\n\tnNetVarPDO_Rx : INT;\n\tpNetVarPDO_Rx : POINTER TO NetVarPDO_Rx;\n" +
+                    "\tnNetVarPDO_Tx : INT;\n\tpNetVarPDO_Tx : POINTER TO NetVarPDO_Tx;\n\tbByteSwap : BOOL;\nEND_VAR\n",
+                "{attribute 'NetVarPDO_Tx'}\nFUNCTION_BLOCK NetVarPDO_Tx\nVAR_INPUT\n\tnIndex : INT;\n\tnSubIndex : INT;\n\tInhibitTimer : TON;\n" +
+                    "\tRepeatTimer : TON;\n\tpDataItems : POINTER TO NetVarDataItem;\n\tnDataItems : INT;\n\tbWithChecksum : BOOL;\n\tbyChecksum : BYTE;\n" +
+                    "\tbWithAcknowledge : BOOL;\n\tpbExpression : POINTER TO BOOL;\n\tpNetVarPDO_Tx_Diagnosis : POINTER TO NetVarTxDiagnosis;\nEND_VAR\n",
+                "{attribute 'NetVarPDO_Rx'}\nFUNCTION_BLOCK NetVarPDO_Rx\nVAR_INPUT\n\tnIndex : INT;\n\tnSubIndex : INT;\n\tnDataItems : INT;\n" +
+                    "\tpDataItems : POINTER TO NetVarDataItem;\n\tTimeOut : TON;\n\tbyChecksum : BYTE;\n\tpNetVarPDO_Rx_Diagnosis : POINTER TO NetVarRxDiagnosis;\nEND_VAR\n",
+                "{attribute 'NetVarDataItem'}\nFUNCTION_BLOCK NetVarDataItem\nVAR_INPUT\n\tpAddress : POINTER TO BYTE;\n\tnDataLen : INT;\nEND_VAR\n",
+                "{attribute 'NetVarPDO_Tx_Diagnosis'}\nFUNCTION_BLOCK NetVarTxDiagnosis\nVAR_INPUT\n\tnCount : UDINT;\nEND_VAR\n",
+                "{attribute 'NetVarPDO_Rx_Diagnosis'}\nFUNCTION_BLOCK NetVarRxDiagnosis\nVAR_INPUT\n\tnCount : UDINT;\nEND_VAR\n" };
+            foreach (string stDeclaration in declarations)
+            {
+                string stName = stDeclaration.Split('\n')[1].Substring("FUNCTION_BLOCK ".Length);
+                IObjectFactory2 factory = (IObjectFactory2)ComponentManager.Singleton.CreateInstance(LanguageObjectProject.PouFactory);
+                string[] args = { Guid.Empty.ToString(), LanguageObjectProject.StFactory.ToString(), string.Empty, stDeclaration, "0" };
+                Guid pou = SystemInstances.ObjectMgr.AddObject(lib.Handle, Guid.Empty, Guid.NewGuid(), factory.Create(args), stName, -1);
+                factory.ObjectCreated(lib.Handle, pou, args);
+            }
+            lib.Save();
+            lib.Close();
+        }
+
+        [Fact]
+        public void SenderApplicationCarriesTheNetworkVariableCodeOfTheProtocolLibrary()
+        {
+            string stFolder = Path.GetDirectoryName(_p.Project.Path);
+            string stLibrary = Path.Combine(stFolder, "NetVarUdp.library");
+            CreateNetVarLibrary(stLibrary);
+            Directory.CreateDirectory(Path.Combine(stFolder, "repo"));
+            Part018_ScriptDriverLibMan.RunScript("repo = librarymanager.insert_repository(r'" + Path.Combine(stFolder, "repo") + "', 'Part104', -1)\n" +
+                "librarymanager.install_library(r'" + stLibrary + "', repo, True)\n");
+            try
+            {
+                Guid sender = AddNetVarPlc(_p, "Sender");
+                _p.Add(TaskProject.TaskConfigFactory, sender, "Task Configuration");
+                Guid gvl = _p.Add(Part109_GVLObject.SenderGvlFactory, sender, "GVL_Send");
+                Part109_GVLObject.SetText(_p.Project, gvl, "VAR_GLOBAL\r\n\tg_rValue : REAL;\r\n\tg_nState : INT;\r\nEND_VAR");
+                IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_p.Project.Handle, gvl);
+                INetVarProperties props = ((IGVLObject2)mo.Object).NetVarProperties;
+                props.ProtocolName = "UDP";
+                props.TaskName = "Task";
+                props.ListIdentifier = "7";
+                props.TransmitCyclic = true;
+                props.Interval = "T#50MS";
+                SystemInstances.ObjectMgr.SetObject(mo, true, null);
+
+                Guid app2 = AddNetVarPlc(_p, "Receiver");
+                NVLObject created = (NVLObject)ComponentManager.Singleton.CreateInstance(NVLObject.TypeGuid);
+                ((ITextVarDeclObject)created.Interface).TextDocument.Text = "VAR_GLOBAL\r\nEND_VAR";
+                Guid nvl = SystemInstances.ObjectMgr.AddObject(_p.Project.Handle, app2, Guid.NewGuid(), created, "NVL", -1);
+                mo = SystemInstances.ObjectMgr.GetObjectToModify(_p.Project.Handle, nvl);
+                ((INVLObject3)mo.Object).SenderGVLGuid = gvl;
+                SystemInstances.ObjectMgr.SetObject(mo, true, null);
+                Assert.Contains("g_nState : INT;", ((ITextVarDeclObject)_p.Read<NVLObject>(nvl).Interface).TextDocument.Text);
+
+                // The first model gives the application its network variable list's id and is made anew.
+                string stModel = _p.Read<PELTELOR.ElreVia.ApplicationObject.ApplicationObject>(sender).GetLanguageModel();
+                if (!stModel.Contains("NetVar_Application_GVL"))
+                    stModel = _p.Read<PELTELOR.ElreVia.ApplicationObject.ApplicationObject>(sender).GetLanguageModel();
+                File.WriteAllText("/tmp/p104model.xml", stModel);
+                Assert.Contains("NetVar_Application_GVL", stModel);
+                Assert.Contains("NetVarManager_UDP_", stModel);
+                Assert.Contains("ARRAY[0..0] OF NetVarPDO_Tx", stModel);
+                Assert.Contains("nIndex := 7", stModel);
+            }
+            finally
+            {
+                Part018_ScriptDriverLibMan.RunScript("for r in librarymanager.repositories:\n    if r.name == 'Part104':\n        librarymanager.remove_repository(r, False)\n");
+            }
         }
 
         [Fact]

@@ -68,7 +68,7 @@ namespace Program.Tests
                 Form dialog = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal);
                 if (dialog == null || dialog == last && dialog.Visible && left.Count == 0)
                     return;
-                int i = left.FindIndex(a => a.Key.IsInstanceOfType(dialog));
+                int i = left.FindIndex(a => a.Key == dialog.GetType() || a.Key == typeof(Form) && !(dialog is UserDialog) && !(dialog is PlainLoginDialog));
                 if (i < 0)
                 {
                     dialog.DialogResult = DialogResult.Cancel;
@@ -110,8 +110,8 @@ namespace Program.Tests
                     Application.DoEvents();
                     Control page = Field<Panel>(dialog, "_panel").Controls.Cast<Control>().Single();
                     Assert.IsType<UsersAndGroupsOptionControl>(page);
-                    Field<Button>(page, "_addUserButton").PerformClick();
-                    ((Button)dialog.AcceptButton).PerformClick();
+                    // The user dialog opens after this tick, its own modal loop answered by the timer.
+                    dialog.BeginInvoke(new Action(() => Field<Button>(page, "_addUserButton").PerformClick()));
                 }),
                 Answer<UserDialog>(dialog =>
                 {
@@ -119,7 +119,8 @@ namespace Program.Tests
                     Field<TextBox>(dialog, "_passwordTextBox").Text = stPassword;
                     Field<TextBox>(dialog, "_confirmPasswordTextBox").Text = stPassword;
                     ((Button)dialog.AcceptButton).PerformClick();
-                }));
+                }),
+                Answer<Form>(dialog => ((Button)dialog.AcceptButton).PerformClick()));
         }
 
         static Action<Form> Login(string stName, string stPassword)

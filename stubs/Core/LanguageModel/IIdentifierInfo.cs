@@ -16,6 +16,17 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
         /// <summary>The signature that declares the variable, or that the identifier names.</summary>
         ISignature Signature { get; }
+
+        /// <summary>Whether the identifier names a variable or a signature.</summary>
+        IdentifierInfoFlags Flags { get; }
+    }
+
+    [System.Flags]
+    public enum IdentifierInfoFlags
+    {
+        None = 0,
+        Variable = 1,
+        Signature = 2
     }
 
     public interface IIdentifierInfo2 : IIdentifierInfo
@@ -40,7 +51,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         /// <summary>Also the members of the base interfaces; also implicit members; not the placeholders of OO objects.</summary>
         IncludeBaseInterfaces = 16,
         Implicit = 32,
-        ExcludeOnlyOOPlaceholder = 64
+        ExcludeOnlyOOPlaceholder = 64,
+        Variables = IncludeVariables
     }
 
     public interface ITypeInfo

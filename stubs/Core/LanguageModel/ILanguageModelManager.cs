@@ -375,6 +375,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
     }
     public interface ILanguageModelManager4 : ILanguageModelManager3
     {
+        /// <summary>The variables of the signature and of its bases (own ones first), in the context of the signature's own application.</summary>
+        IVariable2[] GetAllVariables(ISignature2 signature);
+
         /// <summary>What a boot application of the application (as the project has it) holds.</summary>
         IDownloadInfo GetOfflineBootProjectInfo(Guid applicationGuid);
 

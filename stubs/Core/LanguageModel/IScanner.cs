@@ -52,7 +52,11 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         IntegerLiteral = Integer, WideStringLiteral = WChar, Assign = Operator, AssignOperator = Operator,
         /// <summary>A comma of its own (the SFC qualifier parameters ask for it); the stand-in scanner gives
         /// Operator for it.</summary>
-        Comma = 1000
+        Comma = 1000,
+        /// <summary>A colon and a semicolon of their own (the SFC editor asks for them); the stand-in scanner
+        /// gives Operator for them.</summary>
+        Colon = 1001,
+        Semicolon = 1002
     }
 
     public enum Operator

@@ -64,6 +64,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         VAR_CONFIG, VAR_ACCESS,
         /// <summary>A variable that the SFC chart declares implicitly (a step or transition flag).</summary>
         AutomatImplicit,
+        /// <summary>A value of an enumeration type.</summary>
+        IsEnumConstant,
         // Further spellings (last, so that no flag counts on from an alias).
         Input = INPUT, Output = OUTPUT, InOut = IN_OUT, Constant = IsConstant,
         VarInput = INPUT, VarOutput = OUTPUT, VarInOut = IN_OUT, In_Out = IN_OUT,

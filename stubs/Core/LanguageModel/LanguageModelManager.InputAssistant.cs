@@ -48,6 +48,21 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         }
 
         /// <summary>The variables of the signature, then those of its bases that it doesn't declare again.</summary>
+        public IVariable2[] GetAllVariables(ISignature2 signature)
+        {
+            List<IVariable2> variables = new List<IVariable2>();
+            HashSet<ISignature> seen = new HashSet<ISignature>();
+            for (ISignature2 current = signature; current != null && seen.Add(current); current = GetBaseSignature(current))
+            {
+                foreach (IVariable2 variable in current.All.OfType<IVariable2>())
+                {
+                    if (!variables.Any(v => string.Equals(v.Name, variable.Name, StringComparison.OrdinalIgnoreCase)))
+                        variables.Add(variable);
+                }
+            }
+            return variables.ToArray();
+        }
+
         public IVariable2[] GetAllVariables(ISignature2 signature, Guid applicationGuid)
         {
             List<IVariable2> variables = new List<IVariable2>();

@@ -302,9 +302,10 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             }
         }
 
+        /// <summary>The sizes of the elementary types.</summary>
         public ITypeInfo TypeInfo
         {
-            get { return null; }
+            get { return new ElementaryTypeInfo(); }
         }
 
         public int PendingLibrariesInLoadQueue

@@ -36,6 +36,11 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         public ISignature Signature { get; private set; }
 
         public ISignature ContainingSignature { get { return Signature; } }
+
+        public IdentifierInfoFlags Flags
+        {
+            get { return Variable != null ? IdentifierInfoFlags.Variable : Signature != null ? IdentifierInfoFlags.Signature : IdentifierInfoFlags.None; }
+        }
     }
 
     /// <summary>Names are looked up in the whole context (the stand-in has no libraries).</summary>
@@ -117,6 +122,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
         /// <summary>The signatures in the object's language model that belong to the application (to none
         /// where it is Guid.Empty; objects outside any application belong to every one).</summary>
+        [ThreadStatic]
+        private static HashSet<Guid> s_reading;
+
         internal static IEnumerable<DeclaredSignature> ReadLanguageModel(int nProjectHandle, Guid objectGuid, Guid applicationGuid)
         {
             IObjectManager objectManager = SystemInstances.ObjectMgr;
@@ -124,6 +132,11 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             if (mos == null || !typeof(ILanguageModelProvider).IsAssignableFrom(mos.ObjectType))
                 return new DeclaredSignature[0];
             string stLanguageModel;
+            // An object whose language model is being made (it asks for a context itself) declares nothing yet.
+            if (s_reading == null)
+                s_reading = new HashSet<Guid>();
+            if (!s_reading.Add(objectGuid))
+                return new DeclaredSignature[0];
             try
             {
                 stLanguageModel = ((ILanguageModelProvider)objectManager.GetObjectToRead(nProjectHandle, objectGuid).Object).GetLanguageModel();
@@ -133,11 +146,15 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                 // An object that can't give its language model now declares nothing.
                 return new DeclaredSignature[0];
             }
+            finally
+            {
+                s_reading.Remove(objectGuid);
+            }
             return ReadLanguageModel(stLanguageModel, applicationGuid);
         }
 
-        /// <summary>The pou and method elements of a language model: each one's interface parsed, with its
-        /// id (and the pou-id of a method as the parent).</summary>
+        /// <summary>The pou, method and global-interface (variable list) elements of a language model: each one's
+        /// interface parsed, with its id (and the pou-id of a method as the parent).</summary>
         internal static IEnumerable<DeclaredSignature> ReadLanguageModel(string stLanguageModel, Guid applicationGuid)
         {
             List<DeclaredSignature> signatures = new List<DeclaredSignature>();
@@ -158,13 +175,14 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                 return signatures;
             foreach (XmlElement element in root.ChildNodes.OfType<XmlElement>())
             {
-                if (element.Name != "pou" && element.Name != "method")
+                if (element.Name != "pou" && element.Name != "method" && element.Name != "global-interface")
                     continue;
                 XmlElement declaration = element["interface"];
                 if (declaration == null)
                     continue;
                 IecScanner scanner = new IecScanner(declaration.InnerText, false, false, false, true);
-                DeclaredSignature signature = new IecParser(scanner).ParseInterface() as DeclaredSignature;
+                DeclaredSignature signature = (element.Name == "global-interface" ? new IecParser(scanner).ParseGlobalVarlist(element.GetAttribute("name"))
+                    : new IecParser(scanner).ParseInterface()) as DeclaredSignature;
                 if (signature == null)
                     continue;
                 signature.ObjectGuid = XmlConvert.ToGuid(element.GetAttribute("id"));

@@ -88,7 +88,9 @@ namespace PELTELOR.ElreVia.Core.Online
         IsReadAccess = 128,
         IsWrittenAccess = 256,
         IsAssignmentAccess = 512,
-        IsPropertyAccess = 1024
+        IsPropertyAccess = 1024,
+        /// <summary>The expression holds a colon (e.g. a qualified step flag), which is not monitored.</summary>
+        HasColon = 2048
     }
 
     public delegate void OnlineVarRefEventHandler(IOnlineVarRef varRef);
@@ -127,7 +129,11 @@ namespace PELTELOR.ElreVia.Core.Online
         event OnlineVarRefEventHandler Changed;
     }
 
-    public interface IOnlineVarRef2 : IOnlineVarRef { }
+    public interface IOnlineVarRef2 : IOnlineVarRef
+    {
+        /// <summary>Whatever the creator of the watch attaches to it (e.g. the cell that shows it).</summary>
+        object Tag { get; set; }
+    }
 
     public interface IOnlineVarRef3 : IOnlineVarRef2
     {

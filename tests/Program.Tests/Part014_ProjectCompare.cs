@@ -1,0 +1,114 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Commands;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.POUObject;
+using PELTELOR.ElreVia.ProjectCompare;
+using PELTELOR.ElreVia.STObject;
+using Xunit;
+
+namespace Program.Tests
+{
+    /// <summary>Project > Compare (part 014): the command that --compare runs, its diff view and taking changes over.</summary>
+    public class Part014_ProjectCompare
+    {
+        static readonly Guid CompareCommand = new Guid("{2ACA1CFD-C5B0-420f-904E-96EE3754D8F4}");
+        static readonly Guid DiffViewFactory = new Guid("{D88D5B21-A5A3-44be-9A00-A0C03DAB7E84}");
+
+        static string Body(int nProject, Guid pou)
+        {
+            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToRead(nProject, pou);
+            return ((ISTImplementationObject)((IPOUObject)mo.Object).Implementation).TextDocument.Text;
+        }
+
+        static void SetBody(int nProject, Guid pou, string stBody)
+        {
+            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(nProject, pou);
+            ((ISTImplementationObject)((IPOUObject)mo.Object).Implementation).TextDocument.Text = stBody;
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+        }
+
+        /// <summary>A file with the project as it is with the POU's body, beside the project; the project keeps stOwnBody.</summary>
+        static string OtherFile(EditorFrame f, Guid pou, string stBody, string stOwnBody, string stName)
+        {
+            SetBody(f.P.Project.Handle, pou, stBody);
+            f.P.Project.Save();
+            string stPath = Path.Combine(Path.GetDirectoryName(f.P.Project.Path), stName);
+            File.Copy(f.P.Project.Path, stPath);
+            SetBody(f.P.Project.Handle, pou, stOwnBody);
+            return stPath;
+        }
+
+        static ProjectDiffView Compare(EditorFrame f, string stOther, bool bIgnoreWhitespace)
+        {
+            ((ICommandManager2)SystemInstances.Engine.CommandManager).ExecuteCommand(CompareCommand, "FILE", stOther, bIgnoreWhitespace.ToString(), "False", "False");
+            EditorFrame.Pump();
+            IDiffView view = (IDiffView)f.Frame.OpenView(DiffViewFactory, null);
+            return Find(view.Control);
+        }
+
+        /// <summary>Records the messages (prompts take their default) while it lives.</summary>
+        class Messages : IDisposable
+        {
+            readonly IMessageService _original = SystemInstances.Engine.MessageService;
+            public readonly MessageRecorder Recorder = new MessageRecorder();
+
+            public Messages()
+            {
+                ((IEngine2)SystemInstances.Engine).SetMessageService(Recorder);
+            }
+
+            public void Dispose()
+            {
+                ((IEngine2)SystemInstances.Engine).SetMessageService(_original);
+            }
+        }
+
+        static ProjectDiffView Find(Control control)
+        {
+            return control as ProjectDiffView ?? control.Controls.Cast<Control>().Select(Find).FirstOrDefault(c => c != null);
+        }
+
+        [Fact]
+        public void CompareListsTheChangedPouAndTakingItOverMakesItEqual()
+        {
+            using (EditorFrame f = new EditorFrame())
+            using (Messages messages = new Messages())
+            {
+                Guid pou = f.P.AddPou("Counter", "PROGRAM Counter\nVAR\n\tx : INT;\nEND_VAR");
+                string stOther = OtherFile(f, pou, "x := 2;", "x := 1;", "B.project");
+
+                ProjectDiffView diff = Compare(f, stOther, false);
+                Assert.NotNull(diff);
+                Assert.Equal(1, diff.ChangesCount);
+                Assert.Equal(0, diff.AdditionsCount + diff.DeletionsCount);
+
+                Assert.Empty(messages.Recorder.Errors);
+                diff.SetAllAcceptStates(AcceptState.Accepted);
+                // Closing the view asks whether to apply the accepted changes (the recorder answers Yes).
+                f.Frame.CloseView(f.Frame.OpenView(DiffViewFactory, null));
+                Assert.Empty(messages.Recorder.Errors);
+                Assert.Equal("x := 2;", Body(f.P.Project.Handle, pou));
+            }
+        }
+
+        [Fact]
+        public void IgnoreWhitespaceLeavesOutAWhitespaceOnlyChange()
+        {
+            using (EditorFrame f = new EditorFrame())
+            using (new Messages())
+            {
+                Guid pou = f.P.AddPou("Counter", "PROGRAM Counter\nVAR\n\tx : INT;\nEND_VAR");
+                string stOther = OtherFile(f, pou, "x   :=\t1;  ", "x := 1;", "C.project");
+
+                string stSecond = Path.ChangeExtension(stOther, ".2.project");
+                File.Copy(stOther, stSecond);
+                Assert.Equal(1, Compare(f, stOther, false).ChangesCount);
+                Assert.Equal(0, Compare(f, stSecond, true).ChangesCount);
+            }
+        }
+    }
+}
