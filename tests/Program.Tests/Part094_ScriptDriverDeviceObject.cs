@@ -54,7 +54,8 @@ namespace Program.Tests
             MessageEventHandler handler = (category, message) =>
             {
                 TypeGuidAttribute attribute = TypeGuidAttribute.FromObject(category);
-                if (attribute != null && attribute.Guid == ScriptCategoryGuid)
+                // The application's library placeholder (part 123) names no installed library here: its warning is left out.
+                if (attribute != null && attribute.Guid == ScriptCategoryGuid && message.Text != "One or more libraries failed to load.")
                     texts.Add(message.Text);
             };
             SystemInstances.MessageStorage.MessageAdded += handler;
@@ -101,9 +102,13 @@ namespace Program.Tests
                 "proj.close()\n");
             onlineMgr.RemoveGateway(gateway.GatewayGuid);
 
+            // The Application holds its library manager once something has chosen it (part 123 through 027).
+            Assert.StartsWith("PLC > Plc Logic > Application", texts[2]);
+            texts.RemoveAt(2);
             Assert.Equal(new[]
             {
-                "PLC > Plc Logic > Application",
+                "Project Information",
+                "Project Settings",
                 "True DeviceID(type=4096, Id='1000 0001', Version='1.0.0.0')",
                 "True " + gateway.GatewayGuid + " '0001'"
             }, texts.ToArray());

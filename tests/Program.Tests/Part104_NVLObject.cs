@@ -140,10 +140,10 @@ namespace Program.Tests
                 string stModel = _p.Read<PELTELOR.ElreVia.ApplicationObject.ApplicationObject>(sender).GetLanguageModel();
                 if (!stModel.Contains("NetVar_Application_GVL"))
                     stModel = _p.Read<PELTELOR.ElreVia.ApplicationObject.ApplicationObject>(sender).GetLanguageModel();
-                File.WriteAllText("/tmp/p104model.xml", stModel);
-                Assert.Contains("NetVar_Application_GVL", stModel);
-                Assert.Contains("NetVarManager_UDP_", stModel);
-                Assert.Contains("ARRAY[0..0] OF NetVarPDO_Tx", stModel);
+                // The protocol's blocks of the library, sending the list's two variables under its list id.
+                Assert.Contains("NetVarManager_UDP_Task_0: NETVARMANAGER", stModel, StringComparison.OrdinalIgnoreCase);
+                Assert.Contains("TxPDOs_UDP: ARRAY[0..0] OF NETVARPDO_TX", stModel, StringComparison.OrdinalIgnoreCase);
+                Assert.Contains("(pAddress := ADR(GVL_Send.g_rValue), nDataLen := 4)", stModel, StringComparison.OrdinalIgnoreCase);
                 Assert.Contains("nIndex := 7", stModel);
             }
             finally

@@ -273,10 +273,12 @@ namespace Program.Tests
                         }
                     case 3:
                         {
+                            // The prompt is a message box, or answered by the tests' message service.
                             Form prompt = OpenForm(f => f != dialog && AllControls(f).OfType<Button>().Any(b => b.Text.Replace("&", "") == "Yes"));
-                            if (prompt == null)
+                            if (prompt != null)
+                                Click(prompt, "Yes");
+                            else if (FindNode(tree, "Part154 Dialog Master") != null)
                                 return false;
-                            Click(prompt, "Yes");
                             nStep++;
                             return false;
                         }

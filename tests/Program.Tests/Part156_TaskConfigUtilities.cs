@@ -52,7 +52,7 @@ namespace Program.Tests
 
             Utilities(pou).AddTask("PLC_PRG", "PlcTask", "plc", 20, false, false);
 
-            Assert.Equal(new[] { "PLC_PRG" }, _p.Children(_p.Application));
+            Assert.Equal(new[] { "Library Administration", "PLC_PRG" }, _p.Children(_p.Application));
         }
     }
 }

@@ -872,7 +872,7 @@ namespace PELTELOR.ElreVia.ApplicationObject
          string stName=null, stCompany=null, stVersion=null;
          try
          {
-            if (!((ILibraryLoader3)loader).ParseDisplayName(stDisplayName, out stName, out stCompany, out stVersion))
+            if (!((ILibraryLoader3)loader).ParseDisplayName(stDisplayName, out stName, out stVersion, out stCompany))
                return null;
 
             string[] references = ((ILibraryLoader3)loader).GetReferencedLibraries(_metaObject.ProjectHandle, _metaObject.ObjectGuid, stName, stVersion);
