@@ -191,7 +191,7 @@ namespace PELTELOR.ElreVia.PLCopenXML
 
             // get unique name which should be used
             Guid foundObjectGuid = Guid.Empty;
-            string realName = SystemInstances.ObjectMgr.GetUniqueName(nProjectHandle, svParentNonFolderGuid, obj.Namespace, stName, ref foundObjectGuid);
+            string realName = SystemInstances.ObjectMgr.GetUniqueName(nProjectHandle, svParentNonFolderGuid, obj.Namespace, stName, out foundObjectGuid);
             Guid guid = System.Guid.NewGuid();
 
             // GetUniqueName returns stName unchanged when it is free. A different result means the
@@ -255,7 +255,7 @@ namespace PELTELOR.ElreVia.PLCopenXML
         {
             // get unique name which should be used
             Guid foundObjectGuid = Guid.Empty;
-            string realName = SystemInstances.ObjectMgr.GetUniqueName(nProjectHandle, parentObjectGuid, obj.Namespace, stName, ref foundObjectGuid);
+            string realName = SystemInstances.ObjectMgr.GetUniqueName(nProjectHandle, parentObjectGuid, obj.Namespace, stName, out foundObjectGuid);
 
             if (stName != realName) 
             {

@@ -7,7 +7,6 @@ using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.PropertyObject;
 using PELTELOR.ElreVia.PLCopenXML.Properties;
 using PELTELOR.ElreVia.DeviceObject;
-using PELTELOR.ElreVia.Core.PersistencePrj;
 
 namespace PELTELOR.ElreVia.PLCopenXML
 {

@@ -6,7 +6,7 @@ using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.ActionObject;
 using PELTELOR.ElreVia.ImplementationObject;
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Core.SystemInstances;
+using static PELTELOR.ElreVia.Core.SystemInstances;
 
 namespace PELTELOR.ElreVia.PLCopenXML
 {

@@ -7,9 +7,6 @@ using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.TaskConfig;
 using PELTELOR.ElreVia.PLCopenXML.Properties;
 using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.Core.Files;
-using PELTELOR.ElreVia.Core.ObjectManagement;
-using PELTELOR.ElreVia.Core.Application;
 using PELTELOR.ElreVia.Utilities;
 
 namespace PELTELOR.ElreVia.PLCopenXML

@@ -1,12 +1,7 @@
 using System;
 using System.Xml;
 using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.Core.Config;
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Utilities.Xml;
-using PELTELOR.ElreVia.Core.Files;
-using PELTELOR.ElreVia.Core.ObjectManagement;
-using PELTELOR.ElreVia.Core.Application;
 using PELTELOR.ElreVia.PLCopenXML.Properties;
 
 namespace PELTELOR.ElreVia.PLCopenXML

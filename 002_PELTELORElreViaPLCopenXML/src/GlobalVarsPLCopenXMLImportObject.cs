@@ -6,7 +6,6 @@ using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.TaskConfig;
 using PELTELOR.ElreVia.PLCopenXML.Properties;
-using PELTELOR.ElreVia.Core.Files;
 using PELTELOR.ElreVia.GVLObject;
 using PELTELOR.ElreVia.VarDeclObject;
 using System.Globalization;

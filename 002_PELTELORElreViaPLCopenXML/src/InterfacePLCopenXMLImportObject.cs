@@ -7,7 +7,7 @@ using PELTELOR.ElreVia.InterfaceObject;
 using PELTELOR.ElreVia.Utilities;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Core.SystemInstances;
+using static PELTELOR.ElreVia.Core.SystemInstances;
 using PELTELOR.ElreVia.Core.LanguageModel;
 
 namespace PELTELOR.ElreVia.PLCopenXML
@@ -98,7 +98,7 @@ namespace PELTELOR.ElreVia.PLCopenXML
 					// Attributes go before the header, and documentation is inserted before them
 					// later. The resulting order is docs, attributes, then "INTERFACE Name EXTENDS
 					// Base".
-					sb.Insert(0, sbAttributes);
+					sb.Insert(0, sbAttributes.ToString());
 				}
 				if (RootElement["documentation"] != null)
 				{

@@ -7,10 +7,8 @@ using System.Diagnostics;
 using System.Linq;
 
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Core.Document;
 using PELTELOR.ElreVia.Core.LanguageModel;
-using PELTELOR.ElreVia.Core.Reporting;
-using PELTELOR.ElreVia.Core.SystemInstances;
+using static PELTELOR.ElreVia.Core.SystemInstances;
 using PELTELOR.ElreVia.NWLObject;
 using PELTELOR.ElreVia.PLCopenXML.Properties;
 

@@ -220,7 +220,7 @@ namespace PELTELOR.ElreVia.PLCopenXML
                         {
                             // Runs in finally so an object taken for modification is handed back
                             // even if reading addData throws.
-                            SystemInstances.ObjectMgr.SetObject(obj, true);
+                            SystemInstances.ObjectMgr.SetObject(obj, true, null);
                         }
                         libmangroup = objectGuid;
                         break;
@@ -230,7 +230,7 @@ namespace PELTELOR.ElreVia.PLCopenXML
                 {
                     ILibManObject libObj = (ILibManObject)ComponentManager.Singleton.CreateInstance(GUID_LIBMANOBJECT);
                     ReadCustomerAddData(RootElement["addData"], libObj, PLCopenXMLObjectType.Libraries, reporter);
-                    libmangroup = SystemInstances.ObjectMgr.AddObject(nProjectHandle, parentObjectGuid, Guid.NewGuid(), libObj, s_stName);
+                    libmangroup = SystemInstances.ObjectMgr.AddObject(nProjectHandle, parentObjectGuid, Guid.NewGuid(), libObj, s_stName, -1);
                 }
             }
 
@@ -264,7 +264,7 @@ namespace PELTELOR.ElreVia.PLCopenXML
             {
                 ILibManObject libObj = (ILibManObject)ComponentManager.Singleton.CreateInstance(GUID_LIBMANOBJECT);
                 // A new manager gets a fresh GUID and the factory's name.
-                libmangroup = SystemInstances.ObjectMgr.AddObject(nProjectHandle, parentObjectGuid, Guid.NewGuid(), libObj, s_stName);
+                libmangroup = SystemInstances.ObjectMgr.AddObject(nProjectHandle, parentObjectGuid, Guid.NewGuid(), libObj, s_stName, -1);
             }
 
             // add library unless it already exists
@@ -303,7 +303,7 @@ namespace PELTELOR.ElreVia.PLCopenXML
                         if (libmangroupObj3 == null)
                             throw new NotSupportedException("This operation requires ILibManObject3.");
 
-                        IPlaceholderLibManItem plitem = libmangroupObj3.CreatePlaceholderLibManItem(stName.Substring(1), stDefaultResolution) as IPlaceholderLibManItem;
+                        IPlaceholderLibManItem plitem = libmangroupObj3.CreatePlaceholderLibManItem(stName.Substring(1), stDefaultResolution, -1) as IPlaceholderLibManItem;
                         // If the created item is not an IPlaceholderLibManItem, nothing is added
                         // and no error is raised.
                         if (plitem != null)
@@ -372,7 +372,7 @@ namespace PELTELOR.ElreVia.PLCopenXML
                     finally
                     {
                         if (mo != null && mo.IsToModify)
-                            SystemInstances.ObjectMgr.SetObject(mo, true);
+                            SystemInstances.ObjectMgr.SetObject(mo, true, null);
                     }
                 }
                 else
@@ -392,7 +392,7 @@ namespace PELTELOR.ElreVia.PLCopenXML
                         ILibManObject2 libmangroupObj2 = mo.Object as ILibManObject2;
                         if (libmangroupObj2 == null)
                             throw new NotSupportedException("This operation requires ILibManObject2.");
-                        ILibManItem item = libmangroupObj2.CreateManagedLibManItem(stName);
+                        ILibManItem item = libmangroupObj2.CreateManagedLibManItem(stName, -1);
                         item.Namespace = stNamespace;
 
                         if (item is IExtendedLibManItemAttributes)
@@ -444,7 +444,7 @@ namespace PELTELOR.ElreVia.PLCopenXML
                     finally
                     {
                         if (mo != null && mo.IsToModify)
-                            SystemInstances.ObjectMgr.SetObject(mo, true);
+                            SystemInstances.ObjectMgr.SetObject(mo, true, null);
                     }
                 }
             }

@@ -4,12 +4,11 @@ using System.Xml;
 using System.Xml.Schema;
 
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.SystemInstances;
+using static PELTELOR.ElreVia.Core.SystemInstances;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.MethodObject;
 using PELTELOR.ElreVia.Utilities;
-using PELTELOR.ElreVia.Core.Text;
 using PELTELOR.ElreVia.TextDocument;
 using PELTELOR.ElreVia.ImplementationObject;
 using PELTELOR.ElreVia.VarDeclObject;

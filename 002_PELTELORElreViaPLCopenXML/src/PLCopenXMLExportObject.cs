@@ -7,7 +7,6 @@ using System.Xml;
 using PELTELOR.ElreVia.POUObject;
 using PELTELOR.ElreVia.ActionObject;
 using PELTELOR.ElreVia.TransitionObject;
-using PELTELOR.ElreVia.Core.Project;
 using PELTELOR.ElreVia.VarDeclObject;
 using PELTELOR.ElreVia.MethodObject;
 using PELTELOR.ElreVia.PropertyObject;

@@ -1,14 +1,14 @@
 using System;
+using System.Linq;
 using System.Collections.Generic;
 using System.Xml;
 using System.Xml.Schema;
 
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.SystemInstances;
+using static PELTELOR.ElreVia.Core.SystemInstances;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Utilities;
-using PELTELOR.ElreVia.Core.Text;
 using PELTELOR.ElreVia.TextDocument;
 using PELTELOR.ElreVia.PropertyObject;
 using PELTELOR.ElreVia.PLCopenXML.Properties;
@@ -97,7 +97,7 @@ namespace PELTELOR.ElreVia.PLCopenXML
                         var sbAttributes = new LStringBuilder();
                         foreach (var attribute in attributes)
                             sbAttributes.AppendLine(attribute);
-                        sb.Insert(0, sbAttributes);
+                        sb.Insert(0, sbAttributes.ToString());
                     }
 
                     // documentation
@@ -209,7 +209,7 @@ namespace PELTELOR.ElreVia.PLCopenXML
                 if (interfaceElement != null)
                 {
                     // access modifiers
-                    XmlElement[] accessModifiersElements = GetPPXDataElements(interfaceElement, "/accessmodifiers");
+                    XmlElement[] accessModifiersElements = GetPPXDataElements(interfaceElement, "/accessmodifiers").ToArray();
                     // Each modifier goes on its own line, ahead of the variable sections. For
                     // example, Final and Protected give "FINAL", then "PROTECTED". A malformed
                     // boolean stops the import, as it does for methods.

@@ -7,7 +7,6 @@ using PELTELOR.ElreVia.PLCopenXML.Properties;
 using PELTELOR.ElreVia.ApplicationObject;
 using PELTELOR.ElreVia.Utilities;
 using PELTELOR.ElreVia.TaskConfig;
-using PELTELOR.ElreVia.Core.PersistencePrj;
 using PELTELOR.ElreVia.Core;
 
 namespace PELTELOR.ElreVia.PLCopenXML

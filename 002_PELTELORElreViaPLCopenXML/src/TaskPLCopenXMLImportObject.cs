@@ -7,7 +7,6 @@ using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.TaskConfig;
 using PELTELOR.ElreVia.PLCopenXML.Properties;
 using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.Core.Files;
 
 namespace PELTELOR.ElreVia.PLCopenXML
 {

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Core.Language;
+using PELTELOR.ElreVia.Core.Objects;
 
 namespace PELTELOR.ElreVia.UnitConversionObject
 {

@@ -2,7 +2,6 @@ using System;
 using PELTELOR.ElreVia.ApplicationObject;
 using PELTELOR.ElreVia.Utilities;
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.Language;
 
 namespace PELTELOR.ElreVia.UnitConversionObject
 {

@@ -4,7 +4,7 @@ using PELTELOR.ElreVia.Utilities;
 using System;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Messages;
-using PELTELOR.ElreVia.Core.MessageView;
+using PELTELOR.ElreVia.Core.Components;
 
 namespace PELTELOR.ElreVia.UnitConversionObject
 {

@@ -9,7 +9,7 @@ namespace PELTELOR.ElreVia.UnitConversionObject
     /// <summary>
     /// derived from MessageStoraageMessage , mainly for Show messages in MessageView
     /// </summary>
-    internal class UnitConversionMessage : MessageStorageMessage, IMessage
+    internal class UnitConversionMessage : MessageStorageMessage, IMessage, IMessage2
     {
         /// <summary>
         /// Creates a plain text message with no object guid and position 0, attached to the primary
@@ -64,7 +64,7 @@ namespace PELTELOR.ElreVia.UnitConversionObject
             get { return base.Position; }
         }
 
-        short IMessage.PositionOffset
+        short IMessage2.PositionOffset
         {
             get { return base.PositionOffset; }
         }

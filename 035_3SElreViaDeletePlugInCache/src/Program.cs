@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Text;
-using PELTELOR.ElreVia.Core.Services;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Objects;
 using System.Runtime.InteropServices;

@@ -13,6 +13,7 @@ using System.Collections.Generic;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Utilities;
 using System.Resources;
 using System.Xml;
 
@@ -87,7 +88,7 @@ namespace PELTELOR.ElreVia.IPMCLI
                     Console.WriteLine(commandLine.Error);
                     return 1;
                 }
-                StringCollection switches = commandLine.Switches;
+                string[] switches = commandLine.Switches;
                 string[] subjects = commandLine.Subjects;
                 string[] options = commandLine.Options;
 

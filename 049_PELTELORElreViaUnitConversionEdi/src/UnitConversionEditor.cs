@@ -15,7 +15,6 @@ using PELTELOR.ElreVia.Controls.Controls;
 using PELTELOR.ElreVia.Utilities;
 using PELTELOR.ElreVia.UnitConversionEditor.ConversionTable;
 using PELTELOR.ElreVia.UnitConversionObject;
-using PELTELOR.ElreVia.FBTypes;
 using PELTELOR.ElreVia.UnitConversionEditor.ConditionSettingControls;
 
 namespace PELTELOR.ElreVia.UnitConversionEditor

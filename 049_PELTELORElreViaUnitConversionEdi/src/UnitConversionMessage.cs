@@ -6,7 +6,7 @@ using PELTELOR.ElreVia.Utilities;
 
 namespace PELTELOR.ElreVia.UnitConversionEditor
 {
-    internal class UnitConversionMessage : MessageStorageMessage, IMessage
+    internal class UnitConversionMessage : MessageStorageMessage, IMessage, IMessage2
 	{
         private static int ProjectHandleIntern
         {
@@ -71,7 +71,7 @@ namespace PELTELOR.ElreVia.UnitConversionEditor
 				return Position;
 			}
 		}
-		short IMessage.PositionOffset
+		short IMessage2.PositionOffset
 		{
 			get
 			{

@@ -1,8 +1,6 @@
 using System;
 using System.ComponentModel;
 using System.Xml;
-using PELTELOR.ElreVia.Core.Commanding;
-using PELTELOR.ElreVia.Core.Profiles;
 using PELTELOR.ElreVia.DeviceObject;
 
 namespace PELTELOR.ElreVia.PackageManagement

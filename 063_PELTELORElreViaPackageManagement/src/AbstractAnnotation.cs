@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel;
-using PELTELOR.ElreVia.Core.Object;
 
 namespace PELTELOR.ElreVia.PackageManagement
 {

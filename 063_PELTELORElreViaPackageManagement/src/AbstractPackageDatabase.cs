@@ -6,7 +6,6 @@ using System.Drawing;
 using System.Reflection;
 using System.Diagnostics;
 using PELTELOR.ElreVia.SQLite3;
-using PELTELOR.Utilities;
 
 namespace PELTELOR.ElreVia.PackageManagement {
 
@@ -28,20 +27,20 @@ namespace PELTELOR.ElreVia.PackageManagement {
             // the package database lives within the the ELREVIA root folder, because it should
             // be shared by all ELREVIA instances
 
-            this.PackageDBFolder = Path.Combine(env.ComponentManager.RootFolder, "PackageDB");
+            this.PackageDBFolder = System.IO.Path.Combine(env.ComponentManager.RootFolder, "PackageDB");
             // The folder must exist before SQLite can create the database file inside it.
             // CreateDirectory also creates any missing parent folders.
             if (!Directory.Exists(this.PackageDBFolder))
                 Directory.CreateDirectory(this.PackageDBFolder);
 
             // Stored package files, logs and icons are resolved relative to this folder.
-            _stFileStorageFolder = Path.Combine(this.PackageDBFolder, "FileStorage");
+            _stFileStorageFolder = System.IO.Path.Combine(this.PackageDBFolder, "FileStorage");
             if (!Directory.Exists(_stFileStorageFolder))
                 Directory.CreateDirectory(_stFileStorageFolder);
 
             // The database file has no extension and shares its name with the folder that holds
             // it.
-            string stPackageDB = Path.Combine(this.PackageDBFolder, "PackageDB");
+            string stPackageDB = System.IO.Path.Combine(this.PackageDBFolder, "PackageDB");
 
             // the data creation script only creates missing tables, so existing databases
             // keep their contents
@@ -512,9 +511,9 @@ namespace PELTELOR.ElreVia.PackageManagement {
             );
 
             string stFile = ExecuteSingleKeyQuery(stQuery);
-            // Stored names are relative to the file storage folder. Path.Combine returns the
+            // Stored names are relative to the file storage folder. System.IO.Path.Combine returns the
             // stored value unchanged if it is already rooted.
-            return (stFile != null) ? Path.Combine(this.FileStorageFolder, stFile) : null;
+            return (stFile != null) ? System.IO.Path.Combine(this.FileStorageFolder, stFile) : null;
         }
 
         /// <summary>
@@ -605,7 +604,7 @@ namespace PELTELOR.ElreVia.PackageManagement {
             if (stFile == null)
                 return string.Empty;
 
-            stFile = Path.Combine(this.FileStorageFolder, stFile);
+            stFile = System.IO.Path.Combine(this.FileStorageFolder, stFile);
             return File.ReadAllText(stFile);
         }
 
@@ -776,7 +775,7 @@ namespace PELTELOR.ElreVia.PackageManagement {
             if (string.IsNullOrEmpty(stFile))
                 return null;
 
-            stFile = Path.Combine(this.FileStorageFolder, stFile);
+            stFile = System.IO.Path.Combine(this.FileStorageFolder, stFile);
             if (!File.Exists(stFile))
                 return null;
 

@@ -7,17 +7,10 @@ using System.ComponentModel;
 using System.Collections.Generic;
 using System.Drawing.Design;
 using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.Core.Reflection;
 using PELTELOR.ElreVia.Core.OnlineHelp;
-using PELTELOR.ElreVia.Core.ItemVersioning;
-using PELTELOR.ElreVia.LogHelper;
 using PELTELOR.ElreVia.Utilities;
-using PELTELOR.ElreVia.Utilities.Archive;
 using PELTELOR.ElreVia.Controls;
 using PELTELOR.ElreVia.Core.Views;
-using PELTELOR.ElreVia.Core.CommandManagement;
-using PELTELOR.ElreVia.Core.AutomationInterface;
-using PELTELOR.ElreVia.Core.VisualElementRepositoryAccess;
 using PELTELOR.ElreVia.PackageManagement.Properties;
 
 

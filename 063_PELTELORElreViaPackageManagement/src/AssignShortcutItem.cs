@@ -10,7 +10,6 @@ namespace PELTELOR.ElreVia.PackageManagement
 	using PELTELOR.ElreVia.Core;
 	using PELTELOR.ElreVia.Core.OnlineHelp;
 	using PELTELOR.ElreVia.Core.Views;
-	using PELTELOR.ElreVia.CmpPackageManagement;
 	using PELTELOR.ElreVia.Controls;
 
     using PELTELOR.ElreVia.PackageManagement.Properties;

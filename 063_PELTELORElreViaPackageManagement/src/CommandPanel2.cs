@@ -8,7 +8,6 @@ namespace PELTELOR.ElreVia.PackageManagement
 	using System.Windows.Forms;
 
 	using PELTELOR.ElreVia.Controls;
-	using PELTELOR.ElreVia.Controls.Collections;
 	using PELTELOR.ElreVia.Controls.Controls;
 
 	using PELTELOR.ElreVia.Core.Commands;

@@ -17,17 +17,11 @@ using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Messages;
 using PELTELOR.ElreVia.Controls;
-using PELTELOR.ElreVia.Device;
 using PELTELOR.ElreVia.ProjectArchive;
 using PELTELOR.ElreVia.DeviceObject;
-using PELTELOR.ElreVia.DeviceObject.Properties;
-using PELTELOR.ElreVia.Library;
-using PELTELOR.ElreVia.LibraryManager;
-using PELTELOR.ElreVia.LibManDevObj;
 using PELTELOR.ElreVia.LibManObject;
 using PELTELOR.ElreVia.Core.Commands;
 using PELTELOR.ElreVia.Utilities;
-using PELTELOR.ElreVia.Utilities.Xml;
 using PELTELOR.ElreVia.Core.Device;
 using PELTELOR.ElreVia.Core.OnlineHelp;
 using PELTELOR.ElreVia.VisualElemRepository;
@@ -69,7 +63,7 @@ namespace PELTELOR.ElreVia.PackageManagement
 			string stNewFile = Manager.PackageDesignerViewPresenter.CreateFilePath(instance, stFileName, null, PackageDesignerFileOptions.AddAsExtension);
 
 			FileInfo fiOriginal = new FileInfo(stFileName);
-			DirectoryOperation.CopyAll(fiOriginal.Directory, new DirectoryInfo(Path.GetDirectoryName(stNewFile)));
+			DirectoryOperation.CopyAll(fiOriginal.Directory, new DirectoryInfo(System.IO.Path.GetDirectoryName(stNewFile)));
 
 			return stNewFile;
 		}
@@ -100,17 +94,17 @@ namespace PELTELOR.ElreVia.PackageManagement
 				string stFolder = GetPath(tempFolderDesc.LocationUrl, dinfo);
 
 				// so what now, copy all files to the package manager
-				string stNewPath = Path.GetDirectoryName(stNewFile);
+				string stNewPath = System.IO.Path.GetDirectoryName(stNewFile);
 				// The copy must happen before RemoveDevice, because it reads from the imported
 				// folder in the temporary source.
 				DirectoryOperation.CopyFolder(stFolder, stNewPath);
 
 				// the package manager is looking for the original file name,
 				// so rename the copied device description accordingly
-				string stDescDest = Path.Combine(stNewPath, "device.xml");
+				string stDescDest = System.IO.Path.Combine(stNewPath, "device.xml");
 				// The result path is set even when no device.xml was copied, so it may name a file
 				// that does not exist.
-				stResult = Path.Combine(stNewPath, Path.GetFileName(stFileName));
+				stResult = System.IO.Path.Combine(stNewPath, System.IO.Path.GetFileName(stFileName));
 				if (System.IO.File.Exists(stDescDest))
 				{
 					DirectoryOperation.FileCopy(stDescDest, stResult, true);
@@ -132,7 +126,7 @@ namespace PELTELOR.ElreVia.PackageManagement
 			string stBase = location;
 			string stFolderName = EscapeString(id.Id);
 			string stVersionName = EscapeString(id.Version);
-			return Path.Combine(stBase, id.Type + "\\" + stFolderName + "\\" + stVersionName);
+			return System.IO.Path.Combine(stBase, id.Type + "\\" + stFolderName + "\\" + stVersionName);
 		}
 
 		/// <summary>
@@ -282,7 +276,7 @@ namespace PELTELOR.ElreVia.PackageManagement
 		/// <returns>filename without invalid characters</returns>
 		private	static string MakeValidFileName (string stFileName)
 		{
-			foreach (char cBad in Path.GetInvalidFileNameChars())
+			foreach (char cBad in System.IO.Path.GetInvalidFileNameChars())
 		{
 				stFileName = stFileName.Replace (cBad, '_');
 			}
@@ -414,11 +408,11 @@ namespace PELTELOR.ElreVia.PackageManagement
 			{
 				// Keys start with "/" because the top level passes an empty base, so keys are
 				// relative to the root given.
-				checksumParts [stBaseDirectory + "/" + Path.GetFileName (stFile)] = CalculateFileChecksum (stFile);
+				checksumParts [stBaseDirectory + "/" + System.IO.Path.GetFileName (stFile)] = CalculateFileChecksum (stFile);
 			}
 			foreach (string stDir in Directory.GetDirectories (stDirectory))
 			{
-				CalculateDirectoryChecksum (stBaseDirectory + "/" + Path.GetFileName (stDir), stDir, checksumParts);
+				CalculateDirectoryChecksum (stBaseDirectory + "/" + System.IO.Path.GetFileName (stDir), stDir, checksumParts);
 			}
 		}
 
@@ -516,22 +510,22 @@ namespace PELTELOR.ElreVia.PackageManagement
 					stValue = System.Environment.GetFolderPath (Environment.SpecialFolder.ApplicationData);
 					if (SystemInstances.Engine is IEngine3)
 					{
-						stValue = Path.Combine (stValue, ((IEngine3)SystemInstances.Engine).OEMCustomization.ProductPathComponent);
+						stValue = System.IO.Path.Combine (stValue, ((IEngine3)SystemInstances.Engine).OEMCustomization.ProductPathComponent);
 					}
 					else
 					{
-						stValue = Path.Combine (stValue, Assembly.GetEntryAssembly ().GetName (false).Name);
+						stValue = System.IO.Path.Combine (stValue, Assembly.GetEntryAssembly ().GetName (false).Name);
 					}
 					break;
 				case "COMMON_APP_DATA_ELREVIA":
 					stValue = System.Environment.GetFolderPath (Environment.SpecialFolder.CommonApplicationData);
 					if (SystemInstances.Engine is IEngine3)
 					{
-						stValue = Path.Combine (stValue, ((IEngine3)SystemInstances.Engine).OEMCustomization.ProductPathComponent);
+						stValue = System.IO.Path.Combine (stValue, ((IEngine3)SystemInstances.Engine).OEMCustomization.ProductPathComponent);
 					}
 					else
 					{
-						stValue = Path.Combine (stValue, Assembly.GetEntryAssembly ().GetName (false).Name);
+						stValue = System.IO.Path.Combine (stValue, Assembly.GetEntryAssembly ().GetName (false).Name);
 					}
 					break;
 				default:
@@ -594,7 +588,7 @@ namespace PELTELOR.ElreVia.PackageManagement
 				// "C:\USERS\" and part "APPDATA\ROAMING". Every sibling folder X with
 				// C:\USERS\X\APPDATA\ROAMING present is listed as a user.
 				string stBaseDirectory = profileDir.Substring (0, index);
-				string stMyPart = profileDir.Substring (index + userName.Length).TrimStart (new char[] { Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar });
+				string stMyPart = profileDir.Substring (index + userName.Length).TrimStart (new char[] { System.IO.Path.DirectorySeparatorChar, System.IO.Path.AltDirectorySeparatorChar });
 
 				if (!Directory.Exists (stBaseDirectory))
 				{
@@ -604,8 +598,8 @@ namespace PELTELOR.ElreVia.PackageManagement
 				//	Go through all users profile directories
 				foreach (string stSearchUser in Directory.GetDirectories (stBaseDirectory))
 				{
-					string stSearchUserName = Path.GetFileName (stSearchUser);
-					string stProfile = Path.Combine (stSearchUser, stMyPart);
+					string stSearchUserName = System.IO.Path.GetFileName (stSearchUser);
+					string stProfile = System.IO.Path.Combine (stSearchUser, stMyPart);
 					if (Directory.Exists (stProfile))
 					{
 						res.Add (stSearchUserName);
@@ -646,9 +640,8 @@ namespace PELTELOR.ElreVia.PackageManagement
 				foreach (ComponentManager.ReferencedAssembly referenceAssembly in referenceList)
 				{
 					// if it is a special case, like system, extended or recommended
-					if (referenceAssembly.ResolutionType == ComponentManager.ReferencedAssembly.AssemblyResolutionType.SystemAssembly ||
-						referenceAssembly.ResolutionType == ComponentManager.ReferencedAssembly.AssemblyResolutionType.ExtendedAssembly ||
-						referenceAssembly.ResolutionType == ComponentManager.ReferencedAssembly.AssemblyResolutionType.RecommendedAssembly)
+					// (the platform's resolution names these references found outside the GAC ExtraInterface)
+					if (referenceAssembly.ResolutionType == ComponentManager.ReferencedAssembly.AssemblyResolutionType.ExtraInterface)
 					{
 						var stTargetPath = Manager.PackageDesignerViewPresenter.GetItemPath(instance);
 						
@@ -667,20 +660,20 @@ namespace PELTELOR.ElreVia.PackageManagement
 							Version myVer = null;
 							if (Version.TryParse(assemblyFile.Directory.Name, out myVer))
 							{
-								stDestFolder = Path.Combine(stTargetPath, assemblyFile.Directory.Parent.Name);
+								stDestFolder = System.IO.Path.Combine(stTargetPath, assemblyFile.Directory.Parent.Name);
 								DirectoryOperation.CreateDirectory(stDestFolder);
-								stDestFolder = Path.Combine(stDestFolder, assemblyFile.Directory.Name);
+								stDestFolder = System.IO.Path.Combine(stDestFolder, assemblyFile.Directory.Name);
 								DirectoryOperation.CreateDirectory(stDestFolder);
 							}
 
 							// create default destination folder
-							stTargetFolderFile = Path.Combine(string.IsNullOrEmpty(stDestFolder) ? stTargetPath : stDestFolder, Path.GetFileName(referenceAssembly.Location));
+							stTargetFolderFile = System.IO.Path.Combine(string.IsNullOrEmpty(stDestFolder) ? stTargetPath : stDestFolder, System.IO.Path.GetFileName(referenceAssembly.Location));
 							try
 							{
 								// Copying is skipped when source and destination resolve to the
 								// same file. Copy failures are swallowed, so a missing file shows
 								// no message.
-								if (Path.GetFullPath(referenceAssembly.Location) != Path.GetFullPath(stTargetFolderFile))
+								if (System.IO.Path.GetFullPath(referenceAssembly.Location) != System.IO.Path.GetFullPath(stTargetFolderFile))
 								{
 									DirectoryOperation.FileCopy(referenceAssembly.Location, stTargetFolderFile, true);
 								}
@@ -708,11 +701,11 @@ namespace PELTELOR.ElreVia.PackageManagement
 									{
 										if (rPart + 1 == relPathParts.Length)
 										{
-											stTargetFolderFile = Path.Combine(string.IsNullOrEmpty(sDir) ? di.FullName : sDir, relPathParts[rPart]);
+											stTargetFolderFile = System.IO.Path.Combine(string.IsNullOrEmpty(sDir) ? di.FullName : sDir, relPathParts[rPart]);
 											try
 											{
-												var orgPath = Path.Combine(new FileInfo(referenceAssembly.Location).Directory.FullName, relFile.RelPath);
-												if (Path.GetFullPath(orgPath) != Path.GetFullPath(stTargetFolderFile))
+												var orgPath = System.IO.Path.Combine(new FileInfo(referenceAssembly.Location).Directory.FullName, relFile.RelPath);
+												if (System.IO.Path.GetFullPath(orgPath) != System.IO.Path.GetFullPath(stTargetFolderFile))
 												{
 													DirectoryOperation.FileCopy(orgPath, stTargetFolderFile, true);
 												}
@@ -722,7 +715,7 @@ namespace PELTELOR.ElreVia.PackageManagement
 											}
 											continue; // last element is a file name
 										}
-										sDir = Path.Combine(string.IsNullOrEmpty(sDir) ? di.FullName : sDir, relPathParts[rPart]);
+										sDir = System.IO.Path.Combine(string.IsNullOrEmpty(sDir) ? di.FullName : sDir, relPathParts[rPart]);
 										DirectoryOperation.CreateDirectory(sDir);
 									}
 								}
@@ -801,7 +794,7 @@ namespace PELTELOR.ElreVia.PackageManagement
 			// A path that does not exist yet is judged by its nearest existing parent, e.g. a file
 			// still to be created in a writable folder. When no parent is left, the result is
 			// false.
-			string stParentDir = Path.GetDirectoryName(path);
+			string stParentDir = System.IO.Path.GetDirectoryName(path);
 			if (!string.IsNullOrEmpty(stParentDir))
 				return CheckAccess(stParentDir, write, execute);
 			return false;

@@ -1,17 +1,8 @@
 using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.Core.Devices;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.OnlineHelp;
-using PELTELOR.ElreVia.Core.Targets;
 using PELTELOR.ElreVia.DeviceObject;
-using PELTELOR.ElreVia.LibraryRepository;
-using PELTELOR.ElreVia.LibraryRepositoryView;
-using PELTELOR.ElreVia.LibraryRepositoryView.Extender;
-using PELTELOR.ElreVia.ProfileRepositoryView.Extender;
 using PELTELOR.ElreVia.VisualElemRepository;
-using PELTELOR.ElreVia.VisualElemRepository.Extender;
-using PELTELOR.ElreVia.VisualStyle.Extender;
-using PELTELOR.ElreVia.VisualStyle.Object;
 using System;
 using System.CodeDom;
 using System.CodeDom.Compiler;

@@ -1,6 +1,5 @@
 #region Using Directives
 
-using PELTELOR.ElreVia.PackageManagement.Extensions;
 using PELTELOR.ElreVia.Controls;
 using System;
 using System.Collections.Generic;

@@ -81,9 +81,9 @@ namespace PELTELOR.ElreVia.PackageManagement
 		public override string GetDataText()
 		{
 			if (this.Installation != null)
-				return Path.GetFileName(this.Installation.FileName);
+				return System.IO.Path.GetFileName(this.Installation.FileName);
 			if (this.Uninstallation != null)
-				return Path.GetFileName(this.Uninstallation.FileName);
+				return System.IO.Path.GetFileName(this.Uninstallation.FileName);
 			return string.Empty;
 		}
 

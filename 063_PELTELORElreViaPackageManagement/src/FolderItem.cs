@@ -6,7 +6,6 @@ using System.ComponentModel;
 using System.IO;
 using System.Drawing.Design;
 using PELTELOR.ElreVia.Core.OnlineHelp;
-using PELTELOR.ElreVia.PackageManagement.DownloadFilesService;
 
 namespace PELTELOR.ElreVia.PackageManagement
 {

@@ -1,4 +1,5 @@
 using System;
+using PELTELOR.ElreVia.Core.Components;
 using System.Xml;
 using System.Windows.Forms;
 using System.IO;

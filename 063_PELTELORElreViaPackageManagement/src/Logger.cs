@@ -21,7 +21,7 @@ namespace PELTELOR.ElreVia.PackageManagement
             _context.LogItemException += new EventHandler<LogItemExceptionEventArgs>(OnLogItemException);
             // Separate names keep install and uninstall logs apart. The file is overwritten each
             // time a Logger is created.
-            _stTempFile = Path.Combine(stFileStorageFolder, bInstall ? "CurrentInstall.log" : "CurrentUninstall.log");
+            _stTempFile = System.IO.Path.Combine(stFileStorageFolder, bInstall ? "CurrentInstall.log" : "CurrentUninstall.log");
             string[] users = Common.EnumerateUsers();
             _sbTemp.Length = 0;
             _sbTemp.AppendLine("Users on this machine:");

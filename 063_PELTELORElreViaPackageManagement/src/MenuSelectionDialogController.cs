@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using PELTELOR.ElreVia.Controls.Controls;
 using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.Core.CommandManagement;
-using PELTELOR.ElreVia.Core.LibraryManagement;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Views;
 

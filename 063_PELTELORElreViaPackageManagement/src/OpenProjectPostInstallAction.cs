@@ -2,6 +2,7 @@ using System;
 using System.Xml;
 using System.ComponentModel;
 using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Commands;
 using PELTELOR.ElreVia.Core.OnlineHelp;
 
 namespace PELTELOR.ElreVia.PackageManagement

@@ -319,7 +319,7 @@ namespace PELTELOR.ElreVia.PackageManagement
 			_checkFileReferences = checkFileReferences;
 			
 			// Only accept local directories
-			string stRootDir = Path.GetPathRoot(stBaseDir);
+			string stRootDir = System.IO.Path.GetPathRoot(stBaseDir);
 			// Removable, fixed and CD-ROM drives fall through to default and are accepted. Only
 			// the four listed types are refused. The check runs before any field is set and before
 			// origin.xml is read.
@@ -516,7 +516,7 @@ namespace PELTELOR.ElreVia.PackageManagement
                 settings.DtdProcessing = DtdProcessing.Ignore;
                 settings.XmlResolver = null;
                 settings.IgnoreWhitespace = true;
-                using (XmlReader reader = XmlReader.Create(Path.Combine(stBaseDir, "origin.xml"), settings))
+                using (XmlReader reader = XmlReader.Create(System.IO.Path.Combine(stBaseDir, "origin.xml"), settings))
                 {
                     docOrigin = XDocument.Load(reader);
                 }

@@ -479,7 +479,7 @@ namespace PELTELOR.ElreVia.PackageManagement
 			Debug.Assert(stream != null);
 			
 			string stGuid = Guid.NewGuid().ToString();
-			string stFile = Path.Combine(FileStorageFolder, stGuid);
+			string stFile = System.IO.Path.Combine(FileStorageFolder, stGuid);
 			using (Stream fs = File.Create(stFile))
 			{
 				int nCount;
@@ -501,7 +501,7 @@ namespace PELTELOR.ElreVia.PackageManagement
 				return;
 			}
 			
-			string stFile = Path.Combine(FileStorageFolder, st);
+			string stFile = System.IO.Path.Combine(FileStorageFolder, st);
 			if (!File.Exists(stFile))
 			{
 				return;
@@ -576,7 +576,7 @@ namespace PELTELOR.ElreVia.PackageManagement
 			CollectZipContents(string.Empty, stBaseDir, names, files);
 
 			string stGuid = Guid.NewGuid().ToString("B");
-			string stPackageFile = Path.Combine(FileStorageFolder, stGuid);
+			string stPackageFile = System.IO.Path.Combine(FileStorageFolder, stGuid);
 			ZipHelper.Pack(stPackageFile, files.ToArray(), names.ToArray());
 			return ToSql(stGuid);
 		}
@@ -595,14 +595,14 @@ namespace PELTELOR.ElreVia.PackageManagement
 			string[] stFileNames = Directory.GetFiles(stSrcCurrent);
 			foreach (string stFileName in stFileNames)
 			{
-				names.Add(Path.Combine(stSrcBase, Path.GetFileName(stFileName)));
+				names.Add(System.IO.Path.Combine(stSrcBase, System.IO.Path.GetFileName(stFileName)));
 				files.Add(stFileName);
 			}
 			
 			string[] stDirectories = Directory.GetDirectories(stSrcCurrent);
 			foreach (string stDirectory in stDirectories)
 			{
-				CollectZipContents(Path.Combine(stSrcBase, Path.GetFileName(stDirectory)), stDirectory, names, files);
+				CollectZipContents(System.IO.Path.Combine(stSrcBase, System.IO.Path.GetFileName(stDirectory)), stDirectory, names, files);
 			}
 		}
 

@@ -23,7 +23,7 @@ namespace PELTELOR.ElreVia.PackageManagement
 			// collides with either set. Example: components {3, 7} and directories {10} give 11;
 			// no ids at all give 0.
 			List<int> LiElementIDs = Manager.Package.GetComponentIdList();
-			int[] aniAllowedIDs = Manager.Package.GetTargetDirectoryDefinitionIds();
+			List<int> aniAllowedIDs = Manager.Package.GetTargetDirectoryDefinitionIds();
 			LiElementIDs.AddRange(aniAllowedIDs);
 			if (LiElementIDs.Count == 0)
 			{
@@ -72,7 +72,7 @@ namespace PELTELOR.ElreVia.PackageManagement
 				var culture = ((IOnlineHelpFileItem)instance).Culture;
 				if (culture != null)
 				{
-					path = Path.Combine(di.FullName, culture.Name);
+					path = System.IO.Path.Combine(di.FullName, culture.Name);
 					if (!Directory.Exists(path))
 						di = Directory.CreateDirectory(path);
 				}
@@ -81,12 +81,12 @@ namespace PELTELOR.ElreVia.PackageManagement
 			{
                 // Style files other than .zip keep their immediate parent folder name. Example:
                 // "C:\src\Blue\a.css" ends up at "<item path>\Blue\a.css".
-                path = Path.Combine(path, new FileInfo(filename).Directory.Name);
+                path = System.IO.Path.Combine(path, new FileInfo(filename).Directory.Name);
 
 			}
 			if (string.IsNullOrEmpty(fullname))
 			{
-				fullname = Path.Combine(path, Path.GetFileName(filename));
+				fullname = System.IO.Path.Combine(path, System.IO.Path.GetFileName(filename));
 			}
 			// A file already at its item location is neither copied nor moved.
 			if (fullname != filename)

@@ -13,8 +13,6 @@ using PELTELOR.ElreVia.Utilities;
 using PELTELOR.ElreVia.PackageManagement;
 using PELTELOR.ElreVia.PackageManagement.Properties;
 using PELTELOR.ElreVia.Controls.Common;
-using PELTELOR.ElreVia.VisualElements;
-using PELTELOR.ElreVia.Core.Engineering;
 using PELTELOR.ElreVia.Controls;
 using Component = PELTELOR.ElreVia.PackageManagement.Component;
 using System.Drawing;

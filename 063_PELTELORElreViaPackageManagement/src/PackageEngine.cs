@@ -65,7 +65,7 @@ namespace PELTELOR.ElreVia.PackageManagement
 
 			// Each call extracts into a fresh GUID-named directory. The directory is recorded so
 			// OnEngineExiting deletes it.
-			string stTempDir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+			string stTempDir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid().ToString());
 			Directory.CreateDirectory(stTempDir);
 			_tempDirs.Add(stTempDir);
 
@@ -73,9 +73,9 @@ namespace PELTELOR.ElreVia.PackageManagement
 			{
 				// The trailing separator makes the prefix check below exact. Without it, root
 				// "C:\Temp\ab" would also accept "C:\Temp\abc\x".
-				string stRootDir = Path.GetFullPath(stTempDir);
-				if (!stRootDir.EndsWith(Path.DirectorySeparatorChar.ToString()))
-					stRootDir += Path.DirectorySeparatorChar;
+				string stRootDir = System.IO.Path.GetFullPath(stTempDir);
+				if (!stRootDir.EndsWith(System.IO.Path.DirectorySeparatorChar.ToString()))
+					stRootDir += System.IO.Path.DirectorySeparatorChar;
 
 				ZipFile zipFile = new ZipFile(stream);
 				foreach (ZipEntry entry in zipFile)
@@ -86,16 +86,16 @@ namespace PELTELOR.ElreVia.PackageManagement
 					{
 						string stFile = entry.Name;
 						stFile = stFile.Replace('/', '\\');
-						// Leading separators are stripped so Path.Combine does not treat the entry
+						// Leading separators are stripped so System.IO.Path.Combine does not treat the entry
 						// as rooted and drop the temp directory.
 						stFile = stFile.TrimStart('\\');
 						// GetFullPath resolves ".." segments, so any entry that would land outside
 						// the extraction root is rejected as a bad package.
-						stFile = Path.GetFullPath(Path.Combine(stTempDir, stFile));
+						stFile = System.IO.Path.GetFullPath(System.IO.Path.Combine(stTempDir, stFile));
 						if (!stFile.StartsWith(stRootDir, StringComparison.OrdinalIgnoreCase))
 							throw new FormatException(Resources.InvalidPackageFileFormat);
 
-						string stPath = Path.GetDirectoryName(stFile);
+						string stPath = System.IO.Path.GetDirectoryName(stFile);
 						Directory.CreateDirectory(stPath);
 
 						using (Stream dest = File.Create(stFile))
@@ -122,7 +122,7 @@ namespace PELTELOR.ElreVia.PackageManagement
 			}
 
 			// The manifest must sit at the archive root.
-			string stManifest = Path.Combine(stTempDir, MANIFEST);
+			string stManifest = System.IO.Path.Combine(stTempDir, MANIFEST);
 			if (!File.Exists(stManifest))
 				throw new FormatException(Resources.ManifestNotFound);
 
@@ -423,7 +423,7 @@ namespace PELTELOR.ElreVia.PackageManagement
 		{
 			// The directory is named after the package id, so repeated calls for the same id reuse
 			// one directory.
-			string stTempDir = Path.Combine(Path.GetTempPath(), packageId.ToString());
+			string stTempDir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), packageId.ToString());
 			_stPackageDesignerWorkingDir = stTempDir;
 			Directory.CreateDirectory(stTempDir);
 			_tempDirs.Add(stTempDir);
@@ -488,7 +488,7 @@ namespace PELTELOR.ElreVia.PackageManagement
 
 			string progressFile = null;
 			string cancelFile = null;
-			string packageManagerCLIFile = Path.Combine(ComponentManager.Singleton.CommonFolder, "PackageManagerCLI.exe");
+			string packageManagerCLIFile = System.IO.Path.Combine(ComponentManager.Singleton.CommonFolder, "PackageManagerCLI.exe");
 			if (!File.Exists(packageManagerCLIFile))
 				throw new NotSupportedException("Package manager process " + packageManagerCLIFile + " not found.");
 
@@ -496,8 +496,8 @@ namespace PELTELOR.ElreVia.PackageManagement
 			{
 				// GetTempFileName creates both files empty, so they exist before the helper
 				// starts.
-				progressFile = Path.GetTempFileName();
-				cancelFile = Path.GetTempFileName();
+				progressFile = System.IO.Path.GetTempFileName();
+				cancelFile = System.IO.Path.GetTempFileName();
 
 				// create argument string
 				StringBuilder args = new StringBuilder();
@@ -675,14 +675,14 @@ namespace PELTELOR.ElreVia.PackageManagement
 
 			string progressFile = null;
 			string cancelFile = null;
-			string packageManagerCLIFile = Path.Combine(ComponentManager.Singleton.CommonFolder, "PackageManagerCLI.exe");
+			string packageManagerCLIFile = System.IO.Path.Combine(ComponentManager.Singleton.CommonFolder, "PackageManagerCLI.exe");
 			if (!File.Exists(packageManagerCLIFile))
 				throw new NotSupportedException("Package manager process " + packageManagerCLIFile + " not found.");
 
 			try
 			{
-				progressFile = Path.GetTempFileName();
-				cancelFile = Path.GetTempFileName();
+				progressFile = System.IO.Path.GetTempFileName();
+				cancelFile = System.IO.Path.GetTempFileName();
 
 				// create argument string
 				StringBuilder args = new StringBuilder();

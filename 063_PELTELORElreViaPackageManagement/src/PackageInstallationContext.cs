@@ -6,8 +6,6 @@ using System.Diagnostics;
 
 using System.Runtime.InteropServices;
 
-using IFileSystemStorage = PELTELOR.ElreVia.Core.Archive.IFileSystemStorage;
-using IPersistable = PELTELOR.ElreVia.Core.Objects.IPersistable;
 using PELTELOR.ElreVia.Core.Components;
 
 namespace PELTELOR.ElreVia.PackageManagement
@@ -408,7 +406,7 @@ namespace PELTELOR.ElreVia.PackageManagement
                             // A profile shipped in the package is keyed by its file name without
                             // extension. For example, a path ending in "Demo.ext" replaces an
                             // installed profile named "Demo" with the packaged one.
-                            string stCandidate = Path.GetFileNameWithoutExtension(
+                            string stCandidate = System.IO.Path.GetFileNameWithoutExtension(
                                 ((IProfileItem)item).Path.ExtractedLocalPath);
                             IProfile profile = _env.ComponentManager.GetProfileFromFile(
                                 ((IProfileItem)item).Path.ExtractedLocalPath);

@@ -312,6 +312,11 @@ namespace PELTELOR.ElreVia.PackageManagement
 			get { return null; }
 		}
 
+		public FactoryCategory Category
+		{
+			get { return FactoryCategory.Structure; }
+		}
+
 		public bool Enabled
 		{
 			get { return true; }

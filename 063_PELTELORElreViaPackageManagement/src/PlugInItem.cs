@@ -5,7 +5,6 @@ using System.Text;
 using System.Xml;
 using System.Collections.Generic;
 
-using PELTELOR.ElreVia.Core.Application;
 using PELTELOR.ElreVia.Core.OnlineHelp;
 using PELTELOR.ElreVia.Core.Components;
 
@@ -143,8 +142,8 @@ namespace PELTELOR.ElreVia.PackageManagement
             StringBuilder sbMissingFiles = new StringBuilder();
             foreach (ComponentManager.ReferencedAssembly referencedAssembly in referencedAssemblies)
             {
-                if (ComponentManager.ReferencedAssembly.ResolutionType.NotAvailable == referencedAssembly.ResolutionType ||
-                    ComponentManager.ReferencedAssembly.ResolutionType.VersionTooLow == referencedAssembly.ResolutionType)
+                if (ComponentManager.ReferencedAssembly.AssemblyResolutionType.ResolveFailed_DoesNotExist == referencedAssembly.ResolutionType ||
+                    ComponentManager.ReferencedAssembly.AssemblyResolutionType.ResolveFailed_ExistsInGAC == referencedAssembly.ResolutionType)
                 {
                     sbMissingFiles.AppendLine(referencedAssembly.Explanation);
                 }

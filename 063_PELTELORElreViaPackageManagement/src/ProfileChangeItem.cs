@@ -1,4 +1,5 @@
 using System;
+using PELTELOR.ElreVia.Core.Components;
 using System.ComponentModel;
 using System.Xml;
 

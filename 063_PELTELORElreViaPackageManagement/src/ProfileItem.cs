@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
 using vbAccelerator.Components.Shell;
+using PELTELOR.ElreVia.Core.Components;
 
 namespace PELTELOR.ElreVia.PackageManagement
 {

@@ -403,14 +403,14 @@ namespace PELTELOR.ElreVia.PackageManagement
         private static void SaveIcon(string directory, string filename, Icon ico)
         {
 
-            if (!Directory.Exists(Path.Combine(directory, "Icons")))
+            if (!Directory.Exists(System.IO.Path.Combine(directory, "Icons")))
             {
-                Directory.CreateDirectory(Path.Combine(directory, "Icons"));
+                Directory.CreateDirectory(System.IO.Path.Combine(directory, "Icons"));
             }
 
             // FileMode.CreateNew throws if the file exists, so any earlier icon file with this
             // name is deleted first.
-            String stIconLocation = Path.Combine(directory, "Icons\\" + filename);
+            String stIconLocation = System.IO.Path.Combine(directory, "Icons\\" + filename);
             if (File.Exists(stIconLocation))
             {
                 File.Delete(stIconLocation);

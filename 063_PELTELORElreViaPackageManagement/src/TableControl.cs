@@ -3,9 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using System.Globalization;
-using PELTELOR.ElreVia.Core.SystemInstances;
 using System.IO;
 using System.ComponentModel;
+using static PELTELOR.ElreVia.Core.SystemInstances;
 using PELTELOR.ElreVia.Core.Views;
 
 namespace PELTELOR.ElreVia.PackageManagement
@@ -415,7 +415,7 @@ namespace PELTELOR.ElreVia.PackageManagement
 
                 if (((TableEntry)sender).Value != localizedFilesPath)
                 {
-                    if (Path.IsPathRooted(localizedFilesPath))
+                    if (System.IO.Path.IsPathRooted(localizedFilesPath))
                         ((TableEntry)sender).Value = DirectoryOperation.GetRelativePath(Manager.Package.BaseDirectory, localizedFilesPath);
                     else
                         ((TableEntry)sender).Value = localizedFilesPath;
@@ -442,7 +442,7 @@ namespace PELTELOR.ElreVia.PackageManagement
                     DataGridViewButtonCell cell = (DataGridViewButtonCell)_lvTranslations.Rows[i].Cells["Value"];
                     cell.UseColumnTextForButtonValue = false;
 
-                    if (cell.Value != null && !string.IsNullOrEmpty(cell.Value.ToString()) && Path.IsPathRooted(cell.Value.ToString()))
+                    if (cell.Value != null && !string.IsNullOrEmpty(cell.Value.ToString()) && System.IO.Path.IsPathRooted(cell.Value.ToString()))
                         cell.Value = DirectoryOperation.GetRelativePath(Manager.Package.BaseDirectory, cell.Value.ToString());
 
                     if (bTableEntryValueChanged)
@@ -457,8 +457,8 @@ namespace PELTELOR.ElreVia.PackageManagement
             {
                 if (sender is TableEntry && ((TableEntry)sender).Value != "...")
                 {
-                    string newFilePath = Path.Combine(DirectoryOperation.LocalizedFilesPath, ((TableEntry)sender).Id);
-                    string oldFilePath = Path.Combine(DirectoryOperation.LocalizedFilesPath, ((TableEntry)sender).OldId);
+                    string newFilePath = System.IO.Path.Combine(DirectoryOperation.LocalizedFilesPath, ((TableEntry)sender).Id);
+                    string oldFilePath = System.IO.Path.Combine(DirectoryOperation.LocalizedFilesPath, ((TableEntry)sender).OldId);
                     if (!Directory.Exists(newFilePath))
                     {
                         DirectoryOperation.MoveDirectory(oldFilePath, newFilePath);

@@ -8,14 +8,14 @@ namespace PELTELOR.ElreVia.PackageManagement
 	/// <summary>
 	/// Each instance owns a new GUID-named folder under the system temp path.
 	/// </summary>
-	internal class TemporaryDeviceRepositorySource : IRepositorySource
+	internal class TemporaryDeviceRepositorySource : IRepositorySource, IDisposable
 	{
 		private string _stRootFolder;
 
 		internal TemporaryDeviceRepositorySource()
 		{
 			// Create a temporary repository for the package.
-			_stRootFolder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+			_stRootFolder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid().ToString());
 			Directory.CreateDirectory(_stRootFolder);
 		}
 		#region IRepositorySource Members

@@ -5,8 +5,6 @@ using System.Windows.Forms;
 
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Commands;
-using PELTELOR.ElreVia.Core.Logging;
-using PELTELOR.ElreVia.Core.Resources;
 using PELTELOR.ElreVia.Core.Views;
 using PELTELOR.ElreVia.Controls;
 using PELTELOR.ElreVia.Controls.Controls;

@@ -404,12 +404,14 @@ namespace PELTELOR.ElreVia.CAMEditor
     }
     // Interior points are removed spread evenly over the curve, walking from high index to low so
     // indices not yet visited stay valid. Index 0 and the last point are never deleted.
-    int pointcount = co.NumberOfPoints;
-    int deletecount = pointcount - numPoints+1;
+    // pointcount counts the interior points, the ones that may go: with all points counted and
+    // one more to delete, the kept count missed the prompt's (e.g. 4 of 3 kept 2).
+    int pointcount = co.NumberOfPoints - 2;
+    int deletecount = co.NumberOfPoints - numPoints;
     int deleted = 0;
     for (int i = xl.Count-2; i > 0; i--)
     {
-     if (deleted * pointcount <= deletecount * ((xl.Count - i) - 1))
+     if (deleted * pointcount < deletecount * ((xl.Count - i) - 1))
      {
       co.DeleteObject(co.GetPoint(i));
       deleted++;

@@ -96,9 +96,10 @@ namespace PELTELOR.ElreVia.CAMEditor
 				_tabControl_SelectedIndexChanged);
 			UpdateToolBoxItems();
 
-			// set the propertyFactory
-			_propertyFactory = (IPropertyViewNodeItemFactory)ComponentManager.Singleton.CreateInstance(
-				Common.GUID_NODEITEMFACTORY);
+			// set the propertyFactory (the property view's plug-in may not be loaded)
+			if (ComponentManager.Singleton.GetPlugInType(Common.GUID_NODEITEMFACTORY) != null)
+				_propertyFactory = (IPropertyViewNodeItemFactory)ComponentManager.Singleton.CreateInstance(
+					Common.GUID_NODEITEMFACTORY);
 		}
 
 		/// <summary>
@@ -690,6 +691,16 @@ namespace PELTELOR.ElreVia.CAMEditor
 			}
 		}
 
+		IPropertyViewNode IPropertyViewModelProvider.GetPropertyRootNode()
+		{
+			return Selection != null && _propertyView != null ? GetPropertyRootNode(Selection) : null;
+		}
+
+		IPropertyView IPropertyViewModelProvider.PropertyView
+		{
+			get { return _propertyView; }
+		}
+
         #endregion
 
 		#region ChangedProperties - Event
@@ -905,9 +916,9 @@ namespace PELTELOR.ElreVia.CAMEditor
   * * * * * * * * * * * * * * * * * */
 					IConverterFromIEC converterFromIEC = 
 						SystemInstances.LanguageModelMgr.GetConverterFromIEC();
-					object lValue;
+					object lValue = null;
 					double dValue;
-					TypeClass tc;
+					TypeClass tc = default(TypeClass);
 
 					try
 					{
@@ -922,7 +933,7 @@ namespace PELTELOR.ElreVia.CAMEditor
 						else
 						{
 							converterFromIEC.GetReal(e.Values[i].ToString(), 
-								out lValue, out tc);
+								ref lValue, ref tc);
 							dValue = (double)lValue;
 						}
 /* * * * * * * * * * * * * * * * * *
@@ -1032,8 +1043,8 @@ namespace PELTELOR.ElreVia.CAMEditor
 							{
 								IConverterFromIEC converterFromIEC = 
 									SystemInstances.LanguageModelMgr.GetConverterFromIEC();
-								object lValue;
-								TypeClass tc;
+								object lValue = null;
+								TypeClass tc = default(TypeClass);
 
 								if (e.Values[i].ToString().IndexOf('.') == -1)
 								{
@@ -1042,7 +1053,7 @@ namespace PELTELOR.ElreVia.CAMEditor
 								else
 								{
 									converterFromIEC.GetReal(e.Values[i].ToString(), 
-										out lValue, out tc);
+										ref lValue, ref tc);
 									dValue = (double)lValue;
 								}
 							}
@@ -1287,8 +1298,10 @@ namespace PELTELOR.ElreVia.CAMEditor
         {
             base.OnLoad (e);
 			
-			_toolBoxView = SystemInstances.Engine.Frame.OpenView(Common.GUID_TOOLBOXVIEWFACTORY, null)
-				as IToolBoxView;
+			// The tool box and the property view open where their plug-ins are loaded.
+			if (ComponentManager.Singleton.GetPlugInType(Common.GUID_TOOLBOXVIEWFACTORY) != null)
+				_toolBoxView = SystemInstances.Engine.Frame.OpenView(Common.GUID_TOOLBOXVIEWFACTORY, null)
+					as IToolBoxView;
 
 			if (_toolBoxView != null)
 			{
@@ -1297,7 +1310,7 @@ namespace PELTELOR.ElreVia.CAMEditor
 			}
 
 			
-			if (_propertyView == null)
+			if (_propertyView == null && _propertyFactory != null)
 			{
 				_propertyView = (IPropertyView)SystemInstances.Engine.Frame.OpenView(
 					Common.GUID_PROPERTYVIEWFACTORY, null);

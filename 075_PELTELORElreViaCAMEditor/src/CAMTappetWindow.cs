@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Controls;
-using PELTELOR.ElreVia.PlotLib;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.CAMObject;
 using PELTELOR.ElreVia.ToolBox;

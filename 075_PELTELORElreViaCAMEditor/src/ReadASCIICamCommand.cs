@@ -121,7 +121,7 @@ namespace PELTELOR.ElreVia.CAMEditor
             {
                 if (!asciiCAM.ReadASCIIFile(theCAM, fileName))
                 {
-                    MessageBoxes.DisplayMessage.Error(SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "ImportNotSuccessful"));
+                    Controls.MessageBoxes.DisplayMessage.Error(SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "ImportNotSuccessful"));
                 }
             }
             catch
@@ -232,7 +232,7 @@ namespace PELTELOR.ElreVia.CAMEditor
                 // and produces no arguments.
                 if (!File.Exists(dlg.FileName))
                 {
-                    MessageBoxes.DisplayMessage.Error(SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "FileNotFound"));
+                    Controls.MessageBoxes.DisplayMessage.Error(SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "FileNotFound"));
                 }
                 else
                 {

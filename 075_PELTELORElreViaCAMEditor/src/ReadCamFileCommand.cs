@@ -119,7 +119,7 @@ namespace PELTELOR.ElreVia.CAMEditor
             {
                 if (!asciiCAM.ReadCamFile(theCAM, fileName))
                 {
-                    MessageBoxes.DisplayMessage.Error(SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "ImportNotSuccessful"));
+                    Controls.MessageBoxes.DisplayMessage.Error(SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "ImportNotSuccessful"));
                 }
             }
             catch
@@ -229,7 +229,7 @@ namespace PELTELOR.ElreVia.CAMEditor
                 // error and leaves the array empty.
                 if (!File.Exists(dlg.FileName))
                 {
-                    MessageBoxes.DisplayMessage.Error(SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "FileNotFound"));
+                    Controls.MessageBoxes.DisplayMessage.Error(SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "FileNotFound"));
                 }
                 else
                 {

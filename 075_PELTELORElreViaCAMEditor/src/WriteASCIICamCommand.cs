@@ -117,7 +117,7 @@ namespace PELTELOR.ElreVia.CAMEditor
             // through ObjectMgr afterwards.
             if (!asciiCAM.WriteASCIIFile(ASCIICAMhelper.GetCAMObject(false),fileName,points))
             {
-                MessageBoxes.DisplayMessage.Error(SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "CouldNotWriteASCIIFile"));
+                Controls.MessageBoxes.DisplayMessage.Error(SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "CouldNotWriteASCIIFile"));
             }
 
         }

@@ -117,7 +117,7 @@ namespace PELTELOR.ElreVia.CAMEditor
             {
                 if (!asciiCAM.WriteCamFile(theCAM, fileName))
                 {
-                    MessageBoxes.DisplayMessage.Error(SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "ImportNotSuccessful"));
+                    Controls.MessageBoxes.DisplayMessage.Error(SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "ImportNotSuccessful"));
                 }
             }
             catch

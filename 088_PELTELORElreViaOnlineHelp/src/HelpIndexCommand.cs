@@ -4,7 +4,6 @@ using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.OnlineHelp;
 using System.Drawing;
 using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.Core.Documents;
 
 namespace PELTELOR.ElreVia.OnlineHelp
 {

@@ -2,7 +2,6 @@ using System;
 
 using PELTELOR.ElreVia.Utilities;
 using PELTELOR.ElreVia.Core.Online;
-using PELTELOR.ElreVia.Core.Application;
 
 namespace PELTELOR.ElreVia.ResourceEditor
 {

@@ -4,6 +4,7 @@ namespace PELTELOR.ElreVia.ResourceEditor
 	using System.Collections;
 	using PELTELOR.ElreVia.Core;
 	using PELTELOR.ElreVia.Core.Components;
+	using PELTELOR.ElreVia.Core.Objects;
 
 
 	/// <summary>

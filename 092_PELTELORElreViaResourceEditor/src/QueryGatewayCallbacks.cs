@@ -1,4 +1,3 @@
-using PELTELOR.ElreVia.Core.Application;
 using PELTELOR.ElreVia.Core.Online;
 using PELTELOR.ElreVia.Utilities;
 

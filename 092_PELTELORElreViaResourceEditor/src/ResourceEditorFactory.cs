@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using PELTELOR.ElreVia.ResourceObject;
+using PELTELOR.ElreVia.DeviceObject;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Views;
 using PELTELOR.ElreVia.Core.Components;

@@ -100,14 +100,14 @@ namespace PELTELOR.ElreVia.RecipeManObject
                 throw new RecipesFileException(string.Format(Strings.UnsupportedType, valueTypeClass, val.Value));
             }
 
-            object value;
-            TypeClass conversionTypeClass;
+            object value = null;
+            TypeClass conversionTypeClass = TypeClass.None;
             // An empty value uses the default init value of the variable's type class. The type
             // class returned by parsing is ignored, and conversion always uses the variable's
             // scalar type.
             if (!string.IsNullOrEmpty(val.Value))
             {
-                _converter.GetLiteralValue(val.Value, out value, out conversionTypeClass);
+                _converter.GetLiteralValue(val.Value, ref value, ref conversionTypeClass);
             }
             else
             {

@@ -6,15 +6,12 @@ using System.Reflection;
 
 //ElreVia.Core
 using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.RepositoryElementsResolver;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Core.Exceptions;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.Core.Options;
-using PELTELOR.ElreVia.Core.Programming;
 using PELTELOR.ElreVia.Core.Messages;
-using PELTELOR.ElreVia.Core.UserManagement;
-using PELTELOR.ElreVia.Core.TargetMan;
 using PELTELOR.ElreVia.Core.Online;
 using PELTELOR.ElreVia.ApplicationObject;
 
@@ -31,7 +28,6 @@ using PELTELOR.ElreVia.ApplicationObject;
 using PELTELOR.ElreVia.LibManObject;
 
 // ElreVia.RepositoryElementsResolver
-using PELTELOR.ElreVia.RepositoryElementsResolver;
 
 //ElreVia.DeviceObject
 using PELTELOR.ElreVia.DeviceObject;

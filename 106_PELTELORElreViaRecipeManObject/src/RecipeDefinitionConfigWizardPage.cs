@@ -1,6 +1,5 @@
 using System.Windows.Forms;
 
-using PELTELOR.ElreVia.Core.Compiling;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.OnlineHelp;

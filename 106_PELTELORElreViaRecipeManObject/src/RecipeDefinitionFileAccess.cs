@@ -5,7 +5,6 @@ using System.IO;
 using System.Collections;
 using System.Windows.Forms;
 
-using PELTELOR.ElreVia.Core.PersistentValues;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.LanguageModel;

@@ -8,20 +8,12 @@ using System.Windows.Forms;
 using System.Xml.Serialization;
 using PELTELOR.ElreVia.Controls;
 using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.Core.Application;
 using PELTELOR.ElreVia.Core.Commands;
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Core.Event;
 using PELTELOR.ElreVia.Core.LanguageModel;
-using PELTELOR.ElreVia.Core.Object;
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.Services;
-using PELTELOR.ElreVia.Core.SystemEventService;
-using PELTELOR.ElreVia.Core.UI;
 using PELTELOR.ElreVia.DeviceObject;
-using PELTELOR.ElreVia.DeviceObject.Interface;
 using PELTELOR.ElreVia.LibManObject;
-using PELTELOR.ElreVia.RepositoryElementsResolver;
 using PELTELOR.ElreVia.Utilities;
 
 #endregion

@@ -4,7 +4,6 @@ using PELTELOR.ElreVia.Core.Messages;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.Core.Online;
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.Projects;
 using PELTELOR.ElreVia.Utilities;
 using System;
 using System.Collections.Generic;

@@ -12,7 +12,6 @@ namespace PELTELOR.ElreVia.RecipeManObject
     using PELTELOR.ElreVia.Core.Components;
     using PELTELOR.ElreVia.Core.LanguageModel;
     using PELTELOR.ElreVia.Core.Objects;
-    using PELTELOR.ElreVia.Core.Security;
     using PELTELOR.ElreVia.Core.TargetSettings;
 
     using PELTELOR.ElreVia.DeviceObject;

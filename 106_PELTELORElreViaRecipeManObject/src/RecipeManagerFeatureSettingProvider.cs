@@ -2,16 +2,9 @@ using System;
 
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Core.Documents;
-using PELTELOR.ElreVia.Core.IO;
-using PELTELOR.ElreVia.Core.ObjectHandling;
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.Persistence;
-using PELTELOR.ElreVia.Core.Projects;
 using PELTELOR.ElreVia.Core.Online;
-using PELTELOR.ElreVia.Core.Compiling;
 using PELTELOR.ElreVia.Core.Messages;
-using PELTELOR.ElreVia.Core.Debugging;
 using PELTELOR.ElreVia.Core.Options;
 
 namespace PELTELOR.ElreVia.RecipeManObject

@@ -11,7 +11,7 @@ namespace PELTELOR.ElreVia.RecipeManObject
   /// Message for the message storage. Constructors without a project handle use the primary
   /// project's handle.
   /// </summary>
-  internal class RecipeMessage : MessageStorageMessage, IMessage
+  internal class RecipeMessage : MessageStorageMessage, IMessage2
   {
     /// <summary>
     /// Defaults to Error severity and no related object.
@@ -109,7 +109,7 @@ namespace PELTELOR.ElreVia.RecipeManObject
       }
     }
 
-    short IMessage.PositionOffset
+    short IMessage2.PositionOffset
     {
       get
       {

@@ -6,19 +6,11 @@ using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.LanguageModel;
 
 using System.Windows.Forms;
-using PELTELOR.ElreVia.Core.Application;
 using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.Core.UI;
 using PELTELOR.ElreVia.Core.Commands;
-using PELTELOR.ElreVia.Core.Event;
-using PELTELOR.ElreVia.Core.Services;
-using PELTELOR.ElreVia.Core.Object;
 using PELTELOR.ElreVia.Controls;
 using PELTELOR.ElreVia.DeviceObject;
-using PELTELOR.ElreVia.Core.SystemEventService;
-using PELTELOR.ElreVia.DeviceObject.Interface;
 using PELTELOR.ElreVia.Utilities;
-using PELTELOR.ElreVia.RepositoryElementsResolver;
 using PELTELOR.ElreVia.LibManObject;
 using System.Xml.Serialization;
 

@@ -1,5 +1,4 @@
 using System;
-using PELTELOR.ElreVia.Core.Xml;
 
 namespace PELTELOR.ElreVia.RecipeManObject
 {

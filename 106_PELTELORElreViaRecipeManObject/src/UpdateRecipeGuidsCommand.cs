@@ -6,10 +6,7 @@ using System.Windows.Forms;
 
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Commands;
-using PELTELOR.ElreVia.Core.Commands.Execution;
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Core.Dialog;
-using PELTELOR.ElreVia.Core.ObjectHandling;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Utilities;
 

@@ -4,30 +4,30 @@ namespace PELTELOR.ElreVia.CAMObject {
 	/// <summary>
 	/// Master and slave bounds of a cam. The setters enforce no order between start and end.
 	/// </summary>
-	[PELTELOR.ElreVia.Core.StorageVersion("3.3.0.0")]
+	[PELTELOR.ElreVia.Core.Objects.StorageVersion("3.3.0.0")]
 	[PELTELOR.ElreVia.Core.Components.TypeGuid("{D33A766F-2682-46e4-9246-C08C4C59ED7E}")]
 	public class CAMArea : PELTELOR.ElreVia.Core.Objects.GenericObject2, ICAMArea {
 		[
 		PELTELOR.ElreVia.Core.Objects.DefaultDuplication(PELTELOR.ElreVia.Core.Objects.DuplicationMethod.ByValue),
-		PELTELOR.ElreVia.Core.StorageVersion("3.3.0.0"),
+		PELTELOR.ElreVia.Core.Objects.StorageVersion("3.3.0.0"),
 		PELTELOR.ElreVia.Core.Objects.DefaultSerialization("dMasterStart")
 		]
 		private double _dMasterStart;
 		[
 		PELTELOR.ElreVia.Core.Objects.DefaultDuplication(PELTELOR.ElreVia.Core.Objects.DuplicationMethod.ByValue),
-		PELTELOR.ElreVia.Core.StorageVersion("3.3.0.0"),
+		PELTELOR.ElreVia.Core.Objects.StorageVersion("3.3.0.0"),
 		PELTELOR.ElreVia.Core.Objects.DefaultSerialization("dMasterEnd")
 		]
 		private double _dMasterEnd;
 		[
 		PELTELOR.ElreVia.Core.Objects.DefaultDuplication(PELTELOR.ElreVia.Core.Objects.DuplicationMethod.ByValue),
-		PELTELOR.ElreVia.Core.StorageVersion("3.3.0.0"),
+		PELTELOR.ElreVia.Core.Objects.StorageVersion("3.3.0.0"),
 		PELTELOR.ElreVia.Core.Objects.DefaultSerialization("dSlaveStart")
 		]
 		private double _dSlaveStart;
 		[
 		PELTELOR.ElreVia.Core.Objects.DefaultDuplication(PELTELOR.ElreVia.Core.Objects.DuplicationMethod.ByValue),
-		PELTELOR.ElreVia.Core.StorageVersion("3.3.0.0"),
+		PELTELOR.ElreVia.Core.Objects.StorageVersion("3.3.0.0"),
 		PELTELOR.ElreVia.Core.Objects.DefaultSerialization("dSlaveEnd")
 		]
 		private double _dSlaveEnd;

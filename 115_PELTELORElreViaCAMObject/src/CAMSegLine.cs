@@ -9,16 +9,16 @@ namespace PELTELOR.ElreVia.CAMObject
 	/// Segment of a CAM based on a linear function
 	/// </summary>
 	[TypeGuid("{7EDE90D3-C635-4970-9884-6CB82027DC11}")]
-	[PELTELOR.ElreVia.Core.StorageVersionAttribute("3.3.0.0")]
+	[PELTELOR.ElreVia.Core.Objects.StorageVersionAttribute("3.3.0.0")]
 	public class CAMSegLine : CAMStandardSegment
 	{
 		[DefaultSerializationAttribute("p0")]
 		[DefaultDuplication(DuplicationMethod.VALUE)]
-		[PELTELOR.ElreVia.Core.StorageVersionAttribute("3.3.0.0")]
+		[PELTELOR.ElreVia.Core.Objects.StorageVersionAttribute("3.3.0.0")]
 		protected double	_p0			= 0;
 		[DefaultSerializationAttribute("p1")]
 		[DefaultDuplication(DuplicationMethod.VALUE)]
-		[PELTELOR.ElreVia.Core.StorageVersionAttribute("3.3.0.0")]
+		[PELTELOR.ElreVia.Core.Objects.StorageVersionAttribute("3.3.0.0")]
 		protected double	_p1			= 0;
 
 		public CAMSegLine() : base()

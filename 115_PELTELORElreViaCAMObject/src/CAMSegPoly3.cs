@@ -9,24 +9,24 @@ namespace PELTELOR.ElreVia.CAMObject
 	/// Segment of a CAM based on a polynomial of 3rd degree
 	/// </summary>
 	[TypeGuid("{E02B1F9B-0555-4ce5-BB6A-24B6885D8EE2}")]
-	[PELTELOR.ElreVia.Core.StorageVersionAttribute("3.3.0.0")]
+	[PELTELOR.ElreVia.Core.Objects.StorageVersionAttribute("3.3.0.0")]
 	public class CAMSegPoly3 : CAMStandardSegment
 	{
 		[DefaultSerializationAttribute("p0")]
 		[DefaultDuplication(DuplicationMethod.VALUE)]
-		[PELTELOR.ElreVia.Core.StorageVersionAttribute("3.3.0.0")]
+		[PELTELOR.ElreVia.Core.Objects.StorageVersionAttribute("3.3.0.0")]
 		protected double	_p0			= 0;
 		[DefaultSerializationAttribute("p1")]
 		[DefaultDuplication(DuplicationMethod.VALUE)]
-		[PELTELOR.ElreVia.Core.StorageVersionAttribute("3.3.0.0")]
+		[PELTELOR.ElreVia.Core.Objects.StorageVersionAttribute("3.3.0.0")]
 		protected double	_p1			= 0;
 		[DefaultSerializationAttribute("p2")]
 		[DefaultDuplication(DuplicationMethod.VALUE)]
-		[PELTELOR.ElreVia.Core.StorageVersionAttribute("3.3.0.0")]
+		[PELTELOR.ElreVia.Core.Objects.StorageVersionAttribute("3.3.0.0")]
 		protected double	_p2			= 0;
 		[DefaultSerializationAttribute("p3")]
 		[DefaultDuplication(DuplicationMethod.VALUE)]
-		[PELTELOR.ElreVia.Core.StorageVersionAttribute("3.3.0.0")]
+		[PELTELOR.ElreVia.Core.Objects.StorageVersionAttribute("3.3.0.0")]
 		protected double	_p3			= 0;
 
 		public CAMSegPoly3() : base()

@@ -6,20 +6,20 @@ using PELTELOR.ElreVia.Core.Components;				// For standard delegates
 namespace PELTELOR.ElreVia.CAMObject
 {
 	[TypeGuid("{FBD51B6B-9635-464d-BC11-0F5ED14D3246}")]
-	[PELTELOR.ElreVia.Core.StorageVersionAttribute("3.3.0.0")]
+	[PELTELOR.ElreVia.Core.Objects.StorageVersionAttribute("3.3.0.0")]
 	public class CAMTappet : GenericObject2, ICAMTappet
 	{
 		[DefaultSerializationAttribute("x")]
 		[DefaultDuplication(DuplicationMethod.VALUE)]
-		[PELTELOR.ElreVia.Core.StorageVersionAttribute("3.3.0.0")]
+		[PELTELOR.ElreVia.Core.Objects.StorageVersionAttribute("3.3.0.0")]
 		protected double		_x;
 		[DefaultSerializationAttribute("PositivePass")]
 		[DefaultDuplication(DuplicationMethod.CLONE)]
-		[PELTELOR.ElreVia.Core.StorageVersionAttribute("3.3.0.0")]
+		[PELTELOR.ElreVia.Core.Objects.StorageVersionAttribute("3.3.0.0")]
 		protected CAMTappetAction	_PosPass;
 		[DefaultSerializationAttribute("NegativePass")]
 		[DefaultDuplication(DuplicationMethod.CLONE)]
-		[PELTELOR.ElreVia.Core.StorageVersionAttribute("3.3.0.0")]
+		[PELTELOR.ElreVia.Core.Objects.StorageVersionAttribute("3.3.0.0")]
 		protected CAMTappetAction	_NegPass;
 
 		/// <summary>

@@ -6,7 +6,7 @@ using PELTELOR.ElreVia.Core.Components;				// For standard delegates
 namespace PELTELOR.ElreVia.CAMObject
 {
 	[TypeGuid("{11F0881C-B6C6-44b5-BA5B-24D4E91AF48A}")]
-	[PELTELOR.ElreVia.Core.StorageVersionAttribute("3.3.0.0")]
+	[PELTELOR.ElreVia.Core.Objects.StorageVersionAttribute("3.3.0.0")]
 	public class CAMTappetAction : GenericObject2, ICAMTappetAction
 	{
 		/// <summary>
@@ -15,7 +15,7 @@ namespace PELTELOR.ElreVia.CAMObject
 		/// </summary>
 		[DefaultSerializationAttribute("Type")]
 		[DefaultDuplication(DuplicationMethod.VALUE)]
-		[PELTELOR.ElreVia.Core.StorageVersionAttribute("3.3.0.0")]
+		[PELTELOR.ElreVia.Core.Objects.StorageVersionAttribute("3.3.0.0")]
 		protected int		_ActionType;
 
 		public CAMTappetAction()

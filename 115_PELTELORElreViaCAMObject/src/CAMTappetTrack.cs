@@ -11,17 +11,17 @@ namespace PELTELOR.ElreVia.CAMObject
 	/// place without resorting.
 	/// </summary>
 	[TypeGuid("{67DE258B-9885-4c31-A492-832DE2BEDF9C}")]
-	[PELTELOR.ElreVia.Core.StorageVersionAttribute("3.3.0.0")]
+	[PELTELOR.ElreVia.Core.Objects.StorageVersionAttribute("3.3.0.0")]
 	public class CAMTappetTrack : GenericObject2, ICAMTappetTrack
 	{
 		#region Attributes
 		[DefaultSerializationAttribute("ID")]
 		[DefaultDuplication(DuplicationMethod.VALUE)]
-		[PELTELOR.ElreVia.Core.StorageVersionAttribute("3.3.0.0")]
+		[PELTELOR.ElreVia.Core.Objects.StorageVersionAttribute("3.3.0.0")]
 		protected int							_iID;
 		[DefaultSerializationAttribute("Tappets")]
 		[DefaultDuplication(DuplicationMethod.CLONE)]
-		[PELTELOR.ElreVia.Core.StorageVersionAttribute("3.3.0.0")]
+		[PELTELOR.ElreVia.Core.Objects.StorageVersionAttribute("3.3.0.0")]
 		protected ArrayList						_Tappets;
 		#endregion
 

@@ -183,7 +183,7 @@ namespace PELTELOR.ElreVia.CAMObject
 
 		public static Polynomial operator - (double r, Polynomial rhs)
 		{
-			return rhs + -r;
+			return -1.0 * rhs + r;
 		}
 
 		public static Polynomial operator - (Polynomial lhs, double r)

@@ -9,6 +9,8 @@ using PELTELOR.ElreVia.ImplementationObject;
 using PELTELOR.ElreVia.Utilities;
 using PELTELOR.ElreVia.SFCObject;
 using PELTELOR.ElreVia.Core.OnlineHelp;
+using TabControl = System.Windows.Forms.TabControl;
+using TabPage = System.Windows.Forms.TabPage;
 
 namespace PELTELOR.ElreVia.SFCEditor
 {

@@ -48,15 +48,27 @@ namespace PELTELOR.ElreVia.SFCEditor
 		/// </summary>
 		public string DefaultIdentifier
 		{
+			get { return BuildDefaultIdentifier(DefaultIdentifierNumber); }
+		}
+
+		/// <summary>
+		/// The number of the first name of the kind that no visited element has.
+		/// </summary>
+		public int DefaultIdentifierNumber
+		{
 			get
 			{
 				for (int i = 0; ; i++)
 				{
-					string stName = Prefix + i.ToString() + _stSuffix;
-					if (!_names.Contains(stName))
-						return stName;
+					if (!_names.Contains(BuildDefaultIdentifier(i)))
+						return i;
 				}
 			}
+		}
+
+		public string BuildDefaultIdentifier(int nNumber)
+		{
+			return Prefix + nNumber.ToString() + _stSuffix;
 		}
 
 		private void Collect(ISFCElement element)

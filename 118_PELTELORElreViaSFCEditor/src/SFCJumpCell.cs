@@ -209,7 +209,7 @@ namespace PELTELOR.ElreVia.SFCEditor
 			PaintDebugInfo(e);
 
 			
-			Color color = this.Selected ? SFCCell.SelectionFaceColor : this.ForeColor;
+			Color color = this.Selected ? SelectionFaceColor : this.ForeColor;
 			Color colorDark = ControlPaint.Dark(color);
 
 			// The arrow size is a quarter of the cell width. Width 40 gives nSize 10: the back

@@ -232,7 +232,7 @@ namespace PELTELOR.ElreVia.SFCEditor
 			
 			// Selection decides the colour family, and online activity picks the active variant
 			// within it.
-			Color color = Selected ? OnlineActive ? SFCCell.ActiveSelectionColor :  SFCCell.SelectionFaceColor : OnlineActive ? SFCCell.OnlineActiveColor : ForeColor;		
+			Color color = Selected ? OnlineActive ? ActiveSelectionColor :  SelectionFaceColor : OnlineActive ? OnlineActiveColor : ForeColor;		
 			Color colorDark = ControlPaint.Dark(color);
 			
 			int nLeft = AbsoluteBounds.Left + TopPinXOffset;

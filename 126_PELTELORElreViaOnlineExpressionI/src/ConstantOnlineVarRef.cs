@@ -1,6 +1,4 @@
 using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.Core.Compilation;
-using PELTELOR.ElreVia.Core.Debugging;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.Core.Online;
 using System;

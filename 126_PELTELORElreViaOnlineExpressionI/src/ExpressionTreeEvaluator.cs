@@ -1,6 +1,5 @@
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.Core.Online;
-using PELTELOR.ElreVia.Core.Projects;
 using System;
 using System.Collections.Generic;
 using System.Globalization;

@@ -11,6 +11,8 @@ namespace PELTELOR.ElreVia.Core
 
     public interface ICommandManager6 : ICommandManager5
     {
+        /// <summary>Whether the command of the GUID is hidden in the frame's menus.</summary>
+        bool GetCommandHidden(Guid commandGuid);
     }
 
     public interface ICommandManager7 : ICommandManager6

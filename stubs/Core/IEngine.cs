@@ -89,4 +89,10 @@ namespace PELTELOR.ElreVia.Core
         void Initialize(List<ICommandLineSwitchDescription> switches, List<ICommandLineOptionDescription> options, object reserved);
         ICommandLineManager CommandLineManager { get; }
     }
+
+    public interface IEngine10 : IEngine9
+    {
+        /// <summary>Protects the options from being written by this session (after a package changed them).</summary>
+        void EnterOptionProtectionMode();
+    }
 }

@@ -8,6 +8,7 @@ namespace PELTELOR.ElreVia.Core
         object GetValue(string stSection, string stKey);
         string GetStringValue(string stSection, string stKey);
         bool GetBoolValue(string stSection, string stKey);
+        int GetIntValue(string stSection, string stKey);
 
         /// <summary>The product name, key "ProductName" of the null section.</summary>
         string ProductName { get; }

@@ -13,5 +13,8 @@ namespace PELTELOR.ElreVia.Core
         Icon GetIcon(Type type, string stResourceName);
 
         Bitmap GetBitmap(Type type, string stResourceName);
+
+        /// <summary>A cursor embedded in the type's assembly under the given name, or null.</summary>
+        System.Windows.Forms.Cursor GetCursor(Type type, string stResourceName);
     }
 }

@@ -4,7 +4,7 @@ using PELTELOR.ElreVia.VarDeclObject;
 
 namespace PELTELOR.ElreVia.DUTObject
 {
-    public interface IDUTObject
+    public interface IDUTObject : PELTELOR.ElreVia.Core.Objects.IObject
     {
         /// <summary>The declaration part.</summary>
         IVarDeclObject Interface { get; }

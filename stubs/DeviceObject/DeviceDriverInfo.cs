@@ -48,7 +48,16 @@ namespace PELTELOR.ElreVia.DeviceObject
         /// <summary>No application is chosen to update the device's I/Os.</summary>
         public Guid IoApplication
         {
-            get { return Guid.Empty; }
+            get { return _ioApplication; }
+            set { _ioApplication = value; }
+        }
+
+        private Guid _ioApplication = Guid.Empty;
+
+        /// <summary>The descriptions of the stand-in let no application be chosen.</summary>
+        public bool CanSetIoApplication
+        {
+            get { return false; }
         }
 
         public bool UpdateIOsInStop

@@ -11,7 +11,10 @@ namespace PELTELOR.ElreVia.DeviceObject
     public interface IDriverInfo2 : IDriverInfo
     {
         /// <summary>The application whose task updates the I/Os of the device.</summary>
-        Guid IoApplication { get; }
+        Guid IoApplication { get; set; }
+
+        /// <summary>The description lets the user choose that application.</summary>
+        bool CanSetIoApplication { get; }
     }
 
     public interface IDriverInfo3 : IDriverInfo2

@@ -8,5 +8,17 @@ namespace PELTELOR.ElreVia.DeviceObject
 {
     public interface IResourceObject : IObject, IOnlineApplicationObject, ILanguageModelProvider
     {
+        /// <summary>The id of the target settings of the resource's target.</summary>
+        int TargetId { get; set; }
+
+        /// <summary>The network path: the gateway's name and the device's address behind it.</summary>
+        string GatewayName { get; }
+
+        string DeviceAddress { get; }
+
+        /// <summary>Whether the network path is asked for at login.</summary>
+        bool PromptAtLogin { get; set; }
+
+        void SetNetworkPath(string stGatewayName, string stDeviceAddress);
     }
 }

@@ -36,6 +36,12 @@ namespace PELTELOR.ElreVia.IECTextEditor
     }
 
     /// <summary>The editor whose keys Enter, Tab and Escape may be left to the dialog, with its key events.</summary>
+    /// <summary>The editor that tells when its text changes.</summary>
+    public interface ISingleLineIECTextEditor3 : ISingleLineIECTextEditor
+    {
+        event System.EventHandler TextChanged;
+    }
+
     public interface ISingleLineIECTextEditor6 : ISingleLineIECTextEditor
     {
         bool AcceptsEnter { get; set; }

@@ -8,7 +8,7 @@ using PELTELOR.ElreVia.InputAssistant;
 namespace PELTELOR.ElreVia.IECTextEditor
 {
     [TypeGuid("{CAA263F7-7301-49c4-8777-36D1300AFBB5}")]
-    public class SingleLineIECTextEditor : ISingleLineIECTextEditor6, ISingleLineIECTextEditor2
+    public class SingleLineIECTextEditor : ISingleLineIECTextEditor6, ISingleLineIECTextEditor2, ISingleLineIECTextEditor3
     {
         private readonly TextBox _textBox = new TextBox();
         private UserInputCallback _userInputCallback;
@@ -16,10 +16,13 @@ namespace PELTELOR.ElreVia.IECTextEditor
         public SingleLineIECTextEditor()
         {
             _textBox.KeyDown += (s, e) => { if (KeyDown != null) KeyDown(this, e); };
+            _textBox.TextChanged += (s, e) => { if (TextChanged != null) TextChanged(this, e); };
             _textBox.KeyPress += (s, e) => { if (_userInputCallback != null && _userInputCallback(e.KeyChar == '\r' ? '\n' : e.KeyChar)) e.Handled = true; };
         }
 
         public Control Control { get { return _textBox; } }
+
+        public event System.EventHandler TextChanged;
 
         public string Text
         {

@@ -5,5 +5,7 @@ namespace PELTELOR.ElreVia.InterfaceObject
 {
     public interface IInterfaceObject : IObject
     {
+        /// <summary>The declaration part.</summary>
+        PELTELOR.ElreVia.VarDeclObject.IVarDeclObject Interface { get; }
     }
 }

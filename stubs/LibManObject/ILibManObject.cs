@@ -75,7 +75,11 @@ namespace PELTELOR.ElreVia.LibManObject
         new bool SystemLibrary { get; set; }
     }
 
-    public interface IExtendedLibManItemAttributes3 : IExtendedLibManItemAttributes2 { }
+    public interface IExtendedLibManItemAttributes3 : IExtendedLibManItemAttributes2
+    {
+        /// <summary>All of the library's content is linked, called or not.</summary>
+        bool LinkAllContent { get; set; }
+    }
 
     public interface ILibManObject2 : ILibManObject
     {

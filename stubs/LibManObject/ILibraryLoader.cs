@@ -8,6 +8,9 @@ namespace PELTELOR.ElreVia.LibManObject
     {
         /// <summary>Puts the library of the display name into the library manager of the application.</summary>
         void LoadLibrary(string stDisplayName, int nProjectHandle, Guid applicationObjectGuid, bool bSystemLibrary);
+
+        /// <summary>Puts the system library of the display name into the library manager of the application.</summary>
+        void LoadSystemLibrary(string stDisplayName, int nProjectHandle, Guid applicationObjectGuid);
     }
 
     public interface ILibraryLoader2 : ILibraryLoader

@@ -10,7 +10,8 @@ namespace PELTELOR.ElreVia.NWLObject
         FBD,
         LADDER,
         IL,
-        Ld = LADDER
+        Ld = LADDER,
+        IEC61131_3 = LADDER
     }
 
     public enum TypeHandlingMode

@@ -6,7 +6,12 @@ namespace PELTELOR.ElreVia.NWLObject
     public enum OperandPosition : long
     {
         opp_text = 0,
-        opp_comment = 7L << 44
+        opp_comment = 7L << 44,
+        // The places of an operand in a box that the LD import (part 002) tells apart.
+        None = -1L,
+        BoxInput = 1L << 50,
+        BoxOutput = 2L << 50,
+        BoxInstance = 3L << 50
     }
 
     public enum NetworkPosition : long

@@ -2,7 +2,8 @@
 // script driver of part 142 for its logins). Its batch arguments: the application as
 // "<device>.<application>", then options (online-change=try|force|never, delete-old-apps,
 // stay-logged-in, omit-result-dialog). It logs in to the application through the online manager
-// (153) and downloads it where the device does not have it (or, online change refused, has other code).
+// (153) and downloads it where the device does not have it (creating it there first) or, online change
+// refused, has other code.
 using System;
 using System.Drawing;
 using System.Linq;
@@ -57,10 +58,11 @@ namespace PELTELOR.ElreVia.OnlineCommands
                     application.Download(false);
                 return;
             }
-            // The device lacks the application: it is downloaded, then logged in to.
-            application.Download(false);
-            if (!application.IsLoggedIn && !application.Login(false))
+            // The device lacks the application: it is created there, logged in to, and downloaded.
+            ((IOnlineApplication15)application).CreateAppOnDevice(null);
+            if (!application.Login(false))
                 throw new InvalidOperationException("The device refused the login to " + arguments[0] + ".");
+            application.Download(false);
         }
 
         /// <summary>The application of the primary project whose device-prefixed name ("PLC.Application") is given.</summary>

@@ -44,11 +44,13 @@ namespace PELTELOR.ElreVia.PLCopenXML
         int ProjectHandle { get; }
         Guid ObjectGuid { get; }
         bool MarkedForExport { get; set; }
+        PLCopenXMLObjectType Type { get; }
     }
 
     /// <summary>An object read from a PLCopenXML file, with its subtree.</summary>
     public interface IPLCopenXMLImportObject
     {
+        IPLCopenXMLImportObject Parent { get; }
         IPLCopenXMLImportObject[] Children { get; }
         string Name { get; }
         bool AcceptsParentObject(IObject obj);
@@ -57,6 +59,7 @@ namespace PELTELOR.ElreVia.PLCopenXML
     public interface IPLCopenXMLFile
     {
         IPLCopenXMLImportObject[] Objects { get; }
+        IPLCopenXMLContentHeader ContentHeader { get; }
     }
 
     public interface IPLCopenXMLExportSettings
@@ -91,5 +94,79 @@ namespace PELTELOR.ElreVia.PLCopenXML
     public interface IPLCopenXMLImportService2 : IPLCopenXMLImportService
     {
         void Import(int nProjectHandle, Guid parentObjectGuid, IPLCopenXMLFile file, IEnumerable<IPLCopenXMLImportObject> objects, bool bImportContentHeader, bool bImportFolderStructure, IPLCopenXMLImportReporter reporter);
+    }
+}
+
+namespace PELTELOR.ElreVia.PLCopenXML
+{
+    public interface IPLCopenXMLImportSettings
+    {
+        bool ImportFolderStructure { get; set; }
+        bool ImportContentHeader { get; set; }
+    }
+
+    public interface IPLCopenXMLImportService3 : IPLCopenXMLImportService2
+    {
+        IPLCopenXMLImportSettings CreateImportSettings();
+        void Import(int projectHandle, Guid parentObjectGuid, IPLCopenXMLFile file, IEnumerable<IPLCopenXMLImportObject> objects, IPLCopenXMLImportSettings settings, IPLCopenXMLImportReporter reporter);
+    }
+
+    /// <summary>The fileHeader of a PLCopenXML file.</summary>
+    public interface IPLCopenXMLFileHeader
+    {
+        string CompanyName { get; }
+        string CompanyURL { get; }
+        string ProductName { get; }
+        string ProductVersion { get; }
+        string ProductRelease { get; }
+        DateTime CreationDateTime { get; }
+        string ContentDescription { get; }
+    }
+
+    /// <summary>The contentHeader of a PLCopenXML file.</summary>
+    public interface IPLCopenXMLContentHeader
+    {
+        string Name { get; }
+        string Version { get; }
+        DateTime? ModificationDateTime { get; }
+        string Organization { get; }
+        string Author { get; }
+        string Language { get; }
+        string Comment { get; }
+    }
+
+    public interface IPLCopenXMLContentHeader2 : IPLCopenXMLContentHeader
+    {
+        IData[] AddData { get; }
+    }
+
+    /// <summary>A file with project-level add data.</summary>
+    public interface IPLCopenXMLFile3 : IPLCopenXMLFile2
+    {
+    }
+
+    public interface IPLCopenXMLFile2 : IPLCopenXMLFile
+    {
+        IPLCopenXMLFileHeader FileHeader { get; }
+        IData[] AddData { get; }
+        string GetDataElement(string stName);
+    }
+
+    /// <summary>A configuration (device) read from a file, imported through the device model's importer.</summary>
+    public interface IPLCopenXMLConfigImportObject : IPLCopenXMLImportObject
+    {
+        IPLCopenDeviceImporter PLCopenDeviceImporter { get; }
+    }
+
+    /// <summary>The device model's importer of one configuration's device data.</summary>
+    public interface IPLCopenDeviceImporter
+    {
+        bool AcceptsParentObject(IObject parentObject);
+        Guid Import(int nProjectHandle, Guid parentObjectGuid, IPLCopenXMLImportReporter reporter);
+    }
+
+    public interface IPLCopenDeviceImporterFactory
+    {
+        IPLCopenDeviceImporter CreateImporter(IPLCopenXMLConfigImportObject configuration, int nIndex, System.Xml.XmlNode deviceData);
     }
 }

@@ -52,6 +52,7 @@ PELTELOR.ElreVia.TaskConfigObject
 PELTELOR.ElreVia.TaskObject
 PELTELOR.ElreVia.TaskConfigUtilities
 PELTELOR.ElreVia.DefaultGatewayClient
+PELTELOR.ElreVia.ResourceEditor
 PELTELOR.ElreVia.ScriptDriverOnline
 PELTELOR.ElreVia.FindReplace
 PELTELOR.ElreVia.CrossReferenceView
@@ -63,6 +64,7 @@ PELTELOR.ElreVia.TransitionObject
 PELTELOR.ElreVia.TransitionEditor
 PELTELOR.ElreVia.CommonUtility.GenericValue
 PELTELOR.ElreVia.SFCObject
+PELTELOR.ElreVia.SFCEditor
 PELTELOR.ElreVia.STEditor
 PELTELOR.ElreVia.PropertyEditor
 PELTELOR.ElreVia.SmartCodingOptions
@@ -89,3 +91,12 @@ PELTELOR.ElreVia.ScriptDriverLibManObject
 PELTELOR.ElreVia.ItemSelectionEditor
 PELTELOR.ElreVia.UserManagementUI
 PELTELOR.ElreVia.ProjectCompare
+PELTELOR.ElreVia.CommonIcons
+PELTELOR.ElreVia.UnitConversionObject
+PELTELOR.ElreVia.UnitConversionEditor
+PELTELOR.ElreVia.TextList
+PELTELOR.ElreVia.RecipeManObject
+PELTELOR.ElreVia.CAMObject
+PELTELOR.ElreVia.CAMEditor
+PELTELOR.ElreVia.PLCopenXML
+PELTELOR.ElreVia.OnlineHelp

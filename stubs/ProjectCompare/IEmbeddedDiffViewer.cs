@@ -22,7 +22,15 @@ namespace PELTELOR.ElreVia.ProjectCompare
         Folder = 64,
         AccessRights = 128,
         DifferentContent = 256,
-        MoveChange = 512
+        MoveChange = 512,
+        Addition = Added,
+        Deletion = Deleted,
+        Change = Changed,
+        Same = Nothing,
+        Inserted = Nothing,
+        Removed = Deleted,
+        AddedRight = Added,
+        DeletedRight = Deleted
     }
 
     /// <summary>Whether a difference is taken over (in a project: its content, folder, access rights, properties).</summary>
@@ -37,7 +45,13 @@ namespace PELTELOR.ElreVia.ProjectCompare
         Properties = 8,
         Accepted = Content | Folder | AccessRights | Properties,
         Rejected = 16,
-        Nothing = 32
+        Nothing = 32,
+        AcceptLeft = Neutral,
+        Left = Neutral,
+        Unselected = Neutral,
+        AcceptRight = Accepted,
+        Right = Accepted,
+        Selected = Accepted
     }
 
     /// <summary>How a viewer shows the differences.</summary>

@@ -14,6 +14,8 @@ namespace PELTELOR.ElreVia.PropertyObject
 
     public interface IInterfacePropertyObject : IObject
     {
+        /// <summary>The declaration part.</summary>
+        IVarDeclObject Interface { get; set; }
     }
 
     public interface IPropertyAccessorObject : IObject

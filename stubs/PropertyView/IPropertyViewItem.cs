@@ -4,7 +4,8 @@ namespace PELTELOR.ElreVia.PropertyView
     public enum PropertyViewAccess
     {
         ReadOnly,
-        ReadWrite
+        ReadWrite,
+        Read = ReadOnly
     }
 
     public enum PropertyViewType
@@ -14,7 +15,11 @@ namespace PELTELOR.ElreVia.PropertyView
         TextWithAssist,
         MultiLineText,
         Bool,
-        Enum
+        Enum,
+        /// <summary>A floating point number (the CAM editor's point values).</summary>
+        Real,
+        /// <summary>A choice from the item's object wrapper's list.</summary>
+        List
     }
 
     public interface IPropertyViewItem

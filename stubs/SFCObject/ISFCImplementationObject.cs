@@ -11,6 +11,9 @@ namespace PELTELOR.ElreVia.SFCObject
     {
         ISFCSegment Root { get; }
 
+        /// <summary>Adds the chart's default attribute categories and attributes (before a chart is read into it).</summary>
+        void AddCategoriesAndAttributes();
+
         long IDVOID { get; }
 
         ISFCItem FindItem(long nId);

@@ -26,6 +26,8 @@ namespace PELTELOR.ElreVia.SFCObject
     public interface ISFCAttributeContainer
     {
         ISFCAttribute[] Attributes { get; }
+
+        ISFCAttribute GetAttribute(Guid guidAttribute);
     }
 
     public interface ISFCElement : ISFCItem, ISFCAttributeContainer

@@ -1,4 +1,4 @@
-// Part of the stand-in for the platform: loads bitmaps embedded in a part's assembly.
+// Part of the stand-in for the platform: loads bitmaps and icons embedded in a part's assembly.
 using System;
 using System.Drawing;
 using System.IO;
@@ -7,6 +7,17 @@ namespace PELTELOR.ElreVia.Utilities
 {
     public static class ResourceHelper
     {
+        /// <summary>The icon of the manifest resource, or null where the assembly has none.</summary>
+        public static Icon LoadIcon(Type type, string stResourceName)
+        {
+            using (Stream stream = type.Assembly.GetManifestResourceStream(stResourceName))
+            {
+                if (stream == null)
+                    return null;
+                return new Icon(stream);
+            }
+        }
+
         /// <summary>
         /// The bitmap of the manifest resource, or null where the assembly has none. The colour of
         /// the pixel at transparentPixel becomes transparent.

@@ -37,6 +37,10 @@ namespace PELTELOR.ElreVia.VisualElemRepository
     public interface IVisualElementRepository3 : IVisualElementRepository2
     {
         void InstallElementInExtension(IRepositorySource repository, string stProfileNameToLink, string stCompany, string stExtension, string stVersion, string stLibrary, string stMainLibrary, string stElementPouName);
+        /// <summary>The folder of an installed extension (the package engine's visualization extension items).</summary>
+        string GetExtensionDirectory(string stRepository, string stCompany, string stExtension, string stVersion);
+        void InstallExtensionFromPackage(string stRepository, string stCompany, string stExtension, string stVersion, string stTempFolder);
+        void UninstallExtensionFromPackage(string stRepository, string stCompany, string stExtension, string stVersion);
     }
 
     public interface IVisualElementRepository4 : IVisualElementRepository3

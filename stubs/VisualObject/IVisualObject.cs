@@ -9,6 +9,9 @@ namespace PELTELOR.ElreVia.VisualObject
     {
         /// <summary>The declaration of the visualization's interface variables.</summary>
         ITextDocument Interface { get; }
+
+        /// <summary>The visual elements of the visualization.</summary>
+        PELTELOR.ElreVia.VisualElem.IVisualElemList VisualElemList { get; }
     }
 
     /// <summary>The visual property of a visualization's object.</summary>

@@ -9,6 +9,10 @@ namespace PELTELOR.ElreVia.VisualStyles
         IRepositorySourceCollection Sources { get; }
         IVisualizationStyle InstallVisualizationStyle(IRepositorySource repository, string stFile);
         void UninstallVisualizationStyle(IRepositorySource repository, string stDisplayName);
+        void UninstallVisualizationStyle(IRepositorySource repository, IVisualizationStyle style);
+        IVisualizationStyle FindStyle(string stDisplayName, IRepositorySource repository);
+        /// <summary>The style in a style file, not installed.</summary>
+        IVisualizationStyle CreateVisualizationStyle(string stFile);
     }
 
     /// <summary>The repository locations, in their search order.</summary>
@@ -17,15 +21,25 @@ namespace PELTELOR.ElreVia.VisualStyles
         IRepositorySource AddRepositorySource(string stName, string stRootfolder, bool bInternal);
         void RemoveRepositorySource(IRepositorySource src, bool bDestroy);
         void MoveRepositorySource(IRepositorySource src, int iNewIndex);
+        IRepositorySource this[int nIndex] { get; }
     }
 
     public interface IRepositorySource
     {
         string Name { get; }
+        /// <summary>The file of an installed style in this location.</summary>
+        string GetFilePath(IVisualizationStyleIdentification ident);
     }
 
     /// <summary>An installed visualization style.</summary>
     public interface IVisualizationStyle
     {
+        IVisualizationStyleIdentification Identification { get; }
+    }
+
+    /// <summary>What names a visualization style.</summary>
+    public interface IVisualizationStyleIdentification
+    {
+        string DisplayName { get; }
     }
 }

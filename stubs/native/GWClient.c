@@ -10,7 +10,7 @@
  * (id and length as multi-byte numbers, 7 bits a byte; ids with bit 0x80 hold other tags). The device
  * reports the byte order "big endian": 153 then writes the numbers of the request header low byte
  * first and those in the tags high byte first, and reads every number of a reply low byte first. Its state is kept in memory: the device login, the applications with their
- * state and their data areas (values). Each request is answered by a handler of the table `s_handlers`
+ * state, their data areas (values, written, forced and read by area and offset) and their breakpoints. Each request is answered by a handler of the table `s_handlers`
  * at the end; a request without one gets the "service not supported" tag. */
 #include <arpa/inet.h>
 #include <ifaddrs.h>
@@ -538,11 +538,14 @@ enum
     E_INVALID_SESSION = 28, E_VERSION_MISMATCH = 31, E_TYPE_MISMATCH = 32, E_ID_MISMATCH = 33
 };
 
-/* The application states as 153 numbers them (stubs/Core/Online ApplicationState). */
-enum { APP_STOP = 4, APP_RUN = 5 };
+/* The application states as 153 numbers them (stubs/Core/Online ApplicationState): stopped, running,
+ * halted at a breakpoint. */
+enum { APP_STOP = 4, APP_RUN = 5, APP_HALT = 11 };
 
 #define MAX_APPS 8
 #define AREA_SIZE 4096
+#define MAX_AREAS 4
+#define MAX_FORCES 32
 
 typedef struct
 {
@@ -550,7 +553,11 @@ typedef struct
     uint32_t session;          /* the application's login, 0 where logged out */
     uint8_t code_id[16], data_id[16];
     uint32_t state, op_state;
-    uint8_t data[AREA_SIZE];   /* the values of the application's variables */
+    uint8_t data[MAX_AREAS][AREA_SIZE];   /* the values of the application's variables, by data area */
+    int nforces;               /* the forced values: where, and the value they keep */
+    struct { uint16_t area; uint32_t offset, size; uint8_t value[8]; } forces[MAX_FORCES];
+    int nbreakpoints;          /* the breakpoints set: their code positions */
+    struct { uint16_t area; uint32_t offset; } breakpoints[32];
 } app_t;
 
 static struct
@@ -569,6 +576,9 @@ static app_t *find_app(const char *name)
 }
 
 /* ---- The handlers: one a command group and command. */
+
+/* The tag of a request's error (the result code of the whole request). */
+#define TAG_ERROR 0xFF7F
 
 typedef struct
 {
@@ -655,6 +665,342 @@ static void app_login(const request *rq, reply *rp)
     end_tag(rp, t);
 }
 
+/* The application of a session. */
+static app_t *find_session(uint32_t session)
+{
+    for (int i = 0; i < MAX_APPS; i++)
+        if (s_state.apps[i] && session && s_state.apps[i]->session == session)
+            return s_state.apps[i];
+    return NULL;
+}
+
+/* The session (tag 17) of a request's node 129, as most application commands send it. */
+static app_t *request_app(const request *rq)
+{
+    span session = find_tag(find_tag(rq->content, 129), 17);
+    return session.p ? find_session(get_u32(&session)) : NULL;
+}
+
+/* Application 2/3: creates the (empty, stopped) application of the name (node 129, tag 16). */
+static void app_create(const request *rq, reply *rp)
+{
+    char name[64];
+    get_string(find_tag(find_tag(rq->content, 129), 16), name, sizeof name);
+    uint16_t error = E_OK;
+    if (!name[0])
+        error = E_PARAMETER;
+    else if (find_app(name))
+        error = E_DUPLICATE;
+    else
+    {
+        int i = 0;
+        while (i < MAX_APPS && s_state.apps[i])
+            i++;
+        if (i == MAX_APPS)
+            error = E_FAILED;
+        else
+        {
+            s_state.apps[i] = calloc(1, sizeof(app_t));
+            strcpy(s_state.apps[i]->name, name);
+            s_state.apps[i]->state = APP_STOP;
+        }
+    }
+    put_u16_tag(rp, 1, error);
+}
+
+/* Application 2/5: the download (tag 71: the session, flags, and in the first telegram the code and
+ * data ids). The first telegram of a download starts the application anew: stopped, values zero, nothing
+ * forced, no breakpoints. */
+static void app_download(const request *rq, reply *rp)
+{
+    span prepare = find_tag(rq->content, 71);
+    app_t *app = find_session(get_u32(&prepare));
+    uint16_t flags = (uint16_t)get_number(&prepare, 2, 1);
+    get_number(&prepare, 2, 1);
+    if (!app)
+    {
+        uint32_t t = begin_tag(rp, 72); /* the count of errors, then the errors */
+        put_u16(rp, 1);
+        put_u16(rp, E_INVALID_SESSION);
+        end_tag(rp, t);
+        return;
+    }
+    if (!(flags & 1) && prepare.end - prepare.p >= 32)
+    {
+        memcpy(app->code_id, prepare.p, 16);
+        memcpy(app->data_id, prepare.p + 16, 16);
+        memset(app->data, 0, sizeof app->data);
+        app->nforces = app->nbreakpoints = 0;
+        app->state = APP_STOP;
+    }
+}
+
+/* Application 2/2: the logout of the application's session (tag 0). */
+static void app_logout(const request *rq, reply *rp)
+{
+    span session = find_tag(rq->content, 0);
+    app_t *app = session.p ? find_session(get_u32(&session)) : NULL;
+    if (app)
+        app->session = 0;
+    put_u16_tag(rp, 1, app ? E_OK : E_INVALID_SESSION);
+}
+
+/* Application 2/16 and 2/17: start and stop (tag 117 the result). */
+static void app_set_state(const request *rq, reply *rp, uint32_t state)
+{
+    app_t *app = request_app(rq);
+    if (app)
+        app->state = state;
+    put_u16_tag(rp, 117, app ? E_OK : E_INVALID_SESSION);
+}
+
+static void app_start(const request *rq, reply *rp)
+{
+    app_set_state(rq, rp, APP_RUN);
+}
+
+static void app_stop(const request *rq, reply *rp)
+{
+    app_set_state(rq, rp, APP_STOP);
+}
+
+/* Application 2/20: the state of the application of the session (node 129, tag 16): node 130 with the
+ * result, the application state and the operating state (tag 19), and where it is halted its position
+ * (tag 20: area, offset). A running application that has breakpoints halts at the first of them in its
+ * code (the stand-in runs no code, so it gets there at once). */
+static void app_status(const request *rq, reply *rp)
+{
+    span session = find_tag(find_tag(rq->content, 129), 16);
+    app_t *app = find_session(get_u32(&session));
+    int halt = -1;
+    if (app && (app->state == APP_RUN || app->state == APP_HALT))
+    {
+        for (int i = 0; i < app->nbreakpoints; i++)
+            if (halt < 0 || app->breakpoints[i].area < app->breakpoints[halt].area
+                || (app->breakpoints[i].area == app->breakpoints[halt].area && app->breakpoints[i].offset < app->breakpoints[halt].offset))
+                halt = i;
+        app->state = halt < 0 ? APP_RUN : APP_HALT;
+    }
+    uint32_t t = begin_tag(rp, 130);
+    uint32_t r = begin_tag(rp, 19);
+    put_u16(rp, app ? E_OK : E_INVALID_SESSION);
+    if (app)
+    {
+        put_u32(rp, app->state);
+        put_u32(rp, app->nforces ? 1u : 0u); /* operating state: 1 where values are forced */
+    }
+    end_tag(rp, r);
+    if (halt >= 0)
+    {
+        uint32_t p = begin_tag(rp, 20);
+        put_u16(rp, app->breakpoints[halt].area);
+        put_u32(rp, app->breakpoints[halt].offset);
+        end_tag(rp, p);
+    }
+    end_tag(rp, t);
+}
+
+/* The breakpoint of the request (node 129, tag 18: area, then for a set the count of successors and
+ * whether it is temporary, then the offset), its index in the application's list or -1. */
+static int request_breakpoint(app_t *app, const request *rq, int set, uint16_t *area, uint32_t *offset)
+{
+    span position = find_tag(find_tag(rq->content, 129), 18);
+    *area = (uint16_t)get_number(&position, 2, 1);
+    if (set)
+    {
+        get_number(&position, 2, 1);
+        get_u32(&position);
+    }
+    *offset = get_u32(&position);
+    for (int i = 0; app && i < app->nbreakpoints; i++)
+        if (app->breakpoints[i].area == *area && app->breakpoints[i].offset == *offset)
+            return i;
+    return -1;
+}
+
+/* Application 2/19: sets a breakpoint (the tag of the request's error tells where it can't be). */
+static void app_set_breakpoint(const request *rq, reply *rp)
+{
+    app_t *app = request_app(rq);
+    uint16_t area;
+    uint32_t offset;
+    int i = request_breakpoint(app, rq, 1, &area, &offset);
+    if (!app)
+        put_u16_tag(rp, TAG_ERROR, E_INVALID_SESSION);
+    else if (i < 0 && app->nbreakpoints == (int)(sizeof app->breakpoints / sizeof app->breakpoints[0]))
+        put_u16_tag(rp, TAG_ERROR, E_FAILED);
+    else if (i < 0)
+    {
+        app->breakpoints[app->nbreakpoints].area = area;
+        app->breakpoints[app->nbreakpoints++].offset = offset;
+    }
+}
+
+/* Application 2/21: deletes a breakpoint; halted there, the application runs on. */
+static void app_delete_breakpoint(const request *rq, reply *rp)
+{
+    app_t *app = request_app(rq);
+    uint16_t area;
+    uint32_t offset;
+    int i = request_breakpoint(app, rq, 0, &area, &offset);
+    if (!app)
+        put_u16_tag(rp, TAG_ERROR, E_INVALID_SESSION);
+    else if (i >= 0)
+    {
+        app->breakpoints[i] = app->breakpoints[--app->nbreakpoints];
+        if (app->state == APP_HALT)
+            app->state = APP_RUN;
+    }
+}
+
+/* Application 2/32: releases the forced values (they keep their last value); tag 0 tells it is done. */
+static void app_release_forces(const request *rq, reply *rp)
+{
+    app_t *app = request_app(rq);
+    if (!app)
+    {
+        put_u16_tag(rp, 1, E_INVALID_SESSION);
+        return;
+    }
+    app->nforces = 0;
+    put_u16_tag(rp, 0, E_OK);
+}
+
+/* Application 2/33: the forced values of the application of the session (node 129, tag 17: the session,
+ * the data id, the index to start at): node 129 with the result (tag 1) and each forced value (tag 17:
+ * area, offset, size, its bytes). */
+static void app_force_list(const request *rq, reply *rp)
+{
+    span request_tag = find_tag(find_tag(rq->content, 129), 17);
+    app_t *app = request_tag.p ? find_session(get_u32(&request_tag)) : NULL;
+    if (request_tag.end - request_tag.p >= 16)
+        request_tag.p += 16; /* the data id */
+    uint32_t first = get_u32(&request_tag);
+    uint32_t t = begin_tag(rp, 129);
+    put_u16_tag(rp, 1, app ? E_OK : E_INVALID_SESSION);
+    for (int f = (int)first; app && f < app->nforces; f++)
+    {
+        uint32_t v = begin_tag(rp, 17);
+        put_u16(rp, app->forces[f].area);
+        put_u32(rp, app->forces[f].offset);
+        put_u16(rp, (uint16_t)app->forces[f].size);
+        put(rp, app->data[app->forces[f].area] + app->forces[f].offset, app->forces[f].size);
+        end_tag(rp, v);
+    }
+    end_tag(rp, t);
+}
+
+/* The bytes of an area of the application at the offset, NULL where they lie outside the areas. */
+static uint8_t *app_bytes(app_t *app, uint32_t area, uint32_t offset, uint32_t size)
+{
+    if (area >= MAX_AREAS || offset > AREA_SIZE || size > AREA_SIZE - offset)
+        return NULL;
+    return app->data[area] + offset;
+}
+
+/* The application of a monitoring request: its container (tag 142) starts with the application header
+ * (tag 141: the session and the data id). */
+static app_t *monitoring_app(const request *rq, span *container)
+{
+    *container = find_tag(rq->content, 142);
+    span header = find_tag(*container, 141);
+    return header.p ? find_session(get_u32(&header)) : NULL;
+}
+
+/* Monitoring 3/1: the values of the variables read (tags 139: area, offset, size, variable id), in tag 1
+ * as each variable's id followed by its bytes. */
+static void monitoring_read(const request *rq, reply *rp)
+{
+    span container, content;
+    uint32_t id;
+    app_t *app = monitoring_app(rq, &container);
+    if (!app)
+    {
+        put_u16_tag(rp, TAG_ERROR, E_INVALID_SESSION);
+        return;
+    }
+    uint32_t t = begin_tag(rp, 1);
+    while (next_tag(&container, &id, &content))
+    {
+        if (id != 139)
+            continue;
+        uint32_t area = get_number(&content, 2, 1), offset = get_u32(&content), size = get_number(&content, 2, 1);
+        uint16_t var = (uint16_t)get_number(&content, 2, 1);
+        uint8_t *bytes = app_bytes(app, area, offset, size);
+        if (!bytes)
+        {
+            /* The id with its top bit set: the first of the variable's bytes is the error. */
+            uint8_t value[1] = { E_PARAMETER };
+            put_u16(rp, (uint16_t)(var | 0x8000));
+            for (uint32_t i = 0; i < size; i++)
+            {
+                put(rp, value, 1);
+                value[0] = 0;
+            }
+            continue;
+        }
+        put_u16(rp, var);
+        put(rp, bytes, size);
+    }
+    end_tag(rp, t);
+}
+
+/* Monitoring 3/2 and 3/3: writes the values (tags 139: [force flags,] area, offset, size, bytes). A force
+ * (flags 0xFFFF) writes the value and keeps it forced; an unforce (0) releases it, an unforce and restore
+ * (1) also puts back the value from before the force. */
+static void monitoring_write_values(const request *rq, reply *rp, int force)
+{
+    span container, content;
+    uint32_t id;
+    app_t *app = monitoring_app(rq, &container);
+    if (!app)
+    {
+        put_u16_tag(rp, TAG_ERROR, E_INVALID_SESSION);
+        return;
+    }
+    while (next_tag(&container, &id, &content))
+    {
+        if (id != 139)
+            continue;
+        uint32_t flags = force ? get_number(&content, 2, 1) : 0xFFFF;
+        uint32_t area = get_number(&content, 2, 1), offset = get_u32(&content), size = get_number(&content, 2, 1);
+        uint8_t *bytes = app_bytes(app, area, offset, size);
+        if (!bytes || size > (uint32_t)(content.end - content.p))
+            continue;
+        int f = 0;
+        while (f < app->nforces && !(app->forces[f].area == area && app->forces[f].offset == offset))
+            f++;
+        if (force && flags != 0xFFFF)
+        {
+            if (f == app->nforces)
+                continue;
+            if (flags == 1 && app->forces[f].size <= sizeof app->forces[f].value)
+                memcpy(bytes, app->forces[f].value, app->forces[f].size);
+            app->forces[f] = app->forces[--app->nforces];
+            continue;
+        }
+        if (force && f == app->nforces && app->nforces < MAX_FORCES)
+        {
+            app->forces[f].area = (uint16_t)area;
+            app->forces[f].offset = offset;
+            app->forces[f].size = size;
+            memcpy(app->forces[f].value, bytes, size < sizeof app->forces[f].value ? size : sizeof app->forces[f].value);
+            app->nforces++;
+        }
+        memcpy(bytes, content.p, size);
+    }
+}
+
+static void monitoring_write(const request *rq, reply *rp)
+{
+    monitoring_write_values(rq, rp, 0);
+}
+
+static void monitoring_force(const request *rq, reply *rp)
+{
+    monitoring_write_values(rq, rp, 1);
+}
+
 static const struct
 {
     uint16_t group, cmd;
@@ -664,7 +1010,20 @@ static const struct
     { 1, 2, device_login },
     { 1, 3, device_logout },
     { 2, 1, app_login },
+    { 2, 2, app_logout },
+    { 2, 3, app_create },
+    { 2, 5, app_download },
+    { 2, 16, app_start },
+    { 2, 17, app_stop },
+    { 2, 19, app_set_breakpoint },
+    { 2, 20, app_status },
+    { 2, 21, app_delete_breakpoint },
     { 2, 24, app_list },
+    { 2, 32, app_release_forces },
+    { 2, 33, app_force_list },
+    { 3, 1, monitoring_read },
+    { 3, 2, monitoring_write },
+    { 3, 3, monitoring_force },
 };
 
 /* ---- Sending a request: answered at once into the caller's reply buffer. */

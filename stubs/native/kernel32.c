@@ -70,3 +70,59 @@ void *LoadLibrary(const char *path)
         return NULL;
     return dlopen(mapped, RTLD_NOW);
 }
+
+/* The address of a function of a library that LoadLibrary loaded, or 0 (part 035). */
+void *GetProcAddress(void *module, const char *name)
+{
+    return dlsym(module, name);
+}
+
+int FreeLibrary(void *module)
+{
+    return dlclose(module) == 0;
+}
+
+/* The final path of an open file (its handle is the file descriptor here); the return is its length,
+ * or the size needed where the buffer is short, or 0 on an error. */
+unsigned int GetFinalPathNameByHandleA(long handle, char *path, unsigned int buffer_size, unsigned int flags)
+{
+    char link[64], target[PATH_MAX];
+    (void)flags;
+    snprintf(link, sizeof link, "/proc/self/fd/%ld", handle);
+    ssize_t len = readlink(link, target, sizeof target - 1);
+    if (len < 0)
+        return 0;
+    if ((unsigned int)len + 1 > buffer_size)
+        return (unsigned int)len + 1;
+    memcpy(path, target, (size_t)len);
+    path[len] = 0;
+    return (unsigned int)len;
+}
+
+/* The window of the process's console: its console is the inherited standard streams, which have no
+ * window of their own, so there is none (0) (part 113). */
+void *GetConsoleWindow(void)
+{
+    return NULL;
+}
+
+/* The kind of drive of a root folder (part 063), from the file system it lies on: 1 where it can't be
+ * read, 4 on a network file system, 5 on a CD, 6 in memory (tmpfs, ramfs), else 3 (fixed). */
+#include <sys/vfs.h>
+unsigned int GetDriveType(const char *root_path_name)
+{
+    struct statfs fs;
+    if (statfs(root_path_name ? root_path_name : ".", &fs) != 0)
+        return 1;
+    switch ((unsigned long)fs.f_type)
+    {
+    case 0x6969UL: case 0x517BUL: case 0xFF534D42UL: case 0xFE534D42UL:
+        return 4;
+    case 0x9660UL:
+        return 5;
+    case 0x01021994UL: case 0x858458F6UL:
+        return 6;
+    default:
+        return 3;
+    }
+}

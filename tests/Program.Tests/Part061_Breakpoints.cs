@@ -7,6 +7,8 @@ using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Online;
 using PELTELOR.ElreVia.Core.Views;
+using PELTELOR.ElreVia.OnlineManager;
+using PELTELOR.ElreVia.ScriptEngine;
 using Xunit;
 
 namespace Program.Tests
@@ -65,6 +67,56 @@ namespace Program.Tests
             Assert.Same(dialog.Breakpoint, set);
             Assert.Equal(pou, set.ObjectGuid);
             Assert.Equal(new[] { "Task" }, set.Tasks);
+        }
+
+        /// <summary>Logs in to the project's application on the stand-in device behind this machine's gateway,
+        /// as a script does it (the script object `online` of part 142).</summary>
+        static IGateway Login(LanguageObjectProject project)
+        {
+            OnlineManager onlineMgr = (OnlineManager)SystemInstances.OnlineMgr;
+            IGatewayParams parameters = onlineMgr.CreateGatewayParams();
+            parameters[0] = "localhost";
+            IGateway gateway = onlineMgr.AddGateway("Part061 Local", onlineMgr.GetGatewayDrivers()[0].DriverGuid, parameters);
+            string stPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "part061_" + Guid.NewGuid().ToString("N") + ".py");
+            System.IO.File.WriteAllText(stPath, "proj = projects.primary\n" +
+                "proj.find('PLC', True)[0].set_gateway_and_address('" + gateway.GatewayGuid + "', '0001')\n" +
+                "online.create_online_application(proj.find('Application', True)[0]).login(OnlineChangeOption.Never, True)\n");
+            IScriptExecutor executor = ((IScriptEngine)SystemInstances.Get(typeof(IScriptEngine).FullName)).CreateScriptExecutor();
+            executor.LoadDrivers();
+            executor.ExecuteFile(stPath);
+            System.IO.File.Delete(stPath);
+            return gateway;
+        }
+
+        [Fact]
+        public void ABreakpointFromNewBreakpointIsSetOnTheDeviceWhichHaltsThere()
+        {
+            Guid pou = _f.P.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\nx : INT;\nEND_VAR\n");
+            IEditorView editor = _f.Open(pou);
+            EditorFrame.Type(editor.Panes[1], "x := x + 1;");
+            _f.Frame.CloseView(editor);
+            IGateway gateway = Login(_f.P);
+            IOnlineApplication5 application = (IOnlineApplication5)SystemInstances.OnlineMgr.GetApplication(_f.P.Application);
+            try
+            {
+                Assert.True(application.IsLoggedIn);
+                // New Breakpoint, logged in: the breakpoint is set and enabled, which sets it on the device.
+                BreakpointDialog dialog = new BreakpointDialog();
+                dialog.Initialize(new ObjectId(_f.P.Project.Handle, _f.P.Application), null, true);
+                dialog.Show();
+                Field<Button>(dialog, "_okButton").PerformClick();
+                Assert.True(Manager.SetBreakpoint(dialog.Breakpoint));
+                Assert.True(Manager.EnableBreakpoint(dialog.Breakpoint));
+
+                application.Start();
+                Assert.Equal(ApplicationState.Halted, application.ApplicationState);
+                Assert.True(((IBP)dialog.Breakpoint).IsHit);
+            }
+            finally
+            {
+                application.Logout();
+                ((OnlineManager)SystemInstances.OnlineMgr).RemoveGateway(gateway.GatewayGuid);
+            }
         }
     }
 }

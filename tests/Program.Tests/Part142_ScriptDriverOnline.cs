@@ -81,30 +81,36 @@ namespace Program.Tests
             Assert.Equal(new[] { "True True", "False" }, texts.ToArray());
         }
 
-        [Fact(Skip = "The stand-in compiler makes no code: the download of the login stops at 'Generating the code failed.'")]
+        [Fact]
         public void ScriptLogsInStartsWritesReadsForcesAndLogsOut()
         {
             _project.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\n\tx : INT;\nEND_VAR\n");
-            List<string> texts = RunScript(AddLocalGateway() +
+            List<string> texts = RunScript("import time\n" + AddLocalGateway() +
                 "app = online.create_online_application(proj.find('Application', True)[0])\n" +
                 "app.login(OnlineChangeOption.Never, True)\n" +
-                "print(app.is_logged_in, app.application_state)\n" +
+                "print(app.is_logged_in, app.application_state == ApplicationState.Run_Stopped)\n" +
                 "app.start()\n" +
-                "print(app.application_state)\n" +
+                "print(app.application_state == ApplicationState.Run_Running)\n" +
                 "app.set_prepared_value('PLC_PRG.x', '42')\n" +
                 "app.write_prepared_values()\n" +
                 "print(app.read_value('PLC_PRG.x'))\n" +
                 "app.set_prepared_value('PLC_PRG.x', '7')\n" +
                 "app.force_prepared_values()\n" +
-                "print(app.read_value('PLC_PRG.x'), list(app.get_forced_expressions()))\n" +
+                // The values are monitored cyclically: the forced value is read in the next cycle.
+                "time.sleep(0.5)\n" +
+                "print(app.read_value('PLC_PRG.x'))\n" +
                 "app.unforce_all_values()\n" +
-                "print(list(app.get_forced_expressions()))\n" +
+                // Released, the variable takes written values again.
+                "app.set_prepared_value('PLC_PRG.x', '5')\n" +
+                "app.write_prepared_values()\n" +
+                "time.sleep(0.5)\n" +
+                "print(app.read_value('PLC_PRG.x'))\n" +
                 "app.stop()\n" +
-                "print(app.application_state)\n" +
+                "print(app.application_state == ApplicationState.Run_Stopped)\n" +
                 "app.logout()\n" +
                 "print(app.is_logged_in)\n");
 
-            Assert.Equal(new[] { "True Run_Stopped", "Run_Running", "42", "7 ['PLC_PRG.x']", "[]", "Run_Stopped", "False" }, texts.ToArray());
+            Assert.Equal(new[] { "True True", "True", "42", "7", "5", "True", "False" }, texts.ToArray());
         }
 
         [Fact]

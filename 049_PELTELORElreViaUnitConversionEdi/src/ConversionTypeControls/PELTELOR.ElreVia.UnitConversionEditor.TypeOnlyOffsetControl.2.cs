@@ -11,7 +11,6 @@ using PELTELOR.ElreVia.UnitConversionEditor.ConversionTable;
 using PELTELOR.ElreVia.Core.Messages;
 using System.Diagnostics.CodeAnalysis;
 using PELTELOR.ElreVia.UnitConversionEditor.Common;
-using PELTELOR.ElreVia.Core.Interaction;
 
 namespace PELTELOR.ElreVia.UnitConversionEditor.ConversionTypeControls
 {

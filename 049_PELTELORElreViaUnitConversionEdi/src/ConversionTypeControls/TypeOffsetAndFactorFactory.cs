@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using PELTELOR.ElreVia;
 using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.UnitConversionObject;
 
 namespace PELTELOR.ElreVia.UnitConversionEditor.ConversionTypeControls

@@ -195,11 +195,11 @@ namespace PELTELOR.ElreVia.UnitConversionEditor.ConversionTypeControls
 			else if (!string.IsNullOrEmpty(this._offset) && string.IsNullOrEmpty(this._factor))
 			{
 				// When only one value is set, an expression is still returned, together with an
-				// error message.
+				// error message at the position of the value that is missing.
 				lstVariableForAssignment = new List<string>();
 				lstVariableForAssignment.Add(this._offset);
 				string conversionExpression = stVariable + " + {p " + conversionTypeOffsetpos.Position + "}(" + this._offset.ToString() + ")";
-				message = new UnitConversionMessage(Strings.message_offsetAndFactor, Severity.Error, ObjGuid, nProjectHandle, conversionTypeOffsetpos.Position);
+				message = new UnitConversionMessage(Strings.message_offsetAndFactor, Severity.Error, ObjGuid, nProjectHandle, conversionTypeFactorpos.Position);
 				return conversionExpression;
 			}
 			else if (!string.IsNullOrEmpty(this._factor) && string.IsNullOrEmpty(this._offset))
@@ -207,7 +207,7 @@ namespace PELTELOR.ElreVia.UnitConversionEditor.ConversionTypeControls
 				lstVariableForAssignment = new List<string>();
 				lstVariableForAssignment.Add(this._factor);
 				string conversionExpression = stVariable + " * {p " + conversionTypeFactorpos.Position + "}(" + this._factor.ToString() + ")";
-				message = new UnitConversionMessage(Strings.message_offsetAndFactor, Severity.Error, ObjGuid, nProjectHandle, conversionTypeFactorpos.Position);
+				message = new UnitConversionMessage(Strings.message_offsetAndFactor, Severity.Error, ObjGuid, nProjectHandle, conversionTypeOffsetpos.Position);
 				return conversionExpression;
 			}
 			// When both are empty, the variable passes through unchanged and the error points at
@@ -217,8 +217,8 @@ namespace PELTELOR.ElreVia.UnitConversionEditor.ConversionTypeControls
 		}
 
 		/// <summary>
-		/// With variable "y", factor "2" and offset "5" the result is "(y / {p P}2) - {p Q}5"; here
-		/// the operands are not wrapped in parentheses. No message is ever returned, and with both
+		/// With variable "y", factor "2" and offset "5" the result is "(y - {p Q}(5)) / {p P}(2)", the
+		/// inverse of the conversion, each operand wrapped in parentheses as there. No message is ever returned, and with both
 		/// values empty the variable comes back unchanged.
 		/// </summary>
 		public string GetRevertExpression(string stVariable, IUnitConversionBase conversion, int nProjectHandle, Guid ObjGuid, out IMessage message)
@@ -233,17 +233,17 @@ namespace PELTELOR.ElreVia.UnitConversionEditor.ConversionTypeControls
 
 			if (!string.IsNullOrEmpty(this._offset) && !string.IsNullOrEmpty(this._factor))
 			{
-				string revertExpression = "(" + stVariable + " / {p " + conversionTypeFactorpos.Position + "}" + this._factor.ToString() + ") - {p " + conversionTypeOffsetpos.Position + "}" + this._offset.ToString();
+				string revertExpression = "(" + stVariable + " - {p " + conversionTypeOffsetpos.Position + "}(" + this._offset.ToString() + ")) / {p " + conversionTypeFactorpos.Position + "}(" + this._factor.ToString() + ")";
 				return revertExpression;
 			}
 			else if (!string.IsNullOrEmpty(this._offset))
 			{
-				string revertExpression = stVariable + " - {p " + conversionTypeOffsetpos.Position + "}" + this._offset.ToString();
+				string revertExpression = stVariable + " - {p " + conversionTypeOffsetpos.Position + "}(" + this._offset.ToString() + ")";
 				return revertExpression;
 			}
 			else if (!string.IsNullOrEmpty(this._factor))
 			{
-				string revertExpression = stVariable + " / {p " + conversionTypeFactorpos.Position + "}" + this._factor.ToString();
+				string revertExpression = stVariable + " / {p " + conversionTypeFactorpos.Position + "}(" + this._factor.ToString() + ")";
 				return revertExpression;
 			}
 			return stVariable;

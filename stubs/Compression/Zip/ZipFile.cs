@@ -32,6 +32,13 @@ namespace PELTELOR.ElreVia.Compression.Zip
         }
 
         public string Name { get; private set; }
+
+        /// <summary>An entry whose name ends with '/' stands for a folder.</summary>
+        public bool IsDirectory
+        {
+            get { return Name.EndsWith("/") || Name.EndsWith("\\"); }
+        }
+
         public DateTime DateTime { get; set; }
         public long Size { get; set; }
         internal ZipArchiveEntry ArchiveEntry { get; private set; }

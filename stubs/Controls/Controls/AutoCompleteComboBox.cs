@@ -22,5 +22,19 @@ namespace PELTELOR.ElreVia.Controls.Controls
             _stLastText = Text;
             base.OnTextChanged(e);
         }
+
+        /// <summary>Enter accepts the typed text (AcceptEdit), Escape drops it (CancelEdit).</summary>
+        protected override void OnKeyDown(KeyEventArgs e)
+        {
+            base.OnKeyDown(e);
+            if (e.KeyCode == Keys.Enter)
+                AcceptEdit?.Invoke(this, EventArgs.Empty);
+            else if (e.KeyCode == Keys.Escape)
+                CancelEdit?.Invoke(this, EventArgs.Empty);
+        }
+
+        public event EventHandler AcceptEdit;
+
+        public event EventHandler CancelEdit;
     }
 }

@@ -57,6 +57,11 @@ namespace PELTELOR.ElreVia.Controls.Controls
             get { return _cells; }
         }
 
+        public bool HasChildren
+        {
+            get { return Cells.Count > 0; }
+        }
+
         public object Tag
         {
             get { return _tag; }

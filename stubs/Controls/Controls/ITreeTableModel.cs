@@ -48,6 +48,13 @@ namespace PELTELOR.ElreVia.Controls.Controls
         }
 
         public ITreeTableNode ParentNode { get; private set; }
+
+        /// <summary>The same as ParentNode.</summary>
+        public ITreeTableNode Parent
+        {
+            get { return ParentNode; }
+        }
+
         public int Index { get; private set; }
         public ITreeTableNode Node { get; private set; }
     }

@@ -15,7 +15,7 @@ namespace PELTELOR.ElreVia.Core.Components
 
     public delegate void InitializePlugInCacheCallback(string stPlugIn, int nCurrent, int nTotal);
 
-    public class ComponentManager
+    public partial class ComponentManager
     {
         private static ComponentManager s_singleton;
         private readonly ProfileList _profiles;
@@ -42,6 +42,21 @@ namespace PELTELOR.ElreVia.Core.Components
         public string RootFolder
         {
             get { return AppDomain.CurrentDomain.BaseDirectory; }
+        }
+
+        /// <summary>The per-user file of the plug-in cache of the installation in the root folder:
+        /// ~/.local/share/ElreVia/PlugInCache/&lt;hash of the root's full path&gt;.cache. The stand-in
+        /// keeps its cache in memory and writes no such file; DeletePlugInCache (part 035) deletes it.</summary>
+        public static string CalculatePlugInCacheFile(string stRootFolder, bool bCreateDirectory)
+        {
+            string stRoot = Path.GetFullPath(stRootFolder).TrimEnd(Path.DirectorySeparatorChar);
+            string stHash;
+            using (System.Security.Cryptography.SHA1 sha = System.Security.Cryptography.SHA1.Create())
+                stHash = BitConverter.ToString(sha.ComputeHash(System.Text.Encoding.UTF8.GetBytes(stRoot))).Replace("-", "");
+            string stFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "ElreVia", "PlugInCache");
+            if (bCreateDirectory)
+                Directory.CreateDirectory(stFolder);
+            return Path.Combine(stFolder, stHash + ".cache");
         }
 
         /// <summary>The folder of the platform's common assemblies: the program's folder here.</summary>
@@ -130,6 +145,13 @@ namespace PELTELOR.ElreVia.Core.Components
             }
         }
 
+        /// <summary>Loads the plug-ins of the profiles without a licensing reporter.</summary>
+        public void InitializePlugInCache(InitializePlugInCacheCallback callback)
+        {
+            bool bExit;
+            InitializePlugInCache(callback, null, out bExit);
+        }
+
         /// <summary>Creates one instance of each [SystemInterface] class of the active profile.</summary>
         public void CreateSystemInstances(CreateSystemInstancesCallback callback)
         {
@@ -200,6 +222,16 @@ namespace PELTELOR.ElreVia.Core.Components
 
     public class ComponentManager3 : ComponentManager
     {
+        /// <summary>Reports each plug-in of the profile of which no loaded version meets the profile's constraint.</summary>
+        public void CheckProfile(Profile profile, IProfileCheckReporter reporter)
+        {
+            foreach (Guid plugInGuid in profile.GetEntries())
+            {
+                VersionConstraint constraint = profile.GetVersionConstraint(plugInGuid);
+                if (constraint == null || constraint.FindVersionFast(PlugInCache.GetPlugInVersionsFast(plugInGuid)) == null)
+                    reporter.ReportMissingPlugIn(plugInGuid, constraint);
+            }
+        }
     }
 
     public class ComponentManager4 : ComponentManager3

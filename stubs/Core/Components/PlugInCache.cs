@@ -86,6 +86,11 @@ namespace PELTELOR.ElreVia.Core.Components
             return _plugIns.FirstOrDefault(p => p.Name.Equals(name));
         }
 
+        public PlugInInformation GetPlugInInformation(IPlugInName name)
+        {
+            return _plugIns.FirstOrDefault(p => p.Name.Guid == name.Guid && Equals(p.Name.Version, name.Version));
+        }
+
         public IEnumerable<Guid> GetPlugInsFast()
         {
             return _plugIns.Select(p => p.Name.Guid).ToList();
@@ -103,6 +108,23 @@ namespace PELTELOR.ElreVia.Core.Components
             return ComponentManager.Singleton.ActiveTypes()
                 .Where(t => t.TypeGuid != Guid.Empty && t.Implements(stInterface))
                 .Select(t => t.TypeGuid).ToArray();
+        }
+
+        /// <summary>The GUIDs of all loaded types.</summary>
+        public Guid[] GetTypesFast()
+        {
+            return GetTypesFast(null, null);
+        }
+
+        public Guid[] GetTypes()
+        {
+            return GetTypesFast(null, null);
+        }
+
+        /// <summary>The GUIDs of the loaded plug-ins.</summary>
+        public Guid[] GetPlugIns()
+        {
+            return GetPlugInsFast().ToArray();
         }
 
         public Guid[] GetTypesFast(string stInterface)
@@ -147,6 +169,11 @@ namespace PELTELOR.ElreVia.Core.Components
         public string SystemItf { get; private set; }
         public string TypeName { get { return Type.FullName; } }
         public string AssemblyName { get { return Type.Assembly.GetName().Name; } }
+
+        /// <summary>The full names of the interfaces that the type implements.</summary>
+        public string[] ItfTypes { get { return Type.GetInterfaces().Select(i => i.FullName).ToArray(); } }
+
+        public string[] ItfTypesFast { get { return ItfTypes; } }
         internal PlugInInformation PlugIn { get; private set; }
 
         /// <summary>The plug-in that holds the type, or null for a type of the platform.</summary>

@@ -7,7 +7,7 @@ using System.Text;
 
 namespace PELTELOR.ElreVia.Core.Components
 {
-    public class PlugInName
+    public class PlugInName : IPlugInName
     {
         public PlugInName(Guid guid, Version version)
         {
@@ -35,7 +35,7 @@ namespace PELTELOR.ElreVia.Core.Components
         }
     }
 
-    public class PlugInInformation
+    public class PlugInInformation : IPlugInInformation
     {
         internal PlugInInformation(Assembly assembly, string[] licenseData)
         {
@@ -48,6 +48,35 @@ namespace PELTELOR.ElreVia.Core.Components
             Description = description != null ? description.Description : string.Empty;
             Company = company != null ? company.Company : string.Empty;
             LicenseProtectionData = licenseData ?? new string[0];
+            _stLocation = assembly.Location;
+        }
+
+        private readonly string _stLocation;
+
+        IPlugInName IPlugInInformation.Name
+        {
+            get { return Name; }
+        }
+
+        /// <summary>An MD5 over the assembly file's bytes and/or the plug-in's name and version, as
+        /// the flags say.</summary>
+        public string CalculateChecksum(CalculateChecksumFlags flags)
+        {
+            using (System.IO.MemoryStream ms = new System.IO.MemoryStream())
+            {
+                if ((flags & CalculateChecksumFlags.HashOnlyAssemblyFile) != 0 && !string.IsNullOrEmpty(_stLocation) && System.IO.File.Exists(_stLocation))
+                {
+                    byte[] file = System.IO.File.ReadAllBytes(_stLocation);
+                    ms.Write(file, 0, file.Length);
+                }
+                if ((flags & CalculateChecksumFlags.HashOnlyVersionInfo) != 0)
+                {
+                    byte[] name = Encoding.UTF8.GetBytes(Name.ToString());
+                    ms.Write(name, 0, name.Length);
+                }
+                using (MD5 md5 = MD5.Create())
+                    return BitConverter.ToString(md5.ComputeHash(ms.ToArray()));
+            }
         }
 
         /// <summary>The assembly's [Guid], else a GUID made from its name.</summary>
@@ -56,8 +85,14 @@ namespace PELTELOR.ElreVia.Core.Components
             object[] attrs = assembly.GetCustomAttributes(typeof(System.Runtime.InteropServices.GuidAttribute), false);
             if (attrs.Length > 0)
                 return new Guid(((System.Runtime.InteropServices.GuidAttribute)attrs[0]).Value);
+            return NameGuid(assembly.GetName().Name);
+        }
+
+        /// <summary>The GUID made from an assembly's name.</summary>
+        internal static Guid NameGuid(string stAssemblyName)
+        {
             using (MD5 md5 = MD5.Create())
-                return new Guid(md5.ComputeHash(Encoding.UTF8.GetBytes(assembly.GetName().Name)));
+                return new Guid(md5.ComputeHash(Encoding.UTF8.GetBytes(stAssemblyName)));
         }
 
         public PlugInName Name { get; private set; }

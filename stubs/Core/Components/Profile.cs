@@ -18,7 +18,7 @@ namespace PELTELOR.ElreVia.Core.Components
 
     /// <summary>Serializable: a project stores the profile that it was saved with.</summary>
     [Serializable]
-    public class Profile
+    public class Profile : IProfile
     {
         private readonly List<ProfileEntry> _entries;
 
@@ -29,6 +29,14 @@ namespace PELTELOR.ElreVia.Core.Components
         }
 
         public string Name { get; private set; }
+
+        /// <summary>The GUIDs of the profile's plug-ins: a loaded plug-in's own, else the one made from the
+        /// assembly name.</summary>
+        public Guid[] GetEntries()
+        {
+            PlugInInformation[] loaded = ComponentManager.Singleton.PlugInCache.PlugIns.ToArray();
+            return _entries.Select(e => loaded.Where(p => p.AssemblyName == e.AssemblyName).Select(p => p.Name.Guid).DefaultIfEmpty(PlugInInformation.NameGuid(e.AssemblyName)).First()).ToArray();
+        }
 
         internal IEnumerable<ProfileEntry> Entries
         {
@@ -52,17 +60,62 @@ namespace PELTELOR.ElreVia.Core.Components
         public void SetVersionConstraint(Guid plugInGuid, VersionConstraint constraint)
         {
             PlugInInformation[] plugIns = ComponentManager.Singleton.PlugInCache.PlugIns.Where(p => p.Name.Guid == plugInGuid).ToArray();
-            _entries.RemoveAll(e => plugIns.Any(p => p.AssemblyName == e.AssemblyName));
+            _entries.RemoveAll(e => plugIns.Any(p => p.AssemblyName == e.AssemblyName) || PlugInInformation.NameGuid(e.AssemblyName) == plugInGuid);
             if (constraint != null && plugIns.Length > 0)
                 _entries.Add(new ProfileEntry { AssemblyName = plugIns[0].AssemblyName, LicenseData = plugIns[0].LicenseProtectionData });
         }
 
         /// <summary>Whether a plug-in was added to the profile as an extension. A profile file here
-        /// lists its plug-ins only, none of them as an extension.</summary>
+        /// lists its plug-ins only, none of them as an extension (only SetExtension marks one).</summary>
         public bool IsExtension(Guid plugInGuid)
         {
-            return false;
+            return _extensions != null && _extensions.Contains(plugInGuid);
         }
+
+        /// <summary>Marks a plug-in as an extension for this profile object; the profile file doesn't
+        /// keep the mark.</summary>
+        public void SetExtension(Guid plugInGuid, bool bExtension)
+        {
+            if (_extensions == null)
+                _extensions = new HashSet<Guid>();
+            if (bExtension)
+                _extensions.Add(plugInGuid);
+            else
+                _extensions.Remove(plugInGuid);
+        }
+
+        [NonSerialized]
+        private HashSet<Guid> _extensions;
+
+        IVersionConstraint IProfile.GetVersionConstraint(Guid plugInGuid)
+        {
+            return GetVersionConstraint(plugInGuid);
+        }
+
+        /// <summary>The version of a plug-in that an installed package (the originator) added to
+        /// this profile object as an extension, or null; kept with the profile object only.</summary>
+        public Version GetControlledExtension(string stOriginator, Guid plugInGuid)
+        {
+            Version version;
+            return _controlledExtensions != null && _controlledExtensions.TryGetValue(stOriginator + "|" + plugInGuid, out version) ? version : null;
+        }
+
+        public void AddControlledExtension(string stOriginator, Guid plugInGuid, Version version)
+        {
+            if (_controlledExtensions == null)
+                _controlledExtensions = new Dictionary<string, Version>();
+            _controlledExtensions[stOriginator + "|" + plugInGuid] = version;
+            SetExtension(plugInGuid, true);
+        }
+
+        public void RemoveControlledExtension(string stOriginator, Guid plugInGuid)
+        {
+            if (_controlledExtensions != null && _controlledExtensions.Remove(stOriginator + "|" + plugInGuid))
+                SetExtension(plugInGuid, false);
+        }
+
+        [NonSerialized]
+        private Dictionary<string, Version> _controlledExtensions;
     }
 
     public class ProfileList
@@ -96,6 +149,32 @@ namespace PELTELOR.ElreVia.Core.Components
                 e.LicenseData.Length > 0 ? e.AssemblyName + " | " + string.Join(";", e.LicenseData) : e.AssemblyName));
         }
 
+        /// <summary>Copies a profile file into the folder; its name is the file's name without extension.</summary>
+        public void ImportProfile(string stFile)
+        {
+            Directory.CreateDirectory(_stFolder);
+            File.Copy(stFile, Path.Combine(_stFolder, Path.GetFileNameWithoutExtension(stFile) + ".profile"), true);
+        }
+
+        /// <summary>Deletes Profiles/&lt;name&gt;.profile; an unknown name does nothing.</summary>
+        public void DeleteProfile(string stName)
+        {
+            string stFile = Path.Combine(_stFolder, stName + ".profile");
+            if (File.Exists(stFile))
+                File.Delete(stFile);
+        }
+
+        /// <summary>The profile in a file of the profile format, named after the file.</summary>
+        internal static Profile FromFile(string stFile)
+        {
+            return new Profile(Path.GetFileNameWithoutExtension(stFile), Read(stFile));
+        }
+
+        public void SaveProfile(string stName, IProfile profile)
+        {
+            SaveProfile(stName, (Profile)profile);
+        }
+
         internal IEnumerable<ProfileEntry> AllEntries()
         {
             return GetProfiles().SelectMany(p => Read(Path.Combine(_stFolder, p + ".profile")))
@@ -119,7 +198,7 @@ namespace PELTELOR.ElreVia.Core.Components
         }
     }
 
-    public class VersionConstraint
+    public class VersionConstraint : IVersionConstraint
     {
         /// <summary>The version that satisfies the constraint, or null.</summary>
         public virtual Version FindVersionFast(IEnumerable<Version> versions)

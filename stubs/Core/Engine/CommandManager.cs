@@ -33,6 +33,13 @@ namespace PELTELOR.ElreVia.Core.Engine
             }
         }
 
+        /// <summary>A command is hidden where it says so itself; the frame hides no other.</summary>
+        public bool GetCommandHidden(Guid commandGuid)
+        {
+            ICommand command = GetCommand(commandGuid);
+            return command is IHasConditionalVisibility && ((IHasConditionalVisibility)command).Hidden;
+        }
+
         public ICommand[] Commands
         {
             get

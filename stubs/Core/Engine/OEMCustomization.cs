@@ -70,6 +70,13 @@ namespace PELTELOR.ElreVia.Core.Engine
             return value != null && Convert.ToBoolean(value);
         }
 
+        /// <summary>A number, or a string such as "1"; a missing value is 0.</summary>
+        public int GetIntValue(string stSection, string stKey)
+        {
+            object value = GetValue(stSection, stKey);
+            return value == null ? 0 : Convert.ToInt32(value);
+        }
+
         public string ProductName
         {
             get { return GetStringValue(null, "ProductName") ?? Application.ProductName; }

@@ -59,5 +59,11 @@ namespace PELTELOR.ElreVia.Core.Engine
             Stream stream = type.Assembly.GetManifestResourceStream(stResourceName);
             return stream == null ? null : new Bitmap(stream);
         }
+
+        public System.Windows.Forms.Cursor GetCursor(Type type, string stResourceName)
+        {
+            using (Stream stream = type.Assembly.GetManifestResourceStream(stResourceName))
+                return stream == null ? null : new System.Windows.Forms.Cursor(stream);
+        }
     }
 }

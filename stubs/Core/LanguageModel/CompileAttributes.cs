@@ -4,6 +4,10 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 {
     public static class CompileAttributes
     {
+        /// <summary>Implicit attributes that PLCopenXML (part 002) leaves out of the export.</summary>
+        public const string ATTRIBUTE_IGNORE_DUPLICATE = "ignore_duplicate";
+        public const string ATTRIBUTE_LINK_ID = "linkid";
+
         /// <summary>A global variable list holding a library's parameters.</summary>
         public const string ATTRIBUTE_PARAMETERLIST = "parameterlist";
 

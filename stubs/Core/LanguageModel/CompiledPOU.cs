@@ -17,6 +17,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         public string Name { get; private set; }
         public string OrgName { get { return Name; } }
         public IType Type { get { return null; } }
+        public ICompiledType OriginalType { get { return Type as ICompiledType; } }
         public object Address { get { return null; } }
         public IExpression Initial { get { return null; } }
         public bool HasAttribute(string stAttribute) { return false; }
@@ -33,6 +34,11 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
     public class Signature : ISignature
     {
+        public string[] Attributes
+        {
+            get { return new List<string>(m_attributes).ToArray(); }
+        }
+
         private readonly HashSet<string> m_attributes = new HashSet<string>();
 
         public Signature(int nId, string stName, Operator pouType, int nSize, params Variable[] outputs)

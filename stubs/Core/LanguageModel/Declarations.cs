@@ -244,9 +244,23 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             : base(TypeClass.Subrange, stText)
         {
             BaseType = baseType;
+            // the borders are the numbers of "(lower..upper)"
+            int nOpen = stText.IndexOf('('), nDots = stText.IndexOf("..", StringComparison.Ordinal), nClose = stText.LastIndexOf(')');
+            long n;
+            if (nOpen >= 0 && nDots > nOpen && nClose > nDots)
+            {
+                if (long.TryParse(stText.Substring(nOpen + 1, nDots - nOpen - 1).Trim(), out n))
+                    LowerBorder = n;
+                if (long.TryParse(stText.Substring(nDots + 2, nClose - nDots - 2).Trim(), out n))
+                    UpperBorder = n;
+            }
         }
 
         public IType BaseType { get; private set; }
+
+        public long LowerBorder { get; private set; }
+
+        public long UpperBorder { get; private set; }
 
         public override int Size(IScope scope)
         {
@@ -309,6 +323,12 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
     public class DeclaredVariable : IVariable3
     {
+        /// <summary>The parser keeps no input assignments of declarations.</summary>
+        public IAssignmentExpression[] InputAssignments
+        {
+            get { return null; }
+        }
+
         private readonly DeclaredAttributes _attributes;
         private readonly HashSet<VarFlag> _flags;
 
@@ -331,6 +351,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         public string OrgName { get; private set; }
 
         public IType Type { get; private set; }
+
+        public ICompiledType OriginalType { get { return Type as ICompiledType; } }
 
         public object Address { get; private set; }
 

@@ -15,7 +15,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         /// <summary>The online options' display modes: as the type gives it, hexadecimal.</summary>
         Default = Decimal, Hex = Hexadecimal,
         /// <summary>As Decimal, as scripts read values.</summary>
-        ExtendedRightJustified = Decimal
+        ExtendedRightJustified = Decimal,
+        /// <summary>As Decimal: the stand-in converter gives values as their type gives them.</summary>
+        HexOtherwiseOriginal = Decimal
     }
 
     public interface IConverterFromIEC
@@ -29,6 +31,12 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         /// out of its type's range, throws a FormatException.
         /// </summary>
         void GetLiteralValue(string stLiteral, ref object value, ref TypeClass typeClass);
+
+        /// <summary>As GetLiteralValue, the value of a number given as double.</summary>
+        void GetReal(string stLiteral, ref object value, ref TypeClass typeClass);
+
+        /// <summary>As GetLiteralValue for an integer literal; any other literal throws a FormatException.</summary>
+        void GetInteger(string stLiteral, ref object value, ref TypeClass typeClass);
     }
 
     public interface IConverterToIEC
@@ -38,6 +46,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
         /// <summary>The value of the type class as a decimal integer (a real value without its fraction).</summary>
         string GetInteger(object value, TypeClass typeClass);
+
+        /// <summary>The IEC literal of the floating point value as the type class (REAL, LREAL) gives it.</summary>
+        string GetReal(double dValue, TypeClass typeClass);
     }
 
     public interface IConverterToIEC3 : IConverterToIEC

@@ -57,6 +57,13 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
     public interface ITypeInfo
     {
+        bool IsBoolean(TypeClass typeClass);
+        bool IsReal(TypeClass typeClass);
+        bool IsString(TypeClass typeClass);
+        /// <summary>A signed integer class.</summary>
+        bool IsSigned(TypeClass typeClass);
+        /// <summary>An integer class, signed or not (the bit strings included).</summary>
+        bool IsInteger(TypeClass typeClass);
     }
 
     public interface ITypeInfo2 : ITypeInfo

@@ -52,6 +52,10 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
         /// <summary>The compiled POU of the object, null where the context has none (the stand-in compiles nothing).</summary>
         ICompiledPOU GetCompiledPOU(Guid objectGuid);
+
+        /// <summary>The expression of the text as seen from the object, with its type; null where the text is no
+        /// expression.</summary>
+        IExpressionInfo GetExpressionInfo(Guid objectGuid, string stExpression);
     }
 
     public interface IPreCompileContext2 : IPreCompileContext
@@ -82,6 +86,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
     public interface ISignature
     {
+        /// <summary>The names of the attributes ({attribute '...'} pragmas) of the declaration.</summary>
+        string[] Attributes { get; }
+
         bool HasAttribute(string stAttribute);
         string GetAttributeValue(string stAttribute);
 
@@ -179,6 +186,12 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
         /// <summary>The variable of the name, case ignored; null where there is none.</summary>
         IVariable this[string stName] { get; }
+    }
+
+    /// <summary>A signature with the documentation comment of its declaration.</summary>
+    public interface ISignature3 : ISignature2
+    {
+        string Comment { get; }
     }
 
     public class SignatureChangedEventArgs : EventArgs
@@ -426,6 +439,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
     public interface ILanguageModelManager9 : ILanguageModelManager8
     {
+        /// <summary>The variable reference of the instance path, as GetVarReference(applicationGuid, stInstancePath).</summary>
+        IVarRef GetVarReference(Guid applicationGuid, string stInstancePath, bool bFlag);
+
         /// <summary>Queues the reading of a compiled library's precompile context; the handler is called with
         /// callerData when it is done.</summary>
         void EnqueueSetLibraryPreCompileContextFromArchive(System.IO.Stream stream, Guid readerClassId, string stLibraryId, PELTELOR.ElreVia.Core.Objects.ISharedDataStorage sharedDataStorage, SetLibraryPreCompileContextCompletionHandler completionHandler, object callerData);

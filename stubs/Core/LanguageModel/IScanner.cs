@@ -41,6 +41,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         // Further spellings used by the parts. None: a line ends with no token open (line scanner).
         KeyWord = Operator, Keyword = Operator, EOF = EndOfText, TOKEN_EOF = EndOfText, T_DURATION_CONST = Duration,
         POUOPERATOR = Operator, OPERATOR = Operator, EXT = EndOfText, Eos = EndOfText, K_Identifier = Identifier, None = EndOfText,
+        Letter = Identifier,
         Time = Duration, LTime = Duration, EOS = EndOfText, Id = Identifier, Symbol = Identifier,
         COMMENT = Comment, PRAGMA = Pragma, DATE = Date, DATE_AND_TIME = DateAndTime, DIRECT_VARIABLE = LocationOrDirectVariable,
         VARIABLE = Location, DOUBLE_BYTE_STRING = WChar, SINGLE_BYTE_STRING = Char, DURATION = Duration, IDENTIFIER = Identifier,
@@ -50,6 +51,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         // The network languages' spellings (part 111): the end of the text, literals, the ':=' operator.
         EndOfInput = EndOfText, EndOfStream = EndOfText, NoIdentifier = EndOfText, FloatLiteral = Real, Ident = Identifier,
         IntegerLiteral = Integer, WideStringLiteral = WChar, Assign = Operator, AssignOperator = Operator,
+        // PLCopenXML's (part 002) spellings: keywords such as PERSISTENT, operators, SIZEOF, identifiers.
+        Attribute = Operator, OperatorToken = Operator, BinaryOperator = Operator, sizeof_t = Operator, ID = Identifier,
         /// <summary>A comma of its own (the SFC qualifier parameters ask for it); the stand-in scanner gives
         /// Operator for it.</summary>
         Comma = 1000,
@@ -442,7 +445,19 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         FBBody = 10100, MethodBody, ProgramBody, ClassBody, InterfaceBody, Output = VAR_OUTPUT,
         Type = TYPE, Global = GlobalVariableList, EnumType = ENUM, xEnumeration = ENUM,
         // The kinds of signatures that the breakpoints (part 061) pass over or look into.
-        sNONE = UnknownOrEmpty, sInamespace = NAMESPACE, sITASK = 10200, sICONFIGURATION, sICASE, sIEXIT, ActionContainer
+        sNONE = UnknownOrEmpty, sInamespace = NAMESPACE, sITASK = 10200, sICONFIGURATION, sICASE, sIEXIT, ActionContainer,
+        // The unit conversion's (part 011) name of the address operator.
+        AddressOf = ADR,
+        // PLCopenXML (part 002): the call types of network boxes as its export and import name them,
+        // the timing and variable-declaration operators of boxes, the S= and R= assignments.
+        Builtin = InstanceCall, FunctionBlockInstance = InstanceCall, FbCall2 = ACTION, Super = 10300, SuperCall = Super,
+        POUProgram = PROGRAM, POUFunctionBlock = FUNCTION_BLOCK, POUFunction = FUNCTION, POUAction = ACTION,
+        OpInitializedTiming = 10301, OpFidVariableDecl = 10302, BecomesSet = Set, BecomesReset = Reset,
+        // The operators of typed expressions (the compile utilities' ParseAndTypifyExpression; part 126
+        // writes them): on integers (and other numbers) and on BOOL operands.
+        INT_ADD = 10400, INT_SUB, INT_MULT, INT_DIV, INT_MOD, INT_EXPT, INT_LT, INT_GT, INT_LE, INT_GE, INT_EQ, INT_NE,
+        INT_AND, INT_OR, INT_XOR, INT_MIN, INT_MAX, INT_ROL, INT_ROR, INT_SHL, INT_SHR,
+        BOOL_ADD, BOOL_SUB, BOOL_MULT, BOOL_DIV, BOOL_MOD, BOOL_AND, BOOL_OR, BOOL_XOR, BOOL_EQ, BOOL_NE, BOOL_GE, BOOL_GT, BOOL_LE, BOOL_LT
     }
 
     public interface IToken

@@ -11,6 +11,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
     {
         void AddPou(ILMPOU pou);
 
+        void AddGlobalVariableList(ILMGlobVarlist globVarlist);
+
         /// <summary>The libraries that a library manager's model references.</summary>
         ILMLibraryList LMLibraryList { get; set; }
     }
@@ -66,12 +68,82 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         ISequenceStatement Interface { get; set; }
 
         ISequenceStatement Body { get; set; }
+
+        /// <summary>The object to which the compiler's messages of the POU go.</summary>
+        Guid MessageGuid { get; set; }
+
+        bool InhibitOnlineChange { get; set; }
+    }
+
+    /// <summary>A global variable list of a structured language model.</summary>
+    public interface ILMGlobVarlist
+    {
+        ISequenceStatement Interface { get; set; }
+
+        bool InhibitOnlineChange { get; set; }
+
+        Guid ObjectGuid { get; set; }
     }
 
     public interface ILanguageModelBuilder
     {
         /// <summary>An empty sequence to which statements are added.</summary>
-        ISequenceStatement CreateSequenceStatement(ISourcePosition position);
+        ISequenceStatement2 CreateSequenceStatement(ISourcePosition position);
+
+        // The builder's parts that the unit conversions (part 011) use.
+        ISequenceStatement CreateSequenceStatement(ISourcePosition position, List<IStatement> statements);
+
+        ILMGlobVarlist CreateGlobVarlist(string stName, Guid objectGuid);
+
+        /// <summary>The type of the name (a function block, structure, ...); message null where it is known.</summary>
+        ICompiledType CreateComplexType(string stName, out PELTELOR.ElreVia.Core.Messages.IMessage message);
+
+        ICompiledType CreateSimpleType(TypeClass typeClass);
+
+        IVariableDeclarationStatement CreateSimpleVariableDeclarationStatement(ISourcePosition position, string stName, ICompiledType type);
+
+        IVariableDeclarationListStatement CreateVariableDeclarationListStatement(ISourcePosition position, VarFlag flag, ISequenceStatement declarations);
+
+        IPOUDeclarationStatement CreatePOUDeclarationStatement(ISourcePosition position, Operator pouKind, string stName);
+
+        IExpression ParseExpression(string stText);
+
+        ISequenceStatement2 ParseSTSnippet(string stText);
+
+        IVariableExpression2 CreateVariableExpression(ISourcePosition position, string stName);
+
+        IExpression CreateCompoAccessExpression(ISourcePosition position, IExpression expression, IVariableExpression2 member);
+
+        /// <summary>A copy of the expression or statement.</summary>
+        IExprement DuplicateExprement(IExprement exprement);
+
+        IExpression CreateLiteralExpression(ISourcePosition position, bool bValue);
+
+        IExpression CreateLiteralExpression(ISourcePosition position, string stValue);
+
+        IOperatorExpression CreateOperatorExpression(ISourcePosition position, Operator op, IExpression operand);
+
+        IVariableReference CreateVariableReference(ISourcePosition position, IExpression expression);
+
+        IDefinedExpression CreateDefinedExpression(ISourcePosition position, IVariableReference reference);
+
+        IHasAttributeExpression CreateHasAttributeExpression(ISourcePosition position, IVariableReference reference, string stAttribute);
+
+        /// <summary>An operator of a compiler directive's condition ({IF a &lt;&gt; b}).</summary>
+        IPragmaOperatorExpression CreatePragmaOperatorExpression(ISourcePosition position, Operator op, IExpression left, IExpression right);
+
+        IPragmaIfStatement CreatePragmaIfStatement(ISourcePosition position, IExpression condition, ISequenceStatement thenBlock, ISequenceStatement elseBlock);
+
+        IIfStatement CreateIfStatement(ISourcePosition position, IExpression condition, ISequenceStatement thenBlock, ISequenceStatement elseBlock);
+
+        IExpressionStatement CreateAssignmentStatement(ISourcePosition position, IExpression lhs, IExpression rhs);
+
+        IEmptyStatement CreateEmptyStatement(ISourcePosition position);
+
+        IExprementPosition CreateExprementPosition(long lPosition);
+
+        /// <summary>A message that compiling the statement gives at the position.</summary>
+        void CreateCompilerMessage(IExprementPosition position, IStatement statement, string stText, PELTELOR.ElreVia.Core.Messages.Severity severity, ShowAttribute show);
 
         ILanguageModel CreateLanguageModel(Guid guid1, Guid guid2, Guid objectGuid, string stLibraryId);
 
@@ -96,6 +168,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
         /// <summary>The pragma statement {stPragma} (e.g. attribute 'no_check').</summary>
         IStatement CreatePragmaStatement2(ISourcePosition position, string stPragma);
+
+        /// <summary>The call callee(arguments) with its arguments in order (no formal parameters).</summary>
+        IStatement CreateNonFormalCallStatement(ISourcePosition position, IExpression callee, IExpression instance, IExpression target, IEnumerable<IExpression> arguments, List<IAssignmentExpression> outputs);
 
         // The builder's parts that the network languages' structured snippets use (part 111).
         new ISequenceStatement2 CreateSequenceStatement(ISourcePosition position);

@@ -72,6 +72,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
     public interface ISubrangeType : IType
     {
+        /// <summary>The borders of the range (part 002 writes them).</summary>
+        long LowerBorder { get; }
+        long UpperBorder { get; }
     }
 
     public interface ISubrangeType2 : ISubrangeType

@@ -12,6 +12,10 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
         IType Type { get; }
 
+        /// <summary>The compiled type as the declaration writes it (before aliases are resolved); null where
+        /// the type is not compiled (the stand-in compiles no declarations).</summary>
+        ICompiledType OriginalType { get; }
+
         /// <summary>The direct address (AT %...), null where there is none.</summary>
         object Address { get; }
 
@@ -66,6 +70,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         AutomatImplicit,
         /// <summary>A value of an enumeration type.</summary>
         IsEnumConstant,
+        /// <summary>The section of a global variable list that a structured language model builds (unit conversions, part 011).</summary>
+        DUT,
         // Further spellings (last, so that no flag counts on from an alias).
         Input = INPUT, Output = OUTPUT, InOut = IN_OUT, Constant = IsConstant,
         VarInput = INPUT, VarOutput = OUTPUT, VarInOut = IN_OUT, In_Out = IN_OUT,
@@ -74,7 +80,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         // The library manager editor's names.
         INOUT = IN_OUT, STATIC = Static, EXTERNAL = External, RETAIN = Retain, PERSISTENT = Persistent,
         VF_INPUT = INPUT, VF_OUTPUT = OUTPUT, VF_INOUT = IN_OUT, VF_CONSTANT = IsConstant, Lib = Global,
-        VF_RESERVED = 1000, HF_NODEDIT = 1001
+        VF_RESERVED = 1000, HF_NODEDIT = 1001,
+        // PLCopenXML's (part 002) names of the sections.
+        INPUT_OUTPUT = IN_OUT, LOCAL = Local, VAR_TEMP = Temp, GLOBAL = Global, VAR_IN_OUT_TMP = 1002
     }
 
     public interface IVariable2 : IVariable
@@ -86,5 +94,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
     public interface IVariable3 : IVariable2
     {
+        /// <summary>The input assignments of an instance's declaration (FB(in := value)), null where there are none.</summary>
+        IAssignmentExpression[] InputAssignments { get; }
     }
 }

@@ -321,6 +321,26 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             return (uint)since.TotalSeconds;
         }
 
+        /// <summary>A literal read from a fixed-size text field ends at its first zero character.</summary>
+        private static string UpToZero(string stLiteral)
+        {
+            int i = stLiteral.IndexOf('\0');
+            return i < 0 ? stLiteral : stLiteral.Substring(0, i);
+        }
+
+        public void GetReal(string stLiteral, ref object value, ref TypeClass typeClass)
+        {
+            GetLiteralValue(UpToZero(stLiteral), ref value, ref typeClass);
+            value = Convert.ToDouble(value, CultureInfo.InvariantCulture);
+        }
+
+        public void GetInteger(string stLiteral, ref object value, ref TypeClass typeClass)
+        {
+            GetLiteralValue(UpToZero(stLiteral), ref value, ref typeClass);
+            if (!(value is sbyte || value is byte || value is short || value is ushort || value is int || value is uint || value is long || value is ulong))
+                throw NoLiteral(stLiteral);
+        }
+
         #endregion
 
         #region IConverterToIEC

@@ -9,7 +9,7 @@ using System.Text;
 
 namespace PELTELOR.ElreVia.Core.LanguageModel
 {
-    internal class IecParser : IParser4
+    internal partial class IecParser : IParser4
     {
         /// <summary>The elementary types and their classes.</summary>
         private static readonly Dictionary<string, TypeClass> ELEMENTARY_TYPES = new Dictionary<string, TypeClass>(StringComparer.OrdinalIgnoreCase)

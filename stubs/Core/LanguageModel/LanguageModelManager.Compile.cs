@@ -1,7 +1,8 @@
 // Part of the stand-in for the platform: the compiler's build of an application, as far as the build
 // commands use it. It checks the bodies of the application's POUs and methods against the declarations
 // of its precompile context (a name that nothing declares is an error at its line) and writes the result
-// to the build messages; it makes no code. It also compares the signatures of two library versions.
+// to the build messages; a code generation (LanguageModelManager.Online.cs) then lays out the application
+// in a compile context (no machine code). It also compares the signatures of two library versions.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -54,6 +55,19 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             int nWarnings = messages.Count(m => m.Severity == Severity.Warning);
             storage.AddMessage(category, new CompilerMessage(string.Format("Compile complete -- {0} errors, {1} warnings", nErrors, nWarnings), Severity.Text));
 
+            // Code generation: the objects that add their own language models make them now, then the
+            // variables are placed and the POUs listed (CompileContext) before the compile is reported done.
+            if (_bGeneratingCode && nErrors == 0)
+            {
+                AddLanguageModelEventHandler addLateLanguageModel = AddLateLanguageModel;
+                if (addLateLanguageModel != null)
+                    addLateLanguageModel(this, new AddLanguageModelEventArgs(applicationGuid));
+                _compileContexts[applicationGuid] = new CompileContext(applicationGuid);
+                CompileEventHandler afterLocation = AfterLocation;
+                if (afterLocation != null)
+                    afterLocation(this, new CompileEventArgs(applicationGuid));
+            }
+
             CompileEventHandler afterCompile = AfterCompile;
             if (afterCompile != null)
                 afterCompile(this, new CompileEventArgs(applicationGuid));
@@ -66,6 +80,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             if (beforeClearAll != null)
                 beforeClearAll(this, EventArgs.Empty);
             _compilerMessages.Clear();
+            _compileContexts.Clear();
             SystemInstances.MessageStorage.ClearMessages(new BuildMessageCategory());
         }
 
@@ -142,6 +157,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
         public void UpdateDownloadContextSynchWriteContext(Guid applicationGuid, bool bOnlineChange)
         {
+            UpdateDownloadContext(applicationGuid);
         }
 
         /// <summary>An error for each POU of the caller's context that the callee lacks or declares with

@@ -1,6 +1,8 @@
-// Part of the stand-in for the platform: what the online manager asks of the compiler. The stand-in
-// compiles no application and makes no code, so it has no variable references, download infos or
-// download ids; it converts the values of elementary types to and from the bytes of a device.
+// Part of the stand-in for the platform: what the online manager asks of the compiler. The stand-in's
+// code generation lays an application out in a compile context (CompileContext: variables at addresses of
+// a data area, the POUs listed in a code area, no machine code), from which it gives download infos,
+// download ids and variable references; it converts the values of elementary types to and from the bytes
+// of a device.
 using System;
 using System.Text;
 
@@ -8,54 +10,108 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 {
     public partial class LanguageModelManager
     {
+        /// <summary>The compile context of each application's last code generation.</summary>
+        private readonly System.Collections.Generic.Dictionary<Guid, CompileContext> _compileContexts = new System.Collections.Generic.Dictionary<Guid, CompileContext>();
+        /// <summary>The compile context of each application's last download (its reference context).</summary>
+        private readonly System.Collections.Generic.Dictionary<Guid, CompileContext> _referenceContexts = new System.Collections.Generic.Dictionary<Guid, CompileContext>();
+        private bool _bGeneratingCode;
+
+        /// <summary>The variable of the instance path in the application whose name comes before it in the path
+        /// ("Device.Application.PLC_PRG.x"), or in the only application generated where the path names none.</summary>
         public IVarRef GetVarReference(string stInstancePath)
         {
-            return null;
+            if (string.IsNullOrEmpty(stInstancePath))
+                return null;
+            string[] parts = stInstancePath.Split('.');
+            foreach (CompileContext context in _compileContexts.Values)
+            {
+                for (int i = 1; i < parts.Length; i++)
+                {
+                    if (string.Equals(parts[i - 1].Trim(), context.Name, StringComparison.OrdinalIgnoreCase))
+                    {
+                        CompileContext.DataSlot slot = context.FindSlot(string.Join(".", parts, i, parts.Length - i));
+                        if (slot != null)
+                            return new VarRef(context.ApplicationGuid, slot);
+                    }
+                }
+            }
+            return _compileContexts.Count == 1 ? GetVarReference(System.Linq.Enumerable.First(_compileContexts.Keys), stInstancePath) : null;
         }
 
+        /// <summary>The variable of the expression (an instance path, after the device and application names
+        /// where it has them) in the layout of the application's last code generation; null where it names
+        /// none or no code was generated.</summary>
         public IVarRef GetVarReference(Guid applicationGuid, string stInstancePath)
         {
+            CompileContext context;
+            if (string.IsNullOrEmpty(stInstancePath) || !_compileContexts.TryGetValue(applicationGuid, out context))
+                return null;
+            string[] parts = stInstancePath.Trim().Split('.');
+            for (int i = 0; i < parts.Length; i++)
+            {
+                CompileContext.DataSlot slot = context.FindSlot(string.Join(".", parts, i, parts.Length - i));
+                if (slot != null)
+                    return new VarRef(applicationGuid, slot);
+            }
             return null;
         }
 
+        /// <summary>Compiles the application (the build's checks and messages) and, without errors, lays it
+        /// out in a new compile context.</summary>
         public bool GenerateCode(Guid applicationGuid, bool bOnlineChange, bool bDownloadOnly)
         {
-            // The objects that prepare the application for a compile (file links, network variables,
-            // persistent lists) do so now; the stand-in then makes no code.
-            CompileEventHandler beforeCompile = BeforeCompile;
-            if (beforeCompile != null)
-                beforeCompile(this, new BeforeCompileEventArgs(applicationGuid));
-            AddLanguageModelEventHandler addLateLanguageModel = AddLateLanguageModel;
-            if (addLateLanguageModel != null)
-                addLateLanguageModel(this, new AddLanguageModelEventArgs(applicationGuid));
-            return false;
+            _bGeneratingCode = true;
+            try
+            {
+                return Compile(applicationGuid) && _compileContexts.ContainsKey(applicationGuid);
+            }
+            finally
+            {
+                _bGeneratingCode = false;
+            }
         }
 
+        /// <summary>The code and data ids of the last code generation's download info.</summary>
         public void GetDownloadIds(Guid applicationGuid, ref Guid guidData, ref Guid guidCode)
         {
+            IDownloadInfo info = GetDownloadInfo(applicationGuid, false, false);
+            if (info == null)
+                return;
+            guidData = info.DataId;
+            guidCode = info.CodeId;
         }
 
         public IDownloadInfo GetDownloadInfo(Guid applicationGuid, bool bOnlineChange, bool bDownloadOnly)
         {
-            return null;
+            CompileContext context;
+            return _compileContexts.TryGetValue(applicationGuid, out context) ? new DownloadInfo(context) : null;
         }
 
         public bool IsUpToDate(Guid applicationGuid, out bool bChanged)
         {
-            bChanged = false;
+            CompileContext context;
+            if (_compileContexts.TryGetValue(applicationGuid, out context))
+                return context.IsUpToDate(out bChanged);
+            bChanged = true;
             return false;
         }
 
+        /// <summary>The code generated last is now on the device: its context becomes the reference context.</summary>
         public void UpdateDownloadContext(Guid applicationGuid)
         {
+            CompileContext context;
+            if (_compileContexts.TryGetValue(applicationGuid, out context))
+                _referenceContexts[applicationGuid] = context;
         }
 
         public void UpdateDownloadContext(Guid applicationGuid, bool bOnlineChange)
         {
+            UpdateDownloadContext(applicationGuid);
         }
 
         public void UpdateDownloadContextSynchWriteContext(Guid applicationGuid)
         {
+            UpdateDownloadContext(applicationGuid);
         }
 
         public IDownloadInfo GetOfflineBootProjectInfo(Guid applicationGuid)

@@ -1,7 +1,7 @@
 // Part of the stand-in for the platform: the language model manager, the system instance behind
 // SystemInstances.LanguageModelMgr. Its scanner, parser and literal converters work on IEC text; its
-// precompile contexts hold the signatures that the objects' declarations give; it compiles nothing, so it
-// has no compile contexts.
+// precompile contexts hold the signatures that the objects' declarations give; its code generation
+// (LanguageModelManager.Online.cs) leaves a compile context per application.
 using System;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Objects;
@@ -138,10 +138,10 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             return new IecScanner(stText, bVerbose, bWithComments, bWithWhitespaces, bWithPragmas);
         }
 
-        /// <summary>The stand-in compiler builds no structured language models.</summary>
+        /// <summary>A builder of structured language models that writes them as structured text.</summary>
         public ILanguageModelBuilder CreateLanguageModelBuilder()
         {
-            return null;
+            return new StructuredLanguageModelBuilder();
         }
 
         public IScanner CreateScanner(string stText)
@@ -149,14 +149,18 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             return CreateScanner(stText, false, false, false, false);
         }
 
+        /// <summary>The context of the application's last code generation, null where none was generated.</summary>
         public ICompileContext GetCompileContext(Guid applicationGuid)
         {
-            return null;
+            CompileContext context;
+            return _compileContexts.TryGetValue(applicationGuid, out context) ? context : null;
         }
 
+        /// <summary>The context of the application's last download, null where none was downloaded.</summary>
         public ICompileContext GetReferenceContextIfAvailable(Guid applicationGuid)
         {
-            return null;
+            CompileContext context;
+            return _referenceContexts.TryGetValue(applicationGuid, out context) ? context : null;
         }
 
         /// <summary>Never raised: nothing is compiled.</summary>
@@ -189,14 +193,14 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             return new IecLiteralConverter(displayMode);
         }
 
-        /// <summary>Raised by GenerateCode, before the stand-in (which makes no code) gives up.</summary>
+        /// <summary>Raised by Compile (and so by GenerateCode) first.</summary>
         public event CompileEventHandler BeforeCompile;
 
-        /// <summary>Raised by GenerateCode after BeforeCompile: the objects that add their own language models
-        /// to an application's code make them now (the stand-in codes none of them).</summary>
+        /// <summary>Raised by GenerateCode after the compile's checks: the objects that add their own language
+        /// models to an application's code make them now (the stand-in lays out none of them).</summary>
         public event AddLanguageModelEventHandler AddLateLanguageModel;
 
-        /// <summary>Never raised: nothing is compiled, so no variables are placed.</summary>
+        /// <summary>Raised by GenerateCode once the application's variables are placed.</summary>
         public event CompileEventHandler AfterLocation;
 
         /// <summary>Never raised: the stand-in keeps no language model to clear.</summary>
@@ -268,6 +272,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
         public void ClearDownloadContext(Guid applicationGuid)
         {
+            _referenceContexts.Remove(applicationGuid);
         }
 
         /// <summary>Made from the objects' declarations as they are now.</summary>

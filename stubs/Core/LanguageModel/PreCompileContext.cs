@@ -153,7 +153,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             return ReadLanguageModel(stLanguageModel, applicationGuid);
         }
 
-        /// <summary>The pou, method and global-interface (variable list) elements of a language model: each one's
+        /// <summary>The pou, method, global-interface (variable list) and data-type elements of a language model: each one's
         /// interface parsed, with its id (and the pou-id of a method as the parent).</summary>
         internal static IEnumerable<DeclaredSignature> ReadLanguageModel(string stLanguageModel, Guid applicationGuid)
         {
@@ -175,7 +175,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                 return signatures;
             foreach (XmlElement element in root.ChildNodes.OfType<XmlElement>())
             {
-                if (element.Name != "pou" && element.Name != "method" && element.Name != "global-interface")
+                if (element.Name != "pou" && element.Name != "method" && element.Name != "global-interface" && element.Name != "data-type")
                     continue;
                 XmlElement declaration = element["interface"];
                 if (declaration == null)

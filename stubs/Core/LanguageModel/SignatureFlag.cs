@@ -28,7 +28,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         Alias = 0x100, ControlPoint = 0x200, GeneratedAlwaysFalse = 0x400, Implemented = 0x800, Internal = 0x1000,
         IsParaList = 0x2000, IsTopLevel = 0x4000, Library = 0x8000, Local = 0x10000, MethodIsImplementingInterface = 0x20000,
         MethodIsInherited = 0x40000, Private = 0x80000, PropertyCall = 0x100000, Retain = 0x200000, VarGroup = 0x400000,
-        IsEnum = Enum, Enumeration = Enum,
+        IsEnum = Enum, Enumeration = Enum, TypeEnumeration = Enum, TypeAlias = Type,
         // The library manager editor's names: kinds of signatures, access and the reasons to hide one.
         ENUM = Enum, UNION = Union, ALIAS = Alias, INTERNAL = Internal, PRIVATE = Private,
         STRUCTURE = 0x800000, FINAL = 0x1000000, PROTECTED = 0x2000000, Function = 0x4000000, FunctionBlock = 0x8000000,

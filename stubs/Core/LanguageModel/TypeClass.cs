@@ -92,6 +92,13 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         Event = 48, EVENT = Event,
         /// <summary>The class of a function block's instance (part 111 names it): a user-defined type.</summary>
         FB = Userdef,
-        TC_NONE = None, TC_FLOAT = Real, TC_REAL = Real
+        TC_NONE = None, TC_FLOAT = Real, TC_REAL = Real,
+        /// <summary>The CAM editor's name of REAL.</summary>
+        Float = Real,
+        /// <summary>PLCopenXML's (part 002) name of a subrange.</summary>
+        SUBRANGE = Subrange,
+        /// <summary>The recipe manager's (part 106) groups of classes: any integer, any real, elementary data
+        /// (strings, instances); a class that is not known yet, and the class of an unresolved reference.</summary>
+        AnyInt = 49, AnyReal = 50, ClassElementaryData = 51, T_UNKNOWN = None, Error = 52
     }
 }

@@ -18,7 +18,10 @@ namespace PELTELOR.ElreVia.Core.Messages
         Info = 0x08,
         Information = Info,
         Message = Info,
-        Text = 0x10
+        Text = 0x10,
+        ERROR = Error,
+        WARNING = Warning,
+        INFO = Info
     }
 
     public interface IMessage

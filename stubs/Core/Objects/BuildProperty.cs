@@ -7,8 +7,38 @@ namespace PELTELOR.ElreVia.Core.Objects
 {
     [TypeGuid("{24568A24-C491-472c-A21F-EE5D33859FAB}")]
     [StorageVersion("3.3.0.0")]
-    public class BuildProperty : GenericObject2, IBuildProperty
+    public class BuildProperty : GenericObject2, IBuildProperty2
     {
+        [DefaultSerialization("External")]
+        [StorageVersion("3.3.0.0")]
+        private bool _bExternal;
+
+        [DefaultSerialization("CompilerDefines")]
+        [StorageVersion("3.3.0.0")]
+        private string _stCompilerDefines = string.Empty;
+
+        [DefaultSerialization("LinkAlways")]
+        [StorageVersion("3.3.0.0")]
+        private bool _bLinkAlways;
+
+        public bool External
+        {
+            get { return _bExternal; }
+            set { _bExternal = value; }
+        }
+
+        public string CompilerDefines
+        {
+            get { return _stCompilerDefines; }
+            set { _stCompilerDefines = value; }
+        }
+
+        public bool LinkAlways
+        {
+            get { return _bLinkAlways; }
+            set { _bLinkAlways = value; }
+        }
+
         [DefaultSerialization("ExcludeFromBuild")]
         [StorageVersion("3.3.0.0")]
         private bool _bExcludeFromBuild;
@@ -20,6 +50,7 @@ namespace PELTELOR.ElreVia.Core.Objects
         public bool ExcludeFromBuild
         {
             get { return _bExcludeFromBuild; }
+            set { _bExcludeFromBuild = value; }
         }
 
         public bool EnableSystemCall

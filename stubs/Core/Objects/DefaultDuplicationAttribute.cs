@@ -81,7 +81,29 @@ namespace PELTELOR.ElreVia.Core.Objects
         /// <summary>The same as Shallow: the value (a flag) is copied as it is.</summary>
         System = Shallow,
         /// <summary>The same as Deep.</summary>
-        CompleteCopy = Deep
+        CompleteCopy = Deep,
+        /// <summary>The same as None: the clone keeps the value that its constructor gave.</summary>
+        NoAction = None,
+        /// <summary>The same as Shallow: the value is copied as it is.</summary>
+        VALUE = Shallow,
+        /// <summary>The same as Deep.</summary>
+        CLONE = Deep,
+        /// <summary>The same as Shallow: the clone shares the referenced value.</summary>
+        ByReference = Shallow,
+        /// <summary>The same as Deep: the value (a list of child entries) belongs to this object only.</summary>
+        ExclusiveChild = Deep,
+        /// <summary>The same as Shallow: the value is attached to the clone as it is.</summary>
+        Attach = Shallow,
+        /// <summary>The same as Shallow: the clone gets the same reference.</summary>
+        CopyReference = Shallow,
+        /// <summary>The same as Deep: the value is copied by its own Clone.</summary>
+        IDeepCloneable = Deep,
+        /// <summary>The same as Deep.</summary>
+        DeepCopy = Deep,
+        /// <summary>The same as Shallow: the value is copied as it is.</summary>
+        SimpleCopy = Shallow,
+        /// <summary>The same as Deep: the clone gets a copy of its own.</summary>
+        CopyOnDuplicate = Deep
     }
 
     /// <summary>How GenericObject2.Clone copies the field; a field without it is copied Shallow.</summary>

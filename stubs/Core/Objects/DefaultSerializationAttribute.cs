@@ -20,5 +20,11 @@ namespace PELTELOR.ElreVia.Core.Objects
         {
             get { return _stName; }
         }
+
+        /// <summary>The name of the stored value (part 038 dumps it).</summary>
+        public string ValueName
+        {
+            get { return _stName; }
+        }
     }
 }

@@ -18,6 +18,12 @@ namespace PELTELOR.ElreVia.Core.Objects
         ProjectConversionResult Import(int nProjectHandle, Stream stream, string stStreamName);
     }
 
+    /// <summary>An object told after its project was converted (no converter runs in the stand-in).</summary>
+    public interface IProjectConverterListener
+    {
+        void NotifyConverted(IProjectConverter converter, int nProjectHandle);
+    }
+
     /// <summary>The kind of project that a converter makes.</summary>
     public enum ProjectType
     {

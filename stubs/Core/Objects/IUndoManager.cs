@@ -111,4 +111,10 @@ namespace PELTELOR.ElreVia.Core.Objects
         /// <summary>Drops the last action without undoing it.</summary>
         void RemoveLastAction();
     }
+
+    public interface IUndoManager4 : IUndoManager3
+    {
+        /// <summary>After a compound action ends (the editors update once for all its actions).</summary>
+        event EventHandler AfterEndCompoundAction2;
+    }
 }

@@ -9,7 +9,7 @@ namespace PELTELOR.ElreVia.Core.Objects
     /// The storage version of a type or member. The version text is one version ("3.3.0.0"), or
     /// several ranges separated by ';', each "from-to" (an open end is left empty, e.g. "3.3.0.0-").
     /// </summary>
-    [AttributeUsage(AttributeTargets.Class | AttributeTargets.Struct | AttributeTargets.Field | AttributeTargets.Property, AllowMultiple = false, Inherited = false)]
+    [AttributeUsage(AttributeTargets.Class | AttributeTargets.Struct | AttributeTargets.Enum | AttributeTargets.Field | AttributeTargets.Property, AllowMultiple = false, Inherited = false)]
     public class StorageVersionAttribute : Attribute
     {
         private readonly string _stVersion;
@@ -36,6 +36,12 @@ namespace PELTELOR.ElreVia.Core.Objects
         }
 
         public string Version
+        {
+            get { return _stVersion; }
+        }
+
+        /// <summary>The version text as given (part 038 dumps it).</summary>
+        public string VersionRangeList
         {
             get { return _stVersion; }
         }

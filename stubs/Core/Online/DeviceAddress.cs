@@ -32,6 +32,13 @@ namespace PELTELOR.ElreVia.Core.Online
             get { return _components.Length; }
         }
 
+        public bool IsAncestorOf(IDeviceAddress address)
+        {
+            DeviceAddress other = address as DeviceAddress;
+            return other != null && other._components.Length > _components.Length
+                && _components.SequenceEqual(other._components.Take(_components.Length));
+        }
+
         public override string ToString()
         {
             return string.Join(".", _components.Select(us => us.ToString("X4")));

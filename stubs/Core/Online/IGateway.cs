@@ -9,6 +9,9 @@ namespace PELTELOR.ElreVia.Core.Online
     {
         /// <summary>The address's components, 0 for an empty address.</summary>
         int Length { get; }
+
+        /// <summary>Whether this address begins the other, longer one (the device is reached through this one).</summary>
+        bool IsAncestorOf(IDeviceAddress address);
     }
 
     public interface IGatewayDriver
@@ -19,6 +22,13 @@ namespace PELTELOR.ElreVia.Core.Online
 
         /// <summary>The address of the text, null where the text is no address of this driver.</summary>
         IDeviceAddress CreateDeviceAddress(string stAddress);
+
+        /// <summary>An empty address of this driver.</summary>
+        IDeviceAddress CreateDeviceAddress();
+
+        IGatewayParams CreateParams();
+
+        IGatewayParamDescription[] GetParameterDescriptions();
     }
 
     public interface IGatewayDriver2 : IGatewayDriver
@@ -30,8 +40,39 @@ namespace PELTELOR.ElreVia.Core.Online
     public interface IGateway
     {
         Guid GatewayGuid { get; }
-        string Name { get; }
+        string Name { get; set; }
         IGatewayDriver Driver { get; }
+
+        string DriverName { get; }
+
+        Guid DriverGuid { get; set; }
+
+        /// <summary>A copy of the driver's parameters; setting stores a copy.</summary>
+        IGatewayParams DriverParameters { get; set; }
+
+        bool IsConnected { get; }
+
+        void Connect();
+
+        IAsyncResult BeginConnect(AsyncCallback callback, object state);
+
+        void EndConnect(IAsyncResult asyncResult);
+
+        void Disconnect();
+
+        /// <summary>The network scan: the callback is called for each device found.</summary>
+        IAsyncResult BeginEnumDevices(EnumDevicesCallback deviceCallback, AsyncCallback asyncCallback, object state);
+
+        void EndEnumDevices(IAsyncResult asyncResult);
+
+        /// <summary>The devices that the gateway remembers (found or added).</summary>
+        ITargetDescription[] GetCachedDevices();
+
+        void AddDeviceToCache(ITargetDescription device);
+
+        void RemoveDeviceFromCache(ITargetDescription device);
+
+        void ClearDeviceCache();
     }
 
     [Flags]
@@ -42,7 +83,15 @@ namespace PELTELOR.ElreVia.Core.Online
 
     public enum BlockDriverType
     {
-        None
+        None,
+        UDP,
+        TCP,
+        TCPB,
+        RAW,
+        SysTargetIp,
+        BlockDriverIP4,
+        BlockDriver_TCP_v3,
+        TcpIp
     }
 
     /// <summary>Called once for each device that a scan or address resolution finds.</summary>
@@ -80,6 +129,12 @@ namespace PELTELOR.ElreVia.Core.Online
         IDeviceAddress Address { get; }
 
         string Name { get; }
+
+        /// <summary>The address of the device's parent (the node it is reached through).</summary>
+        IDeviceAddress ParentAddress { get; }
+
+        /// <summary>The name of the device's type.</summary>
+        string TypeName { get; }
 
         /// <summary>Whether the device stays in the gateway's cache.</summary>
         bool LockToCache { get; set; }

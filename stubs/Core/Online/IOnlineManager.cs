@@ -18,13 +18,13 @@ namespace PELTELOR.ElreVia.Core.Online
         MulticoreStop,
         Running = Run,
         /// <summary>The device has no such application.</summary>
-        NotExisting,
-        /// <summary>Not read from the device yet.</summary>
-        Undefined,
+        NotExisting = MulticoreStop + 1,
+        /// <summary>Not read from the device yet: not known.</summary>
+        Undefined = Unknown,
         /// <summary>The names that scripts (part 142) use: stopped, running; stopped while debugging, halted at a breakpoint.</summary>
         Run_Stopped = Stop,
         Run_Running = Run,
-        Debug_Stopped,
+        Debug_Stopped = NotExisting + 1,
         Breakpoint,
         /// <summary>The names that part 061 (breakpoints) uses: halted at a breakpoint; stopped.</summary>
         Halted = Breakpoint,
@@ -250,7 +250,11 @@ namespace PELTELOR.ElreVia.Core.Online
         void ResumeFlowExpression(IMonitoringExpression monexp);
     }
     public interface IOnlineApplication14 : IOnlineApplication13 { }
-    public interface IOnlineApplication15 : IOnlineApplication14 { }
+    public interface IOnlineApplication15 : IOnlineApplication14
+    {
+        /// <summary>Creates the (empty) application on the device, below the parent application where one is named.</summary>
+        void CreateAppOnDevice(string stParentApplication);
+    }
     public interface IOnlineApplication16 : IOnlineApplication15 { }
     public interface IOnlineApplication17 : IOnlineApplication16
     {
@@ -439,6 +443,25 @@ namespace PELTELOR.ElreVia.Core.Online
 
         /// <summary>The gateway of the guid, or null.</summary>
         IGateway GetGateway(Guid guidGateway);
+
+        /// <summary>The gateway of the name, or null.</summary>
+        IGateway GetGateway(string stName);
+
+        /// <summary>The drivers of all gateway clients.</summary>
+        IGatewayDriver[] GetGatewayDrivers();
+
+        void RemoveGateway(Guid guidGateway);
+
+        void RemoveGateway(string stName);
+
+        /// <summary>An online device for the device at the address behind the gateway of that name.</summary>
+        IOnlineDevice CreateOnlineDevice(string stGatewayName, IDeviceAddress addrDevice);
+
+        /// <summary>The description of a device (its node name) at the address.</summary>
+        ITargetDescription CreateTargetDescription(IDeviceAddress address, IDeviceAddress parent, string stName);
+
+        /// <summary>The editor factory of the configuration of the driver's gateways, or null.</summary>
+        IGatewayConfigEditorFactory GetGatewayConfigEditorFactory(Guid driverGuid);
 
         /// <summary>The driver of the guid among the gateway clients' drivers, or null.</summary>
         IGatewayDriver GetGatewayDriver(Guid driverGuid);

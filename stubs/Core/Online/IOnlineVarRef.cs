@@ -67,9 +67,17 @@ namespace PELTELOR.ElreVia.Core.Online
         /// <summary>Created, but not read yet.</summary>
         Idle,
         OK = Ok,
-        /// <summary>A new value is being read (or a prepared one being set).</summary>
-        Refreshing,
-        Preparing
+        /// <summary>The online expression interpreter's (part 126) name of a value read.</summary>
+        GOOD = Ok,
+        /// <summary>A new value is being read (or a prepared one being set): the online manager (153) reports
+        /// it as not monitored yet.</summary>
+        Refreshing = NotMonitoredYet,
+        Preparing,
+        /// <summary>The recipe manager's (part 106) states of its min/max values: not configured, a
+        /// constant (as good as a value read), an error of their own.</summary>
+        Disabled,
+        Okay = Good,
+        OnlineError
     }
 
     /// <summary>What a variable reference is (forced, a property call, not monitorable, ...).</summary>
@@ -90,7 +98,11 @@ namespace PELTELOR.ElreVia.Core.Online
         IsAssignmentAccess = 512,
         IsPropertyAccess = 1024,
         /// <summary>The expression holds a colon (e.g. a qualified step flag), which is not monitored.</summary>
-        HasColon = 2048
+        HasColon = 2048,
+        /// <summary>The expression names nothing that the application declares.</summary>
+        NotResolved = 4096,
+        /// <summary>The expression can't be parsed.</summary>
+        ErrorInExpression = 8192
     }
 
     public delegate void OnlineVarRefEventHandler(IOnlineVarRef varRef);
@@ -127,6 +139,9 @@ namespace PELTELOR.ElreVia.Core.Online
         void Release();
 
         event OnlineVarRefEventHandler Changed;
+
+        /// <summary>A text that tells the state (why there is no value), null where there is nothing to tell.</summary>
+        string GetStateMessage();
     }
 
     public interface IOnlineVarRef2 : IOnlineVarRef

@@ -12,5 +12,11 @@ namespace PELTELOR.ElreVia.Core.OnlineHelp
         }
 
         public string Topic { get; private set; }
+
+        /// <summary>The topic's URL relative to the help folder ("file.chm::/topic.htm"): the topic.</summary>
+        public string Url
+        {
+            get { return Topic; }
+        }
     }
 }

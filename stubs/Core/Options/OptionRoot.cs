@@ -10,6 +10,12 @@ namespace PELTELOR.ElreVia.Core.Options
         User,
         UserProject,
 
+        /// <summary>The options of all users of the machine.</summary>
+        AllUsers = Machine,
+
+        /// <summary>The package manager's options: its dialogs' (the user's) and its global ones (the machine's).</summary>
+        DialogOptions = User, GlobalOption = Machine,
+
         /// <summary>The Users and Groups page of the primary project's user management (part 135): listed
         /// with the user's options, so that Project Settings (part 093) shows it.</summary>
         Device = User,
@@ -61,6 +67,12 @@ namespace PELTELOR.ElreVia.Core.Options
         /// option page writes them, as the common machine options) and the defaults of new projects.</summary>
         CurrentUser = User, LocalMachine = Machine, CommonMachine = Machine, Default = ProjectDefaults,
 
-        HomeDirectory = User, ProjectUserDirectory = UserProject
+        HomeDirectory = User, ProjectUserDirectory = UserProject,
+
+        /// <summary>The online help's culture (part 088): the machine's options.</summary>
+        Computer = Machine,
+
+        /// <summary>The CAM editor's options (grid, colours): the user's options.</summary>
+        Profile = User
     }
 }

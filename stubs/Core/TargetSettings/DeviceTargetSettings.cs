@@ -7,6 +7,22 @@ namespace PELTELOR.ElreVia.Core.TargetSettings
 {
     public class DeviceTargetSettings : ITargetSettings
     {
+        /// <summary>Settings of one device kept apart from the manager's list have no number there.</summary>
+        public int Id
+        {
+            get { return 0; }
+        }
+
+        public string Name
+        {
+            get { return string.Empty; }
+        }
+
+        public string[] GetEnumType(string stTypeName)
+        {
+            return null;
+        }
+
         private readonly Dictionary<string, string> m_values = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 
         /// <summary>Sets the value of the setting at the path.</summary>

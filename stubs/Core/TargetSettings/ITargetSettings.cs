@@ -18,10 +18,24 @@ namespace PELTELOR.ElreVia.Core.TargetSettings
 
         /// <summary>The text of the setting at the path (a CDATA section among it), null where there is none.</summary>
         string GetCDATAValue(string stPath);
+
+        /// <summary>The number of the settings in the manager's list (1, 2, ... in the order they were read).</summary>
+        int Id { get; }
+
+        /// <summary>The name that the settings are listed under.</summary>
+        string Name { get; }
+
+        /// <summary>The value names of the enumeration type of that name, null where the settings declare none.</summary>
+        string[] GetEnumType(string stTypeName);
     }
 
-    public interface ITargetSettingsList
+    public interface ITargetSettingsList : System.Collections.IEnumerable
     {
+        /// <summary>The settings read so far.</summary>
+        int Count { get; }
+
+        ITargetSettings this[int nIndex] { get; }
+
         /// <summary>The settings of the device's description, null where none is installed.</summary>
         ITargetSettings GetTargetSettingsById(IDeviceIdentification deviceId);
     }

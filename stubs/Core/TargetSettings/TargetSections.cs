@@ -12,12 +12,28 @@ namespace PELTELOR.ElreVia.Core.TargetSettings
     {
         String,
         Int,
-        Bool
+        Bool,
+        Enum,
+        ST_BOOL = Bool,
+        ST_ENUM = Enum
+    }
+
+    /// <summary>Whether a setting may be changed in the editors.</summary>
+    public enum TargetSettingAccess
+    {
+        A_READONLY,
+        A_READWRITE,
+        /// <summary>Not shown to the user (and not changed by them).</summary>
+        Hidden,
+        ReadOnly = A_READONLY
     }
 
     public interface ITargetSetting
     {
         string Name { get; }
+
+        /// <summary>The settings of a device description can't be changed.</summary>
+        TargetSettingAccess Access { get; }
 
         SettingType Type { get; }
 
@@ -206,6 +222,11 @@ namespace PELTELOR.ElreVia.Core.TargetSettings
         }
 
         public string Name { get; private set; }
+
+        public TargetSettingAccess Access
+        {
+            get { return TargetSettingAccess.A_READONLY; }
+        }
 
         public string TypeName { get; private set; }
 

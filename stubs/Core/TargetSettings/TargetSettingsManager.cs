@@ -15,6 +15,24 @@ namespace PELTELOR.ElreVia.Core.TargetSettings
     {
         private readonly Dictionary<string, ITargetSettings> _cache = new Dictionary<string, ITargetSettings>();
 
+        private readonly List<ITargetSettings> _read = new List<ITargetSettings>();
+
+        public int Count
+        {
+            get { lock (_cache) return _read.Count; }
+        }
+
+        public ITargetSettings this[int nIndex]
+        {
+            get { lock (_cache) return _read[nIndex]; }
+        }
+
+        public System.Collections.IEnumerator GetEnumerator()
+        {
+            lock (_cache)
+                return _read.ToArray().GetEnumerator();
+        }
+
         public ITargetSettingsList Settings
         {
             get { return this; }
@@ -23,7 +41,10 @@ namespace PELTELOR.ElreVia.Core.TargetSettings
         public void Reload()
         {
             lock (_cache)
+            {
                 _cache.Clear();
+                _read.Clear();
+            }
         }
 
         public ITargetSettings GetTargetSettingsById(IDeviceIdentification deviceId)
@@ -51,8 +72,9 @@ namespace PELTELOR.ElreVia.Core.TargetSettings
                             root = (XmlElement)child;
                     }
                 }
-                settings = new DescriptionTargetSettings(root);
+                settings = new DescriptionTargetSettings(root, _read.Count + 1, stKey);
                 _cache[stKey] = settings;
+                _read.Add(settings);
                 return settings;
             }
         }
@@ -62,9 +84,21 @@ namespace PELTELOR.ElreVia.Core.TargetSettings
         {
             private readonly XmlElement _root;
 
-            internal DescriptionTargetSettings(XmlElement root)
+            internal DescriptionTargetSettings(XmlElement root, int nId, string stName)
             {
                 _root = root;
+                Id = nId;
+                Name = stName;
+            }
+
+            public string Name { get; private set; }
+
+            public int Id { get; private set; }
+
+            /// <summary>The descriptions declare no enumeration types of their settings.</summary>
+            public string[] GetEnumType(string stTypeName)
+            {
+                return null;
             }
 
             private string Find(string stPath)

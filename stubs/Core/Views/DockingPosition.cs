@@ -15,6 +15,8 @@ namespace PELTELOR.ElreVia.Core.Views
         Document = 0x20,
         /// <summary>A page among the documents (the transition editor's name for it).</summary>
         Tabbed = Document,
-        All = Left | Right | Top | Bottom | Float | Document
+        All = Left | Right | Top | Bottom | Float | Document,
+        /// <summary>The editor fills the documents' area (the CAM editor's name of it).</summary>
+        Fill = Document
     }
 }

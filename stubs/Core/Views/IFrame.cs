@@ -94,6 +94,8 @@ namespace PELTELOR.ElreVia.Core.Views
 
     public interface IFrame7 : IFrame6
     {
+        /// <summary>The frame's stored configuration of menus, toolbars, shortcuts and start views.</summary>
+        IFrameConfiguration Configuration { get; }
     }
 
     public interface IFrame8 : IFrame7

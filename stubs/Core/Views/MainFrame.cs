@@ -51,6 +51,13 @@ namespace PELTELOR.ElreVia.Core.Views
 
         public event EventHandler ActiveViewChanged;
 
+        /// <summary>The stand-in frame builds its menus from the loaded commands each start and keeps no
+        /// stored menu, toolbar, shortcut or start view configuration.</summary>
+        public IFrameConfiguration Configuration
+        {
+            get { return null; }
+        }
+
         public event ViewEventHandler ViewOpened;
 
         public event ViewEventHandler ViewClosed;
@@ -414,7 +421,8 @@ namespace PELTELOR.ElreVia.Core.Views
                 foreach (Guid guid in ComponentManager.Singleton.PlugInCache.GetTypesFast(typeof(IEditorViewFactory).FullName, null))
                 {
                     IEditorViewFactory factory = ComponentManager.Singleton.CreateInstance(guid) as IEditorViewFactory;
-                    if (factory != null && factory.AcceptsObjectType(objectType, embeddedObjectTypes))
+                    // A page of the Properties dialog is never an object's editor.
+                    if (factory != null && !(factory is IPropertiesEditorViewFactory) && factory.AcceptsObjectType(objectType, embeddedObjectTypes))
                         return guid;
                 }
                 return Guid.Empty;
@@ -732,7 +740,8 @@ namespace PELTELOR.ElreVia.Core.Views
             {
                 TabPage page = _viewArea.SelectedTab;
                 ViewInfo info = page == null ? null : _views.FirstOrDefault(v => v.View.Control.Parent == page);
-                return info == null ? null : info.View;
+                // The page in front may hold an editor view, which is the active view then.
+                return info == null ? EditorViewOfPage(page) : info.View;
             }
             set
             {

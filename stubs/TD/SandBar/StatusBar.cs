@@ -15,6 +15,9 @@ namespace TD.SandBar
         /// <summary>The least width of the field in pixels.</summary>
         public int MinimumSize { get; set; }
 
+        /// <summary>Whether the field takes the room left on the bar.</summary>
+        public bool Stretch { get; set; }
+
         public new string Text
         {
             get { return base.Text; }
@@ -41,6 +44,7 @@ namespace TD.SandBar
         {
             _label = new ToolStripStatusLabel(Text);
             _label.ForeColor = _foreColor;
+            _label.Spring = Stretch;
             if (MinimumSize > 0)
             {
                 _label.AutoSize = false;

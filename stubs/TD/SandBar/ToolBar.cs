@@ -152,12 +152,23 @@ namespace TD.SandBar
 
         public WhidbeyRenderer Renderer { get; set; }
 
+        /// <summary>The bar's row in its container, whether it offers the customize button, may be moved or
+        /// torn off: kept (the bar stays where its container puts it).</summary>
+        public int DockLine { get; set; }
+
+        public bool DrawActionsButton { get; set; }
+
+        public bool Movable { get; set; }
+
+        public bool Tearable { get; set; }
+
         public ToolbarItemBaseCollection Items
         {
             get { return _items; }
         }
 
-        /// <summary>The designer adds the items before the bar to its form: the strip is filled then.</summary>
+        /// <summary>The designer adds the items before the bar to its form: the strip is filled then (or,
+        /// where the bar is put into its container first, when it is created).</summary>
         protected override void OnParentChanged(EventArgs e)
         {
             base.OnParentChanged(e);
@@ -172,7 +183,7 @@ namespace TD.SandBar
 
         private void Fill()
         {
-            if (_bFilled)
+            if (_bFilled || _items.Count == 0)
                 return;
             _bFilled = true;
             foreach (ToolbarItemBase item in _items)

@@ -494,7 +494,7 @@ namespace PELTELOR.ElreVia.PLCopenXML
                     // The base type is taken from the first value whose type exposes it; later
                     // values are not checked against it.
                     if (baseType == null && var.Type is IEnumType2)
-                        baseType = ((IEnumType2)var.Type).BaseType;
+                        baseType = ((IEnumType2)var.Type).BaseType as ICompiledType;
 
                     // export enum value documentation
                     if (!string.IsNullOrEmpty(var.Comment))

@@ -10,6 +10,7 @@ using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.Utilities;
 
 using PELTELOR.ElreVia.CFCObject;
+using KindOfCall = PELTELOR.ElreVia.CFCObject.KindOfCall;
 
 namespace PELTELOR.ElreVia.PLCopenXML
 {

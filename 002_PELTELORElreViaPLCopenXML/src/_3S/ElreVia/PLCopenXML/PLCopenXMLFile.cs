@@ -198,7 +198,7 @@ namespace PELTELOR.ElreVia.PLCopenXML
                                     handleUnknown = HandleUnknown.Discard;                                       
                                     break;
                                 case "implementation":
-                                    handleUnknown = HandleUnknown.Implementaion;
+                                    handleUnknown = HandleUnknown.Implementation;
                                     break;
                                 // An unrecognised handleUnknown value is treated as preserve.
                                 default:

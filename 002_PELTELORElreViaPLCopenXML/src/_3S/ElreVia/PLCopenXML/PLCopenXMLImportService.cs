@@ -229,7 +229,7 @@ namespace PELTELOR.ElreVia.PLCopenXML
             {
                 // A child whose parent was not selected is treated as a root. It is then imported
                 // under parentObjectGuid instead of under its file parent.
-                if (obj.Parent == null || !objectsToImport.ContainsKey(obj.Parent))
+                if (obj.Parent == null || !objectsToImport.ContainsKey(obj.Parent as AbstractPLCopenXMLImportObject))
                 {
                     rootObjectsToImport.Add(obj);
                 }
@@ -457,7 +457,7 @@ namespace PELTELOR.ElreVia.PLCopenXML
                                     // after a failure.
                                     if (mo != null && mo.IsToModify)
                                     {
-                                        SystemInstances.ObjectMgr.SetObject(mo, true);
+                                        SystemInstances.ObjectMgr.SetObject(mo, true, null);
                                     }
                                 }
                             }

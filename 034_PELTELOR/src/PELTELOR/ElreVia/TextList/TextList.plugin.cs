@@ -8,7 +8,6 @@ using PELTELOR.ElreVia.Controls.Controls;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.Plugins;
 using PELTELOR.ElreVia.Core.Views;
 
 namespace PELTELOR.ElreVia.TextList {
@@ -80,7 +79,7 @@ namespace PELTELOR.ElreVia.TextList {
 		/// Gets the small icon of an ITextListObject
 		/// </summary>
 		public Icon SmallIcon {
-			get { return Controls.Common.ResourceHelper.LoadIcon(GetType(), "PELTELOR.ElreVia.TextList.Resources.TextListSmall.ico"); }
+			get { return PELTELOR.ElreVia.Utilities.ResourceHelper.LoadIcon(GetType(), "PELTELOR.ElreVia.TextList.Resources.TextListSmall.ico"); }
 		}
 
 		/// <summary>

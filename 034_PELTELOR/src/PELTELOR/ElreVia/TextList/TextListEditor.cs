@@ -14,7 +14,6 @@ namespace PELTELOR.ElreVia.TextList
 
 	using PELTELOR.ElreVia;
 	using PELTELOR.ElreVia.Controls;
-	using PELTELOR.ElreVia.Controls.Collections;
 	using PELTELOR.ElreVia.Controls.Common;
 	using PELTELOR.ElreVia.Controls.Controls;
 	using PELTELOR.ElreVia.Core;

@@ -14,7 +14,6 @@ namespace PELTELOR.ElreVia.TextList
 	using PELTELOR.ElreVia.Core.Objects;
     using PELTELOR.ElreVia.Core.LanguageModel;
     using PELTELOR.ElreVia.Core.Components;
-    using PELTELOR.ElreVia.Core.Storage;
     using PELTELOR.ElreVia.Core.Messages;
 
     using PELTELOR.ElreVia.Utilities;

@@ -141,7 +141,7 @@ namespace PELTELOR.ElreVia.TextList
 		public static IMetaObjectStub FindTextListInAllProjects(string stObjectName)
 		{
 			IObjectManager objectMgr = SystemInstances.ObjectMgr;
-			IProjects projects = SystemInstances.Engine.Projects;
+			IProjectManager projects = SystemInstances.Engine.Projects;
 
 			// The primary project is searched first; after that, every loaded project is searched
 			// in turn. The first stub that is a text list wins.
@@ -787,14 +787,6 @@ namespace PELTELOR.ElreVia.TextList
 		RemoveTextListRowAction,
 		ChangeTestListRowAction,
 		AddRemoveLanguageAction
-	}
-
-	public enum ImportExportTypes : uint 
-	{
-		Import,
-		ImportReplacementFile,
-		Export,
-		ExportOnlyDifferences
 	}
 
 	#endregion

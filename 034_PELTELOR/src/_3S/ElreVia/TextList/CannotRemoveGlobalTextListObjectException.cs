@@ -1,6 +1,5 @@
 using System;
 
-using PELTELOR.ElreVia.Core.Asserts;
 
 namespace PELTELOR.ElreVia.TextList
 {

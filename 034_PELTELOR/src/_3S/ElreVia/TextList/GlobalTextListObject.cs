@@ -2,12 +2,9 @@ using System;
 using System.Collections;
 
 using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.Core.Asserts;
 using PELTELOR.ElreVia.Core.Commands;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.SystemInstances;
-using PELTELOR.ElreVia.Core.VersionInfo;
 using PELTELOR.ElreVia.Utilities;
 
 namespace PELTELOR.ElreVia.TextList

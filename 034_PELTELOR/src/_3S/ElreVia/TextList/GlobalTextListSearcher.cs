@@ -2,11 +2,10 @@ using System;
 using System.Collections.Generic;
 
 using PELTELOR.ElreVia.ApplicationObject;
-using PELTELOR.ElreVia.Core.Asserts;
+using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Commands;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.SystemInstances;
 using PELTELOR.ElreVia.Utilities;
 using PELTELOR.ElreVia.Core.Options;
 

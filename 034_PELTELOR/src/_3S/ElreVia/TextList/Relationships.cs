@@ -35,7 +35,7 @@ namespace PELTELOR.ElreVia.TextList
                 return false;
             }
             return ReflectionHelper.CheckImplementsInterface(parentObject, typeof(PELTELOR.ElreVia.ApplicationObject.IApplicationObject).FullName) ||
-                ReflectionHelper.CheckImplementsInterface(parentObject, typeof(PELTELOR.ElreVia.AlarmConfigurationObjects.IAlarmConfigurationObject).FullName);
+                ReflectionHelper.CheckImplementsInterface(parentObject, "PELTELOR.ElreVia.AlarmConfigurationObjects.IAlarmConfigurationObject");
         }
 
 		/// <summary>

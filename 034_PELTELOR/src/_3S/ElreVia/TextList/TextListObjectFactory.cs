@@ -3,13 +3,9 @@ using System.Collections;
 using System.Resources;
 using System.Windows.Forms;
 
-using PELTELOR.ElreVia.AlarmConfigurationObjects;
 using PELTELOR.ElreVia.ApplicationObject;
-using PELTELOR.ElreVia.Core.Asserts;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.SystemInstances;
-using PELTELOR.ElreVia.Core.VersionInfo;
 using PELTELOR.ElreVia.DeviceObject;
 using PELTELOR.ElreVia.Utilities;
 
@@ -161,7 +157,7 @@ namespace PELTELOR.ElreVia.TextList
             }
 
             if (ReflectionHelper.CheckImplementsInterface(parentObject, typeof(IApplicationObject).FullName) ||
-                ReflectionHelper.CheckImplementsInterface(parentObject, typeof(IAlarmConfigurationObject).FullName))
+                ReflectionHelper.CheckImplementsInterface(parentObject, "PELTELOR.ElreVia.AlarmConfigurationObjects.IAlarmConfigurationObject"))
 				return true;
 			else
 				return false;

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using PELTELOR.ElreVia.Core.Builder;
-using PELTELOR.ElreVia.Core.Xml;
 using System.Xml;
 using System.Windows.Forms;
 using System.ComponentModel;

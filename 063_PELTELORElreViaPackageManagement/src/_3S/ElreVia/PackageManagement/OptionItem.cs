@@ -6,13 +6,11 @@ using System.Xml;
 using System.Drawing.Design;
 using System.Xml.XPath;
 using System.IO;
-using PELTELOR.ElreVia.Core.Builder;
 using System.ComponentModel;
 using PELTELOR.ElreVia.Core;
 using System.Runtime.InteropServices;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Core.Remoting;
 using PELTELOR.ElreVia.Core.OnlineHelp;
 using PELTELOR.ElreVia.Core.Options;
 

@@ -407,8 +407,8 @@ namespace PELTELOR.ElreVia.PackageManagement
             }
             CheckAllowedElementsNoAttributes(child);
             // The path is relative to stBaseDir, but rooted text is used unchanged by
-            // Path.Combine. Failures from the Icon constructor are not turned into schema errors.
-            string stIconFile = Path.Combine(stBaseDir, child.InnerText);
+            // System.IO.Path.Combine. Failures from the Icon constructor are not turned into schema errors.
+            string stIconFile = System.IO.Path.Combine(stBaseDir, child.InnerText);
             return new Icon(stIconFile);
         }
 

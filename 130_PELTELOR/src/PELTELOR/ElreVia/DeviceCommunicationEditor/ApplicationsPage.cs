@@ -11,9 +11,7 @@ using PELTELOR.ElreVia;
 using PELTELOR.ElreVia.ApplicationObject;
 using PELTELOR.ElreVia.Controls;
 using PELTELOR.ElreVia.Controls.Controls;
-using PELTELOR.ElreVia.Controls.PropertyPageSupport;
 using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.Core.ChangeNotification;
 using PELTELOR.ElreVia.Core.Commands;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.Core.Objects;
@@ -22,7 +20,6 @@ using PELTELOR.ElreVia.Core.Online;
 using PELTELOR.ElreVia.Core.Views;
 using PELTELOR.ElreVia.Core.TargetSettings;
 using PELTELOR.ElreVia.DeviceEditor;
-using PELTELOR.ElreVia.DeviceEditor.ViewData;
 using PELTELOR.ElreVia.DeviceObject;
 
 #endregion

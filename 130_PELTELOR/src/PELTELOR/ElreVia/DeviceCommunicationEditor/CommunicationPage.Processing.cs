@@ -1,7 +1,6 @@
 using PELTELOR.ElreVia.Controls.Controls;
 using PELTELOR.ElreVia.Core.Online;
 
-using PELTELOR.ElreVia.Core.SysUtilities;
 using PELTELOR.ElreVia.Core.Online.GwClient;
 using PELTELOR.ElreVia.DeviceObject;
 

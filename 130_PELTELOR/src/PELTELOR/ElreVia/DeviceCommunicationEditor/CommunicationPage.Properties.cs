@@ -7,7 +7,6 @@ using System.Windows.Forms;
 using PELTELOR.ElreVia.Controls.Controls;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Online;
-using PELTELOR.ElreVia.Core.SysUtilities;
 using PELTELOR.ElreVia.Core.Views;
 using PELTELOR.ElreVia.Core.Online.GwClient;
 using PELTELOR.ElreVia.DeviceObject;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using PELTELOR.ElreVia.Controls.Moniker;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.DeviceObject;
 using PELTELOR.ElreVia.Logging;

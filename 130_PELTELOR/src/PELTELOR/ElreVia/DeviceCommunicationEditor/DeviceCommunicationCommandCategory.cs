@@ -1,6 +1,5 @@
 using System;
 using PELTELOR.ElreVia.Core.Commands;
-using PELTELOR.ElreVia.Core.PlugIns;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.DeviceEditor;
 

@@ -6,24 +6,15 @@ using System.Xml;
 using PELTELOR.ElreVia.DeviceObject;
 
 using PELTELOR.ElreVia.Controls;
-using PELTELOR.ElreVia.Controls.ObjectProperties;
 using PELTELOR.ElreVia.Core;
-using OnlineExtensions = PELTELOR.ElreVia.Core.OnlineExtensions;
+
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.Document;
-using PELTELOR.ElreVia.Core.Application;
-using PELTELOR.ElreVia.Core.Menu;
-using PELTELOR.ElreVia.Core.ToolComponents;
 using PELTELOR.ElreVia.Core.Online;
 using PELTELOR.ElreVia.Core.OnlineHelp;
 using PELTELOR.ElreVia.Core.Device;
-using PELTELOR.ElreVia.DeviceObject.Commands;
-using PELTELOR.ElreVia.DeviceObject.OnlineIntegration;
 using PELTELOR.ElreVia.DeviceEditor;
-using PELTELOR.ElreVia.Controls.PropertyPages;
 using PELTELOR.ElreVia.TaskConfig;
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.PlcLogic.PlcObject;
 using PELTELOR.ElreVia.Logging;
 
 namespace PELTELOR.ElreVia.DeviceCommunicationEditor

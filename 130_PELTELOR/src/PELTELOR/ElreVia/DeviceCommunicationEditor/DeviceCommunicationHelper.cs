@@ -7,10 +7,8 @@ using System.Xml;
 using System.Windows.Forms;
 
 using PELTELOR.ElreVia.Utilities;
-using PELTELOR.ElreVia.CoreObjects;
 
 using PELTELOR.ElreVia.Controls;
-using PELTELOR.ElreVia.DeviceComponents;
 using PELTELOR.ElreVia.Core.Components;
 
 using PELTELOR.ElreVia.Core;

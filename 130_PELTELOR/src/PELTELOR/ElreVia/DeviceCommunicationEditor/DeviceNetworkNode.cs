@@ -118,7 +118,7 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 			
 			// The IP:port entry is added only for TCP block drivers, and the port is written in
 			// decimal.
-			if (base._nodeResolverInfo.BlockDriver == GwClient.BlockDriverType.TCP)
+			if (base._nodeResolverInfo.BlockDriver == BlockDriverType.TCP)
 				dictionary[SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "PropertyIPAddress")] =
 							base._nodeResolverInfo.IP + ":" + Convert.ToString(base._nodeResolverInfo.Port, 10);
 			
@@ -285,7 +285,7 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 						
 						switch(_nodeResolverInfo.BlockDriver)
 						{
-							case GwClient.BlockDriverType.TCP:
+							case BlockDriverType.TCP:
 								return 7;	// gateway TCP with communication error
 							default:
 								return 1;	// gateway error
@@ -300,7 +300,7 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 						// icons.
 						switch(_nodeResolverInfo.BlockDriver)
 						{
-							case GwClient.BlockDriverType.TCP:
+							case BlockDriverType.TCP:
 								return 6;		// gateway TCP
 							default:
 								return 0;		// gateway
@@ -310,7 +310,7 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 					{	// target mismatch
 						switch(_nodeResolverInfo.BlockDriver)
 						{
-							case GwClient.BlockDriverType.TCP:
+							case BlockDriverType.TCP:
 								return 7;		// gateway TCP with communication error
 							default:
 								return 1;		// gateway error

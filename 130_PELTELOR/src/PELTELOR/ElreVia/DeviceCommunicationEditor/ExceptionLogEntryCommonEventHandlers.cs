@@ -8,7 +8,6 @@ using PELTELOR.ElreVia.Controls.Menus;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.SystemInstances;
 using PELTELOR.ElreVia.Core.Views;
 using PELTELOR.ElreVia.Breakpoints;
 using PELTELOR.ElreVia.DeviceObject;

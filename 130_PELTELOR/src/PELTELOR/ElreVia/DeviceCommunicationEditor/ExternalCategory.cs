@@ -10,9 +10,5 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 
     public delegate void CategoryAdded(object sender, CategoryAddedEventArgs arg);
 
-    public delegate void ActivePathChangedHandler(object sender, EventArgs e);
-
-    public delegate void BeforeActivePathChangedHandler(object sender, CancelEventArgsEx e);
-
     public delegate void DeviceCallbackHandler(PELTELOR.ElreVia.Core.Online.ITargetDescription deviceDescription, GatewayNetworkNode gatewayNode);
 }

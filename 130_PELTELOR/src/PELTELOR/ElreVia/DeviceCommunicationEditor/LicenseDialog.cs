@@ -13,7 +13,6 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 	using PELTELOR.ElreVia.Core.Online;
 	using PELTELOR.ElreVia.CodeMeter;
 	using PELTELOR.ElreVia.Controls;
-	using PELTELOR.ElreVia.Controls.Collections;
 	using PELTELOR.ElreVia.Controls.Controls;
 	using PELTELOR.ElreVia.Controls.MessageBoxes;
 

@@ -8,7 +8,6 @@ using PELTELOR.ElreVia.DeviceObject;
 using System;
 using System.Windows.Forms;
 using Microsoft.Win32;
-using PELTELOR.ElreVia.Core.Logging.SignalProvider;
 
 namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 {

@@ -2,6 +2,7 @@ using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.DeviceObject;
 using PELTELOR.ElreVia.Logging;
+using PELTELOR.ElreVia.Core.Online;
 
 namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 {

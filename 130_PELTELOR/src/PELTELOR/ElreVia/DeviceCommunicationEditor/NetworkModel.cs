@@ -13,14 +13,12 @@ using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Online;
 using PELTELOR.ElreVia.Core.Online.GwClient;
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.Projects;
 using PELTELOR.ElreVia.Core.TargetSettings;
 using PELTELOR.ElreVia.Core.Views;
 using PELTELOR.ElreVia.DeviceObject;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.DeviceCommunicationEditor;
 
-using PELTELOR.ElreVia.Core.Languages;
 
 namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 {

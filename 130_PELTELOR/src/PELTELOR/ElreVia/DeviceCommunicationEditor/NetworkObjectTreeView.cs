@@ -214,7 +214,7 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 		/// <returns>The block driver address.</returns>
 		public string GetBlockDriverAddress()
 		{
-			GwClient.BlockDriverType blkDrv = _nodeResolverInfo.BlockDriver;
+			BlockDriverType blkDrv = _nodeResolverInfo.BlockDriver;
 			if (blkDrv == BlockDriverType.SysTargetIp)
 			{
 				// The port is written in decimal after a colon. Every other driver uses the node
@@ -815,7 +815,7 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 			}
 		}
 		
-		public IAsyncResult BeginResolveBlkDrvAddr(GwClient.BlockDriverType blkDrvType, byte byBlkDrvFlags, byte byAddrBitLength, byte[] byAddress, DeviceCallbackHandler deviceCallback, AsyncCallback callback, object state)
+		public IAsyncResult BeginResolveBlkDrvAddr(BlockDriverType blkDrvType, byte byBlkDrvFlags, byte byAddrBitLength, byte[] byAddress, DeviceCallbackHandler deviceCallback, AsyncCallback callback, object state)
 		{
 			if (NetworkScanInProgress)
 				throw new InvalidOperationException("Network scan in progress");

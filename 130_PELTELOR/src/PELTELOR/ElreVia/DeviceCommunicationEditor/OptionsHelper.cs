@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Options;
-using PELTELOR.ElreVia.Core.OptionStorageEditor;
 using System.ComponentModel;
 using PELTELOR.ElreVia.Utilities;
 

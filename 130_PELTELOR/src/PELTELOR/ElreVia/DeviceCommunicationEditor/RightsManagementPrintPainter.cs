@@ -10,7 +10,6 @@ using PELTELOR.ElreVia.Core.Printing;
 using PELTELOR.ElreVia.Core.Online;
 using PELTELOR.ElreVia.Controls;
 
-using PELTELOR.ElreVia.Controls.VirtualTreeView;
 
 namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Drawing;
-using PELTELOR.ElreVia.Core.PlugIns;
 using PELTELOR.ElreVia.Core.Commands;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.OnlineHelp;

@@ -1,11 +1,8 @@
 using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.Core.Application;
 using PELTELOR.ElreVia.Core.Commands;
-using PELTELOR.ElreVia.Core.Breakpoints;
 using PELTELOR.ElreVia.DeviceEditor;
 using PELTELOR.ElreVia.DeviceObject;
 using PELTELOR.ElreVia.Core.Online;
-using PELTELOR.ElreVia.Core.InputAssistant;
 using PELTELOR.ElreVia.Core.Views;
 namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 {

@@ -9,7 +9,6 @@ using System.Diagnostics;
 using PELTELOR.ElreVia.CodeMeter;
 using PELTELOR.ElreVia.Controls;
 using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.Core.Object;
 using PELTELOR.ElreVia.Core.Online;
 using PELTELOR.ElreVia.PInvoke;
 using PELTELOR.ElreVia.Utilities;

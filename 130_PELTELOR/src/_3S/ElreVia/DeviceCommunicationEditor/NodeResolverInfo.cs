@@ -15,7 +15,7 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 		/// </summary>
 		public NodeResolverInfo()
 		{
-			_blkDrvType = default(Core.Online.GwClient.BlockDriverType);
+			_blkDrvType = default(BlockDriverType);
 		}
 		
 		public NodeResolverInfo(string stName, IDeviceAddress deviceAddress, bool bIsActiveDevice)
@@ -28,7 +28,7 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
                 _stAddress = deviceAddress.ToString();
 			_bIsActiveDevice = bIsActiveDevice;
 		}
-		public Core.Online.GwClient.BlockDriverType BlockDriver
+		public BlockDriverType BlockDriver
 		{
 			get{return _blkDrvType;}
 			set{_blkDrvType = value;}
@@ -83,7 +83,7 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
             get { return _target; }
             set { _target = value; }
         }
-        public NodeResolverInfo(IPAddress ip, ushort usPort, Core.Online.GwClient.BlockDriverType blkDrvType, BlockDriverFlags blkDrvFlags, string stName, IDeviceAddress deviceAddress, bool bIsActiveDevice)
+        public NodeResolverInfo(IPAddress ip, ushort usPort, BlockDriverType blkDrvType, BlockDriverFlags blkDrvFlags, string stName, IDeviceAddress deviceAddress, bool bIsActiveDevice)
         {
             _ip = ip;
             _usPort = usPort;
@@ -100,7 +100,7 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 
         IPAddress _ip = null;
         ushort _usPort = 0;
-        Core.Online.GwClient.BlockDriverType _blkDrvType;
+        BlockDriverType _blkDrvType;
         /// <summary>
         /// Default kept by both constructors that take no flags.
         /// </summary>

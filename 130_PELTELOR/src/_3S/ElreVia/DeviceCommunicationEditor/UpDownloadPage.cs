@@ -8,16 +8,12 @@ using System.Drawing;
 
 using PELTELOR.ElreVia;
 using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.Core.Breakpoints;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Views;
 using PELTELOR.ElreVia.DeviceObject;
 using PELTELOR.ElreVia.Core.Online;
-using PELTELOR.ElreVia.Core.Settings;
 using PELTELOR.ElreVia.PlcLogicObject;
-using PELTELOR.ElreVia.TaskConfiguration;
 using PELTELOR.ElreVia.DeviceEditor;
-using PELTELOR.ElreVia.AppCollection;
 using PELTELOR.ElreVia.Controls.Controls;
 using PELTELOR.ElreVia.Controls;
 using PELTELOR.ElreVia.Core.OnlineHelp;

@@ -15,7 +15,6 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
     using PELTELOR.ElreVia.DeviceObject;
 	using PELTELOR.ElreVia.DeviceEditor;
     using PELTELOR.ElreVia.Controls.Controls;
-    using PELTELOR.ElreVia.Controls.Collections;
     using PELTELOR.ElreVia.Controls.Common;
     using TD.SandBar;
     using PELTELOR.ElreVia.Core.Printing;

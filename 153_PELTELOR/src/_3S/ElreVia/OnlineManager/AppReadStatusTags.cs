@@ -32,7 +32,7 @@ namespace PELTELOR.ElreVia.OnlineManager
 		AppId = 16,
 		AppFlags = 18,
 		BPCount = 26,
-		AppStatus = 27,
+		AppStatus = Reply,
 		CallStackEntry = 131,
 	}
 

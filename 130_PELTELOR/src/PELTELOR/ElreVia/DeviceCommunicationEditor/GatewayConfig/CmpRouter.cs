@@ -6,9 +6,6 @@ using System.Windows.Forms;
 using PELTELOR.ElreVia;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Core.Document;
-using PELTELOR.ElreVia.Core.Framework;
-using PELTELOR.ElreVia.Core.Object;
 
 namespace PELTELOR.ElreVia.DeviceCommunicationEditor.GatewayConfig
 {

@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using PELTELOR.ElreVia;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Core.Document;
 
 namespace PELTELOR.ElreVia.DeviceCommunicationEditor.GatewayConfig
 {

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using PELTELOR.ElreVia.Controls.Collections;
 using PELTELOR.ElreVia.Controls.Controls;
 using System.Windows.Forms;
 using PELTELOR.ElreVia.CommonIcons;

@@ -15,8 +15,6 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor.GatewayConfig
     using ElreVia.Core.Views;
     using ElreVia.Utilities;
     using ElreVia.Controls.Controls;
-    using PELTELOR.ElreVia.Controls.Collections;
-    using PELTELOR.ElreVia.Core.SystemInstances;
 
     /// <summary>
     /// Main Form for the Gateway configuration

@@ -3,7 +3,6 @@ using System;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Controls;
 using PELTELOR.ElreVia.Controls.Controls;
-using PELTELOR.ElreVia.Core.MessageService;
 
 namespace PELTELOR.ElreVia.DeviceCommunicationEditor.GatewayConfig
 {

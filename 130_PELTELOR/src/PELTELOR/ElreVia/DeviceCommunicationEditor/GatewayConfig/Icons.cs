@@ -1,11 +1,9 @@
 using System;
 using System.Drawing;
-using PELTELOR.ElreVia.Core.SystemResources;
 using PELTELOR.ElreVia.Core;
 using System.Windows.Forms;
 using PELTELOR.ElreVia.CommonIcons;
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Core.SystemInstances;
 
 namespace PELTELOR.ElreVia.DeviceCommunicationEditor.GatewayConfig {
     /// <summary>

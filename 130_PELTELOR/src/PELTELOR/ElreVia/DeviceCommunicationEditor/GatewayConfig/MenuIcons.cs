@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.Core.SystemInstances;
 
 namespace PELTELOR.ElreVia.DeviceCommunicationEditor.GatewayConfig {
 

@@ -4,7 +4,6 @@ using PELTELOR.ElreVia.Controls.Controls;
 using PELTELOR.ElreVia.Core.Online.GwClient;
 using PELTELOR.ElreVia.Core.Device;
 using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.Utilities.NumericalSort;
 
 namespace PELTELOR.ElreVia.DeviceCommunicationEditor.GatewayConfig
 {

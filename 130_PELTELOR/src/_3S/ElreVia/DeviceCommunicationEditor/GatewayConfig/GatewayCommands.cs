@@ -4,9 +4,6 @@ using PELTELOR.ElreVia.Core.Commands;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.OnlineHelp;
 using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.DeviceCommunication.GatewayConfig;
-using PELTELOR.ElreVia.DeviceManagement;
-using PELTELOR.ElreVia.DeviceCommunication;
 
 namespace PELTELOR.ElreVia.DeviceCommunicationEditor.GatewayConfig
 {

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using PELTELOR.ElreVia.DeviceCommunication.GatewayConfig;
 
 namespace PELTELOR.ElreVia.DeviceCommunicationEditor.GatewayConfig
 {

@@ -1,4 +1,3 @@
-using PELTELOR.ElreVia.DeviceCommunication.GatewayConfig;
 
 namespace PELTELOR.ElreVia.DeviceCommunicationEditor.GatewayConfig
 {
@@ -86,7 +85,7 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor.GatewayConfig
             // 
             // udpDrvBindingSource
             // 
-            this.udpDrvBindingSource.DataSource = typeof(global::PELTELOR.ElreVia.DeviceCommunication.GatewayConfig.UdpDrv);
+            this.udpDrvBindingSource.DataSource = typeof(global::PELTELOR.ElreVia.DeviceCommunicationEditor.GatewayConfig.UdpDrv);
             // 
             // nameTextBox
             // 

@@ -1,0 +1,11 @@
+namespace PELTELOR.ElreVia.IPMCLI
+{
+    /// <summary>The program's entry: the work is Foo.InnerMain's, whose result is the exit code.</summary>
+    class Program
+    {
+        static int Main(string[] args)
+        {
+            return Foo.InnerMain(args);
+        }
+    }
+}

@@ -1,0 +1,43 @@
+// Part of the stand-in for the platform: packs a folder into a zip archive.
+using System;
+using System.IO;
+using System.IO.Compression;
+
+namespace PELTELOR.ElreVia.Compression
+{
+    public static class ZipUtil
+    {
+        /// <summary>Packs the files of the folder (with bRecursive those of its subfolders too, under
+        /// their relative paths) into a new archive; false where the folder doesn't exist or the
+        /// archive can't be written.</summary>
+        public static bool ZipDirectory(string stDirectory, string stArchive, bool bRecursive)
+        {
+            if (!Directory.Exists(stDirectory))
+                return false;
+            try
+            {
+                string stRoot = Path.GetFullPath(stDirectory).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
+                if (File.Exists(stArchive))
+                    File.Delete(stArchive);
+                using (ZipArchive archive = ZipFile.Open(stArchive, ZipArchiveMode.Create))
+                {
+                    foreach (string stFile in Directory.GetFiles(stRoot, "*", bRecursive ? SearchOption.AllDirectories : SearchOption.TopDirectoryOnly))
+                    {
+                        if (Path.GetFullPath(stFile) == Path.GetFullPath(stArchive))
+                            continue;
+                        archive.CreateEntryFromFile(stFile, stFile.Substring(stRoot.Length).Replace(Path.DirectorySeparatorChar, '/'));
+                    }
+                }
+                return true;
+            }
+            catch (IOException)
+            {
+                return false;
+            }
+            catch (UnauthorizedAccessException)
+            {
+                return false;
+            }
+        }
+    }
+}

@@ -1,0 +1,411 @@
+// Part of the stand-in for the platform: the compile context of an application, as the stand-in
+// compiler's code generation leaves it. It is made from the application's precompile context (the
+// signatures of its objects' declarations): a data area in which each variable of the programs and global
+// variable lists (and, below them, of the function block instances and structures they hold) has an
+// address, and a code area that holds the list of POUs (one byte a statement, so that a breakpoint
+// position of a statement has its own code position). No machine code is made.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using PELTELOR.ElreVia.Core.Objects;
+
+namespace PELTELOR.ElreVia.Core.LanguageModel
+{
+    internal class CompileContext : ICompileContext11
+    {
+        internal const int CODE_AREA = 0;
+        internal const int DATA_AREA = 1;
+        /// <summary>The area of the pointers that the device fills at the download (init, exit, relocation).</summary>
+        internal const int POINTER_AREA = 2;
+
+        private static long s_lTimeStamp;
+
+        private readonly PreCompileContext _precompileContext;
+        private readonly string _stFingerprint;
+        private readonly Dictionary<string, DataSlot> _slots = new Dictionary<string, DataSlot>(StringComparer.OrdinalIgnoreCase);
+        private readonly List<CompiledPOU> _compiledPOUs = new List<CompiledPOU>();
+        private readonly Dictionary<int, Guid> _pouObjects = new Dictionary<int, Guid>();
+        private readonly PlainCodegenerator _codegenerator;
+        private int _nDataSize;
+        private int _nCodeSize;
+
+        /// <summary>Where a variable of an instance path lies in the data area.</summary>
+        internal class DataSlot
+        {
+            internal string InstancePath;
+            internal IVariable Variable;
+            internal int Offset;
+            internal int Size;
+        }
+
+        internal CompileContext(Guid applicationGuid)
+        {
+            ApplicationGuid = applicationGuid;
+            _stFingerprint = Fingerprint(applicationGuid);
+            _precompileContext = PreCompileContext.Build(applicationGuid);
+            TimeStampContext = TimeStampPool = System.Threading.Interlocked.Increment(ref s_lTimeStamp);
+            foreach (ISignature signature in _precompileContext.AllSignatures)
+            {
+                if (signature.POUType == Operator.PROGRAM || signature.POUType == Operator.VAR_GLOBAL)
+                    LayoutInstance(signature.OrgName, signature, 0);
+            }
+            // The variables of a global variable list are reached by their own names too.
+            foreach (ISignature signature in _precompileContext.AllSignatures.Where(s => s.POUType == Operator.VAR_GLOBAL))
+            {
+                foreach (IVariable variable in signature.All)
+                {
+                    DataSlot slot;
+                    if (_slots.TryGetValue(signature.OrgName + "." + variable.OrgName, out slot) && !_slots.ContainsKey(variable.OrgName))
+                        _slots[variable.OrgName] = slot;
+                }
+            }
+            _codegenerator = new PlainCodegenerator();
+            _codegenerator.Setup(TargetSettingsOf(applicationGuid));
+            _codegenerator.StartGeneration();
+            foreach (ISignature signature in _precompileContext.AllSignatures.SelectMany(s => new[] { s }.Concat(_precompileContext.GetSubSignatures(s.ObjectGuid))))
+            {
+                CompiledPOU cpou = _precompileContext.GetCompiledPOU(signature.ObjectGuid) as CompiledPOU;
+                if (cpou == null || _pouObjects.ContainsValue(signature.ObjectGuid))
+                    continue;
+                _codegenerator.Generate(cpou, false);
+                cpou.TimeStamp = TimeStampContext;
+                cpou.Flags = CompiledPOUFlags.BodyExists;
+                _compiledPOUs.Add(cpou);
+                _pouObjects[cpou.SignatureId] = signature.ObjectGuid;
+            }
+            _codegenerator.EndGeneration();
+            _nCodeSize = _codegenerator.CodeSize;
+        }
+
+        /// <summary>The target settings of the device above the application, null where there is none.</summary>
+        private static PELTELOR.ElreVia.Core.TargetSettings.ITargetSettings TargetSettingsOf(Guid applicationGuid)
+        {
+            IObjectManager objectManager = SystemInstances.ObjectMgr;
+            foreach (IProject project in SystemInstances.Engine.Projects.Projects)
+            {
+                if (!objectManager.ExistsObject(project.Handle, applicationGuid))
+                    continue;
+                for (Guid guid = applicationGuid; guid != Guid.Empty; guid = objectManager.GetMetaObjectStub(project.Handle, guid).ParentObjectGuid)
+                {
+                    if (typeof(PELTELOR.ElreVia.DeviceObject.IDeviceObject).IsAssignableFrom(objectManager.GetMetaObjectStub(project.Handle, guid).ObjectType))
+                        return SystemInstances.TargetSettingsMgr.Settings.GetTargetSettingsById(((PELTELOR.ElreVia.DeviceObject.IDeviceObject)objectManager.GetObjectToRead(project.Handle, guid).Object).DeviceIdentification);
+                }
+            }
+            return null;
+        }
+
+        /// <summary>The language models of the objects that the application's code is made of, as text: a
+        /// context is up to date while they are unchanged.</summary>
+        internal static string Fingerprint(Guid applicationGuid)
+        {
+            StringBuilder text = new StringBuilder();
+            IObjectManager objectManager = SystemInstances.ObjectMgr;
+            foreach (IProject project in SystemInstances.Engine.Projects.Projects)
+            {
+                if (!objectManager.ExistsObject(project.Handle, applicationGuid))
+                    continue;
+                foreach (Guid objectGuid in objectManager.GetAllObjects(project.Handle))
+                {
+                    IMetaObjectStub mos = objectManager.GetMetaObjectStub(project.Handle, objectGuid);
+                    if (mos == null || !typeof(ILanguageModelProvider).IsAssignableFrom(mos.ObjectType))
+                        continue;
+                    try
+                    {
+                        text.Append(((ILanguageModelProvider)objectManager.GetObjectToRead(project.Handle, objectGuid).Object).GetLanguageModel()).Append('\n');
+                    }
+                    catch (Exception)
+                    {
+                        // An object that can't give its language model adds nothing.
+                    }
+                }
+            }
+            return text.ToString();
+        }
+
+        /// <summary>Places the variables of the signature (an instance of it at the path) in the data area,
+        /// each aligned to its size (at most 8); a variable of a function block or structure type is laid
+        /// out member by member below its own path.</summary>
+        private void LayoutInstance(string stPath, ISignature signature, int nDepth)
+        {
+            foreach (IVariable variable in signature.All)
+            {
+                if (variable.GetFlag(VarFlag.Temp) || variable.GetFlag(VarFlag.IN_OUT) || variable.GetFlag(VarFlag.IsConstant))
+                    continue;
+                LayoutVariable(stPath + "." + variable.OrgName, variable, variable.Type, nDepth);
+            }
+        }
+
+        private void LayoutVariable(string stPath, IVariable variable, IType type, int nDepth)
+        {
+            DataSlot slot = new DataSlot { InstancePath = stPath, Variable = variable };
+            ISignature typeSignature = nDepth < 8 ? TypeSignature(type) : null;
+            int nAlign = Math.Min(8, Math.Max(1, ElementarySize(type)));
+            _nDataSize = (_nDataSize + nAlign - 1) / nAlign * nAlign;
+            slot.Offset = _nDataSize;
+            _slots[stPath] = slot;
+            DeclaredStructType structType = typeSignature != null ? ((DeclaredSignature)typeSignature).DeclaredType as DeclaredStructType : null;
+            if (structType != null)
+            {
+                foreach (DeclaredVariable member in structType.Members)
+                    LayoutVariable(stPath + "." + member.OrgName, member, member.Type, nDepth + 1);
+            }
+            else if (typeSignature != null && typeSignature.POUType == Operator.FUNCTION_BLOCK)
+                LayoutInstance(stPath, typeSignature, nDepth + 1);
+            else if (typeSignature != null && ((DeclaredSignature)typeSignature).DeclaredType != null)
+                _nDataSize += Math.Max(1, ElementarySize(((DeclaredSignature)typeSignature).DeclaredType));
+            else
+                _nDataSize += Math.Max(1, ElementarySize(type));
+            slot.Size = _nDataSize - slot.Offset;
+        }
+
+        /// <summary>The function block or data type (TYPE) that a user-defined type names, null for other types.</summary>
+        private ISignature TypeSignature(IType type)
+        {
+            if (!(type is DeclaredUserdefType))
+                return null;
+            ISignature signature = _precompileContext.GetSignature(type.ToString());
+            return signature != null && (signature.POUType == Operator.FUNCTION_BLOCK || signature.POUType == Operator.TYPE) ? signature : null;
+        }
+
+        private static int ElementarySize(IType type)
+        {
+            ICompiledType compiledType = type as ICompiledType;
+            if (compiledType == null)
+                return 0;
+            try
+            {
+                return compiledType.Size(null);
+            }
+            catch (Exception)
+            {
+                return 0;
+            }
+        }
+
+        /// <summary>The slot of the instance path (its components compared without case), null where the
+        /// layout has none.</summary>
+        internal DataSlot FindSlot(string stInstancePath)
+        {
+            DataSlot slot;
+            return _slots.TryGetValue(stInstancePath.Replace(" ", string.Empty), out slot) ? slot : null;
+        }
+
+        internal string Name
+        {
+            get { return SystemInstances.LanguageModelMgr.GetApplicationNameByGuid(ApplicationGuid); }
+        }
+
+        internal int DataSize
+        {
+            get { return Math.Max(_nDataSize, 1); }
+        }
+
+        internal int CodeSize
+        {
+            get { return _nCodeSize; }
+        }
+
+        internal IEnumerable<CompiledPOU> CompiledPOUs
+        {
+            get { return _compiledPOUs; }
+        }
+
+        internal string FingerprintText
+        {
+            get { return _stFingerprint; }
+        }
+
+        public ICodegenerator Codegenerator
+        {
+            get { return _codegenerator; }
+        }
+
+        public Guid ApplicationGuid { get; private set; }
+
+        public long TimeStampContext { get; private set; }
+
+        public long TimeStampPool { get; private set; }
+
+        public ISignature[] AllSignatures
+        {
+            get { return _precompileContext.AllSignatures; }
+        }
+
+        public ICompiledPOU GetCompiledPOU(Guid objectGuid)
+        {
+            return _compiledPOUs.FirstOrDefault(c => _pouObjects[c.SignatureId] == objectGuid);
+        }
+
+        public ICompiledPOU GetCompiledPOUById(int nSignatureId)
+        {
+            return _compiledPOUs.FirstOrDefault(c => c.SignatureId == nSignatureId);
+        }
+
+        public ISignature GetSignature(Guid objectGuid)
+        {
+            return _precompileContext.GetSignature(objectGuid);
+        }
+
+        public ISignature GetSignature(string stName)
+        {
+            return _precompileContext.GetSignature(stName);
+        }
+
+        public ISignature GetSignatureById(int nSignatureId)
+        {
+            return GetAllSignaturesFlatEx().FirstOrDefault(s => s.Id == nSignatureId);
+        }
+
+        public ISignature[] GetSubSignatures(Guid objectGuid)
+        {
+            return _precompileContext.GetSubSignatures(objectGuid);
+        }
+
+        public ISignature[] GetAllSignaturesFlatEx()
+        {
+            return AllSignatures.SelectMany(s => new[] { s }.Concat(GetSubSignatures(s.ObjectGuid))).ToArray();
+        }
+
+        public IScope CreateGlobalIScope()
+        {
+            return new Scope(this);
+        }
+
+        public IScope CreateIScope(int nSignatureId)
+        {
+            return new Scope(this);
+        }
+
+        /// <summary>The names are looked up in the whole application.</summary>
+        private class Scope : IScope
+        {
+            private readonly CompileContext _context;
+
+            internal Scope(CompileContext context)
+            {
+                _context = context;
+            }
+
+            public ISignature[] FindSignature(string stName)
+            {
+                return _context._precompileContext.FindSignature(stName);
+            }
+        }
+
+        /// <summary>The instance paths below the element of the signature's instance (its members down to the
+        /// elementary ones), relative to the element; null where it has none.</summary>
+        public string[] SubElements(string stSignatureName, string stElement, out bool bActiveCompilerConfiguration)
+        {
+            bActiveCompilerConfiguration = true;
+            string stPrefix = (stSignatureName + "." + stElement + ".").Replace(" ", string.Empty);
+            string[] paths = _slots.Values.Where(s => s.InstancePath.StartsWith(stPrefix, StringComparison.OrdinalIgnoreCase))
+                .Select(s => s.InstancePath.Substring(stPrefix.Length)).Distinct().ToArray();
+            return paths.Length > 0 ? paths : null;
+        }
+
+        /// <summary>The paths of the signature's instances: a program and a global variable list are their own
+        /// instance; a function block has an instance at each variable of its type.</summary>
+        public string[] InstancePaths(ISignature signature, out IVariable[] variables, out ISignature[] signatures)
+        {
+            List<string> paths = new List<string>();
+            List<IVariable> pathVariables = new List<IVariable>();
+            List<ISignature> pathSignatures = new List<ISignature>();
+            if (signature.POUType == Operator.PROGRAM || signature.POUType == Operator.VAR_GLOBAL)
+            {
+                paths.Add(signature.OrgName);
+                pathVariables.Add(null);
+                pathSignatures.Add(signature);
+            }
+            else
+            {
+                foreach (DataSlot slot in _slots.Values.Distinct())
+                {
+                    if (slot.Variable.Type is DeclaredUserdefType && string.Equals(slot.Variable.Type.ToString(), signature.OrgName, StringComparison.OrdinalIgnoreCase))
+                    {
+                        paths.Add(slot.InstancePath);
+                        pathVariables.Add(slot.Variable);
+                        pathSignatures.Add(signature);
+                    }
+                }
+            }
+            variables = pathVariables.ToArray();
+            signatures = pathSignatures.ToArray();
+            return paths.ToArray();
+        }
+
+        public ICompiledPOU GetPOUByCodePosition(int nArea, uint uiPosition)
+        {
+            if (nArea != CODE_AREA)
+                return null;
+            return _compiledPOUs.FirstOrDefault(c => uiPosition >= c.CompiledCode.Location.Offset && uiPosition < c.CompiledCode.Location.Offset + c.CompiledCode.CodeSize);
+        }
+
+        public IBreakpoint GetBreakpointByCodePosition(int nArea, uint uiPosition, ref ICompiledPOU pou)
+        {
+            return FindBreakpointByCodePosition(nArea, uiPosition, false, ref pou);
+        }
+
+        /// <summary>The breakpoint position at the code position (the nearest one before it where bNearest).</summary>
+        public IBreakpoint FindBreakpointByCodePosition(int nArea, uint uiPosition, bool bNearest, ref ICompiledPOU pou)
+        {
+            ICompiledPOU found = GetPOUByCodePosition(nArea, uiPosition);
+            if (found == null || found.BreakpointList == null)
+                return null;
+            pou = found;
+            int nOffset = (int)uiPosition - found.CompiledCode.Location.Offset;
+            IBreakpoint breakpoint = found.BreakpointList.GetByCodePosition(nOffset);
+            for (int i = nOffset - 1; breakpoint == null && bNearest && i >= 0; i--)
+                breakpoint = found.BreakpointList.GetByCodePosition(i);
+            return breakpoint;
+        }
+
+        /// <summary>The stand-in knows no tasks' order of calls.</summary>
+        public ICompiledPOU GetTaskSuccessor(ICompiledPOU cpou, ISignature sigTask)
+        {
+            return null;
+        }
+
+        /// <summary>Up to date while the application's objects give the language models it was made from.</summary>
+        public bool IsUpToDate(out bool bChanged)
+        {
+            bChanged = Fingerprint(ApplicationGuid) != _stFingerprint;
+            return !bChanged;
+        }
+
+        public IMemoryManager GetMemoryManager(ushort usArea)
+        {
+            switch (usArea)
+            {
+                case CODE_AREA: return new MemoryManager(CodeSize);
+                case DATA_AREA: return new MemoryManager(DataSize);
+                default: return null;
+            }
+        }
+
+        /// <summary>An area is allocated up to its end.</summary>
+        private class MemoryManager : IMemoryManager
+        {
+            internal MemoryManager(int nSize)
+            {
+                Size = SizeAllocated = nSize;
+            }
+
+            public int Size { get; private set; }
+
+            public int SizeAllocated { get; private set; }
+        }
+
+        /// <summary>The stand-in's applications use no libraries.</summary>
+        public string GetLibraryNamespace(string stLibraryPath)
+        {
+            return string.Empty;
+        }
+
+        /// <summary>The stand-in declares no direct variables.</summary>
+        public IDirectVariable FindDirectVariable(IAbsoluteAddressInfo address)
+        {
+            return null;
+        }
+    }
+}

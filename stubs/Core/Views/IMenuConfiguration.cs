@@ -1,0 +1,45 @@
+// Part of the stand-in for the platform: the frame's menu configuration and its items.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+
+namespace PELTELOR.ElreVia.Core.Views
+{
+    public interface IMenuConfiguration
+    {
+        IList<IMenuItemBase> Items { get; }
+        ICommandMenuItem CreateCommandMenuItem(Guid commandGuid);
+        IPopupMenuItem CreatePopupMenuItem(string stDefaultName);
+        ISeparatorMenuItem CreateSeparatorMenuItem();
+        ICommandMenuItem FindCommandMenuItem(Guid commandGuid);
+        IPopupMenuItem FindPopupMenuItem(CultureInfo culture, string[] path);
+    }
+
+    public interface IMenuItemBase
+    {
+    }
+
+    public interface IPopupMenuItem : IMenuItemBase
+    {
+        string DefaultName { get; }
+        IDictionary<CultureInfo, string> LocalizedNames { get; }
+        IList<IMenuItemBase> Items { get; }
+    }
+
+    public interface IPopupMenuItem2 : IPopupMenuItem
+    {
+    }
+
+    public interface ICommandMenuItem : IMenuItemBase
+    {
+        Guid CommandGuid { get; }
+    }
+
+    public interface ISeparatorMenuItem : IMenuItemBase
+    {
+    }
+
+    public interface ISlotMenuItem : IMenuItemBase
+    {
+    }
+}

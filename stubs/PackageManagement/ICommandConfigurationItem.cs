@@ -1,0 +1,27 @@
+// Part of the stand-in for the platform: the package engine's interface ICommandConfigurationItem, IMenuConfigurationItem, IToolbarConfigurationItem, IKeyboardConfigurationItem (implemented by part 063, used by 128, 012, 113).
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Drawing;
+using System.Globalization;
+using System.IO;
+using System.Windows.Forms;
+using System.Xml;
+
+namespace PELTELOR.ElreVia.PackageManagement
+{
+	public interface ICommandConfigurationItem : IItem2
+	{
+		string Profile { get; set; }
+		Exception AssertEnvironmentPrerequisites();
+	}
+	public interface IMenuConfigurationItem : ICommandConfigurationItem
+	{
+	}
+	public interface IToolbarConfigurationItem : ICommandConfigurationItem
+	{
+	}
+	public interface IKeyboardConfigurationItem : ICommandConfigurationItem
+	{
+	}
+}

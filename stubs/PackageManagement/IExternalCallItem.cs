@@ -1,0 +1,21 @@
+// Part of the stand-in for the platform: the package engine's interface IExternalCallItem, IExternalCallItem2 (implemented by part 063, used by 128, 012, 113).
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Drawing;
+using System.Globalization;
+using System.IO;
+using System.Windows.Forms;
+using System.Xml;
+
+namespace PELTELOR.ElreVia.PackageManagement
+{
+	public interface IExternalCallItem : IItem2
+	{
+		IProcessInfo Installation { get; set; }
+		IProcessInfo Uninstallation { get; set; }
+	}
+	public interface IExternalCallItem2 : IExternalCallItem
+	{
+	}
+}

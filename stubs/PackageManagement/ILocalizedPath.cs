@@ -1,0 +1,24 @@
+// Part of the stand-in for the platform: the package engine's interface ILocalizedPath, ILocalizedPath2 (implemented by part 063, used by 128, 012, 113).
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Drawing;
+using System.Globalization;
+using System.IO;
+using System.Windows.Forms;
+using System.Xml;
+
+namespace PELTELOR.ElreVia.PackageManagement
+{
+	public interface ILocalizedPath
+	{
+		IPath LocalizedPath { get; }
+		CultureInfo[] DefinedCultures { get; }
+		IPath GetLocalizedPath(CultureInfo culture);
+		IPath NeutralPath { get; }
+	}
+	public interface ILocalizedPath2 : ILocalizedPath
+	{
+		String Id { get; set; }
+	}
+}

@@ -1,0 +1,21 @@
+// Part of the stand-in for the platform: the package engine's interface IOptionItem, IOptionItem2 (implemented by part 063, used by 128, 012, 113).
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Drawing;
+using System.Globalization;
+using System.IO;
+using System.Windows.Forms;
+using System.Xml;
+
+namespace PELTELOR.ElreVia.PackageManagement
+{
+	public interface IOptionItem : IItem2
+	{
+		string Key { get; set; }
+		object Value { get; set; }
+	}
+	public interface IOptionItem2 : IOptionItem
+	{
+	}
+}

@@ -1,0 +1,18 @@
+// Part of the stand-in for the platform: the package engine's interface IPath (implemented by part 063, used by 128, 012, 113).
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Drawing;
+using System.Globalization;
+using System.IO;
+using System.Windows.Forms;
+using System.Xml;
+
+namespace PELTELOR.ElreVia.PackageManagement
+{
+	public interface IPath
+	{
+		string ArchivePath { get; set; }
+		string ExtractedLocalPath { get; }
+	}
+}

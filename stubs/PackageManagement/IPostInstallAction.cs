@@ -1,0 +1,25 @@
+// Part of the stand-in for the platform: the package engine's interface IPostInstallAction, IOpenProjectPostInstallAction (implemented by part 063, used by 128, 012, 113).
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Drawing;
+using System.Globalization;
+using System.IO;
+using System.Windows.Forms;
+using System.Xml;
+
+namespace PELTELOR.ElreVia.PackageManagement
+{
+	public interface IPostInstallAction : IHasAnnotation
+	{
+		PostInstallActionKind Kind { get; }
+		string GetKindText();
+		string GetDataText();
+		ExecutionMode ExecutionMode { get; }
+		void Execute(IPackageInstallationContext context);
+	}
+	public interface IOpenProjectPostInstallAction : IPostInstallAction
+	{
+		int? FileItemId { get; set; }
+	}
+}

@@ -1,0 +1,18 @@
+// Part of the stand-in for the platform: the package engine's update information of an installed package (implemented by part 063, used by 128, 012, 113).
+using System;
+
+namespace PELTELOR.ElreVia.PackageManagement
+{
+	public enum UpdateType
+	{
+		Unknown, NoUpdate, FreeUpdate, Update
+	}
+
+	public interface IUpdateInfo
+	{
+		UpdateType UpdateType { get; }
+		Version Version { get; }
+		string UpdateURL { get; }
+		string Info { get; }
+	}
+}

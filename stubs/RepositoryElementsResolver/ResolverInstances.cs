@@ -1,0 +1,33 @@
+// Part of the stand-in for the platform: the resolver of repository elements (library ids to display names).
+// The stand-in has no resolution entries, so every id is unknown.
+using System.Collections.Generic;
+
+namespace PELTELOR.ElreVia.RepositoryElementsResolver
+{
+    public interface ILibraryResolver
+    {
+        /// <summary>The display name of the library that the id stands for.</summary>
+        string GetLibraryDisplayName(string stLibraryId);
+    }
+
+    public static class ResolverInstances
+    {
+        private static readonly ILibraryResolver s_libraryResolver = new TableLibraryResolver();
+
+        public static ILibraryResolver LibraryResolver
+        {
+            get { return s_libraryResolver; }
+        }
+
+        private class TableLibraryResolver : ILibraryResolver
+        {
+            private readonly Dictionary<string, string> _displayNames = new Dictionary<string, string>();
+
+            /// <summary>An id without an entry throws KeyNotFoundException.</summary>
+            public string GetLibraryDisplayName(string stLibraryId)
+            {
+                return _displayNames[stLibraryId];
+            }
+        }
+    }
+}

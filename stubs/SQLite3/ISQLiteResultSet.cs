@@ -1,0 +1,31 @@
+// Part of the stand-in for the platform: its SQLite3 wrapper, the rows that a statement returned.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace PELTELOR.ElreVia.SQLite3
+{
+    public interface ISQLiteResultSet : IEnumerable<SQLiteResultRow>, IDisposable
+    {
+    }
+
+    internal class SQLiteResultSet : ISQLiteResultSet
+    {
+        internal readonly List<SQLiteResultRow> Rows = new List<SQLiteResultRow>();
+
+        public IEnumerator<SQLiteResultRow> GetEnumerator()
+        {
+            return Rows.GetEnumerator();
+        }
+
+        IEnumerator IEnumerable.GetEnumerator()
+        {
+            return GetEnumerator();
+        }
+
+        public void Dispose()
+        {
+            Rows.Clear();
+        }
+    }
+}

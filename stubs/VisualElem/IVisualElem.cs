@@ -1,0 +1,63 @@
+// Part of the stand-in for the platform: the visual elements of a visualization (part 064, not
+// built), as far as the text lists (part 034) check and update the texts of the elements.
+using System.Collections;
+using System.Collections.Generic;
+
+namespace PELTELOR.ElreVia.VisualElem
+{
+    public interface IVisualElemMember
+    {
+        object Value { get; set; }
+    }
+
+    public interface IVisualElem
+    {
+        string InstanceName { get; }
+
+        bool Repaint { get; set; }
+
+        /// <summary>The member of the element at a path (e.g. "m_StaticTexts.pstText"), null if it has none.</summary>
+        IVisualElemMember GetVisualElemMember(string stPath);
+    }
+
+    public interface IVisualElem8 : IVisualElem
+    {
+        IVisualElemList GetSubElements();
+    }
+
+    /// <summary>The paths of a localizable text member and of its text id member.</summary>
+    public interface ILocalizableTextPaths
+    {
+        string TextPath { get; }
+        string TextIDPath { get; }
+    }
+
+    public interface IVisualElem13 : IVisualElem8
+    {
+        ICollection<ILocalizableTextPaths> AdditionalLocalizableTexts { get; }
+    }
+
+    public interface IVisualElemList : IEnumerable
+    {
+        int Count { get; }
+    }
+
+    /// <summary>What an update of the elements of a list renews.</summary>
+    public enum VisualUpdateFlags
+    {
+        Elements
+    }
+
+    public interface IVisualElemList2 : IVisualElemList
+    {
+        void UpdateGlobalTextList(object globalTextListIn);
+
+        void Update(VisualUpdateFlags updateFlags);
+    }
+
+    /// <summary>The elements of a list and of their sub-elements in one sequence.</summary>
+    public interface IFlatVisualElementList : IEnumerable
+    {
+        void Initialize(IVisualElemList list);
+    }
+}

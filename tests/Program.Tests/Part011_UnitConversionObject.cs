@@ -1,0 +1,90 @@
+using System;
+using System.Linq;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.UnitConversionEditor.ConversionTypeControls;
+using PELTELOR.ElreVia.UnitConversionObject;
+using Xunit;
+
+namespace Program.Tests
+{
+    // Part 011 UnitConversionObject (with the conversion types of part 049): a unit conversion
+    // object under an Application and the structured language model that the compiler builds of it.
+    public class Part011_UnitConversionObject : IDisposable
+    {
+        public static readonly Guid UnitConversionFactory = new Guid("{3017336F-46C2-4D41-B1B6-6D15D5EC4C1E}");
+        static readonly Guid OffsetAndFactorFactory = new Guid("{5E5CCBE6-FCC9-45B8-A3B8-292606D1AB3D}");
+
+        readonly TaskProject _p = new TaskProject();
+
+        public void Dispose()
+        {
+            _p.Dispose();
+        }
+
+        /// <summary>A unit conversion object with one conversion "Temp" of factor and offset.</summary>
+        Guid AddConversion(string stFactor, string stOffset)
+        {
+            Guid guid = _p.Add(UnitConversionFactory, _p.Application, "Units");
+            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_p.Project.Handle, guid);
+            IUnitConversionObject obj = (IUnitConversionObject)mo.Object;
+            TypeOffsetAndFactorObject type = (TypeOffsetAndFactorObject)((IConversionTypeFactory)ComponentManager.Singleton.CreateInstance(OffsetAndFactorFactory)).CreateConversionType();
+            type.Factor = stFactor;
+            type.Offset = stOffset;
+            obj.AddConversion(obj.CreateConversion("Temp", type, type.TypeSettingsInfo(), ConversionCondition.ConditionNone, string.Empty));
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+            return guid;
+        }
+
+        static string Build(IMetaObject mo, out StructuredLanguageModelBuilder builder)
+        {
+            builder = (StructuredLanguageModelBuilder)((ILanguageModelManager16)SystemInstances.LanguageModelMgr).CreateLanguageModelBuilder();
+            return ((IStructuredLanguageModelProvider)mo.Object).GetStructuredLanguageModel(builder).ToString();
+        }
+
+        [Fact]
+        public void BuiltLanguageModelConvertsWithFactorAndOffsetAndReversesIt()
+        {
+            Guid guid = AddConversion("2", "5");
+
+            StructuredLanguageModelBuilder builder;
+            string stModel = Build(SystemInstances.ObjectMgr.GetObjectToRead(_p.Project.Handle, guid), out builder);
+
+            Assert.Contains("FUNCTION_BLOCK Temp_Impl IMPLEMENTS UC.IUnitConversion", stModel);
+            Assert.Contains("Convert := (rValue * 2) + 5;", stModel);
+            Assert.Contains("Reverse := (rValue - 5) / 2;", stModel);
+            Assert.Empty(builder.Messages);
+        }
+
+        [Fact]
+        public void AddObjectOffersUnitConversionUnderAnApplicationAndItsConversionIsKeptAfterReopening()
+        {
+            Assert.Contains("Unit Conversion...", _p.AddObjectEntries(_p.Application));
+
+            AddConversion("2", "5");
+            _p.Reopen();
+
+            IUnitConversionObject obj = (IUnitConversionObject)SystemInstances.ObjectMgr.GetObjectToRead(_p.Project.Handle, _p.Child(_p.Application, "Units")).Object;
+            TypeOffsetAndFactorObject type = (TypeOffsetAndFactorObject)obj.GetConversion("Temp").ConversionType;
+            Assert.Equal("2", type.Factor);
+            Assert.Equal("5", type.Offset);
+        }
+
+        [Fact]
+        public void AnEmptyOffsetGivesItsMessageAtTheOffset()
+        {
+            Guid guid = AddConversion("2", string.Empty);
+            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToRead(_p.Project.Handle, guid);
+
+            StructuredLanguageModelBuilder builder;
+            string stModel = Build(mo, out builder);
+
+            Assert.Contains("Convert := rValue * 2;", stModel);
+            StructuredLanguageModelBuilder.CompilerMessage message = builder.Messages.Single();
+            Assert.Equal("The factor and the offset must both be given.", message.Text);
+            Assert.Equal("Conversion: Temp, Setting: Offset", ((PELTELOR.ElreVia.UnitConversionObject.UnitConversionObject)mo.Object).GetPositionText(message.Position));
+        }
+    }
+}

@@ -1,0 +1,152 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using PELTELOR.ElreVia.Controls.Controls;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Commands;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.Views;
+using PELTELOR.ElreVia.TextList;
+using Xunit;
+
+namespace Program.Tests
+{
+    // Part 034 TextList: a text list under the Application edited in its editor (rows, a language),
+    // exported and imported by the import/export command, and the global text list of the batch.
+    public class Part034_TextList : IDisposable
+    {
+        public static readonly Guid TextListFactory = new Guid("{7A60005B-E690-45b3-8ACA-CD15950A3E73}");
+        static readonly Guid ImportExportCommand = new Guid("{D75434A7-7D1A-4add-8F10-7CFF82D18CF6}");
+
+        readonly EditorFrame _frame = new EditorFrame();
+        readonly MessageRecorder _messages = new MessageRecorder();
+        readonly string _stFile = Path.Combine(Path.GetTempPath(), "textlists_" + Guid.NewGuid().ToString("N") + ".txt");
+
+        public Part034_TextList()
+        {
+            ((IEngine2)SystemInstances.Engine).SetMessageService(_messages);
+        }
+
+        public void Dispose()
+        {
+            _frame.Dispose();
+            ((IEngine2)SystemInstances.Engine).SetMessageService(new MessageRecorder());
+            File.Delete(_stFile);
+        }
+
+        static T Field<T>(object owner, string stName)
+        {
+            return (T)owner.GetType().GetField(stName, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
+        }
+
+        /// <summary>Runs the action while a timer answers the dialog of the type once it is shown.</summary>
+        static void WithDialog(string stDialog, Action<Form> answer, Action action)
+        {
+            Timer timer = new Timer { Interval = 100 };
+            timer.Tick += (s, e) =>
+            {
+                Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == stDialog && f.Visible);
+                if (dialog == null)
+                    return;
+                timer.Stop();
+                answer(dialog);
+            };
+            timer.Start();
+            try
+            {
+                action();
+            }
+            finally
+            {
+                timer.Dispose();
+            }
+        }
+
+        /// <summary>Types the value into the cell of the row, as the cell's editor hands it to the row.</summary>
+        static void Edit(TextListEditor editor, int nRow, int nColumn, string stValue)
+        {
+            TreeTableView view = Field<TreeTableView>(editor, "_treeTableView");
+            view.GetModelNode(view.Nodes[nRow]).SetValue(nColumn, stValue);
+        }
+
+        void ImportExport(string stType, string stImport, string stExport)
+        {
+            WithDialog("ImportExportDialog", dialog =>
+            {
+                Field<RadioButton>(dialog, stType).Checked = true;
+                Field<TextBox>(dialog, "_tbChooseFile").Text = stImport;
+                Field<TextBox>(dialog, "_tbExportFile").Text = stExport;
+                Field<Button>(dialog, "_okButton").PerformClick();
+            }, () => SystemInstances.Engine.CommandManager.GetCommand(ImportExportCommand).ExecuteBatch(new string[0]));
+        }
+
+        TextListEditor OpenErrorsList(out Guid list)
+        {
+            IObjectFactory factory = (IObjectFactory)PELTELOR.ElreVia.Core.Components.ComponentManager.Singleton.CreateInstance(TextListFactory);
+            list = SystemInstances.ObjectMgr.AddObject(_frame.P.Project.Handle, _frame.P.Application, Guid.NewGuid(), factory.Create(), "Errors", -1);
+            factory.ObjectCreated(_frame.P.Project.Handle, list);
+            TextListEditor editor = (TextListEditor)_frame.Open(list);
+            Edit(editor, 0, 0, "E1");
+            Edit(editor, 0, 1, "Overflow");
+            Edit(editor, 1, 0, "E2");
+            Edit(editor, 1, 1, "Underflow");
+            WithDialog("AddLanguageDialog", dialog =>
+            {
+                Field<TextBox>(dialog, "_textBox").Text = "de";
+                Field<Button>(dialog, "_okButton").PerformClick();
+            }, editor.AddLanguage);
+            Edit(editor, 0, 2, "Ueberlauf");
+            // The edits are committed, as the frame saves an editor before another command changes its object.
+            editor.Save(true);
+            return editor;
+        }
+
+        [Fact]
+        public void RowsAndLanguageAreExportedAndAnEditedFileIsImported()
+        {
+            Guid list;
+            OpenErrorsList(out list);
+
+            ImportExport("_rbExport", string.Empty, _stFile);
+
+            string[] lines = File.ReadAllLines(_stFile);
+            Assert.Equal("TextList\tId\tDefault\tde", lines[0]);
+            Assert.Contains("Errors\tE1\tOverflow\tUeberlauf", lines);
+
+            File.WriteAllLines(_stFile, lines.Select(l => l.Replace("Overflow", "Too large")), System.Text.Encoding.Unicode);
+            ImportExport("_rbImport", _stFile, string.Empty);
+
+            ITextListObject textList = (ITextListObject)SystemInstances.ObjectMgr.GetObjectToRead(_frame.P.Project.Handle, list).Object;
+            int nRow;
+            Assert.True(textList.ContainsText("E1", 0, out nRow));
+            Assert.Equal("Too large", textList.GetTextListRowAt(nRow).Default);
+            Assert.Equal("Ueberlauf", textList.GetTextFromID("E1", "de"));
+            Assert.Empty(_messages.Errors);
+        }
+
+        [Fact]
+        public void ImportOfAMissingFileIsReported()
+        {
+            Guid list;
+            OpenErrorsList(out list);
+
+            ImportExport("_rbImport", _stFile, string.Empty);
+
+            Assert.Equal(new[] { "No file with replacements available: " + _stFile }, _messages.Errors);
+        }
+
+        [Fact]
+        public void CreateGlobalTextListTwiceLeavesOneGlobalTextList()
+        {
+            ICommand command = SystemInstances.Engine.CommandManager.GetBatchCommand(new[] { "textlist", "createglobaltextlist" });
+
+            command.ExecuteBatch(new string[0]);
+            command.ExecuteBatch(new string[0]);
+
+            Guid[] all = SystemInstances.ObjectMgr.GetAllObjects(_frame.P.Project.Handle);
+            Assert.Single(all, g => typeof(IGlobalTextListObject).IsAssignableFrom(SystemInstances.ObjectMgr.GetMetaObjectStub(_frame.P.Project.Handle, g).ObjectType));
+        }
+    }
+}

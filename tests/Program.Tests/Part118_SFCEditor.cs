@@ -1,0 +1,113 @@
+using System;
+using System.Diagnostics;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using PELTELOR.ElreVia.Controls.Controls;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Commands;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.Views;
+using PELTELOR.ElreVia.POUObject;
+using PELTELOR.ElreVia.SFCObject;
+using Xunit;
+
+namespace Program.Tests
+{
+    /// <summary>
+    /// Part 118 SFC editor: an SFC program opened through the frame shows its chart; SFC > Insert
+    /// step-transition after on the focused step inserts a transition and a step behind it, which the
+    /// program keeps after the editor is closed and the program opened again.
+    /// </summary>
+    public class Part118_SFCEditor : IDisposable
+    {
+        static readonly Guid SfcFactory = new Guid("{BA020298-5C00-4558-8DA5-551CFF5B4AA9}");
+        static readonly Guid ElementFactory = new Guid("{BAB5042C-F193-4f33-8783-01175F3B3267}");
+        static readonly Guid InsertTransStepAfter = new Guid("{351754C0-5B83-4218-80E1-F0E80E657F72}");
+
+        readonly EditorFrame _ef = new EditorFrame();
+
+        public void Dispose()
+        {
+            _ef.Dispose();
+        }
+
+        static System.Collections.Generic.IEnumerable<Control> Descendants(Control control)
+        {
+            foreach (Control child in control.Controls)
+            {
+                yield return child;
+                foreach (Control grandChild in Descendants(child))
+                    yield return grandChild;
+            }
+        }
+
+        static System.Collections.Generic.IEnumerable<GfxCell> Cells(GfxCellCollection cells)
+        {
+            foreach (GfxCell cell in cells)
+            {
+                yield return cell;
+                foreach (GfxCell child in Cells(cell.Cells))
+                    yield return child;
+            }
+        }
+
+        ISFCSegment Root(Guid pou)
+        {
+            return ((ISFCImplementationObject)((IPOUObject)_ef.P.Read(pou).Object).Implementation).Root;
+        }
+
+        string[] Names(Guid pou)
+        {
+            ISFCSegment root = Root(pou);
+            return Enumerable.Range(0, root.ElementCount).Select(i => root.GetElement(i).Name.Value.Value.ToString()).ToArray();
+        }
+
+        [Fact]
+        public void InsertStepTransitionAfterTheFocusedStepIsKeptAfterReopening()
+        {
+            Guid pou = _ef.P.Add(LanguageObjectProject.PouFactory, _ef.P.Application, "P", Guid.Empty.ToString(), SfcFactory.ToString(), string.Empty, "PROGRAM P\nVAR\n\tx : INT;\nEND_VAR\n", "0");
+            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_ef.P.Project.Handle, pou);
+            ISFCSegment root = ((ISFCImplementationObject)((IPOUObject)mo.Object).Implementation).Root;
+            ISFCElementFactory factory = (ISFCElementFactory)ComponentManager.Singleton.CreateInstance(ElementFactory);
+            ISFCStep init = factory.CreateStep();
+            init.Name.Value.Value = "Init";
+            init.InitStep = true;
+            root.AppendElement(init);
+            ISFCTransition trans = factory.CreateTransition();
+            trans.Name.Value.Value = "x > 5";
+            root.AppendElement(trans);
+            ISFCJump jump = factory.CreateJump();
+            jump.Name.Value.Value = "Init";
+            root.AppendElement(jump);
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+
+            IEditorView view = _ef.Open(pou);
+            PELTELOR.ElreVia.SFCEditor.SFCEditor editor = Descendants(view.Control).OfType<PELTELOR.ElreVia.SFCEditor.SFCEditor>().Single();
+            GfxEdControl chart = Descendants(editor).OfType<GfxEdControl>().Single();
+            PELTELOR.ElreVia.SFCEditor.SFCCell stepCell = Cells(chart.Cells).OfType<PELTELOR.ElreVia.SFCEditor.SFCCell>()
+                .First(c => c.Item is ISFCStep && ((ISFCStep)c.Item).Name.Value.Value.ToString() == "Init");
+            Stopwatch watch = Stopwatch.StartNew();
+            while (!chart.ContainsFocus && watch.ElapsedMilliseconds < 5000)
+            {
+                _ef.Frame.Activate();
+                chart.Focus();
+                Application.DoEvents();
+                Thread.Sleep(20);
+            }
+            chart.FocusedCell = stepCell;
+
+            ICommand command = SystemInstances.Engine.CommandManager.GetCommand(InsertTransStepAfter);
+            Assert.True(((IStandardCommand)command).Enabled);
+            command.ExecuteBatch(command.CreateBatchArguments());
+            EditorFrame.Pump();
+            _ef.Frame.CloseView(view);
+
+            Assert.Equal(new[] { "Init", "Trans0", "Step0", "x > 5", "Init" }, Names(pou));
+            IEditorView reopened = _ef.Open(pou);
+            Assert.Equal(5, Cells(Descendants(reopened.Control).OfType<GfxEdControl>().Single().Cells).OfType<PELTELOR.ElreVia.SFCEditor.SFCCell>()
+                .Count(c => c.Item is ISFCSegmentElement && !(c.Item is ISFCSegment)));
+        }
+    }
+}
