@@ -10,7 +10,7 @@ namespace PELTELOR.ElreVia.PackageManagement
     /// </summary>
     public interface IEnvironment
     {
-        ComponentManager5 ComponentManager { get; }
+        ComponentManager ComponentManager { get; }
 
         IEnvironmentSystemInstances SystemInstances { get; }
     }
@@ -26,9 +26,9 @@ namespace PELTELOR.ElreVia.PackageManagement
     /// </summary>
     internal class EnvironmentImpl : IEnvironment, IEnvironmentSystemInstances
     {
-        public ComponentManager5 ComponentManager
+        public ComponentManager ComponentManager
         {
-            get { return (ComponentManager5)PELTELOR.ElreVia.Core.Components.ComponentManager.Singleton; }
+            get { return PELTELOR.ElreVia.Core.Components.ComponentManager.Singleton; }
         }
 
         public IEnvironmentSystemInstances SystemInstances

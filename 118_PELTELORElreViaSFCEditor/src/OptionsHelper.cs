@@ -5,7 +5,7 @@ using PELTELOR.ElreVia.Core.Options;
 namespace PELTELOR.ElreVia.SFCEditor
 {
 	/// <summary>
-	/// The SFC editor's layout options (sizes of steps, actions, qualifiers and properties, the step
+	/// The SFC editor's layout options (sizes of steps, actions, qualifiers and properties in grid units, the step
 	/// time shown online) and which element properties are shown in the chart, by element class and
 	/// attribute.
 	/// </summary>
@@ -39,31 +39,31 @@ namespace PELTELOR.ElreVia.SFCEditor
 
 		public static int StepWidth
 		{
-			get { return GetInt(STEP_WIDTH, 80); }
+			get { return GetInt(STEP_WIDTH, 6); }
 			set { OptionKey[STEP_WIDTH] = value; }
 		}
 
 		public static int StepHeight
 		{
-			get { return GetInt(STEP_HEIGHT, 40); }
+			get { return GetInt(STEP_HEIGHT, 1); }
 			set { OptionKey[STEP_HEIGHT] = value; }
 		}
 
 		public static int ActionWidth
 		{
-			get { return GetInt(ACTION_WIDTH, 100); }
+			get { return GetInt(ACTION_WIDTH, 10); }
 			set { OptionKey[ACTION_WIDTH] = value; }
 		}
 
 		public static int QualifierWidth
 		{
-			get { return GetInt(QUALIFIER_WIDTH, 30); }
+			get { return GetInt(QUALIFIER_WIDTH, 2); }
 			set { OptionKey[QUALIFIER_WIDTH] = value; }
 		}
 
 		public static int PropertyWidth
 		{
-			get { return GetInt(PROPERTY_WIDTH, 100); }
+			get { return GetInt(PROPERTY_WIDTH, 6); }
 			set { OptionKey[PROPERTY_WIDTH] = value; }
 		}
 

@@ -55,6 +55,12 @@ namespace PELTELOR.ElreVia.OnlineExpressionInterpreter
             get { return false; }
         }
 
+        /// <summary>A dummy is evaluated unconditionally.</summary>
+        public IExpression Condition
+        {
+            get { return null; }
+        }
+
         public ILiteralValue Literal(IScope scope)
         {
             return null;

@@ -34,6 +34,8 @@ namespace PELTELOR.ElreVia.Core
         event EngineStateHandler Exiting;
         /// <summary>Gives the language model manager the language models of the project's objects again.</summary>
         void UpdateLanguageModel(int nProjectHandle);
+
+        IOEMCustomization OEMCustomization { get; }
     }
 
     public interface IEngine2 : IEngine
@@ -68,6 +70,9 @@ namespace PELTELOR.ElreVia.Core
 
     public interface IEngine6 : IEngine5
     {
+        /// <summary>Initializes the engine for a program of the product (the name of the product's
+        /// folders, e.g. "ElreVia").</summary>
+        void Initialize(string stProductPathComponent);
     }
 
     public interface IEngine7 : IEngine6

@@ -18,6 +18,17 @@ namespace PELTELOR.ElreVia.DeviceObject
         public int ProjectHandle { get; private set; }
 
         public Guid ObjectGuid { get; private set; }
+
+        /// <summary>The identification that the device object has now (null where the object is no device).</summary>
+        public IDeviceIdentification DeviceIdentification
+        {
+            get
+            {
+                var metaObject = PELTELOR.ElreVia.Core.SystemInstances.ObjectMgr.GetObjectToRead(ProjectHandle, ObjectGuid);
+                IDeviceObject device = metaObject != null ? metaObject.Object as IDeviceObject : null;
+                return device != null ? device.DeviceIdentification : null;
+            }
+        }
     }
 
     public class DeviceEventArgs2 : DeviceEventArgs

@@ -19,7 +19,31 @@ namespace PELTELOR.ElreVia.DeviceObject
     {
         NoTracking,
         TrackingOnDeviceName,
-        TrackingOnIPAddress
+        TrackingOnIPAddress,
+        Active,
+        ActiveGateway,
+        Automatic,
+        ClassicMode,
+        DirectDevice,
+        Disabled,
+        ElreviaAddress,
+        GatewayAndName,
+        IPAddressScan,
+        NetworkScan,
+        NoChange,
+        NodeAddress,
+        Online,
+        Permanent,
+        PlcLogicExpression,
+        SymName,
+        System,
+        SystemScan,
+        TCP,
+        TCPB_Scan,
+        TCP_IP,
+        TcpIp,
+        UdpIp,
+        VirtualDevice
     }
 
     /// <summary>What a scan found out about the device.</summary>

@@ -99,7 +99,11 @@ namespace PELTELOR.ElreVia.LibManObject
     {
         IPlaceholderRedirection PlaceholderRedirection { get; }
     }
-    public interface ILibManObject6 : ILibManObject5 { }
+    public interface ILibManObject6 : ILibManObject5
+    {
+        /// <summary>The referenced libraries as a tree (a library's own references below it).</summary>
+        System.Collections.Generic.IEnumerable<ILibManNode> GetLibraryHierarchy();
+    }
     public interface ILibManObject7 : ILibManObject6 { }
 
     public interface ILibManItem2 : ILibManItem

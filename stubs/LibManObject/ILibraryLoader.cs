@@ -11,6 +11,9 @@ namespace PELTELOR.ElreVia.LibManObject
 
         /// <summary>Puts the system library of the display name into the library manager of the application.</summary>
         void LoadSystemLibrary(string stDisplayName, int nProjectHandle, Guid applicationObjectGuid);
+
+        /// <summary>Takes the system library of the display name out of the library manager of the application.</summary>
+        void UnloadSystemLibrary(string stDisplayName, int nProjectHandle, Guid applicationObjectGuid);
     }
 
     public interface ILibraryLoader2 : ILibraryLoader

@@ -59,6 +59,7 @@ PELTELOR.ElreVia.CrossReferenceView
 PELTELOR.ElreVia.Bookmarks
 PELTELOR.ElreVia.IECTextEditor
 PELTELOR.ElreVia.Breakpoints
+PELTELOR.ElreVia.OnlineExpressionInterpreter
 PELTELOR.ElreVia.POUEditor
 PELTELOR.ElreVia.TransitionObject
 PELTELOR.ElreVia.TransitionEditor
@@ -83,6 +84,7 @@ PELTELOR.ElreVia.WorkspaceEditor
 PELTELOR.ElreVia.Logging
 PELTELOR.ElreVia.ProjectArchive
 PELTELOR.ElreVia.LibManObject
+PELTELOR.ElreVia.PackageManagement
 PELTELOR.ElreVia.LibManEditor
 PELTELOR.ElreVia.VersionCompatibilityManager
 ApplicationComposerAlarmGenerator

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Xml;
 using System.Xml.Schema;
 using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Commands;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Messages;
 using PELTELOR.ElreVia.Core.Objects;
@@ -171,6 +172,12 @@ namespace Program.Tests
             return objects == null ? Enumerable.Empty<IPLCopenXMLImportObject>() : objects.SelectMany(o => new[] { o }.Concat(All(o.Children)));
         }
 
+        class ExportReporter : IPLCopenXMLExportReporter
+        {
+            public void ReportError(int nProjectHandle, Guid objectGuid, string stMessage) { throw new InvalidOperationException(stMessage); }
+            public void ReportWarning(int nProjectHandle, Guid objectGuid, string stMessage) { }
+        }
+
         /// <summary>Keeps what the import reports; a name taken is resolved as Answer says.</summary>
         class Reporter : IPLCopenXMLImportReporter
         {
@@ -233,9 +240,12 @@ namespace Program.Tests
             IProject copy = SystemInstances.Engine.Projects.Projects.Single(p => p.Path.EndsWith("Copy.project"));
             Import(copy.Handle, Guid.Empty, stXml, false, new Reporter());
             Guid copyApplication = SystemInstances.ObjectMgr.GetAllObjects(copy.Handle, "Application").Single();
-            File.WriteAllLines("/tmp/h/snap_src.txt", Snapshot(_p.Project.Handle, _p.Application)); File.WriteAllLines("/tmp/h/snap_dst.txt", Snapshot(copy.Handle, copyApplication)); File.Copy(stXml, "/tmp/h/all.xml", true);
             Assert.Equal(Snapshot(_p.Project.Handle, _p.Application), Snapshot(copy.Handle, copyApplication));
             Assert.Contains("/PRG_Main/ACT_Reset||nCount := 0;", Snapshot(copy.Handle, copyApplication));
+            Guid copyTask = SystemInstances.ObjectMgr.GetAllObjects(copy.Handle, "MainTask").Single();
+            ITaskObject task = (ITaskObject)SystemInstances.ObjectMgr.GetObjectToRead(copy.Handle, copyTask).Object;
+            Assert.Equal("t#20ms", task.Interval, StringComparer.OrdinalIgnoreCase);
+            Assert.Equal("PRG_Main", task.POUs.Cast<IPouObject>().Single().Name);
 
             XmlReaderSettings settings = new XmlReaderSettings { ValidationType = ValidationType.Schema };
             settings.Schemas.Add("http://www.plcopen.org/xml/tc6_0200", XmlReader.Create(typeof(PELTELOR.ElreVia.PLCopenXML.PLCopenXMLImportService).Assembly
@@ -245,6 +255,71 @@ namespace Program.Tests
             using (XmlReader reader = XmlReader.Create(stXml, settings))
                 while (reader.Read()) { }
             Assert.Empty(problems);
+        }
+        /// <summary>Exports the objects with their subtrees through the export service (declarations as plain text).</summary>
+        string Export(bool bFolderStructure, params Guid[] roots)
+        {
+            IPLCopenXMLExportService3 service = (IPLCopenXMLExportService3)ComponentManager.Singleton.CreateInstance(new Guid("{6ACC2EB0-195F-4884-B197-68AD1D6FB791}"));
+            List<IPLCopenXMLExportObject> objects = new List<IPLCopenXMLExportObject>();
+            foreach (Guid root in roots)
+                Mark(service.CreateExportObject(_p.Project.Handle, root), objects);
+            IPLCopenXMLExportSettings settings = service.CreateExportSettings();
+            settings.ExportFolderStructure = bFolderStructure;
+            settings.ExportDeclarationsAsPlainText = true;
+            string stXml = Path.Combine(_stFolder, Guid.NewGuid().ToString("N") + ".xml");
+            using (Stream stream = File.Create(stXml))
+                service.Export(_p.Project.Handle, objects, stream, settings, new ExportReporter());
+            return stXml;
+        }
+
+        static void Mark(IPLCopenXMLExportObject exportObject, List<IPLCopenXMLExportObject> objects)
+        {
+            exportObject.MarkedForExport = true;
+            objects.Add(exportObject);
+            if (exportObject.Children != null)
+                foreach (IPLCopenXMLExportObject child in exportObject.Children)
+                    Mark(child, objects);
+        }
+
+        [Fact]
+        public void ImportOfAFileWithoutContentHeaderShowsTheInvalidFileMessageWithLineAndPositionAndAddsNothing()
+        {
+            string stXml = Path.Combine(_stFolder, "broken.xml");
+            File.WriteAllText(stXml, "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<project xmlns=\"http://www.plcopen.org/xml/tc6_0200\">\n" +
+                "  <fileHeader companyName=\"c\" productName=\"p\" productVersion=\"1\" creationDateTime=\"2020-01-01T00:00:00\" />\n" +
+                "  <types><dataTypes /><pous><pou name=\"P\" pouType=\"program\" /></pous></types>\n" +
+                "  <instances><configurations /></instances>\n</project>\n");
+            MessageRecorder messages = new MessageRecorder();
+            ((IEngine2)SystemInstances.Engine).SetMessageService(messages);
+            int nBefore = SystemInstances.ObjectMgr.GetAllObjects(_p.Project.Handle).Length;
+            IStandardCommand command = (IStandardCommand)ComponentManager.Singleton.CreateInstance(new Guid("{9D207F52-78C1-4325-9E6A-1BA7CEF5C42A}"));
+            Assert.Equal(new[] { "plcopenxml", "import" }, command.BatchCommand);
+            command.ExecuteBatch(new[] { stXml });
+            string stError = Assert.Single(messages.Errors);
+            Assert.StartsWith("The file " + stXml + " (4, 4) is not a valid PLCopenXML file", stError);
+            Assert.Contains("contentHeader", stError);
+            Assert.Equal(nBefore, SystemInstances.ObjectMgr.GetAllObjects(_p.Project.Handle).Length);
+        }
+
+        [Theory]
+        [InlineData(ConflictResolve.Replace, "replaced", 1)]
+        [InlineData(ConflictResolve.Copy, "added", 2)]
+        [InlineData(ConflictResolve.Skip, "skipped", 1)]
+        public void ImportWhereTheNameIsTakenReplacesCopiesOrSkipsAsTheReporterAnswers(ConflictResolve answer, string stReport, int nPous)
+        {
+            Guid prg = _p.AddPou("PRG_Main", "PROGRAM PRG_Main\nVAR\n\tnNew : INT;\nEND_VAR\n");
+            SetText(_p.Project.Handle, prg, Body, "nNew := 1;\n");
+            string stXml = Export(false, prg);
+            SetText(_p.Project.Handle, prg, Body, "nNew := 2;\n");
+
+            Reporter reporter = new Reporter { Answer = answer };
+            Import(_p.Project.Handle, _p.Application, stXml, false, reporter);
+            Assert.Contains("conflict PRG_Main", reporter.Texts);
+            Assert.Contains(reporter.Texts, t => t.StartsWith(stReport + " PRG_Main"));
+            Guid[] pous = SystemInstances.ObjectMgr.GetAllObjects(_p.Project.Handle).Where(g => SystemInstances.ObjectMgr.GetMetaObjectStub(_p.Project.Handle, g).Name.StartsWith("PRG_Main")).ToArray();
+            Assert.Equal(nPous, pous.Length);
+            string[] bodies = pous.Select(g => Body(SystemInstances.ObjectMgr.GetObjectToRead(_p.Project.Handle, g).Object).Text.Trim()).OrderBy(t => t).ToArray();
+            Assert.Equal(answer == ConflictResolve.Skip ? new[] { "nNew := 2;" } : answer == ConflictResolve.Replace ? new[] { "nNew := 1;" } : new[] { "nNew := 1;", "nNew := 2;" }, bodies);
         }
     }
 }

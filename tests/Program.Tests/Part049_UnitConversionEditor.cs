@@ -66,12 +66,7 @@ namespace Program.Tests
             Assert.Equal("2", ((TypeOffsetAndFactorObject)Stored(view).ConversionType).Factor);
             Assert.Equal("* 2 + 0", Stored(view).ConversionSetting);
 
-            object um = view.GetType().GetField("_undoMgr", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(view);
-            var st = (System.Collections.ICollection)um.GetType().GetField("_undo", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(um);
-            foreach (object step in st) { var acts = (System.Collections.IEnumerable)step.GetType().GetField("Actions").GetValue(step); foreach (object a in acts) Console.WriteLine("DBG " + a.GetType().Name); Console.WriteLine("DBG --"); }
             view.ExecuteStandardCommand(EditUndo);
- Console.WriteLine("DBG sel " + table.SelectedNodes.Count + " same " + (Find<TypeOffsetAndFactorControl>(view.Control) == control) + " parent " + (control.Parent == null ? "null" : control.Parent.Name));
-            Console.WriteLine("DBG after " + ((TypeOffsetAndFactorObject)Stored(view).ConversionType).Factor + " ctl " + control.Factor);
 
             Assert.Equal("1", ((TypeOffsetAndFactorObject)Stored(view).ConversionType).Factor);
             Assert.Equal("1", control.Factor);

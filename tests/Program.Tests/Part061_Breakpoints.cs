@@ -70,8 +70,9 @@ namespace Program.Tests
         }
 
         /// <summary>Logs in to the project's application on the stand-in device behind this machine's gateway,
-        /// as a script does it (the script object `online` of part 142).</summary>
-        static IGateway Login(LanguageObjectProject project)
+        /// as a script does it (the script object `online` of part 142), and runs the script's further
+        /// lines on the application `app`.</summary>
+        internal static IGateway Login(LanguageObjectProject project, string stScript = "")
         {
             OnlineManager onlineMgr = (OnlineManager)SystemInstances.OnlineMgr;
             IGatewayParams parameters = onlineMgr.CreateGatewayParams();
@@ -80,7 +81,8 @@ namespace Program.Tests
             string stPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "part061_" + Guid.NewGuid().ToString("N") + ".py");
             System.IO.File.WriteAllText(stPath, "proj = projects.primary\n" +
                 "proj.find('PLC', True)[0].set_gateway_and_address('" + gateway.GatewayGuid + "', '0001')\n" +
-                "online.create_online_application(proj.find('Application', True)[0]).login(OnlineChangeOption.Never, True)\n");
+                "app = online.create_online_application(proj.find('Application', True)[0])\n" +
+                "app.login(OnlineChangeOption.Never, True)\n" + stScript);
             IScriptExecutor executor = ((IScriptEngine)SystemInstances.Get(typeof(IScriptEngine).FullName)).CreateScriptExecutor();
             executor.LoadDrivers();
             executor.ExecuteFile(stPath);

@@ -51,7 +51,8 @@ namespace Program.Tests
 
         public void Dispose()
         {
-            foreach (IEditorView view in TaskEditorFrame.Field<System.Collections.Generic.List<IEditorView>>(_frame, "_editorViews").ToArray())
+            // The last page first: Mono's tab control fails where a page before the selected one goes.
+            foreach (IEditorView view in Enumerable.Reverse(TaskEditorFrame.Field<System.Collections.Generic.List<IEditorView>>(_frame, "_editorViews").ToArray()))
                 _frame.CloseView(view);
             SystemInstances.Engine.Frame = null;
             _frame.Dispose();
@@ -79,8 +80,6 @@ namespace Program.Tests
         {
             IEditorView view = _frame.OpenEditorView(SystemInstances.ObjectMgr.GetMetaObjectStub(_project.Handle, cam), Guid.Empty, null);
             EditorFrame.Pump();
-            IMetaObjectStub mos = SystemInstances.ObjectMgr.GetMetaObjectStub(_project.Handle, cam);
-            Assert.True(view != null, "DBG " + mos.ObjectType + " " + _frame.ViewFactoryManager.GetDefaultEditorViewFactory(mos.ObjectType, mos.EmbeddedObjectTypes));
             Assert.Same(view, _frame.ActiveView);
             return Assert.IsType<CAMEditor>(view);
         }
@@ -142,6 +141,29 @@ namespace Program.Tests
             Assert.Equal(new[] { 0.0, 180, 360 }, Enumerable.Range(0, reopened.NumberOfPoints).Select(i => reopened.GetPoint(i).X));
             Assert.Equal(300, reopened.GetPoint(1).Y);
             Assert.Equal(300, reopened.CalcSlaveValue(180), 9);
+        }
+
+        public void ShotSetup()
+        {
+            Guid cam = AddCam(_application, "Cam1");
+            Shape(cam);
+            CAMEditor editor = Open(cam);
+            _frame.WindowState = FormWindowState.Maximized;
+            EditorFrame.Pump();
+            CAMGraphTableWindow table = TaskEditorFrame.Field<CAMGraphTableWindow>(editor, "_graphTableWindow");
+            DataGridView grid = TaskEditorFrame.Field<DataGridView>(table, "_grid");
+            grid.CurrentCell = grid.Rows[1].Cells[0];
+            TaskEditorFrame.Field<ToolStripMenuItem>(table, "_miInsertPoint").PerformClick();
+            EditorFrame.Pump();
+            grid.Rows[2].Cells["Y"].Value = "100";
+            EditorFrame.Pump(); EditorFrame.Pump();
+            System.Diagnostics.Process.Start("bash", "-c \"xwd -root -silent | convert xwd:- /tmp/camshot/graph.png\"").WaitForExit();
+            TaskEditorFrame.Field<TabControl>(editor, "_tabControl").SelectedIndex = 1;
+            EditorFrame.Pump(); EditorFrame.Pump();
+            System.Diagnostics.Process.Start("bash", "-c \"xwd -root -silent | convert xwd:- /tmp/camshot/table.png\"").WaitForExit();
+            TaskEditorFrame.Field<TabControl>(editor, "_tabControl").SelectedIndex = 2;
+            EditorFrame.Pump(); EditorFrame.Pump();
+            System.Diagnostics.Process.Start("bash", "-c \"xwd -root -silent | convert xwd:- /tmp/camshot/tappets.png\"").WaitForExit();
         }
 
         [Fact]

@@ -188,7 +188,8 @@ namespace PELTELOR.ElreVia.UnitConversionEditor.ConversionTypeControls
     }
 
     /// <summary>
-    /// Example: variable "x", offset "5" and position P give "x - {p P}5". An empty offset returns
+    /// Example: variable "x", offset "5" and position P give "x - {p P}(5)", bracketed as the offset
+    /// of the conversion. An empty offset returns
     /// the variable unchanged and produces no message.
     /// </summary>
     public string GetRevertExpression(string stVariable, IUnitConversionBase conversion, int nProjectHandle, Guid ObjGuid, out IMessage message)
@@ -198,7 +199,7 @@ namespace PELTELOR.ElreVia.UnitConversionEditor.ConversionTypeControls
       {
         IUnitConversionSourcePosition pos = (IUnitConversionSourcePosition)ComponentManager.Singleton.CreateInstance(Guids.UnitConversionSourcePos);
         pos.SetConversionTypePos(conversion.ConversionId, _OffsetPos);
-        string generatedCode = stVariable + " - " + "{p " + pos.Position + "}" + _offset.ToString();
+        string generatedCode = stVariable + " - " + "{p " + pos.Position + "}(" + _offset.ToString() + ")";
         return generatedCode;
       }
       return stVariable;

@@ -157,7 +157,8 @@ namespace PELTELOR.ElreVia.UnitConversionEditor.ConversionTypeControls
 		}
 
 		/// <summary>
-		/// With variable "y" and factor "2" the result is "y / {p P}2", without parentheses. No
+		/// With variable "y" and factor "2" the result is "y / {p P}(2)", bracketed as the factor of
+		/// the conversion. No
 		/// message is ever returned. An empty factor returns the variable unchanged and creates no
 		/// position.
 		/// </summary>
@@ -169,7 +170,7 @@ namespace PELTELOR.ElreVia.UnitConversionEditor.ConversionTypeControls
 			{
 				IUnitConversionSourcePosition conversionTypeFactorpos = ComponentManager.Singleton.CreateInstance(Guids.UnitConversionSourcePos) as IUnitConversionSourcePosition;
 				conversionTypeFactorpos.SetConversionTypePos(conversion.ConversionId, _FactorPos);
-				string revertExpression = stVariable + " / {p " + conversionTypeFactorpos.Position + "}" + this._factor.ToString();
+				string revertExpression = stVariable + " / {p " + conversionTypeFactorpos.Position + "}(" + this._factor.ToString() + ")";
 				return revertExpression;
 			}
 			return stVariable;

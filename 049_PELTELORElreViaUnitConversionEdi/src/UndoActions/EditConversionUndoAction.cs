@@ -55,12 +55,17 @@ namespace PELTELOR.ElreVia.UnitConversionEditor
 				if (from.ConversionName != to.ConversionName)
 					Editor.RefreshNode(from.ConversionName, to.ConversionName);
 				Editor.RefreshNode(conversion);
-				if (Editor.ConversionEqualNodeSelection(conversion))
-				{
-					Editor.LoadConversionTypeIfChanged(conversion);
+			}
+			// The selected conversion's type control and condition setting show the new values; a
+			// new kind of conversion gets its own control.
+			if (Editor.ConversionEqualNodeSelection(conversion))
+			{
+				if (conversion.ConversionType != null && (from.ConversionType == null || from.ConversionType.GetType() != conversion.ConversionType.GetType()))
+					Editor.ConversionTypeChanged(conversion, -1);
+				else
 					Editor.ReloadTypeControlValues(conversion);
-					Editor.ReloadConditionSettingControlValues(conversion);
-				}
+				Editor.LoadConditionControlIfNeeded();
+				Editor.ReloadConditionSettingControlValues(conversion);
 			}
 			return conversion;
 		}

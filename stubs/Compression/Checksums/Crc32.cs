@@ -26,6 +26,17 @@ namespace PELTELOR.ElreVia.Compression.Checksums
             get { return _crc; }
         }
 
+        public void Reset()
+        {
+            _crc = 0;
+        }
+
+        /// <summary>Adds one byte (the low byte of the value).</summary>
+        public void Update(int nValue)
+        {
+            Update(new byte[] { (byte)nValue });
+        }
+
         public void Update(byte[] buffer)
         {
             Update(buffer, 0, buffer.Length);

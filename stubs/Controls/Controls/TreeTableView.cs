@@ -23,7 +23,8 @@ namespace PELTELOR.ElreVia.Controls.Controls
             _listView.View = View.Details;
             _listView.FullRowSelect = true;
             _listView.BorderStyle = BorderStyle.None;
-            _listView.SelectedIndexChanged += (s, e) => SelectionChanged?.Invoke(this, EventArgs.Empty);
+            // The rows that Rebuild clears and selects again are no change of the selection.
+            _listView.SelectedIndexChanged += (s, e) => { if (!_bRebuilding) SelectionChanged?.Invoke(this, EventArgs.Empty); };
             _listView.DoubleClick += (s, e) => OnDoubleClick(e);
             _listView.KeyDown += OnListViewKeyDown;
             Controls.Add(_listView);
@@ -32,6 +33,8 @@ namespace PELTELOR.ElreVia.Controls.Controls
         }
 
         public event EventHandler SelectionChanged;
+
+        private bool _bRebuilding;
 
         public ITreeTableModel Model
         {
@@ -163,19 +166,27 @@ namespace PELTELOR.ElreVia.Controls.Controls
                     _collapsed.Remove(node.ModelNode);
             }
             HashSet<ITreeTableNode> selected = new HashSet<ITreeTableNode>(SelectedNodes.Select(n => n.ModelNode));
-            _nodes.Clear();
-            _viewNodes.Clear();
-            _listView.BeginUpdate();
-            _listView.Items.Clear();
-            if (_model != null && _model.Sentinel != null)
+            _bRebuilding = true;
+            try
             {
-                ITreeTableNode sentinel = _model.Sentinel;
-                for (int i = 0; i < sentinel.ChildCount; i++)
-                    _nodes.Add(AddRow(null, sentinel.GetChild(i), true));
+                _nodes.Clear();
+                _viewNodes.Clear();
+                _listView.BeginUpdate();
+                _listView.Items.Clear();
+                if (_model != null && _model.Sentinel != null)
+                {
+                    ITreeTableNode sentinel = _model.Sentinel;
+                    for (int i = 0; i < sentinel.ChildCount; i++)
+                        _nodes.Add(AddRow(null, sentinel.GetChild(i), true));
+                }
+                foreach (ListViewItem item in _listView.Items)
+                    item.Selected = selected.Contains(((TreeTableViewNode)item.Tag).ModelNode);
+                _listView.EndUpdate();
             }
-            foreach (ListViewItem item in _listView.Items)
-                item.Selected = selected.Contains(((TreeTableViewNode)item.Tag).ModelNode);
-            _listView.EndUpdate();
+            finally
+            {
+                _bRebuilding = false;
+            }
             // A selected node that is gone (removed from the model, or hidden) changes the selection.
             if (_listView.SelectedItems.Count != selected.Count)
                 SelectionChanged?.Invoke(this, EventArgs.Empty);

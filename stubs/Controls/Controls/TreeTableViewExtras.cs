@@ -53,7 +53,11 @@ namespace PELTELOR.ElreVia.Controls.Controls
         /// <summary>The same as Content: the cell without the tree's expansion signs (part 049).</summary>
         ExcludingExpansionSupport = Content,
         /// <summary>PLCopenXML's (part 002) names: the check box and icon at the start of the cell, the indented content.</summary>
-        Icon = Content, Indented = Content
+        Icon = Content, Indented = Content,
+        GraphicArea,
+        Item,
+        LabelArea,
+        TextBounds
     }
 
     public class TreeTableViewEventArgs : EventArgs

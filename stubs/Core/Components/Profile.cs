@@ -205,6 +205,18 @@ namespace PELTELOR.ElreVia.Core.Components
         {
             return versions == null ? null : versions.OrderByDescending(v => v).FirstOrDefault();
         }
+
+        /// <summary>Constraints are equal by kind (and version): the package engine's checksum of a
+        /// profile holds their hash codes.</summary>
+        public override bool Equals(object obj)
+        {
+            return obj != null && obj.GetType() == GetType();
+        }
+
+        public override int GetHashCode()
+        {
+            return 0;
+        }
     }
 
     public class NewestVersionConstraint : VersionConstraint
@@ -224,6 +236,16 @@ namespace PELTELOR.ElreVia.Core.Components
         public override Version FindVersionFast(IEnumerable<Version> versions)
         {
             return versions == null ? null : versions.FirstOrDefault(v => v == Version);
+        }
+
+        public override bool Equals(object obj)
+        {
+            return obj is ExactVersionConstraint && Equals(((ExactVersionConstraint)obj).Version, Version);
+        }
+
+        public override int GetHashCode()
+        {
+            return Version == null ? 0 : Version.GetHashCode();
         }
     }
 }

@@ -32,6 +32,13 @@ namespace PELTELOR.ElreVia.Core.Engine
             Initialize(null, null, null);
         }
 
+        /// <summary>The stand-in's folders are named by the OEM customization's product (see
+        /// SettingsFolder), whatever the program's product path component.</summary>
+        public void Initialize(string stProductPathComponent)
+        {
+            Initialize(null, null, null);
+        }
+
         public void Initialize(List<ICommandLineSwitchDescription> switches, List<ICommandLineOptionDescription> options, object reserved)
         {
             IEnumerable<ICommandLineDescription> descriptions = (switches ?? new List<ICommandLineSwitchDescription>()).Cast<ICommandLineDescription>()

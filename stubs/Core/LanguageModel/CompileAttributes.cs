@@ -41,6 +41,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         public const string ATTRIBUTE_CPPEXTERNAL = "cpp-external";
         /// <summary>How a property is monitored: 'variable' (through a watch variable) or 'call'.</summary>
         public const string ATTRIBUTE_MONITORING = "monitoring";
+        /// <summary>The values of ATTRIBUTE_MONITORING.</summary>
+        public const string ATTRIBUTEVALUE_CALL = "call";
+        public const string ATTRIBUTEVALUE_VARIABLE = "variable";
         /// <summary>The POU is called like a C++ function (return value in registers).</summary>
         public const string ATTRIBUTE_CPPCOMPATIBLE = "cpp-compatible";
         /// <summary>A variable of a signature that is a property (its Get and Set are the sub-signatures __Get<name>, __Set<name>).</summary>

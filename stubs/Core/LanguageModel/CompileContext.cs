@@ -291,6 +291,11 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             {
                 return _context._precompileContext.FindSignature(stName);
             }
+
+            public ISignature this[int nSignatureId]
+            {
+                get { return _context.GetSignatureById(nSignatureId); }
+            }
         }
 
         /// <summary>The instance paths below the element of the signature's instance (its members down to the

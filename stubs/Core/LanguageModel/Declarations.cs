@@ -124,6 +124,16 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             return 0;
         }
 
+        /// <summary>The upper border as a number; bNoNumber where it is none (then 0).</summary>
+        public int UpperBorderInt(ref bool bNoNumber, IScope scope)
+        {
+            int nUpper;
+            if (int.TryParse(UpperBorder.ToString(), out nUpper))
+                return nUpper;
+            bNoNumber = true;
+            return 0;
+        }
+
         /// <summary>The number of indexes of the dimension; bNoNumber where a border is no number (then 0).</summary>
         public int Range(ref bool bNoNumber, IScope scope)
         {
@@ -468,6 +478,11 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         public int ParentSignatureId { get; internal set; }
 
         public IExpression BaseExpression { get; internal set; }
+
+        public IExpression NameExpression
+        {
+            get { return new NameExpression(OrgName); }
+        }
 
         public IExpression[] InterfaceExpressions
         {

@@ -173,5 +173,24 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
     /// <summary>A direct variable (%I, %Q, %M); its text is its address.</summary>
     public interface IDirectVariable
     {
+        /// <summary>The image the address lies in (%I, %Q, %M).</summary>
+        DirectVariableLocation Location { get; }
+
+        /// <summary>The size prefix of the address (X, B, W, D, L; none: Undefined).</summary>
+        DirectVariableSize Size { get; }
+
+        /// <summary>The numbers of the address (%QX2.3: 2 and 3).</summary>
+        int[] Components { get; }
+    }
+
+    public enum DirectVariableLocation
+    {
+        InputVar, OutputVar, MemoryVar,
+        InputImage = InputVar
+    }
+
+    public enum DirectVariableSize
+    {
+        Undefined, Bit, Byte, Word, DWord, LWord
     }
 }

@@ -178,6 +178,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         /// <summary>The base (EXTENDS) of a function block or interface, null where there is none.</summary>
         IExpression BaseExpression { get; }
 
+        /// <summary>The name of the declaration as an expression.</summary>
+        IExpression NameExpression { get; }
+
         /// <summary>The interfaces that a function block IMPLEMENTS (or an interface EXTENDS after its first).</summary>
         IExpression[] InterfaceExpressions { get; }
 
@@ -349,6 +352,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
         /// <summary>Compiles the application and makes its code; false where that failed.</summary>
         bool GenerateCode(Guid applicationGuid, bool bOnlineChange, bool bDownloadOnly);
+
+        /// <summary>The ids of the code and data of the application's last code generation (left as they are where there is none).</summary>
+        void GetCompiledIds(Guid applicationGuid, ref Guid guidCode, ref Guid guidData);
 
         /// <summary>The ids of the application's last download (data and code).</summary>
         void GetDownloadIds(Guid applicationGuid, ref Guid guidData, ref Guid guidCode);

@@ -457,7 +457,11 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         // writes them): on integers (and other numbers) and on BOOL operands.
         INT_ADD = 10400, INT_SUB, INT_MULT, INT_DIV, INT_MOD, INT_EXPT, INT_LT, INT_GT, INT_LE, INT_GE, INT_EQ, INT_NE,
         INT_AND, INT_OR, INT_XOR, INT_MIN, INT_MAX, INT_ROL, INT_ROR, INT_SHL, INT_SHR,
-        BOOL_ADD, BOOL_SUB, BOOL_MULT, BOOL_DIV, BOOL_MOD, BOOL_AND, BOOL_OR, BOOL_XOR, BOOL_EQ, BOOL_NE, BOOL_GE, BOOL_GT, BOOL_LE, BOOL_LT
+        BOOL_ADD, BOOL_SUB, BOOL_MULT, BOOL_DIV, BOOL_MOD, BOOL_AND, BOOL_OR, BOOL_XOR, BOOL_EQ, BOOL_NE, BOOL_GE, BOOL_GT, BOOL_LE, BOOL_LT,
+        // The symbol configuration's (part 133) kinds of signatures: a union, a program's instance.
+        Union = 10500,
+        /// <summary>A signature that is an instance of its own (a global variable list's).</summary>
+        Program_Instance = VAR_GLOBAL
     }
 
     public interface IToken

@@ -12,5 +12,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
     {
         /// <summary>The signatures of the name that the scope sees, null where there is none.</summary>
         ISignature[] FindSignature(string stName);
+
+        /// <summary>The signature of the id, null where the scope sees none.</summary>
+        ISignature this[int nSignatureId] { get; }
     }
 }

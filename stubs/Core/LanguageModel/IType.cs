@@ -16,6 +16,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
         int LowerBorderInt(ref bool bNoNumber, IScope scope);
 
+        int UpperBorderInt(ref bool bNoNumber, IScope scope);
+
         int Range(ref bool bNoNumber, IScope scope);
     }
 

@@ -82,7 +82,11 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         VF_INPUT = INPUT, VF_OUTPUT = OUTPUT, VF_INOUT = IN_OUT, VF_CONSTANT = IsConstant, Lib = Global,
         VF_RESERVED = 1000, HF_NODEDIT = 1001,
         // PLCopenXML's (part 002) names of the sections.
-        INPUT_OUTPUT = IN_OUT, LOCAL = Local, VAR_TEMP = Temp, GLOBAL = Global, VAR_IN_OUT_TMP = 1002
+        INPUT_OUTPUT = IN_OUT, LOCAL = Local, VAR_TEMP = Temp, GLOBAL = Global, VAR_IN_OUT_TMP = 1002,
+        // The symbol configuration's (part 133) names: a variable of a function, an init declaration of a field, the task
+        // information, a variable reached from outside the application, a property without an implementation.
+        Const = IsConstant, GlobalExternal = External, StaticVar = Static,
+        FunctionLocal = 1003, VariableAndFieldinitdecl = 1004, TaskInfo = 1005, ExternalAccess = 1006, NotImplementedProp = 1007
     }
 
     public interface IVariable2 : IVariable

@@ -67,6 +67,11 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             ISignature[] found = Signatures.Where(sign => sign.Name == stName).ToArray();
             return found.Length > 0 ? found : null;
         }
+
+        public ISignature this[int nSignatureId]
+        {
+            get { return Signatures.FirstOrDefault(sign => sign.Id == nSignatureId); }
+        }
     }
 
     /// <summary>Stored with the compiled code that the linker placed there (hence its TypeGuid).</summary>

@@ -33,6 +33,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         ENUM = Enum, UNION = Union, ALIAS = Alias, INTERNAL = Internal, PRIVATE = Private,
         STRUCTURE = 0x800000, FINAL = 0x1000000, PROTECTED = 0x2000000, Function = 0x4000000, FunctionBlock = 0x8000000,
         HF_AMETHOD = 0x10000000, HF_APROPERTY = 0x20000000, HF_DATATYPE = 0x40000000, HF_PROPERTY = 0x80000000L,
-        HF_NODEDITFB = 0x100000000L, HF_IMETHOD = 0x200000000L, HF_STRUCT = 0x400000000L
+        HF_NODEDITFB = 0x100000000L, HF_IMETHOD = 0x200000000L, HF_STRUCT = 0x400000000L,
+        // The symbol configuration's (part 133) flags: a reference type, a hidden signature, a built-in one.
+        Reference = 0x800000000L, Hidden = 0x1000000000L, Built_in = 0x2000000000L
     }
 }

@@ -56,7 +56,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         SINT = SInt, INT = Int, DINT = DInt, LINT = LInt, USINT = USInt, UINT = UInt, UDINT = UDInt, ULINT = ULInt,
         REAL = Real, LREAL = LReal, STRING = String, WSTRING = WString, TIME = Time, LTIME = LTime, DATE = Date,
         SubRange = Subrange, DT = DateAndTime, DATE_AND_TIME = DateAndTime, TOD = TimeOfDay, POINTER = Pointer, REFERENCE = Reference,
-        ENUM = Enum, ARRAY = Array, VOID = Void, NONE = None,
+        ENUM = Enum, ARRAY = Array, VOID = Void, NONE = None, ANY = Any,
         Dword = DWord, Lword = LWord, UDint = UDInt, BitString = Bitstring,
         T_BOOL = Bool, T_BIT = Bit, T_BYTE = Byte, T_WORD = Word, T_DWORD = DWord, T_LWORD = LWord,
         T_SINT = SInt, T_INT = Int, T_DINT = DInt, T_LINT = LInt, T_USINT = USInt, T_UINT = UInt, T_UDINT = UDInt, T_ULINT = ULInt,
@@ -99,6 +99,13 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         SUBRANGE = Subrange,
         /// <summary>The recipe manager's (part 106) groups of classes: any integer, any real, elementary data
         /// (strings, instances); a class that is not known yet, and the class of an unresolved reference.</summary>
-        AnyInt = 49, AnyReal = 50, ClassElementaryData = 51, T_UNKNOWN = None, Error = 52
+        AnyInt = 49, AnyReal = 50, ClassElementaryData = 51, T_UNKNOWN = None, Error = 52,
+        // The symbol configuration's (part 133) spellings; the length of an array given by a variable and an EtherCAT address
+        // are classes of their own (of a base type).
+        DT_BIT = Bit, DT_BOOL = Bool, DT_BYTE = Byte, DT_WORD = Word, DT_DWORD = DWord, DT_LWORD = LWord,
+        DT_SINT = SInt, DT_INT = Int, DT_DINT = DInt, DT_LINT = LInt, DT_USINT = USInt, DT_UINT = UInt, DT_UDINT = UDInt, DT_ULINT = ULInt,
+        DT_REAL = Real, DT_LREAL = LReal, DT_TIME = Time, DT_DATE = Date, DT_LTIME = LTime, DT_STRING = String, DT_WSTRING = WString,
+        DT_DATE_AND_TIME = DateAndTime, DT_TOD = TimeOfDay, DT_STRUCT = Struct, DT_REFERENCE = Reference, DT_POINTER = Pointer,
+        T_STRUCT = Struct, TypeReference = Reference, DT_ARRAY_LENGTH = 53, EtherCAT_Address = 54,
     }
 }

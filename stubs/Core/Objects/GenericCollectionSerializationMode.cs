@@ -12,6 +12,9 @@ namespace PELTELOR.ElreVia.Core.Objects
         /// <summary>A list written as an array of its item type.</summary>
         NonGenericSimpleArray,
         /// <summary>The form that older versions read (as NonGenericComplex).</summary>
-        Compatibility = NonGenericComplex
+        Compatibility = NonGenericComplex,
+        /// <summary>The symbol configuration's (part 133) names of the older forms: the legacy collections, and a
+        /// generic list written as the non-generic list of its items.</summary>
+        LegacySerialization = NonGenericComplex, GenericReflectionList = NonGenericSimple
     }
 }

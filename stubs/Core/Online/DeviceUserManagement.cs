@@ -23,13 +23,22 @@ namespace PELTELOR.ElreVia.Core.Online
         AdministratorGroup = 0x200,
         GroupManagement = 0x400,
         DownloadSupported = 0x800,
-        MaxPasswordLifetime = 0x1000
+        MaxPasswordLifetime = 0x1000,
+        CanSetPermissions = 0x2000,
+        IsAdministrator = 0x4000,
+        SupportsAddUser = 0x8000
     }
 
     [Flags]
     public enum DevicePermissions
     {
-        None = 0
+        None = 0,
+        AddRemoveChildren = 0x1,
+        Delete = 0x2,
+        Execute = 0x4,
+        ExecuteMethod = 0x8,
+        Modify = 0x10,
+        View = 0x20
     }
 
     public interface IDeviceUser
@@ -96,12 +105,26 @@ namespace PELTELOR.ElreVia.Core.Online
     public interface IDeviceRightsObject
     {
         IDeviceRightsObject[] ChildObjects { get; }
+
+        bool GetPermissions(string stGroup, out DevicePermissions explicitelyAllowedPermissions, out DevicePermissions explicitelyDeniedPermissions);
+
+        string Name { get; }
+
+        void SetPermissions(string stGroup, DevicePermissions explicitelyAllowedPermissions, DevicePermissions explicitelyDeniedPermissions);
     }
 
     public interface IDeviceRightsManagement
     {
         /// <summary>Reads the rights from the XML that the device gave.</summary>
         void Load(XmlElement element);
+
+        void Download();
+
+        void Save(XmlWriter writer);
+
+        IDeviceRightsObject[] TopLevelObjects { get; }
+
+        void Upload();
     }
 
     public interface IDeviceUserManagement

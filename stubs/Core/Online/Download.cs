@@ -9,7 +9,9 @@ namespace PELTELOR.ElreVia.Core.Online
     {
         Single,
         Multiple,
-        Optional
+        Optional,
+        /// <summary>The download of a boot application (the symbol configuration, part 133, sends its own file then).</summary>
+        DOWNLOAD_BOOTAPP
     }
 
     /// <summary>A signature (by its name) whose CRC on the device differs from the project's.</summary>
@@ -46,7 +48,19 @@ namespace PELTELOR.ElreVia.Core.Online
         public uint Target { get; private set; }
     }
 
-    public interface IOnlineApplicationInfo { }
+    public interface IOnlineApplicationInfo {
+        string Author { get; set; }
+
+        string Description { get; set; }
+
+        DateTime LastModification { get; set; }
+
+        string Profile { get; set; }
+
+        string ProjectName { get; set; }
+
+        string Version { get; set; }
+    }
 
     /// <summary>An entry of the call stack: where the POU stands and its instance.</summary>
     public interface ICallStackEntry

@@ -29,6 +29,8 @@ namespace PELTELOR.ElreVia.Core.Online
         IGatewayParams CreateParams();
 
         IGatewayParamDescription[] GetParameterDescriptions();
+
+        int MinPingInterval { get; }
     }
 
     public interface IGatewayDriver2 : IGatewayDriver
@@ -73,12 +75,17 @@ namespace PELTELOR.ElreVia.Core.Online
         void RemoveDeviceFromCache(ITargetDescription device);
 
         void ClearDeviceCache();
+
+        GatewayFlags Flags { get; set; }
     }
 
     [Flags]
     public enum GatewayFlags
     {
-        None = 0
+        None = 0,
+        Hidden = 0x1,
+        PLC = 0x2,
+        Startup = 0x4
     }
 
     public enum BlockDriverType
@@ -138,12 +145,30 @@ namespace PELTELOR.ElreVia.Core.Online
 
         /// <summary>Whether the device stays in the gateway's cache.</summary>
         bool LockToCache { get; set; }
+
+        PELTELOR.ElreVia.Core.Online.ITargetIdent Ident { get; }
     }
 
-    public interface ITargetDescription2 : ITargetDescription { }
+    public interface ITargetDescription2 : ITargetDescription {
+        PELTELOR.ElreVia.Core.Online.ITargetIdent Ident { get; }
 
-    public interface ITargetDescription3 : ITargetDescription2 { }
+        string VendorName { get; set; }
+    }
+
+    public interface ITargetDescription3 : ITargetDescription2 {
+        BlockDriverType BlockDriver { get; set; }
+
+        string BlockDriverAddress { get; set; }
+
+        string VendorName { get; set; }
+    }
 
     /// <summary>The identity of a target (type, id, version).</summary>
-    public interface ITargetIdent { }
+    public interface ITargetIdent {
+        long Id { get; }
+
+        long Type { get; }
+
+        long Version { get; }
+    }
 }

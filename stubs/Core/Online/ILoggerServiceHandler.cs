@@ -1,6 +1,7 @@
 // Part of the stand-in for the platform: reading the logger of a device (its entries with severity and
 // time stamp).
 using System;
+using System.Collections;
 
 namespace PELTELOR.ElreVia.Core.Online
 {
@@ -11,7 +12,9 @@ namespace PELTELOR.ElreVia.Core.Online
         Warning,
         Error,
         Fatal,
-        Debug
+        Debug,
+        Exception,
+        Notification
     }
 
     /// <summary>How the time stamp of a logger entry is given.</summary>
@@ -21,12 +24,49 @@ namespace PELTELOR.ElreVia.Core.Online
         DeviceTimeMs,
         DeviceTimeTicks,
         PlcDependentTime,
-        TargetTimeOffset
+        TargetTimeOffset,
+        Absolute,
+        AbsoluteMsec,
+        MicroSeconds,
+        MilliSeconds,
+        NanoSeconds
     }
 
-    public interface ILoggerEntries { }
+    public interface ILoggerEntries {
+        uint CmpID { get; set; }
 
-    public interface ILoggerServiceHandler { }
+        uint EntryHandle { get; set; }
 
-    public interface ILoggerServiceHandler2 : ILoggerServiceHandler { }
+        UInt32 ErrorID { get; set; }
+
+        LogSeverity GetSeverity();
+
+        string Info { get; set; }
+
+        UInt32 InfoID { get; set; }
+
+        TimeFormat TimeFormat { get; }
+
+        DateTime TimeStamp { get; }
+
+        UInt32 TimestampTick { get; }
+    }
+
+    public interface ILoggerServiceHandler {
+        IAsyncResult BeginGetComponentName(AsyncCallback callback, object state, uint[] nCmpIDs);
+
+        IAsyncResult BeginGetLoggerEntries(AsyncCallback callback, object state, uint unHandle, DateTime timeStamp, string loggerName);
+
+        IAsyncResult BeginGetLoggerNames(AsyncCallback callback, object state);
+
+        Hashtable EndGetComponentName(IAsyncResult result);
+
+        ILoggerEntries[] EndGetLoggerEntries(IAsyncResult result);
+
+        string[] EndGetLoggerNames(IAsyncResult result);
+    }
+
+    public interface ILoggerServiceHandler2 : ILoggerServiceHandler {
+        IAsyncResult BeginGetLoggerEntries(AsyncCallback callback, object state, uint unHandle, DateTime timeStamp, string loggerName);
+    }
 }

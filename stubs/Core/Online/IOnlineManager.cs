@@ -1,6 +1,8 @@
 // Part of the stand-in for the platform: the online manager (SystemInstances.OnlineMgr): the
 // applications and devices that the program is logged in to, and its login/state events.
 using System;
+using System.IO;
+using PELTELOR.ElreVia.Core.Device;
 using PELTELOR.ElreVia.Core.LanguageModel;
 
 namespace PELTELOR.ElreVia.Core.Online
@@ -183,7 +185,11 @@ namespace PELTELOR.ElreVia.Core.Online
         event AfterApplicationDownloadEventHandler AfterApplicationDownload;
     }
 
-    public interface IOnlineApplication3 : IOnlineApplication2 { }
+    public interface IOnlineApplication3 : IOnlineApplication2
+    {
+        /// <summary>Has the device make the downloaded application its boot application.</summary>
+        void CreateBootProject();
+    }
     public interface IOnlineApplication4 : IOnlineApplication3 { }
     public interface IOnlineApplication5 : IOnlineApplication4
     {
@@ -225,7 +231,9 @@ namespace PELTELOR.ElreVia.Core.Online
 
         event AfterOfflineBootApplicationEventHandler AfterOfflineBootapplication;
     }
-    public interface IOnlineApplication10 : IOnlineApplication9 { }
+    public interface IOnlineApplication10 : IOnlineApplication9 {
+        IOnlineApplicationInfo ReadApplicationInfo();
+    }
     public interface IOnlineApplication11 : IOnlineApplication10
     {
         /// <summary>Writes the services that create the application as a boot application, for a hex file.</summary>
@@ -249,7 +257,9 @@ namespace PELTELOR.ElreVia.Core.Online
 
         void ResumeFlowExpression(IMonitoringExpression monexp);
     }
-    public interface IOnlineApplication14 : IOnlineApplication13 { }
+    public interface IOnlineApplication14 : IOnlineApplication13 {
+        IApplicationContent ReadApplicationContent();
+    }
     public interface IOnlineApplication15 : IOnlineApplication14
     {
         /// <summary>Creates the (empty) application on the device, below the parent application where one is named.</summary>
@@ -289,12 +299,17 @@ namespace PELTELOR.ElreVia.Core.Online
         IAsyncResult BeginExecuteService(IServiceWriter service, AsyncCallback callback, object state);
 
         IServiceReader EndExecuteService(IAsyncResult result);
+
+        void DeleteApplication(string stApplication);
     }
 
     public interface IOnlineDevice2 : IOnlineDevice
     {
         /// <summary>How far a service sent with BeginExecuteService is.</summary>
         void GetServiceStatus(IAsyncResult asyncres, out int nStatus, out byte byScalingFactor, out int nItemsComplete, out int nTotalItems);
+
+        /// <summary>A download of the file to the device under the target file name.</summary>
+        IFileDownload CreateFileDownload(System.IO.Stream file, string stTargetFileName);
     }
 
     public interface IOnlineDevice3 : IOnlineDevice2
@@ -306,9 +321,19 @@ namespace PELTELOR.ElreVia.Core.Online
         void SharedDisconnect(object user);
 
         void WriteVariables(IOnlineVarRef[] varRefs);
+
+        IDirectoryFunctionService CreateDirFunctionService();
+
+        IFileUpload CreateFileUpload(Stream file, string stRuntimetFileName);
+
+        ILoggerServiceHandler CreateLoggerServiceHandler();
+
+        string[] ReadApplicationList(int nStartIndex, int nMaxCount);
     }
 
-    public interface IOnlineDevice4 : IOnlineDevice3 { }
+    public interface IOnlineDevice4 : IOnlineDevice3 {
+        IDeviceAddress GetDeviceAddressInUse();
+    }
     public interface IOnlineDevice5 : IOnlineDevice4
     {
         void AddMonitoringExpression(IMonitoringExpression monexp);
@@ -318,8 +343,16 @@ namespace PELTELOR.ElreVia.Core.Online
 
         /// <summary>The user management of the device (read from it by Upload, written by Download).</summary>
         IDeviceUserManagement CreateUserManagement();
+
+        IFileUpload CreateFileUpload(Stream file, string stRuntimetFileName);
+
+        IDeviceRightsManagement CreateRightsManagement();
+
+        IDeviceAddress GetDeviceAddressInUse();
     }
-    public interface IOnlineDevice6 : IOnlineDevice5 { }
+    public interface IOnlineDevice6 : IOnlineDevice5 {
+        string LoggedOnUsername { get; }
+    }
     public interface IOnlineDevice7 : IOnlineDevice6
     {
         /// <summary>Resets the device to its state as delivered.</summary>
@@ -329,7 +362,9 @@ namespace PELTELOR.ElreVia.Core.Online
         string LoggedOnUsername { get; }
     }
     public interface IOnlineDevice8 : IOnlineDevice7 { }
-    public interface IOnlineDevice9 : IOnlineDevice8 { }
+    public interface IOnlineDevice9 : IOnlineDevice8 {
+        IPLCShellServiceHandler CreatePLCShellServiceHandler();
+    }
     public interface IOnlineDevice10 : IOnlineDevice9
     {
         Guid DeviceObjectGuid { get; }
@@ -338,6 +373,8 @@ namespace PELTELOR.ElreVia.Core.Online
     {
         /// <summary>Disconnects whoever still shares the connection.</summary>
         void ForceDisconnect();
+
+        IDeviceIdentification GetTargetIdent(out string stDeviceName, out string stVendorName, out string stNodeName);
     }
     public interface IOnlineDevice12 : IOnlineDevice11 { }
     public interface IOnlineDevice13 : IOnlineDevice12 { }
@@ -349,7 +386,9 @@ namespace PELTELOR.ElreVia.Core.Online
         /// <summary>The interval of monitoring, in ticks.</summary>
         long MonitoringIntervalTicks { get; }
     }
-    public interface IOnlineDevice16 : IOnlineDevice15 { }
+    public interface IOnlineDevice16 : IOnlineDevice15 {
+        IDeviceIdentification GetTargetIdent(out string stDeviceName, out string stVendorName, out string stNodeName);
+    }
 
     public class OnlineEventArgs : EventArgs
     {
@@ -500,6 +539,8 @@ namespace PELTELOR.ElreVia.Core.Online
 
     public interface IOnlineManager2 : IOnlineManager
     {
+        event DuringApplicationDownloadEventHandler DuringApplicationDownload;
+
         event AfterApplicationDownloadEventHandler AfterApplicationDownload;
 
         event BeforeApplicationDownloadEventHandler BeforeApplicationDownload;
@@ -535,8 +576,13 @@ namespace PELTELOR.ElreVia.Core.Online
     {
         /// <summary>Shows a notification that the runtime sent the user.</summary>
         void SendUserNotification(IOnlineDevice onlDevice, string sCmpName, uint uiCmpId, int iClassID, int iErrorID, int iInfoID, string sText);
+
+        event AfterApplicationDownload2EventHandler AfterApplicationDownload2;
     }
-    public interface IOnlineManager9 : IOnlineManager8 { }
+    public interface IOnlineManager9 : IOnlineManager8
+    {
+        event AfterOfflineBootApplicationEventHandler AfterOfflineBootApplication;
+    }
     public interface IOnlineManager10 : IOnlineManager9
     {
         /// <summary>Logins ask the context for credentials first, until the returned object is disposed.</summary>

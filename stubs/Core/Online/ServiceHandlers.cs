@@ -3,7 +3,13 @@ using System;
 
 namespace PELTELOR.ElreVia.Core.Online
 {
-    public interface IPLCShellServiceHandler { }
+    public interface IPLCShellServiceHandler {
+        IAsyncResult BeginExecuteShellCommand(AsyncCallback callback, Object state, String stCommand);
+
+        void CancelCommand(IAsyncResult result);
+
+        String EndExecuteShellCommand(IAsyncResult result);
+    }
 
     /// <summary>Shows the notifications that the runtime of a device sends (by their severity).</summary>
     public interface IRuntimeNotificationHandler

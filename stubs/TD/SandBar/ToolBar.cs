@@ -21,7 +21,8 @@ namespace TD.SandBar
     public enum AutoToggleType
     {
         None,
-        OnActivate
+        OnActivate,
+        Toggle
     }
 
     public class ButtonItem : ToolbarItemBase

@@ -3,8 +3,6 @@ using System.Diagnostics;
 
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Core.Resources;
-using PELTELOR.ElreVia.Core.XSerializer;
 
 namespace PELTELOR.ElreVia.DataSourceObject
 {

@@ -6,10 +6,8 @@ using System.Drawing;
 
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Core.Resources;
 using PELTELOR.ElreVia.Core.Objects;
 
-using PELTELOR.ElreVia.Core.XSerializer;
 
 namespace PELTELOR.ElreVia.DataSourceObject
 {

@@ -16,11 +16,9 @@ using PELTELOR.ElreVia.DeviceObject;
 using PELTELOR.ElreVia.TaskConfig;
 using PELTELOR.ElreVia.TaskConfigUtilities;
 using PELTELOR.ElreVia.PlcLogicObject;
-using PELTELOR.ElreVia.Options;
 
 using System.Collections.Generic;
 using PELTELOR.ElreVia.RepositoryElementsResolver;
-using PELTELOR.ElreVia.LibraryManagerObject;
 using System.Linq;
 using PELTELOR.ElreVia.POUObject;
 using PELTELOR.ElreVia.DUTObject;

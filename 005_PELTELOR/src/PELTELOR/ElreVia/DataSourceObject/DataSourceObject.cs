@@ -9,16 +9,10 @@ using System.ComponentModel;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Commands;
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Core.Application;
-using PELTELOR.ElreVia.Core.Compile;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Messages;
-using PELTELOR.ElreVia.Core.Project;
-using PELTELOR.ElreVia.Core.Projecting;
-using PELTELOR.ElreVia.Core.Extensibility;
 
-using PELTELOR.ElreVia.Core.XSerializer;
 
 namespace PELTELOR.ElreVia.DataSourceObject
 {

@@ -8,8 +8,6 @@ namespace PELTELOR.ElreVia.DataSourceObject
 	using PELTELOR.ElreVia.Core.Commands;
 	using PELTELOR.ElreVia.Core.Components;
 	using PELTELOR.ElreVia.Core.Objects;
-	using PELTELOR.ElreVia.Core.Project;
-	using PELTELOR.ElreVia.Core.PropertyView;
 	
 	[TypeGuid("{77CEACC8-0846-449f-9068-5D5859DC3AEF}")]
 	public class DataSourceObjectFactory : IObjectFactory3

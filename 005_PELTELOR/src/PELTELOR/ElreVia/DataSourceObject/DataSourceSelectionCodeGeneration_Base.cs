@@ -5,8 +5,6 @@ using System.Diagnostics;
 using System.Linq;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.Reporting;
-using PELTELOR.ElreVia.Core.VariableConfiguration;
 using PELTELOR.ElreVia.DeviceObject;
 using PELTELOR.ElreVia.Utilities;
 

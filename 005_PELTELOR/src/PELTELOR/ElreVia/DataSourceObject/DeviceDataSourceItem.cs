@@ -5,11 +5,7 @@ using System.Windows.Forms;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.Application;
-using PELTELOR.ElreVia.Core.Project;
-using PELTELOR.ElreVia.Core.XSerializer;
 
-using PELTELOR.ElreVia.Controls.PropertyGrid;
 
 namespace PELTELOR.ElreVia.DataSourceObject
 {

@@ -1,7 +1,6 @@
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.DataSourceObject.CodeGeneration;
 using PELTELOR.ElreVia.Core.LanguageModel;
-using PELTELOR.ElreVia.Core.Resources;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.DataSourceObject.Obsolete;
 

@@ -1,5 +1,4 @@
 using System;
-using PELTELOR.ElreVia.Core.Attributes;
 
 namespace PELTELOR.ElreVia.DataSourceObject
 {

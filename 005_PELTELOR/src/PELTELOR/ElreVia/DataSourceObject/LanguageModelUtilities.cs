@@ -1,7 +1,6 @@
 using System;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using System.Collections;
-using PELTELOR.ElreVia.Core.SystemInstances;
 using PELTELOR.ElreVia.Core.Objects;
 
 namespace PELTELOR.ElreVia.DataSourceObject

@@ -2,7 +2,6 @@ using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.LibManObject;
 using System;
 using System.Collections.Generic;
-using PELTELOR.ElreVia.Core.Projects;
 using System.Diagnostics;
 
 namespace PELTELOR.ElreVia.DataSourceObject

@@ -6,7 +6,6 @@ using System.Security.Permissions;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.UserInformation;
 namespace PELTELOR.ElreVia.DataSourceObject
 {
     /// <summary>

@@ -4,7 +4,6 @@ using System.Xml;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Device;
 using PELTELOR.ElreVia.Core.LanguageModel;
-using PELTELOR.ElreVia.Core.LocalizedText;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.DataSourceObject.Obsolete;
 using PELTELOR.ElreVia.DeviceObject;

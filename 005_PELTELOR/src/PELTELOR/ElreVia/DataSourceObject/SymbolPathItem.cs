@@ -9,14 +9,9 @@ using System.Diagnostics.CodeAnalysis;
 using PELTELOR.ElreVia;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.StorageRootModel;
-using PELTELOR.ElreVia.Core.StorageTreeModel;
-using PELTELOR.ElreVia.Core.Application;
-using PELTELOR.ElreVia.Core.TextModel;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.LanguageModel;
 
-using PELTELOR.ElreVia.LibraryManagement;
 
 using PELTELOR.ElreVia.DataSourceObject.CodeGeneration;
 

@@ -9,7 +9,6 @@ using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.POUObject;
 using PELTELOR.ElreVia.TaskConfig;
 using PELTELOR.ElreVia.TaskConfigUtilities;
-using PELTELOR.ElreVia.Common;
 using PELTELOR.ElreVia.PlcLogicObject;
 using PELTELOR.ElreVia.ApplicationObject;
 using PELTELOR.ElreVia.LibManObject;

@@ -4,11 +4,9 @@ using System.Diagnostics;
 
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Core.Resources;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.Core.Objects;
 
-using PELTELOR.ElreVia.Core.XSerializer;
 
 namespace PELTELOR.ElreVia.DataSourceObject
 {

@@ -6,10 +6,7 @@ using PELTELOR.ElreVia;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.Application;
 using PELTELOR.ElreVia.Core.LanguageModel;
-using PELTELOR.ElreVia.Core.StorageRootModel;
-using PELTELOR.ElreVia.Core.StorageTreeModel;
 using PELTELOR.ElreVia.TaskConfigUtilities;
 using PELTELOR.ElreVia.Controls;
 

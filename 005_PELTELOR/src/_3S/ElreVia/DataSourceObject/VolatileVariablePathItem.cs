@@ -4,13 +4,11 @@ using System.Text;
 using System.Diagnostics;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.Application;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.TaskConfig;
 using PELTELOR.ElreVia.Utilities;
 using PELTELOR.ElreVia.DataSourceObject.CodeGeneration;
-using PELTELOR.ElreVia.Common;
 
 namespace PELTELOR.ElreVia.DataSourceObject
 {

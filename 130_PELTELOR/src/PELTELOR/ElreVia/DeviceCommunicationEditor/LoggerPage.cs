@@ -16,6 +16,7 @@ using PELTELOR.ElreVia.DeviceEditor;
 using PELTELOR.ElreVia.DeviceObject;
 using PELTELOR.ElreVia.DeviceCommunicationEditor.Properties;
 using PELTELOR.ElreVia.Logging;
+using LogSeverity = PELTELOR.ElreVia.Core.Online.LogSeverity;
 using TD.SandBar;
 using PELTELOR.ElreVia.Controls.Controls;
 

@@ -236,6 +236,13 @@ namespace PELTELOR.ElreVia.SymbolConfigObject
             }
         }
 
+        /// <summary>The access of the entry's symbol (a variable's; others have none).</summary>
+        public virtual SymbolAccess Access
+        {
+            get { return SymbolAccess.None; }
+            set { }
+        }
+
         public virtual string Namespace
         {
             get {return _sNamespace;}
@@ -644,7 +651,7 @@ namespace PELTELOR.ElreVia.SymbolConfigObject
 			set{}
 		}
 
-		public SymbolAccess Access
+		public override SymbolAccess Access
 		{
 			get {return _sa;}
 			set {_sa = value;}

@@ -147,7 +147,7 @@ namespace PELTELOR.ElreVia.SymbolConfigObject
 
             // Concat only chains the iterators. The objects are read when the caller enumerates
             // the result, not here.
-            var crefs = Enumerable.Empty<ICrossReferenceNode>();
+            var crefs = System.Linq.Enumerable.Empty<ICrossReferenceNode>();
 
             // An empty application guid searches every object in the project. Otherwise only the
             // direct sub-objects of that application are examined.

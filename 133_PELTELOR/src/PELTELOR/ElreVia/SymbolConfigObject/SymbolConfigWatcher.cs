@@ -247,7 +247,7 @@ namespace PELTELOR.ElreVia.SymbolConfigObject
                     long lastPosition = 0;
                     while (!iAsync.IsCompleted)
                     {
-                        downloadData.GetProgress(iAsync, ref downProg, ref value1_permille, ref value2_usec);
+                        downloadData.GetProgress(iAsync, out downProg, out value1_permille, out value2_usec);
 
                         switch (downProg)
                         {

@@ -73,7 +73,7 @@ namespace PELTELOR.ElreVia.SymbolConfigObject
 				if(_variable == null)
 					return null;
 
-				return _variable.Address;
+				return _variable.Address as IDirectVariable;
 			}
 		}
 
@@ -434,7 +434,7 @@ namespace PELTELOR.ElreVia.SymbolConfigObject
                                         sev = Severity.Info;
 
                                     IMessage msg = new SymbolconfigurationMessage(stMessage, Guid.Empty, sev);
-                                    MessageStorage.AddMessage(cat, msg);
+                                    PELTELOR.ElreVia.Core.SystemInstances.MessageStorage.AddMessage(cat, msg);
                                     continue;
                                 }
 
@@ -668,7 +668,7 @@ namespace PELTELOR.ElreVia.SymbolConfigObject
 		/// </summary>
 		public void AddInitcode(ICompileContext comcon, LStringBuilder sb, IScope scope, SymbolConfigSignatureTable datatypeSignsTable)
 		{
-			bool error;
+			bool error = false;
 			string name = this.QualifiedVariableName;
 
 			// A node without a type is either a bit placeholder, which has a direct address (size
@@ -755,8 +755,8 @@ namespace PELTELOR.ElreVia.SymbolConfigObject
 					int arraySize = 1;
 					for (int i = 0; i < dimensions.Length; i++)
 					{
-						int lowerBorder = dimensions[i].LowerBorderInt(out error, scope);
-						int upperBorder = dimensions[i].UpperBorderInt(out error, scope);
+						int lowerBorder = dimensions[i].LowerBorderInt(ref error, scope);
+						int upperBorder = dimensions[i].UpperBorderInt(ref error, scope);
 
 						sb.AppendFormat("\t{0}._Dimension[{1}].MinRange := {2};\n", name, i, lowerBorder);
 						sb.AppendFormat("\t{0}._Dimension[{1}].MaxRange := {2};\n", name, i, upperBorder);
@@ -941,7 +941,7 @@ namespace PELTELOR.ElreVia.SymbolConfigObject
 		/// </summary>
 		private static string GetArrayType(ICompiledType type, IScope scope)
 		{
-			bool error;
+			bool error = false;
 			IArrayType arrayType= type as IArrayType;
 			string array = "ARRAY [";
 			bool first = true;
@@ -952,12 +952,12 @@ namespace PELTELOR.ElreVia.SymbolConfigObject
 				if (dim.LowerBorder == null)
 					array += "null";
 				else
-					array += dim.LowerBorderInt(out error, scope);
+					array += dim.LowerBorderInt(ref error, scope);
 				array += "..";
 				if (dim.UpperBorder == null)
 					array += "null";
 				else
-					array += dim.UpperBorderInt(out error, scope);
+					array += dim.UpperBorderInt(ref error, scope);
 				first = false;
 			}
 			array += "] OF " + type.BaseType;
@@ -974,7 +974,7 @@ namespace PELTELOR.ElreVia.SymbolConfigObject
 
 			IDirectVariable address = null;
 			if(variable!=null)
-				address= variable.Address;
+				address= variable.Address as IDirectVariable;
             LStringBuilder name = new LStringBuilder();
             name.Append("T" + NAME_SEPARATOR);
             string typeString;

@@ -815,7 +815,7 @@ namespace PELTELOR.ElreVia.SymbolConfigObject
 					// Each exported variable adds "Name|access" as UTF-16 bytes. Example: variable
 					// x with access value 2 adds "x|2".
 					this._crc32Symbols.Update(Encoding.Unicode.GetBytes(stLine));
-                    IDirectVariable addr = var.Address;
+                    IDirectVariable addr = var.Address as IDirectVariable;
                     if (addr != null)
                     {
                         if (addr.Location == DirectVariableLocation.InputImage)
@@ -1582,11 +1582,11 @@ namespace PELTELOR.ElreVia.SymbolConfigObject
 					{
 						if (stOldLib != null)
 						{
-							managedLibrary = libMgr.FindLibrary (stOldLib, ref repository);
+							managedLibrary = libMgr.FindLibrary (stOldLib, out repository);
 						}
 						else
 						{
-							managedLibrary = libMgr.FindLibrary (stLibrary, ref repository);
+							managedLibrary = libMgr.FindLibrary (stLibrary, out repository);
 						}
 						this._libVersion = managedLibrary.Version;
 						bLoaded = true;
@@ -1672,7 +1672,7 @@ namespace PELTELOR.ElreVia.SymbolConfigObject
 						stLibrary = stHighestTitle;
 					}
 
-					managedLibrary = libMgr.FindLibrary(stLibrary, ref repository);
+					managedLibrary = libMgr.FindLibrary(stLibrary, out repository);
 
 					if (managedLibrary != null)
 					{
@@ -1832,7 +1832,7 @@ namespace PELTELOR.ElreVia.SymbolConfigObject
 			}
 			if (!app.Login (true))
 			{
-				app.CreateAppOnDevice (stName);
+				((IOnlineApplication15)app).CreateAppOnDevice (stName);
 				if (!app.Login (true))
 				{
 					return;
@@ -2389,6 +2389,53 @@ namespace PELTELOR.ElreVia.SymbolConfigObject
 
         #region AvailableSignatures
 
+        /// <summary>
+        /// The signatures of the application's compile context that the filter accepts, each with the
+        /// variables that the variable filter accepts (the access that the attributes give, Indeterminate
+        /// where they give none). With bCompile the application is compiled first where it is not up to date.
+        /// </summary>
+        private ISymbolConfigSignature[] GetAvailableSignatures(bool bCompile, SignatureFilterCallback signatureFilter, VariableFilterCallback variableFilter)
+        {
+            if (bCompile)
+            {
+                this.AssureApplicationCompiled();
+            }
+            ICompileContext comcon = SystemInstances.LanguageModelMgr.GetCompileContext(this._metaObject.ParentObjectGuid);
+            if (comcon == null)
+            {
+                return new ISymbolConfigSignature[0];
+            }
+            IScope gscope = comcon.CreateGlobalIScope();
+            LList<ISymbolConfigSignature> signatures = new LList<ISymbolConfigSignature>();
+            foreach (ISignature sign in comcon.AllSignatures)
+            {
+                if (!signatureFilter(sign))
+                {
+                    continue;
+                }
+                ISymbolConfigSignature symbolSignature = this.CreateSignature(sign.OrgName, sign.LibraryPath, sign.ObjectGuid);
+                LList<IVariable> vars = new LList<IVariable>();
+                this.GetAllVariables(vars, sign, gscope);
+                foreach (IVariable var in vars)
+                {
+                    SymbolAccess sa;
+                    if (!variableFilter(comcon, sign, var, out sa))
+                    {
+                        continue;
+                    }
+                    bool bByAttribute = sa != SymbolAccess.Indeterminate && sa != SymbolAccess.Void;
+                    SymbolVariable symbolVariable = (SymbolVariable)symbolSignature.CreateVariable(var.OrgName, var.Type.ToString(), sa,
+                        bByAttribute ? sa : SymbolAccess.ReadWrite, this.DeriveVariableType(var));
+                    symbolVariable.Comment = var.Comment;
+                    symbolVariable.ExportedViaAttribute = bByAttribute;
+                    symbolVariable.AttributeAccess = sa;
+                    symbolSignature.Variables.Add(symbolVariable);
+                }
+                signatures.Add(symbolSignature);
+            }
+            return signatures.ToArray();
+        }
+
         private static bool IsVariableWithSymbolicAccessByAttributes(ICompileContext comcon, ISignature signature, IVariable variable, out SymbolAccess sa)
         {
             bool bObjectModified = false;
@@ -2529,7 +2576,7 @@ namespace PELTELOR.ElreVia.SymbolConfigObject
 			bool bResult = sa != SymbolAccess.None && sa != SymbolAccess.Indeterminate;
 			if (bResult)
 			{
-				IDirectVariable address = variable.Address;
+				IDirectVariable address = variable.Address as IDirectVariable;
 				if (address != null)
 				{
 					if (address.Location == DirectVariableLocation.InputImage)
@@ -3065,7 +3112,7 @@ namespace PELTELOR.ElreVia.SymbolConfigObject
                             tmpIsLoggedIn = true;
                             ((IOnlineApplication)app).Login(false);
                         }
-                        app.CheckFileConsistency(ref inconsistent, ref appStopped);
+                        app.CheckFileConsistency(out inconsistent, out appStopped);
                         if (tmpIsLoggedIn && ((IOnlineApplication)app).IsLoggedIn)
                         {
                             ((IOnlineApplication)app).Logout();

@@ -103,11 +103,11 @@ namespace PELTELOR.ElreVia.SymbolConfigObject
 			// Writes one ArrayDim per dimension in declaration order. For ARRAY[1..10, 0..3] that
 			// is minrange 1 and maxrange 10, then 0 and 3.
 			IArrayDimension[] arrDim = array.Dimensions;
-			bool lconst;
+			bool lconst = false;
 			for (int i = 0; i < arrDim.Length; i++)
 			{
-                int lowerBorderInt = arrDim[i].LowerBorderInt(out lconst, scope);
-                int upperBorderInt = arrDim[i].UpperBorderInt(out lconst, scope);
+                int lowerBorderInt = arrDim[i].LowerBorderInt(ref lconst, scope);
+                int upperBorderInt = arrDim[i].UpperBorderInt(ref lconst, scope);
 
 				_xmlwriterExport.WriteStartElement(SymbolicXmlConstants.TAG_TYPE_ARRAYDIM);
 				_xmlwriterExport.WriteAttributeString(SymbolicXmlConstants.ATTR_TYPE_ARRAYDIM_MINRANGE,
@@ -467,7 +467,7 @@ namespace PELTELOR.ElreVia.SymbolConfigObject
                         var.DataLocation.Offset.ToString());
                 }
 
-                IDirectVariable dirvariable = var.Address;
+                IDirectVariable dirvariable = var.Address as IDirectVariable;
                 if (dirvariable != null)
                 {
                     string stDirectAddr = "";

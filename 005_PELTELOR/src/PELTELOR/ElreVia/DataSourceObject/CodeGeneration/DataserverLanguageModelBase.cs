@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.LanguageModel;
-using PELTELOR.ElreVia.Core.SystemServices;
 using PELTELOR.ElreVia.Utilities;
 
 namespace PELTELOR.ElreVia.DataSourceObject.CodeGeneration

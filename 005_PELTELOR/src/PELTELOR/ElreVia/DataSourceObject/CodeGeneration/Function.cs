@@ -1,7 +1,6 @@
 using System;
 using System.Diagnostics;
 using PELTELOR.ElreVia.Core.LanguageModel;
-using PELTELOR.ElreVia.Core.Persistence;
 
 namespace PELTELOR.ElreVia.DataSourceObject.CodeGeneration
 {

@@ -2,9 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using PELTELOR.ElreVia.Utilities;
-using PELTELOR.ElreVia.Core.Persistence;
-using PELTELOR.ElreVia.Core.Devices;
-using PELTELOR.ElreVia.Core.Project;
 using PELTELOR.ElreVia.Core.LanguageModel;
 
 namespace PELTELOR.ElreVia.DataSourceObject.CodeGeneration

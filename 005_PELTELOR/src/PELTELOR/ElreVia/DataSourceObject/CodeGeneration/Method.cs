@@ -1,8 +1,6 @@
 using System;
 using System.Diagnostics;
 using PELTELOR.ElreVia.Core.LanguageModel;
-using PELTELOR.ElreVia.Core.Persistence;
-using PELTELOR.ElreVia.Core.Resources;
 
 
 namespace PELTELOR.ElreVia.DataSourceObject.CodeGeneration

@@ -6,10 +6,8 @@ using System.Diagnostics;
 
 using PELTELOR.ElreVia.DataSourceObject;
 using PELTELOR.ElreVia.VisualObject;
-using PELTELOR.ElreVia.PlcLogic;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.TaskConfiguration;
 using PELTELOR.ElreVia.Core.LanguageModel;
 
 namespace PELTELOR.ElreVia.DataSourceObject.Obsolete

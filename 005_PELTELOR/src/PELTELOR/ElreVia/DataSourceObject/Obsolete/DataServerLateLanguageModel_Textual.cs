@@ -2,7 +2,6 @@ using System;
 using System.Xml;
 
 using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.PlcLogic;
 using PELTELOR.ElreVia.DataSourceObject;
 using PELTELOR.ElreVia.VisualObject;
 using PELTELOR.ElreVia.Core.Components;

@@ -4,18 +4,12 @@ using System.Text;
 using System.Xml;
 
 using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.Core.Controls;
-using PELTELOR.ElreVia.Core.PlugInManager;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Commands;
 using PELTELOR.ElreVia.DeviceObject;
 using PELTELOR.ElreVia.ApplicationObject;
-using PELTELOR.ElreVia.TaskConfiguration;
-using PELTELOR.ElreVia.PlcLogic;
-using PELTELOR.ElreVia.DataSourceObject.Communication;
 using XmlDocument = System.Xml.XmlDocument;
 using Debug = System.Diagnostics.Debug;
-using PELTELOR.ElreVia.Core.Undo;
 using PELTELOR.ElreVia.Core.LanguageModel;
 
 namespace PELTELOR.ElreVia.DataSourceObject.Obsolete

@@ -5,7 +5,6 @@ using System.Text;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.ProjectStructure;
 using PELTELOR.ElreVia.POUObject;
 using PELTELOR.ElreVia.VarDeclObject;
 using PELTELOR.ElreVia.LibManObject;

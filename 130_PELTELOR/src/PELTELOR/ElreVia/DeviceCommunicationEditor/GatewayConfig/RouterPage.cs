@@ -7,7 +7,6 @@ using sd = System.Drawing;
 
 namespace PELTELOR.ElreVia.DeviceCommunicationEditor.GatewayConfig
 {
-    using Res = PELTELOR.ElreVia.DeviceCommunicationEditor.Strings;
 
     /// <summary>
     /// Hosts the router tree and a details page for the selected node. Each node kind gets its own

@@ -7,7 +7,6 @@ using TD.SandBar;
 
 namespace PELTELOR.ElreVia.DeviceCommunicationEditor.GatewayConfig
 {
-    using Res = PELTELOR.ElreVia.DeviceCommunicationEditor.Strings;
 
     /// <summary>
     /// Dialog for picking a communication driver. OK is enabled only while the selected driver

@@ -4,7 +4,6 @@ using PELTELOR.ElreVia.Controls.Controls;
 
 namespace PELTELOR.ElreVia.DeviceCommunicationEditor.GatewayConfig
 {
-    using Res = PELTELOR.ElreVia.DeviceCommunicationEditor.Strings;
 
     /// <summary>
     /// Edits the name and forced address of one shared-memory driver through data binding.
