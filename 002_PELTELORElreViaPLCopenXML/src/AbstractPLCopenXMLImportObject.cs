@@ -204,6 +204,7 @@ namespace PELTELOR.ElreVia.PLCopenXML
                 switch (resolve)
                 {
                     case ConflictResolve.Rename:
+                    case ConflictResolve.Copy:
                         // On rename the object is added under the free name, then HandleRenamed is
                         // called on the stored copy. Any exception from it is swallowed, so the
                         // object stays added and the import goes on. It is written back only if it
@@ -264,6 +265,7 @@ namespace PELTELOR.ElreVia.PLCopenXML
                 switch (resolve)
                 {
                     case ConflictResolve.Rename:
+                    case ConflictResolve.Copy:
                         Guid newObjectGuid = SystemInstances.ObjectMgr.AddObject(nProjectHandle, parentObjectGuid, System.Guid.NewGuid(),
                                                                                     obj, realName, -1);
                         IMetaObject renameObj = null;

@@ -9,7 +9,6 @@ using PELTELOR.ElreVia.Controls.Controls;
 using PELTELOR.ElreVia.Controls.Common;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Views;
-using PELTELOR.ElreVia.Controls.Collections;
 using PELTELOR.ElreVia.Utilities;
 using PELTELOR.ElreVia.ItemSelectionEditor;
 using PELTELOR.ElreVia.Core.Components;
@@ -568,21 +567,21 @@ namespace PELTELOR.ElreVia.SymbolConfigEditor
 				IOnlineApplication onlineAppl = onlineMgr.GetApplication(onlineApplObj.ParentApplicationGuid);
 				if (onlineAppl is null || !onlineAppl.IsLoggedIn)
 				{
-					SystemInstances.Engine.MessageService.Prompt(Strings.ErrText_AppNotOnline);
+					SystemInstances.Engine.MessageService.Prompt(Strings.ErrText_AppNotOnline, PromptChoice.OK, PromptResult.OK);
 					return;
 				}
 
 				bool bTestParam = false;
 				// The application must be up to date before its symbol configuration can be
 				// downloaded.
-				if (!langModelMgr.IsUpToDate(onlineApplObj.ParentApplicationGuid, ref bTestParam))
+				if (!langModelMgr.IsUpToDate(onlineApplObj.ParentApplicationGuid, out bTestParam))
 				{
-					SystemInstances.Engine.MessageService.Prompt(Strings.ErrText_AppNotUpToDate);
+					SystemInstances.Engine.MessageService.Prompt(Strings.ErrText_AppNotUpToDate, PromptChoice.OK, PromptResult.OK);
 					return;
 				}
 				// An out-of-date symbol configuration means there are changes to download. When it
 				// is up to date, the user is told there is nothing new.
-				if (!langModelMgr.IsUpToDate(_objectGuid, ref bTestParam))
+				if (!langModelMgr.IsUpToDate(_objectGuid, out bTestParam))
 				{
 					this.GetSymbolConfigObject(false);
 					IOnlineApplication onlineConfiguration = onlineMgr.GetApplication(_objectGuid);
@@ -605,12 +604,12 @@ namespace PELTELOR.ElreVia.SymbolConfigEditor
 				}
 				else
 				{
-					SystemInstances.Engine.MessageService.Prompt(Strings.ErrText_SymbolConfigNoChange);
+					SystemInstances.Engine.MessageService.Prompt(Strings.ErrText_SymbolConfigNoChange, PromptChoice.OK, PromptResult.OK);
 				}
 			}
 			catch (Exception)
 			{
-				SystemInstances.Engine.MessageService.Prompt(Strings.ErrText_Exception);
+				SystemInstances.Engine.MessageService.Prompt(Strings.ErrText_Exception, PromptChoice.OK, PromptResult.OK);
 			}
 		}
 		/// <summary>

@@ -9,7 +9,6 @@ using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.SymbolConfigObject;
 using PELTELOR.ElreVia.Controls.Controls;
 using PELTELOR.ElreVia.Utilities;
-using PELTELOR.ElreVia.Common;
 
 namespace PELTELOR.ElreVia.SymbolConfigEditor
 {
@@ -313,7 +312,7 @@ namespace PELTELOR.ElreVia.SymbolConfigEditor
                 // under CommonStringComparer.
                 foreach (PELTELOR.ElreVia.Core.IProject prj in SystemInstances.Engine.Projects.Projects)
                 {
-                    if (CommonStringComparer.Compare(prj.Id, sig.LibraryId) == 0)
+                    if (Common.CommonStringComparer.Compare(prj.Id, sig.LibraryId) == 0)
                     {
                         prjId = prj.Handle;
                         break;

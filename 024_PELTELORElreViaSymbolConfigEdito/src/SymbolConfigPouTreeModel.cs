@@ -58,7 +58,7 @@ namespace PELTELOR.ElreVia.SymbolConfigEditor
         /// </summary>
         internal SymbolConfigTypeTreeModel(SymbolConfigEditor symbolConfigEditor)
             : base(symbolConfigEditor, null, (PELTELOR.ElreVia.Core.Objects.IUndoManager)
-                                                PELTELOR.ElreVia.Core.Components.ComponentManager.Singleton.InstanceFactory.CreateInstance(PELTELOR.ElreVia.Common.Common.GUID_UNDOMANAGER, null))
+                                                PELTELOR.ElreVia.Core.Components.ComponentManager.Singleton.InstanceFactory.CreateInstance(Common.GUID_UNDOMANAGER, null))
         {
         }
 

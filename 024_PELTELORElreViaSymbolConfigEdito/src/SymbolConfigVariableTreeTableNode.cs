@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using System.Drawing;
 using PELTELOR.ElreVia.Controls.Controls;
 using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.Core.Application;
 using PELTELOR.ElreVia.SymbolConfigObject;
 using PELTELOR.ElreVia.Utilities;
 using PELTELOR.ElreVia.Core.LanguageModel;

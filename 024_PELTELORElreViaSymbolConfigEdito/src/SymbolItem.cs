@@ -6,7 +6,6 @@ using System.Drawing;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.Projects;
 using PELTELOR.ElreVia.ItemSelectionEditor;
 using PELTELOR.ElreVia.Utilities;
 using PELTELOR.ElreVia.SymbolConfigObject;

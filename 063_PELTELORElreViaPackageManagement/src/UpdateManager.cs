@@ -71,7 +71,7 @@ namespace PELTELOR.ElreVia.PackageManagement
         }
 
         public UpdateType UpdateType { get; private set; }
-        public Version Version { get; internal set; }
+        public string Version { get; internal set; }
         public string UpdateURL { get; internal set; }
         public string Info { get; internal set; }
     }

@@ -1317,6 +1317,9 @@ namespace PELTELOR.ElreVia.CAMEditor
 				((IPropertyViewEx2)_propertyView).ChangedViewProperties += 
 					new PropertyViewModelEventHandler(OnPropertiesChanged);
 			}
+			// The views opened here give the graphs their first heights (OnFrameViewOpened) while the
+			// editor may not be laid out yet (0 px); so the editor gives them again once it is.
+			BeginInvoke(new MethodInvoker(delegate { _graphWindow.SetFinalHeight(this.Height); }));
         }
 
 		#region SaveCAMForUndo

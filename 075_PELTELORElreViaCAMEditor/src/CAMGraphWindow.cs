@@ -148,7 +148,8 @@ namespace PELTELOR.ElreVia.CAMEditor
 		{
 			// Runs only when no position height is stored yet. Example: a 600 px control gives
 			// 200, 150, 120 and 120 px. Each height is stored in OptionsHelper as it is set.
-			if( OptionsHelper.PositionHeight == 0 )
+			// Mono keeps a control at least 1 px high, so a box that got no height yet reports 1.
+			if( OptionsHelper.PositionHeight <= 1 )
 			{
 				_pbPosition.Height = OptionsHelper.PositionHeight = this.Size.Height/3;
 				_pbVelocity.Height = OptionsHelper.VelocityHeight = this.Size.Height/4;

@@ -60,7 +60,7 @@ namespace PELTELOR.ElreVia.IECTextEditor
 		/// <summary>The value in full ("???" while there is none), with the prepared value.</summary>
 		public string GetValueString()
 		{
-			string stValue = FormatValue(_onlineVarRef == null ? null : _onlineVarRef.Value, false);
+			string stValue = FormatValue(_onlineVarRef == null || _onlineVarRef.State != VarRefState.Ok ? null : _onlineVarRef.Value, false);
 			object prepared = _onlineVarRef == null ? null : _onlineVarRef.PreparedValue;
 			return prepared == null ? stValue : stValue + " <" + FormatValue(prepared, false) + ">";
 		}
@@ -73,7 +73,7 @@ namespace PELTELOR.ElreVia.IECTextEditor
 
 		private string GetText()
 		{
-			string stValue = FormatValue(_onlineVarRef == null ? null : _onlineVarRef.Value, true);
+			string stValue = FormatValue(_onlineVarRef == null || _onlineVarRef.State != VarRefState.Ok ? null : _onlineVarRef.Value, true);
 			object prepared = _onlineVarRef == null ? null : _onlineVarRef.PreparedValue;
 			return prepared == null ? stValue : stValue + " <" + FormatValue(prepared, true) + ">";
 		}

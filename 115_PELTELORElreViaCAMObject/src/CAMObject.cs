@@ -15,7 +15,7 @@ namespace PELTELOR.ElreVia.CAMObject {
 	TypeGuid("{DDE4C724-B25E-49AA-8BE6-E375914DE37A}")
 	]
 	public class CAMObject : GenericObject2, ICAMObject3 {
-		private static readonly Guid GUID_POUNAMESPACE = new Guid("{E5B60C93-5445-4e40-ADA9-CD9C005549B4}");
+		internal static readonly Guid GUID_POUNAMESPACE = new Guid("{E5B60C93-5445-4e40-ADA9-CD9C005549B4}");
 		private static readonly CAMSegmentManager s_segmentManager = new CAMSegmentManager();
 
 		[

@@ -31,7 +31,7 @@ namespace PELTELOR.ElreVia.CAMObject {
 		}
 
 		public Guid Namespace {
-			get { return new CAMObject().Namespace; }
+			get { return CAMObject.GUID_POUNAMESPACE; }
 		}
 
 		public Type ObjectType {

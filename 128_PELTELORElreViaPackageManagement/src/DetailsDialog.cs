@@ -4,12 +4,10 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
-using PELTELOR.ElreVia.PackageManagement.Resources;
 using System.IO;
 using PELTELOR.ElreVia.PackageManagementUI.Properties;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Engine;
-using PELTELOR.ElreVia.PackageManagement.UI;
 
 namespace PELTELOR.ElreVia.PackageManagementUI
 {

@@ -8,7 +8,6 @@ using System.Threading;
 using System.IO;
 using System.Security;
 using PELTELOR.ElreVia.PackageManagementUI.Properties;
-using PELTELOR.ElreVia.PackageManagement.UI;
 
 namespace PELTELOR.ElreVia.PackageManagementUI
 {

@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.Core.IO;
 using PELTELOR.ElreVia.Controls.Controls;
 using PELTELOR.ElreVia.PackageManagement;
 using PELTELOR.ElreVia.PackageManagementUI.Properties;

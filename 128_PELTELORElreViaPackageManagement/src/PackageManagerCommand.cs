@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Commands;
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Core.Fs;
 using PELTELOR.ElreVia.PackageManagement;
 using PELTELOR.ElreVia.PackageManagementUI.Properties;
 

@@ -2,7 +2,6 @@ using System;
 using PELTELOR.ElreVia.Controls.Common;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Core.GuiPosInfo;
 using PELTELOR.ElreVia.Controls.Controls;
 using PELTELOR.ElreVia.PackageManagement;
 using PELTELOR.ElreVia.PackageManagementUI.Properties;

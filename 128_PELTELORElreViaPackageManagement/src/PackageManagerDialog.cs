@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 
-using PELTELOR.ElreVia.Core.Services;
 using PELTELOR.ElreVia.PackageManagement;
 using PELTELOR.ElreVia.PackageManagementUI.Properties;
 

@@ -6,7 +6,6 @@ using System.Drawing.Imaging;
 using System.Windows.Forms;
 
 using PELTELOR.ElreVia.Controls.Controls;
-using PELTELOR.ElreVia.Core.Images;
 using PELTELOR.ElreVia.PackageManagement;
 using PELTELOR.ElreVia.PackageManagementUI.Properties;
 using System.Diagnostics;

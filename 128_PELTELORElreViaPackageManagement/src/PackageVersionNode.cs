@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Windows.Forms;
 
 using PELTELOR.ElreVia.Controls.Controls;
-using PELTELOR.ElreVia.Core.Images;
 using PELTELOR.ElreVia.PackageManagement;
 using PELTELOR.ElreVia.PackageManagementUI.Properties;
 

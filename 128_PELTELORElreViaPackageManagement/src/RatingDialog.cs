@@ -1,5 +1,5 @@
-using PELTELOR.ElreVia.Core.SystemInstances;
 using PELTELOR.ElreVia.PackageManagementUI.Properties;
+using PELTELOR.ElreVia.Core;
 using System;
 using System.Net;
 using System.Windows.Forms;

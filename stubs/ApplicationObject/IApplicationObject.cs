@@ -24,6 +24,10 @@ namespace PELTELOR.ElreVia.ApplicationObject
         INetVarLibrary InsertLibrary(string stProtocolName);
     }
     public interface IApplicationObject3 : IApplicationObject2 { }
-    public interface IApplicationObject4 : IApplicationObject3 { }
+    public interface IApplicationObject4 : IApplicationObject3
+    {
+        /// <summary>The name of the application on the device.</summary>
+        string ApplicationName { get; }
+    }
     public interface IApplicationObject5 : IApplicationObject4 { }
 }

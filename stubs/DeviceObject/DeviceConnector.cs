@@ -10,6 +10,12 @@ namespace PELTELOR.ElreVia.DeviceObject
 {
     public class DeviceConnector : IConnector3
     {
+        /// <summary>The device that the connector belongs to.</summary>
+        public IDeviceObject GetDeviceObject()
+        {
+            return _owner;
+        }
+
         private readonly XmlElement _element;
         private readonly DeviceParameterList _hostParameters;
         private readonly DeviceObject _owner;

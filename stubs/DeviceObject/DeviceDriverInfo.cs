@@ -54,6 +54,16 @@ namespace PELTELOR.ElreVia.DeviceObject
 
         private Guid _ioApplication = Guid.Empty;
 
+        /// <summary>The setting kept for the device, SetSafeValue until one is set.</summary>
+        public StopResetBehaviour StopResetBehaviourSetting { get; set; }
+
+        public string StopResetBehaviourUserProgram { get; set; }
+
+        public long GetPositionId(DriverInfoPosition position)
+        {
+            return (long)position;
+        }
+
         /// <summary>The descriptions of the stand-in let no application be chosen.</summary>
         public bool CanSetIoApplication
         {

@@ -51,6 +51,21 @@ namespace PELTELOR.ElreVia.DeviceObject
         [DefaultSerialization("UserManagement")]
         private string _stUserManagement;
 
+        [DefaultSerialization("RightsManagement")]
+        private string _stRightsManagement;
+
+        public string RightsManagement
+        {
+            get { return _stRightsManagement; }
+            set { _stRightsManagement = value; }
+        }
+
+        /// <summary>The descriptions of the stand-in repository carry no string tables.</summary>
+        public IStringTable2 StringTable
+        {
+            get { return null; }
+        }
+
         public string UserManagement
         {
             get { return _stUserManagement; }

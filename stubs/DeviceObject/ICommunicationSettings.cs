@@ -50,16 +50,37 @@ namespace PELTELOR.ElreVia.DeviceObject
     public interface IScanInformation
     {
         /// <summary>"ip" or "ip:port", null where the scan gave none.</summary>
-        string IPAddressAndPort { get; }
+        string IPAddressAndPort { get; set; }
+
+        string DeviceName { get; set; }
+
+        string TargetType { get; set; }
+
+        string TargetID { get; set; }
+
+        string TargetName { get; set; }
+
+        string TargetVendor { get; set; }
+
+        string TargetVersion { get; set; }
     }
 
     public interface ICommunicationSettings2 : ICommunicationSettings
     {
         /// <summary>Whether online actions are confirmed before they run.</summary>
         bool SecureOnlineMode { get; set; }
+
+        /// <summary>The node name of the device.</summary>
+        string Name { get; }
     }
 
-    public interface ICommunicationSettings3 : ICommunicationSettings2 { }
+    public interface ICommunicationSettings3 : ICommunicationSettings2
+    {
+        /// <summary>How the communication page filters and sorts the devices of a scan.</summary>
+        CommSettingFilterEnum CommunicationSettingFilter { get; set; }
+
+        CommSettingSortingEnum CommunicationSettingSorting { get; set; }
+    }
 
     public interface ICommunicationSettings4 : ICommunicationSettings3
     {
@@ -74,6 +95,16 @@ namespace PELTELOR.ElreVia.DeviceObject
 
         IScanInformation ScanInformation { get; }
 
-        DeviceTrackingMode TrackingMode { get; }
+        DeviceTrackingMode TrackingMode { get; set; }
+    }
+
+    /// <summary>Communication settings that can be kept apart from the project (on this computer).</summary>
+    public interface ICommunicationSettingsWithStorageLocation
+    {
+        /// <summary>Whether the settings are kept on this computer instead of in the project.</summary>
+        bool SaveLocally { get; set; }
+
+        /// <summary>The settings as the project keeps them.</summary>
+        ICommunicationSettings ProjectCommunicationSettings { get; }
     }
 }

@@ -68,6 +68,12 @@ namespace PELTELOR.ElreVia.DeviceObject
     {
         /// <summary>The device's user management kept in the project (the XML of IDeviceUserManagement.Save).</summary>
         string UserManagement { get; set; }
+
+        /// <summary>The device's rights management kept in the project (XML).</summary>
+        string RightsManagement { get; set; }
+
+        /// <summary>The localized strings of the device's description, null where it has none.</summary>
+        IStringTable2 StringTable { get; }
     }
     public interface IDeviceObject7 : IDeviceObject6 { }
 
@@ -75,5 +81,17 @@ namespace PELTELOR.ElreVia.DeviceObject
     {
         /// <summary>Empties the slot of this device that holds the plugged device.</summary>
         void UnplugDeviceFromSlot(System.Guid deviceGuid);
+    }
+
+    public interface IDeviceObject9 : IDeviceObject8 { }
+
+    public interface IDeviceObject10 : IDeviceObject9 { }
+
+    public interface IDeviceObject11 : IDeviceObject10 { }
+
+    public interface IDeviceObject12 : IDeviceObject11
+    {
+        /// <summary>Keeps what a scan found out about the device in its communication settings.</summary>
+        void UpdateScanInformation(IScanInformation scanInformation);
     }
 }

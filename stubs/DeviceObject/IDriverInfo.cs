@@ -15,6 +15,32 @@ namespace PELTELOR.ElreVia.DeviceObject
 
         /// <summary>The description lets the user choose that application.</summary>
         bool CanSetIoApplication { get; }
+
+        /// <summary>The position (for Select in the device editor) of a part of the driver settings.</summary>
+        long GetPositionId(DriverInfoPosition position);
+    }
+
+    /// <summary>The parts of the driver settings that have a position in the device editor.</summary>
+    public enum DriverInfoPosition
+    {
+        PlcOptions
+    }
+
+    /// <summary>What the outputs do when the PLC stops or resets.</summary>
+    public enum StopResetBehaviour
+    {
+        SetSafeValue,
+        HoldCurrentValue,
+        RunUserProgram
+    }
+
+    /// <summary>The state of the additional parameters of a device's settings.</summary>
+    public enum AdditionalParameterEnum
+    {
+        NotAvailable,
+        Disabled,
+        Enabled,
+        EnabledButLocked
     }
 
     public interface IDriverInfo3 : IDriverInfo2
@@ -38,5 +64,41 @@ namespace PELTELOR.ElreVia.DeviceObject
         Guid IoApplication { get; }
 
         bool UpdateIOsInStop { get; }
+
+        StopResetBehaviour StopResetBehaviourSetting { get; set; }
+
+        /// <summary>The program that runs at stop or reset with RunUserProgram.</summary>
+        string StopResetBehaviourUserProgram { get; set; }
+    }
+
+    public interface IDriverInfo5 : IDriverInfo4
+    {
+        new bool UpdateIOsInStop { get; set; }
+
+        /// <summary>The task that runs the bus cycle of the device (its object and its name).</summary>
+        Guid BusCycleTaskGuid { get; set; }
+
+        string BusCycleTask { get; set; }
+    }
+
+    public interface IDriverInfo6 : IDriverInfo5
+    {
+        /// <summary>Whether all I/Os are mapped whether the application uses them or not.</summary>
+        bool PlcAlwaysMapping { get; set; }
+    }
+
+    public interface IDriverInfo7 : IDriverInfo6
+    {
+        bool CreateForceVariables { get; set; }
+    }
+
+    public interface IDriverInfo8 : IDriverInfo7
+    {
+        bool EnableDiagnosis { get; set; }
+    }
+
+    public interface IDriverInfo9 : IDriverInfo8
+    {
+        AdditionalParameterEnum AdditionalParameterSetting { get; set; }
     }
 }

@@ -16,7 +16,17 @@ namespace PELTELOR.ElreVia.DeviceObject
     }
 
     /// <summary>A device or one of its connectors in the module tree.</summary>
-    public interface IIoModule
+    /// <summary>A module of the module tree: a device, or a connector of one (with its device's guid).</summary>
+    public interface IIoModuleReference
+    {
+        Guid ObjectGuid { get; }
+
+        bool IsConnector { get; }
+
+        IIoModuleEditorHelper CreateEditorHelper();
+    }
+
+    public interface IIoModule : IIoModuleReference
     {
         bool IsConnector { get; }
 

@@ -13,7 +13,10 @@ namespace PELTELOR.ElreVia.Logging
         FatalError,
         DebugInfo,
         Text,
-        Message
+        Message,
+        Fatal,
+        Notification,
+        Debug
     }
 
     public interface ILogEntry

@@ -21,6 +21,12 @@ namespace PELTELOR.ElreVia.PInvoke
 
     public static class User32
     {
+        /// <summary>Frees an icon handle of the shell (none is made here: SHGetFileInfo finds no icon).</summary>
+        public static bool DestroyIcon(System.IntPtr hIcon)
+        {
+            return hIcon == System.IntPtr.Zero;
+        }
+
         /// <summary>Waits for the next window message: here a short sleep, after which the caller pumps the messages.</summary>
         public static bool WaitMessage()
         {

@@ -11,7 +11,7 @@ namespace PELTELOR.ElreVia.PackageManagement
 	public interface IUpdateInfo
 	{
 		UpdateType UpdateType { get; }
-		Version Version { get; }
+		string Version { get; }
 		string UpdateURL { get; }
 		string Info { get; }
 	}

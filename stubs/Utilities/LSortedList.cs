@@ -6,5 +6,13 @@ namespace PELTELOR.ElreVia.Utilities
 {
     public class LSortedList<TKey, TValue> : SortedList<TKey, TValue>
     {
+        public LSortedList()
+        {
+        }
+
+        public LSortedList(IComparer<TKey> comparer)
+            : base(comparer)
+        {
+        }
     }
 }

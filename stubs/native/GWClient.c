@@ -708,6 +708,25 @@ static void app_create(const request *rq, reply *rp)
     put_u16_tag(rp, 1, error);
 }
 
+/* Application 2/4: deletes the application of the name (node 129, tag 16) with its values; the reply is
+ * node 129 with the error (tag 1). */
+static void app_delete(const request *rq, reply *rp)
+{
+    char name[64];
+    get_string(find_tag(find_tag(rq->content, 129), 16), name, sizeof name);
+    uint16_t error = E_NO_OBJECT;
+    for (int i = 0; i < MAX_APPS; i++)
+        if (s_state.apps[i] && !strcmp(s_state.apps[i]->name, name))
+        {
+            free(s_state.apps[i]);
+            s_state.apps[i] = NULL;
+            error = E_OK;
+        }
+    uint32_t t = begin_tag(rp, 129);
+    put_u16_tag(rp, 1, error);
+    end_tag(rp, t);
+}
+
 /* Application 2/5: the download (tag 71: the session, flags, and in the first telegram the code and
  * data ids). The first telegram of a download starts the application anew: stopped, values zero, nothing
  * forced, no breakpoints. */
@@ -1012,6 +1031,7 @@ static const struct
     { 2, 1, app_login },
     { 2, 2, app_logout },
     { 2, 3, app_create },
+    { 2, 4, app_delete },
     { 2, 5, app_download },
     { 2, 16, app_start },
     { 2, 17, app_stop },

@@ -10,7 +10,12 @@ using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Messages;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.ImplementationObject;
+using PELTELOR.ElreVia.LibManObject;
+using PELTELOR.ElreVia.NWLObject;
+using PELTELOR.ElreVia.POUObject;
+using PELTELOR.ElreVia.SFCObject;
 using PELTELOR.ElreVia.PLCopenXML;
+using PELTELOR.ElreVia.ProjectInfoObject;
 using PELTELOR.ElreVia.ScriptEngine;
 using PELTELOR.ElreVia.STObject;
 using PELTELOR.ElreVia.TaskConfig;
@@ -320,6 +325,215 @@ namespace Program.Tests
             Assert.Equal(nPous, pous.Length);
             string[] bodies = pous.Select(g => Body(SystemInstances.ObjectMgr.GetObjectToRead(_p.Project.Handle, g).Object).Text.Trim()).OrderBy(t => t).ToArray();
             Assert.Equal(answer == ConflictResolve.Skip ? new[] { "nNew := 2;" } : answer == ConflictResolve.Replace ? new[] { "nNew := 1;" } : new[] { "nNew := 1;", "nNew := 2;" }, bodies);
+        }
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void WithTheFolderOptionOnFoldersAreWrittenAndComeBackOffObjectsComeBackWithoutThem(bool bFolders)
+        {
+            int h = _p.Project.Handle;
+            IFolderObject folder = (IFolderObject)ComponentManager.Singleton.CreateInstance(new Guid("{738BEA1E-99BB-4F04-90BB-A7A567E74E3A}"));
+            folder.StructuredViewGuid = new Guid("{D9B2B2CC-EA99-4c3b-AA42-1E5C49E65B84}");
+            Guid folderGuid = Guid.NewGuid();
+            SystemInstances.ObjectMgr.GetStructuredView(h, folder.StructuredViewGuid).GetNode(_p.Application).AddObject(folderGuid, folder, "Motors", -1);
+            IObjectFactory2 pouFactory = (IObjectFactory2)ComponentManager.Singleton.CreateInstance(LanguageObjectProject.PouFactory);
+            Guid fb = Guid.NewGuid();
+            SystemInstances.ObjectMgr.GetStructuredView(h, folder.StructuredViewGuid).GetNode(folderGuid).AddObject(fb,
+                pouFactory.Create(new[] { Guid.Empty.ToString(), LanguageObjectProject.StFactory.ToString(), string.Empty, "FUNCTION_BLOCK FB_Motor\nVAR\nEND_VAR\n", "0" }), "FB_Motor", -1);
+            string stXml = Export(bFolders, fb);
+            Assert.Equal(bFolders, File.ReadAllText(stXml).Contains("Motors"));
+            SystemInstances.ObjectMgr.RemoveObject(h, fb);
+            SystemInstances.ObjectMgr.RemoveObject(h, folderGuid);
+
+            Import(h, _p.Application, stXml, bFolders, new Reporter());
+            Guid imported = SystemInstances.ObjectMgr.GetAllObjects(h, "FB_Motor").Single();
+            ISVNode parent = SystemInstances.ObjectMgr.GetStructuredView(h, folder.StructuredViewGuid).GetNode(imported).Parent;
+            Assert.Equal(bFolders ? "Motors" : "Application", parent.Name);
+            Assert.Equal(bFolders, parent.IsFolder);
+        }
+
+        [Fact]
+        public void ALibraryReferenceAndTheProjectInformationExportAndImportBack()
+        {
+            int h = _p.Project.Handle;
+            Guid projectInfo = new Guid("{11C0FC3A-9BCF-4dd8-AC38-EFB93363E521}");
+            SetProjectInformation(h, projectInfo, "Motor Demo", "1.2.3.4");
+            _p.AddObjectEntries(_p.Application);
+            Guid libraries = _p.Child(_p.Application, "Library Administration");
+            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(h, libraries);
+            ILibManObject libMan = (ILibManObject)mo.Object;
+            libMan.Add(((ILibManObject2)libMan).CreateManagedLibManItem("Motion, 1.0.0.0 (Zallevia)", -1));
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+
+            string stXml = Export(false, libraries);
+            Assert.Contains("Motion, 1.0.0.0 (Zallevia)", File.ReadAllText(stXml));
+            SetProjectInformation(h, projectInfo, "Other", "9.9.9.9");
+            mo = SystemInstances.ObjectMgr.GetObjectToModify(h, libraries);
+            libMan = (ILibManObject)mo.Object;
+            libMan.Remove(libMan.Cast<ILibManItem>().Single(i => i.Name.StartsWith("Motion")));
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+
+            IPLCopenXMLImportService3 service = (IPLCopenXMLImportService3)ComponentManager.Singleton.CreateInstance(new Guid("{6A91E8FB-0A23-4085-93D7-2079ACC8DF8A}"));
+            IPLCopenXMLImportSettings settings = service.CreateImportSettings();
+            settings.ImportContentHeader = true;
+            using (Stream stream = File.OpenRead(stXml))
+            {
+                IPLCopenXMLFile file = service.Open(stream);
+                Assert.Equal("Motor Demo", file.ContentHeader.Name);
+                service.Import(h, _p.Application, file, All(file.Objects), settings, new Reporter());
+            }
+            IProjectInfoObject info = (IProjectInfoObject)SystemInstances.ObjectMgr.GetObjectToRead(h, projectInfo).Object;
+            Assert.Equal("Motor Demo", info.GetValue("Title"));
+            Assert.Equal("1.2.3.4", info.GetValue("Version").ToString());
+            libMan = (ILibManObject)SystemInstances.ObjectMgr.GetObjectToRead(h, libraries).Object;
+            Assert.Contains(libMan.Cast<ILibManItem>(), i => i.Name == "Motion, 1.0.0.0 (Zallevia)");
+        }
+
+        static void SetProjectInformation(int h, Guid projectInfo, string stTitle, string stVersion)
+        {
+            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(h, projectInfo);
+            IProjectInfoObject info = (IProjectInfoObject)mo.Object;
+            info.PutValue("Title", stTitle);
+            IVersion version = (IVersion)ComponentManager.Singleton.CreateInstance(new Guid("{78562AE7-5A2E-4542-9033-C5C093009235}"));
+            version.FromString(stVersion);
+            info.PutValue("Version", version);
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+        }
+        static readonly Guid FbdFactory = new Guid("{C2E2244B-C806-41b4-8AD3-7A0E25CE1393}");
+        static readonly Guid LdFactory = new Guid("{29148BEB-8DD2-4bb8-8B77-AB9FE196C1BA}");
+        static readonly Guid SfcFactory = new Guid("{BA020298-5C00-4558-8DA5-551CFF5B4AA9}");
+        static readonly Guid SfcElementFactory = new Guid("{BAB5042C-F193-4f33-8783-01175F3B3267}");
+        static readonly Guid NetworkGuid = new Guid("{D9A99D73-B633-47db-B876-A752ACB25871}");
+
+        /// <summary>A program in the language whose body the action fills (the body taken to modify).</summary>
+        Guid AddGraphicalPou(string stName, Guid languageFactory, Action<IImplementationObject> fill)
+        {
+            Guid pou = _p.Add(LanguageObjectProject.PouFactory, _p.Application, stName, Guid.Empty.ToString(), languageFactory.ToString(), string.Empty,
+                "PROGRAM " + stName + "\nVAR\n\ta, b, c : BOOL;\nEND_VAR\n", "0");
+            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_p.Project.Handle, pou);
+            fill(((IPOUObject)mo.Object).Implementation);
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+            return pou;
+        }
+
+        static T Create<T>(string stGuid)
+        {
+            return (T)ComponentManager.Singleton.CreateInstance(new Guid(stGuid));
+        }
+
+        static IBoxTreeOperand Operand(string stExpression)
+        {
+            IBoxTreeOperand operand = Create<IBoxTreeOperand>("{9DE7F100-1B87-424c-A62E-45B0CFC85ED2}");
+            operand.Operand.OperandExpr = stExpression;
+            return operand;
+        }
+
+        /// <summary>One network: the tree assigned to the output variable.</summary>
+        static void SetNetwork(IImplementationObject body, IBoxTree value, string stOutput)
+        {
+            INWLImplementationObject nwl = (INWLImplementationObject)body;
+            while (nwl.NetworkList.Length > 0)
+                nwl.RemoveNetwork(0);
+            INetwork network = (INetwork)ComponentManager.Singleton.CreateInstance(NetworkGuid);
+            IBoxTreeAssign assign = Create<IBoxTreeAssign>("{9873C309-1F09-4ebf-9078-42D8057EF11B}");
+            assign.RValue = value;
+            IOperand output = Create<IOperand>("{C9B2F165-48A2-4a45-8326-3952D8A3D708}");
+            output.OperandExpr = stOutput;
+            assign.Outputs.AppendOutputItem(output);
+            network.AppendTree(assign);
+            nwl.AppendNetwork(network);
+        }
+
+        /// <summary>The elements of a body and how they are connected, as text.</summary>
+        static string Describe(IImplementationObject body)
+        {
+            if (body is INWLImplementationObject)
+                return string.Join(" | ", ((INWLImplementationObject)body).NetworkList.Select(n => string.Join("; ", Enumerable.Range(0, n.NetworkItemCount).Select(i => Describe(n.GetTree(i))))));
+            return Describe(((ISFCImplementationObject)body).Root);
+        }
+
+        static string Describe(IBoxTree tree)
+        {
+            if (tree is IBoxTreeOperand)
+                return ((IBoxTreeOperand)tree).Operand.OperandExpr;
+            if (tree is IBoxTreeAssign)
+                return Describe(((IBoxTreeAssign)tree).RValue) + " => " + string.Join(",", ((IBoxTreeAssign)tree).Outputs.List.Select(o => o.OperandExpr));
+            IBoxTreeBox box = (IBoxTreeBox)tree;
+            return box.BoxType + "(" + string.Join(", ", box.InputItemList.Select(Describe)) + ")";
+        }
+
+        static string Describe(ISFCSegment segment)
+        {
+            List<string> parts = new List<string>();
+            for (int i = 0; i < segment.ElementCount; i++)
+            {
+                ISFCSegmentElement element = segment.GetElement(i);
+                if (element is ISFCBranch)
+                {
+                    ISFCBranch branch = (ISFCBranch)element;
+                    parts.Add((branch.Parallel ? "PAR[" : "ALT[") + string.Join(" / ", Enumerable.Range(0, branch.SegmentCount).Select(n => Describe(branch.GetSegment(n)))) + "]");
+                }
+                else
+                    parts.Add(element.GetType().Name.Replace("SFC", string.Empty) + " " + ((ISFCElement)element).Name.Value.Value);
+            }
+            return string.Join(", ", parts);
+        }
+
+        [Fact]
+        public void FbdLdAndSfcBodiesExportAndImportBackWithTheSameElementsAndConnections()
+        {
+            Guid fbd = AddGraphicalPou("P_FBD", FbdFactory, body =>
+            {
+                IBoxTreeBox and = Create<IBoxTreeBox>("{ACFC6F68-8E3A-4af5-BF81-3DD512095A46}");
+                and.BoxType = "AND";
+                and.AppendInputItem(Operand("a"));
+                and.InputParams.AppendParam(string.Empty, string.Empty);
+                and.AppendInputItem(Operand("b"));
+                and.InputParams.AppendParam(string.Empty, string.Empty);
+                SetNetwork(body, and, "c");
+            });
+            Guid ld = AddGraphicalPou("P_LD", LdFactory, body => SetNetwork(body, Operand("a"), "c"));
+            Guid sfc = AddGraphicalPou("P_SFC", SfcFactory, body =>
+            {
+                ISFCSegment root = ((ISFCImplementationObject)body).Root;
+                while (root.ElementCount > 0)
+                    root.RemoveElement(0);
+                ISFCElementFactory factory = Create<ISFCElementFactory>("{BAB5042C-F193-4f33-8783-01175F3B3267}");
+                ISFCStep init = factory.CreateStep();
+                init.Name.Value.Value = "Init";
+                init.InitStep = true;
+                root.AppendElement(init);
+                ISFCBranch branch = factory.CreateBranch();
+                foreach (string stCondition in new[] { "a", "b" })
+                {
+                    ISFCSegment segment = factory.CreateSegment();
+                    ISFCTransition transition = factory.CreateTransition();
+                    transition.Name.Value.Value = stCondition;
+                    segment.AppendElement(transition);
+                    ISFCStep step = factory.CreateStep();
+                    step.Name.Value.Value = "S_" + stCondition;
+                    segment.AppendElement(step);
+                    branch.AppendSegment(segment);
+                }
+                root.AppendElement(branch);
+                ISFCTransition back = factory.CreateTransition();
+                back.Name.Value.Value = "c";
+                root.AppendElement(back);
+                ISFCJump jump = factory.CreateJump();
+                jump.Name.Value.Value = "Init";
+                root.AppendElement(jump);
+            });
+            Guid[] pous = { fbd, ld, sfc };
+            string[] before = pous.Select(g => Describe(((IPOUObject)_p.Read(g).Object).Implementation)).ToArray();
+            Assert.Equal("AND(a, b) => c", before[0]);
+            string stXml = Export(false, pous);
+            foreach (Guid pou in pous)
+                SystemInstances.ObjectMgr.RemoveObject(_p.Project.Handle, pou);
+
+            Reporter reporter = new Reporter();
+            Import(_p.Project.Handle, _p.Application, stXml, false, reporter);
+            string[] after = new[] { "P_FBD", "P_LD", "P_SFC" }.Select(n => Describe(((IPOUObject)_p.Read(_p.Child(_p.Application, n)).Object).Implementation)).ToArray();
+            Assert.Equal(before, after);
         }
     }
 }

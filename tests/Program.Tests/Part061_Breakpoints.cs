@@ -7,7 +7,9 @@ using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Online;
 using PELTELOR.ElreVia.Core.Views;
+using PELTELOR.ElreVia.IECTextEditor;
 using PELTELOR.ElreVia.OnlineManager;
+using PELTELOR.ElreVia.OnlineUI;
 using PELTELOR.ElreVia.ScriptEngine;
 using Xunit;
 
@@ -113,6 +115,40 @@ namespace Program.Tests
                 application.Start();
                 Assert.Equal(ApplicationState.Halted, application.ApplicationState);
                 Assert.True(((IBP)dialog.Breakpoint).IsHit);
+            }
+            finally
+            {
+                application.Logout();
+                ((OnlineManager)SystemInstances.OnlineMgr).RemoveGateway(gateway.GatewayGuid);
+            }
+        }
+
+        /// <summary>The control (of the pane) that shows its object online.</summary>
+        static IHasOnlineMode OnlineModeOf(Control pane)
+        {
+            return pane as IHasOnlineMode ?? pane.Controls.Cast<Control>().Select(OnlineModeOf).FirstOrDefault(c => c != null);
+        }
+
+        [Fact]
+        public void LoggedInTheStEditorShowsTheLiveValueOfX()
+        {
+            Guid pou = _f.P.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\nx : INT;\nEND_VAR\n");
+            IEditorView editor = _f.Open(pou);
+            EditorFrame.Type(editor.Panes[1], "x := x + 1;");
+            _f.Frame.CloseView(editor);
+            IGateway gateway = Login(_f.P, "app.set_prepared_value('PLC_PRG.x', '42')\napp.write_prepared_values()\n");
+            IOnlineApplication application = SystemInstances.OnlineMgr.GetApplication(_f.P.Application);
+            try
+            {
+                editor = _f.Open(pou);
+                IHasOnlineMode body = OnlineModeOf(editor.Panes[1]);
+                body.OnlineState = new OnlineState { OnlineApplication = _f.P.Application, InstancePath = "PLC.Application.PLC_PRG" };
+                EditorFrame.Pump();
+
+                // The x that the line reads (not the one it writes) gets a watch box with the device's value.
+                object monitoring = Field<object>(body, "_inlineMonitoring");
+                System.Collections.IDictionary boxes = Field<System.Collections.IDictionary>(monitoring, "_offsetToWatchBox");
+                Assert.Equal(new[] { "42" }, boxes.Values.Cast<WatchBox>().Select(b => b.GetValueString()).ToArray());
             }
             finally
             {

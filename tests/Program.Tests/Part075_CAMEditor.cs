@@ -51,9 +51,12 @@ namespace Program.Tests
 
         public void Dispose()
         {
-            // The last page first: Mono's tab control fails where a page before the selected one goes.
-            foreach (IEditorView view in Enumerable.Reverse(TaskEditorFrame.Field<System.Collections.Generic.List<IEditorView>>(_frame, "_editorViews").ToArray()))
+            // No page selected while one goes: Mono's tab control fails where the selected index is left behind.
+            foreach (IEditorView view in TaskEditorFrame.Field<System.Collections.Generic.List<IEditorView>>(_frame, "_editorViews").ToArray())
+            {
+                TaskEditorFrame.Field<TabControl>(_frame, "_viewArea").SelectedIndex = -1;
                 _frame.CloseView(view);
+            }
             SystemInstances.Engine.Frame = null;
             _frame.Dispose();
             foreach (IProject project in SystemInstances.Engine.Projects.Projects)
@@ -141,29 +144,6 @@ namespace Program.Tests
             Assert.Equal(new[] { 0.0, 180, 360 }, Enumerable.Range(0, reopened.NumberOfPoints).Select(i => reopened.GetPoint(i).X));
             Assert.Equal(300, reopened.GetPoint(1).Y);
             Assert.Equal(300, reopened.CalcSlaveValue(180), 9);
-        }
-
-        public void ShotSetup()
-        {
-            Guid cam = AddCam(_application, "Cam1");
-            Shape(cam);
-            CAMEditor editor = Open(cam);
-            _frame.WindowState = FormWindowState.Maximized;
-            EditorFrame.Pump();
-            CAMGraphTableWindow table = TaskEditorFrame.Field<CAMGraphTableWindow>(editor, "_graphTableWindow");
-            DataGridView grid = TaskEditorFrame.Field<DataGridView>(table, "_grid");
-            grid.CurrentCell = grid.Rows[1].Cells[0];
-            TaskEditorFrame.Field<ToolStripMenuItem>(table, "_miInsertPoint").PerformClick();
-            EditorFrame.Pump();
-            grid.Rows[2].Cells["Y"].Value = "100";
-            EditorFrame.Pump(); EditorFrame.Pump();
-            System.Diagnostics.Process.Start("bash", "-c \"xwd -root -silent | convert xwd:- /tmp/camshot/graph.png\"").WaitForExit();
-            TaskEditorFrame.Field<TabControl>(editor, "_tabControl").SelectedIndex = 1;
-            EditorFrame.Pump(); EditorFrame.Pump();
-            System.Diagnostics.Process.Start("bash", "-c \"xwd -root -silent | convert xwd:- /tmp/camshot/table.png\"").WaitForExit();
-            TaskEditorFrame.Field<TabControl>(editor, "_tabControl").SelectedIndex = 2;
-            EditorFrame.Pump(); EditorFrame.Pump();
-            System.Diagnostics.Process.Start("bash", "-c \"xwd -root -silent | convert xwd:- /tmp/camshot/tappets.png\"").WaitForExit();
         }
 
         [Fact]

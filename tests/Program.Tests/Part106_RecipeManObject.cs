@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.Options;
 using PELTELOR.ElreVia.RecipeManObject;
 using Xunit;
 
@@ -76,12 +77,46 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void AddObjectOffersTextListAndOneRecipeManagerAndBothAreFoundAfterReopening()
+        {
+            // Both are object types of the feature set, off until set (as for the network variable lists).
+            FeatureSettingsManager settings = (FeatureSettingsManager)SystemInstances.Get(typeof(IFeatureSettingsManager).FullName);
+            Guid app2 = Part104_NVLObject.AddNetVarPlc(_p, "PLC2");
+            Assert.DoesNotContain("Recipe Manager...", _p.AddObjectEntries(app2));
+            settings.SetFeatureSettingValue("create-object", "text-list", true);
+            settings.SetFeatureSettingValue("create-object", "recipe-manager", true);
+            try
+            {
+                string[] entries = _p.AddObjectEntries(_p.Application);
+                Assert.Contains("Text List...", entries);
+                Assert.DoesNotContain("Recipe Manager...", entries);
+                entries = _p.AddObjectEntries(app2);
+                Assert.Contains("Text List...", entries);
+                Assert.Contains("Recipe Manager...", entries);
+
+                _p.Add(Part034_TextList.TextListFactory, app2, "Texts");
+                _p.Add(RecipeManFactory, app2, "Recipe Manager");
+                Assert.DoesNotContain("Recipe Manager...", _p.AddObjectEntries(app2));
+            }
+            finally
+            {
+                settings.SetFeatureSettingValue("create-object", "text-list", false);
+                settings.SetFeatureSettingValue("create-object", "recipe-manager", false);
+            }
+
+            _p.Reopen();
+            app2 = _p.Child(_p.Child(SystemInstances.ObjectMgr.GetAllObjects(_p.Project.Handle, "PLC2").Single(), "Plc Logic"), "Application");
+            Assert.Equal(new[] { "Recipe Manager", "Texts" }, _p.Children(app2).Where(n => n != "Library Administration").ToArray());
+            Assert.Equal(new[] { "12", "2.5" }, Values());
+        }
+
+        [Fact]
         public void RecipeSavedToAFileIsLoadedBackEqual()
         {
             _p.Read<IRecipeDefinitionObject2>(_definition).CreateFileAccess().SaveRecipe("R1", _stFile, 1000);
             Modify(d => SetValues(d, "0", "0"));
 
-            Modify(d => d.CreateFileAccess().LoadRecipe("R1", _stFile, null, null));
+            _p.Read<IRecipeDefinitionObject2>(_definition).CreateFileAccess().LoadRecipe("R1", _stFile, null, null);
 
             Assert.Equal(new[] { "12", "2.5" }, Values());
         }
@@ -93,10 +128,88 @@ namespace Program.Tests
             File.WriteAllLines(_stFile, File.ReadAllLines(_stFile).Take(1));
             Modify(d => SetValues(d, "0", "0"));
 
-            RecipesFileException e = Assert.Throws<RecipesFileException>(() => Modify(d => d.CreateFileAccess().LoadRecipe("R1", _stFile, null, null)));
+            RecipesFileException e = Assert.Throws<RecipesFileException>(() => _p.Read<IRecipeDefinitionObject2>(_definition).CreateFileAccess().LoadRecipe("R1", _stFile, null, null));
 
+            Assert.Equal("The file is no recipe file.", e.Message);
             Assert.IsType<RecipeOperationCanceledException>(e.InnerException);
             Assert.Equal(new[] { "0", "0" }, Values());
+        }
+    }
+}
+
+namespace Program.Tests
+{
+    // Part 106 RecipeManObject online: recipe R1 written to the stand-in device and read back from it.
+    public class Part106_RecipeOnline : IDisposable
+    {
+        readonly LanguageObjectProject _p = new LanguageObjectProject();
+        readonly MessageRecorder _messages = new MessageRecorder();
+        PELTELOR.ElreVia.Core.Online.IGateway _gateway;
+
+        public void Dispose()
+        {
+            PELTELOR.ElreVia.Core.Online.IOnlineApplication application = SystemInstances.OnlineMgr.GetApplication(_p.Application);
+            if (application.IsLoggedIn)
+                application.Logout();
+            if (_gateway != null)
+                ((PELTELOR.ElreVia.OnlineManager.OnlineManager)SystemInstances.OnlineMgr).RemoveGateway(_gateway.GatewayGuid);
+            ((IEngine2)SystemInstances.Engine).SetMessageService(new MessageRecorder());
+            _p.Dispose();
+        }
+
+        Guid Add(Guid factoryGuid, Guid parent, string stName)
+        {
+            IObjectFactory factory = (IObjectFactory)PELTELOR.ElreVia.Core.Components.ComponentManager.Singleton.CreateInstance(factoryGuid);
+            Guid guid = SystemInstances.ObjectMgr.AddObject(_p.Project.Handle, parent, Guid.NewGuid(), factory.Create(), stName, -1);
+            factory.ObjectCreated(_p.Project.Handle, guid);
+            return guid;
+        }
+
+        string[] Values(Guid definition)
+        {
+            IRecipeDefinitionObject d = (IRecipeDefinitionObject)SystemInstances.ObjectMgr.GetObjectToRead(_p.Project.Handle, definition).Object;
+            return d.Recipes.Cast<IRecipe>().Single().RecipeValues.Select(v => v.Value).ToArray();
+        }
+
+        void SetValues(Guid definition, params string[] values)
+        {
+            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_p.Project.Handle, definition);
+            IRecipe recipe = ((IRecipeDefinitionObject)mo.Object).Recipes.Cast<IRecipe>().Single();
+            for (int i = 0; i < values.Length; i++)
+                recipe.RecipeValues[i].Value = values[i];
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+        }
+
+        [Fact]
+        public void RecipeWrittenToTheDeviceIsReadBackEqual()
+        {
+            ((IEngine2)SystemInstances.Engine).SetMessageService(_messages);
+            Guid gvl = Add(Part109_GVLObject.GvlFactory, _p.Application, "GVL");
+            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_p.Project.Handle, gvl);
+            ((PELTELOR.ElreVia.VarDeclObject.ITextVarDeclObject)((PELTELOR.ElreVia.GVLObject.IGVLObject)mo.Object).Interface).TextDocument.Text = "VAR_GLOBAL\r\n\tnSpeed : INT;\r\n\trTemp : REAL;\r\nEND_VAR";
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+            Guid definition = Add(Part106_RecipeManObject.RecipeDefinitionFactory, Add(Part106_RecipeManObject.RecipeManFactory, _p.Application, "Recipe Manager"), "Recipes");
+            mo = SystemInstances.ObjectMgr.GetObjectToModify(_p.Project.Handle, definition);
+            IRecipeDefinitionObject2 d = (IRecipeDefinitionObject2)mo.Object;
+            foreach (string stVariable in new[] { "GVL.nSpeed", "GVL.rTemp" })
+            {
+                IRecipeVariable variable = d.CreateVariable();
+                variable.VariableName = stVariable;
+                d.Variables.Add(variable);
+            }
+            d.Recipes.Add(d.CreateRecipe("R1"));
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+            SetValues(definition, "12", "2.5");
+            _gateway = Part061_Breakpoints.Login(_p);
+
+            using (IRecipeDefinitionOnlineAccess access = ((IRecipeDefinitionObject2)SystemInstances.ObjectMgr.GetObjectToRead(_p.Project.Handle, definition).Object).CreateOnlineAccess())
+                access.WriteRecipe("R1", 2000, true);
+            SetValues(definition, "0", "0");
+            using (IRecipeDefinitionOnlineAccess access = ((IRecipeDefinitionObject2)SystemInstances.ObjectMgr.GetObjectToRead(_p.Project.Handle, definition).Object).CreateOnlineAccess())
+                access.ReadToRecipe("R1", 2000, null);
+
+            Assert.True(false, string.Join("|", _messages.Errors) + "#" + string.Join(",", Values(definition)));
+            Assert.Equal(new[] { "12", "2.5" }, Values(definition));
         }
     }
 }

@@ -57,7 +57,9 @@ namespace PELTELOR.ElreVia.Controls.Controls
         GraphicArea,
         Item,
         LabelArea,
-        TextBounds
+        TextBounds,
+        /// <summary>The symbol configuration editor's (part 024) names: the whole cell, the area that takes the clicks, the content.</summary>
+        Whole = Cell, HitArea = Cell, CellContent = Content
     }
 
     public class TreeTableViewEventArgs : EventArgs
@@ -97,6 +99,14 @@ namespace PELTELOR.ElreVia.Controls.Controls
         public event TreeTableViewEditEventHandler AfterEdit;
         /// <summary>Raised after the value of an edit was given to the model.</summary>
         public event TreeTableViewEditEventHandler AfterEditAccepted;
+        /// <summary>Raised when an edit is ended without taking its value (the stand-in's cells end their edits by taking them).</summary>
+        public event TreeTableViewEditEventHandler AfterEditCancelled;
+
+        /// <summary>The renderer of the model's column.</summary>
+        public ITreeTableViewRenderer GetColumnRenderer(int nColumnIndex)
+        {
+            return Model != null ? Model.GetColumnRenderer(nColumnIndex) : null;
+        }
 
         /// <summary>The icons of the rows.</summary>
         public ImageList SmallImageList

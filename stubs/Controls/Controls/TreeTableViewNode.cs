@@ -93,6 +93,21 @@ namespace PELTELOR.ElreVia.Controls.Controls
                 child.ExpandAll();
         }
 
+        /// <summary>Whether the row is the focused one of a focused view; its focused cell is the first.</summary>
+        public bool IsFocused(out int nColumnIndex)
+        {
+            nColumnIndex = 0;
+            return View != null && View.ContainsFocus && Selected;
+        }
+
+        /// <summary>Takes the row (an unbound row) out of the rows of its parent.</summary>
+        public void Remove()
+        {
+            TreeTableViewNodeCollection nodes = Parent != null ? Parent.Nodes : (View != null ? View.Nodes : null);
+            if (nodes != null)
+                nodes.Remove(this);
+        }
+
         public void Collapse()
         {
             Expanded = false;

@@ -33,6 +33,10 @@ namespace PELTELOR.ElreVia.Core.Commands
         bool GetCommandEnabled(Guid commandGuid);
 
         bool IsCommandVisible(Guid commandGuid, bool bContextMenu);
+
+        /// <summary>The batch arguments that run the standard command on what is selected now (the
+        /// commands of the stand-in take the selection from the frame, so none are needed).</summary>
+        string[] CreateStandardCommandBatchArguments(Guid commandGuid, bool bContextMenu);
     }
 
     public interface ICommandManager4 : ICommandManager3

@@ -14,6 +14,20 @@ namespace PELTELOR.ElreVia.Core.Components
     {
         private static readonly Guid GUID_MANAGEDLIBRARYMANAGER = new Guid("{2846AD45-4AB1-4511-8FB7-FA0376C588D6}");
 
+        /// <summary>Loads the plug-ins of the profiles; the stand-in keeps its cache in memory, so it is
+        /// never a cache that can only be read (bUseOnlyReadableCache false).</summary>
+        public void InitializePlugInCache(InitializePlugInCacheCallback callback, out bool bUseOnlyReadableCache)
+        {
+            InitializePlugInCache(callback);
+            bUseOnlyReadableCache = false;
+        }
+
+        /// <summary>The user interface culture that the program runs with.</summary>
+        public CultureInfo EffectiveCulture
+        {
+            get { return CultureOverride ?? (SameStartupCultureAsOS ? CultureInfo.CurrentUICulture : SpecificStartupCulture); }
+        }
+
         /// <summary>The folder of the profile files.</summary>
         public string ProfilesFolder
         {

@@ -86,6 +86,12 @@ namespace PELTELOR.ElreVia.Core.Components
             return _plugIns.FirstOrDefault(p => p.Name.Equals(name));
         }
 
+        /// <summary>The information that the cache holds of the plug-in (the stand-in keeps its cache in memory).</summary>
+        public PlugInInformation GetPlugInInformationFromCacheFile(PlugInName name)
+        {
+            return GetPlugInInformation(name);
+        }
+
         public PlugInInformation GetPlugInInformation(IPlugInName name)
         {
             return _plugIns.FirstOrDefault(p => p.Name.Guid == name.Guid && Equals(p.Name.Version, name.Version));

@@ -10,6 +10,11 @@ namespace PELTELOR.ElreVia.Core.Engine
 {
     public class CommandManager : ICommandManager7
     {
+        public string[] CreateStandardCommandBatchArguments(Guid commandGuid, bool bContextMenu)
+        {
+            return new string[0];
+        }
+
         private readonly Dictionary<Guid, ICommand> _commands = new Dictionary<Guid, ICommand>();
 
         public ICommand GetCommand(Guid commandGuid)

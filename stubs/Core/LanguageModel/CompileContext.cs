@@ -14,6 +14,12 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 {
     internal class CompileContext : ICompileContext11
     {
+        /// <summary>The stand-in compiler makes no code, so there is no application content to compare.</summary>
+        public IApplicationContent GetApplicationContent()
+        {
+            return null;
+        }
+
         internal const int CODE_AREA = 0;
         internal const int DATA_AREA = 1;
         /// <summary>The area of the pointers that the device fills at the download (init, exit, relocation).</summary>
@@ -59,6 +65,16 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                     if (_slots.TryGetValue(signature.OrgName + "." + variable.OrgName, out slot) && !_slots.ContainsKey(variable.OrgName))
                         _slots[variable.OrgName] = slot;
                 }
+            }
+            // Each compiled signature carries the CRC of its interface (its name, variables and their types) in the
+            // attribute signature_crc, as the compiler gives it (the symbol configuration, part 133, reads it).
+            foreach (DeclaredSignature signature in _precompileContext.AllSignatures.OfType<DeclaredSignature>())
+            {
+                if (signature._attributes.Has(CompileAttributes.ATTRIBUTE_SIGNATURE_CRC))
+                    continue;
+                PELTELOR.ElreVia.Compression.Checksums.Crc32 crc = new PELTELOR.ElreVia.Compression.Checksums.Crc32();
+                crc.Update(Encoding.UTF8.GetBytes(signature.OrgName + "(" + string.Join(";", signature.All.Select(v => v.OrgName + ":" + v.Type)) + ")"));
+                signature._attributes.Add(CompileAttributes.ATTRIBUTE_SIGNATURE_CRC, crc.Value.ToString());
             }
             _codegenerator = new PlainCodegenerator();
             _codegenerator.Setup(TargetSettingsOf(applicationGuid));
@@ -191,9 +207,63 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             return _slots.TryGetValue(stInstancePath.Replace(" ", string.Empty), out slot) ? slot : null;
         }
 
+        /// <summary>
+        /// The variables of the instance (a program, or a function block instance below one) where they
+        /// stand in the code of its POU: each name in a line of the POU's body that is a variable of the
+        /// instance or a global one, written where an assignment (:=) follows it, else read. Null where
+        /// the path names no instance with code.
+        /// </summary>
+        internal IVarRef[] VarReferencesOf(string stInstance)
+        {
+            ISignature signature = GetSignature(stInstance);
+            if (signature == null || signature.POUType != Operator.PROGRAM)
+            {
+                DataSlot instance = FindSlot(stInstance);
+                signature = instance != null ? TypeSignature(instance.Variable.Type) : null;
+            }
+            if (signature == null)
+                return null;
+            List<IVarRef> varRefs = new List<IVarRef>();
+            foreach (IProject project in SystemInstances.Engine.Projects.Projects)
+            {
+                if (!SystemInstances.ObjectMgr.ExistsObject(project.Handle, signature.ObjectGuid))
+                    continue;
+                System.Xml.XmlDocument document = new System.Xml.XmlDocument();
+                try
+                {
+                    document.LoadXml(((ILanguageModelProvider)SystemInstances.ObjectMgr.GetObjectToRead(project.Handle, signature.ObjectGuid).Object).GetLanguageModel());
+                }
+                catch (Exception)
+                {
+                    return null;
+                }
+                foreach (System.Xml.XmlElement element in document.DocumentElement.ChildNodes.OfType<System.Xml.XmlElement>())
+                {
+                    if (element["body"] == null || System.Xml.XmlConvert.ToGuid(element.GetAttribute("id")) != signature.ObjectGuid)
+                        continue;
+                    string[] lines = System.Text.RegularExpressions.Regex.Split(element["body"].InnerText, @"\{p (\d+)\}");
+                    // Split gives the text before the first marker, then each line's id and its text.
+                    for (int i = 1; i + 1 < lines.Length; i += 2)
+                    {
+                        foreach (System.Text.RegularExpressions.Match name in System.Text.RegularExpressions.Regex.Matches(lines[i + 1], @"\b[A-Za-z_]\w*(\.[A-Za-z_]\w*)*"))
+                        {
+                            DataSlot slot = FindSlot(stInstance + "." + name.Value) ?? FindSlot(name.Value);
+                            if (slot == null)
+                                continue;
+                            bool bWritten = lines[i + 1].Substring(name.Index + name.Length).TrimStart().StartsWith(":=");
+                            varRefs.Add(new VarRef(ApplicationGuid, slot, new CodeSourcePosition(project.Handle, signature.ObjectGuid, long.Parse(lines[i]), (short)name.Index, (short)name.Length),
+                                bWritten ? PELTELOR.ElreVia.Core.Online.VarRefFlag.IsWrittenAccess : PELTELOR.ElreVia.Core.Online.VarRefFlag.IsReadAccess));
+                        }
+                    }
+                }
+            }
+            return varRefs.ToArray();
+        }
+
+        /// <summary>The name of the application object.</summary>
         internal string Name
         {
-            get { return SystemInstances.LanguageModelMgr.GetApplicationNameByGuid(ApplicationGuid); }
+            get { return ((LanguageModelManager)SystemInstances.LanguageModelMgr).GetApplicationNameByGuid(ApplicationGuid, false); }
         }
 
         internal int DataSize

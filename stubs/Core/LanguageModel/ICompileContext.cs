@@ -157,7 +157,11 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         string GetLibraryNamespace(string stLibraryPath);
     }
 
-    public interface ICompileContext9 : ICompileContext8 { }
+    public interface ICompileContext9 : ICompileContext8
+    {
+        /// <summary>The content (POUs and their checksums) that a download of the application would give, null where none was compiled.</summary>
+        IApplicationContent GetApplicationContent();
+    }
     public interface ICompileContext10 : ICompileContext9
     {
         /// <summary>All signatures, the sub-signatures among them.</summary>

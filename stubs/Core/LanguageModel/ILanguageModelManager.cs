@@ -197,6 +197,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         string Comment { get; }
     }
 
+    public interface ISignature4 : ISignature3 { }
+
     public class SignatureChangedEventArgs : EventArgs
     {
         public SignatureChangedEventArgs(ISignature oldSignature, ISignature newSignature)
@@ -209,6 +211,15 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         public ISignature OldSignature { get; private set; }
 
         public ISignature NewSignature { get; private set; }
+
+        /// <summary>The application whose signature changed (Guid.Empty where that isn't told).</summary>
+        public Guid ApplicationGuid { get; private set; }
+
+        public SignatureChangedEventArgs(ISignature oldSignature, ISignature newSignature, Guid applicationGuid)
+            : this(oldSignature, newSignature)
+        {
+            ApplicationGuid = applicationGuid;
+        }
     }
 
     public delegate void SignatureChangedEventHandler(object sender, SignatureChangedEventArgs e);
@@ -255,6 +266,10 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
     public interface ILanguageModelManager
     {
+        /// <summary>The application of the name "device.application" (the device object and the application
+        /// below it) in the open projects, Guid.Empty where there is none.</summary>
+        Guid GetApplicationGuidByName(string stName);
+
         /// <summary>A parser over the scanner's text.</summary>
         IParser CreateParser(IScanner scanner);
 
@@ -421,6 +436,11 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
     {
         /// <summary>Raised when a signature comes into a precompile context (an object's language model was put).</summary>
         event SignatureChangedEventHandler SignatureInserted;
+
+        /// <summary>Raised when a signature of a precompile context changed, or was deleted.</summary>
+        event SignatureChangedEventHandler SignatureChanged;
+
+        event SignatureChangedEventHandler SignatureDeleted;
 
         /// <summary>Raised when a compiled POU changed (the stand-in compiles nothing, so never).</summary>
         event CompiledPOUChangedEventHandler CompiledPOUChanged;

@@ -460,6 +460,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         BOOL_ADD, BOOL_SUB, BOOL_MULT, BOOL_DIV, BOOL_MOD, BOOL_AND, BOOL_OR, BOOL_XOR, BOOL_EQ, BOOL_NE, BOOL_GE, BOOL_GT, BOOL_LE, BOOL_LT,
         // The symbol configuration's (part 133) kinds of signatures: a union, a program's instance.
         Union = 10500,
+        /// <summary>The symbol configuration editor's (part 024) names of the input and output sections.</summary>
+        VarInput = VAR_INPUT, VarOutput = VAR_OUTPUT,
         /// <summary>A signature that is an instance of its own (a global variable list's).</summary>
         Program_Instance = VAR_GLOBAL
     }

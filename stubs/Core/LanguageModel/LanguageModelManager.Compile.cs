@@ -59,10 +59,12 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             // variables are placed and the POUs listed (CompileContext) before the compile is reported done.
             if (_bGeneratingCode && nErrors == 0)
             {
+                // The context is there before the late language models are asked for: they are made from it
+                // (the symbol configuration, part 133, exports the variables it places).
+                _compileContexts[applicationGuid] = new CompileContext(applicationGuid);
                 AddLanguageModelEventHandler addLateLanguageModel = AddLateLanguageModel;
                 if (addLateLanguageModel != null)
                     addLateLanguageModel(this, new AddLanguageModelEventArgs(applicationGuid));
-                _compileContexts[applicationGuid] = new CompileContext(applicationGuid);
                 CompileEventHandler afterLocation = AfterLocation;
                 if (afterLocation != null)
                     afterLocation(this, new CompileEventArgs(applicationGuid));
@@ -147,6 +149,30 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                 }
             }
             return null;
+        }
+
+        public Guid GetApplicationGuidByName(string stName)
+        {
+            int nDot = stName == null ? -1 : stName.IndexOf('.');
+            if (nDot <= 0)
+                return Guid.Empty;
+            string stDevice = stName.Substring(0, nDot);
+            string stApplication = stName.Substring(nDot + 1);
+            foreach (IProject project in SystemInstances.Engine.Projects.Projects)
+            {
+                foreach (Guid objectGuid in SystemInstances.ObjectMgr.GetAllObjects(project.Handle))
+                {
+                    IMetaObjectStub mos = SystemInstances.ObjectMgr.GetMetaObjectStub(project.Handle, objectGuid);
+                    if (mos.Name != stApplication || !typeof(PELTELOR.ElreVia.Core.Online.IOnlineApplicationObject).IsAssignableFrom(mos.ObjectType))
+                        continue;
+                    for (Guid parent = mos.ParentObjectGuid; parent != Guid.Empty; parent = SystemInstances.ObjectMgr.GetMetaObjectStub(project.Handle, parent).ParentObjectGuid)
+                    {
+                        if (SystemInstances.ObjectMgr.GetMetaObjectStub(project.Handle, parent).Name == stDevice)
+                            return objectGuid;
+                    }
+                }
+            }
+            return Guid.Empty;
         }
 
         /// <summary>Nothing is compiled from uploaded bytes.</summary>

@@ -172,9 +172,23 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             return FindSourceText(position, whatToFind, ref context);
         }
 
-        /// <summary>Nothing is compiled, so no code refers to variables.</summary>
+        /// <summary>The variables where they stand in the code of the instance ("Device.Application.PLC_PRG"),
+        /// in the layout of the last code generation of the application named in the path; null where the
+        /// path names no instance of one.</summary>
         public IVarRef[] GetAllVarReferences(string stInstancePath, ICompileContext compileContext)
         {
+            string[] parts = (stInstancePath ?? string.Empty).Split('.');
+            foreach (CompileContext context in _compileContexts.Values)
+            {
+                for (int i = 1; i < parts.Length; i++)
+                {
+                    if (!string.Equals(parts[i - 1].Trim(), context.Name, StringComparison.OrdinalIgnoreCase))
+                        continue;
+                    IVarRef[] varRefs = context.VarReferencesOf(string.Join(".", parts, i, parts.Length - i));
+                    if (varRefs != null)
+                        return varRefs;
+                }
+            }
             return null;
         }
 

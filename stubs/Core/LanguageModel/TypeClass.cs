@@ -3,8 +3,10 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 {
     /// <summary>
     /// The class of a data type. The parts name the classes in several spellings; the further
-    /// spellings are aliases of the first names (same value).
+    /// spellings are aliases of the first names (same value). Stored with objects (the recipes of part
+    /// 106), hence its TypeGuid.
     /// </summary>
+    [PELTELOR.ElreVia.Core.Components.TypeGuid("{BB356EA8-C0C2-4912-AAA4-44D101FD6515}")]
     public enum TypeClass
     {
         Bool = 0,

@@ -1,6 +1,6 @@
 // Part of the stand-in for the platform: a variable of an application as the stand-in compiler resolves
 // it from the layout of the application's compile context: its instance path, its type, and its place
-// (data area, offset, size).
+// (data area, offset, size); where it was found in a POU's code, its place there and its access.
 using System;
 
 namespace PELTELOR.ElreVia.Core.LanguageModel
@@ -15,6 +15,17 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             AddressInfo = new AbsoluteAddressInfo(CompileContext.DATA_AREA, slot.Offset, slot.Size);
         }
 
+        /// <summary>The variable where it stands in a POU's code (inline monitoring): its place there and
+        /// whether it is read or written.</summary>
+        internal VarRef(Guid applicationGuid, CompileContext.DataSlot slot, ISourcePosition position, Online.VarRefFlag flags)
+            : this(applicationGuid, slot)
+        {
+            Position = position;
+            _flags = flags;
+        }
+
+        private readonly Online.VarRefFlag _flags;
+
         public Guid ApplicationGuid { get; private set; }
 
         public IExpression WatchExpression { get; private set; }
@@ -27,14 +38,12 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             get { return null; }
         }
 
-        public ISourcePosition Position
-        {
-            get { return null; }
-        }
+        /// <summary>Null where the variable was not found in code.</summary>
+        public ISourcePosition Position { get; private set; }
 
         public bool GetFlag(Online.VarRefFlag vrflag)
         {
-            return false;
+            return vrflag != Online.VarRefFlag.None && (_flags & vrflag) == vrflag;
         }
 
         public int SignatureId
@@ -63,5 +72,33 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
             public int Size { get; private set; }
         }
+    }
+
+    /// <summary>A name in a line of an object's text.</summary>
+    internal class CodeSourcePosition : ISourcePosition
+    {
+        internal CodeSourcePosition(int nProjectHandle, Guid objectGuid, long nLineId, short nOffset, short nLength)
+        {
+            ProjectHandle = nProjectHandle;
+            ObjectGuid = objectGuid;
+            Position = nLineId;
+            PositionOffset = nOffset;
+            Length = nLength;
+        }
+
+        public long Position { get; private set; }
+
+        public short PositionOffset { get; private set; }
+
+        public short Length { get; private set; }
+
+        public long PositionCombination
+        {
+            get { return PELTELOR.ElreVia.Utilities.PositionHelper.CombinePosition(Position, PositionOffset); }
+        }
+
+        public int ProjectHandle { get; private set; }
+
+        public Guid ObjectGuid { get; private set; }
     }
 }

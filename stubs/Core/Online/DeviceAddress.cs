@@ -32,6 +32,11 @@ namespace PELTELOR.ElreVia.Core.Online
             get { return _components.Length; }
         }
 
+        public void SetAddress(string stAddress)
+        {
+            _components = new DeviceAddress(stAddress)._components;
+        }
+
         public bool IsAncestorOf(IDeviceAddress address)
         {
             DeviceAddress other = address as DeviceAddress;

@@ -26,7 +26,14 @@ namespace PELTELOR.ElreVia.Core.Online
         MaxPasswordLifetime = 0x1000,
         CanSetPermissions = 0x2000,
         IsAdministrator = 0x4000,
-        SupportsAddUser = 0x8000
+        SupportsAddUser = 0x8000,
+        AllowEmpty = 0x10000,
+        IsCrypted = 0x20000,
+        IsLocked = 0x40000,
+        SupportsDeleteGroup = 0x80000,
+        SupportsDeleteUser = 0x100000,
+        SupportsEditGroup = 0x200000,
+        SupportsEditUser = 0x400000
     }
 
     [Flags]

@@ -12,6 +12,11 @@ namespace PELTELOR.ElreVia.Core.Online
 
         /// <summary>Whether this address begins the other, longer one (the device is reached through this one).</summary>
         bool IsAncestorOf(IDeviceAddress address);
+
+        /// <summary>Sets the address from its text ("0012.0A34").</summary>
+        void SetAddress(string stAddress);
+
+        object Clone();
     }
 
     public interface IGatewayDriver
@@ -170,5 +175,15 @@ namespace PELTELOR.ElreVia.Core.Online
         long Type { get; }
 
         long Version { get; }
+    }
+
+    /// <summary>A plug-in that chooses the gateways and the driver that the communication page offers.</summary>
+    public interface ICustomGatewaySelector
+    {
+        /// <summary>The gateways to offer for the target (type and id), null to offer those of the online manager.</summary>
+        IGateway[] GetCustomGateways(IGateway[] gateways, long lTargetId, long lTargetType);
+
+        /// <summary>The driver to use for a new gateway (and its name), null for the default.</summary>
+        IGatewayDriver GetCustomGatewayDriver(IGatewayDriver[] drivers, ref string stGatewayName);
     }
 }

@@ -14,7 +14,8 @@ namespace PELTELOR.ElreVia.Core.Online
         Fatal,
         Debug,
         Exception,
-        Notification
+        Notification,
+        DebugInfo
     }
 
     /// <summary>How the time stamp of a logger entry is given.</summary>
@@ -68,5 +69,8 @@ namespace PELTELOR.ElreVia.Core.Online
 
     public interface ILoggerServiceHandler2 : ILoggerServiceHandler {
         IAsyncResult BeginGetLoggerEntries(AsyncCallback callback, object state, uint unHandle, DateTime timeStamp, string loggerName);
+
+        /// <summary>The entries after the time stamp in the device's ticks.</summary>
+        IAsyncResult BeginGetLoggerEntries(AsyncCallback callback, object state, uint uiHandle, uint uiTimeStamp, string loggerName);
     }
 }

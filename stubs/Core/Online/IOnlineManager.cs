@@ -329,6 +329,11 @@ namespace PELTELOR.ElreVia.Core.Online
         ILoggerServiceHandler CreateLoggerServiceHandler();
 
         string[] ReadApplicationList(int nStartIndex, int nMaxCount);
+
+
+        /// <summary>The names of all applications on the device.</summary>
+
+        string[] ReadApplicationList();
     }
 
     public interface IOnlineDevice4 : IOnlineDevice3 {

@@ -28,7 +28,10 @@ namespace PELTELOR.ElreVia.Core.Online
         {
             DeviceType = 1,
             DeviceID = 2,
-            DeviceVersion = 4
+            DeviceVersion = 4,
+            Type = DeviceType,
+            Id = DeviceID,
+            Version = DeviceVersion
         }
 
         public TargetMismatchException(string stMessage, MismatchReason reason) : base(stMessage)
@@ -37,6 +40,11 @@ namespace PELTELOR.ElreVia.Core.Online
         }
 
         public MismatchReason Reason { get; private set; }
+
+        public MismatchReason GetMismatchReason
+        {
+            get { return Reason; }
+        }
     }
 
     /// <summary>A target mismatch with the identities of the project's device and of the device reached.</summary>
@@ -58,6 +66,18 @@ namespace PELTELOR.ElreVia.Core.Online
         public string DeviceName { get; private set; }
 
         public string VendorName { get; private set; }
+
+        /// <summary>The identity of the device reached.</summary>
+        public IDeviceIdentification DeviceId
+        {
+            get { return RemoteIdentity; }
+        }
+
+        /// <summary>The identity that the project's settings expect.</summary>
+        public IDeviceIdentification DeviceIdSettings
+        {
+            get { return ProjectIdentity; }
+        }
     }
 
     /// <summary>The values that a prepared value can be besides a value: release a force, release it and

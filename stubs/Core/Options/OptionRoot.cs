@@ -73,6 +73,9 @@ namespace PELTELOR.ElreVia.Core.Options
         Computer = Machine,
 
         /// <summary>The CAM editor's options (grid, colours): the user's options.</summary>
-        Profile = User
+        Profile = User,
+
+        /// <summary>The symbol configuration editor's view options (part 024): the user's options.</summary>
+        CurrentUserSettings = User
     }
 }

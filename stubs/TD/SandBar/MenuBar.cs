@@ -73,6 +73,13 @@ namespace TD.SandBar
         {
             Text = stText;
         }
+
+        /// <summary>An item that runs the handler when it is picked.</summary>
+        public MenuButtonItem(string stText, EventHandler activate)
+        {
+            Text = stText;
+            Activate += activate;
+        }
     }
 
     /// <summary>A top item of a menu bar; Show pops its items up as a context menu.</summary>
@@ -109,6 +116,9 @@ namespace TD.SandBar
         public Guid Guid { get; set; }
 
         public Form OwnerForm { get; set; }
+
+        /// <summary>How the bar draws (kept; its items show as context menus of Windows Forms).</summary>
+        public WhidbeyRenderer Renderer { get; set; }
 
         public ToolbarItemBaseCollection Items
         {

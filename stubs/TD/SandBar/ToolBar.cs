@@ -35,7 +35,7 @@ namespace TD.SandBar
         {
             _button = new ToolStripButton(Text, Image ?? (Icon != null ? Icon.ToBitmap() : null));
             _button.DisplayStyle = _button.Image != null ? ToolStripItemDisplayStyle.Image : ToolStripItemDisplayStyle.Text;
-            _button.ToolTipText = Text;
+            _button.ToolTipText = ToolTipText;
             _button.Enabled = Enabled;
             _button.Click += (s, e) =>
             {
@@ -55,6 +55,26 @@ namespace TD.SandBar
                 if (_button != null)
                     _button.Enabled = value;
             }
+        }
+
+        /// <summary>The tip of the button (its text where none is set).</summary>
+        public string ToolTipText
+        {
+            get { return _stToolTipText ?? Text; }
+            set
+            {
+                _stToolTipText = value;
+                if (_button != null)
+                    _button.ToolTipText = ToolTipText;
+            }
+        }
+
+        private string _stToolTipText;
+
+        /// <summary>Runs the button's action as picking it does.</summary>
+        public void PerformActivate()
+        {
+            PerformClick();
         }
 
         /// <summary>Runs the button's action as a click does.</summary>
@@ -117,8 +137,12 @@ namespace TD.SandBar
         internal ToolStripItem CreateToolbarItem()
         {
             _label = new ToolStripLabel(Text);
+            if (Font != null)
+                _label.Font = Font;
             return _label;
         }
+
+        public System.Drawing.Font Font { get; set; }
 
         public new string Text
         {

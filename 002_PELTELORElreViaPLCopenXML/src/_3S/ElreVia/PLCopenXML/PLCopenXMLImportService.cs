@@ -172,6 +172,12 @@ namespace PELTELOR.ElreVia.PLCopenXML
                     string stError = string.Format(Resources.ImportError_ContentHeader, ex.Message);
                     reporter.ReportError(stError);
                 }
+                finally
+                {
+                    // The project information taken to modify is written back (it was left open).
+                    if (mo != null)
+                        SystemInstances.ObjectMgr.SetObject(mo, true, null);
+                }
             }
 
             {

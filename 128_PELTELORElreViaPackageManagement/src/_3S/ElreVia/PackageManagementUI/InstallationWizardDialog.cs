@@ -858,7 +858,7 @@ namespace PELTELOR.ElreVia.PackageManagementUI
             this._setupTypePage.Controls.Add(this._completeSetupRadioButton);
             this._setupTypePage.FullPage = false;
             this._setupTypePage.Name = "_setupTypePage";
-            ((PELTELOR.ElreVia.Controls.Controls.TabPage)this._setupTypePage).Selected = false;
+            this._setupTypePage.Selected = false;
             // 
             // _customizedSetupRadioButton
             // 
@@ -890,7 +890,7 @@ namespace PELTELOR.ElreVia.PackageManagementUI
             this._componentSelectionPage.Controls.Add(this._componentTreeView);
             this._componentSelectionPage.FullPage = false;
             this._componentSelectionPage.Name = "_componentSelectionPage";
-            ((PELTELOR.ElreVia.Controls.Controls.TabPage)this._componentSelectionPage).Selected = false;
+            this._componentSelectionPage.Selected = false;
             // 
             // _componentTreeView
             // 
@@ -925,7 +925,7 @@ namespace PELTELOR.ElreVia.PackageManagementUI
             this._targetProfileSelectionPage.Controls.Add(this._targetProfileList);
             this._targetProfileSelectionPage.FullPage = false;
             this._targetProfileSelectionPage.Name = "_targetProfileSelectionPage";
-            ((PELTELOR.ElreVia.Controls.Controls.TabPage)this._targetProfileSelectionPage).Selected = false;
+            this._targetProfileSelectionPage.Selected = false;
             // 
             // _targetProfileList
             // 
@@ -960,7 +960,7 @@ namespace PELTELOR.ElreVia.PackageManagementUI
             this._directoriesPage.Controls.Add(this._directoryList);
             this._directoriesPage.FullPage = false;
             this._directoriesPage.Name = "_directoriesPage";
-            ((PELTELOR.ElreVia.Controls.Controls.TabPage)this._directoriesPage).Selected = false;
+            this._directoriesPage.Selected = false;
             // 
             // _directoryDescriptionLabel
             // 
@@ -1004,7 +1004,7 @@ namespace PELTELOR.ElreVia.PackageManagementUI
             this._progressPage.Controls.Add(this._componentProgressBar);
             this._progressPage.FullPage = false;
             this._progressPage.Name = "_progressPage";
-            ((PELTELOR.ElreVia.Controls.Controls.TabPage)this._progressPage).Selected = false;
+            this._progressPage.Selected = false;
             // 
             // _itemProgressBar
             // 
@@ -1032,7 +1032,7 @@ namespace PELTELOR.ElreVia.PackageManagementUI
             this._setupCancelledPage.Controls.Add(label7);
             this._setupCancelledPage.FullPage = false;
             this._setupCancelledPage.Name = "_setupCancelledPage";
-            ((PELTELOR.ElreVia.Controls.Controls.TabPage)this._setupCancelledPage).Selected = false;
+            this._setupCancelledPage.Selected = false;
             // 
             // _setupCompletedPage
             // 
@@ -1042,7 +1042,7 @@ namespace PELTELOR.ElreVia.PackageManagementUI
             this._setupCompletedPage.Controls.Add(label8);
             this._setupCompletedPage.FullPage = false;
             this._setupCompletedPage.Name = "_setupCompletedPage";
-            ((PELTELOR.ElreVia.Controls.Controls.TabPage)this._setupCompletedPage).Selected = false;
+            this._setupCompletedPage.Selected = false;
             // 
             // _readMeRichTextBox
             // 

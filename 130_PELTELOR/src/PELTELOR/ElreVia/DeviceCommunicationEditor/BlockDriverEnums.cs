@@ -11,7 +11,12 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 		/// </summary>
 		ResolveBlkDrvAddressForPlc = 0x00,
 		ResolveBlkDrvAddressForGateway = 0x01,
-		ResolveBlkDrvAddressDirectly = 0x02
+		ResolveBlkDrvAddressDirectly = 0x02,
+		// The names under which the gateway configuration and the network model pass no flags
+		// (the default network).
+		None = ResolveBlkDrvAddressForPlc,
+		NONE = ResolveBlkDrvAddressForPlc,
+		DefaultNetwork = ResolveBlkDrvAddressForPlc
 	}
 
 	internal enum GatewayInteraction : byte

@@ -186,7 +186,7 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 		/// </summary>
 		void AfterDeviceLogout(object sender, OnlineEventArgs e)
 		{
-			_setActivePathButton.Enabled = (SelectedNetworkNode != null && SelectedNetworkNode is PELTELOR.ElreVia.DeviceObject.DeviceNetworkNode);
+			_setActivePathButton.Enabled = (SelectedNetworkNode != null && SelectedNetworkNode is DeviceNetworkNode);
 		}
 
 		/// <summary>
@@ -990,7 +990,7 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 			stGatewayName = "Gateway-1";
 			IGatewayDriver[] drivers = SystemInstances.OnlineMgr.GetGatewayDrivers();
 
-			List<Guid> selectorTypes = ComponentManager.Singleton.PlugInCache.GetTypesFast(typeof(ICustomGatewaySelector).FullName, (VersionConstraint)null) as List<Guid>;
+			List<Guid> selectorTypes = new List<Guid>(ComponentManager.Singleton.PlugInCache.GetTypesFast(typeof(ICustomGatewaySelector).FullName, (VersionConstraint)null));
 			if (selectorTypes != null && selectorTypes.Count == 1)
 			{
 				ICustomGatewaySelector selector = ComponentManager.Singleton.InstanceFactory.CreateInstance(selectorTypes[0], (VersionConstraint)null) as ICustomGatewaySelector;

@@ -426,7 +426,7 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
                             olDev.Connect();
                             string stVendor = string.Empty;
                             string stDeviceName = string.Empty;
-                            devid = olDev.GetTargetIdent(ref stVendor, ref stDeviceName, ref stNodeName);
+                            devid = olDev.GetTargetIdent(out stVendor, out stDeviceName, out stNodeName);
                             olDev.Disconnect();
 
                             if (devid != null)

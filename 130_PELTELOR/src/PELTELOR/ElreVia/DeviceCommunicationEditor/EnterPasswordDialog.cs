@@ -7,6 +7,7 @@ using PELTELOR.ElreVia.UserManagement;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.OnlineHelp;
 
+using static PELTELOR.ElreVia.Core.SystemInstances;
 namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 {
 	/// <summary>

@@ -15,6 +15,7 @@ using PELTELOR.ElreVia.ApplicationObject;
 using PELTELOR.ElreVia.Utilities;
 using PELTELOR.ElreVia.PlcLogicObject;
 
+using static PELTELOR.ElreVia.Core.SystemInstances;
 namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 {
 	#region ExceptionLogEntryCommonEventHandlers class
@@ -254,7 +255,7 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 			_comcon = SystemInstances.LanguageModelMgr.GetCompileContext(appObjectGuid) as ICompileContext11;
 			if (_comcon == null) return;
 
-			IBreakpoint breakpointOfCrashedPOU = _comcon.FindBreakpointByCodePosition(_area, _areaOffset, true, out _crashedPOU);
+			IBreakpoint breakpointOfCrashedPOU = _comcon.FindBreakpointByCodePosition(_area, _areaOffset, true, ref _crashedPOU);
 
             if (_crashedPOU == null) return;
 

@@ -77,7 +77,7 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
             IGateway[] serverGatewayList = SystemInstances.OnlineMgr.GetGateways();
             IGateway[] customGatewayList = null;
 
-            List<Guid> customGwSelectorGuids = ComponentManager.Singleton.PlugInCache.GetTypesFast(typeof(ICustomGatewaySelector).FullName, null) as List<Guid>;
+            List<Guid> customGwSelectorGuids = new List<Guid>(ComponentManager.Singleton.PlugInCache.GetTypesFast(typeof(ICustomGatewaySelector).FullName, null));
             // A custom selector is used only when exactly one plug-in provides it. If none or
             // several are registered, if it throws, or if it returns null, the server's gateway
             // list is used.
@@ -439,7 +439,7 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
                     // descriptor gets its own dummy node. At a resolved address, a real node makes
                     // this return null, so callers skip caching. A dummy node there is filled in
                     // from the new descriptor instead.
-                    if (devNode != null && !devDesc3.Address.ToString().Equals(Online.AddressMode.UNRESOLVED_ADDRESS))
+                    if (devNode != null && !devDesc3.Address.ToString().Equals(AddressMode.UNRESOLVED_ADDRESS))
                     {
                         if (devNode.IsDummy != true)
                             return null;
@@ -460,7 +460,7 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
                     else
                     {
                         devNode = new DeviceNetworkNode(devDesc3, _lTargetID, _lTargetType, null);
-                        if (devDesc3.Address.ToString().Equals(Online.AddressMode.UNRESOLVED_ADDRESS))
+                        if (devDesc3.Address.ToString().Equals(AddressMode.UNRESOLVED_ADDRESS))
                         {
                             devNode.IsDummy = true;
                         }
@@ -778,7 +778,7 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
                                     {
                                         string stInstallationId = "";
                                         string stTargetId = "";
-                                        onlDev.GetTargetIdent(ref stInstallationId, ref stTargetId, ref stName);
+                                        onlDev.GetTargetIdent(out stInstallationId, out stTargetId, out stName);
 
                                         if (stName != null && stName != string.Empty)
                                             bGotIdent = true;

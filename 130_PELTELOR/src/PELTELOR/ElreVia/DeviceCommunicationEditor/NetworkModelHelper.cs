@@ -11,13 +11,13 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 
 			// Starts at the parent, so a gateway passed in is never returned itself. Returns null
 			// when no ancestor is a gateway.
-			node = node.Parent;
+			node = node.Parent as NetworkNode;
 			while (node != null)
 			{
 				if (node is GatewayNetworkNode)
 					return (GatewayNetworkNode) node;
 				
-				node = node.Parent;
+				node = node.Parent as NetworkNode;
 			}
 			return null;
 		}

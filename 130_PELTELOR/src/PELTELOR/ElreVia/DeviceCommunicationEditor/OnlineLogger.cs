@@ -148,7 +148,7 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
                     foreach (ILoggerEntries log in _entries)
                     {
                     	//Skip markers
-                        if (log.GetSeverity() == (LoggerMsgSeverities)(-1))
+                        if (log.GetSeverity() == (LogSeverity)(-1))
                             continue;
                         if (!changedComponentIds.Contains(log.CmpID))
                             changedComponentIds.Add(log.CmpID);
@@ -467,7 +467,7 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
                     bool LastEntryWasMarker = false;
                     // A marker at index 0 means the newest stored entry is a marker, so a marker
                     // opening this batch is dropped as a duplicate.
-                    if (_entries.Count > 0 && _entries[0].GetSeverity() == (LoggerMsgSeverities)(-1))
+                    if (_entries.Count > 0 && _entries[0].GetSeverity() == (LogSeverity)(-1))
                         LastEntryWasMarker = true;
                     ILoggerEntries latestLogEntry = null;
                     List<ILoggerEntries> removeEntryList = new List<ILoggerEntries>();
@@ -475,7 +475,7 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
                     // Markers never register components and never advance Handle.
                     foreach (ILoggerEntries oEntry in newEntries)
                     {
-                        if (oEntry.GetSeverity() == (LoggerMsgSeverities)(-1))
+                        if (oEntry.GetSeverity() == (LogSeverity)(-1))
                         {
                             if (LastEntryWasMarker == true)
                                 removeEntryList.Add(oEntry);

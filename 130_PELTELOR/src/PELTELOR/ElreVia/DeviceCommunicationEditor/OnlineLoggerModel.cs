@@ -6,6 +6,7 @@ using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Online;
 using PELTELOR.ElreVia.DeviceObject;
 using PELTELOR.ElreVia.Logging;
+using LogSeverity = PELTELOR.ElreVia.Core.Online.LogSeverity;
 using PELTELOR.ElreVia.Utilities;
 
 namespace PELTELOR.ElreVia.DeviceCommunicationEditor
@@ -555,7 +556,7 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 			if (iseverity == -1 && entry.ErrorID == 14u)
 			{
 				ofw = true;
-				iseverity = (int)LoggerSeverity.Warning;
+				iseverity = (int)LogSeverity.Warning;
 			}
 
 			if (iseverity >= _showSeverity.Length && !ofw)

@@ -358,7 +358,7 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
         /// the first one found. An exception, or no logged-in application, yields a new OnlineState
         /// without an application set.
         /// </summary>
-        internal OnlineState OnlineState
+        internal PELTELOR.ElreVia.DeviceEditor.OnlineState OnlineState
         {
             get
             {
@@ -382,7 +382,7 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
                                         {
                                             if (onlineApp.IsLoggedIn)
                                             {
-                                                return new OnlineState() { OnlineApplication = plcSubId };
+                                                return new PELTELOR.ElreVia.DeviceEditor.OnlineState() { OnlineApplication = plcSubId };
                                             }
                                         }
                                     }
@@ -392,7 +392,7 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
                     }
                 }
                 catch { }                
-                return new OnlineState();
+                return new PELTELOR.ElreVia.DeviceEditor.OnlineState();
             }
         }
 

@@ -8,6 +8,7 @@ using PELTELOR.ElreVia.DeviceEditor;
 using PELTELOR.ElreVia.Core.Views;
 using PELTELOR.ElreVia.Controls;
 using PELTELOR.ElreVia.Core.Online.GwClient;
+using PELTELOR.ElreVia.Core.Online;
 
 namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 {

@@ -7,6 +7,7 @@ using PELTELOR.ElreVia.Core.Views;
 using PELTELOR.ElreVia.DeviceEditor;
 using System;
 using System.Drawing;
+using PELTELOR.ElreVia.Core.Online;
 
 namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 {

@@ -97,7 +97,7 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
                         string stPermStatus;	// "xxx", "---" or "+++"
                         // A false result means the group has no entry for this object, which
                         // prints as not defined whatever allow and deny hold.
-                        if (obj.GetPermissions(group.Name, ref allow, ref deny))
+                        if (obj.GetPermissions(group.Name, out allow, out deny))
                         {
                             // Allow is tested before deny, so a permission set in both masks
                             // prints as granted. All bits of the permission must be set for a

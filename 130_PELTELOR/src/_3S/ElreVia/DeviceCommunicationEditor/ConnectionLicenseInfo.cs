@@ -224,7 +224,7 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 						// the transfer reports completion.
 						while (asyncResult.IsCompleted == false)
 						{
-							fileUpload.GetProgress(asyncResult, ref status, ref lBytesTransferred, ref lTotalBytesToTransfer);
+							fileUpload.GetProgress(asyncResult, out status, out lBytesTransferred, out lTotalBytesToTransfer);
 							switch (status)
 							{
 								case DownloadProgress.Initialize:
@@ -432,7 +432,7 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 								{
 									// This is the same delta-based progress reporting as in
 									// ActivateUpdatedContextFile, but for the upload direction.
-									fileDownload.GetProgress(asyncResult, ref status, ref lBytesTransferred, ref lTotalBytesToTransfer);
+									fileDownload.GetProgress(asyncResult, out status, out lBytesTransferred, out lTotalBytesToTransfer);
 									switch (status)
 									{
 										case UploadProgress.Initialize:

@@ -18,6 +18,12 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 	public class RuntimeRFSModel : AbstractTreeTableModel
 	{
         #region constants
+        // The column indices that the runtime file nodes read their cells by (written here: the
+        // nodes name them, the class had lost them; the columns are added in this order).
+        internal const int NAME = 0;
+        internal const int SIZE = 1;
+        internal const int DATEMODIFIED = 2;
+
         /// <summary>
         /// flag for a directory
         /// </summary>

@@ -1150,7 +1150,7 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 
 		private bool UploadFileFromRT(string stPathHost, string stPathRts, IProgressCallback cb, bool bVerboseMode)
 		{
-			IOTransferAsyncResult ar = null;
+			IAsyncResult ar = null;
 
 			try
 			{
@@ -1192,7 +1192,7 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 				if (upload != null)
 					upload.SetHostPath(stPathHost);
 
-				ar = (IOTransferAsyncResult)download.BeginUpload(true, null, null);
+				ar = download.BeginUpload(true, null, null);
 
 				try 
 				{
@@ -1399,7 +1399,7 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 							stPathRts = Path.GetFileName( stPathAndFileNameHost );
 
 						IFileDownload2 download = ( _onlineDevice.CreateFileDownload(stream, stPathRts) as IFileDownload2);
-						IOTransferAsyncResult ar = (IOTransferAsyncResult)download.BeginDownload(true, null, null);
+						IAsyncResult ar = download.BeginDownload(true, null, null);
 						try 
 						{
 							while (!ar.IsCompleted && !bDontDownload)

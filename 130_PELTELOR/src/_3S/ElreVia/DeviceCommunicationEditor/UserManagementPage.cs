@@ -396,14 +396,14 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 				return;
 			}
 
-            if ((node.User.Flags & DeviceUserFlags.SupportsEditUser) != DeviceUserFlags.SupportsEditUser)
+            if ((node.User.Flags & DeviceUserManagementFlags.SupportsEditUser) != DeviceUserManagementFlags.SupportsEditUser)
             {
                 SystemInstances.Engine.MessageService.Error(Strings.EditingUserNotSupported);
                 return;
             }
             // An encrypted user's flag is handed to the dialog, which receives it in the same
             // position as the true passed when adding.
-            bool isCrypted = ((node.User.Flags & DeviceUserFlags.IsCrypted) == DeviceUserFlags.IsCrypted);
+            bool isCrypted = ((node.User.Flags & DeviceUserManagementFlags.IsCrypted) == DeviceUserManagementFlags.IsCrypted);
 
             AddEditUserDialog dialog = new AddEditUserDialog();
             dialog.Initialize(string.Format(Strings.EditUser, node.User.Name), node.User.Name, isCrypted);
@@ -444,7 +444,7 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
             // An owner in an Owner group that may not be empty can be deleted whenever another
             // owner remains, and in that case SupportsDeleteUser is not consulted. With two owners
             // the deletion proceeds; with one it is refused.
-            if (ownerGroup != null && ownerGroup.UserMembers.Contains(node.User.Name) && (ownerGroup.Flags & DeviceGroupFlags.AllowEmpty) != DeviceGroupFlags.AllowEmpty)
+            if (ownerGroup != null && ownerGroup.UserMembers.Contains(node.User.Name) && (ownerGroup.Flags & DeviceUserManagementFlags.AllowEmpty) != DeviceUserManagementFlags.AllowEmpty)
             {
                 // The user is owner.
                 if (ownerGroup.UserMembers.Count == 1)
@@ -454,7 +454,7 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
                     return;
                 }
             }
-            else if ((node.User.Flags & DeviceUserFlags.SupportsDeleteUser) != DeviceUserFlags.SupportsDeleteUser)
+            else if ((node.User.Flags & DeviceUserManagementFlags.SupportsDeleteUser) != DeviceUserManagementFlags.SupportsDeleteUser)
             {
                 SystemInstances.Engine.MessageService.Error(Strings.DeletingUserNotSupported);
                 return;
@@ -549,12 +549,12 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
                 return;
             }
 
-            if ((node.Group.Flags & DeviceGroupFlags.SupportsEditGroup) != DeviceGroupFlags.SupportsEditGroup)
+            if ((node.Group.Flags & DeviceUserManagementFlags.SupportsEditGroup) != DeviceUserManagementFlags.SupportsEditGroup)
             {
                 SystemInstances.Engine.MessageService.Error(Strings.EditingGroupNotSupported);
                 return;
             }
-            bool isLocked = (node.Group.Flags & DeviceGroupFlags.IsLocked) == DeviceGroupFlags.IsLocked;
+            bool isLocked = (node.Group.Flags & DeviceUserManagementFlags.IsLocked) == DeviceUserManagementFlags.IsLocked;
 
             AddEditGroupDialog dialog = new AddEditGroupDialog();
             dialog.Initialize(string.Format(Strings.EditGroup, node.Group.Name), node.Group.Name, isLocked, _userMgmt);
@@ -591,7 +591,7 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
                 return;
             }
 
-            if ((node.Group.Flags & DeviceGroupFlags.SupportsDeleteGroup) != DeviceGroupFlags.SupportsDeleteGroup)
+            if ((node.Group.Flags & DeviceUserManagementFlags.SupportsDeleteGroup) != DeviceUserManagementFlags.SupportsDeleteGroup)
             {
                 SystemInstances.Engine.MessageService.Error(Strings.DeletingGroupNotSupported);
                 return;

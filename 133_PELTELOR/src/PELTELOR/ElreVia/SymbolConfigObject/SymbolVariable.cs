@@ -25,7 +25,7 @@ namespace PELTELOR.ElreVia.SymbolConfigObject
 		int MaxAccessForStorage { get { return (int)_maxAccess; } set { _maxAccess = (SymbolAccess)value; } }
 		SymbolAccess _maxAccess = SymbolAccess.Read | SymbolAccess.Write; // to be backward compatible
 	    
-		[DefaultSerialization("VarType"), StorageVersion("3.3.0.0"), DefaultDuplication(DuplicationMethod.Reference)]
+		[DefaultSerialization("VariableType"), StorageVersion("3.3.0.0"), DefaultDuplication(DuplicationMethod.Reference)]
 		int VarTypeForStorage { get { return (int)_varType; } set { _varType = (PELTELOR.ElreVia.Core.LanguageModel.Operator)value; } }
 		PELTELOR.ElreVia.Core.LanguageModel.Operator _varType;
         

@@ -68,6 +68,9 @@ namespace PELTELOR.ElreVia.SymbolConfigObject
 
         ISymbolConfigSignature[] GetAvailableDatatypeSignatures(bool bCompile);
 
+        /// <summary>The namespace of the symbols of the library.</summary>
+        string[] CalculateNamespace(string stLibraryId);
+
         /// <summary>
         /// Inserts the IecVarAccess library into the library manager of the given object
         /// </summary>

@@ -182,7 +182,7 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor.GatewayConfig {
         /// selected.
         /// </summary>
         ITreeTableNode GetSelectedNode() {
-            SelectedTreeTableViewNodeCollection selectedNodes = this.driverTreeTableView.SelectedNodes;
+            var selectedNodes = this.driverTreeTableView.SelectedNodes;
             if (selectedNodes.Count > 0) {
                 TreeTableViewNode node = selectedNodes[0];
                 ITreeTableNode routerNode = this.driverTreeTableView.GetModelNode(node);

@@ -10,7 +10,12 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor.GatewayConfig
         SubNet,
         SubNetDummy,
         Setting,
-        SettingDummy
+        SettingDummy,
+        // The names of the newer gateway configuration form (GatewayConfigFormEx) for the same nodes,
+        // and its gateway node.
+        MainNetwork = MainNet,
+        MainNetworkDummy = MainNetDummy,
+        Gateway
     }
 
     /// <summary>

@@ -9,6 +9,7 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor.GatewayConfig
     using System.Diagnostics;
 
     using ElreVia.Core;
+    using static PELTELOR.ElreVia.Core.SystemInstances;
     using ElreVia.Core.OnlineHelp;
     using ElreVia.Core.Online;
     using ElreVia.Core.Components;

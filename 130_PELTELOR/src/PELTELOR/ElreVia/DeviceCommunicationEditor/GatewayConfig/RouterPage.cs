@@ -347,7 +347,7 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor.GatewayConfig
         /// </summary>
         ITreeTableNode GetSelectedNode()
         {
-            SelectedTreeTableViewNodeCollection selectedNodes = routerTreeTableView.SelectedNodes;
+            var selectedNodes = routerTreeTableView.SelectedNodes;
             if (selectedNodes.Count > 0)
             {
                 TreeTableViewNode viewNode = selectedNodes[0];

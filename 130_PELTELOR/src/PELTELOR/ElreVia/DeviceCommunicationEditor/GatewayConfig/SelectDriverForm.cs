@@ -110,7 +110,7 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor.GatewayConfig
         /// </summary>
         ITreeTableNode GetSelectedNode()
         {
-            SelectedTreeTableViewNodeCollection selectedNodes = driverTreeTableView.SelectedNodes;
+            var selectedNodes = driverTreeTableView.SelectedNodes;
             if (selectedNodes.Count > 0)
             {
                 TreeTableViewNode viewNode = selectedNodes[0];

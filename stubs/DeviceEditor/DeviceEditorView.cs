@@ -1,0 +1,283 @@
+// Part of the stand-in for the platform: the device editor, the editor view of a device object. Its pages
+// come from the device communication editor factory (found by TypeGuid among the loaded parts) that
+// fits the device best; each page is a tab. It is the frame that those pages read the device from.
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.Online;
+using PELTELOR.ElreVia.Core.Views;
+using PELTELOR.ElreVia.DeviceObject;
+
+namespace PELTELOR.ElreVia.DeviceEditor
+{
+    [TypeGuid("{288c3a0d-9d8b-45fe-b6b2-918c47572824}")]
+    public class DeviceEditorViewFactory : IModelessEditorViewFactory
+    {
+        public string Name
+        {
+            get { return "Device Editor"; }
+        }
+
+        public string Description
+        {
+            get { return "Edits a device and communicates with it"; }
+        }
+
+        public Icon SmallIcon
+        {
+            get { return null; }
+        }
+
+        public Icon LargeIcon
+        {
+            get { return null; }
+        }
+
+        public bool AcceptsObjectType(Type objectType, Type[] embeddedObjectTypes)
+        {
+            return typeof(IDeviceObject).IsAssignableFrom(objectType);
+        }
+
+        public IEditorView Create()
+        {
+            return new DeviceEditorView();
+        }
+    }
+
+    public class DeviceEditorView : UserControl, IEditorView, IDeviceEditorFrame, IEditorFrameBase
+    {
+        private readonly TabControl _tabs = new TabControl();
+        private ICommunicationEditor _communicationEditor;
+        private int _nProjectHandle;
+        private Guid _objectGuid;
+        private IMetaObject _metaObject;
+
+        public DeviceEditorView()
+        {
+            _tabs.Dock = DockStyle.Fill;
+            _tabs.SelectedIndexChanged += (sender, e) => UpdateVisibility();
+            Controls.Add(_tabs);
+            SystemInstances.OnlineMgr.AfterApplicationLogin += OnLoginOrLogout;
+            SystemInstances.OnlineMgr.AfterApplicationLogout += OnLoginOrLogout;
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                SystemInstances.OnlineMgr.AfterApplicationLogin -= OnLoginOrLogout;
+                SystemInstances.OnlineMgr.AfterApplicationLogout -= OnLoginOrLogout;
+            }
+            base.Dispose(disposing);
+        }
+
+        private void OnLoginOrLogout(object sender, OnlineEventArgs e)
+        {
+            OnlineStateChanged?.Invoke(this, EventArgs.Empty);
+        }
+
+        public event EventHandler OnlineStateChanged;
+
+        /// <summary>The communication pages of the device (null where no factory fits it).</summary>
+        public ICommunicationEditor CommunicationEditor
+        {
+            get { return _communicationEditor; }
+        }
+
+        public IDeviceObject GetDeviceObject(bool bToModify)
+        {
+            IMetaObject mo = bToModify ? GetObjectToModify() : GetObjectToRead();
+            return mo == null ? null : mo.Object as IDeviceObject;
+        }
+
+        public IEditor Editor
+        {
+            get { return this; }
+        }
+
+        public IEditorPage GetActiveEditorPage()
+        {
+            TabPage tab = _tabs.SelectedTab;
+            return tab == null ? null : tab.Tag as IEditorPage;
+        }
+
+        /// <summary>The factory with the highest match (0 or more) for the device makes the pages.</summary>
+        private void CreatePages()
+        {
+            IDeviceObject device = GetDeviceObject(false);
+            if (device == null)
+                return;
+            IDeviceCommunicationEditorFactory best = null;
+            int nBest = -1;
+            foreach (Guid guid in ComponentManager.Singleton.PlugInCache.GetTypesFast(typeof(IDeviceCommunicationEditorFactory).FullName, null))
+            {
+                IDeviceCommunicationEditorFactory factory = ComponentManager.Singleton.CreateInstance(guid) as IDeviceCommunicationEditorFactory;
+                int nMatch = factory == null ? -1 : factory.GetMatch(device);
+                if (nMatch > nBest)
+                {
+                    best = factory;
+                    nBest = nMatch;
+                }
+            }
+            if (best == null)
+                return;
+            _communicationEditor = best.Create(device);
+            _communicationEditor.DeviceEditorFrame = this;
+            foreach (IEditorPage page in _communicationEditor.Pages)
+            {
+                TabPage tab = new TabPage(page.PageName) { Tag = page };
+                page.Control.Dock = DockStyle.Fill;
+                tab.Controls.Add(page.Control);
+                _tabs.TabPages.Add(tab);
+            }
+            UpdateVisibility();
+        }
+
+        private void UpdateVisibility()
+        {
+            foreach (TabPage tab in _tabs.TabPages)
+            {
+                IVisibleEditor visible = tab.Tag as IVisibleEditor;
+                if (visible != null)
+                    visible.IsHidden = tab != _tabs.SelectedTab;
+            }
+        }
+
+        #region IEditor
+
+        public Guid ObjectGuid
+        {
+            get { return _objectGuid; }
+        }
+
+        public int ProjectHandle
+        {
+            get { return _nProjectHandle; }
+        }
+
+        public void SetObject(int nProjectHandle, Guid objectGuid)
+        {
+            _nProjectHandle = nProjectHandle;
+            _objectGuid = objectGuid;
+            _metaObject = null;
+        }
+
+        public IMetaObject GetObjectToRead()
+        {
+            if (_metaObject == null && SystemInstances.ObjectMgr.ExistsObject(_nProjectHandle, _objectGuid))
+                _metaObject = SystemInstances.ObjectMgr.GetObjectToRead(_nProjectHandle, _objectGuid);
+            return _metaObject;
+        }
+
+        public IMetaObject GetObjectToModify()
+        {
+            if (_metaObject != null && SystemInstances.ObjectMgr.IsObjectToModify(_metaObject))
+                return _metaObject;
+            _metaObject = SystemInstances.ObjectMgr.GetObjectToModify(_nProjectHandle, _objectGuid);
+            return _metaObject;
+        }
+
+        /// <summary>The pages save into the device object taken for change, which is then stored.</summary>
+        public void Save(bool bCommit)
+        {
+            if (_communicationEditor != null)
+                _communicationEditor.Save(bCommit);
+            if (_metaObject != null && SystemInstances.ObjectMgr.IsObjectToModify(_metaObject))
+            {
+                SystemInstances.ObjectMgr.SetObject(_metaObject, bCommit, this);
+                _metaObject = null;
+            }
+        }
+
+        public void Reload()
+        {
+            _metaObject = null;
+            if (_communicationEditor == null)
+                CreatePages();
+            if (_communicationEditor != null)
+                _communicationEditor.Reload();
+        }
+
+        #endregion
+
+        #region IView, IEditorView
+
+        public Control Control
+        {
+            get { return this; }
+        }
+
+        public Control[] Panes
+        {
+            get { return new Control[] { this }; }
+        }
+
+        public Icon SmallIcon
+        {
+            get { return null; }
+        }
+
+        public Icon LargeIcon
+        {
+            get { return null; }
+        }
+
+        public string Caption
+        {
+            get { IMetaObject mo = GetObjectToRead(); return mo != null ? mo.Name : string.Empty; }
+        }
+
+        public string Description
+        {
+            get { return Caption; }
+        }
+
+        public DockingPosition DefaultDockingPosition
+        {
+            get { return DockingPosition.Document; }
+        }
+
+        public DockingPosition PossibleDockingPositions
+        {
+            get { return DockingPosition.Document; }
+        }
+
+        public bool CanExecuteStandardCommand(Guid commandGuid)
+        {
+            return false;
+        }
+
+        public void ExecuteStandardCommand(Guid commandGuid)
+        {
+        }
+
+        /// <summary>The pages have no text positions.</summary>
+        public void Select(long nPosition, int nLength)
+        {
+        }
+
+        public void Mark(long nPosition, int nLength, object tag)
+        {
+        }
+
+        public void UnmarkAll(object tag)
+        {
+        }
+
+        public void GetSelection(out long nPosition, out int nLength)
+        {
+            nPosition = -1;
+            nLength = 0;
+        }
+
+        public int ComparePositions(long nPosition1, long nPosition2)
+        {
+            return nPosition1.CompareTo(nPosition2);
+        }
+
+        #endregion
+    }
+}

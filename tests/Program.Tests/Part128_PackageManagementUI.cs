@@ -1,0 +1,91 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Commands;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.PackageManagement;
+using PELTELOR.ElreVia.PackageManagementUI;
+using Xunit;
+
+namespace Program.Tests
+{
+    /// <summary>
+    /// Part 128, the package manager's user interface: its command (Tools, batch "installation
+    /// packagemanager") and the installation wizard, which installs a package made by the test
+    /// through the package engine of part 063.
+    /// </summary>
+    public class Part128_PackageManagementUI : IDisposable
+    {
+        private readonly string _stRoot = Path.Combine(Path.GetTempPath(), "Part128_" + Guid.NewGuid().ToString("N"));
+
+        public Part128_PackageManagementUI()
+        {
+            Platform.Start();
+            Directory.CreateDirectory(_stRoot);
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(_stRoot, true);
+        }
+
+        private static IPackageEngine Engine
+        {
+            get { return SystemInstances.Get<IPackageEngine>(); }
+        }
+
+        private static IEnumerable<Control> All(Control control)
+        {
+            return control.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(All(c)));
+        }
+
+        [Fact]
+        public void TheWizardInstallsThePackage()
+        {
+            TestPackage package = new TestPackage(Path.Combine(_stRoot, "pkg")).File("readme.txt", "installed by the wizard", Path.Combine(_stRoot, "target")).WriteManifest();
+            string stFile = package.Pack();
+            IPackage loaded;
+            using (Stream stream = File.OpenRead(stFile))
+                loaded = Engine.LoadCompressedPackage(stream);
+
+            // The wizard of the package UI service, driven as a user would: Next until Finish shows, then Finish.
+            IPackageUIService2 service = (IPackageUIService2)ComponentManager.Singleton.CreateInstance(new Guid("{CCCE94F1-FD8D-433a-8BF5-1FD0EF68DDFD}"));
+            DateTime end = DateTime.Now.AddSeconds(60);
+            using (Timer timer = new Timer { Interval = 100 })
+            {
+                timer.Tick += (s, e) =>
+                {
+                    Form wizard = Application.OpenForms.OfType<InstallationWizardDialog>().FirstOrDefault();
+                    if (wizard == null)
+                        return;
+                    Button finish = All(wizard).OfType<Button>().Single(b => b.Text == "&Finish");
+                    Button next = All(wizard).OfType<Button>().Single(b => b.Text == "&Next >");
+                    if (finish.Visible || DateTime.Now > end)
+                        finish.PerformClick();
+                    else if (next.Visible && next.Enabled)
+                        next.PerformClick();
+                };
+                timer.Start();
+                service.ShowInstallationWizard(null, Engine.CreateContext(loaded), stFile);
+            }
+
+            Assert.Equal("installed by the wizard", File.ReadAllText(Path.Combine(_stRoot, "target", "readme.txt")));
+            Engine.Uninstall(Engine.GetInstalledPackage(package.Id, new Version(package.Version)));
+            Assert.False(File.Exists(Path.Combine(_stRoot, "target", "readme.txt")));
+        }
+
+        [Fact]
+        public void ThePackageManagerIsTheBatchCommandInstallationPackagemanager()
+        {
+            ICommand command = (ICommand)ComponentManager.Singleton.CreateInstance(new Guid("{7D20F8E2-A557-47ff-ABAB-70D417887AC3}"));
+
+            Assert.IsType<PackageManagerCommand>(command);
+            Assert.Equal(new[] { "installation", "packagemanager" }, ((IStandardCommand)command).BatchCommand);
+            // Without a main frame the batch run refuses to open the dialog.
+            Assert.ThrowsAny<Exception>(() => ((IStandardCommand)command).ExecuteBatch(new string[] { "extra" }));
+        }
+    }
+}

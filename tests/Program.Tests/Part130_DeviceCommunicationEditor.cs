@@ -1,0 +1,148 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Commands;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.Online;
+using PELTELOR.ElreVia.Core.Views;
+using PELTELOR.ElreVia.DeviceCommunicationEditor;
+using PELTELOR.ElreVia.DeviceEditor;
+using PELTELOR.ElreVia.DeviceObject;
+using PELTELOR.ElreVia.OnlineManager;
+using Xunit;
+
+namespace Program.Tests
+{
+    // Part 130 DeviceCommunicationEditor: the communication pages of the device editor, opened as a double
+    // click on a device opens them (the frame's default editor view of the device, the stand-in device
+    // editor with the pages of the part's factory), against the stand-in device of stubs/native/GWClient.c.
+    public class Part130_DeviceCommunicationEditor : IDisposable
+    {
+        private static readonly Guid GUID_ADDDEVICE = new Guid("{B3FFC7BE-394A-4e9c-8E85-2FE445849EF6}");
+
+        private readonly string _stFolder = Path.Combine(Path.GetTempPath(), "p130_" + Guid.NewGuid().ToString("N"));
+        private readonly IProject _project;
+        private readonly MessageRecorder _messages = new MessageRecorder();
+        private readonly IMessageService _originalMessages;
+        private readonly IGateway _gateway;
+        private MainFrame _frame;
+
+        public Part130_DeviceCommunicationEditor()
+        {
+            Platform.Start();
+            Directory.CreateDirectory(_stFolder);
+            IDeviceRepository repository = (IDeviceRepository)SystemInstances.Get(typeof(IDeviceRepository).FullName);
+            repository.ImportDevice(Path.Combine(Platform.BinFolder, "Data", "Devices", "TestPlc.devdesc.xml"), null);
+            _project = SystemInstances.Engine.Projects.CreateProject(_stFolder, "Com", ProjectAttributes.Primary);
+            _originalMessages = SystemInstances.Engine.MessageService;
+            ((IEngine2)SystemInstances.Engine).SetMessageService(_messages);
+            // Only this gateway, so the page's wizard scans it.
+            foreach (IGateway gateway in SystemInstances.OnlineMgr.GetGateways())
+                SystemInstances.OnlineMgr.RemoveGateway(gateway.GatewayGuid);
+            IGatewayDriver driver = SystemInstances.OnlineMgr.GetGatewayDrivers()[0];
+            _gateway = SystemInstances.OnlineMgr.AddGateway("Gateway-130", driver.DriverGuid, driver.CreateParams());
+        }
+
+        public void Dispose()
+        {
+            if (_frame != null)
+            {
+                SystemInstances.Engine.Frame = null;
+                _frame.Dispose();
+            }
+            ((IEngine2)SystemInstances.Engine).SetMessageService(_originalMessages);
+            foreach (IProject project in SystemInstances.Engine.Projects.Projects)
+                project.Close();
+            SystemInstances.OnlineMgr.RemoveGateway(_gateway.GatewayGuid);
+            Directory.Delete(_stFolder, true);
+        }
+
+        private Guid AddPlc()
+        {
+            ((ICommandManager2)SystemInstances.Engine.CommandManager).ExecuteCommand(GUID_ADDDEVICE,
+                _project.Handle.ToString(), Guid.Empty.ToString(), "-1", "4096", "1000 0001", "1.0.0.0", "PLC");
+            return SystemInstances.ObjectMgr.GetAllObjects(_project.Handle, "PLC").Single();
+        }
+
+        /// <summary>Opens the device's default editor in a shown main window.</summary>
+        private DeviceCommunicationEditor Open(Guid device)
+        {
+            _frame = new MainFrame();
+            SystemInstances.Engine.Frame = _frame;
+            _frame.Show();
+            DeviceEditorView view = Assert.IsType<DeviceEditorView>(_frame.OpenEditorView(SystemInstances.ObjectMgr.GetMetaObjectStub(_project.Handle, device), Guid.Empty, null));
+            Pump(() => false, 300);
+            return Assert.IsType<DeviceCommunicationEditor>(view.CommunicationEditor);
+        }
+
+        private static void Pump(Func<bool> done, int nMilliseconds)
+        {
+            Stopwatch watch = Stopwatch.StartNew();
+            while (!done() && watch.ElapsedMilliseconds < nMilliseconds)
+            {
+                Application.DoEvents();
+                Thread.Sleep(20);
+            }
+        }
+
+        private IDeviceObject Device(Guid guid)
+        {
+            return (IDeviceObject)SystemInstances.ObjectMgr.GetObjectToRead(_project.Handle, guid).Object;
+        }
+
+        [Fact]
+        public void CommunicationPageScansListsTheStandInDeviceAndSetsTheActivePath()
+        {
+            Guid plc = AddPlc();
+            CommunicationPage page = Open(plc).ClassicComPage;
+            Assert.NotNull(page);
+
+            page.TriggerActivePathWizard();
+            Pump(() => Device(plc).CommunicationSettings.Address != null, 5000);
+
+            Assert.True(_messages.Errors.Count == 0, string.Join("\n", _messages.Errors));
+            NetworkModel model = (NetworkModel)typeof(CommunicationPage).GetField("_networkModel", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(page);
+            Assert.NotNull(model.FindDevice(_gateway.GatewayGuid, _gateway.Driver.CreateDeviceAddress("0001")));
+            ICommunicationSettings settings = Device(plc).CommunicationSettings;
+            Assert.Equal(_gateway.GatewayGuid, settings.Gateway);
+            Assert.Equal("0001", settings.Address.ToString());
+        }
+
+        [Fact]
+        public void ApplicationsPageListsTheApplicationOnTheDeviceAndRemovesIt()
+        {
+            Guid plc = AddPlc();
+            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_project.Handle, plc);
+            ((IDeviceObject)mo.Object).CommunicationSettings.Gateway = _gateway.GatewayGuid;
+            ((IDeviceObject)mo.Object).CommunicationSettings.Address = _gateway.Driver.CreateDeviceAddress("0001");
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+            // An application on the device, as a download creates it.
+            OnlineDevice device = (OnlineDevice)(SystemInstances.OnlineMgr.GetOnlineDevice(plc) ?? SystemInstances.OnlineMgr.CreateOnlineDevice(plc));
+            device.Connect();
+            ITaggedServiceWriter create = device.CreateService(2, 3);
+            IDataNodeWriter name = create.AddComplexTag(0x81).AddDataTag(16, ContentAlignment.Align42);
+            name.Write("Application", System.Text.Encoding.ASCII);
+            name.AlignWithFillByte(0);
+            device.ExecuteService(create);
+            device.Disconnect();
+
+            ApplicationsPage page = Open(plc).ApplicationsPage;
+            MethodInfo refresh = typeof(ApplicationsPage).GetMethod("RefreshList", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+            PropertyInfo existing = typeof(ApplicationsPage).GetProperty("ExistingApplications", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+            refresh.Invoke(page, null);
+            Assert.Equal(new[] { "Application" }, (string[])existing.GetValue(page, null));
+
+            page.RemoveAllApplications();
+            refresh.Invoke(page, null);
+            Assert.Empty((string[])existing.GetValue(page, null));
+            device.Connect();
+            Assert.Empty(((IOnlineDevice3)device).ReadApplicationList());
+            device.Disconnect();
+        }
+    }
+}

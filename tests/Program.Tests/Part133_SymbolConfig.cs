@@ -1,0 +1,161 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using PELTELOR.ElreVia.Controls.Controls;
+using System.Xml;
+using System.Xml.Linq;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Commands;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.Views;
+using PELTELOR.ElreVia.DeviceObject;
+using PELTELOR.ElreVia.SymbolConfigObject;
+using Xunit;
+
+namespace Program.Tests
+{
+    // Part 133 SymbolConfigObject: the Symbol Configuration under an application; at code generation it
+    // writes the symbol file <project>.<device>.<application>.xml with the variables ticked in it.
+    public class Part133_SymbolConfig : IDisposable
+    {
+        public static readonly Guid SymbolConfigFactory = new Guid("{BCD53C37-9588-42a6-9D92-7D9189AC9595}");
+
+        static readonly Guid AddDevice = new Guid("{B3FFC7BE-394A-4e9c-8E85-2FE445849EF6}");
+
+        readonly string _stFolder = Path.Combine(Path.GetTempPath(), "symbols_" + Guid.NewGuid().ToString("N"));
+        readonly IProject _project;
+        readonly Guid _application;
+
+        /// <summary>A project with a PLC whose description has the symbol configuration generated within the
+        /// application (not as an application of its own).</summary>
+        public Part133_SymbolConfig()
+        {
+            Platform.Start();
+            Directory.CreateDirectory(_stFolder);
+            XmlDocument doc = new XmlDocument();
+            doc.Load(Path.Combine(Platform.BinFolder, "Data", "Devices", "TestPlc.devdesc.xml"));
+            doc.SelectSingleNode("//DeviceIdentification/Id").InnerText = "1000 0133";
+            XmlDocumentFragment fragment = doc.CreateDocumentFragment();
+            fragment.InnerXml = "<section name='symbolconfiguration'><setting name='generate_as_separate_application' type='boolean'>false</setting></section>";
+            doc.SelectSingleNode("//TargetSettings").AppendChild(fragment);
+            string stFile = Path.Combine(_stFolder, "SymbolPlc.devdesc.xml");
+            doc.Save(stFile);
+            ((IDeviceRepository)SystemInstances.Get(typeof(IDeviceRepository).FullName)).ImportDevice(stFile, null);
+            _project = SystemInstances.Engine.Projects.CreateProject(_stFolder, "Objects", ProjectAttributes.Primary);
+            ((ICommandManager2)SystemInstances.Engine.CommandManager).ExecuteCommand(AddDevice,
+                _project.Handle.ToString(), Guid.Empty.ToString(), "-1", "4096", "1000 0133", "1.0.0.0", "PLC");
+            _application = SystemInstances.ObjectMgr.GetAllObjects(_project.Handle, "Application").Single();
+        }
+
+        public void Dispose()
+        {
+            foreach (IProject project in SystemInstances.Engine.Projects.Projects)
+                project.Close();
+            Directory.Delete(_stFolder, true);
+        }
+
+        /// <summary>Adds the object as Add Object does.</summary>
+        public static Guid AddObject(IProject project, Guid factoryGuid, Guid parent, string stName)
+        {
+            IObjectFactory factory = (IObjectFactory)ComponentManager.Singleton.CreateInstance(factoryGuid);
+            Guid guid = SystemInstances.ObjectMgr.AddObject(project.Handle, parent, Guid.NewGuid(), factory.Create(new string[0]), stName, -1);
+            factory.ObjectCreated(project.Handle, guid);
+            return guid;
+        }
+
+        /// <summary>A GVL under the application with two variables.</summary>
+        public static Guid AddGvl(IProject project, Guid application)
+        {
+            Guid gvl = AddObject(project, Part109_GVLObject.GvlFactory, application, "GVL");
+            Part109_GVLObject.SetText(project, gvl, "VAR_GLOBAL\r\n\tg_nSpeed : INT;\r\n\tg_bRunning : BOOL;\r\nEND_VAR");
+            return gvl;
+        }
+
+        [Fact]
+        public void AGvlVariableTickedReadWriteIsInTheSymbolFileAfterGenerateCode()
+        {
+            Guid gvl = AddGvl(_project, _application);
+            Guid symbols = AddObject(_project, SymbolConfigFactory, _application, "Symbols");
+            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_project.Handle, symbols);
+            ISymbolConfigObject config = (ISymbolConfigObject)mo.Object;
+            ISymbolConfigSignature signature = config.CreateSignature("GVL", string.Empty, gvl);
+            signature.Variables.Add(signature.CreateVariable("g_nSpeed", "INT", SymbolAccess.ReadWrite, SymbolAccess.ReadWrite, Operator.Action));
+            config.SelectedSignatures.Add(signature);
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+
+            Assert.True(SystemInstances.LanguageModelMgr.GenerateCode(_application, false, false));
+
+            string stFile = Path.Combine(Path.GetDirectoryName(_project.Path), "Objects.PLC.Application.xml");
+            XElement[] nodes = XDocument.Load(stFile).Descendants().Where(e => e.Attribute("name") != null).ToArray();
+            XElement speed = nodes.Single(e => (string)e.Attribute("name") == "g_nSpeed");
+            Assert.Equal("ReadWrite", (string)speed.Attribute("access"));
+            Assert.DoesNotContain(nodes, e => (string)e.Attribute("name") == "g_bRunning");
+        }
+
+        [Fact]
+        public void AddObjectOffersOneSymbolConfigurationUnderTheApplication()
+        {
+            var devices = SystemInstances.ObjectMgr.GetStructuredView(_project.Handle, new Guid("{D9B2B2CC-EA99-4c3b-AA42-1E5C49E65B84}"));
+            _project.SelectedSVNodes = new[] { devices.GetNode(_application) };
+            IListCommand addObject = (IListCommand)ComponentManager.Singleton.CreateInstance(new Guid("{A960311A-5FD0-4db6-8368-BD1CAF82E967}"));
+            Assert.Contains("Symbol Configuration...", addObject.Subcommands);
+
+            AddObject(_project, SymbolConfigFactory, _application, "Symbols");
+
+            Assert.DoesNotContain("Symbol Configuration...", addObject.Subcommands);
+        }
+
+        [Fact]
+        public void TheEditorListsTheVariablesOfTheApplication()
+        {
+            AddGvl(_project, _application);
+            Guid symbols = AddObject(_project, SymbolConfigFactory, _application, "Symbols");
+            Assert.True(SystemInstances.LanguageModelMgr.GenerateCode(_application, false, false));
+            MainFrame frame = new MainFrame();
+            SystemInstances.Engine.Frame = frame;
+            frame.Show();
+            IEditorView view = frame.OpenEditorView(SystemInstances.ObjectMgr.GetMetaObjectStub(_project.Handle, symbols), Guid.Empty, null);
+            try
+            {
+                Assert.Equal("SymbolConfigEditor", view.GetType().Name);
+                Field<ToolStripMenuItem>(view, "_showUnconfiguredFromProjectToolStripButton").Checked = true;
+                EditorFrame.Pump();
+
+                string[] names = Names(Field<TreeTableView>(view, "_treeTableView").Model.Sentinel).ToArray();
+                Assert.Contains("GVL", names);
+                Assert.Contains("g_nSpeed", names);
+                Assert.Contains("g_bRunning", names);
+            }
+            finally
+            {
+                frame.CloseView(view);
+                SystemInstances.Engine.Frame = null;
+                frame.Dispose();
+            }
+        }
+
+        static T Field<T>(object owner, string stName)
+        {
+            return (T)owner.GetType().GetField(stName, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
+        }
+
+        /// <summary>The names of the nodes below the node (the editor's nodes keep them in their field Name).</summary>
+        static System.Collections.Generic.IEnumerable<string> Names(ITreeTableNode node)
+        {
+            for (int i = 0; i < node.ChildCount; i++)
+            {
+                ITreeTableNode child = node.GetChild(i);
+                FieldInfo name = child.GetType().GetField("Name", BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.FlattenHierarchy);
+                for (Type t = child.GetType(); name == null && t != null; t = t.BaseType)
+                    name = t.GetField("Name", BindingFlags.NonPublic | BindingFlags.Instance);
+                yield return (string)name.GetValue(child);
+                foreach (string stName in Names(child))
+                    yield return stName;
+            }
+        }
+    }
+}
