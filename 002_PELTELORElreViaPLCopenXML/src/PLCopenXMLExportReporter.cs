@@ -21,13 +21,13 @@ namespace PELTELOR.ElreVia.PLCopenXML
 
         public void ReportError(int nProjectHandle, Guid objectGuid, string stMessage)
         {
-            var m = new PLCopenXMLExportMessage(nProjectHandle, objectGuid, stMessage, Severity.ERROR);
+            var m = new PLCopenXMLExportMessage(nProjectHandle, objectGuid, stMessage, Severity.Error);
             SystemInstances.MessageStorage.AddMessage(MESSAGE_CATEGORY, m);
         }
 
         public void ReportWarning(int nProjectHandle, Guid objectGuid, string stMessage)
         {
-            var m = new PLCopenXMLExportMessage(nProjectHandle, objectGuid, stMessage, Severity.WARNING);
+            var m = new PLCopenXMLExportMessage(nProjectHandle, objectGuid, stMessage, Severity.Warning);
             SystemInstances.MessageStorage.AddMessage(MESSAGE_CATEGORY, m);
         }
     }

@@ -28,13 +28,13 @@ namespace PELTELOR.ElreVia.PLCopenXML
 
         public void ReportError(string stMessage)
         {
-            var m = new PLCopenXMLImportMessage(stMessage, Severity.ERROR);
+            var m = new PLCopenXMLImportMessage(stMessage, Severity.Error);
             SystemInstances.MessageStorage.AddMessage(MESSAGE_CATEGORY, m);
         }
 
         public void ReportWarning(string stMessage)
         {
-            var m = new PLCopenXMLImportMessage(stMessage, Severity.WARNING);
+            var m = new PLCopenXMLImportMessage(stMessage, Severity.Warning);
             SystemInstances.MessageStorage.AddMessage(MESSAGE_CATEGORY, m);
         }
 
@@ -90,7 +90,7 @@ namespace PELTELOR.ElreVia.PLCopenXML
         {
             string stObject = SystemInstances.ObjectMgr.GetFullName(nProjectHandle, objectGuid);
             string stMessage = String.Format(Properties.Resources.ReportAdded, stObject);
-            var m = new PLCopenXMLImportMessage(stMessage, Severity.INFO);
+            var m = new PLCopenXMLImportMessage(stMessage, Severity.Info);
             SystemInstances.MessageStorage.AddMessage(MESSAGE_CATEGORY, m);
 
             // The callback may be null. Progress is advanced only when one was given.
@@ -102,7 +102,7 @@ namespace PELTELOR.ElreVia.PLCopenXML
         {
             string stObject = SystemInstances.ObjectMgr.GetFullName(nProjectHandle, objectGuid);
             string stMessage = String.Format(Properties.Resources.ReportReplaced, stObject);
-            var m = new PLCopenXMLImportMessage(stMessage, Severity.INFO);
+            var m = new PLCopenXMLImportMessage(stMessage, Severity.Info);
             SystemInstances.MessageStorage.AddMessage(MESSAGE_CATEGORY, m);
 
             if (_callback != null)
@@ -116,7 +116,7 @@ namespace PELTELOR.ElreVia.PLCopenXML
         public void ReportSkipped(string stObjectName)
         {
             string stMessage = String.Format(Properties.Resources.ReportSkipped, stObjectName);
-            var m = new PLCopenXMLImportMessage(stMessage, Severity.INFO);
+            var m = new PLCopenXMLImportMessage(stMessage, Severity.Info);
             SystemInstances.MessageStorage.AddMessage(MESSAGE_CATEGORY, m);
 
             if (_callback != null)

@@ -15,7 +15,7 @@ using PELTELOR.ElreVia.Core.Objects;
 namespace PELTELOR.ElreVia.DeviceObject
 {
     [TypeGuid("{7e6b5428-8cb7-4e4e-a0b1-3261c4e6d874}")]
-    public class DeviceObject : GenericObject2, IDeviceObject8, IObject2, IOrderedSubObjects2
+    public class DeviceObject : GenericObject2, IDeviceObject12, IObject2, IOrderedSubObjects2
     {
         /// <summary>The namespace of the device names: devices under one parent have different names.</summary>
         private static readonly Guid NAMESPACE = new Guid("{d3757f30-8011-4e06-997f-79ca1a7febe9}");
@@ -50,6 +50,11 @@ namespace PELTELOR.ElreVia.DeviceObject
 
         [DefaultSerialization("UserManagement")]
         private string _stUserManagement;
+
+        public void UpdateScanInformation(IScanInformation scanInformation)
+        {
+            _communication.UpdateScanInformation(scanInformation);
+        }
 
         [DefaultSerialization("RightsManagement")]
         private string _stRightsManagement;

@@ -84,3 +84,14 @@ int ShowWindow(unsigned long hwnd, int cmd_show)
     (void)cmd_show;
     return 0;
 }
+
+/* Sends a window message (the cue text of a combo box, part 130): Mono's windows take no Win32 messages
+ * from here, so nothing is done and 0 is the result. */
+long SendMessage(unsigned long hwnd, int msg, long wp, const void *lp)
+{
+    (void)hwnd;
+    (void)msg;
+    (void)wp;
+    (void)lp;
+    return 0;
+}

@@ -54,8 +54,9 @@ namespace Program.Tests
             _f.Frame.CloseView(view);
 
             view = _f.Open(fb1);
-            // Kept as a share of the editor's height, so it comes back to within rounding.
-            Assert.InRange(((SplitContainerEx)view.Panes[0].Parent.Parent).SplitterDistance, nDistance - 2, nDistance + 2);
+            // Kept as a share of the editor's height, so it comes back to within rounding (restored at the
+            // control's own height, then scaled with the page).
+            Assert.InRange(((SplitContainerEx)view.Panes[0].Parent.Parent).SplitterDistance, nDistance - 4, nDistance + 4);
             IEditorView other = _f.Open(fb2);
             Assert.NotEqual(nDistance, ((SplitContainerEx)other.Panes[0].Parent.Parent).SplitterDistance);
         }

@@ -208,7 +208,7 @@ namespace Program.Tests
             using (IRecipeDefinitionOnlineAccess access = ((IRecipeDefinitionObject2)SystemInstances.ObjectMgr.GetObjectToRead(_p.Project.Handle, definition).Object).CreateOnlineAccess())
                 access.ReadToRecipe("R1", 2000, null);
 
-            Assert.True(false, string.Join("|", _messages.Errors) + "#" + string.Join(",", Values(definition)));
+            Assert.True(false, string.Join("|", _messages.Errors) + "#" + string.Join(",", Values(definition)) + "#" + SystemInstances.OnlineMgr.GetApplication(_p.Application).IsLoggedIn + "#" + string.Join("|", SystemInstances.MessageStorage.Categories.SelectMany(c => SystemInstances.MessageStorage.GetMessages(c)).Select(m => m.Text)));
             Assert.Equal(new[] { "12", "2.5" }, Values(definition));
         }
     }

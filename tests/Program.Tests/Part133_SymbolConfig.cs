@@ -99,14 +99,18 @@ namespace Program.Tests
         [Fact]
         public void AddObjectOffersOneSymbolConfigurationUnderTheApplication()
         {
-            var devices = SystemInstances.ObjectMgr.GetStructuredView(_project.Handle, new Guid("{D9B2B2CC-EA99-4c3b-AA42-1E5C49E65B84}"));
-            _project.SelectedSVNodes = new[] { devices.GetNode(_application) };
-            IListCommand addObject = (IListCommand)ComponentManager.Singleton.CreateInstance(new Guid("{A960311A-5FD0-4db6-8368-BD1CAF82E967}"));
-            Assert.Contains("Symbol Configuration...", addObject.Subcommands);
+            Assert.Contains("Symbol Configuration...", AddObjectEntries());
 
             AddObject(_project, SymbolConfigFactory, _application, "Symbols");
 
-            Assert.DoesNotContain("Symbol Configuration...", addObject.Subcommands);
+            Assert.DoesNotContain("Symbol Configuration...", AddObjectEntries());
+        }
+
+        /// <summary>The entries of Add Object with the application selected, as its menu lists them.</summary>
+        string[] AddObjectEntries()
+        {
+            _project.SelectedSVNodes = new[] { SystemInstances.ObjectMgr.GetStructuredView(_project.Handle, new Guid("{D9B2B2CC-EA99-4c3b-AA42-1E5C49E65B84}")).GetNode(_application) };
+            return ((IListCommand)ComponentManager.Singleton.CreateInstance(new Guid("{A960311A-5FD0-4db6-8368-BD1CAF82E967}"))).Subcommands;
         }
 
         [Fact]

@@ -62,6 +62,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         Semicolon = 1002
     }
 
+    /// <summary>The TypeGuid lets the archive store an operator (the call type of a network box).</summary>
+    [PELTELOR.ElreVia.Core.Components.TypeGuid("{cf99c103-97c5-4cbd-a1cf-068cfea845cd}")]
     public enum Operator
     {
         UnknownOrEmpty,

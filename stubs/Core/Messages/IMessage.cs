@@ -18,10 +18,7 @@ namespace PELTELOR.ElreVia.Core.Messages
         Info = 0x08,
         Information = Info,
         Message = Info,
-        Text = 0x10,
-        ERROR = Error,
-        WARNING = Warning,
-        INFO = Info
+        Text = 0x10
     }
 
     public interface IMessage
