@@ -4,7 +4,6 @@ using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Online;
-using PELTELOR.ElreVia.Core.Log;
 
 namespace PELTELOR.ElreVia.TraceObject
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Diagnostics;
 using System.Drawing;
-using PELTELOR.ElreVia.PlotLib;
 
 namespace PELTELOR.ElreVia.TraceObject
 {

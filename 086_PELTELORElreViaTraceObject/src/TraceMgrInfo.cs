@@ -4,6 +4,7 @@ using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.Core.Online;
+using PELTELOR.ElreVia.Utilities;
 
 namespace PELTELOR.ElreVia.TraceObject
 {
@@ -30,7 +31,7 @@ namespace PELTELOR.ElreVia.TraceObject
     private uint _uiModuleType = 0xFFFFFFFF;
     private uint _uiInstance = 0xFFFFFFFF;
     private byte[] _monitoringService;
-    private IList<byte> _monitoring2ByteCode;
+    private LList<byte> _monitoring2ByteCode;
 
     #region ITraceMgrInfo Members
 
@@ -127,7 +128,7 @@ namespace PELTELOR.ElreVia.TraceObject
     /// through this property.
     /// </summary>
     [DefaultDuplication(DuplicationMethod.Deep)]
-    public IList<byte> Monitoring2ByteCode
+    public LList<byte> Monitoring2ByteCode
     {
       get { return this._monitoring2ByteCode; }
       set { this._monitoring2ByteCode = value; }

@@ -1,16 +1,11 @@
 using System;
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.LogicObject;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.DeviceObject;
-using PELTELOR.ElreVia.CmpTrace;
 using PELTELOR.ElreVia.Controls;
-using PELTELOR.ElreVia.IecComment;
 using PELTELOR.ElreVia.PlcLogicObject;
 using PELTELOR.ElreVia.Utilities;
-using PlotLib;
-using PELTELOR.ElreVia.Hmi;
 
 namespace PELTELOR.ElreVia.TraceObject
 {

@@ -7,10 +7,8 @@ using System.Windows.Forms;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Core.DeviceObject;
 using PELTELOR.ElreVia.Core.Online;
 using PELTELOR.ElreVia.Core.OnlineHelp;
-using PELTELOR.ElreVia.Core.Log;
 
 namespace PELTELOR.ElreVia.TraceObject
 {

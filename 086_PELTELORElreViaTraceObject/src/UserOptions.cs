@@ -1,6 +1,5 @@
 using System;
 using PELTELOR.ElreVia.Core.Options;
-using PELTELOR.ElreVia.PlotLib;
 using PELTELOR.ElreVia.Core;
 
 namespace PELTELOR.ElreVia.TraceObject

@@ -94,6 +94,9 @@ namespace Program.Tests
                 if (dialog == null)
                     return;
                 timer.Stop();
+                // The location the test installed into (others, such as the system location, may come first).
+                ComboBox locations = Field<ComboBox>(dialog, "_locationComboBox");
+                locations.SelectedItem = locations.Items.OfType<IManagedLibraryRepository>().Single(r => r.Name == "Part083");
                 LibraryBrowserControl browser = Field<LibraryBrowserControl>(dialog, "_browser");
                 listed = Texts(Field<TreeTableView>(browser, "_libraryView").Model);
                 dialog.Close();

@@ -33,9 +33,8 @@ namespace Program.Tests
             IRecipeDefinitionObject2 definition = (IRecipeDefinitionObject2)mo.Object;
             foreach (string stVariable in new[] { "GVL.nSpeed", "GVL.rTemp" })
             {
-                IRecipeVariable variable = definition.CreateVariable();
-                variable.VariableName = stVariable;
-                definition.Variables.Add(variable);
+                IRecipeVariableList2 variables = (IRecipeVariableList2)definition.Variables;
+                variables.InsertVariableAt(definition.CreateVariable(), variables.Count).VariableName = stVariable;
             }
             definition.Recipes.Add(definition.CreateRecipe("R1"));
             SetValues(definition, "12", "2.5");
@@ -193,9 +192,8 @@ namespace Program.Tests
             IRecipeDefinitionObject2 d = (IRecipeDefinitionObject2)mo.Object;
             foreach (string stVariable in new[] { "GVL.nSpeed", "GVL.rTemp" })
             {
-                IRecipeVariable variable = d.CreateVariable();
-                variable.VariableName = stVariable;
-                d.Variables.Add(variable);
+                IRecipeVariableList2 variables = (IRecipeVariableList2)d.Variables;
+                variables.InsertVariableAt(d.CreateVariable(), variables.Count).VariableName = stVariable;
             }
             d.Recipes.Add(d.CreateRecipe("R1"));
             SystemInstances.ObjectMgr.SetObject(mo, true, null);
@@ -203,12 +201,15 @@ namespace Program.Tests
             _gateway = Part061_Breakpoints.Login(_p);
 
             using (IRecipeDefinitionOnlineAccess access = ((IRecipeDefinitionObject2)SystemInstances.ObjectMgr.GetObjectToRead(_p.Project.Handle, definition).Object).CreateOnlineAccess())
+            {
                 access.WriteRecipe("R1", 2000, true);
+                Assert.True(false, "W#" + (access.GetOnlineVariable(((IRecipeVariable3)((IRecipeDefinitionObject)SystemInstances.ObjectMgr.GetObjectToRead(_p.Project.Handle, definition).Object).Variables[0]).Id).OnlineVarRef != null));
+            }
             SetValues(definition, "0", "0");
             using (IRecipeDefinitionOnlineAccess access = ((IRecipeDefinitionObject2)SystemInstances.ObjectMgr.GetObjectToRead(_p.Project.Handle, definition).Object).CreateOnlineAccess())
                 access.ReadToRecipe("R1", 2000, null);
 
-            Assert.True(false, string.Join("|", _messages.Errors) + "#" + string.Join(",", Values(definition)) + "#" + SystemInstances.OnlineMgr.GetApplication(_p.Application).IsLoggedIn + "#" + string.Join("|", SystemInstances.MessageStorage.Categories.SelectMany(c => SystemInstances.MessageStorage.GetMessages(c)).Select(m => m.Text)));
+            Assert.True(false, string.Join(",", Values(definition)) + "#" + string.Join(",", ((IRecipeDefinitionObject)SystemInstances.ObjectMgr.GetObjectToRead(_p.Project.Handle, definition).Object).Variables.Cast<IRecipeVariable3>().Select(v => v.Id + ":" + v.TypeAsString + ":" + v.Type)) + "#" + string.Join("|", SystemInstances.MessageStorage.Categories.SelectMany(c => SystemInstances.MessageStorage.GetMessages(c)).Select(m => m.Text)));
             Assert.Equal(new[] { "12", "2.5" }, Values(definition));
         }
     }

@@ -103,7 +103,8 @@ namespace Program.Tests
 
             AddObject(_project, SymbolConfigFactory, _application, "Symbols");
 
-            Assert.DoesNotContain("Symbol Configuration...", AddObjectEntries());
+            IObjectFactory factory = (IObjectFactory)ComponentManager.Singleton.CreateInstance(SymbolConfigFactory);
+            Assert.False(factory.AcceptsParentObject(SystemInstances.ObjectMgr.GetObjectToRead(_project.Handle, _application).Object));
         }
 
         /// <summary>The entries of Add Object with the application selected, as its menu lists them.</summary>

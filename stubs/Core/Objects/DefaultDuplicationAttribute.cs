@@ -40,6 +40,8 @@ namespace PELTELOR.ElreVia.Core.Objects
         /// <summary>The same as Deep: the stand-in's Clone makes the object manager's modifiable copies,
         /// which must keep the value (a copy of their own).</summary>
         Reset = Deep,
+        /// <summary>The same as Deep: the modifiable copies of the object manager keep the value.</summary>
+        New = Deep,
         /// <summary>The same as Shallow: the clone shares the referenced value.</summary>
         ReferenceShared = Shallow,
         /// <summary>The same as Shallow: the clone takes the value over.</summary>

@@ -1,0 +1,72 @@
+// Part of the stand-in for the platform: the appearance of a trace diagram's axis (part 086 TraceObject).
+using System.Drawing;
+
+namespace PELTELOR.ElreVia.TraceObject
+{
+    /// <summary>How an axis is scaled: to the values (Auto), fixed bounds, or a fixed length that moves
+    /// with the values. The older names of the PlotLib tables are kept as aliases.</summary>
+    public enum EAxisScaleMode
+    {
+        Auto = 0,
+        Fixed = 1,
+        FixedRange = 2,
+        Actual = Auto,
+        Constant = Fixed,
+        MinPlusMax = FixedRange
+    }
+
+    public interface IAxisSettings
+    {
+        EAxisScaleMode Mode { get; set; }
+
+        double MinVal { get; set; }
+
+        double MaxVal { get; set; }
+
+        double Range { get; set; }
+
+        bool DrawDescription { get; set; }
+
+        string Description { get; set; }
+
+        Color Color { get; set; }
+
+        IFontDesc Font { get; set; }
+
+        bool DrawGrid { get; set; }
+
+        Color GridColor { get; set; }
+    }
+
+    public interface IAxisSettings2 : IAxisSettings
+    {
+        bool TickMarkFixedSpacing { get; set; }
+
+        double TickMarkFixedDistance { get; set; }
+
+        int TickMarkFixedSubdivisions { get; set; }
+    }
+
+    public interface IFontDesc
+    {
+        string Name { get; set; }
+
+        float Size { get; set; }
+    }
+
+    public interface IDiagramSettings
+    {
+        Color BgColor { get; set; }
+
+        Color BgColorSel { get; set; }
+    }
+
+    public interface IAppearanceSettings
+    {
+        IAxisSettings TimeAxis { get; set; }
+
+        IAxisSettings YAxisCommon { get; set; }
+
+        IDiagramSettings Diagram { get; set; }
+    }
+}
