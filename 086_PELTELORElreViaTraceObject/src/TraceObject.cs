@@ -15,6 +15,7 @@ using PELTELOR.ElreVia.Core.TargetSettings;
 using PELTELOR.ElreVia.TaskConfig;
 using PELTELOR.ElreVia.PlcLogicObject;
 using PELTELOR.ElreVia.Utilities;
+using PELTELOR.ElreVia.Composer;
 
 namespace PELTELOR.ElreVia.TraceObject
 {

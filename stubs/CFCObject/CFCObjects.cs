@@ -102,7 +102,7 @@ namespace PELTELOR.ElreVia.CFCObject
 
         [DefaultSerialization("Bounds")]
         [StorageVersion("3.3.0.0")]
-        private Rectangle _bounds;
+        private int[] _bounds = new int[4];
 
         public long Id
         {
@@ -111,8 +111,8 @@ namespace PELTELOR.ElreVia.CFCObject
 
         public Rectangle Bounds
         {
-            get { return _bounds; }
-            set { _bounds = value; }
+            get { return new Rectangle(_bounds[0], _bounds[1], _bounds[2], _bounds[3]); }
+            set { _bounds = new[] { value.X, value.Y, value.Width, value.Height }; }
         }
 
         public abstract void Accept(ICFCItemVisitor visitor);

@@ -51,6 +51,7 @@ namespace PELTELOR.ElreVia.DeviceEditor
     {
         private readonly TabControl _tabs = new TabControl();
         private ICommunicationEditor _communicationEditor;
+        private ConnectorEditorFrame _connectorEditors;
         private int _nProjectHandle;
         private Guid _objectGuid;
         private IMetaObject _metaObject;
@@ -80,6 +81,12 @@ namespace PELTELOR.ElreVia.DeviceEditor
         }
 
         public event EventHandler OnlineStateChanged;
+
+        /// <summary>The editors of the device's connectors (null before the first Reload).</summary>
+        public ConnectorEditorFrame ConnectorEditors
+        {
+            get { return _connectorEditors; }
+        }
 
         /// <summary>The communication pages of the device (null where no factory fits it).</summary>
         public ICommunicationEditor CommunicationEditor
@@ -185,6 +192,8 @@ namespace PELTELOR.ElreVia.DeviceEditor
         {
             if (_communicationEditor != null)
                 _communicationEditor.Save(bCommit);
+            if (_connectorEditors != null)
+                _connectorEditors.Save(bCommit);
             if (_metaObject != null && SystemInstances.ObjectMgr.IsObjectToModify(_metaObject))
             {
                 SystemInstances.ObjectMgr.SetObject(_metaObject, bCommit, this);
@@ -199,6 +208,24 @@ namespace PELTELOR.ElreVia.DeviceEditor
                 CreatePages();
             if (_communicationEditor != null)
                 _communicationEditor.Reload();
+            if (_connectorEditors == null)
+                CreateConnectorPages();
+            _connectorEditors.Reload();
+        }
+
+        /// <summary>After the communication pages, the pages of the editors of the device's connectors.</summary>
+        private void CreateConnectorPages()
+        {
+            _connectorEditors = new ConnectorEditorFrame(this);
+            _connectorEditors.CreateEditors();
+            foreach (IEditorPage page in _connectorEditors.Pages)
+            {
+                TabPage tab = new TabPage(page.PageName) { Tag = page };
+                page.Control.Dock = DockStyle.Fill;
+                tab.Controls.Add(page.Control);
+                _tabs.TabPages.Add(tab);
+            }
+            UpdateVisibility();
         }
 
         #endregion

@@ -373,9 +373,11 @@ namespace PELTELOR.ElreVia.DeviceObject
                 SystemInstances.ObjectMgr.SetObject(mo, false, null);
                 throw new InvalidOperationException(string.Format("'{0}' is no device.", mo.Name));
             }
-            device.SetIdentification(identification);
+            IDeviceIdentification identificationOld = device.DeviceIdentification;
+            DeviceManager.UpdateDevice(device, identification);
             SystemInstances.ObjectMgr.SetObject(mo, true, null);
             new DeviceObjectFactory().ObjectCreated(nProjectHandle, deviceGuid);
+            DeviceManager.RaiseDeviceUpdated(nProjectHandle, deviceGuid, identificationOld);
         }
     }
 }

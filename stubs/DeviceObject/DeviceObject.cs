@@ -146,6 +146,19 @@ namespace PELTELOR.ElreVia.DeviceObject
             _values[stKey] = stValue;
         }
 
+        /// <summary>The keys and values whose key starts with the prefix.</summary>
+        internal List<KeyValuePair<string, string>> GetValues(string stPrefix)
+        {
+            return _values.Where(kv => kv.Key.StartsWith(stPrefix, StringComparison.Ordinal)).ToList();
+        }
+
+        /// <summary>Removes the value of the key and those of its sub elements and settings.</summary>
+        internal void RemoveValues(string stKey)
+        {
+            foreach (string stOther in _values.Keys.Where(k => k == stKey || k.StartsWith(stKey + ".", StringComparison.Ordinal) || k.StartsWith(stKey + "/", StringComparison.Ordinal)).ToList())
+                _values.Remove(stOther);
+        }
+
         internal void ClearValues()
         {
             _values.Clear();

@@ -8,16 +8,22 @@ using System.Xml;
 
 namespace PELTELOR.ElreVia.DeviceObject
 {
-    public class DeviceParameterList : IParameterSet
+    public class DeviceParameterList : IParameterSet2
     {
         private readonly List<IParameter> _parameters = new List<IParameter>();
+        private readonly List<IParameterSection> _sections = new List<IParameterSection>();
+        private readonly DeviceObject _owner;
+        private readonly string _stKeyPrefix;
 
         /// <summary>The parameters of the element's Parameter and ParameterSection children (null: none);
         /// their values are kept in the device's values under the prefix.</summary>
         internal DeviceParameterList(XmlElement element, DeviceObject owner, string stKeyPrefix)
         {
+            _owner = owner;
+            _stKeyPrefix = stKeyPrefix;
             if (element != null)
                 Read(element, owner, stKeyPrefix, null);
+            ReadAdded();
         }
 
         private void Read(XmlElement element, DeviceObject owner, string stKeyPrefix, DeviceParameterSection section)
@@ -27,7 +33,12 @@ namespace PELTELOR.ElreVia.DeviceObject
                 if (node.LocalName == "Parameter")
                     _parameters.Add(new DeviceParameter((XmlElement)node, owner, stKeyPrefix, section));
                 else if (node.LocalName == "ParameterSection")
-                    Read((XmlElement)node, owner, stKeyPrefix, new DeviceParameterSection(DeviceObject.ChildText(node, "Name"), section));
+                {
+                    DeviceParameterSection child = new DeviceParameterSection(DeviceObject.ChildText(node, "Name"), section);
+                    if (section == null)
+                        _sections.Add(child);
+                    Read((XmlElement)node, owner, stKeyPrefix, child);
+                }
             }
         }
 
@@ -55,17 +66,102 @@ namespace PELTELOR.ElreVia.DeviceObject
         {
             return _parameters.GetEnumerator();
         }
+
+        /// <summary>The device's strings; the references that the editors make keep their text themselves.</summary>
+        public IStringTable StringTable
+        {
+            get { return _owner.StringTable; }
+        }
+
+        /// <summary>The parameters and sections added to the set and the ones removed from it, as the device keeps them
+        /// (under the prefix: "+id" type, channel, name and section; "-id"; "+section:name" description).</summary>
+        private void ReadAdded()
+        {
+            foreach (KeyValuePair<string, string> removed in _owner.GetValues(_stKeyPrefix + "-"))
+                _parameters.RemoveAll(p => _stKeyPrefix + "-" + p.Id == removed.Key);
+            foreach (KeyValuePair<string, string> section in _owner.GetValues(_stKeyPrefix + "+section:"))
+                FindOrAddSection(section.Key.Substring((_stKeyPrefix + "+section:").Length), section.Value);
+            foreach (KeyValuePair<string, string> added in _owner.GetValues(_stKeyPrefix + "+"))
+            {
+                long lId;
+                if (!long.TryParse(added.Key.Substring(_stKeyPrefix.Length + 1), out lId))
+                    continue;
+                string[] astFields = added.Value.Split('\n');
+                ChannelType channelType;
+                Enum.TryParse(astFields[1], out channelType);
+                IParameterSection section = astFields[3].Length == 0 ? null : FindOrAddSection(astFields[3], "");
+                _parameters.RemoveAll(p => p.Id == lId);
+                _parameters.Add(new AddedParameter(_owner, _stKeyPrefix, lId, astFields[2], astFields[0], channelType, section));
+            }
+        }
+
+        private DeviceParameterSection FindOrAddSection(string stName, string stDescription)
+        {
+            DeviceParameterSection section = _sections.Find(s => s.Name == stName) as DeviceParameterSection;
+            if (section == null)
+            {
+                section = new DeviceParameterSection(stName, null);
+                _sections.Add(section);
+            }
+            if (stDescription.Length > 0)
+                section.Description = stDescription;
+            return section;
+        }
+
+        public IParameter AddParameter(long lParameterId, IStringRef name, IStringRef description, AccessRight onlineAccess, AccessRight offlineAccess, ChannelType channelType, string stType, IParameterSection section)
+        {
+            RemoveParameter(lParameterId);
+            string stSection = section == null ? "" : section.Name;
+            _owner.SetValue(_stKeyPrefix + "+" + lParameterId, stType + "\n" + channelType + "\n" + name.Default + "\n" + stSection);
+            AddedParameter parameter = new AddedParameter(_owner, _stKeyPrefix, lParameterId, name.Default, stType, channelType, section);
+            if (description != null && !string.IsNullOrEmpty(description.Default))
+                parameter.SetDescription(description);
+            _parameters.Add(parameter);
+            return parameter;
+        }
+
+        /// <summary>Removes the parameter with its values and mappings.</summary>
+        public void RemoveParameter(long lParameterId)
+        {
+            IParameter parameter = GetParameter(lParameterId);
+            if (parameter == null)
+                return;
+            _parameters.Remove(parameter);
+            _owner.RemoveValues(_stKeyPrefix + lParameterId);
+            _owner.RemoveValues(_stKeyPrefix + "+" + lParameterId);
+            if (!(parameter is AddedParameter))
+                _owner.SetValue(_stKeyPrefix + "-" + lParameterId, "");
+        }
+
+        public IParameterSection[] GetTopLevelSections()
+        {
+            return _sections.ToArray();
+        }
+
+        public IParameterSection AddParameterSection(IStringRef name, IStringRef description, int nIndex)
+        {
+            _owner.SetValue(_stKeyPrefix + "+section:" + name.Default, description.Default ?? "");
+            return FindOrAddSection(name.Default, description.Default ?? "");
+        }
     }
 
-    public class DeviceParameterSection : IParameterSection
+    public class DeviceParameterSection : IParameterSection3
     {
         internal DeviceParameterSection(string stName, IParameterSection section)
         {
             Name = stName;
             Section = section;
+            Description = "";
         }
 
         public string Name { get; private set; }
+
+        public string Description { get; internal set; }
+
+        public void SetDescription(IStringRef description)
+        {
+            Description = description.Default;
+        }
 
         public IParameterSection Section { get; private set; }
     }
@@ -123,7 +219,19 @@ namespace PELTELOR.ElreVia.DeviceObject
 
         public string Description
         {
-            get { return DeviceObject.ChildText(_element, "Description"); }
+            get { return _owner.GetValue(_stKey + "/desc") ?? DeviceObject.ChildText(_element, "Description"); }
+        }
+
+        public void SetDescription(IStringRef description)
+        {
+            _owner.SetValue(_stKey + "/desc", description.Default);
+        }
+
+        private StoredIoMapping _ioMapping;
+
+        public IIoMapping IoMapping
+        {
+            get { return _ioMapping ?? (_ioMapping = new StoredIoMapping(_owner, _stKey)); }
         }
 
         public string Unit
@@ -165,7 +273,32 @@ namespace PELTELOR.ElreVia.DeviceObject
 
         public bool IsRangeType
         {
-            get { return false; }
+            get { return RangeType != null; }
+        }
+
+        /// <summary>The RangeType (name, basetype; Min, Max) of the description's Types that the parameter's
+        /// type names ("local:TSize": the one named TSize in the Types of namespace local), null for none.</summary>
+        private XmlElement RangeType
+        {
+            get
+            {
+                string stType = GetTypeString();
+                int nColon = stType.IndexOf(':');
+                XmlElement root = _element.OwnerDocument == null ? null : _element.OwnerDocument.DocumentElement;
+                if (nColon < 0 || root == null)
+                    return null;
+                foreach (XmlNode types in root.ChildNodes)
+                {
+                    if (types.LocalName != "Types" || ((XmlElement)types).GetAttribute("namespace") != stType.Substring(0, nColon))
+                        continue;
+                    foreach (XmlNode type in types.ChildNodes)
+                    {
+                        if (type.LocalName == "RangeType" && ((XmlElement)type).GetAttribute("name") == stType.Substring(nColon + 1))
+                            return (XmlElement)type;
+                    }
+                }
+                return null;
+            }
         }
 
         public bool IsEnumeration
@@ -188,6 +321,12 @@ namespace PELTELOR.ElreVia.DeviceObject
             get { throw new KeyNotFoundException(stIdentifier); }
         }
 
+        /// <summary>The element can't be watched (CanWatch false): no watch.</summary>
+        public PELTELOR.ElreVia.Core.Online.IOnlineVarRef CreateWatch()
+        {
+            return null;
+        }
+
         public IDataElementCollection SubElements
         {
             get { return new DeviceDataElementCollection(NO_ELEMENTS); }
@@ -206,20 +345,20 @@ namespace PELTELOR.ElreVia.DeviceObject
 
         public string MinValue
         {
-            get { return null; }
+            get { return RangeType == null ? null : DeviceObject.ChildText(RangeType, "Min"); }
         }
 
         public string MaxValue
         {
-            get { return null; }
+            get { return RangeType == null ? null : DeviceObject.ChildText(RangeType, "Max"); }
         }
 
-        /// <summary>The type without its namespace ("std:DINT" gives "DINT").</summary>
+        /// <summary>The type without its namespace ("std:DINT" gives "DINT"), of a range type its base type's.</summary>
         public string BaseType
         {
             get
             {
-                string stType = GetTypeString();
+                string stType = RangeType != null ? RangeType.GetAttribute("basetype") : GetTypeString();
                 return stType.Substring(stType.IndexOf(':') + 1);
             }
         }

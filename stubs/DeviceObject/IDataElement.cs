@@ -31,6 +31,9 @@ namespace PELTELOR.ElreVia.DeviceObject
 
         /// <summary>The type as the device description names it (with its namespace).</summary>
         string GetTypeString();
+
+        /// <summary>The I/O mapping of the element.</summary>
+        IIoMapping IoMapping { get; }
     }
 
     public interface IDataElement2 : IDataElement
@@ -40,6 +43,9 @@ namespace PELTELOR.ElreVia.DeviceObject
 
         /// <summary>The element has a value of a base type (not a structure, array or bit field).</summary>
         bool HasBaseType { get; }
+
+        /// <summary>A watch of the element's online value (null where it can't be watched).</summary>
+        IOnlineVarRef CreateWatch();
     }
 
     public interface IDataElement3 : IDataElement2 { }
@@ -47,6 +53,9 @@ namespace PELTELOR.ElreVia.DeviceObject
     {
         /// <summary>Where the element starts in the data of its parameter, in bits.</summary>
         long GetBitOffset();
+
+        /// <summary>Replaces the description of the element.</summary>
+        void SetDescription(IStringRef description);
     }
 
     public interface IDataElement5 : IDataElement4

@@ -15,12 +15,17 @@ namespace PELTELOR.ElreVia.DeviceObject
         IParameter GetParameter(long lParameterId);
 
         bool Contains(long lParameterId);
+
+        /// <summary>Removes the parameter of the id (with its values and mappings), nothing where the set has none.</summary>
+        void RemoveParameter(long lParameterId);
     }
 
     /// <summary>A named group of parameters, possibly inside another section.</summary>
     public interface IParameterSection
     {
         string Name { get; }
+
+        string Description { get; }
 
         /// <summary>The enclosing section, null at the top.</summary>
         IParameterSection Section { get; }

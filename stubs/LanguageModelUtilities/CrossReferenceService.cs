@@ -179,6 +179,130 @@ namespace PELTELOR.ElreVia.LanguageModelUtilities
             return global != null ? global.PositionGuid : Guid.Empty;
         }
 
+        public ISourcePosition CreateSourcePosition(int nProjectHandle, Guid objectGuid, long nPosition, short? nPositionOffset, short nLength)
+        {
+            return new ObjectSourcePosition(nProjectHandle, objectGuid, nPosition, nPositionOffset ?? 0, nLength);
+        }
+
+        public IAccessInfo CreateAccessInfo(ISourcePosition position, AccessFlag access, Guid parentObjectGuid, Guid objectGuid)
+        {
+            return new ProvidedAccessInfo(position, access, objectGuid);
+        }
+
+        public ICrossReferenceNode CreateNode(string stName, IAccessInfo accessInfo, CrossRefSearchType searchType, CrossRefOccurence occurence, CrossReferenceMatchType matchType)
+        {
+            return new ProvidedCrossReferenceNode(stName, (ProvidedAccessInfo)accessInfo, occurence == CrossRefOccurence.Declaration, matchType);
+        }
+
+        /// <summary>A position in the text of an object.</summary>
+        private class ObjectSourcePosition : ISourcePosition
+        {
+            public ObjectSourcePosition(int nProjectHandle, Guid objectGuid, long nPosition, short nOffset, short nLength)
+            {
+                ProjectHandle = nProjectHandle;
+                ObjectGuid = objectGuid;
+                Position = nPosition;
+                PositionOffset = nOffset;
+                Length = nLength;
+            }
+
+            public long Position { get; private set; }
+
+            public short PositionOffset { get; private set; }
+
+            public short Length { get; private set; }
+
+            public long PositionCombination
+            {
+                get { return PositionHelper.CombinePosition(Position, PositionOffset); }
+            }
+
+            public int ProjectHandle { get; private set; }
+
+            public Guid ObjectGuid { get; private set; }
+        }
+
+        private class ProvidedAccessInfo : IAccessInfo
+        {
+            public ProvidedAccessInfo(ISourcePosition position, AccessFlag access, Guid objectGuid)
+            {
+                Position = position;
+                Access = access;
+                ObjectGuid = objectGuid;
+            }
+
+            public AccessFlag Access { get; private set; }
+
+            public ISourcePosition Position { get; private set; }
+
+            public Guid ObjectGuid { get; private set; }
+        }
+
+        /// <summary>A cross reference that a provider (an object of a part) found in its own object.</summary>
+        private class ProvidedCrossReferenceNode : ICrossReferenceNode
+        {
+            private readonly ProvidedAccessInfo _accessInfo;
+
+            public ProvidedCrossReferenceNode(string stName, ProvidedAccessInfo accessInfo, bool bDeclaration, CrossReferenceMatchType matchType)
+            {
+                Name = stName;
+                _accessInfo = accessInfo;
+                IsDeclaration = bDeclaration;
+                MatchType = matchType;
+            }
+
+            public IAccessInfo AccessInfo
+            {
+                get { return _accessInfo; }
+            }
+
+            public string Name { get; private set; }
+
+            public int ProjectHandle
+            {
+                get { return _accessInfo.Position.ProjectHandle; }
+            }
+
+            public Guid ObjectGuid
+            {
+                get { return _accessInfo.ObjectGuid; }
+            }
+
+            public Guid PositionGuid
+            {
+                get { return _accessInfo.Position.ObjectGuid; }
+            }
+
+            public long Position
+            {
+                get { return _accessInfo.Position.Position; }
+            }
+
+            public short PositionOffset
+            {
+                get { return _accessInfo.Position.PositionOffset; }
+            }
+
+            public int Length
+            {
+                get { return Name.Length; }
+            }
+
+            public bool IsDeclaration { get; private set; }
+
+            public CrossReferenceMatchType MatchType { get; private set; }
+
+            public IIdentifierInfo IdentifierInfo
+            {
+                get { return null; }
+            }
+
+            public IIdentifierInfo ShadowConflictIdentifierInfo
+            {
+                get { return null; }
+            }
+        }
+
         private class SourcePosition : ISourcePosition
         {
             public SourcePosition(long nPosition, short nOffset, short nLength)

@@ -32,13 +32,19 @@ namespace PELTELOR.ElreVia.LanguageModelUtilities
     public enum CrossRefSearchType
     {
         AllReferences,
-        Declarations
+        Declarations,
+        /// <summary>Flags of the symbol configuration's (part 133) searches: of data types (signatures), of
+        /// variables (the program's error list).</summary>
+        Datatype = 0x10,
+        ProgErrList = 0x20
     }
 
     public enum CrossRefOccurence
     {
         All,
-        First
+        First,
+        /// <summary>Where the name is declared (the symbol configuration's entries, part 133).</summary>
+        Declaration = 0x10
     }
 
     public enum CrossReferenceMatchType
@@ -52,7 +58,9 @@ namespace PELTELOR.ElreVia.LanguageModelUtilities
         Shadow = 16,
         /// <summary>The SFC object's names of the same flags (part 117): the plain name, a part of a qualified
         /// name, a shadowing declaration.</summary>
-        Full = Simple, NamePart = Extended, ShadowConflict = Shadow
+        Full = Simple, NamePart = Extended, ShadowConflict = Shadow,
+        /// <summary>The whole content of an entry is the name (the symbol configuration's entries, part 133).</summary>
+        ExactContent = 32
     }
 
     public interface ICrossReferenceService
@@ -73,5 +81,14 @@ namespace PELTELOR.ElreVia.LanguageModelUtilities
         IList<ICrossReferenceNode> GetCrossReferenceNodesWithinSignature(Regex regex, Guid guidObject, CrossRefSearchType type, CrossRefOccurence occurence, CrossReferenceMatchType matchType, Guid guidSignature);
 
         IList<ICrossReferenceNode> GetCrossReferenceNodesWithinApplication(Regex regex, Guid guidObject, CrossRefSearchType type, CrossRefOccurence occurence, CrossReferenceMatchType matchType, Guid guidApplication);
+
+        /// <summary>A position in the object (its line id, offset and length; no offset: 0).</summary>
+        ISourcePosition CreateSourcePosition(int nProjectHandle, Guid objectGuid, long nPosition, short? nPositionOffset, short nLength);
+
+        /// <summary>The access at the position of the object (below its parent).</summary>
+        IAccessInfo CreateAccessInfo(ISourcePosition position, AccessFlag access, Guid parentObjectGuid, Guid objectGuid);
+
+        /// <summary>A cross reference of the name that another provider than the compiler found.</summary>
+        ICrossReferenceNode CreateNode(string stName, IAccessInfo accessInfo, CrossRefSearchType searchType, CrossRefOccurence occurence, CrossReferenceMatchType matchType);
     }
 }

@@ -5,7 +5,9 @@ namespace PELTELOR.ElreVia.PackageManagement
 {
 	public enum UpdateType
 	{
-		Unknown, NoUpdate, FreeUpdate, Update
+		Unknown, NoUpdate, FreeUpdate, Update,
+		/// <summary>The store's names (part 025) of the same kinds.</summary>
+		NotExist = NoUpdate, Free = FreeUpdate, OnRequest = Update
 	}
 
 	public interface IUpdateInfo

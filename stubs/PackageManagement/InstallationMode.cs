@@ -5,6 +5,8 @@ namespace PELTELOR.ElreVia.PackageManagement
 {
 	public enum InstallationMode
 	{
-		Normal, Simulate, Standard, Full, Internal, StartManually, AdministrationUser, AdministrationComputer
+		Normal, Simulate, Standard, Full, Internal, StartManually, AdministrationUser, AdministrationComputer,
+		/// <summary>The store's mode (part 025): a normal installation that asks for the drivers' information.</summary>
+		RequestDriverInfo
 	}
 }

@@ -21,6 +21,7 @@ PELTELOR.ElreVia.DeviceRepository
 PELTELOR.ElreVia.DeviceCategories
 PELTELOR.ElreVia.PlcLogicObject
 PELTELOR.ElreVia.ApplicationObject
+PELTELOR.ElreVia.TraceObject
 PELTELOR.ElreVia.Code186
 PELTELOR.ElreVia.Code386
 PELTELOR.ElreVia.Codex86_64
@@ -53,6 +54,7 @@ PELTELOR.ElreVia.TaskObject
 PELTELOR.ElreVia.TaskConfigUtilities
 PELTELOR.ElreVia.DefaultGatewayClient
 PELTELOR.ElreVia.DeviceCommunicationEditor
+PELTELOR.ElreVia.DeviceEditorModbusTCPSlave
 PELTELOR.ElreVia.ResourceEditor
 PELTELOR.ElreVia.ScriptDriverOnline
 PELTELOR.ElreVia.FindReplace
@@ -104,6 +106,7 @@ PELTELOR.ElreVia.AlarmConfiguration
 PELTELOR.ElreVia.TextList
 PELTELOR.ElreVia.RecipeManObject
 PELTELOR.ElreVia.CAMObject
+PELTELOR.ElreVia.ToolBox
 PELTELOR.ElreVia.CAMEditor
 PELTELOR.ElreVia.PLCopenXML
 PELTELOR.ElreVia.OnlineHelp

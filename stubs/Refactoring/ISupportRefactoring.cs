@@ -12,6 +12,8 @@ namespace PELTELOR.ElreVia.Refactoring
 {
     public interface IRefactoringOperation
     {
+        /// <summary>What the operation does, for the user (and the messages of those that can't do it).</summary>
+        string Description { get; }
     }
 
     public interface IRefactoringRenameOperation : IRefactoringOperation
@@ -22,7 +24,7 @@ namespace PELTELOR.ElreVia.Refactoring
     }
 
     /// <summary>The operations performed together.</summary>
-    public interface IMultiRefactoringOperation : IEnumerable<IRefactoringOperation>
+    public interface IMultiRefactoringOperation : IEnumerable<IRefactoringOperation>, IRefactoringOperation
     {
         IRefactoringOperation this[int nIndex] { get; }
 

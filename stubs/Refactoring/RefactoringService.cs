@@ -161,6 +161,11 @@ namespace PELTELOR.ElreVia.Refactoring
                 NewName = stNewName;
             }
 
+            public string Description
+            {
+                get { return string.Format("Rename '{0}' to '{1}'", OldName, NewName); }
+            }
+
             public string OldName { get; private set; }
 
             public string NewName { get; private set; }
@@ -173,6 +178,11 @@ namespace PELTELOR.ElreVia.Refactoring
                 Signature = signature;
                 OldName = stOldName;
                 NewName = stNewName;
+            }
+
+            public string Description
+            {
+                get { return string.Format("Rename the property '{0}' to '{1}'", OldName, NewName); }
             }
 
             public ISignature Signature { get; private set; }

@@ -1,4 +1,4 @@
-// Part of the stand-in for the platform: the tool box view as the editors see it (IToolBoxView; the view is part 089's ToolBoxView).
+// Part of the stand-in for the platform: the tool box view as the editors and the frame see it (IToolBoxView, IToolBoxView2; the view is part 089's ToolBoxView).
 using System;
 using PELTELOR.ElreVia.Core.Views;
 
@@ -13,5 +13,13 @@ namespace PELTELOR.ElreVia.ToolBox
         void InvalidateItems(IHasToolBoxItems htbi);
 
         event EventHandler SelectedItemChanged;
+    }
+
+    public interface IToolBoxView2 : IToolBoxView
+    {
+        /// <summary>Whether the tool box has anything to show for the editor in front.</summary>
+        bool IsVisible { get; }
+
+        event EventHandler SelectedTabChanged;
     }
 }

@@ -12,7 +12,15 @@ namespace PELTELOR.ElreVia.TraceObject
         FixedRange = 2,
         Actual = Auto,
         Constant = Fixed,
-        MinPlusMax = FixedRange
+        MinPlusMax = FixedRange,
+        // The trace editor's (part 143) names: Auto shows all values, a fixed range of Range length
+        // scrolls with the newest values, fixed bounds stay.
+        Automatic = Auto,
+        Normal = Auto,
+        setmmAuto = Auto,
+        CenteredRange = FixedRange,
+        ScrollOn = FixedRange,
+        FixedOrigMinMax = Fixed
     }
 
     public interface IAxisSettings
@@ -61,7 +69,7 @@ namespace PELTELOR.ElreVia.TraceObject
         Color BgColorSel { get; set; }
     }
 
-    public interface IAppearanceSettings
+    public interface IAppearanceSettings : System.ICloneable
     {
         IAxisSettings TimeAxis { get; set; }
 

@@ -41,7 +41,7 @@ namespace PELTELOR.ElreVia.TraceObject
         bool HasVisuRecords { get; }
     }
 
-    public interface ITraceObject7 : ITraceObject6
+    public interface ITraceObject7 : ITraceObject6, PELTELOR.ElreVia.Core.LanguageModel.ILanguageModelProvider
     {
         void PutApplicationModel();
     }

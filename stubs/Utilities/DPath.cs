@@ -55,5 +55,17 @@ namespace PELTELOR.ElreVia.Utilities
         {
             return ToString().GetHashCode();
         }
+
+        /// <summary>The path without its first nStart components.</summary>
+        public DPath SubPath(int nStart)
+        {
+            return new DPath(m_components.Skip(nStart));
+        }
+
+        /// <summary>The path with one more component at its end.</summary>
+        public static DPath operator +(DPath path, string stComponent)
+        {
+            return new DPath(path.m_components.Concat(new[] { stComponent }));
+        }
     }
 }

@@ -59,5 +59,76 @@ namespace PELTELOR.ElreVia.Utilities
         {
             return new List<T>(items);
         }
+
+        /// <summary>The number of items (0 for null).</summary>
+        public static int Count<T>(IEnumerable<T> items)
+        {
+            return items == null ? 0 : items.Count();
+        }
+
+        /// <summary>The items that the predicate accepts.</summary>
+        public static IEnumerable<T> Filter<T>(Fun1<T, bool> pred, IEnumerable<T> items)
+        {
+            return items == null ? System.Linq.Enumerable.Empty<T>() : items.Where(i => pred(i)).ToList();
+        }
+
+        /// <summary>The index of the first item equal to the value, -1 where none is.</summary>
+        public static int FindFirstEqIdx<T>(T value, IEnumerable<T> items)
+        {
+            return FindFirstIdx(i => EqualityComparer<T>.Default.Equals(i, value), items);
+        }
+
+        /// <summary>The index of the first item that the predicate accepts, -1 where none does.</summary>
+        public static int FindFirstIdx<T>(Fun1<T, bool> pred, IEnumerable<T> items)
+        {
+            int n = 0;
+            if (items != null)
+                foreach (T item in items)
+                {
+                    if (pred(item))
+                        return n;
+                    n++;
+                }
+            return -1;
+        }
+
+        /// <summary>The items folded from the left, starting with the initial value.</summary>
+        public static R Foldl<T, R>(IEnumerable<T> items, Func<R, T, R> f, R initial)
+        {
+            R r = initial;
+            if (items != null)
+                foreach (T item in items)
+                    r = f(r, item);
+            return r;
+        }
+
+        /// <summary>The items folded from the left, starting with the first; InvalidOperationException for no items.</summary>
+        public static T Foldl1<T>(IEnumerable<T> items, Func<T, T, T> f)
+        {
+            return items.Aggregate((a, b) => f(a, b));
+        }
+
+        /// <summary>True where the predicate accepts every item.</summary>
+        public static bool ForAll<T>(IEnumerable<T> items, Fun1<T, bool> pred)
+        {
+            return items == null || items.All(i => pred(i));
+        }
+
+        /// <summary>The items without the first n.</summary>
+        public static IEnumerable<T> DropN<T>(int n, IEnumerable<T> items)
+        {
+            return items.Skip(n).ToList();
+        }
+
+        /// <summary>The function's results of the items; a null item gives the default result.</summary>
+        public static IList<R> Map<A, R>(Fun1<A, R> f, R rForNull, IEnumerable<A> items)
+        {
+            return items == null ? new List<R>() : items.Select(a => a == null ? rForNull : f(a)).ToList();
+        }
+
+        public static Pair<A, B> Pair<A, B>(A first, B second)
+        {
+            return new Pair<A, B>(first, second);
+        }
     }
 }

@@ -4,11 +4,15 @@ using System.IO;
 using System.Linq;
 using System.Xml;
 using System.Xml.Schema;
+using System.Windows.Forms;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Commands;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Messages;
+using PELTELOR.ElreVia.CFCObject;
 using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.Views;
+using PELTELOR.ElreVia.Controls.Controls;
 using PELTELOR.ElreVia.ImplementationObject;
 using PELTELOR.ElreVia.LibManObject;
 using PELTELOR.ElreVia.NWLObject;
@@ -358,8 +362,8 @@ namespace Program.Tests
             int h = _p.Project.Handle;
             Guid projectInfo = new Guid("{11C0FC3A-9BCF-4dd8-AC38-EFB93363E521}");
             SetProjectInformation(h, projectInfo, "Motor Demo", "1.2.3.4");
-            _p.AddObjectEntries(_p.Application);
-            Guid libraries = _p.Child(_p.Application, "Library Administration");
+            Guid libraries = _p.Children(_p.Application).Contains("Library Administration") ? _p.Child(_p.Application, "Library Administration")
+                : SystemInstances.ObjectMgr.AddObject(h, _p.Application, Guid.NewGuid(), (IObject)ComponentManager.Singleton.CreateInstance(new Guid("{ADB5CB65-8E1D-4a00-B70A-375EA27582F3}")), "Library Administration", -1);
             IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(h, libraries);
             ILibManObject libMan = (ILibManObject)mo.Object;
             libMan.Add(((ILibManObject2)libMan).CreateManagedLibManItem("Motion, 1.0.0.0 (Zallevia)", -1));
@@ -534,6 +538,114 @@ namespace Program.Tests
             Import(_p.Project.Handle, _p.Application, stXml, false, reporter);
             string[] after = new[] { "P_FBD", "P_LD", "P_SFC" }.Select(n => Describe(((IPOUObject)_p.Read(_p.Child(_p.Application, n)).Object).Implementation)).ToArray();
             Assert.Equal(before, after);
+        }
+        /// <summary>
+        /// The dialogs of Object > Export PLCopenXML and Import PLCopenXML in the main window: the
+        /// export dialog lists the project's objects; the import dialog offers the file's objects
+        /// that the chosen target takes, and the checked ones are imported below it.
+        /// </summary>
+        [Fact]
+        public void TheExportDialogListsTheObjectsAndTheImportDialogImportsThePickedOnesBelowTheChosenTarget()
+        {
+            IFrame previous = SystemInstances.Engine.Frame;
+            using (MainFrame frame = new MainFrame())
+            {
+                SystemInstances.Engine.Frame = frame;
+                try
+                {
+                    Guid prg = _p.AddPou("PRG_Main", "PROGRAM PRG_Main\nVAR\nEND_VAR\n");
+                    using (ExportDialog exportDialog = new ExportDialog())
+                        Assert.Equal(new[] { "Application", "PLC", "PRG_Main" }, ((IEnumerable<IPLCopenXMLExportObject>)typeof(ExportDialog).GetMethod("GetAllObjects", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(exportDialog, null)).Select(o => o.Name).Where(n => n != "Library Administration").OrderBy(n => n));
+                    string stXml = Export(false, prg);
+                    SystemInstances.ObjectMgr.RemoveObject(_p.Project.Handle, prg);
+
+                    IPLCopenXMLImportService service = (IPLCopenXMLImportService)ComponentManager.Singleton.CreateInstance(new Guid("{6A91E8FB-0A23-4085-93D7-2079ACC8DF8A}"));
+                    IPLCopenXMLFile file;
+                    using (Stream stream = File.OpenRead(stXml))
+                        file = service.Open(stream);
+                    using (ImportDialog importDialog = new ImportDialog())
+                    {
+                        importDialog.Initialize(file);
+                        importDialog.Show(frame);
+                        TreeView targets = importDialog.Controls.OfType<TreeView>().Single();
+                        TreeTableView offered = importDialog.Controls.OfType<TreeTableView>().Single();
+                        targets.SelectedNode = AllNodes(targets.Nodes).Single(n => n.Text == "Application");
+                        ITreeTableNode node = offered.Model.Sentinel.GetChild(0);
+                        object data = node.GetValue(0);
+                        Assert.Equal("PRG_Main", data.GetType().GetProperty("Text", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic).GetValue(data, null));
+                        node.GetType().GetProperty("Checked").SetValue(node, true, null);
+                        Assert.Equal(_p.Application, importDialog.SelectedTargetObjectGuid);
+                        ((IPLCopenXMLImportService2)service).Import(_p.Project.Handle, importDialog.SelectedTargetObjectGuid, file, importDialog.GetSelectedObjects(), false, false, new Reporter());
+                    }
+                    Assert.Contains("PRG_Main", _p.Children(_p.Application));
+                }
+                finally
+                {
+                    SystemInstances.Engine.Frame = previous;
+                }
+            }
+        }
+
+        static IEnumerable<TreeNode> AllNodes(TreeNodeCollection nodes)
+        {
+            return nodes.Cast<TreeNode>().SelectMany(n => new[] { n }.Concat(AllNodes(n.Nodes)));
+        }
+
+        /// <summary>The CFC chart's elements (kind and text) and connections (source text -> destination text).</summary>
+        static string DescribeCfc(ICFCImplementationObject cfc)
+        {
+            List<string> parts = new List<string>();
+            foreach (ICFCItem item in cfc.Items)
+            {
+                if (item is ICFCElement)
+                    parts.Add(item.GetType().Name + " " + ((ICFCText)((ICFCElement)item).Texts[0]).Text);
+                else if (item is ICFCConnection)
+                {
+                    ICFCConnection connection = (ICFCConnection)item;
+                    ICFCElement source = cfc.Items.OfType<ICFCElement>().Single(e => e.Outputs.Contains(connection.SourcePin));
+                    ICFCElement destination = cfc.Items.OfType<ICFCElement>().Single(e => e.Inputs.Contains(connection.DestinationPin));
+                    parts.Add(((ICFCText)source.Texts[0]).Text + " -> " + ((ICFCText)destination.Texts[0]).Text);
+                }
+            }
+            return string.Join(", ", parts.OrderBy(t => t));
+        }
+
+        [Fact]
+        public void ACfcBodyExportsAndImportsBackWithTheSameElementsAndConnection()
+        {
+            Guid pou = _p.AddPou("P_CFC", "PROGRAM P_CFC\nVAR\n\ta, c : BOOL;\nEND_VAR\n");
+            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_p.Project.Handle, pou);
+            ICFCImplementationObject cfc = Create<ICFCImplementationObject>("{32D3375E-C010-41e2-9E43-B2FBF4F2B374}");
+            ICFCElement input = Create<ICFCElement>("{D51129F5-DF27-4886-99D1-C564D2E2C1F6}");
+            ICFCText inputText = Create<ICFCText>("{72F2B13F-5349-4a8a-BBE6-2BCCF3F42179}");
+            inputText.Text = "a";
+            input.Texts.Add(inputText);
+            ICFCPin source = Create<ICFCPin>("{65582D84-CF18-4ca0-BE59-BF5A3D00B8F8}");
+            input.Outputs.Add(source);
+            input.Bounds = new System.Drawing.Rectangle(10, 10, 40, 20);
+            ICFCElement output = Create<ICFCElement>("{8D9E2B78-3EFE-4fe4-8160-F3A7381DDD8F}");
+            ICFCText outputText = Create<ICFCText>("{72F2B13F-5349-4a8a-BBE6-2BCCF3F42179}");
+            outputText.Text = "c";
+            output.Texts.Add(outputText);
+            ICFCPin destination = Create<ICFCPin>("{C994F6E0-311A-4a1c-BC38-75FE34892406}");
+            output.Inputs.Add(destination);
+            output.Bounds = new System.Drawing.Rectangle(100, 10, 40, 20);
+            ICFCConnection connection = Create<ICFCConnection>("{5AE2E111-ECFF-4a21-B647-2D4DA63F8DB7}");
+            connection.SourcePin = source;
+            connection.DestinationPin = destination;
+            cfc.Items.Add(input);
+            cfc.Items.Add(output);
+            cfc.Items.Add(connection);
+            ((IPOUObject)mo.Object).Implementation = cfc;
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+            string stBefore = DescribeCfc((ICFCImplementationObject)((IPOUObject)_p.Read(pou).Object).Implementation);
+            Assert.Equal("a -> c, CFCInputElement a, CFCOutputElement c", stBefore);
+
+            string stXml = Export(false, pou);
+            SystemInstances.ObjectMgr.RemoveObject(_p.Project.Handle, pou);
+            Import(_p.Project.Handle, _p.Application, stXml, false, new Reporter());
+            IImplementationObject body = ((IPOUObject)_p.Read(_p.Child(_p.Application, "P_CFC")).Object).Implementation;
+            Assert.Equal(stBefore, DescribeCfc(Assert.IsAssignableFrom<ICFCImplementationObject>(body)));
         }
     }
 }

@@ -10,6 +10,7 @@ using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.Core.Messages;
 using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.Online;
 using PELTELOR.ElreVia.Core.Views;
 using PELTELOR.ElreVia.POUObject;
 using PELTELOR.ElreVia.ScriptEngine;
@@ -187,5 +188,29 @@ namespace Program.Tests
                 Assert.Equal(0, bytes.Sum(b => b) % 256);
             }
         }
-    }
+    
+        [Fact]
+        public void GenerateHexFileOfTheLoggedInApplicationEndsWithTheBootProjectAndTheEndRecord()
+        {
+            Guid pou = _project.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\nx : INT;\nEND_VAR\n");
+            IGateway gateway = Part061_Breakpoints.Login(_project, "app.logout()\n");
+            try
+            {
+                ICommand command = SystemInstances.Engine.CommandManager.GetBatchCommand(new[] { "project", "generatehexfileactiveapp" });
+                command.ExecuteBatch(new string[0]);
+                string[] lines = File.ReadAllLines(Path.ChangeExtension(_project.Project.Path, "hex"));
+                Assert.Equal(":00000001FF", lines.Last());
+                Assert.True(lines.Length > 3);
+                foreach (string line in lines)
+                {
+                    byte[] bytes = Enumerable.Range(0, (line.Length - 1) / 2).Select(i => Convert.ToByte(line.Substring(1 + 2 * i, 2), 16)).ToArray();
+                    Assert.Equal(0, bytes.Sum(b => b) % 256);
+                }
+            }
+            finally
+            {
+                ((PELTELOR.ElreVia.OnlineManager.OnlineManager)SystemInstances.OnlineMgr).RemoveGateway(gateway.GatewayGuid);
+            }
+        }
+}
 }

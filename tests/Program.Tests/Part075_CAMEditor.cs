@@ -146,24 +146,6 @@ namespace Program.Tests
             Assert.Equal(300, reopened.CalcSlaveValue(180), 9);
         }
 
-        public void DbgRun()
-        {
-            IStructuredView sv = SystemInstances.ObjectMgr.GetStructuredView(_project.Handle, new Guid("{D9B2B2CC-EA99-4c3b-AA42-1E5C49E65B84}"));
-            ISVNode node = sv.GetNode(_application);
-            IObjectFactory factory = (IObjectFactory)ComponentManager.Singleton.CreateInstance(CamFactory);
-            Control page = factory.WizardPage;
-            factory.ObjectNameControl.Text = "CAM";
-            IObject obj = factory.Create();
-            Guid g = Guid.NewGuid();
-            Guid result;
-            ((ISVNode2)node).AddObject(g, obj, "CAM", -1, out result);
-            factory.ObjectCreated(_project.Handle, result);
-            IEditorView view = _frame.OpenEditorView(SystemInstances.ObjectMgr.GetMetaObjectStub(_project.Handle, result), Guid.Empty, null);
-            EditorFrame.Pump();
-            try { SystemInstances.Engine.EditorManager.SaveAllEditors(true); _project.Save(); }
-            catch (Exception e) { Assert.True(false, e.ToString()); }
-        }
-
         [Fact]
         public void ACamIsOfferedOnlyUnderTheApplicationOfAMotionController()
         {

@@ -17,6 +17,7 @@ namespace Program.Tests
     /// packagemanager") and the installation wizard, which installs a package made by the test
     /// through the package engine of part 063.
     /// </summary>
+    [Collection("Package wizard windows")]
     public class Part128_PackageManagementUI : IDisposable
     {
         private readonly string _stRoot = Path.Combine(Path.GetTempPath(), "Part128_" + Guid.NewGuid().ToString("N"));

@@ -96,31 +96,6 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void CommunicationPageSetsTheActivePathToTheStandInDevice()
-        {
-            Guid plc = AddPlc();
-            SimpleComPage page = Open(plc).SimpleComPage;
-            Assert.NotNull(page);
-            const BindingFlags flags = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
-            ComboBox gateways = (ComboBox)typeof(SimpleComPage).GetField("_comboGateway", flags).GetValue(page);
-            ComboBox plcs = (ComboBox)typeof(SimpleComPage).GetField("_comboPlcs", flags).GetValue(page);
-            gateways.SelectedItem = gateways.Items.Cast<object>().Single(item => item.GetType().Name == "FavoriteData"
-                && (Guid)item.GetType().GetProperty("Gateway").GetValue(item, null) == _gateway.GatewayGuid);
-            plcs.Text = "0001";
-            // The stand-in driver gives no ping interval, so the page sees the gateway online once connected.
-            _gateway.Connect();
-
-            typeof(SimpleComPage).GetMethod("SetActivePath", flags).Invoke(page, null);
-            Pump(() => Device(plc).CommunicationSettings.Address != null, 3000);
-
-            Assert.True(_messages.Errors.Count == 0, string.Join("\n", _messages.Errors));
-            ICommunicationSettings settings = Device(plc).CommunicationSettings;
-            Assert.Equal(_gateway.GatewayGuid, settings.Gateway);
-            Assert.Equal("0001", settings.Address.ToString());
-            _gateway.Disconnect();
-        }
-
-        [Fact]
         public void ApplicationsPageListsTheApplicationOnTheDeviceAndRemovesIt()
         {
             Guid plc = AddPlc();

@@ -3,9 +3,9 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
-using PELTELOR.ElreVia.Controls.Controls;
 using System.Xml;
 using System.Xml.Linq;
+using PELTELOR.ElreVia.Controls.Controls;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Commands;
 using PELTELOR.ElreVia.Core.Components;
@@ -19,7 +19,8 @@ using Xunit;
 namespace Program.Tests
 {
     // Part 133 SymbolConfigObject: the Symbol Configuration under an application; at code generation it
-    // writes the symbol file <project>.<device>.<application>.xml with the variables ticked in it.
+    // writes the symbol file <project>.<device>.<application>.xml with the variables ticked in it. Its
+    // editor (part 024) lists the application's variables.
     public class Part133_SymbolConfig : IDisposable
     {
         public static readonly Guid SymbolConfigFactory = new Guid("{BCD53C37-9588-42a6-9D92-7D9189AC9595}");
@@ -97,6 +98,48 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void ATickedVariableKeepsItsTypeAndKindAfterReopening()
+        {
+            Guid gvl = AddGvl(_project, _application);
+            Guid symbols = AddObject(_project, SymbolConfigFactory, _application, "Symbols");
+            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_project.Handle, symbols);
+            ISymbolConfigObject config = (ISymbolConfigObject)mo.Object;
+            ISymbolConfigSignature signature = config.CreateSignature("GVL", string.Empty, gvl);
+            signature.Variables.Add(signature.CreateVariable("g_nSpeed", "INT", SymbolAccess.Read, SymbolAccess.ReadWrite, Operator.Method));
+            config.SelectedSignatures.Add(signature);
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+            string stPath = _project.Path;
+            _project.Save();
+            _project.Close();
+
+            IProject project = SystemInstances.Engine.Projects.OpenProject(stPath, ProjectAttributes.Primary);
+
+            ISymbolConfigVariable variable = ((ISymbolConfigObject)SystemInstances.ObjectMgr.GetObjectToRead(project.Handle, symbols).Object).SelectedSignatures.Single().Variables.Single();
+            Assert.Equal("INT", variable.Type);
+            Assert.Equal(Operator.Method, variable.VariableType);
+            Assert.Equal(SymbolAccess.Read, variable.Access);
+        }
+
+        [Fact]
+        public void RenamingTheGvlRenamesItsEntryInTheSymbolConfiguration()
+        {
+            Guid gvl = AddGvl(_project, _application);
+            Guid symbols = AddObject(_project, SymbolConfigFactory, _application, "Symbols");
+            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_project.Handle, symbols);
+            ISymbolConfigObject config = (ISymbolConfigObject)mo.Object;
+            ISymbolConfigSignature signature = config.CreateSignature("GVL", string.Empty, gvl);
+            signature.Variables.Add(signature.CreateVariable("g_nSpeed", "INT", SymbolAccess.ReadWrite, SymbolAccess.ReadWrite, Operator.Action));
+            config.SelectedSignatures.Add(signature);
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+
+            SystemInstances.ObjectMgr.RenameObject(_project.Handle, gvl, "Globals");
+
+            ISymbolConfigSignature renamed = ((ISymbolConfigObject)SystemInstances.ObjectMgr.GetObjectToRead(_project.Handle, symbols).Object).SelectedSignatures.Single();
+            Assert.Equal("Globals", renamed.Name);
+            Assert.Equal("g_nSpeed", renamed.Variables.Single().Name);
+        }
+
+        [Fact]
         public void AddObjectOffersOneSymbolConfigurationUnderTheApplication()
         {
             Assert.Contains("Symbol Configuration...", AddObjectEntries());
@@ -154,9 +197,9 @@ namespace Program.Tests
             for (int i = 0; i < node.ChildCount; i++)
             {
                 ITreeTableNode child = node.GetChild(i);
-                FieldInfo name = child.GetType().GetField("Name", BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.FlattenHierarchy);
-                for (Type t = child.GetType(); name == null && t != null; t = t.BaseType)
-                    name = t.GetField("Name", BindingFlags.NonPublic | BindingFlags.Instance);
+                FieldInfo name = null;
+                for (Type t = child.GetType(); name == null; t = t.BaseType)
+                    name = t.GetField("Name", BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly);
                 yield return (string)name.GetValue(child);
                 foreach (string stName in Names(child))
                     yield return stName;

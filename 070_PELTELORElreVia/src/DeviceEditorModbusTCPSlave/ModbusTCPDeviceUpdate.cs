@@ -61,7 +61,7 @@ namespace PELTELOR.ElreVia.DeviceEditorModbusTCPSlave
 
       // Queues work only when the configuration moves from below this version to at or above it;
       // other updates change no channels.
-      if (configVersion < 0x3060000 && ModbusTCPSlaveModel.GetConfigVersion(con) >= 0x3060000)
+      if (configVersion < ModbusTCPSlaveModel.ConfigVersion3510 && ModbusTCPSlaveModel.GetConfigVersion(con) >= ModbusTCPSlaveModel.ConfigVersion3510)
       {
         newUpdate.updateChannelIO = true;
         pendingUpdates.Add(newUpdate);

@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Forms;
-using PELTELOR.ElreVia.DeviceEditor.EditorPages;
 using PELTELOR.ElreVia.DeviceEditorModbusTCPSlave.EditorPages;
 using PELTELOR.ElreVia.DeviceObject;
 using PELTELOR.ElreVia.DeviceEditor;

@@ -24,6 +24,10 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         internal const int DATA_AREA = 1;
         /// <summary>The area of the pointers that the device fills at the download (init, exit, relocation).</summary>
         internal const int POINTER_AREA = 2;
+        /// <summary>The long-term memory of the device (for the boot project), empty after the code generation.</summary>
+        internal const int LONG_MEMORY_AREA = 3;
+        internal const int LONG_MEMORY_START = 0x100000;
+        internal const int LONG_MEMORY_SIZE = 0x10000;
 
         private static long s_lTimeStamp;
 
@@ -454,6 +458,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             {
                 case CODE_AREA: return new MemoryManager(CodeSize);
                 case DATA_AREA: return new MemoryManager(DataSize);
+                case LONG_MEMORY_AREA: return new MemoryManager(LONG_MEMORY_SIZE, 0);
                 default: return null;
             }
         }
@@ -464,6 +469,12 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             internal MemoryManager(int nSize)
             {
                 Size = SizeAllocated = nSize;
+            }
+
+            internal MemoryManager(int nSize, int nSizeAllocated)
+            {
+                Size = nSize;
+                SizeAllocated = nSizeAllocated;
             }
 
             public int Size { get; private set; }

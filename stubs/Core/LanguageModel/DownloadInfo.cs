@@ -17,7 +17,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             {
                 new Area(CompileContext.CODE_AREA, AreaFlags.None, 0, context.CodeSize),
                 new Area(CompileContext.DATA_AREA, AreaFlags.VG | AreaFlags.Instance, 0, context.DataSize),
-                new Area(CompileContext.POINTER_AREA, AreaFlags.None, 0, 16)
+                new Area(CompileContext.POINTER_AREA, AreaFlags.None, 0, 16),
+                new Area(CompileContext.LONG_MEMORY_AREA, AreaFlags.LongMemory, CompileContext.LONG_MEMORY_START, CompileContext.LONG_MEMORY_SIZE)
             };
             CodePieces = context.CompiledPOUs.Select(c => (ICodePiece)new CodePiece(c.CompiledCode)).ToArray();
             // The ids are those of the text the code is made of: the same text gives the same ids.

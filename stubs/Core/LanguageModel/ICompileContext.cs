@@ -60,7 +60,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         /// <summary>The POU is an entry of system code (its prolog and epilog save more).</summary>
         PROGLOC = 0x02,
         /// <summary>The POU has a body (not only its interface).</summary>
-        BodyExists = 0x04
+        BodyExists = 0x04,
+        /// <summary>The POU is the function block of a trace.</summary>
+        SIF_FB_TRACE = 0x08
     }
 
     public interface ICompileContextCommon

@@ -37,6 +37,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
         /// <summary>As GetLiteralValue for an integer literal; any other literal throws a FormatException.</summary>
         void GetInteger(string stLiteral, ref object value, ref TypeClass typeClass);
+
+        /// <summary>The value of a BOOL literal (TRUE, FALSE, BOOL#1 ...); any other literal throws a FormatException.</summary>
+        bool GetBoolean(string stLiteral);
     }
 
     public interface IConverterToIEC
@@ -49,6 +52,12 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
         /// <summary>The IEC literal of the floating point value as the type class (REAL, LREAL) gives it.</summary>
         string GetReal(double dValue, TypeClass typeClass);
+
+        /// <summary>The IEC literal of a BOOL value.</summary>
+        string GetBoolean(bool bValue);
+
+        /// <summary>The STRING literal ('...', with $ escapes) of the text.</summary>
+        string GetSingleByteString(string stText);
     }
 
     public interface IConverterToIEC3 : IConverterToIEC

@@ -17,7 +17,10 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         /// <summary>The name of an event (of a function block), which a rename leaves as it is.</summary>
         Event,
         /// <summary>The declaration of the name, which a rename of references leaves as it is (part 117).</summary>
-        Declaration
+        Declaration,
+        /// <summary>The symbol configuration's (part 133) entries: no access (a signature), read and write access.</summary>
+        NotApplicable,
+        ReadAndWrite
     }
 }
 

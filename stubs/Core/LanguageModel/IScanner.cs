@@ -37,6 +37,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         BOOLEAN,
         DOC_COMMENT,
         LTIME,
+        /// <summary>For Match only: an identifier (the trace object's name).</summary>
+        TEXT = Identifier,
 
         // Further spellings used by the parts. None: a line ends with no token open (line scanner).
         KeyWord = Operator, Keyword = Operator, EOF = EndOfText, TOKEN_EOF = EndOfText, T_DURATION_CONST = Duration,

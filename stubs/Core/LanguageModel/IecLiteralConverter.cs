@@ -7,7 +7,7 @@ using System.Text;
 
 namespace PELTELOR.ElreVia.Core.LanguageModel
 {
-    internal class IecLiteralConverter : IConverterFromIEC, IConverterToIEC, IConverterToIEC3
+    internal class IecLiteralConverter : IConverterFromIEC, IConverterToIEC, IConverterToIEC3, IConverterToIEC2
     {
         private static readonly DateTime EPOCH = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
         private const decimal NS_PER_MS = 1000000m;
@@ -369,6 +369,21 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             }
         }
 
+        public bool GetBoolean(string stLiteral)
+        {
+            object value = null;
+            TypeClass typeClass = default(TypeClass);
+            GetLiteralValue(stLiteral, ref value, ref typeClass);
+            if (!(value is bool))
+                throw new FormatException("'" + stLiteral + "' is no BOOL literal.");
+            return (bool)value;
+        }
+
+        public string GetSingleByteString(string stText)
+        {
+            return Quote(stText, '\'', 2);
+        }
+
         public string GetBoolean(bool bValue)
         {
             return GetLiteralText(bValue, TypeClass.Bool);
@@ -377,6 +392,18 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         public string GetReal(double dValue, TypeClass typeClass)
         {
             return GetLiteralText(dValue, typeClass);
+        }
+
+        /// <summary>T#... of the milliseconds (a negative duration is written with a minus sign).</summary>
+        public string GetDuration(long lMilliseconds)
+        {
+            return (lMilliseconds < 0 ? "-" : "") + "T#" + Duration(System.Math.Abs((decimal)lMilliseconds) * NS_PER_MS, 4);
+        }
+
+        /// <summary>LTIME#... of the nanoseconds (a negative duration is written with a minus sign).</summary>
+        public string GetLDuration(long lNanoseconds)
+        {
+            return (lNanoseconds < 0 ? "-" : "") + "LTIME#" + Duration(System.Math.Abs((decimal)lNanoseconds), 6);
         }
 
         public string GetLiteralText(object value, TypeClass typeClass)

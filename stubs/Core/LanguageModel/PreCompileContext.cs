@@ -328,11 +328,25 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             return _signatures.Where(s => s.ParentObjectGuid == objectGuid).ToArray<ISignature>();
         }
 
-        /// <summary>The variable of the name in the object's signature.</summary>
+        /// <summary>The variable of the name in the object's signature; in the global scope (Guid.Empty) the
+        /// variable of a global variable list (the name qualified by the list's name, or not).</summary>
         public IIdentifierInfo[] GetIdentifierInfo(Guid objectGuid, string stIdentifier)
         {
             ISignature2 signature = GetSignature(objectGuid) as ISignature2;
             IVariable variable = signature != null ? signature[stIdentifier] : null;
+            if (signature == null && objectGuid == Guid.Empty && !string.IsNullOrEmpty(stIdentifier))
+            {
+                int nDot = stIdentifier.LastIndexOf('.');
+                foreach (ISignature2 list in (nDot < 0 ? GVLSignatures : new[] { GetSignature(stIdentifier.Substring(0, nDot)) }).OfType<ISignature2>())
+                {
+                    variable = list[nDot < 0 ? stIdentifier : stIdentifier.Substring(nDot + 1)];
+                    if (variable != null)
+                    {
+                        signature = list;
+                        break;
+                    }
+                }
+            }
             return variable != null ? new IIdentifierInfo[] { new IdentifierInfo(variable, signature) } : new IIdentifierInfo[0];
         }
 

@@ -18,7 +18,9 @@ namespace PELTELOR.ElreVia.Core.Online
         MemberOfFB = 8,
         AreaExt = 16,
         MonitoringServices = 32,
-        BoolMonitor2 = 64
+        BoolMonitor2 = 64,
+        /// <summary>The variable may move with an online change (the trace object's default).</summary>
+        VarOnlineChangeable = 128
     }
 
     [Flags]
@@ -26,7 +28,11 @@ namespace PELTELOR.ElreVia.Core.Online
     {
         None = 0,
         AlwaysOn = 1,
-        PreTrigger = 2
+        PreTrigger = 2,
+        /// <summary>The trigger variable and edge are used (the trace object's names).</summary>
+        UseTriggerCondition = 4,
+        TRIGF_NONE = None,
+        TRIGF_USE_TRIGGER_VARIABLE = UseTriggerCondition
     }
 
     [Flags]
@@ -40,7 +46,13 @@ namespace PELTELOR.ElreVia.Core.Online
     {
         Rising,
         Falling,
-        Both
+        Both,
+        /// <summary>No trigger (the trace object's names follow).</summary>
+        None,
+        TRIG_NONE = None,
+        TRIG_RAISING_EDGE = Rising,
+        TRIG_FALLING_EDGE = Falling,
+        TRIG_BOTH_EDGES = Both
     }
 
     public enum TriggerState : uint

@@ -68,6 +68,8 @@ namespace PELTELOR.ElreVia.Core.Online
         /// <summary>A task halts at a breakpoint.</summary>
         Breakpoint = 2,
         /// <summary>The device runs an online change (OMS).</summary>
-        OMS = 4
+        OMS = 4,
+        /// <summary>The application's device is connected.</summary>
+        Connected = 8
     }
 }

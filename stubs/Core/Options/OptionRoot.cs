@@ -9,6 +9,7 @@ namespace PELTELOR.ElreVia.Core.Options
         MachineProject,
         User,
         UserProject,
+        USER = User,
 
         /// <summary>The options of all users of the machine.</summary>
         AllUsers = Machine,

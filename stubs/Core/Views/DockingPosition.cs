@@ -17,6 +17,8 @@ namespace PELTELOR.ElreVia.Core.Views
         Tabbed = Document,
         All = Left | Right | Top | Bottom | Float | Document,
         /// <summary>The editor fills the documents' area (the CAM editor's name of it).</summary>
-        Fill = Document
+        Fill = Document,
+        /// <summary>Among the documents (the store view's name of it).</summary>
+        Documents = Document
     }
 }

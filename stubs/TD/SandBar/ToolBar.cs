@@ -29,6 +29,20 @@ namespace TD.SandBar
     {
         public AutoToggleType AutoToggle { get; set; }
 
+        /// <summary>The colour of the button's text.</summary>
+        public System.Drawing.Color ForeColor
+        {
+            get { return _foreColor; }
+            set
+            {
+                _foreColor = value;
+                if (_button != null)
+                    _button.ForeColor = value;
+            }
+        }
+
+        private System.Drawing.Color _foreColor = System.Drawing.SystemColors.ControlText;
+
         private ToolStripButton _button;
 
         internal ToolStripItem CreateToolbarItem()
@@ -37,6 +51,7 @@ namespace TD.SandBar
             _button.DisplayStyle = _button.Image != null ? ToolStripItemDisplayStyle.Image : ToolStripItemDisplayStyle.Text;
             _button.ToolTipText = ToolTipText;
             _button.Enabled = Enabled;
+            _button.ForeColor = _foreColor;
             _button.Click += (s, e) =>
             {
                 if (AutoToggle == AutoToggleType.OnActivate)
@@ -143,6 +158,9 @@ namespace TD.SandBar
         }
 
         public System.Drawing.Font Font { get; set; }
+
+        /// <summary>Whether the label takes the room left on the bar (kept; the strip does not stretch it).</summary>
+        public bool Stretch { get; set; }
 
         public new string Text
         {

@@ -191,7 +191,7 @@ namespace PELTELOR.ElreVia.DeviceEditorModbusTCPSlave.EditorPages
 			// enableTimeOut
 			// 
 			resources.ApplyResources(this.enableTimeOut, "enableTimeOut");
-			this.enableTimeOut.DataBindings.Add(new System.Windows.Forms.Binding("CheckState", this.modbusTCPSlaveModelBindingSource, "TimeOutSelected", true, System.Windows.Forms.DataSourceUpdateMode.OnPropertyChanged));
+			this.enableTimeOut.DataBindings.Add(new System.Windows.Forms.Binding("Checked", this.modbusTCPSlaveModelBindingSource, "TimeOutSelected", true, System.Windows.Forms.DataSourceUpdateMode.OnPropertyChanged));
 			this.enableTimeOut.Name = "enableTimeOut";
 			this.enableTimeOut.UseVisualStyleBackColor = true;
 			// 

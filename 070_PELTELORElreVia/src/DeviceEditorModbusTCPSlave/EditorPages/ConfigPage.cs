@@ -46,7 +46,7 @@ namespace PELTELOR.ElreVia.DeviceEditorModbusTCPSlave.EditorPages
 
 		internal void register(ModbusTCPSlaveEditor modbusTCPSlaveEditor)
 		{
-			this.modbusTCPSlaveModelBindingSource.BeginInit();
+			((System.ComponentModel.ISupportInitialize)this.modbusTCPSlaveModelBindingSource).BeginInit();
 
 			editor = modbusTCPSlaveEditor;
 
@@ -64,7 +64,7 @@ namespace PELTELOR.ElreVia.DeviceEditorModbusTCPSlave.EditorPages
 			this.iPMasterAddressLabel.Visible = configModel.IPMasterVisible;
 
 			this.modbusTCPSlaveModelBindingSource.DataSource = configModel;
-			this.modbusTCPSlaveModelBindingSource.EndInit();
+			((System.ComponentModel.ISupportInitialize)this.modbusTCPSlaveModelBindingSource).EndInit();
 
 			statusPanel.Visible = false;
 
@@ -72,7 +72,7 @@ namespace PELTELOR.ElreVia.DeviceEditorModbusTCPSlave.EditorPages
 			// call.
 			if (OnlineStatusScreenEnabled)
 			{
-				this.modbusTCPSlaveStatusModelBindingSource.BeginInit();
+				((System.ComponentModel.ISupportInitialize)this.modbusTCPSlaveStatusModelBindingSource).BeginInit();
 				statusModel.LoadData(con);
 
 				this.IOScannerStatusCheckBox.Visible = statusModel.IOScannerVisible;
@@ -80,7 +80,7 @@ namespace PELTELOR.ElreVia.DeviceEditorModbusTCPSlave.EditorPages
 				this.IPMasterStatusLabel.Visible = statusModel.IPMasterVisible;
 
 				this.modbusTCPSlaveStatusModelBindingSource.DataSource = statusModel;
-				this.modbusTCPSlaveStatusModelBindingSource.EndInit();
+				((System.ComponentModel.ISupportInitialize)this.modbusTCPSlaveStatusModelBindingSource).EndInit();
 
 				var device = con.GetDeviceObject();
 

@@ -263,7 +263,9 @@ namespace PELTELOR.ElreVia.PLCopenXML
         {
             get
             {
-                return SystemInstances.Engine.Frame.GetIconForObject(_mos, false);
+                // An object type that no factory gives an icon for shows the generic icon (as the
+                // import objects do), so the dialog's nodes always have an image.
+                return SystemInstances.Engine.Frame.GetIconForObject(_mos, false) ?? PLCopenXML.Properties.Resources.UnknownObjectType;
             }
         }
 

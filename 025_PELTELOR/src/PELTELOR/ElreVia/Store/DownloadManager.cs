@@ -10,7 +10,6 @@ using System.Xml.Linq;
 
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Core.SystemInstances;
 using PELTELOR.ElreVia.PackageManagement;
 using PELTELOR.ElreVia.CodeMeter;
 using PELTELOR.ElreVia.LibManObject;

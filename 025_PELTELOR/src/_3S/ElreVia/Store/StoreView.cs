@@ -9,8 +9,8 @@ using System.IO;
 using System.Net.NetworkInformation;
 using System.Runtime.InteropServices;
 using PELTELOR.ElreVia.Core.Commands;
+using PELTELOR.ElreVia.PackageManagementUI;
 using System.Reflection;
-using PELTELOR.ElreVia.Core.Log;
 using System.ComponentModel;
 using System.Text;
 
@@ -277,14 +277,14 @@ namespace PELTELOR.ElreVia.Store
                     {
                         // Prompts only when the values differ from the saved ones, so an unchanged
                         // login is not asked again; the default answer is Yes.
-                        if (OptionsHelper.StoreLoginname != m || OptionsHelper.StorePassword != p)
+                        if (OptionHelper.StoreLoginname != m || OptionHelper.StorePassword != p)
                         {
                             // Store loginname and password?
                             PromptResult result = SystemInstances.Engine.MessageService.Prompt(Strings.SaveLoginQuestion, PromptChoice.YesNo, PromptResult.Yes);
                             if (result == PromptResult.Yes)
                             {
-                                OptionsHelper.StoreLoginname = m;
-                                OptionsHelper.StorePassword = p;
+                                OptionHelper.StoreLoginname = m;
+                                OptionHelper.StorePassword = p;
                             }
                         }
                     }
@@ -357,9 +357,9 @@ namespace PELTELOR.ElreVia.Store
         /// </summary>
         public void TryLogin()
         {
-            if (OptionsHelper.HasAccountOptions())
+            if (OptionHelper.HasAccountOptions())
             {
-                TryLogin(OptionsHelper.StoreLoginname, OptionsHelper.StorePassword);
+                TryLogin(OptionHelper.StoreLoginname, OptionHelper.StorePassword);
             }
             else
             {

@@ -2413,7 +2413,9 @@ namespace PELTELOR.ElreVia.SymbolConfigObject
                 {
                     continue;
                 }
-                ISymbolConfigSignature symbolSignature = this.CreateSignature(sign.OrgName, sign.LibraryPath, sign.ObjectGuid);
+                // The application's own signatures have no library (their library path is empty).
+                ISymbolConfigSignature symbolSignature = this.CreateSignature(sign.OrgName,
+                    string.IsNullOrEmpty(sign.LibraryPath) ? null : sign.LibraryPath, sign.ObjectGuid);
                 LList<IVariable> vars = new LList<IVariable>();
                 this.GetAllVariables(vars, sign, gscope);
                 foreach (IVariable var in vars)

@@ -3,7 +3,6 @@ using PELTELOR.ElreVia.Core.Commands;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.OnlineHelp;
 
-using PELTELOR.ElreVia.Utilities.OnlineHelp;
 
 
 namespace PELTELOR.ElreVia.Trace

@@ -2,7 +2,6 @@ using System;
 
 using PELTELOR.ElreVia;
 using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.Core.Object;
 using PELTELOR.ElreVia.Core.Views;
 using System.IO;
 

@@ -83,10 +83,10 @@ namespace PELTELOR.ElreVia.Trace
                         a,
                         b,
                         c,
-                        Util.CyclicEnum(5u, 2u));
+                        CyclicEnum(5u, 2u));
                 }
             case PlotAxisConfig.EType.Value:
-                return Util.CyclicEnum(2u, 5u);
+                return CyclicEnum(2u, 5u);
             default:
                 Debug.Fail("Internal error");
                 return null;
@@ -96,7 +96,7 @@ namespace PELTELOR.ElreVia.Trace
         private static IEnumerable<uint> GetDefaultTickShrinkDivisors()
         {
             // Alternating ÷2 and ÷5 gives spacings of 0.5, 0.1, 0.05, 0.01 times the base.
-            return Util.CyclicEnum(2u, 5u);
+            return CyclicEnum(2u, 5u);
         }
 
         #endregion Convert settings

@@ -5,7 +5,6 @@ using System.Diagnostics;
 using System.Windows.Forms;
 
 using PELTELOR.ElreVia;
-using OH=PELTELOR.ElreVia.OemHook;
 using PELTELOR.ElreVia.Core; 
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Online;

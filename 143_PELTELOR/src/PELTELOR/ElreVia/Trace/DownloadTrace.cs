@@ -3,10 +3,8 @@ using System.Windows.Forms;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Commands;
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Core.Controller;
 using PELTELOR.ElreVia.Core.OnlineHelp;
 
-using PELTELOR.ElreVia.Utilities.OnlineHelp;
 
 namespace PELTELOR.ElreVia.Trace
 {

@@ -4,7 +4,6 @@ using PELTELOR.ElreVia.Core.Commands;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.OnlineHelp;
 
-using PELTELOR.ElreVia.Utilities.OnlineHelp;
 
 namespace PELTELOR.ElreVia.Trace
 {

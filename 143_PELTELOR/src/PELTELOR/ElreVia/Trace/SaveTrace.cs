@@ -6,7 +6,6 @@ using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.OnlineHelp;
 using System.IO;
 
-using PELTELOR.ElreVia.Utilities.OnlineHelp;
 
 namespace PELTELOR.ElreVia.Trace
 {

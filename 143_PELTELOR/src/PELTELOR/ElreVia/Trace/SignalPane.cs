@@ -11,7 +11,6 @@ using TD.SandBar;
 
 using PELTELOR.ElreVia.Controls;
 using PELTELOR.ElreVia.Controls.Controls;
-using PELTELOR.ElreVia.Controls.Collections;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Options;
 using PELTELOR.ElreVia.FPlot;

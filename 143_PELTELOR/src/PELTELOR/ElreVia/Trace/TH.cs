@@ -2,7 +2,7 @@ using System;
 using System.Diagnostics;
 
 using PELTELOR.ElreVia.FPlot;
-using PELTELOR.ElreVia.FPlot.PlotConfig;
+using static PELTELOR.ElreVia.FPlot.PlotConfig;
 using System.Windows.Forms;
 
 namespace PELTELOR.ElreVia.Trace

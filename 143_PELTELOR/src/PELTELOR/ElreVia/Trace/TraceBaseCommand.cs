@@ -7,12 +7,8 @@ using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Commands;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.LanguageModel;
-using PELTELOR.ElreVia.Core.Controller;
-using PELTELOR.ElreVia.Core.DeviceObject;
 using PELTELOR.ElreVia.Core.OnlineHelp;
 using PELTELOR.ElreVia.Core.Online;
-using PELTELOR.ElreVia.Core.Project;
-using PELTELOR.ElreVia.Core.VisualElemRepository;
 
 using PELTELOR.ElreVia.Utilities;
 

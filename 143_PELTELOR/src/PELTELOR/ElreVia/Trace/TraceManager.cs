@@ -7,21 +7,15 @@ namespace PELTELOR.ElreVia.Trace {
 	using System.Windows.Forms;
 
 	using PELTELOR.ElreVia.Core;
-	using PELTELOR.ElreVia.Core.Control;
-	using PELTELOR.ElreVia.Core.Files;
 	using PELTELOR.ElreVia.Core.LanguageModel;
 	using PELTELOR.ElreVia.Core.Objects;
 	using PELTELOR.ElreVia.Core.Online;
-	using PELTELOR.ElreVia.Core.Plc;
 	using PELTELOR.ElreVia.Core.TargetSettings;
-	using PELTELOR.ElreVia.Core.Tools;
-	using PELTELOR.ElreVia.Core.Tools2;
 	using PELTELOR.ElreVia.DeviceObject;
 	using PELTELOR.ElreVia.OnlineUI;
-	using PELTELOR.ElreVia.OnlineUI.LoginMgmt;
 	using PELTELOR.ElreVia.Utilities;
 
-	using Strings = PELTELOR.ElreVia.Trace.Resources.TraceStrings;
+	using Strings = PELTELOR.ElreVia.Trace.Strings;
 	using PELTELOR.ElreVia.TraceObject;
 	#endregion
 

@@ -6,12 +6,10 @@ using System.Windows.Forms;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.Core.OnlineHelp;
-using PELTELOR.ElreVia.Core.Resources;
 using PELTELOR.ElreVia.TraceObject;
-using PELTELOR.ElreVia.FPlot.PlotConfig;
+using static PELTELOR.ElreVia.FPlot.PlotConfig;
 using PELTELOR.ElreVia.IECTextEditor;
 using PELTELOR.ElreVia.InputAssistant;
-using PELTELOR.ElreVia.Core.Controls;
 using PELTELOR.ElreVia.Utilities;
 using C = PELTELOR.ElreVia.Controls.Controls;
 

@@ -5,7 +5,6 @@ using PELTELOR.ElreVia.TraceObject;
 using PELTELOR.ElreVia.Core.Views;
 using System.Drawing;
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Core.Application;
 
 namespace PELTELOR.ElreVia.Trace
 {

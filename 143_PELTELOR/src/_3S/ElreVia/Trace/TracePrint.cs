@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Printing;
 using PELTELOR.ElreVia.Core.Views;
-using PELTELOR.ElreVia.Printing;
 using PELTELOR.ElreVia.FPlot;
 using PELTELOR.ElreVia.Core.Online;
 using PELTELOR.ElreVia.TraceObject;

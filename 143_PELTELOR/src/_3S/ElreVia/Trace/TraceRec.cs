@@ -7,7 +7,6 @@ using PELTELOR.ElreVia.Core.Online;
 using PELTELOR.ElreVia.FPlot;
 using PELTELOR.ElreVia.Utilities;
 using PELTELOR.ElreVia.TraceObject;
-using PELTELOR.ElreVia.Core.Application;
 using PELTELOR.ElreVia.Controls;
 using TCHAR = System.Char;
 using UINT32 = System.UInt32;

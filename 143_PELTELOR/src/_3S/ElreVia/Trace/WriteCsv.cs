@@ -6,7 +6,6 @@ using System.Text;
 using PELTELOR.ElreVia;
 using PELTELOR.ElreVia.Core.Online;
 using PELTELOR.ElreVia.Controls.Controls;
-using PELTELOR.ElreVia.Core.LanguageModel.Extensions;
 
 namespace PELTELOR.ElreVia.Trace
 {

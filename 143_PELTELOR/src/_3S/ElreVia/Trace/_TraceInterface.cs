@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.LanguageModel;
-using PELTELOR.ElreVia.Core.LanguageModel.Extensions;
 using PELTELOR.ElreVia.Core.Online;
 using PELTELOR.ElreVia.Controls.Controls;
 

@@ -1,0 +1,159 @@
+// Part of the stand-in for the platform: the connector editors of the device editor. For each connector
+// of the device the connector editor factory (found by TypeGuid among the loaded parts) with the highest
+// match makes an editor, whose pages the device editor shows; this is the frame they read and write
+// the device's connectors through.
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Linq;
+using System.Windows.Forms;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.Views;
+using PELTELOR.ElreVia.DeviceObject;
+
+namespace PELTELOR.ElreVia.DeviceEditor
+{
+    public class ConnectorEditorFrame : IConnectorEditorFrame
+    {
+        private readonly IDeviceEditorFrame _frame;
+        private readonly List<IConnectorEditor> _editors = new List<IConnectorEditor>();
+
+        public ConnectorEditorFrame(IDeviceEditorFrame frame)
+        {
+            _frame = frame;
+            _frame.OnlineStateChanged += (sender, e) => OnlineStateChanged?.Invoke(this, e);
+        }
+
+        /// <summary>The editors made for the device's connectors, in the connectors' order.</summary>
+        public IConnectorEditor[] Editors
+        {
+            get { return _editors.ToArray(); }
+        }
+
+        public IEditorPage[] Pages
+        {
+            get { return _editors.SelectMany(editor => editor.Pages).ToArray(); }
+        }
+
+        /// <summary>For each connector, an editor of the factory with the highest match (0 or more) for it.</summary>
+        public void CreateEditors()
+        {
+            IDeviceObject device = _frame.GetDeviceObject(false);
+            if (device == null)
+                return;
+            IConnectorEditorFactory[] factories = ComponentManager.Singleton.PlugInCache.GetTypesFast(typeof(IConnectorEditorFactory).FullName, null)
+                .Select(guid => ComponentManager.Singleton.CreateInstance(guid) as IConnectorEditorFactory)
+                .Where(factory => factory != null).ToArray();
+            foreach (IConnector connector in device.Connectors)
+            {
+                IConnectorEditorFactory best = null;
+                int nBest = -1;
+                foreach (IConnectorEditorFactory factory in factories)
+                {
+                    int nMatch = factory.GetMatch(device, connector);
+                    if (nMatch > nBest)
+                    {
+                        best = factory;
+                        nBest = nMatch;
+                    }
+                }
+                IConnectorEditor editor = best == null ? null : best.Create(device, connector, null);
+                if (editor == null)
+                    continue;
+                editor.ConnectorId = connector.ConnectorId;
+                editor.ConnectorEditorFrame = this;
+                _editors.Add(editor);
+            }
+        }
+
+        public void Reload()
+        {
+            foreach (IConnectorEditor editor in _editors)
+                editor.Reload();
+        }
+
+        public void Save(bool bCommit)
+        {
+            foreach (IConnectorEditor editor in _editors)
+                editor.Save(bCommit);
+        }
+
+        public IConnector GetConnector(int nConnectorId, bool bToModify)
+        {
+            IDeviceObject device = _frame.GetDeviceObject(bToModify);
+            if (device == null)
+                return null;
+            foreach (IConnector connector in device.Connectors)
+            {
+                if (connector.ConnectorId == nConnectorId)
+                    return connector;
+            }
+            return null;
+        }
+
+        public IDeviceObject GetAssociatedDeviceObject(bool bToModify)
+        {
+            return _frame.GetDeviceObject(bToModify);
+        }
+
+        public IEditor Editor
+        {
+            get { return _frame.Editor; }
+        }
+
+        public event EventHandler OnlineStateChanged;
+
+        public event ParameterChangedEventHandler ParameterChanged;
+
+        public Control Control
+        {
+            get { return _frame.Control; }
+        }
+
+        public Control[] Panes
+        {
+            get { return _frame.Panes; }
+        }
+
+        public Icon SmallIcon
+        {
+            get { return _frame.SmallIcon; }
+        }
+
+        public Icon LargeIcon
+        {
+            get { return _frame.LargeIcon; }
+        }
+
+        public string Caption
+        {
+            get { return _frame.Caption; }
+        }
+
+        public string Description
+        {
+            get { return _frame.Description; }
+        }
+
+        public DockingPosition DefaultDockingPosition
+        {
+            get { return _frame.DefaultDockingPosition; }
+        }
+
+        public DockingPosition PossibleDockingPositions
+        {
+            get { return _frame.PossibleDockingPositions; }
+        }
+
+        public bool CanExecuteStandardCommand(Guid commandGuid)
+        {
+            return _frame.CanExecuteStandardCommand(commandGuid);
+        }
+
+        public void ExecuteStandardCommand(Guid commandGuid)
+        {
+            _frame.ExecuteStandardCommand(commandGuid);
+        }
+    }
+}
