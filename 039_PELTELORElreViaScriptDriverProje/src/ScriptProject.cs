@@ -626,8 +626,9 @@ namespace PELTELOR.ElreVia.ScriptDriverProjects
             foreach (IPLCopenXMLImportObject obj in objects)
             {
                 yield return obj;
-                foreach (IPLCopenXMLImportObject child in ScriptProject.Flatten(obj.Children))
-                    yield return child;
+                if (obj.Children != null)
+                    foreach (IPLCopenXMLImportObject child in ScriptProject.Flatten(obj.Children))
+                        yield return child;
             }
         }
 

@@ -10,8 +10,9 @@ namespace PELTELOR.ElreVia.TraceObject
     /// <summary>
     /// The places of the generated trace code that messages point to. A variable's places are its
     /// index times 100 plus the offset, so the offsets stay below 100 (GetPositionText splits them so).
+    /// The trace editor (part 143) reports its messages at the same places under its own names.
     /// </summary>
-    internal enum InputPosition
+    public enum InputPosition
     {
         VARIABLE_DECLARATION_BASE = 0,
         BODY_BASE = 0,
@@ -32,7 +33,13 @@ namespace PELTELOR.ElreVia.TraceObject
         TRACEFB_TIMESTAMPS = 7,
         TRACEFB_TRIGGER = 8,
         TRACESTATE_TRIGGER = 8,
-        TRACEFB_CYCLES_TO_LEAVE = 9
+        TRACEFB_CYCLES_TO_LEAVE = 9,
+        POS_COND = BODY_CONDITION,
+        Config = TRACE_VARIBALE_NAME,
+        POS_PARAM = TRACE_VARIBALE_NAME,
+        POS_TASK = TRACESTATE,
+        RecordBufferSize = BUFFER_SIZE,
+        POS_TRIGVAR = TRACEFB_TRIGGER
     }
 
     /// <summary>What the compiler knows of a traced expression: its type and variable.</summary>

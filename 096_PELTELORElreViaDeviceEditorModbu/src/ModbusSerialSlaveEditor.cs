@@ -7,7 +7,6 @@ using PELTELOR.ElreVia;
 using PELTELOR.ElreVia.Core;
 
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.SystemInstances;
 
 using PELTELOR.ElreVia.DeviceObject;
 using PELTELOR.ElreVia.DeviceEditor;

@@ -35,7 +35,14 @@ namespace PELTELOR.ElreVia.DeviceEditor
         IConnectorEditor Create(IDeviceObject deviceObject, IConnector connector, HideParameterDelegate paramFilter);
     }
 
-    public interface IConnectorEditorFrame : PELTELOR.ElreVia.Core.Views.IView
+    /// <summary>The frame of an editor of parameters, which tells when a parameter of its device changed.</summary>
+    public interface IParameterSetEditorFrame
+    {
+        /// <summary>After a parameter of the editor's device changed.</summary>
+        event ParameterChangedEventHandler ParameterChanged;
+    }
+
+    public interface IConnectorEditorFrame : PELTELOR.ElreVia.Core.Views.IView, IParameterSetEditorFrame
     {
         /// <summary>The connector of the id of the editor's device (to modify: taken for change), null where there is none.</summary>
         IConnector GetConnector(int nConnectorId, bool bToModify);
@@ -45,8 +52,5 @@ namespace PELTELOR.ElreVia.DeviceEditor
         PELTELOR.ElreVia.Core.Objects.IEditor Editor { get; }
 
         event System.EventHandler OnlineStateChanged;
-
-        /// <summary>After a parameter of the editor's device changed.</summary>
-        event ParameterChangedEventHandler ParameterChanged;
     }
 }

@@ -9,7 +9,7 @@ using System.Text.RegularExpressions;
 
 namespace PELTELOR.ElreVia.DeviceObject
 {
-    public class AddedElement : IDataElement5
+    internal class AddedElement : IDataElement5
     {
         private static readonly Regex ARRAY = new Regex(@"ARRAY\s*\[\s*(-?\d+)\s*\.\.\s*(-?\d+)\s*\]\s*OF\s+(\S+)", RegexOptions.IgnoreCase);
 
@@ -222,7 +222,7 @@ namespace PELTELOR.ElreVia.DeviceObject
         }
     }
 
-    public class AddedParameter : AddedElement, IParameter10
+    internal class AddedParameter : AddedElement, IParameter10
     {
         private readonly string _stName;
 
@@ -274,7 +274,7 @@ namespace PELTELOR.ElreVia.DeviceObject
 
     /// <summary>The mapping of an element: kept in the object (so that it outlives a removed parameter) and in the
     /// device's values under the element's key (/auto, /iec, /vars: one "variable|create" a line).</summary>
-    public class StoredIoMapping : IIoMapping
+    internal class StoredIoMapping : IIoMapping
     {
         private readonly DeviceObject _owner;
         private readonly string _stKey;
@@ -314,7 +314,7 @@ namespace PELTELOR.ElreVia.DeviceObject
         }
     }
 
-    public class VariableMappingList : IVariableMappingCollection
+    internal class VariableMappingList : IVariableMappingCollection
     {
         private readonly StoredIoMapping _mapping;
         internal readonly List<VariableMapping> Mappings = new List<VariableMapping>();
@@ -355,7 +355,7 @@ namespace PELTELOR.ElreVia.DeviceObject
         }
     }
 
-    public class VariableMapping : IVariableMapping
+    internal class VariableMapping : IVariableMapping
     {
         internal VariableMapping(string stVariable, bool bCreateVariable)
         {
@@ -368,7 +368,7 @@ namespace PELTELOR.ElreVia.DeviceObject
         public bool CreateVariable { get; private set; }
     }
 
-    public class StringRef : IStringRef
+    internal class StringRef : IStringRef
     {
         internal StringRef(string stNamespace, string stIdentifier, string stDefault)
         {

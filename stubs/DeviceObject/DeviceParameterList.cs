@@ -4,6 +4,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Xml;
 
 namespace PELTELOR.ElreVia.DeviceObject
@@ -268,7 +269,7 @@ namespace PELTELOR.ElreVia.DeviceObject
 
         public bool HasSubElements
         {
-            get { return false; }
+            get { return SubElements.Count > 0; }
         }
 
         public bool IsRangeType
@@ -327,9 +328,18 @@ namespace PELTELOR.ElreVia.DeviceObject
             return null;
         }
 
+        private IDataElement[] _bits;
+
+        /// <summary>A bit field of a WORD ("localTypes:TBitFieldWord") has its 16 bits as elements, other types none.</summary>
         public IDataElementCollection SubElements
         {
-            get { return new DeviceDataElementCollection(NO_ELEMENTS); }
+            get
+            {
+                if (_bits == null)
+                    _bits = !GetTypeString().EndsWith("BitFieldWord", StringComparison.Ordinal) ? NO_ELEMENTS
+                        : Enumerable.Range(0, 16).Select(i => (IDataElement)new AddedElement(_owner, _stKey + "." + i, "Bit" + i, "std:BIT", i)).ToArray();
+                return new DeviceDataElementCollection(_bits);
+            }
         }
 
         public string DefaultValue

@@ -55,6 +55,7 @@ PELTELOR.ElreVia.TaskConfigUtilities
 PELTELOR.ElreVia.DefaultGatewayClient
 PELTELOR.ElreVia.DeviceCommunicationEditor
 PELTELOR.ElreVia.DeviceEditorModbusTCPSlave
+PELTELOR.ElreVia.DeviceEditorModbusSerialSlave
 PELTELOR.ElreVia.ResourceEditor
 PELTELOR.ElreVia.ScriptDriverOnline
 PELTELOR.ElreVia.FindReplace
@@ -89,6 +90,7 @@ PELTELOR.ElreVia.ProjectArchive
 PELTELOR.ElreVia.LibManObject
 PELTELOR.ElreVia.PackageManagement
 PELTELOR.ElreVia.PackageManagementUI
+PELTELOR.ElreVia.Store
 PELTELOR.ElreVia.LibManEditor
 PELTELOR.ElreVia.VersionCompatibilityManager
 ApplicationComposerAlarmGenerator

@@ -162,10 +162,7 @@ namespace Program.Tests
             "    @property\n" +
             "    def aborting(self): return False\n";
 
-        /// <summary>
-        /// Imports all objects of the file as import_xml does (039's import_xml walks the objects'
-        /// children, which 002 gives as null for objects without children, see the report).
-        /// </summary>
+        /// <summary>Imports all objects of the file as import_xml does.</summary>
         static void Import(int nProject, Guid parent, string stXml, bool bFolderStructure, IPLCopenXMLImportReporter reporter)
         {
             IPLCopenXMLImportService2 service = (IPLCopenXMLImportService2)ComponentManager.Singleton.CreateInstance(new Guid("{6A91E8FB-0A23-4085-93D7-2079ACC8DF8A}"));
@@ -244,10 +241,10 @@ namespace Program.Tests
                 "src = projects.primary\n" +
                 "src.export_xml(ER(), src.get_children(False), r'" + stXml + "', True, False, True)\n" +
                 "dst = projects.create(folder + '/Copy.project', True)\n" +
+                "dst.import_xml(IR(), r'" + stXml + "')\n" +
                 "print('done')\n");
             Assert.Contains("done", output);
             IProject copy = SystemInstances.Engine.Projects.Projects.Single(p => p.Path.EndsWith("Copy.project"));
-            Import(copy.Handle, Guid.Empty, stXml, false, new Reporter());
             Guid copyApplication = SystemInstances.ObjectMgr.GetAllObjects(copy.Handle, "Application").Single();
             Assert.Equal(Snapshot(_p.Project.Handle, _p.Application), Snapshot(copy.Handle, copyApplication));
             Assert.Contains("/PRG_Main/ACT_Reset||nCount := 0;", Snapshot(copy.Handle, copyApplication));

@@ -196,6 +196,7 @@ namespace Program.Tests
             IGateway gateway = Part061_Breakpoints.Login(_project, "app.logout()\n");
             try
             {
+                _project.Project.ActiveApplication = _project.Application;
                 ICommand command = SystemInstances.Engine.CommandManager.GetBatchCommand(new[] { "project", "generatehexfileactiveapp" });
                 command.ExecuteBatch(new string[0]);
                 string[] lines = File.ReadAllLines(Path.ChangeExtension(_project.Project.Path, "hex"));

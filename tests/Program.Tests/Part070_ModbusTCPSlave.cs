@@ -1,7 +1,9 @@
 using System;
+using System.ComponentModel;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using PELTELOR.ElreVia.Core;
@@ -108,16 +110,18 @@ namespace Program.Tests
             IEditorPage page = view.ConnectorEditors.Pages.Single();
             Assert.Equal("ModbusTCPSlaveConfigPage", ((IEditorPageAppearance)page).PageIdentifier);
             TextBox unitId = Find<TextBox>(page, "unitIDTextBox");
-            ErrorProvider errors = (ErrorProvider)page.Control.GetType().GetField("errorProvider", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(page.Control);
+            // The page's error provider shows the model's IDataErrorInfo message (Mono's ErrorProvider
+            // doesn't read IDataErrorInfo, so the message is read from the page's model).
+            IDataErrorInfo model = (IDataErrorInfo)page.Control.GetType().GetField("configModel", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(page.Control);
             Assert.Equal("1", unitId.Text);
 
             unitId.Text = "0";
             Pump(100);
-            Assert.Equal("The value is not in range (1 to 247).", errors.GetError(unitId));
+            Assert.Equal("The value is not in range (1 to 247).", model["UnitID"]);
 
             unitId.Text = "17";
             Pump(100);
-            Assert.Equal("", errors.GetError(unitId));
+            Assert.Equal("", model["UnitID"]);
             _frame.CloseView(view);
             string stPath = _project.Path;
             _project.Save();

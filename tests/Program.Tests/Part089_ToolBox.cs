@@ -41,6 +41,8 @@ namespace Program.Tests
         {
             Run(ToolBoxCommand);
             IToolBoxView2 view = Assert.IsAssignableFrom<IToolBoxView2>(_ef.Frame.ActiveView);
+            // The tool box looks at the editor in front every 250 ms.
+            EditorFrame.Pump();
             EditorFrame.Pump();
             return view;
         }
@@ -58,9 +60,9 @@ namespace Program.Tests
             repository.ImportDevice(Path.Combine(Platform.BinFolder, "Data", "Devices", "TestMotionPlc.devdesc.xml"), null);
             int nProject = _ef.P.Project.Handle;
             Run(AddDevice, nProject.ToString(), Guid.Empty.ToString(), "-1", "4102", "1006 0001", "1.0.0.0", "Motion");
-            Guid application = SystemInstances.ObjectMgr.GetAllObjects(nProject, "Application")
-                .Single(a => SystemInstances.ObjectMgr.GetMetaObjectStub(nProject, SystemInstances.ObjectMgr.GetMetaObjectStub(nProject, a).ParentObjectGuid).Name == "Motion");
             IObjectFactory factory = (IObjectFactory)ComponentManager.Singleton.CreateInstance(CamFactory);
+            Guid application = SystemInstances.ObjectMgr.GetAllObjects(nProject, "Application")
+                .Single(a => factory.AcceptsParentObject(SystemInstances.ObjectMgr.GetObjectToRead(nProject, a).Object));
             Guid cam = SystemInstances.ObjectMgr.AddObject(nProject, application, Guid.NewGuid(), factory.Create(), "Cam1", -1);
             factory.ObjectCreated(nProject, cam);
             IEditorView editor = _ef.Open(cam);
@@ -74,7 +76,6 @@ namespace Program.Tests
             // The tappet tab offers the tappet instead of the point.
             TabControl tabs = editor.Control.Controls.OfType<TabControl>().Single();
             tabs.SelectedIndex = 2;
-            EditorFrame.Pump();
             rows = Rows(toolBox);
             Assert.Equal(3, rows.Length);
             Assert.Contains("Tappet", rows[2], StringComparison.OrdinalIgnoreCase);

@@ -250,7 +250,7 @@ namespace PELTELOR.ElreVia.DeviceEditorModbusSerialSlave.EditorPages
             // 
             // enableTimeOut
             // 
-            this.enableTimeOut.DataBindings.Add(new System.Windows.Forms.Binding("CheckState", this.slaveModelBindingSource, "TimeOutSelected", true, System.Windows.Forms.DataSourceUpdateMode.OnPropertyChanged));
+            this.enableTimeOut.DataBindings.Add(new System.Windows.Forms.Binding("Checked", this.slaveModelBindingSource, "TimeOutSelected", true, System.Windows.Forms.DataSourceUpdateMode.OnPropertyChanged));
             resources.ApplyResources(this.enableTimeOut, "enableTimeOut");
             this.enableTimeOut.Name = "enableTimeOut";
             // 

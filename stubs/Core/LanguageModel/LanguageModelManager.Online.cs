@@ -114,9 +114,10 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             UpdateDownloadContext(applicationGuid);
         }
 
+        /// <summary>The boot project made offline is that of the last code generation.</summary>
         public IDownloadInfo GetOfflineBootProjectInfo(Guid applicationGuid)
         {
-            return null;
+            return GetDownloadInfo(applicationGuid, false, false);
         }
 
         public IDownloadInfo GetOnlineBootProjectInfo(Guid applicationGuid)

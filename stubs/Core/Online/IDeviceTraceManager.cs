@@ -1,5 +1,6 @@
 // Part of the stand-in for the platform: the trace manager of a device (its traces, their variables,
-// packets and state) and the factory of trace objects that it reads into.
+// packets and state) and the factory of trace objects that it reads into. The enums carry a TypeGuid, as
+// the trace object (part 086) keeps them in the project archive.
 using System;
 using System.Collections.Generic;
 using PELTELOR.ElreVia.Core.LanguageModel;
@@ -8,6 +9,7 @@ using PELTELOR.ElreVia.Utilities;
 namespace PELTELOR.ElreVia.Core.Online
 {
     /// <summary>How the address of a traced variable is given.</summary>
+    [PELTELOR.ElreVia.Core.Components.TypeGuid("{94467861-272C-4740-B82A-40045A189B2F}")]
     [Flags]
     public enum AddressFlags
     {
@@ -23,6 +25,7 @@ namespace PELTELOR.ElreVia.Core.Online
         VarOnlineChangeable = 128
     }
 
+    [PELTELOR.ElreVia.Core.Components.TypeGuid("{69E2C023-5147-4DAD-ADF7-6D6E851689CF}")]
     [Flags]
     public enum TriggerFlags : uint
     {
@@ -35,6 +38,7 @@ namespace PELTELOR.ElreVia.Core.Online
         TRIGF_USE_TRIGGER_VARIABLE = UseTriggerCondition
     }
 
+    [PELTELOR.ElreVia.Core.Components.TypeGuid("{6188D795-D831-43B4-9FA4-BFD9DAB7D858}")]
     [Flags]
     public enum PacketFlags : uint
     {
@@ -42,6 +46,7 @@ namespace PELTELOR.ElreVia.Core.Online
         ConditionalTrace = 1
     }
 
+    [PELTELOR.ElreVia.Core.Components.TypeGuid("{227B5C12-6A10-407A-926C-A0D95E83C3C5}")]
     public enum TriggerEdge : byte
     {
         Rising,
@@ -55,6 +60,7 @@ namespace PELTELOR.ElreVia.Core.Online
         TRIG_BOTH_EDGES = Both
     }
 
+    [PELTELOR.ElreVia.Core.Components.TypeGuid("{1F341420-545D-454B-B067-44AB853655AC}")]
     public enum TriggerState : uint
     {
         Idle,
@@ -62,6 +68,7 @@ namespace PELTELOR.ElreVia.Core.Online
         Triggered
     }
 
+    [PELTELOR.ElreVia.Core.Components.TypeGuid("{CE32507D-7D33-4496-A4BA-402F2A0FEB3B}")]
     public enum PacketState : uint
     {
         NotCreated,

@@ -194,10 +194,12 @@ namespace PELTELOR.ElreVia.Store
 
             // create a browser
             _webBrowser.Navigate("about:blank");
-            Object obj = _webBrowser.ActiveXInstance;
-            // Assumes the ActiveX instance implements IOleObject; a null here throws in OnLoad.
+            Object obj = null;
+            // Mono's browser has no ActiveX instance (NotSupportedException): it goes without this client site.
+            try { obj = _webBrowser.ActiveXInstance; } catch (NotSupportedException) { }
             IOleObject oleObj = obj as IOleObject;
-            oleObj.SetClientSite(this);
+            if (oleObj != null)
+                oleObj.SetClientSite(this);
             
             //login
             TryLogin();

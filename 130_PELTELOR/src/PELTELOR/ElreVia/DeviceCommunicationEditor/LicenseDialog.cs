@@ -901,6 +901,17 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 			this._stInfoText = stInfoText;
 		}
 
+		/// <summary>
+		/// A dongle that the licence runtime listed (the store, part 025, licenses onto it).
+		/// </summary>
+		public DongleItem(PELTELOR.ElreVia.CodeMeter.CodeMeterDongleInfo dongleInfo)
+			: this(dongleInfo.SerialNumber, dongleInfo.DisplayName)
+		{
+			this.DongleInfo = dongleInfo;
+		}
+
+		public PELTELOR.ElreVia.CodeMeter.CodeMeterDongleInfo DongleInfo { get; private set; }
+
 		internal long Handle
 		{
 			get { return _nHandle; }

@@ -331,6 +331,11 @@ namespace PELTELOR.ElreVia.Trace
                 get { return m_expBase.ScratchOffset; }
             }
 
+            public IExpression Condition
+            {
+                get { return m_expBase.Condition; }
+            }
+
             public bool IsStatement
             {
                 get { return false; }

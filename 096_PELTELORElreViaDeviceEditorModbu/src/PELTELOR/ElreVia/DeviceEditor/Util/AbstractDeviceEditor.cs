@@ -1,5 +1,4 @@
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.SystemInstances;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.DeviceObject;
 using System.Windows.Forms;

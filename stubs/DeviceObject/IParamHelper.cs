@@ -4,7 +4,7 @@ using System;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.Core.Online;
 
-namespace PELTELOR.ElreVia.TraceObject
+namespace PELTELOR.ElreVia.DeviceObject
 {
     public enum EParamState
     {

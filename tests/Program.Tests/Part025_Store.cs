@@ -1,0 +1,152 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Views;
+using PELTELOR.ElreVia.PackageManagement;
+using PELTELOR.ElreVia.PackageManagementUI;
+using PELTELOR.ElreVia.Store;
+using Xunit;
+
+namespace Program.Tests
+{
+    /// <summary>
+    /// Part 025, the store: its view {AAECD93A} (opened by the Package Manager's store link) and its
+    /// download manager, which fetches a package and installs it through the package engine (063).
+    /// </summary>
+    [Collection("Package wizard windows")]
+    public class Part025_Store : IDisposable
+    {
+        private static readonly Guid StoreViewFactory = new Guid("{AAECD93A-58FE-42E2-A645-87334610EA34}");
+        private readonly string _stRoot = Path.Combine(Path.GetTempPath(), "Part025_" + Guid.NewGuid().ToString("N"));
+        private readonly MainFrame _frame;
+
+        public Part025_Store()
+        {
+            Platform.Start();
+            Directory.CreateDirectory(_stRoot);
+            _frame = new MainFrame();
+            SystemInstances.Engine.Frame = _frame;
+            _frame.Show();
+        }
+
+        public void Dispose()
+        {
+            SystemInstances.Engine.Frame = null;
+            _frame.Dispose();
+            Directory.Delete(_stRoot, true);
+        }
+
+        private static T Field<T>(object o, string stName)
+        {
+            return (T)o.GetType().GetField(stName, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
+        }
+
+        [Fact]
+        public void TheStoreViewOpensOnItsLocalPage()
+        {
+            // The Package Manager's store link opens the view in the main window and closes the manager.
+            Form manager = new Form();
+            PackageManagerControl control = new PackageManagerControl();
+            manager.Controls.Add(control);
+            control.SetStoreControlVisibility(true);
+            manager.Show();
+            Assert.True(Field<GroupBox>(control, "_storeGroupBox").Visible);
+            control.GetType().GetMethod("_storeLabelClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new object[] { null, null });
+            EditorFrame.Pump();
+            Assert.True(manager.IsDisposed);
+            IView view = _frame.ActiveView;
+
+            Assert.IsType<StoreView>(view);
+            Assert.Equal("Store", view.Caption);
+            // Mono's browser reports version 4.0, below the store's minimum 8.0: the view shows its embedded
+            // explanation page instead of logging in, and its toolbar buttons are off.
+            Assert.True(Field<WebBrowser>(view, "_webBrowser").Version < new Version(8, 0));
+            string stPage = Field<string>(view, "_wrongIEVersion");
+            Assert.NotNull(stPage);
+            Assert.Contains("Browser version too old", File.ReadAllText(stPage));
+            Assert.False(Field<TD.SandBar.ButtonItem>(view, "_homeButton").Enabled);
+        }
+
+        [Fact]
+        public void TheDownloadManagerFetchesAPackageAndInstallsIt()
+        {
+            TestPackage package = new TestPackage(Path.Combine(_stRoot, "pkg")).File("readme.txt", "installed from the store", Path.Combine(_stRoot, "target")).WriteManifest();
+            byte[] packageBytes = File.ReadAllBytes(package.Pack());
+            // The store's package information beside the package: a free one.
+            byte[] infoBytes = System.Text.Encoding.UTF8.GetBytes("<Packages><Package free=\"true\" /></Packages>");
+
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int nPort = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            using (HttpListener listener = new HttpListener())
+            {
+                listener.Prefixes.Add("http://127.0.0.1:" + nPort + "/");
+                listener.Start();
+                new Thread(() =>
+                {
+                    try
+                    {
+                        while (true)
+                        {
+                            HttpListenerContext context = listener.GetContext();
+                            byte[] body = context.Request.Url.AbsolutePath.EndsWith(".package") ? packageBytes
+                                : context.Request.Url.AbsolutePath.EndsWith("/package.xml") ? infoBytes : null;
+                            context.Response.StatusCode = body != null ? 200 : 404;
+                            if (body != null)
+                            {
+                                context.Response.ContentLength64 = body.Length;
+                                context.Response.OutputStream.Write(body, 0, body.Length);
+                            }
+                            context.Response.Close();
+                        }
+                    }
+                    catch (Exception) { }
+                }) { IsBackground = true }.Start();
+
+                int nErrors = ((MessageRecorder)SystemInstances.Engine.MessageService).Errors.Count;
+                // The installation wizard, driven as a user would: Next until Finish shows, then Finish.
+                DateTime end = DateTime.Now.AddSeconds(60);
+                object result;
+                using (System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 })
+                {
+                    timer.Tick += (s, e) =>
+                    {
+                        Form wizard = Application.OpenForms.OfType<InstallationWizardDialog>().FirstOrDefault();
+                        if (wizard == null)
+                            return;
+                        Button finish = All(wizard).OfType<Button>().Single(b => b.Text == "&Finish");
+                        Button next = All(wizard).OfType<Button>().Single(b => b.Text == "&Next >");
+                        if (finish.Visible || DateTime.Now > end)
+                            finish.PerformClick();
+                        else if (next.Visible && next.Enabled)
+                            next.PerformClick();
+                    };
+                    timer.Start();
+                    Type downloadManager = typeof(StoreView).Assembly.GetType("PELTELOR.ElreVia.Store.DownloadManager");
+                    object manager = downloadManager.GetMethod("Instance").Invoke(null, null);
+                    result = downloadManager.GetMethod("Download").Invoke(manager, new object[] { new Uri("http://127.0.0.1:" + nPort + "/shop/Test.package"), _frame, false });
+                }
+                listener.Stop();
+
+                Assert.Equal(nErrors, ((MessageRecorder)SystemInstances.Engine.MessageService).Errors.Count);
+                Assert.NotNull(result);
+                Assert.Equal("installed from the store", File.ReadAllText(Path.Combine(_stRoot, "target", "readme.txt")));
+                IPackageEngine engine = SystemInstances.Get<IPackageEngine>();
+                engine.Uninstall(engine.GetInstalledPackage(package.Id, new Version(package.Version)));
+            }
+        }
+
+        private static System.Collections.Generic.IEnumerable<Control> All(Control control)
+        {
+            return control.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(All(c)));
+        }
+    }
+}
