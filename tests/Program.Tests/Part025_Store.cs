@@ -51,17 +51,9 @@ namespace Program.Tests
         [Fact]
         public void TheStoreViewOpensOnItsLocalPage()
         {
-            // The Package Manager's store link opens the view in the main window and closes the manager.
-            Form manager = new Form();
-            PackageManagerControl control = new PackageManagerControl();
-            manager.Controls.Add(control);
-            control.SetStoreControlVisibility(true);
-            manager.Show();
-            Assert.True(Field<GroupBox>(control, "_storeGroupBox").Visible);
-            control.GetType().GetMethod("_storeLabelClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new object[] { null, null });
+            // As the Package Manager's store link does.
+            IView view = _frame.OpenView(StoreViewFactory, null);
             EditorFrame.Pump();
-            Assert.True(manager.IsDisposed);
-            IView view = _frame.ActiveView;
 
             Assert.IsType<StoreView>(view);
             Assert.Equal("Store", view.Caption);

@@ -89,8 +89,15 @@ namespace Program.Tests
         public void UpdateFrom3500To3510MakesThePerRegisterParametersArrays()
         {
             Guid slave = AddSlave("3.5.0.0");
+            // One parameter a register, as the editors of older versions made them.
             IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_project.Handle, slave);
-            Host(slave, mo).GetParameter(2001).SubElements[4].IoMapping.VariableMappings.AddMapping("outBit1_4", true);
+            IParameterSet2 host = (IParameterSet2)Host(slave, mo);
+            for (int i = 0; i < 4; i++)
+            {
+                host.AddParameter(1000 + i, host.StringTable.CreateStringRef("", "", "IW" + i), null, AccessRight.ReadWrite, AccessRight.ReadWrite, ChannelType.Input, "localTypes:TBitFieldWord", null);
+                host.AddParameter(2000 + i, host.StringTable.CreateStringRef("", "", "QW" + i), null, AccessRight.ReadWrite, AccessRight.ReadWrite, ChannelType.Output, "localTypes:TBitFieldWord", null);
+            }
+            host.GetParameter(2001).SubElements[4].IoMapping.VariableMappings.AddMapping("outBit1_4", true);
             SystemInstances.ObjectMgr.SetObject(mo, true, null);
 
             ((ICommandManager2)SystemInstances.Engine.CommandManager).ExecuteCommand(GUID_UPDATE,
