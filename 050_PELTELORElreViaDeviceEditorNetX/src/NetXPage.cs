@@ -126,7 +126,7 @@ namespace PELTELOR.ElreVia.DeviceEditorNetX
                             int newIndex = _comboBoardNumber.Items.Add(item.VisibleName);
                             // The selection is matched by visible name. If several entries share
                             // that name, the last one stays selected.
-                            if (item.VisibleName == boardNumber.EnumerationValue.VisibleName)
+                            if (item.VisibleName == enumData.EnumerationValue.VisibleName)
                                 _comboBoardNumber.SelectedIndex = newIndex;
                         }
                     }
@@ -159,7 +159,7 @@ namespace PELTELOR.ElreVia.DeviceEditorNetX
                         foreach (IEnumerationValue item in enumData.EnumerationValues)
                         {
                             int newIndex = _comboChannelNumber.Items.Add(item.VisibleName);
-                            if (item.VisibleName == channelNumber.EnumerationValue.VisibleName)
+                            if (item.VisibleName == enumData.EnumerationValue.VisibleName)
                                 _comboChannelNumber.SelectedIndex = newIndex;
                         }
                     }
@@ -291,7 +291,7 @@ namespace PELTELOR.ElreVia.DeviceEditorNetX
                                 // selected text. The first match is applied.
                                 if (item.VisibleName == _comboBoardNumber.SelectedItem.ToString())
                                 {
-                                    boardNumber.EnumerationValue = item;
+                                    enumData.EnumerationValue = item;
                                     break;
                                 }
                             }
@@ -319,7 +319,7 @@ namespace PELTELOR.ElreVia.DeviceEditorNetX
                             {
                                 if (item.VisibleName == _comboChannelNumber.SelectedItem.ToString())
                                 {
-                                    channelNumber.EnumerationValue = item;
+                                    enumData.EnumerationValue = item;
                                     break;
                                 }
                             }

@@ -10,6 +10,12 @@ namespace PELTELOR.ElreVia.DeviceObject
         Read = 1,
         Write = 2,
         ReadWrite = Read | Write,
-        Full = ReadWrite
+        Full = ReadWrite,
+        // Further spellings used by the parts.
+        READ = Read,
+        WRITE = Write,
+        ReadOnly = Read,
+        WriteOnly = Write,
+        NoAccess = None
     }
 }

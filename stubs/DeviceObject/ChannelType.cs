@@ -6,6 +6,9 @@ namespace PELTELOR.ElreVia.DeviceObject
         None,
         Input,
         Output,
-        OutputReadOnly
+        OutputReadOnly,
+        // Further spellings used by the parts.
+        InputVariable = Input,
+        OutputVariable = Output
     }
 }

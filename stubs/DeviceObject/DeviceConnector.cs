@@ -8,7 +8,7 @@ using System.Xml;
 
 namespace PELTELOR.ElreVia.DeviceObject
 {
-    public class DeviceConnector : IConnector5
+    public partial class DeviceConnector : IConnector5
     {
         /// <summary>The device that the connector belongs to.</summary>
         public IDeviceObject GetDeviceObject()

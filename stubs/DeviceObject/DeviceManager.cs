@@ -12,7 +12,7 @@ namespace PELTELOR.ElreVia.DeviceObject
 {
     [SystemInterface("PELTELOR.ElreVia.DeviceObject.IDeviceManager")]
     [TypeGuid("{bf7a0d79-9d06-450d-85e1-0cc3bbaddb26}")]
-    public class DeviceManager : IDeviceManager
+    public partial class DeviceManager : IDeviceManager
     {
         public event DeviceEventHandler DeviceUpdated;
 

@@ -4,7 +4,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Linq;
 using System.Xml;
 
 namespace PELTELOR.ElreVia.DeviceObject
@@ -269,7 +268,7 @@ namespace PELTELOR.ElreVia.DeviceObject
 
         public bool HasSubElements
         {
-            get { return SubElements.Count > 0; }
+            get { return false; }
         }
 
         public bool IsRangeType
@@ -328,18 +327,9 @@ namespace PELTELOR.ElreVia.DeviceObject
             return null;
         }
 
-        private IDataElement[] _bits;
-
-        /// <summary>A bit field of a WORD ("localTypes:TBitFieldWord") has its 16 bits as elements, other types none.</summary>
         public IDataElementCollection SubElements
         {
-            get
-            {
-                if (_bits == null)
-                    _bits = !GetTypeString().EndsWith("BitFieldWord", StringComparison.Ordinal) ? NO_ELEMENTS
-                        : Enumerable.Range(0, 16).Select(i => (IDataElement)new AddedElement(_owner, _stKey + "." + i, "Bit" + i, "std:BIT", i)).ToArray();
-                return new DeviceDataElementCollection(_bits);
-            }
+            get { return new DeviceDataElementCollection(NO_ELEMENTS); }
         }
 
         public string DefaultValue

@@ -3,6 +3,10 @@ namespace PELTELOR.ElreVia.DeviceObject
 {
     public enum DiagType
     {
-        None
+        None,
+        Status,
+        AcknowledgeError,
+        StringDiag,
+        GenericAck
     }
 }

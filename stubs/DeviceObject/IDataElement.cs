@@ -91,6 +91,9 @@ namespace PELTELOR.ElreVia.DeviceObject
     {
         IEnumerationValue[] EnumerationValues { get; }
 
+        /// <summary>The element's current value among EnumerationValues (set: takes that value).</summary>
+        IEnumerationValue EnumerationValue { get; set; }
+
         /// <summary>The enumeration value whose value is the IEC literal, and its index (-1, null for none).</summary>
         IEnumerationValue GetEnumerationValue(string stValue, out int nIndex);
 

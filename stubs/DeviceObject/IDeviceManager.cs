@@ -5,5 +5,11 @@ namespace PELTELOR.ElreVia.DeviceObject
     public interface IDeviceManager
     {
         event DeviceEventHandler DeviceUpdated;
+
+        /// <summary>A buffer of the primary project's devices that the predicate picks.</summary>
+        IDeviceManagerBuffer CreateDeviceBuffer(System.Predicate<IDeviceManagerInfo> predicate);
+
+        /// <summary>The info of the project's object.</summary>
+        IDeviceManagerInfo CreateInfo(int nProjectHandle, System.Guid objectGuid);
     }
 }

@@ -56,6 +56,7 @@ PELTELOR.ElreVia.DefaultGatewayClient
 PELTELOR.ElreVia.DeviceCommunicationEditor
 PELTELOR.ElreVia.DeviceEditorModbusTCPSlave
 PELTELOR.ElreVia.DeviceEditorModbusSerialSlave
+PELTELOR.ElreVia.DeviceEditorNetX
 PELTELOR.ElreVia.ResourceEditor
 PELTELOR.ElreVia.ScriptDriverOnline
 PELTELOR.ElreVia.FindReplace

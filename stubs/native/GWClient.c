@@ -1020,6 +1020,332 @@ static void monitoring_force(const request *rq, reply *rp)
     monitoring_write_values(rq, rp, 1);
 }
 
+/* ---- Files (service group 8): kept in memory on the device, by their full name. A download (to the
+ * device) fills a transfer session's buffer, stored as the file at its end where size and CRC match; an
+ * upload (from the device) reads the file in chunks. */
+
+#define MAX_FILES 64
+#define MAX_TRANSFERS 4
+#define UPLOAD_CHUNK 1024
+
+/* The file-transfer status codes that 153 tells apart. */
+enum { FT_FILE_NOT_FOUND = 16, FT_DUPLICATE = 18, FT_SIZE_MISMATCH = 2048, FT_CRC_MISMATCH = 2049 };
+
+typedef struct
+{
+    char name[256];
+    uint8_t *data;
+    uint32_t size;
+} file_t;
+
+static file_t s_files[MAX_FILES];
+
+static struct
+{
+    uint32_t session;          /* 0 where the slot is free */
+    int upload;                /* 1: from the device, 0: to the device */
+    char name[256];
+    uint8_t *data;
+    uint32_t size, pos, crc;   /* the buffer, its position, and the size and CRC announced */
+} s_transfers[MAX_TRANSFERS];
+
+/* The CRC-32 (polynomial 0x04C11DB7 reflected, start and final xor 0xFFFFFFFF) as 153's CRCSum. */
+static uint32_t crc32_of(const uint8_t *p, uint32_t n)
+{
+    uint32_t crc = 0xFFFFFFFF;
+    while (n--)
+    {
+        crc ^= *p++;
+        for (int k = 0; k < 8; k++)
+            crc = (crc >> 1) ^ (0xEDB88320 & (0 - (crc & 1)));
+    }
+    return crc ^ 0xFFFFFFFF;
+}
+
+static file_t *find_file(const char *name)
+{
+    while (*name == '/')
+        name++;
+    for (int i = 0; i < MAX_FILES; i++)
+        if (s_files[i].data && !strcmp(s_files[i].name, name))
+            return &s_files[i];
+    return NULL;
+}
+
+/* Stores the bytes as the file of the name (replacing an older one); 0 where the device is full. */
+static int store_file(const char *name, const uint8_t *data, uint32_t size)
+{
+    while (*name == '/')
+        name++;
+    file_t *f = find_file(name);
+    for (int i = 0; i < MAX_FILES && !f; i++)
+        if (!s_files[i].data)
+            f = &s_files[i];
+    if (!f)
+        return 0;
+    uint8_t *copy = malloc(size ? size : 1);
+    memcpy(copy, data, size);
+    free(f->data);
+    f->data = copy;
+    f->size = size;
+    strncpy(f->name, name, sizeof f->name - 1);
+    return 1;
+}
+
+static int find_transfer(uint32_t session)
+{
+    for (int i = 0; i < MAX_TRANSFERS; i++)
+        if (session && s_transfers[i].session == session)
+            return i;
+    return -1;
+}
+
+static void end_transfer(int i)
+{
+    free(s_transfers[i].data);
+    memset(&s_transfers[i], 0, sizeof s_transfers[i]);
+}
+
+/* The name (tag 1) and the announced CRC and size (tag 2) of a request. */
+static void get_file_request(const request *rq, char *name, size_t size, uint32_t *crc, uint32_t *length)
+{
+    get_string(find_tag(rq->content, 1), name, size);
+    span info = find_tag(rq->content, 2);
+    *crc = info.p ? get_u32(&info) : 0;
+    *length = info.p ? get_u32(&info) : 0;
+}
+
+/* The name, CRC and size of a file (tags 1, 2) and a status (tag 8). */
+static void put_file_info(reply *rp, const char *name, uint32_t crc, uint32_t size, uint16_t status)
+{
+    put_string_tag(rp, 1, name);
+    uint32_t t = begin_tag(rp, 2);
+    put_u32(rp, crc);
+    put_u32(rp, size);
+    end_tag(rp, t);
+    put_u16_tag(rp, 8, status);
+}
+
+/* File 8/1: the CRC and size of a file on the device (status "not found" where there is none). */
+static void file_info(const request *rq, reply *rp)
+{
+    char name[256];
+    uint32_t crc, length;
+    get_file_request(rq, name, sizeof name, &crc, &length);
+    file_t *f = find_file(name);
+    uint32_t t = begin_tag(rp, 0x81);
+    if (f)
+        put_file_info(rp, name, crc32_of(f->data, f->size), f->size, E_OK);
+    else
+        put_file_info(rp, name, 0, 0, FT_FILE_NOT_FOUND);
+    end_tag(rp, t);
+}
+
+/* File 8/2, 8/3 (to the device) and 8/5, 8/6 (from the device): a transfer session begins; a restart
+ * keeps what the device holds (8/3) or what the caller holds (8/6: its size) and goes on after it. */
+static void file_begin(const request *rq, reply *rp)
+{
+    char name[256];
+    uint32_t crc, length;
+    get_file_request(rq, name, sizeof name, &crc, &length);
+    int upload = rq->cmd >= 5;
+    file_t *f = find_file(name);
+    uint16_t status = E_OK;
+    int slot = -1;
+    for (int i = 0; i < MAX_TRANSFERS; i++)
+        if (s_transfers[i].session && !strcmp(s_transfers[i].name, name))
+            status = FT_DUPLICATE;
+        else if (!s_transfers[i].session && slot < 0)
+            slot = i;
+    if (upload && !f)
+        status = FT_FILE_NOT_FOUND;
+    if (status == E_OK && slot < 0)
+        status = E_FAILED;
+    uint32_t t = begin_tag(rp, 0x84);
+    if (status != E_OK)
+    {
+        put_file_info(rp, name, 0, 0, status);
+        end_tag(rp, t);
+        return;
+    }
+    s_transfers[slot].session = s_state.next_session++;
+    s_transfers[slot].upload = upload;
+    strncpy(s_transfers[slot].name, name, sizeof s_transfers[slot].name - 1);
+    if (upload)
+    {
+        s_transfers[slot].size = f->size;
+        s_transfers[slot].crc = crc32_of(f->data, f->size);
+        s_transfers[slot].data = malloc(f->size ? f->size : 1);
+        memcpy(s_transfers[slot].data, f->data, f->size);
+        s_transfers[slot].pos = rq->cmd == 6 && length <= f->size ? length : 0;
+    }
+    else
+    {
+        s_transfers[slot].size = length;
+        s_transfers[slot].crc = crc;
+        s_transfers[slot].data = malloc(length ? length : 1);
+        s_transfers[slot].pos = 0;
+        if (rq->cmd == 3 && f && f->size <= length)
+        {
+            memcpy(s_transfers[slot].data, f->data, f->size);
+            s_transfers[slot].pos = f->size;
+        }
+    }
+    put_string_tag(rp, 1, name);
+    uint32_t i = begin_tag(rp, 2);
+    put_u32(rp, upload ? s_transfers[slot].crc : crc);
+    put_u32(rp, s_transfers[slot].size);
+    end_tag(rp, i);
+    put_u32_tag(rp, 3, s_transfers[slot].session);
+    put_u16_tag(rp, 8, E_OK);
+    end_tag(rp, t);
+}
+
+/* File 8/4: the next bytes to the device (tag 6 their count, tag 5 the session and the bytes). */
+static void file_put_data(const request *rq, reply *rp)
+{
+    span count = find_tag(rq->content, 6), data = find_tag(rq->content, 5);
+    uint32_t n = count.p ? get_u32(&count) : 0;
+    int i = data.p ? find_transfer(get_u32(&data)) : -1;
+    if (i < 0 || s_transfers[i].upload)
+    {
+        put_u16_tag(rp, 5, E_PARAMETER);
+        return;
+    }
+    if (n > (uint32_t)(data.end - data.p) || n > s_transfers[i].size - s_transfers[i].pos)
+    {
+        put_u16_tag(rp, 5, FT_SIZE_MISMATCH);
+        return;
+    }
+    memcpy(s_transfers[i].data + s_transfers[i].pos, data.p, n);
+    s_transfers[i].pos += n;
+    put_u16_tag(rp, 5, E_OK);
+}
+
+/* File 8/7: the next bytes from the device (tag 5 the session): their count (tag 6) and the bytes, in
+ * tag 5, or in tag 7 where they are the last. */
+static void file_get_data(const request *rq, reply *rp)
+{
+    span session = find_tag(rq->content, 5);
+    int i = session.p ? find_transfer(get_u32(&session)) : -1;
+    if (i < 0 || !s_transfers[i].upload)
+    {
+        put_u16_tag(rp, 8, E_PARAMETER);
+        return;
+    }
+    uint32_t n = s_transfers[i].size - s_transfers[i].pos;
+    if (n > UPLOAD_CHUNK)
+        n = UPLOAD_CHUNK;
+    put_u32_tag(rp, 6, n);
+    uint32_t t = begin_tag(rp, s_transfers[i].pos + n < s_transfers[i].size ? 5 : 7);
+    put(rp, s_transfers[i].data + s_transfers[i].pos, n);
+    end_tag(rp, t);
+    s_transfers[i].pos += n;
+}
+
+/* File 8/8: the end of a transfer (tag 7 the session and the name). A download is stored where its size
+ * and CRC are those announced; an upload answers the file's CRC and size (tag 2). */
+static void file_end(const request *rq, reply *rp)
+{
+    span session = find_tag(rq->content, 7);
+    int i = session.p ? find_transfer(get_u32(&session)) : -1;
+    if (i < 0)
+    {
+        put_u16_tag(rp, 7, E_PARAMETER);
+        return;
+    }
+    uint16_t status = E_OK;
+    if (s_transfers[i].upload)
+    {
+        put_u16_tag(rp, 7, E_OK);
+        uint32_t t = begin_tag(rp, 2);
+        put_u32(rp, s_transfers[i].crc);
+        put_u32(rp, s_transfers[i].size);
+        end_tag(rp, t);
+    }
+    else
+    {
+        if (s_transfers[i].pos != s_transfers[i].size)
+            status = FT_SIZE_MISMATCH;
+        else if (crc32_of(s_transfers[i].data, s_transfers[i].size) != s_transfers[i].crc)
+            status = FT_CRC_MISMATCH;
+        else if (!store_file(s_transfers[i].name, s_transfers[i].data, s_transfers[i].size))
+            status = E_FAILED;
+        put_u16_tag(rp, 7, status);
+    }
+    end_transfer(i);
+}
+
+/* File 8/9: a transfer is given up (tag 7 the session). */
+static void file_cancel(const request *rq, reply *rp)
+{
+    span session = find_tag(rq->content, 7);
+    int i = session.p ? find_transfer(get_u32(&session)) : -1;
+    if (i >= 0)
+        end_transfer(i);
+    put_u16_tag(rp, 7, i >= 0 ? E_OK : E_PARAMETER);
+}
+
+/* File 8/12: the entries of a directory (tag 1 its path): its files and the directories below it, each
+ * an object of the result (0x81) with its name (tag 2) and attributes (tag 3: times, size, flag 2 for a
+ * directory). */
+static void file_dir_info(const request *rq, reply *rp)
+{
+    char dir[256];
+    get_string(find_tag(rq->content, 1), dir, sizeof dir);
+    size_t start = 0, n = strlen(dir);
+    while (dir[start] == '/')
+        start++;
+    while (n > start && dir[n - 1] == '/')
+        dir[--n] = 0;
+    const char *path = dir + start;
+    size_t length = strlen(path);
+    uint32_t t = begin_tag(rp, 0x81);
+    for (int i = 0; i < MAX_FILES; i++)
+    {
+        if (!s_files[i].data)
+            continue;
+        const char *name = s_files[i].name;
+        if (length && (strncmp(name, path, length) || name[length] != '/'))
+            continue;
+        const char *entry = name + (length ? length + 1 : 0), *slash = strchr(entry, '/');
+        size_t entry_length = slash ? (size_t)(slash - entry) : strlen(entry);
+        int listed = 0;  /* a directory is listed once, with its first file */
+        for (int j = 0; j < i && slash; j++)
+            listed |= s_files[j].data && !strncmp(s_files[j].name, name, (size_t)(slash - name) + 1);
+        if (listed)
+            continue;
+        char text[256];
+        memcpy(text, entry, entry_length);
+        text[entry_length] = 0;
+        uint32_t o = begin_tag(rp, 0x82);
+        put_string_tag(rp, 2, text);
+        uint32_t a = begin_tag(rp, 3);
+        put_u32(rp, 0);
+        put_u32(rp, 0);
+        put_u32(rp, 0);
+        put_u32(rp, slash ? 0 : s_files[i].size);
+        put_u32(rp, slash ? 2 : 0);
+        end_tag(rp, a);
+        end_tag(rp, o);
+    }
+    end_tag(rp, t);
+}
+
+/* File 8/14: a file is deleted (tag 1 its name); "no object" where there is none. */
+static void file_delete(const request *rq, reply *rp)
+{
+    char name[256];
+    get_string(find_tag(rq->content, 1), name, sizeof name);
+    file_t *f = find_file(name);
+    if (f)
+    {
+        free(f->data);
+        memset(f, 0, sizeof *f);
+    }
+    put_u16_tag(rp, TAG_ERROR, f ? E_OK : E_NO_OBJECT);
+}
+
 static const struct
 {
     uint16_t group, cmd;
@@ -1044,6 +1370,17 @@ static const struct
     { 3, 1, monitoring_read },
     { 3, 2, monitoring_write },
     { 3, 3, monitoring_force },
+    { 8, 1, file_info },
+    { 8, 2, file_begin },
+    { 8, 3, file_begin },
+    { 8, 4, file_put_data },
+    { 8, 5, file_begin },
+    { 8, 6, file_begin },
+    { 8, 7, file_get_data },
+    { 8, 8, file_end },
+    { 8, 9, file_cancel },
+    { 8, 12, file_dir_info },
+    { 8, 14, file_delete },
 };
 
 /* ---- Sending a request: answered at once into the caller's reply buffer. */

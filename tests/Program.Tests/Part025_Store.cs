@@ -74,35 +74,9 @@ namespace Program.Tests
             // The store's package information beside the package: a free one.
             byte[] infoBytes = System.Text.Encoding.UTF8.GetBytes("<Packages><Package free=\"true\" /></Packages>");
 
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int nPort = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            using (HttpListener listener = new HttpListener())
+            int nPort;
+            using (HttpListener listener = Serve(path => path.EndsWith(".package") ? packageBytes : path.EndsWith("/package.xml") ? infoBytes : null, out nPort))
             {
-                listener.Prefixes.Add("http://127.0.0.1:" + nPort + "/");
-                listener.Start();
-                new Thread(() =>
-                {
-                    try
-                    {
-                        while (true)
-                        {
-                            HttpListenerContext context = listener.GetContext();
-                            byte[] body = context.Request.Url.AbsolutePath.EndsWith(".package") ? packageBytes
-                                : context.Request.Url.AbsolutePath.EndsWith("/package.xml") ? infoBytes : null;
-                            context.Response.StatusCode = body != null ? 200 : 404;
-                            if (body != null)
-                            {
-                                context.Response.ContentLength64 = body.Length;
-                                context.Response.OutputStream.Write(body, 0, body.Length);
-                            }
-                            context.Response.Close();
-                        }
-                    }
-                    catch (Exception) { }
-                }) { IsBackground = true }.Start();
-
                 int nErrors = ((MessageRecorder)SystemInstances.Engine.MessageService).Errors.Count;
                 // The installation wizard, driven as a user would: Next until Finish shows, then Finish.
                 DateTime end = DateTime.Now.AddSeconds(60);
@@ -122,11 +96,8 @@ namespace Program.Tests
                             next.PerformClick();
                     };
                     timer.Start();
-                    Type downloadManager = typeof(StoreView).Assembly.GetType("PELTELOR.ElreVia.Store.DownloadManager");
-                    object manager = downloadManager.GetMethod("Instance").Invoke(null, null);
-                    result = downloadManager.GetMethod("Download").Invoke(manager, new object[] { new Uri("http://127.0.0.1:" + nPort + "/shop/Test.package"), _frame, false });
+                    result = Download("http://127.0.0.1:" + nPort + "/shop/Test.package");
                 }
-                listener.Stop();
 
                 Assert.Equal(nErrors, ((MessageRecorder)SystemInstances.Engine.MessageService).Errors.Count);
                 Assert.NotNull(result);
@@ -134,6 +105,60 @@ namespace Program.Tests
                 IPackageEngine engine = SystemInstances.Get<IPackageEngine>();
                 engine.Uninstall(engine.GetInstalledPackage(package.Id, new Version(package.Version)));
             }
+        }
+
+        [Fact]
+        public void ADownloadThatFailsIsReportedAndInstallsNothing()
+        {
+            int nPort;
+            using (HttpListener listener = Serve(path => null, out nPort))
+            {
+                MessageRecorder messages = (MessageRecorder)SystemInstances.Engine.MessageService;
+                int nErrors = messages.Errors.Count;
+
+                Assert.Null(Download("http://127.0.0.1:" + nPort + "/shop/Missing.package"));
+                Assert.Equal(nErrors + 1, messages.Errors.Count);
+                Assert.Contains("404", messages.Errors.Last());
+            }
+        }
+
+        private object Download(string stUrl)
+        {
+            Type downloadManager = typeof(StoreView).Assembly.GetType("PELTELOR.ElreVia.Store.DownloadManager");
+            object manager = downloadManager.GetMethod("Instance").Invoke(null, null);
+            return downloadManager.GetMethod("Download").Invoke(manager, new object[] { new Uri(stUrl), _frame, false });
+        }
+
+        /// <summary>An HTTP server on 127.0.0.1 that answers each path with its body, or 404 where there is none.</summary>
+        private static HttpListener Serve(Func<string, byte[]> bodyOfPath, out int nPort)
+        {
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            nPort = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            HttpListener listener = new HttpListener();
+            listener.Prefixes.Add("http://127.0.0.1:" + nPort + "/");
+            listener.Start();
+            new Thread(() =>
+            {
+                try
+                {
+                    while (true)
+                    {
+                        HttpListenerContext context = listener.GetContext();
+                        byte[] body = bodyOfPath(context.Request.Url.AbsolutePath);
+                        context.Response.StatusCode = body != null ? 200 : 404;
+                        if (body != null)
+                        {
+                            context.Response.ContentLength64 = body.Length;
+                            context.Response.OutputStream.Write(body, 0, body.Length);
+                        }
+                        context.Response.Close();
+                    }
+                }
+                catch (Exception) { }
+            }) { IsBackground = true }.Start();
+            return listener;
         }
 
         private static System.Collections.Generic.IEnumerable<Control> All(Control control)

@@ -126,5 +126,43 @@ namespace Program.Tests
             Assert.Empty(((IOnlineDevice3)device).ReadApplicationList());
             device.Disconnect();
         }
+
+        [Fact]
+        public void FilesPageDownloadsAFileThatIsListedAndUploadsItBackEqual()
+        {
+            Guid plc = AddPlc();
+            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_project.Handle, plc);
+            ((IDeviceObject)mo.Object).CommunicationSettings.Gateway = _gateway.GatewayGuid;
+            ((IDeviceObject)mo.Object).CommunicationSettings.Address = _gateway.Driver.CreateDeviceAddress("0001");
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+            OnlineDevice device = (OnlineDevice)(SystemInstances.OnlineMgr.GetOnlineDevice(plc) ?? SystemInstances.OnlineMgr.CreateOnlineDevice(plc));
+            byte[] content = new byte[3000];
+            new Random(130).NextBytes(content);
+            string stHostFile = Path.Combine(_stFolder, "data.bin"), stBack = Path.Combine(_stFolder, "back.bin");
+            File.WriteAllBytes(stHostFile, content);
+
+            // The page's transfers, as its download and upload buttons run them on the connected device.
+            UpDownloadPage page = Open(plc).UpDownloadPage;
+            typeof(UpDownloadPage).GetField("_onlineDevice", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(page, device);
+            BindingFlags flags = BindingFlags.Instance | BindingFlags.NonPublic;
+            IProgressCallback cb = SystemInstances.Engine.StartLengthyOperation();
+            device.Connect();
+            try
+            {
+                Assert.True((bool)typeof(UpDownloadPage).GetMethod("DownloadFileToRT", flags).Invoke(page, new object[] { stHostFile, "", null, cb, false }), string.Join("; ", _messages.Errors));
+                IDirInfo[] infos = (IDirInfo[])typeof(UpDownloadPage).GetMethod("GetDirectoryInfosRT", flags).Invoke(page, new object[] { "", cb });
+                Assert.Contains(infos, info => info.Name == "data.bin" && info.Flag == 0);
+                Assert.True((bool)typeof(UpDownloadPage).GetMethod("UploadFileFromRT", flags).Invoke(page, new object[] { stBack, "data.bin", cb, false }), string.Join("; ", _messages.Errors));
+                IDirectoryFunctionService dirSrv = device.CreateDirFunctionService();
+                dirSrv.EndDeleteFile(dirSrv.BeginDeleteFile(null, null, "data.bin"));
+                Assert.Empty((IDirInfo[])typeof(UpDownloadPage).GetMethod("GetDirectoryInfosRT", flags).Invoke(page, new object[] { "", cb }));
+            }
+            finally
+            {
+                cb.Finish();
+                device.Disconnect();
+            }
+            Assert.Equal(content, File.ReadAllBytes(stBack));
+        }
     }
 }

@@ -531,6 +531,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
     {
         /// <summary>A builder of structured language models; null where the compiler has none.</summary>
         ILanguageModelBuilder CreateLanguageModelBuilder();
+
+        /// <summary>After the simulation mode of a PLC logic object changed.</summary>
+        event SimulationModeChangedEventHandler AfterSimulationModeChanged;
     }
 
     public interface ILanguageModelManager17 : ILanguageModelManager16

@@ -139,6 +139,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         }
 
         /// <summary>A builder of structured language models that writes them as structured text.</summary>
+        public event SimulationModeChangedEventHandler AfterSimulationModeChanged;
+
         public ILanguageModelBuilder CreateLanguageModelBuilder()
         {
             return new StructuredLanguageModelBuilder();

@@ -83,7 +83,7 @@ namespace TD.SandBar
     }
 
     /// <summary>A top item of a menu bar; Show pops its items up as a context menu.</summary>
-    public class MenuBarItem : ToolbarItemBase
+    public class MenuBarItem : MenuItemBase
     {
         public MenuBarItem()
         {
@@ -96,6 +96,7 @@ namespace TD.SandBar
 
         public void Show(Control control, Point position)
         {
+            OnBeforePopup(new MenuPopupEventArgs());
             ContextMenuStrip menu = new ContextMenuStrip();
             menu.Items.AddRange(CreateToolStripItems(Items));
             menu.Closed += (s, e) => control.BeginInvoke(new MethodInvoker(menu.Dispose));

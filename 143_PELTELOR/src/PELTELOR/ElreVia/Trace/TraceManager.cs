@@ -15,7 +15,6 @@ namespace PELTELOR.ElreVia.Trace {
 	using PELTELOR.ElreVia.OnlineUI;
 	using PELTELOR.ElreVia.Utilities;
 
-	using Strings = PELTELOR.ElreVia.Trace.Strings;
 	using PELTELOR.ElreVia.TraceObject;
 	#endregion
 

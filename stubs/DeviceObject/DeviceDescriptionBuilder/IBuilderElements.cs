@@ -1,0 +1,153 @@
+// Part of the stand-in for the platform: the elements of the device description builder (string and
+// file references, identification, device info, types, values, adapters, connectors, parameters,
+// driver info), each a part of the description that the builder writes.
+using PELTELOR.ElreVia.DeviceObject;
+
+namespace PELTELOR.ElreVia.DeviceObject.DeviceDescriptionBuilder
+{
+    public interface IBuilderStringRef
+    {
+    }
+
+    public interface IBuilderFileRef
+    {
+    }
+
+    public interface IBuilderDeviceIdentification
+    {
+    }
+
+    public interface IBuilderDeviceInfo
+    {
+        void AddFileRef(string stKey, IBuilderFileRef fileRef);
+    }
+
+    public interface IBuilderValueType
+    {
+        void SetDefaultValue(string stValue);
+
+        void AddElementValue(string stElement, string stValue);
+    }
+
+    public interface IBuilderComponent
+    {
+    }
+
+    public interface IBuilderSetUnit
+    {
+        void SetUnit(IBuilderStringRef unit);
+    }
+
+    public interface IBuilderStructType
+    {
+        IBuilderComponent AddComponent(string stIdentifier, string stType, IBuilderValueType defaultValue, IBuilderStringRef name);
+    }
+
+    public interface IBuilderBitfieldType
+    {
+        IBuilderComponent AddComponent(string stIdentifier, string stType, IBuilderValueType defaultValue, IBuilderStringRef name);
+    }
+
+    public interface IBuilderAdapter
+    {
+    }
+
+    public interface IBuilderSlotAdapter : IBuilderAdapter
+    {
+    }
+
+    public interface IBuilderVarAdapter : IBuilderAdapter
+    {
+        void SetMax(int nMax);
+    }
+
+    public interface IBuilderParameter
+    {
+        void SetAttributeOnlineAccess(AccessRight access);
+
+        void SetAttributeOfflineAccess(AccessRight access);
+
+        void SetAttributeDownload(bool bDownload);
+
+        void SetAttributeFunctional(bool bFunctional);
+
+        void SetAttributeChannel(ChannelType channel);
+
+        void AddCustomType(string stCustomType);
+    }
+
+    public interface IBuilderParameter2 : IBuilderParameter
+    {
+        void SetAttributeDiag(DiagType diag);
+
+        void SetDescription(IBuilderStringRef description);
+    }
+
+    public interface IBuilderParameterSection
+    {
+        IBuilderParameter AddParameter(int nParameterId, string stType, IBuilderStringRef name, IBuilderValueType defaultValue);
+
+        IBuilderParameterSection AddParameterSection(IBuilderStringRef name);
+    }
+
+    public interface IBuilderConnector : IBuilderParameterSection
+    {
+        void SetInterfaceName(IBuilderStringRef name);
+
+        void SetHostPath(int nHostPath);
+
+        void SetConnectorRole(ConnectorRole role);
+
+        void SetConnectorId(int nConnectorId);
+
+        void SetExplicit(bool bExplicit);
+
+        IBuilderExtendedDriverInfo SetExtendedDriverInfo(bool bNeedsBusCycle);
+    }
+
+    public interface IBuilderConnector2 : IBuilderConnector
+    {
+    }
+
+    public interface IBuilderConnector4 : IBuilderConnector2
+    {
+        void SetHideInStatusPage(bool bHide);
+    }
+
+    public interface IBuilderExtendedDriverInfo
+    {
+    }
+
+    public interface IBuilderExtendedDriverInfo3 : IBuilderExtendedDriverInfo
+    {
+        IBuilderLib AddRequiredLib(string stLibName, string stVendor, string stVersion, string stIdentifier, string stPlaceholderLib);
+    }
+
+    public interface IBuilderLib
+    {
+        IBuilderFB AddFBInstance(string stInstanceName, string stFbName);
+    }
+
+    public interface IBuilderFB
+    {
+        void SetInitialize(string stMethodName);
+    }
+
+    public interface IBuilderDevice
+    {
+        IBuilderSlotAdapter CreateSlotAdapter(int nCount, bool bAllowEmpty);
+
+        IBuilderVarAdapter CreateVarAdapter();
+
+        IBuilderConnector AddConnector(int nModuleType, string stInterface, IBuilderAdapter adapter);
+    }
+
+    public interface IBuilderDevice2 : IBuilderDevice
+    {
+        IBuilderConnector2 AddConnector2(int nModuleType, string stInterface, IBuilderAdapter adapter);
+    }
+
+    public interface IBuilderModuleDevice2 : IBuilderDevice
+    {
+    }
+}

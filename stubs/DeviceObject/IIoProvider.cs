@@ -1,0 +1,15 @@
+// Part of the stand-in for the platform: the I/O providers of the device tree (a connector of a device
+// that gives I/O channels), with the providers below it, as the I/O configuration walks them.
+using PELTELOR.ElreVia.Core.Objects;
+
+namespace PELTELOR.ElreVia.DeviceObject
+{
+    public interface IIoProvider
+    {
+        /// <summary>The providers directly below this one.</summary>
+        IIoProvider[] Children { get; }
+
+        /// <summary>The meta object of the device that the provider belongs to.</summary>
+        IMetaObject GetMetaObject();
+    }
+}
