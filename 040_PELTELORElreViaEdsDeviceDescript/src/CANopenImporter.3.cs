@@ -88,8 +88,8 @@ namespace PELTELOR.ElreVia.EdsDeviceDescriptionConverter
           {
             // A description that is not IDeviceDescription7 is never flagged, nor is one that
             // carries "dtmProgID".
-            if ((devdesc as IDeviceDescription7) != null && 
-                (devdesc as IDeviceDescription7).GetFunctionalAttribute("dtmProgID") == null 
+            if ((devdesc as IDeviceDescription9) != null && 
+                (devdesc as IDeviceDescription9).GetFunctionalAttribute("dtmProgID") == null 
                 && PluginVersionInstalled < CANopenImportVersion)
             {
               return true;

@@ -4,8 +4,6 @@ using PELTELOR.ElreVia.DeviceObject;
 using System;
 using System.Collections.Generic;
 using System.IO;
-using PELTELOR.ElreVia.Core.Properties;
-using PELTELOR.ElreVia.CanEDSFile;
 using PELTELOR.ElreVia.IniFiles;
 namespace PELTELOR.ElreVia.EdsDeviceDescriptionConverter
 {

@@ -210,7 +210,8 @@ namespace PELTELOR.ElreVia.DeviceEditor
                 _communicationEditor.Reload();
             if (_connectorEditors == null)
                 CreateConnectorPages();
-            _connectorEditors.Reload();
+            else
+                _connectorEditors.Reload();
         }
 
         /// <summary>After the communication pages, the pages of the editors of the device's connectors.</summary>
@@ -218,6 +219,8 @@ namespace PELTELOR.ElreVia.DeviceEditor
         {
             _connectorEditors = new ConnectorEditorFrame(this);
             _connectorEditors.CreateEditors();
+            // An editor may make its pages in its Reload: the editors are loaded before their pages are read.
+            _connectorEditors.Reload();
             foreach (IEditorPage page in _connectorEditors.Pages)
             {
                 TabPage tab = new TabPage(page.PageName) { Tag = page };

@@ -227,8 +227,11 @@ namespace PELTELOR.ElreVia.DeviceObject
         {
             get
             {
-                if (IsEmpty || Repository == null)
+                if (Repository == null)
                     return null;
+                // An empty slot is identified as no device: type 0, no id, no version.
+                if (IsEmpty)
+                    return Repository.CreateDeviceIdentification(0, string.Empty, string.Empty);
                 if (string.IsNullOrEmpty(_stModuleId))
                     return Repository.CreateDeviceIdentification(_nType, _stId, _stVersion);
                 return Repository.CreateModuleIdentification(_nType, _stId, _stVersion, _stModuleId);

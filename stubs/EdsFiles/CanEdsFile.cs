@@ -43,6 +43,37 @@ namespace PELTELOR.ElreVia.EdsFiles
         ObjID_ProfileSpecific_Start = 0x6000
     }
 
+    /// <summary>The data types of the CANopen object dictionary (CiA 301), by their index.</summary>
+    public enum eDatatype_ASN1
+    {
+        ObjType_Boolean = 0x1,
+        ObjType_Integer8 = 0x2,
+        ObjType_Integer16 = 0x3,
+        ObjType_Integer32 = 0x4,
+        ObjType_Unsigned8 = 0x5,
+        ObjType_Unsigned16 = 0x6,
+        ObjType_Unsigned32 = 0x7,
+        ObjType_FloatingPoint4 = 0x8,
+        ObjType_VisibleString = 0x9,
+        ObjType_OCTETSTRING = 0xA,
+        ObjType_UNICODESTRING = 0xB,
+        ObjType_TimeOfDay = 0xC,
+        ObjType_TimeDifference = 0xD,
+        ObjType_TimeValue = 0xE,
+        ObjType_Domain = 0xF,
+        ObjType_Integer24 = 0x10,
+        ObjType_FloatingPoint8 = 0x11,
+        ObjType_Integer40 = 0x12,
+        ObjType_Integer48 = 0x13,
+        ObjType_Integer56 = 0x14,
+        ObjType_Integer64 = 0x15,
+        ObjType_Unsigned24 = 0x16,
+        ObjType_Unsigned40 = 0x18,
+        ObjType_Unsigned48 = 0x19,
+        ObjType_Unsigned56 = 0x1A,
+        ObjType_Unsigned64 = 0x1B
+    }
+
     public class CanEdsFile
     {
         private readonly IniFile _ini = new IniFile();

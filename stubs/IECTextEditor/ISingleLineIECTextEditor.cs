@@ -37,12 +37,14 @@ namespace PELTELOR.ElreVia.IECTextEditor
 
     /// <summary>The editor whose keys Enter, Tab and Escape may be left to the dialog, with its key events.</summary>
     /// <summary>The editor that tells when its text changes.</summary>
-    public interface ISingleLineIECTextEditor3 : ISingleLineIECTextEditor
+    public interface ISingleLineIECTextEditor3 : ISingleLineIECTextEditor2
     {
         event System.EventHandler TextChanged;
+
+        event KeyEventHandler KeyDown;
     }
 
-    public interface ISingleLineIECTextEditor6 : ISingleLineIECTextEditor
+    public interface ISingleLineIECTextEditor6 : ISingleLineIECTextEditor3
     {
         bool AcceptsEnter { get; set; }
         bool AcceptsTab { get; set; }

@@ -18,6 +18,11 @@ namespace PELTELOR.ElreVia.IniFiles
 
         public string Key { get; private set; }
 
+        public string GetKey()
+        {
+            return Key;
+        }
+
         public string GetValue()
         {
             return _stValue;
@@ -31,6 +36,31 @@ namespace PELTELOR.ElreVia.IniFiles
         internal IniSection(string stName)
         {
             Name = stName;
+        }
+
+        public IniSection()
+        {
+        }
+
+        public void SetSectionName(string stName)
+        {
+            Name = stName;
+        }
+
+        public int GetCount()
+        {
+            return _entries.Count;
+        }
+
+        /// <summary>The entry at the 1-based position, null for none.</summary>
+        public IniSectionEntry GetSectionEntry(int nPosition)
+        {
+            return nPosition >= 1 && nPosition <= _entries.Count ? _entries[nPosition - 1] : null;
+        }
+
+        public void AddSectionEntry(string stKey, string stValue)
+        {
+            _entries.Add(new IniSectionEntry(stKey.Trim(), stValue.Trim()));
         }
 
         public string Name { get; private set; }
@@ -83,6 +113,37 @@ namespace PELTELOR.ElreVia.IniFiles
                     continue;
                 section.Add(new IniSectionEntry(stLine.Substring(0, nEquals).Trim(), stLine.Substring(nEquals + 1).Trim()));
             }
+        }
+
+        public void AddSection(IniSection section)
+        {
+            _sections.Add(section);
+        }
+
+        /// <summary>The section of the name, null for none.</summary>
+        public IniSection Find(string stName)
+        {
+            return ReadSection(stName);
+        }
+
+        public string ReadString(string stSection, string stKey, string stDefault)
+        {
+            IniSection section = ReadSection(stSection);
+            IniSectionEntry entry = section != null ? section.GetSectionEntry(stKey) : null;
+            return entry != null ? entry.GetValue() : stDefault;
+        }
+
+        /// <summary>The entry as a number (decimal, or hex with "0x"), the default where it is none.</summary>
+        public int ReadInt(string stSection, string stKey, int nDefault)
+        {
+            string stValue = ReadString(stSection, stKey, null);
+            if (stValue == null)
+                return nDefault;
+            stValue = stValue.Trim();
+            int nValue;
+            if (stValue.StartsWith("0x", StringComparison.OrdinalIgnoreCase))
+                return int.TryParse(stValue.Substring(2), System.Globalization.NumberStyles.HexNumber, null, out nValue) ? nValue : nDefault;
+            return int.TryParse(stValue, out nValue) ? nValue : nDefault;
         }
 
         /// <summary>The section of the name, null for none.</summary>

@@ -18,6 +18,7 @@ PELTELOR.ElreVia.NavigatorControl
 PELTELOR.ElreVia.ScriptDriverDeviceObject
 PELTELOR.ElreVia.DeviceScan
 PELTELOR.ElreVia.DeviceRepository
+PELTELOR.ElreVia.EdsDeviceDescriptionConverter
 PELTELOR.ElreVia.DeviceCategories
 PELTELOR.ElreVia.PlcLogicObject
 PELTELOR.ElreVia.ApplicationObject

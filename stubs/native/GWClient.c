@@ -128,7 +128,8 @@ void GetInterfaceVersion(uint16_t *pwMajor, uint16_t *pwMinor)
 void EnumCommDrivers(ENUMCOMMDRIVERSCALLBACK pfCallback)
 {
     PARAMDEFLIST params = { (int32_t)(sizeof DRIVER_PARAMS / sizeof DRIVER_PARAMS[0]), DRIVER_PARAMS };
-    pfCallback(DRIVER_HANDLE, &DRIVER_GUID, u"TCP/IP", &params, 1, 0);
+    /* A ping interval above 0: the simple communication page of part 130 sees a gateway online only by pinging it. */
+    pfCallback(DRIVER_HANDLE, &DRIVER_GUID, u"TCP/IP", &params, 1, 1);
 }
 
 int MainClientInit(void)

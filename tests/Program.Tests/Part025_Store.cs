@@ -78,26 +78,7 @@ namespace Program.Tests
             using (HttpListener listener = Serve(path => path.EndsWith(".package") ? packageBytes : path.EndsWith("/package.xml") ? infoBytes : null, out nPort))
             {
                 int nErrors = ((MessageRecorder)SystemInstances.Engine.MessageService).Errors.Count;
-                // The installation wizard, driven as a user would: Next until Finish shows, then Finish.
-                DateTime end = DateTime.Now.AddSeconds(60);
-                object result;
-                using (System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 })
-                {
-                    timer.Tick += (s, e) =>
-                    {
-                        Form wizard = Application.OpenForms.OfType<InstallationWizardDialog>().FirstOrDefault();
-                        if (wizard == null)
-                            return;
-                        Button finish = All(wizard).OfType<Button>().Single(b => b.Text == "&Finish");
-                        Button next = All(wizard).OfType<Button>().Single(b => b.Text == "&Next >");
-                        if (finish.Visible || DateTime.Now > end)
-                            finish.PerformClick();
-                        else if (next.Visible && next.Enabled)
-                            next.PerformClick();
-                    };
-                    timer.Start();
-                    result = Download("http://127.0.0.1:" + nPort + "/shop/Test.package");
-                }
+                object result = DownloadWithWizard("http://127.0.0.1:" + nPort + "/shop/Test.package");
 
                 Assert.Equal(nErrors, ((MessageRecorder)SystemInstances.Engine.MessageService).Errors.Count);
                 Assert.NotNull(result);
@@ -119,6 +100,50 @@ namespace Program.Tests
                 Assert.Null(Download("http://127.0.0.1:" + nPort + "/shop/Missing.package"));
                 Assert.Equal(nErrors + 1, messages.Errors.Count);
                 Assert.Contains("404", messages.Errors.Last());
+            }
+        }
+
+        [Fact]
+        public void APaidPackageWithoutALicenseGetsTheLicenseHint()
+        {
+            TestPackage package = new TestPackage(Path.Combine(_stRoot, "pkg")).File("paid.txt", "paid", Path.Combine(_stRoot, "target")).WriteManifest();
+            byte[] packageBytes = File.ReadAllBytes(package.Pack());
+            byte[] infoBytes = System.Text.Encoding.UTF8.GetBytes("<Packages><Package free=\"false\" license=\"SL\" /></Packages>");
+            int nPort;
+            using (HttpListener listener = Serve(path => path.EndsWith(".package") ? packageBytes : path.EndsWith("/package.xml") ? infoBytes : null, out nPort))
+            {
+                MessageRecorder messages = (MessageRecorder)SystemInstances.Engine.MessageService;
+                int nInformations = messages.Informations.Count;
+
+                Assert.NotNull(DownloadWithWizard("http://127.0.0.1:" + nPort + "/shop/Paid.package"));
+                // Installed, but no dongle holds a licence for it (none is ever listed here).
+                Assert.Equal(nInformations + 1, messages.Informations.Count);
+                Assert.Contains("no valid license", messages.Informations.Last());
+                IPackageEngine engine = SystemInstances.Get<IPackageEngine>();
+                engine.Uninstall(engine.GetInstalledPackage(package.Id, new Version(package.Version)));
+            }
+        }
+
+        /// <summary>Downloads with the installation wizard driven as a user would: Next until Finish shows, then Finish.</summary>
+        private object DownloadWithWizard(string stUrl)
+        {
+            DateTime end = DateTime.Now.AddSeconds(60);
+            using (System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 })
+            {
+                timer.Tick += (s, e) =>
+                {
+                    Form wizard = Application.OpenForms.OfType<InstallationWizardDialog>().FirstOrDefault();
+                    if (wizard == null)
+                        return;
+                    Button finish = All(wizard).OfType<Button>().Single(b => b.Text == "&Finish");
+                    Button next = All(wizard).OfType<Button>().Single(b => b.Text == "&Next >");
+                    if (finish.Visible || DateTime.Now > end)
+                        finish.PerformClick();
+                    else if (next.Visible && next.Enabled)
+                        next.PerformClick();
+                };
+                timer.Start();
+                return Download(stUrl);
             }
         }
 

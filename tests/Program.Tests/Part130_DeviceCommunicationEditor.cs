@@ -164,5 +164,51 @@ namespace Program.Tests
             }
             Assert.Equal(content, File.ReadAllBytes(stBack));
         }
+
+        [Fact]
+        public void ClassicCommunicationPageScansListsTheDeviceAndSetsItAsTheActivePath()
+        {
+            Guid plc = AddPlc();
+            // The user's choice of the classic page, as its option stores it.
+            PropertyInfo classic = typeof(DeviceCommunicationEditor).Assembly.GetType("PELTELOR.ElreVia.DeviceCommunicationEditor.OptionsHelper").GetProperty("UseClassicComPage", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
+            classic.SetValue(null, true, null);
+            try
+            {
+                DeviceCommunicationEditor editor = Open(plc);
+                CommunicationPage page = editor.ClassicComPage;
+                Assert.NotNull(page);
+                BindingFlags flags = BindingFlags.Instance | BindingFlags.NonPublic;
+                PropertyInfo selected = typeof(CommunicationPage).GetProperty("SelectedNetworkNode", flags);
+                NetworkModel model = (NetworkModel)typeof(CommunicationPage).GetField("_networkModel", flags).GetValue(page);
+                GatewayNetworkNode gateway = Enumerable.Range(0, model.Sentinel.ChildCount).Select(i => model.Sentinel.GetChild(i)).OfType<GatewayNetworkNode>().Single(node => node.Gateway.GatewayGuid == _gateway.GatewayGuid);
+                selected.SetValue(page, gateway, null);
+                typeof(CommunicationPage).GetMethod("ScanNetwork", flags, null, Type.EmptyTypes, null).Invoke(page, null);
+                Pump(() => gateway.ChildCount > 0 && !gateway.NetworkScanInProgress, 5000);
+
+                DeviceNetworkNode device = Assert.IsType<DeviceNetworkNode>(gateway.GetChild(0));
+                Assert.Equal("0001", device.DeviceAddress.ToString());
+                selected.SetValue(page, device, null);
+                typeof(CommunicationPage).GetMethod("_setActivePathButton_Click", flags).Invoke(page, new object[] { null, EventArgs.Empty });
+                // Written into the editor's device object; the frame saves it.
+                ((DeviceEditorView)editor.DeviceEditorFrame).Save(true);
+                Assert.Equal(_gateway.GatewayGuid, Device(plc).CommunicationSettings.Gateway);
+                Assert.Equal("0001", Device(plc).CommunicationSettings.Address.ToString());
+            }
+            finally
+            {
+                classic.SetValue(null, false, null);
+            }
+        }
+
+        [Fact]
+        public void TmpSimple()
+        {
+            Guid plc = AddPlc();
+            SimpleComPage page = Open(plc).SimpleComPage;
+            Pump(() => false, 2500);
+            object st = typeof(SimpleComPage).GetField("_onlineStateGateway", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(page);
+            ComboBox combo = (ComboBox)typeof(SimpleComPage).GetField("_comboGateway", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(page);
+            Assert.Equal("x", st + " / " + combo.SelectedItem + " / " + string.Join("; ", _messages.Errors));
+        }
     }
 }

@@ -30,7 +30,7 @@ namespace PELTELOR.ElreVia.DeviceEditorModbusTCPSlave
     private void OnObjectCreated(object sender, ObjectEventArgs e)
     {
       IDeviceObject device = GetDevice(e);
-      if (device != null && device.DeviceIdentification != null && // an empty slot has no identification
+      if (device != null &&
         device.DeviceIdentification.Type == ModbusTCPSlaveEditorFactory.MODULE_TYPE) // only for Modbus device
       {
         foreach (IConnector con in device.Connectors)

@@ -211,6 +211,9 @@ namespace PELTELOR.ElreVia.Core.Online
         ulong ulTriggerTimeStamp { get; set; }
 
         DateTime dtTriggerStartDate { get; set; }
+
+        /// <summary>The time stamps of the triggers recorded so far; null where there are none.</summary>
+        System.Collections.Generic.List<ulong> alTriggerTimeStampHistory { get; set; }
     }
 
     /// <summary>Makes the packets and variables that the trace manager reads from the device.</summary>

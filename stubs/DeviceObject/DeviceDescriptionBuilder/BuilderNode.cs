@@ -57,6 +57,14 @@ namespace PELTELOR.ElreVia.DeviceObject.DeviceDescriptionBuilder
             element.SetAttribute("name", stElement);
         }
 
+        public void AddElementValue(string stElement, IBuilderValueType value)
+        {
+            XmlElement element = Builder.Add(Element, "Element");
+            element.SetAttribute("name", stElement);
+            foreach (XmlNode node in ((BuilderNode)value).Element.ChildNodes)
+                element.AppendChild(node.CloneNode(true));
+        }
+
         // Types
         public IBuilderComponent AddComponent(string stIdentifier, string stType, IBuilderValueType defaultValue, IBuilderStringRef name)
         {

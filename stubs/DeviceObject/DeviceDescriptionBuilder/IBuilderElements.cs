@@ -27,6 +27,9 @@ namespace PELTELOR.ElreVia.DeviceObject.DeviceDescriptionBuilder
         void SetDefaultValue(string stValue);
 
         void AddElementValue(string stElement, string stValue);
+
+        /// <summary>The value of a structured element is itself a value.</summary>
+        void AddElementValue(string stElement, IBuilderValueType value);
     }
 
     public interface IBuilderComponent

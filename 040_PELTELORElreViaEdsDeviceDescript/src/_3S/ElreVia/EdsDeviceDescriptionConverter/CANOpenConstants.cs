@@ -145,6 +145,8 @@ namespace PELTELOR.ElreVia.EdsDeviceDescriptionConverter
 		public static readonly String CAN_PARAMETER_PDO_INHIBITTIME = "InhibitTime";
 		public static readonly String CAN_PARAMETER_PDO_EVENTTIME = "EventTimer";
 		public static readonly String CAN_BITFIELD_PDO_PARAMETER = "FLAGS_PDOParameters";
+		public static readonly String CAN_DIAG_STRING_TYPE = "CANopenDiagString";
+		public static readonly String CAN_DIAG_CONFIRMATION_TYPE = "CANopenDiagConfirmation";
 		public static readonly String CAN_PARAMETER_PDO_PARAMETERAVAILABLE = "PDOParameterAvailable";
 		public static readonly String CAN_PARAMETER_PDO_INHIBITTIMEAVAILABLE = "PDOInhibitTimeAvailable";
 		public static readonly String CAN_PARAMETER_PDO_EVENTTIMEAVAILABLE = "PDOEventTimerAvailable";

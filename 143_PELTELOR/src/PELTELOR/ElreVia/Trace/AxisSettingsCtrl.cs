@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows.Forms;
 using System.Diagnostics;
 using System.Globalization;
@@ -29,7 +30,7 @@ namespace PELTELOR.ElreVia.Trace
 			// Init rejects a null or empty list because the other methods call First().
 			if (acs == null)
 				throw new ArgumentNullException("acs");
-			if (acs.IsEmpty())
+			if (!acs.Any())
 				throw new ArgumentException("acs is empty");
 			m_acs = acs;
 			m_bMicroSeconds = bMicroSeconds;

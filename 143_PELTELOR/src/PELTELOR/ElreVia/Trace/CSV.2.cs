@@ -8,6 +8,7 @@ using PELTELOR.ElreVia.Core.Online;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.TaskConfig;
 using PELTELOR.ElreVia.TraceObject;
+using PELTELOR.ElreVia.FPlot;
 using PELTELOR.ElreVia.Utilities;
 
 namespace PELTELOR.ElreVia.Trace
@@ -255,7 +256,7 @@ namespace PELTELOR.ElreVia.Trace
 			List<object> us = new List<object>();
 			// Data lines begin with an empty cell. The first line with a non-empty first cell ends
 			// this variable's data.
-			while (!ctx.EOI && ctx.Peek().Type == CSVToken.EType.Cell && ctx.Peek().Value == "")
+			while (!ctx.EOI && ctx.Peek().Type == CSVToken.EType.VAL && ctx.Peek().Value == "")
 			{
 				Pair<uint, object> m = ReadMasurement(ctx, tv.tmiVariableInfo.tcTypeClass);
 				if (ctx.Failed) { return null; }
@@ -424,7 +425,7 @@ namespace PELTELOR.ElreVia.Trace
 		static void SkipKeysStartWith(CSVParserContext ctx, string stPrefix)
 		{
 			// Matches the raw, untrimmed first cell by prefix and drops the whole line.
-			while (!ctx.EOI && ctx.Peek().Type == CSVToken.EType.Cell && ctx.Peek().Value.StartsWith(stPrefix))
+			while (!ctx.EOI && ctx.Peek().Type == CSVToken.EType.VAL && ctx.Peek().Value.StartsWith(stPrefix))
 			{
 				ReadLine(ctx);
 			}
@@ -440,7 +441,7 @@ namespace PELTELOR.ElreVia.Trace
 			// Only peeks, so a missing optional key consumes nothing.
 			if (ctx.EOI) { return null; }
 			CSVToken tk = ctx.Peek();
-			if (tk.Type != CSVToken.EType.Cell || tk.Value.Trim() != stKey) { return null; }
+			if (tk.Type != CSVToken.EType.VAL || tk.Value.Trim() != stKey) { return null; }
 			return ReadString(ctx, stKey);
 		}
 
@@ -452,14 +453,14 @@ namespace PELTELOR.ElreVia.Trace
 		{
 			if (ctx.EOI) { ctx.Error(string.Format(Strings.CSV_UnexpectedEOI_1, stKey)); return null; }
 			CSVToken tkKey = ctx.Read();
-			if (tkKey.Type != CSVToken.EType.Cell || tkKey.Value.Trim() != stKey) { ctx.Error(string.Format(Strings.CSV_UnexpectedInputExpectedKey_1, stKey)); return null; }
+			if (tkKey.Type != CSVToken.EType.VAL || tkKey.Value.Trim() != stKey) { ctx.Error(string.Format(Strings.CSV_UnexpectedInputExpectedKey_1, stKey)); return null; }
 
 			if (ctx.EOI) { ctx.Error(string.Format(Strings.CSV_UnexpectedEOI_1, stKey)); return null; }
 			CSVToken tkVal = ctx.Read();
-			if (tkVal.Type != CSVToken.EType.Cell) { ctx.Error(string.Format(Strings.CSV_UnexpectedInputExpectedValue_1, stKey)); return null; }
+			if (tkVal.Type != CSVToken.EType.VAL) { ctx.Error(string.Format(Strings.CSV_UnexpectedInputExpectedValue_1, stKey)); return null; }
 
 			// This read consumes the line end. End of input is also accepted in its place.
-			if (!ctx.EOI && ctx.Read().Type == CSVToken.EType.Cell) { ctx.Error(string.Format(Strings.CSV_UnexpectedInputExpectedEOL_1, stKey)); return null; }
+			if (!ctx.EOI && ctx.Read().Type == CSVToken.EType.VAL) { ctx.Error(string.Format(Strings.CSV_UnexpectedInputExpectedEOL_1, stKey)); return null; }
 			return tkVal.Value;
 		}
 
@@ -469,7 +470,7 @@ namespace PELTELOR.ElreVia.Trace
 		static IList<string> ReadLine(CSVParserContext ctx)
 		{
 			List<string> line = new List<string>();
-			while (!ctx.EOI && ctx.Peek().Type == CSVToken.EType.Cell)
+			while (!ctx.EOI && ctx.Peek().Type == CSVToken.EType.VAL)
 			{
 				line.Add(ctx.Read().Value);
 			}

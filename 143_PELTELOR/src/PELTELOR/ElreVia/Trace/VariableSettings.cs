@@ -7,6 +7,7 @@ using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.Core.OnlineHelp;
 using PELTELOR.ElreVia.TraceObject;
+using PELTELOR.ElreVia.DeviceObject;
 using static PELTELOR.ElreVia.FPlot.PlotConfig;
 using PELTELOR.ElreVia.IECTextEditor;
 using PELTELOR.ElreVia.InputAssistant;

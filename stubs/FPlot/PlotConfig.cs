@@ -1,0 +1,164 @@
+// Part of the stand-in for the platform: the plot library PELTELOR.ElreVia.FPlot that the trace editor (part 143)
+// draws with; this file stands in for the configurations of axes, diagrams and plots (pens, fonts, line and point types).
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Windows.Forms;
+
+namespace PELTELOR.ElreVia.FPlot
+{
+    public enum EDashing
+    {
+        Solid,
+        Dashed,
+        SOLID = Solid,
+        DASH = Dashed,
+        DASH_SOLID = Solid
+    }
+
+    public class PenConfig
+    {
+        public PenConfig(Color color) : this(color, EDashing.Solid)
+        {
+        }
+
+        public PenConfig(Color color, EDashing dashing)
+        {
+            this.color = color;
+            this.dashing = dashing;
+        }
+
+        public Color color;
+
+        public EDashing dashing;
+    }
+
+    public class FontConfig
+    {
+        public FontConfig(string stName, float fSize)
+        {
+            this.stName = stName;
+            this.fSize = fSize;
+        }
+
+        public string stName;
+
+        public float fSize;
+    }
+
+    public class AxisScaleConfig
+    {
+        public PenConfig pen;
+        public double dTickMarkLength;
+        public bool bGrid;
+        public PenConfig penGrid;
+    }
+
+    /// <summary>The text of a value on an axis.</summary>
+    public delegate string TValueToStr(double dValue, double dTickDistance);
+
+    public class PlotAxisConfig
+    {
+        public enum EType
+        {
+            XBottom,
+            YLeft,
+            Time = XBottom,
+            Value = YLeft,
+            SAMPLES = XBottom,
+            TIME = YLeft
+        }
+
+        public PlotAxisConfig(EType type)
+        {
+            this.type = type;
+        }
+
+        public EType type;
+        public bool bDrawDescription;
+        public bool bLabelMajorTickMarks;
+        public Color colLabel;
+        public double dTickMarkBaseDistance;
+        public double dTickMarkFixedDistance;
+        public int iTickMarkFixedSubdivisions;
+        public string stDescription;
+        public FontConfig fntLabel;
+        public AxisScaleConfig sclMajor;
+        public AxisScaleConfig sclMinor;
+        public IEnumerable<uint> eTickMarkGrowFactors;
+        public IEnumerable<uint> eTickMarkShrinkDivisors;
+        public TValueToStr tValueToStr;
+        public object tag;
+    }
+
+    public class PlotDiagramConfig
+    {
+        public PlotDiagramConfig(Color colBackground, Color colBackgroundSelected)
+        {
+            this.colBackground = colBackground;
+            this.colBackgroundSelected = colBackgroundSelected;
+        }
+
+        public Color colBackground;
+
+        public Color colBackgroundSelected;
+    }
+
+    /// <summary>A warning limit of a plot: values beyond it are drawn in its colour.</summary>
+    public class WarningLimit
+    {
+        public WarningLimit(bool bActive, double dLimit, Color color)
+        {
+            this.bActive = bActive;
+            this.dLimit = dLimit;
+            this.color = color;
+        }
+
+        public bool bActive;
+        public double dLimit;
+        public Color color;
+    }
+
+    /// <summary>How a signal is drawn: its data, pen, lines, points and warning limits.</summary>
+    public class PlotConfig
+    {
+        public enum ELineType
+        {
+            linNone,
+            linConnected,
+            linInverse,
+            none = linNone,
+            linear = linConnected,
+            smooth = linInverse
+        }
+
+        public enum EPointType
+        {
+            ptNone,
+            ptCross,
+            ptCross3D,
+            none = ptNone,
+            small = ptCross,
+            big = ptCross3D
+        }
+
+        public PlotConfig(PlotDataSource ds, PenConfig pen, ELineType lineType, EPointType pointType, WarningLimit maxWarning, WarningLimit minWarning, object tag)
+        {
+            this.ds = ds;
+            this.pen = pen;
+            this.lineType = lineType;
+            this.pointType = pointType;
+            this.maxWarning = maxWarning;
+            this.minWarning = minWarning;
+            this.tag = tag;
+        }
+
+        public PlotDataSource ds;
+        public PenConfig pen;
+        public ELineType lineType;
+        public EPointType pointType;
+        public WarningLimit maxWarning;
+        public WarningLimit minWarning;
+        public object tag;
+    }
+}

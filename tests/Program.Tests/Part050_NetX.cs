@@ -1,0 +1,168 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Commands;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.Views;
+using PELTELOR.ElreVia.DeviceEditor;
+using PELTELOR.ElreVia.DeviceObject;
+using Xunit;
+
+namespace Program.Tests
+{
+    // Part 050 DeviceEditorNetX: the page of a netX connector (board, channel, auto init), opened as a
+    // double click opens a device, and the task-mapping sorter (TypeGuid {D634EE64-...}) that merges the
+    // I/O mappings below a netX master (the masters found by the system instance NetxInstances).
+    public class Part050_NetX : IDisposable
+    {
+        private static readonly Guid GUID_ADDDEVICE = new Guid("{B3FFC7BE-394A-4e9c-8E85-2FE445849EF6}");
+        private static readonly Guid GUID_IOMAPPING = new Guid("{D634EE64-827B-4519-B48C-950A39D0CFDF}");
+
+        private readonly string _stFolder = Path.Combine(Path.GetTempPath(), "p050_" + Guid.NewGuid().ToString("N"));
+        private IProject _project;
+        private MainFrame _frame;
+
+        public Part050_NetX()
+        {
+            Platform.Start();
+            Directory.CreateDirectory(_stFolder);
+            IDeviceRepository repository = (IDeviceRepository)SystemInstances.Get(typeof(IDeviceRepository).FullName);
+            foreach (string stFile in new[] { "TestPlc", "TestNetxMaster", "TestNetxSlave" })
+                repository.ImportDevice(Path.Combine(Platform.BinFolder, "Data", "Devices", stFile + ".devdesc.xml"), null);
+            _project = SystemInstances.Engine.Projects.CreateProject(_stFolder, "NetX", ProjectAttributes.Primary);
+        }
+
+        public void Dispose()
+        {
+            CloseFrame();
+            foreach (IProject project in SystemInstances.Engine.Projects.Projects)
+                project.Close();
+            Directory.Delete(_stFolder, true);
+        }
+
+        private void CloseFrame()
+        {
+            if (_frame == null)
+                return;
+            SystemInstances.Engine.Frame = null;
+            _frame.Dispose();
+            _frame = null;
+        }
+
+        private Guid Add(Guid parent, string stType, string stId, string stName)
+        {
+            ((ICommandManager2)SystemInstances.Engine.CommandManager).ExecuteCommand(GUID_ADDDEVICE,
+                _project.Handle.ToString(), parent.ToString(), "-1", stType, stId, "1.0.0.0", stName);
+            return SystemInstances.ObjectMgr.GetAllObjects(_project.Handle, stName).Single();
+        }
+
+        private IDeviceObject Read(Guid device)
+        {
+            return (IDeviceObject)SystemInstances.ObjectMgr.GetObjectToRead(_project.Handle, device).Object;
+        }
+
+        /// <summary>The netX page of the device's default editor in a shown main window.</summary>
+        private IEditorPage OpenPage(Guid device, out DeviceEditorView view)
+        {
+            _frame = new MainFrame();
+            SystemInstances.Engine.Frame = _frame;
+            _frame.Show();
+            view = Assert.IsType<DeviceEditorView>(_frame.OpenEditorView(SystemInstances.ObjectMgr.GetMetaObjectStub(_project.Handle, device), Guid.Empty, null));
+            Stopwatch watch = Stopwatch.StartNew();
+            while (watch.ElapsedMilliseconds < 300)
+            {
+                Application.DoEvents();
+                Thread.Sleep(20);
+            }
+            return view.ConnectorEditors.Pages.Single(p => ((IEditorPageAppearance)p).PageIdentifier == "NetXPage");
+        }
+
+        private static T Find<T>(IEditorPage page, string stName) where T : Control
+        {
+            return (T)page.Control.Controls.Find(stName, true).Single();
+        }
+
+        [Fact]
+        public void NetXPageKeepsBoardChannelAndAutoInitAfterSaveAndReopen()
+        {
+            Guid master = Add(Add(Guid.Empty, "4096", "1000 0001", "PLC"), "88", "0000 0050", "Master");
+            DeviceEditorView view;
+            IEditorPage page = OpenPage(master, out view);
+            Assert.True(Find<CheckBox>(page, "autoInitCheckBox").Checked);
+            Find<NumericUpDown>(page, "_numBoardNumber").Value = 2;
+            Find<NumericUpDown>(page, "_numChannelNumber").Value = 3;
+            Find<CheckBox>(page, "autoInitCheckBox").Checked = false;
+            _frame.CloseView(view);
+            string stPath = _project.Path;
+            _project.Save();
+            _project.Close();
+            CloseFrame();
+            _project = SystemInstances.Engine.Projects.OpenProject(stPath, ProjectAttributes.Primary);
+
+            IParameterSet host = Read(master).Connectors.Cast<IConnector>().Single(c => c.ConnectorId == 1).HostParameterSet;
+            Assert.Equal("2", host.GetParameter(0x70002002).Value);
+            Assert.Equal("3", host.GetParameter(0x70002003).Value);
+            Assert.Equal("TRUE", host.GetParameter(2147483650L).Value);
+            page = OpenPage(master, out view);
+            Assert.Equal(2, Find<NumericUpDown>(page, "_numBoardNumber").Value);
+            Assert.Equal(3, Find<NumericUpDown>(page, "_numChannelNumber").Value);
+            Assert.False(Find<CheckBox>(page, "autoInitCheckBox").Checked);
+        }
+
+        private class Mapping : ITaskMapping
+        {
+            public long ParameterId { get; set; }
+            public int ParameterBitOffset { get; set; }
+            public int BitSize { get; set; }
+            public int BitOffset { get; set; }
+            public int IecAddrBitOffset { get; set; }
+            public bool MapToExisiting { get; set; }
+            public string MappedAddress { get; set; }
+            public string DataType { get; set; }
+        }
+
+        private class Info : ITaskMappingInfo
+        {
+            public IIoProvider IoProvider { get; set; }
+        }
+
+        private static Mapping Entry(int nParameterBitOffset, int nBitSize, int nBitOffset, string stMappedAddress = null)
+        {
+            return new Mapping { ParameterId = 100, ParameterBitOffset = nParameterBitOffset, BitSize = nBitSize, BitOffset = nBitOffset,
+                MapToExisiting = stMappedAddress != null, MappedAddress = stMappedAddress, DataType = nBitSize == 1 ? "BOOL" : "USINT" };
+        }
+
+        [Fact]
+        public void CompressingAMastersMappingsMergesAdjacentBytesAndKeepsBits()
+        {
+            Guid plc = Add(Guid.Empty, "4096", "1000 0001", "PLC");
+            Guid slave = Add(Add(plc, "88", "0000 0050", "Master"), "89", "0000 0051", "Slave");
+            Mapping a = Entry(0, 8, 16), b = Entry(8, 8, 24), c = Entry(16, 8, 40), bit = Entry(24, 1, 48);
+            Mapping x = Entry(32, 8, 0, "%IB10"), y = Entry(40, 8, 0, "%IB10"), z = Entry(48, 8, 0, "%IB12");
+            List<ITaskMapping> mappings = new List<ITaskMapping> { bit, c, b, a, z, y, x };
+            Dictionary<ITaskMappingInfo, List<ITaskMapping>> taskMappings = new Dictionary<ITaskMappingInfo, List<ITaskMapping>>
+            {
+                { new Info { IoProvider = (IIoProvider)Read(slave).Connectors[0] }, mappings }
+            };
+
+            ISortTaskMapFactory factory = Assert.IsAssignableFrom<ISortTaskMapFactory>(ComponentManager.Singleton.CreateInstance(GUID_IOMAPPING));
+            factory.SortTaskMappings(Read(plc), taskMappings, true, Guid.NewGuid());
+
+            // a and b lie next to each other in the parameter and at the target: one BYTE entry of 16 bits;
+            // c leaves a gap at the target; x and y share their variable; the bit stays as it was, last.
+            Assert.Equal(new ITaskMapping[] { a, c, x, z, bit }, mappings);
+            Assert.Equal(16, a.BitSize);
+            Assert.Equal("BYTE", a.DataType);
+            Assert.Equal(8, c.BitSize);
+            Assert.Equal(16, x.BitSize);
+            Assert.Equal(1, bit.BitSize);
+            Assert.Equal("BOOL", bit.DataType);
+        }
+    }
+}
