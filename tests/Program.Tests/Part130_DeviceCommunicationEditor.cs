@@ -199,16 +199,5 @@ namespace Program.Tests
                 classic.SetValue(null, false, null);
             }
         }
-
-        [Fact]
-        public void TmpSimple()
-        {
-            Guid plc = AddPlc();
-            SimpleComPage page = Open(plc).SimpleComPage;
-            Pump(() => false, 2500);
-            object st = typeof(SimpleComPage).GetField("_onlineStateGateway", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(page);
-            ComboBox combo = (ComboBox)typeof(SimpleComPage).GetField("_comboGateway", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(page);
-            Assert.Equal("x", st + " / " + combo.SelectedItem + " / " + string.Join("; ", _messages.Errors));
-        }
     }
 }
