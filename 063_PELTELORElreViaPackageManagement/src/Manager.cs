@@ -10,6 +10,7 @@ namespace PELTELOR.ElreVia.PackageManagement
     {
         string CreateFilePath(object sender, string stFilename, IPath oldPath, PackageDesignerFileOptions opt);
         string GetItemPath(object obj);
+        string[] GetParentPathStrings(object obj);
     }
 
     /// <summary>

@@ -16,6 +16,7 @@ using PELTELOR.ElreVia.Controls.Common;
 using PELTELOR.ElreVia.Controls;
 using Component = PELTELOR.ElreVia.PackageManagement.Component;
 using System.Drawing;
+using PELTELOR.ElreVia.Compression;
 
 
 
@@ -24,7 +25,7 @@ namespace PELTELOR.ElreVia.PackageManagement
     /// <summary>
     /// presenter class of the mvp pattern for the package designer
     /// </summary>
-    internal partial class PackageDesignerViewPresenter
+    internal partial class PackageDesignerViewPresenter : IPackageDesignerViewPresenter
     {
         #region private fields
         private IPackageDesignerView _view;
@@ -67,7 +68,8 @@ namespace PELTELOR.ElreVia.PackageManagement
             _view.TreeViewNodeDelete += new EventHandler(OnTreeViewNodeDelete);
             _view.InstallPackage += new EventHandler(OnInstallPackage);
             _view.UninstallPackage += new EventHandler(OnUninstallPackage);
-            _view.ArchiveToPackage += new FileOperationEventHandler(OnArchiveToPackage);
+            // The handler that adds a project archive's items to the selected component is not in the source.
+            //_view.ArchiveToPackage += new FileOperationEventHandler(OnArchiveToPackage);
             // Registered on the whole application domain for as long as the domain runs, not only
             // while this designer is open.
             AppDomain.CurrentDomain.AssemblyResolve += new ResolveEventHandler(CurrentDomain_AssemblyResolve);
@@ -274,7 +276,7 @@ namespace PELTELOR.ElreVia.PackageManagement
             {
                 // Each paste clones the stored clone, so pasting twice gives two independent
                 // nodes.
-                TreeNode newNode = _nodeToCopy.Clone<TreeNode>();
+                TreeNode newNode = (TreeNode)_nodeToCopy.Clone();
                 // add change events
                 if(newNode.Tag is IPathBasedItem)
                     ((IPathBasedItem)newNode.Tag).PathChanged += new PathChangedEventHandler(Item_PathChanged);
@@ -328,7 +330,7 @@ namespace PELTELOR.ElreVia.PackageManagement
         {
             // A clone is taken at copy time, so later edits to the original do not change what
             // gets pasted.
-            _nodeToCopy = _view.TreeViewSelectedNode.Clone<TreeNode>();
+            _nodeToCopy = (TreeNode)_view.TreeViewSelectedNode.Clone();
         }
 
         /// <summary>
@@ -986,7 +988,7 @@ namespace PELTELOR.ElreVia.PackageManagement
             if (addMenuCommandItem.InsertionPath == null)
                 throw new ArgumentNullException("InsertionPath");
 
-            InsertionPath2 ip2 = new InsertionPath2();
+            InsertionPath ip2 = new InsertionPath();
             //Differ between normal InsertionPath and InsertionPath saved in tables
             bool bNotInTable = addMenuCommandItem.InsertionPath.ToString().StartsWith("$");
 
@@ -994,7 +996,7 @@ namespace PELTELOR.ElreVia.PackageManagement
             // entries "Menu-0" = "File" and "Menu-1" = "Export". A single level keeps the id
             // "Menu" unchanged.
             string[] paths = Regex.Split(addMenuCommandItem.InsertionPath.NeutralString, @"::");
-            List<IPopupInsertionPath> popups = new List<IPopupInsertionPath>();
+            List<IPopup> popups = new List<IPopup>();
             for(int i = 0; i < paths.Length; i++)
             {
                 ILocalizedString stBuffer;
@@ -1021,7 +1023,7 @@ namespace PELTELOR.ElreVia.PackageManagement
                     stBuffer = AbstractLocalizedString.Create(paths[i], Manager.Package.StringTable);
                 }
                 // All popups share the item's single insertion position and command guid.
-                IPopupInsertionPath buffer = new Popup(stBuffer, new PopupInsertionPosition(addMenuCommandItem.InsertionPosition.Where, addMenuCommandItem.InsertionPosition.CommandGuid));
+                IPopup buffer = new Popup(stBuffer, new PopupInsertionPosition(addMenuCommandItem.InsertionPosition.Where, addMenuCommandItem.InsertionPosition.CommandGuid, null));
                 popups.Add(buffer);
             }
             ip2.Popups = popups.ToArray();

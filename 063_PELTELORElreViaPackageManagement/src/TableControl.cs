@@ -681,7 +681,7 @@ namespace PELTELOR.ElreVia.PackageManagement
 
             using (CultureSelectionDialog msd = new CultureSelectionDialog(list))
             {
-                if (msd.ShowDialog(Engine.FrameForm) == DialogResult.OK)
+                if (msd.ShowDialog(FrameForm) == DialogResult.OK)
                 {
                     list.Add(msd.SelectedCulture);
                     SetLanguageDataSource(list.ToArray(), false);
@@ -749,7 +749,7 @@ namespace PELTELOR.ElreVia.PackageManagement
 
                 using (OpenFileDialog fileDlg = new OpenFileDialog())
                 {
-                    if (fileDlg.ShowDialog(Engine.FrameForm) == DialogResult.OK && !String.IsNullOrEmpty(fileDlg.FileName))
+                    if (fileDlg.ShowDialog(FrameForm) == DialogResult.OK && !String.IsNullOrEmpty(fileDlg.FileName))
                     {
                         entryT.ValueChanged += OnTableEntryValueChanged;
                         DataGridViewButtonCell cell = (DataGridViewButtonCell)_lvTranslations.Rows[e.RowIndex].Cells[e.ColumnIndex];

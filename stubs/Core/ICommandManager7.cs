@@ -7,6 +7,8 @@ namespace PELTELOR.ElreVia.Core
 {
     public interface ICommandManager5 : ICommandManager4
     {
+        /// <summary>The name of the command of the GUID as the menus show it outside any context.</summary>
+        string GetCommandContextlessName(Guid commandGuid);
     }
 
     public interface ICommandManager6 : ICommandManager5

@@ -96,6 +96,35 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void CompareSwitchStartsTheProgramShowingTheCompareWithTheOtherFileAndClosingItEndsWithZero()
+        {
+            string stFolder = Path.Combine(Path.GetTempPath(), "compare_" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(stFolder);
+            string stA = Path.Combine(stFolder, "A.project");
+            string stB = Path.Combine(stFolder, "B.project");
+            string stTitle;
+            using (EditorFrame f = new EditorFrame())
+            {
+                stTitle = f.Frame.Text;
+                Guid pou = f.P.AddPou("Counter", "PROGRAM Counter\nVAR\n\tx : INT;\nEND_VAR");
+                File.Copy(OtherFile(f, pou, "x := 2;", "x := 1;", "B.project"), stB);
+                f.P.Project.Save();
+                File.Copy(f.P.Project.Path, stA);
+            }
+            string[] before = Desktop.Search("^" + stTitle + "$");
+            using (System.Diagnostics.Process p = Desktop.StartProgram("--profile=Standard", "--compare", "\"" + stA + "\"", "\"" + stB + "\""))
+            {
+                Assert.NotEmpty(Desktop.WaitForWindow("^Project Compare$", 60000));
+                // The right side of the diff is labelled with the compared file once the compare is done.
+                Assert.NotEmpty(Desktop.WaitForWindow("^B\\.project \\(", 60000));
+                Desktop.Close(Desktop.Search("^" + stTitle + "$").Except(before).Single());
+                Assert.True(p.WaitForExit(60000), "the program did not end");
+                Assert.Equal(0, p.ExitCode);
+            }
+            Directory.Delete(stFolder, true);
+        }
+
+        [Fact]
         public void IgnoreWhitespaceLeavesOutAWhitespaceOnlyChange()
         {
             using (EditorFrame f = new EditorFrame())

@@ -412,8 +412,8 @@ namespace PELTELOR.ElreVia.PackageManagement.Properties {
             get { return ResourceManager.GetString("PackageCreationError", Culture); }
         }
 
-        internal static string PackageDesigner {
-            get { return ResourceManager.GetString("PackageDesigner", Culture); }
+        internal static System.Drawing.Icon PackageDesigner {
+            get { return (System.Drawing.Icon)ResourceManager.GetObject("PackageDesigner", Culture); }
         }
 
         internal static string PackageDesignerCaption {

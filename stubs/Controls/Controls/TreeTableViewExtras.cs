@@ -50,6 +50,8 @@ namespace PELTELOR.ElreVia.Controls.Controls
         /// <summary>The cell, where an editor control or a drawn button (an icon) is placed.</summary>
         Bounds = Cell, ButtonBounds = Cell,
         DrawingBounds = Cell, BackgroundBounds = Cell, EverythingLeftOfContent = Cell, Everything = All, Entire = All,
+        /// <summary>The whole cell (parts 063, 143).</summary>
+        EntireCell = Cell,
         /// <summary>The same as Content: the cell without the tree's expansion signs (part 049).</summary>
         ExcludingExpansionSupport = Content,
         /// <summary>PLCopenXML's (part 002) names: the check box and icon at the start of the cell, the indented content.</summary>

@@ -17,6 +17,9 @@ namespace PELTELOR.ElreVia.Core.Commands
 
         /// <summary>The command whose batch words (BatchCommand) begin the tokens, the longest such; null for none.</summary>
         ICommand GetBatchCommand(string[] tokens);
+
+        /// <summary>The command categories of the loaded parts.</summary>
+        ICommandCategory[] Categories { get; }
     }
 
     public interface ICommandManager2 : ICommandManager
@@ -37,6 +40,12 @@ namespace PELTELOR.ElreVia.Core.Commands
         /// <summary>The batch arguments that run the standard command on what is selected now (the
         /// commands of the stand-in take the selection from the frame, so none are needed).</summary>
         string[] CreateStandardCommandBatchArguments(Guid commandGuid, bool bContextMenu);
+
+        /// <summary>The name of the command of the GUID; null where no loaded part has it.</summary>
+        string GetCommandName(Guid commandGuid);
+
+        /// <summary>The small icon of the command of the GUID; null where no loaded part has it.</summary>
+        System.Drawing.Icon GetCommandSmallIcon(Guid commandGuid);
     }
 
     public interface ICommandManager4 : ICommandManager3

@@ -53,6 +53,33 @@ namespace PELTELOR.ElreVia.Core.Components
 
         private readonly string _stLocation;
 
+        /// <summary>The invariant culture and each culture with a satellite assembly of the plug-in
+        /// (a culture folder beside the assembly holding AssemblyName.resources.dll).</summary>
+        public System.Globalization.CultureInfo[] CulturesFast
+        {
+            get
+            {
+                System.Collections.Generic.List<System.Globalization.CultureInfo> cultures = new System.Collections.Generic.List<System.Globalization.CultureInfo> { System.Globalization.CultureInfo.InvariantCulture };
+                string stDirectory = string.IsNullOrEmpty(_stLocation) ? null : System.IO.Path.GetDirectoryName(_stLocation);
+                if (stDirectory != null && System.IO.Directory.Exists(stDirectory))
+                {
+                    foreach (string stSubDirectory in System.IO.Directory.GetDirectories(stDirectory))
+                    {
+                        if (!System.IO.File.Exists(System.IO.Path.Combine(stSubDirectory, AssemblyName + ".resources.dll")))
+                            continue;
+                        try
+                        {
+                            cultures.Add(System.Globalization.CultureInfo.GetCultureInfo(System.IO.Path.GetFileName(stSubDirectory)));
+                        }
+                        catch (System.Globalization.CultureNotFoundException)
+                        {
+                        }
+                    }
+                }
+                return cultures.ToArray();
+            }
+        }
+
         IPlugInName IPlugInInformation.Name
         {
             get { return Name; }

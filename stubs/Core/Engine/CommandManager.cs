@@ -54,6 +54,33 @@ namespace PELTELOR.ElreVia.Core.Engine
             }
         }
 
+        public ICommandCategory[] Categories
+        {
+            get
+            {
+                return ComponentManager.Singleton.PlugInCache.GetTypesFast(typeof(ICommandCategory).FullName, null)
+                    .Select(g => ComponentManager.Singleton.CreateInstance(g) as ICommandCategory).Where(c => c != null).ToArray();
+            }
+        }
+
+        public string GetCommandName(Guid commandGuid)
+        {
+            ICommand command = GetCommand(commandGuid);
+            return command != null ? command.Name : null;
+        }
+
+        /// <summary>The stand-in's menus show every command under its own name.</summary>
+        public string GetCommandContextlessName(Guid commandGuid)
+        {
+            return GetCommandName(commandGuid);
+        }
+
+        public System.Drawing.Icon GetCommandSmallIcon(Guid commandGuid)
+        {
+            ICommand command = GetCommand(commandGuid);
+            return command != null ? command.SmallIcon : null;
+        }
+
         public ICommand[] GetCommands(Guid categoryGuid)
         {
             return Commands.Where(c => c.Category == categoryGuid).ToArray();

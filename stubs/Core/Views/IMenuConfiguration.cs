@@ -5,7 +5,7 @@ using System.Globalization;
 
 namespace PELTELOR.ElreVia.Core.Views
 {
-    public interface IMenuConfiguration
+    public interface IMenuConfiguration : PELTELOR.ElreVia.Core.Objects.IArchivable
     {
         IList<IMenuItemBase> Items { get; }
         ICommandMenuItem CreateCommandMenuItem(Guid commandGuid);
@@ -24,10 +24,14 @@ namespace PELTELOR.ElreVia.Core.Views
         string DefaultName { get; }
         IDictionary<CultureInfo, string> LocalizedNames { get; }
         IList<IMenuItemBase> Items { get; }
+
+        /// <summary>The name in the culture; with bFallback the default name where the culture has none.</summary>
+        string GetLocalizedText(CultureInfo culture, bool bFallback);
     }
 
     public interface IPopupMenuItem2 : IPopupMenuItem
     {
+        void SetDefaultName(string stDefaultName);
     }
 
     public interface ICommandMenuItem : IMenuItemBase

@@ -5,7 +5,7 @@ using System.Globalization;
 
 namespace PELTELOR.ElreVia.Core.Views
 {
-    public interface IToolbarConfiguration
+    public interface IToolbarConfiguration : PELTELOR.ElreVia.Core.Objects.IArchivable
     {
         IList<IToolbar> Toolbars { get; }
         IToolbar CreateToolbar(string stDefaultName);
@@ -20,6 +20,11 @@ namespace PELTELOR.ElreVia.Core.Views
         string DefaultName { get; }
         IDictionary<CultureInfo, string> LocalizedNames { get; }
         IList<IToolbarItemBase> Items { get; }
+    }
+
+    public interface IToolbar2 : IToolbar
+    {
+        void SetDefaultName(string stDefaultName);
     }
 
     public interface IToolbarItemBase

@@ -1,0 +1,4 @@
+namespace PELTELOR.ElreVia.PackageManagement
+{
+	public delegate void FileOperationEventHandler(object sender, FileEventArgs e);
+}
