@@ -1,5 +1,4 @@
 using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.Core.Face;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.OnlineHelp;
 using PELTELOR.ElreVia.Core.Online;
@@ -964,7 +963,7 @@ namespace PELTELOR.ElreVia.DeviceEditorSoftMotion
             m_xUpdateTextFields = true;
             try
             {
-                tb.Text = c.GetReal(o, TypeClass.LReal);
+                tb.Text = c.GetReal(Convert.ToDouble(o), TypeClass.LReal);
             }
             catch
             {

@@ -18,15 +18,15 @@ namespace PELTELOR.ElreVia.DeviceEditorSoftMotion
                                           , bool bPosAllowed
                                           , bool bZeroAllowed
                                           , bool bNegAllowed
-                                          , ref bool bResult)
+                                          , out bool bResult)
         {
-            // Result stays 0 unless a Real token is scanned. bResult is only ever set to false, so
-            // the caller must set it to true beforehand.
+            // Result stays 0 unless a Real token is scanned. bResult is true unless a check fails.
+            bResult = true;
             double res=0;
-            bool bHexOrOct;
-            Operator Op;
-            bool bOverflow;
-            ulong iValue;
+            bool bHexOrOct = false;
+            Operator Op = default(Operator);
+            bool bOverflow = false;
+            ulong iValue = 0;
             int i;
             IScanner scanner = null;
             IToken token = null;
@@ -46,11 +46,11 @@ namespace PELTELOR.ElreVia.DeviceEditorSoftMotion
                     // Only the last Real token sets res. Integer and boolean tokens are scanned
                     // and discarded, and a string token aborts into the error path.
                     if (token.Type == TokenType.Integer)
-                        scanner.GetInteger(token, out iValue, out bHexOrOct, out Op, out bOverflow);
+                        scanner.GetInteger(token, ref iValue, ref bHexOrOct, ref Op, ref bOverflow);
                     if (token.Type == TokenType.Boolean)
                         scanner.GetBoolean(token);
                     if (token.Type == TokenType.Real)
-                        scanner.GetReal(token, out res, out Op, out bOverflow);
+                        scanner.GetReal(token, ref res, ref Op, ref bOverflow);
                     if ((token.Type == TokenType.String) || (token.Type == TokenType.MultilineString))
                         throw (new System.Exception());
                     if (token.Type != TokenType.Operator)

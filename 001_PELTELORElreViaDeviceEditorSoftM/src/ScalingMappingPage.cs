@@ -4,12 +4,7 @@ using System.Windows.Forms;
 
 using PELTELOR.ElreVia.Core.Commands;
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Core.MessageManagement;
 using PELTELOR.ElreVia.Core.OnlineHelp;
-using PELTELOR.ElreVia.Core.Progress;
-using PELTELOR.ElreVia.Core.Reflection;
-using PELTELOR.ElreVia.Core.Settings;
-using PELTELOR.ElreVia.Core.UndoManagement;
 
 using PELTELOR.ElreVia.DeviceObject;
 using PELTELOR.ElreVia.DeviceEditor;

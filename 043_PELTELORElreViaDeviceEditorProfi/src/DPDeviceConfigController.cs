@@ -10,7 +10,7 @@ namespace PELTELOR.ElreVia.DeviceEditorProfibusSlave
 {
     [TypeGuid("{117EB207-F625-4F57-9347-26A75B31C76E}")]
     [SystemInterface("PELTELOR.ElreVia.DeviceEditorProfibusSlave.IDPDeviceConfigController")]
-    internal class DPDeviceConfigController : IDPDeviceConfigController, ILanguageModelProvider
+    internal partial class DPDeviceConfigController : IDPDeviceConfigController, ILanguageModelProvider
     {
         private IDeviceManager deviceManager;
         /// <summary>

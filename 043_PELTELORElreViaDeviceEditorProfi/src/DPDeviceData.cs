@@ -1,6 +1,7 @@
 using System;
 using PELTELOR.ElreVia.DeviceObject;
 using PELTELOR.ElreVia.DeviceEditorProfibusSlave.Util;
+using PELTELOR.ElreVia.DeviceEditorProfibus.Util;
 
 
 using System.Collections.Generic;

@@ -3,6 +3,9 @@ using System.Collections.Generic;
 
 using PELTELOR.ElreVia.DeviceObject;
 using PELTELOR.ElreVia.DeviceEditorProfibusSlave.Util;
+using PELTELOR.ElreVia.DeviceEditorProfibus.Util;
+using AbstractViewModel = PELTELOR.ElreVia.DeviceEditorProfibusSlave.Util.AbstractViewModel;
+using IOParameterUtil = PELTELOR.ElreVia.DeviceEditor.Util.IOParameterUtil;
 using PELTELOR.ElreVia.Core;
 
 
@@ -31,7 +34,7 @@ namespace PELTELOR.ElreVia.DeviceEditorProfibusSlave
         private uint _nBaudrate;
         private ushort _nMaxInputLen;
         private ushort _nMaxOutputLen;
-        private List<ExtEnumerationValue<uint>> _supportedBaudrates;
+        private List<ExtEnumerationValue<uint>> _supportedBaudrates = new List<ExtEnumerationValue<uint>>();
         private ushort[] _inputSizes;
         private ushort[] _outputSizes;
         private bool _modularStation;
@@ -173,9 +176,9 @@ namespace PELTELOR.ElreVia.DeviceEditorProfibusSlave
             if (parameterSet != null)
             {
                 // set max input size
-                IOParameterUtil.AdjustIOAssemblySize(parameterSet, MaxInputLen, ChannelType.Input, "local:TBitFieldByte", "IB");
+                IOParameterUtil.AdjustIOAssemblySize(parameterSet, MaxInputLen, ChannelType.Input, "local:TBitFieldByte", "IB", null);
                 // set max ouput size
-                IOParameterUtil.AdjustIOAssemblySize(parameterSet, MaxOutputLen, ChannelType.Output, "local:TBitFieldByte", "QB");
+                IOParameterUtil.AdjustIOAssemblySize(parameterSet, MaxOutputLen, ChannelType.Output, "local:TBitFieldByte", "QB", null);
             }
         }
 

@@ -1,6 +1,9 @@
 using System;
 using PELTELOR.ElreVia.DeviceObject;
 using PELTELOR.ElreVia.DeviceEditorProfibusSlave.Util;
+using PELTELOR.ElreVia.DeviceEditorProfibus.Util;
+using AbstractViewModel = PELTELOR.ElreVia.DeviceEditorProfibusSlave.Util.AbstractViewModel;
+using WatchpointManager = PELTELOR.ElreVia.DeviceEditor.Util.WatchpointManager;
 using PELTELOR.ElreVia.Core.Online;
 
 namespace PELTELOR.ElreVia.DeviceEditorProfibusSlave

@@ -1,7 +1,6 @@
 namespace PELTELOR.ElreVia.VisuGenerated
 {
 	using PELTELOR.ElreVia.Core.Components;
-	using PELTELOR.ElreVia.Core.Services;
 
 	/// <summary>
 	/// The string constants which are used as keys in <see cref="IRequiredExternalMethods"/>.

@@ -5,9 +5,7 @@ using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.ConvertedIECCode;
 using PELTELOR.ElreVia.VisualElem;
 using PELTELOR.ElreVia.VisualObject;
-using PELTELOR.ElreVia.Core.Language;
 using PELTELOR.ElreVia.Core.LanguageModel;
-using PELTELOR.ElreVia.Core.Document;
 
 namespace PELTELOR.ElreVia.VisuGenerated
 {

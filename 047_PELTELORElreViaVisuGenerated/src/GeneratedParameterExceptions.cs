@@ -1,14 +1,12 @@
 namespace PELTELOR.ElreVia.VisuGenerated {
 	using PELTELOR.ElreVia.Core;
 	using PELTELOR.ElreVia.Core.Components;
-	using PELTELOR.ElreVia.Core.Settings;
 	using PELTELOR.ElreVia.Core.LanguageModel;
 	using PELTELOR.ElreVia.ConvertedIECCode;
 	using PELTELOR.ElreVia.VisualObject;
 	using PELTELOR.ElreVia.TextList;
 	using PELTELOR.ElreVia.VisualElem;
 	using PELTELOR.ElreVia.OnlineExpressionInterpreter;
-	using PELTELOR.ElreVia.Core.Language;
 
 	/// <summary>
 	/// Gets an asynchronous element call request for a complex element two-step initialization.

@@ -1,7 +1,6 @@
 namespace PELTELOR.ElreVia.VisuGenerated {
     using PELTELOR.ElreVia.Core;
     using PELTELOR.ElreVia.Core.Components;
-    using PELTELOR.ElreVia.Core.Language;
     using PELTELOR.ElreVia.ConvertedIECCode;
     using PELTELOR.ElreVia.Core.LanguageModel;
     using PELTELOR.ElreVia.VisuGenerated;

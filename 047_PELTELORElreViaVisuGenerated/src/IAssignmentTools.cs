@@ -4,7 +4,6 @@ namespace PELTELOR.ElreVia.VisuGenerated
 	using System.Collections;
     using PELTELOR.ElreVia.Core;
     using PELTELOR.ElreVia.Core.Components;
-    using PELTELOR.ElreVia.Core.Language;
     using PELTELOR.ElreVia.ConvertedIECCode;
     using PELTELOR.ElreVia.Core.LanguageModel;
 

@@ -2,7 +2,6 @@ namespace PELTELOR.ElreVia.VisuGenerated
 {
 	using System;
 	using PELTELOR.ElreVia.Core.Components;
-	using PELTELOR.ElreVia.Core.Services;
 	using PELTELOR.ElreVia.VisualElem;
 
 	/// <summary>

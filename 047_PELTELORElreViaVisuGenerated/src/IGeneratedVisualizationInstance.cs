@@ -1,7 +1,6 @@
 namespace PELTELOR.ElreVia.VisuGenerated
 {
 	using PELTELOR.ElreVia.Core.Components;
-	using PELTELOR.ElreVia.Core.Services;
 	using PELTELOR.ElreVia.ConvertedIECCode;
 
 	/// <summary>

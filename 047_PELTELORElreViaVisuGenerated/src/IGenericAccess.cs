@@ -2,7 +2,6 @@ using System.Collections;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.IECCodeConverter;
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Core.Interfaces;
 using PELTELOR.ElreVia.ConvertedIECCode;
 
 

@@ -1,4 +1,5 @@
 using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.VisualElem;
 using PELTELOR.ElreVia.IECCodeConverter;
 using PELTELOR.ElreVia.ConvertedIECCode;

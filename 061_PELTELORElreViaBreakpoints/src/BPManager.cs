@@ -1230,14 +1230,13 @@ namespace PELTELOR.ElreVia.Breakpoints
 			if (e == null)
 				throw new ArgumentNullException("e");
 
-			// Login only resets the local enabled flag; nothing is sent to the controller here.
+			// The application's breakpoints are set on the controller again.
 			IBP[] bps = GetBreakpoints(e.GuidObject);
 			Debug.Assert(bps != null);
 
 			foreach (IBP ibp in bps)
 			{
-				BP bp = (BP)ibp;
-				bp.IsEnabled = false;
+				EnableBreakpoint(ibp);
 			}
 		}
 
@@ -1246,7 +1245,7 @@ namespace PELTELOR.ElreVia.Breakpoints
 			if (e == null)
 				throw new ArgumentNullException("e");
 
-			// Same as on login: breakpoints of this application are marked disabled locally.
+			// On logout the breakpoints of this application are marked disabled locally.
 			IBP[] bps = GetBreakpoints(e.GuidObject);
 			Debug.Assert(bps != null);
 

@@ -51,7 +51,7 @@ namespace PELTELOR.ElreVia.DeviceEditorJ1939
                 case COLUMN_NAME: return _node.sName;
                 // Length is shown in bytes, e.g. usLength 8 gives "8 Bytes".
                 case COLUMN_LENGTH: return _node.usLength.ToString() + " Bytes";
-                case COLUMN_TYPE: return (_node.Type == PgType.PG_TYPE_BROADCAST) ? Strings.Broadcast : Strings.Peer2Peer;
+                case COLUMN_TYPE: return (_node.Type == DAOLayer.ParameterGroup.PGType.BROADCAST) ? Strings.Broadcast : Strings.Peer2Peer;
 
                 default:
                     throw new ArgumentOutOfRangeException("nColumnIndex");

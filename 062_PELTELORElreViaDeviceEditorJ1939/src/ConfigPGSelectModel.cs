@@ -2,7 +2,6 @@ using System.Windows.Forms;
 using PELTELOR.ElreVia.DeviceEditorJ1939.Controls.PropertyGridHelper;
 using PELTELOR.ElreVia.DeviceEditorJ1939.DAOLayer;
 using PELTELOR.ElreVia.Controls.Controls;
-using PELTELOR.ElreVia.DeviceEditorJ1939.ViewRoutineLayer;
 
 namespace PELTELOR.ElreVia.DeviceEditorJ1939
 {

@@ -30,7 +30,7 @@ namespace PELTELOR.ElreVia.DeviceEditorJ1939
         {
             // The binding source stays in initialisation until the model is attached, after the
             // first Reload call, so the controls bind only once.
-            _managerConfigBindingSource.BeginInit();
+            ((System.ComponentModel.ISupportInitialize)_managerConfigBindingSource).BeginInit();
             _editor = editor;
             _updateHandler = new UpdateHandler(editor, _configModel);
             _updateHandler.Reload();
@@ -39,7 +39,7 @@ namespace PELTELOR.ElreVia.DeviceEditorJ1939
             PELTELOR.ElreVia.DeviceObject.IConnector connector = editor.ConnectorEditorFrame.GetConnector(editor.ConnectorId, false);
 
             _managerConfigBindingSource.DataSource = _configModel;
-            _managerConfigBindingSource.EndInit();
+            ((System.ComponentModel.ISupportInitialize)_managerConfigBindingSource).EndInit();
         }
         internal void unregister()
         {

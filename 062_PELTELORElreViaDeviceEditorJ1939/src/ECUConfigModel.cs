@@ -6,6 +6,7 @@ using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.DeviceObject;
 using System.Windows.Forms;
 using LanguageModel = PELTELOR.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.Core.LanguageModel;
 
 namespace PELTELOR.ElreVia.DeviceEditorJ1939
 {

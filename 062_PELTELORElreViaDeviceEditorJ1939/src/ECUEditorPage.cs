@@ -84,7 +84,7 @@ namespace PELTELOR.ElreVia.DeviceEditorJ1939
 
         internal void register(IConnectorEditor editor)
         {
-            this._slaveConfigBindingSource.BeginInit();
+            ((System.ComponentModel.ISupportInitialize)this._slaveConfigBindingSource).BeginInit();
             _editor = editor;
             _updateHandler = new UpdateHandler(editor, _configModel);
             _updateHandler.Reload();
@@ -93,7 +93,7 @@ namespace PELTELOR.ElreVia.DeviceEditorJ1939
 
             this._slaveConfigBindingSource.DataSource = this._configModel;           
 
-            this._slaveConfigBindingSource.EndInit();
+            ((System.ComponentModel.ISupportInitialize)this._slaveConfigBindingSource).EndInit();
         }
 
         internal void unregister()
@@ -117,7 +117,7 @@ namespace PELTELOR.ElreVia.DeviceEditorJ1939
             // see it.
             _updateHandler.SaveData(false);
             IParameterSetEditorFrame2 g = (IParameterSetEditorFrame2)_editor.ConnectorEditorFrame;
-            g.UpdatePages(_editor);            
+            g.UpdatePages((IBaseDeviceEditor)_editor);            
         }
         #endregion
 	

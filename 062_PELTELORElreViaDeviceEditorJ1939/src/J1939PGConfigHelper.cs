@@ -6,7 +6,7 @@ using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.DeviceEditorJ1939.DAOLayer;
-using PELTELOR.ElreVia.DeviceEditorJ1939.DAOLayer.Signal;
+using static PELTELOR.ElreVia.DeviceEditorJ1939.DAOLayer.Signal;
 
 namespace PELTELOR.ElreVia.DeviceEditorJ1939
 {
@@ -225,7 +225,7 @@ namespace PELTELOR.ElreVia.DeviceEditorJ1939
             IParameterSection3 par3;
             IDeviceObject deviceObj = WritableCon.GetDeviceObject();
             IDeviceObject plcDeviceObj = J1939Helper.GetPLCDevice(deviceObj);
-            Guid ProjectHandle = (deviceObj as IObject).MetaObject.ProjectHandle;
+            int ProjectHandle = (deviceObj as IObject).MetaObject.ProjectHandle;
             bool bLocalDevice = J1939Helper.IsLocalDevice(deviceObj);
 
             if (par2 != null && strTab != null)

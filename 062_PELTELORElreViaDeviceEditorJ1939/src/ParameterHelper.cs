@@ -43,7 +43,7 @@ namespace PELTELOR.ElreVia.DeviceEditorJ1939
             IParameterSection2 newSection = null;
             if (subsection == null)
             {
-                IParameterSection2[] topLevelSections = param.GetTopLevelSections();
+                IParameterSection2[] topLevelSections = System.Array.ConvertAll(param.GetTopLevelSections(), s => (IParameterSection2)s);
             }
             else
             {
@@ -54,7 +54,7 @@ namespace PELTELOR.ElreVia.DeviceEditorJ1939
                 IStringTable owner = param.StringTable;
                 if (subsection == null)
                 {
-                    newSection = param.AddParameterSection(owner.CreateStringRef("", "", stName), owner.CreateStringRef("", "", stDescription), -1);
+                    newSection = (IParameterSection2)param.AddParameterSection(owner.CreateStringRef("", "", stName), owner.CreateStringRef("", "", stDescription), -1);
 
                 }
                 else
@@ -77,7 +77,7 @@ namespace PELTELOR.ElreVia.DeviceEditorJ1939
 			IParameterSection2[] sections = null;
 			if (subsection == null)
 			{
-				sections = param.GetTopLevelSections();
+				sections = System.Array.ConvertAll(param.GetTopLevelSections(), s => (IParameterSection2)s);
 			}
 			else
 			{
@@ -91,7 +91,7 @@ namespace PELTELOR.ElreVia.DeviceEditorJ1939
 					IStringTable stringTable = param.StringTable;
 					if(subsection == null)
 					{
-                        section = param.AddParameterSection(stringTable.CreateStringRef("", "", stName), stringTable.CreateStringRef("", "", stDescription), -1);
+                        section = (IParameterSection2)param.AddParameterSection(stringTable.CreateStringRef("", "", stName), stringTable.CreateStringRef("", "", stDescription), -1);
 					}
 					else
 					{

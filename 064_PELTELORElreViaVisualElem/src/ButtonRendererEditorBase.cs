@@ -6,7 +6,6 @@ using System.Windows.Forms;
 
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.PropertyView;
-using PELTELOR.ElreVia.Controls.Controls.TextBoxes;
 
 #endregion
 

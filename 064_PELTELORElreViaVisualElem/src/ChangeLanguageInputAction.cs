@@ -7,7 +7,6 @@ using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.VisuGenerated;
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Common;
 using PELTELOR.ElreVia.ConvertedIECCode;
 using System.Diagnostics;
 using System.Xml;

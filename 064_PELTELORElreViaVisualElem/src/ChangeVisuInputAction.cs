@@ -9,7 +9,6 @@ using System.Xml;
 using System.Text;
 using System.Collections.Generic;
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.Components.VisualPropertyPath;
 using PELTELOR.ElreVia.VisuGenerated;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.ImagePool;
@@ -17,7 +16,6 @@ using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.ConvertedIECCode;
 using PELTELOR.ElreVia.Utilities;
 using PELTELOR.ElreVia.ObjectCommands;
-using PELTELOR.ElreVia.Core.Events;
 using PELTELOR.ElreVia.LanguageModelUtilities;
 using PELTELOR.ElreVia.InputAssistant;
 #endregion

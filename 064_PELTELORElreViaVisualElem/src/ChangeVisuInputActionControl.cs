@@ -5,7 +5,6 @@
 using System;
 using System.Windows.Forms;
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.Components.VisualPropertyPath;
 using PELTELOR.ElreVia.VisuGenerated;
 using System.Drawing;
 using PELTELOR.ElreVia.Core;

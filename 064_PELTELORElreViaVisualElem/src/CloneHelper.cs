@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.Diagnostics;
 using PELTELOR.ElreVia.Core.LanguageModel;
 
 namespace PELTELOR.ElreVia.VisualElem

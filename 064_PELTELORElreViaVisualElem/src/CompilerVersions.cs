@@ -1,4 +1,3 @@
-using PELTELOR.ElreVia.Common;
 using System;
 
 namespace PELTELOR.ElreVia.VisualElem

@@ -4,10 +4,9 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Text;
 using System.Drawing;
-using PELTELOR.ElreVia.Core.SystemInstances;
+using static PELTELOR.ElreVia.Core.SystemInstances;
 using System.Windows.Forms;
 using PELTELOR.ElreVia.DeviceObject;
-using PELTELOR.ElreVia.VisualElem.Properties;
 using PELTELOR.ElreVia.VisualElem.RendererEditor.Object;
 
 namespace PELTELOR.ElreVia.VisualElem

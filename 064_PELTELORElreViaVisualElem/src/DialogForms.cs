@@ -6,12 +6,8 @@ using System.Windows.Forms;
 
 using PELTELOR.ElreVia.Controls.Controls;
 using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.Core.Application;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.LanguageModel;
-using PELTELOR.ElreVia.Core.Object;
-using PELTELOR.ElreVia.Core.StructuredText;
-using PELTELOR.ElreVia.Core.View;
 using PELTELOR.ElreVia.Core.Commands;
 
 using PELTELOR.ElreVia.IECTextEditor;

@@ -4,7 +4,7 @@ namespace PELTELOR.ElreVia.VisualElem
   using System.Drawing;
   
   using PELTELOR.ElreVia.Core.LanguageModel;
-  using PELTELOR.ElreVia.Core.SystemInstances;
+  using static PELTELOR.ElreVia.Core.SystemInstances;
   using PELTELOR.ElreVia.VisualObject;
 
   using PELTELOR.ElreVia.Controls.Controls;

@@ -13,8 +13,6 @@ using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Commands;
-using PELTELOR.ElreVia.Core.CommandSupport;
-using PELTELOR.ElreVia.Core.UIObjects;
 
 namespace PELTELOR.ElreVia.VisualElem
 {

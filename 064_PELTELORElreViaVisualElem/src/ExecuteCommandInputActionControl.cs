@@ -6,8 +6,6 @@ using System.Windows.Forms;
 using PELTELOR.ElreVia.Controls;
 using PELTELOR.ElreVia.Controls.Controls;
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Core.Object;
-using PELTELOR.ElreVia.Core.Attributes;
 using PELTELOR.ElreVia.Core;
 
 namespace PELTELOR.ElreVia.VisualElem

@@ -7,7 +7,6 @@ using System.Resources;
 using System.Windows.Forms;
 using System.Xml.Serialization;
 using PELTELOR.ElreVia.VisualElem;
-using PELTELOR.ElreVia.Core.Attributes;
 using PELTELOR.ElreVia.VisualPaintCommands;
 
 

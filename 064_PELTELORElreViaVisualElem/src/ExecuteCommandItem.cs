@@ -1,12 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
-using PELTELOR.ElreVia.VisualElemBase;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Components;
 using System.Diagnostics;
-using PELTELOR.ElreVia.Core.Project;
-using PELTELOR.ElreVia.VisualElemRepositoryAccess;
 using PELTELOR.ElreVia.Core;
 
 namespace PELTELOR.ElreVia.VisualElem
@@ -64,7 +61,7 @@ namespace PELTELOR.ElreVia.VisualElem
 
         #region Public Methods
 
-        public string GenerateSTCode(int iItemIndex, long lBasePosition, Common.IInputCodeGenerationData2 data)
+        public string GenerateSTCode(int iItemIndex, long lBasePosition, IInputCodeGenerationData2 data)
         {
             return CodeGenerationHelper.GenerateCode(this, iItemIndex, lBasePosition, data);
         }
@@ -106,7 +103,7 @@ namespace PELTELOR.ElreVia.VisualElem
 		/// </summary>
 		internal abstract class CodeGenerationHelper
 		{
-            public delegate string GenerateExecuteCommand(ExecuteCommandItem item, int iItemIndex, long lBasePosition, Common.IInputCodeGenerationData2 data);
+            public delegate string GenerateExecuteCommand(ExecuteCommandItem item, int iItemIndex, long lBasePosition, IInputCodeGenerationData2 data);
 
             public delegate string GenerateDeclarationDelegate(ExecuteCommandItem item, int iItemIndex, long lBasePosition);
 
@@ -248,7 +245,7 @@ namespace PELTELOR.ElreVia.VisualElem
                 }
             }
 
-            public static string GenerateCode(ExecuteCommandItem item, int iItemIndex, long lBasePosition, Common.IInputCodeGenerationData2 data)
+            public static string GenerateCode(ExecuteCommandItem item, int iItemIndex, long lBasePosition, IInputCodeGenerationData2 data)
             {
                 // An unknown or empty command produces no code rather than an error.
                 if (s_htEntries.ContainsKey(item._stCommand))
@@ -288,7 +285,7 @@ namespace PELTELOR.ElreVia.VisualElem
             /// <summary>
             /// Client programs always use the client tag, whatever the compiler version.
             /// </summary>
-            private static string GenerateExecuteClientProgram(ExecuteCommandItem item, int iItemIndex, long lBasePosition, Common.IInputCodeGenerationData2 data)
+            private static string GenerateExecuteClientProgram(ExecuteCommandItem item, int iItemIndex, long lBasePosition, IInputCodeGenerationData2 data)
             {
                 ILibraryIdentifiers ids = LibraryIdentifiersFactory.CreateLibraryIdentifiers();
                 System.Diagnostics.Debug.Assert(ids != null);
@@ -300,7 +297,7 @@ namespace PELTELOR.ElreVia.VisualElem
                 return GenerateExecuteProgramDeclsObsolete();
             }
 
-            private static string GenerateExecutePLCProgram(ExecuteCommandItem item, int iItemIndex, long lBasePosition, Common.IInputCodeGenerationData2 data)
+            private static string GenerateExecutePLCProgram(ExecuteCommandItem item, int iItemIndex, long lBasePosition, IInputCodeGenerationData2 data)
             {
                 ILibraryIdentifiers ids = LibraryIdentifiersFactory.CreateLibraryIdentifiers();
                 System.Diagnostics.Debug.Assert(ids != null);
@@ -320,7 +317,7 @@ namespace PELTELOR.ElreVia.VisualElem
                 return GenerateExecuteProgramDeclsObsolete();
             }
 
-            private static string GenerateSelectRecipeDefinition(ExecuteCommandItem item, int iItemIndex, long lBasePosition, Common.IInputCodeGenerationData2 data)
+            private static string GenerateSelectRecipeDefinition(ExecuteCommandItem item, int iItemIndex, long lBasePosition, IInputCodeGenerationData2 data)
             {
                 ILibraryIdentifiers ids = LibraryIdentifiersFactory.CreateLibraryIdentifiers();
                 System.Diagnostics.Debug.Assert(ids != null);
@@ -332,7 +329,7 @@ namespace PELTELOR.ElreVia.VisualElem
                 return GenerateRecipeCommandDeclsObsolete();
             }
 
-            private static string GenerateSelectRecipe(ExecuteCommandItem item, int iItemIndex, long lBasePosition, Common.IInputCodeGenerationData2 data)
+            private static string GenerateSelectRecipe(ExecuteCommandItem item, int iItemIndex, long lBasePosition, IInputCodeGenerationData2 data)
             {
                 ILibraryIdentifiers ids = LibraryIdentifiersFactory.CreateLibraryIdentifiers();
                 System.Diagnostics.Debug.Assert(ids != null);
@@ -344,7 +341,7 @@ namespace PELTELOR.ElreVia.VisualElem
                 return GenerateRecipeCommandDeclsObsolete();
             }
 
-            private static string GenerateReadRecipe(ExecuteCommandItem item, int iItemIndex, long lBasePosition, Common.IInputCodeGenerationData2 data)
+            private static string GenerateReadRecipe(ExecuteCommandItem item, int iItemIndex, long lBasePosition, IInputCodeGenerationData2 data)
             {
                 ILibraryIdentifiers ids = LibraryIdentifiersFactory.CreateLibraryIdentifiers();
                 System.Diagnostics.Debug.Assert(ids != null);
@@ -356,7 +353,7 @@ namespace PELTELOR.ElreVia.VisualElem
                 return GenerateRecipeCommandDeclsObsolete();
             }
 
-            private static string GenerateWriteRecipe(ExecuteCommandItem item, int iItemIndex, long lBasePosition, Common.IInputCodeGenerationData2 data)
+            private static string GenerateWriteRecipe(ExecuteCommandItem item, int iItemIndex, long lBasePosition, IInputCodeGenerationData2 data)
             {
                 ILibraryIdentifiers ids = LibraryIdentifiersFactory.CreateLibraryIdentifiers();
                 System.Diagnostics.Debug.Assert(ids != null);
@@ -368,7 +365,7 @@ namespace PELTELOR.ElreVia.VisualElem
                 return GenerateRecipeCommandDeclsObsolete();
             }
 
-            private static string GenerateLoadRecipe(ExecuteCommandItem item, int iItemIndex, long lBasePosition, Common.IInputCodeGenerationData2 data)
+            private static string GenerateLoadRecipe(ExecuteCommandItem item, int iItemIndex, long lBasePosition, IInputCodeGenerationData2 data)
             {
                 ILibraryIdentifiers ids = LibraryIdentifiersFactory.CreateLibraryIdentifiers();
                 System.Diagnostics.Debug.Assert(ids != null);
@@ -380,7 +377,7 @@ namespace PELTELOR.ElreVia.VisualElem
                 return GenerateRecipeCommandDeclsObsolete();
             }
 
-            private static string GenerateSaveRecipe(ExecuteCommandItem item, int iItemIndex, long lBasePosition, Common.IInputCodeGenerationData2 data)
+            private static string GenerateSaveRecipe(ExecuteCommandItem item, int iItemIndex, long lBasePosition, IInputCodeGenerationData2 data)
             {
                 ILibraryIdentifiers ids = LibraryIdentifiersFactory.CreateLibraryIdentifiers();
                 System.Diagnostics.Debug.Assert(ids != null);
@@ -392,7 +389,7 @@ namespace PELTELOR.ElreVia.VisualElem
                 return GenerateRecipeCommandDeclsObsolete();
             }
 
-            private static string GenerateCreateRecipe(ExecuteCommandItem item, int iItemIndex, long lBasePosition, Common.IInputCodeGenerationData2 data)
+            private static string GenerateCreateRecipe(ExecuteCommandItem item, int iItemIndex, long lBasePosition, IInputCodeGenerationData2 data)
             {
                 ILibraryIdentifiers ids = LibraryIdentifiersFactory.CreateLibraryIdentifiers();
                 System.Diagnostics.Debug.Assert(ids != null);
@@ -404,7 +401,7 @@ namespace PELTELOR.ElreVia.VisualElem
                 return GenerateRecipeCommandDeclsObsolete();
             }
 
-            private static string GenerateDeleteRecipe(ExecuteCommandItem item, int iItemIndex, long lBasePosition, Common.IInputCodeGenerationData2 data)
+            private static string GenerateDeleteRecipe(ExecuteCommandItem item, int iItemIndex, long lBasePosition, IInputCodeGenerationData2 data)
             {
                 ILibraryIdentifiers ids = LibraryIdentifiersFactory.CreateLibraryIdentifiers();
                 System.Diagnostics.Debug.Assert(ids != null);
@@ -416,7 +413,7 @@ namespace PELTELOR.ElreVia.VisualElem
                 return GenerateRecipeCommandDeclsObsolete();
             }
 
-            private static string GenerateSaveRecipeAs(ExecuteCommandItem item, int iItemIndex, long lBasePosition, Common.IInputCodeGenerationData2 data)
+            private static string GenerateSaveRecipeAs(ExecuteCommandItem item, int iItemIndex, long lBasePosition, IInputCodeGenerationData2 data)
             {
                 ILibraryIdentifiers ids = LibraryIdentifiersFactory.CreateLibraryIdentifiers();
                 System.Diagnostics.Debug.Assert(ids != null);
@@ -428,7 +425,7 @@ namespace PELTELOR.ElreVia.VisualElem
                 return GenerateRecipeCommandDeclsObsolete();
             }
 
-            private static string GenerateLoadRecipeFrom(ExecuteCommandItem item, int iItemIndex, long lBasePosition, Common.IInputCodeGenerationData2 data)
+            private static string GenerateLoadRecipeFrom(ExecuteCommandItem item, int iItemIndex, long lBasePosition, IInputCodeGenerationData2 data)
             {
                 ILibraryIdentifiers ids = LibraryIdentifiersFactory.CreateLibraryIdentifiers();
                 System.Diagnostics.Debug.Assert(ids != null);
@@ -444,7 +441,7 @@ namespace PELTELOR.ElreVia.VisualElem
             /// Print reuses the program path. Inside it, the tag suffix VISU_ITC_TAG_PRINTCOMMAND
             /// suppresses the missing-program warning.
             /// </summary>
-            private static string GeneratePrintCommand(ExecuteCommandItem item, int iItemIndex, long lBasePosition, Common.IInputCodeGenerationData2 data)
+            private static string GeneratePrintCommand(ExecuteCommandItem item, int iItemIndex, long lBasePosition, IInputCodeGenerationData2 data)
             {
                 ILibraryIdentifiers ids = LibraryIdentifiersFactory.CreateLibraryIdentifiers();
                 System.Diagnostics.Debug.Assert(ids != null);
@@ -457,7 +454,7 @@ namespace PELTELOR.ElreVia.VisualElem
             }
 
 
-            private static string GenerateExecuteProgram(ExecuteCommandItem item, int iItemIndex, long lBasePosition, string stTag, Common.IInputCodeGenerationData2 data)
+            private static string GenerateExecuteProgram(ExecuteCommandItem item, int iItemIndex, long lBasePosition, string stTag, IInputCodeGenerationData2 data)
             {
                 ILibraryIdentifiers ids = LibraryIdentifiersFactory.CreateLibraryIdentifiers();
                 System.Diagnostics.Debug.Assert(ids != null);
@@ -560,7 +557,7 @@ namespace PELTELOR.ElreVia.VisualElem
             /// Same struct setup as the program path, but wrapped in a preprocessor check for the
             /// tag and without quote rewriting.
             /// </summary>
-            private static string GenerateRecipeCommand(ExecuteCommandItem item, int iItemIndex, long lBasePosition, string stTag, Common.IInputCodeGenerationData2 data)
+            private static string GenerateRecipeCommand(ExecuteCommandItem item, int iItemIndex, long lBasePosition, string stTag, IInputCodeGenerationData2 data)
             {
                 ILibraryIdentifiers ids = LibraryIdentifiersFactory.CreateLibraryIdentifiers();
                 System.Diagnostics.Debug.Assert(ids != null);

@@ -12,7 +12,7 @@ namespace PELTELOR.ElreVia.VisualElem
 	/// when set.
 	/// </summary>
 	[DebuggerDisplay("FontDescription: {_stFontName}, {_iFontSize}")]
-	[Core.StorageVersion("3.4.4.0")]
+	[Core.Objects.StorageVersion("3.4.4.0")]
 	[TypeGuid("{896A5E54-96C3-433b-96D2-4F1442FEF591}")]
 	public class FontDescription : GenericObject2, IFontDescription
 	{
@@ -20,7 +20,7 @@ namespace PELTELOR.ElreVia.VisualElem
 		
 		[DefaultDuplication(DuplicationMethod.Copy)]
 		[DefaultSerialization("FontName")]
-		[Core.StorageVersion("3.4.4.0")]
+		[Core.Objects.StorageVersion("3.4.4.0")]
 		protected string _stFontName;
 		/// <summary>
 		/// Persisted through SerializeFontStyle as the flag value, e.g. Bold | Italic is 3.
@@ -29,16 +29,16 @@ namespace PELTELOR.ElreVia.VisualElem
 
 		[DefaultDuplication(DuplicationMethod.Copy)]
 		[DefaultSerialization("FontSize")]
-		[Core.StorageVersion("3.4.4.0")]
+		[Core.Objects.StorageVersion("3.4.4.0")]
 		protected int _iFontSize;
 		[DefaultDuplication(DuplicationMethod.Copy)]
 		[DefaultSerialization("NamedColor")]
-		[Core.StorageVersion("3.4.4.0")]
+		[Core.Objects.StorageVersion("3.4.4.0")]
 		protected NamedStyleColor _NamedColor;
 		
 		[DefaultDuplication(DuplicationMethod.Copy)]
 		[DefaultSerialization("FontStyle")]
-		[Core.StorageVersion("3.4.4.0")]
+		[Core.Objects.StorageVersion("3.4.4.0")]
 		protected int SerializeFontStyle
 		{
 			get { return (int)_fontStyle; }
@@ -47,7 +47,7 @@ namespace PELTELOR.ElreVia.VisualElem
 
 		[DefaultDuplication(DuplicationMethod.Copy)]
 		[DefaultSerialization("ExplicitColor")]
-		[Core.StorageVersion("3.4.4.0")]
+		[Core.Objects.StorageVersion("3.4.4.0")]
 		protected int SerializeColor
 		{
 			// The explicit color is stored even while a named color is set, so it survives

@@ -11,7 +11,6 @@ using System.Collections;
 using PELTELOR.ElreVia.VisualObject;
 using System.Text;
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Common;
 
 namespace PELTELOR.ElreVia.VisualElem
 {

@@ -2,15 +2,11 @@ using System;
 using System.Drawing;
 using System.ComponentModel;
 using System.Windows.Forms;
-using PELTELOR.ElreVia.Core.Application;
 using PELTELOR.ElreVia.Controls.Controls;
-using PELTELOR.ElreVia.CommandConcept;
-using PELTELOR.ElreVia.CommandObject;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.IECTextEditor;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Core.ResourceManager;
 using PELTELOR.ElreVia.InputAssistant;
 
 namespace PELTELOR.ElreVia.VisualElem

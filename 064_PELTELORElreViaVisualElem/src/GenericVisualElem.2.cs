@@ -12,16 +12,13 @@ namespace PELTELOR.ElreVia.VisualElem
     using PELTELOR.ElreVia.Compression;
     using PELTELOR.ElreVia.Core;
     using PELTELOR.ElreVia.Core.Components;
-    using PELTELOR.ElreVia.Core.MemberData;
     using PELTELOR.ElreVia.Core.Objects;
-    using PELTELOR.ElreVia.Core.TargetManagerInterface;
     using PELTELOR.ElreVia.LibManObject;
     using PELTELOR.ElreVia.TextDocument;
     using PELTELOR.ElreVia.VisualElem.ConvertedIECCode;
     using PELTELOR.ElreVia.VisualElem.RendererEditor.Trace;
     using PELTELOR.ElreVia.VisualElem.Trace.Objects;
     using PELTELOR.ElreVia.VisualElemRepository;
-    using PELTELOR.ElreVia.VisualElemRepository.ToolboxTypeConverters;
     using PELTELOR.ElreVia.VisualObject;
     using PELTELOR.ElreVia.VisualStyles;
 

@@ -16,7 +16,6 @@ using PELTELOR.ElreVia.ImagePool;
 using System.Security.Cryptography;
 using System.Xml;
 using PELTELOR.ElreVia.Core.LanguageModel;
-using PELTELOR.ElreVia.Core.ChildObjects;
 using System.Collections;
 using System.Drawing.Design;
 

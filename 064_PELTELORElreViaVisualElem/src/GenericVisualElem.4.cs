@@ -16,8 +16,6 @@ namespace PELTELOR.ElreVia.VisualElem {
     using PELTELOR.ElreVia.VisualElem;
     using PELTELOR.ElreVia.VisualPaintCommands;
     using PELTELOR.ElreVia.VisualObject;
-    using PELTELOR.ElreVia.VisualPaintCommands.Emf;
-    using PELTELOR.ElreVia.VisualPaintCommands.Draw;
 
     public partial class GenericVisualElem : GenericObject2, IVisualElem17, IVisualElem16, IVisualElem15, IVisualElem14, IVisualElem13, IVisualElem12, IVisualElem11, IVisualElem10, IVisualElem9, IVisualElem8, IVisualElem7, IVisualElem6, IVisualElem5, IVisualElem4, IVisualElem3, IVisualElem2, IVisualElem, IGenericObject, IArchivable, ICloneable, IComparable, IVisualElemMemberProvider, IVisualElemSpecialPainting {
         internal partial class VisualPolygon : GenericVisualElem.VisualElem {

@@ -16,7 +16,6 @@ using PELTELOR.ElreVia.VisuGenerated;
 using PELTELOR.ElreVia.VisualPaintCommands;
 using PELTELOR.ElreVia.Controls;
 using PELTELOR.ElreVia.Controls.Controls;
-using PELTELOR.ElreVia.Core.Undo;
 using PELTELOR.ElreVia.Utilities;
 using PELTELOR.ElreVia.VisualStyles;
 using PELTELOR.ElreVia.VisualObject;
@@ -77,7 +76,7 @@ namespace PELTELOR.ElreVia.VisualElem
 				}
 			}
 			
-			public IVisualizationStyle CurrentlyActiveStyle
+			public VisualStyles.IVisualizationStyle CurrentlyActiveStyle
 			{
 				get
 				{

@@ -13,12 +13,10 @@ using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.LanguageModelUtilities;
-using PELTELOR.ElreVia.ObjectListObject;
 using PELTELOR.ElreVia.ObjectManagerUtilities;
 using PELTELOR.ElreVia.PropertyView;
 using PELTELOR.ElreVia.VisualObject;
 using PELTELOR.ElreVia.VisualElem.Table;
-using PELTELOR.ElreVia.VisualElemCommands.Commands;
 
 namespace PELTELOR.ElreVia.VisualElem
 {

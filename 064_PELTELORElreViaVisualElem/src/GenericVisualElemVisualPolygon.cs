@@ -6,7 +6,6 @@ using System.Runtime.InteropServices;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Utilities;
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.Plugins;
 using PELTELOR.ElreVia.PropertyView;
 
 

@@ -7,20 +7,10 @@ using System.Diagnostics;
 
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Commands;
-using PELTELOR.ElreVia.Core.Objects.Extensions;
-using PELTELOR.ElreVia.Core.Objects.PropertyEditors;
-using PELTELOR.ElreVia.Core.ClassViewHelper;
 using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.Core.PropertyView;
-using PELTELOR.ElreVia.Core.ProjectManager;
 using PELTELOR.ElreVia.VisualElem.Extensions;
-using PELTELOR.ElreVia.Core.Dialogs;
-using PELTELOR.ElreVia.Core.Forms;
-using PELTELOR.ElreVia.Controls.Collections;
 using PELTELOR.ElreVia.Controls.Controls;
 using PELTELOR.ElreVia.Core.OnlineHelp;
-using PELTELOR.ElreVia.Core.Controls;
-using PELTELOR.ElreVia.Core.Project.Settings;
 
 using Forms = System.Windows.Forms;
 

@@ -2,7 +2,6 @@ using System;
 using System.Text;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Core.Application;
 using System.Drawing;
 using System.Windows.Forms;
 using PELTELOR.ElreVia.Core.Objects;
@@ -10,7 +9,6 @@ using PELTELOR.ElreVia.VisualObject;
 using PELTELOR.ElreVia.VisualPaintCommands;
 using System.ComponentModel.Design;
 using PELTELOR.ElreVia.InputAssistant;
-using PELTELOR.ElreVia.Utilities.ObjectExtensions;
 using PELTELOR.ElreVia.ActionObject;
 
 namespace PELTELOR.ElreVia.VisualElem

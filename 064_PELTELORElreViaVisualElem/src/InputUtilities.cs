@@ -7,7 +7,6 @@ using PELTELOR.ElreVia.UnitConversionObject;
 using PELTELOR.ElreVia.Core;
 using System.Diagnostics;
 using PELTELOR.ElreVia.VisualPaintCommands;
-using PELTELOR.ElreVia.Core.Persistence;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.VisualObject;
 using PELTELOR.ElreVia.Core.LanguageModel;

@@ -5,7 +5,6 @@ using System;
 using System.Diagnostics;
 using System.Collections.Generic;
 using PELTELOR.ElreVia.Core.LanguageModel;
-using PELTELOR.ElreVia.PlcLogic;
 using PELTELOR.ElreVia.InputAssistant;
 using PELTELOR.ElreVia.VisualObject;
 using PELTELOR.ElreVia.Utilities;

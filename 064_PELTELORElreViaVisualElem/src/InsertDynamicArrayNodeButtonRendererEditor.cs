@@ -1,8 +1,7 @@
 using PELTELOR.ElreVia.PropertyView;
 using System;
 using System.Drawing;
-using PELTELOR.ElreVia.VisualElem.Properties;
-using PELTELOR.ElreVia.Core.SystemInstances;
+using static PELTELOR.ElreVia.Core.SystemInstances;
 using PELTELOR.ElreVia.VisualElem.RendererEditor.Object;
 
 namespace PELTELOR.ElreVia.VisualElem

@@ -7,7 +7,7 @@ namespace PELTELOR.ElreVia.VisualElem
   using PELTELOR.ElreVia.Core;
   using PELTELOR.ElreVia.Core.Components;
   using PELTELOR.ElreVia.Core.Objects;
-  using PELTELOR.ElreVia.Core.SystemInstances;
+  using static PELTELOR.ElreVia.Core.SystemInstances;
   using PELTELOR.ElreVia.VisualElemRepository;
   using PELTELOR.ElreVia.VisualElemRepository.Profiles;
   using Obsolete;

@@ -11,7 +11,7 @@ namespace PELTELOR.ElreVia.VisualElem
 	/// </summary>
 	[System.Diagnostics.DebuggerDisplay("NamedStyleColor {_stCanonicalName}: {_color}")]
 	[PELTELOR.ElreVia.Core.Components.TypeGuid("{FA491DB2-51FF-4bc1-9CD0-CE8C94FF6216}")]
-	[Core.StorageVersion("3.4.4.0")]
+	[Core.Objects.StorageVersion("3.4.4.0")]
 	public class NamedStyleColor : GenericObject2, INamedStyleColor
 	{
 		/// <summary>
@@ -21,7 +21,7 @@ namespace PELTELOR.ElreVia.VisualElem
 
 		[DefaultDuplication(DuplicationMethod.Copy)]
 		[DefaultSerialization("CanonicalName")]
-		[Core.StorageVersion("3.4.4.0")]
+		[Core.Objects.StorageVersion("3.4.4.0")]
 		private string _stCanonicalName;
 
 		/// <summary>
@@ -30,7 +30,7 @@ namespace PELTELOR.ElreVia.VisualElem
 		/// </summary>
 		[DefaultDuplication(DuplicationMethod.Copy)]
 		[DefaultSerialization("Color")]
-		[Core.StorageVersion("3.4.4.0")]
+		[Core.Objects.StorageVersion("3.4.4.0")]
 		private int SerializeColor
 		{
 			get { return _color.ToArgb(); }

@@ -11,13 +11,13 @@ namespace PELTELOR.ElreVia.VisualElem
 	/// Implements the PELTELOR.ElreVia.VisualElem.INamedStyleFont interface.
 	/// </summary>
 	[DebuggerDisplay("NamedStyleFontBase {_stCanonicalName}, {_stFontName}, {_iFontSize}")]
-	[Core.StorageVersion("3.4.4.0")]
+	[Core.Objects.StorageVersion("3.4.4.0")]
 	[TypeGuid("{9E842EB2-1463-4af2-B605-4FBB17044F94}")]
 	public class NamedStyleFont : FontDescription, INamedStyleFont
 	{
 		[DefaultDuplication(DuplicationMethod.Copy)]
 		[DefaultSerialization("CanonicalName")]
-		[Core.StorageVersion("3.4.4.0")]
+		[Core.Objects.StorageVersion("3.4.4.0")]
 		protected string _stCanonicalName;
 
 		/// <summary>

@@ -7,7 +7,6 @@ using PELTELOR.ElreVia.ApplicationObject;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.VisualElemRepository;
 using PELTELOR.ElreVia.ObjectManagerUtilities;
-using PELTELOR.ElreVia.TraceConfigInterface;
 using PELTELOR.ElreVia.Utilities;
 
 namespace PELTELOR.ElreVia.VisualElem

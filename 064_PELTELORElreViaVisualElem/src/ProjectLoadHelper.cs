@@ -8,15 +8,10 @@ using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.LibManObject;
 using PELTELOR.ElreVia.InputAssistant;
-using PELTELOR.ElreVia.IECSite;
 using PELTELOR.ElreVia.VisualElem.Support;
-using PELTELOR.ElreVia.VisualPaint;
-using PELTELOR.ElreVia.Core.Settings;
-using PELTELOR.ElreVia.Core.Remote;
 using PELTELOR.ElreVia.Utilities;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.DeviceObject;
-using PELTELOR.ElreVia.Core.DefaultProperties;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.ApplicationObject;
 using System.Windows.Forms;
@@ -179,7 +174,7 @@ namespace PELTELOR.ElreVia.VisualElem
 	/// <summary>
 	/// Represents a single message emitted by this plugin
 	/// </summary>
-	internal class VisualMessage : PELTELOR.ElreVia.Utilities.MessageStorageMessage, PELTELOR.ElreVia.Core.Messages.IMessage
+	internal class VisualMessage : PELTELOR.ElreVia.Utilities.MessageStorageMessage, PELTELOR.ElreVia.Core.Messages.IMessage, PELTELOR.ElreVia.Core.Messages.IMessage2
 	{
 		public VisualMessage( string stText ) : base( ProjectHandleIntern, Guid.Empty, stText, 16, 0, 0, 0 ) { }
 		public VisualMessage( PELTELOR.ElreVia.Core.Messages.Severity sev, string stText ) : base( ProjectHandleIntern, Guid.Empty, stText, (int)sev, 0, 0, 0 ) { }
@@ -215,7 +210,7 @@ namespace PELTELOR.ElreVia.VisualElem
 		/// </summary>
 		Guid PELTELOR.ElreVia.Core.Messages.IMessage.ObjectGuid { get { return ObjectGuid; } }
 		long PELTELOR.ElreVia.Core.Messages.IMessage.Position { get { return Position; } }
-		short PELTELOR.ElreVia.Core.Messages.IMessage.PositionOffset { get { return PositionOffset; } }
+		short PELTELOR.ElreVia.Core.Messages.IMessage2.PositionOffset { get { return PositionOffset; } }
 		short PELTELOR.ElreVia.Core.Messages.IMessage.Length { get { return Length; } }
 		string PELTELOR.ElreVia.Core.Messages.IMessage.Text { get { return Text; } }
 		#endregion

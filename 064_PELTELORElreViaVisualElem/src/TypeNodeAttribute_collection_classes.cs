@@ -7,13 +7,12 @@ namespace PELTELOR.ElreVia.VisualElem
   using PELTELOR.ElreVia.Core.Objects;
   using PELTELOR.ElreVia.Core.Components;
   using PELTELOR.ElreVia.Core.LanguageModel;
-  using PELTELOR.ElreVia.Core.Compiler;
 
   #region TypeNodeAttributes
 
 	/// <summary>Implementation of the <n>ITypeNodeAttributes</n> interface.</summary>
   [PELTELOR.ElreVia.Core.Components.TypeGuid("{D1BC1121-8169-4A91-9E0E-6AE6FF936BD6}")]
-  [PELTELOR.ElreVia.Core.StorageVersion("3.3.0.0")]
+  [PELTELOR.ElreVia.Core.Objects.StorageVersion("3.3.0.0")]
 	public class TypeNodeAttributes : GenericObject2,  ITypeNodeAttributes, IEnumerable
 	{
     #region ITypeNodeAttribute interface implementation

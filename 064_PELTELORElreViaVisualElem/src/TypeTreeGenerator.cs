@@ -5,7 +5,6 @@ using System.Collections.Generic;
 
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.LanguageModel;
-using PELTELOR.ElreVia.Core.Object;
 
 namespace PELTELOR.ElreVia.VisualElem
 {

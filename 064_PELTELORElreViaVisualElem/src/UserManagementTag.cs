@@ -1,14 +1,11 @@
 using System;
 using System.Runtime.InteropServices;
 using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.Core.Storage;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.VisualElem.InputAssistant;
 using PELTELOR.ElreVia.VisualElem.InputAssistant.DialogExtension;
 using System.Windows.Forms;
-using PELTELOR.ElreVia.UtilityServices;
-using PELTELOR.ElreVia.Core.Extensions;
 
 namespace PELTELOR.ElreVia.VisualElem
 {

@@ -1,7 +1,5 @@
 using System;
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.Storage;
-using PELTELOR.ElreVia.UtilityServices;
 using PELTELOR.ElreVia.Core.Components;
 
 namespace PELTELOR.ElreVia.VisualElem

@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.VisualObject;
-using PELTELOR.ElreVia.Drawing;
 
 namespace PELTELOR.ElreVia.VisualElem
 {

@@ -1,13 +1,11 @@
 using System;
 using System.Collections.Generic;
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.Application;
 using System.Collections;
 using System.Diagnostics;
 using PELTELOR.ElreVia.Utilities;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.LibraryManagerObject;
 
 namespace PELTELOR.ElreVia.VisualElem
 {

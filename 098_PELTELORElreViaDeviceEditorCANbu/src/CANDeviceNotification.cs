@@ -9,7 +9,6 @@ using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.LanguageModel;
-using PELTELOR.ElreVia.Core.Workspace;
 using PELTELOR.ElreVia.DeviceObject;
 using PELTELOR.ElreVia.DeviceEditorCANbusDevice.Controls;
 using PELTELOR.ElreVia.DeviceEditorCANbusDevice.ObjectDictionary;

@@ -1,23 +1,15 @@
 using System;
 using System.ComponentModel;
 using System.Windows.Forms;
-using PELTELOR.ElreVia.Core.ErrorManagement;
-using PELTELOR.ElreVia.Core.Engine.OnlineHelpers;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Online;
-using PELTELOR.ElreVia.Core.Project;
-using PELTELOR.ElreVia.Core.StructuredView;
-using PELTELOR.ElreVia.CommandManagement;
-using PELTELOR.ElreVia.Controls.Dialogs;
 using PELTELOR.ElreVia.Controls;
-using PELTELOR.ElreVia.CanDS301Types;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.DeviceEditorCANbusDevice.EditorPages;
 using PELTELOR.ElreVia.DeviceEditorCANbusDevice.ObjectDictionary;
 using PELTELOR.ElreVia.DeviceObject;
 using PELTELOR.ElreVia.DeviceEditor;
-using PELTELOR.ElreVia.IniFile;
 using PELTELOR.ElreVia.DeviceEditorCANbusDevice.OldImplementation;
 
 namespace PELTELOR.ElreVia.DeviceEditorCANbusDevice

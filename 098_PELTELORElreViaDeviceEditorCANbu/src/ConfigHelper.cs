@@ -6,7 +6,6 @@ using PELTELOR.ElreVia.Core.Device;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.DeviceEditorCANbusDevice.ObjectDictionary;
 using PELTELOR.ElreVia.Core.LanguageModel;
-using PELTELOR.ElreVia.Core.DeviceRepository;
 
 namespace PELTELOR.ElreVia.DeviceEditorCANbusDevice
 {
@@ -378,6 +377,56 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbusDevice
         /// Only overwrites parameters that already exist and never creates them. Access rights are
         /// not written back.
         /// </summary>
+        /// <summary>
+        /// Writes the I/O ranges as LoadIoRangesFromConfig reads them: inputs from the input start
+        /// ID, outputs from the output start ID, one Struct_IoRange parameter each.
+        /// </summary>
+        private static void SaveIoRanges(IConnector con, CANSlaveParams slaveparams, IConverterToIEC3 conv)
+        {
+            SaveRanges(con, CANConstants.CAN_DEVICE_INPUTIORANGESTARTID, CANConfigTypes.IORANGE_TYPE,
+                slaveparams.liIoRange.FindAll(r => r.IOType == IORangeEnum.Input).ConvertAll(r => new object[] { r.stRangeName, r.stDatatype, r.nCount, r.uiIndex, r.bForceNewPdo }), conv);
+            SaveRanges(con, CANConstants.CAN_DEVICE_OUTPUTIORANGESTARTID, CANConfigTypes.IORANGE_TYPE,
+                slaveparams.liIoRange.FindAll(r => r.IOType == IORangeEnum.Output).ConvertAll(r => new object[] { r.stRangeName, r.stDatatype, r.nCount, r.uiIndex, r.bForceNewPdo }), conv);
+        }
+
+        /// <summary>As SaveIoRanges for the SDO ranges: readable from the read start ID, writeable from the write start ID.</summary>
+        private static void SaveSdoRanges(IConnector con, CANSlaveParams slaveparams, IConverterToIEC3 conv)
+        {
+            SaveRanges(con, CANConstants.CAN_DEVICE_READPARAMRANGESTARTID, CANConfigTypes.PARAMRANGE_TYPE,
+                slaveparams.liSdoRange.FindAll(r => r.accessType == SDOAccessType.Readable).ConvertAll(r => new object[] { r.stRangeName, r.stDatatype, r.nCount, r.uiIndex, null }), conv);
+            SaveRanges(con, CANConstants.CAN_DEVICE_WRITEPARAMRANGESTARTID, CANConfigTypes.PARAMRANGE_TYPE,
+                slaveparams.liSdoRange.FindAll(r => r.accessType == SDOAccessType.Writeable).ConvertAll(r => new object[] { r.stRangeName, r.stDatatype, r.nCount, r.uiIndex, null }), conv);
+        }
+
+        /// <summary>
+        /// Replaces the range parameters from lStartingID on (name, data type, count, object index,
+        /// force-new-PDO flag or null) and removes the ones after them.
+        /// </summary>
+        private static void SaveRanges(IConnector con, long lStartingID, string stType, System.Collections.Generic.List<object[]> ranges, IConverterToIEC3 conv)
+        {
+            for (long id = lStartingID; id < lStartingID + CANConstants.CAN_DEVICE_MAXNUMIORANGES && con.HostParameterSet.Contains(id); id++)
+            {
+                con.HostParameterSet.RemoveParameter(id);
+            }
+            for (int i = 0; i < ranges.Count; i++)
+            {
+                object[] range = ranges[i];
+                IParameter param = con.HostParameterSet.AddParameter(lStartingID + i, (string)range[0], AccessRight.ReadWrite, AccessRight.ReadWrite, ChannelType.None, stType);
+                SetMember(param, CANConstants.CAN_DEVICE_RANGENAME, conv.GetSingleByteString((string)range[0] ?? "", true));
+                SetMember(param, CANConstants.CAN_DEVICE_DATATYPE, conv.GetSingleByteString((string)range[1] ?? "", true));
+                SetMember(param, CANConstants.CAN_DEVICE_RANGECOUNT, conv.GetInteger(range[2], TypeClass.DInt));
+                SetMember(param, CANConstants.CAN_DEVICE_ODINDEX, conv.GetInteger(range[3], TypeClass.UDInt));
+                if (range[4] != null)
+                    SetMember(param, CANConstants.CAN_DEVICE_FORCENEWPDO, conv.GetBoolean((bool)range[4]));
+            }
+        }
+
+        private static void SetMember(IParameter param, string stMember, string stValue)
+        {
+            if (param.SubElements.Contains(stMember))
+                param.SubElements[stMember].Value = stValue;
+        }
+
         private static void SaveGeneralSettings(IConnector contomodify, CANSlaveParams slaveparams)
         {
             if (contomodify.HostParameterSet.Contains(CANConstants.CAN_DEVICE_NODEID))
@@ -434,7 +483,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbusDevice
             // A null subsection means the search and any creation happen at top level.
             if (subsection == null)
             {
-                searchIn = param.GetTopLevelSections();
+                searchIn = Array.ConvertAll(param.GetTopLevelSections(), s => (IParameterSection2)s);
             }
             else
             {
@@ -450,7 +499,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbusDevice
                 if (subsection == null)
                 {
                     // The new section gets the requested name and an empty description.
-                    section = param.AddParameterSection(stringTable.CreateStringRef("", "", stName), stringTable.CreateStringRef("", "", ""), -1);
+                    section = (IParameterSection2)param.AddParameterSection(stringTable.CreateStringRef("", "", stName), stringTable.CreateStringRef("", "", ""), -1);
                 }
                 else
                 {

@@ -3,7 +3,6 @@ using System.Text;
 
 using PELTELOR.ElreVia.DeviceObject;
 using PELTELOR.ElreVia.Core.LanguageModel;
-using PELTELOR.ElreVia.Core.DataElement;
 using PELTELOR.ElreVia.Core;
 
 namespace PELTELOR.ElreVia.DeviceEditorCANbusDevice
@@ -25,7 +24,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbusDevice
         private static Version ReadVersionParam(IDeviceObject device, long lParamId)
         {
             Object value = null;
-            TypeClass tc = null;
+            TypeClass tc = default(TypeClass);
 
             IConverterFromIEC converterFromIEC = SystemInstances.LanguageModelMgr.GetConverterFromIEC();
 

@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
-using PELTELOR.ElreVia.CanDS301Types;
 using PELTELOR.ElreVia.DeviceEditorCANbusDevice.ObjectDictionary;
 using PELTELOR.ElreVia.DeviceObject;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.LanguageModel;
-using PELTELOR.ElreVia.Core.StructuredView;
 
 namespace PELTELOR.ElreVia.DeviceEditorCANbusDevice
 {
@@ -188,6 +186,17 @@ public abstract class CANConstants
     public static readonly uint CAN_DEVICE_READPARAMRANGESTARTID  = 0x30010000;
     public static readonly uint CAN_DEVICE_WRITEPARAMRANGESTARTID = 0x30018000;
     public static readonly uint CAN_DEVICE_LASTWRITEPARAMRANGEID = 0x3001ffff;
+
+    /// <summary>
+    /// The number of range parameters a kind of range can have, the width of its ID block; and the
+    /// members of a range parameter (Struct_IoRange, Struct_ParameterRange).
+    /// </summary>
+    public static readonly uint CAN_DEVICE_MAXNUMIORANGES = CAN_DEVICE_OUTPUTIORANGESTARTID - CAN_DEVICE_INPUTIORANGESTARTID;
+    public static readonly String CAN_DEVICE_RANGENAME = CANConfigTypes.STRUCT_IORANGE_RANGENAME;
+    public static readonly String CAN_DEVICE_DATATYPE = CANConfigTypes.STRUCT_IORANGE_DATATYPE;
+    public static readonly String CAN_DEVICE_RANGECOUNT = CANConfigTypes.STRUCT_IORANGE_COUNT;
+    public static readonly String CAN_DEVICE_FORCENEWPDO = CANConfigTypes.STRUCT_IORANGE_FORCENEWPDO;
+    public static readonly String CAN_DEVICE_ODINDEX = CANConfigTypes.STRUCT_IORANGE_ODINDEX;
 
     public static readonly uint CAN_CONFIG_VERSION = 0x70000100;
     /// <summary>

@@ -4,9 +4,7 @@ using PELTELOR.ElreVia.DeviceObject;
 using PELTELOR.ElreVia.DeviceEditor;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.Core.Controls;
 
-using PELTELOR.ElreVia.Core.Extensions;
 using PELTELOR.ElreVia.Utilities;
 using PELTELOR.ElreVia.Core.OnlineHelp;
 

@@ -12,7 +12,9 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbusDevice
     public enum SDOAccessType : int
     {
         Readable = 0,
-        Writeable = 1
+        Writeable = 1,
+        // The older simple-slave implementation's names.
+        Read = Readable, ReadOnly = Readable
     }
 
     namespace EditorPages

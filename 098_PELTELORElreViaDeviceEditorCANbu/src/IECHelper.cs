@@ -2,8 +2,6 @@ using System;
 using System.Text;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.LanguageModel;
-using PELTELOR.ElreVia.Core.ErrorManagement;
-using PELTELOR.ElreVia.Core.StructuredView;
 using PELTELOR.ElreVia.DeviceObject;
 using PELTELOR.ElreVia.DeviceEditorCANbusDevice.ObjectDictionary;
 

@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using PELTELOR.ElreVia.DeviceObject;
 using PELTELOR.ElreVia.DeviceEditorCANbusDevice.ObjectDictionary;
 using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.Core.DeviceRepository;
 using PELTELOR.ElreVia.Core.LanguageModel;
-using PELTELOR.ElreVia.Core.Target;
 
 namespace PELTELOR.ElreVia.DeviceEditorCANbusDevice
 {

@@ -199,6 +199,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbusDevice
 [System.Flags]
 public enum ObjectProperties : int
 {
+    NONE = 0,
     READ_ACCESS = 1,
     WRITE_ACCESS = 2,
     FORMULA = 4,

@@ -55,7 +55,35 @@ namespace PELTELOR.ElreVia.DataSourceEditor
             _timerOkActive.Stop();
         }
 
-        
+        /// <summary>
+        /// The dialog closes with OK only when the content validates; otherwise its message is
+        /// shown and its failed control gets the focus.
+        /// </summary>
+        private void _btnOk_Click(object sender, EventArgs e)
+        {
+            IValidateableControl validateable = _controlToDisplay as IValidateableControl;
+            if (validateable == null)
+                return;
+            string stMessage = null;
+            Control failedControl = null;
+            if (!validateable.Validate(ref stMessage, ref failedControl))
+            {
+                DialogResult = DialogResult.None;
+                if (!string.IsNullOrEmpty(stMessage))
+                    MessageBox.Show(this, stMessage, _stTitle);
+                if (failedControl != null)
+                    failedControl.Focus();
+            }
+        }
+
+        /// <summary>OK is enabled while the content validates.</summary>
+        private void _timerOkActive_Tick(object sender, EventArgs e)
+        {
+            string stMessage = null;
+            Control failedControl = null;
+            _btnOk.Enabled = ((IValidateableControl)_controlToDisplay).Validate(ref stMessage, ref failedControl);
+        }
+
         void AdaptToControl()
         {
             try

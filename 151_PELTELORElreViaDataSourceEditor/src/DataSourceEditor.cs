@@ -19,7 +19,7 @@ namespace PELTELOR.ElreVia.DataSourceEditor
     /// </summary>
     [TypeGuid("{F69FFFE7-0A6B-454b-BC34-7125BB8DCF6B}")]
     [AssociatedOnlineHelpTopic(@"ELREVIA.chm::/Data_Source_configuration.htm")]
-    public class DataSourceEditor : UserControl, IEditor
+    public class DataSourceEditor : UserControl, IEditor, IEditorView
     {
         DataSourceItemEditor _itemEditor = null;
         IDataSourceEditorPage _comEditor;

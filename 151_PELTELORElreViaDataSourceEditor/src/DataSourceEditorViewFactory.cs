@@ -5,7 +5,6 @@ using System.Text;
 using PELTELOR.ElreVia.DataSourceObject;
 using PELTELOR.ElreVia.Core.Views;
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Core.DataObjects;
 using PELTELOR.ElreVia.Core;
 
 namespace PELTELOR.ElreVia.DataSourceEditor

@@ -1,5 +1,4 @@
 using System.Windows.Forms;
-using PELTELOR.ElreVia.Core.DataObjects;
 using System;
 
 namespace PELTELOR.ElreVia.DataSourceEditor

@@ -66,6 +66,10 @@ namespace PELTELOR.ElreVia.Core
 
     public interface IEngine5 : IEngine4
     {
+        /// <summary>Until the matching End..., changed objects put no new language models (the data sources, part 005).</summary>
+        void BeginSuppressUpdateLanguageModel();
+
+        void EndSuppressUpdateLanguageModel();
     }
 
     public interface IEngine6 : IEngine5

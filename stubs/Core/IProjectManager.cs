@@ -81,13 +81,13 @@ namespace PELTELOR.ElreVia.Core
 
     public delegate void PrimaryProjectSwitchedEventHandler(IProject oldProject, IProject newProject);
 
-    public interface IProjectManager
+    public interface IProjectManager : IProjects
     {
         /// <summary>The project that the user works on, or null where none is open.</summary>
-        IProject PrimaryProject { get; }
+        new IProject PrimaryProject { get; }
 
         /// <summary>The open projects.</summary>
-        IProject[] Projects { get; }
+        new IProject[] Projects { get; }
 
         /// <summary>The open project of the handle, or null.</summary>
         IProject GetProjectByHandle(int nProjectHandle);

@@ -2,7 +2,7 @@
 // interfaces, classes, delegates and enum members; part 038 lists the public types that lack them.
 using System;
 
-namespace PELTELOR.ElreVia.Core
+namespace PELTELOR.ElreVia.Core.Components
 {
     [AttributeUsage(AttributeTargets.Interface, Inherited = false)]
     public class ReleasedInterfaceAttribute : Attribute

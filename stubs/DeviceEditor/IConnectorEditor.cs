@@ -42,6 +42,12 @@ namespace PELTELOR.ElreVia.DeviceEditor
         event ParameterChangedEventHandler ParameterChanged;
     }
 
+    /// <summary>A frame that can build the pages of one of its editors again (after the editor's page layout changed).</summary>
+    public interface IParameterSetEditorFrame2 : IParameterSetEditorFrame
+    {
+        void UpdatePages(IBaseDeviceEditor editor);
+    }
+
     public interface IConnectorEditorFrame : PELTELOR.ElreVia.Core.Views.IView, IParameterSetEditorFrame
     {
         /// <summary>The connector of the id of the editor's device (to modify: taken for change), null where there is none.</summary>

@@ -16,6 +16,13 @@ namespace PELTELOR.ElreVia.DeviceObject
         WRITE = Write,
         ReadOnly = Read,
         WriteOnly = Write,
-        NoAccess = None
+        NoAccess = None,
+        ReadAccess = Read,
+        arWrite = Write,
+        read_write = ReadWrite,
+        /// <summary>The stand-in keeps no stored flag: as ReadWrite.</summary>
+        ReadWriteAndStore = ReadWrite,
+        // The CANopen bus editor's (part 032) spellings.
+        read = Read, write = Write, readwrite = ReadWrite, readWrite = ReadWrite, noAccess = None
     }
 }

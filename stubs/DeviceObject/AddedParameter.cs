@@ -6,6 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
+using System.Xml;
 
 namespace PELTELOR.ElreVia.DeviceObject
 {
@@ -20,6 +21,23 @@ namespace PELTELOR.ElreVia.DeviceObject
         private readonly long _lBitOffset;
         private IDataElement[] _subElements;
         private StoredIoMapping _ioMapping;
+
+        private readonly CustomItemList _elementCustomItems = new CustomItemList();
+
+        /// <summary>An added element's description has no custom items; the list keeps what is added, in memory.</summary>
+        public ICustomItemList CustomItems
+        {
+            get { return _elementCustomItems; }
+        }
+
+        /// <summary>The description's default of a component of a structured parameter (its Default or Element node), null for none.</summary>
+        private readonly XmlElement _default;
+
+        internal AddedElement(DeviceObject owner, string stKey, string stIdentifier, string stType, long lBitOffset, XmlElement defaultNode)
+            : this(owner, stKey, stIdentifier, stType, lBitOffset)
+        {
+            _default = defaultNode;
+        }
 
         internal AddedElement(DeviceObject owner, string stKey, string stIdentifier, string stType, long lBitOffset)
         {
@@ -83,6 +101,25 @@ namespace PELTELOR.ElreVia.DeviceObject
                         for (int i = 0; i < 16; i++)
                             elements.Add(new AddedElement(_owner, _stKey + "." + i, "Bit" + i, "std:BIT", i));
                     }
+                    else
+                    {
+                        // A structure or bit field of the device's description: its components.
+                        XmlElement type = DescriptionTypes.Find(_owner.DescriptionDocument, _stType);
+                        long lOffset = _lBitOffset;
+                        if (type != null)
+                        {
+                            foreach (XmlNode node in type.ChildNodes)
+                            {
+                                XmlElement component = node as XmlElement;
+                                if (component == null || component.LocalName != "Component")
+                                    continue;
+                                string stId = component.GetAttribute("identifier");
+                                string stComponentType = component.GetAttribute("type");
+                                elements.Add(new AddedElement(_owner, _stKey + "." + stId, stId, stComponentType, lOffset, DescriptionTypes.DefaultOf(_default, stId)));
+                                lOffset += type.LocalName == "BitfieldType" ? 1 : BitSizeOf(stComponentType);
+                            }
+                        }
+                    }
                     _subElements = elements.ToArray();
                 }
                 return new DeviceDataElementCollection(_subElements);
@@ -96,7 +133,12 @@ namespace PELTELOR.ElreVia.DeviceObject
 
         public virtual string VisibleName
         {
-            get { return _stIdentifier; }
+            get { return _owner.GetValue(_stKey + "/name") ?? _stIdentifier; }
+        }
+
+        public void SetName(IStringRef name)
+        {
+            _owner.SetValue(_stKey + "/name", name.Default);
         }
 
         public string Description
@@ -186,6 +228,8 @@ namespace PELTELOR.ElreVia.DeviceObject
             {
                 if (HasSubElements && !IsWord(_stType))
                     return "";
+                if (_default != null)
+                    return _default.InnerText;
                 return GetBitSize() == 1 ? "FALSE" : "0";
             }
         }
@@ -222,7 +266,7 @@ namespace PELTELOR.ElreVia.DeviceObject
         }
     }
 
-    internal class AddedParameter : AddedElement, IParameter10
+    internal class AddedParameter : AddedElement, IParameter13
     {
         private readonly string _stName;
 
@@ -239,7 +283,31 @@ namespace PELTELOR.ElreVia.DeviceObject
 
         public override string VisibleName
         {
-            get { return _stName; }
+            get { return _owner.GetValue(_stKey + "/name") ?? _stName; }
+        }
+
+        /// <summary>Moves the parameter (in memory).</summary>
+        public void MoveToSection(IParameterSection section)
+        {
+            Section = section;
+        }
+
+        private readonly CustomItemList _customItems = new CustomItemList();
+
+        public ICustomItemList CustomItems
+        {
+            get { return _customItems; }
+        }
+
+        public string DriverSpecific
+        {
+            get { return _owner.GetValue(_stKey + "/driver") ?? ""; }
+            set { _owner.SetValue(_stKey + "/driver", value ?? ""); }
+        }
+
+        public void SetDownload(bool bDownload)
+        {
+            _owner.SetValue(_stKey + "/download", bDownload ? "true" : "false");
         }
 
         public ChannelType ChannelType { get; private set; }
@@ -253,7 +321,7 @@ namespace PELTELOR.ElreVia.DeviceObject
 
         public bool Download
         {
-            get { return true; }
+            get { return _owner.GetValue(_stKey + "/download") != "false"; }
         }
 
         public DiagType DiagType
@@ -269,6 +337,11 @@ namespace PELTELOR.ElreVia.DeviceObject
         public string ParamType
         {
             get { return GetTypeString(); }
+        }
+        /// <summary>No parameter of the stand-in's device descriptions is a trace system record.</summary>
+        public bool TraceSystemRecord
+        {
+            get { return false; }
         }
     }
 
@@ -327,7 +400,7 @@ namespace PELTELOR.ElreVia.DeviceObject
             foreach (string stLine in stStored.Split('\n'))
             {
                 int nBar = stLine.LastIndexOf('|');
-                Mappings.Add(new VariableMapping(stLine.Substring(0, nBar), stLine.Substring(nBar + 1) == "True"));
+                Mappings.Add(new VariableMapping(stLine.Substring(0, nBar), stLine.Substring(nBar + 1) == "True") { List = this });
             }
         }
 
@@ -343,10 +416,20 @@ namespace PELTELOR.ElreVia.DeviceObject
 
         public IVariableMapping AddMapping(string stVariable, bool bCreateVariable)
         {
-            VariableMapping mapping = new VariableMapping(stVariable, bCreateVariable);
+            VariableMapping mapping = new VariableMapping(stVariable, bCreateVariable) { List = this };
             Mappings.Add(mapping);
             _mapping.StoreVariables();
             return mapping;
+        }
+
+        public IVariableMapping GetById(long lId)
+        {
+            return lId >= 0 && lId < Mappings.Count ? Mappings[(int)lId] : null;
+        }
+
+        internal void Store()
+        {
+            _mapping.StoreVariables();
         }
 
         public System.Collections.IEnumerator GetEnumerator()
@@ -355,17 +438,34 @@ namespace PELTELOR.ElreVia.DeviceObject
         }
     }
 
-    internal class VariableMapping : IVariableMapping
+    internal class VariableMapping : IVariableMapping2
     {
+        /// <summary>Kept in memory.</summary>
+        public string DefaultVariable { get; set; }
+
         internal VariableMapping(string stVariable, bool bCreateVariable)
         {
             Variable = stVariable;
             CreateVariable = bCreateVariable;
         }
 
-        public string Variable { get; private set; }
+        private string _stVariable;
+        private bool _bCreateVariable;
 
-        public bool CreateVariable { get; private set; }
+        /// <summary>The list that stores the mapping when it changes.</summary>
+        internal VariableMappingList List;
+
+        public string Variable
+        {
+            get { return _stVariable; }
+            set { _stVariable = value; if (List != null) List.Store(); }
+        }
+
+        public bool CreateVariable
+        {
+            get { return _bCreateVariable; }
+            set { _bCreateVariable = value; if (List != null) List.Store(); }
+        }
     }
 
     internal class StringRef : IStringRef

@@ -7,8 +7,15 @@ namespace PELTELOR.ElreVia.DeviceObject
         Input,
         Output,
         OutputReadOnly,
+        /// <summary>An output of a safety module (PROFIsafe, part 069).</summary>
+        OutputSafety,
         // Further spellings used by the parts.
         InputVariable = Input,
-        OutputVariable = Output
+        OutputVariable = Output,
+        NONE = None, INPUT = Input, OUTPUT = Output, ProcessInput = Input, ProcessOutput = Output,
+        // The CANopen bus editor's (part 032) spellings: no I/O channel (Runtime: a parameter that only the runtime uses).
+        undefined = None, NoChannel = None, Runtime = None,
+        // The J1939 editor's (part 062).
+        Undefined = None
     }
 }

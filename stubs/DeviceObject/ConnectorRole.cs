@@ -11,6 +11,11 @@ namespace PELTELOR.ElreVia.DeviceObject
         MasterConnector = Parent,
         SlaveConnector = Child,
         ConnectorRoleClient = Child,
-        ChildConnector = Child
+        ChildConnector = Child,
+        parent = Parent,
+        child = Child,
+        // The CANopen bus editor's (part 032) spellings.
+        MASTER = Parent,
+        SLAVE = Child
     }
 }

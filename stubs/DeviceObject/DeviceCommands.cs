@@ -366,6 +366,7 @@ namespace PELTELOR.ElreVia.DeviceObject
             Guid deviceGuid = GuidArgument(arguments, arguments.Length - 1);
             string stModuleId = arguments.Length == 6 && arguments[4].StartsWith("-M=") ? arguments[4].Substring(3) : null;
             IDeviceIdentification identification = DeviceObjectFactory.Identify(IntArgument(arguments, 1), arguments[2], arguments[3], stModuleId);
+            DeviceManager.RaiseDeviceUpdating(nProjectHandle, deviceGuid, identification);
             IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(nProjectHandle, deviceGuid);
             DeviceObject device = mo.Object as DeviceObject;
             if (device == null || device.IsEmpty)

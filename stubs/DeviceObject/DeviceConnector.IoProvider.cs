@@ -35,5 +35,12 @@ namespace PELTELOR.ElreVia.DeviceObject
         {
             return _owner.MetaObject;
         }
+
+        /// <summary>The connector's module type, and its id as the instance on its device.</summary>
+        public void GetModuleAddress(out uint uiModuleType, out uint uiInstance)
+        {
+            uiModuleType = (uint)ModuleType;
+            uiInstance = (uint)ConnectorId;
+        }
     }
 }

@@ -174,6 +174,12 @@ namespace PELTELOR.ElreVia.DeviceObject
         {
             get { return _connectors; }
         }
+
+        /// <summary>Adds a connector that the device got besides those of its description.</summary>
+        internal void Add(DeviceConnector connector)
+        {
+            _connectors.Add(connector);
+        }
     }
 
     public class DeviceAdapterList : List<IAdapter>, IAdapterList

@@ -20,6 +20,11 @@ namespace PELTELOR.ElreVia.DeviceObject
             return element != null && element.GetAttribute(stAttribute).ToLowerInvariant() == "true";
         }
 
+        public IRequiredLibsList RequiredLibs
+        {
+            get { return new DeviceRequiredLibs(_driverInfo); }
+        }
+
         internal bool NeedsBusCycle
         {
             get { return Flag(_driverInfo, "needsBusCycle"); }

@@ -19,12 +19,36 @@ namespace PELTELOR.ElreVia.DeviceObject
             return new DeviceManagerInfo(nProjectHandle, objectGuid);
         }
 
+        public IDeviceManagerInfo CreateInfo(IDeviceObject device)
+        {
+            IMetaObject mo = device.MetaObject;
+            return new DeviceManagerInfo(mo.ProjectHandle, mo.ObjectGuid);
+        }
+
+        public IEnumerable<IDeviceManagerInfo> GetChildDevices(IConnector connector)
+        {
+            List<IDeviceManagerInfo> children = new List<IDeviceManagerInfo>();
+            IDeviceObject device = connector.GetDeviceObject();
+            IMetaObject mo = device != null ? device.MetaObject : null;
+            if (mo == null)
+                return children;
+            foreach (Guid child in mo.SubObjectGuids)
+            {
+                IDeviceManagerInfo info = new DeviceManagerInfo(mo.ProjectHandle, child);
+                if (info.IsDevice)
+                    children.Add(info);
+            }
+            return children;
+        }
+
         private class DeviceManagerInfo : IDeviceManagerInfo
         {
             private readonly IObject _object;
 
             internal DeviceManagerInfo(int nProjectHandle, Guid objectGuid)
             {
+                ProjectHandle = nProjectHandle;
+                ObjectGuid = objectGuid;
                 if (SystemInstances.ObjectMgr.ExistsObject(nProjectHandle, objectGuid))
                     _object = SystemInstances.ObjectMgr.GetObjectToRead(nProjectHandle, objectGuid).Object;
             }
@@ -37,6 +61,30 @@ namespace PELTELOR.ElreVia.DeviceObject
             public IObject Object
             {
                 get { return _object; }
+            }
+
+            public int ProjectHandle { get; private set; }
+
+            public Guid ObjectGuid { get; private set; }
+
+            public IList<IConnector> FindConnectors(int nModuleType, ConnectorRole role)
+            {
+                return FindConnectors(nModuleType, (ConnectorRole?)role);
+            }
+
+            public IList<IConnector> FindConnectors(int nModuleType, ConnectorRole? role)
+            {
+                List<IConnector> connectors = new List<IConnector>();
+                IDeviceObject device = _object as IDeviceObject;
+                if (device != null)
+                {
+                    foreach (IConnector connector in device.Connectors)
+                    {
+                        if (connector.ModuleType == nModuleType && (role == null || connector.ConnectorRole == role.Value))
+                            connectors.Add(connector);
+                    }
+                }
+                return connectors;
             }
         }
 

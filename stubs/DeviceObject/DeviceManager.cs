@@ -16,6 +16,8 @@ namespace PELTELOR.ElreVia.DeviceObject
     {
         public event DeviceEventHandler DeviceUpdated;
 
+        public event DeviceCancelEventHandler DeviceUpdating;
+
         /// <summary>Makes the device (taken for change) a device of the identification: the matching update
         /// factories of each connector are told before and after.</summary>
         internal static void UpdateDevice(DeviceObject device, IDeviceIdentification identification)
@@ -42,6 +44,17 @@ namespace PELTELOR.ElreVia.DeviceObject
                 if (connector != null)
                     update.Key.EndUpdateParameters(device, connector);
             }
+        }
+
+        /// <summary>Before the device is taken for the update; a handler's cancel reason is thrown.</summary>
+        internal static void RaiseDeviceUpdating(int nProjectHandle, Guid objectGuid, IDeviceIdentification identificationNew)
+        {
+            DeviceManager manager = SystemInstances.Get(typeof(IDeviceManager).FullName) as DeviceManager;
+            DeviceCancelEventArgs e = new DeviceCancelEventArgs(nProjectHandle, objectGuid, identificationNew);
+            if (manager != null && manager.DeviceUpdating != null)
+                manager.DeviceUpdating(manager, e);
+            if (e.CancelReason != null)
+                throw e.CancelReason;
         }
 
         /// <summary>After the updated device was stored.</summary>

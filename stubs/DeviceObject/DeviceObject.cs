@@ -15,10 +15,16 @@ using PELTELOR.ElreVia.Core.Objects;
 namespace PELTELOR.ElreVia.DeviceObject
 {
     [TypeGuid("{7e6b5428-8cb7-4e4e-a0b1-3261c4e6d874}")]
-    public class DeviceObject : GenericObject2, IDeviceObject12, IObject2, IOrderedSubObjects2
+    public partial class DeviceObject : GenericObject2, IDeviceObject12, IObject2, IOrderedSubObjects2
     {
         /// <summary>The namespace of the device names: devices under one parent have different names.</summary>
         private static readonly Guid NAMESPACE = new Guid("{d3757f30-8011-4e06-997f-79ca1a7febe9}");
+
+        /// <summary>The stand-in updates a device in one step: it is never seen in the middle of an update.</summary>
+        public bool IsInUpdate
+        {
+            get { return false; }
+        }
 
         [DefaultSerialization("Type")]
         private int _nType;
@@ -280,7 +286,7 @@ namespace PELTELOR.ElreVia.DeviceObject
 
         public IConnectorCollection Connectors
         {
-            get { return _connectors ?? (_connectors = new DeviceConnectorCollection(DeviceNode, this)); }
+            get { return _connectors ?? (_connectors = AddAddedConnectors(new DeviceConnectorCollection(DeviceNode, this))); }
         }
 
         public IDeviceAttributesCollection Attributes

@@ -120,6 +120,11 @@ namespace PELTELOR.ElreVia.DeviceObject
             return parameter;
         }
 
+        public IParameter AddParameter(long lParameterId, string stName, AccessRight onlineAccess, AccessRight offlineAccess, ChannelType channelType, string stType)
+        {
+            return AddParameter(lParameterId, StringTable.CreateStringRef("", "", stName), null, onlineAccess, offlineAccess, channelType, stType, null);
+        }
+
         /// <summary>Removes the parameter with its values and mappings.</summary>
         public void RemoveParameter(long lParameterId)
         {
@@ -163,12 +168,37 @@ namespace PELTELOR.ElreVia.DeviceObject
             Description = description.Default;
         }
 
+        /// <summary>Renames the section (in memory).</summary>
+        public void SetName(IStringRef name)
+        {
+            Name = name.Default;
+        }
+
+        private readonly List<IParameterSection2> _subSections = new List<IParameterSection2>();
+
+        /// <summary>The sections added inside this one (kept in memory).</summary>
+        public IParameterSection2[] SubSections
+        {
+            get { return _subSections.ToArray(); }
+        }
+
+        public IParameterSection2 AddSubSection(IStringRef name, IStringRef description, int nIndex)
+        {
+            DeviceParameterSection section = new DeviceParameterSection(name.Default, this);
+            section.Description = description != null ? description.Default ?? "" : "";
+            if (nIndex < 0 || nIndex > _subSections.Count)
+                _subSections.Add(section);
+            else
+                _subSections.Insert(nIndex, section);
+            return section;
+        }
+
         public IParameterSection Section { get; private set; }
     }
 
     /// <summary>A parameter of a simple type (std:BOOL, std:DINT, std:STRING, ...): its value is an IEC
     /// literal, the description's default until one is set.</summary>
-    public class DeviceParameter : IParameter10, IDataElement5
+    public class DeviceParameter : IParameter13, IDataElement5
     {
         private static readonly IDataElement[] NO_ELEMENTS = new IDataElement[0];
 
@@ -214,7 +244,36 @@ namespace PELTELOR.ElreVia.DeviceObject
 
         public string VisibleName
         {
-            get { return DeviceObject.ChildText(_element, "Name"); }
+            get { return _owner.GetValue(_stKey + "/name") ?? DeviceObject.ChildText(_element, "Name"); }
+        }
+
+        public void SetName(IStringRef name)
+        {
+            _owner.SetValue(_stKey + "/name", name.Default);
+        }
+
+        /// <summary>Moves the parameter (in memory).</summary>
+        public void MoveToSection(IParameterSection section)
+        {
+            Section = section;
+        }
+
+        private readonly CustomItemList _customItems = new CustomItemList();
+
+        public ICustomItemList CustomItems
+        {
+            get { return _customItems; }
+        }
+
+        public string DriverSpecific
+        {
+            get { return _owner.GetValue(_stKey + "/driver") ?? ""; }
+            set { _owner.SetValue(_stKey + "/driver", value ?? ""); }
+        }
+
+        public void SetDownload(bool bDownload)
+        {
+            _owner.SetValue(_stKey + "/download", bDownload ? "true" : "false");
         }
 
         public string Description
@@ -246,9 +305,20 @@ namespace PELTELOR.ElreVia.DeviceObject
             return 0;
         }
 
+        private static readonly System.Text.RegularExpressions.Regex ARRAY_TYPE = new System.Text.RegularExpressions.Regex(@"^ARRAY\s*\[\s*(-?\d+)\s*\.\.\s*(-?\d+)\s*\]\s*OF\s+(?:\w+:)?(\w+)$", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+
+        /// <summary>Of an ARRAY[a..b] OF a simple type: its elements' bits.</summary>
         public long GetBitSize()
         {
-            switch (BaseType)
+            System.Text.RegularExpressions.Match array = ARRAY_TYPE.Match(BaseType);
+            if (array.Success)
+                return (long.Parse(array.Groups[2].Value) - long.Parse(array.Groups[1].Value) + 1) * SimpleBitSize(array.Groups[3].Value.ToUpperInvariant());
+            return SimpleBitSize(BaseType);
+        }
+
+        private static long SimpleBitSize(string stBaseType)
+        {
+            switch (stBaseType)
             {
                 case "BOOL": case "BIT": return 1;
                 case "BYTE": case "SINT": case "USINT": return 8;
@@ -266,9 +336,10 @@ namespace PELTELOR.ElreVia.DeviceObject
             set { _owner.SetValue(_stKey + "/comment", value); }
         }
 
+        /// <summary>A parameter of a structure or bit field type of the description has its components as elements.</summary>
         public bool HasSubElements
         {
-            get { return false; }
+            get { return SubElements.Count > 0; }
         }
 
         public bool IsRangeType
@@ -318,7 +389,13 @@ namespace PELTELOR.ElreVia.DeviceObject
 
         public IDataElement this[string stIdentifier]
         {
-            get { throw new KeyNotFoundException(stIdentifier); }
+            get
+            {
+                IDataElement element = SubElements[stIdentifier];
+                if (element == null)
+                    throw new KeyNotFoundException(stIdentifier);
+                return element;
+            }
         }
 
         /// <summary>The element can't be watched (CanWatch false): no watch.</summary>
@@ -327,9 +404,38 @@ namespace PELTELOR.ElreVia.DeviceObject
             return null;
         }
 
+        private IDataElement[] _subElements;
+
+        /// <summary>The components of a structure or bit field type of the description (Types), each with its
+        /// default from the parameter's Default (Element name=...); its value is kept with the device.</summary>
         public IDataElementCollection SubElements
         {
-            get { return new DeviceDataElementCollection(NO_ELEMENTS); }
+            get
+            {
+                if (_subElements == null)
+                {
+                    XmlElement type = DescriptionTypes.Find(_element.OwnerDocument, GetTypeString());
+                    if (type == null)
+                        _subElements = NO_ELEMENTS;
+                    else
+                    {
+                        List<IDataElement> elements = new List<IDataElement>();
+                        XmlElement defaultNode = DeviceObject.Child(_element, "Default");
+                        long lOffset = 0;
+                        foreach (XmlNode node in type.ChildNodes)
+                        {
+                            XmlElement component = node as XmlElement;
+                            if (component == null || component.LocalName != "Component")
+                                continue;
+                            string stId = component.GetAttribute("identifier");
+                            elements.Add(new AddedElement(_owner, _stKey + "." + stId, stId, component.GetAttribute("type"), lOffset, DescriptionTypes.DefaultOf(defaultNode, stId)));
+                            lOffset += type.LocalName == "BitfieldType" ? 1 : 0;
+                        }
+                        _subElements = elements.ToArray();
+                    }
+                }
+                return new DeviceDataElementCollection(_subElements);
+            }
         }
 
         public string DefaultValue
@@ -373,6 +479,12 @@ namespace PELTELOR.ElreVia.DeviceObject
             get { return GetTypeString(); }
         }
 
+        /// <summary>No parameter of the stand-in's device descriptions is a trace system record.</summary>
+        public bool TraceSystemRecord
+        {
+            get { return false; }
+        }
+
         public string GetTypeString()
         {
             return _element.GetAttribute("type");
@@ -392,7 +504,7 @@ namespace PELTELOR.ElreVia.DeviceObject
 
         public bool Download
         {
-            get { return Attribute("download").ToLowerInvariant() == "true"; }
+            get { return (_owner.GetValue(_stKey + "/download") ?? Attribute("download")).ToLowerInvariant() == "true"; }
         }
 
         public ChannelType ChannelType
@@ -432,6 +544,11 @@ namespace PELTELOR.ElreVia.DeviceObject
         public bool Contains(string stIdentifier)
         {
             return Array.Exists(_elements, e => e.Identifier == stIdentifier);
+        }
+
+        public IDataElement this[string stIdentifier]
+        {
+            get { return Array.Find(_elements, e => e.Identifier == stIdentifier); }
         }
 
         public IEnumerator GetEnumerator()

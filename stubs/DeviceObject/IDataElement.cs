@@ -34,6 +34,9 @@ namespace PELTELOR.ElreVia.DeviceObject
 
         /// <summary>The I/O mapping of the element.</summary>
         IIoMapping IoMapping { get; }
+
+        /// <summary>The custom items of the element's description.</summary>
+        ICustomItemList CustomItems { get; }
     }
 
     public interface IDataElement2 : IDataElement
@@ -56,6 +59,9 @@ namespace PELTELOR.ElreVia.DeviceObject
 
         /// <summary>Replaces the description of the element.</summary>
         void SetDescription(IStringRef description);
+
+        /// <summary>Replaces the visible name of the element.</summary>
+        void SetName(IStringRef name);
     }
 
     public interface IDataElement5 : IDataElement4
@@ -78,6 +84,9 @@ namespace PELTELOR.ElreVia.DeviceObject
         int Count { get; }
         IDataElement this[int nIndex] { get; }
         bool Contains(string stIdentifier);
+
+        /// <summary>The element of the identifier, null for none.</summary>
+        IDataElement this[string stIdentifier] { get; }
     }
 
     public interface IEnumerationValue

@@ -38,6 +38,9 @@ namespace PELTELOR.ElreVia.DeviceObject
         /// <summary>The runtime info of the modules of a device or connector.</summary>
         IModuleRuntimeInfo[] GetDeviceInfo(int nProjectHandle, Guid objectGuid);
 
+        /// <summary>The status of the module of the connector; false where the controller doesn't know it.</summary>
+        bool GetModuleStatus(int nProjectHandle, Guid objectGuid, int nConnectorId, ref ModuleStatus status);
+
         event ModuleStatusChangedEventHandler ModuleStatusChanged;
     }
 }

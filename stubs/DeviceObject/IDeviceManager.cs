@@ -6,10 +6,19 @@ namespace PELTELOR.ElreVia.DeviceObject
     {
         event DeviceEventHandler DeviceUpdated;
 
+        /// <summary>Before a device is updated to another description.</summary>
+        event DeviceCancelEventHandler DeviceUpdating;
+
         /// <summary>A buffer of the primary project's devices that the predicate picks.</summary>
         IDeviceManagerBuffer CreateDeviceBuffer(System.Predicate<IDeviceManagerInfo> predicate);
 
         /// <summary>The info of the project's object.</summary>
         IDeviceManagerInfo CreateInfo(int nProjectHandle, System.Guid objectGuid);
+
+        /// <summary>The info of a device object (of its meta object's project and guid).</summary>
+        IDeviceManagerInfo CreateInfo(IDeviceObject device);
+
+        /// <summary>The devices plugged into the parent connector (its device's child objects that are devices).</summary>
+        System.Collections.Generic.IEnumerable<IDeviceManagerInfo> GetChildDevices(IConnector connector);
     }
 }

@@ -12,6 +12,16 @@ namespace PELTELOR.ElreVia.DeviceObject
 
         /// <summary>The object (read), null where it doesn't exist.</summary>
         IObject Object { get; }
+
+        /// <summary>The device's connectors of the module type and role (none where the object is no device).</summary>
+        System.Collections.Generic.IList<IConnector> FindConnectors(int nModuleType, ConnectorRole role);
+
+        /// <summary>The device's connectors of the module type, of any role where role is null.</summary>
+        System.Collections.Generic.IList<IConnector> FindConnectors(int nModuleType, ConnectorRole? role);
+
+        int ProjectHandle { get; }
+
+        Guid ObjectGuid { get; }
     }
 
     public interface IDeviceManagerBuffer

@@ -75,7 +75,11 @@ namespace PELTELOR.ElreVia.DeviceObject
         /// <summary>The localized strings of the device's description, null where it has none.</summary>
         IStringTable2 StringTable { get; }
     }
-    public interface IDeviceObject7 : IDeviceObject6 { }
+    public interface IDeviceObject7 : IDeviceObject6
+    {
+        /// <summary>The device is being updated to another version (the data sources, part 005, wait for it).</summary>
+        bool IsInUpdate { get; }
+    }
 
     public interface IDeviceObject8 : IDeviceObject7
     {
@@ -87,7 +91,11 @@ namespace PELTELOR.ElreVia.DeviceObject
 
     public interface IDeviceObject10 : IDeviceObject9 { }
 
-    public interface IDeviceObject11 : IDeviceObject10 { }
+    public interface IDeviceObject11 : IDeviceObject10
+    {
+        /// <summary>The I/O channels of the device's bit-sized parameters are made as single bits.</summary>
+        bool CreateBitChannels { get; set; }
+    }
 
     public interface IDeviceObject12 : IDeviceObject11
     {

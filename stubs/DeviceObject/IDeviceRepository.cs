@@ -160,11 +160,21 @@ namespace PELTELOR.ElreVia.DeviceObject
 
     public interface IConnector4 : IConnector3 { }
     public interface IConnector5 : IConnector4 { }
-    public interface IConnector6 : IConnector5 { }
+    public interface IConnector6 : IConnector5
+    {
+        /// <summary>The connector's I/O channels are always updated, even where no variable is mapped.</summary>
+        bool AlwaysMapping { get; set; }
+    }
+
+    public interface IConnector8 : IConnector7 { }
+    public interface IConnector9 : IConnector8 { }
 
     public interface IConnector7 : IConnector6
     {
         /// <summary>Further interfaces by which devices may be attached (besides Interface).</summary>
         IList<string> AdditionalInterfaces { get; }
+
+        /// <summary>Walks the modules below the connector (the devices plugged into it, their connectors, ...).</summary>
+        IIoModuleIterator CreateModuleIterator();
     }
 }

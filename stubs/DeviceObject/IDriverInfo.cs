@@ -6,6 +6,8 @@ namespace PELTELOR.ElreVia.DeviceObject
 {
     public interface IDriverInfo
     {
+        /// <summary>The libraries that the driver requires.</summary>
+        IRequiredLibsList RequiredLibs { get; }
     }
 
     public interface IDriverInfo2 : IDriverInfo

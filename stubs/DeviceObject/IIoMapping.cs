@@ -13,10 +13,16 @@ namespace PELTELOR.ElreVia.DeviceObject
 
     public interface IVariableMapping
     {
-        string Variable { get; }
+        string Variable { get; set; }
 
         /// <summary>The variable is created for the mapping (else an existing one is mapped).</summary>
-        bool CreateVariable { get; }
+        bool CreateVariable { get; set; }
+    }
+
+    public interface IVariableMapping2 : IVariableMapping
+    {
+        /// <summary>The variable that the mapping shows where none is mapped.</summary>
+        string DefaultVariable { get; set; }
     }
 
     public interface IVariableMappingCollection : System.Collections.IEnumerable
@@ -26,5 +32,8 @@ namespace PELTELOR.ElreVia.DeviceObject
         IVariableMapping this[int nIndex] { get; }
 
         IVariableMapping AddMapping(string stVariable, bool bCreateVariable);
+
+        /// <summary>The mapping of the id (the stand-in's mappings have their place in the list as id), null for none.</summary>
+        IVariableMapping GetById(long lId);
     }
 }

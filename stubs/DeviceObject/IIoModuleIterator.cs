@@ -24,6 +24,9 @@ namespace PELTELOR.ElreVia.DeviceObject
         bool IsConnector { get; }
 
         IIoModuleEditorHelper CreateEditorHelper();
+
+        /// <summary>The module is an explicit connector (one that the device tree shows as an object of its own).</summary>
+        bool IsExplicitConnector { get; }
     }
 
     public interface IIoModule : IIoModuleReference
@@ -44,9 +47,13 @@ namespace PELTELOR.ElreVia.DeviceObject
         bool MoveToParent();
     }
 
+    public interface IIoModuleIterator2 : IIoModuleIterator
+    {
+    }
+
     /// <summary>The module tree below a device, built as it is walked: a device's children are its
     /// connectors that host devices, a connector's children the devices in its adapters.</summary>
-    public class DeviceModuleIterator : IIoModuleIterator
+    public class DeviceModuleIterator : IIoModuleIterator2
     {
         private class Module : IIoModule, IIoModuleEditorHelper
         {
@@ -58,6 +65,11 @@ namespace PELTELOR.ElreVia.DeviceObject
             public bool IsConnector
             {
                 get { return Connector != null; }
+            }
+
+            public bool IsExplicitConnector
+            {
+                get { return Connector is DeviceConnector && ((DeviceConnector)Connector).IsExplicit; }
             }
 
             public IIoModuleEditorHelper CreateEditorHelper()
@@ -116,6 +128,12 @@ namespace PELTELOR.ElreVia.DeviceObject
         public DeviceModuleIterator(IDeviceObject device)
         {
             _current = new Module { Device = device };
+        }
+
+        /// <summary>An iterator that starts at a connector of the device (its children are the devices plugged into it).</summary>
+        public DeviceModuleIterator(IDeviceObject device, IConnector connector)
+        {
+            _current = new Module { Device = device, Connector = connector };
         }
 
         public IIoModule Current

@@ -11,5 +11,8 @@ namespace PELTELOR.ElreVia.DeviceObject
 
         /// <summary>The meta object of the device that the provider belongs to.</summary>
         IMetaObject GetMetaObject();
+
+        /// <summary>The module type and instance under which the device addresses the provider's parameters.</summary>
+        void GetModuleAddress(out uint uiModuleType, out uint uiInstance);
     }
 }

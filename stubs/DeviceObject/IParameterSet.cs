@@ -18,6 +18,9 @@ namespace PELTELOR.ElreVia.DeviceObject
 
         /// <summary>Removes the parameter of the id (with its values and mappings), nothing where the set has none.</summary>
         void RemoveParameter(long lParameterId);
+
+        /// <summary>A new top-level parameter of the id, name and type ("std:UINT", "std:ARRAY[0..9] OF WORD"); one of the id is replaced.</summary>
+        IParameter AddParameter(long lParameterId, string stName, AccessRight onlineAccess, AccessRight offlineAccess, ChannelType channelType, string stType);
     }
 
     /// <summary>A named group of parameters, possibly inside another section.</summary>
@@ -47,6 +50,9 @@ namespace PELTELOR.ElreVia.DeviceObject
 
         /// <summary>The section of the parameter, null for none.</summary>
         IParameterSection Section { get; }
+
+        /// <summary>The custom items of the parameter (kept in memory).</summary>
+        ICustomItemList CustomItems { get; }
     }
 
     public interface IParameter2 : IParameter
@@ -55,7 +61,11 @@ namespace PELTELOR.ElreVia.DeviceObject
     }
 
     public interface IParameter3 : IParameter2 { }
-    public interface IParameter4 : IParameter3 { }
+    public interface IParameter4 : IParameter3
+    {
+        /// <summary>Whether the parameter is downloaded with the I/O configuration (Download).</summary>
+        void SetDownload(bool bDownload);
+    }
     public interface IParameter5 : IParameter4 { }
 
     public interface IParameter6 : IParameter5
@@ -72,5 +82,26 @@ namespace PELTELOR.ElreVia.DeviceObject
     {
         /// <summary>The parameter type named in the device description.</summary>
         string ParamType { get; }
+
+        /// <summary>Replaces the visible name.</summary>
+        void SetName(IStringRef name);
+
+        void SetDescription(IStringRef description);
+
+        /// <summary>Puts the parameter into the section (null: top).</summary>
+        void MoveToSection(IParameterSection section);
+    }
+
+    public interface IParameter11 : IParameter10 { }
+    public interface IParameter12 : IParameter11
+    {
+        /// <summary>The parameter is a system record that a trace records (the trace editor, part 143, asks).</summary>
+        bool TraceSystemRecord { get; }
+    }
+
+    public interface IParameter13 : IParameter12
+    {
+        /// <summary>A value that the device's driver reads with the parameter (an IEC literal, empty for none).</summary>
+        string DriverSpecific { get; set; }
     }
 }

@@ -16,11 +16,21 @@ namespace PELTELOR.ElreVia.DeviceObject
         IParameterSection AddParameterSection(IStringRef name, IStringRef description, int nIndex);
     }
 
-    public interface IParameterSection2 : IParameterSection { }
+    public interface IParameterSection2 : IParameterSection
+    {
+        /// <summary>The sections inside this one.</summary>
+        IParameterSection2[] SubSections { get; }
+
+        /// <summary>A new section inside this one (nIndex -1: at the end).</summary>
+        IParameterSection2 AddSubSection(IStringRef name, IStringRef description, int nIndex);
+    }
 
     public interface IParameterSection3 : IParameterSection2
     {
         void SetDescription(IStringRef description);
+
+        /// <summary>Renames the section.</summary>
+        void SetName(IStringRef name);
     }
 
     /// <summary>A string of a string table (namespace, identifier) with the text used where the table has none.</summary>

@@ -96,6 +96,15 @@ namespace PELTELOR.ElreVia.EdsFiles
                 Modules.Add(GetProductNameOfModule(i));
         }
 
+        /// <summary>The EDS file of the path.</summary>
+        public CanEdsFile(string stFilePath)
+            : this(new MemoryStream(File.ReadAllBytes(stFilePath)), stFilePath)
+        {
+        }
+
+        /// <summary>The object's ObjectType entry (iSubIndex -1: the object itself), -1 where it has none.</summary>
+        public int GetObjectType(int iIndex, int iSubIndex) { return (int)ParseOr(ReadObject(iIndex, iSubIndex, "ObjectType"), -1); }
+
         private string Read(string stSection, string stKey)
         {
             IniSection section = _ini.ReadSection(stSection);
@@ -444,6 +453,141 @@ namespace PELTELOR.ElreVia.EdsFiles
             for (int i = 1; i <= iCount; i++)
                 list.Add((ushort)ParseOrPlain(Read("ConnectedModules", i.ToString()), 0));
             return list;
+        }
+
+        // The members read through the ICanEdsFile interfaces of part 032 (its DefaultCanEdsFile forwards them here)
+        public int nSupportedObjects
+        {
+            get
+            {
+                int iCount = 0;
+                foreach (string stList in new string[] { "MandatoryObjects", "OptionalObjects", "ManufacturerObjects" })
+                    iCount += (int)ParseOrPlain(Read(stList, "SupportedObjects"), 0);
+                return iCount;
+            }
+        }
+
+        public string GetAccessTypeString(int iIndex, int iSubIndex) { return ReadObject(iIndex, iSubIndex, "AccessType") ?? string.Empty; }
+
+        public eDatatype_ASN1 GetDataType(int iIndex, int iSubIndex) { return (eDatatype_ASN1)GetDataTypeIndex(iIndex, iSubIndex); }
+
+        public int GetHighLimit(int iIndex, int iSubIndex) { return (int)ParseOr(ReadObject(iIndex, iSubIndex, "HighLimit"), 0); }
+
+        public int GetLowLimit(int iIndex, int iSubIndex) { return (int)ParseOr(ReadObject(iIndex, iSubIndex, "LowLimit"), 0); }
+
+        public uint GetNrOfRXPDO() { return (uint)ParseOrPlain(Read("DeviceInfo", "NrOfRXPDO"), 0); }
+
+        public uint GetNrOfTXPDO() { return (uint)ParseOrPlain(Read("DeviceInfo", "NrOfTXPDO"), 0); }
+
+        public uint GetObjectIndexInRange(int iFrom, int iTo, int iPosition) { return GetObjectIndexInRange((uint)iFrom, (uint)iTo, iPosition); }
+
+        public string GetParameterName(int iIndex, int iSubIndex) { return GetObjectName(iIndex, iSubIndex); }
+
+        public bool GetPDOMapping(int iIndex, int iSubIndex) { return ParseOrPlain(ReadObject(iIndex, iSubIndex, "PDOMapping"), 0) != 0; }
+
+        public string DCFGetNodeName() { return Read("DeviceComissioning", "NodeName") ?? string.Empty; }
+
+        public int GetNrOfFixedObjects(int iModule) { return GetNrOfFixedObjects((ushort)iModule); }
+
+        public int GetFixedObjectModule(int iModule, int iEntry) { return GetFixedObjectModule((ushort)iModule, iEntry); }
+
+        /// <summary>The number of extended objects of a module ([MxSubExtends]).</summary>
+        public int GetNrOfSupportedObjects(int iModule) { return (int)ParseOrPlain(Read("M" + iModule + "SubExtends", "NrOfEntries"), 0); }
+
+        public int GetObjectIndexModule(int iModule, int iEntry) { return (int)ParseOrPlain(Read("M" + iModule + "SubExtends", iEntry.ToString()), 0); }
+
+        /// <summary>How many sub-indexes one module adds to an extended object ([MxSubExtyyyy] Count); bDataInBit where the count is in bits (BitSize entry).</summary>
+        public int GetObjectModuleCount(int iModule, int iIndex, out bool bDataInBit)
+        {
+            string stSection = "M" + iModule + "SubExt" + iIndex.ToString("X4");
+            string stBits = Read(stSection, "BitSize");
+            bDataInBit = stBits != null;
+            return (int)ParseOrPlain(stBits ?? Read(stSection, "Count"), 0);
+        }
+
+        /// <summary>The module whose [MxModuleInfo] ProductNumber is the ident number read from the device; -1 if none.</summary>
+        public int GetModuleIdByIdentNr(ushort uiIdentNumber)
+        {
+            for (int i = 1; i <= GetNrOfSupportedModules(); i++)
+                if (ParseOrPlain(Read("M" + i + "ModuleInfo", "ProductNumber"), -1) == uiIdentNumber)
+                    return i;
+            return -1;
+        }
+
+        /// <summary>The access of the server SDO channels (0x1200...0x127F, sub-index 1), as the numbers of the CANopen access type.</summary>
+        public List<PELTELOR.ElreVia.CanEds.AccessType> GetSDOServerChannelAccessRights()
+        {
+            List<PELTELOR.ElreVia.CanEds.AccessType> list = new List<PELTELOR.ElreVia.CanEds.AccessType>();
+            for (int iIndex = 0x1200; iIndex <= 0x127F; iIndex++)
+                if (HasObject(iIndex, -1))
+                    list.Add((PELTELOR.ElreVia.CanEds.AccessType)(int)GetAccessType(iIndex, 1));
+            return list;
+        }
+
+        private static string ModuleObjectSection(int iIndex, int iSubIndex, int iModule, bool bSubExtends)
+        {
+            if (iModule < 0)
+                return ObjectSection(iIndex, iSubIndex);
+            string st = "M" + iModule + (bSubExtends ? "SubExt" : "Fixed") + iIndex.ToString("X4");
+            return iSubIndex < 0 ? st : st + "sub" + iSubIndex.ToString("X");
+        }
+
+        private string ReadModuleObject(int iIndex, int iSubIndex, int iModule, bool bSubExtends, string stKey)
+        {
+            return Read(ModuleObjectSection(iIndex, iSubIndex, iModule, bSubExtends), stKey);
+        }
+
+        public bool HasObject(int iIndex, int iSubIndex, int iModule, bool bSubExtends)
+        {
+            return _ini.ReadSection(ModuleObjectSection(iIndex, iSubIndex, iModule, bSubExtends)) != null;
+        }
+
+        public string GetObjectName(int iIndex, int iSubIndex, int iModule, bool bSubExtends) { return ReadModuleObject(iIndex, iSubIndex, iModule, bSubExtends, "ParameterName") ?? string.Empty; }
+
+        public string GetParameterName(int iIndex, int iSubIndex, int iModule, bool bSubExtends) { return GetObjectName(iIndex, iSubIndex, iModule, bSubExtends); }
+
+        public int GetDataTypeIndex(int iIndex, int iSubIndex, int iModule, bool bSubExtends) { return (int)ParseOr(ReadModuleObject(iIndex, iSubIndex, iModule, bSubExtends, "DataType"), 0); }
+
+        public string GetDefaultValue(int iIndex, int iSubIndex, int iModule, bool bSubExtends) { return ReadModuleObject(iIndex, iSubIndex, iModule, bSubExtends, "DefaultValue") ?? string.Empty; }
+
+        public string GetValue(int iIndex, int iSubIndex, int iModule, bool bSubExtends)
+        {
+            return ReadModuleObject(iIndex, iSubIndex, iModule, bSubExtends, "ParameterValue") ?? GetDefaultValue(iIndex, iSubIndex, iModule, bSubExtends);
+        }
+
+        public bool GetPDOMapping(int iIndex, int iSubIndex, int iModule, bool bSubExtends) { return ParseOrPlain(ReadModuleObject(iIndex, iSubIndex, iModule, bSubExtends, "PDOMapping"), 0) != 0; }
+
+        public string GetHighLimitString(int iIndex, int iSubIndex, int iModule, bool bSubExtends) { return ReadModuleObject(iIndex, iSubIndex, iModule, bSubExtends, "HighLimit") ?? string.Empty; }
+
+        public string GetLowLimitString(int iIndex, int iSubIndex, int iModule, bool bSubExtends) { return ReadModuleObject(iIndex, iSubIndex, iModule, bSubExtends, "LowLimit") ?? string.Empty; }
+
+        public AccessType GetAccessType(int iIndex, int iSubIndex, int iModule, bool bSubExtends)
+        {
+            if (iModule < 0)
+                return GetAccessType(iIndex, iSubIndex);
+            switch ((ReadModuleObject(iIndex, iSubIndex, iModule, bSubExtends, "AccessType") ?? string.Empty).Trim().ToLowerInvariant())
+            {
+                case "ro": return AccessType.ReadOnly;
+                case "const": return AccessType.Const;
+                case "wo": return AccessType.Write;
+                case "rw":
+                case "rwr":
+                case "rww": return AccessType.ReadAndWrite;
+                default: return AccessType.None;
+            }
+        }
+
+        public int GetSubNumber(int iIndex, int iModule, bool bSubNumberEntry)
+        {
+            if (iModule < 0)
+                return GetSubNumber(iIndex, bSubNumberEntry);
+            string st = ReadModuleObject(iIndex, -1, iModule, false, "SubNumber");
+            if (bSubNumberEntry && st != null)
+                return (int)ParseOr(st, 0);
+            int iHighest = -1;
+            for (int i = 0; i <= 0xFE; i++)
+                if (HasObject(iIndex, i, iModule, false)) iHighest = i;
+            return iHighest + 1;
         }
     }
 }

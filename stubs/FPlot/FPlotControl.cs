@@ -156,8 +156,12 @@ namespace PELTELOR.ElreVia.FPlot
             return -1;
         }
 
+        /// <summary>Has the scaler set the axes' ranges; within BeginUpdate/EndUpdate the axes are
+        /// laid out (and scaled) anew by EndUpdate.</summary>
         public void ScaleAxes()
         {
+            if (_nUpdating > 0)
+                return;
             if (_scaler != null)
                 _scaler.SetAxisRanges(_axes, _diagrams);
             Invalidate();

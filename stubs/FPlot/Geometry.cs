@@ -31,9 +31,11 @@ namespace PELTELOR.ElreVia.FPlot
 
         public double Max { get; private set; }
 
+        /// <summary>Max - Min; 0 for the empty interval (Identity), as the trace editor tests an
+        /// empty time range by a length of 0.</summary>
         public double Length
         {
-            get { return Max - Min; }
+            get { return IsIdentity() ? 0.0 : Max - Min; }
         }
 
         /// <summary>The empty interval, the identity of Union.</summary>

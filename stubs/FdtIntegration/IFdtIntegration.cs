@@ -17,6 +17,8 @@ namespace PELTELOR.ElreVia.FdtIntegration
 
     public interface IFdtIntegration2 : IFdtIntegration
     {
+        /// <summary>Runs a standard command on the DTM of the device object; its answer as XML.</summary>
+        string ExecuteStandardDtmCommand(int nProjectHandle, System.Guid objectGuid, StandardDtmCommands command, string stParameter);
     }
 
     public interface IFdtIntegration3 : IFdtIntegration2

@@ -1,4 +1,4 @@
-// Part of the stand-in for the platform: the INI file reader of the platform (sections of
+// Part of the stand-in for the platform: the INI file reader and writer of the platform (sections of
 // "key=value" entries; ';' starts a comment line; section names and keys ignore case).
 using System;
 using System.Collections.Generic;
@@ -118,6 +118,46 @@ namespace PELTELOR.ElreVia.IniFiles
         public void AddSection(IniSection section)
         {
             _sections.Add(section);
+        }
+
+        /// <summary>Adds an empty section of the name (an EDS writer's way), or nothing where it exists.</summary>
+        public void AddSection(string stName)
+        {
+            if (ReadSection(stName) == null)
+                _sections.Add(new IniSection(stName));
+        }
+
+        /// <summary>Adds the entry to the section of the name (made where missing).</summary>
+        public void AddEntry(string stSection, string stKey, string stValue)
+        {
+            AddSection(stSection);
+            ReadSection(stSection).Add(new IniSectionEntry(stKey, stValue ?? string.Empty));
+        }
+
+        /// <summary>The platform's normalising of names on writing; the stand-in writes names as given either way.</summary>
+        public bool Normalize { get; set; }
+
+        /// <summary>The file that Write() writes to.</summary>
+        public string FileName { get; private set; }
+
+        public void WriteFileName(string stFile)
+        {
+            FileName = stFile;
+        }
+
+        /// <summary>Writes the sections in their order, each as "[name]" and its "key=value" lines.</summary>
+        public void Write(string stFile)
+        {
+            using (StreamWriter writer = new StreamWriter(stFile ?? FileName))
+            {
+                foreach (IniSection section in _sections)
+                {
+                    writer.Write("[" + section.Name + "]\r\n");
+                    for (int i = 1; i <= section.GetCount(); i++)
+                        writer.Write(section.GetSectionEntry(i).Key + "=" + section.GetSectionEntry(i).GetValue() + "\r\n");
+                    writer.Write("\r\n");
+                }
+            }
         }
 
         /// <summary>The section of the name, null for none.</summary>

@@ -13,6 +13,8 @@ namespace PELTELOR.ElreVia.LibManObject
     public interface ILibManObject : IEnumerable, IObject
     {
         ILibManItem this[int nIndex] { get; }
+        /// <summary>The number of direct items.</summary>
+        int Count { get; }
         int Add(ILibManItem item);
         void RemoveAt(int nIndex);
         ILibManItem CreateManagedLibManItem(IManagedLibrary managedLibrary);

@@ -21,6 +21,10 @@ namespace PELTELOR.ElreVia.PInvoke
 
     public static class User32
     {
+        public const uint WM_NCHITTEST = WindowsMessages.WM_NCHITTEST;
+
+        public const int HTVSCROLL = (int)WindowsConstants.HTVSCROLL;
+
         /// <summary>Frees an icon handle of the shell (none is made here: SHGetFileInfo finds no icon).</summary>
         public static bool DestroyIcon(System.IntPtr hIcon)
         {

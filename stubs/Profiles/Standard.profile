@@ -47,6 +47,7 @@ PELTELOR.ElreVia.PropertyObject
 PELTELOR.ElreVia.TextEditorBase
 PELTELOR.ElreVia.VarDeclObject
 PELTELOR.ElreVia.OnlineManager
+PELTELOR.ElreVia.Trace
 PELTELOR.ElreVia.DUTObject
 PELTELOR.ElreVia.ExternalFileObject
 PELTELOR.ElreVia.ResourceObject
@@ -58,6 +59,11 @@ PELTELOR.ElreVia.DeviceCommunicationEditor
 PELTELOR.ElreVia.DeviceEditorModbusTCPSlave
 PELTELOR.ElreVia.DeviceEditorModbusSerialSlave
 PELTELOR.ElreVia.DeviceEditorNetX
+PELTELOR.ElreVia.DeviceEditorCANbus
+PELTELOR.ElreVia.DeviceEditorCANbusDevice
+PELTELOR.ElreVia.DeviceEditorJ1939
+PELTELOR.ElreVia.DeviceEditorSoftMotion
+PELTELOR.ElreVia.DeviceEditorProfibusSlave
 PELTELOR.ElreVia.ResourceEditor
 PELTELOR.ElreVia.ScriptDriverOnline
 PELTELOR.ElreVia.FindReplace
@@ -109,8 +115,12 @@ PELTELOR.ElreVia.UnitConversionEditor
 PELTELOR.ElreVia.AlarmConfiguration
 PELTELOR.ElreVia.TextList
 PELTELOR.ElreVia.RecipeManObject
+PELTELOR.ElreVia.AlarmConfigurationObjects
+PELTELOR.ElreVia.DataSourceObject
+PELTELOR.ElreVia.DataSourceEditor
 PELTELOR.ElreVia.CAMObject
 PELTELOR.ElreVia.ToolBox
 PELTELOR.ElreVia.CAMEditor
 PELTELOR.ElreVia.PLCopenXML
 PELTELOR.ElreVia.OnlineHelp
+PELTELOR.ElreVia.VisualPaintCommands

@@ -20,7 +20,13 @@ namespace PELTELOR.ElreVia.TraceObject
         setmmAuto = Auto,
         CenteredRange = FixedRange,
         ScrollOn = FixedRange,
-        FixedOrigMinMax = Fixed
+        FixedOrigMinMax = Fixed,
+        /// <summary>Fixed bounds that are widened where the values leave them (the trace editor's
+        /// appearance dialog); FIXED and FIXEDRANGE are its names of Fixed and FixedRange.</summary>
+        EnsureRange = 3,
+        FIXED = Fixed,
+        FIXEDRANGE = FixedRange,
+        ENSURERANGE = EnsureRange
     }
 
     public interface IAxisSettings

@@ -6,6 +6,8 @@ namespace PELTELOR.ElreVia.TraceObject
 {
     public interface ITraceObject : IObject
     {
+        /// <summary>The object whose code the trace is compiled with (the trace object itself).</summary>
+        Guid ApplicationGuid { get; }
     }
 
     public interface ITraceObject2 : ITraceObject
@@ -28,7 +30,7 @@ namespace PELTELOR.ElreVia.TraceObject
         void UpdateGuids(string stName, bool bVisuOnly);
     }
 
-    public interface ITraceObject5 : ITraceObject4
+    public interface ITraceObject5 : ITraceObject4, PELTELOR.ElreVia.Core.Online.ITraceObjectFactory
     {
         ITraceTypeHelper GetTypeHelper();
     }

@@ -10,6 +10,9 @@ namespace PELTELOR.ElreVia.TraceObject
         IType Type { get; }
 
         IVariable Var { get; }
+
+        /// <summary>The expression accesses a property.</summary>
+        bool IsProperty { get; }
     }
 
     public interface ITraceTypeHelper
@@ -17,6 +20,9 @@ namespace PELTELOR.ElreVia.TraceObject
         bool IsPointerDeref(string stExp, out string stPointerExp);
 
         bool ContainsPointerDeref(string stExp);
+
+        /// <summary>The type, variable and kind of access of the expression in the application.</summary>
+        IIECExprInfo GetIECExprInfo(string stExpression, Guid gdApp);
     }
 
     public interface ITraceTypeHelper2 : ITraceTypeHelper

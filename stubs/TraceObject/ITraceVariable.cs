@@ -21,6 +21,9 @@ namespace PELTELOR.ElreVia.TraceObject
 
     public interface ITraceVariable2 : ITraceVariable, ITraceMgrVariable2
     {
+        /// <summary>Whether the variable's graph is shown (one member for both bases).</summary>
+        new bool bVisible { get; set; }
+
         /// <summary>The recorded time stamps and values.</summary>
         object[] Times { get; set; }
 

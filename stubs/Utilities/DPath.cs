@@ -56,6 +56,22 @@ namespace PELTELOR.ElreVia.Utilities
             return ToString().GetHashCode();
         }
 
+        public int NumComponents
+        {
+            get { return m_components.Count; }
+        }
+
+        public string this[int nIndex]
+        {
+            get { return m_components[nIndex]; }
+        }
+
+        /// <summary>The path without its first nStart components.</summary>
+        public static DPath SubPath(DPath path, int nStart)
+        {
+            return path.SubPath(nStart);
+        }
+
         /// <summary>The path without its first nStart components.</summary>
         public DPath SubPath(int nStart)
         {

@@ -21,6 +21,16 @@ namespace PELTELOR.ElreVia.Utilities
         }
     }
 
+    public class FPTraitsFloat : IFPTraits<float>
+    {
+        public static readonly FPTraitsFloat Inst = new FPTraitsFloat();
+
+        public double ToDouble(float value)
+        {
+            return value;
+        }
+    }
+
     /// <summary>How a number is written: the base, which exponents are shown, the exponent symbols.</summary>
     public interface IFormatTraits
     {

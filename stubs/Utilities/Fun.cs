@@ -33,6 +33,12 @@ namespace PELTELOR.ElreVia.Utilities
             return default(T);
         }
 
+        /// <summary>The items of the sequences one after the other.</summary>
+        public static IEnumerable<T> Join<T>(IEnumerable<T> first, IEnumerable<T> second, IEnumerable<T> third, IEnumerable<T> fourth, IEnumerable<T> fifth)
+        {
+            return first.Concat(second).Concat(third).Concat(fourth).Concat(fifth);
+        }
+
         /// <summary>The items of the first sequence, then those of the second.</summary>
         public static IEnumerable<T> Join<T>(IEnumerable<T> first, IEnumerable<T> second)
         {

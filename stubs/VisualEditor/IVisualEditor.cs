@@ -4,6 +4,10 @@ namespace PELTELOR.ElreVia.VisualEditor
 {
     public interface IVisualEditor
     {
+        /// <summary>The visualization object that the editor shows.</summary>
+        System.Guid ObjectGuid { get; }
+
+        int ProjectHandle { get; }
     }
 
     public interface ICompoundVisualEditor

@@ -14,10 +14,24 @@ namespace PELTELOR.ElreVia.VisualElem
     {
         string InstanceName { get; }
 
+        /// <summary>The name of the element's type (e.g. "VisuFbElemAlarmTable").</summary>
+        string TypeName { get; }
+
         bool Repaint { get; set; }
 
         /// <summary>The member of the element at a path (e.g. "m_StaticTexts.pstText"), null if it has none.</summary>
         IVisualElemMember GetVisualElemMember(string stPath);
+
+        // The parts that the data server (part 005) reads of frame elements.
+        bool IsFrame { get; }
+
+        /// <summary>The visualizations that a frame element shows, null for another element.</summary>
+        IVisualFrameInfo FrameInformation { get; }
+
+        /// <summary>The tree of type nodes behind the element's properties.</summary>
+        ITypeNodeTree DescriptionTree { get; }
+
+        void Update(VisualUpdateFlags updateFlags);
     }
 
     public interface IVisualElem8 : IVisualElem
@@ -45,7 +59,9 @@ namespace PELTELOR.ElreVia.VisualElem
     /// <summary>What an update of the elements of a list renews.</summary>
     public enum VisualUpdateFlags
     {
-        Elements
+        Elements,
+        /// <summary>The structure of the element (the data server, part 005, after reading a frame's description).</summary>
+        VisualElemStructureUpdate
     }
 
     public interface IVisualElemList2 : IVisualElemList
@@ -56,7 +72,7 @@ namespace PELTELOR.ElreVia.VisualElem
     }
 
     /// <summary>The elements of a list and of their sub-elements in one sequence.</summary>
-    public interface IFlatVisualElementList : IEnumerable
+    public interface IFlatVisualElementList : IEnumerable<IVisualElem>
     {
         void Initialize(IVisualElemList list);
     }

@@ -103,5 +103,8 @@ namespace PELTELOR.ElreVia.VisualElemRepository
     {
         string TypeName { get; }
         string InstallationLibrary { get; }
+
+        /// <summary>The element's name in the toolbox.</summary>
+        string Name { get; }
     }
 }

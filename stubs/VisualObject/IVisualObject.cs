@@ -12,6 +12,8 @@ namespace PELTELOR.ElreVia.VisualObject
 
         /// <summary>The visual elements of the visualization.</summary>
         PELTELOR.ElreVia.VisualElem.IVisualElemList VisualElemList { get; }
+
+        PELTELOR.ElreVia.Core.Objects.IMetaObject MetaObject { get; }
     }
 
     /// <summary>The visual property of a visualization's object.</summary>

@@ -123,6 +123,62 @@ namespace Program.Tests
             }
         }
 
+        [Fact]
+        public void ABreakpointIsListedKeptWithTheProjectSetAtLoginAndDisabledByTheCommand()
+        {
+            Guid pou = _f.P.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\nx : INT;\nEND_VAR\n");
+            IEditorView editor = _f.Open(pou);
+            EditorFrame.Type(editor.Panes[1], "x := x + 1;");
+            _f.Frame.CloseView(editor);
+            BreakpointDialog dialog = new BreakpointDialog();
+            dialog.Initialize(new ObjectId(_f.P.Project.Handle, _f.P.Application), null, true);
+            dialog.Show();
+            Field<Button>(dialog, "_okButton").PerformClick();
+            Assert.True(Manager.SetBreakpoint(dialog.Breakpoint));
+
+            // The view lists the breakpoints of the active application.
+            _f.P.Project.ActiveApplication = _f.P.Application;
+            using (Form form = new Form())
+            {
+                BreakpointView view = new BreakpointView();
+                form.Controls.Add(view);
+                form.Show();
+                EditorFrame.Pump();
+                Assert.Equal(1, Field<BreakpointModel>(view, "_model").Sentinel.ChildCount);
+            }
+
+            _f.P.Reopen();
+            IBP kept = Manager.GetBreakpoints(_f.P.Application).Single();
+            Assert.Equal(pou, kept.ObjectGuid);
+            Assert.False(kept.IsEnabled);
+            _f.P.Project.ActiveApplication = _f.P.Application;
+
+            // The first login downloads the application; logged in again to that code, the kept
+            // breakpoint is set on the device: the application halts there.
+            IGateway gateway = Login(_f.P, "app.logout()\napp.login(OnlineChangeOption.Try, True)\n");
+            IOnlineApplication application = SystemInstances.OnlineMgr.GetApplication(_f.P.Application);
+            try
+            {
+                Assert.True(kept.IsEnabled);
+                application.Start();
+                Assert.Equal(ApplicationState.Halted, application.ApplicationState);
+
+                editor = _f.Open(pou);
+                ((IHasOnlineMode)editor).OnlineState = new OnlineState { OnlineApplication = _f.P.Application, InstancePath = "PLC.Application.PLC_PRG" };
+                editor.Select(kept.Position, 0);
+                DisableBreakpoint disable = new DisableBreakpoint();
+                Assert.Equal(new[] { "breakpoints", "disable" }, disable.BatchCommand);
+                Assert.True(disable.Enabled);
+                disable.ExecuteBatch(new string[0]);
+                Assert.False(kept.IsEnabled);
+            }
+            finally
+            {
+                application.Logout();
+                ((OnlineManager)SystemInstances.OnlineMgr).RemoveGateway(gateway.GatewayGuid);
+            }
+        }
+
         /// <summary>The control (of the pane) that shows its object online.</summary>
         static IHasOnlineMode OnlineModeOf(Control pane)
         {

@@ -3,7 +3,7 @@ using System.Windows.Forms;
 using PELTELOR.ElreVia.DeviceObject;
 using PELTELOR.ElreVia.DeviceEditor;
 using PELTELOR.ElreVia.DeviceEditorProfibusSlave.Util;
-using PELTELOR.ElreVia.Core.IoC;
+using PELTELOR.ElreVia.DeviceEditor.Util;
 using PELTELOR.ElreVia.Core.OnlineHelp;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Objects;

@@ -3,7 +3,6 @@ using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.VisualElem;
-using PELTELOR.ElreVia.Core.UIInterfaces;
 
 namespace PELTELOR.ElreVia.VisualElem.AlarmTable
 {

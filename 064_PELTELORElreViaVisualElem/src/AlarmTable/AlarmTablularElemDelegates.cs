@@ -2,7 +2,6 @@ using System;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.VisualElemRepository;
 using System.Collections;
-using PELTELOR.ElreVia.Core.Editor;
 using PELTELOR.ElreVia.VisualElem;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Objects;

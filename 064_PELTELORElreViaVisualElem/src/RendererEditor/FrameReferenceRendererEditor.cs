@@ -9,7 +9,6 @@ using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Commands;
 using PELTELOR.ElreVia.PropertyView;
 using PELTELOR.ElreVia.Controls;
-using PELTELOR.ElreVia.Utilities.UnsafeNativeMethods;
 using PELTELOR.ElreVia.ObjectCommands;
 
 using PELTELOR.ElreVia.VisualElemRepository;

@@ -17,6 +17,7 @@ namespace PELTELOR.ElreVia.VisualElem.Trace
 	using PELTELOR.ElreVia.Core;
 	using TD.SandBar;
 	using PELTELOR.ElreVia.Core.OnlineHelp;
+	using PELTELOR.ElreVia.Core.Online;
 
 	#endregion Using Directives
 

@@ -23,6 +23,7 @@ using PELTELOR.ElreVia.VisualElem.Trace.Variable;
 using PELTELOR.ElreVia.VisualElem.Trace.Objects;
 using Controls = PELTELOR.ElreVia.Controls.Controls;
 using PELTELOR.ElreVia.VisualElem.Trace.Common;
+using PELTELOR.ElreVia.Core.Online;
 
 namespace PELTELOR.ElreVia.VisualElem.Trace
 {

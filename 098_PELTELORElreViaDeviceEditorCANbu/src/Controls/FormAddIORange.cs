@@ -299,7 +299,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbusDevice.Controls
             PDOInfo pdoInfo = new PDOInfo(this._OD);
             foreach (PDOObject pdoObject in pdoInfo.lTxPDOList.Values)
             {
-                if (pdoObject.eOwner == PDOOwner.None)
+                if (pdoObject.eOwner == ObjectOwner.EDS)
                 {
                     uiNumberInputPdo++;
                 }
@@ -307,7 +307,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbusDevice.Controls
 
             foreach (PDOObject pdoObject in pdoInfo.lRxPDOList.Values)
             {
-                if (pdoObject.eOwner == PDOOwner.None)
+                if (pdoObject.eOwner == ObjectOwner.EDS)
                 {
                     uiNumberOutputPdo++;
                 }

@@ -44,7 +44,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbusDevice.Controls
             this._btOK = new System.Windows.Forms.Button();
             this._btCancel = new System.Windows.Forms.Button();
             this.errorProvider1 = new System.Windows.Forms.ErrorProvider(this.components);
-            this._numObjectIndex = new PELTELOR.ElreVia.DeviceEditorCANbusDevice.NumericalHexControl();
+            this._numObjectIndex = new PELTELOR.ElreVia.DeviceEditorCANbusDevice.Controls.NumericalHexControl();
             this._lbODIndex = new System.Windows.Forms.Label();
             ((System.ComponentModel.ISupportInitialize)(this._numCount)).BeginInit();
             ((System.ComponentModel.ISupportInitialize)(this.errorProvider1)).BeginInit();

@@ -149,12 +149,12 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbusDevice.Controls
             // text boxes.
             foreach(PDOObject pdo in _pdoInfo.lTxPDOList.Values)
             {
-                if(pdo.eOwner == CANOpenPDOOwner.OD)
+                if(pdo.eOwner == ObjectOwner.EDS)
                     nRemainderTxBytes++;
             }
             foreach(PDOObject pdo in _pdoInfo.lRxPDOList.Values)
             {
-                if(pdo.eOwner == CANOpenPDOOwner.OD)
+                if(pdo.eOwner == ObjectOwner.EDS)
                     nRemainderRxBytes++;
             }
 

@@ -7,7 +7,6 @@ using PELTELOR.ElreVia.DeviceObject;
 using PELTELOR.ElreVia.DeviceEditorCANbusDevice.Controls;
 using PELTELOR.ElreVia.DeviceEditorCANbusDevice.ObjectDictionary;
 using PELTELOR.ElreVia.DeviceEditor;
-using PELTELOR.ElreVia.Core.Controls;
 
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Utilities;

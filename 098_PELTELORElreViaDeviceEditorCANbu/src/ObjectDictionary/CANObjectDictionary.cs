@@ -90,7 +90,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbusDevice.ObjectDictionary
         {
             // Index is set before AddObject because the list is keyed by Index at insertion. A
             // later change of Index does not re-key the entry.
-            IODSimpleObject odSimple = new OD_SimpleObject(stParameterName, eObjectType, eDataType, eAccessType, owner);
+            OD_SimpleObject odSimple = new OD_SimpleObject(stParameterName, eObjectType, eDataType, eAccessType, owner);
             odSimple.Index = uiIndex;
             AddObject(odSimple);
             return odSimple;

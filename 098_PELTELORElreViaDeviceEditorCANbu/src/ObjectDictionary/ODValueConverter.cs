@@ -11,9 +11,9 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbusDevice.ObjectDictionary
 
         public static UInt32 GetUIntValue(IODSimpleObject obj, UInt32 uiDefaultValue, out bool bIsFormula)
         {
-            // Group 6 is a 16# or 0x prefix and group 7 the hex digits after it. When group 7 is
-            // empty the offset is taken as 0.
-            Regex myRegex = new Regex("(?i)^(\\s)*\\$NODEID((\\s)*\\+(\\s)*((16#|0x)([a-f0-9]+)|[0-9]))?(\\s)*$");
+            // Group 6 is a 16# or 0x prefix and group 7 the hex digits after it, group 8 a decimal
+            // offset. When both are empty the offset is taken as 0.
+            Regex myRegex = new Regex("(?i)^(\\s)*\\$NODEID((\\s)*\\+(\\s)*((16#|0x)([a-f0-9]+)|([0-9]+)))?(\\s)*$");
 
             Match myMatch = myRegex.Match(obj.DefaultValue);
 
@@ -26,7 +26,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbusDevice.ObjectDictionary
             {
                 bIsFormula = true;
 
-                stValue = myMatch.Groups[7].Value;
+                stValue = myMatch.Groups[7].Value + myMatch.Groups[8].Value;
 
                 if (!String.IsNullOrEmpty(stValue))
                 {

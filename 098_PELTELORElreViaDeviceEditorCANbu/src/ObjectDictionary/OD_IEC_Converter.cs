@@ -4,7 +4,6 @@ using System.Text.RegularExpressions;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.DeviceObject;
-using PELTELOR.ElreVia.DeviceObject.FieldBusDatatypes;
 using PELTELOR.ElreVia.DeviceEditorCANbusDevice.ObjectDictionary;
 
 public static class IECConstants
@@ -212,7 +211,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbusDevice.ObjectDictionary
             if (uiRealSize > 4)
                 uiLargeObjectCount++;
 
-            Regex myRegex = new Regex("(?i)^(\\s)*\\$NODEID((\\s)*\\+(\\s)*((16#|0x)([a-f0-9]+)|[0-9]))?(\\s)*$");
+            Regex myRegex = new Regex("(?i)^(\\s)*\\$NODEID((\\s)*\\+(\\s)*((16#|0x)([a-f0-9]+)|([0-9]+)))?(\\s)*$");
             Match myMatch = myRegex.Match(obj.DefaultValue);
 
             if (!String.IsNullOrEmpty(obj.IECVariable))
@@ -231,7 +230,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbusDevice.ObjectDictionary
             // As in ODValueConverter, only the $NODEID offset is stored; the node ID is not added.
             if (myMatch.Success)
             {
-                stStringValue = myMatch.Groups[7].Value;
+                stStringValue = myMatch.Groups[7].Value + myMatch.Groups[8].Value;
 
                 if (!String.IsNullOrEmpty(stStringValue))
                 {

@@ -222,6 +222,20 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbusDevice.OldImplementation
             ReadVariableMapping(con, ref slaveparams);
         }
 
+        /// <summary>
+        /// Writes node ID, vendor and product name back to the parameters that ReadConfig reads;
+        /// parameters that are missing are not created.
+        /// </summary>
+        public static void SaveConfig(IConnector con, CANSlaveParams slaveparams)
+        {
+            if (con.HostParameterSet.Contains(CANConstantsOld.CAN_DEVICE_NODEID))
+                con.HostParameterSet.GetParameter(CANConstantsOld.CAN_DEVICE_NODEID).Value = slaveparams.uiNodeID.ToString();
+            if (con.HostParameterSet.Contains(CANConstantsOld.CAN_DEVICE_VENDORDNAME))
+                con.HostParameterSet.GetParameter(CANConstantsOld.CAN_DEVICE_VENDORDNAME).Value = "'" + slaveparams.stVendorName + "'";
+            if (con.HostParameterSet.Contains(CANConstantsOld.CAN_DEVICE_PRODUCTNAME))
+                con.HostParameterSet.GetParameter(CANConstantsOld.CAN_DEVICE_PRODUCTNAME).Value = "'" + slaveparams.stProductName + "'";
+        }
+
         public static void ReadVariableMapping(IConnector con, ref CANSlaveParams slaveparams)
         {
             PDOInfo PdoInfo = new PDOInfo(slaveparams.OD);
@@ -578,7 +592,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbusDevice.OldImplementation
                 sectionName = "SDOWrite ";
             }
             sectionName += "16#" + sdoParam.uiIndex.ToString("X");
-            IParameterSection sec = IoRangeParamHelper.GetOrCreateSection(paramSet, null, sectionName);
+            IParameterSection sec = ConfigHelper.GetOrCreateSection(paramSet, null, sectionName);
             ChannelType ioChannelType;
             if (sdoParam.accessType == SDOAccessType.Read)
             {

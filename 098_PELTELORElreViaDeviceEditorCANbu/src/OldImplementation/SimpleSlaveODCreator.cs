@@ -10,7 +10,6 @@ using PELTELOR.ElreVia.DeviceEditorCANbusDevice.ObjectDictionary;
 using System.Collections;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.DeviceEditorCANbusDevice.Validation;
 #endregion
 
 
@@ -741,7 +740,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbusDevice.OldImplementation
             foreach (IORange ioRange in liIoRange)
             {
 
-                if (ioRange.IOType == PELTELOR.ElreVia.DeviceEditorCANbusDevice.ObjectDictionary.IORangeEnum.Output)
+                if (ioRange.IOType == PELTELOR.ElreVia.DeviceEditorCANbusDevice.IORangeEnum.Output)
                 {
                     // The running total is rounded up to the next multiple of 8 here, e.g. 13
                     // becomes 16, so a range marked bForceNewPdo starts on a fresh boundary. When

@@ -27,7 +27,7 @@ namespace PELTELOR.ElreVia.Controls.Controls
             return new Rectangle(2, 1, BOX_SIZE, BOX_SIZE);
         }
 
-        public void DrawCell(TreeTableViewNode node, int nColumnIndex, Graphics g)
+        public virtual void DrawCell(TreeTableViewNode node, int nColumnIndex, Graphics g)
         {
             ControlPaint.DrawCheckBox(g, 2, 1, BOX_SIZE, BOX_SIZE, IsChecked(node, nColumnIndex) ? ButtonState.Checked : ButtonState.Normal);
         }

@@ -25,4 +25,11 @@ namespace PELTELOR.ElreVia.Controls.Controls
         object AcceptEdit(TreeTableViewNode node, Control control);
         bool OneClickEdit(TreeTableViewNode node, int nColumnIndex);
     }
+
+    /// <summary>An editor whose control keeps a text position (selection start and length combined).</summary>
+    public interface ITreeTableViewEditor2 : ITreeTableViewEditor
+    {
+        void SetPositionOffset(long lPositionOffset, Control control);
+        long GetPositionOffset(Control control);
+    }
 }

@@ -31,9 +31,14 @@ namespace PELTELOR.ElreVia.Controls.Controls
     {
         private readonly List<IconComboBoxItem> _items;
 
+        /// <summary>The choices offered; derived editors may replace them.</summary>
+        protected readonly ComboBox _cb = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList };
+
         public IconComboBoxTreeTableViewEditor(List<IconComboBoxItem> items)
         {
             _items = new List<IconComboBoxItem>(items);
+            foreach (IconComboBoxItem item in _items)
+                _cb.Items.Add(item);
         }
 
         /// <summary>The index of the item that shows the cell's value; -1 for none.</summary>
@@ -45,7 +50,7 @@ namespace PELTELOR.ElreVia.Controls.Controls
         public virtual Control BeginEdit(TreeTableViewNode node, int nColumnIndex, char cImmediate, ref bool bEditComplete)
         {
             ComboBox comboBox = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList };
-            foreach (IconComboBoxItem item in _items)
+            foreach (object item in _cb.Items)
                 comboBox.Items.Add(item);
             comboBox.SelectedIndex = GetIndexToSelect(node.CellValues[nColumnIndex]);
             bEditComplete = false;

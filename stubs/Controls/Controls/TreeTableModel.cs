@@ -63,6 +63,12 @@ namespace PELTELOR.ElreVia.Controls.Controls
             return _columns.Count - 1;
         }
 
+        /// <returns>The index of the new column; its cells are editable where it has an editor.</returns>
+        public int AddColumn(string stName, HorizontalAlignment alignment, ITreeTableViewRenderer renderer, ITreeTableViewEditor editor)
+        {
+            return AddColumn(stName, alignment, renderer, editor, editor != null);
+        }
+
         public void InsertColumn(int nIndex, string stName, HorizontalAlignment alignment, ITreeTableViewRenderer renderer, ITreeTableViewEditor editor, bool bEditable)
         {
             _columns.Insert(nIndex, new Column { Name = stName, Alignment = alignment, Renderer = renderer, Editor = editor, Editable = bEditable });

@@ -33,6 +33,8 @@ namespace PELTELOR.ElreVia.Controls.Controls
         All,
         Cell,
         Text,
+        /// <summary>The trace editor's (part 143) name of Text.</summary>
+        TextArea = Text,
         Data,
         /// <summary>The area that shows the cell's value.</summary>
         Value,
@@ -46,6 +48,8 @@ namespace PELTELOR.ElreVia.Controls.Controls
         FullRowExceptPlusMinus,
         /// <summary>The same as Content.</summary>
         ContentBounds = Content,
+        /// <summary>The data source editor's (part 151) names of Content.</summary>
+        ContentArea = Content, PreferredContents = Content,
         Full = All, PrimaryText = Text, EditValue = Value, EditableArea = EditControl,
         /// <summary>The cell, where an editor control or a drawn button (an icon) is placed.</summary>
         Bounds = Cell, ButtonBounds = Cell,
@@ -54,6 +58,8 @@ namespace PELTELOR.ElreVia.Controls.Controls
         EntireCell = Cell,
         /// <summary>The same as Content: the cell without the tree's expansion signs (part 049).</summary>
         ExcludingExpansionSupport = Content,
+        /// <summary>The alarm editors' (part 099) names: the content, the editing control, the value shown.</summary>
+        ContentContainingBounds = Content, ContentBox = Content, Editing = EditControl, VisibleValue = Value,
         /// <summary>PLCopenXML's (part 002) names: the check box and icon at the start of the cell, the indented content.</summary>
         Icon = Content, Indented = Content,
         GraphicArea,
@@ -61,7 +67,9 @@ namespace PELTELOR.ElreVia.Controls.Controls
         LabelArea,
         TextBounds,
         /// <summary>The symbol configuration editor's (part 024) names: the whole cell, the area that takes the clicks, the content.</summary>
-        Whole = Cell, HitArea = Cell, CellContent = Content
+        Whole = Cell, HitArea = Cell, CellContent = Content,
+        /// <summary>The CANopen bus editor's (part 032) names: the cell's content, the area that an editor control takes.</summary>
+        Inner = Content, Editable = EditControl
     }
 
     public class TreeTableViewEventArgs : EventArgs

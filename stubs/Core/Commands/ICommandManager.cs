@@ -46,6 +46,9 @@ namespace PELTELOR.ElreVia.Core.Commands
 
         /// <summary>The small icon of the command of the GUID; null where no loaded part has it.</summary>
         System.Drawing.Icon GetCommandSmallIcon(Guid commandGuid);
+
+        /// <summary>The category of the command of the GUID; Guid.Empty where no loaded part has it.</summary>
+        Guid GetCommandCategory(Guid commandGuid);
     }
 
     public interface ICommandManager4 : ICommandManager3

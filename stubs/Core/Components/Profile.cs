@@ -116,6 +116,19 @@ namespace PELTELOR.ElreVia.Core.Components
 
         [NonSerialized]
         private Dictionary<string, Version> _controlledExtensions;
+
+        /// <summary>Profiles are equal by name and plug-ins: a project read back holds a copy of the profile
+        /// that it was saved with.</summary>
+        public override bool Equals(object obj)
+        {
+            Profile other = obj as Profile;
+            return other != null && other.Name == Name && new HashSet<string>(_entries.Select(e => e.AssemblyName)).SetEquals(other._entries.Select(e => e.AssemblyName));
+        }
+
+        public override int GetHashCode()
+        {
+            return Name == null ? 0 : Name.GetHashCode();
+        }
     }
 
     public class ProfileList

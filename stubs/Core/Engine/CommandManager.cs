@@ -63,6 +63,12 @@ namespace PELTELOR.ElreVia.Core.Engine
             }
         }
 
+        public Guid GetCommandCategory(Guid commandGuid)
+        {
+            ICommand command = GetCommand(commandGuid);
+            return command != null ? command.Category : Guid.Empty;
+        }
+
         public string GetCommandName(Guid commandGuid)
         {
             ICommand command = GetCommand(commandGuid);

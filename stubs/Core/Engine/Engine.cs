@@ -131,6 +131,19 @@ namespace PELTELOR.ElreVia.Core.Engine
 
         public IProjectManager Projects { get; } = new ProjectManager();
 
+        private int _nSuppressUpdateLanguageModel;
+
+        public void BeginSuppressUpdateLanguageModel()
+        {
+            _nSuppressUpdateLanguageModel++;
+        }
+
+        public void EndSuppressUpdateLanguageModel()
+        {
+            if (_nSuppressUpdateLanguageModel > 0)
+                _nSuppressUpdateLanguageModel--;
+        }
+
         public IEditorManager EditorManager { get; } = new EditorManager();
 
         public ICommandManager CommandManager { get; } = new CommandManager();

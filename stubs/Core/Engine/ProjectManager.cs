@@ -97,6 +97,29 @@ namespace PELTELOR.ElreVia.Core.Engine
             }
         }
 
+        /// <summary>At each save the project's copy of the user options is written again (as the Project
+        /// Settings editor of part 093 writes it), so that they are saved with the project.</summary>
+        private static void SaveProjectSettings(int nHandle)
+        {
+            Guid workspaceObjectGuid = PROJECT_OBJECTS[1][0];
+            if (SystemInstances.OptionStorage == null || !ObjectMgr.ExistsObject(nHandle, workspaceObjectGuid))
+                return;
+            IMetaObject metaObject = ObjectMgr.GetObjectToModify(nHandle, workspaceObjectGuid);
+            try
+            {
+                WorkspaceObject.IWorkspaceObject workspaceObject = metaObject.Object as WorkspaceObject.IWorkspaceObject;
+                if (workspaceObject == null)
+                    return;
+                MemoryStream stream = new MemoryStream();
+                SystemInstances.OptionStorage.Save(Options.OptionRoot.User, stream);
+                workspaceObject.OptionData = stream.ToArray();
+            }
+            finally
+            {
+                ObjectMgr.SetObject(metaObject, true, null);
+            }
+        }
+
         private static void AddProjectObjects(int nHandle)
         {
             for (int i = 0; i < PROJECT_OBJECTS.Length; i++)
@@ -134,12 +157,14 @@ namespace PELTELOR.ElreVia.Core.Engine
                 nHandle = ObjectMgr.LoadProject(stream, stFullPath, CreateWorkingFolder());
             }
             External.FileReferenceManager.Singleton.Opened(stFullPath, nHandle);
-            // The objects not loaded yet load in the opened (primary) project, as they do when it is used.
-            IProject project = Register(new Project(this, nHandle, stFullPath, attributes));
-            ObjectMgr.FinishLoadProject(nHandle);
+            Project opened = new Project(this, nHandle, stFullPath, attributes);
             // Only the primary project's settings are the user's; a library opened beside it keeps its own.
-            if (project.Primary)
+            // They are there before the switch to the project is announced.
+            if (opened.Primary)
                 LoadProjectSettings(nHandle);
+            // The objects not loaded yet load in the opened (primary) project, as they do when it is used.
+            IProject project = Register(opened);
+            ObjectMgr.FinishLoadProject(nHandle);
             return project;
         }
 
@@ -312,6 +337,7 @@ namespace PELTELOR.ElreVia.Core.Engine
                 string stTempPath = stFullPath + ".tmp";
                 // What the open editors hold goes into the objects first.
                 SystemInstances.Engine.EditorManager.SaveAllEditors(true);
+                SaveProjectSettings(Handle);
                 using (FileStream stream = File.Create(stTempPath))
                 {
                     ObjectMgr.SaveProject(Handle, stream, stFullPath);

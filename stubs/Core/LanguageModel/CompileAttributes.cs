@@ -81,5 +81,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         public const string ATTRIBUTE_SHOW = "show";
         /// <summary>The variables of a global variable list are reached only with the list's name as prefix.</summary>
         public const string ATTRIBUTE_QUALIFIED_ONLY = "qualified_only";
+        /// <summary>The slot in which a global variable list is initialized (the data server, part 005).</summary>
+        public const string ATTRIBUTE_GLOBAL_INIT_SLOT = "global_init_slot";
+        /// <summary>No implicit checks in the POU.</summary>
+        public const string ATTRIBUTE_NO_CHECK = "no_check";
     }
 }

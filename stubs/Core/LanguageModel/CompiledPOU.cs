@@ -96,6 +96,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         /// <summary>The code generators' signatures extend nothing.</summary>
         public int BaseSignatureId { get { return -1; } }
 
+        public ISignature BaseSignature { get { return null; } }
+
         public int[] InterfaceIds { get { return new int[0]; } }
 
         public ISignature GetSubSignature(string stName)
@@ -134,10 +136,10 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             return (Flags & flag) == flag && flag != CompiledPOUFlags.None;
         }
 
-        /// <summary>The stand-in keeps no source positions.</summary>
+        /// <summary>Where in the source the breakpoint's statement is.</summary>
         public ISourcePosition GetSourcePositionOfBreakpoint(IBreakpoint bp)
         {
-            return null;
+            return bp == null ? null : bp.Position;
         }
 
         public long TimeStamp { get; set; }

@@ -240,6 +240,12 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
         public IType BaseType { get; private set; }
 
+        /// <summary>The stand-in resolves no ids of signatures (it keeps the declarations' text).</summary>
+        public int SignatureId
+        {
+            get { return -1; }
+        }
+
         public override int Size(IScope scope)
         {
             ICompiledType baseType = BaseType as ICompiledType;
@@ -599,6 +605,12 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         public int BaseSignatureId
         {
             get { return -1; }
+        }
+
+        /// <summary>None: the stand-in resolves no ids of bases (it has their expressions).</summary>
+        public ISignature BaseSignature
+        {
+            get { return null; }
         }
 
         public int[] InterfaceIds

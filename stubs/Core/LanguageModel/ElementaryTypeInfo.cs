@@ -2,7 +2,7 @@
 // the sizes in bytes of the elementary types, as the stand-in code adapter counts them, and their kinds.
 namespace PELTELOR.ElreVia.Core.LanguageModel
 {
-    internal class ElementaryTypeInfo : ITypeInfo2
+    internal class ElementaryTypeInfo : ITypeInfo3
     {
         /// <summary>0 for a type class that isn't elementary.</summary>
         public int GetSize(TypeClass typeClass, IScope scope)
@@ -28,6 +28,11 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         public bool IsSigned(TypeClass typeClass)
         {
             return typeClass == TypeClass.SInt || typeClass == TypeClass.Int || typeClass == TypeClass.DInt || typeClass == TypeClass.LInt;
+        }
+
+        public bool IsNumber(TypeClass typeClass)
+        {
+            return IsInteger(typeClass) || IsReal(typeClass);
         }
 
         public bool IsInteger(TypeClass typeClass)

@@ -45,7 +45,11 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
     }
 
     /// <summary>The value that the pointer at another address points to.</summary>
-    public interface IDeRefAccessInfo : IComplexAddressInfo { }
+    public interface IDeRefAccessInfo : IComplexAddressInfo
+    {
+        /// <summary>The address of the pointer.</summary>
+        IAddressInfo Base { get; }
+    }
 
     public interface IDeRefAccessInfo2 : IDeRefAccessInfo
     {

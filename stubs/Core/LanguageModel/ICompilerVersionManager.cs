@@ -29,6 +29,12 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         event CompilerVersionChangedEventHandler CompilerVersionChanged;
     }
 
+    /// <summary>Maps an internal compiler version to the version that the product shows.</summary>
+    public interface ICompilerVersionManager3 : ICompilerVersionManager2
+    {
+        Version MapFromInternalToOEM(Version version);
+    }
+
     /// <summary>The compiler version of a project other than the primary one (none of the stand-in's is).</summary>
     public interface ICompilerVersionManager4 : ICompilerVersionManager2
     {

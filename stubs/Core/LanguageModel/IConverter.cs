@@ -10,6 +10,10 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         Full,
         /// <summary>Characters as characters (the monitor's display of counters and state bits).</summary>
         Character,
+        /// <summary>As Decimal, with strings as single byte strings (part 098).</summary>
+        ASCII = Decimal, HEX = Hexadecimal,
+        /// <summary>As Decimal (part 062 writes names and numbers of parameters with it).</summary>
+        DisplayName = Decimal,
         /// <summary>As Decimal (the display that older versions gave).</summary>
         eCompatible = Decimal,
         /// <summary>The online options' display modes: as the type gives it, hexadecimal.</summary>
@@ -17,7 +21,13 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         /// <summary>As Decimal, as scripts read values.</summary>
         ExtendedRightJustified = Decimal,
         /// <summary>As Decimal: the stand-in converter gives values as their type gives them.</summary>
-        HexOtherwiseOriginal = Decimal
+        HexOtherwiseOriginal = Decimal,
+        /// <summary>As Decimal (the trace editor's, part 143, name).</summary>
+        Normal = Decimal,
+        /// <summary>As the controller writes it (the data sources, part 005).</summary>
+        Plc = Decimal,
+        /// <summary>The CANopen bus editor's (part 032) names: as the compiler writes it, for display, as the root language; hexadecimal also for reals.</summary>
+        Internal = Decimal, Displayable = Decimal, RootLanguage = Decimal, HEX_FLOAT = Hexadecimal
     }
 
     public interface IConverterFromIEC
@@ -40,6 +50,15 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
         /// <summary>The value of a BOOL literal (TRUE, FALSE, BOOL#1 ...); any other literal throws a FormatException.</summary>
         bool GetBoolean(string stLiteral);
+
+        /// <summary>The text of a STRING literal ('...', with $ escapes); any other literal throws a FormatException.</summary>
+        string GetSingleByteString(string stLiteral);
+
+        /// <summary>The text of a WSTRING literal ("...", with $ escapes); any other literal throws a FormatException.</summary>
+        string GetDoubleByteString(string stLiteral);
+
+        /// <summary>The milliseconds of a TIME or LTIME literal (the T# may be left out); any other literal throws a FormatException.</summary>
+        long GetDuration(string stLiteral);
     }
 
     public interface IConverterToIEC
@@ -58,6 +77,12 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
         /// <summary>The STRING literal ('...', with $ escapes) of the text.</summary>
         string GetSingleByteString(string stText);
+
+        /// <summary>As GetSingleByteString(stText); without bWithQuotes the escaped text without the quotes.</summary>
+        string GetSingleByteString(string stText, bool bWithQuotes);
+
+        /// <summary>The WSTRING literal ("...", with $ escapes) of the text; without bWithQuotes the escaped text without the quotes.</summary>
+        string GetDoubleByteString(string stText, bool bWithQuotes);
     }
 
     public interface IConverterToIEC3 : IConverterToIEC

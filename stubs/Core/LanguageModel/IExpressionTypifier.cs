@@ -7,7 +7,10 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         void TypifyStatement(IStatement statement);
     }
 
-    public interface IExpressionTypifier2 : IExpressionTypifier { }
+    public interface IExpressionTypifier2 : IExpressionTypifier
+    {
+        void TypifyExpression(IExpression expression);
+    }
     public interface IExpressionTypifier3 : IExpressionTypifier2 { }
     public interface IExpressionTypifier4 : IExpressionTypifier3 { }
     public interface IExpressionTypifier5 : IExpressionTypifier4 { }
@@ -17,6 +20,11 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
     internal class ExpressionTypifier : IExpressionTypifier6
     {
         public void TypifyStatement(IStatement statement)
+        {
+        }
+
+        /// <summary>The stand-in's parse trees carry their types from the parse already.</summary>
+        public void TypifyExpression(IExpression expression)
         {
         }
     }

@@ -71,4 +71,10 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         /// <summary>The size in bytes of a value of the type class.</summary>
         int GetSize(TypeClass typeClass, IScope scope);
     }
+
+    public interface ITypeInfo3 : ITypeInfo2
+    {
+        /// <summary>An integer or real class.</summary>
+        bool IsNumber(TypeClass typeClass);
+    }
 }

@@ -164,6 +164,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         /// <summary>The id of the signature that this one EXTENDS, -1 where there is none.</summary>
         int BaseSignatureId { get; }
 
+        /// <summary>The signature that this one extends, null where it extends none.</summary>
+        ISignature BaseSignature { get; }
+
         /// <summary>The ids of the interfaces that the signature IMPLEMENTS.</summary>
         int[] InterfaceIds { get; }
 
@@ -258,6 +261,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
         /// <summary>The signature, of the name, of a global variable list's sections.</summary>
         ISignature ParseGlobalVarlist(string stName);
+
+        /// <summary>Declarations "name : type := init;" up to the end of the text: a sequence of IVariableDeclarationStatement.</summary>
+        IStatement ParseVariableDeclarationList();
     }
 
     public interface IParser4 : IParser3
@@ -317,6 +323,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         /// <summary>Raised while an application's code is generated: the handlers add language models of
         /// their own to it.</summary>
         event AddLanguageModelEventHandler AddLateLanguageModel;
+
+        /// <summary>The code of an application was generated anew (after its compile).</summary>
+        event CompileEventHandler CodeChanged;
 
         /// <summary>Raised before the language model is cleared.</summary>
         event EventHandler BeforeClearAll;
@@ -447,6 +456,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
         /// <summary>The application above the application, Guid.Empty where there is none.</summary>
         Guid GetParentApplicationGuid(Guid applicationGuid);
+
+        /// <summary>Raised when the task configuration of an application changed (the stand-in has no such change of its own, so never).</summary>
+        event CompileEventHandler TaskConfigChanged;
     }
     public interface ILanguageModelManager7 : ILanguageModelManager6
     {
@@ -465,6 +477,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
     public interface ILanguageModelManager9 : ILanguageModelManager8
     {
+        /// <summary>A typifier of expressions in the scope of the signature of the application (the data sources, part 005).</summary>
+        IExpressionTypifier CreateTypifier(Guid applicationGuid, int nSignatureId, bool bUseReferenceContext, bool bReportErrors);
+
         /// <summary>The variable reference of the instance path, as GetVarReference(applicationGuid, stInstancePath).</summary>
         IVarRef GetVarReference(Guid applicationGuid, string stInstancePath, bool bFlag);
 

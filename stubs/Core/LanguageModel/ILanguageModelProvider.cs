@@ -17,3 +17,12 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         bool NeedsContextForLanguageModelProvision { get; }
     }
 }
+
+namespace PELTELOR.ElreVia.Core.LanguageModel
+{
+    /// <summary>A provider that also hands out the code tables of its language model.</summary>
+    public interface ILanguageModelProvider3 : ILanguageModelProvider2
+    {
+        string GetLanguageModel2(out System.Collections.Generic.List<System.Collections.Generic.List<string>> codeTables);
+    }
+}

@@ -9,6 +9,13 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         ulong UnsignedLong { get; }
         double Float { get; }
         string String { get; }
+
+        // The data sources' (part 005) getters: the value and whether the literal has one of the kind.
+        bool GetBoolV(out bool bSuccess);
+        double GetFloat(out bool bSuccess);
+        long GetSignedLong(out bool bSuccess);
+        ulong GetUnsignedLong(out bool bSuccess);
+        string GetString(out bool bSuccess);
     }
 
     /// <summary>The kinds of literal values. The further spellings are aliases of the first names.</summary>
@@ -27,6 +34,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         eFloat = Float,
         Long = SignedInteger, ULong = UnsignedInteger,
         BOOL = Bool, SIGNED = SignedInteger, UNSIGNED = UnsignedInteger, FLOAT = Float, STRING = String,
-        DecimalLiteral = SignedInteger, HexLiteral = UnsignedInteger, RealLiteral = Float, StringLiteral = String
+        DecimalLiteral = SignedInteger, HexLiteral = UnsignedInteger, RealLiteral = Float, StringLiteral = String,
+        // The data sources' (part 005) spellings.
+        literalBool = Bool, literalSigned = SignedInteger, literalUnsigned = UnsignedInteger, literalFloat = Float, literalString = String
     }
 }

@@ -46,10 +46,12 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         Letter = Identifier,
         Time = Duration, LTime = Duration, EOS = EndOfText, Id = Identifier, Symbol = Identifier,
         COMMENT = Comment, PRAGMA = Pragma, DATE = Date, DATE_AND_TIME = DateAndTime, DIRECT_VARIABLE = LocationOrDirectVariable,
-        VARIABLE = Location, DOUBLE_BYTE_STRING = WChar, SINGLE_BYTE_STRING = Char, DURATION = Duration, IDENTIFIER = Identifier,
+        VARIABLE = Location, DOUBLE_BYTE_STRING = WChar, SINGLE_BYTE_STRING = Char, SGL_STRING = Char, DBL_STRING = WChar, DURATION = Duration, IDENTIFIER = Identifier,
         INTEGER = Integer, KEYWORD = Operator, REAL = Real, TIME_OF_DAY = TimeOfDay, NEW_LINE = NewLine, WHITESPACE = Whitespace, ERROR = Error,
         IntegerType = Integer, RealLiteral = Real, StringLiteral = Char, WStringLiteral = WChar, TimeLiteral = Duration, LTimeLiteral = Duration,
         TimeOfDayLiteral = TimeOfDay, DateAndTimeLiteral = DateAndTime, BoolLiteral = BOOLEAN,
+        // The SoftMotion editor's (part 001) spellings of the literals.
+        Boolean = BOOLEAN, String = Char, MultilineString = WChar,
         // The network languages' spellings (part 111): the end of the text, literals, the ':=' operator.
         EndOfInput = EndOfText, EndOfStream = EndOfText, NoIdentifier = EndOfText, FloatLiteral = Real, Ident = Identifier,
         IntegerLiteral = Integer, WideStringLiteral = WChar, Assign = Operator, AssignOperator = Operator,
@@ -61,7 +63,15 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         /// <summary>A colon and a semicolon of their own (the SFC editor asks for them); the stand-in scanner
         /// gives Operator for them.</summary>
         Colon = 1001,
-        Semicolon = 1002
+        Semicolon = 1002,
+        // The data sources' (part 005) spellings of the literals.
+        CharString = Char, Wide_Char = WChar, Wide_Char_String = WChar, Date_And_Time = DateAndTime, True = BOOLEAN, False = BOOLEAN, BCD = Integer,
+        // The CANopen bus editor's (part 032) spellings: TRUE/FALSE, a typed literal (INT#5; the stand-in scanner gives
+        // Integer for it, so no token is of this kind but an erroneous one), '[' (an operator), the end of the text.
+        BinLit = BOOLEAN, DatatypeLiteral = Error, LSQBracket = Operator, EOT = EndOfText,
+        // The alarm objects' (part 084) spellings: no token read yet; the message placeholders (<name>), which the
+        // stand-in scanner gives as no token of their own.
+        Unknown = Error, MacroPlaceholder = 1003, PrototypePlaceholder = 1004
     }
 
     /// <summary>The TypeGuid lets the archive store an operator (the call type of a network box).</summary>
@@ -79,12 +89,12 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         // The operators of expressions and the further keywords; the code generators also pass their
         // own machine-level operators. Further names in a line are the spellings of the same operator
         // that the parts use.
-        EQ, Equal = EQ, EQUAL = EQ, Equals = EQ, CompareEqual = EQ, EQEx = EQ,
-        NE, NotEqual = NE, NOTEQUAL = NE, NEQ = NE, CompareNotEqual = NE, NEEx = NE,
+        EQ, Equal = EQ, EQUAL = EQ, Equals = EQ, CompareEqual = EQ, EQEx = EQ, EqualTo = EQ,
+        NE, NotEqual = NE, NOTEQUAL = NE, NEQ = NE, CompareNotEqual = NE, NEEx = NE, NotEqualTo = NE,
         LT, Less = LT, LESS = LT, Lower = LT, CompareLowerThan = LT, LTEx = LT,
-        LE, LessEqual = LE, LESSEQUAL = LE, LowerEqual = LE, CompareLowerEqual = LE, LEEx = LE,
+        LE, LessEqual = LE, LESSEQUAL = LE, LowerEqual = LE, CompareLowerEqual = LE, LEEx = LE, LessThanOrEqualTo = LE,
         GT, Greater = GT, GREATER = GT, CompareGreaterThan = GT, GTEx = GT,
-        GE, GreaterEqual = GE, GREATEREQUAL = GE, CompareGreaterEqual = GE, GEEx = GE,
+        GE, GreaterEqual = GE, GREATEREQUAL = GE, CompareGreaterEqual = GE, GEEx = GE, GreaterThanOrEqualTo = GE,
         ADD, Add = ADD, Plus = ADD, PLUS = ADD,
         SUB, Sub = SUB, Subtract = SUB, MINUS = SUB,
         MUL, Mul = MUL, Multiply = MUL, TIMES = MUL,
@@ -467,7 +477,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         /// <summary>The symbol configuration editor's (part 024) names of the input and output sections.</summary>
         VarInput = VAR_INPUT, VarOutput = VAR_OUTPUT,
         /// <summary>A signature that is an instance of its own (a global variable list's).</summary>
-        Program_Instance = VAR_GLOBAL
+        Program_Instance = VAR_GLOBAL,
+        // The data sources' (part 005) names: SIZEOF, the defined() operator, the kinds of POUs, a local offset.
+        Sizeof = SIZEOF, DEFINED = 10600, Prog = PROGRAM, PouProgram = PROGRAM, PouFunctionBlock = FUNCTION_BLOCK, CommonFB = FUNCTION_BLOCK, LocalOffset = 10601
     }
 
     public interface IToken
@@ -564,6 +576,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
         /// <summary>The value of a 'string' token ($ escapes resolved).</summary>
         string GetSingleByteString(IToken token);
+
+        /// <summary>The value of a "wstring" token ($ escapes resolved, $hhhh a character code).</summary>
+        string GetDoubleByteString(IToken token);
 
         /// <summary>The next token read is this one again.</summary>
         void SetPosition(IToken token);

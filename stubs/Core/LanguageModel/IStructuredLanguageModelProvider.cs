@@ -13,6 +13,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
         void AddGlobalVariableList(ILMGlobVarlist globVarlist);
 
+        void AddDataType(ILMDataType dataType);
+
         /// <summary>The libraries that a library manager's model references.</summary>
         ILMLibraryList LMLibraryList { get; set; }
     }
@@ -73,6 +75,11 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         Guid MessageGuid { get; set; }
 
         bool InhibitOnlineChange { get; set; }
+
+        /// <summary>The slots (the order) in which the POU is changed online and downloaded, -1 for none.</summary>
+        int OnlineChangeSlot { get; set; }
+
+        int DownloadSlot { get; set; }
     }
 
     /// <summary>A global variable list of a structured language model.</summary>
@@ -226,6 +233,42 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         IBaseExpression CreateSuperExpression(ISourcePosition position);
 
         IThisExpression CreateThisExpression(ISourcePosition position);
+
+        // The builder's parts that the data sources (part 005) use.
+        ILMDataType CreateDataType(string stName, Guid guid);
+
+        ITypeDeclarationStatement CreateStructDeclaration(ISourcePosition position, string stName, IExpression baseExpression, IExpression optInitialisation, ISequenceStatement declarationLists, SignatureFlag flags);
+
+        IEnumDeclarationStatement CreateEnumDeclarationStatement(ISourcePosition position, string stName, IExpression optInitialValue);
+
+        IEnumDeclarationListStatement CreateEnumDeclarationListStatement(ISourcePosition position, ICompiledType baseType, List<IEnumDeclarationStatement> values);
+
+        ITypeDeclarationStatement CreateEnumTypeDeclaration(ISourcePosition position, string stName, IExpression optInitialisation, IEnumDeclarationListStatement values, SignatureFlag flags);
+
+        IVariableReference CreateDefineReference(ISourcePosition position, string stDefine);
+
+        IExpression CreateNonFormalCallExpression(ISourcePosition position, IExpression callee, IExpression instance, IExpression target, IEnumerable<IExpression> arguments, List<IAssignmentExpression> outputs);
+
+        IExpression CreateIndexAccessExpression(ISourcePosition position, IExpression array, IExpression index);
+
+        IExpression CreateDeRefAccessExpression(ISourcePosition position, IExpression pointer);
+
+        IArrayInitialisationExpression CreateArrayInitialisation(ISourcePosition position, List<IExpression> values);
+
+        IStructureInitialisationExpression CreateStructureInitialisation(ISourcePosition position, List<IAssignmentExpression> members);
+
+        IOperatorExpression CreateOperatorExpression(ISourcePosition position, Operator op, IExpression left, IExpression right);
+
+        IAssignmentExpression CreateAssignmentExpression(ISourcePosition position, IExpression lhs, IExpression rhs);
+
+        ILiteralExpression CreateLiteralExpression(ISourcePosition position, long lValue);
+
+        new ILiteralExpression CreateLiteralExpression(ISourcePosition position, string stValue);
+
+        /// <summary>A literal of the text of the type's class: a WSTRING literal ("...") for a wide string, else a STRING literal.</summary>
+        ILiteralExpression CreateLiteralExpression(ISourcePosition position, string stValue, TypeClass typeClass);
+
+        new ISequenceStatement2 CreateSequenceStatement(ISourcePosition position, List<IStatement> statements);
     }
 
     public interface IStructuredLanguageModelProvider : ILanguageModelProvider

@@ -70,6 +70,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
     public interface IEnumType2 : IEnumType
     {
         IType BaseType { get; }
+
+        /// <summary>The id of the enumeration's signature.</summary>
+        int SignatureId { get; }
     }
 
     public interface ISubrangeType : IType

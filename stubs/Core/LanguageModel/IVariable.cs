@@ -86,7 +86,15 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         // The symbol configuration's (part 133) names: a variable of a function, an init declaration of a field, the task
         // information, a variable reached from outside the application, a property without an implementation.
         Const = IsConstant, GlobalExternal = External, StaticVar = Static,
-        FunctionLocal = 1003, VariableAndFieldinitdecl = 1004, TaskInfo = 1005, ExternalAccess = 1006, NotImplementedProp = 1007
+        FunctionLocal = 1003, VariableAndFieldinitdecl = 1004, TaskInfo = 1005, ExternalAccess = 1006, NotImplementedProp = 1007,
+        /// <summary>A variable that the compiler declares for itself (the trace editor, part 143, leaves them out).</summary>
+        COMPILERINTERNAL = 1008,
+        // The data sources' (part 005) flags of generated declarations.
+        NonSaveable = 1009, StructMemberVar = 1010, VirtualFunctionAble = 1011, TaskSupervisedExternal = 1012, RetainAlways = 1013,
+        POUAccess = 1014, MethodLocal = 1015, Literal = 1016, Implicit = 1017, DULocal = 1018, DUExternalLocal = 1019,
+        AnonymousUnion = 1020, None = 1021,
+        /// <summary>A variable that may be written only in its initialization (the alarm editors', part 099, name).</summary>
+        VARFLAG_INITONLY = 1022
     }
 
     public interface IVariable2 : IVariable

@@ -4,5 +4,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 {
     public interface IVariableDeclarationStatement : IStatement
     {
+        /// <summary>The initial value, null for none.</summary>
+        IExpression InitializationExpression { get; }
     }
 }

@@ -369,6 +369,21 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             }
         }
 
+        public long GetDuration(string stLiteral)
+        {
+            string st = stLiteral.Trim();
+            if (st.IndexOf('#') < 0)
+                st = "T#" + st;
+            object value = null;
+            TypeClass typeClass = TypeClass.None;
+            GetLiteralValue(st, ref value, ref typeClass);
+            if (typeClass == TypeClass.Time)
+                return Convert.ToInt64(value);
+            if (typeClass == TypeClass.LTime)
+                return (long)(Convert.ToUInt64(value) / (ulong)NS_PER_MS);
+            throw new FormatException("'" + stLiteral + "' is no duration.");
+        }
+
         public bool GetBoolean(string stLiteral)
         {
             object value = null;
@@ -382,6 +397,38 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         public string GetSingleByteString(string stText)
         {
             return Quote(stText, '\'', 2);
+        }
+
+        public string GetSingleByteString(string stText, bool bWithQuotes)
+        {
+            string stQuoted = GetSingleByteString(stText);
+            return bWithQuotes ? stQuoted : stQuoted.Substring(1, stQuoted.Length - 2);
+        }
+
+        public string GetDoubleByteString(string stText, bool bWithQuotes)
+        {
+            string stQuoted = Quote(stText ?? string.Empty, '"', 4);
+            return bWithQuotes ? stQuoted : stQuoted.Substring(1, stQuoted.Length - 2);
+        }
+
+        public string GetDoubleByteString(string stLiteral)
+        {
+            object value = null;
+            TypeClass typeClass = TypeClass.None;
+            GetLiteralValue(stLiteral, ref value, ref typeClass);
+            if (!(value is string))
+                throw new FormatException("'" + stLiteral + "' is no WSTRING literal.");
+            return (string)value;
+        }
+
+        string IConverterFromIEC.GetSingleByteString(string stLiteral)
+        {
+            object value = null;
+            TypeClass typeClass = TypeClass.None;
+            GetLiteralValue(stLiteral, ref value, ref typeClass);
+            if (!(value is string))
+                throw new FormatException("'" + stLiteral + "' is no STRING literal.");
+            return (string)value;
         }
 
         public string GetBoolean(bool bValue)

@@ -356,6 +356,43 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             return sb.ToString();
         }
 
+        public string GetDoubleByteString(IToken token)
+        {
+            string stText = GetTokenText(token);
+            int nStart = stText.IndexOf('"');
+            if (nStart < 0)
+                return string.Empty;
+            int nEnd = stText.Length > nStart + 1 && stText[stText.Length - 1] == '"' ? stText.Length - 1 : stText.Length;
+            System.Text.StringBuilder sb = new System.Text.StringBuilder();
+            for (int i = nStart + 1; i < nEnd; i++)
+            {
+                char c = stText[i];
+                if (c != '$' || i + 1 >= nEnd)
+                {
+                    sb.Append(c);
+                    continue;
+                }
+                char e = stText[++i];
+                switch (char.ToUpperInvariant(e))
+                {
+                    case 'L': case 'N': sb.Append('\n'); break;
+                    case 'P': sb.Append('\f'); break;
+                    case 'R': sb.Append('\r'); break;
+                    case 'T': sb.Append('\t'); break;
+                    default:
+                        if (i + 3 < nEnd && Uri.IsHexDigit(e) && Uri.IsHexDigit(stText[i + 1]) && Uri.IsHexDigit(stText[i + 2]) && Uri.IsHexDigit(stText[i + 3]))
+                        {
+                            sb.Append((char)Convert.ToInt32(stText.Substring(i, 4), 16));
+                            i += 3;
+                        }
+                        else
+                            sb.Append(e);
+                        break;
+                }
+            }
+            return sb.ToString();
+        }
+
         public void SetPosition(IToken token)
         {
             _nPos = token.SourceOffset;

@@ -30,6 +30,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                 beforeCompile(this, before);
 
             List<IMessage> messages = new List<IMessage>(before.Messages);
+            messages.AddRange(ProvidedModelErrors(applicationGuid));
             PreCompileContext context = PreCompileContext.Build(applicationGuid);
             IObjectManager objectManager = SystemInstances.ObjectMgr;
             foreach (IProject project in SystemInstances.Engine.Projects.Projects)
@@ -70,6 +71,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                     afterLocation(this, new CompileEventArgs(applicationGuid));
             }
 
+            CompileEventHandler codeChanged = CodeChanged;
+            if (_bGeneratingCode && nErrors == 0 && codeChanged != null)
+                codeChanged(this, new CompileEventArgs(applicationGuid));
             CompileEventHandler afterCompile = AfterCompile;
             if (afterCompile != null)
                 afterCompile(this, new CompileEventArgs(applicationGuid));

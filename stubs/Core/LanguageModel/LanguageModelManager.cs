@@ -216,6 +216,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         /// models to an application's code make them now (the stand-in lays out none of them).</summary>
         public event AddLanguageModelEventHandler AddLateLanguageModel;
 
+        public event CompileEventHandler CodeChanged;
+
         /// <summary>Raised by GenerateCode once the application's variables are placed.</summary>
         public event CompileEventHandler AfterLocation;
 
@@ -229,14 +231,17 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         /// that objects put and remove, and the requests of rebuilds and download contexts, change nothing.</summary>
         public void PutLanguageModel(ILanguageModelProvider languageModelProvider, bool bLast)
         {
+            KeepProvidedModel(languageModelProvider);
         }
 
         public void RemoveLanguageModelOfObject(int nProjectHandle, Guid objectGuid)
         {
+            DropProvidedModel(objectGuid);
         }
 
         public void RemoveLanguageModelOfObject(int nProjectHandle, Guid objectGuid, bool bUpdate)
         {
+            DropProvidedModel(objectGuid);
         }
 
         public void RemoveLanguageModelOfProject(string stProjectId)

@@ -390,6 +390,36 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             get { return m_value as string; }
         }
 
+        public bool GetBoolV(out bool bSuccess)
+        {
+            bSuccess = KindOf == KindOfLiteral.Bool;
+            return bSuccess && Bool;
+        }
+
+        public double GetFloat(out bool bSuccess)
+        {
+            bSuccess = KindOf == KindOfLiteral.Float;
+            return bSuccess ? Float : 0.0;
+        }
+
+        public long GetSignedLong(out bool bSuccess)
+        {
+            bSuccess = KindOf == KindOfLiteral.SignedInteger;
+            return bSuccess ? SignedLong : 0;
+        }
+
+        public ulong GetUnsignedLong(out bool bSuccess)
+        {
+            bSuccess = KindOf == KindOfLiteral.UnsignedInteger;
+            return bSuccess ? UnsignedLong : 0;
+        }
+
+        public string GetString(out bool bSuccess)
+        {
+            bSuccess = KindOf == KindOfLiteral.String;
+            return bSuccess ? String : null;
+        }
+
         public override string ToString()
         {
             return System.Convert.ToString(m_value, System.Globalization.CultureInfo.InvariantCulture);

@@ -3,6 +3,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 {
     public enum ShowAttribute
     {
-        OnlineExpression
+        OnlineExpression,
+        /// <summary>Everywhere; and compiled without being shown (the data sources, part 005).</summary>
+        ALL, INVISIBLE_BUT_COMPILING
     }
 }

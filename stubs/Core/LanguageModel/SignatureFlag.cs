@@ -35,6 +35,11 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         HF_AMETHOD = 0x10000000, HF_APROPERTY = 0x20000000, HF_DATATYPE = 0x40000000, HF_PROPERTY = 0x80000000L,
         HF_NODEDITFB = 0x100000000L, HF_IMETHOD = 0x200000000L, HF_STRUCT = 0x400000000L,
         // The symbol configuration's (part 133) flags: a reference type, a hidden signature, a built-in one.
-        Reference = 0x800000000L, Hidden = 0x1000000000L, Built_in = 0x2000000000L
+        Reference = 0x800000000L, Hidden = 0x1000000000L, Built_in = 0x2000000000L,
+        // The data sources' (part 005) flags: declared as text, made by the user, all, a reference member, the data server's.
+        NONE = None, TextualDeclaration = 0x4000000000L, ManuallyCreated = 0x8000000000L, AllSignatures = 0x10000000000L,
+        RefMemberFlag = 0x20000000000L, DataServer = 0x40000000000L,
+        // The alarm editors' (part 099) name of an enumeration.
+        SIG_FLAG_IS_ENUM_POU = Enum
     }
 }

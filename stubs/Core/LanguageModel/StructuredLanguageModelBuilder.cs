@@ -325,6 +325,98 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             return new StSuper();
         }
 
+        public ILMDataType CreateDataType(string stName, Guid guid)
+        {
+            return new StDataType(stName, guid);
+        }
+
+        public ITypeDeclarationStatement CreateStructDeclaration(ISourcePosition position, string stName, IExpression baseExpression, IExpression optInitialisation, ISequenceStatement declarationLists, SignatureFlag flags)
+        {
+            string stHeader = "TYPE " + stName + (baseExpression != null ? " EXTENDS " + baseExpression : string.Empty) + " :";
+            return new StTypeDeclaration(stHeader + Environment.NewLine + "STRUCT" + Environment.NewLine + Text(declarationLists)
+                + "END_STRUCT" + Environment.NewLine + "END_TYPE");
+        }
+
+        public IEnumDeclarationStatement CreateEnumDeclarationStatement(ISourcePosition position, string stName, IExpression optInitialValue)
+        {
+            return new StTypeDeclaration(optInitialValue != null ? stName + " := " + optInitialValue : stName);
+        }
+
+        public IEnumDeclarationListStatement CreateEnumDeclarationListStatement(ISourcePosition position, ICompiledType baseType, List<IEnumDeclarationStatement> values)
+        {
+            return new StTypeDeclaration("(" + string.Join(", ", values.Select(v => v.ToString())) + ")" + (baseType != null ? " " + baseType : string.Empty));
+        }
+
+        public ITypeDeclarationStatement CreateEnumTypeDeclaration(ISourcePosition position, string stName, IExpression optInitialisation, IEnumDeclarationListStatement values, SignatureFlag flags)
+        {
+            return new StTypeDeclaration("TYPE " + stName + " : " + values + (optInitialisation != null ? " := " + optInitialisation : string.Empty)
+                + ";" + Environment.NewLine + "END_TYPE");
+        }
+
+        public IVariableReference CreateDefineReference(ISourcePosition position, string stDefine)
+        {
+            return new StVariableReference(new StFormatted("{0}", stDefine));
+        }
+
+        public IExpression CreateNonFormalCallExpression(ISourcePosition position, IExpression callee, IExpression instance, IExpression target, IEnumerable<IExpression> arguments, List<IAssignmentExpression> outputs)
+        {
+            List<IExpression> all = new List<IExpression>(arguments ?? new IExpression[0]);
+            all.AddRange((outputs ?? new List<IAssignmentExpression>()).Cast<IExpression>());
+            return new StCall(callee, all);
+        }
+
+        public IExpression CreateIndexAccessExpression(ISourcePosition position, IExpression array, IExpression index)
+        {
+            return new StFormatted("{0}[{1}]", array, index);
+        }
+
+        public IExpression CreateDeRefAccessExpression(ISourcePosition position, IExpression pointer)
+        {
+            return new StFormatted("{0}^", pointer);
+        }
+
+        public IArrayInitialisationExpression CreateArrayInitialisation(ISourcePosition position, List<IExpression> values)
+        {
+            return new StInitialisation("[" + string.Join(", ", values.Select(v => v.ToString())) + "]");
+        }
+
+        public IStructureInitialisationExpression CreateStructureInitialisation(ISourcePosition position, List<IAssignmentExpression> members)
+        {
+            return new StInitialisation("(" + string.Join(", ", members.Select(m => m.ToString())) + ")");
+        }
+
+        public IOperatorExpression CreateOperatorExpression(ISourcePosition position, Operator op, IExpression left, IExpression right)
+        {
+            return new StOperator(op, left, right);
+        }
+
+        public IAssignmentExpression CreateAssignmentExpression(ISourcePosition position, IExpression lhs, IExpression rhs)
+        {
+            return new StAssignment(lhs, rhs, ":=");
+        }
+
+        public ILiteralExpression CreateLiteralExpression(ISourcePosition position, long lValue)
+        {
+            return new StTypedLiteral(new LiteralExpression(TypeClass.LInt, lValue), lValue.ToString(System.Globalization.CultureInfo.InvariantCulture));
+        }
+
+        ILiteralExpression ILanguageModelBuilder3.CreateLiteralExpression(ISourcePosition position, string stValue)
+        {
+            return new StTypedLiteral(new LiteralExpression(TypeClass.String, stValue), CreateLiteralExpression(position, stValue).ToString());
+        }
+
+        public ILiteralExpression CreateLiteralExpression(ISourcePosition position, string stValue, TypeClass typeClass)
+        {
+            bool bWide = typeClass == TypeClass.WString;
+            string stText = bWide ? "\"" + stValue.Replace("\"", "$\"") + "\"" : CreateLiteralExpression(position, stValue).ToString();
+            return new StTypedLiteral(new LiteralExpression(bWide ? TypeClass.WString : TypeClass.String, stValue), stText);
+        }
+
+        ISequenceStatement2 ILanguageModelBuilder3.CreateSequenceStatement(ISourcePosition position, List<IStatement> statements)
+        {
+            return (ISequenceStatement2)CreateSequenceStatement(position, statements);
+        }
+
         public IThisExpression CreateThisExpression(ISourcePosition position)
         {
             return new StThis();
@@ -349,10 +441,19 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
             public ILMLibraryList LMLibraryList { get; set; }
 
-            /// <summary>The global variable lists, then the POUs, each as structured text.</summary>
+            private readonly List<ILMDataType> m_dataTypes = new List<ILMDataType>();
+
+            public void AddDataType(ILMDataType dataType)
+            {
+                m_dataTypes.Add(dataType);
+            }
+
+            /// <summary>The data types, the global variable lists, then the POUs, each as structured text.</summary>
             public override string ToString()
             {
                 StringBuilder sb = new StringBuilder();
+                foreach (ILMDataType dataType in m_dataTypes)
+                    sb.Append(dataType).AppendLine();
                 foreach (StGlobVarlist gvl in m_gvls)
                     sb.Append(gvl).AppendLine();
                 foreach (ILMPOU pou in m_pous)
@@ -376,10 +477,79 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             public ISequenceStatement Body { get; set; }
             public Guid MessageGuid { get; set; }
             public bool InhibitOnlineChange { get; set; }
+            public int OnlineChangeSlot { get; set; } = -1;
+            public int DownloadSlot { get; set; } = -1;
 
             public override string ToString()
             {
                 return Text(Interface) + Text(Body);
+            }
+        }
+
+        private class StDataType : ILMDataType
+        {
+            internal StDataType(string stName, Guid guid)
+            {
+                Name = stName;
+                Guid = guid;
+            }
+
+            internal string Name { get; private set; }
+            internal Guid Guid { get; private set; }
+            public ISequenceStatement Interface { get; set; }
+            public bool InhibitOnlineChange { get; set; }
+
+            public override string ToString()
+            {
+                return Text(Interface);
+            }
+        }
+
+        private class StTypeDeclaration : StText, ITypeDeclarationStatement, IEnumDeclarationStatement, IEnumDeclarationListStatement
+        {
+            internal StTypeDeclaration(string stText)
+                : base(stText)
+            {
+            }
+        }
+
+        private class StInitialisation : StLiteral, IStructureInitialisationExpression, IArrayInitialisationExpression
+        {
+            internal StInitialisation(string stText)
+                : base(stText)
+            {
+            }
+
+            public override bool IsLiteral
+            {
+                get { return false; }
+            }
+        }
+
+        /// <summary>A literal of a number or string: its text as written, its value as the parse tree's literal.</summary>
+        private class StTypedLiteral : StLiteral, ILiteralExpression
+        {
+            private readonly LiteralExpression m_value;
+
+            internal StTypedLiteral(LiteralExpression value, string stText)
+                : base(stText)
+            {
+                m_value = value;
+            }
+
+            public ILiteralValue LiteralValue
+            {
+                get { return m_value; }
+            }
+
+            public TypeClass ConstantType
+            {
+                get { return m_value.ConstantType; }
+            }
+
+            public long LongValue
+            {
+                get { return m_value.LongValue; }
             }
         }
 
@@ -616,6 +786,11 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                 m_address = address;
             }
 
+            public IExpression InitializationExpression
+            {
+                get { return m_init; }
+            }
+
             public override string ToString()
             {
                 return m_name + (m_address == null ? string.Empty : " AT " + m_address) + " : " + m_type + (m_init == null ? string.Empty : " := " + m_init) + ";";
@@ -662,6 +837,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             }
 
             public List<IExpression> ImplementsList { get; set; }
+            public List<IExpression> ExtendsList { get; set; }
+            public ICompiledType ReturnType { get; set; }
+            public List<IVariableDeclarationListStatement> DeclarationLists { get; set; }
 
             public override string ToString()
             {
@@ -672,8 +850,15 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                 else if (m_kind == Operator.METHOD) stKind = "METHOD";
                 else stKind = m_kind.ToString().ToUpperInvariant();
                 string st = stKind + " " + m_name;
+                if (ExtendsList != null && ExtendsList.Count > 0)
+                    st += " EXTENDS " + string.Join(", ", ExtendsList.Select(e => e.ToString()));
                 if (ImplementsList != null && ImplementsList.Count > 0)
                     st += " IMPLEMENTS " + string.Join(", ", ImplementsList.Select(e => e.ToString()));
+                if (ReturnType != null)
+                    st += " : " + ReturnType;
+                if (DeclarationLists != null)
+                    foreach (IVariableDeclarationListStatement list in DeclarationLists)
+                        st += Environment.NewLine + list;
                 return st;
             }
         }

@@ -78,6 +78,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         tcUSINT = USInt, tcUINT = UInt, tcUDINT = UDInt, tcDATE = Date, tcDT = DateAndTime, tcTOD = TimeOfDay, tcTIME = Time,
         tcENUM = Enum, tcREFERENCE = Reference,
         c_real = Real, c_lreal = LReal, c_dword = DWord, c_null = None, T_CONST = None,
+        Reserved_30 = Void,
         UInt16 = UInt, UInt32 = UDInt, UInt64 = ULInt, LDT = LInt,
         Dint = DInt, Sint = SInt, Usint = USInt, Uint = UInt, Udint = UDInt, Lint = LInt, Ulint = ULInt,
         Ltime = LTime, Wstring = WString, TIME_OF_DAY = TimeOfDay,
@@ -109,5 +110,22 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         DT_REAL = Real, DT_LREAL = LReal, DT_TIME = Time, DT_DATE = Date, DT_LTIME = LTime, DT_STRING = String, DT_WSTRING = WString,
         DT_DATE_AND_TIME = DateAndTime, DT_TOD = TimeOfDay, DT_STRUCT = Struct, DT_REFERENCE = Reference, DT_POINTER = Pointer,
         T_STRUCT = Struct, TypeReference = Reference, DT_ARRAY_LENGTH = 53, EtherCAT_Address = 54,
+        // The trace editor's (part 143) spellings; an 8 bit BOOL of the trace manager and the group of all
+        // numbers are classes of their own.
+        tBool = Bool, tBit = Bit, tBool8 = 55, tString = String, tWString = WString, tArray = Array, tParamsList = ParamsList,
+        tUserdef = Userdef, tNamespaceRef = Namespace, tDataAndTime = DateAndTime, tTimeOfDay = TimeOfDay,
+        T_PROPERTY = Property, TYPE_CLASS_BOOL = Bool, ANY_INT = AnyInt, ANY_NUM = 56,
+        // The CANopen device editor's (part 098) spellings; ERROR is no type.
+        INT8 = SInt, INT16 = Int, INT64 = LInt, UINT64 = ULInt, USERDEF = Userdef, ERROR = None,
+        // The J1939 editor's (part 062): no class yet, the byte of an address, the 64 bits of a name.
+        unknown = None, ARR_DIMENSIONS = None, T_FSINT = USInt, T_MAXBIT = ULInt,
+        // The data sources' (part 005) spellings: a POU as an item of a selection and the end of the classes.
+        Structure = Struct, Enumeration = Enum, IecRef = Reference, LITSPEC_WSTRING = WString, POUItem = 57, MAX_ENUM = 58,
+        // The CANopen bus editor's (part 032) spellings: a class not known yet; integers as a group (in DINT, UDINT);
+        // the older *_TYPE names; an integer shown in hexadecimal (as a DWORD), any integer.
+        Unknown = None, Integer = DInt, UnsignedInteger = UDInt, DINT_TYPE = DInt, INT_TYPE = Int, REAL_TYPE = Real, STRING_TYPE = String,
+        T_HEX = DWord, T_ANYINT = AnyInt,
+        // The alarm objects' (part 084) spelling of a structure.
+        XSTRUCT = Struct
     }
 }

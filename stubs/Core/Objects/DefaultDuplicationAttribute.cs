@@ -105,7 +105,43 @@ namespace PELTELOR.ElreVia.Core.Objects
         /// <summary>The same as Shallow: the value is copied as it is.</summary>
         SimpleCopy = Shallow,
         /// <summary>The same as Deep: the clone gets a copy of its own.</summary>
-        CopyOnDuplicate = Deep
+        CopyOnDuplicate = Deep,
+        /// <summary>The same as Shallow: the clone refers to the original's value.</summary>
+        ReferenceToOriginalObject = Shallow,
+        /// <summary>The same as Shallow: the value is copied as it is.</summary>
+        Simple = Shallow,
+        /// <summary>The same as Deep: the value depends on its owner and is copied with it.</summary>
+        Dependent = Deep,
+        /// <summary>The same as Deep: the object manager's modifiable copies keep the value.</summary>
+        Prohibited = Deep,
+        /// <summary>The same as Deep: the object manager's modifiable copies keep the value.</summary>
+        ResetDefaultValue = Deep,
+        /// <summary>The same as Deep: the object manager's modifiable copies keep the value.</summary>
+        IgnoreIfCopiedToSameProject = Deep,
+        /// <summary>The same as Deep: the object manager's modifiable copies keep the id.</summary>
+        GlobalUniqueIdReplacement = Deep,
+        /// <summary>The same as Deep: the object manager's modifiable copies keep the value.</summary>
+        CreateOnCopy = Deep,
+        /// <summary>The same as Deep: the object manager's modifiable copies keep the guid.</summary>
+        GenerateNewGuid = Deep,
+        /// <summary>The same as Shallow: the clone gets the same reference.</summary>
+        SameRef = Shallow,
+        /// <summary>The same as Shallow: the clone shares the value (a brush, a font).</summary>
+        ShallowCopy = Shallow,
+        /// <summary>The same as Shallow: the value (a number or string) is copied as it is.</summary>
+        _Copy = Shallow,
+        /// <summary>The same as Deep: the value is always duplicated with its owner.</summary>
+        Always = Deep,
+        /// <summary>The same as Shallow: the clone keeps the original's value.</summary>
+        Original = Shallow,
+        /// <summary>The same as Shallow: the value is copied directly.</summary>
+        Direct = Shallow,
+        /// <summary>The same as None: the clone keeps the value that its constructor gave.</summary>
+        NotCopied = None,
+        /// <summary>The same as Deep: the structure is copied with its owner.</summary>
+        Structural = Deep,
+        /// <summary>The same as Shallow: the value is copied as it is.</summary>
+        copy = Shallow
     }
 
     /// <summary>How GenericObject2.Clone copies the field; a field without it is copied Shallow.</summary>

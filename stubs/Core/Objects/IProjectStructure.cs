@@ -169,7 +169,13 @@ namespace PELTELOR.ElreVia.Core.Objects
         Replace,
         Added = Add,
         Moved = Move,
-        Replaced = Replace
+        Replaced = Replace,
+        Modified = Modify,
+        Inserted = Add,
+        Removed = Remove,
+        /// <summary>The references of an object were brought up to date (the stand-in's project structure
+        /// reports no such change).</summary>
+        RelationsUpdated = 100
     }
 
     public interface IPSChange

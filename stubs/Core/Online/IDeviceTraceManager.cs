@@ -22,7 +22,24 @@ namespace PELTELOR.ElreVia.Core.Online
         MonitoringServices = 32,
         BoolMonitor2 = 64,
         /// <summary>The variable may move with an online change (the trace object's default).</summary>
-        VarOnlineChangeable = 128
+        VarOnlineChangeable = 128,
+        // The trace editor's (part 143) names, matched to the branches in which the online manager (153)
+        // encodes an address: memory with area and offset (Direct | AreaExt), a monitoring service or
+        // monitoring_2 byte code of a member (Direct | ...), a property as an FB member, a parameter as
+        // a module's. A system record parameter and a dereference are flags of their own.
+        AF_UNKNOWN = None,
+        AF_MEMORY = Direct,
+        AF_MEMBER = Direct,
+        AF_ADDRESS = AreaExt,
+        AF_MONITOR = MonitoringServices,
+        AF_MONITOR2 = BoolMonitor2,
+        AF_PROPERTY = MemberOfFB,
+        AF_PARAMETER = Module,
+        AF_PARAMETER_SYSRECORD = 256,
+        AF_DEREFERENCE = 512,
+        /// <summary>The parameter helper's (part 143) names: a parameter, a system record parameter.</summary>
+        BIT = AF_PARAMETER,
+        PARAMETER = AF_PARAMETER_SYSRECORD
     }
 
     [PELTELOR.ElreVia.Core.Components.TypeGuid("{69E2C023-5147-4DAD-ADF7-6D6E851689CF}")]
@@ -35,7 +52,15 @@ namespace PELTELOR.ElreVia.Core.Online
         /// <summary>The trigger variable and edge are used (the trace object's names).</summary>
         UseTriggerCondition = 4,
         TRIGF_NONE = None,
-        TRIGF_USE_TRIGGER_VARIABLE = UseTriggerCondition
+        TRIGF_USE_TRIGGER_VARIABLE = UseTriggerCondition,
+        // The trace editor's (part 143) names of the trigger in use; Trigger2 is a flag of its own that
+        // the editor adds to every packet with a trigger.
+        Enable = UseTriggerCondition,
+        Enabled = UseTriggerCondition,
+        ENABLED = UseTriggerCondition,
+        ACTIVE = UseTriggerCondition,
+        Triggered = UseTriggerCondition,
+        Trigger2 = 8
     }
 
     [PELTELOR.ElreVia.Core.Components.TypeGuid("{6188D795-D831-43B4-9FA4-BFD9DAB7D858}")]
@@ -43,21 +68,34 @@ namespace PELTELOR.ElreVia.Core.Online
     public enum PacketFlags : uint
     {
         None = 0,
-        ConditionalTrace = 1
+        ConditionalTrace = 1,
+        // The trace editor's (part 143) names: time stamps in ms or µs (DATETIME is its older name of
+        // the µs flag), a packet that starts with the application, the record condition.
+        TimestampMS = 2,
+        TimestampUS = 4,
+        Autostart = 8,
+        DATETIME = TimestampUS,
+        AUTOSTART = Autostart,
+        Condition = ConditionalTrace
     }
 
     [PELTELOR.ElreVia.Core.Components.TypeGuid("{227B5C12-6A10-407A-926C-A0D95E83C3C5}")]
     public enum TriggerEdge : byte
     {
-        Rising,
-        Falling,
-        Both,
-        /// <summary>No trigger (the trace object's names follow).</summary>
-        None,
+        /// <summary>No trigger; the edges follow from 1 on, as the trace editor's (part 143) edge list
+        /// (index + 1) and a new record (no edge) take them. The trace object's names follow.</summary>
+        None = 0,
+        Rising = 1,
+        Falling = 2,
+        Both = 3,
         TRIG_NONE = None,
         TRIG_RAISING_EDGE = Rising,
         TRIG_FALLING_EDGE = Falling,
-        TRIG_BOTH_EDGES = Both
+        TRIG_BOTH_EDGES = Both,
+        TRIG_EDGE_NONE = None,
+        TRIG_EDGE_POS = Rising,
+        TRIG_EDGE_NEG = Falling,
+        TRIG_EDGE_POS_NEG = Both
     }
 
     [PELTELOR.ElreVia.Core.Components.TypeGuid("{1F341420-545D-454B-B067-44AB853655AC}")]
@@ -65,7 +103,20 @@ namespace PELTELOR.ElreVia.Core.Online
     {
         Idle,
         Active,
-        Triggered
+        Triggered,
+        /// <summary>The recording was aborted; the state could not be read (the trace editor's states).</summary>
+        Aborted,
+        ReadStateUnknown,
+        // The trace editor's (part 143) names: not started, waiting for the trigger, trigger found.
+        NotStarted = Idle,
+        running = Active,
+        TRG_READY = Active,
+        TRIGGERED = Triggered,
+        TriggerFound = Triggered,
+        reached = Triggered,
+        TRG_HARDWARE = Triggered,
+        aborted = Aborted,
+        READSTATE_UNKNOWN = ReadStateUnknown
     }
 
     [PELTELOR.ElreVia.Core.Components.TypeGuid("{CE32507D-7D33-4496-A4BA-402F2A0FEB3B}")]
@@ -74,7 +125,15 @@ namespace PELTELOR.ElreVia.Core.Online
         NotCreated,
         Created,
         Running,
-        Stopped
+        Stopped,
+        /// <summary>The samples were uploaded; the state could not be read (the trace editor's states).</summary>
+        Uploaded,
+        Unknown,
+        // The trace editor's (part 143) names: no packet (reset), started, stopped.
+        Empty = NotCreated,
+        STARTED = Running,
+        STOPPED = Stopped,
+        UNKNOWN = Unknown
     }
 
     /// <summary>A traced variable: its handle on the device, name, graph and warning settings, address.</summary>
@@ -105,7 +164,11 @@ namespace PELTELOR.ElreVia.Core.Online
         ITraceMgrInfo tmiVariableInfo { get; }
     }
 
-    public interface ITraceMgrVariable2 : ITraceMgrVariable { }
+    public interface ITraceMgrVariable2 : ITraceMgrVariable
+    {
+        /// <summary>Whether the variable's graph is shown.</summary>
+        bool bVisible { get; set; }
+    }
 
     public interface ITraceMgrVariable3 : ITraceMgrVariable2
     {
@@ -224,13 +287,38 @@ namespace PELTELOR.ElreVia.Core.Online
         ITraceMgrVariable CreateTraceMgrVariable();
     }
 
-    public interface IDeviceTraceManager { }
+    /// <summary>The traces (packets) on the device: create, start, stop, delete, list, read their
+    /// configuration, reset their trigger.</summary>
+    public interface IDeviceTraceManager
+    {
+        void CreatePacket(ITraceMgrPacket tracePacket);
 
-    public interface IDeviceTraceManager2 : IDeviceTraceManager { }
+        void StartPacket(int nPacketHandle);
+
+        void StopPacket(int nPacketHandle);
+
+        List<string> ReadPacketList();
+
+        void ResetTrigger(int nPacketHandle);
+
+        void DeletePacket(string stPacketName);
+
+        ITraceMgrPacket ReadPacketConfig(string stPacketName);
+    }
+
+    public interface IDeviceTraceManager2 : IDeviceTraceManager
+    {
+        bool IsTriggerLevelValid(string stTriggerLevel, TypeClass tcTrigger, Guid gdApp);
+    }
 
     public interface IDeviceTraceManager3 : IDeviceTraceManager2 { }
 
-    public interface IDeviceTraceManager4 : IDeviceTraceManager3 { }
+    public interface IDeviceTraceManager4 : IDeviceTraceManager3
+    {
+        /// <summary>Reads the packet's status and the samples recorded after the time stamp; false
+        /// where the packet is not on the device.</summary>
+        bool ReadPacket3(ITraceMgrPacket tmp, ulong ulPacketTimeStamp);
+    }
 
     public interface IDeviceTraceManager5 : IDeviceTraceManager4 { }
 }

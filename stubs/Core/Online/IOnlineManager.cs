@@ -264,6 +264,8 @@ namespace PELTELOR.ElreVia.Core.Online
     {
         /// <summary>Creates the (empty) application on the device, below the parent application where one is named.</summary>
         void CreateAppOnDevice(string stParentApplication);
+
+        event BeforeApplicationResetEventHandler BeforeApplicationReset;
     }
     public interface IOnlineApplication16 : IOnlineApplication15 { }
     public interface IOnlineApplication17 : IOnlineApplication16
@@ -390,6 +392,15 @@ namespace PELTELOR.ElreVia.Core.Online
 
         /// <summary>The interval of monitoring, in ticks.</summary>
         long MonitoringIntervalTicks { get; }
+
+        /// <summary>The device's trace manager, reading into the objects that the factory makes.</summary>
+        IDeviceTraceManager CreateTraceManager(ITraceObjectFactory traceObjectFactory);
+
+        /// <summary>A monitoring service that reads the address; empty, with the reason, where none can be made.</summary>
+        byte[] CreateReadMonitoringService2(IAddressInfo ai, int id, out string stErrorMsg);
+
+        /// <summary>The monitoring_2 byte code that reads the address; empty, with the reason, where none can be made.</summary>
+        System.Collections.Generic.IList<byte> CreateMonitoring2ReadByteCode2(IAddressInfo ai, out uint uiByteSize, out string stErrorMsg);
     }
     public interface IOnlineDevice16 : IOnlineDevice15 {
         IDeviceIdentification GetTargetIdent(out string stDeviceName, out string stVendorName, out string stNodeName);
@@ -563,6 +574,8 @@ namespace PELTELOR.ElreVia.Core.Online
     public interface IOnlineManager4 : IOnlineManager3 { }
     public interface IOnlineManager5 : IOnlineManager4
     {
+        event BeforeApplicationLogoutEventHandler BeforeApplicationLogout;
+
         event OnChangingPreparedValuesEventHandler OnChangingPreparedValues;
 
         event OnWritingVariablesEventHandler OnWritingVariables;

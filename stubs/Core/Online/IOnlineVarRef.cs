@@ -77,7 +77,10 @@ namespace PELTELOR.ElreVia.Core.Online
         /// constant (as good as a value read), an error of their own.</summary>
         Disabled,
         Okay = Good,
-        OnlineError
+        OnlineError,
+        /// <summary>The SoftMotion editor's (part 001) names of a value read.</summary>
+        ok = Ok,
+        Active = Ok
     }
 
     /// <summary>What a variable reference is (forced, a property call, not monitorable, ...).</summary>

@@ -70,6 +70,9 @@ namespace PELTELOR.ElreVia.Core.Online
         /// <summary>The device runs an online change (OMS).</summary>
         OMS = 4,
         /// <summary>The application's device is connected.</summary>
-        Connected = 8
+        Connected = 8,
+        /// <summary>The application is logged in (part 001's watchers; NotLogin: no flag set).</summary>
+        LoggedIn = 16,
+        NotLogin = 0
     }
 }

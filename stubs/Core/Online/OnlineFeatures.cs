@@ -32,6 +32,8 @@ namespace PELTELOR.ElreVia.Core.Online
         ExtendedDataSupport = 1,
         ValuesOnDemand = 2,
         /// <summary>The device can end a task halted at a breakpoint (no single cycle before a reset).</summary>
-        SoftKill = 4
+        SoftKill = 4,
+        /// <summary>The device monitors through monitoring_2 byte code (the trace editor, part 143, asks).</summary>
+        TP_MONITORING_2_BYTE_CODE = 8
     }
 }

@@ -14,6 +14,9 @@ namespace PELTELOR.ElreVia.Core.Options
         /// <summary>The options of all users of the machine.</summary>
         AllUsers = Machine,
 
+        /// <summary>The trace editor's (part 143) roots: the user's options, the user's options of the project.</summary>
+        USER_WORKSTATION = User, PROJECT_WORKSTATION = UserProject,
+
         /// <summary>The package manager's options: its dialogs' (the user's) and its global ones (the machine's).</summary>
         DialogOptions = User, GlobalOption = Machine,
 
@@ -77,6 +80,9 @@ namespace PELTELOR.ElreVia.Core.Options
         Profile = User,
 
         /// <summary>The symbol configuration editor's view options (part 024): the user's options.</summary>
-        CurrentUserSettings = User
+        CurrentUserSettings = User,
+
+        /// <summary>The data source editor's options (part 151): the machine's options.</summary>
+        HKLM = Machine
     }
 }

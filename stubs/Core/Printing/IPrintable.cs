@@ -21,6 +21,12 @@ namespace PELTELOR.ElreVia.Core.Printing
         Rectangle FullPageRect { get; }
     }
 
+    public interface IPrintContext2 : IPrintContext
+    {
+        /// <summary>What is printed: the editor alone or the project's documentation.</summary>
+        PrintType TypeOfPrint { get; }
+    }
+
     public interface IPrintPainterEx
     {
         bool PrintPage(IPrintContext ctx, out int nConsumedHeight);

@@ -7,6 +7,9 @@ namespace PELTELOR.ElreVia.Core.Printing
         SingleEditor,
         DocumentProject,
         PreviewPage,
-        Print
+        Print,
+        /// <summary>The trace editor's (part 143) names: the editor printed alone, the project's documentation.</summary>
+        prtFile = SingleEditor,
+        prtDocumentation = DocumentProject
     }
 }

@@ -19,6 +19,8 @@ namespace PELTELOR.ElreVia.Core.Views
         /// <summary>The editor fills the documents' area (the CAM editor's name of it).</summary>
         Fill = Document,
         /// <summary>Among the documents (the store view's name of it).</summary>
-        Documents = Document
+        Documents = Document,
+        /// <summary>Docked in place among the documents (the alarm editors' name of it).</summary>
+        InPlaceDockable = Document
     }
 }

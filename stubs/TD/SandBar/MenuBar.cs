@@ -125,5 +125,27 @@ namespace TD.SandBar
         {
             get { return _items; }
         }
+
+        /// <summary>Where the buttons of a maximized MDI child show (kept; the bar shows no MDI buttons).</summary>
+        public enum MdiButtonDisplayMode
+        {
+            Never,
+            Always,
+            Mixed
+        }
+
+        public MdiButtonDisplayMode MdiButtonDisplay { get; set; }
+
+        public bool ShowMdiSystemMenu { get; set; }
+
+        /// <summary>Makes the menu the control's context menu: it pops up where the control is right-clicked.</summary>
+        public void SetSandBarMenu(Control control, MenuBarItem menu)
+        {
+            control.MouseUp += (s, e) =>
+            {
+                if (e.Button == MouseButtons.Right)
+                    menu.Show(control, e.Location);
+            };
+        }
     }
 }

@@ -45,6 +45,12 @@ namespace TD.SandBar
 
         private ToolStripButton _button;
 
+        /// <summary>Where the button is on its toolbar, empty while it is not shown (the data source editor, part 151, opens a menu below it).</summary>
+        public System.Drawing.Rectangle ButtonBounds
+        {
+            get { return _button != null ? _button.Bounds : System.Drawing.Rectangle.Empty; }
+        }
+
         internal ToolStripItem CreateToolbarItem()
         {
             _button = new ToolStripButton(Text, Image ?? (Icon != null ? Icon.ToBitmap() : null));

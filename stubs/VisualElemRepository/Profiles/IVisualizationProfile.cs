@@ -12,6 +12,8 @@ namespace PELTELOR.ElreVia.VisualElemRepository.Profiles
 
     public interface IVisualizationProfile2 : IVisualizationProfile
     {
+        /// <summary>The profile's elements and libraries in the repository.</summary>
+        IRepositoryProfile RepositoryProfile { get; }
     }
 
     public interface IVisualizationProfile3 : IVisualizationProfile2

@@ -6,6 +6,8 @@ namespace PELTELOR.ElreVia.VisualElemRepository.Profiles
 {
     public interface IVisualizationProfileManager
     {
+        /// <summary>The visualization profile that the primary project uses.</summary>
+        IVisualizationProfile ActiveProfile { get; }
     }
 
     public interface IVisualizationProfileManager4 : IVisualizationProfileManager

@@ -1,20 +1,14 @@
 using System.Collections.Generic;
-using PELTELOR.ElreVia.Core.Object;
-using PELTELOR.ElreVia.Core.Application;
-using PELTELOR.ElreVia.Core.VisualElem;
 using PELTELOR.ElreVia.ActionObject;
 using PELTELOR.ElreVia.DeviceObject;
 using PELTELOR.ElreVia.ImplementationObject;
-using PELTELOR.ElreVia.LibraryManagement;
 using PELTELOR.ElreVia.LanguageModelUtilities;
 using PELTELOR.ElreVia.LibManObject;
 using PELTELOR.ElreVia.PlcLogicObject;
 using PELTELOR.ElreVia.TextDocument;
-using PELTELOR.ElreVia.TraceConfigInterface;
 using PELTELOR.ElreVia.UnitConversionObject;
 using PELTELOR.ElreVia.VisualElem;
 using PELTELOR.ElreVia.VisualElemRepository;
-using PELTELOR.ElreVia.VisualElemRepository.Elements.VisualObject;
 using PELTELOR.ElreVia.VisualObject;
 using PELTELOR.ElreVia.VisualStyles;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
-using PELTELOR.ElreVia.Core.Object;
 using PELTELOR.ElreVia.DeviceObject;
 using PELTELOR.ElreVia.VisualElem.ElementCreation.Elements.Common;
 using PELTELOR.ElreVia.VisualElem.ElementCreation.Elements.Common.Animation;

@@ -13,8 +13,6 @@ using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Controls.Controls;
 using PELTELOR.ElreVia.PropertyView;
 using PELTELOR.ElreVia.InputAssistant;
-using PELTELOR.ElreVia.Core.Project;
-using PELTELOR.ElreVia.Controls.Controls.FilteringTreeTableView;
 
 using PELTELOR.ElreVia.Core.LanguageModel;
 

@@ -1,9 +1,8 @@
 using System;
 using System.Drawing;
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Core.SystemInstances;
+using static PELTELOR.ElreVia.Core.SystemInstances;
 using PELTELOR.ElreVia.PropertyView;
-using PELTELOR.ElreVia.VisualElem.Properties;
 using PELTELOR.ElreVia.Core.Objects;
 
 namespace PELTELOR.ElreVia.VisualElem.RendererEditor.Object

@@ -1,7 +1,6 @@
 using PELTELOR.ElreVia.PropertyView;
 using System.Windows.Forms;
 using System.Drawing;
-using PELTELOR.ElreVia.VisualElem.Properties;
 
 namespace PELTELOR.ElreVia.VisualElem.RendererEditor.Object
 {

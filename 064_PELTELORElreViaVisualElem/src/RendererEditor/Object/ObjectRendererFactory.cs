@@ -3,8 +3,7 @@ using PELTELOR.ElreVia.PropertyView;
 using System.Drawing;
 using PELTELOR.ElreVia.VisualElem.RendererEditor.Object;
 using System.Windows.Forms;
-using PELTELOR.ElreVia.Core.SystemInstances;
-using PELTELOR.ElreVia.VisualElem.Properties;
+using static PELTELOR.ElreVia.Core.SystemInstances;
 
 namespace PELTELOR.ElreVia.VisualElem.RendererEditor.Object
 {

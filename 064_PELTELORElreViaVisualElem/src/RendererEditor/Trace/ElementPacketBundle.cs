@@ -2,6 +2,7 @@ using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.VisualElem.Trace.Objects;
+using PELTELOR.ElreVia.Core.Online;
 
 namespace PELTELOR.ElreVia.VisualElem.RendererEditor.Trace
 {

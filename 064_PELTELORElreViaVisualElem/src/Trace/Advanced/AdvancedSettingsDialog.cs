@@ -11,6 +11,7 @@ using System.Linq;
 using PELTELOR.ElreVia.Core.OnlineHelp;
 using PELTELOR.ElreVia.Utilities;
 using PELTELOR.ElreVia.VisualElem.Trace.Common.Extensions;
+using PELTELOR.ElreVia.Core.Online;
 
 namespace PELTELOR.ElreVia.VisualElem.Trace.Advanced
 {

@@ -6,6 +6,7 @@ using PELTELOR.ElreVia.FPlot;
 using PELTELOR.ElreVia.VisualElem.Trace.Appearance.Axis;
 using PELTELOR.ElreVia.VisualElem.Trace.Common;
 using PELTELOR.ElreVia.VisualStyles;
+using PELTELOR.ElreVia.Core.Online;
 namespace PELTELOR.ElreVia.VisualElem.Trace.Appearance
 {
 	/// <summary>

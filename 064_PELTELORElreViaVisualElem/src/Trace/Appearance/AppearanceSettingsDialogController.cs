@@ -7,6 +7,8 @@ using PELTELOR.ElreVia.VisualStyles;
 using PELTELOR.ElreVia.Core;
 using System.Drawing;
 using PELTELOR.ElreVia.FPlot;
+using PELTELOR.ElreVia.Core.Online;
+using PELTELOR.ElreVia.TraceObject;
 
 namespace PELTELOR.ElreVia.VisualElem.Trace.Appearance
 {

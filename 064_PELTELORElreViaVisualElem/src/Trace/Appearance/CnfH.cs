@@ -6,6 +6,7 @@ using PELTELOR.ElreVia.FPlot;
 using PELTELOR.ElreVia.Utilities;
 using PELTELOR.ElreVia.VisualElem.Trace.Common;
 using PELTELOR.ElreVia.VisualStyles;
+using PELTELOR.ElreVia.TraceObject;
 
 namespace PELTELOR.ElreVia.VisualElem.Trace.Appearance
 {

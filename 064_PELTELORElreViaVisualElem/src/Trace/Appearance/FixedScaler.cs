@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using PELTELOR.ElreVia.FPlot;
+using PELTELOR.ElreVia.TraceObject;
 namespace PELTELOR.ElreVia.VisualElem.Trace.Appearance
 {
 	/// <summary>

@@ -6,7 +6,6 @@ using System.Drawing;
 
 using PELTELOR.ElreVia.Controls.Controls;
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Core.Compression;
 using PELTELOR.ElreVia.Utilities;
 using PELTELOR.ElreVia.VisualStyles;
 

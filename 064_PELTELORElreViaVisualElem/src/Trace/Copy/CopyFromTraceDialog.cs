@@ -2,13 +2,13 @@ using System.Collections.Generic;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.OnlineHelp;
-using PELTELOR.ElreVia.Core.UI;
 using PELTELOR.ElreVia.Controls.Controls;
 using PELTELOR.ElreVia.DeviceObject;
 using PELTELOR.ElreVia.TraceObject;
 using System.Windows.Forms;
 using drawing = System.Drawing;
 using PELTELOR.ElreVia.Core.Engine;
+using PELTELOR.ElreVia.Core.Online;
 
 namespace PELTELOR.ElreVia.VisualElem.Trace.Copy
 {

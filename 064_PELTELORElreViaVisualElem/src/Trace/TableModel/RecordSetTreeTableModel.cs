@@ -1,7 +1,5 @@
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Core.Component;
-using PELTELOR.ElreVia.ProjectSystem;
 using PELTELOR.ElreVia.ObjectManager;
 using PELTELOR.ElreVia.Controls;
 using PELTELOR.ElreVia.Controls.Common;
@@ -10,7 +8,8 @@ using PELTELOR.ElreVia.ApplicationObject;
 using PELTELOR.ElreVia.DeviceObject;
 using PELTELOR.ElreVia.TraceObject;
 using PELTELOR.ElreVia.VisualElem.Trace.Common;
-using PELTELOR.ElreVia.VisualElem.Trace.Common.Utils;
+using static PELTELOR.ElreVia.VisualElem.Trace.Common.Utils;
+using PELTELOR.ElreVia.Core.Online;
 
 
 namespace PELTELOR.ElreVia.VisualElem.Trace.TableModel

@@ -10,6 +10,7 @@ using PELTELOR.ElreVia.VisualStyles;
 using System.Collections.Generic;
 using PELTELOR.ElreVia.VisualElem.Trace.Common;
 using PELTELOR.ElreVia.VisualElem.Trace.Objects;
+using PELTELOR.ElreVia.Core.Online;
 
 #endregion Using Directives
 

@@ -8,10 +8,9 @@ using PELTELOR.ElreVia.VisualStyles;
 
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.LanguageModel;
-using PELTELOR.ElreVia.Core.Object;
-using PELTELOR.ElreVia.Core.Application;
 using PELTELOR.ElreVia.IECTextEditor;
 using PELTELOR.ElreVia.InputAssistant;
+using PELTELOR.ElreVia.Core.Online;
 
 using View = System.Windows.Forms.IWin32Window;
 

@@ -4,10 +4,10 @@ using System.Diagnostics;
 using System.Drawing;
 using System.Windows.Forms;
 
-using PELTELOR.ElreVia.Core.Target;
 
 using PELTELOR.ElreVia.VisualElem.Trace.Common;
 using PELTELOR.ElreVia.VisualElem.Trace.TableModel;
+using PELTELOR.ElreVia.Core.Online;
 
 namespace PELTELOR.ElreVia.VisualElem.Trend.Advanced
 {

@@ -89,7 +89,7 @@ namespace PELTELOR.ElreVia.DeviceEditor.Util
         /// Saves data to the editor's connector.
         /// Other connectors or groups are not taken into account.
         /// </summary>
-        private void SaveData(bool force)
+        public void SaveData(bool force)
         {
             // Without force, nothing is written unless the model changed since the last load or
             // save.
@@ -137,12 +137,12 @@ namespace PELTELOR.ElreVia.DeviceEditor.Util
             }
         }
 
-        internal void Reload()
+        public void Reload()
         {
             LoadData();
         }
 
-        internal void Save(bool bCommit)
+        public void Save(bool bCommit)
         {
             // Save(false) does nothing.
             if(bCommit)

@@ -208,7 +208,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbusDevice.OldImplementation.EditorPage
 
         private void _btEditIO_Click(object sender, EventArgs e)
         {
-            DeviceEditorCANbusDevice.OldImplementation.Controls.FormEditIORange dlg = new PELTELOR.ElreVia.DeviceEditorCANbusDevice.OldImplementation.Controls.FormEditIORange();
+            DeviceEditorCANbusDevice.Controls.FormEditIORange dlg = new PELTELOR.ElreVia.DeviceEditorCANbusDevice.Controls.FormEditIORange(_editor.SlaveParams);
             List<IORange> copyList = new List<IORange>();
             foreach (IORange range in _editor.SlaveParams.liIoRange)
             {
@@ -245,7 +245,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbusDevice.OldImplementation.EditorPage
 
         private void _btEditSDOParam_Click(object sender, EventArgs e)
         {
-            DeviceEditorCANbusDevice.OldImplementation.Controls.FormEditSDORange dlg = new DeviceEditorCANbusDevice.OldImplementation.Controls.FormEditSDORange();
+            DeviceEditorCANbusDevice.Controls.FormEditSDORange dlg = new DeviceEditorCANbusDevice.Controls.FormEditSDORange(_editor.SlaveParams);
             List<SDOParameter> copyList = new List<SDOParameter>();
             foreach (SDOParameter range in _editor.SlaveParams.liSdoRange)
             {

@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using PELTELOR.ElreVia.DeviceObject;
 using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.Core.Alignment;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.Core.OnlineHelp;
 
@@ -291,7 +290,7 @@ namespace PELTELOR.ElreVia.DeviceEditorSoftMotion
 			bool bInputsOk = true;
 
 			// Check position period
-			General.CheckREALSetEP(epPositionPeriod,tbPositionPeriod,tbPositionPeriod.Text,true,false,false,ref bInputsOk);
+			General.CheckREALSetEP(epPositionPeriod,tbPositionPeriod,tbPositionPeriod.Text,true,false,false,out bInputsOk);
 			ScalingSettings_Full.CheckPositionPeriod(GetConnector(false), epPositionPeriod, tbPositionPeriod);
 
 			return bInputsOk;

@@ -5,6 +5,7 @@ using System.Diagnostics;
 using System.Text;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.DataSourceObject.CodeGeneration;
+using Variable = PELTELOR.ElreVia.DataSourceObject.CodeGeneration.Variable;
 
 namespace PELTELOR.ElreVia.DataSourceObject
 {

@@ -10,6 +10,7 @@ using PELTELOR.ElreVia.VisualElem;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.Options;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.ApplicationObject;
 using PELTELOR.ElreVia.DeviceObject;
@@ -1781,11 +1782,11 @@ namespace PELTELOR.ElreVia.DataSourceObject
 			IArrayDimension[] dims = type.Dimensions;
 			lowerBounds = new int[dims.Length];
 			upperBounds = new int[dims.Length];
-			bool bSuccess;
+			bool bSuccess = false;
 			for( int i = 0; i < dims.Length; ++i )
 			{
-				lowerBounds[i] = dims[i].LowerBorderInt(out bSuccess, scope);
-				upperBounds[i] = dims[i].UpperBorderInt(out bSuccess, scope);
+				lowerBounds[i] = dims[i].LowerBorderInt(ref bSuccess, scope);
+				upperBounds[i] = dims[i].UpperBorderInt(ref bSuccess, scope);
 			}
 		}
 

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Text;
 using PELTELOR.ElreVia.DataSourceObject.CodeGeneration;
+using Variable = PELTELOR.ElreVia.DataSourceObject.CodeGeneration.Variable;
 using PELTELOR.ElreVia.VisualElem;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.LanguageModel;

@@ -39,5 +39,14 @@ namespace PELTELOR.ElreVia.DataSourceObject
         /// GUID of the build message category.
         /// </summary>
         public static readonly Guid BuildMessageCategory = new Guid("{97F48D64-A2A3-4856-B640-75C046E37EA9}");
+
+        /// <summary>
+        /// The signature flags of the data server's generated declarations.
+        /// </summary>
+        public enum EsfFlags : long
+        {
+            SIG_DATASERVER = PELTELOR.ElreVia.Core.LanguageModel.SignatureFlag.DataServer,
+            SIG_DATASERVER_IMPLEMENTATION = PELTELOR.ElreVia.Core.LanguageModel.SignatureFlag.DataServer | PELTELOR.ElreVia.Core.LanguageModel.SignatureFlag.Implemented
+        }
     }
 }

@@ -2,6 +2,7 @@ using System;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using System.Collections;
 using PELTELOR.ElreVia.Core.Objects;
+using static PELTELOR.ElreVia.Core.SystemInstances;
 
 namespace PELTELOR.ElreVia.DataSourceObject
 {

@@ -2,6 +2,7 @@ using System;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Components;
 
 namespace PELTELOR.ElreVia.DataSourceObject
 {
@@ -277,6 +278,14 @@ namespace PELTELOR.ElreVia.DataSourceObject
         /// </summary>
         public SerializablePropertyAddressInfo()
         {
+        }
+
+        /// <summary>
+        /// No watch of its own: the online manager reads the property through its get method.
+        /// </summary>
+        public PELTELOR.ElreVia.Core.Online.IOnlineVarRef VarRefProxy
+        {
+            get { return null; }
         }
 
         /// <summary>

@@ -14,6 +14,7 @@ using PELTELOR.ElreVia.Core.LanguageModel;
 
 
 using PELTELOR.ElreVia.DataSourceObject.CodeGeneration;
+using Variable = PELTELOR.ElreVia.DataSourceObject.CodeGeneration.Variable;
 
 namespace PELTELOR.ElreVia.DataSourceObject
 {

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.Components;
 
 namespace PELTELOR.ElreVia.DataSourceObject
 {

@@ -8,6 +8,7 @@ using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Utilities;
 using PELTELOR.ElreVia.VisualObject;
 using PELTELOR.ElreVia.DataSourceObject.CodeGeneration;
+using Variable = PELTELOR.ElreVia.DataSourceObject.CodeGeneration.Variable;
 
 namespace PELTELOR.ElreVia.DataSourceObject
 {

@@ -4,9 +4,11 @@ using System.Text;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Utilities;
 using System.Diagnostics;
 using PELTELOR.ElreVia.DataSourceObject.CodeGeneration;
+using Variable = PELTELOR.ElreVia.DataSourceObject.CodeGeneration.Variable;
 
 namespace PELTELOR.ElreVia.DataSourceObject
 {

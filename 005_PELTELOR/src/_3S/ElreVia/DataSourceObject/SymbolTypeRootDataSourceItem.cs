@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.VisualObject;
 using PELTELOR.ElreVia.Utilities;
 

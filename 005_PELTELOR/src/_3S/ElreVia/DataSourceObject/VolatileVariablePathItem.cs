@@ -9,6 +9,7 @@ using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.TaskConfig;
 using PELTELOR.ElreVia.Utilities;
 using PELTELOR.ElreVia.DataSourceObject.CodeGeneration;
+using Variable = PELTELOR.ElreVia.DataSourceObject.CodeGeneration.Variable;
 
 namespace PELTELOR.ElreVia.DataSourceObject
 {
@@ -320,7 +321,7 @@ namespace PELTELOR.ElreVia.DataSourceObject
 		{
 			StringBuilder sbInstance = new StringBuilder(_stName);
 			SymbolPathItem telem = (SymbolPathItem)Parent;
-			if (CompilerVersionManager.CompilerVersionToUse() >= new Version(3, 3, 0, 0))
+			if (Common.CompilerVersionManager.CompilerVersionToUse() >= new Version(3, 3, 0, 0))
 			{
 				//use qualified struct variables here too to prevent naming conflicts
 				while (telem != null)
@@ -360,7 +361,7 @@ namespace PELTELOR.ElreVia.DataSourceObject
 					sbInit.AppendFormat("{0}._info.bAbsoluteAddr := TRUE;\n", VariableName);
 					sbInit.AppendFormat("{0}._info.wRemoteVarArea := {1};\n", VariableName, ai.Area);
 					sbInit.AppendFormat("{0}._info.dwRemoteVarBaseOffset := {1};\n", VariableName, ai.Offset);
-					if (CompilerVersionManager.CompilerVersionToUse() >= new Version(3, 2, 1, 20))
+					if (Common.CompilerVersionManager.CompilerVersionToUse() >= new Version(3, 2, 1, 20))
 					{
 						sbInit.AppendLine(String.Format(
 							@"{{IF defined(variable:__DATASERVER_VERSION_3_2_0_3)}}

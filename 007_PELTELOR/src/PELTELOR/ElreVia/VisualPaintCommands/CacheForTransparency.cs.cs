@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
-using PELTELOR.ElreVia.Core.SystemInstances;
 
 namespace PELTELOR.ElreVia.VisualPaintCommands
 {

@@ -3,7 +3,6 @@ using System.Drawing;
 
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.Projects;
 
 namespace PELTELOR.ElreVia.VisualPaintCommands
 {
@@ -11,7 +10,7 @@ namespace PELTELOR.ElreVia.VisualPaintCommands
 	/// Offline clip rect command.
     /// Implements IOfflinePositionablePaintCommand by calculation its surrounding rectangle and moving rectanlge when Drag & Drop an Offset is neccessary
 	/// </summary>
-	[Core.StorageVersion("3.3.0.0")]
+	[Core.Objects.StorageVersion("3.3.0.0")]
     [Core.Components.TypeGuid("{59CD2D1D-C92A-42D7-A95E-C8EF04D3E001}")]
     public class OfflineClipRectCommand : ClipRectCommand, IOfflinePositionablePaintCommand
 	{

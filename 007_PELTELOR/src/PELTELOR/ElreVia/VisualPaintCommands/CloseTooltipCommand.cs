@@ -1,6 +1,7 @@
 using System.Drawing;
 using PELTELOR.ElreVia.VisualEditor;
 using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Objects;
 
 namespace PELTELOR.ElreVia.VisualPaintCommands
 {

@@ -2,6 +2,7 @@ using System.Text;
 using System.Drawing;
 using PELTELOR.ElreVia.VisualEditor;
 using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Objects;
 
 namespace PELTELOR.ElreVia.VisualPaintCommands
 {

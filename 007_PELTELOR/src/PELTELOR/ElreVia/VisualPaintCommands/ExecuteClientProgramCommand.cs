@@ -3,6 +3,7 @@ using System.Text;
 using System.Diagnostics;
 using System.Drawing;
 using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.VisualEditor;
 

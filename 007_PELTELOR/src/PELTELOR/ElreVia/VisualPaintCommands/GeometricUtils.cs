@@ -1,7 +1,6 @@
 using System;
 using System.Diagnostics;
 using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.Core.SystemInstances;
 
 namespace PELTELOR.ElreVia.VisualPaintCommands
 {

@@ -109,7 +109,7 @@ namespace PELTELOR.ElreVia.VisualPaintCommands
         /// </summary>
         private readonly IImageInfoVectorBased _vectorImg;
         private readonly bool _disposeImgInfo;
-        private Utilities.LRUCache<Key, Image> _cache = new Utilities.LRUCache<Key, Image>(3); /* limited to keep the memory 
+        private ElreVia.Utilities.LRUCache<Key, Image> _cache = new ElreVia.Utilities.LRUCache<Key, Image>(3); /* limited to keep the memory 
                                                                                                  * consumption low */
 
         class Key

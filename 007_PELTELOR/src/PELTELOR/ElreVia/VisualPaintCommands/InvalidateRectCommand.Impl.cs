@@ -3,7 +3,6 @@ using System.Drawing;
 
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.Projects;
 
 namespace PELTELOR.ElreVia.VisualPaintCommands
 {
@@ -11,7 +10,7 @@ namespace PELTELOR.ElreVia.VisualPaintCommands
 	/// Offline invalidate rect command.
     /// Implements IOfflinePositionablePaintCommand by calculation its surrounding rectangle and moving rectanlge when Drag & Drop an Offset is neccessary
 	/// </summary>
-	[Core.StorageVersion("3.3.0.0")]
+	[Core.Objects.StorageVersion("3.3.0.0")]
     [Core.Components.TypeGuid("{39E376ED-D443-47F1-8B4F-56A99CE283A5}")]
     public class OfflineInvalidateRectCommand : InvalidateRectCommand, IOfflinePositionablePaintCommand
 	{

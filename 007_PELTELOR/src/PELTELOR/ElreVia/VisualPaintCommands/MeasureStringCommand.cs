@@ -13,7 +13,7 @@ using System.Windows.Forms;
 namespace PELTELOR.ElreVia.VisualPaintCommands
 {
     [Core.Components.TypeGuid("{8E203021-F555-4702-8750-51260849E5BA}")]
-    [Core.StorageVersion("3.5.0.0")]
+    [Core.Objects.StorageVersion("3.5.0.0")]
     public class StartMeasureStringCommand : CommandBase
     {
         private uint m_dwFlags;
@@ -29,7 +29,7 @@ namespace PELTELOR.ElreVia.VisualPaintCommands
 			m_dwCount = rh.ReadDWord();
         }
         #region Executeable
-		[Core.StorageVersion("3.5.0.0")]
+		[Core.Objects.StorageVersion("3.5.0.0")]
 		[Core.Objects.DefaultSerialization("StartMeasureStringCommandFlags")]
 		[Core.Objects.DefaultDuplication(Core.Objects.DuplicationMethod._Copy)]
 		protected uint Flags
@@ -44,7 +44,7 @@ namespace PELTELOR.ElreVia.VisualPaintCommands
 			}
 		}
 
-		[Core.StorageVersion("3.5.0.0")]
+		[Core.Objects.StorageVersion("3.5.0.0")]
 		[Core.Objects.DefaultSerialization("StartMeasureStringCommandCount")]
 		[Core.Objects.DefaultDuplication(Core.Objects.DuplicationMethod._Copy)]
 		protected uint Count
@@ -88,7 +88,7 @@ namespace PELTELOR.ElreVia.VisualPaintCommands
     }
 
     [Core.Components.TypeGuid("{1CB9B12F-15DB-4EA2-AED8-1FB677D0775F}")]
-    [Core.StorageVersion("3.5.0.0")]
+    [Core.Objects.StorageVersion("3.5.0.0")]
     public class MeasureStringCommand : CommandBase
     {
         private string m_stText;
@@ -110,7 +110,7 @@ namespace PELTELOR.ElreVia.VisualPaintCommands
         }
 
         #region Executeable
-		[Core.StorageVersion("3.5.0.0")]
+		[Core.Objects.StorageVersion("3.5.0.0")]
 		[Core.Objects.DefaultDuplication(Core.Objects.DuplicationMethod._Copy)]
 		[Core.Objects.DefaultSerialization("MeasureStringCommandText")]
 		protected string Text

@@ -3,14 +3,13 @@ using System.Drawing;
 
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.Projects;
 
 namespace PELTELOR.ElreVia.VisualPaintCommands
 {
 	/// <summary>
 	/// Offline polygon command
 	/// </summary>
-	[Core.StorageVersion("3.3.0.0")]
+	[Core.Objects.StorageVersion("3.3.0.0")]
     [Core.Components.TypeGuid("{977D8A95-8F35-4583-B449-10365577E473}")]
     public class OfflineDrawPolygonCommand : DrawPolygonCommand, IOfflinePositionablePaintCommand
 	{

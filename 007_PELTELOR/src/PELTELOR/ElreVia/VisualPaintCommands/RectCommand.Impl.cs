@@ -4,7 +4,6 @@ using System.Security.Cryptography;
 
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.Projects;
 using PELTELOR.ElreVia.VisualEditor;
 using PELTELOR.ElreVia.Utilities;
 
@@ -14,7 +13,7 @@ namespace PELTELOR.ElreVia.VisualPaintCommands
 	/// Offline rectangle command.
     /// Implements IOfflinePositionablePaintCommand by calculation its surrounding rectangle and moving rectanlge when Drag & Drop an Offset is neccessary
 	/// </summary>
-	[Core.StorageVersion("3.3.0.0")]
+	[Core.Objects.StorageVersion("3.3.0.0")]
     [Core.Components.TypeGuid("{B46E2DFA-A2E8-4925-A396-78519D9E3439}")]
     public class OfflineDrawRectCommand : DrawRectCommand, IOfflinePositionablePaintCommand
 	{

@@ -4,7 +4,6 @@ using System.Security.Cryptography;
 
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.Projects;
 using PELTELOR.ElreVia.VisualEditor;
 using PELTELOR.ElreVia.Utilities;
 
@@ -15,7 +14,7 @@ namespace PELTELOR.ElreVia.VisualPaintCommands
 	/// Offline draw text command.
     /// Implements IOfflinePositionablePaintCommand by calculation its surrounding rectangle and moving rectanlge when Drag & Drop an Offset is neccessary
 	/// </summary>
-	[Core.StorageVersion("3.3.0.0")]
+	[Core.Objects.StorageVersion("3.3.0.0")]
     [Core.Components.TypeGuid("{82202A5F-C2D4-41A0-BD15-E22583C320BC}")]
     public class OfflineDrawTextCommand : DrawTextCommand, IOfflinePositionablePaintCommand
 	{

@@ -3,7 +3,6 @@ using System.Drawing;
 
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.Projects;
 
 namespace PELTELOR.ElreVia.VisualPaintCommands
 {
@@ -12,7 +11,7 @@ namespace PELTELOR.ElreVia.VisualPaintCommands
     /// Implements IOfflinePositionablePaintCommand by calculation its surrounding rectangle and moving rectanlge when Drag & Drop an Offset is neccessary
     /// </summary>
     [Core.Components.TypeGuid("{9D6319C8-23C3-4C5D-8BA1-0DCD42102990}")]
-    [Core.StorageVersion("3.3.0.0")]
+    [Core.Objects.StorageVersion("3.3.0.0")]
     public class OfflineUnClipRectCommand : UnClipRectCommand, IOfflinePositionablePaintCommand
 	{
         #region construction

@@ -3,7 +3,6 @@ using System.Windows.Forms;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Online;
-using PELTELOR.ElreVia.Core.SystemInstances;
 using PELTELOR.ElreVia.ImagePool;
 using PELTELOR.ElreVia.Utilities;
 using System.Diagnostics;

@@ -7,7 +7,7 @@ namespace PELTELOR.ElreVia.VisualPaintCommands
 	/// <summary>
 	/// The IMessage members are implemented explicitly and forward to the base storage message.
 	/// </summary>
-	internal class VisualMessage : MessageStorageMessage, IMessage
+	internal class VisualMessage : MessageStorageMessage, IMessage, IMessage2
 	{
 		public VisualMessage(Guid gdObj, int nProjHandle, string stText, Severity sev, short sLength, long lPosition)
 			: base(nProjHandle, gdObj, stText, (int)sev, sLength, lPosition, 0)
@@ -43,7 +43,7 @@ namespace PELTELOR.ElreVia.VisualPaintCommands
 			get { return base.Position; }
 		}
 
-		short IMessage.PositionOffset
+		short IMessage2.PositionOffset
 		{
 			get { return base.PositionOffset; }
 		}

@@ -11,8 +11,6 @@ using PELTELOR.ElreVia.Core.Device;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.DeviceEditor;
-using PELTELOR.ElreVia.LibraryManagerObject;
-using EdsFile = PELTELOR.ElreVia.CanEdsFile;
 
 namespace PELTELOR.ElreVia.DeviceEditorCANbus
 {

@@ -7,9 +7,9 @@ using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core;
 using System.Xml;
 using System.IO;
-using PELTELOR.ElreVia.Core.SystemInstances;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.CanEds;
 
 namespace PELTELOR.ElreVia.DeviceEditorCANbus
 {
@@ -986,7 +986,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
             _stCanErrors = String.Empty;
             // Only masters whose controller runs the IO of the application being compiled are
             // checked.
-            if (deviceManager != null && canMasterBuffer.DeviceGuids.Count > 0)
+            if (deviceManager != null && canMasterBuffer.DeviceGuids.Length > 0)
             {
                 ICollection<Guid> lMasters = new List<Guid>();
                 if (Engine.Projects.PrimaryProject != null)
@@ -1071,7 +1071,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
         void OnTaskConfigChanged(object sender, CompileEventArgs e)
         {
             // Task configuration changes re-run the bus checks without compiling.
-            if (deviceManager != null && canMasterBuffer.DeviceGuids.Count > 0)
+            if (deviceManager != null && canMasterBuffer.DeviceGuids.Length > 0)
             {
                 CheckCANbusSettings check = new CheckCANbusSettings();
                 check.CheckData();

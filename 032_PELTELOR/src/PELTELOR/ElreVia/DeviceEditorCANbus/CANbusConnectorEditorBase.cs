@@ -9,6 +9,7 @@ using System.Windows.Forms;
 using PELTELOR.ElreVia.DeviceEditor;
 using PELTELOR.ElreVia.DeviceObject;
 using PELTELOR.ElreVia.EdsFiles;
+using PELTELOR.ElreVia.CanEds;
 
 
 namespace PELTELOR.ElreVia.DeviceEditorCANbus
@@ -434,7 +435,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
 			get { return _edsfile.bHasModules; }
 		}
 
-		public Hashtable Modules
+		public ICollection Modules
 		{
 			get { return _edsfile.Modules; }
 		}
@@ -758,6 +759,36 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
 				else
 					return 0;
 			}
+		}
+
+		/// <summary>
+		/// Reads the modules plugged into the device: its child objects of the CANopen module
+		/// type, in their order (module number 1, 2, ...); the module ID is the number in the
+		/// module's identification (the module's position in the EDS).
+		/// </summary>
+		protected void LoadSubModules(IDeviceObject device)
+		{
+			_subModules = new ArrayList();
+			if (device == null || device.MetaObject == null)
+				return;
+			int nProjectHandle = device.MetaObject.ProjectHandle;
+			foreach (Guid guid in device.MetaObject.SubObjectGuids)
+			{
+				PELTELOR.ElreVia.Core.Objects.IMetaObject meta = PELTELOR.ElreVia.Core.SystemInstances.ObjectMgr.GetObjectToRead(nProjectHandle, guid);
+				IDeviceObject module = meta.Object as IDeviceObject;
+				if (module == null || module.DeviceIdentification.Type != CANConstants.CAN_MODULE)
+					continue;
+				RemoteModules remoteModule = new RemoteModules();
+				remoteModule.stModuleName = meta.Name;
+				remoteModule.uiModuleNumber = (uint)_subModules.Count + 1;
+				PELTELOR.ElreVia.Core.Device.IModuleIdentification moduleId = module.DeviceIdentification as PELTELOR.ElreVia.Core.Device.IModuleIdentification;
+				uint uiModuleID;
+				remoteModule.uiModuleID = moduleId != null && uint.TryParse(moduleId.ModuleId, out uiModuleID) ? uiModuleID : remoteModule.uiModuleNumber;
+				remoteModule.iProjectHandle = nProjectHandle;
+				remoteModule.guidObject = guid;
+				_subModules.Add(remoteModule);
+			}
+			_subModules.Sort(new Comparer());
 		}
 
 		public RemoteModules GetSubModule(int iIndex)

@@ -1,12 +1,9 @@
 using System;
 
 using PELTELOR.ElreVia.FdtCommunicationManager;
-using PELTELOR.ElreVia.DeviceObject.FdtConstants;
 using PELTELOR.ElreVia.DeviceObject.DeviceDescriptionBuilder;
 using PELTELOR.ElreVia.DeviceObject;
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Core.Object;
-using PELTELOR.ElreVia.Core.Application.dialogs;
 
 namespace PELTELOR.ElreVia.DeviceEditorCANbus
 {

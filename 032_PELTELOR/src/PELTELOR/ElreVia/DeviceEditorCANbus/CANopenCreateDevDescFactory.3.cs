@@ -1,16 +1,12 @@
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.CanEds;
+using PELTELOR.ElreVia.EdsFiles;
 using PELTELOR.ElreVia.DeviceObject;
 using PELTELOR.ElreVia.FdtCommunicationManager;
 using System.Xml;
 using OEMFDTContainer.Runtime.DTMCatalogData;
 using System.Collections.Generic;
-using PELTELOR.ElreVia.FdtIntegrationNS;
-using PELTELOR.ElreVia.Core.Project;
-using PELTELOR.ElreVia.Debugging;
 using System;
 using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.LibraryManagement;
 
 
 namespace PELTELOR.ElreVia.DeviceEditorCANbus

@@ -11,6 +11,7 @@ using PELTELOR.ElreVia.FdtCommunicationManager;
 using PELTELOR.ElreVia.DeviceObject;
 using PELTELOR.ElreVia.DeviceEditor;
 using PELTELOR.ElreVia.Utilities;
+using PELTELOR.ElreVia.CanEds;
 
 namespace PELTELOR.ElreVia.DeviceEditorCANbus
 {

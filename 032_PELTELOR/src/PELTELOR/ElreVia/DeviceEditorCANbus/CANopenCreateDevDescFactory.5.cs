@@ -9,7 +9,7 @@ using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Messages;
 using PELTELOR.ElreVia.DeviceObject;
 using PELTELOR.ElreVia.IniFiles;
-using PELTELOR.ElreVia.CanEdsFile;
+using PELTELOR.ElreVia.EdsFiles;
 using PELTELOR.ElreVia.FdtCommunicationManager;
 using PELTELOR.ElreVia.FdtIntegration;
 

@@ -9,7 +9,6 @@ using PELTELOR.ElreVia.DeviceObject;
 using PELTELOR.ElreVia.DeviceObject.DeviceDescriptionBuilder;
 using System.Xml;
 using PELTELOR.ElreVia.FdtCommunicationManager;
-using PELTELOR.ElreVia.FdtFunctions;
 using PELTELOR.ElreVia.Controls;
 
 namespace PELTELOR.ElreVia.DeviceEditorCANbus

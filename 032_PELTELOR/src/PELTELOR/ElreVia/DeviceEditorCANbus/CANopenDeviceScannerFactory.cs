@@ -3,11 +3,11 @@ using System.Collections.Generic;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Device;
-using PELTELOR.ElreVia.Core.Device.Interfaces;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.DeviceObject;
 using PELTELOR.ElreVia.DeviceScan;
 using System.Windows.Forms;
+using PELTELOR.ElreVia.CanEds;
 
 namespace PELTELOR.ElreVia.DeviceEditorCANbus
 {

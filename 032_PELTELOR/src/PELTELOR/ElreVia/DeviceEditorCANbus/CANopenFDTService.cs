@@ -6,18 +6,15 @@ using System.Xml;
 using Jigfdt.Fdt100;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Core.FileHandling;
-using PELTELOR.ElreVia.Core.FileHandling.Files;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Online;
-using PELTELOR.ElreVia.Core.Project;
 using PELTELOR.ElreVia.DeviceEditor;
 using PELTELOR.ElreVia.DeviceObject;
 using PELTELOR.ElreVia.FdtCommunicationManager;
 using PELTELOR.ElreVia.FdtIntegration;
 using PELTELOR.ElreVia.LibManObject;
 using PELTELOR.ElreVia.Utilities;
-using CanEdsFile;
+using PELTELOR.ElreVia.EdsFiles;
 using PELTELOR.ElreVia.DeviceEditorCANbus.Controls;
 
 namespace PELTELOR.ElreVia.DeviceEditorCANbus

@@ -10,8 +10,7 @@ using PELTELOR.ElreVia.Core.LanguageModel;
 
 using PELTELOR.ElreVia.DeviceEditor;
 using PELTELOR.ElreVia.DeviceObject;
-using CanEdsFile;
-using PELTELOR.ElreVia.CanEds_File;
+using PELTELOR.ElreVia.EdsFiles;
 using PELTELOR.ElreVia.Core.OnlineHelp;
 
 namespace PELTELOR.ElreVia.DeviceEditorCANbus

@@ -9,7 +9,7 @@ using PELTELOR.ElreVia;
 using PELTELOR.ElreVia.DeviceObject;
 using PELTELOR.ElreVia.DeviceEditor;
 
-using PELTELOR.ElreVia.CanEdsFile;
+using PELTELOR.ElreVia.EdsFiles;
 
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Objects;

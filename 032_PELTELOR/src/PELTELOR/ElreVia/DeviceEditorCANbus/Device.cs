@@ -3,21 +3,8 @@ using System.Collections.Generic;
 using PELTELOR.ElreVia.Controls;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.Persistence;
-using PELTELOR.ElreVia.Core.Project;
-using PELTELOR.ElreVia.Core.SourceReporting;
-using PELTELOR.ElreVia.Core.Validation;
 using PELTELOR.ElreVia.DeviceEditor;
-using PELTELOR.ElreVia.DeviceEditor.Dialogs;
-using PELTELOR.ElreVia.DeviceEditorCANbus.CAA;
-using PELTELOR.ElreVia.DeviceEditorCANbus.Dialogs;
-using PELTELOR.ElreVia.DeviceEditorCANbus.Dialogs.Customization;
-using PELTELOR.ElreVia.DeviceEditorCANbus.EdsFile;
-using PELTELOR.ElreVia.DeviceEditorCANbus.GlobalSettingDialog.Dialogs;
 using PELTELOR.ElreVia.DeviceObject;
-using PELTELOR.ElreVia.LibraryManagement;
-using PELTELOR.ElreVia.PropertyAdapters;
-using PELTELOR.ElreVia.RuntimeFrameInterface;
 using PELTELOR.ElreVia.Core.LanguageModel;
 
 namespace PELTELOR.ElreVia.DeviceEditorCANbus

@@ -12,6 +12,7 @@ using PELTELOR.ElreVia.DeviceObject;
 using PELTELOR.ElreVia.EdsFiles;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.DeviceEditor;
+using PELTELOR.ElreVia.CanEds;
 
 namespace PELTELOR.ElreVia.DeviceEditorCANbus
 {

@@ -161,7 +161,14 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
 			/// <summary>
 			/// Info: There were errors in the bus configuration settings which will be solved probably
 			/// </summary>
-			TIMING_SOLVE_INFO
+			TIMING_SOLVE_INFO,
+			// The names that the bus check (CheckCANbusSettings) gives these errors.
+			MULTIPLE_SYNCCONSUMER = MULTIPLE_SYNC_PRODUCER,
+			HEARTBEAT_CONSUMER_TO_ITSELF = SELFREFERENCING_HEARTBEAT_CONSUMER,
+			HEARTBEAT_CONSUMER_WITHOUT_PRODUCER = HEARTBEAT_CONSUMING,
+			WRONG_BAUDRATE = DCF_BAUDRATE,
+			NOT_ALLOWED_BAUDRATE = BAUDRATE,
+			TIMING_GENERIC_MESSAGE = TIMING_SOLVE_INFO
 		}
         
 		private CANErrorType _eErrorType;
@@ -398,7 +405,12 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
 			NODEGUARDING,
 			TIME,
 			HEARTBEAT_CONSUMING,
-			SYNC_TIME
+			SYNC_TIME,
+			// The names that the bus check (CheckCANbusSettings) gives these errors.
+			HEARTBEAT_PRODUCING_TIME = HEARTBEAT,
+			TIME_PRODUCING_TIME = TIME,
+			HEARTBEAT_CONSUMING_TIME = HEARTBEAT_CONSUMING,
+			GUARD_TIME = NODEGUARDING
 		}
 
 		private TimingErrorType _eTimingType;

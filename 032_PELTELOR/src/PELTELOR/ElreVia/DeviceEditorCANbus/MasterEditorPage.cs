@@ -1,5 +1,4 @@
 using System;
-using PELTELOR.ElreVia.Core.Projects;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Views;

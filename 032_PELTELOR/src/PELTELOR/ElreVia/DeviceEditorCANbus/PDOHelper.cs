@@ -7,6 +7,7 @@ using PELTELOR.ElreVia.DeviceScan;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.CanEds;
 
 namespace PELTELOR.ElreVia.DeviceEditorCANbus
 {

@@ -54,7 +54,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
 			// A null subsection means the search and creation happen among the top-level sections.
 			if (subsection == null)
 			{
-				sections = param.GetTopLevelSections();
+				sections = System.Array.ConvertAll(param.GetTopLevelSections(), s => (IParameterSection2)s);
 			}
 			else
 			{
@@ -72,7 +72,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
 					{
 						// Name and description are stored as string references in the parameter
 						// set's string table.
-						paraSection = param.AddParameterSection(table.CreateStringRef(Strings.InternalResourceName, null, stName), table.CreateStringRef(Strings.InternalResourceName, null, stDescription), -1);
+						paraSection = (IParameterSection2)param.AddParameterSection(table.CreateStringRef(Strings.InternalResourceName, null, stName), table.CreateStringRef(Strings.InternalResourceName, null, stDescription), -1);
 					}
 					else
 					{

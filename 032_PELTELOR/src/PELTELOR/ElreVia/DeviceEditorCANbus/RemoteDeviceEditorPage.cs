@@ -10,15 +10,13 @@ using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Engine;
 using PELTELOR.ElreVia.Core.Components;
 
-using PELTELOR.ElreVia.CanOpenFile;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.FdtIntegration;
 using PELTELOR.ElreVia.Core.OnlineHelp;
 using PELTELOR.ElreVia.Controls;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.Core.Online;
-using PELTELOR.Utilities.RuntimeFrame;
-using PELTELOR.Utilities.IniFile;
+using PELTELOR.ElreVia.CanEds;
 
 namespace PELTELOR.ElreVia.DeviceEditorCANbus
 {  
@@ -1440,7 +1438,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
                     
                     if (pSet2 != null && pSet2.StringTable != null)
                     {
-                        IParameterSection2[] pSections = pSet2.GetTopLevelSections();
+                        IParameterSection2[] pSections = Array.ConvertAll(pSet2.GetTopLevelSections(), s => (IParameterSection2)s);
                         foreach (IParameterSection2 paramSection2 in pSections)
                         {
                             // there should be no subsections because all new parameters are added in top level
@@ -1491,7 +1489,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
                         // created.
                         if (pSection == null) // Search
                         {
-                            IParameterSection2[] pSections = pSet2.GetTopLevelSections();
+                            IParameterSection2[] pSections = Array.ConvertAll(pSet2.GetTopLevelSections(), s => (IParameterSection2)s);
                             foreach (IParameterSection2 paramSection2 in pSections)
                             {
                                 // there should be no subsections because all new parameters are added in top level
@@ -1585,7 +1583,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
             IParameterSection2[] sections;
             if (subsection == null)
             {
-                sections = param.GetTopLevelSections();
+                sections = Array.ConvertAll(param.GetTopLevelSections(), s => (IParameterSection2)s);
             }
             else
             {
@@ -1602,7 +1600,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
                     IStringTable stTable = param.StringTable;
                     if (subsection == null)
                     {
-                        foundSection = param.AddParameterSection(stTable.CreateStringRef("", "", stName), stTable.CreateStringRef("", "", ""), -1);
+                        foundSection = (IParameterSection2)param.AddParameterSection(stTable.CreateStringRef("", "", stName), stTable.CreateStringRef("", "", ""), -1);
                     }
                     else
                     {

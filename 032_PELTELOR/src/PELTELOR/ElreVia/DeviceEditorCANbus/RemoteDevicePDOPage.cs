@@ -12,6 +12,7 @@ using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.OnlineHelp;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.EdsFiles;
+using PELTELOR.ElreVia.CanEds;
 
 
 namespace PELTELOR.ElreVia.DeviceEditorCANbus
@@ -170,7 +171,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
                 String groupname = String.Empty;
                 if (_editor.OD != null)
                 {
-                    SDO sdo_pdoindex = _editor.OD.GetObject((Int32)pdo.uiPDOIndex);
+                    SDO sdo_pdoindex = _editor.OD.GetObject((Int32)pdo.uiPDOIndex)[0] as SDO;
                     groupname = sdo_pdoindex.sGroupName;
                 }
 
@@ -512,7 +513,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
                         // stName in die Baumstruktur holen (Index Komentar).
                         if (_editor.OD != null)
                         {
-                            SDO sdo = _editor.OD.GetObject((Int32)pdo.uiPDOIndex);
+                            SDO sdo = _editor.OD.GetObject((Int32)pdo.uiPDOIndex)[0] as SDO;
                             item.stName = sdo.sGroupName;
                             // A constant sub-index 1 marks the PDO itself read-only.
                             sdo = _editor.OD.GetObject((Int32)pdo.uiPDOIndex, 1);

@@ -230,7 +230,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
         public object GetValue(int nColumnIndex)
         {
 
-            IConverterToIEC toIec = SystemInstances.LanguageModelMgr.GetConverterToIEC(true, true, LanguageModel.DisplayMode.Decimal);
+            IConverterToIEC toIec = SystemInstances.LanguageModelMgr.GetConverterToIEC(true, true, DisplayMode.Decimal);
 
             // In the simple view the abort, jump and next-line columns are not added, so the
             // comment column sits at index 5, which equals COLUMN_CHECKABORT. Remapping it keeps

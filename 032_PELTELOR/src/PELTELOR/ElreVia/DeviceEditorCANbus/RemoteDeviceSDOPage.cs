@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 using PELTELOR.ElreVia.Controls.Controls;
-using PELTELOR.ElreVia.Controls.Controls.Layout;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.DeviceEditor;
@@ -637,7 +636,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
             newSdo.sDataType = "";
             newSdo.sComment = "";
             newSdo.bAbortWhenError = false;
-            dlg.SetFormData(nodeId, null);
+            dlg.SetFormData(nodeId, (SDO)null);
 
             if (dlg.ShowDialog(this) == DialogResult.OK)
             {

@@ -11,6 +11,7 @@ using PELTELOR.ElreVia.DeviceEditorCANbus.Controls;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.Core.OnlineHelp;
+using PELTELOR.ElreVia.CanEds;
 
 namespace PELTELOR.ElreVia.DeviceEditorCANbus
 {
@@ -484,7 +485,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
 		// this function is used to create or edit an SDO for a remote device
 		public void SetFormData(uint uiNodeID, SDO sdoitem)
 		{
-		    ILanguageModelConverter converter = SystemInstances.LanguageModelMgr.GetConverterFromIEC();
+		    IConverterFromIEC converter = SystemInstances.LanguageModelMgr.GetConverterFromIEC();
 			// By default the dialog is in creation mode
 			bool bShowAllowed=false;
 
@@ -814,7 +815,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
 					&& item.ItemData.bIsMappable) 
 					|| item.ItemData.bIsWritable)
 				{
-				    ILanguageModelConverter converter = SystemInstances.LanguageModelMgr.GetConverterFromIEC();
+				    IConverterFromIEC converter = SystemInstances.LanguageModelMgr.GetConverterFromIEC();
 					// A zero bit size with a type name present means the type cannot be handled.
 					// The fields then keep their previous contents.
 					if ((item.ItemData.uiBitSize == 0) && (item.ItemData.sDataType != ""))

@@ -7,6 +7,8 @@ using PELTELOR.ElreVia.Core.LanguageModel;
 
 using PELTELOR.ElreVia.EdsFiles;
 
+using PELTELOR.ElreVia.CanEds;
+
 namespace PELTELOR.ElreVia.DeviceEditorCANbus
 {
     public class SDO : ICloneable

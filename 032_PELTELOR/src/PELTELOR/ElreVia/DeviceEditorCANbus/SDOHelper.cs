@@ -4,15 +4,10 @@ using System.Collections;
 using System.Collections.Generic;
 using PELTELOR.ElreVia.DeviceObject;
 using PELTELOR.ElreVia.EdsFiles;
-using PELTELOR.ElreVia.Core.SettingsManager;
-using PELTELOR.ElreVia.Core.ApplicationManager;
 using PELTELOR.ElreVia.DeviceScan;
-using PELTELOR.ElreVia.Core.Cmp;
-using PELTELOR.ElreVia.CanEdsFile;
-using PELTELOR.ElreVia.Core.SystemEvent;
-using PELTELOR.ElreVia.Core.LanguageManager;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.FdtIntegration;
+using PELTELOR.ElreVia.CanEds;
 
 namespace PELTELOR.ElreVia.DeviceEditorCANbus
 {

@@ -19,6 +19,8 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
 		public static readonly int REMOTE_DEVICE = 18;
 		public static readonly int CAN_MODULE = 19;
 		public static readonly int SAFE_REMOTE_DEVICE = 21;
+		/// <summary>The highest node ID of a CANopen network.</summary>
+		public static readonly uint MAX_NODE_ID = 127;
 
 		public static readonly int CAN_DEVICE_MODULE_CONTYPE = 0x00000101;
         public static readonly string CANMODULE_INTERFACE_NAME = "CANopen-Module";

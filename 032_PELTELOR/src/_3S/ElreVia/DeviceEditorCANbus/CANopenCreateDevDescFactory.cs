@@ -8,12 +8,12 @@ using System.Resources;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.DeviceObject;
 using PELTELOR.ElreVia.DeviceObject.DeviceDescriptionBuilder;
-using PELTELOR.ElreVia.Core.Application;
 using PELTELOR.ElreVia.Core.Messages;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.FdtCommunicationManager;
 using PELTELOR.ElreVia.IniFiles;
 using PELTELOR.ElreVia.EdsFiles;
+using PELTELOR.ElreVia.CanEds;
 
 namespace PELTELOR.ElreVia.DeviceEditorCANbus
 {

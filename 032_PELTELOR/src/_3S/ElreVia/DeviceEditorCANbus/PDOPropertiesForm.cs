@@ -1,7 +1,8 @@
 using System;
 using System.Windows.Forms;
-using PELTELOR.ElreVia.CanEdsFile;
+using PELTELOR.ElreVia.EdsFiles;
 using PELTELOR.ElreVia.DeviceEditorCANbus.Controls;
+using PELTELOR.ElreVia.DeviceEditorCANbusDevice.Controls;
 
 
 namespace PELTELOR.ElreVia.DeviceEditorCANbus
@@ -89,7 +90,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
 			this._numEventTime = new System.Windows.Forms.NumericUpDown();
 			this._numInhibitTime = new System.Windows.Forms.NumericUpDown();
 			this.errorProvider1 = new System.Windows.Forms.ErrorProvider(this.components);
-			this._numCobId = new PELTELOR.ElreVia.DeviceEditorCANbus.Controls.NumericalHexControl();
+			this._numCobId = new PELTELOR.ElreVia.DeviceEditorCANbusDevice.Controls.NumericalHexControl();
 			this._ckbRTR = new System.Windows.Forms.CheckBox();
 			((System.ComponentModel.ISupportInitialize)(this._numNumberOfSyncs)).BeginInit();
 			((System.ComponentModel.ISupportInitialize)(this._numEventTime)).BeginInit();

@@ -636,6 +636,15 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to PELTELOR.ElreVia.DeviceEditorCANbus.Strings.
+        /// </summary>
+        internal static string InternalResourceName {
+            get {
+                return ResourceManager.GetString("InternalResourceName", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to If timing is wrong it is possible to adapt all timings by right click on the time-tab.
         /// </summary>
         internal static string InfoTimingErrorsSolving {

@@ -48,11 +48,11 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
 
                     // The cached flags are evaluated only when the master buffer exists and lists
                     // at least one device GUID.
-                    if (buffer != null && buffer.DeviceGuids.Count > 0)
+                    if (buffer != null && buffer.DeviceGuids.Length > 0)
                     {
                         // A stub whose parent is not one of the buffered masters is not a CANopen
                         // slave here; the filter reports no match and leaves the device visible.
-                        if (!buffer.DeviceGuids.Contains(mos.ParentObjectGuid))
+                        if (Array.IndexOf(buffer.DeviceGuids, mos.ParentObjectGuid) < 0)
                         {
                             bIsCANopenSlave = false;
                             bDoNotShowDevice = false;

@@ -4,6 +4,8 @@ using System.Windows.Forms;
 using System.ComponentModel;
 using PELTELOR.ElreVia.VisualElem.Trace.Common;
 using PELTELOR.ElreVia.VisualStyles;
+using PELTELOR.ElreVia.Core.Online;
+using PELTELOR.ElreVia.TraceObject;
 
 namespace PELTELOR.ElreVia.VisualElem.Trace.Appearance.Axis
 {

@@ -4,6 +4,8 @@ using PELTELOR.ElreVia.VisualElem.Trace.Objects;
 using PELTELOR.ElreVia.VisualElem.Trace.Common;
 using PELTELOR.ElreVia.VisualStyles;
 using System.Drawing;
+using PELTELOR.ElreVia.Core.Online;
+using PELTELOR.ElreVia.TraceObject;
 
 
 namespace PELTELOR.ElreVia.VisualElem.Trace.Appearance.Axis

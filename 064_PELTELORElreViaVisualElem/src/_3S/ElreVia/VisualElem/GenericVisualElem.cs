@@ -12,11 +12,8 @@ namespace PELTELOR.ElreVia.VisualElem {
     using PELTELOR.ElreVia.Core;
     using PELTELOR.ElreVia.Core.Objects;
     using PELTELOR.ElreVia.PropertyView;
-    using PELTELOR.ElreVia.Core.SubProcess;
     using PELTELOR.ElreVia.Core.Components;
-    using PELTELOR.ElreVia.VisualElementRepository;
     using PELTELOR.ElreVia.VisuGenerated;
-    using PELTELOR.ElreVia.Fplot;
 
     /// <summary>
     /// Class represents a visual element in the structure description language.

@@ -1,5 +1,4 @@
 using PELTELOR.ElreVia.DeviceObject;
-using PELTELOR.ElreVia.Core.DeviceProfibusDP;
 
 
 namespace PELTELOR.ElreVia.DeviceEditorProfibus

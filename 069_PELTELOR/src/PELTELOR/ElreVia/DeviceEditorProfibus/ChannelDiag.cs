@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using PELTELOR.ElreVia.Core.Diagnostics;
 
 
 namespace PELTELOR.ElreVia.DeviceEditorProfibus

@@ -7,7 +7,6 @@ using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core;
 
 using System.Windows.Forms;
-using PELTELOR.ElreVia.DeviceObject.View;
 
 namespace PELTELOR.ElreVia.DeviceEditorProfibus
 {

@@ -6,7 +6,6 @@ using PELTELOR.ElreVia.Core.OnlineHelp;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.DeviceEditorProfibus.OnlineStatus;
 using PELTELOR.ElreVia.DeviceEditorProfibus.Util;
-using PELTELOR.ElreVia.Core.ProfileHandling;
 
 
 namespace PELTELOR.ElreVia.DeviceEditorProfibus

@@ -16,7 +16,6 @@ using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.DeviceEditorProfibus.ExternalConverter;
-using PELTELOR.ElreVia.DeviceEditorProfibus.ExternalConverter.Config;
 
 namespace PELTELOR.ElreVia.DeviceEditorProfibus {
 	/// <summary>

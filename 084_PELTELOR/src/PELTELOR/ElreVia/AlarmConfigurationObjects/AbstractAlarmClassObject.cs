@@ -1,11 +1,11 @@
 using System;
+using static PELTELOR.ElreVia.AlarmConfigurationObjects.CodeGeneration.Utils;
 using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Runtime.Serialization;
 using System.Xml.Serialization;
 
-using PELTELOR.ElreVia.AlarmConfigurationObjects.CodeGeneration.Utils;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Components;
@@ -376,7 +376,7 @@ namespace PELTELOR.ElreVia.AlarmConfigurationObjects
                 iCol = AlarmNotificationActionColumnLookup.GetColumnIndex(AlarmNotificationActionProperty.Executable);
                 // The position is computed before the null check, but it is only used when an
                 // executable exists.
-                editorPos = EditorPositionCalculator.CalculateEditorPosition(EmbeddedSubelement.NotificationActionList, iRow, (byte)iCol);
+                editorPos = CodeGeneration.Utils.EditorPositionCalculator.CalculateEditorPosition(EmbeddedSubelement.NotificationActionList, iRow, (byte)iCol);
                 if (alarmNotificationAction.Executable != null) // can be null, if type is undefined
                 {
                     SearchableTextBlock[] searchTextBlocks = alarmNotificationAction.Executable.GetSearchableTextBlocks(editorPos, iRow);
@@ -391,7 +391,7 @@ namespace PELTELOR.ElreVia.AlarmConfigurationObjects
                 {
                     // Empty deactivation texts produce no search block.
                     iCol = AlarmNotificationActionColumnLookup.GetColumnIndex(AlarmNotificationActionProperty.Deactivation);
-                    editorPos = EditorPositionCalculator.CalculateEditorPosition(EmbeddedSubelement.NotificationActionList, iRow, (byte)iCol);
+                    editorPos = CodeGeneration.Utils.EditorPositionCalculator.CalculateEditorPosition(EmbeddedSubelement.NotificationActionList, iRow, (byte)iCol);
                     AddSearchableTextBlock(lstTextBlocks, alarmNotificationAction.Deactivation, editorPos);
                 }
             }
@@ -414,7 +414,7 @@ namespace PELTELOR.ElreVia.AlarmConfigurationObjects
                         if (displayOptions.BitmapID != null)
                         {
                             iCol = DisplayOptionsColumnLookup.GetColumnIndex(DisplayOptionsProperty.BitmapID);
-                            editorPos = EditorPositionCalculator.CalculateEditorPosition(EmbeddedSubelement.DisplayOptions, (int)castAlarmState, (byte)iCol);
+                            editorPos = CodeGeneration.Utils.EditorPositionCalculator.CalculateEditorPosition(EmbeddedSubelement.DisplayOptions, (int)castAlarmState, (byte)iCol);
                             AddSearchableTextBlock(lstTextBlocks, displayOptions.BitmapID, editorPos);
                         }
                     }
@@ -538,7 +538,7 @@ namespace PELTELOR.ElreVia.AlarmConfigurationObjects
                     {
                         // The position is recomputed relative to the Parameter subelement so the
                         // executable can locate the parameter text.
-                        EditorPosition executablePosition = EditorPositionCalculator.CalculateEditorPosition(EmbeddedSubelement.Parameter, iRowIdentifier, byCol);
+                        EditorPosition executablePosition = CodeGeneration.Utils.EditorPositionCalculator.CalculateEditorPosition(EmbeddedSubelement.Parameter, iRowIdentifier, byCol);
                         stContent = notificationAction.Executable.GetContentString(executablePosition);
                     }
                     break;
@@ -621,7 +621,7 @@ namespace PELTELOR.ElreVia.AlarmConfigurationObjects
                     AlarmNotificationActionProperty ParameterNotificationActionProperty = DetermineAlarmNotificationAction(iRow, 0, out ParameterNotificationAction);
                     if (ParameterNotificationAction != null && ParameterNotificationAction.Executable != null)
                     {
-                        EditorPosition executablePosition = EditorPositionCalculator.CalculateEditorPosition(EmbeddedSubelement.Parameter, iRowIdentifier, byCol);
+                        EditorPosition executablePosition = CodeGeneration.Utils.EditorPositionCalculator.CalculateEditorPosition(EmbeddedSubelement.Parameter, iRowIdentifier, byCol);
                         // The property is fixed to Executable because parameters belong to the
                         // executable.
                         message = ParameterNotificationAction.Replace(AlarmNotificationActionProperty.Executable, executablePosition, nPositionOffset, nLength, stReplacement);

@@ -1,12 +1,10 @@
 using System;
 using System.Collections.Generic;
-using AlarmCommon;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.Core.Messages;
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.VariableTypes;
 
 
 namespace PELTELOR.ElreVia.AlarmConfigurationObjects
@@ -114,7 +112,7 @@ namespace PELTELOR.ElreVia.AlarmConfigurationObjects
                 if (gAlarmClass.Equals(_alarmClassReference.Guid))
                 {
                     _alarmClass = null;
-                    IMetaObjectStub alarmGroup = ObjectManagerUtilities.FindOwningObject(
+                    IMetaObjectStub alarmGroup = AlarmCommon.ObjectManagerUtilities.FindOwningObject(
                         e.ProjectHandle, gAlarmClass, typeof(IAlarmConfigurationObject));
                     if (null != alarmGroup)
                     {
@@ -189,7 +187,7 @@ namespace PELTELOR.ElreVia.AlarmConfigurationObjects
                     // project that is not a template, since templates also appear in this list.
                     // Only the cache is replaced; the reference keeps the missing GUID and name.
                     string stMissingAlarmClassName = _alarmClassReference.Name;
-                    List<IObject> allAlarmClasses = ObjectManagerUtilities.GetAllObjects(iProjectHandle, typeof(IAlarmClassObject));
+                    List<IObject> allAlarmClasses = AlarmCommon.ObjectManagerUtilities.GetAllObjects(iProjectHandle, typeof(IAlarmClassObject));
                     bool bClassFound = false;
                     int i = 0;
                     if (null != allAlarmClasses)
@@ -328,16 +326,16 @@ namespace PELTELOR.ElreVia.AlarmConfigurationObjects
 					message = new AlarmManagementMessage(Strings.NoReplaceAlarmID_Error, moAlarmGroup.ProjectHandle, moAlarmGroup.ObjectGuid, nPosition, Severity.Error);
 					break;
 				case AlarmProperty.Deactivation:
-					AlarmCommon.AlarmCommon.Replace(ref _stDeactivation, nPositionOffset, nLength, stReplacement);
+					AlarmCommon.Replace(ref _stDeactivation, nPositionOffset, nLength, stReplacement);
 					break;
 				case AlarmProperty.MinimumPendingTime:
-					AlarmCommon.AlarmCommon.Replace(ref _stMinPendingTime, nPositionOffset, nLength, stReplacement);
+					AlarmCommon.Replace(ref _stMinPendingTime, nPositionOffset, nLength, stReplacement);
 					break;
 				case AlarmProperty.LatchVariable1:
-					AlarmCommon.AlarmCommon.Replace(ref _stLatchVariable1, nPositionOffset, nLength, stReplacement);
+					AlarmCommon.Replace(ref _stLatchVariable1, nPositionOffset, nLength, stReplacement);
 					break;
 				case AlarmProperty.LatchVariable2:
-					AlarmCommon.AlarmCommon.Replace(ref _stLatchVariable2, nPositionOffset, nLength, stReplacement);
+					AlarmCommon.Replace(ref _stLatchVariable2, nPositionOffset, nLength, stReplacement);
 					break;
 				case AlarmProperty.ObservationDetails: // observation type
 					if (null != _observationType)

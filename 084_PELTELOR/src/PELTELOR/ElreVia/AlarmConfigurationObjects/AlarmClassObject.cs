@@ -41,7 +41,7 @@ namespace PELTELOR.ElreVia.AlarmConfigurationObjects
         /// </summary>
         private void OnSignatureChanged(object sender, CDS.LanguageModel.SignatureChangedEventArgs e)
         {
-            if (CDS.LanguageModel.Operator.POUCall == e.OldSignature.POUType)
+            if (CDS.LanguageModel.Operator.FUNCTION_BLOCK == e.OldSignature.POUType)
             {
                 bool bSignatureChanged = false;
                 IAlarmNotificationAction[] notificationActions = NotificationActions;

@@ -16,7 +16,6 @@ using PELTELOR.ElreVia.Utilities;
 using PELTELOR.ElreVia.Core.Messages;
 using PELTELOR.ElreVia.Controls;
 
-using PELTELOR.ElreVia.InputAssistantControl;
 using PELTELOR.ElreVia.Core.Commands;
 
 	#endregion
@@ -586,7 +585,7 @@ using PELTELOR.ElreVia.Core.Commands;
             if (enableProjectStructureEvents)
             {
                 // Changes are forwarded one by one in the order the event delivers them.
-                foreach (PSChange change in e.Changes)
+                foreach (IPSChange change in e.Changes)
                 {
                     IPSNode node = change.AffectedNode;
                     PSChangeAction action = change.Action;

@@ -1,4 +1,5 @@
 using System;
+using static PELTELOR.ElreVia.AlarmConfigurationObjects.CodeGeneration.Utils;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Objects;
 using System.Collections;
@@ -9,7 +10,6 @@ using PELTELOR.ElreVia.AlarmConfigurationObjects.CodeGeneration;
 using PELTELOR.ElreVia.DataSourceObject;
 using PELTELOR.ElreVia.TextList;
 using System.Linq;
-using PELTELOR.ElreVia.AlarmConfigurationObjects.CodeGeneration.Utils;
 using PELTELOR.ElreVia.Core.Messages;
 
 namespace PELTELOR.ElreVia.AlarmConfigurationObjects
@@ -839,7 +839,7 @@ namespace PELTELOR.ElreVia.AlarmConfigurationObjects
 			 Dictionary<uint,List<IAlarm>> dictInternalId2Alarms = FillDictInternalId2AlarmsUsingThatId();
 
 			// get maximum intID value
-			uint max = dictInternalId2Alarms.Keys.Foldl1(System.Math.Max);
+			uint max = Fun.Foldl1<uint>(dictInternalId2Alarms.Keys, System.Math.Max);
 
 			// if hashtable contains ambigous key values, distribute internal IDs
 			bool hasUpdatedAlarms = false;
@@ -962,7 +962,7 @@ namespace PELTELOR.ElreVia.AlarmConfigurationObjects
 					if (!String.IsNullOrEmpty(alarms[i].ID))
 					{
 						iCol = AlarmColumnLookup.GetColumnIndex(AlarmProperty.ID);
-						position = EditorPositionCalculator.CalculateEditorPosition(EmbeddedSubelement.AlarmGroupTable, rowIdentifier, (byte)iCol);
+						position = CodeGeneration.Utils.EditorPositionCalculator.CalculateEditorPosition(EmbeddedSubelement.AlarmGroupTable, rowIdentifier, (byte)iCol);
 						AddSearchableTextBlock(blocksList, alarms[i].ID, position);
 					}
 
@@ -970,7 +970,7 @@ namespace PELTELOR.ElreVia.AlarmConfigurationObjects
 					if (!String.IsNullOrEmpty(alarms[i].Deactivation))
 					{
 						iCol = AlarmColumnLookup.GetColumnIndex(AlarmProperty.DeactivationCondition);
-						position = EditorPositionCalculator.CalculateEditorPosition(EmbeddedSubelement.AlarmGroupTable, rowIdentifier, (byte)iCol);
+						position = CodeGeneration.Utils.EditorPositionCalculator.CalculateEditorPosition(EmbeddedSubelement.AlarmGroupTable, rowIdentifier, (byte)iCol);
 						AddSearchableTextBlock(blocksList, alarms[i].Deactivation, position);
 					}
 
@@ -978,7 +978,7 @@ namespace PELTELOR.ElreVia.AlarmConfigurationObjects
 					if (!String.IsNullOrEmpty(alarms[i].MinPendingTime))
 					{
 						iCol = AlarmColumnLookup.GetColumnIndex(AlarmProperty.MinPendingTime);
-						position = EditorPositionCalculator.CalculateEditorPosition(EmbeddedSubelement.AlarmGroupTable, rowIdentifier, (byte)iCol);
+						position = CodeGeneration.Utils.EditorPositionCalculator.CalculateEditorPosition(EmbeddedSubelement.AlarmGroupTable, rowIdentifier, (byte)iCol);
 						AddSearchableTextBlock(blocksList, alarms[i].MinPendingTime, position);
 					}
 
@@ -986,7 +986,7 @@ namespace PELTELOR.ElreVia.AlarmConfigurationObjects
 					if (!String.IsNullOrEmpty(alarms[i].LatchVariable1))
 					{
 						iCol = AlarmColumnLookup.GetColumnIndex(AlarmProperty.LatchVariable1);
-						position = EditorPositionCalculator.CalculateEditorPosition(EmbeddedSubelement.AlarmGroupTable, rowIdentifier, (byte)iCol);
+						position = CodeGeneration.Utils.EditorPositionCalculator.CalculateEditorPosition(EmbeddedSubelement.AlarmGroupTable, rowIdentifier, (byte)iCol);
 						AddSearchableTextBlock(blocksList, alarms[i].LatchVariable1, position);
 					}
 
@@ -994,7 +994,7 @@ namespace PELTELOR.ElreVia.AlarmConfigurationObjects
 					if (!String.IsNullOrEmpty(alarms[i].LatchVariable2))
 					{
 						iCol = AlarmColumnLookup.GetColumnIndex(AlarmProperty.LatchVariable2);
-						position = EditorPositionCalculator.CalculateEditorPosition(EmbeddedSubelement.AlarmGroupTable, rowIdentifier, (byte)iCol);
+						position = CodeGeneration.Utils.EditorPositionCalculator.CalculateEditorPosition(EmbeddedSubelement.AlarmGroupTable, rowIdentifier, (byte)iCol);
 						AddSearchableTextBlock(blocksList, alarms[i].LatchVariable2, position);
 					}
 
@@ -1002,7 +1002,7 @@ namespace PELTELOR.ElreVia.AlarmConfigurationObjects
 					if (null != alarms[i].ObservationType)
 					{
 						iCol = AlarmColumnLookup.GetColumnIndex(AlarmProperty.ObservationType);
-						position = EditorPositionCalculator.CalculateEditorPosition(EmbeddedSubelement.AlarmGroupTable, rowIdentifier, (byte)iCol);
+						position = CodeGeneration.Utils.EditorPositionCalculator.CalculateEditorPosition(EmbeddedSubelement.AlarmGroupTable, rowIdentifier, (byte)iCol);
 						SearchableTextBlock[] blocks = alarms[i].ObservationType.GetSearchableTextBlocks(position);
 						if (blocks != null && 0 < blocks.Length)
 						{

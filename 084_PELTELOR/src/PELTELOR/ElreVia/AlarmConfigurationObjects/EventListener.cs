@@ -194,7 +194,7 @@ namespace PELTELOR.ElreVia.AlarmConfigurationObjects
 								string text = string.Format(AlarmConfigurationObjects.Strings.AlarmInternalIds_Ambiguity_Resolved, alarmGroupObject.MetaObject.Name);
 								AddAlarmGroupObjectWarning(text, alarmGroupObject);
 							}
-							SystemInstances.ObjectMgr.SetObject(alarmGroupObject.MetaObject);
+							SystemInstances.ObjectMgr.SetObject(alarmGroupObject.MetaObject, true, null);
 						}
 						else
 						{
@@ -336,7 +336,7 @@ namespace PELTELOR.ElreVia.AlarmConfigurationObjects
 								}
 								// Written back even when the object is not an AlarmGroupObject, so
 								// each successful GetObjectToModify is matched by SetObject.
-								SystemInstances.ObjectMgr.SetObject(metaObject);
+								SystemInstances.ObjectMgr.SetObject(metaObject, true, null);
 							}
 						}
 					}
@@ -536,8 +536,8 @@ namespace PELTELOR.ElreVia.AlarmConfigurationObjects
 						// no child object was added add the predefined child objects:
 						// warning, critical, info alarm class
 						AddPredefinedAlarmClass(iProjectHandle, alarmConfigurationObject, Strings.AlarmClassErrorDefault_Name, "Error", 10, AcknowledgeMethod.Immediate);
-						AddPredefinedAlarmClass(iProjectHandle, alarmConfigurationObject, Strings.AlarmClassErrorDefault_Name, "Warning", 30, AcknowledgeMethod.Standard);
-						AddPredefinedAlarmClass(iProjectHandle, alarmConfigurationObject, Strings.AlarmClassErrorDefault_Name, "Info", 100, AcknowledgeMethod.Standard);
+						AddPredefinedAlarmClass(iProjectHandle, alarmConfigurationObject, Strings.AlarmClassWarningDefault_Name, "Warning", 30, AcknowledgeMethod.Standard);
+						AddPredefinedAlarmClass(iProjectHandle, alarmConfigurationObject, Strings.AlarmClassInfoDefault_Name, "Info", 100, AcknowledgeMethod.Standard);
 						// alarm storage
 						AddPredefinedObject(iProjectHandle, Guids.ALARM_STORAGE_OBJECT, alarmConfigurationObject, Strings.AlarmStorageDefault_Name, "AlarmStorage");
 					}
@@ -568,7 +568,7 @@ namespace PELTELOR.ElreVia.AlarmConfigurationObjects
 			IAlarmClassObject classObject = (IAlarmClassObject) ComponentManager.Singleton.CreateInstance(Guids.ALARM_CLASS_OBJECT);
 			classObject.Priority = byPriority;
 			classObject.AcknowledgeMethod = eAcknowledgeMethod;
-			SystemInstances.ObjectMgr.AddObject(iProjectHandle, gdAlarmConfiguration, Guid.NewGuid(), classObject, stObjectName);
+			SystemInstances.ObjectMgr.AddObject(iProjectHandle, gdAlarmConfiguration, Guid.NewGuid(), classObject, stObjectName, -1);
 
 		}
 		/// <summary>
@@ -588,7 +588,7 @@ namespace PELTELOR.ElreVia.AlarmConfigurationObjects
 			}
 
 			IObject obj = (IObject) ComponentManager.Singleton.CreateInstance(gdImplementingClass);
-			SystemInstances.ObjectMgr.AddObject(iProjectHandle, gdAlarmConfiguration, Guid.NewGuid(), obj, stObjectName);
+			SystemInstances.ObjectMgr.AddObject(iProjectHandle, gdAlarmConfiguration, Guid.NewGuid(), obj, stObjectName, -1);
 		}
 
 		/// <summary>
@@ -636,7 +636,7 @@ namespace PELTELOR.ElreVia.AlarmConfigurationObjects
 							actualName = name;
 							if(index > 0)
 								actualName = string.Format("{0}_{1}", name, index);
-							SystemInstances.ObjectMgr.AddObject(e.ProjectHandle, e.ParentObjectGuid, textListGuid, textList, actualName);
+							SystemInstances.ObjectMgr.AddObject(e.ProjectHandle, e.ParentObjectGuid, textListGuid, textList, actualName, -1);
 							OK = true;
 						}
 						catch(ObjectNameNotUniqueException)
@@ -713,7 +713,7 @@ namespace PELTELOR.ElreVia.AlarmConfigurationObjects
 						if (bVisuElemContainsAlarm && obj is ILanguageModelProvider)
 						{
 							ILanguageModelProvider lmProvider = (ILanguageModelProvider)obj;
-							SystemInstances.LanguageModelMgr.PutLanguageModel(lmProvider);
+							SystemInstances.LanguageModelMgr.PutLanguageModel(lmProvider, true);
 						}
 					}
 				}

@@ -136,6 +136,14 @@ namespace PELTELOR.ElreVia.AlarmConfigurationObjects
 		#endregion
 
 		/// <summary>
+		/// Adds the text of a part of this observation at its position within the table cell.
+		/// </summary>
+		protected static void AddSearchableTextBlock(System.Collections.Generic.List<SearchableTextBlock> searchableTextBlocks, string stText, EditorPosition position, EditorPosition tablePosition)
+		{
+			AlarmConfigurationChildObject.AddSearchableTextBlock(searchableTextBlocks, stText, position, tablePosition);
+		}
+
+		/// <summary>
 		/// Returns true only if the text parses into an IOperatorExpression whose operator is
 		/// supported. operatorExpression is null when parsing fails or the top level is not an
 		/// operator expression. It stays set when only the operator is unsupported, even though

@@ -1,11 +1,11 @@
 using System;
+using static PELTELOR.ElreVia.AlarmConfigurationObjects.CodeGeneration.Utils;
 using System.Collections;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.DeviceObject;
-using PELTELOR.ElreVia.AlarmConfigurationObjects.CodeGeneration.Utils;
 using PELTELOR.ElreVia.Core.Messages;
 using System.Collections.Generic;
 using System.Text;
@@ -245,7 +245,7 @@ namespace PELTELOR.ElreVia.AlarmConfigurationObjects
                         int column = AdditionalParameterStructureColumnLookup.GetColumnIndex(AdditionalParameterStructureProperty.RValue);
                         // Encodes row i and the RValue column into a position. GetContentString
                         // and Replace decode the same encoding with DetermineEditorPosition.
-                        tablePosition = EditorPositionCalculator.CalculateEditorPosition(EmbeddedSubelement.AdditionalParameterStructure, i, (byte)column);
+                        tablePosition = CodeGeneration.Utils.EditorPositionCalculator.CalculateEditorPosition(EmbeddedSubelement.AdditionalParameterStructure, i, (byte)column);
                         AlarmConfigurationChildObject.AddSearchableTextBlock(blocks, assignment.RValue, (EditorPosition)iIndex, tablePosition);
                     }
                 }
@@ -275,7 +275,7 @@ namespace PELTELOR.ElreVia.AlarmConfigurationObjects
                 // Decodes the position back into subelement, row and column. Only the RValue
                 // column of an existing row of the additional parameter structure is readable; any
                 // other combination falls through to String.Empty.
-                if (EditorPositionCalculator.DetermineEditorPosition(position, out element, out iOffset, out bColumn)
+                if (CodeGeneration.Utils.EditorPositionCalculator.DetermineEditorPosition(position, out element, out iOffset, out bColumn)
                     && EmbeddedSubelement.AdditionalParameterStructure == element
                     && null != _structureComponentAssignments && 0 <= iOffset && iOffset < _structureComponentAssignments.Count
                     && AdditionalParameterStructureProperty.RValue == AdditionalParameterStructureColumnLookup.GetProperty(bColumn))
@@ -309,7 +309,7 @@ namespace PELTELOR.ElreVia.AlarmConfigurationObjects
                 byte bColumn;
                 // Same guard as in GetContentString. Positions that fail it are ignored and
                 // nothing changes.
-                if (EditorPositionCalculator.DetermineEditorPosition(position, out element, out iOffset, out bColumn)
+                if (CodeGeneration.Utils.EditorPositionCalculator.DetermineEditorPosition(position, out element, out iOffset, out bColumn)
                     && EmbeddedSubelement.AdditionalParameterStructure == element
                     && null != _structureComponentAssignments && 0 <= iOffset && iOffset < _structureComponentAssignments.Count
                     && AdditionalParameterStructureProperty.RValue == AdditionalParameterStructureColumnLookup.GetProperty(bColumn))

@@ -8,6 +8,7 @@ namespace PELTELOR.ElreVia.AlarmConfigurationObjects
 
   using PELTELOR.ElreVia.AlarmConfigurationObjects.CodeGeneration;
   using PELTELOR.ElreVia.Core;
+  using PELTELOR.ElreVia.Core.Components;
   using PELTELOR.ElreVia.Core.LanguageModel;
   using PELTELOR.ElreVia.Core.Objects;
   using PELTELOR.ElreVia.Core.Online;

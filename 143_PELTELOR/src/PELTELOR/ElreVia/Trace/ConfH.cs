@@ -341,10 +341,10 @@ namespace PELTELOR.ElreVia.Trace
             // exception, sets bError and returns 0.0.
             bError = false;
             object oValue = null;
-            TypeClass tc;
+            TypeClass tc = TypeClass.None;
             try
             {
-                s_converterFromIEC.GetLiteralValue(stValue, out oValue, out tc); // throws Exception on parser error
+                s_converterFromIEC.GetLiteralValue(stValue, ref oValue, ref tc); // throws Exception on parser error
                 if (oValue is System.UInt64)
                     return (double)(UInt64)oValue;
                 else if (oValue is System.Int64)
@@ -424,7 +424,7 @@ namespace PELTELOR.ElreVia.Trace
             IDeviceObject devObj = GetDeviceObject(mo);
             if (devObj != null)
             {
-                TargetSettingsManager tsm = SystemInstances.TargetSettingsMgr;
+                ITargetSettingsManager tsm = SystemInstances.TargetSettingsMgr;
                 ITargetSettings settings = tsm.Settings.GetTargetSettingsById(devObj.DeviceIdentification);
                 // System tasks are listed only when the device's target settings enable the trace
                 // manager. They come as one comma-separated setting, and each name is trimmed.

@@ -119,7 +119,7 @@ namespace PELTELOR.ElreVia.Trace
 				IOnlineApplication parentApp = PELTELOR.ElreVia.Core.SystemInstances.OnlineMgr.GetApplication(aoParentApp.ApplicationGuid);
 				if (parentApp == null || !parentApp.IsLoggedIn || parentApp.ApplicationState == ApplicationState.None)
 					return false;
-				app.CreateAppOnDevice(aoParentApp.ApplicationName);
+				((IOnlineApplication15)app).CreateAppOnDevice(aoParentApp.ApplicationName);
 				if (!app.Login(true))
 					return false;
 			}
@@ -158,7 +158,7 @@ namespace PELTELOR.ElreVia.Trace
 			to.PutApplicationModel();
 			// The flag only fills the ref parameter, and its result is not used.
 			bool bInCheckBoot = false;
-			return lmm.IsUpToDate(to.ApplicationGuid, ref bInCheckBoot);
+			return lmm.IsUpToDate(to.ApplicationGuid, out bInCheckBoot);
 		}
 
 		public bool Start()
@@ -177,7 +177,7 @@ namespace PELTELOR.ElreVia.Trace
 			IOnlineApplication app = GetTraceApplication(TraceObject);
 			if (app != null && app.IsLoggedIn)
 			{
-				app.Stop();
+				((IOnlineApplication5)app).Stop();
 				return true;
 			}
 			return false;				

@@ -119,7 +119,7 @@ namespace PELTELOR.ElreVia.Trace
                 // "trigger not fired".
                 ovrs.Add(PrepareValue(stMuxMgrPath + "." + "TRIGGERDATE", new DateTime(1970, 1, 1)));
                 ovrs.Add(PrepareValue(stMuxMgrPath + "." + "TRIGGERTIMESTAMP", 0));
-                ola.WriteVariables(ovrs.ToArr());
+                ola.WriteVariables(ovrs.ToArray());
             }
             finally
             {

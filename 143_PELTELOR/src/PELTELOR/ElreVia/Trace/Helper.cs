@@ -193,9 +193,9 @@ namespace PELTELOR.ElreVia.Trace
 			// parsing.
 			exp = null;
 			ai = null;
-			InstanceFactory kFactory = ComponentManager.Singleton.InstanceFactory;
+			IInstanceFactory kFactory = ComponentManager.Singleton.InstanceFactory;
 			ILanguageModelUtilities2 lmu = kFactory.GetSystemInstance(
-				typeof(LanguageModelUtilities.ILanguageModelUtilities).FullName
+				typeof(ILanguageModelUtilities).FullName
 				) as ILanguageModelUtilities2;
 
 			if ( lmu == null )

@@ -148,7 +148,7 @@ namespace PELTELOR.ElreVia.Trace
             }
             else
             {
-                Fun1<IConnector, bool> chkconid = con_ => con_.ConnectorId == pr.ConnectorId.Value;
+                Predicate<IConnector> chkconid = con_ => con_.ConnectorId == pr.ConnectorId.Value;
                 IConnector co = Fun.Find(chkconid, Fun.Cast<IConnector>(device.Connectors));
                 if (co == null)
                     return null;
@@ -162,7 +162,7 @@ namespace PELTELOR.ElreVia.Trace
                 return null;
             IParameter pm = pset.GetParameter(pr.ParameterId);
             List<IDataElement4> liElems = new List<IDataElement4>();
-            liElems.Add(pm);
+            liElems.Add((IDataElement4)pm);
             // Descends one sub-element per path component, each under the previous one. With an
             // empty sub-element path the list holds only the parameter, and Element equals
             // Parameter.
@@ -171,7 +171,7 @@ namespace PELTELOR.ElreVia.Trace
                 IDataElement4 de = liElems[liElems.Count - 1];
                 if (!de.HasSubElements || !de.SubElements.Contains(stElemId))
                     return null;
-                liElems.Add(de.SubElements[stElemId]);
+                liElems.Add((IDataElement4)de[stElemId]);
             }
             uint uiModType, uiInstance;
             // The module type and instance come from the device or connector chosen above.
@@ -634,7 +634,7 @@ namespace PELTELOR.ElreVia.Trace
                 return new IndexAccessExpression(
                     LastComponent(iae.Var),
                     Fun.ToArr(Fun.Map<IExpression, IExpression>(LastComponent, exp, iae.Accesses)),
-                    iae);
+                    (IExpression2)iae);
             }
             else if (exp is ICompoAccessExpression)
             {
@@ -643,7 +643,7 @@ namespace PELTELOR.ElreVia.Trace
                 // shortened left side.
                 if (cae.Right.IsLiteral)
                 {
-                    return new BitAccessExpression(LastComponent(cae.Left), cae.Right.ToString(), cae);
+                    return new BitAccessExpression(LastComponent(cae.Left), cae.Right.ToString(), (IExpression2)cae);
                 }
                 // A non-literal right side is the member name, so the whole left side (the
                 // instance path) is dropped.
@@ -652,7 +652,7 @@ namespace PELTELOR.ElreVia.Trace
             else if (exp is IDeRefAccessExpression)
             {
                 IDeRefAccessExpression dae = (IDeRefAccessExpression)exp;
-                return new DeRefAccessExpression(LastComponent(dae.Base), dae);
+                return new DeRefAccessExpression(LastComponent(dae.Base), (IExpression2)dae);
             }
             else if (exp is IGlobalScopeExpression)
             {
@@ -672,7 +672,7 @@ namespace PELTELOR.ElreVia.Trace
                 return new OperatorExpression(
                     Fun.ToArr(Fun.Map<IExpression, IExpression>(LastComponent, exp, oex.Operands)),
                     oex.Code,
-                    oex);
+                    (IExpression2)oex);
             }
             else if (exp is ICastExpression)
             {

@@ -1282,7 +1282,7 @@ namespace PELTELOR.ElreVia.Trace
         // Without an IVisualizationProfile2 profile the POU is assumed to be needed. With one, it
         // is needed only if the repository has the trace element with this type name, name and
         // library prefix, compared case-insensitively. A null element list counts as not found.
-        if (visManager.ActiveProfile is IVisualizationProfile2 vProfile)
+        if (visManager?.ActiveProfile is IVisualizationProfile2 vProfile)
         {
           IRepositoryProfile repo = vProfile.RepositoryProfile;
           IRepositoryContent2 repos = repo.Content;

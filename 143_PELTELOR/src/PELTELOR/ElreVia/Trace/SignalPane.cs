@@ -225,7 +225,7 @@ namespace PELTELOR.ElreVia.Trace {
 
         private ISignalNode GetSelectedNode() {
 
-            SelectedTreeTableViewNodeCollection selected = m_ttv.SelectedNodes;
+            var selected = m_ttv.SelectedNodes;
             if(selected.Count != 0) {
 
                 ITreeTableNode node = m_ttv.GetModelNode(selected[0]);

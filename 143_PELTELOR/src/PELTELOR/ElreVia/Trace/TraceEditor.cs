@@ -1101,12 +1101,12 @@ namespace PELTELOR.ElreVia.Trace
 
 		public bool CanExecuteStandardCommand(System.Guid gdCmd)
 		{
-			return gdCmd == PELTELOR.ElreVia.Core.Commands.CmdGuids.EditDelete && GetNumFCursors() != 0;
+			return gdCmd == CmdGuids.EditDelete && GetNumFCursors() != 0;
 		}
 
 		public void ExecuteStandardCommand(System.Guid gdCmd)
 		{
-			if (gdCmd == PELTELOR.ElreVia.Core.Commands.CmdGuids.EditDelete)
+			if (gdCmd == CmdGuids.EditDelete)
 				foreach (FCursor c in m_plotter.FCursors)
 					if (c.Selected)
 					{
@@ -1347,7 +1347,7 @@ namespace PELTELOR.ElreVia.Trace
 		{
 			get
 			{
-				InstanceFactory factory = ComponentManager.Singleton.InstanceFactory;
+				IInstanceFactory factory = ComponentManager.Singleton.InstanceFactory;
 				return (IDeviceManager)
 					factory.GetSystemInstance(typeof(IDeviceManager).FullName);
 			}

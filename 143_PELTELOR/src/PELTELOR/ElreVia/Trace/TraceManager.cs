@@ -355,9 +355,9 @@ namespace PELTELOR.ElreVia.Trace {
             // that is not found.
             if (!ConfH.IsTaskDefined(_moTrace, p.stTaskName)) {
                 if (p.stTaskName == "")
-                    Helper.AddMessage(_moTrace, Strings.TaskNotDefined, Helper.Pos(rec, InputPosition.POS_TASK));
+                    Helper.AddMessage(_moTrace, Strings.TaskNotDefined, Helper.Pos(rec, InputPosition.POS_TASK), String.Empty);
                 else
-                    Helper.AddMessage(_moTrace, String.Format(Strings.TaskNotFound_1, p.stTaskName), Helper.Pos(rec, InputPosition.POS_TASK));
+                    Helper.AddMessage(_moTrace, String.Format(Strings.TaskNotFound_1, p.stTaskName), Helper.Pos(rec, InputPosition.POS_TASK), String.Empty);
                 return false;
             }
 
@@ -576,7 +576,7 @@ namespace PELTELOR.ElreVia.Trace {
             }
             tmi.uiSize = size;
             tmi.nBitOffset = -1;
-            tmi.Monitoring2ByteCode = newBytes;
+            tmi.Monitoring2ByteCode = new LList<byte>(newBytes);
             return TraceVarResult.OK();
         }
 

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Diagnostics;
+using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.Utilities;

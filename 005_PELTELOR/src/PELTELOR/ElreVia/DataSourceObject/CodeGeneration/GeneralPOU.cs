@@ -100,7 +100,7 @@ namespace PELTELOR.ElreVia.DataSourceObject.CodeGeneration
             // initialize all variable declarations from blocks
             // generate first
             List<IVariableDeclarationListStatement> lists = new List<IVariableDeclarationListStatement>();
-            foreach (DataSourceObject.CodeGeneration.Variable var in _variables)
+            foreach (PELTELOR.ElreVia.DataSourceObject.CodeGeneration.Variable var in _variables)
             {
                 ISequenceStatement declStmt = GetVariableDeclaration(lmBuilder, var);
                 IVariableDeclarationListStatement list = lmBuilder.CreateVariableDeclarationListStatement(null, var.VarType, declStmt);

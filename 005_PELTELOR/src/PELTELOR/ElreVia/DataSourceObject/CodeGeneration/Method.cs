@@ -50,8 +50,8 @@ namespace PELTELOR.ElreVia.DataSourceObject.CodeGeneration
         /// </summary>
         internal void AddFBInitVariables()
         {
-            _variables.Add(new DataSourceObject.CodeGeneration.Variable("bInitRetains", "BOOL", VarFlag.Input));
-            _variables.Add(new DataSourceObject.CodeGeneration.Variable("bInCopyCode", "BOOL", VarFlag.Input));
+            _variables.Add(new PELTELOR.ElreVia.DataSourceObject.CodeGeneration.Variable("bInitRetains", "BOOL", VarFlag.Input));
+            _variables.Add(new PELTELOR.ElreVia.DataSourceObject.CodeGeneration.Variable("bInCopyCode", "BOOL", VarFlag.Input));
         }
     }
 }

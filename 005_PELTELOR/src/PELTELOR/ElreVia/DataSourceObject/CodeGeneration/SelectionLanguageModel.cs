@@ -5,7 +5,7 @@ using System.Globalization;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.Core.Messages;
-using Strings = PELTELOR.ElreVia.DataSourceObject.CodeGeneration.Strings;
+using Strings = PELTELOR.ElreVia.DataSourceObject.Strings;
 
 
 namespace PELTELOR.ElreVia.DataSourceObject.CodeGeneration
@@ -76,7 +76,7 @@ namespace PELTELOR.ElreVia.DataSourceObject.CodeGeneration
 			initFBCode.AddStatement(LMHelp.ImplicitOn);
 			List<Variable> declarations = new List<Variable>();
 			// Sentinel declarations go first, with the "__" prefix.
-			Sentinel.FillDeclarations(declarations, "__");
+			((NamespacePathItem)Sentinel).FillDeclarations(declarations, "__");
 			foreach (SymbolTypeItem item in gtl)
 			{
 				// MAX_ENUM entries get neither declarations nor init code.
@@ -90,7 +90,7 @@ namespace PELTELOR.ElreVia.DataSourceObject.CodeGeneration
 
 			// The Sentinel init code runs after every item's init code and still inside the
 			// ImplicitOn/ImplicitOff bracket.
-			Sentinel.FillInitCode(initFBCode, LMHelp);
+			((NamespacePathItem)Sentinel).FillInitCode(initFBCode, LMHelp);
 			initFBCode.AddStatement(LMHelp.ImplicitOff);
 			
 			// This is added after the Sentinel's declarations and init code were produced, so

@@ -201,8 +201,8 @@ namespace PELTELOR.ElreVia.DataSourceObject.Obsolete
 					string[] arrVarNames = null, arrVarTypes = null;
 					// Data sources that deliver no global variable entries are skipped and add
 					// nothing.
-					if (!srcobject.Selection.GetGlobalVarEntries(ref stAppName, ref gdApp,
-											ref arrVarNames, ref arrVarTypes))
+					if (!srcobject.Selection.GetGlobalVarEntries(out stAppName, out gdApp,
+											out arrVarNames, out arrVarTypes))
 						continue;
 
 					Debug.Assert(arrVarNames.Length == arrVarTypes.Length);

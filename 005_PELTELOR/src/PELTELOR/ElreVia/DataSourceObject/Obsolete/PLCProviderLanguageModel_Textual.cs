@@ -144,7 +144,8 @@ namespace PELTELOR.ElreVia.DataSourceObject.Obsolete
                 {   // Before V34:
                     // Before V34, the download ids come from the language model, falling back to
                     // the provider's guids when both are empty.
-                    SystemInstances.LanguageModelMgr.GetDownloadIds(_provider.ApplicationGuid, out gdCodeId, out gdDataId);
+                    gdCodeId = gdDataId = Guid.Empty;
+                    SystemInstances.LanguageModelMgr.GetDownloadIds(_provider.ApplicationGuid, ref gdCodeId, ref gdDataId);
                     if (gdCodeId == Guid.Empty && gdDataId == Guid.Empty)
                     {   // For resolution when not downloaded at least in the online mode, use the ObjectMgr Guids
                         gdCodeId = Provider.CodeGuid;

@@ -11,8 +11,6 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus.Controls
 	using PELTELOR.ElreVia.Core.Online;
 	using PELTELOR.ElreVia.Core.Components;
 	using PELTELOR.ElreVia.CommonApi.Types;
-	using PELTELOR.ElreVia.Core.SystemInstances;
-	using PELTELOR.ElreVia.Core.Messaging;
 	using PELTELOR.ElreVia.FdtCommunicationManager;
 	using PELTELOR.ElreVia.LibManObject;
 	using PELTELOR.ElreVia.Core.LanguageModel;

@@ -5,15 +5,14 @@ using System.Xml;
 using System.Collections;
 using PELTELOR.ElreVia.DeviceObject;
 using PELTELOR.ElreVia.DeviceEditor;
-using PELTELOR.ElreVia.Core.UI.Controls;
 using PELTELOR.ElreVia.FdtIntegration;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.LanguageModel;
-using PELTELOR.ElreVia.Core.Reflection;
 using System.Xml.XPath;
 using PELTELOR.ElreVia.Core.Messages;
 using PELTELOR.ElreVia.Core.Views;
+using PELTELOR.ElreVia.CanEds;
 
 namespace PELTELOR.ElreVia.DeviceEditorCANbus.Controls
 {

@@ -3,7 +3,6 @@ using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.VisualObject;
-using PELTELOR.ElreVia.VisualObject.Properties;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.VisualElem.Table.TableModel;
 using PELTELOR.ElreVia.Controls;

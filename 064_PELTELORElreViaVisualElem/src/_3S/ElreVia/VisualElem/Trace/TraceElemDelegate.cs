@@ -6,7 +6,6 @@ using System.Diagnostics;
 using PELTELOR.ElreVia.Controls;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Core.VisualElems;
 using PELTELOR.ElreVia.DeviceObject;
 using PELTELOR.ElreVia.VisualElem.Trace.TableModel;
 using PELTELOR.ElreVia.Core.LanguageModel;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 
-using PELTELOR.ElreVia.Core.Dataobjects;
 using PELTELOR.ElreVia.DeviceObject;
 
 namespace PELTELOR.ElreVia.DeviceEditorProfibus.Config

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Core.Dataobjects;
 using PELTELOR.ElreVia.Core.Device;
 using PELTELOR.ElreVia.DeviceObject;
 

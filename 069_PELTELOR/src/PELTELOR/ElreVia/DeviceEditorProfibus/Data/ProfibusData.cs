@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.DeviceObject;
-using PELTELOR.ElreVia.DeviceObject.Static;
 using PELTELOR.ElreVia.DeviceEditorProfibus.Config;
-using PELTELOR.ElreVia.DeviceObject.Parameters;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.DeviceEditorProfibus.Util;
 

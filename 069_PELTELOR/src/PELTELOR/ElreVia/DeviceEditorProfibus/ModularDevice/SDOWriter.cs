@@ -1,4 +1,4 @@
-using DeviceEditor = PELTELOR.ElreVia.EthercatModularDevice;
+using PELTELOR.ElreVia;
 
 namespace PELTELOR.ElreVia.DeviceEditorProfibus.ModularDevice
 {
@@ -7,10 +7,10 @@ namespace PELTELOR.ElreVia.DeviceEditorProfibus.ModularDevice
     /// </summary>
     class SDOWriter
     {
-        private DeviceEditor.IModularDeviceProfile profile;
+        private EthercatModularDevice.IModularDeviceProfile profile;
         private uint index;
 
-        internal SDOWriter(DeviceEditor.IModularDeviceProfile profile, uint index)
+        internal SDOWriter(EthercatModularDevice.IModularDeviceProfile profile, uint index)
         {
             this.profile = profile;
             this.index = index;

@@ -17,6 +17,7 @@ namespace PELTELOR.ElreVia.AlarmConfigurationObjects.CodeGeneration
         private const string METHOD_SET_ALARM_NOTIFIABLES = "SetAlarmNotifiables";
         private const string METHOD_SET_DISPLAY_OPTIONS = "SetDisplayOptions";
         private const string METHOD_FB_INIT = "FB_Init";
+        private const string ATTRIBUTE_DATASOURCE_IGNORE = "{attribute 'DataSourceIgnore'}";
 
         private AlarmClassObject _alarmClassObject;
 
@@ -285,7 +286,7 @@ namespace PELTELOR.ElreVia.AlarmConfigurationObjects.CodeGeneration
 			                    // written at the TransparentColor cell of this state's row instead
 			                    // of an assignment.
 			                    if (null == displayOptions.TransparentColor) {
-			                        int columnDispOptTranspNotSet = AlarmConfigurationObjects.Utils.DisplayOptionsColumnLookup.GetColumnIndex(DisplayOptionsProperty.TransparentColor);
+			                        int columnDispOptTranspNotSet = Utils.DisplayOptionsColumnLookup.GetColumnIndex(DisplayOptionsProperty.TransparentColor);
 			                        // A negative column index is clamped to 0 so the byte cast
 			                        // below cannot wrap to 255.
 			                        if (0 > columnDispOptTranspNotSet)
@@ -294,7 +295,7 @@ namespace PELTELOR.ElreVia.AlarmConfigurationObjects.CodeGeneration
 			                        }
 			                        // The row is the integer value of the state, the same index
 			                        // used for gen_DisplayOptions.
-			                        EditorPosition errorPositionTransparentColor = AlarmConfigurationObjects.Utils.EditorPositionCalculator.CalculateEditorPosition(Utils.DISPLAYOPTIONS_ARRAY_ELEMENT, i, (byte)columnDispOptTranspNotSet);
+			                        EditorPosition errorPositionTransparentColor = Utils.EditorPositionCalculator.CalculateEditorPosition(Utils.DISPLAYOPTIONS_ARRAY_ELEMENT, i, (byte)columnDispOptTranspNotSet);
 			                        
 			                        sbDisplayOptions.Append(_alarmClassObject.MessageGuidPragma);
 			                        sbDisplayOptions.AppendLine(Utils.GetErrorPositionPragma(errorPositionTransparentColor));

@@ -3,7 +3,6 @@ using System.IO;
 using System.Xml;
 using System.Collections.Generic;
 using System.Text;
-using PELTELOR.ElreVia.AlarmConfigurationObjects.AlarmCommon;
 
 namespace PELTELOR.ElreVia.AlarmConfigurationObjects.CodeGeneration
 {
@@ -935,51 +934,51 @@ namespace PELTELOR.ElreVia.AlarmConfigurationObjects.CodeGeneration
     /// enums. Each starts as a new Guid when the object is created.
     /// </summary>
     [PELTELOR.ElreVia.Core.Components.TypeGuid("{9629E84E-106C-4356-9207-C214A88A8615}")]
-    [PELTELOR.ElreVia.Core.StorageVersion("3.4.3.0")]
+    [PELTELOR.ElreVia.Core.Objects.StorageVersion("3.4.3.0")]
     internal sealed class AlarmConfigurationLanguageModelData : PELTELOR.ElreVia.Core.Objects.GenericObject2
     {
         #region member variables
 
         [PELTELOR.ElreVia.Core.Objects.DefaultDuplication(PELTELOR.ElreVia.Core.Objects.DuplicationMethod.CreateOnCopy)]
         [PELTELOR.ElreVia.Core.Objects.DefaultSerialization("FbInstanceGuid")]
-        [PELTELOR.ElreVia.Core.StorageVersion("3.4.3.0")]
+        [PELTELOR.ElreVia.Core.Objects.StorageVersion("3.4.3.0")]
         private Guid _fbInstanceGuid = Guid.NewGuid();
 
         [PELTELOR.ElreVia.Core.Objects.DefaultSerialization("FB_InitGuid")]
-        [PELTELOR.ElreVia.Core.StorageVersion("3.4.3.0")]
+        [PELTELOR.ElreVia.Core.Objects.StorageVersion("3.4.3.0")]
         [PELTELOR.ElreVia.Core.Objects.DefaultDuplication(PELTELOR.ElreVia.Core.Objects.DuplicationMethod.CreateOnCopy)]
         private Guid _methodFB_InitGuid = Guid.NewGuid();
 
         [PELTELOR.ElreVia.Core.Objects.DefaultSerialization("GetStorageGuid")]
-        [PELTELOR.ElreVia.Core.StorageVersion("3.4.4.0")]
+        [PELTELOR.ElreVia.Core.Objects.StorageVersion("3.4.4.0")]
         [PELTELOR.ElreVia.Core.Objects.DefaultDuplication(PELTELOR.ElreVia.Core.Objects.DuplicationMethod.CreateOnCopy)]
         private Guid _methodGetStorageGuid = Guid.NewGuid();
 
         [PELTELOR.ElreVia.Core.Objects.DefaultSerialization("HasStorageGuid")]
-        [PELTELOR.ElreVia.Core.StorageVersion("3.5.1.0")]
-        [PELTELOR.ElreVia.Core.StorageIgnorable]
+        [PELTELOR.ElreVia.Core.Objects.StorageVersion("3.5.1.0")]
+        [PELTELOR.ElreVia.Core.Objects.StorageIgnorable]
         [PELTELOR.ElreVia.Core.Objects.DefaultDuplication(PELTELOR.ElreVia.Core.Objects.DuplicationMethod.CreateOnCopy)]
         private Guid _methodHasStorageGuid = Guid.NewGuid();
 
         [PELTELOR.ElreVia.Core.Objects.DefaultSerialization("GVLGuid")]
-        [PELTELOR.ElreVia.Core.StorageVersion("3.4.3.0")]
+        [PELTELOR.ElreVia.Core.Objects.StorageVersion("3.4.3.0")]
         [PELTELOR.ElreVia.Core.Objects.DefaultDuplication(PELTELOR.ElreVia.Core.Objects.DuplicationMethod.CreateOnCopy)]
         private Guid _gvlGuid = Guid.NewGuid();
         
         [PELTELOR.ElreVia.Core.Objects.DefaultSerialization("AlarmgroupIDEnumGuid")]
-        [PELTELOR.ElreVia.Core.StorageVersion("3.5.0.0")]
+        [PELTELOR.ElreVia.Core.Objects.StorageVersion("3.5.0.0")]
         [PELTELOR.ElreVia.Core.Objects.DefaultDuplication(PELTELOR.ElreVia.Core.Objects.DuplicationMethod.CreateOnCopy)]
         private Guid _alarmgroupIDEnumGuid = Guid.NewGuid();
 
         [PELTELOR.ElreVia.Core.Objects.DefaultSerialization("AlarmgroupInternalIDEnumGuid")]
-        [PELTELOR.ElreVia.Core.StorageVersion("3.5.3.0")]
-        [PELTELOR.ElreVia.Core.StorageIgnorable]
+        [PELTELOR.ElreVia.Core.Objects.StorageVersion("3.5.3.0")]
+        [PELTELOR.ElreVia.Core.Objects.StorageIgnorable]
         [PELTELOR.ElreVia.Core.Objects.DefaultDuplication(PELTELOR.ElreVia.Core.Objects.DuplicationMethod.CreateOnCopy)]
         private Guid _alarmgroupInternalIDEnumGuid = Guid.NewGuid();
         
         [PELTELOR.ElreVia.Core.Objects.DefaultSerialization("AlarmclassInternalIDEnumGuid")]
-        [PELTELOR.ElreVia.Core.StorageVersion("3.5.3.0")]
-        [PELTELOR.ElreVia.Core.StorageIgnorable]
+        [PELTELOR.ElreVia.Core.Objects.StorageVersion("3.5.3.0")]
+        [PELTELOR.ElreVia.Core.Objects.StorageIgnorable]
         [PELTELOR.ElreVia.Core.Objects.DefaultDuplication(PELTELOR.ElreVia.Core.Objects.DuplicationMethod.CreateOnCopy)]
         private Guid _alarmclassInternalIDEnumGuid = Guid.NewGuid();
 

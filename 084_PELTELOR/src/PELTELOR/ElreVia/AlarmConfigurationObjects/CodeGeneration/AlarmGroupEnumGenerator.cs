@@ -3,7 +3,6 @@ using System.Xml;
 using System.Collections.Generic;
 using System.Text;
 using PELTELOR.ElreVia.Core.Objects;
-using AlarmCommon;
 
 namespace PELTELOR.ElreVia.AlarmConfigurationObjects.CodeGeneration
 {

@@ -3,7 +3,6 @@ using System.Drawing;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.InputAssistant;
 using PELTELOR.ElreVia.Core.Components;
-using AlarmCommon;
 
 namespace PELTELOR.ElreVia.AlarmConfigurationObjects.CodeGeneration
 {

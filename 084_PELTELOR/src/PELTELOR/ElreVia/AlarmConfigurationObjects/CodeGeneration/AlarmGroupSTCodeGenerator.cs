@@ -6,7 +6,6 @@ using System.Xml;
 
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.SystemInstances;
 using PELTELOR.ElreVia.DeviceObject;
 using PELTELOR.ElreVia.DataSourceObject;
 using PELTELOR.ElreVia.LanguageModelUtilities;

@@ -43,5 +43,10 @@ namespace PELTELOR.ElreVia.AlarmConfigurationObjects.CodeGeneration
 		/// Placeholder used in <see cref="AlarmManagerX.QueryAlarm(CodeGenerationHost, String)"/>
 		/// </summary>
 		internal const string PLACEHOLDER_STATE = "STATE";
+
+		/// <summary>
+		/// The storage version of the language model data of the alarm configuration objects.
+		/// </summary>
+		internal const string ALARMCONFIGURATION_OBJECTS_V_3_4_3_0 = "3.4.3.0";
 	}
 }

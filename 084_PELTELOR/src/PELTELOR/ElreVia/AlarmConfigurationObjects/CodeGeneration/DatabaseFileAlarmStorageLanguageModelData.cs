@@ -10,7 +10,7 @@ namespace PELTELOR.ElreVia.AlarmConfigurationObjects.CodeGeneration
 	/// object and marked to be regenerated on duplication, so a copy gets its own ids. The
 	/// serialization names are the stored keys and differ from the field names.
 	/// </summary>
-	[Core.StorageVersion( "3.4.4.0" )]
+	[Core.Objects.StorageVersion( "3.4.4.0" )]
 	[TypeGuid( "{A4A9AA93-A983-4916-B80B-1C22588622EA}" )]
 	internal sealed class DatabaseFileAlarmStorageLanguageModelData : Core.Objects.GenericObject2
 	{
@@ -40,23 +40,23 @@ namespace PELTELOR.ElreVia.AlarmConfigurationObjects.CodeGeneration
 		// FB instance guid
 		[DefaultDuplication( DuplicationMethod.GenerateNewGuid )]
 		[DefaultSerialization( "FbInstanceGuid" )]
-		[Core.StorageVersion( "3.4.4.0" )]
+		[Core.Objects.StorageVersion( "3.4.4.0" )]
 		private Guid _fbInstanceGuid = Guid.NewGuid();
 
 		// GetSubDirectory metod guid
-		[Core.StorageVersion( "3.4.4.0")]
+		[Core.Objects.StorageVersion( "3.4.4.0")]
 		[DefaultDuplication( DuplicationMethod.GenerateNewGuid )]
 		[DefaultSerialization( "GetSubDirectoryGuid" )]
 		private Guid _methodGetSubDirectoryGuid = Guid.NewGuid();
 
 		// GetFileLimit metod guid
-		[Core.StorageVersion( "3.4.4.0" )]
+		[Core.Objects.StorageVersion( "3.4.4.0" )]
 		[DefaultDuplication( DuplicationMethod.GenerateNewGuid )]
 		[DefaultSerialization( "GetFileLimitGuid" )]
 		private Guid _methodGetFileLimitGuid = Guid.NewGuid();
 
 		// MaxRowCount metod guid
-		[Core.StorageVersion( "3.4.4.0" )]
+		[Core.Objects.StorageVersion( "3.4.4.0" )]
 		[DefaultDuplication( DuplicationMethod.GenerateNewGuid )]
 		[DefaultSerialization( "GetMaxRecordCountGuid" )]
 		private Guid _methodGetMaxRecordCountGuid = Guid.NewGuid();

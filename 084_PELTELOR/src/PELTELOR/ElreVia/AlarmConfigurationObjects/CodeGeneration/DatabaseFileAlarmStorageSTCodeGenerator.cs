@@ -10,7 +10,6 @@ using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.ApplicationObject;
-using AlarmCommon;
 using System.Collections.Generic;
 using System.Text;
 

@@ -8,6 +8,15 @@ namespace PELTELOR.ElreVia.AlarmConfigurationObjects.CodeGeneration
 {
 	internal static class Utils
 	{
+		/// <summary>The namespace of the runtime's alarm manager library, ending in a dot.</summary>
+		internal const string ALARM_MANAGER_NAMESPACE_PREFIX = "AlarmManager.";
+
+		/// <summary>The table of an error position within an alarm's row of the alarm group.</summary>
+		internal const EmbeddedSubelement ALARM_ARRAY_ELEMENT = EmbeddedSubelement.AlarmGroupTable;
+
+		/// <summary>The table of an error position within a state's row of the display options.</summary>
+		internal const EmbeddedSubelement DISPLAYOPTIONS_ARRAY_ELEMENT = EmbeddedSubelement.DisplayOptions;
+
 		static private IEditorPositionCalculator s_editorPositionCalculator;
 		static internal IEditorPositionCalculator EditorPositionCalculator
 		{

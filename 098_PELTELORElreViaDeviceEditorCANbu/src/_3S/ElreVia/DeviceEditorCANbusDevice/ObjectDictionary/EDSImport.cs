@@ -7,8 +7,6 @@ using System.Resources;
 
 using PELTELOR.ElreVia.EdsFiles;
 
-using PELTELOR.ElreVia.IniFile;
-using PELTELOR.ElreVia.Core.Composite;
 using PELTELOR.ElreVia.DeviceObject;
 
 namespace PELTELOR.ElreVia.DeviceEditorCANbusDevice.ObjectDictionary
@@ -377,7 +375,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbusDevice.ObjectDictionary
             try
             {
                 string strName = _EdsFile.GetObjectName(iIndex, iSubIndex);
-                AccessTypes objAccesstype = _EdsFile.GetAccessType(iIndex, iSubIndex);
+                AccessTypes objAccesstype = AccessTypesExtension.ParseString(_EdsFile.GetAccessTypeString(iIndex, iSubIndex));
                 DataTypes type = (DataTypes)_EdsFile.GetDataTypeIndex(iIndex, iSubIndex);
                 int iObjType = _EdsFile.GetObjectType(iIndex, iSubIndex);
 

@@ -94,7 +94,7 @@ namespace PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmClass
 			EmbeddedSubelement verySwitch = EmbeddedSubelement.NoSubelement;
 			int iRow = -1;
 			byte iColumn = 255;
-			Utils.EditorPositionCalculator.DetermineEditorPosition((EditorPosition)nPosition, ref verySwitch, ref iRow, ref iColumn);
+			Utils.EditorPositionCalculator.DetermineEditorPosition((EditorPosition)nPosition, out verySwitch, out iRow, out iColumn);
 			if (0 <= iRow)
 			{
 				Int32[] modelIds = null;
@@ -721,7 +721,7 @@ namespace PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmClass
 					EmbeddedSubelement verySwitch = EmbeddedSubelement.NoSubelement;
 					int iRow = -1;
 					byte iColumn = 0xFF;
-					if (Utils.EditorPositionCalculator.DetermineEditorPosition(position, ref verySwitch, ref iRow, ref iColumn))
+					if (Utils.EditorPositionCalculator.DetermineEditorPosition(position, out verySwitch, out iRow, out iColumn))
 					{
 						ColumnWidthPreservingTreeTable oTableToSelect = null;
 						switch (verySwitch)

@@ -13,7 +13,7 @@ using PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmClass.Actions;
 using PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmClass.Actions.DisplayOptions;
 using PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmClass.Actions.Notifiable;
 using PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmClass.Actions.NotifiableDetails;
-using PELTELOR.ElreVia.AlarmConfigurationEditors.Common.Utils;
+using static PELTELOR.ElreVia.AlarmConfigurationEditors.Common.Utils;
 using PELTELOR.ElreVia.AlarmConfigurationObjects;
 
 namespace PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmClass
@@ -1199,7 +1199,7 @@ namespace PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmClass
 
                 // Only edits of the assignment value column are recorded. The parent row is the
                 // single selected notification row.
-                if ((int)AdditionalParameterStructureTreeTableModel.ColumnIndex.AssignmentRValue == iCol)
+                if (AdditionalParameterStructureTableColumns.COLIDX_RVALUE == iCol)
                 {
                     IUndoableAction action = new ChangeAdditionalParameterStructureTreeTableNodeAction(node, iRow, iRowParent, value, this, _alarmClassObjectEditorModelListener);
                     this.ExecuteUndoableAction(action);

@@ -1,9 +1,9 @@
 using System;
+using static PELTELOR.ElreVia.Core.SystemInstances;
 using System.Drawing;
 using PELTELOR.ElreVia.AlarmConfigurationEditors.Common;
 using PELTELOR.ElreVia.AlarmConfigurationObjects;
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Core.SystemInstances;
 using PELTELOR.ElreVia.Core.Views;
 
 namespace PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmClass

@@ -10,7 +10,7 @@ using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Views;
 using PELTELOR.ElreVia.TextList;
-using PELTELOR.ElreVia.AlarmConfigurationEditors.Common.Utils;
+using static PELTELOR.ElreVia.AlarmConfigurationEditors.Common.Utils;
 using PELTELOR.ElreVia.IECTextEditor;
 using PELTELOR.ElreVia.ImagePool;
 using PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmGroup.Actions;
@@ -503,7 +503,7 @@ namespace PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmGroup
             // Returns null, not an empty array, when no alarm class exists, and records an error
             // at the alarm group position. Callers pass this null on to the table model.
             IAlarmClassObject[] alarmClasses = null;
-            List<IObject> lstAlarmClasses = ObjectManagerUtilities.GetAllObjects(_nProjectHandle, typeof(IAlarmClassObject));
+            List<IObject> lstAlarmClasses = Common.Utils.ObjectManagerUtilities.GetAllObjects(_nProjectHandle, typeof(IAlarmClassObject));
             lstAlarmClasses = FilterMyApplicationOrPoolObjects(lstAlarmClasses);
             if (0 == lstAlarmClasses.Count)
             {
@@ -528,7 +528,7 @@ namespace PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmGroup
             // Also caches the result for AlarmStorageObjects, which is therefore null until the
             // first load or when no storage exists.
             _alarmStorageObjects = null;
-            List<IObject> lstStorages = ObjectManagerUtilities.GetAllObjects(_nProjectHandle, typeof(IAlarmStorageObject));
+            List<IObject> lstStorages = Common.Utils.ObjectManagerUtilities.GetAllObjects(_nProjectHandle, typeof(IAlarmStorageObject));
             lstStorages = FilterMyApplicationOrPoolObjects(lstStorages);
             if (0 == lstStorages.Count)
             {
@@ -557,7 +557,7 @@ namespace PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmGroup
         private ITextListObject[] DetermineTextlists()
         {
             ITextListObject[] textLists = null;
-            List<IObject> lstTextLists = ObjectManagerUtilities.GetAllObjects(_nProjectHandle, typeof(ITextListObject));
+            List<IObject> lstTextLists = Common.Utils.ObjectManagerUtilities.GetAllObjects(_nProjectHandle, typeof(ITextListObject));
             lstTextLists = FilterMyApplicationOrPoolObjects(lstTextLists);
             if (0 < lstTextLists.Count)
             {

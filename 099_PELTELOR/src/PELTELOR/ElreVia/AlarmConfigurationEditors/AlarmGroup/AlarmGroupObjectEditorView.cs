@@ -10,7 +10,7 @@ namespace PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmGroup {
     using PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmGroup.TableModels;
     using PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmGroup.Textlist;
     using PELTELOR.ElreVia.AlarmConfigurationEditors.Common;
-    using PELTELOR.ElreVia.AlarmConfigurationEditors.Common.Utils;
+    using static PELTELOR.ElreVia.AlarmConfigurationEditors.Common.Utils;
     using PELTELOR.ElreVia.AlarmConfigurationObjects;
     using PELTELOR.ElreVia.Controls.Controls;
     using PELTELOR.ElreVia.Core;
@@ -176,7 +176,7 @@ namespace PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmGroup {
             int iRow = -1;
             byte bySubElementIndex = Byte.MaxValue;
 
-            EditorPositionCalculator.DetermineEditorPosition((EditorPosition)nPosition, ref sObjId, ref iRow, ref bySubElementIndex);
+            EditorPositionCalculator.DetermineEditorPosition((EditorPosition)nPosition, out sObjId, out iRow, out bySubElementIndex);
 
             if (EmbeddedSubelement.Monitoring == sObjId) {
                 int iPosition = FindRow(iRow);
@@ -822,7 +822,7 @@ namespace PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmGroup {
                     int iSelectedIndex = -1;
                     byte bySubElementIndex = Byte.MaxValue;
 
-                    if (EditorPositionCalculator.DetermineEditorPosition(position, ref sObjId, ref iRow, ref bySubElementIndex)) {
+                    if (EditorPositionCalculator.DetermineEditorPosition(position, out sObjId, out iRow, out bySubElementIndex)) {
                         TreeTableView view = null;
 
                         switch (sObjId) {

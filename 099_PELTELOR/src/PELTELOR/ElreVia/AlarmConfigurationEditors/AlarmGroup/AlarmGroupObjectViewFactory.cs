@@ -2,10 +2,7 @@ using System;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Views;
 using PELTELOR.ElreVia.AlarmConfigurationObjects;
-using PELTELOR.ElreVia.Core.Extensibility;
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Core.SystemInstances;
-using PELTELOR.ElreVia.Core.Application;
 
 namespace PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmGroup
 {

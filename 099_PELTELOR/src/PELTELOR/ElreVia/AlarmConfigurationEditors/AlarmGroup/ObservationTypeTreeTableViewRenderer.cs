@@ -87,7 +87,7 @@ namespace PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmGroup
 						SolidBrush brush = new SolidBrush(Color.DarkGray);
 
 						// language dependent message for add new alarm
-						string stName = GetTruncatedText(Strings.AddNewAlarmHint_Text, contentBounds.Width, view.Font);
+						string stName = ProblemIndicatingTreeTableViewRenderer.GetTruncatedText(Strings.AddNewAlarmHint_Text, contentBounds.Width, view.Font);
 						
 						g.DrawString(stName, view.Font, brush, contentBounds.Left, contentBounds.Top);
 						

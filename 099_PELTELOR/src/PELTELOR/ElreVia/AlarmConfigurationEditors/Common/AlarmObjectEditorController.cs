@@ -9,7 +9,6 @@ using PELTELOR.ElreVia.Controls;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Online;
-using PELTELOR.ElreVia.Utils;
 using PELTELOR.ElreVia.AlarmConfigurationObjects;
 
 
@@ -44,7 +43,7 @@ namespace PELTELOR.ElreVia.AlarmConfigurationEditors.Common
 
 		internal AlarmObjectEditorController(IAlarmObjectEditorModelListener alarmObjectEditorModelListener)
 		{
-			_undoMgr = (IUndoManager)PELTELOR.ElreVia.Core.Components.ComponentManager.Singleton.CreateInstance(PELTELOR.ElreVia.AlarmConfigurationEditors.Guids.UNDO_MANAGER);
+			_undoMgr = (IUndoManager)PELTELOR.ElreVia.Core.Components.ComponentManager.Singleton.CreateInstance(PELTELOR.ElreVia.AlarmConfigurationEditors.Common.Guids.UNDO_MANAGER);
 		
 			_alarmObjectEditorModelListener = alarmObjectEditorModelListener;
 			// Removed again in PresentationLayerDisposed or the finalizer; the flag keeps the

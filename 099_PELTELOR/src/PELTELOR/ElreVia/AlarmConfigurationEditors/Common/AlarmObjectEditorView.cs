@@ -1,11 +1,11 @@
 using System;
+using static PELTELOR.ElreVia.Core.SystemInstances;
 using System.ComponentModel;
 using System.Diagnostics;
 using System.Drawing;
 using System.Windows.Forms;
 using PELTELOR.ElreVia.Controls.Controls;
 using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.Core.SystemInstances;
 using PELTELOR.ElreVia.Core.Views;
 using PELTELOR.ElreVia.Utilities;
 
@@ -46,6 +46,50 @@ namespace PELTELOR.ElreVia.AlarmConfigurationEditors.Common
         {
             Disposed += new EventHandler(OnContainerFormDisposed);
         }
+
+        #region IEditor of the derived editor views: handed on to the view's editor (its controller)
+
+        private PELTELOR.ElreVia.Core.Objects.IEditor ViewEditor
+        {
+            get { return ((IEditorView)this).Editor; }
+        }
+
+        public Guid ObjectGuid
+        {
+            get { return ViewEditor.ObjectGuid; }
+        }
+
+        public int ProjectHandle
+        {
+            get { return ViewEditor.ProjectHandle; }
+        }
+
+        public void SetObject(int nProjectHandle, Guid objectGuid)
+        {
+            ViewEditor.SetObject(nProjectHandle, objectGuid);
+        }
+
+        public PELTELOR.ElreVia.Core.Objects.IMetaObject GetObjectToRead()
+        {
+            return ViewEditor.GetObjectToRead();
+        }
+
+        public PELTELOR.ElreVia.Core.Objects.IMetaObject GetObjectToModify()
+        {
+            return ViewEditor.GetObjectToModify();
+        }
+
+        public void Save(bool bCommit)
+        {
+            ViewEditor.Save(bCommit);
+        }
+
+        public void Reload()
+        {
+            ViewEditor.Reload();
+        }
+
+        #endregion
 
         private void OnContainerFormDisposed(object sender, EventArgs e)
         {

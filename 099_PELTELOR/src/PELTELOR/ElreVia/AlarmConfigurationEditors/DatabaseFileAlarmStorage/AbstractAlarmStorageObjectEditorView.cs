@@ -6,6 +6,7 @@ using System.Drawing;
 using System.Windows.Forms;
 
 using PELTELOR.ElreVia.Controls;
+using PELTELOR.ElreVia.Controls.Controls;
 using PELTELOR.ElreVia.Core.OnlineHelp;
 using PELTELOR.ElreVia.Core.Views;
 using PELTELOR.ElreVia.AlarmConfigurationEditors.Common;

@@ -4,7 +4,6 @@ namespace PELTELOR.ElreVia.AlarmConfigurationEditors.DatabaseFileAlarmStorage
 	using System.Drawing;
 
 	using PELTELOR.ElreVia.Core;
-	using PELTELOR.ElreVia.Core.Editors;
 	using PELTELOR.ElreVia.Core.Objects;
 	using PELTELOR.ElreVia.Core.Views;
     using PELTELOR.ElreVia.Core.Components;

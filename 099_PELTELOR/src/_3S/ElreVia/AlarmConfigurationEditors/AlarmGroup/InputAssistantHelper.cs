@@ -25,7 +25,7 @@ namespace PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmGroup
                 IVariablesInputAssistantCategory variables = (IVariablesInputAssistantCategory) ComponentManager.Singleton.CreateInstance(Guids.VARIABLES);
                 // The callback decides for each variable whether it is offered. This one lets only
                 // BOOL variables through.
-                variables.CallbackVariable += new AcceptVariableEventHandler(OnDeactivationVariableInputAssistantCallback);
+                variables.CallbackVariable = new AcceptVariableEventHandler(OnDeactivationVariableInputAssistantCallback);
                 caegories.Add(variables);
                 return caegories.ToArray();
             }
@@ -37,7 +37,7 @@ namespace PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmGroup
             {
                 List<IInputAssistantCategory> caegories = new List<IInputAssistantCategory>();
                 IVariablesInputAssistantCategory variables = (IVariablesInputAssistantCategory) ComponentManager.Singleton.CreateInstance(Guids.VARIABLES);
-                variables.CallbackVariable += new AcceptVariableEventHandler(OnDeactivationVariableInputAssistantIntellisenseCallback);
+                variables.CallbackVariable = new AcceptVariableEventHandler(OnDeactivationVariableInputAssistantIntellisenseCallback);
                 caegories.Add(variables);
                 caegories.Add((IInputAssistantCategory) ComponentManager.Singleton.CreateInstance(Guids.POUS) );
                 caegories.Add((IInputAssistantCategory) ComponentManager.Singleton.CreateInstance(Guids.ST_IMPLEMENTATION_KEYWORD) );
@@ -54,7 +54,7 @@ namespace PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmGroup
                 IVariablesInputAssistantCategory variables = (IVariablesInputAssistantCategory) ComponentManager.Singleton.CreateInstance(Guids.VARIABLES);
                 // Reuses the deactivation filter, so digital observation pickers also offer only
                 // BOOL variables.
-                variables.CallbackVariable += new AcceptVariableEventHandler(OnDeactivationVariableInputAssistantCallback);
+                variables.CallbackVariable = new AcceptVariableEventHandler(OnDeactivationVariableInputAssistantCallback);
                 caegories.Add(variables);
                 return caegories.ToArray();
             }
@@ -78,7 +78,7 @@ namespace PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmGroup
                 IVariablesInputAssistantCategory variables = (IVariablesInputAssistantCategory) ComponentManager.Singleton.CreateInstance(Guids.VARIABLES);
                 // The numeric callback accepts every variable, so this picker does not narrow by
                 // type.
-                variables.CallbackVariable += new AcceptVariableEventHandler(OnNumericVariableInputAssistantCallback);
+                variables.CallbackVariable = new AcceptVariableEventHandler(OnNumericVariableInputAssistantCallback);
                 caegories.Add(variables);
                 return caegories.ToArray();
             }
@@ -100,7 +100,7 @@ namespace PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmGroup
             {
                 List<IInputAssistantCategory> caegories = new List<IInputAssistantCategory>();
                 IVariablesInputAssistantCategory variables = (IVariablesInputAssistantCategory) ComponentManager.Singleton.CreateInstance(Guids.VARIABLES);
-                variables.CallbackVariable += new AcceptVariableEventHandler(OnAnyTypeVariableInputAssistantCallback);
+                variables.CallbackVariable = new AcceptVariableEventHandler(OnAnyTypeVariableInputAssistantCallback);
                 caegories.Add(variables);
                 return caegories.ToArray();
             }
@@ -112,7 +112,7 @@ namespace PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmGroup
             {
             List<IInputAssistantCategory> caegories = new List<IInputAssistantCategory>();
                 IVariablesInputAssistantCategory variables = (IVariablesInputAssistantCategory) ComponentManager.Singleton.CreateInstance(Guids.VARIABLES);
-                variables.CallbackVariable += new AcceptVariableEventHandler(OnAnyTypeVariableInputAssistantIntellisenseCallback);
+                variables.CallbackVariable = new AcceptVariableEventHandler(OnAnyTypeVariableInputAssistantIntellisenseCallback);
                 caegories.Add(variables);
                 caegories.Add((IInputAssistantCategory) ComponentManager.Singleton.CreateInstance(Guids.POUS) );
                 caegories.Add((IInputAssistantCategory) ComponentManager.Singleton.CreateInstance(Guids.ST_IMPLEMENTATION_KEYWORD) );
@@ -127,7 +127,7 @@ namespace PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmGroup
             {
                 List<IInputAssistantCategory> caegories = new List<IInputAssistantCategory>();
                 IVariablesInputAssistantCategory variables = (IVariablesInputAssistantCategory) ComponentManager.Singleton.CreateInstance(Guids.VARIABLES);
-                variables.CallbackVariable += new AcceptVariableEventHandler(OnLatchVariableInputAssistantCallback);
+                variables.CallbackVariable = new AcceptVariableEventHandler(OnLatchVariableInputAssistantCallback);
                 caegories.Add(variables);
                 return caegories.ToArray();
             }
@@ -139,7 +139,7 @@ namespace PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmGroup
             {
                 List<IInputAssistantCategory> caegories = new List<IInputAssistantCategory>();
                 IVariablesInputAssistantCategory variables = (IVariablesInputAssistantCategory) ComponentManager.Singleton.CreateInstance(Guids.VARIABLES);
-                variables.CallbackVariable += new AcceptVariableEventHandler(OnLatchVariableInputAssistantIntellisenseCallback);
+                variables.CallbackVariable = new AcceptVariableEventHandler(OnLatchVariableInputAssistantIntellisenseCallback);
                 caegories.Add(variables);
                 caegories.Add((IInputAssistantCategory) ComponentManager.Singleton.CreateInstance(Guids.POUS) );
                 caegories.Add((IInputAssistantCategory) ComponentManager.Singleton.CreateInstance(Guids.ST_IMPLEMENTATION_KEYWORD) );

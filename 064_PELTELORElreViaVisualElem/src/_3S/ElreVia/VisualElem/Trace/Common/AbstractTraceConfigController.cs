@@ -7,11 +7,8 @@ using PELTELOR.ElreVia.InputAssistant;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.TraceObject;
 using PELTELOR.ElreVia.Core.LanguageModel;
-using PELTELOR.ElreVia.Core.Application;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.DeviceObject;
-using PELTELOR.ElreVia.Core.VisualElems;
-using PELTELOR.ElreVia.ProjectInfo;
 
 namespace PELTELOR.ElreVia.VisualElem.Trace.Common
 {

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using PELTELOR.ElreVia.DeviceObject;
 
 namespace PELTELOR.ElreVia.DeviceEditorProfibus.ExternalConverter.GSDData
 {

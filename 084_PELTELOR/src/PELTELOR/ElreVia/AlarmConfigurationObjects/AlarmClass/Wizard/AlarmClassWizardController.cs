@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using AlarmCommon;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core;
 
@@ -36,7 +35,7 @@ namespace PELTELOR.ElreVia.AlarmConfigurationObjects.AlarmClass.Wizard
 		public void Initialize()
 		{
 			int nProjectHandle = SystemInstances.Engine.Projects.PrimaryProject.Handle;
-			List<IObject> objects = ObjectManagerUtilities.GetAllObjects(nProjectHandle, typeof(IAlarmClassTemplateObject));
+			List<IObject> objects = AlarmCommon.ObjectManagerUtilities.GetAllObjects(nProjectHandle, typeof(IAlarmClassTemplateObject));
 			List<IAlarmClassTemplateObject> typedObjects = new List<IAlarmClassTemplateObject>();
 			
 			foreach (IObject objAlarmClassTempl in objects)

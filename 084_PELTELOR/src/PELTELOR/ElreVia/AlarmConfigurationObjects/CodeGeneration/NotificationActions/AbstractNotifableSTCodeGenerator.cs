@@ -8,7 +8,6 @@ using PELTELOR.ElreVia.AlarmConfigurationObjects.CodeGeneration;
 using PELTELOR.ElreVia.LanguageModelUtilities;
 using Core = PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Utilities;
-using AlarmCommon;
 
 namespace PELTELOR.ElreVia.AlarmConfigurationObjects.CodeGeneration.NotificationActions
 {

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 using PELTELOR.ElreVia.AlarmConfigurationObjects;
 
-using PELTELOR.ElreVia.AlarmConfigurationEditors.Common.Utils;
+using static PELTELOR.ElreVia.AlarmConfigurationEditors.Common.Utils;
 using PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmClass.TableModels;
 
 using PELTELOR.ElreVia.Core.Objects;

@@ -47,7 +47,7 @@ namespace PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmClass.DetailViews
         }
 
         // For internal use only.
-        internal TreeTableView TableAdditionalParameter
+        internal ColumnWidthPreservingTreeTable TableAdditionalParameter
         {
             get
             {

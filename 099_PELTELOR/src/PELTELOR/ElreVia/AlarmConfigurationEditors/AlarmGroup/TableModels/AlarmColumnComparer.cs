@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using PELTELOR.ElreVia.Core.Application;
 using PELTELOR.ElreVia.AlarmConfigurationObjects;
 
 

@@ -592,7 +592,7 @@ namespace PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmGroup.TableModels
                                 string stMessage = String.Format(Strings.AlarmClassNotFound_Error, ex.AlarmClassName);
                                 int iSubelementIndex = _alarm.ID.GetHashCode();
                                 EditorPosition editorPosition = Utils.EditorPositionCalculator.CalculateEditorPosition(EmbeddedSubelement.Alarm, iSubelementIndex, (byte)nColumnIndex);
-                                Messages.AlarmManagementMessageCategory.AddErrorMessage(stMessage, _owningModel.ProjectHandle, _owningModel.AlarmGroupObject, editorPosition);
+                                Common.Messages.AlarmManagementMessageCategory.AddErrorMessage(stMessage, _owningModel.ProjectHandle, _owningModel.AlarmGroupObject, editorPosition);
                             }
                         }
                         else

@@ -1,4 +1,3 @@
-using PELTELOR.ElreVia.Core.XMLSerialization;
 
 namespace PELTELOR.ElreVia.AlarmConfigurationEditors.Common.Adapter
 {

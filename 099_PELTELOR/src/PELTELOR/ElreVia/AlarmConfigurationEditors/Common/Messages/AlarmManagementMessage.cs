@@ -30,7 +30,7 @@ namespace PELTELOR.ElreVia.AlarmConfigurationEditors.Common.Messages
 			message._objectGuid = template.ObjectGuid;
             message._severity = template.Severity;
             message._sLength = template.Length;
-            message._sPositionOffset = template.PositionOffset;
+            message._sPositionOffset = ((IMessage2)template).PositionOffset;
             message._stText = template.Text;
 
             return message;

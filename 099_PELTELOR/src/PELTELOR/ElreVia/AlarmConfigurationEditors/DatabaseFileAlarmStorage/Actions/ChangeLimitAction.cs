@@ -1,9 +1,7 @@
 using System;
 
-using PELTELOR.ElreVia.Core.Compatibility;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.PropertySystem;
 using PELTELOR.ElreVia.AlarmConfigurationEditors.Common;
 using PELTELOR.ElreVia.AlarmConfigurationEditors.DatabaseFileAlarmStorage;
 using PELTELOR.ElreVia.RuntimeStorage;

@@ -63,6 +63,23 @@ namespace PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmClass.InputAssistant
 				return false;
 			}
 		} // EnableStructuredView
+
+		/// <summary>
+		/// Whether the category has no items for the object (no placeholders to offer).
+		/// </summary>
+		public bool IsEmpty(int nProjectHandle, Guid objectGuid)
+		{
+			IInputAssistantItem[] items = GetItems(false, nProjectHandle, objectGuid);
+			return null == items || 0 == items.Length;
+		}
+
+		/// <summary>
+		/// The placeholders are offered in their own order.
+		/// </summary>
+		public bool Sorted
+		{
+			get { return false; }
+		}
 		
 		/// <summary>
 		/// Gets some items according to a specified  selection in tree view.

@@ -40,7 +40,7 @@ namespace PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmGroup.Actions
 					newAlarmStorage = _newAlarmStorage.MetaObject.Name;
 				}
 
-				description = string.Format(PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmGroup.Strings.ChangeAlarmStorageAction_Description, oldAlarmStorage, newAlarmStorage);
+				description = string.Format(PELTELOR.ElreVia.AlarmConfigurationEditors.Strings.ChangeAlarmStorageAction_Description, oldAlarmStorage, newAlarmStorage);
 
 				return description;
 			}

@@ -1,6 +1,6 @@
 using PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmClass.TableModels;
 using PELTELOR.ElreVia.AlarmConfigurationEditors.Common;
-using PELTELOR.ElreVia.AlarmConfigurationEditors.Common.Utils;
+using static PELTELOR.ElreVia.AlarmConfigurationEditors.Common.Utils;
 using PELTELOR.ElreVia.AlarmConfigurationObjects;
 using PELTELOR.ElreVia.Core.Components;
 

@@ -1,5 +1,5 @@
 using PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmClass.TableModels;
-using PELTELOR.ElreVia.AlarmConfigurationEditors.Common.Utils;
+using static PELTELOR.ElreVia.AlarmConfigurationEditors.Common.Utils;
 using PELTELOR.ElreVia.AlarmConfigurationObjects;
 using PELTELOR.ElreVia.Core.Objects;
 

@@ -1,7 +1,7 @@
 using PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmClass.Actions.NotifiableDetails;
 using PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmClass.TableModels;
 using PELTELOR.ElreVia.AlarmConfigurationEditors.Common;
-using PELTELOR.ElreVia.AlarmConfigurationEditors.Common.Utils;
+using static PELTELOR.ElreVia.AlarmConfigurationEditors.Common.Utils;
 using PELTELOR.ElreVia.AlarmConfigurationObjects;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Components;

@@ -1,7 +1,7 @@
 using PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmClass.TableModels;
 using PELTELOR.ElreVia.AlarmConfigurationEditors.Common;
 using PELTELOR.ElreVia.AlarmConfigurationEditors.Common.Messages;
-using PELTELOR.ElreVia.AlarmConfigurationEditors.Common.Utils;
+using static PELTELOR.ElreVia.AlarmConfigurationEditors.Common.Utils;
 using PELTELOR.ElreVia.AlarmConfigurationObjects;
 using PELTELOR.ElreVia.Core.Objects;
 
@@ -28,7 +28,7 @@ namespace PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmClass.Actions.Notifiab
             // node.
             IAlarmNotificationAction actionToStore = _alarmClassObjectModel.AlarmClassObjectToModify.NotificationActions[_iRow];
 
-            if (_node.IsColumnIndex(_iCol, AlarmNotificationTreeTableModel.ColumnIndex.EXECUTABLE))
+            if (_node.IsColumnIndex(_iCol, AlarmNotificationTableColumns.COLIDX_ACTION))
             {
                 if (value is IAlarmNotifiable)
                 {
@@ -37,7 +37,7 @@ namespace PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmClass.Actions.Notifiab
                     _bUndoRedoPossible = true;
                 }
             }
-            else if (_node.IsColumnIndex(_iCol, AlarmNotificationTreeTableModel.ColumnIndex.DEACTIVATION))
+            else if (_node.IsColumnIndex(_iCol, AlarmNotificationTableColumns.COLIDX_DEACTIVATE))
             {
                 if (value is string)
                 {
@@ -108,13 +108,13 @@ namespace PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmClass.Actions.Notifiab
             {
                 IAlarmNotificationAction action = _node.AlarmNotificationAction;
                 IAlarmNotificationAction actionToStore = _alarmClassObjectModel.AlarmClassObjectToModify.NotificationActions[_iRow];
-                if (_node.IsColumnIndex(_iCol, AlarmNotificationTreeTableModel.ColumnIndex.EXECUTABLE))
+                if (_node.IsColumnIndex(_iCol, AlarmNotificationTableColumns.COLIDX_ACTION))
                 {
                     action.Executable = _oldAlarmNotifiable;
                     actionToStore.Executable = _oldAlarmNotifiable;
                     _alarmClassObjectModel.HandleAlarmNotifableChanged(_oldAlarmNotifiable);
                 }
-                else if (_node.IsColumnIndex(_iCol, AlarmNotificationTreeTableModel.ColumnIndex.DEACTIVATION))
+                else if (_node.IsColumnIndex(_iCol, AlarmNotificationTableColumns.COLIDX_DEACTIVATE))
                 {
                     action.Deactivation = _stOldDeactivation;
                     actionToStore.Deactivation = _stOldDeactivation;
@@ -136,13 +136,13 @@ namespace PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmClass.Actions.Notifiab
             {
                 IAlarmNotificationAction action = _node.AlarmNotificationAction;
                 IAlarmNotificationAction actionToStore = _alarmClassObjectModel.AlarmClassObjectToModify.NotificationActions[_iRow];
-                if (_node.IsColumnIndex(_iCol, AlarmNotificationTreeTableModel.ColumnIndex.EXECUTABLE))
+                if (_node.IsColumnIndex(_iCol, AlarmNotificationTableColumns.COLIDX_ACTION))
                 {
                     action.Executable = _newAlarmNotifiable;
                     actionToStore.Executable = _newAlarmNotifiable;
                     _alarmClassObjectModel.HandleAlarmNotifableChanged(_newAlarmNotifiable);
                 }
-                else if (_node.IsColumnIndex(_iCol, AlarmNotificationTreeTableModel.ColumnIndex.DEACTIVATION))
+                else if (_node.IsColumnIndex(_iCol, AlarmNotificationTableColumns.COLIDX_DEACTIVATE))
                 {
                     action.Deactivation = _stNewDeactivation;
                     actionToStore.Deactivation = _stNewDeactivation;

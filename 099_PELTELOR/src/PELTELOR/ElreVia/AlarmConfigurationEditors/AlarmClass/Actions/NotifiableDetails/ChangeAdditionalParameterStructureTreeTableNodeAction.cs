@@ -1,5 +1,5 @@
 using PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmClass.TableModels;
-using PELTELOR.ElreVia.AlarmConfigurationEditors.Common.Utils;
+using static PELTELOR.ElreVia.AlarmConfigurationEditors.Common.Utils;
 using PELTELOR.ElreVia.AlarmConfigurationObjects;
 using PELTELOR.ElreVia.Core.Objects;
 
@@ -29,7 +29,7 @@ namespace PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmClass.Actions.Notifiab
             _bUndoRedoPossible = false;
             // Computed once, so undo and redo always select the RVALUE cell of this row.
             _editorPosition = EditorPositionCalculator.CalculateEditorPosition(
-                EmbeddedSubelement.ADDITIONAL_PARAMETER, iRow, (byte)AdditionalParameterStructureTreeTableModel.ColumnIndex.RVALUE);
+                EmbeddedSubelement.ADDITIONAL_PARAMETER, iRow, (byte)AdditionalParameterStructureTableColumns.COLIDX_RVALUE);
 
             // The old value is read from the node, not from the stored object.
             _stOldRValue = StructureComponentAssignmentInNode.RValue;

@@ -1,6 +1,6 @@
 using System;
 using PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmGroup.TableModels;
-using PELTELOR.ElreVia.AlarmConfigurationEditors.Common.Utils;
+using static PELTELOR.ElreVia.AlarmConfigurationEditors.Common.Utils;
 using PELTELOR.ElreVia.AlarmConfigurationObjects;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Components;

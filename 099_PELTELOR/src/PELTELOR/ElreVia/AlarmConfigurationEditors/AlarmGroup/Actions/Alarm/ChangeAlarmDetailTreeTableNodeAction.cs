@@ -1,4 +1,5 @@
 using System;
+using static PELTELOR.ElreVia.Core.SystemInstances;
 using PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmGroup.TableModels;
 using PELTELOR.ElreVia.AlarmConfigurationObjects;
 using PELTELOR.ElreVia.Core;
@@ -6,7 +7,6 @@ using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.AlarmConfigurationEditors.Common;
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.SystemInstances;
 
 namespace PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmGroup.Actions.Alarm
 {

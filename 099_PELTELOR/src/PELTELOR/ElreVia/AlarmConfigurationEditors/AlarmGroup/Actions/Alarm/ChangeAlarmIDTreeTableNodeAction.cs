@@ -1,11 +1,11 @@
 using System;
+using static PELTELOR.ElreVia.Core.SystemInstances;
 using System.Text.RegularExpressions;
 using PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmGroup.TableModels;
 using PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmGroup.Textlist;
-using PELTELOR.ElreVia.AlarmConfigurationEditors.Common.Utils;
+using static PELTELOR.ElreVia.AlarmConfigurationEditors.Common.Utils;
 using PELTELOR.ElreVia.AlarmConfigurationObjects;
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.SystemInstances;
 
 namespace PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmGroup.Actions.Alarm
 {
@@ -279,7 +279,7 @@ namespace PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmGroup.Actions.Alarm
             // The string hash stands in as the alarm's number in the position. Two IDs with the
             // same hash map to the same position.
             int intID = stID.GetHashCode();            
-            return EditorPositionCalculator.CalculateEditorPosition((EmbeddedSubelement)ConfigurationSubelement.Alarm, intID, 0);
+            return EditorPositionCalculator.CalculateEditorPosition(EmbeddedSubelement.Alarm, intID, 0);
         }
 
         #endregion

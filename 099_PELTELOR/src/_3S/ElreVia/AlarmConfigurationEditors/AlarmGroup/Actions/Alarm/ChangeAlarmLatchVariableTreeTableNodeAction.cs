@@ -76,7 +76,7 @@ namespace PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmGroup.Actions.Alarm
 			{
 				// The latch number 1 or 2 is the first format argument, ahead of the old and new
 				// names.
-				string description = string.Format(PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmGroup.Strings.ChangeAlarmLatchVariableAction_Description, _byWhichLatchVar, _stOldLatchVariable, _stNewLatchVariable);
+				string description = string.Format(PELTELOR.ElreVia.AlarmConfigurationEditors.Strings.ChangeAlarmLatchVariableAction_Description, _byWhichLatchVar, _stOldLatchVariable, _stNewLatchVariable);
 
 				return description;
 			}

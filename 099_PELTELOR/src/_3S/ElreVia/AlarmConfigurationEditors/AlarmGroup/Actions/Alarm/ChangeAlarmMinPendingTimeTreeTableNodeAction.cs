@@ -54,7 +54,7 @@ namespace PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmGroup.Actions.Alarm
 			get
 			{
 				// A null time is formatted as an empty string in the text.
-				string description = string.Format(PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmGroup.Strings.ChangeMinPendingTimeAction_Description, _stOldMinPendingTime, _stNewMinPendingTime);
+				string description = string.Format(PELTELOR.ElreVia.AlarmConfigurationEditors.Strings.ChangeMinPendingTimeAction_Description, _stOldMinPendingTime, _stNewMinPendingTime);
 
 				return description;
 			}

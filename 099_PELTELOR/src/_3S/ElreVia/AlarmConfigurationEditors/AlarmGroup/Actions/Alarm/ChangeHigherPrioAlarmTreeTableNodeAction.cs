@@ -61,7 +61,7 @@ namespace PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmGroup.Actions.Alarm
 		{
 			get
 			{
-				string description = string.Format(PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmGroup.Strings.ChangeHigherPrioAlarmAction_Description, _stOldHigherPrioAlarm, _stNewHigherPrioAlarm);
+				string description = string.Format(PELTELOR.ElreVia.AlarmConfigurationEditors.Strings.ChangeHigherPrioAlarmAction_Description, _stOldHigherPrioAlarm, _stNewHigherPrioAlarm);
 
 				return description;
 			}

@@ -32,7 +32,7 @@ namespace PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmGroup.Actions.Alarm
 		{
 			get
 			{
-				string result = PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmGroup.Strings.DeleteAlarmTreeTableNodeAction_Description;
+				string result = PELTELOR.ElreVia.AlarmConfigurationEditors.Strings.DeleteAlarmTreeTableNodeAction_Description;
 
 				return result;
 			}

@@ -69,7 +69,7 @@ namespace PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmGroup.Actions.Alarm
 		{
 			get
 			{
-				string result = PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmGroup.Strings.InsertAlarmTreeTableNodeAction_Description;
+				string result = PELTELOR.ElreVia.AlarmConfigurationEditors.Strings.InsertAlarmTreeTableNodeAction_Description;
 
 				return result;
 			}

@@ -1,0 +1,61 @@
+namespace PELTELOR.ElreVia.DeviceEditorProfibusSlave {
+    /// <summary>
+    ///   A strongly-typed resource class, for looking up localized strings, etc.
+    /// </summary>
+    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "4.0.0.0")]
+    [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+    [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
+    internal class Res {
+        
+        private static global::System.Resources.ResourceManager resourceMan;
+        
+        private static global::System.Globalization.CultureInfo resourceCulture;
+        
+        internal Res() {
+        }
+        
+        internal static global::System.Resources.ResourceManager ResourceManager {
+            get {
+                if (object.ReferenceEquals(resourceMan, null)) {
+                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("PELTELOR.ElreVia.DeviceEditorProfibusSlave.Res", typeof(Res).Assembly);
+                    resourceMan = temp;
+                }
+                return resourceMan;
+            }
+        }
+        
+        internal static global::System.Globalization.CultureInfo Culture {
+            get {
+                return resourceCulture;
+            }
+            set {
+                resourceCulture = value;
+            }
+        }
+        
+        internal static string DPSlaveConfigPageName {
+            get {
+                return ResourceManager.GetString("DPSlaveConfigPageName", resourceCulture);
+            }
+        }
+        
+        internal static string ErrorMaxInputs {
+            get {
+                return ResourceManager.GetString("ErrorMaxInputs", resourceCulture);
+            }
+        }
+        
+        internal static string ErrorMaxOutputs {
+            get {
+                return ResourceManager.GetString("ErrorMaxOutputs", resourceCulture);
+            }
+        }
+        
+        internal static global::System.Drawing.Bitmap profibusLogo {
+            get {
+                object obj = ResourceManager.GetObject("profibusLogo", resourceCulture);
+                return ((global::System.Drawing.Bitmap)(obj));
+            }
+        }
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace PELTELOR.ElreVia.AlarmConfigurationObjects
+{
+	public interface IAlarmClassObject2 : IAlarmClassObject
+	{
+		uint InternalID { get; }
+	}
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace PELTELOR.ElreVia.AlarmConfigurationObjects
+{
+	public interface IEventObservation : IObservationType
+	{
+		string AlarmCondition { get; }
+	}
+}

@@ -1,0 +1,8 @@
+using System;
+
+namespace PELTELOR.ElreVia.AlarmConfigurationObjects
+{
+	public interface IOutOfAreaObservation : IAreaObservation
+	{
+	}
+}

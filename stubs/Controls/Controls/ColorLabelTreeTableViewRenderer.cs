@@ -1,0 +1,35 @@
+// Part of the stand-in for the platform: the renderer that draws a cell's Color value as a colored
+// box before the color's name (PELTELOR.ElreVia.Controls.Controls).
+using System.Drawing;
+
+namespace PELTELOR.ElreVia.Controls.Controls
+{
+    public class ColorLabelTreeTableViewRenderer : LabelTreeTableViewRenderer
+    {
+        public ColorLabelTreeTableViewRenderer(bool bMultiLine)
+            : base(bMultiLine)
+        {
+        }
+
+        protected override string ConvertToString(object value)
+        {
+            return value is Color ? ((Color)value).Name : base.ConvertToString(value);
+        }
+
+        public override void DrawCell(TreeTableViewNode node, int nColumnIndex, Graphics g)
+        {
+            object value = node != null ? node.CellValues[nColumnIndex] : null;
+            if (!(value is Color))
+            {
+                base.DrawCell(node, nColumnIndex, g);
+                return;
+            }
+            using (Brush box = new SolidBrush((Color)value))
+                g.FillRectangle(box, 2, 2, 12, 12);
+            g.DrawRectangle(Pens.Black, 2, 2, 12, 12);
+            using (Font font = CreateFont(node, nColumnIndex))
+            using (Brush brush = GetForeColorBrush(node, nColumnIndex))
+                g.DrawString(GetStringRepresentation(node, nColumnIndex), font, brush, 18f, 1f);
+        }
+    }
+}

@@ -1,0 +1,47 @@
+// Part of the stand-in for the platform: the editor of a Color cell, a color dialog
+// (PELTELOR.ElreVia.Controls.Controls).
+using System.Drawing;
+using System.Windows.Forms;
+
+namespace PELTELOR.ElreVia.Controls.Controls
+{
+    public class ColorTreeTableViewEditor : ITreeTableViewEditor
+    {
+        private readonly bool _bAllowFullOpen;
+        private readonly bool _bAnyColor;
+        private object _result;
+
+        public ColorTreeTableViewEditor(bool bAllowFullOpen, bool bAnyColor)
+        {
+            _bAllowFullOpen = bAllowFullOpen;
+            _bAnyColor = bAnyColor;
+        }
+
+        public Control BeginEdit(TreeTableViewNode node, int nColumnIndex, char cImmediate, ref bool bEditComplete)
+        {
+            object value = node.CellValues[nColumnIndex];
+            _result = value;
+            using (ColorDialog dialog = new ColorDialog())
+            {
+                dialog.AllowFullOpen = _bAllowFullOpen;
+                dialog.AnyColor = _bAnyColor;
+                if (value is Color)
+                    dialog.Color = (Color)value;
+                if (dialog.ShowDialog() == DialogResult.OK)
+                    _result = dialog.Color;
+            }
+            bEditComplete = true;
+            return new Label();
+        }
+
+        public object AcceptEdit(TreeTableViewNode node, Control control)
+        {
+            return _result;
+        }
+
+        public bool OneClickEdit(TreeTableViewNode node, int nColumnIndex)
+        {
+            return false;
+        }
+    }
+}

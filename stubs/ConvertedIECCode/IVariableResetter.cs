@@ -1,0 +1,8 @@
+// Part of the stand-in for the platform: an object of the converted IEC code whose variables can be reset
+// (the missing ConvertedIECCode assembly), as far as the visualization parts name it.
+namespace PELTELOR.ElreVia.ConvertedIECCode
+{
+    public interface IVariableResetter
+    {
+    }
+}

@@ -1,0 +1,8 @@
+// Part of the stand-in for the platform: the language model's extension information about a structure (or function block) whose code an extension adds to,
+// as far as the IEC code converter's contracts (part 074) name it.
+namespace PELTELOR.ElreVia.Core.LanguageModel.Extensions
+{
+    public interface IStructureInformation
+    {
+    }
+}

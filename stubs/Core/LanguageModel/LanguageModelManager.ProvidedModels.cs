@@ -1,0 +1,64 @@
+// Part of the stand-in for the platform: the language models with error pragmas that providers put into the
+// language model manager (PutLanguageModel), kept by the ids of their POUs until removed; a compile of their application
+// reports the error pragmas of their bodies ({messageguid '<object>'} {error '<text>' ...}) as errors.
+using System;
+using System.Collections.Generic;
+using System.Text.RegularExpressions;
+using System.Xml;
+using PELTELOR.ElreVia.Core.Messages;
+
+namespace PELTELOR.ElreVia.Core.LanguageModel
+{
+    public partial class LanguageModelManager
+    {
+        private class ProvidedModel
+        {
+            internal Guid ApplicationGuid;
+            internal string Body;
+        }
+
+        /// <summary>The provided POUs by their ids.</summary>
+        private readonly Dictionary<Guid, ProvidedModel> _providedModels = new Dictionary<Guid, ProvidedModel>();
+
+        private static readonly Regex ERROR_PRAGMA = new Regex(@"(?:\{messageguid '([^']*)'\}\s*)?\{error '([^']*)'");
+
+        private void KeepProvidedModel(ILanguageModelProvider languageModelProvider)
+        {
+            string stModel = languageModelProvider.GetLanguageModel();
+            // Only the models with error pragmas are kept: they are all that the stand-in's compile reads.
+            if (string.IsNullOrEmpty(stModel) || !stModel.Contains("{error '"))
+                return;
+            XmlDocument doc = new XmlDocument();
+            doc.LoadXml(stModel);
+            string stApplication = doc.DocumentElement.GetAttribute("application-id");
+            Guid applicationGuid = string.IsNullOrEmpty(stApplication) ? Guid.Empty : XmlConvert.ToGuid(stApplication);
+            foreach (XmlElement pou in doc.DocumentElement.SelectNodes("pou"))
+            {
+                XmlElement body = pou["body"];
+                _providedModels[XmlConvert.ToGuid(pou.GetAttribute("id"))] = new ProvidedModel { ApplicationGuid = applicationGuid, Body = body != null ? body.InnerText : string.Empty };
+            }
+        }
+
+        private void DropProvidedModel(Guid objectGuid)
+        {
+            _providedModels.Remove(objectGuid);
+        }
+
+        /// <summary>The errors of the error pragmas in the provided POUs of the application.</summary>
+        private IEnumerable<IMessage> ProvidedModelErrors(Guid applicationGuid)
+        {
+            List<IMessage> messages = new List<IMessage>();
+            foreach (ProvidedModel model in _providedModels.Values)
+            {
+                if (model.ApplicationGuid != applicationGuid)
+                    continue;
+                foreach (Match match in ERROR_PRAGMA.Matches(model.Body))
+                {
+                    Guid objectGuid = match.Groups[1].Success ? new Guid(match.Groups[1].Value) : Guid.Empty;
+                    messages.Add(new CompilerMessage(match.Groups[2].Value, Severity.Error, -1, objectGuid, -1, -1, 0));
+                }
+            }
+            return messages;
+        }
+    }
+}

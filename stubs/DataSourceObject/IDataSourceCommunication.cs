@@ -1,0 +1,67 @@
+// Part of the stand-in for the platform: how a data source reaches its controller (implemented by part 005).
+using System;
+
+namespace PELTELOR.ElreVia.DataSourceObject
+{
+    public interface IDataSourceCommunication
+    {
+    }
+
+    public interface IPlcDataSourceCommunication3 : IDataSourceCommunication
+    {
+    }
+
+    public interface IDataSourceCommunicationWithCredentials2 : IDataSourceCommunication
+    {
+    }
+
+    public enum LoginType
+    {
+        WithoutDeviceLogin,
+        AskUser,
+        Credentials,
+        Never = WithoutDeviceLogin,
+        Anonymous = WithoutDeviceLogin,
+        Always = AskUser,
+        CredentialsNeeded = Credentials
+    }
+
+    /// <summary>How the data source finds the address of its controller.</summary>
+    public enum PlcCommAddressDerivation
+    {
+        /// <summary>The active path of the device.</summary>
+        Automatic,
+        Dynamic,
+        Fixed,
+        NetworkScan,
+        InterruptChannel,
+        ConnectLastUsed = Automatic,
+        Auto = Automatic,
+        ELREVIAAutomatic = Automatic,
+        UseStaticAddreess = Fixed,
+        Scan = NetworkScan
+    }
+
+    /// <summary>What a network scan looks for and where.</summary>
+    [Flags]
+    public enum PlcCommNetworkScanSearchTypeFlags : uint
+    {
+        None = 0,
+        SearchForNodeName = 0x1,
+        SearchForTargetId = 0x2,
+        SearchForTargetType = 0x4,
+        SearchForTargetVersion = 0x8,
+        SearchAtParent = 0x10,
+        SearchAtChildOfPlc = 0x20,
+        AllowSearchFromPlc = 0x40,
+        EnableLocationSearch = 0x80,
+        UpstreamOnlyResolution = 0x100,
+        /// <summary>All devices that match, or the first one found.</summary>
+        SearchAll = 0x200,
+        SearchFirst = 0x400,
+        /// <summary>The network as such (no criterion yet).</summary>
+        Network = None,
+        Node = SearchForNodeName,
+        TargetType = SearchForTargetType
+    }
+}

@@ -1,0 +1,17 @@
+// Part of the stand-in for the platform: the EtherCAT modular device's data types of dictionary objects.
+namespace PELTELOR.ElreVia.EthercatModularDevice
+{
+    public enum EthercatType
+    {
+        BOOL = 0x01,
+        UNSIGNED8 = 0x05,
+        UNSIGNED16 = 0x06,
+        UNSIGNED32 = 0x07,
+        OCTET_STRING = 0x0A,
+        Octet_String = OCTET_STRING,
+        BYTE = 0x1E,
+        WORD = 0x1F,
+        DWORD = 0x20,
+        BIT = 0x30
+    }
+}

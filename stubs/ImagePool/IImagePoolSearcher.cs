@@ -1,0 +1,49 @@
+// Part of the stand-in for the platform: the image pool's interfaces (the ImagePool assembly is not in
+// the source), as far as the paint commands of part 007 look images up with them.
+using System;
+using System.Drawing;
+
+namespace PELTELOR.ElreVia.ImagePool
+{
+    public enum ImageScalingMode
+    {
+        Isotropic,
+        Anisotropic
+    }
+
+    /// <summary>Finds the image pool that holds an image id, seen from an object of a project.</summary>
+    public interface IImagePoolSearcher
+    {
+        void Initialize(int nProjectHandle, Guid gdSearchingObject, bool bSearchingObjIsApplication);
+
+        IImagePoolObject SearchForImagePool(string stImageId);
+    }
+
+    public interface IImagePoolObject
+    {
+        Image GetImageFromID(string stId);
+    }
+
+    public interface IImagePoolObject4 : IImagePoolObject
+    {
+        IImageInfo GetImageInfoFromID(string stId);
+    }
+
+    public interface IImageInfo
+    {
+        Image Image { get; }
+
+        /// <summary>Why the image could not be read; null if it was.</summary>
+        Exception ImageAccessException { get; }
+    }
+
+    /// <summary>A vector image, rendered for each size.</summary>
+    public interface IImageInfoVectorBased : IImageInfo
+    {
+        Size IntrinsicSize { get; }
+
+        Image RenderImage(Size size, ImageScalingMode scalingMode);
+
+        Image RenderIntriniscSize();
+    }
+}

@@ -1,0 +1,18 @@
+// Part of the stand-in for the platform: the enum EGraphType of the visualization parts (064 and the parts
+// built on it name it; no part defines it), as far as they use it.
+namespace PELTELOR.ElreVia.VisualElem
+{
+    public enum EGraphType
+    {
+        AutoScale,
+        Crosses,
+        Dots,
+        DotsLine,
+        DotsStep,
+        Line,
+        LineCrosses,
+        Step,
+        StepCrosses,
+        e_Area
+    }
+}

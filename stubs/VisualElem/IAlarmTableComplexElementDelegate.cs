@@ -1,0 +1,16 @@
+// Part of the stand-in for the platform: the delegate of the alarm table and alarm banner elements
+// (implemented by part 082, not built) that tells which alarm groups and classes an element shows.
+namespace PELTELOR.ElreVia.VisualElem
+{
+    public interface IAlarmTableComplexElementDelegate
+    {
+        void Initialize(IVisualElem visualElem);
+
+        string GetAlarmGroups();
+
+        string GetAlarmClasses();
+
+        /// <summary>The entry that selects all alarm groups or classes.</summary>
+        string GetAllValue();
+    }
+}

@@ -1,0 +1,8 @@
+// Part of the stand-in for the platform: the visual elements' interface of the description of a font of an element
+// (implemented by part 064), as far as its users name it.
+namespace PELTELOR.ElreVia.VisualElem
+{
+    public interface IFontDescription
+    {
+    }
+}

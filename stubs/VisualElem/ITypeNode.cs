@@ -1,0 +1,47 @@
+// Part of the stand-in for the platform: the type node tree of a visual element (parts 064/047, not built), as far as the data server (part 005) reads frames.
+using System;
+using System.Collections;
+
+namespace PELTELOR.ElreVia.VisualElem
+{
+    public interface ITypeNode : IEnumerable
+    {
+    }
+
+    /// <summary>A node of a frame that stands for a visualization that it shows.</summary>
+    public interface IVisualizationNode : ITypeNode
+    {
+        /// <summary>The (qualified) name of the visualization.</summary>
+        string ReferencedVisualization { get; }
+    }
+
+    /// <summary>A node of an array whose length changes (the references of a frame before 3.4.3).</summary>
+    public interface IDynamicArrayNode : ITypeNode
+    {
+    }
+
+    /// <summary>A leaf of the tree: a parameter with its value and attributes.</summary>
+    public interface IBasicTypeNode : ITypeNode
+    {
+        string Name { get; }
+
+        object Value { get; }
+
+        ITypeNodeAttributes Attributes { get; }
+    }
+
+    /// <summary>The attributes of a type node.</summary>
+    public interface ITypeNodeAttributes
+    {
+        bool HasAttribute(string stName);
+
+        string GetAttributeValue(string stName);
+    }
+
+    /// <summary>What a frame element shows.</summary>
+    public interface IVisualFrameInfo
+    {
+        /// <summary>The names of the visualizations that the frame shows.</summary>
+        string[] ContainedVisualizations { get; }
+    }
+}

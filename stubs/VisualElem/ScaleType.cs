@@ -1,0 +1,14 @@
+// Part of the stand-in for the platform: the enum ScaleType of the visualization parts (064 and the parts
+// built on it name it; no part defines it), as far as they use it.
+namespace PELTELOR.ElreVia.VisualElem
+{
+    public enum ScaleType
+    {
+        Anisotropic,
+        Dynamic,
+        Fixed,
+        Group,
+        Isotropic,
+        Unlimited
+    }
+}

@@ -1,0 +1,132 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.DataSourceObject;
+using Xunit;
+using PELTELOR.ElreVia.Controls.Controls;
+using PELTELOR.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.Core.Views;
+using PELTELOR.ElreVia.DataSourceEditor;
+
+namespace Program.Tests
+{
+    // Part 005 DataSourceObject: the data server of an application (one at most) and its data sources.
+    public class Part005_DataSourceObject : IDisposable
+    {
+        public static readonly Guid DataServerFactory = new Guid("{DB30C58B-E0EC-4695-A283-200CFDFC465C}");
+        public static readonly Guid DataSourceFactory = new Guid("{77CEACC8-0846-449f-9068-5D5859DC3AEF}");
+        const string DataServerEntry = "Variable Manager...";
+
+        static readonly Guid PouFactory = new Guid("{39C4ED2B-903C-464c-9041-7DF4ECEE9609}");
+        static readonly Guid StFactory = new Guid("{CC393387-A21C-4f68-A3E3-84C36951965D}");
+        static readonly Guid StandardPlcProvider = new Guid("{88BE0D5C-19D6-4463-9D1B-7DE80693D247}");
+
+        readonly TaskProject _p = new TaskProject();
+        public void Dispose()
+        {
+            _p.Dispose();
+        }
+
+        /// <summary>The node of the item path (names from the root), its ancestors expanded in the view.</summary>
+        static ITreeTableNode Node(TreeTableView view, params string[] path)
+        {
+            ITreeTableNode node = view.Model.Sentinel;
+            foreach (string stName in path)
+            {
+                TreeTableViewNode viewNode = view.GetViewNode(node);
+                if (viewNode != null && !viewNode.Expanded)
+                    viewNode.Expand();
+                node = Enumerable.Range(0, node.ChildCount).Select(node.GetChild)
+                    .FirstOrDefault(c => ((IDataSourceItem)c.GetValue(0)).Name == stName);
+                if (node == null)
+                    return null;
+            }
+            return node;
+        }
+
+        static T Field<T>(object target, string stName)
+        {
+            return (T)target.GetType().GetField(stName, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(target);
+        }
+
+        /// <summary>
+        /// The second application PLC2.Application with the program Prg2 (nSpeed, bRun), its code generated and on the
+        /// device (its context the reference for the addresses), the Data Server of the first application and a data
+        /// source of it whose provider reads PLC2.Application, as the wizard's batch arguments give it.
+        /// </summary>
+        Guid AddDataSourceOnSecondApplication(out Guid server)
+        {
+            Guid app2 = Part104_NVLObject.AddNetVarPlc(_p, "PLC2");
+            IObjectFactory2 pouFactory = (IObjectFactory2)ComponentManager.Singleton.CreateInstance(PouFactory);
+            string[] pouArgs = { Guid.Empty.ToString(), StFactory.ToString(), string.Empty, "PROGRAM Prg2\nVAR\n\tnSpeed : INT;\n\tbRun : BOOL;\nEND_VAR", "0" };
+            Guid pou = SystemInstances.ObjectMgr.AddObject(_p.Project.Handle, app2, Guid.NewGuid(), pouFactory.Create(pouArgs), "Prg2", -1);
+            pouFactory.ObjectCreated(_p.Project.Handle, pou, pouArgs);
+            LanguageModelManager languageModelMgr = (LanguageModelManager)SystemInstances.LanguageModelMgr;
+            Assert.True(languageModelMgr.GenerateCode(app2, false, false));
+            languageModelMgr.UpdateDownloadContext(app2);
+
+            server = _p.Add(DataServerFactory, _p.Application, "Data Server");
+            IObjectFactory2 factory = (IObjectFactory2)ComponentManager.Singleton.CreateInstance(DataSourceFactory);
+            string[] args = { StandardPlcProvider.ToString("B"), "-1", app2.ToString("B") };
+            Guid source = SystemInstances.ObjectMgr.AddObject(_p.Project.Handle, server, Guid.NewGuid(), factory.Create(args), "DataSource", -1);
+            factory.ObjectCreated(_p.Project.Handle, source, args);
+            return source;
+        }
+
+        [Fact]
+        public void EditorOfADataSourceOnASecondApplicationTakesAVariableWithWriteAccessIntoTheDataServersLanguageModel()
+        {
+            Guid server;
+            Guid source = AddDataSourceOnSecondApplication(out server);
+            MainFrame frame = new MainFrame();
+            SystemInstances.Engine.Frame = frame;
+            IEditorView view = null;
+            try
+            {
+                frame.Show();
+                view = frame.OpenEditorView(SystemInstances.ObjectMgr.GetMetaObjectStub(_p.Project.Handle, source), Guid.Empty, null);
+                EditorFrame.Pump();
+                Assert.Equal("x", view.GetType().FullName);
+                DataSourceItemEditor editor = Field<DataSourceItemEditor>(view, "_itemEditor");
+                TreeTableView providerView = Field<TreeTableView>(editor, "_providerView");
+                Assert.NotNull(Node(providerView, "PLC2", "Application", "Prg2", "bRun"));
+                providerView.GetViewNode(Node(providerView, "PLC2", "Application", "Prg2", "nSpeed")).Selected = true;
+                Field<Button>(editor, "_btnAdd").PerformClick();
+                Node(Field<TreeTableView>(editor, "_dataSourceView"), "PLC2", "Application", "Prg2", "nSpeed").SetValue(1, DataSourceAccessRights.ReadWrite);
+                ((IEditor)view).Save(true);
+            }
+            finally
+            {
+                if (view != null)
+                    frame.CloseView(view);
+                SystemInstances.Engine.Frame = null;
+                frame.Dispose();
+            }
+
+            IDataSourceObject dso = _p.Read<IDataSourceObject>(source);
+            IVariableDataSourceItem item = (IVariableDataSourceItem)dso.Selection.FindItemByPath("PLC2.Application.Prg2.nSpeed");
+            Assert.Equal(DataSourceAccessRights.ReadWrite, item.AccessRight);
+            string stServerModel = ((ILanguageModelProvider)_p.Read<IObject>(server)).GetLanguageModel();
+            Assert.Contains("PLC2", stServerModel);
+            Assert.Contains("nSpeed", dso.GetLanguageModel());
+        }
+
+        [Fact]
+        public void AddObjectOffersOneDataServerPerApplicationWhichIsFoundAfterReopening()
+        {
+            Assert.Contains(DataServerEntry, _p.AddObjectEntries(_p.Application));
+
+            _p.Add(DataServerFactory, _p.Application, "Data Server");
+
+            Assert.DoesNotContain(DataServerEntry, _p.AddObjectEntries(_p.Application));
+            _p.Reopen();
+            Guid server = _p.Child(_p.Application, "Data Server");
+            Assert.Equal("DataServerObject", SystemInstances.ObjectMgr.GetMetaObjectStub(_p.Project.Handle, server).ObjectType.Name);
+            Assert.DoesNotContain(DataServerEntry, _p.AddObjectEntries(_p.Application));
+        }
+    }
+}

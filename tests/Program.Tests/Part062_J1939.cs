@@ -1,0 +1,193 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using PELTELOR.ElreVia.Controls.Controls;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Commands;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.Views;
+using PELTELOR.ElreVia.DeviceEditor;
+using PELTELOR.ElreVia.DeviceObject;
+using PELTELOR.ElreVia.SQLite3;
+using Xunit;
+
+namespace Program.Tests
+{
+    /// <summary>
+    /// Part 062, the J1939 editors: the manager's database page takes a J1939 database (SQLite, tables PG,
+    /// Signal, PG_Signal) of the folder "J1939 Databases", and the Tx page of an ECU below the manager adds a
+    /// parameter group of that database with its signals; the device keeps them after saving.
+    /// </summary>
+    public class Part062_J1939 : IDisposable
+    {
+        private static readonly Guid GUID_ADDDEVICE = new Guid("{B3FFC7BE-394A-4e9c-8E85-2FE445849EF6}");
+        private const long FIRST_TXPG_OFFLINE_ID = (0x0100 << 16) + 0x1000;
+
+        private readonly string _stFolder = Path.Combine(Path.GetTempPath(), "p062_" + Guid.NewGuid().ToString("N"));
+        private readonly string _stDatabase;
+        private IProject _project;
+        private MainFrame _frame;
+
+        public Part062_J1939()
+        {
+            Platform.Start();
+            Directory.CreateDirectory(_stFolder);
+            IDeviceRepository repository = (IDeviceRepository)SystemInstances.Get(typeof(IDeviceRepository).FullName);
+            foreach (string stFile in new[] { "TestPlc", "TestCANbus", "TestJ1939Manager", "TestJ1939ECU" })
+                repository.ImportDevice(Path.Combine(Platform.BinFolder, "Data", "Devices", stFile + ".devdesc.xml"), null);
+            string stDatabases = Path.Combine(ComponentManager.Singleton.RootFolder, "J1939 Databases");
+            Directory.CreateDirectory(stDatabases);
+            _stDatabase = Path.Combine(stDatabases, "Part062_" + Guid.NewGuid().ToString("N") + ".db");
+            // Cruise control/vehicle speed (broadcast) with two signals; a request (peer to peer).
+            using (SQLiteConnection db = new SQLiteConnection(_stDatabase))
+                db.ExecuteBatch(
+                    "CREATE TABLE PG (PGN INTEGER, Name TEXT, Description TEXT, Length INTEGER, Priority INTEGER);" +
+                    "CREATE TABLE Signal (SPN INTEGER, Name TEXT, Description TEXT, Unit TEXT, BigEndian BOOLEAN, BitLength INTEGER, DataType INTEGER, Min REAL, Max REAL, Scaling REAL, Offset REAL);" +
+                    "CREATE TABLE PG_Signal (PGN INTEGER, SPN INTEGER, BitPos INTEGER);" +
+                    "INSERT INTO PG VALUES (65265, 'CCVS', 'Cruise Control/Vehicle Speed', 8, 6);" +
+                    "INSERT INTO PG VALUES (59904, 'RQST', 'Request', 3, 6);" +
+                    "INSERT INTO Signal VALUES (84, 'Wheel-Based Vehicle Speed', 'Speed of the vehicle', 'km/h', 0, 16, 0, 0, 250.996, 0.00390625, 0);" +
+                    "INSERT INTO Signal VALUES (595, 'Cruise Control Active', 'Cruise control is switched on', '', 0, 2, 0, 0, 3, 1, 0);" +
+                    "INSERT INTO Signal VALUES (2540, 'Parameter Group Number', 'Requested PGN', '', 0, 24, 0, 0, 16777215, 1, 0);" +
+                    "INSERT INTO PG_Signal VALUES (65265, 84, 8);" +
+                    "INSERT INTO PG_Signal VALUES (65265, 595, 24);" +
+                    "INSERT INTO PG_Signal VALUES (59904, 2540, 0);");
+            _project = SystemInstances.Engine.Projects.CreateProject(_stFolder, "J1939", ProjectAttributes.Primary);
+        }
+
+        public void Dispose()
+        {
+            CloseFrame();
+            foreach (IProject project in SystemInstances.Engine.Projects.Projects)
+                project.Close();
+            Directory.Delete(_stFolder, true);
+            File.Delete(_stDatabase);
+        }
+
+        private void CloseFrame()
+        {
+            if (_frame == null)
+                return;
+            SystemInstances.Engine.Frame = null;
+            _frame.Dispose();
+            _frame = null;
+        }
+
+        private Guid Add(Guid parent, string stType, string stId, string stName)
+        {
+            ((ICommandManager2)SystemInstances.Engine.CommandManager).ExecuteCommand(GUID_ADDDEVICE,
+                _project.Handle.ToString(), parent.ToString(), "-1", stType, stId, "1.0.0.0", stName);
+            return SystemInstances.ObjectMgr.GetAllObjects(_project.Handle, stName).Single();
+        }
+
+        /// <summary>The page of the device's default editor in a shown main window.</summary>
+        private IEditorPage OpenPage(Guid device, string stPageName, bool bInFront, out DeviceEditorView view)
+        {
+            _frame = new MainFrame();
+            SystemInstances.Engine.Frame = _frame;
+            _frame.Show();
+            view = Assert.IsType<DeviceEditorView>(_frame.OpenEditorView(SystemInstances.ObjectMgr.GetMetaObjectStub(_project.Handle, device), Guid.Empty, null));
+            Pump(300);
+            IEditorPage page = view.ConnectorEditors.Pages.Single(p => p.PageName == stPageName);
+            // The page's tab in front, as when the user picks it (not for the database page: under Mono the
+            // combo box's binding of SelectedValue fails when its window is made).
+            Control tab = page.Control;
+            while (tab != null && !(tab is TabPage))
+                tab = tab.Parent;
+            if (tab != null && bInFront)
+                ((TabControl)tab.Parent).SelectedTab = (TabPage)tab;
+            Pump(200);
+            return page;
+        }
+
+        private static void Pump(int nMilliseconds)
+        {
+            Stopwatch watch = Stopwatch.StartNew();
+            while (watch.ElapsedMilliseconds < nMilliseconds)
+            {
+                Application.DoEvents();
+                Thread.Sleep(20);
+            }
+        }
+
+        private static T Find<T>(Control control, string stName) where T : Control
+        {
+            return (T)control.Controls.Find(stName, true).Single();
+        }
+
+        private void SaveAndReopen(DeviceEditorView view)
+        {
+            _frame.CloseView(view);
+            string stPath = _project.Path;
+            _project.Save();
+            _project.Close();
+            CloseFrame();
+            _project = SystemInstances.Engine.Projects.OpenProject(stPath, ProjectAttributes.Primary);
+        }
+
+        /// <summary>Clicks Add PG on the page; in the dialog that opens, the rows of the PGNs are picked and OK clicked.</summary>
+        private static string[] AddPG(IEditorPage txPage, params string[] astPGNs)
+        {
+            string[] astOffered = null;
+            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 };
+            timer.Tick += delegate
+            {
+                Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "AddPGDialog");
+                if (dialog == null)
+                    return;
+                timer.Stop();
+                TreeTableView tree = Find<TreeTableView>(dialog, "_treePGs");
+                astOffered = tree.Nodes.Cast<TreeTableViewNode>().Select(n => (string)n.CellValues[0]).ToArray();
+                foreach (TreeTableViewNode node in tree.Nodes)
+                    node.Selected = astPGNs.Contains((string)node.CellValues[0]);
+                Find<Button>(dialog, "_btOK").PerformClick();
+            };
+            timer.Start();
+            Find<Button>(txPage.Control, "_btAddPG").PerformClick();
+            timer.Dispose();
+            return astOffered;
+        }
+
+        /// <summary>The PGNs of the page's list, each with the SPNs of its signals.</summary>
+        private static string[] Listed(IEditorPage page)
+        {
+            TreeTableView list = Find<TreeTableView>(page.Control, "_PGList");
+            foreach (TreeTableViewNode node in list.Nodes)
+                node.Expand();
+            return list.Nodes.Cast<TreeTableViewNode>().Select(n => n.CellValues[1] + ":" + string.Join(",", n.Nodes.Cast<TreeTableViewNode>().Select(s => s.CellValues[1]))).ToArray();
+        }
+
+        [Fact]
+        public void EcuTxPageAddsADatabasePgWithItsSignalsAndKeepsItAfterSave()
+        {
+            Guid plc = Add(Guid.Empty, "4096", "1000 0001", "PLC");
+            Guid manager = Add(Add(plc, "15", "0000 000F", "CANbus"), "24", "0000 0018", "J1939_Manager");
+            Guid ecu = Add(manager, "25", "0000 0019", "ECU");
+
+            // The manager's database page offers the databases of the folder; the test's is taken.
+            DeviceEditorView view;
+            IEditorPage databasePage = OpenPage(manager, "J1939 Database", false, out view);
+            ComboBox databases = Find<ComboBox>(databasePage.Control, "_cbDatabase");
+            databases.SelectedIndex = databases.Items.Cast<object>().ToList().FindIndex(i => databases.GetItemText(i) == Path.GetFileNameWithoutExtension(_stDatabase));
+            // The choice is taken when the box is validated (as when the focus leaves it).
+            databases.DataBindings["SelectedValue"].WriteValue();
+            Pump(100);
+            SaveAndReopen(view);
+
+            Console.WriteLine("DBG param=[" + ((IDeviceObject)SystemInstances.ObjectMgr.GetObjectToRead(_project.Handle, manager).Object).Connectors.Cast<IConnector>().Single(c => c.ConnectorId == 1).HostParameterSet.GetParameter(0).Value + "] db=" + _stDatabase);
+            IEditorPage txPage = OpenPage(ecu, "Tx Signals", true, out view);
+            // Another ECU sends broadcast PGs only: the request (peer to peer) isn't offered.
+            Assert.Equal(new[] { "65265" }, AddPG(txPage, "65265"));
+            Assert.Equal(new[] { "65265:84,595" }, Listed(txPage));
+            SaveAndReopen(view);
+
+            IParameterSet host = ((IDeviceObject)SystemInstances.ObjectMgr.GetObjectToRead(_project.Handle, ecu).Object).Connectors.Cast<IConnector>().Single(c => c.ConnectorId == 0).HostParameterSet;
+            Assert.Equal("65265", host.GetParameter(FIRST_TXPG_OFFLINE_ID + 1).SubElements["PGN"].Value);
+            Assert.Equal(new[] { "65265:84,595" }, Listed(OpenPage(ecu, "Tx Signals", true, out view)));
+        }
+    }
+}

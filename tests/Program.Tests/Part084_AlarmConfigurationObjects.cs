@@ -1,0 +1,59 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Xml;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Commands;
+using PELTELOR.ElreVia.DeviceObject;
+using Xunit;
+
+namespace Program.Tests
+{
+    // Part 084 AlarmConfigurationObjects: the Alarm Configuration of an application whose device has the
+    // target setting alarmmanager\alarms, with the alarm classes and the storage that its event listener adds.
+    public class Part084_AlarmConfigurationObjects : IDisposable
+    {
+        static readonly Guid AddDevice = new Guid("{B3FFC7BE-394A-4e9c-8E85-2FE445849EF6}");
+        public static readonly Guid AlarmConfigurationFactory = new Guid("{9648A4D4-B4EA-4911-BF8B-CB330FFEE21B}");
+
+        readonly TaskProject _p = new TaskProject();
+
+        public void Dispose()
+        {
+            _p.Dispose();
+        }
+
+        /// <summary>A second PLC (a variant of the test PLC that has alarms) and gives its Application.</summary>
+        public static Guid AddAlarmPlc(TaskProject p, string stName)
+        {
+            XmlDocument doc = new XmlDocument();
+            doc.Load(Path.Combine(Platform.BinFolder, "Data", "Devices", "TestPlc.devdesc.xml"));
+            doc.SelectSingleNode("//DeviceIdentification/Id").InnerText = "1000 0084";
+            XmlDocumentFragment fragment = doc.CreateDocumentFragment();
+            fragment.InnerXml = "<section name='alarmmanager'><setting name='alarms' type='boolean'>true</setting></section>";
+            doc.SelectSingleNode("//TargetSettings").AppendChild(fragment);
+            string stFile = Path.Combine(Path.GetDirectoryName(p.Project.Path), "AlarmPlc.devdesc.xml");
+            doc.Save(stFile);
+            ((IDeviceRepository)SystemInstances.Get(typeof(IDeviceRepository).FullName)).ImportDevice(stFile, null);
+            ((ICommandManager2)SystemInstances.Engine.CommandManager).ExecuteCommand(AddDevice,
+                p.Project.Handle.ToString(), Guid.Empty.ToString(), "-1", "4096", "1000 0084", "1.0.0.0", stName);
+            return p.Child(p.Child(SystemInstances.ObjectMgr.GetAllObjects(p.Project.Handle, stName).Single(), "Plc Logic"), "Application");
+        }
+
+        [Fact]
+        public void AddObjectOffersOneAlarmConfigurationWhereTheDeviceHasAlarmsAndItIsFoundAfterReopening()
+        {
+            Assert.DoesNotContain("Alarm Configuration...", _p.AddObjectEntries(_p.Application));
+            Guid app2 = AddAlarmPlc(_p, "PLC2");
+            Assert.Contains("Alarm Configuration...", _p.AddObjectEntries(app2));
+
+            Guid configuration = _p.Add(AlarmConfigurationFactory, app2, "Alarm Configuration");
+
+            Assert.DoesNotContain("Alarm Configuration...", _p.AddObjectEntries(app2));
+            Assert.Equal(new[] { "AlarmStorage", "Error", "Info", "Warning" }, _p.Children(configuration));
+            _p.Reopen();
+            app2 = _p.Child(_p.Child(SystemInstances.ObjectMgr.GetAllObjects(_p.Project.Handle, "PLC2").Single(), "Plc Logic"), "Application");
+            Assert.Equal(new[] { "AlarmStorage", "Error", "Info", "Warning" }, _p.Children(_p.Child(app2, "Alarm Configuration")));
+        }
+    }
+}

@@ -1,0 +1,120 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Xml;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.DeviceEditorCANbusDevice;
+using PELTELOR.ElreVia.DeviceEditorCANbusDevice.ObjectDictionary;
+using PELTELOR.ElreVia.DeviceObject;
+using Xunit;
+
+namespace Program.Tests
+{
+    /// <summary>
+    /// Part 098, the editor of the controller as a CANopen device: its object dictionary, read from an
+    /// EDS as the general page's Import EDS File does, exported again as Export EDS File does (written and
+    /// installed through the EDS converter of part 040), and the "$NODEID + offset" defaults of its objects.
+    /// </summary>
+    public class Part098_CANbusDevice : IDisposable
+    {
+        private static readonly Guid EdsConverterGuid = new Guid("{9D85D9DF-EDB2-4e13-A1B2-09E24D558CBB}");
+
+        private readonly string _stFolder = Path.Combine(Path.GetTempPath(), "part098_" + Guid.NewGuid().ToString("N"));
+
+        public Part098_CANbusDevice()
+        {
+            Platform.Start();
+            Directory.CreateDirectory(_stFolder);
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(_stFolder, true);
+        }
+
+        private static IDeviceRepository Repository
+        {
+            get { return (IDeviceRepository)SystemInstances.Get(typeof(IDeviceRepository).FullName); }
+        }
+
+        /// <summary>An instance of the part's internal class of the object dictionary's namespace.</summary>
+        private static object Create(string stClass, params object[] args)
+        {
+            Type type = typeof(CANObjectDictionary).Assembly.GetType(typeof(CANObjectDictionary).Namespace + "." + stClass, true);
+            return Activator.CreateInstance(type, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, args, null);
+        }
+
+        /// <summary>The description that the EDS converter makes of the file.</summary>
+        private static XmlDocument Describe(string stPath)
+        {
+            IDeviceDescriptionConverter converter = (IDeviceDescriptionConverter)ComponentManager.Singleton.CreateInstance(EdsConverterGuid);
+            using (FileStream file = File.OpenRead(stPath))
+                Assert.True(converter.Import(file, stPath));
+            XmlDocument doc = new XmlDocument();
+            using (MemoryStream stream = new MemoryStream())
+            {
+                converter.GetDeviceDescription(0, stream);
+                stream.Position = 0;
+                doc.Load(stream);
+            }
+            return doc;
+        }
+
+        private static string[] Texts(XmlDocument doc, string stXPath)
+        {
+            return doc.SelectNodes(stXPath).Cast<XmlNode>().Select(n => n.InnerText).ToArray();
+        }
+
+        [Fact]
+        public void DeviceWithTwoTxPdosExportsAnEdsThatTheEdsConverterReadsBackEqual()
+        {
+            string stEds = Path.Combine(Platform.BinFolder, "Data", "Eds", "Part098Device.eds");
+            object import = Create("EDSImport", stEds);
+            object[] args = { null };
+            CANObjectDictionary od = (CANObjectDictionary)import.GetType().GetMethod("GetObjectDictionary").Invoke(import, args);
+            Assert.Empty((List<string>)args[0]);
+            Assert.Equal(2u, new PDOInfo(od).uiNrOfTxPDOs);
+            CANSlaveParams slave = new CANSlaveParams { OD = od, stVendorName = "Part098 Vendor", stProductName = "Part098 Local Device" };
+
+            // Export EDS File after its file dialog: the file is written and installed in the repository.
+            string stExported = Path.Combine(_stFolder, "Exported.eds");
+            object export = Create("EDSExport");
+            Assert.True((bool)export.GetType().GetMethod("SaveEdsFile", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(export, new object[] { stExported, slave }));
+            IDeviceDescription installed = Repository.GetAllDevices().Cast<IDeviceDescription>().Single(d => d.DeviceInfo.Name == "Part098 Local Device");
+            try
+            {
+                Assert.Equal("Part098 Vendor", installed.DeviceInfo.Vendor);
+                Assert.Equal("00000398_00000098", installed.DeviceIdentification.Id);
+
+                // The converter reads the exported EDS as the original one: the same device and parameters,
+                // the two TxPDOs' mapped objects among them.
+                XmlDocument original = Describe(stEds);
+                XmlDocument exported = Describe(stExported);
+                Assert.Equal(Texts(original, "//DeviceIdentification"), Texts(exported, "//DeviceIdentification"));
+                Assert.Equal(Texts(original, "//Parameter/Name"), Texts(exported, "//Parameter/Name"));
+                Assert.Contains("Status byte", Texts(exported, "//Parameter/Name"));
+                Assert.Contains("Counter value", Texts(exported, "//Parameter/Name"));
+            }
+            finally
+            {
+                Repository.RemoveDevice(installed.DeviceIdentification, null);
+            }
+        }
+
+        [Theory]
+        [InlineData("$NODEID+384")]
+        [InlineData("$NODEID + 0x180")]
+        public void NodeIdFormulaGivesItsOffset(string stDefault)
+        {
+            IODSimpleObject cobId = new CANObjectDictionary().AddSimpleObject("COB-ID", 0x1800, ObjectTypes.VAR, DataTypes.UNSIGNED32, AccessTypes.ACCESS_RW, ObjectOwner.User);
+            cobId.DefaultValue = stDefault;
+            bool bIsFormula;
+
+            Assert.Equal(384u, ODValueConverter.GetUIntValue(cobId, 0, out bIsFormula));
+            Assert.True(bIsFormula);
+        }
+    }
+}
