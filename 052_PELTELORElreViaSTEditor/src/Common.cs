@@ -14,5 +14,6 @@ namespace PELTELOR.ElreVia.STEditor
 		public static readonly Guid GUID_TRANSITIONEDITOR = new Guid("{8BA0AB49-7356-4680-9A53-1440E4791B04}");
 		public static readonly Guid GUID_IECTEXTEDITOR = new Guid("{92EABB95-1C9A-4b26-9012-3D9E8A470BE5}");
 		public static readonly Guid GUID_POUEMBEDDEDDIFFVIEWER = new Guid("{5D7540D9-C9D7-42bb-839D-2F5572EB9889}");
+		public static readonly Guid GUID_IECEMBEDDEDDIFFVIEWER = new Guid("{CFE9061F-18DB-4df0-AE74-B876E42E3108}");
 	}
 }

@@ -15,7 +15,7 @@ namespace PELTELOR.ElreVia.VisualElem
     using PELTELOR.ElreVia.Core.Objects;
     using PELTELOR.ElreVia.LibManObject;
     using PELTELOR.ElreVia.TextDocument;
-    using PELTELOR.ElreVia.VisualElem.ConvertedIECCode;
+    using PELTELOR.ElreVia.ConvertedIECCode;
     using PELTELOR.ElreVia.VisualElem.RendererEditor.Trace;
     using PELTELOR.ElreVia.VisualElem.Trace.Objects;
     using PELTELOR.ElreVia.VisualElemRepository;

@@ -516,7 +516,7 @@ namespace PELTELOR.ElreVia.VisualElem {
             // Surface mouse events to line/polygon object
             // This method is called after perceived mouse down(message=0), mouse movement(message=1) or mouse up(message=2).
             // It can therefore be used to change the shape of an already defined object or to draw a new one (return false in that case)
-            public override bool HandleMouseInElement(Control cControl, GenericVisualElem.VisualElem.MessageType iMessage, int x, int y) {
+            public override bool HandleMouseInElement(Control cControl, MessageType iMessage, int x, int y) {
                 bool bCompleted = false;
 
                 // x and y are relative to this element
@@ -583,7 +583,7 @@ namespace PELTELOR.ElreVia.VisualElem {
                         bCompleted = false;
                         break;
 
-                    case GenericVisualElem.VisualElem.MessageType.MouseMove:
+                    case MessageType.MouseMove:
                         bCompleted = false;
                         if(GenericVisualElem.VisualElem.s_pLast.X != gd.X || GenericVisualElem.VisualElem.s_pLast.Y != gd.Y) {
 
@@ -611,7 +611,7 @@ namespace PELTELOR.ElreVia.VisualElem {
                         }
                         break;
 
-                    case GenericVisualElem.VisualElem.MessageType.MouseUp:
+                    case MessageType.MouseUp:
                         if(_dsDragState == DragState.IsDragging || _dsDragState == DragState.JustAfterCreation) {
                             // If the press removed a point and both modifiers are still held, the
                             // final position is not written, because the index now names another
@@ -647,7 +647,7 @@ namespace PELTELOR.ElreVia.VisualElem {
             // Surface mouse events when creating new object
             // This method is called after perceived mouse down(message=0), mouse movement(message=1) or mouse up(message=2).
             // It can therefore be used to draw an already defined object or to end the drawing and return true.
-            public override bool HandleMouseOnCreate(Control control, GenericVisualElem.VisualPolygon.MessageType mtType, int x, int y) {
+            public override bool HandleMouseOnCreate(Control control, MessageType mtType, int x, int y) {
                 bool bCompleted = false;
                 int gdx = x;
                 int gdy = y;

@@ -700,7 +700,7 @@ namespace PELTELOR.ElreVia.VisualElem
             Rectangle r = e.NewRectangle;
             // r is passed by ref because Shift and Ctrl rewrite the new rectangle; the stretch
             // below starts from that adjusted location, not from e.NewRectangle.
-            GetOffsetAndStretch(e.OldRectangle, ref r, out xOff, out yOff, out xStretch, out yStretch, out bForceMirrorX, out bForceMirrorY, _veVisualElem.TheModifyPoint);
+            GetOffsetAndStretch(e.OldRectangle, ref r, out xOff, out yOff, out xStretch, out yStretch, out bForceMirrorX, out bForceMirrorY, (VisualElem.RectEditPoint)_veVisualElem.TheModifyPoint);
 
             // The offset is applied before stretching, so StretchElem works on the moved element.
             if (xOff != 0 || yOff != 0)

@@ -12,7 +12,7 @@ namespace PELTELOR.ElreVia.VisualElem
 	{
 		internal partial class VisualPie : VisualElem
 		{
-			public override void Invalidate( GenericVisualElem.VisualElem.InvalidationFlags ifFlags )
+			public override void Invalidate( InvalidationFlags ifFlags )
 			{
 				if (ifFlags == InvalidationFlags.IF_ELEMMEMBER)
 				{

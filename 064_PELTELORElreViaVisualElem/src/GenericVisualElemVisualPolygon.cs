@@ -106,7 +106,7 @@ namespace PELTELOR.ElreVia.VisualElem
 			
 			
 			#region Update
-			public override void Invalidate(GenericVisualElem.VisualElem.InvalidationFlags ifFlags)
+			public override void Invalidate(InvalidationFlags ifFlags)
 			{
 				_points.Invalidate(ifFlags);
 				// Lines also refresh their rectangle members after the points change.

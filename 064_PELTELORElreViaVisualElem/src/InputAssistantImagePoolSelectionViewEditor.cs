@@ -6,17 +6,14 @@ using System.Collections.Generic;
 
 using Core = PELTELOR.ElreVia.Core;
 using PRV  = PELTELOR.ElreVia.PropertyView;
-using PM   = PELTELOR.ElreVia.PropertyView.DefaultUI;
 using PRT  = PELTELOR.ElreVia.ProjectInfoObject;
 using ODM  = PELTELOR.ElreVia.ObjectManagerUtilities;
 using INA  = PELTELOR.ElreVia.InputAssistant;
 using CM   = PELTELOR.ElreVia.Controls.Controls;
-using CP   = PELTELOR.ElreVia.Controls.ControlProperties;
 using IP   = PELTELOR.ElreVia.ImagePool;
 using CS   = PELTELOR.ElreVia.Core;
 using VSt  = PELTELOR.ElreVia.VisualStyles;
 using DevObj = PELTELOR.ElreVia.DeviceObject;
-using Sendar = PELTELOR.ElreVia.SandBar;
 using CDev = PELTELOR.ElreVia.ImplementationObject;
 using STO = PELTELOR.ElreVia.STObject;
 using PLO = PELTELOR.ElreVia.PlcLogicObject;
@@ -39,7 +36,7 @@ namespace PELTELOR.ElreVia.VisualElem
 		/// </summary>
 		/// <param name="nProjectHandle">The project handle</param>
 		/// <param name="objectGuid">Guid to the object</param>
-		public InputAssistantImagePoolDefaultValueTreeTableViewEditor(int nProjectHandle, Guid objectGuid, INA.IntelliSenseItemDefault defaultListItem, VisuGenerated.SvgProject.ITypeNodeTree descriptionTree)
+		public InputAssistantImagePoolDefaultValueTreeTableViewEditor(int nProjectHandle, Guid objectGuid, IntelliSenseItemDefault defaultListItem, ITypeNodeTree descriptionTree)
 			: base (nProjectHandle, objectGuid)
 		{
 			// Both values are stored unchanged and only read later, when the default category is
@@ -86,19 +83,19 @@ namespace PELTELOR.ElreVia.VisualElem
 			// Only StyleTypes nodes named m_Background that have children are searched. The first
 			// child named m_stBitmapID gives the base icon name. A later matching m_Background
 			// node replaces the name found by an earlier one.
-			VisuGenerated.SvgProject.ITypeNode[] fieldList = Utilities.FindTypeNodesByAttribute(_descriptionTree,"StyleTypes");
-			foreach (VisuGenerated.SvgProject.ITypeNode style in fieldList)
+			ITypeNode[] fieldList = Utilities.FindTypeNodesByAttribute(_descriptionTree,"StyleTypes");
+			foreach (ITypeNode style in fieldList)
 			{
 				if (style.ChildCount > 0 && style.Name.Equals("m_Background"))
 				{
 					int ChildCount = style.ChildCount;
 					for (int i = 0; i < ChildCount; i++)
 					{
-						VisuGenerated.SvgProject.ITypeNode typenode = style.GetChild(i);
+						ITypeNode typenode = style.GetChild(i);
 
 						if (typenode != null && typenode.Name.Equals("m_stBitmapID"))
 						{
-							VisuGenerated.SvgProject.IBasicTypeNode basicTypeNode1 = typenode as VisuGenerated.SvgProject.IBasicTypeNode;
+							IBasicTypeNode basicTypeNode1 = typenode as IBasicTypeNode;
 							// The raw bitmap ID is the lookup key. The branches below may add a
 							// suffix to it.
 							stIconName = basicTypeNode1.Value.ToString();
@@ -107,10 +104,10 @@ namespace PELTELOR.ElreVia.VisualElem
 							// TOPLEFT is looked up as Meter-TopLeft.
 							if (_descriptionTree.Name == "VISUFBELEMMETER90")
 							{
-								VisuGenerated.SvgProject.ITypeNode[] arrow = null;
+								ITypeNode[] arrow = null;
 								// Only the first top-level node named m_Arrow is searched for the
 								// angle range.
-								foreach (VisuGenerated.SvgProject.ITypeNode type in _descriptionTree.TypeNodes)
+								foreach (ITypeNode type in _descriptionTree.TypeNodes)
 								{
 									if(type.Name == "m_Arrow")
 									{
@@ -120,7 +117,7 @@ namespace PELTELOR.ElreVia.VisualElem
 								}
 								if(arrow!=null && arrow.Length >0 && arrow[0] != null)
 								{
-									VisuGenerated.SvgProject.IBasicTypeNode baseNode = arrow[0] as VisuGenerated.SvgProject.IBasicTypeNode;
+									IBasicTypeNode baseNode = arrow[0] as IBasicTypeNode;
 									// A value not listed here leaves the base name unchanged, so
 									// the lookup uses the unsuffixed ID.
 									switch (baseNode.Value.ToString())
@@ -144,8 +141,8 @@ namespace PELTELOR.ElreVia.VisualElem
 							// instead of the corner values of the other meter.
 							if (_descriptionTree.Name == "VISUFBELEMMETER180")
 							{								
-								VisuGenerated.SvgProject.ITypeNode[] arrow = null;
-								foreach (VisuGenerated.SvgProject.ITypeNode type in _descriptionTree.TypeNodes)
+								ITypeNode[] arrow = null;
+								foreach (ITypeNode type in _descriptionTree.TypeNodes)
 								{
 									if (type.Name == "m_Arrow")
 									{
@@ -155,7 +152,7 @@ namespace PELTELOR.ElreVia.VisualElem
 								}
 								if (arrow != null && arrow.Length > 0 && arrow[0] != null)
 								{
-									VisuGenerated.SvgProject.IBasicTypeNode baseNode = arrow[0] as VisuGenerated.SvgProject.IBasicTypeNode;
+									IBasicTypeNode baseNode = arrow[0] as IBasicTypeNode;
 									switch (baseNode.Value.ToString())
 									{
 										case "TOP":
@@ -177,8 +174,8 @@ namespace PELTELOR.ElreVia.VisualElem
 							// local is still named arrow.
 							if (_descriptionTree.Name == "VISUFBELEMBARDISPLAYIMAGE")
 							{
-								VisuGenerated.SvgProject.ITypeNode[] arrow = null;
-								foreach (VisuGenerated.SvgProject.ITypeNode type in _descriptionTree.TypeNodes)
+								ITypeNode[] arrow = null;
+								foreach (ITypeNode type in _descriptionTree.TypeNodes)
 								{
 									if (type.Name == "m_Bar")
 									{
@@ -188,7 +185,7 @@ namespace PELTELOR.ElreVia.VisualElem
 								}
 								if (arrow != null && arrow.Length > 0 && arrow[0] != null)
 								{
-									VisuGenerated.SvgProject.IBasicTypeNode baseNode = arrow[0] as VisuGenerated.SvgProject.IBasicTypeNode;
+									IBasicTypeNode baseNode = arrow[0] as IBasicTypeNode;
 									switch (baseNode.Value.ToString())
 									{
 										case "VERTICAL":
@@ -253,8 +250,8 @@ namespace PELTELOR.ElreVia.VisualElem
 		/// <summary>
 		/// Both fields are set once in the constructor.
 		/// </summary>
-		private INA.IntelliSenseItemDefault _defaultListItem;
-		private VisuGenerated.SvgProject.ITypeNodeTree _descriptionTree;
+		private IntelliSenseItemDefault _defaultListItem;
+		private ITypeNodeTree _descriptionTree;
 		#endregion Fields
 	}
 	#endregion InputAssistantImagePoolDefaultValueTreeTableViewEditor
@@ -324,6 +321,17 @@ namespace PELTELOR.ElreVia.VisualElem
 		/// <summary>
 		/// Set to false, such that no structured view is allowed
 		/// </summary>
+		public bool IsEmpty(int nProjectHandle, Guid objectGuid)
+		{
+		  INA.IInputAssistantItem[] items = GetItems(false, nProjectHandle, objectGuid);
+		  return items == null || items.Length == 0;
+		}
+
+		public bool Sorted
+		{
+		  get { return false; }
+		}
+
 		public bool EnableStructuredView
 		{
 			get
@@ -520,6 +528,7 @@ namespace PELTELOR.ElreVia.VisualElem
 		// set selectable value
 		bool INA.IInputAssistantItem2.Selectable
 		{
+			get { return Selectable; }
 			// Assignments are ignored, so Selectable always stays true.
 			set
 			{}
@@ -616,6 +625,17 @@ namespace PELTELOR.ElreVia.VisualElem
 		/// <summary>
 		/// Set to false, such that no structured view is allowed
 		/// </summary>
+		public bool IsEmpty(int nProjectHandle, Guid objectGuid)
+		{
+		  INA.IInputAssistantItem[] items = GetItems(false, nProjectHandle, objectGuid);
+		  return items == null || items.Length == 0;
+		}
+
+		public bool Sorted
+		{
+		  get { return false; }
+		}
+
 		public bool EnableStructuredView
 		{
 			get

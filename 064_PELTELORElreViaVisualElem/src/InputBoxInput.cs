@@ -15,7 +15,6 @@ using PELTELOR.ElreVia.Utilities;
 using PELTELOR.ElreVia.STObject;
 using PELTELOR.ElreVia.Controls.Controls;
 using PELTELOR.ElreVia.VisualObject;
-using PELTELOR.ElreVia.VisualElem.ElementCreation.Inputs;
 
 namespace PELTELOR.ElreVia.VisualElem
 {

@@ -8,7 +8,6 @@ using System.Diagnostics;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Commands;
 using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.VisualElem.Extensions;
 using PELTELOR.ElreVia.Controls.Controls;
 using PELTELOR.ElreVia.Core.OnlineHelp;
 

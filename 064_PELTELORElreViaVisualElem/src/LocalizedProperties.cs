@@ -103,7 +103,7 @@ namespace PELTELOR.ElreVia.VisualElem
       InvalidateCache();
     }
 
-    private void OnAfterActiveProfileChanged(object sender, VisualizationProfileChangedEventArgs e)
+    private void OnAfterActiveProfileChanged(object sender, VisualElemRepository.Profiles.VisualizationProfileChangedEventArgs e)
     {
       InvalidateCache();
     }

@@ -8,7 +8,6 @@ using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.LibManObject;
 using PELTELOR.ElreVia.InputAssistant;
-using PELTELOR.ElreVia.VisualElem.Support;
 using PELTELOR.ElreVia.Utilities;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.DeviceObject;

@@ -344,6 +344,23 @@ namespace PELTELOR.ElreVia.VisualElem
 
         #region IArchivable Members
 
+        /// <summary>The type of the object given; null without one.</summary>
+        public Type ObjectType
+        {
+            get { return _obj != null ? _obj.GetType() : null; }
+        }
+
+        /// <summary>The snippet embeds no objects.</summary>
+        public Type[] EmbeddedObjectTypes
+        {
+            get { return new Type[0]; }
+        }
+
+        /// <summary>Holds nothing to release.</summary>
+        public void Dispose()
+        {
+        }
+
         public string[] SerializableValueNames
         {
             get 

@@ -1,6 +1,5 @@
 using System;
 using System.Drawing;
-using Output = PELTELOR.ElreVia.Core.Output;
 using System.Windows.Forms;
 using VisualElemStrings = PELTELOR.ElreVia.VisualElem.Strings;
 using VisuGenerated = PELTELOR.ElreVia.VisuGenerated;

@@ -4,7 +4,6 @@ using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.VisualElem.InputAssistant;
-using PELTELOR.ElreVia.VisualElem.InputAssistant.DialogExtension;
 using System.Windows.Forms;
 
 namespace PELTELOR.ElreVia.VisualElem

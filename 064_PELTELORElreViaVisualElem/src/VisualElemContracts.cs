@@ -1,3 +1,10 @@
+using System;
+using System.Collections;
+using System.Drawing;
+using System.Windows.Forms;
+using PELTELOR.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.TraceObject;
+
 // The interfaces and enumerations that the files of this part name but the source lacks; no other
 // part names them. An interface holds what the part's classes implement; a newer version extends
 // the one before it. An enumeration holds the members the part uses.
@@ -53,6 +60,7 @@ namespace PELTELOR.ElreVia.VisualElem
 
 	public interface IComplexInputCreator
 	{
+		string ImplementationName { get; }
 	}
 
 	public interface IComplexInputCreatorFactory
@@ -65,6 +73,28 @@ namespace PELTELOR.ElreVia.VisualElem
 
 	public interface IEnumValueInformation
 	{
+		string LibraryId { get; }
+
+		IEnumValue[] EnumValues { get; }
+	}
+
+	public interface IEnumValue
+	{
+		string ValueName { get; }
+
+		string DisplayTextId { get; }
+	}
+
+	/// <summary>
+	/// The font style bits as the visualization stores them.
+	/// </summary>
+	[System.Flags]
+	internal enum FontStyleFlags : uint
+	{
+		Italic = 0x0001,
+		Bold = 0x0002,
+		Underlined = 0x0004,
+		Strikethrough = 0x0008
 	}
 
 	public interface IFilledElementCreator
@@ -81,6 +111,10 @@ namespace PELTELOR.ElreVia.VisualElem
 
 	public interface IGlobalFrameSelectionChange
 	{
+		string AssignDirectly { get; set; }
+		string AssignExpression { get; set; }
+		string IndexExpression { get; set; }
+		GlobalAssignType Type { get; set; }
 	}
 
 	public interface IGradientElementCreator
@@ -101,6 +135,9 @@ namespace PELTELOR.ElreVia.VisualElem
 
 	public interface IInputActionControl
 	{
+		long GetPositionOffset(Control control);
+		void InitializeBounds(Rectangle nodeBounds, Rectangle viewBounds);
+		void SetPositionOffset(long lPositionOffset, Control control);
 	}
 
 	public interface IInputActionControlHasVariableSize
@@ -109,6 +146,7 @@ namespace PELTELOR.ElreVia.VisualElem
 
 	public interface IInputActionCreator
 	{
+		IInputAction CreateInputAction();
 	}
 
 	public interface IInputActionCreatorFactory
@@ -121,13 +159,20 @@ namespace PELTELOR.ElreVia.VisualElem
 
 	public interface IInputActionFactory
 	{
+		Control CreateControl();
+		IInputAction CreateInputAction();
+		string Description { get; }
+		bool IsAvailable(IVisualElem elem, string stEvent);
+		Icon LargeIcon { get; }
+		string Name { get; }
+		Icon SmallIcon { get; }
 	}
 
 	public interface IInputActionFactory2 : IInputActionFactory
 	{
 	}
 
-	public interface IInputAssistantItem4 : IInputAssistantItem2
+	public interface IInputAssistantItem4 : PELTELOR.ElreVia.InputAssistant.IInputAssistantItem2
 	{
 	}
 
@@ -145,6 +190,8 @@ namespace PELTELOR.ElreVia.VisualElem
 
 	public interface ILocalFrameSelectionChange
 	{
+		Guid FrameElement { get; set; }
+		int SelectedIndex { get; set; }
 	}
 
 	public interface INamedStyleElementFactory
@@ -153,6 +200,7 @@ namespace PELTELOR.ElreVia.VisualElem
 
 	public interface IOfflineDeviceTraceManager
 	{
+		?? IsTriggerLevelValid
 	}
 
 	public interface IPolygonCreator2
@@ -169,6 +217,11 @@ namespace PELTELOR.ElreVia.VisualElem
 
 	public interface IRuntimeTraceCreator
 	{
+		INameGuidObject Application { get; set; }
+		?? CreateVisualElement
+		ITraceMgrPacketContainer Packet { get; set; }
+		System.Drawing.Rectangle Position { get; set; }
+		bool ShowCursor { get; set; }
 	}
 
 	public interface ISTSnippetInputActionCreator
@@ -189,6 +242,8 @@ namespace PELTELOR.ElreVia.VisualElem
 
 	public interface ISubElementType
 	{
+		string EnumMemberName { get; }
+		string EnumValue { get; }
 	}
 
 	public interface ISwitchCreator
@@ -245,10 +300,15 @@ namespace PELTELOR.ElreVia.VisualElem
 
 	public interface ITraceCreator
 	{
+		?? CreateVisualElement
+		System.Drawing.Rectangle Position { get; set; }
+		bool ShowCursor { get; set; }
+		INameGuidObject Trace { get; set; }
 	}
 
 	public interface ITraceObjectConverter
 	{
+		ITraceMgrPacket Convert(ITraceObject6 traceObject);
 	}
 
 	public interface IValidatableInputAction
@@ -265,14 +325,25 @@ namespace PELTELOR.ElreVia.VisualElem
 
 	public interface IVisualElemCreatorFactory
 	{
+		IVisualElemCreator CreateInstance(string stElementTypeName);
 	}
 
 	public interface IVisualElemDelegate
 	{
+		void AfterCreate(IVisualElemMemberProvider visualElemMemberProvider);
+		Hashtable AfterCreatePropertyTree(Hashtable subelements, Guid guidOwningObject, Hashtable htObject2PropertyViewNode, IVisualElem caller);
+		void AfterDeserialize(ITypeNodeTree typeNodeTree, IVisualElemMemberProvider visualElemMemberProvider);
+		void AfterSerialize(ITypeNodeTree typeNodeTree, IVisualElemMemberProvider visualElemMemberProvider);
+		void BeforeGetSubElements(System.Collections.Hashtable subelements, IVisualElem callingElem);
+		object GetAdditionalData(object whichData, IVisualElemMemberProvider visualElemMemberProvider);
+		IInputEvent[] GetInternalInputEvents(System.Collections.Hashtable subelements, IVisualElem callingElem);
+		bool IsSubelementActive(IVisualElem element, IVisualElem subElement);
+		bool NeedsAfterSerialize();
 	}
 
 	public interface IVisualElemDelegate2 : IVisualElemDelegate
 	{
+		void DynamicArrayChildInserted(IVisualElemMemberProvider visualElemMemberProvider, IDynamicArrayNode dynamicArrayNode, ITypeNode child);
 	}
 
 	public interface IVisualElemEditState
@@ -281,14 +352,30 @@ namespace PELTELOR.ElreVia.VisualElem
 
 	public interface IVisualElemEditiorContext
 	{
+		?? AvailableHotkeysProvider
+		?? CurrentlyActiveStyle
+		?? HotkeysConfiguration
+		?? ObjectGuid
+		?? ProjectHandle
+		?? TargetConstraints
 	}
 
 	public interface IVisualElemInitData
 	{
+		string Identifier { get; }
+		bool InitByDefault { get; }
+		Guid OwningObjectGuid { get; }
+		ISignature Signature { get; }
+		ISubElementType SubElementType { get; }
 	}
 
 	public interface IVisualElemInitData2 : IVisualElemInitData
 	{
+		string Identifier { get; }
+		bool InitByDefault { get; }
+		Guid OwningObjectGuid { get; }
+		ISubElementType SubElementType { get; }
+		string TypeName { get; }
 	}
 
 	public interface IVisualElemList5 : IVisualElemList2
@@ -301,10 +388,17 @@ namespace PELTELOR.ElreVia.VisualElem
 
 	public interface IVisualElemTargetConstraint
 	{
+		?? Active
+		?? ElementList
+		?? Flag
+		?? Name
+		?? Tag
 	}
 
 	public interface IVisualElementInputInformation5
 	{
+		?? Description
+		?? LocalizedName
 	}
 
 	public interface IVisualFrameInfo4 : IVisualFrameInfo
@@ -313,6 +407,8 @@ namespace PELTELOR.ElreVia.VisualElem
 
 	public interface IVisualFrameReference
 	{
+		IVisualFrameReferenceParameters Parameters { get; set; }
+		string ReferencedVisualization { get; set; }
 	}
 
 	public interface IVisualFrameReferenceParameters
@@ -383,4 +479,42 @@ namespace PELTELOR.ElreVia.VisualElem
 		RockerSwitch
 	}
 
+}
+namespace PELTELOR.ElreVia.VisualElem
+{
+	/// <summary>
+	/// Where an input action may be offered. The longer names of the older factories are the same
+	/// values.
+	/// </summary>
+	public enum InputActionCondition
+	{
+		None,
+		ObjectOnly,
+		EveryVisualization,
+		SingletonVisualization,
+		InputActionConditionUnknown = None,
+		InputActionConditionIfElementfunction = ObjectOnly,
+		InputActionConditionAlways = EveryVisualization,
+		InputActionConditionDeployment = SingletonVisualization
+	}
+}
+namespace PELTELOR.ElreVia.VisualElem
+{
+	public interface ICommonInputAssistantCategories
+	{
+		PELTELOR.ElreVia.InputAssistant.IInputAssistantCategory[] GetExpressionCategoriesWithContext(int projectHandle, System.Guid callingObject);
+	}
+}
+namespace PELTELOR.ElreVia.VisualElem
+{
+	public interface IVisualElemDelegateNotifySubElements
+	{
+		void NotifySubElementMemberChanged(IVisualElem mainElem, IVisualElem subElem, long lMemberId);
+	}
+}
+namespace PELTELOR.ElreVia.VisualElem.Trace
+{
+	public interface ITraceConfigDialog3 : ITraceConfigDialog2
+	{
+	}
 }

@@ -493,9 +493,9 @@ namespace PELTELOR.ElreVia.VisualElem.Trace.Record {
         /// The callback is handed to the editor for completion lists. The category array scopes
         /// what the input assistant offers.
         /// </summary>
-        void InitializeTriggerVariableSelection(InputAssistant.IInputAssistantCategory[] inputAssistantCategories, IECTextEditor.IntelliSenseItemsCallback callback);
+        void InitializeTriggerVariableSelection(PELTELOR.ElreVia.InputAssistant.IInputAssistantCategory[] inputAssistantCategories, IECTextEditor.IntelliSenseItemsCallback callback);
 
-        void InitializeRecordConditionSelection(InputAssistant.IInputAssistantCategory[] inputAssistantCategories, IECTextEditor.IntelliSenseItemsCallback callback);
+        void InitializeRecordConditionSelection(PELTELOR.ElreVia.InputAssistant.IInputAssistantCategory[] inputAssistantCategories, IECTextEditor.IntelliSenseItemsCallback callback);
 
         void ShowTriggerSignal(Common.ESignal eSignal);
 
@@ -610,7 +610,7 @@ namespace PELTELOR.ElreVia.VisualElem.Trace.Variable {
 
         void ShowError(EditorPosition editorPosition, string stErrorMsg);
 
-        void InitializeVariableSelection(InputAssistant.IInputAssistantCategory[] inputAssistantCategories, IECTextEditor.IntelliSenseItemsCallback callback);
+        void InitializeVariableSelection(PELTELOR.ElreVia.InputAssistant.IInputAssistantCategory[] inputAssistantCategories, IECTextEditor.IntelliSenseItemsCallback callback);
 
         void ShowVariable(string stVariable);
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Components;
@@ -81,8 +82,27 @@ namespace PELTELOR.ElreVia.TraceObject
                 return null;
             IECExprInfo info = new IECExprInfo();
             info.Type = varRef.WatchExpression.Type;
+            info.Var = FindVariable(SystemInstances.LanguageModelMgr.GetCompileContext(gdApp), stExpression.Trim());
             info.PropertyMonitor = string.Empty;
             return info;
+        }
+
+        /// <summary>The declared variable that the expression ("POU.var", "GVL.fb.var") names: each
+        /// component in the signature of the one before.</summary>
+        private static IVariable FindVariable(ICompileContext compileContext, string stExpression)
+        {
+            string[] components = stExpression.Split('.');
+            ISignature signature = compileContext == null ? null : compileContext.GetSignature(components[0]);
+            IVariable variable = null;
+            for (int i = 1; i < components.Length && signature != null; i++)
+            {
+                variable = signature.All.FirstOrDefault(v => string.Equals(v.Name, components[i], StringComparison.OrdinalIgnoreCase));
+                IUserdefType type = variable == null ? null : variable.Type as IUserdefType;
+                signature = i + 1 < components.Length && type != null ? compileContext.GetSignatureById(type.SignatureId) : null;
+                if (i + 1 < components.Length && signature == null)
+                    variable = null;
+            }
+            return variable;
         }
 
         /// <summary>True where the expression is a dereferenced pointer ("p^"); the pointer is given out.</summary>

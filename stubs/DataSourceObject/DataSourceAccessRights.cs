@@ -3,6 +3,8 @@ using System;
 
 namespace PELTELOR.ElreVia.DataSourceObject
 {
+    /// <summary>Stored with the items, hence its TypeGuid.</summary>
+    [PELTELOR.ElreVia.Core.Components.TypeGuid("{B88F8F48-42AD-46E2-8124-D1D667E0EFE3}")]
     public enum DataSourceAccessRights
     {
         None,

@@ -146,8 +146,11 @@ namespace PELTELOR.ElreVia.DataSourceObject
             return items;
         }
 
+        /// <summary>The child at the index, null where there is none (the selection asks for its optional type root so).</summary>
         public IDataSourceItem GetChild(int nIndex)
         {
+            if (_items == null || nIndex < 0 || nIndex >= _items.Count)
+                return null;
             IDataSourceItem item = (IDataSourceItem)_items[nIndex];
             item.Parent = this;
             return item;
@@ -234,7 +237,8 @@ namespace PELTELOR.ElreVia.DataSourceObject
         }
         #endregion
 
-        /// <summary>Copies this item's values, attributes and duplicates of its children into the given item.</summary>
+        /// <summary>Copies this item's values and attributes into the given item (the duplicate has no children: the
+        /// selection duplicates an item and then adds the selected children to it).</summary>
         protected virtual void DuplicateBase(DataSourceItemBase duplicate)
         {
             duplicate._stName = _stName;
@@ -245,13 +249,6 @@ namespace PELTELOR.ElreVia.DataSourceObject
             duplicate._bStructured = _bStructured;
             duplicate._icon = _icon;
             duplicate._attributes = _attributes == null ? null : new Hashtable(_attributes);
-            duplicate._items = null;
-            foreach (IDataSourceItem item in GetItems())
-            {
-                IDataSourceItem dup = item.Duplicate();
-                if (dup != null)
-                    duplicate.AddItem(dup);
-            }
         }
     }
 }

@@ -15,6 +15,7 @@ namespace PELTELOR.ElreVia.DataSourceObject
     {
     }
 
+    [PELTELOR.ElreVia.Core.Components.TypeGuid("{23D56001-84A4-4F01-9269-762F21CBA8E3}")]
     public enum LoginType
     {
         WithoutDeviceLogin,
@@ -26,7 +27,8 @@ namespace PELTELOR.ElreVia.DataSourceObject
         CredentialsNeeded = Credentials
     }
 
-    /// <summary>How the data source finds the address of its controller.</summary>
+    /// <summary>How the data source finds the address of its controller (stored, hence its TypeGuid).</summary>
+    [PELTELOR.ElreVia.Core.Components.TypeGuid("{E0955FBC-B366-4CF5-BBB2-70913B1C98E1}")]
     public enum PlcCommAddressDerivation
     {
         /// <summary>The active path of the device.</summary>
@@ -44,6 +46,7 @@ namespace PELTELOR.ElreVia.DataSourceObject
 
     /// <summary>What a network scan looks for and where.</summary>
     [Flags]
+    [PELTELOR.ElreVia.Core.Components.TypeGuid("{231CA663-BBA2-4AA8-BEF0-64BC8B6D8772}")]
     public enum PlcCommNetworkScanSearchTypeFlags : uint
     {
         None = 0,

@@ -12,6 +12,7 @@ namespace PELTELOR.ElreVia.DataSourceObject
     }
 
     [Flags]
+    [PELTELOR.ElreVia.Core.Components.TypeGuid("{67889147-F2C6-4E49-BD80-3A9E4F7C91C4}")]
     public enum DataSourceObjectFlags
     {
         None = 0

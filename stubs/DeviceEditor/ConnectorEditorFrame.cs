@@ -106,6 +106,11 @@ namespace PELTELOR.ElreVia.DeviceEditor
 
         public event ParameterChangedEventHandler ParameterChanged;
 
+        /// <summary>Like ParameterChanged, not raised: the stand-in frame doesn't watch the device's parameters.</summary>
+        public event ParameterEventHandler ParameterAdded;
+
+        public event ParameterEventHandler ParameterRemoved;
+
         public Control Control
         {
             get { return _frame.Control; }

@@ -58,5 +58,11 @@ namespace PELTELOR.ElreVia.DeviceEditor
         PELTELOR.ElreVia.Core.Objects.IEditor Editor { get; }
 
         event System.EventHandler OnlineStateChanged;
+
+        /// <summary>After a parameter was added to a connector of the editor's device.</summary>
+        event ParameterEventHandler ParameterAdded;
+
+        /// <summary>After a parameter was removed from a connector of the editor's device.</summary>
+        event ParameterEventHandler ParameterRemoved;
     }
 }

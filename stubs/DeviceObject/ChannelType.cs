@@ -16,6 +16,8 @@ namespace PELTELOR.ElreVia.DeviceObject
         // The CANopen bus editor's (part 032) spellings: no I/O channel (Runtime: a parameter that only the runtime uses).
         undefined = None, NoChannel = None, Runtime = None,
         // The J1939 editor's (part 062).
-        Undefined = None
+        Undefined = None,
+        // The AS-i editor's (part 028): the analog inputs (any other kind is an analog output).
+        AnalogInput = Input
     }
 }

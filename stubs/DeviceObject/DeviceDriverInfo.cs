@@ -15,6 +15,15 @@ namespace PELTELOR.ElreVia.DeviceObject
             _driverInfo = driverInfo;
         }
 
+        /// <summary>The device whose application updates the I/Os where none is chosen.</summary>
+        private readonly DeviceObject _device;
+
+        internal DeviceDriverInfo(XmlElement driverInfo, DeviceObject device)
+            : this(driverInfo)
+        {
+            _device = device;
+        }
+
         private bool Flag(XmlElement element, string stAttribute)
         {
             return element != null && element.GetAttribute(stAttribute).ToLowerInvariant() == "true";
@@ -50,10 +59,11 @@ namespace PELTELOR.ElreVia.DeviceObject
             get { return Flag(DeviceObject.Child(_driverInfo, "Scan"), "uploadDescription"); }
         }
 
-        /// <summary>No application is chosen to update the device's I/Os.</summary>
+        /// <summary>The application chosen to update the device's I/Os; where none is chosen, the device's
+        /// first application (below its Plc Logic), as a controller with one application has it.</summary>
         public Guid IoApplication
         {
-            get { return _ioApplication; }
+            get { return _ioApplication != Guid.Empty || _device == null ? _ioApplication : _device.FindFirstApplication(); }
             set { _ioApplication = value; }
         }
 

@@ -21,8 +21,7 @@ namespace PELTELOR.ElreVia.DeviceObject
 
         public IDeviceManagerInfo CreateInfo(IDeviceObject device)
         {
-            IMetaObject mo = device.MetaObject;
-            return new DeviceManagerInfo(mo.ProjectHandle, mo.ObjectGuid);
+            return new DeviceManagerInfo(device);
         }
 
         public IEnumerable<IDeviceManagerInfo> GetChildDevices(IConnector connector)
@@ -61,6 +60,14 @@ namespace PELTELOR.ElreVia.DeviceObject
             public IObject Object
             {
                 get { return _object; }
+            }
+
+            /// <summary>The info of the device object itself (e.g. one taken for change).</summary>
+            internal DeviceManagerInfo(IDeviceObject device)
+            {
+                _object = device;
+                ProjectHandle = device.MetaObject.ProjectHandle;
+                ObjectGuid = device.MetaObject.ObjectGuid;
             }
 
             public int ProjectHandle { get; private set; }

@@ -71,10 +71,17 @@ namespace PELTELOR.ElreVia.DeviceObject
             set { _stRightsManagement = value; }
         }
 
-        /// <summary>The descriptions of the stand-in repository carry no string tables.</summary>
+        private static readonly IStringTable2 s_stringTable = new DeviceStringTable();
+
+        /// <summary>The descriptions of the stand-in repository carry no string tables: a table that resolves no
+        /// string; the references that editors make from it keep their own text.</summary>
         public IStringTable2 StringTable
         {
-            get { return null; }
+            get { return s_stringTable; }
+        }
+
+        private class DeviceStringTable : IStringTable2
+        {
         }
 
         public string UserManagement
@@ -312,7 +319,7 @@ namespace PELTELOR.ElreVia.DeviceObject
 
         public IDriverInfo DriverInfo
         {
-            get { return new DeviceDriverInfo(Child(DeviceNode, "DriverInfo")); }
+            get { return new DeviceDriverInfo(Child(DeviceNode, "DriverInfo"), this); }
         }
 
         /// <summary>The object types of the functional children whose factories are loaded.</summary>

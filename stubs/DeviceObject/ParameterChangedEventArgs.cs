@@ -15,7 +15,16 @@ namespace PELTELOR.ElreVia.DeviceObject
             Path = path;
         }
 
+        /// <summary>The changed data element (the parameter or one of its sub elements), where the sender gives it.</summary>
+        public ParameterChangedEventArgs(IParameter parameter, IDataElement dataElement, int nConnectorId, string[] path)
+            : this(parameter, nConnectorId, path)
+        {
+            DataElement = dataElement;
+        }
+
         public IParameter Parameter { get; private set; }
+
+        public IDataElement DataElement { get; private set; }
 
         public int ConnectorId { get; private set; }
 

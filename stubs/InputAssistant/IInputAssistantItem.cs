@@ -48,6 +48,8 @@ namespace PELTELOR.ElreVia.InputAssistant
 
     public interface IInputAssistantItem2 : IInputAssistantItem
     {
+        /// <summary>Version 2 lets the picker set whether the entry can be chosen.</summary>
+        new bool Selectable { get; set; }
     }
 
     public interface IInputAssistantItem5 : IInputAssistantItem2

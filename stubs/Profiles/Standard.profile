@@ -59,6 +59,7 @@ PELTELOR.ElreVia.DeviceCommunicationEditor
 PELTELOR.ElreVia.DeviceEditorModbusTCPSlave
 PELTELOR.ElreVia.DeviceEditorModbusSerialSlave
 PELTELOR.ElreVia.DeviceEditorNetX
+PELTELOR.ElreVia.DeviceEditorASInterface
 PELTELOR.ElreVia.DeviceEditorCANbus
 PELTELOR.ElreVia.DeviceEditorCANbusDevice
 PELTELOR.ElreVia.DeviceEditorJ1939
@@ -116,6 +117,7 @@ PELTELOR.ElreVia.AlarmConfiguration
 PELTELOR.ElreVia.TextList
 PELTELOR.ElreVia.RecipeManObject
 PELTELOR.ElreVia.AlarmConfigurationObjects
+PELTELOR.ElreVia.AlarmConfigurationEditors
 PELTELOR.ElreVia.DataSourceObject
 PELTELOR.ElreVia.DataSourceEditor
 PELTELOR.ElreVia.CAMObject

@@ -8,6 +8,9 @@ namespace PELTELOR.ElreVia.VisualElem
     public interface IVisualElemMember
     {
         object Value { get; set; }
+
+        /// <summary>The id of the member's type node in the element's description tree.</summary>
+        long Id { get; }
     }
 
     public interface IVisualElem

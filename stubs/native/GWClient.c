@@ -10,7 +10,8 @@
  * (id and length as multi-byte numbers, 7 bits a byte; ids with bit 0x80 hold other tags). The device
  * reports the byte order "big endian": 153 then writes the numbers of the request header low byte
  * first and those in the tags high byte first, and reads every number of a reply low byte first. Its state is kept in memory: the device login, the applications with their
- * state, their data areas (values, written, forced and read by area and offset) and their breakpoints. Each request is answered by a handler of the table `s_handlers`
+ * state, their data areas (values, written, forced and read by area and offset), their breakpoints and
+ * the trace packets recording their variables. Each request is answered by a handler of the table `s_handlers`
  * at the end; a request without one gets the "service not supported" tag. */
 #include <arpa/inet.h>
 #include <ifaddrs.h>
@@ -20,6 +21,7 @@
 #include <stdlib.h>
 #include <string.h>
 #include <sys/socket.h>
+#include <time.h>
 #include <uchar.h>
 #include <unistd.h>
 
@@ -1347,6 +1349,481 @@ static void file_delete(const request *rq, reply *rp)
     put_u16_tag(rp, TAG_ERROR, f ? E_OK : E_NO_OBJECT);
 }
 
+/* ---- The trace manager (service group 15): packets of traced variables, kept in memory on the device.
+ * A packet is created (its name, application, task, rate, buffer size, flags, trigger and condition),
+ * gets its variables and is completed; started, each cycle of its running application (the stand-in
+ * counts each request it answers as one cycle of the running applications) takes, every n-th cycle,
+ * one sample of the variables' values from the application's data areas into the packet's buffer
+ * (the oldest dropped where it is full), stamped by the device's clock in ms (µs with the packet flag 4),
+ * rising by at least one from sample to sample. The stand-in evaluates no trigger or condition:
+ * a started packet records, its trigger waits. The tags are those of 153's ServiceConstants.cs. */
+
+enum
+{
+    TT_AREA_NO = 1, TT_CONTENT_TYPE = 2, TT_DATA_SIZE = 3, TT_ENTRIES_REMAINING = 4, TT_ERROR = 5,
+    TT_LAST_READ_STAMP = 10, TT_LITERAL = 12, TT_OFFSET = 18, TT_PACKET_APP = 19, TT_PACKET_COMMENT = 20,
+    TT_PACKET_CYCLE = 21, TT_PACKET_FLAGS = 22, TT_PACKET_HANDLE = 23, TT_PACKET_NAME = 24, TT_PACKET_SIZE = 25,
+    TT_PACKET_START_STAMP = 26, TT_PACKET_STATE = 27, TT_PACKET_TASK = 29, TT_POST_TRIGGER_SAMPLES = 31,
+    TT_TRIGGER_EDGE = 34, TT_TRIGGER_FLAGS = 35, TT_TRIGGER_POS = 36, TT_TRIGGER_STATE = 37, TT_VAR_ADDRESS = 40,
+    TT_VAR_ADDRESS_FLAGS = 41, TT_VAR_ADDRESS_NAME = 42, TT_VAR_HANDLE = 43, TT_VARIABLE_BUFFER = 44,
+    TT_GRAPH_COLOR = 45, TT_GRAPH_TYPE = 46, TT_MAX_COLOR = 47, TT_MAX_VALUE = 48, TT_MAX_WARNING = 49,
+    TT_MIN_COLOR = 50, TT_MIN_VALUE = 51, TT_MIN_WARNING = 52, TT_Y_AXIS = 100,
+    TT_PACKET_CONDITION = 129, TT_TRACE_VARIABLE = 130, TT_TRIGGER_VAR = 131, TT_VARIABLE_TRIGGER = 132,
+    TT_LIST_PACKET = 133, TT_TRACE_STATUS = 134
+};
+
+/* The address flags that 153 tells apart (stubs/Core/Online AddressFlags); the packet flag of µs stamps. */
+enum { AF_ABSOLUTE = 1, AF_DIRECT = 2, AF_AREA_EXT = 16, PF_TIMESTAMP_US = 4 };
+/* The packet states (not created, created, running, stopped), trigger states (idle, waiting), errors. */
+enum { PS_CREATED = 1, PS_RUNNING = 2, PS_STOPPED = 3, TS_IDLE = 0, TS_ACTIVE = 1 };
+enum { E_NOT_INITIALIZED = 3, E_INVALID_HANDLE = 20, E_ENTRIES_REMAINING = 27 };
+
+#define MAX_PACKETS 8
+#define MAX_TRACE_VARS 16
+#define MAX_TRACE_ENTRIES 100000
+#define TRACE_REPLY_BYTES 32768   /* the samples of one read reply, the rest follows on request */
+
+typedef struct
+{
+    char name[128];
+    uint32_t flags, address, offset, type, size;
+    uint16_t area;
+} trace_info;
+
+typedef struct
+{
+    trace_info info;
+    int32_t handle, graph_type, graph_color, min_color, max_color;
+    uint32_t min_value, max_value;
+    uint8_t min_warning, max_warning, y_axis;
+} trace_var;
+
+typedef struct
+{
+    int32_t handle;            /* 0 where the slot is free */
+    char name[128], comment[128], app[64], task[64];
+    uint32_t every, entries, flags, state, trigger_state, cycles;
+    int has_trigger, has_condition, complete;
+    uint8_t edge, position, literal[16];
+    uint32_t literal_size, post_samples, trigger_flags;
+    trace_info trigger, condition;
+    int nvars;
+    trace_var vars[MAX_TRACE_VARS];
+    uint32_t sample_size, count, first, last_stamp;   /* the ring of samples: stamp, then each value */
+    uint8_t *samples;
+} trace_packet;
+
+static trace_packet s_packets[MAX_PACKETS];
+static int32_t s_next_packet = 1;
+
+static trace_packet *find_packet(int32_t handle)
+{
+    for (int i = 0; i < MAX_PACKETS; i++)
+        if (handle && s_packets[i].handle == handle)
+            return &s_packets[i];
+    return NULL;
+}
+
+static trace_packet *find_packet_name(const char *name)
+{
+    for (int i = 0; i < MAX_PACKETS; i++)
+        if (s_packets[i].handle && !strcmp(s_packets[i].name, name))
+            return &s_packets[i];
+    return NULL;
+}
+
+/* The packet of the request's handle tag. */
+static trace_packet *request_packet(const request *rq)
+{
+    span handle = find_tag(rq->content, TT_PACKET_HANDLE);
+    return handle.p ? find_packet((int32_t)get_u32(&handle)) : NULL;
+}
+
+/* The bytes of a data tag, at most size of them. */
+static uint32_t get_bytes(span s, uint8_t *bytes, uint32_t size)
+{
+    uint32_t n = (uint32_t)(s.end - s.p) < size ? (uint32_t)(s.end - s.p) : size;
+    memcpy(bytes, s.p, n);
+    return n;
+}
+
+/* The address and name of a variable as 153's AddVariableInfo writes them. */
+static void get_trace_info(span s, trace_info *info)
+{
+    uint32_t id;
+    span content;
+    memset(info, 0, sizeof *info);
+    while (next_tag(&s, &id, &content))
+        switch (id)
+        {
+        case TT_VAR_ADDRESS_FLAGS: info->flags = get_u32(&content); break;
+        case TT_AREA_NO: info->area = (uint16_t)get_number(&content, 2, 1); break;
+        case TT_OFFSET: info->offset = get_u32(&content); break;
+        case TT_VAR_ADDRESS: info->address = get_u32(&content); break;
+        case TT_VAR_ADDRESS_NAME: get_string(content, info->name, sizeof info->name); break;
+        case TT_CONTENT_TYPE: info->type = get_u32(&content); break;
+        case TT_DATA_SIZE: info->size = get_u32(&content); break;
+        }
+}
+
+static void put_u8_tag(reply *r, uint32_t id, uint8_t v)
+{
+    uint32_t t = begin_tag(r, id);
+    put(r, &v, 1);
+    end_tag(r, t);
+}
+
+/* The address and name of a variable as 153's ReadVariableInfo and ReadVariable read them. */
+static void put_trace_info(reply *rp, const trace_info *info)
+{
+    put_u32_tag(rp, TT_VAR_ADDRESS_FLAGS, info->flags);
+    if ((info->flags & AF_DIRECT) && (info->flags & AF_AREA_EXT))
+    {
+        put_u16_tag(rp, TT_AREA_NO, info->area);
+        put_u32_tag(rp, TT_OFFSET, info->offset);
+    }
+    else if (info->flags == AF_ABSOLUTE)
+        put_u32_tag(rp, TT_VAR_ADDRESS, info->address);
+    put_string_tag(rp, TT_VAR_ADDRESS_NAME, info->name);
+    put_u32_tag(rp, TT_CONTENT_TYPE, info->type);
+    put_u32_tag(rp, TT_DATA_SIZE, info->size);
+}
+
+/* The bytes of a variable in its packet's application, NULL where it has no area and offset there. */
+static uint8_t *trace_bytes(const trace_packet *packet, const trace_info *info)
+{
+    app_t *app = find_app(packet->app);
+    if (!app || !(info->flags & AF_DIRECT) || !(info->flags & AF_AREA_EXT) || !info->size || info->size > 8)
+        return NULL;
+    return app_bytes(app, info->area, info->offset, info->size);
+}
+
+static uint32_t trace_clock(const trace_packet *packet)
+{
+    struct timespec now;
+    clock_gettime(CLOCK_MONOTONIC, &now);
+    if (packet->flags & PF_TIMESTAMP_US)
+        return (uint32_t)((uint64_t)now.tv_sec * 1000000u + (uint64_t)now.tv_nsec / 1000u);
+    return (uint32_t)((uint64_t)now.tv_sec * 1000u + (uint64_t)now.tv_nsec / 1000000u);
+}
+
+/* One cycle of the running applications: each started packet of one takes its n-th cycle's sample. */
+static void trace_cycle(void)
+{
+    for (int i = 0; i < MAX_PACKETS; i++)
+    {
+        trace_packet *packet = &s_packets[i];
+        app_t *app = packet->handle && packet->state == PS_RUNNING ? find_app(packet->app) : NULL;
+        if (!app || app->state != APP_RUN || !packet->samples || ++packet->cycles % packet->every)
+            continue;
+        if (packet->count == packet->entries)
+        {
+            packet->first = (packet->first + 1) % packet->entries;
+            packet->count--;
+        }
+        uint8_t *sample = packet->samples + (size_t)((packet->first + packet->count++) % packet->entries) * packet->sample_size;
+        uint32_t stamp = trace_clock(packet);
+        if (packet->count > 1 && stamp <= packet->last_stamp)
+            stamp = packet->last_stamp + 1;
+        packet->last_stamp = stamp;
+        memcpy(sample, &stamp, 4);
+        uint8_t *value = sample + 4;
+        for (int v = 0; v < packet->nvars; v++)
+        {
+            const uint8_t *bytes = trace_bytes(packet, &packet->vars[v].info);
+            if (bytes)
+                memcpy(value, bytes, packet->vars[v].info.size);
+            value += packet->vars[v].info.size;
+        }
+    }
+}
+
+/* Trace 15/2: creates a packet (its name must be new, its application on the device): the handle. */
+static void trace_create(const request *rq, reply *rp)
+{
+    trace_packet p;
+    memset(&p, 0, sizeof p);
+    uint32_t id;
+    span s = rq->content, content;
+    while (next_tag(&s, &id, &content))
+        switch (id)
+        {
+        case TT_PACKET_NAME: get_string(content, p.name, sizeof p.name); break;
+        case TT_PACKET_COMMENT: get_string(content, p.comment, sizeof p.comment); break;
+        case TT_PACKET_APP: get_string(content, p.app, sizeof p.app); break;
+        case TT_PACKET_TASK: get_string(content, p.task, sizeof p.task); break;
+        case TT_PACKET_CYCLE: p.every = get_u32(&content); break;
+        case TT_PACKET_SIZE: p.entries = get_u32(&content); break;
+        case TT_PACKET_FLAGS: p.flags = get_u32(&content); break;
+        case TT_PACKET_CONDITION:
+            p.has_condition = 1;
+            get_trace_info(content, &p.condition);
+            break;
+        case TT_VARIABLE_TRIGGER:
+        {
+            uint32_t tid;
+            span tcontent;
+            p.has_trigger = 1;
+            while (next_tag(&content, &tid, &tcontent))
+                switch (tid)
+                {
+                case TT_LITERAL: p.literal_size = get_bytes(tcontent, p.literal, sizeof p.literal); break;
+                case TT_TRIGGER_EDGE: p.edge = (uint8_t)get_number(&tcontent, 1, 1); break;
+                case TT_TRIGGER_POS: p.position = (uint8_t)get_number(&tcontent, 1, 1); break;
+                case TT_POST_TRIGGER_SAMPLES: p.post_samples = get_u32(&tcontent); break;
+                case TT_TRIGGER_FLAGS: p.trigger_flags = get_u32(&tcontent); break;
+                case TT_TRIGGER_VAR: get_trace_info(tcontent, &p.trigger); break;
+                }
+            break;
+        }
+        }
+    trace_packet *slot = NULL;
+    for (int i = 0; i < MAX_PACKETS && !slot; i++)
+        if (!s_packets[i].handle)
+            slot = &s_packets[i];
+    uint16_t error = E_OK;
+    if (!p.name[0] || !p.entries || p.entries > MAX_TRACE_ENTRIES)
+        error = E_PARAMETER;
+    else if (find_packet_name(p.name))
+        error = E_DUPLICATE;
+    else if (!find_app(p.app))
+        error = E_NO_OBJECT;
+    else if (!slot)
+        error = E_FAILED;
+    put_u16_tag(rp, TT_ERROR, error);
+    if (error != E_OK)
+        return;
+    p.handle = s_next_packet++;
+    p.every = p.every ? p.every : 1;
+    *slot = p;
+    put_u32_tag(rp, TT_PACKET_HANDLE, (uint32_t)p.handle);
+}
+
+/* Trace 15/13: adds a variable (its address an area and offset of the packet's application) to a
+ * packet not yet complete: the variable's handle. */
+static void trace_add(const request *rq, reply *rp)
+{
+    trace_packet *packet = request_packet(rq);
+    trace_var var;
+    memset(&var, 0, sizeof var);
+    span s = find_tag(rq->content, TT_TRACE_VARIABLE), content;
+    get_trace_info(s, &var.info);
+    uint32_t id;
+    while (next_tag(&s, &id, &content))
+        switch (id)
+        {
+        case TT_GRAPH_TYPE: var.graph_type = (int32_t)get_u32(&content); break;
+        case TT_GRAPH_COLOR: var.graph_color = (int32_t)get_u32(&content); break;
+        case TT_MIN_WARNING: var.min_warning = (uint8_t)get_number(&content, 1, 1); break;
+        case TT_MAX_WARNING: var.max_warning = (uint8_t)get_number(&content, 1, 1); break;
+        case TT_Y_AXIS: var.y_axis = (uint8_t)get_number(&content, 1, 1); break;
+        case TT_MIN_VALUE: var.min_value = get_u32(&content); break;
+        case TT_MIN_COLOR: var.min_color = (int32_t)get_u32(&content); break;
+        case TT_MAX_VALUE: var.max_value = get_u32(&content); break;
+        case TT_MAX_COLOR: var.max_color = (int32_t)get_u32(&content); break;
+        }
+    uint16_t error = E_OK;
+    if (!packet)
+        error = E_INVALID_HANDLE;
+    else if (packet->complete || packet->nvars == MAX_TRACE_VARS)
+        error = E_FAILED;
+    else if (!trace_bytes(packet, &var.info))
+        error = E_NOT_SUPPORTED;
+    if (error != E_OK)
+    {
+        put_u16_tag(rp, TT_ERROR, error);
+        return;
+    }
+    var.handle = packet->nvars + 1;
+    packet->vars[packet->nvars++] = var;
+    put_u32_tag(rp, TT_VAR_HANDLE, (uint32_t)var.handle);
+}
+
+/* Trace 15/4: completes a packet: its buffer of samples is made, it is ready to start. */
+static void trace_complete(const request *rq, reply *rp)
+{
+    trace_packet *packet = request_packet(rq);
+    uint16_t error = packet ? E_OK : E_INVALID_HANDLE;
+    if (packet && !packet->complete)
+    {
+        packet->sample_size = 4;
+        for (int v = 0; v < packet->nvars; v++)
+            packet->sample_size += packet->vars[v].info.size;
+        packet->samples = malloc((size_t)packet->entries * packet->sample_size);
+        if (!packet->samples)
+            error = E_FAILED;
+        packet->complete = packet->samples != NULL;
+        packet->state = PS_CREATED;
+    }
+    put_u16_tag(rp, TT_ERROR, error);
+}
+
+/* Trace 15/10, 15/11: starts and stops a complete packet; 15/16 resets its trigger: it waits anew, its
+ * samples dropped. */
+static void trace_set_state(const request *rq, reply *rp)
+{
+    trace_packet *packet = request_packet(rq);
+    uint16_t error = !packet ? E_INVALID_HANDLE : !packet->complete ? E_NOT_INITIALIZED : E_OK;
+    if (error == E_OK && rq->cmd == 16)
+        packet->count = packet->first = 0;
+    else if (error == E_OK)
+        packet->state = rq->cmd == 10 ? PS_RUNNING : PS_STOPPED;
+    if (error == E_OK)
+        packet->trigger_state = packet->state == PS_RUNNING ? TS_ACTIVE : TS_IDLE;
+    put_u16_tag(rp, TT_ERROR, error);
+}
+
+/* Trace 15/3: deletes a packet with its samples. */
+static void trace_delete(const request *rq, reply *rp)
+{
+    trace_packet *packet = request_packet(rq);
+    if (packet)
+    {
+        free(packet->samples);
+        memset(packet, 0, sizeof *packet);
+    }
+    put_u16_tag(rp, TT_ERROR, packet ? E_OK : E_INVALID_HANDLE);
+}
+
+/* Trace 15/1: the names of the packets, each in a node of its own. */
+static void trace_list(const request *rq, reply *rp)
+{
+    (void)rq;
+    for (int i = 0; i < MAX_PACKETS; i++)
+        if (s_packets[i].handle)
+        {
+            uint32_t t = begin_tag(rp, TT_LIST_PACKET);
+            put_string_tag(rp, TT_PACKET_NAME, s_packets[i].name);
+            end_tag(rp, t);
+        }
+}
+
+/* Trace 15/5: the handle of the packet of the name; 15/6 closes it again (the handle stays valid). */
+static void trace_open(const request *rq, reply *rp)
+{
+    char name[128];
+    get_string(find_tag(rq->content, TT_PACKET_NAME), name, sizeof name);
+    trace_packet *packet = find_packet_name(name);
+    if (packet)
+        put_u32_tag(rp, TT_PACKET_HANDLE, (uint32_t)packet->handle);
+    put_u16_tag(rp, TT_ERROR, packet ? E_OK : E_NO_OBJECT);
+}
+
+static void trace_close(const request *rq, reply *rp)
+{
+    put_u16_tag(rp, TT_ERROR, request_packet(rq) ? E_OK : E_INVALID_HANDLE);
+}
+
+/* Trace 15/9: the configuration of a packet as it was created, with its variables (153 takes an error
+ * tag as the end of the reply, so there is one only where the packet is unknown). */
+static void trace_get_config(const request *rq, reply *rp)
+{
+    trace_packet *packet = request_packet(rq);
+    if (!packet)
+    {
+        put_u16_tag(rp, TT_ERROR, E_INVALID_HANDLE);
+        return;
+    }
+    put_string_tag(rp, TT_PACKET_NAME, packet->name);
+    put_string_tag(rp, TT_PACKET_APP, packet->app);
+    put_string_tag(rp, TT_PACKET_TASK, packet->task);
+    put_string_tag(rp, TT_PACKET_COMMENT, packet->comment);
+    put_u32_tag(rp, TT_PACKET_CYCLE, packet->every);
+    put_u32_tag(rp, TT_PACKET_SIZE, packet->entries);
+    put_u32_tag(rp, TT_PACKET_FLAGS, packet->flags);
+    if (packet->has_trigger)
+    {
+        uint32_t t = begin_tag(rp, TT_VARIABLE_TRIGGER);
+        if (packet->literal_size)
+        {
+            uint32_t l = begin_tag(rp, TT_LITERAL);
+            put(rp, packet->literal, packet->literal_size);
+            end_tag(rp, l);
+        }
+        put_u8_tag(rp, TT_TRIGGER_EDGE, packet->edge);
+        put_u8_tag(rp, TT_TRIGGER_POS, packet->position);
+        put_u32_tag(rp, TT_POST_TRIGGER_SAMPLES, packet->post_samples);
+        put_u32_tag(rp, TT_TRIGGER_FLAGS, packet->trigger_flags);
+        uint32_t v = begin_tag(rp, TT_TRIGGER_VAR);
+        put_trace_info(rp, &packet->trigger);
+        end_tag(rp, v);
+        end_tag(rp, t);
+    }
+    if (packet->has_condition)
+    {
+        uint32_t c = begin_tag(rp, TT_PACKET_CONDITION);
+        put_trace_info(rp, &packet->condition);
+        end_tag(rp, c);
+    }
+    for (int i = 0; i < packet->nvars; i++)
+    {
+        const trace_var *var = &packet->vars[i];
+        uint32_t t = begin_tag(rp, TT_TRACE_VARIABLE);
+        put_u32_tag(rp, TT_VAR_HANDLE, (uint32_t)var->handle);
+        put_trace_info(rp, &var->info);
+        put_u32_tag(rp, TT_GRAPH_TYPE, (uint32_t)var->graph_type);
+        put_u32_tag(rp, TT_GRAPH_COLOR, (uint32_t)var->graph_color);
+        put_u8_tag(rp, TT_MIN_WARNING, var->min_warning);
+        put_u32_tag(rp, TT_MIN_VALUE, var->min_value);
+        put_u32_tag(rp, TT_MIN_COLOR, (uint32_t)var->min_color);
+        put_u8_tag(rp, TT_MAX_WARNING, var->max_warning);
+        put_u32_tag(rp, TT_MAX_VALUE, var->max_value);
+        put_u32_tag(rp, TT_MAX_COLOR, (uint32_t)var->max_color);
+        put_u8_tag(rp, TT_Y_AXIS, var->y_axis);
+        end_tag(rp, t);
+    }
+}
+
+/* Trace 15/7: the state of a packet and its samples from the start stamp on (after the last stamp read
+ * where the request goes on with one), for each variable its handle and its buffer (each sample's stamp
+ * and value); where they don't fit into one reply, the entries remaining tag asks for the rest. */
+static void trace_read(const request *rq, reply *rp)
+{
+    trace_packet *packet = request_packet(rq);
+    if (!packet || !packet->complete)
+    {
+        put_u16_tag(rp, TT_ERROR, packet ? E_NOT_INITIALIZED : E_INVALID_HANDLE);
+        return;
+    }
+    span start_tag = find_tag(rq->content, TT_PACKET_START_STAMP), last_tag = find_tag(rq->content, TT_LAST_READ_STAMP);
+    uint32_t start = start_tag.p ? get_u32(&start_tag) : 0;
+    if (last_tag.p)
+    {
+        uint32_t last = get_u32(&last_tag);
+        start = last + 1 > start ? last + 1 : start;
+    }
+    uint32_t first = 0, n = 0, room = TRACE_REPLY_BYTES / packet->sample_size;
+    while (first < packet->count)
+    {
+        uint32_t stamp;
+        memcpy(&stamp, packet->samples + (size_t)((packet->first + first) % packet->entries) * packet->sample_size, 4);
+        if (stamp >= start)
+            break;
+        first++;
+    }
+    n = packet->count - first < room ? packet->count - first : room;
+    uint32_t t = begin_tag(rp, TT_TRACE_STATUS);
+    put_u32_tag(rp, TT_PACKET_STATE, packet->state);
+    put_u32_tag(rp, TT_TRIGGER_STATE, packet->trigger_state);
+    end_tag(rp, t);
+    uint32_t offset = 4;
+    for (int v = 0; v < packet->nvars; v++)
+    {
+        put_u32_tag(rp, TT_VAR_HANDLE, (uint32_t)packet->vars[v].handle);
+        uint32_t b = begin_tag(rp, TT_VARIABLE_BUFFER);
+        for (uint32_t i = first; i < first + n; i++)
+        {
+            const uint8_t *sample = packet->samples + (size_t)((packet->first + i) % packet->entries) * packet->sample_size;
+            put(rp, sample, 4);
+            put(rp, sample + offset, packet->vars[v].info.size);
+        }
+        end_tag(rp, b);
+        offset += packet->vars[v].info.size;
+    }
+    if (packet->nvars && first + n < packet->count)
+        put_u16_tag(rp, TT_ENTRIES_REMAINING, E_ENTRIES_REMAINING);
+}
+
 static const struct
 {
     uint16_t group, cmd;
@@ -1382,6 +1859,18 @@ static const struct
     { 8, 9, file_cancel },
     { 8, 12, file_dir_info },
     { 8, 14, file_delete },
+    { 15, 1, trace_list },
+    { 15, 2, trace_create },
+    { 15, 3, trace_delete },
+    { 15, 4, trace_complete },
+    { 15, 5, trace_open },
+    { 15, 6, trace_close },
+    { 15, 7, trace_read },
+    { 15, 9, trace_get_config },
+    { 15, 10, trace_set_state },
+    { 15, 11, trace_set_state },
+    { 15, 13, trace_add },
+    { 15, 16, trace_set_state },
 };
 
 /* ---- Sending a request: answered at once into the caller's reply buffer. */
@@ -1412,6 +1901,7 @@ static int answer(const uint8_t *request_data, uint32_t n, reply *rp)
     put_u32(rp, rq.session);
     put_u32(rp, 0);
     uint32_t start = rp->len;
+    trace_cycle();
     handler fn = NULL;
     for (size_t i = 0; i < sizeof s_handlers / sizeof s_handlers[0]; i++)
         if (s_handlers[i].group == (rq.group & 0x7F) && s_handlers[i].cmd == rq.cmd)

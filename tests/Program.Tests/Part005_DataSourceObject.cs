@@ -82,6 +82,8 @@ namespace Program.Tests
         {
             Guid server;
             Guid source = AddDataSourceOnSecondApplication(out server);
+            MessageRecorder messages = new MessageRecorder();
+            ((IEngine2)SystemInstances.Engine).SetMessageService(messages);
             MainFrame frame = new MainFrame();
             SystemInstances.Engine.Frame = frame;
             IEditorView view = null;
@@ -90,7 +92,6 @@ namespace Program.Tests
                 frame.Show();
                 view = frame.OpenEditorView(SystemInstances.ObjectMgr.GetMetaObjectStub(_p.Project.Handle, source), Guid.Empty, null);
                 EditorFrame.Pump();
-                Assert.Equal("x", view.GetType().FullName);
                 DataSourceItemEditor editor = Field<DataSourceItemEditor>(view, "_itemEditor");
                 TreeTableView providerView = Field<TreeTableView>(editor, "_providerView");
                 Assert.NotNull(Node(providerView, "PLC2", "Application", "Prg2", "bRun"));
@@ -105,14 +106,21 @@ namespace Program.Tests
                     frame.CloseView(view);
                 SystemInstances.Engine.Frame = null;
                 frame.Dispose();
+                ((IEngine2)SystemInstances.Engine).SetMessageService(new MessageRecorder());
             }
+            Assert.Empty(messages.Errors);
 
+            _p.Reopen();
             IDataSourceObject dso = _p.Read<IDataSourceObject>(source);
             IVariableDataSourceItem item = (IVariableDataSourceItem)dso.Selection.FindItemByPath("PLC2.Application.Prg2.nSpeed");
             Assert.Equal(DataSourceAccessRights.ReadWrite, item.AccessRight);
             string stServerModel = ((ILanguageModelProvider)_p.Read<IObject>(server)).GetLanguageModel();
-            Assert.Contains("PLC2", stServerModel);
-            Assert.Contains("nSpeed", dso.GetLanguageModel());
+            Assert.Contains("name=\"PLC2\"", stServerModel);
+            Assert.Contains("Application : __DataServer_DataSource_Application;", stServerModel);
+            string stSourceModel = dso.GetLanguageModel();
+            Assert.Contains("__Prg2[0]._pstName := ADR('nSpeed');", stSourceModel);
+            Assert.Contains("__Prg2[0]._accessRights := 3;", stSourceModel);
+            Assert.DoesNotContain("bRun", stSourceModel);
         }
 
         [Fact]

@@ -8,11 +8,13 @@ using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Commands;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Device;
+using PELTELOR.ElreVia.Core.Messages;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Controls.Controls;
 using PELTELOR.ElreVia.Core.Views;
 using PELTELOR.ElreVia.DeviceEditor;
 using PELTELOR.ElreVia.DeviceObject;
+using PELTELOR.ElreVia.ScriptEngine;
 using Xunit;
 using Xunit.Abstractions;
 
@@ -184,7 +186,6 @@ namespace Program.Tests
             tree.GetViewNode(tree.Model.Sentinel.GetChild(0).GetChild(0)).Selected = true;
             Pump(100);
             Button delete = Find<Button>(pages[2], "_btDelete");
-            _output.WriteLine("delete " + tree.SelectedNodes.Count + " " + string.Join(";", tree.SelectedNodes.Select(n => n.ToString())));
             delete.PerformClick();
             Assert.Equal(new[] { "16#1400[]" }, Pdos(pages[2]));
             _frame.CloseView(view);
@@ -201,6 +202,113 @@ namespace Program.Tests
             pages = ((PELTELOR.ElreVia.DeviceEditorCANbus.CANopenRemoteDeviceConnectorEditor)Open(node).ConnectorEditors.Editors.Single()).AllPages;
             Assert.Equal(new[] { "16#1400[]" }, Pdos(pages[2]));
             Assert.Equal(new[] { "16#1800[Inputs 1-8 16#2000:16#01]" }, Pdos(pages[3]));
+        }
+
+        private static readonly Guid CANbusMessageCategoryGuid = new Guid("{20FBC011-8041-406f-BC58-EDBFA04369AA}");
+
+        private static IMessage[] CANbusMessages()
+        {
+            IMessageCategory category = SystemInstances.MessageStorage.Categories.FirstOrDefault(c => TypeGuidAttribute.FromObject(c).Guid == CANbusMessageCategoryGuid);
+            return category == null ? new IMessage[0] : SystemInstances.MessageStorage.GetMessages(category);
+        }
+
+        /// <summary>The rows (cells joined by " | ") of a tree of a dialog that the action shows; the dialog is closed then.</summary>
+        private static string[] RowsOfDialog<TForm>(Action show, string stTree) where TForm : Form
+        {
+            string[] astRows = null;
+            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 200 };
+            timer.Tick += delegate
+            {
+                TForm form = Application.OpenForms.OfType<TForm>().FirstOrDefault();
+                if (form == null)
+                    return;
+                timer.Stop();
+                TreeTableView tree = (TreeTableView)form.Controls.Find(stTree, true).Single();
+                astRows = Rows(tree.Model, tree.Model.Sentinel).ToArray();
+                form.Close();
+            };
+            timer.Start();
+            show();
+            timer.Dispose();
+            return astRows;
+        }
+
+        private static System.Collections.Generic.IEnumerable<string> Rows(ITreeTableModel model, ITreeTableNode node)
+        {
+            for (int i = 0; i < node.ChildCount; i++)
+            {
+                ITreeTableNode child = node.GetChild(i);
+                yield return string.Join(" | ", Enumerable.Range(0, model.ColumnCount).Select(c => Convert.ToString(child.GetValue(c))));
+                foreach (string stRow in Rows(model, child))
+                    yield return stRow;
+            }
+        }
+
+        /// <summary>Node1 and Node2 under the manager (each is given a free node ID), then Node2 gets Node1's.</summary>
+        private void AddTwoNodesWithOneNodeId()
+        {
+            Guid node2 = AddNodes("Node1", "Node2");
+            Guid node1 = SystemInstances.ObjectMgr.GetAllObjects(_project.Handle, "Node1").Single();
+            string stNodeId = Connector(node1, 18).HostParameterSet.GetParameter(1).Value;
+            Assert.NotEqual(stNodeId, Connector(node2, 18).HostParameterSet.GetParameter(1).Value);
+            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_project.Handle, node2);
+            ((IDeviceObject)mo.Object).Connectors.Cast<IConnector>().Single(c => c.ModuleType == 18).HostParameterSet.GetParameter(1).Value = stNodeId;
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+        }
+
+        [Fact]
+        public void BuildGivesTheApplicationTheCANopenErrorsAndDefines()
+        {
+            AddTwoNodesWithOneNodeId();
+            Guid application = SystemInstances.ObjectMgr.GetAllObjects(_project.Handle, "Application").Single();
+            IScriptExecutor executor = ((IScriptEngine)SystemInstances.Get(typeof(IScriptEngine).FullName)).CreateScriptExecutor();
+            executor.LoadDrivers();
+            string stPath = Path.Combine(_stFolder, "build.py");
+            File.WriteAllText(stPath, "projects.primary.find('Application', True)[0].build()\n");
+            executor.ExecuteFile(stPath);
+
+            // The CANopen service's language model for the application: the POU CAN_Errors with the bus check's errors.
+            string stModel = PELTELOR.ElreVia.DeviceEditorCANbus.CANNotification.Instance.GetLanguageModel();
+            Assert.Contains("<language-model application-id=\"" + application + "\"><pou id=\"5d5310b8-0ec8-4990-90ae-6f893f655342\" name=\"CAN_Errors\">", stModel);
+            Assert.Contains("{error 'The NodeID is used twice. Please check configuration : Node1, Node2' show_compile}", stModel);
+            Assert.Contains("{error 'The COB-Id is used twice. Please check configuration : Node2 (PDO 16#1400)' show_compile}", stModel);
+            // The application's compiler defines leave out the stack's unused features (no SYNC producer, no
+            // synchronous PDOs); the PDOs of the nodes are asynchronous (transmission type 255).
+            string[] astDefines = SystemInstances.ObjectMgr.GetMetaObjectStub(_project.Handle, application).Properties
+                .OfType<IBuildProperty>().Single().CompilerDefines.Split(',');
+            Assert.Contains("CANOPEN_NO_SYNCPRODUCING", astDefines);
+            Assert.Contains("CANOPEN_NO_SYNCPDOS", astDefines);
+            Assert.DoesNotContain("CANOPEN_NO_ASYNCPDOS", astDefines);
+        }
+
+        [Fact]
+        public void BusCheckFromTheManagerPageReportsTheDoubleNodeIdAndShowsTheCobIdConflict()
+        {
+            AddTwoNodesWithOneNodeId();
+
+            // A change on the manager's page checks the bus.
+            DeviceEditorView view = Open(_manager);
+            Find<NumericUpDown>(view.ConnectorEditors.Pages.Single(), "_numCANNodeId").Value = 100;
+            IMessage[] messages = CANbusMessages();
+            IMessage nodeId = messages.Single(m => m.Severity == Severity.Error && m.Text.StartsWith("The NodeID is used twice"));
+            Assert.Equal("The NodeID is used twice. Please check configuration : Node1, Node2", nodeId.Text);
+            // Both nodes have the node's COB-IDs ($NODEID+16#200 of RPDO 16#1400, $NODEID+16#180 of TPDO 16#1800).
+            IMessage[] cobIds = messages.Where(m => m.Text.StartsWith("The COB-Id is used twice")).ToArray();
+            Assert.Equal(new[] { "Node2 (PDO 16#1400)", "Node2 (PDO 16#1800)" }, cobIds.Select(m => m.Text.Substring(m.Text.IndexOf(" : ") + 3)).OrderBy(t => t).ToArray());
+            Assert.All(cobIds, m => Assert.Equal(Severity.Error, m.Severity));
+            IMessage cobId = cobIds[0];
+
+            // The COB-ID message, opened in the manager's editor, shows the conflict dialog.
+            string[] astRows = RowsOfDialog<PELTELOR.ElreVia.DeviceEditorCANbus.COBIDConflictsForm>(
+                () => ((PELTELOR.ElreVia.DeviceEditorCANbus.CANbusConnectorEditorBase)view.ConnectorEditors.Editors.Single()).Select(cobId.Position, 0, 0), "_parametersTreeWrongCobId");
+            // Device | node ID | PDO | COB-ID formula | COB-ID | suggested COB-ID: each suggestion is a free one.
+            Assert.Equal(4, astRows.Length);
+            Assert.Contains(astRows, r => r.StartsWith("Node1 | 1 | 5120 | $NODEID+16#200 | 513 | "));
+            Assert.Contains(astRows, r => r.StartsWith("Node2 | 1 | 6144 | $NODEID+16#180 | 385 | "));
+            string[] astSuggested = astRows.Select(r => r.Split('|').Last().Trim()).ToArray();
+            Assert.Equal(4, astSuggested.Distinct().Count());
+            Assert.DoesNotContain("513", astSuggested);
+            Assert.DoesNotContain("385", astSuggested);
         }
     }
 }

@@ -147,8 +147,6 @@ namespace Program.Tests
             Guid plc = Add(Guid.Empty, "4096", "1000 0001", "PLC");
             Guid compact = Add(plc, "34", "0000 0023", "Compact");
             Guid modular = Add(plc, "34", "0000 0022", "Modular");
-            object ctl = SystemInstances.Get("PELTELOR.ElreVia.DeviceEditorProfibusSlave.IDPDeviceConfigController");
-            try { ctl.GetType().GetMethod("UpdateSlave", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(ctl, new object[] { _project.Handle, compact }); } catch (Exception ex) { Console.WriteLine("DBG " + ex.InnerException); }
 
             IParameter[] io = Host(compact).Cast<IParameter>().Where(p => p.ChannelType != ChannelType.None).ToArray();
             Assert.Equal(new long[] { 1000, 1001, 1002, 1003 }, io.Where(p => p.ChannelType == ChannelType.Input).Select(p => p.Id).ToArray());

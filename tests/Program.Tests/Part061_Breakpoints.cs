@@ -52,12 +52,14 @@ namespace Program.Tests
             Guid config = SystemInstances.ObjectMgr.AddObject(_f.P.Project.Handle, _f.P.Application, Guid.NewGuid(), taskConfig.Create(), "Task Configuration", -1);
             taskConfig.ObjectCreated(_f.P.Project.Handle, config);
 
+            // A condition is checked against the application's compile context, and the device must be of
+            // version 3.5.4.0 or newer: the test PLC (1.0.0.0) takes none.
+            Assert.True(SystemInstances.LanguageModelMgr.GenerateCode(_f.P.Application, false, false));
             BreakpointDialog dialog = new BreakpointDialog();
             dialog.Initialize(new ObjectId(_f.P.Project.Handle, _f.P.Application), null, true);
             dialog.Show();
             Assert.Equal(pou, ((ObjectId)Field<ComboBox>(dialog, "_pouComboBox").SelectedItem).ObjectGuid);
             Assert.Equal(1, Field<ComboBox>(dialog, "_positionComboBox").Items.Count);
-            // A condition is checked against the application's compile context, which the compiler stand-in has not.
             Assert.False(Field<CheckBox>(dialog, "_checkCondition").Enabled);
             Field<CheckBox>(dialog, "_tasksCheckBox").Checked = true;
             Field<CheckedListBox>(dialog, "_tasksCheckedListBox").SetItemChecked(0, true);

@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using PELTELOR.ElreVia.Controls.Controls;
@@ -93,8 +94,8 @@ namespace Program.Tests
             view = Assert.IsType<DeviceEditorView>(_frame.OpenEditorView(SystemInstances.ObjectMgr.GetMetaObjectStub(_project.Handle, device), Guid.Empty, null));
             Pump(300);
             IEditorPage page = view.ConnectorEditors.Pages.Single(p => p.PageName == stPageName);
-            // The page's tab in front, as when the user picks it (not for the database page: under Mono the
-            // combo box's binding of SelectedValue fails when its window is made).
+            // The page's tab in front, as when the user picks it (the database page stays behind: Mono's binding of
+            // its combo box fails when the box's window is made, see below).
             Control tab = page.Control;
             while (tab != null && !(tab is TabPage))
                 tab = tab.Parent;
@@ -156,7 +157,7 @@ namespace Program.Tests
         private static string[] Listed(IEditorPage page)
         {
             TreeTableView list = Find<TreeTableView>(page.Control, "_PGList");
-            foreach (TreeTableViewNode node in list.Nodes)
+            foreach (TreeTableViewNode node in list.Nodes.Cast<TreeTableViewNode>().ToList())
                 node.Expand();
             return list.Nodes.Cast<TreeTableViewNode>().Select(n => n.CellValues[1] + ":" + string.Join(",", n.Nodes.Cast<TreeTableViewNode>().Select(s => s.CellValues[1]))).ToArray();
         }
@@ -168,17 +169,17 @@ namespace Program.Tests
             Guid manager = Add(Add(plc, "15", "0000 000F", "CANbus"), "24", "0000 0018", "J1939_Manager");
             Guid ecu = Add(manager, "25", "0000 0019", "ECU");
 
-            // The manager's database page offers the databases of the folder; the test's is taken.
+            // The manager's database page offers the databases of the folder; the test's is taken. (Its combo box is
+            // bound through a BindingSource chained to another, which Mono's data binding doesn't fill: the choice is
+            // made on the page's model, which the combo box is bound to.)
             DeviceEditorView view;
             IEditorPage databasePage = OpenPage(manager, "J1939 Database", false, out view);
-            ComboBox databases = Find<ComboBox>(databasePage.Control, "_cbDatabase");
-            databases.SelectedIndex = databases.Items.Cast<object>().ToList().FindIndex(i => databases.GetItemText(i) == Path.GetFileNameWithoutExtension(_stDatabase));
-            // The choice is taken when the box is validated (as when the focus leaves it).
-            databases.DataBindings["SelectedValue"].WriteValue();
-            Pump(100);
+            object model = databasePage.Control.GetType().GetField("_configModel", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(databasePage.Control);
+            var offered = (System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<string, string>>)model.GetType().GetProperty("DatabaseList").GetValue(model, null);
+            model.GetType().GetProperty("DatabaseName").SetValue(model, offered.Single(d => d.Value == Path.GetFileNameWithoutExtension(_stDatabase)).Key, null);
             SaveAndReopen(view);
 
-            Console.WriteLine("DBG param=[" + ((IDeviceObject)SystemInstances.ObjectMgr.GetObjectToRead(_project.Handle, manager).Object).Connectors.Cast<IConnector>().Single(c => c.ConnectorId == 1).HostParameterSet.GetParameter(0).Value + "] db=" + _stDatabase);
+            Assert.Equal(Path.GetFileName(_stDatabase), ((IDeviceObject)SystemInstances.ObjectMgr.GetObjectToRead(_project.Handle, manager).Object).Connectors.Cast<IConnector>().Single(c => c.ConnectorId == 1).HostParameterSet.GetParameter(0).Value);
             IEditorPage txPage = OpenPage(ecu, "Tx Signals", true, out view);
             // Another ECU sends broadcast PGs only: the request (peer to peer) isn't offered.
             Assert.Equal(new[] { "65265" }, AddPG(txPage, "65265"));

@@ -4,7 +4,10 @@ using System.Linq;
 using System.Xml;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Commands;
+using PELTELOR.ElreVia.Core.Online;
 using PELTELOR.ElreVia.DeviceObject;
+using PELTELOR.ElreVia.OnlineManager;
+using PELTELOR.ElreVia.ScriptEngine;
 using Xunit;
 
 namespace Program.Tests
@@ -23,12 +26,12 @@ namespace Program.Tests
             _p.Dispose();
         }
 
-        /// <summary>A second PLC (a variant of the test PLC that has alarms) and gives its Application.</summary>
-        public static Guid AddAlarmPlc(TaskProject p, string stName)
+        /// <summary>A second PLC (a variant of the test PLC that has alarms, of the id given) and gives its Application.</summary>
+        public static Guid AddAlarmPlc(TaskProject p, string stName, string stId = "1000 0084")
         {
             XmlDocument doc = new XmlDocument();
             doc.Load(Path.Combine(Platform.BinFolder, "Data", "Devices", "TestPlc.devdesc.xml"));
-            doc.SelectSingleNode("//DeviceIdentification/Id").InnerText = "1000 0084";
+            doc.SelectSingleNode("//DeviceIdentification/Id").InnerText = stId;
             XmlDocumentFragment fragment = doc.CreateDocumentFragment();
             fragment.InnerXml = "<section name='alarmmanager'><setting name='alarms' type='boolean'>true</setting></section>";
             doc.SelectSingleNode("//TargetSettings").AppendChild(fragment);
@@ -36,7 +39,7 @@ namespace Program.Tests
             doc.Save(stFile);
             ((IDeviceRepository)SystemInstances.Get(typeof(IDeviceRepository).FullName)).ImportDevice(stFile, null);
             ((ICommandManager2)SystemInstances.Engine.CommandManager).ExecuteCommand(AddDevice,
-                p.Project.Handle.ToString(), Guid.Empty.ToString(), "-1", "4096", "1000 0084", "1.0.0.0", stName);
+                p.Project.Handle.ToString(), Guid.Empty.ToString(), "-1", "4096", stId, "1.0.0.0", stName);
             return p.Child(p.Child(SystemInstances.ObjectMgr.GetAllObjects(p.Project.Handle, stName).Single(), "Plc Logic"), "Application");
         }
 
@@ -54,6 +57,45 @@ namespace Program.Tests
             _p.Reopen();
             app2 = _p.Child(_p.Child(SystemInstances.ObjectMgr.GetAllObjects(_p.Project.Handle, "PLC2").Single(), "Plc Logic"), "Application");
             Assert.Equal(new[] { "AlarmStorage", "Error", "Info", "Warning" }, _p.Children(_p.Child(app2, "Alarm Configuration")));
+        }
+
+        [Fact]
+        public void DownloadPutsTheStoragesDatabaseFileOnTheDevice()
+        {
+            // The stand-in device is the test PLC: its description gets the alarms until the test ends.
+            Guid app2 = AddAlarmPlc(_p, "PLC2", "1000 0001");
+            _p.Add(AlarmConfigurationFactory, app2, "Alarm Configuration");
+            Guid plc2 = SystemInstances.ObjectMgr.GetAllObjects(_p.Project.Handle, "PLC2").Single();
+            OnlineManager onlineMgr = (OnlineManager)SystemInstances.OnlineMgr;
+            IGatewayParams parameters = onlineMgr.CreateGatewayParams();
+            parameters[0] = "localhost";
+            IGateway gateway = onlineMgr.AddGateway("Part084 Local", onlineMgr.GetGatewayDrivers()[0].DriverGuid, parameters);
+            string stPath = Path.Combine(Path.GetTempPath(), "part084_" + Guid.NewGuid().ToString("N") + ".py");
+            File.WriteAllText(stPath, "proj = projects.primary\n" +
+                "plc = proj.find('PLC2', True)[0]\n" +
+                "plc.set_gateway_and_address('" + gateway.GatewayGuid + "', '0001')\n" +
+                "app = online.create_online_application(plc.find('Application', True)[0])\n" +
+                "app.login(OnlineChangeOption.Never, True)\n");
+            IScriptExecutor executor = ((IScriptEngine)SystemInstances.Get(typeof(IScriptEngine).FullName)).CreateScriptExecutor();
+            executor.LoadDrivers();
+            try
+            {
+                executor.ExecuteFile(stPath);
+                Assert.True(SystemInstances.OnlineMgr.GetApplication(app2).IsLoggedIn);
+
+                IDirectoryFunctionService files = ((IOnlineDevice3)SystemInstances.OnlineMgr.GetOnlineDevice(plc2)).CreateDirFunctionService();
+                IAsyncResult result = files.BeginGetDirectoryInfos(null, null, string.Empty, true);
+                Assert.Contains("Application.alarmstorage.sqlite", files.EndGetDirectoryInfo(result).Select(info => info.Name));
+            }
+            finally
+            {
+                File.Delete(stPath);
+                if (SystemInstances.OnlineMgr.GetApplication(app2).IsLoggedIn)
+                    SystemInstances.OnlineMgr.GetApplication(app2).Logout();
+                onlineMgr.RemoveGateway(gateway.GatewayGuid);
+                ((IDeviceRepository)SystemInstances.Get(typeof(IDeviceRepository).FullName)).ImportDevice(
+                    Path.Combine(Platform.BinFolder, "Data", "Devices", "TestPlc.devdesc.xml"), null);
+            }
         }
     }
 }

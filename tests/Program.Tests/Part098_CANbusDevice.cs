@@ -2,10 +2,17 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Diagnostics;
 using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
 using System.Xml;
 using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Commands;
 using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.Views;
+using PELTELOR.ElreVia.DeviceEditor;
 using PELTELOR.ElreVia.DeviceEditorCANbusDevice;
 using PELTELOR.ElreVia.DeviceEditorCANbusDevice.ObjectDictionary;
 using PELTELOR.ElreVia.DeviceObject;
@@ -16,7 +23,8 @@ namespace Program.Tests
     /// <summary>
     /// Part 098, the editor of the controller as a CANopen device: its object dictionary, read from an
     /// EDS as the general page's Import EDS File does, exported again as Export EDS File does (written and
-    /// installed through the EDS converter of part 040), and the "$NODEID + offset" defaults of its objects.
+    /// installed through the EDS converter of part 040), the "$NODEID + offset" defaults of its objects, and
+    /// its editor (factory {96B1AC91-...}, module type 17) opened for a local CANopen device below a CAN bus.
     /// </summary>
     public class Part098_CANbusDevice : IDisposable
     {
@@ -32,6 +40,8 @@ namespace Program.Tests
 
         public void Dispose()
         {
+            foreach (IProject project in SystemInstances.Engine.Projects.Projects)
+                project.Close();
             Directory.Delete(_stFolder, true);
         }
 
@@ -115,6 +125,60 @@ namespace Program.Tests
 
             Assert.Equal(384u, ODValueConverter.GetUIntValue(cobId, 0, out bIsFormula));
             Assert.True(bIsFormula);
+        }
+
+        private static readonly Guid GUID_ADDDEVICE = new Guid("{B3FFC7BE-394A-4e9c-8E85-2FE445849EF6}");
+
+        private static void Pump(int nMilliseconds)
+        {
+            Stopwatch watch = Stopwatch.StartNew();
+            while (watch.ElapsedMilliseconds < nMilliseconds)
+            {
+                Application.DoEvents();
+                Thread.Sleep(20);
+            }
+        }
+
+        /// <summary>The pages of the device's default editor in a shown main window.</summary>
+        private static IEditorPage[] Open(IProject project, Guid device, MainFrame frame, out DeviceEditorView view)
+        {
+            view = Assert.IsType<DeviceEditorView>(frame.OpenEditorView(SystemInstances.ObjectMgr.GetMetaObjectStub(project.Handle, device), Guid.Empty, null));
+            Pump(300);
+            return view.ConnectorEditors.Pages;
+        }
+
+        [Fact]
+        public void LocalDeviceEditorShowsItsPagesAndKeepsTheNodeIdAfterSave()
+        {
+            IDeviceRepository repository = Repository;
+            foreach (string stFile in new[] { "TestPlc", "TestCANbus", "TestCANLocalDevice" })
+                repository.ImportDevice(Path.Combine(Platform.BinFolder, "Data", "Devices", stFile + ".devdesc.xml"), null);
+            IProject project = SystemInstances.Engine.Projects.CreateProject(_stFolder, "CANDevice", ProjectAttributes.Primary);
+            Guid parent = Guid.Empty;
+            foreach (string[] device in new[] { new[] { "4096", "1000 0001", "PLC" }, new[] { "15", "0000 000F", "CANbus" }, new[] { "17", "0000 0011", "Device" } })
+            {
+                ((ICommandManager2)SystemInstances.Engine.CommandManager).ExecuteCommand(GUID_ADDDEVICE, project.Handle.ToString(), parent.ToString(), "-1", device[0], device[1], "1.0.0.0", device[2]);
+                parent = SystemInstances.ObjectMgr.GetAllObjects(project.Handle, device[2]).Single();
+            }
+            using (MainFrame frame = new MainFrame())
+            {
+                SystemInstances.Engine.Frame = frame;
+                frame.Show();
+                DeviceEditorView view;
+                IEditorPage[] pages = Open(project, parent, frame, out view);
+                Assert.Equal(new[] { "General", "Object Dictionary", "Receive PDOs", "Send PDOs" }, pages.Select(p => p.PageName));
+                NumericUpDown nodeId = (NumericUpDown)pages[0].Control.Controls.Find("_numNodeId", true).Single();
+                Assert.Equal(16, nodeId.Value);
+                nodeId.Value = 5;
+                frame.CloseView(view);
+                string stPath = project.Path;
+                project.Save();
+                project.Close();
+                project = SystemInstances.Engine.Projects.OpenProject(stPath, ProjectAttributes.Primary);
+                IConnector connector = ((IDeviceObject)SystemInstances.ObjectMgr.GetObjectToRead(project.Handle, parent).Object).Connectors.Cast<IConnector>().Single();
+                Assert.Equal("5", connector.HostParameterSet.GetParameter(1).Value);
+                SystemInstances.Engine.Frame = null;
+            }
         }
     }
 }

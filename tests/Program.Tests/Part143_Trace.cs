@@ -20,6 +20,8 @@ namespace Program.Tests
         static readonly Guid TraceObjectFactory = new Guid("{8AAB342B-2B2B-47c1-8735-10E4CF3C6D8E}");
         static readonly Guid AddTraceVariable = new Guid("{863FF542-AE52-4596-AFF3-3783F9D69685}");
         static readonly Guid ExportSymbolicTraceCfg = new Guid("{D704ADF2-6117-406E-8841-7C553CB078D9}");
+        static readonly Guid LoadTrace = new Guid("{7169B8A8-AFF7-42f4-A23D-B86DE0BCA6D8}");
+        static readonly Guid SaveTrace = new Guid("{28015CFA-91CB-47ad-9E91-22FAD58BD53B}");
 
         readonly EditorFrame _f = new EditorFrame();
 
@@ -101,11 +103,17 @@ namespace Program.Tests
         [Fact]
         public void ExportSymbolicConfigWritesTheTraceSettings()
         {
+            _f.P.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\nx : INT;\nEND_VAR\n");
             Guid trace = AddTrace();
             IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_f.P.Project.Handle, trace);
-            ((ITraceObject6)mo.Object).Record.uiEveryNCycles = 3;
-            ((ITraceObject6)mo.Object).Record.stComment = "ramp";
+            ITraceObject6 to = (ITraceObject6)mo.Object;
+            to.Record.uiEveryNCycles = 3;
+            to.Record.stComment = "ramp";
+            ITraceVariable tv = to.CreateTraceVariable();
+            tv.stVariableName = "PLC_PRG.x";
+            to.Record.VariableList.Add(tv);
             SystemInstances.ObjectMgr.SetObject(mo, true, null);
+            Assert.True(SystemInstances.LanguageModelMgr.GenerateCode(_f.P.Application, false, false));
 
             MessageRecorder messages = new MessageRecorder();
             string stText = Export(trace, messages);
@@ -114,6 +122,7 @@ namespace Program.Tests
             Assert.Contains("ApplicationName; Application\r\n", stText);
             Assert.Contains("Comment; ramp", stText);
             Assert.Contains("EveryNCycles; 3", stText);
+            Assert.Contains("PLC_PRG.x", stText);
         }
 
         [Fact]
@@ -130,6 +139,55 @@ namespace Program.Tests
             MessageRecorder messages = new MessageRecorder();
             Assert.Null(Export(trace, messages));
             Assert.Single(messages.Errors);
+        }
+
+        [Fact]
+        public void LoadOfACsvShowsItsSignalsAndSaveAsTxtListsTheirSamples()
+        {
+            Guid trace = AddTrace();
+            IEditorView view = _f.Open(trace);
+            MessageRecorder messages = new MessageRecorder();
+            ((IEngine2)SystemInstances.Engine).SetMessageService(messages);
+            ICommandManager2 commands = (ICommandManager2)SystemInstances.Engine.CommandManager;
+            commands.ExecuteCommand(LoadTrace, Path.Combine(Platform.BinFolder, "Data", "Trace", "Ramp.csv"));
+            Assert.Empty(messages.Errors);
+            Assert.Equal(new[] { "PLC_PRG.x" }, Signals(view));
+
+            string stFile = Path.Combine(Path.GetTempPath(), "trace_" + Guid.NewGuid().ToString("N") + ".txt");
+            commands.ExecuteCommand(SaveTrace, stFile);
+            string[] lines = File.ReadAllLines(stFile);
+            File.Delete(stFile);
+            Assert.Equal("Timestamp ms PLC_PRG.x ", lines[2]);
+            Assert.Equal(new[] { "0 1", "10 4", "20 9", "30 16" }, lines.Skip(3));
+        }
+
+        [Fact]
+        public void LoadOfAFileThatIsNoTraceCsvReportsItAndKeepsTheTrace()
+        {
+            Guid trace = AddTrace();
+            IEditorView view = _f.Open(trace);
+            string stFile = Path.Combine(Path.GetTempPath(), "trace_" + Guid.NewGuid().ToString("N") + ".csv");
+            File.WriteAllText(stFile, "a;b\r\n");
+            MessageRecorder messages = new MessageRecorder();
+            ((IEngine2)SystemInstances.Engine).SetMessageService(messages);
+            try
+            {
+                ((ICommandManager2)SystemInstances.Engine.CommandManager).ExecuteCommand(LoadTrace, stFile);
+            }
+            finally
+            {
+                File.Delete(stFile);
+            }
+            Assert.Contains(stFile, Assert.Single(messages.Errors));
+            Assert.Empty(Signals(view));
+        }
+
+        /// <summary>The variables of the signals that the trace editor shows.</summary>
+        static string[] Signals(IEditorView view)
+        {
+            object record = view.GetType().GetProperty("Record").GetValue(view);
+            return ((System.Collections.IEnumerable)record.GetType().GetProperty("Signals").GetValue(record)).Cast<object>()
+                .Select(s => (string)s.GetType().GetProperty("VariableName").GetValue(s)).ToArray();
         }
 
         static object Field(object o, string stName)

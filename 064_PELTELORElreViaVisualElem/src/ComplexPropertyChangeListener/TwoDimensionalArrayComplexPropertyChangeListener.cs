@@ -179,7 +179,7 @@ namespace PELTELOR.ElreVia.VisualElem.ComplexPropertyChangeListener
 		/// </summary>
 		/// <param name="typeNode"></param>
 		/// <returns></returns>
-		private EValidArrayType GetArrayTypeRestriction(PELTELOR.ElreVia.Core.Components.ITypeNode typeNode)
+		private EValidArrayType GetArrayTypeRestriction(ITypeNode typeNode)
 		{
 			// With no attribute on the parent or grandparent, every array kind is allowed. If both
 			// carry the attribute, the parent's value wins.

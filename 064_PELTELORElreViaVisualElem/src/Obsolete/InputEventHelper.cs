@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using ObjectManager = PELTELOR.ElreVia.Core.ObjectManager;
 using SystemInstances = PELTELOR.ElreVia.Core.SystemInstances;
 using VisualElemStrings = PELTELOR.ElreVia.VisualElem.Strings;
 

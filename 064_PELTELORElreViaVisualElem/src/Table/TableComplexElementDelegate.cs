@@ -3,8 +3,6 @@ using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.OnlineExpressionInterpreter;
 using PELTELOR.ElreVia.VisualElemRepository.Profiles;
 using PELTELOR.ElreVia.VisuGenerated;
-using PELTELOR.ElreVia.VisualElem.Table.ObjectManager;
-using PELTELOR.ElreVia.VisualElem.Table.ObjectManager.Constants;
 using PELTELOR.ElreVia.VisualElem.Table.Obsolete;
 using PELTELOR.ElreVia.LanguageModelUtilities;
 

@@ -11,7 +11,6 @@ using PELTELOR.ElreVia.PropertyView;
 using PELTELOR.ElreVia.VisualElem.Table.Merge;
 using PELTELOR.ElreVia.VisualElem.Table.VisualEditActions;
 using PELTELOR.ElreVia.VisualElem.Table.ComplexPropertyChangeListener;
-using PELTELOR.ElreVia.VisualElem.Table.I18n;
 using PELTELOR.ElreVia.Core;
 
 namespace PELTELOR.ElreVia.VisualElem.Table

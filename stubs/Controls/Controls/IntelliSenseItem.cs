@@ -30,5 +30,12 @@ namespace PELTELOR.ElreVia.Controls.Controls
         public string InsertText { get; private set; }
 
         public string Description { get; private set; }
+
+        /// <summary>Orders the entries of the list by their name.</summary>
+        public virtual int CompareTo(object obj)
+        {
+            IntelliSenseItem other = obj as IntelliSenseItem;
+            return string.Compare(MainText, other != null ? other.MainText : null, System.StringComparison.CurrentCulture);
+        }
     }
 }

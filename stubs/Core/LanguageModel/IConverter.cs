@@ -27,7 +27,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         /// <summary>As the controller writes it (the data sources, part 005).</summary>
         Plc = Decimal,
         /// <summary>The CANopen bus editor's (part 032) names: as the compiler writes it, for display, as the root language; hexadecimal also for reals.</summary>
-        Internal = Decimal, Displayable = Decimal, RootLanguage = Decimal, HEX_FLOAT = Hexadecimal
+        Internal = Decimal, Displayable = Decimal, RootLanguage = Decimal, HEX_FLOAT = Hexadecimal,
+        /// <summary>The AS-i editor's (part 028) name of Decimal.</summary>
+        DecValue = Decimal
     }
 
     public interface IConverterFromIEC

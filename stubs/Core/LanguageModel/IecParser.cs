@@ -201,10 +201,25 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             return new SequenceStatement(statements.ToArray());
         }
 
-        /// <summary>An expression; the stand-in's expressions are operands (a variable or a literal).</summary>
+        /// <summary>The comparisons that join two operands into an expression.</summary>
+        private static readonly Operator[] COMPARISONS = { Operator.EQ, Operator.NE, Operator.LE, Operator.GE, Operator.LT, Operator.GT };
+
+        /// <summary>An expression; the stand-in's expressions are operands (a variable or a literal), or a
+        /// comparison of two of them (a BOOL).</summary>
         public IExpression ParseExpression()
         {
-            return ParseOperand();
+            IExpression operand = ParseOperand();
+            if (operand == null)
+                return null;
+            foreach (Operator op in COMPARISONS)
+            {
+                if (Accept(op))
+                {
+                    IExpression right = ParseOperand();
+                    return right == null ? null : new OperatorExpression(op, TypeClass.Bool, operand, right);
+                }
+            }
+            return operand;
         }
 
         /// <summary>A variable (a.b[i, j]^.c) or a literal; null where the text doesn't start with one.</summary>

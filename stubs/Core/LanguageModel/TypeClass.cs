@@ -126,6 +126,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         Unknown = None, Integer = DInt, UnsignedInteger = UDInt, DINT_TYPE = DInt, INT_TYPE = Int, REAL_TYPE = Real, STRING_TYPE = String,
         T_HEX = DWord, T_ANYINT = AnyInt,
         // The alarm objects' (part 084) spelling of a structure.
-        XSTRUCT = Struct
+        XSTRUCT = Struct,
+        // The AS-i editor's (part 028) spellings.
+        TYPECLASS_ANY = Any, TYPECLASS_STRING = String, TYPECLASS_BOOL = Bool
     }
 }

@@ -1,6 +1,6 @@
 // Part of the stand-in for the platform: the device description builder component (TypeGuid
 // {7BAC9D1C-3D8C-4ce4-B614-108CF39EEEF3}); it keeps the description as XML in the repository's format
-// (Types, Strings, Files, Device, Modules, ImportPluginVersion) and writes it to a stream.
+// (Types, Strings, Files, Device, Modules, ImportPluginVersion) and writes it to a stream; IBuilder4: IBuilder4.cs.
 using System;
 using System.IO;
 using System.Xml;
@@ -9,7 +9,7 @@ using PELTELOR.ElreVia.Core.Components;
 namespace PELTELOR.ElreVia.DeviceObject.DeviceDescriptionBuilder
 {
     [TypeGuid("{7BAC9D1C-3D8C-4ce4-B614-108CF39EEEF3}")]
-    public class Builder : IBuilder5
+    public class Builder : IBuilder5, IBuilder4
     {
         private readonly XmlDocument _doc = new XmlDocument();
         private readonly XmlElement _types;
@@ -143,6 +143,34 @@ namespace PELTELOR.ElreVia.DeviceObject.DeviceDescriptionBuilder
             type.SetAttribute("name", stName);
             type.SetAttribute("basetype", stBaseType);
             return new BuilderNode(this, type);
+        }
+
+        public IBuilderEnumType AddEnumType(string stName, string stBaseType)
+        {
+            XmlElement type = Add(_types, "EnumType");
+            type.SetAttribute("name", stName);
+            type.SetAttribute("basetype", stBaseType);
+            return new BuilderNode(this, type);
+        }
+
+        public void AddArrayType(string stName, string stBaseType, int nLower, int nUpper)
+        {
+            XmlElement type = Add(_types, "ArrayType");
+            type.SetAttribute("name", stName);
+            XmlElement dimension = Add(type, "FirstDimension");
+            Add(dimension, "LowerBorder", nLower.ToString());
+            Add(dimension, "UpperBorder", nUpper.ToString());
+            type.SetAttribute("basetype", stBaseType);
+        }
+
+        public IBuilderDevice CreateDevice(IBuilderDeviceIdentification identification, IBuilderDeviceInfo info)
+        {
+            return CreateDevice2(false, identification, info);
+        }
+
+        public IBuilderModuleDevice AddModuleDevice(string stModuleId, IBuilderDeviceInfo info)
+        {
+            return (IBuilderModuleDevice)AddModuleDevice2(stModuleId, info);
         }
 
         public IBuilderValueType CreateValueType(string stType)

@@ -9,7 +9,8 @@ namespace PELTELOR.ElreVia.DeviceObject.DeviceDescriptionBuilder
     internal class BuilderNode : IBuilderDeviceIdentification, IBuilderDeviceInfo, IBuilderValueType, IBuilderComponent,
         IBuilderSetUnit, IBuilderStructType, IBuilderBitfieldType, IBuilderSlotAdapter, IBuilderVarAdapter,
         IBuilderParameter2, IBuilderConnector4, IBuilderExtendedDriverInfo3, IBuilderLib, IBuilderFB,
-        IBuilderDevice2, IBuilderModuleDevice2
+        IBuilderDevice2, IBuilderModuleDevice2, IBuilderEnumType, IBuilderEnum, IBuilderModule, IBuilderModuleList,
+        IBuilderFixedAdapter, IBuilderModuleDevice, IBuilderSetExtendedDriverInfo, IBuilderConnector3, IBuilderParameter4
     {
         private readonly Builder _builder;
 
@@ -43,6 +44,11 @@ namespace PELTELOR.ElreVia.DeviceObject.DeviceDescriptionBuilder
             XmlElement file = Builder.Add(Element, "AdditionalFiles");
             file.SetAttribute("key", stKey);
             file.InnerText = ((BuilderStringRef)fileRef).Name;
+        }
+
+        public void AddCategory(int nCategory)
+        {
+            Builder.Add(Element, "Category", nCategory.ToString());
         }
 
         // Values
@@ -82,6 +88,17 @@ namespace PELTELOR.ElreVia.DeviceObject.DeviceDescriptionBuilder
             _builder.NameElement(Element, "Unit", unit);
         }
 
+        // Enumerations
+        public IBuilderEnum AddEnum(string stIdentifier, IBuilderValueType value, IBuilderStringRef name)
+        {
+            XmlElement enumValue = Builder.Add(Element, "Enum");
+            enumValue.SetAttribute("identifier", stIdentifier);
+            if (value != null)
+                enumValue.AppendChild(((BuilderNode)value).Element.CloneNode(true));
+            _builder.NameElement(enumValue, "VisibleName", name);
+            return new BuilderNode(_builder, enumValue);
+        }
+
         // Adapters
         public void SetMax(int nMax)
         {
@@ -116,6 +133,12 @@ namespace PELTELOR.ElreVia.DeviceObject.DeviceDescriptionBuilder
         {
             _builder.NameElement(Element, "Description", description);
         }
+
+        public void SetLogicalParameter(bool bLogical) { Attributes.SetAttribute("logicalparameter", XmlConvert.ToString(bLogical)); }
+
+        public void SetMapSize(uint nBits) { Attributes.SetAttribute("mapsize", nBits.ToString()); }
+
+        public void SetMapOffset(uint nBits) { Attributes.SetAttribute("mapoffset", nBits.ToString()); }
 
         // Parameter sections and connectors
         private XmlElement ParameterParent
@@ -164,6 +187,21 @@ namespace PELTELOR.ElreVia.DeviceObject.DeviceDescriptionBuilder
 
         public void SetHideInStatusPage(bool bHide) { Element.SetAttribute("hideInStatusPage", XmlConvert.ToString(bHide)); }
 
+        public void AddAdapter(IBuilderAdapter adapter)
+        {
+            Element.AppendChild(((BuilderNode)adapter).Element.CloneNode(true));
+        }
+
+        public void AddAdditionalInterface(string stInterface)
+        {
+            Builder.Add(Element, "AdditionalInterface").SetAttribute("name", stInterface);
+        }
+
+        public void AddShowEditor(string stEditor)
+        {
+            Builder.Add(Element, "ShowEditor").SetAttribute("name", stEditor);
+        }
+
         public IBuilderExtendedDriverInfo SetExtendedDriverInfo(bool bNeedsBusCycle)
         {
             XmlElement driverInfo = Builder.Add(Element, "DriverInfo");
@@ -172,6 +210,13 @@ namespace PELTELOR.ElreVia.DeviceObject.DeviceDescriptionBuilder
         }
 
         // Driver info
+        public IBuilderLib AddRequiredLibEx(string stLibName, string stVendor, string stVersion, string stIdentifier, string stPlaceholderLib, string stNamespace)
+        {
+            IBuilderLib lib = AddRequiredLib(stLibName, stVendor, stVersion, stIdentifier, stPlaceholderLib);
+            ((BuilderNode)lib).Element.SetAttribute("namespace", stNamespace);
+            return lib;
+        }
+
         public IBuilderLib AddRequiredLib(string stLibName, string stVendor, string stVersion, string stIdentifier, string stPlaceholderLib)
         {
             XmlElement lib = Builder.Add(Element, "RequiredLib");
@@ -197,6 +242,36 @@ namespace PELTELOR.ElreVia.DeviceObject.DeviceDescriptionBuilder
         }
 
         // Devices and modules
+        public IBuilderModule CreateModuleDevice(string stModuleId)
+        {
+            XmlElement module = Element.OwnerDocument.CreateElement("Module");
+            Builder.Add(module, "ModuleId", stModuleId);
+            return new BuilderNode(_builder, module);
+        }
+
+        public IBuilderModuleList CreateModuleList(IBuilderModule module)
+        {
+            XmlElement list = Element.OwnerDocument.CreateElement("ModuleList");
+            list.AppendChild(((BuilderNode)module).Element);
+            return new BuilderNode(_builder, list);
+        }
+
+        /// <summary>A fixed adapter: the modules of the list are plugged in and can't be removed.</summary>
+        public IBuilderFixedAdapter CreateFixedAdapter(IBuilderModuleList moduleList)
+        {
+            XmlElement adapter = Element.OwnerDocument.CreateElement("Fixed");
+            foreach (XmlNode module in ((BuilderNode)moduleList).Element.ChildNodes)
+                adapter.AppendChild(module.CloneNode(true));
+            return new BuilderNode(_builder, adapter);
+        }
+
+        public void AddFunctionalAttribute(string stName, string stValue)
+        {
+            XmlElement functional = Element["Functional"] ?? Builder.Add(Element, "Functional");
+            XmlElement attribute = Builder.Add(functional, "Attribute", stValue);
+            attribute.SetAttribute("name", stName);
+        }
+
         public IBuilderSlotAdapter CreateSlotAdapter(int nCount, bool bAllowEmpty)
         {
             XmlElement slot = Element.OwnerDocument.CreateElement("Slot");

@@ -20,6 +20,8 @@ namespace PELTELOR.ElreVia.DeviceObject.DeviceDescriptionBuilder
     public interface IBuilderDeviceInfo
     {
         void AddFileRef(string stKey, IBuilderFileRef fileRef);
+
+        void AddCategory(int nCategory);
     }
 
     public interface IBuilderValueType
@@ -34,6 +36,9 @@ namespace PELTELOR.ElreVia.DeviceObject.DeviceDescriptionBuilder
 
     public interface IBuilderComponent
     {
+        void SetDescription(IBuilderStringRef description);
+
+        void SetUnit(IBuilderStringRef unit);
     }
 
     public interface IBuilderSetUnit
@@ -41,12 +46,12 @@ namespace PELTELOR.ElreVia.DeviceObject.DeviceDescriptionBuilder
         void SetUnit(IBuilderStringRef unit);
     }
 
-    public interface IBuilderStructType
+    public interface IBuilderStructType : IBuilderAddComponent
     {
         IBuilderComponent AddComponent(string stIdentifier, string stType, IBuilderValueType defaultValue, IBuilderStringRef name);
     }
 
-    public interface IBuilderBitfieldType
+    public interface IBuilderBitfieldType : IBuilderAddComponent
     {
         IBuilderComponent AddComponent(string stIdentifier, string stType, IBuilderValueType defaultValue, IBuilderStringRef name);
     }
@@ -95,6 +100,9 @@ namespace PELTELOR.ElreVia.DeviceObject.DeviceDescriptionBuilder
 
     public interface IBuilderConnector : IBuilderParameterSection
     {
+        /// <summary>A further adapter of the connector (e.g. another fixed module list).</summary>
+        void AddAdapter(IBuilderAdapter adapter);
+
         void SetInterfaceName(IBuilderStringRef name);
 
         void SetHostPath(int nHostPath);
@@ -124,6 +132,9 @@ namespace PELTELOR.ElreVia.DeviceObject.DeviceDescriptionBuilder
     public interface IBuilderExtendedDriverInfo3 : IBuilderExtendedDriverInfo
     {
         IBuilderLib AddRequiredLib(string stLibName, string stVendor, string stVersion, string stIdentifier, string stPlaceholderLib);
+
+        /// <summary>A required library with its namespace.</summary>
+        IBuilderLib AddRequiredLibEx(string stLibName, string stVendor, string stVersion, string stIdentifier, string stPlaceholderLib, string stNamespace);
     }
 
     public interface IBuilderLib
@@ -138,6 +149,14 @@ namespace PELTELOR.ElreVia.DeviceObject.DeviceDescriptionBuilder
 
     public interface IBuilderDevice
     {
+        IBuilderModule CreateModuleDevice(string stModuleId);
+
+        IBuilderModuleList CreateModuleList(IBuilderModule module);
+
+        IBuilderFixedAdapter CreateFixedAdapter(IBuilderModuleList moduleList);
+
+        void AddFunctionalAttribute(string stName, string stValue);
+
         IBuilderSlotAdapter CreateSlotAdapter(int nCount, bool bAllowEmpty);
 
         IBuilderVarAdapter CreateVarAdapter();

@@ -34,6 +34,17 @@ namespace PELTELOR.ElreVia.VisualElem.RendererEditor.Application
 
     #region IInputAssistantItem Members
 
+    public string Comment
+    {
+      get { return string.Empty; }
+    }
+
+    public void AddIntelliSenseItems(string stAccessPath, Dictionary<string, IInputAssistantItem> items)
+    {
+      if (!items.ContainsKey(Name))
+        items[Name] = this;
+    }
+
     public bool Selectable
     {
       get { return true; }
@@ -100,6 +111,17 @@ namespace PELTELOR.ElreVia.VisualElem.RendererEditor.Application
     {
       get { return m_stName; }
       set { m_stName = value; }
+    }
+
+    public bool IsEmpty(int nProjectHandle, Guid objectGuid)
+    {
+      IInputAssistantItem[] items = GetItems(false, nProjectHandle, objectGuid);
+      return items == null || items.Length == 0;
+    }
+
+    public bool Sorted
+    {
+      get { return false; }
     }
 
     public bool EnableStructuredView

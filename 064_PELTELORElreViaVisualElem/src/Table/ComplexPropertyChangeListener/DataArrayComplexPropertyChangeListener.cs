@@ -1,6 +1,5 @@
 namespace PELTELOR.ElreVia.VisualElem.Table.ComplexPropertyChangeListener {
     using System;
-    using globals = PELTELOR.ElreVia.Utils.GlobalFunctions;
     using PELTELOR.ElreVia.Core;
     using PELTELOR.ElreVia.Core.LanguageModel;
     using PELTELOR.ElreVia.Core.Objects;

@@ -3,7 +3,6 @@ using System.Windows.Forms;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.PropertyView;
 using PELTELOR.ElreVia.VisualElem;
-using PELTELOR.ElreVia.VisualElem.Table.PropertyView;
 
 namespace PELTELOR.ElreVia.VisualElem.Table.ComplexPropertyChangeListener
 {

@@ -1,5 +1,4 @@
 namespace PELTELOR.ElreVia.VisualElem.Table.Merge {
-	using globals = PELTELOR.ElreVia.Utils.GlobalFunctions;
 	using System;
 
 	using PELTELOR.ElreVia.Core;

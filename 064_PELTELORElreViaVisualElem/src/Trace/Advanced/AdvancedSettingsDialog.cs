@@ -10,7 +10,6 @@ using System.Linq;
 
 using PELTELOR.ElreVia.Core.OnlineHelp;
 using PELTELOR.ElreVia.Utilities;
-using PELTELOR.ElreVia.VisualElem.Trace.Common.Extensions;
 using PELTELOR.ElreVia.Core.Online;
 
 namespace PELTELOR.ElreVia.VisualElem.Trace.Advanced

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 
-using PELTELOR.ElreVia.VisualElem.Trace.Common.Extensions;
 using PELTELOR.ElreVia.Core.Online;
 
 namespace PELTELOR.ElreVia.VisualElem.Trace.Advanced

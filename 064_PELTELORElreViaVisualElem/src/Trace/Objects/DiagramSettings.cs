@@ -10,7 +10,7 @@ namespace PELTELOR.ElreVia.VisualElem.Trace.Objects
     public sealed class DiagramSettings
         :
             GenericObject2,
-            IDiagramSettings3
+            PELTELOR.ElreVia.TraceObject.IDiagramSettings3
     {
         #region fields
 
@@ -95,6 +95,15 @@ namespace PELTELOR.ElreVia.VisualElem.Trace.Objects
             {
                 this._styleColor = value;
             }
+        }
+
+        /// <summary>
+        /// The element stores one background colour; a selected diagram is drawn in it too.
+        /// </summary>
+        Color PELTELOR.ElreVia.TraceObject.IDiagramSettings.BgColorSel
+        {
+            get { return BgColor; }
+            set { }
         }
 
         #endregion properties

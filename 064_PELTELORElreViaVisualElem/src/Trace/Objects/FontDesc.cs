@@ -11,7 +11,7 @@ namespace PELTELOR.ElreVia.VisualElem.Trace.Objects
     public sealed class FontDesc
         :
         GenericObject2,
-        IFontDesc2
+        PELTELOR.ElreVia.TraceObject.IFontDesc2
     {
         #region fields
 

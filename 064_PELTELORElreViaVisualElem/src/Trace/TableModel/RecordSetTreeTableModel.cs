@@ -1,6 +1,5 @@
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.ObjectManager;
 using PELTELOR.ElreVia.Controls;
 using PELTELOR.ElreVia.Controls.Common;
 using PELTELOR.ElreVia.Controls.Controls;

@@ -10,7 +10,7 @@ abstract internal partial class VisualElem:PELTELOR.ElreVia.Core.Objects.Generic
 public enum RectEditPoint{TopLeft,Top,TopRight,Right,BottomRight,Bottom,BottomLeft,Left,NumPointsInRect}
 #endregion
 #region
-private bool HandleMouseForRectEdit(System.Windows.Forms.Control control,PELTELOR.ElreVia.VisualElem.MessageType mtType,int x,int y){
+private bool HandleMouseForRectEdit(System.Windows.Forms.Control control,MessageType mtType,int x,int y){
 bool bRet=false;
 // No handle was grabbed, so there is nothing to edit and the gesture counts as finished.
 if(_nModifyPoint < 0)
@@ -370,12 +370,12 @@ _pCenter=new System.Drawing.Point(150 / 2,30/ 2);
 UpdateCenterNodes();
 }
 }
-public override void Invalidate(PELTELOR.ElreVia.VisualElem.InvalidationFlags ifFlags){}
-public override bool HandleMouseInElement(System.Windows.Forms.Control control,PELTELOR.ElreVia.VisualElem.MessageType mtType,int x,int y){
+public override void Invalidate(InvalidationFlags ifFlags){}
+public override bool HandleMouseInElement(System.Windows.Forms.Control control,MessageType mtType,int x,int y){
 System.Diagnostics.Debug.Assert(false,"should not be called, case rectangle is handled in base class");
 return false;
 }
-public override bool HandleMouseOnCreate(System.Windows.Forms.Control control,PELTELOR.ElreVia.VisualElem.MessageType mtType,int x,int y){
+public override bool HandleMouseOnCreate(System.Windows.Forms.Control control,MessageType mtType,int x,int y){
 bool bRet=false;
 // Snapping hinzu
 int nXx=x;

@@ -8,6 +8,7 @@ using PELTELOR.ElreVia.Core.OnlineHelp;
 using PELTELOR.ElreVia.DeviceObject;
 using PELTELOR.ElreVia.DeviceEditor;
 using PELTELOR.ElreVia.DeviceEditorProfibus.Util;
+using UpdateHandler = PELTELOR.ElreVia.DeviceEditor.Util.UpdateHandler;
 
 
 

@@ -1,5 +1,6 @@
 using System;
 using PELTELOR.ElreVia.Core.Commands;
+using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Objects;
 using System.Drawing;
@@ -11,6 +12,7 @@ namespace PELTELOR.ElreVia.DeviceEditorASInterface.Scan
 	/// <summary>
 	/// Context-menu command that opens the scan dialog for the single selected device.
 	/// </summary>
+	[TypeGuid("{9e09762c-94a5-4651-a413-1a614eeeed80}")]
 	public class ScanASiCommand : IStandardCommand
 	{
 		public static readonly Guid GUID_DEVICECMDCATEGORY = new Guid( "61ACA6D6-F298-47be-972E-99601E7E9410" );

@@ -1,5 +1,6 @@
 using PELTELOR.ElreVia.DeviceEditor;
 using PELTELOR.ElreVia.DeviceObject;
+using PELTELOR.ElreVia.DeviceEditor.Util;
 using System;
 
 namespace PELTELOR.ElreVia.DeviceEditorASInterface.Util
@@ -50,7 +51,7 @@ namespace PELTELOR.ElreVia.DeviceEditorASInterface.Util
 
       public void OnParameterChanged(object sender, ParameterChangedEventArgs e)
       {
-         int nParamID = e.Parameter.Id;
+         long nParamID = e.Parameter.Id;
          // Changes raised while SaveData is writing are skipped, so the model does not reload the
          // values it is storing.
          if (!_bSaving && _model.CheckReload(sender, e))

@@ -11,6 +11,7 @@ using PELTELOR.ElreVia.DeviceObject;
 using PELTELOR.ElreVia.DeviceEditor;
 using PELTELOR.ElreVia.DeviceScan;
 using PELTELOR.ElreVia.DeviceEditorASInterface.Util;
+using WatchpointMonitor = PELTELOR.ElreVia.DeviceEditor.Util.WatchpointMonitor;
 
 namespace PELTELOR.ElreVia.DeviceEditorASInterface.EditorPages
 {

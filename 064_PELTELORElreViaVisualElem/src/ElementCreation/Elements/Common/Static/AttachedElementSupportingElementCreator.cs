@@ -1,4 +1,3 @@
-using PELTELOR.ElreVia.VisualElem.ElementCreation.Elements.Common.Dynamic;
 
 namespace PELTELOR.ElreVia.VisualElem.ElementCreation.Elements.Common.Static
 {

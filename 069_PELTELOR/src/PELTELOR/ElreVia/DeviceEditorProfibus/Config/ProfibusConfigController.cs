@@ -25,7 +25,7 @@ namespace PELTELOR.ElreVia.DeviceEditorProfibus.Config
 {
 	[TypeGuid("{46414195-C234-49e9-A9F1-5E3221A8B810}")]
 	[SystemInterface("PELTELOR.ElreVia.DeviceEditorProfibus.Config.IProfibusConfigController")]
-	public class ProfibusConfigController : IProfibusConfigController, ILanguageModelProvider
+	public partial class ProfibusConfigController : IProfibusConfigController, ILanguageModelProvider
 	{
 		private const long BusInitConfirmParamId = 2147483650L;
 		private const long InitBusParamId = 2147483651L;

@@ -1,5 +1,6 @@
 using PELTELOR.ElreVia.DeviceObject;
 using System.ComponentModel;
+using PELTELOR.ElreVia.DeviceEditor.Util;
 
 namespace PELTELOR.ElreVia.DeviceEditorProfibus.Util
 {

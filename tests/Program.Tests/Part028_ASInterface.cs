@@ -1,0 +1,156 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Commands;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.Views;
+using PELTELOR.ElreVia.DeviceEditor;
+using PELTELOR.ElreVia.DeviceObject;
+using Xunit;
+
+namespace Program.Tests
+{
+    // Part 028 DeviceEditorASInterface: the master configuration page of an AS-i master (connector module type
+    // 130), opened as a double click opens a device (the stand-in device editor with the pages of the best
+    // connector editor factory of each connector).
+    public class Part028_ASInterface : IDisposable
+    {
+        private static readonly Guid GUID_ADDDEVICE = new Guid("{B3FFC7BE-394A-4e9c-8E85-2FE445849EF6}");
+
+        private readonly string _stFolder = Path.Combine(Path.GetTempPath(), "p028_" + Guid.NewGuid().ToString("N"));
+        private IProject _project;
+        private MainFrame _frame;
+        private DeviceEditorView _view;
+
+        public Part028_ASInterface()
+        {
+            Platform.Start();
+            Directory.CreateDirectory(_stFolder);
+            IDeviceRepository repository = (IDeviceRepository)SystemInstances.Get(typeof(IDeviceRepository).FullName);
+            foreach (string stFile in new[] { "TestPlc", "TestASiMaster" })
+                repository.ImportDevice(Path.Combine(Platform.BinFolder, "Data", "Devices", stFile + ".devdesc.xml"), null);
+            _project = SystemInstances.Engine.Projects.CreateProject(_stFolder, "ASi", ProjectAttributes.Primary);
+        }
+
+        public void Dispose()
+        {
+            CloseFrame();
+            foreach (IProject project in SystemInstances.Engine.Projects.Projects)
+                project.Close();
+            Directory.Delete(_stFolder, true);
+        }
+
+        private void CloseFrame()
+        {
+            if (_frame == null)
+                return;
+            SystemInstances.Engine.Frame = null;
+            _frame.Dispose();
+            _frame = null;
+        }
+
+        private Guid Add(Guid parent, string stType, string stId, string stName)
+        {
+            ((ICommandManager2)SystemInstances.Engine.CommandManager).ExecuteCommand(GUID_ADDDEVICE,
+                _project.Handle.ToString(), parent.ToString(), "-1", stType, stId, "1.0.0.0", stName);
+            return SystemInstances.ObjectMgr.GetAllObjects(_project.Handle, stName).Single();
+        }
+
+        /// <summary>A PLC with an AS-i master under it.</summary>
+        private Guid AddMaster()
+        {
+            return Add(Add(Guid.Empty, "4096", "1000 0001", "PLC"), "130", "0000 0130", "Master");
+        }
+
+        /// <summary>Opens the device's default editor in a shown main window: its one page, the master configuration.</summary>
+        private IEditorPage Open(Guid device)
+        {
+            _frame = new MainFrame();
+            SystemInstances.Engine.Frame = _frame;
+            _frame.Show();
+            DeviceEditorView view = Assert.IsType<DeviceEditorView>(_frame.OpenEditorView(SystemInstances.ObjectMgr.GetMetaObjectStub(_project.Handle, device), Guid.Empty, null));
+            Pump(300);
+            _view = view;
+            IEditorPage page = view.ConnectorEditors.Pages.Single();
+            Assert.Equal("ASiMasterConfigPage", ((IEditorPageAppearance)page).PageIdentifier);
+            return page;
+        }
+
+        private static void Pump(int nMilliseconds)
+        {
+            Stopwatch watch = Stopwatch.StartNew();
+            while (watch.ElapsedMilliseconds < nMilliseconds)
+            {
+                Application.DoEvents();
+                Thread.Sleep(20);
+            }
+        }
+
+        private static T Find<T>(IEditorPage page, string stName) where T : Control
+        {
+            return (T)page.Control.Controls.Find(stName, true).Single();
+        }
+
+        private IParameterSet Host(Guid device)
+        {
+            IDeviceObject master = (IDeviceObject)SystemInstances.ObjectMgr.GetObjectToRead(_project.Handle, device).Object;
+            return master.Connectors.Cast<IConnector>().Single(c => c.ConnectorId == 1).HostParameterSet;
+        }
+
+        [Fact]
+        public void MasterConfigPageKeepsModuleNumberAndAutoAddressingAfterSaveAndReopen()
+        {
+            Guid master = AddMaster();
+            IEditorPage page = Open(master);
+            NumericUpDown moduleNumber = Find<NumericUpDown>(page, "moduleNumberNumericUpDown");
+            CheckBox autoAddressing = Find<CheckBox>(page, "EnableAutoAddressingCheckBox");
+            Assert.Equal(1m, moduleNumber.Value);
+            Assert.Equal(8m, moduleNumber.Maximum);
+            Assert.True(autoAddressing.Checked);
+
+            moduleNumber.Value = 5;
+            autoAddressing.Checked = false;
+            Pump(100);
+            _frame.CloseView(_view);
+            string stPath = _project.Path;
+            _project.Save();
+            _project.Close();
+            CloseFrame();
+            _project = SystemInstances.Engine.Projects.OpenProject(stPath, ProjectAttributes.Primary);
+
+            Assert.Equal("5", Host(master).GetParameter(2).Value);
+            Assert.Equal("FALSE", Host(master).GetParameter(1).Value);
+            page = Open(master);
+            Assert.Equal(5m, Find<NumericUpDown>(page, "moduleNumberNumericUpDown").Value);
+            Assert.False(Find<CheckBox>(page, "EnableAutoAddressingCheckBox").Checked);
+        }
+        /// <summary>An AS-i master whose module number parameter holds the IEC literal.</summary>
+        private Guid AddMasterWithModuleNumber(string stLiteral)
+        {
+            Guid master = AddMaster();
+            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_project.Handle, master);
+            ((IDeviceObject)mo.Object).Connectors.Cast<IConnector>().Single(c => c.ConnectorId == 1).HostParameterSet.GetParameter(2).Value = stLiteral;
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+            return master;
+        }
+
+        [Fact]
+        public void ModuleNumberGivenAsAHexLiteralIsShownAsItsValue()
+        {
+            Assert.Equal(7m, Find<NumericUpDown>(Open(AddMasterWithModuleNumber("16#7")), "moduleNumberNumericUpDown").Value);
+        }
+
+        [Fact]
+        public void ModuleNumberOutOfTheParameterRangeShowsTheRangeError()
+        {
+            IEditorPage page = Open(AddMasterWithModuleNumber("9"));
+            NumericUpDown moduleNumber = Find<NumericUpDown>(page, "moduleNumberNumericUpDown");
+            ErrorProvider errors = (ErrorProvider)page.Control.GetType().GetField("errorProvider", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(page.Control);
+            Assert.Equal("The value is not in range (1 to 8).", errors.GetError(moduleNumber));
+        }
+    }
+}

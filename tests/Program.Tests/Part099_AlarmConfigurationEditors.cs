@@ -1,0 +1,115 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using PELTELOR.ElreVia.AlarmConfigurationObjects;
+using PELTELOR.ElreVia.Controls.Controls;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.Views;
+using Xunit;
+
+namespace Program.Tests
+{
+    // Part 099 AlarmConfigurationEditors: the editor of an Alarm Group (in an Alarm Configuration of an
+    // application whose device has alarms), opened in the main frame; alarms are edited in its table.
+    public class Part099_AlarmConfigurationEditors : IDisposable
+    {
+        static readonly Guid AlarmGroupFactory = new Guid("{060F8799-F661-4043-8D59-FE05CD42AB6A}");
+
+        readonly TaskProject _p = new TaskProject();
+        readonly MessageRecorder _messages = new MessageRecorder();
+        readonly MainFrame _frame = new MainFrame();
+        readonly Guid _configuration;
+        readonly Guid _group;
+        IEditorView _view;
+
+        public Part099_AlarmConfigurationEditors()
+        {
+            ((IEngine2)SystemInstances.Engine).SetMessageService(_messages);
+            SystemInstances.Engine.Frame = _frame;
+            _frame.Show();
+            Guid app = Part084_AlarmConfigurationObjects.AddAlarmPlc(_p, "PLC2");
+            Guid gvl = _p.Add(Part109_GVLObject.GvlFactory, app, "GVL");
+            Part109_GVLObject.SetText(_p.Project, gvl, "VAR_GLOBAL\r\n\tbAlarm : BOOL;\r\nEND_VAR");
+            _configuration = _p.Add(Part084_AlarmConfigurationObjects.AlarmConfigurationFactory, app, "Alarm Configuration");
+            _group = _p.Add(AlarmGroupFactory, _configuration, "AlarmGroup");
+        }
+
+        public void Dispose()
+        {
+            if (_view != null)
+                _frame.CloseView(_view);
+            SystemInstances.Engine.Frame = null;
+            _frame.Dispose();
+            _p.Dispose();
+            ((IEngine2)SystemInstances.Engine).SetMessageService(new MessageRecorder());
+        }
+
+        /// <summary>The alarm table of the group's editor, opened as a double click opens it.</summary>
+        TreeTableView OpenAlarmTable()
+        {
+            _view = _frame.OpenEditorView(SystemInstances.ObjectMgr.GetMetaObjectStub(_p.Project.Handle, _group), Guid.Empty, null);
+            Assert.NotNull(_view);
+            EditorFrame.Pump();
+            return (TreeTableView)_view.GetType().GetField("_tblAlarms", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(_view);
+        }
+
+        static void Set(TreeTableView table, int nRow, int nColumn, object value)
+        {
+            table.GetModelNode(table.Nodes[nRow]).SetValue(nColumn, value);
+            EditorFrame.Pump();
+        }
+
+        string LanguageModel()
+        {
+            return ((ILanguageModelProvider)_p.Read<IAlarmGroupObject>(_group)).GetLanguageModel();
+        }
+
+        [Fact]
+        public void DigitalAlarmWithClassAndMessageIsSavedAndItsCodeEvaluatesTheExpression()
+        {
+            TreeTableView table = OpenAlarmTable();
+
+            Set(table, 0, 2, "GVL.bAlarm = TRUE");
+            Set(table, 0, 4, _p.Read<IAlarmClassObject>(_p.Child(_configuration, "Error")));
+            Set(table, 0, 5, "Motor overheated");
+            _view.Save(true);
+
+            IAlarm alarm = _p.Read<IAlarmGroupObject>(_group).Alarms.Single();
+            Assert.Equal("GVL.bAlarm", ((IDigitalObservation)alarm.ObservationType).Expression);
+            Assert.Equal("Error", alarm.GetAlarmClass(_p.Project.Handle).MetaObject.Name);
+            string stCode = LanguageModel();
+            Assert.Contains("GVL.bAlarm", stCode);
+            Assert.DoesNotContain("No alarm class selected", stCode);
+        }
+
+        [Fact]
+        public void DuplicateAlarmIdIsRefused()
+        {
+            TreeTableView table = OpenAlarmTable();
+            Set(table, 0, 2, "GVL.bAlarm = TRUE");
+            Set(table, 1, 2, "GVL.bAlarm = FALSE");
+            _view.Save(true);
+            string[] ids = _p.Read<IAlarmGroupObject>(_group).Alarms.Select(a => a.ID).ToArray();
+
+            Set(table, 1, 0, ids[0]);
+            _view.Save(true);
+
+            Assert.Contains("An alarm with the ID '" + ids[0] + "' exists already.", _messages.Errors);
+            Assert.Equal(ids, _p.Read<IAlarmGroupObject>(_group).Alarms.Select(a => a.ID).ToArray());
+        }
+
+        [Fact]
+        public void AlarmWithoutClassGivesNoAlarmClassSelected()
+        {
+            TreeTableView table = OpenAlarmTable();
+
+            Set(table, 0, 2, "GVL.bAlarm = TRUE");
+            _view.Save(true);
+
+            Assert.Contains("No alarm class selected", LanguageModel());
+        }
+    }
+}
