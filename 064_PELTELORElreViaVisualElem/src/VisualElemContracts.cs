@@ -200,7 +200,6 @@ namespace PELTELOR.ElreVia.VisualElem
 
 	public interface IOfflineDeviceTraceManager
 	{
-		?? IsTriggerLevelValid
 	}
 
 	public interface IPolygonCreator2
@@ -218,7 +217,6 @@ namespace PELTELOR.ElreVia.VisualElem
 	public interface IRuntimeTraceCreator
 	{
 		INameGuidObject Application { get; set; }
-		?? CreateVisualElement
 		ITraceMgrPacketContainer Packet { get; set; }
 		System.Drawing.Rectangle Position { get; set; }
 		bool ShowCursor { get; set; }
@@ -300,7 +298,6 @@ namespace PELTELOR.ElreVia.VisualElem
 
 	public interface ITraceCreator
 	{
-		?? CreateVisualElement
 		System.Drawing.Rectangle Position { get; set; }
 		bool ShowCursor { get; set; }
 		INameGuidObject Trace { get; set; }
@@ -352,12 +349,6 @@ namespace PELTELOR.ElreVia.VisualElem
 
 	public interface IVisualElemEditiorContext
 	{
-		?? AvailableHotkeysProvider
-		?? CurrentlyActiveStyle
-		?? HotkeysConfiguration
-		?? ObjectGuid
-		?? ProjectHandle
-		?? TargetConstraints
 	}
 
 	public interface IVisualElemInitData
@@ -388,17 +379,10 @@ namespace PELTELOR.ElreVia.VisualElem
 
 	public interface IVisualElemTargetConstraint
 	{
-		?? Active
-		?? ElementList
-		?? Flag
-		?? Name
-		?? Tag
 	}
 
 	public interface IVisualElementInputInformation5
 	{
-		?? Description
-		?? LocalizedName
 	}
 
 	public interface IVisualFrameInfo4 : IVisualFrameInfo
@@ -407,8 +391,8 @@ namespace PELTELOR.ElreVia.VisualElem
 
 	public interface IVisualFrameReference
 	{
-		IVisualFrameReferenceParameters Parameters { get; set; }
-		string ReferencedVisualization { get; set; }
+		IVisualFrameReferenceParameters Parameters { get; }
+		string ReferencedVisualization { get; }
 	}
 
 	public interface IVisualFrameReferenceParameters

@@ -78,7 +78,7 @@ namespace PELTELOR.ElreVia.IECTextEditor
 			{
 				control.Dock = DockStyle.Fill;
 				control.Buffer.ReadOnly = true;
-				control.TextArea.AddExtension(0, new DiffTextAreaExtension(control, GetLineState));
+				control.TextArea.AddExtension(-1, new DiffTextAreaExtension(control, GetLineState));
 			}
 			_splitContainer.Panel1.Controls.Add(_leftControl);
 			_splitContainer.Panel2.Controls.Add(_rightControl);

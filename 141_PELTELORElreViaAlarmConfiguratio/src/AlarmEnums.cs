@@ -59,7 +59,8 @@ namespace PELTELOR.ElreVia.AlarmConfigurationObjects
 		Locked = WaitingForConfirmation,
 	}
 
-	/// <summary>The transitions between alarm states (the names of the runtime's AlarmManager.AlarmStateTransition).</summary>
+	/// <summary>The transitions between alarm states (the names of the runtime's AlarmManager.AlarmStateTransition,
+	/// written into the generated code: no aliases).</summary>
 	[TypeGuid("{13DDDC32-332A-44EF-8D2A-7214F7200106}")]
 	[StorageVersion("3.4.3.0")]
 	public enum AlarmStateTransition
@@ -69,10 +70,6 @@ namespace PELTELOR.ElreVia.AlarmConfigurationObjects
 		Acknowledge = 3,
 		Confirm = 4,
 		ManualReset = 5,
-		INACTIVE_DISABLED = Activate,
-		INACTIVE_ENABLED = Deactivate,
-		ACKNOWLEDGED_ENABLED = Acknowledge,
-		ACKNOWLEDGED_DISABLED = Confirm,
 	}
 
 	/// <summary>How an alarm of a class is acknowledged (ACK) and reported (REP).</summary>

@@ -129,7 +129,11 @@ namespace PELTELOR.ElreVia.FPlot
             linInverse,
             none = linNone,
             linear = linConnected,
-            smooth = linInverse
+            smooth = linInverse,
+            // The visualization elements' (part 064) spellings; a step line is drawn as its own kind.
+            EL_None = linNone,
+            EL_Line = linConnected,
+            EL_Step = 200,
         }
 
         public enum EPointType
@@ -139,7 +143,11 @@ namespace PELTELOR.ElreVia.FPlot
             ptCross3D,
             none = ptNone,
             small = ptCross,
-            big = ptCross3D
+            big = ptCross3D,
+            // The visualization elements' (part 064) spellings; a dot is drawn as its own kind.
+            EP_None = ptNone,
+            EP_Cross = ptCross,
+            EP_Dot = 200,
         }
 
         public PlotConfig(PlotDataSource ds, PenConfig pen, ELineType lineType, EPointType pointType, WarningLimit maxWarning, WarningLimit minWarning, object tag)

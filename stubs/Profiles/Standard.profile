@@ -60,8 +60,8 @@ PELTELOR.ElreVia.DeviceEditorModbusTCPSlave
 PELTELOR.ElreVia.DeviceEditorModbusSerialSlave
 PELTELOR.ElreVia.DeviceEditorNetX
 PELTELOR.ElreVia.DeviceEditorASInterface
-PELTELOR.ElreVia.DeviceEditorCANbus
 PELTELOR.ElreVia.DeviceEditorCANbusDevice
+PELTELOR.ElreVia.DeviceEditorCANbus
 PELTELOR.ElreVia.DeviceEditorJ1939
 PELTELOR.ElreVia.DeviceEditorSoftMotion
 PELTELOR.ElreVia.DeviceEditorProfibusSlave

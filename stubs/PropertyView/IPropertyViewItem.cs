@@ -5,7 +5,10 @@ namespace PELTELOR.ElreVia.PropertyView
     {
         ReadOnly,
         ReadWrite,
-        Read = ReadOnly
+        Read = ReadOnly,
+        // Further members the visualization elements (part 064) use.
+        Write = ReadWrite,
+        Public = 200,
     }
 
     public enum PropertyViewType
@@ -19,7 +22,34 @@ namespace PELTELOR.ElreVia.PropertyView
         /// <summary>A floating point number (the CAM editor's point values).</summary>
         Real,
         /// <summary>A choice from the item's object wrapper's list.</summary>
-        List
+        List,
+        // Further members the visualization elements (part 064) use.
+        Button = 201,
+        String = Text,
+        Boolean = Bool,
+        None = 202,
+        Int16 = 203,
+        Dialog = 204,
+        Color = 205,
+        Variable = 206,
+        UserMgmt_RightsEditor = 207,
+        UnknownExpandable = 208,
+        UInt32 = 209,
+        UInt16 = 210,
+        StyleNamedValue = 211,
+        Single = 212,
+        MultiLineVariableOnly = 213,
+        IntValueRange = 214,
+        InputHelpComboBoxTreeTableView_String = 215,
+        Group = Category,
+        GradientColour = 216,
+        DynamicTextList = 217,
+        DynamicImageList = 218,
+        Double = 219,
+        ComboBox_Enum = 220,
+        ColorFont = 221,
+        CheckBox_Bool = 222,
+        Byte = 223,
     }
 
     public interface IPropertyViewItem

@@ -5,6 +5,17 @@ namespace PELTELOR.ElreVia.PropertyView
     {
         IPropertyViewItem Item { get; set; }
         void AppendChild(IPropertyViewNode child);
+
+        IPropertyViewNode ParentNode { get; set; }
+
+        int ChildCount { get; }
+
+        IPropertyViewNode GetChild(int iIndex);
+
+        /// <summary>The child whose item has the name; null if there is none.</summary>
+        IPropertyViewNode GetChild(string stName);
+
+        void RemoveAllChilds();
     }
 
     public interface IPropertyViewNode4 : IPropertyViewNode

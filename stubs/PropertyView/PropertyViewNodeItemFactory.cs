@@ -21,6 +21,28 @@ namespace PELTELOR.ElreVia.PropertyView
             {
                 Children.Add(child);
             }
+
+            public IPropertyViewNode ParentNode { get; set; }
+
+            public int ChildCount
+            {
+                get { return Children.Count; }
+            }
+
+            public IPropertyViewNode GetChild(int iIndex)
+            {
+                return Children[iIndex];
+            }
+
+            public IPropertyViewNode GetChild(string stName)
+            {
+                return Children.Find(child => child.Item != null && child.Item.Name == stName);
+            }
+
+            public void RemoveAllChilds()
+            {
+                Children.Clear();
+            }
         }
 
         private class Item : IPropertyViewItem

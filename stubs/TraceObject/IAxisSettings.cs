@@ -26,7 +26,18 @@ namespace PELTELOR.ElreVia.TraceObject
         EnsureRange = 3,
         FIXED = Fixed,
         FIXEDRANGE = FixedRange,
-        ENSURERANGE = EnsureRange
+        ENSURERANGE = EnsureRange,
+        // Further members the visualization elements (part 064) use.
+        AUTO_SCALE = 4,
+        VARIABLE = 5,
+        FixedLength = 6,
+        e_AxisScaleValues = 7,
+        e_AxisScaleMinMax = 8,
+        e_AxisScaleAutomatic = 9,
+        MinRangeAdaptInBounds = 10,
+        MinMaxFixed = 11,
+        MinMaxAdaptInBounds = 12,
+        AutoScale = 13,
     }
 
     public interface IAxisSettings

@@ -1,5 +1,5 @@
 // Part of the stand-in for the platform: the delegate of the alarm table and alarm banner elements
-// (implemented by part 082, not built) that tells which alarm groups and classes an element shows.
+// (implemented by part 064; part 084 asks it) that tells which alarm groups and classes an element shows.
 namespace PELTELOR.ElreVia.VisualElem
 {
     public interface IAlarmTableComplexElementDelegate

@@ -4,5 +4,7 @@ namespace PELTELOR.ElreVia.VisualElem
 {
     public interface IApplicationConfigurationEvaluator
     {
+        string GetDataContainingApplication(IVisualElem visuElem);
+
     }
 }

@@ -4,5 +4,11 @@ namespace PELTELOR.ElreVia.VisualElem
 {
     public interface IArrayTypeNode
     {
+        int LowerBound { get; set; }
+
+        string Name { get; set; }
+
+        int UpperBound { get; set; }
+
     }
 }

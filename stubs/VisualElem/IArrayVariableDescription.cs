@@ -4,5 +4,15 @@ namespace PELTELOR.ElreVia.VisualElem
 {
     public interface IArrayVariableDescription
     {
+        int ColumnCount { get; set; }
+
+        string DataArrayType { get; set; }
+
+        int FirstColumnIndex { get; set; }
+
+        int FirstRowIndex { get; set; }
+
+        int RowCount { get; set; }
+
     }
 }

@@ -4,5 +4,15 @@ namespace PELTELOR.ElreVia.VisualElem
 {
     public interface IFontDescription
     {
+        /// <summary>A System.Drawing.Color or an INamedStyleColor.</summary>
+
+        object Color { get; }
+
+        string Name { get; }
+
+        int Size { get; }
+
+        System.Drawing.FontStyle Style { get; }
+
     }
 }

@@ -4,5 +4,7 @@ namespace PELTELOR.ElreVia.VisualElem
 {
     public interface IInputAction
     {
+        void Save(System.Windows.Forms.Control control);
+
     }
 }

@@ -4,5 +4,11 @@ namespace PELTELOR.ElreVia.VisualElem
 {
     public interface IInputEvent
     {
+        IInputAction[] Actions { get; }
+
+        string EventName { get; }
+
+        string MethodName { get; }
+
     }
 }

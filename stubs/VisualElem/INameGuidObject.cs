@@ -4,5 +4,9 @@ namespace PELTELOR.ElreVia.VisualElem
 {
     public interface INameGuidObject
     {
+        System.Guid Guid { get; set; }
+
+        string Name { get; set; }
+
     }
 }

@@ -2,7 +2,12 @@
 // built on it name it; no part defines it), as far as they use it.
 namespace PELTELOR.ElreVia.VisualElem
 {
-    public interface INamedFontDescription
+    public interface INamedFontDescription : IFontDescription
     {
+        /// <summary>The name of the font entry in the visualization style.</summary>
+        string Identifier { get; }
+
+        string LocalizedName { get; }
+
     }
 }

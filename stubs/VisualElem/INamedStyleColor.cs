@@ -4,5 +4,13 @@ namespace PELTELOR.ElreVia.VisualElem
 {
     public interface INamedStyleColor
     {
+        /// <summary>The name of the colour in the visualization style.</summary>
+
+        string CanonicalName { get; }
+
+        object FallbackValue { get; }
+
+        System.Drawing.Color OriginalColor { get; }
+
     }
 }

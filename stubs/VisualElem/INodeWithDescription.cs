@@ -4,5 +4,9 @@ namespace PELTELOR.ElreVia.VisualElem
 {
     public interface INodeWithDescription
     {
+        string DescriptionTextId { get; }
+
+        bool UseParentDescription { get; }
+
     }
 }

@@ -4,5 +4,15 @@ namespace PELTELOR.ElreVia.VisualElem
 {
     public interface IStructuredTypeNode
     {
+        ITypeNodeAttributes Attributes { get; }
+
+        long CRCIdNumber { get; }
+
+        int ChildCount { get; }
+
+        ITypeNode GetChild(int iPos);
+
+        string Name { get; set; }
+
     }
 }

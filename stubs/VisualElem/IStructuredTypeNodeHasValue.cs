@@ -4,5 +4,7 @@ namespace PELTELOR.ElreVia.VisualElem
 {
     public interface IStructuredTypeNodeHasValue
     {
+        object Value { get; }
+
     }
 }

@@ -4,5 +4,9 @@ namespace PELTELOR.ElreVia.VisualElem
 {
     public interface ITraceMgrPacketContainer
     {
+        IVisualElem Element { get; set; }
+
+        ITraceMgrPacket Packet { get; set; }
+
     }
 }

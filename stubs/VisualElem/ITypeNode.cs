@@ -6,6 +6,28 @@ namespace PELTELOR.ElreVia.VisualElem
 {
     public interface ITypeNode : IEnumerable
     {
+        void Accept(ITypeNodeVisitor vis);
+
+        ITypeNodeAttributes Attributes { get; }
+
+        long CRCIdNumber { get; }
+
+        int ChildCount { get; }
+
+        string CompletePath { get; }
+
+        ITypeNode FlatCopy { get; }
+
+        ITypeNode GetChild(int iPos);
+
+        string Name { get; set; }
+
+        ITypeNode Parent { get; set; }
+
+        bool PathEquals(ITypeNode tnOther);
+
+        ITypeNodeType Type { get; set; }
+
     }
 
     /// <summary>A node of a frame that stands for a visualization that it shows.</summary>
@@ -18,6 +40,9 @@ namespace PELTELOR.ElreVia.VisualElem
     /// <summary>A node of an array whose length changes (the references of a frame before 3.4.3).</summary>
     public interface IDynamicArrayNode : ITypeNode
     {
+
+        void AddChildren(int iCount);
+
     }
 
     /// <summary>A leaf of the tree: a parameter with its value and attributes.</summary>

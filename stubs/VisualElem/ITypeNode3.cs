@@ -4,5 +4,13 @@ namespace PELTELOR.ElreVia.VisualElem
 {
     public interface ITypeNode3 : ITypeNode2
     {
+        string DisplayTextId { get; }
+
+        bool IsLocalizable { get; }
+
+        string LibraryId { get; }
+
+        ITypeNode Parent { get; set; }
+
     }
 }

@@ -4,6 +4,12 @@ namespace PELTELOR.ElreVia.VisualElem
 {
     public interface ITypeNodeTree
     {
+        void Accept(ITypeNodeVisitor vis);
+
+        void MergeWithLanguageModel(PELTELOR.ElreVia.Core.LanguageModel.ISignature newRootSign);
+
+        string Name { get; }
+
         /// <summary>The top nodes of the tree (the data server, part 005, reads them).</summary>
         ITypeNode[] TypeNodes { get; }
     }

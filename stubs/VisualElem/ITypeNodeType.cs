@@ -4,5 +4,9 @@ namespace PELTELOR.ElreVia.VisualElem
 {
     public interface ITypeNodeType
     {
+        PELTELOR.ElreVia.Core.LanguageModel.TypeClass Class { get; }
+
+        string Name { get; }
+
     }
 }

@@ -4,5 +4,9 @@ namespace PELTELOR.ElreVia.VisualElem
 {
     public interface IVariableToDeclare
     {
+        int Count { get; set; }
+
+        string[] VariableNames { get; set; }
+
     }
 }

@@ -4,5 +4,9 @@ namespace PELTELOR.ElreVia.VisualElem
 {
     public interface IVariableWithConversion
     {
+        string Conversion { get; set; }
+
+        string Variable { get; set; }
+
     }
 }

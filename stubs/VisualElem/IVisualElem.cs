@@ -15,6 +15,32 @@ namespace PELTELOR.ElreVia.VisualElem
 
     public interface IVisualElem
     {
+        bool Selected { get; set; }
+
+        System.Guid OwningObjectGuid { get; set; }
+
+        System.Guid Identification { get; }
+
+        string ElementName { get; }
+
+        bool IsClicked(int x, int y);
+
+        bool IsClickedToModify(int x, int y);
+
+        bool IsClickedToEdit(int x, int y, ref System.Drawing.Rectangle rect);
+
+        bool IsToUpdate(VisualUpdateFlags updateFlags);
+
+        void GetRect(ref System.Drawing.Rectangle rect, bool bOriginal, bool bNormalize);
+
+        void PaintSelection(System.Drawing.Graphics g);
+
+        void Offset(int xOffset, int yOffset);
+
+        IInputConfiguration InputConfiguration { get; }
+
+        System.Windows.Forms.Cursor GetCursor(int x, int y, ref CursorState csState);
+
         string InstanceName { get; }
 
         /// <summary>The name of the element's type (e.g. "VisuFbElemAlarmTable").</summary>
@@ -64,7 +90,15 @@ namespace PELTELOR.ElreVia.VisualElem
     {
         Elements,
         /// <summary>The structure of the element (the data server, part 005, after reading a frame's description).</summary>
-        VisualElemStructureUpdate
+        VisualElemStructureUpdate,
+        // Further members the visualization elements (part 064) use.
+        VisualElemMembers = 200,
+        TextAndTooltips = 201,
+        Paint = 202,
+        None = 203,
+        FontDescription = 204,
+        VUF_ELEMENTLAYOUT = 205,
+        EmptyTextIds = 206,
     }
 
     public interface IVisualElemList2 : IVisualElemList

@@ -4,5 +4,7 @@ namespace PELTELOR.ElreVia.VisualElem
 {
     public interface IVisualElem15 : IVisualElem14
     {
+        bool FirstSelected { get; set; }
+
     }
 }

@@ -4,5 +4,7 @@ namespace PELTELOR.ElreVia.VisualElem
 {
     public interface IVisualElem3 : IVisualElem2
     {
+        System.Guid[] GetElementSpecificLanguageModelGuids();
+
     }
 }

@@ -4,5 +4,9 @@ namespace PELTELOR.ElreVia.VisualElem
 {
     public interface IVisualElem5 : IVisualElem4
     {
+        IVisualElem[] NestedElements { get; set; }
+
+        void DoAdditionalPainting(System.Drawing.Graphics graphics);
+
     }
 }

@@ -4,5 +4,7 @@ namespace PELTELOR.ElreVia.VisualElem
 {
     public interface IVisualElem6 : IVisualElem5
     {
+        int Id { get; }
+
     }
 }

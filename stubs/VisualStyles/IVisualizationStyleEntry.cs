@@ -4,5 +4,17 @@ namespace PELTELOR.ElreVia.VisualStyles
 {
     public interface IVisualizationStyleEntry
     {
+        string Key { get; }
+
+        string LocalizedKey { get; }
+
+        VisualizationStyleEntryType Type { get; }
+
+        /// <summary>A Color, IVisualizationStyleFont, string ... after Type.</summary>
+
+        object Value { get; }
+
+        bool HasAttribute(string stAttribute);
+
     }
 }

@@ -4,5 +4,11 @@ namespace PELTELOR.ElreVia.VisualStyles
 {
     public interface IVisualizationStyleFont
     {
+        string Name { get; }
+
+        int Size { get; }
+
+        System.Drawing.FontStyle Style { get; }
+
     }
 }

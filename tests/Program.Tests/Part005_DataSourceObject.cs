@@ -124,6 +124,28 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void DataSourcesAreOfferedUnderTheDataServerOnly()
+        {
+            Guid app2 = Part104_NVLObject.AddNetVarPlc(_p, "PLC2");
+            Guid server = _p.Add(DataServerFactory, app2, "Data Server");
+
+            // The data source's wizard page shows the devices with their icons in the frame.
+            using (MainFrame frame = new MainFrame())
+            {
+                SystemInstances.Engine.Frame = frame;
+                try
+                {
+                    Assert.Contains("Datasource...", _p.AddObjectEntries(server));
+                    Assert.DoesNotContain("Datasource...", _p.AddObjectEntries(app2));
+                }
+                finally
+                {
+                    SystemInstances.Engine.Frame = null;
+                }
+            }
+        }
+
+        [Fact]
         public void AddObjectOffersOneDataServerPerApplicationWhichIsFoundAfterReopening()
         {
             Assert.Contains(DataServerEntry, _p.AddObjectEntries(_p.Application));

@@ -1,10 +1,13 @@
 using System;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using PELTELOR.ElreVia.Controls.Controls;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Commands;
 using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.POUEditor;
 using PELTELOR.ElreVia.POUObject;
 using PELTELOR.ElreVia.ProjectCompare;
 using PELTELOR.ElreVia.STObject;
@@ -92,6 +95,54 @@ namespace Program.Tests
                 f.Frame.CloseView(f.Frame.OpenView(DiffViewFactory, null));
                 Assert.Empty(messages.Recorder.Errors);
                 Assert.Equal("x := 2;", Body(f.P.Project.Handle, pou));
+            }
+        }
+
+        static T FindControl<T>(Control control) where T : class
+        {
+            return control as T ?? control.Controls.Cast<Control>().Select(FindControl<T>).FirstOrDefault(c => c != null);
+        }
+
+        [Fact]
+        public void DoubleClickOnTheChangedPouShowsItsTextsSideBySideWithTheChangedLineMarked()
+        {
+            using (EditorFrame f = new EditorFrame())
+            using (new Messages())
+            {
+                Guid pou = f.P.AddPou("Counter", "PROGRAM Counter\nVAR\n\tx : INT;\nEND_VAR");
+                string stOther = OtherFile(f, pou, "x := 0;\nx := 2;", "x := 0;\nx := 1;", "D.project");
+
+                ProjectDiffView diff = Compare(f, stOther, false);
+                // A later compare shows the tree as the one before was left: open it and select its first row.
+                TreeTableView tree = FindControl<TreeTableView>(diff);
+                tree.ExpandAll();
+                tree.DeselectAll();
+                tree.Nodes[0].Selected = true;
+                while (!diff.CanForwardToObject)
+                    diff.NextDiff();
+                // The compare's timer enables going forward to the selected object.
+                EditorFrame.Pump();
+                typeof(Control).GetMethod("OnDoubleClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(FindControl<ListView>(tree), new object[] { EventArgs.Empty });
+                EditorFrame.Pump();
+
+                IDiffView view = (IDiffView)f.Frame.OpenView(DiffViewFactory, null);
+                IPOUEmbeddedDiffViewer viewer = FindControl<IPOUEmbeddedDiffViewer>(view.Control);
+                Assert.NotNull(viewer);
+                // The body: the equal first line, then x := 1; set opposite x := 2; as a change (changes are opposed by default).
+                Control[] panes = viewer.ImplementationDiffViewer.Panes;
+                Assert.Equal("x := 0;\nx := 1;", EditorFrame.Text(panes[0]));
+                Assert.Equal("x := 0;\nx := 2;", EditorFrame.Text(panes[1]));
+                Assert.Equal(1, viewer.ChangesCount);
+                Assert.Equal(0, viewer.InterfaceDiffViewer.AdditionsCount + viewer.InterfaceDiffViewer.DeletionsCount + viewer.InterfaceDiffViewer.ChangesCount);
+
+                SynEdControl right = EditorFrame.SynEd(panes[1]);
+                using (Bitmap bitmap = new Bitmap(right.TextArea.Width, right.TextArea.Height))
+                {
+                    right.TextArea.DrawToBitmap(bitmap, new Rectangle(0, 0, bitmap.Width, bitmap.Height));
+                    int x = right.TextArea.Width - 2;
+                    Assert.NotEqual(Color.LightGray.ToArgb(), bitmap.GetPixel(x, right.TextArea.LineHeight / 2).ToArgb());
+                    Assert.Equal(Color.LightGray.ToArgb(), bitmap.GetPixel(x, right.TextArea.LineHeight + right.TextArea.LineHeight / 2).ToArgb());
+                }
             }
         }
 

@@ -16,7 +16,6 @@ using PELTELOR.ElreVia.DeviceEditor;
 using PELTELOR.ElreVia.DeviceObject;
 using PELTELOR.ElreVia.ScriptEngine;
 using Xunit;
-using Xunit.Abstractions;
 
 namespace Program.Tests
 {
@@ -28,14 +27,12 @@ namespace Program.Tests
         private static readonly Guid AllConvertersGuid = new Guid("{4E7AFD9F-3DE8-4B38-B484-35762D0CCB97}");
 
         private readonly string _stFolder = Path.Combine(Path.GetTempPath(), "p032_" + Guid.NewGuid().ToString("N"));
-        private readonly ITestOutputHelper _output;
         private IProject _project;
         private MainFrame _frame;
         private IDeviceIdentification _slaveId;
 
-        public Part032_CANbus(ITestOutputHelper output)
+        public Part032_CANbus()
         {
-            _output = output;
             Platform.Start();
             Directory.CreateDirectory(_stFolder);
             foreach (string stFile in new[] { "TestPlc", "TestCANbus", "TestCANopenManager" })

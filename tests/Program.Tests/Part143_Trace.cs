@@ -7,7 +7,9 @@ using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Commands;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.Online;
 using PELTELOR.ElreVia.Core.Views;
+using PELTELOR.ElreVia.OnlineManager;
 using PELTELOR.ElreVia.TraceObject;
 using Xunit;
 
@@ -22,6 +24,9 @@ namespace Program.Tests
         static readonly Guid ExportSymbolicTraceCfg = new Guid("{D704ADF2-6117-406E-8841-7C553CB078D9}");
         static readonly Guid LoadTrace = new Guid("{7169B8A8-AFF7-42f4-A23D-B86DE0BCA6D8}");
         static readonly Guid SaveTrace = new Guid("{28015CFA-91CB-47ad-9E91-22FAD58BD53B}");
+        static readonly Guid DownloadTrace = new Guid("{1781907e-cf91-424e-a5b3-8a5b34a10194}");
+        static readonly Guid StartTrace = new Guid("{32F81DC9-4D2D-4059-AA2F-FA56E4A0E3AB}");
+        static readonly Guid UploadTrace = new Guid("{9E374088-6236-44fc-B420-2597CC030BB8}");
 
         readonly EditorFrame _f = new EditorFrame();
 
@@ -180,6 +185,88 @@ namespace Program.Tests
             }
             Assert.Contains(stFile, Assert.Single(messages.Errors));
             Assert.Empty(Signals(view));
+        }
+
+        [Fact]
+        public void OnlineTheValuesWrittenToTheVariableAreTracedInOrderAndPlotted()
+        {
+            _f.P.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\nx : INT;\nEND_VAR\n");
+            IObjectFactory taskConfig = (IObjectFactory)ComponentManager.Singleton.CreateInstance(TaskProject.TaskConfigFactory);
+            Guid config = SystemInstances.ObjectMgr.AddObject(_f.P.Project.Handle, _f.P.Application, Guid.NewGuid(), taskConfig.Create(), "Task Configuration", -1);
+            taskConfig.ObjectCreated(_f.P.Project.Handle, config);
+            Guid trace = AddTrace();
+            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_f.P.Project.Handle, trace);
+            ITraceObject6 to = (ITraceObject6)mo.Object;
+            to.Record.stTaskName = "Task";
+            ITraceVariable tv = to.CreateTraceVariable();
+            tv.stVariableName = "PLC_PRG.x";
+            to.Record.VariableList.Add(tv);
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+
+            IGateway gateway = Part061_Breakpoints.Login(_f.P);
+            IOnlineApplication application = SystemInstances.OnlineMgr.GetApplication(_f.P.Application);
+            MessageRecorder messages = new MessageRecorder();
+            ((IEngine2)SystemInstances.Engine).SetMessageService(messages);
+            try
+            {
+                ((IOnlineApplication5)application).Start();
+                IEditorView view = _f.Open(trace);
+                ICommandManager2 commands = (ICommandManager2)SystemInstances.Engine.CommandManager;
+                commands.ExecuteCommand(DownloadTrace);
+                commands.ExecuteCommand(StartTrace);
+                Assert.Empty(messages.Errors);
+
+                // The stand-in device records x each cycle of the running application (a request it answers).
+                IOnlineVarRef x = SystemInstances.OnlineMgr.CreateWatch(SystemInstances.LanguageModelMgr.GetVarReference(_f.P.Application, "PLC_PRG.x"));
+                foreach (short value in new short[] { 3, 7, 11 })
+                {
+                    EditorFrame.Pump();
+                    x.PreparedValue = value;
+                    application.WriteVariables(new[] { x });
+                }
+                EditorFrame.Pump();
+
+                // Upload reads the trace's configuration from the device and its samples from the start.
+                commands.ExecuteCommand(UploadTrace);
+                for (int i = 0; i < 20 && Values(view).LastOrDefault() != 11; i++)
+                    EditorFrame.Pump();
+                Assert.Empty(messages.Errors);
+                Assert.Equal(new double[] { 0, 3, 7, 11 }, Changes(Values(view)));
+                Assert.Equal(new double[] { 0, 3, 7, 11 }, Changes(PlottedValues(view)));
+            }
+            finally
+            {
+                application.Logout();
+                ((OnlineManager)SystemInstances.OnlineMgr).RemoveGateway(gateway.GatewayGuid);
+            }
+        }
+
+        /// <summary>The samples' values of the trace editor's first signal, oldest first.</summary>
+        static double[] Values(IEditorView view)
+        {
+            object record = view.GetType().GetProperty("Record").GetValue(view);
+            object signal = ((System.Collections.IEnumerable)record.GetType().GetProperty("Signals").GetValue(record)).Cast<object>().First();
+            PELTELOR.ElreVia.FPlot.TraceBuffer buffer = (PELTELOR.ElreVia.FPlot.TraceBuffer)signal.GetType().GetProperty("Buffer").GetValue(signal);
+            return buffer.Samples.Select(s => s.Value).ToArray();
+        }
+
+        /// <summary>The values that the plot control draws its first curve through.</summary>
+        static double[] PlottedValues(IEditorView view)
+        {
+            PELTELOR.ElreVia.FPlot.FPlotControl plot = Find<PELTELOR.ElreVia.FPlot.FPlotControl>((Control)view);
+            System.Collections.IList configs = (System.Collections.IList)Field(plot, "_plotConfigs");
+            return ((PELTELOR.ElreVia.FPlot.PlotConfig)configs[0]).ds.Buffer.Samples.Select(s => s.Value).ToArray();
+        }
+
+        static T Find<T>(Control control) where T : Control
+        {
+            return control as T ?? control.Controls.Cast<Control>().Select(Find<T>).FirstOrDefault(c => c != null);
+        }
+
+        /// <summary>The values with each run of equal values taken once.</summary>
+        static double[] Changes(double[] values)
+        {
+            return values.Where((v, i) => i == 0 || v != values[i - 1]).ToArray();
         }
 
         /// <summary>The variables of the signals that the trace editor shows.</summary>

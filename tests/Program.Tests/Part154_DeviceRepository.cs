@@ -362,7 +362,7 @@ namespace Program.Tests
             Assert.Equal("true", cachedPlc.GetFunctionalAttribute("StdCommunicationLink"));
             Assert.Equal("Test Vendor", cachedMaster.DeviceInfo.Vendor);
             Assert.Equal(new[] { 88 }, cachedMaster.DeviceInfo.Categories);
-            Assert.Equal(new[] { "Common.PCI:Child", "Common.ModbusTCPMaster:Parent" },
+            Assert.Equal(new[] { "Common.PCI:" + ConnectorRole.Child, "Common.ModbusTCPMaster:" + ConnectorRole.Parent },
                 cachedMaster.Connectors.Cast<IConnector>().Select(c => c.Interface + ":" + c.ConnectorRole));
             // The device node comes from the installed file: its target settings are there.
             Assert.NotNull(cachedPlc.GetExtendedSettings("TargetSettings", ""));

@@ -28,7 +28,11 @@ namespace PELTELOR.ElreVia.Core.Engine
                 if (oldProject == value)
                     return;
                 BeforePrimaryProjectSwitched?.Invoke(oldProject, value);
+                if (oldProject != null)
+                    SaveUserProjectOptions(oldProject.Path);
                 _primaryProject = value;
+                if (value != null)
+                    LoadUserProjectOptions(value.Path);
                 PrimaryProjectSwitched?.Invoke(oldProject, value);
                 AfterPrimaryProjectSwitched?.Invoke(oldProject, value);
             }
@@ -91,33 +95,53 @@ namespace PELTELOR.ElreVia.Core.Engine
             WorkspaceObject.IWorkspaceObject workspaceObject = ObjectMgr.GetObjectToRead(nHandle, workspaceObjectGuid).Object as WorkspaceObject.IWorkspaceObject;
             if (workspaceObject == null || workspaceObject.OptionData == null)
                 return;
+            // The project's copy is read by a storage of its own and its values are put into the user's
+            // options: what the user set since (and the project doesn't hold) stays.
             using (MemoryStream stream = new MemoryStream(workspaceObject.OptionData))
             {
-                SystemInstances.OptionStorage.Load(Options.OptionRoot.User, stream);
+                MergeOptions(stream);
             }
         }
 
-        /// <summary>At each save the project's copy of the user options is written again (as the Project
-        /// Settings editor of part 093 writes it), so that they are saved with the project.</summary>
-        private static void SaveProjectSettings(int nHandle)
+        /// <summary>The user's options as they are when the project stops being the primary one (its
+        /// plug-ins wrote theirs before the switch) are kept beside it, "<project>.opt", and come back
+        /// when it is the primary project again.</summary>
+        private static void SaveUserProjectOptions(string stProjectPath)
         {
-            Guid workspaceObjectGuid = PROJECT_OBJECTS[1][0];
-            if (SystemInstances.OptionStorage == null || !ObjectMgr.ExistsObject(nHandle, workspaceObjectGuid))
+            if (SystemInstances.OptionStorage == null || string.IsNullOrEmpty(stProjectPath) || !Directory.Exists(System.IO.Path.GetDirectoryName(stProjectPath)))
                 return;
-            IMetaObject metaObject = ObjectMgr.GetObjectToModify(nHandle, workspaceObjectGuid);
-            try
+            using (FileStream stream = File.Create(stProjectPath + ".opt"))
             {
-                WorkspaceObject.IWorkspaceObject workspaceObject = metaObject.Object as WorkspaceObject.IWorkspaceObject;
-                if (workspaceObject == null)
-                    return;
-                MemoryStream stream = new MemoryStream();
                 SystemInstances.OptionStorage.Save(Options.OptionRoot.User, stream);
-                workspaceObject.OptionData = stream.ToArray();
             }
-            finally
+        }
+
+        private static void LoadUserProjectOptions(string stProjectPath)
+        {
+            if (SystemInstances.OptionStorage == null || string.IsNullOrEmpty(stProjectPath) || !File.Exists(stProjectPath + ".opt"))
+                return;
+            using (FileStream stream = File.OpenRead(stProjectPath + ".opt"))
             {
-                ObjectMgr.SetObject(metaObject, true, null);
+                MergeOptions(stream);
             }
+        }
+
+        /// <summary>The option storage (part 015) that reads the project's copy of the options.</summary>
+        private static readonly Guid OPTION_STORAGE_TYPE = new Guid("{E34814C3-777F-43da-9828-BD1014776EB8}");
+
+        private static void MergeOptions(Stream stream)
+        {
+            Options.IOptionStorage copy = (Options.IOptionStorage)PELTELOR.ElreVia.Core.Components.ComponentManager.Singleton.CreateInstance(OPTION_STORAGE_TYPE);
+            copy.Load(Options.OptionRoot.User, stream);
+            MergeOptions(copy.GetRootKey(Options.OptionRoot.User), SystemInstances.OptionStorage.GetRootKey(Options.OptionRoot.User));
+        }
+
+        private static void MergeOptions(Options.IOptionKey from, Options.IOptionKey to)
+        {
+            foreach (string stValue in from.ValueNames)
+                to[stValue] = from[stValue];
+            foreach (string stSubKey in from.SubKeyNames)
+                MergeOptions(from.OpenSubKey(stSubKey), to.CreateSubKey(stSubKey));
         }
 
         private static void AddProjectObjects(int nHandle)
@@ -337,7 +361,6 @@ namespace PELTELOR.ElreVia.Core.Engine
                 string stTempPath = stFullPath + ".tmp";
                 // What the open editors hold goes into the objects first.
                 SystemInstances.Engine.EditorManager.SaveAllEditors(true);
-                SaveProjectSettings(Handle);
                 using (FileStream stream = File.Create(stTempPath))
                 {
                     ObjectMgr.SaveProject(Handle, stream, stFullPath);

@@ -52,7 +52,11 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         IncludeBaseInterfaces = 16,
         Implicit = 32,
         ExcludeOnlyOOPlaceholder = 64,
-        Variables = IncludeVariables
+        Variables = IncludeVariables,
+        // Further members the visualization elements (part 064) use.
+        RaiseErrNoField = 0x80,
+        IncludeLocals = 0x100,
+        IncludeGlobal = 0x200,
     }
 
     public interface ITypeInfo

@@ -36,6 +36,14 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         BOOL = Bool, SIGNED = SignedInteger, UNSIGNED = UnsignedInteger, FLOAT = Float, STRING = String,
         DecimalLiteral = SignedInteger, HexLiteral = UnsignedInteger, RealLiteral = Float, StringLiteral = String,
         // The data sources' (part 005) spellings.
-        literalBool = Bool, literalSigned = SignedInteger, literalUnsigned = UnsignedInteger, literalFloat = Float, literalString = String
+        literalBool = Bool, literalSigned = SignedInteger, literalUnsigned = UnsignedInteger, literalFloat = Float, literalString = String,
+        // Further members the visualization elements (part 064) use.
+        cUNSIGNED = 200,
+        cSTRING = 201,
+        cINTEGER = 202,
+        cDOUBLE = 203,
+        cBOOL = 204,
+        Integral = 205,
+        BitString = 206,
     }
 }

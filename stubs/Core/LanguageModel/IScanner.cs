@@ -479,7 +479,19 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         /// <summary>A signature that is an instance of its own (a global variable list's).</summary>
         Program_Instance = VAR_GLOBAL,
         // The data sources' (part 005) names: SIZEOF, the defined() operator, the kinds of POUs, a local offset.
-        Sizeof = SIZEOF, DEFINED = 10600, Prog = PROGRAM, PouProgram = PROGRAM, PouFunctionBlock = FUNCTION_BLOCK, CommonFB = FUNCTION_BLOCK, LocalOffset = 10601
+        Sizeof = SIZEOF, DEFINED = 10600, Prog = PROGRAM, PouProgram = PROGRAM, PouFunctionBlock = FUNCTION_BLOCK, CommonFB = FUNCTION_BLOCK, LocalOffset = 10601,
+        // Further members the visualization elements (part 064) use.
+        VarInput_Const = 10602,
+        VarInputOutput = 10603,
+        INPUT_CONFIG = 10604,
+        VarOutputRetain = 10605,
+        VarKeyWord = 10606,
+        MULT = 10607,
+        Input = 10608,
+        InOutDialog = 10609,
+        InOut = 10610,
+        FUNCTIONBLOCK = 10611,
+        ConstVariables = 10612,
     }
 
     public interface IToken

@@ -94,7 +94,11 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         POUAccess = 1014, MethodLocal = 1015, Literal = 1016, Implicit = 1017, DULocal = 1018, DUExternalLocal = 1019,
         AnonymousUnion = 1020, None = 1021,
         /// <summary>A variable that may be written only in its initialization (the alarm editors', part 099, name).</summary>
-        VARFLAG_INITONLY = 1022
+        VARFLAG_INITONLY = 1022,
+        // Further members the visualization elements (part 064) use.
+        UnicodeIdentifier = 1023,
+        InputOrInOut = 1024,
+        ENUM = 1025,
     }
 
     public interface IVariable2 : IVariable

@@ -287,7 +287,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         }
     }
 
-    public class VariableExpression : Expression, IVariableExpression
+    public class VariableExpression : Expression, IVariableExpression, IExpression3
     {
         private readonly IDataLocation m_location;
 
@@ -307,6 +307,20 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         public override IDataLocation DataLocation(IScope scope)
         {
             return m_location;
+        }
+
+        public ILiteralValue Literal(IPrecompileScope scope)
+        {
+            return null;
+        }
+
+        /// <summary>The variable of the name after the last dot in the signature of the name before it (a POU's
+        /// variable, as the trace editor of part 143 asks it), null where the scope sees none.</summary>
+        public IVariable GetVariable(IScope scope)
+        {
+            int nDot = Name.LastIndexOf('.');
+            ISignature[] signatures = scope != null && nDot > 0 ? scope.FindSignature(Name.Substring(0, nDot)) : null;
+            return signatures == null ? null : signatures.SelectMany(sign => sign.All).FirstOrDefault(v => v.Name == Name.Substring(nDot + 1));
         }
 
         public override string ToString()

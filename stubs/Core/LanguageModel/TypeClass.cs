@@ -128,6 +128,13 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         // The alarm objects' (part 084) spelling of a structure.
         XSTRUCT = Struct,
         // The AS-i editor's (part 028) spellings.
-        TYPECLASS_ANY = Any, TYPECLASS_STRING = String, TYPECLASS_BOOL = Bool
+        TYPECLASS_ANY = Any, TYPECLASS_STRING = String, TYPECLASS_BOOL = Bool,
+        // Further members the visualization elements (part 064) use.
+        NULL = 59,
+        T_BITCONST = 60,
+        ReferenceTo = 61,
+        GENERIC_VARIABLE = 62,
+        GENERIC_REFERENCE = 63,
+        GENERIC_OBSERVER = 64,
     }
 }

@@ -76,7 +76,15 @@ namespace PELTELOR.ElreVia.Core.Online
         Autostart = 8,
         DATETIME = TimestampUS,
         AUTOSTART = Autostart,
-        Condition = ConditionalTrace
+        Condition = ConditionalTrace,
+        // Further members the visualization elements (part 064) use.
+        PackageMilliseconds = TimestampMS,
+        PackageMicroseconds = TimestampUS,
+        PackageAutoStart = Autostart,
+        /// <summary>The packet keeps recording while its condition is false.</summary>
+        PackageKeepWhenCondtionFalse = 0x10,
+        MilliSeconds = TimestampMS,
+        MicroSeconds = TimestampUS,
     }
 
     [PELTELOR.ElreVia.Core.Components.TypeGuid("{227B5C12-6A10-407A-926C-A0D95E83C3C5}")]
@@ -95,7 +103,10 @@ namespace PELTELOR.ElreVia.Core.Online
         TRIG_EDGE_NONE = None,
         TRIG_EDGE_POS = Rising,
         TRIG_EDGE_NEG = Falling,
-        TRIG_EDGE_POS_NEG = Both
+        TRIG_EDGE_POS_NEG = Both,
+        // Further members the visualization elements (part 064) use.
+        Positive = Rising,
+        Negative = Falling,
     }
 
     [PELTELOR.ElreVia.Core.Components.TypeGuid("{1F341420-545D-454B-B067-44AB853655AC}")]

@@ -13,6 +13,12 @@ namespace PELTELOR.ElreVia.VisualElem
 		/// Texts besides the static text and tooltip that get an id in the global text list. The
 		/// element types of this part name none, so the collection is empty.
 		/// </summary>
+		public bool FirstSelected
+		{
+			get { return _veVisualElem.FirstSelected; }
+			set { _veVisualElem.FirstSelected = value; }
+		}
+
 		public ICollection<ILocalizableTextPaths> AdditionalLocalizableTexts
 		{
 			get { return new List<ILocalizableTextPaths>(); }

@@ -267,16 +267,16 @@ namespace PELTELOR.ElreVia.AlarmConfigurationObjects
 			// subscription is made.
 			if (null != objectMgr8)
 			{
-				if (null == _projectStructure)
-				{
-					// subscribe to project structure events
-					_projectStructure = objectMgr8.GetProjectStructure(newProject.Handle);
-				}
-				else
+				if (null != _projectStructure)
 				{
 					// unsubscribe from project structure events
 					_projectStructure.Changed -= new EventHandler<PSChangedEventArgs>(ProjectStructure_OnProjectChanged);
 					_projectStructure = null;
+				}
+				if (null != newProject)
+				{
+					// subscribe to project structure events
+					_projectStructure = objectMgr8.GetProjectStructure(newProject.Handle);
 				}
 				if (null != _projectStructure)
 				{

@@ -66,10 +66,10 @@ namespace PELTELOR.ElreVia.AlarmConfigurationObjects
         /// in type and TypeGuid.
         /// </summary>
         private static readonly AlarmStateTransition[] TRANSITIONS = new AlarmStateTransition[]{
-            AlarmStateTransition.ACKNOWLEDGED_ENABLED,
-            AlarmStateTransition.INACTIVE_ENABLED,
-            AlarmStateTransition.ACKNOWLEDGED_DISABLED,
-            AlarmStateTransition.INACTIVE_DISABLED,
+            AlarmStateTransition.Acknowledge,
+            AlarmStateTransition.Deactivate,
+            AlarmStateTransition.Confirm,
+            AlarmStateTransition.Activate,
         };
 
         /// <summary>
@@ -107,10 +107,10 @@ namespace PELTELOR.ElreVia.AlarmConfigurationObjects
             AlarmState.INACTIVE,
         };
         private static readonly AlarmStateTransition[] TRANSITIONS = new AlarmStateTransition[]{
-            AlarmStateTransition.ACKNOWLEDGED_ENABLED, 
-            AlarmStateTransition.INACTIVE_ENABLED,
-            AlarmStateTransition.ACKNOWLEDGED_DISABLED,
-            AlarmStateTransition.INACTIVE_DISABLED,
+            AlarmStateTransition.Acknowledge, 
+            AlarmStateTransition.Deactivate,
+            AlarmStateTransition.Confirm,
+            AlarmStateTransition.Activate,
         };
 
         /// <summary>
@@ -147,9 +147,9 @@ namespace PELTELOR.ElreVia.AlarmConfigurationObjects
             AlarmState.INACTIVEACKNOWLEDGED,
         };
         private static readonly AlarmStateTransition[] TRANSITIONS = new AlarmStateTransition[]{
-            AlarmStateTransition.ACKNOWLEDGED_ENABLED, 
-            AlarmStateTransition.INACTIVE_ENABLED,
-            AlarmStateTransition.ACKNOWLEDGED_DISABLED,
+            AlarmStateTransition.Acknowledge, 
+            AlarmStateTransition.Deactivate,
+            AlarmStateTransition.Confirm,
         };
 
         /// <summary>
@@ -185,8 +185,8 @@ namespace PELTELOR.ElreVia.AlarmConfigurationObjects
             AlarmState.ACKNOWLEDGED,
         };
         private static readonly AlarmStateTransition[] TRANSITIONS = new AlarmStateTransition[]{
-            AlarmStateTransition.ACKNOWLEDGED_ENABLED,
-            AlarmStateTransition.INACTIVE_ENABLED,
+            AlarmStateTransition.Acknowledge,
+            AlarmStateTransition.Deactivate,
         };
 
         /// <summary>
@@ -222,8 +222,8 @@ namespace PELTELOR.ElreVia.AlarmConfigurationObjects
             AlarmState.ACKNOWLEDGED,
         };
         private static readonly AlarmStateTransition[] TRANSITIONS = new AlarmStateTransition[]{
-            AlarmStateTransition.ACKNOWLEDGED_ENABLED, 
-            AlarmStateTransition.ACKNOWLEDGED_DISABLED,
+            AlarmStateTransition.Acknowledge, 
+            AlarmStateTransition.Confirm,
         };
 
         /// <summary>

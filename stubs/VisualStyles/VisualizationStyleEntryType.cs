@@ -1,0 +1,30 @@
+// Part of the stand-in for the platform: the kinds of entries of a visualization style (parts 064, 121 and 122
+// name them; no part defines them). Other spellings the parts use are the same values.
+namespace PELTELOR.ElreVia.VisualStyles
+{
+    public enum VisualizationStyleEntryType
+    {
+        Base,
+        Boolean,
+        Color,
+        DInt,
+        UDInt,
+        Int,
+        String,
+        StringOptionList,
+        NumberList,
+        Font,
+        Image,
+        FileContent,
+        Misc,
+        Dint = DInt,
+        UDint = UDInt,
+        Udint = UDInt,
+        UInt32 = UDInt,
+        Int32 = Int,
+        StringValue = String,
+        FontEntry = Font,
+        StyleFont = Font,
+        Picture = Image
+    }
+}
