@@ -12,7 +12,6 @@ namespace PELTELOR.ElreVia.TransitionEditor
 	using PELTELOR.ElreVia.Core.Printing;	
 	using PELTELOR.ElreVia.OnlineUI;
 	using PELTELOR.ElreVia.Utilities;
-	using PELTELOR.ElreVia.Utilities.Helper;
 	using PELTELOR.ElreVia.Controls;
 	using PELTELOR.ElreVia.Breakpoints;
 	using PELTELOR.ElreVia.ProjectCompare;

@@ -31,6 +31,13 @@ namespace PELTELOR.ElreVia.Composer
 
     public interface IModuleInstanceSubeditorFactory
     {
+        Guid SubeditorGuid { get; }
+        string GetDisplayName(IModuleInstanceObject mio);
+        /// <summary>Whether the instance's editor shows this sub-editor.</summary>
+        bool IsVisible(IModuleInstanceObject mio);
+        IModuleInstanceSubeditor Create();
+        string GetPositionText(IModuleInstanceObject mio, uint uiPosition);
+        int ComparePositions(uint uiPosition1, uint uiPosition2);
     }
 
     public interface IModuleInstanceDataFactory

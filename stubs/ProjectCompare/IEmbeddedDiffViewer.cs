@@ -30,7 +30,9 @@ namespace PELTELOR.ElreVia.ProjectCompare
         Inserted = Nothing,
         Removed = Deleted,
         AddedRight = Added,
-        DeletedRight = Deleted
+        DeletedRight = Deleted,
+        /// <summary>The library manager compare's (part 083) name of Nothing.</summary>
+        Equal = Nothing
     }
 
     /// <summary>Whether a difference is taken over (in a project: its content, folder, access rights, properties).</summary>
@@ -51,7 +53,9 @@ namespace PELTELOR.ElreVia.ProjectCompare
         Unselected = Neutral,
         AcceptRight = Accepted,
         Right = Accepted,
-        Selected = Accepted
+        Selected = Accepted,
+        /// <summary>The library manager compare's (part 083) name of a row not taken over.</summary>
+        Pending = Neutral
     }
 
     /// <summary>How a viewer shows the differences.</summary>

@@ -11,7 +11,9 @@
  * reports the byte order "big endian": 153 then writes the numbers of the request header low byte
  * first and those in the tags high byte first, and reads every number of a reply low byte first. Its state is kept in memory: the device login, the applications with their
  * state, their data areas (values, written, forced and read by area and offset), their breakpoints and
- * the trace packets recording their variables. Each request is answered by a handler of the table `s_handlers`
+ * the trace packets recording their variables. Addressed as version 3.5.4.0 of the test PLC, the device
+ * monitors by byte code (monitoring 2: write) and keeps a condition (byte code) with a breakpoint, where
+ * it halts only while the condition is true. Each request is answered by a handler of the table `s_handlers`
  * at the end; a request without one gets the "service not supported" tag. */
 #include <arpa/inet.h>
 #include <ifaddrs.h>
@@ -559,8 +561,8 @@ typedef struct
     uint8_t data[MAX_AREAS][AREA_SIZE];   /* the values of the application's variables, by data area */
     int nforces;               /* the forced values: where, and the value they keep */
     struct { uint16_t area; uint32_t offset, size; uint8_t value[8]; } forces[MAX_FORCES];
-    int nbreakpoints;          /* the breakpoints set: their code positions */
-    struct { uint16_t area; uint32_t offset; } breakpoints[32];
+    int nbreakpoints;          /* the breakpoints set: their code positions, their condition's byte code */
+    struct { uint16_t area; uint32_t offset; uint32_t ncondition; uint8_t condition[64]; } breakpoints[32];
 } app_t;
 
 static struct
@@ -568,7 +570,11 @@ static struct
     uint32_t session;          /* the device login, 0 where logged out */
     uint32_t next_session;
     app_t *apps[MAX_APPS];
-} s_state = { 0, 0x1001, { 0 } };
+    uint32_t flags;            /* the target flags of the login: 2 (values on demand) for version 3.5.4.0 */
+} s_state = { 0, 0x1001, { 0 }, 0 };
+
+/* The newer version of the test PLC, which monitors by byte code and takes breakpoint conditions. */
+#define VERSION_MONITORING_2 0x03050400
 
 static app_t *find_app(const char *name)
 {
@@ -610,8 +616,10 @@ static void device_identify(const request *rq, reply *rp)
         error = E_TYPE_MISMATCH;
     else if (expected.p && id != s_device.id)
         error = E_ID_MISMATCH;
-    else if (expected.p && version != s_device.version)
+    else if (expected.p && version != s_device.version && version != VERSION_MONITORING_2)
         error = E_VERSION_MISMATCH;
+    if (expected.p && error == E_OK)
+        s_state.flags = version == VERSION_MONITORING_2 ? 2 : 0;
     put_u16_tag(rp, 5, error);
 }
 
@@ -624,7 +632,7 @@ static void device_login(const request *rq, reply *rp)
     uint32_t t = begin_tag(rp, 130);
     put_u16_tag(rp, 32, E_OK);
     put_u32_tag(rp, 33, s_state.session);
-    put_u32_tag(rp, 36, 0);
+    put_u32_tag(rp, 36, s_state.flags);
     end_tag(rp, t);
 }
 
@@ -786,6 +794,89 @@ static void app_stop(const request *rq, reply *rp)
     app_set_state(rq, rp, APP_STOP);
 }
 
+static uint8_t *app_bytes(app_t *app, uint32_t area, uint32_t offset, uint32_t size);
+
+/* Runs byte code (ops of 153's ByteCmdCreator, numbers high byte first) on the application's values:
+ * address (area, offset), bit, read (size: pushes the value, signed), write (size: the value given),
+ * constant (pushes a signed 4-byte value), operator (an Operator of 153's typed expressions: a comparison,
+ * + or - of the two values pushed before). Returns 1 with the value on top in *result, 0 on code that
+ * can't be run. */
+enum { OP_ADDRESS = 0x01, OP_BIT = 0x02, OP_CONSTANT = 0x03, OP_READ = 0x10, OP_WRITE = 0x11, OP_OPERATOR = 0x20 };
+enum { INT_ADD = 10400, INT_SUB = 10401, INT_LT = 10406, INT_GT, INT_LE, INT_GE, INT_EQ, INT_NE };
+
+static int run_code(app_t *app, span code, const uint8_t *value, uint32_t value_size, int64_t *result)
+{
+    int64_t stack[16];
+    int n = 0, bit = -1;
+    uint32_t area = 0, offset = 0;
+    while (code.p < code.end && *code.p)
+    {
+        uint8_t op = *code.p++;
+        if (op == OP_ADDRESS)
+        {
+            area = get_number(&code, 2, 1);
+            offset = get_u32(&code);
+            bit = -1;
+        }
+        else if (op == OP_BIT)
+            bit = code.p < code.end ? *code.p++ : 0;
+        else if (op == OP_READ || op == OP_WRITE)
+        {
+            uint32_t size = get_u32(&code);
+            uint8_t *bytes = app_bytes(app, area, offset, size);
+            if (!bytes || n == 16 || size > 8)
+                return 0;
+            if (op == OP_WRITE)
+            {
+                if (value_size < size)
+                    return 0;
+                memcpy(bytes, value, size);
+                continue;
+            }
+            int64_t v = size ? (int8_t)bytes[0] : 0;
+            for (uint32_t i = 1; i < size; i++)
+                v = v * 256 + bytes[i];
+            stack[n++] = bit >= 0 ? (bytes[0] >> bit) & 1 : v;
+        }
+        else if (op == OP_CONSTANT && n < 16)
+            stack[n++] = (int32_t)get_u32(&code);
+        else if (op == OP_OPERATOR && n >= 2)
+        {
+            uint32_t code_op = get_number(&code, 2, 1);
+            int64_t b = stack[--n], a = stack[n - 1];
+            switch (code_op)
+            {
+            case INT_ADD: a = a + b; break;
+            case INT_SUB: a = a - b; break;
+            case INT_LT: a = a < b; break;
+            case INT_GT: a = a > b; break;
+            case INT_LE: a = a <= b; break;
+            case INT_GE: a = a >= b; break;
+            case INT_EQ: a = a == b; break;
+            case INT_NE: a = a != b; break;
+            default: return 0;
+            }
+            stack[n - 1] = a;
+        }
+        else
+            return 0;
+    }
+    if (n)
+        *result = stack[n - 1];
+    return 1;
+}
+
+/* Whether the breakpoint's condition holds: 1 where it has none or it is true, 0 where false, -1 where
+ * its code can't be run. */
+static int condition_holds(app_t *app, int i)
+{
+    int64_t value = 0;
+    span code = { app->breakpoints[i].condition, app->breakpoints[i].condition + app->breakpoints[i].ncondition };
+    if (!app->breakpoints[i].ncondition)
+        return 1;
+    return run_code(app, code, NULL, 0, &value) ? value != 0 : -1;
+}
+
 /* Application 2/20: the state of the application of the session (node 129, tag 16): node 130 with the
  * result, the application state and the operating state (tag 19), and where it is halted its position
  * (tag 20: area, offset). A running application that has breakpoints halts at the first of them in its
@@ -798,7 +889,9 @@ static void app_status(const request *rq, reply *rp)
     if (app && (app->state == APP_RUN || app->state == APP_HALT))
     {
         for (int i = 0; i < app->nbreakpoints; i++)
-            if (halt < 0 || app->breakpoints[i].area < app->breakpoints[halt].area
+            if (condition_holds(app, i) != 1)
+                continue;
+            else if (halt < 0 || app->breakpoints[i].area < app->breakpoints[halt].area
                 || (app->breakpoints[i].area == app->breakpoints[halt].area && app->breakpoints[i].offset < app->breakpoints[halt].offset))
                 halt = i;
         app->state = halt < 0 ? APP_RUN : APP_HALT;
@@ -851,10 +944,28 @@ static void app_set_breakpoint(const request *rq, reply *rp)
         put_u16_tag(rp, TAG_ERROR, E_INVALID_SESSION);
     else if (i < 0 && app->nbreakpoints == (int)(sizeof app->breakpoints / sizeof app->breakpoints[0]))
         put_u16_tag(rp, TAG_ERROR, E_FAILED);
-    else if (i < 0)
+    else
     {
-        app->breakpoints[app->nbreakpoints].area = area;
-        app->breakpoints[app->nbreakpoints++].offset = offset;
+        /* The condition (tag 21, byte code), kept with the breakpoint; set again, it is replaced. */
+        span condition = find_tag(find_tag(rq->content, 129), 21);
+        uint32_t ncondition = condition.p ? (uint32_t)(condition.end - condition.p) : 0;
+        if (ncondition > sizeof app->breakpoints[0].condition)
+        {
+            put_u16_tag(rp, TAG_ERROR, 1293); /* the condition is too complex */
+            return;
+        }
+        if (i < 0)
+            i = app->nbreakpoints++;
+        app->breakpoints[i].area = area;
+        app->breakpoints[i].offset = offset;
+        app->breakpoints[i].ncondition = ncondition;
+        if (ncondition)
+            memcpy(app->breakpoints[i].condition, condition.p, ncondition);
+        if (condition_holds(app, i) < 0)
+        {
+            app->breakpoints[i] = app->breakpoints[--app->nbreakpoints];
+            put_u16_tag(rp, TAG_ERROR, 1293);
+        }
     }
 }
 
@@ -1021,6 +1132,34 @@ static void monitoring_write(const request *rq, reply *rp)
 static void monitoring_force(const request *rq, reply *rp)
 {
     monitoring_write_values(rq, rp, 1);
+}
+
+/* Monitoring 2 (27/2): writes the values of the list (tag 3, after the application header, tag 1: the
+ * session, the data id): each a command (0: write), the value's size and bytes, the byte code's length
+ * and the byte code that writes it. */
+static void monitoring2_write(const request *rq, reply *rp)
+{
+    span header = find_tag(rq->content, 1), list = find_tag(rq->content, 3);
+    app_t *app = header.p ? find_session(get_u32(&header)) : NULL;
+    if (!app)
+    {
+        put_u16_tag(rp, TAG_ERROR, E_INVALID_SESSION);
+        return;
+    }
+    while (list.end - list.p >= 8)
+    {
+        uint32_t cmd = get_number(&list, 2, 1), size = get_u32(&list);
+        if (size > (uint32_t)(list.end - list.p))
+            break;
+        const uint8_t *value = list.p;
+        list.p += size;
+        uint32_t length = get_number(&list, 2, 1);
+        span code = { list.p, list.p + (length < (uint32_t)(list.end - list.p) ? length : (uint32_t)(list.end - list.p)) };
+        list.p = code.end;
+        int64_t ignored;
+        if (cmd == 0)
+            run_code(app, code, value, size, &ignored);
+    }
 }
 
 /* ---- Files (service group 8): kept in memory on the device, by their full name. A download (to the
@@ -1848,6 +1987,7 @@ static const struct
     { 3, 1, monitoring_read },
     { 3, 2, monitoring_write },
     { 3, 3, monitoring_force },
+    { 27, 2, monitoring2_write },
     { 8, 1, file_info },
     { 8, 2, file_begin },
     { 8, 3, file_begin },

@@ -7,6 +7,7 @@ using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Online;
 using PELTELOR.ElreVia.Core.Views;
+using PELTELOR.ElreVia.DeviceObject;
 using PELTELOR.ElreVia.IECTextEditor;
 using PELTELOR.ElreVia.OnlineManager;
 using PELTELOR.ElreVia.OnlineUI;
@@ -115,6 +116,65 @@ namespace Program.Tests
                 Assert.True(Manager.EnableBreakpoint(dialog.Breakpoint));
 
                 application.Start();
+                Assert.Equal(ApplicationState.Halted, application.ApplicationState);
+                Assert.True(((IBP)dialog.Breakpoint).IsHit);
+            }
+            finally
+            {
+                application.Logout();
+                ((OnlineManager)SystemInstances.OnlineMgr).RemoveGateway(gateway.GatewayGuid);
+            }
+        }
+
+        /// <summary>Runs script lines on the logged-in application `app` of the project.</summary>
+        static void RunOnApplication(string stScript)
+        {
+            string stPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "part061_" + Guid.NewGuid().ToString("N") + ".py");
+            System.IO.File.WriteAllText(stPath, "app = online.create_online_application(projects.primary.find('Application', True)[0])\n" + stScript);
+            IScriptExecutor executor = ((IScriptEngine)SystemInstances.Get(typeof(IScriptEngine).FullName)).CreateScriptExecutor();
+            executor.LoadDrivers();
+            executor.ExecuteFile(stPath);
+            System.IO.File.Delete(stPath);
+        }
+
+        [Fact]
+        public void ABreakpointWithAConditionHaltsOnlyWhenTheConditionHolds()
+        {
+            // The PLC in version 3.5.4.0, whose breakpoints take conditions.
+            IDeviceRepository repository = (IDeviceRepository)SystemInstances.Get(typeof(IDeviceRepository).FullName);
+            repository.ImportDevice(System.IO.Path.Combine(Platform.BinFolder, "Data", "Devices", "TestPlc354.devdesc.xml"), null);
+            SystemInstances.ObjectMgr.RemoveObject(_f.P.Project.Handle, SystemInstances.ObjectMgr.GetAllObjects(_f.P.Project.Handle, "PLC").Single());
+            ((PELTELOR.ElreVia.Core.Commands.ICommandManager2)SystemInstances.Engine.CommandManager).ExecuteCommand(new Guid("{B3FFC7BE-394A-4e9c-8E85-2FE445849EF6}"),
+                _f.P.Project.Handle.ToString(), Guid.Empty.ToString(), "-1", "4096", "1000 0001", "3.5.4.0", "PLC");
+            Guid app = SystemInstances.ObjectMgr.GetAllObjects(_f.P.Project.Handle, "Application").Single();
+            Guid pou = _f.P.Add(LanguageObjectProject.PouFactory, app, "PLC_PRG", Guid.Empty.ToString(), LanguageObjectProject.StFactory.ToString(), string.Empty, "PROGRAM PLC_PRG\nVAR\nx : INT;\nEND_VAR\n", "0");
+            IEditorView editor = _f.Open(pou);
+            EditorFrame.Type(editor.Panes[1], "x := x + 1;");
+            _f.Frame.CloseView(editor);
+            IObjectFactory taskConfig = (IObjectFactory)ComponentManager.Singleton.CreateInstance(TaskConfigFactory);
+            Guid config = SystemInstances.ObjectMgr.AddObject(_f.P.Project.Handle, app, Guid.NewGuid(), taskConfig.Create(), "Task Configuration", -1);
+            taskConfig.ObjectCreated(_f.P.Project.Handle, config);
+            IGateway gateway = Login(_f.P);
+            IOnlineApplication application = SystemInstances.OnlineMgr.GetApplication(app);
+            try
+            {
+                BreakpointDialog dialog = new BreakpointDialog();
+                dialog.Initialize(new ObjectId(_f.P.Project.Handle, app), null, true);
+                dialog.Show();
+                Assert.True(Field<CheckBox>(dialog, "_checkCondition").Enabled);
+                Field<CheckBox>(dialog, "_checkCondition").Checked = true;
+                Field<ISingleLineIECTextEditor>(dialog, "_conditionIntellisense").Text = "x > 5";
+                Field<CheckBox>(dialog, "_tasksCheckBox").Checked = true;
+                Field<CheckedListBox>(dialog, "_tasksCheckedListBox").SetItemChecked(0, true);
+                Field<Button>(dialog, "_okButton").PerformClick();
+                Assert.Equal("x > 5", ((IBP3)dialog.Breakpoint).Condition);
+                Assert.True(Manager.SetBreakpoint(dialog.Breakpoint));
+                Assert.True(Manager.EnableBreakpoint(dialog.Breakpoint));
+
+                RunOnApplication("app.set_prepared_value('PLC_PRG.x', '5')\napp.write_prepared_values()\n");
+                application.Start();
+                Assert.Equal(ApplicationState.Running, application.ApplicationState);
+                RunOnApplication("app.set_prepared_value('PLC_PRG.x', '6')\napp.write_prepared_values()\n");
                 Assert.Equal(ApplicationState.Halted, application.ApplicationState);
                 Assert.True(((IBP)dialog.Breakpoint).IsHit);
             }

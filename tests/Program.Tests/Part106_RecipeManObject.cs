@@ -2,7 +2,10 @@ using System;
 using System.IO;
 using System.Linq;
 using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.Online;
+using PELTELOR.ElreVia.OnlineManager;
 using PELTELOR.ElreVia.Core.Options;
 using PELTELOR.ElreVia.RecipeManObject;
 using Xunit;
@@ -24,12 +27,19 @@ namespace Program.Tests
         public Part106_RecipeManObject()
         {
             ((IEngine2)SystemInstances.Engine).SetMessageService(_messages);
-            Guid gvl = _p.Add(Part109_GVLObject.GvlFactory, _p.Application, "GVL");
-            Part109_GVLObject.SetText(_p.Project, gvl, "VAR_GLOBAL\r\n\tnSpeed : INT;\r\n\trTemp : REAL;\r\nEND_VAR");
-            Guid manager = _p.Add(RecipeManFactory, _p.Application, "Recipe Manager");
-            _definition = _p.Add(RecipeDefinitionFactory, manager, "Recipes");
+            _definition = AddRecipes(_p.Project, _p.Application, _p.Add, "VAR_GLOBAL\r\n\tnSpeed : INT;\r\n\trTemp : REAL;\r\nEND_VAR", "12", "2.5");
+        }
 
-            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_p.Project.Handle, _definition);
+        /// <summary>A GVL of nSpeed and rTemp as declared, a Recipe Manager and its Recipe Definition of
+        /// GVL.nSpeed and GVL.rTemp under the application, whose recipe R1 has the values; gives the definition.</summary>
+        internal static Guid AddRecipes(IProject project, Guid application, Func<Guid, Guid, string, Guid> add, string stGvl, params string[] values)
+        {
+            Guid gvl = add(Part109_GVLObject.GvlFactory, application, "GVL");
+            Part109_GVLObject.SetText(project, gvl, stGvl);
+            Guid manager = add(RecipeManFactory, application, "Recipe Manager");
+            Guid guid = add(RecipeDefinitionFactory, manager, "Recipes");
+
+            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(project.Handle, guid);
             IRecipeDefinitionObject2 definition = (IRecipeDefinitionObject2)mo.Object;
             foreach (string stVariable in new[] { "GVL.nSpeed", "GVL.rTemp" })
             {
@@ -37,8 +47,9 @@ namespace Program.Tests
                 variables.InsertVariableAt(definition.CreateVariable(), variables.Count).VariableName = stVariable;
             }
             definition.Recipes.Add(definition.CreateRecipe("R1"));
-            SetValues(definition, "12", "2.5");
+            SetValues(definition, values);
             SystemInstances.ObjectMgr.SetObject(mo, true, null);
+            return guid;
         }
 
         public void Dispose()
@@ -48,7 +59,7 @@ namespace Program.Tests
             File.Delete(_stFile);
         }
 
-        static void SetValues(IRecipeDefinitionObject definition, params string[] values)
+        internal static void SetValues(IRecipeDefinitionObject definition, params string[] values)
         {
             IRecipe recipe = definition.Recipes.Cast<IRecipe>().Single(r => r.Name == "R1");
             for (int i = 0; i < values.Length; i++)
@@ -57,7 +68,12 @@ namespace Program.Tests
 
         string[] Values()
         {
-            IRecipeDefinitionObject definition = _p.Read<IRecipeDefinitionObject>(_definition);
+            return Values(_p.Project, _definition);
+        }
+
+        internal static string[] Values(IProject project, Guid guid)
+        {
+            IRecipeDefinitionObject definition = (IRecipeDefinitionObject)SystemInstances.ObjectMgr.GetObjectToRead(project.Handle, guid).Object;
             return definition.Recipes.Cast<IRecipe>().Single(r => r.Name == "R1").RecipeValues.Select(v => v.Value).ToArray();
         }
 
@@ -132,6 +148,55 @@ namespace Program.Tests
             Assert.Equal("The file is no recipe file.", e.Message);
             Assert.IsType<RecipeOperationCanceledException>(e.InnerException);
             Assert.Equal(new[] { "0", "0" }, Values());
+        }
+    }
+
+    // Part 106: recipe R1 of two INT variables of a GVL written to the stand-in device and read back, on a
+    // project of the plain test PLC (the device behind the local gateway).
+    public class Part106_RecipeManObjectOnline : IDisposable
+    {
+        readonly LanguageObjectProject _p = new LanguageObjectProject();
+
+        public void Dispose()
+        {
+            _p.Dispose();
+        }
+
+        /// <summary>As Add Object adds an object whose factory takes no arguments.</summary>
+        Guid Add(Guid factoryGuid, Guid parent, string stName)
+        {
+            IObjectFactory factory = (IObjectFactory)ComponentManager.Singleton.CreateInstance(factoryGuid);
+            Guid guid = SystemInstances.ObjectMgr.AddObject(_p.Project.Handle, parent, Guid.NewGuid(), factory.Create(), stName, -1);
+            factory.ObjectCreated(_p.Project.Handle, guid);
+            return guid;
+        }
+
+        [Fact]
+        public void RecipeWrittenToTheDeviceIsReadBackEqual()
+        {
+            Guid guid = Part106_RecipeManObject.AddRecipes(_p.Project, _p.Application, Add,
+                "VAR_GLOBAL\r\n\tnSpeed : INT;\r\n\trTemp : INT;\r\nEND_VAR", "12", "-7");
+            IGateway gateway = Part061_Breakpoints.Login(_p);
+            IOnlineApplication application = SystemInstances.OnlineMgr.GetApplication(_p.Application);
+            try
+            {
+                Assert.True(application.IsLoggedIn);
+                using (RecipeDefinitionOnlineAccess online = (RecipeDefinitionOnlineAccess)((IRecipeDefinitionObject2)_p.Read(guid).Object).CreateOnlineAccess())
+                    online.WriteRecipe("R1", 1000, true);
+                IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_p.Project.Handle, guid);
+                Part106_RecipeManObject.SetValues((IRecipeDefinitionObject)mo.Object, "0", "0");
+                SystemInstances.ObjectMgr.SetObject(mo, true, null);
+
+                using (RecipeDefinitionOnlineAccess online = (RecipeDefinitionOnlineAccess)((IRecipeDefinitionObject2)_p.Read(guid).Object).CreateOnlineAccess())
+                    online.ReadToRecipe("R1", 1000, null);
+
+                Assert.Equal(new[] { "12", "-7" }, Part106_RecipeManObject.Values(_p.Project, guid));
+            }
+            finally
+            {
+                application.Logout();
+                ((OnlineManager)SystemInstances.OnlineMgr).RemoveGateway(gateway.GatewayGuid);
+            }
         }
     }
 }

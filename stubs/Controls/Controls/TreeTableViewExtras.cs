@@ -58,6 +58,8 @@ namespace PELTELOR.ElreVia.Controls.Controls
         EntireCell = Cell,
         /// <summary>The same as Content: the cell without the tree's expansion signs (part 049).</summary>
         ExcludingExpansionSupport = Content,
+        /// <summary>The library manager compare's (part 083) name of Content.</summary>
+        Internal = Content,
         /// <summary>The alarm editors' (part 099) names: the content, the editing control, the value shown.</summary>
         ContentContainingBounds = Content, ContentBox = Content, Editing = EditControl, VisibleValue = Value,
         /// <summary>PLCopenXML's (part 002) names: the check box and icon at the start of the cell, the indented content.</summary>

@@ -71,7 +71,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         BinLit = BOOLEAN, DatatypeLiteral = Error, LSQBracket = Operator, EOT = EndOfText,
         // The alarm objects' (part 084) spellings: no token read yet; the message placeholders (<name>), which the
         // stand-in scanner gives as no token of their own.
-        Unknown = Error, MacroPlaceholder = 1003, PrototypePlaceholder = 1004
+        Unknown = Error, MacroPlaceholder = 1003, PrototypePlaceholder = 1004,
+        // The CIP editor's (part 008) spellings: a real literal, punctuation, the end of the text.
+        Float = Real, Punct = Operator, EOSequence = EndOfText
     }
 
     /// <summary>The TypeGuid lets the archive store an operator (the call type of a network box).</summary>
@@ -439,8 +441,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         ST_Protected = PROTECTED, ReservedProtected = PROTECTED, OP_PROPERTY_PROTECTED = PROTECTED,
         ST_Internal = INTERNAL, ReservedInternal = INTERNAL, OP_PROPERTY_INTERNAL = INTERNAL,
         Colon = COLON, OP_COLON = COLON, Comma = COMMA, Semicolon = SEMICOLON, ColonEqual = ASSIGN,
-        // The kinds of POU and the address operators that the online manager reads.
-        Implementation = 10000, GlobalVariableList = 10001, OpContents = 10002, OpComponent = 10003, OpArrayRef = 10004,
+        // The kinds of POU and the address operators that the online manager reads (a global variable list's
+        // signature is of the one kind VAR_GLOBAL, whatever name a part gives it).
+        Implementation = 10000, GlobalVariableList = VAR_GLOBAL, OpContents = 10002, OpComponent = 10003, OpArrayRef = 10004,
         OpAddress = ADR, OpDeref = Dereference, OpCall = Call,
         // The POUs that a task can call (programs), as the input assistant's filter; no token is this.
         StandardFBs = 10005, Nothing = UnknownOrEmpty,

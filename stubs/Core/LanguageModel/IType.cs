@@ -27,6 +27,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
         /// <summary>The type of the elements.</summary>
         IType Base { get; }
+
+        /// <summary>The compiled type of the elements (the CIP editor, part 008, reads its class).</summary>
+        ICompiledType BaseType { get; }
     }
 
     public interface IPointerType : IType

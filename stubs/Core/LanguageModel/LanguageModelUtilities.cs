@@ -3,7 +3,9 @@
 // in the layout of the application's last code generation: a variable has the type and place that the
 // compile context gives it, an operator on two BOOLs becomes a BOOL_ operator, on other operands an
 // INT_ one (the result the type of the larger operand, a literal taking the other's); a comparison is
-// BOOL. Address infos are those of the variables at an instance path.
+// BOOL; a name not found in the application is looked up in the POU of the signature id. Address infos
+// are those of the variables at an instance path; an operator on them and literals (a breakpoint's
+// condition) gives an operator address info on their address infos and signed constants.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -41,10 +43,12 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                     list.Add(new Message(string.Format("'{0}' is no expression", stExpression)));
                     return null;
                 }
-                return Typify(applicationGuid, expression, list);
+                ICompileContext context = ((ILanguageModelManager20)SystemInstances.LanguageModelMgr).GetCompileContext(applicationGuid);
+                ISignature scope = context != null && nSignatureId >= 0 ? context.GetSignatureById(nSignatureId) : null;
+                return Typify(applicationGuid, scope != null ? scope.Name : null, expression, list);
             }
 
-            private static IExpression Typify(Guid applicationGuid, IExpression expression, List<IMessage> messages)
+            private static IExpression Typify(Guid applicationGuid, string stScope, IExpression expression, List<IMessage> messages)
             {
                 if (expression is LiteralExpression)
                     return expression;
@@ -52,11 +56,13 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                 if (op == null)
                 {
                     IVarRef varRef = expression is NameExpression ? SystemInstances.LanguageModelMgr.GetVarReference(applicationGuid, expression.ToString()) : null;
+                    if (varRef == null && stScope != null && expression is NameExpression)
+                        varRef = SystemInstances.LanguageModelMgr.GetVarReference(applicationGuid, stScope + "." + expression);
                     if (varRef == null)
                         messages.Add(new Message(string.Format("Identifier '{0}' not defined", expression)));
                     return varRef != null ? varRef.WatchExpression : null;
                 }
-                IExpression[] operands = op.Operands.Select(o => Typify(applicationGuid, o, messages)).ToArray();
+                IExpression[] operands = op.Operands.Select(o => Typify(applicationGuid, stScope, o, messages)).ToArray();
                 if (operands.Any(o => o == null || o.Type == null))
                     return null;
                 if (operands.Length == 1)
@@ -84,10 +90,56 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         {
             public IAddressInfo GetAddressInfo(string stInstancePath, IExpression expression, out string stMessage)
             {
-                IVarRef varRef = SystemInstances.LanguageModelMgr.GetVarReference(stInstancePath + "." + expression);
+                stMessage = null;
+                ILiteralExpression literal = expression as ILiteralExpression;
+                if (literal != null)
+                    return new SignedConstantAddressInfo(literal.LongValue);
+                OperatorExpression op = expression as OperatorExpression;
+                if (op != null)
+                {
+                    List<IAddressInfo> operands = new List<IAddressInfo>();
+                    foreach (IExpression operand in op.Operands)
+                    {
+                        IAddressInfo info = GetAddressInfo(stInstancePath, operand, out stMessage);
+                        if (info == null)
+                            return null;
+                        operands.Add(info);
+                    }
+                    return new OperatorAddressInfo(op.Code, CodeAdapter.TypeSize(op.Type.Class), operands.ToArray());
+                }
+                IVarRef varRef = SystemInstances.LanguageModelMgr.GetVarReference(stInstancePath.TrimEnd('.') + "." + expression);
                 stMessage = varRef == null ? string.Format("'{0}' has no address in '{1}'", expression, stInstancePath) : null;
                 return varRef != null ? varRef.AddressInfo : null;
             }
+        }
+
+        /// <summary>A constant operand of a computed address.</summary>
+        private class SignedConstantAddressInfo : ISignedConstantAddressInfo
+        {
+            internal SignedConstantAddressInfo(long lValue)
+            {
+                Value = lValue;
+            }
+
+            public long Value { get; private set; }
+            public int Size { get { return 4; } }
+            public Online.IOnlineVarRef VarRefProxy { get { return null; } }
+        }
+
+        /// <summary>An operator applied to the values at other addresses.</summary>
+        private class OperatorAddressInfo : IOperatorAddressInfo
+        {
+            internal OperatorAddressInfo(Operator op, int nSize, IAddressInfo[] operands)
+            {
+                Operator = op;
+                Size = nSize;
+                Operands = operands;
+            }
+
+            public Operator Operator { get; private set; }
+            public IAddressInfo[] Operands { get; private set; }
+            public int Size { get; private set; }
+            public Online.IOnlineVarRef VarRefProxy { get { return null; } }
         }
 
         /// <summary>An error of an expression.</summary>

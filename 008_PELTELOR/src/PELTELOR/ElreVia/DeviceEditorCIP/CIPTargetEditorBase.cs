@@ -5,7 +5,7 @@ using PELTELOR.ElreVia.DeviceEditor;
 using PELTELOR.ElreVia.DeviceObject;
 using PELTELOR.ElreVia;
 using PELTELOR.ElreVia.Controls;
-using PELTELOR.ElreVia.IniFile;
+using PELTELOR.ElreVia.IniFiles;
 using PELTELOR.ElreVia.Utilities;
 using PELTELOR.ElreVia.DeviceEditorCIP.EtherNetIP;
 using PELTELOR.ElreVia.DeviceEditorCIP.DeviceNet;

@@ -7,7 +7,7 @@ using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.Core.Online;
 using PELTELOR.ElreVia.Utilities;
-using ModuleStepExtension.ComposerH;
+
 
 namespace PELTELOR.ElreVia.ComposerSequenceEditor
 {

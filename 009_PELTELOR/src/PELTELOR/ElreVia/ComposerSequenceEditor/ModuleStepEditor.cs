@@ -11,14 +11,14 @@ using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Commands;
 using PELTELOR.ElreVia.Core.Online;
 using PELTELOR.ElreVia.Core.Options;
-using PELTELOR.ElreVia.Core.Local;
+
 using PELTELOR.ElreVia.Core.Printing;
 using PELTELOR.ElreVia.Utilities;
 using PELTELOR.ElreVia.OnlineUI;
 
 using PELTELOR.ElreVia.Controls.Controls;
 using PELTELOR.ElreVia.Composer;
-using ModuleStepExtension.ComposerH;
+
 
 using System.IO;
 

@@ -7,7 +7,7 @@ using System.Windows.Forms;
 using System.Drawing;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.ModuleGraph;
+
 
 namespace PELTELOR.ElreVia.ComposerSequenceEditor
 {

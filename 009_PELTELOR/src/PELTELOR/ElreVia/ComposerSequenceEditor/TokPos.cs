@@ -4,7 +4,7 @@ using PELTELOR.ElreVia.Core.LanguageModel;
 using System.Windows.Forms;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.ModuleGraph;
+
 
 namespace PELTELOR.ElreVia.ComposerSequenceEditor
 {

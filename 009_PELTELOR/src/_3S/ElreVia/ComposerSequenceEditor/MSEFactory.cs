@@ -1,19 +1,19 @@
-using _3SApplicationComposer;
+
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.Settings;
-using PELTELOR.ElreVia.Core.Application;
+
+
 using System.Drawing;
 using PELTELOR.ElreVia.Composer;
 using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.Core.Project;
+
 using PELTELOR.ElreVia.Core.Commands;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Utilities;
-using PELTELOR.ElreVia.ModuleStepExtension.ComposerH;
-using PELTELOR.ElreVia.ModuleStepExtension;
+
+
 
 
 namespace PELTELOR.ElreVia.ComposerSequenceEditor {

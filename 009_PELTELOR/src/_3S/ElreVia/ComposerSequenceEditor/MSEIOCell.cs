@@ -7,7 +7,7 @@ using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Composer;
 
-using PELTELOR.ElreVia.UI.OnlineUI;
+
 
 
 namespace PELTELOR.ElreVia.ComposerSequenceEditor

@@ -8,9 +8,9 @@ using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Composer;
 
-using PELTELOR.ElreVia.UI.OnlineUI;
-using PELTELOR.ElreVia.UI.Controls;
-using PELTELOR.ElreVia.UI.Utilities;
+
+
+
 
 namespace PELTELOR.ElreVia.ComposerSequenceEditor
 {

@@ -9,8 +9,8 @@ using PELTELOR.ElreVia.Composer;
 using PELTELOR.ElreVia.Utilities;
 using PELTELOR.ElreVia.Controls;
 using PELTELOR.ElreVia.OnlineUI;
-using PELTELOR.ElreVia.Core.UndoManager;
-using PELTELOR.ElreVia.Core.SystemInstances;
+
+
 
 namespace PELTELOR.ElreVia.ComposerSequenceEditor
 {

@@ -15,6 +15,8 @@ namespace PELTELOR.ElreVia.OnlineManager
 		internal const byte OP_READ = 0x10;		// size (4 bytes): read the value at the address
 		internal const byte OP_WRITE = 0x11;	// size (4 bytes): write the prepared value
 		internal const byte OP_FORCE = 0x12;	// size (4 bytes): force the prepared value
+		internal const byte OP_CONSTANT = 0x03;	// value (4 bytes, signed): push the value
+		internal const byte OP_OPERATOR = 0x20;	// operator (2 bytes, Operator): apply it to the values pushed before
 
 		private readonly List<byte> _byteCode = new List<byte>();
 		private readonly int _nAddressUnitBits;
@@ -60,6 +62,18 @@ namespace PELTELOR.ElreVia.OnlineManager
 			AddValue((uint)nSize, 4);
 		}
 
+		internal void AddConstant(long lValue)
+		{
+			_byteCode.Add(OP_CONSTANT);
+			AddValue((uint)(int)lValue, 4);
+		}
+
+		internal void AddOperator(Operator op)
+		{
+			_byteCode.Add(OP_OPERATOR);
+			AddValue((ushort)op, 2);
+		}
+
 		private void AddValue(uint uiValue, int nBytes)
 		{
 			for (int i = 0; i < nBytes; i++)
@@ -72,8 +86,9 @@ namespace PELTELOR.ElreVia.OnlineManager
 
 	/// <summary>
 	/// Writes the byte code that reads, writes or forces a variable at its address info. The
-	/// target reaches absolute addresses (a bit of one where the address names a bit); other kinds
-	/// of address give no byte code.
+	/// target reaches absolute addresses (a bit of one where the address names a bit) and reads
+	/// operators on such values and constants (a breakpoint's condition); other kinds of address
+	/// give no byte code.
 	/// </summary>
 	internal static class ByteCode
 	{
@@ -95,9 +110,31 @@ namespace PELTELOR.ElreVia.OnlineManager
 		private static bool Create(ByteCmdCreator bcc, IAddressInfo ai, byte byOperation, out string stErrorMsg)
 		{
 			stErrorMsg = null;
+			if (byOperation == ByteCmdCreator.OP_READ && (ai is IOperatorAddressInfo || ai is ISignedConstantAddressInfo))
+				return AddValueOf(bcc, ai, out stErrorMsg);
 			if (!AddAddress(bcc, ai, out stErrorMsg))
 				return false;
 			bcc.AddAccess(byOperation, ai.Size);
+			return true;
+		}
+
+		/// <summary>The code that pushes the value: operands first, then their operator.</summary>
+		private static bool AddValueOf(ByteCmdCreator bcc, IAddressInfo ai, out string stErrorMsg)
+		{
+			stErrorMsg = null;
+			ISignedConstantAddressInfo constant = ai as ISignedConstantAddressInfo;
+			if (constant != null)
+			{
+				bcc.AddConstant(constant.Value);
+				return true;
+			}
+			IOperatorAddressInfo op = ai as IOperatorAddressInfo;
+			if (op == null)
+				return Create(bcc, ai, ByteCmdCreator.OP_READ, out stErrorMsg);
+			foreach (IAddressInfo operand in op.Operands)
+				if (!AddValueOf(bcc, operand, out stErrorMsg))
+					return false;
+			bcc.AddOperator(op.Operator);
 			return true;
 		}
 

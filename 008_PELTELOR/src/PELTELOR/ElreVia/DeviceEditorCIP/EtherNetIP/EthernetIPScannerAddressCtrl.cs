@@ -6,7 +6,7 @@ using PELTELOR.ElreVia.DeviceEditorCIP.Ctrl;
 using PELTELOR.ElreVia.DeviceObject;
 using System.Collections;
 using IPAddressControlLib;
-using PELTELOR.ElreVia.Core.Application;
+
 using PELTELOR.ElreVia.Utilities;
 using PELTELOR.ElreVia.DeviceEditorCIP;
 
@@ -720,7 +720,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCIP.EtherNetIP
 			// pictureBox1
 			// 
 			resources.ApplyResources(this.pictureBox1, "pictureBox1");
-			this.pictureBox1.Image = global::PELTELOR.ElreVia.DeviceEditorCIP.EtherNetIP.Strings.enetlogo;
+			this.pictureBox1.Image = global::PELTELOR.ElreVia.DeviceEditorCIP.Strings.enetlogo;
 			this.pictureBox1.Name = "pictureBox1";
 			this.pictureBox1.TabStop = false;
 			// 
