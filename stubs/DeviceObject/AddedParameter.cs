@@ -266,7 +266,7 @@ namespace PELTELOR.ElreVia.DeviceObject
         }
     }
 
-    internal class AddedParameter : AddedElement, IParameter13
+    internal class AddedParameter : AddedElement, IParameter15
     {
         private readonly string _stName;
 

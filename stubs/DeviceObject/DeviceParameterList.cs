@@ -148,6 +148,12 @@ namespace PELTELOR.ElreVia.DeviceObject
             _owner.SetValue(_stKeyPrefix + "+section:" + name.Default, description.Default ?? "");
             return FindOrAddSection(name.Default, description.Default ?? "");
         }
+
+        public void RemoveParameterSection(IParameterSection section)
+        {
+            if (section != null && _sections.Remove(section))
+                _owner.RemoveValues(_stKeyPrefix + "+section:" + section.Name);
+        }
     }
 
     public class DeviceParameterSection : IParameterSection3
@@ -193,12 +199,17 @@ namespace PELTELOR.ElreVia.DeviceObject
             return section;
         }
 
+        public void RemoveSubSection(IParameterSection2 section)
+        {
+            _subSections.Remove(section);
+        }
+
         public IParameterSection Section { get; private set; }
     }
 
     /// <summary>A parameter of a simple type (std:BOOL, std:DINT, std:STRING, ...): its value is an IEC
     /// literal, the description's default until one is set.</summary>
-    public class DeviceParameter : IParameter13, IDataElement5
+    public class DeviceParameter : IParameter15, IDataElement5
     {
         private static readonly IDataElement[] NO_ELEMENTS = new IDataElement[0];
 

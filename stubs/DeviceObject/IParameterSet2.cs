@@ -14,6 +14,9 @@ namespace PELTELOR.ElreVia.DeviceObject
 
         /// <summary>A new top-level section (nIndex -1: at the end).</summary>
         IParameterSection AddParameterSection(IStringRef name, IStringRef description, int nIndex);
+
+        /// <summary>Removes a top level section (the CIP editor, part 008, drops a connection's section).</summary>
+        void RemoveParameterSection(IParameterSection section);
     }
 
     public interface IParameterSection2 : IParameterSection
@@ -23,6 +26,9 @@ namespace PELTELOR.ElreVia.DeviceObject
 
         /// <summary>A new section inside this one (nIndex -1: at the end).</summary>
         IParameterSection2 AddSubSection(IStringRef name, IStringRef description, int nIndex);
+
+        /// <summary>Removes a section inside this one.</summary>
+        void RemoveSubSection(IParameterSection2 section);
     }
 
     public interface IParameterSection3 : IParameterSection2

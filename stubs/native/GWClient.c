@@ -796,7 +796,8 @@ static void app_stop(const request *rq, reply *rp)
 
 static uint8_t *app_bytes(app_t *app, uint32_t area, uint32_t offset, uint32_t size);
 
-/* Runs byte code (ops of 153's ByteCmdCreator, numbers high byte first) on the application's values:
+/* Runs byte code (ops of 153's ByteCmdCreator, its numbers and the values low byte first, the byte order
+ * of the device description's target) on the application's values:
  * address (area, offset), bit, read (size: pushes the value, signed), write (size: the value given),
  * constant (pushes a signed 4-byte value), operator (an Operator of 153's typed expressions: a comparison,
  * + or - of the two values pushed before). Returns 1 with the value on top in *result, 0 on code that
@@ -814,15 +815,15 @@ static int run_code(app_t *app, span code, const uint8_t *value, uint32_t value_
         uint8_t op = *code.p++;
         if (op == OP_ADDRESS)
         {
-            area = get_number(&code, 2, 1);
-            offset = get_u32(&code);
+            area = get_number(&code, 2, 0);
+            offset = get_number(&code, 4, 0);
             bit = -1;
         }
         else if (op == OP_BIT)
             bit = code.p < code.end ? *code.p++ : 0;
         else if (op == OP_READ || op == OP_WRITE)
         {
-            uint32_t size = get_u32(&code);
+            uint32_t size = get_number(&code, 4, 0);
             uint8_t *bytes = app_bytes(app, area, offset, size);
             if (!bytes || n == 16 || size > 8)
                 return 0;
@@ -833,16 +834,16 @@ static int run_code(app_t *app, span code, const uint8_t *value, uint32_t value_
                 memcpy(bytes, value, size);
                 continue;
             }
-            int64_t v = size ? (int8_t)bytes[0] : 0;
-            for (uint32_t i = 1; i < size; i++)
+            int64_t v = size ? (int8_t)bytes[size - 1] : 0;
+            for (uint32_t i = size - 1; i-- > 0;)
                 v = v * 256 + bytes[i];
             stack[n++] = bit >= 0 ? (bytes[0] >> bit) & 1 : v;
         }
         else if (op == OP_CONSTANT && n < 16)
-            stack[n++] = (int32_t)get_u32(&code);
+            stack[n++] = (int32_t)get_number(&code, 4, 0);
         else if (op == OP_OPERATOR && n >= 2)
         {
-            uint32_t code_op = get_number(&code, 2, 1);
+            uint32_t code_op = get_number(&code, 2, 0);
             int64_t b = stack[--n], a = stack[n - 1];
             switch (code_op)
             {

@@ -176,6 +176,8 @@ namespace Program.Tests
         {
             Guid guid = Part106_RecipeManObject.AddRecipes(_p.Project, _p.Application, Add,
                 "VAR_GLOBAL\r\n\tnSpeed : INT;\r\n\trTemp : INT;\r\nEND_VAR", "12", "-7");
+            bool bOk = SystemInstances.LanguageModelMgr.GenerateCode(_p.Application, false, false); // DIAG
+            Assert.True(bOk, string.Join("\n", SystemInstances.LanguageModelMgr.GetCompilerMessages(_p.Application).Select(m => m.Severity + " " + m.Text))); // DIAG
             IGateway gateway = Part061_Breakpoints.Login(_p);
             IOnlineApplication application = SystemInstances.OnlineMgr.GetApplication(_p.Application);
             try

@@ -41,7 +41,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCIP
 
       if ( subsection == null ) 
       {
-        sections = param.GetTopLevelSections();
+        sections = Array.ConvertAll(param.GetTopLevelSections(), s => (IParameterSection2)s);
       }
       else
       {
@@ -58,7 +58,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCIP
         
         if ( subsection == null )
         {
-          foundSection = param.AddParameterSection( stringTable.CreateStringRef("", "", stName), 
+          foundSection = (IParameterSection2)param.AddParameterSection( stringTable.CreateStringRef("", "", stName), 
                                   stringTable.CreateStringRef("", "", stDescription), -1 );
         }
         else

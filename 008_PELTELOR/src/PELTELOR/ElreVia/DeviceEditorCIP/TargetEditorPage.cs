@@ -5,6 +5,7 @@ using PELTELOR.ElreVia.DeviceEditor;
 using PELTELOR.ElreVia.DeviceEditorCIP.Ctrl;
 using PELTELOR.ElreVia.DeviceEditorCIP.DeviceNet;
 using PELTELOR.ElreVia.DeviceEditorCIP.EtherNetIP;
+using PELTELOR.ElreVia.DeviceEditorCIP.EthernetIP;
 using PELTELOR.ElreVia.DeviceObject;
 
 namespace PELTELOR.ElreVia.DeviceEditorCIP
