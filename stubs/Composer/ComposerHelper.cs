@@ -46,6 +46,10 @@ namespace PELTELOR.ElreVia.Composer
         public IGeneratorHelpers GeneratorHelpers { get { return this; } }
         public ICompileHelpers CompileHelpers { get { return this; } }
 
+        private readonly DefSpecFactory m_defSpecFactory = new DefSpecFactory();
+        public IDefSpecFactory DefSpecFactory { get { return m_defSpecFactory; } }
+        public IDefTypeFactory DefTypeFactory { get { return m_defSpecFactory; } }
+
         public IModuleRepository GetModuleRepository()
         {
             return s_repository;

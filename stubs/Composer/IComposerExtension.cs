@@ -79,21 +79,29 @@ namespace PELTELOR.ElreVia.Composer
         string Name { get; }
         IDecl ImplementedBy { get; }
         IList<ISec> Secs { get; }
+        /// <summary>The sections as the entries of the declaration.</summary>
+        IList<ISec> Sections { get; }
+        /// <summary>The declaration this one imports, or null.</summary>
+        IMDecl Imports { get; }
     }
 
     /// <summary>A section "SEC Name [: Target] ... END_SEC" with its definitions and sub-sections.</summary>
-    public interface ISec
+    public interface ISec : IEntry2
     {
         string Name { get; }
         string Target { get; }
         IList<IDef> Defs { get; }
         IList<ISec> Secs { get; }
+        ISecSyn SecSyn { get; }
+        /// <summary>The definitions and sub-sections in the order written.</summary>
+        IList<IEntry> Entries { get; }
     }
 
     /// <summary>A definition "Name := Value;" of a section.</summary>
-    public interface IDef
+    public interface IDef : IEntry2
     {
         string Name { get; }
         string Value { get; }
+        IDefSyn DefSyn { get; }
     }
 }

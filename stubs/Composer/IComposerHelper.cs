@@ -12,6 +12,9 @@ namespace PELTELOR.ElreVia.Composer
         IModuleHelpers ModuleHelpers { get; }
         IGeneratorHelpers GeneratorHelpers { get; }
         ICompileHelpers CompileHelpers { get; }
+        /// <summary>Makes the specs of an extension's sections (an IDefSpecFactory2).</summary>
+        IDefSpecFactory DefSpecFactory { get; }
+        IDefTypeFactory DefTypeFactory { get; }
     }
 
     public interface IModuleRepository

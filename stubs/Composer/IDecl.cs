@@ -11,7 +11,7 @@ namespace PELTELOR.ElreVia.Composer
         Guid ObjectGuid { get; }
     }
 
-    public interface IDecl
+    public interface IDecl : IIECUserDefType
     {
         string Name { get; }
         DeclarationType DeclType { get; }

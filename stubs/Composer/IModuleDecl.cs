@@ -25,7 +25,10 @@ namespace PELTELOR.ElreVia.Composer
         eSO_SubModule,
         eSO_Reference,
         /// <summary>A top-level instance, in no slot.</summary>
-        eSO_None
+        eSO_None,
+
+        // Further spellings used by the parts.
+        Own = eSO_SubModule, Owned = eSO_SubModule, Static = eSO_SubModule, Reference = eSO_Reference
     }
 
     public enum ESlotType

@@ -48,6 +48,8 @@ namespace PELTELOR.ElreVia.Composer
         void RemoveIoMapping(string stDeclId);
         /// <summary>Replaces the instances referenced under the reference's declaration id.</summary>
         void SetReferencedInstances(IModuleInstRef instRef);
+        /// <summary>The data an extension (by its prefix) keeps with the instance under the data id, or null.</summary>
+        IInstanceData GetInstanceData(string stPrefix, string stDataId);
     }
 
     public interface IModuleInstanceToplevelInfo
@@ -81,6 +83,15 @@ namespace PELTELOR.ElreVia.Composer
     {
         string SlotId { get; }
         IModuleSlotDecl Declaration { get; }
+        /// <summary>The sub-modules and references below the slot, in order.</summary>
+        IList<IModuleConnection> Modules { get; }
+        int NumConnections { get; }
+    }
+
+    public interface IModuleSlotObject2 : IModuleSlotObject
+    {
+        /// <summary>The place of the object among the slot's children, or -1.</summary>
+        int GetChildIndex(Guid objectGuid);
     }
 
     /// <summary>A reference below a slot to an instance elsewhere.</summary>

@@ -22,6 +22,17 @@ namespace PELTELOR.ElreVia.Composer
             get { return m_secs; }
         }
 
+        public IList<ISec> Sections
+        {
+            get { return m_secs; }
+        }
+
+        /// <summary>The declarations read here import none.</summary>
+        public IMDecl Imports
+        {
+            get { return null; }
+        }
+
         public static ModuleDeclaration ReadFile(string stPath)
         {
             return Parse(File.ReadAllText(stPath), stPath);
@@ -55,8 +66,9 @@ namespace PELTELOR.ElreVia.Composer
                     string rest = line.Substring(3).Trim();
                     int nColon = rest.IndexOf(':');
                     Sec sec = new Sec(nColon < 0 ? rest : rest.Substring(0, nColon).Trim(), nColon < 0 ? null : rest.Substring(nColon + 1).Trim());
+                    sec.Pos = new SourcePos(i + 1, lines[i].IndexOf("SEC", StringComparison.Ordinal) + 1, 3);
                     if (open.Count > 0)
-                        open.Peek().SecList.Add(sec);
+                        open.Peek().Add(sec);
                     else
                         decl.m_secs.Add(sec);
                     open.Push(sec);
@@ -75,7 +87,10 @@ namespace PELTELOR.ElreVia.Composer
                     string value = line.Substring(nAssign + 2, line.Length - nAssign - 3).Trim();
                     if (value.Length >= 2 && value[0] == '\'' && value[value.Length - 1] == '\'')
                         value = value.Substring(1, value.Length - 2);
-                    open.Peek().DefList.Add(new Def(line.Substring(0, nAssign).Trim(), value));
+                    Def def = new Def(line.Substring(0, nAssign).Trim(), value);
+                    def.Pos = new SourcePos(i + 1, lines[i].IndexOf(def.Name, StringComparison.Ordinal) + 1, def.Name.Length);
+                    def.ValTokens = ACH.SF.Tokenize(line.Substring(nAssign + 2, line.Length - nAssign - 3).Trim());
+                    open.Peek().Add(def);
                 }
             }
             if (open.Count > 0)
@@ -103,10 +118,42 @@ namespace PELTELOR.ElreVia.Composer
             return def == null ? null : def.Value;
         }
 
-        private class Sec : ISec
+        private class SourcePos : ISourcePos
+        {
+            internal SourcePos(int nLine, int nColumn, int nLength)
+            {
+                Line = nLine;
+                Column = nColumn;
+                Length = nLength;
+            }
+
+            public int Line { get; private set; }
+            public int Column { get; private set; }
+            public int Length { get; private set; }
+        }
+
+        private class Sec : ISec, ISecSyn
         {
             internal readonly List<IDef> DefList = new List<IDef>();
             internal readonly List<ISec> SecList = new List<ISec>();
+            private readonly List<IEntry> m_entries = new List<IEntry>();
+
+            internal void Add(IEntry entry)
+            {
+                if (entry is IDef)
+                    DefList.Add((IDef)entry);
+                else
+                    SecList.Add((ISec)entry);
+                m_entries.Add(entry);
+            }
+
+            public IList<IEntry> Entries { get { return m_entries; } }
+            public ISecSyn SecSyn { get { return this; } }
+            public IEntrySyn EntrySyn { get { return this; } }
+            public ISourcePos Pos { get; internal set; }
+            /// <summary>The declarations read here write no modifiers.</summary>
+            public IList<string> Modifiers { get { return new string[0]; } }
+            IList<IEntrySyn> ISecSyn.Entries { get { return m_entries.Select(e => e.EntrySyn).ToList(); } }
 
             internal Sec(string stName, string stTarget)
             {
@@ -120,8 +167,14 @@ namespace PELTELOR.ElreVia.Composer
             public IList<ISec> Secs { get { return SecList; } }
         }
 
-        private class Def : IDef
+        private class Def : IDef, IDefSyn
         {
+            public IDefSyn DefSyn { get { return this; } }
+            public IEntrySyn EntrySyn { get { return this; } }
+            public ISourcePos Pos { get; internal set; }
+            public IList<string> Modifiers { get { return new string[0]; } }
+            public IList<IMToken> ValTokens { get; internal set; }
+
             internal Def(string stName, string stValue)
             {
                 Name = stName;

@@ -134,6 +134,87 @@ namespace PELTELOR.ElreVia.Composer
         [StorageVersion("3.3.0.0")]
         private string[] InstRefInstances { get { return m_instRefTexts; } set { m_instRefTexts = value; } }
 
+        private string[] m_dataKeys = new string[0];
+        private string[] m_dataValues = new string[0];
+
+        /// <summary>The items of the extensions' instance data: "prefix/dataId/key", and the value as "i:42" or "s:text".</summary>
+        [DefaultSerialization("DataKeys")]
+        [StorageVersion("3.3.0.0")]
+        private string[] DataKeys { get { return m_dataKeys; } set { m_dataKeys = value; } }
+
+        [DefaultSerialization("DataValues")]
+        [StorageVersion("3.3.0.0")]
+        private string[] DataValues { get { return m_dataValues; } set { m_dataValues = value; } }
+
+        public IInstanceData GetInstanceData(string stPrefix, string stDataId)
+        {
+            IModuleInstanceDataFactory2 factory = ComposerHelper.Extensions
+                .Where(e => string.Equals(e.ExtensionPrefix, stPrefix, StringComparison.OrdinalIgnoreCase))
+                .SelectMany(e => e.InstanceDataFactories ?? new IModuleInstanceDataFactory[0])
+                .OfType<IModuleInstanceDataFactory2>()
+                .FirstOrDefault(f => f.DataId == stDataId);
+            if (factory == null)
+                return null;
+            DataDict dict = new DataDict(this, stPrefix + "/" + stDataId + "/");
+            return factory.Create(dict, dict, MetaObject != null && MetaObject.IsToModify);
+        }
+
+        /// <summary>The stored items of one extension's data, read and written through the instance's arrays.</summary>
+        private class DataDict : IModuleDataDictW, IModuleDataElemFactory
+        {
+            private readonly ModuleInstanceObject m_owner;
+            private readonly string m_stKeyPrefix;
+
+            internal DataDict(ModuleInstanceObject owner, string stKeyPrefix)
+            {
+                m_owner = owner;
+                m_stKeyPrefix = stKeyPrefix;
+            }
+
+            public IModuleDataElem Get(string stKey)
+            {
+                int i = Array.IndexOf(m_owner.m_dataKeys, m_stKeyPrefix + stKey);
+                if (i < 0)
+                    return null;
+                string st = m_owner.m_dataValues[i];
+                return new DataItem(st.StartsWith("i:") ? (object)int.Parse(st.Substring(2)) : st.Substring(2));
+            }
+
+            public void Set(string stKey, IModuleDataElem elem)
+            {
+                object value = elem is IModuleDataItem ? ((IModuleDataItem)elem).Value : null;
+                string st = value is int ? "i:" + value : "s:" + value;
+                int i = Array.IndexOf(m_owner.m_dataKeys, m_stKeyPrefix + stKey);
+                if (i < 0)
+                {
+                    m_owner.m_dataKeys = m_owner.m_dataKeys.Concat(new[] { m_stKeyPrefix + stKey }).ToArray();
+                    m_owner.m_dataValues = m_owner.m_dataValues.Concat(new[] { st }).ToArray();
+                }
+                else
+                    m_owner.m_dataValues[i] = st;
+            }
+
+            public IModuleDataDictW CreateDict()
+            {
+                return this;
+            }
+
+            public IModuleDataItem CreateItem(object value)
+            {
+                return new DataItem(value);
+            }
+        }
+
+        private class DataItem : IModuleDataItem
+        {
+            internal DataItem(object value)
+            {
+                Value = value;
+            }
+
+            public object Value { get; private set; }
+        }
+
         public override bool AcceptsParentObject(IObject parentObject)
         {
             return parentObject == null || parentObject is IModuleSlotObject;
@@ -344,7 +425,7 @@ namespace PELTELOR.ElreVia.Composer
 
     [TypeGuid("{6B0D1C0E-5A47-4E8C-9F0B-2C1E6A4D7B32}")]
     [StorageVersion("3.3.0.0")]
-    public class ModuleSlotObject : ComposerObject, IModuleSlotObject
+    public class ModuleSlotObject : ComposerObject, IModuleSlotObject2
     {
         private string m_stSlotId = "";
 
@@ -377,6 +458,21 @@ namespace PELTELOR.ElreVia.Composer
         internal IList<IModuleConnection> Connections
         {
             get { return Children.OfType<IModuleConnection>().ToList(); }
+        }
+
+        public IList<IModuleConnection> Modules
+        {
+            get { return Connections; }
+        }
+
+        public int NumConnections
+        {
+            get { return Connections.Count; }
+        }
+
+        public int GetChildIndex(Guid objectGuid)
+        {
+            return MetaObject == null ? -1 : Array.IndexOf(MetaObject.SubObjectGuids, objectGuid);
         }
 
         public override bool AcceptsParentObject(IObject parentObject)

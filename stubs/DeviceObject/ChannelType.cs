@@ -18,8 +18,6 @@ namespace PELTELOR.ElreVia.DeviceObject
         // The J1939 editor's (part 062).
         Undefined = None,
         // The AS-i editor's (part 028): the analog inputs (any other kind is an analog output).
-        AnalogInput = Input,
-        // The CIP editor's (part 008): a connection's structured parameter (no I/O channel), the bus I/O channels.
-        ReadWrite = None, BusInput = Input, BusOutput = Output
+        AnalogInput = Input
     }
 }

@@ -199,9 +199,9 @@ namespace PELTELOR.ElreVia.DeviceObject
             return section;
         }
 
-        public void RemoveSubSection(IParameterSection2 section)
+        public void RemoveSubSection(IParameterSection section)
         {
-            _subSections.Remove(section);
+            _subSections.Remove(section as IParameterSection2);
         }
 
         public IParameterSection Section { get; private set; }

@@ -28,7 +28,7 @@ namespace PELTELOR.ElreVia.DeviceObject
         IParameterSection2 AddSubSection(IStringRef name, IStringRef description, int nIndex);
 
         /// <summary>Removes a section inside this one.</summary>
-        void RemoveSubSection(IParameterSection2 section);
+        void RemoveSubSection(IParameterSection section);
     }
 
     public interface IParameterSection3 : IParameterSection2

@@ -65,6 +65,7 @@ PELTELOR.ElreVia.DeviceEditorCANbus
 PELTELOR.ElreVia.DeviceEditorJ1939
 PELTELOR.ElreVia.DeviceEditorSoftMotion
 PELTELOR.ElreVia.DeviceEditorProfibusSlave
+PELTELOR.ElreVia.DeviceEditorCIP
 PELTELOR.ElreVia.ResourceEditor
 PELTELOR.ElreVia.ScriptDriverOnline
 PELTELOR.ElreVia.FindReplace

@@ -136,5 +136,48 @@ namespace PELTELOR.ElreVia.Utilities
         {
             return new Pair<A, B>(first, second);
         }
+
+        /// <summary>Sorts the list in place; equal items keep their order.</summary>
+        public static void StableSort<T>(Comparison<T> cmp, IList<T> items)
+        {
+            List<KeyValuePair<int, T>> sorted = new List<KeyValuePair<int, T>>();
+            for (int i = 0; i < items.Count; i++)
+                sorted.Add(new KeyValuePair<int, T>(i, items[i]));
+            sorted.Sort((a, b) => { int n = cmp(a.Value, b.Value); return n != 0 ? n : a.Key.CompareTo(b.Key); });
+            for (int i = 0; i < sorted.Count; i++)
+                items[i] = sorted[i].Value;
+        }
+
+        /// <summary>A sorted copy; equal items keep their order.</summary>
+        public static IList<T> Sorted<T>(Comparison<T> cmp, IEnumerable<T> items)
+        {
+            List<T> list = new List<T>(items);
+            StableSort(cmp, list);
+            return list;
+        }
+
+        public static IList<T> Reversed<T>(IEnumerable<T> items)
+        {
+            List<T> list = new List<T>(items);
+            list.Reverse();
+            return list;
+        }
+
+        /// <summary>The first item; InvalidOperationException where there is none.</summary>
+        public static T First<T>(IEnumerable<T> items)
+        {
+            foreach (T item in items)
+                return item;
+            throw new InvalidOperationException("Sequence contains no elements");
+        }
+
+        /// <summary>The items of all sequences, one after the other.</summary>
+        public static IEnumerable<T> Join<T>(IEnumerable<IEnumerable<T>> seqs)
+        {
+            List<T> list = new List<T>();
+            foreach (IEnumerable<T> seq in seqs)
+                list.AddRange(seq);
+            return list;
+        }
     }
 }

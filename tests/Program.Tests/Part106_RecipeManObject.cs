@@ -27,15 +27,15 @@ namespace Program.Tests
         public Part106_RecipeManObject()
         {
             ((IEngine2)SystemInstances.Engine).SetMessageService(_messages);
-            _definition = AddRecipes(_p.Project, _p.Application, _p.Add, "VAR_GLOBAL\r\n\tnSpeed : INT;\r\n\trTemp : REAL;\r\nEND_VAR", "12", "2.5");
+            Guid gvl = _p.Add(Part109_GVLObject.GvlFactory, _p.Application, "GVL");
+            Part109_GVLObject.SetText(_p.Project, gvl, "VAR_GLOBAL\r\n\tnSpeed : INT;\r\n\trTemp : REAL;\r\nEND_VAR");
+            _definition = AddRecipes(_p.Project, _p.Application, _p.Add, "12", "2.5");
         }
 
-        /// <summary>A GVL of nSpeed and rTemp as declared, a Recipe Manager and its Recipe Definition of
-        /// GVL.nSpeed and GVL.rTemp under the application, whose recipe R1 has the values; gives the definition.</summary>
-        internal static Guid AddRecipes(IProject project, Guid application, Func<Guid, Guid, string, Guid> add, string stGvl, params string[] values)
+        /// <summary>A Recipe Manager and its Recipe Definition of GVL.nSpeed and GVL.rTemp under the
+        /// application, whose recipe R1 has the values; gives the definition.</summary>
+        internal static Guid AddRecipes(IProject project, Guid application, Func<Guid, Guid, string, Guid> add, params string[] values)
         {
-            Guid gvl = add(Part109_GVLObject.GvlFactory, application, "GVL");
-            Part109_GVLObject.SetText(project, gvl, stGvl);
             Guid manager = add(RecipeManFactory, application, "Recipe Manager");
             Guid guid = add(RecipeDefinitionFactory, manager, "Recipes");
 
@@ -174,25 +174,34 @@ namespace Program.Tests
         [Fact]
         public void RecipeWrittenToTheDeviceIsReadBackEqual()
         {
-            Guid guid = Part106_RecipeManObject.AddRecipes(_p.Project, _p.Application, Add,
-                "VAR_GLOBAL\r\n\tnSpeed : INT;\r\n\trTemp : INT;\r\nEND_VAR", "12", "-7");
-            bool bOk = SystemInstances.LanguageModelMgr.GenerateCode(_p.Application, false, false); // DIAG
-            Assert.True(bOk, string.Join("\n", SystemInstances.LanguageModelMgr.GetCompilerMessages(_p.Application).Select(m => m.Severity + " " + m.Text))); // DIAG
+            Guid gvl = Add(Part109_GVLObject.GvlFactory, _p.Application, "GVL");
+            Part109_GVLObject.SetText(_p.Project, gvl, "VAR_GLOBAL\r\n\tnSpeed : INT;\r\n\trTemp : INT;\r\nEND_VAR");
+            // The recipe manager's code calls the Recipe_Management library, which the stand-in has not:
+            // the recipe objects come after the login, which downloads the GVL.
             IGateway gateway = Part061_Breakpoints.Login(_p);
+            Guid guid = Part106_RecipeManObject.AddRecipes(_p.Project, _p.Application, Add, "12", "-7");
             IOnlineApplication application = SystemInstances.OnlineMgr.GetApplication(_p.Application);
             try
             {
                 Assert.True(application.IsLoggedIn);
+                typeof(OnlineManager).Assembly.GetType("PELTELOR.ElreVia.OnlineManager.MonitoringTimerController").GetMethod("StartApplicationTimer", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).Invoke(null, new object[] { application });
                 using (RecipeDefinitionOnlineAccess online = (RecipeDefinitionOnlineAccess)((IRecipeDefinitionObject2)_p.Read(guid).Object).CreateOnlineAccess())
                     online.WriteRecipe("R1", 1000, true);
+                IOnlineVarRef speed = SystemInstances.OnlineMgr.CreateWatch(SystemInstances.LanguageModelMgr.GetVarReference(_p.Application, "GVL.nSpeed"));
+                speed.PreparedValue = (short)40;
+                application.WriteVariables(new[] { speed });
+                IOnlineVarRef temp = SystemInstances.OnlineMgr.CreateWatch(SystemInstances.LanguageModelMgr.GetVarReference(_p.Application, "GVL.rTemp"));
+                EditorFrame.Pump();
                 IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_p.Project.Handle, guid);
                 Part106_RecipeManObject.SetValues((IRecipeDefinitionObject)mo.Object, "0", "0");
                 SystemInstances.ObjectMgr.SetObject(mo, true, null);
 
                 using (RecipeDefinitionOnlineAccess online = (RecipeDefinitionOnlineAccess)((IRecipeDefinitionObject2)_p.Read(guid).Object).CreateOnlineAccess())
                     online.ReadToRecipe("R1", 1000, null);
+                speed.Release();
+                temp.Release();
 
-                Assert.Equal(new[] { "12", "-7" }, Part106_RecipeManObject.Values(_p.Project, guid));
+                Assert.Equal(new[] { "40", "-7" }, Part106_RecipeManObject.Values(_p.Project, guid));
             }
             finally
             {

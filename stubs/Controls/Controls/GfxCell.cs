@@ -313,10 +313,16 @@ namespace PELTELOR.ElreVia.Controls.Controls
         {
             if (!_bLocalVisible)
                 return;
+            OnPaintBelowCellLayer(e);
             OnPaintCellLayer(e);
             foreach (GfxCell child in _cells)
                 child.Paint(e);
             OnPaintAboveCellLayer(e);
+        }
+
+        /// <summary>Paints below the cell (connection lines drawn under it).</summary>
+        protected virtual void OnPaintBelowCellLayer(PaintEventArgs e)
+        {
         }
 
         protected virtual void OnPaintCellLayer(PaintEventArgs e)

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace PELTELOR.ElreVia.Controls.Controls
 {
-    public class GfxCellCollection : IEnumerable
+    public class GfxCellCollection : IEnumerable, IEnumerable<GfxCell>
     {
         private List<GfxCell> _list = new List<GfxCell>();
         private GfxEdControl _control;
@@ -78,6 +78,11 @@ namespace PELTELOR.ElreVia.Controls.Controls
         }
 
         public IEnumerator GetEnumerator()
+        {
+            return _list.GetEnumerator();
+        }
+
+        IEnumerator<GfxCell> IEnumerable<GfxCell>.GetEnumerator()
         {
             return _list.GetEnumerator();
         }

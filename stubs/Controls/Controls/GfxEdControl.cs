@@ -166,6 +166,12 @@ namespace PELTELOR.ElreVia.Controls.Controls
             }
         }
 
+        /// <summary>Paints the whole control again now.</summary>
+        public void Repaint()
+        {
+            Refresh();
+        }
+
         public void SelectCell(GfxCell cell, bool bSelect)
         {
             if (cell != null)

@@ -71,9 +71,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         BinLit = BOOLEAN, DatatypeLiteral = Error, LSQBracket = Operator, EOT = EndOfText,
         // The alarm objects' (part 084) spellings: no token read yet; the message placeholders (<name>), which the
         // stand-in scanner gives as no token of their own.
-        Unknown = Error, MacroPlaceholder = 1003, PrototypePlaceholder = 1004,
-        // The CIP editor's (part 008) spellings: a real literal, punctuation, the end of the text.
-        Float = Real, Punct = Operator, EOSequence = EndOfText
+        Unknown = Error, MacroPlaceholder = 1003, PrototypePlaceholder = 1004
     }
 
     /// <summary>The TypeGuid lets the archive store an operator (the call type of a network box).</summary>

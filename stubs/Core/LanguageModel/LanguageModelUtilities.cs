@@ -100,17 +100,43 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                     List<IAddressInfo> operands = new List<IAddressInfo>();
                     foreach (IExpression operand in op.Operands)
                     {
-                        IAddressInfo info = GetAddressInfo(stInstancePath, operand, out stMessage);
+                        // A variable of the typed expression lies where the compile context put it.
+                        VariableExpression variable = operand as VariableExpression;
+                        IDataLocation location = variable != null ? variable.DataLocation(null) : null;
+                        IAddressInfo info = location != null ? new AbsoluteAddressInfo(location.Area, location.Offset, CodeAdapter.TypeSize(variable.Type.Class))
+                            : GetAddressInfo(stInstancePath, operand, out stMessage);
                         if (info == null)
                             return null;
                         operands.Add(info);
                     }
                     return new OperatorAddressInfo(op.Code, CodeAdapter.TypeSize(op.Type.Class), operands.ToArray());
                 }
-                IVarRef varRef = SystemInstances.LanguageModelMgr.GetVarReference(stInstancePath.TrimEnd('.') + "." + expression);
+                // A typed variable (the trace editor of part 143 asks with the path "Device.Application.") lies where
+                // the compile context of its application put it.
+                VariableExpression named = expression as VariableExpression;
+                IDataLocation place = named != null ? named.DataLocation(null) : null;
+                if (place != null)
+                    return new AbsoluteAddressInfo(place.Area, place.Offset, CodeAdapter.TypeSize(named.Type.Class));
+                IVarRef varRef = SystemInstances.LanguageModelMgr.GetVarReference(stInstancePath + "." + expression);
                 stMessage = varRef == null ? string.Format("'{0}' has no address in '{1}'", expression, stInstancePath) : null;
                 return varRef != null ? varRef.AddressInfo : null;
             }
+        }
+
+        /// <summary>Bytes at an offset of a data area.</summary>
+        private class AbsoluteAddressInfo : IAbsoluteAddressInfo
+        {
+            internal AbsoluteAddressInfo(int nArea, int nOffset, int nSize)
+            {
+                Area = nArea;
+                Offset = nOffset;
+                Size = nSize;
+            }
+
+            public int Area { get; private set; }
+            public int Offset { get; private set; }
+            public byte BitOffset { get { return 255; } }
+            public int Size { get; private set; }
         }
 
         /// <summary>A constant operand of a computed address.</summary>

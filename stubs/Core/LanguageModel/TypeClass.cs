@@ -136,8 +136,5 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         GENERIC_VARIABLE = 62,
         GENERIC_REFERENCE = 63,
         GENERIC_OBSERVER = 64,
-        // The CIP editor's (part 008) spellings.
-        tcBool = Bool, tcSInt = SInt, tcInt = Int, tcDInt = DInt, tcLInt = LInt, tcUSInt = USInt, tcUInt = UInt, tcUDInt = UDInt, tcULInt = ULInt,
-        tcReal = Real, tcLReal = LReal, tcString = String, tcByte = Byte, tcWord = Word, tcDWord = DWord, tcLWord = LWord, tcWString = WString, tcNone = None,
     }
 }

@@ -240,24 +240,24 @@ namespace PELTELOR.ElreVia.DeviceEditorCIP
             {
                 switch (usDataType)
                 {
-                    case 193: return TypeClass.tcBool;
-                    case 194: return TypeClass.tcSInt;
-                    case 195: return TypeClass.tcInt;
-                    case 196: return TypeClass.tcDInt;
-                    case 197: return TypeClass.tcLInt;
-                    case 198: return TypeClass.tcUSInt;
-                    case 199: return TypeClass.tcUInt;
-                    case 200: return TypeClass.tcUDInt;
-                    case 201: return TypeClass.tcULInt;
-                    case 202: return TypeClass.tcReal;
-                    case 203: return TypeClass.tcLReal;
-                    case 208: return TypeClass.tcString;
-                    case 209: return TypeClass.tcByte;
-                    case 210: return TypeClass.tcWord;
-                    case 211: return TypeClass.tcDWord;
-                    case 212: return TypeClass.tcLWord;
-                    case 213: return TypeClass.tcWString;
-                    default: return TypeClass.tcNone;
+                    case 193: return TypeClass.Bool;
+                    case 194: return TypeClass.SInt;
+                    case 195: return TypeClass.Int;
+                    case 196: return TypeClass.DInt;
+                    case 197: return TypeClass.LInt;
+                    case 198: return TypeClass.USInt;
+                    case 199: return TypeClass.UInt;
+                    case 200: return TypeClass.UDInt;
+                    case 201: return TypeClass.ULInt;
+                    case 202: return TypeClass.Real;
+                    case 203: return TypeClass.LReal;
+                    case 208: return TypeClass.String;
+                    case 209: return TypeClass.Byte;
+                    case 210: return TypeClass.Word;
+                    case 211: return TypeClass.DWord;
+                    case 212: return TypeClass.LWord;
+                    case 213: return TypeClass.WString;
+                    default: return TypeClass.None;
                 }
             }
         }
@@ -313,7 +313,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCIP
                 // BOOL is always a bitfield. Other types are bitfields only when the bit size is
                 // not a whole number of bytes. Otherwise the result is a byte-sized value whose
                 // IEC name is "" (not null), so it does not count as a bitfield.
-                if (iectype == TypeClass.tcBool)
+                if (iectype == TypeClass.Bool)
                 {
                     result = new DataType(startoffset, startoffset + (int)this.uiBitSize - 1);
                 }

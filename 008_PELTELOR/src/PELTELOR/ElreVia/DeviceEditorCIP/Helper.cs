@@ -48,10 +48,10 @@ namespace PELTELOR.ElreVia.DeviceEditorCIP
                     if (token.Type == TokenType.Boolean)
                         scanner.GetBoolean(token);
 
-                    if (token.Type == TokenType.Float)
+                    if (token.Type == TokenType.Real)
                     {
                         // A float literal is accepted only for REAL or LREAL base types.
-                        if (((IArrayType)compiledData).BaseType.Class != TypeClass.tcReal && ((IArrayType)compiledData).BaseType.Class != TypeClass.tcLReal)
+                        if (((IArrayType)compiledData).BaseType.Class != TypeClass.Real && ((IArrayType)compiledData).BaseType.Class != TypeClass.LReal)
                             throw (new Exception());
 
                         scanner.GetReal(token, out doubleVal, out op, out error);
@@ -62,7 +62,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCIP
                         throw (new Exception());
 
                     // Commas are not counted, so Count is the number of values.
-                    if (token.Type != TokenType.Punct)
+                    if (token.Type != TokenType.Operator)
                         Count++;
 
                     // Total / Size is the element count. For example, an array of 4 INT has Total
@@ -72,7 +72,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCIP
 
                     scanner.GetNext(out token);
                 }
-                while (token.Type != TokenType.EOSequence);
+                while (token.Type != TokenType.EndOfText);
                 return true;
             }
             catch { }

@@ -6,7 +6,7 @@ using System.Windows.Forms;
 
 using PELTELOR.ElreVia;
 using PELTELOR.ElreVia.Controls.Controls;
-using PELTELOR.ElreVia.Controls.Rendering;
+
 using PELTELOR.ElreVia.DeviceEditorCIP.Ctrl;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.OnlineHelp;

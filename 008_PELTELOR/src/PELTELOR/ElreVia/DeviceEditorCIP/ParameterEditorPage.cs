@@ -23,15 +23,21 @@ namespace PELTELOR.ElreVia.DeviceEditorCIP
 		private List<CIPParameter> _parameters = new List<CIPParameter>();
 		private readonly ExtendedTreeTableView _parametersTree = new ExtendedTreeTableView();
 		private readonly DefaultTreeTableModel _model = new DefaultTreeTableModel();
+		private readonly Button _btAdd = new Button();
 
 		public ParameterEditorPage()
 		{
+			_btAdd.Name = "_btAdd";
+			_btAdd.Text = "Add...";
+			_btAdd.Dock = DockStyle.Top;
+			_btAdd.Click += new EventHandler(_btAdd_Click);
 			_model.AddColumn(Strings.TreetableColumnConnectionName, HorizontalAlignment.Left, null, null, false);
 			_model.AddColumn(Strings.TreeTableDataColumn, HorizontalAlignment.Left, null, null, true);
 			_parametersTree.Dock = DockStyle.Fill;
 			_parametersTree.Name = "_parametersTree";
 			_parametersTree.Model = _model;
 			Controls.Add(_parametersTree);
+			Controls.Add(_btAdd);
 			Name = "ParameterEditorPage";
 		}
 
@@ -85,6 +91,31 @@ namespace PELTELOR.ElreVia.DeviceEditorCIP
 				IConnector connector = ConnectorEditorFrame.GetConnector(ConnectorId, true);
 				if (connector != null)
 					_editor.device.SaveAllUserParameterToConfig(connector, _parameters);
+			}
+		}
+
+		/// <summary>
+		/// Adds the parameters picked in the parameter selection (or the generic parameter defined
+		/// there) to the user parameters.
+		/// </summary>
+		private void _btAdd_Click(object sender, EventArgs e)
+		{
+			using (ParamSelect dialog = new ParamSelect())
+			{
+				dialog.SetFormData(null, _editor);
+				if (dialog.ShowDialog(this) != DialogResult.OK)
+					return;
+				List<CIPParameter> added = new List<CIPParameter>();
+				if (dialog.GetNumberSelected() > 1)
+					added.AddRange(Array.FindAll(dialog.GetFormDataArray, p => p != null));
+				else
+					added.Add(dialog.GetFormData);
+				foreach (CIPParameter parameter in added)
+				{
+					_parameters.Add(parameter);
+					_model.AddRootNode(new ParameterNode(this, parameter));
+				}
+				_bChanged = added.Count > 0 || _bChanged;
 			}
 		}
 

@@ -191,6 +191,21 @@ namespace PELTELOR.ElreVia.DeviceEditorCIP
             get { return ResourceManager.GetString("TargetPageName", CultureInfo.CurrentUICulture); }
         }
 
+        internal static string TreetableColumnParameterName
+        {
+            get { return ResourceManager.GetString("TreetableColumnParameterName", CultureInfo.CurrentUICulture); }
+        }
+
+        internal static string TreetableColumnDefault
+        {
+            get { return ResourceManager.GetString("TreetableColumnDefault", CultureInfo.CurrentUICulture); }
+        }
+
+        internal static string TreetableColumnHelp
+        {
+            get { return ResourceManager.GetString("TreetableColumnHelp", CultureInfo.CurrentUICulture); }
+        }
+
         internal static Bitmap devicenetlogo
         {
             get { return (Bitmap)ResourceManager.GetObject("devicenetlogo", CultureInfo.CurrentUICulture); }

@@ -28,6 +28,10 @@ namespace PELTELOR.ElreVia.ComposerSequenceEditor {
     public IList<IExtensionDeclCreator> DeclCreators {
       get { return m_extDeclCreators; }
     }
+    // The composer reads the creators under this name.
+    public IList<IExtensionDeclCreator> Creators {
+      get { return m_extDeclCreators; }
+    }
   }
 
   class InsertDeclSpec : IInsertDeclSpec {

@@ -191,7 +191,7 @@ namespace PELTELOR.ElreVia.ComposerSequenceEditor
             Proc0 redo, undo;
             // A node that is not the last child is restored before its next sibling, whose path is
             // kept; the last child is restored under its parent, whose path is kept instead.
-            if (node.Index < (node.Parent.ChildCount - 1))
+            if (node.Index < (node.Parent.Children.Length - 1))
             {
 
                 stream = MSESVH.GetStreamForNode(node, sv);
@@ -236,7 +236,7 @@ namespace PELTELOR.ElreVia.ComposerSequenceEditor
                         MSESVH.PasteFromStream(n, stream, sv);
                     }
 
-                    node = MSESVH.GetChildByIndex(n, n.ChildCount - 1);
+                    node = MSESVH.GetChildByIndex(n, n.Children.Length - 1);
                     stream = MSESVH.GetStreamForNode(node, sv);
                     n = node.Parent;
                 };

@@ -773,7 +773,7 @@ namespace PELTELOR.ElreVia.ComposerSequenceEditor
 			// IsValidLiteral braucht External Dialog
 			IModule mM = cell.ModuleInstanceObject.MetaData;
 			// Without metadata the value is accepted unchecked.
-			if (mM != null && CompileHelpers.GetCompileInfo().IsValidLiteral(mM.FBDeclaration, Value, mPD.Type) == false)
+			if (mM != null && ModuleStepExtension.ComposerH.CompileHelpers.GetCompileInfo().IsValidLiteral(mM.FBDeclaration, Value, mPD.Type) == false)
 			{
 				MessageBox.Show(string.Format(MSEStrings.SubEd_Param_Err_InvVal_2, Value, mPD.Type),
 					"ArgumentException", MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -811,8 +811,8 @@ namespace PELTELOR.ElreVia.ComposerSequenceEditor
 			IIoConnection mICon = MSEH.GetCurrentIoMappingConnection(mIO, mIOD);
 
 			GenericObjAction<IModuleInstanceObject> _changeMapping = new GenericObjAction<IModuleInstanceObject>(this, m_nProj, mIO.InstanceGuid,
-				(mIOW) => { ModuleHelpers.ChangeIOMapping(newCon, mIOD, mIOW, m_nProj); },
-				(mIOW) => { ModuleHelpers.ChangeIOMapping(mICon, mIOD, mIOW, m_nProj); },
+				(mIOW) => { ModuleStepExtension.ComposerH.ModuleHelpers.ChangeIOMapping(newCon, mIOD, mIOW, m_nProj); },
+				(mIOW) => { ModuleStepExtension.ComposerH.ModuleHelpers.ChangeIOMapping(mICon, mIOD, mIOW, m_nProj); },
 				"Change IO-Connection", "Undo Change IO-Connection");
 
 			_changeMapping.Redo();
@@ -916,7 +916,7 @@ namespace PELTELOR.ElreVia.ComposerSequenceEditor
 			if (MSEH.IsRoot(msecell.Sequence.Instance) == true)
 			{
 				ISVNode ndRoot = MSESVH.GetChildByIndex(MSESVH.GetNodeFromGuid(msecell.Sequence.Instance.InstanceGuid, sv.Children), 0);
-				if (ndRoot.ChildCount > 0)
+				if (ndRoot.Children.Length > 0)
 					return MSESVH.GetChildByIndex(ndRoot, 0);
 				return ndRoot;
 			}
@@ -924,7 +924,7 @@ namespace PELTELOR.ElreVia.ComposerSequenceEditor
 			if ((MSEH.IsParallel(msecell.Sequence.Instance.Parent) == true) || (MSEH.IsBranch(msecell.Sequence.Instance.Parent) == true))
 			{
 				ISVNode ndCont = MSESVH.GetChildByIndex(MSESVH.GetNodeFromGuid(msecell.Sequence.Instance.InstanceGuid, sv.Children), 0);
-				if (ndCont.ChildCount > 0)
+				if (ndCont.Children.Length > 0)
 					return MSESVH.GetChildByIndex(ndCont, 0);
 				return ndCont;
 			}
@@ -936,7 +936,7 @@ namespace PELTELOR.ElreVia.ComposerSequenceEditor
 
 			// Otherwise the next sibling is the target, or the parent when the node is the last
 			// child.
-			if (ndsel.Index < ndsel.Parent.ChildCount - 1)
+			if (ndsel.Index < ndsel.Parent.Children.Length - 1)
 				return MSESVH.GetChildByIndex(ndsel.Parent, ndsel.Index + 1);
 			return ndsel.Parent;
 		}
@@ -946,8 +946,8 @@ namespace PELTELOR.ElreVia.ComposerSequenceEditor
 			if (ndtarget == null)
 				return false;
 			
-			int iOldcountTarget = ndtarget.ChildCount;
-			int iOldcount = ndtarget.Parent.ChildCount;
+			int iOldcountTarget = ndtarget.Children.Length;
+			int iOldcount = ndtarget.Parent.Children.Length;
 
 			using (MSEEditWrapper miow = new MSEEditWrapper(this))
 			{
@@ -959,11 +959,11 @@ namespace PELTELOR.ElreVia.ComposerSequenceEditor
 			}
 
 			// entweder Differenzbildung oder Wra (Wolf-Rayet )
-			if (iOldcountTarget == ndtarget.ChildCount)
+			if (iOldcountTarget == ndtarget.Children.Length)
 			{
 				// Neither the target nor its parent gained children, so nothing was pasted and no
 				// undo step is recorded.
-				if (iOldcount == ndtarget.Parent.ChildCount)
+				if (iOldcount == ndtarget.Parent.Children.Length)
 					return false;
 
 				using (CompoundUndoAction cmpundo = new CompoundUndoAction(UndoManager))
@@ -991,7 +991,7 @@ namespace PELTELOR.ElreVia.ComposerSequenceEditor
 					for (int i = 1; i <= s_iPasteRootNodes; i++)
 					{
 						// Here the pasted roots landed as the last children of the target.
-						IUndoableAction _removeModule = RemoveModuleAction.GenAction(MSESVH.GetChildByIndex(ndRm, ndtarget.ChildCount - i).ObjectGuid, this, true);
+						IUndoableAction _removeModule = RemoveModuleAction.GenAction(MSESVH.GetChildByIndex(ndRm, ndtarget.Children.Length - i).ObjectGuid, this, true);
 						UndoManager.AddAction(_removeModule);
 					}
 				}

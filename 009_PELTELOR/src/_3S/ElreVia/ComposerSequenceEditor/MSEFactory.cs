@@ -244,6 +244,9 @@ namespace PELTELOR.ElreVia.ComposerSequenceEditor {
 		private int m_iSelectedModuleIndex = -1;
 		private IModuleInstance m_LastSelectedInstance = null;
 
+		// A list command runs through its subcommands; the command itself takes no arguments.
+		string[] ICommand.CreateBatchArguments() { return null; }
+
 		public string[] CreateBatchArguments(int nIndex)
 		{
 			m_iSelectedModuleIndex = nIndex;
@@ -362,7 +365,7 @@ namespace PELTELOR.ElreVia.ComposerSequenceEditor {
                 s_slot = OH.Resolve<IModuleSlotObject2>(Common.PrimaryProject().Handle,
                          (MSEH.GetCompatibleSlot(s_module, mio.Slots)as ISlotInstance2).InstanceGuid);
                 s_parentStub =  OH.OM.GetMetaObjectStub(Common.PrimaryProject().Handle, mio.InstanceGuid);
-                return ModuleHelpers.AddSubModuleAtIndex(s_module.ModuleName, s_module, 0,
+                return ModuleStepExtension.ComposerH.ModuleHelpers.AddSubModuleAtIndex(s_module.ModuleName, s_module, 0,
                     s_slot, s_parentStub);
 
             }
@@ -378,7 +381,7 @@ namespace PELTELOR.ElreVia.ComposerSequenceEditor {
                 // Otherwise the module goes right after the clicked step in that step's parent
                 // slot. A step at child index 2 gives a new module at index 3.
                 int iNewIndex = slot.GetChildIndex(mio.InstanceGuid);
-                return ModuleHelpers.AddSubModuleAtIndex(module.ModuleName, module, iNewIndex + 1, slot, parent);
+                return ModuleStepExtension.ComposerH.ModuleHelpers.AddSubModuleAtIndex(module.ModuleName, module, iNewIndex + 1, slot, parent);
             }
 
 
@@ -455,6 +458,9 @@ namespace PELTELOR.ElreVia.ComposerSequenceEditor {
 		private IList<Pair<IModuleInstance, DPath>> m_ModuleInstanceList = new List<Pair<IModuleInstance, DPath>>();
 		private int m_iSelectedModuleInstanceIndex = -1;
 		private IMSERefCell m_LastSelectedRefCell = null;
+
+		// A list command runs through its subcommands; the command itself takes no arguments.
+		string[] ICommand.CreateBatchArguments() { return null; }
 
 		public string[] CreateBatchArguments(int nIndex)
 		{
@@ -736,6 +742,9 @@ namespace PELTELOR.ElreVia.ComposerSequenceEditor {
 		private int m_iSelectedModuleIndex = -1;
 		private IModuleInstance m_LastSelectedInstance = null;
 
+		// A list command runs through its subcommands; the command itself takes no arguments.
+		string[] ICommand.CreateBatchArguments() { return null; }
+
 		public string[] CreateBatchArguments(int nIndex)
 		{
 			m_iSelectedModuleIndex = nIndex;
@@ -845,7 +854,7 @@ namespace PELTELOR.ElreVia.ComposerSequenceEditor {
                 parent = OH.OM.GetMetaObjectStub(Common.PrimaryProject().Handle,mio.Parent.InstanceGuid);
 			}
 			int iNewIndex = slot.GetChildIndex(mio.InstanceGuid); // insert after the current one.
-            return ModuleHelpers.AddSubModuleAtIndex(module.ModuleName, module, iNewIndex+1, slot, parent);
+            return ModuleStepExtension.ComposerH.ModuleHelpers.AddSubModuleAtIndex(module.ModuleName, module, iNewIndex+1, slot, parent);
         }
 
 		public string[] Subcommands

@@ -412,7 +412,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCIP.DeviceNet
                             /* create the param underneath the section */
                             sname = strtable.CreateStringRef("", "", "Connection Settings");
                             shini = strtable.CreateStringRef("", "", "");
-                            param = paramset.AddParameter(plconnParamID, sname, shini, AccessRight.ReadWrite, AccessRight.ReadWrite, ChannelType.ReadWrite, "localTypes:StructDeviceNetConnection", connsect) as IParameter4;
+                            param = paramset.AddParameter(plconnParamID, sname, shini, AccessRight.ReadWrite, AccessRight.ReadWrite, ChannelType.None, "localTypes:StructDeviceNetConnection", connsect) as IParameter4;
                         }
                         catch
                         { }
@@ -476,7 +476,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCIP.DeviceNet
                         // connection entry's name
                         IStringRef sname = strtable.CreateStringRef("", "", temc.InputObject.stName);
                         IStringRef shini = strtable.CreateStringRef("", "", temc.InputObject.stHelp);
-                        param = paramset.AddParameter(plInputConnParamID, sname, shini, AccessRight.ReadWrite, AccessRight.ReadWrite, ChannelType.ReadWrite, "localTypes:StructDeviceNetConnectionEntry", inputsubsect) as IParameter4;
+                        param = paramset.AddParameter(plInputConnParamID, sname, shini, AccessRight.ReadWrite, AccessRight.ReadWrite, ChannelType.None, "localTypes:StructDeviceNetConnectionEntry", inputsubsect) as IParameter4;
                         // The entry's download flag follows the input enable state, so a disabled
                         // input keeps its parameters.
                         param.SetDownload(temc.bInputEnabled);
@@ -523,7 +523,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCIP.DeviceNet
                                 plbasetype = "std:" + plbasetype;
                                 sname = strtable.CreateStringRef("", "", "Input Path");
                                 shini = strtable.CreateStringRef("", "", "");
-                                param = paramset.AddParameter(plInputPathID, sname, shini, AccessRight.ReadWrite, AccessRight.ReadWrite, ChannelType.ReadWrite, plbasetype, inputsubsect) as IParameter4;
+                                param = paramset.AddParameter(plInputPathID, sname, shini, AccessRight.ReadWrite, AccessRight.ReadWrite, ChannelType.None, plbasetype, inputsubsect) as IParameter4;
                             }
                             param.SetDownload(temc.bInputEnabled);
                             param.Value = value;
@@ -558,7 +558,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCIP.DeviceNet
                         // connection entry's name
                         IStringRef sname = strtable.CreateStringRef("", "", temc.OutputObject.stName);
                         IStringRef shini = strtable.CreateStringRef("", "", temc.OutputObject.stHelp);
-                        param = paramset.AddParameter(plOutputConnParamID, sname, shini, AccessRight.ReadWrite, AccessRight.ReadWrite, ChannelType.ReadWrite, "localTypes:StructDeviceNetConnectionEntry", outputsubsect) as IParameter4;
+                        param = paramset.AddParameter(plOutputConnParamID, sname, shini, AccessRight.ReadWrite, AccessRight.ReadWrite, ChannelType.None, "localTypes:StructDeviceNetConnectionEntry", outputsubsect) as IParameter4;
                         param.SetDownload(temc.bOutputEnabled);
 
                         /* param for enabling this connection point to output data*/
@@ -598,7 +598,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCIP.DeviceNet
                                 plbasetype = "std:" + plbasetype;
                                 sname = strtable.CreateStringRef("", "", "Output Path");
                                 shini = strtable.CreateStringRef("", "", "");
-                                param = paramset.AddParameter(plOutputpathparam, sname, shini, AccessRight.ReadWrite, AccessRight.ReadWrite, ChannelType.ReadWrite, plbasetype, outputsubsect) as IParameter4;
+                                param = paramset.AddParameter(plOutputpathparam, sname, shini, AccessRight.ReadWrite, AccessRight.ReadWrite, ChannelType.None, plbasetype, outputsubsect) as IParameter4;
                             }
                             param.SetDownload(temc.bOutputEnabled);
                             param.Value = value;
@@ -724,7 +724,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCIP.DeviceNet
                         {
                             sname = strtable.CreateStringRef("", "", "Config Info");
                             shname = strtable.CreateStringRef("", "", "");
-                            param = paramset.AddParameter(plParamID, sname, shname, AccessRight.ReadWrite, AccessRight.ReadWrite, ChannelType.ReadWrite, "localTypes:StructDeviceNetConfigAssemblyInfo", configsubsect);
+                            param = paramset.AddParameter(plParamID, sname, shname, AccessRight.ReadWrite, AccessRight.ReadWrite, ChannelType.None, "localTypes:StructDeviceNetConfigAssemblyInfo", configsubsect);
                         }
                         if (param != null)
                         {
@@ -758,7 +758,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCIP.DeviceNet
                         {
                             sname = strtable.CreateStringRef("", "", "Config Path");
                             shname = strtable.CreateStringRef("", "", "");
-                            param = paramset.AddParameter(plParamID, sname, shname, AccessRight.ReadWrite, AccessRight.ReadWrite, ChannelType.ReadWrite, "std:" + base_type, configsubsect);
+                            param = paramset.AddParameter(plParamID, sname, shname, AccessRight.ReadWrite, AccessRight.ReadWrite, ChannelType.None, "std:" + base_type, configsubsect);
                         }
                         if (param != null)
                         {
@@ -787,7 +787,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCIP.DeviceNet
                         {
                             sname = strtable.CreateStringRef("", "", "Config Data");
                             shname = strtable.CreateStringRef("", "", "");
-                            param = paramset.AddParameter(plParamID, sname, shname, AccessRight.ReadWrite, AccessRight.ReadWrite, ChannelType.ReadWrite, "std:" + base_type, configsubsect);
+                            param = paramset.AddParameter(plParamID, sname, shname, AccessRight.ReadWrite, AccessRight.ReadWrite, ChannelType.None, "std:" + base_type, configsubsect);
                         }
                         if (param != null)
                         {
@@ -984,7 +984,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCIP.DeviceNet
                             if (param == null)
                             {
                                 con.HostParameterSet.AddParameter(plInputMappingParamID, lName, AccessRight.ReadOnly,
-                                    AccessRight.ReadOnly, ChannelType.BusInput, plbasetype);
+                                    AccessRight.ReadOnly, ChannelType.Input, plbasetype);
                             }
                             else if (param.VisibleName != lName)
                             {
@@ -1088,7 +1088,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCIP.DeviceNet
                             if (param == null)
                             {
                                 con.HostParameterSet.AddParameter(plOutputMappingParamID, lName, AccessRight.ReadOnly,
-                                    AccessRight.ReadOnly, ChannelType.BusOutput, plbasetype);
+                                    AccessRight.ReadOnly, ChannelType.Output, plbasetype);
                             }
                             else if (param.VisibleName != lName)
                             {
@@ -1141,7 +1141,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCIP.DeviceNet
                             if (param == null)
                             {
                                 con.HostParameterSet.AddParameter(plOutputMappingParamID, lName, AccessRight.ReadOnly,
-                                    AccessRight.ReadOnly, ChannelType.BusInput, "std:" + plbasetype);
+                                    AccessRight.ReadOnly, ChannelType.Input, "std:" + plbasetype);
                             }
                             else if (param.VisibleName != lName)
                             {

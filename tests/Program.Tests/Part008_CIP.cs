@@ -1,0 +1,117 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Commands;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.Views;
+using PELTELOR.ElreVia.DeviceEditor;
+using PELTELOR.ElreVia.DeviceObject;
+using Xunit;
+
+namespace Program.Tests
+{
+    // Part 008 DeviceEditorCIP: the connector editor of an EtherNet/IP scanner (module type 100), opened as
+    // a double click opens a device (the frame's default editor view of the device, the stand-in device
+    // editor with the pages of the best connector editor factory of each connector: CIPEditorFactory).
+    public class Part008_CIP : IDisposable
+    {
+        private static readonly Guid GUID_ADDDEVICE = new Guid("{B3FFC7BE-394A-4e9c-8E85-2FE445849EF6}");
+
+        private readonly string _stFolder = Path.Combine(Path.GetTempPath(), "p008_" + Guid.NewGuid().ToString("N"));
+        private IProject _project;
+        private MainFrame _frame;
+
+        public Part008_CIP()
+        {
+            Platform.Start();
+            Directory.CreateDirectory(_stFolder);
+            IDeviceRepository repository = (IDeviceRepository)SystemInstances.Get(typeof(IDeviceRepository).FullName);
+            foreach (string stFile in new[] { "TestPlc", "TestEtherNetIPScanner" })
+                repository.ImportDevice(Path.Combine(Platform.BinFolder, "Data", "Devices", stFile + ".devdesc.xml"), null);
+            _project = SystemInstances.Engine.Projects.CreateProject(_stFolder, "CIP", ProjectAttributes.Primary);
+        }
+
+        public void Dispose()
+        {
+            CloseFrame();
+            foreach (IProject project in SystemInstances.Engine.Projects.Projects)
+                project.Close();
+            Directory.Delete(_stFolder, true);
+        }
+
+        private void CloseFrame()
+        {
+            if (_frame == null)
+                return;
+            SystemInstances.Engine.Frame = null;
+            _frame.Dispose();
+            _frame = null;
+        }
+
+        private Guid Add(Guid parent, string stType, string stId, string stVersion, string stName)
+        {
+            ((ICommandManager2)SystemInstances.Engine.CommandManager).ExecuteCommand(GUID_ADDDEVICE,
+                _project.Handle.ToString(), parent.ToString(), "-1", stType, stId, stVersion, stName);
+            return SystemInstances.ObjectMgr.GetAllObjects(_project.Handle, stName).Single();
+        }
+
+        /// <summary>Opens the device's default editor in a shown main window.</summary>
+        private DeviceEditorView Open(Guid device)
+        {
+            _frame = new MainFrame();
+            SystemInstances.Engine.Frame = _frame;
+            _frame.Show();
+            DeviceEditorView view = Assert.IsType<DeviceEditorView>(_frame.OpenEditorView(SystemInstances.ObjectMgr.GetMetaObjectStub(_project.Handle, device), Guid.Empty, null));
+            Pump(300);
+            return view;
+        }
+
+        private static void Pump(int nMilliseconds)
+        {
+            Stopwatch watch = Stopwatch.StartNew();
+            while (watch.ElapsedMilliseconds < nMilliseconds)
+            {
+                Application.DoEvents();
+                Thread.Sleep(20);
+            }
+        }
+
+        private static IPAddressControlLib.IPAddressControl Find(IEditorPage page, string stName)
+        {
+            return (IPAddressControlLib.IPAddressControl)page.Control.Controls.Find(stName, true).Single();
+        }
+
+        private IParameterSet Host(Guid device)
+        {
+            IDeviceObject scanner = (IDeviceObject)SystemInstances.ObjectMgr.GetObjectToRead(_project.Handle, device).Object;
+            return scanner.Connectors.Cast<IConnector>().Single(c => c.ConnectorId == 1).HostParameterSet;
+        }
+
+        [Fact]
+        public void ScannerPageKeepsAnIPAddressAfterSaveAndReopen()
+        {
+            Guid plc = Add(Guid.Empty, "4096", "1000 0001", "1.0.0.0", "PLC");
+            Guid scanner = Add(plc, "100", "0000 0100", "1.0.0.0", "Scanner");
+            DeviceEditorView view = Open(scanner);
+            IEditorPage page = view.ConnectorEditors.Pages.Single();
+            Assert.Equal("PELTELOR.ElreVia.DeviceEditorCIP.ScannerEditorPage", page.GetType().FullName);
+            Assert.Equal("192.168.0.1", Find(page, "_ipAddressCtrl").Text);
+
+            Find(page, "_ipAddressCtrl").Text = "10.0.3.17";
+            Pump(100);
+            _frame.CloseView(view);
+            string stPath = _project.Path;
+            _project.Save();
+            _project.Close();
+            CloseFrame();
+            _project = SystemInstances.Engine.Projects.OpenProject(stPath, ProjectAttributes.Primary);
+
+            Assert.NotEqual(Host(scanner).GetParameter(256).DefaultValue, Host(scanner).GetParameter(256).Value);
+            Assert.Equal("10.0.3.17", Find(Open(scanner).ConnectorEditors.Pages.Single(), "_ipAddressCtrl").Text);
+        }
+    }
+}
