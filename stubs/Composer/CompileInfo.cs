@@ -2,7 +2,11 @@
 // its name among the objects of the project (the stand-in compiler compiles no application, so it
 // knows no implemented interfaces).
 using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
 using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.Core.Objects;
 
 namespace PELTELOR.ElreVia.Composer
@@ -42,6 +46,32 @@ namespace PELTELOR.ElreVia.Composer
             }
         }
 
+        public IList<IVar> Inputs { get { return Vars(v => v.GetFlag(VarFlag.INPUT)); } }
+        public IList<IVar> Outputs { get { return Vars(v => v.GetFlag(VarFlag.OUTPUT)); } }
+        public IList<IVar> InOuts { get { return Vars(v => v.GetFlag(VarFlag.IN_OUT)); } }
+        public IList<IVar> Locals { get { return Vars(v => !v.GetFlag(VarFlag.INPUT) && !v.GetFlag(VarFlag.OUTPUT) && !v.GetFlag(VarFlag.IN_OUT)); } }
+
+        /// <summary>The variables of the declaring object's signature that match; none where it has no signature.</summary>
+        private IList<IVar> Vars(Func<IVariable, bool> pred)
+        {
+            IDeclPos pos = Pos;
+            IPreCompileContext context;
+            ISignature sig = pos.ObjectGuid == Guid.Empty ? null : SystemInstances.LanguageModelMgr.FindSignature(pos.ObjectGuid, out context);
+            if (sig == null)
+                return new List<IVar>();
+            return sig.All.Where(pred).Select(v => (IVar)new Var(v.Name)).ToList();
+        }
+
+        private class Var : IVar
+        {
+            internal Var(string stName)
+            {
+                Name = stName;
+            }
+
+            public string Name { get; private set; }
+        }
+
         public override bool Equals(object obj)
         {
             Decl other = obj as Decl;
@@ -78,6 +108,35 @@ namespace PELTELOR.ElreVia.Composer
         public bool ImplementsInterface(IDecl fb, IDecl itf)
         {
             return false;
+        }
+
+        /// <summary>BOOL: TRUE/FALSE; the integer types: whole numbers (with type prefix or base);
+        /// REAL/LREAL: numbers; STRING/WSTRING: quoted texts; other types: any text that is not empty.</summary>
+        public bool IsValidLiteral(IDecl fb, string stLiteral, string stType)
+        {
+            string st = (stLiteral ?? "").Trim();
+            string type = (stType ?? "").Trim().ToUpperInvariant();
+            int nHash = st.IndexOf('#');
+            string value = nHash >= 0 && !type.Contains("STRING") ? st.Substring(nHash + 1).Replace("_", "") : st;
+            switch (type)
+            {
+                case "BOOL":
+                    return string.Equals(value, "TRUE", StringComparison.OrdinalIgnoreCase) || string.Equals(value, "FALSE", StringComparison.OrdinalIgnoreCase) || value == "0" || value == "1";
+                case "SINT": case "INT": case "DINT": case "LINT": case "USINT": case "UINT": case "UDINT": case "ULINT":
+                case "BYTE": case "WORD": case "DWORD": case "LWORD":
+                    long l;
+                    return long.TryParse(value, NumberStyles.AllowLeadingSign, CultureInfo.InvariantCulture, out l)
+                        || (nHash > 0 && value.Length > 0 && value.All(Uri.IsHexDigit));
+                case "REAL": case "LREAL":
+                    double d;
+                    return double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out d);
+                case "STRING":
+                    return st.Length >= 2 && st[0] == '\'' && st[st.Length - 1] == '\'';
+                case "WSTRING":
+                    return st.Length >= 2 && st[0] == '"' && st[st.Length - 1] == '"';
+                default:
+                    return st.Length > 0;
+            }
         }
 
         internal static Guid FindObject(int nProjectHandle, string stName)

@@ -73,6 +73,19 @@ namespace PELTELOR.ElreVia.Composer
             return AddInstance(slot.MetaObject.ProjectHandle, slot.MetaObject.ObjectGuid, stInstanceName, module, false, nIndex);
         }
 
+        public bool IsCompatibleModuleInstance(bool bEditable, IModuleSlotObject slot, IModuleInstanceObject mio)
+        {
+            IModuleSlotDecl decl = slot == null ? null : slot.Declaration;
+            IModule module = mio == null ? null : mio.MetaData;
+            if (decl == null || module == null || slot.MetaObject == null || slot.MetaObject.ParentObjectGuid == mio.InstanceGuid)
+                return false;
+            if (decl.Type == null)
+                return true;
+            IDecl fb = module.FBDeclaration;
+            return fb != null && (string.Equals(fb.Name, decl.Type.Name, StringComparison.OrdinalIgnoreCase)
+                || GetCompileInfo().ImplementsInterface(fb, decl.Type));
+        }
+
         public Guid AddReferenceToModule(IModuleInstanceObject target, int nIndex, IModuleSlotObject slot, IMetaObjectStub parentStub)
         {
             Guid guid = Guid.NewGuid();

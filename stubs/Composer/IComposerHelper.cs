@@ -33,6 +33,8 @@ namespace PELTELOR.ElreVia.Composer
         Guid AddReferenceToModule(IModuleInstanceObject target, int nIndex, IModuleSlotObject slot, IMetaObjectStub parentStub);
         /// <summary>Sets the connection of the I/O on the instance (opened for modification by the caller).</summary>
         void ChangeIOMapping(IIoConnection connection, IModuleIoDecl decl, IModuleInstanceObject mio, int nProjectHandle);
+        /// <summary>Whether the instance may be connected to the slot (its module's block is or implements the slot's type).</summary>
+        bool IsCompatibleModuleInstance(bool bEditable, IModuleSlotObject slot, IModuleInstanceObject mio);
     }
 
     public interface IModuleHelpers2 : IModuleHelpers

@@ -1,6 +1,7 @@
 // Part of the stand-in for the platform: the application composer's view of an IEC declaration (a
 // function block, interface, structure, ...) and where it is, as its compile information finds it.
 using System;
+using System.Collections.Generic;
 
 namespace PELTELOR.ElreVia.Composer
 {
@@ -16,6 +17,11 @@ namespace PELTELOR.ElreVia.Composer
         string Name { get; }
         DeclarationType DeclType { get; }
         IDeclPos Pos { get; }
+        IList<IVar> Inputs { get; }
+        IList<IVar> Outputs { get; }
+        IList<IVar> InOuts { get; }
+        /// <summary>The variables of the other sections.</summary>
+        IList<IVar> Locals { get; }
 
         public enum DeclarationType
         {
@@ -28,10 +34,18 @@ namespace PELTELOR.ElreVia.Composer
         }
     }
 
+    /// <summary>A variable of a declaration.</summary>
+    public interface IVar
+    {
+        string Name { get; }
+    }
+
     /// <summary>The declarations of the compiled project that the composer looks up.</summary>
     public interface ICompileInfo
     {
         IDecl FindDeclaration(int nProjectHandle, Guid objectGuid, string stName);
         bool ImplementsInterface(IDecl fb, IDecl itf);
+        /// <summary>Whether the text is a literal of the IEC type (in the scope of the function block).</summary>
+        bool IsValidLiteral(IDecl fb, string stLiteral, string stType);
     }
 }

@@ -148,6 +148,8 @@ namespace PELTELOR.ElreVia.Composer
         string Description { get; }
         string Category { get; }
         string InstPrefix { get; }
+        /// <summary>The module's icon in the composer's views.</summary>
+        System.Drawing.Icon SmallIcon { get; }
     }
 
     public interface IModuleMetaData2 : IModuleMetaData

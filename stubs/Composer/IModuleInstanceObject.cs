@@ -22,6 +22,8 @@ namespace PELTELOR.ElreVia.Composer
         IList<IParamValue> ParameterValues { get; }
         IList<IIoMapping> IoMapping { get; }
         IList<IModuleInstRef> InstReferences { get; }
+        /// <summary>The qualified name of the instance's module ('.' separated).</summary>
+        string ModulePath { get; }
     }
 
     /// <summary>How a module is connected to the slot that holds it.</summary>
@@ -79,19 +81,19 @@ namespace PELTELOR.ElreVia.Composer
     }
 
     /// <summary>The project object of a slot below its instance.</summary>
-    public interface IModuleSlotObject : IObject, PELTELOR.ElreVia.DeviceObject.IModuleSlotObject
+    public interface IModuleSlotObject : IObject, PELTELOR.ElreVia.DeviceObject.IModuleSlotObject, ISlotInstance2
     {
         string SlotId { get; }
         IModuleSlotDecl Declaration { get; }
         /// <summary>The sub-modules and references below the slot, in order.</summary>
         IList<IModuleConnection> Modules { get; }
         int NumConnections { get; }
+        /// <summary>The place of the object among the slot's children, or -1.</summary>
+        int GetChildIndex(Guid objectGuid);
     }
 
     public interface IModuleSlotObject2 : IModuleSlotObject
     {
-        /// <summary>The place of the object among the slot's children, or -1.</summary>
-        int GetChildIndex(Guid objectGuid);
     }
 
     /// <summary>A reference below a slot to an instance elsewhere.</summary>

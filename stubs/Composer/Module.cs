@@ -181,6 +181,8 @@ namespace PELTELOR.ElreVia.Composer
             public string Description { get; private set; }
             public string Category { get; private set; }
             public string InstPrefix { get; private set; }
+            /// <summary>The declarations name no icon: the application icon.</summary>
+            public System.Drawing.Icon SmallIcon { get { return System.Drawing.SystemIcons.Application; } }
         }
 
         private class ToplevelInfoDecl : IModuleToplevelInfo

@@ -229,6 +229,11 @@ namespace PELTELOR.ElreVia.Composer
 
         public string InstanceName { get { return MetaObject == null ? null : MetaObject.Name; } }
 
+        public string ModulePath
+        {
+            get { return m_stModuleName; }
+        }
+
         public IModule MetaData
         {
             get { return ComposerHelper.Repository.Find(m_stModuleName); }
@@ -468,6 +473,11 @@ namespace PELTELOR.ElreVia.Composer
         public int NumConnections
         {
             get { return Connections.Count; }
+        }
+
+        public Guid InstanceGuid
+        {
+            get { return MetaObject == null ? Guid.Empty : MetaObject.ObjectGuid; }
         }
 
         public int GetChildIndex(Guid objectGuid)

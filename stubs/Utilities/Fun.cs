@@ -171,6 +171,11 @@ namespace PELTELOR.ElreVia.Utilities
             throw new InvalidOperationException("Sequence contains no elements");
         }
 
+        public static IEnumerable<T> Join<T>(IEnumerable<T> first, IEnumerable<T> second, IEnumerable<T> third, IEnumerable<T> fourth)
+        {
+            return Join(new[] { first, second, third, fourth });
+        }
+
         /// <summary>The items of all sequences, one after the other.</summary>
         public static IEnumerable<T> Join<T>(IEnumerable<IEnumerable<T>> seqs)
         {

@@ -197,7 +197,14 @@ namespace Program.Tests
                 SystemInstances.ObjectMgr.SetObject(mo, true, null);
 
                 using (RecipeDefinitionOnlineAccess online = (RecipeDefinitionOnlineAccess)((IRecipeDefinitionObject2)_p.Read(guid).Object).CreateOnlineAccess())
+                {
+                    RecipeOnlineVariable v = (RecipeOnlineVariable)online.GetOnlineVariable(((IRecipeDefinitionObject)_p.Read(guid).Object).Variables.Cast<IRecipeVariable3>().First().Id); // DIAG
+                    v.ResumeMonitoring(); string st0 = v.OnlineVarRef.State.ToString(); // DIAG
+                    var sw2 = System.Diagnostics.Stopwatch.StartNew(); while (sw2.ElapsedMilliseconds < 1000) System.Windows.Forms.Application.DoEvents(); // DIAG
+                    string st1 = v.OnlineVarRef.State + " " + v.OnlineVarRef.GetStateMessage(); EditorFrame.Pump(); // DIAG
+                    Assert.True(false, st0 + " | " + st1 + " | " + v.OnlineVarRef.State + " " + v.OnlineVarRef.Value); // DIAG
                     online.ReadToRecipe("R1", 1000, null);
+                }
                 speed.Release();
                 temp.Release();
 

@@ -173,6 +173,9 @@ namespace PELTELOR.ElreVia.Core.Objects
         Modified = Modify,
         Inserted = Add,
         Removed = Remove,
+        Changed = Modify,
+        /// <summary>An object was downloaded (the stand-in's project structure reports no such change).</summary>
+        Downloaded = 101,
         /// <summary>The references of an object were brought up to date (the stand-in's project structure
         /// reports no such change).</summary>
         RelationsUpdated = 100

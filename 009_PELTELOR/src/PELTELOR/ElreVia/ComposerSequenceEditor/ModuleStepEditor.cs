@@ -288,7 +288,7 @@ namespace PELTELOR.ElreVia.ComposerSequenceEditor
 
 			foreach (IPSChange iPSChange in e.Changes)
 			{
-				Module mo = iPSChange.AffectedNode.ObjectType.Module;
+				System.Reflection.Module mo = iPSChange.AffectedNode.ObjectType.Module;
 				if (mo.Name.Contains("applicationcomposer"))
 				{
 					// Only changes made outside this editor clear the undo history, and only when

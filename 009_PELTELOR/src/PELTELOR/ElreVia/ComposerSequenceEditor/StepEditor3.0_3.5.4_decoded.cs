@@ -139,12 +139,12 @@ public static class MDH
     {
         // The stored value is unboxed straight to T. A boxed int read as long throws
         // InvalidCastException, so T must match the stored type exactly.
-        return (defOpt != null) ? (T)defOpt.Value : defVal;
+        return (defOpt != null) ? (T)(object)defOpt.Value : defVal;
     }
     public static T GetDefVal<T>(PELTELOR.ElreVia.Composer.ISec sec, string stName)
     {
         // A missing definition throws here. Use GetDefOptVal when the entry may be absent.
-        return (T)GetDef(sec, stName).Value;
+        return (T)(object)GetDef(sec, stName).Value;
     }
     public static PELTELOR.ElreVia.Composer.IDef GetDef(PELTELOR.ElreVia.Composer.ISec sec, string stName)
     {
