@@ -651,7 +651,7 @@ namespace PELTELOR.ElreVia.RecipeManObject
 					continue;
 				}
 
-				if (var.OnlineVarRef.State != VarRefState.Good)
+				if (var.OnlineVarRef.State != VarRefState.Ok)
 				{
 					nongoodStateDelegate(kv.Key, var);
 					continue;
@@ -790,7 +790,7 @@ namespace PELTELOR.ElreVia.RecipeManObject
 			}
 
 			bIgnore = false;
-			bGood = (var.OnlineVarRef.State == VarRefState.Good);
+			bGood = (var.OnlineVarRef.State == VarRefState.Ok);
 		}
 
 		/// <summary>

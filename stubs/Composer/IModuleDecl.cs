@@ -34,7 +34,10 @@ namespace PELTELOR.ElreVia.Composer
     public enum ESlotType
     {
         eST_Single,
-        eST_Multi
+        eST_Multi,
+        /// <summary>A slot that modules of the repository are connected to (part 009 offers modules only for these;
+        /// the stand-in's declarations make no such slot yet).</summary>
+        ConnectableSlot
     }
 
     public enum EInstRefType

@@ -154,6 +154,8 @@ namespace PELTELOR.ElreVia.Composer
             /// <summary>The declarations read here write no modifiers.</summary>
             public IList<string> Modifiers { get { return new string[0]; } }
             IList<IEntrySyn> ISecSyn.Entries { get { return m_entries.Select(e => e.EntrySyn).ToList(); } }
+            /// <summary>As written: empty where the section names no target.</summary>
+            string ISecSyn.Target { get { return Target ?? ""; } }
 
             internal Sec(string stName, string stTarget)
             {

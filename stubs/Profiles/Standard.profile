@@ -105,6 +105,7 @@ PELTELOR.ElreVia.LibManEditor
 PELTELOR.ElreVia.VersionCompatibilityManager
 ApplicationComposerAlarmGenerator
 PELTELOR.ElreVia.ScriptDriverApplicationComposer
+PELTELOR.ElreVia.ComposerSequenceEditor
 PELTELOR.ElreVia.ScriptDriverLibManObject
 PELTELOR.ElreVia.ItemSelectionEditor
 PELTELOR.ElreVia.SymbolConfigObject

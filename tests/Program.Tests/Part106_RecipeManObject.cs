@@ -184,29 +184,19 @@ namespace Program.Tests
             try
             {
                 Assert.True(application.IsLoggedIn);
-                typeof(OnlineManager).Assembly.GetType("PELTELOR.ElreVia.OnlineManager.MonitoringTimerController").GetMethod("StartApplicationTimer", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).Invoke(null, new object[] { application });
                 using (RecipeDefinitionOnlineAccess online = (RecipeDefinitionOnlineAccess)((IRecipeDefinitionObject2)_p.Read(guid).Object).CreateOnlineAccess())
                     online.WriteRecipe("R1", 1000, true);
-                IOnlineVarRef speed = SystemInstances.OnlineMgr.CreateWatch(SystemInstances.LanguageModelMgr.GetVarReference(_p.Application, "GVL.nSpeed"));
-                speed.PreparedValue = (short)40;
-                application.WriteVariables(new[] { speed });
-                IOnlineVarRef temp = SystemInstances.OnlineMgr.CreateWatch(SystemInstances.LanguageModelMgr.GetVarReference(_p.Application, "GVL.rTemp"));
+                IOnlineVarRef[] watches = new[] { "GVL.nSpeed", "GVL.rTemp" }.Select(v => SystemInstances.OnlineMgr.CreateWatch(SystemInstances.LanguageModelMgr.GetVarReference(_p.Application, v))).ToArray();
                 EditorFrame.Pump();
-                IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_p.Project.Handle, guid);
-                Part106_RecipeManObject.SetValues((IRecipeDefinitionObject)mo.Object, "0", "0");
-                SystemInstances.ObjectMgr.SetObject(mo, true, null);
+                Assert.Equal(new object[] { (short)12, (short)-7 }, watches.Select(w => w.Value).ToArray());
+                // Changed on the device, the value is read into the recipe.
+                watches[0].PreparedValue = (short)40;
+                application.WriteVariables(new[] { watches[0] });
+                foreach (IOnlineVarRef watch in watches)
+                    watch.Release();
 
                 using (RecipeDefinitionOnlineAccess online = (RecipeDefinitionOnlineAccess)((IRecipeDefinitionObject2)_p.Read(guid).Object).CreateOnlineAccess())
-                {
-                    RecipeOnlineVariable v = (RecipeOnlineVariable)online.GetOnlineVariable(((IRecipeDefinitionObject)_p.Read(guid).Object).Variables.Cast<IRecipeVariable3>().First().Id); // DIAG
-                    v.ResumeMonitoring(); string st0 = v.OnlineVarRef.State.ToString(); // DIAG
-                    var sw2 = System.Diagnostics.Stopwatch.StartNew(); while (sw2.ElapsedMilliseconds < 1000) System.Windows.Forms.Application.DoEvents(); // DIAG
-                    string st1 = v.OnlineVarRef.State + " " + v.OnlineVarRef.GetStateMessage(); EditorFrame.Pump(); // DIAG
-                    Assert.True(false, st0 + " | " + st1 + " | " + v.OnlineVarRef.State + " " + v.OnlineVarRef.Value); // DIAG
                     online.ReadToRecipe("R1", 1000, null);
-                }
-                speed.Release();
-                temp.Release();
 
                 Assert.Equal(new[] { "40", "-7" }, Part106_RecipeManObject.Values(_p.Project, guid));
             }
