@@ -233,6 +233,13 @@ namespace Program.Tests
                 Assert.Empty(messages.Errors);
                 Assert.Equal(new double[] { 0, 3, 7, 11 }, Changes(Values(view)));
                 Assert.Equal(new double[] { 0, 3, 7, 11 }, Changes(PlottedValues(view)));
+
+                // Save as .txt lists them, oldest first.
+                string stFile = Path.Combine(Path.GetTempPath(), "trace_" + Guid.NewGuid().ToString("N") + ".txt");
+                commands.ExecuteCommand(SaveTrace, stFile);
+                string[] lines = File.ReadAllLines(stFile);
+                File.Delete(stFile);
+                Assert.Equal(new double[] { 0, 3, 7, 11 }, Changes(lines.Skip(3).Select(l => double.Parse(l.Split(' ')[1])).ToArray()));
             }
             finally
             {
