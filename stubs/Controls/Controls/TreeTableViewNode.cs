@@ -124,8 +124,9 @@ namespace PELTELOR.ElreVia.Controls.Controls
                 ListViewItem item = View.FindItem(this) ?? (ModelNode != null ? View.FindItem(View.GetViewNode(ModelNode)) : null);
                 // With single selection the row replaces the selected one (Mono's list keeps both).
                 // Mono's list reports no selection before its window exists (the platform's view keeps it):
-                // in a window the list's window is made for it.
-                if (item != null && value && item.ListView != null && !item.ListView.IsHandleCreated && item.ListView.FindForm() != null)
+                // in a dialog the list's window is made for it.
+                if (item != null && value && item.ListView != null && !item.ListView.IsHandleCreated && item.ListView.FindForm() != null
+                    && !(item.ListView.FindForm() is PELTELOR.ElreVia.Core.Views.IFrame))
                     item.ListView.Handle.ToString();
                 if (item != null && value && !View.MultiSelect && item.ListView != null)
                     item.ListView.SelectedItems.Clear();
