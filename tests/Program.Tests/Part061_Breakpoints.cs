@@ -175,6 +175,12 @@ namespace Program.Tests
                 application.Start();
                 Assert.Equal(ApplicationState.Running, application.ApplicationState);
                 RunOnApplication("app.set_prepared_value('PLC_PRG.x', '6')\napp.write_prepared_values()\n");
+                // The device halts at its next cycle (a request that it answers).
+                for (int i = 0; i < 100 && application.ApplicationState != ApplicationState.Halted; i++)
+                {
+                    EditorFrame.Pump();
+                    System.Threading.Thread.Sleep(20);
+                }
                 Assert.Equal(ApplicationState.Halted, application.ApplicationState);
                 Assert.True(((IBP)dialog.Breakpoint).IsHit);
             }
