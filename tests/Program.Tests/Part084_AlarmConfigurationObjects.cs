@@ -86,6 +86,7 @@ namespace Program.Tests
                 IDirectoryFunctionService files = ((IOnlineDevice3)SystemInstances.OnlineMgr.GetOnlineDevice(plc2)).CreateDirFunctionService();
                 IAsyncResult result = files.BeginGetDirectoryInfos(null, null, string.Empty, true);
                 Assert.Contains("Application.alarmstorage.sqlite", files.EndGetDirectoryInfo(result).Select(info => info.Name));
+                files.EndDeleteFile(files.BeginDeleteFile(null, null, "Application.alarmstorage.sqlite"));
             }
             finally
             {

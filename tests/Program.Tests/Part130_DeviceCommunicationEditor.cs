@@ -155,7 +155,7 @@ namespace Program.Tests
                 Assert.True((bool)typeof(UpDownloadPage).GetMethod("UploadFileFromRT", flags).Invoke(page, new object[] { stBack, "data.bin", cb, false }), string.Join("; ", _messages.Errors));
                 IDirectoryFunctionService dirSrv = device.CreateDirFunctionService();
                 dirSrv.EndDeleteFile(dirSrv.BeginDeleteFile(null, null, "data.bin"));
-                Assert.Empty((IDirInfo[])typeof(UpDownloadPage).GetMethod("GetDirectoryInfosRT", flags).Invoke(page, new object[] { "", cb }));
+                Assert.DoesNotContain((IDirInfo[])typeof(UpDownloadPage).GetMethod("GetDirectoryInfosRT", flags).Invoke(page, new object[] { "", cb }), info => info.Name == "data.bin");
             }
             finally
             {
