@@ -241,7 +241,7 @@ namespace PELTELOR.ElreVia.VisualElem
 
 		public IIntegratedVisuInputActionAvailability Available
 		{
-			get { return IIntegratedVisuInputActionAvailability.Both; }
+			get { return IIntegratedVisuInputActionAvailability.Always; }
 		}
 
 		public string Message

@@ -8,6 +8,7 @@ using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Controls.Controls;
 using PELTELOR.ElreVia.InputAssistant;
 using System.Drawing;
+using PELTELOR.ElreVia.VisualElem.InputAssistant;
 
 namespace PELTELOR.ElreVia.VisualElem
 {

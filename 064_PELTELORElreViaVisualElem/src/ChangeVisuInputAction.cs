@@ -59,7 +59,7 @@ namespace PELTELOR.ElreVia.VisualElem
 		/// <param name="type">Action-type.</param>
 		/// <param name="stAssign">Visualization to assign.</param>
 		/// <param name="stAssignExpression">Visualization assignment expresion.</param>
-		public ChangeVisuInputAction( ChangeType type, string stAssign, string stAssignExpression )
+		public ChangeVisuInputAction( ChangeVisuType type, string stAssign, string stAssignExpression )
 		{
 			_stAssignExpr = string.Empty;
 			_stAssignOld = string.Empty;

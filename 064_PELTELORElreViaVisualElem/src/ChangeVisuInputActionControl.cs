@@ -15,6 +15,7 @@ using PELTELOR.ElreVia.IECTextEditor;
 using PELTELOR.ElreVia.Controls.Controls;
 using PELTELOR.ElreVia.ConvertedIECCode;
 using PELTELOR.ElreVia.ObjectCommands;
+using PELTELOR.ElreVia.VisualElem.InputAssistant;
 #endregion
 
 namespace PELTELOR.ElreVia.VisualElem

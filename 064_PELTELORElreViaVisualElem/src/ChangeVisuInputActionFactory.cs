@@ -18,7 +18,7 @@ namespace PELTELOR.ElreVia.VisualElem
 		/// These are set through the write-only IChangeVisuInputActionCreator properties below and
 		/// are kept across calls to CreateInputAction.
 		/// </summary>
-		private ChangeType _type;
+		private ChangeVisuType _type;
 		private string _stAssign;
 		private string _stAssignExpression;
 
@@ -70,7 +70,7 @@ namespace PELTELOR.ElreVia.VisualElem
 		{
 			// A configured action is built when there is some text, or when the type is Next or
 			// Previous, which need none. Otherwise the action keeps its serialization defaults.
-			if ( !string.IsNullOrEmpty( _stAssignExpression ) || !string.IsNullOrEmpty( _stAssign ) || ChangeType.Next == _type || ChangeType.Previous == _type )
+			if ( !string.IsNullOrEmpty( _stAssignExpression ) || !string.IsNullOrEmpty( _stAssign ) || ChangeVisuType.Next == _type || ChangeVisuType.Previous == _type )
 				return new ChangeVisuInputAction( _type, _stAssign, _stAssignExpression );
 			return new ChangeVisuInputAction();
 		}
@@ -119,7 +119,7 @@ namespace PELTELOR.ElreVia.VisualElem
 		/// <summary>
 		/// <see cref="IChangeVisuInputActionCreator.Type"/>
 		/// </summary>
-		public ChangeType Type
+		public ChangeVisuType Type
 		{
 			// Only the setter works. Reading this property, or the two below, always throws.
 			get { throw new Exception( "The method or operation is not implemented." ); }

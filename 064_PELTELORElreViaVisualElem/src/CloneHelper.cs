@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.XmlArchive;
 
 namespace PELTELOR.ElreVia.VisualElem
 {
@@ -88,8 +89,8 @@ namespace PELTELOR.ElreVia.VisualElem
 				return obj;
 			// GenericObject is checked before the collection branches, so it is cloned by its own
 			// Clone and not element by element.
-			if (obj is GenericObject)
-				return ((GenericObject)obj).Clone();
+			if (obj is GenericObject2)
+				return ((GenericObject2)obj).Clone();
 			// A shallow copy; the branches below replace its contents with recursively cloned
 			// elements.
 			object result = ((ICloneable)obj).Clone();

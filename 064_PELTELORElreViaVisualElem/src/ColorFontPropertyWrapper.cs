@@ -64,8 +64,8 @@ namespace PELTELOR.ElreVia.VisualElem
 			if(arrayObject.Count == 1 && arrayObject[0] is IFontDescription)
 			{
 				IFontDescription fd = arrayObject[0] as IFontDescription;
-				Color color = fd.Color is Color ? (Color)fd.Color : ((INamedStyleColor)fd.Color).OriginalColor;
-				ColorFontView cfvNew = new ColorFontView(color, new Font(fd.Name, (float)fd.Size, fd.Style, GraphicsUnit.Pixel));
+				Color fdColor = fd.Color is Color ? (Color)fd.Color : ((INamedStyleColor)fd.Color).OriginalColor;
+				ColorFontView cfvNew = new ColorFontView(fdColor, new Font(fd.Name, (float)fd.Size, fd.Style, GraphicsUnit.Pixel));
 				cfvNew.FontName = cfvNew.WindowsFontName = fd.Name;
 				return cfvNew;
 			}

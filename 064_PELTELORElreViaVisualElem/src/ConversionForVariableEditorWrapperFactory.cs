@@ -9,6 +9,7 @@ using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.PropertyView;
 using PELTELOR.ElreVia.IECTextEditor;
 using PELTELOR.ElreVia.InputAssistant;
+using PELTELOR.ElreVia.VisualElem.InputAssistant;
 
 namespace PELTELOR.ElreVia.VisualElem
 {
@@ -141,7 +142,7 @@ namespace PELTELOR.ElreVia.VisualElem
                 return null;
             }
             IProject prj = SystemInstances.Engine.Projects.PrimaryProject;
-            IApplication actApp = prj.ActiveApplication;
+            Guid actApp = prj.ActiveApplication;
             try {
                 int nHandle;
                 Guid guidRepository;

@@ -8,6 +8,7 @@ namespace PELTELOR.ElreVia.VisualElem
   using PELTELOR.ElreVia.VisualObject;
 
   using PELTELOR.ElreVia.Controls.Controls;
+  using PELTELOR.ElreVia.Core;
 
   /// <summary>
   /// One leaf row of the dialog parameter table per interface variable. It has no children or
@@ -66,11 +67,11 @@ namespace PELTELOR.ElreVia.VisualElem
           "PELTELOR.ElreVia.VisualElem.Resources.VarInOutDialog.ico"
         );
 
-      s_imageVarInOut = Image.FromHicon(iconVarInOut.Handle);
-      s_imageVarInput = Image.FromHicon(iconVarInput.Handle);
-      s_imageVarOutput = Image.FromHicon(iconVarOutput.Handle);
-      s_imageVar = Image.FromHicon(iconVar.Handle);
-      s_imageVarInOutDialog = Image.FromHicon(iconVarInOutDialog.Handle);
+      s_imageVarInOut = Bitmap.FromHicon(iconVarInOut.Handle);
+      s_imageVarInput = Bitmap.FromHicon(iconVarInput.Handle);
+      s_imageVarOutput = Bitmap.FromHicon(iconVarOutput.Handle);
+      s_imageVar = Bitmap.FromHicon(iconVar.Handle);
+      s_imageVarInOutDialog = Bitmap.FromHicon(iconVarInOutDialog.Handle);
     }
 
     /// <summary>

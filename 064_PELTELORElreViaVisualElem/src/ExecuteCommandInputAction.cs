@@ -257,18 +257,18 @@ namespace PELTELOR.ElreVia.VisualElem
 		{
 			get
 			{
-				// An empty list stays OnlineClient. The loop stops at the first command not in the
-				// set and reports NoSpecialCase.
-				IIntegratedVisuInputActionAvailability retAvail = IIntegratedVisuInputActionAvailability.OnlineClient;
+				// An empty list stays Available. The loop stops at the first command not in the
+				// set and reports NotAvailable.
+				IIntegratedVisuInputActionAvailability retAvail = IIntegratedVisuInputActionAvailability.Available;
 				int nCountActions = _executeCommandList.Count;
 				int m = 0;
-				for (; m < nCountActions && IIntegratedVisuInputActionAvailability.OnlineClient == retAvail; m++)
+				for (; m < nCountActions && IIntegratedVisuInputActionAvailability.Available == retAvail; m++)
 				{
 					if (s_htAvailable.ContainsKey(_executeCommandList[m].Command))
 					{
 						continue;
 					}
-					retAvail = IIntegratedVisuInputActionAvailability.NoSpecialCase;
+					retAvail = IIntegratedVisuInputActionAvailability.NotAvailable;
 				}
 				return retAvail;
 			}
@@ -332,6 +332,30 @@ else if(command=="CreateRecipe" || command=="DeleteRecipe" || command=="ReadReci
 		{
 			if(e.ExcecutionCancelled)
 				return;
+		}
+
+		/// <summary>
+		/// Runs the recipe manager's command for a recipe command of the list with the recipe's full
+		/// path (and the file for loading and saving), as the command runs in batch. The method was
+		/// missing from the source; the command GUIDs are the class constants.
+		/// </summary>
+		void ExecuteOnlineRecipeCommand(string stCommand, string stRecipePath, string stFile)
+		{
+			Guid commandGuid;
+			string[] arguments = new string[] { stRecipePath };
+			switch (stCommand)
+			{
+				case "CreateRecipe": commandGuid = AddRecipeCommand; break;
+				case "DeleteRecipe": commandGuid = RemoveRecipesCommand; break;
+				case "ReadRecipe": commandGuid = ReadRecipeCommand; break;
+				case "WriteRecipe": commandGuid = WriteRecipeCommand; break;
+				case "LoadRecipeFrom": commandGuid = LoadWriteRecipeFileCommand; arguments = new string[] { stRecipePath, stFile }; break;
+				case "SaveRecipeAs": commandGuid = ReadSaveRecipeFileCommand; arguments = new string[] { stRecipePath, stFile }; break;
+				default: return;
+			}
+			PELTELOR.ElreVia.Core.Commands.ICommandManager2 commandManager = SystemInstances.Engine.CommandManager as PELTELOR.ElreVia.Core.Commands.ICommandManager2;
+			if (commandManager != null)
+				commandManager.ExecuteCommand(commandGuid, arguments);
 		}
 		
 		

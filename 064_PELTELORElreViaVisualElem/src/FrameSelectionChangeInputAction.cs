@@ -72,7 +72,7 @@ namespace PELTELOR.ElreVia.VisualElem
         /// <param name="type">The type of the frame selection</param>
         /// <param name="localConfiguration">The configuration of the local frame selection type</param>
         /// <param name="globalConfiguration">The configuration of the global frame selection type</param>
-        public FrameSelectionChangeInputAction(FrameSelectionType type, ILocalFrameSelectionChange localConfiguration, IGlobalFrameSelectionChange globalConfiguration) :
+        public FrameSelectionChangeInputAction(FrameSelectionConfigurationType type, ILocalFrameSelectionChange localConfiguration, IGlobalFrameSelectionChange globalConfiguration) :
             base()
         {
             // Global configuration values are copied into a fresh object. Without a local
@@ -567,7 +567,7 @@ namespace PELTELOR.ElreVia.VisualElem
 
         public IIntegratedVisuInputActionAvailability Available
         {
-            get { return IIntegratedVisuInputActionAvailability.All; }
+            get { return IIntegratedVisuInputActionAvailability.Always; }
         }
 
         public string Message

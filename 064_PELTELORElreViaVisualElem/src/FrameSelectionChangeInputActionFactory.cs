@@ -14,7 +14,7 @@ namespace PELTELOR.ElreVia.VisualElem
     [TypeGuid("{93D9172B-13C9-4BDB-A583-6601CC4E36C7}")]
     public class FrameSelectionChangeInputActionFactory : IInputActionFactory2, IInputActionFactory, IFrameSelectionChangeInputActionCreator, IInputActionCreator
     {
-        private FrameSelectionType _type;
+        private FrameSelectionConfigurationType _type;
         private ILocalFrameSelectionChange _localConfiguration;
         private IGlobalFrameSelectionChange _globalConfiguration;
 
@@ -152,7 +152,7 @@ namespace PELTELOR.ElreVia.VisualElem
         /// <summary>
         /// Get or sets the type of the frame selection
         /// </summary>
-        public FrameSelectionType Type
+        public FrameSelectionConfigurationType Type
         {
             get
             {

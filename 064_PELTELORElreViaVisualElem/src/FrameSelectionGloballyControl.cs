@@ -8,6 +8,7 @@ using PELTELOR.ElreVia.IECTextEditor;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.InputAssistant;
+using PELTELOR.ElreVia.VisualElem.InputAssistant;
 
 namespace PELTELOR.ElreVia.VisualElem
 {
@@ -440,7 +441,7 @@ namespace PELTELOR.ElreVia.VisualElem
 
         private void EditorIntellisenseCallback(string stAccessPath, out Icon[] icons, out string[] texts, out string[] descriptions, out bool bIncludeKeywordsIfAppropriate)
         {
-            InputAssistantUtilities.GeneralIntellisenseCallbackHelper(stAccessPath, out icons, out texts, out descriptions, out bIncludeKeywordsIfAppropriate, _nProjectHandle, _gdCallingObject);
+            InputAssistantUtilities.GeneralIntellisenseCallbackHelper(stAccessPath, out icons, out texts, out descriptions, out bIncludeKeywordsIfAppropriate, _nProjectHandle, _gdCallingObject, false);
         }
     }
 }

@@ -68,9 +68,9 @@ namespace PELTELOR.ElreVia.VisualElem
 			// handle invalidating changes
 			IComplexPropertyChangeListener cpcl = GetComplexPropertyChangeListener(typeNode);
 			if (cpcl != null)
-				bPropertyViewNeedsUpdate |= cpcl.PropertyChanged(this, base._guidOwningObject, pn, typeNode, id, DescriptionTree, ref currentValue);
+				bPropertyViewNeedsUpdate |= cpcl.PropertyChanged(this, this._guidOwningObject, pn, typeNode, id, DescriptionTree, ref currentValue);
 
-			string completePath = base.GetCompletePath(pn);
+			string completePath = this.GetCompletePath(pn);
 			IVisualElemMember vemMember = GetVisualElemMember(id, completePath, true, null);
 			Debug.Assert(vemMember != null);
 			// some member should be created everyway, so this should never happen.
@@ -134,7 +134,7 @@ namespace PELTELOR.ElreVia.VisualElem
 		/// </summary>
 		private void HandleObjectWrapperChange(IPropertyViewNode pn, long id, ITypeNode typeNode, object currentValue, ArrayList oldValues)
 		{
-			string completePath = base.GetCompletePath(pn);
+			string completePath = this.GetCompletePath(pn);
 			IVisualElemMember vemMember = GetVisualElemMember(id, completePath, true, null);
 
 			// special-case plain, rectangular static type combo box: change name after change of type
@@ -150,7 +150,7 @@ namespace PELTELOR.ElreVia.VisualElem
 					targetVisuLight = Utilities.TargetVisuLight;
 					if (targetVisuLight != null)
 					{
-						targetVisuLight.Initialize(nProjectHandle, base._guidOwningObject);
+						targetVisuLight.Initialize(nProjectHandle, this._guidOwningObject);
 						bTargetVisuLight = targetVisuLight.IsTargetVisuLight();
 					}
 				}
@@ -184,7 +184,7 @@ namespace PELTELOR.ElreVia.VisualElem
 
 			// handle bubbling changes
 			IComplexPropertyChangeListener cpcl = GetComplexPropertyChangeListener(typeNode);
-			if (cpcl != null && cpcl.PropertyChanged(this, base._guidOwningObject, pn, typeNode, id, this.DescriptionTree, ref currentValue))
+			if (cpcl != null && cpcl.PropertyChanged(this, this._guidOwningObject, pn, typeNode, id, this.DescriptionTree, ref currentValue))
 				CreatePropertyTree();
 
 			// handle font changes
@@ -244,7 +244,7 @@ namespace PELTELOR.ElreVia.VisualElem
 				}
 			}
 			int projectHandle = SystemInstances.Engine.Projects.PrimaryProject.Handle;
-			IImagePoolSearcher ips3 = (IImagePoolSearcher)ComponentManager.Singleton.CreateInstance(ImagePoolSearcher);
+			IImagePoolSearcher ips3 = (IImagePoolSearcher)ComponentManager.Singleton.CreateInstance(InputAssistantImagePoolTreeTableViewEditor.ImagePoolSearcher);
 			ips3.Initialize(projectHandle, _guidOwningObject, false);
 			IImagePoolObject4 ipo3 = ips3.SearchForImagePool(currentValue.ToString()) as IImagePoolObject4;
 			IVisualElemMember mSizeProp = GetVisualElemMember("m_nIsotropicType");
@@ -989,7 +989,7 @@ namespace PELTELOR.ElreVia.VisualElem
 
 				//vielleicht nachbearbeitungen durch spezielle ViseulementDelegateKlasse
 				if (_visualElemDelegate != null)
-					_subElements = _visualElemDelegate.AfterCreatePropertyTree(_subElements, base._guidOwningObject, this.m_htObject2PropertyViewNode, this);
+					_subElements = _visualElemDelegate.AfterCreatePropertyTree(_subElements, this._guidOwningObject, this.m_htObject2PropertyViewNode, this);
 			}
 			else if (this._sentinel is PropertyView.IPropertyViewNode2)
 				this.RemoveNotSupportedTargetVisuLightMembers((PropertyView.IPropertyViewNode2)this._sentinel, targetVisuLight);

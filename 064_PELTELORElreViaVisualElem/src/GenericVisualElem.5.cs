@@ -158,7 +158,48 @@ namespace PELTELOR.ElreVia.VisualElem
 				}
 			}
 		}
+
+		/// <summary>The editor context, for the complex inputs that build property nodes for this element.</summary>
+		internal EditorContext _EditorContext
+		{
+			get { return _editorContext; }
+		}
+
+		/// <summary>The group element this element is nested in; a group sets itself on its nested elements.</summary>
+		public IVisualElem NestedElementParent
+		{
+			get { return _veNestedElementParent; }
+			set { _veNestedElementParent = value; }
+		}
+
+		/// <summary>The hotkeys the editor offers, as the editor context has them (null without one).</summary>
+		internal IAvailableHotkeysProvider HotkeysProvider
+		{
+			get { return _editorContext.AvailableHotkeysProvider; }
+		}
         #endregion
+
+		/// <summary>
+		/// The description tree with this element's member values. The plain one (no target type,
+		/// no prefix) is kept until a member changes (InvalidateDescriptionTree) or UpdateVisualElem
+		/// drops it; the others are built on every call.
+		/// </summary>
+		private ITypeNodeTree GetDescriptionTreeWithPrefixHelp(VisualTargetType targetType, string stPrefix)
+		{
+			if (OriginalDescriptionTree == null)
+				return null;
+			if (targetType != VisualTargetType.NotSpecified || stPrefix != null)
+				return OriginalDescriptionTree.GetTypeNodeTreeByInstance(_memberList, this, targetType, stPrefix);
+			if (_cachedDescriptionTree == null)
+				_cachedDescriptionTree = (TypeNodeTree)OriginalDescriptionTree.GetTypeNodeTreeByInstance(_memberList, this, targetType, null);
+			return _cachedDescriptionTree;
+		}
+
+		/// <summary>A member value changed: the cached description tree no longer shows it.</summary>
+		internal void InvalidateDescriptionTree()
+		{
+			_cachedDescriptionTree = null;
+		}
     }
 
     #endregion
@@ -620,7 +661,7 @@ namespace PELTELOR.ElreVia.VisualElem
 		{
 			get
 			{
-				return IIntegratedVisuInputActionAvailability.Success;
+				return IIntegratedVisuInputActionAvailability.Always;
 			}
 		}
 

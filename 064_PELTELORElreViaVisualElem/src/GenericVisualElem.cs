@@ -263,6 +263,14 @@ namespace PELTELOR.ElreVia.VisualElem
 		{
 			return _subElements;
 		}
+
+		/// <summary>
+		/// The element-specific delegate (table, trace, alarm table ...); null for a plain element.
+		/// </summary>
+		internal IVisualElemDelegate ElemDelegate
+		{
+			get { return _visualElemDelegate; }
+		}
 		
 		internal void SetParentPath(string stParentPath)
 		{

@@ -72,7 +72,7 @@ namespace PELTELOR.ElreVia.VisualElem
 				}
 			}
 		}
-		public GlobalAssignType Type
+		public AssignType Type
 		{
 			get { return assignType;}
 			set { assignType = value;}

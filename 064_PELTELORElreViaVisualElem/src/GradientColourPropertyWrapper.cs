@@ -276,7 +276,7 @@ namespace PELTELOR.ElreVia.VisualElem
 				
 				object[] oInfo = (object[])grad.Color_1.NamedColor;
 				object objectColor = new object();
-				objectColor = new PELTELOR.ElreVia.VisualStyles.NamedStyleColor
+				objectColor = new NamedStyleColor
 					(NamedColorHelper.GetColor(oInfo), NamedColorHelper.GetCanonicalName(oInfo));
 
 				al.Add(objectColor);
@@ -297,7 +297,7 @@ namespace PELTELOR.ElreVia.VisualElem
 
 				object[] oInfo = (object[])grad.Color_2.NamedColor;
 				object objectColor = new object();
-				objectColor = new PELTELOR.ElreVia.VisualStyles.NamedStyleColor
+				objectColor = new NamedStyleColor
 					(NamedColorHelper.GetColor(oInfo), NamedColorHelper.GetCanonicalName(oInfo));
 
 				al.Add(objectColor);

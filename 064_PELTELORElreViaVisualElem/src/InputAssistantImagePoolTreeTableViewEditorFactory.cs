@@ -8,6 +8,7 @@ using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.ImagePool;
 using PELTELOR.ElreVia.InputAssistant;
+using PELTELOR.ElreVia.VisualElem.InputAssistant;
 using PELTELOR.ElreVia.IECTextEditor;
 using PELTELOR.ElreVia.VisualObject;
 using System.Drawing;

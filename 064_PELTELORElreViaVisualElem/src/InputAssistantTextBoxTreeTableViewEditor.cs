@@ -6,6 +6,7 @@ using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.PropertyView;
 using PELTELOR.ElreVia.InputAssistant;
+using PELTELOR.ElreVia.VisualElem.InputAssistant;
 using PELTELOR.ElreVia.IECTextEditor;
 using Point = System.Drawing.Point;
 using System.Drawing.Drawing2D;

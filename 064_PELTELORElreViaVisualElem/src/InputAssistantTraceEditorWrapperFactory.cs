@@ -9,6 +9,7 @@ using PELTELOR.ElreVia.PropertyView;
 using PELTELOR.ElreVia.VisualElem;
 using PELTELOR.ElreVia.IECTextEditor;
 using PELTELOR.ElreVia.InputAssistant;
+using PELTELOR.ElreVia.VisualElem.InputAssistant;
 using PELTELOR.ElreVia.Controls.Controls;
 
 namespace PELTELOR.ElreVia.VisualElem

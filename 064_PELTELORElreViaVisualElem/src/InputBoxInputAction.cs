@@ -397,7 +397,7 @@ namespace PELTELOR.ElreVia.VisualElem
 
         public IIntegratedVisuInputActionAvailability Available
         {
-            get { return IIntegratedVisuInputActionAvailability.Allowed; }
+            get { return IIntegratedVisuInputActionAvailability.Always; }
         }
 
         public string Message
@@ -415,7 +415,7 @@ namespace PELTELOR.ElreVia.VisualElem
             
             string stVarToModify = GetVariableToModify(visualElem);
             varList.Add(new InputVariable(stVarToModify, InputVariableType.AnyType, variablePreprocessor,
-                null, InputVariableFlags.Read | InputVariableFlags.Write));
+                null, InputVariableFlags.Writable));
 
             if (!string.IsNullOrEmpty(_stMin))
             {

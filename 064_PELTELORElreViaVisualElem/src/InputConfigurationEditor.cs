@@ -430,7 +430,7 @@ namespace PELTELOR.ElreVia.VisualElem
 		private void _btnRemove_Click(object sender, System.EventArgs e)
 		{
 
-            ICollection	java = _ttvSelectedActions.SelectedNodes;
+            ICollection	java = (ICollection)_ttvSelectedActions.SelectedNodes;
 			foreach (TreeTableViewNode node in java)
 			{
 				RemoveNodeFromSelection(node);
@@ -522,6 +522,22 @@ namespace PELTELOR.ElreVia.VisualElem
 		}
 
 		/// <summary>
+		/// Takes the edited actions: the open editor is saved, then the actions of the selected
+		/// list are committed in its order.
+		/// </summary>
+		private void _btnOk_Click(object sender, System.EventArgs e)
+		{
+			SaveCurrentControl();
+
+			IInputAction[] committedActions = new IInputAction[_ttvSelectedActions.Nodes.Count];
+			for (int i = 0; i < committedActions.Length; i++)
+			{
+				committedActions[i] = (IInputAction)_htInputActions[_ttvSelectedActions.Nodes[i]];
+			}
+			_committedActions = committedActions;
+		}
+
+		/// <summary>
 		/// Process the selected actions double click event
 		/// </summary>
 		private void _ttvSelectedActions_DoubleClick(object sender, System.EventArgs e)
@@ -566,7 +582,7 @@ namespace PELTELOR.ElreVia.VisualElem
             Image image = null;
 			// Without an icon the node shows the name only.
 			if (factory.SmallIcon != null)
-				image = Image.FromHicon(factory.SmallIcon.Handle);
+				image = factory.SmallIcon.ToBitmap();
 		
 			// create a new node
 			TreeTableViewNode node = new TreeTableViewNode();

@@ -41,7 +41,7 @@ namespace PELTELOR.ElreVia.VisualElem
 	/// </remarks>
 	[StorageVersion("3.3.0.0")]
 	[TypeGuid("{C01CD804-0A56-4714-BA1B-1040CFC48B6B}")]
-	public class InputOpenDialogAction : GenericObject2, IInputActionReferencesVisualizations, IInputActionHasDeclaration, IInputActionHasDeclaration2, IFindReplace, IInputActionHasCodeOncePerVisualization, IIntegratedVisuInputAction2
+	public class InputOpenDialogAction : GenericObject2, IInputAction, IInputActionReferencesVisualizations, IInputActionHasDeclaration, IInputActionHasDeclaration2, IFindReplace, IInputActionHasCodeOncePerVisualization, IIntegratedVisuInputAction2
 	{
 		/// <summary>
 		/// Constant for the name of the visualization struct variable

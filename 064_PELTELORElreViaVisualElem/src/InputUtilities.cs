@@ -148,7 +148,7 @@ namespace PELTELOR.ElreVia.VisualElem
 
 			IVisualElem result = (IVisualElem)ComponentManager.Singleton.CreateInstance(GUID_GENERICVISUALELEM);
 			IVisualElemInitData initData = new VisualElemInitDataWithRepository(ei.TypeName, stIdentifier, owningObjectGuid, bInitByDefault, subElementType);
-			result.Init(initData);
+			((GenericVisualElem)result).Init(initData);
 			return result;
 		}
 

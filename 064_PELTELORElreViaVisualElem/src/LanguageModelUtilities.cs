@@ -126,7 +126,7 @@ namespace PELTELOR.ElreVia.VisualElem
 					}
 					if (preCC != null)
 					{
-						return ((ICompileContextCommon)preCC).GetSignature(stName);
+						return preCC.GetSignature(stName);
 					}
 				}
 				else
@@ -134,7 +134,7 @@ namespace PELTELOR.ElreVia.VisualElem
 					IPreCompileContext[] preCCs = AllPrecompileContexts(true, true);
 					foreach (IPreCompileContext preCC in preCCs)
 					{
-						ISignature sign = ((ICompileContextCommon)preCC).GetSignature(stName);
+						ISignature sign = preCC.GetSignature(stName);
 						if (sign != null)
 						{
 							return sign;
@@ -163,7 +163,7 @@ namespace PELTELOR.ElreVia.VisualElem
 			IPreCompileContext[] sig = AllPrecompileContexts(true, true);
 			foreach (IPreCompileContext preCC in sig)
 			{
-				ISignature[] subSigns = ((ICompileContextCommon)preCC).GetSubSignatures(sign.ObjectGuid);
+				ISignature[] subSigns = preCC.GetSubSignatures(sign.ObjectGuid);
 				if (subSigns != null && subSigns.Length > 0)
 				{
 					alResult.AddRange(subSigns);

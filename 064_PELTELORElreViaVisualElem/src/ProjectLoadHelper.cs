@@ -92,7 +92,7 @@ namespace PELTELOR.ElreVia.VisualElem
                 int[] iProjArr = AllProjectHandlesToLoad;
                 foreach (int i in iProjArr)
                 {
-                    if ((!SystemInstances.ObjectMgr.IsLoadProjectFinished(i, ref iStaMsg)) && HaveToLoadProject(i))
+                    if ((!SystemInstances.ObjectMgr.IsLoadProjectFinished(i, out iStaMsg)) && HaveToLoadProject(i))
                         return true;
                 }
                 return false;

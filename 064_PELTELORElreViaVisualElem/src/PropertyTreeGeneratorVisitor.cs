@@ -1095,7 +1095,7 @@ namespace PELTELOR.ElreVia.VisualElem
           // The copy is given the original's Parent, so it sits at the same place in the tree as
           // the node it was taken from. This applies only when the item's data resolved to a
           // string.
-          TypeNode storedNode = (TypeNode)((GenericObject)(TypeNode)node).Clone();
+          TypeNode storedNode = (TypeNode)((GenericObject2)(TypeNode)node).Clone();
           storedNode.Parent = node.Parent;
           item.DataObject = storedNode;
         }
@@ -1125,7 +1125,7 @@ namespace PELTELOR.ElreVia.VisualElem
         if (item.DataObject is string)
         {
           // Unlike the dynamic-array case, this clone keeps no Parent assignment.
-          item.DataObject = ((GenericObject)(TypeNode)node).Clone();
+          item.DataObject = ((GenericObject2)(TypeNode)node).Clone();
         }
       }
 
@@ -1141,7 +1141,7 @@ namespace PELTELOR.ElreVia.VisualElem
         item.EditorFactory = dynFactory;
         if (item.DataObject is string)
         {
-          item.DataObject = ((GenericObject)(TypeNode)node).Clone();
+          item.DataObject = ((GenericObject2)(TypeNode)node).Clone();
         }
       }
 
@@ -1316,7 +1316,7 @@ namespace PELTELOR.ElreVia.VisualElem
           bool resultFromStyle = false;
           // The whole '|'-separated text is localized at once and then split. A localization that
           // keeps the separators keeps both arrays in step.
-          String localized = _style.Localization.GetLocalizedText(stValue, ref resultFromStyle);
+          String localized = _style.Localization.GetLocalizedText(stValue, out resultFromStyle);
           if (resultFromStyle)
           {
             stlLocalizedEnumValues = localized.Split(new char[] { '|' });

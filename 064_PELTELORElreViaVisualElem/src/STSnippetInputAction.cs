@@ -277,13 +277,13 @@ namespace PELTELOR.ElreVia.VisualElem
 									exprLValue.ToString(), 
 									InputVariableType.AnyType, 
 									variablePreprocessor, exprLValue,
-									InputVariableFlags.Writeable));
+									InputVariableFlags.Writable));
 
 								lstInputVariables.Add((IInputVariable)new InputVariable(
 									exprRValue.ToString(), 
 									InputVariableType.AnyType, 
 									variablePreprocessor, exprRValue,
-									InputVariableFlags.ReadableWriteable));
+									InputVariableFlags.Writable));
 							}
 							else
 							{
@@ -406,9 +406,9 @@ namespace PELTELOR.ElreVia.VisualElem
 				}
 				if (_bNotSupportedTargetVisuFeature)
 				{
-					return IIntegratedVisuInputActionAvailability.NotSupportedTargetVisuFeature;
+					return IIntegratedVisuInputActionAvailability.NotSupportedTargetVisuFeatureMessage;
 				}
-				return IIntegratedVisuInputActionAvailability.Error;
+				return IIntegratedVisuInputActionAvailability.WithDetailedMessage;
 			}
 		}
 

@@ -186,7 +186,7 @@ namespace PELTELOR.ElreVia.VisualElem
 		internal static string TriggerEdgePositive { get { return ResourceManager.GetString("TriggerEdgePositive", Culture); } }
 		internal static string TriggerIsPointerDeRef { get { return ResourceManager.GetString("TriggerIsPointerDeRef", Culture); } }
 		internal static string TypeEvaluationError { get { return ResourceManager.GetString("TypeEvaluationError", Culture); } }
-		internal static string UnitConversion_Editor { get { return ResourceManager.GetString("UnitConversion_Editor", Culture); } }
+		internal static System.Drawing.Bitmap UnitConversion_Editor { get { return (System.Drawing.Bitmap)ResourceManager.GetObject("UnitConversion_Editor", Culture); } }
 		internal static string UnknownCondition { get { return ResourceManager.GetString("UnknownCondition", Culture); } }
 		internal static string UnknownTraceParameter { get { return ResourceManager.GetString("UnknownTraceParameter", Culture); } }
 		internal static string UnknownTriggerParameter { get { return ResourceManager.GetString("UnknownTriggerParameter", Culture); } }

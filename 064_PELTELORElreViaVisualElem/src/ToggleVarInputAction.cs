@@ -161,7 +161,7 @@ namespace PELTELOR.ElreVia.VisualElem
         /// </summary>
         public IInputVariable[] GetVariables(IVisualElem visualElem, IVariablePreprocessor variablePreprocessor, Guid guidApplication)
         {
-            return new IInputVariable[] { new InputVariable(_stVariableToToggle, InputVariableType.BoolType, variablePreprocessor, null, InputVariableFlags.Write) };
+            return new IInputVariable[] { new InputVariable(_stVariableToToggle, InputVariableType.BoolType, variablePreprocessor, null, InputVariableFlags.Writable) };
         }
 
         public bool FinalCheckHasErrors(IInputVariable[] variables, IVariablePreprocessor variablePreprocessor)

@@ -245,9 +245,9 @@ namespace PELTELOR.ElreVia.VisualElem
             }
             if(sign.Name == "IVISUALISATION")
             {
-                VisualizationNode tn = new VisualizationNode(parent, type, stVarName, this._ids);
-                AddAttributes(sign, tn);
-                return tn;
+                VisualizationNode vn = new VisualizationNode(parent, type, stVarName, this._ids);
+                AddAttributes(sign, vn);
+                return vn;
             }
             bool bAnimation = sign.HasAttribute("Animation");
             StructuredTypeNode stn = new StructuredTypeNode(parent, stVarName, bAnimation, type, this._ids, localizationInfo);

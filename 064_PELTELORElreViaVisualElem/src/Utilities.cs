@@ -458,8 +458,8 @@ namespace PELTELOR.ElreVia.VisualElem
 						stDialogName,
 						projectHandle,
 						guidAppFromVisu,
-						ref foundVisuProjectHandle,
-						ref foundVisuGuid))
+						out foundVisuProjectHandle,
+						out foundVisuGuid))
 					{
 						return SystemInstances.ObjectMgr.GetMetaObjectStub(foundVisuProjectHandle, foundVisuGuid);
 					}
@@ -892,7 +892,7 @@ namespace PELTELOR.ElreVia.VisualElem
 
 		private static bool NodeHasAttribute(ITypeNode node, CommonAttributes ca, uint currentLanguagemodelVersion, string stAttr)
 		{
-			ITypeNodeAttributes3 nodeAttr_L2 = node.Attributes as ITypeNodeAttributes3;
+			TypeNodeAttributes2 nodeAttr_L2 = node.Attributes as TypeNodeAttributes2;
 			if (nodeAttr_L2 != null)
 			{
 				bool bPreferCommonAttribute;
@@ -1212,5 +1212,36 @@ namespace PELTELOR.ElreVia.VisualElem
 		/// </summary>
 		private static IVisualInterfaceService _visualInterfaceService = (IVisualInterfaceService)ComponentManager.Singleton.CreateInstance(VISUAL_INTERFACE_VARIABLE_SERVICE);
 		#endregion
+
+		/// <summary>
+		/// Whether the visualization user management is there for an element of the object: the
+		/// visualization manager of the object's application has one. The method was missing from
+		/// the source; the user management belongs to the application's visualization manager and
+		/// is the same for every element type, so the type name and the last argument (set where no
+		/// element is at hand) change nothing.
+		/// </summary>
+		internal static bool VisuUsermanagementExists(string stElementTypeName, Guid gdOwningObject, bool bNoElement)
+		{
+			if (SystemInstances.Engine.Projects.PrimaryProject == null || gdOwningObject == Guid.Empty)
+				return false;
+			int nProjectHandle = SystemInstances.Engine.Projects.PrimaryProject.Handle;
+			if (!SystemInstances.ObjectMgr.ExistsObject(nProjectHandle, gdOwningObject))
+				return false;
+			IMetaObjectStub mos = SystemInstances.ObjectMgr.GetMetaObjectStub(nProjectHandle, gdOwningObject);
+			while (mos != null && !typeof(IApplicationObject).IsAssignableFrom(mos.ObjectType))
+				mos = mos.ParentObjectGuid == Guid.Empty ? null : SystemInstances.ObjectMgr.GetMetaObjectStub(nProjectHandle, mos.ParentObjectGuid);
+			if (mos == null)
+				return false;
+			foreach (Guid guidSub in mos.SubObjectGuids)
+			{
+				IMetaObjectStub sub = SystemInstances.ObjectMgr.GetMetaObjectStub(nProjectHandle, guidSub);
+				if (!typeof(IVisualManagerObject).IsAssignableFrom(sub.ObjectType))
+					continue;
+				IVisualManagerObject5 visualManager = SystemInstances.ObjectMgr.GetObjectToRead(nProjectHandle, guidSub).Object as IVisualManagerObject5;
+				if (visualManager != null && visualManager.VisuUserMgmt != null)
+					return true;
+			}
+			return false;
+		}
 	}
 }

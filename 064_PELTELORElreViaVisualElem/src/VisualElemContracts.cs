@@ -1,4 +1,4 @@
-using System;
+﻿using System;
 using System.Collections;
 using System.Drawing;
 using System.Windows.Forms;
@@ -50,7 +50,7 @@ namespace PELTELOR.ElreVia.VisualElem
 	{
 	}
 
-	public interface IChangeVisuInputActionCreator
+	public interface IChangeVisuInputActionCreator : IInputActionCreator
 	{
 	}
 
@@ -69,20 +69,6 @@ namespace PELTELOR.ElreVia.VisualElem
 
 	public interface IDateRangeSelectorCreator
 	{
-	}
-
-	public interface IEnumValueInformation
-	{
-		string LibraryId { get; }
-
-		IEnumValue[] EnumValues { get; }
-	}
-
-	public interface IEnumValue
-	{
-		string ValueName { get; }
-
-		string DisplayTextId { get; }
 	}
 
 	/// <summary>
@@ -114,7 +100,7 @@ namespace PELTELOR.ElreVia.VisualElem
 		string AssignDirectly { get; set; }
 		string AssignExpression { get; set; }
 		string IndexExpression { get; set; }
-		GlobalAssignType Type { get; set; }
+		AssignType Type { get; set; }
 	}
 
 	public interface IGradientElementCreator
@@ -198,10 +184,6 @@ namespace PELTELOR.ElreVia.VisualElem
 	{
 	}
 
-	public interface IOfflineDeviceTraceManager
-	{
-	}
-
 	public interface IPolygonCreator2
 	{
 	}
@@ -214,7 +196,7 @@ namespace PELTELOR.ElreVia.VisualElem
 	{
 	}
 
-	public interface IRuntimeTraceCreator
+	public interface IRuntimeTraceCreator : IVisualElemCreator
 	{
 		INameGuidObject Application { get; set; }
 		ITraceMgrPacketContainer Packet { get; set; }
@@ -222,7 +204,7 @@ namespace PELTELOR.ElreVia.VisualElem
 		bool ShowCursor { get; set; }
 	}
 
-	public interface ISTSnippetInputActionCreator
+	public interface ISTSnippetInputActionCreator : IInputActionCreator
 	{
 	}
 
@@ -296,7 +278,7 @@ namespace PELTELOR.ElreVia.VisualElem
 	{
 	}
 
-	public interface ITraceCreator
+	public interface ITraceCreator : IVisualElemCreator
 	{
 		System.Drawing.Rectangle Position { get; set; }
 		bool ShowCursor { get; set; }
@@ -314,6 +296,7 @@ namespace PELTELOR.ElreVia.VisualElem
 
 	public interface IVisualElemCreator
 	{
+		IVisualElem CreateVisualElement(string stInstanceName);
 	}
 
 	public interface IVisualElemCreator3 : IVisualElemCreator
@@ -349,6 +332,12 @@ namespace PELTELOR.ElreVia.VisualElem
 
 	public interface IVisualElemEditiorContext
 	{
+		int ProjectHandle { get; }
+		Guid ObjectGuid { get; }
+		VisualStyles.IVisualizationStyle CurrentlyActiveStyle { get; }
+		object AvailableHotkeysProvider { get; }
+		object HotkeysConfiguration { get; }
+		IVisualElemTargetConstraint[] TargetConstraints { get; }
 	}
 
 	public interface IVisualElemInitData
@@ -369,6 +358,22 @@ namespace PELTELOR.ElreVia.VisualElem
 		string TypeName { get; }
 	}
 
+	public interface IVisualElemInitData3 : IVisualElemInitData2
+	{
+		int Id { get; }
+	}
+
+	public interface IVisualElemInitData4 : IVisualElemInitData3
+	{
+		object AvailableHotkeysProvider { get; }
+		object HotkeysConfiguration { get; }
+	}
+
+	public interface IVisualElemInitData5 : IVisualElemInitData4
+	{
+		int ProjectHandle { get; }
+	}
+
 	public interface IVisualElemList5 : IVisualElemList2
 	{
 	}
@@ -379,13 +384,32 @@ namespace PELTELOR.ElreVia.VisualElem
 
 	public interface IVisualElemTargetConstraint
 	{
+		string Name { get; }
+
+		bool Active { get; set; }
+
+		object Tag { get; }
+
+		VisualElemTargetContraintFlags Flag { get; }
+
+		string ElementList { get; }
 	}
 
-	public interface IVisualElementInputInformation5
+	/// <summary>
+	/// Whether a target constraint holds only for the elements of its element list.
+	/// </summary>
+	public enum VisualElemTargetContraintFlags
 	{
+		None = 0,
+		FlagTargetContraint = 1
 	}
 
-	public interface IVisualFrameInfo4 : IVisualFrameInfo
+	public interface IVisualElementInputInformation5 : IVisualElementInputInformation
+	{
+		string LocalizedName { get; }
+	}
+
+	public interface IVisualFrameInfo4 : IVisualFrameInfo3
 	{
 	}
 
@@ -403,14 +427,12 @@ namespace PELTELOR.ElreVia.VisualElem
 	{
 	}
 
-	public enum FrameSelectionType
+	/// <summary>
+	/// The kinds of entries of a project's object list; only the declaration is named.
+	/// </summary>
+	public enum ObjectListEntries
 	{
-
-	}
-
-	public enum GlobalAssignType
-	{
-
+		DECLARATION
 	}
 
 	public enum SpecialPaintMode

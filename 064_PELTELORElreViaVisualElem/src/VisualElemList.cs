@@ -960,7 +960,7 @@ namespace PELTELOR.ElreVia.VisualElem
             // Needs an open primary project. The handle is read without a null check.
             if (updateFlags == VisualUpdateFlags.EmptyTextIds)
             {
-                Guid projectHandle = SystemInstances.Engine.Projects.PrimaryProject.Handle;
+                int projectHandle = SystemInstances.Engine.Projects.PrimaryProject.Handle;
                 List<IMetaObject> metaObjectsToModify = new List<IMetaObject>();
                 try
                 {

@@ -269,7 +269,9 @@ namespace PELTELOR.ElreVia.VisualElem.Trace.Common {
     /// </summary>
     public enum ESignal : byte {
         Variable,
-        Parameter
+        Parameter,
+        // No signal chosen yet.
+        None
     }
 }
 
@@ -596,13 +598,21 @@ namespace PELTELOR.ElreVia.VisualElem.Trace.Variable {
     public enum ELineType : byte {
         Line,
         Step,
-        None
+        None,
+        // The spellings of the variable settings control.
+        EL_Line = Line,
+        EL_Step = Step,
+        EL_None = None
     }
 
     public enum EPointType : byte {
         Dot,
         Cross,
-        None
+        None,
+        // The spellings of the variable settings control.
+        EP_Dot = Dot,
+        EP_Cross = Cross,
+        EP_None = None
     }
 
     internal interface IVariableSettingsControlModelListener {

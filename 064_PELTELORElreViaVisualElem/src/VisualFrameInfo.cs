@@ -431,7 +431,7 @@ namespace PELTELOR.ElreVia.VisualElem
 						{
 							foreach (ITypeNode tn in node)
 							{
-								IVisualElemMember vm = _owner.GetVisualElemMember(tn.CRCIdNumber);
+								IVisualElemMember vm = _owner.GetVisualElemMember(tn.CRCIdNumber, tn.CompletePath, false, null);
 								if (vm != null)
 								{
 									_owner.MemberList.Remove(vm);

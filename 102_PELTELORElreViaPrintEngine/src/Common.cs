@@ -3,6 +3,7 @@ namespace PELTELOR.ElreVia.PrintEngine
 	using System;
 	using System.IO;
 	using System.Drawing;
+	using System.Drawing.Imaging;
 	using System.Diagnostics;
 	using PELTELOR.ElreVia.Utilities;
 	using PELTELOR.ElreVia.Core;
@@ -256,6 +257,41 @@ namespace PELTELOR.ElreVia.PrintEngine
 				bRes = false;
 			s_isFactoryPrintable[editorViewFactoryGuid] = bRes;
 			return bRes;
+		}
+
+		/// <summary>
+		/// Mono's System.Drawing (libgdiplus) records nothing into a metafile and its printer
+		/// settings make no measurement graphics: there a page is drawn into a bitmap of the frame
+		/// instead, a pixel a tenth of a millimetre (254 dpi), kept in the page's file as PNG.
+		/// </summary>
+		public static readonly bool PagesAsBitmaps = Type.GetType("Mono.Runtime") != null;
+
+		/// <summary>A new page for the frame (hundredths of a millimetre): a metafile recorded into
+		/// the file, or the bitmap of PagesAsBitmaps.</summary>
+		public static Image CreatePage(string stPath, IntPtr hDC, Rectangle frameHimetric)
+		{
+			if (!PagesAsBitmaps)
+				return new Metafile(stPath, hDC, frameHimetric, MetafileFrameUnit.GdiCompatible, EmfType.EmfOnly);
+			Bitmap page = new Bitmap(frameHimetric.Width / 10, frameHimetric.Height / 10);
+			page.SetResolution(254f, 254f);
+			return page;
+		}
+
+		/// <summary>The graphics of a page, in the coordinates of the printed page: a bitmap page
+		/// starts at the frame's corner.</summary>
+		public static Graphics GetPageGraphics(Image page, Rectangle frameHimetric)
+		{
+			Graphics g = Graphics.FromImage(page);
+			if (page is Bitmap)
+				g.TranslateTransform(-frameHimetric.X / 10f, -frameHimetric.Y / 10f);
+			return g;
+		}
+
+		/// <summary>Keeps a drawn bitmap page in its file; a metafile has written itself.</summary>
+		public static void SavePage(Image page, string stPath)
+		{
+			if (page is Bitmap)
+				page.Save(stPath, ImageFormat.Png);
 		}
 
 		static string s_tempDir;

@@ -232,16 +232,16 @@ namespace PELTELOR.ElreVia.PrintEngine
 			Rectangle contentRectHimetric = new Rectangle(
 				_contentRect.X * 10, _contentRect.Y * 10, _contentRect.Width * 10, _contentRect.Height * 10);
 			string stEmfFilePath = Common.GetTempEmfFileName();
-			Metafile emf;
+			Image emf;
 			try
 			{
-				emf = new Metafile(stEmfFilePath, hDC, contentRectHimetric, MetafileFrameUnit.GdiCompatible, EmfType.EmfOnly);
+				emf = Common.CreatePage(stEmfFilePath, hDC, contentRectHimetric);
 			}
 			finally
 			{
 				_measurementGraphics.ReleaseHdc(hDC);
 			}
-			Graphics g = Graphics.FromImage(emf);
+			Graphics g = Common.GetPageGraphics(emf, contentRectHimetric);
 			g.PageUnit = GraphicsUnit.Millimeter;
 			g.PageScale = 0.1f;
 			_metafilePathToChapters[stEmfFilePath] = new LList<string>();
@@ -318,9 +318,9 @@ namespace PELTELOR.ElreVia.PrintEngine
 			public readonly string Path;
 			public readonly Graphics Graphics;
 			public Rectangle Rest;
-			private readonly Metafile _emf;
+			private readonly Image _emf;
 
-			public Page(string stPath, Metafile emf, Graphics g, Rectangle rest)
+			public Page(string stPath, Image emf, Graphics g, Rectangle rest)
 			{
 				Path = stPath;
 				_emf = emf;
@@ -331,6 +331,7 @@ namespace PELTELOR.ElreVia.PrintEngine
 			public void Dispose()
 			{
 				Graphics.Dispose();
+				Common.SavePage(_emf, Path);
 				_emf.Dispose();
 			}
 		}

@@ -181,7 +181,8 @@ namespace PELTELOR.ElreVia.PrintEngine
       _metafilePaths = new LList<string>();
       _metafilePathToFirstChapter = new LDictionary<string, string>();
       _metafilePathToChapters = new LDictionary<string, LList<string>>();
-      _measurementGraphics = _printerSettings.CreateMeasurementGraphics();
+      // With pages as bitmaps (Mono, see Common.PagesAsBitmaps) a bitmap's graphics stands in.
+      _measurementGraphics = Common.PagesAsBitmaps ? Graphics.FromImage(new Bitmap(1, 1)) : _printerSettings.CreateMeasurementGraphics();
       _nCurrentPage = 0;
       e.Cancel = !CreateEmfFiles();
     }
@@ -223,7 +224,7 @@ namespace PELTELOR.ElreVia.PrintEngine
       }
       // Clipping keeps the metafile from drawing into the header or footer area.
       e.Graphics.Clip = new Region(_contentRect);
-      using (Metafile metafile = new Metafile(_metafilePaths[_nCurrentPage]))
+      using (Image metafile = Image.FromFile(_metafilePaths[_nCurrentPage]))
       {
         e.Graphics.DrawImage(metafile, _contentRect.X, _contentRect.Y);
       }

@@ -693,19 +693,30 @@ namespace PELTELOR.ElreVia.PrintEngine
 			const int compresslevel = 5;
 
 			// GetHenhmetafile leaves a Metafile unusable, so the handle is taken from a clone and
-			// the caller can still dispose the original. A non-metafile gives null here and ends
-			// in the catch, leaving a null page entry.
+			// the caller can still dispose the original. A non-metafile gives null here: Mono's
+			// preview controller draws each page into a bitmap, whose PNG bytes are taken.
 			using (System.Drawing.Imaging.Metafile memImage = image.Clone() as System.Drawing.Imaging.Metafile)
 			{
 				IntPtr hEnhancedMetafile = IntPtr.Zero;
 				try
 				{
-					hEnhancedMetafile = memImage.GetHenhmetafile();
-					// The first call, with a null buffer, returns the needed size; the second
-					// fills the buffer.
-					uint nFileLength = Gdi32.GetEnhMetaFileBits(hEnhancedMetafile, 0, null);
-					arrayImage = new byte[nFileLength];
-					Gdi32.GetEnhMetaFileBits(hEnhancedMetafile, nFileLength, arrayImage);
+					if (memImage == null)
+					{
+						using (MemoryStream png = new MemoryStream())
+						{
+							image.Save(png, System.Drawing.Imaging.ImageFormat.Png);
+							arrayImage = png.ToArray();
+						}
+					}
+					else
+					{
+						hEnhancedMetafile = memImage.GetHenhmetafile();
+						// The first call, with a null buffer, returns the needed size; the second
+						// fills the buffer.
+						uint nFileLength = Gdi32.GetEnhMetaFileBits(hEnhancedMetafile, 0, null);
+						arrayImage = new byte[nFileLength];
+						Gdi32.GetEnhMetaFileBits(hEnhancedMetafile, nFileLength, arrayImage);
+					}
 
 					using (MemoryStream mem = new MemoryStream())
 					using (var stream = new ZipOutputStream(mem))

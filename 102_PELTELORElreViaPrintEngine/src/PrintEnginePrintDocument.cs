@@ -57,10 +57,10 @@ namespace PELTELOR.ElreVia.PrintEngine
         _metafilePathToFirstChapter[stEmfFilePath] = stChapter;
         _metafilePathToChapters[stEmfFilePath] = new LList<string>();
         _metafilePathToChapters[stEmfFilePath].Add(stChapter);
-        using (Metafile emf = new Metafile(stEmfFilePath, hDC, contentRectHimetric, MetafileFrameUnit.GdiCompatible, EmfType.EmfOnly))
+        using (Image emf = Common.CreatePage(stEmfFilePath, hDC, contentRectHimetric))
         {
           _measurementGraphics.ReleaseHdc(hDC);
-          using (Graphics g = Graphics.FromImage(emf))
+          using (Graphics g = Common.GetPageGraphics(emf, contentRectHimetric))
           {
             // Uses the same tenth-of-a-millimetre units as the printed page, so the painter's
             // coordinates in the content area line up.
@@ -70,6 +70,7 @@ namespace PELTELOR.ElreVia.PrintEngine
             bMorePages = printPainter.PrintPage(printContext, out nDummy);
             printContext.CurrentPage++;
           }
+          Common.SavePage(emf, stEmfFilePath);
         }
       }
       return true;

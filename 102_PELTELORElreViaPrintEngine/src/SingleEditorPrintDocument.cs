@@ -78,10 +78,10 @@ namespace PELTELOR.ElreVia.PrintEngine
         _metafilePathToFirstChapter[stEmfFilePath] = stChapter;
         _metafilePathToChapters[stEmfFilePath] = new LList<string>();
         _metafilePathToChapters[stEmfFilePath].Add(stChapter);
-        using (Metafile emf = new Metafile(stEmfFilePath, hDC, contentRectHimetric, MetafileFrameUnit.GdiCompatible, EmfType.EmfOnly))
+        using (Image emf = Common.CreatePage(stEmfFilePath, hDC, contentRectHimetric))
         {
           _measurementGraphics.ReleaseHdc(hDC);
-          using (Graphics g = Graphics.FromImage(emf))
+          using (Graphics g = Common.GetPageGraphics(emf, contentRectHimetric))
           {
             g.PageUnit = GraphicsUnit.Millimeter;
             g.PageScale = 0.1f;
@@ -91,6 +91,7 @@ namespace PELTELOR.ElreVia.PrintEngine
             // page.
             printContext.CurrentPage++;
           }
+          Common.SavePage(emf, stEmfFilePath);
         }
       }
       return true;

@@ -1,7 +1,6 @@
 using System;
 
 using System.Windows.Forms;
-using PELTELOR.ElreVia.Device;
 using PELTELOR.ElreVia.DeviceEditor;
 using PELTELOR.ElreVia.DeviceObject;
 using PELTELOR.ElreVia.DeviceScan;

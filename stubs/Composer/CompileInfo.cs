@@ -1,6 +1,6 @@
 // Part of the stand-in for the platform: the composer's compile information: a declaration is found by
-// its name among the objects of the project (the stand-in compiler compiles no application, so it
-// knows no implemented interfaces).
+// its name among the objects of the project; the interfaces that a function block implements come from
+// the declarations of its application.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -105,9 +105,30 @@ namespace PELTELOR.ElreVia.Composer
             return found == Guid.Empty ? null : new Decl(stName, IDecl.DeclarationType.D_Other, nProjectHandle, found);
         }
 
+        /// <summary>Whether the function block, or one that it EXTENDS, IMPLEMENTS the interface or one
+        /// that EXTENDS it (as the application's declarations say).</summary>
         public bool ImplementsInterface(IDecl fb, IDecl itf)
         {
-            return false;
+            if (fb == null || itf == null || fb.Pos.ObjectGuid == Guid.Empty)
+                return false;
+            IPreCompileContext context;
+            ISignature2 signature = SystemInstances.LanguageModelMgr.FindSignature(fb.Pos.ObjectGuid, out context) as ISignature2;
+            return Implements(context, signature, itf.Name, new HashSet<ISignature>());
+        }
+
+        private static bool Implements(IPreCompileContext context, ISignature2 signature, string stInterface, HashSet<ISignature> seen)
+        {
+            if (signature == null || !seen.Add(signature))
+                return false;
+            foreach (IExpression expression in signature.InterfaceExpressions ?? new IExpression[0])
+            {
+                if (string.Equals(expression.ToString(), stInterface, StringComparison.OrdinalIgnoreCase)
+                    || Implements(context, context.GetSignature(expression.ToString()) as ISignature2, stInterface, seen))
+                    return true;
+            }
+            return signature.BaseExpression != null
+                && (string.Equals(signature.BaseExpression.ToString(), stInterface, StringComparison.OrdinalIgnoreCase)
+                    || Implements(context, context.GetSignature(signature.BaseExpression.ToString()) as ISignature2, stInterface, seen));
         }
 
         /// <summary>BOOL: TRUE/FALSE; the integer types: whole numbers (with type prefix or base);

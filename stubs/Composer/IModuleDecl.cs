@@ -36,7 +36,7 @@ namespace PELTELOR.ElreVia.Composer
         eST_Single,
         eST_Multi,
         /// <summary>A slot that modules of the repository are connected to (part 009 offers modules only for these;
-        /// the stand-in's declarations make no such slot yet).</summary>
+        /// in the stand-in's declarations a slot with "Connectable := TRUE;").</summary>
         ConnectableSlot
     }
 

@@ -147,7 +147,7 @@ namespace PELTELOR.ElreVia.Composer
                 Ownership = IsTrue(ModuleDeclaration.DefValue(sec, "Reference")) ? ESlotOwnership.eSO_Reference : ESlotOwnership.eSO_SubModule;
                 MaxConnections = ToInt(ModuleDeclaration.DefValue(sec, "Max"), 1);
                 MinConnections = ToInt(ModuleDeclaration.DefValue(sec, "Min"), 0);
-                SlotType = MaxConnections > 1 ? ESlotType.eST_Multi : ESlotType.eST_Single;
+                SlotType = IsTrue(ModuleDeclaration.DefValue(sec, "Connectable")) ? ESlotType.ConnectableSlot : MaxConnections > 1 ? ESlotType.eST_Multi : ESlotType.eST_Single;
                 string stType = ModuleDeclaration.DefValue(sec, "Type");
                 Type = stType == null ? null : new Decl(stType, IDecl.DeclarationType.Intf);
                 VarPath = ModuleDeclaration.DefValue(sec, "Variable") ?? "";

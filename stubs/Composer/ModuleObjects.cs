@@ -430,9 +430,14 @@ namespace PELTELOR.ElreVia.Composer
 
     [TypeGuid("{6B0D1C0E-5A47-4E8C-9F0B-2C1E6A4D7B32}")]
     [StorageVersion("3.3.0.0")]
-    public class ModuleSlotObject : ComposerObject, IModuleSlotObject2
+    public class ModuleSlotObject : ComposerObject, IModuleSlotObject2, IOrderedSubObjects2
     {
         private string m_stSlotId = "";
+
+        [DefaultSerialization("Children")]
+        [StorageVersion("3.3.0.0")]
+        [DefaultDuplication(DuplicationMethod.Deep)]
+        private List<Guid> m_children = new List<Guid>();
 
         public ModuleSlotObject()
         {
@@ -480,9 +485,33 @@ namespace PELTELOR.ElreVia.Composer
             get { return MetaObject == null ? Guid.Empty : MetaObject.ObjectGuid; }
         }
 
+        /// <summary>The index among the connections of the slot, in their order.</summary>
         public int GetChildIndex(Guid objectGuid)
         {
-            return MetaObject == null ? -1 : Array.IndexOf(MetaObject.SubObjectGuids, objectGuid);
+            return m_children.IndexOf(objectGuid);
+        }
+
+        public void AddChild(Guid childGuid, int nIndex)
+        {
+            if (nIndex < 0 || nIndex > m_children.Count)
+                m_children.Add(childGuid);
+            else
+                m_children.Insert(nIndex, childGuid);
+        }
+
+        public void RemoveChild(IMetaObject childMetaObject)
+        {
+            m_children.Remove(childMetaObject.ObjectGuid);
+        }
+
+        public bool AcceptsChildObject(Type childObjectType, int nIndex)
+        {
+            return AcceptsChildObject(childObjectType);
+        }
+
+        public void ClearChildren()
+        {
+            m_children.Clear();
         }
 
         public override bool AcceptsParentObject(IObject parentObject)

@@ -1,4 +1,4 @@
-// Part of the stand-in for the platform: packs a folder into a zip archive.
+// Part of the stand-in for the platform: packs a folder into a zip archive and unpacks one into a folder.
 using System;
 using System.IO;
 using System.IO.Compression;
@@ -37,6 +37,29 @@ namespace PELTELOR.ElreVia.Compression
             catch (UnauthorizedAccessException)
             {
                 return false;
+            }
+        }
+
+        /// <summary>Unpacks the archive into the folder (made where it doesn't exist); files there are overwritten.</summary>
+        public static void Unzip(string stArchive, string stDirectory)
+        {
+            Directory.CreateDirectory(stDirectory);
+            string stRoot = Path.GetFullPath(stDirectory).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
+            using (ZipArchive archive = ZipFile.OpenRead(stArchive))
+            {
+                foreach (ZipArchiveEntry entry in archive.Entries)
+                {
+                    string stPath = Path.GetFullPath(Path.Combine(stRoot, entry.FullName));
+                    if (!stPath.StartsWith(stRoot))
+                        continue;
+                    if (entry.FullName.EndsWith("/"))
+                    {
+                        Directory.CreateDirectory(stPath);
+                        continue;
+                    }
+                    Directory.CreateDirectory(Path.GetDirectoryName(stPath));
+                    entry.ExtractToFile(stPath, true);
+                }
             }
         }
     }

@@ -4,5 +4,7 @@ namespace PELTELOR.ElreVia.ConvertedIECCode
 {
     public interface IEnumValueLookup
     {
+        /// <summary>The value of the enumeration's member on the runtime (the converted IEC code's value).</summary>
+        object GetEnumValue(string stEnumName, string stValueName);
     }
 }

@@ -4,5 +4,7 @@ namespace PELTELOR.ElreVia.ConvertedIECCode
 {
     public interface IGeneratedAssemblyObjectFactory
     {
+        /// <summary>A new array of the generated type of the name, with nLength elements.</summary>
+        System.Array CreateArray(string stTypeName, int nLength, IGlobalContext globalContext);
     }
 }

@@ -19,7 +19,8 @@ namespace PELTELOR.ElreVia.Core
         Ignore,
         OkOnly = OK, OKOnly = OK, YES_NO_CANCEL = YesNoCancel,
         OkCancel = OKCancel,
-        YESNO = YesNo
+        YESNO = YesNo,
+        OKCANCEL = OKCancel
     }
 
     public enum PromptResult

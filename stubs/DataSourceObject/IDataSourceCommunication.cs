@@ -7,7 +7,11 @@ namespace PELTELOR.ElreVia.DataSourceObject
     {
     }
 
-    public interface IPlcDataSourceCommunication3 : IDataSourceCommunication
+    public interface IPlcDataSourceCommunication2 : IDataSourceCommunication
+    {
+    }
+
+    public interface IPlcDataSourceCommunication3 : IPlcDataSourceCommunication2
     {
     }
 

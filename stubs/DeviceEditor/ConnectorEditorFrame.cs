@@ -14,7 +14,7 @@ using PELTELOR.ElreVia.DeviceObject;
 
 namespace PELTELOR.ElreVia.DeviceEditor
 {
-    public class ConnectorEditorFrame : IConnectorEditorFrame
+    public class ConnectorEditorFrame : IConnectorEditorFrame, IEditorView
     {
         private readonly IDeviceEditorFrame _frame;
         private readonly List<IConnectorEditor> _editors = new List<IConnectorEditor>();
@@ -160,5 +160,67 @@ namespace PELTELOR.ElreVia.DeviceEditor
         {
             _frame.ExecuteStandardCommand(commandGuid);
         }
+
+        #region IEditorView: the frame stands for the device editor it belongs to
+
+        Guid IEditor.ObjectGuid
+        {
+            get { return _frame.Editor.ObjectGuid; }
+        }
+
+        int IEditor.ProjectHandle
+        {
+            get { return _frame.Editor.ProjectHandle; }
+        }
+
+        void IEditor.SetObject(int nProjectHandle, Guid objectGuid)
+        {
+            _frame.Editor.SetObject(nProjectHandle, objectGuid);
+        }
+
+        IMetaObject IEditor.GetObjectToRead()
+        {
+            return _frame.Editor.GetObjectToRead();
+        }
+
+        IMetaObject IEditor.GetObjectToModify()
+        {
+            return _frame.Editor.GetObjectToModify();
+        }
+
+        void IEditor.Save(bool bCommit)
+        {
+            _frame.Editor.Save(bCommit);
+        }
+
+        void IEditor.Reload()
+        {
+            _frame.Editor.Reload();
+        }
+
+        void IEditorView.Select(long nPosition, int nLength)
+        {
+        }
+
+        void IEditorView.Mark(long nPosition, int nLength, object tag)
+        {
+        }
+
+        void IEditorView.UnmarkAll(object tag)
+        {
+        }
+
+        void IEditorView.GetSelection(out long nPosition, out int nLength)
+        {
+            nPosition = -1;
+            nLength = 0;
+        }
+
+        int IEditorPositionComparer.ComparePositions(long nPosition1, long nPosition2)
+        {
+            return nPosition1.CompareTo(nPosition2);
+        }
+
+        #endregion
     }
 }

@@ -1,6 +1,7 @@
 // Part of the stand-in for the platform: the device editor, the editor view of a device object. Its pages
 // come from the device communication editor factory (found by TypeGuid among the loaded parts) that
-// fits the device best; each page is a tab. It is the frame that those pages read the device from.
+// fits the device best; each page is a tab. It is the frame that those pages read the device from. After
+// the connector editors' pages, a Status page holds the controls that status-page factories add for its connectors.
 using System;
 using System.Drawing;
 using System.Windows.Forms;
@@ -228,7 +229,40 @@ namespace PELTELOR.ElreVia.DeviceEditor
                 tab.Controls.Add(page.Control);
                 _tabs.TabPages.Add(tab);
             }
+            CreateStatusPage();
             UpdateVisibility();
+        }
+
+        /// <summary>After the connectors' pages, the status page: for each connector of the device, the controls of
+        /// the status-page factories (found by TypeGuid among the loaded parts) that match it, one below the other.</summary>
+        private void CreateStatusPage()
+        {
+            IDeviceObject device = GetDeviceObject(false);
+            if (device == null)
+                return;
+            TabPage tab = null;
+            foreach (Guid guid in ComponentManager.Singleton.PlugInCache.GetTypesFast(typeof(IStatusPageAdditionalControlFactory).FullName, null))
+            {
+                IStatusPageAdditionalControlFactory factory = ComponentManager.Singleton.CreateInstance(guid) as IStatusPageAdditionalControlFactory;
+                if (factory == null)
+                    continue;
+                foreach (IConnector connector in device.Connectors)
+                {
+                    if (!factory.GetMatch(device, connector))
+                        continue;
+                    IStatusPageAdditionalControl additional = factory.GetAddtionalControl(device, connector);
+                    additional.ConnectorId = connector.ConnectorId;
+                    additional.ConnectorEditorFrame = _connectorEditors;
+                    Control control = additional.GetControl();
+                    if (tab == null)
+                        tab = new TabPage("Status") { AutoScroll = true };
+                    control.Dock = DockStyle.Top;
+                    tab.Controls.Add(control);
+                    control.BringToFront();
+                }
+            }
+            if (tab != null)
+                _tabs.TabPages.Add(tab);
         }
 
         #endregion

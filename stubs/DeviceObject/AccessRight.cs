@@ -17,12 +17,15 @@ namespace PELTELOR.ElreVia.DeviceObject
         ReadOnly = Read,
         WriteOnly = Write,
         NoAccess = None,
+        NoRights = None,
         ReadAccess = Read,
         arWrite = Write,
         read_write = ReadWrite,
         /// <summary>The stand-in keeps no stored flag: as ReadWrite.</summary>
         ReadWriteAndStore = ReadWrite,
         // The CANopen bus editor's (part 032) spellings.
-        read = Read, write = Write, readwrite = ReadWrite, readWrite = ReadWrite, noAccess = None
+        read = Read, write = Write, readwrite = ReadWrite, readWrite = ReadWrite, noAccess = None,
+        // The EtherCAT editors' (part 157) spelling: the default access, read and write.
+        Default = ReadWrite
     }
 }

@@ -187,6 +187,13 @@ namespace PELTELOR.ElreVia.DeviceObject
             get { return false; }
         }
 
+        /// <summary>No element of the stand-in is an enumeration (IsEnumeration is false): none, and setting takes nothing.</summary>
+        public IEnumerationValue EnumerationValue
+        {
+            get { return null; }
+            set { }
+        }
+
         public bool IsUnion
         {
             get { return false; }
@@ -284,6 +291,18 @@ namespace PELTELOR.ElreVia.DeviceObject
         public override string VisibleName
         {
             get { return _owner.GetValue(_stKey + "/name") ?? _stName; }
+        }
+
+        /// <summary>Stored with the device.</summary>
+        public bool AlwaysMapping
+        {
+            get { return _owner.GetValue(_stKey + "/alwaysmapping") == "true"; }
+            set { _owner.SetValue(_stKey + "/alwaysmapping", value ? "true" : "false"); }
+        }
+
+        public void SetLogicalParameter(bool bLogical)
+        {
+            _owner.SetValue(_stKey + "/logical", bLogical ? "true" : "false");
         }
 
         /// <summary>Moves the parameter (in memory).</summary>
@@ -425,6 +444,12 @@ namespace PELTELOR.ElreVia.DeviceObject
         public IVariableMapping GetById(long lId)
         {
             return lId >= 0 && lId < Mappings.Count ? Mappings[(int)lId] : null;
+        }
+
+        public void RemoveAt(int nIndex)
+        {
+            Mappings.RemoveAt(nIndex);
+            Store();
         }
 
         internal void Store()

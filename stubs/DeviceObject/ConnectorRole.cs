@@ -16,6 +16,22 @@ namespace PELTELOR.ElreVia.DeviceObject
         child = Child,
         // The CANopen bus editor's (part 032) spellings.
         MASTER = Parent,
-        SLAVE = Child
+        SLAVE = Child,
+        // The CANopen online page's (part 032) spelling: a remote device's connector on the bus.
+        ProviderConnector = Child,
+        // The PROFIBUS DP editor's (part 069) spellings; its GSD converter calls the connector by which a
+        // device is hosted Host, the one that hosts devices Device.
+        Master = Parent,
+        Slave = Child,
+        Host = Child,
+        Device = Parent,
+        // The FDT integration's (part 145) spellings: the connector that hosts the devices below, the one to the parent.
+        UpperConnector = Parent,
+        LowerConnector = Child,
+        // The EtherCAT editors' (part 157) spellings.
+        ConnectorMaster = Parent,
+        Client = Child,
+        // The CANopen DTM channel's (part 032): the connector that provides the I/O of the devices below.
+        IoProvider = Parent
     }
 }

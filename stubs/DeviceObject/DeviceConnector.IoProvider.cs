@@ -31,6 +31,32 @@ namespace PELTELOR.ElreVia.DeviceObject
             }
         }
 
+        public IIoProvider Parent
+        {
+            get
+            {
+                if (ConnectorRole == ConnectorRole.Parent)
+                    return _owner.Connectors.Cast<DeviceConnector>().FirstOrDefault(c => c.ConnectorRole == ConnectorRole.Child);
+                IMetaObject mo = _owner.MetaObject;
+                if (mo == null || mo.ParentObjectGuid == Guid.Empty)
+                    return null;
+                DeviceObject parent = SystemInstances.ObjectMgr.GetObjectToRead(mo.ProjectHandle, mo.ParentObjectGuid).Object as DeviceObject;
+                if (parent == null)
+                    return null;
+                return parent.Connectors.Cast<DeviceConnector>().FirstOrDefault(c => c.ConnectorRole == ConnectorRole.Parent && c.Interface == Interface);
+            }
+        }
+
+        public int TypeId
+        {
+            get { return ModuleType; }
+        }
+
+        public IParameterSet ParameterSet
+        {
+            get { return HostParameterSet; }
+        }
+
         public IMetaObject GetMetaObject()
         {
             return _owner.MetaObject;

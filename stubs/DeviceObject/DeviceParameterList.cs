@@ -388,6 +388,23 @@ namespace PELTELOR.ElreVia.DeviceObject
             get { return false; }
         }
 
+        /// <summary>No element of the stand-in is an enumeration (IsEnumeration is false): none, and setting takes nothing.</summary>
+        public IEnumerationValue EnumerationValue
+        {
+            get { return null; }
+            set { }
+        }
+
+        /// <summary>Kept with the parameter while the device is in memory.</summary>
+        public bool AlwaysMapping { get; set; }
+
+        private bool _bLogical;
+
+        public void SetLogicalParameter(bool bLogical)
+        {
+            _bLogical = bLogical;
+        }
+
         public bool IsUnion
         {
             get { return false; }

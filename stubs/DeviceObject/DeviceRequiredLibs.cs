@@ -39,10 +39,14 @@ namespace PELTELOR.ElreVia.DeviceObject
 
         internal DeviceRequiredLib(XmlElement lib)
         {
+            LibName = lib.GetAttribute("libname");
+            Vendor = lib.GetAttribute("vendor");
+            Version = lib.GetAttribute("version");
+            PlaceHolderLib = lib.GetAttribute("placeholderlib");
             foreach (XmlNode node in lib.ChildNodes)
             {
                 if (node.LocalName == "FbInstance")
-                    _instances.Add(new DeviceFbInstance(((XmlElement)node).GetAttribute("fbname")));
+                    _instances.Add(new DeviceFbInstance(((XmlElement)node).GetAttribute("fbname"), ((XmlElement)node).GetAttribute("basename")));
             }
         }
 
@@ -50,16 +54,37 @@ namespace PELTELOR.ElreVia.DeviceObject
         {
             get { return _instances; }
         }
+
+        public string LibName { get; private set; }
+
+        public string Vendor { get; private set; }
+
+        public string Version { get; private set; }
+
+        public string PlaceHolderLib { get; private set; }
     }
 
-    internal class DeviceFbInstance : IFbInstance2
+    internal class DeviceFbInstance : IFbInstance2, IFbInstanceVariable
     {
         internal DeviceFbInstance(string stFbName)
         {
             FbName = stFbName;
         }
 
+        internal DeviceFbInstance(string stFbName, string stBaseName) : this(stFbName)
+        {
+            Variable = string.IsNullOrEmpty(stBaseName) ? stFbName : stBaseName;
+        }
+
         public string FbName { get; private set; }
+
+        public IFbInstanceVariable Instance
+        {
+            get { return this; }
+        }
+
+        /// <summary>The base name of the instance as the description gives it (the function block's name where it gives none).</summary>
+        public string Variable { get; private set; }
 
         public void SetFbName(string stFbName)
         {

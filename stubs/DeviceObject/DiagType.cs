@@ -7,6 +7,12 @@ namespace PELTELOR.ElreVia.DeviceObject
         Status,
         AcknowledgeError,
         StringDiag,
-        GenericAck
+        GenericAck,
+        /// <summary>The GSD converter's (part 069) diagnosis parameters: read on notification, written.</summary>
+        ReadNotification,
+        Write,
+        /// <summary>The CANopen DTM devices' (part 032) diagnosis parameters: a string the PLC answers on demand, its echo.</summary>
+        PLCBaseDemandDialog,
+        PLCBaseEcho
     }
 }

@@ -18,6 +18,9 @@ namespace PELTELOR.ElreVia.DeviceObject
         bool IsRangeType { get; }
         bool IsEnumeration { get; }
 
+        /// <summary>The current value of an enumeration element (null where it is none; set: takes that value).</summary>
+        IEnumerationValue EnumerationValue { get; set; }
+
         /// <summary>The sub element of the identifier.</summary>
         IDataElement this[string stIdentifier] { get; }
         IDataElementCollection SubElements { get; }

@@ -114,6 +114,9 @@ namespace PELTELOR.ElreVia.DeviceObject
     public interface IDeviceDescription8 : IDeviceDescription7
     {
         bool ExternalConverterInvalid { get; set; }
+
+        /// <summary>The devices inserted with this one (as the repository of part 154 reads them).</summary>
+        IDeviceIdentification[] DependentDevices { get; }
     }
 
     public interface IDeviceDescription9 : IDeviceDescription8

@@ -89,7 +89,11 @@ namespace PELTELOR.ElreVia.DeviceObject
 
     public interface IDeviceObject9 : IDeviceObject8 { }
 
-    public interface IDeviceObject10 : IDeviceObject9 { }
+    public interface IDeviceObject10 : IDeviceObject9
+    {
+        /// <summary>The task usage of the device's I/O channels in the given I/O application.</summary>
+        System.Collections.Generic.List<IIOTaskUsage> GetTaskMappings(System.Guid applicationGuid);
+    }
 
     public interface IDeviceObject11 : IDeviceObject10
     {

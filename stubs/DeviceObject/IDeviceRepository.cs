@@ -159,7 +159,11 @@ namespace PELTELOR.ElreVia.DeviceObject
     }
 
     public interface IConnector4 : IConnector3 { }
-    public interface IConnector5 : IConnector4 { }
+    public interface IConnector5 : IConnector4
+    {
+        /// <summary>Walks the modules below the connector (part 069 calls it on IConnector5).</summary>
+        IIoModuleIterator CreateModuleIterator();
+    }
     public interface IConnector6 : IConnector5
     {
         /// <summary>The connector's I/O channels are always updated, even where no variable is mapped.</summary>

@@ -35,5 +35,7 @@ namespace PELTELOR.ElreVia.DeviceObject
 
         /// <summary>The mapping of the id (the stand-in's mappings have their place in the list as id), null for none.</summary>
         IVariableMapping GetById(long lId);
+
+        void RemoveAt(int nIndex);
     }
 }

@@ -134,6 +134,11 @@ namespace PELTELOR.ElreVia.DeviceObject
         public DeviceModuleIterator(IDeviceObject device, IConnector connector)
         {
             _current = new Module { Device = device, Connector = connector };
+            // Above a child connector in use is the parent device's connector that hosts it.
+            DeviceConnector child = connector as DeviceConnector;
+            DeviceConnector host = child != null && child.ConnectorRole == ConnectorRole.Child ? ((IIoProvider)child).Parent as DeviceConnector : null;
+            if (host != null)
+                _current.Parent = new Module { Device = host.GetDeviceObject(), Connector = host };
         }
 
         public IIoModule Current

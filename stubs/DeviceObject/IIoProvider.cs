@@ -9,6 +9,15 @@ namespace PELTELOR.ElreVia.DeviceObject
         /// <summary>The providers directly below this one.</summary>
         IIoProvider[] Children { get; }
 
+        /// <summary>The provider above (the one whose Children hold this one), null at the top.</summary>
+        IIoProvider Parent { get; }
+
+        /// <summary>The module type of the provider.</summary>
+        int TypeId { get; }
+
+        /// <summary>The parameters of the provider (the connector's host parameters).</summary>
+        IParameterSet ParameterSet { get; }
+
         /// <summary>The meta object of the device that the provider belongs to.</summary>
         IMetaObject GetMetaObject();
 

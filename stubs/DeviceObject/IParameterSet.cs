@@ -66,7 +66,11 @@ namespace PELTELOR.ElreVia.DeviceObject
         /// <summary>Whether the parameter is downloaded with the I/O configuration (Download).</summary>
         void SetDownload(bool bDownload);
     }
-    public interface IParameter5 : IParameter4 { }
+    public interface IParameter5 : IParameter4
+    {
+        /// <summary>Whether the channel is mapped (updated) even where no variable is mapped to it.</summary>
+        bool AlwaysMapping { get; set; }
+    }
 
     public interface IParameter6 : IParameter5
     {

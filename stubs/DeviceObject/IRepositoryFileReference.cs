@@ -11,6 +11,12 @@ namespace PELTELOR.ElreVia.DeviceObject
     }
 
     /// <summary>The file references by key.</summary>
+    /// <summary>A file reference that tells its file's name.</summary>
+    public interface IRepositoryFileReference2 : IRepositoryFileReference
+    {
+        string Name { get; }
+    }
+
     public interface IRepositoryFileReferenceCollection
     {
         /// <summary>The reference of the key, null for none.</summary>

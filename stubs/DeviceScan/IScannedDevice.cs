@@ -11,6 +11,9 @@ namespace PELTELOR.ElreVia.DeviceScan
 
         string DeviceID { get; set; }
 
+        /// <summary>The explicit connector of the parent the device sits at (-1 for none).</summary>
+        int ExplicitConnectorID { get; set; }
+
         /// <summary>The module type (device type number) of the scanned device.</summary>
         int DeviceType { get; set; }
 

@@ -33,7 +33,9 @@ namespace PELTELOR.ElreVia.EdsFiles
         DynamicChannels = 0x10000,
         Grouping = 0x20000,
         SimpleBootUpMaster = 0x40000,
-        SimpleBootUpSlave = 0x80000
+        SimpleBootUpSlave = 0x80000,
+        /// <summary>Client SDO channels besides the default one (objects 16#1280 and on).</summary>
+        MultipleSDOChannels = 0x100000
     }
 
     /// <summary>Object index ranges of the CANopen object dictionary.</summary>
@@ -281,6 +283,7 @@ namespace PELTELOR.ElreVia.EdsFiles
                 if (ParseOr(Read("DeviceInfo", "GroupMessaging"), 0) != 0) modes |= CANOpen_SupportedModes.Grouping;
                 if (ParseOr(Read("DeviceInfo", "SimpleBootUpMaster"), 0) != 0) modes |= CANOpen_SupportedModes.SimpleBootUpMaster;
                 if (ParseOr(Read("DeviceInfo", "SimpleBootUpSlave"), 0) != 0) modes |= CANOpen_SupportedModes.SimpleBootUpSlave;
+                if (HasObject(0x1280, -1)) modes |= CANOpen_SupportedModes.MultipleSDOChannels;
                 return modes;
             }
         }

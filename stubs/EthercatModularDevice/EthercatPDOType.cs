@@ -4,6 +4,8 @@ namespace PELTELOR.ElreVia.EthercatModularDevice
     public enum EthercatPDOType
     {
         INPUT,
-        OUTPUT
+        OUTPUT,
+        // The spellings of part 157: the slave's inputs are the PDOs it receives (RxPDO).
+        Input = INPUT, Output = OUTPUT, RPDO = INPUT, TPDO = OUTPUT
     }
 }

@@ -12,6 +12,9 @@ namespace PELTELOR.ElreVia.EthercatModularDevice
         BYTE = 0x1E,
         WORD = 0x1F,
         DWORD = 0x20,
-        BIT = 0x30
+        BIT = 0x30,
+        // The spellings of part 157.
+        Bit = BIT, Bool = BOOL, Boolean = BOOL, Byte = UNSIGNED8, Short = UNSIGNED16, Word = UNSIGNED16,
+        Int = UNSIGNED32, Dword = UNSIGNED32, OctetString = OCTET_STRING, Byte_Array = OCTET_STRING
     }
 }

@@ -10,4 +10,13 @@ namespace PELTELOR.ElreVia.EthercatModularDevice
         List<IDictionaryObject> Entries { get; set; }
         EthercatPDOType IOType { get; set; }
     }
+
+    public interface IPDO2 : IPDO
+    {
+        /// <summary>Whether the PDO's entries may not be changed.</summary>
+        bool IsFixed { get; set; }
+
+        /// <summary>Whether the PDO must stay assigned.</summary>
+        bool IsMandatory { get; set; }
+    }
 }

@@ -44,6 +44,20 @@ namespace PELTELOR.ElreVia.FPlot
         public string stName;
 
         public float fSize;
+
+        /// <summary>The style bits of the font (italic 1, bold 2, underlined 4, strikethrough 8).</summary>
+        public uint Flags;
+    }
+
+    public static class Util
+    {
+        /// <summary>The numbers over and over again: (1, 2) gives 1 2 1 2 1 2 ... (endless).</summary>
+        public static IEnumerable<uint> CyclicEnum(params uint[] uis)
+        {
+            while (true)
+                foreach (uint ui in uis)
+                    yield return ui;
+        }
     }
 
     public class AxisScaleConfig
@@ -66,7 +80,14 @@ namespace PELTELOR.ElreVia.FPlot
             Time = XBottom,
             Value = YLeft,
             SAMPLES = XBottom,
-            TIME = YLeft
+            TIME = YLeft,
+            // The visualization elements' (part 064) spellings: the horizontal time axis is scaled
+            // linearly, the vertical value axis semi-logarithmically (1, 2, 5, 10, ...).
+            HORZ = XBottom,
+            VERT = YLeft,
+            XAxis = XBottom,
+            Linear = XBottom,
+            Semilog = YLeft
         }
 
         public PlotAxisConfig(EType type)

@@ -5,6 +5,12 @@ namespace PELTELOR.ElreVia.FdtIntegration
     {
         Unknown,
         Offline,
-        Online
+        Online,
+        // The states of a connection and transfer that part 032's CANopen online page tells apart.
+        Connected,
+        ConnectPending,
+        DisconnectPending,
+        DownloadPending,
+        UploadPending
     }
 }

@@ -19,6 +19,14 @@ namespace PELTELOR.ElreVia.FdtIntegration
     {
         /// <summary>Runs a standard command on the DTM of the device object; its answer as XML.</summary>
         string ExecuteStandardDtmCommand(int nProjectHandle, System.Guid objectGuid, StandardDtmCommands command, string stParameter);
+
+        /// <summary>As IFdtIntegration4's (the version that part 032's CANopen online page asks this interface for).</summary>
+        bool IsObjectDtmEnabled(int nProjectHandle, Guid objectGuid);
+
+        string GetDtmStateString(int nProjectHandle, Guid objectGuid);
+
+        /// <summary>Shows the DTM of the device object as offline (its connection was lost; part 032's CANopen channel).</summary>
+        void SetDtmOffline(int nProjectHandle, Guid objectGuid);
     }
 
     public interface IFdtIntegration3 : IFdtIntegration2

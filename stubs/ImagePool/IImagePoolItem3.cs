@@ -2,7 +2,9 @@
 // built on it name it; no part defines it), as far as they use it.
 namespace PELTELOR.ElreVia.ImagePool
 {
-    public interface IImagePoolItem3
+    public interface IImagePoolItem3 : IImagePoolItem
     {
+        /// <summary>The image of the item with what is known of it (a vector image renders itself).</summary>
+        IImageInfo ImageInfo { get; }
     }
 }

@@ -22,6 +22,13 @@ namespace PELTELOR.ElreVia.ImagePool
     public interface IImagePoolObject
     {
         Image GetImageFromID(string stId);
+
+        /// <summary>The number of items in the pool.</summary>
+        int Count { get; }
+
+        IImagePoolItem this[int nIndex] { get; }
+
+        IImagePoolItem GetImagePoolItem(int nIndex);
     }
 
     public interface IImagePoolObject4 : IImagePoolObject

@@ -16,5 +16,14 @@ namespace PELTELOR.ElreVia.LanguageModelUtilities
     {
         /// <summary>The value of the constant expression; null (or an exception) where it is no constant.</summary>
         ILiteralValue Evaluate(string stExpression);
+
+        /// <summary>The value of the parsed constant expression, as Evaluate(string).</summary>
+        ILiteralValue Evaluate(IExpression expression);
+    }
+
+    public interface IConstantEvaluator2 : IConstantEvaluator
+    {
+        /// <summary>As Evaluate, and the signature that declares the constant (left as it is for a literal).</summary>
+        ILiteralValue Evaluate(IExpression expression, ref ISignature owningSignature);
     }
 }

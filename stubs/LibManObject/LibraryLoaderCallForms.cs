@@ -13,5 +13,11 @@ namespace PELTELOR.ElreVia.LibManObject
         {
             return loader.GetReferencedLibraries(nProjectHandle, applicationObjectGuid, stTitle, stCompany);
         }
+
+        /// <summary>The same form for the earlier loader versions (the EtherCAT services of part 157 ask ILibraryLoader8).</summary>
+        public static string[] GetReferencedLibraries(this ILibraryLoader3 loader, int nProjectHandle, Guid applicationObjectGuid, string stTitle, string stCompany, bool bRecursive, bool bIncludePlaceholders)
+        {
+            return loader.GetReferencedLibraries(nProjectHandle, applicationObjectGuid, stTitle, stCompany);
+        }
     }
 }

@@ -61,9 +61,12 @@ PELTELOR.ElreVia.DeviceEditorModbusSerialSlave
 PELTELOR.ElreVia.DeviceEditorNetX
 PELTELOR.ElreVia.DeviceEditorASInterface
 PELTELOR.ElreVia.DeviceEditorCANbusDevice
+PELTELOR.ElreVia.FdtIntegration
 PELTELOR.ElreVia.DeviceEditorCANbus
 PELTELOR.ElreVia.DeviceEditorJ1939
+PELTELOR.ElreVia.DeviceEditorEthercat
 PELTELOR.ElreVia.DeviceEditorSoftMotion
+PELTELOR.ElreVia.DeviceEditorProfibus
 PELTELOR.ElreVia.DeviceEditorProfibusSlave
 PELTELOR.ElreVia.DeviceEditorCIP
 PELTELOR.ElreVia.ResourceEditor
@@ -128,3 +131,4 @@ PELTELOR.ElreVia.CAMEditor
 PELTELOR.ElreVia.PLCopenXML
 PELTELOR.ElreVia.OnlineHelp
 PELTELOR.ElreVia.VisualPaintCommands
+PELTELOR.ElreVia.VisualElem

@@ -9,9 +9,16 @@ namespace PELTELOR.ElreVia.PropertyView
     {
         object Value { get; }
         Rectangle Bounds { get; }
-        object Font { get; }
-        object BackColor { get; }
-        object ForeColor { get; }
+        Font Font { get; }
+        Color BackColor { get; }
+        Color ForeColor { get; }
+        HorizontalAlignment Alignment { get; }
+    }
+
+    public interface IPropertyViewNodeDescription2 : IPropertyViewNodeDescription
+    {
+        /// <summary>The visible part of the view (in the cell's coordinates).</summary>
+        Rectangle ViewBounds { get; }
     }
 
     public interface IPropertyViewEditor

@@ -63,5 +63,9 @@ namespace PELTELOR.ElreVia.PropertyView
         object DataObject { get; set; }
         IPropertyViewObjectWrapper ObjectWrapper { get; set; }
         object Tag { get; set; }
+        System.Guid EditorGuid { get; set; }
+        System.Guid RendererGuid { get; set; }
+        IPropertyViewRendererFactory RendererFactory { get; set; }
+        object Clone();
     }
 }

@@ -18,7 +18,7 @@ namespace PELTELOR.ElreVia.PropertyView
         void RemoveAllChilds();
     }
 
-    public interface IPropertyViewNode4 : IPropertyViewNode
+    public interface IPropertyViewNode4 : IPropertyViewNode3
     {
         int AdditionalFlag { get; set; }
     }

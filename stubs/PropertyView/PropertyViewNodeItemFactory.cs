@@ -17,6 +17,20 @@ namespace PELTELOR.ElreVia.PropertyView
 
             public int AdditionalFlag { get; set; }
 
+            public int SortFlag { get; set; }
+
+            private string _stId;
+
+            public string GetId()
+            {
+                return _stId;
+            }
+
+            public void SetId(string stId)
+            {
+                _stId = stId;
+            }
+
             public void AppendChild(IPropertyViewNode child)
             {
                 Children.Add(child);
@@ -56,6 +70,14 @@ namespace PELTELOR.ElreVia.PropertyView
             public object DataObject { get; set; }
             public IPropertyViewObjectWrapper ObjectWrapper { get; set; }
             public object Tag { get; set; }
+            public System.Guid EditorGuid { get; set; }
+            public System.Guid RendererGuid { get; set; }
+            public IPropertyViewRendererFactory RendererFactory { get; set; }
+
+            public object Clone()
+            {
+                return MemberwiseClone();
+            }
         }
 
         public IPropertyViewNode CreatePropertyViewNode()

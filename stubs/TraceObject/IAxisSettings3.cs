@@ -4,5 +4,8 @@ namespace PELTELOR.ElreVia.TraceObject
 {
     public interface IAxisSettings3 : IAxisSettings2
     {
+        PELTELOR.ElreVia.VisualElem.INamedStyleColor GridStyleColor { get; set; }
+
+        PELTELOR.ElreVia.VisualElem.INamedFontDescription StyleFont { get; set; }
     }
 }

@@ -2,7 +2,8 @@
 // 073 and 082 name it; no part defines it), as far as they use it.
 namespace PELTELOR.ElreVia.TraceObject
 {
-    public interface IDiagramSettings3 : IDiagramSettings
+    public interface IDiagramSettings3 : IDiagramSettings2
     {
+        PELTELOR.ElreVia.VisualElem.INamedStyleColor BgStyleColor { get; set; }
     }
 }

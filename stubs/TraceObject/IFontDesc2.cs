@@ -4,5 +4,6 @@ namespace PELTELOR.ElreVia.TraceObject
 {
     public interface IFontDesc2 : IFontDesc
     {
+        uint Flags { get; set; }
     }
 }

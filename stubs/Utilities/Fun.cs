@@ -12,7 +12,7 @@ namespace PELTELOR.ElreVia.Utilities
     public static class Fun
     {
         /// <summary>The items as a new array.</summary>
-        public static T[] ToArr<T>(IEnumerable<T> items)
+        public static T[] ToArr<T>(this IEnumerable<T> items)
         {
             return items.ToArray();
         }

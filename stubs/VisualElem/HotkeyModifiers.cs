@@ -2,11 +2,14 @@
 // built on it name it; no part defines it), as far as they use it.
 namespace PELTELOR.ElreVia.VisualElem
 {
+    /// <summary>The modifier keys of a hotkey, as flags (the generated code matches the low three bits;
+    /// the property view lists them in the order Shift, Alt, Ctrl).</summary>
+    [System.Flags]
     public enum HotkeyModifiers
     {
-        Alt,
-        Ctrl,
-        None,
-        Shift
+        None = 0,
+        Shift = 1,
+        Alt = 2,
+        Ctrl = 4
     }
 }

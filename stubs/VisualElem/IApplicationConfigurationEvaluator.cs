@@ -5,6 +5,7 @@ namespace PELTELOR.ElreVia.VisualElem
     public interface IApplicationConfigurationEvaluator
     {
         string GetDataContainingApplication(IVisualElem visuElem);
+        PELTELOR.ElreVia.Core.Objects.IMetaObjectStub GetDataContainingApplication(PELTELOR.ElreVia.Core.Objects.IMetaObject moVisu, IVisualElem visuElem);
 
     }
 }

@@ -2,7 +2,7 @@
 // built on it name it; no part defines it), as far as they use it.
 namespace PELTELOR.ElreVia.VisualElem
 {
-    public interface IArrayTypeNode
+    public interface IArrayTypeNode : ITypeNode
     {
         int LowerBound { get; set; }
 

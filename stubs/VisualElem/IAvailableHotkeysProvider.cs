@@ -4,5 +4,8 @@ namespace PELTELOR.ElreVia.VisualElem
 {
     public interface IAvailableHotkeysProvider
     {
+        HotkeyModifiers AvailableModifiers { get; }
+        string[] AvailableKeys { get; }
+        string GetLocalizedKeyName(string stCanonicalKeyName);
     }
 }

@@ -4,5 +4,20 @@ namespace PELTELOR.ElreVia.VisualElem
 {
     public interface IAvailableInputEvent
     {
+        string EventName { get; }
+
+        /// <summary>The method of the element that handles the event.</summary>
+        string MethodName { get; }
+    }
+
+    public interface IAvailableInputEvent2 : IAvailableInputEvent
+    {
+        /// <summary>The '|'-separated categories of the event in the property view (localized).</summary>
+        string LocalizedCategory { get; }
+    }
+
+    public interface IAvailableInputEvent3 : IAvailableInputEvent2
+    {
+        string LocalizedDescription { get; }
     }
 }

@@ -4,5 +4,6 @@ namespace PELTELOR.ElreVia.VisualElem
 {
     public interface IBasicTypeNode3 : IBasicTypeNode
     {
+        IEnumValueInformation EnumInfo { get; }
     }
 }

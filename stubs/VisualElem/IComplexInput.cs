@@ -4,5 +4,7 @@ namespace PELTELOR.ElreVia.VisualElem
 {
     public interface IComplexInput
     {
+        /// <summary>The name of the function block that implements the input.</summary>
+        string ImplementationName { get; }
     }
 }

@@ -4,5 +4,10 @@ namespace PELTELOR.ElreVia.VisualElem
 {
     public interface IComplexPropertyChangeListener
     {
+        /// <summary>Reacts to the change of a property that other members depend on; true where the
+        /// property view must be built again.</summary>
+        bool PropertyChanged(IVisualElemMemberProvider visualElemMemberProvider, System.Guid guidOwningObject,
+            PELTELOR.ElreVia.PropertyView.IPropertyViewNode propertyViewNode, ITypeNode typeNode, long lTypeNodeId,
+            ITypeNodeTree typeNodeTree, ref object currentValue);
     }
 }

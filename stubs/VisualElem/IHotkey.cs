@@ -4,5 +4,8 @@ namespace PELTELOR.ElreVia.VisualElem
 {
     public interface IHotkey
     {
+        string CanonicalKeyName { get; }
+        HotkeyModifiers Modifiers { get; }
+        bool ReactToKeyDown { get; }
     }
 }

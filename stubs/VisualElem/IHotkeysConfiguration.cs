@@ -4,5 +4,6 @@ namespace PELTELOR.ElreVia.VisualElem
 {
     public interface IHotkeysConfiguration
     {
+        System.Collections.Generic.ICollection<IHotkeyInput> ConfiguredHotkeys { get; }
     }
 }

@@ -6,5 +6,8 @@ namespace PELTELOR.ElreVia.VisualElem
     {
         void Save(System.Windows.Forms.Control control);
 
+        /// <summary>Shows the action's settings in its control (as the element has them).</summary>
+        void Load(System.Windows.Forms.Control control, IVisualElem elem);
+
     }
 }

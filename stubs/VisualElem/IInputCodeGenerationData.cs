@@ -4,5 +4,8 @@ namespace PELTELOR.ElreVia.VisualElem
 {
     public interface IInputCodeGenerationData
     {
+        long BasePosition { get; }
+
+        IVisualElem Element { get; }
     }
 }

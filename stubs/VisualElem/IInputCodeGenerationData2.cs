@@ -4,5 +4,8 @@ namespace PELTELOR.ElreVia.VisualElem
 {
     public interface IInputCodeGenerationData2 : IInputCodeGenerationData
     {
+        IVariableToDeclare[] DeclaredVariables { get; }
+
+        IInputSpecialVariables SpecialVariables { get; }
     }
 }

@@ -2,7 +2,8 @@
 // built on it name it; no part defines it), as far as they use it.
 namespace PELTELOR.ElreVia.VisualElem
 {
-    public interface IInputCodeGenerationData6 : IInputCodeGenerationData2
+    public interface IInputCodeGenerationData6 : IInputCodeGenerationData5
     {
+        IVariableToDeclare[] DeclaredFbVariables { get; }
     }
 }

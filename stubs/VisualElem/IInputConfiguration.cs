@@ -4,5 +4,8 @@ namespace PELTELOR.ElreVia.VisualElem
 {
     public interface IInputConfiguration
     {
+        IComplexInput[] ComplexInputs { get; }
+
+        IInputEvent[] InputEvents { get; }
     }
 }

@@ -4,5 +4,7 @@ namespace PELTELOR.ElreVia.VisualElem
 {
     public interface ITableComplexElementDelegate
     {
+        /// <summary>The template (structure) node of a table column's node.</summary>
+        IStructuredTypeNode GetTemplateNode(ITypeNode columnNode);
     }
 }

@@ -4,5 +4,10 @@ namespace PELTELOR.ElreVia.VisualElem
 {
     public interface ITargetVisuLight
     {
+        void Initialize(int nProjectHandle, System.Guid objectGuid);
+
+        bool IsTargetVisuLight();
+
+        bool IsSupportedElementMember(IVisualElem elem, long Id, bool bForPropertyView);
     }
 }

@@ -27,6 +27,8 @@ namespace PELTELOR.ElreVia.VisualElem
 
         uint BufferEntries { get; set; }
 
+        uint BufferPerVariable { get; set; }
+
         uint EveryNCycles { get; set; }
 
         IAppearanceSettings Appearance { get; set; }

@@ -43,6 +43,15 @@ namespace PELTELOR.ElreVia.VisualElem
 
         void AddChildren(int iCount);
 
+        /// <summary>Appends one element to the array.</summary>
+        void AddChild();
+
+        /// <summary>Removes the element at the index.</summary>
+        void RemoveChild(int iNumber);
+
+        /// <summary>The node that holds the number of elements.</summary>
+        IBasicTypeNode CounterNode { get; set; }
+
     }
 
     /// <summary>A leaf of the tree: a parameter with its value and attributes.</summary>
@@ -50,9 +59,15 @@ namespace PELTELOR.ElreVia.VisualElem
     {
         string Name { get; }
 
-        object Value { get; }
+        object Value { get; set; }
 
         ITypeNodeAttributes Attributes { get; }
+
+        bool AcceptsExpression { get; }
+
+        string[] EnumValues { get; }
+
+        void CreateValueContent();
     }
 
     /// <summary>The attributes of a type node.</summary>

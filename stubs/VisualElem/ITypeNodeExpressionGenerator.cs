@@ -4,5 +4,14 @@ namespace PELTELOR.ElreVia.VisualElem
 {
     public interface ITypeNodeExpressionGenerator
     {
+        /// <summary>The access path of the node (the prefix, then the names from the outermost node on).</summary>
+        string Expression { get; }
+
+        ITypeNode Node { set; }
+
+        string Prefix { get; set; }
+
+        /// <summary>The type whose node the path starts below (empty: from the root).</summary>
+        string GenerateUpToTypeName { get; set; }
     }
 }

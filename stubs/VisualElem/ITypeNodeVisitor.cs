@@ -4,5 +4,11 @@ namespace PELTELOR.ElreVia.VisualElem
 {
     public interface ITypeNodeVisitor
     {
+        void visit(IBasicTypeNode node);
+        void visit(IPointerTypeNode node);
+        void visit(IArrayTypeNode node);
+        void visit(IStructuredTypeNode node);
+        void visit(IDynamicArrayNode node);
+        void visit(IVisualizationNode node);
     }
 }

@@ -19,7 +19,7 @@ namespace PELTELOR.ElreVia.VisualElem
 
         System.Guid OwningObjectGuid { get; set; }
 
-        System.Guid Identification { get; }
+        System.Guid Identification { get; set; }
 
         string ElementName { get; }
 
@@ -66,6 +66,9 @@ namespace PELTELOR.ElreVia.VisualElem
     public interface IVisualElem8 : IVisualElem
     {
         IVisualElemList GetSubElements();
+
+        /// <summary>The member at the path; bCreate adds it with initValue where the element has none.</summary>
+        IVisualElemMember GetVisualElemMember(string stPathForCRCCalculation, bool bCreate, object initValue);
     }
 
     /// <summary>The paths of a localizable text member and of its text id member.</summary>
@@ -78,11 +81,19 @@ namespace PELTELOR.ElreVia.VisualElem
     public interface IVisualElem13 : IVisualElem8
     {
         ICollection<ILocalizableTextPaths> AdditionalLocalizableTexts { get; }
+
+        /// <summary>The group element the element is nested in (null outside a group).</summary>
+        IVisualElem NestedElementParent { get; set; }
     }
 
     public interface IVisualElemList : IEnumerable
     {
         int Count { get; }
+
+        IVisualElem this[int nIndex] { get; }
+
+        /// <summary>Appends the element; its index in the list.</summary>
+        int Add(IVisualElem visualElem);
     }
 
     /// <summary>What an update of the elements of a list renews.</summary>

@@ -4,7 +4,7 @@ namespace PELTELOR.ElreVia.VisualElem
 {
     public interface IVisualElem6 : IVisualElem5
     {
-        int Id { get; }
+        int Id { get; set; }
 
     }
 }

@@ -2,7 +2,8 @@
 // built on it name it; no part defines it), as far as they use it.
 namespace PELTELOR.ElreVia.VisualElem
 {
-    public interface IVisualElemMemberList
+    public interface IVisualElemMemberList : System.Collections.IEnumerable
     {
+        void Remove(IVisualElemMember visualElemMember);
     }
 }

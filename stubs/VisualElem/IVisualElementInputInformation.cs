@@ -4,5 +4,11 @@ namespace PELTELOR.ElreVia.VisualElem
 {
     public interface IVisualElementInputInformation
     {
+        string Name { get; }
+        string TypeName { get; }
+        string Description { get; }
+
+        /// <summary>The tree of type nodes of the input's type.</summary>
+        ITypeNodeTree GenericInputTree { get; }
     }
 }

@@ -4,5 +4,17 @@ namespace PELTELOR.ElreVia.VisualElem
 {
     public interface IVisualTargetFonts
     {
+        IVisualTargetFont[] TargetFonts { get; }
+    }
+
+    public interface IVisualTargetFont
+    {
+        string FontName { get; }
+
+        string WindowsMatchingFontName { get; }
+
+        string Sizes { get; }
+
+        string Styles { get; }
     }
 }

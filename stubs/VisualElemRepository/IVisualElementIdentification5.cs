@@ -2,7 +2,9 @@
 // built on it name it; no part defines it), as far as they use it.
 namespace PELTELOR.ElreVia.VisualElemRepository
 {
-    public interface IVisualElementIdentification5 : IVisualElementIdentification
+    public interface IVisualElementIdentification5 : IVisualElementIdentification4
     {
+        bool HasAttribute(string stAttribute);
+        string GetAttributeValue(string stAttribute);
     }
 }

@@ -28,6 +28,15 @@ namespace PELTELOR.ElreVia.VisualElemRepository
         void EndUpdate();
         void InstallElement(IRepositorySource repository, string stVisualizationProfile, string stLibrary, string stMainLibrary, string stElementPouName);
         void UninstallElement(IRepositorySource repository, IVisualizationProfile profile, IVisualElementIdentification identification);
+
+        /// <summary>The elements installed for the active visualization profile.</summary>
+        IVisualElementIdentification[] AllInstalledElements { get; }
+
+        /// <summary>The installed element of the type name; null where none is installed.</summary>
+        IVisualElementIdentification FindInstalledElement(string stTypeName);
+
+        /// <summary>The installed complex input of the name; null where none is installed.</summary>
+        PELTELOR.ElreVia.VisualElem.IVisualElementInputInformation FindInstalledInput(string stInputName);
     }
 
     public interface IVisualElementRepository2 : IVisualElementRepository
@@ -52,6 +61,17 @@ namespace PELTELOR.ElreVia.VisualElemRepository
     public interface IVisualElementRepository5 : IVisualElementRepository4
     {
         bool CheckProfile(IRepositorySource repository, string stProfile, out IEnumerable<IMessage> messages);
+
+        /// <summary>The names of the predefined property categories (localized by the profile).</summary>
+        IPredefinedPropertyCategories PredefinedCategories { get; }
+    }
+
+    /// <summary>The names of the property categories that the repository predefines.</summary>
+    public interface IPredefinedPropertyCategories
+    {
+        string HotkeyRootCategory { get; }
+
+        string ConfiguredInputActionsCategory { get; }
     }
 
     public interface IVisualElementRepository6 : IVisualElementRepository5
@@ -106,5 +126,16 @@ namespace PELTELOR.ElreVia.VisualElemRepository
 
         /// <summary>The element's name in the toolbox.</summary>
         string Name { get; }
+
+        PELTELOR.ElreVia.VisualElem.IVisualElementInputInformation[] AvailableInputs { get; }
+        VisualElementType ElementType { get; }
+        string[] SubElementTypes { get; }
+        System.Drawing.Icon[] SmallIcons { get; }
+
+        /// <summary>The member that selects the sub-element type (where SubElementTypes has any).</summary>
+        string SubElementMember { get; }
+
+        /// <summary>The tree of type nodes of the element's type (its generic description).</summary>
+        PELTELOR.ElreVia.VisualElem.ITypeNodeTree GenericElementTree { get; }
     }
 }

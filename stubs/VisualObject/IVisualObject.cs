@@ -25,7 +25,16 @@ namespace PELTELOR.ElreVia.VisualObject
 
     public enum GetVariablesRequest
     {
-        All
+        All,
+        // Part 064 asks for the visualization's parameters (its interface variables) under this name.
+        Parameters = All,
+        // Only the inputs; the inputs and outputs (the parameters a dialog passes in and back), as 073's
+        // interface service distinguishes them; part 064's older spellings are aliases.
+        Inputs = 201,
+        InputsOutputs = 202,
+        AllLocal = All,
+        FromInput = Inputs,
+        OnlyDialogRelevant = InputsOutputs
     }
 
     public interface IVisualInterfaceVariable
@@ -39,5 +48,17 @@ namespace PELTELOR.ElreVia.VisualObject
     {
         void Initialize(IVisualObject visualObject);
         IVisualInterfaceVariable[] GetVariables(GetVariablesRequest request);
+    }
+
+    /// <summary>A visual interface variable that also knows its name as declared (Name may differ in case).</summary>
+    public interface IVisualInterfaceVariable1 : IVisualInterfaceVariable
+    {
+        string OrgName { get; }
+    }
+
+    public interface IVisualInterfaceService2 : IVisualInterfaceService
+    {
+        /// <summary>The interface declaration as the language model parses it.</summary>
+        string GetDeclarationForLanguageModel();
     }
 }

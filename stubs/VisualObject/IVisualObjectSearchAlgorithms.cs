@@ -16,5 +16,8 @@ namespace PELTELOR.ElreVia.VisualObject
 
         /// <summary>Finds the visualization of the name as seen from the application; false if none.</summary>
         bool FindVisualization(string stName, int nProjectHandle, Guid applicationGuid, out int nFoundProjectHandle, out Guid foundObjectGuid);
+
+        /// <summary>Finds the visualization of the (qualified) name in the project, whatever application; false if none.</summary>
+        bool FindVisualization(string stName, int nProjectHandle, out int nFoundProjectHandle, out Guid foundObjectGuid);
     }
 }

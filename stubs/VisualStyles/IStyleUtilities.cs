@@ -4,5 +4,8 @@ namespace PELTELOR.ElreVia.VisualStyles
 {
     public interface IStyleUtilities
     {
+        IVisualizationStyle DeriveStyle(int nProjectHandle, System.Guid gdObject, out string stStyleNotInstalled);
+
+        System.Collections.Generic.ICollection<IVisualizationStyleEntry> FilterStyleEntries(IVisualizationStyle style, VisualizationStyleEntryType typeToFilterFor);
     }
 }

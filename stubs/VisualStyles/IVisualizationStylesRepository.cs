@@ -35,6 +35,10 @@ namespace PELTELOR.ElreVia.VisualStyles
     public interface IVisualizationStyle
     {
         IVisualizationStyleIdentification Identification { get; }
+
+        bool TryGetEntry(string stKey, out IVisualizationStyleEntry entry);
+
+        ILocalizationTable Localization { get; }
     }
 
     /// <summary>What names a visualization style.</summary>

@@ -1964,6 +1964,187 @@ static void trace_read(const request *rq, reply *rp)
         put_u16_tag(rp, TT_ENTRIES_REMAINING, E_ENTRIES_REMAINING);
 }
 
+/* ---- Fieldbus services of the FDT communication manager (group 23, command 2; the stand-in
+ * stubs/FdtCommunicationManager): an IO mapping tag (129) holding the service key (tag 1: module type,
+ * module instance, invoke id, service type) and the fieldbus part's request (tag 3); the reply's IO mapping
+ * tag holds the invoke id (tag 2) and the fieldbus part's reply (tag 4). The device has one CAN bus
+ * (module type 15, network 0) with one plain CANopen node (node ID 1): its object dictionary kept in
+ * memory, answering SDO upload and download (part 032's CANopenOnlineService layout: service type, node
+ * id, COB-IDs, command, index, subindex, total size, packet offset, packet size, packet) and the NMT
+ * commands (start: operational, stop: stopped, pre-operational; reset node sets all objects back, reset
+ * communication those of 16#1000..16#1FFF; both end pre-operational). A stopped node or another node ID
+ * does not answer an SDO: the manager reports the SDO timeout. The node has no emergencies: a read of
+ * one stays busy. */
+
+enum { CANOPEN_MODULE_TYPE = 15, CANOPEN_NODE_ID = 1 };
+enum { NMT_PREOPERATIONAL = 0x7F, NMT_OPERATIONAL = 0x05, NMT_STOPPED = 0x04 };
+enum { SDO_READ = 0, SDO_WRITE = 1, SDO_ABORT = 2, SDO_ERROR = 3, SDO_READ_RESPONSE = 4, SDO_WRITE_RESPONSE = 5, SDO_ABORT_RESPONSE = 6 };
+enum { OD_R = 1, OD_W = 2, OD_RW = 3 };
+#define E_MODULE_BUSY 10
+
+typedef struct
+{
+    uint16_t index;
+    uint8_t sub, size, access;
+    uint32_t value, initial;
+} canopen_object;
+
+static canopen_object s_canopen_od[] = {
+    { 0x1000, 0, 4, OD_R, 0x191, 0x191 },
+    { 0x1001, 0, 1, OD_R, 0, 0 },
+    { 0x1017, 0, 2, OD_RW, 0, 0 },
+    { 0x1018, 0, 1, OD_R, 2, 2 },
+    { 0x1018, 1, 4, OD_R, 0x340, 0x340 },
+    { 0x1018, 2, 4, OD_R, 0x40, 0x40 },
+    { 0x1400, 0, 1, OD_R, 2, 2 },
+    { 0x1400, 1, 4, OD_RW, 0x200 + CANOPEN_NODE_ID, 0x200 + CANOPEN_NODE_ID },
+    { 0x1400, 2, 1, OD_RW, 255, 255 },
+    { 0x1800, 0, 1, OD_R, 2, 2 },
+    { 0x1800, 1, 4, OD_RW, 0x180 + CANOPEN_NODE_ID, 0x180 + CANOPEN_NODE_ID },
+    { 0x1800, 2, 1, OD_RW, 255, 255 },
+    { 0x2000, 0, 1, OD_R, 1, 1 },
+    { 0x2000, 1, 1, OD_R, 0, 0 },
+    { 0x2100, 0, 1, OD_R, 1, 1 },
+    { 0x2100, 1, 1, OD_RW, 0, 0 },
+};
+
+static uint8_t s_canopen_state = NMT_PREOPERATIONAL;
+
+/* The SDO abort code of an access to index/sub (0 where the object takes it). */
+static uint32_t canopen_find(uint16_t index, uint8_t sub, canopen_object **object)
+{
+    int index_found = 0;
+    for (size_t i = 0; i < sizeof s_canopen_od / sizeof s_canopen_od[0]; i++)
+        if (s_canopen_od[i].index == index)
+        {
+            index_found = 1;
+            if (s_canopen_od[i].sub == sub)
+            {
+                *object = &s_canopen_od[i];
+                return 0;
+            }
+        }
+    return index_found ? 0x06090011 /* subindex does not exist */ : 0x06020000 /* object does not exist */;
+}
+
+static void canopen_reset(uint16_t first, uint16_t last)
+{
+    for (size_t i = 0; i < sizeof s_canopen_od / sizeof s_canopen_od[0]; i++)
+        if (s_canopen_od[i].index >= first && s_canopen_od[i].index <= last)
+            s_canopen_od[i].value = s_canopen_od[i].initial;
+}
+
+static void canopen_nmt(uint8_t command)
+{
+    switch (command)
+    {
+        case 0: s_canopen_state = NMT_OPERATIONAL; break;
+        case 1: s_canopen_state = NMT_STOPPED; break;
+        case 2: s_canopen_state = NMT_PREOPERATIONAL; break;
+        case 3: canopen_reset(0x0000, 0xFFFF); s_canopen_state = NMT_PREOPERATIONAL; break;
+        case 4: canopen_reset(0x1000, 0x1FFF); s_canopen_state = NMT_PREOPERATIONAL; break;
+    }
+}
+
+/* An SDO request of the node: its reply (the value, the write's confirmation or an abort code). */
+static void canopen_sdo(uint8_t node, span *s, reply *rp)
+{
+    get_number(s, 4, 1); /* transmit and receive COB-ID: the node's default SDO channel */
+    uint8_t command = (uint8_t)get_number(s, 1, 1);
+    uint16_t index = (uint16_t)get_number(s, 2, 1);
+    uint8_t sub = (uint8_t)get_number(s, 1, 1);
+    uint16_t total = (uint16_t)get_number(s, 2, 1), offset = (uint16_t)get_number(s, 2, 1);
+    uint8_t packet_size = (uint8_t)get_number(s, 1, 1);
+    uint8_t data[4] = { 0 };
+    uint8_t response = command == SDO_READ ? SDO_READ_RESPONSE : command == SDO_WRITE ? SDO_WRITE_RESPONSE : SDO_ABORT_RESPONSE;
+    uint32_t abort_code = 0, size = 0;
+    canopen_object *object = NULL;
+    if (node != CANOPEN_NODE_ID || s_canopen_state == NMT_STOPPED)
+        abort_code = 0x05040000; /* SDO protocol timed out */
+    else if (command == SDO_READ || command == SDO_WRITE)
+        abort_code = canopen_find(index, sub, &object);
+    if (!abort_code && command == SDO_READ)
+    {
+        if (!(object->access & OD_R))
+            abort_code = 0x06010001; /* write only */
+        else
+            for (size = 0; size < object->size; size++)
+                data[size] = (uint8_t)(object->value >> (8 * size));
+    }
+    else if (!abort_code && command == SDO_WRITE)
+    {
+        if (!(object->access & OD_W))
+            abort_code = 0x06010002; /* read only */
+        else if (total != object->size || offset != 0 || packet_size != total || (uint32_t)(s->end - s->p) < packet_size)
+            abort_code = 0x06070010; /* length does not match */
+        else
+        {
+            uint32_t value = 0;
+            for (uint32_t i = 0; i < packet_size; i++)
+                value |= (uint32_t)s->p[i] << (8 * i);
+            object->value = value;
+            size = total;
+        }
+    }
+    if (abort_code)
+    {
+        response = SDO_ERROR;
+        size = 4;
+        for (int i = 0; i < 4; i++)
+            data[i] = (uint8_t)(abort_code >> (8 * i));
+    }
+    put(rp, &response, 1);
+    put_u16(rp, index);
+    put(rp, &sub, 1);
+    put_u16(rp, (uint16_t)(response == SDO_READ_RESPONSE || response == SDO_ERROR ? size : total));
+    put_u16(rp, 0);
+    uint8_t n = (uint8_t)(response == SDO_READ_RESPONSE || response == SDO_ERROR ? size : 0);
+    put(rp, &n, 1);
+    put(rp, data, n);
+}
+
+/* Group 23/2: a fieldbus service for a master module of the device. */
+static void fdt_service(const request *rq, reply *rp)
+{
+    span mapping = find_tag(rq->content, 129), key = find_tag(mapping, 1), body = find_tag(mapping, 3);
+    uint32_t module_type = get_u32(&key), module_instance = get_u32(&key);
+    uint8_t invoke_id[16] = { 0 };
+    for (int i = 0; i < 16 && key.p < key.end; i++)
+        invoke_id[i] = *key.p++;
+    uint8_t service = (uint8_t)get_number(&body, 1, 1), node = (uint8_t)get_number(&body, 1, 1);
+    if (module_type != CANOPEN_MODULE_TYPE || (module_instance & 0x3F) != 0 || !body.p)
+    {
+        put_u16_tag(rp, TAG_ERROR, E_NO_OBJECT);
+        return;
+    }
+    if (service == 1) /* emergency read: the node has none */
+    {
+        put_u16_tag(rp, TAG_ERROR, E_MODULE_BUSY);
+        return;
+    }
+    if (service != 0 && service != 2)
+    {
+        put_u16_tag(rp, TAG_ERROR, E_NOT_SUPPORTED);
+        return;
+    }
+    uint32_t t = begin_tag(rp, 129);
+    uint32_t r = begin_tag(rp, 2);
+    put(rp, invoke_id, 16);
+    end_tag(rp, r);
+    r = begin_tag(rp, 4);
+    put(rp, &service, 1);
+    put(rp, &node, 1);
+    if (service == 0)
+    {
+        if (node == CANOPEN_NODE_ID || node == 0)
+            canopen_nmt((uint8_t)get_number(&body, 1, 1));
+    }
+    else
+        canopen_sdo(node, &body, rp);
+    end_tag(rp, r);
+    end_tag(rp, t);
+}
+
 static const struct
 {
     uint16_t group, cmd;
@@ -2012,6 +2193,7 @@ static const struct
     { 15, 11, trace_set_state },
     { 15, 13, trace_add },
     { 15, 16, trace_set_state },
+    { 23, 2, fdt_service },
 };
 
 /* ---- Sending a request: answered at once into the caller's reply buffer. */

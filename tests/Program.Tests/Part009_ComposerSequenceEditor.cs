@@ -1,9 +1,12 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using PELTELOR.ElreVia.Composer;
 using PELTELOR.ElreVia.ComposerSequenceEditor;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Commands;
+using PELTELOR.ElreVia.Core.Components;
 using Xunit;
 
 namespace Program.Tests
@@ -15,6 +18,8 @@ namespace Program.Tests
     public class Part009_ComposerSequenceEditor
     {
         private static readonly Guid ReadModuleDecls = new Guid("{32B0EB92-CE70-43b8-83D8-1AEACD8181E2}");
+        private static readonly Guid InterfaceFactory = new Guid("{BA500454-239A-4e1c-91E7-B63C8126B31B}");
+        private static readonly Guid AddStepAfter = new Guid("{1A10A0D9-DEEE-4A5B-9460-8E7B8534BD44}");
 
         [Fact]
         public void StepExtensionReadsTheSequenceSectionsOfTheModules()
@@ -30,6 +35,39 @@ namespace Program.Tests
             Assert.Equal(new[] { "Speed" }, root.VisibleParams);
             Assert.True(step.IsStep);
             Assert.Equal(new[] { "nCount", "xDone" }, step.OnlineWatchVariables);
+        }
+
+        [Fact]
+        public void AddStepAfterOnTheRootStepAddsAStepKeptAfterReopening()
+        {
+            using (EditorFrame editor = new EditorFrame())
+            {
+                ((ICommandManager2)SystemInstances.Engine.CommandManager).ExecuteCommand(ReadModuleDecls, Path.Combine(Platform.BinFolder, "Data", "Part009Modules"));
+                editor.P.Add(InterfaceFactory, editor.P.Application, "I_SeqStep", Guid.Empty.ToString(), "INTERFACE I_SeqStep\n");
+                editor.P.AddPou("FB_SeqStep", "FUNCTION_BLOCK FB_SeqStep IMPLEMENTS I_SeqStep\nVAR\nEND_VAR\n");
+                editor.P.AddPou("FB_SeqRoot", "FUNCTION_BLOCK FB_SeqRoot\nVAR\nEND_VAR\n");
+                editor.P.AddPou("FB_Machine", "FUNCTION_BLOCK FB_Machine\nVAR\nEND_VAR\n");
+                ComposerHelper helper = new ComposerHelper();
+                Guid machine = helper.AddToplevelModule("Machine1", ComposerHelper.Repository.Find("Machine"));
+                Guid root = helper.AddSubModuleAtIndex("Seq1", ComposerHelper.Repository.Find("SeqRoot"), 0,
+                    (IModuleSlotObject)editor.P.Read(editor.P.Child(machine, "Sequence")).Object, SystemInstances.ObjectMgr.GetMetaObjectStub(editor.P.Project.Handle, machine));
+
+                // The instance's editor shows the Sequence tab; the root step's cell is right-clicked.
+                ModuleInstanceEditorView view = Assert.IsType<ModuleInstanceEditorView>(editor.Open(root));
+                ModuleStepEditor sequence = Assert.IsType<ModuleStepEditor>(view.SelectedEditor);
+                object control = typeof(ModuleStepEditor).GetField("m_MSEGfxControl", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(sequence);
+                control.GetType().GetField("m_RightClickedCell", BindingFlags.Instance | BindingFlags.NonPublic)
+                    .SetValue(control, sequence.GetSequenceStep((IModuleInstance)editor.P.Read(root).Object).Cell);
+                IListCommand command = (IListCommand)ComponentManager.Singleton.CreateInstance(AddStepAfter);
+                Assert.Equal(new[] { "SeqStep" }, command.Subcommands);
+                command.ExecuteBatch(command.CreateBatchArguments(0));
+
+                editor.P.Reopen();
+                Guid step = SystemInstances.ObjectMgr.GetAllObjects(editor.P.Project.Handle, "SeqStep").Single();
+                IModuleInstance added = (IModuleInstance)editor.P.Read(step).Object;
+                Assert.Equal("SeqStep", added.MetaData.ModuleName);
+                Assert.Equal("Seq1", added.Parent.InstanceName);
+            }
         }
     }
 }

@@ -1,9 +1,12 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
+using PELTELOR.ElreVia.Compression.Zip;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Commands;
 using PELTELOR.ElreVia.Core.Components;
@@ -18,9 +21,9 @@ namespace Program.Tests
 {
     /// <summary>
     /// Part 102 PrintEngine: Print, Print Preview, Page Setup and Document in the File menu and in
-    /// batch; the preview of an ST POU and the documentation of two POUs (039's document()); the
-    /// page setup's header kept in the user options. No printer is installed here, so the print
-    /// documents end where the part ends without one.
+    /// batch; the preview of an ST POU and the documentation of two POUs (039's document()) with
+    /// their pages, on the platform's stand-in printer; the page setup's header kept in the user
+    /// options.
     /// </summary>
     public class Part102_PrintEngine : IDisposable
     {
@@ -83,19 +86,60 @@ namespace Program.Tests
             Assert.IsType<PrintCommand>(commands.GetBatchCommand(new[] { "print", "print" }));
         }
 
+        /// <summary>The pages of the first preview dialog shown, once it has made them (then it is
+        /// closed): each page's image as the preview control keeps it (zipped).</summary>
+        static List<Bitmap> WhenPreviewed()
+        {
+            List<Bitmap> pages = new List<Bitmap>();
+            Timer timer = new Timer { Interval = 100 };
+            timer.Tick += (s, e) =>
+            {
+                Form form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "OurPrintPreviewDialog" && f.Visible);
+                if (form == null)
+                    return;
+                OurPrintPreviewControl preview = (OurPrintPreviewControl)form.GetType().GetField("_preview", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+                IEnumerable made = (IEnumerable)typeof(OurPrintPreviewControl).GetField("_pageInfo", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(preview);
+                if (made == null)
+                    return;
+                timer.Stop();
+                foreach (byte[] page in made)
+                {
+                    ZipInputStream zip = new ZipInputStream(new MemoryStream(page));
+                    zip.GetNextEntry();
+                    MemoryStream png = new MemoryStream();
+                    zip.CopyTo(png);
+                    pages.Add(new Bitmap(png));
+                }
+                form.Close();
+            };
+            timer.Start();
+            return pages;
+        }
+
+        /// <summary>The dark pixels of a page.</summary>
+        static int DarkPixels(Bitmap page)
+        {
+            int n = 0;
+            for (int y = 0; y < page.Height; y++)
+                for (int x = 0; x < page.Width; x++)
+                    if (page.GetPixel(x, y).GetBrightness() < 0.5f)
+                        n++;
+            return n;
+        }
+
         [Fact]
-        public void PrintPreviewOfAnStPouEndsInTheNoPrinterMessage()
+        public void PrintPreviewOfAnStPouShowsItsPage()
         {
             Guid pou = _f.P.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\n\tx : INT;\nEND_VAR\n");
             _f.Open(pou);
             Assert.True(SystemInstances.Engine.CommandManager.GetCommand(PrintPreview).Enabled);
-            List<string> seen = WhenShown("OurPrintPreviewDialog", form => form.Close());
+            List<Bitmap> pages = WhenPreviewed();
             ((ICommandManager2)SystemInstances.Engine.CommandManager).ExecuteStandardCommand(PrintPreview, false);
             EditorFrame.Pump();
-            // The page setup of the print document needs a printer: without one it is refused
-            // before any page is made, and the preview command shows the reason.
-            Assert.Equal(new[] { "No printers are installed." }, _messages.Errors);
-            Assert.DoesNotContain("OurPrintPreviewDialog", seen);
+            Assert.Equal(new string[0], _messages.Errors);
+            // One page, with the page setup's header drawn on it.
+            Assert.Single(pages);
+            Assert.True(DarkPixels(pages[0]) > 0);
         }
 
         /// <summary>The navigator of the open Document dialog.</summary>
@@ -105,17 +149,20 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void DocumentOfTwoPousIsChosenInItsDialogAndTheChoiceIsKept()
+        public void DocumentOfTwoPousIsChosenInItsDialogPreviewedAndTheChoiceIsKept()
         {
             Guid p1 = _f.P.AddPou("P1", "PROGRAM P1\nVAR\n\tx : INT;\nEND_VAR\n");
             Guid p2 = _f.P.AddPou("P2", "PROGRAM P2\nVAR\n\ty : INT;\nEND_VAR\n");
             Guid[] listed = null;
             List<string> printDialog = null;
+            List<Bitmap> pages = null;
             WhenShown("DocumentProjectDialog", form =>
             {
                 INavigatorControl2 navigator = Navigator(form);
                 listed = navigator.AllSVNodes.Select(n => n.ObjectGuid).ToArray();
                 navigator.CheckedSVNodes = navigator.AllSVNodes.Where(n => n.ObjectGuid == p1 || n.ObjectGuid == p2).ToArray();
+                pages = WhenPreviewed();
+                ((Button)typeof(DocumentProjectDialog).GetField("_previewButton", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form)).PerformClick();
                 printDialog = WhenShown("DialogForm", print => print.Close());
                 ((Button)form.AcceptButton).PerformClick();
             });
@@ -123,6 +170,9 @@ namespace Program.Tests
             Assert.Contains(p1, listed);
             Assert.Contains(p2, listed);
             Assert.Contains(_f.P.Application, listed);
+            // The title page, the contents, and one page holding both POUs under the header.
+            Assert.Equal(3, pages.Count);
+            Assert.True(DarkPixels(pages[2]) > 0);
             // OK leads to the printer's dialog (cancelled here, so nothing is printed).
             Assert.Contains("DialogForm", printDialog);
             Assert.Equal(new string[0], _messages.Errors);
@@ -170,19 +220,22 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void PageSetupOpensItsPageInTheProjectSettingsWhichWithoutPrinterIsDisabled()
+        public void PageSetupOpensItsPageInTheProjectSettingsWithThePrintersPapers()
         {
             PrintOptionControl page = null;
+            string[] papers = null;
             List<string> seen = WhenShown("WorkspaceEditor", form =>
             {
                 EditorFrame.Pump();
                 page = Descendants(form).OfType<PrintOptionControl>().FirstOrDefault();
+                papers = ((ComboBox)typeof(PrintOptionControl).GetField("_formatComboBox", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(page)).Items.Cast<object>().Select(i => i.ToString()).ToArray();
                 form.DialogResult = DialogResult.Cancel;
             });
             SystemInstances.Engine.CommandManager.GetBatchCommand(new[] { "print", "pagesetup" }).ExecuteBatch(new string[0]);
             Assert.Contains("WorkspaceEditor", seen);
             Assert.NotNull(page);
-            Assert.False(page.Enabled);
+            Assert.True(page.Enabled);
+            Assert.Equal(new[] { "A4", "US Letter" }, papers);
             Assert.Equal(new string[0], _messages.Errors);
         }
 

@@ -148,9 +148,9 @@ namespace PELTELOR.ElreVia.VisualElem.ComplexPropertyChangeListener
 						{
 							for (int j = 0; j < orientationNodes.Length; j++)
 							{
-								if (orientationNodes[j] is PELTELOR.ElreVia.Core.Components.IBasicTypeNode)
+								if (orientationNodes[j] is IBasicTypeNode)
 								{
-									((PELTELOR.ElreVia.Core.Components.IBasicTypeNode)orientationNodes[j]).Value = stOrientation;
+									((IBasicTypeNode)orientationNodes[j]).Value = stOrientation;
 									orientationValue = genericVisualElem.GetVisualElemMember(orientationNodes[j].CompletePath, true, stOrientation);
 									if (null != orientationValue)
 									{

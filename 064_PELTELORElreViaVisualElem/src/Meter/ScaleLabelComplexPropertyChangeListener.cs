@@ -455,7 +455,7 @@ namespace PELTELOR.ElreVia.VisualElem.Meter
 			
 			if ( stKey != null )
 			{
-				String result = String.Format ( SystemInstances.Engine.ResourceManager.GetString ( typeof ( PELTELOR.ElreVia.VisualElem.Meter.Strings ), stKey ) );
+				String result = String.Format ( SystemInstances.Engine.ResourceManager.GetString ( typeof ( Strings ), stKey ) );
 				IMessageService messageService = SystemInstances.Engine.MessageService;
 				messageService.Error ( result );
 				// alten Wert zuruecksetzen

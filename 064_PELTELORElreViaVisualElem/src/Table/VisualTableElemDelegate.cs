@@ -412,7 +412,7 @@ namespace PELTELOR.ElreVia.VisualElem.Table
 
                 // The sub element is found by reference, not by name, and the loop stops at the
                 // first match.
-                foreach (DictionaryEntry de in parentElem.SubElements)
+                foreach (DictionaryEntry de in parentElem.GetSubElementsHashtable())
                 {
                     if (de.Key is string && de.Value is IVisualElem)
                     {

@@ -18,6 +18,7 @@ namespace PELTELOR.ElreVia.VisualElem.Trace
 	using TD.SandBar;
 	using PELTELOR.ElreVia.Core.OnlineHelp;
 	using PELTELOR.ElreVia.Core.Online;
+	using ITraceMgrPacket = PELTELOR.ElreVia.VisualElem.ITraceMgrPacket;
 
 	#endregion Using Directives
 

@@ -102,6 +102,11 @@ namespace ACH.Helpers
                 m_context = context;
             }
 
+            public ILiteralValue Evaluate(IExpression expression)
+            {
+                return expression as ILiteralValue ?? (expression == null ? null : Evaluate(expression.ToString()));
+            }
+
             public ILiteralValue Evaluate(string stExpression)
             {
                 return Evaluate(stExpression, new System.Collections.Generic.HashSet<string>(StringComparer.OrdinalIgnoreCase));

@@ -120,7 +120,9 @@ namespace PELTELOR.ElreVia.Compression.Zip
         public void PutNextEntry(ZipEntry entry)
         {
             CloseEntry();
-            ZipArchiveEntry archiveEntry = _archive.CreateEntry(entry.Name, _level);
+            // The zip library takes an entry without a name (part 102's preview pages), which
+            // ZipArchive refuses: it is written as "-".
+            ZipArchiveEntry archiveEntry = _archive.CreateEntry(entry.Name.Length == 0 ? "-" : entry.Name, _level);
             archiveEntry.LastWriteTime = entry.DateTime;
             _entryStream = archiveEntry.Open();
         }

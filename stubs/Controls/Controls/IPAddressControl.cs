@@ -10,9 +10,16 @@ namespace PELTELOR.ElreVia.Controls.Controls
     {
         private readonly TextBox _textBox = new TextBox();
 
+        public event EventHandler<FieldChangedEventArgs> FieldChangedEvent;
+
         public IPAddressControl()
         {
             _textBox.Dock = DockStyle.Fill;
+            _textBox.TextChanged += delegate
+            {
+                if (FieldChangedEvent != null)
+                    FieldChangedEvent(this, new FieldChangedEventArgs(0, _textBox.Text));
+            };
             Controls.Add(_textBox);
             Height = _textBox.PreferredHeight;
         }
@@ -34,6 +41,16 @@ namespace PELTELOR.ElreVia.Controls.Controls
                 return new byte[0];
             }
             set { _textBox.Text = (value != null && value.Length == 4) ? new IPAddress(value).ToString() : string.Empty; }
+        }
+
+        public byte[] GetAddressBytes()
+        {
+            return AddressBytes;
+        }
+
+        public void SetAddressBytes(byte[] abyAddress)
+        {
+            AddressBytes = abyAddress;
         }
     }
 }

@@ -57,5 +57,11 @@ namespace PELTELOR.ElreVia.Controls.Controls
 
         public int Index { get; private set; }
         public ITreeTableNode Node { get; private set; }
+
+        /// <summary>The same as Index.</summary>
+        public int ChildIndex
+        {
+            get { return Index; }
+        }
     }
 }

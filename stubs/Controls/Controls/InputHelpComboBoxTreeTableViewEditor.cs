@@ -16,6 +16,12 @@ namespace PELTELOR.ElreVia.Controls.Controls
 
         public string DisplayText { get; private set; }
 
+        /// <summary>The same as DisplayText.</summary>
+        public string Text
+        {
+            get { return DisplayText; }
+        }
+
         public string Value { get; private set; }
 
         public override string ToString()

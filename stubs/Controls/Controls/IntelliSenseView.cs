@@ -57,6 +57,25 @@ namespace PELTELOR.ElreVia.Controls.Controls
             _popup.Show();
         }
 
+        /// <summary>Selects the first entry whose text begins with stToken (case ignored); with bExact only an
+        /// entry whose text is stToken. Where none fits, the selection stays.</summary>
+        public void SetSelection(string stToken, bool bExact)
+        {
+            if (_list == null || stToken == null)
+                return;
+            for (int i = 0; i < _list.Items.Count; i++)
+            {
+                IntelliSenseItem item = _list.Items[i] as IntelliSenseItem;
+                string stText = item != null ? item.MainText : null;
+                if (stText != null && (bExact ? string.Equals(stText, stToken, StringComparison.OrdinalIgnoreCase)
+                    : stText.StartsWith(stToken, StringComparison.OrdinalIgnoreCase)))
+                {
+                    _list.SelectedIndex = i;
+                    return;
+                }
+            }
+        }
+
         /// <summary>Closes the list; bCancel closes it without a choice, else the selected entry is taken.</summary>
         public void Close(bool bCancel)
         {

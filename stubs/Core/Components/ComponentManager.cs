@@ -31,6 +31,7 @@ namespace PELTELOR.ElreVia.Core.Components
             _profiles = new ProfileList(Path.Combine(RootFolder, "Profiles"));
             _factory = new InstanceFactory(this);
             NativeStandIns.Load(RootFolder);
+            Printing.StandInPrinter.Start();
         }
 
         public static ComponentManager Singleton
@@ -113,11 +114,38 @@ namespace PELTELOR.ElreVia.Core.Components
             }
         }
 
-        public bool SameStartupCultureAsOS { get; set; }
+        private bool _bSameStartupCultureAsOS;
+        private CultureInfo _specificStartupCulture;
+        private CultureInfo _cultureOverride;
 
-        public CultureInfo SpecificStartupCulture { get; set; }
+        public bool SameStartupCultureAsOS
+        {
+            get { return _bSameStartupCultureAsOS; }
+            set { ChangeCulture(() => _bSameStartupCultureAsOS = value); }
+        }
 
-        public CultureInfo CultureOverride { get; set; }
+        public CultureInfo SpecificStartupCulture
+        {
+            get { return _specificStartupCulture; }
+            set { ChangeCulture(() => _specificStartupCulture = value); }
+        }
+
+        public CultureInfo CultureOverride
+        {
+            get { return _cultureOverride; }
+            set { ChangeCulture(() => _cultureOverride = value); }
+        }
+
+        /// <summary>Raised when the culture that the program runs with (EffectiveCulture) changes.</summary>
+        public event EventHandler EffectiveCultureChanged;
+
+        private void ChangeCulture(Action change)
+        {
+            CultureInfo old = EffectiveCulture;
+            change();
+            if (!Equals(old, EffectiveCulture) && EffectiveCultureChanged != null)
+                EffectiveCultureChanged(this, EventArgs.Empty);
+        }
 
         public event UnhandledExceptionEventHandler UnhandledException;
 

@@ -8,6 +8,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         IntelByteOrder = Intel,
         MotorolaByteOrder = Motorola,
         LittleEndian = Intel,
-        BigEndian = Motorola
+        BigEndian = Motorola,
+        /// <summary>The EtherCAT editors' (part 157): the target's own, Intel.</summary>
+        Default = Intel
     }
 }

@@ -99,7 +99,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         }
 
         /// <summary>The target settings of the device above the application, null where there is none.</summary>
-        private static PELTELOR.ElreVia.Core.TargetSettings.ITargetSettings TargetSettingsOf(Guid applicationGuid)
+        internal static PELTELOR.ElreVia.Core.TargetSettings.ITargetSettings TargetSettingsOf(Guid applicationGuid)
         {
             IObjectManager objectManager = SystemInstances.ObjectMgr;
             foreach (IProject project in SystemInstances.Engine.Projects.Projects)

@@ -40,6 +40,11 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             _stText = stText;
         }
 
+        public string Name
+        {
+            get { return _stText; }
+        }
+
         public ILiteralValue Literal(IPrecompileScope scope)
         {
             return null;

@@ -197,6 +197,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
     public enum DirectVariableSize
     {
-        Undefined, Bit, Byte, Word, DWord, LWord
+        Undefined, Bit, Byte, Word, DWord, LWord,
+        // The size letters of the address (part 157).
+        X = Bit, B = Byte, W = Word, D = DWord, L = LWord
     }
 }

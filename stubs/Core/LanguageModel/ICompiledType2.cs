@@ -5,5 +5,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
     {
         /// <summary>Whether a value of this type can be assigned to the other type without a cast.</summary>
         bool IsCompatible(ICompiledType2 ctDest, IScope scope);
+
+        /// <summary>As IsCompatible for a destination type of any kind.</summary>
+        bool IsCompatible(ICompiledType ctDest, IScope scope);
     }
 }

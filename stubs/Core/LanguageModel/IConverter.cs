@@ -18,6 +18,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         eCompatible = Decimal,
         /// <summary>The online options' display modes: as the type gives it, hexadecimal.</summary>
         Default = Decimal, Hex = Hexadecimal,
+        /// <summary>As Decimal (part 032 reads values of imported DTM parameters with it).</summary>
+        Import = Decimal,
         /// <summary>As Decimal, as scripts read values.</summary>
         ExtendedRightJustified = Decimal,
         /// <summary>As Decimal: the stand-in converter gives values as their type gives them.</summary>
@@ -29,7 +31,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         /// <summary>The CANopen bus editor's (part 032) names: as the compiler writes it, for display, as the root language; hexadecimal also for reals.</summary>
         Internal = Decimal, Displayable = Decimal, RootLanguage = Decimal, HEX_FLOAT = Hexadecimal,
         /// <summary>The AS-i editor's (part 028) name of Decimal.</summary>
-        DecValue = Decimal
+        DecValue = Decimal,
+        /// <summary>The EtherCAT editors' (part 157) names: enumeration values by their visible name, keywords as written; as Decimal.</summary>
+        VisibleName = Decimal, Keyword = Decimal
     }
 
     public interface IConverterFromIEC

@@ -356,6 +356,15 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         /// <summary>The precompile contexts of the applications (and of the libraries where bWithLibraries).</summary>
         IPreCompileContext[] AllPreCompileContexts(bool bWithLibraries, bool bWithImplicit);
 
+        /// <summary>All precompile contexts: of the applications and of the libraries.</summary>
+        IPreCompileContext[] PrecompileContexts { get; }
+
+        /// <summary>The signatures that all precompile contexts hold (with the implicit ones where bWithImplicit), as a scope.</summary>
+        IScope GlobalSignatures(bool bWithImplicit);
+
+        /// <summary>The application (its compile context) of the device and application names; Guid.Empty where there is none.</summary>
+        Guid GetCompileContextGuidByName(string stDevice, string stApplication);
+
         /// <summary>The precompile contexts of the loaded libraries.</summary>
         IPreCompileContext[] LibraryContexts { get; }
 
@@ -418,6 +427,12 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
     }
     public interface ILanguageModelManager4 : ILanguageModelManager3
     {
+        /// <summary>The signature that the signature EXTENDS (its base expression in the signature's context), null where there is none.</summary>
+        ISignature2 GetBaseSignature(ISignature signature);
+
+        /// <summary>The signatures of the interfaces that the signature implements.</summary>
+        ISignature[] GetInterfaceSignatures(ISignature2 signature);
+
         /// <summary>The variables of the signature and of its bases (own ones first), in the context of the signature's own application.</summary>
         IVariable2[] GetAllVariables(ISignature2 signature);
 

@@ -16,6 +16,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
     public interface ILanguageModelUtilities
     {
+        PELTELOR.ElreVia.LanguageModelUtilities.IPreCompileUtilities PreCompileUtils { get; }
     }
 
     public interface ILanguageModelUtilities2 : ILanguageModelUtilities

@@ -14,6 +14,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         bool GetBoolV(out bool bSuccess);
         double GetFloat(out bool bSuccess);
         long GetSignedLong(out bool bSuccess);
+
+        /// <summary>The value of an integral or bit string literal as an int; bSuccess false where it is none or does not fit.</summary>
+        int GetInt(out bool bSuccess);
         ulong GetUnsignedLong(out bool bSuccess);
         string GetString(out bool bSuccess);
     }
@@ -38,12 +41,13 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         // The data sources' (part 005) spellings.
         literalBool = Bool, literalSigned = SignedInteger, literalUnsigned = UnsignedInteger, literalFloat = Float, literalString = String,
         // Further members the visualization elements (part 064) use.
-        cUNSIGNED = 200,
-        cSTRING = 201,
-        cINTEGER = 202,
-        cDOUBLE = 203,
-        cBOOL = 204,
-        Integral = 205,
-        BitString = 206,
+        // (an integral literal is a signed one, a bit string literal such as 16#FF an unsigned one)
+        cUNSIGNED = UnsignedInteger,
+        cSTRING = String,
+        cINTEGER = SignedInteger,
+        cDOUBLE = Float,
+        cBOOL = Bool,
+        Integral = SignedInteger,
+        BitString = UnsignedInteger,
     }
 }

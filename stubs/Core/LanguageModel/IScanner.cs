@@ -8,6 +8,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         /// <summary>A keyword or the symbol of an operator or punctuation.</summary>
         Operator,
         Identifier,
+        /// <summary>The visualization elements' (part 064) spelling.</summary>
+        eIDENTIFIER = Identifier,
         /// <summary>Literals: integer (also typed, based, boolean), real, 'string', "wstring", T#/LTIME#, D#, DT#, TOD#.</summary>
         Integer,
         Real,
@@ -28,6 +30,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         NewLine,
         /// <summary>A direct address (%IX0.0, %MW4).</summary>
         LocationOrDirectVariable,
+        /// <summary>The EtherCAT editors' (part 157) name.</summary>
+        DirectVariable = LocationOrDirectVariable,
         /// <summary>An address left open for the configuration (%I*, %Q*).</summary>
         Location,
         /// <summary>Text that is no token (e.g. an identifier with several underlines in a row).</summary>
@@ -51,7 +55,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         IntegerType = Integer, RealLiteral = Real, StringLiteral = Char, WStringLiteral = WChar, TimeLiteral = Duration, LTimeLiteral = Duration,
         TimeOfDayLiteral = TimeOfDay, DateAndTimeLiteral = DateAndTime, BoolLiteral = BOOLEAN,
         // The SoftMotion editor's (part 001) spellings of the literals.
-        Boolean = BOOLEAN, String = Char, MultilineString = WChar,
+        Boolean = BOOLEAN, String = Char, MultilineString = WChar, Bool = BOOLEAN, identifier = Identifier,
         // The network languages' spellings (part 111): the end of the text, literals, the ':=' operator.
         EndOfInput = EndOfText, EndOfStream = EndOfText, NoIdentifier = EndOfText, FloatLiteral = Real, Ident = Identifier,
         IntegerLiteral = Integer, WideStringLiteral = WChar, Assign = Operator, AssignOperator = Operator,
@@ -451,7 +455,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         BTL_LWORD = 10006, BTL_LINT = 10007, BTL_ULINT = 10008, BTL_LREAL = 10009, BTL_LTIME = LTIME, UserDUT = TYPE, GVAR = GlobalVariableList,
         // The cross reference view's names of the index brackets and the member access, and the kind of
         // POU that a compiler directive is (no object of the stand-in is one).
-        Subscript = LEFT_BRACKET, Selection = RIGHT_BRACKET, QualifiedAccess = DOT, Directive = 10010,
+        Subscript = LEFT_BRACKET, Selection = RIGHT_BRACKET, OpenBrace = LEFT_BRACKET, CloseBrace = RIGHT_BRACKET, QualifiedAccess = DOT, Directive = 10010,
         // The network languages' calls, assignments and IL operators (part 111).
         MethodCall = 10011, MemberCall, New, Name, FBCall, PropAccess, ProgramCall, InstanceCall, Inline, Assignment, OutputAssignment,
         AssignParameter, Set, Reset, JumpIfFalse, Instance, ExternalFunctionCall, Conv, CallEnd, CallAction, CALLCND,

@@ -4,5 +4,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 {
     public interface IVariableExpression : IExpression
     {
+        /// <summary>The name of the variable as written.</summary>
+        string Name { get; }
     }
 }

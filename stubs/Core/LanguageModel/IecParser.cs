@@ -628,7 +628,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             {
                 if (Peek().Type == TokenType.EndOfText)
                     return false;
-                ParseDeclaration(signature._variables, blockFlags);
+                // An empty declaration (a lone ';') declares nothing.
+                if (!Accept(Operator.SEMICOLON))
+                    ParseDeclaration(signature._variables, blockFlags);
             }
             return true;
         }

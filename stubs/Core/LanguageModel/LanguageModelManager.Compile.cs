@@ -127,7 +127,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                 ISignature parent = signature.ParentObjectGuid != Guid.Empty ? context.GetSignature(signature.ParentObjectGuid) : null;
                 string stPOU = parent != null ? parent.OrgName : signature.OrgName;
                 string stAction = parent != null ? signature.OrgName : null;
-                string[] lines = LINE_MARKER.Split(body.InnerText);
+                // Of the conditional pragmas' branches only the one that applies is compiled.
+                string[] lines = LINE_MARKER.Split(ConditionalPragmas.Apply(body.InnerText, stName => context.IsDefined(stName, nProjectHandle, mos.ObjectGuid)));
                 // Split gives the text before the first marker, then each line's id and its text.
                 for (int i = 1; i + 1 < lines.Length; i += 2)
                 {

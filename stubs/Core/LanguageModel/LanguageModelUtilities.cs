@@ -23,6 +23,39 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             get { return new CompileUtilities(); }
         }
 
+        public PELTELOR.ElreVia.LanguageModelUtilities.IPreCompileUtilities PreCompileUtils
+        {
+            get { return new PreCompileUtilities(); }
+        }
+
+        /// <summary>Contexts are those of the open project that holds the application; constants are
+        /// evaluated as the application composer's helpers do (literals and VAR CONSTANTs).</summary>
+        private class PreCompileUtilities : PELTELOR.ElreVia.LanguageModelUtilities.IPreCompileUtilities
+        {
+            public PELTELOR.ElreVia.LanguageModelUtilities.IEvaluationContext CreateContext(Guid applicationGuid, Guid languageModelContextGuid)
+            {
+                foreach (IProject project in SystemInstances.Engine.Projects.Projects)
+                {
+                    if (SystemInstances.ObjectMgr.ExistsObject(project.Handle, applicationGuid))
+                        return ACH.Helpers.PCU.CreateContext3(project.Handle, project.Handle, languageModelContextGuid, ACH.Helpers.PCU.CreateLibInfo());
+                }
+                throw new PELTELOR.ElreVia.LanguageModelUtilities.LanguageModelUtilitiesException("No open project holds the application " + applicationGuid);
+            }
+
+            public PELTELOR.ElreVia.LanguageModelUtilities.IConstantEvaluator CreateConstantEvaluator(PELTELOR.ElreVia.LanguageModelUtilities.IEvaluationContext context)
+            {
+                return ACH.Helpers.PCU.CreateConstantEvaluator(context);
+            }
+
+            public Guid GetDeclaringSignature(PELTELOR.ElreVia.LanguageModelUtilities.IEvaluationContext context, string stVariableName)
+            {
+                IPreCompileContext precompileContext = ACH.CH.ContextOf(context.ProjectHandle, context.ObjectGuid);
+                ISignature signature = precompileContext != null ? precompileContext.GetSignature(context.ObjectGuid) : null;
+                string stName = (stVariableName ?? string.Empty).Split('.', '[', '^')[0].Trim();
+                return signature != null && stName.Length > 0 && signature[stName] != null ? context.ObjectGuid : Guid.Empty;
+            }
+        }
+
         private class CompileUtilities : ICompileUtilities
         {
             private static readonly Dictionary<Operator, string> TYPED_NAMES = new Dictionary<Operator, string>

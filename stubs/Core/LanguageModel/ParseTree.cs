@@ -422,6 +422,16 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             return bSuccess ? SignedLong : 0;
         }
 
+        public int GetInt(out bool bSuccess)
+        {
+            bSuccess = false;
+            if (KindOf != KindOfLiteral.SignedInteger && KindOf != KindOfLiteral.UnsignedInteger)
+                return 0;
+            decimal value = System.Convert.ToDecimal(m_value);
+            bSuccess = value >= int.MinValue && value <= int.MaxValue;
+            return bSuccess ? (int)value : 0;
+        }
+
         public ulong GetUnsignedLong(out bool bSuccess)
         {
             bSuccess = KindOf == KindOfLiteral.UnsignedInteger;

@@ -45,12 +45,17 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             IToken token = null;
             while (scanner.GetNext(ref token) != TokenType.EndOfText)
                 tokens.Add(token);
+            // A name before := or => within brackets is a parameter of the call; a library's namespace is followed by a dot.
+            int nBrackets = 0;
             for (int i = 0; i < tokens.Count; i++)
             {
+                nBrackets += TextAt(scanner, tokens, i) == "(" ? 1 : TextAt(scanner, tokens, i) == ")" ? -1 : 0;
                 string stName = scanner.GetIdentifier(tokens[i]);
                 if (stName == null || TextAt(scanner, tokens, i - 1) == "." || TextAt(scanner, tokens, i + 1) == "(" || TextAt(scanner, tokens, i + 1) == "#"
+                    || (nBrackets > 0 && (TextAt(scanner, tokens, i + 1) == ":=" || TextAt(scanner, tokens, i + 1) == "=>"))
                     || IecScanner.IsDataType(stName) || stName.IndexOf("_TO_", StringComparison.OrdinalIgnoreCase) > 0 || GetSignature(stName) != null
-                    || FindVariable(known, stName) != null || unknown.Any(d => string.Equals(d.Name, stName, StringComparison.OrdinalIgnoreCase)))
+                    || FindVariable(known, stName) != null || unknown.Any(d => string.Equals(d.Name, stName, StringComparison.OrdinalIgnoreCase))
+                    || (TextAt(scanner, tokens, i + 1) == "." && Libraries.ContainsKey(stName)))
                     continue;
                 IType type = null;
                 if (Array.IndexOf(OPERATOR_NEIGHBOURS, TextAt(scanner, tokens, i + 1)) >= 0)

@@ -39,6 +39,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         // The data sources' (part 005) flags: declared as text, made by the user, all, a reference member, the data server's.
         NONE = None, TextualDeclaration = 0x4000000000L, ManuallyCreated = 0x8000000000L, AllSignatures = 0x10000000000L,
         RefMemberFlag = 0x20000000000L, DataServer = 0x40000000000L,
+        // The visualization elements' (part 064) flag: a type whose instances are only initialized (no member is assigned later).
+        INITONLY = 0x80000000000L,
         // The alarm editors' (part 099) name of an enumeration.
         SIG_FLAG_IS_ENUM_POU = Enum
     }

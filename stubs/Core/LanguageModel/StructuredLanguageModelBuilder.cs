@@ -973,6 +973,11 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                 m_name = stName;
             }
 
+            public string Name
+            {
+                get { return m_name; }
+            }
+
             public IVariable GetVariable(IPrecompileScope scope)
             {
                 return null;

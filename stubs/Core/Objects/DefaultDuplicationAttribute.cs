@@ -141,7 +141,26 @@ namespace PELTELOR.ElreVia.Core.Objects
         /// <summary>The same as Deep: the structure is copied with its owner.</summary>
         Structural = Deep,
         /// <summary>The same as Shallow: the value is copied as it is.</summary>
-        copy = Shallow
+        copy = Shallow,
+        // Further spellings the visualization objects (part 073) use.
+        /// <summary>The same as Shallow: the fields are copied as they are (Object.MemberwiseClone).</summary>
+        MemberwiseClone = Shallow,
+        /// <summary>The same as Deep: the clone gets a copy of its own.</summary>
+        Cloned = Deep,
+        /// <summary>The same as Deep: the referenced value is cloned.</summary>
+        CloneReference = Deep,
+        /// <summary>The same as Deep.</summary>
+        ReferenceDeep = Deep,
+        /// <summary>The same as Deep: the value is relevant for the copy and copied with it.</summary>
+        Relevant = Deep,
+        /// <summary>The same as Shallow: the clone keeps the references as they are.</summary>
+        LeaveReferences = Shallow,
+        /// <summary>The same as Shallow: the clone gets the same reference.</summary>
+        RefCopy = Shallow,
+        /// <summary>The same as None: the class's own code copies the value.</summary>
+        Custom = None,
+        /// <summary>The same as None.</summary>
+        Skip = None
     }
 
     /// <summary>How GenericObject2.Clone copies the field; a field without it is copied Shallow.</summary>

@@ -169,11 +169,14 @@ namespace PELTELOR.ElreVia.Core.Objects
         Replace,
         Added = Add,
         Moved = Move,
+        Created = Add,
         Replaced = Replace,
         Modified = Modify,
         Inserted = Add,
         Removed = Remove,
         Changed = Modify,
+        New = Add,
+        Exchanged = Replace,
         /// <summary>An object was downloaded (the stand-in's project structure reports no such change).</summary>
         Downloaded = 101,
         /// <summary>The references of an object were brought up to date (the stand-in's project structure
@@ -248,6 +251,32 @@ namespace PELTELOR.ElreVia.Core.Objects
         public PSChangedEventArgs(int nProjectHandle, IPSChange[] changes) { ProjectHandle = nProjectHandle; Changes = changes; }
         public int ProjectHandle { get; private set; }
         public IPSChange[] Changes { get; private set; }
+
+        /// <summary>The indexes of the changes of that action made to the node's parent nodes (the changes
+        /// of a node whose parent is changed alike come with the parent's; part 069 skips them).</summary>
+        public int[] FindChanges(IPSNode node, FindChangesFlags flags, PSChangeAction action)
+        {
+            System.Collections.Generic.List<int> found = new System.Collections.Generic.List<int>();
+            for (IPSNode parent = node == null ? null : node.ParentNode; parent != null; parent = parent.ParentNode)
+            {
+                for (int i = 0; i < Changes.Length; i++)
+                {
+                    if (Changes[i].Action == action && Changes[i].AffectedNode != null && Changes[i].AffectedNode.ObjectGuid == parent.ObjectGuid)
+                        found.Add(i);
+                }
+            }
+            return found.ToArray();
+        }
+    }
+
+    [Flags]
+    public enum FindChangesFlags
+    {
+        None = 0,
+        CheckObjectChanges = 1,
+        IncludeAfterChange = 2,
+        /// <summary>Compare with the node's state before the change (part 157).</summary>
+        Old = 4
     }
 
     public class PSChangedEventArgs2 : PSChangedEventArgs

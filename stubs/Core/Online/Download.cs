@@ -13,7 +13,9 @@ namespace PELTELOR.ElreVia.Core.Online
         /// <summary>The download of a boot application (the symbol configuration, part 133, sends its own file then).</summary>
         DOWNLOAD_BOOTAPP,
         /// <summary>The trace editor's (part 143) name of the boot application's download.</summary>
-        BootProject = DOWNLOAD_BOOTAPP
+        BootProject = DOWNLOAD_BOOTAPP,
+        /// <summary>The download of one application (part 069's name of Single).</summary>
+        DownloadApplication = Single
     }
 
     /// <summary>A signature (by its name) whose CRC on the device differs from the project's.</summary>

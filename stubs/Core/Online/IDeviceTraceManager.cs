@@ -317,7 +317,7 @@ namespace PELTELOR.ElreVia.Core.Online
         ITraceMgrPacket ReadPacketConfig(string stPacketName);
     }
 
-    public interface IDeviceTraceManager2 : IDeviceTraceManager
+    public interface IDeviceTraceManager2 : IDeviceTraceManager, IOfflineDeviceTraceManager
     {
         bool IsTriggerLevelValid(string stTriggerLevel, TypeClass tcTrigger, Guid gdApp);
     }

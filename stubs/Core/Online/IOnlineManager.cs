@@ -32,7 +32,12 @@ namespace PELTELOR.ElreVia.Core.Online
         Halted = Breakpoint,
         halt_on_bp = Breakpoint,
         StoppedByBreakpoint = Breakpoint,
-        Stopped = Stop
+        Stopped = Stop,
+        /// <summary>The EtherCAT editors' (part 157) names: no state, running; logged in (a state no application of the stand-in reports), not logged in (None).</summary>
+        none = None,
+        run = Run,
+        Login = Breakpoint + 1,
+        NotLoggedIn = None
     }
 
     /// <summary>An object of a project that runs as an application on a device.</summary>
@@ -312,6 +317,12 @@ namespace PELTELOR.ElreVia.Core.Online
 
         /// <summary>A download of the file to the device under the target file name.</summary>
         IFileDownload CreateFileDownload(System.IO.Stream file, string stTargetFileName);
+
+        /// <summary>Writes the prepared values of the variables (part 069 calls it on IOnlineDevice2).</summary>
+        void WriteVariables(IOnlineVarRef[] varRefs);
+
+        /// <summary>The variable references of the device that have a prepared value.</summary>
+        IOnlineVarRef[] PreparedVarRefs { get; }
     }
 
     public interface IOnlineDevice3 : IOnlineDevice2

@@ -57,6 +57,11 @@ namespace PELTELOR.ElreVia.Core.Online
         }
 
         public ResetOption ResetOption { get; private set; }
+
+        /// <summary>Part 069's names of the reset option and the application's guid.</summary>
+        public ResetOption Option { get { return ResetOption; } }
+
+        public Guid ObjectGuid { get { return GuidObject; } }
     }
 
     /// <summary>The state of the application's execution beside its run state.</summary>
@@ -73,6 +78,8 @@ namespace PELTELOR.ElreVia.Core.Online
         Connected = 8,
         /// <summary>The application is logged in (part 001's watchers; NotLogin: no flag set).</summary>
         LoggedIn = 16,
-        NotLogin = 0
+        NotLogin = 0,
+        /// <summary>The older name of Connected (part 069's watchpoint monitor).</summary>
+        Run = Connected
     }
 }

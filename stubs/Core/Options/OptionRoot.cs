@@ -83,6 +83,9 @@ namespace PELTELOR.ElreVia.Core.Options
         CurrentUserSettings = User,
 
         /// <summary>The data source editor's options (part 151): the machine's options.</summary>
-        HKLM = Machine
+        HKLM = Machine,
+
+        /// <summary>The visualization elements' options (part 064): the user's options.</summary>
+        SystemUser = User
     }
 }

@@ -163,6 +163,32 @@ namespace PELTELOR.ElreVia.DeviceObject.DeviceDescriptionBuilder
             type.SetAttribute("basetype", stBaseType);
         }
 
+        public void AddArrayType(string stName, string stBaseType, int nLower, int nUpper, int nLower2, int nUpper2)
+        {
+            AddArrayType(stName, stBaseType, nLower, nUpper);
+            XmlElement type = (XmlElement)_types.LastChild;
+            XmlElement dimension = Add(type, "SecondDimension");
+            Add(dimension, "LowerBorder", nLower2.ToString());
+            Add(dimension, "UpperBorder", nUpper2.ToString());
+        }
+
+        public void AddArrayType(string stName, string stBaseType, int nLower, int nUpper, int nLower2, int nUpper2, int nLower3, int nUpper3)
+        {
+            AddArrayType(stName, stBaseType, nLower, nUpper, nLower2, nUpper2);
+            XmlElement type = (XmlElement)_types.LastChild;
+            XmlElement dimension = Add(type, "ThirdDimension");
+            Add(dimension, "LowerBorder", nLower3.ToString());
+            Add(dimension, "UpperBorder", nUpper3.ToString());
+        }
+
+        public IBuilderDeviceInfo CreateDeviceInfo(IBuilderStringRef name, IBuilderStringRef description, IBuilderStringRef vendor, string stOrderNumber, IBuilderFileRef image, IBuilderFileRef icon, IBuilderStringRef defaultInstanceName)
+        {
+            BuilderNode info = (BuilderNode)CreateDeviceInfo(name, description, vendor, stOrderNumber, image, icon);
+            if (defaultInstanceName != null)
+                NameElement(info.Element, "DefaultInstanceName", defaultInstanceName);
+            return info;
+        }
+
         public IBuilderDevice CreateDevice(IBuilderDeviceIdentification identification, IBuilderDeviceInfo info)
         {
             return CreateDevice2(false, identification, info);
@@ -171,6 +197,16 @@ namespace PELTELOR.ElreVia.DeviceObject.DeviceDescriptionBuilder
         public IBuilderModuleDevice AddModuleDevice(string stModuleId, IBuilderDeviceInfo info)
         {
             return (IBuilderModuleDevice)AddModuleDevice2(stModuleId, info);
+        }
+
+        public bool ContainsTypeName(string stName)
+        {
+            foreach (XmlElement type in _types.ChildNodes)
+            {
+                if (type.GetAttribute("name") == stName)
+                    return true;
+            }
+            return false;
         }
 
         public IBuilderValueType CreateValueType(string stType)

@@ -100,6 +100,12 @@ namespace PELTELOR.ElreVia.DeviceObject.DeviceDescriptionBuilder
         }
 
         // Adapters
+        public void SetModuleList(IBuilderModuleList moduleList)
+        {
+            foreach (XmlNode module in ((BuilderNode)moduleList).Element.ChildNodes)
+                Element.AppendChild(module.CloneNode(true));
+        }
+
         public void SetMax(int nMax)
         {
             Element.SetAttribute("max", nMax.ToString());
@@ -214,6 +220,13 @@ namespace PELTELOR.ElreVia.DeviceObject.DeviceDescriptionBuilder
         {
             IBuilderLib lib = AddRequiredLib(stLibName, stVendor, stVersion, stIdentifier, stPlaceholderLib);
             ((BuilderNode)lib).Element.SetAttribute("namespace", stNamespace);
+            return lib;
+        }
+
+        public IBuilderLib AddRequiredLib(string stLibName, string stVendor, string stVersion, string stIdentifier)
+        {
+            IBuilderLib lib = AddRequiredLib(stLibName, stVendor, stVersion, stIdentifier, null);
+            ((BuilderNode)lib).Element.RemoveAttribute("placeholderlib");
             return lib;
         }
 

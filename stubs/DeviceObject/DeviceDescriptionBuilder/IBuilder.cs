@@ -31,6 +31,9 @@ namespace PELTELOR.ElreVia.DeviceObject.DeviceDescriptionBuilder
 
         IBuilderValueType CreateValueType(string stType);
 
+        /// <summary>A device of the description (the GSD converter, part 069, calls it on IBuilder).</summary>
+        IBuilderDevice CreateDevice(IBuilderDeviceIdentification identification, IBuilderDeviceInfo info);
+
         void BuildDeviceDescription(Stream stream);
     }
 
@@ -44,5 +47,14 @@ namespace PELTELOR.ElreVia.DeviceObject.DeviceDescriptionBuilder
     public interface IBuilder5 : IBuilder2
     {
         void SetImportPluginVersion(Version version);
+    }
+
+    /// <summary>A builder that records the external converter (of safety descriptions) a description needs
+    /// (part 157); the stand-in builder is none.</summary>
+    public interface IBuilder6 : IBuilder5
+    {
+        void SetExternalConverterMissing();
+
+        void SetExternalConverterPluginVersion(Version version);
     }
 }

@@ -9,6 +9,14 @@ namespace PELTELOR.ElreVia.DeviceObject.DeviceDescriptionBuilder
         IBuilderEnumType AddEnumType(string stName, string stBaseType);
 
         void AddArrayType(string stName, string stBaseType, int nLower, int nUpper);
+
+        /// <summary>Arrays of two and three dimensions (part 157).</summary>
+        void AddArrayType(string stName, string stBaseType, int nLower, int nUpper, int nLower2, int nUpper2);
+
+        void AddArrayType(string stName, string stBaseType, int nLower, int nUpper, int nLower2, int nUpper2, int nLower3, int nUpper3);
+
+        /// <summary>The device info with the default name of the device's instances (part 157).</summary>
+        IBuilderDeviceInfo CreateDeviceInfo(IBuilderStringRef name, IBuilderStringRef description, IBuilderStringRef vendor, string stOrderNumber, IBuilderFileRef image, IBuilderFileRef icon, IBuilderStringRef defaultInstanceName);
     }
 
     public interface IBuilder4 : IBuilder3
@@ -16,6 +24,34 @@ namespace PELTELOR.ElreVia.DeviceObject.DeviceDescriptionBuilder
         IBuilderDevice CreateDevice(IBuilderDeviceIdentification identification, IBuilderDeviceInfo info);
 
         IBuilderModuleDevice AddModuleDevice(string stModuleId, IBuilderDeviceInfo info);
+
+        /// <summary>Whether a type of that name is described already.</summary>
+        bool ContainsTypeName(string stName);
+    }
+
+    /// <summary>A module that gets a logical device (not written by the stand-in builder).</summary>
+    public interface IBuilderAddLogicalDevice
+    {
+        IBuilderLogicalDevice AddLogicalDevice();
+    }
+
+    public interface IBuilderLogicalDevice
+    {
+        void SetInsertAutoIndex(int nIndex);
+
+        void AddMatchingLogicalDevice(int nType, string stId, string stVersion);
+    }
+
+    /// <summary>A module with devices that depend on it (not written by the stand-in builder).</summary>
+    public interface IBuilderDependentDevice
+    {
+        void AddDependentDevice(IBuilderDeviceIdentification identification);
+    }
+
+    /// <summary>Device info that carries custom XML (not written by the stand-in builder).</summary>
+    public interface IBuilderAddCustomType
+    {
+        void AddCustomType(System.Xml.XmlNode node);
     }
 
     /// <summary>A type that takes components (structure, bit field).</summary>

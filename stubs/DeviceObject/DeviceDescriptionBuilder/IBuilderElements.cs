@@ -62,6 +62,8 @@ namespace PELTELOR.ElreVia.DeviceObject.DeviceDescriptionBuilder
 
     public interface IBuilderSlotAdapter : IBuilderAdapter
     {
+        /// <summary>The modules the slot offers (the first is its default module).</summary>
+        void SetModuleList(IBuilderModuleList moduleList);
     }
 
     public interface IBuilderVarAdapter : IBuilderAdapter
@@ -82,6 +84,11 @@ namespace PELTELOR.ElreVia.DeviceObject.DeviceDescriptionBuilder
         void SetAttributeChannel(ChannelType channel);
 
         void AddCustomType(string stCustomType);
+
+        /// <summary>The GSD converter's (part 069) calls on a plain parameter.</summary>
+        void SetDescription(IBuilderStringRef description);
+
+        void SetUnit(IBuilderStringRef unit);
     }
 
     public interface IBuilderParameter2 : IBuilderParameter
@@ -123,10 +130,15 @@ namespace PELTELOR.ElreVia.DeviceObject.DeviceDescriptionBuilder
     public interface IBuilderConnector4 : IBuilderConnector2
     {
         void SetHideInStatusPage(bool bHide);
+
+        /// <summary>An editor page (by its identifier) that the device editor shows for the connector.</summary>
+        void AddShowEditor(string stEditor);
     }
 
     public interface IBuilderExtendedDriverInfo
     {
+        /// <summary>A required library without a placeholder.</summary>
+        IBuilderLib AddRequiredLib(string stLibName, string stVendor, string stVersion, string stIdentifier);
     }
 
     public interface IBuilderExtendedDriverInfo3 : IBuilderExtendedDriverInfo

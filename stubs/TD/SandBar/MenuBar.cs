@@ -131,7 +131,9 @@ namespace TD.SandBar
         {
             Never,
             Always,
-            Mixed
+            Mixed,
+            // The trace configuration dialog's (part 064) spelling.
+            None = Never
         }
 
         public MdiButtonDisplayMode MdiButtonDisplay { get; set; }

@@ -19,6 +19,8 @@ namespace PELTELOR.ElreVia.VisualElemRepository.Profiles
     public interface IVisualizationProfile3 : IVisualizationProfile2
     {
         IRepositoryProfile RepositoryProfile { get; }
+
+        IProfileInformation ProfileInfo2 { get; }
     }
 
     public interface IVisualizationExtension : IVisualizationProfile3

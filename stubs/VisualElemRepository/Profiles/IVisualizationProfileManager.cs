@@ -8,6 +8,9 @@ namespace PELTELOR.ElreVia.VisualElemRepository.Profiles
     {
         /// <summary>The visualization profile that the primary project uses.</summary>
         IVisualizationProfile ActiveProfile { get; }
+
+        /// <summary>Raised after the primary project uses another visualization profile.</summary>
+        event VisualizationProfileChangedEventHandler AfterActiveProfileChanged;
     }
 
     public interface IVisualizationProfileManager4 : IVisualizationProfileManager

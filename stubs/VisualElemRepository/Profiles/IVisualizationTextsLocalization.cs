@@ -4,5 +4,10 @@ namespace PELTELOR.ElreVia.VisualElemRepository.Profiles
 {
     public interface IVisualizationTextsLocalization
     {
+        /// <summary>Makes the texts of the library (its id) the ones that are looked up.</summary>
+        void Initialize(string stLibraryId);
+
+        /// <summary>The text of the combined text id in the language; result tells why there is none (null).</summary>
+        string GetLocalizedText(string combinedTextId, string stLanguageIdentifier, out LocalizationResult result);
     }
 }

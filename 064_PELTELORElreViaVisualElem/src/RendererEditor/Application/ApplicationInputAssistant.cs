@@ -10,6 +10,7 @@ using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.IECTextEditor;
 
 using PELTELOR.ElreVia.ObjectManagerUtilities;
+using PELTELOR.ElreVia.VisualElem.InputAssistant;
 using ApplicationObj = PELTELOR.ElreVia.ApplicationObject;
 using DeviceObj = PELTELOR.ElreVia.DeviceObject;
 
@@ -100,7 +101,7 @@ namespace PELTELOR.ElreVia.VisualElem.RendererEditor.Application
     /// Component id used to create the object manager utilities, here and in ApplicationRenderer.
     /// </summary>
     internal static readonly Guid OBJECT_MANAGER_UTILITIES = new Guid(0x41892ae0, 0x6612, 0x4007, 0x99, 0x31, 0xdd, 0x54, 0x40, 0x13, 0x76, 0x5f);
-    private string m_stName = VisualElem.RendererEditor.Application.Strings.Applications;
+    private string m_stName = VisualElem.Strings.Applications;
 
     public IInputAssistantItem[] GetItems(bool bStructuredView, int nProjectHandle, Guid objectGuid)
     {
@@ -200,7 +201,7 @@ namespace PELTELOR.ElreVia.VisualElem.RendererEditor.Application
       button.Font = nodeDescription.Font;
       button.Click += new EventHandler(OnButtonClick);
 
-      ISingleLineIECTextEditor editor = (ISingleLineIECTextEditor)ComponentManager.Singleton.CreateInstance(VisualElem.RendererEditor.Application.Guids.SingleLineIECTextEditor); 
+      ISingleLineIECTextEditor editor = (ISingleLineIECTextEditor)ComponentManager.Singleton.CreateInstance(VisualElem.Guids.SingleLineIECTextEditor); 
       editor.InputAssistantCategories = CommonInputAssistantCategories.Singleton.GetExpressionCategoriesWithContext(_nProjectHandle, _gdObject);
       editor.BackColor = nodeDescription.BackColor;
       editor.Bounds = new Rectangle(0, 0, container.Bounds.Width - button.Bounds.Width, container.Bounds.Height);
@@ -424,7 +425,7 @@ namespace PELTELOR.ElreVia.VisualElem.RendererEditor.Application
         if (editor != null && ngo != null && SystemInstances.Engine.Projects.PrimaryProject != null)
         {
         IInputAssistantService service = (IInputAssistantService)ComponentManager.Singleton.CreateInstance(InputAssistantGuids.Service);
-          IInputAssistantCategory[] availApplicationCategory = new IInputAssistantCategory[] { (IInputAssistantCategory)ComponentManager.Singleton.CreateInstance(VisualElem.RendererEditor.Application.InputAssistantCategoryGuids.AvailableApplications) };
+          IInputAssistantCategory[] availApplicationCategory = new IInputAssistantCategory[] { (IInputAssistantCategory)ComponentManager.Singleton.CreateInstance(VisualElem.InputAssistantCategoryGuids.AvailableApplications) };
         string stResult = service.Invoke(availApplicationCategory, null, null, null, null, null, _nProjectHandle, _gdObject, owner);
         if (stResult != null)
         {

@@ -130,7 +130,7 @@ namespace PELTELOR.ElreVia.VisualElem.RendererEditor.Application
       // returned as the bare string.
       if (guidEmpty.Equals(ngoObject.Guid) && !string.IsNullOrEmpty(stText))
       {
-        return string.Format(VisualElem.RendererEditor.Application.Strings.NoValidApplication_Error, stText);
+        return string.Format(VisualElem.Strings.NoValidApplication_Error, stText);
       }
     }
 

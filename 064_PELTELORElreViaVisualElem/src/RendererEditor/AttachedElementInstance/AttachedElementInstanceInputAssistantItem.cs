@@ -94,7 +94,7 @@ namespace PELTELOR.ElreVia.VisualElem.RendererEditor.AttachedElementInstance
 	/// </summary>
 	public class AttachedElementInstanceInputAssistantCategory : IInputAssistantCategory
 	{
-		private string m_stName = VisualElem.RendererEditor.AttachedElementInstance.Strings.VisuElementInstances;
+		private string m_stName = VisualElem.Strings.VisuElementInstances;
 		private string _stInterfaceToImplement;
 
 		internal AttachedElementInstanceInputAssistantCategory(string stInterfaceToImplement)

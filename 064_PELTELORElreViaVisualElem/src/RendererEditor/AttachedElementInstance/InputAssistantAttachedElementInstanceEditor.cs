@@ -6,6 +6,7 @@ using PELTELOR.ElreVia.InputAssistant;
 using PELTELOR.ElreVia.IECTextEditor;
 using ObjectManagerUtilities = PELTELOR.ElreVia.ObjectManagerUtilities;
 using PELTELOR.ElreVia.VisualObject;
+using PELTELOR.ElreVia.VisualElem.InputAssistant;
 
 namespace PELTELOR.ElreVia.VisualElem.RendererEditor.AttachedElementInstance
 {
@@ -48,7 +49,7 @@ namespace PELTELOR.ElreVia.VisualElem.RendererEditor.AttachedElementInstance
       button.Font = nodeDescription.Font;
       button.Click += new EventHandler(OnButtonClick);
 
-      ISingleLineIECTextEditor editor = (ISingleLineIECTextEditor)ComponentManager.Singleton.CreateInstance(VisualElem.RendererEditor.Application.Guids.SingleLineIECTextEditor);
+      ISingleLineIECTextEditor editor = (ISingleLineIECTextEditor)ComponentManager.Singleton.CreateInstance(VisualElem.Guids.SingleLineIECTextEditor);
       editor.InputAssistantCategories = CommonInputAssistantCategories.Singleton.GetExpressionCategoriesWithContext(_nProjectHandle, _gdObject);
       editor.BackColor = nodeDescription.BackColor;
       editor.Bounds = new System.Drawing.Rectangle(0, 0, container.Bounds.Width - button.Bounds.Width, container.Bounds.Height);
@@ -220,7 +221,7 @@ namespace PELTELOR.ElreVia.VisualElem.RendererEditor.AttachedElementInstance
         if (editor != null && SystemInstances.Engine.Projects.PrimaryProject != null)
         {
           IInputAssistantService service = (IInputAssistantService)ComponentManager.Singleton.CreateInstance(InputAssistantGuids.Service);
-          IInputAssistantCategory[] availAttachedElementInstances = new IInputAssistantCategory[] { (IInputAssistantCategory)ComponentManager.Singleton.CreateInstance(VisualElem.RendererEditor.AttachedElementInstance.InputAssistantCategoryGuids.AttachedElementInstances) };
+          IInputAssistantCategory[] availAttachedElementInstances = new IInputAssistantCategory[] { new AttachedElementInstanceInputAssistantCategory(_stInterfaceToImplement) };
           string stResult = service.Invoke(availAttachedElementInstances, null, null, null, null, null, _nProjectHandle, _gdObject, owner);
           if (stResult != null)
           {

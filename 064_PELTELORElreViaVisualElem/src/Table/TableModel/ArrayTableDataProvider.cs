@@ -513,10 +513,10 @@ namespace PELTELOR.ElreVia.VisualElem.Table.TableModel
 
                 // The language model utilities are used when they are registered as a system
                 // instance; otherwise the ConstantEvaluator below is used.
-                if (ComponentManager.Singleton.InstanceFactory.IsSystemInstanceAvailable(typeof(LoMUtil.ILanguageModelUtilities).FullName))
+                if (ComponentManager.Singleton.InstanceFactory.IsSystemInstanceAvailable(typeof(PELTELOR.ElreVia.Core.LanguageModel.ILanguageModelUtilities).FullName))
                 {
                     /// since compiler version 3.3.2.0
-                    LoMUtil.ILanguageModelUtilities loMUtils = (LoMUtil.ILanguageModelUtilities)ComponentManager.Singleton.InstanceFactory.GetSystemInstance(typeof(LoMUtil.ILanguageModelUtilities).FullName);
+                    PELTELOR.ElreVia.Core.LanguageModel.ILanguageModelUtilities loMUtils = (PELTELOR.ElreVia.Core.LanguageModel.ILanguageModelUtilities)ComponentManager.Singleton.InstanceFactory.GetSystemInstance(typeof(PELTELOR.ElreVia.Core.LanguageModel.ILanguageModelUtilities).FullName);
                     Debug.Assert(null != loMUtils);
 
                     LoMUtil.IEvaluationContext context = DetermineLanguageModelContext();
@@ -591,9 +591,9 @@ namespace PELTELOR.ElreVia.VisualElem.Table.TableModel
         /// <returns></returns>
         private LoMUtil.IEvaluationContext DetermineLanguageModelContext()
         {
-            Debug.Assert(ComponentManager.Singleton.InstanceFactory.IsSystemInstanceAvailable(typeof(LoMUtil.ILanguageModelUtilities).FullName));
+            Debug.Assert(ComponentManager.Singleton.InstanceFactory.IsSystemInstanceAvailable(typeof(PELTELOR.ElreVia.Core.LanguageModel.ILanguageModelUtilities).FullName));
 
-            LoMUtil.ILanguageModelUtilities loMUtils = (LoMUtil.ILanguageModelUtilities)ComponentManager.Singleton.InstanceFactory.GetSystemInstance(typeof(LoMUtil.ILanguageModelUtilities).FullName);
+            PELTELOR.ElreVia.Core.LanguageModel.ILanguageModelUtilities loMUtils = (PELTELOR.ElreVia.Core.LanguageModel.ILanguageModelUtilities)ComponentManager.Singleton.InstanceFactory.GetSystemInstance(typeof(PELTELOR.ElreVia.Core.LanguageModel.ILanguageModelUtilities).FullName);
             Debug.Assert(null != loMUtils);
 
             // Starts from the visualization's own context, which is kept when the variable name is

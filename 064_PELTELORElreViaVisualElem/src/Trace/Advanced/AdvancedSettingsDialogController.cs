@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 
 using PELTELOR.ElreVia.Core.Online;
+using PELTELOR.ElreVia.TraceObject;
 
 namespace PELTELOR.ElreVia.VisualElem.Trace.Advanced
 {

@@ -9,6 +9,7 @@ using System.Drawing;
 using PELTELOR.ElreVia.FPlot;
 using PELTELOR.ElreVia.Core.Online;
 using PELTELOR.ElreVia.TraceObject;
+using AppearanceSettings = PELTELOR.ElreVia.VisualElem.Trace.Objects.AppearanceSettings;
 
 namespace PELTELOR.ElreVia.VisualElem.Trace.Appearance
 {

@@ -120,6 +120,21 @@ namespace PELTELOR.ElreVia.VisualElem.Trace.Appearance
 			}
 		}
 
+		private static TValueToStr GetValueToStr(PlotAxisConfig.EType type, bool bMicroSeconds)
+		{
+			ITraceConfigurationUtilities utilities = Utils.TraceConfigurationUtilities;
+			switch (type)
+			{
+				case PlotAxisConfig.EType.Linear:
+					return bMicroSeconds ? (TValueToStr)utilities.LTimeToStr : utilities.TimeToStr;
+				case PlotAxisConfig.EType.Semilog:
+					return utilities.ValueToStr;
+				default:
+					System.Diagnostics.Debug.Fail("Internal error");
+					return null;
+			}
+		}
+
 		private static IEnumerable<uint> GetDefaultTickShrinkDivisors()
 		{
 			return FPlot.Util.CyclicEnum(2, 5);

@@ -80,7 +80,7 @@ namespace PELTELOR.ElreVia.VisualElem.Trace.Common
 		{
 			get
 			{
-				object[] namedColorArray = _colorPicker.SelectedNamedColor;
+				object[] namedColorArray = _colorPicker.SelectedNamedColor as object[];
                 return Utils.DeriveNamedStyleColorFromNamedColorArray(namedColorArray);
 			}
 		}
@@ -119,7 +119,7 @@ namespace PELTELOR.ElreVia.VisualElem.Trace.Common
 		{
 			ColorDialog dlg = new ColorDialog();
 
-			object[] oNamedColor = _colorPicker.SelectedNamedColor;
+			object[] oNamedColor = _colorPicker.SelectedNamedColor as object[];
             // The dialog starts from the selected box when it has the three-slot layout, otherwise
             // from the picker's plain colour.
             if (null != oNamedColor && 3 == oNamedColor.Length && oNamedColor[0] is Color)

@@ -82,6 +82,34 @@ namespace PELTELOR.ElreVia.VisualElem.Trace.Record
 			}
 		}
 
+		/// <summary>
+		/// Shows the tasks of the application and the trigger edges, and builds the input assistant
+		/// categories: variables or parameters for the trigger, bool and integer variables for the
+		/// record condition.
+		/// </summary>
+		internal RecordSettingsControlController(IRecordSettingsControlModelListener recordSettingsControlModelListener, int iProjectHandle, Guid gdApplication, Guid gdVisualization, IVisualElem element)
+			: base(iProjectHandle, gdApplication, gdVisualization)
+		{
+			Debug.Assert(null != recordSettingsControlModelListener);
+			_recordSettingsControlModelListener = recordSettingsControlModelListener;
+			_element = element;
+
+			_allTasks = Utils.DetermineAllTasksOfApplication(_iProjectHandle, _gdApplication);
+			_recordSettingsControlModelListener.ShowTasks(_allTasks);
+			_recordSettingsControlModelListener.ShowTriggerEdges(new TriggerEdge[] { TriggerEdge.Positive, TriggerEdge.Negative, TriggerEdge.Both });
+
+			// Index 0 is the variable category and index 1 the parameter category; completion
+			// offers only the kind that matches the trigger signal.
+			_inputAssistantCategoriesTriggerVariable = new IInputAssistantCategory[2];
+			_inputAssistantCategoriesTriggerVariable[0] = CreateVarInputCategory(Strings.TraceVariablesCategory, s_PrimitiveTypeClasses, OnInputAssistantVariable, out _bAllowPointerForTriggerVariable);
+			_inputAssistantCategoriesTriggerVariable[1] = CreateParamInputCategory();
+			_intellisenseCategoriesTriggerVariable = new IInputAssistantCategory[] { _inputAssistantCategoriesTriggerVariable[0] };
+			_intellisenseCategoriesTriggerParameters = new IInputAssistantCategory[] { _inputAssistantCategoriesTriggerVariable[1] };
+
+			_inputAssistantCategoriesRecordCondition = new IInputAssistantCategory[1];
+			_inputAssistantCategoriesRecordCondition[0] = CreateVarInputCategory(Strings.TraceVariablesCategory, s_AllowedConditionTypeClasses, OnInputAssistantVariable, out _bAllowPointerForConditionVariable);
+		}
+
 		private bool CheckTriggerVar()
 		{
 			IType triggetType;

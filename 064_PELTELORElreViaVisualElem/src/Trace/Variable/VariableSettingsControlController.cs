@@ -195,7 +195,7 @@ namespace PELTELOR.ElreVia.VisualElem.Trace.Variable
             bool bError = false;
             string stErrorMsg = string.Empty;
 
-            float fValue = Utils.TraceConfigurationUtilities.ConvertFromIEC(stValue, ref bError);
+            float fValue = Utils.TraceConfigurationUtilities.ConvertFromIEC(stValue, out bError);
             if (bError)
             {
                 stErrorMsg = Strings.NumericValueExpected;
@@ -233,7 +233,7 @@ namespace PELTELOR.ElreVia.VisualElem.Trace.Variable
         {
             bool bError = false;
             string stErrorMsg = string.Empty;
-            float fValue = Utils.TraceConfigurationUtilities.ConvertFromIEC(stValue, ref bError);
+            float fValue = Utils.TraceConfigurationUtilities.ConvertFromIEC(stValue, out bError);
             if (bError)
             {
                 stErrorMsg = Strings.NumericValueExpected;

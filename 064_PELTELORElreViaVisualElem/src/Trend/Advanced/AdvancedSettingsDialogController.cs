@@ -1,7 +1,6 @@
 namespace PELTELOR.ElreVia.VisualElem.Trend.Advanced
 {
     using PELTELOR.ElreVia.VisualElem.Trace.Common;
-    using PELTELOR.ElreVia.Core.Online;
 
     internal sealed class AdvancedSettingsDialogController : IAdvancedSettingsDialogViewListener, PELTELOR.ElreVia.VisualElem.Trace.Advanced.IAdvancedSettingsDialogViewListener
     {

@@ -14,6 +14,7 @@ using PELTELOR.ElreVia.FdtCommunicationManager;
 using PELTELOR.ElreVia.IniFiles;
 using PELTELOR.ElreVia.EdsFiles;
 using PELTELOR.ElreVia.CanEds;
+using AccessType = PELTELOR.ElreVia.CanEds.AccessType;
 
 namespace PELTELOR.ElreVia.DeviceEditorCANbus
 {
@@ -290,10 +291,10 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
 
                 CreateCANopenTypes(PluginBuilder);
 
-                IBuilderAddParameter conn = connector;
+                IBuilderParameterSection conn = connector;
 
                 // create a parameter section for the CAN-Parameters
-                IBuilderAddParameter DeviceAddressParam = conn.AddParameterSection(PluginBuilder.AddStringRef(LANG_EN, "CANParameter", "CAN-Parameter"));
+                IBuilderParameterSection DeviceAddressParam = conn.AddParameterSection(PluginBuilder.AddStringRef(LANG_EN, "CANParameter", "CAN-Parameter"));
                 IBuilderStringRef str_param = PluginBuilder.AddStringRef(LANG_EN, "DeviceAddress", "DeviceAddress");
                 // The node address is parameter 1 with default node ID 1.
                 IBuilderValueType param_type = PluginBuilder.CreateValueType(CANConstants.CAN_RANGETYPE_NODEID);
@@ -318,9 +319,9 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
                 param.SetAttributeOnlineAccess(AccessRight.ReadOnly);
 
                 // create a parameter section for Supported Functions
-                if (CanFile != null && (CanFile.SupportedFunctions & SupportedFunctions.MultipleSDOChannels) == SupportedFunctions.MultipleSDOChannels)
+                if (CanFile != null && (CanFile.SupportedFunctions & CANOpen_SupportedModes.MultipleSDOChannels) == CANOpen_SupportedModes.MultipleSDOChannels)
                 {
-                    IBuilderAddParameter SupportedFunctionsParam = conn.AddParameterSection(PluginBuilder.AddStringRef(LANG_EN, "SupportedFunctions", "Supported Functions"));
+                    IBuilderParameterSection SupportedFunctionsParam = conn.AddParameterSection(PluginBuilder.AddStringRef(LANG_EN, "SupportedFunctions", "Supported Functions"));
                     str_param = PluginBuilder.AddStringRef(LANG_EN, "SupportedFunctions", "Supported Functions");
                     param_type = PluginBuilder.CreateValueType(CANConstants.CAN_BITFIELD_SUPPORTED_FUNCTIONS);
                     param_type.AddElementValue(CANConstants.CAN_SUPPORTED_MULTIPLESDOCHANNELS, "FALSE");
@@ -421,7 +422,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
                 diag_ack_param.SetDescription(str_diagack);
 
                 // Create SDOs
-                IBuilderAddParameter SdoParameterSec = conn.AddParameterSection(PluginBuilder.AddStringRef(null, "SDOs", "SDOs"));
+                IBuilderParameterSection SdoParameterSec = conn.AddParameterSection(PluginBuilder.AddStringRef(null, "SDOs", "SDOs"));
 
                 List<string> strSendBeforeList = new List<string>();
                 List<string> strSendAfterList = new List<string>();
@@ -541,7 +542,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
                                 // check SDOs exist in the EDS file
                                 if (CanFile.HasObject(iSdoIndex, iSdoSubIndex))
                                 {
-                                    AccessType access = CanFile.GetAccessType(iSdoIndex, iSdoSubIndex);
+                                    AccessType access = (AccessType)(int)CanFile.GetAccessType(iSdoIndex, iSdoSubIndex);
                                     // Constant objects are never written by SDO and get no
                                     // parameter.
                                     if ((access != AccessType.Const) && (access != AccessType.Constant))

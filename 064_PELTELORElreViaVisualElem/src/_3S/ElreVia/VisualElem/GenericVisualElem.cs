@@ -20,6 +20,12 @@ namespace PELTELOR.ElreVia.VisualElem {
     /// </summary>
     public partial class GenericVisualElem : GenericObject2, IVisualElem17, IVisualElemMemberProvider, IVisualElemSpecialPainting
     {
+        // The two constants were missing from the source. The fixed identification that version 2.3
+        // stored by accident is taken to be the element's storage id (its TypeGuid); the table
+        // delegate is VisualTableElemDelegate's TypeGuid.
+        private static readonly Guid GUID_FIX_ELEM_GUID_FROM23 = new Guid("{F86C2928-8614-4cca-824B-E819AC4D58C4}");
+        private const string GUID_VISUAL_TABLE_DELEGATE = "{BC2A4FA5-14BB-4918-8204-CD9A59198925}";
+
         private void AssignRectElemDelegate(bool bInitByDefault) {
             // Table variants differ only in their member paths. Null means no row header, and
             // AlarmBanner uses the element height as its row height. Unlisted names get a plain

@@ -315,19 +315,19 @@ namespace PELTELOR.ElreVia.VisualElem
 			}
 
 			/// <summary>
-			/// Handle sizes in element coordinates: a handle stays 7 pixels on the screen at any zoom.
+			/// Handle sizes in element coordinates: a handle stays about 7 pixels on the screen at any zoom (at least one unit each side).
 			/// </summary>
-			protected float GetSelNeg()
+			protected int GetSelNeg()
 			{
-				return 3.0f / Zoom;
+				return Math.Max(1, (int)Math.Round(3.0f / Zoom));
 			}
 
-			protected float GetSelPos()
+			protected int GetSelPos()
 			{
-				return 4.0f / Zoom;
+				return Math.Max(1, (int)Math.Round(4.0f / Zoom));
 			}
 
-			protected float GetSelWidth()
+			protected int GetSelWidth()
 			{
 				return GetSelNeg() + GetSelPos();
 			}

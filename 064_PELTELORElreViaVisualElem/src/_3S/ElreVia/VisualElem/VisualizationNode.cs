@@ -294,8 +294,8 @@ namespace PELTELOR.ElreVia.VisualElem
                 // which is read below to get its interface.
                 locatedInProject = algo.FindVisualization(_stVisu,
                     nProjectHandle, gdApp,
-                    ref nReferencedVisuDeclarationImplementationType,
-                    ref guidReferencedVisuDeclarationImplementationGuid);
+                    out nReferencedVisuDeclarationImplementationType,
+                    out guidReferencedVisuDeclarationImplementationGuid);
             }
 
             // A visualization not found in the project is still looked up globally by name.

@@ -73,7 +73,7 @@ namespace PELTELOR.ElreVia.DeviceEditorProfibus
 						{
 							try
 							{
-								string sourcefilename = gsdframeoworkRes.Name;
+								string sourcefilename = gsdframeoworkRes is IRepositoryFileReference2 ? ((IRepositoryFileReference2)gsdframeoworkRes).Name : null;
 								// A file-backed stream supplies its full path as the source name.
 								// Otherwise the repository name is used.
 								if (gsdStream is FileStream)
@@ -259,7 +259,7 @@ namespace PELTELOR.ElreVia.DeviceEditorProfibus
 					{
 						try
 						{
-							string sourcefilename = gsdframeoworkRes.Name;
+							string sourcefilename = gsdframeoworkRes is IRepositoryFileReference2 ? ((IRepositoryFileReference2)gsdframeoworkRes).Name : null;
 							if (gsdStream is FileStream)
 								sourcefilename = (gsdStream as FileStream).Name;
 							GsdFile file = new GsdFile(gsdStream, sourcefilename, gsdErrorLog);

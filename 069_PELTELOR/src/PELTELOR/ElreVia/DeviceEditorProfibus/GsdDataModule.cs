@@ -37,6 +37,7 @@ namespace PELTELOR.ElreVia.DeviceEditorProfibus
 		public virtual string Father
 		{
 			get { return this._father == null ? string.Empty : this._father; }
+			set { this._father = value; }
 		}
 
 		public virtual string NameRef

@@ -16,6 +16,7 @@ using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.DeviceEditorProfibus.ExternalConverter;
+using PELTELOR.ElreVia.Ethercat;
 
 namespace PELTELOR.ElreVia.DeviceEditorProfibus {
 	/// <summary>
@@ -1209,7 +1210,7 @@ namespace PELTELOR.ElreVia.DeviceEditorProfibus {
 		{
 			Dictionary<string, string> strfiles = null;
 			string filename = Path.GetFileName(_gsdfile.FileName);
-			IGSDData gSDData = GSDData.GSDDataFactory.CreateData(gsdfile, module, usrdata, usrdataF);
+			IGSDData gSDData = ExternalConverter.GSDData.GSDDataFactory.CreateData(gsdfile, module, usrdata, usrdataF);
 			// All converters share one dictionary through the ref parameter, so each one sees and
 			// can extend what earlier ones produced. The key is a file id and the value a file
 			// path.

@@ -70,6 +70,18 @@ namespace PELTELOR.ElreVia.DeviceEditorProfibus
 	}
 
 	/// <summary>
+	/// A number outside the range its keyword allows.
+	/// </summary>
+	internal class GsdNumericRangeException : GsdException
+	{
+		internal GsdNumericRangeException(string stMessage)
+			: base(stMessage)
+		{
+			ErrorID = GsdErrorID.NUMBER_OUTOFRANGE_N;
+		}
+	}
+
+	/// <summary>
 	/// A block (e.g. ExtUserPrmData) ended before its content was complete.
 	/// </summary>
 	internal class GsdEndOfBlockException : GsdException

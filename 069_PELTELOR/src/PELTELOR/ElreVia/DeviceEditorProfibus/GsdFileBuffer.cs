@@ -105,7 +105,7 @@ namespace PELTELOR.ElreVia.DeviceEditorProfibus
                 try
                 {
                     stream = fileref.OpenFileStream();
-                    string fullname = fileref.Name;
+                    string fullname = fileref is IRepositoryFileReference2 ? ((IRepositoryFileReference2)fileref).Name : null;
                     // A file stream supplies the full path; other streams keep the reference name.
                     if (stream is FileStream)
                     {

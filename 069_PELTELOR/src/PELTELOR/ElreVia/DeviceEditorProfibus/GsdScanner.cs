@@ -706,9 +706,9 @@ namespace PELTELOR.ElreVia.DeviceEditorProfibus
 		/// <summary>
 		/// Creates a properly initialized GsdException.
 		/// </summary>
-		internal GsdException CreateErrorNumericRange(long lValue, long min, long max)
+		internal GsdNumericRangeException CreateErrorNumericRange(long lValue, long min, long max)
 		{
-			return new GsdException("Value out of range: " + lValue) { LineNr = CurrentLine };
+			return new GsdNumericRangeException("Value out of range: " + lValue) { LineNr = CurrentLine };
 		}
 
 		/// <summary>

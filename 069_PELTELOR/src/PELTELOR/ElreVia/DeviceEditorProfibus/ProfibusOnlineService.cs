@@ -105,7 +105,7 @@ namespace PELTELOR.ElreVia.DeviceEditorProfibus
             {
                 // Only reported here; _asyncservice stays null and every request method then
                 // throws SystemException.
-                SystemInstances.Engine.MessageService.Error(Strings.Error_Plugin_Missing, new object[0]);
+                SystemInstances.Engine.MessageService.Error(Strings.Error_Plugin_Missing);
             }
         }
 
@@ -132,7 +132,7 @@ namespace PELTELOR.ElreVia.DeviceEditorProfibus
                 }
                 return true;
             }
-            SystemInstances.Engine.MessageService.Error(Strings.No_Gateway, new object[0]);
+            SystemInstances.Engine.MessageService.Error(Strings.No_Gateway);
             throw new ArgumentException(Strings.No_Gateway);
         }
 

@@ -130,14 +130,14 @@ namespace PELTELOR.ElreVia.DeviceEditorProfibus
 			List<IDeviceObject> Slavedevs = new List<IDeviceObject>();
 			foreach (IConnector con in masterdevice.Connectors)
 			{
-				if (con.HostParameterSet.Contains(Config.MasterParams.MasterPrmSet.Id))
+				if (con.HostParameterSet.Contains(MasterParams.MasterPrmSet.Id))
 				{
-					IParameter prmset = con.HostParameterSet.GetParameter(Config.MasterParams.MasterPrmSet.Id);
+					IParameter prmset = con.HostParameterSet.GetParameter(MasterParams.MasterPrmSet.Id);
 					if (prmset != null)
 					{
-						if (prmset.SubElements.Contains(Config.MasterPrmComponents.fdlAdd.Name))
+						if (prmset.SubElements.Contains(MasterPrmComponents.fdlAdd.Name))
 						{
-							IDataElement comp = prmset.SubElements[Config.MasterPrmComponents.fdlAdd.Name];
+							IDataElement comp = prmset.SubElements[MasterPrmComponents.fdlAdd.Name];
 							if (comp != null)
 							{
 								long value = ParameterUtil.GetNumeric(comp.Value);
@@ -177,9 +177,9 @@ namespace PELTELOR.ElreVia.DeviceEditorProfibus
 						{
 							foreach (IConnector sconn in slave.Connectors)
 							{
-								if (sconn.HostParameterSet.Contains(Config.SlaveParams.StationAddress.Id))
+								if (sconn.HostParameterSet.Contains(SlaveParams.StationAddress.Id))
 								{
-									IParameter saprm = sconn.HostParameterSet.GetParameter(Config.SlaveParams.StationAddress.Id);
+									IParameter saprm = sconn.HostParameterSet.GetParameter(SlaveParams.StationAddress.Id);
 									if (saprm != null)
 									{
 										int addr = (int)ParameterUtil.GetNumeric(saprm.Value);
@@ -203,7 +203,7 @@ namespace PELTELOR.ElreVia.DeviceEditorProfibus
 									}
 								}
 								// add Slaves
-								if (sconn.HostParameterSet.Contains(Config.SlaveParams.SlavePrmData.Id))
+								if (sconn.HostParameterSet.Contains(SlaveParams.SlavePrmData.Id))
 								{
 									Slavedevs.Add(slave);
 								}
@@ -275,7 +275,7 @@ namespace PELTELOR.ElreVia.DeviceEditorProfibus
 		{
 			try
 			{
-				IDeviceObject masterdevice = Config.ProfibusHelper.GetMaster(slavedevice);
+				IDeviceObject masterdevice = ProfibusHelper.GetMaster(slavedevice);
 				if (masterdevice != null)
 				{					
 					GetSlaveData(masterdevice, false);
@@ -306,7 +306,7 @@ namespace PELTELOR.ElreVia.DeviceEditorProfibus
 			IDeviceManagerInfo deviceInfo = DeviceManager.CreateInfo(nProjectHandle, deviceGuid);
 			foreach (IConnector conn in deviceInfo.FindConnectors(ModuleTypeIds.DpMaster, null))
 			{
-				bool bEthernetConfigFound = conn.HostParameterSet.Contains(Config.MasterParams.MasterPrmSet.Id);
+				bool bEthernetConfigFound = conn.HostParameterSet.Contains(MasterParams.MasterPrmSet.Id);
 			}
 
 			IMetaObject file = SystemInstances.ObjectMgr.GetObjectToRead(nProjectHandle, deviceGuid);
@@ -619,7 +619,7 @@ namespace PELTELOR.ElreVia.DeviceEditorProfibus
 		{
 			foreach (IConnector conn in device.Connectors)
 			{
-				if (conn.HostParameterSet.Contains(Config.MasterParams.MasterPrmSet.Id))
+				if (conn.HostParameterSet.Contains(MasterParams.MasterPrmSet.Id))
 				{
 					return conn;
 				}
@@ -631,7 +631,7 @@ namespace PELTELOR.ElreVia.DeviceEditorProfibus
 		{
 			foreach (IConnector conn in device.Connectors)
 			{
-				if (conn.HostParameterSet.Contains(Config.SlaveParams.SlavePrmSet.Id))
+				if (conn.HostParameterSet.Contains(SlaveParams.SlavePrmSet.Id))
 				{
 					return conn;
 				}

@@ -96,7 +96,7 @@ namespace PELTELOR.ElreVia.DeviceEditorProfibus
 
 					// IndexOf gives -1 when the stored value is not in the list, which leaves the
 					// cell without a valid selection.
-					int idx = _data.Items.IndexOf(lValue);
+					int idx = _data.Items.IndexOf(lValue.ToString());
 					if(_dataSymbolic != null)
 					{
 						// Both choice cells get the same index, so switching the symbolic display
@@ -164,7 +164,7 @@ namespace PELTELOR.ElreVia.DeviceEditorProfibus
 							}
 							// The numeric list is used even when the edit came from the symbolic
 							// cell, since both share indices.
-							lValue = (long)_data.Items[fdata.Selection];
+							lValue = Convert.ToInt64(_data.Items[fdata.Selection]);
 						}
 						// The updated image is assigned back through the setter, because the
 						// container may return a fresh array on each read.

@@ -5,16 +5,12 @@ using System.Resources;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Utilities;
 using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.Core.Settings;
-using PELTELOR.ElreVia.Core.Application;
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Core.CompilerAdapter;
 using PELTELOR.ElreVia.VisuGenerated;
 using PELTELOR.ElreVia.VisualStyles;
 using PELTELOR.ElreVia.VisualElem;
 using PELTELOR.ElreVia.VisualElemRepository;
 using PELTELOR.ElreVia.VarDeclObject;
-using PELTELOR.ElreVia.VisuSymbols;
 using PELTELOR.ElreVia.VisualObject.CodeGeneration;
 
 namespace PELTELOR.ElreVia.VisualObject

@@ -7,7 +7,6 @@ using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.Utilities;
 
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Core.LanguageModel.Elements;
 
 namespace PELTELOR.ElreVia.VisualObject
 {

@@ -7,10 +7,8 @@ using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Online;
 using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.UnitConversion;
 using PELTELOR.ElreVia.VarDeclObject;
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Core.LanguageModel.Elements;
 
 namespace PELTELOR.ElreVia.VisualObject
 {

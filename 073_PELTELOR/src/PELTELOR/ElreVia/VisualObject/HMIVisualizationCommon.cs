@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.Utilities;
 using PELTELOR.ElreVia.DeviceObject;
 
 namespace PELTELOR.ElreVia.VisualObject

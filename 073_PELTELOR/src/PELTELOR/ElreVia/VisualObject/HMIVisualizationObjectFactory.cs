@@ -5,13 +5,8 @@ using System.Drawing;
 using System.Windows.Forms;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.DeviceObject;
-using PELTELOR.ElreVia.Core.ComponentModel;
-using PELTELOR.ElreVia.Core.Project;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Device;
-using PELTELOR.ElreVia.Core.Reference;
-using PELTELOR.ElreVia.Core.Utilities;
-using PELTELOR.ElreVia.Core.XML;
 
 namespace PELTELOR.ElreVia.VisualObject
 {

@@ -1,7 +1,6 @@
 using System;
 
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.IEC61131Base.Types;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Components;
 

@@ -5,6 +5,7 @@ using PELTELOR.ElreVia.Core;
 using System.Diagnostics;
 using System.Xml;
 using PELTELOR.ElreVia.VisualElemRepository.Profiles;
+using PELTELOR.ElreVia.VisualElem;
 
 namespace PELTELOR.ElreVia.VisualObject
 {

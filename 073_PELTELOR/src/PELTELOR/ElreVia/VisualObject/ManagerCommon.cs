@@ -6,6 +6,7 @@ using PELTELOR.ElreVia.ApplicationObject;
 using PELTELOR.ElreVia.Utilities;
 using PELTELOR.ElreVia.Core;
 using System.Diagnostics;
+using PELTELOR.ElreVia.VisualElem;
 
 namespace PELTELOR.ElreVia.VisualObject
 {

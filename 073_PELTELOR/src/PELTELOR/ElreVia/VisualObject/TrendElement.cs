@@ -3,7 +3,6 @@ using System.Data.SQLite;
 using System.Text;
 using System.Windows.Forms;
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.XMLObjects;
 using PELTELOR.ElreVia.DeviceObject;
 using PELTELOR.ElreVia.OnlineCommands;
 using PELTELOR.ElreVia.VisualEditor;

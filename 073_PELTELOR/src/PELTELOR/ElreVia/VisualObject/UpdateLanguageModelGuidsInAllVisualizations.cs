@@ -7,7 +7,6 @@ using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Commands;
 using PELTELOR.ElreVia.Core.Objects;
 using System.Drawing;
-using PELTELOR.ElreVia.Core.Attributes;
 
 
 namespace PELTELOR.ElreVia.VisualObject

@@ -10,7 +10,6 @@ using System.Collections.Generic;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.VisualObject.CodeGeneration;
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.Error;
 using PELTELOR.ElreVia.VisualStyles;
 using PELTELOR.ElreVia.Core.Components;
 

@@ -30,6 +30,8 @@ namespace PELTELOR.ElreVia.VisualObject
 	using PELTELOR.ElreVia.VisualObject.Hotkeys.Obsolete;
 	using PELTELOR.ElreVia.VisualObject.VisualUserManagement;
 	using PELTELOR.ElreVia.VisualStyles;
+	using PELTELOR.ElreVia.VisualElem;
+	using ILibraryIdentifiers = PELTELOR.ElreVia.VisualObject.CodeGeneration.ILibraryIdentifiers;
 #endregion
 
     /// <summary>

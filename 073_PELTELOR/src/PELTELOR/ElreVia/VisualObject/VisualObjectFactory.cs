@@ -8,19 +8,13 @@ using System.Runtime.InteropServices;
 using PELTELOR.ElreVia.Utilities;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.Settings;
-using PELTELOR.ElreVia.Core.CompilerAdapter;
 using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.Core.Application;
 using PELTELOR.ElreVia.VisualStyles;
 using PELTELOR.ElreVia.VisualElem;
 using PELTELOR.ElreVia.VisualElemRepository;
-using PELTELOR.ElreVia.Controls.DropDownControls;
 using PELTELOR.ElreVia.VarDeclObject;
 
 using PELTELOR.ElreVia.ApplicationObject;
-using PELTELOR.ElreVia.Core.Persistence;
-using PELTELOR.ElreVia.TextDocumentObject;
 
 namespace PELTELOR.ElreVia.VisualObject
 {

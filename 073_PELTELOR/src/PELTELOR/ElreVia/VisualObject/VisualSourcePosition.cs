@@ -1,8 +1,6 @@
 using System;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Core.Markup;
-using PELTELOR.ElreVia.Core.Object;
 
 
 namespace PELTELOR.ElreVia.VisualObject

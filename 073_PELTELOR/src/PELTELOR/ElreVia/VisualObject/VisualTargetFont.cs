@@ -1,6 +1,7 @@
 namespace PELTELOR.ElreVia.VisualObject
 {
 	using PELTELOR.ElreVia.Core.TargetSettings;
+	using PELTELOR.ElreVia.VisualElem;
 
 	/// <summary>
 	/// Wraps a TargetFonts section; each child section describes one font.

@@ -6,6 +6,7 @@ using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Objects;
 
 using PELTELOR.ElreVia.Utilities;
+using PELTELOR.ElreVia.Core.Components;
 
 
 namespace PELTELOR.ElreVia.VisualObject

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.MessageManager;
 using PELTELOR.ElreVia.Utilities;
 using PELTELOR.ElreVia.Compression.Checksums;
 

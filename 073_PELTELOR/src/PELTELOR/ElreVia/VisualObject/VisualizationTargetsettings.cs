@@ -12,6 +12,7 @@ namespace PELTELOR.ElreVia.VisualObject
     using PELTELOR.ElreVia.Core.Objects;
     using PELTELOR.ElreVia.DeviceObject;
     using PELTELOR.ElreVia.ImagePool;
+    using PELTELOR.ElreVia.VisualElem;
 
     /// <summary>
     /// Represents an interface provider for the target settings of a device 

@@ -8,6 +8,7 @@ using System.Drawing;
 using System.Drawing.Design;
 using System.Windows.Forms.Design;
 using PELTELOR.ElreVia.Core.Device;
+using PELTELOR.ElreVia.LibManObject;
 
 namespace PELTELOR.ElreVia.VisualObject
 {

@@ -2,12 +2,8 @@ using System;
 using System.Collections.Generic;
 using PELTELOR.ElreVia.Core.Views;
 using PELTELOR.ElreVia.DeviceEditor;
-using PELTELOR.ElreVia.Core.ObjectManager;
 using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.Core.Project;
 using PELTELOR.ElreVia.DeviceObject;
-using PELTELOR.ElreVia.Core.ObjectData;
-using PELTELOR.ElreVia.Core.Library;
 
 namespace PELTELOR.ElreVia.FdtIntegration
 {

@@ -16,6 +16,8 @@ namespace PELTELOR.ElreVia.FdtIntegration
 	[TypeGuid("{D780E95A-9F7F-474a-828C-9AEEB2B2E118}")]
 	public class DtmFunctions : IListCommand2
 	{
+		public System.Drawing.Icon[] SubcommandIcons { get { return null; } }
+		string[] PELTELOR.ElreVia.Core.Commands.ICommand.CreateBatchArguments() { return new string[0]; }
 		#region Variablen
 		private List<DTMFunction> _dtmFunctions = new List<DTMFunction>();
 		private FdtIntegration _fdt = null;

@@ -2,13 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Core.SystemInstances;
+using static PELTELOR.ElreVia.Core.SystemInstances;
 using PELTELOR.ElreVia.Controls.Controls;
-using PELTELOR.ElreVia.LogicalObject;
-using PELTELOR.ElreVia.Core.LogicalObject;
 using PELTELOR.ElreVia.FdtCommunicationManager;
-using PELTELOR.ElreVia.Core.Application;
-using Jigfdt.fdt100;
 using OEMFDTContainer.Runtime;
 
 

@@ -4,17 +4,9 @@ using System.Windows.Forms;
 using PELTELOR.ElreVia.Controls.Controls;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Commands;
-using PELTELOR.ElreVia.Core.Controls;
-using PELTELOR.ElreVia.Core.Documents;
-using PELTELOR.ElreVia.Core.Images;
-using PELTELOR.ElreVia.Core.MessageView;
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.Persistence;
-using PELTELOR.ElreVia.Core.Project;
-using PELTELOR.ElreVia.Core.StructuredView;
-using PELTELOR.ElreVia.Core.UndoRedo;
 using PELTELOR.ElreVia.DeviceObject;
-using PELTELOR.ElreVia.Core.SystemInstances;
+using static PELTELOR.ElreVia.Core.SystemInstances;
 using OEMFDTContainer.Runtime;
 
 namespace PELTELOR.ElreVia.FdtIntegration

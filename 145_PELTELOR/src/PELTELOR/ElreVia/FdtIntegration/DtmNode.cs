@@ -1,6 +1,5 @@
 using System;
 using PELTELOR.ElreVia.Controls.Controls;
-using PELTELOR.ElreVia.Controls.Collections;
 using System.Collections.Generic;
 using PELTELOR.ElreVia.Core;
 using OEMFDTContainer.Runtime;

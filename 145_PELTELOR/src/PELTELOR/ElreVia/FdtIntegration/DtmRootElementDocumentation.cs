@@ -16,6 +16,8 @@ namespace PELTELOR.ElreVia.FdtIntegration
 	[TypeGuid("{18C3647E-10F6-4cd9-B91E-66A48758CB77}")]
 	public class DtmRootElementDocumentation : IListCommand2
 	{
+		public System.Drawing.Icon[] SubcommandIcons { get { return null; } }
+		string[] PELTELOR.ElreVia.Core.Commands.ICommand.CreateBatchArguments() { return new string[0]; }
 		#region Variablen
 		private List<DTMDocument> _dtmDocumentList = new List<DTMDocument>();
 		private List<HelpInfo> _dtmHelpInfos = new List<HelpInfo>();

@@ -16,6 +16,8 @@ namespace PELTELOR.ElreVia.FdtIntegration
     [TypeGuid("{A4D7C288-B07E-4a36-9CCF-0B501D10699F}")]
 	public class DtmStandardFunctions : IListCommand2
 	{
+		public System.Drawing.Icon[] SubcommandIcons { get { return null; } }
+		string[] PELTELOR.ElreVia.Core.Commands.ICommand.CreateBatchArguments() { return new string[0]; }
 		#region IListCommand implementation
 
 		private FdtIntegration _fdt;

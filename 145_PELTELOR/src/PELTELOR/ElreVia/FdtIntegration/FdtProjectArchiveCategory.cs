@@ -7,6 +7,7 @@ using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.DeviceObject;
 using PELTELOR.ElreVia.ProjectArchive;
+using PELTELOR.ElreVia.Compression;
 
 using OEMFDTContainer.Runtime;
 

@@ -5,12 +5,12 @@ using System.Collections;
 using System.Windows.Forms;
 using System.IO;
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Core.SystemInstances;
+using static PELTELOR.ElreVia.Core.SystemInstances;
 using PELTELOR.ElreVia.Controls.Controls;
-using PELTELOR.ElreVia.Devices;
 using PELTELOR.ElreVia.FdtCommunicationManager;
 using PELTELOR.ElreVia.Core.Device;
 using OEMFDTContainer.Runtime;
+using DTMCatalogData = OEMFDTContainer.Runtime.DTMCatalogData;
 
 namespace PELTELOR.ElreVia.FdtIntegration
 {

@@ -16,9 +16,7 @@ using PELTELOR.ElreVia.DeviceEditor;
 // FDT sdk namespaces
 using OEMFDTContainer.Runtime;
 using OEMFDTContainer.Runtime.DTMCatalogData;
-using OEMFDTContainer.Runtime.Channels;
 using OEMFDTContainer.Runtime.Callbacks;
-using OEMFDTContainer.LogService;
 
 // plugin specific namespaces
 using PELTELOR.ElreVia.FdtCommunicationManager;

@@ -172,7 +172,7 @@ namespace PELTELOR.ElreVia.FdtIntegration
                         // more, but the flag stays set.
                         string stError = string.Format(Strings.ErrorClosingDtmGui, _stDtmName);
                         FdtHelper.LogFdtMessage(LogEventTypeEnum.Error, this.ToString(), stError);
-                        PromptResult result = SystemInstances.Engine.Frame.MessageService.Prompt(stError, PromptChoice.OKCancel);
+                        PromptResult result = SystemInstances.Engine.Frame.MessageService.Prompt(stError, PromptChoice.OKCancel, PromptResult.OK);
                         if (result == PromptResult.OK)
                         {
                             _callback.CloseRequest(true);

@@ -798,7 +798,7 @@ namespace PELTELOR.ElreVia.Ethercat
                         if (System.IO.File.Exists(stFile))
                             System.IO.File.Delete(stFile);
 
-                        ((Core.ICommandManager2)Core.SystemInstances.Engine.CommandManager).ExecuteCommand(GUIDGENERATEEL6900, arguments);
+                        ((Core.Commands.ICommandManager2)Core.SystemInstances.Engine.CommandManager).ExecuteCommand(GUIDGENERATEEL6900, arguments);
                     }
                     catch
                     {

@@ -22,7 +22,7 @@ namespace PELTELOR.ElreVia.Ethercat
 	/// Implements <see cref="ILanguageModelProvider"/>
 	/// </summary>
 	[PELTELOR.ElreVia.Core.Components.TypeGuidAttribute("{6B9D2F8A-A216-4764-8CCC-BC648A3EC9BB}")]
-	public class ETCGlobalVariable : PELTELOR.ElreVia.Core.LanguageModel.ILanguageModelProvider
+	public partial class ETCGlobalVariable : PELTELOR.ElreVia.Core.LanguageModel.ILanguageModelProvider
 	{
 		Guid _applicationguid;
 		int _iMasters = 0;

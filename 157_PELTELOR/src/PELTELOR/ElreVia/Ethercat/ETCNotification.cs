@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Utilities;
+using PELTELOR.ElreVia.DeviceObject;
 
 namespace PELTELOR.ElreVia.Ethercat {
 
@@ -1187,7 +1188,7 @@ namespace PELTELOR.ElreVia.Ethercat {
                 // instance for Tx copies.
                 foreach (DeviceObject.IConnector connector in (mo.Object as DeviceObject.IDeviceObject).Connectors)
                 {
-                    (connector as DeviceObject.IIoProvider).GetModuleAddress(ref uiModuleAddress, ref uiInstance);
+                    (connector as DeviceObject.IIoProvider).GetModuleAddress(out uiModuleAddress, out uiInstance);
                     if (uiModuleAddress != 0)
                         break;
                 }
@@ -1326,7 +1327,7 @@ namespace PELTELOR.ElreVia.Ethercat {
                             // list.
                             for (uint i = 0; i < slaveLogical.MappedDevices.Count; i++)
                             {
-                                if (slaveLogical.MappedDevices[(int)i].GetMappedDevice == kvMapped.Key)
+                                if (((DeviceObject.IMappedDevice)slaveLogical.MappedDevices[(int)i]).GetMappedDevice == kvMapped.Key)
                                 {
                                     uiMappedIndex = i;
                                     break;
@@ -1338,7 +1339,7 @@ namespace PELTELOR.ElreVia.Ethercat {
                                 uint uiRxBitLength = 0;
                                 uint uiRxPdoCount = 0;
                                 uint uiTxPdoCount = 0;
-                                (connectorSlave as DeviceObject.IIoProvider).GetModuleAddress(ref uiSlaveModuleAddress, ref uiSlaveInstance);
+                                (connectorSlave as DeviceObject.IIoProvider).GetModuleAddress(out uiSlaveModuleAddress, out uiSlaveInstance);
                                 LoadSavePDOData processSlave = new LoadSavePDOData();
                                 ArrayList arSlavePdoItems = new ArrayList();
                                 processSlave.LoadDataFromConfig(arSlavePdoItems, connectorSlave);
@@ -1746,7 +1747,7 @@ namespace PELTELOR.ElreVia.Ethercat {
                     DeviceObject.ILogicalDevice logicalGVL = moLogical.Object as DeviceObject.ILogicalDevice;
                     if (logicalGVL != null && logicalGVL.MappedDevices.Count > 0)
                     {
-                        Guid guidMapped = logicalGVL.MappedDevices[0].GetMappedDevice;
+                        Guid guidMapped = ((DeviceObject.IMappedDevice)logicalGVL.MappedDevices[0]).GetMappedDevice;
                         // Before a change (bRequest), the current mapping target is remembered.
                         // After the change, an empty mapping falls back to that remembered target,
                         // so the node that lost the mapping is still recalculated.

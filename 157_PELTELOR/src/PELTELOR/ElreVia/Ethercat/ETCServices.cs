@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using PELTELOR.ElreVia.DeviceEditorEthercat;
+using PELTELOR.ElreVia.LibManObject;
 
 namespace PELTELOR.ElreVia.Ethercat
 {
@@ -317,7 +318,7 @@ namespace PELTELOR.ElreVia.Ethercat
                                     //example: "IoDrvEtherCAT, 3.4.2.0"
                                     if (lib.ToUpperInvariant().Contains("IODRVETHERCAT,"))
                                     {
-                                        libLoader.ParseDisplayName(lib, ref libName, ref libVersion, ref lic);
+                                        libLoader.ParseDisplayName(lib, out libName, out libVersion, out lic);
                                         Version libVersionNumber = new Version(libVersion);
                                         Version majorVersion3Version = new Version(3, 4, 2, 0);
                                         Version majorVersion0Version = new Version(0, 34, 2, 0);

@@ -10,8 +10,6 @@ namespace PELTELOR.ElreVia.Ethercat
     using PELTELOR.ElreVia.Core;
     using PELTELOR.ElreVia.Core.LanguageModel;
     using PELTELOR.ElreVia.Core.Objects;
-    using PELTELOR.ElreVia.DataReceiveOnline;
-    using PELTELOR.ElreVia.Core.Keypaths;
     using PELTELOR.ElreVia.TaskConfig;
     using PELTELOR.ElreVia.Ethercat.EtherCATConfigClass;
 

@@ -2,14 +2,8 @@ using System;
 using System.Collections.Generic;
 using PELTELOR.ElreVia.DeviceObject;
 using PELTELOR.ElreVia.Ethercat;
-using PELTELOR.ElreVia.DeviceObjectExtensionMethods;
-using PELTELOR.Utilities.FileTransfer;
 using System.Xml.Serialization;
-using PELTELOR.ElreVia.Core.Object;
-using PELTELOR.Win32.Natives;
-using PELTELOR.ElreVia.DeviceEditorEthercat.Resource;
 using PELTELOR.ElreVia.TaskConfig;
-using PELTELOR.ElreVia.CanEdsFile;
 using PELTELOR.ElreVia.DeviceScan;
 using System.Linq;
 

@@ -12,7 +12,6 @@ using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.DeviceEditor;
 using PELTELOR.ElreVia.OnlineUI;
-using PELTELOR.ElreVia.DeviceObject.Search;
 using PELTELOR.ElreVia.Core.OnlineHelp;
 using PELTELOR.ElreVia.Controls.Controls;
 
@@ -891,7 +890,7 @@ namespace PELTELOR.ElreVia.Ethercat
 		#endregion
 
 		#region _parametersTree_AfterEditAccepted
-		private void _parametersTree_AfterEditAccepted(object sender, Controls.Controls.TreeTableViewEditEventArgs e)
+		private void _parametersTree_AfterEditAccepted(object sender, PELTELOR.ElreVia.Controls.Controls.TreeTableViewEditEventArgs e)
 		{
             SetProjectChange(sender, e);
 			_bEditAccepted = true;

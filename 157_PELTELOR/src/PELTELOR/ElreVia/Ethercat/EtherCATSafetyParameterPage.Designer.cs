@@ -20,14 +20,14 @@ namespace PELTELOR.ElreVia.Ethercat
         private System.Windows.Forms.NumericUpDown _numVersion;
         private System.Windows.Forms.Label label2;
         private System.Windows.Forms.Button _btReadDiagnosis;
-        private Controls.Controls.TreeTableView _diagnosisListView;
+        private PELTELOR.ElreVia.Controls.Controls.TreeTableView _diagnosisListView;
         private System.Windows.Forms.GroupBox _grpDiagnosis;
         private System.Windows.Forms.GroupBox _grpUserAdmin;
         private System.Windows.Forms.Button _btChangePassword;
         private System.Windows.Forms.Button _btDeleteUser;
         private System.Windows.Forms.Button _btAddUser;
         private System.Windows.Forms.Button _btUploadUser;
-        private Controls.Controls.TreeTableView _userListView;
+        private PELTELOR.ElreVia.Controls.Controls.TreeTableView _userListView;
         private System.Windows.Forms.Button _btRestoreMode;
         private System.Windows.Forms.Button _btDelete;
 
@@ -60,7 +60,7 @@ namespace PELTELOR.ElreVia.Ethercat
             this.label2 = new System.Windows.Forms.Label();
             this._grpSafety = new System.Windows.Forms.GroupBox();
             this._grpUserAdmin = new System.Windows.Forms.GroupBox();
-            this._userListView = new Controls.Controls.TreeTableView();
+            this._userListView = new PELTELOR.ElreVia.Controls.Controls.TreeTableView();
             this._btChangePassword = new System.Windows.Forms.Button();
             this._btDeleteUser = new System.Windows.Forms.Button();
             this._btAddUser = new System.Windows.Forms.Button();
@@ -69,7 +69,7 @@ namespace PELTELOR.ElreVia.Ethercat
             this._btUpload = new System.Windows.Forms.Button();
             this._btDownloadEL6900 = new System.Windows.Forms.Button();
             this._grpDiagnosis = new System.Windows.Forms.GroupBox();
-            this._diagnosisListView = new Controls.Controls.TreeTableView();
+            this._diagnosisListView = new PELTELOR.ElreVia.Controls.Controls.TreeTableView();
             this._btReadDiagnosis = new System.Windows.Forms.Button();
             this.panel1 = new System.Windows.Forms.Panel();
             this._panelDownload = new System.Windows.Forms.Panel();

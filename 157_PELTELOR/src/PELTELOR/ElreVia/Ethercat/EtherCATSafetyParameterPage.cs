@@ -15,6 +15,7 @@ using PELTELOR.ElreVia.Ethercat.Safety;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.OnlineHelp;
 using PELTELOR.ElreVia.Controls.Controls;
+using PELTELOR.ElreVia.Core.Commands;
 
 namespace PELTELOR.ElreVia.Ethercat
 {

@@ -2,7 +2,6 @@ using PELTELOR.ElreVia.DeviceEditorEthercat;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.DeviceObject;
-using PELTELOR.ElreVia.EthercatModulardevice;
 
 namespace PELTELOR.ElreVia.Ethercat
 {

@@ -7,9 +7,7 @@ using System.Xml.Serialization;
 using System.Windows.Forms;
 using PELTELOR.ElreVia.Utilities;
 using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.Core.Object;
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Core.ModalDlg;
 using PELTELOR.ElreVia.DeviceObject;
 using PELTELOR.ElreVia.Ethercat.EtherCATInfoClass;
 using PELTELOR.ElreVia.Ethercat.EtherCATModuleClass;
@@ -538,7 +536,7 @@ namespace PELTELOR.ElreVia.Ethercat
         /// <summary>
         /// All names of the specified indent in different languages
         /// </summary>
-        public List<NameType> liNames = new List<NameType>();
+        public List<EtherCATInfoClass.NameType> liNames = new List<EtherCATInfoClass.NameType>();
     }
 
 	/// <summary>

@@ -7,6 +7,7 @@ using PELTELOR.ElreVia.DeviceObject;
 using PELTELOR.ElreVia.OnlineUI;
 using System;
 using System.Windows.Forms;
+using OnlineState = PELTELOR.ElreVia.DeviceEditor.OnlineState;
 
 namespace PELTELOR.ElreVia.Ethercat
 {

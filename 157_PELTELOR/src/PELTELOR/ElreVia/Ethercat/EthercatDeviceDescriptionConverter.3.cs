@@ -11,7 +11,6 @@ using PELTELOR.ElreVia.DeviceObject;
 using PELTELOR.ElreVia.DeviceObject.DeviceDescriptionBuilder;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Core.SystemInstances;
 using PELTELOR.ElreVia.Core.Messages;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.Ethercat.EtherCATModuleClass;

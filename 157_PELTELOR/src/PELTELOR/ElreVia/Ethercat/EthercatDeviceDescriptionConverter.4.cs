@@ -56,7 +56,7 @@ namespace PELTELOR.ElreVia.Ethercat
 			}
 
 			// Device name		
-			IBuilderStringRef refDeviceName = CreateNameType(builder, "devicename", module.Module.Name);
+			IBuilderStringRef refDeviceName = CreateNameType(builder, "devicename", String.Empty, module.Module.Name);
 			// Instance name
 			IBuilderStringRef refInstanceName = builder.AddStringRef( ETCConstants.LANG_E, "instancename", module.Module.Type.Value );
 				
@@ -245,7 +245,7 @@ namespace PELTELOR.ElreVia.Ethercat
 			if (module.Module.Mailbox != null && module.Module.Mailbox.CoE != null &&
                 module.Module.Mailbox.CoE.InitCmd != null && module.Module.Mailbox.CoE.InitCmd.Length > 0)
             {
-				ILanguageModelConverter converterFromIEC = SystemInstances.LanguageModelMgr.GetConverterFromIEC();
+				IConverterFromIEC converterFromIEC = SystemInstances.LanguageModelMgr.GetConverterFromIEC();
 				// Hexadecimal display mode means index and subindex are rendered as hex IEC
 				// integers below.
 				IConverterToIEC converterToIEC = SystemInstances.LanguageModelMgr.GetConverterToIEC(true, true, DisplayMode.Hexadecimal);

@@ -2,8 +2,6 @@ using System.Windows.Forms;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.DeviceObject;
 using PELTELOR.ElreVia.DeviceObject.DeviceDescriptionBuilder;
-using PELTELOR.ElreVia.DeveloperSystem.ST2PouTypes;
-using PELTELOR.ElreVia.DeviceObject.Types;
 
 namespace PELTELOR.ElreVia.Ethercat
 {

@@ -339,7 +339,7 @@ namespace PELTELOR.ElreVia.Ethercat
                                 end.sFileName = fullPath;
                                 end.Device = device;
                                 end.Vendor = newEntry.Vendor;
-                                AddDeviceDesc(end);
+                                AddDeviceDesc(CreateETCDevice(end));
                             }
                         }
                     }

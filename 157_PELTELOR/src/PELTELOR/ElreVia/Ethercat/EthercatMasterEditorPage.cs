@@ -794,10 +794,9 @@ namespace PELTELOR.ElreVia.Ethercat
 				try
 				{
 					converterFromIEC.GetInteger(st, ref retObject, ref retTypeClass);
-					// Unboxing to ulong throws unless the converter returned a boxed ulong. The
-					// catch then leaves the control at its previous value, as it does for values
-					// outside Minimum..Maximum.
-					ulong lVal = (ulong)retObject;
+					// A value that is no unsigned number throws here. The catch then leaves the
+					// control at its previous value, as it does for values outside Minimum..Maximum.
+					ulong lVal = Convert.ToUInt64(retObject);
 					this._InAdress.Value = lVal;
 				}
 				catch
@@ -810,7 +809,7 @@ namespace PELTELOR.ElreVia.Ethercat
 				try
 				{
 					converterFromIEC.GetInteger(st, ref retObject, ref retTypeClass);
-					ulong lVal = (ulong)retObject;
+					ulong lVal = Convert.ToUInt64(retObject);
 					this._OutAdress.Value = lVal;
 				}
 				catch { }

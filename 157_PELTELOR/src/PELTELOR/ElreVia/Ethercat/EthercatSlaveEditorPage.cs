@@ -695,7 +695,7 @@ namespace PELTELOR.ElreVia.Ethercat
                         _numStationAlias.Value = value;
             }
 
-            ILanguageModel languageModel = SystemInstances.LanguageModelMgr;
+            ILanguageModelManager languageModel = SystemInstances.LanguageModelMgr;
             IConverterFromIEC iecConverter = languageModel.GetConverterFromIEC();
 
             ushort uiValue;
@@ -1878,7 +1878,7 @@ namespace PELTELOR.ElreVia.Ethercat
         {
             int iNoOfSdoAddresses = 0;
             int iNoOfIdnAddresses = 0;
-			ILanguageModel languageModel = SystemInstances.LanguageModelMgr;
+			ILanguageModelManager languageModel = SystemInstances.LanguageModelMgr;
 			IConverterFromIEC iecConverter = languageModel.GetConverterFromIEC();
 
             if (con == null)

@@ -96,7 +96,7 @@ namespace PELTELOR.ElreVia.Ethercat
                 object num = null;
                 TypeClass type2 = default(TypeClass);
                 conv.GetInteger(stValue, ref num, ref type2);
-                ulong uiValue = (ulong)num; 
+                ulong uiValue = Convert.ToUInt64(num); 
                 if ((uiValue < 0x0000) || (uiValue > 0xffff))
                 {
                     throw new FormatException();
@@ -160,7 +160,7 @@ namespace PELTELOR.ElreVia.Ethercat
                     foreach (string word in words)
                     {
                         conv.GetInteger(word, ref num, ref type2);
-                        uiValue = (ulong)num; 
+                        uiValue = Convert.ToUInt64(num); 
                         if ((uiValue < 0x0000) || (uiValue > 0xffff))
                         {
                             throw new FormatException();
@@ -202,7 +202,7 @@ namespace PELTELOR.ElreVia.Ethercat
                         {
                             stValue = Parameter.SubElements[ETCConstants.ETC_PARAMETER_ENTRY_INDEX].Value;
                             conv.GetInteger(stValue, ref num, ref type2);
-                            uiValue = (ulong)num; 
+                            uiValue = Convert.ToUInt64(num); 
                             if ((uiValue < 0x0000) || (uiValue > 0xffff))
                             {
                                 throw new FormatException();
@@ -216,7 +216,7 @@ namespace PELTELOR.ElreVia.Ethercat
                             if (!string.IsNullOrEmpty(stValue))
                             {
                                 conv.GetInteger(stValue, ref num, ref type2);
-                                uiValue = (ulong)num; 
+                                uiValue = Convert.ToUInt64(num); 
                                 if ((uiValue < 0x0000) || (uiValue > 0xffff))
                                 {
                                     throw new FormatException();
@@ -228,7 +228,7 @@ namespace PELTELOR.ElreVia.Ethercat
                         {
                             stValue = Parameter.SubElements[ETCConstants.ETC_PARAMETER_ENTRY_SIZE].Value;
                             conv.GetInteger(stValue, ref num, ref type2);
-                            uiValue = (ulong)num; 
+                            uiValue = Convert.ToUInt64(num); 
                             if ((uiValue < 0x0000) || (uiValue > 0xffff))
                             {
                                 throw new FormatException();

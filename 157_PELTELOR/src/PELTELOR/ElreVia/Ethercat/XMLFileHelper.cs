@@ -5,6 +5,7 @@ using System.IO;
 using System.Xml;
 using System.Xml.Serialization;
 using PELTELOR.ElreVia.Ethercat.EtherCATInfoClass;
+using PdoTypeEntry = PELTELOR.ElreVia.Ethercat.EtherCATModuleClass.PdoTypeEntry;
 using PELTELOR.ElreVia.DeviceObject;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.LanguageModel;
@@ -2340,7 +2341,7 @@ namespace PELTELOR.ElreVia.Ethercat
 						if (!_bEDSFileMissing)
 						{
 							_stream = edsFile.OpenFileStream();
-							_edsFile = new CanEdsFile(_stream, edsFile.Name + ".eds");
+							_edsFile = new CanEdsFile(_stream, ((IRepositoryFileReference2)edsFile).Name + ".eds");
 						}
 					}
 					catch

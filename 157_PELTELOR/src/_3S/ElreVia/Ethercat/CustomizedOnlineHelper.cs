@@ -12,13 +12,9 @@ using PELTELOR.ElreVia.Core.TargetSettings;
 
 using PELTELOR.ElreVia.Controls.Controls;
 using PELTELOR.ElreVia.Core.LanguageModel;
-using PELTELOR.ElreVia.Core.SystemServices;
-using PELTELOR.ElreVia.Core.IO;
 using PELTELOR.ElreVia.Utilities;
-using PELTELOR.ElreVia.Core.History;
 
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Core.ApplicationObject;
 
 #pragma warning disable 168
 

@@ -2,7 +2,6 @@ using System;
 
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.LanguageModel;
-using PELTELOR.ElreVia.Core.SystemServices;
 
 namespace PELTELOR.ElreVia.Ethercat
 {

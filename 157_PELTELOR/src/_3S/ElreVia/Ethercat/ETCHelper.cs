@@ -4,10 +4,8 @@ using PELTELOR.ElreVia.DeviceObject;
 using System.Windows.Forms;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.LanguageModel;
-using PELTELOR.ElreVia.Core.Project;
 using PELTELOR.ElreVia.Core.Device;
 using PELTELOR.ElreVia.Core.TargetSettings;
-using PELTELOR.ElreVia.LogicObject;
 
 
 namespace PELTELOR.ElreVia.Ethercat

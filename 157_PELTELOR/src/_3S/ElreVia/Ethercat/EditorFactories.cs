@@ -5,15 +5,11 @@ using System.Xml.Serialization;
 
 using PELTELOR.ElreVia.Controls;
 using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.Core.SystemServices;
 using PELTELOR.ElreVia.DeviceObject;
 using PELTELOR.ElreVia.DeviceEditor;
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Device;
 using PELTELOR.ElreVia.DeviceScan;
 using PELTELOR.ElreVia.Core.LanguageModel;
-using PELTELOR.ElreVia.LogicObject;
-using PELTELOR.ElreVia.Core.History;
 
 namespace PELTELOR.ElreVia.Ethercat
 {

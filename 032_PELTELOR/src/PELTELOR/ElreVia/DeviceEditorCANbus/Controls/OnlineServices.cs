@@ -7,10 +7,11 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus.Controls
 	using System.Windows.Forms;
 
 	using PELTELOR.ElreVia.DeviceObject;
+	using PELTELOR.ElreVia.Core;
 	using PELTELOR.ElreVia.Core.Objects;
 	using PELTELOR.ElreVia.Core.Online;
 	using PELTELOR.ElreVia.Core.Components;
-	using PELTELOR.ElreVia.CommonApi.Types;
+	using PELTELOR.ElreVia.DeviceEditorCANbusDevice.Controls;
 	using PELTELOR.ElreVia.FdtCommunicationManager;
 	using PELTELOR.ElreVia.LibManObject;
 	using PELTELOR.ElreVia.Core.LanguageModel;

@@ -56,7 +56,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus.Controls
         /// <summary>
         /// Null when the device has no EDS file.
         /// </summary>
-        private DeviceScan.EDSFileHelper _edsHelper = null;
+        private EDSFileHelper _edsHelper = null;
         
         /// <summary>
         /// IsModified forwards to this private event, which SetProjectChange raises.
@@ -76,7 +76,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus.Controls
         {
             _conn = conn;
             _connEditorFrame = connEditorFrame;
-            _edsHelper = new DeviceScan.EDSFileHelper(connEditorFrame.GetAssociatedDeviceObject(false).MetaObject);
+            _edsHelper = new EDSFileHelper(connEditorFrame.GetAssociatedDeviceObject(false).MetaObject);
             if (_edsHelper.EDSFile == null)
             {
                 _edsHelper = null;
@@ -2162,7 +2162,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus.Controls
             IParameterSection2[] psecs;
             if (subsection == null)
             {
-                psecs = param.GetTopLevelSections();
+                psecs = Array.ConvertAll(param.GetTopLevelSections(), section => (IParameterSection2)section);
             }
             else
             {
@@ -2176,7 +2176,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus.Controls
                 IStringTable stringTable = param.StringTable;
                 if (subsection == null)
                 {
-                    ps = param.AddParameterSection(
+                    ps = (IParameterSection2)param.AddParameterSection(
                         stringTable.CreateStringRef("", "", stName),
                         stringTable.CreateStringRef("", "", ""), -1);
                 }

@@ -81,7 +81,7 @@ namespace PELTELOR.ElreVia.VisualElem.Trace
 			string text = treeData.Text;
 			if(text != null)
 			{
-				StringFormat stringFormat = this.GetStringFormat(view, nColumnIndex);
+				StringFormat stringFormat = GetStringFormat(view, nColumnIndex);
 				// Text starts 10 px past the current left edge. That is Left + 26 when a marker
 				// was drawn and Left + 10 without one.
 				bounds.X += 10;

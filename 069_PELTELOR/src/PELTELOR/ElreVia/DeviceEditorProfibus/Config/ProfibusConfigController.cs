@@ -218,7 +218,7 @@ namespace PELTELOR.ElreVia.DeviceEditorProfibus.Config
 		
 		private IEnumerable<IDeviceManagerInfo> FindAffectedProfibusMaster(Guid applicationGuid)
 		{
-			if (masterGuids.DeviceGuids.Count > 0) {
+			if (masterGuids.DeviceGuids.Length > 0) {
 				IProject activeProject = Core.SystemInstances.Engine.Projects.PrimaryProject;
 				if (activeProject != null) {
 					Guid plcGuid = ConfigManager.GetPLCGuid(activeProject.Handle, applicationGuid);
@@ -375,7 +375,7 @@ namespace PELTELOR.ElreVia.DeviceEditorProfibus.Config
 			try {
 				// Only plugs into the primary project are handled, and only when it contains at
 				// least one master.
-				if (PrimaryProjectHandle == e.ProjectHandle && masterGuids.DeviceGuids.Count > 0)
+				if (PrimaryProjectHandle == e.ProjectHandle && masterGuids.DeviceGuids.Length > 0)
 				{
 					IDeviceManagerInfo info = DeviceManager.CreateInfo(e.ProjectHandle, e.ObjectGuid);
 					IConnector connector = this.ConfigManager.GetModuleChildConnector(info);
@@ -440,7 +440,7 @@ namespace PELTELOR.ElreVia.DeviceEditorProfibus.Config
 			if (!inConfigUpdate) {
 				inConfigUpdate = true;
 				try {
-					if (MasterGuids != null && MasterGuids.DeviceGuids.Count > 0) {
+					if (MasterGuids != null && MasterGuids.DeviceGuids.Length > 0) {
 					    // Keeps only new, modified or exchanged device objects and explicit
 					    // connectors.
 					    IPSChange[] changesIec = Array.FindAll(e.Changes, delegate(IPSChange match) {

@@ -40,7 +40,7 @@ namespace PELTELOR.ElreVia.DeviceEditorProfibus.Config
                 targetMos = mos;
 
                 ProfibusConfigController pccontrol = ProfibusConfigController.GetInstance();
-                if (pccontrol != null && pccontrol.MasterGuids.DeviceGuids.Count > 0)
+                if (pccontrol != null && pccontrol.MasterGuids.DeviceGuids.Length > 0)
                 {
 
                     IMetaObjectStub masterStub = ConfigManager.GetHostStub(mos.ProjectHandle, mos.ObjectGuid);

@@ -20,7 +20,7 @@ namespace PELTELOR.ElreVia.DeviceEditorProfibus.ModularDevice
         /// </summary>
         internal static SDO CreateSDO(uint index, Object data, string name)
         {
-            EthercatModularDevice.SDO sdo = new SDO(index, 0);
+            SDO sdo = new SDO(index, 0);
             sdo.Entries = CreateSdoElements(data);
             // Data is built from the entries' values, so the entries have to be assigned first.
             sdo.Data = CreateData(sdo.Entries.Values);

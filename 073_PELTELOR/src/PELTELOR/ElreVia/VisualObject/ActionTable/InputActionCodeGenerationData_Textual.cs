@@ -1,6 +1,6 @@
 using System;
 using PELTELOR.ElreVia.VisualElem;
-using PELTELOR.ElreVia.CompileUtils.Source;
+using PELTELOR.ElreVia.VisualObject.CodeGeneration;
 using PELTELOR.ElreVia.VisualObject.CodeGeneration.Obsolete;
 
 namespace PELTELOR.ElreVia.VisualObject.ActionTable

@@ -1,16 +1,12 @@
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.LanguageModel;
-using PELTELOR.ElreVia.Core.Library;
 using PELTELOR.ElreVia.Core.Messages;
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.Plugins;
-using PELTELOR.ElreVia.Core.Project;
 using PELTELOR.ElreVia.DeviceObject;
 using PELTELOR.ElreVia.POUObject;
 using PELTELOR.ElreVia.STObject;
 using PELTELOR.ElreVia.TaskConfig;
 using PELTELOR.ElreVia.VisualElem;
-using Parameter = PELTELOR.ElreVia.Core.Library.Parameter;
 using System;
 using System.Collections;
 using System.Collections.Generic;

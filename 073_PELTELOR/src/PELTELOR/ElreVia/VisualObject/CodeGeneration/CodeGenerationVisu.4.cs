@@ -11,7 +11,6 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGeneration
   using PELTELOR.ElreVia.Core.LanguageModel;
   using PELTELOR.ElreVia.Core.Messages;
   using PELTELOR.ElreVia.Core.Objects;
-  using PELTELOR.ElreVia.VisVariable;
 
   #region Class Definition
 

@@ -3,16 +3,11 @@ using System.Collections.Generic;
 using System.Linq;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.LanguageModel;
-using PELTELOR.ElreVia.Core.Object;
-using PELTELOR.ElreVia.Core.Selection;
-using PELTELOR.ElreVia.PlcLogic.Object;
 using PELTELOR.ElreVia.STObject;
 using PELTELOR.ElreVia.VarDeclObject;
 using PELTELOR.ElreVia.VisualElem;
 using System.Diagnostics;
-using PELTELOR.ElreVia.VisualObject.Common.ErrorControl;
 using System.Reflection;
-using PELTELOR.ElreVia.VisualObject.Common;
 
 namespace PELTELOR.ElreVia.VisualObject.CodeGeneration
 {

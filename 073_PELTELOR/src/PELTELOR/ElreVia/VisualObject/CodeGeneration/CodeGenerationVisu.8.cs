@@ -7,12 +7,7 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGeneration
    using PELTELOR.ElreVia.Core;
    using PELTELOR.ElreVia.Core.LanguageModel;
    using PELTELOR.ElreVia.Core.Messages;
-   using PELTELOR.ElreVia.Resource.VisuGenerated;
    using PELTELOR.ElreVia.VisualElem;
-   using PELTELOR.ElreVia.VisualElem.ClassBinding;
-   using PELTELOR.ElreVia.VisualObject.Attributes;
-   using PELTELOR.ElreVia.VisualObject.DynamicInstances;
-   using PELTELOR.ElreVia.VisualObject.References;
 
    /// <summary>Implements code generation for a single visualization.</summary>
    internal partial class CodeGenerationVisu

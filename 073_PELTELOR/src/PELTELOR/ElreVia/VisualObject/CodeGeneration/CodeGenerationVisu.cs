@@ -27,10 +27,6 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGeneration
         private readonly VisualUsageType _usage;
         private readonly ElementInstanceNameHelper _instanceNameHelp;
 
-        private ILanguageModelBuilder3 LMBuilder { get; }
-
-        private LanguageModelHelper LMHelp { get; }
-
 
         internal CodeGenerationVisu(
                     CodeGenContext context,

@@ -7,9 +7,6 @@ using System.Text;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.DeviceObject;
 using PELTELOR.ElreVia.VisualElem;
-using PELTELOR.ElreVia.VisualObject.ElementDescription;
-using PELTELOR.ElreVia.LanguageModelOnlineCommands;
-using PELTELOR.ElreVia.RepositoryTransferService.VisualElementServices;
 using PELTELOR.ElreVia.VisualStyles;
 
 namespace PELTELOR.ElreVia.VisualObject.CodeGeneration

@@ -3,10 +3,8 @@ using System.Diagnostics;
 
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.LanguageModel;
-using PELTELOR.ElreVia.Core.Object;
 using PELTELOR.ElreVia.Utilities;
 using PELTELOR.ElreVia.VisualElem;
-using PELTELOR.ElreVia.ObjectManager;
 using PELTELOR.ElreVia.TaskConfig;
 using PELTELOR.ElreVia.TaskConfigUtilities;
 

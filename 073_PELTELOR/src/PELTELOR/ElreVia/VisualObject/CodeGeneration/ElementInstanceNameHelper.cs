@@ -6,11 +6,10 @@ using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.Core.Messages;
 using PELTELOR.ElreVia.Core.Objects;
 
-using PELTELOR.ElreVia.InterfaceAccess;
 
 using PELTELOR.ElreVia.VisualElem;
 
-using Strings = PELTELOR.ElreVia.VisualObject.CodeGeneration.Strings;
+using Strings = PELTELOR.ElreVia.VisualObject.Strings;
 
 namespace PELTELOR.ElreVia.VisualObject.CodeGeneration
 {

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.VisualElem;
 using PELTELOR.ElreVia.VisualElemRepository;
-using PELTELOR.ElreVia.VisualObject.CodeGeneration.FunctionBlockTemplates;
+using static PELTELOR.ElreVia.VisualObject.CodeGeneration.FunctionBlockTemplates;
 
 namespace PELTELOR.ElreVia.VisualObject.CodeGeneration
 {

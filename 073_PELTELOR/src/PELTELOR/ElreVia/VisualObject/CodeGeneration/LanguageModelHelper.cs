@@ -5,7 +5,6 @@ using System.Linq;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.Core.Messages;
-using PELTELOR.ElreVia.VisualCodeGenUtil;
 
 
 namespace PELTELOR.ElreVia.VisualObject.CodeGeneration

@@ -1,11 +1,8 @@
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.Graphics;
 using PELTELOR.ElreVia.VisualElem;
 using PELTELOR.ElreVia.VisualObject;
-using PELTELOR.ElreVia.Core.LibraryManager;
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Core.Attributes;
 
 using PELTELOR.ElreVia.Core.Options;
 

@@ -1,4 +1,3 @@
-using PELTELOR.ElreVia.VisualObject.ValueConversion;
 
 namespace PELTELOR.ElreVia.VisualObject.CodeGeneration
 {

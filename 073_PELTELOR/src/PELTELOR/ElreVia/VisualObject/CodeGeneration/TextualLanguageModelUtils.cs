@@ -9,7 +9,7 @@ using PELTELOR.ElreVia.VisualElem;
 using PELTELOR.ElreVia.Core.Objects;
 
 using PELTELOR.ElreVia.VisualObject.CodeGeneration.Obsolete;
-using PELTELOR.ElreVia.VisualObject.CodeGeneration.Attributes;
+using static PELTELOR.ElreVia.VisualObject.CodeGeneration.Attributes;
 
 using Plc = PELTELOR.ElreVia.Core.LanguageModel;
 

@@ -5,7 +5,7 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGeneration
 	using Core;
 	using VisualElem;
 	using LM = PELTELOR.ElreVia.Core.LanguageModel;
-	using Utilities = VisualElem.Utilities;
+	using Utilities = PELTELOR.ElreVia.VisualObject.Utilities;
 	
 	internal static class TypeNodeValueAssignmentHelper {
 
@@ -40,7 +40,7 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGeneration
             object val = (overrideValue != null) ? overrideValue : btn.Value;
 			bool bForceDefaultGuid = false;
 			if( 
-                VisualElem.Utilities.NodeHasAttribute( btn, CommonAttributes.e_EditorType, context.LanguageModelVersionCombined, "EditorType" )  &&  
+                Utilities.NodeHasAttribute( btn, CommonAttributes.e_EditorType, context.LanguageModelVersionCombined, "EditorType" )  &&  
                 btn.Attributes.GetAttributeValue( "EditorType" ).Equals( Common.ImageWithDefaultValue )
             ) {
 				bForceDefaultGuid = true;

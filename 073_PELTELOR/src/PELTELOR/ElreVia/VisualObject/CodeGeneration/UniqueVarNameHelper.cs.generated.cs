@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using PELTELOR.ElreVia.VisualElem;
-using PELTELOR.ElreVia.VisuGenerated.Trans;
 
 namespace PELTELOR.ElreVia.VisualObject.CodeGeneration
 {

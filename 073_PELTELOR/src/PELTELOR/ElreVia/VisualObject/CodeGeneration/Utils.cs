@@ -1,18 +1,13 @@
 using System;
-using VisuElemElem = VisuElems.VisuElement;
 using System.Drawing;
 
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.VisualElem;
 using PELTELOR.ElreVia.VisualObject;
 using PELTELOR.ElreVia.DeviceObject;
-using PELTELOR.ElreVia.Core.LibraryManager;
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Core.Attributes;
 using PELTELOR.ElreVia.UnitConversionObject;
-using DocumentType = PELTELOR.ElreVia.Core.Attributes.DocumentType;
 using PELTELOR.ElreVia.Core.Objects;
-using VisuElems;
 
 namespace PELTELOR.ElreVia.VisualObject.CodeGeneration
 {

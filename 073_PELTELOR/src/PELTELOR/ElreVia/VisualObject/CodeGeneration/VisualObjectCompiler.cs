@@ -5,15 +5,10 @@ using System.Diagnostics;
 using System.Collections;
 using System.Xml;
 using System.Xml.Schema;
-using QsXmlHelp = PELTELOR.ElreVia.Core.QuickSerializationXmlHelper;
 
 using PELTELOR.ElreVia.VisuGenerated;
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Core.ObjectManager;
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.Project;
-using PELTELOR.ElreVia.Utilities.RunTime;
-using PELTELOR.ElreVia.Core.UndoRedoFramework;
 using PELTELOR.ElreVia.ImplementationObject;
 using PELTELOR.ElreVia.ApplicationObject;
 using PELTELOR.ElreVia.PlcLogicObject;
@@ -27,12 +22,8 @@ using PELTELOR.ElreVia.Utilities;
 
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.Core.ProjectView;
 using PELTELOR.ElreVia.VisualElemRepository.Profiles;
-using PELTELOR.ElreVia.VisualObject.VisuExportImport;
 using Microsoft.SqlServer.Server;
-using PELTELOR.ElreVia.VisualObject.CodeGenerationAssistants.Obsolete;
-using PELTELOR.ElreVia.VisualObject.ProgressConfiguration;
 using PELTELOR.ElreVia.VisualObject.CodeGenerationTableDefinition;
 
 using PELTELOR.ElreVia.Core.Messages;

@@ -4,14 +4,13 @@ using System.Diagnostics;
 using System.Collections.Generic;
 
 using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.Core.Plugins;
 using PELTELOR.ElreVia.VisuGenerated;
 using PELTELOR.ElreVia.VisualPaintCommands;
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.Compiler;
 using PELTELOR.ElreVia.OnlineCommands;
 using PELTELOR.ElreVia.VisualElem;
 using PELTELOR.ElreVia.VisualObject.CodeGeneration;
+using ILibraryIdentifiers = PELTELOR.ElreVia.VisualObject.CodeGeneration.ILibraryIdentifiers;
 
 namespace PELTELOR.ElreVia.VisualObject.CodeGenerationTableDefinition
 {   

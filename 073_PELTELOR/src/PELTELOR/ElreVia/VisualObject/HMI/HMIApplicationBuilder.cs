@@ -5,16 +5,13 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using PELTELOR.ElreVia.Core.Commands;
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Core.IL;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Online;
-using PELTELOR.ElreVia.Core.SystemInstances;
-using PELTELOR.ElreVia.DataSourceObjectInterfaces;
+using static PELTELOR.ElreVia.Core.SystemInstances;
 using PELTELOR.ElreVia.DeviceObject;
 using PELTELOR.ElreVia.TaskConfig;
 using PELTELOR.ElreVia.UnitConversionObject;
-using PELTELOR.ElreVia.VisualElemComponentInterfaces;
 
 namespace PELTELOR.ElreVia.VisualObject.HMI
 {

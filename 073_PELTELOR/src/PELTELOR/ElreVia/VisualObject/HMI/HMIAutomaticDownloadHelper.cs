@@ -4,9 +4,6 @@ using System.Linq;
 
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.VisObjectBase;
-using PELTELOR.ElreVia.Visualization;
-using PELTELOR.ElreVia.HMIConfig;
 using System.Diagnostics;
 using PELTELOR.ElreVia.Core.Online;
 

@@ -2,11 +2,6 @@ using System;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Core.ComponentModel;
-using PELTELOR.ElreVia.Core.Project;
-using PELTELOR.ElreVia.Core.Reference;
-using PELTELOR.ElreVia.Core.Utilities;
-using PELTELOR.ElreVia.Core.XML;
 
 namespace PELTELOR.ElreVia.VisualObject.HMI
 {

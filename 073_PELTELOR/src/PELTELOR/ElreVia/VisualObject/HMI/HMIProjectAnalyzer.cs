@@ -5,16 +5,10 @@ namespace PELTELOR.ElreVia.VisualObject.HMI {
 	using PELTELOR.ElreVia.Core;
 	using PELTELOR.ElreVia.Core.Components;
 	using PELTELOR.ElreVia.Core.Device;
-	using PELTELOR.ElreVia.Core.GUIObjectRegistration;
 	using PELTELOR.ElreVia.Core.LanguageModel;
 	using PELTELOR.ElreVia.Core.Messages;
-	using PELTELOR.ElreVia.Core.ModelConsistencyCheck;
 	using PELTELOR.ElreVia.Core.Objects;
 	using PELTELOR.ElreVia.Core.Online;
-	using PELTELOR.ElreVia.Core.Persistence;
-	using PELTELOR.ElreVia.Core.PreCompile;
-	using PELTELOR.ElreVia.Core.Project;
-	using PELTELOR.ElreVia.Core.Projects;
 	using PELTELOR.ElreVia.Utilities;
 	using PELTELOR.ElreVia.DeviceObject;
 	using PELTELOR.ElreVia.PlcLogicObject;
@@ -24,7 +18,6 @@ namespace PELTELOR.ElreVia.VisualObject.HMI {
 	using PELTELOR.ElreVia.DataSourceObject;
 	using PELTELOR.ElreVia.ApplicationObject;
 	using PELTELOR.ElreVia.TaskConfig;
-	using PELTELOR.ElreVia.Simulation;
 	using PELTELOR.ElreVia.ImagePool;
 	using PELTELOR.ElreVia.TextList;
 	using PELTELOR.ElreVia.LibManObject;

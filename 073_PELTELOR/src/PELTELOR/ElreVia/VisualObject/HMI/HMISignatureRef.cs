@@ -3,7 +3,6 @@ using System.Diagnostics;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.LanguageModel;
-using PELTELOR.ElreVia.Core.LanguageModel.ObjectManager;
 
 namespace PELTELOR.ElreVia.VisualObject.HMI
 {

@@ -4,10 +4,6 @@ using PELTELOR.ElreVia.Core.Objects;
 using System.Xml.Serialization;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Core.ComponentModel;
-using PELTELOR.ElreVia.Core.Project;
-using PELTELOR.ElreVia.Core.Reference;
-using PELTELOR.ElreVia.Core.Utilities;
 using PELTELOR.ElreVia.Core.Device;
 using PELTELOR.ElreVia.DeviceObject;
 

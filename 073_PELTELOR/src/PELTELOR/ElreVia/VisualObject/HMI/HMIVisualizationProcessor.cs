@@ -12,10 +12,8 @@ using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Messages;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.LanguageModel;
-using PELTELOR.ElreVia.Core.Documents;
 using PELTELOR.ElreVia.ObjectManagerUtilities;
 using PELTELOR.ElreVia.VisualObject.VisualizationChecking;
-using PELTELOR.ElreVia.Core.DataServerIface;
 #endregion
 
 namespace PELTELOR.ElreVia.VisualObject.HMI

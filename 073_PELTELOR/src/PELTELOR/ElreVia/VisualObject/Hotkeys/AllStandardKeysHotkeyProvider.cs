@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 
 using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.VisualElem;
 
 namespace PELTELOR.ElreVia.VisualObject.Hotkeys
 {

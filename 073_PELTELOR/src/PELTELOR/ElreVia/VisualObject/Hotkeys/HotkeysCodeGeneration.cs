@@ -3,13 +3,11 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.STCodeGeneration;
 using PELTELOR.ElreVia.VisualObject.CodeGeneration;
 using PELTELOR.ElreVia.VisualElem;
-using PELTELOR.ElreVia.VisualObject.CodeGeneration.FunctionBlockTemplates;
+using static PELTELOR.ElreVia.VisualObject.CodeGeneration.FunctionBlockTemplates;
 using PELTELOR.ElreVia.VisualEditor.Hotkeys;
 using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.VisualStyles.CodeGeneration;
 
 namespace PELTELOR.ElreVia.VisualObject.Hotkeys
 {

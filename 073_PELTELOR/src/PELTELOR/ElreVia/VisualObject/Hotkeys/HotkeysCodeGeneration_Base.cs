@@ -6,6 +6,7 @@ using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.VisualEditor.Hotkeys;
 using PELTELOR.ElreVia.VisualElem;
 using PELTELOR.ElreVia.VisualObject.CodeGeneration;
+using ILibraryIdentifiers = PELTELOR.ElreVia.VisualObject.CodeGeneration.ILibraryIdentifiers;
 
 namespace PELTELOR.ElreVia.VisualObject.Hotkeys
 {

@@ -2,6 +2,7 @@ using System;
 using System.Text;
 
 using PELTELOR.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.VisualElem;
 
 namespace PELTELOR.ElreVia.VisualObject.Hotkeys
 {

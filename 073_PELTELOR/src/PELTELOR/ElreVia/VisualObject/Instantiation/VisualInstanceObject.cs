@@ -6,7 +6,6 @@ using PELTELOR.ElreVia.Core.LanguageModel;
 using System.Xml;
 using PELTELOR.ElreVia.VisualElemRepository;
 using PELTELOR.ElreVia.ApplicationObject;
-using PELTELOR.ElreVia.Core.Pools;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.VisualObject.CodeGeneration;
 using System.Diagnostics;

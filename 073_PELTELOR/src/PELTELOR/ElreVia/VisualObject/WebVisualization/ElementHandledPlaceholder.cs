@@ -2,7 +2,6 @@ using System;
 
 using PELTELOR.ElreVia.Utilities;
 using PELTELOR.ElreVia.Core.LanguageModel;
-using PELTELOR.ElreVia.VisualObject.WebVisualization.DeviceVisualization;
 
 namespace PELTELOR.ElreVia.VisualObject.WebVisualization
 {

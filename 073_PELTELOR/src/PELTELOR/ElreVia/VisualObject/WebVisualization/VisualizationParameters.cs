@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using PELTELOR.ElreVia.Core.LanguageModel;
-using PELTELOR.ElreVia.Core.Object;
-using PELTELOR.ElreVia.VisualObject.WebVisualization.DeviceVisualization;
 using PELTELOR.ElreVia.Utilities;
 
 namespace PELTELOR.ElreVia.VisualObject.WebVisualization

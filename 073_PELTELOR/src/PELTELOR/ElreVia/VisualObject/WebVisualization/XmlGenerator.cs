@@ -13,7 +13,6 @@ namespace PELTELOR.ElreVia.VisualObject.WebVisualization
   using LangModel = PELTELOR.ElreVia.Core.LanguageModel;
   using Messages = PELTELOR.ElreVia.Core.Messages;
   using Objects = PELTELOR.ElreVia.Core.Objects;
-  using ObjectManager = PELTELOR.ElreVia.ObjectManager;
   using OnlineExpressionInterpreter = PELTELOR.ElreVia.OnlineExpressionInterpreter;
   using SystemInstances = PELTELOR.ElreVia.Core.SystemInstances;
   using TextListObject = PELTELOR.ElreVia.TextList;

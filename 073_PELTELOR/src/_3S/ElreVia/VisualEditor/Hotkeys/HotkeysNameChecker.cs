@@ -1,6 +1,7 @@
 using System;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.VisualObject;
+using PELTELOR.ElreVia.VisualElem;
 
 namespace PELTELOR.ElreVia.VisualEditor.Hotkeys
 {

@@ -1,7 +1,6 @@
 namespace PELTELOR.ElreVia.VisualObject.CodeGeneration
 {
     using System;
-    using PELTELOR.ElreVia.Core.Project;
     using PELTELOR.ElreVia.VisualElem;
     using PELTELOR.ElreVia.Core.LanguageModel;
 

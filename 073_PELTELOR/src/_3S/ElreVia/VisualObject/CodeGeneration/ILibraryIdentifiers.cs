@@ -1,7 +1,6 @@
 namespace PELTELOR.ElreVia.VisualObject.CodeGeneration
 {
     using System;
-    using PELTELOR.ElreVia.VisualElem.Resources;
 
     /// <summary>
     /// Represents the interface for providers of identifiers that are used to access items of the ELREVIA visualization library.

@@ -1,7 +1,6 @@
 namespace PELTELOR.ElreVia.VisualObject.CodeGeneration
 {
     using PELTELOR.ElreVia.VisualElem;
-    using PELTELOR.ElreVia.Core.Object;
     using System;
 
     /// <summary>

@@ -1,7 +1,6 @@
 namespace PELTELOR.ElreVia.VisualObject.CodeGeneration
 {
     using System;
-    using PELTELOR.ElreVia.Core.Object;
     using PELTELOR.ElreVia.VisualElem;
 
     /// <summary>

@@ -1,14 +1,11 @@
 using System;
 using PELTELOR.ElreVia.DeviceEditorEthercat;
-using PELTELOR.ElreVia.EthercatModulardevice;
 using PELTELOR.ElreVia.DeviceObject;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Utilities;
 
 using PELTELOR.ElreVia.DeviceEditor;
 using System.Windows.Forms;
-using PELTELOR.ElreVia.Controls.Import;
-using tExportVarParamIds = PELTELOR.ElreVia.DeviceObject.DeviceObjectConstants.tExportVarParamIds;
 using System.Xml.Serialization;
 using System.ComponentModel;
 using PELTELOR.ElreVia.Core;

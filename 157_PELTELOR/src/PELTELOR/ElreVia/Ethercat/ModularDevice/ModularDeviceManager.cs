@@ -168,7 +168,7 @@ namespace PELTELOR.ElreVia.Ethercat.ModularDevice
                 if (modularDevices != null)
                 {
                     // With no tracked modular devices, no change can concern one.
-                    if (modularDevices.DeviceGuids.Count > 0)
+                    if (modularDevices.DeviceGuids.Length > 0)
                     {
                         // Filter list to find Creation or Moved events
                         IPSChange[] changes =

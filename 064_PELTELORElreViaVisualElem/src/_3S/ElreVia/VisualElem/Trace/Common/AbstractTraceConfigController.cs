@@ -89,7 +89,7 @@ namespace PELTELOR.ElreVia.VisualElem.Trace.Common
 		{
 			// True exactly when Pointer occurs in allowedTypeClasses, because -1 means it was not
 			// found.
-			bAllowPointers = -1 != Utilities.Fun.FindFirstEqIdx(TypeClass.Pointer, allowedTypeClasses);
+			bAllowPointers = -1 != PELTELOR.ElreVia.Utilities.Fun.FindFirstEqIdx(TypeClass.Pointer, allowedTypeClasses);
 			IVariablesInputAssistantCategory inputCategoryVariables = Utils.CreateInst<IVariablesInputAssistantCategory>(GUID_CATEGORY_VARIABLES);
 			inputCategoryVariables.Name = stCategoryName;
 			inputCategoryVariables.CallbackVariable = eventHandler;

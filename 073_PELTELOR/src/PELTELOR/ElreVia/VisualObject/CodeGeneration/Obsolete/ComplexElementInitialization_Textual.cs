@@ -4,19 +4,13 @@ using System.Xml;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.VisualElem;
 using System.Diagnostics;
-using PELTELOR.ElreVia.StObject;
 using PELTELOR.ElreVia.Utilities;
 using PELTELOR.ElreVia.Controls;
-using PELTELOR.ElreVia.CompileUtils;
-using PELTELOR.ElreVia.CompileUtils.Source;
 using PELTELOR.ElreVia.ImplementationObject;
 using PELTELOR.ElreVia.Core.LanguageModel;
-using PELTELOR.ElreVia.VisualObject.Definition;
 using PELTELOR.ElreVia.VisualObject.ActionTable;
-using PELTELOR.ElreVia.Core.Application;
 using PELTELOR.ElreVia.TaskConfig;
 using PELTELOR.ElreVia.VisualElemRepository;
-using PELTELOR.ElreVia.VisualGenerated;
 
 namespace PELTELOR.ElreVia.VisualObject.CodeGeneration.Obsolete
 {

@@ -1,9 +1,7 @@
 using System;
 using PELTELOR.ElreVia.VisualElemRepository;
 using PELTELOR.ElreVia.VisualElem;
-using PELTELOR.ElreVia.LogManager;
 using PELTELOR.ElreVia.Core.LanguageModel;
-using PELTELOR.ElreVia.GenericUI;
 
 namespace PELTELOR.ElreVia.VisualObject.CodeGeneration.Obsolete
 {

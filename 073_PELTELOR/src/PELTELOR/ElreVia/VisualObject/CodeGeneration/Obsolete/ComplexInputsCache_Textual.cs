@@ -2,7 +2,6 @@ using System;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.VisualElemRepository;
 using PELTELOR.ElreVia.VisualElem;
-using PELTELOR.ElreVia.GenericUI;
 
 namespace PELTELOR.ElreVia.VisualObject.CodeGeneration.Obsolete
 {

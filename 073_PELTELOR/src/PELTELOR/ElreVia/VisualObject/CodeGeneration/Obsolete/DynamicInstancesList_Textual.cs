@@ -3,7 +3,6 @@ using PELTELOR.ElreVia.VisualElem;
 using PELTELOR.ElreVia.Controls;
 using PELTELOR.ElreVia.VisualObject.ActionTable;
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.VisualObject.Definition;
 
 namespace PELTELOR.ElreVia.VisualObject.CodeGeneration.Obsolete
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using PELTELOR.ElreVia.VisualElem;
-using PELTELOR.ElreVia.CompileUtils.Source;
 
 namespace PELTELOR.ElreVia.VisualObject.CodeGeneration.Obsolete
 {
@@ -61,9 +60,9 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGeneration.Obsolete
 			return _dictCalculatedFrames.Count > 0;
 		}
 
-		internal PELTELOR.ElreVia.VisuGenerated.VarInfo GetDeclaration()
+		internal VarInfo GetDeclaration()
 		{
-			PELTELOR.ElreVia.VisuGenerated.VarInfo fmecounterInfo = PELTELOR.ElreVia.VisuGenerated.VarInfo.Create();
+			VarInfo fmecounterInfo = PELTELOR.ElreVia.VisuGenerated.VarInfo.Create();
 			fmecounterInfo.vartype = Core.LanguageModel.Operator.Ende;
 			fmecounterInfo.type = string.Format("ARRAY[0..{0}] OF INT", _dictCalculatedFrames.Count - 1);
 			fmecounterInfo.name = _stVarName;

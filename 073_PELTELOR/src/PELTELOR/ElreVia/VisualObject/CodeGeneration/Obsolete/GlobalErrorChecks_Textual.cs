@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Text;
 using PELTELOR.ElreVia.VisualElem;
-using PELTELOR.ElreVia.CompileUtils.Source;
 
 namespace PELTELOR.ElreVia.VisualObject.CodeGeneration.Obsolete
 {

@@ -4,9 +4,7 @@ using System.Text;
 using PELTELOR.ElreVia.VisualElemRepository;
 using PELTELOR.ElreVia.Utilities;
 using PELTELOR.ElreVia.VisualElem;
-using PELTELOR.ElreVia.LogManager;
 using PELTELOR.ElreVia.Core.LanguageModel;
-using PELTELOR.ElreVia.GenericUI;
 
 namespace PELTELOR.ElreVia.VisualObject.CodeGeneration.Obsolete
 {

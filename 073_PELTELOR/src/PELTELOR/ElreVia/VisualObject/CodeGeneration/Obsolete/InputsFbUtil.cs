@@ -6,10 +6,8 @@ using PELTELOR.ElreVia.Utilities;
 using PELTELOR.ElreVia.VisualElemRepository;
 using PELTELOR.ElreVia.VisualElem;
 using PELTELOR.ElreVia.Core.LanguageModel;
-using PELTELOR.ElreVia.LogManager;
 using System.Reflection;
 using System.IO;
-using PELTELOR.ElreVia.GenericUI;
 
 namespace PELTELOR.ElreVia.VisualObject.CodeGeneration.Obsolete
 {

@@ -3,11 +3,8 @@ using System.Text;
 using System.Collections.Generic;
 using PELTELOR.ElreVia.VisualElem;
 using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.Core.Object;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.DeviceObject;
-using PELTELOR.ElreVia.Core.Application;
-using PELTELOR.ElreVia.Core.Manager;
 using PELTELOR.ElreVia.Utilities;
 
 namespace PELTELOR.ElreVia.VisualObject.CodeGeneration.Obsolete

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
 using PELTELOR.ElreVia.VisualElem;
-using PELTELOR.ElreVia.VisualGenerated;
 
 namespace PELTELOR.ElreVia.VisualObject.CodeGeneration.Obsolete
 {

@@ -5,7 +5,6 @@ using System.Text;
 using System.Diagnostics;
 using System.Text.RegularExpressions;
 using System.Drawing;
-using Common;
 using PELTELOR.ElreVia.VisualElem;
 using PELTELOR.ElreVia.Utilities;
 using PELTELOR.ElreVia.Core;
@@ -14,7 +13,6 @@ using PELTELOR.ElreVia.Core.LanguageModel;
 using System.Xml.XPath;
 using System.IO;
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.HostApp;
 using PELTELOR.ElreVia.ImagePool;
 
 namespace PELTELOR.ElreVia.VisualObject.CodeGeneration.Obsolete

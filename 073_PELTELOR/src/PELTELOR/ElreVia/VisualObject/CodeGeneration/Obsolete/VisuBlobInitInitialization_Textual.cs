@@ -6,7 +6,6 @@ using System;
 using System.Collections.Generic;
 using System.Resources;
 using System.Text;
-using PELTELOR.ElreVia.LogManager;
 using PELTELOR.ElreVia.Utilities;
 
 namespace PELTELOR.ElreVia.VisualObject.CodeGeneration.Obsolete

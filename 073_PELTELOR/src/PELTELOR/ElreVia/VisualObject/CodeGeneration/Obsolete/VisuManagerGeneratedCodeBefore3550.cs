@@ -12,7 +12,6 @@ using System.Text;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.LanguageRepository;
 
 using PELTELOR.ElreVia.ApplicationObject;
 using PELTELOR.ElreVia.DeviceObject;

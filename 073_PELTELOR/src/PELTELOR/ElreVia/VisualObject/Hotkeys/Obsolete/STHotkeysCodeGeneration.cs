@@ -10,6 +10,7 @@ namespace PELTELOR.ElreVia.VisualObject.Hotkeys.Obsolete
 	using PELTELOR.ElreVia.VisualObject.CodeGeneration;
 	using PELTELOR.ElreVia.VisualObject.CodeGeneration.Obsolete;
 	using PELTELOR.ElreVia.Utilities;
+	using ILibraryIdentifiers = PELTELOR.ElreVia.VisualObject.CodeGeneration.ILibraryIdentifiers;
 
 	/// <summary>Creates ST-Code from Hotkey-Configurations, provides Code for VisuItf,
 	/// for Singletons (e.g. /IF defined(...)-clauses), and Variables used by the VisuItf-Hotkey-Methods</summary>

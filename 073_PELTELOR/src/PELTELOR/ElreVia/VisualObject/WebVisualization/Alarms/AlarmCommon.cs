@@ -1,7 +1,6 @@
 using System;
 
 using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.Core.Remoting;
 using PELTELOR.ElreVia.Utilities;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Objects;
@@ -13,7 +12,6 @@ using PELTELOR.ElreVia.DataSourceObject;
 
 using PELTELOR.ElreVia.VisualElem;
 using PELTELOR.ElreVia.VisualStyles;
-using PELTELOR.ElreVia.PlotLib;
 using PELTELOR.ElreVia.AlarmConfigurationObjects;
 
 namespace PELTELOR.ElreVia.VisualObject.WebVisualization.Alarms

@@ -4,7 +4,6 @@ using System.Xml;
 using PELTELOR.ElreVia.AlarmConfigurationObjects;
 using PELTELOR.ElreVia.VisualElem;
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.Applications;
 using PELTELOR.ElreVia.TextList;
 
 namespace PELTELOR.ElreVia.VisualObject.WebVisualization.Alarms

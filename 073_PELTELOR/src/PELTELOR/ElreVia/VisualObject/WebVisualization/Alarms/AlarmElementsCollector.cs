@@ -4,7 +4,6 @@ using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.TextList;
 using PELTELOR.ElreVia.VisualElem;
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Core.Applications;
 
 namespace PELTELOR.ElreVia.VisualObject.WebVisualization.Alarms
 {

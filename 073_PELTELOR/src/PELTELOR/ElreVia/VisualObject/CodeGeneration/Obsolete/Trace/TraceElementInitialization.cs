@@ -8,7 +8,6 @@ using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Controls;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.VisualElem;
-using PELTELOR.ElreVia.VisualObject.MemberNameGeneration;
 using PELTELOR.ElreVia.VisuGenerated;
 using PELTELOR.ElreVia.ObjectManagerUtilities;
 using PELTELOR.ElreVia.ApplicationObject;

@@ -1,10 +1,7 @@
 using System;
 using System.Collections.Generic;
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Core.Compiler;
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.OnlineCmds;
-using PELTELOR.ElreVia.Core.SCAWrapper;
 using PELTELOR.ElreVia.TraceObject;
 using PELTELOR.ElreVia.VisualElem;
 using PELTELOR.ElreVia.Core.Online;

@@ -3,14 +3,10 @@ using System.Text;
 
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.LibraryManager;
 using PELTELOR.ElreVia.Utilities;
 using PELTELOR.ElreVia.VisualObject;
-using PELTELOR.ElreVia.VisualObject.Statements;
 using PELTELOR.ElreVia.VisualElem;
 using PELTELOR.ElreVia.DeviceObject;
-using PELTELOR.ElreVia.Core.Attributes;
-using PELTELOR.ElreVia.VisualObject.Statements.TreeLogic;
 
 namespace PELTELOR.ElreVia.VisualObject.CodeGeneration.Obsolete.Trace
 {

@@ -1,0 +1,637 @@
+// The interfaces, enumerations and event arguments that the files of this part name but the source lacks;
+// no other part names them. An interface holds what the part's classes use; a newer version extends
+// the one before it. An enumeration holds the members the part uses.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.Core.Messages;
+using PELTELOR.ElreVia.Core.Online;
+using PELTELOR.ElreVia.Core.Device;
+using PELTELOR.ElreVia.Core.TargetSettings;
+using PELTELOR.ElreVia.VisualElem;
+using PELTELOR.ElreVia.VisualElemRepository;
+using PELTELOR.ElreVia.VisuGenerated;
+namespace PELTELOR.ElreVia.VisualObject
+{
+	public interface IVisualizationExprementContext
+	{
+	}
+
+	public interface IVisualizationClientsReference
+	{
+		Guid[] ClientObjectGuids { get; }
+	}
+
+	public interface IHMIVisualizationObject
+	{
+		HMIBuildTime BuildTime { get; set; }
+		IHMIBuildType BuildType { get; }
+		IHMISourceCommunicationSettings HMI2PlcCommunicationSettings { get; }
+		ICommunicationSettings HMICommunicationSettings { get; }
+		Guid HMIDeviceGuid { get; set; }
+		IDeviceIdentification HMIDeviceIdentification { get; set; }
+	}
+
+	public interface IComplexElementInitializationProvider
+	{
+		string GenerateInitFbDeclaration();
+		string GenerateInitFbInitializeDeclaration(string stMethodName, bool bImplicit);
+		string GenerateInitFbInitializeImplementation(string stMethodName, bool bImplicit);
+		void Initialize(IMetaObject moVisu, IVisualElem elem, object initData, string stFbName, bool bImplicit);
+	}
+
+	public interface IVisualObjectId
+	{
+		int ProjectHandle { get; }
+		Guid VisualObject { get; }
+	}
+
+	public interface IVisualErrorHandler
+	{
+		void AddError(VisualErrorSeverity severity, string stError, long ulPosition);
+	}
+
+	public interface IVisualObjectIdentification
+	{
+		string LibraryDisplayName { get; set; }
+		Guid ObjectGuid { get; set; }
+	}
+
+	public interface IVisuUserList
+	{
+		void Dump(TextWriter textwriter, IVisuGroupList groups, IVisuUserManagement UserMgmt);
+	}
+
+	public interface IAvailableTargetProvider
+	{
+	}
+
+	public interface IVisualTargetColor
+	{
+		UInt32 ColorValue { get; }
+	}
+
+	public interface IComplexElementVariableListProvider
+	{
+		string[] VariableList { get; }
+	}
+
+	public interface IHMIMessageHandler
+	{
+		void End();
+		void HandleMessage(IMessage msg);
+		void Start();
+	}
+
+	public interface IHMISourceCommunicationLoginSettings
+	{
+		IHMICredentials Credentials { get; }
+		HMISourceCommunicationLoginType LoginType { get; set; }
+	}
+
+	public interface IVisualizationElementReference
+	{
+		IVisualElem Element { get; }
+	}
+
+	public interface ICommonVisualizationClientViewSettings
+	{
+		string StartVisu { get; set; }
+	}
+
+	public interface IVisualizationClientInstantiationStorage
+	{
+		bool TryGetEntry( IVisualObjectIdentification identification, out IVisualizationClientInstantiationExplicitEntry storedEntry );
+		bool UseDefaultBehaviourForClient( IVisualizationClientsReference client );
+	}
+
+	public interface IVisualTargetColors
+	{
+		IVisualTargetColor[] TargetColors { get; }
+	}
+
+	public interface IVisuUser
+	{
+		string FullName { get; set; }
+		string Group { get; set; }
+		int Id { get; set; }
+		bool IsDeactivated { get; set; }
+		string Name { get; set; }
+		string Password { get; set; }
+	}
+
+	public interface IVisualizationClientInstantiationAvailableEntry
+	{
+		VisualizationClientInstantiationBehaviour GetDefaultBehaviourForClient(IVisualizationClientsReference client);
+		IVisualObjectIdentification Visualization { get; }
+	}
+
+	public interface ITargetVisualizationViewSettings
+	{
+		bool BestFit { get; set; }
+		System.Drawing.Size ClientSize { get; set; }
+		VisualClientSizeMode ClientSizeMode { get; set; }
+		string StartVisu { get; set; }
+		int UpdateRate { get; set; }
+	}
+
+	public interface IWebVisualizationViewSettings
+	{
+		bool BestFit { get; set; }
+		System.Drawing.Size ClientSize { get; set; }
+		VisualClientSizeMode ClientSizeMode { get; set; }
+		int CommBufferSize { get; set; }
+		string HtmFileName { get; set; }
+		string StartVisu { get; set; }
+		int UpdateRate { get; set; }
+	}
+
+	public interface IVisualizationLanguageModelGuidInfo
+	{
+	}
+
+	public interface IHMISourceCommunicationNetworkScanSettings
+	{
+	}
+
+	public interface IVisualizationCheckerResultReporterForTypeNodes
+	{
+		bool TypeNodeFound(IVisualizationElementReference elemRef, ITypeNode node);
+	}
+
+	public interface IVisualizationCheckerResultReporter2 : IVisualizationCheckerResultReporter
+	{
+		void ElementFound(IVisualizationElementReference veref);
+	}
+
+	public interface IVisualizationCheckerResultReporter
+	{
+		void ExprementFound(IVisualizationExprementInfo expr, IVisualizationExprementContext ctx);
+		void MessageNotification(IMessage msg);
+	}
+
+	public interface IVisualizationExprementInfo
+	{
+		bool CorrectlyTypified { get; }
+		IExprement Exprement { get; }
+		IMessage OptionalMessage { get; }
+	}
+
+	public interface IHMIBuildType
+	{
+		HMIBuildType BuildType { get; set; }
+		string HMIPackagePath { get; set; }
+	}
+
+	public interface IHMICredentials
+	{
+	}
+
+	public interface IHMISourceCommunicationSettings
+	{
+		HMISourceCommunicationType CommunicationType { get; set; }
+		IHMISourceCommunicationLoginSettings LoginSettings { get; }
+	}
+
+	public interface ICommonVisualizationClientViewSettings3 : ICommonVisualizationClientViewSettings
+	{
+		bool AntiAliasing { get; set; }
+		bool BestFit { get; set; }
+	}
+
+	public interface IObjectInfo
+	{
+	}
+
+	public interface IStaticElementBuffer
+	{
+		Byte[] ByteArray { get; }
+		Int32 CommandCount { get; }
+	}
+
+	public interface IItemObjectInfo
+	{
+	}
+
+	public interface IVisualError
+	{
+	}
+
+	public interface IAvailableTargetConstraintsProvider6 : IAvailableTargetConstraintsProvider5
+	{
+		IEnumerable<string> AllSupportedImageFormats { get; }
+	}
+
+	public interface IVisualManagerViewSettings
+	{
+		bool BestFit { get; set; }
+		System.Drawing.Size ClientSize { get; set; }
+		VisualClientSizeMode ClientSizeMode { get; set; }
+		int MemoryBufferSize { get; set; }
+		bool OpenTargetvisu { get; }
+		int PaintBufferSize { get; set; }
+		string StartVisu { get; set; }
+	}
+
+	public interface IVisualizationClientInstantiationExplicitEntry
+	{
+		VisualizationClientInstantiationBehaviour GetBehaviourForClient(IVisualizationClientsReference client);
+		void SetBehaviourForClient(IVisualizationClientsReference client, VisualizationClientInstantiationBehaviour behaviour);
+	}
+
+	public interface IVisualizationInstantiationAvailableObjects
+	{
+		ICollection<IVisualizationClientInstantiationAvailableEntry> AvailableEntries { get; }
+		ICollection<IVisualizationClientsReference> CurrentlyAvailableClients { get; }
+	}
+
+	public interface IExecuteStandardAction
+	{
+		IInputAction InputAction { get; set; }
+	}
+
+	public interface IHotkeyActionFactory
+	{
+	}
+
+	public interface IVisualizationLanguageModelGuidInfo2 : IVisualizationLanguageModelGuidInfo
+	{
+	}
+
+	public interface IHMISourceCommunicationNetworkScanSettings2 : IHMISourceCommunicationNetworkScanSettings
+	{
+		string PlcChildOf { get; set; }
+		string PlcName { get; set; }
+		string PlcTargetId { get; set; }
+		string PlcTargetVersion { get; set; }
+		HMISourceCommunicationNetworkScanFlags ScanFlags { get; set; }
+	}
+
+	public interface IHMIVisualizationObject2 : IHMIVisualizationObject
+	{
+		string VisualizationStyle { get; set; }
+	}
+
+	public interface IJoinableHotkeysProvider
+	{
+	}
+
+	public interface IVisualInstanceObject
+	{
+		bool ExistsVisualObject();
+		IMetaObjectStub VisualObjectStub { get; }
+		IVisualObjectIdentification VisualizationIdentification { get; set; }
+	}
+
+	public interface IVisualizationTargetProperties2 : IVisualizationTargetProperties
+	{
+		IAvailableTargetConstraintsProvider AvailableTargetConstraints { get; }
+	}
+
+	public interface IAvailableTargetConstraintsProvider
+	{
+	}
+
+	public interface IVisualManagerViewSettings8 : IVisualManagerViewSettings
+	{
+		string InputWithLimitsDialog { get; set; }
+		string KeypadDialog { get; set; }
+		string NumpadDialog { get; set; }
+	}
+
+	public interface IObjectInfoWithImageSize
+	{
+		ScaleType ScaleType { get; }
+		Size Size { get; }
+	}
+
+	public interface ITargetVisualizationViewSettings3 : ITargetVisualizationViewSettings
+	{
+		eDefaultInputSetting ClientOperationType { get; set; }
+	}
+
+	public interface ITrendRecordingObject
+	{
+	}
+
+	public interface ILoginService
+	{
+	}
+
+	public interface IVisualConstraintChecker
+	{
+		void Check(ITypeNode node, IVisualElem elem, int iElemIndexOrID);
+		bool CheckOnlyElement();
+		void Init(IAvailableTargetProvider[] targetProviders, IVisualErrorHandler errorHandler);
+	}
+
+	public interface IAvailableTargetConstraintsProvider5 : IAvailableTargetConstraintsProvider2
+	{
+		bool SupportButtonImagePosition { get; }
+	}
+
+	public interface IVisualConstraintChecker2 : IVisualConstraintChecker
+	{
+	}
+
+	public interface IVisualConstraintCheckerCache
+	{
+		void AddToRefCounter(IItemObjectInfo itemObjectInfo, IObjectInfo refObjectInfo);
+	}
+
+	public interface IVisualConstraintCheckerCache3 : IVisualConstraintCheckerCache
+	{
+	}
+
+	public interface IVisuUserMgmtLibraryInserter
+	{
+	}
+
+	public interface IAvailableTargetConstraintsProvider2 : IAvailableTargetConstraintsProvider
+	{
+		string AvailableTargetVisualElements { get; }
+		int MaxNumOfElementsPerVisualization { get; }
+		int MaxNumOfVisualizations { get; }
+		string NotAvailableTargetVisualElements { get; }
+		IVisualTargetColors TargetColors { get; }
+		IVisualTargetFonts TargetFonts { get; }
+	}
+
+	public interface IVisualizationTargetProperties
+	{
+		IAvailableHotkeysProvider AvailableHotkeys { get; }
+	}
+
+	public interface IVisualSourcePosition5
+	{
+	}
+
+	public interface IVisualizationChecker
+	{
+		void Check(VisualizationChecks checksToDo);
+		void Initialize(IVisualObject visuToCheck, ICompileContext comconForCheck, IVisualizationCheckerResultReporter reporter);
+	}
+
+	public interface IVisualizationSubElementReference
+	{
+		string SubElementInstanceName { get; }
+	}
+
+	public interface IVisualizationComplexInputExpressionTypeNodeContext
+	{
+		string ComplexInputName { get; }
+		long TypeNodeId { get; }
+	}
+
+	public interface IVisualizationElementExprementContext
+	{
+		IVisualizationElementReference ElementReference { get; }
+	}
+
+	public interface IVisualizationInputActionExprementContext
+	{
+		int InputActionNr { get; }
+		int InputEventNr { get; }
+		byte SnippetTag { get; }
+	}
+
+	public interface IVisualizationHotkeyInputActionExprementContext
+	{
+		long HotkeyId { get; }
+		byte SnippetTag { get; }
+	}
+
+	public interface IVisualizationVariabaleWithConversionExprementContext
+	{
+		IVisualizationElementReference ElementReference { get; }
+		long TypeNodeId { get; }
+		IVariableWithConversion VarWithConversion { get; }
+	}
+
+	public interface IVisualizationPlaceholderExprementInfo
+	{
+		System.Collections.Generic.ICollection<long> ReplacePositions { get; }
+		IExprement ReplacedExprement { get; }
+	}
+
+	public interface IVisualizationExpressionTypeNodeContext
+	{
+		long TypeNodeId { get; }
+	}
+
+	public interface IVisualizationClientInstantiationAvailableEntry2 : IVisualizationClientInstantiationAvailableEntry
+	{
+		bool ReferencesStandardInputDialogs { get; }
+	}
+
+	public interface IVisualizationClientInstantiationEntryBase
+	{
+	}
+
+	public interface IVisualizationClientInstantiationInformation2 : IVisualizationClientInstantiationInformation
+	{
+		bool StandardInputDialogsReferenced(int nProjectHandle, Guid gdVisualizationClient);
+	}
+
+	public interface IVisualizationClientInstantiation
+	{
+		IVisualizationClientInstantiationInformation GetInstantiationInformation(IVisualizationClientInstantiationStorage explictlyConfiguredInformation);
+	}
+
+	public interface IVisualizationClientInstantiationInformation
+	{
+		System.Collections.Generic.ICollection<IVisualObjectId> GetActiveVisualizationsForClient(int nProjectHandle, Guid gdVisualizationClient);
+	}
+
+	public interface IVisualizationCollector
+	{
+	}
+
+	public interface IVisualizationReferenceSearcher2
+	{
+	}
+
+	public interface IVisualizationClientObject2 : IVisualizationClientObject
+	{
+		ICommonVisualizationClientViewSettings CommonViewSettings { get; }
+	}
+
+	public interface ITargetVisualizationObject
+	{
+		ITargetVisualizationViewSettings ViewSettings { get; }
+	}
+
+	public interface IWebVisualizationObject
+	{
+		IWebVisualizationViewSettings ViewSettings { get; }
+	}
+
+	public interface IWebVisualizationViewSettings3 : IWebVisualizationViewSettings
+	{
+		eDefaultInputSetting ClientOperationType { get; set; }
+	}
+
+	public enum VisualClientSizeMode
+	{
+		BestFit,
+		Fixed,
+		UserdefinedSize
+	}
+
+	public enum HMISourceCommunicationType
+	{
+		ConnectPlc,
+		Explicit,
+		IPAddress,
+		SameDevice
+	}
+
+	public enum HMIBuildType
+	{
+		Assign,
+		Download,
+		DownloadAndStart,
+		LocalExe,
+		Package,
+		Transfer
+	}
+
+	public enum eDefaultInputSetting
+	{
+		Keyboard,
+		Mouse,
+		Touch,
+		UseKeyboardInsteadMouse,
+		eDefaultInputSetting_TouchOperation
+	}
+
+	public enum VisualErrorSeverity
+	{
+		AUTOMATIC,
+		ERROR,
+		Error,
+		FatalError,
+		Info,
+		WARNING,
+		Warning
+	}
+
+	public enum TimeUnit
+	{
+		Day,
+		Hour,
+		Minutes,
+		Seconds
+	}
+
+	public enum VisualizationClientInstantiationBehaviour
+	{
+		AlwaysInstantiate,
+		DoNotInstantiate,
+		Instantiate,
+		NeverInstantiate,
+		Unspecified
+	}
+
+	public enum HMISourceCommunicationLoginType
+	{
+		Always,
+		Anonymous,
+		Default,
+		Explicit,
+		LoginUsingCredentials,
+		LoginUsingVisualizationDialog,
+		LoginWithoutCredentials
+	}
+
+	public enum HMISourceCommunicationNetworkScanFlags
+	{
+		ForExactMatch,
+		ForFirstMatch
+	}
+
+	public enum HMIBuildTime
+	{
+		BuildBoot,
+		BuildBootDownload,
+		BuildDownload,
+		Offline,
+		OnPlcBuild
+	}
+
+	public enum VisualizationModeIgnoreItems
+	{
+		Nothing
+	}
+
+	public enum VisualVisuSizeMode
+	{
+		Auto,
+		Auto_IncludeBitmap,
+		Automatically,
+		Manual,
+		Specified
+	}
+
+	public enum VisualizationChecks
+	{
+		CallForbidden,
+		DirectAddressesForbidden,
+		LibraryGlobalAccessForbidden,
+		PointerForbidden,
+		ReferencesForbidden,
+		RepositoryElementReferences,
+		VariableIndexForbidden
+	}
+
+	public enum SVGProfileType
+	{
+		Full,
+		Tiny
+	}
+
+	public class InternalVisualizationEventArgs : System.EventArgs
+	{
+	}
+
+	public class CompileApplicationWithInternalVisualizationEventArgs : System.EventArgs
+	{
+	}
+
+	public class AfterCompileApplicationWithInternalVisualizationEventArgs : System.EventArgs
+	{
+	}
+
+	public class DuringDownloadWithInternalVisualizationEventArgs : System.EventArgs
+	{
+	}
+
+	public class LoginServiceEventArgs : System.EventArgs
+	{
+	}
+
+	public class AfterCompileEventArgs : System.EventArgs
+	{
+	}
+
+	public class CompilerVersionChangingEventArgs : System.EventArgs
+	{
+	}
+
+}
+namespace PELTELOR.ElreVia.VisualObject
+{
+	/// <summary>The communication settings of an HMI (device and gateway), as HMICommSettings keeps them.</summary>
+	public interface ICommunicationSettings
+	{
+		string DeviceName { get; set; }
+		PELTELOR.ElreVia.Core.Online.IDeviceAddress DeviceAddress { get; set; }
+		string GatewayName { get; set; }
+		System.Guid GatewayGuid { get; set; }
+	}
+}

@@ -1,0 +1,6 @@
+namespace PELTELOR.ElreVia.Ethercat
+{
+    public interface IETCNotification
+    {
+    }
+}

@@ -1,0 +1,134 @@
+// Part of the stand-in for the platform: the libraries an application's precompile context reaches (those its
+// library managers reference, by their namespaces) and what the conditional pragmas' defined(...) asks of it.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Xml;
+using PELTELOR.ElreVia.Core.Objects;
+
+namespace PELTELOR.ElreVia.Core.LanguageModel
+{
+    internal partial class PreCompileContext
+    {
+        private Dictionary<string, IPreCompileContext> _libraries;
+
+        /// <summary>The contexts of the open libraries (LanguageModelManager.LibraryContexts) that the library and
+        /// placeholder elements of the language models of the application's library managers name, by their
+        /// namespaces.</summary>
+        internal Dictionary<string, IPreCompileContext> Libraries
+        {
+            get
+            {
+                if (_libraries != null)
+                    return _libraries;
+                _libraries = new Dictionary<string, IPreCompileContext>(StringComparer.OrdinalIgnoreCase);
+                IObjectManager objectManager = SystemInstances.ObjectMgr;
+                IPreCompileContext[] open = null;
+                foreach (IProject project in SystemInstances.Engine.Projects.Projects)
+                {
+                    if (ApplicationGuid == Guid.Empty ? !project.Primary : !objectManager.ExistsObject(project.Handle, ApplicationGuid))
+                        continue;
+                    foreach (Guid objectGuid in objectManager.GetAllObjects(project.Handle))
+                    {
+                        IMetaObjectStub mos = objectManager.GetMetaObjectStub(project.Handle, objectGuid);
+                        if (mos == null || !typeof(PELTELOR.ElreVia.LibManObject.ILibManObject).IsAssignableFrom(mos.ObjectType)
+                            || !typeof(ILanguageModelProvider).IsAssignableFrom(mos.ObjectType))
+                            continue;
+                        XmlDocument document = new XmlDocument();
+                        try
+                        {
+                            document.LoadXml(((ILanguageModelProvider)objectManager.GetObjectToRead(project.Handle, objectGuid).Object).GetLanguageModel() ?? string.Empty);
+                        }
+                        catch (Exception)
+                        {
+                            continue;
+                        }
+                        string stApplication = document.DocumentElement.GetAttribute("application-id");
+                        if (stApplication.Length > 0 && (ApplicationGuid == Guid.Empty || new Guid(stApplication) != ApplicationGuid))
+                            continue;
+                        foreach (XmlElement library in document.DocumentElement.GetElementsByTagName("library").OfType<XmlElement>()
+                            .Concat(document.DocumentElement.GetElementsByTagName("placeholder").OfType<XmlElement>()))
+                        {
+                            string stLibrary = library.Name == "library" ? library.GetAttribute("library-id") : ResolvePlaceholder(library);
+                            open = open ?? SystemInstances.LanguageModelMgr.LibraryContexts;
+                            IPreCompileContext context = open.FirstOrDefault(c => string.Equals(c.LibraryPath, stLibrary, StringComparison.OrdinalIgnoreCase));
+                            if (context != null && library.GetAttribute("namespace").Length > 0)
+                                _libraries[library.GetAttribute("namespace")] = context;
+                        }
+                    }
+                }
+                return _libraries;
+            }
+        }
+
+        /// <summary>The library that the placeholder element stands for in the application: its resolver's
+        /// (library_resolution_id) answer, with the device's target settings and the project's redirections;
+        /// null where it resolves to none.</summary>
+        private string ResolvePlaceholder(XmlElement placeholder)
+        {
+            object resolver;
+            try
+            {
+                resolver = PELTELOR.ElreVia.Core.Components.ComponentManager.Singleton.CreateInstance(XmlConvert.ToGuid(placeholder.GetAttribute("library_resolution_id")));
+            }
+            catch (Exception)
+            {
+                return null;
+            }
+            string stName = placeholder.GetAttribute("name");
+            string stDefault = placeholder.GetAttribute("default-library");
+            string stNamespace, stInfo;
+            bool bRedirected;
+            if (resolver is PELTELOR.ElreVia.LibManObject.ILibraryPlaceholderResolution3)
+                return ((PELTELOR.ElreVia.LibManObject.ILibraryPlaceholderResolution3)resolver).ResolvePlaceholder(CompileContext.TargetSettingsOf(ApplicationGuid), ApplicationGuid,
+                    stName, stDefault, true, out stNamespace, out stInfo, out bRedirected);
+            if (resolver is PELTELOR.ElreVia.LibManObject.ILibraryPlaceholderResolutionEx)
+                return ((PELTELOR.ElreVia.LibManObject.ILibraryPlaceholderResolutionEx)resolver).ResolvePlaceholder(ApplicationGuid, stName, stDefault, out stNamespace);
+            return null;
+        }
+
+        /// <summary>Whether defined(stName) holds in the object's code: a compile define of the object or of an
+        /// object above it (build property), or with "variable:" a variable of a global variable list, with
+        /// "pou:" a POU, with "type:" a data type, of the application or of a library (reached through its
+        /// namespace, or without one).</summary>
+        internal bool IsDefined(string stName, int nProjectHandle, Guid objectGuid)
+        {
+            int nColon = stName.IndexOf(':');
+            if (nColon < 0)
+                return CompilerDefines(nProjectHandle, objectGuid).Contains(stName.Trim(), StringComparer.OrdinalIgnoreCase);
+            string stKind = stName.Substring(0, nColon).Trim().ToLowerInvariant();
+            string stDeclared = stName.Substring(nColon + 1).Trim();
+            IEnumerable<IPreCompileContext> contexts = new IPreCompileContext[] { this }.Concat(Libraries.Values);
+            IPreCompileContext library;
+            int nDot = stDeclared.IndexOf('.');
+            if (nDot > 0 && Libraries.TryGetValue(stDeclared.Substring(0, nDot), out library))
+            {
+                contexts = new[] { library };
+                stDeclared = stDeclared.Substring(nDot + 1);
+            }
+            switch (stKind)
+            {
+                case "variable":
+                    return contexts.Any(c => c.GetIdentifierInfo(Guid.Empty, stDeclared).Length > 0);
+                case "pou":
+                    return contexts.Any(c => c.FindSignature(stDeclared).Any(s => s.POUType != Operator.VAR_GLOBAL && s.POUType != Operator.TYPE));
+                case "type":
+                    return contexts.Any(c => c.FindSignature(stDeclared).Any(s => s.POUType == Operator.TYPE));
+            }
+            return false;
+        }
+
+        private static IEnumerable<string> CompilerDefines(int nProjectHandle, Guid objectGuid)
+        {
+            List<string> defines = new List<string>();
+            for (Guid guid = objectGuid; guid != Guid.Empty; )
+            {
+                IMetaObjectStub mos = SystemInstances.ObjectMgr.GetMetaObjectStub(nProjectHandle, guid);
+                foreach (IBuildProperty build in mos.Properties.OfType<IBuildProperty>())
+                    defines.AddRange((build.CompilerDefines ?? string.Empty).Split(',').Select(d => d.Trim()));
+                guid = mos.ParentObjectGuid;
+            }
+            return defines;
+        }
+    }
+}

@@ -1,0 +1,8 @@
+// Part of the stand-in for the platform: the interface IVisualInterfaceVariable2 of the visualization (part 073 names it, and
+// the parts built on it; no part defines it), as far as they use it.
+namespace PELTELOR.ElreVia.VisualObject
+{
+    public interface IVisualInterfaceVariable2 : IVisualInterfaceVariable
+    {
+    }
+}

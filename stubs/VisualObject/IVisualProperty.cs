@@ -1,0 +1,18 @@
+// Part of the stand-in for the platform: the visual property of a visualization's object (property {477D844B-...};
+// part 073 keeps it) with what the visualization is used as, as far as the visualization elements (064) read it.
+namespace PELTELOR.ElreVia.VisualObject
+{
+    public interface IVisualProperty
+    {
+        VisualUsageType UsageType { get; }
+    }
+
+    /// <summary>What a visualization is used as: a plain one, a dialog, a numpad or keypad dialog.</summary>
+    public enum VisualUsageType
+    {
+        None,
+        Visu,
+        Dialog,
+        NumpadKeypad
+    }
+}

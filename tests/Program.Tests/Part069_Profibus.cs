@@ -1,0 +1,199 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Commands;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Device;
+using PELTELOR.ElreVia.Core.Messages;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.Views;
+using PELTELOR.ElreVia.DeviceEditor;
+using PELTELOR.ElreVia.DeviceObject;
+using Xunit;
+
+namespace Program.Tests
+{
+    /// <summary>
+    /// Part 069, PROFIBUS DP: GSD files installed in the device repository (154) through its GSD
+    /// converter, the DP master and slave editors in the stand-in device editor, and the checks of a
+    /// master's configuration before a build.
+    /// </summary>
+    public class Part069_Profibus : IDisposable
+    {
+        private static readonly Guid AllConvertersGuid = new Guid("{4E7AFD9F-3DE8-4B38-B484-35762D0CCB97}");
+        private static readonly Guid GUID_ADDDEVICE = new Guid("{B3FFC7BE-394A-4e9c-8E85-2FE445849EF6}");
+        private static readonly Guid BuildCategoryGuid = new Guid("{97F48D64-A2A3-4856-B640-75C046E37EA9}");
+        private const long StationAddressId = 0x50001;
+
+        private readonly string _stFolder = Path.Combine(Path.GetTempPath(), "p069_" + Guid.NewGuid().ToString("N"));
+        private readonly List<IDeviceIdentification> _installed = new List<IDeviceIdentification>();
+        private IProject _project;
+        private MainFrame _frame;
+
+        public Part069_Profibus()
+        {
+            Platform.Start();
+            Directory.CreateDirectory(_stFolder);
+        }
+
+        public void Dispose()
+        {
+            CloseFrame();
+            foreach (IProject project in SystemInstances.Engine.Projects.Projects)
+                project.Close();
+            foreach (IDeviceIdentification id in _installed)
+                Repository.RemoveDevice(id, null);
+            Directory.Delete(_stFolder, true);
+        }
+
+        private static IDeviceRepository3 Repository
+        {
+            get { return (IDeviceRepository3)SystemInstances.Get(typeof(IDeviceRepository).FullName); }
+        }
+
+        private static string Gsd(string stName)
+        {
+            return Path.Combine(Platform.BinFolder, "Data", "Gsd", stName + ".gsd");
+        }
+
+        /// <summary>Installs the GSD as the Device Repository dialog does: the converter of all formats picks the GSD converter by the extension.</summary>
+        private List<IDeviceIdentification> Install(string stName)
+        {
+            IDeviceDescriptionConverter converter = (IDeviceDescriptionConverter)ComponentManager.Singleton.CreateInstance(AllConvertersGuid);
+            using (FileStream file = File.OpenRead(Gsd(stName)))
+                Assert.True(converter.Import(file, Gsd(stName)));
+            List<IDeviceIdentification> ids = new List<IDeviceIdentification>();
+            for (int i = 0; i < converter.DeviceDescriptionCount; i++)
+            {
+                using (MemoryStream stream = new MemoryStream())
+                {
+                    converter.GetDeviceDescription(i, stream);
+                    stream.Position = 0;
+                    ids.Add(Repository.ImportDevice(stream, Repository.Sources[0], Path.GetDirectoryName(Gsd(stName))));
+                }
+            }
+            _installed.AddRange(ids);
+            return ids;
+        }
+
+        /// <summary>A project with a PLC, the DP master below it and the slaves below the master.</summary>
+        private Guid[] MasterWithSlaves(params string[] slaves)
+        {
+            Install("Part069Master");
+            Install("Part069Slave");
+            ((IDeviceRepository)Repository).ImportDevice(Path.Combine(Platform.BinFolder, "Data", "Devices", "TestPlc.devdesc.xml"), null);
+            _project = SystemInstances.Engine.Projects.CreateProject(_stFolder, "DP", ProjectAttributes.Primary);
+            Guid plc = Add(Guid.Empty, "4096", "1000 0001", "1.0.0.0", "PLC");
+            List<Guid> devices = new List<Guid> { Add(plc, "32", "1681.Part069Master.Part069 DP Master", "Part069Master.gsd - 1.0 (HW=1.0  SW=1.0)", "DPMaster") };
+            foreach (string stSlave in slaves)
+                devices.Add(Add(devices[0], "33", "0690 Part069 IO Slave", "Part069Slave.gsd - 1.0 (HW=1.0  SW=1.0)", stSlave));
+            return devices.ToArray();
+        }
+
+        private Guid Add(Guid parent, string stType, string stId, string stVersion, string stName)
+        {
+            ((ICommandManager2)SystemInstances.Engine.CommandManager).ExecuteCommand(GUID_ADDDEVICE,
+                _project.Handle.ToString(), parent.ToString(), "-1", stType, stId, stVersion, stName);
+            return SystemInstances.ObjectMgr.GetAllObjects(_project.Handle, stName).Single();
+        }
+
+        private void CloseFrame()
+        {
+            if (_frame == null)
+                return;
+            SystemInstances.Engine.Frame = null;
+            _frame.Dispose();
+            _frame = null;
+        }
+
+        private DeviceEditorView Open(Guid device)
+        {
+            CloseFrame();
+            _frame = new MainFrame();
+            SystemInstances.Engine.Frame = _frame;
+            _frame.Show();
+            DeviceEditorView view = Assert.IsType<DeviceEditorView>(_frame.OpenEditorView(SystemInstances.ObjectMgr.GetMetaObjectStub(_project.Handle, device), Guid.Empty, null));
+            Pump(300);
+            return view;
+        }
+
+        private static void Pump(int nMilliseconds)
+        {
+            Stopwatch watch = Stopwatch.StartNew();
+            while (watch.ElapsedMilliseconds < nMilliseconds)
+            {
+                Application.DoEvents();
+                Thread.Sleep(20);
+            }
+        }
+
+        /// <summary>The page of the connector editors by its class (the part's pages are internal).</summary>
+        private static IEditorPage Page(DeviceEditorView view, string stClass)
+        {
+            return view.ConnectorEditors.Pages.Single(p => p.GetType().Name == stClass);
+        }
+
+        private static NumericUpDown StationAddress(IEditorPage page)
+        {
+            return (NumericUpDown)page.Control.Controls.Find("_stationAddress", true).Single();
+        }
+
+        private IParameter SlaveParameter(Guid slave, long lId)
+        {
+            IDeviceObject device = (IDeviceObject)SystemInstances.ObjectMgr.GetObjectToRead(_project.Handle, slave).Object;
+            return device.Connectors.Cast<IConnector>().Single(c => c.ModuleType == 33).HostParameterSet.GetParameter(lId);
+        }
+
+        [Fact]
+        public void GsdInstalledInTheRepositoryIsListed()
+        {
+            List<IDeviceIdentification> ids = Install("Part069Slave");
+            IDeviceDescription desc = Repository.GetAllDevices().Cast<IDeviceDescription>().Single(d => d.DeviceIdentification.Equals(ids[0]));
+            Assert.Equal("Part069 IO Slave", desc.DeviceInfo.Name);
+            Assert.Equal("Part069 Vendor", desc.DeviceInfo.Vendor);
+            Assert.Equal(33, desc.DeviceIdentification.Type);
+        }
+
+        [Fact]
+        public void MasterAndSlaveOpenInTheirEditorsAndTheStationAddressIsKept()
+        {
+            Guid[] devices = MasterWithSlaves("Slave1");
+            Assert.NotNull(Page(Open(devices[0]), "DPMasterParametersPage"));
+
+            IEditorPage page = Page(Open(devices[1]), "DPSlaveParametersPage");
+            StationAddress(page).Value = 7;
+            Pump(100);
+            string stPath = _project.Path;
+            _project.Save();
+            _project.Close();
+            CloseFrame();
+            _project = SystemInstances.Engine.Projects.OpenProject(stPath, ProjectAttributes.Primary);
+
+            Assert.Equal("7", SlaveParameter(devices[1], StationAddressId).Value);
+            Assert.Equal(7, StationAddress(Page(Open(devices[1]), "DPSlaveParametersPage")).Value);
+        }
+
+        [Fact]
+        public void TwoSlavesWithOneStationAddressGiveTheDoubleAddressErrorAtBuild()
+        {
+            Guid[] devices = MasterWithSlaves("Slave1", "Slave2");
+            foreach (Guid slave in devices.Skip(1))
+            {
+                IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_project.Handle, slave);
+                ((IDeviceObject)mo.Object).Connectors.Cast<IConnector>().Single(c => c.ModuleType == 33).HostParameterSet.GetParameter(StationAddressId).Value = "5";
+                SystemInstances.ObjectMgr.SetObject(mo, true, null);
+            }
+            Guid application = SystemInstances.ObjectMgr.GetAllObjects(_project.Handle, "Application").Single();
+
+            SystemInstances.LanguageModelMgr.Compile(application);
+            IMessageCategory category = SystemInstances.MessageStorage.Categories.First(c => TypeGuidAttribute.FromObject(c).Guid == BuildCategoryGuid);
+            IMessage error = SystemInstances.MessageStorage.GetMessages(category).Single(m => m.Severity == Severity.Error);
+            Assert.StartsWith("The station address 5 is used more than once.", error.Text);
+        }
+    }
+}

@@ -1,0 +1,144 @@
+using System;
+using System.Collections;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Commands;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Device;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.Views;
+using PELTELOR.ElreVia.DeviceEditor;
+using PELTELOR.ElreVia.DeviceObject;
+using PELTELOR.ElreVia.Ethercat;
+using Xunit;
+
+namespace Program.Tests
+{
+    // Part 157 Ethercat: an EtherCAT slave description (ESI) installed through the device repository's
+    // converter of all formats, a master and that slave added under the test PLC, their connector editors
+    // opened as a double click opens a device, the slave's PDOs as the EtherCAT editors read them.
+    public class Part157_Ethercat : IDisposable
+    {
+        private static readonly Guid GUID_ADDDEVICE = new Guid("{B3FFC7BE-394A-4e9c-8E85-2FE445849EF6}");
+        private static readonly Guid AllConvertersGuid = new Guid("{4E7AFD9F-3DE8-4B38-B484-35762D0CCB97}");
+
+        private readonly string _stFolder = Path.Combine(Path.GetTempPath(), "p157_" + Guid.NewGuid().ToString("N"));
+        private IProject _project;
+        private MainFrame _frame;
+        private readonly IDeviceIdentification _slaveId;
+
+        public Part157_Ethercat()
+        {
+            Platform.Start();
+            Directory.CreateDirectory(_stFolder);
+            foreach (string stFile in new[] { "TestPlc", "TestEtherCATMaster157" })
+                Repository.ImportDevice(Path.Combine(Platform.BinFolder, "Data", "Devices", stFile + ".devdesc.xml"), null);
+            _slaveId = InstallDescription();
+            _project = SystemInstances.Engine.Projects.CreateProject(_stFolder, "EtherCAT", ProjectAttributes.Primary);
+        }
+
+        public void Dispose()
+        {
+            CloseFrame();
+            foreach (IProject project in SystemInstances.Engine.Projects.Projects)
+                project.Close();
+            Repository.RemoveDevice(_slaveId, null);
+            Directory.Delete(_stFolder, true);
+        }
+
+        private static IDeviceRepository3 Repository
+        {
+            get { return (IDeviceRepository3)SystemInstances.Get(typeof(IDeviceRepository).FullName); }
+        }
+
+        /// <summary>Installs the test description as the Device Repository installs a file (through the converter of all formats).</summary>
+        private IDeviceIdentification InstallDescription()
+        {
+            string stPath = Path.Combine(_stFolder, "Part157Slave.xml");
+            File.Copy(Path.Combine(Platform.BinFolder, "Data", "EtherCAT", "Part157Slave.xml"), stPath);
+            IDeviceDescriptionConverter converter = (IDeviceDescriptionConverter)ComponentManager.Singleton.CreateInstance(AllConvertersGuid);
+            using (FileStream file = File.OpenRead(stPath))
+                Assert.True(converter.Import(file, stPath));
+            Assert.Equal(1, converter.DeviceDescriptionCount);
+            using (MemoryStream stream = new MemoryStream())
+            {
+                converter.GetDeviceDescription(0, stream);
+                File.WriteAllBytes("/tmp/h157/slave.devdesc.xml", stream.ToArray());
+                stream.Position = 0;
+                return Repository.ImportDevice(stream, Repository.Sources[0], _stFolder);
+            }
+        }
+
+        private void CloseFrame()
+        {
+            if (_frame == null)
+                return;
+            SystemInstances.Engine.Frame = null;
+            _frame.Dispose();
+            _frame = null;
+        }
+
+        private Guid Add(Guid parent, string stType, string stId, string stVersion, string stName)
+        {
+            ((ICommandManager2)SystemInstances.Engine.CommandManager).ExecuteCommand(GUID_ADDDEVICE,
+                _project.Handle.ToString(), parent.ToString(), "-1", stType, stId, stVersion, stName);
+            // (the EtherCAT notification gives a master its bus task of the same name)
+            return SystemInstances.ObjectMgr.GetAllObjects(_project.Handle, stName)
+                .Single(g => typeof(IDeviceObject).IsAssignableFrom(SystemInstances.ObjectMgr.GetMetaObjectStub(_project.Handle, g).ObjectType));
+        }
+
+        private string[] Pages(Guid device)
+        {
+            _frame = new MainFrame();
+            SystemInstances.Engine.Frame = _frame;
+            _frame.Show();
+            DeviceEditorView view = Assert.IsType<DeviceEditorView>(_frame.OpenEditorView(SystemInstances.ObjectMgr.GetMetaObjectStub(_project.Handle, device), Guid.Empty, null));
+            Stopwatch watch = Stopwatch.StartNew();
+            while (watch.ElapsedMilliseconds < 300)
+            {
+                Application.DoEvents();
+                Thread.Sleep(20);
+            }
+            string[] astPages = view.ConnectorEditors.Pages.Select(p => p.PageName).ToArray();
+            CloseFrame();
+            return astPages;
+        }
+
+        /// <summary>The slave's PDOs as the EtherCAT editors read them from its connector ("16#1600 Outputs[16#7000:1 Out1 8]").</summary>
+        private string[] Pdos(Guid slave)
+        {
+            IDeviceObject device = (IDeviceObject)SystemInstances.ObjectMgr.GetObjectToRead(_project.Handle, slave).Object;
+            IConnector connector = device.Connectors.Cast<IConnector>().Single(c => c.ModuleType == ETCConstants.SLAVE_TYPE);
+            ArrayList pdos = new ArrayList();
+            new LoadSavePDOData().LoadDataFromConfig(pdos, connector);
+            File.WriteAllText("/tmp/h157/params.txt", string.Join(",", connector.HostParameterSet.Cast<IParameter>().Select(p => p.Id.ToString())) + " / " + pdos.Count + " " + connector.HostParameterSet.Contains(ETCConstants.ETC_RXPDO_ENTRIES));
+            return pdos.Cast<PDOITEM>().Select(pdo => string.Format("16#{0:X4} {1}[{2}]", pdo.uiIndex, pdo.sName,
+                string.Join(",", pdo.Entry.Select(e => string.Format("16#{0:X4}:{1} {2} {3}", e.uiIndex, e.usSubIndex, e.sName, e.uiSize))))).ToArray();
+        }
+
+        [Fact]
+        public void SlaveOfAnInstalledDescriptionGetsItsEditorAndPdosThatStayAfterReopening()
+        {
+            Guid plc = Add(Guid.Empty, "4096", "1000 0001", "1.0.0.0", "PLC");
+            Guid master = Add(plc, "64", "0000 0157", "1.0.0.0", "EtherCAT_Master");
+            Guid slave = Add(master, _slaveId.Type.ToString(), _slaveId.Id, _slaveId.Version, "Slave1");
+            // The id is the vendor id, then product code and revision (eight hex digits each).
+            Assert.Equal("157_0000123400010002", _slaveId.Id);
+
+            Assert.Equal(new[] { "EtherCAT Master" }, Pages(master));
+            Assert.Equal(new[] { "General", "Online" }, Pages(slave));
+            string[] astPdos = { "16#1600 Outputs[16#7000:1 Out1 8]", "16#1A00 Inputs[16#6000:1 In1 16]" };
+            Assert.Equal(astPdos, Pdos(slave));
+
+            string stPath = _project.Path;
+            _project.Save();
+            _project.Close();
+            _project = SystemInstances.Engine.Projects.OpenProject(stPath, ProjectAttributes.Primary);
+            Assert.Equal(astPdos, Pdos(slave));
+        }
+    }
+}
