@@ -198,7 +198,7 @@ namespace PELTELOR.ElreVia.VisualObject
 		IHMISourceCommunicationLoginSettings LoginSettings { get; }
 	}
 
-	public interface ICommonVisualizationClientViewSettings3 : ICommonVisualizationClientViewSettings
+	public interface ICommonVisualizationClientViewSettings3 : ICommonVisualizationClientViewSettings2
 	{
 		bool AntiAliasing { get; set; }
 		bool BestFit { get; set; }
@@ -297,7 +297,7 @@ namespace PELTELOR.ElreVia.VisualObject
 	{
 	}
 
-	public interface IVisualManagerViewSettings8 : IVisualManagerViewSettings
+	public interface IVisualManagerViewSettings8 : IVisualManagerViewSettings6
 	{
 		string InputWithLimitsDialog { get; set; }
 		string KeypadDialog { get; set; }
@@ -310,7 +310,7 @@ namespace PELTELOR.ElreVia.VisualObject
 		Size Size { get; }
 	}
 
-	public interface ITargetVisualizationViewSettings3 : ITargetVisualizationViewSettings
+	public interface ITargetVisualizationViewSettings3 : ITargetVisualizationViewSettings2
 	{
 		eDefaultInputSetting ClientOperationType { get; set; }
 	}
@@ -330,7 +330,7 @@ namespace PELTELOR.ElreVia.VisualObject
 		void Init(IAvailableTargetProvider[] targetProviders, IVisualErrorHandler errorHandler);
 	}
 
-	public interface IAvailableTargetConstraintsProvider5 : IAvailableTargetConstraintsProvider2
+	public interface IAvailableTargetConstraintsProvider5 : IAvailableTargetConstraintsProvider4
 	{
 		bool SupportButtonImagePosition { get; }
 	}
@@ -344,7 +344,7 @@ namespace PELTELOR.ElreVia.VisualObject
 		void AddToRefCounter(IItemObjectInfo itemObjectInfo, IObjectInfo refObjectInfo);
 	}
 
-	public interface IVisualConstraintCheckerCache3 : IVisualConstraintCheckerCache
+	public interface IVisualConstraintCheckerCache3 : IVisualConstraintCheckerCache2
 	{
 	}
 
@@ -471,7 +471,7 @@ namespace PELTELOR.ElreVia.VisualObject
 		IWebVisualizationViewSettings ViewSettings { get; }
 	}
 
-	public interface IWebVisualizationViewSettings3 : IWebVisualizationViewSettings
+	public interface IWebVisualizationViewSettings3 : IWebVisualizationViewSettings2
 	{
 		eDefaultInputSetting ClientOperationType { get; set; }
 	}
@@ -634,4 +634,78 @@ namespace PELTELOR.ElreVia.VisualObject
 		string GatewayName { get; set; }
 		System.Guid GatewayGuid { get; set; }
 	}
+}
+
+namespace PELTELOR.ElreVia.VisualObject
+{
+	public interface ICommonVisualizationClientViewSettings2 : ICommonVisualizationClientViewSettings
+	{
+	}
+
+	// IVisualManagerViewSettings5 is also named by 121 and 122: the family moves to stubs/ when they are built.
+	public interface IVisualManagerViewSettings2 : IVisualManagerViewSettings
+	{
+	}
+
+	public interface IVisualManagerViewSettings3 : IVisualManagerViewSettings2
+	{
+	}
+
+	public interface IVisualManagerViewSettings4 : IVisualManagerViewSettings3
+	{
+	}
+
+	public interface IVisualManagerViewSettings5 : IVisualManagerViewSettings4
+	{
+	}
+
+	public interface IVisualManagerViewSettings6 : IVisualManagerViewSettings5
+	{
+	}
+
+	public interface ITargetVisualizationViewSettings2 : ITargetVisualizationViewSettings
+	{
+	}
+
+	public interface IWebVisualizationViewSettings2 : IWebVisualizationViewSettings
+	{
+	}
+
+	public interface IAvailableTargetConstraintsProvider3 : IAvailableTargetConstraintsProvider2
+	{
+	}
+
+	public interface IAvailableTargetConstraintsProvider4 : IAvailableTargetConstraintsProvider3
+	{
+	}
+
+	public interface IVisualConstraintCheckerCache2 : IVisualConstraintCheckerCache
+	{
+	}
+
+	public interface IVisualElementPainter3
+	{
+	}
+
+	public interface IVisualElementPainter4 : IVisualElementPainter3
+	{
+	}
+
+	public interface IPrecompileLibInfo
+	{
+	}
+
+	public interface IMessageMigrationInformation
+	{
+	}
+
+	public interface IInstancePathFrameParameterAssignment
+	{
+	}
+
+	public delegate void CompoundLoginStartedHandler(object sender, EventArgs e);
+
+	public delegate void CompoundAfterLoginFinishedHandler(object sender, EventArgs e);
+
+	public delegate void CompilerVersionChangingEventHandler(object sender, CompilerVersionChangingEventArgs e);
 }

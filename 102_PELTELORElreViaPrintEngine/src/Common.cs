@@ -287,6 +287,25 @@ namespace PELTELOR.ElreVia.PrintEngine
 			return g;
 		}
 
+		/// <summary>
+		/// Puts a page's graphics into tenths of a millimetre. On a bitmap libgdiplus ignores
+		/// PageScale, and places and sizes text in pixels whatever the page unit: there (under
+		/// Mono) the unit stays the pixel and a world transform scales, fPixelsPerTenth being 1 on
+		/// the bitmap pages of PagesAsBitmaps and 100 / 254 on Mono's preview pages (a pixel a
+		/// hundredth of an inch). Text keeps its size in screen pixels (96 dpi) then, smaller than
+		/// on paper.
+		/// </summary>
+		public static void SetTenthsOfMillimetre(Graphics g, bool bBitmap, float fPixelsPerTenth)
+		{
+			if (PagesAsBitmaps && bBitmap)
+			{
+				g.ScaleTransform(fPixelsPerTenth, fPixelsPerTenth);
+				return;
+			}
+			g.PageUnit = GraphicsUnit.Millimeter;
+			g.PageScale = 0.1f;
+		}
+
 		/// <summary>Keeps a drawn bitmap page in its file; a metafile has written itself.</summary>
 		public static void SavePage(Image page, string stPath)
 		{

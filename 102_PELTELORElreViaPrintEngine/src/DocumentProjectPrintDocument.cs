@@ -242,8 +242,7 @@ namespace PELTELOR.ElreVia.PrintEngine
 				_measurementGraphics.ReleaseHdc(hDC);
 			}
 			Graphics g = Common.GetPageGraphics(emf, contentRectHimetric);
-			g.PageUnit = GraphicsUnit.Millimeter;
-			g.PageScale = 0.1f;
+			Common.SetTenthsOfMillimetre(g, emf is Bitmap, 1f);
 			_metafilePathToChapters[stEmfFilePath] = new LList<string>();
 			return new Page(stEmfFilePath, emf, g, _contentRect);
 		}

@@ -196,8 +196,8 @@ namespace PELTELOR.ElreVia.PrintEngine
     protected override void OnPrintPage(PrintPageEventArgs e)
     {
       base.OnPrintPage(e);
-      e.Graphics.PageUnit = GraphicsUnit.Millimeter;
-      e.Graphics.PageScale = 0.1f;
+      // Mono's preview draws each page into a bitmap, a pixel a hundredth of an inch.
+      Common.SetTenthsOfMillimetre(e.Graphics, PrintController.IsPreview, 100f / 254f);
       // Title pages get no header or footer.
       if (!IsTitlePage(_nCurrentPage))
       {

@@ -64,8 +64,7 @@ namespace PELTELOR.ElreVia.PrintEngine
           {
             // Uses the same tenth-of-a-millimetre units as the printed page, so the painter's
             // coordinates in the content area line up.
-            g.PageUnit = GraphicsUnit.Millimeter;
-            g.PageScale = 0.1f;
+            Common.SetTenthsOfMillimetre(g, emf is Bitmap, 1f);
             printContext.Graphics = g;
             bMorePages = printPainter.PrintPage(printContext, out nDummy);
             printContext.CurrentPage++;

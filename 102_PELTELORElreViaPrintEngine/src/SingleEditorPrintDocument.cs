@@ -83,8 +83,7 @@ namespace PELTELOR.ElreVia.PrintEngine
           _measurementGraphics.ReleaseHdc(hDC);
           using (Graphics g = Common.GetPageGraphics(emf, contentRectHimetric))
           {
-            g.PageUnit = GraphicsUnit.Millimeter;
-            g.PageScale = 0.1f;
+            Common.SetTenthsOfMillimetre(g, emf is Bitmap, 1f);
             printContext.Graphics = g;
             bMorePages = printPainter.PrintPage(printContext, out nDummy);
             // The page number handed to the painter is 1-based and advances once per rendered

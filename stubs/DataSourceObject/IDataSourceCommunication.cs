@@ -15,7 +15,7 @@ namespace PELTELOR.ElreVia.DataSourceObject
     {
     }
 
-    public interface IDataSourceCommunicationWithCredentials2 : IDataSourceCommunication
+    public interface IDataSourceCommunicationWithCredentials2 : IDataSourceCommunicationWithCredentials
     {
     }
 

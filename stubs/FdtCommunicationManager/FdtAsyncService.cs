@@ -98,7 +98,7 @@ namespace PELTELOR.ElreVia.FdtCommunicationManager
                 EndService(fdtService, false);
                 return;
             }
-            bool bFinished = false;
+            bool bRead = false, bFinished = false;
             Guid guidReference = Guid.Empty;
             try
             {
@@ -130,12 +130,10 @@ namespace PELTELOR.ElreVia.FdtCommunicationManager
                             if (subtag.IsDataTag && subtag.TagId == TAG_REFERENCE_NUMBER)
                                 guidReference = new Guid(subtag.ReadBytes(16));
                             else if (subtag.IsDataTag && subtag.TagId == TAG_FIELDBUS_REPLY && guidReference == fdtService.ReferenceNumber)
+                            {
+                                bRead = true;
                                 bFinished = fdtService.Reader == null || fdtService.Reader(subtag, fdtService);
-                        }
-                        if (guidReference != fdtService.ReferenceNumber)
-                        {
-                            EndService(fdtService, false);
-                            return;
+                            }
                         }
                     }
                 }
@@ -144,8 +142,10 @@ namespace PELTELOR.ElreVia.FdtCommunicationManager
             {
                 reply.Close();
             }
-            // Not finished: the reader has sent the service again for its next part.
-            if (bFinished)
+            // No reply of this service: no result. Not finished: the reader has sent the service again for its next part.
+            if (!bRead)
+                EndService(fdtService, false);
+            else if (bFinished)
             {
                 fdtService.ServiceResult = FdtServiceResults.OK;
                 EndService(fdtService, true);

@@ -60,6 +60,7 @@ PELTELOR.ElreVia.DeviceEditorModbusTCPSlave
 PELTELOR.ElreVia.DeviceEditorModbusSerialSlave
 PELTELOR.ElreVia.DeviceEditorNetX
 PELTELOR.ElreVia.DeviceEditorASInterface
+PELTELOR.ElreVia.DeviceEditorSercos3
 PELTELOR.ElreVia.DeviceEditorCANbusDevice
 PELTELOR.ElreVia.FdtIntegration
 PELTELOR.ElreVia.DeviceEditorCANbus

@@ -2,7 +2,7 @@
 // built on it name it; no part defines it), as far as they use it.
 namespace PELTELOR.ElreVia.VisualElem
 {
-    public interface IBasicTypeNode3 : IBasicTypeNode
+    public interface IBasicTypeNode3 : IBasicTypeNode2
     {
         IEnumValueInformation EnumInfo { get; }
     }

@@ -2,7 +2,7 @@
 // built on it name it; no part defines it), as far as they use it.
 namespace PELTELOR.ElreVia.VisualElem
 {
-    public interface IComplexInput3 : IComplexInput
+    public interface IComplexInput3 : IComplexInput2
     {
     }
 }

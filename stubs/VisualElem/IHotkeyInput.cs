@@ -19,6 +19,8 @@ namespace PELTELOR.ElreVia.VisualElem
         IHotkey Hotkey { get; }
         int ElementId { get; }
         IHotkeyAction InputAction { get; }
+        /// <summary>The hotkey's id in its configuration (part 073's HotkeyInput).</summary>
+        long Id { get; }
     }
 
     public interface IHotkeysNameChecker

@@ -4,5 +4,6 @@ namespace PELTELOR.ElreVia.VisualObject
 {
     public interface IVisuUserManagement2 : IVisuUserManagement
     {
+        bool ChangeToStartVisuAtLogout { get; set; }
     }
 }

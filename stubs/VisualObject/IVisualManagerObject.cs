@@ -1,25 +1,36 @@
 // Part of the stand-in for the platform: the visualization manager and its user management
 // (part 073, not built), as far as the text lists (part 034) read the visualization user groups.
+using PELTELOR.ElreVia.Core.Objects;
 using System.Collections;
 
 namespace PELTELOR.ElreVia.VisualObject
 {
     public interface IVisualManagerObject
     {
+        IMetaObject MetaObject { get; set; }
     }
 
-    public interface IVisualManagerObject5 : IVisualManagerObject
+    public interface IVisualManagerObject5 : IVisualManagerObject3
     {
         IVisuUserManagement VisuUserMgmt { get; }
+        string RemoteUserMgmtPath { get; set; }
+        void RemoveVisuUserManagement();
+        bool UseLocalUserMgmt { get; set; }
+        bool UseUserMgmtInPlc { get; set; }
     }
 
     public interface IVisuUserManagement
     {
         IVisuGroupList GetGroups();
+        string GetMD5Hash(string stToEncrypt);
+        int GetNewGroupId();
+        int GetNewUserId();
+        int GetNumberofGroups();
     }
 
     public interface IVisuGroupList : IEnumerable
     {
+        IVisuGroup[] GetAll();
     }
 
     public interface IVisuGroup
@@ -28,5 +39,9 @@ namespace PELTELOR.ElreVia.VisualObject
 
         /// <summary>The text id of the group's name in the global text list.</summary>
         string GroupNameIndex { get; set; }
+        bool AutoLogOff { get; set; }
+        int Id { get; set; }
+        int LogOffTimeValue { get; set; }
+        bool RightToChangeUser { get; set; }
     }
 }

@@ -1,5 +1,7 @@
 // Part of the stand-in for the platform: the visualization object (part 073, not built) and its
 // interface service, as far as the library manager editor (part 083) reads visualizations.
+using System.Drawing;
+using System;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.TextDocument;
 
@@ -14,6 +16,8 @@ namespace PELTELOR.ElreVia.VisualObject
         PELTELOR.ElreVia.VisualElem.IVisualElemList VisualElemList { get; }
 
         PELTELOR.ElreVia.Core.Objects.IMetaObject MetaObject { get; }
+        Guid ApplicationGuid { get; }
+        Size Size { get; }
     }
 
     /// <summary>The visual property of a visualization's object.</summary>

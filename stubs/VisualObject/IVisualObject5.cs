@@ -2,7 +2,7 @@
 // the parts built on it; no part defines it), as far as they use it.
 namespace PELTELOR.ElreVia.VisualObject
 {
-    public interface IVisualObject5 : IVisualObject
+    public interface IVisualObject5 : IVisualObject4
     {
     }
 }

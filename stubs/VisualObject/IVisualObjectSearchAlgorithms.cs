@@ -7,6 +7,8 @@ namespace PELTELOR.ElreVia.VisualObject
     {
         /// <summary>The dotted path of the visualization (device.application.visualization).</summary>
         string GetVisualizationPath(int nProjectHandle, Guid objectGuid);
+        bool FindVisualization(string stPath, out int iProjectHandle, out Guid gdObject);
+        string GetLibraryDisplayName(int iProjectHandle);
     }
 
     public interface IVisualObjectSearchAlgorithms2 : IVisualObjectSearchAlgorithms

@@ -155,8 +155,6 @@ namespace Program.Tests
             Click(page, "_btStart");
             Assert.Equal("500= 16#1F4", Click(page, "_btReadSdo"));
             Assert.True(SystemInstances.OnlineMgr.GetOnlineDevice(plc).IsConnected);
-            _frame.WindowState = FormWindowState.Maximized; Pump(500);
-            System.Diagnostics.Process.Start("sh", "-c \"xwd -root -silent | convert xwd:- /tmp/p032/shot.png\"").WaitForExit();
             _frame.CloseView(view);
         }
     }

@@ -113,10 +113,12 @@ namespace Program.Tests
 
         private DeviceEditorView Open(Guid device)
         {
-            CloseFrame();
-            _frame = new MainFrame();
-            SystemInstances.Engine.Frame = _frame;
-            _frame.Show();
+            if (_frame == null)
+            {
+                _frame = new MainFrame();
+                SystemInstances.Engine.Frame = _frame;
+                _frame.Show();
+            }
             DeviceEditorView view = Assert.IsType<DeviceEditorView>(_frame.OpenEditorView(SystemInstances.ObjectMgr.GetMetaObjectStub(_project.Handle, device), Guid.Empty, null));
             Pump(300);
             return view;
@@ -150,6 +152,35 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void RepToolImportsAGsdThroughTheGsdConverter()
+        {
+            // The repository tool of a program folder of the test's own (links to bin/), started with the
+            // Standard profile: the profile's part 069 gives the GSD converter's factory.
+            string stBin = Path.Combine(_stFolder, "bin");
+            Directory.CreateDirectory(stBin);
+            foreach (string stEntry in Directory.GetFileSystemEntries(Platform.BinFolder).Where(e => Path.GetFileName(e) != "Devices"))
+                Process.Start(new ProcessStartInfo("ln", "-s \"" + stEntry + "\" \"" + Path.Combine(stBin, Path.GetFileName(stEntry)) + "\"") { UseShellExecute = false }).WaitForExit();
+            ProcessStartInfo info = new ProcessStartInfo("mono", "\"" + Path.Combine(stBin, "PELTELOR.ElreVia.RepTool.exe") + "\" --profile=Standard --importDevice \"--converter={bc118cc4-7273-4ba0-ad4c-07eb2b94f315}\" \"" + Gsd("Part069Slave") + "\"")
+            {
+                UseShellExecute = false,
+                RedirectStandardOutput = true,
+                RedirectStandardInput = true,
+                WorkingDirectory = _stFolder
+            };
+            info.EnvironmentVariables["XDG_CONFIG_HOME"] = Path.Combine(_stFolder, "config");
+            using (Process p = Process.Start(info))
+            {
+                p.StandardInput.Close();
+                string stOutput = p.StandardOutput.ReadToEnd();
+                Assert.True(p.WaitForExit(120000));
+                Assert.True(p.ExitCode == 0, stOutput);
+                Assert.Contains("Device imported: " + Gsd("Part069Slave"), stOutput);
+            }
+            string stDevice = Directory.GetFiles(Path.Combine(stBin, "Devices"), "*device.xml", SearchOption.AllDirectories).Single();
+            Assert.Contains("<Id>0690 Part069 IO Slave</Id>", File.ReadAllText(stDevice));
+        }
+
+        [Fact]
         public void GsdInstalledInTheRepositoryIsListed()
         {
             List<IDeviceIdentification> ids = Install("Part069Slave");
@@ -163,11 +194,15 @@ namespace Program.Tests
         public void MasterAndSlaveOpenInTheirEditorsAndTheStationAddressIsKept()
         {
             Guid[] devices = MasterWithSlaves("Slave1");
-            Assert.NotNull(Page(Open(devices[0]), "DPMasterParametersPage"));
+            DeviceEditorView master = Open(devices[0]);
+            // The master's page offers the baud rates its GSD supports (9.6, 19.2, 187.5, 500 kBit/s, 1.5 and 12 MBit/s).
+            Assert.Equal(6, ((ComboBox)Page(master, "DPMasterParametersPage").Control.Controls.Find("_baudrate", true).Single()).Items.Count);
+            _frame.CloseView(master);
 
-            IEditorPage page = Page(Open(devices[1]), "DPSlaveParametersPage");
-            StationAddress(page).Value = 7;
+            DeviceEditorView view = Open(devices[1]);
+            StationAddress(Page(view, "DPSlaveParametersPage")).Value = 7;
             Pump(100);
+            _frame.CloseView(view);
             string stPath = _project.Path;
             _project.Save();
             _project.Close();

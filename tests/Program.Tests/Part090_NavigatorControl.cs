@@ -9,6 +9,9 @@ using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Views;
 using PELTELOR.ElreVia.NavigatorControl;
+using PELTELOR.ElreVia.POUObject;
+using PELTELOR.ElreVia.STObject;
+using PELTELOR.ElreVia.VarDeclObject;
 using Xunit;
 
 namespace Program.Tests
@@ -23,6 +26,9 @@ namespace Program.Tests
         private static readonly Guid GUID_NAVIGATORCONTROL = new Guid("{37311807-6228-42fd-8258-23B4C2669F54}");
         private static readonly Guid GUID_FOLDERFACTORY = new Guid("{BA66A801-C738-4176-B072-DFE26ACE36D3}");
         private static readonly Guid GUID_POUSVIEW = new Guid("{21AF5390-2942-461a-BF89-951AAF6999F1}");
+        private static readonly Guid GUID_DEVICESVIEW = new Guid("{D9B2B2CC-EA99-4c3b-AA42-1E5C49E65B84}");
+        private static readonly Guid GUID_EDITCOPY = new Guid("{E76B8E0B-9247-41e7-93D5-80FE36AF9449}");
+        private static readonly Guid GUID_EDITPASTE = new Guid("{73A7678B-2707-44f6-963B-8A4B3C05A331}");
 
         private readonly string _stFolder = Path.Combine(Path.GetTempPath(), "Part090_" + Guid.NewGuid().ToString("N"));
         private readonly MainFrame _frame;
@@ -155,6 +161,52 @@ namespace Program.Tests
             SystemInstances.ObjectMgr.RemoveObject(_project.Handle, library);
             Application.DoEvents();
             Assert.DoesNotContain(library, navigator.AllSVNodes.Select(n => n.ObjectGuid));
+        }
+
+        [Fact]
+        public void PouCopiedInTheDevicesViewAndPastedOnItsApplicationGivesASecondPouEqualToIt()
+        {
+            _project.Close();
+            MessageRecorder messages = new MessageRecorder();
+            IMessageService messageService = SystemInstances.Engine.MessageService;
+            ((IEngine2)SystemInstances.Engine).SetMessageService(messages);
+            try
+            {
+                using (LanguageObjectProject lang = new LanguageObjectProject())
+                {
+                    Guid pou = lang.AddPou("Prog", "PROGRAM Prog\nVAR\n\tx : INT;\nEND_VAR\n");
+                    IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(lang.Project.Handle, pou);
+                    ((ISTImplementationObject)((IPOUObject)mo.Object).Implementation).TextDocument.Text = "x := x + 1;";
+                    SystemInstances.ObjectMgr.SetObject(mo, true, null);
+                    INavigatorControl navigator = (INavigatorControl)ComponentManager.Singleton.CreateInstance(GUID_NAVIGATORCONTROL);
+                    navigator.SetContent(lang.Project.Handle, GUID_DEVICESVIEW, null, null);
+                    _frame.OpenView(navigator.Control, "Devices");
+                    _frame.Show();
+                    Application.DoEvents();
+                    IStructuredView devices = SystemInstances.ObjectMgr.GetStructuredView(lang.Project.Handle, GUID_DEVICESVIEW);
+
+                    navigator.SelectedSVNodes = new[] { devices.GetNode(pou) };
+                    navigator.ExecuteStandardCommand(GUID_EDITCOPY);
+                    Console.WriteLine("DBG sel=" + navigator.SelectedSVNodes.Length + " canpaste=" + navigator.CanExecuteStandardCommand(GUID_EDITPASTE) + " fmts=" + string.Join(",", Clipboard.GetDataObject() == null ? new string[0] : Clipboard.GetDataObject().GetFormats()));
+                    using (MemoryStream dbg = new MemoryStream()) { devices.CopyToStream(new[] { devices.GetNode(pou) }, dbg, true); Console.WriteLine("DBG len=" + dbg.Length); object cd = Clipboard.GetData("PELTELOR.ElreVia.NavigatorControl.SVNodes"); Console.WriteLine("DBG cd=" + (cd == null ? "null" : cd.GetType().FullName)); dbg.Position = 0; Console.WriteLine("DBG canpastefrom=" + devices.CanPasteFromStream(devices.GetNode(lang.Application), dbg)); dbg.Position = 0; try { devices.PasteFromStream(devices.GetNode(lang.Application), dbg, null, null); } catch (Exception e) { Console.WriteLine("DBG paste " + e); } Console.WriteLine("DBG after direct paste " + string.Join(",", lang.Children(lang.Application))); }
+                    navigator.SelectedSVNodes = new[] { devices.GetNode(lang.Application) };
+                    navigator.ExecuteStandardCommand(GUID_EDITPASTE);
+
+                    Console.WriteLine("DBG errs=" + string.Join("|", messages.Errors) + " children=" + string.Join(",", lang.Children(lang.Application)));
+                    Assert.Empty(messages.Errors);
+                    Guid copy = SystemInstances.ObjectMgr.GetMetaObjectStub(lang.Project.Handle, lang.Application).SubObjectGuids
+                        .Single(g => g != pou && typeof(IPOUObject).IsAssignableFrom(SystemInstances.ObjectMgr.GetMetaObjectStub(lang.Project.Handle, g).ObjectType));
+                    IPOUObject original = (IPOUObject)lang.Read(pou).Object;
+                    IPOUObject pasted = (IPOUObject)lang.Read(copy).Object;
+                    Console.WriteLine("PASTED " + lang.Read(copy).Name + " | " + ((ITextVarDeclObject)pasted.Interface).TextDocument.Text);
+                    Assert.Equal(((ITextVarDeclObject)original.Interface).TextDocument.Text, ((ITextVarDeclObject)pasted.Interface).TextDocument.Text);
+                    Assert.Equal(((ISTImplementationObject)original.Implementation).TextDocument.Text, ((ISTImplementationObject)pasted.Implementation).TextDocument.Text);
+                }
+            }
+            finally
+            {
+                ((IEngine2)SystemInstances.Engine).SetMessageService(messageService);
+            }
         }
 
         [Fact]

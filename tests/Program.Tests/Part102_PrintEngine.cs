@@ -127,6 +127,23 @@ namespace Program.Tests
             return n;
         }
 
+        /// <summary>The pixels drawn on a preview page (a pixel a hundredth of an inch) below the
+        /// page setup's header, in the content area.</summary>
+        static int PixelsBelowTheHeader(Bitmap page)
+        {
+            System.Drawing.Printing.PageSettings pageSettings;
+            System.Drawing.Printing.PrinterSettings printerSettings;
+            OptionsHelper.GetPageAndPrinterSettings(out pageSettings, out printerSettings);
+            // The header (tenths of a millimetre) and the 10 mm gap below it.
+            int nTop = pageSettings.Margins.Top + (int)((OptionsHelper.GetHeader().CalculateTotalHeight() + 100) / 2.54f);
+            int n = 0;
+            for (int y = nTop; y < page.Height; y++)
+                for (int x = 0; x < page.Width; x++)
+                    if (page.GetPixel(x, y).GetBrightness() < 0.9f)
+                        n++;
+            return n;
+        }
+
         [Fact]
         public void PrintPreviewOfAnStPouShowsItsPage()
         {
@@ -140,6 +157,9 @@ namespace Program.Tests
             // One page, with the page setup's header drawn on it.
             Assert.Single(pages);
             Assert.True(DarkPixels(pages[0]) > 0);
+            // The POU's text below it.
+            Assert.True(PixelsBelowTheHeader(pages[0]) > 0);
+            pages[0].Save("/tmp/h/p102_preview.png");
         }
 
         /// <summary>The navigator of the open Document dialog.</summary>
@@ -173,6 +193,8 @@ namespace Program.Tests
             // The title page, the contents, and one page holding both POUs under the header.
             Assert.Equal(3, pages.Count);
             Assert.True(DarkPixels(pages[2]) > 0);
+            Assert.True(PixelsBelowTheHeader(pages[2]) > 0);
+            for (int i = 0; i < pages.Count; i++) pages[i].Save("/tmp/h/p102_doc" + i + ".png");
             // OK leads to the printer's dialog (cancelled here, so nothing is printed).
             Assert.Contains("DialogForm", printDialog);
             Assert.Equal(new string[0], _messages.Errors);

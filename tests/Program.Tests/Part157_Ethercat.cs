@@ -67,7 +67,6 @@ namespace Program.Tests
             using (MemoryStream stream = new MemoryStream())
             {
                 converter.GetDeviceDescription(0, stream);
-                File.WriteAllBytes("/tmp/h157/slave.devdesc.xml", stream.ToArray());
                 stream.Position = 0;
                 return Repository.ImportDevice(stream, Repository.Sources[0], _stFolder);
             }
@@ -115,7 +114,6 @@ namespace Program.Tests
             IConnector connector = device.Connectors.Cast<IConnector>().Single(c => c.ModuleType == ETCConstants.SLAVE_TYPE);
             ArrayList pdos = new ArrayList();
             new LoadSavePDOData().LoadDataFromConfig(pdos, connector);
-            File.WriteAllText("/tmp/h157/params.txt", string.Join(",", connector.HostParameterSet.Cast<IParameter>().Select(p => p.Id.ToString())) + " / " + pdos.Count + " " + connector.HostParameterSet.Contains(ETCConstants.ETC_RXPDO_ENTRIES));
             return pdos.Cast<PDOITEM>().Select(pdo => string.Format("16#{0:X4} {1}[{2}]", pdo.uiIndex, pdo.sName,
                 string.Join(",", pdo.Entry.Select(e => string.Format("16#{0:X4}:{1} {2} {3}", e.uiIndex, e.usSubIndex, e.sName, e.uiSize))))).ToArray();
         }

@@ -13,6 +13,10 @@ namespace PELTELOR.ElreVia.Core.Components
         private readonly List<PlugInInformation> _plugIns = new List<PlugInInformation>();
         private readonly List<TypeInformation> _types = new List<TypeInformation>();
 
+        /// <summary>The name of the platform's own assembly: no plug-in, but always loaded and in every
+        /// profile, so that its objects have a plug-in version too (the archive writer asks for it).</summary>
+        internal static readonly PlugInName PlatformName = new PlugInName(PlugInInformation.GuidOf(typeof(PlugInCache).Assembly), typeof(PlugInCache).Assembly.GetName().Version);
+
         internal PlugInCache()
         {
             AddTypes(typeof(PlugInCache).Assembly, null);
@@ -104,7 +108,10 @@ namespace PELTELOR.ElreVia.Core.Components
 
         public IEnumerable<Version> GetPlugInVersionsFast(Guid plugInGuid)
         {
-            return _plugIns.Where(p => p.Name.Guid == plugInGuid).Select(p => p.Name.Version).ToList();
+            List<Version> versions = _plugIns.Where(p => p.Name.Guid == plugInGuid).Select(p => p.Name.Version).ToList();
+            if (plugInGuid == PlatformName.Guid)
+                versions.Add(PlatformName.Version);
+            return versions;
         }
 
         /// <summary>The GUIDs of the loaded types that implement or derive from the named type.</summary>

@@ -106,9 +106,12 @@ namespace PELTELOR.ElreVia.Core.Components
             }
         }
 
-        /// <summary>The assembly's [Guid], else a GUID made from its name.</summary>
-        private static Guid GuidOf(Assembly assembly)
+        /// <summary>The assembly's [PlugInGuid], else its [Guid], else a GUID made from its name.</summary>
+        internal static Guid GuidOf(Assembly assembly)
         {
+            object[] plugInGuids = assembly.GetCustomAttributes(typeof(PlugInGuidAttribute), false);
+            if (plugInGuids.Length > 0)
+                return ((PlugInGuidAttribute)plugInGuids[0]).Guid;
             object[] attrs = assembly.GetCustomAttributes(typeof(System.Runtime.InteropServices.GuidAttribute), false);
             if (attrs.Length > 0)
                 return new Guid(((System.Runtime.InteropServices.GuidAttribute)attrs[0]).Value);

@@ -48,10 +48,11 @@ namespace PELTELOR.ElreVia.Core.Components
             return _entries.Any(e => e.AssemblyName == plugIn.AssemblyName);
         }
 
-        /// <summary>Any version of a plug-in of this profile is accepted; the newest is taken.</summary>
+        /// <summary>Any version of a plug-in of this profile (or of the platform, in every profile) is
+        /// accepted; the newest is taken.</summary>
         public VersionConstraint GetVersionConstraint(Guid plugInGuid)
         {
-            bool listed = ComponentManager.Singleton.PlugInCache.PlugIns.Any(p => p.Name.Guid == plugInGuid && Contains(p));
+            bool listed = plugInGuid == PlugInCache.PlatformName.Guid || ComponentManager.Singleton.PlugInCache.PlugIns.Any(p => p.Name.Guid == plugInGuid && Contains(p));
             return listed ? new NewestVersionConstraint() : null;
         }
 

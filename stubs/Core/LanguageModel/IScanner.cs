@@ -541,6 +541,10 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         /// the position stays); with bWholeText the text must hold nothing more.</summary>
         int Match(TokenType type, bool bWholeText, out IToken token);
 
+        /// <summary>The parts of a direct variable token (%QB2.3: OutputVar, Byte, 2 and 3); bIncomplete where
+        /// the address ends in '*' or has no number.</summary>
+        void GetDirectVariable(IToken token, out DirectVariableLocation location, out DirectVariableSize size, out int[] parts, out bool bIncomplete);
+
         /// <summary>The milliseconds of a duration token; bError where its text can't be read.</summary>
         void GetDuration(IToken token, ref uint unnDuration, ref bool bError);
 

@@ -418,6 +418,28 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             return nIndex >= 0 ? nIndex : ~nIndex - 1;
         }
 
+        public void GetDirectVariable(IToken token, out DirectVariableLocation location, out DirectVariableSize size, out int[] parts, out bool bIncomplete)
+        {
+            string stText = ((Token)token).Text.TrimStart('%').ToUpperInvariant();
+            location = stText.StartsWith("Q") ? DirectVariableLocation.OutputVar : stText.StartsWith("M") ? DirectVariableLocation.MemoryVar : DirectVariableLocation.InputVar;
+            stText = stText.Length > 0 ? stText.Substring(1) : stText;
+            size = DirectVariableSize.Undefined;
+            if (stText.Length > 0 && "XBWDL".IndexOf(stText[0]) >= 0)
+            {
+                size = new[] { DirectVariableSize.Bit, DirectVariableSize.Byte, DirectVariableSize.Word, DirectVariableSize.DWord, DirectVariableSize.LWord }["XBWDL".IndexOf(stText[0])];
+                stText = stText.Substring(1);
+            }
+            bIncomplete = stText.Length == 0 || stText.Contains("*");
+            System.Collections.Generic.List<int> numbers = new System.Collections.Generic.List<int>();
+            foreach (string stPart in stText.Split('.'))
+            {
+                int n;
+                if (int.TryParse(stPart, out n))
+                    numbers.Add(n);
+            }
+            parts = numbers.ToArray();
+        }
+
         public int Match(TokenType type, bool bWholeText, out IToken token)
         {
             int nPos = _nPos;

@@ -13,7 +13,7 @@ namespace PELTELOR.ElreVia.VisualElemRepository.Profiles
         event VisualizationProfileChangedEventHandler AfterActiveProfileChanged;
     }
 
-    public interface IVisualizationProfileManager4 : IVisualizationProfileManager
+    public interface IVisualizationProfileManager4 : IVisualizationProfileManager2
     {
         /// <summary>Adds the libraries that the newest visualization profile needs to the application.</summary>
         void AddNecessaryLibrariesFromNewestProfile(int nProjectHandle, Guid parentApplicationGuid);

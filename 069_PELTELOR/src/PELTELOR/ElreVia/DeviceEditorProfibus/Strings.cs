@@ -41,6 +41,16 @@ namespace PELTELOR.ElreVia.DeviceEditorProfibus
             get { return ResourceManager.GetString("DPModuleFIO_Desc", CultureInfo.CurrentUICulture); }
         }
 
+        internal static string GsdConverter_Name
+        {
+            get { return ResourceManager.GetString("GsdConverter_Name", CultureInfo.CurrentUICulture); }
+        }
+
+        internal static string GsdConverter_FileFilter
+        {
+            get { return ResourceManager.GetString("GsdConverter_FileFilter", CultureInfo.CurrentUICulture); }
+        }
+
         internal static string DPParametersPage_Name
         {
             get { return ResourceManager.GetString("DPParametersPage_Name", CultureInfo.CurrentUICulture); }

@@ -360,7 +360,7 @@ namespace PELTELOR.ElreVia.DeviceEditorSercos3
             if (subsection == null)
             {
 
-                sectionarray = param.GetTopLevelSections();
+                sectionarray = Array.ConvertAll(param.GetTopLevelSections(), s => (IParameterSection2)s);
             }
             else
             {
@@ -374,7 +374,7 @@ namespace PELTELOR.ElreVia.DeviceEditorSercos3
                 IStringTable strTable = param.StringTable;
                 if (subsection == null)
                 {
-                    phys = param.AddParameterSection(strTable.CreateStringRef("", "", stName), strTable.CreateStringRef("", "", ""), -1);
+                    phys = (IParameterSection2)param.AddParameterSection(strTable.CreateStringRef("", "", stName), strTable.CreateStringRef("", "", ""), -1);
                 }
                 else
                 {

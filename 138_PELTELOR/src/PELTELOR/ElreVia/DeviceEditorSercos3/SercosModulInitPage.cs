@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using PELTELOR.ElreVia.Core.OnlineHelp;
 using PELTELOR.ElreVia.DeviceEditor;
 using PELTELOR.ElreVia.Controls;
-using PELTELOR.ElreVia.Controls.Design;
 using PELTELOR.ElreVia.Controls.Controls;
 using PELTELOR.ElreVia.DeviceObject;
 using PELTELOR.ElreVia.Core;

@@ -1,9 +1,7 @@
 using System.Collections.Generic;
 
-using PELTELOR.ElreVia.Core.Functionals;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.UtilitiesObject;
 namespace PELTELOR.ElreVia.DeviceEditorSercos3
 {
     /// <summary>

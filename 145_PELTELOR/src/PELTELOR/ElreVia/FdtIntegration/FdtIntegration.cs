@@ -409,9 +409,16 @@ namespace PELTELOR.ElreVia.FdtIntegration
             return proxy.GetParameterXml();
         }
 
+        /// <summary>
+        /// Whether the object supports the feature: objects without a DTM are not restricted by it (TrueString); a DTM
+        /// device's data set is kept with its object, so exporting changes only works where its DTM can be started;
+        /// otherwise the caller's default.
+        /// </summary>
         public string CheckFdtFeatureSupport(FdtFeature feature, Guid objectGuid, bool bDefault, object parameter)
         {
-            return IsObjectDtmEnabled(FdtProjectHandle, objectGuid) ? bDefault.ToString() : string.Empty;
+            if (!IsObjectDtmEnabled(FdtProjectHandle, objectGuid))
+                return bool.TrueString;
+            return IsDtmCatalogued(FdtProjectHandle, objectGuid) ? bool.TrueString : bDefault.ToString();
         }
 
         public DTMFunctionXml GetDtmFunctionXml(int nProjectHandle, Guid objectGuid)

@@ -521,7 +521,7 @@ namespace PELTELOR.ElreVia.Ethercat
                                                                 // spans 0..16, so a following length-1 FMMU with
                                                                 // bits 0..3 spans 16..20. A 4-bit variable at bit 16
                                                                 // belongs to that second FMMU.
-                                                                uint uiEnd = uiStart + ((stMMU.uiLength - 1) * 8) + (stMMU.byEndBit - stMMU.byStartBit) + 1;
+                                                                uint uiEnd = uiStart + ((stMMU.uiLength - 1) * 8) + (uint)(stMMU.byEndBit - stMMU.byStartBit) + 1;
                                                                 if (iCurBitInSetting >= uiStart && iCurBitInSetting + iInputBitSize <= uiEnd)
                                                                 {
                                                                     foreach (ITaskInfo task in stTask.UsedTasks)
@@ -618,7 +618,7 @@ namespace PELTELOR.ElreVia.Ethercat
                                                     if (stMMU.byAccess == 1)
                                                     {
                                                         uint uiStart = uiTestOffset + (uint)stMMU.byStartBit;
-                                                        uint uiEnd = uiStart + ((stMMU.uiLength - 1) * 8) + (stMMU.byEndBit - stMMU.byStartBit) + 1;
+                                                        uint uiEnd = uiStart + ((stMMU.uiLength - 1) * 8) + (uint)(stMMU.byEndBit - stMMU.byStartBit) + 1;
                                                         if (iCurBitInSetting >= uiStart && iCurBitInSetting + iInputBitSize <= uiEnd)
                                                         {
                                                             uint uiOffsetAdded = 0;
@@ -771,7 +771,7 @@ namespace PELTELOR.ElreVia.Ethercat
                                                         if (stMMU.byAccess == 2)
                                                         {
                                                             uint uiStart = uiOffset + (uint)stMMU.byStartBit;
-                                                            uint uiEnd = uiStart + ((stMMU.uiLength - 1) * 8) + (stMMU.byEndBit - stMMU.byStartBit) + 1;
+                                                            uint uiEnd = uiStart + ((stMMU.uiLength - 1) * 8) + (uint)(stMMU.byEndBit - stMMU.byStartBit) + 1;
                                                             if (iOutCurBitInSetting >= uiStart && iOutCurBitInSetting + iOutputBitSize <= uiEnd)
                                                             {
                                                                 foreach (ITaskInfo task in stTask.UsedTasks)
@@ -847,7 +847,7 @@ namespace PELTELOR.ElreVia.Ethercat
                                                     if (stMMU.byAccess == 2)
                                                     {
                                                         uint uiStart = uiTestOffset + (uint)stMMU.byStartBit;
-                                                        uint uiEnd = uiStart + ((stMMU.uiLength - 1) * 8) + (stMMU.byEndBit - stMMU.byStartBit) + 1;
+                                                        uint uiEnd = uiStart + ((stMMU.uiLength - 1) * 8) + (uint)(stMMU.byEndBit - stMMU.byStartBit) + 1;
                                                         if (iOutCurBitInSetting >= uiStart && iOutCurBitInSetting + iOutputBitSize <= uiEnd)
                                                         {
                                                             uint uiOffsetAdded = 0;
@@ -1943,7 +1943,7 @@ namespace PELTELOR.ElreVia.Ethercat
                         {
                             // Counts the bits covered by this FMMU: length 2 with bits 0..7 gives
                             // 16, length 1 with bits 0..3 gives 4.
-                            uint uiMaskLength = (uint)((stMMU.uiLength - 1) * 8) + (stMMU.byEndBit - stMMU.byStartBit) + 1;
+                            uint uiMaskLength = (uint)((stMMU.uiLength - 1) * 8) + (uint)(stMMU.byEndBit - stMMU.byStartBit) + 1;
                             if (stMMU.byAccess == 2)
                             {
                                 bHasCyclicOutputs = true;

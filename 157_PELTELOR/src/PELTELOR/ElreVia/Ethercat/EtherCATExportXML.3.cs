@@ -27,7 +27,7 @@ namespace PELTELOR.ElreVia.Ethercat
             byte[] buffer = new byte[iSizeInBytes];
 
             IConverterFromIEC converter = SystemInstances.LanguageModelMgr.GetConverterFromIEC();
-            TypeClass type;
+            TypeClass type = TypeClass.None;
             object value = null;
             bool bIsArray = stDataType.ToLowerInvariant().Contains("array");
             if (bCompleteAccess || bIsArray)
@@ -44,7 +44,7 @@ namespace PELTELOR.ElreVia.Ethercat
             }
             else if (stDataType != string.Empty)
             {
-                converter.GetLiteralValue(stValue, ref value, out type);
+                converter.GetLiteralValue(stValue, ref value, ref type);
                 IScanner scanner = SystemInstances.LanguageModelMgr.CreateScanner(stDataType, false, false, false, false);
                 
                 IParser2 parser = SystemInstances.LanguageModelMgr.CreateParser(scanner) as IParser2;

@@ -267,6 +267,14 @@ namespace PELTELOR.ElreVia.Ethercat
         }
     }
 
+    /// <summary>The command types of a cyclic frame command (logical read, write, read-write).</summary>
+    public enum CyclicDataCmdType
+    {
+        CmdTypeLRD = 10,
+        CmdTypeLWR = 11,
+        CmdTypeLRW = 12
+    }
+
     /// <summary>A group of module PDOs whose indexes are aligned.</summary>
     public class ModulePdoGroup
     {

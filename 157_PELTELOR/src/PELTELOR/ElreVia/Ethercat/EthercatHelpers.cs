@@ -165,6 +165,8 @@ namespace PELTELOR.ElreVia.Ethercat
         public static bool MessagePerTaskVisible = true;
         public static bool SlaveOptionalVisible = true;
         public static bool SlaveDCCyclicControlVisible = true;
+        /// <summary>Whether the network description counts the fill bits between the variables.</summary>
+        public static bool IncludeFillBitsInENI = false;
     }
 
     /// <summary>The device categories of the descriptions that the converter makes.</summary>

@@ -51,7 +51,7 @@ namespace PELTELOR.ElreVia.DeviceEditorProfibus.Config
                         if (parentDevObj != null)
                         {
                             GsdFile userGsd = controller.GsdBuffer.GetGsd(parentDevObj);
-                            IRepositoryFileReference2 gsdFileRef = parentDevDesc.DeviceInfo.AdditionalFiles[GsdDeviceDescriptionConverter.FILEKEY_COMMON_DP] as IRepositoryFileReference2;
+                            IRepositoryFileReference gsdFileRef = parentDevDesc.DeviceInfo.AdditionalFiles[GsdDeviceDescriptionConverter.FILEKEY_COMMON_DP];
                             GsdFile deviceGsd = controller.GsdBuffer.GetGsd((IRepositoryFileReference)gsdFileRef);
 
                             // Ids above 10000 carry the submodule in the remainder. For example,

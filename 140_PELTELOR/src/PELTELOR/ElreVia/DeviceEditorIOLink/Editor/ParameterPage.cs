@@ -6,7 +6,7 @@ using PELTELOR.ElreVia.Core.OnlineHelp;
 namespace PELTELOR.ElreVia.DeviceEditorIOLink.Editor {
 
     [AssociatedOnlineHelpTopic("core_IOLink_Configuration_Editor.chm::/IOLink_parameter.htm")]
-    public class ParameterPage : UserControl, IEditorPage, IEditorPageAppearance2, IEditorPageAppearance {
+    public partial class ParameterPage : UserControl, IEditorPage, IEditorPageAppearance2, IEditorPageAppearance {
         private IOLinkTreeTableModel model;
         private IODDTools ioddTools;
         private VariableInstanceList variableInstances;

@@ -62,7 +62,7 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGeneration.Obsolete
 
 		internal VarInfo GetDeclaration()
 		{
-			VarInfo fmecounterInfo = PELTELOR.ElreVia.VisuGenerated.VarInfo.Create();
+			VarInfo fmecounterInfo = VarInfo.Create();
 			fmecounterInfo.vartype = Core.LanguageModel.Operator.Ende;
 			fmecounterInfo.type = string.Format("ARRAY[0..{0}] OF INT", _dictCalculatedFrames.Count - 1);
 			fmecounterInfo.name = _stVarName;
