@@ -1,4 +1,3 @@
-using PELTELOR.ElreVia.ProfinetIO.Support.Util;
 using System;
 using System.Text;
 

@@ -3,20 +3,11 @@ using PELTELOR.ElreVia.DeviceObject;
 using PELTELOR.ElreVia.DeviceEditor;
 using PELTELOR.ElreVia.DeviceEditor.Util;
 using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.Core.UndoRedo.Commands;
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.Application;
-using PELTELOR.ElreVia.DeviceAdapter;
 using PELTELOR.ElreVia.Core.Engine;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.ProfinetIO.Config;
-using PELTELOR.ElreVia.ProfinetIO.Config.Nodes;
-using PELTELOR.ElreVia.Core.Engine.Messages;
 using System.Windows.Forms;
-using PELTELOR.ElreVia.ProfinetIO.Support.Config.Fdcml;
-using PELTELOR.ElreVia.Core.LanguageModel.PouIecCheck;
-using PELTELOR.ElreVia.Core.Symbolization;
-using PELTELOR.ElreVia.ProfinetIO.Support.Config;
 
 namespace PELTELOR.ElreVia.ProfinetIO
 {

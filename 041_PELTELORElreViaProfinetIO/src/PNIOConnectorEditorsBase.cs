@@ -6,12 +6,9 @@ using PELTELOR.ElreVia.DeviceEditor;
 using PELTELOR.ElreVia.DeviceEditor.Util;
 using PELTELOR.ElreVia.DeviceObject;
 using PELTELOR.ElreVia.ProfinetIO.Config;
-using PELTELOR.ElreVia.ProfinetIO.Config.ExtraInfo;
-using PELTELOR.ElreVia.ProfinetIO.ExternalConverter.Config;
 using PELTELOR.ElreVia.ProfinetIO.IOxS;
-using PELTELOR.ElreVia.ProfinetIO.Support.Config.Gsdml;
-using Parameter = PELTELOR.ElreVia.ProfinetIO.Support.Config.Gsdml.Parameter;
-using PELTELOR.ElreVia.ProfinetIO.Support.Util;
+using PELTELOR.ElreVia.Ethercat;
+using ParameterSetAdapter = PELTELOR.ElreVia.DeviceEditorProfibus.Util.ParameterSetAdapter;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -126,7 +123,7 @@ namespace PELTELOR.ElreVia.ProfinetIO
 								IDeviceObject mappedObject = SystemInstances.ObjectMgr.GetObjectToRead(projectHandle, mappedGuid).Object as IDeviceObject;
 								if (mappedObject != null)
 								{
-									string custom = mappedObject.DeviceInfo.Custom;
+									string custom = ((IDeviceInfo4)mappedObject.DeviceInfo).Custom;
 									XmlSerializer serializer = new XmlSerializer(typeof(SafetyConfig));
 									XmlReaderSettings settings = new XmlReaderSettings();
 									// With DTDs ignored and no resolver, the Custom text cannot

@@ -5,8 +5,6 @@ using PELTELOR.ElreVia.Core.Engine;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.DeviceObject;
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.ProfinetIO.Support.Config.Gsdml;
-using PELTELOR.ElreVia.Core.PropertySerializer;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.ProfinetIO.Config;
 

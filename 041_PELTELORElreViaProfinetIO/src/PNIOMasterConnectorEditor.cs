@@ -5,11 +5,8 @@ using PELTELOR.ElreVia.DeviceObject;
 using PELTELOR.ElreVia.Core.Engine;
 using PELTELOR.ElreVia.ProfinetIO.Config;
 using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.ProfinetIO.ExternalConverter.Config;
 using System.Xml.Serialization;
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.FileService;
-using PELTELOR.ElreVia.ProfinetIO.Support.Config.Gsdml;
 
 namespace PELTELOR.ElreVia.ProfinetIO
 {

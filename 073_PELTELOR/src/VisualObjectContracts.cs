@@ -190,12 +190,15 @@ namespace PELTELOR.ElreVia.VisualObject
 
 	public interface IHMICredentials
 	{
+		string Password { get; }
+		string Username { get; set; }
 	}
 
 	public interface IHMISourceCommunicationSettings
 	{
 		HMISourceCommunicationType CommunicationType { get; set; }
 		IHMISourceCommunicationLoginSettings LoginSettings { get; }
+		IHMISourceCommunicationNetworkScanSettings ScanSettings { get; }
 	}
 
 	public interface ICommonVisualizationClientViewSettings3 : ICommonVisualizationClientViewSettings2
@@ -640,15 +643,18 @@ namespace PELTELOR.ElreVia.VisualObject
 {
 	public interface ICommonVisualizationClientViewSettings2 : ICommonVisualizationClientViewSettings
 	{
+		bool AntiAliasing { get; set; }
 	}
 
 	// IVisualManagerViewSettings5 is also named by 121 and 122: the family moves to stubs/ when they are built.
 	public interface IVisualManagerViewSettings2 : IVisualManagerViewSettings
 	{
+		bool InternalVisualization { get; }
 	}
 
 	public interface IVisualManagerViewSettings3 : IVisualManagerViewSettings2
 	{
+		bool UseCurrentVisuGlobally { get; set; }
 	}
 
 	public interface IVisualManagerViewSettings4 : IVisualManagerViewSettings3
@@ -657,30 +663,39 @@ namespace PELTELOR.ElreVia.VisualObject
 
 	public interface IVisualManagerViewSettings5 : IVisualManagerViewSettings4
 	{
+		string VisualizationStyle { get; set; }
 	}
 
 	public interface IVisualManagerViewSettings6 : IVisualManagerViewSettings5
 	{
+		int MaxNumOfClients { get; set; }
 	}
 
 	public interface ITargetVisualizationViewSettings2 : ITargetVisualizationViewSettings
 	{
+		int VisuTaskCycleTime { get; set; }
+		int VisuTaskPriority { get; set; }
 	}
 
 	public interface IWebVisualizationViewSettings2 : IWebVisualizationViewSettings
 	{
+		bool ForceWebVisuClient { get; set; }
 	}
 
 	public interface IAvailableTargetConstraintsProvider3 : IAvailableTargetConstraintsProvider2
 	{
+		string InverseAvailableTargetVisualElements { get; }
 	}
 
 	public interface IAvailableTargetConstraintsProvider4 : IAvailableTargetConstraintsProvider3
 	{
+		bool SupportGradientFill { get; }
 	}
 
 	public interface IVisualConstraintCheckerCache2 : IVisualConstraintCheckerCache
 	{
+		Guid ApplicationGuid { get; set; }
+		int ProjectHandle { get; set; }
 	}
 
 	public interface IVisualElementPainter3

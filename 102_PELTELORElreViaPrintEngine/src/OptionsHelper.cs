@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.Drawing.Printing;
 using System.IO;
+using System.Reflection;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using PELTELOR.ElreVia.Core.Commands;
@@ -208,6 +209,7 @@ namespace PELTELOR.ElreVia.PrintEngine
 				// assembly be created while reading. Any other type throws SerializationException,
 				// which is not caught here.
 				formatter.Binder = new PrintSettingsBinder();
+				MonoPrintSettingsSurrogate.Use(formatter);
 				pageSettings = (PageSettings) formatter.Deserialize(stream);
 				stream.Close();
 			}
@@ -217,6 +219,7 @@ namespace PELTELOR.ElreVia.PrintEngine
 				ChunkedMemoryStream stream = new ChunkedMemoryStream(dbPrinterSettings);
 				BinaryFormatter formatter = new BinaryFormatter();
 				formatter.Binder = new PrintSettingsBinder();
+				MonoPrintSettingsSurrogate.Use(formatter);
 				printerSettings = (PrinterSettings) formatter.Deserialize(stream);
 				stream.Close();
 			}
@@ -235,6 +238,7 @@ namespace PELTELOR.ElreVia.PrintEngine
 			
 			ChunkedMemoryStream stream = new ChunkedMemoryStream();
 			BinaryFormatter formatter = new BinaryFormatter();
+			MonoPrintSettingsSurrogate.Use(formatter);
 			// Stored as BinaryFormatter bytes, which GetPageAndPrinterSettings reads back through
 			// PrintSettingsBinder.
 			formatter.Serialize(stream, pageSettings);
@@ -243,11 +247,56 @@ namespace PELTELOR.ElreVia.PrintEngine
 			
 		    stream = new ChunkedMemoryStream();
 		    formatter = new BinaryFormatter();
+		    MonoPrintSettingsSurrogate.Use(formatter);
 		    formatter.Serialize(stream, printerSettings);
 		    stream.Close();
 		    OptionKey[PRINTER_SETTINGS] = stream.ToArray();
 		}
 		
+		/// <summary>
+		/// Mono's PrinterSettings and PageSettings are marked serializable but hold what is not (the
+		/// printing service, the printer's lists of papers and resolutions) or what the binder
+		/// refuses (a RectangleF): under Mono they are kept by their settings and made anew from
+		/// them, for their printer.
+		/// </summary>
+		private sealed class MonoPrintSettingsSurrogate : SurrogateSelector, ISerializationSurrogate
+		{
+			private static readonly string[] s_printerSettings = { "PrinterName", "Copies", "Collate", "Duplex", "MinimumPage", "MaximumPage", "FromPage", "ToPage", "PrintRange", "PrintToFile", "PrintFileName" };
+			private static readonly string[] s_pageSettings = { "Color", "Landscape", "Margins", "PaperSize", "PaperSource", "PrinterResolution" };
+
+			public static void Use(IFormatter formatter)
+			{
+				if (Type.GetType("Mono.Runtime") == null)
+					return;
+				MonoPrintSettingsSurrogate selector = new MonoPrintSettingsSurrogate();
+				selector.AddSurrogate(typeof(PrinterSettings), formatter.Context, selector);
+				selector.AddSurrogate(typeof(PageSettings), formatter.Context, selector);
+				formatter.SurrogateSelector = selector;
+			}
+
+			public void GetObjectData(object obj, SerializationInfo info, StreamingContext context)
+			{
+				if (obj is PageSettings)
+					info.AddValue("PrinterSettings", ((PageSettings) obj).PrinterSettings);
+				foreach (string stName in obj is PageSettings ? s_pageSettings : s_printerSettings)
+					info.AddValue(stName, obj.GetType().GetProperty(stName).GetValue(obj, null));
+			}
+
+			public object SetObjectData(object obj, SerializationInfo info, StreamingContext context, ISurrogateSelector selector)
+			{
+				if (obj is PageSettings)
+					typeof(PageSettings).GetConstructor(new Type[] { typeof(PrinterSettings) }).Invoke(obj, new object[] { info.GetValue("PrinterSettings", typeof(PrinterSettings)) });
+				else
+					typeof(PrinterSettings).GetConstructor(Type.EmptyTypes).Invoke(obj, null);
+				foreach (string stName in obj is PageSettings ? s_pageSettings : s_printerSettings)
+				{
+					PropertyInfo property = obj.GetType().GetProperty(stName);
+					property.SetValue(obj, info.GetValue(stName, property.PropertyType), null);
+				}
+				return obj;
+			}
+		}
+
 		private sealed class PrintSettingsBinder : SerializationBinder
 		{
 			/// <summary>

@@ -48,6 +48,12 @@ namespace PELTELOR.ElreVia.DeviceObject
         void DestroyIcon();
     }
 
+    public interface IDeviceInfo4 : IDeviceInfo3
+    {
+        /// <summary>The vendor's own XML text of the description (its Custom element), null for none.</summary>
+        string Custom { get; }
+    }
+
     public interface IDeviceDescription
     {
         IDeviceIdentification DeviceIdentification { get; }

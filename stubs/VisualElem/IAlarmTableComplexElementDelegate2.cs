@@ -4,5 +4,8 @@ namespace PELTELOR.ElreVia.VisualElem
 {
     public interface IAlarmTableComplexElementDelegate2 : IAlarmTableComplexElementDelegate
     {
+        int GetMaximumNumberOfVisibleRows();
+        byte GetPriorityFrom();
+        byte GetPriorityTo();
     }
 }

@@ -4,5 +4,6 @@ namespace PELTELOR.ElreVia.VisualElem
 {
     public interface IAlarmTableComplexElementDelegate3 : IAlarmTableComplexElementDelegate
     {
+        string GetAlarmConfigurationContainingApplication();
     }
 }

@@ -4,5 +4,7 @@ namespace PELTELOR.ElreVia.VisualElem
 {
     public interface IArrayBoundDescription
     {
+        string BoundIdentifier { get; }
+        int BoundValue { get; }
     }
 }

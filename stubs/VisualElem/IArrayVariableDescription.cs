@@ -1,5 +1,6 @@
 // Part of the stand-in for the platform: the interface IArrayVariableDescription of the visualization parts (064 and the parts
 // built on it name it; no part defines it), as far as they use it.
+using PELTELOR.ElreVia.Core.LanguageModel;
 namespace PELTELOR.ElreVia.VisualElem
 {
     public interface IArrayVariableDescription
@@ -14,5 +15,9 @@ namespace PELTELOR.ElreVia.VisualElem
 
         int RowCount { get; set; }
 
+        IArrayBoundDescription[] ArrayBounds { get; }
+        EArrayType ArrayType { get; }
+        string[] ColumnNames { get; }
+        TypeClass[] ColumnTypes { get; }
     }
 }

@@ -4,5 +4,9 @@ namespace PELTELOR.ElreVia.VisualElem
 {
     public interface IBackgroundSettings
     {
+        System.String BackgroundBitmapId { get; }
+        int BackgroundColor { get; }
+        bool UseBackgroundBitmap { get; }
+        bool UseBackgroundColor { get; }
     }
 }

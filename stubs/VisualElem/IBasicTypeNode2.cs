@@ -4,5 +4,6 @@ namespace PELTELOR.ElreVia.VisualElem
 {
     public interface IBasicTypeNode2 : IBasicTypeNode
     {
+        bool HasFlag(BasicTypeNodeFlags flag);
     }
 }

@@ -6,5 +6,7 @@ namespace PELTELOR.ElreVia.VisualElem
     {
         /// <summary>The name of the function block that implements the input.</summary>
         string ImplementationName { get; }
+        ITypeNodeTree DescriptionTree { get; }
+        string Name { get; }
     }
 }

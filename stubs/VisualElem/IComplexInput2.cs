@@ -4,5 +4,6 @@ namespace PELTELOR.ElreVia.VisualElem
 {
     public interface IComplexInput2 : IComplexInput
     {
+        IVisualElemMember GetVisualElemMember(long id);
     }
 }

@@ -4,5 +4,6 @@ namespace PELTELOR.ElreVia.VisualElem
 {
     public interface IComplexInput3 : IComplexInput2
     {
+        string LocalizedName { get; }
     }
 }

@@ -1,5 +1,6 @@
 // Part of the stand-in for the platform: the interface IComplexPropertyChangeListener of the visualization parts (064 and the parts
 // built on it name it; no part defines it), as far as they use it.
+using System;
 namespace PELTELOR.ElreVia.VisualElem
 {
     public interface IComplexPropertyChangeListener
@@ -9,5 +10,6 @@ namespace PELTELOR.ElreVia.VisualElem
         bool PropertyChanged(IVisualElemMemberProvider visualElemMemberProvider, System.Guid guidOwningObject,
             PELTELOR.ElreVia.PropertyView.IPropertyViewNode propertyViewNode, ITypeNode typeNode, long lTypeNodeId,
             ITypeNodeTree typeNodeTree, ref object currentValue);
+        void Replace( int nPositionOffset, int nLength, String stReplacement, IVisualElemMemberProvider visualElemMemberProvider, Guid guidOwningObject, ITypeNode typeNode, long lTypeNodeId, ITypeNodeTree typeNodeTree );
     }
 }

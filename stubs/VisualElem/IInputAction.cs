@@ -9,5 +9,6 @@ namespace PELTELOR.ElreVia.VisualElem
         /// <summary>Shows the action's settings in its control (as the element has them).</summary>
         void Load(System.Windows.Forms.Control control, IVisualElem elem);
 
+        string GenerateSTCode(IInputCodeGenerationData data);
     }
 }

@@ -4,5 +4,7 @@ namespace PELTELOR.ElreVia.VisualElem
 {
     public interface IInputAction2 : IInputAction
     {
+        string LocalizedName { get; }
+        bool RequiresElementInstance { get; }
     }
 }

@@ -4,5 +4,6 @@ namespace PELTELOR.ElreVia.VisualElem
 {
     public interface IInputActionHasCodeOncePerVisualization
     {
+        string GenerateSTCodeOncePerVisu();
     }
 }

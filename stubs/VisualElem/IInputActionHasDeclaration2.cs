@@ -4,5 +4,6 @@ namespace PELTELOR.ElreVia.VisualElem
 {
     public interface IInputActionHasDeclaration2 : IInputActionHasDeclaration
     {
+        IVariableToDeclare[] GetVariablesToDeclare(IVisualElem elem);
     }
 }

@@ -4,5 +4,6 @@ namespace PELTELOR.ElreVia.VisualElem
 {
     public interface IInputActionTypeDefault
     {
+        bool ActionTypeIsDefault { get; }
     }
 }

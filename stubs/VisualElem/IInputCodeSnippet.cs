@@ -4,5 +4,8 @@ namespace PELTELOR.ElreVia.VisualElem
 {
     public interface IInputCodeSnippet
     {
+        string Code { get; }
+        bool IsStatement { get; }
+        byte Tag { get; }
     }
 }

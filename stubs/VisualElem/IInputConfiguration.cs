@@ -7,5 +7,6 @@ namespace PELTELOR.ElreVia.VisualElem
         IComplexInput[] ComplexInputs { get; }
 
         IInputEvent[] InputEvents { get; }
+        bool StandardInputhandling { get; }
     }
 }

@@ -4,5 +4,8 @@ namespace PELTELOR.ElreVia.VisualElem
 {
     public interface INamedStyleFont : INamedFontDescription
     {
+        string CanonicalName { get; }
+        object FallbackValue { get; }
+        object FontColor { get; }
     }
 }

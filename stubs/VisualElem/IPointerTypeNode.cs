@@ -6,5 +6,6 @@ namespace PELTELOR.ElreVia.VisualElem
     {
         string Name { get; set; }
 
+        bool IsPointerToAnimation { get; }
     }
 }

@@ -14,5 +14,6 @@ namespace PELTELOR.ElreVia.VisualElem
 
         string Name { get; set; }
 
+        bool IsAnimationFb { get; }
     }
 }

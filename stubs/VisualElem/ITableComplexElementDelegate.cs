@@ -6,5 +6,9 @@ namespace PELTELOR.ElreVia.VisualElem
     {
         /// <summary>The template (structure) node of a table column's node.</summary>
         IStructuredTypeNode GetTemplateNode(ITypeNode columnNode);
+        long CalculateCRCId(string stPath);
+        int GetVisualElemMemberIntValue(string sMember, int iDefaultValue);
+        void Initialize(IVisualElem visualElem);
+        string ReplaceTokenInString(string stOrg, string stToReplace, string stReplacement);
     }
 }

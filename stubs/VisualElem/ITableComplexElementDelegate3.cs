@@ -4,5 +4,9 @@ namespace PELTELOR.ElreVia.VisualElem
 {
     public interface ITableComplexElementDelegate3 : ITableComplexElementDelegate
     {
+        int GetColumnCount();
+        int GetNextSelectedColumnIndex(int iCurSelectedColumnIndex);
+        int GetVisibleRowCount();
+        bool IsGEV3_4_4_0();
     }
 }

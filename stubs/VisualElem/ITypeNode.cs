@@ -28,6 +28,7 @@ namespace PELTELOR.ElreVia.VisualElem
 
         ITypeNodeType Type { get; set; }
 
+        short IdNumber { get; }
     }
 
     /// <summary>A node of a frame that stands for a visualization that it shows.</summary>

@@ -12,5 +12,6 @@ namespace PELTELOR.ElreVia.VisualElem
 
         ITypeNode Parent { get; set; }
 
+        void UpdateCRCIdNumberWithPrefix(string stPrefix);
     }
 }

@@ -8,5 +8,8 @@ namespace PELTELOR.ElreVia.VisualElem
 
         string[] VariableNames { get; set; }
 
+        IArrayDeclaration ArrayDeclaration { get; }
+        string[] InitialValues { get; }
+        string Type { get; }
     }
 }

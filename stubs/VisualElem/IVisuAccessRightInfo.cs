@@ -4,5 +4,8 @@ namespace PELTELOR.ElreVia.VisualElem
 {
     public interface IVisuAccessRightInfo
     {
+        VisuAccessRightType AccessRight { get; }
+        int GroupId { get; }
+        string GroupName { get; }
     }
 }

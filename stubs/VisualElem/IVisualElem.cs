@@ -61,6 +61,8 @@ namespace PELTELOR.ElreVia.VisualElem
         ITypeNodeTree DescriptionTree { get; }
 
         void Update(VisualUpdateFlags updateFlags);
+        IInputConfiguration GetInputConfiguration(ITypeNodeTree tntAccording);
+        string Text { get; }
     }
 
     public interface IVisualElem8 : IVisualElem
@@ -69,6 +71,9 @@ namespace PELTELOR.ElreVia.VisualElem
 
         /// <summary>The member at the path; bCreate adds it with initValue where the element has none.</summary>
         IVisualElemMember GetVisualElemMember(string stPathForCRCCalculation, bool bCreate, object initValue);
+        int Id { get; }
+        IInputEvent[] InputEvents { get; }
+        IVisualElem[] NestedElements { get; }
     }
 
     /// <summary>The paths of a localizable text member and of its text id member.</summary>
@@ -94,6 +99,10 @@ namespace PELTELOR.ElreVia.VisualElem
 
         /// <summary>Appends the element; its index in the list.</summary>
         int Add(IVisualElem visualElem);
+        IVisualElem GetVisualElem(int nIndex);
+        void Insert(int nIndex, IVisualElem visualElem);
+        void Remove(IVisualElem visualElem);
+        void Update(VisualUpdateFlags updateFlags);
     }
 
     /// <summary>What an update of the elements of a list renews.</summary>

@@ -4,5 +4,6 @@ namespace PELTELOR.ElreVia.VisualElem
 {
     public interface IVisualElem14 : IVisualElem13
     {
+        IVisualElem[] NestedElements { get; }
     }
 }

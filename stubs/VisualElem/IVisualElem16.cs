@@ -4,5 +4,6 @@ namespace PELTELOR.ElreVia.VisualElem
 {
     public interface IVisualElem16 : IVisualElem15
     {
+        bool HasStaticPosition();
     }
 }

@@ -8,5 +8,6 @@ namespace PELTELOR.ElreVia.VisualElem
 
         void DoAdditionalPainting(System.Drawing.Graphics graphics);
 
+        IVisualElemMemberList MemberList { get; }
     }
 }

@@ -4,5 +4,6 @@ namespace PELTELOR.ElreVia.VisualElem
 {
     public interface IVisualElem9 : IVisualElem8
     {
+        ITypeNodeTree GetDescriptionTree(VisualTargetType targetType);
     }
 }

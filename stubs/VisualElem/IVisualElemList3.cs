@@ -4,5 +4,6 @@ namespace PELTELOR.ElreVia.VisualElem
 {
     public interface IVisualElemList3 : IVisualElemList2
     {
+        IBackgroundSettings Background { get; }
     }
 }

@@ -5,5 +5,6 @@ namespace PELTELOR.ElreVia.VisualElem
     public interface IVisualElemMemberList : System.Collections.IEnumerable
     {
         void Remove(IVisualElemMember visualElemMember);
+        int Count { get; }
     }
 }

@@ -4,5 +4,6 @@ namespace PELTELOR.ElreVia.VisualElem
 {
     public interface IVisualElementInputInformation2 : IVisualElementInputInformation
     {
+        IVisualElementInputMethod[] ImplementedMethods { get; }
     }
 }

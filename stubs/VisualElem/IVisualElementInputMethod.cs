@@ -4,5 +4,9 @@ namespace PELTELOR.ElreVia.VisualElem
 {
     public interface IVisualElementInputMethod
     {
+        bool EventMethod { get; }
+        string MethodName { get; }
+        string ToCallInEvent { get; }
+        IVisualElementInputVariable[] Variables { get; }
     }
 }

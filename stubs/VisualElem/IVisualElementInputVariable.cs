@@ -4,5 +4,8 @@ namespace PELTELOR.ElreVia.VisualElem
 {
     public interface IVisualElementInputVariable
     {
+        bool HasAttribute(string stAttrKey);
+        string Name { get; }
+        PELTELOR.ElreVia.Core.LanguageModel.Operator VariableType { get; }
     }
 }

@@ -5,5 +5,6 @@ namespace PELTELOR.ElreVia.VisualElem
     public interface IVisualFrameInfo3 : IVisualFrameInfo
     {
         void SetContainedVisualizations(string[] stsNewVisus, int nProjectHandle, System.Guid gdUsingApplication);
+        void UpdateReferenceNames(string[] stsNewNames);
     }
 }

@@ -4,5 +4,7 @@ namespace PELTELOR.ElreVia.VisualElem
 {
     public interface IVisualizationNode4 : IVisualizationNode3
     {
+        IVisualizationNode2 GetDuplicateWithRecentChildren();
+        void UpdateChildren(IVisualizationNode2 accordingNewNode, IVisualElem owningElem);
     }
 }

@@ -2145,6 +2145,181 @@ static void fdt_service(const request *rq, reply *rp)
     end_tag(rp, t);
 }
 
+/* ---- EtherCAT (part 157): the device has one EtherCAT master (module type 64, instance 0) with one plain
+ * stand-in slave (that of tests' Data/EtherCAT/Part157Slave.xml: vendor 16#157, product 16#1234, revision
+ * 16#00010002; auto-increment position 0, station address 1001, the first address the master's auto
+ * configuration gives) and its CoE object dictionary kept in memory, read-only. The scan of the master
+ * (group 11, command 1: a list tag 0x81 holding the root tag 4: module type, module instance) answers one
+ * list tag 0x81 a slave: its connector (tag 2: module type 65) and its parameters (tag 3: id, length in bits,
+ * type, value): vendor, product, revision, the type name as the EtherCAT converter names the slave's
+ * description ("<vendor>_<product><revision>", hex), station alias, auto-increment address and port status.
+ * The EtherCAT services (group 23, command 1; part 157's ETCServices): an IO mapping tag (129) holding the
+ * instance key (tag 1: module instance, slave address, reference number, service type) and the mailbox
+ * request (tag 3); the reply's IO mapping tag holds the reference number (tag 2) and the mailbox reply
+ * (tag 4). The slave answers the CoE SDO upload (service type 4, part 157's ETCCoERequestResponse layout:
+ * command, spare, index, subindex, spare, complete size, packet offset, packet size, packet) in packets of
+ * at most 255 bytes; a download, a missing object or another address gets the SDO error with its abort
+ * code. */
+
+enum { ETC_MASTER_TYPE = 64, ETC_SLAVE_TYPE = 65, ETC_SLAVE_ADDRESS = 1001, ETC_SERVICE_COE = 4 };
+enum { ETC_VENDOR = 0x157, ETC_PRODUCT = 0x1234, ETC_REVISION = 0x00010002 };
+enum { ETC_SDO_READ = 1, ETC_SDO_WRITE = 2, ETC_SDO_READ_RESPONSE = 3, ETC_SDO_ERROR = 5 };
+enum { SCAN_TYPE_WORD = 3, SCAN_TYPE_UINT = 11, SCAN_TYPE_UDINT = 12, SCAN_TYPE_STRING = 16 };
+
+typedef struct
+{
+    uint16_t index;
+    uint8_t sub, size;
+    const uint8_t *data;
+} etc_object;
+
+static const uint8_t s_etc_u8_4[] = { 4 };
+static const uint8_t s_etc_vendor[] = { ETC_VENDOR & 0xFF, ETC_VENDOR >> 8, 0, 0 };
+static const uint8_t s_etc_product[] = { ETC_PRODUCT & 0xFF, ETC_PRODUCT >> 8, 0, 0 };
+static const uint8_t s_etc_revision[] = { ETC_REVISION & 0xFF, (ETC_REVISION >> 8) & 0xFF, (ETC_REVISION >> 16) & 0xFF, ETC_REVISION >> 24 };
+static const uint8_t s_etc_device_type[] = { 0x89, 0x13, 0, 0 };
+static const uint8_t s_etc_in1[] = { 0, 0 };
+
+static const etc_object s_etc_od[] = {
+    { 0x1000, 0, 4, s_etc_device_type },
+    { 0x1008, 0, 20, (const uint8_t *)"TS1234 Test IO Slave" },
+    { 0x1018, 0, 1, s_etc_u8_4 },
+    { 0x1018, 1, 4, s_etc_vendor },
+    { 0x1018, 2, 4, s_etc_product },
+    { 0x1018, 3, 4, s_etc_revision },
+    { 0x6000, 1, 2, s_etc_in1 },
+};
+
+/* One scan parameter: id, length in bits, type, value (numbers low byte first, as 097 reads them). */
+static void etc_scan_parameter(reply *rp, int32_t id, uint16_t type, const void *value, uint16_t size)
+{
+    uint32_t t = begin_tag(rp, 3);
+    put_u32(rp, (uint32_t)id);
+    put_u16(rp, (uint16_t)(size * 8));
+    put_u16(rp, type);
+    put(rp, value, size);
+    end_tag(rp, t);
+}
+
+/* The number in hex digits, at least min_digits (0: no leading zeros); the count of digits written. */
+static int etc_hex(char *text, uint32_t value, int min_digits)
+{
+    int n = 0;
+    for (uint32_t v = value; v || n < min_digits || n == 0; v >>= 4)
+        n++;
+    for (int i = n - 1; i >= 0; i--, value >>= 4)
+        text[i] = "0123456789ABCDEF"[value & 15];
+    return n;
+}
+
+/* Group 11/1: the scan of a master module's bus. */
+static void etc_scan(const request *rq, reply *rp)
+{
+    span root = find_tag(find_tag(rq->content, 0x81), 4);
+    uint16_t module_type = (uint16_t)get_number(&root, 2, 1);
+    uint32_t module_instance = get_u32(&root);
+    if (module_type != ETC_MASTER_TYPE || module_instance != 0 || !root.p)
+    {
+        put_u16_tag(rp, TAG_ERROR, E_NO_OBJECT);
+        return;
+    }
+    put_u16_tag(rp, 1, E_OK);
+    uint32_t t = begin_tag(rp, 0x81);
+    uint32_t c = begin_tag(rp, 2);
+    put_u16(rp, ETC_SLAVE_TYPE);
+    put_u16(rp, 0);
+    end_tag(rp, c);
+    uint32_t vendor = ETC_VENDOR, product = ETC_PRODUCT, revision = ETC_REVISION;
+    char name[32];
+    int n = etc_hex(name, vendor, 0);
+    name[n++] = '_';
+    n += etc_hex(name + n, product, 8);
+    n += etc_hex(name + n, revision, 8);
+    name[n] = 0;
+    uint16_t alias = 0, auto_increment = 0, port_status = 0x5600; /* port 0 open towards the master, ports 1..3 closed */
+    etc_scan_parameter(rp, 1, SCAN_TYPE_UDINT, &vendor, 4);
+    etc_scan_parameter(rp, 2, SCAN_TYPE_UDINT, &product, 4);
+    etc_scan_parameter(rp, 3, SCAN_TYPE_UDINT, &revision, 4);
+    etc_scan_parameter(rp, 4, SCAN_TYPE_STRING, name, (uint16_t)(n + 1));
+    etc_scan_parameter(rp, 0x100058, SCAN_TYPE_WORD, &alias, 2);
+    etc_scan_parameter(rp, 0x100001, SCAN_TYPE_UINT, &auto_increment, 2);
+    etc_scan_parameter(rp, 0x100050, SCAN_TYPE_WORD, &port_status, 2);
+    end_tag(rp, t);
+}
+
+/* A CoE SDO request of the slave at the address: its reply (a packet of the object's value, or the abort code). */
+static void etc_coe(uint16_t address, span *s, reply *rp)
+{
+    uint8_t command = (uint8_t)get_number(s, 1, 1);
+    get_number(s, 1, 1);
+    uint16_t index = (uint16_t)get_number(s, 2, 1);
+    uint8_t sub = (uint8_t)get_number(s, 1, 1);
+    get_number(s, 1, 1);
+    get_number(s, 2, 1);
+    uint16_t offset = (uint16_t)get_number(s, 2, 1);
+    const etc_object *object = NULL;
+    uint32_t abort_code = 0;
+    int index_found = 0;
+    for (size_t i = 0; i < sizeof s_etc_od / sizeof s_etc_od[0]; i++)
+        if (s_etc_od[i].index == index)
+        {
+            index_found = 1;
+            if (s_etc_od[i].sub == sub)
+                object = &s_etc_od[i];
+        }
+    if (address != ETC_SLAVE_ADDRESS)
+        abort_code = 0x05040000; /* SDO protocol timed out */
+    else if (!object)
+        abort_code = index_found ? 0x06090011 /* subindex does not exist */ : 0x06020000 /* object does not exist */;
+    else if (command == ETC_SDO_WRITE)
+        abort_code = 0x06010002; /* read only */
+    else if (command != ETC_SDO_READ || offset > object->size)
+        abort_code = 0x05040001; /* command specifier not valid */
+    uint8_t response = abort_code ? ETC_SDO_ERROR : ETC_SDO_READ_RESPONSE, spare = 0;
+    uint8_t abort_bytes[4] = { (uint8_t)abort_code, (uint8_t)(abort_code >> 8), (uint8_t)(abort_code >> 16), (uint8_t)(abort_code >> 24) };
+    uint16_t size = abort_code ? 4 : object->size;
+    uint8_t packet = (uint8_t)(abort_code ? 4 : (size - offset > 255 ? 255 : size - offset));
+    put(rp, &response, 1);
+    put(rp, &spare, 1);
+    put_u16(rp, index);
+    put(rp, &sub, 1);
+    put(rp, &spare, 1);
+    put_u16(rp, size);
+    put_u16(rp, abort_code ? 0 : offset);
+    put(rp, &packet, 1);
+    put(rp, abort_code ? abort_bytes : object->data + offset, packet);
+}
+
+/* Group 23/1: an EtherCAT service for the master module of the device. */
+static void etc_service(const request *rq, reply *rp)
+{
+    span mapping = find_tag(rq->content, 129), key = find_tag(mapping, 1), body = find_tag(mapping, 3);
+    uint32_t module_instance = get_u32(&key);
+    uint16_t address = (uint16_t)get_number(&key, 2, 1);
+    uint8_t reference[16] = { 0 };
+    for (int i = 0; i < 16 && key.p < key.end; i++)
+        reference[i] = *key.p++;
+    uint8_t service = (uint8_t)get_number(&key, 1, 1);
+    if (module_instance != 0 || !key.p || !body.p)
+    {
+        put_u16_tag(rp, TAG_ERROR, E_NO_OBJECT);
+        return;
+    }
+    if (service != ETC_SERVICE_COE)
+    {
+        put_u16_tag(rp, TAG_ERROR, E_NOT_SUPPORTED);
+        return;
+    }
+    uint32_t t = begin_tag(rp, 129);
+    uint32_t r = begin_tag(rp, 2);
+    put(rp, reference, 16);
+    end_tag(rp, r);
+    r = begin_tag(rp, 4);
+    etc_coe(address, &body, rp);
+    end_tag(rp, r);
+    end_tag(rp, t);
+}
+
 static const struct
 {
     uint16_t group, cmd;
@@ -2194,6 +2369,8 @@ static const struct
     { 15, 13, trace_add },
     { 15, 16, trace_set_state },
     { 23, 2, fdt_service },
+    { 11, 1, etc_scan },
+    { 23, 1, etc_service },
 };
 
 /* ---- Sending a request: answered at once into the caller's reply buffer. */

@@ -191,6 +191,19 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void FileWithoutTheProfibusStartIsNoGsd()
+        {
+            string stPath = Path.Combine(_stFolder, "NoStart.gsd");
+            File.WriteAllLines(stPath, File.ReadAllLines(Gsd("Part069Slave")).Where(l => l != "#Profibus_DP"));
+            IDeviceDescriptionConverter2 converter = (IDeviceDescriptionConverter2)ComponentManager.Singleton.CreateInstance(new Guid("{C250D992-E487-4b8d-9B38-1CC94C504684}"));
+            List<string> messages = new List<string>();
+            using (FileStream file = File.OpenRead(stPath))
+                Assert.False(converter.Import(file, stPath, (sender, e) => messages.Add(e.Message)));
+            Assert.Equal(new[] { "Invalid GSD file: No start delimiter #Profibus_DP found." }, messages);
+            Assert.Equal(0, converter.DeviceDescriptionCount);
+        }
+
+        [Fact]
         public void MasterAndSlaveOpenInTheirEditorsAndTheStationAddressIsKept()
         {
             Guid[] devices = MasterWithSlaves("Slave1");

@@ -187,19 +187,17 @@ namespace Program.Tests
 
                     navigator.SelectedSVNodes = new[] { devices.GetNode(pou) };
                     navigator.ExecuteStandardCommand(GUID_EDITCOPY);
-                    Console.WriteLine("DBG sel=" + navigator.SelectedSVNodes.Length + " canpaste=" + navigator.CanExecuteStandardCommand(GUID_EDITPASTE) + " fmts=" + string.Join(",", Clipboard.GetDataObject() == null ? new string[0] : Clipboard.GetDataObject().GetFormats()));
-                    using (MemoryStream dbg = new MemoryStream()) { devices.CopyToStream(new[] { devices.GetNode(pou) }, dbg, true); Console.WriteLine("DBG len=" + dbg.Length); object cd = Clipboard.GetData("PELTELOR.ElreVia.NavigatorControl.SVNodes"); Console.WriteLine("DBG cd=" + (cd == null ? "null" : cd.GetType().FullName)); dbg.Position = 0; Console.WriteLine("DBG canpastefrom=" + devices.CanPasteFromStream(devices.GetNode(lang.Application), dbg)); dbg.Position = 0; try { devices.PasteFromStream(devices.GetNode(lang.Application), dbg, null, null); } catch (Exception e) { Console.WriteLine("DBG paste " + e); } Console.WriteLine("DBG after direct paste " + string.Join(",", lang.Children(lang.Application))); }
                     navigator.SelectedSVNodes = new[] { devices.GetNode(lang.Application) };
                     navigator.ExecuteStandardCommand(GUID_EDITPASTE);
 
-                    Console.WriteLine("DBG errs=" + string.Join("|", messages.Errors) + " children=" + string.Join(",", lang.Children(lang.Application)));
                     Assert.Empty(messages.Errors);
                     Guid copy = SystemInstances.ObjectMgr.GetMetaObjectStub(lang.Project.Handle, lang.Application).SubObjectGuids
                         .Single(g => g != pou && typeof(IPOUObject).IsAssignableFrom(SystemInstances.ObjectMgr.GetMetaObjectStub(lang.Project.Handle, g).ObjectType));
                     IPOUObject original = (IPOUObject)lang.Read(pou).Object;
                     IPOUObject pasted = (IPOUObject)lang.Read(copy).Object;
-                    Console.WriteLine("PASTED " + lang.Read(copy).Name + " | " + ((ITextVarDeclObject)pasted.Interface).TextDocument.Text);
-                    Assert.Equal(((ITextVarDeclObject)original.Interface).TextDocument.Text, ((ITextVarDeclObject)pasted.Interface).TextDocument.Text);
+                    // The copy is named apart from the POU, in its declaration too.
+                    Assert.Equal("Prog_1", lang.Read(copy).Name);
+                    Assert.Equal(((ITextVarDeclObject)original.Interface).TextDocument.Text.Replace("PROGRAM Prog", "PROGRAM Prog_1"), ((ITextVarDeclObject)pasted.Interface).TextDocument.Text);
                     Assert.Equal(((ISTImplementationObject)original.Implementation).TextDocument.Text, ((ISTImplementationObject)pasted.Implementation).TextDocument.Text);
                 }
             }

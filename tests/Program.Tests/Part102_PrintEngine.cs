@@ -127,20 +127,25 @@ namespace Program.Tests
             return n;
         }
 
-        /// <summary>The pixels drawn on a preview page (a pixel a hundredth of an inch) below the
-        /// page setup's header, in the content area.</summary>
-        static int PixelsBelowTheHeader(Bitmap page)
+        /// <summary>The coloured pixels in the content area of a preview page (a pixel a hundredth
+        /// of an inch), between the page setup's header and footer: these are black on white, the
+        /// ST text has its keywords in their syntax colour.</summary>
+        static int ColouredPixelsInTheContent(Bitmap page)
         {
             System.Drawing.Printing.PageSettings pageSettings;
             System.Drawing.Printing.PrinterSettings printerSettings;
             OptionsHelper.GetPageAndPrinterSettings(out pageSettings, out printerSettings);
-            // The header (tenths of a millimetre) and the 10 mm gap below it.
+            // The header and footer (tenths of a millimetre) with the 10 mm gaps beside them.
             int nTop = pageSettings.Margins.Top + (int)((OptionsHelper.GetHeader().CalculateTotalHeight() + 100) / 2.54f);
+            int nBottom = pageSettings.Bounds.Height - pageSettings.Margins.Bottom - (int)((OptionsHelper.GetFooter().CalculateTotalHeight() + 100) / 2.54f);
             int n = 0;
-            for (int y = nTop; y < page.Height; y++)
+            for (int y = nTop; y < Math.Min(nBottom, page.Height); y++)
                 for (int x = 0; x < page.Width; x++)
-                    if (page.GetPixel(x, y).GetBrightness() < 0.9f)
+                {
+                    Color c = page.GetPixel(x, y);
+                    if (c.B - Math.Max(c.R, c.G) > 40)
                         n++;
+                }
             return n;
         }
 
@@ -158,8 +163,7 @@ namespace Program.Tests
             Assert.Single(pages);
             Assert.True(DarkPixels(pages[0]) > 0);
             // The POU's text below it.
-            Assert.True(PixelsBelowTheHeader(pages[0]) > 0);
-            pages[0].Save("/tmp/h/p102_preview.png");
+            Assert.True(ColouredPixelsInTheContent(pages[0]) > 0);
         }
 
         /// <summary>The navigator of the open Document dialog.</summary>
@@ -193,8 +197,7 @@ namespace Program.Tests
             // The title page, the contents, and one page holding both POUs under the header.
             Assert.Equal(3, pages.Count);
             Assert.True(DarkPixels(pages[2]) > 0);
-            Assert.True(PixelsBelowTheHeader(pages[2]) > 0);
-            for (int i = 0; i < pages.Count; i++) pages[i].Save("/tmp/h/p102_doc" + i + ".png");
+            Assert.True(ColouredPixelsInTheContent(pages[2]) > 0);
             // OK leads to the printer's dialog (cancelled here, so nothing is printed).
             Assert.Contains("DialogForm", printDialog);
             Assert.Equal(new string[0], _messages.Errors);
@@ -259,6 +262,38 @@ namespace Program.Tests
             Assert.True(page.Enabled);
             Assert.Equal(new[] { "A4", "US Letter" }, papers);
             Assert.Equal(new string[0], _messages.Errors);
+        }
+
+        [Fact]
+        public void PageSetupOkKeepsThePageSettings()
+        {
+            System.Drawing.Printing.PageSettings original;
+            System.Drawing.Printing.PrinterSettings printer;
+            OptionsHelper.GetPageAndPrinterSettings(out original, out printer);
+            List<string> seen = WhenShown("WorkspaceEditor", form =>
+            {
+                EditorFrame.Pump();
+                PrintOptionControl page = Descendants(form).OfType<PrintOptionControl>().First();
+                ComboBox format = (ComboBox)typeof(PrintOptionControl).GetField("_formatComboBox", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(page);
+                format.SelectedItem = format.Items.Cast<object>().First(i => i.ToString() == "US Letter");
+                ((RadioButton)typeof(PrintOptionControl).GetField("_landscapeRadioButton", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(page)).Checked = true;
+                ((Button)form.AcceptButton).PerformClick();
+            });
+            try
+            {
+                SystemInstances.Engine.CommandManager.GetBatchCommand(new[] { "print", "pagesetup" }).ExecuteBatch(new string[0]);
+                Assert.Contains("WorkspaceEditor", seen);
+                Assert.Equal(new string[0], _messages.Errors);
+                System.Drawing.Printing.PageSettings kept;
+                OptionsHelper.GetPageAndPrinterSettings(out kept, out printer);
+                Assert.Equal(System.Drawing.Printing.PaperKind.Letter, kept.PaperSize.Kind);
+                Assert.True(kept.Landscape);
+                Assert.Equal(printer.PrinterName, kept.PrinterSettings.PrinterName);
+            }
+            finally
+            {
+                OptionsHelper.SetPageAndPrinterSettings(original, printer);
+            }
         }
 
         [Fact]

@@ -10,21 +10,27 @@ using PELTELOR.ElreVia.Core.Commands;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Device;
 using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.Online;
 using PELTELOR.ElreVia.Core.Views;
 using PELTELOR.ElreVia.DeviceEditor;
+using PELTELOR.ElreVia.DeviceEditorEthercat;
 using PELTELOR.ElreVia.DeviceObject;
 using PELTELOR.ElreVia.Ethercat;
+using PELTELOR.ElreVia.OnlineManager;
 using Xunit;
 
 namespace Program.Tests
 {
     // Part 157 Ethercat: an EtherCAT slave description (ESI) installed through the device repository's
     // converter of all formats, a master and that slave added under the test PLC, their connector editors
-    // opened as a double click opens a device, the slave's PDOs as the EtherCAT editors read them.
+    // opened as a double click opens a device, the slave's PDOs as the EtherCAT editors read them; online, the
+    // scan of the master finds the stand-in device's EtherCAT slave (stubs/native/GWClient.c) and its objects are read.
     public class Part157_Ethercat : IDisposable
     {
         private static readonly Guid GUID_ADDDEVICE = new Guid("{B3FFC7BE-394A-4e9c-8E85-2FE445849EF6}");
         private static readonly Guid AllConvertersGuid = new Guid("{4E7AFD9F-3DE8-4B38-B484-35762D0CCB97}");
+        private static readonly Guid GUID_DEVICESCANNER = new Guid("{73B2CA6F-8B4E-45cb-9533-EAA108AAF7F7}");
+        private static readonly Guid GUID_DEVICESVIEW = new Guid("{D9B2B2CC-EA99-4c3b-AA42-1E5C49E65B84}");
 
         private readonly string _stFolder = Path.Combine(Path.GetTempPath(), "p157_" + Guid.NewGuid().ToString("N"));
         private IProject _project;
@@ -137,6 +143,46 @@ namespace Program.Tests
             _project.Close();
             _project = SystemInstances.Engine.Projects.OpenProject(stPath, ProjectAttributes.Primary);
             Assert.Equal(astPdos, Pdos(slave));
+        }
+
+        [Fact]
+        public void ScanOfTheMasterAddsTheSlaveOfTheDeviceWhoseObjectsEthercatServiceReads()
+        {
+            OnlineManager onlineMgr = (OnlineManager)SystemInstances.OnlineMgr;
+            IGatewayParams parameters = onlineMgr.CreateGatewayParams();
+            parameters[0] = "localhost";
+            IGateway gateway = onlineMgr.AddGateway("Part157 Local", onlineMgr.GetGatewayDrivers()[0].DriverGuid, parameters);
+            try
+            {
+                Guid plc = Add(Guid.Empty, "4096", "1000 0001", "1.0.0.0", "PLC");
+                Guid master = Add(plc, "64", "0000 0157", "1.0.0.0", "EtherCAT_Master");
+                IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_project.Handle, plc);
+                ((IDeviceObject)mo.Object).CommunicationSettings.Gateway = gateway.GatewayGuid;
+                ((IDeviceObject)mo.Object).CommunicationSettings.Address = gateway.Driver.CreateDeviceAddress("0001");
+                SystemInstances.ObjectMgr.SetObject(mo, true, null);
+
+                // Scan for Devices on the selected master, as the batch "device scan" runs it (no dialog): all found are added.
+                _project.SelectedSVNodes = new[] { SystemInstances.ObjectMgr.GetStructuredView(_project.Handle, GUID_DEVICESVIEW).GetNode(master) };
+                IStandardCommand scan = (IStandardCommand)SystemInstances.Engine.CommandManager.GetCommand(GUID_DEVICESCANNER);
+                scan.ExecuteBatch(new string[0]);
+
+                IDeviceObject slave = SystemInstances.ObjectMgr.GetMetaObjectStub(_project.Handle, master).SubObjectGuids
+                    .Select(g => SystemInstances.ObjectMgr.GetObjectToRead(_project.Handle, g).Object).OfType<IDeviceObject>().Single();
+                Assert.Equal(_slaveId.Id, slave.DeviceIdentification.Id);
+
+                // Its product code (16#1018:2), read by CoE; an object it doesn't have gives the abort code.
+                IEtherCATCoEServices coe = (IEtherCATCoEServices)SystemInstances.Get(typeof(IEtherCATCoEServices).FullName);
+                byte[] abyData;
+                uint uiAbortCode;
+                Assert.True(coe.CoE_SdoRead(slave, 0x1018, 2, out abyData, out uiAbortCode));
+                Assert.Equal(0x1234u, BitConverter.ToUInt32(abyData, 0));
+                Assert.False(coe.CoE_SdoRead(slave, 0x3000, 0, out abyData, out uiAbortCode));
+                Assert.Equal(0x06020000u, uiAbortCode);
+            }
+            finally
+            {
+                onlineMgr.RemoveGateway(gateway.GatewayGuid);
+            }
         }
     }
 }

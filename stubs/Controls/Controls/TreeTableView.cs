@@ -153,7 +153,7 @@ namespace PELTELOR.ElreVia.Controls.Controls
                 _listView.Columns.Add(_model.GetColumnName(i), 150, _model.GetColumnAlignment(i));
         }
 
-        /// <summary>Shows the model's nodes again, keeping which nodes were collapsed and which were selected.</summary>
+        /// <summary>Shows the model's nodes again, keeping which nodes were collapsed, which were selected and which was focused.</summary>
         internal void Rebuild()
         {
             if (_nUpdateCount > 0)
@@ -166,6 +166,7 @@ namespace PELTELOR.ElreVia.Controls.Controls
                     _collapsed.Remove(node.ModelNode);
             }
             HashSet<ITreeTableNode> selected = new HashSet<ITreeTableNode>(SelectedNodes.Select(n => n.ModelNode));
+            ITreeTableNode focused = FocusedNode == null ? null : FocusedNode.ModelNode;
             _bRebuilding = true;
             try
             {
@@ -180,7 +181,11 @@ namespace PELTELOR.ElreVia.Controls.Controls
                         _nodes.Add(AddRow(null, sentinel.GetChild(i), true));
                 }
                 foreach (ListViewItem item in _listView.Items)
+                {
                     item.Selected = selected.Contains(((TreeTableViewNode)item.Tag).ModelNode);
+                    if (focused != null && ((TreeTableViewNode)item.Tag).ModelNode == focused)
+                        item.Focused = true;
+                }
                 _listView.EndUpdate();
             }
             finally

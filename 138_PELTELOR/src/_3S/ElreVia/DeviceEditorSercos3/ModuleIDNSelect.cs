@@ -80,9 +80,12 @@ namespace PELTELOR.ElreVia.DeviceEditorSercos3
 
         public void GetFormData(IDNITEM item)
         {
-            item.EIDN = EIDN.Parse(_tbIDN.Text);
+            EIDN eidn = EIDN.Parse(_tbIDN.Text);
+            // The name belongs to the IDN: another IDN takes the directory's name, or none.
+            if (eidn.Bin != item.EIDN.Bin)
+                item.stName = string.Empty;
+            item.EIDN = eidn;
             item.stValue = _tbValue.Text;
-            item.stName = string.Empty;
             foreach (IDNITEM entry in _directory)
             {
                 if (entry.EIDN.Bin == item.EIDN.Bin)

@@ -319,6 +319,21 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGeneration
             AddVariable(vi);
         }
 
+        public void AddVariable(Operator vartype, string stType, string stName, string stInitValue)
+        {
+            VarInfo vi = VarInfo.Create(stName, stType, stInitValue);
+            vi.vartype = vartype;
+            AddVariable(vi);
+        }
+
+        public void AddVariable(Operator vartype, string stType, string stName, string stInitValue, bool bConstant)
+        {
+            VarInfo vi = VarInfo.Create(stName, stType, stInitValue);
+            vi.vartype = vartype;
+            vi.constant = bConstant;
+            AddVariable(vi);
+        }
+
         public void AddVariable(string stName, string stType, Operator vartype)
         {
             AddVariable(vartype, stType, stName);

@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using PELTELOR.ElreVia.Core.Messages;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Extensions;
-using PELTELOR.ElreVia.Core.SystemInstances;
 
 using PELTELOR.ElreVia.DeviceObject;
 using PELTELOR.ElreVia.DeviceEditor;

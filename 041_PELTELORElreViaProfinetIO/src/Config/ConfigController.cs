@@ -1,0 +1,30 @@
+using PELTELOR.ElreVia.DeviceEditorProfibus.Config;
+
+namespace PELTELOR.ElreVia.ProfinetIO.Config
+{
+	/// <summary>The configuration services the PROFINET IO editors share: one instance.</summary>
+	internal class ConfigController
+	{
+		private static ConfigController _instance;
+		private readonly ConfigManager _configManager = new ConfigManager();
+
+		internal static ConfigController GetInstance()
+		{
+			if (_instance == null)
+				_instance = new ConfigController();
+			return _instance;
+		}
+
+		internal ConfigManager ConfigManager
+		{
+			get { return _configManager; }
+		}
+	}
+
+	/// <summary>The parameter ids of the PROFINET IO controller connector.</summary>
+	internal abstract class ProfinetMasterConstants
+	{
+		/// <summary>The IOxS modes the controller supports (0: none, no IOxS page).</summary>
+		internal const long SupportedIOXS = 0x30010;
+	}
+}

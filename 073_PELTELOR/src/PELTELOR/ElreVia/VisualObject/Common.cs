@@ -1,0 +1,41 @@
+// The visualization objects' common helpers: the names of the generated function blocks and data types and the
+// platform services they ask; the class was missing from the source. The services of the visual elements (style
+// utilities, compiler versions, profiles, element repository) are those of part 064's Common, which it extends.
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.DeviceObject;
+using PELTELOR.ElreVia.LibManObject;
+using PELTELOR.ElreVia.VisualElem;
+
+namespace PELTELOR.ElreVia.VisualObject
+{
+    internal abstract class Common : PELTELOR.ElreVia.VisualElem.Common
+    {
+        /// <summary>The ending of a visualization's function block type (as the elements name it).</summary>
+        public static string VISU_FB_EXTENSION = Constants.VISU_FB_EXTENSION;
+
+        /// <summary>The ending of a dialog visualization's interface data type (as the elements name it).</summary>
+        public static string DIALOG_DUT_EXTENSION = Constants.DIALOG_STRUCT_EXTENSION;
+
+        /// <summary>The internal global variable list of the data server (as part 011 names it).</summary>
+        public static string GVL_DATASERVERINTERN = "__GVL_DataServer";
+
+        /// <summary>The editor type of an image property with a default value.</summary>
+        public const string ImageWithDefaultValue = "ImageWithDefaultValue";
+
+        /// <summary>The function block type generated for the visualization of that name.</summary>
+        public static string GetVisuTypename(string stVisuName)
+        {
+            return stVisuName + VISU_FB_EXTENSION;
+        }
+
+        public static ILibraryLoader LibraryLoader
+        {
+            get { return (ILibraryLoader)ComponentManager.Singleton.InstanceFactory.GetSystemInstance(typeof(ILibraryLoader).FullName); }
+        }
+
+        public static IDeviceRepository DeviceRepository
+        {
+            get { return (IDeviceRepository)ComponentManager.Singleton.InstanceFactory.GetSystemInstance(typeof(IDeviceRepository).FullName); }
+        }
+    }
+}
