@@ -27,7 +27,7 @@ namespace PELTELOR.ElreVia.VisualObject
 		Guid[] ClientObjectGuids { get; }
 	}
 
-	public interface IHMIVisualizationObject
+	public interface IHMIVisualizationObject : IObject
 	{
 		HMIBuildTime BuildTime { get; set; }
 		IHMIBuildType BuildType { get; }

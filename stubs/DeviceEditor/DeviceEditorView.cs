@@ -241,9 +241,8 @@ namespace PELTELOR.ElreVia.DeviceEditor
             if (device == null)
                 return;
             TabPage tab = null;
-            foreach (Guid guid in ComponentManager.Singleton.PlugInCache.GetTypesFast(typeof(IStatusPageAdditionalControlFactory).FullName, null))
+            foreach (IStatusPageAdditionalControlFactory factory in StatusPageFactories())
             {
-                IStatusPageAdditionalControlFactory factory = ComponentManager.Singleton.CreateInstance(guid) as IStatusPageAdditionalControlFactory;
                 if (factory == null)
                     continue;
                 foreach (IConnector connector in device.Connectors)
@@ -263,6 +262,33 @@ namespace PELTELOR.ElreVia.DeviceEditor
             }
             if (tab != null)
                 _tabs.TabPages.Add(tab);
+        }
+
+        /// <summary>The status-page factories: those found by TypeGuid, then those of the loaded parts marked by
+        /// [AdditionalControlFactory] that have no TypeGuid.</summary>
+        private static System.Collections.Generic.IEnumerable<IStatusPageAdditionalControlFactory> StatusPageFactories()
+        {
+            foreach (Guid guid in ComponentManager.Singleton.PlugInCache.GetTypesFast(typeof(IStatusPageAdditionalControlFactory).FullName, null))
+                yield return ComponentManager.Singleton.CreateInstance(guid) as IStatusPageAdditionalControlFactory;
+            foreach (System.Reflection.Assembly assembly in System.Linq.Enumerable.Distinct(System.Linq.Enumerable.Select(ComponentManager.Singleton.PlugInCache.Types, t => t.Type.Assembly)))
+            {
+                Type[] types;
+                try
+                {
+                    types = assembly.GetTypes();
+                }
+                catch (System.Reflection.ReflectionTypeLoadException e)
+                {
+                    types = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Where(e.Types, t => t != null));
+                }
+                foreach (Type type in types)
+                {
+                    if (type.IsAbstract || !typeof(IStatusPageAdditionalControlFactory).IsAssignableFrom(type) || TypeGuidAttribute.FromType(type) != null
+                        || type.GetCustomAttributes(typeof(AdditionalControlFactoryAttribute), false).Length == 0)
+                        continue;
+                    yield return (IStatusPageAdditionalControlFactory)Activator.CreateInstance(type, true);
+                }
+            }
         }
 
         #endregion

@@ -199,9 +199,10 @@ namespace PELTELOR.ElreVia.DeviceObject
             get { return false; }
         }
 
+        /// <summary>An element of a simple type while the device's PLC is logged in.</summary>
         public bool CanWatch
         {
-            get { return false; }
+            get { return ParameterWatch.CanWatch(_owner, _stType); }
         }
 
         public bool HasBaseType
@@ -209,10 +210,10 @@ namespace PELTELOR.ElreVia.DeviceObject
             get { return !HasSubElements; }
         }
 
-        /// <summary>The element can't be watched (CanWatch false): no watch.</summary>
+        /// <summary>The watch of the element's value on the device (null where CanWatch is false).</summary>
         public PELTELOR.ElreVia.Core.Online.IOnlineVarRef CreateWatch()
         {
-            return null;
+            return ParameterWatch.Create(_owner, _stKey, _lBitOffset, _stType, false);
         }
 
         public IDataElement this[string stIdentifier]

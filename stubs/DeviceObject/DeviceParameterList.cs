@@ -410,9 +410,10 @@ namespace PELTELOR.ElreVia.DeviceObject
             get { return false; }
         }
 
+        /// <summary>A parameter of a simple type while the device's PLC is logged in.</summary>
         public bool CanWatch
         {
-            get { return false; }
+            get { return ParameterWatch.CanWatch(_owner, GetTypeString()); }
         }
 
         public IDataElement this[string stIdentifier]
@@ -426,10 +427,10 @@ namespace PELTELOR.ElreVia.DeviceObject
             }
         }
 
-        /// <summary>The element can't be watched (CanWatch false): no watch.</summary>
+        /// <summary>The watch of the parameter's value on the device (null where CanWatch is false).</summary>
         public PELTELOR.ElreVia.Core.Online.IOnlineVarRef CreateWatch()
         {
-            return null;
+            return ParameterWatch.Create(_owner, _stKey, 0, GetTypeString(), false);
         }
 
         private IDataElement[] _subElements;
@@ -457,7 +458,7 @@ namespace PELTELOR.ElreVia.DeviceObject
                                 continue;
                             string stId = component.GetAttribute("identifier");
                             elements.Add(new AddedElement(_owner, _stKey + "." + stId, stId, component.GetAttribute("type"), lOffset, DescriptionTypes.DefaultOf(defaultNode, stId)));
-                            lOffset += type.LocalName == "BitfieldType" ? 1 : 0;
+                            lOffset += type.LocalName == "BitfieldType" ? 1 : ParameterWatch.BitSizeOf(_element.OwnerDocument, component.GetAttribute("type"));
                         }
                         _subElements = elements.ToArray();
                     }

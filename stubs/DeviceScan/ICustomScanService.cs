@@ -23,6 +23,12 @@ namespace PELTELOR.ElreVia.DeviceScan
     public interface IByteData
     {
         byte[] Bytes { get; }
+
+        /// <summary>The next byte of the value (part 028 reads its scanned slaves so).</summary>
+        byte ReadByte();
+
+        /// <summary>The next two bytes of the value, in the target's byte order.</summary>
+        ushort ReadUInt16();
     }
 
     public interface IScanParameter

@@ -69,6 +69,7 @@ PELTELOR.ElreVia.DeviceEditorEthercat
 PELTELOR.ElreVia.DeviceEditorSoftMotion
 PELTELOR.ElreVia.DeviceEditorProfibus
 PELTELOR.ElreVia.DeviceEditorProfibusSlave
+PELTELOR.ElreVia.ProfinetIO
 PELTELOR.ElreVia.DeviceEditorCIP
 PELTELOR.ElreVia.ResourceEditor
 PELTELOR.ElreVia.ScriptDriverOnline

@@ -7,5 +7,6 @@ namespace PELTELOR.ElreVia.VisualElem
         HotkeyModifiers AvailableModifiers { get; }
         string[] AvailableKeys { get; }
         string GetLocalizedKeyName(string stCanonicalKeyName);
+        int GetKeyCodeByCanonicalKeyName(string stCanonicalKeyName);
     }
 }

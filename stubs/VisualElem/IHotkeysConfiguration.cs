@@ -5,5 +5,9 @@ namespace PELTELOR.ElreVia.VisualElem
     public interface IHotkeysConfiguration
     {
         System.Collections.Generic.ICollection<IHotkeyInput> ConfiguredHotkeys { get; }
+        string GetContentString(ref long nPosition, ref int nLength, bool bWord);
+        IHotkeyInput GetHotkey(long lId);
+        string GetPositionText(long nPosition);
+        void Initialize(long lIdsStart, long lIdRangeMask);
     }
 }

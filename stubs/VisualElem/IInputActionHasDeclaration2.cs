@@ -2,7 +2,7 @@
 // built on it name it; no part defines it), as far as they use it.
 namespace PELTELOR.ElreVia.VisualElem
 {
-    public interface IInputActionHasDeclaration2 : IInputActionHasDeclaration
+    public interface IInputActionHasDeclaration2
     {
         IVariableToDeclare[] GetVariablesToDeclare(IVisualElem elem);
     }

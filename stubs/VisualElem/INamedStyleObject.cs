@@ -4,5 +4,7 @@ namespace PELTELOR.ElreVia.VisualElem
 {
     public interface INamedStyleObject
     {
+        string CanonicalName { get; }
+        object FallbackValue { get; }
     }
 }

@@ -2320,6 +2320,139 @@ static void etc_service(const request *rq, reply *rp)
     end_tag(rp, t);
 }
 
+/* ---- PROFINET IO (part 041): behind the device's PROFINET IO controller one plain stand-in IO device, station
+ * "pn-station-1" at 192.168.0.2 (vendor 16#0041, device 16#0001), whose records are kept in memory: slot 0,
+ * subslot 1, index 16#0100 (4 bytes, at first 12 34 56 78), which a write replaces. The PROFINET services
+ * (group 25, command 1; part 041's ProfinetServices): a tag 0x81 holding the send header (tag 1: module
+ * instance, slave address = the station's IP address, reference number, service type) and the request
+ * (tag 3); the reply's tag 0x81 holds the reference number (tag 2) and the reply (tag 4). Record read (service
+ * type 4; request API, slot, subslot, index, vendor, device, instance) and record write (5; API, length, slot,
+ * subslot, index, data) answer the header Status, Cmd, Pnio, API, slot, subslot, index, AddVal1, AddVal2 (low
+ * byte first), a read then the record's length (4 bytes, 2 spare) and its data. A station or record that is
+ * not there gets the PNIO status "invalid index" (16#DE80B000 read, 16#DF80B000 write). */
+
+enum { PN_SERVICE_READ = 4, PN_SERVICE_WRITE = 5, PN_STATION_IP = 0xC0A80002, PN_RECORD_MAX = 64 };
+
+static struct
+{
+    uint16_t slot, subslot, index, length;
+    uint8_t data[PN_RECORD_MAX];
+} s_pn_records[] = { { 0, 1, 0x0100, 4, { 0x12, 0x34, 0x56, 0x78 } } };
+
+static void pn_header(reply *rp, uint32_t pnio, uint32_t api, uint16_t slot, uint16_t subslot, uint16_t index)
+{
+    put_u32(rp, 0);
+    put_u32(rp, 0);
+    put_u32(rp, pnio);
+    put_u32(rp, api);
+    put_u16(rp, slot);
+    put_u16(rp, subslot);
+    put_u16(rp, index);
+    put_u16(rp, 0);
+    put_u16(rp, 0);
+}
+
+static void pnio_service(const request *rq, reply *rp)
+{
+    span service = find_tag(rq->content, 0x81), key = find_tag(service, 1), body = find_tag(service, 3);
+    uint32_t module_instance = get_u32(&key), address = get_u32(&key);
+    uint8_t reference[16] = { 0 };
+    for (int i = 0; i < 16 && key.p < key.end; i++)
+        reference[i] = *key.p++;
+    uint8_t type = (uint8_t)get_number(&key, 1, 1);
+    (void)module_instance;
+    if (!key.p || !body.p)
+    {
+        put_u16_tag(rp, TAG_ERROR, E_NO_OBJECT);
+        return;
+    }
+    if (type != PN_SERVICE_READ && type != PN_SERVICE_WRITE)
+    {
+        put_u16_tag(rp, TAG_ERROR, E_NOT_SUPPORTED);
+        return;
+    }
+    uint32_t api = get_u32(&body), length = 0;
+    if (type == PN_SERVICE_WRITE)
+        length = get_u32(&body);
+    uint16_t slot = (uint16_t)get_number(&body, 2, 1), subslot = (uint16_t)get_number(&body, 2, 1);
+    uint16_t index = (uint16_t)get_number(&body, 2, 1);
+    int found = -1;
+    for (int i = 0; address == PN_STATION_IP && i < (int)(sizeof s_pn_records / sizeof s_pn_records[0]); i++)
+        if (s_pn_records[i].slot == slot && s_pn_records[i].subslot == subslot && s_pn_records[i].index == index)
+            found = i;
+    if (found >= 0 && type == PN_SERVICE_WRITE && (length > PN_RECORD_MAX || length > (uint32_t)(body.end - body.p)))
+        found = -1;
+    uint32_t t = begin_tag(rp, 0x81);
+    uint32_t r = begin_tag(rp, 2);
+    put(rp, reference, 16);
+    end_tag(rp, r);
+    r = begin_tag(rp, 4);
+    if (found < 0)
+        pn_header(rp, type == PN_SERVICE_READ ? 0xDE80B000 : 0xDF80B000, api, slot, subslot, index);
+    else if (type == PN_SERVICE_WRITE)
+    {
+        memcpy(s_pn_records[found].data, body.p, length);
+        s_pn_records[found].length = (uint16_t)length;
+        pn_header(rp, 0, api, slot, subslot, index);
+    }
+    else
+    {
+        pn_header(rp, 0, api, slot, subslot, index);
+        put_u32(rp, s_pn_records[found].length);
+        put_u16(rp, 0);
+        put(rp, s_pn_records[found].data, s_pn_records[found].length);
+    }
+    end_tag(rp, r);
+    end_tag(rp, t);
+}
+
+/* ---- PROFIBUS DP (part 069): behind the device one plain stand-in DP station (a slave of the GSD
+ * Part069Slave.gsd, ident number 16#0690, in data exchange with its master at address 1, no error), whose
+ * diagnosis (parameter 16#50100 of a DP slave module, type 33, of any instance) the device's parameter
+ * monitoring reads: Status1..3, master address, ident number high and low, extended diagnosis length and
+ * its 10 bytes (none set). A monitoring read (3/1) without an application header is one of the device's
+ * parameters (tags 22: module type, instance, parameter id, byte offset, size, variable id); the others go
+ * to the application's monitoring. */
+
+enum { DP_SLAVE_TYPE = 33, DP_SLAVE_DIAG = 0x50100 };
+
+static const uint8_t s_dp_diag[] = { 0x00, 0x0C, 0x00, 0x01, 0x06, 0x90, 0x0A, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0 };
+
+static void monitoring_read_parameters(const request *rq, reply *rp)
+{
+    span container = find_tag(rq->content, 142), content;
+    uint32_t id;
+    if (find_tag(container, 141).p)
+    {
+        monitoring_read(rq, rp);
+        return;
+    }
+    uint32_t t = begin_tag(rp, 1);
+    while (next_tag(&container, &id, &content))
+    {
+        if (id != 22)
+            continue;
+        uint32_t module_type = get_u32(&content), instance = get_u32(&content), parameter = get_u32(&content);
+        uint32_t offset = get_u32(&content), size = get_number(&content, 2, 1);
+        uint16_t var = (uint16_t)get_number(&content, 2, 1);
+        (void)instance;
+        if (module_type != DP_SLAVE_TYPE || parameter != DP_SLAVE_DIAG || offset + size > sizeof s_dp_diag)
+        {
+            uint8_t value[1] = { E_NO_OBJECT };
+            put_u16(rp, (uint16_t)(var | 0x8000));
+            for (uint32_t i = 0; i < size; i++)
+            {
+                put(rp, value, 1);
+                value[0] = 0;
+            }
+            continue;
+        }
+        put_u16(rp, var);
+        put(rp, s_dp_diag + offset, size);
+    }
+    end_tag(rp, t);
+}
+
 static const struct
 {
     uint16_t group, cmd;
@@ -2371,6 +2504,8 @@ static const struct
     { 23, 2, fdt_service },
     { 11, 1, etc_scan },
     { 23, 1, etc_service },
+    { 25, 1, pnio_service },
+    { 3, 1, monitoring_read_parameters },
 };
 
 /* ---- Sending a request: answered at once into the caller's reply buffer. */

@@ -14,6 +14,9 @@ using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Views;
 using PELTELOR.ElreVia.DeviceEditor;
 using PELTELOR.ElreVia.DeviceObject;
+using PELTELOR.ElreVia.Core.Online;
+using PELTELOR.ElreVia.OnlineManager;
+using PELTELOR.ElreVia.ScriptEngine;
 using Xunit;
 
 namespace Program.Tests
@@ -224,6 +227,56 @@ namespace Program.Tests
 
             Assert.Equal("7", SlaveParameter(devices[1], StationAddressId).Value);
             Assert.Equal(7, StationAddress(Page(Open(devices[1]), "DPSlaveParametersPage")).Value);
+        }
+
+        /// <summary>Logs in to the project's application on the stand-in device behind this machine's gateway, as a
+        /// script does it (the script object `online` of part 142).</summary>
+        private IGateway Login()
+        {
+            OnlineManager onlineMgr = (OnlineManager)SystemInstances.OnlineMgr;
+            IGatewayParams parameters = onlineMgr.CreateGatewayParams();
+            parameters[0] = "localhost";
+            IGateway gateway = onlineMgr.AddGateway("Part069 Local", onlineMgr.GetGatewayDrivers()[0].DriverGuid, parameters);
+            string stPath = Path.Combine(_stFolder, "login.py");
+            File.WriteAllText(stPath, "proj = projects.primary\n" +
+                "proj.find('PLC', True)[0].set_gateway_and_address('" + gateway.GatewayGuid + "', '0001')\n" +
+                "app = online.create_online_application(proj.find('Application', True)[0])\n" +
+                "app.login(OnlineChangeOption.Never, True)\n");
+            IScriptExecutor executor = ((IScriptEngine)SystemInstances.Get(typeof(IScriptEngine).FullName)).CreateScriptExecutor();
+            executor.LoadDrivers();
+            executor.ExecuteFile(stPath);
+            return gateway;
+        }
+
+        [Fact]
+        public void TheSlaveStatusShowsTheDiagnosisOfTheStationOnline()
+        {
+            Guid[] devices = MasterWithSlaves("Slave1");
+            IGateway gateway = Login();
+            Guid application = SystemInstances.ObjectMgr.GetAllObjects(_project.Handle, "Application").Single();
+            try
+            {
+                Assert.True(SystemInstances.OnlineMgr.GetApplication(application).IsLoggedIn);
+                // The slave's Status tab, as the device editor shows it: the station's diagnosis, read by watching the
+                // slave's diagnosis parameter on the device.
+                DeviceEditorView view = Open(devices[1]);
+                TabControl tabs = view.Controls.OfType<TabControl>().Single();
+                tabs.SelectedTab = tabs.TabPages.Cast<TabPage>().Single(tab => tab.Text == "Status");
+                Control status = tabs.SelectedTab.Controls.Cast<Control>().Single(c => c.GetType().Name == "DiagMessageControl");
+                TextBox station = (TextBox)status.Controls.Find("_stationStatusTextBox", true).Single();
+                Stopwatch watch = Stopwatch.StartNew();
+                while (station.Text != "OK" && watch.ElapsedMilliseconds < 5000)
+                    Pump(100);
+                Assert.Equal("OK", station.Text);
+                Assert.Equal("1", status.Controls.Find("_masterAddressTextBox", true).Single().Text);
+                Assert.Equal("0x0690", status.Controls.Find("_identNrTextBox", true).Single().Text);
+                _frame.CloseView(view);
+            }
+            finally
+            {
+                SystemInstances.OnlineMgr.GetApplication(application).Logout();
+                ((OnlineManager)SystemInstances.OnlineMgr).RemoveGateway(gateway.GatewayGuid);
+            }
         }
 
         [Fact]

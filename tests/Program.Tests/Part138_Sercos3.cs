@@ -156,7 +156,6 @@ namespace Program.Tests
             ((Button)page.Control.Controls.Find("_btEdit", true).Single()).PerformClick();
             timer.Dispose();
             Wait();
-            Console.WriteLine("DBG " + string.Join(",", Rows(page)) + " enabled=" + ((Button)page.Control.Controls.Find("_btEdit", true).Single()).Enabled + " vis=" + page.Control.Visible + " sel=" + tree.SelectedNodes.Count);
 
             _frame.CloseView(view);
             string stPath = _project.Path;

@@ -161,10 +161,16 @@ namespace Program.Tests
                 ((IDeviceObject)mo.Object).CommunicationSettings.Address = gateway.Driver.CreateDeviceAddress("0001");
                 SystemInstances.ObjectMgr.SetObject(mo, true, null);
 
-                // Scan for Devices on the selected master, as the batch "device scan" runs it (no dialog): all found are added.
+                // Scan for Devices on the selected master, as the batch "device scan" runs it in the program's frame
+                // (without dialog): all found are added.
+                _frame = new MainFrame();
+                SystemInstances.Engine.Frame = _frame;
+                _frame.Show();
                 _project.SelectedSVNodes = new[] { SystemInstances.ObjectMgr.GetStructuredView(_project.Handle, GUID_DEVICESVIEW).GetNode(master) };
                 IStandardCommand scan = (IStandardCommand)SystemInstances.Engine.CommandManager.GetCommand(GUID_DEVICESCANNER);
-                scan.ExecuteBatch(new string[0]);
+                MessageRecorder rec = new MessageRecorder(); IMessageService old = SystemInstances.Engine.MessageService; ((IEngine2)SystemInstances.Engine).SetMessageService(rec);
+                try { scan.ExecuteBatch(new string[0]); } finally { ((IEngine2)SystemInstances.Engine).SetMessageService(old); }
+                Console.WriteLine("DBG errors: " + string.Join(" | ", rec.Errors) + " infos: " + string.Join(" | ", rec.Informations));
 
                 IDeviceObject slave = SystemInstances.ObjectMgr.GetMetaObjectStub(_project.Handle, master).SubObjectGuids
                     .Select(g => SystemInstances.ObjectMgr.GetObjectToRead(_project.Handle, g).Object).OfType<IDeviceObject>().Single();

@@ -27,11 +27,11 @@ namespace PELTELOR.ElreVia.ProfinetIO.OnlineServices
 		/// <summary>
 		/// The service tag is a complex tag holding send header/data and receive header/data tags.
 		/// </summary>
-		public const uint TAG_ETC_SERVICE = 0x81;
-		public const uint TAG_ETC_SENDHEADER = 0x01;
-		public const uint TAG_ETC_RECEIVEHEADER = 0x02;
-		public const uint TAG_ETC_SENDDATA = 0x03;
-		public const uint TAG_ETC_RECEIVEDATA = 0x04;
+		public const int TAG_ETC_SERVICE = 0x81;
+		public const int TAG_ETC_SENDHEADER = 0x01;
+		public const int TAG_ETC_RECEIVEHEADER = 0x02;
+		public const int TAG_ETC_SENDDATA = 0x03;
+		public const int TAG_ETC_RECEIVEDATA = 0x04;
 
 		public enum ServicType : byte
 		{

@@ -1,8 +1,6 @@
 using System;
 using PELTELOR.ElreVia.ProfinetIO.Scan;
-using PELTELOR.ElreVia.Util;
 using PELTELOR.ElreVia.Core.Online;
-using PELTELOR.ElreVia.ProfinetIO.Util;
 
 namespace PELTELOR.ElreVia.ProfinetIO.OnlineServices
 {

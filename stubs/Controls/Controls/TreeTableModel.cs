@@ -44,7 +44,7 @@ namespace PELTELOR.ElreVia.Controls.Controls
         private readonly List<Column> _columns = new List<Column>();
         private readonly SentinelNode _sentinel = new SentinelNode();
 
-        public ITreeTableNode Sentinel
+        public virtual ITreeTableNode Sentinel
         {
             get { return _sentinel; }
         }

@@ -9,6 +9,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         MotorolaByteOrder = Motorola,
         LittleEndian = Intel,
         BigEndian = Motorola,
+        /// <summary>Part 028's scanner names them by the first byte.</summary>
+        MsbFirst = Motorola,
+        LsbFirst = Intel,
         /// <summary>The EtherCAT editors' (part 157): the target's own, Intel.</summary>
         Default = Intel
     }

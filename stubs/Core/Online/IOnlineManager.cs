@@ -581,6 +581,10 @@ namespace PELTELOR.ElreVia.Core.Online
 
         /// <summary>The applications that are logged in (without the hidden ones where bIgnoreHidden).</summary>
         IOnlineApplication[] GetLoggedInApplications(bool bIgnoreHidden);
+
+        /// <summary>A watch of a parameter's value on the device (the module by its type and instance, the parameter by
+        /// its id, the value from the bit offset, of the IEC type).</summary>
+        IOnlineVarRef2 CreateParameterWatch(Guid guidDevice, int nModuleType, int nInstance, long lParameterId, int nBitOffset, string stType, bool bClientControlled);
     }
     public interface IOnlineManager4 : IOnlineManager3 { }
     public interface IOnlineManager5 : IOnlineManager4

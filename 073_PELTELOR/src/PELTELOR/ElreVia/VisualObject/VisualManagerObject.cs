@@ -31,6 +31,8 @@ namespace PELTELOR.ElreVia.VisualObject
 	using PELTELOR.ElreVia.VisualObject.VisualUserManagement;
 	using PELTELOR.ElreVia.VisualStyles;
 	using PELTELOR.ElreVia.VisualElem;
+	using LibraryIdentifiersFactory = PELTELOR.ElreVia.VisualObject.CodeGeneration.LibraryIdentifiersFactory;
+	using LanguageModelUtilities = PELTELOR.ElreVia.VisualObject.CodeGeneration.LanguageModelUtilities;
 	using ILibraryIdentifiers = PELTELOR.ElreVia.VisualObject.CodeGeneration.ILibraryIdentifiers;
 #endregion
 

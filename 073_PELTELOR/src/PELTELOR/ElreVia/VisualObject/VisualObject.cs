@@ -20,6 +20,7 @@ using PELTELOR.ElreVia.VisualElem;
 using PELTELOR.ElreVia.VisualObject.CodeGeneration;
 using PELTELOR.ElreVia.VisualObject.CodeGeneration.Obsolete;
 using PELTELOR.ElreVia.VisualEditor.Hotkeys;
+using LibraryIdentifiersFactory = PELTELOR.ElreVia.VisualObject.CodeGeneration.LibraryIdentifiersFactory;
 
 namespace PELTELOR.ElreVia.VisualObject
 {

@@ -9,6 +9,7 @@ using PELTELOR.ElreVia.VisualObject.CodeGeneration;
 using PELTELOR.ElreVia.VisualElem;
 using PELTELOR.ElreVia.LibManObject;
 using PELTELOR.ElreVia.PlcLogicObject;
+using PELTELOR.ElreVia.Core;
 namespace PELTELOR.ElreVia.VisualObject
 {
    /// <summary>The component which supports collecting visualizationss.</summary>

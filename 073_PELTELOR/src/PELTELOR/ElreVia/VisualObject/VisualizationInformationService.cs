@@ -3,6 +3,7 @@ using PELTELOR.ElreVia.ApplicationObject;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core;
 
 namespace PELTELOR.ElreVia.VisualObject
 {

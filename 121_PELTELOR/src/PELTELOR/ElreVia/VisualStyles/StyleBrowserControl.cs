@@ -6,7 +6,6 @@ namespace PELTELOR.ElreVia.VisualStyles
 	using System.Drawing;
 	using System.Windows.Forms;
 	using PELTELOR.ElreVia.Controls.Controls;
-	using PELTELOR.ElreVia.Controls.Collections;
 
 	/// <summary>
 	/// UserControl to select ElreVia visualization styles. This control can be used by the visualization manager.

@@ -11,7 +11,6 @@ using PELTELOR.ElreVia.Utilities;
 using PELTELOR.ElreVia.VisualElemRepository;
 using PELTELOR.ElreVia.VisualObject;
 using PELTELOR.ElreVia.VisualStyles.Editor;
-using PELTELOR.ElreVia.Core.Application;
 
 namespace PELTELOR.ElreVia.VisualStyles
 {

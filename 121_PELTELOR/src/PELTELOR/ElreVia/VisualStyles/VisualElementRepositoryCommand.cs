@@ -5,8 +5,6 @@ using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Commands;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.Reference;
-using PELTELOR.ElreVia.Core.Resources;
 using PELTELOR.ElreVia.Utilities;
 using System.Windows.Forms;
 using PELTELOR.ElreVia.Controls.Common;

@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 
-using PELTELOR.ElreVia.Core.Application;
 
 namespace PELTELOR.ElreVia.VisualStyles
 {

@@ -1,10 +1,7 @@
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Options;
-using PELTELOR.ElreVia.Core.Project;
-using PELTELOR.ElreVia.Core.SystemMessaging;
 using PELTELOR.ElreVia.ImagePool;
-using PELTELOR.ElreVia.ImagePool.Images;
 using PELTELOR.ElreVia.VisualElemRepository;
 using PELTELOR.ElreVia.VisualElemRepository.Profiles;
 using PELTELOR.ElreVia.VisualObject;

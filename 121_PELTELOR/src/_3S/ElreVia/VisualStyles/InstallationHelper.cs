@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text;
 using System.Windows.Forms;
 using PELTELOR.ElreVia.VisualStyles.Resources;
-using PELTELOR.ElreVia.Core.SystemMessaging;
 using PELTELOR.ElreVia.Controls.Common;
 using PELTELOR.ElreVia.Core;
 

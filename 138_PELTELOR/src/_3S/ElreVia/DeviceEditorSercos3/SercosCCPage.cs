@@ -20,7 +20,7 @@ namespace PELTELOR.ElreVia.DeviceEditorSercos3
 	/// the page shows no error.
 	/// </summary>
 	[AssociatedOnlineHelpTopic("core_SercosIII_Configuration_Editor.chm::/f_SercosIII_configuration.htm")]
-	public class SercosCCPage : System.Windows.Forms.UserControl, IEditorPage3, IEditorPageAppearance
+	public partial class SercosCCPage : System.Windows.Forms.UserControl, IEditorPage3, IEditorPageAppearance
 	{
 
 		#region Constructor

@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Forms;
-using PELTELOR.ElreVia.Core.SystemHelp;
 using PELTELOR.ElreVia.Core.OnlineHelp;
 using PELTELOR.ElreVia.Controls.Controls;
 using PELTELOR.ElreVia.Core;

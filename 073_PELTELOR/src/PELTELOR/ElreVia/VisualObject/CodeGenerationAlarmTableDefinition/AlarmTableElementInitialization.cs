@@ -14,6 +14,7 @@ using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.ObjectManagerUtilities;
 using PELTELOR.ElreVia.VisualElem;
 using PELTELOR.ElreVia.VisualObject.CodeGeneration;
+using LibraryIdentifiersFactory = PELTELOR.ElreVia.VisualObject.CodeGeneration.LibraryIdentifiersFactory;
 using ILibraryIdentifiers = PELTELOR.ElreVia.VisualObject.CodeGeneration.ILibraryIdentifiers;
 
 namespace PELTELOR.ElreVia.VisualObject.CodeGenerationAlarmTableDefinition

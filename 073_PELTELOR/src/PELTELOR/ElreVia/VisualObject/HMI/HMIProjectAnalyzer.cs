@@ -34,6 +34,7 @@ namespace PELTELOR.ElreVia.VisualObject.HMI {
 	using System.Diagnostics;
 	using System.Resources;
 	using System.Reflection;
+	using Utilities = PELTELOR.ElreVia.VisualObject.Utilities;
 	
 	/// <summary>
 	/// This class supports reading the HMI configuration and building the necessary

@@ -8,6 +8,7 @@ using System.Diagnostics;
 using PELTELOR.ElreVia.Core.Messages;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.UnitConversionObject;
+using CaseInsensitiveHashtable = PELTELOR.ElreVia.VisualObject.CodeGeneration.CaseInsensitiveHashtable;
 
 namespace PELTELOR.ElreVia.VisualObject.HMI
 {

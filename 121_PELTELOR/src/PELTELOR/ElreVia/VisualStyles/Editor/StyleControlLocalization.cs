@@ -6,9 +6,7 @@ namespace PELTELOR.ElreVia.VisualStyles.Editor
     using System.Windows.Forms;
 
     using global::PELTELOR.ElreVia.Core.Components;
-    using global::PELTELOR.ElreVia.Core.Help;
     using global::PELTELOR.ElreVia.Core.Objects;
-    using global::PELTELOR.ElreVia.Core.SystemInstances;
     using global::PELTELOR.ElreVia.Utilities;
     using global::PELTELOR.ElreVia.Controls.Common;
     using global::PELTELOR.ElreVia.Controls.Controls;

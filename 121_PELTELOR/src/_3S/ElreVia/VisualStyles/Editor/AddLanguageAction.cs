@@ -1,5 +1,4 @@
 using PELTELOR.ElreVia.Utilities;
-using PELTELOR.ElreVia.Core.Commanding;
 
 namespace PELTELOR.ElreVia.VisualStyles.Editor
 {

@@ -1,4 +1,3 @@
-using PELTELOR.ElreVia.Core.Commanding;
 using PELTELOR.ElreVia.Utilities;
 
 namespace PELTELOR.ElreVia.VisualStyles.Editor

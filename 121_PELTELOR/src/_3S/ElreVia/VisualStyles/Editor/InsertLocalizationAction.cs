@@ -1,6 +1,5 @@
 using PELTELOR.ElreVia.VisualStyles.Resources;
 using System;
-using PELTELOR.ElreVia.Core.Commanding;
 
 namespace PELTELOR.ElreVia.VisualStyles.Editor
 {

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using PELTELOR.ElreVia.Utilities;
-using PELTELOR.ElreVia.Core.Commanding;
 
 namespace PELTELOR.ElreVia.VisualStyles.Editor
 {

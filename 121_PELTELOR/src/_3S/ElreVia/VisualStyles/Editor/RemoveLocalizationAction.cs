@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using PELTELOR.ElreVia.Core.Commanding;
 
 namespace PELTELOR.ElreVia.VisualStyles.Editor
 {

@@ -3,6 +3,7 @@ using System.IO;
 using System.Drawing;
 using System.Collections.Generic;
 
+using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Messages;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Extensions;

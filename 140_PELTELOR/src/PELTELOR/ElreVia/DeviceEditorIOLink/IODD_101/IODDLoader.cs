@@ -46,10 +46,10 @@ namespace PELTELOR.ElreVia.DeviceEditorIOLink.IODD_101
             if (genericUnits == null)
             {
                 var unitSerializer = S_IODDStandardUnitDefinitionsTSerializer.Value;
-                var reader = XmlReader.Create(Resources.ResourceManager.GetStreamFromResource("IODD_101.Resources.IODD-StandardUnitDefinitions1.0.1.xml"));
+                var reader = XmlReader.Create(DeviceEditorIOLink.Resources.ResourceManager.GetStreamFromResource("IODD_101.Resources.IODD-StandardUnitDefinitions1.0.1.xml"));
                 IODDStandardUnitDefinitionsT units = (IODDStandardUnitDefinitionsT)unitSerializer.Deserialize(reader);
                 var extSerializer = S_ExternalTextDocumentTSerializer.Value;
-                var reader2 = XmlReader.Create(Resources.ResourceManager.GetStreamFromResource("IODD_101.Resources.IODD-StandardUnitDefinitions1.0.1-de.xml"));
+                var reader2 = XmlReader.Create(DeviceEditorIOLink.Resources.ResourceManager.GetStreamFromResource("IODD_101.Resources.IODD-StandardUnitDefinitions1.0.1-de.xml"));
                 ExternalTextDocumentT unitTexts = (ExternalTextDocumentT)extSerializer.Deserialize(reader2);
                 // German unit texts are merged into the unit file's own collection before the copy
                 // below, so the generic result contains them.
@@ -76,7 +76,7 @@ namespace PELTELOR.ElreVia.DeviceEditorIOLink.IODD_101
             iodd = (IODevice)ioddSerializer.Deserialize(reader);
 
             var stdSerializer = S_IODDStandardDefinitionsTSerializer.Value;
-            var stdFileReader = XmlReader.Create(Resources.ResourceManager.GetStreamFromResource("IODD_101.Resources.IODD-StandardDefinitions1.0.1.xml"));
+            var stdFileReader = XmlReader.Create(DeviceEditorIOLink.Resources.ResourceManager.GetStreamFromResource("IODD_101.Resources.IODD-StandardDefinitions1.0.1.xml"));
             standardDefinitions = (IODDStandardDefinitionsT)stdSerializer.Deserialize(stdFileReader);
 
 
@@ -95,7 +95,7 @@ namespace PELTELOR.ElreVia.DeviceEditorIOLink.IODD_101
                 addLanguage(iodd.ExternalTextCollection, extLang);
             }
             var extSerializer = S_ExternalTextDocumentTSerializer.Value;
-            var reader2 = XmlReader.Create(Resources.ResourceManager.GetStreamFromResource("IODD_101.Resources.IODD-StandardDefinitions1.0.1-de.xml"));
+            var reader2 = XmlReader.Create(DeviceEditorIOLink.Resources.ResourceManager.GetStreamFromResource("IODD_101.Resources.IODD-StandardDefinitions1.0.1-de.xml"));
             ExternalTextDocumentT extTexts = (ExternalTextDocumentT)extSerializer.Deserialize(reader2);
             addLanguage(iodd.ExternalTextCollection, extTexts.Language);
         }

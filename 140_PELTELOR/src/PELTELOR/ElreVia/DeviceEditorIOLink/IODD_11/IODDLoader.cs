@@ -26,7 +26,7 @@ namespace PELTELOR.ElreVia.DeviceEditorIOLink.IODD_11
     	internal static readonly System.Lazy<XmlSerializer> S_ExternalTextDocumentTSerializer = new System.Lazy<XmlSerializer>(() => new XmlSerializer(typeof(ExternalTextDocumentT), Overrides.ExternalTextDocumentT()));
     	private IODevice iodd;
     	private IODDStandardDefinitionsT standardDefinitions;
-    	static IODDStandardUnitDefinitionsT genericUnits;
+    	static IODD_generic.IODDStandardUnitDefinitionsT genericUnits;
 		#endregion
 		#region public methods
 		/// <summary>
@@ -59,11 +59,11 @@ namespace PELTELOR.ElreVia.DeviceEditorIOLink.IODD_11
 				extDoc = (ExternalTextDocumentT)ser.Deserialize(xreader);
 				addLanguage(uinits.ExternalTextCollection, extDoc.Language);
 				
-				genericUnits = new IODDStandardUnitDefinitionsT();
+				genericUnits = new IODD_generic.IODDStandardUnitDefinitionsT();
 				foreach(UnitCollectionTUnit unit in uinits.UnitCollection.Unit)
 				{
 					// Only code, abbreviation and text id are carried into the generic unit.
-					genericUnits.UnitCollection.Unit.Add(new UnitCollectionTUnit(unit.Code, unit.Abbr, unit.TextId));
+					genericUnits.UnitCollection.Unit.Add(new IODD_generic.UnitCollectionTUnit(unit.Code, unit.Abbr, unit.TextId));
 				}
 				genericUnits.ExternalTextCollection = copyExternalTextCollection(uinits.ExternalTextCollection);
 			}
@@ -193,7 +193,7 @@ namespace PELTELOR.ElreVia.DeviceEditorIOLink.IODD_11
 		/// </summary>
 		public IODD_generic.IODevice GetGenericIODD()
 		{
-			return new IODevice(){	DocumentInfo = copyDocumentInfo(),
+			return new IODD_generic.IODevice(){	DocumentInfo = copyDocumentInfo(),
 									ProfileHeader = copyProfileHeader(),
 									ProfileBody = copyProfileBody(),
 									CommNetworkProfile = copyCommNetworkProfile(),

@@ -196,7 +196,7 @@ namespace PELTELOR.ElreVia.DeviceEditorIOLink.Installer
                 return false;
             }
 
-            else if(ioddTools.ModuleType == Constants.CT_IOLINK_DEVICE_11 && ioddTools.IODD.ProfileHeader.ProfileRevision != ProfileHeaderTProfileRevision.Item)
+            else if(ioddTools.ModuleType == Constants.CT_IOLINK_DEVICE_11 && ioddTools.IODD.ProfileHeader.ProfileRevision != ProfileHeaderTProfileRevision.Item11)
             {
                 MessageBox.Show(Strings.WrongIODDprofileRevision + "\nExpected: 1.1 \n" + Strings.CancleInstallation, Strings.IODDInstallationError, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return false;

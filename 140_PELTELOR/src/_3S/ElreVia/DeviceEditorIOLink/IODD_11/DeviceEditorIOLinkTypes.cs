@@ -112,6 +112,8 @@ namespace PELTELOR.ElreVia.DeviceEditorIOLink.IODD_generic
 		UTF8,
 		
 		USASCII,
+		
+		ISO_8859_1,
 	}
 	
 	public enum ConnectionType

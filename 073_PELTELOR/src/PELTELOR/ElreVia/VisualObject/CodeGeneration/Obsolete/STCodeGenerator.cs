@@ -112,7 +112,7 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGeneration.Obsolete
 
 				GenerateGetTranslator(m_FbGenerator);
 
-				if (_cgContext.MajorLanguageModelVersion == MajorLanguageModelVersion.Version0)
+				if (_cgContext.MajorLanguageModelVersion == MajorLanguageModelVersion.Version_0)
 				{	//already obsolete methods
 
 					GenerateGetClientData(m_FbGenerator);
@@ -1293,7 +1293,7 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGeneration.Obsolete
 		/// </summary>
 		private void GenerateDialogGetInterface(VisualizationInterfaceInfo itfInfo)
 		{
-			string stMethodName = _cgContext.MajorLanguageModelVersion == MajorLanguageModelVersion.Version0 ? "GetInterface".ToUpperInvariant() : "GetDialogInterface";
+			string stMethodName = _cgContext.MajorLanguageModelVersion == MajorLanguageModelVersion.Version_0 ? "GetInterface".ToUpperInvariant() : "GetDialogInterface";
 			MethodHelper mh = m_FbGenerator.GetMethod(stMethodName);
 			StringBuilder sb = new StringBuilder(50);
 			if (itfInfo != null && itfInfo.Variables.Length > 0)
@@ -1316,7 +1316,7 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGeneration.Obsolete
 		/// </summary>
 		private void GenerateDialogSetInterface(VisualizationInterfaceInfo itfInfo)
 		{
-			string stMethodName = _cgContext.MajorLanguageModelVersion == MajorLanguageModelVersion.Version0 ? "SetInterface".ToUpperInvariant() : "SetDialogInterface";
+			string stMethodName = _cgContext.MajorLanguageModelVersion == MajorLanguageModelVersion.Version_0 ? "SetInterface".ToUpperInvariant() : "SetDialogInterface";
 			MethodHelper mh = m_FbGenerator.GetMethod(stMethodName);
 			StringBuilder sb = new StringBuilder();
 			if (itfInfo != null && itfInfo.Variables.Length > 0)
@@ -1340,7 +1340,7 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGeneration.Obsolete
 		/// </summary>
 		private void GenerateDialogGetInterfaceSize(VisualizationInterfaceInfo itfInfo)
 		{
-			string stMethodName = _cgContext.MajorLanguageModelVersion == MajorLanguageModelVersion.Version0 ? "GetInterfaceSize".ToUpperInvariant() : "GetDialogInterfaceSize";
+			string stMethodName = _cgContext.MajorLanguageModelVersion == MajorLanguageModelVersion.Version_0 ? "GetInterfaceSize".ToUpperInvariant() : "GetDialogInterfaceSize";
 			MethodHelper mh = m_FbGenerator.GetMethod(stMethodName);
 			if (itfInfo != null && itfInfo.Variables.Length > 0)
 			{
@@ -1542,7 +1542,7 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGeneration.Obsolete
 
 			string stCondition = string.Format(" ({0} AND {1}.Background) <> 0 ", mhPaintMethod.Declaration.GetVar(Operator.Input, 0).name, _cgContext.Identifiers.Visu_EnumPaintFlags);
 			// With Version0 the condition tests inputs 1 and 2 instead of the paint flags.
-			if (_cgContext.MajorLanguageModelVersion == MajorLanguageModelVersion.Version0)
+			if (_cgContext.MajorLanguageModelVersion == MajorLanguageModelVersion.Version_0)
 			{
 				stCondition = string.Format(" {0} = FALSE AND {1} = FALSE ", mhPaintMethod.Declaration.GetVar(Operator.Input, 1).name, mhPaintMethod.Declaration.GetVar(Operator.Input, 2).name);
 			}

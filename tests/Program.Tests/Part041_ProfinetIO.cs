@@ -1,0 +1,120 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Commands;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.Views;
+using PELTELOR.ElreVia.DeviceEditor;
+using PELTELOR.ElreVia.DeviceObject;
+using Xunit;
+
+namespace Program.Tests
+{
+    // Part 041 ProfinetIO: a PROFINET IO controller (parent connector of module type 80) under a PLC and a
+    // PROFINET IO device (child connector of module type 81) below it. Their connector editors come from the
+    // part's DevicePNIOEditorFactory and show in the stand-in device editor.
+    public class Part041_ProfinetIO : IDisposable
+    {
+        private static readonly Guid GUID_ADDDEVICE = new Guid("{B3FFC7BE-394A-4e9c-8E85-2FE445849EF6}");
+        private const long StationNameId = 0x50003;
+        private const long IPAddressId = 0x50001;
+
+        private readonly string _stFolder = Path.Combine(Path.GetTempPath(), "p041_" + Guid.NewGuid().ToString("N"));
+        private IProject _project;
+        private MainFrame _frame;
+
+        public Part041_ProfinetIO()
+        {
+            Platform.Start();
+            Directory.CreateDirectory(_stFolder);
+            IDeviceRepository repository = (IDeviceRepository)SystemInstances.Get(typeof(IDeviceRepository).FullName);
+            foreach (string stFile in new[] { "TestPlc", "TestPnController", "TestPnDevice" })
+                repository.ImportDevice(Path.Combine(Platform.BinFolder, "Data", "Devices", stFile + ".devdesc.xml"), null);
+            _project = SystemInstances.Engine.Projects.CreateProject(_stFolder, "Profinet", ProjectAttributes.Primary);
+        }
+
+        public void Dispose()
+        {
+            CloseFrame();
+            foreach (IProject project in SystemInstances.Engine.Projects.Projects)
+                project.Close();
+            Directory.Delete(_stFolder, true);
+        }
+
+        private void CloseFrame()
+        {
+            if (_frame == null)
+                return;
+            SystemInstances.Engine.Frame = null;
+            _frame.Dispose();
+            _frame = null;
+        }
+
+        private Guid Add(Guid parent, string stType, string stId, string stName)
+        {
+            ((ICommandManager2)SystemInstances.Engine.CommandManager).ExecuteCommand(GUID_ADDDEVICE,
+                _project.Handle.ToString(), parent.ToString(), "-1", stType, stId, "1.0.0.0", stName);
+            return SystemInstances.ObjectMgr.GetAllObjects(_project.Handle, stName).Single();
+        }
+
+        private DeviceEditorView Open(Guid device)
+        {
+            _frame = new MainFrame();
+            SystemInstances.Engine.Frame = _frame;
+            _frame.Show();
+            DeviceEditorView view = Assert.IsType<DeviceEditorView>(_frame.OpenEditorView(SystemInstances.ObjectMgr.GetMetaObjectStub(_project.Handle, device), Guid.Empty, null));
+            Pump(300);
+            return view;
+        }
+
+        private static void Pump(int nMilliseconds)
+        {
+            Stopwatch watch = Stopwatch.StartNew();
+            while (watch.ElapsedMilliseconds < nMilliseconds)
+            {
+                Application.DoEvents();
+                Thread.Sleep(20);
+            }
+        }
+
+        private static TextBox Box(DeviceEditorView view, string stName)
+        {
+            IEditorPage page = view.ConnectorEditors.Pages.Single(p => ((IEditorPageAppearance)p).PageIdentifier == "PNIODeviceIdentificationPage");
+            return (TextBox)page.Control.Controls.Find(stName, true).Single();
+        }
+
+        [Fact]
+        public void DeviceIdentificationPageKeepsStationNameAndIPAddressAfterSaveAndReopen()
+        {
+            Guid plc = Add(Guid.Empty, "4096", "1000 0001", "PLC");
+            Guid controller = Add(plc, "80", "0000 0050", "PNController");
+            Guid device = Add(controller, "81", "0000 0051", "PNDevice");
+            DeviceEditorView view = Open(device);
+            Assert.Equal(new[] { "PNIOSlaveParametersPage", "PNIODeviceIdentificationPage" },
+                view.ConnectorEditors.Pages.Select(p => ((IEditorPageAppearance)p).PageIdentifier).ToArray());
+            Assert.Equal("device1", Box(view, "stationNameTextBox").Text);
+            Assert.Equal("192.168.0.2", Box(view, "ipAddressTextBox").Text);
+
+            Box(view, "stationNameTextBox").Text = "io-station-7";
+            Box(view, "ipAddressTextBox").Text = "192.168.0.17";
+            Pump(100);
+            _frame.CloseView(view);
+            string stPath = _project.Path;
+            _project.Save();
+            _project.Close();
+            CloseFrame();
+            _project = SystemInstances.Engine.Projects.OpenProject(stPath, ProjectAttributes.Primary);
+
+            IDeviceObject reopened = (IDeviceObject)SystemInstances.ObjectMgr.GetObjectToRead(_project.Handle, device).Object;
+            IParameterSet host = reopened.Connectors.Cast<IConnector>().Single(c => c.ModuleType == 81).HostParameterSet;
+            Assert.Equal("'io-station-7'", host.GetParameter(StationNameId).Value);
+            view = Open(device);
+            Assert.Equal("io-station-7", Box(view, "stationNameTextBox").Text);
+            Assert.Equal("192.168.0.17", Box(view, "ipAddressTextBox").Text);
+        }
+    }
+}
