@@ -230,17 +230,6 @@ namespace PELTELOR.ElreVia.VisualObject
 		IEnumerable<string> AllSupportedImageFormats { get; }
 	}
 
-	public interface IVisualManagerViewSettings
-	{
-		bool BestFit { get; set; }
-		System.Drawing.Size ClientSize { get; set; }
-		VisualClientSizeMode ClientSizeMode { get; set; }
-		int MemoryBufferSize { get; set; }
-		bool OpenTargetvisu { get; }
-		int PaintBufferSize { get; set; }
-		string StartVisu { get; set; }
-	}
-
 	public interface IVisualizationClientInstantiationExplicitEntry
 	{
 		VisualizationClientInstantiationBehaviour GetBehaviourForClient(IVisualizationClientsReference client);
@@ -479,13 +468,6 @@ namespace PELTELOR.ElreVia.VisualObject
 		eDefaultInputSetting ClientOperationType { get; set; }
 	}
 
-	public enum VisualClientSizeMode
-	{
-		BestFit,
-		Fixed,
-		UserdefinedSize
-	}
-
 	public enum HMISourceCommunicationType
 	{
 		ConnectPlc,
@@ -646,26 +628,6 @@ namespace PELTELOR.ElreVia.VisualObject
 		bool AntiAliasing { get; set; }
 	}
 
-	// IVisualManagerViewSettings5 is also named by 121 and 122: the family moves to stubs/ when they are built.
-	public interface IVisualManagerViewSettings2 : IVisualManagerViewSettings
-	{
-		bool InternalVisualization { get; }
-	}
-
-	public interface IVisualManagerViewSettings3 : IVisualManagerViewSettings2
-	{
-		bool UseCurrentVisuGlobally { get; set; }
-	}
-
-	public interface IVisualManagerViewSettings4 : IVisualManagerViewSettings3
-	{
-	}
-
-	public interface IVisualManagerViewSettings5 : IVisualManagerViewSettings4
-	{
-		string VisualizationStyle { get; set; }
-	}
-
 	public interface IVisualManagerViewSettings6 : IVisualManagerViewSettings5
 	{
 		int MaxNumOfClients { get; set; }
@@ -723,4 +685,22 @@ namespace PELTELOR.ElreVia.VisualObject
 	public delegate void CompoundAfterLoginFinishedHandler(object sender, EventArgs e);
 
 	public delegate void CompilerVersionChangingEventHandler(object sender, CompilerVersionChangingEventArgs e);
+}
+
+namespace PELTELOR.ElreVia.VisualObject
+{
+	public enum TableCallType
+	{
+		HANDLE_INPUT,
+		INITIALIZE,
+		REGISTER_DATA,
+		UPDATE
+	}
+
+	public enum VisuUserDataDownload
+	{
+		DownloadAlwaysWhenNotAlreadyExisting,
+		DownloadAlwaysWithoutAsk,
+		DownloadWhenNotAlreadyExisting
+	}
 }

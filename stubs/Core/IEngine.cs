@@ -31,6 +31,8 @@ namespace PELTELOR.ElreVia.Core
         /// <summary>Starts a lengthy operation; its progress is told to the returned callback.</summary>
         IProgressCallback StartLengthyOperation();
         event EngineStateHandler UIReady;
+        /// <summary>Raised once the engine has initialized (its options read); part 121's styles repository loads its locations then.</summary>
+        event EngineStateHandler Initialized;
         event EngineStateHandler Exiting;
         /// <summary>Gives the language model manager the language models of the project's objects again.</summary>
         void UpdateLanguageModel(int nProjectHandle);

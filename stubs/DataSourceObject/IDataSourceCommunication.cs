@@ -9,6 +9,13 @@ namespace PELTELOR.ElreVia.DataSourceObject
 
     public interface IPlcDataSourceCommunication2 : IDataSourceCommunication
     {
+        PlcCommAddressDerivation AddressDerivationType { get; set; }
+        string NetworkScanChildOf { get; set; }
+        PlcCommNetworkScanSearchTypeFlags NetworkScanFlags { get; set; }
+        string NetworkScanNodeName { get; set; }
+        string NetworkScanTargetId { get; set; }
+        int NetworkScanTargetType { get; set; }
+        string NetworkScanTargetVersion { get; set; }
     }
 
     public interface IPlcDataSourceCommunication3 : IPlcDataSourceCommunication2
@@ -17,6 +24,7 @@ namespace PELTELOR.ElreVia.DataSourceObject
 
     public interface IDataSourceCommunicationWithCredentials2 : IDataSourceCommunicationWithCredentials
     {
+        string GetPassword();
     }
 
     [PELTELOR.ElreVia.Core.Components.TypeGuid("{23D56001-84A4-4F01-9269-762F21CBA8E3}")]
@@ -25,10 +33,18 @@ namespace PELTELOR.ElreVia.DataSourceObject
         WithoutDeviceLogin,
         AskUser,
         Credentials,
+        // Part 073 (HMI data source builder) logs in as the administrator or the runtime user.
+        Administrator,
+        Runtime,
         Never = WithoutDeviceLogin,
         Anonymous = WithoutDeviceLogin,
         Always = AskUser,
-        CredentialsNeeded = Credentials
+        CredentialsNeeded = Credentials,
+        // Part 073's spellings.
+        Explicit = Credentials,
+        LoginUsingCredentials = Credentials,
+        LoginUsingVisualizationDialog = AskUser,
+        LoginWithoutCredentials = WithoutDeviceLogin
     }
 
     /// <summary>How the data source finds the address of its controller (stored, hence its TypeGuid).</summary>
@@ -45,7 +61,11 @@ namespace PELTELOR.ElreVia.DataSourceObject
         Auto = Automatic,
         ELREVIAAutomatic = Automatic,
         UseStaticAddreess = Fixed,
-        Scan = NetworkScan
+        Scan = NetworkScan,
+        // Part 073's (HMI) spellings.
+        Explicit = Fixed,
+        Network = NetworkScan,
+        Scanned = NetworkScan
     }
 
     /// <summary>What a network scan looks for and where.</summary>

@@ -4,5 +4,8 @@ namespace PELTELOR.ElreVia.DataSourceObject
 {
     public interface IDataSourceCommunicationWithCredentials : IDataSourceCommunication
     {
+        LoginType LoginType { get; set; }
+        string Password { set; }
+        string Username { get; set; }
     }
 }

@@ -14,7 +14,9 @@ namespace PELTELOR.ElreVia.DeviceObject
         InvalidModule,
         InvalidVariable,
         InvalidDatatype,
-        DataTypeTooBig
+        DataTypeTooBig,
+        // Part 073's (trace) names: valid is OK, a missing parameter is not found; an orphaned one of its own.
+        Valid = OK, InvalidMissing = NotFound, Orphaned = 200
     }
 
     /// <summary>Where a parameter lies on the device and its state.</summary>

@@ -22,4 +22,10 @@ namespace PELTELOR.ElreVia.DeviceObject
         /// <summary>The reference of the key, null for none.</summary>
         IRepositoryFileReference this[string stKey] { get; }
     }
+
+    /// <summary>The file references with their keys.</summary>
+    public interface IRepositoryFileReferenceCollection2 : IRepositoryFileReferenceCollection
+    {
+        System.Collections.Generic.IEnumerable<string> FileRefKeys { get; }
+    }
 }

@@ -8,7 +8,12 @@ namespace PELTELOR.ElreVia.ImagePool
     public enum ImageScalingMode
     {
         Isotropic,
-        Anisotropic
+        Anisotropic,
+        /// <summary>Part 121's name: stretched to the size.</summary>
+        StretchScaling = Anisotropic,
+        /// <summary>Part 073's names: keeping the aspect ratio, and filling the canvas exactly.</summary>
+        AspectPreserveScaling = Isotropic,
+        ExactCanvasFill = Anisotropic
     }
 
     /// <summary>Finds the image pool that holds an image id, seen from an object of a project.</summary>

@@ -134,3 +134,5 @@ PELTELOR.ElreVia.PLCopenXML
 PELTELOR.ElreVia.OnlineHelp
 PELTELOR.ElreVia.VisualPaintCommands
 PELTELOR.ElreVia.VisualElem
+PELTELOR.ElreVia.VisualStyles
+PELTELOR.ElreVia.DeviceEditorIOLink

@@ -7,11 +7,17 @@ namespace PELTELOR.ElreVia.SQLite3
 {
     public interface ISQLiteResultSet : IEnumerable<SQLiteResultRow>, IDisposable
     {
+        bool HasRows { get; }
     }
 
     internal class SQLiteResultSet : ISQLiteResultSet
     {
         internal readonly List<SQLiteResultRow> Rows = new List<SQLiteResultRow>();
+
+        public bool HasRows
+        {
+            get { return Rows.Count > 0; }
+        }
 
         public IEnumerator<SQLiteResultRow> GetEnumerator()
         {

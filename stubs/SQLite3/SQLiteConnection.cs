@@ -34,12 +34,22 @@ namespace PELTELOR.ElreVia.SQLite3
                 while (reader.Read())
                 {
                     string[] values = new string[reader.FieldCount];
+                    object[] raw = new object[reader.FieldCount];
                     for (int i = 0; i < values.Length; i++)
-                        values[i] = reader.IsDBNull(i) ? null : Convert.ToString(reader.GetValue(i), System.Globalization.CultureInfo.InvariantCulture);
-                    rs.Rows.Add(new SQLiteResultRow(values));
+                    {
+                        raw[i] = reader.IsDBNull(i) ? null : reader.GetValue(i);
+                        values[i] = raw[i] == null ? null : Convert.ToString(raw[i], System.Globalization.CultureInfo.InvariantCulture);
+                    }
+                    rs.Rows.Add(new SQLiteResultRow(values, raw));
                 }
             }
             return rs;
+        }
+
+        /// <summary>A statement whose ? markers are bound (from 1 on) before it is executed.</summary>
+        public ISQLitePreparedStatement PrepareStatement(string stSql)
+        {
+            return new SQLitePreparedStatement(new SQLiteCommand(stSql, _conn));
         }
 
         public void Close()

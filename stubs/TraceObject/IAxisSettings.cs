@@ -38,6 +38,8 @@ namespace PELTELOR.ElreVia.TraceObject
         MinMaxFixed = 11,
         MinMaxAdaptInBounds = 12,
         AutoScale = 13,
+        // Part 073's (trace code generation) names: automatic exactly matching the values is Auto.
+        AutomaticExacltyMatching = Auto, AutomaticApproximate = 14, Stable = 15,
     }
 
     public interface IAxisSettings

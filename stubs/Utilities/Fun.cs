@@ -121,6 +121,18 @@ namespace PELTELOR.ElreVia.Utilities
         }
 
         /// <summary>The items without the first n.</summary>
+        /// <summary>The first n items (fewer if there are fewer).</summary>
+        public static IEnumerable<T> TakeN<T>(int n, IEnumerable<T> items)
+        {
+            return System.Linq.Enumerable.Take(items, n);
+        }
+
+        /// <summary>The item at the index (counted from 0).</summary>
+        public static T Nth<T>(int n, IEnumerable<T> items)
+        {
+            return System.Linq.Enumerable.ElementAt(items, n);
+        }
+
         public static IEnumerable<T> DropN<T>(int n, IEnumerable<T> items)
         {
             return items.Skip(n).ToList();

@@ -29,6 +29,9 @@ namespace PELTELOR.ElreVia.VisualElem
         VisuLocalVariableDeclaration = 0x40000,
         VisuLocalVariablePath = 0x80000,
         VisuLocalVariableReference = 0x100000,
-        VisuLocalVariableUndefinedType = 0x200000
+        VisuLocalVariableUndefinedType = 0x200000,
+        // Part 073's (web visualization) names: an expression node, the base of a visualization's nodes.
+        NODE_TYPE_EXPRESSION = IsExpression,
+        NODE_TYPE_VISUALISATION_BASE = 0x400000
     }
 }

@@ -119,6 +119,10 @@ namespace PELTELOR.ElreVia.VisualElem
         FontDescription = 204,
         VUF_ELEMENTLAYOUT = 205,
         EmptyTextIds = 206,
+        // Further members part 073 uses.
+        RecalculateSize = 207,
+        UpdateTextIds = 208,
+        VU_IGNOREATTRIBUTES = 209,
     }
 
     public interface IVisualElemList2 : IVisualElemList

@@ -6,6 +6,8 @@ namespace PELTELOR.ElreVia.VisualElemRepository
     public interface IVisualElementIdentification6 : IVisualElementIdentification5
     {
         string LocalizedName { get; }
+
+        string[] LocalizedSubElementTypes { get; }
     }
 
     public interface IVisualElementIdentification7 : IVisualElementIdentification6

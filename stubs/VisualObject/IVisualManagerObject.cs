@@ -8,6 +8,8 @@ namespace PELTELOR.ElreVia.VisualObject
     public interface IVisualManagerObject
     {
         IMetaObject MetaObject { get; set; }
+
+        IVisualManagerViewSettings ViewSettings { get; }
     }
 
     public interface IVisualManagerObject5 : IVisualManagerObject3

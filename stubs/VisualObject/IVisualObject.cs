@@ -38,7 +38,18 @@ namespace PELTELOR.ElreVia.VisualObject
         InputsOutputs = 202,
         AllLocal = All,
         FromInput = Inputs,
-        OnlyDialogRelevant = InputsOutputs
+        OnlyDialogRelevant = InputsOutputs,
+        // Part 073: all variables with the inputs marked; the interface read for a call, for the declaration,
+        // for a device dialog; Default and Parameter are its spellings of All.
+        All2 = 203,
+        Calling = 204,
+        InterfaceDeclaration = 205,
+        DeviceDialog = 206,
+        Default = All,
+        Parameter = All,
+        // Part 073's code generation: the interface of a dialog (inputs and outputs both), the local inputs and in-outs.
+        Both = 207,
+        LocalIoAndInOut = 208
     }
 
     public interface IVisualInterfaceVariable

@@ -13,6 +13,19 @@ namespace PELTELOR.ElreVia.VisualObject
         None,
         Visu,
         Dialog,
-        NumpadKeypad
+        NumpadKeypad,
+        // Further usages part 073 names: a popup, a frame-referenced one, a mouse monitor, a factory dialog;
+        // its other spellings are aliases.
+        Popup,
+        FrameReferenced,
+        MouseMonitor,
+        FactoryDialog,
+        Undefined = None,
+        Default = Visu,
+        Screen = Visu,
+        Visualization = Visu,
+        NumKeyPad = NumpadKeypad,
+        // Part 073's code generation spellings; an icon dialog and an input's usage of its own.
+        dialog = Dialog, Normal = Visu, Unknown = None, none = None, icondialog = 200, VAR_INPUT = 201
     }
 }

@@ -14,6 +14,7 @@ namespace PELTELOR.ElreVia.VisualStyles
     public interface IReferencedStyleEntryWithValue : IReferencedStyleEntry
     {
         object DefaultValue { get; }
+        string DefaultValueAsString { get; }
     }
 
     public interface IInitializationFromStyle : IReferencedStyleEntryWithValue

@@ -10,5 +10,7 @@ namespace PELTELOR.ElreVia.VisualStyles
 
         System.Drawing.FontStyle Style { get; }
 
+        System.Drawing.Font CreateFont();
+
     }
 }

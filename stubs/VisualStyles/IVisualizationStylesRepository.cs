@@ -13,6 +13,10 @@ namespace PELTELOR.ElreVia.VisualStyles
         IVisualizationStyle FindStyle(string stDisplayName, IRepositorySource repository);
         /// <summary>The style in a style file, not installed.</summary>
         IVisualizationStyle CreateVisualizationStyle(string stFile);
+        IEnumerable<IVisualizationStyleIdentification> GetAllStyles();
+        IEnumerable<IVisualizationStyleIdentification> GetAllStyles(IRepositorySource repository);
+        event System.EventHandler<RepositorySourceStyleEventArgs> StyleInstalled;
+        event System.EventHandler<RepositorySourceStyleEventArgs> StyleUninstalled;
     }
 
     /// <summary>The repository locations, in their search order.</summary>
@@ -26,7 +30,9 @@ namespace PELTELOR.ElreVia.VisualStyles
 
     public interface IRepositorySource
     {
-        string Name { get; }
+        string Name { get; set; }
+        string RootFolder { get; set; }
+        bool Internal { get; }
         /// <summary>The file of an installed style in this location.</summary>
         string GetFilePath(IVisualizationStyleIdentification ident);
     }
@@ -39,11 +45,19 @@ namespace PELTELOR.ElreVia.VisualStyles
         bool TryGetEntry(string stKey, out IVisualizationStyleEntry entry);
 
         ILocalizationTable Localization { get; }
+
+        ICollection<IVisualizationStyleEntry> StyleEntries { get; }
     }
 
     /// <summary>What names a visualization style.</summary>
     public interface IVisualizationStyleIdentification
     {
         string DisplayName { get; }
+        string Name { get; }
+        string Company { get; }
+        System.Version Version { get; }
+        string LocalizedName { get; }
+        string LocalizedCompany { get; }
+        string LocalizedDisplayName { get; }
     }
 }

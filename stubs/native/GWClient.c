@@ -2453,6 +2453,98 @@ static void monitoring_read_parameters(const request *rq, reply *rp)
     end_tag(rp, t);
 }
 
+/* ---- AS-Interface (part 028): the device has one AS-i master (module type 130, instance 0) whose bus carries
+ * two plain stand-in slaves: address 1, profile S-7.F (IO code 7, ID code F, ID1 F, ID2 E) and address 5,
+ * profile S-0.1 (IO code 0, ID code 1, ID1 F, ID2 F). The scan of the master (group 11, command 1; another
+ * module type goes to the scans before it) answers a list tag 0x81 a slave: its connector (tag 2: module
+ * type 131, one parameter) and parameter 256 (tag 3: address, name plate (IO code high nibble, ID code low),
+ * id (ID1 high byte, ID2 low byte; high byte first, as 097's byte data reads it)). The master's commands
+ * (group 23, command 3; part 028's ASiCommand): an IO mapping tag (129) holding the key (tag 1: module type,
+ * connector id) and the command (tag 3); change address (1: old, new address) moves a slave to a free address
+ * (1 to 31, bit 16#20 a B slave) and answers the command and its result (tag 4: 0 done, 1 no slave at the old
+ * address, 2 the new address is taken or none). */
+
+enum { ASI_MASTER_TYPE = 130, ASI_SLAVE_TYPE = 131, ASI_SLAVE_PARAMETER = 256, ASI_CHANGE_ADDRESS = 1 };
+
+static struct
+{
+    uint8_t address, io, id, id1, id2;
+} s_asi_slaves[] = { { 1, 0x7, 0xF, 0xF, 0xE }, { 5, 0x0, 0x1, 0xF, 0xF } };
+
+static int asi_find(uint8_t address)
+{
+    for (int i = 0; i < (int)(sizeof s_asi_slaves / sizeof s_asi_slaves[0]); i++)
+        if (s_asi_slaves[i].address == address)
+            return i;
+    return -1;
+}
+
+/* Group 11/1: the scan of the AS-i master's bus; the scans of other masters as before. */
+static void asi_scan(const request *rq, reply *rp)
+{
+    span root = find_tag(find_tag(rq->content, 0x81), 4);
+    uint16_t module_type = (uint16_t)get_number(&root, 2, 1);
+    uint32_t module_instance = get_u32(&root);
+    if (module_type != ASI_MASTER_TYPE)
+    {
+        etc_scan(rq, rp);
+        return;
+    }
+    if (module_instance != 0 || !root.p)
+    {
+        put_u16_tag(rp, TAG_ERROR, E_NO_OBJECT);
+        return;
+    }
+    put_u16_tag(rp, 1, E_OK);
+    for (size_t i = 0; i < sizeof s_asi_slaves / sizeof s_asi_slaves[0]; i++)
+    {
+        uint32_t t = begin_tag(rp, 0x81);
+        uint32_t c = begin_tag(rp, 2);
+        put_u16(rp, ASI_SLAVE_TYPE);
+        put_u16(rp, 1);
+        end_tag(rp, c);
+        uint8_t value[4] = { s_asi_slaves[i].address, (uint8_t)(s_asi_slaves[i].io << 4 | s_asi_slaves[i].id) };
+        uint16_t id = (uint16_t)(s_asi_slaves[i].id1 << 8 | s_asi_slaves[i].id2);
+        value[2] = (uint8_t)(id >> 8);
+        value[3] = (uint8_t)id;
+        etc_scan_parameter(rp, ASI_SLAVE_PARAMETER, SCAN_TYPE_UDINT, value, 4);
+        end_tag(rp, t);
+    }
+}
+
+/* Group 23/3: a command to the AS-i master. */
+static void asi_master_command(const request *rq, reply *rp)
+{
+    span mapping = find_tag(rq->content, 129), key = find_tag(mapping, 1), body = find_tag(mapping, 3);
+    uint16_t module_type = (uint16_t)get_number(&key, 2, 1);
+    uint8_t command = (uint8_t)get_number(&body, 1, 1);
+    if (module_type != ASI_MASTER_TYPE || !body.p)
+    {
+        put_u16_tag(rp, TAG_ERROR, E_NO_OBJECT);
+        return;
+    }
+    if (command != ASI_CHANGE_ADDRESS)
+    {
+        put_u16_tag(rp, TAG_ERROR, E_NOT_SUPPORTED);
+        return;
+    }
+    uint8_t old_address = (uint8_t)get_number(&body, 1, 1), new_address = (uint8_t)get_number(&body, 1, 1);
+    int slave = asi_find(old_address);
+    uint8_t number = new_address & 0x1F, result = 0;
+    if (slave < 0)
+        result = 1;
+    else if ((new_address & ~0x3F) || number == 0 || (new_address != old_address && asi_find(new_address) >= 0))
+        result = 2;
+    else
+        s_asi_slaves[slave].address = new_address;
+    uint32_t t = begin_tag(rp, 129);
+    uint32_t r = begin_tag(rp, 4);
+    put(rp, &command, 1);
+    put(rp, &result, 1);
+    end_tag(rp, r);
+    end_tag(rp, t);
+}
+
 static const struct
 {
     uint16_t group, cmd;
@@ -2506,6 +2598,8 @@ static const struct
     { 23, 1, etc_service },
     { 25, 1, pnio_service },
     { 3, 1, monitoring_read_parameters },
+    { 11, 1, asi_scan },
+    { 23, 3, asi_master_command },
 };
 
 /* ---- Sending a request: answered at once into the caller's reply buffer. */

@@ -68,7 +68,14 @@ namespace Program.Tests
         {
             ((ICommandManager2)SystemInstances.Engine.CommandManager).ExecuteCommand(GUID_ADDDEVICE,
                 _project.Handle.ToString(), parent.ToString(), "-1", stType, stId, stType == "1155" ? "3.5.4.10" : "1.0.0.0", stName);
-            return SystemInstances.ObjectMgr.GetAllObjects(_project.Handle, stName).Single();
+            return Device(stName);
+        }
+
+        /// <summary>The device of the name (an EtherCAT master also gets a task of its name).</summary>
+        private Guid Device(string stName)
+        {
+            return SystemInstances.ObjectMgr.GetAllObjects(_project.Handle, stName)
+                .Single(g => typeof(IDeviceObject).IsAssignableFrom(SystemInstances.ObjectMgr.GetMetaObjectStub(_project.Handle, g).ObjectType));
         }
 
         /// <summary>A PLC of the type (4102 the motion controller) with an EtherCAT master and a slave under it.</summary>
@@ -180,7 +187,7 @@ namespace Program.Tests
         public void AddAxisIsShownOnlyForASlaveOrCANDeviceWithoutAxisUnderAMotionController()
         {
             AddSlave("4102", "1006 0001");
-            Guid master = SystemInstances.ObjectMgr.GetAllObjects(_project.Handle, "Master").Single();
+            Guid master = Device("Master");
             Assert.False(Select(master, GUID_ADDAXIS).IsVisible(false));
 
             Guid can = Add(SystemInstances.ObjectMgr.GetAllObjects(_project.Handle, "PLC").Single(), "18", "0000 0012", "CANDevice");

@@ -4,12 +4,15 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
+using PELTELOR.ElreVia.Controls.Controls;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Commands;
 using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.Online;
 using PELTELOR.ElreVia.Core.Views;
 using PELTELOR.ElreVia.DeviceEditor;
 using PELTELOR.ElreVia.DeviceObject;
+using PELTELOR.ElreVia.OnlineManager;
 using Xunit;
 
 namespace Program.Tests
@@ -20,6 +23,8 @@ namespace Program.Tests
     public class Part028_ASInterface : IDisposable
     {
         private static readonly Guid GUID_ADDDEVICE = new Guid("{B3FFC7BE-394A-4e9c-8E85-2FE445849EF6}");
+        private static readonly Guid GUID_SCANASI = new Guid("{9e09762c-94a5-4651-a413-1a614eeeed80}");
+        private static readonly Guid GUID_DEVICESVIEW = new Guid("{D9B2B2CC-EA99-4c3b-AA42-1E5C49E65B84}");
 
         private readonly string _stFolder = Path.Combine(Path.GetTempPath(), "p028_" + Guid.NewGuid().ToString("N"));
         private IProject _project;
@@ -31,7 +36,7 @@ namespace Program.Tests
             Platform.Start();
             Directory.CreateDirectory(_stFolder);
             IDeviceRepository repository = (IDeviceRepository)SystemInstances.Get(typeof(IDeviceRepository).FullName);
-            foreach (string stFile in new[] { "TestPlc", "TestASiMaster" })
+            foreach (string stFile in new[] { "TestPlc", "TestASiMaster", "TestASiSlave" })
                 repository.ImportDevice(Path.Combine(Platform.BinFolder, "Data", "Devices", stFile + ".devdesc.xml"), null);
             _project = SystemInstances.Engine.Projects.CreateProject(_stFolder, "ASi", ProjectAttributes.Primary);
         }
@@ -151,6 +156,55 @@ namespace Program.Tests
             NumericUpDown moduleNumber = Find<NumericUpDown>(page, "moduleNumberNumericUpDown");
             ErrorProvider errors = (ErrorProvider)page.Control.GetType().GetField("errorProvider", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(page.Control);
             Assert.Equal("The value is not in range (1 to 8).", errors.GetError(moduleNumber));
+        }
+        [Fact]
+        public void ScanAsiListsTheSlavesOfTheStandInBusAndAddsTheSelectedOneBelowTheMaster()
+        {
+            OnlineManager onlineMgr = (OnlineManager)SystemInstances.OnlineMgr;
+            IGatewayParams parameters = onlineMgr.CreateGatewayParams();
+            parameters[0] = "localhost";
+            IGateway gateway = onlineMgr.AddGateway("Part028 Local", onlineMgr.GetGatewayDrivers()[0].DriverGuid, parameters);
+            Form dialog = null;
+            try
+            {
+                Guid plc = Add(Guid.Empty, "4096", "1000 0001", "PLC");
+                Guid master = Add(plc, "130", "0000 0130", "Master");
+                IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_project.Handle, plc);
+                ((IDeviceObject)mo.Object).CommunicationSettings.Gateway = gateway.GatewayGuid;
+                ((IDeviceObject)mo.Object).CommunicationSettings.Address = gateway.Driver.CreateDeviceAddress("0001");
+                SystemInstances.ObjectMgr.SetObject(mo, true, null);
+
+                // Scan AS-i on the selected master, as its context menu runs it: the dialog scans at once.
+                _frame = new MainFrame();
+                SystemInstances.Engine.Frame = _frame;
+                _frame.Show();
+                _project.SelectedSVNodes = new[] { SystemInstances.ObjectMgr.GetStructuredView(_project.Handle, GUID_DEVICESVIEW).GetNode(master) };
+                IStandardCommand scan = (IStandardCommand)SystemInstances.Engine.CommandManager.GetCommand(GUID_SCANASI);
+                Assert.True(scan.Enabled);
+                scan.ExecuteBatch(new string[0]);
+                Pump(300);
+                dialog = Application.OpenForms.Cast<Form>().Single(f => f.Name == "DeviceScanForm");
+                TreeTableView table = (TreeTableView)dialog.Controls.Find("_parametersTree", true).Single();
+                ITreeTableNode[] rows = Enumerable.Range(0, table.Model.Sentinel.ChildCount).Select(i => table.Model.Sentinel.GetChild(i)).ToArray();
+                Assert.Equal(new[] { "1 7 F F E New", "5 0 1 F F New" }, rows.Select(r => string.Join(" ", Enumerable.Range(0, 6).Select(c => r.GetValue(c)))).ToArray());
+
+                // The slave at address 5, selected and copied to the project: a generic slave below the master.
+                table.GetViewNode(rows[1]).Selected = true;
+                Pump(100);
+                ((Button)dialog.Controls.Find("_btCopyAllProject", true).Single()).PerformClick();
+                Pump(100);
+                IDeviceObject slave = SystemInstances.ObjectMgr.GetMetaObjectStub(_project.Handle, master).SubObjectGuids
+                    .Select(g => SystemInstances.ObjectMgr.GetObjectToRead(_project.Handle, g).Object).OfType<IDeviceObject>().Single();
+                Assert.Equal("0000 0131", slave.DeviceIdentification.Id);
+                IParameterSet asi = slave.Connectors.Cast<IConnector>().Single(c => c.ModuleType == 131).HostParameterSet;
+                Assert.Equal(new[] { "5", "0", "1", "15", "15" }, new long[] { 1, 2, 3, 4, 5 }.Select(id => asi.GetParameter(id).Value).ToArray());
+            }
+            finally
+            {
+                if (dialog != null && !dialog.IsDisposed)
+                    dialog.Close();
+                onlineMgr.RemoveGateway(gateway.GatewayGuid);
+            }
         }
     }
 }

@@ -2,21 +2,25 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Commands;
 using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.Online;
 using PELTELOR.ElreVia.Core.Views;
 using PELTELOR.ElreVia.DeviceEditor;
 using PELTELOR.ElreVia.DeviceObject;
+using PELTELOR.ElreVia.OnlineManager;
 using Xunit;
 
 namespace Program.Tests
 {
     // Part 041 ProfinetIO: a PROFINET IO controller (parent connector of module type 80) under a PLC and a
     // PROFINET IO device (child connector of module type 81) below it. Their connector editors come from the
-    // part's DevicePNIOEditorFactory and show in the stand-in device editor.
+    // part's DevicePNIOEditorFactory and show in the stand-in device editor. Online, the controller's stand-in IO
+    // device (stubs/native/GWClient.c, station 192.168.0.2) answers the part's record reads and writes.
     public class Part041_ProfinetIO : IDisposable
     {
         private static readonly Guid GUID_ADDDEVICE = new Guid("{B3FFC7BE-394A-4e9c-8E85-2FE445849EF6}");
@@ -24,8 +28,11 @@ namespace Program.Tests
         private const long IPAddressId = 0x50001;
 
         private readonly string _stFolder = Path.Combine(Path.GetTempPath(), "p041_" + Guid.NewGuid().ToString("N"));
+        private const uint StationAddress = 0xC0A80002;
+
         private IProject _project;
         private MainFrame _frame;
+        private IGateway _gateway;
 
         public Part041_ProfinetIO()
         {
@@ -42,6 +49,8 @@ namespace Program.Tests
             CloseFrame();
             foreach (IProject project in SystemInstances.Engine.Projects.Projects)
                 project.Close();
+            if (_gateway != null)
+                ((OnlineManager)SystemInstances.OnlineMgr).RemoveGateway(_gateway.GatewayGuid);
             Directory.Delete(_stFolder, true);
         }
 
@@ -115,6 +124,84 @@ namespace Program.Tests
             view = Open(device);
             Assert.Equal("io-station-7", Box(view, "stationNameTextBox").Text);
             Assert.Equal("192.168.0.17", Box(view, "ipAddressTextBox").Text);
+        }
+    
+        private static readonly Assembly Part = Assembly.Load("PELTELOR.ElreVia.ProfinetIO");
+
+        private static object Create(string stType, params object[] args)
+        {
+            return Activator.CreateInstance(Part.GetType(stType, true), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, args, null);
+        }
+
+        private static void Set(object target, string stName, object value)
+        {
+            target.GetType().GetProperty(stName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(target, value);
+        }
+
+        private class Finished
+        {
+            internal object Command;
+
+            public void Done(object cmd)
+            {
+                Command = cmd;
+            }
+        }
+
+        /// <summary>Sends the command through the part's record read or write service and waits for its callback.</summary>
+        private static object Send(object services, string stService, string stMethod, string stCallback, object cmd)
+        {
+            object service = Create("PELTELOR.ElreVia.ProfinetIO.RecordDataEditor." + stService, services);
+            Finished finished = new Finished();
+            Delegate callback = Delegate.CreateDelegate(Part.GetType("PELTELOR.ElreVia.ProfinetIO.RecordDataEditor." + stCallback, true), finished, typeof(Finished).GetMethod("Done"));
+            Assert.True((bool)service.GetType().GetMethod(stMethod, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(service, new object[] { cmd, callback }));
+            Stopwatch watch = Stopwatch.StartNew();
+            while (finished.Command == null && watch.ElapsedMilliseconds < 5000)
+                Pump(20);
+            Assert.Same(cmd, finished.Command);
+            Assert.Equal((ushort)0, (ushort)cmd.GetType().GetField("error", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(cmd));
+            return cmd.GetType().GetField("bytes").GetValue(cmd);
+        }
+
+        private static object Record(string stType, ushort index)
+        {
+            object cmd = Create("PELTELOR.ElreVia.ProfinetIO.OnlineServices." + stType);
+            Set(cmd, "API", 0u);
+            Set(cmd, "Slot", (ushort)0);
+            Set(cmd, "Subslot", (ushort)1);
+            Set(cmd, "Index", index);
+            return cmd;
+        }
+
+        [Fact]
+        public void RecordOfTheStandInStationIsWrittenAndReadOnline()
+        {
+            OnlineManager onlineMgr = (OnlineManager)SystemInstances.OnlineMgr;
+            IGatewayParams parameters = onlineMgr.CreateGatewayParams();
+            parameters[0] = "localhost";
+            _gateway = onlineMgr.AddGateway("Part041 Local", onlineMgr.GetGatewayDrivers()[0].DriverGuid, parameters);
+            Guid plc = Add(Guid.Empty, "4096", "1000 0001", "PLC");
+            Guid controller = Add(plc, "80", "0000 0050", "PNController");
+            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_project.Handle, plc);
+            ((IDeviceObject)mo.Object).CommunicationSettings.Gateway = _gateway.GatewayGuid;
+            ((IDeviceObject)mo.Object).CommunicationSettings.Address = _gateway.Driver.CreateDeviceAddress("0001");
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+
+            object services = Create("PELTELOR.ElreVia.ProfinetIO.OnlineServices.ProfinetServices");
+            Set(services, "MasterGuid", controller);
+            Set(services, "SlaveAddress", StationAddress);
+
+            object write = Record("RecordDataWriteCommand", 0x0100);
+            Set(write, "WriteData", new byte[] { 0xCA, 0xFE, 0x00, 0x41 });
+            byte[] reply = (byte[])Send(services, "RecordDataWriteService", "WriteRecordData", "RecordDataWriteCallback", write);
+            Assert.Equal(0u, BitConverter.ToUInt32(reply, 8));
+
+            reply = (byte[])Send(services, "RecordDataReadService", "ReadRecordData", "RecordDataReadCallback", Record("RecordDataReadCommand", 0x0100));
+            Assert.Equal(0u, BitConverter.ToUInt32(reply, 8));
+            Assert.Equal(new byte[] { 0xCA, 0xFE, 0x00, 0x41 }, reply.Skip(32).ToArray());
+
+            reply = (byte[])Send(services, "RecordDataReadService", "ReadRecordData", "RecordDataReadCallback", Record("RecordDataReadCommand", 0x0200));
+            Assert.Equal(0xDE80B000u, BitConverter.ToUInt32(reply, 8));
         }
     }
 }

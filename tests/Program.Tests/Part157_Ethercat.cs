@@ -168,9 +168,7 @@ namespace Program.Tests
                 _frame.Show();
                 _project.SelectedSVNodes = new[] { SystemInstances.ObjectMgr.GetStructuredView(_project.Handle, GUID_DEVICESVIEW).GetNode(master) };
                 IStandardCommand scan = (IStandardCommand)SystemInstances.Engine.CommandManager.GetCommand(GUID_DEVICESCANNER);
-                MessageRecorder rec = new MessageRecorder(); IMessageService old = SystemInstances.Engine.MessageService; ((IEngine2)SystemInstances.Engine).SetMessageService(rec);
-                try { scan.ExecuteBatch(new string[0]); } finally { ((IEngine2)SystemInstances.Engine).SetMessageService(old); }
-                Console.WriteLine("DBG errors: " + string.Join(" | ", rec.Errors) + " infos: " + string.Join(" | ", rec.Informations));
+                scan.ExecuteBatch(new string[0]);
 
                 IDeviceObject slave = SystemInstances.ObjectMgr.GetMetaObjectStub(_project.Handle, master).SubObjectGuids
                     .Select(g => SystemInstances.ObjectMgr.GetObjectToRead(_project.Handle, g).Object).OfType<IDeviceObject>().Single();

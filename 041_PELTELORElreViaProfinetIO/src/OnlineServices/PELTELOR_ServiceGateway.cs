@@ -319,7 +319,7 @@ namespace PELTELOR.ElreVia.ProfinetIO.OnlineServices
 						}
 				}
 				else
-					SystemInstances.Engine.MessageService.Error("Strings.No_Gateway");
+					SystemInstances.Engine.MessageService.Error(Strings.No_Gateway);
 			}
 		}
 

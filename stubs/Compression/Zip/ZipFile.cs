@@ -50,8 +50,19 @@ namespace PELTELOR.ElreVia.Compression.Zip
         private ZipArchive _archive;
         private readonly List<ZipEntry> _entries = new List<ZipEntry>();
 
+        private Stream _ownedStream;
+
+        /// <summary>Reads the zip archive file at the path; Close closes the file too.</summary>
+        public ZipFile(string stPath) : this(File.OpenRead(stPath))
+        {
+            _ownedStream = _archiveStream;
+        }
+
+        private readonly Stream _archiveStream;
+
         public ZipFile(Stream stream)
         {
+            _archiveStream = stream;
             _archive = new ZipArchive(stream, ZipArchiveMode.Read, true);
             foreach (ZipArchiveEntry e in _archive.Entries)
                 _entries.Add(new ZipEntry(e));
@@ -82,6 +93,9 @@ namespace PELTELOR.ElreVia.Compression.Zip
             if (_archive != null)
                 _archive.Dispose();
             _archive = null;
+            if (_ownedStream != null)
+                _ownedStream.Dispose();
+            _ownedStream = null;
         }
 
         public void Dispose()

@@ -6,6 +6,9 @@ namespace PELTELOR.ElreVia.Controls.Controls
 {
     public class ColorLabelTreeTableViewRenderer : LabelTreeTableViewRenderer
     {
+        /// <summary>A shared single-line instance (part 121's style editor).</summary>
+        public static readonly ColorLabelTreeTableViewRenderer ColorLabel = new ColorLabelTreeTableViewRenderer(false);
+
         public ColorLabelTreeTableViewRenderer(bool bMultiLine)
             : base(bMultiLine)
         {

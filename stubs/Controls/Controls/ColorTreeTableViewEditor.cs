@@ -11,6 +11,9 @@ namespace PELTELOR.ElreVia.Controls.Controls
         private readonly bool _bAnyColor;
         private object _result;
 
+        /// <summary>A shared instance with the full colour dialog (part 121's style editor).</summary>
+        public static readonly ColorTreeTableViewEditor ColorEditor = new ColorTreeTableViewEditor(true, true);
+
         public ColorTreeTableViewEditor(bool bAllowFullOpen, bool bAnyColor)
         {
             _bAllowFullOpen = bAllowFullOpen;

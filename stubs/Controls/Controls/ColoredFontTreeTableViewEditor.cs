@@ -8,6 +8,17 @@ namespace PELTELOR.ElreVia.Controls.Controls
     public class ColoredFontTreeTableViewEditor : ITreeTableViewEditor
     {
         private ColorFont _result;
+        private readonly bool _bShowColor = true;
+
+        public ColoredFontTreeTableViewEditor()
+        {
+        }
+
+        /// <summary>Part 121's form: whether the font dialog offers the colour too.</summary>
+        public ColoredFontTreeTableViewEditor(bool bShowColor)
+        {
+            _bShowColor = bShowColor;
+        }
 
         public Control BeginEdit(TreeTableViewNode node, int nColumnIndex, char cImmediate, ref bool bEditComplete)
         {
@@ -15,7 +26,7 @@ namespace PELTELOR.ElreVia.Controls.Controls
             _result = value;
             using (FontDialog dialog = new FontDialog())
             {
-                dialog.ShowColor = true;
+                dialog.ShowColor = _bShowColor;
                 if (value != null && value.Font != null)
                 {
                     dialog.Font = value.Font;

@@ -11,6 +11,12 @@ namespace PELTELOR.ElreVia.Controls.Controls
         {
         }
 
+        /// <summary>Part 121's form; what its second switch selects is not known: drawn as the one above.</summary>
+        public ColoredFontViewRenderer(bool bMultiLine, bool bSecond)
+            : base(bMultiLine)
+        {
+        }
+
         public override void DrawCell(TreeTableViewNode node, int nColumnIndex, Graphics g)
         {
             ColorFont value = node != null ? node.CellValues[nColumnIndex] as ColorFont : null;

@@ -42,6 +42,8 @@ namespace PELTELOR.ElreVia.Controls.Controls
         EditControl,
         /// <summary>The area of the cell's content (without the tree lines of the first column).</summary>
         Content,
+        /// <summary>Part 121's name of Content.</summary>
+        CONTENT = Content,
         /// <summary>The area of the cell's label, its text and image.</summary>
         LabelTextImage,
         /// <summary>The whole row but the plus/minus sign of the tree.</summary>
@@ -56,6 +58,8 @@ namespace PELTELOR.ElreVia.Controls.Controls
         DrawingBounds = Cell, BackgroundBounds = Cell, EverythingLeftOfContent = Cell, Everything = All, Entire = All,
         /// <summary>The whole cell (parts 063, 143).</summary>
         EntireCell = Cell,
+        /// <summary>Part 140's names: the whole text, and the cell's content without the tree lines.</summary>
+        AllText = Text, CellWithoutLines = Content,
         /// <summary>The same as Content: the cell without the tree's expansion signs (part 049).</summary>
         ExcludingExpansionSupport = Content,
         /// <summary>The library manager compare's (part 083) name of Content.</summary>

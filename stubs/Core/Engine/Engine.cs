@@ -24,6 +24,7 @@ namespace PELTELOR.ElreVia.Core.Engine
         private bool _bShutDown;
 
         public event EngineStateHandler UIReady;
+        public event EngineStateHandler Initialized;
         public event EngineStateHandler ConsoleReady;
         public event EngineStateHandler Exiting;
 
@@ -47,6 +48,7 @@ namespace PELTELOR.ElreVia.Core.Engine
             if (_messageService == null)
                 _messageService = new WindowMessageService();
             OptionFiles.Load(SettingsFolder);
+            Initialized?.Invoke();
         }
 
         /// <summary>Under the user's application data, named for the product (see OptionFiles).</summary>

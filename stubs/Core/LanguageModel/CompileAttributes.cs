@@ -85,5 +85,14 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         public const string ATTRIBUTE_GLOBAL_INIT_SLOT = "global_init_slot";
         /// <summary>No implicit checks in the POU.</summary>
         public const string ATTRIBUTE_NO_CHECK = "no_check";
+
+        // The attributes the visualization code generation (part 073) writes.
+        public const string ATTRIBUTE_NO_COPY = "no_copy";
+        public const string ATTRIBUTE_INIT_ON_ONLCHANGE = "init_on_onlchange";
+        public const string ATTRIBUTE_BLOBINITCONST = "blobinitconst";
+        public const string ATTRIBUTE_BLOBINITCONST_ONLINECHANGESUPPORT = "blobinitconst_onlinechangesupport";
+        public const string ATTRIBUTE_CHECKSUPERGLOBAL = "checksuperglobal";
+        public const string ATTRIBUTE_USESINSTANCELAZIES = "usesinstancelazies";
+        public const string ATTRIBUTE_LINK_ALWAYS = "linkalways";
     }
 }

@@ -45,6 +45,13 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             get { return _stText; }
         }
 
+        // A name as written is not bound to a declaration.
+        public int SignatureId { get { return -1; } }
+
+        public int VariableId { get { return -1; } }
+
+        public int ScopeId { get { return -1; } }
+
         public ILiteralValue Literal(IPrecompileScope scope)
         {
             return null;

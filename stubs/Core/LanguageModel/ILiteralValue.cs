@@ -49,5 +49,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         cBOOL = Bool,
         Integral = SignedInteger,
         BitString = UnsignedInteger,
+        // Part 073's (web visualization) spellings.
+        SIGNED_INT = SignedInteger, UNSIGNED_INT = UnsignedInteger,
+        // Part 073's (code generation) spellings.
+        Int = SignedInteger, UDInt = UnsignedInteger, Real = Float, RKT_INTEGER = SignedInteger, RKT_BIT = UnsignedInteger,
     }
 }

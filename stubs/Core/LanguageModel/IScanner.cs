@@ -497,6 +497,14 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         InOut = 10610,
         FUNCTIONBLOCK = 10611,
         ConstVariables = 10612,
+        // Further spellings and members the visualization code generation (part 073) uses.
+        Equality = EQ, Inequality = NE, NOT_EQUAL = NE, NotEquals = NE, Assign = ASSIGN, BitAnd = AND, BitOr = OR,
+        OpLogicalOr = OR, AdrOf = ADR, ADDRESS = ADR, LogNot = BoolNot, LOGICALNOT = BoolNot, Decrement = DEC, Shl1 = SHL,
+        TypeOf = @typeof, NoOp = UnknownOrEmpty, GVL = GlobalVariableList, Variable = VAR, Local = VAR, VarLocal = VAR,
+        IN_PARAM = Input, IN_OUT_PARAM = InOut, Inout = InOut, InputOutput = InOut, DeclInout = InOut,
+        AssignRef = 10613, MultiAssign = 10614, Conditional = 10615, Exists = 10616, ConditionalCompilation = 10617,
+        LiteralIdentifier = 10618, VisuInterfaceParameter = 10619, VisuInterfaceParameterInOut = 10620,
+        InOutAsPointer = 10621, VariableConst = 10622, VAR_INIT_CONST = 10623, InitDecl = 10624, Ende = 10625,
     }
 
     public interface IToken

@@ -261,6 +261,25 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
         IAssignmentExpression CreateAssignmentExpression(ISourcePosition position, IExpression lhs, IExpression rhs);
 
+        // The builder's parts that the visualization code generation (part 073) uses.
+        ICaseLabelStatement CreateCaseLabelStatement(ISourcePosition position, List<IExpression> labels);
+
+        ICase CreateCase(ICaseLabelStatement label, IStatement controlled);
+
+        /// <summary>CASE switch OF cases ELSE elseBlock END_CASE; elseBlock null for none.</summary>
+        ICaseStatement CreateCaseStatement(ISourcePosition position, IExpression switchExpression, List<ICase> cases, IStatement elseBlock);
+
+        IExitStatement CreateExitStatement(ISourcePosition position);
+
+        /// <summary>FOR counterStart TO upperBound BY by DO controlled END_FOR (by null: step 1).</summary>
+        IForStatement CreateForStatement(ISourcePosition position, IAssignmentExpression counterStart, IExpression upperBound, IExpression by, IStatement controlled);
+
+        /// <summary>The reference to the POU of the name (for defined() and hasattribute()).</summary>
+        IVariableReference CreatePouReference(ISourcePosition position, IExpression pouName);
+
+        /// <summary>The array initialisation count(value): value repeated count times.</summary>
+        IExpression CreateMultipleIndexInitialisation(ISourcePosition position, IExpression count, IExpression value);
+
         ILiteralExpression CreateLiteralExpression(ISourcePosition position, long lValue);
 
         new ILiteralExpression CreateLiteralExpression(ISourcePosition position, string stValue);

@@ -301,6 +301,13 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
         public string Name { get; private set; }
 
+        // The stand-in's expressions are not bound to declarations.
+        public int SignatureId { get { return -1; } }
+
+        public int VariableId { get { return -1; } }
+
+        public int ScopeId { get { return -1; } }
+
         /// <summary>How the compiler accesses the variable: read, or written as the target of an assignment.</summary>
         public AccessModeFlags Access { get; set; }
 

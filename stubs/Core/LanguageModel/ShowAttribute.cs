@@ -5,6 +5,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
     {
         OnlineExpression,
         /// <summary>Everywhere; and compiled without being shown (the data sources, part 005).</summary>
-        ALL, INVISIBLE_BUT_COMPILING
+        ALL, INVISIBLE_BUT_COMPILING,
+        /// <summary>Part 073: shown while compiling only; a message of implicit code; its spellings of ALL.</summary>
+        CompileOnly = 3, Implicit = 4, CompileAndOnline = ALL, Show_All = ALL, VisibleAlways = ALL
     }
 }

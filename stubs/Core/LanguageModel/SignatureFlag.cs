@@ -42,6 +42,11 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         // The visualization elements' (part 064) flag: a type whose instances are only initialized (no member is assigned later).
         INITONLY = 0x80000000000L,
         // The alarm editors' (part 099) name of an enumeration.
-        SIG_FLAG_IS_ENUM_POU = Enum
+        SIG_FLAG_IS_ENUM_POU = Enum,
+        // Part 073's flags of its generated signatures (generated code, always linked, unloaded with the
+        // application) and of an anonymous local variable type.
+        Generated = 0x100000000000L, LinkAlways = 0x200000000000L, Unload = 0x400000000000L,
+        LocalVarType_IsAnonymous = 0x800000000000L,
+        SuperGlobal = 0x1000000000000L
     }
 }

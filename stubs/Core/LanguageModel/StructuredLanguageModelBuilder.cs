@@ -395,6 +395,41 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             return new StAssignment(lhs, rhs, ":=");
         }
 
+        public ICaseLabelStatement CreateCaseLabelStatement(ISourcePosition position, List<IExpression> labels)
+        {
+            return new StCaseLabel(labels == null ? new IExpression[0] : labels.ToArray());
+        }
+
+        public ICase CreateCase(ICaseLabelStatement label, IStatement controlled)
+        {
+            return new StCase(label, controlled);
+        }
+
+        public ICaseStatement CreateCaseStatement(ISourcePosition position, IExpression switchExpression, List<ICase> cases, IStatement elseBlock)
+        {
+            return new StCaseStatement(switchExpression, cases == null ? new ICase[0] : cases.ToArray(), elseBlock);
+        }
+
+        public IExitStatement CreateExitStatement(ISourcePosition position)
+        {
+            return new StExit();
+        }
+
+        public IForStatement CreateForStatement(ISourcePosition position, IAssignmentExpression counterStart, IExpression upperBound, IExpression by, IStatement controlled)
+        {
+            return new StFor(counterStart, upperBound, by, controlled);
+        }
+
+        public IVariableReference CreatePouReference(ISourcePosition position, IExpression pouName)
+        {
+            return new StVariableReference(pouName);
+        }
+
+        public IExpression CreateMultipleIndexInitialisation(ISourcePosition position, IExpression count, IExpression value)
+        {
+            return new StInitialisation(count + "(" + value + ")");
+        }
+
         public ILiteralExpression CreateLiteralExpression(ISourcePosition position, long lValue)
         {
             return new StTypedLiteral(new LiteralExpression(TypeClass.LInt, lValue), lValue.ToString(System.Globalization.CultureInfo.InvariantCulture));
@@ -884,6 +919,92 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             }
         }
 
+        private class StCaseLabel : Statement, ICaseLabelStatement
+        {
+            internal StCaseLabel(IExpression[] labels)
+            {
+                cases = labels;
+            }
+
+            public IExpression[] cases { get; private set; }
+
+            public override string ToString()
+            {
+                return string.Join(", ", cases.Select(c => c.ToString())) + ":";
+            }
+        }
+
+        private class StCase : ICase
+        {
+            internal StCase(ICaseLabelStatement label, IStatement controlled)
+            {
+                Label = label;
+                Controlled = controlled;
+            }
+
+            public ICaseLabelStatement Label { get; private set; }
+            public IStatement Controlled { get; private set; }
+
+            public override string ToString()
+            {
+                return Label + Environment.NewLine + Indent(Controlled);
+            }
+        }
+
+        private class StCaseStatement : Statement, ICaseStatement
+        {
+            internal StCaseStatement(IExpression switchExpression, ICase[] cases, IStatement elseBlock)
+            {
+                Switch = switchExpression;
+                Cases = cases;
+                Else = elseBlock;
+            }
+
+            public IExpression Switch { get; private set; }
+            public ICase[] Cases { get; private set; }
+            public IStatement Else { get; private set; }
+
+            public override string ToString()
+            {
+                return "CASE " + Switch + " OF" + Environment.NewLine + string.Concat(Cases.Select(c => c.ToString()))
+                    + (Else == null ? string.Empty : "ELSE" + Environment.NewLine + Indent(Else)) + "END_CASE";
+            }
+        }
+
+        private class StExit : Statement, IExitStatement
+        {
+            public override string ToString()
+            {
+                return "EXIT;";
+            }
+        }
+
+        private class StFor : Statement, IForStatement
+        {
+            private readonly IAssignmentExpression m_start;
+
+            internal StFor(IAssignmentExpression counterStart, IExpression upperBound, IExpression by, IStatement controlled)
+            {
+                m_start = counterStart;
+                UpperBound = upperBound;
+                By = by;
+                Controlled = controlled;
+            }
+
+            public IExpression CounterStart { get { return m_start; } }
+            public IExpression UpperBound { get; private set; }
+            public IExpression By { get; private set; }
+            public IExpression Condition { get { return null; } }
+            public IExpression Counter { get { return m_start == null ? null : m_start.LValue; } }
+            public IStatement Controlled { get; private set; }
+
+            public override string ToString()
+            {
+                return "FOR " + CounterStart + " TO " + UpperBound + (By == null ? string.Empty : " BY " + By) + " DO" + Environment.NewLine
+                    + Indent(Controlled) + "END_FOR";
+            }
+        }
+
         private class StPragmaIf : Statement, IPragmaIfStatement
         {
             internal StPragmaIf(IExpression condition, IStatement ifThen, IStatement ifElse)
@@ -977,6 +1098,13 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             {
                 get { return m_name; }
             }
+
+            // A built expression is not bound to a declaration.
+            public int SignatureId { get { return -1; } }
+
+            public int VariableId { get { return -1; } }
+
+            public int ScopeId { get { return -1; } }
 
             public IVariable GetVariable(IPrecompileScope scope)
             {

@@ -138,5 +138,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         GENERIC_VARIABLE = 62,
         GENERIC_REFERENCE = 63,
         GENERIC_OBSERVER = 64,
+        // Part 073's (visualization code generation) spellings.
+        Any_num = ANY_NUM, Date_And_Time = DateAndTime, Time_Of_Day = TimeOfDay, TYPE_UDINT = UDInt,
     }
 }

@@ -148,6 +148,12 @@ namespace PELTELOR.ElreVia.Core.Objects
         public bool InRedo { get; private set; }
 
         /// <summary>Whether steps were done or undone since the last Clear.</summary>
+        /// <summary>Marks the current history position as saved (part 121's style editor after a save).</summary>
+        public void SetSavePoint()
+        {
+            _nSavedCount = _undo.Count;
+        }
+
         public bool Dirty { get { return _undo.Count != _nSavedCount; } }
     }
 }

@@ -15,6 +15,12 @@ namespace PELTELOR.ElreVia.Core.Objects
         Compatibility = NonGenericComplex,
         /// <summary>The symbol configuration's (part 133) names of the older forms: the legacy collections, and a
         /// generic list written as the non-generic list of its items.</summary>
-        LegacySerialization = NonGenericComplex, GenericReflectionList = NonGenericSimple
+        LegacySerialization = NonGenericComplex, GenericReflectionList = NonGenericSimple,
+        /// <summary>The styles repository's (part 121) name of a collection value written as an object that archives itself.</summary>
+        Object = IArchivable,
+        /// <summary>Part 073's names: the legacy (older) form, and the compatible one.</summary>
+        Legacy = NonGenericComplex, ForceCompatibility = Compatibility,
+        /// <summary>A multi-keyed collection written as an array (part 073's constraint checker cache).</summary>
+        MultiKeyedArray = 4
     }
 }

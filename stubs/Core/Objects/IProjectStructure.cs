@@ -181,7 +181,11 @@ namespace PELTELOR.ElreVia.Core.Objects
         Downloaded = 101,
         /// <summary>The references of an object were brought up to date (the stand-in's project structure
         /// reports no such change).</summary>
-        RelationsUpdated = 100
+        RelationsUpdated = 100,
+        /// <summary>An object was cut to the clipboard (part 073's HMI controller tells it from a deletion; the
+        /// stand-in's project structure reports no such change); Delete is its spelling of Remove.</summary>
+        Cut = 102,
+        Delete = Remove
     }
 
     public interface IPSChange

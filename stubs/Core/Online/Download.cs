@@ -15,7 +15,12 @@ namespace PELTELOR.ElreVia.Core.Online
         /// <summary>The trace editor's (part 143) name of the boot application's download.</summary>
         BootProject = DOWNLOAD_BOOTAPP,
         /// <summary>The download of one application (part 069's name of Single).</summary>
-        DownloadApplication = Single
+        DownloadApplication = Single,
+        /// <summary>An online change (part 073 tells it from a download; Online_Change is its other spelling).</summary>
+        OnlineChange = 4,
+        Online_Change = OnlineChange,
+        Download_Simple = Single,
+        Download_Boot = DOWNLOAD_BOOTAPP
     }
 
     /// <summary>A signature (by its name) whose CRC on the device differs from the project's.</summary>

@@ -17,7 +17,11 @@ namespace PELTELOR.ElreVia.Core.Online
         Finished,
         Idle,
         Initialize,
-        Preparing
+        Preparing,
+        // Part 073's (trend recording, visu download) names: reading the file information, and aliases.
+        ReadingFileInfo,
+        Initializing = PreparingTransfer,
+        Downloading = ReceivingData
     }
 
     public enum UploadProgress
@@ -30,7 +34,11 @@ namespace PELTELOR.ElreVia.Core.Online
         Finished,
         Initialize,
         Preparing,
-        Upload
+        Upload,
+        // Part 073's (trend recording) names: reading the file information, and aliases.
+        ReadingFileInfo,
+        Initializing = Initialize,
+        Uploading = Sending
     }
 
     public interface IDirInfo {

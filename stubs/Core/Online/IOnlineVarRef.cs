@@ -9,10 +9,11 @@ namespace PELTELOR.ElreVia.Core.Online
     {
         Disconnected,
         Error,
-        Good,
-        Unknown,
-        Valid,
-        Ok,
+        /// <summary>Good, Valid and Ok name one state, a value read (part 153 sets Ok; 069 and 072 ask Valid, 022 and 070 Good).</summary>
+        Good = Ok,
+        Unknown = 3,
+        Valid = Ok,
+        Ok = 5,
         Invalid,
         Void,
         Offline,

@@ -15,7 +15,9 @@ namespace PELTELOR.ElreVia.Core.TargetSettings
         Bool,
         Enum,
         ST_BOOL = Bool,
-        ST_ENUM = Enum
+        ST_ENUM = Enum,
+        // A setting that is an attribute of a property (part 073's visualization target settings).
+        PropertyAttribute
     }
 
     /// <summary>Whether a setting may be changed in the editors.</summary>

@@ -21,6 +21,8 @@ namespace PELTELOR.ElreVia.Core.Views
         /// <summary>Among the documents (the store view's name of it).</summary>
         Documents = Document,
         /// <summary>Docked in place among the documents (the alarm editors' name of it).</summary>
-        InPlaceDockable = Document
+        InPlaceDockable = Document,
+        /// <summary>With the object's editor, among the documents (part 140's name of it).</summary>
+        Associated = Document
     }
 }

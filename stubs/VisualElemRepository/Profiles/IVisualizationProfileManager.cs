@@ -11,11 +11,15 @@ namespace PELTELOR.ElreVia.VisualElemRepository.Profiles
 
         /// <summary>Raised after the primary project uses another visualization profile.</summary>
         event VisualizationProfileChangedEventHandler AfterActiveProfileChanged;
+
+        IVisualizationProfile[] AvailableProfiles { get; }
     }
 
     public interface IVisualizationProfileManager4 : IVisualizationProfileManager2
     {
         /// <summary>Adds the libraries that the newest visualization profile needs to the application.</summary>
         void AddNecessaryLibrariesFromNewestProfile(int nProjectHandle, Guid parentApplicationGuid);
+
+        IVisualizationProfile FindNewestProfile();
     }
 }

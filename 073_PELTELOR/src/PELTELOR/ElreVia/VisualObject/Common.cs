@@ -28,6 +28,21 @@ namespace PELTELOR.ElreVia.VisualObject
             return stVisuName + VISU_FB_EXTENSION;
         }
 
+        /// <summary>The ending of the function block that handles a visualization's inputs.</summary>
+        public static string VISU_INPUT_FB_EXTENSION = "__inp";
+
+        /// <summary>The function block type generated for the inputs of the visualization of that name.</summary>
+        public static string GetVisuInputFbName(string stVisuName)
+        {
+            return stVisuName + VISU_INPUT_FB_EXTENSION;
+        }
+
+        /// <summary>Whether the generated code measures the time of the visualization's calls (off unless set).</summary>
+        public static bool GenerateVisuMeasurementCode;
+
+        /// <summary>Whether the generated code measures the time of each element's calls (off unless set).</summary>
+        public static bool GenerateVisuElementMeasurementCode;
+
         public static ILibraryLoader LibraryLoader
         {
             get { return (ILibraryLoader)ComponentManager.Singleton.InstanceFactory.GetSystemInstance(typeof(ILibraryLoader).FullName); }

@@ -309,16 +309,16 @@ namespace PELTELOR.ElreVia.VisualStyles
         /// </summary>
         private void RecursivelyDeleteEmptyDirectories(string stPath)
         {
-            stPath = Utilities.NormalizePath(stPath, true);
             // Both paths are normalized the same way so the string comparison detects the root.
-            // The loop stops at the root or at the first folder that is not empty.
+            // The loop stops at the root or at the first folder that is not empty. The folders
+            // themselves are named by their own (not lower-cased) path: file names are case-sensitive here.
             string stRootPath = Utilities.NormalizePath(_stRootFolder, true);
 
             // delete while the path is not the root path and above is empty
-            while (stPath!=stRootPath && Directory.GetFileSystemEntries(stPath).Length == 0)
+            while (Utilities.NormalizePath(stPath, true)!=stRootPath && Directory.GetFileSystemEntries(stPath).Length == 0)
             {
                 Directory.Delete(stPath);
-                stPath = Utilities.NormalizePath(Path.GetDirectoryName(stPath), true);
+                stPath = Path.GetDirectoryName(stPath);
             }
         }
 

@@ -5,6 +5,7 @@ using PELTELOR.ElreVia.VisualEditor.Hotkeys;
 using PELTELOR.ElreVia.Core.Device;
 using PELTELOR.ElreVia.VisualObject;
 using System.Diagnostics;
+using PELTELOR.ElreVia.VisualElem;
 
 namespace PELTELOR.ElreVia.VisualObject.Hotkeys
 {

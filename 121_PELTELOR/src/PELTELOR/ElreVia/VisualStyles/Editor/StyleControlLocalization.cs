@@ -5,6 +5,7 @@ namespace PELTELOR.ElreVia.VisualStyles.Editor
 
     using System.Windows.Forms;
 
+    using global::PELTELOR.ElreVia.Core;
     using global::PELTELOR.ElreVia.Core.Components;
     using global::PELTELOR.ElreVia.Core.Objects;
     using global::PELTELOR.ElreVia.Utilities;

@@ -15,7 +15,6 @@ using System.Windows.Forms;
 using System.Drawing;
 using System.Resources;
 using PELTELOR.ElreVia.VisualStyles.Resources;
-using PELTELOR.ElreVia.VisualStyles.Editor.SpecialEntries;
 
 #endregion
 
@@ -573,7 +572,7 @@ namespace PELTELOR.ElreVia.VisualStyles.Editor
             // Normal models split the name into tokens for a hierarchy; every other model type
             // keeps the full name in a flat node. Model is usable here because the base
             // constructor has already stored it.
-            if (Model.ModelType == StyleControlModelType.Normal)
+            if (Model.ModelType == StyleControlStylesModelType.Hierarchical)
             {
                 _entriesNode = new StyleEntriesTreeNode(new TokenizedEntry(dataEntry));
             }

@@ -327,7 +327,7 @@ namespace PELTELOR.ElreVia.VisualStyles.Editor {
 			// Decided once, at construction, and used for both directions. A rebuild is needed
 			// only in Expert mode and only when the token count changes, for example from two
 			// tokens to three.
-			_bRebuildModel = control.StylesModel.ModelType == StyleControlStylesModelType.Expert &&
+			_bRebuildModel = control.StylesModel.ModelType == StyleControlStylesModelType.Hierarchical &&
 				             newValue.Split(StyleControlStylesModel.TOKEN_SEPARATOR).Length != oldValue.Split(StyleControlStylesModel.TOKEN_SEPARATOR).Length;
             _bDoFocus = bDoFocus;
         }
@@ -365,7 +365,7 @@ namespace PELTELOR.ElreVia.VisualStyles.Editor {
             _nodeId = nodeId;
             // Only newValue is checked, and the flag is used for undo as well. In Expert mode, a
             // separator inside the new token adds tree levels.
-            _bRebuildModel = this.StylesControl.StylesModel.ModelType == StyleControlStylesModelType.Expert && newValue.Contains(StyleControlStylesModel.TOKEN_SEPARATOR.ToString());
+            _bRebuildModel = this.StylesControl.StylesModel.ModelType == StyleControlStylesModelType.Hierarchical && newValue.Contains(StyleControlStylesModel.TOKEN_SEPARATOR.ToString());
             _bDoFocus = bDoFocus;
         }
 

@@ -31,7 +31,7 @@ namespace PELTELOR.ElreVia.VisualStyles.Editor
 					if (Utilities.IsLikelyVectorImage(stPath))
 					{
 						// it is saved as vectorbased file
-                        image = ElreVia.Common.VectorbasedImageConverter.RenderVectorImage(stPath, SystemInformation.SmallIconSize, ImageScalingMode.StretchScaling);
+                        image = Common.VectorbasedImageConverter.RenderVectorImage(stPath, SystemInformation.SmallIconSize, ImageScalingMode.StretchScaling);
 					}
 					else
 					{

@@ -6,12 +6,10 @@ using System.Collections.Generic;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Messages;
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.Extensions;
 
 using PELTELOR.ElreVia.DeviceObject;
 using PELTELOR.ElreVia.DeviceEditor;
 
-using PELTELOR.ElreVia.DeviceEditorIOLink.Objects;
 using PELTELOR.ElreVia.DeviceEditorIOLink.Services;
 using PELTELOR.ElreVia.DeviceEditorIOLink.Messages;
 using PELTELOR.ElreVia.DeviceEditorIOLink.Resources;
@@ -182,7 +180,7 @@ namespace PELTELOR.ElreVia.DeviceEditorIOLink.Editor
             ioddTools.LoadIODD(stream);
             stream.Close();
 
-            foreach (string identifier in deviceObject.DeviceInfo.AdditionalFiles.FileRefKeys)
+            foreach (string identifier in ((IRepositoryFileReferenceCollection2)deviceObject.DeviceInfo.AdditionalFiles).FileRefKeys)
             {
                 // Every key with this prefix is loaded, so any number of language files can be
                 // attached.
@@ -203,6 +201,34 @@ namespace PELTELOR.ElreVia.DeviceEditorIOLink.Editor
             return ioddTools;
         }
         
+        /// <summary>
+        /// Stores the value of each initialized variable instance in its parameter (the one Load
+        /// restores from: index*256+subindex above VARIABLESTORAGE_MIN_ID) as "[b0,b1,...]", adding
+        /// the parameter where the connector has none yet.
+        /// </summary>
+        public void Save()
+        {
+            try
+            {
+                IConnector connector = ConnectorEditorFrame.GetConnector(ConnectorId, true);
+                IParameterSet parameterSet = connector.HostParameterSet;
+                foreach (VariableInstance variableInstance in VariableInstances)
+                {
+                    if (!variableInstance.Initialized)
+                        continue;
+                    long parameterID = variableInstance.Index * 256 + variableInstance.Subindex + Constants.VARIABLESTORAGE_MIN_ID;
+                    IParameter parameter = parameterSet.GetParameter(parameterID);
+                    if (parameter == null)
+                        parameter = parameterSet.AddParameter(parameterID, variableInstance.Id, AccessRight.None, AccessRight.None, ChannelType.None, "std:STRING");
+                    parameter.Value = "[" + string.Join(",", variableInstance.GetRawValue()) + "]";
+                }
+            }
+            catch
+            {
+                IOLinkMessage.PostMessage(Severity.Error, Strings.DeviceSaveError);
+            }
+        }
+
         public void Load()
         {
             try

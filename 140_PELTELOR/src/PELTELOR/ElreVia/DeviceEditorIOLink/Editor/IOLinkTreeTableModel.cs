@@ -242,7 +242,7 @@ namespace PELTELOR.ElreVia.DeviceEditorIOLink.Editor
             UserControl ctrl = new UserControl();
             // Read-only access wins over the datatype. A writable simple type not matched below
             // keeps the plain UserControl.
-            if(variableNode.VisibleAccessRights == AccessRight.Read)
+            if(variableNode.VisibleAccessRights == IODD_generic.AccessRightsT.ro)
             {
                 ctrl = new ReadOnlyViewEditor(variableNode);
             }

@@ -487,7 +487,7 @@ namespace PELTELOR.ElreVia.DeviceEditorIOLink.Editor {
         /// bytes were returned.
         /// </summary>
         void readCallback(Services.ParameterServiceResult result, object sender, byte[] values) {
-            if (result == Services.ParameterServiceResult.Success) {
+            if (result == Services.ParameterServiceResult.ReadOk) {
                 if (!(sender is VariableInstance) || values == null) {
                     return;
                 }

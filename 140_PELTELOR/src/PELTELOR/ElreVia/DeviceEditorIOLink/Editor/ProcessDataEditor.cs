@@ -174,7 +174,7 @@ namespace PELTELOR.ElreVia.DeviceEditorIOLink.Editor
 
         private void readCallback(ParameterServiceResult result, object sender, byte[] values)
         {
-            if (result == ParameterServiceResult.SUCCESS)
+            if (result == ParameterServiceResult.ReadOk)
             {
                 // Only a single-byte answer from a VariableInstance request is decoded.
                 if (!(sender is VariableInstance) || values.Length != 1)

@@ -93,7 +93,7 @@ namespace PELTELOR.ElreVia.DeviceEditorIOLink.Events {
 				last = allEntries[allEntries.Length - 1].EntryHandle;
 			}
 
-			callback(EventHistoryReadResult.Ok, entries);
+			callback(EventHistoryReadResult.Success, entries);
 		}
 
 	}

@@ -132,11 +132,11 @@ namespace PELTELOR.ElreVia.DeviceEditorIOLink.Services
                 switch (serviceType)
                 {
                     case IOLinkServices.ReadCommand:
-                        services.Enqueue(new WriteParameterService((int)PDCommands.SetData, 0, null, startBlockCallback, new byte[] { (byte)ParameterExchangeState.ExchangeStarted }));
+                        services.Enqueue(new WriteParameterService((int)ImportantIndexes.SystemCommand, 0, null, startBlockCallback, new byte[] { (byte)SystemCommands.ParamUploadStart }));
                         blockMode = BlockParameterState.StartUpload;
                         break;
                     case IOLinkServices.WriteCommand:
-                        services.Enqueue(new WriteParameterService((int)PDCommands.SetData, 0, null, startBlockCallback, new byte[] { (byte)ParameterExchangeState.DownloadStarted }));
+                        services.Enqueue(new WriteParameterService((int)ImportantIndexes.SystemCommand, 0, null, startBlockCallback, new byte[] { (byte)SystemCommands.ParamDownloadStart }));
                         blockMode = BlockParameterState.StartDownload;
                         break;
                     default:
@@ -321,7 +321,7 @@ namespace PELTELOR.ElreVia.DeviceEditorIOLink.Services
                 case ParameterServiceResult.WriteOk:
                     // Queued behind every caller service, so it is sent last. A download start
                     // pairs with DownloadCompleted, an upload start with ExchangeCompleted.
-                    services.Enqueue(new WriteParameterService((int)PDCommands.SetData, 0, null, endBlockCallback, new byte[] { (byte)(blockMode == BlockParameterState.StartDownload ? ParameterExchangeState.DownloadCompleted : ParameterExchangeState.ExchangeCompleted) }));
+                    services.Enqueue(new WriteParameterService((int)ImportantIndexes.SystemCommand, 0, null, endBlockCallback, new byte[] { (byte)(blockMode == BlockParameterState.StartDownload ? SystemCommands.ParamDownloadEnd : SystemCommands.ParamUploadEnd) }));
                     blockMode = BlockParameterState.Running;
                     break;
                 case ParameterServiceResult.WriteError:

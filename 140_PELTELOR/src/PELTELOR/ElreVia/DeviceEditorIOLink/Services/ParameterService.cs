@@ -15,7 +15,7 @@ namespace PELTELOR.ElreVia.DeviceEditorIOLink.Services
 	/// <summary>
 	/// <para>Parameter Service</para>
 	/// </summary>
-	public class ParameterService : IIOLinkService
+	public partial class ParameterService : IIOLinkService
 	{
 		private IOLinkServices service;
 		private int index;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Resources;
 using PELTELOR.ElreVia.DeviceObject;
-using PELTELOR.ElreVia.Core.PlugIns;
 using PELTELOR.ElreVia.DeviceEditor;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Commands;
@@ -48,6 +47,49 @@ namespace PELTELOR.ElreVia.DeviceEditorIOLink.Editor
             this.connectorId = this.environment.ConnectorId;
         }
         #endregion Constructor
+
+        /// <summary>
+        /// Selects the process data that applies: the first one without a condition or whose
+        /// condition (value of the condition variable) holds. When it differs from the current one
+        /// (or on the first call), the process data variables and the connector's I/O parameters
+        /// are rebuilt from it.
+        /// </summary>
+        public void UpdateProcessData()
+        {
+            IODD_generic.ProcessDataT processData = null;
+            foreach (IODD_generic.ProcessDataT candidate in ioddTools.IODD.ProfileBody.DeviceFunction.ProcessDataCollection.ProcessData)
+            {
+                if (candidate.Condition == null || conditionHolds(candidate.Condition))
+                {
+                    processData = candidate;
+                    break;
+                }
+            }
+            if (processData == null)
+                return;
+            if (ioVariablesInitialized && processData == actualProcessData)
+                return;
+            actualProcessData = processData;
+            changeIOVariables(processData);
+            changeIOParameter(processData);
+            ioVariablesInitialized = true;
+        }
+
+        private bool conditionHolds(IODD_generic.ConditionT condition)
+        {
+            VariableInstance variable = variableInstances.GetInstance(condition.VariableId, condition.SubindexSpecified ? condition.Subindex : 0);
+            if (variable == null)
+                return false;
+            object value = ValueEncoder.decodeObject(variable);
+            try
+            {
+                return System.Convert.ToInt64(value) == condition.Value;
+            }
+            catch (System.Exception)
+            {
+                return false;
+            }
+        }
 
 
         /// <summary>

@@ -83,7 +83,7 @@ namespace PELTELOR.ElreVia.DeviceEditorIOLink.Events
         private static string GetEventName(int i)
         {
             int j;
-            IEnumerationValue enumValue = EventStringEnum.GetEnumerationValue(i, out j);
+            IEnumerationValue enumValue = EventStringEnum.GetEnumerationValue(i.ToString(), out j);
 
             if(enumValue != null && enumValue.VisibleName.Length > 0)
                 return (string)enumValue.VisibleName;
@@ -94,7 +94,7 @@ namespace PELTELOR.ElreVia.DeviceEditorIOLink.Events
         private static string GetEventDescription(int i)
         {
             int j;
-            IEnumerationValue enumValue = EventStringEnum.GetEnumerationValue(i, out j);
+            IEnumerationValue enumValue = EventStringEnum.GetEnumerationValue(i.ToString(), out j);
 
             // Unknown codes get an empty description.
             if (enumValue != null)

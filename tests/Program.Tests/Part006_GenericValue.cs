@@ -1,0 +1,35 @@
+using System;
+using PELTELOR.ElreVia.CommonUtility.GenericValue;
+using PELTELOR.ElreVia.Core.Components;
+using Xunit;
+
+namespace Program.Tests
+{
+    /// <summary>
+    /// Part 006, the generic values that 117's SFC attributes create through the factory's TypeGuid: a subrange
+    /// value checks the text against its bounds.
+    /// </summary>
+    public class Part006_GenericValue
+    {
+        private static readonly Guid GenericValueFactory = new Guid("{B9E19460-423E-4fc7-A67B-0463B777A9A6}");
+
+        [Fact]
+        public void SubrangeZeroToTenAcceptsFiveAndRefusesElevenAsOutOfRange()
+        {
+            Platform.Start();
+            IGenericValueFactory factory = (IGenericValueFactory)ComponentManager.Singleton.CreateInstance(GenericValueFactory);
+            ISubrangeValueTemplate template = (ISubrangeValueTemplate)factory.CreateTemplate(typeof(ISubrangeValueTemplate));
+            template.BaseType = "INT";
+            template.LowerBound = 0;
+            template.UpperBound = 10;
+            ISubrangeValue value = factory.Create(template);
+
+            string stMessage;
+            Assert.True(value.Validate("5", out stMessage));
+            Assert.False(value.Validate("11", out stMessage));
+            Assert.Equal("The value is out of the range.", stMessage);
+            Assert.False(value.Validate("x", out stMessage));
+            Assert.Equal("The value must be a whole number.", stMessage);
+        }
+    }
+}
