@@ -53,6 +53,17 @@ namespace PELTELOR.ElreVia.VisualElem
         Expression = ExpressionAllowed,
         Input = TextIdNode,
         Output = TooltipIdNode,
-        TriggerStandardInput = TriggerStandardInputAttribute,
+        TriggerStandardInput = TriggerStandardInputAttribute,        // The names part 073's code generation uses (each beside the attribute's name in the description files).
+        BasicOmitAssign = OmitAssign, BasicAddressAssign = AddressAssign,
+        ComplexElementInit = ComplexElementInitProvider, MarkerComplexElemInitProvider = ComplexElementInitProvider,
+        PointerMultipleUsage = MultipleUsage, MarkerMultipleUsage = MultipleUsage,
+        StructVisuBlobInit = VisuElement, VisuBlobInit = VisuElement,
+        TableConfigType = ConfigDialogTypeAttribute, TableConfigDefault = ConfigDefaultAttribute,
+        BasicTextStringProvider = IndividualTextAllocation, AllocateText = IndividualTextAllocation, MarkerTextstr = IndividualTextAllocation,
+        BasicTypeAssignSource = TypeSource, TypeAssignSource = TypeSource, TypeAssignDest = TypeDest,
+        SizeAssignSource = SizeSource, SizeAssignDest = SizeDest, UseInitValue = UseConnectionInitValue,
+        VcFontAttribute = InputTypeAttribute, e_EditorType = InputTypeAttribute,
+        MarkerFlagValue = FlagValue, MarkerFlagOffset = FlagOffset, MarkerFlagBase = FlagBase, MarkerFlagVar = FlagVariable,
+        MarkerInput = InputTypeIdAttribute,
     }
 }

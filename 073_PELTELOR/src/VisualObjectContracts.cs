@@ -453,12 +453,12 @@ namespace PELTELOR.ElreVia.VisualObject
 		ICommonVisualizationClientViewSettings CommonViewSettings { get; }
 	}
 
-	public interface ITargetVisualizationObject
+	public interface ITargetVisualizationObject : PELTELOR.ElreVia.Core.Objects.IObject
 	{
 		ITargetVisualizationViewSettings ViewSettings { get; }
 	}
 
-	public interface IWebVisualizationObject
+	public interface IWebVisualizationObject : PELTELOR.ElreVia.Core.Objects.IObject
 	{
 		IWebVisualizationViewSettings ViewSettings { get; }
 	}

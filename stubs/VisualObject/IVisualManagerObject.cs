@@ -5,7 +5,7 @@ using System.Collections;
 
 namespace PELTELOR.ElreVia.VisualObject
 {
-    public interface IVisualManagerObject
+    public interface IVisualManagerObject : IObject
     {
         IMetaObject MetaObject { get; set; }
 

@@ -7,7 +7,7 @@ using PELTELOR.ElreVia.TextDocument;
 
 namespace PELTELOR.ElreVia.VisualObject
 {
-    public interface IVisualObject
+    public interface IVisualObject : PELTELOR.ElreVia.Core.Objects.IObject
     {
         /// <summary>The declaration of the visualization's interface variables.</summary>
         ITextDocument Interface { get; }

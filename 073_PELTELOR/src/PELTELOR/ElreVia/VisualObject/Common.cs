@@ -28,6 +28,14 @@ namespace PELTELOR.ElreVia.VisualObject
             return stVisuName + VISU_FB_EXTENSION;
         }
 
+        /// <summary>The visualization's name from its function block type's name (GetVisuTypename reversed).</summary>
+        public static string GetVisuName(string stVisuTypename)
+        {
+            if (stVisuTypename != null && stVisuTypename.EndsWith(VISU_FB_EXTENSION, System.StringComparison.Ordinal))
+                return stVisuTypename.Substring(0, stVisuTypename.Length - VISU_FB_EXTENSION.Length);
+            return stVisuTypename;
+        }
+
         /// <summary>The ending of the function block that handles a visualization's inputs.</summary>
         public static string VISU_INPUT_FB_EXTENSION = "__inp";
 

@@ -26,7 +26,7 @@ namespace PELTELOR.ElreVia.VisualObject
     /// </summary>
     [StorageVersion("3.5.4.0")]
     [TypeGuid("{49395B8D-29D2-40DB-A655-EAE6A5627611}")]
-    internal sealed class TrendRecordingObject : GenericObject2, ITrendRecordingObject
+    internal sealed class TrendRecordingObject : GenericObject2, ITrendRecordingObject, PELTELOR.ElreVia.Core.LanguageModel.ILanguageModelProvider
     {
         #region fields
 

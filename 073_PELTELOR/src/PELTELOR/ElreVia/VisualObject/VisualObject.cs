@@ -29,7 +29,7 @@ namespace PELTELOR.ElreVia.VisualObject
 	/// </summary>
 	[StorageVersion("3.3.0.0")]
 	[TypeGuid("{F18BEC89-9FEF-401d-9953-2F11739A6808}")]
-	public class VisualObject : GenericObject2, IVisualObject5
+	public class VisualObject : GenericObject2, IVisualObject5, PELTELOR.ElreVia.Core.LanguageModel.ILanguageModelProvider
 	{
 		/// <summary>
 		/// Implements a Visual Object

@@ -258,6 +258,15 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGeneration
         /// </summary>
         public const string UnitConversionReadOnly = "UnitConversionReadOnly";
 
+        /// <summary>
+        /// Attribute names of the attached instance, the connection's init value and the configuration
+        /// (table) type and default (as the type node attributes name them).
+        /// </summary>
+        public const string AttachedInstanceVariable = "AttachedInstanceVariable";
+        public const string UseInitValue = "UseInitValue";
+        public const string ConfigurationType = "ConfigurationType";
+        public const string ConfigurationDefault = "ConfigurationDefault";
+
         public static class Compiler
         {
             /// <summary>

@@ -8,6 +8,7 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGeneration
    using PELTELOR.ElreVia.Core.LanguageModel;
    using PELTELOR.ElreVia.Core.Messages;
    using PELTELOR.ElreVia.VisualElem;
+   using Common = PELTELOR.ElreVia.VisualObject.Common;
 
    /// <summary>Implements code generation for a single visualization.</summary>
    internal partial class CodeGenerationVisu

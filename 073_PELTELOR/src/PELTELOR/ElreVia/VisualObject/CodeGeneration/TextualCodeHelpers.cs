@@ -105,6 +105,12 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGeneration
                 _attributes.Add(new KeyValuePair<string, string>(attr, attrValue));
         }
 
+        /// <summary>An attribute without a value ({attribute 'name'}).</summary>
+        public void AddAttribute(string attr)
+        {
+            AddAttribute(attr, null);
+        }
+
         public virtual string GetAttributeValue(string attr)
         {
             foreach (KeyValuePair<string, string> kv in _attributes)

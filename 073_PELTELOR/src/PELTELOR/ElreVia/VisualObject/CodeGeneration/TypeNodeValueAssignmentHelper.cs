@@ -6,6 +6,7 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGeneration
 	using VisualElem;
 	using LM = PELTELOR.ElreVia.Core.LanguageModel;
 	using Utilities = PELTELOR.ElreVia.VisualObject.Utilities;
+	using Common = PELTELOR.ElreVia.VisualObject.Common;
 	
 	internal static class TypeNodeValueAssignmentHelper {
 

@@ -1654,17 +1654,17 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGeneration
 			{
 				return;
 			}
-			if (!Utilities.NodeHasOldAttribute(node, CommonAttributes.SizeAssignSource, Attributes.SizeAssignSource))
+			if (!Utilities.NodeHasOldAttribute(node, CommonAttributes.SizeAssignSource, Attributes.SizeAssignment.Source))
 			{
 				return;
 			}
-			string sizeAssignDest = node.Attributes.GetAttributeValue(Attributes.SizeAssignSource);
+			string sizeAssignDest = node.Attributes.GetAttributeValue(Attributes.SizeAssignment.Source);
 			if (sizeAssignDest.Length == 0)
 			{
 				AddCompilerMessage("SizeAssignmentAttributeNoValue_Warning", /*error*/ false, node, node.Name);
 				return;
 			}
-			IBasicTypeNode nodeToAssignTo = FindBasicTypeNodeByAssignDest(node, sizeAssignDest, Attributes.SizeAssignDest);
+			IBasicTypeNode nodeToAssignTo = FindBasicTypeNodeByAssignDest(node, sizeAssignDest, Attributes.SizeAssignment.Destination);
 			if (nodeToAssignTo == null)
 			{
 				AddCompilerMessage("SizeAssignmentDestinationNotFound_Warning", /*error*/ false, node, sizeAssignDest, node.Name);
@@ -1685,18 +1685,18 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGeneration
 			{
 				return;
 			}
-			if (!Utilities.NodeHasOldAttribute(node, CommonAttributes.BasicTypeAssignSource, Attributes.TypeAssignSource))
+			if (!Utilities.NodeHasOldAttribute(node, CommonAttributes.BasicTypeAssignSource, Attributes.TypeAssignment.Source))
 			{
 				return;
 			}
 
-			string typeAssignDest = node.Attributes.GetAttributeValue(Attributes.TypeAssignSource);
+			string typeAssignDest = node.Attributes.GetAttributeValue(Attributes.TypeAssignment.Source);
 			if (typeAssignDest.Length == 0)
 			{
 				AddCompilerMessage("TypeAssignmentAttributeNoValue_Warning", false, node, node.Name);
 				return;
 			}
-			IBasicTypeNode nodeToAssignTo = FindBasicTypeNodeByAssignDest(node, typeAssignDest, Attributes.TypeAssignDest);
+			IBasicTypeNode nodeToAssignTo = FindBasicTypeNodeByAssignDest(node, typeAssignDest, Attributes.TypeAssignment.Destination);
 			if (nodeToAssignTo == null)
 			{
 				AddCompilerMessage("TypeAssignmentDestinationNotFound_Warning", false, node, typeAssignDest, node.Name);
@@ -1706,7 +1706,7 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGeneration
 			// Duplicated because the caller also uses value in its own assignment.
 			IExpression assignedValue = LMBuilder.CreateOperatorExpression(NodePosition(nodeToAssignTo), Operator.TypeOf, DUP(value));
 
-			if (nodeToAssignTo.Attributes.HasAttribute(Attributes.TypeAssignUseSystemTypeClass))
+			if (nodeToAssignTo.Attributes.HasAttribute(Attributes.TypeAssignment.UseSystemTypeClass))
 			{
 				nodeToAssignTo.Value = assignedValue;
 			}
@@ -1740,18 +1740,18 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGeneration
 			{
 				return;
 			}
-			if (!Utilities.NodeHasOldAttribute(node, CommonAttributes.BasicTypeAssignSource, Attributes.TypeAssignSource))
+			if (!Utilities.NodeHasOldAttribute(node, CommonAttributes.BasicTypeAssignSource, Attributes.TypeAssignment.Source))
 			{
 				return;
 			}
 
-			string typeAssignDest = node.Attributes.GetAttributeValue(Attributes.TypeAssignSource);
+			string typeAssignDest = node.Attributes.GetAttributeValue(Attributes.TypeAssignment.Source);
 			if (typeAssignDest.Length == 0)
 			{
 				AddCompilerMessage("TypeAssignmentAttributeNoValue_Warning", false, node, node.Name);
 				return;
 			}
-			IBasicTypeNode nodeToAssignTo = FindBasicTypeNodeByAssignDest(node, typeAssignDest, Attributes.TypeAssignDest);
+			IBasicTypeNode nodeToAssignTo = FindBasicTypeNodeByAssignDest(node, typeAssignDest, Attributes.TypeAssignment.Destination);
 			if (nodeToAssignTo == null)
 			{
 				AddCompilerMessage("TypeAssignmentDestinationNotFound_Warning", false, node, typeAssignDest, node.Name);
@@ -1760,7 +1760,7 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGeneration
 
 			IExpression assignedValue = LMBuilder.CreateOperatorExpression(NodePosition(nodeToAssignTo), Operator.TypeOf, DUP(value));
 
-			if (nodeToAssignTo.Attributes.HasAttribute(Attributes.TypeAssignUseSystemTypeClass))
+			if (nodeToAssignTo.Attributes.HasAttribute(Attributes.TypeAssignment.UseSystemTypeClass))
 			{
 				nodeToAssignTo.Value = assignedValue;
 			}
@@ -1939,22 +1939,22 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGeneration
 			{
 				return false;
 			}
-			if (stAttribute == Attributes.TypeAssignDest)
+			if (stAttribute == Attributes.TypeAssignment.Destination)
 			{
-				if (!Utilities.NodeHasOldAttribute(tn, CommonAttributes.TypeAssignDest, Attributes.TypeAssignDest))
+				if (!Utilities.NodeHasOldAttribute(tn, CommonAttributes.TypeAssignDest, Attributes.TypeAssignment.Destination))
 				{
 					return false;
 				}
-				string stNodeAssignDest = tn.Attributes.GetAttributeValue(Attributes.TypeAssignDest);
+				string stNodeAssignDest = tn.Attributes.GetAttributeValue(Attributes.TypeAssignment.Destination);
 				return string.Compare(stNodeAssignDest, stAssignDest) == 0;
 			}
-			else if (stAttribute == Attributes.SizeAssignDest)
+			else if (stAttribute == Attributes.SizeAssignment.Destination)
 			{
-				if (!Utilities.NodeHasOldAttribute(tn, CommonAttributes.SizeAssignDest, Attributes.SizeAssignDest))
+				if (!Utilities.NodeHasOldAttribute(tn, CommonAttributes.SizeAssignDest, Attributes.SizeAssignment.Destination))
 				{
 					return false;
 				}
-				string stNodeAssignDest = tn.Attributes.GetAttributeValue(Attributes.SizeAssignDest);
+				string stNodeAssignDest = tn.Attributes.GetAttributeValue(Attributes.SizeAssignment.Destination);
 				return string.Compare(stNodeAssignDest, stAssignDest) == 0;
 			}
 			return false;

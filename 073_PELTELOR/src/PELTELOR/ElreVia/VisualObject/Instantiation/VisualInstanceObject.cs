@@ -16,7 +16,7 @@ namespace PELTELOR.ElreVia.VisualObject.Instantiation
 {
     [TypeGuid("{B3A21D77-F4F3-44AB-9176-F486953F5497}")]
     [StorageVersion("3.3.0.0")]
-    public class VisualInstanceObject : GenericObject2, IVisualInstanceObject
+    public class VisualInstanceObject : GenericObject2, IVisualInstanceObject, PELTELOR.ElreVia.Core.LanguageModel.ILanguageModelProvider
     {
         #region IVisualInstanceObject Members
 
