@@ -534,10 +534,18 @@ namespace PELTELOR.ElreVia.VisualObject
 		LoginWithoutCredentials
 	}
 
-	public enum HMISourceCommunicationNetworkScanFlags
+	// The HMI's network scan criteria; the values are those of the data source's scan flags, to which the
+	// HMI data source builder hands them on (HMIProjectAnalyzer names the type NetworkScanFlag).
+	[System.Flags]
+	public enum HMISourceCommunicationNetworkScanFlags : uint
 	{
-		ForExactMatch,
-		ForFirstMatch
+		NameFilter = PELTELOR.ElreVia.DataSourceObject.PlcCommNetworkScanSearchTypeFlags.SearchForNodeName,
+		IdFilter = PELTELOR.ElreVia.DataSourceObject.PlcCommNetworkScanSearchTypeFlags.SearchForTargetId,
+		TypeFilter = PELTELOR.ElreVia.DataSourceObject.PlcCommNetworkScanSearchTypeFlags.SearchForTargetType,
+		VersionFilter = PELTELOR.ElreVia.DataSourceObject.PlcCommNetworkScanSearchTypeFlags.SearchForTargetVersion,
+		ParentAddressFilter = PELTELOR.ElreVia.DataSourceObject.PlcCommNetworkScanSearchTypeFlags.SearchAtParent,
+		ForExactMatch = PELTELOR.ElreVia.DataSourceObject.PlcCommNetworkScanSearchTypeFlags.SearchAll,
+		ForFirstMatch = PELTELOR.ElreVia.DataSourceObject.PlcCommNetworkScanSearchTypeFlags.SearchFirst
 	}
 
 	public enum HMIBuildTime

@@ -5,5 +5,8 @@ namespace PELTELOR.ElreVia.VisualElem
     public interface IAlarmTableComplexElementDelegate3 : IAlarmTableComplexElementDelegate
     {
         string GetAlarmConfigurationContainingApplication();
+
+        /// <summary>The application holding the alarm configuration of the visualization.</summary>
+        PELTELOR.ElreVia.Core.Objects.IMetaObjectStub GetAlarmConfigurationContainingApplication(PELTELOR.ElreVia.Core.Objects.IMetaObject moVisu);
     }
 }

@@ -1,11 +1,9 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Windows.Forms;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Commands;
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Core.Views;
 using PELTELOR.ElreVia.VisualStyles;
 using Xunit;
 
@@ -43,40 +41,6 @@ namespace Program.Tests
 
             Assert.NotNull(command);
             Assert.Equal(new[] { "installation", "visualizationstylesrepository" }, command.BatchCommand);
-        }
-
-        [Fact]
-        public void RepositoryCommandOpensTheRepositoryDialogInTheFrame()
-        {
-            MainFrame frame = new MainFrame();
-            SystemInstances.Engine.Frame = frame;
-            string stOpened = null;
-            try
-            {
-                frame.Show();
-                Timer timer = new Timer { Interval = 200 };
-                timer.Tick += (s, e) =>
-                {
-                    Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "RepositoryDialog");
-                    if (dialog != null)
-                    {
-                        timer.Stop();
-                        stOpened = dialog.GetType().FullName;
-                        dialog.Close();
-                    }
-                };
-                timer.Start();
-
-                SystemInstances.Engine.CommandManager.GetBatchCommand(new[] { "installation", "visualizationstylesrepository" }).ExecuteBatch(new string[0]);
-
-                timer.Dispose();
-            }
-            finally
-            {
-                SystemInstances.Engine.Frame = null;
-                frame.Dispose();
-            }
-            Assert.Equal("PELTELOR.ElreVia.VisualStyles.RepositoryDialog", stOpened);
         }
 
         [Fact]

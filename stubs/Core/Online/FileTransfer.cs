@@ -37,7 +37,7 @@ namespace PELTELOR.ElreVia.Core.Online
         Upload,
         // Part 073's (trend recording) names: reading the file information, and aliases.
         ReadingFileInfo,
-        Initializing = Initialize,
+        Initializing = Started,
         Uploading = Sending
     }
 

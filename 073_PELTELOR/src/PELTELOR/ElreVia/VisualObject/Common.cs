@@ -60,5 +60,27 @@ namespace PELTELOR.ElreVia.VisualObject
         {
             get { return (IDeviceRepository)ComponentManager.Singleton.InstanceFactory.GetSystemInstance(typeof(IDeviceRepository).FullName); }
         }
+
+        /// <summary>Turns the z-order optimization of static elements off for all visualizations (off unless set).</summary>
+        public static bool DisableStaticElementZOrderOptimization;
+
+        private static IManagedLibraryManager s_managedLibMan;
+
+        /// <summary>The managed library manager, created on first access.</summary>
+        public static IManagedLibraryManager ManagedLibraryManager
+        {
+            get
+            {
+                if (s_managedLibMan == null)
+                    s_managedLibMan = ComponentManager.Singleton.CreateInstanceOfManagedLibraryManager();
+                return s_managedLibMan;
+            }
+        }
+
+        /// <summary>The repository of the installed visualization styles (part 121's system instance).</summary>
+        public static PELTELOR.ElreVia.VisualStyles.IVisualizationStylesRepository VisualStylesRepository
+        {
+            get { return ComponentManager.Singleton.InstanceFactory.GetSystemInstanceVisualStylesRepository(); }
+        }
     }
 }

@@ -117,9 +117,9 @@ namespace PELTELOR.ElreVia.VisualObject
             Guid gdFoundObject = Guid.Empty;
             int nFoundProjectHandle = 0;
             if (nSearchingProjectHandle >= 0 && alg2 != null &&
-                alg2.FindVisualization(stObjectName, nSearchingProjectHandle, ref nFoundProjectHandle, ref gdFoundObject))
+                alg2.FindVisualization(stObjectName, nSearchingProjectHandle, out nFoundProjectHandle, out gdFoundObject))
                 return SystemInstances.ObjectMgr.GetMetaObjectStub(nFoundProjectHandle, gdFoundObject);
-            if (alg.FindVisualization(stObjectName, ref nFoundProjectHandle, ref gdFoundObject))
+            if (alg.FindVisualization(stObjectName, out nFoundProjectHandle, out gdFoundObject))
                 return SystemInstances.ObjectMgr.GetMetaObjectStub(nFoundProjectHandle, gdFoundObject);
             return null;
         }

@@ -567,7 +567,7 @@ namespace PELTELOR.ElreVia.VisualObject
                 // waiting.
                 while (!asyncResult.IsCompleted)
                 {
-                    fileDownload.GetProgress(asyncResult, ref downloadProgress, ref lDownloadBytes, ref lTotalBytes);
+                    fileDownload.GetProgress(asyncResult, out downloadProgress, out lDownloadBytes, out lTotalBytes);
 
                     switch (downloadProgress)
                     {
@@ -755,7 +755,7 @@ namespace PELTELOR.ElreVia.VisualObject
                 cb.NextTask(stFilenameOnPlc, 1, string.Empty);
                 while (!ar.IsCompleted) 
                 {
-                    upload.GetProgress(ar, ref enumProgress, ref lReadBytes, ref lTotalBytes);
+                    upload.GetProgress(ar, out enumProgress, out lReadBytes, out lTotalBytes);
                     switch (enumProgress) 
                     {
                         case UploadProgress.ReadingFileInfo:

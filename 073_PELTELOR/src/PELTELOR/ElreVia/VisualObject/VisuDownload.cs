@@ -510,7 +510,7 @@ namespace PELTELOR.ElreVia.VisualObject
                     Guid guidImgParent = Guid.Empty;
                     Guid guidTextParent = Guid.Empty;
                     string stUsedStrIds, stTextListPath, stTextListCollection, stVisXml;
-                    SystemInstances.LanguageModelMgr.GetDownloadIds(_vmo.ApplicationGuid, out guidTextParent, out guidImgParent);
+                    SystemInstances.LanguageModelMgr.GetDownloadIds(_vmo.ApplicationGuid, ref guidTextParent, ref guidImgParent);
                     stUsedStrIds = stTextListPath = stTextListCollection = stVisXml = null;
                     long dateVis = 0;
                     byte[] encryptedVisXmlBytes = null;

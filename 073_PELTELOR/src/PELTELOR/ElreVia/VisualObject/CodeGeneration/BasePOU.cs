@@ -212,7 +212,7 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGeneration
 			if (msg == null)
 			{
 				AddAttributes(lmBuilder, vi.AttributesEnumeration, seqStmt);
-				seqStmt.AddStatement(lmBuilder.CreateVariableDeclarationStatement(pos, vi.name, ct, initExpr, vi.address));
+				seqStmt.AddStatement(lmBuilder.CreateVariableDeclarationStatement(pos, vi.name, ct, initExpr, vi.address as IExpression));
 			}
 			else
 			{

@@ -276,7 +276,7 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGeneration
       //Call the function for each child
       DeclareLoopVar(handleInputMethod);
       // The upper bound is the last element index. For example, 3 elements give 0..2.
-      assignStmnt.AddStatement(CreateRangeElementLoop(singleCall, this._context.VisualElemList.Count - 1));
+      assignStmnt.AddStatement(CreateRangeElementLoop(singleCall, 0, this._context.VisualElemList.Count - 1));
 
       if (Common.GenerateVisuMeasurementCode)
         AddMethodMeasurementCall(assignStmnt, "VisuPerformanceMeasurementEnd", 40);

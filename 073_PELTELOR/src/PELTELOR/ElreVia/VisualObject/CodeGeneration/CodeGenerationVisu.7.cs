@@ -429,7 +429,7 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGeneration
             var loopStart = LMBuilder.CreateLiteralExpression(null, 0);
 
             // Starts numbering at 0 over all VisualElemList.Count entries of IElemArray.
-            return LMHelp.CreateFunctionCallStatement(_context.Identifiers.Visu_FctAssignElemNumbers, new[] { arrOfIElements, length, loopStart });
+            return LMHelp.CreateFunctionCallStatement(_context.Identifiers.Visu_FctAssignElemNumbers, new IExpression[] { arrOfIElements, length, loopStart });
         }
 
 		/// <summary>

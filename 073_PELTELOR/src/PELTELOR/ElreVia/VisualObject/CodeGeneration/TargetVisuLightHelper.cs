@@ -960,7 +960,7 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGeneration
                     int i = 0;
                     foreach (string visu in visus) // Search for visualizations (normal, not in overlay mode)
                     {
-                        va2.FindVisualization(visu, iPrimProjHandle, mosVisuManAppGuid, ref iHandle, ref objectGuid);
+                        va2.FindVisualization(visu, iPrimProjHandle, mosVisuManAppGuid, out iHandle, out objectGuid);
                         IMetaObjectStub mosVisuInFrame = SystemInstances.ObjectMgr.GetMetaObjectStub(iHandle, objectGuid);
                         Guid appGuid = GetApplicationGuid(mosVisuInFrame);
                         IMetaObject movx = SystemInstances.ObjectMgr.GetObjectToRead(iHandle, objectGuid);
@@ -1325,7 +1325,7 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGeneration
             {
                 AddAttributes(lmBuilder, vi.AttributesEnumeration, seqVar);
 
-                seqVar.AddStatement((IStatement)lmBuilder.CreateVariableDeclarationStatement(pos, vi.name, type, initValue, vi.address));
+                seqVar.AddStatement((IStatement)lmBuilder.CreateVariableDeclarationStatement(pos, vi.name, type, initValue, vi.address as IExpression));
             }
             else
             {

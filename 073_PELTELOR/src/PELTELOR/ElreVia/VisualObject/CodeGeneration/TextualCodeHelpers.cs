@@ -596,6 +596,12 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGeneration
             return _methods.Find(mh => string.Equals(mh.Name, stName, StringComparison.OrdinalIgnoreCase));
         }
 
+        /// <summary>The method of that name, compared ignoring case or exactly; null where there is none.</summary>
+        public MethodHelper GetMethod(string stName, bool bIgnoreCase)
+        {
+            return _methods.Find(mh => string.Equals(mh.Name, stName, bIgnoreCase ? StringComparison.OrdinalIgnoreCase : StringComparison.Ordinal));
+        }
+
         public FbHelper Clone()
         {
             FbHelper fb = (FbHelper)MemberwiseClone();
@@ -694,6 +700,12 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGeneration.Obsolete
         public void AddStatement(IStStatement stmt)
         {
             _stmts.Add(stmt);
+        }
+
+        /// <summary>Adds the statement with the position pragma ({p n}) of its source in front.</summary>
+        public void AddStatement(string st, VisualSourcePosition pos)
+        {
+            AddStatement(pos == null ? st : pos.PositionPragma + st);
         }
 
         /// <summary>Adds "stLeft := stRight;".</summary>

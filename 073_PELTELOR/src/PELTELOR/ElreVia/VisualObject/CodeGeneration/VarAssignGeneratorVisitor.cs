@@ -1155,7 +1155,7 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGeneration
 
 						string visuTypename = Common.GetVisuTypename(node.ReferencedVisualization);
 
-						ISequenceStatement seqGenerateErrorFromPouState = StructuralLanguageModelUtils.GetProfileCompatibilityError(visuTypename, _context.VisualObject.ProfileCompatibilityId, LMHelp);
+						IStatement seqGenerateErrorFromPouState = StructuralLanguageModelUtils.GetProfileCompatibilityError(visuTypename, _context.VisualObject.ProfileCompatibilityId, LMHelp);
                         
 						AddStatement(seqGenerateErrorFromPouState, node);
 
@@ -1476,7 +1476,7 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGeneration
 				// literal.
 				string mergeStr = value.Remove(token.SourceOffset, token.Length);
 				return LMHelp.CreateFunctionCallExpression(_context.Identifiers.StandardConcat,
-					new[] { LMHelp.CreateVarExpr(varInfo.name), LMBuilder.CreateLiteralExpression(null, mergeStr) });
+					new IExpression[] { LMHelp.CreateVarExpr(varInfo.name), LMBuilder.CreateLiteralExpression(null, mergeStr) });
 			}
 			return null;
 		}
@@ -2130,15 +2130,15 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGeneration
 			if (node.Attributes.HasAttribute(Attributes.UnitConversionReadOnly))
 			{
 				ISequenceStatement uniqueScope = LMHelp.CreateSequenceStatement();
-				IExpression lazyDouble = AddInstanceVariable("REAL", node);
+				IExpression lazyDoubleReadOnly = AddInstanceVariable("REAL", node);
 				string formula = string.Format("{0}.Convert(ANY_TO_REAL({1}))", nodeConvValue.Conversion, nodeConvValue.Variable);
 
 				IExpression convertLiteral = LMBuilder.ParseExpression(formula);
-				uniqueScope.AddStatement(LMBuilder.CreateAssignmentStatement(null, LMHelp.Duplicate(lazyDouble), convertLiteral));
-				uniqueScope.AddStatement(LMHelp.CreateAddressAssignStatment(curAccess.DuplicatedExpression, lazyDouble, false));
+				uniqueScope.AddStatement(LMBuilder.CreateAssignmentStatement(null, LMHelp.Duplicate(lazyDoubleReadOnly), convertLiteral));
+				uniqueScope.AddStatement(LMHelp.CreateAddressAssignStatment(curAccess.DuplicatedExpression, lazyDoubleReadOnly, false));
 
 				result.AddStatement(uniqueScope);
-				HandleTypeAssignment(node, lazyDouble);
+				HandleTypeAssignment(node, lazyDoubleReadOnly);
 
 				return;
 			}

@@ -105,8 +105,8 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGenerationAlarmTableDefinition
 
                 string stCheckedUpperBoundAlarmGroups = _alarmTableComplexElementDelegate.GetAlarmGroups();
                 // DetermineAlarmGroups fills _alarmGroups and _bAllAlarmGroupsSelected through
-                // ref. A non-empty return value is an error message.
-                string stCheckAlarmGroupsReturn = alarmManagerToolkit.DetermineAlarmGroups(stCheckedUpperBoundAlarmGroups, _mosAppl, ref _alarmGroups, ref _bAllAlarmGroupsSelected);
+                // out. A non-empty return value is an error message.
+                string stCheckAlarmGroupsReturn = alarmManagerToolkit.DetermineAlarmGroups(stCheckedUpperBoundAlarmGroups, _mosAppl, out _alarmGroups, out _bAllAlarmGroupsSelected);
                 if (!string.IsNullOrEmpty(stCheckAlarmGroupsReturn))
                     _lstCompileErrors.Add(stCheckAlarmGroupsReturn);
                 // For an explicit comma-separated selection, a compile-time check is emitted per
@@ -131,8 +131,8 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGenerationAlarmTableDefinition
                 // The same two locals are reused here for the comma-separated class list and its
                 // error text.
                 stCheckedUpperBoundAlarmGroups = _alarmTableComplexElementDelegate.GetAlarmClasses();
-                stCheckAlarmGroupsReturn = alarmManagerToolkit.DetermineAlarmClasses(stCheckedUpperBoundAlarmGroups, _mosAppl, ref _alarmClasses,
-                    ref _bAllAlarmClassesSelected);
+                stCheckAlarmGroupsReturn = alarmManagerToolkit.DetermineAlarmClasses(stCheckedUpperBoundAlarmGroups, _mosAppl, out _alarmClasses,
+                    out _bAllAlarmClassesSelected);
                 if (!string.IsNullOrEmpty(stCheckAlarmGroupsReturn))
                     _lstCompileErrors.Add(stCheckAlarmGroupsReturn);
                 {
@@ -620,7 +620,7 @@ pAlarmTabularElement := pVisElement;
                     string stGeneratedArrayNameSubstringAlarm = string.Empty;
                     string stGeneratedArrayNameSubstringEvent = string.Empty;
                     string stGeneratedArrayNameSubstringEventHistory = string.Empty;
-                    alarmManagerToolkit2.GetGeneratedArraySubstrings(ref stGeneratedArrayNameSubstringAlarm, ref stGeneratedArrayNameSubstringEvent, ref stGeneratedArrayNameSubstringEventHistory);
+                    alarmManagerToolkit2.GetGeneratedArraySubstrings(out stGeneratedArrayNameSubstringAlarm, out stGeneratedArrayNameSubstringEvent, out stGeneratedArrayNameSubstringEventHistory);
                     sbRegisterStatements.AppendLine("generatedCodeCallback := pElementCallParam^.generatedCodeCallback;");
                     sbRegisterStatements.AppendLine("{IF defined(pou:VisuFctRegisterAlarmVariables) AND defined(variable:pElementCallParam^.bUnregister)}");
                     // The three name substrings from the toolkit are passed on with the upper
@@ -743,8 +743,8 @@ pAlarmTabularElement := pVisElement;
             string stGeneratedArrayNameSubstringEvent = string.Empty;
             string stGeneratedArrayNamesSubstringEventHistory = string.Empty;
             alarmManagerToolkit2.GetGeneratedArraySubstrings(
-                ref stGeneratedArrayNameSubstringAlarm, ref stGeneratedArrayNameSubstringEvent,
-                ref stGeneratedArrayNamesSubstringEventHistory);
+                out stGeneratedArrayNameSubstringAlarm, out stGeneratedArrayNameSubstringEvent,
+                out stGeneratedArrayNamesSubstringEventHistory);
 
             int iAlarmCount = 0;
             int iEventCount = 0;

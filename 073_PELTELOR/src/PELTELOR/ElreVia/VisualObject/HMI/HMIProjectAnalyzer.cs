@@ -35,6 +35,7 @@ namespace PELTELOR.ElreVia.VisualObject.HMI {
 	using System.Resources;
 	using System.Reflection;
 	using Utilities = PELTELOR.ElreVia.VisualObject.Utilities;
+	using NetworkScanFlag = PELTELOR.ElreVia.VisualObject.HMISourceCommunicationNetworkScanFlags;
 	
 	/// <summary>
 	/// This class supports reading the HMI configuration and building the necessary
@@ -129,11 +130,11 @@ namespace PELTELOR.ElreVia.VisualObject.HMI {
 		/// </summary>
 		public Guid DataId {
 			get {
-				Guid dummy1, gdRet;
+				Guid dummy1 = Guid.Empty, gdRet = Guid.Empty;
 
 				// Only the second id is returned. AnalyzeHMIDevice compares it with the DataGuid
 				// stored on the HMI application.
-				SystemInstances.LanguageModelMgr.GetCompiledIds(GetCompileInformation().ApplicationGuid, out dummy1, out gdRet);
+				SystemInstances.LanguageModelMgr.GetCompiledIds(GetCompileInformation().ApplicationGuid, ref dummy1, ref gdRet);
 
 				return gdRet;
 			}

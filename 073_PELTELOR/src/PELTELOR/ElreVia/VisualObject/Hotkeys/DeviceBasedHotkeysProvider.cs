@@ -231,8 +231,8 @@ namespace PELTELOR.ElreVia.VisualObject.Hotkeys
                 // canonical name.
                 if (devDesc != null) {
                     IStringTable2 strTbl = devDesc.StringTable;
-                    string tryTranslation;
-                    if (strTbl.ResolveString ("keyboardusage", item.CanonicalKeyName, item.CanonicalKeyName, out tryTranslation)) {
+                    string tryTranslation = null;
+                    if (strTbl.ResolveString ("keyboardusage", item.CanonicalKeyName, item.CanonicalKeyName, ref tryTranslation)) {
                         return tryTranslation;
                     }
                     return item.CanonicalKeyName; // use native english

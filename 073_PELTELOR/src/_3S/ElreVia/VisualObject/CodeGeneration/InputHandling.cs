@@ -182,7 +182,7 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGeneration
 				}
 
 				// Array inputs are declared after all single input variables.
-				foreach (VisualObject.CodeGeneration.InputHandlingArrayDeclaration iad 
+				foreach (PELTELOR.ElreVia.VisualObject.CodeGeneration.InputHandlingArrayDeclaration iad 
 					in _variables.ArrayDeclarations)
 				{
 					VarInfo vi = VarInfo.Create();

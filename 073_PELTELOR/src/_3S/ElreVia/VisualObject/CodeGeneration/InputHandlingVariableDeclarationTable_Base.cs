@@ -94,7 +94,7 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGeneration
 				return;
 			}
 
-			VisualObject.Hotkeys.VisualElementForHotkeysFinder visualElementFinder = new VisualObject.Hotkeys.VisualElementForHotkeysFinder(moCalling);
+			PELTELOR.ElreVia.VisualObject.Hotkeys.VisualElementForHotkeysFinder visualElementFinder = new PELTELOR.ElreVia.VisualObject.Hotkeys.VisualElementForHotkeysFinder(moCalling);
 			foreach(IHotkeyInput hki in configuration.ConfiguredHotkeys) {
 				string stMethodName = MethodByHotkey(hki.Hotkey);
 				InputHandlingMethodVariables variablesPerMethod = AssureMethodAvailable(stMethodName);
@@ -112,8 +112,8 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGeneration
 						AddDeclarations(variablesPerMethod, esa.InputAction, moCalling.ProjectHandle, (Guid)moCalling.ObjectGuid, visElem, stMethodName);
 					}
 				}
-				else if(emi != null && emi.CodeGenerationHelp != null && emi.CodeGenerationHelp is VisualObject.Hotkeys.ExecuteMouseEventsDummyInputAction) {
-					AddDeclarations(variablesPerMethod, (VisualObject.Hotkeys.ExecuteMouseEventsDummyInputAction)emi.CodeGenerationHelp, moCalling.ProjectHandle, (Guid)moCalling.ObjectGuid, null, stMethodName);
+				else if(emi != null && emi.CodeGenerationHelp != null && emi.CodeGenerationHelp is PELTELOR.ElreVia.VisualObject.Hotkeys.ExecuteMouseEventsDummyInputAction) {
+					AddDeclarations(variablesPerMethod, (PELTELOR.ElreVia.VisualObject.Hotkeys.ExecuteMouseEventsDummyInputAction)emi.CodeGenerationHelp, moCalling.ProjectHandle, (Guid)moCalling.ObjectGuid, null, stMethodName);
 				}
 			}
 			// Only the regular variables are named here; the older naming scheme and function

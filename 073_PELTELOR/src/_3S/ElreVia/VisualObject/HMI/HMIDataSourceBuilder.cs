@@ -257,7 +257,7 @@ namespace PELTELOR.ElreVia.VisualObject.HMI
                 // criteria taken from the HMI settings.
                 comm2.AddressDerivationType = PlcCommAddressDerivation.Scanned;
                 HMISourceCommunicationNetworkScanSettings scanSettings = _hmi.HMI2PlcCommunicationSettings.ScanSettings as HMISourceCommunicationNetworkScanSettings;
-                comm2.NetworkScanFlags = scanSettings.ScanFlags;
+                comm2.NetworkScanFlags = (PlcCommNetworkScanSearchTypeFlags)scanSettings.ScanFlags;
                 comm2.NetworkScanNodeName = scanSettings.PlcName;
                 comm2.NetworkScanTargetType = scanSettings.PlcTargetTypeAsInt;
                 comm2.NetworkScanTargetId = scanSettings.PlcTargetId;
