@@ -1080,7 +1080,7 @@ namespace PELTELOR.ElreVia.DeviceScan
                             {
                                 bool bEnabled;
                                 bool bMatch;
-                                bMatch = ((IDeviceScannerFactory)factory).Enabled(c.ModuleType, out bEnabled);
+                                bEnabled = ((IDeviceScannerFactory)factory).Enabled(c.ModuleType, out bMatch);
                                 if (bMatch != null && bMatch == true)
                                 {
                                     return bEnabled;
@@ -1124,7 +1124,7 @@ namespace PELTELOR.ElreVia.DeviceScan
                             {
                                 bool bEnabled;
                                 bool bMatch;
-                                bMatch = ((IDeviceScannerFactory)factory).Enabled(device.DeviceIdentification.Type, out bEnabled);
+                                bEnabled = ((IDeviceScannerFactory)factory).Enabled(device.DeviceIdentification.Type, out bMatch);
                                 if (bMatch != null && bMatch == true)
                                 {
                                     return bEnabled;
@@ -1235,7 +1235,7 @@ namespace PELTELOR.ElreVia.DeviceScan
                                 {
                                     bool bEnabled;
                                     bool bMatch;
-                                    bMatch = ((IDeviceScannerFactory)factory).Enabled(((IConnector)conn).ModuleType, out bEnabled);
+                                    bEnabled = ((IDeviceScannerFactory)factory).Enabled(((IConnector)conn).ModuleType, out bMatch);
                                     if (bMatch != null && bMatch == true)
                                     {
                                         type = ((IConnector)conn).ModuleType;

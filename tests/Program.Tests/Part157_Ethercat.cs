@@ -144,5 +144,49 @@ namespace Program.Tests
             _project = SystemInstances.Engine.Projects.OpenProject(stPath, ProjectAttributes.Primary);
             Assert.Equal(astPdos, Pdos(slave));
         }
+
+        [Fact]
+        public void ScanOfTheMasterAddsTheSlaveOfTheDeviceWhoseObjectsEthercatServiceReads()
+        {
+            OnlineManager onlineMgr = (OnlineManager)SystemInstances.OnlineMgr;
+            IGatewayParams parameters = onlineMgr.CreateGatewayParams();
+            parameters[0] = "localhost";
+            IGateway gateway = onlineMgr.AddGateway("Part157 Local", onlineMgr.GetGatewayDrivers()[0].DriverGuid, parameters);
+            try
+            {
+                Guid plc = Add(Guid.Empty, "4096", "1000 0001", "1.0.0.0", "PLC");
+                Guid master = Add(plc, "64", "0000 0157", "1.0.0.0", "EtherCAT_Master");
+                IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_project.Handle, plc);
+                ((IDeviceObject)mo.Object).CommunicationSettings.Gateway = gateway.GatewayGuid;
+                ((IDeviceObject)mo.Object).CommunicationSettings.Address = gateway.Driver.CreateDeviceAddress("0001");
+                SystemInstances.ObjectMgr.SetObject(mo, true, null);
+
+                // Scan for Devices on the selected master, as the batch "device scan" runs it in the program's frame
+                // (without dialog): all found are added.
+                _frame = new MainFrame();
+                SystemInstances.Engine.Frame = _frame;
+                _frame.Show();
+                _project.SelectedSVNodes = new[] { SystemInstances.ObjectMgr.GetStructuredView(_project.Handle, GUID_DEVICESVIEW).GetNode(master) };
+                IStandardCommand scan = (IStandardCommand)SystemInstances.Engine.CommandManager.GetCommand(GUID_DEVICESCANNER);
+                scan.ExecuteBatch(new string[0]);
+
+                IDeviceObject slave = SystemInstances.ObjectMgr.GetMetaObjectStub(_project.Handle, master).SubObjectGuids
+                    .Select(g => SystemInstances.ObjectMgr.GetObjectToRead(_project.Handle, g).Object).OfType<IDeviceObject>().Single();
+                Assert.Equal(_slaveId.Id, slave.DeviceIdentification.Id);
+
+                // Its product code (16#1018:2), read by CoE; an object it doesn't have gives the abort code.
+                IEtherCATCoEServices coe = (IEtherCATCoEServices)SystemInstances.Get(typeof(IEtherCATCoEServices).FullName);
+                byte[] abyData;
+                uint uiAbortCode;
+                Assert.True(coe.CoE_SdoRead(slave, 0x1018, 2, out abyData, out uiAbortCode));
+                Assert.Equal(0x1234u, BitConverter.ToUInt32(abyData, 0));
+                Assert.False(coe.CoE_SdoRead(slave, 0x3000, 0, out abyData, out uiAbortCode));
+                Assert.Equal(0x06020000u, uiAbortCode);
+            }
+            finally
+            {
+                onlineMgr.RemoveGateway(gateway.GatewayGuid);
+            }
+        }
     }
 }
