@@ -804,7 +804,7 @@ namespace PELTELOR.ElreVia.RepTool
 						}
 						catch
 						{
-							Error("--moveVisuElemRepos requires a positive integer as <index> parameter");
+							Error("--moveVisuStylesRepos requires a positive integer as <index> parameter");
 							return 1;
 						}
 

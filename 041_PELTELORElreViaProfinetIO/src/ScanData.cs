@@ -6,6 +6,8 @@ using PELTELOR.ElreVia.ProfinetIO.Data;
 using PELTELOR.ElreVia.ProfinetIO.Config;
 using PELTELOR.ElreVia.DeviceEditor.Util;
 using PELTELOR.ElreVia.DeviceScan;
+using PELTELOR.ElreVia.DeviceEditorProfibus.Config;
+using PELTELOR.ElreVia.ProfinetIO.Util;
 
 namespace PELTELOR.ElreVia.ProfinetIO
 {

@@ -62,11 +62,6 @@ namespace PELTELOR.ElreVia.VisualObject
 		Guid ObjectGuid { get; set; }
 	}
 
-	public interface IVisuUserList
-	{
-		void Dump(TextWriter textwriter, IVisuGroupList groups, IVisuUserManagement UserMgmt);
-	}
-
 	public interface IAvailableTargetProvider
 	{
 	}
@@ -108,21 +103,13 @@ namespace PELTELOR.ElreVia.VisualObject
 	{
 		bool TryGetEntry( IVisualObjectIdentification identification, out IVisualizationClientInstantiationExplicitEntry storedEntry );
 		bool UseDefaultBehaviourForClient( IVisualizationClientsReference client );
+		IVisualizationClientInstantiationExplicitEntry CreateAndAddEntry( IVisualObjectIdentification identification );
+		void SetUseDefaultBehaviourForClient( IVisualizationClientsReference client, bool bUseDefault );
 	}
 
 	public interface IVisualTargetColors
 	{
 		IVisualTargetColor[] TargetColors { get; }
-	}
-
-	public interface IVisuUser
-	{
-		string FullName { get; set; }
-		string Group { get; set; }
-		int Id { get; set; }
-		bool IsDeactivated { get; set; }
-		string Name { get; set; }
-		string Password { get; set; }
 	}
 
 	public interface IVisualizationClientInstantiationAvailableEntry
@@ -285,7 +272,7 @@ namespace PELTELOR.ElreVia.VisualObject
 		IAvailableTargetConstraintsProvider AvailableTargetConstraints { get; }
 	}
 
-	public interface IAvailableTargetConstraintsProvider
+	public interface IAvailableTargetConstraintsProvider : IAvailableTargetProvider
 	{
 	}
 
@@ -313,6 +300,8 @@ namespace PELTELOR.ElreVia.VisualObject
 
 	public interface ILoginService
 	{
+		event CompoundLoginStartedHandler CompoundLoginStarted;
+		event CompoundAfterLoginFinishedHandler CompoundAfterLoginFinished;
 	}
 
 	public interface IVisualConstraintChecker
@@ -329,6 +318,7 @@ namespace PELTELOR.ElreVia.VisualObject
 
 	public interface IVisualConstraintChecker2 : IVisualConstraintChecker
 	{
+		void Init(IAvailableTargetProvider[] targetProviders, IVisualErrorHandler errorHandler, IVisualConstraintCheckerCache constraintCheckerCache, IMetaObject metaObject, PELTELOR.ElreVia.VisualStyles.IVisualizationStyle activeStyle);
 	}
 
 	public interface IVisualConstraintCheckerCache
@@ -374,31 +364,31 @@ namespace PELTELOR.ElreVia.VisualObject
 		string SubElementInstanceName { get; }
 	}
 
-	public interface IVisualizationComplexInputExpressionTypeNodeContext
+	public interface IVisualizationComplexInputExpressionTypeNodeContext : IVisualizationExprementContext
 	{
 		string ComplexInputName { get; }
 		long TypeNodeId { get; }
 	}
 
-	public interface IVisualizationElementExprementContext
+	public interface IVisualizationElementExprementContext : IVisualizationExprementContext
 	{
 		IVisualizationElementReference ElementReference { get; }
 	}
 
-	public interface IVisualizationInputActionExprementContext
+	public interface IVisualizationInputActionExprementContext : IVisualizationExprementContext
 	{
 		int InputActionNr { get; }
 		int InputEventNr { get; }
 		byte SnippetTag { get; }
 	}
 
-	public interface IVisualizationHotkeyInputActionExprementContext
+	public interface IVisualizationHotkeyInputActionExprementContext : IVisualizationExprementContext
 	{
 		long HotkeyId { get; }
 		byte SnippetTag { get; }
 	}
 
-	public interface IVisualizationVariabaleWithConversionExprementContext
+	public interface IVisualizationVariabaleWithConversionExprementContext : IVisualizationExprementContext
 	{
 		IVisualizationElementReference ElementReference { get; }
 		long TypeNodeId { get; }
@@ -411,7 +401,7 @@ namespace PELTELOR.ElreVia.VisualObject
 		IExprement ReplacedExprement { get; }
 	}
 
-	public interface IVisualizationExpressionTypeNodeContext
+	public interface IVisualizationExpressionTypeNodeContext : IVisualizationExprementContext
 	{
 		long TypeNodeId { get; }
 	}
@@ -506,14 +496,6 @@ namespace PELTELOR.ElreVia.VisualObject
 		Warning
 	}
 
-	public enum TimeUnit
-	{
-		Day,
-		Hour,
-		Minutes,
-		Seconds
-	}
-
 	public enum VisualizationClientInstantiationBehaviour
 	{
 		AlwaysInstantiate,
@@ -557,10 +539,6 @@ namespace PELTELOR.ElreVia.VisualObject
 		OnPlcBuild
 	}
 
-	public enum VisualizationModeIgnoreItems
-	{
-		Nothing
-	}
 
 	public enum VisualVisuSizeMode
 	{
@@ -588,20 +566,55 @@ namespace PELTELOR.ElreVia.VisualObject
 		Tiny
 	}
 
+	/// <summary>An application whose visualization manager runs the visualizations in the application (internal mode).</summary>
 	public class InternalVisualizationEventArgs : System.EventArgs
 	{
+		public InternalVisualizationEventArgs(int nProjectHandle, Guid gdApplication, IVisualManagerObject visualManager)
+		{
+			ProjectHandle = nProjectHandle;
+			ApplicationGuid = gdApplication;
+			VisualManager = visualManager;
+		}
+
+		public int ProjectHandle { get; private set; }
+		public Guid ApplicationGuid { get; private set; }
+		public IVisualManagerObject VisualManager { get; private set; }
 	}
 
 	public class CompileApplicationWithInternalVisualizationEventArgs : System.EventArgs
 	{
+		public CompileApplicationWithInternalVisualizationEventArgs(int nProjectHandle, CompileEventArgs compileArgs, IVisualManagerObject visualManager)
+		{
+			ProjectHandle = nProjectHandle;
+			CompileArgs = compileArgs;
+			VisualManager = visualManager;
+		}
+
+		public int ProjectHandle { get; private set; }
+		public CompileEventArgs CompileArgs { get; private set; }
+		public IVisualManagerObject VisualManager { get; private set; }
 	}
 
 	public class AfterCompileApplicationWithInternalVisualizationEventArgs : System.EventArgs
 	{
+		public AfterCompileApplicationWithInternalVisualizationEventArgs(int nProjectHandle, AfterCompileEventArgs compileArgs, IVisualManagerObject visualManager)
+		{
+			ProjectHandle = nProjectHandle;
+			CompileArgs = compileArgs;
+			VisualManager = visualManager;
+		}
+
+		public int ProjectHandle { get; private set; }
+		public AfterCompileEventArgs CompileArgs { get; private set; }
+		public IVisualManagerObject VisualManager { get; private set; }
 	}
 
-	public class DuringDownloadWithInternalVisualizationEventArgs : System.EventArgs
+	public class DuringDownloadWithInternalVisualizationEventArgs : InternalVisualizationEventArgs
 	{
+		public DuringDownloadWithInternalVisualizationEventArgs(int nProjectHandle, Guid gdApplication, IVisualManagerObject visualManager)
+			: base(nProjectHandle, gdApplication, visualManager)
+		{
+		}
 	}
 
 	public class LoginServiceEventArgs : System.EventArgs
@@ -612,9 +625,6 @@ namespace PELTELOR.ElreVia.VisualObject
 	{
 	}
 
-	public class CompilerVersionChangingEventArgs : System.EventArgs
-	{
-	}
 
 }
 namespace PELTELOR.ElreVia.VisualObject
@@ -670,17 +680,18 @@ namespace PELTELOR.ElreVia.VisualObject
 
 	public interface IVisualElementPainter3
 	{
+		void Initialize(int nProjectHandle, Guid objectGuid);
+		void DrawElement(IVisualElem elem, bool bStatic, IStaticElementBuffer buffer, ByteOrder byteOrder, ref bool bContinue);
 	}
 
 	public interface IVisualElementPainter4 : IVisualElementPainter3
 	{
+		void Initialize(int nProjectHandle, Guid objectGuid, string stNamespace);
 	}
 
-	public interface IPrecompileLibInfo
-	{
-	}
 
-	public interface IMessageMigrationInformation
+	/// <summary>A message that tells of a migration of an object (it is stored with the project's messages).</summary>
+	public interface IMessageMigrationInformation : IMessage
 	{
 	}
 
@@ -688,11 +699,11 @@ namespace PELTELOR.ElreVia.VisualObject
 	{
 	}
 
-	public delegate void CompoundLoginStartedHandler(object sender, EventArgs e);
+	public delegate void CompoundLoginStartedHandler(object sender, LoginServiceEventArgs e);
 
-	public delegate void CompoundAfterLoginFinishedHandler(object sender, EventArgs e);
+	public delegate void CompoundAfterLoginFinishedHandler(object sender, LoginServiceEventArgs e);
 
-	public delegate void CompilerVersionChangingEventHandler(object sender, CompilerVersionChangingEventArgs e);
+
 }
 
 namespace PELTELOR.ElreVia.VisualObject

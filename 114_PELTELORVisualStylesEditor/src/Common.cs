@@ -1,5 +1,4 @@
 using PELTELOR.ElreVia.VisualStyles;
-using PELTELOR.ElreVia.Core.Builder;
 using PELTELOR.ElreVia.VisualElemRepository.Profiles;
 
 namespace PELTELOR.VisualStylesEditor

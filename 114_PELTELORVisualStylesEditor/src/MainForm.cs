@@ -5,7 +5,7 @@ using TD.SandBar;
 using System.IO;
 using PELTELOR.ElreVia.VisualStyles;
 using System.Collections.Generic;
-using PELTELOR.ElreVia.Core.SystemInstances;
+using static PELTELOR.ElreVia.Core.SystemInstances;
 using PELTELOR.VisualStylesEditor.Commands;
 using PELTELOR.ElreVia.Utilities;
 

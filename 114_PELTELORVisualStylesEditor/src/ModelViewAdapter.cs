@@ -1,5 +1,4 @@
 using PELTELOR.ElreVia.VisualStyles;
-using PELTELOR.ElreVia.Core.Controls.Views;
 
 namespace PELTELOR.VisualStylesEditor
 {

@@ -182,7 +182,7 @@ namespace PELTELOR.ElreVia.DeviceRepository
 	}
 
 	/// <summary>The file references of a description by key.</summary>
-	internal class RepositoryFileReferenceCollection : IRepositoryFileReferenceCollection
+	internal class RepositoryFileReferenceCollection : IRepositoryFileReferenceCollection2
 	{
 		private LDictionary<string, IRepositoryFileReference> _references = new LDictionary<string, IRepositoryFileReference>();
 
@@ -204,6 +204,11 @@ namespace PELTELOR.ElreVia.DeviceRepository
 				_references.TryGetValue(stKey, out reference);
 				return reference;
 			}
+		}
+
+		public System.Collections.Generic.IEnumerable<string> FileRefKeys
+		{
+			get { return _references.Keys; }
 		}
 	}
 }

@@ -18,7 +18,7 @@ namespace PELTELOR.ElreVia.Core
         Abort,
         Ignore,
         OkOnly = OK, OKOnly = OK, YES_NO_CANCEL = YesNoCancel,
-        OkCancel = OKCancel,
+        OkCancel = OKCancel, Ok = OK,
         YESNO = YesNo,
         OKCANCEL = OKCancel
     }

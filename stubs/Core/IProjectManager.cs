@@ -44,6 +44,9 @@ namespace PELTELOR.ElreVia.Core
         /// <summary>Raised when SelectedSVNodes is set.</summary>
         event ProjectChangedEventHandler SelectionChanged;
 
+        /// <summary>Selects the nodes as a click in a navigator does (sets SelectedSVNodes); bFocus asks to bring the navigator to the front.</summary>
+        void SelectSVNodes(PELTELOR.ElreVia.Core.Objects.ISVNode[] nodes, bool bFocus);
+
         /// <summary>The identifier of a library project; empty for other projects.</summary>
         string Id { get; }
 

@@ -6,5 +6,8 @@ namespace PELTELOR.ElreVia.Core
         /// <summary>The path of a new temporary file (not yet created) with the prefix in its name
         /// and the extension.</summary>
         string GetTempFile(string stPrefix, string stExtension);
+
+        /// <summary>The path of a new, empty temporary folder with the name.</summary>
+        string GetTempFolder(string stName);
     }
 }

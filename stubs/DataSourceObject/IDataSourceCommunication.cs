@@ -5,6 +5,8 @@ namespace PELTELOR.ElreVia.DataSourceObject
 {
     public interface IDataSourceCommunication
     {
+        /// <summary>The address of the device the data source reads from (the visualization, part 073, reads it).</summary>
+        string Address { get; set; }
     }
 
     public interface IPlcDataSourceCommunication2 : IDataSourceCommunication

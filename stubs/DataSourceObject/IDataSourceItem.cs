@@ -94,6 +94,8 @@ namespace PELTELOR.ElreVia.DataSourceObject
 
     public interface IDataSourceItemLibraryInfo
     {
+        /// <summary>The library that declares the item's type.</summary>
+        string LibraryId { get; }
     }
 
     public interface IDataSourceItemFactory

@@ -48,6 +48,8 @@ namespace PELTELOR.ElreVia.DataSourceObject
 
     public interface IPlcDataSourceProvider : IDataSourceProvider
     {
+        /// <summary>The items of the PLC's symbols, with their address information where asked.</summary>
+        IDataSourceItem[] GetItems(bool bStructuredView, bool bWithAddressInfo);
     }
 
     /// <summary>A provider made from batch arguments.</summary>

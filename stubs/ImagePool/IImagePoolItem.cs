@@ -10,7 +10,7 @@ namespace PELTELOR.ElreVia.ImagePool
         string ID { get; }
 
         /// <summary>The file of the image ('|'-separated where the item names several).</summary>
-        string FileID { get; }
+        string FileID { get; set; }
 
         /// <summary>The image, null while it is not loaded.</summary>
         Image Image { get; }

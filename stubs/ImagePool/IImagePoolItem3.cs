@@ -6,5 +6,8 @@ namespace PELTELOR.ElreVia.ImagePool
     {
         /// <summary>The image of the item with what is known of it (a vector image renders itself).</summary>
         IImageInfo ImageInfo { get; }
+
+        /// <summary>A new image info of the item, which the caller disposes.</summary>
+        IImageInfo CreateImageInfo();
     }
 }

@@ -4,5 +4,7 @@ namespace PELTELOR.ElreVia.ImagePool
 {
     public interface IImagePoolObjectProperty
     {
+        /// <summary>Only the images that the visualizations use go to the device.</summary>
+        bool DownloadOnlyUsedImages { get; set; }
     }
 }

@@ -34,6 +34,14 @@ namespace PELTELOR.ElreVia.ImagePool
         IImagePoolItem this[int nIndex] { get; }
 
         IImagePoolItem GetImagePoolItem(int nIndex);
+
+        PELTELOR.ElreVia.Core.Objects.IMetaObject MetaObject { get; }
+
+        // What the visualization (part 073) does with a pool.
+        void Remove(IImagePoolItem item);
+
+        /// <summary>Whether an item has the file id; nIndex: its index.</summary>
+        bool ContainsFileID(string stFileId, ref int nIndex);
     }
 
     public interface IImagePoolObject4 : IImagePoolObject
@@ -50,7 +58,7 @@ namespace PELTELOR.ElreVia.ImagePool
     }
 
     /// <summary>A vector image, rendered for each size.</summary>
-    public interface IImageInfoVectorBased : IImageInfo
+    public interface IImageInfoVectorBased : IImageInfo, IDisposable
     {
         Size IntrinsicSize { get; }
 

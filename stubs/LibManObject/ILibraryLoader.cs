@@ -50,7 +50,11 @@ namespace PELTELOR.ElreVia.LibManObject
         void UnloadSystemPlaceholderLibrary(string stPlaceholderName, int nProjectHandle, Guid applicationObjectGuid, Guid resolverGuid);
     }
 
-    public interface ILibraryLoader7 : ILibraryLoader6 { }
+    public interface ILibraryLoader7 : ILibraryLoader6
+    {
+        /// <summary>Resolves the placeholders of the application (Guid.Empty: of every application) and loads their libraries.</summary>
+        void ResolveAllLibraries(int nProjectHandle, Guid applicationObjectGuid);
+    }
     public interface ILibraryLoader8 : ILibraryLoader7
     {
         /// <summary>Loads a copy of the installed library (its file at stPath) as a project of its own; its

@@ -21,6 +21,48 @@ namespace PELTELOR.ElreVia.PInvoke
 
     public static class User32
     {
+        /// <summary>The handle of the focused control of this program (the innermost active control of the
+        /// active form), or zero.</summary>
+        public static IntPtr GetFocus()
+        {
+            Control control = Form.ActiveForm;
+            while (control is ContainerControl && ((ContainerControl)control).ActiveControl != null)
+                control = ((ContainerControl)control).ActiveControl;
+            return control != null && control.Focused ? control.Handle : IntPtr.Zero;
+        }
+
+        /// <summary>The edit messages (Msgs) to a text box or combo box, done by Windows Forms; other
+        /// messages and controls: 0.</summary>
+        public static int SendMessage(IntPtr hWnd, int msg, int wParam, int lParam)
+        {
+            Control control = Control.FromChildHandle(hWnd);
+            TextBoxBase textBox = control as TextBoxBase;
+            ComboBox comboBox = control as ComboBox;
+            switch ((Msgs)msg)
+            {
+                case Msgs.WM_CUT:
+                    if (textBox != null) textBox.Cut();
+                    else if (comboBox != null && comboBox.SelectionLength > 0) { Clipboard.SetText(comboBox.SelectedText); comboBox.SelectedText = string.Empty; }
+                    break;
+                case Msgs.WM_COPY:
+                    if (textBox != null) textBox.Copy();
+                    else if (comboBox != null && comboBox.SelectionLength > 0) Clipboard.SetText(comboBox.SelectedText);
+                    break;
+                case Msgs.WM_PASTE:
+                    if (textBox != null) textBox.Paste();
+                    else if (comboBox != null && Clipboard.ContainsText()) comboBox.SelectedText = Clipboard.GetText();
+                    break;
+                case Msgs.WM_CLEAR:
+                    if (textBox != null) textBox.SelectedText = string.Empty;
+                    else if (comboBox != null) comboBox.SelectedText = string.Empty;
+                    break;
+                case Msgs.WM_UNDO:
+                    if (textBox != null) textBox.Undo();
+                    break;
+            }
+            return 0;
+        }
+
         public const uint WM_NCHITTEST = WindowsMessages.WM_NCHITTEST;
 
         public const int HTVSCROLL = (int)WindowsConstants.HTVSCROLL;

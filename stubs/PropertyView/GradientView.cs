@@ -39,5 +39,18 @@ namespace PELTELOR.ElreVia.PropertyView
 
         /// <summary>The named colours of the style that the editor offers.</summary>
         public object[][] NamedColors { get; set; }
+
+        /// <summary>A copy with copies of the colours (an editor changes the copy's colours in place).</summary>
+        public object Clone()
+        {
+            return new GradientView(Copy(Color_1), Copy(Color_2), Angle, Center, GradientType, UseTwoColors, Brightness, Copy(Color_Brightness), NamedColors);
+        }
+
+        private static ColorOrNamedColor Copy(ColorOrNamedColor color)
+        {
+            if (color == null)
+                return null;
+            return new ColorOrNamedColor(System.Drawing.Color.Empty) { Color = color.Color, NamedColor = color.NamedColor };
+        }
     }
 }

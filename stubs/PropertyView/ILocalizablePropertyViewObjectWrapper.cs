@@ -4,5 +4,7 @@ namespace PELTELOR.ElreVia.PropertyView
 {
     public interface ILocalizablePropertyViewObjectWrapper
     {
+        /// <summary>The choices in the user's language (null where the wrapper has none).</summary>
+        System.Collections.ArrayList LocalizedArrayListObject { get; }
     }
 }

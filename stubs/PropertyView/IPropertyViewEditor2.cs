@@ -4,5 +4,8 @@ namespace PELTELOR.ElreVia.PropertyView
 {
     public interface IPropertyViewEditor2 : IPropertyViewEditor
     {
+        void SetPositionOffset(long lPositionOffset, System.Windows.Forms.Control control);
+
+        long GetPositionOffset(System.Windows.Forms.Control control);
     }
 }

@@ -50,6 +50,25 @@ namespace PELTELOR.ElreVia.PropertyView
         ColorFont = 221,
         CheckBox_Bool = 222,
         Byte = 223,
+        // The property view's (part 046) names: its renderers and editors choose by them.
+        CheckBox = Bool,
+        Expression = TextWithAssist,
+        ColorView = Color,
+        ColorFontView = ColorFont,
+        ComboBox = Enum,
+        FixedChoice = Enum,
+        MultiLine = MultiLineText,
+        LanguageMultiline = MultiLineText,
+        Gradient = GradientColour,
+        GradientView = GradientColour,
+        SetValueRange = IntValueRange,
+        DynamicImagePool = DynamicImageList,
+        AccessRights = UserMgmt_RightsEditor,
+        UserManagement = UserMgmt_RightsEditor,
+        DropDownEditable = 224,
+        Folder = 225,
+        Read = 226,
+        ReadExpression = 227,
     }
 
     public interface IPropertyViewItem

@@ -23,6 +23,12 @@ namespace PELTELOR.ElreVia.PropertyView
             _values = values;
         }
 
+        /// <summary>The changed nodes and their new values as the property grid's model tells them (part 046).</summary>
+        public PropertyViewModelEventArgs(IPropertyViewNode[] nodes, System.Collections.ArrayList values)
+            : this(nodes, values.ToArray())
+        {
+        }
+
         public object[] Values
         {
             get { return _values; }

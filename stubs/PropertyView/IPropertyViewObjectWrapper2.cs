@@ -4,5 +4,6 @@ namespace PELTELOR.ElreVia.PropertyView
 {
     public interface IPropertyViewObjectWrapper2 : IPropertyViewObjectWrapper
     {
+        bool IsAllowedValueObject(object value);
     }
 }

@@ -4,5 +4,12 @@ namespace PELTELOR.ElreVia.PropertyView
 {
     public interface IPropertyViewRenderer
     {
+        void DrawCell(IPropertyViewNodeDescription nodeDescription, int nColumnIndex, System.Drawing.Graphics g);
+
+        System.Drawing.Rectangle GetEditableArea(IPropertyViewNodeDescription nodeDescription, int nColumnIndex, System.Drawing.Graphics g);
+
+        int GetPreferredWidth(IPropertyViewNodeDescription nodeDescription, int nColumnIndex, System.Drawing.Graphics g);
+
+        string GetStringRepresentation(IPropertyViewNodeDescription nodeDescription, int nColumnIndex);
     }
 }

@@ -4,5 +4,6 @@ namespace PELTELOR.ElreVia.PropertyView
 {
     public interface IPropertyViewRendererFactory
     {
+        IPropertyViewRenderer CreatePropertyViewRenderer(System.Guid guid);
     }
 }

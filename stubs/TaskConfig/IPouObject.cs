@@ -21,6 +21,8 @@ namespace PELTELOR.ElreVia.TaskConfig
 
         void Remove(IPouObject pou);
 
+        void RemoveAt(int nIndex);
+
         void Clear();
 
         IPouObject this[int nIndex] { get; set; }

@@ -49,6 +49,8 @@ namespace PELTELOR.ElreVia.TraceObject
 
     public interface ITraceRecord4 : ITraceRecord3
     {
+        Hashtable GetLegacyPlotLibConfig();
+
         void ResetAppearance();
 
         void UseAsDefaultAppearance();

@@ -8,6 +8,6 @@ namespace PELTELOR.ElreVia.UnitConversionObject
     {
         ConditionNone = 0, NoCondition = 0, CondTrue = 0,
         ConditionByLanguage = 1, Language = 1, ConditionByLanguageIndex = 1,
-        ConditionByVariable = 2, Variable = 2, ConditionByVariableValue = 2
+        ConditionByVariable = 2, Variable = 2, ConditionByVariableValue = 2, ConditionVariable = 2
     }
 }

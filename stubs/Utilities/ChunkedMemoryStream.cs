@@ -10,6 +10,12 @@ namespace PELTELOR.ElreVia.Utilities
         {
         }
 
+        /// <summary>An empty stream with room for nCapacity bytes (it grows beyond).</summary>
+        public ChunkedMemoryStream(int nCapacity)
+            : base(nCapacity)
+        {
+        }
+
         /// <summary>A stream holding a copy of the data, positioned at its start (writable, growable).</summary>
         public ChunkedMemoryStream(byte[] data)
         {

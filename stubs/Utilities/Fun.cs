@@ -168,7 +168,7 @@ namespace PELTELOR.ElreVia.Utilities
             return list;
         }
 
-        public static IList<T> Reversed<T>(IEnumerable<T> items)
+        public static IList<T> Reversed<T>(this IEnumerable<T> items)
         {
             List<T> list = new List<T>(items);
             list.Reverse();

@@ -4,9 +4,9 @@ namespace PELTELOR.ElreVia.VisualElem
 {
     public interface IBackgroundSettings
     {
-        System.String BackgroundBitmapId { get; }
-        int BackgroundColor { get; }
-        bool UseBackgroundBitmap { get; }
-        bool UseBackgroundColor { get; }
+        System.String BackgroundBitmapId { get; set; }
+        int BackgroundColor { get; set; }
+        bool UseBackgroundBitmap { get; set; }
+        bool UseBackgroundColor { get; set; }
     }
 }

@@ -4,5 +4,6 @@ namespace PELTELOR.ElreVia.VisualElem
 {
     public interface IInputActionHasDeclaration3 : IInputActionHasDeclaration2
     {
+        IVariableToDeclare[] GetVariablesToDeclare(int nProjectHandle, System.Guid gdOwningObject, IVisualElem optionalElem);
     }
 }

@@ -4,5 +4,7 @@ namespace PELTELOR.ElreVia.VisualElem
 {
     public interface IUserManagementTag
     {
+        /// <summary>The object (visualization) whose user management the access rights refer to.</summary>
+        System.Guid OwnerGuid { get; }
     }
 }

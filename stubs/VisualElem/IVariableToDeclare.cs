@@ -8,7 +8,7 @@ namespace PELTELOR.ElreVia.VisualElem
 
         string[] VariableNames { get; set; }
 
-        IArrayDeclaration ArrayDeclaration { get; }
+        IArrayDeclaration ArrayDeclaration { get; set; }
         string[] InitialValues { get; }
         string Type { get; }
     }

@@ -4,8 +4,8 @@ namespace PELTELOR.ElreVia.VisualElem
 {
     public interface IVisuAccessRightInfo
     {
-        VisuAccessRightType AccessRight { get; }
-        int GroupId { get; }
-        string GroupName { get; }
+        VisuAccessRightType AccessRight { get; set; }
+        int GroupId { get; set; }
+        string GroupName { get; set; }
     }
 }

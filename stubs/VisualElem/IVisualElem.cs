@@ -41,7 +41,7 @@ namespace PELTELOR.ElreVia.VisualElem
 
         System.Windows.Forms.Cursor GetCursor(int x, int y, ref CursorState csState);
 
-        string InstanceName { get; }
+        string InstanceName { get; set; }
 
         /// <summary>The name of the element's type (e.g. "VisuFbElemAlarmTable").</summary>
         string TypeName { get; }
@@ -123,6 +123,7 @@ namespace PELTELOR.ElreVia.VisualElem
         RecalculateSize = 207,
         UpdateTextIds = 208,
         VU_IGNOREATTRIBUTES = 209,
+        ResetAllCodegenFlags = 210,
     }
 
     public interface IVisualElemList2 : IVisualElemList

@@ -5,5 +5,6 @@ namespace PELTELOR.ElreVia.VisualElem
     public interface IVisualElem14 : IVisualElem13
     {
         IVisualElem[] NestedElements { get; }
+        System.Collections.ArrayList UserManagementAccessRights { get; }
     }
 }

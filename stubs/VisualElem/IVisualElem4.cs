@@ -4,5 +4,7 @@ namespace PELTELOR.ElreVia.VisualElem
 {
     public interface IVisualElem4 : IVisualElem3
     {
+        /// <summary>Gives the element's own language model guids new values (after the element was copied).</summary>
+        void UpdateElementSpecificLanguageModelGuids();
     }
 }

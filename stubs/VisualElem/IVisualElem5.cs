@@ -9,5 +9,9 @@ namespace PELTELOR.ElreVia.VisualElem
         void DoAdditionalPainting(System.Drawing.Graphics graphics);
 
         IVisualElemMemberList MemberList { get; }
+
+        object GetAdditionalData(object whichData);
+
+        IInputEvent[] InternalInputEvents { get; }
     }
 }

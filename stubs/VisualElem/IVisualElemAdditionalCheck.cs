@@ -4,5 +4,7 @@ namespace PELTELOR.ElreVia.VisualElem
 {
     public interface IVisualElemAdditionalCheck
     {
+        void Initialize(string stAttributeValue, IVisualElem elem, PELTELOR.ElreVia.VisualObject.IVisualObject visObj);
+        PELTELOR.ElreVia.Core.Messages.IMessage Check();
     }
 }

@@ -6,5 +6,6 @@ namespace PELTELOR.ElreVia.VisualElem
     {
         void Remove(IVisualElemMember visualElemMember);
         int Count { get; }
+        IVisualElemMember this[int nIndex] { get; }
     }
 }

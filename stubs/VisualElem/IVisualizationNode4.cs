@@ -5,6 +5,8 @@ namespace PELTELOR.ElreVia.VisualElem
     public interface IVisualizationNode4 : IVisualizationNode3
     {
         IVisualizationNode2 GetDuplicateWithRecentChildren();
+        /// <summary>The copy with the newest children, completed in the project and application.</summary>
+        IVisualizationNode4 GetDuplicateWithRecentChildren(int nProjectHandleContext, System.Guid gdAppContext);
         void UpdateChildren(IVisualizationNode2 accordingNewNode, IVisualElem owningElem);
     }
 }

@@ -4,5 +4,7 @@ namespace PELTELOR.ElreVia.VisualElemRepository
 {
     public interface ICodegenerationTypesMap
     {
+        /// <summary>The namespace prefix ("NS.") of the type in the generated code; empty where it needs none.</summary>
+        string GetNamespacePrefix(string stType);
     }
 }

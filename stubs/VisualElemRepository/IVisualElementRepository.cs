@@ -24,6 +24,9 @@ namespace PELTELOR.ElreVia.VisualElemRepository
     public interface IVisualElementRepository
     {
         IRepositorySourceCollection Sources { get; }
+        event RepositorySourceEventHandler RepositorySourceAdded;
+        event RepositorySourceEventHandler RepositorySourceRemoved;
+        event RepositorySourceUpdatedEventHandler RepositorySourceUpdated;
         void BeginUpdate();
         void EndUpdate();
         void InstallElement(IRepositorySource repository, string stVisualizationProfile, string stLibrary, string stMainLibrary, string stElementPouName);
@@ -41,6 +44,8 @@ namespace PELTELOR.ElreVia.VisualElemRepository
 
     public interface IVisualElementRepository2 : IVisualElementRepository
     {
+        /// <summary>The namespaces of the element types' libraries, for the generated code.</summary>
+        ICodegenerationTypesMap GetTypesMap();
     }
 
     public interface IVisualElementRepository3 : IVisualElementRepository2
@@ -117,6 +122,8 @@ namespace PELTELOR.ElreVia.VisualElemRepository
 
     public interface IRepositoryContent2 : IRepositoryContent
     {
+        /// <summary>The path of the content's jar file (for the web visualization).</summary>
+        string ContentJarFile { get; }
     }
 
     public interface IVisualElementIdentification

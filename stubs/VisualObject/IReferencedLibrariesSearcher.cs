@@ -4,5 +4,8 @@ namespace PELTELOR.ElreVia.VisualObject
 {
     public interface IReferencedLibrariesSearcher
     {
+        void Initialize(int iProjectHandle, System.Guid gdApp);
+
+        PELTELOR.ElreVia.Core.IProject[] AllLibraryProjects { get; }
     }
 }

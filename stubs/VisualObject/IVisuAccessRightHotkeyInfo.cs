@@ -4,5 +4,8 @@ namespace PELTELOR.ElreVia.VisualObject
 {
     public interface IVisuAccessRightHotkeyInfo
     {
+        int GroupId { get; set; }
+        string GroupName { get; set; }
+        bool IsOperable { get; set; }
     }
 }

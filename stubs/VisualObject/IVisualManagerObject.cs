@@ -28,11 +28,17 @@ namespace PELTELOR.ElreVia.VisualObject
         int GetNewGroupId();
         int GetNewUserId();
         int GetNumberofGroups();
+
+        /// <summary>The users of the user management.</summary>
+        IVisuUserList GetUser();
     }
 
     public interface IVisuGroupList : IEnumerable
     {
         IVisuGroup[] GetAll();
+
+        /// <summary>The group of the name; null where there is none.</summary>
+        IVisuGroup this[string stName] { get; }
     }
 
     public interface IVisuGroup
@@ -44,6 +50,7 @@ namespace PELTELOR.ElreVia.VisualObject
         bool AutoLogOff { get; set; }
         int Id { get; set; }
         int LogOffTimeValue { get; set; }
+        TimeUnit LogOffTimeUnit { get; set; }
         bool RightToChangeUser { get; set; }
     }
 }

@@ -4,5 +4,8 @@ namespace PELTELOR.ElreVia.VisualObject
 {
     public interface IVisualObjectWrapper
     {
+        void Initialize(int iVisuContainingProjectHandle, System.Guid gdVisualObject, System.Guid gdVisuSearchApplication);
+
+        int GetElementCount(IVisualObjectSearchAlgorithms2 visualObjectSearchAlgorithms2);
     }
 }

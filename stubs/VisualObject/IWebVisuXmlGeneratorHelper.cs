@@ -4,5 +4,9 @@ namespace PELTELOR.ElreVia.VisualObject
 {
     public interface IWebVisuXmlGeneratorHelper
     {
+        /// <summary>The variables that the element needs in the web visualization besides its own.</summary>
+        System.Collections.Generic.ICollection<string> GetAdditionalVariables(PELTELOR.ElreVia.VisualElem.IVisualElem visualElem, System.Guid gdOnlineApplication, int iProjectHandle, System.Collections.Generic.List<string> lstErrors);
+
+        System.Collections.Generic.ICollection<string> GetAdditionalExpressions(PELTELOR.ElreVia.VisualElem.IVisualElem visualElem, System.Guid gdOnlineApplication, int iProjectHandle, System.Collections.Generic.List<string> lstErrors);
     }
 }

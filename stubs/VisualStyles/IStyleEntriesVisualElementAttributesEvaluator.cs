@@ -26,5 +26,7 @@ namespace PELTELOR.ElreVia.VisualStyles
     {
         void Intialize(string stElementTypeName);
         IEnumerable<IInitializationFromStyle> GetStyleInitializations();
+        /// <summary>Every style entry that the element type refers to.</summary>
+        IEnumerable<IReferencedStyleEntry> AllRequiredStyleEntries();
     }
 }

@@ -7,5 +7,8 @@ namespace PELTELOR.ElreVia.VisualStyles
         IVisualizationStyle DeriveStyle(int nProjectHandle, System.Guid gdObject, out string stStyleNotInstalled);
 
         System.Collections.Generic.ICollection<IVisualizationStyleEntry> FilterStyleEntries(IVisualizationStyle style, VisualizationStyleEntryType typeToFilterFor);
+
+        /// <summary>The installed style of the name and company with the highest version; null where none is.</summary>
+        IVisualizationStyle FindNewestInstalledStyle(string stName, string stCompany);
     }
 }

@@ -11,6 +11,12 @@ namespace PELTELOR.ElreVia.VisualStyles
         void UninstallVisualizationStyle(IRepositorySource repository, string stDisplayName);
         void UninstallVisualizationStyle(IRepositorySource repository, IVisualizationStyle style);
         IVisualizationStyle FindStyle(string stDisplayName, IRepositorySource repository);
+        /// <summary>The style of the display name in any repository location.</summary>
+        IVisualizationStyle FindStyle(string stDisplayName);
+        /// <summary>The identification that a display name writes; null where it is no display name.</summary>
+        IVisualizationStyleIdentification ParseDisplayName(string stDisplayName);
+        /// <summary>Raised after a style was installed or uninstalled.</summary>
+        event System.EventHandler InstallationChanged;
         /// <summary>The style in a style file, not installed.</summary>
         IVisualizationStyle CreateVisualizationStyle(string stFile);
         IEnumerable<IVisualizationStyleIdentification> GetAllStyles();
@@ -26,6 +32,7 @@ namespace PELTELOR.ElreVia.VisualStyles
         void RemoveRepositorySource(IRepositorySource src, bool bDestroy);
         void MoveRepositorySource(IRepositorySource src, int iNewIndex);
         IRepositorySource this[int nIndex] { get; }
+        int Count { get; }
     }
 
     public interface IRepositorySource

@@ -25,6 +25,10 @@ namespace PELTELOR.ElreVia.VisualStyles
         StringValue = String,
         FontEntry = Font,
         StyleFont = Font,
-        Picture = Image
+        Picture = Image,
+        // The visualization's (part 073) names: a style value of a DWORD/DINT variable, a named colour.
+        DWord = UDInt,
+        DWordSigned = DInt,
+        NamedColor = Color
     }
 }

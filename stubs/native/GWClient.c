@@ -2545,6 +2545,102 @@ static void asi_master_command(const request *rq, reply *rp)
     end_tag(rp, t);
 }
 
+/* ---- PROFIBUS DP scan (part 069): the bus of the device's DP master (module type 32, instance 0) carries the
+ * master itself (station 1, ident number 16#0691, that of the GSD Part069Master.gsd) and the plain stand-in DP
+ * station of the diagnosis above (station 3, ident number 16#0690, assigned to the master at address 1, its
+ * configuration 16#10 16#20: the modules "8 DI" and "8 DO" of Part069Slave.gsd). The scan of the master
+ * (group 11, command 1; another module type goes to the scans before it) answers a list tag 0x81 a station:
+ * its connector (tag 2: module type 32 for a master, 33 for a slave) and its parameters (tag 3): station
+ * address (4096), ident number (4097, high byte first, as 097's byte data reads it), master address (4098)
+ * and, for the slave, its configuration (4099). */
+
+enum { DP_MASTER_TYPE = 32, DP_SCAN_TYPE_BYTE = 2 };
+
+static const struct
+{
+    uint16_t type;
+    uint8_t station, master;
+    uint16_t ident;
+    uint8_t config_length, config[2];
+} s_dp_stations[] = { { DP_MASTER_TYPE, 1, 1, 0x0691, 0, { 0 } }, { DP_SLAVE_TYPE, 3, 1, 0x0690, 2, { 0x10, 0x20 } } };
+
+/* Group 11/1: the scan of the DP master's bus; the scans of other masters as before. */
+static void dp_scan(const request *rq, reply *rp)
+{
+    span root = find_tag(find_tag(rq->content, 0x81), 4);
+    uint16_t module_type = (uint16_t)get_number(&root, 2, 1);
+    uint32_t module_instance = get_u32(&root);
+    if (module_type != DP_MASTER_TYPE)
+    {
+        asi_scan(rq, rp);
+        return;
+    }
+    if (module_instance != 0 || !root.p)
+    {
+        put_u16_tag(rp, TAG_ERROR, E_NO_OBJECT);
+        return;
+    }
+    put_u16_tag(rp, 1, E_OK);
+    for (size_t i = 0; i < sizeof s_dp_stations / sizeof s_dp_stations[0]; i++)
+    {
+        uint32_t t = begin_tag(rp, 0x81);
+        uint32_t c = begin_tag(rp, 2);
+        put_u16(rp, s_dp_stations[i].type);
+        put_u16(rp, (uint16_t)(s_dp_stations[i].config_length ? 4 : 3));
+        end_tag(rp, c);
+        uint8_t ident[2] = { (uint8_t)(s_dp_stations[i].ident >> 8), (uint8_t)s_dp_stations[i].ident };
+        etc_scan_parameter(rp, 4096, DP_SCAN_TYPE_BYTE, &s_dp_stations[i].station, 1);
+        etc_scan_parameter(rp, 4097, SCAN_TYPE_WORD, ident, 2);
+        etc_scan_parameter(rp, 4098, DP_SCAN_TYPE_BYTE, &s_dp_stations[i].master, 1);
+        if (s_dp_stations[i].config_length)
+            etc_scan_parameter(rp, 4099, DP_SCAN_TYPE_BYTE, s_dp_stations[i].config, s_dp_stations[i].config_length);
+        end_tag(rp, t);
+    }
+}
+/* ---- End of the PROFIBUS DP scan (part 069). */
+
+/* ---- PROFINET IO scan (part 041): the scan of the device's PROFINET IO controller (group 11, command 1, module
+ * type 80; another module type goes to the scans before it) finds the stand-in IO device whose records the
+ * PROFINET services above keep: one list tag 0x81, its connector (tag 2: module type 81) and its DCP
+ * identification as parameters (tag 3; the ids of part 041's SlaveModelInfo.ParamId): vendor id 16#0041 (1),
+ * device id 16#0001 (2), revision 1 (3; numbers low byte first), type of station "Test PN Device" (4), station
+ * name "pn-station-1" (10), MAC 00-0E-CF-00-00-41 (11), IP address 192.168.0.2 (12) and subnet mask
+ * 255.255.255.0 (13) (bytes as on the wire). */
+
+enum { PN_MASTER_TYPE = 80, PN_SLAVE_TYPE = 81, PN_SCAN_TYPE_BYTE = 2 };
+
+static void pn_scan(const request *rq, reply *rp)
+{
+    span root = find_tag(find_tag(rq->content, 0x81), 4);
+    uint16_t module_type = (uint16_t)get_number(&root, 2, 1);
+    if (module_type != PN_MASTER_TYPE || !root.p)
+    {
+        asi_scan(rq, rp);
+        return;
+    }
+    static const char type_of_station[] = "Test PN Device", station_name[] = "pn-station-1";
+    static const uint8_t mac[] = { 0x00, 0x0E, 0xCF, 0x00, 0x00, 0x41 }, mask[] = { 255, 255, 255, 0 };
+    uint8_t ip[4] = { PN_STATION_IP >> 24, (PN_STATION_IP >> 16) & 0xFF, (PN_STATION_IP >> 8) & 0xFF, PN_STATION_IP & 0xFF };
+    uint32_t vendor = 0x0041, device = 0x0001, revision = 1;
+    put_u16_tag(rp, 1, E_OK);
+    uint32_t t = begin_tag(rp, 0x81);
+    uint32_t c = begin_tag(rp, 2);
+    put_u16(rp, PN_SLAVE_TYPE);
+    put_u16(rp, 8);
+    end_tag(rp, c);
+    etc_scan_parameter(rp, 1, SCAN_TYPE_UDINT, &vendor, 4);
+    etc_scan_parameter(rp, 2, SCAN_TYPE_UDINT, &device, 4);
+    etc_scan_parameter(rp, 3, SCAN_TYPE_UDINT, &revision, 4);
+    etc_scan_parameter(rp, 4, SCAN_TYPE_STRING, type_of_station, sizeof type_of_station);
+    etc_scan_parameter(rp, 10, SCAN_TYPE_STRING, station_name, sizeof station_name);
+    etc_scan_parameter(rp, 11, PN_SCAN_TYPE_BYTE, mac, sizeof mac);
+    etc_scan_parameter(rp, 12, PN_SCAN_TYPE_BYTE, ip, sizeof ip);
+    etc_scan_parameter(rp, 13, PN_SCAN_TYPE_BYTE, mask, sizeof mask);
+    end_tag(rp, t);
+}
+
+/* ---- end of the PROFINET IO scan (part 041) */
+
 static const struct
 {
     uint16_t group, cmd;
@@ -2600,6 +2696,8 @@ static const struct
     { 3, 1, monitoring_read_parameters },
     { 11, 1, asi_scan },
     { 23, 3, asi_master_command },
+    { 11, 1, pn_scan }, /* part 041: the PROFINET IO scan */
+    { 11, 1, dp_scan }, /* part 069: the DP scan, then the scans before it */
 };
 
 /* ---- Sending a request: answered at once into the caller's reply buffer. */

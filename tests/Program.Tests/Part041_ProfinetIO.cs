@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -7,11 +8,13 @@ using System.Threading;
 using System.Windows.Forms;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Commands;
+using PELTELOR.ElreVia.Core.Device;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Online;
 using PELTELOR.ElreVia.Core.Views;
 using PELTELOR.ElreVia.DeviceEditor;
 using PELTELOR.ElreVia.DeviceObject;
+using PELTELOR.ElreVia.DeviceScan;
 using PELTELOR.ElreVia.OnlineManager;
 using Xunit;
 
@@ -20,10 +23,15 @@ namespace Program.Tests
     // Part 041 ProfinetIO: a PROFINET IO controller (parent connector of module type 80) under a PLC and a
     // PROFINET IO device (child connector of module type 81) below it. Their connector editors come from the
     // part's DevicePNIOEditorFactory and show in the stand-in device editor. Online, the controller's stand-in IO
-    // device (stubs/native/GWClient.c, station 192.168.0.2) answers the part's record reads and writes.
+    // device (stubs/native/GWClient.c, station 192.168.0.2) answers the part's record reads and writes, and Scan for
+    // Devices on the controller finds it (station pn-station-1) through the part's DevicePNIOScanFactory.
     public class Part041_ProfinetIO : IDisposable
     {
         private static readonly Guid GUID_ADDDEVICE = new Guid("{B3FFC7BE-394A-4e9c-8E85-2FE445849EF6}");
+        private static readonly Guid GUID_DEVICESCANNER = new Guid("{73B2CA6F-8B4E-45cb-9533-EAA108AAF7F7}");
+        private static readonly Guid GUID_DEVICESVIEW = new Guid("{D9B2B2CC-EA99-4c3b-AA42-1E5C49E65B84}");
+        private const long ScanStationNameId = 10;
+        private const long ScanIPId = 12;
         private const long StationNameId = 0x50003;
         private const long IPAddressId = 0x50001;
 
@@ -202,6 +210,94 @@ namespace Program.Tests
 
             reply = (byte[])Send(services, "RecordDataReadService", "ReadRecordData", "RecordDataReadCallback", Record("RecordDataReadCommand", 0x0200));
             Assert.Equal(0xDE80B000u, BitConverter.ToUInt32(reply, 8));
+        }
+
+        /// <summary>A PLC reached through the stand-in gateway, with a PROFINET IO controller; the controller's guid.</summary>
+        private Guid OnlineController()
+        {
+            OnlineManager onlineMgr = (OnlineManager)SystemInstances.OnlineMgr;
+            IGatewayParams parameters = onlineMgr.CreateGatewayParams();
+            parameters[0] = "localhost";
+            _gateway = onlineMgr.AddGateway("Part041 Local", onlineMgr.GetGatewayDrivers()[0].DriverGuid, parameters);
+            Guid plc = Add(Guid.Empty, "4096", "1000 0001", "PLC");
+            Guid controller = Add(plc, "80", "0000 0050", "PNController");
+            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_project.Handle, plc);
+            ((IDeviceObject)mo.Object).CommunicationSettings.Gateway = _gateway.GatewayGuid;
+            ((IDeviceObject)mo.Object).CommunicationSettings.Address = _gateway.Driver.CreateDeviceAddress("0001");
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+            return controller;
+        }
+
+        /// <summary>
+        /// Runs Scan for Devices on the selected node as the menu does, in a shown frame: the scan dialog that
+        /// opens (it scans as it opens) is given to inspect and then closed with the result inspect gives.
+        /// </summary>
+        private void RunScanCommand(Guid node, Func<Form, DialogResult> inspectDialog)
+        {
+            _frame = new MainFrame();
+            SystemInstances.Engine.Frame = _frame;
+            _frame.Show();
+            _project.SelectedSVNodes = new[] { SystemInstances.ObjectMgr.GetStructuredView(_project.Handle, GUID_DEVICESVIEW).GetNode(node) };
+            bool bSeen = false;
+            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 200 };
+            timer.Tick += (s, e) =>
+            {
+                Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Modal && f.Visible);
+                if (dialog == null)
+                    return;
+                timer.Stop();
+                bSeen = true;
+                dialog.DialogResult = inspectDialog(dialog);
+            };
+            timer.Start();
+            IStandardCommand scan = (IStandardCommand)SystemInstances.Engine.CommandManager.GetCommand(GUID_DEVICESCANNER);
+            Assert.True(scan.Enabled);
+            scan.ExecuteBatch(scan.CreateBatchArguments());
+            timer.Dispose();
+            Assert.True(bSeen, "no scan dialog opened");
+        }
+
+        private static string Value(ScannerDeviceItem item, long lParameterId)
+        {
+            return item.AdditionalParams.Single(p => p.lParameterID == lParameterId).stValue;
+        }
+
+        [Fact]
+        public void ScanOfTheControllerListsTheStandInStationAndAddsItUnderTheControllerByItsName()
+        {
+            IDeviceRepository repository = (IDeviceRepository)SystemInstances.Get(typeof(IDeviceRepository).FullName);
+            IDeviceIdentification stationId = repository.ImportDevice(Path.Combine(Platform.BinFolder, "Data", "Devices", "TestPnStation.devdesc.xml"), null);
+            try
+            {
+                Guid controller = OnlineController();
+                IMessageService dbgOrig = SystemInstances.Engine.MessageService; MessageRecorder dbg = new MessageRecorder(); ((IEngine2)SystemInstances.Engine).SetMessageService(dbg);
+
+                RunScanCommand(controller, dialog =>
+                {
+                    Console.WriteLine("DBG errors=" + string.Join("|", dbg.Errors)); Console.WriteLine("DBG factory=" + dialog.GetType().GetProperty("ScanFactory").GetValue(dialog) + " n=" + ((IScanDialogService)dialog).ViewModel.ScannedDevices.Count + " devs=" + ((IEnumerable)dialog.GetType().GetProperty("Devices").GetValue(dialog)).Cast<object>().Count());
+                    ScannerDeviceItem station = ((IScanDialogService)dialog).ViewModel.ScannedDevices.Single();
+                    Assert.Equal("pn-station-1", Value(station, ScanStationNameId));
+                    Assert.Equal("192.168.0.2", Value(station, ScanIPId));
+                    IEnumerable devices = (IEnumerable)dialog.GetType().GetProperty("Devices").GetValue(dialog);
+                    Assert.Equal("Test PN Station", devices.Cast<IScannedDevice>().Single().DeviceTypeName);
+                    return DialogResult.OK;
+                });
+
+                // The station is added below the controller under its station name (as an IEC identifier),
+                // from its description, with the station name and IP address the scan found.
+                IMetaObjectStub added = SystemInstances.ObjectMgr.GetMetaObjectStub(_project.Handle, controller).SubObjectGuids
+                    .Select(g => SystemInstances.ObjectMgr.GetMetaObjectStub(_project.Handle, g)).Single();
+                Assert.Equal("pn_station_1", added.Name);
+                IDeviceObject device = (IDeviceObject)SystemInstances.ObjectMgr.GetObjectToRead(_project.Handle, added.ObjectGuid).Object;
+                Assert.Equal("0x0041_0x0001", device.DeviceIdentification.Id);
+                IParameterSet host = device.Connectors.Cast<IConnector>().Single(c => c.ModuleType == 81).HostParameterSet;
+                Assert.Equal("'pn-station-1'", host.GetParameter(StationNameId).Value);
+                Assert.Equal("[192,168,0,2]", host.GetParameter(IPAddressId).Value);
+            }
+            finally
+            {
+                repository.RemoveDevice(stationId, null);
+            }
         }
     }
 }

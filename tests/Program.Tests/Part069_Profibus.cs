@@ -5,6 +5,8 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
+using System.Xml;
+using PELTELOR.ElreVia.Controls.Controls;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Commands;
 using PELTELOR.ElreVia.Core.Components;
@@ -31,6 +33,8 @@ namespace Program.Tests
         private static readonly Guid AllConvertersGuid = new Guid("{4E7AFD9F-3DE8-4B38-B484-35762D0CCB97}");
         private static readonly Guid GUID_ADDDEVICE = new Guid("{B3FFC7BE-394A-4e9c-8E85-2FE445849EF6}");
         private static readonly Guid BuildCategoryGuid = new Guid("{97F48D64-A2A3-4856-B640-75C046E37EA9}");
+        private static readonly Guid GUID_DEVICESCANNER = new Guid("{73B2CA6F-8B4E-45cb-9533-EAA108AAF7F7}");
+        private static readonly Guid GUID_DEVICESVIEW = new Guid("{D9B2B2CC-EA99-4c3b-AA42-1E5C49E65B84}");
         private const long StationAddressId = 0x50001;
 
         private readonly string _stFolder = Path.Combine(Path.GetTempPath(), "p069_" + Guid.NewGuid().ToString("N"));
@@ -64,8 +68,9 @@ namespace Program.Tests
             return Path.Combine(Platform.BinFolder, "Data", "Gsd", stName + ".gsd");
         }
 
-        /// <summary>Installs the GSD as the Device Repository dialog does: the converter of all formats picks the GSD converter by the extension.</summary>
-        private List<IDeviceIdentification> Install(string stName)
+        /// <summary>Installs the GSD as the Device Repository dialog does: the converter of all formats picks the GSD converter by the extension;
+        /// change (if any) edits the converted descriptions first.</summary>
+        private List<IDeviceIdentification> Install(string stName, Action<XmlDocument> change = null)
         {
             IDeviceDescriptionConverter converter = (IDeviceDescriptionConverter)ComponentManager.Singleton.CreateInstance(AllConvertersGuid);
             using (FileStream file = File.OpenRead(Gsd(stName)))
@@ -77,6 +82,15 @@ namespace Program.Tests
                 {
                     converter.GetDeviceDescription(i, stream);
                     stream.Position = 0;
+                    if (change != null)
+                    {
+                        XmlDocument description = new XmlDocument();
+                        description.Load(stream);
+                        change(description);
+                        stream.SetLength(0);
+                        description.Save(stream);
+                        stream.Position = 0;
+                    }
                     ids.Add(Repository.ImportDevice(stream, Repository.Sources[0], Path.GetDirectoryName(Gsd(stName))));
                 }
             }
@@ -87,7 +101,12 @@ namespace Program.Tests
         /// <summary>A project with a PLC, the DP master below it and the slaves below the master.</summary>
         private Guid[] MasterWithSlaves(params string[] slaves)
         {
-            Install("Part069Master");
+            return MasterWithSlaves(null, slaves);
+        }
+
+        private Guid[] MasterWithSlaves(Action<XmlDocument> changeMaster, params string[] slaves)
+        {
+            Install("Part069Master", changeMaster);
             Install("Part069Slave");
             ((IDeviceRepository)Repository).ImportDevice(Path.Combine(Platform.BinFolder, "Data", "Devices", "TestPlc.devdesc.xml"), null);
             _project = SystemInstances.Engine.Projects.CreateProject(_stFolder, "DP", ProjectAttributes.Primary);
@@ -295,6 +314,91 @@ namespace Program.Tests
             IMessageCategory category = SystemInstances.MessageStorage.Categories.First(c => TypeGuidAttribute.FromObject(c).Guid == BuildCategoryGuid);
             IMessage error = SystemInstances.MessageStorage.GetMessages(category).Single(m => m.Severity == Severity.Error);
             Assert.StartsWith("The station address 5 is used more than once.", error.Text);
+        }
+
+        /// <summary>A DP master whose description offers the bus scan on its DP connector, as a controller's DP master
+        /// description does (a GSD has no entry for it).</summary>
+        private static void OfferScan(XmlDocument description)
+        {
+            foreach (XmlElement driverInfo in description.SelectNodes("//*[local-name()='Connector'][@moduleType='32']/*[local-name()='DriverInfo']"))
+                driverInfo.AppendChild(description.CreateElement("Scan", driverInfo.NamespaceURI)).Attributes.Append(description.CreateAttribute("supported")).Value = "true";
+        }
+
+        private static Form OpenForm(string stType)
+        {
+            return Application.OpenForms.Cast<Form>().Single(f => f.Visible && f.GetType().FullName == stType);
+        }
+
+        private static IEnumerable<ITreeTableNode> Rows(ITreeTableNode node)
+        {
+            return Enumerable.Range(0, node.ChildCount).Select(i => node.GetChild(i));
+        }
+
+        [Fact]
+        public void ScanForDevicesOnTheMasterListsTheStandInStationsAndAddsTheSlaveWithItsAddress()
+        {
+            Guid master = MasterWithSlaves(OfferScan)[0];
+            OnlineManager onlineMgr = (OnlineManager)SystemInstances.OnlineMgr;
+            IGatewayParams parameters = onlineMgr.CreateGatewayParams();
+            parameters[0] = "localhost";
+            IGateway gateway = onlineMgr.AddGateway("Part069 Local", onlineMgr.GetGatewayDrivers()[0].DriverGuid, parameters);
+            Guid plc = SystemInstances.ObjectMgr.GetAllObjects(_project.Handle, "PLC").Single();
+            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_project.Handle, plc);
+            ((IDeviceObject)mo.Object).CommunicationSettings.Gateway = gateway.GatewayGuid;
+            ((IDeviceObject)mo.Object).CommunicationSettings.Address = gateway.Driver.CreateDeviceAddress("0001");
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+            try
+            {
+                // Scan for Devices (part 097) on the selected master: part 069's scanner opens its scan dialog, which scans at once.
+                _frame = new MainFrame();
+                SystemInstances.Engine.Frame = _frame;
+                _frame.Show();
+                _project.SelectedSVNodes = new[] { SystemInstances.ObjectMgr.GetStructuredView(_project.Handle, GUID_DEVICESVIEW).GetNode(master) };
+                IStandardCommand scan = (IStandardCommand)SystemInstances.Engine.CommandManager.GetCommand(GUID_DEVICESCANNER);
+                Assert.True(scan.Enabled);
+                scan.ExecuteBatch(new string[0]);
+                Pump(300);
+                Form dialog = OpenForm("PELTELOR.ElreVia.DeviceEditorProfibus.Scan.DeviceScanForm");
+                TreeTableView table = (TreeTableView)dialog.Controls.Find("_treeTable", true).Single();
+                ITreeTableNode[] rows = Rows(table.Model.Sentinel).ToArray();
+                Assert.Equal(new[] { "1 0x0691 (Master) Configuration not available", "3 0x0690 New " },
+                    rows.Select(r => string.Join(" ", Enumerable.Range(0, 4).Select(c => r.GetValue(c)))).ToArray());
+                Assert.Equal(new[] { "1 byte in ", "1 byte out " }, Rows(rows[1]).Select(r => r.GetValue(3)).ToArray());
+
+                // The slave's row copied to the project: the create-device dialog offers the slave of its ident number below the master.
+                table.GetViewNode(rows[1]).Selected = true;
+                Pump(100);
+                ((Button)dialog.Controls.Find("_btCopyProject", true).Single()).PerformClick();
+                Pump(300);
+                Form create = OpenForm("PELTELOR.ElreVia.DeviceObject.CreateDeviceDialog");
+                TreeTableView catalogue = (TreeTableView)create.Controls.Find("_devicesView", true).Single();
+                Stack<ITreeTableNode> nodes = new Stack<ITreeTableNode>(Rows(catalogue.Model.Sentinel));
+                while (nodes.Peek().HasChildren)
+                {
+                    ITreeTableNode category = nodes.Pop();
+                    catalogue.GetViewNode(category).Expand();
+                    foreach (ITreeTableNode child in Rows(category))
+                        nodes.Push(child);
+                }
+                catalogue.GetViewNode(nodes.Single()).Selected = true;
+                Pump(100);
+                ((Button)create.Controls.Find("_btAdd", true).Single()).PerformClick();
+                create.Close();
+                Pump(300);
+
+                Guid slave = SystemInstances.ObjectMgr.GetMetaObjectStub(_project.Handle, master).SubObjectGuids.Single();
+                Assert.Equal("0690 Part069 IO Slave", ((IDeviceObject)SystemInstances.ObjectMgr.GetObjectToRead(_project.Handle, slave).Object).DeviceIdentification.Id);
+                Assert.Equal("3", SlaveParameter(slave, StationAddressId).Value);
+                // The scan dialog, shown again, now finds the station in the project (which has none of its modules yet).
+                Assert.True(dialog.Visible);
+                Assert.Equal("Configuration mismatch", Rows(table.Model.Sentinel).ElementAt(1).GetValue(2).ToString());
+            }
+            finally
+            {
+                foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name.EndsWith("DeviceDialog") || f.GetType().Name == "DeviceScanForm").ToArray())
+                    form.Close();
+                onlineMgr.RemoveGateway(gateway.GatewayGuid);
+            }
         }
     }
 }

@@ -1,9 +1,18 @@
 using System;
+using System.Diagnostics;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Commands;
 using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.Options;
+using PELTELOR.ElreVia.Core.Views;
+using PELTELOR.ElreVia.ScriptEngine;
+using PELTELOR.ElreVia.VisualObject;
 using PELTELOR.ElreVia.VisualStyles;
 using Xunit;
 
@@ -12,21 +21,76 @@ namespace Program.Tests
     /// <summary>
     /// Part 121, the visualization styles: the repository (a system instance) installs a style file into
     /// a location, lists it by name and version and uninstalls it; its dialog opens by the batch words
-    /// "installation visualizationstylesrepository".
+    /// "installation visualizationstylesrepository"; Tools > Options sets the default style; the repository
+    /// tool (026) creates locations and installs styles; a project archive carries the styles the project uses.
     /// </summary>
     public class Part121_VisualStyles : IDisposable
     {
+        /// <summary>
+        /// A visualization manager that names a style in its view settings, as part 073's does (073 is not
+        /// built yet): the objects that part 121's archive category looks for in a project.
+        /// </summary>
+        [TypeGuid("{8D2F61A4-5C37-4B19-9E0A-3F7C1B6D2E48}")]
+        [StorageVersion("3.3.0.0")]
+        public class Part121VisuManager : GenericObject2, IVisualManagerObject, IVisualManagerViewSettings5
+        {
+            [DefaultSerialization("VisualizationStyle")]
+            [StorageVersion("3.3.0.0")]
+            public string Style;
+
+            public IMetaObject MetaObject { get; set; }
+            public IVisualManagerViewSettings ViewSettings { get { return this; } }
+            public int CheckRelationships(IObject parentObject, IObject[] childObjects) { return 0; }
+            public bool CanRename { get { return true; } }
+            public bool CheckName(string stName) { return !string.IsNullOrEmpty(stName); }
+            public bool AcceptsParentObject(IObject parentObject) { return true; }
+            public bool AcceptsChildObject(Type childObjectType) { return false; }
+            public Guid Namespace { get { return Guid.Empty; } }
+            public void HandleRenamed() { }
+            public string GetPositionText(long nPosition) { return null; }
+            public string GetContentString(ref long nPosition, ref int nLength, bool bWord) { return null; }
+            public IEmbeddedObject[] EmbeddedObjects { get { return new IEmbeddedObject[0]; } }
+            public IUniqueIdGenerator UniqueIdGenerator { get { return null; } }
+
+            public string VisualizationStyle { get { return Style; } set { Style = value; } }
+            public bool BestFit { get; set; }
+            public System.Drawing.Size ClientSize { get; set; }
+            public VisualClientSizeMode ClientSizeMode { get; set; }
+            public int MemoryBufferSize { get; set; }
+            public bool OpenTargetvisu { get { return false; } }
+            public int PaintBufferSize { get; set; }
+            public string StartVisu { get; set; }
+            public bool InternalVisualization { get { return false; } }
+            public bool UseCurrentVisuGlobally { get; set; }
+        }
+
         private readonly string _stFolder = Path.Combine(Path.GetTempPath(), "Part121_" + Guid.NewGuid().ToString("N"));
 
         public Part121_VisualStyles()
         {
             Platform.Start();
+            // The test assembly is no plug-in of the profile: its object type is made known to the
+            // component manager, so that the archived project loads again.
+            if (ComponentManager.Singleton.GetPlugInType(TypeGuidAttribute.FromType(typeof(Part121VisuManager)).Guid) == null)
+                typeof(PlugInCache).GetMethod("AddTypes", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(ComponentManager.Singleton.PlugInCache, new object[] { typeof(Part121VisuManager).Assembly, null });
             Directory.CreateDirectory(_stFolder);
         }
 
         public void Dispose()
         {
+            foreach (IProject project in SystemInstances.Engine.Projects.Projects)
+                project.Close();
             Directory.Delete(_stFolder, true);
+        }
+
+        /// <summary>The key under the user's options where the part keeps its values (OptionsHelper.SUB_KEY).</summary>
+        private const string SUB_KEY = "{5A544FB7-B807-448a-AF2B-E87654D367AB}";
+
+        private static readonly Guid StyleUtilitiesGuid = new Guid("{7E7C31CB-C794-49bf-9B2C-A600D0E832E8}");
+
+        private static string TestStyleFile
+        {
+            get { return Path.Combine(Platform.BinFolder, "Data", "VisualStyles", "TestStyle.visualstyle.xml"); }
         }
 
         private static IVisualizationStylesRepository Repository
@@ -60,6 +124,205 @@ namespace Program.Tests
                 Repository.UninstallVisualizationStyle(location, style);
 
                 Assert.Empty(Repository.GetAllStyles(location));
+            }
+            finally
+            {
+                Repository.Sources.RemoveRepositorySource(location, false);
+            }
+        }
+
+        /// <summary>Opens Tools > Options at the Visualization Styles page; handler works on the page's controls; OK closes it.</summary>
+        private static void OnStylesPage(Action<Func<string, Control>> handler)
+        {
+            using (OptionsDialog dialog = new OptionsDialog())
+            {
+                int index = dialog.Editors.Select(e => e.Name).ToList().IndexOf("Visualization Styles");
+                Assert.True(index >= 0, "Visualization Styles is listed");
+                dialog.Show();
+                dialog.ShowEditor(index);
+                Application.DoEvents();
+                handler(stName => dialog.Controls.Find(stName, true).Single());
+                ((Button)dialog.AcceptButton).PerformClick();
+                Assert.Equal(DialogResult.OK, dialog.DialogResult);
+            }
+        }
+
+        /// <summary>The style of the project's POUs and libraries (its objects outside a visualization manager).</summary>
+        private static string DefaultStyleName(IProject project)
+        {
+            string stNotInstalled;
+            IVisualizationStyle style = ((IStyleUtilities)ComponentManager.Singleton.CreateInstance(StyleUtilitiesGuid)).DeriveStyle(project.Handle, Guid.Empty, out stNotInstalled);
+            Assert.Null(stNotInstalled);
+            return style == null ? null : style.Identification.DisplayName;
+        }
+
+        [Fact]
+        public void DefaultStyleChosenInTheOptionsIsKeptAfterARestart()
+        {
+            string stOldConfig = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
+            string stConfig = Path.Combine(_stFolder, "config");
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", stConfig);
+            IRepositorySource location = Repository.Sources.AddRepositorySource("Part121_" + Guid.NewGuid().ToString("N"), Path.Combine(_stFolder, "styles"), false);
+            IOptionKey user = SystemInstances.OptionStorage.GetRootKey(OptionRoot.User);
+            IProject project = SystemInstances.Engine.Projects.CreateProject(_stFolder, "Styled", ProjectAttributes.Primary);
+            try
+            {
+                string stStyle = Repository.InstallVisualizationStyle(location, TestStyleFile).Identification.DisplayName;
+                OnStylesPage(control =>
+                {
+                    ((RadioButton)control("_rbExplicitStyle")).Checked = true;
+                    ComboBox styles = (ComboBox)control("_cbExplicitStyle");
+                    Assert.True(styles.Enabled);
+                    styles.SelectedItem = styles.Items.Cast<IStyleListItem>().Single(item => item.DisplayNameToStore == stStyle);
+                });
+                Assert.Equal(stStyle, DefaultStyleName(project));
+
+                // Saved as the program saves the user's options at its end; its next start reads them
+                // and saves them again at its end.
+                string stFile = ((IEngine7)SystemInstances.Engine).GetUserOptionFilePath(Environment.UserName);
+                Directory.CreateDirectory(Path.GetDirectoryName(stFile));
+                using (FileStream stream = File.Create(stFile))
+                    SystemInstances.OptionStorage.Save(OptionRoot.User, stream);
+                user.DeleteSubKey(SUB_KEY);
+                Assert.Null(DefaultStyleName(project));
+                Platform.Run run = Platform.RunProgram(120000, "--noUI", "--profile=\"Standard\"");
+                Assert.True(run.ExitCode == 0, run.Output + run.Error);
+
+                using (FileStream stream = File.OpenRead(stFile))
+                    ((IOptionStorage2)SystemInstances.OptionStorage).Load(OptionRoot.User, stream);
+                Assert.Equal(stStyle, DefaultStyleName(project));
+                OnStylesPage(control =>
+                {
+                    Assert.True(((RadioButton)control("_rbExplicitStyle")).Checked);
+                    Assert.Equal(stStyle, ((IStyleListItem)((ComboBox)control("_cbExplicitStyle")).SelectedItem).DisplayNameToStore);
+                });
+            }
+            finally
+            {
+                project.Close();
+                user.DeleteSubKey(SUB_KEY);
+                Repository.Sources.RemoveRepositorySource(location, false);
+                Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", stOldConfig);
+            }
+        }
+
+        /// <summary>Runs the repository tool (026) with the options (application data) of this test.</summary>
+        private Platform.Run RepTool(params string[] args)
+        {
+            ProcessStartInfo info = new ProcessStartInfo("mono", "\"" + Path.Combine(Platform.BinFolder, "PELTELOR.ElreVia.RepTool.exe") + "\" --profile=Standard " + string.Join(" ", args.Select(a => "\"" + a + "\"")))
+            {
+                UseShellExecute = false,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true,
+                RedirectStandardInput = true,
+                WorkingDirectory = Platform.BinFolder
+            };
+            info.EnvironmentVariables["XDG_CONFIG_HOME"] = Path.Combine(_stFolder, "config");
+            using (Process p = Process.Start(info))
+            {
+                p.StandardInput.Close();
+                var stdout = p.StandardOutput.ReadToEndAsync();
+                var stderr = p.StandardError.ReadToEndAsync();
+                if (!p.WaitForExit(120000))
+                {
+                    p.Kill();
+                    p.WaitForExit();
+                    throw new TimeoutException("RepTool " + string.Join(" ", args) + " did not end");
+                }
+                return new Platform.Run { ExitCode = p.ExitCode, Output = stdout.Result, Error = stderr.Result };
+            }
+        }
+
+        [Fact]
+        public void RepToolCreatesALocationAndInstallsAStyleThere()
+        {
+            string stStyles = Path.Combine(_stFolder, "styles");
+            Platform.Run run = RepTool("--createVisuStylesRepos", "Part121", stStyles);
+            Assert.True(run.ExitCode == 0, run.Output + run.Error);
+
+            // A second run finds the location by its name in the options the first one saved.
+            run = RepTool("--installVisuStyle", "Part121", TestStyleFile);
+            Assert.True(run.ExitCode == 0, run.Output + run.Error);
+
+            IRepositorySource location = Repository.Sources.AddRepositorySource("Part121_" + Guid.NewGuid().ToString("N"), stStyles, false);
+            try
+            {
+                IVisualizationStyleIdentification listed = Repository.GetAllStyles(location).Single();
+                Assert.Equal("TestStyle", listed.Name);
+                Assert.Equal(new Version(1, 2, 0, 0), listed.Version);
+            }
+            finally
+            {
+                Repository.Sources.RemoveRepositorySource(location, false);
+            }
+        }
+
+        [Fact]
+        public void RepToolInstallWithoutAStyleFileEndsWithOne()
+        {
+            Platform.Run run = RepTool("--installVisuStyle", "Part121");
+
+            Assert.Equal(1, run.ExitCode);
+            Assert.Contains("--installVisuStyle requires two parameters.", run.Output);
+        }
+
+        [Fact]
+        public void RepToolInstallIntoAnUnknownLocationEndsWithTwo()
+        {
+            Platform.Run run = RepTool("--installVisuStyle", "NoSuchLocation", TestStyleFile);
+
+            Assert.Equal(2, run.ExitCode);
+            Assert.Contains("The specified repository has not been found", run.Output);
+        }
+            /// <summary>Runs the script in an executor of the engine with all drivers; folder is the test's folder.</summary>
+        private void RunScript(string stSource)
+        {
+            IScriptExecutor executor = ((IScriptEngine)SystemInstances.Get(typeof(IScriptEngine).FullName)).CreateScriptExecutor();
+            executor.LoadDrivers();
+            string stScript = Path.Combine(_stFolder, "job.py");
+            File.WriteAllText(stScript, "folder = r'" + _stFolder + "'\n" + stSource);
+            executor.ExecuteFile(stScript);
+        }
+
+        [Fact]
+        public void ArchiveOfAProjectUsingAStyleHoldsItAndOpeningItInstallsIt()
+        {
+            IRepositorySource location = Repository.Sources.AddRepositorySource("Part121_" + Guid.NewGuid().ToString("N"), Path.Combine(_stFolder, "styles"), false);
+            try
+            {
+                // Opening an archive installs its styles into the first location.
+                Repository.Sources.MoveRepositorySource(location, 0);
+                IVisualizationStyle style = Repository.InstallVisualizationStyle(location, TestStyleFile);
+                string stStyle = style.Identification.DisplayName;
+                IProject project = SystemInstances.Engine.Projects.CreateProject(_stFolder, "Visu", ProjectAttributes.Primary);
+                SystemInstances.ObjectMgr.AddObject(project.Handle, Guid.Empty, Guid.NewGuid(), new Part121VisuManager { Style = stStyle }, "Visualization Manager", -1);
+
+                RunScript(
+                    "from System.IO import Path, Directory\n" +
+                    "p = projects.primary\n" +
+                    "p.save()\n" +
+                    "p.save_archive(Path.Combine(folder, 'Visu.projectarchive'))\n" +
+                    "p.close()\n");
+
+                string stArchive = Path.Combine(_stFolder, "Visu.projectarchive");
+                using (ZipArchive zip = new ZipArchive(File.OpenRead(stArchive), ZipArchiveMode.Read))
+                {
+                    ZipArchiveEntry entry = zip.Entries.Single(e => e.FullName.StartsWith("{594bd7cf-aec4-4635-8cab-d5ea34891332}\\"));
+                    using (ZipArchive styleZip = new ZipArchive(entry.Open(), ZipArchiveMode.Read))
+                        Assert.Equal(new[] { "styledef.xml" }, styleZip.Entries.Select(e => e.FullName).ToArray());
+                }
+
+                Repository.UninstallVisualizationStyle(location, style);
+                Assert.Null(Repository.FindStyle(stStyle, location));
+
+                RunScript(
+                    "from System.IO import Path, Directory\n" +
+                    "Directory.CreateDirectory(Path.Combine(folder, 'elsewhere'))\n" +
+                    "q = projects.open_archive(Path.Combine(folder, 'Visu.projectarchive'), Path.Combine(folder, 'elsewhere', 'Visu.project'), True, None)\n" +
+                    "q.close()\n");
+
+                Assert.NotNull(Repository.FindStyle(stStyle, location));
+                Assert.True(File.Exists(Path.Combine(_stFolder, "elsewhere", "Visu.project")));
             }
             finally
             {

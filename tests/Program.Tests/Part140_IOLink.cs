@@ -1,7 +1,19 @@
 using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using PELTELOR.ElreVia.Controls.Controls;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Device;
+using PELTELOR.ElreVia.Core.Commands;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.Views;
 using PELTELOR.ElreVia.DeviceEditor;
+using PELTELOR.ElreVia.DeviceEditorIOLink.Editor;
 using PELTELOR.ElreVia.DeviceObject;
 using Xunit;
 
@@ -11,11 +23,166 @@ namespace Program.Tests
     /// Part 140, IO-Link: joined at the program's start (its plug service is a system instance; its
     /// IODD converter and its connector editor factory are created by their TypeGuids).
     /// </summary>
-    public class Part140_IOLink
+    public class Part140_IOLink : IDisposable
     {
+        private const string TestIodd = "Part140-TestSensor-20261213-IODD1.1.xml";
+        private static readonly Guid GUID_ADDDEVICE = new Guid("{B3FFC7BE-394A-4e9c-8E85-2FE445849EF6}");
+        /// <summary>Where the editor keeps the value of index 64 (V_Setpoint): 10000 + 64 * 256 + subindex 0.</summary>
+        private const long SetpointParameterId = 10000 + 64 * 256;
+
+        private readonly string _stFolder = Path.Combine(Path.GetTempPath(), "part140_" + Guid.NewGuid().ToString("N"));
+        private IDeviceIdentification _installed;
+        private IProject _project;
+        private MainFrame _frame;
+
         public Part140_IOLink()
         {
             Platform.Start();
+            Directory.CreateDirectory(_stFolder);
+        }
+
+        public void Dispose()
+        {
+            CloseFrame();
+            foreach (IProject project in SystemInstances.Engine.Projects.Projects)
+                project.Close();
+            if (_installed != null && Repository.GetDevice(_installed) != null)
+                Repository.RemoveDevice(_installed, null);
+            Directory.Delete(_stFolder, true);
+        }
+
+        private void CloseFrame()
+        {
+            if (_frame == null)
+                return;
+            SystemInstances.Engine.Frame = null;
+            _frame.Dispose();
+            _frame = null;
+        }
+
+        private Guid Add(Guid parent, string stType, string stId, string stVersion, string stName)
+        {
+            ((ICommandManager2)SystemInstances.Engine.CommandManager).ExecuteCommand(GUID_ADDDEVICE,
+                _project.Handle.ToString(), parent.ToString(), "-1", stType, stId, stVersion, stName);
+            return SystemInstances.ObjectMgr.GetAllObjects(_project.Handle, stName).Single();
+        }
+
+        /// <summary>A project with a PLC, the test IO-Link master in it and the installed test sensor on its first port.</summary>
+        private Guid AddSensor(out Guid plc, out Guid master)
+        {
+            IDeviceIdentification id = InstallTestIodd();
+            foreach (string stFile in new[] { "TestPlc", "TestIOLinkMaster" })
+                Repository.ImportDevice(Path.Combine(Platform.BinFolder, "Data", "Devices", stFile + ".devdesc.xml"), null);
+            _project = SystemInstances.Engine.Projects.CreateProject(_stFolder, "IOLink", ProjectAttributes.Primary);
+            plc = Add(Guid.Empty, "4096", "1000 0001", "1.0.0.0", "PLC");
+            master = Add(plc, "160", "0000 0140", "1.0.0.0", "IOLink_Master");
+            return Add(master, id.Type.ToString(), id.Id, id.Version, "Sensor");
+        }
+
+        /// <summary>Opens the device's default editor in a shown main window, as a double click does.</summary>
+        private DeviceEditorView Open(Guid device)
+        {
+            _frame = new MainFrame();
+            SystemInstances.Engine.Frame = _frame;
+            _frame.Show();
+            DeviceEditorView view = Assert.IsType<DeviceEditorView>(_frame.OpenEditorView(SystemInstances.ObjectMgr.GetMetaObjectStub(_project.Handle, device), Guid.Empty, null));
+            Pump(300);
+            return view;
+        }
+
+        private static void Pump(int nMilliseconds)
+        {
+            Stopwatch watch = Stopwatch.StartNew();
+            while (watch.ElapsedMilliseconds < nMilliseconds)
+            {
+                Application.DoEvents();
+                Thread.Sleep(20);
+            }
+        }
+
+        /// <summary>The parameter page with its parameter menu picked: the row of the variable in it.</summary>
+        private static ITreeTableNode ParameterMenuRow(DeviceEditorView view, string stVariableId)
+        {
+            IEditorPage page = view.ConnectorEditors.Pages.Single(p => p is ParameterPage);
+            ((RadioButton)page.Control.Controls.Find("rbParameterMenu", true).Single()).Checked = true;
+            Pump(100);
+            object model = typeof(ParameterPage).GetField("model", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(page);
+            ITreeTableNode menu = (ITreeTableNode)model.GetType().GetProperty("Sentinel").GetValue(model);
+            return Enumerable.Range(0, menu.ChildCount).Select(i => menu.GetChild(i))
+                .Single(n => n.GetType().Name == "VariableNode" && Variable(n).Id == stVariableId);
+        }
+
+        private static VariableInstance Variable(ITreeTableNode row)
+        {
+            return (VariableInstance)row.GetType().GetField("variableInstance").GetValue(row);
+        }
+
+        private static IDeviceRepository3 Repository
+        {
+            get { return (IDeviceRepository3)SystemInstances.Get(typeof(IDeviceRepository).FullName); }
+        }
+
+        /// <summary>
+        /// Installs the test IODD as the Device Repository dialog does with the file filter of the
+        /// IODD converter factory: the factory's converter converts it, the repository imports the
+        /// description with the file's name (its folder holds the files the description names).
+        /// </summary>
+        private IDeviceIdentification InstallTestIodd()
+        {
+            string stPath = Path.Combine(_stFolder, TestIodd);
+            File.Copy(Path.Combine(Platform.BinFolder, "Data", "IODD", TestIodd), stPath);
+            IDeviceDescriptionConverterFactory factory = ComponentManager.Singleton.PlugInCache
+                .GetTypesFast(typeof(IDeviceDescriptionConverterFactory).FullName, null)
+                .Select(g => (IDeviceDescriptionConverterFactory)ComponentManager.Singleton.CreateInstance(g))
+                .Single(f => f.FileFilter.EndsWith("|*1.1.xml;*1.0.1.xml"));
+            IDeviceDescriptionConverter converter = factory.Create();
+            using (FileStream file = File.OpenRead(stPath))
+                Assert.True(converter.Import(file, stPath));
+            Assert.Equal(1, converter.DeviceDescriptionCount);
+            using (MemoryStream stream = new MemoryStream())
+            {
+                Assert.Equal("Test Sensor 4242", converter.GetDeviceDescription(0, stream));
+                stream.Position = 0;
+                _installed = Repository.ImportDevice(stream, Repository.Sources[0], stPath);
+            }
+            return _installed;
+        }
+
+        [Fact]
+        public void IoddInstalledThroughTheConverterFactoryIsListedAsIOLinkDevice()
+        {
+            IDeviceIdentification id = InstallTestIodd();
+
+            IDeviceDescription desc = Repository.GetAllDevices().Cast<IDeviceDescription>().Single(d => d.DeviceIdentification.Equals(id));
+            // Vendor 418 and device 4242 in hex; the IO-Link 1.1 device type.
+            Assert.Equal("01a2001092", id.Id);
+            Assert.Equal(0xA3, id.Type);
+            Assert.Equal("Test Sensor 4242", desc.DeviceInfo.Name);
+            Assert.Equal("Test Vendor", desc.DeviceInfo.Vendor);
+        }
+
+        [Fact]
+        public void SetpointSetOnTheParameterPageIsKeptAfterSaveAndReopen()
+        {
+            Guid plc, master;
+            Guid sensor = AddSensor(out plc, out master);
+            DeviceEditorView view = Open(sensor);
+            Assert.Equal(new[] { "IOLinkDeviceInfoPage", "IOLinkParameterPage" }, view.ConnectorEditors.Pages.OfType<IEditorPageAppearance>().Select(p => p.PageIdentifier).Take(2));
+            ITreeTableNode setpoint = ParameterMenuRow(view, "V_Setpoint");
+            Assert.Equal(new byte[] { 0, 100 }, Variable(setpoint).GetRawValue());
+
+            // 500 as the raw value cell takes it (two bytes, high byte first).
+            setpoint.SetValue(ColumnConfig.RAWVALUE, "[1,244]");
+            _frame.CloseView(view);
+            string stPath = _project.Path;
+            _project.Save();
+            _project.Close();
+            CloseFrame();
+            _project = SystemInstances.Engine.Projects.OpenProject(stPath, ProjectAttributes.Primary);
+
+            IDeviceObject device = (IDeviceObject)SystemInstances.ObjectMgr.GetObjectToRead(_project.Handle, sensor).Object;
+            Assert.Equal("[1,244]", device.Connectors.Cast<IConnector>().Single().HostParameterSet.GetParameter(SetpointParameterId).Value);
+            Assert.Equal(new byte[] { 1, 244 }, Variable(ParameterMenuRow(Open(sensor), "V_Setpoint")).GetRawValue());
         }
 
         [Fact]

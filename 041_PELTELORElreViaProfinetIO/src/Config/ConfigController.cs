@@ -7,6 +7,7 @@ namespace PELTELOR.ElreVia.ProfinetIO.Config
 	{
 		private static ConfigController _instance;
 		private readonly ConfigManager _configManager = new ConfigManager();
+		private readonly ManufacturerID _manufacturerID = new ManufacturerID();
 
 		internal static ConfigController GetInstance()
 		{
@@ -18,6 +19,16 @@ namespace PELTELOR.ElreVia.ProfinetIO.Config
 		internal ConfigManager ConfigManager
 		{
 			get { return _configManager; }
+		}
+
+		internal ManufacturerID ManufacturerID
+		{
+			get { return _manufacturerID; }
+		}
+
+		internal PELTELOR.ElreVia.DeviceObject.IDeviceManager DeviceManager
+		{
+			get { return _configManager.DeviceManager; }
 		}
 	}
 

@@ -25,7 +25,7 @@ using PELTELOR.ElreVia.ProfinetIO.Online;
 namespace PELTELOR.ElreVia.ProfinetIO.RecordDataEditor
 {
 
-    internal class UserParameterController
+    internal partial class UserParameterController
     {
         private UpdateHandler updateHandler;
         IConnectorEditor editor;
@@ -739,30 +739,6 @@ namespace PELTELOR.ElreVia.ProfinetIO.RecordDataEditor
                 }
             }
         }
-
-        internal static void DisplayCifxError(uint status)
-        {
-            string message = string.Empty;
-            switch (status)
-            {
-                case (uint)CifxErrorCode.SLAVE_NOT_PROJECTED:
-                    message = "Slave not projected !";
-                    break;
-                case (uint)CifxErrorCode.SLAVE_NOT_CYCLIC_READY:
-                    message = "Service failed: Slave is not in cyclic data exchange !";
-                    break;
-                case (uint)CifxErrorCode.ACYCLIC_SERVICE_FAILED:
-                    message = "The acyclic service failed.";
-                    break;
-                default:
-                    // Unknown codes are shown as eight hex digits, so status 255 reads "Stack
-                    // reported error 0x000000FF".
-                    message = string.Format("Stack reported error 0x{0:X8}", status);
-                    break;
-            }
-            SystemInstances.Engine.MessageService.Error(message);
-        }
-        
 
         private static void ShowServiceError(ushort error)
         {

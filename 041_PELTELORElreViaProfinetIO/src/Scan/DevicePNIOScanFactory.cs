@@ -14,6 +14,7 @@ using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.ProfinetIO.Data;
 using PELTELOR.ElreVia.ProfinetIO.Online;
 using PELTELOR.ElreVia.DeviceEditor.Util;
+using PELTELOR.ElreVia.DeviceEditorProfibus.Config;
 
 
 namespace PELTELOR.ElreVia.ProfinetIO.Scan

@@ -14,6 +14,7 @@ using PELTELOR.ElreVia.ProfinetIO.Util;
 using System.Windows.Forms;
 using System.Threading;
 using PELTELOR.ElreVia.ProfinetIO.RecordDataEditor;
+using PELTELOR.ElreVia.DeviceEditorProfibus.Config;
 
 namespace PELTELOR.ElreVia.ProfinetIO.Scan
 {
@@ -739,9 +740,9 @@ namespace PELTELOR.ElreVia.ProfinetIO.Scan
 							newInfo.SubnetMask = configSlaveCom.SubnetMask;
 
 							ScannerDeviceItem nominateItem = ScanFactory.ScanResult.CreateSlaveScannerItem(newInfo);
-							ScannerDeviceItem item = CreateNominateData(nominateItem);
+							ScannerDeviceItem nominateData = CreateNominateData(nominateItem);
 							
-							DialogService.NominateDevice(item);
+							DialogService.NominateDevice(nominateData);
 							Sleep(10);
 							DialogService.Scan();
 

@@ -9,6 +9,8 @@ using PELTELOR.ElreVia.DeviceEditor.Util;
 using PELTELOR.ElreVia.Core.Device;
 using PELTELOR.ElreVia.ProfinetIO.Util;
 using PELTELOR.ElreVia.Core.Components;
+using ParameterSetAdapter = PELTELOR.ElreVia.DeviceEditorProfibus.Util.ParameterSetAdapter;
+using StructParameter = PELTELOR.ElreVia.DeviceEditorProfibus.Util.StructParameter;
 
 namespace PELTELOR.ElreVia.ProfinetIO.Scan
 {

@@ -27,6 +27,7 @@ namespace PELTELOR.ElreVia.ProfinetIO.Scan
 		internal uint Pos
 		{
 			get { return _pos; }
+			set { _pos = value; }
 		}
 
 		internal byte[] ReadBytes(uint nCount)

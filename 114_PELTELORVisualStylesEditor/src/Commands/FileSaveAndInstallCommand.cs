@@ -6,7 +6,7 @@ using PELTELOR.VisualStylesEditor.Properties;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.VisualStyles;
-using PELTELOR.VisualStylesEditor.Common;
+using static PELTELOR.VisualStylesEditor.Common;
 
 namespace PELTELOR.VisualStylesEditor.Commands
 {

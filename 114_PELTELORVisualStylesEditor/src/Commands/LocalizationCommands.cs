@@ -1,4 +1,3 @@
-using PELTELOR.ElreVia.Core.Commands.Standard;
 using System.Drawing;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.VisualStyles;

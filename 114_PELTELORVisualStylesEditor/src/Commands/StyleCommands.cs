@@ -1,5 +1,4 @@
 using System;
-using PELTELOR.ElreVia.Core.Commands.Standard;
 using System.Drawing;
 using PELTELOR.ElreVia.Core.Components;
 using System.Windows.Forms;

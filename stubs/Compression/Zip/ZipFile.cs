@@ -73,6 +73,12 @@ namespace PELTELOR.ElreVia.Compression.Zip
             return _entries.GetEnumerator();
         }
 
+        /// <summary>The entry of the name; null where the archive has none.</summary>
+        public ZipEntry GetEntry(string stName)
+        {
+            return _entries.Find(e => e.Name == stName);
+        }
+
         /// <summary>The entry's contents, unpacked into memory so that several may be open at once.</summary>
         public Stream GetInputStream(ZipEntry entry)
         {

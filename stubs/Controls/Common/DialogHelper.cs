@@ -35,5 +35,32 @@ namespace PELTELOR.ElreVia.Controls.Common
             if (form != null)
                 s_bounds[restorationGuid] = form.Bounds;
         }
+
+        /// <summary>Writes the kept places and sizes to the stream (a program keeps them in its options).</summary>
+        public static void SaveStatesToStream(System.IO.Stream stream)
+        {
+            System.IO.BinaryWriter writer = new System.IO.BinaryWriter(stream);
+            writer.Write(s_bounds.Count);
+            foreach (KeyValuePair<Guid, Rectangle> state in s_bounds)
+            {
+                writer.Write(state.Key.ToByteArray());
+                writer.Write(state.Value.X);
+                writer.Write(state.Value.Y);
+                writer.Write(state.Value.Width);
+                writer.Write(state.Value.Height);
+            }
+            writer.Flush();
+        }
+
+        /// <summary>Keeps the places and sizes that SaveStatesToStream wrote.</summary>
+        public static void LoadStatesFromStream(System.IO.Stream stream)
+        {
+            System.IO.BinaryReader reader = new System.IO.BinaryReader(stream);
+            for (int n = reader.ReadInt32(); n > 0; n--)
+            {
+                Guid guid = new Guid(reader.ReadBytes(16));
+                s_bounds[guid] = new Rectangle(reader.ReadInt32(), reader.ReadInt32(), reader.ReadInt32(), reader.ReadInt32());
+            }
+        }
     }
 }

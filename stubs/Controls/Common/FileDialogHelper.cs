@@ -25,5 +25,29 @@ namespace PELTELOR.ElreVia.Controls.Common
             if (dialog != null && !string.IsNullOrEmpty(dialog.FileName))
                 s_states[stateGuid] = dialog.FileName;
         }
+
+        /// <summary>Writes the kept files to the stream (a program keeps them in its options).</summary>
+        public static void SaveStatesToStream(Stream stream)
+        {
+            BinaryWriter writer = new BinaryWriter(stream);
+            writer.Write(s_states.Count);
+            foreach (KeyValuePair<Guid, string> state in s_states)
+            {
+                writer.Write(state.Key.ToByteArray());
+                writer.Write(state.Value);
+            }
+            writer.Flush();
+        }
+
+        /// <summary>Keeps the files that SaveStatesToStream wrote.</summary>
+        public static void LoadStatesFromStream(Stream stream)
+        {
+            BinaryReader reader = new BinaryReader(stream);
+            for (int n = reader.ReadInt32(); n > 0; n--)
+            {
+                Guid guid = new Guid(reader.ReadBytes(16));
+                s_states[guid] = reader.ReadString();
+            }
+        }
     }
 }

@@ -20,6 +20,24 @@ namespace PELTELOR.ElreVia.Controls.Controls
             _bAnyColor = bAnyColor;
         }
 
+        /// <summary>The property view's (part 046) form: bSolidColorOnly is kept by the colour dialog's own rule.</summary>
+        public ColorTreeTableViewEditor(bool bAllowFullOpen, bool bAnyColor, bool bSolidColorOnly)
+            : this(bAllowFullOpen, bAnyColor)
+        {
+        }
+
+        /// <summary>An editor that offers the named colours of a visualization style (NamedColorHelper's layout).</summary>
+        public ColorTreeTableViewEditor(object[][] namedColors, bool bAnyColor)
+            : this(true, bAnyColor)
+        {
+            NamedColors = namedColors;
+        }
+
+        public object[][] NamedColors { get; private set; }
+
+        /// <summary>The colours offered as the dialog's custom colours; null: none.</summary>
+        public Color[] Colors { get; set; }
+
         public Control BeginEdit(TreeTableViewNode node, int nColumnIndex, char cImmediate, ref bool bEditComplete)
         {
             object value = node.CellValues[nColumnIndex];
@@ -30,6 +48,8 @@ namespace PELTELOR.ElreVia.Controls.Controls
                 dialog.AnyColor = _bAnyColor;
                 if (value is Color)
                     dialog.Color = (Color)value;
+                if (Colors != null)
+                    dialog.CustomColors = System.Array.ConvertAll(Colors, c => ColorTranslator.ToWin32(c));
                 if (dialog.ShowDialog() == DialogResult.OK)
                     _result = dialog.Color;
             }

@@ -18,6 +18,10 @@ namespace PELTELOR.ElreVia.Controls.Controls
         /// <summary>Centers a text in a rectangle, for derived renderers.</summary>
         protected static readonly StringFormat _centerFormat = new StringFormat { Alignment = StringAlignment.Center, LineAlignment = StringAlignment.Center };
 
+        /// <summary>The formats of left and right aligned text, for derived renderers (each its own).</summary>
+        protected readonly StringFormat _leftFormat = new StringFormat { Alignment = StringAlignment.Near, LineAlignment = StringAlignment.Center };
+        protected readonly StringFormat _rightFormat = new StringFormat { Alignment = StringAlignment.Far, LineAlignment = StringAlignment.Center };
+
         public LabelTreeTableViewRenderer(bool bMultiLine)
         {
             _bMultiLine = bMultiLine;

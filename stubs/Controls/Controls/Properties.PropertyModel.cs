@@ -4,6 +4,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Windows.Forms;
 
 namespace PELTELOR.ElreVia.Controls.Controls
 {
@@ -25,8 +26,14 @@ namespace PELTELOR.ElreVia.Controls.Controls
     {
         object ConvertToStandardObject(ArrayList arrayObject);
         ArrayList ConvertToArrayObject(object standardObject);
-        ArrayList ArrayListObject { get; }
+        ArrayList ArrayListObject { get; set; }
         object StandardObject { get; set; }
+    }
+
+    /// <summary>A wrapper that also tells whether a value may be set (part 046 hands the property view's on).</summary>
+    public interface IPropertyObjectWrapper2 : IPropertyObjectWrapper
+    {
+        bool IsAllowedValueObject(object value);
     }
 
     public interface ITreeTableViewEditorFactory
@@ -44,11 +51,15 @@ namespace PELTELOR.ElreVia.Controls.Controls
         object DataObject { get; set; }
         ITreeTableViewEditorFactory EditorFactory { get; set; }
         IPropertyObjectWrapper ObjectWrapper { get; set; }
+        /// <summary>The GUID that the editor factory creates the item's editor by.</summary>
+        Guid EditorGuid { get; set; }
     }
 
     public interface IPropertyNode
     {
         IPropertyItem PropertyItem { get; set; }
+        /// <summary>The node above, null for a root node.</summary>
+        IPropertyNode ParentNode { get; }
         int ChildCount { get; }
         void AppendChild(IPropertyNode node);
     }
@@ -94,8 +105,43 @@ namespace PELTELOR.ElreVia.Controls.Controls
         event PropertyModelEventHandler ChangedProperties;
     }
 
-    public class PropertyModel : IPropertyModel
+    public enum PropertyNodeExpansionType
     {
+        ExpandAll,
+        CollapseAll,
+        ExpandAsBefore
+    }
+
+    /// <summary>A provider that chooses how its nodes are expanded and keeps which were (by its persistence GUID).</summary>
+    public interface IPropertyModelProvider2 : IPropertyModelProvider
+    {
+        PropertyNodeExpansionType ExpansionType { get; }
+        Guid PersistenceGuid { get; }
+        string[] GetExpandedNodes(Guid persistenceGuid);
+        void SetExpandedNodes(Guid persistenceGuid, string[] expandedNodes);
+    }
+
+    public interface IPropertyModelProvider3 : IPropertyModelProvider2
+    {
+        string DefaultCategory { get; }
+    }
+
+    /// <summary>The model of a property grid: a tree table model (columns: property, value; the grid shows the
+    /// provider's root nodes as its root nodes) that tells of changed values.</summary>
+    public class PropertyModel : AbstractTreeTableModel, IPropertyModel
+    {
+        public PropertyModel()
+        {
+            UnderlyingModel.AddColumn("Property", HorizontalAlignment.Left, null, null, false);
+            UnderlyingModel.AddColumn("Value", HorizontalAlignment.Left, null, null, true);
+        }
+
+        public PropertyModel(IPropertyModelProvider provider)
+            : this()
+        {
+            PropertyModelProvider = provider;
+        }
+
         public IPropertyModelProvider PropertyModelProvider { get; set; }
 
         public event PropertyModelEventHandler ChangedProperties;
@@ -130,6 +176,7 @@ namespace PELTELOR.ElreVia.Controls.Controls
             public object DataObject { get; set; }
             public ITreeTableViewEditorFactory EditorFactory { get; set; }
             public IPropertyObjectWrapper ObjectWrapper { get; set; }
+            public Guid EditorGuid { get; set; }
         }
 
         /// <summary>A node of the property tree; columns: name, value.</summary>
@@ -139,6 +186,7 @@ namespace PELTELOR.ElreVia.Controls.Controls
             private PropertyTreeNode _parent;
 
             public IPropertyItem PropertyItem { get; set; }
+            public IPropertyNode ParentNode { get { return _parent; } }
             public int ChildCount { get { return _children.Count; } }
             public bool HasChildren { get { return _children.Count > 0; } }
             public ITreeTableNode Parent { get { return _parent; } }

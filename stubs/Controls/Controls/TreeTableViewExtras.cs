@@ -58,6 +58,8 @@ namespace PELTELOR.ElreVia.Controls.Controls
         DrawingBounds = Cell, BackgroundBounds = Cell, EverythingLeftOfContent = Cell, Everything = All, Entire = All,
         /// <summary>The whole cell (parts 063, 143).</summary>
         EntireCell = Cell,
+        /// <summary>Part 041's name of EditControl.</summary>
+        Editor = EditControl,
         /// <summary>Part 140's names: the whole text, and the cell's content without the tree lines.</summary>
         AllText = Text, CellWithoutLines = Content,
         /// <summary>The same as Content: the cell without the tree's expansion signs (part 049).</summary>
@@ -75,7 +77,9 @@ namespace PELTELOR.ElreVia.Controls.Controls
         /// <summary>The symbol configuration editor's (part 024) names: the whole cell, the area that takes the clicks, the content.</summary>
         Whole = Cell, HitArea = Cell, CellContent = Content,
         /// <summary>The CANopen bus editor's (part 032) names: the cell's content, the area that an editor control takes.</summary>
-        Inner = Content, Editable = EditControl
+        Inner = Content, Editable = EditControl,
+        /// <summary>The property view's (part 046) names: the whole cell, the value column's part of it.</summary>
+        CompleteCell = Cell, ValueColumn = Value
     }
 
     public class TreeTableViewEventArgs : EventArgs

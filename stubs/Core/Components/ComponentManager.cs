@@ -173,6 +173,16 @@ namespace PELTELOR.ElreVia.Core.Components
             }
         }
 
+        /// <summary>Makes a profile that the program brings along (not a file of Profiles/) the active one
+        /// under the name, loading its plug-ins that no profile file lists.</summary>
+        public void SetActiveProfile(string stName, Profile profile)
+        {
+            foreach (ProfileEntry entry in profile.Entries)
+                _cache.Load(RootFolder, entry);
+            profile.Name = stName;
+            _activeProfile = profile;
+        }
+
         /// <summary>Loads the plug-ins of the profiles without a licensing reporter.</summary>
         public void InitializePlugInCache(InitializePlugInCacheCallback callback)
         {

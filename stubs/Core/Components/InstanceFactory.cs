@@ -21,7 +21,8 @@ namespace PELTELOR.ElreVia.Core.Components
 
         private TypeInformation FindSystemType(string stInterface)
         {
-            return _manager.ActiveTypes().FirstOrDefault(t => t.SystemItf == stInterface);
+            // A plug-in's system type comes before the platform's stand-in of the same interface.
+            return _manager.ActiveTypes().Where(t => t.SystemItf == stInterface).OrderBy(t => t.PlugIn == null).FirstOrDefault();
         }
 
         public bool IsSystemInstanceAvailable(string stInterface)

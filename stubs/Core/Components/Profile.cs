@@ -28,7 +28,13 @@ namespace PELTELOR.ElreVia.Core.Components
             _entries = entries.ToList();
         }
 
-        public string Name { get; private set; }
+        public string Name { get; internal set; }
+
+        /// <summary>The profile that a stream of the profile format holds (a program's embedded profile).</summary>
+        public static Profile FromStream(Stream stream)
+        {
+            return new Profile(null, ProfileList.Read(stream));
+        }
 
         /// <summary>The GUIDs of the profile's plug-ins: a loaded plug-in's own, else the one made from the
         /// assembly name.</summary>
@@ -184,6 +190,19 @@ namespace PELTELOR.ElreVia.Core.Components
             return new Profile(Path.GetFileNameWithoutExtension(stFile), Read(stFile));
         }
 
+        /// <summary>The profile in a stream of the profile format (a program's embedded profile); it has
+        /// no name until it is made the active profile.</summary>
+        internal static IEnumerable<ProfileEntry> Read(Stream stream)
+        {
+            List<string> lines = new List<string>();
+            using (StreamReader reader = new StreamReader(stream))
+            {
+                for (string stLine = reader.ReadLine(); stLine != null; stLine = reader.ReadLine())
+                    lines.Add(stLine);
+            }
+            return Parse(lines);
+        }
+
         public void SaveProfile(string stName, IProfile profile)
         {
             SaveProfile(stName, (Profile)profile);
@@ -197,7 +216,12 @@ namespace PELTELOR.ElreVia.Core.Components
 
         private static IEnumerable<ProfileEntry> Read(string stPath)
         {
-            foreach (string stRaw in File.ReadAllLines(stPath))
+            return Parse(File.ReadAllLines(stPath));
+        }
+
+        private static IEnumerable<ProfileEntry> Parse(IEnumerable<string> lines)
+        {
+            foreach (string stRaw in lines)
             {
                 string stLine = stRaw.Split('#')[0].Trim();
                 if (stLine.Length == 0)

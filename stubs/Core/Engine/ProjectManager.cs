@@ -404,6 +404,12 @@ namespace PELTELOR.ElreVia.Core.Engine
 
             public event ProjectChangedEventHandler SelectionChanged;
 
+            /// <summary>The stand-in has no navigator to focus: the selection is set.</summary>
+            public void SelectSVNodes(ISVNode[] nodes, bool bFocus)
+            {
+                SelectedSVNodes = nodes;
+            }
+
             public bool GetProfile(ref PELTELOR.ElreVia.Core.Components.Profile profile, ref string stProfileName)
             {
                 return ObjectMgr.GetProfile(Handle, out profile, out stProfileName);

@@ -19,5 +19,12 @@ namespace PELTELOR.ElreVia.Core.Engine
             }
             return Path.Combine(_stFolder, stPrefix + "_" + Guid.NewGuid().ToString("N") + "." + stExtension.TrimStart('.'));
         }
+
+        public string GetTempFolder(string stName)
+        {
+            string stFolder = Path.Combine(Path.GetDirectoryName(GetTempFile("folder", "tmp")), stName);
+            Directory.CreateDirectory(stFolder);
+            return stFolder;
+        }
     }
 }

@@ -172,6 +172,17 @@ namespace PELTELOR.ElreVia.Core.External
 
             public AutoUpdateMode AutoUpdateMode { get; set; }
 
+            public byte[] GetPhysicalData()
+            {
+                return _copy ?? (File.Exists(_stPath) ? File.ReadAllBytes(_stPath) : new byte[0]);
+            }
+
+            public long GetChecksum()
+            {
+                using (System.Security.Cryptography.MD5 md5 = System.Security.Cryptography.MD5.Create())
+                    return BitConverter.ToInt64(md5.ComputeHash(GetPhysicalData()), 0);
+            }
+
             internal void SetCopy(byte[] copy, DateTime time)
             {
                 _copy = copy;

@@ -36,6 +36,12 @@ namespace PELTELOR.ElreVia.Core.External
         /// <summary>The object no longer uses the reference.</summary>
         void Release(Guid objectGuid);
 
+        /// <summary>The file's data: the embedded copy, else the file's content (empty where the file is gone).</summary>
+        byte[] GetPhysicalData();
+
+        /// <summary>A checksum of GetPhysicalData (equal data, equal checksum).</summary>
+        long GetChecksum();
+
         /// <summary>The referenced file's data changed.</summary>
         event EventHandler<FileReferenceEventArgs> DataChanged;
     }

@@ -370,6 +370,17 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             {
                 get { return _context.GetSignatureById(nSignatureId); }
             }
+
+            /// <summary>As the conditional pragmas ask it of the application.</summary>
+            public bool IsDefined(string stName)
+            {
+                foreach (IProject project in SystemInstances.Engine.Projects.Projects)
+                {
+                    if (SystemInstances.ObjectMgr.ExistsObject(project.Handle, _context.ApplicationGuid))
+                        return _context._precompileContext.IsDefined(stName, project.Handle, _context.ApplicationGuid);
+                }
+                return false;
+            }
         }
 
         /// <summary>The instance paths below the element of the signature's instance (its members down to the

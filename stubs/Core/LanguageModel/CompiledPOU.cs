@@ -34,6 +34,11 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
     public class Signature : ISignature
     {
+        /// <summary>A signature that the code generator is handed carries no messages of its declaration.</summary>
+        public PELTELOR.ElreVia.Core.Messages.IMessage[] Messages
+        {
+            get { return new PELTELOR.ElreVia.Core.Messages.IMessage[0]; }
+        }
         public string[] Attributes
         {
             get { return new List<string>(m_attributes).ToArray(); }

@@ -19,6 +19,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         /// <summary>Never raised: the projects don't change their compiler version here.</summary>
         public event CompilerVersionChangedEventHandler CompilerVersionChanged;
 
+        /// <summary>Never raised either.</summary>
+        public event CompilerVersionChangingEventHandler CompilerVersionChanging;
+
         public Version CompilerVersionToUse()
         {
             return CompilerVersion;

@@ -463,6 +463,12 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
     {
         private static int s_nNextId;
 
+        /// <summary>The stand-in's declaration parser keeps no messages of the declaration.</summary>
+        public PELTELOR.ElreVia.Core.Messages.IMessage[] Messages
+        {
+            get { return new PELTELOR.ElreVia.Core.Messages.IMessage[0]; }
+        }
+
         internal readonly List<DeclaredVariable> _variables = new List<DeclaredVariable>();
         internal readonly List<IExpression> _interfaces = new List<IExpression>();
         internal readonly DeclaredAttributes _attributes;

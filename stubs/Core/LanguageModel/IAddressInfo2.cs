@@ -4,5 +4,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 {
     public interface IAddressInfo2 : IAddressInfo
     {
+        /// <summary>The signature and the variable in it that the address is based on.</summary>
+        int SignatureID { get; }
+
+        int VariableID { get; }
     }
 }

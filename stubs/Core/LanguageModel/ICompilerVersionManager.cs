@@ -27,6 +27,33 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
     public interface ICompilerVersionManager2 : ICompilerVersionManager
     {
         event CompilerVersionChangedEventHandler CompilerVersionChanged;
+
+        /// <summary>Raised before the primary project uses another compiler version; a handler may cancel it.</summary>
+        event CompilerVersionChangingEventHandler CompilerVersionChanging;
+    }
+
+    public delegate void CompilerVersionChangingEventHandler(object sender, CompilerVersionChangingEventArgs e);
+
+    public class CompilerVersionChangingEventArgs : EventArgs
+    {
+        public CompilerVersionChangingEventArgs(Version previousCompilerVersion, Version newCompilerVersion)
+        {
+            PreviousCompilerVersion = previousCompilerVersion;
+            NewCompilerVersion = newCompilerVersion;
+        }
+
+        public Version PreviousCompilerVersion { get; private set; }
+
+        public Version NewCompilerVersion { get; private set; }
+
+        /// <summary>Why the change was cancelled; null while it is not.</summary>
+        public Exception CancelReason { get; private set; }
+
+        /// <summary>Cancels the change for the reason.</summary>
+        public void Cancel(Exception reason)
+        {
+            CancelReason = reason;
+        }
     }
 
     /// <summary>Maps an internal compiler version to the version that the product shows.</summary>

@@ -33,7 +33,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         /// <summary>The AS-i editor's (part 028) name of Decimal.</summary>
         DecValue = Decimal,
         /// <summary>The EtherCAT editors' (part 157) names: enumeration values by their visible name, keywords as written; as Decimal.</summary>
-        VisibleName = Decimal, Keyword = Decimal
+        VisibleName = Decimal, Keyword = Decimal,
+        /// <summary>The visualization's (part 073) names: as the compiler writes it, the short form; as Decimal.</summary>
+        Intern = Decimal, short_ = Decimal
     }
 
     public interface IConverterFromIEC

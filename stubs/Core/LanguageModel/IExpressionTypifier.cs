@@ -11,7 +11,13 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
     {
         void TypifyExpression(IExpression expression);
     }
-    public interface IExpressionTypifier3 : IExpressionTypifier2 { }
+    public interface IExpressionTypifier3 : IExpressionTypifier2
+    {
+        /// <summary>As TypifyStatement; msgs: what typifying found wrong.</summary>
+        void TypifyStatement(IStatement statement, out System.Collections.Generic.IEnumerable<PELTELOR.ElreVia.Core.Messages.IMessage> msgs);
+
+        void TypifyExpression(IExpression expression, out System.Collections.Generic.IEnumerable<PELTELOR.ElreVia.Core.Messages.IMessage> msgs);
+    }
     public interface IExpressionTypifier4 : IExpressionTypifier3 { }
     public interface IExpressionTypifier5 : IExpressionTypifier4 { }
     public interface IExpressionTypifier6 : IExpressionTypifier5 { }
@@ -26,6 +32,18 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         /// <summary>The stand-in's parse trees carry their types from the parse already.</summary>
         public void TypifyExpression(IExpression expression)
         {
+        }
+
+        public void TypifyStatement(IStatement statement, out System.Collections.Generic.IEnumerable<PELTELOR.ElreVia.Core.Messages.IMessage> msgs)
+        {
+            TypifyStatement(statement);
+            msgs = new PELTELOR.ElreVia.Core.Messages.IMessage[0];
+        }
+
+        public void TypifyExpression(IExpression expression, out System.Collections.Generic.IEnumerable<PELTELOR.ElreVia.Core.Messages.IMessage> msgs)
+        {
+            TypifyExpression(expression);
+            msgs = new PELTELOR.ElreVia.Core.Messages.IMessage[0];
         }
     }
 }

@@ -67,6 +67,11 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         /// <summary>The size of each variable (of the signature at the same index) into locations; -1
         /// where it is not known.</summary>
         void CalculateVariableSizes(System.Collections.Generic.List<ISignature> signatures, System.Collections.Generic.List<IVariable> variables, ref System.Collections.Generic.List<int> locations);
+
+        // The references of the application that the visualization (part 073) follows into the library projects.
+        IPrecompileLibInfo[] ReferencedLibraries { get; }
+
+        ILibraryPlaceholder[] ReferencedPlaceholders { get; }
     }
     public interface IPreCompileContext5 : IPreCompileContext4 { }
     public interface IPreCompileContext6 : IPreCompileContext5 { }
@@ -86,6 +91,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
     public interface ISignature
     {
+        /// <summary>The messages of compiling the declaration (the visualization, part 073, passes them on).</summary>
+        PELTELOR.ElreVia.Core.Messages.IMessage[] Messages { get; }
         /// <summary>The names of the attributes ({attribute '...'} pragmas) of the declaration.</summary>
         string[] Attributes { get; }
 

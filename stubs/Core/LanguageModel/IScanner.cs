@@ -75,7 +75,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         BinLit = BOOLEAN, DatatypeLiteral = Error, LSQBracket = Operator, EOT = EndOfText,
         // The alarm objects' (part 084) spellings: no token read yet; the message placeholders (<name>), which the
         // stand-in scanner gives as no token of their own.
-        Unknown = Error, MacroPlaceholder = 1003, PrototypePlaceholder = 1004
+        Unknown = Error, MacroPlaceholder = 1003, PrototypePlaceholder = 1004,
+        // The visualization's (part 073) names of the end of the text, a number and an identifier.
+        End = EndOfText, Number = Integer, nl_Identifier = Identifier
     }
 
     /// <summary>The TypeGuid lets the archive store an operator (the call type of a network box).</summary>

@@ -15,5 +15,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
         /// <summary>The signature of the id, null where the scope sees none.</summary>
         ISignature this[int nSignatureId] { get; }
+
+        /// <summary>Whether defined(stName) holds in the scope (a compile define; "pou:", "type:", "variable:" a declaration).</summary>
+        bool IsDefined(string stName);
     }
 }

@@ -17,6 +17,13 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
         /// <summary>The libraries that a library manager's model references.</summary>
         ILMLibraryList LMLibraryList { get; set; }
+
+        // The parts of the model (the visualization, part 073, joins models).
+        IEnumerable<ILMPOU> Pous { get; }
+
+        IEnumerable<ILMGlobVarlist> GlobalVariableLists { get; }
+
+        IEnumerable<ILMDataType> DataTypes { get; }
     }
 
     /// <summary>The values of a library's parameters.</summary>
@@ -28,6 +35,13 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
     /// <summary>A placeholder of a library list.</summary>
     public interface ILibraryPlaceholder
     {
+        // What the visualization (part 073) reads of a placeholder that a compile context references.
+        string Name { get; }
+
+        string DefaultLibraryId { get; }
+
+        /// <summary>The TypeGuid of the placeholder's resolver (an ILibraryPlaceholderResolution).</summary>
+        Guid Resolver { get; }
     }
 
     public interface ILibraryPlaceholder2 : ILibraryPlaceholder
@@ -167,6 +181,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
     public interface ILanguageModelBuilder3 : ILanguageModelBuilder
     {
+        /// <summary>The model of a textual language model (&lt;language-model&gt; with &lt;pou id name&gt;&lt;interface/&gt;&lt;body/&gt;&lt;/pou&gt;).</summary>
+        ILanguageModel CreateLanguageModelOfXml(string stXml, object optContext);
 
         /// <summary>The declarations of the text; bImplicit for declarations that the object adds itself.</summary>
         ISequenceStatement ParseInterfaceSnippet(string stText, bool bImplicit);
@@ -286,6 +302,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
         /// <summary>A literal of the text of the type's class: a WSTRING literal ("...") for a wide string, else a STRING literal.</summary>
         ILiteralExpression CreateLiteralExpression(ISourcePosition position, string stValue, TypeClass typeClass);
+        /// <summary>An integer literal of the given type (the visualization, part 073, types its 0 and 1 as INT).</summary>
+        ILiteralExpression CreateLiteralExpression(ISourcePosition position, long lValue, TypeClass typeClass);
 
         new ISequenceStatement2 CreateSequenceStatement(ISourcePosition position, List<IStatement> statements);
     }

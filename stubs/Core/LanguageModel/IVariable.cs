@@ -99,6 +99,10 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         UnicodeIdentifier = 1023,
         InputOrInOut = 1024,
         ENUM = 1025,
+        /// <summary>A variable declared in a library (the visualization checker, part 073, names it).</summary>
+        LIBRARY = 1026,
+        /// <summary>The members of a structure (the visualization's code generation, part 073, declares its structures with it).</summary>
+        Struct = 1027,
     }
 
     public interface IVariable2 : IVariable

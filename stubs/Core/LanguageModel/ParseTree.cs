@@ -72,6 +72,14 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         {
             get { return Signatures.FirstOrDefault(sign => sign.Id == nSignatureId); }
         }
+
+        /// <summary>A POU or type that the scope sees; the scope of linked POUs knows no compile defines.</summary>
+        public bool IsDefined(string stName)
+        {
+            int nColon = stName.IndexOf(':');
+            string stKind = nColon < 0 ? string.Empty : stName.Substring(0, nColon).Trim().ToLowerInvariant();
+            return (stKind == "pou" || stKind == "type") && FindSignature(stName.Substring(nColon + 1).Trim()) != null;
+        }
     }
 
     /// <summary>Stored with the compiled code that the linker placed there (hence its TypeGuid).</summary>

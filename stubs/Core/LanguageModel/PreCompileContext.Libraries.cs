@@ -61,6 +61,68 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             }
         }
 
+        /// <summary>The libraries that the application's library managers reference directly (IPreCompileContext4).</summary>
+        public IPrecompileLibInfo[] ReferencedLibraries
+        {
+            get { return LibraryElements("library").Select(e => (IPrecompileLibInfo)new ReferencedLibrary(e.GetAttribute("library-id"))).ToArray(); }
+        }
+
+        /// <summary>The placeholders that the application's library managers reference (IPreCompileContext4).</summary>
+        public ILibraryPlaceholder[] ReferencedPlaceholders
+        {
+            get
+            {
+                return LibraryElements("placeholder").Select(e => (ILibraryPlaceholder)new ReferencedPlaceholder(e.GetAttribute("name"), e.GetAttribute("default-library"),
+                    e.GetAttribute("library_resolution_id").Length > 0 ? XmlConvert.ToGuid(e.GetAttribute("library_resolution_id")) : Guid.Empty)).ToArray();
+            }
+        }
+
+        /// <summary>The elements of the tag in the language models of the application's library managers.</summary>
+        private IEnumerable<XmlElement> LibraryElements(string stTag)
+        {
+            IObjectManager objectManager = SystemInstances.ObjectMgr;
+            foreach (IProject project in SystemInstances.Engine.Projects.Projects)
+            {
+                if (ApplicationGuid == Guid.Empty ? !project.Primary : !objectManager.ExistsObject(project.Handle, ApplicationGuid))
+                    continue;
+                foreach (Guid objectGuid in objectManager.GetAllObjects(project.Handle))
+                {
+                    IMetaObjectStub mos = objectManager.GetMetaObjectStub(project.Handle, objectGuid);
+                    if (mos == null || !typeof(PELTELOR.ElreVia.LibManObject.ILibManObject).IsAssignableFrom(mos.ObjectType)
+                        || !typeof(ILanguageModelProvider).IsAssignableFrom(mos.ObjectType))
+                        continue;
+                    XmlDocument document = new XmlDocument();
+                    try
+                    {
+                        document.LoadXml(((ILanguageModelProvider)objectManager.GetObjectToRead(project.Handle, objectGuid).Object).GetLanguageModel() ?? string.Empty);
+                    }
+                    catch (Exception)
+                    {
+                        continue;
+                    }
+                    string stApplication = document.DocumentElement.GetAttribute("application-id");
+                    if (stApplication.Length > 0 && (ApplicationGuid == Guid.Empty || new Guid(stApplication) != ApplicationGuid))
+                        continue;
+                    foreach (XmlElement element in document.DocumentElement.GetElementsByTagName(stTag).OfType<XmlElement>())
+                        yield return element;
+                }
+            }
+        }
+
+        private class ReferencedLibrary : IPrecompileLibInfo
+        {
+            internal ReferencedLibrary(string stIdentification) { Identification = stIdentification; }
+            public string Identification { get; private set; }
+        }
+
+        private class ReferencedPlaceholder : ILibraryPlaceholder
+        {
+            internal ReferencedPlaceholder(string stName, string stDefaultLibraryId, Guid resolver) { Name = stName; DefaultLibraryId = stDefaultLibraryId; Resolver = resolver; }
+            public string Name { get; private set; }
+            public string DefaultLibraryId { get; private set; }
+            public Guid Resolver { get; private set; }
+        }
+
         /// <summary>The library that the placeholder element stands for in the application: its resolver's
         /// (library_resolution_id) answer, with the device's target settings and the project's redirections;
         /// null where it resolves to none.</summary>

@@ -50,6 +50,24 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             return new StLanguageModel();
         }
 
+        /// <summary>Each pou element becomes a POU of its declaration and statements; the stand-in keeps no context.</summary>
+        public ILanguageModel CreateLanguageModelOfXml(string stXml, object optContext)
+        {
+            StLanguageModel model = new StLanguageModel();
+            System.Xml.XmlDocument document = new System.Xml.XmlDocument();
+            document.LoadXml(stXml);
+            foreach (System.Xml.XmlElement element in document.DocumentElement.ChildNodes.OfType<System.Xml.XmlElement>().Where(e => e.Name == "pou"))
+            {
+                StPou pou = new StPou(element.GetAttribute("name"), System.Xml.XmlConvert.ToGuid(element.GetAttribute("id")));
+                if (element["interface"] != null)
+                    pou.Interface = ParseInterfaceSnippet(element["interface"].InnerText, false);
+                if (element["body"] != null)
+                    pou.Body = ParseSTSnippet(element["body"].InnerText);
+                model.AddPou(pou);
+            }
+            return model;
+        }
+
         public ILMPOU CreatePou(string stName, Guid objectGuid)
         {
             return new StPou(stName, objectGuid);
@@ -62,7 +80,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
         public ILMPlaceholderInfo CreateLibraryPlaceholder(string stName, string stDefaultLibraryId, string stNamespace, bool bPublishSymbols, bool bLinkAll, bool bSimulationLink, Guid resolverGuid)
         {
-            return new StPlaceholderInfo { Name = stName, DefaultLibraryId = stDefaultLibraryId, Namespace = stNamespace };
+            return new StPlaceholderInfo { Name = stName, DefaultLibraryId = stDefaultLibraryId, Namespace = stNamespace, Resolver = resolverGuid };
         }
 
         public ILibParameterTable CreateLibraryParameterTable()
@@ -435,6 +453,11 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             return new StTypedLiteral(new LiteralExpression(TypeClass.LInt, lValue), lValue.ToString(System.Globalization.CultureInfo.InvariantCulture));
         }
 
+        public ILiteralExpression CreateLiteralExpression(ISourcePosition position, long lValue, TypeClass typeClass)
+        {
+            return new StTypedLiteral(new LiteralExpression(typeClass, lValue), lValue.ToString(System.Globalization.CultureInfo.InvariantCulture));
+        }
+
         ILiteralExpression ILanguageModelBuilder3.CreateLiteralExpression(ISourcePosition position, string stValue)
         {
             return new StTypedLiteral(new LiteralExpression(TypeClass.String, stValue), CreateLiteralExpression(position, stValue).ToString());
@@ -477,6 +500,12 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             public ILMLibraryList LMLibraryList { get; set; }
 
             private readonly List<ILMDataType> m_dataTypes = new List<ILMDataType>();
+
+            public IEnumerable<ILMPOU> Pous { get { return m_pous; } }
+
+            public IEnumerable<ILMGlobVarlist> GlobalVariableLists { get { return m_gvls.Cast<ILMGlobVarlist>(); } }
+
+            public IEnumerable<ILMDataType> DataTypes { get { return m_dataTypes; } }
 
             public void AddDataType(ILMDataType dataType)
             {
@@ -635,6 +664,10 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         private class StPlaceholderInfo : ILMPlaceholderInfo, ILibraryPlaceholder2
         {
             internal string Name, DefaultLibraryId, Namespace;
+            internal Guid Resolver;
+            string ILibraryPlaceholder.Name { get { return Name; } }
+            string ILibraryPlaceholder.DefaultLibraryId { get { return DefaultLibraryId; } }
+            Guid ILibraryPlaceholder.Resolver { get { return Resolver; } }
             public ILibParameterTable ParamTable { get; set; }
             public ILibraryPlaceholder PlaceholderInfo { get { return this; } }
             public bool QualifiedOnlyLocal { get; set; }
@@ -854,6 +887,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                     case VarFlag.Global: case VarFlag.DUT: stSection = "VAR_GLOBAL"; break;
                     case VarFlag.Temp: stSection = "VAR_TEMP"; break;
                     case VarFlag.Static: stSection = "VAR_STAT"; break;
+                    case VarFlag.Struct: return "STRUCT" + Environment.NewLine + Indent(m_declarations) + "END_STRUCT";
                     default: stSection = "VAR"; break;
                 }
                 return stSection + Environment.NewLine + Indent(m_declarations) + "END_VAR";

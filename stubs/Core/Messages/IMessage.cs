@@ -18,7 +18,9 @@ namespace PELTELOR.ElreVia.Core.Messages
         Info = 0x08,
         Information = Info,
         Message = Info,
-        Text = 0x10
+        Text = 0x10,
+        /// <summary>An error of the compiler itself (the visualization, part 073, tells it apart).</summary>
+        InternalError = 0x20
     }
 
     public interface IMessage

@@ -4,5 +4,7 @@ namespace PELTELOR.ElreVia.Core.Objects
 {
     public interface IMetaObjectStub2 : IMetaObjectStub
     {
+        /// <summary>The time of the object's last change (as IMetaObject3.TimeStamp).</summary>
+        long TimeStamp { get; }
     }
 }

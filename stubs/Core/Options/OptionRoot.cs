@@ -76,6 +76,9 @@ namespace PELTELOR.ElreVia.Core.Options
         /// <summary>The online help's culture (part 088): the machine's options.</summary>
         Computer = Machine,
 
+        /// <summary>The visualization's options (part 073; the text list, part 034, keeps the same key under LocalMachine).</summary>
+        Local = Machine,
+
         /// <summary>The CAM editor's options (grid, colours): the user's options.</summary>
         Profile = User,
 
@@ -86,6 +89,9 @@ namespace PELTELOR.ElreVia.Core.Options
         HKLM = Machine,
 
         /// <summary>The visualization elements' options (part 064): the user's options.</summary>
-        SystemUser = User
+        SystemUser = User,
+
+        /// <summary>The Visual Styles Editor's options (part 114), its key made where missing: the user's options.</summary>
+        CreateIfNotExist = User
     }
 }

@@ -23,6 +23,12 @@ namespace PELTELOR.ElreVia.Core.Views
         /// <summary>Docked in place among the documents (the alarm editors' name of it).</summary>
         InPlaceDockable = Document,
         /// <summary>With the object's editor, among the documents (part 140's name of it).</summary>
-        Associated = Document
+        Associated = Document,
+        // The places of the property view (part 046): the stand-in frame docks on a side as a whole.
+        RightTop = Right,
+        RightCenter = Right,
+        RightBottom = Right,
+        LeftCenter = Left,
+        MessageView = Bottom
     }
 }

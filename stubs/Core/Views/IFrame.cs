@@ -114,6 +114,8 @@ namespace PELTELOR.ElreVia.Core.Views
 
         /// <summary>Whether the open view is shown (Hidden: not in the frame).</summary>
         ViewVisibility GetVisibility(IView view);
+
+        IPerspectiveManager PerspectiveMgr { get; }
     }
 
     public enum ViewVisibility

@@ -605,6 +605,13 @@ namespace PELTELOR.ElreVia.Core.Views
             return GetEditorViews().Where(v => v.Editor.ProjectHandle == nProjectHandle && v.Editor.ObjectGuid == objectGuid).ToArray();
         }
 
+        private readonly PerspectiveManager _perspectiveMgr = new PerspectiveManager();
+
+        public IPerspectiveManager PerspectiveMgr
+        {
+            get { return _perspectiveMgr; }
+        }
+
         /// <summary>A view is shown while its page is in the view area.</summary>
         public ViewVisibility GetVisibility(IView view)
         {

@@ -63,10 +63,24 @@ namespace TD.SandBar
         }
     }
 
-    public class MenuButtonItem : ToolbarItemBase
+    public class MenuButtonItem : MenuItemBase
     {
         public MenuButtonItem()
         {
+        }
+
+        public string ToolTipText { get; set; }
+
+        /// <summary>The key of the item (shown beside it; works while its menu strip is on a form).</summary>
+        public Shortcut Shortcut { get; set; }
+
+        internal override ToolStripItem CreateToolStripItem()
+        {
+            ToolStripMenuItem menuItem = (ToolStripMenuItem)base.CreateToolStripItem();
+            menuItem.ToolTipText = ToolTipText;
+            if (Shortcut != Shortcut.None)
+                menuItem.ShortcutKeys = (Keys)Shortcut;
+            return menuItem;
         }
 
         public MenuButtonItem(string stText)
@@ -92,6 +106,11 @@ namespace TD.SandBar
         public MenuBarItem(string stText)
         {
             Text = stText;
+        }
+
+        internal void RaiseBeforePopup()
+        {
+            OnBeforePopup(new MenuPopupEventArgs());
         }
 
         public void Show(Control control, Point position)
@@ -139,6 +158,69 @@ namespace TD.SandBar
         public MdiButtonDisplayMode MdiButtonDisplay { get; set; }
 
         public bool ShowMdiSystemMenu { get; set; }
+
+        /// <summary>Whether the bar may be docked elsewhere, moved, resized or torn off (kept; the bar stays
+        /// where its form docks it).</summary>
+        public bool AllowHorizontalDock { get; set; }
+        public bool AllowVerticalDock { get; set; }
+        public bool Movable { get; set; }
+        public bool Resizable { get; set; }
+        public bool Tearable { get; set; }
+
+        private MenuStrip _strip;
+        private readonly List<ToolbarItemBase> _shownItems = new List<ToolbarItemBase>();
+
+        /// <summary>Docked at the top of its form, the bar shows its menu items in a menu strip, which
+        /// follows the items whenever the program is idle; each menu is filled anew when it opens.</summary>
+        protected override void OnDockChanged(EventArgs e)
+        {
+            base.OnDockChanged(e);
+            if (Dock != DockStyle.Top || _strip != null)
+                return;
+            _strip = new MenuStrip();
+            _strip.Dock = DockStyle.Fill;
+            Controls.Add(_strip);
+            Height = _strip.PreferredSize.Height;
+            Visible = true;
+            Application.Idle += SyncStrip;
+        }
+
+        private void SyncStrip(object sender, EventArgs e)
+        {
+            if (System.Linq.Enumerable.SequenceEqual(_shownItems, _items))
+                return;
+            _shownItems.Clear();
+            _shownItems.AddRange(_items);
+            _strip.Items.Clear();
+            foreach (ToolbarItemBase item in _items)
+            {
+                if (!item.Visible)
+                    continue;
+                ToolStripMenuItem top = new ToolStripMenuItem(item.Text);
+                ToolbarItemBase menu = item;
+                top.DropDownItems.AddRange(CreateToolStripItems(menu.Items));
+                top.DropDownOpening += (s, a) =>
+                {
+                    if (menu is MenuBarItem)
+                        ((MenuBarItem)menu).RaiseBeforePopup();
+                    top.DropDownItems.Clear();
+                    top.DropDownItems.AddRange(CreateToolStripItems(menu.Items));
+                };
+                _strip.Items.Add(top);
+            }
+        }
+
+        private static ToolStripItem[] CreateToolStripItems(IEnumerable<ToolbarItemBase> items)
+        {
+            return ToolbarItemBase.CreateToolStripItems(items);
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && _strip != null)
+                Application.Idle -= SyncStrip;
+            base.Dispose(disposing);
+        }
 
         /// <summary>Makes the menu the control's context menu: it pops up where the control is right-clicked.</summary>
         public void SetSandBarMenu(Control control, MenuBarItem menu)

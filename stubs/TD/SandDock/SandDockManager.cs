@@ -31,6 +31,12 @@ namespace TD.SandDock
 
         public Form OwnerForm { get; set; }
 
+        /// <summary>Unlocks the library with a licence key. The stand-in library needs no licence: it checks
+        /// no key, unlocks nothing and makes none.</summary>
+        public static void ActivateProduct(string stLicenseKey)
+        {
+        }
+
         /// <summary>The tab control of the documents, made in the container on first use.</summary>
         internal TabControl Documents
         {

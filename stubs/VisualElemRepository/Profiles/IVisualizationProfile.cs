@@ -8,6 +8,8 @@ namespace PELTELOR.ElreVia.VisualElemRepository.Profiles
     {
         string Name { get; }
         IVisualizationLibrary[] Libraries { get; }
+        /// <summary>A number that tells the profile's libraries apart (equal libraries, equal number).</summary>
+        long CalculateCompatibilityId();
     }
 
     public interface IVisualizationProfile2 : IVisualizationProfile
@@ -26,6 +28,8 @@ namespace PELTELOR.ElreVia.VisualElemRepository.Profiles
     public interface IVisualizationExtension : IVisualizationProfile3
     {
         string DisplayName { get; }
+        /// <summary>The extension's file name (without extension).</summary>
+        string FileName { get; }
     }
 
     /// <summary>A library that a visualization profile uses.</summary>

@@ -13,6 +13,21 @@ namespace PELTELOR.ElreVia.VisualElemRepository.Profiles
         event VisualizationProfileChangedEventHandler AfterActiveProfileChanged;
 
         IVisualizationProfile[] AvailableProfiles { get; }
+
+        /// <summary>The profile that the primary project was loaded with.</summary>
+        IVisualizationProfile LoadedProfile { get; }
+
+        // What the visualization (part 073) asks of the profile manager.
+        /// <summary>Adds the libraries that the active profile needs to the application.</summary>
+        void AddNecessaryLibraries(Guid gdParentApplication);
+
+        /// <summary>Raised before the primary project uses another visualization profile.</summary>
+        event VisualizationProfileChangingEventHandler BeforeActiveProfileChanging;
+
+        /// <summary>Whether the information of the profiles is read (else ActiveProfileInformationLoaded follows).</summary>
+        bool ProfileInformationLoaded { get; }
+
+        event VisualizationProfileEventHandler ActiveProfileInformationLoaded;
     }
 
     public interface IVisualizationProfileManager4 : IVisualizationProfileManager2

@@ -4,5 +4,7 @@ namespace PELTELOR.ElreVia.VisualElemRepository.Profiles
 {
     public interface IVisualizationProfileManager2 : IVisualizationProfileManager
     {
+        /// <summary>Updates the visualization from the profile it was made with to the destination profile.</summary>
+        void ExecuteUpdates(PELTELOR.ElreVia.VisualObject.IVisualObject visu, IVisualizationProfile currentObjectProfile, IVisualizationProfile destinationProfile);
     }
 }

@@ -4,5 +4,9 @@ namespace PELTELOR.ElreVia.VisualElemRepository.Profiles
 {
     public interface IVisualizationProfileManager5 : IVisualizationProfileManager4
     {
+        /// <summary>The visualization extensions that the primary project uses.</summary>
+        IVisualizationProfile[] ActiveExtensions { get; }
+
+        event VisualizationExtensionsChangingEventHandler BeforeActiveExtensionsChanging;
     }
 }

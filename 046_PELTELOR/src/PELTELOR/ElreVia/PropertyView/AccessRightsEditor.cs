@@ -2,7 +2,6 @@ using System;
 using System.Windows.Forms;
 using System.Collections;
 using PELTELOR.ElreVia.Controls.Controls;
-using PELTELOR.ElreVia.Commands;
 
 namespace PELTELOR.ElreVia.PropertyView
 {

@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.Drawing.Design;
 
 using PELTELOR.ElreVia.Controls.Controls;
-using PELTELOR.ElreVia.Commands;
 using PELTELOR.ElreVia.PropertyView;
 using PELTELOR.ElreVia.VisualObject;
 using PELTELOR.ElreVia.VisualElem;
@@ -243,7 +242,7 @@ namespace PELTELOR.ElreVia.PropertyView
 			if (propertyNode == null)
 				throw new ArgumentException("The model node is no property node.");
 
-			return propertyNode.PropertyItem;
+			return (IPropertyViewItem)propertyNode.PropertyItem;
 		}
 		
 		/// <summary>

@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using PELTELOR.ElreVia.Controls.Controls;
 using PELTELOR.ElreVia.VisualElem;
 using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.Commands;
 
 namespace PELTELOR.ElreVia.PropertyView
 {

@@ -7,10 +7,10 @@ using System.Drawing.Design;
 using System.Windows.Forms.Design;
 
 using PELTELOR.ElreVia.VisualObject;
+using PELTELOR.ElreVia.VisualElem;
 using PELTELOR.ElreVia.PropertyView;
 using PELTELOR.ElreVia.Controls;
 using PELTELOR.ElreVia.Core.Commands;
-using PELTELOR.ElreVia.Core.Language;
 using PELTELOR.ElreVia.Utilities;
 
 using PELTELOR.ElreVia.Controls.Controls;

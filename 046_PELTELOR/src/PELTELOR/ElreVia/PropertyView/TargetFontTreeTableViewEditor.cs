@@ -2,8 +2,8 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 
-using PELTELOR.ElreVia.Commands;
 using PELTELOR.ElreVia.VisualObject;
+using PELTELOR.ElreVia.VisualElem;
 using PELTELOR.ElreVia.Controls.Controls;
 
 namespace PELTELOR.ElreVia.PropertyView

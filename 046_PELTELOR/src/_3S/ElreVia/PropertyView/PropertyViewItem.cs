@@ -146,7 +146,7 @@ namespace PELTELOR.ElreVia.PropertyView
 			// If the component manager yields null, the event methods below throw
 			// NotSupportedException.
 			_baseGenericInterfaceExtensionProvider =
-				(IGenericInterfaceExtensionProvider)(Core.Components.ComponentManager.Singleton.CreateInstance(GUID_GENERICINTERFACEEXTENSIONPROVIDER));
+				(Core.IGenericInterfaceExtensionProvider)(Core.Components.ComponentManager.Singleton.CreateInstance(GUID_GENERICINTERFACEEXTENSIONPROVIDER));
 		}//Constructor
 
         /// <summary>

@@ -82,5 +82,42 @@ namespace PELTELOR.ElreVia.VisualObject
         {
             get { return ComponentManager.Singleton.InstanceFactory.GetSystemInstanceVisualStylesRepository(); }
         }
+
+        /// <summary>What is known of the SVG files of the image pools (their profile), kept while their data stays the same.</summary>
+        public static readonly SVGFileInfoCache SVGFileInfoCache = new SVGFileInfoCache();
+    }
+
+    /// <summary>The SVG profile of image files, by file and checksum (the class was missing from the source).</summary>
+    public class SVGFileInfoCache
+    {
+        private readonly System.Collections.Generic.Dictionary<string, SVGProfileType> _profiles = new System.Collections.Generic.Dictionary<string, SVGProfileType>();
+
+        /// <summary>Tiny where the svg element says baseProfile="tiny", else Full.</summary>
+        public SVGProfileType DeriveSVGProfileType(PELTELOR.ElreVia.Core.External.IFileReference fr)
+        {
+            string stKey = fr.Id + "|" + fr.GetChecksum();
+            SVGProfileType profile;
+            lock (_profiles)
+            {
+                if (_profiles.TryGetValue(stKey, out profile))
+                    return profile;
+            }
+            profile = SVGProfileType.Full;
+            try
+            {
+                using (System.Xml.XmlReader reader = System.Xml.XmlReader.Create(new System.IO.MemoryStream(fr.GetPhysicalData()), new System.Xml.XmlReaderSettings { DtdProcessing = System.Xml.DtdProcessing.Ignore }))
+                {
+                    if (reader.MoveToContent() == System.Xml.XmlNodeType.Element && reader.LocalName == "svg"
+                        && string.Equals(reader.GetAttribute("baseProfile"), "tiny", System.StringComparison.OrdinalIgnoreCase))
+                        profile = SVGProfileType.Tiny;
+                }
+            }
+            catch (System.Xml.XmlException)
+            {
+            }
+            lock (_profiles)
+                _profiles[stKey] = profile;
+            return profile;
+        }
     }
 }

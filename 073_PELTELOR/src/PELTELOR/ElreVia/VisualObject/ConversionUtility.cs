@@ -108,7 +108,7 @@ namespace PELTELOR.ElreVia.VisualObject
 	#endregion
 	
 	#region DoneMessage
-	public class VisualObjectConversionDoneMessage : VisualObjectConversionMessageBase, Core.Messages.IMessage
+	public class VisualObjectConversionDoneMessage : VisualObjectConversionMessageBase, Core.Messages.IMessage, IMessageMigrationInformation
 	{
 		public VisualObjectConversionDoneMessage(string stMsg, int iProjHandle, System.Guid objGuid) : base(stMsg, iProjHandle, objGuid)
 		{

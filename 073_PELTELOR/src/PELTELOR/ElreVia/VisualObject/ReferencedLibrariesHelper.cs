@@ -8,6 +8,7 @@ using PELTELOR.ElreVia.DeviceObject;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.Core.Device;
 using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.LibManObject;
 
 
 namespace PELTELOR.ElreVia.VisualObject

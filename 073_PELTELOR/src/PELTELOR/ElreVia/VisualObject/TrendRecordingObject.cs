@@ -315,14 +315,14 @@ namespace PELTELOR.ElreVia.VisualObject
             }
         }
 
-        private void AddBufferSize(ILanguageModelBuilder lmbuilder, ISequenceStatement sequenceStatement, string stTrendElementInstanceKey, uint uiBufferSize, int iWhichTrendElement)
+        private void AddBufferSize(ILanguageModelBuilder3 lmbuilder, ISequenceStatement sequenceStatement, string stTrendElementInstanceKey, uint uiBufferSize, int iWhichTrendElement)
         {
             // The key string needs its own global variable because the call takes its address
             // (psKey), not the string value.
             string stVarDeclTrendElemInstKey = String.Format("g_sTrendElementKey_{0}", iWhichTrendElement);
 
             // g_sTrendElementKey_0 : STRING := 'Visualization/TrendControl/Trend'; 
-            IVariableDeclarationStatement varTrendElemInstKeyStatement = lmbuilder.CreateVariableDeclarationStatement(null, stVarDeclTrendElemInstKey,
+            IVariableDeclarationStatement varTrendElemInstKeyStatement = (IVariableDeclarationStatement)lmbuilder.CreateVariableDeclarationStatement(null, stVarDeclTrendElemInstKey,
                                                                             lmbuilder.CreateSimpleType(TypeClass.String),
                                                                             lmbuilder.CreateLiteralExpression(null, stTrendElementInstanceKey),
                                                                             null);
@@ -348,11 +348,11 @@ namespace PELTELOR.ElreVia.VisualObject
                                                     lmbuilder.CreateVariableExpression(null, "g_TrendBufferSizeManager")),
                                                 lmbuilder.CreateVariableExpression(null, "AddBufferSize")),
                                             null,
-                                            returnType,
+                                            null,
                                             parameterList,
                                             new List<IAssignmentExpression>());
             // some dummy function call result needs to be assigned (data has been firstly set via var=> input statements)
-            IVariableDeclarationStatement dummyDeclarationStatement = lmbuilder.CreateVariableDeclarationStatement(null, String.Format("g_xDummy{0}", iWhichTrendElement), returnType, callAddBufferSize, null);
+            IVariableDeclarationStatement dummyDeclarationStatement = (IVariableDeclarationStatement)lmbuilder.CreateVariableDeclarationStatement(null, String.Format("g_xDummy{0}", iWhichTrendElement), returnType, callAddBufferSize, null);
 
             sequenceStatement.AddStatement(dummyDeclarationStatement);
         }
@@ -444,8 +444,9 @@ namespace PELTELOR.ElreVia.VisualObject
 
         #region ILanguageModelProvider Members
 
-        public ILanguageModel GetStructuredLanguageModel(ILanguageModelBuilder lmbuilder)
+        public ILanguageModel GetStructuredLanguageModel(ILanguageModelBuilder builder)
         {
+            ILanguageModelBuilder3 lmbuilder = (ILanguageModelBuilder3)builder;
             // Outside PutLanguageModel no language model is produced for this object.
             if (!_bInBeforeCompile)
             {
@@ -470,12 +471,12 @@ namespace PELTELOR.ElreVia.VisualObject
             ICallExpression2 callInitializeTrendRecordingManager = lmbuilder.CreateCallExpression(null, 
                                             lmbuilder.CreateVariableExpression(null, "TrendFctInitializeTrendRecordingManager"),
                                             null,
-                                            returnType,
+                                            null,
                                             parameterList,
                                             new List<IAssignmentExpression>());
             // The manager initialization is declared before the buffer size entries added below,
             // so it comes first in the global list.
-            IVariableDeclarationStatement varDeclCycleTimeStatement = lmbuilder.CreateVariableDeclarationStatement(null, "g_udiCycleTime", returnType, callInitializeTrendRecordingManager, null);
+            IVariableDeclarationStatement varDeclCycleTimeStatement = (IVariableDeclarationStatement)lmbuilder.CreateVariableDeclarationStatement(null, "g_udiCycleTime", returnType, callInitializeTrendRecordingManager, null);
 
             sequenceStatement.AddStatement(varDeclCycleTimeStatement);
 
@@ -680,7 +681,7 @@ namespace PELTELOR.ElreVia.VisualObject
 
             MemoryStream strmFile = new MemoryStream();
 
-            IFileUpload upload = _onlineDevice.CreateFileUpload(strmFile, stMetaDataFilename);
+            IFileUpload2 upload = (IFileUpload2)_onlineDevice.CreateFileUpload(strmFile, stMetaDataFilename);
             IAsyncResult ar = upload.BeginUpload(true, null, null);
             try
             {

@@ -385,7 +385,7 @@ namespace PELTELOR.ElreVia.VisualObject
                 }
             }
 			//AutoTestDrv.jar
-            string visuversion = ComponentManager.Singleton.ActiveProfile.GetVersionConstraint(Guids.TestDrvVisualization);
+            VersionConstraint visuversion = ComponentManager.Singleton.ActiveProfile.GetVersionConstraint(Guids.TestDrvVisualization);
             string rawSocketCredentials = Environment.GetEnvironmentVariable("VISUAUTOTESTWEBSERVERPORT");
             if (visuversion != null && !string.IsNullOrEmpty(rawSocketCredentials))
 			{

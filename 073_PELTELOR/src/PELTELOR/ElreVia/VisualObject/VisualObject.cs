@@ -991,7 +991,7 @@ namespace PELTELOR.ElreVia.VisualObject
                     foreach (VarInfo info in context.InterfaceInfo.Variables)
                     {
                         // STRING variables are left out of the dialog type.
-                        if (info.vartype != Elrevia_VT.VT_STRING)
+                        if (!string.Equals(info.type, "STRING", StringComparison.OrdinalIgnoreCase)) // Elrevia_VT.VT_STRING: the type enum is nowhere in the source; VarInfo keeps the type as text
                         {
                             dutForDialogGeneration.DeclareVariable(info.Duplicate());
                         }

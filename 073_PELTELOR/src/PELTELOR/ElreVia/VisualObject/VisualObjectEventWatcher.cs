@@ -30,6 +30,7 @@ using PELTELOR.ElreVia.VisualElemRepository.Profiles;
 using PELTELOR.ElreVia.VisualStyles;
 using PELTELOR.ElreVia.TraceObject;
 using PELTELOR.ElreVia.VisualObject.CodeGeneration;
+using RepositorySourceStyleEventArgs = PELTELOR.ElreVia.VisualStyles.RepositorySourceStyleEventArgs;
 #endregion
 namespace PELTELOR.ElreVia.VisualObject
 {
@@ -816,7 +817,7 @@ namespace PELTELOR.ElreVia.VisualObject
 
 		private void OnAfterProjectConversion(object sender, ProjectAfterImportEventArgs e)
 		{
-			if (e.Exception == null)
+			if (e.Problem == null)
 			{
 				foreach (Guid gdObj in SystemInstances.ObjectMgr.GetAllObjects(e.ProjectHandle))
 				{
@@ -1842,7 +1843,7 @@ namespace PELTELOR.ElreVia.VisualObject
                 else
                 {
                     IStandardCommand cmdUpdate = (IStandardCommand)ComponentManager.Singleton.CreateInstance(Guids.UpdateFrameParametersInAllVisualizations_Command);
-                    cmdUpdate.ExecuteBatch("1", mosVisChanged.ProjectHandle.ToString(), mosVisChanged.ObjectGuid.ToString("B"));
+                    cmdUpdate.ExecuteBatch(new string[] { "1", mosVisChanged.ProjectHandle.ToString(), mosVisChanged.ObjectGuid.ToString("B") });
                 }
 			}
 		}
@@ -1886,7 +1887,7 @@ namespace PELTELOR.ElreVia.VisualObject
 										mo = SystemInstances.ObjectMgr.GetObjectToModify(mosApplicationChild.ProjectHandle, mosApplicationChild.ObjectGuid);
 										visuManager = (IVisualManagerObject)mo.Object;
 										vmvs = visuManager.ViewSettings;
-										vmvs.OpenTargetvisu = false;
+										((VisualManagerViewSettings)vmvs).OpenTargetvisu = false;
 
 										TargetVisualizationObjectFactory factory = new TargetVisualizationObjectFactory();
 										TargetVisualizationObject targetVisu = (TargetVisualizationObject)factory.Create();
@@ -1963,17 +1964,17 @@ namespace PELTELOR.ElreVia.VisualObject
 
 												foreach (GenericFbDescription fbDesc in lstVisuSettingsFbDescs)
 												{
-													LanguageModelUtilities.RemoveLanguageModelOfFbDesc(fbDesc, mo.ProjectHandle);
+													CodeGeneration.LanguageModelUtilities.RemoveLanguageModelOfFbDesc(fbDesc, mo.ProjectHandle);
 												}
 
 												if (visuChild.LanguageModelEntries.TheVisuGlobalVarList != Guid.Empty)
 												{
-													LanguageModelUtilities.RemoveLanguageModelOfObject(mo.ProjectHandle, visuChild.LanguageModelEntries.TheVisuGlobalVarList);
+													CodeGeneration.LanguageModelUtilities.RemoveLanguageModelOfObject(mo.ProjectHandle, visuChild.LanguageModelEntries.TheVisuGlobalVarList);
 													visuChild.LanguageModelEntries.ResetTheVisuGlobalVarList();
 												}
 												if (visuChild.LanguageModelEntries.GlobalVarList != Guid.Empty)
 												{
-													LanguageModelUtilities.RemoveLanguageModelOfObject(mo.ProjectHandle, visuChild.LanguageModelEntries.GlobalVarList);
+													CodeGeneration.LanguageModelUtilities.RemoveLanguageModelOfObject(mo.ProjectHandle, visuChild.LanguageModelEntries.GlobalVarList);
 													visuChild.LanguageModelEntries.ResetGlobalVarList();
 												}
 											}

@@ -284,6 +284,13 @@ namespace PELTELOR.ElreVia.VisualObject
 				SetGeneralPosition(Constants.GeneralPosition.VisuManagerGeneral, value);
 			}
 		}
+		/// <summary>The positions of the visual manager's settings (VisuManagerGeneralPosition); the enum was
+		/// missing from the source: 1 is the position the manager gives its style check (VisualManagerObject).</summary>
+		public enum VisuManagerPositionEnum : ushort
+		{
+			StyleProperty = 1
+		}
+
 		public ushort VisuManagerGeneralPosition
         {
             get

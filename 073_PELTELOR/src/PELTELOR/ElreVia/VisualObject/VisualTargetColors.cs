@@ -66,7 +66,7 @@ namespace PELTELOR.ElreVia.VisualObject
 					{
                         // The integer is taken as ARGB, so its highest byte becomes the alpha
                         // value.
-                        list.Add(Color.FromArgb(c.ColorValue));
+                        list.Add(Color.FromArgb((int)c.ColorValue));
 					}
                     // Sorted with ColorComparer, so the order can differ from the order in the
                     // settings.
@@ -137,7 +137,7 @@ namespace PELTELOR.ElreVia.VisualObject
 					System.Collections.ArrayList list = new ArrayList();
 					foreach (IVisualTargetColor c in this._targetColors)
 					{
-						list.Add(Color.FromArgb(c.ColorValue));
+						list.Add(Color.FromArgb((int)c.ColorValue));
 					}
                     list.Sort(new ColorComparer());
 					this._colors = new Color[list.Count];

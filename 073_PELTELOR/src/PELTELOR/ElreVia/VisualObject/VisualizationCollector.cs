@@ -389,7 +389,7 @@ namespace PELTELOR.ElreVia.VisualObject
             // recursively. For visualizations from libraries, these references are not yet created when
             // AddReferencedVisualizations is called and the frame reference will be lost. By creating the references
             // in advance (first call with bAddVisu == false) we make sure that the Frame Reference is found.
-            IMetaObjectStub[] libVisus = ObjectUtils.GetAllVisualizations(_mosApp.ProjectHandle, _mosApp.ObjectGuid, false, true);
+            IEnumerable<IMetaObjectStub> libVisus = ObjectUtils.GetAllVisualizations(_mosApp.ProjectHandle, _mosApp.ObjectGuid, false, true);
             foreach (IMetaObjectStub mosVisu in libVisus)
             {
                this.AddReferencedVisualizations(mosVisu, visited, true, false, algorithmHelper);

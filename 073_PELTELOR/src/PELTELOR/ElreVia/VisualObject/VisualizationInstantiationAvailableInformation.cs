@@ -291,7 +291,7 @@ namespace PELTELOR.ElreVia.VisualObject
                                 {
                                     int hProjFindVisu = 0;
                                     Guid gdFindVisu = Guid.Empty;
-                                    if( startVisuSearcher.FindVisualization( stStartVisu, nProjectHandle, gdApplication, ref hProjFindVisu, ref gdFindVisu ) )
+                                    if( startVisuSearcher.FindVisualization( stStartVisu, nProjectHandle, gdApplication, out hProjFindVisu, out gdFindVisu ) )
                                     {
                                         // A start screen that the application already owns adds
                                         // nothing, since all clients load it anyway.

@@ -18,6 +18,12 @@ namespace PELTELOR.ElreVia.VisualObject
   [TypeGuid("{BC63F5FA-D286-4786-994E-7B27E4F97BD5}")]
   public class TargetVisualizationObject : GenericObject2, ITargetVisualizationObject, ILanguageModelProviderWithDependencies, IVisualizationClientObject2
   {
+    /// <summary>The positions of the object's messages (the enum was missing from the source; 1 is the start
+    /// visualization's position, as in the visual manager).</summary>
+    private enum ePosition : long
+    {
+      StartVisu = 1
+    }
     /// <summary>
     /// Every new object starts with its own default view settings. The factory may overwrite them
     /// with device defaults afterwards.

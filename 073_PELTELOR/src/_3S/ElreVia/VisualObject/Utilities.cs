@@ -403,6 +403,16 @@ namespace PELTELOR.ElreVia.VisualObject
             return st.Replace("$", "$$").Replace("'", "$'");
         }
 
+        /// <summary>The font style bits as the visualization stores them (part 064 keeps its enum of them internal).</summary>
+        [Flags]
+        private enum FontStyleFlags : ushort
+        {
+            Italic = 0x0001,
+            Bold = 0x0002,
+            Underline = 0x0004,
+            Strikeout = 0x0008
+        }
+
         public static ushort ConvertFontStyle(FontStyle style)
         {
             // Each style bit is mapped on its own; FontStyle.Regular gives 0.
@@ -628,7 +638,7 @@ namespace PELTELOR.ElreVia.VisualObject
 
         public static bool NodeGetBitOffset(ITypeNode node, uint currentLanguageModelVersion, out string stValue)
         {
-            bool bResult = NodeHasAttribute(node, CommonAttributes.ValueGeneratable, currentLanguageModelVersion, "BitOffsetNode");
+            bool bResult = NodeHasAttribute(node, CommonAttributes.BitOffsetNode, currentLanguageModelVersion, "BitOffsetNode");
             stValue = string.Empty;
             // stValue stays empty when the attribute is missing.
             if (bResult)
@@ -658,7 +668,7 @@ namespace PELTELOR.ElreVia.VisualObject
 
         public static bool NodeHasAttribute(ITypeNode node, CommonAttributes ca, uint currentLanguagemodelVersion, string stAttr)
         {
-            ITypeNodeAttributes3 itna3 = node.Attributes as ITypeNodeAttributes3;
+            TypeNodeAttributes2 itna3 = node.Attributes as TypeNodeAttributes2;
             if (itna3 != null)
             {
                 bool bFallBackToOldRep;

@@ -180,7 +180,7 @@ namespace PELTELOR.ElreVia.VisualObject {
 		/// <param name="gdApp">The object id of the application</param>
 		/// <returns>path</returns>
 		public string GetVisualizationPath (int iProjectHandle, Guid gdVisualization, int iProjectHandleApp, Guid gdApp) {
-			return _oldAlgos.GetVisualizationPath(iProjectHandle, gdVisualization, iProjectHandleApp, gdApp);
+			return ((Before33VisualizationAlgorithmHelper)_oldAlgos).GetVisualizationPath(iProjectHandle, gdVisualization, iProjectHandleApp, gdApp);
 		}
 		
 		/// <summary>

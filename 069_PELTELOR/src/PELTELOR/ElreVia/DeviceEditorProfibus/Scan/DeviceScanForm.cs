@@ -7,13 +7,8 @@ using PELTELOR.ElreVia.Core.OnlineHelp;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Online;
-using PELTELOR.ElreVia.Core.Applications;
-using PELTELOR.ElreVia.Core.Attributes;
 using PELTELOR.ElreVia.Core.Commands;
-using PELTELOR.ElreVia.FieldbusDevice;
 using PELTELOR.ElreVia.DeviceScan;
-using PELTELOR.ElreVia.SmartTreeControl;
-using PELTELOR.ElreVia.Controls.Collections;
 using PELTELOR.ElreVia.DeviceEditorProfibus.Data;
 
 
@@ -292,7 +287,7 @@ namespace PELTELOR.ElreVia.DeviceEditorProfibus.Scan
         private void OnSelectionChanged(object sender, EventArgs e)
         {
             List<ScanInfo> selectedNodes = new List<ScanInfo>();
-            SelectedTreeTableViewNodeCollection viewNodes = _treeTable.SelectedNodes;
+            IList<TreeTableViewNode> viewNodes = _treeTable.SelectedNodes;
             for(int i = 0; i < viewNodes.Count; i++)
             {
                 TreeTableViewNode viewNode = viewNodes[i];

@@ -8,7 +8,6 @@ using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.DeviceObject;
 using PELTELOR.ElreVia.DeviceScan;
-using PELTELOR.ElreVia.FieldbusDevice;
 
 namespace PELTELOR.ElreVia.DeviceEditorProfibus.Scan
 {

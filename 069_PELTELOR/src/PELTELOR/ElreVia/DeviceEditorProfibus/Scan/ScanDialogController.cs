@@ -20,6 +20,8 @@ namespace PELTELOR.ElreVia.DeviceEditorProfibus.Scan
     {
         List<ScanInfo> scannedSlaves = new List<ScanInfo>();
         IDeviceObject _rootDevice;
+        int _rootProjectHandle;
+        Guid _rootGuid;
         IProjectStructure ps;
 
         internal List<ScanInfo> SelectedNodes
@@ -88,6 +90,8 @@ namespace PELTELOR.ElreVia.DeviceEditorProfibus.Scan
         public ScanDialogController(IDeviceObject rootDevice)
         {
             this._rootDevice = rootDevice;
+            _rootProjectHandle = rootDevice.MetaObject.ProjectHandle;
+            _rootGuid = rootDevice.MetaObject.ObjectGuid;
      
             // If the object manager does not offer the extended interface, the project structure
             // is never watched and the configured slaves are not reloaded on project changes.
@@ -119,6 +123,9 @@ namespace PELTELOR.ElreVia.DeviceEditorProfibus.Scan
         /// </summary>
         private void ProjectChanged(object sender, PSChangedEventArgs e)
         {
+            // A change of the root device (a slave added below it) stores a new object of it, which detaches the
+            // one read before (its MetaObject is null then): it is read again, as 028's scan controller does.
+            _rootDevice = scanner.DeviceManager.CreateInfo(_rootProjectHandle, _rootGuid).Object as IDeviceObject;
             ReloadExistingSlaves();
         }
 

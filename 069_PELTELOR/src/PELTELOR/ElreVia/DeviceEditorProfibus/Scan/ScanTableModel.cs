@@ -2,14 +2,12 @@ using System.Windows.Forms;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Device;
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.PersistentKeyLists;
 using PELTELOR.ElreVia.Controls.Controls;
 using PELTELOR.ElreVia.DeviceObject;
 using PELTELOR.ElreVia.DeviceEditorProfibus.Util;
 using PELTELOR.ElreVia.DeviceEditorProfibus.Data;
 using PELTELOR.ElreVia.DeviceEditorProfibus.ExternalConverter.Config;
 using PELTELOR.ElreVia.DeviceEditorProfibus.Config;
-using PELTELOR.ElreVia.DeviceEditorProfibus.ExternalConverter.ConfigData;
 using PELTELOR.ElreVia.Controls;
 
 namespace PELTELOR.ElreVia.DeviceEditorProfibus.Scan

@@ -108,7 +108,7 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGeneration
                         if (result != null)
                         {
                             int index = (int)result;
-                            userMgmtList = visElem.UserMgmtAccesRights;
+                            userMgmtList = visElem.UserManagementAccessRights;
                             if (userMgmtList != null)
                             {
                                 foreach (IVisuAccessRightInfo item in userMgmtList)

@@ -211,8 +211,8 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGeneration
         assignStmnt.AddStatement(LMHelp.CreateMethodCallStatement(
                                   LMHelp.CreateVarExpr("GenInp"),
                                   "HandleKeyEventIf", // Execute the hotkey assigned with this key
-                                  inputParam,
-                                  LMHelp.CreateVarExpr(_variables.ClientDataVar)));
+                                  new IExpression[] { inputParam,
+                                  LMHelp.CreateVarExpr(_variables.ClientDataVar) }));
       }
 
       IExpression retValExpr = LMHelp.CreateVarExpr("HandleInput");

@@ -247,12 +247,12 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGeneration
                     _visuFb,
                     _varNamesHelper,
                     needsCenter: Utilities.NeedsCenter(ts),
-					blobinit: blobinit,
+					blobInit: blobinit,
 					context: _context,
-					buildPosition: buildPosition,
-					ts: ts,
+					optBasePos: buildPosition,
+					tnt: ts,
 					variables: _variables,
-					instanceNames: _instanceNameHelp);
+					instanceNameHelp: _instanceNameHelp);
 
 				ts.Accept(assignGenerator);
 				// Appends to the caller's list; entries from different elements are not

@@ -246,7 +246,7 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGeneration {
 				        IAssignmentValue val = GetAssignmentValue( tnBasic );		// e.g. 'tn.Value'
 					    // The cast is applied before the value is stored and before its text
 					    // enters the key, so both use the cast form.
-					    if( val != null && VisualElem.Utilities.UseAnyStringCast( tnBasic ) )
+					    if( val != null && PELTELOR.ElreVia.VisualObject.Utilities.UseAnyStringCast( tnBasic ) )
 						    val.InsertAnyToStringCast();
 
 					    // A null value records nothing and contributes only the node name to the

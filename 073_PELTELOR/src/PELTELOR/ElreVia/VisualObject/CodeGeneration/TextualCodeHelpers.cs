@@ -394,10 +394,11 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGeneration
             _invalidNames.Add(stName);
         }
 
-        public void InvalidateVarNames(IEnumerable<string> names)
+        /// <summary>The variables of these names (the interface's, which it declares itself) are left out.</summary>
+        public void InvalidateVarNames(IEnumerable<VarInfo> vars)
         {
-            foreach (string st in names)
-                InvalidateVarName(st);
+            foreach (VarInfo vi in vars)
+                InvalidateVarName(vi.name);
         }
 
         /// <summary>Variables whose names start with the prefix are left out of the generated declaration.</summary>

@@ -1602,7 +1602,7 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGeneration
 				string warning = string.Format(Strings.StyleValueNotDefined_Warning, value.CanonicalName);
 
 				IExpression assignValue =
-					LMBuilder.CreateVariableReference(null, DUP(fieldExpr));
+					LMBuilder.CreateDefinedExpression(null, LMBuilder.CreateVariableReference(null, DUP(fieldExpr)));
 
 				IExprementPosition pos = NodePosition(btn);
 
@@ -2160,7 +2160,7 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGeneration
 			uniqueScopeBuffer.AddStatement(verCheckStmt);
 
 			IVariableExpression2 cData = LMHelp.CreateVarExpr("ConversionData");
-			ICompoAccessExpression conversionData = LMHelp.Builder.CreateCompoAccessExpression(position, visuExtData, cData);
+			IExpression conversionData = LMHelp.Builder.CreateCompoAccessExpression(position, visuExtData, cData);
 			uniqueScopeBuffer.AddStatement(LMHelp.Builder.CreateAssignmentStatement(position, conversionData,
 																					LMHelp.CreateVarExpr(nodeConvValue.Conversion)));
 			IExpression lazyDouble = null;
@@ -2173,28 +2173,28 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGeneration
 				uniqueScopeBuffer.AddStatement(LMBuilder.CreatePragmaStatement2(null, "lazytypeinference off"));
 
 				IVariableExpression2 pVar = LMHelp.CreateVarExpr("pVar");
-				ICompoAccessExpression pVarValue = LMHelp.Builder.CreateCompoAccessExpression(position, visuExtInstance, pVar);
+				IExpression pVarValue = LMHelp.Builder.CreateCompoAccessExpression(position, visuExtInstance, pVar);
 				uniqueScopeBuffer.AddStatement(LMHelp.CreateAddressAssignStatment(pVarValue, lazyDouble, false));
 				uniqueScopeBuffer.AddStatement(LMBuilder.CreatePragmaStatement2(null, "lazytypeinference on"));
 			}
 			else
 			{
 				IVariableExpression2 pVar = LMHelp.CreateVarExpr("pVar");
-				ICompoAccessExpression pVarValue = LMHelp.Builder.CreateCompoAccessExpression(position, visuExtInstance, pVar);
+				IExpression pVarValue = LMHelp.Builder.CreateCompoAccessExpression(position, visuExtInstance, pVar);
 				uniqueScopeBuffer.AddStatement(LMHelp.CreateAddressAssignStatment(pVarValue, value, true));
 			}
 
 			IVariableExpression2 typeExtension = LMHelp.CreateVarExpr("typeExtension");
-			ICompoAccessExpression typeExtensionAccess = LMHelp.Builder.CreateCompoAccessExpression(position, visuExtInstance, typeExtension);
+			IExpression typeExtensionAccess = LMHelp.Builder.CreateCompoAccessExpression(position, visuExtInstance, typeExtension);
 
 			IExpression visuExtTypeType = LMBuilder.CreateCompoAccessExpression(position, LMHelp.CreateVarExpr("VisuElems"), LMHelp.CreateVarExpr("VisuEnumVarExtensionType"));
 
 			IVariableExpression2 conversion = LMHelp.CreateVarExpr("Conversion");
-			ICompoAccessExpression conversionTypeAccess = LMHelp.Builder.CreateCompoAccessExpression(position, visuExtTypeType, conversion);
+			IExpression conversionTypeAccess = LMHelp.Builder.CreateCompoAccessExpression(position, visuExtTypeType, conversion);
 			uniqueScopeBuffer.AddStatement(LMHelp.Builder.CreateAssignmentStatement(position, typeExtensionAccess, conversionTypeAccess));
 
 			IVariableExpression2 dataExt = LMHelp.CreateVarExpr("data");
-			ICompoAccessExpression visuExtData_ = LMHelp.Builder.CreateCompoAccessExpression(position, visuExtInstance, dataExt);
+			IExpression visuExtData_ = LMHelp.Builder.CreateCompoAccessExpression(position, visuExtInstance, dataExt);
 			// The data member receives a copy of the extension data. ConversionData has to be
 			// filled before this line, or the copy would lack it.
 			uniqueScopeBuffer.AddStatement(LMHelp.Builder.CreateAssignmentStatement(position, visuExtData_, visuExtData));

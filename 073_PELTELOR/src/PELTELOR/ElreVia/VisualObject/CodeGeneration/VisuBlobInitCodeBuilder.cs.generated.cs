@@ -33,7 +33,7 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGeneration
     private readonly ILocalCodegenTypesMap _optTypesMap;
     private readonly LanguageModelHelper _lmHelp;
 
-    private IStructureInitialization _result;
+    private IStructureInitialisationExpression _result;
 
     private readonly Stack<StructTuple> _structStack = new Stack<StructTuple>();
     private readonly List<IAssignmentExpression> _initExprs = new List<IAssignmentExpression>();

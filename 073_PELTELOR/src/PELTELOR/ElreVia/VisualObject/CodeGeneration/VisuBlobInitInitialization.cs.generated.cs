@@ -199,7 +199,7 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGeneration
 
     class BlobCode
     {
-      private IArrayInitialization _result;
+      private IArrayInitialisationExpression _result;
       private List<IExpression> _inits = new List<IExpression>();
       private LanguageModelHelper _lmHelp;
 
@@ -239,7 +239,7 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGeneration
         _result = _lmHelp.Builder.CreateArrayInitialisation(null, _inits);
       }
 
-      public IArrayInitialization InitializationValue
+      public IArrayInitialisationExpression InitializationValue
       {
         get { return _result; }
       }

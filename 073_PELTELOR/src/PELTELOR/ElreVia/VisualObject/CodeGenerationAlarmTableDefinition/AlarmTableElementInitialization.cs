@@ -859,7 +859,7 @@ pAlarmTabularElement := pVisElement;
                     if (0 < i)
                         sbInitializationList.Append(",");
 
-                    sbInitializationList.Append(_alarmGroups[i].InternalID);
+                    sbInitializationList.Append(((IAlarmGroupObject3)_alarmGroups[i]).InternalID);
                 }
 
                 if (0 < sbInitializationList.Length)

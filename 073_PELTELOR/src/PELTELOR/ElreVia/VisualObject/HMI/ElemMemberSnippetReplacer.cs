@@ -63,7 +63,7 @@ namespace PELTELOR.ElreVia.VisualObject.HMI
             // warning is added. The value has already been replaced.
             IVisualElem11 elem11 = _mainElem as IVisualElem11;
             IVisualElemDelegateNotifySubElements notifySubElems =
-                (null != elem11) ? elem11.ElemDelegate as PELTELOR.ElreVia.VisualElem.IVisualElemDelegateNotifySubElements : null;
+                (null != elem11) ? elem11.GetType().GetProperty("ElemDelegate", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic)?.GetValue(elem11) as PELTELOR.ElreVia.VisualElem.IVisualElemDelegateNotifySubElements : null; // part 064 keeps ElemDelegate internal
             if (null != notifySubElems)
             {
                 // Passes both the main element and the sub element, together with the changed

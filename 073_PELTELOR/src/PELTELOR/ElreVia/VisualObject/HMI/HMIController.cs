@@ -400,7 +400,7 @@ namespace PELTELOR.ElreVia.VisualObject.HMI
 				// more.
 				if (!bWasLoggedIn && !onlApp.Login(true))
 				{
-					onlApp.CreateAppOnDevice(null);
+					((IOnlineApplication15)onlApp).CreateAppOnDevice(null);
 					onlApp.Login(true);
 				}
 				Debug.Assert(onlApp.IsLoggedIn, "onlApp.IsLoggedIn");

@@ -79,7 +79,7 @@ namespace PELTELOR.ElreVia.VisualObject.HMI
             IMetaObjectStub mosTargetVisu = Utilities.FindFirstChildObjectStub<ITargetVisualizationObject>(mosVisuMan.ProjectHandle, mosVisuMan.ObjectGuid);
             Debug.Assert(mosTargetVisu != null, "mosTargetVisu != null");
 
-            HMIUtilities.HelpModification<IVisualManagerObject3>(mosVisuMan.ProjectHandle, mosVisuMan.ObjectGuid, delegate (IVisualManagerObject3 vmo)
+            HMIUtilities.HelpModification<VisualManagerObject>(mosVisuMan.ProjectHandle, mosVisuMan.ObjectGuid, delegate (VisualManagerObject vmo)
             {
                 Debug.Assert(vmo != null, "vmo != null");
 
@@ -130,7 +130,7 @@ namespace PELTELOR.ElreVia.VisualObject.HMI
             {
                 Debug.Assert(typeof(IVisualManagerObject3).IsAssignableFrom(mosVisuMan.ObjectType), "typeof(IVisualManagerObject3).IsAssignableFrom(mosVisuMan.ObjectType)");
 
-                IVisualManagerObject3 vmo = (IVisualManagerObject3)SystemInstances.ObjectMgr.GetObjectToRead(mosVisuMan.ProjectHandle, mosVisuMan.ObjectGuid).Object;
+                VisualManagerObject vmo = (VisualManagerObject)SystemInstances.ObjectMgr.GetObjectToRead(mosVisuMan.ProjectHandle, mosVisuMan.ObjectGuid).Object;
 
                 IMetaObjectStub mosTargetVisu = Utilities.FindFirstChildObjectStub<ITargetVisualizationObject>(
                     this._mosApplication.ProjectHandle,
@@ -328,7 +328,7 @@ namespace PELTELOR.ElreVia.VisualObject.HMI
             Dictionary<string, object> setUsedPOUNames = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
             foreach (Guid guid in this._mosApplication.SubObjectGuids)
             {
-                IMetaObjectStub mosChild = SystemInstances.ObjectMgr.GetMetaObjectStub(this._mosApplication.ProjectHandle, guid);
+                IMetaObject mosChild = SystemInstances.ObjectMgr.GetObjectToRead(this._mosApplication.ProjectHandle, guid);
                 if (mosChild.Namespace == Guids.PouNamespace)
                 {
                     // Dictionary.Add throws ArgumentException when two names are equal ignoring

@@ -805,7 +805,7 @@ namespace PELTELOR.ElreVia.VisualObject.HMI {
 					AddError(HMIMessages.NoCommunicationSettingsPlcParentAddrConfigured, 7);
 				}
 			} else if (HMIObject.HMI2PlcCommunicationSettings.CommunicationType == HMISourceCommunicationType.SameDevice) {
-				IDeviceAddress addr = HMIUtilities.SafeGetDeviceCommAddress(ProjectHandle, _gdSourceDevice);
+				string addr = HMIUtilities.SafeGetDeviceCommAddress(ProjectHandle, _gdSourceDevice);
 				if (addr == null) {
 					// This error is reported on the source device rather than on the HMI object.
 					_appBuilder.MsgHelper.AddMessage(ProjectHandle,
@@ -1383,7 +1383,7 @@ namespace PELTELOR.ElreVia.VisualObject.HMI {
 					((IObject)parent.HMIObject).MetaObject.ParentObjectGuid);
 				Debug.Assert(moVisuMan != null, "moVisuMan != null");
 
-				IVisualManagerObject3 visuManager = moVisuMan.Object as IVisualManagerObject3;
+				VisualManagerObject visuManager = moVisuMan.Object as VisualManagerObject;
 				// The HMI object's parent must be a visual manager that implements
 				// IVisualManagerObject3. Anything else is fatal.
 				if (visuManager == null) {
@@ -1529,13 +1529,14 @@ namespace PELTELOR.ElreVia.VisualObject.HMI {
 					= new Dictionary<Guid,Dictionary<string,int>>();
 				foreach (IMetaObjectStub mos in _foundObjects) {
 					int nCountSofar = 1;
+					Guid gdNamespace = SystemInstances.ObjectMgr.GetObjectToRead(mos.ProjectHandle, mos.ObjectGuid).Namespace;
 
 					Dictionary<string, int> namesAndCountsToCheck;
-					if (!namespace2NameAndCount.TryGetValue(mos.Namespace, out namesAndCountsToCheck)) {
+					if (!namespace2NameAndCount.TryGetValue(gdNamespace, out namesAndCountsToCheck)) {
 						// Names are counted per namespace and ignore case. For example, "Img" and
 						// "IMG" in one namespace give a count of 2 and one error.
 						namesAndCountsToCheck = new Dictionary<string,int>(StringComparer.OrdinalIgnoreCase);
-						namespace2NameAndCount.Add(mos.Namespace, namesAndCountsToCheck);
+						namespace2NameAndCount.Add(gdNamespace, namesAndCountsToCheck);
 					} else {
 						int nCountAv;
 						if (namesAndCountsToCheck.TryGetValue(mos.Name, out nCountAv)) {

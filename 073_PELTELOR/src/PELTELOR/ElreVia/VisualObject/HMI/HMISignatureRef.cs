@@ -58,7 +58,7 @@ namespace PELTELOR.ElreVia.VisualObject.HMI
         internal IVariable GetVariable(ISignature sign)
         {
             Debug.Assert(null != sign, "sign != null");
-            IVariable var = sign[_iVariableId];
+            IVariable var = sign.All[_iVariableId];
             Debug.Assert(null != var, "var != null");
             return var;
         }

@@ -108,7 +108,7 @@ namespace PELTELOR.ElreVia.VisualObject.HMI
 
                     ISignature sign = _comcon.GetSignatureById(variable.SignatureId);
                     Debug.Assert(sign != null, "sign != null");
-                    IVariable var = Array.Find(sign.All, varCheck => varCheck.Id == variable.VariableId);
+                    IVariable var = sign[variable.Name];
                     Debug.Assert(var != null, "var != null");
                     _sbResult.Append(var.OrgName);
                 }

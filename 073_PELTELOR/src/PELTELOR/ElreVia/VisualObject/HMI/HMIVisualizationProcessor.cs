@@ -158,7 +158,7 @@ namespace PELTELOR.ElreVia.VisualObject.HMI
 
                     ISignature sign = _comcon.GetSignatureById(variable.SignatureId);
                     Debug.Assert(sign != null, "sign != null");
-                    IVariable var = Array.Find(sign.All, varCheck => varCheck.Id == variable.VariableId);
+                    IVariable var = sign[variable.Name];
                     Debug.Assert(var != null, "var != null");
                     _sbResult.Append(var.OrgName);
                 }
@@ -546,7 +546,7 @@ namespace PELTELOR.ElreVia.VisualObject.HMI
                 return false;
             }
 
-            ITypeNodeAttributes3 attrs = node.Attributes as ITypeNodeAttributes3;
+            TypeNodeAttributes2 attrs = node.Attributes as TypeNodeAttributes2;
             bool bHasAttribute;
             if(attrs != null && attrs.HasAttribute(CommonAttributes.ComplexElementInitProvider, 0, out bHasAttribute))
             {

@@ -264,7 +264,7 @@ namespace PELTELOR.ElreVia.VisualObject.Hotkeys
 			}
 
 			// Only IHotkeyInput2 carries access rights. Other inputs pass null.
-			if (hotkey is PELTELOR.ElreVia.VisualElem.IHotkeyInput2)
+			if (hotkey is PELTELOR.ElreVia.VisualObject.IHotkeyInput2)
 			{
 				IHotkeyInput2 hk2 = hotkey as IHotkeyInput2;
 				lstSnippets.Add(new HotkeysCodeGeneration.HotkeyCode(hk2.Hotkey, hk2.Id, sequenceStatement, hk2.AccessRights));
@@ -294,7 +294,7 @@ namespace PELTELOR.ElreVia.VisualObject.Hotkeys
 				Debug.Assert(bRequiresElement, "bRequiresElement");
 				InputHandlingMethodVariables methodData = _varDeclTable[InputHandlingTemplate.MethodByHotkey(hotkeyInput.Hotkey)];
 				Debug.Assert(methodData != null);
-				IVariableToDeclare[] localVars = methodData.GetVariablesToDeclare(mouseAction.CodeGenerationHelp);
+				IVariableToDeclare[] localVars = methodData.GetVariablesToDeclare((IInputAction)mouseAction.CodeGenerationHelp);
 				// Exactly two locals with one name each are expected. The name at index 1 receives
 				// the parent visu, and index 0 is the event passed to the element.
 				Debug.Assert(localVars.Length == 2);

@@ -446,7 +446,8 @@ namespace PELTELOR.ElreVia.VisualObject.VisualizationChecking
                 warnings = warningsList;
 
                 ITypeNodeTree tntElem
-                    = visuElem.GetDescriptionTreeWithPrefix(VisualTargetType.RuntimeTarget, stPrefix);
+                    = (ITypeNodeTree)visuElem.GetType().GetMethod("GetDescriptionTreeWithPrefixHelp", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                        .Invoke(visuElem, new object[] { VisualTargetType.RuntimeTarget, stPrefix }); // part 064 has it only as a private helper
 
                 // A null tree means the element type is not installed. The caller reports this.
                 if (tntElem == null)
@@ -1081,7 +1082,7 @@ namespace PELTELOR.ElreVia.VisualObject.VisualizationChecking
         /// <param name="iIndexOrID">IDOrIndexPosition or Id to determine source position</param>
         private void ElementNotInstalledError(string stElemType, int iIndexOrID)
         {
-            string stErrMsg = string.Format(VisualObject.Strings.VisuElemNotInstalled_Pattern, stElemType);
+            string stErrMsg = string.Format(PELTELOR.ElreVia.VisualObject.Strings.VisuElemNotInstalled_Pattern, stElemType);
             VisualElemIndexOrID indexOrID = new VisualElemIndexOrID();
             // The index-or-ID is wrapped so the element's compile position can be derived from it.
             indexOrID._iElemIndexOrID = iIndexOrID;
@@ -1522,7 +1523,7 @@ namespace PELTELOR.ElreVia.VisualObject.VisualizationChecking
                     // preventlibraryusagecheck.
                     if (!string.IsNullOrEmpty(sign.LibraryPath))
                     {
-                        IVariable var = sign[variable.VariableId];
+                        IVariable var = sign[variable.Name];
                         Debug.Assert(var != null, string.Format("Internal error: No variable found in signature for expression '{0}'", variable));
                         if (var.HasFlag(VarFlag.LIBRARY) && 
                             !var.HasAttribute("preventlibraryusagecheck"))
@@ -1881,7 +1882,7 @@ namespace PELTELOR.ElreVia.VisualObject.VisualizationChecking
 
                 // For example, library id Lib and the type name T returned by GetVisuTypename give
                 // "Lib.T".
-                signature = _comcon.GetSignature(string.Format("{0}.{1}", _stLibraryId, Common.GetVisuTypename(_moContext.Name)));
+                signature = _comcon.GetSignature(string.Format("{0}.{1}", _stLibraryId, PELTELOR.ElreVia.VisualObject.Common.GetVisuTypename(_moContext.Name)));
                 if (IsValidScopeSignature(signature))
                 {
                     return signature.Id;

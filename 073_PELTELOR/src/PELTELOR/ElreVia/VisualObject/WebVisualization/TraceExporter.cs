@@ -11,6 +11,8 @@ using PELTELOR.ElreVia.VisualElem;
 using PELTELOR.ElreVia.VisualObject.CodeGeneration;
 using PELTELOR.ElreVia._PlotLib;
 using PELTELOR.ElreVia.TraceObject;
+using ITraceMgrPacket = PELTELOR.ElreVia.Core.Online.ITraceMgrPacket;
+using ITraceMgrVariable = PELTELOR.ElreVia.Core.Online.ITraceMgrVariable;
 
 namespace PELTELOR.ElreVia.VisualObject.WebVisualization
 {

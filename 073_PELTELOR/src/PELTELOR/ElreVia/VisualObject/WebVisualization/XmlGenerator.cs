@@ -21,7 +21,6 @@ namespace PELTELOR.ElreVia.VisualObject.WebVisualization
   using VisuGenerated = PELTELOR.ElreVia.VisuGenerated;
   using VuGen = PELTELOR.ElreVia.VisuGenerated;
   using VisualStyles = PELTELOR.ElreVia.VisualStyles;
-  using XmlSnippetProvider = PELTELOR.ElreVia.VisualObject.WebVisualization.XmlSnippetProvider;
 
 
   /// <summary>
@@ -214,7 +213,7 @@ namespace PELTELOR.ElreVia.VisualObject.WebVisualization
         Guid gdOfflineApplicationId = Guid.Empty;
         // DataId carries the download application id; the offline id is only a by-product of this
         // call.
-        SystemInstances.LanguageModelMgr.GetDownloadIds(gdVisuSearchApplication, out gdOfflineApplicationId, out gdDownloadApplicationId);
+        SystemInstances.LanguageModelMgr.GetDownloadIds(gdVisuSearchApplication, ref gdOfflineApplicationId, ref gdDownloadApplicationId);
         xmlwriter.WriteElementString("DataId", gdDownloadApplicationId.ToString());
       }
 
@@ -1506,7 +1505,7 @@ namespace PELTELOR.ElreVia.VisualObject.WebVisualization
           {
             VisualSourcePosition pos = new VisualSourcePosition();
             pos.IsVisuManagerGeneralPosition = true;
-            pos.VisuManagerGeneralPosition = (short)VisualSourcePosition.VisuManagerPositionEnum.StyleProperty;
+            pos.VisuManagerGeneralPosition = (ushort)VisualSourcePosition.VisuManagerPositionEnum.StyleProperty;
 
             // When no visual manager stub is found, the warning carries an empty guid and handle
             // 0.

@@ -131,7 +131,7 @@ namespace PELTELOR.ElreVia.VisualEditor.Hotkeys
             // The list stores a clone, never the caller's object. Callers must keep the returned
             // instance to change the stored entry later. The cast fails if Clone does not return a
             // HotkeyInput.
-            HotkeyInput hotkeyInputCopy = (HotkeyInput)input.Clone();
+            HotkeyInput hotkeyInputCopy = (HotkeyInput)((HotkeyInput)input).Clone();
             // Keeps ids unique within the list: a clashing id is replaced by a fresh one, which
             // can throw once the ids are used up.
             if (GetHotkey(hotkeyInputCopy.Id) != null)

@@ -62,10 +62,10 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGeneration
 				// With sub-element processing on, the input configuration is read without the
 				// description trees.
 				if(_bProcessSubElements) {
-					iconf = e.GetInputConfiguration();
+					iconf = PELTELOR.ElreVia.VisualObject.Utilities.GetInputConfiguration(e);
 				}
 				else {
-					iconf = e.GetInputConfiguration(cgContext.DescriptionTrees);
+					iconf = PELTELOR.ElreVia.VisualObject.Utilities.GetInputConfiguration(e, cgContext.DescriptionTrees);
 				}
 				foreach(IInputEvent ev in iconf.InputEvents) {
 					InputHandlingMethodVariables variablesPerMethod = AssureMethodAvailable(ev.MethodName);
@@ -152,7 +152,7 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGeneration
 		{
 			// Each action may be registered only once; a second Add with the same action would
 			// throw.
-			System.Diagnostics.Debug.Assert(!_action2FbVariables.ContainsKey(action));
+			System.Diagnostics.Debug.Assert(!_action2FbVariables.ContainsKey((IInputAction)action));
 			if(action != null) {
 				IVariableToDeclare[] variablesToDeclare = action.GetFbVariablesToDeclare(nProjectHandle, gdOwningObject, elem);
 				if(variablesToDeclare != null) {
@@ -162,7 +162,7 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGeneration
 							_methodsWithLazies.Add(stMethodName);
 						}
 					}
-					_action2FbVariables.Add(action, variablesToDeclare);
+					_action2FbVariables.Add((IInputAction)action, variablesToDeclare);
 				}
 			}
 		}

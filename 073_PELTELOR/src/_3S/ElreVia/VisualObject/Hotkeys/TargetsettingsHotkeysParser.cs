@@ -55,7 +55,7 @@ namespace PELTELOR.ElreVia.VisualObject.Hotkeys
             DeviceBasedHotkeysProvider retProvider = new DeviceBasedHotkeysProvider(_devIdent);
             // A missing value or exactly "default" (case-sensitive) loads the full standard key
             // set. Any other value adds no base keys, leaving only the additional keys below.
-            string stBaseKeys = _targetSettings.GetStringValue(KeyboardUsageSection + BaseKeysSetting);
+            string stBaseKeys = _targetSettings.GetStringValue(KeyboardUsageSection + BaseKeysSetting, null);
             if (stBaseKeys == null
                 || string.Equals(stBaseKeys, "default"))
             {
@@ -69,7 +69,7 @@ namespace PELTELOR.ElreVia.VisualObject.Hotkeys
 
             // When this setting is missing or empty, AvailableModifiers keeps the provider's own
             // default. A non-empty value with no recognized entries sets None.
-            string modifiers = _targetSettings.GetStringValue(KeyboardUsageSection + AvailableModifiersSetting);
+            string modifiers = _targetSettings.GetStringValue(KeyboardUsageSection + AvailableModifiersSetting, null);
             if (!string.IsNullOrEmpty(modifiers))
             {
                 // Entries are not trimmed, so "SHIFT, CTRL" matches SHIFT but not " CTRL". Unknown

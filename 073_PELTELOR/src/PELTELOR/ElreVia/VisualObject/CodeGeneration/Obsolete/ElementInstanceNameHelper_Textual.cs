@@ -8,7 +8,7 @@ using PELTELOR.ElreVia.VisualElem;
 
 namespace PELTELOR.ElreVia.VisualObject.CodeGeneration.Obsolete
 {
-    internal class ElementInstanceNameHelper_Textual
+    internal class ElementInstanceNameHelper_Textual : IInstanceNameHelper
     {
         /// <summary>Instance name -> array access text ("_button[2]").</summary>
         private Dictionary<string, string> _dictInstanceName2ArrayAccess = new Dictionary<string, string>();

@@ -8,6 +8,7 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGeneration.Obsolete {
 	using PELTELOR.ElreVia.Core.LanguageModel;
 	using System.Resources;
 	using System.Linq;
+	using LanguageModelUtilities = PELTELOR.ElreVia.VisualObject.CodeGeneration.LanguageModelUtilities;
 
 
 	/// <summary>

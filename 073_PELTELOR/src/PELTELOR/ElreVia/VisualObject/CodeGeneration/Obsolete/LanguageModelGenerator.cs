@@ -2,6 +2,7 @@
 // elements: <pou id name><interface>declaration</interface><body>statements</body></pou> and <method id pou-id ...>.
 // The class was missing from the source and is written from its callers.
 using System;
+using System.Collections.Generic;
 using System.Text;
 using System.Xml;
 
@@ -10,12 +11,36 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGeneration.Obsolete
     public class LanguageModelGenerator : IStGeneratorVisitor
     {
         private readonly XmlWriter _writer;
+        private readonly List<List<string>> _codeTables;
 
         public LanguageModelGenerator(XmlWriter writer)
         {
             if (writer == null)
                 throw new ArgumentNullException("writer");
             _writer = writer;
+        }
+
+        /// <summary>
+        /// With code tables, a body goes into a new table of its own and the body element names its
+        /// index (string-table-reference), as the other language model providers (part 084) write it.
+        /// </summary>
+        public LanguageModelGenerator(XmlWriter writer, List<List<string>> codeTables)
+            : this(writer)
+        {
+            _codeTables = codeTables;
+        }
+
+        private void WriteBody(string stBody)
+        {
+            if (_codeTables == null)
+            {
+                _writer.WriteElementString("body", stBody);
+                return;
+            }
+            _writer.WriteStartElement("body");
+            _writer.WriteAttributeString("string-table-reference", _codeTables.Count.ToString());
+            _codeTables.Add(new List<string> { stBody });
+            _writer.WriteEndElement();
         }
 
         /// <summary>A pragma put before each declaration (e.g. the message guid), null for none.</summary>
@@ -57,7 +82,7 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGeneration.Obsolete
                 sb.Append(locals.GenerateST());
             }
             _writer.WriteElementString("interface", sb.ToString());
-            _writer.WriteElementString("body", mh.Statements != null ? mh.Statements.GenerateST() : string.Empty);
+            WriteBody(mh.Statements != null ? mh.Statements.GenerateST() : string.Empty);
             _writer.WriteEndElement();
         }
 
@@ -75,7 +100,7 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGeneration.Obsolete
             sb.Append("FUNCTION_BLOCK ").Append(fb.Name).Append(fb.Inheritance ?? string.Empty).AppendLine();
             sb.Append(fb.Declaration.GenerateST());
             _writer.WriteElementString("interface", sb.ToString());
-            _writer.WriteElementString("body", string.Empty);
+            WriteBody(string.Empty);
             _writer.WriteEndElement();
             foreach (MethodHelper mh in fb.Methods)
                 mh.Generate(this);

@@ -226,11 +226,11 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGeneration.Obsolete
             IInputConfiguration inputconfig = null;
             if (m_ColumnInputActions == null)
             {
-                inputconfig = PELTELOR.ElreVia.VisualElem.Utilities.GetInputConfiguration(elem, _cgContext.DescriptionTrees);
+                inputconfig = PELTELOR.ElreVia.VisualObject.Utilities.GetInputConfiguration(elem, _cgContext.DescriptionTrees);
             }
             else
             {
-                inputconfig = PELTELOR.ElreVia.VisualElem.Utilities.GetInputConfiguration(elem);
+                inputconfig = PELTELOR.ElreVia.VisualObject.Utilities.GetInputConfiguration(elem);
             }
             // An element without configured input produces nothing. With standard input handling,
             // its GetElementInfo branch returns 1.
@@ -352,7 +352,7 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGeneration.Obsolete
                         !PELTELOR.ElreVia.Utilities.ReflectionHelper.CheckImplementsInterface(act, typeof(IInputActionHasDeclaration2).FullName))
                     {
                         // #issue 30 Input action GetDeclaration no longer supported
-                        var tmpStr = string.Format("{0}{{error '{1}' show_compile}}", sourcePos.PositionPragma, Core.Texts.Strings.Error_InputActionNoLongerSupportedDueToInterfaces);
+                        var tmpStr = string.Format("{0}{{error '{1}' show_compile}}", sourcePos.PositionPragma, PELTELOR.ElreVia.VisualObject.Strings.Error_InputActionNoLongerSupportedDueToInterfaces);
                         _inputsTable[ev.MethodName].AddMethodCode(-1, tmpStr);
                         continue;
                     }
@@ -366,7 +366,7 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGeneration.Obsolete
                     // and both handed to the action.
                     IVariableToDeclare[]         varDecls = mthVars.GetVariablesToDeclare(act);
                     IVariableToDeclare[]         varDeclsElem = _varDeclarations.GetVariablesToDeclare(act);
-                    InputActionCodeGenerationData_Textual actionData = new InputActionCodeGenerationData_Textual(cgContext.VisualObject.MetaObject.ProjectHandle, cgContext.VisualObject.MetaObject.ObjectGuid, sourcePos.Position, 
+                    PELTELOR.ElreVia.VisualObject.ActionTable.InputActionCodeGenerationData_Textual actionData = new PELTELOR.ElreVia.VisualObject.ActionTable.InputActionCodeGenerationData_Textual(cgContext.VisualObject.MetaObject.ProjectHandle, cgContext.VisualObject.MetaObject.ObjectGuid, sourcePos.Position, 
                         _elem, varDecls, varDeclsElem, (int)cgContext.MajorLanguageModelVersion);
 
                     string strCode = act.GenerateSTCode(actionData);
@@ -418,7 +418,7 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGeneration.Obsolete
                     {
                         name = iComplInput3.LocalizedName;
                     }
-                    var message = string.Format(Core.Texts.Strings.Error_ComplexInputNotInstalled_Pattern, name);
+                    var message = string.Format(PELTELOR.ElreVia.VisualObject.Strings.Error_ComplexInputNotInstalled_Pattern, name);
                     var code = string.Format("{{error '{0}' show_compile}}", message);
                     initMthCont.AddMethodCode(-1, code);
 

@@ -207,7 +207,7 @@ namespace PELTELOR.ElreVia.VisualObject.Hotkeys.Obsolete
 
 			IVariableToDeclare[] hotkeyMethodVariables = context.GetVariablesToDeclare(inputAction);
 			IVariableToDeclare[] singletonVariables = this._varDeclTable.GetVariablesToDeclare(inputAction);
-			return new InputActionCodeGenerationData_Textual(projectHandle, objectGuid, basePos, elem, hotkeyMethodVariables, singletonVariables, lmVersion);
+			return new PELTELOR.ElreVia.VisualObject.ActionTable.InputActionCodeGenerationData_Textual(projectHandle, objectGuid, basePos, elem, hotkeyMethodVariables, singletonVariables, lmVersion);
 		}
 
 		protected override void GenerateCodeForHotkey(IHotkeyInput hotkey, List<HotkeyCode_Base> lstSnippets, VisualElementForHotkeysFinder finder)
@@ -273,7 +273,7 @@ namespace PELTELOR.ElreVia.VisualObject.Hotkeys.Obsolete
 				InputHandlingMethodVariables context = _varDeclTable[InputsFbUtil.GetMethodByHotkey(hotkeyInput.Hotkey)];
 				Debug.Assert(null != context);
 
-				IVariableToDeclare[] iDecl = context.GetVariablesToDeclare(mouseInputAction.CodeGenerationHelp);
+				IVariableToDeclare[] iDecl = context.GetVariablesToDeclare((IInputAction)mouseInputAction.CodeGenerationHelp);
 				// Expects exactly two single-name variables: the mouse event variable first, then
 				// the element pointer.
 				Debug.Assert(2 == iDecl.Length);

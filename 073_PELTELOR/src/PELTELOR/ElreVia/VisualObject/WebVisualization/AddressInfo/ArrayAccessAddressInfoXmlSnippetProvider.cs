@@ -7,7 +7,7 @@ namespace PELTELOR.ElreVia.VisualObject.WebVisualization.AddressInfo
 	{
 		public override bool CollectXmlSnippet(IAddressInfoXmlSnippetProvider collectingInstance, IAddressInfo2 baseAddressInfo, VisualizationParameters visualizationParameters)
 		{
-			IArrayAccessAddressInfo arrayAccessAddressInfo = (IArrayAccessAddressInfo)this._addressInfo;
+			IArrayAccessAddressInfo2 arrayAccessAddressInfo = (IArrayAccessAddressInfo2)this._addressInfo;
 			collectingInstance.Add(new StartElementSnippet("IArrayAccessAddressInfo"));
 			collectingInstance.Add(new AttributeStringSnippet("Size", XmlConvert.ToString(arrayAccessAddressInfo.Size)));
 			collectingInstance.Add(new StartElementSnippet("Base"));

@@ -41,13 +41,13 @@ namespace PELTELOR.ElreVia.VisualObject.WebVisualization.Alarms
             // value the first one left.
             bool bResolveAllDone = false;
             string serializedAlarmConfig = alarmTableComplexElementDelegate.GetAllValue();
-            string strErr = alarmManagerToolkit.DetermineAlarmClasses(serializedAlarmConfig, metaObjectStub, ref ialarmClassObjects, ref bResolveAllDone);
+            string strErr = alarmManagerToolkit.DetermineAlarmClasses(serializedAlarmConfig, metaObjectStub, out ialarmClassObjects, out bResolveAllDone);
             if (!String.IsNullOrEmpty(strErr))
             {
                 _xmlGenerator.AddError(strErr);
             }
 
-            strErr = alarmManagerToolkit.DetermineAlarmGroups(serializedAlarmConfig, metaObjectStub, ref ialarmGroupObjects, ref bResolveAllDone);
+            strErr = alarmManagerToolkit.DetermineAlarmGroups(serializedAlarmConfig, metaObjectStub, out ialarmGroupObjects, out bResolveAllDone);
             if (!String.IsNullOrEmpty(strErr))
             {
                 _xmlGenerator.AddError(strErr);
@@ -241,7 +241,7 @@ namespace PELTELOR.ElreVia.VisualObject.WebVisualization.Alarms
                 {
                     xmlwriter.WriteStartElement("IAlarmGroupObject");
                     xmlwriter.WriteElementString("Name", ((IObject)alarmgroup).MetaObject.Name);
-                    xmlwriter.WriteElementString("InternalID", XmlConvert.ToString(alarmgroup.InternalID));
+                    xmlwriter.WriteElementString("InternalID", XmlConvert.ToString(((IAlarmGroupObject3)alarmgroup).InternalID));
                     xmlwriter.WriteElementString("Textlist", ((IObject)alarmgroup.TextList).MetaObject.Name);
 
                     // Each group also records the name of the array generated for it, as returned
