@@ -458,6 +458,7 @@ namespace PELTELOR.ElreVia.VisualObject
 		eDefaultInputSetting ClientOperationType { get; set; }
 	}
 
+	[PELTELOR.ElreVia.Core.Components.TypeGuid("{7E93C636-C794-5362-B17D-A17BF0DFBFA3}")]
 	public enum HMISourceCommunicationType
 	{
 		ConnectPlc,
@@ -466,6 +467,7 @@ namespace PELTELOR.ElreVia.VisualObject
 		SameDevice
 	}
 
+	[PELTELOR.ElreVia.Core.Components.TypeGuid("{646E95D8-8C19-521E-9396-E042239A5F58}")]
 	public enum HMIBuildType
 	{
 		Assign,
@@ -476,6 +478,7 @@ namespace PELTELOR.ElreVia.VisualObject
 		Transfer
 	}
 
+	[PELTELOR.ElreVia.Core.Components.TypeGuid("{5A02522D-F8A0-5004-9156-C56B7A27C28E}")]
 	public enum eDefaultInputSetting
 	{
 		Keyboard,
@@ -485,6 +488,7 @@ namespace PELTELOR.ElreVia.VisualObject
 		eDefaultInputSetting_TouchOperation
 	}
 
+	[PELTELOR.ElreVia.Core.Components.TypeGuid("{870B4C40-6018-5007-A260-F0E5DF463BDE}")]
 	public enum VisualErrorSeverity
 	{
 		AUTOMATIC,
@@ -496,6 +500,7 @@ namespace PELTELOR.ElreVia.VisualObject
 		Warning
 	}
 
+	[PELTELOR.ElreVia.Core.Components.TypeGuid("{4859ECA3-B5BE-5AFE-8BFB-F5D1FBA44A13}")]
 	public enum VisualizationClientInstantiationBehaviour
 	{
 		AlwaysInstantiate,
@@ -505,6 +510,7 @@ namespace PELTELOR.ElreVia.VisualObject
 		Unspecified
 	}
 
+	[PELTELOR.ElreVia.Core.Components.TypeGuid("{C2FF2D18-1C47-518F-9999-0F9A9E913F42}")]
 	public enum HMISourceCommunicationLoginType
 	{
 		Always,
@@ -519,6 +525,7 @@ namespace PELTELOR.ElreVia.VisualObject
 	// The HMI's network scan criteria; the values are those of the data source's scan flags, to which the
 	// HMI data source builder hands them on (HMIProjectAnalyzer names the type NetworkScanFlag).
 	[System.Flags]
+	[PELTELOR.ElreVia.Core.Components.TypeGuid("{C7EB8AD8-507B-5528-8A03-849F88362DFA}")]
 	public enum HMISourceCommunicationNetworkScanFlags : uint
 	{
 		NameFilter = PELTELOR.ElreVia.DataSourceObject.PlcCommNetworkScanSearchTypeFlags.SearchForNodeName,
@@ -530,6 +537,7 @@ namespace PELTELOR.ElreVia.VisualObject
 		ForFirstMatch = PELTELOR.ElreVia.DataSourceObject.PlcCommNetworkScanSearchTypeFlags.SearchFirst
 	}
 
+	[PELTELOR.ElreVia.Core.Components.TypeGuid("{A01D8162-2B44-5538-B4D6-C2F15F6A2B3C}")]
 	public enum HMIBuildTime
 	{
 		BuildBoot,
@@ -540,6 +548,7 @@ namespace PELTELOR.ElreVia.VisualObject
 	}
 
 
+	[PELTELOR.ElreVia.Core.Components.TypeGuid("{10DFD2C4-B482-53F4-A82D-CE8073436826}")]
 	public enum VisualVisuSizeMode
 	{
 		Auto,
@@ -549,6 +558,7 @@ namespace PELTELOR.ElreVia.VisualObject
 		Specified
 	}
 
+	[PELTELOR.ElreVia.Core.Components.TypeGuid("{5E353614-0C4B-5669-A97A-13648B026CA4}")]
 	public enum VisualizationChecks
 	{
 		CallForbidden,
@@ -560,6 +570,7 @@ namespace PELTELOR.ElreVia.VisualObject
 		VariableIndexForbidden
 	}
 
+	[PELTELOR.ElreVia.Core.Components.TypeGuid("{4F615DE5-27CD-5658-8453-5EB9769CF754}")]
 	public enum SVGProfileType
 	{
 		Full,
@@ -708,6 +719,7 @@ namespace PELTELOR.ElreVia.VisualObject
 
 namespace PELTELOR.ElreVia.VisualObject
 {
+	[PELTELOR.ElreVia.Core.Components.TypeGuid("{C2EFB83A-B876-5069-8697-78674F05A204}")]
 	public enum TableCallType
 	{
 		HANDLE_INPUT,
@@ -716,6 +728,7 @@ namespace PELTELOR.ElreVia.VisualObject
 		UPDATE
 	}
 
+	[PELTELOR.ElreVia.Core.Components.TypeGuid("{FFD21AE9-92A6-5904-96A4-BD3909D28289}")]
 	public enum VisuUserDataDownload
 	{
 		DownloadAlwaysWhenNotAlreadyExisting,

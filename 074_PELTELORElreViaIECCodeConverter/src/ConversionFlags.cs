@@ -102,5 +102,33 @@ namespace PELTELOR.ElreVia.IECCodeConverter
 		///</summary>
 		[ReleasedEnumMember]
 		GenerateExtension = 0x00004000,
-	}
+		// The flags of the element repository's (part 122) conversions.
+		AllowWarnings = 1L << 15,
+		DisableAccessControlGeneration = 1L << 16,
+		DisableAesQuickAccess = 1L << 17,
+		DisableCommandQuickAccess = 1L << 18,
+		DisableConversionAdditions = 1L << 19,
+		DisableCrcQuickAccess = 1L << 20,
+		DisableGenerationForEntireLibrary = 1L << 21,
+		DisableIECCodeExport = 1L << 22,
+		DisableIecProjectValidation = 1L << 23,
+		DisableImageQuickAccess = 1L << 24,
+		DisablePublicLibraryUserInterfaceGeneration = 1L << 25,
+		DisableQuickAccessInterfaces = 1L << 26,
+		DisableUniqueBackgroundUpdates = 1L << 27,
+		DisableUsageOfRepositoryCopy = 1L << 28,
+		ExcludeSourceLevelDebuggingInformation = 1L << 29,
+		FillOutputTables = 1L << 30,
+		GenerateDebugInformation = 1L << 31,
+		GenerateResourceFunctions = 1L << 32,
+		GenerateTraceCode = 1L << 33,
+		GenerateXMLDataFormat = 1L << 34,
+		HashSource = 1L << 35,
+		IgnoreConversionErrors = 1L << 39,
+		KeepGeneratedSources = 1L << 40,
+		LoadAssembly = 1L << 41,
+		RemoveComments = 1L << 42,
+		UseEthernetVisuElementInterface = 1L << 43,
+		UseHardwareFloatingPointOperationsIfAvailable = 1L << 44,
+    }
 }

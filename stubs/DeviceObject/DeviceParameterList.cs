@@ -31,7 +31,7 @@ namespace PELTELOR.ElreVia.DeviceObject
             foreach (XmlNode node in element.ChildNodes)
             {
                 if (node.LocalName == "Parameter")
-                    _parameters.Add(new DeviceParameter((XmlElement)node, owner, stKeyPrefix, section));
+                    _parameters.Add(DeviceEnumerationParameter.Create((XmlElement)node, owner, stKeyPrefix, section));
                 else if (node.LocalName == "ParameterSection")
                 {
                     DeviceParameterSection child = new DeviceParameterSection(DeviceObject.ChildText(node, "Name"), section);

@@ -134,5 +134,7 @@ PELTELOR.ElreVia.PLCopenXML
 PELTELOR.ElreVia.OnlineHelp
 PELTELOR.ElreVia.VisualPaintCommands
 PELTELOR.ElreVia.VisualElem
+PELTELOR.ElreVia.PropertyView
 PELTELOR.ElreVia.VisualStyles
+PELTELOR.ElreVia.VisualObject
 PELTELOR.ElreVia.DeviceEditorIOLink

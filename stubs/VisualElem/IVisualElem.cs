@@ -124,6 +124,8 @@ namespace PELTELOR.ElreVia.VisualElem
         UpdateTextIds = 208,
         VU_IGNOREATTRIBUTES = 209,
         ResetAllCodegenFlags = 210,
+        // Further members part 122 uses.
+        RootTypeChanged = 211,
     }
 
     public interface IVisualElemList2 : IVisualElemList

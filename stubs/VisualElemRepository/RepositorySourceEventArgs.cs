@@ -4,5 +4,8 @@ namespace PELTELOR.ElreVia.VisualElemRepository
 {
     public class RepositorySourceEventArgs : System.EventArgs
     {
+        public RepositorySourceEventArgs() { }
+        public RepositorySourceEventArgs(IRepositorySource src) { RepositorySource = src; }
+        public IRepositorySource RepositorySource { get; }
     }
 }

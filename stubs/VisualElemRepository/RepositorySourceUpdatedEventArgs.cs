@@ -4,5 +4,15 @@ namespace PELTELOR.ElreVia.VisualElemRepository
 {
     public class RepositorySourceUpdatedEventArgs : System.EventArgs
     {
+        public RepositorySourceUpdatedEventArgs() { }
+        public RepositorySourceUpdatedEventArgs(IRepositorySource src, IVisualElementIdentification[] installed, IVisualElementIdentification[] uninstalled)
+        {
+            RepositorySource = src;
+            InstalledElements = installed;
+            UninstalledElements = uninstalled;
+        }
+        public IRepositorySource RepositorySource { get; }
+        public IVisualElementIdentification[] InstalledElements { get; }
+        public IVisualElementIdentification[] UninstalledElements { get; }
     }
 }

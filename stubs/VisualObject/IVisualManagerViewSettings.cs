@@ -2,6 +2,8 @@
 // 121 and 122 read the style name through IVisualManagerViewSettings5), as 073's contracts declare them.
 namespace PELTELOR.ElreVia.VisualObject
 {
+    /// <summary>Stored with the view settings, hence its TypeGuid (a new one: the original's is not in the source).</summary>
+    [PELTELOR.ElreVia.Core.Components.TypeGuid("{970A7F35-EF57-40D2-9A5B-F4A95FD7769A}")]
     public enum VisualClientSizeMode
     {
         BestFit,

@@ -2564,7 +2564,9 @@ static const struct
     uint8_t config_length, config[2];
 } s_dp_stations[] = { { DP_MASTER_TYPE, 1, 1, 0x0691, 0, { 0 } }, { DP_SLAVE_TYPE, 3, 1, 0x0690, 2, { 0x10, 0x20 } } };
 
-/* Group 11/1: the scan of the DP master's bus; the scans of other masters as before. */
+static void pn_scan(const request *rq, reply *rp);
+
+/* Group 11/1: the scan of the DP master's bus; the scans of other masters as before (PROFINET, AS-i, EtherCAT). */
 static void dp_scan(const request *rq, reply *rp)
 {
     span root = find_tag(find_tag(rq->content, 0x81), 4);
@@ -2572,7 +2574,7 @@ static void dp_scan(const request *rq, reply *rp)
     uint32_t module_instance = get_u32(&root);
     if (module_type != DP_MASTER_TYPE)
     {
-        asi_scan(rq, rp);
+        pn_scan(rq, rp);
         return;
     }
     if (module_instance != 0 || !root.p)
@@ -2641,6 +2643,143 @@ static void pn_scan(const request *rq, reply *rp)
 
 /* ---- end of the PROFINET IO scan (part 041) */
 
+/* ---- IO-Link (part 140): the device's IO-Link master (module type 160, instance 0) has on its first port (port
+ * 0) one plain stand-in IO-Link device, that of tests' Data/IODD/Part140-TestSensor-20261213-IODD1.1.xml
+ * (vendor 418, device 4242), whose parameters are kept in memory: index 0 the direct parameter page 1 (16 bytes,
+ * read only), 2 the system command (one byte, write only), 16 the vendor name (read only) and 64 the setpoint
+ * (two bytes, high byte first, 0 to 1000, read and write). The scan of the master (group 11, command 1; another
+ * module type goes to the scans before it) answers one list tag 0x81: its connector (tag 2: module type 163, the
+ * IODD 1.1 device) and its parameters (tag 3): vendor id (1), device id (2) and the device's description id as
+ * part 140's converter names it (4: vendor id in four and device id in six hex digits). The parameter services
+ * (group 22, command 0 read, 1 write; part 140's IOLinkServiceHandler): data tag 0 holds the module type and the
+ * module instance of the device (32 bits each), its port, a zero byte, the index (16 bits), the subindex, the
+ * length and the bytes of a write; the reply's data tag 0 holds the result (0 read, 2 written; 1 or 3 a read or
+ * write error, with the IO-Link error code 16#80 and its additional code as value; 16#8A no device on the port),
+ * the length and the bytes read. Subindex 0 stands for the whole parameter, another for one byte of index 0. */
+
+enum { IOL_MASTER_TYPE = 160, IOL_DEVICE_101_TYPE = 162, IOL_DEVICE_11_TYPE = 163, IOL_SERVICE_READ = 0, IOL_SERVICE_WRITE = 1 };
+enum { IOL_READ_OK = 0, IOL_READ_ERROR = 1, IOL_WRITE_OK = 2, IOL_WRITE_ERROR = 3, IOL_NOT_ACTIVE = 0x8A };
+enum { IOL_VENDOR = 418, IOL_DEVICE = 4242, IOL_SETPOINT_MAX = 1000 };
+
+static uint8_t s_iol_direct_parameters[16] = { 0, 0, 23, 1, 0x11, 2, 0, IOL_VENDOR >> 8, IOL_VENDOR & 0xFF, 0, IOL_DEVICE >> 8, IOL_DEVICE & 0xFF };
+static uint8_t s_iol_setpoint[2] = { 0, 100 };
+static const char s_iol_vendor_name[] = "Test Vendor";
+
+/* The reply of a parameter service: result, length and the bytes. */
+static void iol_reply(reply *rp, uint8_t result, const uint8_t *data, uint8_t size)
+{
+    uint32_t t = begin_tag(rp, 0);
+    put(rp, &result, 1);
+    put(rp, &size, 1);
+    put(rp, data, size);
+    end_tag(rp, t);
+}
+
+static void iol_error(reply *rp, uint8_t result, uint8_t additional_code)
+{
+    uint8_t error[2] = { 0x80, additional_code };
+    iol_reply(rp, result, error, 2);
+}
+
+/* Groups 22/0 and 22/1: reading and writing a parameter of the device on the port. */
+static void iol_parameter(const request *rq, reply *rp)
+{
+    span d = find_tag(rq->content, 0);
+    uint32_t module_type = get_u32(&d), instance = get_u32(&d);
+    uint8_t port = (uint8_t)get_number(&d, 1, 1);
+    get_number(&d, 1, 1);
+    uint16_t index = (uint16_t)get_number(&d, 2, 1);
+    uint8_t sub = (uint8_t)get_number(&d, 1, 1), length = (uint8_t)get_number(&d, 1, 1);
+    const uint8_t *data = d.p;
+    int write = rq->cmd == IOL_SERVICE_WRITE;
+    uint8_t error = write ? IOL_WRITE_ERROR : IOL_READ_ERROR;
+    if (!d.p || (module_type != IOL_DEVICE_101_TYPE && module_type != IOL_DEVICE_11_TYPE) || instance != 0 || port != 0)
+    {
+        iol_reply(rp, IOL_NOT_ACTIVE, NULL, 0);
+        return;
+    }
+    if (write && (length > (uint32_t)(d.end - d.p)))
+        length = (uint8_t)(d.end - d.p);
+    switch (index)
+    {
+    case 0:
+        if (write)
+            iol_error(rp, error, 0x23); /* access denied */
+        else if (sub > sizeof s_iol_direct_parameters)
+            iol_error(rp, error, 0x12); /* subindex not available */
+        else if (sub)
+            iol_reply(rp, IOL_READ_OK, s_iol_direct_parameters + sub - 1, 1);
+        else
+            iol_reply(rp, IOL_READ_OK, s_iol_direct_parameters, sizeof s_iol_direct_parameters);
+        return;
+    case 2:
+        if (!write)
+            iol_error(rp, error, 0x23);
+        else if (length != 1)
+            iol_error(rp, error, length > 1 ? 0x33 : 0x34); /* length overrun, underrun */
+        else if (data[0] < 1 || data[0] > 6)
+            iol_error(rp, error, 0x35); /* function not available */
+        else
+            iol_reply(rp, IOL_WRITE_OK, NULL, 0);
+        return;
+    case 16:
+        if (write)
+            iol_error(rp, error, 0x23);
+        else
+            iol_reply(rp, IOL_READ_OK, (const uint8_t *)s_iol_vendor_name, (uint8_t)strlen(s_iol_vendor_name));
+        return;
+    case 64:
+        if (sub > 0)
+            iol_error(rp, error, 0x12);
+        else if (!write)
+            iol_reply(rp, IOL_READ_OK, s_iol_setpoint, sizeof s_iol_setpoint);
+        else if (length != sizeof s_iol_setpoint)
+            iol_error(rp, error, length > sizeof s_iol_setpoint ? 0x33 : 0x34);
+        else if ((data[0] << 8 | data[1]) > IOL_SETPOINT_MAX)
+            iol_error(rp, error, 0x30); /* value out of range */
+        else
+        {
+            memcpy(s_iol_setpoint, data, sizeof s_iol_setpoint);
+            iol_reply(rp, IOL_WRITE_OK, NULL, 0);
+        }
+        return;
+    default:
+        iol_error(rp, error, 0x11); /* index not available */
+    }
+}
+
+/* Group 11/1: the scan of the IO-Link master's ports; the scans of other masters as before. */
+static void iol_scan(const request *rq, reply *rp)
+{
+    span root = find_tag(find_tag(rq->content, 0x81), 4);
+    uint16_t module_type = (uint16_t)get_number(&root, 2, 1);
+    uint32_t module_instance = get_u32(&root);
+    if (module_type != IOL_MASTER_TYPE || !root.p)
+    {
+        dp_scan(rq, rp);
+        return;
+    }
+    if (module_instance != 0)
+    {
+        put_u16_tag(rp, TAG_ERROR, E_NO_OBJECT);
+        return;
+    }
+    static const char id[] = "01a2001092";
+    uint32_t vendor = IOL_VENDOR, device = IOL_DEVICE;
+    put_u16_tag(rp, 1, E_OK);
+    uint32_t t = begin_tag(rp, 0x81);
+    uint32_t c = begin_tag(rp, 2);
+    put_u16(rp, IOL_DEVICE_11_TYPE);
+    put_u16(rp, 0);
+    end_tag(rp, c);
+    etc_scan_parameter(rp, 1, SCAN_TYPE_UDINT, &vendor, 4);
+    etc_scan_parameter(rp, 2, SCAN_TYPE_UDINT, &device, 4);
+    etc_scan_parameter(rp, 4, SCAN_TYPE_STRING, id, sizeof id);
+    end_tag(rp, t);
+}
+
+/* ---- end of IO-Link (part 140) */
+
 static const struct
 {
     uint16_t group, cmd;
@@ -2698,6 +2837,9 @@ static const struct
     { 23, 3, asi_master_command },
     { 11, 1, pn_scan }, /* part 041: the PROFINET IO scan */
     { 11, 1, dp_scan }, /* part 069: the DP scan, then the scans before it */
+    { 22, 0, iol_parameter }, /* part 140: IO-Link parameters */
+    { 22, 1, iol_parameter },
+    { 11, 1, iol_scan }, /* part 140: the IO-Link scan, then the scans before it */
 };
 
 /* ---- Sending a request: answered at once into the caller's reply buffer. */

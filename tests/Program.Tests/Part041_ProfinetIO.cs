@@ -239,11 +239,13 @@ namespace Program.Tests
             _frame.Show();
             _project.SelectedSVNodes = new[] { SystemInstances.ObjectMgr.GetStructuredView(_project.Handle, GUID_DEVICESVIEW).GetNode(node) };
             bool bSeen = false;
+            Stopwatch watch = Stopwatch.StartNew();
             System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 200 };
             timer.Tick += (s, e) =>
             {
+                // (the timer also ticks while the dialog waits for the scan's reply)
                 Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Modal && f.Visible);
-                if (dialog == null)
+                if (dialog == null || (((IScanDialogService)dialog).ViewModel.ScannedDevices.Count == 0 && watch.ElapsedMilliseconds < 5000))
                     return;
                 timer.Stop();
                 bSeen = true;
@@ -270,12 +272,10 @@ namespace Program.Tests
             try
             {
                 Guid controller = OnlineController();
-                IMessageService dbgOrig = SystemInstances.Engine.MessageService; MessageRecorder dbg = new MessageRecorder(); ((IEngine2)SystemInstances.Engine).SetMessageService(dbg);
 
                 RunScanCommand(controller, dialog =>
                 {
-                    Console.WriteLine("DBG errors=" + string.Join("|", dbg.Errors)); Console.WriteLine("DBG factory=" + dialog.GetType().GetProperty("ScanFactory").GetValue(dialog) + " n=" + ((IScanDialogService)dialog).ViewModel.ScannedDevices.Count + " devs=" + ((IEnumerable)dialog.GetType().GetProperty("Devices").GetValue(dialog)).Cast<object>().Count());
-                    ScannerDeviceItem station = ((IScanDialogService)dialog).ViewModel.ScannedDevices.Single();
+                        ScannerDeviceItem station = ((IScanDialogService)dialog).ViewModel.ScannedDevices.Single();
                     Assert.Equal("pn-station-1", Value(station, ScanStationNameId));
                     Assert.Equal("192.168.0.2", Value(station, ScanIPId));
                     IEnumerable devices = (IEnumerable)dialog.GetType().GetProperty("Devices").GetValue(dialog);

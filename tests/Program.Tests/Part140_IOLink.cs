@@ -10,11 +10,15 @@ using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Device;
 using PELTELOR.ElreVia.Core.Commands;
+using PELTELOR.ElreVia.Core.Messages;
 using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.Online;
 using PELTELOR.ElreVia.Core.Views;
 using PELTELOR.ElreVia.DeviceEditor;
 using PELTELOR.ElreVia.DeviceEditorIOLink.Editor;
+using PELTELOR.ElreVia.DeviceEditorIOLink.Messages;
 using PELTELOR.ElreVia.DeviceObject;
+using PELTELOR.ElreVia.OnlineManager;
 using Xunit;
 
 namespace Program.Tests
@@ -27,6 +31,8 @@ namespace Program.Tests
     {
         private const string TestIodd = "Part140-TestSensor-20261213-IODD1.1.xml";
         private static readonly Guid GUID_ADDDEVICE = new Guid("{B3FFC7BE-394A-4e9c-8E85-2FE445849EF6}");
+        private static readonly Guid GUID_DEVICESCANNER = new Guid("{73B2CA6F-8B4E-45cb-9533-EAA108AAF7F7}");
+        private static readonly Guid GUID_DEVICESVIEW = new Guid("{D9B2B2CC-EA99-4c3b-AA42-1E5C49E65B84}");
         /// <summary>Where the editor keeps the value of index 64 (V_Setpoint): 10000 + 64 * 256 + subindex 0.</summary>
         private const long SetpointParameterId = 10000 + 64 * 256;
 
@@ -34,6 +40,7 @@ namespace Program.Tests
         private IDeviceIdentification _installed;
         private IProject _project;
         private MainFrame _frame;
+        private IGateway _gateway;
 
         public Part140_IOLink()
         {
@@ -44,6 +51,8 @@ namespace Program.Tests
         public void Dispose()
         {
             CloseFrame();
+            if (_gateway != null)
+                ((OnlineManager)SystemInstances.OnlineMgr).RemoveGateway(_gateway.GatewayGuid);
             foreach (IProject project in SystemInstances.Engine.Projects.Projects)
                 project.Close();
             if (_installed != null && Repository.GetDevice(_installed) != null)
@@ -77,6 +86,26 @@ namespace Program.Tests
             plc = Add(Guid.Empty, "4096", "1000 0001", "1.0.0.0", "PLC");
             master = Add(plc, "160", "0000 0140", "1.0.0.0", "IOLink_Master");
             return Add(master, id.Type.ToString(), id.Id, id.Version, "Sensor");
+        }
+
+        /// <summary>The PLC communicates through a gateway on this machine (the stand-in device of stubs/native/GWClient.c).</summary>
+        private void Connect(Guid plc)
+        {
+            OnlineManager onlineMgr = (OnlineManager)SystemInstances.OnlineMgr;
+            IGatewayParams parameters = onlineMgr.CreateGatewayParams();
+            parameters[0] = "localhost";
+            _gateway = onlineMgr.AddGateway("Part140 Local", onlineMgr.GetGatewayDrivers()[0].DriverGuid, parameters);
+            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_project.Handle, plc);
+            ((IDeviceObject)mo.Object).CommunicationSettings.Gateway = _gateway.GatewayGuid;
+            ((IDeviceObject)mo.Object).CommunicationSettings.Address = _gateway.Driver.CreateDeviceAddress("0001");
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+        }
+
+        /// <summary>Clicks the button of the editor's parameter page and waits for the services it starts.</summary>
+        private static void Click(DeviceEditorView view, string stButton)
+        {
+            ((Button)view.ConnectorEditors.Pages.Single(p => p is ParameterPage).Control.Controls.Find(stButton, true).Single()).PerformClick();
+            Pump(200);
         }
 
         /// <summary>Opens the device's default editor in a shown main window, as a double click does.</summary>
@@ -183,6 +212,74 @@ namespace Program.Tests
             IDeviceObject device = (IDeviceObject)SystemInstances.ObjectMgr.GetObjectToRead(_project.Handle, sensor).Object;
             Assert.Equal("[1,244]", device.Connectors.Cast<IConnector>().Single().HostParameterSet.GetParameter(SetpointParameterId).Value);
             Assert.Equal(new byte[] { 1, 244 }, Variable(ParameterMenuRow(Open(sensor), "V_Setpoint")).GetRawValue());
+        }
+
+        [Fact]
+        public void SetpointWrittenOnlineIsReadBackFromTheDeviceOnThePort()
+        {
+            Guid plc, master;
+            Guid sensor = AddSensor(out plc, out master);
+            Connect(plc);
+            DeviceEditorView view = Open(sensor);
+            ITreeTableNode setpoint = ParameterMenuRow(view, "V_Setpoint");
+
+            // 600 written, the value in the editor set back to the default, then read from the device.
+            setpoint.SetValue(ColumnConfig.RAWVALUE, "[2,88]");
+            { // DEBUG140
+                var env = (IOLinkEditorEnvironment)typeof(ParameterPage).GetField("environment", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(view.ConnectorEditors.Pages.Single(p => p is ParameterPage));
+                try { Console.WriteLine("DEBUG140 work " + env.ServiceHandler.Work(new PELTELOR.ElreVia.DeviceEditorIOLink.Services.ReadParameterService(64, 0, null, (r, o, v) => Console.WriteLine("DEBUG140 cb " + r + " " + (v == null ? "null" : string.Join(",", v)))))); }
+                catch (Exception e) { Console.WriteLine("DEBUG140 " + e); }
+                Pump(300);
+            }
+            Click(view, "btnWrite");
+            setpoint.SetValue(ColumnConfig.RAWVALUE, "[0,100]");
+            Click(view, "btnRead");
+
+            Assert.Equal(new byte[] { 2, 88 }, Variable(setpoint).GetRawValue());
+            Assert.Empty(SystemInstances.MessageStorage.GetMessages(IOLinkMessageCategory.Instance));
+        }
+
+        [Fact]
+        public void SetpointOutOfTheDevicesRangeIsRefusedWithTheIOLinkErrorText()
+        {
+            Guid plc, master;
+            Guid sensor = AddSensor(out plc, out master);
+            Connect(plc);
+            DeviceEditorView view = Open(sensor);
+
+            // 2000 is above the device's range (0 to 1000): error 16#80, additional code 16#30.
+            ParameterMenuRow(view, "V_Setpoint").SetValue(ColumnConfig.RAWVALUE, "[7,208]");
+            Click(view, "btnWrite");
+
+            Assert.Equal(new[] { "Parameter 64.0: Parameter value out of range" },
+                SystemInstances.MessageStorage.GetMessages(IOLinkMessageCategory.Instance).Select(m => m.Text));
+        }
+
+        [Fact]
+        public void ScanOfTheMasterAddsTheSensorOnItsPort()
+        {
+            IDeviceIdentification id = InstallTestIodd();
+            foreach (string stFile in new[] { "TestPlc", "TestIOLinkMaster" })
+                Repository.ImportDevice(Path.Combine(Platform.BinFolder, "Data", "Devices", stFile + ".devdesc.xml"), null);
+            _project = SystemInstances.Engine.Projects.CreateProject(_stFolder, "IOLinkScan", ProjectAttributes.Primary);
+            Guid plc = Add(Guid.Empty, "4096", "1000 0001", "1.0.0.0", "PLC");
+            Guid master = Add(plc, "160", "0000 0140", "1.0.0.0", "IOLink_Master");
+            Connect(plc);
+
+            // Scan for Devices on the selected master, as the batch "device scan" runs it in the program's frame
+            // (without dialog): all found are added.
+            _frame = new MainFrame();
+            SystemInstances.Engine.Frame = _frame;
+            _frame.Show();
+            _project.SelectedSVNodes = new[] { SystemInstances.ObjectMgr.GetStructuredView(_project.Handle, GUID_DEVICESVIEW).GetNode(master) };
+            IStandardCommand scan = (IStandardCommand)SystemInstances.Engine.CommandManager.GetCommand(GUID_DEVICESCANNER);
+            Assert.True(scan.Enabled);
+            scan.ExecuteBatch(new string[0]);
+
+            IDeviceObject sensor = SystemInstances.ObjectMgr.GetMetaObjectStub(_project.Handle, master).SubObjectGuids
+                .Select(g => SystemInstances.ObjectMgr.GetObjectToRead(_project.Handle, g).Object).OfType<IDeviceObject>().Single();
+            Assert.Equal(id, sensor.DeviceIdentification);
+            Assert.Equal("Test Sensor 4242", sensor.DeviceInfo.Name);
         }
 
         [Fact]

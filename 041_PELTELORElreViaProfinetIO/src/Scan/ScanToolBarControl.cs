@@ -12,26 +12,25 @@ namespace PELTELOR.ElreVia.ProfinetIO.Scan
 	internal class ScanToolBarControl : UserControl
 	{
 		private MenuController _controller;
-		private readonly ToolStrip _toolStrip = new ToolStrip();
-		private readonly ToolStripButton _setIP = new ToolStripButton("Set IP Address");
-		private readonly ToolStripButton _nominate = new ToolStripButton("Set Station Name");
-		private readonly ToolStripButton _assignOnline = new ToolStripButton("Assign Online");
-		private readonly ToolStripButton _assignConfigured = new ToolStripButton("Assign Configured");
-		private readonly ToolStripButton _reset = new ToolStripButton("Reset to Factory Defaults");
-		private readonly ToolStripButton _getIM = new ToolStripButton("I&&M Data");
-		private readonly ToolStripButton _signal = new ToolStripButton("Signal");
-		private readonly ToolStripButton _unnamedOnly = new ToolStripButton("Show Unnamed Only");
+		private readonly FlowLayoutPanel _buttons = new FlowLayoutPanel();
+		private readonly Button _setIP = new Button { Text = "Set IP Address", AutoSize = true };
+		private readonly Button _nominate = new Button { Text = "Set Station Name", AutoSize = true };
+		private readonly Button _assignOnline = new Button { Text = "Assign Online", AutoSize = true };
+		private readonly Button _assignConfigured = new Button { Text = "Assign Configured", AutoSize = true };
+		private readonly Button _reset = new Button { Text = "Reset to Factory Defaults", AutoSize = true };
+		private readonly Button _getIM = new Button { Text = "I&&M Data", AutoSize = true };
+		private readonly CheckBox _signal = new CheckBox { Text = "Signal", Appearance = Appearance.Button, AutoSize = true };
+		private readonly CheckBox _unnamedOnly = new CheckBox { Text = "Show Unnamed Only", Appearance = Appearance.Button, AutoSize = true };
 		private readonly Label _info = new Label();
 
 		public ScanToolBarControl()
 		{
-			_signal.CheckOnClick = true;
-			_unnamedOnly.CheckOnClick = true;
-			_toolStrip.Items.AddRange(new ToolStripItem[] { _setIP, _nominate, _assignOnline, _assignConfigured, _reset, _getIM, _signal, _unnamedOnly });
-			_toolStrip.Dock = DockStyle.Top;
+			_buttons.Controls.AddRange(new Control[] { _setIP, _nominate, _assignOnline, _assignConfigured, _reset, _getIM, _signal, _unnamedOnly });
+			_buttons.Dock = DockStyle.Top;
+			_buttons.AutoSize = true;
 			_info.Dock = DockStyle.Fill;
 			Controls.Add(_info);
-			Controls.Add(_toolStrip);
+			Controls.Add(_buttons);
 			Height = 80;
 			Dock = DockStyle.Top;
 			_setIP.Click += delegate { _controller.SetIP(); };

@@ -33,6 +33,11 @@ namespace PELTELOR.ElreVia.Core.Commands
 
     public interface ICommandManager3 : ICommandManager2
     {
+        /// <summary>Before and after a command runs through the manager.</summary>
+        event EventHandler<CommandExecutingEventArgs> CommandExecuting;
+
+        event EventHandler<CommandExecutedEventArgs> CommandExecuted;
+
         bool GetCommandEnabled(Guid commandGuid);
 
         bool IsCommandVisible(Guid commandGuid, bool bContextMenu);

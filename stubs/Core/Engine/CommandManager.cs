@@ -110,7 +110,9 @@ namespace PELTELOR.ElreVia.Core.Engine
                 throw new ArgumentException("No command with the GUID " + commandGuid.ToString("B") + " is loaded.");
             try
             {
+                CommandExecuting?.Invoke(this, new CommandExecutingEventArgs(commandGuid));
                 command.ExecuteBatch(arguments ?? new string[0]);
+                CommandExecuted?.Invoke(this, new CommandExecutedEventArgs(commandGuid, false));
             }
             catch (Exception exception)
             {
@@ -124,14 +126,20 @@ namespace PELTELOR.ElreVia.Core.Engine
 
         public event EventHandler<CommandExceptionEventArgs> CommandRaisedException;
 
+        public event EventHandler<CommandExecutingEventArgs> CommandExecuting;
+
+        public event EventHandler<CommandExecutedEventArgs> CommandExecuted;
+
         public void ExecuteStandardCommand(Guid commandGuid, bool bContextMenu)
         {
             ICommand command = GetCommand(commandGuid);
             if (command == null || !GetCommandEnabled(commandGuid) || !IsCommandVisible(commandGuid, bContextMenu))
                 return;
+            CommandExecuting?.Invoke(this, new CommandExecutingEventArgs(commandGuid));
             string[] arguments = command.CreateBatchArguments();
             if (arguments != null)
                 command.ExecuteBatch(arguments);
+            CommandExecuted?.Invoke(this, new CommandExecutedEventArgs(commandGuid, arguments == null));
         }
 
         public bool GetCommandEnabled(Guid commandGuid)

@@ -507,6 +507,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         AssignRef = 10613, MultiAssign = 10614, Conditional = 10615, Exists = 10616, ConditionalCompilation = 10617,
         LiteralIdentifier = 10618, VisuInterfaceParameter = 10619, VisuInterfaceParameterInOut = 10620,
         InOutAsPointer = 10621, VariableConst = 10622, VAR_INIT_CONST = 10623, InitDecl = 10624, Ende = 10625,
+        // Further spellings and members the element repository (part 122) uses.
+        POUMethod = METHOD, POUProperty = PROPERTY, POUStruct = STRUCT, POUFBType = FUNCTION_BLOCK, Enum = ENUM, GlobalVar = VAR_GLOBAL,
+        ReturnVar = 10626, Extended = 10627,
     }
 
     public interface IToken

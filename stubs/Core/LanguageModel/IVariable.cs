@@ -103,6 +103,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         LIBRARY = 1026,
         /// <summary>The members of a structure (the visualization's code generation, part 073, declares its structures with it).</summary>
         Struct = 1027,
+        // Further members the element repository (part 122) reads.
+        Extended = 1028,
+        EditorGenerated = 1029,
     }
 
     public interface IVariable2 : IVariable

@@ -47,6 +47,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         // application) and of an anonymous local variable type.
         Generated = 0x100000000000L, LinkAlways = 0x200000000000L, Unload = 0x400000000000L,
         LocalVarType_IsAnonymous = 0x800000000000L,
-        SuperGlobal = 0x1000000000000L
+        SuperGlobal = 0x1000000000000L,
+        /// <summary>A generic signature (the element repository, part 122, reads it).</summary>
+        Generic = 0x2000000000000L
     }
 }

@@ -20,7 +20,10 @@ namespace PELTELOR.ElreVia.Core.Messages
         Message = Info,
         Text = 0x10,
         /// <summary>An error of the compiler itself (the visualization, part 073, tells it apart).</summary>
-        InternalError = 0x20
+        InternalError = 0x20,
+        /// <summary>Below every message severity: where the element repository (part 122) starts looking for the most fatal one.</summary>
+        Verbose = 0x40,
+        Success = 0x80
     }
 
     public interface IMessage

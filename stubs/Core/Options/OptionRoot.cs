@@ -92,6 +92,8 @@ namespace PELTELOR.ElreVia.Core.Options
         SystemUser = User,
 
         /// <summary>The Visual Styles Editor's options (part 114), its key made where missing: the user's options.</summary>
-        CreateIfNotExist = User
+        CreateIfNotExist = User,
+        /// <summary>The element repository's (part 122) spelling of the machine's options.</summary>
+        MACHINE = Machine
     }
 }

@@ -10,6 +10,10 @@ namespace PELTELOR.ElreVia.VisualElemRepository.Profiles
         InvalidHandle,
         CannotDecodeTextId,
         TextListObjectNotFound,
-        TextIdNotFound
+        TextIdNotFound,
+        // The element repository's (part 122) names of the results.
+        Ok = Success, TextListNotFound = TextListObjectNotFound, TextIdNotFoundInTextList = TextIdNotFound,
+        LanguageIdNotFound = NoTextToDisplayForGivenLanguage, MissingTextId = CannotDecodeTextId,
+        LibraryTextsNotFound = 6, EmptyTranslation = 7
     }
 }

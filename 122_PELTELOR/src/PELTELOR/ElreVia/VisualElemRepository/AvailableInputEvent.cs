@@ -6,6 +6,7 @@ namespace PELTELOR.ElreVia.VisualElemRepository
     using PELTELOR.ElreVia.Core;
     using PELTELOR.ElreVia.Core.Objects;
     using PELTELOR.ElreVia.Core.Components;
+    using PELTELOR.ElreVia.VisualElem;
 
     /// <summary>
     /// Input event supported by a repository visual element

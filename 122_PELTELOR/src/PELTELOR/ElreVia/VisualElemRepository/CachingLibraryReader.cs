@@ -3,10 +3,8 @@ using System.Collections;
 using System.Diagnostics;
 
 using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.Core.IO;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Controls;
-using PELTELOR.ElreVia.Core.SSDI;
 using PELTELOR.ElreVia.LibManObject;
 using PELTELOR.ElreVia.VisualElemRepository.Profiles;
 

@@ -10,7 +10,6 @@ using System.Runtime.CompilerServices;
 using PELTELOR.ElreVia;
 using PELTELOR.ElreVia.VisualElem;
 using PELTELOR.ElreVia.Core.LanguageModel;
-using PELTELOR.ElreVia.VisuElementToolkit;
 using PELTELOR.ElreVia.IECCodeConverter;
 using PELTELOR.ElreVia.LibManObject;
 using PELTELOR.ElreVia.Core;

@@ -8,7 +8,6 @@ using PELTELOR.ElreVia.POUImage;
 using PELTELOR.ElreVia.PInvoke;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using System.Windows.Forms;
-using PELTELOR.ElreVia.VisuElementToolkit;
 
 namespace PELTELOR.ElreVia.VisualElemRepository
 {

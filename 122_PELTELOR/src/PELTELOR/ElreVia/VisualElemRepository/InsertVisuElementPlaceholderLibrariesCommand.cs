@@ -2,15 +2,10 @@ using System;
 
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Commands;
-using PELTELOR.ElreVia.Core.Dialogs;
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.SSDI;
-using PELTELOR.ElreVia.Core.IO;
 using PELTELOR.ElreVia.Core.LanguageModel;
-using PELTELOR.ElreVia.Core.Formats;
 using PELTELOR.ElreVia.LibManObject;
 using PELTELOR.ElreVia.Controls;
-using PELTELOR.ElreVia.CustomDialogs;
 using PELTELOR.ElreVia.VisualElemRepository.Profiles;
 using PELTELOR.ElreVia.ProjectInfoObject;
 

@@ -10,7 +10,6 @@ using PELTELOR.ElreVia.Controls;
 using System.Windows.Forms;
 using PELTELOR.ElreVia.ProjectInfoObject;
 using PELTELOR.ElreVia.Core.LanguageModel;
-using PELTELOR.ElreVia.VisuElementToolkit;
 using PELTELOR.ElreVia.POUImage;
 using PELTELOR.ElreVia.PInvoke;
 

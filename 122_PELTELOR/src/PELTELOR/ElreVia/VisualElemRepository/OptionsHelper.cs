@@ -1,4 +1,5 @@
 using PELTELOR.ElreVia.Core;
+using Options = PELTELOR.ElreVia.Core.Options;
 
 namespace PELTELOR.ElreVia.VisualElemRepository
 {

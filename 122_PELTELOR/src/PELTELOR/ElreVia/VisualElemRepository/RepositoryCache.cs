@@ -3,6 +3,7 @@ namespace PELTELOR.ElreVia.VisualElemRepository
 using System;
 using System.Collections.Generic;
 using PELTELOR.ElreVia.VisualElemRepository.Profiles;
+using PELTELOR.ElreVia.VisualElem;
 
 
 /// <summary>

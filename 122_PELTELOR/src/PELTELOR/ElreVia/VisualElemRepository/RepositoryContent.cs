@@ -8,7 +8,8 @@ namespace PELTELOR.ElreVia.VisualElemRepository
     using PELTELOR.ElreVia.Core.Components;
     using System.Runtime.Versioning;
     using PELTELOR.ElreVia.RepositoryElementsResolver;
-    using PELTELOR.ElreVia.Utilities.AssemblyVersion;
+    using PELTELOR.ElreVia.VisualElem;
+    using PELTELOR.ElreVia.Composer;
     
     /// <summary>
     /// An implementation of the IRepositoryContent interface.

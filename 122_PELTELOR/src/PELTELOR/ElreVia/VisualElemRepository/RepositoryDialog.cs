@@ -6,7 +6,6 @@ using PELTELOR.ElreVia.Controls.Common;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.OnlineHelp;
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Core.TextResourceService;
 using PELTELOR.ElreVia.VisualElemRepository.Profiles;
 using PELTELOR.ElreVia.CodeMeter;
 

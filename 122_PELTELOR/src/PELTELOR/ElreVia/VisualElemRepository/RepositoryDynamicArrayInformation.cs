@@ -1,10 +1,8 @@
 using System.Collections;
 using System.Windows.Forms;
 using PELTELOR.ElreVia.Core.Objects;
-using PELTELOR.ElreVia.Core.Application;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.VisuElementToolkit;
 using PELTELOR.ElreVia.DeviceObject;
 using PELTELOR.ElreVia.VisualPaintCommands;
 using PELTELOR.ElreVia.VisualElem;

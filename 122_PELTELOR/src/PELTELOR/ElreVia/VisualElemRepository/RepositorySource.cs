@@ -15,7 +15,6 @@ namespace PELTELOR.ElreVia.VisualElemRepository
 	using PELTELOR.ElreVia.VisualElemRepository.Profiles;
 	using PELTELOR.ElreVia.Utilities;
 	using PELTELOR.ElreVia.Compression;
-	using PELTELOR.ElreVia.CodeConverterInterfaces;
 
 	#endregion
 	/// <summary>

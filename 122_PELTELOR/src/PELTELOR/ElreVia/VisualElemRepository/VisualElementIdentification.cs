@@ -5,6 +5,7 @@ using System.Drawing;
 using PELTELOR.ElreVia.VisualElem;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.Core.OnlineHelp;
+using PELTELOR.ElreVia.ProjectInfoObject;
 
 namespace PELTELOR.ElreVia.VisualElemRepository
 {

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using PELTELOR.ElreVia.VisualElem;
 using PELTELOR.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.ProjectInfoObject;
 
 namespace PELTELOR.ElreVia.VisualElemRepository
 {

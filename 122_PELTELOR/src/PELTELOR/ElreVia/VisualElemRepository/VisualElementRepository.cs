@@ -10,10 +10,8 @@ using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.Core.Messages;
 using PELTELOR.ElreVia.Core.Options;
-using PELTELOR.ElreVia.Core.Projects;
 
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Components.Versioncompatibilitymanager;
 using PELTELOR.ElreVia.DeviceObject;
 using PELTELOR.ElreVia.Utilities;
 using PELTELOR.ElreVia.VisualElem;

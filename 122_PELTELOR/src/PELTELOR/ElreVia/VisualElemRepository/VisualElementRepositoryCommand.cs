@@ -4,11 +4,8 @@ using System.ComponentModel;
 
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.Core.IO;
-using PELTELOR.ElreVia.Controls.SystemDialogs;
 using PELTELOR.ElreVia.Core.Options;
 using PELTELOR.ElreVia.Core.Commands;
-using PELTELOR.ElreVia.Core.Dialogs;
 using PELTELOR.ElreVia.Controls;
 using PELTELOR.ElreVia.Core.OnlineHelp;
 using PELTELOR.ElreVia.Core.Components;

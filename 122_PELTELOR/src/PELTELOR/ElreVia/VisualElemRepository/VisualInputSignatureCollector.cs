@@ -4,7 +4,6 @@ using System.Collections;
 using System.Diagnostics;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.Core;
-using PELTELOR.ElreVia.VisuElementToolkit;
 using System.Windows.Forms;
 
 namespace PELTELOR.ElreVia.VisualElemRepository

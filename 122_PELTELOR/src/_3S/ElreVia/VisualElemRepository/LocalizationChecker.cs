@@ -5,7 +5,6 @@ using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.VisualElem;
 using System.Diagnostics;
 using PELTELOR.ElreVia.Core.Messages;
-using PELTELOR.ElreVia.Core.SymbolConfiguration;
 
 namespace PELTELOR.ElreVia.VisualElemRepository
 {

@@ -1,11 +1,6 @@
 using System;
 using System.Diagnostics;
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Core.LibraryManagement;
-using PELTELOR.ElreVia.Core.ProjectArchive;
-using PELTELOR.ElreVia.Core.Resources;
-using PELTELOR.ElreVia.Core.TypeSystem;
-using PELTELOR.ElreVia.DeviceCommunication;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.TextList;

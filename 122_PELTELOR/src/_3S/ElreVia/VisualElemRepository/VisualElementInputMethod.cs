@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.VisualElem;
 
 
 namespace PELTELOR.ElreVia.VisualElemRepository

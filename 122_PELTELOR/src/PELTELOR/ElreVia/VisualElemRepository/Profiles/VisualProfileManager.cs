@@ -7,7 +7,6 @@ using PELTELOR.ElreVia.ProjectArchive;
 using PELTELOR.ElreVia.LibManObject;
 
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Core.SystemInstances;
 using PELTELOR.ElreVia.Core.Options;
 using PELTELOR.ElreVia.Core.Messages;
 using PELTELOR.ElreVia.Core.Objects;
@@ -21,7 +20,6 @@ using PELTELOR.ElreVia.VisualObject;
 using PELTELOR.ElreVia.VisualElem;
 using PELTELOR.ElreVia.VisualElemRepository;
 
-using PELTELOR.ElreVia.VisualElemRepository.Common;
 
 namespace PELTELOR.ElreVia.VisualElemRepository.Profiles
 {

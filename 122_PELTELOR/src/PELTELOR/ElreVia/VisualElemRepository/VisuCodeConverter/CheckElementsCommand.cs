@@ -13,21 +13,13 @@ namespace PELTELOR.ElreVia.VisualElemRepository.VisuCodeConverter
 	using PELTELOR.ElreVia.CodeMeter;
 
 	using PELTELOR.ElreVia.Core;
-	using PELTELOR.ElreVia.Core.DataObjects;
 	using PELTELOR.ElreVia.Core.Commands;
 	using PELTELOR.ElreVia.Core.Messages;
-	using PELTELOR.ElreVia.Core.ObjectManager;
-	using PELTELOR.ElreVia.Core.IECBackend;
 	using PELTELOR.ElreVia.Core.Components;
-	using PELTELOR.ElreVia.Core.Compression;
-	using PELTELOR.ElreVia.Core.Application;
 	using PELTELOR.ElreVia.Core.LanguageModel;
-	using PELTELOR.ElreVia.Core.ObjectBrowsing;
 
 	using PELTELOR.ElreVia.VisualElem;
-	using PELTELOR.ElreVia.DataObjectAccess;
 	using PELTELOR.ElreVia.VisualElemRepository.Profiles;
-	using PELTELOR.ElreVia.VisualElemRepository.VisuCodeConverter.Common;
 	using PELTELOR.ElreVia.VisualElemRepository.VisuCodeConverter.Constants;
 	using PELTELOR.ElreVia.IECCodeConverter;
 	using PELTELOR.ElreVia.ProjectArchive;

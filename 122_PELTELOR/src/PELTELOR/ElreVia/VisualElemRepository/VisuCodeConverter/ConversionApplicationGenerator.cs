@@ -9,7 +9,6 @@ using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Device;
 using PELTELOR.ElreVia.Core.LanguageModel;
-using PELTELOR.ElreVia.Core.LanguageModel.IECDeclaration;
 using PELTELOR.ElreVia.Core.Messages;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.DeviceObject;
@@ -20,8 +19,8 @@ using PELTELOR.ElreVia.POUObject;
 using PELTELOR.ElreVia.STObject;
 using PELTELOR.ElreVia.VarDeclObject;
 using PELTELOR.ElreVia.RepositoryElementsResolver;
-using PELTELOR.ElreVia.VisuElem;
 using PELTELOR.ElreVia.CodeMeter;
+using PELTELOR.ElreVia.VisualElem;
 
 namespace PELTELOR.ElreVia.VisualElemRepository.VisuCodeConverter
 {

@@ -4,8 +4,7 @@ using System.Text;
 using CoCo = PELTELOR.ElreVia.IECCodeConverter;
 using System.IO;
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.VisuElement;
-using PELTELOR.ElreVia.CommonHelper;
+using PELTELOR.ElreVia.VisualElem;
 
 namespace PELTELOR.ElreVia.VisualElemRepository.VisuCodeConverter
 {

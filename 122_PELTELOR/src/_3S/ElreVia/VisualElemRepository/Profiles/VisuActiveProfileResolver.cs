@@ -11,9 +11,9 @@ using PELTELOR.ElreVia.VisualObject;
 using PELTELOR.ElreVia.ApplicationObject;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.VisuElementToolkit;
 using PELTELOR.ElreVia.POUObject;
 using PELTELOR.ElreVia.STObject;
+using PELTELOR.ElreVia.LibManObject;
 
 namespace PELTELOR.ElreVia.VisualElemRepository.Profiles
 {

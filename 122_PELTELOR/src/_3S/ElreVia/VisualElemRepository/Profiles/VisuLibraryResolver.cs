@@ -1,9 +1,9 @@
 using System;
 using PELTELOR.ElreVia.Core.LanguageModel;
-using PELTELOR.ElreVia.VisuElementToolkit;
 using PELTELOR.ElreVia.Core.TargetSettings;
 using PELTELOR.ElreVia.Core.Components;
 using System.Runtime.InteropServices;
+using PELTELOR.ElreVia.LibManObject;
 
 namespace PELTELOR.ElreVia.VisualElemRepository.Profiles
 {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.Core.TargetSettings;
 using PELTELOR.ElreVia.POUObject;
+using PELTELOR.ElreVia.LibManObject;
 
 namespace PELTELOR.ElreVia.VisualElemRepository.Profiles
 {

@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Messages;
 
 namespace PELTELOR.ElreVia.DeviceEditorIOLink.Messages
@@ -38,6 +39,7 @@ namespace PELTELOR.ElreVia.DeviceEditorIOLink.Messages
 		public short Length { get { return 0; } }
 	}
 
+	[TypeGuid("{6F3A2C1B-0140-4D5E-9A8B-10C0DE140A11}")]
 	public class IOLinkMessageCategory : IMessageCategory
 	{
 		private static IOLinkMessageCategory instance;

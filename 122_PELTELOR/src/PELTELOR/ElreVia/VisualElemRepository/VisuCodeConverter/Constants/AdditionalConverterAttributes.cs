@@ -4,7 +4,6 @@ namespace PELTELOR.ElreVia.VisualElemRepository.VisuCodeConverter.Constants
 
 
 	using PELTELOR.ElreVia.Core;
-	using PELTELOR.ElreVia.Core.Application;
 	using PELTELOR.ElreVia.Core.LanguageModel;
 
 	#endregion

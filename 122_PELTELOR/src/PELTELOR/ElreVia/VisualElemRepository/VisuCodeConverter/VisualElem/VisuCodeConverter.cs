@@ -403,7 +403,6 @@ namespace PELTELOR.ElreVia.VisualElemRepository.VisuCodeConverter
 	using System.Collections.Generic;
 	using System.Text;
 
-	using PELTELOR.ElreVia.CodeConverter;
 	using PELTELOR.ElreVia.Core.LanguageModel;
 	using PELTELOR.ElreVia.IECCodeConverter;
 	using PELTELOR.ElreVia.VisualElem;

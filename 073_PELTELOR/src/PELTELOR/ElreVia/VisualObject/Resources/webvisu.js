@@ -1,0 +1,1 @@
+// Placeholder of the web visualization script (the product's webvisu.js is not in the source).

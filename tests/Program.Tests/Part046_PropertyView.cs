@@ -1,0 +1,137 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using PELTELOR.ElreVia.Controls.Controls;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Commands;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.Views;
+using PELTELOR.ElreVia.POUObject;
+using PELTELOR.ElreVia.PropertyView;
+using PELTELOR.ElreVia.SFCObject;
+using Xunit;
+
+namespace Program.Tests
+{
+    /// <summary>
+    /// Part 046 property view: View > Element Properties (batch "view elementproperties") opens the
+    /// properties view, which shows the properties that the front editor's property model provider gives
+    /// (here the SFC editor's selected step, the visual editor of part 137 not being built), and a value
+    /// changed in the view's grid reaches the provider's model.
+    /// </summary>
+    public class Part046_PropertyView : IDisposable
+    {
+        static readonly Guid SfcFactory = new Guid("{BA020298-5C00-4558-8DA5-551CFF5B4AA9}");
+        static readonly Guid ElementFactory = new Guid("{BAB5042C-F193-4f33-8783-01175F3B3267}");
+        static readonly Guid PropertyViewFactory = new Guid("{458169A4-3ABD-4340-AB70-8B75496D76AA}");
+
+        readonly EditorFrame _ef = new EditorFrame();
+
+        public void Dispose()
+        {
+            _ef.Dispose();
+        }
+
+        static IEnumerable<Control> Descendants(Control control)
+        {
+            foreach (Control child in control.Controls)
+            {
+                yield return child;
+                foreach (Control grandChild in Descendants(child))
+                    yield return grandChild;
+            }
+        }
+
+        static IEnumerable<TreeTableViewNode> Rows(IEnumerable<TreeTableViewNode> nodes)
+        {
+            foreach (TreeTableViewNode node in nodes)
+            {
+                yield return node;
+                foreach (TreeTableViewNode child in Rows(node.Nodes))
+                    yield return child;
+            }
+        }
+
+        /// <summary>The text of a row's cell as the grid shows it (through the column's renderer).</summary>
+        static string Cell(TreeTableView grid, TreeTableViewNode row, int nColumnIndex)
+        {
+            return grid.Model.GetColumnRenderer(nColumnIndex).GetStringRepresentation(row, nColumnIndex);
+        }
+
+        [Fact]
+        public void ElementPropertiesShowsTheSelectedStepAndANewNameReachesTheChart()
+        {
+            Guid pou = _ef.P.Add(LanguageObjectProject.PouFactory, _ef.P.Application, "P", Guid.Empty.ToString(), SfcFactory.ToString(), string.Empty, "PROGRAM P\nVAR\n\tx : INT;\nEND_VAR\n", "0");
+            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_ef.P.Project.Handle, pou);
+            ISFCSegment root = ((ISFCImplementationObject)((IPOUObject)mo.Object).Implementation).Root;
+            ISFCElementFactory factory = (ISFCElementFactory)ComponentManager.Singleton.CreateInstance(ElementFactory);
+            ISFCStep init = factory.CreateStep();
+            init.Name.Value.Value = "Init";
+            init.InitStep = true;
+            root.AppendElement(init);
+            ISFCTransition trans = factory.CreateTransition();
+            trans.Name.Value.Value = "x > 5";
+            root.AppendElement(trans);
+            ISFCJump jump = factory.CreateJump();
+            jump.Name.Value.Value = "Init";
+            root.AppendElement(jump);
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+
+            IEditorView editorView = _ef.Open(pou);
+            GfxEdControl chart = Descendants(editorView.Control).OfType<GfxEdControl>().Single();
+            GfxCell stepCell = FindStep(chart.Cells);
+            Stopwatch watch = Stopwatch.StartNew();
+            while (!chart.ContainsFocus && watch.ElapsedMilliseconds < 5000)
+            {
+                _ef.Frame.Activate();
+                chart.Focus();
+                Application.DoEvents();
+                Thread.Sleep(20);
+            }
+            chart.FocusedCell = stepCell;
+            chart.SelectCell(stepCell, true);
+
+            ICommand command = SystemInstances.Engine.CommandManager.GetBatchCommand(new[] { "view", "elementproperties" });
+            Assert.True(((IStandardCommand)command).Enabled);
+            command.ExecuteBatch(command.CreateBatchArguments());
+            IView view = _ef.Frame.GetViews(PropertyViewFactory).Single();
+            IPropertyViewEx3 propertyView = (IPropertyViewEx3)view;
+            propertyView.CheckEditorViewInFront();
+            propertyView.UpdateModel();
+            EditorFrame.Pump();
+
+            TreeTableView grid = Descendants(view.Control).OfType<TreeTableView>().Single();
+            TreeTableViewNode nameRow = Rows(grid.Nodes).Single(row => Cell(grid, row, 0) == "Name" && Cell(grid, row, 1) == "Init");
+
+            // The grid edits the cell with its column's editor and sets the accepted value into the node.
+            ITreeTableViewEditor editor = grid.Model.GetColumnEditor(1);
+            bool bEditComplete = false;
+            Control edit = editor.BeginEdit(nameRow, 1, '\0', ref bEditComplete);
+            edit.Text = "Start";
+            grid.GetModelNode(nameRow).SetValue(1, editor.AcceptEdit(nameRow, edit));
+            EditorFrame.Pump();
+
+            ISFCSegment changed = ((ISFCImplementationObject)((IPOUObject)_ef.P.Read(pou).Object).Implementation).Root;
+            Assert.Equal("Start", changed.GetElement(0).Name.Value.Value.ToString());
+            Assert.Equal("Init", changed.GetElement(2).Name.Value.Value.ToString());
+        }
+
+        static GfxCell FindStep(GfxCellCollection cells)
+        {
+            foreach (GfxCell cell in cells)
+            {
+                PELTELOR.ElreVia.SFCEditor.SFCCell sfcCell = cell as PELTELOR.ElreVia.SFCEditor.SFCCell;
+                if (sfcCell != null && sfcCell.Item is ISFCStep && ((ISFCStep)sfcCell.Item).Name.Value.Value.ToString() == "Init")
+                    return cell;
+                GfxCell found = FindStep(cell.Cells);
+                if (found != null)
+                    return found;
+            }
+            return null;
+        }
+    }
+}

@@ -1,0 +1,54 @@
+using System;
+using System.Linq;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.TaskConfig;
+using PELTELOR.ElreVia.VisualObject;
+using Xunit;
+
+namespace Program.Tests
+{
+    /// <summary>
+    /// Part 073 VisualObject: Add Object > Visualization under an Application (the factory made by its TypeGuid
+    /// creates the visualization, the object manager adds it, the factory is told), which brings the
+    /// Visualization Manager (with its target visualization) and the visu task calling VISU_PRG.
+    /// </summary>
+    public class Part073_VisualObject : IDisposable
+    {
+        static readonly Guid VisualObjectFactory = new Guid("{C351E8A2-C063-47de-A429-EE0BED555955}");
+
+        readonly TaskProject _p = new TaskProject();
+
+        public void Dispose()
+        {
+            _p.Dispose();
+        }
+
+        [Fact]
+        public void AddVisualizationAddsTheManagerAndTheVisuTaskAndAllAreFoundAfterReopening()
+        {
+            Assert.Contains("Visualization...", _p.AddObjectEntries(_p.Application));
+
+            Guid visu = _p.Add(VisualObjectFactory, _p.Application, "Visualization");
+            _p.Reopen();
+
+            Assert.Equal(new string[] { "DEBUG" }, _p.Children(_p.Application));
+            Assert.IsAssignableFrom<IVisualObject>(_p.Read<IObject>(visu));
+            IVisualManagerObject manager = _p.Read<IVisualManagerObject>(_p.Child(_p.Application, "Visualization Manager"));
+            Assert.Equal("Visualization", manager.ViewSettings.StartVisu);
+            Guid config = _p.Child(_p.Application, "Task configuration");
+            ITaskObject task = _p.Read<ITaskObject>(_p.Child(config, "VISU_TASK"));
+            Assert.Equal("VISU_PRG", task.POUs.Cast<IPouObject>().Single().Name);
+        }
+
+        [Fact]
+        public void NameThatIsNoIdentifierIsRefused()
+        {
+            Guid visu = _p.Add(VisualObjectFactory, _p.Application, "Visualization");
+
+            Assert.Throws<ObjectNameInvalidException>(() => SystemInstances.ObjectMgr.RenameObject(_p.Project.Handle, visu, "1 Visu"));
+
+            Assert.Equal("Visualization", SystemInstances.ObjectMgr.GetMetaObjectStub(_p.Project.Handle, visu).Name);
+        }
+    }
+}
