@@ -4,7 +4,10 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Xml;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Objects;
 
 namespace PELTELOR.ElreVia.DeviceObject
 {
@@ -85,9 +88,26 @@ namespace PELTELOR.ElreVia.DeviceObject
             get { return new DeviceDriverInfo(DeviceObject.Child(_element, "DriverInfo")); }
         }
 
+        /// <summary>The host of the connector, the device through which it is reached (and goes online): a
+        /// parent connector with a host path reaches it through that connector of its device, a child connector
+        /// through the parent connector of the device it is attached to; where the path ends (host path -1, no
+        /// device above), its own device.</summary>
         public IDeviceObject GetHost()
         {
-            return _owner;
+            DeviceConnector next = null;
+            if (ConnectorRole == ConnectorRole.Parent)
+            {
+                if (HostPath >= 0)
+                    next = ((DeviceConnectorCollection)_owner.Connectors).Connectors.FirstOrDefault(c => c.ConnectorId == HostPath && c != this);
+            }
+            else if (_owner.MetaObject != null && _owner.MetaObject.ParentObjectGuid != Guid.Empty)
+            {
+                IMetaObject parent = SystemInstances.ObjectMgr.GetObjectToRead(_owner.MetaObject.ProjectHandle, _owner.MetaObject.ParentObjectGuid);
+                DeviceObject device = parent == null ? null : parent.Object as DeviceObject;
+                if (device != null)
+                    next = device.ParentConnectors.FirstOrDefault(c => c.Interface == Interface);
+            }
+            return next == null ? _owner : next.GetHost();
         }
 
         /// <summary>The connector's Slot or Var adapter with the device's children in it.</summary>

@@ -154,7 +154,8 @@ namespace PELTELOR.ElreVia.DeviceObject
 
     public interface IConnector3 : IConnector2
     {
-        /// <summary>The device object that the connector belongs to.</summary>
+        /// <summary>The device object that hosts the connector: the device through which it is reached
+        /// (the controller above it; its own device where nothing is above).</summary>
         IDeviceObject GetHost();
     }
 

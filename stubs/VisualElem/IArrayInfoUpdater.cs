@@ -4,5 +4,7 @@ namespace PELTELOR.ElreVia.VisualElem
 {
     public interface IArrayInfoUpdater
     {
+        bool IsToUpdateForWrongBorders(IVisualElemMemberProvider visualElemMemberProvider, int projectHandle, System.Guid objectGuid);
+        bool UpdateArrayVarInfo(IVisualElemMemberProvider visualElemMemberProvider, int projectHandle, System.Guid objectGuid);
     }
 }

@@ -4,5 +4,6 @@ namespace PELTELOR.ElreVia.VisualElem
 {
     public interface ITypeNodeTreeGenerator
     {
+        ITypeNodeTree Generate(PELTELOR.ElreVia.Core.LanguageModel.ISignature sign);
     }
 }

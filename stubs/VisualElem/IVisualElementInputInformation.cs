@@ -10,5 +10,6 @@ namespace PELTELOR.ElreVia.VisualElem
 
         /// <summary>The tree of type nodes of the input's type.</summary>
         ITypeNodeTree GenericInputTree { get; }
+        string InstallationLibrary { get; }
     }
 }

@@ -8,6 +8,8 @@ namespace PELTELOR.ElreVia.VisualElem
 
     public interface IVisualElementInputInformation4 : IVisualElementInputInformation3
     {
+        bool HasAttribute(string stAttribute);
+        string GetAttributeValue(string stAttribute);
     }
 
     public interface IVisualElementInputInformation5 : IVisualElementInputInformation4

@@ -17,5 +17,7 @@ namespace PELTELOR.ElreVia.VisualElemRepository
     public interface IVisualElementIdentification4 : IVisualElementIdentification3
     {
         string GetVisualElemDelegateGuid();
+
+        IRepositoryProfile InstallationProfile { get; }
     }
 }

@@ -29,6 +29,7 @@ namespace PELTELOR.ElreVia.VisualElemRepository
         event RepositorySourceUpdatedEventHandler RepositorySourceUpdated;
         void BeginUpdate();
         void EndUpdate();
+        void EndUpdate(PercentageLongRunningCallback callback);
         void InstallElement(IRepositorySource repository, string stVisualizationProfile, string stLibrary, string stMainLibrary, string stElementPouName);
         void UninstallElement(IRepositorySource repository, IVisualizationProfile profile, IVisualElementIdentification identification);
 
@@ -96,6 +97,9 @@ namespace PELTELOR.ElreVia.VisualElemRepository
     public interface IRepositorySource
     {
         string Name { get; }
+
+        string RootFolder { get; set; }
+        bool Internal { get; }
     }
 
     public interface IRepositorySource2 : IRepositorySource
@@ -118,12 +122,16 @@ namespace PELTELOR.ElreVia.VisualElemRepository
     public interface IRepositoryContent
     {
         IVisualElementIdentification[] Elements { get; }
+
+        PELTELOR.ElreVia.VisualElem.IVisualElementInputInformation[] Inputs { get; }
     }
 
     public interface IRepositoryContent2 : IRepositoryContent
     {
         /// <summary>The path of the content's jar file (for the web visualization).</summary>
         string ContentJarFile { get; }
+
+        string ContentAssembly { get; }
     }
 
     public interface IVisualElementIdentification
@@ -144,5 +152,8 @@ namespace PELTELOR.ElreVia.VisualElemRepository
 
         /// <summary>The tree of type nodes of the element's type (its generic description).</summary>
         PELTELOR.ElreVia.VisualElem.ITypeNodeTree GenericElementTree { get; }
+
+        System.Drawing.Icon[] LargeIcons { get; }
+        IRepositorySource Source { get; }
     }
 }

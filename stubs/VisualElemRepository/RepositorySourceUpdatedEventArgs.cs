@@ -7,11 +7,11 @@ namespace PELTELOR.ElreVia.VisualElemRepository
         public RepositorySourceUpdatedEventArgs() { }
         public RepositorySourceUpdatedEventArgs(IRepositorySource src, IVisualElementIdentification[] installed, IVisualElementIdentification[] uninstalled)
         {
-            RepositorySource = src;
+            Repository = src;
             InstalledElements = installed;
             UninstalledElements = uninstalled;
         }
-        public IRepositorySource RepositorySource { get; }
+        public IRepositorySource Repository { get; }
         public IVisualElementIdentification[] InstalledElements { get; }
         public IVisualElementIdentification[] UninstalledElements { get; }
     }

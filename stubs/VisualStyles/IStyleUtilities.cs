@@ -10,5 +10,6 @@ namespace PELTELOR.ElreVia.VisualStyles
 
         /// <summary>The installed style of the name and company with the highest version; null where none is.</summary>
         IVisualizationStyle FindNewestInstalledStyle(string stName, string stCompany);
+        string GetDefaultStyleDisplayName();
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using PELTELOR.ElreVia.Core.Components;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -30,6 +31,7 @@ namespace Program.Tests
         private static readonly Guid GUID_ADDDEVICE = new Guid("{B3FFC7BE-394A-4e9c-8E85-2FE445849EF6}");
         private static readonly Guid GUID_DEVICESCANNER = new Guid("{73B2CA6F-8B4E-45cb-9533-EAA108AAF7F7}");
         private static readonly Guid GUID_DEVICESVIEW = new Guid("{D9B2B2CC-EA99-4c3b-AA42-1E5C49E65B84}");
+        private static readonly Guid GUID_PNIOSCANFACTORY = new Guid("{3ABF5ACD-9882-4453-8DB0-DF53866F9F8D}");
         private const long ScanStationNameId = 10;
         private const long ScanIPId = 12;
         private const long StationNameId = 0x50003;
@@ -292,12 +294,46 @@ namespace Program.Tests
                 Assert.Equal("0x0041_0x0001", device.DeviceIdentification.Id);
                 IParameterSet host = device.Connectors.Cast<IConnector>().Single(c => c.ModuleType == 81).HostParameterSet;
                 Assert.Equal("'pn-station-1'", host.GetParameter(StationNameId).Value);
-                Assert.Equal("[192,168,0,2]", host.GetParameter(IPAddressId).Value);
+                Assert.Equal("[192, 168, 0, 2]", host.GetParameter(IPAddressId).Value);
             }
             finally
             {
                 repository.RemoveDevice(stationId, null);
             }
+        }
+
+        [Fact]
+        public void ScannedStationWithoutInstalledDescriptionIsListedAsAnError()
+        {
+            Guid controller = OnlineController();
+
+            RunScanCommand(controller, dialog =>
+            {
+                IScannedDevice station = ((IEnumerable)dialog.GetType().GetProperty("Devices").GetValue(dialog)).Cast<IScannedDevice>().Single();
+                Assert.True(station.DeviceError);
+                Assert.Equal("Device description not found", station.DeviceName);
+                Assert.Equal("Vendor-ID: 0x00000041, Product-ID: 0x00000001", station.DeviceTypeName);
+                return DialogResult.Cancel;
+            });
+
+            Assert.Empty(SystemInstances.ObjectMgr.GetMetaObjectStub(_project.Handle, controller).SubObjectGuids);
+        }
+
+        /// <summary>A station name typed into the scan list is refused unless it is a PROFINET name (or empty).</summary>
+        [Theory]
+        [InlineData("pn-station-2", false)]
+        [InlineData("", false)]
+        [InlineData("line1.io-7", false)]
+        [InlineData("PN-Station", true)]
+        [InlineData("-station", true)]
+        [InlineData("port-001", true)]
+        [InlineData("192.168.0.9", true)]
+        public void ScanListRefusesStationNamesThatAreNoProfinetNames(string stName, bool bRefused)
+        {
+            IDeviceScannerFactory factory = (IDeviceScannerFactory)ComponentManager.Singleton.CreateInstance(GUID_PNIOSCANFACTORY);
+            DeviceScanAdditionalParameters stationName = new DeviceScanAdditionalParameters { lParameterID = ScanStationNameId, nIndex = 0 };
+
+            Assert.Equal(bRefused, factory.CheckInput(stationName, stName));
         }
     }
 }

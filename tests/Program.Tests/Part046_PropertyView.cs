@@ -120,6 +120,39 @@ namespace Program.Tests
             Assert.Equal("Init", changed.GetElement(2).Name.Value.Value.ToString());
         }
 
+        class StyleFont : PELTELOR.ElreVia.VisualElem.INamedFontDescription
+        {
+            public string Identifier { get; set; }
+            public string LocalizedName { get; set; }
+            public object Color { get { return System.Drawing.Color.Black; } }
+            public string Name { get { return "Arial"; } }
+            public int Size { get; set; }
+            public System.Drawing.FontStyle Style { get { return System.Drawing.FontStyle.Regular; } }
+        }
+
+        [Fact]
+        public void TheFontPickerOfTheStyleFontSelectionKeepsNamedFontsByIdentifierAndAddsExplicitOnes()
+        {
+            Platform.Start();
+            PELTELOR.ElreVia.VisualElem.Trace.Common.StyleFontSelectionControl control = new PELTELOR.ElreVia.VisualElem.Trace.Common.StyleFontSelectionControl();
+            IFontPicker picker = control.FontPicker;
+            int nChanges = 0;
+            control.SelectedFontChanged += (s, e) => nChanges++;
+            StyleFont normal = new StyleFont { Identifier = "Font-Standard", LocalizedName = "Standard", Size = 12 };
+            StyleFont title = new StyleFont { Identifier = "Font-Title", LocalizedName = "Title", Size = 20 };
+            picker.Initialize(new[] { normal, title });
+            Assert.Same(normal, picker.NamedFontSelection);
+
+            picker.NamedFontSelection = new StyleFont { Identifier = "Font-Title", LocalizedName = "Other", Size = 8 };
+            Assert.Same(title, picker.NamedFontSelection);
+
+            picker.ExplicitFontSelection = new PELTELOR.ElreVia.VisualElem.FontDescription("Courier", 9, System.Drawing.FontStyle.Bold, System.Drawing.Color.Red);
+            Assert.Null(picker.NamedFontSelection);
+            Assert.Equal(new object[] { "Courier", 9, System.Drawing.FontStyle.Bold },
+                new object[] { picker.ExplicitFontSelection.Name, picker.ExplicitFontSelection.Size, picker.ExplicitFontSelection.Style });
+            Assert.True(nChanges >= 2);
+        }
+
         static GfxCell FindStep(GfxCellCollection cells)
         {
             foreach (GfxCell cell in cells)

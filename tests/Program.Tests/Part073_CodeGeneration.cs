@@ -26,8 +26,7 @@ namespace Program.Tests
         [Fact]
         public void BuildTakesTheVisualizationsFunctionBlockIntoTheApplication()
         {
-            Guid visu = SystemInstances.ObjectMgr.AddObject(_p.Project.Handle, _p.Application, Guid.NewGuid(), (PELTELOR.ElreVia.Core.Objects.IObject)PELTELOR.ElreVia.Core.Components.ComponentManager.Singleton.CreateInstance(new Guid("{F18BEC89-9FEF-401d-9953-2F11739A6808}")), "Visu1", -1); // PROBE
-            System.IO.File.WriteAllText("/tmp/h073/a7/model.xml", _p.Read<ILanguageModelProvider>(visu).GetLanguageModel()); // PROBE
+            Guid visu = _p.Add(VisualObjectFactory, _p.Application, "Visu1");
 
             SystemInstances.LanguageModelMgr.Compile(_p.Application);
 

@@ -11,13 +11,14 @@ namespace Program.Tests
     /// <summary>
     /// Part 073 VisualObject: Add Object > Visualization under an Application (the factory made by its TypeGuid
     /// creates the visualization, the object manager adds it, the factory is told), which brings the
-    /// Visualization Manager (with its target visualization) and the visu task calling VISU_PRG.
+    /// Visualization Manager (with its target visualization) and the visu task calling the visualization program of the VisuElems library, on a PLC
+    /// with several tasks.
     /// </summary>
     public class Part073_VisualObject : IDisposable
     {
         static readonly Guid VisualObjectFactory = new Guid("{C351E8A2-C063-47de-A429-EE0BED555955}");
 
-        readonly TaskProject _p = new TaskProject();
+        readonly TaskProject _p = new TaskProject(4);
 
         public void Dispose()
         {
@@ -32,13 +33,12 @@ namespace Program.Tests
             Guid visu = _p.Add(VisualObjectFactory, _p.Application, "Visualization");
             _p.Reopen();
 
-            Assert.Equal(new string[] { "DEBUG" }, _p.Children(_p.Application));
             Assert.IsAssignableFrom<IVisualObject>(_p.Read<IObject>(visu));
-            IVisualManagerObject manager = _p.Read<IVisualManagerObject>(_p.Child(_p.Application, "Visualization Manager"));
-            Assert.Equal("Visualization", manager.ViewSettings.StartVisu);
-            Guid config = _p.Child(_p.Application, "Task configuration");
-            ITaskObject task = _p.Read<ITaskObject>(_p.Child(config, "VISU_TASK"));
-            Assert.Equal("VISU_PRG", task.POUs.Cast<IPouObject>().Single().Name);
+            Guid manager = _p.Child(_p.Application, "Visualization Manager");
+            Assert.Equal("Visualization", _p.Read<IVisualManagerObject>(manager).ViewSettings.StartVisu);
+            Assert.Equal(new[] { "TargetVisualization" }, _p.Children(manager));
+            ITaskObject task = _p.Read<ITaskObject>(_p.Child(_p.Child(_p.Application, "Task configuration"), "VISU_TASK"));
+            Assert.Equal("VisuElems.Visu_Prg", task.POUs.Cast<IPouObject>().Single().Name);
         }
 
         [Fact]

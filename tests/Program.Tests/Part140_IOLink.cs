@@ -227,9 +227,12 @@ namespace Program.Tests
             setpoint.SetValue(ColumnConfig.RAWVALUE, "[2,88]");
             { // DEBUG140
                 var env = (IOLinkEditorEnvironment)typeof(ParameterPage).GetField("environment", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(view.ConnectorEditors.Pages.Single(p => p is ParameterPage));
+                var conn = (IConnector3)env.ConnectorEditorFrame.GetConnector(env.ConnectorId, false);
+                Console.WriteLine("DEBUG140 host " + conn.GetHost().MetaObject.Name + " gw " + conn.GetHost().CommunicationSettings.Gateway);
                 try { Console.WriteLine("DEBUG140 work " + env.ServiceHandler.Work(new PELTELOR.ElreVia.DeviceEditorIOLink.Services.ReadParameterService(64, 0, null, (r, o, v) => Console.WriteLine("DEBUG140 cb " + r + " " + (v == null ? "null" : string.Join(",", v)))))); }
                 catch (Exception e) { Console.WriteLine("DEBUG140 " + e); }
                 Pump(300);
+                try { var msgs = SystemInstances.MessageStorage.GetMessages(IOLinkMessageCategory.Instance); Console.WriteLine("DEBUG140 msgs " + (msgs == null ? "null" : string.Join("|", msgs.Select(m => m.Text)))); } catch (Exception e) { Console.WriteLine("DEBUG140 " + e.Message); }
             }
             Click(view, "btnWrite");
             setpoint.SetValue(ColumnConfig.RAWVALUE, "[0,100]");

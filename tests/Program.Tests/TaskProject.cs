@@ -44,22 +44,28 @@ namespace Program.Tests
 
         readonly string _stFolder = Path.Combine(Path.GetTempPath(), "task_" + Guid.NewGuid().ToString("N"));
 
-        public TaskProject()
+        public TaskProject() : this(1)
+        {
+        }
+
+        /// <summary>The PLC allows nMaxTasks tasks (a variant of its own, "1000 0146" with one task).</summary>
+        public TaskProject(int nMaxTasks)
         {
             Platform.Start();
             Directory.CreateDirectory(_stFolder);
             XmlDocument doc = new XmlDocument();
             doc.Load(Path.Combine(Platform.BinFolder, "Data", "Devices", "TestPlc.devdesc.xml"));
-            doc.SelectSingleNode("//DeviceIdentification/Id").InnerText = "1000 0146";
+            string stId = nMaxTasks == 1 ? "1000 0146" : "1000 2" + nMaxTasks.ToString("000");
+            doc.SelectSingleNode("//DeviceIdentification/Id").InnerText = stId;
             XmlDocumentFragment fragment = doc.CreateDocumentFragment();
-            fragment.InnerXml = TaskSettings;
+            fragment.InnerXml = TaskSettings.Replace("'maxnumoftasks' type='integer'>1<", "'maxnumoftasks' type='integer'>" + nMaxTasks + "<");
             doc.SelectSingleNode("//TargetSettings").AppendChild(fragment);
             string stFile = Path.Combine(_stFolder, "TaskPlc.devdesc.xml");
             doc.Save(stFile);
             ((IDeviceRepository)SystemInstances.Get(typeof(IDeviceRepository).FullName)).ImportDevice(stFile, null);
             Project = SystemInstances.Engine.Projects.CreateProject(_stFolder, "Tasks", ProjectAttributes.Primary);
             ((ICommandManager2)SystemInstances.Engine.CommandManager).ExecuteCommand(AddDevice,
-                Project.Handle.ToString(), Guid.Empty.ToString(), "-1", "4096", "1000 0146", "1.0.0.0", "PLC");
+                Project.Handle.ToString(), Guid.Empty.ToString(), "-1", "4096", stId, "1.0.0.0", "PLC");
             Application = SystemInstances.ObjectMgr.GetAllObjects(Project.Handle, "Application").Single();
         }
 

@@ -68,7 +68,7 @@ namespace PELTELOR.ElreVia.ProfinetIO.Data
 		/// <summary>
 		/// True for a name of at most 240 characters made of labels separated by '.', each of 1 to 63
 		/// lower case letters, digits and '-', not starting or ending with '-'; the first label is not
-		/// "port-xyz", and the name is not an IP address.
+		/// "port-xyz" or "port-xyz-abcde" (digits), and the name is not an IP address.
 		/// </summary>
 		internal static bool CheckStationName(string name)
 		{
@@ -85,7 +85,7 @@ namespace PELTELOR.ElreVia.ProfinetIO.Data
 						return false;
 				}
 			}
-			if (labels[0].StartsWith("port-") && labels[0].Length >= 8)
+			if (System.Text.RegularExpressions.Regex.IsMatch(labels[0], "^port-[0-9]{3}(-[0-9]{5})?$"))
 				return false;
 			System.Net.IPAddress address;
 			if (labels.Length == 4 && System.Net.IPAddress.TryParse(name, out address))

@@ -28,11 +28,12 @@ namespace PELTELOR.ElreVia.ProfinetIO.Scan
 			_buttons.Controls.AddRange(new Control[] { _setIP, _nominate, _assignOnline, _assignConfigured, _reset, _getIM, _signal, _unnamedOnly });
 			_buttons.Dock = DockStyle.Top;
 			_buttons.AutoSize = true;
-			_info.Dock = DockStyle.Fill;
+			_info.Dock = DockStyle.Top;
+			_info.AutoSize = true;
 			Controls.Add(_info);
 			Controls.Add(_buttons);
-			Height = 80;
-			Dock = DockStyle.Top;
+			AutoSize = true;
+			AutoSizeMode = AutoSizeMode.GrowAndShrink;
 			_setIP.Click += delegate { _controller.SetIP(); };
 			_nominate.Click += delegate { _controller.Nominate(); };
 			_assignOnline.Click += delegate { _controller.AssignOnline(); };

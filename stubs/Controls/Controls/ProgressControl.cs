@@ -20,7 +20,7 @@ namespace PELTELOR.ElreVia.Controls.Controls
 
         public bool Aborting { get; set; }
 
-        public bool Finished { get; private set; }
+        public bool Finished { get; set; }
 
         public void NextTask(string stTask, int nItemsTotal, string stItemsUnit)
         {

@@ -17,5 +17,7 @@ namespace PELTELOR.ElreVia.VisualElemRepository.Profiles
 
         /// <summary>Whether this version is at least nMajor.nMinor.</summary>
         bool GE(int nMajor, int nMinor);
+
+        bool IsEqual(IVersionInfo vi);
     }
 }

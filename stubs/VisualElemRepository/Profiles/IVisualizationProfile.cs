@@ -23,6 +23,8 @@ namespace PELTELOR.ElreVia.VisualElemRepository.Profiles
         IRepositoryProfile RepositoryProfile { get; }
 
         IProfileInformation ProfileInfo2 { get; }
+
+        bool IsInterfaceVersionCompatible(IVisualizationExtension toCompare);
     }
 
     public interface IVisualizationExtension : IVisualizationProfile3
@@ -30,6 +32,11 @@ namespace PELTELOR.ElreVia.VisualElemRepository.Profiles
         string DisplayName { get; }
         /// <summary>The extension's file name (without extension).</summary>
         string FileName { get; }
+
+        bool Active { get; set; }
+        string Company { get; }
+        string ProfilePathToLink { get; set; }
+        string Version { get; }
     }
 
     /// <summary>A library that a visualization profile uses.</summary>

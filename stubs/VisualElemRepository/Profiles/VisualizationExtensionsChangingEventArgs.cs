@@ -4,5 +4,11 @@ namespace PELTELOR.ElreVia.VisualElemRepository.Profiles
 {
     public class VisualizationExtensionsChangingEventArgs : System.EventArgs
     {
+        public VisualizationExtensionsChangingEventArgs() { }
+        public VisualizationExtensionsChangingEventArgs(IVisualizationProfile[] oldExtensions, IVisualizationProfile[] newExtensions) { OldExtensions = oldExtensions; NewExtensions = newExtensions; }
+        public IVisualizationProfile[] OldExtensions { get; }
+        public IVisualizationProfile[] NewExtensions { get; }
+        /// <summary>Set by a listener to veto the change; thrown after all listeners ran.</summary>
+        public System.Exception CancelException { get; set; }
     }
 }

@@ -4,5 +4,8 @@ namespace PELTELOR.ElreVia.VisualElemRepository.Profiles
 {
     public class VisualizationProfileEventArgs : System.EventArgs
     {
+        public VisualizationProfileEventArgs() { }
+        public VisualizationProfileEventArgs(IVisualizationProfile profile) { Profile = profile; }
+        public IVisualizationProfile Profile { get; }
     }
 }

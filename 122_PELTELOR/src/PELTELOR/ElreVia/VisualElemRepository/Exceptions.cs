@@ -44,6 +44,9 @@ namespace PELTELOR.ElreVia.VisualElemRepository
 				return message;
 			}
 		}
+
+		private Exception _reason;
+		private string _stParameter;
 	}
 
 	public class VisualElementRepositoryNameCollisionException : VisualElementRepositoryExceptionBase

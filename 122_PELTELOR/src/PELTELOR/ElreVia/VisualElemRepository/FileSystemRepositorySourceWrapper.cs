@@ -8,6 +8,7 @@ using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.LanguageModel; 
 using PELTELOR.ElreVia.Core.Objects; 
 using PELTELOR.ElreVia.VisualElemRepository.Profiles; 
+using PELTELOR.ElreVia.VisualElem;
 
 namespace PELTELOR.ElreVia.VisualElemRepository
 {
@@ -60,6 +61,16 @@ namespace PELTELOR.ElreVia.VisualElemRepository
 		/// the interface version information about a profile
 		/// </summary>
 		public const string INTERFACEVERSIONINFO_FILENAME = "interfaceversioninfo";
+
+		// The file names of a root folder as the consistency checkers read them.
+		internal const string RootFile_formatinfo = FORMAT_INFO_FILENAME;
+		internal const string RootFile_timestamp = TIMESTAMP_FILENAME;
+		internal const string RootFile_profileinfo = PROFILEINFO_FILENAME;
+		internal const string RootFile_interfaceversioninfo = INTERFACEVERSIONINFO_FILENAME;
+		internal const string RootFile_compileinfo = FileSystemRepositorySourceProfileWrapper.CompileInfoFileName;
+		internal const string RootFile_repositoryinfo = FileSystemRepositorySourceProfileWrapper.RepositoryInfoFileName;
+		internal const string RootFile_inputs = FileSystemRepositorySourceProfileWrapper.InputsFileName;
+		internal const string RootFile_translatedtexts = FileSystemRepositorySourceProfileWrapper.PersistantTextsTable;
 			
 		#region *** construction ******************************************************************
 

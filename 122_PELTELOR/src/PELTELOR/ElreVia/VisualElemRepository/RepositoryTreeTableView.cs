@@ -691,7 +691,7 @@ namespace PELTELOR.ElreVia.VisualElemRepository
 			string stOldLocation = repository.RootFolder;
 			string stOldName = repository.Name;
 			repository.RootFolder = stLocation;
-			repository.Name = stName;
+			((RepositorySource) repository).Name = stName;
 
 			// Raised so the view redraws the changed row.
 			if (index >= 0)

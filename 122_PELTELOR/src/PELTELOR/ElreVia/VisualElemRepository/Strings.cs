@@ -70,6 +70,7 @@ namespace PELTELOR.ElreVia.VisualElemRepository
 		internal static string EmptySortFlag_Message { get { return ResourceManager.GetString("EmptySortFlag_Message", Culture); } }
 		internal static string Error_EventSinkNotSupported_Pattern { get { return ResourceManager.GetString("Error_EventSinkNotSupported_Pattern", Culture); } }
 		internal static string ExceptionDuringRepositoryInit { get { return ResourceManager.GetString("ExceptionDuringRepositoryInit", Culture); } }
+		internal static string ExtensionElementInProfileException { get { return ResourceManager.GetString("ExtensionElementInProfileException", Culture); } }
 		internal static string ExtensionsArchiveReposProfile_Description { get { return ResourceManager.GetString("ExtensionsArchiveReposProfile_Description", Culture); } }
 		internal static string ExtensionsArchiveReposProfile_Name { get { return ResourceManager.GetString("ExtensionsArchiveReposProfile_Name", Culture); } }
 		internal static string FinishingOperation_Title { get { return ResourceManager.GetString("FinishingOperation_Title", Culture); } }
@@ -77,6 +78,7 @@ namespace PELTELOR.ElreVia.VisualElemRepository
 		internal static string InstallingElements_Title { get { return ResourceManager.GetString("InstallingElements_Title", Culture); } }
 		internal static string InvalidChildElementsListAttribute_Error { get { return ResourceManager.GetString("InvalidChildElementsListAttribute_Error", Culture); } }
 		internal static string InvalidPluginVersionConstraintException { get { return ResourceManager.GetString("InvalidPluginVersionConstraintException", Culture); } }
+		internal static string InvalidProfileNameException { get { return ResourceManager.GetString("InvalidProfileNameException", Culture); } }
 		internal static string InvalidRepositoryTarget { get { return ResourceManager.GetString("InvalidRepositoryTarget", Culture); } }
 		internal static string InvalidRuntimeDllInterfaceVersion_Pattern { get { return ResourceManager.GetString("InvalidRuntimeDllInterfaceVersion_Pattern", Culture); } }
 		internal static string InvalidRuntimeDllVersionException { get { return ResourceManager.GetString("InvalidRuntimeDllVersionException", Culture); } }
@@ -120,6 +122,7 @@ namespace PELTELOR.ElreVia.VisualElemRepository
 		internal static string ProblemDuringPutLanguageModel { get { return ResourceManager.GetString("ProblemDuringPutLanguageModel", Culture); } }
 		internal static string ProfileAlreadyExisting { get { return ResourceManager.GetString("ProfileAlreadyExisting", Culture); } }
 		internal static string ProfileNameNotUniqueException { get { return ResourceManager.GetString("ProfileNameNotUniqueException", Culture); } }
+		internal static string ProfileNotAvailableException { get { return ResourceManager.GetString("ProfileNotAvailableException", Culture); } }
 		internal static string ProfileNotFoundException { get { return ResourceManager.GetString("ProfileNotFoundException", Culture); } }
 		internal static string ProfileNotLoadedException { get { return ResourceManager.GetString("ProfileNotLoadedException", Culture); } }
 		internal static string ProfileNotValidDueToVersionConstraints { get { return ResourceManager.GetString("ProfileNotValidDueToVersionConstraints", Culture); } }

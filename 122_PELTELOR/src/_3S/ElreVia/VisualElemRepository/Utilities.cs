@@ -19,6 +19,7 @@ using PELTELOR.ElreVia.ObjectManagerUtilities;
 using PELTELOR.ElreVia.ProjectInfoObject;
 using PELTELOR.ElreVia.TextList;
 using PELTELOR.ElreVia.Controls;
+using PELTELOR.ElreVia.Core.Commands;
 
 namespace PELTELOR.ElreVia.VisualElemRepository
 {

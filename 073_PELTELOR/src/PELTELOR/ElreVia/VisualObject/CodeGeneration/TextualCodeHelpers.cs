@@ -310,7 +310,21 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGeneration
         {
             if (vi == null)
                 throw new ArgumentNullException("vi");
+            vi.vartype = Section(vi.vartype);
             _variables.Add(vi);
+        }
+
+        /// <summary>
+        /// VAR_INPUT and VAR_IN_OUT (as the method descriptions of the resources give them) are the
+        /// sections Input and InOut that the declarations are written and searched by.
+        /// </summary>
+        private static Operator Section(Operator vartype)
+        {
+            if (vartype == Operator.VAR_INPUT)
+                return Operator.Input;
+            if (vartype == Operator.VAR_IN_OUT)
+                return Operator.InOut;
+            return vartype;
         }
 
         public void AddVariable(string stType, string stName)

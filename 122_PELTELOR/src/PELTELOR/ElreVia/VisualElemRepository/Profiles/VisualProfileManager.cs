@@ -19,6 +19,8 @@ using PELTELOR.ElreVia.STObject;
 using PELTELOR.ElreVia.VisualObject;
 using PELTELOR.ElreVia.VisualElem;
 using PELTELOR.ElreVia.VisualElemRepository;
+using static PELTELOR.ElreVia.Core.SystemInstances;
+using PELTELOR.ElreVia.Core.Commands;
 
 
 namespace PELTELOR.ElreVia.VisualElemRepository.Profiles

@@ -97,7 +97,10 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGeneration.Obsolete
             if (!string.IsNullOrEmpty(MessageGuidPragma))
                 sb.AppendLine(MessageGuidPragma);
             sb.Append(fb.Attributes.GenerateST());
-            sb.Append("FUNCTION_BLOCK ").Append(fb.Name).Append(fb.Inheritance ?? string.Empty).AppendLine();
+            sb.Append("FUNCTION_BLOCK ").Append(fb.Name);
+            if (!string.IsNullOrEmpty(fb.Inheritance))
+                sb.Append(' ').Append(fb.Inheritance.Trim());
+            sb.AppendLine();
             sb.Append(fb.Declaration.GenerateST());
             _writer.WriteElementString("interface", sb.ToString());
             WriteBody(string.Empty);
