@@ -374,7 +374,7 @@ namespace PELTELOR.ElreVia.VisualElem
 		int ProjectHandle { get; }
 	}
 
-	public interface IVisualElemList5 : IVisualElemList2
+	public interface IVisualElemList5 : IVisualElemList3
 	{
 	}
 

@@ -7,5 +7,8 @@ namespace PELTELOR.ElreVia.POUImage
     public interface IPOUImageProperty
     {
         Image RenderedImage { get; }
+
+        Image OriginalImage { get; }
+        Color TransparencyColor { get; }
     }
 }

@@ -10,8 +10,32 @@ namespace PELTELOR.ElreVia.RepositoryElementsResolver
         string GetLibraryDisplayName(string stLibraryId);
     }
 
+    /// <summary>The device description of a device name (the stand-in has no entries: every name is unknown).</summary>
+    public interface IDeviceResolver
+    {
+        PELTELOR.ElreVia.Core.Device.IDeviceIdentification GetDeviceIdentification(string stDeviceName);
+    }
+
     public static class ResolverInstances
     {
+        private static readonly IDeviceResolver s_deviceResolver = new TableDeviceResolver();
+
+        public static IDeviceResolver DeviceResolver
+        {
+            get { return s_deviceResolver; }
+        }
+
+        private class TableDeviceResolver : IDeviceResolver
+        {
+            private readonly Dictionary<string, PELTELOR.ElreVia.Core.Device.IDeviceIdentification> _devices = new Dictionary<string, PELTELOR.ElreVia.Core.Device.IDeviceIdentification>();
+
+            public PELTELOR.ElreVia.Core.Device.IDeviceIdentification GetDeviceIdentification(string stDeviceName)
+            {
+                PELTELOR.ElreVia.Core.Device.IDeviceIdentification id;
+                return _devices.TryGetValue(stDeviceName, out id) ? id : null;
+            }
+        }
+
         private static readonly ILibraryResolver s_libraryResolver = new TableLibraryResolver();
 
         public static ILibraryResolver LibraryResolver

@@ -8,5 +8,8 @@ namespace PELTELOR.ElreVia.VisualElem
     public interface IElementReplacementAction : IUndoableAction
     {
         void Initialize(IMetaObject moVisu, ICollection<IVisualElem> collElemsToDelete, ICollection<IVisualElem> collElemsToInsert);
+
+        /// <summary>The number of elements the action replaces.</summary>
+        int CountReplacements { get; }
     }
 }

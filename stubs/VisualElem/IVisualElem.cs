@@ -63,6 +63,9 @@ namespace PELTELOR.ElreVia.VisualElem
         void Update(VisualUpdateFlags updateFlags);
         IInputConfiguration GetInputConfiguration(ITypeNodeTree tntAccording);
         string Text { get; }
+
+        /// <summary>Sets the element up as an instance of the signature's element type.</summary>
+        void Init(PELTELOR.ElreVia.Core.LanguageModel.ISignature signature, string stIdentifier, System.Guid owningObjectGuid);
     }
 
     public interface IVisualElem8 : IVisualElem

@@ -49,7 +49,10 @@ namespace PELTELOR.ElreVia.VisualObject
         Parameter = All,
         // Part 073's code generation: the interface of a dialog (inputs and outputs both), the local inputs and in-outs.
         Both = 207,
-        LocalIoAndInOut = 208
+        LocalIoAndInOut = 208,
+        // Part 022: a dialog's variables, passed by reference or by name (its inputs and outputs).
+        VariablesByOnlineVarRefCreateArguments = InputsOutputs,
+        VariablesByName = InputsOutputs
     }
 
     public interface IVisualInterfaceVariable

@@ -5,5 +5,7 @@ namespace PELTELOR.ElreVia.VisualObject
     public interface IVisualObject3 : IVisualObject2
     {
         void UpdateLanguageModelGuids();
+
+        int MajorLanguageModelVersion { get; set; }
     }
 }

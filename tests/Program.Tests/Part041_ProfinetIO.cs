@@ -277,7 +277,7 @@ namespace Program.Tests
 
                 RunScanCommand(controller, dialog =>
                 {
-                        ScannerDeviceItem station = ((IScanDialogService)dialog).ViewModel.ScannedDevices.Single();
+                    ScannerDeviceItem station = ((IScanDialogService)dialog).ViewModel.ScannedDevices.Single();
                     Assert.Equal("pn-station-1", Value(station, ScanStationNameId));
                     Assert.Equal("192.168.0.2", Value(station, ScanIPId));
                     IEnumerable devices = (IEnumerable)dialog.GetType().GetProperty("Devices").GetValue(dialog);

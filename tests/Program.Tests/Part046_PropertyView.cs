@@ -62,6 +62,11 @@ namespace Program.Tests
             return grid.Model.GetColumnRenderer(nColumnIndex).GetStringRepresentation(row, nColumnIndex);
         }
 
+        static TreeTableViewNode NameRow(TreeTableView grid, string stName)
+        {
+            return grid.Model == null ? null : Rows(grid.Nodes).FirstOrDefault(row => Cell(grid, row, 0) == "Name" && Cell(grid, row, 1) == stName);
+        }
+
         [Fact]
         public void ElementPropertiesShowsTheSelectedStepAndANewNameReachesTheChart()
         {
@@ -82,6 +87,13 @@ namespace Program.Tests
             SystemInstances.ObjectMgr.SetObject(mo, true, null);
 
             IEditorView editorView = _ef.Open(pou);
+            ICommand command = SystemInstances.Engine.CommandManager.GetBatchCommand(new[] { "view", "elementproperties" });
+            Assert.True(((IStandardCommand)command).Enabled);
+            command.ExecuteBatch(command.CreateBatchArguments());
+            IView view = _ef.Frame.GetViews(PropertyViewFactory).Single();
+            Assert.Same(view, _ef.Frame.ActiveView);
+
+            // The user selects the step in the chart; the view follows the focused editor pane.
             GfxEdControl chart = Descendants(editorView.Control).OfType<GfxEdControl>().Single();
             GfxCell stepCell = FindStep(chart.Cells);
             Stopwatch watch = Stopwatch.StartNew();
@@ -94,18 +106,16 @@ namespace Program.Tests
             }
             chart.FocusedCell = stepCell;
             chart.SelectCell(stepCell, true);
-
-            ICommand command = SystemInstances.Engine.CommandManager.GetBatchCommand(new[] { "view", "elementproperties" });
-            Assert.True(((IStandardCommand)command).Enabled);
-            command.ExecuteBatch(command.CreateBatchArguments());
-            IView view = _ef.Frame.GetViews(PropertyViewFactory).Single();
-            IPropertyViewEx3 propertyView = (IPropertyViewEx3)view;
-            propertyView.CheckEditorViewInFront();
-            propertyView.UpdateModel();
-            EditorFrame.Pump();
-
             TreeTableView grid = Descendants(view.Control).OfType<TreeTableView>().Single();
-            TreeTableViewNode nameRow = Rows(grid.Nodes).Single(row => Cell(grid, row, 0) == "Name" && Cell(grid, row, 1) == "Init");
+            watch.Restart();
+            while (NameRow(grid, "Init") == null && watch.ElapsedMilliseconds < 5000)
+            {
+                Application.DoEvents();
+                Thread.Sleep(20);
+            }
+            Assert.IsAssignableFrom<PELTELOR.ElreVia.SFCEditor.SFCEditor>(((IPropertyViewEx)view).GetPropertyModelProvider());
+            TreeTableViewNode nameRow = NameRow(grid, "Init");
+            Assert.NotNull(nameRow);
 
             // The grid edits the cell with its column's editor and sets the accepted value into the node.
             ITreeTableViewEditor editor = grid.Model.GetColumnEditor(1);

@@ -37,5 +37,20 @@ namespace Program.Tests
             ISignature signature = SystemInstances.LanguageModelMgr.GetPrecompileContext(_p.Application).GetSignature(new Guid(pou.Attribute("id").Value));
             Assert.Equal("Visu1__vis", signature.OrgName);
         }
+        [Fact]
+        public void ProbeUserMgmt() // PROBE
+        {
+            Guid visu = _p.Add(VisualObjectFactory, _p.Application, "Visu1");
+            Guid manager = _p.Child(_p.Application, "Visualization Manager");
+            var mo = SystemInstances.ObjectMgr.GetObjectToModify(_p.Project.Handle, manager);
+            object um = mo.Object.GetType().GetMethod("CreateVisuUserManagement").Invoke(mo.Object, null);
+            object groups = um.GetType().GetMethod("GetGroups").Invoke(um, null);
+            System.Type tu = System.Type.GetType("PELTELOR.ElreVia.VisualObject.TimeUnit, PELTELOR.ElreVia.Platform");
+            object grp = groups.GetType().GetMethod("Create", new[] { typeof(string), typeof(bool), typeof(int), tu, typeof(bool), typeof(string) }).Invoke(groups, new object[] { "Op", true, 5, Enum.ToObject(tu, 1), false, "" }); groups.GetType().GetMethod("AddGroupToObject").Invoke(groups, new object[] { grp, -1, um });
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+            string st;
+            try { st = _p.Read<ILanguageModelProvider>(manager).GetLanguageModel(); } catch (Exception e) { st = e.ToString(); }
+            System.IO.File.WriteAllText("/tmp/h073/a7/manager.xml", st);
+        }
     }
 }

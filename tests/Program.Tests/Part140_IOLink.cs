@@ -104,7 +104,14 @@ namespace Program.Tests
         /// <summary>Clicks the button of the editor's parameter page and waits for the services it starts.</summary>
         private static void Click(DeviceEditorView view, string stButton)
         {
-            ((Button)view.ConnectorEditors.Pages.Single(p => p is ParameterPage).Control.Controls.Find(stButton, true).Single()).PerformClick();
+            Control page = view.ConnectorEditors.Pages.Single(p => p is ParameterPage).Control;
+            for (Control c = page; c != null; c = c.Parent)
+            {
+                if (c is TabPage)
+                    ((TabControl)c.Parent).SelectedTab = (TabPage)c;
+            }
+            Pump(100);
+            ((Button)page.Controls.Find(stButton, true).Single()).PerformClick();
             Pump(200);
         }
 
@@ -225,15 +232,6 @@ namespace Program.Tests
 
             // 600 written, the value in the editor set back to the default, then read from the device.
             setpoint.SetValue(ColumnConfig.RAWVALUE, "[2,88]");
-            { // DEBUG140
-                var env = (IOLinkEditorEnvironment)typeof(ParameterPage).GetField("environment", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(view.ConnectorEditors.Pages.Single(p => p is ParameterPage));
-                var conn = (IConnector3)env.ConnectorEditorFrame.GetConnector(env.ConnectorId, false);
-                Console.WriteLine("DEBUG140 host " + conn.GetHost().MetaObject.Name + " gw " + conn.GetHost().CommunicationSettings.Gateway);
-                try { Console.WriteLine("DEBUG140 work " + env.ServiceHandler.Work(new PELTELOR.ElreVia.DeviceEditorIOLink.Services.ReadParameterService(64, 0, null, (r, o, v) => Console.WriteLine("DEBUG140 cb " + r + " " + (v == null ? "null" : string.Join(",", v)))))); }
-                catch (Exception e) { Console.WriteLine("DEBUG140 " + e); }
-                Pump(300);
-                try { var msgs = SystemInstances.MessageStorage.GetMessages(IOLinkMessageCategory.Instance); Console.WriteLine("DEBUG140 msgs " + (msgs == null ? "null" : string.Join("|", msgs.Select(m => m.Text)))); } catch (Exception e) { Console.WriteLine("DEBUG140 " + e.Message); }
-            }
             Click(view, "btnWrite");
             setpoint.SetValue(ColumnConfig.RAWVALUE, "[0,100]");
             Click(view, "btnRead");

@@ -42,6 +42,9 @@ namespace PELTELOR.ElreVia.Compression.Zip
         public DateTime DateTime { get; set; }
         public long Size { get; set; }
         internal ZipArchiveEntry ArchiveEntry { get; private set; }
+
+        /// <summary>The CRC-32 of the entry's data as the writer computed it.</summary>
+        public long Crc { get; set; }
     }
 
     /// <summary>Reads the entries of a zip archive held in a stream.</summary>

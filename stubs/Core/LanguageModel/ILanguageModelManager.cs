@@ -417,6 +417,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
         /// <summary>The messages of the application's last compile, null where it was not compiled.</summary>
         PELTELOR.ElreVia.Core.Messages.IMessage[] GetCompilerMessages(Guid applicationGuid);
+
+        /// <summary>The compile contexts of the applications that are referenced (downloaded ones).</summary>
+        ICompileContext[] ReferenceContexts { get; }
     }
 
     public interface ILanguageModelManager2 : ILanguageModelManager
@@ -448,6 +451,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
         /// <summary>What a boot application of the application (as downloaded) holds.</summary>
         IDownloadInfo GetOnlineBootProjectInfo(Guid applicationGuid);
+
+        /// <summary>The methods of the signature and of its bases, in the context of the signature's own application.</summary>
+        ISignature2[] GetAllMethods(ISignature2 signature);
     }
     public interface ILanguageModelManager5 : ILanguageModelManager4
     {

@@ -96,5 +96,14 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             }
             return methods.ToArray();
         }
+
+        /// <summary>The methods, as GetAllMethods(signature, application) gives them in the signature's own application.</summary>
+        public ISignature2[] GetAllMethods(ISignature2 signature)
+        {
+            IPreCompileContext context;
+            if (signature == null || FindSignature(signature.ObjectGuid, out context) == null)
+                return new ISignature2[0];
+            return GetAllMethods(signature, context.ApplicationGuid).OfType<ISignature2>().ToArray();
+        }
     }
 }

@@ -159,6 +159,11 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         }
 
         /// <summary>The context of the application's last download, null where none was downloaded.</summary>
+        public ICompileContext[] ReferenceContexts
+        {
+            get { return System.Linq.Enumerable.ToArray<ICompileContext>(_referenceContexts.Values); }
+        }
+
         public ICompileContext GetReferenceContextIfAvailable(Guid applicationGuid)
         {
             CompileContext context;

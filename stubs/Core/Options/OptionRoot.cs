@@ -94,6 +94,8 @@ namespace PELTELOR.ElreVia.Core.Options
         /// <summary>The Visual Styles Editor's options (part 114), its key made where missing: the user's options.</summary>
         CreateIfNotExist = User,
         /// <summary>The element repository's (part 122) spelling of the machine's options.</summary>
-        MACHINE = Machine
+        MACHINE = Machine,
+        /// <summary>The element repository's (part 122) options kept with the project (its visualization profile).</summary>
+        WorkspaceOptions = Project
     }
 }

@@ -1,7 +1,5 @@
 using PELTELOR.ElreVia.VisuGenerated.PluginAccess;
-using PELTELOR.ElreVia.VisualElem.Types;
 using PELTELOR.ElreVia.VisualElem;
-using PELTELOR.ElreVia.VisualElem.Converter;
 
 namespace PELTELOR.ElreVia.VisuGenerated {
 	/// <summary>

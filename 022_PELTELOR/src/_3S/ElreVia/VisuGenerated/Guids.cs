@@ -1,5 +1,4 @@
 using System;
-using PELTELOR.ElreVia.Core.Object;
 
 namespace PELTELOR.ElreVia.VisuGenerated
 {

@@ -129,7 +129,7 @@ namespace PELTELOR.ElreVia.VisualElemRepository
 						{
 							// Libraries with the Default usage type are skipped; only the other
 							// usage types become placeholders.
-							if (lib.UsageType != DependencyType.Default)
+							if (lib.UsageType != VisuLibraryUsage.None)
 								LibraryUtils.AddLibraryAsPlaceholder(libMgr, lib, true);
 						}
 					}

@@ -57,6 +57,14 @@ namespace PELTELOR.ElreVia.VisualElemRepository
             }
         }
 
+        bool IProgressCallback.Finished
+        {
+            get
+            {
+                return base.IsFinished;
+            }
+        }
+
         #endregion
     }
 }

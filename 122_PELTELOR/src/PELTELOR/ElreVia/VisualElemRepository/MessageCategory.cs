@@ -131,7 +131,7 @@ namespace PELTELOR.ElreVia.VisualElemRepository
                 try
                 {
                     stPositionTxt = SystemInstances.ObjectMgr.GetObjectToRead(this.ProjectHandle, this.ObjectGuid).Object
-                        .GetPositionText(Utilities.PositionHelper.CombinePosition(m_lPosition, m_sOffset));
+                        .GetPositionText(PELTELOR.ElreVia.Utilities.PositionHelper.CombinePosition(m_lPosition, m_sOffset));
                     if (!string.IsNullOrEmpty(stPositionTxt))
                     {
                         stPositionTxt = ", " + stPositionTxt;

@@ -54,7 +54,7 @@ namespace PELTELOR.ElreVia.VisualElemRepository
             {
                 // If the conversion service type cannot be created, the toolkit counts as
                 // unavailable and the dongle is not queried.
-                InstantiationReturnCode ret = ComponentManager.Singleton.CreateInstance(Guids.ConversionService);
+                object ret = ComponentManager.Singleton.CreateInstance(Guids.ConversionService);
                 _bVisuElementToolkitAvailable = IsVisuElementToolkitDongleAvailable;
             }
             catch (TypeNotFoundException)

@@ -349,7 +349,7 @@ namespace PELTELOR.ElreVia.VisualElemRepository
 			// interfaces, so false does not prove that the interface is absent.
 			if (lmgr4 != null && signature is ISignature2)
 			{
-				ISignature2[] ifaces = lmgr4.GetAllInterfaces(signature as ISignature2);
+				ISignature[] ifaces = lmgr4.GetInterfaceSignatures(signature as ISignature2);
 				foreach (ISignature2 i in ifaces)
 				{
 					if (string.Compare(i.Name, stInterface, StringComparison.OrdinalIgnoreCase) == 0)
@@ -423,7 +423,7 @@ namespace PELTELOR.ElreVia.VisualElemRepository
 			{
 				// Every reference context must implement ICompileContextCommon; the cast throws
 				// InvalidCastException otherwise.
-				if (((ICompileContextCommon)refc).ApplicationGuid == gdApplication)				
+				if (refc.ApplicationGuid == gdApplication)				
 					return refc;				
 			}// foreach
 			return null;

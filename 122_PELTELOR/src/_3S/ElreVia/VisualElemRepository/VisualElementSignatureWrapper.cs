@@ -6,6 +6,7 @@ using System.Diagnostics;
 using System.Collections;
 using System.Drawing;
 using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.LibManObject;
 
 namespace PELTELOR.ElreVia.VisualElemRepository
 {

@@ -1,4 +1,3 @@
-using PELTELOR.ElreVia.VisuGenerated.Visualisation.Panel;
 using PELTELOR.ElreVia.VisuGenerated.Online;
 using PELTELOR.ElreVia.VisualElem;
 

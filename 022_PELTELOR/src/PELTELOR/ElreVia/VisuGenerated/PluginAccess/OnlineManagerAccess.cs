@@ -3,7 +3,6 @@ using System;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.Core.Online;
-using IOnlineWatch = PELTELOR.ElreVia.Core.Online.IOnlineWatch;
 using IOnlineVarRefCreateArguments = PELTELOR.ElreVia.OnlineExpressionInterpreter.IOnlineVarRefCreateArguments;
 
 namespace PELTELOR.ElreVia.VisuGenerated.PluginAccess

@@ -6,7 +6,6 @@ using PELTELOR.ElreVia.VisualElem;
 using PELTELOR.ElreVia.VisualObject;
 using PELTELOR.ElreVia.VisuGenerated.Assignments;
 using PELTELOR.ElreVia.VisuGenerated.Visualisation;
-using PELTELOR.ElreVia.VisuGenerated.Visualisation.Dialog;
 using PELTELOR.ElreVia.Core.LanguageModel;
 
 namespace PELTELOR.ElreVia.VisuGenerated.Visualisation

@@ -21,7 +21,7 @@ namespace PELTELOR.ElreVia.VisuGenerated.Visualisation
 		private short _sResult = -1;
 
 		#region visu stuff
-		internal VisualizationDialogIec(IVisualisationFactoryCreateArguments createArguments, VisualObject.IVisualObjectWrapper visualObjectWrapper, IVisualisationFactory visualisationFactory) : base(createArguments, visualObjectWrapper, visualisationFactory) {}
+		internal VisualizationDialogIec(IVisualisationFactoryCreateArguments createArguments, PELTELOR.ElreVia.VisualObject.IVisualObjectWrapper visualObjectWrapper, IVisualisationFactory visualisationFactory) : base(createArguments, visualObjectWrapper, visualisationFactory) {}
 		#endregion
 
 		#region dialog stuff
@@ -194,6 +194,6 @@ namespace PELTELOR.ElreVia.VisuGenerated.Visualisation
 		#endregion
 
 		/// <summary/>
-		protected override VisualObject.GetVariablesRequest ValidVariablesRequest { get { return VisualObject.GetVariablesRequest.VariablesByOnlineVarRefCreateArguments | VisualObject.GetVariablesRequest.VariablesByName; } }
+		protected override PELTELOR.ElreVia.VisualObject.GetVariablesRequest ValidVariablesRequest { get { return PELTELOR.ElreVia.VisualObject.GetVariablesRequest.VariablesByOnlineVarRefCreateArguments | PELTELOR.ElreVia.VisualObject.GetVariablesRequest.VariablesByName; } }
 	}
 }

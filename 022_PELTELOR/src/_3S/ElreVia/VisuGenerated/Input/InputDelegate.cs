@@ -1,17 +1,12 @@
 using PELTELOR.ElreVia.Core.Online;
-using PELTELOR.ElreVia.Core.UserManagement;
-using PELTELOR.ElreVia.Core.Dialogs;
 using PELTELOR.ElreVia.VisualElem;
 using PELTELOR.ElreVia.VisualObject;
 using PELTELOR.ElreVia.OnlineExpressionInterpreter;
 using PELTELOR.ElreVia.VisuGenerated;
 using PELTELOR.ElreVia.VisuGenerated.Assignments;
-using PELTELOR.ElreVia.VisuGenerated.KeyboardInputDelegate;
 using PELTELOR.ElreVia.VisuGenerated.Visualisation;
 using PELTELOR.ElreVia.VisuGenerated.Online;
-using PELTELOR.ElreVia.VisuOnlineManager;
 using PELTELOR.ElreVia.ConvertedIECCode;
-using PELTELOR.ElreVia.VisuMessageManager;
 using System;
 using System.Collections;
 using System.Collections.Generic;

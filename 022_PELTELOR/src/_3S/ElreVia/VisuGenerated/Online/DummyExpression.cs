@@ -40,6 +40,11 @@ namespace PELTELOR.ElreVia.VisuGenerated.Online
             get { return 0; }
         }
 
+        public IExpression Condition
+        {
+            get { return null; }
+        }
+
         public bool IsStatement
         {
             get { return false; }

@@ -17,7 +17,7 @@ namespace PELTELOR.ElreVia.VisuGenerated.Online
         Guid                                    _gdOnlineApplication;
         IVisualisationIEC                       _visualisationIEC;
         long                                    _lSourcePosition;
-        IVisuMessageManager.IVisuMessageManager _messageManager;
+        IVisuMessageManager _messageManager;
         Exception                               _creationException;
         VisualizationData                       _visualizationData;
         PELTELOR.ElreVia.Core.LanguageModel.TypeClass _resultType = PELTELOR.ElreVia.Core.LanguageModel.TypeClass.TypeNone;
@@ -25,7 +25,7 @@ namespace PELTELOR.ElreVia.VisuGenerated.Online
         internal VisuOnlineExpression(Guid                                      gdOnlineApplication, 
                                       string                                    stExpression, 
                                       IVisualisationIEC                         visualisationIEC, 
-                                      IVisuMessageManager.IVisuMessageManager   messageManager,
+                                      IVisuMessageManager   messageManager,
                                       VisualizationData                         visualizationData,
                                       long                                      lSourcePosition,
                                       PELTELOR.ElreVia.Core.LanguageModel.TypeClass  resultType,
@@ -74,7 +74,7 @@ namespace PELTELOR.ElreVia.VisuGenerated.Online
         private void Initialize(Guid                                      gdOnlineApplication, 
                                 IOnlineVarRefCreateArguments              expression, 
                                 IVisualisationIEC                         visualisationIEC, 
-                                IVisuMessageManager.IVisuMessageManager   messageManager,
+                                IVisuMessageManager   messageManager,
                                 VisualizationData                         visualizationData,
                                 long                                      lSourcePosition,
                                 PELTELOR.ElreVia.Core.LanguageModel.TypeClass  resultType,

@@ -1,7 +1,6 @@
 using System;
 using PELTELOR.ElreVia.ConvertedIECCode;
 using PELTELOR.ElreVia.VisualElem;
-using PELTELOR.ElreVia.VisuGenerated.Visualisation.VisuMessageManager;
 
 namespace PELTELOR.ElreVia.VisuGenerated.Visualisation
 {

@@ -37,7 +37,7 @@ namespace PELTELOR.ElreVia.VisuGenerated.Visualisation
     private const string CURRENTCLIENTID_PLACEHOLDER = "CURRENTCLIENTID";
 
 
-    private VisualObject.IVisualObjectSearchAlgorithms2 _visualObjectSearchAlgorithms2;
+    private PELTELOR.ElreVia.VisualObject.IVisualObjectSearchAlgorithms2 _visualObjectSearchAlgorithms2;
     private IOnlineVarRefCreateArgumentsFactory _onlineVarRefCreateArgumentsFactory;
 
     private IVisualizationStyle _visualizationStyle;

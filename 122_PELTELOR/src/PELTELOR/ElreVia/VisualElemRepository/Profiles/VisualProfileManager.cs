@@ -466,7 +466,7 @@ namespace PELTELOR.ElreVia.VisualElemRepository.Profiles
 				if(!lLibNames.Contains(ident.InstallationLibrary))
 					lLibNames.Add(ident.InstallationLibrary, null);
 			foreach(string sName in lLibNames.Keys)
-				LibraryLoader.LoadSystemLibrary(sName, iProjectHandle, Guid.Empty);
+				Common.LibraryLoader.LoadSystemLibrary(sName, iProjectHandle, Guid.Empty);
 		}
 
 		/// <summary>
@@ -487,7 +487,7 @@ namespace PELTELOR.ElreVia.VisualElemRepository.Profiles
 		/// </returns>
 		private bool HaveToAddLibraries(ICollection<SingleLibraryInformation> necessaryLibs, int nProjectHandle, Guid gdLibMan)
 		{
-			IMetaObjectStub oLibManStub = ObjectMgr.GetObjectToRead(nProjectHandle, gdLibMan);
+			IMetaObject oLibManStub = ObjectMgr.GetObjectToRead(nProjectHandle, gdLibMan);
 			ILibManObject libMan = (ILibManObject)(oLibManStub.Object);
 			ILibManItem[] libManItems = libMan.GetAllLibraries(false);
 

@@ -204,7 +204,11 @@ namespace PELTELOR.ElreVia.DeviceEditorIOLink.Services
             dnw.AlignWithFillByte(0);
 
             // The service goes along as async state so the reply can be matched to it.
-            device.BeginExecuteService(serviceWriter, myParameterCallback, service);
+            IAsyncResult result = device.BeginExecuteService(serviceWriter, myParameterCallback, service);
+            // The online device calls back only when the service completes asynchronously; a
+            // synchronous completion is handled here.
+            if (result.CompletedSynchronously)
+                myParameterCallback(result);
             return true;
         }
 

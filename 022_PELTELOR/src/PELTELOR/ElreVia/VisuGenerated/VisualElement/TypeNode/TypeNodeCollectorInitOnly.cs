@@ -1,7 +1,6 @@
 using System;
 using PELTELOR.ElreVia.VisualElem;
 using PELTELOR.ElreVia.VisuGenerated.Assignments;
-using PELTELOR.ElreVia.VisuGenerated.Dfg2;
 using Assert = System.Diagnostics.Debug;
 using PELTELOR.ElreVia.VisuGenerated.PluginAccess;
 using PELTELOR.ElreVia.Core.Components;

@@ -6,8 +6,6 @@ using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Online;
 using PELTELOR.ElreVia.VisualElem;
 using PELTELOR.ElreVia.VisuGenerated.Visualisation;
-using PELTELOR.ElreVia.VisuGenerated.Visualisation.Dialog;
-using PELTELOR.ElreVia.VisuGenerated.Visualisation.Panel;
 using PELTELOR.ElreVia.VisualObject;
 using PELTELOR.ElreVia.VisuGenerated.PluginAccess;
 using PELTELOR.ElreVia.Core.LanguageModel;
