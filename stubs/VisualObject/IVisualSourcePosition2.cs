@@ -5,5 +5,7 @@ namespace PELTELOR.ElreVia.VisualObject
     public interface IVisualSourcePosition2
     {
         void SetElementNumber(short iElementIndexOrID);
+
+        long Position { get; }
     }
 }

@@ -141,7 +141,7 @@ namespace PELTELOR.ElreVia.VisualElemRepository {
 					if (bIsCompiledLib)
 					{
 						prj = SystemInstances.Engine.Projects.OpenProject(
-							stLibPath,
+							stLibPath, lib.DisplayName,
 							new Guid[] {
 										  ProjectAttributes.Library,
 										  ProjectAttributes.CompiledLibrary,
@@ -151,7 +151,7 @@ namespace PELTELOR.ElreVia.VisualElemRepository {
 					else
 					{
 						prj = SystemInstances.Engine.Projects.OpenProject(
-							stLibPath,
+							stLibPath, lib.DisplayName,
 							new Guid[] {
 										  ProjectAttributes.Library,
 										  ProjectAttributes.ProvidesLanguageModel,
@@ -160,7 +160,7 @@ namespace PELTELOR.ElreVia.VisualElemRepository {
 					}
 					// The id is set to the display name, the same key later passed to
 					// ProjectHandleIfOpened and GetProjectById.
-					prj.Id = lib.DisplayName;
+					// (The id is given to OpenProject above; IProject.Id has no setter.)
 
 					if (bIsCompiledLib)
 					{

@@ -51,6 +51,7 @@ namespace PELTELOR.ElreVia.VisualElemRepository
 		internal static string Column_Profiles { get { return ResourceManager.GetString("Column_Profiles", Culture); } }
 		internal static string Column_Repositories { get { return ResourceManager.GetString("Column_Repositories", Culture); } }
 		internal static string Column_Repository { get { return ResourceManager.GetString("Column_Repository", Culture); } }
+		internal static string Column_Selected { get { return ResourceManager.GetString("Column_Selected", Culture); } }
 		internal static string Column_Vendor { get { return ResourceManager.GetString("Column_Vendor", Culture); } }
 		internal static string Column_Version { get { return ResourceManager.GetString("Column_Version", Culture); } }
 		internal static string CommandConsistencyCheck_Errors { get { return ResourceManager.GetString("CommandConsistencyCheck_Errors", Culture); } }

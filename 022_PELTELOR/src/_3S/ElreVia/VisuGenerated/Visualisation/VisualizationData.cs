@@ -7,6 +7,7 @@ using PELTELOR.ElreVia.VisualElem;
 using PELTELOR.ElreVia.ConvertedIECCode;
 using PELTELOR.ElreVia.VisualObject;
 using PELTELOR.ElreVia.OnlineExpressionInterpreter;
+using PELTELOR.ElreVia.Core.Online;
 
 namespace PELTELOR.ElreVia.VisuGenerated.Visualisation
 {

@@ -264,7 +264,7 @@ namespace PELTELOR.ElreVia.VisualElemRepository.VisuCodeConverter
 								allocatedInputs[information.TypeName] = information;
 							}
 
-							ITypeNodeTree targetGeneratorTypeNodeTree = Common.TypeNodeTreeGenerator.Generate(signatures[0]);
+							ITypeNodeTree targetGeneratorTypeNodeTree = PELTELOR.ElreVia.VisualElemRepository.Common.TypeNodeTreeGenerator.Generate(signatures[0]);
 							if(targetGeneratorTypeNodeTree == null)
 							{
 								AddMessage(String.Format(Strings.CouldNotCreateTypenodeTree, installable.TypeName), Severity.Error);

@@ -166,7 +166,7 @@ namespace PELTELOR.ElreVia.VisualElemRepository.VisuCodeConverter
                     {
                         throw new ConversionException(Strings.VisualElementInterfaceNotAvailable_Error);
                     }
-                    stInterfaceVersion = visuElemInterface.InterfaceVersion;
+                    stInterfaceVersion = ((VisualElementInterface)visuElemInterface).InterfaceVersion;
                 }
                 // messages is overwritten by each Execute call. When both targets run, only the C#
                 // run's messages reach ShowMessages or the rethrown exception.
@@ -762,6 +762,25 @@ END_VAR", CompileAttributes.ATTRIBUTE_SIGNATURE_FLAG, 1073741824L, sbLocalDeclar
             }
 
             return sb.ToString();
+        }
+
+        /// <summary>
+        /// The application below the device (the first sub object, searched depth first, that is an
+        /// application object); Guid.Empty where the device has none.
+        /// </summary>
+        private Guid FindApplicationGuid(int nProjectHandle, Guid gdParent)
+        {
+            IMetaObjectStub mos = SystemInstances.ObjectMgr.GetMetaObjectStub(nProjectHandle, gdParent);
+            foreach (Guid gdChild in mos.SubObjectGuids)
+            {
+                IMetaObjectStub child = SystemInstances.ObjectMgr.GetMetaObjectStub(nProjectHandle, gdChild);
+                if (typeof(PELTELOR.ElreVia.ApplicationObject.IApplicationObject).IsAssignableFrom(child.ObjectType))
+                    return gdChild;
+                Guid gdAppl = FindApplicationGuid(nProjectHandle, gdChild);
+                if (Guid.Empty != gdAppl)
+                    return gdAppl;
+            }
+            return Guid.Empty;
         }
 
         private IDeviceObject CreateDeviceObject( out IObjectFactory objFact )

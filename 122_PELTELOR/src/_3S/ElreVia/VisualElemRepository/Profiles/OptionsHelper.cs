@@ -280,7 +280,7 @@ namespace PELTELOR.ElreVia.VisualElemRepository.Profiles
         {
             Debug.Assert(key != null);
             Debug.Assert(stValue != null);            
-            key[stValue] = new ArchiveAsStringWrapper(profile).SerializeString;                
+            key[stValue] = new ArchiveAsStringWrapper((IArchivable)profile).SerializeString;                
         }
 
         private static void SaveExtensionsToOptions(IOptionKey key, String stValue, IVisualizationProfile[] extensions)
@@ -295,7 +295,7 @@ namespace PELTELOR.ElreVia.VisualElemRepository.Profiles
             for (int i = 0; i < extensions.Length; i++)
             {
                 IVisualizationProfile extension = extensions[i];
-                key[stValue + "_" + i] = new ArchiveAsStringWrapper(extension).SerializeString;                                            
+                key[stValue + "_" + i] = new ArchiveAsStringWrapper((IArchivable)extension).SerializeString;                                            
             }
         }
 
