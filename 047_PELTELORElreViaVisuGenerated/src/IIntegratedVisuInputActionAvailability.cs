@@ -48,6 +48,11 @@ namespace PELTELOR.ElreVia.VisuGenerated {
 		/// The dedicated target visualization does not support the required feature.
 		/// </summary>
 		[ReleasedEnumMember]
-		NotSupportedTargetVisuFeatureMessage
+		NotSupportedTargetVisuFeatureMessage,
+
+		// Part 022's names: never available; available without monitoring; where the target supports visualization.
+		NeverAvailable = Never,
+		AvailableWithoutMonitoring = 7,
+		AvailableWhenTargetSupportsVisualization = 8
 	}
 }

@@ -424,7 +424,10 @@ namespace PELTELOR.ElreVia.VisuGenerated
         [PELTELOR.ElreVia.Core.Components.ReleasedEnumMember()]
         None = 0,
         [PELTELOR.ElreVia.Core.Components.ReleasedEnumMember()]
-        Writable = 1
+        Writable = 1,
+        // Part 022's flags: the variable is read; it may be used in the visualization.
+        Readable = 2,
+        InVisualizationAllowed = 4
     }
     #endregion
 
@@ -474,7 +477,11 @@ namespace PELTELOR.ElreVia.VisuGenerated
         [PELTELOR.ElreVia.Core.Components.ReleasedEnumMember()]
         VarInout = 2,
         [PELTELOR.ElreVia.Core.Components.ReleasedEnumMember()]
-        VarLocal = 3
+        VarLocal = 3,
+        // The kinds that part 022 resolves a parameter to: none, a visualization's, a local one, a local variable,
+        // a variable, a variable reference, an expression, a cached in-out variable, a cached read-only local one.
+        None = Undefined, Visualisation = 4, Local = 5, LocalVariable = 6, Variable = 7, VarRef = 8, Expression = 9,
+        CachedVariableInout = 10, CachedLocalVariableReadonly = 11
     }
     #endregion
 }

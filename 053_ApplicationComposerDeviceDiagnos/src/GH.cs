@@ -217,6 +217,19 @@ namespace ApplicationComposerDeviceDiagnosis
       }
       return stName;
     }
+    /// <summary>
+    /// A device package (an object that holds a device's visualization): the name and guid of the
+    /// first visualization in it, null where it holds none.
+    /// </summary>
+    public static Tuple<string, Guid> GetDevicePackage(int nProj, Guid gdPackage)
+    {
+      IObject o = Resolve<IObject>(nProj, gdPackage);
+      if (o == null)
+        return null;
+      foreach (PELTELOR.ElreVia.VisualObject.IVisualObject vo in EnumChildrenOfType<PELTELOR.ElreVia.VisualObject.IVisualObject>(o))
+        return Tuple.Create(vo.MetaObject.Name, vo.MetaObject.ObjectGuid);
+      return null;
+    }
     public static IProject GetProjectFromHandle(int nProj)
     {
       return Fun.Find<IProject>((IProject prj) => prj.Handle == nProj, SystemInstances.Engine.Projects.Projects);
@@ -226,7 +239,7 @@ namespace ApplicationComposerDeviceDiagnosis
     /// </summary>
     public static T GetSystemInstance<T>()
     {
-      InstanceFactory factory = ComponentManager.Singleton.InstanceFactory;
+      IInstanceFactory factory = ComponentManager.Singleton.InstanceFactory;
       return (T)(object)(factory.GetSystemInstance(typeof(T).FullName));
     }
   }

@@ -1,6 +1,5 @@
 using System;
 using PELTELOR.ElreVia.Utilities;
-using PELTELOR.ElreVia.Scripting;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Objects;

@@ -1,8 +1,6 @@
-using PELTELOR.ElreVia.BusMappingObject;
 using PELTELOR.ElreVia.Composer;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.DeviceObject;
-using PELTELOR.ElreVia.DiagGeneratorObject;
 using PELTELOR.ElreVia.LanguageModelUtilities;
 using PELTELOR.ElreVia.LibManObject;
 using PELTELOR.ElreVia.VisualElem;
@@ -215,9 +213,9 @@ namespace ApplicationComposerDeviceDiagnosis
 			IVisualElem15 ve = vt.CreateLine(stName);
 			ve.Identification = Guid.NewGuid();
 			// The id is taken before Add, so the new line does not count itself.
-			ve.Id = GetVisualElemId(vo);
+			((IVisualElem6)ve).Id = GetVisualElemId(vo);
 			vo.VisualElemList.Add(ve);
-			PlaceLine(ve,x1,y1,x2,y2);
+			PlaceLine((IVisualElem5)ve,x1,y1,x2,y2);
 		}
 
 		/// <summary>

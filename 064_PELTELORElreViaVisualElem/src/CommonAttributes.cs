@@ -65,5 +65,8 @@ namespace PELTELOR.ElreVia.VisualElem
         VcFontAttribute = InputTypeAttribute, e_EditorType = InputTypeAttribute,
         MarkerFlagValue = FlagValue, MarkerFlagOffset = FlagOffset, MarkerFlagBase = FlagBase, MarkerFlagVar = FlagVariable,
         MarkerInput = InputTypeIdAttribute,
+        // Part 022's (generated visualization) attributes: the IEC data type of a converted node, a runtime URI resource
+        // path, a runtime image pool.
+        IECCodeConversionDataType = 1L << 34, RuntimeUriResourcePath = 1L << 35, RuntimeImagePool = 1L << 36,
     }
 }

@@ -349,7 +349,7 @@ namespace PELTELOR.ElreVia.VisualObject
 		IAvailableHotkeysProvider AvailableHotkeys { get; }
 	}
 
-	public interface IVisualSourcePosition5
+	public interface IVisualSourcePosition5 : IVisualSourcePosition2
 	{
 	}
 

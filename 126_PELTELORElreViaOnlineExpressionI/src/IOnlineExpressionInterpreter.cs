@@ -48,6 +48,20 @@ namespace PELTELOR.ElreVia.OnlineExpressionInterpreter
 
         /// <summary>Releases the monitored variables.</summary>
         void Release();
+
+        /// <summary>Raised when a value of the expression's variables changed.</summary>
+        event OnlineExpressionEventHandler Changed;
+    }
+
+    public delegate void OnlineExpressionEventHandler(IOnlineExpression onlineExpression);
+
+    /// <summary>What kind of expression an OnlineExpressionException refuses (part 022 asks).</summary>
+    public enum OnlineExpressionExceptionType
+    {
+        General,
+        RunTimeFeatureNotPresent,
+        InvalidArrayAccess,
+        UnsupportedVisuFeature
     }
 
     /// <summary>An expression that is no expression of the application (its messages joined).</summary>
@@ -56,6 +70,17 @@ namespace PELTELOR.ElreVia.OnlineExpressionInterpreter
         public OnlineExpressionException(string stMessage)
             : base(stMessage)
         {
+        }
+
+        /// <summary>The expression's text and why it is refused.</summary>
+        public OnlineExpressionException(string stExpression, string stMessage)
+            : base(string.Format("{0}: {1}", stExpression, stMessage))
+        {
+        }
+
+        public OnlineExpressionExceptionType Type
+        {
+            get { return OnlineExpressionExceptionType.General; }
         }
     }
 }

@@ -23,6 +23,16 @@ namespace PELTELOR.ElreVia.OnlineExpressionInterpreter
             _onlineVarRefs = onlineVarRefs;
             _ovp = ovp;
             _evaluator = new ExpressionTreeEvaluator(gdOnlineApplication, expression, onlineVarRefs, ovp);
+            foreach (IOnlineVarRef ovr in onlineVarRefs.Values)
+                ovr.Changed += OnVarRefChanged;
+        }
+
+        public event OnlineExpressionEventHandler Changed;
+
+        private void OnVarRefChanged(IOnlineVarRef varRef)
+        {
+            if (Changed != null)
+                Changed(this);
         }
 
         public IExpression Expression

@@ -55,6 +55,8 @@ namespace PELTELOR.ElreVia.VisualEditor
 			// control is laid out in the text box's place.
 			IPropertyViewNodeDescription nodeDesc = new PropertyViewNodeDescription(stBitmapId, this.textBoxBitmap.Font, this.textBoxBitmap.Bounds, 
 				this.textBoxBitmap.ForeColor, this.textBoxBitmap.BackColor, textBoxBitmap.TextAlign);
+			// BackgroundBitmapId hands this description to AcceptEdit.
+			_nodeDesc = nodeDesc;
 
 			IPropertyViewEditorFactory editorFactory = Core.Components.ComponentManager.Singleton.CreateInstance(InputAssistantImagePoolEditorFactory) as IPropertyViewEditorFactory;
 			// If no factory is registered, the plain text box stays visible and its text is the
@@ -62,8 +64,8 @@ namespace PELTELOR.ElreVia.VisualEditor
 			if (editorFactory != null)
 			{
 				_editorBitmapId = editorFactory.CreatePropertyViewEditor(objectGuid);
-				bool fSet;
-				_control = _editorBitmapId.BeginEdit(nodeDesc, Navigation.ButtonPress, '\0', out fSet);
+				bool fSet = false;
+				_control = _editorBitmapId.BeginEdit(nodeDesc, 0, '\0', ref fSet);
 
 				this.Controls.Add(_control);
 				// Hidden so only the assistant control shows in that spot.

@@ -41,7 +41,7 @@ namespace PELTELOR.ElreVia.VisualEditor
 		/// <summary>The identifications of the selected elements, in the order they were selected.</summary>
 		private readonly List<Guid> _selection = new List<Guid>();
 		private readonly IUndoManager _undoManager = (IUndoManager)ComponentManager.Singleton.CreateInstance(GUID_EDITOR_UNDO_MANAGER);
-		private readonly VisuState _visuState = new VisuState();
+		private readonly VisuStateImpl _visuState = new VisuStateImpl();
 
 		private Point _ptMouseDown;
 		private bool _bMouseDown;
@@ -486,7 +486,7 @@ namespace PELTELOR.ElreVia.VisualEditor
 		}
 
 		/// <summary>The drawing state that the paint commands set and draw with.</summary>
-		private class VisuState : IVisuState
+		private class VisuStateImpl : IVisuState
 		{
 			public Brush FillState { get; set; } = Brushes.White;
 

@@ -44,11 +44,39 @@ namespace PELTELOR.ElreVia.Composer
                 foreach (IGeneratorFactory factory in extension.GeneratorFactories)
                 {
                     IGenerator generator = factory.CreateGenerator();
-                    generator.Generate(nProjectHandle);
+                    if (generator is IGenerator2 && factory is IGeneratorFactory2)
+                        ((IGenerator2)generator).Generate(nProjectHandle, GetGeneratorSettings(nProjectHandle, (IGeneratorFactory2)factory));
+                    else
+                        generator.Generate(nProjectHandle);
                     generators.Add(generator);
                 }
             }
             LastGenerators = generators.ToArray();
+        }
+
+        private static readonly System.Collections.Generic.Dictionary<string, IGeneratorSettings> s_settings = new System.Collections.Generic.Dictionary<string, IGeneratorSettings>();
+
+        private static string SettingsKey(int nProjectHandle, IGeneratorFactory2 factory)
+        {
+            return nProjectHandle + "|" + factory.GetType().FullName;
+        }
+
+        /// <summary>The settings kept for the factory's generators in the project; new ones with their defaults at first.</summary>
+        public static IGeneratorSettings GetGeneratorSettings(int nProjectHandle, IGeneratorFactory2 factory)
+        {
+            IGeneratorSettings settings;
+            if (!s_settings.TryGetValue(SettingsKey(nProjectHandle, factory), out settings))
+            {
+                settings = factory.CreateSettings();
+                s_settings[SettingsKey(nProjectHandle, factory)] = settings;
+            }
+            return settings;
+        }
+
+        /// <summary>Keeps the settings (as the factory's settings editor saved them) for the factory's generators in the project.</summary>
+        public static void SetGeneratorSettings(int nProjectHandle, IGeneratorFactory2 factory, IGeneratorSettings settings)
+        {
+            s_settings[SettingsKey(nProjectHandle, factory)] = settings;
         }
 
         public void AddedToUI()

@@ -57,6 +57,20 @@ namespace PELTELOR.ElreVia.Composer
         void Generate(int nProjectHandle);
     }
 
+    /// <summary>A generator factory whose generators have settings, which the composer keeps.</summary>
+    public interface IGeneratorFactory2 : IGeneratorFactory
+    {
+        /// <summary>New settings with their defaults.</summary>
+        IGeneratorSettings CreateSettings();
+        IGeneratorSettingsEditor CreateSettingsEditor();
+    }
+
+    /// <summary>A generator that the generate run hands the settings that the composer keeps for it.</summary>
+    public interface IGenerator2 : IGenerator
+    {
+        void Generate(int nProjectHandle, IGeneratorSettings settings);
+    }
+
     public interface IInsertDeclSpec
     {
     }

@@ -45,6 +45,10 @@ namespace PELTELOR.ElreVia.Composer
         string GetRelativePath(IModuleInstanceObject from, IModuleInstanceObject to);
     }
 
+    public interface IModuleHelpers3 : IModuleHelpers2
+    {
+    }
+
     public interface IGeneratorHelpers
     {
         string GetQualifiedModulePath(int nProjectHandle, IModule module);

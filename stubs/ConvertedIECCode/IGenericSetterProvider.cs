@@ -4,5 +4,7 @@ namespace PELTELOR.ElreVia.ConvertedIECCode
 {
     public interface IGenericSetterProvider
     {
+        /// <summary>Sets the member at the path to the value.</summary>
+        void SetValueGeneric(string stPath, object value);
     }
 }

@@ -60,6 +60,12 @@ namespace PELTELOR.ElreVia.Utilities
             return items == null ? System.Linq.Enumerable.Empty<T>() : items.Cast<T>();
         }
 
+        /// <summary>The items as a new list.</summary>
+        public static IList<T> ToList<T>(IEnumerable<T> items)
+        {
+            return new List<T>(items);
+        }
+
         /// <summary>The given items as a list.</summary>
         public static IList<T> Tuple<T>(params T[] items)
         {

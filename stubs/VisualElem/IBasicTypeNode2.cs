@@ -5,5 +5,7 @@ namespace PELTELOR.ElreVia.VisualElem
     public interface IBasicTypeNode2 : IBasicTypeNode
     {
         bool HasFlag(BasicTypeNodeFlags flag);
+
+        BasicTypeNodeFlags Flags { get; }
     }
 }

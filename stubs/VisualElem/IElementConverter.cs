@@ -4,5 +4,7 @@ namespace PELTELOR.ElreVia.VisualElem
 {
     public interface IElementConverter
     {
+        /// <summary>An action that replaces the elements of the list it converts, null where it has none to replace.</summary>
+        PELTELOR.ElreVia.Core.Objects.IUndoableAction ReplaceElements(PELTELOR.ElreVia.Core.Objects.IMetaObject moVisu, IVisualElemList visualElemList);
     }
 }

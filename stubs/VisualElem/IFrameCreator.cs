@@ -4,5 +4,9 @@ namespace PELTELOR.ElreVia.VisualElem
 {
     public interface IFrameCreator
     {
+        /// <summary>The visualizations the frame shows (their paths), as found from the application given.</summary>
+        void SetContainedVisualizations(string[] stsNewVisus, int nProjectHandle, System.Guid gdUsingApplication);
+        /// <summary>The value of a parameter (an interface variable) of a contained visualization.</summary>
+        void SetVisualizationParameter(string stVisuName, string stParameterName, string stValue);
     }
 }

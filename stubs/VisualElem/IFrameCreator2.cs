@@ -4,5 +4,12 @@ namespace PELTELOR.ElreVia.VisualElem
 {
     public interface IFrameCreator2 : IFrameCreator
     {
+        System.Drawing.Rectangle Position { get; set; }
+        System.Drawing.Point Center { get; set; }
+        VisuEnumVerticalAlignment VerticalAlignment { get; set; }
+        VisuEnumHorizontalAlignment HorizontalAlignment { get; set; }
+        VisuEnumIsotropicType ScaleType { get; set; }
+        bool ShowFrame { get; set; }
+        bool Clipping { get; set; }
     }
 }

@@ -4,5 +4,7 @@ namespace PELTELOR.ElreVia.VisualElem
 {
     public interface ITypeNode2 : ITypeNode
     {
+        /// <summary>Computes the node's CRC id anew from its complete path.</summary>
+        void UpdateCRCIdNumber();
     }
 }

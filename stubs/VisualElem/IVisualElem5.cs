@@ -13,5 +13,10 @@ namespace PELTELOR.ElreVia.VisualElem
         object GetAdditionalData(object whichData);
 
         IInputEvent[] InternalInputEvents { get; }
+
+        void SetRect(int x, int y, int width, int height);
+
+        /// <summary>Puts the center back into the element's rectangle.</summary>
+        void UpdateCenter();
     }
 }

@@ -4,6 +4,7 @@ namespace PELTELOR.ElreVia.VisualElem
 {
     public interface IVisualElemMemberList : System.Collections.IEnumerable
     {
+        IVisualElemMember GetVisualElemMember(int nIndex);
         void Remove(IVisualElemMember visualElemMember);
         int Count { get; }
         IVisualElemMember this[int nIndex] { get; }

@@ -4,5 +4,10 @@ namespace PELTELOR.ElreVia.VisualObject
 {
     public interface IValidFlagHelper
     {
+        /// <summary>Prepares the valid flag of a variable with valid flag that the node holds.</summary>
+        void OptionalCalculateFlagValue(PELTELOR.ElreVia.VisualElem.IBasicTypeNode node);
+
+        /// <summary>The valid flag's current value for the node, 0 where there is none.</summary>
+        int GetCurrentFlagValue(PELTELOR.ElreVia.VisualElem.IBasicTypeNode node);
     }
 }

@@ -4,5 +4,7 @@ namespace PELTELOR.ElreVia.VisualObject
 {
     public interface IVisualInterfaceService3 : IVisualInterfaceService2
     {
+        /// <summary>The errors found in the interface's declaration.</summary>
+        IVisualInterfaceErrorMessage[] GetErrorMessages();
     }
 }

@@ -32,6 +32,8 @@ namespace PELTELOR.ElreVia.VisualObject
         All,
         // Part 064 asks for the visualization's parameters (its interface variables) under this name.
         Parameters = All,
+        // Part 053 asks for the visualization's own interface variables under this name.
+        NoRecursion = All,
         // Only the inputs; the inputs and outputs (the parameters a dialog passes in and back), as 073's
         // interface service distinguishes them; part 064's older spellings are aliases.
         Inputs = 201,
@@ -52,7 +54,9 @@ namespace PELTELOR.ElreVia.VisualObject
         LocalIoAndInOut = 208,
         // Part 022: a dialog's variables, passed by reference or by name (its inputs and outputs).
         VariablesByOnlineVarRefCreateArguments = InputsOutputs,
-        VariablesByName = InputsOutputs
+        VariablesByName = InputsOutputs,
+        // Part 022: the variables of a dialog's interface (it keeps the inputs and in-outs).
+        Local = All
     }
 
     public interface IVisualInterfaceVariable

@@ -4,6 +4,9 @@ namespace PELTELOR.ElreVia.VisualObject
 {
     public interface IVisualObjectWrapper
     {
+        /// <summary>The visualization that the wrapper was initialized with, null where it isn't found.</summary>
+        IVisualObject VisualObject { get; }
+
         void Initialize(int iVisuContainingProjectHandle, System.Guid gdVisualObject, System.Guid gdVisuSearchApplication);
 
         int GetElementCount(IVisualObjectSearchAlgorithms2 visualObjectSearchAlgorithms2);

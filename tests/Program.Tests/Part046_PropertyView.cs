@@ -87,13 +87,9 @@ namespace Program.Tests
             SystemInstances.ObjectMgr.SetObject(mo, true, null);
 
             IEditorView editorView = _ef.Open(pou);
-            ICommand command = SystemInstances.Engine.CommandManager.GetBatchCommand(new[] { "view", "elementproperties" });
-            Assert.True(((IStandardCommand)command).Enabled);
-            command.ExecuteBatch(command.CreateBatchArguments());
-            IView view = _ef.Frame.GetViews(PropertyViewFactory).Single();
-            Assert.Same(view, _ef.Frame.ActiveView);
 
-            // The user selects the step in the chart; the view follows the focused editor pane.
+            // The user selects the step in the chart (the properties view follows the focused editor
+            // pane), then picks View > Element Properties, which brings the view to the front.
             GfxEdControl chart = Descendants(editorView.Control).OfType<GfxEdControl>().Single();
             GfxCell stepCell = FindStep(chart.Cells);
             Stopwatch watch = Stopwatch.StartNew();
@@ -106,14 +102,21 @@ namespace Program.Tests
             }
             chart.FocusedCell = stepCell;
             chart.SelectCell(stepCell, true);
-            TreeTableView grid = Descendants(view.Control).OfType<TreeTableView>().Single();
             watch.Restart();
-            while (NameRow(grid, "Init") == null && watch.ElapsedMilliseconds < 5000)
+            while (!_ef.Frame.GetViews(PropertyViewFactory).OfType<IPropertyViewEx>().Any(v => v.GetPropertyModelProvider() is PELTELOR.ElreVia.SFCEditor.SFCEditor)
+                && watch.ElapsedMilliseconds < 5000)
             {
                 Application.DoEvents();
                 Thread.Sleep(20);
             }
+
+            ICommand command = SystemInstances.Engine.CommandManager.GetBatchCommand(new[] { "view", "elementproperties" });
+            Assert.True(((IStandardCommand)command).Enabled);
+            command.ExecuteBatch(command.CreateBatchArguments());
+            IView view = _ef.Frame.GetViews(PropertyViewFactory).Single();
+            Assert.Same(view, _ef.Frame.ActiveView);
             Assert.IsAssignableFrom<PELTELOR.ElreVia.SFCEditor.SFCEditor>(((IPropertyViewEx)view).GetPropertyModelProvider());
+            TreeTableView grid = Descendants(view.Control).OfType<TreeTableView>().Single();
             TreeTableViewNode nameRow = NameRow(grid, "Init");
             Assert.NotNull(nameRow);
 

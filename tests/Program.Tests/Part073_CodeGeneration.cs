@@ -3,6 +3,9 @@ using System.Linq;
 using System.Xml.Linq;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.VisualObject;
+using PELTELOR.ElreVia.VisualObject.VisualUserManagement;
 using Xunit;
 
 namespace Program.Tests
@@ -10,7 +13,8 @@ namespace Program.Tests
     /// <summary>
     /// Part 073 VisualObject, its code generation: a visualization under an Application, as Add Object adds
     /// it, and the build of the application with the stand-in compiler, which takes the visualization's
-    /// language model (its function block Name__vis) into the application.
+    /// language model (its function block Name__vis) into the application; the code that the visualization
+    /// manager generates for the user groups of its user management.
     /// </summary>
     public class Part073_CodeGeneration : IDisposable
     {
@@ -31,26 +35,30 @@ namespace Program.Tests
             SystemInstances.LanguageModelMgr.Compile(_p.Application);
 
             XElement model = XElement.Parse(_p.Read<ILanguageModelProvider>(visu).GetLanguageModel());
+            System.IO.File.WriteAllText("/tmp/h073/a7/model.xml", model.ToString()); // PROBE
             Assert.Equal(_p.Application, new Guid(model.Attribute("application-id").Value));
             XElement pou = model.Elements("pou").Single(e => e.Attribute("name").Value == "Visu1__vis");
             Assert.Contains("FUNCTION_BLOCK Visu1__vis", pou.Element("interface").Value);
             ISignature signature = SystemInstances.LanguageModelMgr.GetPrecompileContext(_p.Application).GetSignature(new Guid(pou.Attribute("id").Value));
             Assert.Equal("Visu1__vis", signature.OrgName);
         }
+
         [Fact]
-        public void ProbeUserMgmt() // PROBE
+        public void ManagersCodeLogsUserGroupsOffAfterTheirTimeInTheirUnit()
         {
-            Guid visu = _p.Add(VisualObjectFactory, _p.Application, "Visu1");
+            _p.Add(VisualObjectFactory, _p.Application, "Visu1");
             Guid manager = _p.Child(_p.Application, "Visualization Manager");
-            var mo = SystemInstances.ObjectMgr.GetObjectToModify(_p.Project.Handle, manager);
-            object um = mo.Object.GetType().GetMethod("CreateVisuUserManagement").Invoke(mo.Object, null);
-            object groups = um.GetType().GetMethod("GetGroups").Invoke(um, null);
-            System.Type tu = System.Type.GetType("PELTELOR.ElreVia.VisualObject.TimeUnit, PELTELOR.ElreVia.Platform");
-            object grp = groups.GetType().GetMethod("Create", new[] { typeof(string), typeof(bool), typeof(int), tu, typeof(bool), typeof(string) }).Invoke(groups, new object[] { "Op", true, 5, Enum.ToObject(tu, 1), false, "" }); groups.GetType().GetMethod("AddGroupToObject").Invoke(groups, new object[] { grp, -1, um });
+            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_p.Project.Handle, manager);
+            IVisuUserManagement userMgmt = ((VisualManagerObject)mo.Object).CreateVisuUserManagement();
+            VisuGroupList groups = (VisuGroupList)userMgmt.GetGroups();
+            groups.AddGroupToObject(groups.Create("Operators", true, 5, TimeUnit.Hour, false, string.Empty), -1, userMgmt);
+            groups.AddGroupToObject(groups.Create("Service", true, 2, TimeUnit.Day, false, string.Empty), -1, userMgmt);
             SystemInstances.ObjectMgr.SetObject(mo, true, null);
-            string st;
-            try { st = _p.Read<ILanguageModelProvider>(manager).GetLanguageModel(); } catch (Exception e) { st = e.ToString(); }
-            System.IO.File.WriteAllText("/tmp/h073/a7/manager.xml", st);
+
+            string stModel = _p.Read<ILanguageModelProvider>(manager).GetLanguageModel();
+
+            Assert.Contains("UserGroups[0].tAutoLogout := T#5H;", stModel);
+            Assert.Contains("UserGroups[1].tAutoLogout := T#2D;", stModel);
         }
     }
 }

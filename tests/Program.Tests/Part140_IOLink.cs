@@ -237,7 +237,8 @@ namespace Program.Tests
             Click(view, "btnRead");
 
             Assert.Equal(new byte[] { 2, 88 }, Variable(setpoint).GetRawValue());
-            Assert.Empty(SystemInstances.MessageStorage.GetMessages(IOLinkMessageCategory.Instance));
+            // (the message storage gives no list where the category has no messages)
+            Assert.Null(SystemInstances.MessageStorage.GetMessages(IOLinkMessageCategory.Instance));
         }
 
         [Fact]

@@ -76,6 +76,12 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
         public TypeClass Class { get; private set; }
 
+        /// <summary>Assignable without a cast: to a type of the same class, or to ANY.</summary>
+        public bool IsCompatible(ICompiledType ctDest)
+        {
+            return ctDest != null && (ctDest.Class == Class || ctDest.Class == TypeClass.Any);
+        }
+
         public virtual ICompiledType DeRefType
         {
             get { return this; }

@@ -35,7 +35,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         /// <summary>The EtherCAT editors' (part 157) names: enumeration values by their visible name, keywords as written; as Decimal.</summary>
         VisibleName = Decimal, Keyword = Decimal,
         /// <summary>The visualization's (part 073) names: as the compiler writes it, the short form; as Decimal.</summary>
-        Intern = Decimal, short_ = Decimal
+        Intern = Decimal, short_ = Decimal,
+        /// <summary>Part 022's name: as structured text writes it; as Decimal.</summary>
+        DISPLAY_ST = Decimal
     }
 
     public interface IConverterFromIEC

@@ -16,6 +16,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
         /// <summary>Whether the type is an integer type (signed, unsigned, bit string).</summary>
         bool IsInteger { get; }
+
+        /// <summary>Whether a value of this type can be assigned to the other type without a cast.</summary>
+        bool IsCompatible(ICompiledType ctDest);
     }
 
     public interface IExpression : IExprement

@@ -510,6 +510,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         // Further spellings and members the element repository (part 122) uses.
         POUMethod = METHOD, POUProperty = PROPERTY, POUStruct = STRUCT, POUFBType = FUNCTION_BLOCK, Enum = ENUM, GlobalVar = VAR_GLOBAL,
         ReturnVar = 10626, Extended = 10627,
+        // Further spellings and members the generated visualization (part 022) uses.
+        Dereferencing = Dereference, VarTemp = VAR_TEMP, Period = 10628, LBracket = 10629, RBracket = 10630, ArrayIndex = 10631,
     }
 
     public interface IToken
@@ -518,6 +520,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
         /// <summary>Where the token starts in the scanned text.</summary>
         int SourceOffset { get; }
+
+        /// <summary>The generated visualization's (part 022) name of SourceOffset.</summary>
+        int PositionOffset { get; }
 
         /// <summary>The length of the token's text.</summary>
         int Length { get; }

@@ -29,6 +29,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
         public int SourceOffset { get; private set; }
 
+        public int PositionOffset { get { return SourceOffset; } }
+
         public int Length
         {
             get { return Text.Length; }

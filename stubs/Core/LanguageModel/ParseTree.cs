@@ -18,6 +18,12 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
         public TypeClass Class { get; private set; }
 
+        /// <summary>Assignable without a cast: to a type of the same class, or to ANY.</summary>
+        public bool IsCompatible(ICompiledType ctDest)
+        {
+            return ctDest != null && (ctDest.Class == Class || ctDest.Class == TypeClass.Any);
+        }
+
         /// <summary>The stand-in's types are no references.</summary>
         public ICompiledType DeRefType
         {

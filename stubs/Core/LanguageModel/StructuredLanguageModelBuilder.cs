@@ -1073,6 +1073,12 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             }
 
             public TypeClass Class { get; private set; }
+
+            /// <summary>Assignable without a cast: to a type of the same class, or to ANY.</summary>
+            public bool IsCompatible(ICompiledType ctDest)
+            {
+                return ctDest != null && (ctDest.Class == Class || ctDest.Class == TypeClass.Any);
+            }
             public ICompiledType DeRefType { get { return this; } }
             public ICompiledType BaseType { get { return null; } }
             public int Size(IScope scope) { return CodeAdapter.TypeSize(Class); }

@@ -140,5 +140,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         GENERIC_OBSERVER = 64,
         // Part 073's (visualization code generation) spellings.
         Any_num = ANY_NUM, Date_And_Time = DateAndTime, Time_Of_Day = TimeOfDay, TYPE_UDINT = UDInt,
+        // Part 022's (generated visualization) spellings; the groups of dates and bit strings, the class of a
+        // visualization parameter of a complex type.
+        AnyNum = ANY_NUM, AnyDate = 65, AnyBit = 66, Type_All = Any, TypeNone = None, USint = USInt, VisuComplexParameter = 67,
     }
 }

@@ -81,7 +81,12 @@ namespace PELTELOR.ElreVia.Core.Online
         OnlineError,
         /// <summary>The SoftMotion editor's (part 001) names of a value read.</summary>
         ok = Ok,
-        Active = Ok
+        Active = Ok,
+        /// <summary>Part 022's (generated visualization) names: a value read, an invalid reference; states of its own
+        /// (not subscribed, too complex, out of range, no breakpoint, an invalid reference or array index, a context error).</summary>
+        ONLINE_SUCCESS = Ok, VARSTATE_OK = Ok, INVALID = Invalid,
+        VarNotSubscribed = 200, Unsubscribed = 201, TooComplex = 202, OutOfRange = 203, NoBP = 204, InvalidVarRef = 205,
+        InvalidArrayIndex = 206, ContextError = 207
     }
 
     /// <summary>What a variable reference is (forced, a property call, not monitorable, ...).</summary>
@@ -165,7 +170,14 @@ namespace PELTELOR.ElreVia.Core.Online
     {
         /// <summary>The expression as the watch list shows it.</summary>
         string WatchListExpression { get; set; }
+
+        /// <summary>Prepares the value as raw bytes (written with the next write).</summary>
+        void SetPreparedRawValue(byte[] byRaw);
     }
 
-    public interface IOnlineVarRef6 : IOnlineVarRef5 { }
+    public interface IOnlineVarRef6 : IOnlineVarRef5
+    {
+        /// <summary>The monitoring expression the value is read with.</summary>
+        IMonitoringExpression3 GetMonitoringExpression();
+    }
 }

@@ -70,7 +70,7 @@ namespace PELTELOR.ElreVia.VisuGenerated
 		/// </summary>
 		public static bool NodeHasAttribute(ITypeNode node, CommonAttributes ca, uint currentLmVersion, string stAttr)
 		{
-			ITypeNodeAttributes3 attributes3 = node.Attributes as ITypeNodeAttributes3;
+			TypeNodeAttributes2 attributes3 = node.Attributes as TypeNodeAttributes2;
 			if (attributes3 != null)
 			{
 				bool bHasAttrFound;

@@ -476,7 +476,7 @@ namespace PELTELOR.ElreVia.VisuGenerated.Assignments
             if( _localVisualisationVariables != null )
             {
                 _localVisualisationVariables.TryGetValue( variable, out result );
-                return result;
+                return result as IOnlineVarRef;
             }
             else
                 return null;

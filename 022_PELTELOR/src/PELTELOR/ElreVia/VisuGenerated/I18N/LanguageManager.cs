@@ -5,6 +5,7 @@ using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Online;
 using PELTELOR.ElreVia.TextList;
 using PELTELOR.ElreVia.VisualObject;
+using PELTELOR.ElreVia.VisuGenerated.PluginAccess;
 using System;
 
 namespace PELTELOR.ElreVia.VisuGenerated.I18N

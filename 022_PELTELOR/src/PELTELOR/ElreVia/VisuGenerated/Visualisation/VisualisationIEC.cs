@@ -1276,7 +1276,8 @@ namespace PELTELOR.ElreVia.VisuGenerated.Visualisation
                     currentVisualElement = (IVisualElem5)allVisualElements[currentIndex].VisualElem;
                     if (currentVisualElement is IVisualElem10)
                     {
-                        memberList = ((IVisualElem10)currentVisualElement).GetMemberList(this._createArguments, this._visualObject);
+                        // IVisualElem10.GetMemberList(createArguments, visualObject) is in no part: 064's elements give their MemberList.
+                        memberList = currentVisualElement.MemberList;
                     }
                     else
                     {

@@ -5,6 +5,7 @@ using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.ConvertedIECCode;
 using PELTELOR.ElreVia.Core.Online;
 using PELTELOR.ElreVia.OnlineExpressionInterpreter;
+using PELTELOR.ElreVia.VisuGenerated.Assignments;
 
 namespace PELTELOR.ElreVia.VisuGenerated.Visualisation
 {
@@ -79,7 +80,7 @@ namespace PELTELOR.ElreVia.VisuGenerated.Visualisation
 							VisualisationParameterType parameterType = VisualisationParameterType.Variable;
 
 							// Assure that parameters has been updated with correct online variable names
-							VisualisationParameters.ResolveParameters(ovrcaFactory.CreateInstance(param.Parameter), CreateArguments.OnlineApplicationProjectHandle, CreateArguments.OnlineApplication, _visualObject, ref parameterType, globalContext);
+							VisualisationParameters.ResolveParameters(ovrcaFactory.CreateInstance(param.Parameter), CreateArguments.OnlineApplicationProjectHandle, CreateArguments.OnlineApplication, _visualObject, out parameterType, globalContext);
 
 							// SetValue runs after ResolveParameters so it writes to the resolved
 							// online variable; a null value skips both steps.

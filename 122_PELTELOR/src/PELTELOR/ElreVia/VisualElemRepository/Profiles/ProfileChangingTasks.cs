@@ -1248,7 +1248,7 @@ namespace PELTELOR.ElreVia.VisualElemRepository.Profiles
                             IVisualObject visu = (IVisualObject)mo.Object;
 
                             UpdateDescriptionTreesInMemory(visu);
-                            SystemInstances.LanguageModelMgr.PutLanguageModel((ILanguageModelProvider)visu, false);
+                            SystemInstances.LanguageModelMgr.PutLanguageModel((PELTELOR.ElreVia.Core.LanguageModel.ILanguageModelProvider)visu, false);
                         }
                         catch (Exception exc)
                         {

@@ -42,7 +42,7 @@ namespace PELTELOR.ElreVia.VisuGenerated.VisualElement.TypeNode
 		{
 			bool bFoo;
 			// return false for runTimeUriResourcePath
-			ITypeNodeAttributes3 attrib3 = node.Attributes as ITypeNodeAttributes3;
+			TypeNodeAttributes2 attrib3 = node.Attributes as TypeNodeAttributes2;
 			if (attrib3 != null)
 			{
 				// Runtime URI resource path and image pool nodes are taken here and get no

@@ -151,7 +151,7 @@ namespace PELTELOR.ElreVia.VisuGenerated.Visualisation.VisualObject
                 Guid gdSearchTargetObject = Guid.Empty;
                 Int32 nSearchTargetObjectProjectHandle = -1;
                 bool bVisuFound = _visualObjectSearchAlgorithms2.FindVisualization(stObjectName, nSearchingProjectHandle,
-                    gdVisuSearchApplication, ref nSearchTargetObjectProjectHandle, ref gdSearchTargetObject);
+                    gdVisuSearchApplication, out nSearchTargetObjectProjectHandle, out gdSearchTargetObject);
                 if (bVisuFound)
                 {       // Get the metaObjectStub for the probably not loaded object
                     metaObjectStub = ObjectManagerAccess.GetMetaObjectStub(nSearchTargetObjectProjectHandle, gdSearchTargetObject);

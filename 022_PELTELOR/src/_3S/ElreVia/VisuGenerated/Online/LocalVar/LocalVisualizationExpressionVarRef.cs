@@ -11,7 +11,7 @@ namespace PELTELOR.ElreVia.VisuGenerated.Online.LocalVar
     /// forwarded as Changed, with this reference as the sender.
     /// </summary>
     [TypeGuid("{2BDFE745-0800-4580-BB8F-5058A3C4F704}")]
-    public sealed class LocalVisualizationExpressionVarRef : IOnlineVarRef, ILocalVisualizationExpressionVarRef
+    public sealed class LocalVisualizationExpressionVarRef : IOnlineVarRef, ILocalVisualizationExpressionVarRef, ILocalVisualizationVarRef
     {
         public LocalVisualizationExpressionVarRef()
         {

@@ -12,7 +12,7 @@ namespace PELTELOR.ElreVia.VisuGenerated.Online.LocalVar
     /// </summary>
     [TypeGuid("{D6BC57C4-08CE-4564-A14B-9E23C2C325C8}")]
     [System.Diagnostics.DebuggerDisplay("LocalVisualizationVariable: {_value}")]
-    sealed class LocalVisualizationVariable : ILocalVisualizationVariable
+    sealed class LocalVisualizationVariable : ILocalVisualizationVariable, IVisuOnlineVariable
     {
         /// <summary>
         /// Lists exactly the type classes that Initialize gives a typed default. Any other class

@@ -423,7 +423,7 @@ namespace PELTELOR.ElreVia.VisuGenerated.VisualElement.TypeNode
                                     {
                                         // Arraying structs
 
-                                        object[] oInner = _createArguments.AssemblyObjectFactory.CreateArray(arrayTypeNodePathComponent.BaseClassName, sizeOfArrayingStruct, _createArguments.GlobalContext);
+                                        object[] oInner = (object[])_createArguments.AssemblyObjectFactory.CreateArray(arrayTypeNodePathComponent.BaseClassName, sizeOfArrayingStruct, _createArguments.GlobalContext);
 
                                         ITypeNodePathComponent[][] tnpcSubpathsArray = arrayTypeNodePathComponent.Values;
 

@@ -1,4 +1,5 @@
 using PELTELOR.ElreVia.VisualObject;
+using PELTELOR.ElreVia.VisualElemRepository.Profiles.FixingUpdates;
 
 namespace PELTELOR.ElreVia.VisualElemRepository.Profiles
 {

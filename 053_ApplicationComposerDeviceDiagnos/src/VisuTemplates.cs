@@ -1,0 +1,61 @@
+using System;
+using System.Collections.Generic;
+using PELTELOR.ElreVia.VisualElem;
+using PELTELOR.ElreVia.VisualObject;
+
+namespace ApplicationComposerDeviceDiagnosis
+{
+	/// <summary>
+	/// The template visualizations that the settings name, found for one generate run: the page
+	/// template (with its line element "DDGLine"), and the templates of the PLC, of devices with
+	/// sub-devices and of devices without.
+	/// </summary>
+	public class VisuTemplates
+	{
+		public IVisualObject DDGVisu;
+		public IVisualObject PLC;
+		public IVisualObject ParentDevice;
+		public IVisualObject ChildDevice;
+
+		/// <summary>The template names that were not found.</summary>
+		public IList<string> Missing = new List<string>();
+
+		public VisuTemplates(DDGArgs args, IGenSettings settings)
+		{
+			DDGVisu = Find(args, settings.DDGVisuTemp);
+			PLC = Find(args, settings.PLCTemp);
+			ParentDevice = Find(args, settings.ParentDeviceTemp);
+			ChildDevice = Find(args, settings.ChildDeviceTemp);
+		}
+
+		IVisualObject Find(DDGArgs args, string stName)
+		{
+			IVisualObject vo = VH.FindVisuInAppOrPool(args, args.ProjectHandle, args.AppGuid, stName);
+			if (vo == null)
+				Missing.Add(stName);
+			return vo;
+		}
+
+		/// <summary>The line element of the page template, or null if it has none.</summary>
+		public IVisualElem15 LineTemplate
+		{
+			get { return VH.FindElemByName(DDGVisu, VH.ELEM_VISULINE); }
+		}
+
+		/// <summary>A copy of the page template's line element under the name given.</summary>
+		public IVisualElem15 CreateLine(string stName)
+		{
+			IVisualElem15 ve = (IVisualElem15)((ICloneable)LineTemplate).Clone();
+			ve.InstanceName = stName;
+			return ve;
+		}
+
+		/// <summary>The template of the device: the PLC's for a top-level device, else by whether it has sub-devices.</summary>
+		public IVisualObject ForDevice(bool bToplevel, bool bHasSubDevices)
+		{
+			if (bToplevel)
+				return PLC;
+			return bHasSubDevices ? ParentDevice : ChildDevice;
+		}
+	}
+}
