@@ -137,6 +137,7 @@ PELTELOR.ElreVia.VisualElem
 PELTELOR.ElreVia.PropertyView
 PELTELOR.ElreVia.VisualStyles
 PELTELOR.ElreVia.VisualObject
+ApplicationComposerDeviceDiagnosis
 PELTELOR.ElreVia.VisuGenerated.Implementation
 PELTELOR.ElreVia.VisualElemRepository
 PELTELOR.ElreVia.VisualEditor

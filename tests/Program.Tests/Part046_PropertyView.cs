@@ -166,6 +166,24 @@ namespace Program.Tests
             Assert.True(nChanges >= 2);
         }
 
+        [Fact]
+        public void TheGradientDialogGivesARadialGradientAroundTheChosenStandardCentre()
+        {
+            Platform.Start();
+            GradientView gradient = new GradientView(new ColorOrNamedColor(System.Drawing.Color.Red), new ColorOrNamedColor(System.Drawing.Color.Blue), 0,
+                new System.Drawing.Point(50, 50), GradientLookType.Linear, UseTwoColor.TwoColors, 0, new ColorOrNamedColor(System.Drawing.Color.Black), null);
+            using (GradientEditorDialog dialog = new GradientEditorDialog(gradient))
+            {
+                Descendants(dialog).OfType<ComboBox>().Single(c => c.Name == "GradientWnd_Type").SelectedIndex = 1;
+                Descendants(dialog).OfType<ComboBox>().Single(c => c.Name == "GradientWnd_Std_radial").SelectedIndex = 2;
+                GradientView result = dialog.Gradient;
+                Assert.Equal(GradientLookType.Radial, result.GradientType);
+                Assert.Equal(new System.Drawing.Point(100, 0), result.Center);
+                Assert.Equal(System.Drawing.Color.Red.ToArgb(), result.Color_1.Color.Value.ToArgb());
+                Assert.Equal(UseTwoColor.TwoColors, result.UseTwoColors);
+            }
+        }
+
         static GfxCell FindStep(GfxCellCollection cells)
         {
             foreach (GfxCell cell in cells)

@@ -35,7 +35,6 @@ namespace Program.Tests
             SystemInstances.LanguageModelMgr.Compile(_p.Application);
 
             XElement model = XElement.Parse(_p.Read<ILanguageModelProvider>(visu).GetLanguageModel());
-            System.IO.File.WriteAllText("/tmp/h073/a7/model.xml", model.ToString()); // PROBE
             Assert.Equal(_p.Application, new Guid(model.Attribute("application-id").Value));
             XElement pou = model.Elements("pou").Single(e => e.Attribute("name").Value == "Visu1__vis");
             Assert.Contains("FUNCTION_BLOCK Visu1__vis", pou.Element("interface").Value);

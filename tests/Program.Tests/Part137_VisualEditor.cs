@@ -45,8 +45,14 @@ namespace Program.Tests
 
         public void Dispose()
         {
+            // The test's boxes leave before the editor saves the visualization when it closes (they can't be stored).
             foreach (IEditorView view in _frame.GetEditorViews())
+            {
+                IVisualElemList list = ((VisualEditor)view).CurrentVisualObject.VisualElemList;
+                while (list.Count > 0)
+                    list.Remove(list[0]);
                 _frame.CloseView(view);
+            }
             SystemInstances.Engine.Frame = null;
             _frame.Dispose();
             _p.Dispose();

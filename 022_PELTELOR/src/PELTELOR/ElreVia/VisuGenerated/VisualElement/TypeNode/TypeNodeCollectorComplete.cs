@@ -17,7 +17,7 @@ namespace PELTELOR.ElreVia.VisuGenerated.VisualElement.TypeNode
     /// Concrete ITypeNodeCollector to be used by the VM and preview editor.
     /// </summary>
     [TypeGuid("{A7420CE9-92D6-4820-9FFB-7546130B34A7}")]
-    public class TypeNodeCollectorComplete : PELTELOR.ElreVia.VisuGenerated.VisualElement.TypeNode.TypeNodeCollector
+    public class TypeNodeCollectorComplete : PELTELOR.ElreVia.VisuGenerated.VisualElement.TypeNode.TypeNodeCollector, ITypeNodeCollector4
     {
         #region locals
         /// <summary>

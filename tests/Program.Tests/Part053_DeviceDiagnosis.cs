@@ -1,0 +1,119 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using ApplicationComposerDeviceDiagnosis;
+using PELTELOR.ElreVia.Composer;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Commands;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.DeviceObject;
+using PELTELOR.ElreVia.VisualElem;
+using PELTELOR.ElreVia.VisualObject;
+using Xunit;
+
+namespace Program.Tests
+{
+    /// <summary>
+    /// Part 053, the device diagnosis generator of the application composer: the composer's generate run
+    /// (stand-in in stubs/Composer) runs it with the settings its editor saved; for a module instance of
+    /// "DeviceDiagnosis" each device gets a copy of the template the settings name for it, and the
+    /// instance's page (a copy of the page template) shows them in frames linked by lines.
+    /// </summary>
+    public class Part053_DeviceDiagnosis : IDisposable
+    {
+        static readonly Guid VisualObjectFactory = new Guid("{C351E8A2-C063-47de-A429-EE0BED555955}");
+        static readonly Guid Generate = new Guid("{7E3C1F4A-9B52-4D8E-A0C6-3F1B2D5E8A71}");
+        static readonly Guid ReadModuleDecls = new Guid("{32B0EB92-CE70-43b8-83D8-1AEACD8181E2}");
+        static readonly Guid InsertDevice = new Guid("{99c26731-71f6-42cd-8184-434991a5bbc2}");
+        static readonly Guid ElemFactory = new Guid("{C089B9CC-F170-4570-8EC0-F6ACF1116D4C}");
+
+        readonly TaskProject _p = new TaskProject();
+        readonly string _stModules = Path.Combine(Path.GetTempPath(), "part053_" + Guid.NewGuid().ToString("N"));
+        readonly IModuleInstance _instance;
+
+        public Part053_DeviceDiagnosis()
+        {
+            Directory.CreateDirectory(_stModules);
+            File.WriteAllText(Path.Combine(_stModules, "DeviceDiagnosis.module"),
+                "MODULE DeviceDiagnosis IMPLEMENTED_BY FB_DeviceDiagnosis\r\nSEC Toplevel\r\n    GVLName := 'GVL_DDG';\r\nEND_SEC\r\n");
+            Run(ReadModuleDecls, _stModules);
+            ((IDeviceRepository)SystemInstances.Get(typeof(IDeviceRepository).FullName)).ImportDevice(Path.Combine(Platform.BinFolder, "Data", "Devices", "TestModbusTcpMaster.devdesc.xml"), null);
+            Run(InsertDevice, _p.Project.Handle.ToString(), Find("PLC").ToString(), "0", "88", "0000 0088", "1.0.0.0", "Master");
+            Guid gdInstance = ((IModuleHelpers2)new ComposerHelper()).AddToplevelModule("Diag", ComposerHelper.Repository.Find("DeviceDiagnosis"));
+            _instance = _p.Read<IModuleInstance>(gdInstance);
+        }
+
+        public void Dispose()
+        {
+            _p.Dispose();
+            Directory.Delete(_stModules, true);
+        }
+
+        static void Run(Guid command, params string[] arguments)
+        {
+            ((ICommandManager2)SystemInstances.Engine.CommandManager).ExecuteCommand(command, arguments);
+        }
+
+        Guid Find(string stName)
+        {
+            return SystemInstances.ObjectMgr.GetAllObjects(_p.Project.Handle, stName).Single();
+        }
+
+        /// <summary>A visualization under the Application with one line element of the name given.</summary>
+        void AddTemplate(string stName, string stElement)
+        {
+            Guid visu = _p.Add(VisualObjectFactory, _p.Application, stName);
+            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_p.Project.Handle, visu);
+            IVisualElemCreatorFactory factory = (IVisualElemCreatorFactory)ComponentManager.Singleton.CreateInstance(ElemFactory);
+            ((IVisualObject)mo.Object).VisualElemList.Add(factory.CreateInstance("VisuFbElemLine").CreateVisualElement(stElement));
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+        }
+
+        /// <summary>Picks the template in the editor's box, as the user picks it from the visualizations offered.</summary>
+        static void Choose(IGeneratorSettingsEditor editor, string stBox, string stVisu)
+        {
+            ComboBox cb = (ComboBox)editor.Control.Controls.Find(stBox, true).Single();
+            cb.Items.Add(stVisu);
+            cb.SelectedItem = stVisu;
+        }
+
+        Generator GenerateWith(string stPageTemplate)
+        {
+            GeneratorFactory factory = ComposerHelper.Extensions.SelectMany(e => e.GeneratorFactories).OfType<GeneratorFactory>().Single();
+            IGeneratorSettingsEditor editor = factory.CreateSettingsEditor();
+            editor.Initialize(GenerateCommand.GetGeneratorSettings(_p.Project.Handle, factory));
+            Choose(editor, "m_cbDDGVisu", stPageTemplate);
+            Choose(editor, "m_cbPLCTemp", "PlcDiag");
+            Choose(editor, "m_cbChildDevTemp", "SlaveDiag");
+            GenerateCommand.SetGeneratorSettings(_p.Project.Handle, factory, editor.Save());
+            Run(Generate);
+            return GenerateCommand.LastGenerators.OfType<Generator>().Single();
+        }
+
+        string[] ElementNames(IVisualObject vo)
+        {
+            return vo.VisualElemList.Cast<IVisualElem>().Select(e => e.InstanceName).ToArray();
+        }
+
+        [Fact]
+        public void GeneratingForTwoDevicesCreatesTheirDiagnosisVisualizationsFromTheTemplatesTheSettingsName()
+        {
+            AddTemplate("DDGPage", "DDGLine");
+            AddTemplate("PlcDiag", "PlcMark");
+            AddTemplate("SlaveDiag", "SlaveMark");
+
+            Generator generator = GenerateWith("DDGPage");
+
+            Assert.Empty(generator.Messages);
+            Assert.Equal(new[] { "PlcMark" }, ElementNames(_p.Read<IVisualObject>(Find("PLC_DDG"))));
+            Assert.Equal(new[] { "SlaveMark" }, ElementNames(_p.Read<IVisualObject>(Find("Master_DDG"))));
+            IVisualObject page;
+            bool bResize;
+            Assert.True(new VisuExtender().GetPageVisuForInstance(_instance, out page, out bResize));
+            Assert.Equal("Diag_DDG", page.MetaObject.Name);
+            Assert.Equal(new[] { "PLC", "Master", "Line" }, ElementNames(page));
+        }
+    }
+}

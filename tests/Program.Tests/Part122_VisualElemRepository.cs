@@ -1,0 +1,147 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Resources;
+using System.Windows.Forms;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Commands;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.VisualElemRepository;
+using Xunit;
+
+namespace Program.Tests
+{
+    /// <summary>
+    /// Part 122, the visual element repository: its locations (made by the repository tool, 026, and listed by the
+    /// Visual Element Repository dialog), the dialog's licence check of the element toolkit (108's dongle, always
+    /// missing here), and the command that checks the project's visual element function blocks.
+    /// </summary>
+    public class Part122_VisualElemRepository : IDisposable
+    {
+        static readonly Guid CheckElementsCommand = new Guid("{F7EDA3C8-0F6A-4138-B4BE-B8D84D40234E}");
+
+        private readonly string _stFolder = Path.Combine(Path.GetTempPath(), "Part122_" + Guid.NewGuid().ToString("N"));
+
+        public Part122_VisualElemRepository()
+        {
+            Platform.Start();
+            Directory.CreateDirectory(_stFolder);
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(_stFolder, true);
+        }
+
+        private static string Text(string stName)
+        {
+            return new ResourceManager("PELTELOR.ElreVia.VisualElemRepository.Strings", typeof(RepositoryDialog).Assembly).GetString(stName);
+        }
+
+        private static MessageRecorder Messages
+        {
+            get { return (MessageRecorder)SystemInstances.Engine.MessageService; }
+        }
+
+        /// <summary>Runs a program of bin/ with the options (application data) of this test.</summary>
+        private Platform.Run Run(string stExe, params string[] args)
+        {
+            ProcessStartInfo info = new ProcessStartInfo("mono", "\"" + Path.Combine(Platform.BinFolder, stExe) + "\" " + string.Join(" ", args.Select(a => "\"" + a + "\"")))
+            {
+                UseShellExecute = false,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true,
+                RedirectStandardInput = true,
+                WorkingDirectory = Platform.BinFolder
+            };
+            info.EnvironmentVariables["XDG_CONFIG_HOME"] = Path.Combine(_stFolder, "config");
+            using (Process p = Process.Start(info))
+            {
+                p.StandardInput.Close();
+                var stdout = p.StandardOutput.ReadToEndAsync();
+                var stderr = p.StandardError.ReadToEndAsync();
+                if (!p.WaitForExit(120000))
+                {
+                    p.Kill();
+                    p.WaitForExit();
+                    throw new TimeoutException(stExe + " " + string.Join(" ", args) + " did not end");
+                }
+                return new Platform.Run { ExitCode = p.ExitCode, Output = stdout.Result, Error = stderr.Result };
+            }
+        }
+
+        [Fact]
+        public void RepToolCreatesALocationThatTheDialogLists()
+        {
+            string stRoot = Path.Combine(_stFolder, "elements");
+            Directory.CreateDirectory(stRoot);
+            Platform.Run run = Run("PELTELOR.ElreVia.RepTool.exe", "--profile=Standard", "--createVisuElemRepos", "Part122", stRoot);
+            Assert.True(run.ExitCode == 0, run.Output + run.Error);
+
+            // The next start of the program reads the location from the options the tool saved; its dialog
+            // lists it among the locations.
+            string stScript = Path.Combine(_stFolder, "dialog.py");
+            File.WriteAllText(stScript,
+                "import clr\n" +
+                "clr.AddReference('System.Windows.Forms')\n" +
+                "clr.AddReference('PELTELOR.ElreVia.VisualElemRepository')\n" +
+                "from PELTELOR.ElreVia.VisualElemRepository import RepositoryDialog\n" +
+                "d = RepositoryDialog()\n" +
+                "d.Show()\n" +
+                "for item in d.Controls.Find('_locationComboBox', True)[0].Items:\n" +
+                "    print('LOCATION ' + str(item))\n" +
+                "d.Close()\n");
+            run = Run("ElreVia.exe", "--noUI", "--profile=Standard", "--runscript=" + stScript);
+            Assert.True(run.ExitCode == 0, run.Output + run.Error);
+            Assert.Contains("LOCATION Part122", run.Output.Split('\n').Select(l => l.Trim()));
+        }
+
+        [Fact]
+        public void RepToolCreateWithOneParameterEndsWithOne()
+        {
+            Platform.Run run = Run("PELTELOR.ElreVia.RepTool.exe", "--profile=Standard", "--createVisuElemRepos", "Part122");
+
+            Assert.Equal(1, run.ExitCode);
+            Assert.Contains("--createVisuElemRepos requires two parameters.", run.Output);
+        }
+
+        [Fact]
+        public void DialogTellsTheElementToolkitIsMissingAndInstallIsRefused()
+        {
+            Assert.NotNull(SystemInstances.Engine.CommandManager.GetBatchCommand(new[] { "installation", "visualelementrepository" }));
+            using (RepositoryDialog dialog = new RepositoryDialog())
+            {
+                dialog.Show();
+                Application.DoEvents();
+                Label missing = (Label)dialog.Controls.Find("_lblVisuElementToolkitMissing", true).Single();
+                Assert.Equal(Text("VisualElementToolkitNotAvailable_Error"), missing.Text);
+
+                // Install of the available elements checks the toolkit's licence first.
+                using (AvailableElementsControl available = new AvailableElementsControl(dialog))
+                {
+                    Messages.Errors.Clear();
+                    typeof(AvailableElementsControl).GetMethod("_installElementButton_Click", BindingFlags.Instance | BindingFlags.NonPublic)
+                        .Invoke(available, new object[] { available, EventArgs.Empty });
+                    Assert.Equal(new[] { Text("VisualElementToolkitNotAvailable_Error") }, Messages.Errors);
+                }
+                dialog.Close();
+            }
+        }
+
+        [Fact]
+        public void CheckElementsOfAProjectWithoutVisualElementsShowsNoVisualElements()
+        {
+            using (LanguageObjectProject project = new LanguageObjectProject())
+            {
+                project.AddPou("FB_Plain", "FUNCTION_BLOCK FB_Plain\nVAR\n\tnValue : INT;\nEND_VAR\n");
+                Messages.Errors.Clear();
+
+                ((ICommandManager2)SystemInstances.Engine.CommandManager).ExecuteCommand(CheckElementsCommand);
+
+                Assert.Equal(new[] { Text("NoVisualElements_Error") }, Messages.Errors);
+            }
+        }
+    }
+}
