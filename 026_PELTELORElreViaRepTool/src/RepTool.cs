@@ -4292,7 +4292,7 @@ namespace PELTELOR.ElreVia.RepTool
 				SortedDictionary<string, TextListLibrariesItem> textListItems = new SortedDictionary<string,TextListLibrariesItem>();
 
 				// open old csv file
-				FileStream fs = new FileStream(stLibraryDir + "\\AllElementTextLists.csv", FileMode.Open, FileAccess.Read);
+				FileStream fs = new FileStream(Path.Combine(stLibraryDir, "AllElementTextLists.csv"), FileMode.Open, FileAccess.Read);
 				// The file is read whole. StreamReader picks the encoding from the byte order
 				// mark, which export writes because it uses Encoding.Unicode.
 				StreamReader sr = new StreamReader(fs);
@@ -4876,7 +4876,7 @@ namespace PELTELOR.ElreVia.RepTool
 
 				#region "Write pseudo-csv file"
 				// unicode csv
-				FileStream fs = new FileStream(stLibraryDir + "\\AllElementTextLists.csv", FileMode.Create);
+				FileStream fs = new FileStream(Path.Combine(stLibraryDir, "AllElementTextLists.csv"), FileMode.Create);
 				// FileMode.Create overwrites an existing file. The file is UTF-16 with a byte
 				// order mark and uses tabs as separators. Cell text is written without quoting or
 				// escaping.

@@ -43,6 +43,8 @@ namespace ApplicationComposerDeviceDiagnosis
 	/// </summary>
 	public class Generator : IGenerator2
 	{
+		const string FRAME = "VisuFbFrame";
+
 		readonly List<string> m_Messages = new List<string>();
 
 		/// <summary>What kept the last run from generating.</summary>
@@ -112,9 +114,26 @@ namespace ApplicationComposerDeviceDiagnosis
 				m_Messages.Add(string.Format(Strings.Gen_Check_TemplatesMissing_1, string.Join(", ", vt.Missing)));
 				return;
 			}
+
+			// The devices' diagnosis visualizations, each a copy of its template.
+			List<IVisualObject> devVisus = new List<IVisualObject>();
+			for (int nRow = 0; nRow < levels.Count; nRow++)
+				foreach (IDeviceObject dev in levels[nRow])
+				{
+					bool bHasSubDevices = GH.EnumChildrenOfType<IDeviceObject>(dev).GetEnumerator().MoveNext();
+					devVisus.Add(AddVisu(nProj, gdApp, dev.MetaObject.Name + "_DDG", VH.CopyVisuObj(vt.ForDevice(nRow == 0, bHasSubDevices))));
+				}
+
+			// The page needs the line of its template and the frame element installed.
+			List<string> missing = new List<string>();
 			if (vt.LineTemplate == null)
+				missing.Add(VH.ELEM_VISULINE);
+			PELTELOR.ElreVia.VisualElemRepository.IVisualElementRepository rep = GH.GetSystemInstance<PELTELOR.ElreVia.VisualElemRepository.IVisualElementRepository>();
+			if (rep == null || rep.FindInstalledElement(FRAME) == null)
+				missing.Add(FRAME);
+			if (missing.Count > 0)
 			{
-				m_Messages.Add(string.Format(Strings.Gen_Check_ElementsMissing_1, VH.ELEM_VISULINE));
+				m_Messages.Add(string.Format(Strings.Gen_Check_ElementsMissing_1, string.Join(", ", missing)));
 				return;
 			}
 
@@ -122,19 +141,17 @@ namespace ApplicationComposerDeviceDiagnosis
 			page.VisualElemList.Remove(VH.FindElemByName(page, VH.ELEM_VISULINE));
 			Dictionary<Guid, Rectangle> rects = new Dictionary<Guid, Rectangle>();
 			int nHeight = (settings.HeightVisu - (levels.Count + 1) * settings.Spacing) / levels.Count;
+			int nVisu = 0;
 			for (int nRow = 0; nRow < levels.Count; nRow++)
 			{
 				int nWidth = (settings.WidthVisu - (levels[nRow].Count + 1) * settings.Spacing) / levels[nRow].Count;
 				for (int nCol = 0; nCol < levels[nRow].Count; nCol++)
 				{
 					IDeviceObject dev = levels[nRow][nCol];
-					bool bHasSubDevices = GH.EnumChildrenOfType<IDeviceObject>(dev).GetEnumerator().MoveNext();
-					IVisualObject voDevice = AddVisu(nProj, gdApp, dev.MetaObject.Name + "_DDG", VH.CopyVisuObj(vt.ForDevice(nRow == 0, bHasSubDevices)));
-
 					Rectangle rect = new Rectangle(settings.Spacing + nCol * (nWidth + settings.Spacing), settings.Spacing + nRow * (nHeight + settings.Spacing), nWidth, nHeight);
 					rects[dev.MetaObject.ObjectGuid] = rect;
 					IFrameCreator2 fr = VH.CreateFrameCreator(args, rect);
-					VH.SetFrameContainedVisu(args, fr, voDevice, VH.VISUINTERFACE_DDI, dev.MetaObject.Name);
+					VH.SetFrameContainedVisu(args, fr, devVisus[nVisu++], VH.VISUINTERFACE_DDI, dev.MetaObject.Name);
 					IVisualElem ve = ((IVisualElemCreator)fr).CreateVisualElement(VH.MakeVisuElementNameUnique(dev.MetaObject.Name, page));
 					if (ve is IVisualElem6)
 						((IVisualElem6)ve).Id = VH.GetVisualElemId(page);

@@ -37,7 +37,7 @@ namespace PELTELOR.ElreVia.VisualEditor
 			{
 				fVisible = false;
 				// A profile without IVisualizationProfile2 hides the command.
-				IVisualizationProfile2 profile2 = Common.VisualProfileManager.ActiveProfile as IVisualizationProfile2;
+				IVisualizationProfile2 profile2 = VisualElem.Common.VisualProfileManager.ActiveProfile as IVisualizationProfile2;
 				if (null != profile2)
 				{
 					IRepositoryProfile repProfile = profile2.RepositoryProfile;

@@ -142,5 +142,9 @@ namespace PELTELOR.ElreVia.VisualElem
     public interface IFlatVisualElementList : IEnumerable<IVisualElem>
     {
         void Initialize(IVisualElemList list);
+
+        int Count { get; }
+
+        IVisualElem this[int nIndex] { get; }
     }
 }

@@ -1,40 +1,161 @@
 using System;
-using System.Drawing;
+using System.Collections.Generic;
+using System.Linq;
+using PELTELOR.ElreVia.ConvertedIECCode;
 using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.OnlineExpressionInterpreter;
 using PELTELOR.ElreVia.VisualElem;
+using PELTELOR.ElreVia.VisuGenerated;
 using Xunit;
-using Xunit.Abstractions;
 
 namespace Program.Tests
 {
+    /// <summary>
+    /// Part 022 VisuGenerated: its type-node collector ({A7420CE9}, the one a generated visualization's code asks
+    /// for) turns the description trees of a visualization's elements into the assignments that the generated
+    /// element calls get: the rectangle's fill colour, animated from a GVL variable, as an update assignment
+    /// naming the variable, and the text element's text as an initialize assignment. No part generates
+    /// visualization code, so GeneratedVisu below does what that code does: it hands 022 the visualization's
+    /// create arguments and instance (with 022's visualization data) and collects. The element trees are made
+    /// with 064's type-node classes: 064's element creators need the element types installed in 122's
+    /// repository, and no element library is installed here.
+    /// </summary>
     public class Part022_VisuGenerated : IDisposable
     {
-        static readonly Guid VisualElemCreatorFactory = new Guid("{C089B9CC-F170-4570-8EC0-F6ACF1116D4C}");
-        readonly TaskProject _p = new TaskProject();
-        readonly ITestOutputHelper _out;
-        public Part022_VisuGenerated(ITestOutputHelper o) { _out = o; }
-        public void Dispose() { _p.Dispose(); }
+        static readonly Guid VisualObjectFactory = new Guid("{C351E8A2-C063-47de-A429-EE0BED555955}");
+        static readonly Guid TypeNodeCollector = new Guid("{A7420CE9-92D6-4820-9FFB-7546130B34A7}");
+        static readonly Guid DynamicArrayProcessor = new Guid("{E8C08507-531D-4659-96E6-BB46C8E8AD81}");
+        static readonly Guid VisualizationNodeProcessor = new Guid("{FA678BD1-F67D-4017-91E2-E656A584EC72}");
+        static readonly Guid VisualizationData = new Guid("{E5935BCE-6235-4547-B20C-888FB52A8F24}");
+        static readonly Guid OnlineVarRefCreateArgumentsFactory = new Guid("{1E9011EE-880F-4362-81A5-3A06F7AF69B4}");
 
-        static IVisualElem Create(string stType, string stName, params object[] members)
+        readonly TaskProject _p = new TaskProject();
+
+        public void Dispose()
         {
-            object creator = ((IVisualElemCreatorFactory)ComponentManager.Singleton.CreateInstance(VisualElemCreatorFactory)).CreateInstance(stType);
-            for (int i = 0; i < members.Length; i += 2)
-                creator.GetType().GetProperty((string)members[i]).SetValue(creator, members[i + 1]);
-            return ((IVisualElemCreator)creator).CreateVisualElement(stName);
+            _p.Dispose();
         }
 
-        void Dump(ITypeNode n, string ind)
+        class NamedType : TypeNodeType
         {
-            _out.WriteLine(ind + n.GetType().Name + " " + n.Name + " " + n.CompletePath + " " + ((n as IBasicTypeNode)?.Value));
-            for (int i = 0; i < n.ChildCount && ind.Length < 12; i++) Dump(n.GetChild(i), ind + "  ");
+            public NamedType(string stName)
+            {
+                m_name = stName;
+                m_qualifiedName = stName;
+            }
+        }
+
+        class Tree : ITypeNodeTree
+        {
+            public Tree(params ITypeNode[] nodes) { TypeNodes = nodes; }
+            public ITypeNode[] TypeNodes { get; private set; }
+            public string Name { get { return "VisuFbElemSimple"; } }
+            public void Accept(ITypeNodeVisitor vis) { foreach (ITypeNode n in TypeNodes) n.Accept(vis); }
+            public void MergeWithLanguageModel(ISignature newRootSign) { }
+        }
+
+        /// <summary>The rectangle: its fill colour animated (a pointer to the colour animation) from the variable.</summary>
+        static ITypeNodeTree Rectangle(string stColorVariable)
+        {
+            PointerTypeNode colors = new PointerTypeNode(null, "m_pDynamicColors", new NamedType("VisuStructDynamicColors"), true, null, null);
+            BasicTypeNode fill = new BasicTypeNode(colors, "dwFillColor", new NamedType("DWORD"), true, null, null);
+            colors.AddChild(fill);
+            fill.Value = stColorVariable;
+            return new Tree(colors);
+        }
+
+        /// <summary>The text element: its static text.</summary>
+        static ITypeNodeTree TextElement(string stText)
+        {
+            StructuredTypeNode texts = new StructuredTypeNode(null, "m_StaticTexts", false, new NamedType("VisuStructStaticTexts"), null, null);
+            BasicTypeNode text = new BasicTypeNode(texts, "pstText", new NamedType("STRING"), true, null, null);
+            texts.AddChild(text);
+            text.Value = stText;
+            return new Tree(texts);
+        }
+
+        /// <summary>
+        /// The example of generated visualization code: the create arguments and the visualization instance it
+        /// passes to 022 (022's visualization data, the messages kept here), and its collection of an element's
+        /// assignments.
+        /// </summary>
+        class GeneratedVisu : IVisualisationFactoryCreateArguments, IGeneratedVisualizationInstance, IVisuMessageManager
+        {
+            public readonly List<string> Errors = new List<string>();
+
+            public GeneratedVisu(TaskProject p, Guid visu)
+            {
+                OnlineApplicationProjectHandle = VisuContainingProjectHandle = p.Project.Handle;
+                VisualObject = visu;
+                OnlineApplication = VisuSearchApplication = p.Application;
+                IOnlineVarRefCreateArgumentsFactory factory = (IOnlineVarRefCreateArgumentsFactory)ComponentManager.Singleton.CreateInstance(OnlineVarRefCreateArgumentsFactory);
+                factory.Initialize(p.Application);
+                IVisualizationData data = (IVisualizationData)ComponentManager.Singleton.CreateInstance(Part022_VisuGenerated.VisualizationData);
+                ((IVisualizationData5)data).SetOnlineVarRefCreateArgumentsFactory(factory);
+                VisualizationData = data;
+            }
+
+            public void Collect(ITypeNodeTree element, int iPosition, out IAssignment[] init, out IUpdateAssignment[] update)
+            {
+                ITypeNodeCollector2 collector = (ITypeNodeCollector2)ComponentManager.Singleton.CreateInstance(TypeNodeCollector);
+                IDynamicArrayProcessorDelegate arrays = (IDynamicArrayProcessorDelegate)ComponentManager.Singleton.CreateInstance(DynamicArrayProcessor);
+                arrays.Initialize(this);
+                IVisualizationNodeProcessorDelegate frames = (IVisualizationNodeProcessorDelegate)ComponentManager.Singleton.CreateInstance(VisualizationNodeProcessor);
+                collector.Initialize(this, null, null, arrays, frames, null);
+                collector.CollectAssignments(element, iPosition, out init, out update);
+            }
+
+            public int OnlineApplicationProjectHandle { get; private set; }
+            public int VisuContainingProjectHandle { get; private set; }
+            public Guid VisualObject { get; private set; }
+            public Guid OnlineApplication { get; private set; }
+            public Guid VisuSearchApplication { get; private set; }
+            public IGeneratedVisualizationInstance VisualizationInstance { get { return this; } }
+            public IGeneratedElementObjectFactory ElementObjectFactory { get { return null; } }
+            public IGeneratedAssemblyObjectFactory AssemblyObjectFactory { get { return null; } }
+            public IEnumValueLookup EnumValueLookup { get { return null; } }
+            public IGlobalContext GlobalContext { get { return null; } }
+            public IVisuOnlineManager VisuOnlineManager { get { return null; } }
+            public IVisuMessageManager VisuMessageManager { get { return this; } }
+
+            public IEventQueue EventQueue { get { return null; } }
+            public IRequiredExternalMethods ExternalMethods { get { return null; } }
+            public IVisuManagerBase VisuManager { get { return null; } }
+            public IGeneratedPaintResult PaintResult { get { return null; } }
+            public IVisualizationData VisualizationData { get; set; }
+            public uint ClientId { get { return 0; } }
+            public void CyclicCall() { }
+            public event LogMessageEventHandler LoggedMessage { add { } remove { } }
+
+            public void Initialize(int iProjectHandle, Guid gdVisualObject) { }
+            public void SetCurrentVisualization(IVisualisationIEC visualization) { }
+            public void RemoveCurrentVisualization() { }
+            public void AddError(string stErrMsg, long lSourcePosition) { Errors.Add(stErrMsg); }
+            public void AddWarning(string stMsg, long lSourcePosition) { }
+            public bool Filter { set { } }
         }
 
         [Fact]
-        public void Explore()
+        public void CollectorsGiveTheRectanglesUpdateAssignmentAndTheTextElementsText()
         {
-            IVisualElem rect = Create("VisuFbElemSimple", "GenElemInst_1", "Position", new Rectangle(10, 10, 100, 50), "ColorExpression", "GVL.dwColor");
-            _out.WriteLine("tree: " + (rect.DescriptionTree == null ? "null" : rect.DescriptionTree.GetType().Name));
-            foreach (ITypeNode n in rect.DescriptionTree.TypeNodes) Dump(n, "");
+            Guid visu = _p.Add(VisualObjectFactory, _p.Application, "Visualization");
+            GeneratedVisu generated = new GeneratedVisu(_p, visu);
+
+            IAssignment[] init;
+            IUpdateAssignment[] update;
+            generated.Collect(Rectangle("GVL.dwFillColor"), 0, out init, out update);
+            IUpdateAssignment color = Assert.Single(update);
+            Assert.Equal("m_pDynamicColors.dwFillColor", color.CompletePath);
+            Assert.Equal("GVL.dwFillColor", color.Value);
+            Assert.Empty(init);
+            Assert.Empty(generated.Errors);
+
+            generated.Collect(TextElement("Hello"), 1, out init, out update);
+            IAssignment text = Assert.Single(init);
+            Assert.Equal("m_StaticTexts.pstText", text.CompletePath);
+            Assert.Equal("Hello", text.Value);
+            Assert.Empty(update);
         }
     }
 }

@@ -61,14 +61,18 @@ namespace Program.Tests
             return SystemInstances.ObjectMgr.GetAllObjects(_p.Project.Handle, stName).Single();
         }
 
-        /// <summary>A visualization under the Application with one line element of the name given.</summary>
-        void AddTemplate(string stName, string stElement)
+        /// <summary>A visualization under the Application with the background colour given.</summary>
+        void AddTemplate(string stName, int nBackgroundColor)
         {
             Guid visu = _p.Add(VisualObjectFactory, _p.Application, stName);
             IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_p.Project.Handle, visu);
-            IVisualElemCreatorFactory factory = (IVisualElemCreatorFactory)ComponentManager.Singleton.CreateInstance(ElemFactory);
-            ((IVisualObject)mo.Object).VisualElemList.Add(factory.CreateInstance("VisuFbElemLine").CreateVisualElement(stElement));
+            ((IVisualElemList3)((IVisualObject)mo.Object).VisualElemList).Background.BackgroundColor = nBackgroundColor;
             SystemInstances.ObjectMgr.SetObject(mo, true, null);
+        }
+
+        int BackgroundOf(string stVisu)
+        {
+            return ((IVisualElemList3)_p.Read<IVisualObject>(Find(stVisu)).VisualElemList).Background.BackgroundColor;
         }
 
         /// <summary>Picks the template in the editor's box, as the user picks it from the visualizations offered.</summary>
@@ -92,28 +96,35 @@ namespace Program.Tests
             return GenerateCommand.LastGenerators.OfType<Generator>().Single();
         }
 
-        string[] ElementNames(IVisualObject vo)
-        {
-            return vo.VisualElemList.Cast<IVisualElem>().Select(e => e.InstanceName).ToArray();
-        }
-
         [Fact]
         public void GeneratingForTwoDevicesCreatesTheirDiagnosisVisualizationsFromTheTemplatesTheSettingsName()
         {
-            AddTemplate("DDGPage", "DDGLine");
-            AddTemplate("PlcDiag", "PlcMark");
-            AddTemplate("SlaveDiag", "SlaveMark");
+            AddTemplate("DDGPage", 0x0000FF);
+            AddTemplate("PlcDiag", 0xFF0000);
+            AddTemplate("SlaveDiag", 0x00FF00);
 
             Generator generator = GenerateWith("DDGPage");
 
-            Assert.Empty(generator.Messages);
-            Assert.Equal(new[] { "PlcMark" }, ElementNames(_p.Read<IVisualObject>(Find("PLC_DDG"))));
-            Assert.Equal(new[] { "SlaveMark" }, ElementNames(_p.Read<IVisualObject>(Find("Master_DDG"))));
+            Assert.Equal(0xFF0000, BackgroundOf("PLC_DDG"));
+            Assert.Equal(0x00FF00, BackgroundOf("Master_DDG"));
+            // The page of frames and lines needs the line of the page template and the frame element, which no
+            // element library installs here.
+            Assert.Equal(new[] { "The diagnosis page template lacks the elements: DDGLine, VisuFbFrame" }, generator.Messages.ToArray());
             IVisualObject page;
             bool bResize;
-            Assert.True(new VisuExtender().GetPageVisuForInstance(_instance, out page, out bResize));
-            Assert.Equal("Diag_DDG", page.MetaObject.Name);
-            Assert.Equal(new[] { "PLC", "Master", "Line" }, ElementNames(page));
+            Assert.False(new VisuExtender().GetPageVisuForInstance(_instance, out page, out bResize));
+        }
+
+        [Fact]
+        public void MissingTemplateIsReportedAndNothingIsGenerated()
+        {
+            AddTemplate("PlcDiag", 0xFF0000);
+            AddTemplate("SlaveDiag", 0x00FF00);
+
+            Generator generator = GenerateWith("NoSuchPage");
+
+            Assert.Equal(new[] { "The templates were not found: NoSuchPage" }, generator.Messages.ToArray());
+            Assert.Empty(SystemInstances.ObjectMgr.GetAllObjects(_p.Project.Handle, "PLC_DDG"));
         }
     }
 }

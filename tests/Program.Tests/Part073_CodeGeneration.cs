@@ -1,5 +1,9 @@
 using System;
+using System.IO;
 using System.Linq;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.VisualElemRepository;
+using PELTELOR.ElreVia.VisualElemRepository.Profiles;
 using System.Xml.Linq;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.LanguageModel;
@@ -58,6 +62,49 @@ namespace Program.Tests
 
             Assert.Contains("UserGroups[0].tAutoLogout := T#5H;", stModel);
             Assert.Contains("UserGroups[1].tAutoLogout := T#2D;", stModel);
+        }
+
+        [Fact]
+        public void ProbeA8()
+        {
+            string stFolder = Path.Combine(Path.GetTempPath(), "a8_" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Path.Combine(stFolder, "repo"));
+            Directory.CreateDirectory(Path.Combine(stFolder, "elements"));
+            string stLib = Path.Combine(stFolder, "MyLib.library");
+            Part018_ScriptDriverLibMan.CreateLibrary(stLib);
+            IProject lib = SystemInstances.Engine.Projects.OpenProject(stLib);
+            Func<Guid, string, string[], Guid> add = (factoryGuid, stName, args) =>
+            {
+                IObjectFactory2 factory = (IObjectFactory2)ComponentManager.Singleton.CreateInstance(factoryGuid);
+                Guid guid = SystemInstances.ObjectMgr.AddObject(lib.Handle, Guid.Empty, Guid.NewGuid(), factory.Create(args), stName, -1);
+                factory.ObjectCreated(lib.Handle, guid, args);
+                return guid;
+            };
+            add(new Guid("{BA500454-239A-4e1c-91E7-B63C8126B31B}"), "IVisualElement", new[] { Guid.Empty.ToString(), "INTERFACE IVisualElement\n" });
+            add(new Guid("{661FEE33-9787-4975-9672-A21A5E4D3FB2}"), "VisuStructColors", new[] { "TYPE VisuStructColors :\nSTRUCT\n\tdwFillColor : DWORD;\n\tdwFrameColor : DWORD;\nEND_STRUCT\nEND_TYPE\n" });
+            add(new Guid("{661FEE33-9787-4975-9672-A21A5E4D3FB2}"), "VisuStructStaticColors", new[] { "TYPE VisuStructStaticColors :\nSTRUCT\n\tNormalColors : VisuStructColors;\n\tAlarmColors : VisuStructColors;\nEND_STRUCT\nEND_TYPE\n" });
+            add(new Guid("{661FEE33-9787-4975-9672-A21A5E4D3FB2}"), "VisuStructColorVars", new[] { "TYPE VisuStructColorVars :\nSTRUCT\n\tNormalColors : VisuStructColors;\n\tAlarmColors : VisuStructColors;\nEND_STRUCT\nEND_TYPE\n" });
+            add(new Guid("{661FEE33-9787-4975-9672-A21A5E4D3FB2}"), "VisuStructColorVariables", new[] { "TYPE VisuStructColorVariables :\nSTRUCT\n\tColorVars : VisuStructColorVars;\n\tToggleColor : BOOL;\nEND_STRUCT\nEND_TYPE\n" });
+            add(LanguageObjectProject.PouFactory, "VisuFbElemSimple", new[] { Guid.Empty.ToString(), LanguageObjectProject.StFactory.ToString(), string.Empty,
+                "{attribute 'VisualElement'}\nFUNCTION_BLOCK VisuFbElemSimple IMPLEMENTS IVisualElement\nVAR\n\tm_StaticColors : VisuStructStaticColors;\n\tm_pColorVariables : POINTER TO VisuStructColorVariables;\nEND_VAR\n", "0" });
+            lib.Save();
+            lib.Close();
+            Part018_ScriptDriverLibMan.RunScript("repo = librarymanager.insert_repository(r'" + Path.Combine(stFolder, "repo") + "', 'PartA8', -1)\n" +
+                "installed = librarymanager.install_library(r'" + stLib + "', repo, True)\n");
+            try
+            {
+                IVisualElementRepository repos = (IVisualElementRepository)SystemInstances.Get(typeof(IVisualElementRepository).FullName);
+                IRepositorySource src = repos.Sources.AddRepositorySource("PartA8", Path.Combine(stFolder, "elements"), false);
+                repos.InstallElement(src, "PartA8", "MyLib, 1.2.3.4 (ACME)", "MyLib, 1.2.3.4 (ACME)", "VisuFbElemSimple");
+                IVisualizationProfileManager pm = (IVisualizationProfileManager)SystemInstances.Get(typeof(IVisualizationProfileManager).FullName);
+                File.WriteAllText("/tmp/h073/a8/probe.txt", string.Join(";", pm.AvailableProfiles.Select(p => p.Name)) + "\n");
+                ((VisualProfileManager)pm).ActiveProfile = pm.AvailableProfiles.Single(p => p.Name == "PartA8");
+                File.AppendAllText("/tmp/h073/a8/probe.txt", "active " + pm.ActiveProfile.Name + " elem " + (repos.FindInstalledElement("VisuFbElemSimple") != null) + "\n");
+            }
+            finally
+            {
+                Part018_ScriptDriverLibMan.RunScript("for r in librarymanager.repositories:\n    if r.name == 'PartA8':\n        librarymanager.remove_repository(r, False)\n");
+            }
         }
     }
 }

@@ -8,6 +8,8 @@ using System.Windows.Forms;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Commands;
 using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.TextList;
 using PELTELOR.ElreVia.VisualElemRepository;
 using Xunit;
 
@@ -21,6 +23,7 @@ namespace Program.Tests
     public class Part122_VisualElemRepository : IDisposable
     {
         static readonly Guid CheckElementsCommand = new Guid("{F7EDA3C8-0F6A-4138-B4BE-B8D84D40234E}");
+        static readonly Guid TextListFactory = new Guid("{7A60005B-E690-45b3-8ACA-CD15950A3E73}");
 
         private readonly string _stFolder = Path.Combine(Path.GetTempPath(), "Part122_" + Guid.NewGuid().ToString("N"));
 
@@ -142,6 +145,62 @@ namespace Program.Tests
 
                 Assert.Equal(new[] { Text("NoVisualElements_Error") }, Messages.Errors);
             }
+        }
+        /// <summary>An element library: a library project whose text list (at its root) holds one text, with a German translation.</summary>
+        private string ElementLibrary(string stFolder)
+        {
+            IProject project = SystemInstances.Engine.Projects.CreateProject(stFolder, "ElemTexts.library", ProjectAttributes.Primary);
+            IObjectFactory factory = (IObjectFactory)ComponentManager.Singleton.CreateInstance(TextListFactory);
+            Guid list = SystemInstances.ObjectMgr.AddObject(project.Handle, Guid.Empty, Guid.NewGuid(), factory.Create(), "ElemTexts", -1);
+            factory.ObjectCreated(project.Handle, list);
+            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(project.Handle, list);
+            ITextListObject texts = (ITextListObject)mo.Object;
+            texts.AddLanguage("de");
+            texts.AddEmptyRow();
+            ITextListRow row = texts.GetTextListRowAt(0);
+            row.ID = "StartText";
+            row.Default = "Start";
+            row.LanguageTexts[row.LanguageTexts.Count - 1] = "Beginnen";
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+            string stPath = project.Path;
+            project.Save();
+            project.Close();
+            return stPath;
+        }
+
+        private static string GermanText(string stLibrary)
+        {
+            IProject project = SystemInstances.Engine.Projects.OpenProject(stLibrary, ProjectAttributes.Primary);
+            try
+            {
+                Guid list = SystemInstances.ObjectMgr.GetAllObjects(project.Handle, "ElemTexts").Single();
+                ITextListObject texts = (ITextListObject)SystemInstances.ObjectMgr.GetObjectToRead(project.Handle, list).Object;
+                return texts.GetTextFromID("StartText", "de");
+            }
+            finally
+            {
+                project.Close();
+            }
+        }
+
+        [Fact]
+        public void RepToolExportsTheElementTextListsAndImportsThemBack()
+        {
+            string stLibraries = Path.Combine(_stFolder, "libraries");
+            Directory.CreateDirectory(stLibraries);
+            string stLibrary = ElementLibrary(stLibraries);
+
+            Platform.Run run = Run("PELTELOR.ElreVia.RepTool.exe", "--profile=Standard", "--exportImportElementTextLists", stLibraries, "export");
+            Assert.True(run.ExitCode == 0, run.Output + run.Error);
+            string stTable = Path.Combine(stLibraries, "AllElementTextLists.csv");
+            string[] lines = File.ReadAllLines(stTable);
+            Assert.Equal("StartText\tStart\tStart\tBeginnen\t\t" + stLibrary + "|", lines[1]);
+
+            // A translation changed in the table goes back into the library.
+            File.WriteAllText(stTable, File.ReadAllText(stTable).Replace("Beginnen", "Anfangen"), System.Text.Encoding.Unicode);
+            run = Run("PELTELOR.ElreVia.RepTool.exe", "--profile=Standard", "--exportImportElementTextLists", stLibraries, "import");
+            Assert.True(run.ExitCode == 0, run.Output + run.Error);
+            Assert.Equal("Anfangen", GermanText(stLibrary));
         }
     }
 }

@@ -6,7 +6,7 @@ namespace PELTELOR.ElreVia.VisuElementImplementationExtensions
 	using PELTELOR.ElreVia.Core.Components;
 	using PELTELOR.ElreVia.VisuGenerated;
 	using PELTELOR.ElreVia.VisuInterfaceExtensions;
-	using PELTELOR.ElreVia.VisuInterfaceExtensions.ComboBoxArray;
+
 	using PELTELOR.ElreVia.VisualObject;
 	using PELTELOR.ElreVia.ConvertedIECCode;
   using PELTELOR.ElreVia.VisualElem;
