@@ -4,5 +4,7 @@ namespace PELTELOR.ElreVia.ConvertedIECCode
 {
     public interface IVariableResetter
     {
+        /// <summary>Sets the object's variables back to their initial values.</summary>
+        void ResetVariables(IGlobalContext globalContext);
     }
 }

@@ -2,8 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using PELTELOR.ElreVia.ConvertedIECCode;
+using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.VarDeclObject;
 using PELTELOR.ElreVia.OnlineExpressionInterpreter;
 using PELTELOR.ElreVia.VisualElem;
 using PELTELOR.ElreVia.VisuGenerated;
@@ -29,12 +32,24 @@ namespace Program.Tests
         static readonly Guid VisualizationNodeProcessor = new Guid("{FA678BD1-F67D-4017-91E2-E656A584EC72}");
         static readonly Guid VisualizationData = new Guid("{E5935BCE-6235-4547-B20C-888FB52A8F24}");
         static readonly Guid OnlineVarRefCreateArgumentsFactory = new Guid("{1E9011EE-880F-4362-81A5-3A06F7AF69B4}");
+        static readonly Guid GvlFactory = new Guid("{5B8AA524-6574-48c0-B33E-215C0DABB02D}");
 
         readonly TaskProject _p = new TaskProject();
 
         public void Dispose()
         {
             _p.Dispose();
+        }
+
+        /// <summary>A GVL under the application declaring the variables.</summary>
+        void AddGvl(string stDeclaration)
+        {
+            IObjectFactory factory = (IObjectFactory)ComponentManager.Singleton.CreateInstance(GvlFactory);
+            Guid gvl = SystemInstances.ObjectMgr.AddObject(_p.Project.Handle, _p.Application, Guid.NewGuid(), factory.Create(), "GVL", -1);
+            factory.ObjectCreated(_p.Project.Handle, gvl);
+            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_p.Project.Handle, gvl);
+            ((ITextVarDeclObject)mo.Object.GetType().GetProperty("Interface").GetValue(mo.Object, null)).TextDocument.Text = stDeclaration;
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
         }
 
         class NamedType : TypeNodeType
@@ -139,6 +154,7 @@ namespace Program.Tests
         [Fact]
         public void CollectorsGiveTheRectanglesUpdateAssignmentAndTheTextElementsText()
         {
+            AddGvl("VAR_GLOBAL\n\tdwFillColor : DWORD;\nEND_VAR\n");
             Guid visu = _p.Add(VisualObjectFactory, _p.Application, "Visualization");
             GeneratedVisu generated = new GeneratedVisu(_p, visu);
 

@@ -87,6 +87,8 @@ namespace Program.Tests
         {
             GeneratorFactory factory = ComposerHelper.Extensions.SelectMany(e => e.GeneratorFactories).OfType<GeneratorFactory>().Single();
             IGeneratorSettingsEditor editor = factory.CreateSettingsEditor();
+            // The composer's settings dialog follows the editor's validity.
+            editor.OnValidityChanged += (sender, e) => { };
             editor.Initialize(GenerateCommand.GetGeneratorSettings(_p.Project.Handle, factory));
             Choose(editor, "m_cbDDGVisu", stPageTemplate);
             Choose(editor, "m_cbPLCTemp", "PlcDiag");

@@ -71,7 +71,10 @@ namespace Program.Tests
             Directory.CreateDirectory(Path.Combine(stFolder, "repo"));
             Directory.CreateDirectory(Path.Combine(stFolder, "elements"));
             string stLib = Path.Combine(stFolder, "MyLib.library");
-            Part018_ScriptDriverLibMan.CreateLibrary(stLib);
+            Part018_ScriptDriverLibMan.RunScript("lib = projects.create(r'" + stLib + "', False)\n" +
+                "pi = lib.get_project_info()\n" +
+                "pi.title = 'MyLib'\npi.company = 'ACME'\npi.version = System.Version('1.2.3.4')\npi.values['VisuBaseLibrariesAsUsed'] = ''\n" +
+                "lib.save()\nlib.close()\n");
             IProject lib = SystemInstances.Engine.Projects.OpenProject(stLib);
             Func<Guid, string, string[], Guid> add = (factoryGuid, stName, args) =>
             {

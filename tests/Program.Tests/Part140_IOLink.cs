@@ -206,11 +206,6 @@ namespace Program.Tests
             Assert.Equal(new[] { "IOLinkDeviceInfoPage", "IOLinkParameterPage" }, view.ConnectorEditors.Pages.OfType<IEditorPageAppearance>().Select(p => p.PageIdentifier).Take(2));
             ITreeTableNode setpoint = ParameterMenuRow(view, "V_Setpoint");
             Assert.Equal(new byte[] { 0, 100 }, Variable(setpoint).GetRawValue());
-            foreach (string stPage in new[] { "p", "i" }) { // SHOT140
-                Control page = view.ConnectorEditors.Pages.Single(p => stPage == "p" ? p is ParameterPage : p is DeviceInfoPage).Control;
-                for (Control c = page; c != null; c = c.Parent) if (c is TabPage) ((TabControl)c.Parent).SelectedTab = (TabPage)c;
-                _frame.WindowState = FormWindowState.Maximized; Pump(500);
-                Process.Start("sh", "-c 'xwd -root -silent | convert xwd:- /tmp/h140/shot_" + stPage + ".png'").WaitForExit(); }
 
             // 500 as the raw value cell takes it (two bytes, high byte first).
             setpoint.SetValue(ColumnConfig.RAWVALUE, "[1,244]");

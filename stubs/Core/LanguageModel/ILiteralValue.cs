@@ -52,6 +52,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         // Part 073's (web visualization) spellings.
         SIGNED_INT = SignedInteger, UNSIGNED_INT = UnsignedInteger,
         // Part 073's (code generation) spellings.
+        // Part 082's spellings.
+        Integer = SignedInteger, SIGNED_LONG = SignedInteger, UNSIGNED_LONG = UnsignedInteger,
         Int = SignedInteger, UDInt = UnsignedInteger, Real = Float, RKT_INTEGER = SignedInteger, RKT_BIT = UnsignedInteger,
     }
 }

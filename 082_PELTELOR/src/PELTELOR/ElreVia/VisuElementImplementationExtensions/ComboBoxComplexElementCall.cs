@@ -115,7 +115,7 @@ namespace PELTELOR.ElreVia.VisuElementImplementationExtensions
 
         Object selectionTextAssignments = null;
         Object assignDelegates = null;
-        ((ITableComplexElementDelegate2)_tableComplexElementDelegate).CollectAssignments(columnRootNode, selectedColumn, ref selectionTextAssignments, ref assignDelegates, _initParams,
+        ((ITableComplexElementDelegate2)_tableComplexElementDelegate).CollectAssignments(columnRootNode, selectedColumn, out selectionTextAssignments, out assignDelegates, _initParams,
             _tableComplexElementDelegate);
 
         // CollectAssignments must deliver an IAssignment[]. Any other type fails this cast, and
@@ -163,20 +163,20 @@ namespace PELTELOR.ElreVia.VisuElementImplementationExtensions
         selectedColumn = _tableComplexElementDelegate.GetNextSelectedColumnIndex(selectedColumn);
         // Arrays are sized by visible rows, not by data rows. For example, 5 visible rows give 5
         // cells and 5 text services per column.
-        cells = _initParams.AssemblyObjectFactory.CreateArray("VisuFbElemSimple", _iCountVisibleRows, globalContext);
+        cells = (Object[])_initParams.AssemblyObjectFactory.CreateArray("VisuFbElemSimple", _iCountVisibleRows, globalContext);
         genericSetterProvider = dynamicArrayElementGetterProvider.GetDynamicArrayElementGeneric("Columns.column", i);
         genericSetterProvider.SetValueGeneric("m_arrCells", cells);
         genericSetterProvider.SetValueGeneric("m_icountcells", (Int16)_iCountVisibleRows);
 
         variablesServices
-            = _initParams.AssemblyObjectFactory.CreateArray("VisuFbAnalyzeTextVarsConverted", _iCountVisibleRows, globalContext);
+            = (Object[])_initParams.AssemblyObjectFactory.CreateArray("VisuFbAnalyzeTextVarsConverted", _iCountVisibleRows, globalContext);
 
         genericSetterProvider.SetValueGeneric("m_arrVisuFbAnalyzeTextVars", variablesServices);
 
         // Now collect the data from the type tree including array cell connections for each cell.             
         Object assignments = null;
         Object assignDelegates = null;
-        ((ITableComplexElementDelegate2)_tableComplexElementDelegate).CollectAssignments(columnRootNode, selectedColumn, ref assignments, ref assignDelegates, _initParams, _tableComplexElementDelegate);
+        ((ITableComplexElementDelegate2)_tableComplexElementDelegate).CollectAssignments(columnRootNode, selectedColumn, out assignments, out assignDelegates, _initParams, _tableComplexElementDelegate);
 
         IECassignments = (IAssignment[]) assignments;
         updateAssignments = (IUpdateAssignment[]) assignDelegates;
@@ -333,7 +333,7 @@ namespace PELTELOR.ElreVia.VisuElementImplementationExtensions
 							long errorState = 0;
 							// errorState starts at 0 for each element, so one element's error is
 							// not passed on to the next.
-							Hashtable tableAssignments = assignmentTools.GetAssignments(updateAssignments, globalContext, _initParams.VisualizationData.ErrorHandling, ref errorState);
+							Hashtable tableAssignments = assignmentTools.GetAssignments(updateAssignments, globalContext, _initParams.VisualizationData.ErrorHandling, out errorState);
 							// write them in the visualizationElement
 							visualElement.SetValuesGeneric(tableAssignments);
 							// inform element about occurred errors

@@ -633,7 +633,7 @@ namespace PELTELOR.ElreVia.VisuElementImplementationExtensions
                 cellsProvider.SetValueGeneric("m_icountcells", (short)this._iCountVisibleRows);
 
                 // add the code for the column
-				arrVisuFbAnalyzeTextVars = this._initParams.AssemblyObjectFactory.CreateArray("VisuFbAnalyzeTextVarsConverted", this._iCountVisibleRows, globalContext);
+				arrVisuFbAnalyzeTextVars = (object[])this._initParams.AssemblyObjectFactory.CreateArray("VisuFbAnalyzeTextVarsConverted", this._iCountVisibleRows, globalContext);
 				cellsProvider.SetValueGeneric("m_arrVisuFbAnalyzeTextVars", arrVisuFbAnalyzeTextVars);
 
 
@@ -1361,13 +1361,13 @@ namespace PELTELOR.ElreVia.VisuElementImplementationExtensions
         {
             Debug.Assert(!(null == inputDelegate));
 
-            IOnlineVarRef[] ovRefs = inputDelegate.InputVariables.OnlineVarRefs;
+            ICollection<IOnlineVarRef> ovRefs = inputDelegate.InputVariables.OnlineVarRefs;
             foreach (IOnlineVarRef ovRef in ovRefs)
             {
                 ovRef.Release();
             }
 
-            IOnlineExpression[] oExpressions = inputDelegate.InputVariables.OnlineExpressions;
+            ICollection<IOnlineExpression> oExpressions = inputDelegate.InputVariables.OnlineExpressions;
             foreach (IOnlineExpression oExpression in oExpressions)
             {
                 oExpression.Release();
@@ -1390,13 +1390,13 @@ namespace PELTELOR.ElreVia.VisuElementImplementationExtensions
         {
             Debug.Assert(!(null == inputDelegate));
 
-            IOnlineVarRef[] ovRefs = inputDelegate.InputVariables.OnlineVarRefs;
+            ICollection<IOnlineVarRef> ovRefs = inputDelegate.InputVariables.OnlineVarRefs;
             foreach (IOnlineVarRef ovRef in ovRefs)
             {
                 ovRef.ResumeMonitoring();
             }
 
-            IOnlineExpression[] oExpressions = inputDelegate.InputVariables.OnlineExpressions;
+            ICollection<IOnlineExpression> oExpressions = inputDelegate.InputVariables.OnlineExpressions;
             foreach (IOnlineExpression oExpression in oExpressions)
             {
                 oExpression.ResumeMonitoring();

@@ -296,7 +296,7 @@ namespace PELTELOR.ElreVia.VisuElementImplementationExtensions.VisuFbAnalyzeTwoD
 						_arrayVariableDescription = visualElemMember.Value as IArrayVariableDescription;
 
 						// Create the monitoring table that returns IVisuOnlineVariables with memberpaths
-						_monitoringTable = new MonitoringTable(_arrayVariableDescription, _initParams.VisuOnlineManager, visualElementIEC);
+						_monitoringTable = new MonitoringTable(_arrayVariableDescription, (IVisuOnlineManager)_initParams.VisuOnlineManager, visualElementIEC);
 					}
 				}
 				// _stVariableName is null when the member value is not a string.

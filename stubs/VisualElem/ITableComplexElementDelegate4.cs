@@ -1,8 +1,0 @@
-// Part of the stand-in for the platform: the interface ITableComplexElementDelegate4 of the visualization parts (064 and the parts
-// built on it name it; no part defines it), as far as they use it.
-namespace PELTELOR.ElreVia.VisualElem
-{
-    public interface ITableComplexElementDelegate4 : ITableComplexElementDelegate
-    {
-    }
-}
