@@ -76,11 +76,14 @@ namespace ApplicationComposerDeviceDiagnosis
 
 		void GenerateForInstance(int nProj, IModuleInstance mi, IGenSettings settings)
 		{
+			// An instance in no application generates for the project's active application.
 			Guid gdApp = ApplicationOf(nProj, mi.InstanceGuid);
+			if (gdApp == Guid.Empty)
+				gdApp = GH.GetProjectFromHandle(nProj).ActiveApplication;
 			DDGArgs args = new DDGArgs(nProj, gdApp);
 
 			// The devices level by level: the PLC of the application, or every top-level device where
-			// the instance is in no application.
+			// there is no application.
 			List<IDeviceObject> level = new List<IDeviceObject>();
 			if (gdApp != Guid.Empty)
 			{

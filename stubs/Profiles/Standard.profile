@@ -139,6 +139,7 @@ PELTELOR.ElreVia.VisualStyles
 PELTELOR.ElreVia.VisualObject
 ApplicationComposerDeviceDiagnosis
 PELTELOR.ElreVia.VisuGenerated.Implementation
+PELTELOR.ElreVia.VisuElementImplementationExtensions
 PELTELOR.ElreVia.VisualElemRepository
 PELTELOR.ElreVia.VisualEditor
 PELTELOR.ElreVia.DeviceEditorIOLink

@@ -4,6 +4,8 @@
 // four kinds ("PolygonType" gives Ellipse, and 064 sets the "Frame" element up in its Custom case).
 namespace PELTELOR.ElreVia.VisualElemRepository
 {
+    /// <summary>Stored with the installed elements, hence its TypeGuid (a new one: the original's is not in the source).</summary>
+    [PELTELOR.ElreVia.Core.Components.TypeGuid("{7DDF139F-1B32-5541-AFC6-935673C0C53B}")]
     public enum VisualElementType
     {
         Rectangular,

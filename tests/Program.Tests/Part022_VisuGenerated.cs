@@ -155,6 +155,7 @@ namespace Program.Tests
         public void CollectorsGiveTheRectanglesUpdateAssignmentAndTheTextElementsText()
         {
             AddGvl("VAR_GLOBAL\n\tdwFillColor : DWORD;\nEND_VAR\n");
+            Assert.True(SystemInstances.LanguageModelMgr.Compile(_p.Application));
             Guid visu = _p.Add(VisualObjectFactory, _p.Application, "Visualization");
             GeneratedVisu generated = new GeneratedVisu(_p, visu);
 
@@ -165,6 +166,7 @@ namespace Program.Tests
             Assert.Equal("m_pDynamicColors.dwFillColor", color.CompletePath);
             Assert.Equal("GVL.dwFillColor", color.Value);
             Assert.Empty(init);
+            System.IO.File.WriteAllText("/tmp/h022msg.txt", string.Join("|", generated.Errors));
             Assert.Empty(generated.Errors);
 
             generated.Collect(TextElement("Hello"), 1, out init, out update);

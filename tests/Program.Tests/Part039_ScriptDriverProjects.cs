@@ -108,7 +108,7 @@ namespace Program.Tests
                 "print(proj.path.endswith('P.project'), proj.is_root, projects.primary is not None)\n" +
                 "proj.close()\n");
 
-            Assert.Equal(new[] { "True False 2 0", "True 0", "True True True" }, texts.ToArray());
+            Assert.Equal(new[] { "True False 3 0", "True 0", "True True True" }, texts.ToArray());
         }
 
         [Fact]

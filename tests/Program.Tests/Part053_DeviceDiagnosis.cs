@@ -92,6 +92,7 @@ namespace Program.Tests
             editor.Initialize(GenerateCommand.GetGeneratorSettings(_p.Project.Handle, factory));
             Choose(editor, "m_cbDDGVisu", stPageTemplate);
             Choose(editor, "m_cbPLCTemp", "PlcDiag");
+            Choose(editor, "m_cbParentDevTemp", "ParentDiag");
             Choose(editor, "m_cbChildDevTemp", "SlaveDiag");
             GenerateCommand.SetGeneratorSettings(_p.Project.Handle, factory, editor.Save());
             Run(Generate);
@@ -101,8 +102,10 @@ namespace Program.Tests
         [Fact]
         public void GeneratingForTwoDevicesCreatesTheirDiagnosisVisualizationsFromTheTemplatesTheSettingsName()
         {
+            _p.Project.ActiveApplication = _p.Application;
             AddTemplate("DDGPage", 0x0000FF);
             AddTemplate("PlcDiag", 0xFF0000);
+            AddTemplate("ParentDiag", 0xFFFF00);
             AddTemplate("SlaveDiag", 0x00FF00);
 
             Generator generator = GenerateWith("DDGPage");
@@ -120,7 +123,9 @@ namespace Program.Tests
         [Fact]
         public void MissingTemplateIsReportedAndNothingIsGenerated()
         {
+            _p.Project.ActiveApplication = _p.Application;
             AddTemplate("PlcDiag", 0xFF0000);
+            AddTemplate("ParentDiag", 0xFFFF00);
             AddTemplate("SlaveDiag", 0x00FF00);
 
             Generator generator = GenerateWith("NoSuchPage");

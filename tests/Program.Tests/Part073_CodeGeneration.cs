@@ -73,7 +73,7 @@ namespace Program.Tests
             string stLib = Path.Combine(stFolder, "MyLib.library");
             Part018_ScriptDriverLibMan.RunScript("lib = projects.create(r'" + stLib + "', False)\n" +
                 "pi = lib.get_project_info()\n" +
-                "pi.title = 'MyLib'\npi.company = 'ACME'\npi.version = System.Version('1.2.3.4')\npi.values['VisuBaseLibrariesAsUsed'] = ''\n" +
+                "pi.title = 'MyLib'\npi.company = 'ACME'\npi.version = System.Version('3.5.0.0')\npi.values['VisuBaseLibrariesAsUsed'] = ''\npi.values['VisuDoIecCodeConversion'] = True\n" +
                 "lib.save()\nlib.close()\n");
             IProject lib = SystemInstances.Engine.Projects.OpenProject(stLib);
             Func<Guid, string, string[], Guid> add = (factoryGuid, stName, args) =>
@@ -88,9 +88,16 @@ namespace Program.Tests
             add(new Guid("{661FEE33-9787-4975-9672-A21A5E4D3FB2}"), "VisuStructStaticColors", new[] { "TYPE VisuStructStaticColors :\nSTRUCT\n\tNormalColors : VisuStructColors;\n\tAlarmColors : VisuStructColors;\nEND_STRUCT\nEND_TYPE\n" });
             add(new Guid("{661FEE33-9787-4975-9672-A21A5E4D3FB2}"), "VisuStructColorVars", new[] { "TYPE VisuStructColorVars :\nSTRUCT\n\tNormalColors : VisuStructColors;\n\tAlarmColors : VisuStructColors;\nEND_STRUCT\nEND_TYPE\n" });
             add(new Guid("{661FEE33-9787-4975-9672-A21A5E4D3FB2}"), "VisuStructColorVariables", new[] { "TYPE VisuStructColorVariables :\nSTRUCT\n\tColorVars : VisuStructColorVars;\n\tToggleColor : BOOL;\nEND_STRUCT\nEND_TYPE\n" });
-            add(LanguageObjectProject.PouFactory, "VisuFbElemSimple", new[] { Guid.Empty.ToString(), LanguageObjectProject.StFactory.ToString(), string.Empty,
+            Guid fbA8 = add(LanguageObjectProject.PouFactory, "VisuFbElemSimple", new[] { Guid.Empty.ToString(), LanguageObjectProject.StFactory.ToString(), string.Empty,
                 "{attribute 'VisualElement'}\nFUNCTION_BLOCK VisuFbElemSimple IMPLEMENTS IVisualElement\nVAR\n\tm_StaticColors : VisuStructStaticColors;\n\tm_pColorVariables : POINTER TO VisuStructColorVariables;\nEND_VAR\n", "0" });
             lib.Save();
+            {
+                IPreCompileContext ctx;
+                ISignature2 sig = (ISignature2)((LanguageModelManager)SystemInstances.LanguageModelMgr).FindSignature(fbA8, out ctx);
+                File.WriteAllText("/tmp/h073/a8/sig.txt", "sig " + (sig != null) + " attr " + (sig != null && sig.HasAttribute("VisualElement")) + " attrs " + (sig == null ? "" : string.Join(",", sig.Attributes))
+                    + " ifexpr " + (sig == null || sig.InterfaceExpressions == null ? -1 : sig.InterfaceExpressions.Length)
+                    + " ifs " + (sig == null ? -1 : ((ILanguageModelManager4)SystemInstances.LanguageModelMgr).GetInterfaceSignatures(sig).Length) + " lib " + (ctx == null ? "" : ctx.LibraryPath) + "\n");
+            }
             lib.Close();
             Part018_ScriptDriverLibMan.RunScript("repo = librarymanager.insert_repository(r'" + Path.Combine(stFolder, "repo") + "', 'PartA8', -1)\n" +
                 "installed = librarymanager.install_library(r'" + stLib + "', repo, True)\n");
@@ -98,7 +105,7 @@ namespace Program.Tests
             {
                 IVisualElementRepository repos = (IVisualElementRepository)SystemInstances.Get(typeof(IVisualElementRepository).FullName);
                 IRepositorySource src = repos.Sources.AddRepositorySource("PartA8", Path.Combine(stFolder, "elements"), false);
-                repos.InstallElement(src, "PartA8", "MyLib, 1.2.3.4 (ACME)", "MyLib, 1.2.3.4 (ACME)", "VisuFbElemSimple");
+                repos.InstallElement(src, "PartA8", "MyLib, 3.5.0.0 (ACME)", "MyLib, 3.5.0.0 (ACME)", "VisuFbElemSimple");
                 IVisualizationProfileManager pm = (IVisualizationProfileManager)SystemInstances.Get(typeof(IVisualizationProfileManager).FullName);
                 File.WriteAllText("/tmp/h073/a8/probe.txt", string.Join(";", pm.AvailableProfiles.Select(p => p.Name)) + "\n");
                 ((VisualProfileManager)pm).ActiveProfile = pm.AvailableProfiles.Single(p => p.Name == "PartA8");

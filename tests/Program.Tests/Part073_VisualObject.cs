@@ -29,6 +29,7 @@ namespace Program.Tests
         public void AddVisualizationAddsTheManagerAndTheVisuTaskAndAllAreFoundAfterReopening()
         {
             Assert.Contains("Visualization...", _p.AddObjectEntries(_p.Application));
+            Assert.DoesNotContain("Visualization...", _p.AddObjectEntries(SystemInstances.ObjectMgr.GetAllObjects(_p.Project.Handle, "PLC").Single()));
 
             Guid visu = _p.Add(VisualObjectFactory, _p.Application, "Visualization");
             _p.Reopen();

@@ -103,8 +103,11 @@ namespace Program.Tests
             onlineMgr.RemoveGateway(gateway.GatewayGuid);
 
             // The Application holds its library manager once something has chosen it (part 123 through 027).
-            Assert.StartsWith("PLC > Plc Logic > Application", texts[2]);
-            texts.RemoveAt(2);
+            // 073 adds the style image pool "__VisualizationStyle" to each primary project.
+            texts.RemoveAll(text => text == "__VisualizationStyle");
+            int nPlc = texts.FindIndex(text => text.StartsWith("PLC > Plc Logic > Application"));
+            Assert.True(nPlc >= 0);
+            texts.RemoveAt(nPlc);
             Assert.Equal(new[]
             {
                 "Project Information",

@@ -3,7 +3,6 @@ using System.Diagnostics;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Commands;
@@ -26,53 +25,11 @@ namespace Program.Tests
     /// </summary>
     public class Part121_VisualStyles : IDisposable
     {
-        /// <summary>
-        /// A visualization manager that names a style in its view settings, as part 073's does (073 is not
-        /// built yet): the objects that part 121's archive category looks for in a project.
-        /// </summary>
-        [TypeGuid("{8D2F61A4-5C37-4B19-9E0A-3F7C1B6D2E48}")]
-        [StorageVersion("3.3.0.0")]
-        public class Part121VisuManager : GenericObject2, IVisualManagerObject, IVisualManagerViewSettings5
-        {
-            [DefaultSerialization("VisualizationStyle")]
-            [StorageVersion("3.3.0.0")]
-            public string Style;
-
-            public IMetaObject MetaObject { get; set; }
-            public IVisualManagerViewSettings ViewSettings { get { return this; } }
-            public int CheckRelationships(IObject parentObject, IObject[] childObjects) { return 0; }
-            public bool CanRename { get { return true; } }
-            public bool CheckName(string stName) { return !string.IsNullOrEmpty(stName); }
-            public bool AcceptsParentObject(IObject parentObject) { return true; }
-            public bool AcceptsChildObject(Type childObjectType) { return false; }
-            public Guid Namespace { get { return Guid.Empty; } }
-            public void HandleRenamed() { }
-            public string GetPositionText(long nPosition) { return null; }
-            public string GetContentString(ref long nPosition, ref int nLength, bool bWord) { return null; }
-            public IEmbeddedObject[] EmbeddedObjects { get { return new IEmbeddedObject[0]; } }
-            public IUniqueIdGenerator UniqueIdGenerator { get { return null; } }
-
-            public string VisualizationStyle { get { return Style; } set { Style = value; } }
-            public bool BestFit { get; set; }
-            public System.Drawing.Size ClientSize { get; set; }
-            public VisualClientSizeMode ClientSizeMode { get; set; }
-            public int MemoryBufferSize { get; set; }
-            public bool OpenTargetvisu { get { return false; } }
-            public int PaintBufferSize { get; set; }
-            public string StartVisu { get; set; }
-            public bool InternalVisualization { get { return false; } }
-            public bool UseCurrentVisuGlobally { get; set; }
-        }
-
         private readonly string _stFolder = Path.Combine(Path.GetTempPath(), "Part121_" + Guid.NewGuid().ToString("N"));
 
         public Part121_VisualStyles()
         {
             Platform.Start();
-            // The test assembly is no plug-in of the profile: its object type is made known to the
-            // component manager, so that the archived project loads again.
-            if (ComponentManager.Singleton.GetPlugInType(TypeGuidAttribute.FromType(typeof(Part121VisuManager)).Guid) == null)
-                typeof(PlugInCache).GetMethod("AddTypes", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(ComponentManager.Singleton.PlugInCache, new object[] { typeof(Part121VisuManager).Assembly, null });
             Directory.CreateDirectory(_stFolder);
         }
 
@@ -284,48 +241,61 @@ namespace Program.Tests
             executor.ExecuteFile(stScript);
         }
 
+        /// <summary>The user option that gives a new visualization manager its style where its device names none (073's VisualOptionsWatcher).</summary>
+        private const string VISU_SUB_KEY = "{246001F4-279D-43AC-B241-948EB31120E1}";
+
+        private static readonly Guid VisualObjectFactory = new Guid("{C351E8A2-C063-47de-A429-EE0BED555955}");
+
         [Fact]
         public void ArchiveOfAProjectUsingAStyleHoldsItAndOpeningItInstallsIt()
         {
             IRepositorySource location = Repository.Sources.AddRepositorySource("Part121_" + Guid.NewGuid().ToString("N"), Path.Combine(_stFolder, "styles"), false);
+            IOptionKey visuOptions = SystemInstances.OptionStorage.GetRootKey(OptionRoot.SystemUser).CreateSubKey(VISU_SUB_KEY);
             try
             {
                 // Opening an archive installs its styles into the first location.
                 Repository.Sources.MoveRepositorySource(location, 0);
                 IVisualizationStyle style = Repository.InstallVisualizationStyle(location, TestStyleFile);
                 string stStyle = style.Identification.DisplayName;
-                IProject project = SystemInstances.Engine.Projects.CreateProject(_stFolder, "Visu", ProjectAttributes.Primary);
-                SystemInstances.ObjectMgr.AddObject(project.Handle, Guid.Empty, Guid.NewGuid(), new Part121VisuManager { Style = stStyle }, "Visualization Manager", -1);
-
-                RunScript(
-                    "from System.IO import Path, Directory\n" +
-                    "p = projects.primary\n" +
-                    "p.save()\n" +
-                    "p.save_archive(Path.Combine(folder, 'Visu.projectarchive'))\n" +
-                    "p.close()\n");
-
-                string stArchive = Path.Combine(_stFolder, "Visu.projectarchive");
-                using (ZipArchive zip = new ZipArchive(File.OpenRead(stArchive), ZipArchiveMode.Read))
+                // The style last chosen is the one a new visualization manager takes.
+                visuOptions["LastUsedVisualizationStyle"] = stStyle;
+                using (TaskProject p = new TaskProject(4))
                 {
-                    ZipArchiveEntry entry = zip.Entries.Single(e => e.FullName.StartsWith("{594bd7cf-aec4-4635-8cab-d5ea34891332}\\"));
-                    using (ZipArchive styleZip = new ZipArchive(entry.Open(), ZipArchiveMode.Read))
-                        Assert.Equal(new[] { "styledef.xml" }, styleZip.Entries.Select(e => e.FullName).ToArray());
+                    p.Add(VisualObjectFactory, p.Application, "Visualization");
+                    IVisualManagerObject manager = p.Read<IVisualManagerObject>(p.Child(p.Application, "Visualization Manager"));
+                    Assert.Equal(stStyle, ((IVisualManagerViewSettings5)manager.ViewSettings).VisualizationStyle);
+
+                    RunScript(
+                        "from System.IO import Path, Directory\n" +
+                        "p = projects.primary\n" +
+                        "p.save()\n" +
+                        "p.save_archive(Path.Combine(folder, 'Visu.projectarchive'))\n" +
+                        "p.close()\n");
+
+                    string stArchive = Path.Combine(_stFolder, "Visu.projectarchive");
+                    using (ZipArchive zip = new ZipArchive(File.OpenRead(stArchive), ZipArchiveMode.Read))
+                    {
+                        ZipArchiveEntry entry = zip.Entries.Single(e => e.FullName.StartsWith("{594bd7cf-aec4-4635-8cab-d5ea34891332}\\"));
+                        using (ZipArchive styleZip = new ZipArchive(entry.Open(), ZipArchiveMode.Read))
+                            Assert.Equal(new[] { "styledef.xml" }, styleZip.Entries.Select(e => e.FullName).ToArray());
+                    }
+
+                    Repository.UninstallVisualizationStyle(location, style);
+                    Assert.Null(Repository.FindStyle(stStyle, location));
+
+                    RunScript(
+                        "from System.IO import Path, Directory\n" +
+                        "Directory.CreateDirectory(Path.Combine(folder, 'elsewhere'))\n" +
+                        "q = projects.open_archive(Path.Combine(folder, 'Visu.projectarchive'), Path.Combine(folder, 'elsewhere', 'Visu.project'), True, None)\n" +
+                        "q.close()\n");
+
+                    Assert.NotNull(Repository.FindStyle(stStyle, location));
+                    Assert.True(File.Exists(Path.Combine(_stFolder, "elsewhere", "Visu.project")));
                 }
-
-                Repository.UninstallVisualizationStyle(location, style);
-                Assert.Null(Repository.FindStyle(stStyle, location));
-
-                RunScript(
-                    "from System.IO import Path, Directory\n" +
-                    "Directory.CreateDirectory(Path.Combine(folder, 'elsewhere'))\n" +
-                    "q = projects.open_archive(Path.Combine(folder, 'Visu.projectarchive'), Path.Combine(folder, 'elsewhere', 'Visu.project'), True, None)\n" +
-                    "q.close()\n");
-
-                Assert.NotNull(Repository.FindStyle(stStyle, location));
-                Assert.True(File.Exists(Path.Combine(_stFolder, "elsewhere", "Visu.project")));
             }
             finally
             {
+                visuOptions.DeleteValue("LastUsedVisualizationStyle");
                 Repository.Sources.RemoveRepositorySource(location, false);
             }
         }

@@ -10,6 +10,7 @@ using PELTELOR.ElreVia.Core.Commands;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.TextList;
+using PELTELOR.ElreVia.VisualElem;
 using PELTELOR.ElreVia.VisualElemRepository;
 using Xunit;
 
@@ -23,6 +24,7 @@ namespace Program.Tests
     public class Part122_VisualElemRepository : IDisposable
     {
         static readonly Guid CheckElementsCommand = new Guid("{F7EDA3C8-0F6A-4138-B4BE-B8D84D40234E}");
+        static readonly Guid VisualElemCreatorFactory = new Guid("{C089B9CC-F170-4570-8EC0-F6ACF1116D4C}");
         static readonly Guid TextListFactory = new Guid("{7A60005B-E690-45b3-8ACA-CD15950A3E73}");
 
         private readonly string _stFolder = Path.Combine(Path.GetTempPath(), "Part122_" + Guid.NewGuid().ToString("N"));
@@ -134,6 +136,18 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void CreatorOfAnElementTypeThatIsNotInstalledGivesElementNotInstalled()
+        {
+            // Part 064's creators look the type up among the elements the repository has installed (none here).
+            IVisualElemCreator creator = ((IVisualElemCreatorFactory)ComponentManager.Singleton.CreateInstance(VisualElemCreatorFactory)).CreateInstance("VisuFbElemLamp");
+
+            Exception refused = Assert.Throws<InvalidOperationException>(() => creator.CreateVisualElement("Lamp1"));
+
+            string stPattern = new ResourceManager("PELTELOR.ElreVia.VisualElem.Strings", typeof(IVisualElemCreator).Assembly).GetString("ElementNotInstalled_Pattern");
+            Assert.Equal(string.Format(stPattern, "VisuFbElemLamp"), refused.Message);
+        }
+
+        [Fact]
         public void CheckElementsOfAProjectWithoutVisualElementsShowsNoVisualElements()
         {
             using (LanguageObjectProject project = new LanguageObjectProject())
@@ -146,7 +160,7 @@ namespace Program.Tests
                 Assert.Equal(new[] { Text("NoVisualElements_Error") }, Messages.Errors);
             }
         }
-        /// <summary>An element library: a library project whose text list (at its root) holds one text, with a German translation.</summary>
+        /// <summary>An element library: a library project whose text list (at its root) holds one text in English and German.</summary>
         private string ElementLibrary(string stFolder)
         {
             IProject project = SystemInstances.Engine.Projects.CreateProject(stFolder, "ElemTexts.library", ProjectAttributes.Primary);
@@ -155,12 +169,14 @@ namespace Program.Tests
             factory.ObjectCreated(project.Handle, list);
             IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(project.Handle, list);
             ITextListObject texts = (ITextListObject)mo.Object;
+            texts.AddLanguage("en");
             texts.AddLanguage("de");
             texts.AddEmptyRow();
             ITextListRow row = texts.GetTextListRowAt(0);
             row.ID = "StartText";
             row.Default = "Start";
-            row.LanguageTexts[row.LanguageTexts.Count - 1] = "Beginnen";
+            row.LanguageTexts[0] = "Start";
+            row.LanguageTexts[1] = "Beginnen";
             SystemInstances.ObjectMgr.SetObject(mo, true, null);
             string stPath = project.Path;
             project.Save();

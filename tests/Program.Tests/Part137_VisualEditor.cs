@@ -190,6 +190,37 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void AlignIsDisabledWithOneSelectedElement()
+        {
+            VisualEditor editor = Open();
+            Add(editor, new Box(new Rectangle(40, 20, 100, 60), Color.Red, null));
+
+            Run(SelectAll);
+
+            Assert.Single(editor.SelectedElements);
+            Assert.False(((IStandardCommand)ComponentManager.Singleton.CreateInstance(AlignLeft)).Enabled);
+        }
+
+        [Fact]
+        public void ReplaceAllTraceElementsTellsThatNoneWasReplacedWhereThereIsNoTrace()
+        {
+            Open();
+            IMessageService old = SystemInstances.Engine.MessageService;
+            MessageRecorder messages = new MessageRecorder();
+            ((IEngine2)SystemInstances.Engine).SetMessageService(messages);
+            try
+            {
+                Run(new Guid("{782E71EA-2B8D-400E-A630-404A21FC699B}"));
+            }
+            finally
+            {
+                ((IEngine2)SystemInstances.Engine).SetMessageService(old);
+            }
+
+            Assert.Equal("No trace element was replaced.", Assert.Single(messages.Informations));
+        }
+
+        [Fact]
         public void BackgroundColourIsKeptAfterReopening()
         {
             Open();

@@ -47,6 +47,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             internal IVariable Variable;
             internal int Offset;
             internal int Size;
+            /// <summary>The type of an array element's slot (else the variable's type holds).</summary>
+            internal IType Type;
         }
 
         internal CompileContext(Guid applicationGuid)
@@ -208,7 +210,24 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         internal DataSlot FindSlot(string stInstancePath)
         {
             DataSlot slot;
-            return _slots.TryGetValue(stInstancePath.Replace(" ", string.Empty), out slot) ? slot : null;
+            string stPath = stInstancePath.Replace(" ", string.Empty);
+            if (_slots.TryGetValue(stPath, out slot))
+                return slot;
+            // An element of a one-dimensional array with number bounds: at its offset in the array's slot.
+            int nBracket = stPath.LastIndexOf('[');
+            int nIndex;
+            if (nBracket <= 0 || !stPath.EndsWith("]") || !int.TryParse(stPath.Substring(nBracket + 1, stPath.Length - nBracket - 2), out nIndex))
+                return null;
+            DataSlot array = FindSlot(stPath.Substring(0, nBracket));
+            IArrayType arrayType = array != null ? (array.Type ?? array.Variable.Type) as IArrayType : null;
+            ICompiledType elementType = arrayType != null && arrayType.Dimensions.Length == 1 ? arrayType.Base as ICompiledType : null;
+            bool bNoNumber = false;
+            int nLower = elementType != null ? arrayType.Dimensions[0].LowerBorderInt(ref bNoNumber, null) : 0;
+            int nUpper = elementType != null ? arrayType.Dimensions[0].UpperBorderInt(ref bNoNumber, null) : 0;
+            if (elementType == null || bNoNumber || nIndex < nLower || nIndex > nUpper)
+                return null;
+            int nSize = ElementarySize(elementType);
+            return new DataSlot { InstancePath = stPath, Variable = array.Variable, Offset = array.Offset + (nIndex - nLower) * nSize, Size = nSize, Type = elementType };
         }
 
         /// <summary>

@@ -10,7 +10,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         internal VarRef(Guid applicationGuid, CompileContext.DataSlot slot)
         {
             ApplicationGuid = applicationGuid;
-            ICompiledType type = slot.Variable.Type as ICompiledType;
+            ICompiledType type = (slot.Type ?? slot.Variable.Type) as ICompiledType;
             WatchExpression = new VariableExpression(slot.InstancePath, type != null ? type.Class : TypeClass.Userdef, new DataLocation(CompileContext.DATA_AREA, slot.Offset, false));
             AddressInfo = new AbsoluteAddressInfo(CompileContext.DATA_AREA, slot.Offset, slot.Size);
         }
