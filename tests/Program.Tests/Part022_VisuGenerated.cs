@@ -156,6 +156,7 @@ namespace Program.Tests
         {
             AddGvl("VAR_GLOBAL\n\tdwFillColor : DWORD;\nEND_VAR\n");
             Assert.True(SystemInstances.LanguageModelMgr.Compile(_p.Application));
+            Assert.NotNull(SystemInstances.LanguageModelMgr.GetVarReference(_p.Application, "GVL.dwFillColor"));
             Guid visu = _p.Add(VisualObjectFactory, _p.Application, "Visualization");
             GeneratedVisu generated = new GeneratedVisu(_p, visu);
 

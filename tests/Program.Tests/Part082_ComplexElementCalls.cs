@@ -59,7 +59,10 @@ namespace Program.Tests
             {
                 IMethodCallMessage call = (IMethodCallMessage)msg;
                 object[] args = call.Args;
-                object result = _handler(call.MethodName, args);
+                // As a key of a dictionary the object is itself only.
+                object result = call.MethodName == "Equals" ? args[0] != null && System.Runtime.Remoting.RemotingServices.IsTransparentProxy(args[0]) && System.Runtime.Remoting.RemotingServices.GetRealProxy(args[0]) == this
+                    : call.MethodName == "GetHashCode" ? System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this)
+                    : _handler(call.MethodName, args);
                 Type returnType = ((System.Reflection.MethodInfo)call.MethodBase).ReturnType;
                 if (result == null && returnType.IsValueType && returnType != typeof(void))
                     result = Activator.CreateInstance(returnType);
