@@ -7,6 +7,7 @@ using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Views;
+using PELTELOR.ElreVia.PropertyView;
 using PELTELOR.ElreVia.VisualElem;
 using PELTELOR.ElreVia.VisualObject;
 using PELTELOR.ElreVia.VisualPaintCommands;
@@ -19,7 +20,7 @@ namespace PELTELOR.ElreVia.VisualEditor
 	/// resizes them at their modify point, with an undo history of its own; the commands of this part
 	/// work on the editor that is the active view.
 	/// </summary>
-	public class VisualEditor : UserControl, IEditorView, IVisualEditor2, IOfflineEditorRenderer2
+	public class VisualEditor : UserControl, IEditorView, IVisualEditor2, IOfflineEditorRenderer2, IPropertyViewModelProvider
 	{
 		/// <summary>The edge that AlignSelection lines the selected elements up at.</summary>
 		public enum AlignEdge
@@ -33,6 +34,7 @@ namespace PELTELOR.ElreVia.VisualEditor
 		private static readonly Guid GUID_EDITOR_UNDO_MANAGER = new Guid("{80B00ACE-B8B1-454a-83F8-F96F29308EC6}");
 		private static readonly Guid GUID_CMD_UNDO = new Guid("{9ECCAF22-3293-4165-943E-88C2C40B4A58}");
 		private static readonly Guid GUID_CMD_REDO = new Guid("{871B29A1-9E9F-47f9-A5CE-D56C40976743}");
+		private static readonly Guid GUID_PROPERTYVIEWFACTORY = new Guid("{458169A4-3ABD-4340-AB70-8B75496D76AA}");
 
 		private int _nProjectHandle = -1;
 		private Guid _objectGuid = Guid.Empty;
@@ -46,6 +48,11 @@ namespace PELTELOR.ElreVia.VisualEditor
 		private Point _ptMouseDown;
 		private bool _bMouseDown;
 		private IVisualElem _elemToResize;
+
+		private IPropertyView _propertyView;
+		private PropertyViewModelEventHandler _ehChangedProperties;
+		/// <summary>The root node of each selected element's properties, as last given to the property view.</summary>
+		private readonly Dictionary<IPropertyViewNode, Guid> _propertyRoots = new Dictionary<IPropertyViewNode, Guid>();
 
 		public VisualEditor()
 		{
@@ -115,6 +122,7 @@ namespace PELTELOR.ElreVia.VisualEditor
 				foreach (IVisualElem elem in list)
 					_selection.Add(elem.Identification);
 			Invalidate();
+			UpdatePropertyView();
 		}
 
 		/// <summary>Selects the element alone, or adds it to the selection (removes it if it is selected).</summary>
@@ -130,6 +138,7 @@ namespace PELTELOR.ElreVia.VisualEditor
 					_selection.Add(elem.Identification);
 			}
 			Invalidate();
+			UpdatePropertyView();
 		}
 
 		/// <summary>
@@ -451,6 +460,138 @@ namespace PELTELOR.ElreVia.VisualEditor
 		public int ComparePositions(long nPosition1, long nPosition2)
 		{
 			return nPosition1.CompareTo(nPosition2);
+		}
+
+		#endregion
+
+		#region IPropertyViewModelProvider: the properties of the selected elements
+
+		protected override void OnHandleCreated(EventArgs e)
+		{
+			base.OnHandleCreated(e);
+			if (_propertyView == null)
+			{
+				_propertyView = (IPropertyView)SystemInstances.Engine.Frame.OpenView(GUID_PROPERTYVIEWFACTORY, null);
+				((IPropertyViewEx2)_propertyView).ChangedViewProperties += new PropertyViewModelEventHandler(OnPropertiesChanged);
+			}
+		}
+
+		protected override void OnHandleDestroyed(EventArgs e)
+		{
+			base.OnHandleDestroyed(e);
+			if (_propertyView != null)
+			{
+				((IPropertyViewEx2)_propertyView).ChangedViewProperties -= new PropertyViewModelEventHandler(OnPropertiesChanged);
+				IPropertyView pv = _propertyView;
+				_propertyView = null;
+				pv.UpdateModel();
+			}
+		}
+
+		/// <summary>The properties are given lazily by PropertyRootNodes.</summary>
+		public IPropertyViewNode GetPropertyRootNode()
+		{
+			return null;
+		}
+
+		public string ProviderName
+		{
+			get { return string.Empty; }
+		}
+
+		/// <summary>The property root node of each selected element (in the order they were selected).</summary>
+		public IPropertyViewNode[] PropertyRootNodes
+		{
+			get
+			{
+				_propertyRoots.Clear();
+				List<IPropertyViewNode> result = new List<IPropertyViewNode>();
+				if (_propertyView == null)
+					return result.ToArray();
+				foreach (IVisualElem elem in SelectedElements)
+				{
+					IVisualElem2 elem2 = elem as IVisualElem2;
+					IPropertyViewNode node = elem2 == null ? null : elem2.GetPropertyRootNode() as IPropertyViewNode;
+					if (node != null && !_propertyRoots.ContainsKey(node))
+					{
+						_propertyRoots.Add(node, elem.Identification);
+						result.Add(node);
+					}
+				}
+				return result.ToArray();
+			}
+		}
+
+		public IPropertyViewComparer PropertyComparer
+		{
+			get { return null; }
+		}
+
+		public IPropertyViewFilter PropertyFilter
+		{
+			get { return null; }
+		}
+
+		public event PropertyViewModelEventHandler ChangedProperties
+		{
+			add { _ehChangedProperties += value; }
+			remove { _ehChangedProperties -= value; }
+		}
+
+		public IPropertyView PropertyView
+		{
+			get { return _propertyView; }
+		}
+
+		private void UpdatePropertyView()
+		{
+			if (_propertyView != null)
+				_propertyView.UpdateModel();
+		}
+
+		/// <summary>
+		/// The values set in the property view go to the elements whose property trees hold the nodes (in the
+		/// visualization to modify); the editor repaints them.
+		/// </summary>
+		private void OnPropertiesChanged(object sender, PropertyViewModelEventArgs e)
+		{
+			if (this != SystemInstances.Engine.Frame.EditorViewInFront)
+				return;
+			if (GetObjectToModify() == null)
+			{
+				UpdatePropertyView();
+				return;
+			}
+			Dictionary<Guid, List<int>> changes = new Dictionary<Guid, List<int>>();
+			for (int i = 0; i < e.Nodes.Length; i++)
+			{
+				IPropertyViewNode root = e.Nodes[i];
+				while (root.ParentNode != null)
+					root = root.ParentNode;
+				Guid identification;
+				if (!_propertyRoots.TryGetValue(root, out identification))
+					continue;
+				if (!changes.ContainsKey(identification))
+					changes.Add(identification, new List<int>());
+				changes[identification].Add(i);
+			}
+			foreach (KeyValuePair<Guid, List<int>> change in changes)
+			{
+				IVisualElem2 elem = FindElement(change.Key) as IVisualElem2;
+				if (elem == null)
+					continue;
+				System.Collections.ArrayList values = new System.Collections.ArrayList();
+				List<object> nodes = new List<object>();
+				foreach (int i in change.Value)
+				{
+					nodes.Add(e.Nodes[i]);
+					values.Add(e.Values[i]);
+				}
+				elem.PropertiesChanged(nodes.ToArray(), values);
+			}
+			if (_ehChangedProperties != null)
+				_ehChangedProperties(this, e);
+			Invalidate();
 		}
 
 		#endregion

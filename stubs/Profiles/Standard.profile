@@ -140,6 +140,7 @@ PELTELOR.ElreVia.VisualObject
 ApplicationComposerDeviceDiagnosis
 PELTELOR.ElreVia.VisuGenerated.Implementation
 PELTELOR.ElreVia.VisuElementImplementationExtensions
+PELTELOR.ElreVia.IECCodeConverter
 PELTELOR.ElreVia.VisualElemRepository
 PELTELOR.ElreVia.VisualEditor
 PELTELOR.ElreVia.DeviceEditorIOLink

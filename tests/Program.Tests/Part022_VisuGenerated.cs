@@ -20,9 +20,10 @@ namespace Program.Tests
     /// element calls get: the rectangle's fill colour, animated from a GVL variable, as an update assignment
     /// naming the variable, and the text element's text as an initialize assignment. No part generates
     /// visualization code, so GeneratedVisu below does what that code does: it hands 022 the visualization's
-    /// create arguments and instance (with 022's visualization data) and collects. The element trees are made
-    /// with 064's type-node classes: 064's element creators need the element types installed in 122's
-    /// repository, and no element library is installed here.
+    /// create arguments and instance (with 022's visualization data) and collects; the variable is one of a GVL
+    /// of the application, whose code is generated (stand-in compiler), so 022's online expression resolves it.
+    /// The element trees are made with 064's type-node classes: 064's element creators need the element types
+    /// installed in 122's repository, and no element library is installed here.
     /// </summary>
     public class Part022_VisuGenerated : IDisposable
     {
@@ -155,8 +156,7 @@ namespace Program.Tests
         public void CollectorsGiveTheRectanglesUpdateAssignmentAndTheTextElementsText()
         {
             AddGvl("VAR_GLOBAL\n\tdwFillColor : DWORD;\nEND_VAR\n");
-            Assert.True(SystemInstances.LanguageModelMgr.Compile(_p.Application));
-            Assert.NotNull(SystemInstances.LanguageModelMgr.GetVarReference(_p.Application, "GVL.dwFillColor"));
+            Assert.True(SystemInstances.LanguageModelMgr.GenerateCode(_p.Application, false, false));
             Guid visu = _p.Add(VisualObjectFactory, _p.Application, "Visualization");
             GeneratedVisu generated = new GeneratedVisu(_p, visu);
 
@@ -167,7 +167,6 @@ namespace Program.Tests
             Assert.Equal("m_pDynamicColors.dwFillColor", color.CompletePath);
             Assert.Equal("GVL.dwFillColor", color.Value);
             Assert.Empty(init);
-            System.IO.File.WriteAllText("/tmp/h022msg.txt", string.Join("|", generated.Errors));
             Assert.Empty(generated.Errors);
 
             generated.Collect(TextElement("Hello"), 1, out init, out update);
@@ -175,6 +174,21 @@ namespace Program.Tests
             Assert.Equal("m_StaticTexts.pstText", text.CompletePath);
             Assert.Equal("Hello", text.Value);
             Assert.Empty(update);
+        }
+
+        [Fact]
+        public void AnUndeclaredColorVariableIsReported()
+        {
+            AddGvl("VAR_GLOBAL\n\tdwFillColor : DWORD;\nEND_VAR\n");
+            Assert.True(SystemInstances.LanguageModelMgr.GenerateCode(_p.Application, false, false));
+            GeneratedVisu generated = new GeneratedVisu(_p, _p.Add(VisualObjectFactory, _p.Application, "Visualization"));
+
+            IAssignment[] init;
+            IUpdateAssignment[] update;
+            generated.Collect(Rectangle("GVL.dwLineColor"), 0, out init, out update);
+
+            Assert.Equal("GVL.dwLineColor", Assert.Single(update).Value);
+            Assert.Contains("GVL.dwLineColor", Assert.Single(generated.Errors));
         }
     }
 }

@@ -233,10 +233,17 @@ namespace Program.Tests
                 if (_varRef == null)
                     _varRef = ((IOnlineManager8)SystemInstances.OnlineMgr).CreateWatch(SystemInstances.LanguageModelMgr.GetVarReference(_application, (string)Value));
                 _varRef.ResumeMonitoring();
-                for (int i = 0; i < 100 && (_varRef.State == VarRefState.Refreshing || _varRef.State == VarRefState.Preparing); i++)
-                    Thread.Sleep(20);
+                for (int i = 0; i < 100 && (_varRef.State == VarRefState.Refreshing || _varRef.State == VarRefState.Preparing || _varRef.State == VarRefState.NotMonitoredYet); i++)
+                    Pump();
                 return _varRef.Value;
             }
+        }
+
+        /// <summary>Lets the online manager's monitoring run (it is driven by the message loop).</summary>
+        static void Pump()
+        {
+            System.Windows.Forms.Application.DoEvents();
+            Thread.Sleep(20);
         }
 
         static void RunScript(string stSource)
@@ -268,10 +275,22 @@ namespace Program.Tests
             Assert.Equal(new object[] { (short)11, (short)22, (short)33 }, generated.Cells.Select(c => c[lId]).ToArray());
 
             RunScript("app.set_prepared_value('PLC_PRG.arr[1]', '99')\napp.write_prepared_values()\n");
-            Thread.Sleep(500);
+            for (int i = 0; i < 25; i++)
+                Pump();
             Assert.True(call.ElementCall(generated.Element, null, GeneratedTable.Call(ExtensionConfiguration.CycleUpdateCall_Event), null));
             Assert.Equal(new object[] { (short)11, (short)99, (short)33 }, generated.Cells.Select(c => c[lId]).ToArray());
             Assert.Empty(generated.Messages);
+        }
+
+        [Fact]
+        public void ACallTypeTheTableDoesNotKnowIsWarnedAndFails()
+        {
+            GeneratedTable generated = new GeneratedTable(_p.Application, "PLC_PRG.arr[INDEX]", 3);
+            IComplexElementCall call = (IComplexElementCall)ComponentManager.Singleton.CreateInstance(TableComplexElementCall);
+            ((IComplexElementCallInitialized)call).Initialize(generated.InitParams);
+
+            Assert.False(call.ElementCall(generated.Element, null, GeneratedTable.Call((ExtensionConfiguration)42), null));
+            Assert.Equal("Unknown call type 'iCallType' of table complex element delegate", Assert.Single(generated.Messages));
         }
     }
 }

@@ -8,6 +8,8 @@ using System.Windows.Forms;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Commands;
 using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Messages;
+using PELTELOR.ElreVia.DeviceObject;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.TextList;
 using PELTELOR.ElreVia.VisualElem;
@@ -160,6 +162,88 @@ namespace Program.Tests
                 Assert.Equal(new[] { Text("NoVisualElements_Error") }, Messages.Errors);
             }
         }
+        /// <summary>A library project at the path made through the projects script driver, with its title, company, version
+        /// 3.5.0.0 and the script lines given for it (variable lib), then the POUs given (name, declaration) at its root.</summary>
+        private static string Library(string stPath, string stTitle, string stCompany, string stScript, params string[] pous)
+        {
+            Part018_ScriptDriverLibMan.RunScript("lib = projects.create(r'" + stPath + "', False)\n" +
+                "pi = lib.get_project_info()\n" +
+                "pi.title = '" + stTitle + "'\npi.company = '" + stCompany + "'\npi.version = System.Version('3.5.0.0')\n" +
+                stScript + "lib.save()\nlib.close()\n");
+            IProject lib = SystemInstances.Engine.Projects.OpenProject(stPath);
+            for (int i = 0; i < pous.Length; i += 2)
+            {
+                string[] args = { Guid.Empty.ToString(), LanguageObjectProject.StFactory.ToString(), string.Empty, pous[i + 1], "0" };
+                IObjectFactory2 factory = (IObjectFactory2)ComponentManager.Singleton.CreateInstance(LanguageObjectProject.PouFactory);
+                Guid guid = SystemInstances.ObjectMgr.AddObject(lib.Handle, Guid.Empty, Guid.NewGuid(), factory.Create(args), pous[i], -1);
+                factory.ObjectCreated(lib.Handle, guid, args);
+            }
+            lib.Save();
+            lib.Close();
+            return stPath;
+        }
+
+        /// <summary>
+        /// A small element library "Part122Elems, 3.5.0.0 (ACME)" in the folder: the function block VisuFbElemLamp with the
+        /// VisualElement attribute; the library asks for the code conversion and uses the visual element base library
+        /// "VisuElemBase, 3.5.0.0 (System)", made beside it, which holds the (empty) public element interface.
+        /// </summary>
+        public static string[] VisualElementLibraries(string stFolder)
+        {
+            string stBase = Library(Path.Combine(stFolder, "VisuElemBase.library"), "VisuElemBase", "System", string.Empty,
+                "Visu_ElementInterface", "{attribute 'VisuElementInterface'}\n{attribute 'comment' := 'Version:1.0$NMaxUppercaseObfuscatingIdentifier:A$NMaxLowercaseObfuscatingIdentifier:a$N'}\nPROGRAM Visu_ElementInterface\n");
+            string stElements = Library(Path.Combine(stFolder, "Part122Elems.library"), "Part122Elems", "ACME",
+                "pi.values['VisuBaseLibrariesAsUsed'] = ''\npi.values['VisuDoIecCodeConversion'] = True\n" +
+                "lib.get_library_manager().add_library('VisuElemBase, 3.5.0.0 (System)')\n",
+                "VisuFbElemLamp", "{attribute 'VisualElement'}\nFUNCTION_BLOCK VisuFbElemLamp\nVAR_INPUT\n\tbOn : BOOL;\nEND_VAR\n");
+            return new[] { stBase, stElements };
+        }
+
+        [Fact]
+        public void RepToolInstallsAnElementThatTheDialogListsAndTheCreatorMakes()
+        {
+            string[] libraries = VisualElementLibraries(_stFolder);
+            Directory.CreateDirectory(Path.Combine(_stFolder, "libraries"));
+            Directory.CreateDirectory(Path.Combine(_stFolder, "elements"));
+            foreach (string[] args in new[] {
+                new[] { "--createLibRepos", Path.Combine(_stFolder, "libraries"), "Part122Libs" },
+                new[] { "--installLib", "--repos=Part122Libs", libraries[0] },
+                new[] { "--installLib", "--repos=Part122Libs", libraries[1] },
+                new[] { "--installDevice", Path.Combine(Platform.BinFolder, "Data", "Devices", "ConverterDevice.devdesc.xml") },
+                new[] { "--createVisuElemRepos", "Part122", Path.Combine(_stFolder, "elements") },
+                new[] { "--installVisuElements", "Part122", "Part122Elems, 3.5.0.0 (ACME)", "Part122Elems, 3.5.0.0 (ACME)", "Part122", "VisuFbElemLamp" } })
+            {
+                Platform.Run run = Run("PELTELOR.ElreVia.RepTool.exe", new[] { "--profile=Standard" }.Concat(args).ToArray());
+                Assert.True(run.ExitCode == 0, string.Join(" ", args) + ": " + run.Output + run.Error);
+            }
+        }
+
+        [Fact]
+        public void CheckElementsOfAProjectWithOneVisualElementReportsItsCheckAndRemovesItsDevice()
+        {
+            using (LanguageObjectProject project = new LanguageObjectProject())
+            {
+                // The check application is built on the converter device, handed to the conversion service (the
+                // stand-in in part 074), then the element's texts are checked.
+                ((IDeviceRepository)SystemInstances.Get(typeof(IDeviceRepository).FullName)).ImportDevice(Path.Combine(Platform.BinFolder, "Data", "Devices", "ConverterDevice.devdesc.xml"), null);
+                // In the POU pool (outside the application), where the command's precompile context finds it.
+                project.Add(LanguageObjectProject.PouFactory, Guid.Empty, "VisuFbElemLamp", Guid.Empty.ToString(), LanguageObjectProject.StFactory.ToString(), string.Empty,
+                    "{attribute 'VisualElement'}\nFUNCTION_BLOCK VisuFbElemLamp\nVAR_INPUT\n\tbOn : BOOL;\nEND_VAR\n", "0");
+                Messages.Errors.Clear();
+                SystemInstances.MessageStorage.ClearMessages(new BuildMessageCategory());
+
+                ((ICommandManager2)SystemInstances.Engine.CommandManager).ExecuteCommand(CheckElementsCommand);
+
+                Assert.Empty(Messages.Errors);
+                // The conversion service built the check application (PLC_PRG on the converter device).
+                IMessage[] build = SystemInstances.MessageStorage.GetMessages(new BuildMessageCategory());
+                Assert.Contains(build, m => m.Text.StartsWith("Compile complete"));
+                IMessage[] messages = SystemInstances.MessageStorage.GetMessages(VisualElementRepositoryMessageCategory.Singleton);
+                Assert.Equal(Text("LocalizationCheck_Success"), messages.Last().Text);
+                Assert.Empty(SystemInstances.ObjectMgr.GetAllObjects(project.Project.Handle, "InternalConversionDevice"));
+            }
+        }
+
         /// <summary>An element library: a library project whose text list (at its root) holds one text in English and German.</summary>
         private string ElementLibrary(string stFolder)
         {

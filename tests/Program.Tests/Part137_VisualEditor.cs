@@ -10,6 +10,7 @@ using PELTELOR.ElreVia.Core.Commands;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Views;
+using PELTELOR.ElreVia.PropertyView;
 using PELTELOR.ElreVia.VisualEditor;
 using PELTELOR.ElreVia.VisualElem;
 using PELTELOR.ElreVia.VisualObject;
@@ -58,8 +59,11 @@ namespace Program.Tests
             _p.Dispose();
         }
 
-        /// <summary>An element: a rectangle with its fill colour and text as the element members the painter reads.</summary>
-        class Box : IVisualElem
+        /// <summary>
+        /// An element: a rectangle with its fill colour and text as the element members the painter reads, and its fill
+        /// colour as its one property (a property node of the property view, as 064's GenericVisualElem gives its tree).
+        /// </summary>
+        class Box : IVisualElem2
         {
             class Member : IVisualElemMember
             {
@@ -107,6 +111,30 @@ namespace Program.Tests
             public IInputConfiguration GetInputConfiguration(ITypeNodeTree tntAccording) { return null; }
             public string Text { get { return (string)GetVisualElemMember("m_StaticTexts.pstText")?.Value; } }
             public void Init(PELTELOR.ElreVia.Core.LanguageModel.ISignature signature, string stIdentifier, Guid owningObjectGuid) { }
+            public object GetPropertyRootNode()
+            {
+                IPropertyViewNodeItemFactory factory = (IPropertyViewNodeItemFactory)ComponentManager.Singleton.CreateInstance(new Guid("{2464F36C-FAA7-4680-AB6D-44DA67CA9035}"));
+                IPropertyViewNode root = factory.CreatePropertyViewNode();
+                root.Item = factory.CreatePropertyViewItem();
+                root.Item.Name = ElementName;
+                IPropertyViewNode fill = factory.CreatePropertyViewNode();
+                fill.Item = factory.CreatePropertyViewItem();
+                fill.Item.Name = "Fill colour";
+                fill.Item.Type = PropertyViewType.Color;
+                fill.Item.DataObject = Color.FromArgb((int)(uint)((System.Collections.ArrayList)_members["m_StaticColors.NormalColors.dwFillColor"])[0]);
+                root.AppendChild(fill);
+                return root;
+            }
+            public System.Collections.ArrayList PropertiesChanged(object[] changedNodes, System.Collections.ArrayList values)
+            {
+                System.Collections.ArrayList old = new System.Collections.ArrayList();
+                for (int i = 0; i < changedNodes.Length; i++)
+                {
+                    old.Add(((IPropertyViewNode)changedNodes[i]).Item.DataObject);
+                    _members["m_StaticColors.NormalColors.dwFillColor"] = new System.Collections.ArrayList { (uint)((Color)values[i]).ToArgb() };
+                }
+                return old;
+            }
         }
 
         VisualEditor Open()
@@ -156,6 +184,64 @@ namespace Program.Tests
                     .Count(c => c.R < 128 && c.G < 128);
                 Assert.True(nDark > 10, "text pixels: " + nDark);
                 Assert.Equal(Color.Yellow.ToArgb(), bmp.GetPixel(30, 125).ToArgb());
+            }
+        }
+
+        [Fact]
+        public void ElementPropertiesShowsTheSelectedRectangleAndANewFillColourRepaintsIt()
+        {
+            Guid propertyViewFactory = new Guid("{458169A4-3ABD-4340-AB70-8B75496D76AA}");
+            VisualEditor editor = Open();
+            Add(editor, new Box(new Rectangle(20, 20, 100, 60), Color.Red, null));
+            Add(editor, new Box(new Rectangle(20, 120, 200, 40), Color.Yellow, "Hello"));
+
+            // The user clicks the red rectangle, then picks View > Element Properties.
+            Mouse(editor, "MouseDown", 50, 40);
+            Mouse(editor, "MouseUp", 50, 40);
+            ICommand command = SystemInstances.Engine.CommandManager.GetBatchCommand(new[] { "view", "elementproperties" });
+            command.ExecuteBatch(command.CreateBatchArguments());
+            IPropertyViewEx view = (IPropertyViewEx)_frame.GetViews(propertyViewFactory).Single();
+            System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew();
+            while (view.GetPropertyModelProvider() != editor && watch.ElapsedMilliseconds < 5000)
+            {
+                Application.DoEvents();
+                System.Threading.Thread.Sleep(20);
+            }
+            Assert.Same(view, _frame.ActiveView);
+            Assert.Same(editor, view.GetPropertyModelProvider());
+            TreeTableView grid = Descendants(((IView)view).Control).OfType<TreeTableView>().Single();
+            TreeTableViewNode fillRow = Rows(grid.Nodes).Single(row => grid.Model.GetColumnRenderer(0).GetStringRepresentation(row, 0) == "Fill colour");
+            Assert.Equal(Color.Red.ToArgb(), ((Color)grid.GetModelNode(fillRow).GetValue(1)).ToArgb());
+
+            // The colour editor's dialog gives blue: the grid sets the accepted value into the node.
+            grid.GetModelNode(fillRow).SetValue(1, Color.Blue);
+            EditorFrame.Pump();
+
+            using (Bitmap bmp = new Bitmap(editor.Width, editor.Height))
+            {
+                editor.DrawToBitmap(bmp, new Rectangle(Point.Empty, bmp.Size));
+                Assert.Equal(Color.Blue.ToArgb(), bmp.GetPixel(70, 50).ToArgb());
+                Assert.Equal(Color.Yellow.ToArgb(), bmp.GetPixel(30, 125).ToArgb());
+            }
+        }
+
+        static IEnumerable<Control> Descendants(Control control)
+        {
+            foreach (Control child in control.Controls)
+            {
+                yield return child;
+                foreach (Control grandChild in Descendants(child))
+                    yield return grandChild;
+            }
+        }
+
+        static IEnumerable<TreeTableViewNode> Rows(IEnumerable<TreeTableViewNode> nodes)
+        {
+            foreach (TreeTableViewNode node in nodes)
+            {
+                yield return node;
+                foreach (TreeTableViewNode child in Rows(node.Nodes))
+                    yield return child;
             }
         }
 

@@ -2,3 +2,4 @@
 # one a line, from its folder (the stand-in's profile format, embedded in the program).
 PELTELOR.ElreVia.OptionStorage
 PELTELOR.ElreVia.VisualStyles
+PELTELOR.ElreVia.VisualElemRepository

@@ -26,6 +26,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                         contexts.Add(PreCompileContext.Build(objectGuid));
                 }
             }
+            // The open library projects have contexts of their own (the libraries loaded by the library loader).
+            contexts.AddRange(LibraryContexts);
             return contexts.ToArray();
         }
 

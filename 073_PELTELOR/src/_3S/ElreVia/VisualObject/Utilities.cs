@@ -232,7 +232,7 @@ namespace PELTELOR.ElreVia.VisualObject
                 string stProjectFolder = SystemInstances.Engine.Projects.PrimaryProject.Path;
                 // Cutting the project path at its last backslash leaves its folder, e.g. "C:\P\x"
                 // gives "C:\P". The path must contain a backslash.
-                int nIndex = stProjectFolder.LastIndexOf("\\");
+                int nIndex = stProjectFolder.LastIndexOf(Path.DirectorySeparatorChar);
                 stProjectFolder = stProjectFolder.Substring(0, nIndex);
                 stFilePath = Path.Combine(stProjectFolder, stFile);
                 if (!string.IsNullOrEmpty(stFilePath) && !bUseEnvironmentVariable

@@ -68,7 +68,7 @@ namespace PELTELOR.ElreVia.VisualObject
         /// <summary>The style chosen last (user option; empty where none).</summary>
         public string LastUsedVisualizationStyle
         {
-            get { return GetString(OptionKey, LAST_USED_VISUALIZATION_STYLE) ?? string.Empty; }
+            get { return GetString(OptionKey, LAST_USED_VISUALIZATION_STYLE); }
             set { OptionKey[LAST_USED_VISUALIZATION_STYLE] = value; }
         }
 
