@@ -38,10 +38,11 @@ namespace PELTELOR.ElreVia.ImagePool
             return new ImagePoolObject();
         }
 
-        /// <summary>The arguments (the pool's kind) give no other pool here.</summary>
+        /// <summary>A pool of a kind (the visualization's style pools, which 073 adds again at each start with
+        /// fixed or new guids) is not saved with the project.</summary>
         public IObject Create(params string[] stBatchArguments)
         {
-            return Create();
+            return stBatchArguments != null && stBatchArguments.Length > 0 ? new TransientImagePoolObject() : Create();
         }
 
         public void ObjectCreated(int nProjectHandle, Guid objectGuid)
@@ -196,6 +197,12 @@ namespace PELTELOR.ElreVia.ImagePool
     }
 
     /// <summary>The settings of a pool kept by its meta object.</summary>
+    [TypeGuid("{2B9D4C71-8E5A-4F03-B6D2-1A7E9C3F5084}")]
+    [StorageVersion("3.3.0.0")]
+    public class TransientImagePoolObject : ImagePoolObject, ITransientObject
+    {
+    }
+
     [TypeGuid("{A67E96C6-3FD3-4d25-A9FF-723C6B2F78CB}")]
     [StorageVersion("3.3.0.0")]
     public class ImagePoolObjectProperty : GenericObject2, IImagePoolObjectProperty, IObjectProperty

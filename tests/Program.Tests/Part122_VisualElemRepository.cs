@@ -192,11 +192,22 @@ namespace Program.Tests
         {
             string stBase = Library(Path.Combine(stFolder, "VisuElemBase.library"), "VisuElemBase", "System", string.Empty,
                 "Visu_ElementInterface", "{attribute 'VisuElementInterface'}\n{attribute 'comment' := 'Version:1.0$NMaxUppercaseObfuscatingIdentifier:A$NMaxLowercaseObfuscatingIdentifier:a$N'}\nPROGRAM Visu_ElementInterface\n");
-            string stElements = Library(Path.Combine(stFolder, "Part122Elems.library"), "Part122Elems", "ACME",
-                "pi.values['VisuBaseLibrariesAsUsed'] = ''\npi.values['VisuDoIecCodeConversion'] = True\n" +
-                "lib.get_library_manager().add_library('VisuElemBase, 3.5.0.0 (System)')\n",
-                "VisuFbElemLamp", "{attribute 'VisualElement'}\nFUNCTION_BLOCK VisuFbElemLamp\nVAR_INPUT\n\tbOn : BOOL;\nEND_VAR\n");
-            return new[] { stBase, stElements };
+            // The reference is added while the base library is installed in a repository of this process.
+            Directory.CreateDirectory(Path.Combine(stFolder, "base"));
+            try
+            {
+                string stElements = Library(Path.Combine(stFolder, "Part122Elems.library"), "Part122Elems", "ACME",
+                    "pi.values['VisuBaseLibrariesAsUsed'] = ''\npi.values['VisuDoIecCodeConversion'] = True\n" +
+                    "repo = librarymanager.insert_repository(r'" + Path.Combine(stFolder, "base") + "', 'Part122Base', -1)\n" +
+                    "librarymanager.install_library(r'" + stBase + "', repo, True)\n" +
+                    "lib.get_library_manager().add_library('VisuElemBase, 3.5.0.0 (System)')\n",
+                    "VisuFbElemLamp", "{attribute 'VisualElement'}\nFUNCTION_BLOCK VisuFbElemLamp\nVAR_INPUT\n\tbOn : BOOL;\nEND_VAR\n");
+                return new[] { stBase, stElements };
+            }
+            finally
+            {
+                Part018_ScriptDriverLibMan.RunScript("for r in librarymanager.repositories:\n    if r.name == 'Part122Base':\n        librarymanager.remove_repository(r, False)\n");
+            }
         }
 
         [Fact]
