@@ -27,6 +27,7 @@ namespace Program.Tests
     {
         static readonly Guid CheckElementsCommand = new Guid("{F7EDA3C8-0F6A-4138-B4BE-B8D84D40234E}");
         static readonly Guid VisualElemCreatorFactory = new Guid("{C089B9CC-F170-4570-8EC0-F6ACF1116D4C}");
+        static readonly Guid InterfaceFactory = new Guid("{BA500454-239A-4e1c-91E7-B63C8126B31B}");
         static readonly Guid TextListFactory = new Guid("{7A60005B-E690-45b3-8ACA-CD15950A3E73}");
 
         private readonly string _stFolder = Path.Combine(Path.GetTempPath(), "Part122_" + Guid.NewGuid().ToString("N"));
@@ -173,8 +174,9 @@ namespace Program.Tests
             IProject lib = SystemInstances.Engine.Projects.OpenProject(stPath);
             for (int i = 0; i < pous.Length; i += 2)
             {
-                string[] args = { Guid.Empty.ToString(), LanguageObjectProject.StFactory.ToString(), string.Empty, pous[i + 1], "0" };
-                IObjectFactory2 factory = (IObjectFactory2)ComponentManager.Singleton.CreateInstance(LanguageObjectProject.PouFactory);
+                bool bInterface = pous[i + 1].StartsWith("INTERFACE");
+                string[] args = bInterface ? new[] { Guid.Empty.ToString(), pous[i + 1] } : new[] { Guid.Empty.ToString(), LanguageObjectProject.StFactory.ToString(), string.Empty, pous[i + 1], "0" };
+                IObjectFactory2 factory = (IObjectFactory2)ComponentManager.Singleton.CreateInstance(bInterface ? InterfaceFactory : LanguageObjectProject.PouFactory);
                 Guid guid = SystemInstances.ObjectMgr.AddObject(lib.Handle, Guid.Empty, Guid.NewGuid(), factory.Create(args), pous[i], -1);
                 factory.ObjectCreated(lib.Handle, guid, args);
             }
@@ -185,7 +187,7 @@ namespace Program.Tests
 
         /// <summary>
         /// A small element library "Part122Elems, 3.5.0.0 (ACME)" in the folder: the function block VisuFbElemLamp with the
-        /// VisualElement attribute; the library asks for the code conversion and uses the visual element base library
+        /// VisualElement attribute, implementing IVisualElement; the library asks for the code conversion and uses the visual element base library
         /// "VisuElemBase, 3.5.0.0 (System)", made beside it, which holds the (empty) public element interface.
         /// </summary>
         public static string[] VisualElementLibraries(string stFolder)
@@ -201,7 +203,8 @@ namespace Program.Tests
                     "repo = librarymanager.insert_repository(r'" + Path.Combine(stFolder, "base") + "', 'Part122Base', -1)\n" +
                     "librarymanager.install_library(r'" + stBase + "', repo, True)\n" +
                     "lib.get_library_manager().add_library('VisuElemBase, 3.5.0.0 (System)')\n",
-                    "VisuFbElemLamp", "{attribute 'VisualElement'}\nFUNCTION_BLOCK VisuFbElemLamp\nVAR_INPUT\n\tbOn : BOOL;\nEND_VAR\n");
+                    "IVisualElement", "INTERFACE IVisualElement\n",
+                    "VisuFbElemLamp", "{attribute 'VisualElement'}\nFUNCTION_BLOCK VisuFbElemLamp IMPLEMENTS IVisualElement\nVAR_INPUT\n\tbOn : BOOL;\nEND_VAR\n");
                 return new[] { stBase, stElements };
             }
             finally
