@@ -163,6 +163,7 @@ namespace Program.Tests
                 Assert.Equal(new[] { Text("NoVisualElements_Error") }, Messages.Errors);
             }
         }
+
         /// <summary>A library project at the path made through the projects script driver, with its title, company, version
         /// 3.5.0.0 and the script lines given for it (variable lib), then the POUs given (name, declaration) at its root.</summary>
         private static string Library(string stPath, string stTitle, string stCompany, string stScript, params string[] pous)
@@ -230,6 +231,39 @@ namespace Program.Tests
                 Platform.Run run = Run("PELTELOR.ElreVia.RepTool.exe", new[] { "--profile=Standard" }.Concat(args).ToArray());
                 Assert.True(run.ExitCode == 0, string.Join(" ", args) + ": " + run.Output + run.Error);
             }
+
+            // The next start of the program: with the installed profile active, the dialog lists the element, and
+            // part 064's creator of its type makes an element of it.
+            string stScript = Path.Combine(_stFolder, "installed.py");
+            File.WriteAllText(stScript,
+                "import clr, System\n" +
+                "clr.AddReference('System.Windows.Forms')\n" +
+                "clr.AddReference('PELTELOR.ElreVia.VisualElemRepository')\n" +
+                "from PELTELOR.ElreVia.VisualElemRepository import RepositoryDialog\n" +
+                "from PELTELOR.ElreVia.VisualElemRepository.Profiles import VisualProfileManager\n" +
+                "proj = projects.create(r'" + Path.Combine(_stFolder, "Visu.project") + "', True)\n" +
+                // The manager is the program's system instance (its internal Singleton).
+                "pm = clr.GetClrType(VisualProfileManager).GetField('s_Singleton', System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(None)\n" +
+                "pm.ActiveProfile = [p for p in pm.AvailableProfiles if p.Name == 'Part122'][0]\n" +
+                "d = RepositoryDialog()\n" +
+                "d.Show()\n" +
+                // The user picks the location, then the profile.
+                "for name in ['_locationComboBox', '_profileComboBox']:\n" +
+                "    box = d.Controls.Find(name, True)[0]\n" +
+                "    box.SelectedIndex = [str(i) for i in box.Items].index('Part122')\n" +
+                "tv = d.Controls.Find('_treeTableView', True)[0]\n" +
+                "for node in tv.Nodes:\n" +
+                "    print('LISTED ' + str(tv.GetModelNode(node).GetValue(0)))\n" +
+                "d.Close()\n" +
+                // The creator factory of part 064 ({C089B9CC}), as the component manager makes it.
+                "f = System.Activator.CreateInstance(System.Type.GetType('PELTELOR.ElreVia.VisualElem.ElementCreation.VisualElemCreatorFactory, PELTELOR.ElreVia.VisualElem'))\n" +
+                "e = f.CreateInstance('VisuFbElemLamp').CreateVisualElement('Lamp1')\n" +
+                "print('CREATED ' + e.TypeName)\n");
+            Platform.Run program = Run("ElreVia.exe", "--noUI", "--profile=Standard", "--runscript=" + stScript);
+            Assert.True(program.ExitCode == 0, program.Output + program.Error);
+            string[] lines = program.Output.Split('\n').Select(l => l.Trim()).ToArray();
+            Assert.Contains("LISTED VISUFBELEMLAMP", lines);
+            Assert.Contains("CREATED VisuFbElemLamp", lines);
         }
 
         [Fact]
