@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using PELTELOR.ElreVia.ConvertedIECCode;
 using PELTELOR.ElreVia.Core;
@@ -9,6 +10,9 @@ using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.VarDeclObject;
 using PELTELOR.ElreVia.OnlineExpressionInterpreter;
 using PELTELOR.ElreVia.VisualElem;
+using PELTELOR.ElreVia.VisualElemRepository;
+using PELTELOR.ElreVia.VisualElemRepository.Profiles;
+using PELTELOR.ElreVia.VisualObject;
 using PELTELOR.ElreVia.VisuGenerated;
 using Xunit;
 
@@ -39,7 +43,12 @@ namespace Program.Tests
 
         public void Dispose()
         {
+            if (_elements != null)
+                Repository.Sources.RemoveRepositorySource(_elements, false);
+            Part018_ScriptDriverLibMan.RunScript("for r in librarymanager.repositories:\n    if r.name == 'Part022Libs':\n        librarymanager.remove_repository(r, False)\n");
             _p.Dispose();
+            if (Directory.Exists(_stFolder))
+                Directory.Delete(_stFolder, true);
         }
 
         /// <summary>A GVL under the application declaring the variables.</summary>
@@ -53,42 +62,95 @@ namespace Program.Tests
             SystemInstances.ObjectMgr.SetObject(mo, true, null);
         }
 
-        class NamedType : TypeNodeType
+        static readonly Guid InterfaceFactory = new Guid("{BA500454-239A-4e1c-91E7-B63C8126B31B}");
+        static readonly Guid VisualElemCreatorFactory = new Guid("{C089B9CC-F170-4570-8EC0-F6ACF1116D4C}");
+        const string ElementLibrary = "Part022Elems, 3.5.0.0 (ACME)";
+
+        readonly string _stFolder = Path.Combine(Path.GetTempPath(), "Part022_" + Guid.NewGuid().ToString("N"));
+        IRepositorySource _elements;
+
+        static IVisualElementRepository Repository
         {
-            public NamedType(string stName)
+            get { return (IVisualElementRepository)SystemInstances.Get(typeof(IVisualElementRepository).FullName); }
+        }
+
+        /// <summary>A library project at the path (title, company, version 3.5.0.0, the script lines given for it) with the POUs given.</summary>
+        static void Library(string stPath, string stTitle, string stCompany, string stScript, params string[] pous)
+        {
+            Part018_ScriptDriverLibMan.RunScript("lib = projects.create(r'" + stPath + "', False)\n" +
+                "pi = lib.get_project_info()\n" +
+                "pi.title = '" + stTitle + "'\npi.company = '" + stCompany + "'\npi.version = System.Version('3.5.0.0')\n" +
+                stScript + "lib.save()\nlib.close()\n");
+            IProject lib = SystemInstances.Engine.Projects.OpenProject(stPath);
+            for (int i = 0; i < pous.Length; i += 2)
             {
-                m_name = stName;
-                m_qualifiedName = stName;
+                bool bInterface = pous[i + 1].StartsWith("INTERFACE");
+                string[] args = bInterface ? new[] { Guid.Empty.ToString(), pous[i + 1] } : new[] { Guid.Empty.ToString(), LanguageObjectProject.StFactory.ToString(), string.Empty, pous[i + 1], "0" };
+                IObjectFactory2 factory = (IObjectFactory2)ComponentManager.Singleton.CreateInstance(bInterface ? InterfaceFactory : LanguageObjectProject.PouFactory);
+                Guid guid = SystemInstances.ObjectMgr.AddObject(lib.Handle, Guid.Empty, Guid.NewGuid(), factory.Create(args), pous[i], -1);
+                factory.ObjectCreated(lib.Handle, guid, args);
             }
+            lib.Save();
+            lib.Close();
         }
 
-        class Tree : ITypeNodeTree
+        /// <summary>
+        /// Installs the rectangle (VisuFbElemSimple, its fill colour animated through a pointer to the colour variables)
+        /// and the text element (VisuFbElemTextfield, its static text) from a small element library on the visual element
+        /// base library, both in a library repository of this process, into a location of the element repository whose
+        /// profile is made active (as part 122's test installs them with the repository tool).
+        /// </summary>
+        void InstallElements()
         {
-            public Tree(params ITypeNode[] nodes) { TypeNodes = nodes; }
-            public ITypeNode[] TypeNodes { get; private set; }
-            public string Name { get { return "VisuFbElemSimple"; } }
-            public void Accept(ITypeNodeVisitor vis) { foreach (ITypeNode n in TypeNodes) n.Accept(vis); }
-            public void MergeWithLanguageModel(ISignature newRootSign) { }
+            Directory.CreateDirectory(Path.Combine(_stFolder, "libraries"));
+            Directory.CreateDirectory(Path.Combine(_stFolder, "elements"));
+            ((PELTELOR.ElreVia.DeviceObject.IDeviceRepository)SystemInstances.Get(typeof(PELTELOR.ElreVia.DeviceObject.IDeviceRepository).FullName)).ImportDevice(Path.Combine(Platform.BinFolder, "Data", "Devices", "ConverterDevice.devdesc.xml"), null);
+            string stBase = Path.Combine(_stFolder, "VisuElemBase.library");
+            Library(stBase, "VisuElemBase", "System", string.Empty,
+                "Visu_ElementInterface", "{attribute 'VisuElementInterface'}\n{attribute 'comment' := 'Version:1.0$NMaxUppercaseObfuscatingIdentifier:A$NMaxLowercaseObfuscatingIdentifier:a$N'}\nPROGRAM Visu_ElementInterface\n");
+            Part018_ScriptDriverLibMan.RunScript("repo = librarymanager.insert_repository(r'" + Path.Combine(_stFolder, "libraries") + "', 'Part022Libs', -1)\n" +
+                "librarymanager.install_library(r'" + stBase + "', repo, True)\n");
+            string stElements = Path.Combine(_stFolder, "Part022Elems.library");
+            Library(stElements, "Part022Elems", "ACME",
+                "pi.values['VisuBaseLibrariesAsUsed'] = ''\npi.values['VisuDoIecCodeConversion'] = True\n" +
+                "lib.get_library_manager().add_library('VisuElemBase, 3.5.0.0 (System)')\n",
+                "IVisualElement", "INTERFACE IVisualElement\n",
+                "VisuFbColorPair", "FUNCTION_BLOCK VisuFbColorPair\nVAR_INPUT\n\t{attribute 'Animation'}\n\tdwFillColor : DWORD;\nEND_VAR\n",
+                "VisuFbColors", "FUNCTION_BLOCK VisuFbColors\nVAR_INPUT\n\tNormalColors : VisuFbColorPair;\nEND_VAR\n",
+                "VisuFbColorVariables", "FUNCTION_BLOCK VisuFbColorVariables\nVAR_INPUT\n\tColorVars : VisuFbColors;\nEND_VAR\n",
+                "VisuFbStaticTexts", "FUNCTION_BLOCK VisuFbStaticTexts\nVAR_INPUT\n\tpstText : STRING;\nEND_VAR\n",
+                "VisuFbElemSimple", "{attribute 'VisualElement'}\nFUNCTION_BLOCK VisuFbElemSimple IMPLEMENTS IVisualElement\nVAR_INPUT\n\tm_pColorVariables : POINTER TO VisuFbColorVariables;\nEND_VAR\n",
+                "VisuFbElemTextfield", "{attribute 'VisualElement'}\nFUNCTION_BLOCK VisuFbElemTextfield IMPLEMENTS IVisualElement\nVAR_INPUT\n\tm_StaticTexts : VisuFbStaticTexts;\nEND_VAR\n");
+            Part018_ScriptDriverLibMan.RunScript("repo = [r for r in librarymanager.repositories if r.name == 'Part022Libs'][0]\n" +
+                "librarymanager.install_library(r'" + stElements + "', repo, True)\n");
+
+            _elements = Repository.Sources.AddRepositorySource("Part022", Path.Combine(_stFolder, "elements"), false);
+            Repository.BeginUpdate();
+            Repository.InstallElement(_elements, "Part022", ElementLibrary, ElementLibrary, "VisuFbElemSimple");
+            Repository.InstallElement(_elements, "Part022", ElementLibrary, ElementLibrary, "VisuFbElemTextfield");
+            Repository.EndUpdate();
+            VisualProfileManager profiles = (VisualProfileManager)SystemInstances.Get(typeof(IVisualizationProfileManager).FullName);
+            profiles.ActiveProfile = profiles.AvailableProfiles.Single(p => p.Name == "Part022");
         }
 
-        /// <summary>The rectangle: its fill colour animated (a pointer to the colour animation) from the variable.</summary>
-        static ITypeNodeTree Rectangle(string stColorVariable)
+        /// <summary>An element made by part 064's creator of the type, with the creator's properties set as given.</summary>
+        static IVisualElem Create(string stType, string stInstance, string stProperty, string stValue)
         {
-            PointerTypeNode colors = new PointerTypeNode(null, "m_pDynamicColors", new NamedType("VisuStructDynamicColors"), true, null, null);
-            BasicTypeNode fill = new BasicTypeNode(colors, "dwFillColor", new NamedType("DWORD"), true, null, null);
-            colors.AddChild(fill);
-            fill.Value = stColorVariable;
-            return new Tree(colors);
+            IVisualElemCreator creator = ((IVisualElemCreatorFactory)ComponentManager.Singleton.CreateInstance(VisualElemCreatorFactory)).CreateInstance(stType);
+            creator.GetType().GetProperty(stProperty).SetValue(creator, stValue, null);
+            return creator.CreateVisualElement(stInstance);
         }
 
-        /// <summary>The text element: its static text.</summary>
-        static ITypeNodeTree TextElement(string stText)
+        /// <summary>The visualization with the rectangle (fill colour variable) and the text element, as stored.</summary>
+        IVisualElem[] Visualization(string stColorVariable, out Guid visu)
         {
-            StructuredTypeNode texts = new StructuredTypeNode(null, "m_StaticTexts", false, new NamedType("VisuStructStaticTexts"), null, null);
-            BasicTypeNode text = new BasicTypeNode(texts, "pstText", new NamedType("STRING"), true, null, null);
-            texts.AddChild(text);
-            text.Value = stText;
-            return new Tree(texts);
+            InstallElements();
+            visu = _p.Add(VisualObjectFactory, _p.Application, "Visualization");
+            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_p.Project.Handle, visu);
+            ((IVisualObject)mo.Object).VisualElemList.Add(Create("VisuFbElemSimple", "Rectangle", "ColorExpression", stColorVariable));
+            ((IVisualObject)mo.Object).VisualElemList.Add(Create("VisuFbElemTextfield", "Text", "Text", "Hello"));
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+            return ((IVisualObject)SystemInstances.ObjectMgr.GetObjectToRead(_p.Project.Handle, visu).Object).VisualElemList.Cast<IVisualElem>().ToArray();
         }
 
         /// <summary>
@@ -157,19 +219,24 @@ namespace Program.Tests
         {
             AddGvl("VAR_GLOBAL\n\tdwFillColor : DWORD;\nEND_VAR\n");
             Assert.True(SystemInstances.LanguageModelMgr.GenerateCode(_p.Application, false, false));
-            Guid visu = _p.Add(VisualObjectFactory, _p.Application, "Visualization");
+            Guid visu;
+            IVisualElem[] elements = Visualization("GVL.dwFillColor", out visu);
             GeneratedVisu generated = new GeneratedVisu(_p, visu);
 
             IAssignment[] init;
             IUpdateAssignment[] update;
-            generated.Collect(Rectangle("GVL.dwFillColor"), 0, out init, out update);
+            generated.Collect(elements[0].DescriptionTree, 0, out init, out update);
+            foreach (IUpdateAssignment u in update) Console.WriteLine("UPDATE " + u.CompletePath + " = " + u.Value);
+            foreach (IAssignment a in init) Console.WriteLine("INIT " + a.CompletePath + " = " + a.Value);
             IUpdateAssignment color = Assert.Single(update);
             Assert.Equal("m_pDynamicColors.dwFillColor", color.CompletePath);
             Assert.Equal("GVL.dwFillColor", color.Value);
             Assert.Empty(init);
             Assert.Empty(generated.Errors);
 
-            generated.Collect(TextElement("Hello"), 1, out init, out update);
+            generated.Collect(elements[1].DescriptionTree, 1, out init, out update);
+            foreach (IUpdateAssignment u in update) Console.WriteLine("UPDATE " + u.CompletePath + " = " + u.Value);
+            foreach (IAssignment a in init) Console.WriteLine("INIT " + a.CompletePath + " = " + a.Value);
             IAssignment text = Assert.Single(init);
             Assert.Equal("m_StaticTexts.pstText", text.CompletePath);
             Assert.Equal("Hello", text.Value);
@@ -181,11 +248,13 @@ namespace Program.Tests
         {
             AddGvl("VAR_GLOBAL\n\tdwFillColor : DWORD;\nEND_VAR\n");
             Assert.True(SystemInstances.LanguageModelMgr.GenerateCode(_p.Application, false, false));
-            GeneratedVisu generated = new GeneratedVisu(_p, _p.Add(VisualObjectFactory, _p.Application, "Visualization"));
+            Guid visu;
+            IVisualElem[] elements = Visualization("GVL.dwLineColor", out visu);
+            GeneratedVisu generated = new GeneratedVisu(_p, visu);
 
             IAssignment[] init;
             IUpdateAssignment[] update;
-            generated.Collect(Rectangle("GVL.dwLineColor"), 0, out init, out update);
+            generated.Collect(elements[0].DescriptionTree, 0, out init, out update);
 
             Assert.Equal("GVL.dwLineColor", Assert.Single(update).Value);
             Assert.Contains("GVL.dwLineColor", Assert.Single(generated.Errors));

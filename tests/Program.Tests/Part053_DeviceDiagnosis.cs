@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -10,8 +11,11 @@ using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.DeviceObject;
 using PELTELOR.ElreVia.VisualElem;
+using PELTELOR.ElreVia.VisualElemRepository;
+using PELTELOR.ElreVia.VisualElemRepository.Profiles;
 using PELTELOR.ElreVia.VisualObject;
 using Xunit;
+using IRepositorySource = PELTELOR.ElreVia.VisualElemRepository.IRepositorySource;
 
 namespace Program.Tests
 {
@@ -99,6 +103,52 @@ namespace Program.Tests
             return GenerateCommand.LastGenerators.OfType<Generator>().Single();
         }
 
+        /// <summary>Runs the repository tool of bin/ with the options (application data) in the folder.</summary>
+        static void RepTool(string stFolder, params string[] args)
+        {
+            ProcessStartInfo info = new ProcessStartInfo("mono", "\"" + Path.Combine(Platform.BinFolder, "PELTELOR.ElreVia.RepTool.exe") + "\" --profile=Standard " + string.Join(" ", args.Select(a => "\"" + a + "\"")))
+                { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true, WorkingDirectory = Platform.BinFolder };
+            info.EnvironmentVariables["XDG_CONFIG_HOME"] = Path.Combine(stFolder, "config");
+            using (Process p = Process.Start(info))
+            {
+                var stderr = p.StandardError.ReadToEndAsync();
+                string stOutput = p.StandardOutput.ReadToEnd();
+                p.WaitForExit();
+                Assert.True(p.ExitCode == 0, string.Join(" ", args) + ": " + stOutput + stderr.Result);
+            }
+        }
+
+        /// <summary>
+        /// Installs the element types the page needs, the frame and the line, from a small element library (as part 122's
+        /// test makes it) with the repository tool; this process then uses its locations with its profile active.
+        /// </summary>
+        IRepositorySource InstallElements()
+        {
+            string stLibrary = Part122_VisualElemRepository.VisualElementLibraries(_stModules)[1];
+            // The frame the generator shows each device in, and the line of the page template.
+            IProject lib = SystemInstances.Engine.Projects.OpenProject(stLibrary);
+            foreach (string stElement in new[] { "VisuFbFrame", "VisuFbElemLine" })
+            {
+                string[] args = { Guid.Empty.ToString(), LanguageObjectProject.StFactory.ToString(), string.Empty, "{attribute 'VisualElement'}\nFUNCTION_BLOCK " + stElement + " IMPLEMENTS IVisualElement\n", "0" };
+                IObjectFactory2 factory = (IObjectFactory2)ComponentManager.Singleton.CreateInstance(LanguageObjectProject.PouFactory);
+                factory.ObjectCreated(lib.Handle, SystemInstances.ObjectMgr.AddObject(lib.Handle, Guid.Empty, Guid.NewGuid(), factory.Create(args), stElement, -1), args);
+            }
+            lib.Save();
+            lib.Close();
+            Directory.CreateDirectory(Path.Combine(_stModules, "libraries"));
+            Directory.CreateDirectory(Path.Combine(_stModules, "elements"));
+            RepTool(_stModules, "--createLibRepos", Path.Combine(_stModules, "libraries"), "Part053Libs");
+            RepTool(_stModules, "--installLib", "--repos=Part053Libs", Path.Combine(_stModules, "VisuElemBase.library"));
+            RepTool(_stModules, "--installLib", "--repos=Part053Libs", stLibrary);
+            RepTool(_stModules, "--installDevice", Path.Combine(Platform.BinFolder, "Data", "Devices", "ConverterDevice.devdesc.xml"));
+            RepTool(_stModules, "--createVisuElemRepos", "Part053", Path.Combine(_stModules, "elements"));
+            RepTool(_stModules, "--installVisuElements", "Part053", "Part122Elems, 3.5.0.0 (ACME)", "Part122Elems, 3.5.0.0 (ACME)", "Part053", "VisuFbFrame,VisuFbElemLine");
+            IRepositorySource source = ((IVisualElementRepository)SystemInstances.Get(typeof(IVisualElementRepository).FullName)).Sources.AddRepositorySource("Part053", Path.Combine(_stModules, "elements"), false);
+            VisualProfileManager profiles = (VisualProfileManager)SystemInstances.Get(typeof(IVisualizationProfileManager).FullName);
+            profiles.ActiveProfile = profiles.AvailableProfiles.Single(p => p.Name == "Part053");
+            return source;
+        }
+
         [Fact]
         public void GeneratingForTwoDevicesCreatesTheirDiagnosisVisualizationsFromTheTemplatesTheSettingsName()
         {
@@ -107,17 +157,31 @@ namespace Program.Tests
             AddTemplate("PlcDiag", 0xFF0000);
             AddTemplate("ParentDiag", 0xFFFF00);
             AddTemplate("SlaveDiag", 0x00FF00);
+            IRepositorySource source = InstallElements();
+            try
+            {
+                // The page template's line, which links a device's frame to its parent's.
+                IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_p.Project.Handle, Find("DDGPage"));
+                IVisualElemCreatorFactory elements = (IVisualElemCreatorFactory)ComponentManager.Singleton.CreateInstance(ElemFactory);
+                ((IVisualObject)mo.Object).VisualElemList.Add(elements.CreateInstance("VisuFbElemLine").CreateVisualElement("DDGLine"));
+                SystemInstances.ObjectMgr.SetObject(mo, true, null);
 
-            Generator generator = GenerateWith("DDGPage");
+                Generator generator = GenerateWith("DDGPage");
 
-            Assert.Equal(0xFF0000, BackgroundOf("PLC_DDG"));
-            Assert.Equal(0x00FF00, BackgroundOf("Master_DDG"));
-            // The page of frames and lines needs the line of the page template and the frame element, which no
-            // element library installs here.
-            Assert.Equal(new[] { "The diagnosis page template lacks the elements: DDGLine, VisuFbFrame" }, generator.Messages.ToArray());
-            IVisualObject page;
-            bool bResize;
-            Assert.False(new VisuExtender().GetPageVisuForInstance(_instance, out page, out bResize));
+                Assert.Empty(generator.Messages);
+                Assert.Equal(0xFF0000, BackgroundOf("PLC_DDG"));
+                Assert.Equal(0x00FF00, BackgroundOf("Master_DDG"));
+                // The instance's page: a copy of the page template with a frame for each device and a line between them.
+                IVisualObject page;
+                bool bResize;
+                Assert.True(new VisuExtender().GetPageVisuForInstance(_instance, out page, out bResize));
+                Assert.Equal(0x0000FF, ((IVisualElemList3)page.VisualElemList).Background.BackgroundColor);
+                Assert.Equal(new[] { "PLC:VisuFbFrame", "Master:VisuFbFrame", "Line:VisuFbElemLine" }, page.VisualElemList.Cast<IVisualElem>().Select(e => e.InstanceName + ":" + e.TypeName).ToArray());
+            }
+            finally
+            {
+                ((IVisualElementRepository)SystemInstances.Get(typeof(IVisualElementRepository).FullName)).Sources.RemoveRepositorySource(source, false);
+            }
         }
 
         [Fact]

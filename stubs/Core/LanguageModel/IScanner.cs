@@ -497,7 +497,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         Input = 10608,
         InOutDialog = 10609,
         InOut = 10610,
-        FUNCTIONBLOCK = 10611,
+        FUNCTIONBLOCK = FUNCTION_BLOCK,
         ConstVariables = 10612,
         // Further spellings and members the visualization code generation (part 073) uses.
         Equality = EQ, Inequality = NE, NOT_EQUAL = NE, NotEquals = NE, Assign = ASSIGN, BitAnd = AND, BitOr = OR,

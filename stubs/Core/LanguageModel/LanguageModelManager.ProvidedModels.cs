@@ -1,11 +1,12 @@
 // Part of the stand-in for the platform: the language models with error pragmas that providers put into the
-// language model manager (PutLanguageModel), kept by the ids of their POUs until removed; a compile of their application
+// language model manager (PutLanguageModel; a structured provider's structured model, else the text), kept by the ids of their POUs until removed; a compile of their application
 // reports the error pragmas of their bodies ({messageguid '<object>'} {error '<text>' ...}) as errors.
 using System;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using System.Xml;
 using PELTELOR.ElreVia.Core.Messages;
+using PELTELOR.ElreVia.Core.Objects;
 
 namespace PELTELOR.ElreVia.Core.LanguageModel
 {
@@ -24,6 +25,21 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
         private void KeepProvidedModel(ILanguageModelProvider languageModelProvider)
         {
+            // The compiler (3.5.1.0 and newer) asks a structured provider for its structured model; the text where it gives none.
+            IStructuredLanguageModelProvider structuredProvider = languageModelProvider as IStructuredLanguageModelProvider;
+            ILanguageModel structuredModel = structuredProvider != null ? structuredProvider.GetStructuredLanguageModel(CreateLanguageModelBuilder()) : null;
+            if (structuredModel != null)
+            {
+                IMetaObject mo = languageModelProvider.MetaObject;
+                Guid structuredApplicationGuid = mo != null ? ApplicationOf(mo.ProjectHandle, mo.ObjectGuid) : Guid.Empty;
+                foreach (ILMPOU pou in structuredModel.Pous)
+                {
+                    string stBody = pou.Body != null ? pou.Body.ToString() : string.Empty;
+                    if (stBody.Contains("{error '"))
+                        _providedModels[pou.POUGuid] = new ProvidedModel { ApplicationGuid = structuredApplicationGuid, Body = stBody };
+                }
+                return;
+            }
             string stModel = languageModelProvider.GetLanguageModel();
             // Only the models with error pragmas are kept: they are all that the stand-in's compile reads.
             if (string.IsNullOrEmpty(stModel) || !stModel.Contains("{error '"))
