@@ -26,8 +26,8 @@ namespace Program.Tests
     /// visualization code, so GeneratedVisu below does what that code does: it hands 022 the visualization's
     /// create arguments and instance (with 022's visualization data) and collects; the variable is one of a GVL
     /// of the application, whose code is generated (stand-in compiler), so 022's online expression resolves it.
-    /// The element trees are made with 064's type-node classes: 064's element creators need the element types
-    /// installed in 122's repository, and no element library is installed here.
+    /// The elements are made by 064's element creators ({C089B9CC}) from element types installed in 122's
+    /// repository (a small element library of this test), and put into the visualization.
     /// </summary>
     public class Part022_VisuGenerated : IDisposable
     {
@@ -119,7 +119,7 @@ namespace Program.Tests
                 "VisuFbColors", "FUNCTION_BLOCK VisuFbColors\nVAR_INPUT\n\tNormalColors : VisuFbColorPair;\nEND_VAR\n",
                 "VisuFbColorVariables", "FUNCTION_BLOCK VisuFbColorVariables\nVAR_INPUT\n\tColorVars : VisuFbColors;\nEND_VAR\n",
                 "VisuFbStaticTexts", "FUNCTION_BLOCK VisuFbStaticTexts\nVAR_INPUT\n\tpstText : STRING;\nEND_VAR\n",
-                "VisuFbElemSimple", "{attribute 'VisualElement'}\nFUNCTION_BLOCK VisuFbElemSimple IMPLEMENTS IVisualElement\nVAR_INPUT\n\tm_pColorVariables : POINTER TO VisuFbColorVariables;\nEND_VAR\n",
+                "VisuFbElemSimple", "{attribute 'VisualElement'}\nFUNCTION_BLOCK VisuFbElemSimple IMPLEMENTS IVisualElement\nVAR_INPUT\n\t{attribute 'Animation'}\n\tm_pColorVariables : POINTER TO VisuFbColorVariables;\nEND_VAR\n",
                 "VisuFbElemTextfield", "{attribute 'VisualElement'}\nFUNCTION_BLOCK VisuFbElemTextfield IMPLEMENTS IVisualElement\nVAR_INPUT\n\tm_StaticTexts : VisuFbStaticTexts;\nEND_VAR\n");
             Part018_ScriptDriverLibMan.RunScript("repo = [r for r in librarymanager.repositories if r.name == 'Part022Libs'][0]\n" +
                 "librarymanager.install_library(r'" + stElements + "', repo, True)\n");
@@ -221,22 +221,19 @@ namespace Program.Tests
             Assert.True(SystemInstances.LanguageModelMgr.GenerateCode(_p.Application, false, false));
             Guid visu;
             IVisualElem[] elements = Visualization("GVL.dwFillColor", out visu);
+            Assert.Equal(new[] { "VisuFbElemSimple", "VisuFbElemTextfield" }, elements.Select(e => e.TypeName).ToArray());
             GeneratedVisu generated = new GeneratedVisu(_p, visu);
 
             IAssignment[] init;
             IUpdateAssignment[] update;
             generated.Collect(elements[0].DescriptionTree, 0, out init, out update);
-            foreach (IUpdateAssignment u in update) Console.WriteLine("UPDATE " + u.CompletePath + " = " + u.Value);
-            foreach (IAssignment a in init) Console.WriteLine("INIT " + a.CompletePath + " = " + a.Value);
             IUpdateAssignment color = Assert.Single(update);
-            Assert.Equal("m_pDynamicColors.dwFillColor", color.CompletePath);
+            Assert.Equal("m_pColorVariables..ColorVars.NormalColors.dwFillColor", color.CompletePath);
             Assert.Equal("GVL.dwFillColor", color.Value);
             Assert.Empty(init);
             Assert.Empty(generated.Errors);
 
             generated.Collect(elements[1].DescriptionTree, 1, out init, out update);
-            foreach (IUpdateAssignment u in update) Console.WriteLine("UPDATE " + u.CompletePath + " = " + u.Value);
-            foreach (IAssignment a in init) Console.WriteLine("INIT " + a.CompletePath + " = " + a.Value);
             IAssignment text = Assert.Single(init);
             Assert.Equal("m_StaticTexts.pstText", text.CompletePath);
             Assert.Equal("Hello", text.Value);

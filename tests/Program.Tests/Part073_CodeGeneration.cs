@@ -1,9 +1,15 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Xml.Linq;
 using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.VarDeclObject;
+using PELTELOR.ElreVia.VisualElem;
+using PELTELOR.ElreVia.VisualElemRepository;
+using PELTELOR.ElreVia.VisualElemRepository.Profiles;
 using PELTELOR.ElreVia.VisualObject;
 using PELTELOR.ElreVia.VisualObject.VisualUserManagement;
 using Xunit;
@@ -22,9 +28,80 @@ namespace Program.Tests
 
         readonly TaskProject _p = new TaskProject();
 
+        readonly string _stFolder = Path.Combine(Path.GetTempPath(), "Part073_" + Guid.NewGuid().ToString("N"));
+
         public void Dispose()
         {
             _p.Dispose();
+            if (Directory.Exists(_stFolder))
+                Directory.Delete(_stFolder, true);
+        }
+
+        /// <summary>A library project (title, company ACME, version 3.5.0.0, the script lines given for it) with the POUs given, installed in the repository 'Part073Libs'.</summary>
+        void InstallLibrary(string stTitle, string stScript, params string[] pous)
+        {
+            string stPath = Path.Combine(_stFolder, stTitle + ".library");
+            Part018_ScriptDriverLibMan.RunScript("lib = projects.create(r'" + stPath + "', False)\npi = lib.get_project_info()\n" +
+                "pi.title = '" + stTitle + "'\npi.company = 'ACME'\npi.version = System.Version('3.5.0.0')\n" + stScript + "lib.save()\nlib.close()\n");
+            IProject lib = SystemInstances.Engine.Projects.OpenProject(stPath);
+            for (int i = 0; i < pous.Length; i += 2)
+            {
+                bool bInterface = pous[i + 1].StartsWith("INTERFACE");
+                string[] args = bInterface ? new[] { Guid.Empty.ToString(), pous[i + 1] } : new[] { Guid.Empty.ToString(), LanguageObjectProject.StFactory.ToString(), string.Empty, pous[i + 1], "0" };
+                IObjectFactory2 factory = (IObjectFactory2)ComponentManager.Singleton.CreateInstance(bInterface ? new Guid("{BA500454-239A-4e1c-91E7-B63C8126B31B}") : LanguageObjectProject.PouFactory);
+                factory.ObjectCreated(lib.Handle, SystemInstances.ObjectMgr.AddObject(lib.Handle, Guid.Empty, Guid.NewGuid(), factory.Create(args), pous[i], -1), args);
+            }
+            lib.Save();
+            lib.Close();
+            Part018_ScriptDriverLibMan.RunScript("librarymanager.install_library(r'" + stPath + "', [r for r in librarymanager.repositories if r.name == 'Part073Libs'][0], True)\n");
+        }
+
+        [Fact]
+        public void BuildWithARectangleGivesItsColourTheGvlVariable()
+        {
+            Directory.CreateDirectory(Path.Combine(_stFolder, "libraries"));
+            Directory.CreateDirectory(Path.Combine(_stFolder, "elements"));
+            ((PELTELOR.ElreVia.DeviceObject.IDeviceRepository)SystemInstances.Get(typeof(PELTELOR.ElreVia.DeviceObject.IDeviceRepository).FullName)).ImportDevice(Path.Combine(Platform.BinFolder, "Data", "Devices", "ConverterDevice.devdesc.xml"), null);
+            Part018_ScriptDriverLibMan.RunScript("librarymanager.insert_repository(r'" + Path.Combine(_stFolder, "libraries") + "', 'Part073Libs', -1)\n");
+            IVisualElementRepository repository = (IVisualElementRepository)SystemInstances.Get(typeof(IVisualElementRepository).FullName);
+            IRepositorySource elements = null;
+            try
+            {
+                InstallLibrary("VisuElemBase", string.Empty, "Visu_ElementInterface",
+                    "{attribute 'VisuElementInterface'}\n{attribute 'comment' := 'Version:1.0$NMaxUppercaseObfuscatingIdentifier:A$NMaxLowercaseObfuscatingIdentifier:a$N'}\nPROGRAM Visu_ElementInterface\n");
+                InstallLibrary("Part073Elems", "pi.values['VisuBaseLibrariesAsUsed'] = ''\npi.values['VisuDoIecCodeConversion'] = True\nlib.get_library_manager().add_library('VisuElemBase, 3.5.0.0 (ACME)')\n",
+                    "IVisualElement", "INTERFACE IVisualElement\n",
+                    "VisuFbColorPair", "FUNCTION_BLOCK VisuFbColorPair\nVAR_INPUT\n\t{attribute 'Animation'}\n\tdwFillColor : DWORD;\nEND_VAR\n",
+                    "VisuFbColors", "FUNCTION_BLOCK VisuFbColors\nVAR_INPUT\n\tNormalColors : VisuFbColorPair;\nEND_VAR\n",
+                    "VisuFbColorVariables", "FUNCTION_BLOCK VisuFbColorVariables\nVAR_INPUT\n\tColorVars : VisuFbColors;\nEND_VAR\n",
+                    "VisuFbElemSimple", "{attribute 'VisualElement'}\nFUNCTION_BLOCK VisuFbElemSimple IMPLEMENTS IVisualElement\nVAR_INPUT\n\t{attribute 'Animation'}\n\tm_pColorVariables : POINTER TO VisuFbColorVariables;\nEND_VAR\n");
+                elements = repository.Sources.AddRepositorySource("Part073", Path.Combine(_stFolder, "elements"), false);
+                repository.InstallElement(elements, "Part073", "Part073Elems, 3.5.0.0 (ACME)", "Part073Elems, 3.5.0.0 (ACME)", "VisuFbElemSimple");
+                Guid visu = _p.Add(VisualObjectFactory, _p.Application, "Visu1");
+                VisualProfileManager profiles = (VisualProfileManager)SystemInstances.Get(typeof(IVisualizationProfileManager).FullName);
+                profiles.ActiveProfile = profiles.AvailableProfiles.Single(p => p.Name == "Part073");
+                Guid gvl = _p.Add(new Guid("{5B8AA524-6574-48c0-B33E-215C0DABB02D}"), _p.Application, "GVL");
+                IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_p.Project.Handle, gvl);
+                ((ITextVarDeclObject)mo.Object.GetType().GetProperty("Interface").GetValue(mo.Object, null)).TextDocument.Text = "VAR_GLOBAL\n\tdwFill : DWORD;\nEND_VAR\n";
+                SystemInstances.ObjectMgr.SetObject(mo, true, null);
+                IVisualElemCreator creator = ((IVisualElemCreatorFactory)ComponentManager.Singleton.CreateInstance(new Guid("{C089B9CC-F170-4570-8EC0-F6ACF1116D4C}"))).CreateInstance("VisuFbElemSimple");
+                creator.GetType().GetProperty("ColorExpression").SetValue(creator, "GVL.dwFill", null);
+                mo = SystemInstances.ObjectMgr.GetObjectToModify(_p.Project.Handle, visu);
+                ((IVisualObject)mo.Object).VisualElemList.Add(creator.CreateVisualElement("Rectangle"));
+                SystemInstances.ObjectMgr.SetObject(mo, true, null);
+
+                SystemInstances.LanguageModelMgr.Compile(_p.Application);
+
+                string stModel = _p.Read<ILanguageModelProvider>(visu).GetLanguageModel();
+                File.WriteAllText("/tmp/h16model.xml", stModel);
+                Assert.Contains("GVL.dwFill", stModel);
+            }
+            finally
+            {
+                if (elements != null)
+                    repository.Sources.RemoveRepositorySource(elements, false);
+                Part018_ScriptDriverLibMan.RunScript("for r in librarymanager.repositories:\n    if r.name == 'Part073Libs':\n        librarymanager.remove_repository(r, False)\n");
+            }
         }
 
         [Fact]

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
@@ -12,7 +13,10 @@ using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Views;
 using PELTELOR.ElreVia.PropertyView;
 using PELTELOR.ElreVia.VisualEditor;
+using PELTELOR.ElreVia.DeviceObject;
 using PELTELOR.ElreVia.VisualElem;
+using PELTELOR.ElreVia.VisualElemRepository;
+using PELTELOR.ElreVia.VisualElemRepository.Profiles;
 using PELTELOR.ElreVia.VisualObject;
 using Xunit;
 
@@ -22,10 +26,10 @@ namespace Program.Tests
     /// Part 137 VisualEditor: a visualization (Add Object > Visualization of part 073) opens in the visual editor as
     /// a double click opens it; the editor draws its elements through the element painter as offline paint
     /// commands of part 007, moves them by drag with undo, and runs the part's commands (select all, align left,
-    /// background). The elements are plain rectangles with a fill colour and a text (Box below): the elements of
-    /// 064's creators need the element types installed in the visual element repository (part 122, not built).
+    /// background). The elements are made by part 064's creators of the type VisuFbElemSimple, installed once for the
+    /// class in a visual element repository (part 122) from a small element library.
     /// </summary>
-    public class Part137_VisualEditor : IDisposable
+    public class Part137_VisualEditor : IDisposable, IClassFixture<Part137_VisualEditor.Elements>
     {
         static readonly Guid VisualObjectFactory = new Guid("{C351E8A2-C063-47de-A429-EE0BED555955}");
         static readonly Guid SelectAll = new Guid("{04F25B75-8EBF-41f2-86B5-8A7B4153C1D2}");
@@ -33,12 +37,89 @@ namespace Program.Tests
         static readonly Guid Background = new Guid("{DF2EB79B-29DA-4c1c-84AF-CC6D606890CC}");
         static readonly Guid Undo = new Guid("{9ECCAF22-3293-4165-943E-88C2C40B4A58}");
 
+        /// <summary>
+        /// The element type VisuFbElemSimple (a rectangle with position, fill colour and text), installed as the
+        /// repository tool installs it (026): a library repository with the element library "Part137Elems, 3.5.0.0
+        /// (ACME)" and its base library, the converter device, and the visual element repository "Part137" whose
+        /// profile "Part137" holds the element.
+        /// </summary>
+        public class Elements : IDisposable
+        {
+            static readonly Guid InterfaceFactory = new Guid("{BA500454-239A-4e1c-91E7-B63C8126B31B}");
+            static readonly Guid DutFactory = new Guid("{661FEE33-9787-4975-9672-A21A5E4D3FB2}");
+            readonly string _stFolder = Path.Combine(Path.GetTempPath(), "Part137_" + Guid.NewGuid().ToString("N"));
+            readonly PELTELOR.ElreVia.VisualElemRepository.IRepositorySource _source;
+
+            static IVisualElementRepository Repository
+            {
+                get { return (IVisualElementRepository)SystemInstances.Get(typeof(IVisualElementRepository).FullName); }
+            }
+
+            public Elements()
+            {
+                Platform.Start();
+                Directory.CreateDirectory(Path.Combine(_stFolder, "libraries"));
+                Part018_ScriptDriverLibMan.RunScript("librarymanager.insert_repository(r'" + Path.Combine(_stFolder, "libraries") + "', 'Part137Libs', -1)\n");
+                string stBase = Library("VisuElemBase", "System", string.Empty,
+                    "Visu_ElementInterface", "{attribute 'VisuElementInterface'}\n{attribute 'comment' := 'Version:1.0$NMaxUppercaseObfuscatingIdentifier:A$NMaxLowercaseObfuscatingIdentifier:a$N'}\nPROGRAM Visu_ElementInterface\n");
+                Library("Part137Elems", "ACME",
+                    "pi.values['VisuBaseLibrariesAsUsed'] = ''\npi.values['VisuDoIecCodeConversion'] = True\n" +
+                    "lib.get_library_manager().add_library('VisuElemBase, 3.5.0.0 (System)')\n",
+                    "IVisualElement", "INTERFACE IVisualElement\n",
+                    "VisuStructPosition", "TYPE VisuStructPosition :\nSTRUCT\n\tiX : INT;\n\tiY : INT;\n\tiWidth : INT;\n\tiHeight : INT;\nEND_STRUCT\nEND_TYPE\n",
+                    "VisuStructColorSet", "TYPE VisuStructColorSet :\nSTRUCT\n\t{attribute 'EditorType' := 'Color'}\n\tdwFillColor : DWORD;\n\tdwFrameColor : DWORD;\nEND_STRUCT\nEND_TYPE\n",
+                    "VisuStructColors", "TYPE VisuStructColors :\nSTRUCT\n\t{attribute 'VisibleChildren' := 'True'}\n\tNormalColors : VisuStructColorSet;\n\tAlarmColors : VisuStructColorSet;\nEND_STRUCT\nEND_TYPE\n",
+                    "VisuStructTexts", "TYPE VisuStructTexts :\nSTRUCT\n\tpstText : STRING;\nEND_STRUCT\nEND_TYPE\n",
+                    "VisuFbElemSimple", "{attribute 'VisualElement'}\nFUNCTION_BLOCK VisuFbElemSimple IMPLEMENTS IVisualElement\nVAR_INPUT\n\tm_StaticPosition : VisuStructPosition;\n\t{attribute 'VisibleChildren' := 'True'}\n\tm_StaticColors : VisuStructColors;\n\tm_StaticTexts : VisuStructTexts;\nEND_VAR\n");
+                ((IDeviceRepository)SystemInstances.Get(typeof(IDeviceRepository).FullName)).ImportDevice(Path.Combine(Platform.BinFolder, "Data", "Devices", "ConverterDevice.devdesc.xml"), null);
+                Directory.CreateDirectory(Path.Combine(_stFolder, "elements"));
+                _source = Repository.Sources.AddRepositorySource("Part137", Path.Combine(_stFolder, "elements"), false);
+                Repository.BeginUpdate();
+                Repository.InstallElement(_source, "Part137", "Part137Elems, 3.5.0.0 (ACME)", "Part137Elems, 3.5.0.0 (ACME)", "VisuFbElemSimple");
+                Repository.EndUpdate();
+            }
+
+            /// <summary>A library project with its title, company, version 3.5.0.0 and script lines (variable lib), then the
+            /// POUs, interfaces and DUTs given (name, declaration) at its root, installed in the repository Part137Libs.</summary>
+            string Library(string stTitle, string stCompany, string stScript, params string[] pous)
+            {
+                string stPath = Path.Combine(_stFolder, stTitle + ".library");
+                Part018_ScriptDriverLibMan.RunScript("lib = projects.create(r'" + stPath + "', False)\n" +
+                    "pi = lib.get_project_info()\n" +
+                    "pi.title = '" + stTitle + "'\npi.company = '" + stCompany + "'\npi.version = System.Version('3.5.0.0')\n" +
+                    stScript + "lib.save()\nlib.close()\n");
+                IProject lib = SystemInstances.Engine.Projects.OpenProject(stPath);
+                for (int i = 0; i < pous.Length; i += 2)
+                {
+                    string stDecl = pous[i + 1];
+                    bool bInterface = stDecl.StartsWith("INTERFACE"), bDut = stDecl.StartsWith("TYPE");
+                    string[] args = bInterface ? new[] { Guid.Empty.ToString(), stDecl } : bDut ? new[] { stDecl } : new[] { Guid.Empty.ToString(), LanguageObjectProject.StFactory.ToString(), string.Empty, stDecl, "0" };
+                    IObjectFactory2 factory = (IObjectFactory2)ComponentManager.Singleton.CreateInstance(bInterface ? InterfaceFactory : bDut ? DutFactory : LanguageObjectProject.PouFactory);
+                    Guid guid = SystemInstances.ObjectMgr.AddObject(lib.Handle, Guid.Empty, Guid.NewGuid(), factory.Create(args), pous[i], -1);
+                    factory.ObjectCreated(lib.Handle, guid, args);
+                }
+                lib.Save();
+                lib.Close();
+                Part018_ScriptDriverLibMan.RunScript("librarymanager.install_library(r'" + stPath + "', [r for r in librarymanager.repositories if r.name == 'Part137Libs'][0], True)\n");
+                return stPath;
+            }
+
+            public void Dispose()
+            {
+                Repository.Sources.RemoveRepositorySource(_source, false);
+                Part018_ScriptDriverLibMan.RunScript("for r in librarymanager.repositories:\n    if r.name == 'Part137Libs':\n        librarymanager.remove_repository(r, False)\n");
+                Directory.Delete(_stFolder, true);
+            }
+        }
+
         readonly TaskProject _p = new TaskProject(4);
         readonly MainFrame _frame = new MainFrame();
         readonly Guid _visu;
 
-        public Part137_VisualEditor()
+        public Part137_VisualEditor(Elements elements)
         {
+            VisualProfileManager profiles = (VisualProfileManager)SystemInstances.Get(typeof(IVisualizationProfileManager).FullName);
+            profiles.ActiveProfile = profiles.AvailableProfiles.Single(profile => profile.Name == "Part137");
             SystemInstances.Engine.Frame = _frame;
             _frame.Show();
             _visu = _p.Add(VisualObjectFactory, _p.Application, "Visualization");
@@ -46,95 +127,29 @@ namespace Program.Tests
 
         public void Dispose()
         {
-            // The test's boxes leave before the editor saves the visualization when it closes (they can't be stored).
             foreach (IEditorView view in _frame.GetEditorViews())
-            {
-                IVisualElemList list = ((VisualEditor)view).CurrentVisualObject.VisualElemList;
-                while (list.Count > 0)
-                    list.Remove(list[0]);
                 _frame.CloseView(view);
-            }
             SystemInstances.Engine.Frame = null;
             _frame.Dispose();
             _p.Dispose();
         }
 
-        /// <summary>
-        /// An element: a rectangle with its fill colour and text as the element members the painter reads, and its fill
-        /// colour as its one property (a property node of the property view, as 064's GenericVisualElem gives its tree).
-        /// </summary>
-        class Box : IVisualElem2
+        /// <summary>A rectangle of part 064's creator of VisuFbElemSimple, with its fill colour and text (where given).</summary>
+        static IVisualElem Element(Rectangle rect, Color fill, string stText)
         {
-            class Member : IVisualElemMember
-            {
-                public object Value { get; set; }
-                public long Id { get { return 0; } }
-            }
+            IVisualElemCreator creator = ((IVisualElemCreatorFactory)ComponentManager.Singleton.CreateInstance(new Guid("{C089B9CC-F170-4570-8EC0-F6ACF1116D4C}"))).CreateInstance("VisuFbElemSimple");
+            creator.GetType().GetProperty("Position").SetValue(creator, rect);
+            creator.GetType().GetProperty("Color").SetValue(creator, fill);
+            if (stText != null)
+                creator.GetType().GetProperty("Text").SetValue(creator, stText);
+            return creator.CreateVisualElement(stText ?? "Rectangle");
+        }
 
-            Rectangle _rect;
-            readonly Dictionary<string, object> _members = new Dictionary<string, object>();
-
-            public Box(Rectangle rect, Color fill, string stText)
-            {
-                _rect = rect;
-                _members["m_StaticColors.NormalColors.dwFillColor"] = new System.Collections.ArrayList { (uint)fill.ToArgb() };
-                if (stText != null)
-                    _members["m_StaticTexts.pstText"] = stText;
-            }
-
-            public Rectangle Rect { get { return _rect; } }
-            public bool Selected { get; set; }
-            public Guid OwningObjectGuid { get; set; }
-            public Guid Identification { get; set; } = Guid.NewGuid();
-            public string ElementName { get { return "Box"; } }
-            public bool IsClicked(int x, int y) { return _rect.Contains(x, y); }
-            public bool IsClickedToModify(int x, int y) { return false; }
-            public bool IsClickedToEdit(int x, int y, ref Rectangle rect) { return false; }
-            public bool IsToUpdate(VisualUpdateFlags updateFlags) { return false; }
-            public void GetRect(ref Rectangle rect, bool bOriginal, bool bNormalize) { rect = _rect; }
-            public void PaintSelection(Graphics g) { }
-            public void Offset(int xOffset, int yOffset) { _rect.Offset(xOffset, yOffset); }
-            public IInputConfiguration InputConfiguration { get { return null; } }
-            public Cursor GetCursor(int x, int y, ref CursorState csState) { return null; }
-            public string InstanceName { get; set; }
-            public string TypeName { get { return "VisuFbElemSimple"; } }
-            public bool Repaint { get; set; }
-            public IVisualElemMember GetVisualElemMember(string stPath)
-            {
-                object value;
-                return _members.TryGetValue(stPath, out value) ? new Member { Value = value } : null;
-            }
-            public bool IsFrame { get { return false; } }
-            public IVisualFrameInfo FrameInformation { get { return null; } }
-            public ITypeNodeTree DescriptionTree { get { return null; } }
-            public void Update(VisualUpdateFlags updateFlags) { }
-            public IInputConfiguration GetInputConfiguration(ITypeNodeTree tntAccording) { return null; }
-            public string Text { get { return (string)GetVisualElemMember("m_StaticTexts.pstText")?.Value; } }
-            public void Init(PELTELOR.ElreVia.Core.LanguageModel.ISignature signature, string stIdentifier, Guid owningObjectGuid) { }
-            public object GetPropertyRootNode()
-            {
-                IPropertyViewNodeItemFactory factory = (IPropertyViewNodeItemFactory)ComponentManager.Singleton.CreateInstance(new Guid("{2464F36C-FAA7-4680-AB6D-44DA67CA9035}"));
-                IPropertyViewNode root = factory.CreatePropertyViewNode();
-                root.Item = factory.CreatePropertyViewItem();
-                root.Item.Name = ElementName;
-                IPropertyViewNode fill = factory.CreatePropertyViewNode();
-                fill.Item = factory.CreatePropertyViewItem();
-                fill.Item.Name = "Fill colour";
-                fill.Item.Type = PropertyViewType.Color;
-                fill.Item.DataObject = Color.FromArgb((int)(uint)((System.Collections.ArrayList)_members["m_StaticColors.NormalColors.dwFillColor"])[0]);
-                root.AppendChild(fill);
-                return root;
-            }
-            public System.Collections.ArrayList PropertiesChanged(object[] changedNodes, System.Collections.ArrayList values)
-            {
-                System.Collections.ArrayList old = new System.Collections.ArrayList();
-                for (int i = 0; i < changedNodes.Length; i++)
-                {
-                    old.Add(((IPropertyViewNode)changedNodes[i]).Item.DataObject);
-                    _members["m_StaticColors.NormalColors.dwFillColor"] = new System.Collections.ArrayList { (uint)((Color)values[i]).ToArgb() };
-                }
-                return old;
-            }
+        static Rectangle Rect(IVisualElem elem)
+        {
+            Rectangle rect = Rectangle.Empty;
+            elem.GetRect(ref rect, false, false);
+            return rect;
         }
 
         VisualEditor Open()
@@ -145,11 +160,11 @@ namespace Program.Tests
             return Assert.IsType<VisualEditor>(view);
         }
 
-        static Box Add(VisualEditor editor, Box box)
+        static IVisualElem Add(VisualEditor editor, IVisualElem elem)
         {
-            ((IVisualObject)editor.GetObjectToModify().Object).VisualElemList.Add(box);
+            ((IVisualObject)editor.GetObjectToModify().Object).VisualElemList.Add(elem);
             editor.Invalidate();
-            return box;
+            return elem;
         }
 
         static void Run(Guid command)
@@ -170,8 +185,8 @@ namespace Program.Tests
         public void OpenedVisualizationShowsItsRectangleAndText()
         {
             VisualEditor editor = Open();
-            Add(editor, new Box(new Rectangle(20, 20, 100, 60), Color.Red, null));
-            Add(editor, new Box(new Rectangle(20, 120, 200, 40), Color.Yellow, "Hello"));
+            Add(editor, Element(new Rectangle(20, 20, 100, 60), Color.Red, null));
+            Add(editor, Element(new Rectangle(20, 120, 200, 40), Color.Yellow, "Hello"));
 
             using (Bitmap bmp = new Bitmap(editor.Width, editor.Height))
             {
@@ -192,8 +207,8 @@ namespace Program.Tests
         {
             Guid propertyViewFactory = new Guid("{458169A4-3ABD-4340-AB70-8B75496D76AA}");
             VisualEditor editor = Open();
-            Add(editor, new Box(new Rectangle(20, 20, 100, 60), Color.Red, null));
-            Add(editor, new Box(new Rectangle(20, 120, 200, 40), Color.Yellow, "Hello"));
+            IVisualElem red = Add(editor, Element(new Rectangle(20, 20, 100, 60), Color.Red, null));
+            Add(editor, Element(new Rectangle(20, 120, 200, 40), Color.Yellow, "Hello"));
 
             // The user clicks the red rectangle, then picks View > Element Properties.
             Mouse(editor, "MouseDown", 50, 40);
@@ -210,6 +225,10 @@ namespace Program.Tests
             Assert.Same(view, _frame.ActiveView);
             Assert.Same(editor, view.GetPropertyModelProvider());
             TreeTableView grid = Descendants(((IView)view).Control).OfType<TreeTableView>().Single();
+            IPropertyViewNode colorsNode = ((IPropertyViewNode)((IVisualElem2)red).GetPropertyRootNode()).GetChild("Colors");
+            Assert.True(false, "CHILDREN " + colorsNode.ChildCount + " " + string.Join("|", Enumerable.Range(0, colorsNode.ChildCount).Select(k => colorsNode.GetChild(k).Item.Name + "/" + colorsNode.GetChild(k).ChildCount)));
+            Rows(grid.Nodes).Single(row => grid.Model.GetColumnRenderer(0).GetStringRepresentation(row, 0) == "Colors").ExpandAll();
+            Assert.True(false, string.Join("|", Rows(grid.Nodes).Select(row => grid.Model.GetColumnRenderer(0).GetStringRepresentation(row, 0) + "=" + grid.GetModelNode(row).GetValue(1))));
             TreeTableViewNode fillRow = Rows(grid.Nodes).Single(row => grid.Model.GetColumnRenderer(0).GetStringRepresentation(row, 0) == "Fill colour");
             Assert.Equal(Color.Red.ToArgb(), ((Color)grid.GetModelNode(fillRow).GetValue(1)).ToArgb());
 
@@ -249,37 +268,37 @@ namespace Program.Tests
         public void DraggedElementMovesAndUndoMovesItBack()
         {
             VisualEditor editor = Open();
-            Box box = Add(editor, new Box(new Rectangle(20, 20, 100, 60), Color.Red, null));
+            IVisualElem box = Add(editor, Element(new Rectangle(20, 20, 100, 60), Color.Red, null));
 
             Mouse(editor, "MouseDown", 50, 40);
             Mouse(editor, "MouseUp", 80, 90);
-            Assert.Equal(new Rectangle(50, 70, 100, 60), box.Rect);
+            Assert.Equal(new Rectangle(50, 70, 100, 60), Rect(box));
 
             Assert.True(_frame.ActiveView.CanExecuteStandardCommand(Undo));
             _frame.ActiveView.ExecuteStandardCommand(Undo);
-            Assert.Equal(new Rectangle(20, 20, 100, 60), box.Rect);
+            Assert.Equal(new Rectangle(20, 20, 100, 60), Rect(box));
         }
 
         [Fact]
         public void SelectAllAndAlignLeftLineUpTheLeftEdges()
         {
             VisualEditor editor = Open();
-            Box first = Add(editor, new Box(new Rectangle(40, 20, 100, 60), Color.Red, null));
-            Box second = Add(editor, new Box(new Rectangle(90, 120, 80, 40), Color.Yellow, "Hello"));
+            IVisualElem first = Add(editor, Element(new Rectangle(40, 20, 100, 60), Color.Red, null));
+            IVisualElem second = Add(editor, Element(new Rectangle(90, 120, 80, 40), Color.Yellow, "Hello"));
 
             Run(SelectAll);
             Assert.Equal(2, editor.SelectedElements.Length);
             Run(AlignLeft);
 
-            Assert.Equal(40, second.Rect.Left);
-            Assert.Equal(new Rectangle(40, 20, 100, 60), first.Rect);
+            Assert.Equal(40, Rect(second).Left);
+            Assert.Equal(new Rectangle(40, 20, 100, 60), Rect(first));
         }
 
         [Fact]
         public void AlignIsDisabledWithOneSelectedElement()
         {
             VisualEditor editor = Open();
-            Add(editor, new Box(new Rectangle(40, 20, 100, 60), Color.Red, null));
+            Add(editor, Element(new Rectangle(40, 20, 100, 60), Color.Red, null));
 
             Run(SelectAll);
 
