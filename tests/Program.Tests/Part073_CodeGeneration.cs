@@ -20,7 +20,8 @@ namespace Program.Tests
     /// Part 073 VisualObject, its code generation: a visualization under an Application, as Add Object adds
     /// it, and the build of the application with the stand-in compiler, which takes the visualization's
     /// language model (its function block Name__vis) into the application; the code that the visualization
-    /// manager generates for the user groups of its user management.
+    /// manager generates for the user groups of its user management; with an element profile active, a rectangle whose fill
+    /// colour is a GVL variable gets that variable in the function block's code.
     /// </summary>
     public class Part073_CodeGeneration : IDisposable
     {
@@ -92,9 +93,9 @@ namespace Program.Tests
 
                 SystemInstances.LanguageModelMgr.Compile(_p.Application);
 
+                // The update of the rectangle's instance in the visualization's function block sets its fill colour from the variable.
                 string stModel = _p.Read<ILanguageModelProvider>(visu).GetLanguageModel();
-                File.WriteAllText("/tmp/h16model.xml", stModel);
-                Assert.Contains("GVL.dwFill", stModel);
+                Assert.Contains("_visufbelemsimple[0].m_pColorVariables^.ColorVars.NormalColors.dwFillColor := GVL.dwFill;", stModel);
             }
             finally
             {
