@@ -195,10 +195,11 @@ namespace PELTELOR.ElreVia.VisualElem
 			return _cachedDescriptionTree;
 		}
 
-		/// <summary>A member value changed: the cached description tree no longer shows it.</summary>
+		/// <summary>A member value changed: the cached description tree and the property tree built from it no longer show it.</summary>
 		internal void InvalidateDescriptionTree()
 		{
 			_cachedDescriptionTree = null;
+			_sentinel = null;
 		}
     }
 

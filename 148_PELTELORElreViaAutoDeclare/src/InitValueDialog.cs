@@ -76,7 +76,7 @@ namespace PELTELOR.ElreVia.AutoDeclare
 				return;
 			}
 			ISignature[] signatures = pcc.FindSignature(stType);
-			if (signatures == null || signatures.Length != 1 || signatures[0].POUType != Operator.TYPE)
+			if (signatures == null || signatures.Length != 1 || signatures[0].POUType != Operator.STRUCT)
 				return;
 			Dictionary<string, string> values = ParseStructuredValue(stInitValue);
 			foreach (IVariable member in signatures[0].All)

@@ -67,7 +67,7 @@ namespace Program.Tests
                     "lib.get_library_manager().add_library('VisuElemBase, 3.5.0.0 (System)')\n",
                     "IVisualElement", "INTERFACE IVisualElement\n",
                     "VisuStructPosition", "TYPE VisuStructPosition :\nSTRUCT\n\tiX : INT;\n\tiY : INT;\n\tiWidth : INT;\n\tiHeight : INT;\nEND_STRUCT\nEND_TYPE\n",
-                    "VisuStructColorSet", "TYPE VisuStructColorSet :\nSTRUCT\n\tdwFillColor : DWORD;\n\tdwFrameColor : DWORD;\nEND_STRUCT\nEND_TYPE\n",
+                    "VisuStructColorSet", "TYPE VisuStructColorSet :\nSTRUCT\n\t{attribute 'EditorType' := 'Color'}\n\tdwFillColor : DWORD;\n\t{attribute 'EditorType' := 'Color'}\n\tdwFrameColor : DWORD;\nEND_STRUCT\nEND_TYPE\n",
                     "VisuStructColors", "TYPE VisuStructColors :\nSTRUCT\n\tNormalColors : VisuStructColorSet;\n\tAlarmColors : VisuStructColorSet;\nEND_STRUCT\nEND_TYPE\n",
                     "VisuStructTexts", "TYPE VisuStructTexts :\nSTRUCT\n\tpstText : STRING;\nEND_STRUCT\nEND_TYPE\n",
                     "VisuFbElemSimple", "{attribute 'VisualElement'}\nFUNCTION_BLOCK VisuFbElemSimple IMPLEMENTS IVisualElement\nVAR_INPUT\n\tm_StaticPosition : VisuStructPosition;\n\tm_StaticColors : VisuStructColors;\n\tm_StaticTexts : VisuStructTexts;\nEND_VAR\n");
@@ -126,98 +126,11 @@ namespace Program.Tests
 
         public void Dispose()
         {
-            // The test's boxes leave before the editor saves the visualization when it closes (they can't be stored).
             foreach (IEditorView view in _frame.GetEditorViews())
-            {
-                IVisualElemList list = ((VisualEditor)view).CurrentVisualObject.VisualElemList;
-                while (list.Count > 0)
-                    list.Remove(list[0]);
                 _frame.CloseView(view);
-            }
             SystemInstances.Engine.Frame = null;
             _frame.Dispose();
             _p.Dispose();
-        }
-
-        /// <summary>
-        /// An element for the property view's test: a rectangle with its fill colour and text as the element members the
-        /// painter reads, and its fill colour as its one property (a property node of the property view, as 064's
-        /// GenericVisualElem gives its tree). 064's own tree of VisuFbElemSimple shows no fill colour here: its type tree
-        /// expands only structures whose signature is a STRUCT, and the stand-in's language model gives a DUT's signature
-        /// the POU type TYPE, so m_StaticColors stays a node without children.
-        /// </summary>
-        class Box : IVisualElem2
-        {
-            class Member : IVisualElemMember
-            {
-                public object Value { get; set; }
-                public long Id { get { return 0; } }
-            }
-
-            Rectangle _rect;
-            readonly Dictionary<string, object> _members = new Dictionary<string, object>();
-
-            public Box(Rectangle rect, Color fill, string stText)
-            {
-                _rect = rect;
-                _members["m_StaticColors.NormalColors.dwFillColor"] = new System.Collections.ArrayList { (uint)fill.ToArgb() };
-                if (stText != null)
-                    _members["m_StaticTexts.pstText"] = stText;
-            }
-
-            public Rectangle Rect { get { return _rect; } }
-            public bool Selected { get; set; }
-            public Guid OwningObjectGuid { get; set; }
-            public Guid Identification { get; set; } = Guid.NewGuid();
-            public string ElementName { get { return "Box"; } }
-            public bool IsClicked(int x, int y) { return _rect.Contains(x, y); }
-            public bool IsClickedToModify(int x, int y) { return false; }
-            public bool IsClickedToEdit(int x, int y, ref Rectangle rect) { return false; }
-            public bool IsToUpdate(VisualUpdateFlags updateFlags) { return false; }
-            public void GetRect(ref Rectangle rect, bool bOriginal, bool bNormalize) { rect = _rect; }
-            public void PaintSelection(Graphics g) { }
-            public void Offset(int xOffset, int yOffset) { _rect.Offset(xOffset, yOffset); }
-            public IInputConfiguration InputConfiguration { get { return null; } }
-            public Cursor GetCursor(int x, int y, ref CursorState csState) { return null; }
-            public string InstanceName { get; set; }
-            public string TypeName { get { return "VisuFbElemSimple"; } }
-            public bool Repaint { get; set; }
-            public IVisualElemMember GetVisualElemMember(string stPath)
-            {
-                object value;
-                return _members.TryGetValue(stPath, out value) ? new Member { Value = value } : null;
-            }
-            public bool IsFrame { get { return false; } }
-            public IVisualFrameInfo FrameInformation { get { return null; } }
-            public ITypeNodeTree DescriptionTree { get { return null; } }
-            public void Update(VisualUpdateFlags updateFlags) { }
-            public IInputConfiguration GetInputConfiguration(ITypeNodeTree tntAccording) { return null; }
-            public string Text { get { return (string)GetVisualElemMember("m_StaticTexts.pstText")?.Value; } }
-            public void Init(PELTELOR.ElreVia.Core.LanguageModel.ISignature signature, string stIdentifier, Guid owningObjectGuid) { }
-            public object GetPropertyRootNode()
-            {
-                IPropertyViewNodeItemFactory factory = (IPropertyViewNodeItemFactory)ComponentManager.Singleton.CreateInstance(new Guid("{2464F36C-FAA7-4680-AB6D-44DA67CA9035}"));
-                IPropertyViewNode root = factory.CreatePropertyViewNode();
-                root.Item = factory.CreatePropertyViewItem();
-                root.Item.Name = ElementName;
-                IPropertyViewNode fill = factory.CreatePropertyViewNode();
-                fill.Item = factory.CreatePropertyViewItem();
-                fill.Item.Name = "Fill colour";
-                fill.Item.Type = PropertyViewType.Color;
-                fill.Item.DataObject = Color.FromArgb((int)(uint)((System.Collections.ArrayList)_members["m_StaticColors.NormalColors.dwFillColor"])[0]);
-                root.AppendChild(fill);
-                return root;
-            }
-            public System.Collections.ArrayList PropertiesChanged(object[] changedNodes, System.Collections.ArrayList values)
-            {
-                System.Collections.ArrayList old = new System.Collections.ArrayList();
-                for (int i = 0; i < changedNodes.Length; i++)
-                {
-                    old.Add(((IPropertyViewNode)changedNodes[i]).Item.DataObject);
-                    _members["m_StaticColors.NormalColors.dwFillColor"] = new System.Collections.ArrayList { (uint)((Color)values[i]).ToArgb() };
-                }
-                return old;
-            }
         }
 
         /// <summary>A rectangle of part 064's creator of VisuFbElemSimple, with its fill colour and text (where given).</summary>
@@ -293,8 +206,8 @@ namespace Program.Tests
         {
             Guid propertyViewFactory = new Guid("{458169A4-3ABD-4340-AB70-8B75496D76AA}");
             VisualEditor editor = Open();
-            Add(editor, new Box(new Rectangle(20, 20, 100, 60), Color.Red, null));
-            Add(editor, new Box(new Rectangle(20, 120, 200, 40), Color.Yellow, "Hello"));
+            Add(editor, Element(new Rectangle(20, 20, 100, 60), Color.Red, null));
+            Add(editor, Element(new Rectangle(20, 120, 200, 40), Color.Yellow, "Hello"));
 
             // The user clicks the red rectangle, then picks View > Element Properties.
             Mouse(editor, "MouseDown", 50, 40);
@@ -311,7 +224,10 @@ namespace Program.Tests
             Assert.Same(view, _frame.ActiveView);
             Assert.Same(editor, view.GetPropertyModelProvider());
             TreeTableView grid = Descendants(((IView)view).Control).OfType<TreeTableView>().Single();
-            TreeTableViewNode fillRow = Rows(grid.Nodes).Single(row => grid.Model.GetColumnRenderer(0).GetStringRepresentation(row, 0) == "Fill colour");
+            // 064's tree of the element: its position, and its colours by state (Normal state > Fill color).
+            Func<TreeTableViewNode, string> name = row => grid.Model.GetColumnRenderer(0).GetStringRepresentation(row, 0);
+            Assert.Equal("20", grid.Model.GetColumnRenderer(1).GetStringRepresentation(Rows(grid.Nodes).Single(row => name(row) == "X"), 1));
+            TreeTableViewNode fillRow = Rows(grid.Nodes).Single(row => name(row) == "Normalstate").Nodes.Cast<TreeTableViewNode>().Single(row => name(row) == "Fillcolor");
             Assert.Equal(Color.Red.ToArgb(), ((Color)grid.GetModelNode(fillRow).GetValue(1)).ToArgb());
 
             // The colour editor's dialog gives blue: the grid sets the accepted value into the node.

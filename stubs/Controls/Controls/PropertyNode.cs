@@ -1,6 +1,6 @@
 // Part of the stand-in for the platform: a node of the property grid's model (PELTELOR.ElreVia.Controls.Controls),
 // the base of the property view's nodes (part 046): its item, its child nodes, its id and flags, and the model
-// that a changed value is told to. Columns: 0 the item's name, 1 its value.
+// that a changed value is told to. Columns: 0 the item's name, 1 its value (through the item's object wrapper where it has one).
 using System.Collections;
 using System.Collections.Generic;
 
@@ -94,7 +94,10 @@ namespace PELTELOR.ElreVia.Controls.Controls
         {
             if (PropertyItem == null)
                 return string.Empty;
-            return nColumnIndex == 0 ? PropertyItem.Name : PropertyItem.DataObject;
+            if (nColumnIndex == 0)
+                return PropertyItem.Name;
+            // An item with an object wrapper shows the wrapper's standard object (a colour for a colour list).
+            return PropertyItem.ObjectWrapper != null ? PropertyItem.ObjectWrapper.StandardObject : PropertyItem.DataObject;
         }
 
         public bool IsEditable(int nColumnIndex)
@@ -107,7 +110,10 @@ namespace PELTELOR.ElreVia.Controls.Controls
         {
             if (nColumnIndex != 1 || PropertyItem == null)
                 return;
-            PropertyItem.DataObject = value;
+            if (PropertyItem.ObjectWrapper != null)
+                PropertyItem.ObjectWrapper.StandardObject = value;
+            else
+                PropertyItem.DataObject = value;
             if (_model != null)
                 _model.ChangeProperties(new IPropertyNode[] { this }, new ArrayList { value });
         }

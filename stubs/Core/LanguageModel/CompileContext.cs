@@ -187,7 +187,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             if (!(type is DeclaredUserdefType))
                 return null;
             ISignature signature = _precompileContext.GetSignature(type.ToString());
-            return signature != null && (signature.POUType == Operator.FUNCTION_BLOCK || signature.POUType == Operator.TYPE) ? signature : null;
+            return signature != null && (signature.POUType == Operator.FUNCTION_BLOCK || IecParser.IsDataType(signature.POUType)) ? signature : null;
         }
 
         private static int ElementarySize(IType type)

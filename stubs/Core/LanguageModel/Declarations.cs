@@ -490,7 +490,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
         public int Id { get; private set; }
 
-        public Operator POUType { get; private set; }
+        public Operator POUType { get; internal set; }
 
         public string Name
         {

@@ -645,19 +645,30 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             DeclaredType type = ParseType();
             signature.DeclaredType = type;
             DeclaredStructType structType = type as DeclaredStructType;
+            // A structure, union or enumeration is a signature of that kind, as its readers (002, 064, 095, 133) take it.
             if (structType != null)
             {
                 signature._variables.AddRange(structType.Members);
+                signature.POUType = structType.IsUnion ? Operator.UNION : Operator.STRUCT;
                 if (structType.IsUnion)
                     signature.Flags |= SignatureFlag.Union;
             }
             else if (type is DeclaredEnumType)
+            {
+                signature.POUType = Operator.ENUM;
                 signature.Flags |= SignatureFlag.Enum;
+            }
             else if (type != null)
                 signature.Flags |= SignatureFlag.Type;
             Accept(Operator.SEMICOLON);
             Accept(Operator.END_TYPE);
             return signature;
+        }
+
+        /// <summary>Whether a signature of this kind declares a data type (TYPE ... END_TYPE).</summary>
+        internal static bool IsDataType(Operator pouType)
+        {
+            return pouType == Operator.TYPE || pouType == Operator.STRUCT || pouType == Operator.UNION || pouType == Operator.ENUM;
         }
 
         #endregion

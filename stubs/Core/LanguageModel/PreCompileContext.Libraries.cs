@@ -173,9 +173,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                 case "variable":
                     return contexts.Any(c => c.GetIdentifierInfo(Guid.Empty, stDeclared).Length > 0);
                 case "pou":
-                    return contexts.Any(c => c.FindSignature(stDeclared).Any(s => s.POUType != Operator.VAR_GLOBAL && s.POUType != Operator.TYPE));
+                    return contexts.Any(c => c.FindSignature(stDeclared).Any(s => s.POUType != Operator.VAR_GLOBAL && !IecParser.IsDataType(s.POUType)));
                 case "type":
-                    return contexts.Any(c => c.FindSignature(stDeclared).Any(s => s.POUType == Operator.TYPE));
+                    return contexts.Any(c => c.FindSignature(stDeclared).Any(s => IecParser.IsDataType(s.POUType)));
             }
             return false;
         }
