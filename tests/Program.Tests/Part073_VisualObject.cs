@@ -1,7 +1,11 @@
 using System;
 using System.Linq;
+using System.Windows.Forms;
 using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Commands;
+using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.Views;
 using PELTELOR.ElreVia.TaskConfig;
 using PELTELOR.ElreVia.VisualObject;
 using Xunit;
@@ -45,11 +49,33 @@ namespace Program.Tests
         [Fact]
         public void NameThatIsNoIdentifierIsRefused()
         {
-            Guid visu = _p.Add(VisualObjectFactory, _p.Application, "Visualization");
+            // Add Object > Visualization... with the name "1 Visu": the dialog shows the error and stays open; Cancel.
+            MessageRecorder messages = new MessageRecorder();
+            ((IEngine2)SystemInstances.Engine).SetMessageService(messages);
+            MainFrame frame = new MainFrame();
+            SystemInstances.Engine.Frame = frame;
+            try
+            {
+                int nIndex = Array.IndexOf(_p.AddObjectEntries(_p.Application), "Visualization...");
+                IListCommand addObject = (IListCommand)ComponentManager.Singleton.CreateInstance(new Guid("{A960311A-5FD0-4db6-8368-BD1CAF82E967}"));
+                Assert.Equal("Visualization...", addObject.Subcommands[nIndex]);
+                TaskEditorFrame.WithDialog("AddObjectNoListDialog", dialog =>
+                {
+                    dialog.Controls.Find("_nameTextBox", true).Single().Text = "1 Visu";
+                    TaskEditorFrame.Field<Button>(dialog, "_openButton").PerformClick();
+                    Assert.True(dialog.Visible);
+                    TaskEditorFrame.Field<Button>(dialog, "_cancelButton").PerformClick();
+                }, () => addObject.ExecuteBatch(new[] { nIndex.ToString() }));
+            }
+            finally
+            {
+                SystemInstances.Engine.Frame = null;
+                frame.Dispose();
+                ((IEngine2)SystemInstances.Engine).SetMessageService(new MessageRecorder());
+            }
 
-            Assert.Throws<ObjectNameInvalidException>(() => SystemInstances.ObjectMgr.RenameObject(_p.Project.Handle, visu, "1 Visu"));
-
-            Assert.Equal("Visualization", SystemInstances.ObjectMgr.GetMetaObjectStub(_p.Project.Handle, visu).Name);
+            Assert.Contains("'1 Visu'", messages.Errors.Single());
+            Assert.Empty(_p.Children(_p.Application).Where(name => name.StartsWith("1 Visu") || name == "Visualization Manager"));
         }
     }
 }

@@ -90,7 +90,7 @@ namespace PELTELOR.ElreVia.ObjectCommands
 		/// control below the structured view node (a folder node too; null: at the project level) and
 		/// tells the factory. Returns the GUID of the new object. A wizard page that checks its input
 		/// (IValidateableControl) and finds it wrong gets the focus on the wrong control, and its
-		/// message is thrown; nothing is added.
+		/// message is thrown; nothing is added. So is a name that the new object refuses (IObject.CheckName).
 		/// </summary>
 		public static Guid AddObject(int nProjectHandle, IObjectFactory factory, Control wizardPage, ISVNode parentSVNode)
 		{
@@ -127,6 +127,9 @@ namespace PELTELOR.ElreVia.ObjectCommands
 			}
 			if (obj == null)
 				throw new InvalidOperationException(string.Format(SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "ErrorObjectNotCreated"), factory.Name));
+			// The object's own rule for its name, as a rename asks it (e.g. a visualization's name is an identifier).
+			if (!obj.CheckName(stName))
+				throw new ObjectNameInvalidException(nProjectHandle, Guid.Empty, stName);
 
 			Guid objectGuid = Guid.NewGuid();
 			if (parentSVNode is ISVNode2)
