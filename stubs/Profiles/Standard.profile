@@ -1,5 +1,10 @@
 # Profile "Standard": the plug-in assemblies that the program loads, one a line, from its folder.
 # A line may give the plug-in's licence data after a '|', its fields separated by ';'.
+# A line "feature: <group>\<setting>" turns on a feature setting that a plug-in provides.
+feature: create-object\text-list
+feature: create-object\recipe-manager
+feature: library-management\enable-repository-dialog
+feature: visualization-styles\enable-repository-dialog
 PELTELOR.ElreVia.CodeMeter
 PELTELOR.ElreVia.XmlArchive
 PELTELOR.ElreVia.MessageStorage
@@ -28,6 +33,7 @@ PELTELOR.ElreVia.Code386
 PELTELOR.ElreVia.Codex86_64
 PELTELOR.ElreVia.CodeRX
 PELTELOR.ElreVia.CodeCortexM3
+PELTELOR.ElreVia.CodeARM
 PELTELOR.ElreVia.CodePPC
 PELTELOR.ElreVia.CodeMIPS
 PELTELOR.ElreVia.CodeTriCore

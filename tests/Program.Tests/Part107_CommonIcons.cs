@@ -16,6 +16,7 @@ namespace Program.Tests
             ICommonIconsProvider provider = (ICommonIconsProvider)ComponentManager.Singleton.CreateInstance(guids[0]);
 
             Assert.NotNull(provider.GetIcon("Save"));
+            Assert.NotNull(provider.GetIcon(CommonIconNames.FOLDER_SMALL));   // 130's Files page and node lists
             Assert.Null(provider.GetIcon("NoSuchIcon"));
         }
     }
