@@ -2,11 +2,13 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Windows.Forms;
 using PELTELOR.ElreVia.Composer;
 using PELTELOR.ElreVia.ComposerSequenceEditor;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Commands;
 using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.NavigatorControl;
 using Xunit;
 
 namespace Program.Tests
@@ -20,6 +22,7 @@ namespace Program.Tests
         private static readonly Guid ReadModuleDecls = new Guid("{32B0EB92-CE70-43b8-83D8-1AEACD8181E2}");
         private static readonly Guid InterfaceFactory = new Guid("{BA500454-239A-4e1c-91E7-B63C8126B31B}");
         private static readonly Guid AddStepAfter = new Guid("{1A10A0D9-DEEE-4A5B-9460-8E7B8534BD44}");
+        private static readonly Guid ViewModules = new Guid("{5C3A9E21-7B4D-4F18-9A63-2E8D1C0B7F45}");
 
         [Fact]
         public void StepExtensionReadsTheSequenceSectionsOfTheModules()
@@ -52,8 +55,14 @@ namespace Program.Tests
                 Guid root = helper.AddSubModuleAtIndex("Seq1", ComposerHelper.Repository.Find("SeqRoot"), 0,
                     (IModuleSlotObject)editor.P.Read(editor.P.Child(machine, "Sequence")).Object, SystemInstances.ObjectMgr.GetMetaObjectStub(editor.P.Project.Handle, machine));
 
-                // The instance's editor shows the Sequence tab; the root step's cell is right-clicked.
-                ModuleInstanceEditorView view = Assert.IsType<ModuleInstanceEditorView>(editor.Open(root));
+                // View > Modules lists the instances; Enter on Seq1 opens its editor with the Sequence tab.
+                ((ICommandManager2)SystemInstances.Engine.CommandManager).ExecuteCommand(ViewModules);
+                INavigatorControl modules = (INavigatorControl)editor.Frame.ActiveView;
+                Assert.Equal(new[] { "Machine1", "Seq1" }, modules.AllSVNodes.Where(n => n.ObjectType == typeof(ModuleInstanceObject)).Select(n => n.Name).ToArray());
+                modules.SelectedSVNodes = modules.AllSVNodes.Where(n => n.ObjectGuid == root).ToArray();
+                typeof(NavigatorControl).GetMethod("OnTreeTableViewKeyDown", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(modules, new object[] { null, new KeyEventArgs(Keys.Return) });
+                ModuleInstanceEditorView view = Assert.IsType<ModuleInstanceEditorView>(editor.Frame.ActiveView);
+                // The root step's cell is right-clicked.
                 ModuleStepEditor sequence = Assert.IsType<ModuleStepEditor>(view.SelectedEditor);
                 object control = typeof(ModuleStepEditor).GetField("m_MSEGfxControl", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(sequence);
                 control.GetType().GetField("m_RightClickedCell", BindingFlags.Instance | BindingFlags.NonPublic)
