@@ -161,6 +161,8 @@ namespace PELTELOR.ElreVia.PLCopenXML
                             break;
                     }
 
+                    // The target is read before closing: Mono clears a closed tree view's selection.
+                    Guid targetObjectGuid = dialog.SelectedTargetObjectGuid;
                     dialog.Close();
                     if (result != DialogResult.OK)
                         return;
@@ -175,7 +177,7 @@ namespace PELTELOR.ElreVia.PLCopenXML
                             Resources.ImportingObjects_Unit);
                         var reporter = new PLCopenXMLImportReporter(callback);
                         plcOpenService.Import(SystemInstances.Engine.Projects.PrimaryProject.Handle,
-                            dialog.SelectedTargetObjectGuid, file, dialog.GetSelectedObjects(), setting, reporter);
+                            targetObjectGuid, file, dialog.GetSelectedObjects(), setting, reporter);
                     }
                     catch (OperationCanceledException)
                     { }

@@ -122,12 +122,15 @@ namespace PELTELOR.ElreVia.VersionCompatibilityManager
                 if ((_flags & VersionUpdateFlags.SUPPRESS_VERSION_COMPATIBILITY_MANAGER) > 0)
                    return;
 
+                // Without a main frame (console mode) no dialog is shown; silent mode still saves.
+                bool bWithDialog = SystemInstances.Engine.Frame != null;
+
                 // USE_NONE is the normal case: the dialog appears only if the user option asks for
                 // it and at least one provider has an update.
                 if (_flags == VersionUpdateFlags.USE_NONE)
                 {
                     //Execute the normal procedure and check if the "Check on project load" option is set
-                    if (OptionsHelper.CheckForAllUpdatesOnLoad)
+                    if (OptionsHelper.CheckForAllUpdatesOnLoad && bWithDialog)
                     {
                         dlg = new VersionCompatibilityDialog();
                         // Initialize(true) keeps only tabs with updates and returns false when
@@ -158,7 +161,7 @@ namespace PELTELOR.ElreVia.VersionCompatibilityManager
                     {
                         // Other flag sets preselect the newest versions but leave saving to the
                         // user.
-                        if (dlg.Initialize(_flags))
+                        if (bWithDialog && dlg.Initialize(_flags))
                         {
                             dlg.InitControls();
                             dlg.SetAllToNewestVersion(true);

@@ -556,8 +556,9 @@ namespace PELTELOR.ElreVia.PackageManagementUI
 
         private void _closeButtonClick(object sender, EventArgs e)
         {
-            // Disposes the whole hosting window, not only this control.
-            TopLevelControl.Dispose();
+            // Closes the whole hosting window, not only this control. (Disposing the modal dialog
+            // instead leaves its owner disabled under Mono.)
+            ((System.Windows.Forms.Form)TopLevelControl).Close();
         }
 
         private void _updateButtonClick(object sender, EventArgs e)
@@ -582,9 +583,9 @@ namespace PELTELOR.ElreVia.PackageManagementUI
 
         private void _storeLabelClick(object sender, System.Windows.Forms.LinkLabelLinkClickedEventArgs e)
         {
-            // The store view is opened before the hosting window is disposed.
+            // The store view is opened before the hosting window is closed.
             SystemInstances.Engine.Frame.OpenView(GUID_STOREVIEW, null);
-            TopLevelControl.Dispose();
+            ((System.Windows.Forms.Form)TopLevelControl).Close();
         }
 
         private void _ratingButton_Click(object sender, EventArgs e)

@@ -139,6 +139,9 @@ namespace PELTELOR.ElreVia.DeviceObject
         internal static Guid AddDevice(int nProjectHandle, Guid parentGuid, int nIndex, IDeviceIdentification identification, string stName)
         {
             DeviceObject device = new DeviceObject(identification);
+            // The device's own rule for its name, as Add Object asks the new object's.
+            if (!device.CheckName(stName))
+                throw new ObjectNameInvalidException(nProjectHandle, Guid.Empty, stName);
             if (parentGuid != Guid.Empty)
             {
                 IMetaObject parent = SystemInstances.ObjectMgr.GetObjectToRead(nProjectHandle, parentGuid);

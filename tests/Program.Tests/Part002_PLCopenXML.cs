@@ -104,7 +104,7 @@ namespace Program.Tests
             _p.Add(PropertyFactory, fb, "P_Speed", Guid.Empty.ToString(), "PROPERTY P_Speed : INT", LanguageObjectProject.StFactory.ToString());
             _p.Add(InterfaceFactory, _p.Application, "I_Motor", Guid.Empty.ToString(), "INTERFACE I_Motor\n");
             _p.Add(DutFactory, _p.Application, "ST_Data", "TYPE ST_Data :\nSTRUCT\n\tnA : INT;\n\tbB : BOOL;\nEND_STRUCT\nEND_TYPE\n");
-            _p.Add(DutFactory, _p.Application, "E_Mode", "TYPE E_Mode :\n(\n\tOff := 0,\n\tOn := 1\n);\nEND_TYPE\n");
+            _p.Add(DutFactory, _p.Application, "E_Mode", "TYPE E_Mode :\n(\n\tOff := 0,\n\tRun := 1\n);\nEND_TYPE\n");
             Guid gvl = AddPlain(GvlFactory, _p.Application, "GVL");
             SetText(h, gvl, Declaration, "VAR_GLOBAL\n\tg_nTotal : DINT;\nEND_VAR\n");
             Guid config = AddPlain(TaskConfigFactory, _p.Application, "Task Configuration");
@@ -262,6 +262,26 @@ namespace Program.Tests
                 while (reader.Read()) { }
             Assert.Empty(problems);
         }
+        [Fact]
+        public void StructuredExportKeepsTheEnumerationsValuesAndImportsIntoANewProjectWithTheSameTree()
+        {
+            BuildProject();
+            string stXml = Path.Combine(_stFolder, "structured.xml");
+            List<string> output = RunScript(Reporters +
+                "src = projects.primary\n" +
+                "src.export_xml(ER(), src.get_children(False), r'" + stXml + "', True, False, False)\n" +
+                "dst = projects.create(folder + '/Structured.project', True)\n" +
+                "dst.import_xml(IR(), r'" + stXml + "')\n" +
+                "print('done')\n");
+            Assert.Contains("done", output);
+            Assert.DoesNotContain(output, s => s.StartsWith("export warning") || s.StartsWith("import error"));
+            IProject copy = SystemInstances.Engine.Projects.Projects.Single(p => p.Path.EndsWith("Structured.project"));
+            Guid copyApplication = SystemInstances.ObjectMgr.GetAllObjects(copy.Handle, "Application").Single();
+            Func<int, Guid, string[]> tree = (h, root) => Snapshot(h, root).Select(s => s.Split('|')[0]).ToArray();
+            Assert.Equal(tree(_p.Project.Handle, _p.Application), tree(copy.Handle, copyApplication));
+            Assert.Matches(@"Off\s*:=\s*0\s*,\s*Run\s*:=\s*1", Snapshot(copy.Handle, copyApplication).Single(s => s.StartsWith("/E_Mode|")));
+        }
+
         /// <summary>Exports the objects with their subtrees through the export service (declarations as plain text).</summary>
         string Export(bool bFolderStructure, params Guid[] roots)
         {
@@ -327,6 +347,78 @@ namespace Program.Tests
             string[] bodies = pous.Select(g => Body(SystemInstances.ObjectMgr.GetObjectToRead(_p.Project.Handle, g).Object).Text.Trim()).OrderBy(t => t).ToArray();
             Assert.Equal(answer == ConflictResolve.Skip ? new[] { "nNew := 2;" } : answer == ConflictResolve.Replace ? new[] { "nNew := 1;" } : new[] { "nNew := 1;", "nNew := 2;" }, bodies);
         }
+        [Fact]
+        public void ImportInTheWindowAsksWhenTheNameIsTakenAndSkipsOrReplacesAsAnswered()
+        {
+            // Object > Import PLCopenXML of PRG_Main into the Application that has it: the question lists the
+            // choices; Skip keeps the object, then Replace takes the file's one.
+            Guid prg = _p.AddPou("PRG_Main", "PROGRAM PRG_Main\nVAR\n\tnNew : INT;\nEND_VAR\n");
+            SetText(_p.Project.Handle, prg, Body, "nNew := 1;\n");
+            string stXml = Export(false, prg);
+            SetText(_p.Project.Handle, prg, Body, "nNew := 2;\n");
+            IStandardCommand command = (IStandardCommand)ComponentManager.Singleton.CreateInstance(new Guid("{9D207F52-78C1-4325-9E6A-1BA7CEF5C42A}"));
+            IFrame previous = SystemInstances.Engine.Frame;
+            List<string> bodies = new List<string>();
+            string[] offered = null;
+            using (MainFrame frame = new MainFrame())
+            {
+                SystemInstances.Engine.Frame = frame;
+                // the window's message service
+                ((IEngine2)SystemInstances.Engine).SetMessageService(null);
+                try
+                {
+                    foreach (string stAnswer in new[] { "Skip", "Replace" })
+                    {
+                        Timer timer = new Timer { Interval = 300 };
+                        timer.Tick += (s, e) =>
+                        {
+                            ImportDialog importDialog = Application.OpenForms.OfType<ImportDialog>().FirstOrDefault(d => d.Visible && d.DialogResult == DialogResult.None);
+                            if (importDialog != null)
+                            {
+                                TreeView targets = importDialog.Controls.OfType<TreeView>().Single();
+                                targets.SelectedNode = AllNodes(targets.Nodes).Single(n => n.Text == "Application");
+                                ITreeTableNode node = importDialog.Controls.OfType<TreeTableView>().Single().Model.Sentinel.GetChild(0);
+                                node.GetType().GetProperty("Checked").SetValue(node, true, null);
+                                ((Button)importDialog.AcceptButton).PerformClick();
+                                return;
+                            }
+                            Form question = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal);
+                            if (question == null)
+                                return;
+                            RadioButton[] choices = AllControls(question).OfType<RadioButton>().ToArray();
+                            offered = choices.Select(c => c.Text).ToArray();
+                            choices.Single(c => c.Text == stAnswer).PerformClick();
+                            ((Button)question.AcceptButton).PerformClick();
+                        };
+                        timer.Start();
+                        try
+                        {
+                            command.ExecuteBatch(new[] { stXml });
+                        }
+                        finally
+                        {
+                            timer.Dispose();
+                        }
+                        bodies.Add(string.Join("|", SystemInstances.ObjectMgr.GetAllObjects(_p.Project.Handle).Where(g => SystemInstances.ObjectMgr.GetMetaObjectStub(_p.Project.Handle, g).Name.StartsWith("PRG_Main"))
+                            .Select(g => Body(SystemInstances.ObjectMgr.GetObjectToRead(_p.Project.Handle, g).Object).Text.Trim())));
+                    }
+                }
+                finally
+                {
+                    SystemInstances.Engine.Frame = previous;
+                    ((IEngine2)SystemInstances.Engine).SetMessageService(new MessageRecorder());
+                }
+            }
+
+            Assert.Equal(new[] { "Import as a copy", "Import all as copies", "Replace", "Replace all", "Skip", "Skip all" }, offered);
+            Assert.Equal(new[] { "nNew := 2;", "nNew := 1;" }, bodies);
+        }
+
+        static IEnumerable<Control> AllControls(Control control)
+        {
+            return control.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(AllControls(c)));
+        }
+
         [Theory]
         [InlineData(true)]
         [InlineData(false)]

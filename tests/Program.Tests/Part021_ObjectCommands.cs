@@ -1,9 +1,12 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Windows.Forms;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Commands;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.Views;
 using Xunit;
 
 namespace Program.Tests
@@ -42,6 +45,21 @@ namespace Program.Tests
             Guid guid = Guid.NewGuid();
             SystemInstances.ObjectMgr.GetStructuredView(project.Handle, PouView).AddObject(guid, folder, stName);
             return guid;
+        }
+
+        [Fact]
+        public void ObjectMenuOpensAfterAnotherProjectIsOpened_ItsExportIsEnabledWithNothingSelected()
+        {
+            using (EditorFrame f = new EditorFrame())
+            {
+                f.P.Project.Close();
+                IProject other = SystemInstances.Engine.Projects.CreateProject(NewFolder(), "E1", ProjectAttributes.Primary);
+                Assert.Empty(other.SelectedSVNodes);
+                ToolStripMenuItem objectMenu = f.Frame.Menus.Single(m => m.Text == "Object");
+                objectMenu.ShowDropDown();
+                Assert.True(objectMenu.DropDownItems.OfType<ToolStripMenuItem>().Single(i => i.Tag != null && TypeGuidAttribute.FromObject(i.Tag).Guid == ExportCommand).Enabled);
+                objectMenu.HideDropDown();
+            }
         }
 
         static ISVNode Node(IProject project, Guid objectGuid)
@@ -124,6 +142,56 @@ namespace Program.Tests
             Assert.Throws<BatchTooManyArgumentsException>(() => add.ExecuteBatch(new[] { "true", "true" }));
             if (SystemInstances.Engine.Frame == null)
                 Assert.Throws<BatchInteractiveException>(() => add.ExecuteBatch(new[] { "false" }));
+        }
+
+        [Fact]
+        public void AddObjectAddsTheObjectWhenTheNameIsRightAfterARefusedOne()
+        {
+            // Object > Add Object... > POU with "1abc": the error's message box, the dialog stays; then "FB1", Open.
+            using (LanguageObjectProject p = new LanguageObjectProject())
+            using (MainFrame frame = new MainFrame())
+            {
+                p.Project.SelectedSVNodes = new[] { SystemInstances.ObjectMgr.GetStructuredView(p.Project.Handle, new Guid("{D9B2B2CC-EA99-4c3b-AA42-1E5C49E65B84}")).GetNode(p.Application) };
+                SystemInstances.Engine.Frame = frame;
+                // the window's message service: its message boxes are modal dialogs in the dialog's loop
+                ((IEngine2)SystemInstances.Engine).SetMessageService(null);
+                string[] steps = new string[0];
+                Timer timer = new Timer { Interval = 300 };
+                timer.Tick += (s, e) =>
+                {
+                    Form dialog = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal);
+                    if (dialog == null || steps.Length > 3)
+                        return;
+                    if (dialog.GetType().Name != "AddObjectDialog")
+                    {
+                        steps = steps.Concat(new[] { "message" }).ToArray();
+                        dialog.Close();
+                        return;
+                    }
+                    ListView types = (ListView)dialog.Controls.Find("_listView", true).Single();
+                    if (steps.Length == 0)
+                        types.Items.Cast<ListViewItem>().Single(i => i.Text == "POU").Selected = true;
+                    dialog.Controls.Find("_nameTextBox", true).Single().Text = steps.Length == 0 ? "1abc" : "FB1";
+                    steps = steps.Concat(new[] { dialog.Controls.Find("_nameTextBox", true).Single().Text }).ToArray();
+                    Button open = (Button)dialog.Controls.Find("_openButton", true).Single();
+                    dialog.BeginInvoke((Action)open.PerformClick);
+                };
+                timer.Start();
+                try
+                {
+                    ((ICommand)ComponentManager.Singleton.CreateInstance(AddObject)).ExecuteBatch(new[] { "false" });
+                }
+                finally
+                {
+                    timer.Dispose();
+                    SystemInstances.Engine.Frame = null;
+                    ((IEngine2)SystemInstances.Engine).SetMessageService(new MessageRecorder());
+                }
+
+                Assert.Equal(new[] { "1abc", "message", "FB1" }, steps);
+                Assert.Contains("FB1", p.Children(p.Application));
+                Assert.DoesNotContain("1abc", p.Children(p.Application));
+            }
         }
 
         [Fact]

@@ -53,8 +53,8 @@ namespace Program.Tests
             return lmo.GetAllLibraries(false).Select(i => i.Name).ToArray();
         }
 
-        [Fact]
-        public void AnOlderLibraryVersionIsOfferedTheNewestAndTakingItUpdatesTheReference()
+        /// <summary>Versions 1.0.0.0 and 2.0.0.0 of VerLib installed; the Application references 1.0.0.0.</summary>
+        private void ReferenceTheOlderOfTwoInstalledVersions()
         {
             string stOld = CreateLibrary("1.0.0.0"), stNew = CreateLibrary("2.0.0.0");
             Part018_ScriptDriverLibMan.RunScript("repo = librarymanager.insert_repository(r'" + Path.Combine(_stFolder, "repo") + "', 'Part054', -1)\n" +
@@ -63,6 +63,14 @@ namespace Program.Tests
                 "app = projects.primary.find('Application', True)[0]\n" +
                 "app.get_library_manager().add_library('VerLib, 1.0.0.0 (ACME)')\n");
             Assert.Contains("VerLib, 1.0.0.0 (ACME)", ReferencedLibraries());
+        }
+
+        [Fact]
+        public void AnOlderLibraryVersionIsOfferedTheNewestAndTakingItUpdatesTheReference()
+        {
+            ReferenceTheOlderOfTwoInstalledVersions();
+            MessageRecorder messages = new MessageRecorder();
+            ((IEngine2)SystemInstances.Engine).SetMessageService(messages);
 
             ICommand command = SystemInstances.Engine.CommandManager.GetBatchCommand(new[] { "project", "checkavailableversions" });
             Assert.IsType<CheckAvailableVersions>(command);
@@ -90,6 +98,39 @@ namespace Program.Tests
             Assert.Equal(new[] { "VerLib (ACME)", "1.0.0.0", "2.0.0.0" }, offered.Take(3));
             Assert.Contains("VerLib, 2.0.0.0 (ACME)", ReferencedLibraries());
             Assert.DoesNotContain("VerLib, 1.0.0.0 (ACME)", ReferencedLibraries());
+            // Every page saved, also the visualization profile's page without any profile ("Do not update").
+            Assert.Empty(messages.Errors);
+        }
+
+        [Fact]
+        public void WithoutTheWindowOpeningTheProjectShowsNoDialog()
+        {
+            // As a script in console mode (--noUI, no main frame) opens a project that references the older version.
+            ReferenceTheOlderOfTwoInstalledVersions();
+            SystemInstances.Engine.Frame = null;
+            bool bShown = false;
+            Timer timer = new Timer { Interval = 300 };
+            timer.Tick += (s, e) =>
+            {
+                VersionCompatibilityDialog dialog = Application.OpenForms.OfType<VersionCompatibilityDialog>().FirstOrDefault();
+                if (dialog == null)
+                    return;
+                bShown = true;
+                dialog.Close();
+            };
+            timer.Start();
+            try
+            {
+                _frame.P.Reopen();
+                EditorFrame.Pump();
+            }
+            finally
+            {
+                timer.Dispose();
+            }
+
+            Assert.False(bShown);
+            Assert.Contains("VerLib, 1.0.0.0 (ACME)", ReferencedLibraries());
         }
 
         [Fact]

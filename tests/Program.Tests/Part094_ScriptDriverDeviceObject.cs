@@ -133,6 +133,22 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void AddRefusesANameThatIsNoIdentifierWithTheDevicesMessage()
+        {
+            List<string> texts = RunInProcess(
+                "proj = projects.create(folder + '/Names.project', True)\n" +
+                "for name in ['1 bad', 'PLC1']:\n" +
+                "    try:\n" +
+                "        proj.add(name, 4096, '1000 0001', '1.0.0.0', None)\n" +
+                "    except Exception as e:\n" +
+                "        print(str(e))\n" +
+                "print([c.get_name(False) for c in proj.get_children(False) if c.is_device])\n" +
+                "proj.close()\n");
+
+            Assert.Equal(new[] { "Exception was raised: The name '1 bad' is invalid.", "['PLC1']" }, texts.ToArray());
+        }
+
+        [Fact]
         public void KnownIdWithAnUninstalledVersionNamesOnlyTheVersion()
         {
             InvalidOperationException error = Assert.Throws<InvalidOperationException>(() => RunInProcess(

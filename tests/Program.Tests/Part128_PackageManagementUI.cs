@@ -6,6 +6,7 @@ using System.Windows.Forms;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Commands;
 using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Views;
 using PELTELOR.ElreVia.PackageManagement;
 using PELTELOR.ElreVia.PackageManagementUI;
 using Xunit;
@@ -76,6 +77,51 @@ namespace Program.Tests
             Assert.Equal("installed by the wizard", File.ReadAllText(Path.Combine(_stRoot, "target", "readme.txt")));
             Engine.Uninstall(Engine.GetInstalledPackage(package.Id, new Version(package.Version)));
             Assert.False(File.Exists(Path.Combine(_stRoot, "target", "readme.txt")));
+        }
+
+        [Fact]
+        public void TheStoreLinkOpensTheStorePageAndTheMainWindowStaysUsable()
+        {
+            // Commands > Package Manager, then the link "Visit the store" of the dialog.
+            using (MainFrame frame = new MainFrame())
+            {
+                SystemInstances.Engine.Frame = frame;
+                frame.Show();
+                bool bClicked = false, bStillOpen = false;
+                Timer timer = new Timer { Interval = 300 };
+                timer.Tick += (s, e) =>
+                {
+                    Form dialog = Application.OpenForms.OfType<PackageManagerDialog>().FirstOrDefault();
+                    if (dialog == null || !dialog.Visible)
+                        return;
+                    if (bClicked)
+                    {
+                        bStillOpen = true;
+                        dialog.Close();
+                        return;
+                    }
+                    bClicked = true;
+                    LinkLabel store = (LinkLabel)dialog.Controls.Find("_storeLinkLabel", true).Single();
+                    typeof(LinkLabel).GetMethod("OnLinkClicked", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                        .Invoke(store, new object[] { new LinkLabelLinkClickedEventArgs(store.Links[0]) });
+                };
+                timer.Start();
+                try
+                {
+                    ((ICommand)ComponentManager.Singleton.CreateInstance(new Guid("{7D20F8E2-A557-47ff-ABAB-70D417887AC3}"))).ExecuteBatch(new string[0]);
+                    EditorFrame.Pump();
+                }
+                finally
+                {
+                    timer.Dispose();
+                    SystemInstances.Engine.Frame = null;
+                }
+
+                Assert.True(bClicked);
+                Assert.False(bStillOpen);
+                Assert.True(frame.Enabled);
+                Assert.Single(frame.GetViews(new Guid("{AAECD93A-58FE-42E2-A645-87334610EA34}")));
+            }
         }
 
         [Fact]

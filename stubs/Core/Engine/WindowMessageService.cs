@@ -1,11 +1,13 @@
-// Part of the stand-in for the platform: the window start's message service, on message boxes.
+// Part of the stand-in for the platform: the window start's message service, on message boxes (a multiple choice
+// on a dialog of radio buttons).
 using System;
+using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 
 namespace PELTELOR.ElreVia.Core.Engine
 {
-    internal class WindowMessageService : IMessageService
+    internal class WindowMessageService : IMessageService4
     {
         private static IWin32Window Owner
         {
@@ -66,6 +68,66 @@ namespace PELTELOR.ElreVia.Core.Engine
 
         public void ResetStoredResult(string stStoredResultKey)
         {
+        }
+
+        public void Error(string stMessage, string stMessageKey, params object[] messageArguments)
+        {
+            Error(stMessage);
+        }
+
+        public void Warning(string stMessage, string stMessageKey, params object[] messageArguments)
+        {
+            Warning(stMessage);
+        }
+
+        public void Information(string stMessage, string stMessageKey, params object[] messageArguments)
+        {
+            Information(stMessage);
+        }
+
+        public PromptResult Prompt(string stMessage, PromptChoice choice, PromptResult defaultResult, string stMessageKey, params object[] messageArguments)
+        {
+            return Prompt(stMessage, choice, defaultResult);
+        }
+
+        public PromptResult Prompt(string stMessage, object[] items, PromptChoice choice, PromptResult defaultResult, out bool[] selection, string stMessageKey, params object[] messageArguments)
+        {
+            return Prompt(stMessage, items, choice, defaultResult, out selection);
+        }
+
+        public PromptResult Prompt(string stMessage, PromptChoice choice, PromptResult defaultResult, string stStoreResultText, string stStoredResultKey, string stMessageKey, params object[] messageArguments)
+        {
+            return Prompt(stMessage, choice, defaultResult);
+        }
+
+        /// <summary>Asks for one of the options (a radio button each, the initial one checked); the index of the
+        /// chosen option, -1 where a cancellable question is cancelled.</summary>
+        public int MultipleChoicePrompt(string stMessage, string[] options, int nInitialSelection, bool bCancellable, string stMessageKey, params object[] messageArguments)
+        {
+            using (Form form = new Form { Text = Application.ProductName, FormBorderStyle = FormBorderStyle.FixedDialog, ControlBox = bCancellable,
+                MinimizeBox = false, MaximizeBox = false, ShowInTaskbar = false, StartPosition = FormStartPosition.CenterParent,
+                AutoSize = true, AutoSizeMode = AutoSizeMode.GrowAndShrink })
+            {
+                FlowLayoutPanel panel = new FlowLayoutPanel { FlowDirection = FlowDirection.TopDown, AutoSize = true, Padding = new Padding(10) };
+                panel.Controls.Add(new Label { Text = stMessage, AutoSize = true, MaximumSize = new Size(500, 0), Margin = new Padding(3, 3, 3, 10) });
+                RadioButton[] choices = options.Select((stOption, i) => new RadioButton { Text = stOption, AutoSize = true, Checked = i == nInitialSelection }).ToArray();
+                panel.Controls.AddRange(choices);
+                FlowLayoutPanel buttons = new FlowLayoutPanel { AutoSize = true, Margin = new Padding(3, 10, 3, 3) };
+                Button ok = new Button { Text = "OK", DialogResult = DialogResult.OK };
+                buttons.Controls.Add(ok);
+                form.AcceptButton = ok;
+                if (bCancellable)
+                {
+                    Button cancel = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel };
+                    buttons.Controls.Add(cancel);
+                    form.CancelButton = cancel;
+                }
+                panel.Controls.Add(buttons);
+                form.Controls.Add(panel);
+                if (form.ShowDialog(Owner) != DialogResult.OK)
+                    return -1;
+                return Array.FindIndex(choices, choice => choice.Checked);
+            }
         }
     }
 }

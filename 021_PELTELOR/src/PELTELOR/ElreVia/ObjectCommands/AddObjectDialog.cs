@@ -405,7 +405,6 @@ namespace PELTELOR.ElreVia.ObjectCommands
 			// 
 			// _openButton
 			// 
-			this._openButton.DialogResult = System.Windows.Forms.DialogResult.OK;
 			resources.ApplyResources(this._openButton, "_openButton");
 			this._openButton.Name = "_openButton";
 			this._openButton.Click += new System.EventHandler(this.OnOpenClick);
@@ -511,9 +510,9 @@ namespace PELTELOR.ElreVia.ObjectCommands
 			{
 				this.Cursor = Cursors.WaitCursor;
 				// Both buttons are disabled while the object is created, and the finally block
-				// re-enables them even if DoAddObject throws. Because the Open button carries
-				// DialogResult.OK, the dialog closes after this handler unless that result is
-				// reset to None.
+				// re-enables them even if DoAddObject throws. The dialog closes with OK once the
+				// object was added. (The Open button carries no DialogResult: Mono closes a modal
+				// form as soon as a button sets it, before this handler runs.)
 				this._openButton.Enabled = this._cancelButton.Enabled = false;
 
 				DoAddObject();
@@ -543,6 +542,7 @@ namespace PELTELOR.ElreVia.ObjectCommands
 			{
 				_objectGuid = ObjectCommandHelper.AddObject (project.Handle, objectTypeItem.Factory, wizardPage, objectTypeItem.ParentSVNode);
 				OptionsHelper.SelectedObjectFactory = TypeGuidAttribute.FromObject (objectTypeItem.Factory).Guid;
+				this.DialogResult = DialogResult.OK;
 			}
 			catch (Exception ex)
 			{

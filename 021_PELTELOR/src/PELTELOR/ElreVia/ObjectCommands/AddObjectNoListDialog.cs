@@ -168,8 +168,9 @@ namespace PELTELOR.ElreVia.ObjectCommands
 			{
 				this.Cursor = Cursors.WaitCursor;
 				// Both buttons are disabled during creation and re-enabled in finally even if
-				// DoAddObject throws. The OK result of the Open button closes the dialog once this
-				// handler returns.
+				// DoAddObject throws. The dialog closes with OK once the object was added. (The Open
+				// button carries no DialogResult: Mono closes a modal form as soon as a button sets
+				// it, before this handler runs.)
 				this._openButton.Enabled = this._cancelButton.Enabled = false;
 
 				DoAddObject();
@@ -191,6 +192,7 @@ namespace PELTELOR.ElreVia.ObjectCommands
 			try
 			{
 				_objectGuid = ObjectCommandHelper.AddObject (SystemInstances.Engine.Projects.PrimaryProject.Handle, _objectFactory, wizardPage, _selectedSVNode);
+				this.DialogResult = DialogResult.OK;
 			}
 			catch (Exception ex)
 			{
@@ -257,7 +259,6 @@ namespace PELTELOR.ElreVia.ObjectCommands
 			// _openButton
 			// 
 			resources.ApplyResources(this._openButton, "_openButton");
-			this._openButton.DialogResult = System.Windows.Forms.DialogResult.OK;
 			this._openButton.Name = "_openButton";
 			this._openButton.UseVisualStyleBackColor = true;
 			this._openButton.Click += new System.EventHandler(this._openButton_Click);

@@ -125,10 +125,13 @@ namespace PELTELOR.ElreVia.VisualElemRepository
                 }
             }
             // With no known active profile, every profile is offered. itemStr still holds the text
-            // built for the last profile in sorted order, which is the first one listed.
+            // built for the last profile in sorted order, which is the first one listed. With no
+            // profile at all "Do not update" stays selected (Mono clears the selection for an item
+            // that is not listed).
             if (!bActiveExists)
             {
-                _cbVersions.SelectedItem = itemStr;
+                if (itemList.Count > 0)
+                    _cbVersions.SelectedItem = itemStr;
                 noteStr = string.Format(Strings.VersionSelection_Missing, _lbRecommendedVersion.Text);
             }
             _noteLabel.Text = noteStr;
