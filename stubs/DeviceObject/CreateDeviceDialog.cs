@@ -74,7 +74,15 @@ namespace PELTELOR.ElreVia.DeviceObject
             IDeviceDescription device = _catalogue.SelectedDevice;
             if (device == null || _target == null || _name.Text.Trim().Length == 0)
                 return;
-            CreatedDevice = DeviceCommand.AddDevice(_target.ProjectHandle, _target.ObjectGuid, -1, device.DeviceIdentification, _name.Text.Trim());
+            try
+            {
+                CreatedDevice = DeviceCommand.AddDevice(_target.ProjectHandle, _target.ObjectGuid, -1, device.DeviceIdentification, _name.Text.Trim());
+            }
+            catch (ObjectNameInvalidException ex)
+            {
+                PELTELOR.ElreVia.Core.SystemInstances.Engine.MessageService.Error(ex.Message);
+                return;
+            }
             if (DeviceCreated != null)
                 DeviceCreated(this, EventArgs.Empty);
         }
