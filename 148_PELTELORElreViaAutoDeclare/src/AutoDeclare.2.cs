@@ -533,16 +533,16 @@ namespace PELTELOR.ElreVia.AutoDeclare
                 switch (_declarationInfo.VarFlag)
                 {
                 case VarFlag.VAR_INPUT:
-                    Scope = VarDeclarationScope.ADInput;
+                    Scope = VarDeclarationScope.Input;
                     break;
                 case VarFlag.VAR_OUTPUT:
-                    Scope = VarDeclarationScope.ADOutput;
+                    Scope = VarDeclarationScope.Output;
                     break;
                 case VarFlag.VAR_GLOBAL:
-                    Scope = VarDeclarationScope.ADGlobalExisting;
+                    Scope = VarDeclarationScope.Global;
                     break;
                 default:
-                    Scope = VarDeclarationScope.ADLocal;
+                    Scope = VarDeclarationScope.Local;
                     break;
                 }
 
@@ -591,22 +591,22 @@ namespace PELTELOR.ElreVia.AutoDeclare
                     // The first matching flag wins, so a variable flagged both global and input is
                     // treated as global.
                     if (_identifierInfo.Variable.GetFlag(VarFlag.VAR_GLOBAL))
-                        Scope = VarDeclarationScope.ADGlobalExisting;
+                        Scope = VarDeclarationScope.Global;
                     else if (_identifierInfo.Variable.GetFlag(VarFlag.VAR_CONFIG))
-                        Scope = VarDeclarationScope.ADGlobalConfig;
+                        Scope = VarDeclarationScope.GlobalConfig;
                     else if (_identifierInfo.Variable.GetFlag(VarFlag.VAR_INPUT))
-                        Scope = VarDeclarationScope.ADInput;
+                        Scope = VarDeclarationScope.Input;
                     else if (_identifierInfo.Variable.GetFlag(VarFlag.VAR_OUTPUT))
-                        Scope = VarDeclarationScope.ADOutput;
+                        Scope = VarDeclarationScope.Output;
                     else if (_identifierInfo.Variable.GetFlag(VarFlag.VAR_ACCESS))
-                        Scope = VarDeclarationScope.ADGlobalAccess;
+                        Scope = VarDeclarationScope.GlobalAccess;
                     else if (_identifierInfo.Variable.GetFlag(VarFlag.VAR_IN_OUT))
-                        Scope = VarDeclarationScope.ADInOut;
+                        Scope = VarDeclarationScope.InOut;
                     else
-                        Scope = VarDeclarationScope.ADLocal;
+                        Scope = VarDeclarationScope.Local;
                 } // if
                 else
-                    Scope = VarDeclarationScope.ADUnspecified;
+                    Scope = VarDeclarationScope.Unknown;
 
                 Name = _identifierInfo.Name != null ? _identifierInfo.Name : string.Empty;
                 if (stPreselectedType != null)
@@ -624,7 +624,7 @@ namespace PELTELOR.ElreVia.AutoDeclare
             } // else if
             else
             {
-                Scope = VarDeclarationScope.ADLocal;
+                Scope = VarDeclarationScope.Local;
                 Name = string.Empty;
                 Type = string.Empty;
                 Address = string.Empty;
@@ -743,12 +743,12 @@ namespace PELTELOR.ElreVia.AutoDeclare
             _objectList.Clear();
             switch (_scope)
             {
-                case VarDeclarationScope.ADLocal:
-                case VarDeclarationScope.ADInput:
-                case VarDeclarationScope.ADOutput:
-                case VarDeclarationScope.ADGlobalConfig:
-                case VarDeclarationScope.ADInOut:
-                case VarDeclarationScope.ADGlobalAccess:
+                case VarDeclarationScope.Local:
+                case VarDeclarationScope.Input:
+                case VarDeclarationScope.Output:
+                case VarDeclarationScope.GlobalConfig:
+                case VarDeclarationScope.InOut:
+                case VarDeclarationScope.GlobalAccess:
                     {
                         ExistingAutoDeclareObject aado = null;
                         if (_declarationInfo != null)
@@ -805,7 +805,7 @@ namespace PELTELOR.ElreVia.AutoDeclare
 
                         break;
                     } // case
-                case VarDeclarationScope.ADGlobalExisting:
+                case VarDeclarationScope.Global:
                     {
                         Guid appGuid = GetApplicationGuid(_invokedBy.ProjectHandle, _invokedBy.ObjectGuid);
                         bool bAppInApp = HasParentApp(_invokedBy.ProjectHandle, appGuid);
@@ -912,7 +912,7 @@ namespace PELTELOR.ElreVia.AutoDeclare
                         break;
                     } // case
                 // No scope is known, so the list stays empty and no target can be chosen.
-                case VarDeclarationScope.ADUnspecified:
+                case VarDeclarationScope.Unknown:
                     break;
                 default:
                     Debug.Fail("Unknown scope.");

@@ -73,6 +73,18 @@ namespace PELTELOR.ElreVia.DeviceEditor
                 editor.Reload();
         }
 
+        /// <summary>Hands the position to the editors with positions, in turn; the page of the first that shows it, or null.</summary>
+        public IEditorPage Select(long lPosition, int nOffset, int nLength)
+        {
+            foreach (IBaseDeviceEditor2 editor in _editors.OfType<IBaseDeviceEditor2>())
+            {
+                IEditorPage page = editor.Select(lPosition, nOffset, nLength);
+                if (page != null)
+                    return page;
+            }
+            return null;
+        }
+
         public void Save(bool bCommit)
         {
             foreach (IConnectorEditor editor in _editors)
@@ -200,6 +212,7 @@ namespace PELTELOR.ElreVia.DeviceEditor
 
         void IEditorView.Select(long nPosition, int nLength)
         {
+            ((IEditorView)_frame).Select(nPosition, nLength);
         }
 
         void IEditorView.Mark(long nPosition, int nLength, object tag)

@@ -344,9 +344,21 @@ namespace PELTELOR.ElreVia.DeviceEditor
         {
         }
 
-        /// <summary>The pages have no text positions.</summary>
+        /// <summary>The connector editors select the position (split into the position and the offset of an embedded
+        /// object); the page that shows it comes to the front.</summary>
         public void Select(long nPosition, int nLength)
         {
+            if (_connectorEditors == null)
+                return;
+            long lPosition;
+            short nOffset;
+            PELTELOR.ElreVia.Utilities.PositionHelper.SplitPosition(nPosition, out lPosition, out nOffset);
+            IEditorPage page = _connectorEditors.Select(lPosition, nOffset, nLength);
+            foreach (TabPage tab in _tabs.TabPages)
+            {
+                if (page != null && tab.Tag == page)
+                    _tabs.SelectedTab = tab;
+            }
         }
 
         public void Mark(long nPosition, int nLength, object tag)

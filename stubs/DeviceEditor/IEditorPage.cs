@@ -41,5 +41,9 @@ namespace PELTELOR.ElreVia.DeviceEditor
     /// <summary>A device editor page with positions (find results, cross references).</summary>
     public interface IBaseDeviceEditor { }
 
-    public interface IBaseDeviceEditor2 : IBaseDeviceEditor { }
+    public interface IBaseDeviceEditor2 : IBaseDeviceEditor
+    {
+        /// <summary>Shows the position (an offset of an embedded object's position) in the editor; the page that shows it, or null.</summary>
+        IEditorPage Select(long lPosition, int nOffset, int nLength);
+    }
 }

@@ -5,8 +5,7 @@ using PELTELOR.ElreVia.TextDocument;
 
 namespace PELTELOR.ElreVia.VarDeclObject
 {
-    /// <summary>The VAR block of a declaration; the further names are the spellings of the same
-    /// scope that the parts use.</summary>
+    /// <summary>The VAR block of a declaration (one name a scope: Auto Declare lists the names).</summary>
     public enum VarDeclarationScope
     {
         Unknown,
@@ -18,10 +17,7 @@ namespace PELTELOR.ElreVia.VarDeclObject
         External,
         Temp,
         GlobalConfig,
-        GlobalAccess,
-
-        ADUnspecified = Unknown, ADLocal = Local, ADInput = Input, ADOutput = Output, ADInOut = InOut,
-        ADGlobalExisting = Global, ADGlobalConfig = GlobalConfig, ADGlobalAccess = GlobalAccess
+        GlobalAccess
     }
 
     [System.Flags]

@@ -98,6 +98,27 @@ namespace Program.Tests
             }
         }
 
+        [Fact]
+        public void CloseProjectFromTheFileMenuTakesTheAcceptedChangeOverBeforeTheProjectCloses()
+        {
+            using (EditorFrame f = new EditorFrame())
+            using (Messages messages = new Messages())
+            {
+                Guid pou = f.P.AddPou("Counter", "PROGRAM Counter\nVAR\n\tx : INT;\nEND_VAR");
+                string stOther = OtherFile(f, pou, "x := 2;", "x := 1;", "E.project");
+                string stPath = f.P.Project.Path;
+                Compare(f, stOther, false).SetAllAcceptStates(AcceptState.Accepted);
+
+                // The view asks whether to take the accepted change over, then the frame whether to save (the recorder answers Yes).
+                f.Frame.Menus.Single(m => m.Text == "File").DropDownItems.OfType<ToolStripMenuItem>().Single(i => i.Text == "Close Project").PerformClick();
+                EditorFrame.Pump();
+                Assert.Empty(messages.Recorder.Errors);
+                Assert.Null(SystemInstances.Engine.Projects.PrimaryProject);
+                Assert.Empty(f.Frame.GetViews(DiffViewFactory));
+                Assert.Equal("x := 2;", Body(SystemInstances.Engine.Projects.OpenProject(stPath, ProjectAttributes.Primary).Handle, pou));
+            }
+        }
+
         static T FindControl<T>(Control control) where T : class
         {
             return control as T ?? control.Controls.Cast<Control>().Select(FindControl<T>).FirstOrDefault(c => c != null);

@@ -184,14 +184,17 @@ namespace Program.Tests
             Assert.Empty(Children(fb2));
             SetDeclaration(fb2, "FUNCTION_BLOCK FB2 IMPLEMENTS ITF1\nVAR\nEND_VAR\n");
             _project.SelectedSVNodes = new[] { Node(fb2) };
-            ICommand command = SystemInstances.Engine.CommandManager.GetCommand(ImplementInterfaces);
-            RunWithDialog(() =>
-            {
-                Assert.True(command.Enabled);
-                command.ExecuteBatch(new[] { "True" });
-            }, dialog => ((Button)dialog.AcceptButton).PerformClick());
+            // Picked from a context menu (as a navigator runs it), the command asks for the language; the menu bar
+            // doesn't offer it (it is visible in context menus only).
+            RunWithDialog(() => ((ICommandManager2)SystemInstances.Engine.CommandManager).ExecuteStandardCommand(ImplementInterfaces, true),
+                dialog => ((Button)dialog.AcceptButton).PerformClick());
 
             Assert.Equal(new[] { "M1" }, Children(fb2));
+            _frame.Show();
+            ToolStripMenuItem objectMenu = _frame.Menus.Single(m => m.Text == "Object");
+            objectMenu.ShowDropDown();
+            Assert.False(objectMenu.DropDownItems.OfType<ToolStripMenuItem>().Single(i => i.Tag is ImplementInterfacesCommand).Available);
+            objectMenu.HideDropDown();
         }
 
         [Fact]

@@ -295,9 +295,14 @@ namespace Program.Tests
             Assert.All(cobIds, m => Assert.Equal(Severity.Error, m.Severity));
             IMessage cobId = cobIds[0];
 
-            // The COB-ID message, opened in the manager's editor, shows the conflict dialog.
+            // The COB-ID message, gone to as a double-click in the message view goes, shows the conflict dialog from
+            // the manager's editor, whose page comes to the front.
+            TabControl tabs = view.Controls.OfType<TabControl>().Single();
+            tabs.SelectedIndex = tabs.TabCount - 1;
+            object item = Activator.CreateInstance(AppDomain.CurrentDomain.GetAssemblies().Single(a => a.GetName().Name == "PELTELOR.ElreVia.MessageView").GetType("PELTELOR.ElreVia.MessageView.MessageItem"), cobId);
             string[] astRows = RowsOfDialog<PELTELOR.ElreVia.DeviceEditorCANbus.COBIDConflictsForm>(
-                () => ((PELTELOR.ElreVia.DeviceEditorCANbus.CANbusConnectorEditorBase)view.ConnectorEditors.Editors.Single()).Select(cobId.Position, 0, 0), "_parametersTreeWrongCobId");
+                () => item.GetType().GetMethod("GotoSourcePosition").Invoke(item, null), "_parametersTreeWrongCobId");
+            Assert.Same(view.ConnectorEditors.Pages.Single(), tabs.SelectedTab.Tag);
             // Device | node ID | PDO | COB-ID formula | COB-ID | suggested COB-ID: each suggestion is a free one.
             Assert.Equal(4, astRows.Length);
             Assert.Contains(astRows, r => r.StartsWith("Node1 | 1 | 5120 | $NODEID+16#200 | 513 | "));

@@ -61,6 +61,35 @@ namespace Program.Tests
             Assert.Equal(ErrorIconAlignment.MiddleRight, errors.GetIconAlignment(priority));
         }
 
+        /// <summary>Window > Close, as the frame's menu gives it, on the page in front.</summary>
+        private void CloseFrontPage()
+        {
+            _f.Frame.Menus.Single(m => m.Text == "Window").DropDownItems.OfType<ToolStripMenuItem>().Single(i => i.Text == "Close").PerformClick();
+            EditorFrame.Pump();
+        }
+
+        [Fact]
+        public void IntervalTypedIntoTheCyclicTasksBoxIsKeptAfterClosing_AnEventTaskShowsItsEventBox()
+        {
+            Guid task = AddMainTask();
+            UserControl window = TaskWindow(_f.Open(task));
+            Panel interval = TaskEditorFrame.Field<Panel>(window, "_typeIntervalPanel");
+            Assert.True(interval.Visible && interval.Enabled, "the interval box of a cyclic task is shown and takes typing");
+            UserControl time = TaskEditorFrame.Field<UserControl>(window, "_iecInterval");
+            ((TextBox)time.GetType().GetProperty("textBox").GetValue(time, null)).Text = "t#20ms";
+            CloseFrontPage();
+            Assert.Empty(_f.Frame.GetEditorViews());
+            Assert.Equal("t#20ms", _f.P.Read<ITaskObject>(task).Interval);
+
+            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_f.P.Project.Handle, task);
+            ((ITaskObject)mo.Object).KindOf = KindOfTask.Event;
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+            window = TaskWindow(_f.Open(task));
+            Panel eventBox = TaskEditorFrame.Field<Panel>(window, "_typeEventPanel");
+            Assert.True(eventBox.Visible && eventBox.Enabled, "the event box of an event task is shown and takes typing");
+            Assert.False(TaskEditorFrame.Field<Panel>(window, "_typeIntervalPanel").Visible);
+        }
+
         [Fact]
         public void CallOfPLC_PRGPickedInTheInputAssistantIsKeptAfterReopening()
         {

@@ -51,6 +51,42 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void F1InTheProjectCompareViewInFrontOpensTheViewerAtTheViewsTopic()
+        {
+            string stA = Path.Combine(_stTemp, "A.project");
+            string stB = Path.Combine(_stTemp, "B.project");
+            using (LanguageObjectProject project = new LanguageObjectProject())
+            {
+                project.Project.Save();
+                File.Copy(project.Project.Path, stA);
+                project.AddPou("P", "PROGRAM P\nVAR\nEND_VAR");
+                project.Project.Save();
+                File.Copy(project.Project.Path, stB);
+            }
+            string stLog = Path.Combine(_stTemp, "help.log");
+            using (Process program = Desktop.StartProgram("--profile=Standard", "--compare", "\"" + stA + "\"", "\"" + stB + "\"", "--onlinehelplogfile=\"" + stLog + "\""))
+            {
+                try
+                {
+                    string[] page = Desktop.WaitForWindow("^Project Compare$", 60000);
+                    Assert.NotEmpty(Desktop.WaitForWindow("^B\\.project \\(", 60000));
+                    // A click into the window gives it the keyboard; F1 asks the view in front for its topic.
+                    Process.Start("xdotool", "mousemove --window " + page[0] + " 200 200 click 1").WaitForExit();
+                    Process.Start("xdotool", "key F1").WaitForExit();
+                    Stopwatch watch = Stopwatch.StartNew();
+                    while (!(File.Exists(stLog) && File.ReadAllText(stLog).Contains("project_compare.htm")) && watch.ElapsedMilliseconds < 60000)
+                        System.Threading.Thread.Sleep(300);
+                    Assert.Contains("---------- NAVIGATION ----------", File.ReadAllText(stLog));
+                    Assert.Contains("core.FileCommands.File.chm::/project_compare.htm", File.ReadAllText(stLog));
+                }
+                finally
+                {
+                    program.Kill();
+                }
+            }
+        }
+
+        [Fact]
         public void HelpContentsStartsTheViewerWithTheLogFile()
         {
             string stLog = Path.Combine(_stTemp, "help.log");

@@ -99,6 +99,11 @@ namespace Program.Tests
             }));
             Assert.Equal("3 reference(s) of 'counter' found", messages.Last().Text);
 
+            // The toolbar's buttons show their text beside their image.
+            ToolStripItem next = crossRefView.Controls.OfType<Control>().SelectMany(c => c.Controls.OfType<ToolStrip>())
+                .SelectMany(s => s.Items.OfType<ToolStripItem>()).Single(i => i.ToolTipText == "Next");
+            Assert.Equal("Next", next.Text);
+            Assert.Equal(ToolStripItemDisplayStyle.ImageAndText, next.DisplayStyle);
             // Next and Previous show each use in an editor of its object in turn: the declaration, then the body.
             ClickTool(crossRefView, "Next");
             Assert.Equal(new[] { "counter", "" }, Selections());

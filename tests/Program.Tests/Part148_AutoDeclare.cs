@@ -79,6 +79,47 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void ScopeListNamesEachScopeOnce_VAR_INPUTPickedDeclaresThere()
+        {
+            Guid fb = _f.P.AddPou("FB1", "FUNCTION_BLOCK FB1\nVAR\nEND_VAR\n");
+            IEditorView view = _f.Open(fb);
+            string[] scopes = null;
+            LeaveBodyLine(view, "speed := 5;", d =>
+            {
+                ComboBox scope = Field<ComboBox>(d, "_scopeComboBox");
+                scopes = scope.Items.Cast<string>().ToArray();
+                scope.SelectedItem = "Input";
+                Field<Button>(d, "_okButton").PerformClick();
+            });
+            Assert.Equal(new[] { "Unknown", "Local", "Input", "Output", "InOut", "Global", "External", "Temp", "GlobalConfig", "GlobalAccess" }, scopes);
+            string stDecl = ((ITextVarDeclObject)_f.P.Read(fb).Object.EmbeddedObjects.OfType<ITextVarDeclObject>().Single()).TextDocument.Text;
+            Assert.Matches(@"VAR_INPUT\s+speed\s*:\s*INT;\s*END_VAR", stDecl);
+        }
+
+        [Fact]
+        public void InAPropertysGet_ItsOwnVariableIsDeclared_AnUndeclaredNameIsOfferedForGet()
+        {
+            Guid fb = _f.P.AddPou("FB1", "FUNCTION_BLOCK FB1\nVAR\nEND_VAR\n");
+            Guid property = _f.P.Add(new Guid("{60a0a79c-2599-4f02-8d16-43fb48c0a702}"), fb, "Speed", Guid.Empty.ToString(), "PROPERTY Speed : INT", LanguageObjectProject.StFactory.ToString());
+            Guid get = _f.P.Child(property, "Get");
+            PELTELOR.ElreVia.Core.Objects.IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_f.P.Project.Handle, get);
+            mo.Object.EmbeddedObjects.OfType<ITextVarDeclObject>().Single().TextDocument.Text = "VAR\n\ttmp : INT;\nEND_VAR\n";
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+            IEditorView view = _f.Open(get);
+
+            Assert.Null(LeaveBodyLine(view, "tmp := 5;", d => Field<Button>(d, "_cancelButton").PerformClick()));
+
+            string[] objects = null;
+            Form dialog = LeaveBodyLine(view, "tmp2 := 5;", d =>
+            {
+                objects = Field<ComboBox>(d, "_objectComboBox").Items.Cast<object>().Select(o => o.ToString()).ToArray();
+                Field<Button>(d, "_cancelButton").PerformClick();
+            });
+            Assert.NotNull(dialog);
+            Assert.Contains(objects, o => o.StartsWith("Get [Application: FB1: Speed]"));
+        }
+
+        [Fact]
         public void TurnedOffInSmartCoding_LeavingTheLineOpensNothing()
         {
             SystemInstances.OptionStorage.GetRootKey(OptionRoot.Machine).CreateSubKey(SMART_CODING)["EnableAutoDeclare"] = false;

@@ -1,5 +1,5 @@
 // Part of the stand-in for the platform: switches a group of controls so that only the chosen ones are
-// enabled (and, with HideDisabled, visible).
+// enabled (with HideDisabled: visible, the others hidden rather than disabled, so that a caller may show one again).
 using System.Collections.Generic;
 using System.Windows.Forms;
 
@@ -27,9 +27,10 @@ namespace PELTELOR.ElreVia.Controls.Controls
             foreach (Control control in _controls)
             {
                 bool bEnabled = enabled.Contains(control);
-                control.Enabled = bEnabled;
                 if (HideDisabled)
                     control.Visible = bEnabled;
+                else
+                    control.Enabled = bEnabled;
             }
         }
     }

@@ -1,6 +1,6 @@
 // Part of the stand-in for the platform: the commands that the parts offer, their categories, and
 // the exception for a wrong number of batch arguments. The main frame lists each command in the
-// menu of its category; picking it runs ExecuteBatch(CreateBatchArguments()).
+// menu of its category; picking it runs ExecuteBatch(CreateBatchArguments()) (IStandardCommand2: CreateBatchArguments(bContextMenu)).
 using System;
 using System.Drawing;
 

@@ -136,7 +136,7 @@ namespace PELTELOR.ElreVia.Core.Engine
             if (command == null || !GetCommandEnabled(commandGuid) || !IsCommandVisible(commandGuid, bContextMenu))
                 return;
             CommandExecuting?.Invoke(this, new CommandExecutingEventArgs(commandGuid));
-            string[] arguments = command.CreateBatchArguments();
+            string[] arguments = command is IStandardCommand2 ? ((IStandardCommand2)command).CreateBatchArguments(bContextMenu) : command.CreateBatchArguments();
             if (arguments != null)
                 command.ExecuteBatch(arguments);
             CommandExecuted?.Invoke(this, new CommandExecutedEventArgs(commandGuid, arguments == null));

@@ -16,6 +16,8 @@ namespace PELTELOR.ElreVia.Core.Engine
 
         private readonly List<Project> _projects = new List<Project>();
         private IProject _primaryProject;
+        /// <summary>The user's options when the primary project became so, its own put back.</summary>
+        private byte[] _userOptionsWhenPrimary;
 
         /// <summary>Setting another project raises BeforePrimaryProjectSwitched, PrimaryProjectSwitched
         /// and AfterPrimaryProjectSwitched.</summary>
@@ -29,10 +31,13 @@ namespace PELTELOR.ElreVia.Core.Engine
                     return;
                 BeforePrimaryProjectSwitched?.Invoke(oldProject, value);
                 if (oldProject != null)
-                    SaveUserProjectOptions(oldProject.Path);
+                    SaveUserProjectOptions(oldProject.Path, _userOptionsWhenPrimary);
                 _primaryProject = value;
                 if (value != null)
+                {
                     LoadUserProjectOptions(value.Path);
+                    _userOptionsWhenPrimary = SaveUserOptions();
+                }
                 PrimaryProjectSwitched?.Invoke(oldProject, value);
                 AfterPrimaryProjectSwitched?.Invoke(oldProject, value);
             }
@@ -103,17 +108,51 @@ namespace PELTELOR.ElreVia.Core.Engine
             }
         }
 
-        /// <summary>The user's options as they are when the project stops being the primary one (its
-        /// plug-ins wrote theirs before the switch) are kept beside it, "<project>.opt", and come back
-        /// when it is the primary project again.</summary>
-        private static void SaveUserProjectOptions(string stProjectPath)
+        /// <summary>What the user's options changed while the project was the primary one (its plug-ins
+        /// wrote theirs before the switch) is kept beside it, "<project>.opt", with what that held already,
+        /// and comes back when it is the primary project again. The options it left as they were, such as
+        /// the library repositories that the repository tool keeps there, stay the user's.</summary>
+        private static void SaveUserProjectOptions(string stProjectPath, byte[] userOptionsBefore)
         {
             if (SystemInstances.OptionStorage == null || string.IsNullOrEmpty(stProjectPath) || !Directory.Exists(System.IO.Path.GetDirectoryName(stProjectPath)))
                 return;
+            Options.IOptionStorage projectCopy = (Options.IOptionStorage)PELTELOR.ElreVia.Core.Components.ComponentManager.Singleton.CreateInstance(OPTION_STORAGE_TYPE);
+            if (File.Exists(stProjectPath + ".opt"))
+                using (FileStream stream = File.OpenRead(stProjectPath + ".opt"))
+                    projectCopy.Load(Options.OptionRoot.User, stream);
+            Options.IOptionStorage before = (Options.IOptionStorage)PELTELOR.ElreVia.Core.Components.ComponentManager.Singleton.CreateInstance(OPTION_STORAGE_TYPE);
+            if (userOptionsBefore != null)
+                before.Load(Options.OptionRoot.User, new MemoryStream(userOptionsBefore));
+            Options.IOptionKey user = SystemInstances.OptionStorage.GetRootKey(Options.OptionRoot.User);
+            Options.IOptionKey project = projectCopy.GetRootKey(Options.OptionRoot.User);
+            foreach (string stSubKey in user.SubKeyNames)
+            {
+                if (before.GetRootKey(Options.OptionRoot.User).HasSubKey(stSubKey) && SaveOptions(user.OpenSubKey(stSubKey)).SequenceEqual(SaveOptions(before.GetRootKey(Options.OptionRoot.User).OpenSubKey(stSubKey))))
+                    continue;
+                if (project.HasSubKey(stSubKey))
+                    project.DeleteSubKey(stSubKey);
+                MergeOptions(user.OpenSubKey(stSubKey), project.CreateSubKey(stSubKey));
+            }
             using (FileStream stream = File.Create(stProjectPath + ".opt"))
             {
-                SystemInstances.OptionStorage.Save(Options.OptionRoot.User, stream);
+                projectCopy.Save(Options.OptionRoot.User, stream);
             }
+        }
+
+        private static byte[] SaveUserOptions()
+        {
+            if (SystemInstances.OptionStorage == null)
+                return null;
+            MemoryStream stream = new MemoryStream();
+            SystemInstances.OptionStorage.Save(Options.OptionRoot.User, stream);
+            return stream.ToArray();
+        }
+
+        private static byte[] SaveOptions(Options.IOptionKey key)
+        {
+            MemoryStream stream = new MemoryStream();
+            ((Options.IOptionStorage2)SystemInstances.OptionStorage).Save(key, stream);
+            return stream.ToArray();
         }
 
         private static void LoadUserProjectOptions(string stProjectPath)
@@ -391,10 +430,10 @@ namespace PELTELOR.ElreVia.Core.Engine
 
             public event ProjectChangedEventHandler ActiveApplicationChanged;
 
-            /// <summary>Setting raises SelectionChanged.</summary>
+            /// <summary>No nodes (never null) while nothing is selected; setting raises SelectionChanged.</summary>
             public ISVNode[] SelectedSVNodes
             {
-                get { return _selectedSVNodes; }
+                get { return _selectedSVNodes ?? new ISVNode[0]; }
                 set
                 {
                     _selectedSVNodes = value;

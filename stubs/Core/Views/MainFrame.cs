@@ -39,6 +39,10 @@ namespace PELTELOR.ElreVia.Core.Views
             AddOptionsMenu();
             AddFileMenu();
             AddPropertiesMenu();
+            AddWindowMenu();
+            HelpKeyFilter helpKeyFilter = new HelpKeyFilter(this);
+            Application.AddMessageFilter(helpKeyFilter);
+            Disposed += (s, e) => Application.RemoveMessageFilter(helpKeyFilter);
             _viewArea.SelectedIndexChanged += (s, e) =>
             {
                 IEditorView editorView = EditorViewOfPage(_viewArea.SelectedTab);
@@ -82,10 +86,16 @@ namespace PELTELOR.ElreVia.Core.Views
                 SystemInstances.Engine.EditorManager.SaveEditor(editorView.Editor, true);
                 SystemInstances.Engine.EditorManager.CloseEditor(editorView.Editor);
             }
-            // Mono moves the active control of a removed page into the tab control, which fails where it was the last page.
-            if (_viewArea.TabPages.Count == 1)
-                _viewArea.SelectedIndex = -1;
+            // Mono moves the active control of a removed page into the tab control, which fails where it was the last page;
+            // and it keeps the index in front, which fails to draw once it is past the last page: the page before (or
+            // after) the closed one comes to the front first, and the page in front stays there.
+            int nIndex = _viewArea.TabPages.IndexOf(page);
+            if (_viewArea.SelectedTab == page)
+                _viewArea.SelectedIndex = _viewArea.TabPages.Count == 1 ? -1 : nIndex > 0 ? nIndex - 1 : 1;
+            TabPage front = _viewArea.SelectedTab;
             _viewArea.TabPages.Remove(page);
+            if (front != null)
+                _viewArea.SelectedTab = front;
             _views.RemoveAll(v => v.View == view);
             _editorViews.RemoveAll(v => v == view);
             if (ViewClosed != null)
@@ -145,13 +155,20 @@ namespace PELTELOR.ElreVia.Core.Views
             get { return SystemInstances.Engine.Projects; }
         }
 
-        /// <summary>Closes the primary project, after asking whether to save its changes; false if the
-        /// user cancels.</summary>
-        private static bool CloseProject()
+        /// <summary>Closes the primary project: first its views (a view with changes commits them, or the user
+        /// cancels), then, after asking whether to save its changes, the project; false if the user cancels.</summary>
+        private bool CloseProject()
         {
             IProject primary = Projects.PrimaryProject;
             if (primary == null)
                 return true;
+            foreach (IHasCommittableChanges view in GetViews().OfType<IHasCommittableChanges>().ToArray())
+            {
+                if (!view.CommitChanges(primary.Handle, true, true))
+                    return false;
+            }
+            foreach (IEditorView editorView in GetEditorViews().Where(v => v.Editor.ProjectHandle == primary.Handle).ToArray())
+                CloseView(editorView);
             if (primary.Dirty && !primary.ReadOnly)
             {
                 PromptResult result = SystemInstances.Engine.MessageService.Prompt(
@@ -185,6 +202,57 @@ namespace PELTELOR.ElreVia.Core.Views
             catch (Exception e)
             {
                 SystemInstances.Engine.MessageService.Error(e.Message);
+            }
+        }
+
+        /// <summary>Window > Close (Ctrl+F4) closes the view or editor whose page is in front.</summary>
+        private void AddWindowMenu()
+        {
+            ToolStripMenuItem window = new ToolStripMenuItem("Window");
+            ToolStripMenuItem close = new ToolStripMenuItem("Close", null, (s, e) => CloseView(ActiveView)) { ShortcutKeys = Keys.Control | Keys.F4 };
+            window.DropDownItems.Add(close);
+            _menu.Items.Add(window);
+        }
+
+        /// <summary>F1 asks the dialog in front (the form of the focused control), else the view in front, for its help
+        /// topic and hands it to the online help service (part 088), where one is loaded.</summary>
+        private class HelpKeyFilter : IMessageFilter
+        {
+            private const int WM_KEYDOWN = 0x100;
+            private static readonly Guid GUID_ONLINEHELPSERVICE = new Guid("{EF0330CE-5108-4f66-BA7A-100F9D4AF87D}");
+            private readonly MainFrame _frame;
+
+            public HelpKeyFilter(MainFrame frame)
+            {
+                _frame = frame;
+            }
+
+            public bool PreFilterMessage(ref Message m)
+            {
+                if (m.Msg != WM_KEYDOWN || (Keys)(int)(long)m.WParam != Keys.F1 || Control.ModifierKeys != Keys.None)
+                    return false;
+                Control focused = Control.FromChildHandle(m.HWnd);
+                Form form = focused == null ? null : focused.FindForm();
+                if (form != _frame && form != null && form.Modal)
+                    return ShowHelp(form);
+                return form == _frame && _frame.ActiveView != null && ShowHelp(_frame.ActiveView);
+            }
+
+            /// <summary>False where the help service is missing or the object has no help topic.</summary>
+            private static bool ShowHelp(object obj)
+            {
+                PELTELOR.ElreVia.Core.OnlineHelp.IOnlineHelpService help = CreateOrNull(GUID_ONLINEHELPSERVICE) as PELTELOR.ElreVia.Core.OnlineHelp.IOnlineHelpService;
+                if (help == null)
+                    return false;
+                try
+                {
+                    help.ShowContextSensitiveHelp(obj);
+                    return true;
+                }
+                catch (ArgumentException)
+                {
+                    return false;
+                }
             }
         }
 
@@ -310,6 +378,8 @@ namespace PELTELOR.ElreVia.Core.Views
                 menu.DropDownItems.Add(item);
                 menu.DropDownOpening += (s, e) =>
                 {
+                    // A command that is shown only in context menus (IsVisible(false)) leaves the menu bar.
+                    item.Visible = !(command is IStandardCommand) || ((IStandardCommand)command).IsVisible(false);
                     item.Enabled = command.Enabled;
                     if (command is IToggleCommand)
                         item.Checked = ((IToggleCommand)command).Checked;
@@ -335,9 +405,16 @@ namespace PELTELOR.ElreVia.Core.Views
         /// <summary>Runs a command as picking it in the menu does.</summary>
         public void Run(ICommand command)
         {
+            Run(command, false);
+        }
+
+        /// <summary>Runs a command as picking it in a menu does: a standard command of the second version makes its
+        /// arguments for the menu bar or, with bContextMenu, a context menu.</summary>
+        private void Run(ICommand command, bool bContextMenu)
+        {
             try
             {
-                string[] arguments = command.CreateBatchArguments();
+                string[] arguments = command is IStandardCommand2 ? ((IStandardCommand2)command).CreateBatchArguments(bContextMenu) : command.CreateBatchArguments();
                 RestoreFocus();
                 if (arguments != null)
                     command.ExecuteBatch(arguments);
@@ -416,16 +493,28 @@ namespace PELTELOR.ElreVia.Core.Views
 
         private class ViewFactoryManagerImpl : IViewFactoryManager
         {
+            /// <summary>The default editor view factory found for the object and embedded types (the loaded plug-ins stay).</summary>
+            private readonly Dictionary<string, Guid> _defaultFactories = new Dictionary<string, Guid>();
+
             public Guid GetDefaultEditorViewFactory(Type objectType, Type[] embeddedObjectTypes)
             {
+                string stKey = TypesKey(objectType, embeddedObjectTypes);
+                Guid found;
+                if (_defaultFactories.TryGetValue(stKey, out found))
+                    return found;
+                found = Guid.Empty;
                 foreach (Guid guid in ComponentManager.Singleton.PlugInCache.GetTypesFast(typeof(IEditorViewFactory).FullName, null))
                 {
                     IEditorViewFactory factory = ComponentManager.Singleton.CreateInstance(guid) as IEditorViewFactory;
                     // A page of the Properties dialog is never an object's editor.
                     if (factory != null && !(factory is IPropertiesEditorViewFactory) && factory.AcceptsObjectType(objectType, embeddedObjectTypes))
-                        return guid;
+                    {
+                        found = guid;
+                        break;
+                    }
                 }
-                return Guid.Empty;
+                _defaultFactories[stKey] = found;
+                return found;
             }
 
             public Guid[] GetEditorViewFactories(Type objectType, Type[] embeddedObjectTypes)
@@ -484,11 +573,28 @@ namespace PELTELOR.ElreVia.Core.Views
             }
         }
 
+        internal static string TypesKey(Type objectType, Type[] embeddedObjectTypes)
+        {
+            return (objectType == null ? string.Empty : objectType.AssemblyQualifiedName) + "|" + (embeddedObjectTypes == null ? string.Empty : string.Join("|", embeddedObjectTypes.Select(t => t == null ? string.Empty : t.AssemblyQualifiedName)));
+        }
+
+        /// <summary>The icons found for the object types (with bBaseTypes), as the factories of the loaded plug-ins give them.</summary>
+        private readonly Dictionary<string, System.Drawing.Icon> _icons = new Dictionary<string, System.Drawing.Icon>();
+
         /// <summary>The small icon of an object factory, else of an editor view factory, for the object's type.</summary>
         public System.Drawing.Icon GetIconForObject(PELTELOR.ElreVia.Core.Objects.IMetaObjectStub mos, bool bBaseTypes)
         {
             if (mos == null || mos.ObjectType == null)
                 return null;
+            string stKey = bBaseTypes + "|" + TypesKey(mos.ObjectType, mos.EmbeddedObjectTypes);
+            System.Drawing.Icon icon;
+            if (!_icons.TryGetValue(stKey, out icon))
+                _icons[stKey] = icon = FindIconForObject(mos, bBaseTypes);
+            return icon;
+        }
+
+        private System.Drawing.Icon FindIconForObject(PELTELOR.ElreVia.Core.Objects.IMetaObjectStub mos, bool bBaseTypes)
+        {
             foreach (Guid guid in ComponentManager.Singleton.PlugInCache.GetTypesFast(typeof(PELTELOR.ElreVia.Core.Objects.IObjectFactory).FullName, null))
             {
                 PELTELOR.ElreVia.Core.Objects.IObjectFactory factory = CreateOrNull(guid) as PELTELOR.ElreVia.Core.Objects.IObjectFactory;
@@ -771,7 +877,7 @@ namespace PELTELOR.ElreVia.Core.Views
                 if ((commandGuids != null && Array.IndexOf(commandGuids, guid) < 0) || (filter != null && !filter(guid)))
                     continue;
                 ToolStripMenuItem entry = new ToolStripMenuItem(item.Text) { Enabled = command.Enabled };
-                entry.Click += (s, e) => Run(command);
+                entry.Click += (s, e) => Run(command, true);
                 menu.Items.Add(entry);
             }
             if (SelectedObject != null)

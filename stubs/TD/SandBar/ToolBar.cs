@@ -54,7 +54,10 @@ namespace TD.SandBar
         internal ToolStripItem CreateToolbarItem()
         {
             _button = new ToolStripButton(Text, Image ?? (Icon != null ? Icon.ToBitmap() : null));
-            _button.DisplayStyle = _button.Image != null ? ToolStripItemDisplayStyle.Image : ToolStripItemDisplayStyle.Text;
+            // A button shows its image and its text, where it has them.
+            _button.DisplayStyle = _button.Image == null ? ToolStripItemDisplayStyle.Text
+                : string.IsNullOrEmpty(Text) ? ToolStripItemDisplayStyle.Image : ToolStripItemDisplayStyle.ImageAndText;
+            _button.Checked = Checked;
             _button.ToolTipText = ToolTipText;
             _button.Enabled = Enabled;
             _button.ForeColor = _foreColor;
@@ -75,6 +78,18 @@ namespace TD.SandBar
                 base.Enabled = value;
                 if (_button != null)
                     _button.Enabled = value;
+            }
+        }
+
+        /// <summary>A checked button is drawn pressed.</summary>
+        public new bool Checked
+        {
+            get { return base.Checked; }
+            set
+            {
+                base.Checked = value;
+                if (_button != null)
+                    _button.Checked = value;
             }
         }
 
