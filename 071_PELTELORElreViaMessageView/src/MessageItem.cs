@@ -245,7 +245,7 @@ namespace PELTELOR.ElreVia.MessageView
 						{
 							IMetaObject metaObject = GetMetaObject();
 							if (metaObject != null)
-								_stPosition = metaObject.Object.GetPositionText(_message.Position);
+								_stPosition = metaObject.Object.GetPositionText((_message is IMessage2) ? PositionHelper.CombinePosition(_message.Position, ((IMessage2)_message).PositionOffset) : _message.Position);
 
 							if (_stPosition == null)
 								_stPosition = string.Empty;

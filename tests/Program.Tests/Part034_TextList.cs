@@ -127,6 +127,23 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void ImportWhileTheEditorHoldsItsListShowsTheImportedTexts()
+        {
+            Guid list;
+            TextListEditor editor = OpenErrorsList(out list);
+            Edit(editor, 1, 1, "Too small");
+            File.WriteAllLines(_stFile, new[] { "TextList\tId\tDefault\tde", "Errors\tE1\tToo large\tUeberlauf" }, System.Text.Encoding.Unicode);
+
+            ImportExport("_rbImport", _stFile, string.Empty);
+
+            Assert.Empty(_messages.Errors);
+            TreeTableView view = Field<TreeTableView>(editor, "_treeTableView");
+            Assert.Equal(new[] { "Too large", "Too small" }, new[] { 0, 1 }.Select(n => view.Nodes[n].CellValues[1].ToString()));
+            ITextListObject textList = (ITextListObject)SystemInstances.ObjectMgr.GetObjectToRead(_frame.P.Project.Handle, list).Object;
+            Assert.Equal("Too small", textList.GetTextFromID("E2", string.Empty));
+        }
+
+        [Fact]
         public void ImportOfAMissingFileIsReported()
         {
             Guid list;

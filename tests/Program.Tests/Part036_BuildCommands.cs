@@ -88,6 +88,37 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void BuildReportsTheWarningAndErrorPragmasOfTheLanguageModelsAtTheirLines()
+        {
+            Guid pou = _project.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\n\tx : INT;\nEND_VAR\n");
+            SetBody(pou, "x := 1;\n{warning 'check me'}\nx := 2;");
+            // the obsolete resource object of old projects (030): its variable list holds an error pragma
+            IMessageService original = SystemInstances.Engine.MessageService;
+            ((IEngine2)SystemInstances.Engine).SetMessageService(new MessageRecorder());
+            Guid resource;
+            try
+            {
+                resource = SystemInstances.ObjectMgr.AddObject(_project.Project.Handle, Guid.Empty, Guid.NewGuid(),
+                    (IObject)ComponentManager.Singleton.CreateInstance(new Guid("{1C347513-F7D1-407b-9DF7-28F32B0E6DE7}")), "Resource", -1);
+            }
+            finally
+            {
+                ((IEngine2)SystemInstances.Engine).SetMessageService(original);
+            }
+
+            RunScript("projects.primary.find('Application', True)[0].build()\n");
+
+            IMessage warning = BuildMessages().Single(m => m.Severity == Severity.Warning);
+            Assert.Equal("check me", warning.Text);
+            Assert.Equal(pou, warning.ObjectGuid);
+            Assert.Equal(((ISTImplementationObject)((IPOUObject)_project.Read(pou).Object).Implementation).TextDocument.GetLineId(1), warning.Position);
+            IMessage error = BuildMessages().Single(m => m.Severity == Severity.Error);
+            Assert.Equal(resource, error.ObjectGuid);
+            Assert.Contains("<Resource>", error.Text);
+            Assert.Equal("Compile complete -- 1 errors, 1 warnings", BuildMessages().Last().Text);
+        }
+
+        [Fact]
         public void BuildCommandsAreInTheBuildMenuAndInBatch()
         {
             string[][] batch = {
@@ -127,6 +158,26 @@ namespace Program.Tests
             Assert.Contains("\tRTS_IEC_INT in;\t/* VAR_INPUT */\n\tRTS_IEC_DINT out;\t/* VAR_OUTPUT */\n} scale_struct;", stM4);
             Assert.Contains("DEF_API(`void',`CDECL',`scale',`(scale_struct *p)',1,0,0)", stM4);
             Assert.Contains("void CDECL CDECL_EXT scale(scale_struct *p)", File.ReadAllText(Path.Combine(stFolder, stName + ".c")));
+            Assert.Equal(new[] { "File '" + Path.Combine(stFolder, stName + "Itf.m4") + "' generated.", "File '" + Path.Combine(stFolder, stName + ".c") + "' generated." },
+                GenerateFilesMessages().Select(m => m.Text));
+        }
+
+        private static IMessage[] GenerateFilesMessages()
+        {
+            return SystemInstances.MessageStorage.GetMessages(SystemInstances.MessageStorage.Categories.Single(c => c is GenerateFilesMessageCategory));
+        }
+
+        [Fact]
+        public void RuntimeSystemFileThatCannotBeWrittenIsNamedInAnError()
+        {
+            string stFile = Path.Combine(Path.GetDirectoryName(_project.Project.Path), "blocked");
+            File.WriteAllText(stFile, string.Empty);
+
+            SystemInstances.Engine.CommandManager.GetBatchCommand(new[] { "project", "generateruntimesystemfiles" }).ExecuteBatch(new[] { "Path=" + stFile, "Name=Lib", "M4=True" });
+
+            IMessage message = GenerateFilesMessages().Single();
+            Assert.Equal(Severity.Error, message.Severity);
+            Assert.StartsWith("File '" + Path.Combine(stFile, "LibItf.m4") + "' could not be generated: ", message.Text);
         }
 
         private class Location : IDataLocation

@@ -96,6 +96,9 @@ namespace Program.Tests
             Focus(view.Panes[0]);
 
             Run(AddAllInstancePaths);
+            // The open editor shows the paths at once.
+            Assert.Contains("PLC_PRG.fbCounter.nCount: DINT;", EditorFrame.Text(view.Panes[0]));
+            Focus(view.Panes[0]);
             Run(AddAllInstancePaths);
             SystemInstances.Engine.EditorManager.SaveEditor(view, true);
             string stDeclaration = Declaration(persistent);

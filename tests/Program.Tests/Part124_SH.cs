@@ -187,9 +187,15 @@ namespace Program.Tests
         /// <summary>x := SHL(x, n) and b := bit 3 of the byte at r8, on the CPU of the target.</summary>
         private static byte[] ShiftAndBitRead(string stCPU)
         {
+            RiscFrontEnd fe;
+            // After the prolog (12 bytes with the saves of r8 and r9).
+            return Code(ShiftAndBitReadCode(stCPU, out fe)).Skip(12).ToArray();
+        }
+
+        private static ICompiledCode ShiftAndBitReadCode(string stCPU, out RiscFrontEnd fe)
+        {
             DeviceTargetSettings settings = new DeviceTargetSettings();
             settings.Set("codegenerator\\CPU", stCPU);
-            RiscFrontEnd fe;
             CodeAdapter adapter;
             CompiledPOU pou;
             IRiscBackEnd6 be = BackEnd(settings, out fe, out adapter, out pou);
@@ -201,8 +207,7 @@ namespace Program.Tests
             be.FreeRegister(regN);
             be.GeneratePOUEpilog(false, 8);
             Assert.Empty(adapter.Errors);
-            // After the prolog (12 bytes with the saves of r8 and r9).
-            return Code(be.GenerateCode(pou)).Skip(12).ToArray();
+            return be.GenerateCode(pou);
         }
 
         [Fact]
@@ -214,6 +219,25 @@ namespace Program.Tests
             // SH-2A has no shld: cmp/pl r9; bf end; shal r8; add #-1,r9; bra start; nop; then
             // bld.b #3,@(0,r8) (upper halfword first); movt r9.
             Assert.Equal(LE("4915 8B03 4820 79FF AFFA 0009 3839 3000 0929 " + EPILOG), ShiftAndBitRead("SH-2A"));
+        }
+
+        [Fact]
+        public void ListingShowsRegisterShiftsOnTheRegisters()
+        {
+            Assert.Contains("489D:\tSHLD\tR9, R8", ShiftAndBitReadListing("SH-3"));
+            Assert.Contains("4820:\tSHAL\tR8", ShiftAndBitReadListing("SH-2A"));
+            StringBuilder sb = new StringBuilder();
+            Assert.True(SHDisassembler.DisassembleInstruction(0x4821, 0, sb, SH_CPU.SH_3));
+            Assert.Equal("SHAR\tR8", sb.ToString());
+        }
+
+        private static string ShiftAndBitReadListing(string stCPU)
+        {
+            RiscFrontEnd fe;
+            ICompiledCode code = ShiftAndBitReadCode(stCPU, out fe);
+            StringBuilder sb = new StringBuilder();
+            Assert.True(fe.Disassemble(code, 0x1000, sb));
+            return sb.ToString();
         }
 
         [Fact]

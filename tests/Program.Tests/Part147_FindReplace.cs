@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.Linq;
 using System.Windows.Forms;
 using PELTELOR.ElreVia.Controls.Controls;
@@ -23,6 +24,8 @@ namespace Program.Tests
     {
         private static readonly Guid FindCommand = new Guid("{6E684418-BFB4-4ff0-AB89-385AA724BB03}");
         private static readonly Guid ReplaceCommand = new Guid("{1B03871F-4700-48c4-904F-ADCAA4A5BC6D}");
+        private static readonly Guid ViewMessagesCommand = new Guid("{AC4E98FE-8FF9-4055-8002-93A451800bac}");
+        private static readonly Guid GoToSourcePositionCommand = new Guid("{15D4C1AB-A1F4-44f4-BB71-A46B8B7355DB}");
 
         private readonly LanguageObjectProject _project = new LanguageObjectProject();
         private readonly MainFrame _frame = new MainFrame();
@@ -146,6 +149,32 @@ namespace Program.Tests
             Assert.Equal(3, Results("Replace 'counter' with 'count'").Count(m => m.ObjectGuid == _fb));
             Assert.Equal("FUNCTION_BLOCK FB\nVAR\n\tcount : INT;\nEND_VAR\n", Declaration());
             Assert.Equal("x := 1;\ncount := count + 1;", Body());
+        }
+
+        [Fact]
+        public void FindAllShowsEachPlacesColumn_AndGoingToAPlaceSelectsIt()
+        {
+            ICommand viewMessages = SystemInstances.Engine.CommandManager.GetCommand(ViewMessagesCommand);
+            viewMessages.ExecuteBatch(viewMessages.CreateBatchArguments());
+            TreeTableView list = Descendants(_frame.ActiveView.Control).OfType<TreeTableView>().Single();
+            Control find = OpenView(FindCommand);
+            Type(find, "_findWhatComboBox", "counter");
+            Click(find, "_findAllButton");
+            Stopwatch watch = Stopwatch.StartNew();
+            while (list.Nodes.Count < 4 && watch.ElapsedMilliseconds < 5000)
+                Application.DoEvents();
+
+            // The position column of the three places.
+            Assert.Equal(new[] { "Declaration, line 3 (Declaration)", "Line 2, Column 1 (Implementation)", "Line 2, Column 12 (Implementation)" },
+                list.Nodes.Cast<TreeTableViewNode>().Take(3).Select(n => n.CellValues[4]));
+
+            // The third place, as a double-click on it does.
+            list.Nodes[2].Focus();
+            ICommand goTo = SystemInstances.Engine.CommandManager.GetCommand(GoToSourcePositionCommand);
+            goTo.ExecuteBatch(goTo.CreateBatchArguments());
+            SynEdControl body = Descendants(_frame.EditorViewInFront.Control).OfType<SynEdControl>().Single(e => e.Text.StartsWith("x := 1;"));
+            Assert.Equal("counter", body.SelectedText);
+            Assert.Equal(body.Buffer.GetLineStartOffset(1) + 11, body.CaretPosition);
         }
     }
 }

@@ -709,6 +709,11 @@ namespace PELTELOR.ElreVia.TextList
 					{
 						obj = SystemInstances.ObjectMgr.GetObjectToRead(textList.ProjectHandle, textList.ObjectGuid);
 					}
+					else if (textList.ProjectHandle == _nProjectHandle && textList.ObjectGuid == _objectGuid)
+					{
+						// This editor's list is taken as the editor takes it, which may hold it already.
+						obj = GetObjectToModify();
+					}
 					else
 					{
 						obj = SystemInstances.ObjectMgr.GetObjectToModify(textList.ProjectHandle, textList.ObjectGuid);

@@ -113,6 +113,8 @@ namespace PELTELOR.ElreVia.GVLEditor
 				if (signature.POUType == Operator.PROGRAM)
 					AddInstancePaths(context, signature, signature.OrgName, varDeclObject, ref stDeclared, 0);
 			}
+			// Stored, so that the open editor shows the object anew.
+			SystemInstances.ObjectMgr.SetObject(metaObject, true, null);
 		}
 
 		/// <summary>The instance's persistent variables, then those of the function block instances in it.</summary>

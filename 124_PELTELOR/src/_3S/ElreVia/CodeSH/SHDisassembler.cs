@@ -426,10 +426,10 @@ namespace PELTELOR.ElreVia.CodeSH
 									sb.AppendFormat("LDC\tR{0:D}, GBR", bOpCode1_p);
 									break;
 								case 0x20:		// 20xx
-									sb.AppendFormat("SHAL\t@R{0:D}", bOpCode1_p);
+									sb.AppendFormat("SHAL\tR{0:D}", bOpCode1_p);
 									break;
 								case 0x21:		// 21xx
-									sb.AppendFormat("SHAR\t@R{0:D}", bOpCode1_p);
+									sb.AppendFormat("SHAR\tR{0:D}", bOpCode1_p);
 									break;
 								case 0x22:		// 22xx
 									sb.AppendFormat("STS.L\tPR, @-R{0:D}", bOpCode1_p);
@@ -491,7 +491,7 @@ namespace PELTELOR.ElreVia.CodeSH
 											sb.AppendFormat("MAC.W\t@R{0:D}+, @R{1:D}+", bOpCode2_p, bOpCode1_p);
 											break;
 										case 0x0d:		// xxxD
-											sb.AppendFormat("SHLD\t@R{0:D}, @R{1:D}", bOpCode2_p, bOpCode1_p);
+											sb.AppendFormat("SHLD\tR{0:D}, R{1:D}", bOpCode2_p, bOpCode1_p);
 											break;
 										default:
 											sb.Append("???");

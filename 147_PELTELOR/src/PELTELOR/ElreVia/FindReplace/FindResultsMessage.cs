@@ -11,7 +11,7 @@ namespace PELTELOR.ElreVia.FindReplace
 	/// Message object for one occurrence of the searched string in an object.
 	/// </summary>
 	[TypeGuid("{AB1DA137-DF38-4fa6-BE0B-414C4EA7BD10}")]
-    public class FindResultsMessage : IMessage
+    public class FindResultsMessage : IMessage2
     {
         private IMetaObjectStub _mos = null;
         private long _nPosition = 0;
@@ -114,6 +114,11 @@ namespace PELTELOR.ElreVia.FindReplace
             { 
                 return _stText;
             }
+        }
+
+        public System.Drawing.Color FontColor
+        {
+            get { return System.Drawing.Color.Empty; }
         }
 
         public int ProjectHandle
