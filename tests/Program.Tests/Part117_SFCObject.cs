@@ -67,6 +67,29 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void TheInitialStepStaysInitialAfterReopening()
+        {
+            Guid pou = _p.Add(LanguageObjectProject.PouFactory, _p.Application, "P", Guid.Empty.ToString(), SfcFactory.ToString(), string.Empty, "PROGRAM P\nVAR\n\tx : INT;\nEND_VAR\n", "0");
+            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_p.Project.Handle, pou);
+            ISFCSegment root = ((ISFCImplementationObject)((IPOUObject)mo.Object).Implementation).Root;
+            while (root.ElementCount > 0)
+                root.RemoveElement(0);
+            ISFCElementFactory factory = (ISFCElementFactory)ComponentManager.Singleton.CreateInstance(ElementFactory);
+            ISFCStep start = Named(factory.CreateStep(), "Start");
+            start.InitStep = true;
+            root.AppendElement(start);
+            root.AppendElement(Named(factory.CreateTransition(), "x > 5"));
+            root.AppendElement(Named(factory.CreateStep(), "Fill"));
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+
+            _p.Reopen();
+
+            IMetaObject reopened = _p.Read(pou);
+            Assert.True(((ISFCStep)((ISFCImplementationObject)((IPOUObject)reopened.Object).Implementation).Root.GetElement(0)).InitStep);
+            Assert.DoesNotContain("The chart has no initial step.", ((ILanguageModelProvider)reopened.Object).GetLanguageModel());
+        }
+
+        [Fact]
         public void AJumpToALabelThatNoStepHasPutsUndefinedLabelIntoTheLanguageModel()
         {
             string stModel = LanguageModelOfChart("Nowhere");

@@ -64,6 +64,53 @@ namespace Program.Tests
             return Enumerable.Range(0, root.ElementCount).Select(i => root.GetElement(i).Name.Value.Value.ToString()).ToArray();
         }
 
+        static readonly Guid SetInitStep = new Guid("{ACEF1039-3CAA-49e0-B712-7194FD005368}");
+
+        [Fact]
+        public void InitStepOnTheFocusedStepMakesItTheInitialStepAfterReopening()
+        {
+            Guid pou = _ef.P.Add(LanguageObjectProject.PouFactory, _ef.P.Application, "P", Guid.Empty.ToString(), SfcFactory.ToString(), string.Empty, "PROGRAM P\nVAR\n\tx : INT;\nEND_VAR\n", "0");
+            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_ef.P.Project.Handle, pou);
+            ISFCSegment segment = ((ISFCImplementationObject)((IPOUObject)mo.Object).Implementation).Root;
+            while (segment.ElementCount > 0)
+                segment.RemoveElement(0);
+            ISFCElementFactory factory = (ISFCElementFactory)ComponentManager.Singleton.CreateInstance(ElementFactory);
+            foreach (ISFCSegmentElement element in new ISFCSegmentElement[] { factory.CreateStep(), factory.CreateTransition(), factory.CreateStep(), factory.CreateJump() })
+                segment.AppendElement(element);
+            ((ISFCStep)segment.GetElement(0)).Name.Value.Value = "Start";
+            ((ISFCStep)segment.GetElement(0)).InitStep = true;
+            ((ISFCTransition)segment.GetElement(1)).Name.Value.Value = "x > 5";
+            ((ISFCStep)segment.GetElement(2)).Name.Value.Value = "Fill";
+            ((ISFCJump)segment.GetElement(3)).Name.Value.Value = "Start";
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+
+            IEditorView view = _ef.Open(pou);
+            PELTELOR.ElreVia.SFCEditor.SFCEditor editor = Descendants(view.Control).OfType<PELTELOR.ElreVia.SFCEditor.SFCEditor>().Single();
+            GfxEdControl chart = Descendants(editor).OfType<GfxEdControl>().Single();
+            PELTELOR.ElreVia.SFCEditor.SFCCell stepCell = Cells(chart.Cells).OfType<PELTELOR.ElreVia.SFCEditor.SFCCell>()
+                .First(c => c.Item is ISFCStep && ((ISFCStep)c.Item).Name.Value.Value.ToString() == "Fill");
+            Stopwatch watch = Stopwatch.StartNew();
+            while (!chart.ContainsFocus && watch.ElapsedMilliseconds < 5000)
+            {
+                _ef.Frame.Activate();
+                chart.Focus();
+                Application.DoEvents();
+                Thread.Sleep(20);
+            }
+            chart.FocusedCell = stepCell;
+
+            ICommand command = SystemInstances.Engine.CommandManager.GetCommand(SetInitStep);
+            Assert.True(((IStandardCommand)command).Enabled);
+            command.ExecuteBatch(command.CreateBatchArguments());
+            EditorFrame.Pump();
+            _ef.Frame.CloseView(view);
+            _ef.P.Reopen();
+
+            ISFCSegment root = Root(pou);
+            Assert.Equal(new[] { "Fill" }, Enumerable.Range(0, root.ElementCount).Select(i => root.GetElement(i)).OfType<ISFCStep>()
+                .Where(s => s.InitStep).Select(s => s.Name.Value.Value.ToString()));
+        }
+
         [Fact]
         public void InsertStepTransitionAfterTheFocusedStepIsKeptAfterReopening()
         {

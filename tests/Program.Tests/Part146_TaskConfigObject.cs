@@ -63,6 +63,23 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void ANewTaskConfigurationsTaskNamedTaskCallsItsPous()
+        {
+            _p.AddPou("PLC_PRG", "PROGRAM PLC_PRG VAR x : INT; END_VAR");
+            Guid config = _p.Add(TaskProject.TaskConfigFactory, _p.Application, "Task Configuration");
+            Guid task = _p.Child(config, "Task");
+            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_p.Project.Handle, task);
+            ITaskObject taskObject = (ITaskObject)mo.Object;
+            taskObject.POUs.Add(taskObject.CreatePOU("PLC_PRG"));
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+
+            XElement model = XElement.Parse(_p.Read<ILanguageModelProvider>(config).GetLanguageModel());
+
+            Assert.DoesNotContain("{error", model.ToString());
+            Assert.Contains("PLC_PRG();", Element(model, "pou", "CallTask__Task").Element("body").Value);
+        }
+
+        [Fact]
         public void PriorityOutsideTheTargetsRangeGivesOnlyTheErrorPou()
         {
             Guid config = _p.AddMainTask();

@@ -246,15 +246,21 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
     /// <summary>An enumeration: (a, b := 5, c), with its base type where one is given.</summary>
     public class DeclaredEnumType : DeclaredType, IEnumType2
     {
-        public DeclaredEnumType(string stText, string[] values, IType baseType)
+        /// <summary>The initial values' texts are null where a value has none.</summary>
+        public DeclaredEnumType(string stText, string[] values, string[] initials, IType baseType)
             : base(TypeClass.Enum, stText)
         {
             Values = values;
             BaseType = baseType;
+            Members = values.Select((stValue, i) => new DeclaredVariable(stValue, this, null,
+                initials[i] != null ? new TextExpression(initials[i]) : null, null, new VarFlag[0])).ToArray();
         }
 
         /// <summary>The names of the values.</summary>
         public string[] Values { get; private set; }
+
+        /// <summary>The values as the enumeration's signature declares them (of this type, with their initial values).</summary>
+        internal DeclaredVariable[] Members { get; private set; }
 
         public IType BaseType { get; private set; }
 

@@ -37,7 +37,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         /// <summary>Text that is no token (e.g. an identifier with several underlines in a row).</summary>
         Error,
         /// <summary>The kinds of token that the IEC text editor prints apart (TRUE/FALSE, /// comments,
-        /// LTIME# literals); the stand-in scanners give Integer, Comment and Duration for them.</summary>
+        /// LTIME# literals); the stand-in scanners give BOOLEAN, Comment and Duration for them.</summary>
         BOOLEAN,
         DOC_COMMENT,
         LTIME,

@@ -73,9 +73,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             TypeClass resultClass;
             switch (type)
             {
-                case TokenType.Operator:
-                    if (!stText.Equals("TRUE", StringComparison.OrdinalIgnoreCase) && !stText.Equals("FALSE", StringComparison.OrdinalIgnoreCase))
-                        throw NoLiteral(stLiteral);
+                case TokenType.BOOLEAN:
                     result = stText.Equals("TRUE", StringComparison.OrdinalIgnoreCase);
                     resultClass = TypeClass.Bool;
                     break;

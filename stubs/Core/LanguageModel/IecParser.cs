@@ -237,9 +237,10 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                 case TokenType.DateAndTime:
                 case TokenType.TimeOfDay:
                     return ParseLiteral(Text(token));
+                case TokenType.BOOLEAN:
+                    return ParseLiteral(Text(token).ToUpperInvariant());
                 case TokenType.Operator:
-                    string stWord = Text(token).ToUpperInvariant();
-                    return stWord == "TRUE" || stWord == "FALSE" ? ParseLiteral(stWord) : null;
+                    return null;
             }
             string stName = Name(token);
             if (stName == null)
@@ -381,6 +382,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         private DeclaredType ParseEnum()
         {
             List<string> values = new List<string>();
+            List<string> initials = new List<string>();
             List<string> texts = new List<string>();
             do
             {
@@ -393,10 +395,14 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                     string stInit = ReadTextUntil(Operator.COMMA, Operator.RIGHT_PAREN);
                     if (stInit == null)
                         return null;
+                    initials.Add(stInit);
                     texts.Add(stValue + " := " + stInit);
                 }
                 else
+                {
+                    initials.Add(null);
                     texts.Add(stValue);
+                }
             }
             while (Accept(Operator.COMMA));
             if (!Accept(Operator.RIGHT_PAREN))
@@ -409,7 +415,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                 baseType = ParseType();
                 stText += " " + baseType;
             }
-            return new DeclaredEnumType(stText, values.ToArray(), baseType);
+            return new DeclaredEnumType(stText, values.ToArray(), initials.ToArray(), baseType);
         }
 
         /// <summary>The members up to END_STRUCT (END_UNION); after STRUCT (UNION).</summary>
@@ -655,6 +661,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             }
             else if (type is DeclaredEnumType)
             {
+                signature._variables.AddRange(((DeclaredEnumType)type).Members);
                 signature.POUType = Operator.ENUM;
                 signature.Flags |= SignatureFlag.Enum;
             }

@@ -51,7 +51,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
     internal class IecScanner : IScanner
     {
-        /// <summary>The reserved words of IEC 61131-3 (3rd edition), elementary type names among them; case is ignored.</summary>
+        /// <summary>The reserved words of IEC 61131-3 (3rd edition), elementary type names among them; case is ignored.
+        /// TASK is none: a task configuration names its first task Task.</summary>
         private static readonly HashSet<string> KEYWORDS = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
         {
             "ABSTRACT", "ACTION", "END_ACTION", "AND", "ARRAY", "AT", "BY", "CASE", "END_CASE", "CLASS", "END_CLASS",
@@ -62,7 +63,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             "ON", "OR", "OVERLAP", "OVERRIDE", "PRIORITY", "PRIVATE", "PROGRAM", "END_PROGRAM", "PROPERTY", "END_PROPERTY",
             "PROTECTED", "PUBLIC", "READ_ONLY", "READ_WRITE", "REF", "REF_TO", "REFERENCE", "POINTER", "REPEAT", "END_REPEAT",
             "RESOURCE", "END_RESOURCE", "RETAIN", "RETURN", "SINGLE", "STEP", "END_STEP", "STRUCT", "END_STRUCT", "SUPER",
-            "TASK", "THEN", "THIS", "TO", "TRANSITION", "END_TRANSITION", "TRUE", "TYPE", "END_TYPE", "UNTIL", "USING",
+            "THEN", "THIS", "TO", "TRANSITION", "END_TRANSITION", "TRUE", "TYPE", "END_TYPE", "UNTIL", "USING",
             "VAR", "END_VAR", "VAR_ACCESS", "VAR_CONFIG", "VAR_EXTERNAL", "VAR_GLOBAL", "VAR_INPUT", "VAR_IN_OUT",
             "VAR_OUTPUT", "VAR_TEMP", "VAR_STAT", "VAR_INST", "WHILE", "END_WHILE", "WITH", "XOR", "PERSISTENT", "UNION",
             "END_UNION",
@@ -706,7 +707,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             return nDepth;
         }
 
-        /// <summary>An identifier, a keyword, or a typed literal (INT#5, T#1s, STRING#'a').</summary>
+        /// <summary>An identifier, a keyword, a boolean literal (TRUE, FALSE), or a typed literal (INT#5, T#1s, STRING#'a').</summary>
         private TokenType ScanWord()
         {
             int nStart = _nPos;
@@ -720,6 +721,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                 ScanLiteralBody(literal);
                 return literal;
             }
+            if (string.Equals(stWord, "TRUE", StringComparison.OrdinalIgnoreCase) || string.Equals(stWord, "FALSE", StringComparison.OrdinalIgnoreCase))
+                return TokenType.BOOLEAN;
             if (IsKeyword(stWord))
                 return TokenType.Operator;
             return !AllowMultipleUnderlines && stWord.Contains("__") ? TokenType.Error : TokenType.Identifier;

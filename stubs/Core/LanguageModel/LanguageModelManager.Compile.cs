@@ -1,6 +1,7 @@
 // Part of the stand-in for the platform: the compiler's build of an application, as far as the build
 // commands use it. It checks the bodies of the application's POUs and methods against the declarations
-// of its precompile context (a name that nothing declares is an error at its line) and writes the result
+// of its precompile context (a name that nothing declares is an error at its line), reports the language
+// models' {warning '...'} and {error '...'} pragmas at their lines and writes the result
 // to the build messages; a code generation (LanguageModelManager.Online.cs) then lays out the application
 // in a compile context (no machine code). It also compares the signatures of two library versions.
 using System;
@@ -21,6 +22,10 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
         /// <summary>A line of a body starts with the pragma {p ID} that gives the line's id.</summary>
         private static readonly Regex LINE_MARKER = new Regex(@"\{p (\d+)\}");
+
+        /// <summary>The line markers, the pragma that names the object of the next message, and the message
+        /// pragmas {warning '...'} and {error '...'} (a quote in the text is $').</summary>
+        private static readonly Regex MESSAGE_PRAGMA = new Regex(@"\{p (\d+)\}|\{messageguid '([^']*)'\}|\{\s*(warning|error)\s+'((?:\$.|[^'$])*)'");
 
         public bool Compile(Guid applicationGuid)
         {
@@ -97,8 +102,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         }
 
         /// <summary>An error for each name in the bodies of the object's language model that nothing
-        /// declares, at the line (and column) where it is used.</summary>
-        private static IEnumerable<IMessage> CheckBodies(PreCompileContext context, int nProjectHandle, Guid objectGuid, Guid applicationGuid)
+        /// declares, at the line (and column) where it is used; the message pragmas of its interfaces and
+        /// bodies (but of the models that a provider put, which ProvidedModelErrors reports) at their lines.</summary>
+        private IEnumerable<IMessage> CheckBodies(PreCompileContext context, int nProjectHandle, Guid objectGuid, Guid applicationGuid)
         {
             List<IMessage> messages = new List<IMessage>();
             IMetaObjectStub mos = SystemInstances.ObjectMgr.GetMetaObjectStub(nProjectHandle, objectGuid);
@@ -118,6 +124,12 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                 return messages;
             foreach (XmlElement element in document.DocumentElement.ChildNodes.OfType<XmlElement>())
             {
+                Guid elementGuid;
+                if (!Guid.TryParse(element.GetAttribute("id"), out elementGuid) || !_providedModels.ContainsKey(elementGuid))
+                {
+                    foreach (XmlElement text in new[] { element["interface"], element["body"] }.Where(t => t != null))
+                        messages.AddRange(PragmaMessages(ConditionalPragmas.Apply(text.InnerText, stName => context.IsDefined(stName, nProjectHandle, mos.ObjectGuid)), nProjectHandle, mos.ObjectGuid));
+                }
                 XmlElement body = element["body"];
                 if ((element.Name != "pou" && element.Name != "method") || body == null)
                     continue;
@@ -141,6 +153,28 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                 }
             }
             return messages;
+        }
+
+        /// <summary>A warning or an error for each message pragma of the text, at the line its {p ID} gives
+        /// (none before the first), of the object that a {messageguid} pragma before it names, else of the object.</summary>
+        private static IEnumerable<IMessage> PragmaMessages(string stText, int nProjectHandle, Guid objectGuid)
+        {
+            long lLine = -1;
+            Guid messageGuid = objectGuid;
+            foreach (Match match in MESSAGE_PRAGMA.Matches(stText))
+            {
+                if (match.Groups[1].Success)
+                    lLine = long.Parse(match.Groups[1].Value);
+                else if (match.Groups[2].Success)
+                    Guid.TryParse(match.Groups[2].Value, out messageGuid);
+                else
+                {
+                    string stMessage = Regex.Replace(match.Groups[4].Value, @"\$(.)", m => m.Groups[1].Value);
+                    yield return new CompilerMessage(stMessage, match.Groups[3].Value == "warning" ? Severity.Warning : Severity.Error,
+                        nProjectHandle, messageGuid, lLine, 0, 0);
+                    messageGuid = objectGuid;
+                }
+            }
         }
 
         public string GetApplicationNameByGuid(Guid applicationGuid, bool bWithProject)

@@ -30,7 +30,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                 objectGuid = pou.ObjectGuid;
                 foreach (ISignature sub in GetSubSignatures(pou.ObjectGuid))
                 {
-                    if (string.Equals(sub.OrgName, stActionName, StringComparison.OrdinalIgnoreCase))
+                    // A method or an action is named by its signature, a property accessor by its object (Get, Set).
+                    if (string.Equals(sub.OrgName, stActionName, StringComparison.OrdinalIgnoreCase)
+                        || string.Equals(ObjectName(sub.ObjectGuid), stActionName, StringComparison.OrdinalIgnoreCase))
                     {
                         known.AddRange(sub.All);
                         objectGuid = sub.ObjectGuid;
@@ -65,6 +67,17 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                 unknown.Add(new UnknownIdentifier(stName, type, objectGuid));
             }
             return unknown.ToArray();
+        }
+
+        /// <summary>The name of the object in the open projects; null where none is.</summary>
+        private static string ObjectName(Guid objectGuid)
+        {
+            foreach (IProject project in SystemInstances.Engine.Projects.Projects)
+            {
+                if (SystemInstances.ObjectMgr.ExistsObject(project.Handle, objectGuid))
+                    return SystemInstances.ObjectMgr.GetMetaObjectStub(project.Handle, objectGuid).Name;
+            }
+            return null;
         }
 
         private static string TextAt(IecScanner scanner, List<IToken> tokens, int i)

@@ -474,6 +474,8 @@ namespace PELTELOR.ElreVia.PLCopenXML
                 if (signature.All == null || signature.All.Length == 0)
                 {
                     reporter.ReportWarning(nProjectHandle, objectGuid, PLCopenXML.Properties.Resources.ExportError_EmptyEnum);
+                    if (stElementName != null)
+                        writer.WriteEndElement();
                     return;
                 }
 

@@ -780,7 +780,7 @@ namespace PELTELOR.ElreVia.DeviceEditorProfibus
 
       IScanner scanr = SystemInstances.LanguageModelMgr.CreateScanner(stvalue, false, false, false, false);
       scanr.GetNext(out token);
-      if (token.Type == TokenType.Bool || token.Type == TokenType.Operator) // the stand-in scanner gives TRUE and FALSE as keywords
+      if (token.Type == TokenType.Bool)
       {
          bool_value = scanr.GetBoolean(token);
       }
