@@ -1,6 +1,7 @@
 // Part of the stand-in for the platform: the application composer's editor of a module instance, an
 // editor view whose tabs are the sub-editors that the composer's extensions make visible for the
-// instance (IModuleInstanceSubeditorFactory.IsVisible), each reloaded with the instance.
+// instance (IModuleInstanceSubeditorFactory.IsVisible), each reloaded with the instance; a right-click in a tab opens
+// the frame's context menu.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -84,9 +85,23 @@ namespace PELTELOR.ElreVia.Composer
                     TabPage tab = new TabPage(factory.GetDisplayName(mio)) { Tag = new KeyValuePair<IModuleInstanceSubeditorFactory, IModuleInstanceSubeditor>(factory, editor) };
                     editor.Control.Dock = DockStyle.Fill;
                     tab.Controls.Add(editor.Control);
+                    ShowContextMenuOnRightClick(editor.Control);
                     _tabs.TabPages.Add(tab);
                 }
             }
+        }
+
+        /// <summary>A right-click in a sub-editor opens the frame's context menu (its commands decide by the clicked place).</summary>
+        private static void ShowContextMenuOnRightClick(Control control)
+        {
+            control.MouseUp += (s, e) =>
+            {
+                if (e.Button == MouseButtons.Right && SystemInstances.Engine.Frame != null)
+                    SystemInstances.Engine.Frame.DisplayContextMenu(Guid.Empty, null, null, control, e.Location);
+            };
+            control.ControlAdded += (s, e) => ShowContextMenuOnRightClick(e.Control);
+            foreach (Control child in control.Controls)
+                ShowContextMenuOnRightClick(child);
         }
 
         private IModuleInstance GetInstance(bool bToModify)

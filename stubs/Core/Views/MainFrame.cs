@@ -374,13 +374,16 @@ namespace PELTELOR.ElreVia.Core.Views
                 ToolStripMenuItem item = new ToolStripMenuItem(command.Name ?? command.GetType().Name);
                 item.ToolTipText = command.Description;
                 item.Tag = command;
-                item.Click += (s, e) => Run(command);
+                if (!(command is IListCommand))
+                    item.Click += (s, e) => Run(command);
                 menu.DropDownItems.Add(item);
                 menu.DropDownOpening += (s, e) =>
                 {
                     // A command that is shown only in context menus (IsVisible(false)) leaves the menu bar.
-                    item.Visible = !(command is IStandardCommand) || ((IStandardCommand)command).IsVisible(false);
+                    item.Visible = IsVisible(command, false);
                     item.Enabled = command.Enabled;
+                    if (command is IListCommand)
+                        FillSubcommands(item, (IListCommand)command, false);
                     if (command is IToggleCommand)
                         item.Checked = ((IToggleCommand)command).Checked;
                 };
@@ -423,6 +426,42 @@ namespace PELTELOR.ElreVia.Core.Views
             {
                 SystemInstances.Engine.MessageService.Error(e.Message);
             }
+        }
+
+        /// <summary>Whether the command shows in a context menu (bContextMenu) or in the menu bar.</summary>
+        private static bool IsVisible(ICommand command, bool bContextMenu)
+        {
+            if (command is IStandardCommand)
+                return ((IStandardCommand)command).IsVisible(bContextMenu);
+            if (command is IListCommand3)
+                return ((IListCommand3)command).IsVisible(bContextMenu);
+            return !bContextMenu;
+        }
+
+        /// <summary>A list command's subcommands as the item's submenu; entry n runs the command's arguments for n.</summary>
+        private void FillSubcommands(ToolStripMenuItem item, IListCommand command, bool bContextMenu)
+        {
+            item.DropDownItems.Clear();
+            string[] subcommands = command.Subcommands ?? new string[0];
+            for (int i = 0; i < subcommands.Length; i++)
+            {
+                int nIndex = i;
+                item.DropDownItems.Add(new ToolStripMenuItem(subcommands[i], null, (s, e) =>
+                {
+                    try
+                    {
+                        string[] arguments = command is IListCommand3 ? ((IListCommand3)command).CreateBatchArguments(nIndex, bContextMenu) : command.CreateBatchArguments(nIndex);
+                        RestoreFocus();
+                        if (arguments != null)
+                            command.ExecuteBatch(arguments);
+                    }
+                    catch (Exception ex)
+                    {
+                        SystemInstances.Engine.MessageService.Error(ex.Message);
+                    }
+                }));
+            }
+            item.Enabled = item.Enabled && subcommands.Length > 0;
         }
 
         /// <summary>After a command's dialog the window takes the focus back, to the control that had it (as a
@@ -870,14 +909,17 @@ namespace PELTELOR.ElreVia.Core.Views
             ContextMenuStrip menu = new ContextMenuStrip();
             foreach (ToolStripMenuItem item in Menus.SelectMany(m => m.DropDownItems.OfType<ToolStripMenuItem>()))
             {
-                IStandardCommand command = item.Tag as IStandardCommand;
-                if (command == null || !command.IsVisible(true))
+                ICommand command = item.Tag as ICommand;
+                if (command == null || !IsVisible(command, true))
                     continue;
                 Guid guid = TypeGuidAttribute.FromType(command.GetType()).Guid;
                 if ((commandGuids != null && Array.IndexOf(commandGuids, guid) < 0) || (filter != null && !filter(guid)))
                     continue;
                 ToolStripMenuItem entry = new ToolStripMenuItem(item.Text) { Enabled = command.Enabled };
-                entry.Click += (s, e) => Run(command, true);
+                if (command is IListCommand)
+                    FillSubcommands(entry, (IListCommand)command, true);
+                else
+                    entry.Click += (s, e) => Run(command, true);
                 menu.Items.Add(entry);
             }
             if (SelectedObject != null)
