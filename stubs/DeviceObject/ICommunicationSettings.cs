@@ -33,8 +33,9 @@ namespace PELTELOR.ElreVia.DeviceObject
         NoChange,
         NodeAddress,
         Online,
-        Permanent,
-        PlcLogicExpression,
+        /// <summary>The system address as given: the name that part 130's address check uses for ElreviaAddress.</summary>
+        Permanent = ElreviaAddress,
+        PlcLogicExpression = Online + 2,
         SymName,
         System,
         SystemScan,

@@ -78,7 +78,7 @@ namespace PELTELOR.ElreVia.OnlineCommands
             throw new ArgumentException("No application " + stName + " in the primary project.");
         }
 
-        private static string DevicePrefixedName(int nHandle, IMetaObjectStub stub)
+        internal static string DevicePrefixedName(int nHandle, IMetaObjectStub stub)
         {
             string stName = stub.Name;
             for (Guid parent = stub.ParentObjectGuid; parent != Guid.Empty; parent = stub.ParentObjectGuid)

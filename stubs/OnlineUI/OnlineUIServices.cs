@@ -1,9 +1,15 @@
 // Part of the stand-in for the platform: the online user interface services (system instance of
 // IOnlineUIServices). It keeps the preselected online states (nested Begin/End pairs) and the
-// permission to change the project while logged in; it has no dialog to choose a state.
+// permission to change the project while logged in; it has no dialog to choose a state. An application
+// logged in through it (Login) shows online in the frame's editors of its objects: those open then and
+// those opened until its logout; an editor opened while a state is preselected shows that state.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.Views;
 
 namespace PELTELOR.ElreVia.OnlineUI
 {
@@ -34,6 +40,7 @@ namespace PELTELOR.ElreVia.OnlineUI
 
         public void BeginPreselectOnlineState(OnlineState onlineState)
         {
+            WatchFrame();
             _preselected.Push(onlineState);
         }
 
@@ -74,6 +81,8 @@ namespace PELTELOR.ElreVia.OnlineUI
             };
             Core.SystemInstances.OnlineMgr.AfterApplicationLogout += (sender, e) =>
             {
+                if (_loggedIn.Remove(e.GuidObject))
+                    SetEditorsOnline(e.GuidObject, false);
                 if (_afterLogout != null)
                     _afterLogout(this, new OnlineUIServicesEventArgs(e.GuidObject));
             };
@@ -86,6 +95,74 @@ namespace PELTELOR.ElreVia.OnlineUI
             Core.Online.IOnlineApplication application = Core.SystemInstances.OnlineMgr.GetApplication(applicationGuid);
             if (application == null || !application.IsLoggedIn)
                 throw new InvalidOperationException("The application is not logged in.");
+            Listen();
+            WatchFrame();
+            _loggedIn.Add(applicationGuid);
+            SetEditorsOnline(applicationGuid, true);
+        }
+
+        /// <summary>The applications logged in through Login and not logged out since.</summary>
+        private readonly HashSet<Guid> _loggedIn = new HashSet<Guid>();
+
+        private IFrame _frame;
+
+        /// <summary>Follows the editors that the engine's frame opens.</summary>
+        private void WatchFrame()
+        {
+            IFrame frame = Core.SystemInstances.Engine == null ? null : Core.SystemInstances.Engine.Frame;
+            if (frame == null || frame == _frame)
+                return;
+            if (_frame != null)
+                _frame.ViewOpened -= OnViewOpened;
+            _frame = frame;
+            _frame.ViewOpened += OnViewOpened;
+        }
+
+        private void OnViewOpened(object sender, ViewEventArgs e)
+        {
+            IEditorView view = e.View as IEditorView;
+            if (!(view is IHasOnlineMode))
+                return;
+            if (_preselected.Count > 0)
+                ((IHasOnlineMode)view).OnlineState = PreselectedOnlineState;
+            else
+                foreach (Guid applicationGuid in _loggedIn)
+                    SetOnline(view, applicationGuid, true);
+        }
+
+        /// <summary>Switches the frame's open editors of the application's objects online or back offline.</summary>
+        private void SetEditorsOnline(Guid applicationGuid, bool bOnline)
+        {
+            IFrame frame = Core.SystemInstances.Engine == null ? null : Core.SystemInstances.Engine.Frame;
+            if (frame == null)
+                return;
+            foreach (IEditorView view in frame.GetEditorViews().Where(v => v is IHasOnlineMode && !v.Control.IsDisposed))
+                SetOnline(view, applicationGuid, bOnline);
+        }
+
+        /// <summary>An editor of a program or global variable list of the application shows its instance
+        /// (device-prefixed application name and its own), any other of its objects the application without an instance.</summary>
+        private static void SetOnline(IEditorView view, Guid applicationGuid, bool bOnline)
+        {
+            IObjectManager objectMgr = Core.SystemInstances.ObjectMgr;
+            int nHandle = view.ProjectHandle;
+            if (!objectMgr.ExistsObject(nHandle, view.ObjectGuid))
+                return;
+            Guid parent = view.ObjectGuid;
+            while (parent != Guid.Empty && parent != applicationGuid)
+                parent = objectMgr.GetMetaObjectStub(nHandle, parent).ParentObjectGuid;
+            if (parent == Guid.Empty)
+                return;
+            OnlineState state = default(OnlineState);
+            if (bOnline)
+            {
+                state.OnlineApplication = applicationGuid;
+                IPreCompileContext context;
+                ISignature signature = Core.SystemInstances.LanguageModelMgr.FindSignature(view.ObjectGuid, out context);
+                if (signature != null && (signature.POUType == Operator.PROGRAM || signature.POUType == Operator.VAR_GLOBAL))
+                    state.InstancePath = OnlineCommands.MultipleDownloadCommand.DevicePrefixedName(nHandle, objectMgr.GetMetaObjectStub(nHandle, applicationGuid)) + "." + signature.Name;
+            }
+            ((IHasOnlineMode)view).OnlineState = state;
         }
 
         public void BeginAllowOnlineModification()

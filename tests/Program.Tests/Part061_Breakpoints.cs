@@ -79,6 +79,12 @@ namespace Program.Tests
         /// lines on the application `app`.</summary>
         internal static IGateway Login(LanguageObjectProject project, string stScript = "")
         {
+            return Login(project, true, stScript);
+        }
+
+        /// <summary>Sets this machine's gateway and the stand-in device as the PLC's path (and logs in where asked).</summary>
+        static IGateway Login(LanguageObjectProject project, bool bLogin, string stScript)
+        {
             OnlineManager onlineMgr = (OnlineManager)SystemInstances.OnlineMgr;
             IGatewayParams parameters = onlineMgr.CreateGatewayParams();
             parameters[0] = "localhost";
@@ -86,8 +92,8 @@ namespace Program.Tests
             string stPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "part061_" + Guid.NewGuid().ToString("N") + ".py");
             System.IO.File.WriteAllText(stPath, "proj = projects.primary\n" +
                 "proj.find('PLC', True)[0].set_gateway_and_address('" + gateway.GatewayGuid + "', '0001')\n" +
-                "app = online.create_online_application(proj.find('Application', True)[0])\n" +
-                "app.login(OnlineChangeOption.Never, True)\n" + stScript);
+                (bLogin ? "app = online.create_online_application(proj.find('Application', True)[0])\n" +
+                "app.login(OnlineChangeOption.Never, True)\n" : "") + stScript);
             IScriptExecutor executor = ((IScriptEngine)SystemInstances.Get(typeof(IScriptEngine).FullName)).CreateScriptExecutor();
             executor.LoadDrivers();
             executor.ExecuteFile(stPath);
@@ -254,29 +260,41 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void LoggedInTheStEditorShowsTheLiveValueOfX()
+        public void LoginOfTheFrameShowsTheLiveValueOfXInTheOpenStEditorUntilLogout()
         {
             Guid pou = _f.P.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\nx : INT;\nEND_VAR\n");
             IEditorView editor = _f.Open(pou);
             EditorFrame.Type(editor.Panes[1], "x := x + 1;");
-            _f.Frame.CloseView(editor);
-            IGateway gateway = Login(_f.P, "app.set_prepared_value('PLC_PRG.x', '42')\napp.write_prepared_values()\n");
+            _f.P.Project.ActiveApplication = _f.P.Application;
+            IGateway gateway = Login(_f.P, false, "");
+            PELTELOR.ElreVia.Core.Commands.ICommand login = (PELTELOR.ElreVia.Core.Commands.ICommand)ComponentManager.Singleton.CreateInstance(new Guid("{3A1F6C20-8E4B-4D7A-9B52-0C6E1D2F3A41}"));
+            PELTELOR.ElreVia.Core.Commands.ICommand logout = (PELTELOR.ElreVia.Core.Commands.ICommand)ComponentManager.Singleton.CreateInstance(new Guid("{3A1F6C20-8E4B-4D7A-9B52-0C6E1D2F3A42}"));
             IOnlineApplication application = SystemInstances.OnlineMgr.GetApplication(_f.P.Application);
             try
             {
-                editor = _f.Open(pou);
-                IHasOnlineMode body = OnlineModeOf(editor.Panes[1]);
-                body.OnlineState = new OnlineState { OnlineApplication = _f.P.Application, InstancePath = "PLC.Application.PLC_PRG" };
+                Assert.False(logout.Enabled);
+                login.ExecuteBatch(login.CreateBatchArguments());
+                Assert.True(application.IsLoggedIn);
+                Assert.False(login.Enabled);
+                RunOnApplication("app.set_prepared_value('PLC_PRG.x', '42')\napp.write_prepared_values()\n");
                 EditorFrame.Pump();
 
-                // The x that the line reads (not the one it writes) gets a watch box with the device's value.
+                // The open editor shows the program's instance; the x that the line reads (not the one
+                // it writes) gets a watch box with the device's value.
+                IHasOnlineMode body = OnlineModeOf(editor.Panes[1]);
+                Assert.Equal("PLC.Application.PLC_PRG", body.OnlineState.InstancePath);
                 object monitoring = Field<object>(body, "_inlineMonitoring");
                 System.Collections.IDictionary boxes = Field<System.Collections.IDictionary>(monitoring, "_offsetToWatchBox");
                 Assert.Equal(new[] { "42" }, boxes.Values.Cast<WatchBox>().Select(b => b.GetValueString()).ToArray());
+
+                logout.ExecuteBatch(logout.CreateBatchArguments());
+                Assert.False(application.IsLoggedIn);
+                Assert.Equal(Guid.Empty, body.OnlineState.OnlineApplication);
             }
             finally
             {
-                application.Logout();
+                if (application.IsLoggedIn)
+                    application.Logout();
                 ((OnlineManager)SystemInstances.OnlineMgr).RemoveGateway(gateway.GatewayGuid);
             }
         }

@@ -199,5 +199,34 @@ namespace Program.Tests
                 classic.SetValue(null, false, null);
             }
         }
+
+        [Fact]
+        public void DeviceChosenInTheScanDialogBecomesTheActivePathOfTheSimplePage()
+        {
+            Guid plc = AddPlc();
+            SimpleComPage page = Open(plc).SimpleComPage;
+            BindingFlags flags = BindingFlags.Instance | BindingFlags.NonPublic;
+
+            // Scan Network's dialog scans the gateway; the device chosen shows its properties (in a rich
+            // text box whose bold font must outlive the update under Mono, which paints with it).
+            using (SelectOnlineDeviceDialog dialog = new SelectOnlineDeviceDialog(Device(plc).DeviceIdentification, _gateway, true))
+            {
+                dialog.Show();
+                NetworkModel model = (NetworkModel)typeof(SelectOnlineDeviceDialog).GetField("_networkModel", flags).GetValue(dialog);
+                GatewayNetworkNode gateway = (GatewayNetworkNode)model.Sentinel.GetChild(0);
+                Pump(() => gateway.ChildCount > 0 && !gateway.NetworkScanInProgress, 5000);
+                DeviceNetworkNode device = Assert.IsType<DeviceNetworkNode>(gateway.GetChild(0));
+                typeof(SelectOnlineDeviceDialog).GetProperty("SelectedNetworkNode", flags).SetValue(dialog, device, null);
+                Pump(() => false, 300);
+                Assert.StartsWith("Device name:\nvm\n", ((RichTextBox)typeof(SelectOnlineDeviceDialog).GetField("_networkPathRichTextBox", flags).GetValue(dialog)).Text);
+            }
+
+            // Its OK puts the device's address, in brackets, as the page's path and sets it.
+            ((Control)typeof(SimpleComPage).GetField("_comboPlcs", flags).GetValue(page)).Text = "[0001]";
+            typeof(SimpleComPage).GetMethod("SetActivePath", flags).Invoke(page, null);
+            Assert.Equal(_gateway.GatewayGuid, Device(plc).CommunicationSettings.Gateway);
+            Assert.Equal("0001", Device(plc).CommunicationSettings.Address.ToString());
+            Assert.Empty(_messages.Errors);
+        }
     }
 }

@@ -18,6 +18,8 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 
 	public partial class CommunicationPage
 	{
+		private Font _fontBold;
+
 		#region Controlling
 
         /// <summary>
@@ -88,9 +90,9 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 			// current state.
 			if (node != null)
 			{
-				// Created for each call and disposed in the finally block below.
-				Font fontBold = new Font (this.Font, FontStyle.Bold);
-				try
+				// The rich text box keeps the selection font itself (Mono copies none), so the bold
+				// font lives as long as the page.
+				Font fontBold = _fontBold ?? (_fontBold = new Font (this.Font, FontStyle.Bold));
 				{
 					string stValue = "N/A";
 					SortedDictionary<string, string> propertyTable = new SortedDictionary<string, string>();
@@ -199,11 +201,6 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 
 						_networkPathRichTextBox.SelectedText = pair.Value + "\n\n";
 					}
-				}
-				finally
-				{
-                    if (fontBold != null)
-                        fontBold.Dispose();
 				}
 
 				// Filter, sorting, add and scan are locked while the gateway is scanning. Add

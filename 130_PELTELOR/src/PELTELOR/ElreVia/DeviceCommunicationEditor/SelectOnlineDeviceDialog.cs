@@ -38,6 +38,7 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
         private PELTELOR.ElreVia.Controls.Controls.TreeTableView _networkPathTreeTableView;
         private System.Windows.Forms.Splitter splitter1;
         private System.Windows.Forms.RichTextBox _networkPathRichTextBox;
+        private Font _boldFont;
         private System.Windows.Forms.ImageList _networkImageList;
         private System.Windows.Forms.Button _deletePathButton;
 
@@ -422,7 +423,9 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 
             if (selected != null)
             {
-                using (Font boldFont = new Font(Font, FontStyle.Bold))
+                // The rich text box keeps the selection font itself (Mono copies none), so the bold
+                // font lives as long as the dialog.
+                Font boldFont = _boldFont ?? (_boldFont = new Font(Font, FontStyle.Bold));
                 {
                     IDictionary dict = new Hashtable();
                     selected.FillPropertyTable(dict);

@@ -1,0 +1,163 @@
+// Part of the stand-in for the platform: the online commands of the frame on the active application
+// (the online commands' plug-in is not in the source): Login, Logout, Start, Stop, each enabled where the
+// online manager (153) gives the application the state it acts on. Login downloads the project's code
+// where the device lacks the application or holds other code (the stand-in has no online change), then
+// tells the online user interface (stubs/OnlineUI), as a script's login does.
+using System;
+using System.Drawing;
+using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Commands;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Online;
+using PELTELOR.ElreVia.OnlineUI;
+
+namespace PELTELOR.ElreVia.OnlineCommands
+{
+    public abstract class OnlineApplicationCommand : IStandardCommand
+    {
+        private static readonly Guid GUID_ONLINECATEGORY = new Guid("{8DDBE3C7-5966-4A0B-8F5C-2B0B0B0B3E51}");
+
+        public Guid Category { get { return GUID_ONLINECATEGORY; } }
+        public abstract string Name { get; }
+        public abstract string Description { get; }
+        public string ToolTipText { get { return Name; } }
+        public Icon SmallIcon { get { return null; } }
+        public Icon LargeIcon { get { return null; } }
+        public abstract string[] BatchCommand { get; }
+
+        /// <summary>The online application of the primary project's active application, null where there is none.</summary>
+        protected static IOnlineApplication ActiveApplication
+        {
+            get
+            {
+                IProject project = SystemInstances.Engine.Projects.PrimaryProject;
+                if (project == null || project.ActiveApplication == Guid.Empty || SystemInstances.OnlineMgr == null)
+                    return null;
+                return SystemInstances.OnlineMgr.GetApplication(project.ActiveApplication);
+            }
+        }
+
+        public bool Enabled
+        {
+            get
+            {
+                IOnlineApplication application = ActiveApplication;
+                return application != null && IsEnabledFor(application);
+            }
+        }
+
+        protected abstract bool IsEnabledFor(IOnlineApplication application);
+
+        protected abstract void Execute(IOnlineApplication application);
+
+        public string[] CreateBatchArguments()
+        {
+            return new string[0];
+        }
+
+        public void ExecuteBatch(string[] arguments)
+        {
+            IOnlineApplication application = ActiveApplication;
+            if (application == null)
+                throw new InvalidOperationException("There is no active application.");
+            Execute(application);
+        }
+
+        public void AddedToUI()
+        {
+        }
+
+        public void RemovedFromUI()
+        {
+        }
+
+        public bool IsVisible(bool bContextMenu)
+        {
+            return !bContextMenu;
+        }
+    }
+
+    [TypeGuid("{3A1F6C20-8E4B-4D7A-9B52-0C6E1D2F3A41}")]
+    public class LoginCommand : OnlineApplicationCommand
+    {
+        public override string Name { get { return "Login"; } }
+        public override string Description { get { return "Logs in to the active application on its device."; } }
+        public override string[] BatchCommand { get { return new[] { "online", "login" }; } }
+
+        protected override bool IsEnabledFor(IOnlineApplication application)
+        {
+            return !application.IsLoggedIn;
+        }
+
+        protected override void Execute(IOnlineApplication application)
+        {
+            Guid applicationGuid = application.ApplicationGuid;
+            if (!application.Login(false))
+            {
+                // The device lacks the application: it is created there, logged in to, and downloaded.
+                ((IOnlineApplication15)application).CreateAppOnDevice(null);
+                if (!application.Login(false))
+                    throw new InvalidOperationException("The device refused the login.");
+                application.Download(false);
+            }
+            else if (!SystemInstances.LanguageModelMgr.GenerateCode(applicationGuid, false, false)
+                || application.CodeId != SystemInstances.LanguageModelMgr.GetDownloadInfo(applicationGuid, false, false).CodeId)
+                application.Download(false);
+            ((IOnlineUIServices3)ComponentManager.Singleton.InstanceFactory.GetSystemInstance(typeof(IOnlineUIServices).FullName)).Login(applicationGuid);
+        }
+    }
+
+    [TypeGuid("{3A1F6C20-8E4B-4D7A-9B52-0C6E1D2F3A42}")]
+    public class LogoutCommand : OnlineApplicationCommand
+    {
+        public override string Name { get { return "Logout"; } }
+        public override string Description { get { return "Logs out of the active application."; } }
+        public override string[] BatchCommand { get { return new[] { "online", "logout" }; } }
+
+        protected override bool IsEnabledFor(IOnlineApplication application)
+        {
+            return application.IsLoggedIn;
+        }
+
+        protected override void Execute(IOnlineApplication application)
+        {
+            application.Logout();
+        }
+    }
+
+    [TypeGuid("{3A1F6C20-8E4B-4D7A-9B52-0C6E1D2F3A43}")]
+    public class StartCommand : OnlineApplicationCommand
+    {
+        public override string Name { get { return "Start"; } }
+        public override string Description { get { return "Starts the active application on its device (or lets it go on from a breakpoint)."; } }
+        public override string[] BatchCommand { get { return new[] { "online", "start" }; } }
+
+        protected override bool IsEnabledFor(IOnlineApplication application)
+        {
+            return application.IsLoggedIn && application.ApplicationState != ApplicationState.Run;
+        }
+
+        protected override void Execute(IOnlineApplication application)
+        {
+            application.Start();
+        }
+    }
+
+    [TypeGuid("{3A1F6C20-8E4B-4D7A-9B52-0C6E1D2F3A44}")]
+    public class StopCommand : OnlineApplicationCommand
+    {
+        public override string Name { get { return "Stop"; } }
+        public override string Description { get { return "Stops the active application on its device."; } }
+        public override string[] BatchCommand { get { return new[] { "online", "stop" }; } }
+
+        protected override bool IsEnabledFor(IOnlineApplication application)
+        {
+            return application.IsLoggedIn && (application.ApplicationState == ApplicationState.Run || application.ApplicationState == ApplicationState.Breakpoint);
+        }
+
+        protected override void Execute(IOnlineApplication application)
+        {
+            ((IOnlineApplication5)application).Stop();
+        }
+    }
+}
