@@ -81,9 +81,7 @@ namespace Program.Tests
             LibManControl editor = Assert.IsType<LibManControl>(_frame.Open(libMan));
             Assert.Contains("MyLib (ACME)", Texts(Field<TreeTableView>(editor, "_libraryTree").Model));
 
-            // installation libraryrepository: the repository dialog (where the feature setting enables it).
-            ((FeatureSettingsManager)SystemInstances.Get(typeof(IFeatureSettingsManager).FullName))
-                .SetFeatureSettingValue("library-management", "enable-repository-dialog", true);
+            // installation libraryrepository: the repository dialog (its feature setting is turned on by the Standard profile).
             ICommand command = SystemInstances.Engine.CommandManager.GetBatchCommand(new[] { "installation", "libraryrepository" });
             Assert.IsType<LibraryRepositoryCommand>(command);
             List<string> listed = null;
@@ -105,6 +103,75 @@ namespace Program.Tests
             ((IStandardCommand)command).ExecuteBatch(new string[0]);
             timer.Dispose();
             Assert.Contains(listed, t => t.Contains("MyLib") && !t.Contains("Part083"));
+        }
+
+        [Fact]
+        public void InstallInTheRepositoryDialogInstallsTheChosenLibraryFile()
+        {
+            string stLibrary = Path.Combine(_stFolder, "MyLib.library");
+            Part018_ScriptDriverLibMan.CreateLibrary(stLibrary);
+            Part018_ScriptDriverLibMan.RunScript("librarymanager.insert_repository(r'" + Path.Combine(_stFolder, "repo") + "', 'Part083', -1)\n");
+
+            // The dialog's Install... opens the file dialog (its filters the part's own), a user types the file and opens it.
+            string stFilter = null;
+            List<string> listed = null;
+            bool bInstalling = false, bOpened = false;
+            System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew();
+            EventHandler idle = (s, e) =>
+            {
+                Form open = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && f.Text == "Install Library");
+                if (open != null && !bOpened)
+                {
+                    bOpened = true;
+                    ComboBox[] combos = AllControls(open).OfType<ComboBox>().ToArray();
+                    stFilter = combos.First(c => c.DropDownStyle == ComboBoxStyle.DropDownList && c.Text.Contains("*.")).Text;
+                    combos.First(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = stLibrary;
+                    AllControls(open).OfType<Button>().First(b => b.Text.Replace("&", "") == "Open").PerformClick();
+                    return;
+                }
+                LibraryRepositoryDialog dialog = Application.OpenForms.OfType<LibraryRepositoryDialog>().FirstOrDefault(f => f.Visible);
+                if (dialog == null || open != null)
+                    return;
+                if (!bInstalling)
+                {
+                    bInstalling = true;
+                    ComboBox locations = Field<ComboBox>(dialog, "_locationComboBox");
+                    locations.SelectedItem = locations.Items.OfType<IManagedLibraryRepository>().Single(r => r.Name == "Part083");
+                    Field<Button>(dialog, "_installButton").PerformClick();
+                }
+                else if (bOpened && listed == null)
+                {
+                    // The browser refills on its timer after the installation.
+                    List<string> texts = Texts(Field<TreeTableView>(Field<LibraryBrowserControl>(dialog, "_browser"), "_libraryView").Model);
+                    if (!texts.Any(t => t.Contains("MyLib")) && watch.ElapsedMilliseconds < 20000)
+                        return;
+                    listed = texts;
+                    dialog.Close();
+                }
+            };
+            Application.Idle += idle;
+            try
+            {
+                ((IStandardCommand)SystemInstances.Engine.CommandManager.GetBatchCommand(new[] { "installation", "libraryrepository" })).ExecuteBatch(new string[0]);
+            }
+            finally
+            {
+                Application.Idle -= idle;
+            }
+
+            Assert.Equal("Compiled libraries (*.compiled-library)", stFilter);
+            Assert.Contains(listed, t => t.Contains("MyLib"));
+            Assert.True(File.Exists(Path.Combine(_stFolder, "repo", "ACME", "MyLib", "1.2.3.4", "MyLib.library")));
+        }
+
+        private static IEnumerable<Control> AllControls(Control parent)
+        {
+            foreach (Control child in parent.Controls)
+            {
+                yield return child;
+                foreach (Control grandChild in AllControls(child))
+                    yield return grandChild;
+            }
         }
 
         [Fact]

@@ -95,30 +95,18 @@ namespace Program.Tests
         [Fact]
         public void AddObjectOffersTextListAndOneRecipeManagerAndBothAreFoundAfterReopening()
         {
-            // Both are object types of the feature set, off until set (as for the network variable lists).
-            FeatureSettingsManager settings = (FeatureSettingsManager)SystemInstances.Get(typeof(IFeatureSettingsManager).FullName);
+            // Both are object types of the feature set, off by default; the Standard profile turns them on.
             Guid app2 = Part104_NVLObject.AddNetVarPlc(_p, "PLC2");
-            Assert.DoesNotContain("Recipe Manager...", _p.AddObjectEntries(app2));
-            settings.SetFeatureSettingValue("create-object", "text-list", true);
-            settings.SetFeatureSettingValue("create-object", "recipe-manager", true);
-            try
-            {
-                string[] entries = _p.AddObjectEntries(_p.Application);
-                Assert.Contains("Text List...", entries);
-                Assert.DoesNotContain("Recipe Manager...", entries);
-                entries = _p.AddObjectEntries(app2);
-                Assert.Contains("Text List...", entries);
-                Assert.Contains("Recipe Manager...", entries);
+            string[] entries = _p.AddObjectEntries(_p.Application);
+            Assert.Contains("Text List...", entries);
+            Assert.DoesNotContain("Recipe Manager...", entries);
+            entries = _p.AddObjectEntries(app2);
+            Assert.Contains("Text List...", entries);
+            Assert.Contains("Recipe Manager...", entries);
 
-                _p.Add(Part034_TextList.TextListFactory, app2, "Texts");
-                _p.Add(RecipeManFactory, app2, "Recipe Manager");
-                Assert.DoesNotContain("Recipe Manager...", _p.AddObjectEntries(app2));
-            }
-            finally
-            {
-                settings.SetFeatureSettingValue("create-object", "text-list", false);
-                settings.SetFeatureSettingValue("create-object", "recipe-manager", false);
-            }
+            _p.Add(Part034_TextList.TextListFactory, app2, "Texts");
+            _p.Add(RecipeManFactory, app2, "Recipe Manager");
+            Assert.DoesNotContain("Recipe Manager...", _p.AddObjectEntries(app2));
 
             _p.Reopen();
             app2 = _p.Child(_p.Child(SystemInstances.ObjectMgr.GetAllObjects(_p.Project.Handle, "PLC2").Single(), "Plc Logic"), "Application");

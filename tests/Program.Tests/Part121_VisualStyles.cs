@@ -65,6 +65,32 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void RepositoryDialogOpensFromItsCommandAndListsTheLocations()
+        {
+            // The Standard profile turns on the repository dialog (visualization-styles/enable-repository-dialog).
+            ICommand command = SystemInstances.Engine.CommandManager.GetBatchCommand(new[] { "installation", "visualizationstylesrepository" });
+            Assert.Equal("Manage Visu Styles..", command.Name);
+            string[] listed = null;
+            using (EditorFrame frame = new EditorFrame())
+            using (Timer timer = new Timer { Interval = 300 })
+            {
+                timer.Tick += (s, e) =>
+                {
+                    RepositoryDialog dialog = Application.OpenForms.OfType<RepositoryDialog>().FirstOrDefault();
+                    if (dialog == null)
+                        return;
+                    timer.Stop();
+                    ComboBox locations = (ComboBox)dialog.Controls.Find("_cbLocation", true).Single();
+                    listed = locations.Items.Cast<object>().Select(i => i.ToString()).ToArray();
+                    dialog.Close();
+                };
+                timer.Start();
+                ((IStandardCommand)command).ExecuteBatch(new string[0]);
+            }
+            Assert.Equal(Repository.Sources.Cast<IRepositorySource>().Select(r => r.ToString()).Concat(new[] { "(all)" }), listed);
+        }
+
+        [Fact]
         public void InstalledStyleIsListedByNameAndVersionAndUninstallRemovesIt()
         {
             IRepositorySource location = Repository.Sources.AddRepositorySource("Part121_" + Guid.NewGuid().ToString("N"), _stFolder, false);
@@ -241,24 +267,20 @@ namespace Program.Tests
             executor.ExecuteFile(stScript);
         }
 
-        /// <summary>The user option that gives a new visualization manager its style where its device names none (073's VisualOptionsWatcher).</summary>
-        private const string VISU_SUB_KEY = "{246001F4-279D-43AC-B241-948EB31120E1}";
-
         private static readonly Guid VisualObjectFactory = new Guid("{C351E8A2-C063-47de-A429-EE0BED555955}");
 
         [Fact]
         public void ArchiveOfAProjectUsingAStyleHoldsItAndOpeningItInstallsIt()
         {
             IRepositorySource location = Repository.Sources.AddRepositorySource("Part121_" + Guid.NewGuid().ToString("N"), Path.Combine(_stFolder, "styles"), false);
-            IOptionKey visuOptions = SystemInstances.OptionStorage.GetRootKey(OptionRoot.SystemUser).CreateSubKey(VISU_SUB_KEY);
             try
             {
                 // Opening an archive installs its styles into the first location.
                 Repository.Sources.MoveRepositorySource(location, 0);
                 IVisualizationStyle style = Repository.InstallVisualizationStyle(location, TestStyleFile);
                 string stStyle = style.Identification.DisplayName;
-                // The style last chosen is the one a new visualization manager takes.
-                visuOptions["LastUsedVisualizationStyle"] = stStyle;
+                // The PLC's description names the style a new visualization manager takes (target setting
+                // visualization\defaultstyle "TestStyle, Tests": the newest installed version).
                 using (TaskProject p = new TaskProject(4))
                 {
                     p.Add(VisualObjectFactory, p.Application, "Visualization");
@@ -295,7 +317,6 @@ namespace Program.Tests
             }
             finally
             {
-                visuOptions.DeleteValue("LastUsedVisualizationStyle");
                 Repository.Sources.RemoveRepositorySource(location, false);
             }
         }

@@ -1,11 +1,13 @@
 // Part of the stand-in for the platform: the profiles. Each is a plain file Profiles/<name>.profile
 // beside the program that lists one plug-in assembly a line; '#' starts a comment. A line may give
 // the plug-in's licence data after a '|', its fields separated by ';'
-// (e.g. "CodeMeter;6000105;800101;Firm;Product").
+// (e.g. "CodeMeter;6000105;800101;Firm;Product"). A line "feature: <group>\<setting>" names a feature
+// setting that the profile turns on (read by the feature settings manager).
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Runtime.Serialization;
 
 namespace PELTELOR.ElreVia.Core.Components
 {
@@ -14,6 +16,7 @@ namespace PELTELOR.ElreVia.Core.Components
     {
         internal string AssemblyName;
         internal string[] LicenseData;
+        internal string Feature;
     }
 
     /// <summary>Serializable: a project stores the profile that it was saved with.</summary>
@@ -26,7 +29,18 @@ namespace PELTELOR.ElreVia.Core.Components
         {
             Name = stName;
             _entries = entries.ToList();
+            _features = _entries.Where(e => e.Feature != null).Select(e => e.Feature).ToArray();
+            _entries.RemoveAll(e => e.Feature != null);
         }
+
+        /// <summary>The feature settings that the profile turns on, each "group\setting".</summary>
+        public string[] Features
+        {
+            get { return _features ?? new string[0]; }
+        }
+
+        [OptionalField]
+        private string[] _features;
 
         public string Name { get; internal set; }
 
@@ -166,7 +180,7 @@ namespace PELTELOR.ElreVia.Core.Components
         {
             Directory.CreateDirectory(_stFolder);
             File.WriteAllLines(Path.Combine(_stFolder, stName + ".profile"), profile.Entries.Select(e =>
-                e.LicenseData.Length > 0 ? e.AssemblyName + " | " + string.Join(";", e.LicenseData) : e.AssemblyName));
+                e.LicenseData.Length > 0 ? e.AssemblyName + " | " + string.Join(";", e.LicenseData) : e.AssemblyName).Concat(profile.Features.Select(f => "feature: " + f)));
         }
 
         /// <summary>Copies a profile file into the folder; its name is the file's name without extension.</summary>
@@ -210,7 +224,7 @@ namespace PELTELOR.ElreVia.Core.Components
 
         internal IEnumerable<ProfileEntry> AllEntries()
         {
-            return GetProfiles().SelectMany(p => Read(Path.Combine(_stFolder, p + ".profile")))
+            return GetProfiles().SelectMany(p => Read(Path.Combine(_stFolder, p + ".profile"))).Where(e => e.Feature == null)
                 .GroupBy(e => e.AssemblyName).Select(g => g.First());
         }
 
@@ -226,6 +240,11 @@ namespace PELTELOR.ElreVia.Core.Components
                 string stLine = stRaw.Split('#')[0].Trim();
                 if (stLine.Length == 0)
                     continue;
+                if (stLine.StartsWith("feature:", StringComparison.OrdinalIgnoreCase))
+                {
+                    yield return new ProfileEntry { Feature = stLine.Substring(8).Trim() };
+                    continue;
+                }
                 string[] parts = stLine.Split('|');
                 yield return new ProfileEntry
                 {

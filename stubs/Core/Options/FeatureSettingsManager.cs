@@ -1,8 +1,9 @@
 // Part of the stand-in for the platform: the feature settings manager. It gathers the feature settings
 // that the plug-ins provide (IFeatureSettingProvider) under the ids of their groups; a setting holds its
-// provider's default until it is set.
+// provider's default (on where the active profile turns it on) until it is set.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using PELTELOR.ElreVia.Core.Components;
 
 namespace PELTELOR.ElreVia.Core.Options
@@ -52,8 +53,14 @@ namespace PELTELOR.ElreVia.Core.Options
                 return bDefault;
             bool bValue;
             if (!_values.TryGetValue(Key(stGroup, stName), out bValue))
-                bValue = provider.DefaultValue;
+                bValue = provider.DefaultValue || ActiveProfileTurnsOn(Key(stGroup, stName));
             return provider.HookGet(bValue);
+        }
+
+        private static bool ActiveProfileTurnsOn(string stKey)
+        {
+            Profile profile = ComponentManager.Singleton.ActiveProfile;
+            return profile != null && profile.Features.Contains(stKey, StringComparer.OrdinalIgnoreCase);
         }
 
         /// <summary>Sets a provided feature setting (through its provider's hooks); false where no plug-in provides it.</summary>
