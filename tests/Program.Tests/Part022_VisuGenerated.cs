@@ -27,7 +27,7 @@ namespace Program.Tests
     /// create arguments and instance (with 022's visualization data) and collects; the variable is one of a GVL
     /// of the application, whose code is generated (stand-in compiler), so 022's online expression resolves it.
     /// The elements are made by 064's element creators ({C089B9CC}) from element types installed in 122's
-    /// repository (a small element library of this test), and put into the visualization.
+    /// repository (the sample element library of bin/Data/VisualElements), and put into the visualization.
     /// </summary>
     public class Part022_VisuGenerated : IDisposable
     {
@@ -43,12 +43,8 @@ namespace Program.Tests
 
         public void Dispose()
         {
-            if (_elements != null)
-                Repository.Sources.RemoveRepositorySource(_elements, false);
-            Part018_ScriptDriverLibMan.RunScript("for r in librarymanager.repositories:\n    if r.name == 'Part022Libs':\n        librarymanager.remove_repository(r, False)\n");
             _p.Dispose();
-            if (Directory.Exists(_stFolder))
-                Directory.Delete(_stFolder, true);
+            Part137_VisualEditor.Elements.Uninstall(_stFolder, "Part022", _elements);
         }
 
         /// <summary>A GVL under the application declaring the variables.</summary>
@@ -62,73 +58,19 @@ namespace Program.Tests
             SystemInstances.ObjectMgr.SetObject(mo, true, null);
         }
 
-        static readonly Guid InterfaceFactory = new Guid("{BA500454-239A-4e1c-91E7-B63C8126B31B}");
         static readonly Guid VisualElemCreatorFactory = new Guid("{C089B9CC-F170-4570-8EC0-F6ACF1116D4C}");
-        const string ElementLibrary = "Part022Elems, 3.5.0.0 (ACME)";
 
         readonly string _stFolder = Path.Combine(Path.GetTempPath(), "Part022_" + Guid.NewGuid().ToString("N"));
         IRepositorySource _elements;
 
-        static IVisualElementRepository Repository
-        {
-            get { return (IVisualElementRepository)SystemInstances.Get(typeof(IVisualElementRepository).FullName); }
-        }
-
-        /// <summary>A library project at the path (title, company, version 3.5.0.0, the script lines given for it) with the POUs given.</summary>
-        static void Library(string stPath, string stTitle, string stCompany, string stScript, params string[] pous)
-        {
-            Part018_ScriptDriverLibMan.RunScript("lib = projects.create(r'" + stPath + "', False)\n" +
-                "pi = lib.get_project_info()\n" +
-                "pi.title = '" + stTitle + "'\npi.company = '" + stCompany + "'\npi.version = System.Version('3.5.0.0')\n" +
-                stScript + "lib.save()\nlib.close()\n");
-            IProject lib = SystemInstances.Engine.Projects.OpenProject(stPath);
-            for (int i = 0; i < pous.Length; i += 2)
-            {
-                bool bInterface = pous[i + 1].StartsWith("INTERFACE");
-                string[] args = bInterface ? new[] { Guid.Empty.ToString(), pous[i + 1] } : new[] { Guid.Empty.ToString(), LanguageObjectProject.StFactory.ToString(), string.Empty, pous[i + 1], "0" };
-                IObjectFactory2 factory = (IObjectFactory2)ComponentManager.Singleton.CreateInstance(bInterface ? InterfaceFactory : LanguageObjectProject.PouFactory);
-                Guid guid = SystemInstances.ObjectMgr.AddObject(lib.Handle, Guid.Empty, Guid.NewGuid(), factory.Create(args), pous[i], -1);
-                factory.ObjectCreated(lib.Handle, guid, args);
-            }
-            lib.Save();
-            lib.Close();
-        }
-
         /// <summary>
         /// Installs the rectangle (VisuFbElemSimple, its fill colour animated through a pointer to the colour variables)
-        /// and the text element (VisuFbElemTextfield, its static text) from a small element library on the visual element
-        /// base library, both in a library repository of this process, into a location of the element repository whose
-        /// profile is made active (as part 122's test installs them with the repository tool).
+        /// and the text element (VisuFbElemTextfield, its static text) of the sample element library into a location of
+        /// the element repository whose profile is made active.
         /// </summary>
         void InstallElements()
         {
-            Directory.CreateDirectory(Path.Combine(_stFolder, "libraries"));
-            Directory.CreateDirectory(Path.Combine(_stFolder, "elements"));
-            ((PELTELOR.ElreVia.DeviceObject.IDeviceRepository)SystemInstances.Get(typeof(PELTELOR.ElreVia.DeviceObject.IDeviceRepository).FullName)).ImportDevice(Path.Combine(Platform.BinFolder, "Data", "Devices", "ConverterDevice.devdesc.xml"), null);
-            string stBase = Path.Combine(_stFolder, "VisuElemBase.library");
-            Library(stBase, "VisuElemBase", "System", string.Empty,
-                "Visu_ElementInterface", "{attribute 'VisuElementInterface'}\n{attribute 'comment' := 'Version:1.0$NMaxUppercaseObfuscatingIdentifier:A$NMaxLowercaseObfuscatingIdentifier:a$N'}\nPROGRAM Visu_ElementInterface\n");
-            Part018_ScriptDriverLibMan.RunScript("repo = librarymanager.insert_repository(r'" + Path.Combine(_stFolder, "libraries") + "', 'Part022Libs', -1)\n" +
-                "librarymanager.install_library(r'" + stBase + "', repo, True)\n");
-            string stElements = Path.Combine(_stFolder, "Part022Elems.library");
-            Library(stElements, "Part022Elems", "ACME",
-                "pi.values['VisuBaseLibrariesAsUsed'] = ''\npi.values['VisuDoIecCodeConversion'] = True\n" +
-                "lib.get_library_manager().add_library('VisuElemBase, 3.5.0.0 (System)')\n",
-                "IVisualElement", "INTERFACE IVisualElement\n",
-                "VisuFbColorPair", "FUNCTION_BLOCK VisuFbColorPair\nVAR_INPUT\n\t{attribute 'Animation'}\n\tdwFillColor : DWORD;\nEND_VAR\n",
-                "VisuFbColors", "FUNCTION_BLOCK VisuFbColors\nVAR_INPUT\n\tNormalColors : VisuFbColorPair;\nEND_VAR\n",
-                "VisuFbColorVariables", "FUNCTION_BLOCK VisuFbColorVariables\nVAR_INPUT\n\tColorVars : VisuFbColors;\nEND_VAR\n",
-                "VisuFbStaticTexts", "FUNCTION_BLOCK VisuFbStaticTexts\nVAR_INPUT\n\tpstText : STRING;\nEND_VAR\n",
-                "VisuFbElemSimple", "{attribute 'VisualElement'}\nFUNCTION_BLOCK VisuFbElemSimple IMPLEMENTS IVisualElement\nVAR_INPUT\n\t{attribute 'Animation'}\n\tm_pColorVariables : POINTER TO VisuFbColorVariables;\nEND_VAR\n",
-                "VisuFbElemTextfield", "{attribute 'VisualElement'}\nFUNCTION_BLOCK VisuFbElemTextfield IMPLEMENTS IVisualElement\nVAR_INPUT\n\tm_StaticTexts : VisuFbStaticTexts;\nEND_VAR\n");
-            Part018_ScriptDriverLibMan.RunScript("repo = [r for r in librarymanager.repositories if r.name == 'Part022Libs'][0]\n" +
-                "librarymanager.install_library(r'" + stElements + "', repo, True)\n");
-
-            _elements = Repository.Sources.AddRepositorySource("Part022", Path.Combine(_stFolder, "elements"), false);
-            Repository.BeginUpdate();
-            Repository.InstallElement(_elements, "Part022", ElementLibrary, ElementLibrary, "VisuFbElemSimple");
-            Repository.InstallElement(_elements, "Part022", ElementLibrary, ElementLibrary, "VisuFbElemTextfield");
-            Repository.EndUpdate();
+            _elements = Part137_VisualEditor.Elements.Install(_stFolder, "Part022", "VisuFbElemSimple", "VisuFbElemTextfield");
             VisualProfileManager profiles = (VisualProfileManager)SystemInstances.Get(typeof(IVisualizationProfileManager).FullName);
             profiles.ActiveProfile = profiles.AvailableProfiles.Single(p => p.Name == "Part022");
         }
@@ -230,7 +172,8 @@ namespace Program.Tests
             IUpdateAssignment color = Assert.Single(update);
             Assert.Equal("m_pColorVariables..ColorVars.NormalColors.dwFillColor", color.CompletePath);
             Assert.Equal("GVL.dwFillColor", color.Value);
-            Assert.Empty(init);
+            // The rectangle's static position and colours are initialized.
+            Assert.All(init, assignment => Assert.StartsWith("m_Static", assignment.CompletePath));
             Assert.Empty(generated.Errors);
 
             generated.Collect(elements[1].DescriptionTree, 1, out init, out update);

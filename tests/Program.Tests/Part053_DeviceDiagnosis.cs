@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -103,47 +102,13 @@ namespace Program.Tests
             return GenerateCommand.LastGenerators.OfType<Generator>().Single();
         }
 
-        /// <summary>Runs the repository tool of bin/ with the options (application data) in the folder.</summary>
-        static void RepTool(string stFolder, params string[] args)
-        {
-            ProcessStartInfo info = new ProcessStartInfo("mono", "\"" + Path.Combine(Platform.BinFolder, "PELTELOR.ElreVia.RepTool.exe") + "\" --profile=Standard " + string.Join(" ", args.Select(a => "\"" + a + "\"")))
-                { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true, WorkingDirectory = Platform.BinFolder };
-            info.EnvironmentVariables["XDG_CONFIG_HOME"] = Path.Combine(stFolder, "config");
-            using (Process p = Process.Start(info))
-            {
-                var stderr = p.StandardError.ReadToEndAsync();
-                string stOutput = p.StandardOutput.ReadToEnd();
-                p.WaitForExit();
-                Assert.True(p.ExitCode == 0, string.Join(" ", args) + ": " + stOutput + stderr.Result);
-            }
-        }
-
         /// <summary>
-        /// Installs the element types the page needs, the frame and the line, from a small element library (as part 122's
-        /// test makes it) with the repository tool; this process then uses its locations with its profile active.
+        /// Installs the element types the page needs, the frame and the line, of the sample element library; this
+        /// process then uses its location with its profile active.
         /// </summary>
         IRepositorySource InstallElements()
         {
-            string stLibrary = Part122_VisualElemRepository.VisualElementLibraries(_stModules)[1];
-            // The frame the generator shows each device in, and the line of the page template.
-            IProject lib = SystemInstances.Engine.Projects.OpenProject(stLibrary);
-            foreach (string stElement in new[] { "VisuFbFrame", "VisuFbElemLine" })
-            {
-                string[] args = { Guid.Empty.ToString(), LanguageObjectProject.StFactory.ToString(), string.Empty, "{attribute 'VisualElement'}\nFUNCTION_BLOCK " + stElement + " IMPLEMENTS IVisualElement\n", "0" };
-                IObjectFactory2 factory = (IObjectFactory2)ComponentManager.Singleton.CreateInstance(LanguageObjectProject.PouFactory);
-                factory.ObjectCreated(lib.Handle, SystemInstances.ObjectMgr.AddObject(lib.Handle, Guid.Empty, Guid.NewGuid(), factory.Create(args), stElement, -1), args);
-            }
-            lib.Save();
-            lib.Close();
-            Directory.CreateDirectory(Path.Combine(_stModules, "libraries"));
-            Directory.CreateDirectory(Path.Combine(_stModules, "elements"));
-            RepTool(_stModules, "--createLibRepos", Path.Combine(_stModules, "libraries"), "Part053Libs");
-            RepTool(_stModules, "--installLib", "--repos=Part053Libs", Path.Combine(_stModules, "VisuElemBase.library"));
-            RepTool(_stModules, "--installLib", "--repos=Part053Libs", stLibrary);
-            RepTool(_stModules, "--installDevice", Path.Combine(Platform.BinFolder, "Data", "Devices", "ConverterDevice.devdesc.xml"));
-            RepTool(_stModules, "--createVisuElemRepos", "Part053", Path.Combine(_stModules, "elements"));
-            RepTool(_stModules, "--installVisuElements", "Part053", "Part122Elems, 3.5.0.0 (ACME)", "Part122Elems, 3.5.0.0 (ACME)", "Part053", "VisuFbFrame,VisuFbElemLine");
-            IRepositorySource source = ((IVisualElementRepository)SystemInstances.Get(typeof(IVisualElementRepository).FullName)).Sources.AddRepositorySource("Part053", Path.Combine(_stModules, "elements"), false);
+            IRepositorySource source = Part137_VisualEditor.Elements.Install(Path.Combine(_stModules, "visu"), "Part053", "VisuFbFrame", "VisuFbElemLine");
             VisualProfileManager profiles = (VisualProfileManager)SystemInstances.Get(typeof(IVisualizationProfileManager).FullName);
             profiles.ActiveProfile = profiles.AvailableProfiles.Single(p => p.Name == "Part053");
             return source;
@@ -180,7 +145,7 @@ namespace Program.Tests
             }
             finally
             {
-                ((IVisualElementRepository)SystemInstances.Get(typeof(IVisualElementRepository).FullName)).Sources.RemoveRepositorySource(source, false);
+                Part137_VisualEditor.Elements.Uninstall(Path.Combine(_stModules, "visu"), "Part053", source);
             }
         }
 

@@ -27,7 +27,6 @@ namespace Program.Tests
     {
         static readonly Guid CheckElementsCommand = new Guid("{F7EDA3C8-0F6A-4138-B4BE-B8D84D40234E}");
         static readonly Guid VisualElemCreatorFactory = new Guid("{C089B9CC-F170-4570-8EC0-F6ACF1116D4C}");
-        static readonly Guid InterfaceFactory = new Guid("{BA500454-239A-4e1c-91E7-B63C8126B31B}");
         static readonly Guid TextListFactory = new Guid("{7A60005B-E690-45b3-8ACA-CD15950A3E73}");
 
         private readonly string _stFolder = Path.Combine(Path.GetTempPath(), "Part122_" + Guid.NewGuid().ToString("N"));
@@ -164,60 +163,14 @@ namespace Program.Tests
             }
         }
 
-        /// <summary>A library project at the path made through the projects script driver, with its title, company, version
-        /// 3.5.0.0 and the script lines given for it (variable lib), then the POUs given (name, declaration) at its root.</summary>
-        private static string Library(string stPath, string stTitle, string stCompany, string stScript, params string[] pous)
-        {
-            Part018_ScriptDriverLibMan.RunScript("lib = projects.create(r'" + stPath + "', False)\n" +
-                "pi = lib.get_project_info()\n" +
-                "pi.title = '" + stTitle + "'\npi.company = '" + stCompany + "'\npi.version = System.Version('3.5.0.0')\n" +
-                stScript + "lib.save()\nlib.close()\n");
-            IProject lib = SystemInstances.Engine.Projects.OpenProject(stPath);
-            for (int i = 0; i < pous.Length; i += 2)
-            {
-                bool bInterface = pous[i + 1].StartsWith("INTERFACE");
-                string[] args = bInterface ? new[] { Guid.Empty.ToString(), pous[i + 1] } : new[] { Guid.Empty.ToString(), LanguageObjectProject.StFactory.ToString(), string.Empty, pous[i + 1], "0" };
-                IObjectFactory2 factory = (IObjectFactory2)ComponentManager.Singleton.CreateInstance(bInterface ? InterfaceFactory : LanguageObjectProject.PouFactory);
-                Guid guid = SystemInstances.ObjectMgr.AddObject(lib.Handle, Guid.Empty, Guid.NewGuid(), factory.Create(args), pous[i], -1);
-                factory.ObjectCreated(lib.Handle, guid, args);
-            }
-            lib.Save();
-            lib.Close();
-            return stPath;
-        }
-
-        /// <summary>
-        /// A small element library "Part122Elems, 3.5.0.0 (ACME)" in the folder: the function block VisuFbElemLamp with the
-        /// VisualElement attribute, implementing IVisualElement; the library asks for the code conversion and uses the visual element base library
-        /// "VisuElemBase, 3.5.0.0 (System)", made beside it, which holds the (empty) public element interface.
-        /// </summary>
-        public static string[] VisualElementLibraries(string stFolder)
-        {
-            string stBase = Library(Path.Combine(stFolder, "VisuElemBase.library"), "VisuElemBase", "System", string.Empty,
-                "Visu_ElementInterface", "{attribute 'VisuElementInterface'}\n{attribute 'comment' := 'Version:1.0$NMaxUppercaseObfuscatingIdentifier:A$NMaxLowercaseObfuscatingIdentifier:a$N'}\nPROGRAM Visu_ElementInterface\n");
-            // The reference is added while the base library is installed in a repository of this process.
-            Directory.CreateDirectory(Path.Combine(stFolder, "base"));
-            try
-            {
-                string stElements = Library(Path.Combine(stFolder, "Part122Elems.library"), "Part122Elems", "ACME",
-                    "pi.values['VisuBaseLibrariesAsUsed'] = ''\npi.values['VisuDoIecCodeConversion'] = True\n" +
-                    "repo = librarymanager.insert_repository(r'" + Path.Combine(stFolder, "base") + "', 'Part122Base', -1)\n" +
-                    "librarymanager.install_library(r'" + stBase + "', repo, True)\n" +
-                    "lib.get_library_manager().add_library('VisuElemBase, 3.5.0.0 (System)')\n",
-                    "IVisualElement", "INTERFACE IVisualElement\n",
-                    "VisuFbElemLamp", "{attribute 'VisualElement'}\nFUNCTION_BLOCK VisuFbElemLamp IMPLEMENTS IVisualElement\nVAR_INPUT\n\tbOn : BOOL;\nEND_VAR\n");
-                return new[] { stBase, stElements };
-            }
-            finally
-            {
-                Part018_ScriptDriverLibMan.RunScript("for r in librarymanager.repositories:\n    if r.name == 'Part122Base':\n        librarymanager.remove_repository(r, False)\n");
-            }
-        }
-
         [Fact]
         public void RepToolInstallsAnElementThatTheDialogListsAndTheCreatorMakes()
         {
-            string[] libraries = VisualElementLibraries(_stFolder);
+            // The sample element library (bin/Data/VisualElements) made by its script.
+            string stMade = Path.Combine(_stFolder, "made");
+            Part137_VisualEditor.Elements.Libraries(stMade, "Part122");
+            Part137_VisualEditor.Elements.Uninstall(Path.Combine(stMade, "libraries"), "Part122", null);
+            string[] libraries = { Path.Combine(stMade, "VisuElemBase.library"), Path.Combine(stMade, "VisuSampleElems.library") };
             Directory.CreateDirectory(Path.Combine(_stFolder, "libraries"));
             Directory.CreateDirectory(Path.Combine(_stFolder, "elements"));
             foreach (string[] args in new[] {
@@ -226,7 +179,7 @@ namespace Program.Tests
                 new[] { "--installLib", "--repos=Part122Libs", libraries[1] },
                 new[] { "--installDevice", Path.Combine(Platform.BinFolder, "Data", "Devices", "ConverterDevice.devdesc.xml") },
                 new[] { "--createVisuElemRepos", "Part122", Path.Combine(_stFolder, "elements") },
-                new[] { "--installVisuElements", "Part122", "Part122Elems, 3.5.0.0 (ACME)", "Part122Elems, 3.5.0.0 (ACME)", "Part122", "VisuFbElemLamp" } })
+                new[] { "--installVisuElements", "Part122", Part137_VisualEditor.Elements.Library, Part137_VisualEditor.Elements.Library, "Part122", "VisuFbElemSimple" } })
             {
                 Platform.Run run = Run("PELTELOR.ElreVia.RepTool.exe", new[] { "--profile=Standard" }.Concat(args).ToArray());
                 Assert.True(run.ExitCode == 0, string.Join(" ", args) + ": " + run.Output + run.Error);
@@ -257,13 +210,13 @@ namespace Program.Tests
                 "d.Close()\n" +
                 // The creator factory of part 064 ({C089B9CC}), as the component manager makes it.
                 "f = System.Activator.CreateInstance(System.Type.GetType('PELTELOR.ElreVia.VisualElem.ElementCreation.VisualElemCreatorFactory, PELTELOR.ElreVia.VisualElem'))\n" +
-                "e = f.CreateInstance('VisuFbElemLamp').CreateVisualElement('Lamp1')\n" +
+                "e = f.CreateInstance('VisuFbElemSimple').CreateVisualElement('Rectangle1')\n" +
                 "print('CREATED ' + e.TypeName)\n");
             Platform.Run program = Run("ElreVia.exe", "--noUI", "--profile=Standard", "--runscript=" + stScript);
             Assert.True(program.ExitCode == 0, program.Output + program.Error);
             string[] lines = program.Output.Split('\n').Select(l => l.Trim()).ToArray();
-            Assert.Contains("LISTED VISUFBELEMLAMP", lines);
-            Assert.Contains("CREATED VisuFbElemLamp", lines);
+            Assert.Contains("LISTED VISUFBELEMSIMPLE", lines);
+            Assert.Contains("CREATED VisuFbElemSimple", lines);
         }
 
         [Fact]

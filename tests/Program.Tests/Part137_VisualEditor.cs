@@ -27,7 +27,7 @@ namespace Program.Tests
     /// a double click opens it; the editor draws its elements through the element painter as offline paint
     /// commands of part 007, moves them by drag with undo, and runs the part's commands (select all, align left,
     /// background). The elements are made by part 064's creators of the type VisuFbElemSimple, installed once for the
-    /// class in a visual element repository (part 122) from a small element library.
+    /// class in a visual element repository (part 122) from the sample element library (bin/Data/VisualElements).
     /// </summary>
     public class Part137_VisualEditor : IDisposable, IClassFixture<Part137_VisualEditor.Elements>
     {
@@ -38,15 +38,14 @@ namespace Program.Tests
         static readonly Guid Undo = new Guid("{9ECCAF22-3293-4165-943E-88C2C40B4A58}");
 
         /// <summary>
-        /// The element type VisuFbElemSimple (a rectangle with position, fill colour and text), installed as the
-        /// repository tool installs it (026): a library repository with the element library "Part137Elems, 3.5.0.0
-        /// (ACME)" and its base library, the converter device, and the visual element repository "Part137" whose
-        /// profile "Part137" holds the element.
+        /// The element type VisuFbElemSimple (a rectangle with position, fill colour and text) of the sample element
+        /// library (bin/Data/VisualElements, README), its libraries made by its script into a library repository of
+        /// this class, installed with the converter device into the visual element repository "Part137" whose profile
+        /// "Part137" holds the element.
         /// </summary>
         public class Elements : IDisposable
         {
-            static readonly Guid InterfaceFactory = new Guid("{BA500454-239A-4e1c-91E7-B63C8126B31B}");
-            static readonly Guid DutFactory = new Guid("{661FEE33-9787-4975-9672-A21A5E4D3FB2}");
+            public const string Library = "VisuSampleElems, 3.5.0.0 (Program)";
             readonly string _stFolder = Path.Combine(Path.GetTempPath(), "Part137_" + Guid.NewGuid().ToString("N"));
             readonly PELTELOR.ElreVia.VisualElemRepository.IRepositorySource _source;
 
@@ -57,57 +56,52 @@ namespace Program.Tests
 
             public Elements()
             {
-                Platform.Start();
-                Directory.CreateDirectory(Path.Combine(_stFolder, "libraries"));
-                Part018_ScriptDriverLibMan.RunScript("librarymanager.insert_repository(r'" + Path.Combine(_stFolder, "libraries") + "', 'Part137Libs', -1)\n");
-                Library("VisuElemBase", "System", string.Empty,
-                    "Visu_ElementInterface", "{attribute 'VisuElementInterface'}\n{attribute 'comment' := 'Version:1.0$NMaxUppercaseObfuscatingIdentifier:A$NMaxLowercaseObfuscatingIdentifier:a$N'}\nPROGRAM Visu_ElementInterface\n");
-                Library("Part137Elems", "ACME",
-                    "pi.values['VisuBaseLibrariesAsUsed'] = ''\npi.values['VisuDoIecCodeConversion'] = True\n" +
-                    "lib.get_library_manager().add_library('VisuElemBase, 3.5.0.0 (System)')\n",
-                    "IVisualElement", "INTERFACE IVisualElement\n",
-                    "VisuStructPosition", "TYPE VisuStructPosition :\nSTRUCT\n\tiX : INT;\n\tiY : INT;\n\tiWidth : INT;\n\tiHeight : INT;\nEND_STRUCT\nEND_TYPE\n",
-                    "VisuStructColorSet", "TYPE VisuStructColorSet :\nSTRUCT\n\t{attribute 'EditorType' := 'Color'}\n\tdwFillColor : DWORD;\n\t{attribute 'EditorType' := 'Color'}\n\tdwFrameColor : DWORD;\nEND_STRUCT\nEND_TYPE\n",
-                    "VisuStructColors", "TYPE VisuStructColors :\nSTRUCT\n\tNormalColors : VisuStructColorSet;\n\tAlarmColors : VisuStructColorSet;\nEND_STRUCT\nEND_TYPE\n",
-                    "VisuStructTexts", "TYPE VisuStructTexts :\nSTRUCT\n\tpstText : STRING;\nEND_STRUCT\nEND_TYPE\n",
-                    "VisuFbElemSimple", "{attribute 'VisualElement'}\nFUNCTION_BLOCK VisuFbElemSimple IMPLEMENTS IVisualElement\nVAR_INPUT\n\tm_StaticPosition : VisuStructPosition;\n\tm_StaticColors : VisuStructColors;\n\tm_StaticTexts : VisuStructTexts;\nEND_VAR\n");
-                ((IDeviceRepository)SystemInstances.Get(typeof(IDeviceRepository).FullName)).ImportDevice(Path.Combine(Platform.BinFolder, "Data", "Devices", "ConverterDevice.devdesc.xml"), null);
-                Directory.CreateDirectory(Path.Combine(_stFolder, "elements"));
-                _source = Repository.Sources.AddRepositorySource("Part137", Path.Combine(_stFolder, "elements"), false);
-                Repository.BeginUpdate();
-                Repository.InstallElement(_source, "Part137", "Part137Elems, 3.5.0.0 (ACME)", "Part137Elems, 3.5.0.0 (ACME)", "VisuFbElemSimple");
-                Repository.EndUpdate();
+                _source = Install(_stFolder, "Part137", "VisuFbElemSimple");
             }
 
-            /// <summary>A library project with its title, company, version 3.5.0.0 and script lines (variable lib), then the
-            /// POUs, interfaces and DUTs given (name, declaration) at its root, installed in the repository Part137Libs.</summary>
-            void Library(string stTitle, string stCompany, string stScript, params string[] pous)
+            /// <summary>
+            /// Runs the sample element library's script (bin/Data/VisualElements/SampleElements.py) with the folder and
+            /// name given: its libraries go into the library repository "name + Libs" in the folder; then the elements
+            /// named are installed into the location "name" (folder/elements) under the profile "name".
+            /// </summary>
+            internal static PELTELOR.ElreVia.VisualElemRepository.IRepositorySource Install(string stFolder, string stName, params string[] elements)
             {
-                string stPath = Path.Combine(_stFolder, stTitle + ".library");
-                Part018_ScriptDriverLibMan.RunScript("lib = projects.create(r'" + stPath + "', False)\n" +
-                    "pi = lib.get_project_info()\n" +
-                    "pi.title = '" + stTitle + "'\npi.company = '" + stCompany + "'\npi.version = System.Version('3.5.0.0')\n" +
-                    stScript + "lib.save()\nlib.close()\n");
-                IProject lib = SystemInstances.Engine.Projects.OpenProject(stPath);
-                for (int i = 0; i < pous.Length; i += 2)
-                {
-                    string stDecl = pous[i + 1];
-                    bool bInterface = stDecl.StartsWith("INTERFACE"), bDut = stDecl.StartsWith("TYPE");
-                    string[] args = bInterface ? new[] { Guid.Empty.ToString(), stDecl } : bDut ? new[] { stDecl } : new[] { Guid.Empty.ToString(), LanguageObjectProject.StFactory.ToString(), string.Empty, stDecl, "0" };
-                    IObjectFactory2 factory = (IObjectFactory2)ComponentManager.Singleton.CreateInstance(bInterface ? InterfaceFactory : bDut ? DutFactory : LanguageObjectProject.PouFactory);
-                    Guid guid = SystemInstances.ObjectMgr.AddObject(lib.Handle, Guid.Empty, Guid.NewGuid(), factory.Create(args), pous[i], -1);
-                    factory.ObjectCreated(lib.Handle, guid, args);
-                }
-                lib.Save();
-                lib.Close();
-                Part018_ScriptDriverLibMan.RunScript("librarymanager.install_library(r'" + stPath + "', [r for r in librarymanager.repositories if r.name == 'Part137Libs'][0], True)\n");
+                Libraries(stFolder, stName);
+                ((IDeviceRepository)SystemInstances.Get(typeof(IDeviceRepository).FullName)).ImportDevice(Path.Combine(Platform.BinFolder, "Data", "Devices", "ConverterDevice.devdesc.xml"), null);
+                Directory.CreateDirectory(Path.Combine(stFolder, "elements"));
+                PELTELOR.ElreVia.VisualElemRepository.IRepositorySource source = Repository.Sources.AddRepositorySource(stName, Path.Combine(stFolder, "elements"), false);
+                Repository.BeginUpdate();
+                foreach (string stElement in elements)
+                    Repository.InstallElement(source, stName, Library, Library, stElement);
+                Repository.EndUpdate();
+                return source;
+            }
+
+            /// <summary>The script's part: the libraries VisuElemBase.library and VisuSampleElems.library made in the folder
+            /// and installed into the library repository "name + Libs" there.</summary>
+            internal static void Libraries(string stFolder, string stName)
+            {
+                Platform.Start();
+                PELTELOR.ElreVia.ScriptEngine.IScriptExecutor executor = ((PELTELOR.ElreVia.ScriptEngine.IScriptEngine)SystemInstances.Get(typeof(PELTELOR.ElreVia.ScriptEngine.IScriptEngine).FullName)).CreateScriptExecutor();
+                executor.LoadDrivers();
+                executor.ProvideObjectForScript("target", stFolder);
+                executor.ProvideObjectForScript("name", stName);
+                executor.ExecuteFile(Path.Combine(Platform.BinFolder, "Data", "VisualElements", "SampleElements.py"));
+            }
+
+            /// <summary>Removes what Install added (the location, the library repository) and the folder.</summary>
+            internal static void Uninstall(string stFolder, string stName, PELTELOR.ElreVia.VisualElemRepository.IRepositorySource source)
+            {
+                if (source != null)
+                    Repository.Sources.RemoveRepositorySource(source, false);
+                Part018_ScriptDriverLibMan.RunScript("for r in librarymanager.repositories:\n    if r.name == '" + stName + "Libs':\n        librarymanager.remove_repository(r, False)\n");
+                if (Directory.Exists(stFolder))
+                    Directory.Delete(stFolder, true);
             }
 
             public void Dispose()
             {
-                Repository.Sources.RemoveRepositorySource(_source, false);
-                Part018_ScriptDriverLibMan.RunScript("for r in librarymanager.repositories:\n    if r.name == 'Part137Libs':\n        librarymanager.remove_repository(r, False)\n");
-                Directory.Delete(_stFolder, true);
+                Uninstall(_stFolder, "Part137", _source);
             }
         }
 
@@ -227,7 +221,7 @@ namespace Program.Tests
             // 064's tree of the element: its position, and its colours by state (Normal state > Fill color).
             Func<TreeTableViewNode, string> name = row => grid.Model.GetColumnRenderer(0).GetStringRepresentation(row, 0);
             Assert.Equal("20", grid.Model.GetColumnRenderer(1).GetStringRepresentation(Rows(grid.Nodes).Single(row => name(row) == "X"), 1));
-            TreeTableViewNode fillRow = Rows(grid.Nodes).Single(row => name(row) == "Normalstate").Nodes.Cast<TreeTableViewNode>().Single(row => name(row) == "Fillcolor");
+            TreeTableViewNode fillRow = Rows(Rows(grid.Nodes).Single(row => name(row) == "Colors").Nodes).Single(row => name(row) == "Normalstate").Nodes.Cast<TreeTableViewNode>().Single(row => name(row) == "Fillcolor");
             Assert.Equal(Color.Red.ToArgb(), ((Color)grid.GetModelNode(fillRow).GetValue(1)).ToArgb());
 
             // The colour editor's dialog gives blue: the grid sets the accepted value into the node.
@@ -239,6 +233,49 @@ namespace Program.Tests
                 editor.DrawToBitmap(bmp, new Rectangle(Point.Empty, bmp.Size));
                 Assert.Equal(Color.Blue.ToArgb(), bmp.GetPixel(70, 50).ToArgb());
                 Assert.Equal(Color.Yellow.ToArgb(), bmp.GetPixel(30, 125).ToArgb());
+            }
+        }
+
+        [Fact]
+        public void FillColourTypedInTheElementPropertiesIsKept()
+        {
+            Guid propertyViewFactory = new Guid("{458169A4-3ABD-4340-AB70-8B75496D76AA}");
+            VisualEditor editor = Open();
+            Add(editor, Element(new Rectangle(20, 20, 100, 60), Color.Red, null));
+            Mouse(editor, "MouseDown", 50, 40);
+            Mouse(editor, "MouseUp", 50, 40);
+            ICommand command = SystemInstances.Engine.CommandManager.GetBatchCommand(new[] { "view", "elementproperties" });
+            command.ExecuteBatch(command.CreateBatchArguments());
+            IPropertyViewEx view = (IPropertyViewEx)_frame.GetViews(propertyViewFactory).Single();
+            System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew();
+            while (view.GetPropertyModelProvider() != editor && watch.ElapsedMilliseconds < 5000)
+                EditorFrame.Pump();
+            TreeTableView grid = Descendants(((IView)view).Control).OfType<TreeTableView>().Single();
+            Func<TreeTableViewNode, string> name = row => grid.Model.GetColumnRenderer(0).GetStringRepresentation(row, 0);
+            TreeTableViewNode fillRow = Rows(Rows(grid.Nodes).Single(row => name(row) == "Colors").Nodes).Single(row => name(row) == "Normalstate").Nodes.Cast<TreeTableViewNode>().Single(row => name(row) == "Fillcolor");
+            // A click on the value opens the colour dialog of the cell's editor: the blue field, OK.
+            Timer timer = new Timer { Interval = 300 };
+            timer.Tick += (s, e) =>
+            {
+                Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && f.Text == "Color");
+                if (dialog == null)
+                    return;
+                timer.Stop();
+                Point p = dialog.PointToScreen(Point.Empty);
+                System.Diagnostics.Process.Start("xdotool", "mousemove " + (p.X + 116) + " " + (p.Y + 107) + " click 1 sleep 0.3 mousemove " + (p.X + 38) + " " + (p.Y + 289) + " click 1");
+            };
+            timer.Start();
+            TreeTableCells.Click(grid, fillRow, 1);
+            timer.Dispose();
+            Assert.Equal(Color.Blue.ToArgb(), ((Color)grid.GetModelNode(fillRow).GetValue(1)).ToArgb());
+            editor.Save(true);
+            _frame.CloseView(editor);
+            _p.Reopen();
+            editor = Open();
+            using (Bitmap bmp = new Bitmap(editor.Width, editor.Height))
+            {
+                editor.DrawToBitmap(bmp, new Rectangle(Point.Empty, bmp.Size));
+                Assert.Equal(Color.Blue.ToArgb(), bmp.GetPixel(70, 50).ToArgb());
             }
         }
 
