@@ -157,7 +157,7 @@ namespace PELTELOR.ElreVia.Core.Views
 
         /// <summary>Closes the primary project: first its views (a view with changes commits them, or the user
         /// cancels), then, after asking whether to save its changes, the project; false if the user cancels.</summary>
-        private bool CloseProject()
+        internal bool CloseProject()
         {
             IProject primary = Projects.PrimaryProject;
             if (primary == null)
