@@ -124,6 +124,44 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void AClickOnAVariablesAccessCellMakesItReadOnly()
+        {
+            Guid server;
+            Guid source = AddDataSourceOnSecondApplication(out server);
+            ((IEngine2)SystemInstances.Engine).SetMessageService(new MessageRecorder());
+            MainFrame frame = new MainFrame();
+            SystemInstances.Engine.Frame = frame;
+            IEditorView view = null;
+            try
+            {
+                frame.Show();
+                view = frame.OpenEditorView(SystemInstances.ObjectMgr.GetMetaObjectStub(_p.Project.Handle, source), Guid.Empty, null);
+                EditorFrame.Pump();
+                DataSourceItemEditor editor = Field<DataSourceItemEditor>(view, "_itemEditor");
+                TreeTableView providerView = Field<TreeTableView>(editor, "_providerView");
+                providerView.GetViewNode(Node(providerView, "PLC2", "Application", "Prg2", "nSpeed")).Selected = true;
+                Field<Button>(editor, "_btnAdd").PerformClick();
+                TreeTableView dataSourceView = Field<TreeTableView>(editor, "_dataSourceView");
+                ITreeTableNode variable = Node(dataSourceView, "PLC2", "Application", "Prg2", "nSpeed");
+                EditorFrame.Pump();
+                Assert.Equal(DataSourceAccessRights.ReadWrite, variable.GetValue(1));
+                TreeTableCells.Click(dataSourceView, dataSourceView.GetViewNode(variable), 1);
+                ((IEditor)view).Save(true);
+            }
+            finally
+            {
+                if (view != null)
+                    frame.CloseView(view);
+                SystemInstances.Engine.Frame = null;
+                frame.Dispose();
+            }
+
+            _p.Reopen();
+            IVariableDataSourceItem item = (IVariableDataSourceItem)_p.Read<IDataSourceObject>(source).Selection.FindItemByPath("PLC2.Application.Prg2.nSpeed");
+            Assert.Equal(DataSourceAccessRights.Read, item.AccessRight);
+        }
+
+        [Fact]
         public void DataSourcesAreOfferedUnderTheDataServerOnly()
         {
             Guid app2 = Part104_NVLObject.AddNetVarPlc(_p, "PLC2");

@@ -41,6 +41,33 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void NameKindAndFactorTypedInTheWindowAreKept()
+        {
+            IObjectFactory factory = (IObjectFactory)ComponentManager.Singleton.CreateInstance(Part011_UnitConversionObject.UnitConversionFactory);
+            Guid guid = SystemInstances.ObjectMgr.AddObject(_f.P.Project.Handle, _f.P.Application, Guid.NewGuid(), factory.Create(), "Units", -1);
+            IEditorView view = _f.Open(guid);
+            TreeTableView table = Find<TreeTableView>(view.Control);
+            Func<TreeTableViewNode> last = () => table.Nodes[table.Nodes.Count - 1];
+
+            // The name in the new row, the kind "factor" picked from the kind cell's list, then the factor.
+            TreeTableCells.Click(table, last(), 0);
+            TreeTableCells.Xdo("type Temp");
+            TreeTableCells.Xdo("key Return");
+            TreeTableViewNode row = table.Nodes.Single(n => Equals(table.GetModelNode(n).GetValue(0), "Temp"));
+            TreeTableCells.Click(table, row, 1);
+            TreeTableCells.Xdo("key Down Down Return");
+            TypeOnlyFactorControl control = Find<TypeOnlyFactorControl>(view.Control);
+            Assert.NotNull(control);
+            Control factor = (Control)typeof(TypeOnlyFactorControl).GetField("_factorVar", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(control);
+            System.Drawing.Point point = factor.PointToScreen(new System.Drawing.Point(10, factor.Height / 2));
+            TreeTableCells.Xdo("mousemove " + point.X + " " + point.Y + " click 1");
+            TreeTableCells.Xdo("key ctrl+a type 2.5");
+            TreeTableCells.Xdo("key Tab");
+
+            Assert.Equal("2.5", ((TypeOnlyFactorObject)Stored(view).ConversionType).Factor);
+        }
+
+        [Fact]
         public void TheTableAddsAConversionOfEachKindAndUndoTakesAValueBack()
         {
             IObjectFactory factory = (IObjectFactory)ComponentManager.Singleton.CreateInstance(Part011_UnitConversionObject.UnitConversionFactory);

@@ -86,6 +86,19 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void ExpressionTypedInTheAlarmsCellIsSaved()
+        {
+            TreeTableView table = OpenAlarmTable();
+
+            TreeTableCells.Click(table, table.Nodes[0], 2);
+            TreeTableCells.Xdo("type --delay 20 GVL.bAlarm");
+            TreeTableCells.Xdo("key Return");
+            _view.Save(true);
+
+            Assert.Equal("GVL.bAlarm", ((IDigitalObservation)_p.Read<IAlarmGroupObject>(_group).Alarms.Single().ObservationType).Expression);
+        }
+
+        [Fact]
         public void DuplicateAlarmIdIsRefused()
         {
             TreeTableView table = OpenAlarmTable();

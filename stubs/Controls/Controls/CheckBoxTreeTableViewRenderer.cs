@@ -29,7 +29,11 @@ namespace PELTELOR.ElreVia.Controls.Controls
 
         public virtual void DrawCell(TreeTableViewNode node, int nColumnIndex, Graphics g)
         {
-            ControlPaint.DrawCheckBox(g, 2, 1, BOX_SIZE, BOX_SIZE, IsChecked(node, nColumnIndex) ? ButtonState.Checked : ButtonState.Normal);
+            Rectangle bounds = node.GetBounds(nColumnIndex, CellBoundsPortion.Content);
+            // A centred column has the box in its middle.
+            if (node.View.Model != null && nColumnIndex < node.View.Model.ColumnCount && node.View.Model.GetColumnAlignment(nColumnIndex) == HorizontalAlignment.Center)
+                bounds.X += (bounds.Width - BOX_SIZE) / 2 - 2;
+            ControlPaint.DrawCheckBox(g, bounds.X + 2, bounds.Y + (bounds.Height - BOX_SIZE) / 2, BOX_SIZE, BOX_SIZE, IsChecked(node, nColumnIndex) ? ButtonState.Checked : ButtonState.Normal);
         }
 
         /// <summary>The value as text (the stand-in's view shows cells as text): "[x]" or "[ ]".</summary>

@@ -27,12 +27,16 @@ namespace PELTELOR.ElreVia.Controls.Controls
                 base.DrawCell(node, nColumnIndex, g);
                 return;
             }
+            Rectangle bounds = node.GetBounds(nColumnIndex, CellBoundsPortion.Content);
+            Rectangle rcBox = new Rectangle(bounds.X + 2, bounds.Y + (bounds.Height - 12) / 2, 12, 12);
             using (Brush box = new SolidBrush((Color)value))
-                g.FillRectangle(box, 2, 2, 12, 12);
-            g.DrawRectangle(Pens.Black, 2, 2, 12, 12);
+                g.FillRectangle(box, rcBox);
+            g.DrawRectangle(Pens.Black, rcBox);
+            bounds.X += 18;
+            bounds.Width -= 18;
             using (Font font = CreateFont(node, nColumnIndex))
             using (Brush brush = GetForeColorBrush(node, nColumnIndex))
-                g.DrawString(GetStringRepresentation(node, nColumnIndex), font, brush, 18f, 1f);
+                g.DrawString(GetStringRepresentation(node, nColumnIndex), font, brush, bounds, GetStringFormat(node.View, nColumnIndex));
         }
     }
 }

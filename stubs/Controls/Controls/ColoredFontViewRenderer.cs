@@ -26,7 +26,7 @@ namespace PELTELOR.ElreVia.Controls.Controls
                 return;
             }
             using (Brush brush = new SolidBrush(value.Color))
-                g.DrawString(GetStringRepresentation(node, nColumnIndex), value.Font, brush, 2f, 1f);
+                g.DrawString(GetStringRepresentation(node, nColumnIndex), value.Font, brush, node.GetBounds(nColumnIndex, CellBoundsPortion.Content), GetStringFormat(node.View, nColumnIndex));
         }
     }
 }

@@ -30,15 +30,16 @@ namespace PELTELOR.ElreVia.Controls.Controls
         public override void DrawCell(TreeTableViewNode node, int nColumnIndex, Graphics g)
         {
             Image image = GetImage(node, nColumnIndex);
-            float x = 2f;
+            Rectangle bounds = node.GetBounds(nColumnIndex, CellBoundsPortion.Content);
             if (image != null)
             {
-                g.DrawImage(image, 1, 1, image.Width, image.Height);
-                x += image.Width + 2;
+                g.DrawImage(image, bounds.X + 1, bounds.Y + (bounds.Height - image.Height) / 2, image.Width, image.Height);
+                bounds.X += image.Width + 2;
+                bounds.Width -= image.Width + 2;
             }
             using (Font font = CreateFont(node, nColumnIndex))
             using (Brush brush = GetForeColorBrush(node, nColumnIndex))
-                g.DrawString(GetStringRepresentation(node, nColumnIndex), font, brush, x, 1f);
+                g.DrawString(GetStringRepresentation(node, nColumnIndex), font, brush, bounds, GetStringFormat(node.View, nColumnIndex));
         }
     }
 

@@ -83,7 +83,7 @@ namespace PELTELOR.ElreVia.Controls.Controls
         {
             using (Font font = CreateFont(node, nColumnIndex))
             using (Brush brush = GetForeColorBrush(node, nColumnIndex))
-                g.DrawString(GetStringRepresentation(node, nColumnIndex), font, brush, 2f, 1f);
+                g.DrawString(GetStringRepresentation(node, nColumnIndex), font, brush, node.GetBounds(nColumnIndex, CellBoundsPortion.Content), GetStringFormat(node.View, nColumnIndex));
         }
 
         /// <summary>The font of the cell: the view's font in the cell's style.</summary>

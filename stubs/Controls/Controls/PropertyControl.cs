@@ -20,6 +20,9 @@ namespace PELTELOR.ElreVia.Controls.Controls
             _treeTableView.Dock = DockStyle.Fill;
             _treeTableView.MultiSelect = true;
             _treeTableView.ColumnWidthChanged += OnColumnWidthChanged;
+            _treeTableView.SizeChanged += (s, e) => ApplyColumnWidths();
+            _treeTableView.ImmediateEdit = true;
+            _treeTableView.ShowPlusMinus = true;
             Controls.Add(_treeTableView);
         }
 
@@ -159,8 +162,14 @@ namespace PELTELOR.ElreVia.Controls.Controls
             _bApplyingWidths = true;
             try
             {
+                int nLeft = _treeTableView.ClientSize.Width - SystemInformation.VerticalScrollBarWidth;
                 for (int i = 0; i < _columnWidths.Length && i < _treeTableView.Columns.Count; i++)
-                    _treeTableView.Columns[i].Width = _columnWidths[i];
+                {
+                    // The last column takes the width that the others leave.
+                    bool bLast = i == Math.Min(_columnWidths.Length, _treeTableView.Columns.Count) - 1;
+                    _treeTableView.Columns[i].Width = bLast ? Math.Max(_columnWidths[i], nLeft) : _columnWidths[i];
+                    nLeft -= _columnWidths[i];
+                }
             }
             finally
             {

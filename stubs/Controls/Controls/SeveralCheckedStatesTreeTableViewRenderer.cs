@@ -41,7 +41,8 @@ namespace PELTELOR.ElreVia.Controls.Controls
             ButtonState buttonState = state == SeveralCheckedStates.Unchecked ? ButtonState.Normal
                 : state == SeveralCheckedStates.Checked ? ButtonState.Checked
                 : state == SeveralCheckedStates.Grayed_ContainsChecked ? ButtonState.Checked | ButtonState.Inactive : ButtonState.Inactive;
-            ControlPaint.DrawCheckBox(g, 2, 1, BOX_SIZE, BOX_SIZE, buttonState);
+            Rectangle bounds = node.GetBounds(nColumnIndex, CellBoundsPortion.Content);
+            ControlPaint.DrawCheckBox(g, bounds.X + 2, bounds.Y + (bounds.Height - BOX_SIZE) / 2, BOX_SIZE, BOX_SIZE, buttonState);
         }
 
         /// <summary>The value as text: "[x]", "[ ]", greyed "(x)" or "( )".</summary>

@@ -28,6 +28,7 @@ namespace PELTELOR.ElreVia.Controls.Controls
             _listView.DoubleClick += (s, e) => OnDoubleClick(e);
             _listView.KeyDown += OnListViewKeyDown;
             Controls.Add(_listView);
+            InitCells();
             Indent = 20;
             _nodes.Owner = this;
         }
@@ -43,7 +44,7 @@ namespace PELTELOR.ElreVia.Controls.Controls
             {
                 if (_model != null)
                 {
-                    _model.Changed -= OnModelChanged;
+                    _model.Changed -= OnModelNodeChanged;
                     _model.Inserted -= OnModelChanged;
                     _model.Removed -= OnModelChanged;
                     _model.StructureChanged -= OnModelChanged;
@@ -53,7 +54,7 @@ namespace PELTELOR.ElreVia.Controls.Controls
                 _collapsed.Clear();
                 if (_model != null)
                 {
-                    _model.Changed += OnModelChanged;
+                    _model.Changed += OnModelNodeChanged;
                     _model.Inserted += OnModelChanged;
                     _model.Removed += OnModelChanged;
                     _model.StructureChanged += OnModelChanged;
@@ -138,6 +139,16 @@ namespace PELTELOR.ElreVia.Controls.Controls
             Rebuild();
         }
 
+        /// <summary>A node's changed values repaint its row; the rows are made again only where its children changed.</summary>
+        private void OnModelNodeChanged(object sender, TreeTableModelEventArgs e)
+        {
+            TreeTableViewNode node = e == null || e.Node == null || _nUpdateCount > 0 ? null : GetViewNode(e.Node);
+            if (node == null || node.Nodes.Count != e.Node.ChildCount)
+                Rebuild();
+            else
+                RefreshRow(node);
+        }
+
         private void OnColumnsChanged(object sender, EventArgs e)
         {
             RebuildColumns();
@@ -151,6 +162,7 @@ namespace PELTELOR.ElreVia.Controls.Controls
                 return;
             for (int i = 0; i < _model.ColumnCount; i++)
                 _listView.Columns.Add(_model.GetColumnName(i), 150, _model.GetColumnAlignment(i));
+            AdjustColumnWidths();
         }
 
         /// <summary>Shows the model's nodes again, keeping which nodes were collapsed, which were selected and which was focused.</summary>

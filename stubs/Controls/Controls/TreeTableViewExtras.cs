@@ -119,7 +119,7 @@ namespace PELTELOR.ElreVia.Controls.Controls
         public event TreeTableViewEditEventHandler AfterEdit;
         /// <summary>Raised after the value of an edit was given to the model.</summary>
         public event TreeTableViewEditEventHandler AfterEditAccepted;
-        /// <summary>Raised when an edit is ended without taking its value (the stand-in's cells end their edits by taking them).</summary>
+        /// <summary>Raised when an edit is ended without taking its value (Escape, or the edit's Cancel in AfterEdit).</summary>
         public event TreeTableViewEditEventHandler AfterEditCancelled;
 
         /// <summary>The renderer of the model's column.</summary>
@@ -184,9 +184,10 @@ namespace PELTELOR.ElreVia.Controls.Controls
         /// <summary>The focused row, and the column under the mouse in it (-1 where the mouse is on none).</summary>
         public TreeTableViewNode GetFocusedNode(out int nColumnIndex)
         {
-            ListViewHitTestInfo hit = _listView.HitTest(_listView.PointToClient(Cursor.Position));
-            nColumnIndex = hit.Item != null && hit.SubItem != null ? hit.Item.SubItems.IndexOf(hit.SubItem) : -1;
-            return FocusedNode;
+            Point point = _listView.PointToClient(Cursor.Position);
+            TreeTableViewNode node = FocusedNode;
+            nColumnIndex = node != null && _listView.ClientRectangle.Contains(point) ? ColumnAt(node, point.X) : -1;
+            return node;
         }
 
         /// <summary>The row at the point of the view's client area, or null.</summary>
@@ -288,12 +289,10 @@ namespace PELTELOR.ElreVia.Controls.Controls
             Focus();
         }
 
+        /// <summary>The cell in the view's coordinates (in the first column right of the row's indentation).</summary>
         public Rectangle GetBounds(int nColumnIndex, CellBoundsPortion portion)
         {
-            ListViewItem item = Item;
-            if (item == null)
-                return Rectangle.Empty;
-            return nColumnIndex == 0 ? item.Bounds : item.SubItems[nColumnIndex].Bounds;
+            return View.CellBounds(this, nColumnIndex, portion);
         }
     }
 }

@@ -26,6 +26,9 @@ namespace PELTELOR.ElreVia.Controls.Controls
 
         private readonly List<object> _cellValues = new List<object>();
 
+        /// <summary>The values read once for the drawing of the row (its renderers read them several times).</summary>
+        internal IList<object> DrawnValues { get; set; }
+
         public TreeTableView View { get; internal set; }
         public TreeTableViewNode Parent { get; private set; }
         internal ITreeTableNode ModelNode { get; private set; }
@@ -43,6 +46,8 @@ namespace PELTELOR.ElreVia.Controls.Controls
             {
                 if (ModelNode == null)
                     return _cellValues;
+                if (DrawnValues != null)
+                    return DrawnValues;
                 int nColumns = View.Model == null ? 0 : View.Model.ColumnCount;
                 object[] values = new object[nColumns];
                 for (int i = 0; i < nColumns; i++)
@@ -65,16 +70,17 @@ namespace PELTELOR.ElreVia.Controls.Controls
         public bool Expanded { get; internal set; }
 
         /// <summary>Shows the child rows; AfterExpand tells of it (with the row as it is shown now).</summary>
-        /// <summary>Ends the edit of the cell (bCancel: drops the edited value). The stand-in view edits no
-        /// cells in place, so there is no edit to end.</summary>
+        /// <summary>Ends the edit of the cell (bCancel: drops the edited value).</summary>
         public void EndEdit(int nColumnIndex, bool bCancel)
         {
+            if (View != null && View.IsEditingCell(this, nColumnIndex))
+                View.EndEditCell(bCancel);
         }
 
-        /// <summary>Whether the cell is being edited in place: never in the stand-in view.</summary>
+        /// <summary>Whether the cell is being edited in place.</summary>
         public bool IsEditing(int nColumnIndex)
         {
-            return false;
+            return View != null && View.IsEditingCell(this, nColumnIndex);
         }
 
         public void Expand()

@@ -48,11 +48,10 @@ namespace PELTELOR.ElreVia.Controls.Controls
             get { return View == null ? null : View.NextShownNode(this); }
         }
 
-        /// <summary>Starts the edit of the cell. The stand-in view edits no cells in place (as EndEdit),
-        /// so the row is only selected.</summary>
+        /// <summary>Starts the edit of the cell: the column editor's control opens over it.</summary>
         public void BeginEdit(int nColumnIndex)
         {
-            Selected = true;
+            View.BeginEditCell(this, nColumnIndex, '\0');
         }
     }
 }

@@ -59,8 +59,11 @@ namespace PELTELOR.ElreVia.Controls.Controls
         /// <summary>Right or '+' expands the focused row, Left or '-' collapses it.</summary>
         private void OnListViewKeyDown(object sender, KeyEventArgs e)
         {
+            OnKeyDown(e);
+            if (!e.Handled && EditOnKey(e))
+                e.Handled = true;
             TreeTableViewNode node = _listView.FocusedItem == null ? null : (TreeTableViewNode)_listView.FocusedItem.Tag;
-            if (node == null || node.Nodes.Count == 0)
+            if (e.Handled || node == null || node.Nodes.Count == 0)
                 return;
             if ((e.KeyCode == Keys.Right || e.KeyCode == Keys.Add) && !node.Expanded)
                 node.Expand();

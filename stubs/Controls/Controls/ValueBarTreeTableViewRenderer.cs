@@ -28,11 +28,12 @@ namespace PELTELOR.ElreVia.Controls.Controls
                 base.DrawCell(node, nColumnIndex, g);
                 return;
             }
-            int nWidth = node.View.Columns[nColumnIndex].Width - 4;
+            Rectangle bounds = node.GetBounds(nColumnIndex, CellBoundsPortion.Content);
+            int nWidth = bounds.Width - 4;
             int nHeight = node.View.Font.Height;
             double[] values = fractions.Cast<object>().Select(v => Convert.ToDouble(v, CultureInfo.InvariantCulture)).OrderByDescending(v => v).ToArray();
             for (int i = 0; i < values.Length; i++)
-                g.FillRectangle(s_brushes[i % s_brushes.Length], 2, 1, (float)(Math.Min(1.0, Math.Max(0.0, values[i])) * nWidth), nHeight);
+                g.FillRectangle(s_brushes[i % s_brushes.Length], bounds.X + 2, bounds.Y + 1, (float)(Math.Min(1.0, Math.Max(0.0, values[i])) * nWidth), nHeight);
         }
 
         /// <summary>The fractions as percentages, e.g. "50% 30% 20%".</summary>
