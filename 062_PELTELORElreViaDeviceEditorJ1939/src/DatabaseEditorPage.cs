@@ -40,6 +40,8 @@ namespace PELTELOR.ElreVia.DeviceEditorJ1939
 
             _managerConfigBindingSource.DataSource = _configModel;
             ((System.ComponentModel.ISupportInitialize)_managerConfigBindingSource).EndInit();
+            // Mono drops the list's data member set while its source had no model yet: it is set again.
+            databaseListBindingSource.DataMember = "DatabaseList";
         }
         internal void unregister()
         {

@@ -100,6 +100,10 @@ namespace Program.Tests
             IEditorPage page = view.ConnectorEditors.Pages.Single();
             Assert.Equal("PELTELOR.ElreVia.DeviceEditorCIP.ScannerEditorPage", page.GetType().FullName);
             Assert.Equal("192.168.0.1", Find(page, "_ipAddressCtrl").Text);
+            // The page's panel fills the page, so the whole address control shows (its last option at the bottom).
+            Control panel = page.Control.Controls.Find("_pnScanner", true).Single();
+            Control option = page.Control.Controls.Find("_cbAutoReestablishConnections", true).Single();
+            Assert.True(panel.ClientRectangle.Contains(panel.RectangleToClient(option.RectangleToScreen(option.ClientRectangle))));
 
             Find(page, "_ipAddressCtrl").Text = "10.0.3.17";
             Pump(100);

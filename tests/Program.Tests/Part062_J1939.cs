@@ -86,7 +86,7 @@ namespace Program.Tests
         }
 
         /// <summary>The page of the device's default editor in a shown main window.</summary>
-        private IEditorPage OpenPage(Guid device, string stPageName, bool bInFront, out DeviceEditorView view)
+        private IEditorPage OpenPage(Guid device, string stPageName, out DeviceEditorView view)
         {
             _frame = new MainFrame();
             SystemInstances.Engine.Frame = _frame;
@@ -94,12 +94,11 @@ namespace Program.Tests
             view = Assert.IsType<DeviceEditorView>(_frame.OpenEditorView(SystemInstances.ObjectMgr.GetMetaObjectStub(_project.Handle, device), Guid.Empty, null));
             Pump(300);
             IEditorPage page = view.ConnectorEditors.Pages.Single(p => p.PageName == stPageName);
-            // The page's tab in front, as when the user picks it (the database page stays behind: Mono's binding of
-            // its combo box fails when the box's window is made, see below).
+            // The page's tab in front, as when the user picks it.
             Control tab = page.Control;
             while (tab != null && !(tab is TabPage))
                 tab = tab.Parent;
-            if (tab != null && bInFront)
+            if (tab != null)
                 ((TabControl)tab.Parent).SelectedTab = (TabPage)tab;
             Pump(200);
             return page;
@@ -169,18 +168,18 @@ namespace Program.Tests
             Guid manager = Add(Add(plc, "15", "0000 000F", "CANbus"), "24", "0000 0018", "J1939_Manager");
             Guid ecu = Add(manager, "25", "0000 0019", "ECU");
 
-            // The manager's database page offers the databases of the folder; the test's is taken. (Its combo box is
-            // bound through a BindingSource chained to another, which Mono's data binding doesn't fill: the choice is
-            // made on the page's model, which the combo box is bound to.)
+            // The manager's database page (its tab in front) offers the databases of the folder in its combo box; the
+            // test's is picked, and the box's validation (as when it is left) hands the choice to the page's model.
             DeviceEditorView view;
-            IEditorPage databasePage = OpenPage(manager, "J1939 Database", false, out view);
-            object model = databasePage.Control.GetType().GetField("_configModel", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(databasePage.Control);
-            var offered = (System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<string, string>>)model.GetType().GetProperty("DatabaseList").GetValue(model, null);
-            model.GetType().GetProperty("DatabaseName").SetValue(model, offered.Single(d => d.Value == Path.GetFileNameWithoutExtension(_stDatabase)).Key, null);
+            IEditorPage databasePage = OpenPage(manager, "J1939 Database", out view);
+            ComboBox database = Find<ComboBox>(databasePage.Control, "_cbDatabase");
+            Assert.Contains(Path.GetFileNameWithoutExtension(_stDatabase), database.Items.Cast<object>().Select(database.GetItemText));
+            database.SelectedValue = Path.GetFileName(_stDatabase);
+            _frame.ValidateChildren();
             SaveAndReopen(view);
 
             Assert.Equal(Path.GetFileName(_stDatabase), ((IDeviceObject)SystemInstances.ObjectMgr.GetObjectToRead(_project.Handle, manager).Object).Connectors.Cast<IConnector>().Single(c => c.ConnectorId == 1).HostParameterSet.GetParameter(0).Value);
-            IEditorPage txPage = OpenPage(ecu, "Tx Signals", true, out view);
+            IEditorPage txPage = OpenPage(ecu, "Tx Signals", out view);
             // Another ECU sends broadcast PGs only: the request (peer to peer) isn't offered.
             Assert.Equal(new[] { "65265" }, AddPG(txPage, "65265"));
             Assert.Equal(new[] { "65265:84,595" }, Listed(txPage));
@@ -188,7 +187,7 @@ namespace Program.Tests
 
             IParameterSet host = ((IDeviceObject)SystemInstances.ObjectMgr.GetObjectToRead(_project.Handle, ecu).Object).Connectors.Cast<IConnector>().Single(c => c.ConnectorId == 0).HostParameterSet;
             Assert.Equal("65265", host.GetParameter(FIRST_TXPG_OFFLINE_ID + 1).SubElements["PGN"].Value);
-            Assert.Equal(new[] { "65265:84,595" }, Listed(OpenPage(ecu, "Tx Signals", true, out view)));
+            Assert.Equal(new[] { "65265:84,595" }, Listed(OpenPage(ecu, "Tx Signals", out view)));
         }
     }
 }

@@ -110,18 +110,20 @@ namespace Program.Tests
             IEditorPage page = view.ConnectorEditors.Pages.Single();
             Assert.Equal("ModbusTCPSlaveConfigPage", ((IEditorPageAppearance)page).PageIdentifier);
             TextBox unitId = Find<TextBox>(page, "unitIDTextBox");
-            // The page's error provider shows the model's IDataErrorInfo message (Mono's ErrorProvider
-            // doesn't read IDataErrorInfo, so the message is read from the page's model).
-            IDataErrorInfo model = (IDataErrorInfo)page.Control.GetType().GetField("configModel", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(page.Control);
+            // The output registers' field has its own cell beside its label; the page's error provider shows the
+            // model's message on the unit ID.
+            TableLayoutPanel table = Find<TableLayoutPanel>(page, "tableLayoutPanel1");
+            Assert.Equal(new TableLayoutPanelCellPosition(1, 7), table.GetCellPosition(Find<NumericUpDown>(page, "outputAssemblySize")));
+            ErrorProvider errors = (ErrorProvider)page.Control.GetType().GetField("errorProvider", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(page.Control);
             Assert.Equal("1", unitId.Text);
 
             unitId.Text = "0";
             Pump(100);
-            Assert.Equal("The value is not in range (1 to 247).", model["UnitID"]);
+            Assert.Equal("The value is not in range (1 to 247).", errors.GetError(unitId));
 
             unitId.Text = "17";
             Pump(100);
-            Assert.Equal("", model["UnitID"]);
+            Assert.Equal("", errors.GetError(unitId));
             _frame.CloseView(view);
             string stPath = _project.Path;
             _project.Save();

@@ -22,8 +22,8 @@ namespace Program.Tests
 {
     /// <summary>
     /// Part 098, the editor of the controller as a CANopen device: its object dictionary, read from an
-    /// EDS as the general page's Import EDS File does, exported again as Export EDS File does (written and
-    /// installed through the EDS converter of part 040), the "$NODEID + offset" defaults of its objects, and
+    /// EDS as the general page's Import EDS File does, kept in the device's connector, exported again as
+    /// Export EDS File does (written and installed through the EDS converter of part 040), the "$NODEID + offset" defaults of its objects, and
     /// its editor (factory {96B1AC91-...}, module type 17) opened for a local CANopen device below a CAN bus.
     /// </summary>
     public class Part098_CANbusDevice : IDisposable
@@ -87,7 +87,17 @@ namespace Program.Tests
             CANObjectDictionary od = (CANObjectDictionary)import.GetType().GetMethod("GetObjectDictionary").Invoke(import, args);
             Assert.Empty((List<string>)args[0]);
             Assert.Equal(2u, new PDOInfo(od).uiNrOfTxPDOs);
-            CANSlaveParams slave = new CANSlaveParams { OD = od, stVendorName = "Part098 Vendor", stProductName = "Part098 Local Device" };
+
+            // The editor keeps the imported dictionary in the local device's connector and reads it back from there
+            // (its Save and Reload), as the object dictionary's offline information that the description's types hold.
+            IProject project = AddLocalDevice();
+            IMetaObject device = SystemInstances.ObjectMgr.GetObjectToModify(project.Handle, SystemInstances.ObjectMgr.GetAllObjects(project.Handle, "Device").Single());
+            IConnector connector = ((IDeviceObject)device.Object).Connectors.Cast<IConnector>().Single();
+            ConfigHelper.SaveConfig(connector, new CANSlaveParams { OD = od, stVendorName = "Part098 Vendor", stProductName = "Part098 Local Device" });
+            CANSlaveParams slave = new CANSlaveParams();
+            ConfigHelper.ReadConfig(connector, slave);
+            SystemInstances.ObjectMgr.SetObject(device, true, null);
+            Assert.Equal(od.ObjectCount, slave.OD.ObjectCount);
 
             // Export EDS File after its file dialog: the file is written and installed in the repository.
             string stExported = Path.Combine(_stFolder, "Exported.eds");
@@ -147,8 +157,8 @@ namespace Program.Tests
             return view.ConnectorEditors.Pages;
         }
 
-        [Fact]
-        public void LocalDeviceEditorShowsItsPagesAndKeepsTheNodeIdAfterSave()
+        /// <summary>A project with the test PLC, a CAN bus below it and the local device "Device" below that.</summary>
+        private IProject AddLocalDevice()
         {
             IDeviceRepository repository = Repository;
             foreach (string stFile in new[] { "TestPlc", "TestCANbus", "TestCANLocalDevice" })
@@ -160,6 +170,14 @@ namespace Program.Tests
                 ((ICommandManager2)SystemInstances.Engine.CommandManager).ExecuteCommand(GUID_ADDDEVICE, project.Handle.ToString(), parent.ToString(), "-1", device[0], device[1], "1.0.0.0", device[2]);
                 parent = SystemInstances.ObjectMgr.GetAllObjects(project.Handle, device[2]).Single();
             }
+            return project;
+        }
+
+        [Fact]
+        public void LocalDeviceEditorShowsItsPagesAndKeepsTheNodeIdAfterSave()
+        {
+            IProject project = AddLocalDevice();
+            Guid parent = SystemInstances.ObjectMgr.GetAllObjects(project.Handle, "Device").Single();
             using (MainFrame frame = new MainFrame())
             {
                 SystemInstances.Engine.Frame = frame;

@@ -146,6 +146,23 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void MasterPageShowsTheHostParametersOfTheMastersDescription()
+        {
+            Guid plc = Add(Guid.Empty, "4096", "1000 0001", "1.0.0.0", "PLC");
+            Guid master = Add(plc, "64", "0000 0157", "1.0.0.0", "EtherCAT_Master");
+            _frame = new MainFrame();
+            SystemInstances.Engine.Frame = _frame;
+            _frame.Show();
+            DeviceEditorView view = Assert.IsType<DeviceEditorView>(_frame.OpenEditorView(SystemInstances.ObjectMgr.GetMetaObjectStub(_project.Handle, master), Guid.Empty, null));
+            Application.DoEvents();
+            Control page = view.ConnectorEditors.Pages.Single().Control;
+
+            // The destination MAC address (broadcast) and the cycle time come from the description's parameters.
+            Assert.Equal("FF-FF-FF-FF-FF-FF", page.Controls.Find("_DeviceDest", true).Single().Text);
+            Assert.Equal(4000m, ((NumericUpDown)page.Controls.Find("numericUpDown1", true).Single()).Value);
+        }
+
+        [Fact]
         public void ScanOfTheMasterAddsTheSlaveOfTheDeviceWhoseObjectsEthercatServiceReads()
         {
             OnlineManager onlineMgr = (OnlineManager)SystemInstances.OnlineMgr;

@@ -137,7 +137,7 @@ namespace PELTELOR.ElreVia.DeviceEditorModbusTCPSlave.EditorPages
 			// 
 			resources.ApplyResources(this.tableLayoutPanel1, "tableLayoutPanel1");
 			this.tableLayoutPanel1.Controls.Add(outputAssemblySizeLabel, 0, 7);
-			this.tableLayoutPanel1.Controls.Add(this.outputAssemblySize, 0, 7);
+			this.tableLayoutPanel1.Controls.Add(this.outputAssemblySize, 1, 7);
 			this.tableLayoutPanel1.Controls.Add(inputAssemblySizeLabel, 0, 6);
 			this.tableLayoutPanel1.Controls.Add(this.inputAssemblySize, 1, 6);
 			this.tableLayoutPanel1.Controls.Add(this.unitIDTextBox, 1, 4);

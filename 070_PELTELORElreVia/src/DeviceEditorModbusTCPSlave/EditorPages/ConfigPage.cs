@@ -65,6 +65,8 @@ namespace PELTELOR.ElreVia.DeviceEditorModbusTCPSlave.EditorPages
 
 			this.modbusTCPSlaveModelBindingSource.DataSource = configModel;
 			((System.ComponentModel.ISupportInitialize)this.modbusTCPSlaveModelBindingSource).EndInit();
+			// Mono's ErrorProvider doesn't read the model's IDataErrorInfo through its DataSource: the unit ID's error is shown here.
+			this.unitIDTextBox.TextChanged += (sender, e) => errorProvider.SetError(unitIDTextBox, ((System.ComponentModel.IDataErrorInfo)configModel)["UnitID"]);
 
 			statusPanel.Visible = false;
 
