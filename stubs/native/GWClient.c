@@ -623,7 +623,8 @@ static void device_identify(const request *rq, reply *rp)
     put_u16_tag(rp, 5, error);
 }
 
-/* Device 1/2: the login; the stand-in keeps no users yet, so every user is let in. */
+/* Device 1/2: the login; the stand-in checks no user (those of the user management are only kept), so every
+ * user is let in. */
 static void device_login(const request *rq, reply *rp)
 {
     (void)rq;
@@ -2780,6 +2781,153 @@ static void iol_scan(const request *rq, reply *rp)
 
 /* ---- end of IO-Link (part 140) */
 
+/* ---- The device's modules (part 097's Scan for Devices on the PLC, whose connectors name no scan of their own,
+ * so it asks for module type 0, the device itself): the device carries the masters whose buses the scans above
+ * answer: the EtherCAT master (module type 64), the AS-i master (130), the PROFINET IO controller (80) and the
+ * IO-Link master (160), each as the test descriptions name them. The scan of the device (group 11, command 1,
+ * module type 0; another module type goes to the scans before it) answers a list tag 0x81 a module: its
+ * connector (tag 2: the module type) and its description id (tag 3, parameter 4). */
+
+enum { DEVICE_MODULE_TYPE = 0 };
+
+static const struct
+{
+    uint16_t type;
+    const char *id;
+} s_device_modules[] = { { ETC_MASTER_TYPE, "0000 0157" }, { ASI_MASTER_TYPE, "0000 0130" }, { PN_MASTER_TYPE, "0000 0050" }, { IOL_MASTER_TYPE, "0000 0140" } };
+
+static void device_scan(const request *rq, reply *rp)
+{
+    span root = find_tag(find_tag(rq->content, 0x81), 4);
+    uint16_t module_type = (uint16_t)get_number(&root, 2, 1);
+    uint32_t module_instance = get_u32(&root);
+    if (module_type != DEVICE_MODULE_TYPE || !root.p)
+    {
+        iol_scan(rq, rp);
+        return;
+    }
+    if (module_instance != 0)
+    {
+        put_u16_tag(rp, TAG_ERROR, E_NO_OBJECT);
+        return;
+    }
+    put_u16_tag(rp, 1, E_OK);
+    for (size_t i = 0; i < sizeof s_device_modules / sizeof s_device_modules[0]; i++)
+    {
+        uint32_t t = begin_tag(rp, 0x81);
+        uint32_t c = begin_tag(rp, 2);
+        put_u16(rp, s_device_modules[i].type);
+        put_u16(rp, 0);
+        end_tag(rp, c);
+        etc_scan_parameter(rp, 4, SCAN_TYPE_STRING, s_device_modules[i].id, (uint16_t)(strlen(s_device_modules[i].id) + 1));
+        end_tag(rp, t);
+    }
+}
+
+/* ---- The user management (group 12; part 153's DeviceUserManagement): the device keeps the users and groups
+ * that a download gives it, with the flags of both lists, and an upload returns them. A download (command 2)
+ * holds the user list flags (tag 1), the group list flags (tag 2), a tag 0x81 a user (name 3, flags 4, password
+ * hash 5) and a tag 0x82 a group (name 3, flags 4, user members 7, group members 6); it replaces what the
+ * device held. The upload (command 1) answers the same tags. Before the first download both lists are empty
+ * and their flags are all but "admin user", as 153 gives a new list. */
+
+#define MAX_USERS 32
+#define MAX_MEMBERS 32
+
+typedef struct
+{
+    char name[64];
+    uint32_t flags;
+    char hash[128];
+} um_user;
+
+typedef struct
+{
+    char name[64];
+    uint32_t flags;
+    int nusers, ngroups;
+    char users[MAX_MEMBERS][64], groups[MAX_MEMBERS][64];
+} um_group;
+
+static struct
+{
+    uint32_t user_flags, group_flags;
+    int nusers, ngroups;
+    um_user users[MAX_USERS];
+    um_group groups[MAX_USERS];
+} s_um = { ~0x100u, ~0x100u, 0, 0 };
+
+/* Group 12/2: the download of the users and groups. */
+static void um_download(const request *rq, reply *rp)
+{
+    (void)rp;
+    span s = rq->content, content, inner;
+    uint32_t id, inner_id;
+    s_um.nusers = s_um.ngroups = 0;
+    while (next_tag(&s, &id, &content))
+    {
+        if (id == 1)
+            s_um.user_flags = get_u32(&content);
+        else if (id == 2)
+            s_um.group_flags = get_u32(&content);
+        else if (id == 0x81 && s_um.nusers < MAX_USERS)
+        {
+            um_user *user = &s_um.users[s_um.nusers++];
+            memset(user, 0, sizeof *user);
+            while (next_tag(&content, &inner_id, &inner))
+                if (inner_id == 3)
+                    get_string(inner, user->name, sizeof user->name);
+                else if (inner_id == 4)
+                    user->flags = get_u32(&inner);
+                else if (inner_id == 5)
+                    get_string(inner, user->hash, sizeof user->hash);
+        }
+        else if (id == 0x82 && s_um.ngroups < MAX_USERS)
+        {
+            um_group *group = &s_um.groups[s_um.ngroups++];
+            memset(group, 0, sizeof *group);
+            while (next_tag(&content, &inner_id, &inner))
+                if (inner_id == 3)
+                    get_string(inner, group->name, sizeof group->name);
+                else if (inner_id == 4)
+                    group->flags = get_u32(&inner);
+                else if (inner_id == 7 && group->nusers < MAX_MEMBERS)
+                    get_string(inner, group->users[group->nusers++], sizeof group->users[0]);
+                else if (inner_id == 6 && group->ngroups < MAX_MEMBERS)
+                    get_string(inner, group->groups[group->ngroups++], sizeof group->groups[0]);
+        }
+    }
+}
+
+/* Group 12/1: the upload of the users and groups. */
+static void um_upload(const request *rq, reply *rp)
+{
+    (void)rq;
+    put_u32_tag(rp, 1, s_um.user_flags);
+    put_u32_tag(rp, 2, s_um.group_flags);
+    for (int i = 0; i < s_um.nusers; i++)
+    {
+        uint32_t t = begin_tag(rp, 0x81);
+        put_string_tag(rp, 3, s_um.users[i].name);
+        put_u32_tag(rp, 4, s_um.users[i].flags);
+        put_string_tag(rp, 5, s_um.users[i].hash);
+        end_tag(rp, t);
+    }
+    for (int i = 0; i < s_um.ngroups; i++)
+    {
+        uint32_t t = begin_tag(rp, 0x82);
+        put_string_tag(rp, 3, s_um.groups[i].name);
+        put_u32_tag(rp, 4, s_um.groups[i].flags);
+        for (int j = 0; j < s_um.groups[i].nusers; j++)
+            put_string_tag(rp, 7, s_um.groups[i].users[j]);
+        for (int j = 0; j < s_um.groups[i].ngroups; j++)
+            put_string_tag(rp, 6, s_um.groups[i].groups[j]);
+        end_tag(rp, t);
+    }
+}
+
+/* ---- end of the user management */
+
 static const struct
 {
     uint16_t group, cmd;
@@ -2840,6 +2988,9 @@ static const struct
     { 22, 0, iol_parameter }, /* part 140: IO-Link parameters */
     { 22, 1, iol_parameter },
     { 11, 1, iol_scan }, /* part 140: the IO-Link scan, then the scans before it */
+    { 11, 1, device_scan }, /* part 097: the scan of the device's modules, then the scans before it */
+    { 12, 1, um_upload },
+    { 12, 2, um_download },
 };
 
 /* ---- Sending a request: answered at once into the caller's reply buffer. */

@@ -11,6 +11,7 @@ using PELTELOR.ElreVia.Core.Online;
 using PELTELOR.ElreVia.Core.Views;
 using PELTELOR.ElreVia.DeviceObject;
 using PELTELOR.ElreVia.DeviceScan;
+using PELTELOR.ElreVia.OnlineManager;
 using Xunit;
 
 namespace Program.Tests
@@ -115,6 +116,35 @@ namespace Program.Tests
             });
 
             Assert.Equal(plc, root.MetaObject.ObjectGuid);
+        }
+
+        [Fact]
+        public void ScanForDevicesOnAPlcWithAGatewayListsTheModulesOfTheStandInDevice()
+        {
+            OnlineManager onlineMgr = (OnlineManager)SystemInstances.OnlineMgr;
+            IGatewayParams parameters = onlineMgr.CreateGatewayParams();
+            parameters[0] = "localhost";
+            IGateway gateway = onlineMgr.AddGateway("Part097 Local", onlineMgr.GetGatewayDrivers()[0].DriverGuid, parameters);
+            try
+            {
+                Guid plc = AddPlc();
+                IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_project.Handle, plc);
+                ((IDeviceObject)mo.Object).CommunicationSettings.Gateway = gateway.GatewayGuid;
+                ((IDeviceObject)mo.Object).CommunicationSettings.Address = gateway.Driver.CreateDeviceAddress("0001");
+                SystemInstances.ObjectMgr.SetObject(mo, true, null);
+                Select(plc);
+
+                string[] scanned = null;
+                RunScanCommand(dialog => scanned = ((ScanControl)dialog.Controls.Find("scanControl1", true).Single()).ScannedDevices
+                    .Select(d => d.iDeviceType + " " + d.DeviceType).ToArray());
+
+                Assert.Equal(new[] { "64 0000 0157", "130 0000 0130", "80 0000 0050", "160 0000 0140" }, scanned);
+                Assert.Empty(_messages.Errors);
+            }
+            finally
+            {
+                onlineMgr.RemoveGateway(gateway.GatewayGuid);
+            }
         }
 
         [Fact]

@@ -166,6 +166,35 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void UsersPageDownloadKeepsTheUserOnTheDeviceForTheNextUpload()
+        {
+            Guid plc = AddPlc();
+            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_project.Handle, plc);
+            ((IDeviceObject)mo.Object).CommunicationSettings.Gateway = _gateway.GatewayGuid;
+            ((IDeviceObject)mo.Object).CommunicationSettings.Address = _gateway.Driver.CreateDeviceAddress("0001");
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+            IOnlineDevice5 device = (IOnlineDevice5)(SystemInstances.OnlineMgr.GetOnlineDevice(plc) ?? SystemInstances.OnlineMgr.CreateOnlineDevice(plc));
+            device.Connect();
+            try
+            {
+                // As the Users page uploads, adds a user and downloads.
+                IDeviceUserManagement users = device.CreateUserManagement();
+                users.Upload();
+                users.UserList.Add("Anna").SetPassword("secret");
+                users.Download();
+
+                IDeviceUserManagement again = device.CreateUserManagement();
+                again.Upload();
+                Assert.Equal(users.UserList["Anna"].PasswordHash, again.UserList["Anna"].PasswordHash);
+                Assert.Equal(users.UserList.Flags, again.UserList.Flags);
+            }
+            finally
+            {
+                device.Disconnect();
+            }
+        }
+
+        [Fact]
         public void ClassicCommunicationPageScansListsTheDeviceAndSetsItAsTheActivePath()
         {
             Guid plc = AddPlc();

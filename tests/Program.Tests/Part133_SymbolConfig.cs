@@ -10,7 +10,9 @@ using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Commands;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.Core.Messages;
 using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.Online;
 using PELTELOR.ElreVia.Core.Views;
 using PELTELOR.ElreVia.DeviceObject;
 using PELTELOR.ElreVia.SymbolConfigObject;
@@ -95,6 +97,66 @@ namespace Program.Tests
             XElement speed = nodes.Single(e => (string)e.Attribute("name") == "g_nSpeed");
             Assert.Equal("ReadWrite", (string)speed.Attribute("access"));
             Assert.DoesNotContain(nodes, e => (string)e.Attribute("name") == "g_bRunning");
+        }
+
+        /// <summary>The library "IecVarAccess, 3.3.1.20 (System)" that the symbol configuration's placeholder resolves
+        /// to (namespace IecVarAccessLibrary): the define that its code asks for, installed in a repository of its own.</summary>
+        void InstallIecVarAccessLibrary()
+        {
+            string stPath = Path.Combine(_stFolder, "IecVarAccess.library");
+            Part018_ScriptDriverLibMan.RunScript("lib = projects.create(r'" + stPath + "', False)\n" +
+                "pi = lib.get_project_info()\n" +
+                "pi.title = 'IecVarAccess'\npi.company = 'System'\npi.version = System.Version('3.3.1.20')\npi.default_namespace = 'IecVarAccessLibrary'\n");
+            IProject lib = SystemInstances.Engine.Projects.GetProjectByPath(stPath);
+            Guid defines = AddObject(lib, Part109_GVLObject.GvlFactory, Guid.Empty, "GVL_LibraryDefines");
+            Part109_GVLObject.SetText(lib, defines, "VAR_GLOBAL CONSTANT\r\n\tIECVARACCESS_VERSION_GE_3_1_3_0 : BOOL := TRUE;\r\nEND_VAR");
+            lib.Save();
+            lib.Close();
+            Directory.CreateDirectory(Path.Combine(_stFolder, "repo"));
+            Part018_ScriptDriverLibMan.RunScript("repo = librarymanager.insert_repository(r'" + Path.Combine(_stFolder, "repo") + "', 'Part133', -1)\n" +
+                "librarymanager.install_library(r'" + stPath + "', repo, True)\n");
+        }
+
+        [Fact]
+        public void SymbolsTickedWithTheIecVarAccessLibraryBuildAndTheApplicationLogsIn()
+        {
+            InstallIecVarAccessLibrary();
+            // The test PLC itself, whose device is the stand-in one behind the gateway.
+            _project.Close();
+            using (LanguageObjectProject p = new LanguageObjectProject())
+            try
+            {
+                Guid gvl = AddObject(p.Project, Part109_GVLObject.GvlFactory, p.Application, "GVL");
+                Part109_GVLObject.SetText(p.Project, gvl, "VAR_GLOBAL\r\n\tgRW : INT;\r\n\tgRO : INT;\r\nEND_VAR");
+                Guid symbols = AddObject(p.Project, SymbolConfigFactory, p.Application, "Symbols");
+                IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(p.Project.Handle, symbols);
+                ISymbolConfigObject config = (ISymbolConfigObject)mo.Object;
+                ISymbolConfigSignature signature = config.CreateSignature("GVL", string.Empty, gvl);
+                signature.Variables.Add(signature.CreateVariable("gRW", "INT", SymbolAccess.ReadWrite, SymbolAccess.ReadWrite, Operator.Action));
+                signature.Variables.Add(signature.CreateVariable("gRO", "INT", SymbolAccess.Read, SymbolAccess.ReadWrite, Operator.Action));
+                config.SelectedSignatures.Add(signature);
+                SystemInstances.ObjectMgr.SetObject(mo, true, null);
+
+                IGateway gateway = Part061_Breakpoints.Login(p);
+                try
+                {
+                    IMessageCategory build = SystemInstances.MessageStorage.Categories.First(c => TypeGuidAttribute.FromObject(c).Guid == new Guid("{97F48D64-A2A3-4856-B640-75C046E37EA9}"));
+                    string[] errors = SystemInstances.MessageStorage.GetMessages(build).Where(m => m.Severity == Severity.Error).Select(m => m.Text).ToArray();
+                    Assert.True(SystemInstances.OnlineMgr.GetApplication(p.Application).IsLoggedIn, string.Join("\n", errors));
+                }
+                finally
+                {
+                    SystemInstances.OnlineMgr.GetApplication(p.Application).Logout();
+                    ((PELTELOR.ElreVia.OnlineManager.OnlineManager)SystemInstances.OnlineMgr).RemoveGateway(gateway.GatewayGuid);
+                }
+                XElement[] nodes = XDocument.Load(Path.Combine(Path.GetDirectoryName(p.Project.Path), "Objects.PLC.Application.xml")).Descendants().Where(e => e.Attribute("name") != null).ToArray();
+                Assert.Equal("ReadWrite", (string)nodes.Single(e => (string)e.Attribute("name") == "gRW").Attribute("access"));
+                Assert.Equal(SymbolAccess.Read.ToString(), (string)nodes.Single(e => (string)e.Attribute("name") == "gRO").Attribute("access"));
+            }
+            finally
+            {
+                Part018_ScriptDriverLibMan.RunScript("for r in librarymanager.repositories:\n    if r.name == 'Part133':\n        librarymanager.remove_repository(r, False)\n");
+            }
         }
 
         [Fact]
