@@ -295,7 +295,8 @@ namespace PELTELOR.ElreVia.ToolBox
 				{
 					foreach(Control _ctlPane in _ctlPanes)
 					{
-						if(_ctlPane is IHasToolBoxItems)
+						// A view that is its own pane is a source once.
+						if(_ctlPane is IHasToolBoxItems && !htbis.Contains(_ctlPane))
 							htbis.Add(_ctlPane);
 					}
 				}

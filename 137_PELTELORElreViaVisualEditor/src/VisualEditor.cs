@@ -8,7 +8,9 @@ using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Views;
 using PELTELOR.ElreVia.PropertyView;
+using PELTELOR.ElreVia.ToolBox;
 using PELTELOR.ElreVia.VisualElem;
+using PELTELOR.ElreVia.VisualElemRepository.VisuToolbox;
 using PELTELOR.ElreVia.VisualObject;
 using PELTELOR.ElreVia.VisualPaintCommands;
 
@@ -18,9 +20,10 @@ namespace PELTELOR.ElreVia.VisualEditor
 	/// The editor of a visualization: draws its background and elements (each element through the
 	/// element painter, as offline paint commands), selects elements by click, moves them by drag and
 	/// resizes them at their modify point, with an undo history of its own; the commands of this part
-	/// work on the editor that is the active view.
+	/// work on the editor that is the active view. The tool box offers the installed elements: one
+	/// dropped on the editor is created there.
 	/// </summary>
-	public class VisualEditor : UserControl, IEditorView, IVisualEditor2, IOfflineEditorRenderer2, IPropertyViewModelProvider
+	public class VisualEditor : UserControl, IEditorView, IVisualEditor2, IOfflineEditorRenderer2, IPropertyViewModelProvider, IHasToolBoxItems
 	{
 		/// <summary>The edge that AlignSelection lines the selected elements up at.</summary>
 		public enum AlignEdge
@@ -35,6 +38,7 @@ namespace PELTELOR.ElreVia.VisualEditor
 		private static readonly Guid GUID_CMD_UNDO = new Guid("{9ECCAF22-3293-4165-943E-88C2C40B4A58}");
 		private static readonly Guid GUID_CMD_REDO = new Guid("{871B29A1-9E9F-47f9-A5CE-D56C40976743}");
 		private static readonly Guid GUID_PROPERTYVIEWFACTORY = new Guid("{458169A4-3ABD-4340-AB70-8B75496D76AA}");
+		private static readonly Guid GUID_ELEMENT_CREATOR_FACTORY = new Guid("{C089B9CC-F170-4570-8EC0-F6ACF1116D4C}");
 
 		private int _nProjectHandle = -1;
 		private Guid _objectGuid = Guid.Empty;
@@ -59,6 +63,7 @@ namespace PELTELOR.ElreVia.VisualEditor
 			this.DoubleBuffered = true;
 			this.BackColor = Color.White;
 			this.AutoScroll = true;
+			this.AllowDrop = true;
 		}
 
 		#region the visualization
@@ -308,6 +313,57 @@ namespace PELTELOR.ElreVia.VisualEditor
 				if (list[i].IsClicked(x, y))
 					return list[i];
 			return null;
+		}
+
+		#endregion
+
+		#region tool box: the installed elements, dropped into the visualization
+
+		public IToolBoxItem[] ToolBoxItems
+		{
+			get { return VisualElementToolBoxItem.GetInstalledElementItems(); }
+		}
+
+		protected override void OnDragEnter(DragEventArgs e)
+		{
+			base.OnDragEnter(e);
+			e.Effect = e.Data.GetData(typeof(VisualElementToolBoxItem)) is VisualElementToolBoxItem ? DragDropEffects.Copy : DragDropEffects.None;
+		}
+
+		protected override void OnDragOver(DragEventArgs e)
+		{
+			base.OnDragOver(e);
+			e.Effect = e.Data.GetData(typeof(VisualElementToolBoxItem)) is VisualElementToolBoxItem ? DragDropEffects.Copy : DragDropEffects.None;
+		}
+
+		/// <summary>An element of the dropped item's type, its top left corner at the drop point, selected.</summary>
+		protected override void OnDragDrop(DragEventArgs e)
+		{
+			base.OnDragDrop(e);
+			VisualElementToolBoxItem item = e.Data.GetData(typeof(VisualElementToolBoxItem)) as VisualElementToolBoxItem;
+			IMetaObject mo = item == null ? null : GetObjectToModify();
+			if (mo == null)
+				return;
+			IVisualElemList list = ((IVisualObject)mo.Object).VisualElemList;
+			string stName = item.Identification.TypeName;
+			for (int i = 1; FindByName(list, stName); i++)
+				stName = item.Identification.TypeName + "_" + i;
+			IVisualElemCreator creator = ((IVisualElemCreatorFactory)ComponentManager.Singleton.CreateInstance(GUID_ELEMENT_CREATOR_FACTORY)).CreateInstance(item.Identification.TypeName);
+			IVisualElem elem = creator.CreateVisualElement(stName);
+			Point pt = PointToClient(new Point(e.X, e.Y));
+			Rectangle rect = Rectangle.Empty;
+			elem.GetRect(ref rect, false, false);
+			elem.Offset(pt.X - rect.X, pt.Y - rect.Y);
+			list.Add(elem);
+			Select(elem, false);
+		}
+
+		private static bool FindByName(IVisualElemList list, string stName)
+		{
+			foreach (IVisualElem elem in list)
+				if (string.Equals(elem.InstanceName, stName, StringComparison.OrdinalIgnoreCase))
+					return true;
+			return false;
 		}
 
 		#endregion

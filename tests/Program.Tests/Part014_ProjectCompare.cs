@@ -109,8 +109,8 @@ namespace Program.Tests
                 string stPath = f.P.Project.Path;
                 Compare(f, stOther, false).SetAllAcceptStates(AcceptState.Accepted);
 
-                // The view asks whether to take the accepted change over, then the frame whether to save (the recorder answers Yes).
-                f.Frame.Menus.Single(m => m.Text == "File").DropDownItems.OfType<ToolStripMenuItem>().Single(i => i.Text == "Close Project").PerformClick();
+                // The view asks whether to take the accepted change over, then the frame whether to save (the recorder answers Yes); the frame's item comes before the hidden Close Project command.
+                f.Frame.Menus.Single(m => m.Text == "File").DropDownItems.OfType<ToolStripMenuItem>().First(i => i.Text == "Close Project").PerformClick();
                 EditorFrame.Pump();
                 Assert.Empty(messages.Recorder.Errors);
                 Assert.Null(SystemInstances.Engine.Projects.PrimaryProject);
@@ -194,6 +194,69 @@ namespace Program.Tests
                 Assert.Equal(0, p.ExitCode);
             }
             Directory.Delete(stFolder, true);
+        }
+
+        static void Xdotool(string stArgs)
+        {
+            System.Diagnostics.Process.Start("xdotool", stArgs).WaitForExit();
+        }
+
+        [Fact]
+        public void InTheWindowAClickOnTheChangedPouAcceptAndCtrlF4WithYesGiveTheProjectTheOtherText()
+        {
+            string stFolder = Path.Combine(Path.GetTempPath(), "compare_" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(stFolder);
+            string stA = Path.Combine(stFolder, "A.project");
+            string stB = Path.Combine(stFolder, "B.project");
+            string stTitle;
+            Guid pou;
+            using (EditorFrame f = new EditorFrame())
+            {
+                stTitle = f.Frame.Text;
+                pou = f.P.AddPou("Counter", "PROGRAM Counter\nVAR\n\tx : INT;\nEND_VAR");
+                File.Copy(OtherFile(f, pou, "x := 2;", "x := 1;", "B.project"), stB);
+                f.P.Project.Save();
+                File.Copy(f.P.Project.Path, stA);
+            }
+            string[] before = Desktop.Search("^" + stTitle + "$");
+            using (System.Diagnostics.Process p = Desktop.StartProgram("--profile=Standard", "--compare", "\"" + stA + "\"", "\"" + stB + "\""))
+            {
+                try
+                {
+                    Assert.NotEmpty(Desktop.WaitForWindow("^B\\.project \\(", 60000));
+                    string stMain = Desktop.Search("^" + stTitle + "$").Except(before).Single();
+                    // The row of Counter (4th: PLC, Plc Logic, Application, Counter), then the toolbar's Accept once the timer enabled it.
+                    Xdotool("mousemove --window " + Desktop.Search("^Project diff view$").Single() + " 252 58 click 1");
+                    System.Threading.Thread.Sleep(1000);
+                    Xdotool("mousemove --window " + Desktop.Search("^Project Compare$").Single() + " 496 13 click 1");
+                    Xdotool("key ctrl+F4");
+                    // Do you want to apply the accepted changes? Yes; then File > Save Project.
+                    Xdotool("mousemove --window " + Desktop.WaitForWindow("^Yes$", 10000).Single() + " 10 10 click 1");
+                    System.Threading.Thread.Sleep(1000);
+                    Assert.Empty(Desktop.Search("^Project Compare$"));
+                    Xdotool("mousemove --window " + stMain + " 200 13 click 1");
+                    System.Threading.Thread.Sleep(700);
+                    Xdotool("mousemove --window " + stMain + " 264 79 click 1");
+                    System.Threading.Thread.Sleep(1000);
+                    Desktop.Close(stMain);
+                    Assert.True(p.WaitForExit(30000), "the program did not end");
+                }
+                finally
+                {
+                    if (!p.HasExited)
+                        p.Kill();
+                }
+            }
+            IProject a = SystemInstances.Engine.Projects.OpenProject(stA, ProjectAttributes.Primary);
+            try
+            {
+                Assert.Equal("x := 2;", Body(a.Handle, pou));
+            }
+            finally
+            {
+                a.Close();
+                Directory.Delete(stFolder, true);
+            }
         }
 
         [Fact]

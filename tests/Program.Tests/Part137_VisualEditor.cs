@@ -300,6 +300,57 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void ToolBoxBesideTheEditorOffersTheRectangleAndADropCreatesItThere()
+        {
+            VisualEditor editor = Open();
+            ((ICommandManager2)SystemInstances.Engine.CommandManager).ExecuteCommand(new Guid("{E5A57296-AC20-41b8-86CA-0E997A2DDAE9}"), new string[0]);
+            IView toolBox = _frame.ActiveView;
+            EditorFrame.Pump();
+            EditorFrame.Pump();
+            // The tool box docks at the left: it shows beside the editor, which stays the editor in front.
+            Assert.True(toolBox.Control.Visible && editor.Visible);
+            Assert.Same(editor, _frame.EditorViewInFront);
+            ListView rows = toolBox.Panes[0].Controls.OfType<ListView>().Single();
+            Assert.Contains(rows.Items.Cast<ListViewItem>(), row => string.Equals(row.Text.Trim(), "VisuFbElemSimple", StringComparison.OrdinalIgnoreCase));
+            Assert.Equal(2, rows.Items.Count);
+
+            // The tool box drags the item itself; dropped at (200, 150) of the editor, a rectangle is made there.
+            PELTELOR.ElreVia.ToolBox.IToolBoxItem item = ((PELTELOR.ElreVia.ToolBox.IHasToolBoxItems)editor).ToolBoxItems.Single();
+            Point pt = editor.PointToScreen(new Point(200, 150));
+            DragEventArgs drop = new DragEventArgs(new DataObject(item), 0, pt.X, pt.Y, DragDropEffects.Copy, DragDropEffects.Copy);
+            typeof(Control).GetMethod("OnDragEnter", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(editor, new object[] { drop });
+            Assert.Equal(DragDropEffects.Copy, drop.Effect);
+            typeof(Control).GetMethod("OnDragDrop", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(editor, new object[] { drop });
+            IVisualElem elem = Assert.Single(editor.SelectedElements);
+            Assert.Equal(new Point(200, 150), Rect(elem).Location);
+            Assert.Equal("VisuFbElemSimple", elem.InstanceName);
+        }
+
+        /// <summary>A new project becomes the primary one with its project settings there, into which the profile
+        /// manager writes the newest installed profile as the project's.</summary>
+        [Fact]
+        public void ANewProjectTakesTheNewestInstalledVisualizationProfile()
+        {
+            VisualProfileManager profiles = (VisualProfileManager)SystemInstances.Get(typeof(IVisualizationProfileManager).FullName);
+            IMessageService old = SystemInstances.Engine.MessageService;
+            MessageRecorder messages = new MessageRecorder();
+            ((IEngine2)SystemInstances.Engine).SetMessageService(messages);
+            try
+            {
+                using (TaskProject p = new TaskProject())
+                {
+                    Assert.Empty(messages.Errors);
+                    Assert.NotNull(profiles.ActiveProfile);
+                    Assert.Equal(profiles.FindNewestProfile().Name, profiles.ActiveProfile.Name);
+                }
+            }
+            finally
+            {
+                ((IEngine2)SystemInstances.Engine).SetMessageService(old);
+            }
+        }
+
+        [Fact]
         public void DraggedElementMovesAndUndoMovesItBack()
         {
             VisualEditor editor = Open();

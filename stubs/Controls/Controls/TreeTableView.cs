@@ -27,6 +27,8 @@ namespace PELTELOR.ElreVia.Controls.Controls
             _listView.SelectedIndexChanged += (s, e) => { if (!_bRebuilding) SelectionChanged?.Invoke(this, EventArgs.Empty); };
             _listView.DoubleClick += (s, e) => OnDoubleClick(e);
             _listView.KeyDown += OnListViewKeyDown;
+            // A row dragged with the mouse is a drag of the selected nodes.
+            _listView.ItemDrag += (s, e) => OnNodeDrag(SelectedNodes.ToArray(), e.Button);
             Controls.Add(_listView);
             InitCells();
             Indent = 20;

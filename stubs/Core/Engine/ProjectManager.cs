@@ -74,8 +74,10 @@ namespace PELTELOR.ElreVia.Core.Engine
             // The project's folder exists from now on, as the project is saved there.
             System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(stPath));
             int nHandle = ObjectMgr.CreateProject(CreateWorkingFolder());
-            IProject project = Register(new Project(this, nHandle, stPath, attributes));
+            // The project settings are there before the project becomes the primary one, as its listeners
+            // (e.g. the visualization profile manager) write their options into them then.
             AddProjectObjects(nHandle);
+            IProject project = Register(new Project(this, nHandle, stPath, attributes));
             return project;
         }
 

@@ -1,6 +1,7 @@
 // Part of the stand-in for the platform: the main frame. A main window whose menus hold the commands
 // of the loaded parts, one menu a command category; a command runs when picked. Views and editors
-// open as pages of the area below the menus; the status bar shows the active profile.
+// open as pages of the area below the menus (a view that docks at a side, such as the tool box, as a page of
+// the area beside it, so that both show at once); the status bar shows the active profile.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -15,6 +16,11 @@ namespace PELTELOR.ElreVia.Core.Views
     {
         private readonly MenuStrip _menu = new MenuStrip();
         private readonly TabControl _viewArea = new TabControl();
+        /// <summary>The pages of the views that dock at the left or right; shown beside the view area while it has any.</summary>
+        private readonly TabControl _sideArea = new TabControl();
+        private readonly SplitContainer _split = new SplitContainer();
+        /// <summary>Whether the view last brought to the front is one of the side area.</summary>
+        private bool _bSideInFront;
         private readonly StatusStrip _status = new StatusStrip();
 
         public MainFrame()
@@ -27,7 +33,13 @@ namespace PELTELOR.ElreVia.Core.Views
             Width = 1024;
             Height = 768;
             _viewArea.Dock = DockStyle.Fill;
-            Controls.Add(_viewArea);
+            _sideArea.Dock = DockStyle.Fill;
+            _split.Dock = DockStyle.Fill;
+            _split.Panel1.Controls.Add(_sideArea);
+            _split.Panel2.Controls.Add(_viewArea);
+            _split.Panel1Collapsed = true;
+            _split.SplitterDistance = 250;
+            Controls.Add(_split);
             Controls.Add(_menu);
             Controls.Add(_status);
             MainMenuStrip = _menu;
@@ -43,8 +55,11 @@ namespace PELTELOR.ElreVia.Core.Views
             HelpKeyFilter helpKeyFilter = new HelpKeyFilter(this);
             Application.AddMessageFilter(helpKeyFilter);
             Disposed += (s, e) => Application.RemoveMessageFilter(helpKeyFilter);
+            _viewArea.Enter += (s, e) => _bSideInFront = false;
+            _sideArea.Enter += (s, e) => _bSideInFront = _sideArea.TabCount > 0;
             _viewArea.SelectedIndexChanged += (s, e) =>
             {
+                _bSideInFront = false;
                 IEditorView editorView = EditorViewOfPage(_viewArea.SelectedTab);
                 if (editorView != null)
                     _lastEditorViewInFront = editorView;
@@ -72,30 +87,39 @@ namespace PELTELOR.ElreVia.Core.Views
         public void CloseView(IView view)
         {
             TabPage page = view == null ? null : view.Control.Parent as TabPage;
-            if (page == null || !_viewArea.TabPages.Contains(page))
+            TabControl area = page == null ? null : page.Parent as TabControl;
+            if (page == null || (area != _viewArea && area != _sideArea))
                 return;
             ViewCancelEventArgs e = new ViewCancelEventArgs(view);
             if (ViewClosing != null)
                 ViewClosing(this, e);
             if (e.Cancel)
                 return;
-            // A closed editor's changes are saved to its object, and the editor manager forgets it.
+            // A closed editor's changes are saved to its object, and the editor manager forgets it. The focus leaves the
+            // page first, so that a control takes what was typed into it (Mono's Validate does nothing).
             IEditorView editorView = view as IEditorView;
             if (editorView != null && _editorViews.Contains(editorView))
             {
+                if (page.ContainsFocus)
+                    area.Focus();
                 SystemInstances.Engine.EditorManager.SaveEditor(editorView.Editor, true);
                 SystemInstances.Engine.EditorManager.CloseEditor(editorView.Editor);
             }
             // Mono moves the active control of a removed page into the tab control, which fails where it was the last page;
             // and it keeps the index in front, which fails to draw once it is past the last page: the page before (or
             // after) the closed one comes to the front first, and the page in front stays there.
-            int nIndex = _viewArea.TabPages.IndexOf(page);
-            if (_viewArea.SelectedTab == page)
-                _viewArea.SelectedIndex = _viewArea.TabPages.Count == 1 ? -1 : nIndex > 0 ? nIndex - 1 : 1;
-            TabPage front = _viewArea.SelectedTab;
-            _viewArea.TabPages.Remove(page);
+            int nIndex = area.TabPages.IndexOf(page);
+            if (area.SelectedTab == page)
+                area.SelectedIndex = area.TabPages.Count == 1 ? -1 : nIndex > 0 ? nIndex - 1 : 1;
+            TabPage front = area.SelectedTab;
+            area.TabPages.Remove(page);
             if (front != null)
-                _viewArea.SelectedTab = front;
+                area.SelectedTab = front;
+            if (area == _sideArea && _sideArea.TabCount == 0)
+            {
+                _split.Panel1Collapsed = true;
+                _bSideInFront = false;
+            }
             _views.RemoveAll(v => v.View == view);
             _editorViews.RemoveAll(v => v == view);
             if (ViewClosed != null)
@@ -480,11 +504,26 @@ namespace PELTELOR.ElreVia.Core.Views
         /// <summary>Shows a control as a page of the view area and brings it to the front.</summary>
         public void OpenView(Control control, string stTitle)
         {
+            OpenView(control, stTitle, _viewArea);
+        }
+
+        private void OpenView(Control control, string stTitle, TabControl area)
+        {
             TabPage page = new TabPage(stTitle);
             control.Dock = DockStyle.Fill;
             page.Controls.Add(control);
-            _viewArea.TabPages.Add(page);
-            _viewArea.SelectedTab = page;
+            area.TabPages.Add(page);
+            area.SelectedTab = page;
+            // A new view comes to the front (an editor's page after the views that its window opened beside it).
+            if (area == _sideArea)
+                _split.Panel1Collapsed = false;
+            _bSideInFront = area == _sideArea;
+        }
+
+        /// <summary>Whether the view docks at the left or the right by default (it shows beside the view area then).</summary>
+        private static bool DocksAtSide(IView view)
+        {
+            return view.DefaultDockingPosition == DockingPosition.Left || view.DefaultDockingPosition == DockingPosition.Right;
         }
 
         private class ViewInfo : IViewInfo
@@ -515,7 +554,7 @@ namespace PELTELOR.ElreVia.Core.Views
                     return null;
                 info = new ViewInfo { FactoryGuid = factoryGuid, View = view };
                 _views.Add(info);
-                OpenView(view.Control, view.Caption ?? factory.Name);
+                OpenView(view.Control, view.Caption ?? factory.Name, DocksAtSide(view) ? _sideArea : _viewArea);
                 OnViewOpened(view);
             }
             else if (bActivate)
@@ -683,6 +722,7 @@ namespace PELTELOR.ElreVia.Core.Views
             if (open != null && open.Control.Parent is TabPage)
             {
                 _viewArea.SelectedTab = (TabPage)open.Control.Parent;
+                _bSideInFront = false;
                 return open;
             }
             if (factoryGuid == Guid.Empty)
@@ -761,7 +801,7 @@ namespace PELTELOR.ElreVia.Core.Views
         public ViewVisibility GetVisibility(IView view)
         {
             TabPage page = view == null ? null : view.Control.Parent as TabPage;
-            return page != null && _viewArea.TabPages.Contains(page) ? ViewVisibility.Visible : ViewVisibility.Hidden;
+            return page != null && (page.Parent == _viewArea || page.Parent == _sideArea) ? ViewVisibility.Visible : ViewVisibility.Hidden;
         }
 
         public IView[] GetViews(Guid factoryGuid)
@@ -786,7 +826,7 @@ namespace PELTELOR.ElreVia.Core.Views
         public void FlashView(IView view)
         {
             TabPage page = view == null ? null : view.Control.Parent as TabPage;
-            if (page != null && _viewArea.SelectedTab != page)
+            if (page != null && page.Parent is TabControl && ((TabControl)page.Parent).SelectedTab != page)
                 page.Text = "* " + view.Caption;
         }
 
@@ -890,7 +930,7 @@ namespace PELTELOR.ElreVia.Core.Views
         {
             get
             {
-                TabPage page = _viewArea.SelectedTab;
+                TabPage page = _bSideInFront ? _sideArea.SelectedTab : _viewArea.SelectedTab;
                 ViewInfo info = page == null ? null : _views.FirstOrDefault(v => v.View.Control.Parent == page);
                 // The page in front may hold an editor view, which is the active view then.
                 return info == null ? EditorViewOfPage(page) : info.View;
@@ -899,7 +939,15 @@ namespace PELTELOR.ElreVia.Core.Views
             {
                 TabPage page = value == null ? null : value.Control.Parent as TabPage;
                 if (page != null && _viewArea.TabPages.Contains(page))
+                {
                     _viewArea.SelectedTab = page;
+                    _bSideInFront = false;
+                }
+                else if (page != null && _sideArea.TabPages.Contains(page))
+                {
+                    _sideArea.SelectedTab = page;
+                    _bSideInFront = true;
+                }
             }
         }
 

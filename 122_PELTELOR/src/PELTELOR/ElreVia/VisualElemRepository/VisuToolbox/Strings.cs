@@ -1,4 +1,4 @@
-// The string resources of the element conversion messages (read from Strings.resx beside this file).
+// The string resources of the element conversion messages and the tool box (read from Strings.resx beside this file).
 namespace PELTELOR.ElreVia.VisualElemRepository.VisuToolbox
 {
 	using System.Resources;
@@ -21,5 +21,6 @@ namespace PELTELOR.ElreVia.VisualElemRepository.VisuToolbox
 
 		internal static string Conversion_Error { get { return ResourceManager.GetString("Conversion_Error", Culture); } }
 		internal static string Conversion_Warning { get { return ResourceManager.GetString("Conversion_Warning", Culture); } }
+		internal static string ToolBox_DefaultCategory { get { return ResourceManager.GetString("ToolBox_DefaultCategory", Culture); } }
 	}
 }
