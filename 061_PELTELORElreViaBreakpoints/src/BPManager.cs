@@ -1204,8 +1204,8 @@ namespace PELTELOR.ElreVia.Breakpoints
 					ClearBreakpoint(ibp);
 				}
 
-				// Load breakpoint list
-				ArrayList arrays = OptionsHelper.BreakpointList;
+				// Load breakpoint list (none where the primary project was closed)
+				ArrayList arrays = newProject != null ? OptionsHelper.BreakpointList : new ArrayList();
 				Debug.Assert(arrays != null);
 				foreach (BP bp in arrays)
 				{

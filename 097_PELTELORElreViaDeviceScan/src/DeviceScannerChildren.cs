@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 
+using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.DeviceObject;
 using PELTELOR.ElreVia.Utilities;
@@ -12,9 +13,9 @@ namespace PELTELOR.ElreVia.DeviceScan
         /// <summary>
         /// Lists the children of a device or explicit connector with the adapter that holds each:
         /// first the modules of the adapters of its hosting connectors, in slot order (an empty slot
-        /// as Guid.Empty), then its other sub objects (explicit connectors and the like) without an
-        /// adapter. The connectors of a device that are objects of their own hold their children
-        /// themselves, so they are not searched here.
+        /// as Guid.Empty), then its other devices and explicit connectors without an adapter. The
+        /// connectors of a device that are objects of their own hold their children themselves, so
+        /// they are not searched here.
         /// </summary>
         private static void FillChildrenList(IMetaObject parent, LList<GuidList> alGuidList)
         {
@@ -58,12 +59,20 @@ namespace PELTELOR.ElreVia.DeviceScan
             {
                 foreach (Guid guidChild in parent.SubObjectGuids)
                 {
-                    if (!listed.Contains(guidChild))
+                    if (!listed.Contains(guidChild) && IsDeviceTreeObject(parent.ProjectHandle, guidChild))
                     {
                         alGuidList.Add(new GuidList(guidChild, null));
                     }
                 }
             }
+        }
+
+        /// <summary>A device or explicit connector; the other sub objects of a device (its Plc Logic with the
+        /// application and the like) are no scan targets and are never matched, replaced or erased.</summary>
+        private static bool IsDeviceTreeObject(int nProjectHandle, Guid guidChild)
+        {
+            Type type = SystemInstances.ObjectMgr.GetMetaObjectStub(nProjectHandle, guidChild).ObjectType;
+            return typeof(IDeviceObject).IsAssignableFrom(type) || typeof(IExplicitConnector).IsAssignableFrom(type);
         }
     }
 }

@@ -57,7 +57,7 @@ namespace PELTELOR.ElreVia.FileCommands
     [TypeGuid("{9D09E965-6254-46fd-9C21-B27FD2E97B52}")]
     public class OpenProjectCommand : ProjectFileCommand
     {
-        public override string Name { get { return "Open Project"; } }
+        public override string Name { get { return "Open Project File"; } }
         public override string[] BatchCommand { get { return new[] { "file", "open" }; } }
 
         public override void ExecuteBatch(string[] arguments)
@@ -72,7 +72,7 @@ namespace PELTELOR.ElreVia.FileCommands
     [TypeGuid("{7B7D5056-5CD3-4132-9E49-D64781BF4A7C}")]
     public class CloseProjectCommand : ProjectFileCommand
     {
-        public override string Name { get { return "Close Project"; } }
+        public override string Name { get { return "Close Primary Project"; } }
         public override string[] BatchCommand { get { return new[] { "file", "close" }; } }
 
         public override void ExecuteBatch(string[] arguments)

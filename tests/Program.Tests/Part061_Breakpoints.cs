@@ -253,6 +253,38 @@ namespace Program.Tests
             }
         }
 
+        [Fact]
+        public void CloseProjectFromTheFileMenuWithABreakpointClearsItWithoutError()
+        {
+            Guid pou = _f.P.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\nx : INT;\nEND_VAR\n");
+            IEditorView editor = _f.Open(pou);
+            EditorFrame.Type(editor.Panes[1], "x := x + 1;");
+            _f.Frame.CloseView(editor);
+            BreakpointDialog dialog = new BreakpointDialog();
+            dialog.Initialize(new ObjectId(_f.P.Project.Handle, _f.P.Application), null, true);
+            dialog.Show();
+            Field<Button>(dialog, "_okButton").PerformClick();
+            Assert.True(Manager.SetBreakpoint(dialog.Breakpoint));
+            // Opened again, the breakpoint comes from the project's options.
+            _f.P.Reopen();
+            IMessageService original = SystemInstances.Engine.MessageService;
+            MessageRecorder messages = new MessageRecorder();
+            ((IEngine2)SystemInstances.Engine).SetMessageService(messages);
+            try
+            {
+                _f.Frame.Menus.First(m => m.Text == "File").DropDownItems.OfType<ToolStripMenuItem>().First(i => i.Text == "Close Project").PerformClick();
+                EditorFrame.Pump();
+            }
+            finally
+            {
+                ((IEngine2)SystemInstances.Engine).SetMessageService(original);
+            }
+
+            Assert.Empty(messages.Errors);
+            Assert.Null(SystemInstances.Engine.Projects.PrimaryProject);
+            Assert.Empty(Manager.GetBreakpoints());
+        }
+
         /// <summary>The control (of the pane) that shows its object online.</summary>
         static IHasOnlineMode OnlineModeOf(Control pane)
         {

@@ -74,8 +74,8 @@ namespace Program.Tests
         }
 
         /// <summary>Runs Scan for Devices as the menu does, in a shown frame; the scan dialog that opens is
-        /// given to inspect and then closed.</summary>
-        private void RunScanCommand(Action<Form> inspectDialog)
+        /// given to inspect and then closed with the result (OK copies the scanned devices).</summary>
+        private void RunScanCommand(Action<Form> inspectDialog, DialogResult result = DialogResult.Cancel)
         {
             _frame = new MainFrame();
             SystemInstances.Engine.Frame = _frame;
@@ -90,7 +90,7 @@ namespace Program.Tests
                 timer.Stop();
                 bSeen = true;
                 inspectDialog(dialog);
-                dialog.DialogResult = DialogResult.Cancel;
+                dialog.DialogResult = result;
             };
             timer.Start();
             IStandardCommand scan = (IStandardCommand)SystemInstances.Engine.CommandManager.GetCommand(GUID_DEVICESCANNER);
@@ -139,6 +139,38 @@ namespace Program.Tests
                     .Select(d => d.iDeviceType + " " + d.DeviceType).ToArray());
 
                 Assert.Equal(new[] { "64 0000 0157", "130 0000 0130", "80 0000 0050", "160 0000 0140" }, scanned);
+                Assert.Empty(_messages.Errors);
+            }
+            finally
+            {
+                onlineMgr.RemoveGateway(gateway.GatewayGuid);
+            }
+        }
+
+        [Fact]
+        public void CopyAllDevicesAddsTheScannedMastersAndKeepsThePlcLogic()
+        {
+            OnlineManager onlineMgr = (OnlineManager)SystemInstances.OnlineMgr;
+            IGatewayParams parameters = onlineMgr.CreateGatewayParams();
+            parameters[0] = "localhost";
+            IGateway gateway = onlineMgr.AddGateway("Part097 Local", onlineMgr.GetGatewayDrivers()[0].DriverGuid, parameters);
+            try
+            {
+                Guid plc = AddPlc();
+                IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_project.Handle, plc);
+                ((IDeviceObject)mo.Object).CommunicationSettings.Gateway = gateway.GatewayGuid;
+                ((IDeviceObject)mo.Object).CommunicationSettings.Address = gateway.Driver.CreateDeviceAddress("0001");
+                SystemInstances.ObjectMgr.SetObject(mo, true, null);
+                Select(plc);
+                string[] before = SystemInstances.ObjectMgr.GetObjectToRead(_project.Handle, plc).SubObjectGuids
+                    .Select(g => SystemInstances.ObjectMgr.GetMetaObjectStub(_project.Handle, g).Name).ToArray();
+
+                RunScanCommand(dialog => { }, DialogResult.OK);
+
+                string[] children = SystemInstances.ObjectMgr.GetObjectToRead(_project.Handle, plc).SubObjectGuids
+                    .Select(g => SystemInstances.ObjectMgr.GetMetaObjectStub(_project.Handle, g).Name).ToArray();
+                Assert.Equal(before.Length + 4, children.Length);
+                Assert.Subset(new HashSet<string>(children), new HashSet<string>(before));
                 Assert.Empty(_messages.Errors);
             }
             finally
