@@ -109,7 +109,7 @@ namespace Program.Tests
                 string stPath = f.P.Project.Path;
                 Compare(f, stOther, false).SetAllAcceptStates(AcceptState.Accepted);
 
-                // The view asks whether to take the accepted change over, then the frame whether to save (the recorder answers Yes); the frame's item comes before the hidden Close Project command.
+                // The view asks whether to take the accepted change over, then the frame whether to save (the recorder answers Yes).
                 f.Frame.Menus.Single(m => m.Text == "File").DropDownItems.OfType<ToolStripMenuItem>().First(i => i.Text == "Close Project").PerformClick();
                 EditorFrame.Pump();
                 Assert.Empty(messages.Recorder.Errors);
