@@ -78,6 +78,10 @@ namespace PELTELOR.ElreVia.Core.Engine
             // (e.g. the visualization profile manager) write their options into them then.
             AddProjectObjects(nHandle);
             IProject project = Register(new Project(this, nHandle, stPath, attributes));
+            // What they wrote belongs to the new project, not to its undo history.
+            IUndoManager undoMgr = ObjectMgr.GetUndoManager(nHandle);
+            if (undoMgr != null)
+                undoMgr.Clear();
             return project;
         }
 
@@ -196,9 +200,6 @@ namespace PELTELOR.ElreVia.Core.Engine
                 IObject obj = (IObject)PELTELOR.ElreVia.Core.Components.ComponentManager.Singleton.CreateInstance(objectAndType[1]);
                 ObjectMgr.AddObject(nHandle, Guid.Empty, objectAndType[0], obj, PROJECT_OBJECT_NAMES[i], -1);
             }
-            IUndoManager undoMgr = ObjectMgr.GetUndoManager(nHandle);
-            if (undoMgr != null)
-                undoMgr.Clear();
         }
 
         public IProject OpenProject(string stPath, string stId, params Guid[] attributes)
