@@ -316,14 +316,6 @@ namespace Program.Tests
             Assert.StartsWith("The station address 5 is used more than once.", error.Text);
         }
 
-        /// <summary>A DP master whose description offers the bus scan on its DP connector, as a controller's DP master
-        /// description does (a GSD has no entry for it).</summary>
-        private static void OfferScan(XmlDocument description)
-        {
-            foreach (XmlElement driverInfo in description.SelectNodes("//*[local-name()='Connector'][@moduleType='32']/*[local-name()='DriverInfo']"))
-                driverInfo.AppendChild(description.CreateElement("Scan", driverInfo.NamespaceURI)).Attributes.Append(description.CreateAttribute("supported")).Value = "true";
-        }
-
         private static Form OpenForm(string stType)
         {
             return Application.OpenForms.Cast<Form>().Single(f => f.Visible && f.GetType().FullName == stType);
@@ -337,7 +329,7 @@ namespace Program.Tests
         [Fact]
         public void ScanForDevicesOnTheMasterListsTheStandInStationsAndAddsTheSlaveWithItsAddress()
         {
-            Guid master = MasterWithSlaves(OfferScan)[0];
+            Guid master = MasterWithSlaves()[0];
             OnlineManager onlineMgr = (OnlineManager)SystemInstances.OnlineMgr;
             IGatewayParams parameters = onlineMgr.CreateGatewayParams();
             parameters[0] = "localhost";

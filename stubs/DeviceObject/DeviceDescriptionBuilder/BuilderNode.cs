@@ -212,6 +212,9 @@ namespace PELTELOR.ElreVia.DeviceObject.DeviceDescriptionBuilder
         {
             XmlElement driverInfo = Builder.Add(Element, "DriverInfo");
             driverInfo.SetAttribute("needsBusCycle", XmlConvert.ToString(bNeedsBusCycle));
+            // The driver that runs the bus (a master's) offers the scan of it, as a master's DriverInfo records.
+            if (bNeedsBusCycle)
+                Builder.Add(driverInfo, "Scan").SetAttribute("supported", XmlConvert.ToString(true));
             return new BuilderNode(_builder, driverInfo);
         }
 
