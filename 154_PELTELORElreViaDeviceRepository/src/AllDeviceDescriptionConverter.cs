@@ -33,6 +33,7 @@ namespace PELTELOR.ElreVia.DeviceRepository
         AllDeviceDescriptionConverter._liXmlConverters["Device"]            = new Guid("{4847EC7B-9354-4187-A77C-C5E839BC8F38}");
         AllDeviceDescriptionConverter._liXmlConverters["PROFINET Device Profile"] = new Guid("{32AF40AC-EB08-4906-8A88-550476259782}");
         AllDeviceDescriptionConverter._liXmlConverters["IO-Link Device Profile"] = new Guid("{59A66A7A-BB9D-404A-A587-63B66DBEC605}");
+        AllDeviceDescriptionConverter._liXmlConverters["IO Device Profile"] = new Guid("{59A66A7A-BB9D-404A-A587-63B66DBEC605}");
         
 				// Read XML handler GUIDs from all registered XML converter plugins
 				foreach (Guid guid in ComponentManager.Singleton.PlugInCache.GetTypesFast(

@@ -157,6 +157,54 @@ namespace Program.Tests
             ErrorProvider errors = (ErrorProvider)page.Control.GetType().GetField("errorProvider", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(page.Control);
             Assert.Equal("The value is not in range (1 to 8).", errors.GetError(moduleNumber));
         }
+        /// <summary>The scan's address cell edited (5 to 9, as the address editor gives it) and Change address: the rescan lists the slave at 9.</summary>
+        [Fact]
+        public void ChangedAddressOfAScannedSlaveIsListedByTheRescan()
+        {
+            OnlineManager onlineMgr = (OnlineManager)SystemInstances.OnlineMgr;
+            IGatewayParams parameters = onlineMgr.CreateGatewayParams();
+            parameters[0] = "localhost";
+            IGateway gateway = onlineMgr.AddGateway("Part028 Local", onlineMgr.GetGatewayDrivers()[0].DriverGuid, parameters);
+            Form dialog = null;
+            try
+            {
+                Guid plc = Add(Guid.Empty, "4096", "1000 0001", "PLC");
+                Guid master = Add(plc, "130", "0000 0130", "Master");
+                IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_project.Handle, plc);
+                ((IDeviceObject)mo.Object).CommunicationSettings.Gateway = gateway.GatewayGuid;
+                ((IDeviceObject)mo.Object).CommunicationSettings.Address = gateway.Driver.CreateDeviceAddress("0001");
+                SystemInstances.ObjectMgr.SetObject(mo, true, null);
+                _frame = new MainFrame();
+                SystemInstances.Engine.Frame = _frame;
+                _frame.Show();
+                _project.SelectedSVNodes = new[] { SystemInstances.ObjectMgr.GetStructuredView(_project.Handle, GUID_DEVICESVIEW).GetNode(master) };
+                ((IStandardCommand)SystemInstances.Engine.CommandManager.GetCommand(GUID_SCANASI)).ExecuteBatch(new string[0]);
+                Pump(300);
+                dialog = Application.OpenForms.Cast<Form>().Single(f => f.Name == "DeviceScanForm");
+                TreeTableView table = (TreeTableView)dialog.Controls.Find("_parametersTree", true).Single();
+                Func<string[]> addresses = () => Enumerable.Range(0, table.Model.Sentinel.ChildCount).Select(i => table.Model.Sentinel.GetChild(i).GetValue(0).ToString()).ToArray();
+                Action<byte> change = address =>
+                {
+                    ITreeTableNode row = table.Model.Sentinel.GetChild(1);
+                    table.GetViewNode(row).Selected = true;
+                    row.SetValue(0, address);
+                    ((Button)dialog.Controls.Find("ReAddressButton", true).Single()).PerformClick();
+                };
+
+                change(9);
+                Assert.Equal(new[] { "1", "9" }, addresses());
+                // (the stand-in bus keeps its slaves for the whole test run: the slave goes back to 5)
+                change(5);
+                Assert.Equal(new[] { "1", "5" }, addresses());
+            }
+            finally
+            {
+                if (dialog != null && !dialog.IsDisposed)
+                    dialog.Close();
+                onlineMgr.RemoveGateway(gateway.GatewayGuid);
+            }
+        }
+
         [Fact]
         public void ScanAsiListsTheSlavesOfTheStandInBusAndAddsTheSelectedOneBelowTheMaster()
         {

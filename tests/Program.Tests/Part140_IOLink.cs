@@ -197,6 +197,20 @@ namespace Program.Tests
             Assert.Equal("Test Vendor", desc.DeviceInfo.Vendor);
         }
 
+        /// <summary>The "All" filter of Device Repository > Install: the all-formats converter picks the IODD converter by the IODD's profile text.</summary>
+        [Fact]
+        public void IoddChosenWithTheAllFilterIsConvertedByTheIoddConverter()
+        {
+            string stPath = Path.Combine(_stFolder, TestIodd);
+            File.Copy(Path.Combine(Platform.BinFolder, "Data", "IODD", TestIodd), stPath);
+            IDeviceDescriptionConverter converter = (IDeviceDescriptionConverter)ComponentManager.Singleton.CreateInstance(new Guid("{4E7AFD9F-3DE8-4B38-B484-35762D0CCB97}"));
+            using (FileStream file = File.OpenRead(stPath))
+                Assert.True(converter.Import(file, stPath));
+            Assert.Equal(1, converter.DeviceDescriptionCount);
+            using (MemoryStream stream = new MemoryStream())
+                Assert.Equal("Test Sensor 4242", converter.GetDeviceDescription(0, stream));
+        }
+
         [Fact]
         public void SetpointSetOnTheParameterPageIsKeptAfterSaveAndReopen()
         {
@@ -239,6 +253,31 @@ namespace Program.Tests
             Assert.Equal(new byte[] { 2, 88 }, Variable(setpoint).GetRawValue());
             // (the message storage gives no list where the category has no messages)
             Assert.Null(SystemInstances.MessageStorage.GetMessages(IOLinkMessageCategory.Instance));
+        }
+
+        /// <summary>The Value cell edited in place with the part's numeric editor, written, set back to the default and read again.</summary>
+        [Fact]
+        public void SetpointTypedInTheValueCellIsWrittenAndReadBack()
+        {
+            Guid plc, master;
+            Guid sensor = AddSensor(out plc, out master);
+            Connect(plc);
+            DeviceEditorView view = Open(sensor);
+            ITreeTableNode setpoint = ParameterMenuRow(view, "V_Setpoint");
+            TreeTableView table = (TreeTableView)view.ConnectorEditors.Pages.Single(p => p is ParameterPage).Control.Controls.Find("treeTableView", true).Single();
+            Click(view, "btnRead");
+
+            TreeTableViewNode row = table.GetViewNode(setpoint);
+            row.BeginEdit(ColumnConfig.VALUE);
+            Pump(100);
+            ((TextBox)table.Controls.Find("textBoxValue", true).Single()).Text = "600";
+            row.EndEdit(ColumnConfig.VALUE, false);
+            Click(view, "btnWrite");
+            Click(view, "btnSetDefaults");
+            Assert.Equal(new byte[] { 0, 100 }, Variable(setpoint).GetRawValue());
+            Click(view, "btnRead");
+
+            Assert.Equal(new byte[] { 2, 88 }, Variable(setpoint).GetRawValue());
         }
 
         [Fact]

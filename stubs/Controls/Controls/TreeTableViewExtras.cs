@@ -140,7 +140,12 @@ namespace PELTELOR.ElreVia.Controls.Controls
         {
             if (nColumnIndex < 0 || nColumnIndex >= _listView.Columns.Count || _listView.Items.Count == 0)
                 return;
-            _listView.AutoResizeColumn(nColumnIndex, bWithHeader ? ColumnHeaderAutoResizeStyle.HeaderSize : ColumnHeaderAutoResizeStyle.ColumnContent);
+            // The cells' texts as drawn (the first column's right of its row's indentation), and the header's text.
+            int nWidth = _listView.Items.Cast<ListViewItem>().Max(item => TextRenderer.MeasureText(nColumnIndex < item.SubItems.Count ? item.SubItems[nColumnIndex].Text : string.Empty, Font).Width
+                + (nColumnIndex == 0 && item.Tag is TreeTableViewNode ? ContentOffset((TreeTableViewNode)item.Tag) : 0));
+            if (bWithHeader)
+                nWidth = Math.Max(nWidth, TextRenderer.MeasureText(_listView.Columns[nColumnIndex].Text, Font).Width);
+            _listView.Columns[nColumnIndex].Width = nWidth + 8;
         }
         public event TreeTableViewDragEventHandler NodeDrag;
         public new event EventHandler Scroll;

@@ -39,9 +39,11 @@ namespace PELTELOR.ElreVia.DeviceEditorASInterface
 			IDataNodeWriter key = mapping.AddDataTag(1, ContentAlignment.Align40);
 			key.Write((ushort)master.ModuleType);
 			key.Write((uint)master.ConnectorId);
+			key.AlignWithFillByte(0);
 			IDataNodeWriter request = mapping.AddDataTag(3, ContentAlignment.Align40);
 			request.Write(command);
 			request.Write(arguments);
+			request.AlignWithFillByte(0);
 
 			IServiceReader reader = _onlineDevice.ExecuteService(writer);
 			foreach (IServiceTagReader tag in reader)
