@@ -103,6 +103,11 @@ namespace Program.Tests
             ((IDeviceObject)mo.Object).CommunicationSettings.Gateway = _gateway.GatewayGuid;
             ((IDeviceObject)mo.Object).CommunicationSettings.Address = _gateway.Driver.CreateDeviceAddress("0001");
             SystemInstances.ObjectMgr.SetObject(mo, true, null);
+            // The stand-in device keeps what earlier tests downloaded; the page starts from a device without applications.
+            ApplicationsPage page = Open(plc).ApplicationsPage;
+            MethodInfo refresh = typeof(ApplicationsPage).GetMethod("RefreshList", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+            refresh.Invoke(page, null);
+            page.RemoveAllApplications();
             // An application on the device, as a download creates it.
             OnlineDevice device = (OnlineDevice)(SystemInstances.OnlineMgr.GetOnlineDevice(plc) ?? SystemInstances.OnlineMgr.CreateOnlineDevice(plc));
             device.Connect();
@@ -113,8 +118,6 @@ namespace Program.Tests
             device.ExecuteService(create);
             device.Disconnect();
 
-            ApplicationsPage page = Open(plc).ApplicationsPage;
-            MethodInfo refresh = typeof(ApplicationsPage).GetMethod("RefreshList", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
             PropertyInfo existing = typeof(ApplicationsPage).GetProperty("ExistingApplications", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
             refresh.Invoke(page, null);
             Assert.Equal(new[] { "Application" }, (string[])existing.GetValue(page, null));
