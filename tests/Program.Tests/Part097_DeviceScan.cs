@@ -165,7 +165,17 @@ namespace Program.Tests
                 string[] before = SystemInstances.ObjectMgr.GetObjectToRead(_project.Handle, plc).SubObjectGuids
                     .Select(g => SystemInstances.ObjectMgr.GetMetaObjectStub(_project.Handle, g).Name).ToArray();
 
-                RunScanCommand(dialog => { }, DialogResult.OK);
+                // OK once the scan has listed the device's four masters.
+                RunScanCommand(dialog =>
+                {
+                    ScanControl control = (ScanControl)dialog.Controls.Find("scanControl1", true).Single();
+                    System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew();
+                    while ((control.ScannedDevices == null || control.ScannedDevices.Count() < 4) && watch.ElapsedMilliseconds < 10000)
+                    {
+                        Application.DoEvents();
+                        System.Threading.Thread.Sleep(50);
+                    }
+                }, DialogResult.OK);
 
                 string[] children = SystemInstances.ObjectMgr.GetObjectToRead(_project.Handle, plc).SubObjectGuids
                     .Select(g => SystemInstances.ObjectMgr.GetMetaObjectStub(_project.Handle, g).Name).ToArray();
