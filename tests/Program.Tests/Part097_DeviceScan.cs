@@ -162,6 +162,10 @@ namespace Program.Tests
                 ((IDeviceObject)mo.Object).CommunicationSettings.Address = gateway.Driver.CreateDeviceAddress("0001");
                 SystemInstances.ObjectMgr.SetObject(mo, true, null);
                 Select(plc);
+                // The device's masters are copied as the installed descriptions of their types.
+                IDeviceRepository repository = (IDeviceRepository)SystemInstances.Get(typeof(IDeviceRepository).FullName);
+                foreach (string stFile in new[] { "TestEtherCATMaster157", "TestASiMaster", "TestPnController", "TestIOLinkMaster" })
+                    repository.ImportDevice(Path.Combine(Platform.BinFolder, "Data", "Devices", stFile + ".devdesc.xml"), null);
                 string[] before = SystemInstances.ObjectMgr.GetObjectToRead(_project.Handle, plc).SubObjectGuids
                     .Select(g => SystemInstances.ObjectMgr.GetMetaObjectStub(_project.Handle, g).Name).ToArray();
 
