@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Commands;
@@ -22,6 +23,7 @@ namespace Program.Tests
     public class Part111_NWLObject : IDisposable
     {
         static readonly Guid FbdFactory = new Guid("{C2E2244B-C806-41b4-8AD3-7A0E25CE1393}");
+        static readonly Guid LdFactory = new Guid("{29148BEB-8DD2-4bb8-8B77-AB9FE196C1BA}");
         static readonly Guid AddObjectList = new Guid("{A960311A-5FD0-4db6-8368-BD1CAF82E967}");
         static readonly Guid DevicesView = new Guid("{D9B2B2CC-EA99-4c3b-AA42-1E5C49E65B84}");
         static readonly Guid Rename = new Guid("{3B7F1C52-8E0A-4D19-A6C4-5F2B9E8D1A73}");
@@ -41,6 +43,7 @@ namespace Program.Tests
         {
             _project.Dispose();
             Options["DefaultFBDContent"] = 0;
+            Options["DefaultLDContent"] = 0;
             ((IEngine2)SystemInstances.Engine).SetMessageService(_original);
         }
 
@@ -54,7 +57,7 @@ namespace Program.Tests
         {
             Options["DefaultFBDContent"] = 1;
             Guid pou = _project.Add(LanguageObjectProject.PouFactory, _project.Application, "P",
-                Guid.Empty.ToString(), FbdFactory.ToString(), string.Empty, "PROGRAM P\nVAR a, b : BOOL; END_VAR", "0");
+                Guid.Empty.ToString(), FbdFactory.ToString(), string.Empty, "PROGRAM P\nVAR a, b, c : BOOL; END_VAR", "0");
             IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_project.Project.Handle, pou);
             INetwork network = ((INWLImplementationObject)((IPOUObject)mo.Object).Implementation).GetNetwork(0);
             IBoxTreeAssign assign = (IBoxTreeAssign)network.GetTree(0);
@@ -88,6 +91,44 @@ namespace Program.Tests
             Assert.True(network.ILActive);
             Assert.Equal(new[] { "LD a", "ST b" }, Enumerable.Range(0, network.ILLineCount)
                 .Select(i => network.GetILLine(i)).Select(l => (l.Operator + " " + l.Operand.OperandExpr).Trim()));
+        }
+
+        /// <summary>The body of the POU's language model without its position pragmas.</summary>
+        string ModelBody(Guid pou)
+        {
+            return Regex.Replace(((ILanguageModelProvider)_project.Read(pou).Object).GetLanguageModel(), @"\{p \d+\}", string.Empty);
+        }
+
+        [Fact]
+        public void AnFbdOperatorBoxAndAnLdContactOnACoilGiveTheirAssignmentsToTheLanguageModel()
+        {
+            // FBD: the box AND(a, b) on the output c
+            Guid fbd = AddFbdProgram();
+            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_project.Project.Handle, fbd);
+            IBoxTreeAssign assign = (IBoxTreeAssign)((INWLImplementationObject)((IPOUObject)mo.Object).Implementation).GetNetwork(0).GetTree(0);
+            IBoxTreeBox and = (IBoxTreeBox)ComponentManager.Singleton.CreateInstance(new Guid("{ACFC6F68-8E3A-4af5-BF81-3DD512095A46}"));
+            and.BoxType = "AND";
+            foreach (string stInput in new[] { "a", "b" })
+            {
+                IBoxTreeOperand input = (IBoxTreeOperand)ComponentManager.Singleton.CreateInstance(new Guid("{9DE7F100-1B87-424c-A62E-45B0CFC85ED2}"));
+                input.Operand.OperandExpr = stInput;
+                and.AppendInputItem(input);
+            }
+            assign.RValue = and;
+            assign.Outputs.List[0].OperandExpr = "c";
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+            Assert.Contains("c := (a AND b);", ModelBody(fbd));
+
+            // LD: a new network's contact and coil (option content 1)
+            Options["DefaultLDContent"] = 1;
+            Guid ld = _project.Add(LanguageObjectProject.PouFactory, _project.Application, "L",
+                Guid.Empty.ToString(), LdFactory.ToString(), string.Empty, "PROGRAM L\nVAR a, c : BOOL; END_VAR", "0");
+            mo = SystemInstances.ObjectMgr.GetObjectToModify(_project.Project.Handle, ld);
+            assign = (IBoxTreeAssign)((INWLImplementationObject)((IPOUObject)mo.Object).Implementation).GetNetwork(0).GetTree(0);
+            ((IBoxTreeOperand)assign.RValue).Operand.OperandExpr = "a";
+            assign.Outputs.List[0].OperandExpr = "c";
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+            Assert.Contains("c := a;", ModelBody(ld));
         }
 
         /// <summary>Runs Add Object's entry for the Application in a frame; its modal dialog is answered by handler.</summary>
