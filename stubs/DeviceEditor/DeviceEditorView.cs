@@ -1,9 +1,11 @@
 // Part of the stand-in for the platform: the device editor, the editor view of a device object. Its pages
 // come from the device communication editor factory (found by TypeGuid among the loaded parts) that
 // fits the device best; each page is a tab. It is the frame that those pages read the device from. After
-// the connector editors' pages, a Status page holds the controls that status-page factories add for its connectors.
+// the connector editors' pages, the I/O mapping page of each connector whose description names it, then a Status page
+// holds the controls that status-page factories add for its connectors.
 using System;
 using System.Drawing;
+using System.Linq;
 using System.Windows.Forms;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Components;
@@ -213,6 +215,8 @@ namespace PELTELOR.ElreVia.DeviceEditor
                 CreateConnectorPages();
             else
                 _connectorEditors.Reload();
+            foreach (IoMappingEditorPage page in _tabs.TabPages.Cast<TabPage>().Select(tab => tab.Tag).OfType<IoMappingEditorPage>())
+                page.Reload();
         }
 
         /// <summary>After the communication pages, the pages of the editors of the device's connectors.</summary>
@@ -227,6 +231,18 @@ namespace PELTELOR.ElreVia.DeviceEditor
                 TabPage tab = new TabPage(page.PageName) { Tag = page };
                 page.Control.Dock = DockStyle.Fill;
                 tab.Controls.Add(page.Control);
+                _tabs.TabPages.Add(tab);
+            }
+            // The I/O mapping page of each connector whose description names it.
+            IDeviceObject device = GetDeviceObject(false);
+            foreach (IConnector connector in device == null ? new IConnector[0] : device.Connectors.Cast<IConnector>().ToArray())
+            {
+                DeviceConnector deviceConnector = connector as DeviceConnector;
+                if (deviceConnector == null || !deviceConnector.ShowsEditor("IoMappingEditor"))
+                    continue;
+                IoMappingEditorPage page = new IoMappingEditorPage(_connectorEditors, connector.ConnectorId) { Dock = DockStyle.Fill };
+                TabPage tab = new TabPage(page.PageName) { Tag = page };
+                tab.Controls.Add(page);
                 _tabs.TabPages.Add(tab);
             }
             CreateStatusPage();

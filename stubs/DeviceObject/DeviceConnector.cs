@@ -110,6 +110,12 @@ namespace PELTELOR.ElreVia.DeviceObject
             return next == null ? _owner : next.GetHost();
         }
 
+        /// <summary>Whether the connector's description names the editor page (ShowEditor; the name in any case).</summary>
+        internal bool ShowsEditor(string stEditor)
+        {
+            return _element.ChildNodes.OfType<XmlElement>().Any(e => e.LocalName == "ShowEditor" && string.Equals(e.GetAttribute("name"), stEditor, StringComparison.OrdinalIgnoreCase));
+        }
+
         /// <summary>The connector's Slot or Var adapter with the device's children in it.</summary>
         public IAdapterList Adapters
         {

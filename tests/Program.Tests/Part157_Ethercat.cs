@@ -146,6 +146,27 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void SlaveEditorShowsThePdoEntriesAsChannelsOnItsIoMappingPage()
+        {
+            Guid plc = Add(Guid.Empty, "4096", "1000 0001", "1.0.0.0", "PLC");
+            Guid master = Add(plc, "64", "0000 0157", "1.0.0.0", "EtherCAT_Master");
+            Guid slave = Add(master, _slaveId.Type.ToString(), _slaveId.Id, _slaveId.Version, "Slave1");
+            _frame = new MainFrame();
+            SystemInstances.Engine.Frame = _frame;
+            _frame.Show();
+            DeviceEditorView view = Assert.IsType<DeviceEditorView>(_frame.OpenEditorView(SystemInstances.ObjectMgr.GetMetaObjectStub(_project.Handle, slave), Guid.Empty, null));
+            Application.DoEvents();
+
+            // The slave's connector names the page; its rows: channel, direction, type, IEC address (automatic: none).
+            TabPage tab = view.Controls.OfType<TabControl>().Single().TabPages.Cast<TabPage>().Single(t => t.Tag is IoMappingEditorPage);
+            ListView channels = tab.Controls[0].Controls.OfType<ListView>().Single();
+            Assert.Equal(new[] { "Out1 | Output | USINT | ", "In1 | Input | UINT | " },
+                channels.Items.Cast<ListViewItem>().Select(i => string.Join(" | ", i.SubItems.Cast<ListViewItem.ListViewSubItem>().Select(s => s.Text))).ToArray());
+            // Adding the master (which selects its network adapter by name) left no error on its source address.
+            Assert.DoesNotContain(SystemInstances.MessageStorage.Categories.SelectMany(c => SystemInstances.MessageStorage.GetMessages(c)), m => m.Text.Contains("Error set source mac ID"));
+        }
+
+        [Fact]
         public void MasterPageShowsTheHostParametersOfTheMastersDescription()
         {
             Guid plc = Add(Guid.Empty, "4096", "1000 0001", "1.0.0.0", "PLC");

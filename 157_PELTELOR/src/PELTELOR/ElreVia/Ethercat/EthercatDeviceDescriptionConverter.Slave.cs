@@ -115,11 +115,70 @@ namespace PELTELOR.ElreVia.Ethercat
             if (device.TxPdo != null)
                 FillPdoStructs(builder, conSlave, txSection, device.TxPdo, ETCConstants.ETC_TXPDO_ENTRIES, ETCConstants.ETC_TXPDO_INFOENTRIES);
 
+            // The I/O channels of the PDO entries: outputs of the RxPDOs, inputs of the TxPDOs
+            AddSlaveChannels(builder, conSlave, device.RxPdo, true);
+            AddSlaveChannels(builder, conSlave, device.TxPdo, false);
+            if (conSlave is IBuilderConnector4)
+            {
+                (conSlave as IBuilderConnector4).AddShowEditor("DeviceInformation");
+                (conSlave as IBuilderConnector4).AddShowEditor("IoMappingEditor");
+            }
+
             // the description file, for the editors
             IBuilderFileRef fileRef = builder.AddFileRef(null, "local", "XMLFile", dev.sFileName);
             deviceInfo.AddFileRef(ETCConstants.FILEKEY_COMMON_XML, fileRef);
 
             builder.BuildDeviceDescription(stream);
+        }
+
+        /// <summary>
+        /// One output (or input) channel for each entry of the PDOs, numbered from ETC_OUT (ETC_INP) + 1, and the channel counts, as
+        /// LoadSavePDOData.SaveMappingToConfig keeps them: BOOL, FLOAT, REAL32 and REAL64 become BIT, REAL, REAL
+        /// and LREAL, a BIT entry wider than one bit one BIT channel per bit; an entry without data type or with
+        /// index 0 gets a type from its size and no access, as do the entries of an FSoE PDO.
+        /// </summary>
+        private static void AddSlaveChannels(IBuilder3 builder, IBuilderConnector2 connector, EtherCATModuleClass.PdoType[] pdos, bool bOutputs)
+        {
+            int nBaseId = bOutputs ? ETCConstants.ETC_OUT : ETCConstants.ETC_INP;
+            int nCount = 0;
+            foreach (EtherCATModuleClass.PdoType pdo in pdos ?? new EtherCATModuleClass.PdoType[0])
+            {
+                bool bFsoe = pdo.Name != null && pdo.Name.Length > 0 && (pdo.Name[0].Value ?? "").ToLowerInvariant().Contains("fsoe");
+                foreach (EtherCATModuleClass.PdoTypeEntry entry in pdo.Entry ?? new EtherCATModuleClass.PdoTypeEntry[0])
+                {
+                    string stType = entry.DataType == null || entry.DataType.Value == null ? "" : entry.DataType.Value.ToUpperInvariant();
+                    stType = stType == "BOOL" ? "BIT" : stType == "FLOAT" || stType == "REAL32" ? "REAL" : stType == "REAL64" ? "LREAL" : stType.StartsWith("BIT") ? "BIT" : stType;
+                    int nLength = stType == "BIT" && entry.BitLen > 1 ? entry.BitLen : 1;
+                    uint uiIndex;
+                    bool bAccess = !bFsoe;
+                    if (stType == "" || !XMLFileHelper.GetHexValue(entry.Index.Value, out uiIndex) || uiIndex == 0)
+                    {
+                        bAccess = false;
+                        stType = entry.BitLen == 8 ? "USINT" : entry.BitLen == 16 ? "INT" : entry.BitLen == 32 ? "DWORD" : "BIT";
+                        nLength = stType == "BIT" ? entry.BitLen : 1;
+                    }
+                    string stName = entry.Name != null && entry.Name.Length > 0 ? entry.Name[0].Value : string.Empty;
+                    for (int i = 0; i < nLength; i++)
+                    {
+                        nCount++;
+                        IBuilderStringRef refName = builder.AddStringRef(ETCConstants.LANG_E, "Channel" + (nBaseId + nCount).ToString("X"), stName);
+                        IBuilderParameter parameter = connector.AddParameter(nBaseId + nCount, PREFIX_STD + ":" + stType, refName, builder.CreateValueType(PREFIX_STD + ":" + stType));
+                        parameter.SetAttributeChannel(bOutputs ? ChannelType.Output : ChannelType.Input);
+                        parameter.SetAttributeOnlineAccess(bAccess ? AccessRight.ReadWrite : AccessRight.None);
+                        parameter.SetAttributeOfflineAccess(bAccess ? AccessRight.ReadWrite : AccessRight.None);
+                    }
+                }
+            }
+            if (bOutputs)
+            {
+                AddSlaveParameter(builder, connector, ETCConstants.ETC_MAPNUMBEROFOUTPUTS, ETCConstants.ETC_NAME_MAPNUMBEROFOUTPUTS, ETCConstants.ETC_NAME_MAPNUMBEROFOUTPUTS, PREFIX_STD_DWORD, nCount.ToString(), true);
+                AddSlaveParameter(builder, connector, ETCConstants.ETC_MAPNUMBEROFOUTPUTINFOS, ETCConstants.ETC_NAME_NUMBEROFOUTPUTINFO, ETCConstants.ETC_NAME_NUMBEROFOUTPUTINFO, PREFIX_STD_DWORD, nCount.ToString(), true);
+            }
+            else
+            {
+                AddSlaveParameter(builder, connector, ETCConstants.ETC_MAPNUMBEROFINPUTS, ETCConstants.ETC_NAME_MAPNUMBEROFINPUTS, ETCConstants.ETC_NAME_MAPNUMBEROFINPUTS, PREFIX_STD_DWORD, nCount.ToString(), true);
+                AddSlaveParameter(builder, connector, ETCConstants.ETC_MAPNUMBEROFINPUTSINFOS, ETCConstants.ETC_NAME_NUMBEROFINPUTINFO, ETCConstants.ETC_NAME_NUMBEROFINPUTINFO, PREFIX_STD_DWORD, nCount.ToString(), true);
+            }
         }
 
         private static void AddSlaveParameter(IBuilder3 builder, IBuilderParameterSection section, int nId, string stIdentifier, string stName, string stType, string stDefault, bool bDownload)
