@@ -563,6 +563,8 @@ typedef struct
     struct { uint16_t area; uint32_t offset, size; uint8_t value[8]; } forces[MAX_FORCES];
     int nbreakpoints;          /* the breakpoints set: their code positions, their condition's byte code */
     struct { uint16_t area; uint32_t offset; uint32_t ncondition; uint8_t condition[64]; } breakpoints[32];
+    uint16_t halt_area;        /* the code position where it halted last */
+    uint32_t halt_offset;
 } app_t;
 
 static struct
@@ -880,9 +882,10 @@ static int condition_holds(app_t *app, int i)
 }
 
 /* Application 2/20: the state of the application of the session (node 129, tag 16): node 130 with the
- * result, the application state and the operating state (tag 19), and where it is halted its position
- * (tag 20: area, offset). A running application that has breakpoints halts at the first of them in its
- * code (the stand-in runs no code, so it gets there at once). */
+ * result, the application state and the operating state (tag 19: 1 where values are forced; halted, also
+ * debugging 1 and breakpoint 2), and where it is halted its position (tag 20: area, offset). A running
+ * application that has breakpoints halts at the first of them in its code (the stand-in runs no code, so it
+ * gets there at once). */
 static void app_status(const request *rq, reply *rp)
 {
     span session = find_tag(find_tag(rq->content, 129), 16);
@@ -904,16 +907,38 @@ static void app_status(const request *rq, reply *rp)
     if (app)
     {
         put_u32(rp, app->state);
-        put_u32(rp, app->nforces ? 1u : 0u); /* operating state: 1 where values are forced */
+        put_u32(rp, (app->nforces ? 1u : 0u) | (app->state == APP_HALT ? 3u : 0u));
     }
     end_tag(rp, r);
     if (halt >= 0)
     {
+        app->halt_area = app->breakpoints[halt].area;
+        app->halt_offset = app->breakpoints[halt].offset;
         uint32_t p = begin_tag(rp, 20);
         put_u16(rp, app->breakpoints[halt].area);
         put_u32(rp, app->breakpoints[halt].offset);
         end_tag(rp, p);
     }
+    end_tag(rp, t);
+}
+
+/* Application 2/22: the call stack of the application of the session (node 129, tag 17): halted, one
+ * entry (node 131) with the position (tag 18: area, offset) and the instance its code runs for (tag 19:
+ * area, offset; the stand-in runs no code, so it knows none: area 0xFFFF, offset -1). */
+static void app_call_stack(const request *rq, reply *rp)
+{
+    app_t *app = request_app(rq);
+    if (!app || app->state != APP_HALT)
+        return;
+    uint32_t t = begin_tag(rp, 131);
+    uint32_t p = begin_tag(rp, 18);
+    put_u16(rp, app->halt_area);
+    put_u32(rp, app->halt_offset);
+    end_tag(rp, p);
+    p = begin_tag(rp, 19);
+    put_u16(rp, 0xFFFF);
+    put_u32(rp, 0xFFFFFFFFu);
+    end_tag(rp, p);
     end_tag(rp, t);
 }
 
@@ -2946,6 +2971,7 @@ static const struct
     { 2, 19, app_set_breakpoint },
     { 2, 20, app_status },
     { 2, 21, app_delete_breakpoint },
+    { 2, 22, app_call_stack },
     { 2, 24, app_list },
     { 2, 32, app_release_forces },
     { 2, 33, app_force_list },

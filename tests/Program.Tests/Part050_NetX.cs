@@ -12,17 +12,20 @@ using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Views;
 using PELTELOR.ElreVia.DeviceEditor;
 using PELTELOR.ElreVia.DeviceObject;
+using PELTELOR.ElreVia.TaskConfig;
 using Xunit;
 
 namespace Program.Tests
 {
     // Part 050 DeviceEditorNetX: the page of a netX connector (board, channel, auto init), opened as a
     // double click opens a device, and the task-mapping sorter (TypeGuid {D634EE64-...}) that merges the
-    // I/O mappings below a netX master (the masters found by the system instance NetxInstances).
+    // I/O mappings below a netX master (the masters found by the system instance NetxInstances), which a build hands
+    // each task's mappings.
     public class Part050_NetX : IDisposable
     {
         private static readonly Guid GUID_ADDDEVICE = new Guid("{B3FFC7BE-394A-4e9c-8E85-2FE445849EF6}");
         private static readonly Guid GUID_IOMAPPING = new Guid("{D634EE64-827B-4519-B48C-950A39D0CFDF}");
+        private static readonly Guid GUID_BUILD = new Guid("{A0DA4287-64ED-459e-81F0-98AB3667A58F}");
 
         private readonly string _stFolder = Path.Combine(Path.GetTempPath(), "p050_" + Guid.NewGuid().ToString("N"));
         private IProject _project;
@@ -163,6 +166,51 @@ namespace Program.Tests
             Assert.Equal(16, x.BitSize);
             Assert.Equal(1, bit.BitSize);
             Assert.Equal("BOOL", bit.DataType);
+        }
+
+        /// <summary>The task of the kind calls the program.</summary>
+        private void SetTask(Guid task, KindOfTask kind, string stProgram)
+        {
+            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_project.Handle, task);
+            ITaskObject taskObject = (ITaskObject)mo.Object;
+            taskObject.KindOf = kind;
+            taskObject.POUs.Add(taskObject.CreatePOU(stProgram));
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+        }
+
+        [Fact]
+        public void BuildGivesEachTasksChannelsToTheSorterAndTheDeviceTheirOrder()
+        {
+            using (TaskProject tasks = new TaskProject(2))
+            {
+                _project = tasks.Project;
+                Guid plc = SystemInstances.ObjectMgr.GetAllObjects(_project.Handle, "PLC").Single();
+                Guid slave = Add(Add(plc, "88", "0000 0050", "Master"), "89", "0000 0051", "Slave");
+                tasks.AddPou("PRG_A", "PROGRAM PRG_A VAR a : DWORD; r : BOOL; END_VAR");
+                tasks.AddPou("PRG_B", "PROGRAM PRG_B VAR s : BYTE; END_VAR");
+                Guid config = tasks.Add(TaskProject.TaskConfigFactory, tasks.Application, "Task Configuration");
+                Guid taskA = tasks.Child(config, "Task");
+                Guid taskB = tasks.Add(TaskProject.TaskFactory, config, "TaskB");
+                SetTask(taskA, KindOfTask.Cyclic, "PRG_A");
+                SetTask(taskB, KindOfTask.Freewheeling, "PRG_B");
+                // Inputs and Ready are read by PRG_A, Status by PRG_B; Counter by no program: by the bus cycle task, the cyclic one.
+                IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_project.Handle, slave);
+                IParameterSet host = ((IDeviceObject)mo.Object).Connectors[0].HostParameterSet;
+                host.GetParameter(100).IoMapping.VariableMappings.AddMapping("Application.PRG_A.a", false);
+                host.GetParameter(101).IoMapping.VariableMappings.AddMapping("Application.PRG_B.s", false);
+                host.GetParameter(102).IoMapping.VariableMappings.AddMapping("Application.PRG_A.r", false);
+                SystemInstances.ObjectMgr.SetObject(mo, true, null);
+                _project.ActiveApplication = tasks.Application;
+
+                ((ICommandManager2)SystemInstances.Engine.CommandManager).ExecuteCommand(GUID_BUILD);
+
+                // Task's channels as the master's options (16#0C) have 050 give them: the byte and larger ones not mapped to a
+                // variable, those mapped to one, the bit last; then TaskB's.
+                List<IIOTaskUsage> usages = ((IDeviceObject10)Read(slave)).GetTaskMappings(tasks.Application);
+                Assert.Equal(new long[] { 103, 100, 102, 101 }, usages.Select(u => u.Parameter.Id));
+                Assert.Equal(new[] { taskA, taskA, taskA, taskB }, usages.Select(u => u.UsedTasks.Single().TaskGuid));
+                Assert.Equal(usages.Select(u => u.Parameter.Id), ((IDeviceObject10)Read(plc)).GetTaskMappings(tasks.Application).Select(u => u.Parameter.Id));
+            }
         }
     }
 }

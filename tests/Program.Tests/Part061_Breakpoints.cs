@@ -330,5 +330,44 @@ namespace Program.Tests
                 ((OnlineManager)SystemInstances.OnlineMgr).RemoveGateway(gateway.GatewayGuid);
             }
         }
+
+        [Fact]
+        public void AHaltAtABreakpointShowsTheCurrentStatementInTheOpenStEditor()
+        {
+            Guid pou = _f.P.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\nx : INT;\nEND_VAR\n");
+            IEditorView editor = _f.Open(pou);
+            EditorFrame.Type(editor.Panes[1], "x := x + 1;");
+            _f.P.Project.ActiveApplication = _f.P.Application;
+            IGateway gateway = Login(_f.P, false, "");
+            PELTELOR.ElreVia.Core.Commands.ICommand login = (PELTELOR.ElreVia.Core.Commands.ICommand)ComponentManager.Singleton.CreateInstance(new Guid("{3A1F6C20-8E4B-4D7A-9B52-0C6E1D2F3A41}"));
+            IOnlineApplication application = SystemInstances.OnlineMgr.GetApplication(_f.P.Application);
+            try
+            {
+                login.ExecuteBatch(login.CreateBatchArguments());
+                BreakpointDialog dialog = new BreakpointDialog();
+                dialog.Initialize(new ObjectId(_f.P.Project.Handle, _f.P.Application), null, true);
+                dialog.Show();
+                Field<Button>(dialog, "_okButton").PerformClick();
+                Assert.True(Manager.SetBreakpoint(dialog.Breakpoint));
+                Assert.True(Manager.EnableBreakpoint(dialog.Breakpoint));
+                application.Start();
+                Assert.Equal(ApplicationState.Halted, application.ApplicationState);
+                EditorFrame.Pump();
+
+                // The program's instance comes from the device's call stack: the editor of that instance
+                // marks the halted line (its first, line 0) in its margin.
+                Assert.Equal("PLC_PRG", application.CurrentInstancePath);
+                object arrow = Field<object>(OnlineModeOf(editor.Panes[1]), "_currentStatementMarginExtension");
+                Assert.True(Field<bool>(arrow, "_bHasCurrentStatement"));
+                Assert.Equal("PLC.Application.PLC_PRG", Field<string>(arrow, "_stCurrentInstancePath"));
+                Assert.Equal(0, Field<int>(arrow, "_nCurrentLine"));
+            }
+            finally
+            {
+                if (application.IsLoggedIn)
+                    application.Logout();
+                ((OnlineManager)SystemInstances.OnlineMgr).RemoveGateway(gateway.GatewayGuid);
+            }
+        }
     }
 }

@@ -15,6 +15,7 @@ using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Online;
 using PELTELOR.ElreVia.Core.Views;
 using PELTELOR.ElreVia.DeviceObject;
+using PELTELOR.ElreVia.SymbolConfigEditor;
 using PELTELOR.ElreVia.SymbolConfigObject;
 using Xunit;
 
@@ -246,6 +247,52 @@ namespace Program.Tests
                 SystemInstances.Engine.Frame = null;
                 frame.Dispose();
             }
+        }
+
+        [Fact]
+        public void VariablesTickedByMouseInTheEditorAreInTheSymbolFileWithTheirAccess()
+        {
+            // The test PLC, whose symbol configuration is generated as an application of its own.
+            _project.Close();
+            using (EditorFrame f = new EditorFrame())
+            {
+                Guid gvl = AddObject(f.P.Project, Part109_GVLObject.GvlFactory, f.P.Application, "GVL");
+                Part109_GVLObject.SetText(f.P.Project, gvl, "VAR_GLOBAL\r\n\tgRW : INT;\r\n\tgRO : INT;\r\nEND_VAR");
+                IEditorView view = f.Open(AddObject(f.P.Project, SymbolConfigFactory, f.P.Application, "Symbols"));
+                f.P.Project.ActiveApplication = f.P.Application;
+                ICommandManager2 commands = (ICommandManager2)SystemInstances.Engine.CommandManager;
+                commands.ExecuteCommand(GenerateCode);
+                EditorFrame.Pump();
+                Field<ToolStripMenuItem>(view, "_showUnconfiguredFromProjectToolStripButton").Checked = true;
+                EditorFrame.Pump();
+
+                // Each variable's check box (the first pixels of its name cell) ticked; gRO's access cell clicked on to Read.
+                TreeTableView tree = Field<TreeTableView>(view, "_treeTableView");
+                tree.ExpandAll();
+                EditorFrame.Pump();
+                foreach (string stName in new[] { "gRW", "gRO" })
+                    TreeTableCells.Click(tree, Row(tree, stName), 0, 5);
+                TreeTableViewNode gRO = Row(tree, "gRO");
+                // A click on the access cell gives the next access (ReadWrite, Write, Error, Read); a pause between clicks.
+                for (int i = 0; i < 4 && ((SymbolAccessRightsData)gRO.CellValues[1]).Access != SymbolAccess.Read; i++)
+                {
+                    TreeTableCells.Xdo("sleep 0.6");
+                    TreeTableCells.Click(tree, gRO, 1);
+                }
+                commands.ExecuteCommand(GenerateCode);
+
+                XElement[] nodes = XDocument.Load(Path.Combine(Path.GetDirectoryName(f.P.Project.Path), "Objects.PLC.Application.xml")).Descendants().Where(e => e.Attribute("name") != null).ToArray();
+                Assert.Equal("ReadWrite", (string)nodes.Single(e => (string)e.Attribute("name") == "gRW").Attribute("access"));
+                Assert.Equal(SymbolAccess.Read.ToString(), (string)nodes.Single(e => (string)e.Attribute("name") == "gRO").Attribute("access"));
+            }
+        }
+
+        static readonly Guid GenerateCode = new Guid("{095EB048-7E69-4a49-8C7C-3B3EFB494BC5}");
+
+        /// <summary>The shown row whose name cell reads the name.</summary>
+        static TreeTableViewNode Row(TreeTableView tree, string stName)
+        {
+            return Enumerable.Range(0, tree.VisibleRowCount).Select(tree.GetNodeAtRow).First(n => tree.Model.GetColumnRenderer(0).GetStringRepresentation(n, 0) == stName);
         }
 
         static T Field<T>(object owner, string stName)

@@ -3,7 +3,8 @@
 // signatures of its objects' declarations): a data area in which each variable of the programs and global
 // variable lists (and, below them, of the function block instances and structures they hold) has an
 // address, and a code area that holds the list of POUs (one byte a statement, so that a breakpoint
-// position of a statement has its own code position). No machine code is made.
+// position of a statement has its own code position); a program's code is that of its body (__MAIN, which
+// gets a pointer to the program's instance). No machine code is made.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -32,10 +33,12 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         private static long s_lTimeStamp;
 
         private readonly PreCompileContext _precompileContext;
-        private readonly string _stFingerprint;
+        private string _stFingerprint;
         private readonly Dictionary<string, DataSlot> _slots = new Dictionary<string, DataSlot>(StringComparer.OrdinalIgnoreCase);
         private readonly List<CompiledPOU> _compiledPOUs = new List<CompiledPOU>();
         private readonly Dictionary<int, Guid> _pouObjects = new Dictionary<int, Guid>();
+        /// <summary>The signatures of the programs' bodies (__MAIN), whose code the compiled POU of a program is.</summary>
+        private readonly List<Signature> _bodies = new List<Signature>();
         private readonly PlainCodegenerator _codegenerator;
         private int _nDataSize;
         private int _nCodeSize;
@@ -59,8 +62,14 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             TimeStampContext = TimeStampPool = System.Threading.Interlocked.Increment(ref s_lTimeStamp);
             foreach (ISignature signature in _precompileContext.AllSignatures)
             {
-                if (signature.POUType == Operator.PROGRAM || signature.POUType == Operator.VAR_GLOBAL)
-                    LayoutInstance(signature.OrgName, signature, 0);
+                if (signature.POUType != Operator.PROGRAM && signature.POUType != Operator.VAR_GLOBAL)
+                    continue;
+                int nStart = _nDataSize;
+                LayoutInstance(signature.OrgName, signature, 0);
+                // A program's instance (which its body's __INSTANCEPOINTER points to): the data of its variables.
+                if (signature.POUType == Operator.PROGRAM)
+                    _slots[signature.OrgName] = new DataSlot { InstancePath = signature.OrgName, Offset = nStart, Size = _nDataSize - nStart,
+                        Variable = new DeclaredVariable(signature.OrgName, new DeclaredUserdefType(new NameExpression(signature.OrgName)), null, null, null, new VarFlag[0]) };
             }
             // The variables of a global variable list are reached by their own names too.
             foreach (ISignature signature in _precompileContext.AllSignatures.Where(s => s.POUType == Operator.VAR_GLOBAL))
@@ -90,6 +99,14 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                 CompiledPOU cpou = _precompileContext.GetCompiledPOU(signature.ObjectGuid) as CompiledPOU;
                 if (cpou == null || _pouObjects.ContainsValue(signature.ObjectGuid))
                     continue;
+                // A program's code is that of its body (__MAIN), called with a pointer to the program's instance
+                // at the start of its frame.
+                if (signature.POUType == Operator.PROGRAM)
+                {
+                    Signature body = new Signature(DeclaredSignature.NewId(), "__MAIN", Operator.PROGRAM, 0, new Variable("__INSTANCEPOINTER", TypeClass.Pointer, 0)) { ObjectGuid = signature.ObjectGuid, ParentSignatureId = signature.Id };
+                    _bodies.Add(body);
+                    cpou = new CompiledPOU(body, null, cpou.Name) { BreakpointList = cpou.BreakpointList };
+                }
                 _codegenerator.Generate(cpou, false);
                 cpou.TimeStamp = TimeStampContext;
                 cpou.Flags = CompiledPOUFlags.BodyExists;
@@ -309,6 +326,13 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             get { return _stFingerprint; }
         }
 
+        /// <summary>Takes the application's language models anew once the context is in place: those made from it
+        /// (the symbol configuration's, part 133) are then what a later check finds, and the context is up to date.</summary>
+        internal void TakeFingerprint()
+        {
+            _stFingerprint = Fingerprint(ApplicationGuid);
+        }
+
         public ICodegenerator Codegenerator
         {
             get { return _codegenerator; }
@@ -330,9 +354,10 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             return _compiledPOUs.FirstOrDefault(c => _pouObjects[c.SignatureId] == objectGuid);
         }
 
+        /// <summary>The compiled POU of the signature (for a program that of its body).</summary>
         public ICompiledPOU GetCompiledPOUById(int nSignatureId)
         {
-            return _compiledPOUs.FirstOrDefault(c => c.SignatureId == nSignatureId);
+            return _compiledPOUs.FirstOrDefault(c => c.SignatureId == nSignatureId || (_bodies.Contains(c.Signature) && c.Signature.ParentSignatureId == nSignatureId));
         }
 
         public ISignature GetSignature(Guid objectGuid)
@@ -347,7 +372,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
         public ISignature GetSignatureById(int nSignatureId)
         {
-            return GetAllSignaturesFlatEx().FirstOrDefault(s => s.Id == nSignatureId);
+            return GetAllSignaturesFlatEx().FirstOrDefault(s => s.Id == nSignatureId) ?? _bodies.FirstOrDefault(s => s.Id == nSignatureId);
         }
 
         public ISignature[] GetSubSignatures(Guid objectGuid)

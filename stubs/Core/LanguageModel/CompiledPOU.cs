@@ -118,15 +118,17 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
     public class CompiledPOU : ICompiledPOU5
     {
-        /// <summary>The POU of the signature, with its body.</summary>
-        public CompiledPOU(Signature signature, IStatement body)
+        /// <summary>The POU of the signature, with its body; its name is the signature's, or the one given (a
+        /// program's, whose signature is that of its body).</summary>
+        public CompiledPOU(Signature signature, IStatement body, string stName = null)
         {
             Signature = signature;
             ParseTree = body;
+            Name = stName ?? signature.Name;
         }
 
         public Signature Signature { get; private set; }
-        public string Name { get { return Signature.Name; } }
+        public string Name { get; private set; }
         public int SignatureId { get { return Signature.Id; } }
         public IStatement ParseTree { get; private set; }
         public ICompiledCode CompiledCode { get; set; }

@@ -87,10 +87,11 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             get { return this; }
         }
 
-        /// <summary>The type that an array, pointer or reference is made of; null for other types.</summary>
+        /// <summary>The type that an array, pointer or reference is made of; an elementary type is its own (098 and 032
+        /// read a parsed type's class and element size from it); null for other types.</summary>
         public virtual ICompiledType BaseType
         {
-            get { return null; }
+            get { return GetType() == typeof(DeclaredType) ? this : null; }
         }
 
         public virtual int Size(IScope scope)
@@ -490,8 +491,14 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             POUType = pouType;
             OrgName = stOrgName;
             _attributes = attributes ?? new DeclaredAttributes();
-            Id = System.Threading.Interlocked.Increment(ref s_nNextId);
+            Id = NewId();
             LibraryPath = string.Empty;
+        }
+
+        /// <summary>A signature id not given yet (the compile context's signatures of program bodies take theirs here too).</summary>
+        internal static int NewId()
+        {
+            return System.Threading.Interlocked.Increment(ref s_nNextId);
         }
 
         public int Id { get; private set; }

@@ -2,7 +2,8 @@
 // commands use it. It checks the bodies of the application's POUs and methods against the declarations
 // of its precompile context (a name that nothing declares is an error at its line), reports the language
 // models' {warning '...'} and {error '...'} pragmas at their lines and writes the result
-// to the build messages; a code generation (LanguageModelManager.Online.cs) then lays out the application
+// to the build messages; a build without errors makes the task mappings of the I/O configuration
+// (LanguageModelManager.TaskMappings.cs); a code generation (LanguageModelManager.Online.cs) then lays out the application
 // in a compile context (no machine code). It also compares the signatures of two library versions.
 using System;
 using System.Collections.Generic;
@@ -60,6 +61,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             int nErrors = messages.Count(m => (m.Severity & (Severity.Error | Severity.FatalError)) != 0);
             int nWarnings = messages.Count(m => m.Severity == Severity.Warning);
             storage.AddMessage(category, new CompilerMessage(string.Format("Compile complete -- {0} errors, {1} warnings", nErrors, nWarnings), Severity.Text));
+            if (nErrors == 0)
+                BuildTaskMappings(applicationGuid);
 
             // Code generation: the objects that add their own language models make them now, then the
             // variables are placed and the POUs listed (CompileContext) before the compile is reported done.
@@ -71,6 +74,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                 AddLanguageModelEventHandler addLateLanguageModel = AddLateLanguageModel;
                 if (addLateLanguageModel != null)
                     addLateLanguageModel(this, new AddLanguageModelEventArgs(applicationGuid));
+                _compileContexts[applicationGuid].TakeFingerprint();
                 CompileEventHandler afterLocation = AfterLocation;
                 if (afterLocation != null)
                     afterLocation(this, new CompileEventArgs(applicationGuid));
@@ -92,6 +96,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                 beforeClearAll(this, EventArgs.Empty);
             _compilerMessages.Clear();
             _compileContexts.Clear();
+            _taskUsages.Clear();
             SystemInstances.MessageStorage.ClearMessages(new BuildMessageCategory());
         }
 

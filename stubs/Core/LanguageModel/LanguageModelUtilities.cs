@@ -78,6 +78,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                 }
                 ICompileContext context = ((ILanguageModelManager20)SystemInstances.LanguageModelMgr).GetCompileContext(applicationGuid);
                 ISignature scope = context != null && nSignatureId >= 0 ? context.GetSignatureById(nSignatureId) : null;
+                // A program's body (__MAIN) sees the variables of its program.
+                if (scope != null && scope.Name == "__MAIN")
+                    scope = context.GetSignatureById(scope.ParentSignatureId);
                 return Typify(applicationGuid, scope != null ? scope.Name : null, expression, list);
             }
 
