@@ -124,6 +124,34 @@ namespace Program.Tests
             }
         }
 
+        /// <summary>A new local device (no EDS imported) gets its dictionary from its description's EDS when it is added:
+        /// with an input area set, Export EDS File writes the identity and the area's TxPDO, which the EDS converter reads.</summary>
+        [Fact]
+        public void NewLocalDeviceWithAnInputAreaExportsAnEdsWithItsVendorAndTxPdo()
+        {
+            IProject project = AddLocalDevice();
+            IConnector connector = ((IDeviceObject)SystemInstances.ObjectMgr.GetObjectToRead(project.Handle, SystemInstances.ObjectMgr.GetAllObjects(project.Handle, "Device").Single()).Object).Connectors.Cast<IConnector>().Single();
+            CANSlaveParams slave = new CANSlaveParams();
+            ConfigHelper.ReadConfig(connector, slave);
+            Assert.NotNull(slave.OD.GetObject(0x1018));
+
+            // The general page's Edit I/O area: one input area of two bytes.
+            slave.liIoRange.Add(new IORange { IOType = IORangeEnum.Input, stRangeName = "Inputs", stDatatype = "USINT", nCount = 2, uiIndex = 0x2000 });
+            object helper = Activator.CreateInstance(typeof(ConfigHelper).Assembly.GetType("PELTELOR.ElreVia.DeviceEditorCANbusDevice.IoRangeHelper", true), slave.OD, slave.liIoRange);
+            helper.GetType().GetMethod("CreatePDOMappings").Invoke(helper, null);
+            helper.GetType().GetMethod("SaveToOD").Invoke(helper, null);
+
+            string stExported = Path.Combine(_stFolder, "Local.eds");
+            object export = Create("EDSExport");
+            Assert.True((bool)export.GetType().GetMethod("SaveEdsFile", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(export, new object[] { stExported, slave }));
+            IDeviceDescription installed = Repository.GetAllDevices().Cast<IDeviceDescription>().Single(d => d.DeviceInfo.Name == "Test Local Device");
+            Repository.RemoveDevice(installed.DeviceIdentification, null);
+            Assert.Equal("Test Vendor", installed.DeviceInfo.Vendor);
+            string[] names = Texts(Describe(stExported), "//Parameter/Name");
+            Assert.Contains("Vendor ID", names);
+            Assert.Contains("Inputs_1", names);
+        }
+
         [Theory]
         [InlineData("$NODEID+384")]
         [InlineData("$NODEID + 0x180")]

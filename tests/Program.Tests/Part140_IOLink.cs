@@ -104,6 +104,13 @@ namespace Program.Tests
         /// <summary>Clicks the button of the editor's parameter page and waits for the services it starts.</summary>
         private static void Click(DeviceEditorView view, string stButton)
         {
+            ((Button)ShowParameterPage(view).Controls.Find(stButton, true).Single()).PerformClick();
+            Pump(200);
+        }
+
+        /// <summary>Brings the editor's parameter page to the front.</summary>
+        private static Control ShowParameterPage(DeviceEditorView view)
+        {
             Control page = view.ConnectorEditors.Pages.Single(p => p is ParameterPage).Control;
             for (Control c = page; c != null; c = c.Parent)
             {
@@ -111,8 +118,7 @@ namespace Program.Tests
                     ((TabControl)c.Parent).SelectedTab = (TabPage)c;
             }
             Pump(100);
-            ((Button)page.Controls.Find(stButton, true).Single()).PerformClick();
-            Pump(200);
+            return page;
         }
 
         /// <summary>Opens the device's default editor in a shown main window, as a double click does.</summary>
@@ -278,6 +284,26 @@ namespace Program.Tests
             Click(view, "btnRead");
 
             Assert.Equal(new byte[] { 2, 88 }, Variable(setpoint).GetRawValue());
+        }
+
+        /// <summary>F2 on the focused row opens the Value cell's editor, though Mono's list takes F2 (code 'q') for its search by typed text.</summary>
+        [Fact]
+        public void F2OnTheSetpointRowOpensItsValueEditor()
+        {
+            Guid plc, master;
+            DeviceEditorView view = Open(AddSensor(out plc, out master));
+            ITreeTableNode setpoint = ParameterMenuRow(view, "V_Setpoint");
+            TreeTableView table = (TreeTableView)ShowParameterPage(view).Controls.Find("treeTableView", true).Single();
+            TreeTableViewNode row = table.GetViewNode(setpoint);
+            row.Selected = true;
+            row.Focus();
+            Assert.Empty(table.Controls.Find("textBoxValue", true));
+
+            // The key as the list gets it: its KeyDown handlers, Mono's own first.
+            typeof(Control).GetMethod("OnKeyDown", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(table.Controls.OfType<ListView>().Single(), new object[] { new KeyEventArgs(Keys.F2) });
+            Pump(100);
+
+            Assert.Single(table.Controls.Find("textBoxValue", true));
         }
 
         [Fact]

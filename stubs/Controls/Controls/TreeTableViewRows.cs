@@ -59,6 +59,10 @@ namespace PELTELOR.ElreVia.Controls.Controls
         /// <summary>Right or '+' expands the focused row, Left or '-' collapses it.</summary>
         private void OnListViewKeyDown(object sender, KeyEventArgs e)
         {
+            // Mono's list has marked the key handled where its code reads as a letter (its search by typed text),
+            // so also F1 to F11 and the keypad's keys (codes 'a' to 'z'), which type no letter: F2 and '+'/'-' go on here.
+            if (e.KeyCode >= Keys.NumPad1 && e.KeyCode <= Keys.F11)
+                e.Handled = false;
             OnKeyDown(e);
             if (!e.Handled && EditOnKey(e))
                 e.Handled = true;
