@@ -559,10 +559,8 @@ namespace PELTELOR.ElreVia.NWLObject
         internal static bool OperatorLikeCall(IBoxTreeBox ibtb)
         {
             // Instance must be non-null. The result is true only for a box with no instance
-            // expression whose call type is none of Add, Mul and Empty.
+            // expression whose call type is not Empty.
             return ibtb.Instance.OperandExpr == null &&
-            ibtb.CallType != Operator.Add &&
-            ibtb.CallType != Operator.Mul &&
             ibtb.CallType != Operator.Empty;
         }
 

@@ -102,22 +102,28 @@ namespace Program.Tests
         [Fact]
         public void AnFbdOperatorBoxAndAnLdContactOnACoilGiveTheirAssignmentsToTheLanguageModel()
         {
-            // FBD: the box AND(a, b) on the output c
+            // FBD: the boxes AND(a, b) and ADD(a, b) (an IL operator, no keyword) on the output c
             Guid fbd = AddFbdProgram();
-            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_project.Project.Handle, fbd);
-            IBoxTreeAssign assign = (IBoxTreeAssign)((INWLImplementationObject)((IPOUObject)mo.Object).Implementation).GetNetwork(0).GetTree(0);
-            IBoxTreeBox and = (IBoxTreeBox)ComponentManager.Singleton.CreateInstance(new Guid("{ACFC6F68-8E3A-4af5-BF81-3DD512095A46}"));
-            and.BoxType = "AND";
-            foreach (string stInput in new[] { "a", "b" })
+            IMetaObject mo;
+            IBoxTreeAssign assign;
+            foreach (string stBox in new[] { "AND", "ADD" })
             {
-                IBoxTreeOperand input = (IBoxTreeOperand)ComponentManager.Singleton.CreateInstance(new Guid("{9DE7F100-1B87-424c-A62E-45B0CFC85ED2}"));
-                input.Operand.OperandExpr = stInput;
-                and.AppendInputItem(input);
+                mo = SystemInstances.ObjectMgr.GetObjectToModify(_project.Project.Handle, fbd);
+                assign = (IBoxTreeAssign)((INWLImplementationObject)((IPOUObject)mo.Object).Implementation).GetNetwork(0).GetTree(0);
+                IBoxTreeBox box = (IBoxTreeBox)ComponentManager.Singleton.CreateInstance(new Guid("{ACFC6F68-8E3A-4af5-BF81-3DD512095A46}"));
+                box.BoxType = stBox;
+                foreach (string stInput in new[] { "a", "b" })
+                {
+                    IBoxTreeOperand input = (IBoxTreeOperand)ComponentManager.Singleton.CreateInstance(new Guid("{9DE7F100-1B87-424c-A62E-45B0CFC85ED2}"));
+                    input.Operand.OperandExpr = stInput;
+                    box.AppendInputItem(input);
+                }
+                assign.RValue = box;
+                assign.Outputs.List[0].OperandExpr = "c";
+                SystemInstances.ObjectMgr.SetObject(mo, true, null);
+                Assert.Contains(stBox == "AND" ? "c := (a AND b);" : "c := (a + b);", ModelBody(fbd));
+                Assert.DoesNotContain("error", ModelBody(fbd));
             }
-            assign.RValue = and;
-            assign.Outputs.List[0].OperandExpr = "c";
-            SystemInstances.ObjectMgr.SetObject(mo, true, null);
-            Assert.Contains("c := (a AND b);", ModelBody(fbd));
 
             // LD: a new network's contact and coil (option content 1)
             Options["DefaultLDContent"] = 1;

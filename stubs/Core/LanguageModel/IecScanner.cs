@@ -74,6 +74,12 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             "ANY_CHARS", "ANY_STRING", "ANY_CHAR", "ANY_DATE"
         };
 
+        /// <summary>The IL operators that are no keywords (IL: ADD b, an FBD box ADD); followed by '(' they name a call (ST: ADD(a, b)).</summary>
+        private static readonly HashSet<string> IL_OPERATORS = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
+        {
+            "ADD", "SUB", "MUL", "DIV", "GT", "GE", "EQ", "NE", "LE", "LT"
+        };
+
         /// <summary>The type names that may prefix a literal (TYPE#value), and the token each gives.</summary>
         private static readonly Dictionary<string, TokenType> LITERAL_PREFIXES = new Dictionary<string, TokenType>(StringComparer.OrdinalIgnoreCase)
         {
@@ -723,7 +729,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             }
             if (string.Equals(stWord, "TRUE", StringComparison.OrdinalIgnoreCase) || string.Equals(stWord, "FALSE", StringComparison.OrdinalIgnoreCase))
                 return TokenType.BOOLEAN;
-            if (IsKeyword(stWord))
+            if (IsKeyword(stWord) || IL_OPERATORS.Contains(stWord) && !_stText.Substring(_nPos).TrimStart().StartsWith("("))
                 return TokenType.Operator;
             return !AllowMultipleUnderlines && stWord.Contains("__") ? TokenType.Error : TokenType.Identifier;
         }
