@@ -143,12 +143,17 @@ namespace Program.Tests
         [Fact]
         public void FunctionBlockWithMethodAndPropertyAddedInTheWindowStayAfterReopening()
         {
+            bool bLanguageShown = false;
             RunAddObject(_app, "POU...", dialog =>
             {
+                // The dialog grows its page's panel to the page: the language combo lies inside it.
+                ComboBox language = Find<ComboBox>(dialog, "_languageComboBox");
+                bLanguageShown = language.Parent.Top + language.Bottom <= language.Parent.Parent.ClientSize.Height;
                 Find<TextBox>(dialog, "_nameTextBox").Text = "FB1";
                 Find<RadioButton>(dialog, "_functionBlockRadioButton").Checked = true;
                 ((Button)dialog.AcceptButton).PerformClick();
             });
+            Assert.True(bLanguageShown);
             Guid fb = SystemInstances.ObjectMgr.GetAllObjects(_project.Handle, "FB1").Single();
             RunAddObject(fb, "Method...", dialog => ((Button)dialog.AcceptButton).PerformClick());
             RunAddObject(fb, "Property...", dialog =>

@@ -361,6 +361,9 @@ namespace Program.Tests
                 Assert.True(Field<bool>(arrow, "_bHasCurrentStatement"));
                 Assert.Equal("PLC.Application.PLC_PRG", Field<string>(arrow, "_stCurrentInstancePath"));
                 Assert.Equal(0, Field<int>(arrow, "_nCurrentLine"));
+                // View > Call Stack: its header names the halted application.
+                IView callStack = _f.Frame.OpenView(CallstackViewFactory.TypeGuid, null);
+                Assert.Equal("PLC.Application", Field<TD.SandBar.LabelItem>(callStack, "_labelApplicationName").Text);
             }
             finally
             {

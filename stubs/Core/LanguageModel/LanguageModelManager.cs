@@ -307,8 +307,12 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             return SystemInstances.ObjectMgr != null ? PreCompileContext.Build(applicationGuid) : null;
         }
 
+        /// <summary>The name that the application's instance paths begin with, after its device: "PLC.Application".</summary>
         public string GetApplicationNameByGuid(Guid applicationGuid)
         {
+            foreach (IProject project in SystemInstances.Engine.Projects.Projects)
+                if (SystemInstances.ObjectMgr.ExistsObject(project.Handle, applicationGuid))
+                    return PELTELOR.ElreVia.OnlineCommands.MultipleDownloadCommand.DevicePrefixedName(project.Handle, SystemInstances.ObjectMgr.GetMetaObjectStub(project.Handle, applicationGuid));
             return null;
         }
 
