@@ -63,6 +63,9 @@ namespace ApplicationComposerDeviceDiagnosis
 			m_Messages.Clear();
 			foreach (IModuleInstance mi in GH.FilterForDeviceDiagnosis(GH.EnumAllOfType<IModuleInstance>(nProjectHandle)))
 				GenerateForInstance(nProjectHandle, mi, (IGenSettings)settings);
+			// The user is told what kept the run from generating.
+			foreach (string stMessage in m_Messages)
+				SystemInstances.Engine.MessageService.Warning(stMessage);
 		}
 
 		/// <summary>The application the instance is in, Guid.Empty if it is in none.</summary>

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.VisualElem;
 using PELTELOR.ElreVia.VisualObject;
 
@@ -42,10 +43,22 @@ namespace ApplicationComposerDeviceDiagnosis
 			get { return VH.FindElemByName(DDGVisu, VH.ELEM_VISULINE); }
 		}
 
-		/// <summary>A copy of the page template's line element under the name given.</summary>
+		/// <summary>A copy of the page template's line element under the name given, made through the archive as
+		/// VH.CopyVisuObj copies a visualization: a clone shares the element's place with the template and the
+		/// other lines.</summary>
 		public IVisualElem15 CreateLine(string stName)
 		{
-			IVisualElem15 ve = (IVisualElem15)((ICloneable)LineTemplate).Clone();
+			IVisualElem15 ve;
+			using (System.IO.MemoryStream stream = new System.IO.MemoryStream())
+			{
+				IArchiveWriter writer = GH.CreateInstance<IArchiveWriter>(VH.GUID_NEWBINARYARCHIVEWRITER);
+				writer.Initialize(stream, System.Text.Encoding.UTF8);
+				writer.Save((IArchivable)LineTemplate);
+				stream.Seek(0, System.IO.SeekOrigin.Begin);
+				IArchiveReader reader = GH.CreateInstance<IArchiveReader>(VH.GUID_NEWBINARYARCHIVEREADER);
+				reader.Initialize(stream);
+				ve = (IVisualElem15)reader.Load();
+			}
 			ve.InstanceName = stName;
 			return ve;
 		}

@@ -1,7 +1,10 @@
 // Part of the stand-in for the platform: the application composer's generate run ("Generate", batch
-// "composer generate"): runs the generators of the composer's extensions for the primary project.
+// "composer generate"): runs the generators of the composer's extensions for the primary project; from the
+// menu it first shows the generators' settings, each in its editor.
 using System;
 using System.Drawing;
+using System.Linq;
+using System.Windows.Forms;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Commands;
 using PELTELOR.ElreVia.Core.Components;
@@ -27,8 +30,40 @@ namespace PELTELOR.ElreVia.Composer
 
         public string[] BatchCommand { get { return new[] { "composer", "generate" }; } }
 
+        /// <summary>The composer's settings dialog: a page for each generator with settings, in its editor; Generate keeps
+        /// what the editors saved, Cancel generates nothing.</summary>
         public string[] CreateBatchArguments()
         {
+            int nProjectHandle = SystemInstances.Engine.Projects.PrimaryProject.Handle;
+            var editors = new System.Collections.Generic.Dictionary<IGeneratorFactory2, IGeneratorSettingsEditor>();
+            using (Form form = new Form { Text = "Generator Settings", FormBorderStyle = FormBorderStyle.FixedDialog, MinimizeBox = false, MaximizeBox = false, ShowInTaskbar = false, StartPosition = FormStartPosition.CenterParent, ClientSize = new Size(440, 390) })
+            {
+                TabControl tabs = new TabControl { Location = new Point(8, 8), Size = new Size(424, 340) };
+                Button ok = new Button { Text = "Generate", Location = new Point(276, 356), Size = new Size(75, 25) };
+                Button cancel = new Button { Text = "Cancel", Location = new Point(357, 356), Size = new Size(75, 25) };
+                ok.Click += (s, e) => form.DialogResult = DialogResult.OK;
+                cancel.Click += (s, e) => form.DialogResult = DialogResult.Cancel;
+                foreach (IGeneratorFactory2 factory in ComposerHelper.Extensions.SelectMany(e => e.GeneratorFactories).OfType<IGeneratorFactory2>())
+                {
+                    IGeneratorSettingsEditor editor = factory.CreateSettingsEditor();
+                    editor.OnValidityChanged += (s, e) => ok.Enabled = e.Data;
+                    editor.Initialize(GetGeneratorSettings(nProjectHandle, factory));
+                    TabPage page = new TabPage(factory.Name);
+                    editor.Control.Dock = DockStyle.Fill;
+                    page.Controls.Add(editor.Control);
+                    tabs.TabPages.Add(page);
+                    editors[factory] = editor;
+                }
+                if (editors.Count == 0)
+                    return new string[0];
+                form.Controls.AddRange(new Control[] { tabs, ok, cancel });
+                form.AcceptButton = ok;
+                form.CancelButton = cancel;
+                if (form.ShowDialog() != DialogResult.OK)
+                    return null;
+                foreach (var pair in editors)
+                    SetGeneratorSettings(nProjectHandle, pair.Key, pair.Value.Save());
+            }
             return new string[0];
         }
 

@@ -69,10 +69,13 @@ namespace Program.Tests
                     .SetValue(control, sequence.GetSequenceStep((IModuleInstance)editor.P.Read(root).Object).Cell);
                 IListCommand command = (IListCommand)ComponentManager.Singleton.CreateInstance(AddStepAfter);
                 Assert.Equal(new[] { "SeqStep" }, command.Subcommands);
+                // The frame's context menu shows it (a list command's IsVisible); the tab shows the new step at once.
+                Assert.True(command.IsVisible(true));
                 command.ExecuteBatch(command.CreateBatchArguments(0));
+                Guid step = SystemInstances.ObjectMgr.GetAllObjects(editor.P.Project.Handle, "SeqStep").Single();
+                Assert.NotNull(sequence.GetSequenceStep((IModuleInstance)editor.P.Read(step).Object));
 
                 editor.P.Reopen();
-                Guid step = SystemInstances.ObjectMgr.GetAllObjects(editor.P.Project.Handle, "SeqStep").Single();
                 IModuleInstance added = (IModuleInstance)editor.P.Read(step).Object;
                 Assert.Equal("SeqStep", added.MetaData.ModuleName);
                 Assert.Equal("Seq1", added.Parent.InstanceName);

@@ -42,8 +42,10 @@ namespace Program.Tests
             File.WriteAllText(Path.Combine(_stModules, "DeviceDiagnosis.module"),
                 "MODULE DeviceDiagnosis IMPLEMENTED_BY FB_DeviceDiagnosis\r\nSEC Toplevel\r\n    GVLName := 'GVL_DDG';\r\nEND_SEC\r\n");
             Run(ReadModuleDecls, _stModules);
-            ((IDeviceRepository)SystemInstances.Get(typeof(IDeviceRepository).FullName)).ImportDevice(Path.Combine(Platform.BinFolder, "Data", "Devices", "TestModbusTcpMaster.devdesc.xml"), null);
+            foreach (string stDevice in new[] { "TestModbusTcpMaster", "TestModbusTcpSlave" })
+                ((IDeviceRepository)SystemInstances.Get(typeof(IDeviceRepository).FullName)).ImportDevice(Path.Combine(Platform.BinFolder, "Data", "Devices", stDevice + ".devdesc.xml"), null);
             Run(InsertDevice, _p.Project.Handle.ToString(), Find("PLC").ToString(), "0", "88", "0000 0088", "1.0.0.0", "Master");
+            Run(InsertDevice, _p.Project.Handle.ToString(), Find("Master").ToString(), "0", "115", "0000 0073", "3.5.1.0", "Slave");
             Guid gdInstance = ((IModuleHelpers2)new ComposerHelper()).AddToplevelModule("Diag", ComposerHelper.Repository.Find("DeviceDiagnosis"));
             _instance = _p.Read<IModuleInstance>(gdInstance);
         }
@@ -115,7 +117,7 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void GeneratingForTwoDevicesCreatesTheirDiagnosisVisualizationsFromTheTemplatesTheSettingsName()
+        public void GeneratingForDevicesOnThreeLevelsCreatesTheirDiagnosisVisualizationsFromTheTemplatesTheSettingsName()
         {
             _p.Project.ActiveApplication = _p.Application;
             AddTemplate("DDGPage", 0x0000FF);
@@ -135,13 +137,17 @@ namespace Program.Tests
 
                 Assert.Empty(generator.Messages);
                 Assert.Equal(0xFF0000, BackgroundOf("PLC_DDG"));
-                Assert.Equal(0x00FF00, BackgroundOf("Master_DDG"));
-                // The instance's page: a copy of the page template with a frame for each device and a line between them.
+                Assert.Equal(0xFFFF00, BackgroundOf("Master_DDG"));
+                Assert.Equal(0x00FF00, BackgroundOf("Slave_DDG"));
+                // The instance's page: a copy of the page template with a frame for each device and a line to its parent's, each in its place.
                 IVisualObject page;
                 bool bResize;
                 Assert.True(new VisuExtender().GetPageVisuForInstance(_instance, out page, out bResize));
                 Assert.Equal(0x0000FF, ((IVisualElemList3)page.VisualElemList).Background.BackgroundColor);
-                Assert.Equal(new[] { "PLC:VisuFbFrame", "Master:VisuFbFrame", "Line:VisuFbElemLine" }, page.VisualElemList.Cast<IVisualElem>().Select(e => e.InstanceName + ":" + e.TypeName).ToArray());
+                Assert.Equal(new[] { "PLC:VisuFbFrame", "Master:VisuFbFrame", "Line:VisuFbElemLine", "Slave:VisuFbFrame", "Line_1:VisuFbElemLine" }, page.VisualElemList.Cast<IVisualElem>().Select(e => e.InstanceName + ":" + e.TypeName).ToArray());
+                System.Drawing.Rectangle[] lines = page.VisualElemList.Cast<IVisualElem>().Where(e => e.TypeName == "VisuFbElemLine")
+                    .Select(e => { System.Drawing.Rectangle r = System.Drawing.Rectangle.Empty; e.GetRect(ref r, false, true); return r; }).ToArray();
+                Assert.NotEqual(lines[0], lines[1]);
             }
             finally
             {

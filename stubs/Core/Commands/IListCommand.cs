@@ -4,7 +4,7 @@ using System.Drawing;
 
 namespace PELTELOR.ElreVia.Core.Commands
 {
-    public interface IListCommand : ICommand
+    public interface IListCommand : IStandardCommand
     {
         string[] Subcommands { get; }
         string[] CreateBatchArguments(int nIndex);
@@ -17,7 +17,6 @@ namespace PELTELOR.ElreVia.Core.Commands
 
     public interface IListCommand3 : IListCommand2
     {
-        bool IsVisible(bool bContextMenu);
         string[] CreateBatchArguments(int nIndex, bool bInvokedByContextMenu);
     }
 }

@@ -457,8 +457,6 @@ namespace PELTELOR.ElreVia.Core.Views
         {
             if (command is IStandardCommand)
                 return ((IStandardCommand)command).IsVisible(bContextMenu);
-            if (command is IListCommand3)
-                return ((IListCommand3)command).IsVisible(bContextMenu);
             return !bContextMenu;
         }
 

@@ -288,8 +288,8 @@ namespace PELTELOR.ElreVia.ComposerSequenceEditor
 
 			foreach (IPSChange iPSChange in e.Changes)
 			{
-				System.Reflection.Module mo = iPSChange.AffectedNode.ObjectType.Module;
-				if (mo.Name.Contains("applicationcomposer"))
+				// The application composer's objects (the stand-in composer's, in the platform assembly).
+				if (typeof(ComposerObject).IsAssignableFrom(iPSChange.AffectedNode.ObjectType))
 				{
 					// Only changes made outside this editor clear the undo history, and only when
 					// the affected node is the shown instance or lies below it.
