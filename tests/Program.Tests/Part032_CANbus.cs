@@ -201,6 +201,22 @@ namespace Program.Tests
             Assert.Equal(new[] { "16#1800[Inputs 1-8 16#2000:16#01]" }, Pdos(pages[3]));
         }
 
+        [Fact]
+        public void SdoSetupNewOffersTheObjectsOfTheNodesEds()
+        {
+            Guid node = AddNodes("Node");
+            DeviceEditorView view = Open(node);
+            IEditorPage sdo = ((PELTELOR.ElreVia.DeviceEditorCANbus.CANopenRemoteDeviceConnectorEditor)view.ConnectorEditors.Editors.Single()).AllPages[4];
+            TabControl tabs = view.Controls.OfType<TabControl>().Single();
+            tabs.SelectedTab = tabs.TabPages.Cast<TabPage>().Single(t => t.Tag == sdo);
+            Pump(200);
+
+            // New on the SDO Setup page lists the objects of the EDS that 040 installed with the description
+            // (its native description, found through the description's additional files).
+            string[] astRows = RowsOfDialog<PELTELOR.ElreVia.DeviceEditorCANbus.RemoteDeviceSDOSelect>(() => Find<Button>(sdo, "_btNew").PerformClick(), "_parametersTree");
+            Assert.Contains(astRows, r => r.Contains("Producer Heartbeat Time"));
+        }
+
         private static readonly Guid CANbusMessageCategoryGuid = new Guid("{20FBC011-8041-406f-BC58-EDBFA04369AA}");
 
         private static IMessage[] CANbusMessages()

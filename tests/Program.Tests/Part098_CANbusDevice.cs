@@ -140,6 +140,13 @@ namespace Program.Tests
             object helper = Activator.CreateInstance(typeof(ConfigHelper).Assembly.GetType("PELTELOR.ElreVia.DeviceEditorCANbusDevice.IoRangeHelper", true), slave.OD, slave.liIoRange);
             helper.GetType().GetMethod("CreatePDOMappings").Invoke(helper, null);
             helper.GetType().GetMethod("SaveToOD").Invoke(helper, null);
+            // The Edit I/O Area dialog counts the PDOs of its areas: the two bytes take one of 512.
+            using (PELTELOR.ElreVia.DeviceEditorCANbusDevice.Controls.FormEditIORange form = new PELTELOR.ElreVia.DeviceEditorCANbusDevice.Controls.FormEditIORange(slave))
+            {
+                form.Show();
+                Pump(100);
+                Assert.Equal("1/512", form.Controls.Find("_tbUsedTxPDOs", true).Single().Text);
+            }
 
             string stExported = Path.Combine(_stFolder, "Local.eds");
             object export = Create("EDSExport");

@@ -246,6 +246,8 @@ namespace PELTELOR.ElreVia.DeviceObject.DeviceDescriptionBuilder
                 version = Add(_doc.DocumentElement, "ImportPluginVersion");
             if (version != null)
                 version.InnerText = _importPluginVersion.ToString();
+            _strings.SetAttribute("namespace", _stStringsNamespace);
+            _files.SetAttribute("namespace", _stFilesNamespace);
             // The modules follow the device, as the repository reads them.
             if (_modules != null)
                 _doc.DocumentElement.AppendChild(_modules);

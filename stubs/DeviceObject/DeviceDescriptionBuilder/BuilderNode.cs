@@ -41,9 +41,9 @@ namespace PELTELOR.ElreVia.DeviceObject.DeviceDescriptionBuilder
         // Device info
         public void AddFileRef(string stKey, IBuilderFileRef fileRef)
         {
-            XmlElement file = Builder.Add(Element, "AdditionalFiles");
+            XmlElement file = Builder.Add(Element["AdditionalFiles"] ?? Builder.Add(Element, "AdditionalFiles"), "File", ((BuilderStringRef)fileRef).Value);
             file.SetAttribute("key", stKey);
-            file.InnerText = ((BuilderStringRef)fileRef).Name;
+            file.SetAttribute("name", ((BuilderStringRef)fileRef).Name);
         }
 
         public void AddCategory(int nCategory)
