@@ -80,12 +80,12 @@ namespace Program.Tests
             return ((IVisualElemList3)_p.Read<IVisualObject>(Find(stVisu)).VisualElemList).Background.BackgroundColor;
         }
 
-        /// <summary>Picks the template in the editor's box, as the user picks it from the visualizations offered.</summary>
+        /// <summary>Picks the template in the editor's box from the visualizations it offers (the input assistant's
+        /// categories); one not offered leaves the box as it was.</summary>
         static void Choose(IGeneratorSettingsEditor editor, string stBox, string stVisu)
         {
             ComboBox cb = (ComboBox)editor.Control.Controls.Find(stBox, true).Single();
-            cb.Items.Add(stVisu);
-            cb.SelectedItem = stVisu;
+            cb.SelectedIndex = cb.Items.IndexOf(stVisu);
         }
 
         Generator GenerateWith(string stPageTemplate)
@@ -163,9 +163,9 @@ namespace Program.Tests
             AddTemplate("ParentDiag", 0xFFFF00);
             AddTemplate("SlaveDiag", 0x00FF00);
 
-            Generator generator = GenerateWith("NoSuchPage");
+            Generator generator = GenerateWith("DDGPage");
 
-            Assert.Equal(new[] { "The templates were not found: NoSuchPage" }, generator.Messages.ToArray());
+            Assert.Equal(new[] { "The templates were not found: AC_DD.DDGVisuTemp" }, generator.Messages.ToArray());
             Assert.Empty(SystemInstances.ObjectMgr.GetAllObjects(_p.Project.Handle, "PLC_DDG"));
         }
     }
