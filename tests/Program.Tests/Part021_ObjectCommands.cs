@@ -23,6 +23,7 @@ namespace Program.Tests
         static readonly Guid AddObject = new Guid("{C03A1A6F-D66E-4bca-8866-E281F901CCE6}");
         static readonly Guid SetActiveApplication = new Guid("{7E8C3A96-BBF1-441a-B6A2-AA0A08954A76}");
         static readonly Guid PouView = new Guid("{21AF5390-2942-461a-BF89-951AAF6999F1}");
+        static readonly Guid DevicesView = new Guid("{D9B2B2CC-EA99-4c3b-AA42-1E5C49E65B84}");
 
         public void Dispose()
         {
@@ -207,6 +208,34 @@ namespace Program.Tests
             Assert.Throws<BatchTooManyArgumentsException>(() => command.ExecuteBatch(new[] { "x" }));
             command.ExecuteBatch(new string[0]);
             Assert.Equal(folder.ObjectGuid, project.ActiveApplication);
+        }
+
+        [Fact]
+        public void ActiveApplicationIsActiveAgainAfterSaveAndReopening_ItsListenersAreTold()
+        {
+            using (LanguageObjectProject p = new LanguageObjectProject())
+            {
+                p.Project.SelectedSVNodes = new[] { SystemInstances.ObjectMgr.GetStructuredView(p.Project.Handle, DevicesView).GetNode(p.Application) };
+                ((ICommand)ComponentManager.Singleton.CreateInstance(SetActiveApplication)).ExecuteBatch(new string[0]);
+                int nTold = 0;
+                PrimaryProjectSwitchedEventHandler switched = (oldProject, newProject) =>
+                {
+                    if (newProject != null)
+                        newProject.ActiveApplicationChanged += project => nTold++;
+                };
+                SystemInstances.Engine.Projects.PrimaryProjectSwitched += switched;
+                try
+                {
+                    p.Reopen();
+                }
+                finally
+                {
+                    SystemInstances.Engine.Projects.PrimaryProjectSwitched -= switched;
+                }
+
+                Assert.Equal(p.Application, p.Project.ActiveApplication);
+                Assert.Equal(1, nTold);
+            }
         }
 
         [Fact]

@@ -31,7 +31,10 @@ namespace PELTELOR.ElreVia.Core.Engine
                     return;
                 BeforePrimaryProjectSwitched?.Invoke(oldProject, value);
                 if (oldProject != null)
+                {
                     SaveUserProjectOptions(oldProject.Path, _userOptionsWhenPrimary);
+                    SaveActiveApplication(oldProject.Path, oldProject.ActiveApplication);
+                }
                 _primaryProject = value;
                 if (value != null)
                 {
@@ -122,10 +125,7 @@ namespace PELTELOR.ElreVia.Core.Engine
         {
             if (SystemInstances.OptionStorage == null || string.IsNullOrEmpty(stProjectPath) || !Directory.Exists(System.IO.Path.GetDirectoryName(stProjectPath)))
                 return;
-            Options.IOptionStorage projectCopy = (Options.IOptionStorage)PELTELOR.ElreVia.Core.Components.ComponentManager.Singleton.CreateInstance(OPTION_STORAGE_TYPE);
-            if (File.Exists(stProjectPath + ".opt"))
-                using (FileStream stream = File.OpenRead(stProjectPath + ".opt"))
-                    projectCopy.Load(Options.OptionRoot.User, stream);
+            Options.IOptionStorage projectCopy = LoadProjectCopy(stProjectPath);
             Options.IOptionStorage before = (Options.IOptionStorage)PELTELOR.ElreVia.Core.Components.ComponentManager.Singleton.CreateInstance(OPTION_STORAGE_TYPE);
             if (userOptionsBefore != null)
                 before.Load(Options.OptionRoot.User, new MemoryStream(userOptionsBefore));
@@ -144,6 +144,41 @@ namespace PELTELOR.ElreVia.Core.Engine
                 projectCopy.Save(Options.OptionRoot.User, stream);
             }
         }
+
+        /// <summary>A storage of its own that holds what "<project>.opt" holds (nothing where there is none).</summary>
+        private static Options.IOptionStorage LoadProjectCopy(string stProjectPath)
+        {
+            Options.IOptionStorage projectCopy = (Options.IOptionStorage)PELTELOR.ElreVia.Core.Components.ComponentManager.Singleton.CreateInstance(OPTION_STORAGE_TYPE);
+            if (File.Exists(stProjectPath + ".opt"))
+                using (FileStream stream = File.OpenRead(stProjectPath + ".opt"))
+                    projectCopy.Load(Options.OptionRoot.User, stream);
+            return projectCopy;
+        }
+
+        /// <summary>The primary project's active application is kept in "<project>.opt" too, when the project is
+        /// saved and when it is no longer the primary one, and is set again when it is opened.</summary>
+        private static void SaveActiveApplication(string stProjectPath, Guid activeApplication)
+        {
+            if (SystemInstances.OptionStorage == null || string.IsNullOrEmpty(stProjectPath) || !Directory.Exists(System.IO.Path.GetDirectoryName(stProjectPath)))
+                return;
+            Options.IOptionStorage projectCopy = LoadProjectCopy(stProjectPath);
+            projectCopy.GetRootKey(Options.OptionRoot.User).CreateSubKey(PROJECT_MANAGER_KEY)[ACTIVE_APPLICATION_VALUE] = activeApplication.ToString();
+            using (FileStream stream = File.Create(stProjectPath + ".opt"))
+            {
+                projectCopy.Save(Options.OptionRoot.User, stream);
+            }
+        }
+
+        private static Guid LoadActiveApplication(string stProjectPath)
+        {
+            if (SystemInstances.OptionStorage == null)
+                return Guid.Empty;
+            Options.IOptionKey key = LoadProjectCopy(stProjectPath).GetRootKey(Options.OptionRoot.User).OpenSubKey(PROJECT_MANAGER_KEY);
+            return key != null && key.HasValue(ACTIVE_APPLICATION_VALUE, typeof(string)) ? new Guid((string)key[ACTIVE_APPLICATION_VALUE]) : Guid.Empty;
+        }
+
+        private const string PROJECT_MANAGER_KEY = "ProjectManager";
+        private const string ACTIVE_APPLICATION_VALUE = "ActiveApplication";
 
         private static byte[] SaveUserOptions()
         {
@@ -231,6 +266,9 @@ namespace PELTELOR.ElreVia.Core.Engine
             // The objects not loaded yet load in the opened (primary) project, as they do when it is used.
             IProject project = Register(opened);
             ObjectMgr.FinishLoadProject(nHandle);
+            Guid activeApplication = LoadActiveApplication(stFullPath);
+            if (opened.Primary && ObjectMgr.ExistsObject(nHandle, activeApplication))
+                opened.ActiveApplication = activeApplication;
             return project;
         }
 
@@ -413,6 +451,8 @@ namespace PELTELOR.ElreVia.Core.Engine
                 External.FileReferenceManager.Singleton.Save(Handle, stFullPath);
                 Path = stFullPath;
                 _bSetDirty = false;
+                if (Primary)
+                    SaveActiveApplication(stFullPath, ActiveApplication);
             }
 
             private Guid _activeApplication;
