@@ -82,6 +82,8 @@ namespace Program.Tests
                 form.GetType().GetProperty("SelectedNetworkNode", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(form, gateway, null);
                 Button scan = (Button)Member(form, "_scanNetworkButton");
                 Assert.True(scan.Enabled);
+                // Under Mono too (its default font scales the form) the buttons stay inside their page.
+                Assert.True(scan.Parent.ClientRectangle.Contains(scan.Bounds), scan.Bounds + " outside " + scan.Parent.ClientRectangle);
                 scan.PerformClick();
                 EditorFrame.Pump();
 

@@ -101,21 +101,14 @@ namespace Program.Tests
         }
 
         /// <summary>The library "IecVarAccess, 3.3.1.20 (System)" that the symbol configuration's placeholder resolves
-        /// to (namespace IecVarAccessLibrary): the define that its code asks for, installed in a repository of its own.</summary>
+        /// to, made by its script (bin/Data/Libraries/IecVarAccess.py) into the library repository "Part133" of its own.</summary>
         void InstallIecVarAccessLibrary()
         {
-            string stPath = Path.Combine(_stFolder, "IecVarAccess.library");
-            Part018_ScriptDriverLibMan.RunScript("lib = projects.create(r'" + stPath + "', False)\n" +
-                "pi = lib.get_project_info()\n" +
-                "pi.title = 'IecVarAccess'\npi.company = 'System'\npi.version = System.Version('3.3.1.20')\npi.default_namespace = 'IecVarAccessLibrary'\n");
-            IProject lib = SystemInstances.Engine.Projects.GetProjectByPath(stPath);
-            Guid defines = AddObject(lib, Part109_GVLObject.GvlFactory, Guid.Empty, "GVL_LibraryDefines");
-            Part109_GVLObject.SetText(lib, defines, "VAR_GLOBAL CONSTANT\r\n\tIECVARACCESS_VERSION_GE_3_1_3_0 : BOOL := TRUE;\r\nEND_VAR");
-            lib.Save();
-            lib.Close();
-            Directory.CreateDirectory(Path.Combine(_stFolder, "repo"));
-            Part018_ScriptDriverLibMan.RunScript("repo = librarymanager.insert_repository(r'" + Path.Combine(_stFolder, "repo") + "', 'Part133', -1)\n" +
-                "librarymanager.install_library(r'" + stPath + "', repo, True)\n");
+            PELTELOR.ElreVia.ScriptEngine.IScriptExecutor executor = ((PELTELOR.ElreVia.ScriptEngine.IScriptEngine)SystemInstances.Get(typeof(PELTELOR.ElreVia.ScriptEngine.IScriptEngine).FullName)).CreateScriptExecutor();
+            executor.LoadDrivers();
+            executor.ProvideObjectForScript("target", _stFolder);
+            executor.ProvideObjectForScript("name", "Part133");
+            executor.ExecuteFile(Path.Combine(Platform.BinFolder, "Data", "Libraries", "IecVarAccess.py"));
         }
 
         [Fact]

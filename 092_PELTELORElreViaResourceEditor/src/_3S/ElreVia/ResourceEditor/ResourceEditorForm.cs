@@ -60,6 +60,7 @@ namespace PELTELOR.ElreVia.ResourceEditor
 		private System.Windows.Forms.Button _targetConfigurationInfoButton;
 		private System.Windows.Forms.Button _addGatewayButton;
 		private System.Windows.Forms.RichTextBox _networkPathRichTextBox;
+		private Font _boldFont;
 		private System.Windows.Forms.Splitter _networkPathSplitter;
 		private PELTELOR.ElreVia.Controls.Controls.AutoCompleteComboBox _networkPathComboBox;
 		private System.Windows.Forms.ImageList _networkImageList;
@@ -200,7 +201,9 @@ namespace PELTELOR.ElreVia.ResourceEditor
 			NetworkNode network = SelectedNetworkNode;
 			if (network != null)
 			{
-				using (Font boldFont = new Font(this.Font, FontStyle.Bold))
+				// The rich text box keeps the selection font itself (Mono copies none), so the bold
+				// font lives as long as the form.
+				Font boldFont = _boldFont ?? (_boldFont = new Font(this.Font, FontStyle.Bold));
 				{
 					IDictionary propertyTable = new Hashtable();
 					network.FillPropertyTable(propertyTable);
