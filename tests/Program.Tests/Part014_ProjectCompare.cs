@@ -119,6 +119,75 @@ namespace Program.Tests
             }
         }
 
+        /// <summary>Answers the prompts with No and keeps them (and the errors) while it lives.</summary>
+        class AnswerNo : MessageRecorder, IMessageService, IDisposable
+        {
+            readonly IMessageService _original = SystemInstances.Engine.MessageService;
+            public readonly System.Collections.Generic.List<string> Prompts = new System.Collections.Generic.List<string>();
+
+            public AnswerNo()
+            {
+                ((IEngine2)SystemInstances.Engine).SetMessageService(this);
+            }
+
+            PromptResult IMessageService.Prompt(string stMessage, PromptChoice choice, PromptResult defaultResult)
+            {
+                Prompts.Add(stMessage);
+                return PromptResult.No;
+            }
+
+            public void Dispose()
+            {
+                ((IEngine2)SystemInstances.Engine).SetMessageService(_original);
+            }
+        }
+
+        static void CloseProject(EditorFrame f)
+        {
+            f.Frame.Menus.Single(m => m.Text == "File").DropDownItems.OfType<ToolStripMenuItem>().First(i => i.Text == "Close Project").PerformClick();
+            EditorFrame.Pump();
+        }
+
+        [Fact]
+        public void AProjectJustOpenedClosesFromTheFileMenuWithoutAskingToSave()
+        {
+            using (EditorFrame f = new EditorFrame())
+            {
+                f.P.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\n\tx : INT;\nEND_VAR");
+                f.P.Reopen();
+                Assert.False(f.P.Project.Dirty);
+                using (AnswerNo messages = new AnswerNo())
+                {
+                    CloseProject(f);
+                    Assert.Empty(messages.Prompts);
+                    Assert.Empty(messages.Errors);
+                }
+                Assert.Null(SystemInstances.Engine.Projects.PrimaryProject);
+            }
+        }
+
+        [Fact]
+        public void CloseProjectAnsweredNoClosesTheReopenedProjectWithoutItsEditorsChange()
+        {
+            using (EditorFrame f = new EditorFrame())
+            {
+                Guid pou = f.P.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\n\tx : INT;\nEND_VAR");
+                // Idle in the window: the POU factory hears of its new POU's signature.
+                EditorFrame.Pump();
+                f.P.Reopen();
+                string stPath = f.P.Project.Path;
+                EditorFrame.Type(f.Open(pou).Panes[1], "x := 7;");
+                using (AnswerNo messages = new AnswerNo())
+                {
+                    CloseProject(f);
+                    Assert.Empty(messages.Errors);
+                    Assert.Single(messages.Prompts);
+                }
+                Assert.Null(SystemInstances.Engine.Projects.PrimaryProject);
+                Assert.DoesNotContain("x := 7;", Body(SystemInstances.Engine.Projects.OpenProject(stPath, ProjectAttributes.Primary).Handle, pou));
+            }
+        }
+
         static T FindControl<T>(Control control) where T : class
         {
             return control as T ?? control.Controls.Cast<Control>().Select(FindControl<T>).FirstOrDefault(c => c != null);

@@ -264,11 +264,25 @@ namespace PELTELOR.ElreVia.Core.Engine
             if (opened.Primary)
                 LoadProjectSettings(nHandle);
             // The objects not loaded yet load in the opened (primary) project, as they do when it is used.
+            // What its listeners write then to transient objects only (073's style image pools, made again at each
+            // start and never saved) is no undoable step and no change of the opened project.
+            List<Guid> written = new List<Guid>();
+            ObjectEventHandler added = (sender, e) => { if (e.ProjectHandle == nHandle) written.Add(e.ObjectGuid); };
+            ObjectModifiedEventHandler modified = (sender, e) => added(sender, e);
+            ObjectMgr.ObjectAdded += added;
+            ObjectMgr.ObjectModified += modified;
             IProject project = Register(opened);
+            ObjectMgr.ObjectAdded -= added;
+            ObjectMgr.ObjectModified -= modified;
+            IUndoManager3 undoMgr = ObjectMgr.GetUndoManager(nHandle) as IUndoManager3;
+            if (undoMgr != null && written.All(g => ObjectMgr.ExistsObject(nHandle, g) && typeof(ITransientObject).IsAssignableFrom(ObjectMgr.GetMetaObjectStub(nHandle, g).ObjectType)))
+                while (undoMgr.CanUndo)
+                    undoMgr.RemoveLastAction();
             ObjectMgr.FinishLoadProject(nHandle);
             Guid activeApplication = LoadActiveApplication(stFullPath);
             if (opened.Primary && ObjectMgr.ExistsObject(nHandle, activeApplication))
                 opened.ActiveApplication = activeApplication;
+            opened.SavedChange = ObjectMgr.GetLastChange(nHandle);
             return project;
         }
 
@@ -400,12 +414,16 @@ namespace PELTELOR.ElreVia.Core.Engine
                 get { return _bReadOnly; }
             }
 
+            /// <summary>The object manager's last change when the project was saved or opened.</summary>
+            internal DateTime SavedChange { get; set; }
+
+            /// <summary>Also an object changed outside the undo history (an editor's change) since the save or open.</summary>
             public bool Dirty
             {
                 get
                 {
                     IUndoManager undoMgr = _bClosed ? null : ObjectMgr.GetUndoManager(Handle);
-                    return _bSetDirty || (undoMgr != null && undoMgr.Dirty);
+                    return _bSetDirty || (undoMgr != null && (undoMgr.Dirty || ObjectMgr.GetLastChange(Handle) != SavedChange));
                 }
             }
 
@@ -451,6 +469,7 @@ namespace PELTELOR.ElreVia.Core.Engine
                 External.FileReferenceManager.Singleton.Save(Handle, stFullPath);
                 Path = stFullPath;
                 _bSetDirty = false;
+                SavedChange = ObjectMgr.GetLastChange(Handle);
                 if (Primary)
                     SaveActiveApplication(stFullPath, ActiveApplication);
             }

@@ -67,25 +67,49 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         /// <summary>The signatures last read from each object, the old ones of SignatureInserted.</summary>
         private readonly System.Collections.Generic.Dictionary<Guid, ISignature> _lastSignatures = new System.Collections.Generic.Dictionary<Guid, ISignature>();
 
-        /// <summary>Raised when an object that gives a language model is added or modified, with each
-        /// signature that its language model declares. The object manager's events are followed from the
-        /// first handler on.</summary>
+        /// <summary>The object manager's events are followed from the start (where there is an object manager
+        /// already), as the platform's parser reads every object that is added.</summary>
+        public LanguageModelManager()
+        {
+            AttachObjectEvents();
+        }
+
+        private void AttachObjectEvents()
+        {
+            if (!_bObjectEventsAttached && SystemInstances.ObjectMgr != null)
+            {
+                SystemInstances.ObjectMgr.ObjectAdded += (sender, e) => OnObjectAdded(e);
+                SystemInstances.ObjectMgr.ObjectModified += (sender, e) => OnObjectChanged(e);
+                _bObjectEventsAttached = true;
+            }
+        }
+
+        /// <summary>Raised when an object that gives a language model is added (through the frame's message loop)
+        /// or modified, with each signature that its language model declares. The object manager's events are
+        /// followed from the first handler on, where they weren't from the start.</summary>
         public event SignatureChangedEventHandler SignatureInserted
         {
             add
             {
-                if (!_bObjectEventsAttached && SystemInstances.ObjectMgr != null)
-                {
-                    SystemInstances.ObjectMgr.ObjectAdded += (sender, e) => OnObjectChanged(e);
-                    SystemInstances.ObjectMgr.ObjectModified += (sender, e) => OnObjectChanged(e);
-                    _bObjectEventsAttached = true;
-                }
+                AttachObjectEvents();
                 _signatureInserted += value;
             }
             remove
             {
                 _signatureInserted -= value;
             }
+        }
+
+        /// <summary>An added object's signatures come through the frame's message loop, after whoever added it is
+        /// done (the platform's parser reads it in the background): the POU factory, told of its new POU after the
+        /// add, waits for that POU's signature (else it waits on into a later project with the same POU).</summary>
+        private void OnObjectAdded(ObjectEventArgs e)
+        {
+            SystemInstances.Engine.InvokeInPrimaryThread(new Action(() =>
+            {
+                if (SystemInstances.ObjectMgr.ExistsProject(e.ProjectHandle) && SystemInstances.ObjectMgr.ExistsObject(e.ProjectHandle, e.ObjectGuid))
+                    OnObjectChanged(e);
+            }), new object[0], true);
         }
 
         private void OnObjectChanged(ObjectEventArgs e)
