@@ -137,6 +137,8 @@ namespace Program.Tests
                     IMessageCategory build = SystemInstances.MessageStorage.Categories.First(c => TypeGuidAttribute.FromObject(c).Guid == new Guid("{97F48D64-A2A3-4856-B640-75C046E37EA9}"));
                     string[] errors = SystemInstances.MessageStorage.GetMessages(build).Where(m => m.Severity == Severity.Error).Select(m => m.Text).ToArray();
                     Assert.True(SystemInstances.OnlineMgr.GetApplication(p.Application).IsLoggedIn, string.Join("\n", errors));
+                    // The Test PLC builds the symbol configuration as an application of its own below the Application, which reaches its library.
+                    Assert.Empty(SystemInstances.LanguageModelMgr.GetCompilerMessages(symbols).Where(m => m.Severity == Severity.Error).Select(m => m.Text));
                 }
                 finally
                 {

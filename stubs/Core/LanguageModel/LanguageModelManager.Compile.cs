@@ -36,8 +36,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                 beforeCompile(this, before);
 
             List<IMessage> messages = new List<IMessage>(before.Messages);
-            messages.AddRange(ProvidedModelErrors(applicationGuid));
             PreCompileContext context = PreCompileContext.Build(applicationGuid);
+            messages.AddRange(ProvidedModelErrors(applicationGuid, context));
             IObjectManager objectManager = SystemInstances.ObjectMgr;
             foreach (IProject project in SystemInstances.Engine.Projects.Projects)
             {

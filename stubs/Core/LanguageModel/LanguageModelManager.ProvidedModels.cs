@@ -1,6 +1,7 @@
 // Part of the stand-in for the platform: the language models with error pragmas that providers put into the
 // language model manager (PutLanguageModel; a structured provider's structured model, else the text), kept by the ids of their POUs until removed; a compile of their application
-// reports the error pragmas of their bodies ({messageguid '<object>'} {error '<text>' ...}) as errors.
+// reports the error pragmas of their bodies ({messageguid '<object>'} {error '<text>' ...}) as errors, of the conditional pragmas' branches
+// only those that apply.
 using System;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
@@ -16,6 +17,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         {
             internal Guid ApplicationGuid;
             internal string Body;
+            internal IMetaObject MetaObject;
         }
 
         /// <summary>The provided POUs by their ids.</summary>
@@ -36,7 +38,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                 {
                     string stBody = pou.Body != null ? pou.Body.ToString() : string.Empty;
                     if (stBody.Contains("{error '"))
-                        _providedModels[pou.POUGuid] = new ProvidedModel { ApplicationGuid = structuredApplicationGuid, Body = stBody };
+                        _providedModels[pou.POUGuid] = new ProvidedModel { ApplicationGuid = structuredApplicationGuid, Body = stBody, MetaObject = mo };
                 }
                 return;
             }
@@ -51,7 +53,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             foreach (XmlElement pou in doc.DocumentElement.SelectNodes("pou"))
             {
                 XmlElement body = pou["body"];
-                _providedModels[XmlConvert.ToGuid(pou.GetAttribute("id"))] = new ProvidedModel { ApplicationGuid = applicationGuid, Body = body != null ? body.InnerText : string.Empty };
+                _providedModels[XmlConvert.ToGuid(pou.GetAttribute("id"))] = new ProvidedModel { ApplicationGuid = applicationGuid, Body = body != null ? body.InnerText : string.Empty, MetaObject = languageModelProvider.MetaObject };
             }
         }
 
@@ -60,15 +62,16 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             _providedModels.Remove(objectGuid);
         }
 
-        /// <summary>The errors of the error pragmas in the provided POUs of the application.</summary>
-        private IEnumerable<IMessage> ProvidedModelErrors(Guid applicationGuid)
+        /// <summary>The errors of the error pragmas in the branches that apply in the application's context of the provided POUs of the application.</summary>
+        private IEnumerable<IMessage> ProvidedModelErrors(Guid applicationGuid, PreCompileContext context)
         {
             List<IMessage> messages = new List<IMessage>();
             foreach (ProvidedModel model in _providedModels.Values)
             {
                 if (model.ApplicationGuid != applicationGuid)
                     continue;
-                foreach (Match match in ERROR_PRAGMA.Matches(model.Body))
+                IMetaObject mo = model.MetaObject;
+                foreach (Match match in ERROR_PRAGMA.Matches(ConditionalPragmas.Apply(model.Body, stName => context.IsDefined(stName, mo != null ? mo.ProjectHandle : -1, mo != null ? mo.ObjectGuid : Guid.Empty))))
                 {
                     Guid objectGuid = match.Groups[1].Success ? new Guid(match.Groups[1].Value) : Guid.Empty;
                     messages.Add(new CompilerMessage(match.Groups[2].Value, Severity.Error, -1, objectGuid, -1, -1, 0));

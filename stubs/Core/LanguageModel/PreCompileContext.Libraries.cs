@@ -13,8 +13,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         private Dictionary<string, IPreCompileContext> _libraries;
 
         /// <summary>The contexts of the open libraries (LanguageModelManager.LibraryContexts) that the library and
-        /// placeholder elements of the language models of the application's library managers name, by their
-        /// namespaces.</summary>
+        /// placeholder elements of the language models of the library managers of the application and of the
+        /// applications above it name, by their namespaces.</summary>
         internal Dictionary<string, IPreCompileContext> Libraries
         {
             get
@@ -24,6 +24,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                 _libraries = new Dictionary<string, IPreCompileContext>(StringComparer.OrdinalIgnoreCase);
                 IObjectManager objectManager = SystemInstances.ObjectMgr;
                 IPreCompileContext[] open = null;
+                List<Guid> applications = new List<Guid>();
+                for (Guid guid = ApplicationGuid; guid != Guid.Empty; guid = ((ILanguageModelManager6)SystemInstances.LanguageModelMgr).GetParentApplicationGuid(guid))
+                    applications.Add(guid);
                 foreach (IProject project in SystemInstances.Engine.Projects.Projects)
                 {
                     if (ApplicationGuid == Guid.Empty ? !project.Primary : !objectManager.ExistsObject(project.Handle, ApplicationGuid))
@@ -44,7 +47,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                             continue;
                         }
                         string stApplication = document.DocumentElement.GetAttribute("application-id");
-                        if (stApplication.Length > 0 && (ApplicationGuid == Guid.Empty || new Guid(stApplication) != ApplicationGuid))
+                        if (stApplication.Length > 0 && (ApplicationGuid == Guid.Empty || !applications.Contains(new Guid(stApplication))))
                             continue;
                         foreach (XmlElement library in document.DocumentElement.GetElementsByTagName("library").OfType<XmlElement>()
                             .Concat(document.DocumentElement.GetElementsByTagName("placeholder").OfType<XmlElement>()))
