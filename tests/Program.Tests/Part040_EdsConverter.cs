@@ -95,6 +95,35 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void IconBesideTheEdsIsTheInstalledDevicesIcon()
+        {
+            string stPath = Eds("Part040Node.eds", null);
+            using (FileStream icon = File.Create(Path.Combine(_stFolder, "Part040Node.ico")))
+                System.Drawing.SystemIcons.Application.Save(icon);
+
+            IDeviceDescriptionConverter converter = (IDeviceDescriptionConverter)ComponentManager.Singleton.CreateInstance(AllConvertersGuid);
+            IDeviceIdentification id;
+            using (FileStream file = File.OpenRead(stPath))
+                Assert.True(converter.Import(file, stPath));
+            using (MemoryStream stream = new MemoryStream())
+            {
+                converter.GetDeviceDescription(0, stream);
+                stream.Position = 0;
+                id = Repository.ImportDevice(stream, Repository.Sources[0], _stFolder);
+            }
+            try
+            {
+                IDeviceDescription desc = Repository.GetAllDevices().Cast<IDeviceDescription>().Single(d => d.DeviceIdentification.Equals(id));
+                Assert.NotNull(desc.DeviceInfo.Icon);
+                Assert.NotNull(desc.DeviceInfo.Image);
+            }
+            finally
+            {
+                Repository.RemoveDevice(id, null);
+            }
+        }
+
+        [Fact]
         public void EdsWithoutVendorNumberGivesCANopenNoVendorNumber()
         {
             bool bImported;

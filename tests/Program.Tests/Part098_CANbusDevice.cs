@@ -208,6 +208,60 @@ namespace Program.Tests
             return project;
         }
 
+        private static PELTELOR.ElreVia.Controls.Controls.TreeTableView Tree(Control control)
+        {
+            return control as PELTELOR.ElreVia.Controls.Controls.TreeTableView ?? control.Controls.Cast<Control>().Select(Tree).FirstOrDefault(t => t != null);
+        }
+
+        /// <summary>The root rows' texts of a page's tree table, in the column.</summary>
+        private static string[] Roots(IEditorPage page, int nColumn)
+        {
+            PELTELOR.ElreVia.Controls.Controls.ITreeTableNode sentinel = Tree(page.Control).Model.Sentinel;
+            return Enumerable.Range(0, sentinel.ChildCount).Select(i => Convert.ToString(sentinel.GetChild(i).GetValue(nColumn))).ToArray();
+        }
+
+        /// <summary>Edit I/O Area, Add (the proposed input area), OK: the open editor's dictionary and Send PDOs pages show the area's objects.</summary>
+        [Fact]
+        public void EditIOAreaShowsTheAreasObjectsOnTheOpenEditorsPages()
+        {
+            IProject project = AddLocalDevice();
+            Guid device = SystemInstances.ObjectMgr.GetAllObjects(project.Handle, "Device").Single();
+            using (MainFrame frame = new MainFrame())
+            using (System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 200 })
+            {
+                SystemInstances.Engine.Frame = frame;
+                frame.Show();
+                DeviceEditorView view;
+                IEditorPage[] pages = Open(project, device, frame, out view);
+                Assert.Empty(Roots(pages[3], 0));
+                bool bAddClicked = false;
+                timer.Tick += delegate
+                {
+                    Form add = Application.OpenForms.OfType<PELTELOR.ElreVia.DeviceEditorCANbusDevice.Controls.FormAddIORange>().FirstOrDefault();
+                    Form edit = Application.OpenForms.OfType<PELTELOR.ElreVia.DeviceEditorCANbusDevice.Controls.FormEditIORange>().FirstOrDefault();
+                    if (add != null)
+                        ((Button)add.Controls.Find("_btOK", true).Single()).PerformClick();
+                    else if (edit != null && !bAddClicked)
+                    {
+                        bAddClicked = true;
+                        // Posted, so that the timer ticks again while the add dialog is shown.
+                        Button addArea = (Button)edit.Controls.Find("_btAddArea", true).Single();
+                        edit.BeginInvoke((MethodInvoker)addArea.PerformClick);
+                    }
+                    else if (edit != null)
+                        ((Button)edit.Controls.Find("_btOk", true).Single()).PerformClick();
+                };
+                timer.Start();
+                ((Button)pages[0].Control.Controls.Find("_btEditIO", true).Single()).PerformClick();
+                timer.Stop();
+                Pump(100);
+                Assert.Contains("Inputs1_1", Roots(pages[1], 1));
+                Assert.Single(Roots(pages[3], 0));
+                frame.CloseView(view);
+                SystemInstances.Engine.Frame = null;
+            }
+        }
+
         [Fact]
         public void LocalDeviceEditorShowsItsPagesAndKeepsTheNodeIdAfterSave()
         {

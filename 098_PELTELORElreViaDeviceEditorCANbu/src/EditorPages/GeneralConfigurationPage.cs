@@ -248,6 +248,8 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbusDevice.EditorPages
 
                //Damit man es schließen kann bzw. am Editor einen Änderung erkennt.
                _editor.SlaveParams.liIoRange = frm.IoRangeList;
+               // Saving reloads the pages, so the dictionary and PDO pages show the new objects.
+               _editor.Save(true);
             }
          }
       }
@@ -277,6 +279,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbusDevice.EditorPages
                // The edited list replaces the stored one only after it has been written to the
                // dictionary.
                _editor.SlaveParams.liSdoRange = frm.SdoRangeList;
+               _editor.Save(true);
             }
          }
       }

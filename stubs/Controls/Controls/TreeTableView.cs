@@ -29,6 +29,8 @@ namespace PELTELOR.ElreVia.Controls.Controls
             _listView.KeyDown += OnListViewKeyDown;
             // A row dragged with the mouse is a drag of the selected nodes.
             _listView.ItemDrag += (s, e) => OnNodeDrag(SelectedNodes.ToArray(), e.Button);
+            // Mono's list leaves its header blank where the columns were made while it was hidden: made again once shown.
+            _listView.VisibleChanged += (s, e) => { if (_bColumnsWhileHidden && _listView.Visible) RebuildColumns(); };
             Controls.Add(_listView);
             InitCells();
             Indent = 20;
@@ -157,8 +159,11 @@ namespace PELTELOR.ElreVia.Controls.Controls
             Rebuild();
         }
 
+        private bool _bColumnsWhileHidden;
+
         private void RebuildColumns()
         {
+            _bColumnsWhileHidden = !_listView.Visible;
             _listView.Columns.Clear();
             if (_model == null)
                 return;

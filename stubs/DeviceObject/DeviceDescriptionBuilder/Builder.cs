@@ -114,9 +114,9 @@ namespace PELTELOR.ElreVia.DeviceObject.DeviceDescriptionBuilder
             NameElement(info, "Vendor", vendor);
             Add(info, "OrderNumber", stOrderNumber);
             if (image != null)
-                Add(info, "Image", ((BuilderStringRef)image).Name);
+                Add(info, "Image", ((BuilderStringRef)image).Value).SetAttribute("name", ((BuilderStringRef)image).Name);
             if (icon != null)
-                Add(info, "Icon", ((BuilderStringRef)icon).Name);
+                Add(info, "Icon", ((BuilderStringRef)icon).Value).SetAttribute("name", ((BuilderStringRef)icon).Name);
             return new BuilderNode(this, info);
         }
 
