@@ -215,6 +215,14 @@ namespace Program.Tests
             // (its native description, found through the description's additional files).
             string[] astRows = RowsOfDialog<PELTELOR.ElreVia.DeviceEditorCANbus.RemoteDeviceSDOSelect>(() => Find<Button>(sdo, "_btNew").PerformClick(), "_parametersTree");
             Assert.Contains(astRows, r => r.Contains("Producer Heartbeat Time"));
+
+            // New, taken twice, inserts before the selected row: the lines stay numbered in order.
+            TreeTableView page = Find<TreeTableView>(sdo, "_parametersTree");
+            int nRows = Rows(page.Model, page.Model.Sentinel).Count();
+            for (int i = 0; i < 2; i++)
+                RowsOfDialog<PELTELOR.ElreVia.DeviceEditorCANbus.RemoteDeviceSDOSelect>(() => Find<Button>(sdo, "_btNew").PerformClick(), "_parametersTree", DialogResult.OK);
+            string[] astLines = Rows(page.Model, page.Model.Sentinel).Select(r => r.Split('|')[0].Trim()).ToArray();
+            Assert.Equal(Enumerable.Range(1, nRows + 2).Select(n => n.ToString()).ToArray(), astLines);
         }
 
         private static readonly Guid CANbusMessageCategoryGuid = new Guid("{20FBC011-8041-406f-BC58-EDBFA04369AA}");
@@ -225,8 +233,8 @@ namespace Program.Tests
             return category == null ? new IMessage[0] : SystemInstances.MessageStorage.GetMessages(category);
         }
 
-        /// <summary>The rows (cells joined by " | ") of a tree of a dialog that the action shows; the dialog is closed then.</summary>
-        private static string[] RowsOfDialog<TForm>(Action show, string stTree) where TForm : Form
+        /// <summary>The rows (cells joined by " | ") of a tree of a dialog that the action shows; the dialog is closed then, with the result given.</summary>
+        private static string[] RowsOfDialog<TForm>(Action show, string stTree, DialogResult result = DialogResult.Cancel) where TForm : Form
         {
             string[] astRows = null;
             System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 200 };
@@ -238,6 +246,7 @@ namespace Program.Tests
                 timer.Stop();
                 TreeTableView tree = (TreeTableView)form.Controls.Find(stTree, true).Single();
                 astRows = Rows(tree.Model, tree.Model.Sentinel).ToArray();
+                form.DialogResult = result;
                 form.Close();
             };
             timer.Start();

@@ -97,7 +97,18 @@ namespace PELTELOR.ElreVia.Controls.Controls
         /// <summary>The rows of the root nodes.</summary>
         public TreeTableViewNodeCollection Nodes
         {
-            get { return _nodes; }
+            get
+            {
+                // An update defers the drawing only: the rows follow the nodes the model has gained or lost meanwhile.
+                if (_bRebuildDeferred)
+                {
+                    int nUpdateCount = _nUpdateCount;
+                    _nUpdateCount = 0;
+                    Rebuild();
+                    _nUpdateCount = nUpdateCount;
+                }
+                return _nodes;
+            }
         }
 
         public IList<TreeTableViewNode> SelectedNodes
@@ -173,9 +184,12 @@ namespace PELTELOR.ElreVia.Controls.Controls
         }
 
         /// <summary>Shows the model's nodes again, keeping which nodes were collapsed, which were selected and which was focused.</summary>
+        private bool _bRebuildDeferred;
+
         internal void Rebuild()
         {
-            if (_nUpdateCount > 0)
+            _bRebuildDeferred = _nUpdateCount > 0;
+            if (_bRebuildDeferred)
                 return;
             foreach (TreeTableViewNode node in _viewNodes.Values)
             {
