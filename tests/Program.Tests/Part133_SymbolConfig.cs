@@ -256,8 +256,11 @@ namespace Program.Tests
                 IEditorView view = f.Open(AddObject(f.P.Project, SymbolConfigFactory, f.P.Application, "Symbols"));
                 f.P.Project.ActiveApplication = f.P.Application;
                 ICommandManager2 commands = (ICommandManager2)SystemInstances.Engine.CommandManager;
-                commands.ExecuteCommand(GenerateCode);
+                // Build > Build makes the language model that the editor lists (its hint: build the application).
+                commands.ExecuteCommand(Build);
                 EditorFrame.Pump();
+                object model = Field<object>(view, "_pouModel");
+                Assert.True((bool)model.GetType().GetProperty("LanguageModelUpToDate").GetValue(model));
                 Field<ToolStripMenuItem>(view, "_showUnconfiguredFromProjectToolStripButton").Checked = true;
                 EditorFrame.Pump();
 
@@ -283,6 +286,7 @@ namespace Program.Tests
         }
 
         static readonly Guid GenerateCode = new Guid("{095EB048-7E69-4a49-8C7C-3B3EFB494BC5}");
+        static readonly Guid Build = new Guid("{A0DA4287-64ED-459e-81F0-98AB3667A58F}");
 
         /// <summary>The shown row whose name cell reads the name.</summary>
         static TreeTableViewNode Row(TreeTableView tree, string stName)

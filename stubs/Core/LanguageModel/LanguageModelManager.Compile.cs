@@ -64,13 +64,19 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             if (nErrors == 0)
                 BuildTaskMappings(applicationGuid);
 
-            // Code generation: the objects that add their own language models make them now, then the
-            // variables are placed and the POUs listed (CompileContext) before the compile is reported done.
+            // A build without errors makes the language model (CompileContext: the variables placed, the POUs
+            // listed) where it is missing or out of date; code generation makes it anew. Its fingerprint is taken
+            // once it is there (the symbol configuration's language model is made from it).
+            CompileContext built;
+            bool bChanged;
+            if (nErrors == 0 && (_bGeneratingCode || !_compileContexts.TryGetValue(applicationGuid, out built) || !built.IsUpToDate(out bChanged)))
+                (_compileContexts[applicationGuid] = new CompileContext(applicationGuid)).TakeFingerprint();
+
+            // Code generation: the objects that add their own language models make them now, from the context
+            // made above (the symbol configuration, part 133, exports the variables it places), before the
+            // compile is reported done.
             if (_bGeneratingCode && nErrors == 0)
             {
-                // The context is there before the late language models are asked for: they are made from it
-                // (the symbol configuration, part 133, exports the variables it places).
-                _compileContexts[applicationGuid] = new CompileContext(applicationGuid);
                 AddLanguageModelEventHandler addLateLanguageModel = AddLateLanguageModel;
                 if (addLateLanguageModel != null)
                     addLateLanguageModel(this, new AddLanguageModelEventArgs(applicationGuid));
