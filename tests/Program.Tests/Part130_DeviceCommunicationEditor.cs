@@ -260,5 +260,29 @@ namespace Program.Tests
             Assert.Equal("0001", Device(plc).CommunicationSettings.Address.ToString());
             Assert.Empty(_messages.Errors);
         }
+
+        [Fact]
+        public void DeviceRowClickedInTheScanDialogShowsTheDevice()
+        {
+            Guid plc = AddPlc();
+            Open(plc);
+            BindingFlags flags = BindingFlags.Instance | BindingFlags.NonPublic;
+
+            // The list selects the clicked row itself (Mono's mouse down, the Down key): the dialog's refresh, which
+            // expands the whole tree, must not make its rows again meanwhile.
+            using (SelectOnlineDeviceDialog dialog = new SelectOnlineDeviceDialog(Device(plc).DeviceIdentification, _gateway, true))
+            {
+                dialog.Show();
+                NetworkModel model = (NetworkModel)typeof(SelectOnlineDeviceDialog).GetField("_networkModel", flags).GetValue(dialog);
+                GatewayNetworkNode gateway = (GatewayNetworkNode)model.Sentinel.GetChild(0);
+                Pump(() => gateway.ChildCount > 0 && !gateway.NetworkScanInProgress, 5000);
+                DeviceNetworkNode device = Assert.IsType<DeviceNetworkNode>(gateway.GetChild(0));
+                PELTELOR.ElreVia.Controls.Controls.TreeTableView view = (PELTELOR.ElreVia.Controls.Controls.TreeTableView)typeof(SelectOnlineDeviceDialog).GetField("_networkPathTreeTableView", flags).GetValue(dialog);
+                ListView list = (ListView)view.GetType().GetField("_listView", flags).GetValue(view);
+                list.Items.Cast<ListViewItem>().Single(i => view.GetModelNode((PELTELOR.ElreVia.Controls.Controls.TreeTableViewNode)i.Tag) == device).Selected = true;
+                Pump(() => false, 300);
+                Assert.StartsWith("Device name:\nvm\n", ((RichTextBox)typeof(SelectOnlineDeviceDialog).GetField("_networkPathRichTextBox", flags).GetValue(dialog)).Text);
+            }
+        }
     }
 }

@@ -183,9 +183,10 @@ namespace PELTELOR.ElreVia.Controls.Controls
             AdjustColumnWidths();
         }
 
-        /// <summary>Shows the model's nodes again, keeping which nodes were collapsed, which were selected and which was focused.</summary>
+        /// <summary>Whether a rebuild was put off by an update.</summary>
         private bool _bRebuildDeferred;
 
+        /// <summary>Shows the model's nodes again, keeping which nodes were collapsed, which were selected and which was focused.</summary>
         internal void Rebuild()
         {
             _bRebuildDeferred = _nUpdateCount > 0;

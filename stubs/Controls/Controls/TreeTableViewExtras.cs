@@ -210,8 +210,9 @@ namespace PELTELOR.ElreVia.Controls.Controls
 
         public void ExpandAll()
         {
-            SetExpandedAll(Nodes, true);
-            Rebuild();
+            // The rows are made again only where a node was collapsed: the list may be selecting one of them (a click, a key).
+            if (SetExpandedAll(Nodes, true))
+                Rebuild();
         }
 
         public void CollapseAll()
@@ -220,13 +221,16 @@ namespace PELTELOR.ElreVia.Controls.Controls
             Rebuild();
         }
 
-        internal static void SetExpandedAll(IEnumerable<TreeTableViewNode> nodes, bool bExpanded)
+        internal static bool SetExpandedAll(IEnumerable<TreeTableViewNode> nodes, bool bExpanded)
         {
+            bool bChanged = false;
             foreach (TreeTableViewNode node in nodes)
             {
+                bChanged |= node.Expanded != bExpanded;
                 node.Expanded = bExpanded;
-                SetExpandedAll(node.Nodes, bExpanded);
+                bChanged |= SetExpandedAll(node.Nodes, bExpanded);
             }
+            return bChanged;
         }
     }
 
