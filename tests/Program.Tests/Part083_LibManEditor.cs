@@ -106,6 +106,44 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void PropertiesOnALibraryShowsItsDialogAndOkKeepsTheNamespace()
+        {
+            string stLibrary = Path.Combine(_stFolder, "MyLib.library");
+            Part018_ScriptDriverLibMan.CreateLibrary(stLibrary);
+            Part018_ScriptDriverLibMan.RunScript("repo = librarymanager.insert_repository(r'" + Path.Combine(_stFolder, "repo") + "', 'Part083', -1)\n" +
+                "installed = librarymanager.install_library(r'" + stLibrary + "', repo, True)\n" +
+                "projects.primary.find('Application', True)[0].get_library_manager().add_library(installed.displayname)\n");
+            LibManControl editor = Assert.IsType<LibManControl>(_frame.Open(_frame.P.Child(_frame.P.Application, "Library Administration")));
+            TreeTableView tree = Field<TreeTableView>(editor, "_libraryTree");
+            tree.Nodes[0].Selected = true;
+
+            // The simplified handling (083's default) shows the namespace dialog, laid out from its resources.
+            string stTitle = null;
+            EventHandler idle = (s, e) =>
+            {
+                SimplePropertiesDialog dialog = Application.OpenForms.OfType<SimplePropertiesDialog>().FirstOrDefault(f => f.Visible);
+                if (dialog == null || stTitle != null)
+                    return;
+                stTitle = dialog.Text;
+                TextBox name = Field<TextBox>(dialog, "_namespaceTextBox");
+                Assert.True(name.Top > 0 && Field<Button>(dialog, "_okButton").Top > name.Bottom);
+                name.Text = "MyNs";
+                Field<Button>(dialog, "_okButton").PerformClick();
+            };
+            Application.Idle += idle;
+            try
+            {
+                editor.Properties();
+            }
+            finally
+            {
+                Application.Idle -= idle;
+            }
+            Assert.Equal("Properties - MyLib (ACME)", stTitle);
+            Assert.Contains("MyNs", Texts(tree.Model));
+        }
+
+        [Fact]
         public void InstallInTheRepositoryDialogInstallsTheChosenLibraryFile()
         {
             string stLibrary = Path.Combine(_stFolder, "MyLib.library");
