@@ -229,6 +229,12 @@ namespace Program.Tests
             StringBuilder sb = new StringBuilder();
             Assert.True(SHDisassembler.DisassembleInstruction(0x4821, 0, sb, SH_CPU.SH_3));
             Assert.Equal("SHAR\tR8", sb.ToString());
+            foreach (var t in new[] { Tuple.Create(0x4800, "SHLL\tR8"), Tuple.Create(0x4829, "SHLR16\tR8"), Tuple.Create(0x4825, "ROTCR\tR8"), Tuple.Create(0x432C, "SHAD\tR2, R3") })
+            {
+                sb.Clear();
+                Assert.True(SHDisassembler.DisassembleInstruction((ushort)t.Item1, 0, sb, SH_CPU.SH_3));
+                Assert.Equal(t.Item2, sb.ToString());
+            }
         }
 
         private static string ShiftAndBitReadListing(string stCPU)

@@ -339,16 +339,15 @@ namespace PELTELOR.ElreVia.CodeSH
 							break;
 
 						// Group 4 selects first by the whole low byte, where bits 8-11 name the
-						// register. Low bytes 0x0C and 0x0D are caught here. Other bytes ending in
-						// F or D fall through to the nibble check in the default branch.
+						// register; the two-register forms fall through to the nibble check.
 						case 0x4:			// 0100 xxxx xxxx xxxx
 							switch (bExtOpCode_p)
 							{
 								case 0x00:		// 00xx
-									sb.AppendFormat("SHLL\t@R{0:D}", bOpCode1_p);
+									sb.AppendFormat("SHLL\tR{0:D}", bOpCode1_p);
 									break;
 								case 0x01:		// 01xx
-									sb.AppendFormat("SHLR\t@R{0:D}", bOpCode1_p);
+									sb.AppendFormat("SHLR\tR{0:D}", bOpCode1_p);
 									break;
 								case 0x02:		// 02xx
 									sb.AppendFormat("STS.L\tMACH, @-R{0:D}", bOpCode1_p);
@@ -357,10 +356,10 @@ namespace PELTELOR.ElreVia.CodeSH
 									sb.AppendFormat("STC.L\tSR, @-R{0:D}", bOpCode1_p);
 									break;
 								case 0x04:		// 04xx
-									sb.AppendFormat("ROTL\t@R{0:D}", bOpCode1_p);
+									sb.AppendFormat("ROTL\tR{0:D}", bOpCode1_p);
 									break;
 								case 0x05:		// 05xx
-									sb.AppendFormat("ROTR\t@R{0:D}", bOpCode1_p);
+									sb.AppendFormat("ROTR\tR{0:D}", bOpCode1_p);
 									break;
 								case 0x06:		// 06xx
 									sb.AppendFormat("LDS.L\t@R{0:D}+, MACH", bOpCode1_p);
@@ -369,10 +368,10 @@ namespace PELTELOR.ElreVia.CodeSH
 									sb.AppendFormat("LDC.L\t@R{0:D}+, SR", bOpCode1_p);
 									break;
 								case 0x08:		// 08xx
-									sb.AppendFormat("SHLL2\t@R{0:D}", bOpCode1_p);
+									sb.AppendFormat("SHLL2\tR{0:D}", bOpCode1_p);
 									break;
 								case 0x09:		// 09xx
-									sb.AppendFormat("SHLR2\t@R{0:D}", bOpCode1_p);
+									sb.AppendFormat("SHLR2\tR{0:D}", bOpCode1_p);
 									break;
 								case 0x0a:		// 0Axx
 									sb.AppendFormat("LDS\tR{0:D}, MACH", bOpCode1_p);
@@ -411,10 +410,10 @@ namespace PELTELOR.ElreVia.CodeSH
 									sb.AppendFormat("LDC.L\t@R{0:D}+, GBR", bOpCode1_p);
 									break;
 								case 0x18:		// 18xx
-									sb.AppendFormat("SHLL8\t@R{0:D}", bOpCode1_p);
+									sb.AppendFormat("SHLL8\tR{0:D}", bOpCode1_p);
 									break;
 								case 0x19:		// 19xx
-									sb.AppendFormat("SHLR8\t@R{0:D}", bOpCode1_p);
+									sb.AppendFormat("SHLR8\tR{0:D}", bOpCode1_p);
 									break;
 								case 0x1a:		// 1Axx
 									sb.AppendFormat("LDS\tR{0:D}, MACL", bOpCode1_p);
@@ -438,10 +437,10 @@ namespace PELTELOR.ElreVia.CodeSH
 									sb.AppendFormat("STC.L\tVBR, @-R{0:D}", bOpCode1_p);
 									break;
 								case 0x24:		// 24xx
-									sb.AppendFormat("ROTCL\t@R{0:D}", bOpCode1_p);
+									sb.AppendFormat("ROTCL\tR{0:D}", bOpCode1_p);
 									break;
 								case 0x25:		// 25xx
-									sb.AppendFormat("ROTCR\t@R{0:D}", bOpCode1_p);
+									sb.AppendFormat("ROTCR\tR{0:D}", bOpCode1_p);
 									break;
 								case 0x26:		// 26xx
 									sb.AppendFormat("LDS.L\t@R{0:D}+, PR", bOpCode1_p);
@@ -450,10 +449,10 @@ namespace PELTELOR.ElreVia.CodeSH
 									sb.AppendFormat("LDC.L\t@R{0:D}+, VBR", bOpCode1_p);
 									break;
 								case 0x28:		// 28xx
-									sb.AppendFormat("SHLL16\t@R{0:D}", bOpCode1_p);
+									sb.AppendFormat("SHLL16\tR{0:D}", bOpCode1_p);
 									break;
 								case 0x29:		// 29xx
-									sb.AppendFormat("SHLR16\t@R{0:D}", bOpCode1_p);
+									sb.AppendFormat("SHLR16\tR{0:D}", bOpCode1_p);
 									break;
 								case 0x2a:		// 2Axx
 									sb.AppendFormat("LDS\tR{0:D}, PR", bOpCode1_p);
@@ -489,6 +488,9 @@ namespace PELTELOR.ElreVia.CodeSH
 									{
 										case 0x0f:		// xxxF
 											sb.AppendFormat("MAC.W\t@R{0:D}+, @R{1:D}+", bOpCode2_p, bOpCode1_p);
+											break;
+										case 0x0c:		// xxxC
+											sb.AppendFormat("SHAD\tR{0:D}, R{1:D}", bOpCode2_p, bOpCode1_p);
 											break;
 										case 0x0d:		// xxxD
 											sb.AppendFormat("SHLD\tR{0:D}, R{1:D}", bOpCode2_p, bOpCode1_p);
