@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Windows.Forms;
+using PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmClass;
 using PELTELOR.ElreVia.AlarmConfigurationObjects;
 using PELTELOR.ElreVia.Controls.Controls;
 using PELTELOR.ElreVia.Core;
@@ -112,6 +114,29 @@ namespace Program.Tests
 
             Assert.Contains("An alarm with the ID '" + ids[0] + "' exists already.", _messages.Errors);
             Assert.Equal(ids, _p.Read<IAlarmGroupObject>(_group).Alarms.Select(a => a.ID).ToArray());
+        }
+
+        [Fact]
+        public void AlarmClassEditorOpensForEachClassAndKeepsTheAcknowledgeMethodChosenInItsList()
+        {
+            foreach (string stClass in new[] { "Error", "Warning", "Info" })
+            {
+                _view = _frame.OpenEditorView(SystemInstances.ObjectMgr.GetMetaObjectStub(_p.Project.Handle, _p.Child(_configuration, stClass)), Guid.Empty, null);
+                Assert.NotNull(_view);
+                EditorFrame.Pump();
+                ComboBox combo = (ComboBox)typeof(AbstractAlarmClassObjectEditorView).GetField("_cmbAcknownledgement", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(_view);
+                Assert.Equal(combo.Items.Count, combo.Items.Cast<object>().Distinct().Count());
+                if (stClass == "Warning")
+                {
+                    combo.SelectedItem = AcknowledgeMethod.ACK_REP_ACK;
+                    _view.Save(true);
+                }
+                _frame.CloseView(_view);
+                _view = null;
+            }
+            _p.Reopen();
+            Guid configuration = SystemInstances.ObjectMgr.GetAllObjects(_p.Project.Handle, "Alarm Configuration").Single();
+            Assert.Equal(AcknowledgeMethod.ACK_REP_ACK, _p.Read<IAlarmClassObject>(_p.Child(configuration, "Warning")).AcknowledgeMethod);
         }
 
         [Fact]

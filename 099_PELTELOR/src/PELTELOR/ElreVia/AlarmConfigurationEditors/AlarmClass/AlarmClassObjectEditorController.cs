@@ -937,16 +937,15 @@ namespace PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmClass
             _alarmClassObjectEditorModelListener.ArchivingChanged(alarmClassObject.Archiving);
 
             // The full list of acknowledge methods is given to the view before the current method
-            // is set, so the value can be selected from it.
+            // is set, so the value can be selected from it; a value of several names comes once.
             Array enumValues = Enum.GetValues(typeof(AcknowledgeMethod));
-            AcknowledgeMethod[] items = new AcknowledgeMethod[enumValues.Length];
-            int i = 0;
+            List<AcknowledgeMethod> items = new List<AcknowledgeMethod>();
             foreach (AcknowledgeMethod o in enumValues)
             {
-                items[i] = o;
-                i++;
+                if (!items.Contains(o))
+                    items.Add(o);
             }
-            _alarmClassObjectEditorModelListener.SetAcknowledgeMethods(items);
+            _alarmClassObjectEditorModelListener.SetAcknowledgeMethods(items.ToArray());
 
             // A stored NONE is shown and kept as ToAppear. The value is written to the read object
             // directly, not through an undo action.
