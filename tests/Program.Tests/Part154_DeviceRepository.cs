@@ -322,6 +322,31 @@ namespace Program.Tests
             Assert.Single(Repository.GetAllDevices().Cast<IDeviceDescription>(), d => d.DeviceIdentification.Equals(id));
         }
 
+        /// <summary>The README installs from a relative folder (Data/Devices): the description's local file (the local
+        /// CANopen device's EDS) is copied beside the installed description, as from an absolute path.</summary>
+        [Fact]
+        public void InstallFromARelativeFolderCopiesTheLocalFileBesideTheDescription()
+        {
+            IDeviceIdentification id;
+            string stFile = Description("TestCANLocalDevice", "0154 0011", "Part154 Local", out id);
+            string stEds = Path.Combine(Platform.BinFolder, "Data", "Devices", "TestCANLocalDevice.eds");
+            File.Copy(stEds, Path.Combine(_stFolder, "TestCANLocalDevice.eds"));
+            string stOldDir = Environment.CurrentDirectory;
+            Environment.CurrentDirectory = Path.GetDirectoryName(_stFolder);
+            try
+            {
+                Repository.ImportDevice(Path.Combine(Path.GetFileName(_stFolder), Path.GetFileName(stFile)), null);
+            }
+            finally
+            {
+                Environment.CurrentDirectory = stOldDir;
+            }
+
+            IRepositoryFileReference eds = Repository.GetDevice(id).DeviceInfo.AdditionalFiles["Common.File.EDS.NativeDescription"];
+            using (StreamReader reader = new StreamReader(eds.OpenFileStream()))
+                Assert.Equal(File.ReadAllText(stEds), reader.ReadToEnd());
+        }
+
         [Fact]
         public void FileThatIsNoDeviceDescriptionIsRefusedAndNothingIsInstalled()
         {

@@ -290,7 +290,15 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbusDevice.EditorPages
          _editor.Save(true);
 
          EDSExport eds = new EDSExport();
-         eds.ExportEDSFile(_editor.SlaveParams.stProductName, _editor.SlaveParams);
+         // A dictionary without its mandatory objects (no EDS in the description) is told, as the import tells its errors.
+         try
+         {
+            eds.ExportEDSFile(_editor.SlaveParams.stProductName, _editor.SlaveParams);
+         }
+         catch (Exception ex)
+         {
+            SystemInstances.Engine.MessageService.Error(ex.Message);
+         }
       }
       /// <summary>
       /// Changed in the Controls. 

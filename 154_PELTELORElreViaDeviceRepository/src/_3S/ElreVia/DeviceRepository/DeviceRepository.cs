@@ -206,8 +206,8 @@ namespace PELTELOR.ElreVia.DeviceRepository
 			if (src == null)
 				src = _defaultRepository;
 
-			if (stSourcePath == null)
-				stSourcePath = "";
+			// A relative path is made absolute before the working directory changes below.
+			stSourcePath = string.IsNullOrEmpty(stSourcePath) ? "" : Path.GetFullPath(stSourcePath);
 
 			long pos2 = stream.Position;
 			DeviceDescription desc = null;
