@@ -1,8 +1,11 @@
 using System;
+using System.IO;
+using System.Linq;
 using System.Xml.Linq;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.LanguageModel;
+using PELTELOR.ElreVia.Core.Messages;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.POUObject;
 using PELTELOR.ElreVia.SFCObject;
@@ -87,6 +90,43 @@ namespace Program.Tests
             IMetaObject reopened = _p.Read(pou);
             Assert.True(((ISFCStep)((ISFCImplementationObject)((IPOUObject)reopened.Object).Implementation).Root.GetElement(0)).InitStep);
             Assert.DoesNotContain("The chart has no initial step.", ((ILanguageModelProvider)reopened.Object).GetLanguageModel());
+        }
+
+        /// <summary>With the stand-in libraries IecSfc and Analyzation made by the libraries script into a repository of its
+        /// own, the chart Start, x &gt; 5, Fill, TRUE, jump Start builds without errors (its step flags are of the library's
+        /// IecSfc.SFCStepType) and the application logs in.</summary>
+        [Fact]
+        public void TheChartBuildsWithTheIecSfcLibraryAndLogsIn()
+        {
+            string stFolder = Path.Combine(Path.GetTempPath(), "sfclibs_" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(stFolder);
+            PELTELOR.ElreVia.ScriptEngine.IScriptExecutor executor = ((PELTELOR.ElreVia.ScriptEngine.IScriptEngine)SystemInstances.Get(typeof(PELTELOR.ElreVia.ScriptEngine.IScriptEngine).FullName)).CreateScriptExecutor();
+            executor.LoadDrivers();
+            executor.ProvideObjectForScript("target", stFolder);
+            executor.ProvideObjectForScript("name", "Part117");
+            try
+            {
+                executor.ExecuteFile(Path.Combine(Platform.BinFolder, "Data", "Libraries", "Libraries.py"));
+                LanguageModelOfChart("Init");
+
+                Assert.True(SystemInstances.LanguageModelMgr.Compile(_p.Application), string.Join("\n", SystemInstances.LanguageModelMgr.GetCompilerMessages(_p.Application).Select(m => m.Text)));
+                Assert.Empty(SystemInstances.LanguageModelMgr.GetCompilerMessages(_p.Application).Where(m => m.Severity == Severity.Error));
+                PELTELOR.ElreVia.Core.Online.IGateway gateway = Part061_Breakpoints.Login(_p);
+                try
+                {
+                    Assert.True(SystemInstances.OnlineMgr.GetApplication(_p.Application).IsLoggedIn);
+                }
+                finally
+                {
+                    SystemInstances.OnlineMgr.GetApplication(_p.Application).Logout();
+                    ((PELTELOR.ElreVia.OnlineManager.OnlineManager)SystemInstances.OnlineMgr).RemoveGateway(gateway.GatewayGuid);
+                }
+            }
+            finally
+            {
+                Part018_ScriptDriverLibMan.RunScript("for r in librarymanager.repositories:\n    if r.name == 'Part117':\n        librarymanager.remove_repository(r, False)\n");
+                Directory.Delete(stFolder, true);
+            }
         }
 
         [Fact]

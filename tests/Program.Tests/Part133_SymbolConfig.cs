@@ -101,14 +101,14 @@ namespace Program.Tests
         }
 
         /// <summary>The library "IecVarAccess, 3.3.1.20 (System)" that the symbol configuration's placeholder resolves
-        /// to, made by its script (bin/Data/Libraries/IecVarAccess.py) into the library repository "Part133" of its own.</summary>
+        /// to, made by the libraries script (bin/Data/Libraries/Libraries.py) into the library repository "Part133" of its own.</summary>
         void InstallIecVarAccessLibrary()
         {
             PELTELOR.ElreVia.ScriptEngine.IScriptExecutor executor = ((PELTELOR.ElreVia.ScriptEngine.IScriptEngine)SystemInstances.Get(typeof(PELTELOR.ElreVia.ScriptEngine.IScriptEngine).FullName)).CreateScriptExecutor();
             executor.LoadDrivers();
             executor.ProvideObjectForScript("target", _stFolder);
             executor.ProvideObjectForScript("name", "Part133");
-            executor.ExecuteFile(Path.Combine(Platform.BinFolder, "Data", "Libraries", "IecVarAccess.py"));
+            executor.ExecuteFile(Path.Combine(Platform.BinFolder, "Data", "Libraries", "Libraries.py"));
         }
 
         [Fact]

@@ -1,16 +1,23 @@
-# The library that the symbol configuration's code calls (part 133; README, Start), not in the source: run in the program with
-#   ElreVia.exe --noUI --profile=Standard --runscript=Data/Libraries/IecVarAccess.py
-# it makes "IecVarAccess, 3.3.1.20 (System)" (namespace IecVarAccessLibrary), to which the symbol configuration's placeholder
-# "IecVarAccess" resolves, from IecVarAccess.xml beside it: what the symbol configuration's build asks of the library, the
-# define GVL_LibraryDefines.IECVARACCESS_VERSION_GE_3_1_3_0 (without it the build reports that the library 3.1.3.0 or later
-# is needed). It installs the library into the system library repository and has the library profile import (part 112) add
-# IecVarAccess.profile.xml to that repository's profile: the placeholder "IecVarAccess" resolves to this library (the Test PLC's
-# target settings name no library for it).
-# With the variables target (a folder) and name given to it (as the tests give them), it makes the library in that folder and
-# installs it into a new library repository "<name>" there, with the profile.
+# The libraries that the parts' generated code calls (README, Start), not in the source, as small stand-ins: run in the
+# program with
+#   ElreVia.exe --noUI --profile=Standard --runscript=Data/Libraries/Libraries.py
+# it makes each library of LIBRARIES from the PLCopen XML file <title>.xml beside it (the parts' Data/Libraries folders,
+# copied to bin/Data/Libraries), installs it into the system library repository and has the library profile import
+# (part 112) add <title>.profile.xml, where there is one, to that repository's profile:
+# - "IecVarAccess, 3.3.1.20 (System)" (part 133, namespace IecVarAccessLibrary), to which the symbol configuration's
+#   placeholder "IecVarAccess" resolves by its profile entry (the Test PLC's target settings name no library for it): the
+#   define GVL_LibraryDefines.IECVARACCESS_VERSION_GE_3_1_3_0 (without it the build reports that the library 3.1.3.0 or
+#   later is needed);
+# - "IecSfc, 3.4.2.0 (System)" (part 117, the default of the SFC placeholder "IecSfc"): the step and action flags
+#   SFCStepType (x, _x, t, _t) and SFCActionType (x, _x and AC, the action control block SFCActionControl of the
+#   qualifiers, with its action RESET);
+# - "Analyzation, 3.5.2.0 (System)" (part 117, the default of the placeholder "Analyzation"): the entry type
+#   ExpressionResult and the constant TABLE_UPPER_BOUND of the SFC error analysis table.
+# With the variables target (a folder) and name given to it (as the tests give them), it makes the libraries in that
+# folder and installs them into a new library repository "<name>" there, with the profiles.
 import System
 from System.Diagnostics import Process, ProcessStartInfo
-from System.IO import Directory, Path
+from System.IO import Directory, File, Path
 
 data = Path.GetDirectoryName(Path.GetFullPath(__file__))
 bindir = Path.GetDirectoryName(Path.GetDirectoryName(data))
@@ -31,21 +38,30 @@ class Reporter(ImportReporter):
     def aborting(self): return False
 
 
-def make_library(folder, repository):
-    """The library project IecVarAccess.library with the objects of IecVarAccess.xml, installed into the repository."""
-    path = Path.Combine(folder, 'IecVarAccess.library')
+# title, company, version, default namespace
+LIBRARIES = [('IecVarAccess', 'System', '3.3.1.20', 'IecVarAccessLibrary'),
+             ('IecSfc', 'System', '3.4.2.0', 'IecSfc'),
+             ('Analyzation', 'System', '3.5.2.0', 'Analyzation')]
+
+
+def make_library(folder, repository, title, company, version, namespace):
+    """The library project <title>.library with the objects of <title>.xml, installed into the repository with its profile."""
+    path = Path.Combine(folder, title + '.library')
     lib = projects.create(path, False)
     pi = lib.get_project_info()
-    pi.title = 'IecVarAccess'
-    pi.company = 'System'
-    pi.version = System.Version('3.3.1.20')
-    pi.default_namespace = 'IecVarAccessLibrary'
-    lib.import_xml(Reporter(), Path.Combine(data, 'IecVarAccess.xml'))
+    pi.title = title
+    pi.company = company
+    pi.version = System.Version(version)
+    pi.default_namespace = namespace
+    lib.import_xml(Reporter(), Path.Combine(data, title + '.xml'))
     lib.save()
     lib.close()
     librarymanager.install_library(path, repository, True)
+    profile = Path.Combine(data, title + '.profile.xml')
+    if not File.Exists(profile):
+        return
     info = ProcessStartInfo('mono', ' '.join('"' + a + '"' for a in (Path.Combine(bindir, 'PELTELOR.ElreVia.ImportLibraryProfile.exe'),
-        repository.root_folder, Path.Combine(data, 'IecVarAccess.profile.xml'))))
+        repository.root_folder, profile)))
     info.UseShellExecute = False
     info.RedirectStandardOutput = True
     p = Process.Start(info)
@@ -57,12 +73,15 @@ def make_library(folder, repository):
 
 if target is not None:
     Directory.CreateDirectory(Path.Combine(target, 'libraries'))
-    make_library(target, librarymanager.insert_repository(Path.Combine(target, 'libraries'), name, -1))
+    repository = librarymanager.insert_repository(Path.Combine(target, 'libraries'), name, -1)
+    for library in LIBRARIES:
+        make_library(target, repository, *library)
 else:
-    folder = Path.Combine(Path.GetTempPath(), 'IecVarAccess_' + System.Guid.NewGuid().ToString('N'))
+    folder = Path.Combine(Path.GetTempPath(), 'Libraries_' + System.Guid.NewGuid().ToString('N'))
     Directory.CreateDirectory(folder)
     try:
-        make_library(folder, [r for r in librarymanager.repositories if r.name == 'System'][0])
+        for library in LIBRARIES:
+            make_library(folder, [r for r in librarymanager.repositories if r.name == 'System'][0], *library)
+            print('Installed %s, %s (%s) into the system library repository' % (library[0], library[2], library[1]))
     finally:
         Directory.Delete(folder, True)
-    print('Installed IecVarAccess, 3.3.1.20 (System) into the system library repository')

@@ -1,7 +1,7 @@
 // Part of the stand-in for the platform: the compiler's conditional pragmas {IF <condition>}, {ELSIF
 // <condition>}, {ELSE}, {END_IF} in a text: only the branch whose condition holds is kept. A condition is
 // made of defined(<name>) (a compile define, or with the prefixes variable:, pou:, type: a declaration),
-// NOT, AND, OR and brackets.
+// hastype(variable:<name>, <type>), hasattribute(variable:<name>, '<attribute>'), NOT, AND, OR and brackets.
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -66,12 +66,14 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                     result.Append(marker.Value);
         }
 
-        /// <summary>The condition's value: OR of AND of NOT, brackets and defined(name).</summary>
+        /// <summary>The condition's value: OR of AND of NOT, brackets, defined(name) and hastype(...) and
+        /// hasattribute(...), which are handed to the callback whole.</summary>
         private static bool Evaluate(string stCondition, Func<string, bool> defined)
         {
             List<string> tokens = new List<string>();
-            foreach (Match token in Regex.Matches(stCondition, @"defined\s*\(\s*([^)]*?)\s*\)|\(|\)|\w+", RegexOptions.IgnoreCase))
-                tokens.Add(token.Groups[1].Success ? "defined:" + token.Groups[1].Value : token.Value.ToUpperInvariant());
+            foreach (Match token in Regex.Matches(stCondition, @"(defined|hastype|hasattribute)\s*\(\s*([^)]*?)\s*\)|\(|\)|\w+", RegexOptions.IgnoreCase))
+                tokens.Add(!token.Groups[1].Success ? token.Value.ToUpperInvariant()
+                    : "defined:" + (token.Groups[1].Value.ToLowerInvariant() == "defined" ? token.Groups[2].Value : token.Groups[1].Value.ToLowerInvariant() + "(" + token.Groups[2].Value + ")"));
             int i = 0;
             return Or(tokens, ref i, defined);
         }

@@ -158,6 +158,10 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         /// namespace, or without one).</summary>
         internal bool IsDefined(string stName, int nProjectHandle, Guid objectGuid)
         {
+            System.Text.RegularExpressions.Match call = System.Text.RegularExpressions.Regex.Match(stName,
+                @"^(hastype|hasattribute)\(\s*variable\s*:\s*([\w.]+)\s*,\s*'?([^,']*?)'?\s*(,.*)?\)$");
+            if (call.Success)
+                return HasTypeOrAttribute(call.Groups[1].Value == "hastype", call.Groups[2].Value, call.Groups[3].Value, objectGuid);
             int nColon = stName.IndexOf(':');
             if (nColon < 0)
                 return CompilerDefines(nProjectHandle, objectGuid).Contains(stName.Trim(), StringComparer.OrdinalIgnoreCase);
@@ -181,6 +185,40 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                     return contexts.Any(c => c.FindSignature(stDeclared).Any(s => IecParser.IsDataType(s.POUType)));
             }
             return false;
+        }
+
+        /// <summary>hastype(variable:name, type): the variable (of the object's signature, else a global one; a
+        /// member path through the types of its parts) is declared with the type, and the type is elementary or
+        /// declared in the application or a library (a namespace before it names the library);
+        /// hasattribute(variable:name, 'attribute'): the variable is declared with the attribute.</summary>
+        private bool HasTypeOrAttribute(bool bType, string stVariable, string stTypeOrAttribute, Guid objectGuid)
+        {
+            string[] path = stVariable.Split('.');
+            IIdentifierInfo[] infos = GetIdentifierInfo(objectGuid, path[0]);
+            IVariable variable = (infos.Length > 0 ? infos : GetIdentifierInfo(Guid.Empty, path[0])).Select(i => i.Variable).FirstOrDefault();
+            for (int i = 1; i < path.Length && variable != null; i++)
+            {
+                ISignature type = variable.Type == null ? null : DataType(variable.Type.ToString());
+                variable = type == null ? null : type.All.FirstOrDefault(v => string.Equals(v.OrgName, path[i], StringComparison.OrdinalIgnoreCase));
+            }
+            if (variable == null)
+                return false;
+            if (!bType)
+                return variable.HasAttribute(stTypeOrAttribute);
+            string stType = System.Text.RegularExpressions.Regex.Replace(stTypeOrAttribute, @"\s+", string.Empty);
+            return variable.Type != null && string.Equals(System.Text.RegularExpressions.Regex.Replace(variable.Type.ToString(), @"\s+", string.Empty), stType, StringComparison.OrdinalIgnoreCase)
+                && (IecScanner.IsDataType(stType) || DataType(stType) != null);
+        }
+
+        /// <summary>The data type or POU of the name in the application or in a library (a namespace before it
+        /// names the library); null where none declares it.</summary>
+        private ISignature DataType(string stName)
+        {
+            int nDot = stName.LastIndexOf('.');
+            IPreCompileContext library;
+            if (nDot > 0 && Libraries.TryGetValue(stName.Substring(0, nDot), out library))
+                return library.GetSignature(stName.Substring(nDot + 1));
+            return new IPreCompileContext[] { this }.Concat(Libraries.Values).Select(c => c.GetSignature(stName)).FirstOrDefault(s => s != null);
         }
 
         private static IEnumerable<string> CompilerDefines(int nProjectHandle, Guid objectGuid)
