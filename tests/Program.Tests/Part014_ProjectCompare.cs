@@ -265,6 +265,80 @@ namespace Program.Tests
             Directory.Delete(stFolder, true);
         }
 
+        /// <summary>Starts the program comparing A with B, lets pick choose what to accept, then Accept, Ctrl+F4 with Yes,
+        /// File > Save Project and closes the window.</summary>
+        static void AcceptInTheWindow(string stA, string stB, string stTitle, Action pick)
+        {
+            string[] before = Desktop.Search("^" + stTitle + "$");
+            using (System.Diagnostics.Process p = Desktop.StartProgram("--profile=Standard", "--compare", "\"" + stA + "\"", "\"" + stB + "\""))
+            {
+                try
+                {
+                    Assert.NotEmpty(Desktop.WaitForWindow("^B\\.project \\(", 60000));
+                    string stMain = Desktop.Search("^" + stTitle + "$").Except(before).Single();
+                    pick();
+                    Xdotool("mousemove --window " + Desktop.Search("^Project Compare$").Single() + " 496 13 click 1");
+                    Xdotool("key ctrl+F4");
+                    // Do you want to apply the accepted changes? Yes; then File > Save Project.
+                    Xdotool("mousemove --window " + Desktop.WaitForWindow("^Yes$", 10000).Single() + " 10 10 click 1");
+                    System.Threading.Thread.Sleep(1000);
+                    Assert.Empty(Desktop.Search("^Project Compare$"));
+                    Xdotool("mousemove --window " + stMain + " 200 13 click 1");
+                    System.Threading.Thread.Sleep(700);
+                    Xdotool("mousemove --window " + stMain + " 264 79 click 1");
+                    System.Threading.Thread.Sleep(1000);
+                    Desktop.Close(stMain);
+                    Assert.True(p.WaitForExit(30000), "the program did not end");
+                }
+                finally
+                {
+                    if (!p.HasExited)
+                        p.Kill();
+                }
+            }
+        }
+
+        [Fact]
+        public void InTheWindowADoubleClickOnAPouChangedInAProjectMadeApartOpensItsDiffWhoseAcceptTakesTheOtherText()
+        {
+            string stFolder = Path.Combine(Path.GetTempPath(), "compare_" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(stFolder);
+            string stTitle = null;
+            Guid pou = Guid.Empty;
+            foreach (string stName in new[] { "B", "A" })
+            {
+                using (EditorFrame f = new EditorFrame())
+                {
+                    stTitle = f.Frame.Text;
+                    pou = f.P.AddPou("Counter", "PROGRAM Counter\nVAR\n\tx : INT;\nEND_VAR");
+                    SetBody(f.P.Project.Handle, pou, stName == "A" ? "x := 1;" : "x := 2;");
+                    f.P.Project.Save();
+                    File.Copy(f.P.Project.Path, Path.Combine(stFolder, stName + ".project"));
+                }
+            }
+            string stA = Path.Combine(stFolder, "A.project");
+            AcceptInTheWindow(stA, Path.Combine(stFolder, "B.project"), stTitle, () =>
+            {
+                // A double click on the row of Counter opens its diff (the tree's list is gone before the button comes up);
+                // the cursor into the first line of the left implementation, where the change is.
+                Xdotool("mousemove --window " + Desktop.Search("^Project diff view$").Single() + " 252 58 click --repeat 2 --delay 80 1");
+                string[] label = Desktop.WaitForWindow("^Counter @ Current project$", 10000);
+                Assert.NotEmpty(label);
+                Xdotool("mousemove --window " + label.Single() + " 150 240 click 1");
+                System.Threading.Thread.Sleep(1000);
+            });
+            IProject a = SystemInstances.Engine.Projects.OpenProject(stA, ProjectAttributes.Primary);
+            try
+            {
+                Assert.Equal("x := 2;", Body(a.Handle, pou));
+            }
+            finally
+            {
+                a.Close();
+                Directory.Delete(stFolder, true);
+            }
+        }
+
         static void Xdotool(string stArgs)
         {
             System.Diagnostics.Process.Start("xdotool", stArgs).WaitForExit();
@@ -287,35 +361,12 @@ namespace Program.Tests
                 f.P.Project.Save();
                 File.Copy(f.P.Project.Path, stA);
             }
-            string[] before = Desktop.Search("^" + stTitle + "$");
-            using (System.Diagnostics.Process p = Desktop.StartProgram("--profile=Standard", "--compare", "\"" + stA + "\"", "\"" + stB + "\""))
+            AcceptInTheWindow(stA, stB, stTitle, () =>
             {
-                try
-                {
-                    Assert.NotEmpty(Desktop.WaitForWindow("^B\\.project \\(", 60000));
-                    string stMain = Desktop.Search("^" + stTitle + "$").Except(before).Single();
-                    // The row of Counter (4th: PLC, Plc Logic, Application, Counter), then the toolbar's Accept once the timer enabled it.
-                    Xdotool("mousemove --window " + Desktop.Search("^Project diff view$").Single() + " 252 58 click 1");
-                    System.Threading.Thread.Sleep(1000);
-                    Xdotool("mousemove --window " + Desktop.Search("^Project Compare$").Single() + " 496 13 click 1");
-                    Xdotool("key ctrl+F4");
-                    // Do you want to apply the accepted changes? Yes; then File > Save Project.
-                    Xdotool("mousemove --window " + Desktop.WaitForWindow("^Yes$", 10000).Single() + " 10 10 click 1");
-                    System.Threading.Thread.Sleep(1000);
-                    Assert.Empty(Desktop.Search("^Project Compare$"));
-                    Xdotool("mousemove --window " + stMain + " 200 13 click 1");
-                    System.Threading.Thread.Sleep(700);
-                    Xdotool("mousemove --window " + stMain + " 264 79 click 1");
-                    System.Threading.Thread.Sleep(1000);
-                    Desktop.Close(stMain);
-                    Assert.True(p.WaitForExit(30000), "the program did not end");
-                }
-                finally
-                {
-                    if (!p.HasExited)
-                        p.Kill();
-                }
-            }
+                // The row of Counter (4th: PLC, Plc Logic, Application, Counter), then the toolbar's Accept once the timer enabled it.
+                Xdotool("mousemove --window " + Desktop.Search("^Project diff view$").Single() + " 252 58 click 1");
+                System.Threading.Thread.Sleep(1000);
+            });
             IProject a = SystemInstances.Engine.Projects.OpenProject(stA, ProjectAttributes.Primary);
             try
             {

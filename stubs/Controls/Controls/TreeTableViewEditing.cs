@@ -28,7 +28,8 @@ namespace PELTELOR.ElreVia.Controls.Controls
             _listView.DrawItem += OnDrawItem;
             _listView.DrawSubItem += (s, e) => { };
             _listView.MouseDown += (s, e) => {  _bWasSelected = e.Button == MouseButtons.Left && IsSelectedAt(e.X, e.Y); OnMouseDown(ToView(e)); };
-            _listView.MouseUp += (s, e) => { OnMouseUp(ToView(e)); OnListMouseUp(e); };
+            // A double click's handler may have closed the view (its list disposed) before the button comes up.
+            _listView.MouseUp += (s, e) => { if (!_listView.IsDisposed) { OnMouseUp(ToView(e)); OnListMouseUp(e); } };
             _listView.MouseMove += (s, e) => OnMouseMove(ToView(e));
             _listView.MouseLeave += (s, e) => OnMouseLeave(e);
             _listView.KeyUp += (s, e) => OnKeyUp(e);
