@@ -267,7 +267,7 @@ namespace Program.Tests
         }
 
         /// <summary>Node1 and Node2 under the manager (each is given a free node ID), then Node2 gets Node1's.</summary>
-        private void AddTwoNodesWithOneNodeId()
+        private int AddTwoNodesWithOneNodeId()
         {
             Guid node2 = AddNodes("Node1", "Node2");
             Guid node1 = SystemInstances.ObjectMgr.GetAllObjects(_project.Handle, "Node1").Single();
@@ -276,12 +276,13 @@ namespace Program.Tests
             IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_project.Handle, node2);
             ((IDeviceObject)mo.Object).Connectors.Cast<IConnector>().Single(c => c.ModuleType == 18).HostParameterSet.GetParameter(1).Value = stNodeId;
             SystemInstances.ObjectMgr.SetObject(mo, true, null);
+            return int.Parse(stNodeId);
         }
 
         [Fact]
         public void BuildGivesTheApplicationTheCANopenErrorsAndDefines()
         {
-            AddTwoNodesWithOneNodeId();
+            int nNodeId = AddTwoNodesWithOneNodeId();
             Guid application = SystemInstances.ObjectMgr.GetAllObjects(_project.Handle, "Application").Single();
             IScriptExecutor executor = ((IScriptEngine)SystemInstances.Get(typeof(IScriptEngine).FullName)).CreateScriptExecutor();
             executor.LoadDrivers();
@@ -292,8 +293,8 @@ namespace Program.Tests
             // The CANopen service's language model for the application: the POU CAN_Errors with the bus check's errors.
             string stModel = PELTELOR.ElreVia.DeviceEditorCANbus.CANNotification.Instance.GetLanguageModel();
             Assert.Contains("<language-model application-id=\"" + application + "\"><pou id=\"5d5310b8-0ec8-4990-90ae-6f893f655342\" name=\"CAN_Errors\">", stModel);
-            Assert.Contains("{error 'The NodeID is used twice. Please check configuration : Node1, Node2' show_compile}", stModel);
-            Assert.Contains("{error 'The COB-Id is used twice. Please check configuration : Node2 (PDO 16#1400)' show_compile}", stModel);
+            Assert.Contains("{error 'The NodeID " + nNodeId + " is used twice. Please check the configuration : Node1, Node2' show_compile}", stModel);
+            Assert.Contains("{error 'The COB-Id 16#" + (0x200 + nNodeId).ToString("X") + " is used twice. Please check the configuration : Node2 (PDO 16#1400)' show_compile}", stModel);
             // The application's compiler defines leave out the stack's unused features (no SYNC producer, no
             // synchronous PDOs); the PDOs of the nodes are asynchronous (transmission type 255).
             string[] astDefines = SystemInstances.ObjectMgr.GetMetaObjectStub(_project.Handle, application).Properties
@@ -306,16 +307,16 @@ namespace Program.Tests
         [Fact]
         public void BusCheckFromTheManagerPageReportsTheDoubleNodeIdAndShowsTheCobIdConflict()
         {
-            AddTwoNodesWithOneNodeId();
+            int nNodeId = AddTwoNodesWithOneNodeId();
 
             // A change on the manager's page checks the bus.
             DeviceEditorView view = Open(_manager);
             Find<NumericUpDown>(view.ConnectorEditors.Pages.Single(), "_numCANNodeId").Value = 100;
             IMessage[] messages = CANbusMessages();
-            IMessage nodeId = messages.Single(m => m.Severity == Severity.Error && m.Text.StartsWith("The NodeID is used twice"));
-            Assert.Equal("The NodeID is used twice. Please check configuration : Node1, Node2", nodeId.Text);
+            IMessage nodeId = messages.Single(m => m.Severity == Severity.Error && m.Text.StartsWith("The NodeID "));
+            Assert.Equal("The NodeID " + nNodeId + " is used twice. Please check the configuration : Node1, Node2", nodeId.Text);
             // Both nodes have the node's COB-IDs ($NODEID+16#200 of RPDO 16#1400, $NODEID+16#180 of TPDO 16#1800).
-            IMessage[] cobIds = messages.Where(m => m.Text.StartsWith("The COB-Id is used twice")).ToArray();
+            IMessage[] cobIds = messages.Where(m => m.Text.StartsWith("The COB-Id ") && m.Text.Contains(" is used twice")).ToArray();
             Assert.Equal(new[] { "Node2 (PDO 16#1400)", "Node2 (PDO 16#1800)" }, cobIds.Select(m => m.Text.Substring(m.Text.IndexOf(" : ") + 3)).OrderBy(t => t).ToArray());
             Assert.All(cobIds, m => Assert.Equal(Severity.Error, m.Severity));
             IMessage cobId = cobIds[0];
