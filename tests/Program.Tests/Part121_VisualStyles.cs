@@ -47,7 +47,7 @@ namespace Program.Tests
 
         private static string TestStyleFile
         {
-            get { return Path.Combine(Platform.BinFolder, "Data", "VisualStyles", "TestStyle.visualstyle.xml"); }
+            get { return Path.Combine(Platform.BinFolder, "Data", "VisualStyles", "TestStyle.visustyle.xml"); }
         }
 
         private static IVisualizationStylesRepository Repository
@@ -97,7 +97,7 @@ namespace Program.Tests
             try
             {
                 IVisualizationStyle style = Repository.InstallVisualizationStyle(location,
-                    Path.Combine(Platform.BinFolder, "Data", "VisualStyles", "TestStyle.visualstyle.xml"));
+                    Path.Combine(Platform.BinFolder, "Data", "VisualStyles", "TestStyle.visustyle.xml"));
 
                 IVisualizationStyleIdentification listed = Repository.GetAllStyles(location).Single();
                 Assert.Equal("TestStyle", listed.Name);
