@@ -249,6 +249,8 @@ namespace Program.Tests
             {
                 _project.Project.ActiveApplication = _project.Application;
                 ICommand command = SystemInstances.Engine.CommandManager.GetBatchCommand(new[] { "project", "generatehexfileactiveapp" });
+                // The sample Test PLC's description sets codegenerator\hexfile: the Build menu offers the command.
+                Assert.True(((IStandardCommand)command).Enabled);
                 command.ExecuteBatch(new string[0]);
                 string[] lines = File.ReadAllLines(Path.ChangeExtension(_project.Project.Path, "hex"));
                 Assert.Equal(":00000001FF", lines.Last());
