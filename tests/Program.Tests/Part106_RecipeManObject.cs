@@ -7,7 +7,7 @@ using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Online;
 using PELTELOR.ElreVia.OnlineManager;
 using PELTELOR.ElreVia.Core.Options;
-using PELTELOR.ElreVia.LibManObject;
+using PELTELOR.ElreVia.ScriptEngine;
 using PELTELOR.ElreVia.RecipeManObject;
 using Xunit;
 
@@ -145,9 +145,6 @@ namespace Program.Tests
     // manager's code and the library that code calls.
     public class Part106_RecipeManObjectOnline : IDisposable
     {
-        static readonly Guid InterfaceFactory = new Guid("{BA500454-239A-4e1c-91E7-B63C8126B31B}");
-        static readonly Guid DutFactory = new Guid("{661FEE33-9787-4975-9672-A21A5E4D3FB2}");
-
         readonly LanguageObjectProject _p = new LanguageObjectProject();
 
         public void Dispose()
@@ -156,65 +153,16 @@ namespace Program.Tests
             Part018_ScriptDriverLibMan.RunScript("for r in librarymanager.repositories:\n    if r.name == 'Part106':\n        librarymanager.remove_repository(r, False)\n");
         }
 
-        /// <summary>The library "Recipe Management, 3.3.1.0 (System)" that the recipe manager's placeholder
-        /// resolves to (namespace Recipe_Management, from its title): the names that the recipe manager's code
-        /// calls, declared as that code uses them, installed in a repository of its own.</summary>
+        /// <summary>The library "Recipe Management, 3.3.1.0 (System)" that the recipe manager's placeholder resolves to
+        /// (the test PLC's target settings name it), the stand-in made by the libraries script (bin/Data/Libraries/Libraries.py)
+        /// into the library repository "Part106" of its own.</summary>
         void InstallRecipeLibrary()
         {
-            string stFolder = Path.GetDirectoryName(_p.Project.Path);
-            string stPath = Path.Combine(stFolder, "Recipe Management.library");
-            Part018_ScriptDriverLibMan.RunScript("lib = projects.create(r'" + stPath + "', False)\n" +
-                "pi = lib.get_project_info()\n" +
-                "pi.title = 'Recipe Management'\npi.company = 'System'\npi.version = System.Version('3.3.1.0')\n");
-            IProject lib = SystemInstances.Engine.Projects.GetProjectByPath(stPath);
-            foreach (string stInterface in new[] { "IRecipe", "IRecipeFactory", "IRecipeDefinition", "IRecipeManager", "IRecipeSelection", "IPersistentRecipeHelper" })
-                AddTo(lib, InterfaceFactory, stInterface, Guid.Empty.ToString(), "INTERFACE " + stInterface + "\n");
-            string[] pous = {
-                "FUNCTION_BLOCK RecipeManager IMPLEMENTS IRecipeManager\n",
-                "FUNCTION_BLOCK RecipeDefinition IMPLEMENTS IRecipeDefinition\nVAR\n\t_stName : STRING;\n\t_recDesc : RecipeDescription;\n" +
-                    "\t_internalRecDesc : RecipeDescription;\n\t_ppersistencyHelper : POINTER TO IPersistentRecipeHelper;\n" +
-                    "\t_RecipeManager : IRecipeManager;\n\t_RecipeFactory : IRecipeFactory;\nEND_VAR\n",
-                "FUNCTION_BLOCK RecipeCollection\n",
-                "FUNCTION_BLOCK TxtManyFilesPersistantRecipeHelper IMPLEMENTS IPersistentRecipeHelper\nVAR\n\t_stExtension : STRING;\n" +
-                    "\t_stPath : STRING;\n\t_stSeparator : STRING;\n\t_stColumns : STRING;\nEND_VAR\n",
-                "FUNCTION_BLOCK Visu_RecipeCommands\n",
-                "FUNCTION RecipePStrnCpy : BOOL\nVAR_INPUT\n\tpstDest : POINTER TO STRING;\n\tpstSrc : POINTER TO STRING;\n\tdiDestSize : DINT;\nEND_VAR\n" };
-            foreach (string stPou in pous)
-                AddTo(lib, LanguageObjectProject.PouFactory, stPou.Split(' ', '\n')[1], Guid.Empty.ToString(), LanguageObjectProject.StFactory.ToString(), string.Empty, stPou, "0");
-            string[] types = {
-                "TYPE IEC_DataType :\n(TYPE_NONE, TYPE_INT);\nEND_TYPE\n",
-                "TYPE RecipeData :\nSTRUCT\n\tpData : POINTER TO BYTE;\n\ttypeof : IEC_DataType;\n\tsize : UDINT;\nEND_STRUCT\nEND_TYPE\n",
-                "TYPE RecipeDataValue :\nSTRUCT\n\tvalue : RecipeData;\nEND_STRUCT\nEND_TYPE\n",
-                "TYPE RecipeVariableDescription :\nSTRUCT\n\tpstVarName : POINTER TO STRING;\n\tstVarName : STRING;\n\tpstComment : POINTER TO STRING;\n" +
-                    "\tstName : STRING;\n\ttypeof : IEC_DataType;\n\tMinValue : RecipeData;\n\tMaxValue : RecipeData;\nEND_STRUCT\nEND_TYPE\n",
-                "TYPE RecipeDataValues :\nSTRUCT\n\tpData : POINTER TO ARRAY[0..0] OF RecipeDataValue;\n\tiDataCount : INT;\nEND_STRUCT\nEND_TYPE\n",
-                "TYPE RecipeVariableDescriptions :\nSTRUCT\n\tpData : POINTER TO ARRAY[0..0] OF RecipeVariableDescription;\n\tiCount : INT;\nEND_STRUCT\nEND_TYPE\n",
-                "TYPE RecipeDescription :\nSTRUCT\n\tstName : STRING;\n\tdata : RecipeDataValues;\n\tdescData : RecipeVariableDescriptions;\nEND_STRUCT\nEND_TYPE\n",
-                "TYPE RecipeRemoteVariable :\nSTRUCT\n\tpVariable : POINTER TO BYTE;\nEND_STRUCT\nEND_TYPE\n",
-                "TYPE RecipeRemoteVariables :\nSTRUCT\n\tpVariables : POINTER TO RecipeRemoteVariable;\nEND_STRUCT\nEND_TYPE\n" };
-            foreach (string stType in types)
-                AddTo(lib, DutFactory, stType.Split(' ', '\n')[1], stType);
-            Guid gvl = AddTo(lib, Part109_GVLObject.GvlFactory, "Recipe_Globals");
-            Part109_GVLObject.SetText(lib, gvl, "VAR_GLOBAL CONSTANT\r\n" + string.Concat(new[] { "3_2_0_0", "3_2_0_1", "3_2_0_2", "3_3_0_0", "3_3_0_10", "3_3_0_20" }
-                .Select(v => "\tRECIPEMANAGER_VERSION_ATLEAST_" + v + " : BOOL := TRUE;\r\n")) + "END_VAR\r\nVAR_GLOBAL\r\n\tg_RecipeManagerHelp : IRecipeManager;\r\n" +
-                "\tg__storedRecipes : TxtManyFilesPersistantRecipeHelper;\r\nEND_VAR");
-            lib.Save();
-            lib.Close();
-            Directory.CreateDirectory(Path.Combine(stFolder, "repo"));
-            Part018_ScriptDriverLibMan.RunScript("repo = librarymanager.insert_repository(r'" + Path.Combine(stFolder, "repo") + "', 'Part106', -1)\n" +
-                "librarymanager.install_library(r'" + stPath + "', repo, True)\n");
-        }
-
-        static Guid AddTo(IProject project, Guid factoryGuid, string stName, params string[] args)
-        {
-            IObjectFactory factory = (IObjectFactory)ComponentManager.Singleton.CreateInstance(factoryGuid);
-            IObjectFactory2 factory2 = args.Length > 0 ? (IObjectFactory2)factory : null;
-            Guid guid = SystemInstances.ObjectMgr.AddObject(project.Handle, Guid.Empty, Guid.NewGuid(), factory2 != null ? factory2.Create(args) : factory.Create(), stName, -1);
-            if (factory2 != null)
-                factory2.ObjectCreated(project.Handle, guid, args);
-            else
-                factory.ObjectCreated(project.Handle, guid);
-            return guid;
+            IScriptExecutor executor = ((IScriptEngine)SystemInstances.Get(typeof(IScriptEngine).FullName)).CreateScriptExecutor();
+            executor.LoadDrivers();
+            executor.ProvideObjectForScript("target", Path.GetDirectoryName(_p.Project.Path));
+            executor.ProvideObjectForScript("name", "Part106");
+            executor.ExecuteFile(Path.Combine(Platform.BinFolder, "Data", "Libraries", "Libraries.py"));
         }
 
         /// <summary>As Add Object adds an object whose factory takes no arguments.</summary>
@@ -235,12 +183,8 @@ namespace Program.Tests
             // The recipe manager adds the library's placeholder to the application; the login builds and downloads
             // the recipe manager's code with the rest.
             Guid guid = Part106_RecipeManObject.AddRecipes(_p.Project, _p.Application, Add, "12", "-7");
-            // Its placeholder is resolved by the project (as the Placeholders dialog does): the test PLC names no library for it.
-            Guid libMan = SystemInstances.ObjectMgr.GetMetaObjectStub(_p.Project.Handle, _p.Application).SubObjectGuids
-                .Single(g => typeof(ILibManObject5).IsAssignableFrom(SystemInstances.ObjectMgr.GetMetaObjectStub(_p.Project.Handle, g).ObjectType));
-            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_p.Project.Handle, libMan);
-            ((ILibManObject5)mo.Object).PlaceholderRedirection.SetRedirectedPlaceholderResolution("RecipeManagement", "Recipe Management, 3.3.1.0 (System)");
-            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+            // Reopened, the project finds the library again.
+            _p.Reopen();
             IGateway gateway = Part061_Breakpoints.Login(_p);
             IOnlineApplication application = SystemInstances.OnlineMgr.GetApplication(_p.Application);
             try

@@ -12,7 +12,11 @@
 #   SFCStepType (x, _x, t, _t) and SFCActionType (x, _x and AC, the action control block SFCActionControl of the
 #   qualifiers, with its action RESET);
 # - "Analyzation, 3.5.2.0 (System)" (part 117, the default of the placeholder "Analyzation"): the entry type
-#   ExpressionResult and the constant TABLE_UPPER_BOUND of the SFC error analysis table.
+#   ExpressionResult and the constant TABLE_UPPER_BOUND of the SFC error analysis table;
+# - "Recipe Management, 3.3.1.0 (System)" (part 106, the default of the recipe manager's placeholder "RecipeManagement",
+#   namespace Recipe_Management): the recipe manager, definition, selection, factory and recipe interfaces, the blocks
+#   that the recipe manager's code instantiates and calls (RecipeManager, RecipeDefinition, TxtManyFilesPersistantRecipeHelper,
+#   Visu_RecipeCommands), the description types, RecipePStrnCpy and the version constants; it keeps recipes in memory.
 # With the variables target (a folder) and name given to it (as the tests give them), it makes the libraries in that
 # folder and installs them into a new library repository "<name>" there, with the profiles.
 import System
@@ -41,7 +45,8 @@ class Reporter(ImportReporter):
 # title, company, version, default namespace
 LIBRARIES = [('IecVarAccess', 'System', '3.3.1.20', 'IecVarAccessLibrary'),
              ('IecSfc', 'System', '3.4.2.0', 'IecSfc'),
-             ('Analyzation', 'System', '3.5.2.0', 'Analyzation')]
+             ('Analyzation', 'System', '3.5.2.0', 'Analyzation'),
+             ('Recipe Management', 'System', '3.3.1.0', 'Recipe_Management')]
 
 
 def make_library(folder, repository, title, company, version, namespace):
