@@ -140,6 +140,33 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void GroupsTextListIsKeptAfterReopening()
+        {
+            TreeTableView table = OpenAlarmTable();
+            Set(table, 0, 2, "GVL.bAlarm = TRUE");
+            Assert.Equal("", TextListError());
+            Set(table, 0, 5, "Motor overheated");
+            Assert.Equal("", TextListError());
+            _view.Save(true);
+            Assert.Equal("AlarmGroup", _p.Read<IAlarmGroupObject>(_group).TextList.MetaObject.Name);
+            _frame.CloseView(_view);
+            _view = null;
+            _p.Reopen();
+
+            OpenAlarmTable();
+            EditorFrame.Pump();
+            Assert.Equal("AlarmGroup", _p.Read<IAlarmGroupObject>(_group).TextList.MetaObject.Name);
+            Assert.Equal("", TextListError());
+            Assert.False(string.IsNullOrEmpty(_p.Read<IAlarmGroupObject>(_group).Alarms.Single().ID));
+        }
+
+        string TextListError()
+        {
+            Func<string, object> field = stName => _view.GetType().GetField(stName, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(_view);
+            return ((ErrorProvider)field("_errorProvider")).GetError((Control)field("_cmbTextlist"));
+        }
+
+        [Fact]
         public void AlarmWithoutClassGivesNoAlarmClassSelected()
         {
             TreeTableView table = OpenAlarmTable();

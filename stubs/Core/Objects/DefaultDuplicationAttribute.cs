@@ -33,7 +33,8 @@ namespace PELTELOR.ElreVia.Core.Objects
         NeverDuplicate,
         /// <summary>The clone keeps the value that its constructor gave.</summary>
         None,
-        /// <summary>The same as None.</summary>
+        /// <summary>The same as Shallow: the parts mark with it what their modifiable copies keep
+        /// (an alarm's ID and expression, the guid and name of a reference).</summary>
         Ignore,
         /// <summary>The same as None.</summary>
         Never,

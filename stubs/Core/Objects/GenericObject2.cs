@@ -322,7 +322,6 @@ namespace PELTELOR.ElreVia.Core.Objects
                 switch (method)
                 {
                     case DuplicationMethod.None:
-                    case DuplicationMethod.Ignore:
                     case DuplicationMethod.Never:
                         break;
                     case DuplicationMethod.Deep:
@@ -347,7 +346,6 @@ namespace PELTELOR.ElreVia.Core.Objects
                     switch (dd.Method)
                     {
                         case DuplicationMethod.None:
-                        case DuplicationMethod.Ignore:
                         case DuplicationMethod.Never:
                             continue;
                         case DuplicationMethod.Deep:
