@@ -53,11 +53,11 @@ namespace Program.Tests
         }
 
         /// <summary>A program with an FBD body whose one network is "b := a" (option content 1: an assignment).</summary>
-        Guid AddFbdProgram()
+        Guid AddFbdProgram(string stName = "P")
         {
             Options["DefaultFBDContent"] = 1;
-            Guid pou = _project.Add(LanguageObjectProject.PouFactory, _project.Application, "P",
-                Guid.Empty.ToString(), FbdFactory.ToString(), string.Empty, "PROGRAM P\nVAR a, b, c : BOOL; END_VAR", "0");
+            Guid pou = _project.Add(LanguageObjectProject.PouFactory, _project.Application, stName,
+                Guid.Empty.ToString(), FbdFactory.ToString(), string.Empty, "PROGRAM " + stName + "\nVAR a, b, c : BOOL; END_VAR", "0");
             IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_project.Project.Handle, pou);
             INetwork network = ((INWLImplementationObject)((IPOUObject)mo.Object).Implementation).GetNetwork(0);
             IBoxTreeAssign assign = (IBoxTreeAssign)network.GetTree(0);
@@ -93,6 +93,42 @@ namespace Program.Tests
                 .Select(i => network.GetILLine(i)).Select(l => (l.Operator + " " + l.Operand.OperandExpr).Trim()));
         }
 
+        /// <summary>The one network of the FBD body becomes a box of the type on the inputs, its output on c.</summary>
+        void SetBox(Guid pou, string stBox, params string[] inputs)
+        {
+            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_project.Project.Handle, pou);
+            IBoxTreeAssign assign = (IBoxTreeAssign)((INWLImplementationObject)((IPOUObject)mo.Object).Implementation).GetNetwork(0).GetTree(0);
+            IBoxTreeBox box = (IBoxTreeBox)ComponentManager.Singleton.CreateInstance(new Guid("{ACFC6F68-8E3A-4af5-BF81-3DD512095A46}"));
+            box.BoxType = stBox;
+            foreach (string stInput in inputs)
+            {
+                IBoxTreeOperand input = (IBoxTreeOperand)ComponentManager.Singleton.CreateInstance(new Guid("{9DE7F100-1B87-424c-A62E-45B0CFC85ED2}"));
+                input.Operand.OperandExpr = stInput;
+                box.AppendInputItem(input);
+            }
+            assign.RValue = box;
+            assign.Outputs.List[0].OperandExpr = "c";
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+        }
+
+        [Fact]
+        public void TenFbdProgramsWithABoxEachBuildInSeconds_AndADeclarationChangedAfterwardsIsReadAgain()
+        {
+            // each box asks for its program's signature while the programs' models are read
+            Guid[] pous = Enumerable.Range(0, 10).Select(i => AddFbdProgram("F" + i)).ToArray();
+            foreach (Guid pou in pous)
+                SetBox(pou, "AND", "a", "b");
+            System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew();
+            Assert.True(SystemInstances.LanguageModelMgr.Compile(_project.Application));
+            Assert.True(watch.Elapsed < TimeSpan.FromSeconds(20), watch.Elapsed.ToString());
+
+            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_project.Project.Handle, pous[0]);
+            ((PELTELOR.ElreVia.VarDeclObject.ITextVarDeclObject)((IPOUObject)mo.Object).Interface).TextDocument.Text = "PROGRAM F0\nVAR a, b, c, d : BOOL; END_VAR";
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+            IPreCompileContext context;
+            Assert.NotNull(((ISignature2)SystemInstances.LanguageModelMgr.FindSignature(pous[0], out context))["d"]);
+        }
+
         /// <summary>The body of the POU's language model without its position pragmas.</summary>
         string ModelBody(Guid pou)
         {
@@ -108,19 +144,7 @@ namespace Program.Tests
             IBoxTreeAssign assign;
             foreach (string stBox in new[] { "AND", "ADD" })
             {
-                mo = SystemInstances.ObjectMgr.GetObjectToModify(_project.Project.Handle, fbd);
-                assign = (IBoxTreeAssign)((INWLImplementationObject)((IPOUObject)mo.Object).Implementation).GetNetwork(0).GetTree(0);
-                IBoxTreeBox box = (IBoxTreeBox)ComponentManager.Singleton.CreateInstance(new Guid("{ACFC6F68-8E3A-4af5-BF81-3DD512095A46}"));
-                box.BoxType = stBox;
-                foreach (string stInput in new[] { "a", "b" })
-                {
-                    IBoxTreeOperand input = (IBoxTreeOperand)ComponentManager.Singleton.CreateInstance(new Guid("{9DE7F100-1B87-424c-A62E-45B0CFC85ED2}"));
-                    input.Operand.OperandExpr = stInput;
-                    box.AppendInputItem(input);
-                }
-                assign.RValue = box;
-                assign.Outputs.List[0].OperandExpr = "c";
-                SystemInstances.ObjectMgr.SetObject(mo, true, null);
+                SetBox(fbd, stBox, "a", "b");
                 Assert.Contains(stBox == "AND" ? "c := (a AND b);" : "c := (a + b);", ModelBody(fbd));
                 Assert.DoesNotContain("error", ModelBody(fbd));
             }

@@ -215,12 +215,18 @@ namespace PELTELOR.ElreVia.Core.Components
 
         internal IEnumerable<TypeInformation> ActiveTypes()
         {
-            return _cache.Types.Where(t => t.PlugIn == null || _activeProfile == null || _activeProfile.Contains(t.PlugIn));
+            return ActiveTypes(t => true);
+        }
+
+        /// <summary>The active types that pass the filter (asked first: the profile is the slower test).</summary>
+        internal IEnumerable<TypeInformation> ActiveTypes(Func<TypeInformation, bool> filter)
+        {
+            return _cache.Types.Where(t => filter(t) && (t.PlugIn == null || _activeProfile == null || _activeProfile.Contains(t.PlugIn)));
         }
 
         public object CreateInstance(Guid typeGuid)
         {
-            TypeInformation info = ActiveTypes().FirstOrDefault(t => t.TypeGuid == typeGuid);
+            TypeInformation info = ActiveTypes(t => t.TypeGuid == typeGuid).FirstOrDefault();
             if (info == null)
                 throw new TypeNotFoundException("No type with the GUID " + typeGuid.ToString("B") + " is loaded.");
             return Activator.CreateInstance(info.Type, true);
@@ -229,7 +235,7 @@ namespace PELTELOR.ElreVia.Core.Components
         /// <summary>Whether a loaded plug-in has the type; the plug-in's name in plugInName.</summary>
         public bool IsPlugInTypeExisting(Guid typeGuid, ref PlugInName plugInName)
         {
-            TypeInformation info = ActiveTypes().FirstOrDefault(t => t.TypeGuid == typeGuid);
+            TypeInformation info = ActiveTypes(t => t.TypeGuid == typeGuid).FirstOrDefault();
             if (info == null)
                 return false;
             if (info.PlugIn != null)
@@ -239,7 +245,7 @@ namespace PELTELOR.ElreVia.Core.Components
 
         public Type GetPlugInType(Guid typeGuid)
         {
-            TypeInformation info = ActiveTypes().FirstOrDefault(t => t.TypeGuid == typeGuid);
+            TypeInformation info = ActiveTypes(t => t.TypeGuid == typeGuid).FirstOrDefault();
             return info == null ? null : info.Type;
         }
 

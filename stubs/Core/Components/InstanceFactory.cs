@@ -22,7 +22,7 @@ namespace PELTELOR.ElreVia.Core.Components
         private TypeInformation FindSystemType(string stInterface)
         {
             // A plug-in's system type comes before the platform's stand-in of the same interface.
-            return _manager.ActiveTypes().Where(t => t.SystemItf == stInterface).OrderBy(t => t.PlugIn == null).FirstOrDefault();
+            return _manager.ActiveTypes(t => t.SystemItf == stInterface).OrderBy(t => t.PlugIn == null).FirstOrDefault();
         }
 
         public bool IsSystemInstanceAvailable(string stInterface)

@@ -1,7 +1,7 @@
 // Part of the stand-in for the platform: the precompile context of an application: the signatures that
 // the language models of its objects declare (POUs, interfaces, data types, with methods and property
 // accessors as the sub-signatures of their POU), read from the declarations with the parser. It is made
-// anew from the objects each time it is asked for, so it holds what the objects hold now.
+// from the objects each time it is asked for; each object's model is read once per change of the objects.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -128,6 +128,12 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         internal static IEnumerable<DeclaredSignature> ReadLanguageModel(int nProjectHandle, Guid objectGuid, Guid applicationGuid)
         {
             IObjectManager objectManager = SystemInstances.ObjectMgr;
+            Follow(objectManager);
+            Tuple<int, Guid, Guid> key = Tuple.Create(nProjectHandle, objectGuid, applicationGuid);
+            DeclaredSignature[] read;
+            lock (s_read)
+                if (s_read.TryGetValue(key, out read))
+                    return read;
             IMetaObjectStub mos = objectManager.GetMetaObjectStub(nProjectHandle, objectGuid);
             if (mos == null || !typeof(ILanguageModelProvider).IsAssignableFrom(mos.ObjectType))
                 return new DeclaredSignature[0];
@@ -137,6 +143,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                 s_reading = new HashSet<Guid>();
             if (!s_reading.Add(objectGuid))
                 return new DeclaredSignature[0];
+            int nChanges = s_nChanges;
             try
             {
                 stLanguageModel = ((ILanguageModelProvider)objectManager.GetObjectToRead(nProjectHandle, objectGuid).Object).GetLanguageModel();
@@ -150,7 +157,50 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             {
                 s_reading.Remove(objectGuid);
             }
-            return ReadLanguageModel(stLanguageModel, applicationGuid);
+            read = ReadLanguageModel(stLanguageModel, applicationGuid).ToArray();
+            lock (s_read)
+                if (nChanges == s_nChanges)
+                    s_read[key] = read;
+            return read;
+        }
+
+        /// <summary>The signatures read from each object's language model (by project, object and application): each
+        /// model is read once per change of the projects' objects, as the platform compiles it once per change.</summary>
+        private static readonly Dictionary<Tuple<int, Guid, Guid>, DeclaredSignature[]> s_read = new Dictionary<Tuple<int, Guid, Guid>, DeclaredSignature[]>();
+        private static IObjectManager s_followed;
+        private static int s_nChanges;
+
+        /// <summary>An object or project changed: every model is read again.</summary>
+        internal static void Forget()
+        {
+            lock (s_read)
+            {
+                s_read.Clear();
+                s_nChanges++;
+            }
+        }
+
+        private static void Follow(IObjectManager objectManager)
+        {
+            lock (s_read)
+            {
+                if (objectManager == s_followed)
+                    return;
+                s_followed = objectManager;
+            }
+            Forget();
+            // The early events come before any other listener's, which may read the models again.
+            IEarlyObjectManagerEvents early = (IEarlyObjectManagerEvents)objectManager;
+            early.EProjectCreated += (sender, e) => Forget();
+            early.EProjectLoaded += (sender, e) => Forget();
+            early.EProjectClosed += (sender, e) => Forget();
+            early.EObjectAdded += (sender, e) => Forget();
+            early.EObjectLoaded += (sender, e) => Forget();
+            early.EObjectRemoved += (sender, e) => Forget();
+            early.EObjectModified += (sender, e) => Forget();
+            early.EObjectMoved += (sender, e) => Forget();
+            early.EObjectRenamed += (sender, e) => Forget();
+            early.EObjectPropertyModified += (sender, e) => Forget();
         }
 
         /// <summary>The pou, method, global-interface (variable list) and data-type elements of a language model: each one's
