@@ -97,6 +97,39 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void InTheWindowAScriptsErrorBoxTakesATypedIAndTheProgramRunsOn()
+        {
+            string stTitle = FrameTitle();
+            string stScript = Path.Combine(Path.GetTempPath(), "part031_" + Guid.NewGuid().ToString("N") + ".py");
+            File.WriteAllText(stScript, "raise Exception('boom')\n");
+            string[] before = Desktop.Search("^" + stTitle + "$");
+            using (Process p = Desktop.StartProgram("--profile=Standard", "--runscript=\"" + stScript + "\""))
+            {
+                try
+                {
+                    Assert.NotEmpty(Desktop.WaitForWindow("^OK$", 60000));
+                    string stMain = Desktop.Search("^" + stTitle + "$").Except(before).Single();
+                    // Mono's message box reads a typed I as its third button, which a box of OK alone lacks.
+                    Process.Start("xdotool", "key i").WaitForExit();
+                    System.Threading.Thread.Sleep(1000);
+                    Assert.False(p.HasExited, "the program ended");
+                    Assert.NotEmpty(Desktop.Search("^OK$"));
+                    Process.Start("xdotool", "key Return").WaitForExit();
+                    System.Threading.Thread.Sleep(1000);
+                    Assert.Empty(Desktop.Search("^OK$"));
+                    Desktop.Close(stMain);
+                    Assert.Equal(0, WaitForExit(p));
+                }
+                finally
+                {
+                    if (!p.HasExited)
+                        p.Kill();
+                    File.Delete(stScript);
+                }
+            }
+        }
+
+        [Fact]
         public void ConsoleStartReportsReadyAndShutsDownWithZero()
         {
             string stScript = Path.Combine(Path.GetTempPath(), "part031_ready.py");

@@ -9,9 +9,38 @@ namespace PELTELOR.ElreVia.Core.Engine
 {
     internal class WindowMessageService : IMessageService4
     {
+        static WindowMessageService()
+        {
+            Application.AddMessageFilter(new MessageBoxCharFilter());
+        }
+
+        /// <summary>The window a message shows over: the dialog in front (the modal form shown last), else the main
+        /// window once it shows; a message box owned by the main window would stay behind a dialog in front of it.</summary>
         private static IWin32Window Owner
         {
-            get { return SystemInstances.FrameForm; }
+            get
+            {
+                Form dialog = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible && f.Modal && !f.IsDisposed);
+                Form frame = SystemInstances.FrameForm;
+                return dialog ?? (frame != null && frame.Visible ? frame : null);
+            }
+        }
+
+        /// <summary>Mono's message box takes a typed I or i for its third button, which a box of one or two buttons
+        /// lacks (a NullReferenceException that ends the program): that key is dropped there.</summary>
+        private class MessageBoxCharFilter : IMessageFilter
+        {
+            private const int WM_CHAR = 0x102;
+
+            public bool PreFilterMessage(ref Message m)
+            {
+                if (m.Msg != WM_CHAR || char.ToUpperInvariant((char)(int)(long)m.WParam) != 'I')
+                    return false;
+                Control control = Control.FromChildHandle(m.HWnd);
+                Form form = control == null ? null : control.FindForm();
+                return form != null && form.GetType().FullName == "System.Windows.Forms.MessageBox+MessageBoxForm"
+                    && form.Controls.OfType<Button>().Count() < 3;
+            }
         }
 
         public void Error(string stMessage)
