@@ -46,6 +46,8 @@ namespace PELTELOR.ElreVia.LibManEditor
 		public LibraryContentsControl()
 		{
 			InitializeComponent();
+			// No page is selected while there are none (Mono paints the selected page's tab of an empty TabControl).
+			_tabControl.SelectedIndex = -1;
 		}
 
 		protected override void OnLoad(EventArgs e)
