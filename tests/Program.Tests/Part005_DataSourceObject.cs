@@ -184,6 +184,22 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void WizardWithNoSourceChosenTellsTheUserAndCreatesNothing()
+        {
+            Guid server = _p.Add(DataServerFactory, _p.Application, "Data Server");
+            IObjectFactory3 factory = (IObjectFactory3)ComponentManager.Singleton.CreateInstance(DataSourceFactory);
+            using (Control page = factory.GetWizardPage(_p.Project.Handle, server))
+            {
+                string stMessage = null;
+                Control failed = null;
+
+                Assert.False(((IValidateableControl)page).Validate(ref stMessage, ref failed));
+                Assert.False(string.IsNullOrEmpty(stMessage));
+                Assert.IsType<TreeView>(failed);
+            }
+        }
+
+        [Fact]
         public void AddObjectOffersOneDataServerPerApplicationWhichIsFoundAfterReopening()
         {
             Assert.Contains(DataServerEntry, _p.AddObjectEntries(_p.Application));

@@ -14,7 +14,7 @@ namespace PELTELOR.ElreVia.DataSourceObject
 	/// A batch creation gives the provider's guid and its arguments instead.
 	/// </summary>
 	[AssociatedOnlineHelpTopic("core.frame.overview.chm::/Data_Source.htm")]
-	public class DataSourceConfigWizardPage : UserControl
+	public class DataSourceConfigWizardPage : UserControl, PELTELOR.ElreVia.Core.Views.IValidateableControl
 	{
 		internal static readonly Guid StandardPLCDataSourceProviderGuid = new Guid("{88BE0D5C-19D6-4463-9D1B-7DE80693D247}");
 
@@ -53,6 +53,16 @@ namespace PELTELOR.ElreVia.DataSourceObject
 		public IDataSourceProvider Provider
 		{
 			get { return _provider; }
+		}
+
+		/// <summary>Without a chosen source the user is told so and no data source is added.</summary>
+		public bool Validate(ref string stMessage, ref Control failedControl)
+		{
+			if (_provider != null)
+				return true;
+			stMessage = Strings.NoProviderSelected;
+			failedControl = _sourceTree;
+			return false;
 		}
 
 		private void FillSources()
