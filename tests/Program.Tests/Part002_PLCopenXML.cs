@@ -351,8 +351,9 @@ namespace Program.Tests
         public void ImportInTheWindowAsksWhenTheNameIsTakenAndSkipsOrReplacesAsAnswered()
         {
             // Object > Import PLCopenXML of PRG_Main into the Application that has it: the question lists the
-            // choices; Skip keeps the object, then Replace takes the file's one.
-            Guid prg = _p.AddPou("PRG_Main", "PROGRAM PRG_Main\nVAR\n\tnNew : INT;\nEND_VAR\n");
+            // choices (its OK within its window where the long name takes the message into a second line); Skip keeps
+            // the object, then Replace takes the file's one.
+            Guid prg = _p.AddPou("PRG_Main_WithALongNameThatTakesTheQuestionOnto2Lines", "PROGRAM PRG_Main_WithALongNameThatTakesTheQuestionOnto2Lines\nVAR\n\tnNew : INT;\nEND_VAR\n");
             SetText(_p.Project.Handle, prg, Body, "nNew := 1;\n");
             string stXml = Export(false, prg);
             SetText(_p.Project.Handle, prg, Body, "nNew := 2;\n");
@@ -360,6 +361,7 @@ namespace Program.Tests
             IFrame previous = SystemInstances.Engine.Frame;
             List<string> bodies = new List<string>();
             string[] offered = null;
+            List<bool> okInside = new List<bool>();
             using (MainFrame frame = new MainFrame())
             {
                 SystemInstances.Engine.Frame = frame;
@@ -388,7 +390,9 @@ namespace Program.Tests
                             RadioButton[] choices = AllControls(question).OfType<RadioButton>().ToArray();
                             offered = choices.Select(c => c.Text).ToArray();
                             choices.Single(c => c.Text == stAnswer).PerformClick();
-                            ((Button)question.AcceptButton).PerformClick();
+                            Button ok = (Button)question.AcceptButton;
+                            okInside.Add(question.ClientRectangle.Contains(question.RectangleToClient(ok.RectangleToScreen(ok.ClientRectangle))));
+                            ok.PerformClick();
                         };
                         timer.Start();
                         try
@@ -412,6 +416,7 @@ namespace Program.Tests
 
             Assert.Equal(new[] { "Import as a copy", "Import all as copies", "Replace", "Replace all", "Skip", "Skip all" }, offered);
             Assert.Equal(new[] { "nNew := 2;", "nNew := 1;" }, bodies);
+            Assert.Equal(new[] { true, true }, okInside);
         }
 
         static IEnumerable<Control> AllControls(Control control)

@@ -137,7 +137,7 @@ namespace PELTELOR.ElreVia.Core.Engine
                 MinimizeBox = false, MaximizeBox = false, ShowInTaskbar = false, StartPosition = FormStartPosition.CenterParent,
                 AutoSize = true, AutoSizeMode = AutoSizeMode.GrowAndShrink })
             {
-                FlowLayoutPanel panel = new FlowLayoutPanel { FlowDirection = FlowDirection.TopDown, AutoSize = true, Padding = new Padding(10) };
+                FlowLayoutPanel panel = new FlowLayoutPanel { FlowDirection = FlowDirection.TopDown, WrapContents = false, AutoSize = true, Padding = new Padding(10) };
                 panel.Controls.Add(new Label { Text = stMessage, AutoSize = true, MaximumSize = new Size(500, 0), Margin = new Padding(3, 3, 3, 10) });
                 RadioButton[] choices = options.Select((stOption, i) => new RadioButton { Text = stOption, AutoSize = true, Checked = i == nInitialSelection }).ToArray();
                 panel.Controls.AddRange(choices);
