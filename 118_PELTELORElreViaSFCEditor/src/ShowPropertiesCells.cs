@@ -108,8 +108,10 @@ namespace PELTELOR.ElreVia.SFCEditor
 		public void DrawCell(TreeTableViewNode node, int nColumnIndex, Graphics g)
 		{
 			MyCheckBoxTreeTableViewCellData data = GetData(node, nColumnIndex);
-			if (data != null && !data.Fixed)
-				ControlPaint.DrawCheckBox(g, 2, 1, BOX_SIZE, BOX_SIZE, data.Checked ? ButtonState.Checked : ButtonState.Normal);
+			if (data == null || data.Fixed)
+				return;
+			Rectangle bounds = node.GetBounds(nColumnIndex, CellBoundsPortion.Content);
+			ControlPaint.DrawCheckBox(g, bounds.X + 2, bounds.Y + (bounds.Height - BOX_SIZE) / 2, BOX_SIZE, BOX_SIZE, data.Checked ? ButtonState.Checked : ButtonState.Normal);
 		}
 
 		public string GetStringRepresentation(TreeTableViewNode node, int nColumnIndex)

@@ -8,6 +8,8 @@ using PELTELOR.ElreVia.ComposerSequenceEditor;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Commands;
 using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Options;
+using PELTELOR.ElreVia.Core.Views;
 using PELTELOR.ElreVia.NavigatorControl;
 using Xunit;
 
@@ -79,6 +81,28 @@ namespace Program.Tests
                 IModuleInstance added = (IModuleInstance)editor.P.Read(step).Object;
                 Assert.Equal("SeqStep", added.MetaData.ModuleName);
                 Assert.Equal("Seq1", added.Parent.InstanceName);
+            }
+        }
+
+        [Fact]
+        public void SequenceEditorOptionPageKeepsAShowFlag()
+        {
+            Platform.Start();
+            IOptionKey key = SystemInstances.OptionStorage.GetRootKey(OptionRoot.User).CreateSubKey("{8C97A723-1CD9-4961-95EF-05D77A068C59}");
+            try
+            {
+                using (OptionsDialog dialog = new OptionsDialog())
+                {
+                    dialog.Show();
+                    dialog.ShowEditor(dialog.Editors.Select(e => e.Name).ToList().IndexOf("Sequence editor"));
+                    CheckBox instanceName = (CheckBox)dialog.Controls.Find("m_checkShowInstName", true).Single();
+                    instanceName.Checked = !instanceName.Checked;
+                    Assert.Equal(instanceName.Checked, key["MSEShowInstanceName"]);
+                }
+            }
+            finally
+            {
+                key.DeleteValue("MSEShowInstanceName");
             }
         }
     }

@@ -8,6 +8,7 @@ using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Commands;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.Options;
 using PELTELOR.ElreVia.Core.Views;
 using PELTELOR.ElreVia.POUObject;
 using PELTELOR.ElreVia.SFCObject;
@@ -155,6 +156,30 @@ namespace Program.Tests
             IEditorView reopened = _ef.Open(pou);
             Assert.Equal(5, Cells(Descendants(reopened.Control).OfType<GfxEdControl>().Single().Cells).OfType<PELTELOR.ElreVia.SFCEditor.SFCCell>()
                 .Count(c => c.Item is ISFCSegmentElement && !(c.Item is ISFCSegment)));
+        }
+
+        [Fact]
+        public void EveryOptionPageShows_AndTheSfcEditorPageKeepsTheStepHeight()
+        {
+            IOptionKey key = SystemInstances.OptionStorage.GetRootKey(OptionRoot.User).CreateSubKey("{A5B6F1B0-2F9C-4F65-8C7E-3D0E5C9B7A11}");
+            try
+            {
+                using (OptionsDialog dialog = new OptionsDialog())
+                {
+                    dialog.Show();
+                    for (int i = 0; i < dialog.Editors.Count; i++)
+                        dialog.ShowEditor(i);
+                    dialog.ShowEditor(dialog.Editors.Select(e => e.Name).ToList().IndexOf("SFC editor"));
+                    EditorFrame.Pump();
+                    ((NumericUpDown)dialog.Controls.Find("_stepHeightNumeric", true).Single()).Value = 3;
+                    Assert.True(dialog.SavePages());
+                }
+                Assert.Equal(3, key["StepHeight"]);
+            }
+            finally
+            {
+                key.DeleteValue("StepHeight");
+            }
         }
     }
 }
