@@ -106,6 +106,23 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void ADeletedVisualizationManagerLeavesNoErrorBehind()
+        {
+            Guid[] before = SystemInstances.ObjectMgr.GetMetaObjectStub(_p.Project.Handle, _p.Application).SubObjectGuids;
+            _p.Add(VisualObjectFactory, _p.Application, "Visu1");
+            SystemInstances.LanguageModelMgr.Compile(_p.Application);
+            // Without the visual element libraries the manager's code reports the profile.
+            Assert.Contains("Visu profile too old or compiler too new", SystemInstances.LanguageModelMgr.GetCompilerMessages(_p.Application).Select(m => m.Text));
+
+            // The objects that Add Object > Visualization added (the visualization, its manager, the task configuration, the style) deleted.
+            foreach (Guid added in SystemInstances.ObjectMgr.GetMetaObjectStub(_p.Project.Handle, _p.Application).SubObjectGuids.Except(before))
+                SystemInstances.ObjectMgr.RemoveObject(_p.Project.Handle, added);
+            SystemInstances.LanguageModelMgr.Compile(_p.Application);
+
+            Assert.Empty(SystemInstances.LanguageModelMgr.GetCompilerMessages(_p.Application).Where(m => m.Severity == PELTELOR.ElreVia.Core.Messages.Severity.Error).Select(m => m.Text));
+        }
+
+        [Fact]
         public void BuildTakesTheVisualizationsFunctionBlockIntoTheApplication()
         {
             Guid visu = _p.Add(VisualObjectFactory, _p.Application, "Visu1");

@@ -1,9 +1,10 @@
 // Part of the stand-in for the platform: the language models with error pragmas that providers put into the
-// language model manager (PutLanguageModel; a structured provider's structured model, else the text), kept by the ids of their POUs until removed; a compile of their application
+// language model manager (PutLanguageModel; a structured provider's structured model, else the text), kept by the ids of their POUs until removed (with their object); a compile of their application
 // reports the error pragmas of their bodies ({messageguid '<object>'} {error '<text>' ...}) as errors, of the conditional pragmas' branches
 // only those that apply.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text.RegularExpressions;
 using System.Xml;
 using PELTELOR.ElreVia.Core.Messages;
@@ -57,9 +58,12 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             }
         }
 
+        /// <summary>The provided POUs of the object (by its id, or those that it put).</summary>
         private void DropProvidedModel(Guid objectGuid)
         {
             _providedModels.Remove(objectGuid);
+            foreach (Guid pouGuid in _providedModels.Where(p => p.Value.MetaObject != null && p.Value.MetaObject.ObjectGuid == objectGuid).Select(p => p.Key).ToList())
+                _providedModels.Remove(pouGuid);
         }
 
         /// <summary>The errors of the error pragmas in the branches that apply in the application's context of the provided POUs of the application.</summary>
@@ -71,6 +75,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                 if (model.ApplicationGuid != applicationGuid)
                     continue;
                 IMetaObject mo = model.MetaObject;
+                // The model of an object deleted since (or of a project closed since) is no part of the application.
+                if (mo != null && !SystemInstances.ObjectMgr.ExistsObject(mo.ProjectHandle, mo.ObjectGuid))
+                    continue;
                 foreach (Match match in ERROR_PRAGMA.Matches(ConditionalPragmas.Apply(model.Body, stName => context.IsDefined(stName, mo != null ? mo.ProjectHandle : -1, mo != null ? mo.ObjectGuid : Guid.Empty))))
                 {
                     Guid objectGuid = match.Groups[1].Success ? new Guid(match.Groups[1].Value) : Guid.Empty;
