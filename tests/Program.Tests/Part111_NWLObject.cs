@@ -129,6 +129,24 @@ namespace Program.Tests
             Assert.NotNull(((ISignature2)SystemInstances.LanguageModelMgr.FindSignature(pous[0], out context))["d"]);
         }
 
+        [Fact]
+        public void OperatorBoxesMinMaxSelLimitShlGiveTheirCallWithoutAnInconsistencyAndBuild_TheWordsStayMemberNames()
+        {
+            Guid pou = AddFbdProgram();
+            foreach (string[] box in new[] { new[] { "MIN", "a", "b" }, new[] { "MAX", "a", "b" }, new[] { "SEL", "a", "b", "c" }, new[] { "LIMIT", "a", "b", "c" }, new[] { "SHL", "a", "b" } })
+            {
+                SetBox(pou, box[0], box.Skip(1).ToArray());
+                Assert.Contains("c := " + box[0] + "(" + string.Join(",", box.Skip(1)) + ");", ModelBody(pou));
+                Assert.DoesNotContain("error", ModelBody(pou));
+                Assert.True(SystemInstances.LanguageModelMgr.Compile(_project.Application), box[0]);
+            }
+
+            IScanner scanner = SystemInstances.LanguageModelMgr.CreateScanner("fb.MAX");
+            IToken token;
+            Assert.Equal(new[] { TokenType.Identifier, TokenType.Operator, TokenType.Identifier },
+                Enumerable.Range(0, 3).Select(i => scanner.GetNext(out token)).ToArray());
+        }
+
         /// <summary>The body of the POU's language model without its position pragmas.</summary>
         string ModelBody(Guid pou)
         {

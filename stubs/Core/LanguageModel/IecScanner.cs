@@ -74,10 +74,13 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             "ANY_CHARS", "ANY_STRING", "ANY_CHAR", "ANY_DATE"
         };
 
-        /// <summary>The IL operators that are no keywords (IL: ADD b, an FBD box ADD); followed by '(' they name a call (ST: ADD(a, b)).</summary>
+        /// <summary>The operators that are no keywords (IL: ADD b, MIN b; an FBD box ADD, MIN); followed by '(' they name a call
+        /// (ST: MIN(a, b)), after a '.' a member (fb.MAX).</summary>
         private static readonly HashSet<string> IL_OPERATORS = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
         {
-            "ADD", "SUB", "MUL", "DIV", "GT", "GE", "EQ", "NE", "LE", "LT"
+            "ADD", "SUB", "MUL", "DIV", "GT", "GE", "EQ", "NE", "LE", "LT",
+            "MIN", "MAX", "LIMIT", "SEL", "MUX", "SHL", "SHR", "ROL", "ROR", "ABS", "SQRT", "EXP", "EXPT", "LN", "LOG",
+            "SIN", "COS", "TAN", "ASIN", "ACOS", "ATAN", "TRUNC", "MOVE", "ADR", "BITADR", "SIZEOF", "INDEXOF"
         };
 
         /// <summary>The type names that may prefix a literal (TYPE#value), and the token each gives.</summary>
@@ -729,7 +732,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             }
             if (string.Equals(stWord, "TRUE", StringComparison.OrdinalIgnoreCase) || string.Equals(stWord, "FALSE", StringComparison.OrdinalIgnoreCase))
                 return TokenType.BOOLEAN;
-            if (IsKeyword(stWord) || IL_OPERATORS.Contains(stWord) && !_stText.Substring(_nPos).TrimStart().StartsWith("("))
+            if (IsKeyword(stWord) || IL_OPERATORS.Contains(stWord) && !_stText.Substring(_nPos).TrimStart().StartsWith("(")
+                && !_stText.Substring(0, nStart).TrimEnd().EndsWith("."))
                 return TokenType.Operator;
             return !AllowMultipleUnderlines && stWord.Contains("__") ? TokenType.Error : TokenType.Identifier;
         }
