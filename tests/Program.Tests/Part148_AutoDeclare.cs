@@ -97,17 +97,22 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void InAPropertysGet_ItsOwnVariableIsDeclared_AnUndeclaredNameIsOfferedForGet()
+        public void InTheGetOfOneOfTwoProperties_ItsOwnVariableIsDeclared_TheOthersAndAnUndeclaredNameAreOfferedForItsGet()
         {
             Guid fb = _f.P.AddPou("FB1", "FUNCTION_BLOCK FB1\nVAR\nEND_VAR\n");
-            Guid property = _f.P.Add(new Guid("{60a0a79c-2599-4f02-8d16-43fb48c0a702}"), fb, "Speed", Guid.Empty.ToString(), "PROPERTY Speed : INT", LanguageObjectProject.StFactory.ToString());
-            Guid get = _f.P.Child(property, "Get");
-            PELTELOR.ElreVia.Core.Objects.IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_f.P.Project.Handle, get);
-            mo.Object.EmbeddedObjects.OfType<ITextVarDeclObject>().Single().TextDocument.Text = "VAR\n\ttmp : INT;\nEND_VAR\n";
-            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+            Guid get = Guid.Empty;
+            foreach (string stProperty in new[] { "Speed", "Pos" })
+            {
+                Guid property = _f.P.Add(new Guid("{60a0a79c-2599-4f02-8d16-43fb48c0a702}"), fb, stProperty, Guid.Empty.ToString(), "PROPERTY " + stProperty + " : INT", LanguageObjectProject.StFactory.ToString());
+                PELTELOR.ElreVia.Core.Objects.IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_f.P.Project.Handle, _f.P.Child(property, "Get"));
+                mo.Object.EmbeddedObjects.OfType<ITextVarDeclObject>().Single().TextDocument.Text = stProperty == "Speed" ? "VAR\n\ttmp : INT;\nEND_VAR\n" : "VAR\n\tother : INT;\nEND_VAR\n";
+                SystemInstances.ObjectMgr.SetObject(mo, true, null);
+                get = get == Guid.Empty ? mo.ObjectGuid : get;
+            }
             IEditorView view = _f.Open(get);
 
             Assert.Null(LeaveBodyLine(view, "tmp := 5;", d => Field<Button>(d, "_cancelButton").PerformClick()));
+            Assert.NotNull(LeaveBodyLine(view, "other := 5;", d => Field<Button>(d, "_cancelButton").PerformClick()));
 
             string[] objects = null;
             Form dialog = LeaveBodyLine(view, "tmp2 := 5;", d =>

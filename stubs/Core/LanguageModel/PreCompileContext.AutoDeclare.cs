@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using PELTELOR.ElreVia.Core.Objects;
 
 namespace PELTELOR.ElreVia.Core.LanguageModel
 {
@@ -28,15 +29,17 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             {
                 known.AddRange(pou.All);
                 objectGuid = pou.ObjectGuid;
-                foreach (ISignature sub in GetSubSignatures(pou.ObjectGuid))
+                // A method or an action is named by its signature, a property accessor by its object (Get, Set): of the
+                // accessors of several properties so named, the one that the editor in front shows.
+                ISignature[] subs = GetSubSignatures(pou.ObjectGuid).Where(sub => string.Equals(sub.OrgName, stActionName, StringComparison.OrdinalIgnoreCase)
+                    || string.Equals(ObjectName(sub.ObjectGuid), stActionName, StringComparison.OrdinalIgnoreCase)).ToArray();
+                IEditor editor = SystemInstances.Engine.Frame == null ? null : SystemInstances.Engine.Frame.ActiveView as IEditor;
+                if (subs.Length > 1 && editor != null && subs.Any(sub => sub.ObjectGuid == editor.ObjectGuid))
+                    subs = subs.Where(sub => sub.ObjectGuid == editor.ObjectGuid).ToArray();
+                foreach (ISignature sub in subs)
                 {
-                    // A method or an action is named by its signature, a property accessor by its object (Get, Set).
-                    if (string.Equals(sub.OrgName, stActionName, StringComparison.OrdinalIgnoreCase)
-                        || string.Equals(ObjectName(sub.ObjectGuid), stActionName, StringComparison.OrdinalIgnoreCase))
-                    {
-                        known.AddRange(sub.All);
-                        objectGuid = sub.ObjectGuid;
-                    }
+                    known.AddRange(sub.All);
+                    objectGuid = sub.ObjectGuid;
                 }
             }
             foreach (ISignature gvl in GVLSignatures)
