@@ -1042,6 +1042,7 @@ namespace PELTELOR.ElreVia.IECTextEditor
 					this._inlineMonitoring.Refill(new OnlineState { InstancePath = null, OnlineApplication = Guid.Empty }, null, true);
 					this._inlineMonitoring.Changed -= new InlineMonitoringEventHandler(this.OnInlineMonitoringChanged);
 					this._inlineMonitoring = null;
+					this._synEdControl.InvalidateTokens();
 				}
 			}
 			else

@@ -5,6 +5,7 @@
 // tells the online user interface (stubs/OnlineUI), as a script's login does.
 using System;
 using System.Drawing;
+using PELTELOR.ElreVia.Breakpoints;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Commands;
 using PELTELOR.ElreVia.Core.Components;
@@ -92,18 +93,32 @@ namespace PELTELOR.ElreVia.OnlineCommands
         protected override void Execute(IOnlineApplication application)
         {
             Guid applicationGuid = application.ApplicationGuid;
+            // The code is generated before the login, so that the login's listeners (the breakpoints kept
+            // with the project) find its positions.
+            bool bGenerated = SystemInstances.LanguageModelMgr.GenerateCode(applicationGuid, false, false);
             if (!application.Login(false))
             {
                 // The device lacks the application: it is created there, logged in to, and downloaded.
                 ((IOnlineApplication15)application).CreateAppOnDevice(null);
                 if (!application.Login(false))
                     throw new InvalidOperationException("The device refused the login.");
-                application.Download(false);
+                Download(application);
             }
-            else if (!SystemInstances.LanguageModelMgr.GenerateCode(applicationGuid, false, false)
-                || application.CodeId != SystemInstances.LanguageModelMgr.GetDownloadInfo(applicationGuid, false, false).CodeId)
-                application.Download(false);
+            else if (!bGenerated || application.CodeId != SystemInstances.LanguageModelMgr.GetDownloadInfo(applicationGuid, false, false).CodeId)
+                Download(application);
             ((IOnlineUIServices3)ComponentManager.Singleton.InstanceFactory.GetSystemInstance(typeof(IOnlineUIServices).FullName)).Login(applicationGuid);
+        }
+
+        /// <summary>Downloads the code; the download clears the device's breakpoints, so the application's
+        /// breakpoints that the login enabled are set again.</summary>
+        private static void Download(IOnlineApplication application)
+        {
+            application.Download(false);
+            IBPManager bpMgr = (IBPManager)ComponentManager.Singleton.InstanceFactory.GetSystemInstance(typeof(IBPManager).FullName);
+            if (bpMgr != null)
+                foreach (IBP bp in bpMgr.GetBreakpoints(application.ApplicationGuid))
+                    if (bp.IsEnabled)
+                        bpMgr.EnableBreakpoint(bp);
         }
     }
 

@@ -12,7 +12,7 @@
  * first and those in the tags high byte first, and reads every number of a reply low byte first. Its state is kept in memory: the device login, the applications with their
  * state, their data areas (values, written, forced and read by area and offset), their breakpoints and
  * the trace packets recording their variables. Addressed as version 3.5.4.0 of the test PLC, the device
- * monitors by byte code (monitoring 2: write) and keeps a condition (byte code) with a breakpoint, where
+ * monitors by byte code (monitoring 2: read, write and force) and keeps a condition (byte code) with a breakpoint, where
  * it halts only while the condition is true. Each request is answered by a handler of the table `s_handlers`
  * at the end; a request without one gets the "service not supported" tag. */
 #include <arpa/inet.h>
@@ -805,7 +805,7 @@ static uint8_t *app_bytes(app_t *app, uint32_t area, uint32_t offset, uint32_t s
  * constant (pushes a signed 4-byte value), operator (an Operator of 153's typed expressions: a comparison,
  * + or - of the two values pushed before). Returns 1 with the value on top in *result, 0 on code that
  * can't be run. */
-enum { OP_ADDRESS = 0x01, OP_BIT = 0x02, OP_CONSTANT = 0x03, OP_READ = 0x10, OP_WRITE = 0x11, OP_OPERATOR = 0x20 };
+enum { OP_ADDRESS = 0x01, OP_BIT = 0x02, OP_CONSTANT = 0x03, OP_READ = 0x10, OP_WRITE = 0x11, OP_FORCE = 0x12, OP_OPERATOR = 0x20 };
 enum { INT_ADD = 10400, INT_SUB = 10401, INT_LT = 10406, INT_GT, INT_LE, INT_GE, INT_EQ, INT_NE };
 
 static int run_code(app_t *app, span code, const uint8_t *value, uint32_t value_size, int64_t *result)
@@ -1105,6 +1105,8 @@ static void monitoring_read(const request *rq, reply *rp)
     end_tag(rp, t);
 }
 
+static void put_value(app_t *app, uint32_t area, uint32_t offset, uint32_t size, const uint8_t *value, int how);
+
 /* Monitoring 3/2 and 3/3: writes the values (tags 139: [force flags,] area, offset, size, bytes). A force
  * (flags 0xFFFF) writes the value and keeps it forced; an unforce (0) releases it, an unforce and restore
  * (1) also puts back the value from before the force. */
@@ -1127,28 +1129,36 @@ static void monitoring_write_values(const request *rq, reply *rp, int force)
         uint8_t *bytes = app_bytes(app, area, offset, size);
         if (!bytes || size > (uint32_t)(content.end - content.p))
             continue;
-        int f = 0;
-        while (f < app->nforces && !(app->forces[f].area == area && app->forces[f].offset == offset))
-            f++;
-        if (force && flags != 0xFFFF)
-        {
-            if (f == app->nforces)
-                continue;
-            if (flags == 1 && app->forces[f].size <= sizeof app->forces[f].value)
-                memcpy(bytes, app->forces[f].value, app->forces[f].size);
-            app->forces[f] = app->forces[--app->nforces];
-            continue;
-        }
-        if (force && f == app->nforces && app->nforces < MAX_FORCES)
-        {
-            app->forces[f].area = (uint16_t)area;
-            app->forces[f].offset = offset;
-            app->forces[f].size = size;
-            memcpy(app->forces[f].value, bytes, size < sizeof app->forces[f].value ? size : sizeof app->forces[f].value);
-            app->nforces++;
-        }
-        memcpy(bytes, content.p, size);
+        put_value(app, area, offset, size, content.p, !force ? 0 : flags == 0xFFFF ? 3 : flags == 1 ? 2 : 1);
     }
+}
+
+/* Puts a value at the area and offset: how 0 writes it, 3 forces it (written and kept forced), 1 releases
+ * its force, 2 releases it and puts back the value from before the force. */
+static void put_value(app_t *app, uint32_t area, uint32_t offset, uint32_t size, const uint8_t *value, int how)
+{
+    uint8_t *bytes = app_bytes(app, area, offset, size);
+    int f = 0;
+    while (f < app->nforces && !(app->forces[f].area == area && app->forces[f].offset == offset))
+        f++;
+    if (how == 1 || how == 2)
+    {
+        if (f == app->nforces)
+            return;
+        if (how == 2 && app->forces[f].size <= sizeof app->forces[f].value)
+            memcpy(bytes, app->forces[f].value, app->forces[f].size);
+        app->forces[f] = app->forces[--app->nforces];
+        return;
+    }
+    if (how == 3 && f == app->nforces && app->nforces < MAX_FORCES)
+    {
+        app->forces[f].area = (uint16_t)area;
+        app->forces[f].offset = offset;
+        app->forces[f].size = size;
+        memcpy(app->forces[f].value, bytes, size < sizeof app->forces[f].value ? size : sizeof app->forces[f].value);
+        app->nforces++;
+    }
+    memcpy(bytes, value, size);
 }
 
 static void monitoring_write(const request *rq, reply *rp)
@@ -1161,9 +1171,75 @@ static void monitoring_force(const request *rq, reply *rp)
     monitoring_write_values(rq, rp, 1);
 }
 
-/* Monitoring 2 (27/2): writes the values of the list (tag 3, after the application header, tag 1: the
- * session, the data id): each a command (0: write), the value's size and bytes, the byte code's length
- * and the byte code that writes it. */
+/* The bytes that simple byte code reaches (address, [bit,] then the access op with its size), NULL for other code. */
+static uint8_t *code_bytes(app_t *app, span code, uint8_t op, uint32_t *area, uint32_t *offset, uint32_t *size, int *bit)
+{
+    *bit = -1;
+    if (code.end - code.p < 7 || *code.p++ != OP_ADDRESS)
+        return NULL;
+    *area = get_number(&code, 2, 0);
+    *offset = get_number(&code, 4, 0);
+    if (code.p < code.end && *code.p == OP_BIT && code.end - code.p >= 2)
+    {
+        *bit = code.p[1];
+        code.p += 2;
+    }
+    if (code.end - code.p < 5 || *code.p++ != op)
+        return NULL;
+    *size = get_number(&code, 4, 0);
+    return app_bytes(app, *area, *offset, *size);
+}
+
+/* Monitoring 2 (27/1): reads the values of the list (tag 2, after the application header, tag 1: the
+ * session, the data id): each the variable's id (its size code in the top two bits; code 0: the size
+ * follows), the byte code's length and the byte code that reads it. The reply (tag 64) gives each id with
+ * the value's bytes, or the id with bit 14 set and the error (4 bytes) where the code can't be run. */
+static void monitoring2_read(const request *rq, reply *rp)
+{
+    span header = find_tag(rq->content, 1), list = find_tag(rq->content, 2);
+    app_t *app = header.p ? find_session(get_u32(&header)) : NULL;
+    if (!app)
+    {
+        put_u16_tag(rp, TAG_ERROR, E_INVALID_SESSION);
+        return;
+    }
+    uint32_t t = begin_tag(rp, 64);
+    while (list.end - list.p >= 4)
+    {
+        uint32_t id = get_number(&list, 2, 1), var = id & 0x3FFF, size = (uint32_t[]){ 0, 1, 2, 4 }[id >> 14];
+        if (!var)
+            break;
+        if (!size)
+            size = get_u32(&list);
+        uint32_t length = get_number(&list, 2, 1), area, offset, access_size;
+        span code = { list.p, list.p + (length < (uint32_t)(list.end - list.p) ? length : (uint32_t)(list.end - list.p)) };
+        list.p = code.end;
+        int bit;
+        int64_t value = 0;
+        uint8_t *bytes = code_bytes(app, code, OP_READ, &area, &offset, &access_size, &bit);
+        if (bytes && bit < 0 && access_size == size)
+        {
+            put_u16(rp, (uint16_t)var);
+            put(rp, bytes, size);
+        }
+        else if (size <= 8 && run_code(app, code, NULL, 0, &value))
+        {
+            put_u16(rp, (uint16_t)var);
+            for (uint32_t i = 0; i < size; i++, value >>= 8)
+                put(rp, &(uint8_t){ (uint8_t)value }, 1);
+        }
+        else
+        {
+            put_u16(rp, (uint16_t)(var | 0x4000));
+            put_u32(rp, 2); /* unsupported data type */
+        }
+    }
+    end_tag(rp, t);
+}
+
+/* Monitoring 2 (27/2 and 27/3): writes or forces the values of the list (tag 3, after the application
+ * header): each a command (0: write, 1: release the force, 2: release it and restore, 3: force), the
+ * value's size and bytes, the byte code's length and the byte code that writes or forces it. */
 static void monitoring2_write(const request *rq, reply *rp)
 {
     span header = find_tag(rq->content, 1), list = find_tag(rq->content, 3);
@@ -1180,12 +1256,12 @@ static void monitoring2_write(const request *rq, reply *rp)
             break;
         const uint8_t *value = list.p;
         list.p += size;
-        uint32_t length = get_number(&list, 2, 1);
+        uint32_t length = get_number(&list, 2, 1), area, offset, access_size;
         span code = { list.p, list.p + (length < (uint32_t)(list.end - list.p) ? length : (uint32_t)(list.end - list.p)) };
         list.p = code.end;
-        int64_t ignored;
-        if (cmd == 0)
-            run_code(app, code, value, size, &ignored);
+        int bit;
+        if (code_bytes(app, code, rq->cmd == 3 ? OP_FORCE : OP_WRITE, &area, &offset, &access_size, &bit) && access_size <= size)
+            put_value(app, area, offset, access_size, value, cmd);
     }
 }
 
@@ -2978,7 +3054,9 @@ static const struct
     { 3, 1, monitoring_read },
     { 3, 2, monitoring_write },
     { 3, 3, monitoring_force },
+    { 27, 1, monitoring2_read },
     { 27, 2, monitoring2_write },
+    { 27, 3, monitoring2_write },
     { 8, 1, file_info },
     { 8, 2, file_begin },
     { 8, 3, file_begin },

@@ -143,16 +143,22 @@ namespace Program.Tests
             System.IO.File.Delete(stPath);
         }
 
-        [Fact]
-        public void ABreakpointWithAConditionHaltsOnlyWhenTheConditionHolds()
+        /// <summary>The PLC in version 3.5.4.0 in place of the project's; its application.</summary>
+        Guid NewerPlcApplication()
         {
-            // The PLC in version 3.5.4.0, whose breakpoints take conditions.
             IDeviceRepository repository = (IDeviceRepository)SystemInstances.Get(typeof(IDeviceRepository).FullName);
             repository.ImportDevice(System.IO.Path.Combine(Platform.BinFolder, "Data", "Devices", "TestPlc354.devdesc.xml"), null);
             SystemInstances.ObjectMgr.RemoveObject(_f.P.Project.Handle, SystemInstances.ObjectMgr.GetAllObjects(_f.P.Project.Handle, "PLC").Single());
             ((PELTELOR.ElreVia.Core.Commands.ICommandManager2)SystemInstances.Engine.CommandManager).ExecuteCommand(new Guid("{B3FFC7BE-394A-4e9c-8E85-2FE445849EF6}"),
                 _f.P.Project.Handle.ToString(), Guid.Empty.ToString(), "-1", "4096", "1000 0001", "3.5.4.0", "PLC");
-            Guid app = SystemInstances.ObjectMgr.GetAllObjects(_f.P.Project.Handle, "Application").Single();
+            return SystemInstances.ObjectMgr.GetAllObjects(_f.P.Project.Handle, "Application").Single();
+        }
+
+        [Fact]
+        public void ABreakpointWithAConditionHaltsOnlyWhenTheConditionHolds()
+        {
+            // The PLC in version 3.5.4.0, whose breakpoints take conditions.
+            Guid app = NewerPlcApplication();
             Guid pou = _f.P.Add(LanguageObjectProject.PouFactory, app, "PLC_PRG", Guid.Empty.ToString(), LanguageObjectProject.StFactory.ToString(), string.Empty, "PROGRAM PLC_PRG\nVAR\nx : INT;\nEND_VAR\n", "0");
             IEditorView editor = _f.Open(pou);
             EditorFrame.Type(editor.Panes[1], "x := x + 1;");
@@ -322,6 +328,10 @@ namespace Program.Tests
                 logout.ExecuteBatch(logout.CreateBatchArguments());
                 Assert.False(application.IsLoggedIn);
                 Assert.Equal(Guid.Empty, body.OnlineState.OnlineApplication);
+                // Offline, the text keeps no box of the released values (its next paint would end the program).
+                PELTELOR.ElreVia.Controls.Controls.SynEdControl synEd = EditorFrame.SynEd(editor.Panes[1]);
+                for (PELTELOR.ElreVia.Controls.Controls.Token token = synEd.Buffer.GetTokens(0); token != null; token = token.Next)
+                    Assert.Null((token as PELTELOR.ElreVia.Controls.Controls.Chunk)?.InlineTextBox);
             }
             finally
             {
@@ -364,6 +374,60 @@ namespace Program.Tests
                 // View > Call Stack: its header names the halted application.
                 IView callStack = _f.Frame.OpenView(CallstackViewFactory.TypeGuid, null);
                 Assert.Equal("PLC.Application", Field<TD.SandBar.LabelItem>(callStack, "_labelApplicationName").Text);
+            }
+            finally
+            {
+                if (application.IsLoggedIn)
+                    application.Logout();
+                ((OnlineManager)SystemInstances.OnlineMgr).RemoveGateway(gateway.GatewayGuid);
+            }
+        }
+
+        /// <summary>The text of the object's node in the Devices view (part 068's rendering).</summary>
+        static string NodeText(Guid guid, int nHandle)
+        {
+            IMetaObjectStub stub = SystemInstances.ObjectMgr.GetMetaObjectStub(nHandle, guid);
+            object[] args = { null, stub, null, stub.Name, System.Drawing.Color.Black, System.Drawing.Color.White, System.Drawing.FontStyle.Regular, new System.Drawing.Icon[0] };
+            Type.GetType("PELTELOR.ElreVia.DefaultNavigators.Common, PELTELOR.ElreVia.DefaultNavigators", true).GetMethod("RenderingCallback").Invoke(null, args);
+            return (string)args[3];
+        }
+
+        [Fact]
+        public void OnTheNewerPlcTheFrameLoginShowsValuesAndTheStateAndAKeptBreakpointHalts()
+        {
+            Guid app = NewerPlcApplication();
+            Guid pou = _f.P.Add(LanguageObjectProject.PouFactory, app, "PLC_PRG", Guid.Empty.ToString(), LanguageObjectProject.StFactory.ToString(), string.Empty, "PROGRAM PLC_PRG\nVAR\nx : INT;\nEND_VAR\n", "0");
+            IEditorView editor = _f.Open(pou);
+            EditorFrame.Type(editor.Panes[1], "x := x + 1;");
+            _f.Frame.CloseView(editor);
+            BreakpointDialog dialog = new BreakpointDialog();
+            dialog.Initialize(new ObjectId(_f.P.Project.Handle, app), null, true);
+            dialog.Show();
+            Field<Button>(dialog, "_okButton").PerformClick();
+            Assert.True(Manager.SetBreakpoint(dialog.Breakpoint));
+            // Kept with the project and opened again, as after a new start: no code generated yet.
+            _f.P.Reopen();
+            SystemInstances.LanguageModelMgr.ClearAll();
+            _f.P.Project.ActiveApplication = app;
+            IGateway gateway = Login(_f.P, false, "");
+            editor = _f.Open(pou);
+            PELTELOR.ElreVia.Core.Commands.ICommand login = (PELTELOR.ElreVia.Core.Commands.ICommand)ComponentManager.Singleton.CreateInstance(new Guid("{3A1F6C20-8E4B-4D7A-9B52-0C6E1D2F3A41}"));
+            IOnlineApplication application = SystemInstances.OnlineMgr.GetApplication(app);
+            try
+            {
+                login.ExecuteBatch(login.CreateBatchArguments());
+                Assert.True(Manager.GetBreakpoints(app).Single().IsEnabled);
+                RunOnApplication("app.set_prepared_value('PLC_PRG.x', '42')\napp.write_prepared_values()\n");
+                EditorFrame.Pump();
+                object monitoring = Field<object>(OnlineModeOf(editor.Panes[1]), "_inlineMonitoring");
+                System.Collections.IDictionary boxes = Field<System.Collections.IDictionary>(monitoring, "_offsetToWatchBox");
+                Assert.Equal(new[] { "42" }, boxes.Values.Cast<WatchBox>().Select(b => b.GetValueString()).ToArray());
+
+                application.Start();
+                Assert.Equal(ApplicationState.Halted, application.ApplicationState);
+                // The Devices view names the application's state.
+                ((IOnlineApplication5)application).Stop();
+                Assert.Equal("Application [stop]", NodeText(app, _f.P.Project.Handle));
             }
             finally
             {

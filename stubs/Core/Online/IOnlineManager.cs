@@ -33,9 +33,8 @@ namespace PELTELOR.ElreVia.Core.Online
         halt_on_bp = Breakpoint,
         StoppedByBreakpoint = Breakpoint,
         Stopped = Stop,
-        /// <summary>The EtherCAT editors' (part 157) names: no state, running; logged in (a state no application of the stand-in reports), not logged in (None).</summary>
+        /// <summary>The EtherCAT editors' (part 157) names: no state; logged in (a state no application of the stand-in reports), not logged in (None).</summary>
         none = None,
-        run = Run,
         Login = Breakpoint + 1,
         NotLoggedIn = None
     }

@@ -466,7 +466,7 @@ namespace PELTELOR.ElreVia.Ethercat
                         IOnlineApplication onlineApplication = SystemInstances.OnlineMgr.GetApplication(guidApplication);
                         // Without the legacy manager, the page counts as online only while the
                         // application is in the run state.
-                        if (onlineApplication.ApplicationState == ApplicationState.run)
+                        if (onlineApplication.ApplicationState == ApplicationState.Run)
                         {
                             bOnline = true;
                         }
