@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using PELTELOR.ElreVia.Core;
@@ -47,6 +48,8 @@ namespace Program.Tests
             foreach (IProject project in SystemInstances.Engine.Projects.Projects)
                 project.Close();
             Repository.RemoveDevice(_slaveId, null);
+            if (_exported != null)
+                Repository.RemoveDevice(_exported, null);
             Directory.Delete(_stFolder, true);
         }
 
@@ -277,6 +280,67 @@ namespace Program.Tests
             ((IDeviceObject)mo.Object).Connectors.Cast<IConnector>().Single(c => c.ModuleType == 18).HostParameterSet.GetParameter(1).Value = stNodeId;
             SystemInstances.ObjectMgr.SetObject(mo, true, null);
             return int.Parse(stNodeId);
+        }
+
+        /// <summary>The EDS that Export EDS File writes for a new local device with an input area (one TxPDO), installed
+        /// as the export installs it; Node1 and Node2 of it under a manager (node IDs 1 and 2). Gives Node2.</summary>
+        private Guid AddTwoExportedNodes()
+        {
+            Repository.ImportDevice(Path.Combine(Platform.BinFolder, "Data", "Devices", "TestCANLocalDevice.devdesc.xml"), null);
+            Guid local = Add(Add(Add(Guid.Empty, "4096", "1000 0001", "1.0.0.0", "PLC0"), "15", "0000 000F", "1.0.0.0", "CANbus0"), "17", "0000 0011", "1.0.0.0", "Local");
+            var slave = new PELTELOR.ElreVia.DeviceEditorCANbusDevice.CANSlaveParams();
+            PELTELOR.ElreVia.DeviceEditorCANbusDevice.ConfigHelper.ReadConfig(Connector(local, 17), slave);
+            slave.stProductName = "Part032 Exported";
+            slave.liIoRange.Add(new PELTELOR.ElreVia.DeviceEditorCANbusDevice.IORange { IOType = PELTELOR.ElreVia.DeviceEditorCANbusDevice.IORangeEnum.Input, stRangeName = "Inputs", stDatatype = "USINT", nCount = 2, uiIndex = 0x2000 });
+            Assembly part098 = typeof(PELTELOR.ElreVia.DeviceEditorCANbusDevice.ConfigHelper).Assembly;
+            object helper = Activator.CreateInstance(part098.GetType("PELTELOR.ElreVia.DeviceEditorCANbusDevice.IoRangeHelper", true), slave.OD, slave.liIoRange);
+            helper.GetType().GetMethod("CreatePDOMappings").Invoke(helper, null);
+            helper.GetType().GetMethod("SaveToOD").Invoke(helper, null);
+            object export = Activator.CreateInstance(part098.GetType("PELTELOR.ElreVia.DeviceEditorCANbusDevice.ObjectDictionary.EDSExport", true), true);
+            Assert.True((bool)export.GetType().GetMethod("SaveEdsFile", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(export, new object[] { Path.Combine(_stFolder, "Exported.eds"), slave }));
+            IDeviceIdentification eds = _slaveId;
+            _slaveId = _exported = Repository.GetAllDevices().Cast<IDeviceDescription>().Single(d => d.DeviceInfo.Name == "Part032 Exported").DeviceIdentification;
+            Guid node2 = AddNodes("Node1", "Node2");
+            _slaveId = eds;
+            return node2;
+        }
+
+        private IDeviceIdentification _exported;
+
+        [Fact]
+        public void ConflictDialogListsTheWrongCobIdsOfANodeIdTypedInAnOpenEditorAndTheSuggestionsClearTheMessages()
+        {
+            Guid node2 = AddTwoExportedNodes();
+            // Node2's node ID set to Node1's on its open page (the editor keeps it until it is saved).
+            Find<NumericUpDown>(Open(node2).ConnectorEditors.Pages.First(p => p.PageName == "General"), "_numNodeId").Value = 1;
+            IDeviceObject managerDevice = (IDeviceObject)SystemInstances.ObjectMgr.GetObjectToRead(_project.Handle, _manager).Object;
+
+            string[] astBefore = null, astAfter = null;
+            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 200 };
+            timer.Tick += delegate
+            {
+                var form = Application.OpenForms.OfType<PELTELOR.ElreVia.DeviceEditorCANbus.COBIDConflictsForm>().FirstOrDefault();
+                if (form == null)
+                    return;
+                timer.Stop();
+                TreeTableView tree = (TreeTableView)form.Controls.Find("_parametersTreeWrongCobId", true).Single();
+                astBefore = Rows(tree.Model, tree.Model.Sentinel).ToArray();
+                ((Button)form.Controls.Find("_btAllSuggested", true).Single()).PerformClick();
+                astAfter = Rows(tree.Model, tree.Model.Sentinel).ToArray();
+                form.Close();
+            };
+            timer.Start();
+            new PELTELOR.ElreVia.DeviceEditorCANbus.COBIDConflictsForm(managerDevice).ShowDialog();
+            timer.Dispose();
+
+            Assert.Equal(2, astBefore.Length);
+            Assert.Contains(astBefore, r => r.StartsWith("Node2 | 1 | 6144 | $NODEID+16#180 | 385 | "));
+            Assert.Empty(astAfter);
+            // The next check (a change on the manager's page) reports no COB-ID twice.
+            IEditorPage manager = ((DeviceEditorView)_frame.OpenEditorView(SystemInstances.ObjectMgr.GetMetaObjectStub(_project.Handle, _manager), Guid.Empty, null)).ConnectorEditors.Pages.Single();
+            Find<NumericUpDown>(manager, "_numCANNodeId").Value = 100;
+            Assert.Contains(CANbusMessages(), m => m.Text.StartsWith("The NodeID 1 "));
+            Assert.DoesNotContain(CANbusMessages(), m => m.Text.StartsWith("The COB-Id "));
         }
 
         [Fact]

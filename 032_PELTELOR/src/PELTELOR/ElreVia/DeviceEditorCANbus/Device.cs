@@ -252,7 +252,9 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
                 IMetaObject child = SystemInstances.ObjectMgr.GetObjectToRead(master.MetaObject.ProjectHandle, guid);
                 if (child != null && child.Object is IDeviceObject)
                 {
-                    IDeviceObject Child = child.Object as IDeviceObject;
+                    // A device open in an editor counts with the editor's object, as the bus check reads it.
+                    IDeviceEditorFrame editor = Array.Find(SystemInstances.Engine.EditorManager.GetEditors(), e => e.ObjectGuid == guid) as IDeviceEditorFrame;
+                    IDeviceObject Child = editor != null ? editor.GetDeviceObject(false) : child.Object as IDeviceObject;
                     if (Child != null)
                     {
                         // Remote and safe remote devices are read directly, and any other device
