@@ -37,7 +37,9 @@ namespace Program.Tests
             doc.SelectSingleNode("//TargetSettings").AppendChild(fragment);
             string stFile = Path.Combine(Path.GetDirectoryName(p.Project.Path), "AlarmPlc.devdesc.xml");
             doc.Save(stFile);
-            ((IDeviceRepository)SystemInstances.Get(typeof(IDeviceRepository).FullName)).ImportDevice(stFile, null);
+            PELTELOR.ElreVia.Core.Device.IDeviceIdentification id = ((IDeviceRepository)SystemInstances.Get(typeof(IDeviceRepository).FullName)).ImportDevice(stFile, null);
+            if (stId != "1000 0001")    // the sample test PLC is put back by its test
+                p.Installed.Add(id);
             ((ICommandManager2)SystemInstances.Engine.CommandManager).ExecuteCommand(AddDevice,
                 p.Project.Handle.ToString(), Guid.Empty.ToString(), "-1", "4096", stId, "1.0.0.0", stName);
             return p.Child(p.Child(SystemInstances.ObjectMgr.GetAllObjects(p.Project.Handle, stName).Single(), "Plc Logic"), "Application");

@@ -45,7 +45,7 @@ namespace Program.Tests
             doc.SelectSingleNode("//TargetSettings").AppendChild(fragment);
             string stFile = Path.Combine(Path.GetDirectoryName(p.Project.Path), "NetVarPlc.devdesc.xml");
             doc.Save(stFile);
-            ((IDeviceRepository)SystemInstances.Get(typeof(IDeviceRepository).FullName)).ImportDevice(stFile, null);
+            p.Installed.Add(((IDeviceRepository)SystemInstances.Get(typeof(IDeviceRepository).FullName)).ImportDevice(stFile, null));
             ((ICommandManager2)SystemInstances.Engine.CommandManager).ExecuteCommand(AddDevice,
                 p.Project.Handle.ToString(), Guid.Empty.ToString(), "-1", "4096", "1000 0104", "1.0.0.0", stName);
             return p.Child(p.Child(SystemInstances.ObjectMgr.GetAllObjects(p.Project.Handle, stName).Single(), "Plc Logic"), "Application");

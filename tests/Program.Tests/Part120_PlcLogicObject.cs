@@ -32,8 +32,13 @@ namespace Program.Tests
         {
             foreach (IProject project in SystemInstances.Engine.Projects.Projects)
                 project.Close();
+            IDeviceRepository repository = (IDeviceRepository)SystemInstances.Get(typeof(IDeviceRepository).FullName);
+            if (_installed != null)
+                repository.RemoveDevice(_installed, null);
             Directory.Delete(_stFolder, true);
         }
+
+        PELTELOR.ElreVia.Core.Device.IDeviceIdentification _installed;
 
         /// <summary>Installs the single-application test PLC under another id, its target giving the
         /// applications the fixed name.</summary>
@@ -49,7 +54,7 @@ namespace Program.Tests
             doc.SelectSingleNode("//section[@name='runtime_features']").AppendChild(setting);
             string stFile = Path.Combine(_stFolder, "FixedAppName.devdesc.xml");
             doc.Save(stFile);
-            ((IDeviceRepository)SystemInstances.Get(typeof(IDeviceRepository).FullName)).ImportDevice(stFile, null);
+            _installed = ((IDeviceRepository)SystemInstances.Get(typeof(IDeviceRepository).FullName)).ImportDevice(stFile, null);
             return "1000 0120";
         }
 

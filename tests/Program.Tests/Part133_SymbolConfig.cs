@@ -33,6 +33,7 @@ namespace Program.Tests
         readonly string _stFolder = Path.Combine(Path.GetTempPath(), "symbols_" + Guid.NewGuid().ToString("N"));
         readonly IProject _project;
         readonly Guid _application;
+        readonly PELTELOR.ElreVia.Core.Device.IDeviceIdentification _device;
 
         /// <summary>A project with a PLC whose description has the symbol configuration generated within the
         /// application (not as an application of its own).</summary>
@@ -48,7 +49,7 @@ namespace Program.Tests
             doc.SelectSingleNode("//TargetSettings").AppendChild(fragment);
             string stFile = Path.Combine(_stFolder, "SymbolPlc.devdesc.xml");
             doc.Save(stFile);
-            ((IDeviceRepository)SystemInstances.Get(typeof(IDeviceRepository).FullName)).ImportDevice(stFile, null);
+            _device = ((IDeviceRepository)SystemInstances.Get(typeof(IDeviceRepository).FullName)).ImportDevice(stFile, null);
             _project = SystemInstances.Engine.Projects.CreateProject(_stFolder, "Objects", ProjectAttributes.Primary);
             ((ICommandManager2)SystemInstances.Engine.CommandManager).ExecuteCommand(AddDevice,
                 _project.Handle.ToString(), Guid.Empty.ToString(), "-1", "4096", "1000 0133", "1.0.0.0", "PLC");
@@ -59,6 +60,7 @@ namespace Program.Tests
         {
             foreach (IProject project in SystemInstances.Engine.Projects.Projects)
                 project.Close();
+            ((IDeviceRepository)SystemInstances.Get(typeof(IDeviceRepository).FullName)).RemoveDevice(_device, null);
             Directory.Delete(_stFolder, true);
         }
 

@@ -1,10 +1,12 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Xml;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Commands;
 using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Device;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Views;
 using PELTELOR.ElreVia.DeviceObject;
@@ -62,11 +64,19 @@ namespace Program.Tests
             doc.SelectSingleNode("//TargetSettings").AppendChild(fragment);
             string stFile = Path.Combine(_stFolder, "TaskPlc.devdesc.xml");
             doc.Save(stFile);
-            ((IDeviceRepository)SystemInstances.Get(typeof(IDeviceRepository).FullName)).ImportDevice(stFile, null);
+            Installed.Add(Repository.ImportDevice(stFile, null));
             Project = SystemInstances.Engine.Projects.CreateProject(_stFolder, "Tasks", ProjectAttributes.Primary);
             ((ICommandManager2)SystemInstances.Engine.CommandManager).ExecuteCommand(AddDevice,
                 Project.Handle.ToString(), Guid.Empty.ToString(), "-1", "4096", stId, "1.0.0.0", "PLC");
             Application = SystemInstances.ObjectMgr.GetAllObjects(Project.Handle, "Application").Single();
+        }
+
+        /// <summary>The descriptions the test installed, uninstalled at its end.</summary>
+        public readonly List<IDeviceIdentification> Installed = new List<IDeviceIdentification>();
+
+        private static IDeviceRepository Repository
+        {
+            get { return (IDeviceRepository)SystemInstances.Get(typeof(IDeviceRepository).FullName); }
         }
 
         public IProject Project { get; private set; }
@@ -77,6 +87,8 @@ namespace Program.Tests
         {
             foreach (IProject project in SystemInstances.Engine.Projects.Projects)
                 project.Close();
+            foreach (IDeviceIdentification id in Installed)
+                Repository.RemoveDevice(id, null);
             Directory.Delete(_stFolder, true);
         }
 
