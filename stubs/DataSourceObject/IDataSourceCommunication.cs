@@ -32,9 +32,10 @@ namespace PELTELOR.ElreVia.DataSourceObject
     [PELTELOR.ElreVia.Core.Components.TypeGuid("{23D56001-84A4-4F01-9269-762F21CBA8E3}")]
     public enum LoginType
     {
-        WithoutDeviceLogin,
-        AskUser,
+        // The order of the data source editor's list (005 PossibleLoginTypes), the obsolete type after them.
         Credentials,
+        AskUser,
+        WithoutDeviceLogin,
         // Part 073 (HMI data source builder) logs in as the administrator or the runtime user.
         Administrator,
         Runtime,

@@ -159,6 +159,26 @@ namespace Program.Tests
             _p.Reopen();
             IVariableDataSourceItem item = (IVariableDataSourceItem)_p.Read<IDataSourceObject>(source).Selection.FindItemByPath("PLC2.Application.Prg2.nSpeed");
             Assert.Equal(DataSourceAccessRights.Read, item.AccessRight);
+
+            // Opened again after reopening, the editor shows its login type (the list index of its value) and the variable.
+            frame = new MainFrame();
+            SystemInstances.Engine.Frame = frame;
+            try
+            {
+                frame.Show();
+                view = frame.OpenEditorView(SystemInstances.ObjectMgr.GetMetaObjectStub(_p.Project.Handle, source), Guid.Empty, null);
+                EditorFrame.Pump();
+                DataSourceItemEditor editor = Field<DataSourceItemEditor>(view, "_itemEditor");
+                TreeTableView dataSourceView = Field<TreeTableView>(editor, "_dataSourceView");
+                ITreeTableNode variable = Node(dataSourceView, "PLC2", "Application", "Prg2", "nSpeed");
+                Assert.Equal(DataSourceAccessRights.Read, variable.GetValue(1));
+            }
+            finally
+            {
+                frame.CloseView(view);
+                SystemInstances.Engine.Frame = null;
+                frame.Dispose();
+            }
         }
 
         [Fact]
