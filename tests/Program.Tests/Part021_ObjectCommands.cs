@@ -239,6 +239,35 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void TheObjectMenuListsImportOnceTheOlderImportStaysForContextMenus()
+        {
+            Platform.Start();
+            using (MainFrame frame = new MainFrame())
+            {
+                frame.Show();
+                ToolStripMenuItem menu = frame.Menus.Single(m => m.Text == "Object");
+                menu.ShowDropDown();
+                ToolStripMenuItem[] imports = menu.DropDownItems.OfType<ToolStripMenuItem>().Where(i => i.Text == "Import...").ToArray();
+                menu.HideDropDown();
+
+                Assert.Equal(2, imports.Length);
+                Assert.Equal(new[] { new Guid("{10D76368-2418-4935-B52E-4EEA72CEDBE8}") }, imports.Where(i => i.Available).Select(i => TypeGuidAttribute.FromType(i.Tag.GetType()).Guid));
+            }
+        }
+
+        [Fact]
+        public void AProjectSavedWithoutActiveApplicationOpensWithItsApplicationActive()
+        {
+            // as a console script saves it: no Set Active Application before
+            using (LanguageObjectProject p = new LanguageObjectProject())
+            {
+                Assert.Equal(Guid.Empty, p.Project.ActiveApplication);
+                p.Reopen();
+                Assert.Equal(p.Application, p.Project.ActiveApplication);
+            }
+        }
+
+        [Fact]
         public void BatchCommandsCheckTheirArguments()
         {
             Platform.Start();

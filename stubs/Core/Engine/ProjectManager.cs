@@ -280,7 +280,10 @@ namespace PELTELOR.ElreVia.Core.Engine
                     undoMgr.RemoveLastAction();
             ObjectMgr.FinishLoadProject(nHandle);
             Guid activeApplication = LoadActiveApplication(stFullPath);
-            if (opened.Primary && ObjectMgr.ExistsObject(nHandle, activeApplication))
+            // A project that keeps none (saved by a console script, or before one was set) takes its first application.
+            if (!ObjectMgr.ExistsObject(nHandle, activeApplication))
+                activeApplication = ObjectMgr.GetAllObjects(nHandle).FirstOrDefault(g => typeof(PELTELOR.ElreVia.ApplicationObject.IApplicationObject).IsAssignableFrom(ObjectMgr.GetMetaObjectStub(nHandle, g).ObjectType));
+            if (opened.Primary && activeApplication != Guid.Empty)
                 opened.ActiveApplication = activeApplication;
             opened.SavedChange = ObjectMgr.GetLastChange(nHandle);
             return project;

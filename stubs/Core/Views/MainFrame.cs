@@ -401,10 +401,13 @@ namespace PELTELOR.ElreVia.Core.Views
                 if (!(command is IListCommand))
                     item.Click += (s, e) => Run(command);
                 menu.DropDownItems.Add(item);
+                // Of two commands of one name in one menu, one with another name where no menu tells them apart (021's
+                // older Import..., "Import... [Obsolete]") leaves the menu bar; context menus keep it.
+                bool bOtherOfSameName = command is IHasContextlessName && ((IHasContextlessName)command).ContextlessName != item.Text;
                 menu.DropDownOpening += (s, e) =>
                 {
                     // A command that is shown only in context menus (IsVisible(false)) leaves the menu bar.
-                    item.Visible = IsVisible(command, false);
+                    item.Visible = IsVisible(command, false) && !(bOtherOfSameName && menu.DropDownItems.OfType<ToolStripMenuItem>().Any(i => i != item && i.Text == item.Text));
                     item.Enabled = command.Enabled;
                     if (command is IListCommand)
                         FillSubcommands(item, (IListCommand)command, false);
