@@ -13,7 +13,6 @@ using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Views;
 using PELTELOR.ElreVia.DeviceEditor;
 using PELTELOR.ElreVia.DeviceObject;
-using PELTELOR.ElreVia.SQLite3;
 using Xunit;
 
 namespace Program.Tests
@@ -43,20 +42,12 @@ namespace Program.Tests
             string stDatabases = Path.Combine(ComponentManager.Singleton.RootFolder, "J1939 Databases");
             Directory.CreateDirectory(stDatabases);
             _stDatabase = Path.Combine(stDatabases, "Part062_" + Guid.NewGuid().ToString("N") + ".db");
-            // Cruise control/vehicle speed (broadcast) with two signals; a request (peer to peer).
-            using (SQLiteConnection db = new SQLiteConnection(_stDatabase))
-                db.ExecuteBatch(
-                    "CREATE TABLE PG (PGN INTEGER, Name TEXT, Description TEXT, Length INTEGER, Priority INTEGER);" +
-                    "CREATE TABLE Signal (SPN INTEGER, Name TEXT, Description TEXT, Unit TEXT, BigEndian BOOLEAN, BitLength INTEGER, DataType INTEGER, Min REAL, Max REAL, Scaling REAL, Offset REAL);" +
-                    "CREATE TABLE PG_Signal (PGN INTEGER, SPN INTEGER, BitPos INTEGER);" +
-                    "INSERT INTO PG VALUES (65265, 'CCVS', 'Cruise Control/Vehicle Speed', 8, 6);" +
-                    "INSERT INTO PG VALUES (59904, 'RQST', 'Request', 3, 6);" +
-                    "INSERT INTO Signal VALUES (84, 'Wheel-Based Vehicle Speed', 'Speed of the vehicle', 'km/h', 0, 16, 0, 0, 250.996, 0.00390625, 0);" +
-                    "INSERT INTO Signal VALUES (595, 'Cruise Control Active', 'Cruise control is switched on', '', 0, 2, 0, 0, 3, 1, 0);" +
-                    "INSERT INTO Signal VALUES (2540, 'Parameter Group Number', 'Requested PGN', '', 0, 24, 0, 0, 16777215, 1, 0);" +
-                    "INSERT INTO PG_Signal VALUES (65265, 84, 8);" +
-                    "INSERT INTO PG_Signal VALUES (65265, 595, 24);" +
-                    "INSERT INTO PG_Signal VALUES (59904, 2540, 0);");
+            // The sample database (bin/Data/J1939/Sample.py, README): cruise control/vehicle speed (broadcast) with two
+            // signals; a request (peer to peer).
+            PELTELOR.ElreVia.ScriptEngine.IScriptExecutor executor = ((PELTELOR.ElreVia.ScriptEngine.IScriptEngine)SystemInstances.Get(typeof(PELTELOR.ElreVia.ScriptEngine.IScriptEngine).FullName)).CreateScriptExecutor();
+            executor.LoadDrivers();
+            executor.ProvideObjectForScript("target", _stDatabase);
+            executor.ExecuteFile(Path.Combine(Platform.BinFolder, "Data", "J1939", "Sample.py"));
             _project = SystemInstances.Engine.Projects.CreateProject(_stFolder, "J1939", ProjectAttributes.Primary);
         }
 
