@@ -144,6 +144,57 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void AddLibraryThroughAdvancedAddsTheLibraryChosenInTheLaidOutDialog()
+        {
+            string stLibrary = Path.Combine(_stFolder, "MyLib.library");
+            Part018_ScriptDriverLibMan.CreateLibrary(stLibrary);
+            Part018_ScriptDriverLibMan.RunScript("repo = librarymanager.insert_repository(r'" + Path.Combine(_stFolder, "repo") + "', 'Part083', -1)\n" +
+                "librarymanager.install_library(r'" + stLibrary + "', repo, True)\n" +
+                "projects.primary.find('Application', True)[0].get_library_manager()\n");
+            LibManControl editor = Assert.IsType<LibManControl>(_frame.Open(_frame.P.Child(_frame.P.Application, "Library Administration")));
+
+            // Add Library's Advanced... gives the older dialog: the library list fills it above the buttons.
+            bool bAdvanced = false, bChosen = false;
+            EventHandler idle = (s, e) =>
+            {
+                AddManagedLibraryDialog2 first = Application.OpenForms.OfType<AddManagedLibraryDialog2>().FirstOrDefault(f => f.Visible);
+                if (first != null && !bAdvanced)
+                {
+                    bAdvanced = true;
+                    Field<Button>(first, "_advancedButton").PerformClick();
+                    return;
+                }
+                AddManagedLibraryDialog advanced = Application.OpenForms.OfType<AddManagedLibraryDialog>().FirstOrDefault(f => f.Visible);
+                if (advanced == null || bChosen)
+                    return;
+                LibraryBrowserControl browser = Field<LibraryBrowserControl>(advanced, "_libraryBrowser");
+                TreeTableView list = Field<TreeTableView>(browser, "_libraryView");
+                TreeTableViewNode node = list.Nodes.Cast<TreeTableViewNode>().SelectMany(n => new[] { n }.Concat(n.Nodes.Cast<TreeTableViewNode>()))
+                    .FirstOrDefault(n => n.CellValues.Any(v => Convert.ToString(v).Contains("MyLib")));
+                if (node == null)
+                    return;
+                bChosen = true;
+                Button ok = Field<Button>(advanced, "_okButton");
+                Assert.True(browser.Parent == advanced && browser.Top > 0 && browser.Bottom < ok.Top && browser.Width > advanced.ClientSize.Width / 2);
+                node.Selected = true;
+                ok.PerformClick();
+            };
+            Application.Idle += idle;
+            string[] args;
+            try
+            {
+                args = ((AddManagedLibraryCommand)SystemInstances.Engine.CommandManager.GetBatchCommand(new[] { "libman", "add" })).CreateBatchArguments();
+            }
+            finally
+            {
+                Application.Idle -= idle;
+            }
+            Assert.True(bChosen);
+            new AddManagedLibraryCommand().ExecuteBatch(args);
+            Assert.Contains("MyLib (ACME)", Texts(Field<TreeTableView>(editor, "_libraryTree").Model));
+        }
+
+        [Fact]
         public void InstallInTheRepositoryDialogInstallsTheChosenLibraryFile()
         {
             string stLibrary = Path.Combine(_stFolder, "MyLib.library");

@@ -277,6 +277,11 @@ namespace Program.Tests
                 ComboBox format = (ComboBox)typeof(PrintOptionControl).GetField("_formatComboBox", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(page);
                 format.SelectedItem = format.Items.Cast<object>().First(i => i.ToString() == "US Letter");
                 ((RadioButton)typeof(PrintOptionControl).GetField("_landscapeRadioButton", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(page)).Checked = true;
+                // The Margins tab: each label beside its number box, the rows from top to bottom.
+                Func<string, Control> field = stName => (Control)typeof(PrintOptionControl).GetField(stName, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(page);
+                Assert.True(Math.Abs(field("_topMarginLabel").Top - field("_topUpDown").Top) < 8 && field("_topUpDown").Left > field("_topMarginLabel").Right);
+                Assert.True(field("_topUpDown").Bottom <= field("_bottomUpDown").Top && field("_topUnitLabel").Left >= field("_topUpDown").Right);
+                ((NumericUpDown)field("_topUpDown")).Value = 3.5m;
                 ((Button)form.AcceptButton).PerformClick();
             });
             try
@@ -288,6 +293,7 @@ namespace Program.Tests
                 OptionsHelper.GetPageAndPrinterSettings(out kept, out printer);
                 Assert.Equal(System.Drawing.Printing.PaperKind.Letter, kept.PaperSize.Kind);
                 Assert.True(kept.Landscape);
+                Assert.Equal((int)(3.5m * 100 / 2.54m), kept.Margins.Top);
                 Assert.Equal(printer.PrinterName, kept.PrinterSettings.PrinterName);
             }
             finally

@@ -36,6 +36,8 @@ namespace PELTELOR.ElreVia.Controls.Controls
             _listView.KeyPress += OnListKeyPress;
             _listView.DoubleClick += (s, e) => { if (_clickEditTimer != null) _clickEditTimer.Stop(); };
             SizeChanged += (s, e) => AdjustColumnWidths();
+            // Columns added to a hidden view (a dialog's OnLoad) take their widths once it is shown.
+            VisibleChanged += (s, e) => AdjustColumnWidths();
         }
 
         private MouseEventArgs ToView(MouseEventArgs e)
