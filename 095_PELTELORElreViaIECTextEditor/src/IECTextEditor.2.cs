@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
+using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.InputAssistant;
@@ -82,17 +83,44 @@ namespace PELTELOR.ElreVia.IECTextEditor
 
 		/// <summary>
 		/// A double click on the value of a BOOL monitored in the text prepares the opposite value;
-		/// another double click takes the prepared value back. Elsewhere the text control selects the
+		/// another double click takes the prepared value back. On a value of another type it asks for
+		/// the value to prepare (an IEC literal; empty: none). Elsewhere the text control selects the
 		/// word as usual.
 		/// </summary>
 		private void OnMouseDoubleClick(object sender, MouseEventArgs e)
 		{
 			WatchBox watchBox = GetWatchBox(e.X, e.Y);
-			if (watchBox == null || watchBox.OnlineVarRef == null || !(watchBox.OnlineVarRef.Value is bool))
+			if (watchBox == null || watchBox.OnlineVarRef == null)
 			{
 				return;
 			}
-			watchBox.OnlineVarRef.PreparedValue = watchBox.OnlineVarRef.PreparedValue == null ? (object)!(bool)watchBox.OnlineVarRef.Value : null;
+			if (watchBox.OnlineVarRef.Value is bool)
+			{
+				watchBox.OnlineVarRef.PreparedValue = watchBox.OnlineVarRef.PreparedValue == null ? (object)!(bool)watchBox.OnlineVarRef.Value : null;
+			}
+			else
+			{
+				object current = watchBox.OnlineVarRef.PreparedValue ?? watchBox.OnlineVarRef.Value;
+				string stText = PrepareValueDialog.Ask(this, watchBox.OnlineVarRef.Expression.ToString(), Convert.ToString(current, System.Globalization.CultureInfo.InvariantCulture));
+				if (stText == null)
+				{
+					return;
+				}
+				try
+				{
+					object value = null;
+					TypeClass typeClass = TypeClass.None;
+					if (stText.Length > 0)
+					{
+						SystemInstances.LanguageModelMgr.GetConverterFromIEC().GetLiteralValue(stText, ref value, ref typeClass);
+					}
+					watchBox.OnlineVarRef.PreparedValue = value;
+				}
+				catch (Exception ex)
+				{
+					SystemInstances.Engine.MessageService.Error(ex.Message);
+				}
+			}
 			_synEdControl.InvalidateTokens();
 		} // OnMouseDoubleClick
 	}

@@ -34,5 +34,9 @@ namespace PELTELOR.ElreVia.IECTextEditor
 		internal static string LengthyOpReleasingVarRefs { get { return Get("LengthyOpReleasingVarRefs"); } }
 		internal static string LengthyOpUnit { get { return Get("LengthyOpUnit"); } }
 		internal static string LengthyOpVarRef { get { return Get("LengthyOpVarRef"); } }
+		internal static string PrepareValueCaption { get { return Get("PrepareValueCaption"); } }
+		internal static string PrepareValueLabel { get { return Get("PrepareValueLabel"); } }
+		internal static string OK { get { return Get("OK"); } }
+		internal static string Cancel { get { return Get("Cancel"); } }
 	}
 }

@@ -121,9 +121,18 @@ namespace PELTELOR.ElreVia.IECTextEditor
 				return (int)Math.Ceiling(g.MeasureString(GetText(), font).Width) + 4;
 		}
 
+		/// <summary>Whether the device keeps the value forced.</summary>
+		public bool IsForced()
+		{
+			IOnlineVarRef6 onlineVarRef = _onlineVarRef as IOnlineVarRef6;
+			IMonitoringExpression3 expression = onlineVarRef == null ? null : onlineVarRef.GetMonitoringExpression();
+			return expression != null && expression.Forced;
+		}
+
+		/// <summary>A forced value is drawn in red.</summary>
 		public void Paint(Graphics g, Rectangle rect)
 		{
-			Color foreColor = _bFlowEnabled ? OptionsHelper.FlowControlForegroundColor : OptionsHelper.MonitoringForegroundColor;
+			Color foreColor = IsForced() ? Color.Red : _bFlowEnabled ? OptionsHelper.FlowControlForegroundColor : OptionsHelper.MonitoringForegroundColor;
 			Color backColor = _bFlowEnabled ? OptionsHelper.FlowControlBackgroundColor : OptionsHelper.MonitoringBackgroundColor;
 			Rectangle box = new Rectangle(rect.X + 1, rect.Y + 1, Math.Max(0, rect.Width - 2), Math.Max(0, rect.Height - 2));
 			using (SolidBrush back = new SolidBrush(backColor))

@@ -1,6 +1,7 @@
 // Part of the stand-in for the platform: the online commands of the frame on the active application
-// (the online commands' plug-in is not in the source): Login, Logout, Start, Stop, each enabled where the
-// online manager (153) gives the application the state it acts on. Login downloads the project's code
+// (the online commands' plug-in is not in the source): Login, Logout, Start, Stop, Write Values, Force Values,
+// Unforce Values, each enabled where the online manager (153) gives the application the state it acts on
+// (the values: the values prepared in the editors, the forced values of the device). Login downloads the project's code
 // where the device lacks the application or holds other code (the stand-in has no online change), then
 // tells the online user interface (stubs/OnlineUI), as a script's login does.
 using System;
@@ -173,6 +174,61 @@ namespace PELTELOR.ElreVia.OnlineCommands
         protected override void Execute(IOnlineApplication application)
         {
             ((IOnlineApplication5)application).Stop();
+        }
+    }
+
+    [TypeGuid("{3A1F6C20-8E4B-4D7A-9B52-0C6E1D2F3A45}")]
+    public class WriteValuesCommand : OnlineApplicationCommand
+    {
+        public override string Name { get { return "Write Values"; } }
+        public override string Description { get { return "Writes the values prepared in the editors into the active application."; } }
+        public override string[] BatchCommand { get { return new[] { "online", "writevalues" }; } }
+
+        protected override bool IsEnabledFor(IOnlineApplication application)
+        {
+            return application.IsLoggedIn && application.PreparedVarRefs.Length > 0;
+        }
+
+        protected override void Execute(IOnlineApplication application)
+        {
+            application.WriteVariables(application.PreparedVarRefs);
+        }
+    }
+
+    [TypeGuid("{3A1F6C20-8E4B-4D7A-9B52-0C6E1D2F3A46}")]
+    public class ForceValuesCommand : OnlineApplicationCommand
+    {
+        public override string Name { get { return "Force Values"; } }
+        public override string Description { get { return "Forces the values prepared in the editors in the active application."; } }
+        public override string[] BatchCommand { get { return new[] { "online", "forcevalues" }; } }
+
+        protected override bool IsEnabledFor(IOnlineApplication application)
+        {
+            return application.IsLoggedIn && application.PreparedVarRefs.Length > 0;
+        }
+
+        protected override void Execute(IOnlineApplication application)
+        {
+            application.ForceVariables(application.PreparedVarRefs);
+        }
+    }
+
+    [TypeGuid("{3A1F6C20-8E4B-4D7A-9B52-0C6E1D2F3A47}")]
+    public class UnforceValuesCommand : OnlineApplicationCommand
+    {
+        public override string Name { get { return "Unforce Values"; } }
+        public override string Description { get { return "Releases the forced values of the active application."; } }
+        public override string[] BatchCommand { get { return new[] { "online", "unforcevalues" }; } }
+
+        protected override bool IsEnabledFor(IOnlineApplication application)
+        {
+            return application.IsLoggedIn;
+        }
+
+        protected override void Execute(IOnlineApplication application)
+        {
+            if (!((IOnlineApplication5)application).ReleaseForceValues())
+                throw new InvalidOperationException("The device kept forced values.");
         }
     }
 }

@@ -436,5 +436,70 @@ namespace Program.Tests
                 ((OnlineManager)SystemInstances.OnlineMgr).RemoveGateway(gateway.GatewayGuid);
             }
         }
+
+        /// <summary>The watch box of the expression in the editor's text.</summary>
+        static WatchBox Box(IEditorView editor, string stExpression)
+        {
+            object monitoring = Field<object>(OnlineModeOf(editor.Panes[1]), "_inlineMonitoring");
+            return Field<System.Collections.IDictionary>(monitoring, "_offsetToWatchBox").Values.Cast<WatchBox>()
+                .First(b => b.OnlineVarRef.Expression.ToString() == stExpression);
+        }
+
+        /// <summary>Pumps until the condition holds (the values are read cyclically).</summary>
+        static void PumpUntil(Func<bool> condition)
+        {
+            for (int i = 0; i < 50 && !condition(); i++)
+                EditorFrame.Pump();
+        }
+
+        [Fact]
+        public void WriteForceAndUnforceOfTheFrameActOnTheValuesPreparedInTheEditor()
+        {
+            Guid app = NewerPlcApplication();
+            Guid pou = _f.P.Add(LanguageObjectProject.PouFactory, app, "PLC_PRG", Guid.Empty.ToString(), LanguageObjectProject.StFactory.ToString(), string.Empty, "PROGRAM PLC_PRG\nVAR\ncounter : DINT;\nflag : BOOL;\nEND_VAR\n", "0");
+            IEditorView editor = _f.Open(pou);
+            EditorFrame.Type(editor.Panes[1], "IF flag THEN counter := counter + 1; END_IF;");
+            _f.P.Project.ActiveApplication = app;
+            IGateway gateway = Login(_f.P, false, "");
+            Func<string, PELTELOR.ElreVia.Core.Commands.ICommand> command = stGuid => (PELTELOR.ElreVia.Core.Commands.ICommand)ComponentManager.Singleton.CreateInstance(new Guid(stGuid));
+            PELTELOR.ElreVia.Core.Commands.ICommand write = command("{3A1F6C20-8E4B-4D7A-9B52-0C6E1D2F3A45}");
+            PELTELOR.ElreVia.Core.Commands.ICommand force = command("{3A1F6C20-8E4B-4D7A-9B52-0C6E1D2F3A46}");
+            PELTELOR.ElreVia.Core.Commands.ICommand unforce = command("{3A1F6C20-8E4B-4D7A-9B52-0C6E1D2F3A47}");
+            IOnlineApplication application = SystemInstances.OnlineMgr.GetApplication(app);
+            try
+            {
+                Assert.False(unforce.Enabled);
+                command("{3A1F6C20-8E4B-4D7A-9B52-0C6E1D2F3A41}").ExecuteBatch(new string[0]);
+                EditorFrame.Pump();
+                Assert.False(write.Enabled);
+                // Prepared as the editor prepares them: a literal typed for the DINT, the BOOL by double-click.
+                object value = null;
+                PELTELOR.ElreVia.Core.LanguageModel.TypeClass typeClass = PELTELOR.ElreVia.Core.LanguageModel.TypeClass.None;
+                SystemInstances.LanguageModelMgr.GetConverterFromIEC().GetLiteralValue("42", ref value, ref typeClass);
+                Box(editor, "PLC_PRG.counter").OnlineVarRef.PreparedValue = value;
+                Box(editor, "PLC_PRG.flag").OnlineVarRef.PreparedValue = true;
+                Assert.True(write.Enabled);
+                write.ExecuteBatch(new string[0]);
+                PumpUntil(() => Box(editor, "PLC_PRG.counter").GetValueString() == "42");
+                Assert.Equal("42", Box(editor, "PLC_PRG.counter").GetValueString());
+                Assert.Equal("TRUE", Box(editor, "PLC_PRG.flag").GetValueString());
+                Assert.False(write.Enabled);
+
+                Box(editor, "PLC_PRG.counter").OnlineVarRef.PreparedValue = 7L;
+                force.ExecuteBatch(new string[0]);
+                PumpUntil(() => Box(editor, "PLC_PRG.counter").GetValueString() == "7");
+                Assert.Equal("7", Box(editor, "PLC_PRG.counter").GetValueString());
+                Assert.True(Box(editor, "PLC_PRG.counter").IsForced());
+
+                unforce.ExecuteBatch(new string[0]);
+                Assert.False(Box(editor, "PLC_PRG.counter").IsForced());
+            }
+            finally
+            {
+                if (application.IsLoggedIn)
+                    application.Logout();
+                ((OnlineManager)SystemInstances.OnlineMgr).RemoveGateway(gateway.GatewayGuid);
+            }
+        }
     }
 }
