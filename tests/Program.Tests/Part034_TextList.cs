@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Drawing;
 using System.Reflection;
 using System.Windows.Forms;
 using PELTELOR.ElreVia.Controls.Controls;
@@ -132,15 +133,32 @@ namespace Program.Tests
             Guid list;
             TextListEditor editor = OpenErrorsList(out list);
             Edit(editor, 1, 1, "Too small");
-            File.WriteAllLines(_stFile, new[] { "TextList\tId\tDefault\tde", "Errors\tE1\tToo large\tUeberlauf" }, System.Text.Encoding.Unicode);
+            File.WriteAllLines(_stFile, new[] { "TextList\tId\tDefault\tde", "Errors\tE1\tToo large\tUeberlauf", "Errors\tE3\tNo value\tKein Wert" }, System.Text.Encoding.Unicode);
 
             ImportExport("_rbImport", _stFile, string.Empty);
 
             Assert.Empty(_messages.Errors);
             TreeTableView view = Field<TreeTableView>(editor, "_treeTableView");
-            Assert.Equal(new[] { "Too large", "Too small" }, new[] { 0, 1 }.Select(n => view.Nodes[n].CellValues[1].ToString()));
+            Assert.Equal(new[] { "Too large", "Too small", "No value" }, new[] { 0, 1, 2 }.Select(n => view.Nodes[n].CellValues[1].ToString()));
             ITextListObject textList = (ITextListObject)SystemInstances.ObjectMgr.GetObjectToRead(_frame.P.Project.Handle, list).Object;
             Assert.Equal("Too small", textList.GetTextFromID("E2", string.Empty));
+        }
+
+        [Fact]
+        public void RemoveLanguageFromTheMenuRemovesTheLanguageOfTheCellClicked()
+        {
+            Guid list;
+            TextListEditor editor = OpenErrorsList(out list);
+            TreeTableView view = Field<TreeTableView>(editor, "_treeTableView");
+            EditorFrame.Pump();
+            TreeTableCells.Click(view, view.Nodes[0], 2, -1, 3);
+            Point menu = view.PointToScreen(new Point(20, -40));
+            TreeTableCells.Xdo("key Escape mousemove " + menu.X + " " + menu.Y);
+
+            editor.RemoveLanguage();
+            editor.Save(true);
+
+            Assert.Empty(((ITextListObject)SystemInstances.ObjectMgr.GetObjectToRead(_frame.P.Project.Handle, list).Object).Languages);
         }
 
         [Fact]

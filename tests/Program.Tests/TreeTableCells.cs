@@ -195,7 +195,7 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void FocusedNodeWithTheMouseOffTheTreeHasNoColumn()
+        public void FocusedNodeWithTheMouseOffTheTreeKeepsTheColumnPressed()
         {
             Guid pou = _frame.P.AddPou("FB3", "FUNCTION_BLOCK FB3\nEND_FUNCTION_BLOCK\n");
             INavigatorControl navigator;
@@ -206,7 +206,7 @@ namespace Program.Tests
 
             int nColumn;
             Assert.Same(Row(tree, pou), tree.GetFocusedNode(out nColumn));
-            Assert.Equal(-1, nColumn);
+            Assert.Equal(0, nColumn);
         }
     }
 }

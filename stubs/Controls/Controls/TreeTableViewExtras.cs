@@ -186,13 +186,24 @@ namespace PELTELOR.ElreVia.Controls.Controls
             get { return _listView.FocusedItem == null ? null : (TreeTableViewNode)_listView.FocusedItem.Tag; }
         }
 
-        /// <summary>The focused row, and the column under the mouse in it (-1 where the mouse is on none).</summary>
+        private int _nPressedColumn = -1;
+
+        /// <summary>The focused row, and its focused column: the one pressed last with any button (-1 before one was),
+        /// so that a command of a menu over the view or of its context menu reads the cell it was opened on.</summary>
         public TreeTableViewNode GetFocusedNode(out int nColumnIndex)
         {
-            Point point = _listView.PointToClient(Cursor.Position);
             TreeTableViewNode node = FocusedNode;
-            nColumnIndex = node != null && _listView.ClientRectangle.Contains(point) ? ColumnAt(node, point.X) : -1;
+            nColumnIndex = node != null ? _nPressedColumn : -1;
             return node;
+        }
+
+        protected override void OnMouseDown(MouseEventArgs e)
+        {
+            Point point = _listView.PointToClient(PointToScreen(e.Location));
+            ListViewItem item = _listView.GetItemAt(point.X, point.Y);
+            if (item != null)
+                _nPressedColumn = ColumnAt((TreeTableViewNode)item.Tag, point.X);
+            base.OnMouseDown(e);
         }
 
         /// <summary>The row at the point of the view's client area, or null.</summary>

@@ -933,8 +933,12 @@ namespace PELTELOR.ElreVia.TextList
                     outputFileStream.Close();
                 }
                 else
+                {
                     foreach ( IMetaObject obj in textListSet.Values )
                         SystemInstances.ObjectMgr.SetObject(obj, true, null);
+                    // The import changed this editor's own object (the same one it shows), so its rows are loaded again.
+                    LoadTextList(true);
+                }
 
 				progress.Finish(); // end progress bar
 			}
