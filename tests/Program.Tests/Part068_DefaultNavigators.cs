@@ -83,6 +83,26 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void ARightClickOnTheDevicesTreeWhileAnEditorIsInFrontMakesTheTreeTheActiveViewOfItsMenu()
+        {
+            using (EditorFrame f = new EditorFrame())
+            {
+                Guid pou = f.P.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\nEND_VAR\n");
+                SystemInstances.Engine.CommandManager.GetCommand(new Guid("{954125EC-3A22-4054-84FB-10609B9F1F5C}")).ExecuteBatch(new string[0]);
+                INavigatorControl devices = Assert.IsAssignableFrom<INavigatorControl>(f.Frame.ActiveView);
+                IEditorView editor = f.Open(pou);
+                IStandardCommand editObject = (IStandardCommand)SystemInstances.Engine.CommandManager.GetCommand(new Guid("{42F6ACB9-BD6E-42e7-94BB-6E2A03973B83}"));
+                Assert.Same(editor, f.Frame.ActiveView);
+                Assert.False(editObject.IsVisible(true));
+
+                f.Frame.DisplayContextMenu(Guid.Empty, null, null, devices.Control, new System.Drawing.Point(5, 5));
+
+                Assert.Same(devices, f.Frame.ActiveView);
+                Assert.True(editObject.IsVisible(true));
+            }
+        }
+
+        [Fact]
         public void FolderIsSavedAndOpenedWithItsStructuredView()
         {
             IProject project = SystemInstances.Engine.Projects.CreateProject(_stFolder, "Folders", ProjectAttributes.Primary);

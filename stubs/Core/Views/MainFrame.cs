@@ -446,6 +446,7 @@ namespace PELTELOR.ElreVia.Core.Views
             {
                 string[] arguments = command is IStandardCommand2 ? ((IStandardCommand2)command).CreateBatchArguments(bContextMenu) : command.CreateBatchArguments();
                 RestoreFocus();
+                Engine.CommandManager.CommitEditors();
                 if (arguments != null)
                     command.ExecuteBatch(arguments);
             }
@@ -952,14 +953,36 @@ namespace PELTELOR.ElreVia.Core.Views
             }
         }
 
+        private static readonly Guid GUID_DEVICECOMMANDCATEGORY = new Guid("{61ACA6D6-F298-47be-972E-99601E7E9410}");
+
+        /// <summary>A right-click makes the clicked view the active one first (its page in front, the control focused),
+        /// so that the commands ask that view and its selection.</summary>
+        private void ActivateViewOf(Control control)
+        {
+            Control page = control;
+            while (page != null && !(page is TabPage && (page.Parent == _viewArea || page.Parent == _sideArea)))
+                page = page.Parent;
+            if (page == null)
+                return;
+            TabControl area = (TabControl)page.Parent;
+            area.SelectedTab = (TabPage)page;
+            _bSideInFront = area == _sideArea;
+            if (!control.ContainsFocus)
+                control.Focus();
+        }
+
         /// <summary>A context menu of the loaded standard commands that are visible in context menus (and pass the filter).</summary>
         public void DisplayContextMenu(Guid contextGuid, Guid[] commandGuids, ContextMenuFilterCallback filter, Control control, System.Drawing.Point pt)
         {
+            ActivateViewOf(control);
             ContextMenuStrip menu = new ContextMenuStrip();
             foreach (ToolStripMenuItem item in Menus.SelectMany(m => m.DropDownItems.OfType<ToolStripMenuItem>()))
             {
                 ICommand command = item.Tag as ICommand;
                 if (command == null || !IsVisible(command, true))
+                    continue;
+                // The device commands act on the devices tree's selection: they show in a navigator's menu.
+                if (command.Category == GUID_DEVICECOMMANDCATEGORY && !(ActiveView is PELTELOR.ElreVia.NavigatorControl.INavigatorControl))
                     continue;
                 Guid guid = TypeGuidAttribute.FromType(command.GetType()).Guid;
                 if ((commandGuids != null && Array.IndexOf(commandGuids, guid) < 0) || (filter != null && !filter(guid)))
@@ -971,7 +994,7 @@ namespace PELTELOR.ElreVia.Core.Views
                     entry.Click += (s, e) => Run(command, true);
                 menu.Items.Add(entry);
             }
-            if (SelectedObject != null)
+            if (SelectedObject != null && ActiveView is PELTELOR.ElreVia.NavigatorControl.INavigatorControl)
             {
                 if (menu.Items.Count > 0)
                     menu.Items.Add(new ToolStripSeparator());
