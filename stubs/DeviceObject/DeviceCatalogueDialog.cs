@@ -4,7 +4,9 @@
 using System;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
+using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Objects;
 
 namespace PELTELOR.ElreVia.DeviceObject
 {
@@ -34,7 +36,16 @@ namespace PELTELOR.ElreVia.DeviceObject
 
             FlowLayoutPanel bottom = new FlowLayoutPanel { Dock = DockStyle.Bottom, Height = 36, FlowDirection = FlowDirection.RightToLeft };
             Button cancel = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel };
-            Button ok = new Button { Text = stTitle, DialogResult = DialogResult.OK, Width = 120 };
+            // OK carries no DialogResult (Mono closes a modal form as soon as a button sets it): a name that the
+            // device's own rule refuses is told and the dialog stays open, as Add Object does.
+            Button ok = new Button { Text = stTitle, Width = 120 };
+            ok.Click += (s, e) =>
+            {
+                if (bWithName && SelectedDevice != null && !new DeviceObject(SelectedDevice.DeviceIdentification).CheckName(DeviceName))
+                    SystemInstances.Engine.MessageService.Error(new ObjectNameInvalidException(0, Guid.Empty, DeviceName).Message);
+                else
+                    DialogResult = DialogResult.OK;
+            };
             bottom.Controls.Add(cancel);
             bottom.Controls.Add(ok);
             _name.Width = 260;

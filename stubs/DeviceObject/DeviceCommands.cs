@@ -175,8 +175,8 @@ namespace PELTELOR.ElreVia.DeviceObject
         }
     }
 
-    /// <summary>Adds a device at the end of the selected device's children where it takes one, else at
-    /// the top of the project.</summary>
+    /// <summary>Adds a device at the end of the selected device's children, or at the top of the project
+    /// where no device is selected; a selected device that takes no more children offers nothing.</summary>
     [TypeGuid("{B3FFC7BE-394A-4e9c-8E85-2FE445849EF6}")]
     public class AddDeviceCommand : DeviceCommand
     {
@@ -192,7 +192,11 @@ namespace PELTELOR.ElreVia.DeviceObject
 
         public override bool Enabled
         {
-            get { return SystemInstances.Engine.Projects.PrimaryProject != null; }
+            get
+            {
+                DeviceObject parent = SystemInstances.Engine.Projects.PrimaryProject == null ? null : SelectedDevice;
+                return SystemInstances.Engine.Projects.PrimaryProject != null && (parent == null || parent.GetPossibleInterfacesForInsert(-1).Length > 0);
+            }
         }
 
         public override string[] BatchCommand

@@ -347,6 +347,66 @@ namespace Program.Tests
                 Assert.Equal(File.ReadAllText(stEds), reader.ReadToEnd());
         }
 
+        /// <summary>Add Device follows what the selected device takes: nothing on a CANbus with its one manager; under the
+        /// PLC its catalogue dialog stays open on a name the device refuses, and closes with a good one.</summary>
+        [Fact]
+        public void AddDeviceOffersNothingOnAFullBusAndItsDialogStaysOpenOnARefusedName()
+        {
+            Guid addDevice = new Guid("{B3FFC7BE-394A-4e9c-8E85-2FE445849EF6}");
+            foreach (string stFile in new[] { "TestPlc", "TestCANbus", "TestCANopenManager" })
+                Repository.ImportDevice(Path.Combine(Platform.BinFolder, "Data", "Devices", stFile + ".devdesc.xml"), null);
+            IProject project = SystemInstances.Engine.Projects.CreateProject(_stFolder, "AddDevice", ProjectAttributes.Primary);
+            try
+            {
+                Guid parent = Guid.Empty;
+                Guid[] devices = new[] { new[] { "4096", "1000 0001", "PLC" }, new[] { "15", "0000 000F", "CANbus" }, new[] { "16", "0000 0010", "Manager" } }.Select(d =>
+                {
+                    ((ICommandManager2)SystemInstances.Engine.CommandManager).ExecuteCommand(addDevice, project.Handle.ToString(), parent.ToString(), "-1", d[0], d[1], "1.0.0.0", d[2]);
+                    return parent = SystemInstances.ObjectMgr.GetAllObjects(project.Handle, d[2]).Single();
+                }).ToArray();
+                IStandardCommand command = (IStandardCommand)ComponentManager.Singleton.CreateInstance(addDevice);
+                Func<Guid, bool> enabledOn = device =>
+                {
+                    project.SelectedSVNodes = new[] { SystemInstances.ObjectMgr.GetStructuredView(project.Handle, new Guid("{D9B2B2CC-EA99-4c3b-AA42-1E5C49E65B84}")).GetNode(device) };
+                    return command.Enabled;
+                };
+                Assert.False(enabledOn(devices[1]));
+                Assert.True(enabledOn(devices[0]));
+
+                MessageRecorder messages = (MessageRecorder)SystemInstances.Engine.MessageService;
+                int nErrors = messages.Errors.Count;
+                bool bStayedOpen = false;
+                using (Timer timer = new Timer { Interval = 200 })
+                {
+                    timer.Tick += (s, e) =>
+                    {
+                        Form dialog = OpenForm(f => f is DeviceCatalogueDialog);
+                        if (dialog == null)
+                            return;
+                        timer.Stop();
+                        TreeTableView view = Field<TreeTableView>(((DeviceCatalogueDialog)dialog).Controls.OfType<Control>().First(c => c is IDeviceCatalogue), "_devicesView");
+                        view.GetViewNode(FindNode(view, "Test CANbus")).Selected = true;
+                        TextBox name = AllControls(dialog).OfType<TextBox>().Single();
+                        Button ok = AllControls(dialog).OfType<Button>().Single(b => b.Text == command.Name);
+                        name.Text = "1 bad";
+                        ok.PerformClick();
+                        bStayedOpen = dialog.Visible && messages.Errors.Count == nErrors + 1;
+                        name.Text = "CAN2";
+                        ok.PerformClick();
+                    };
+                    timer.Start();
+                    string[] arguments = command.CreateBatchArguments();
+                    Assert.True(bStayedOpen);
+                    Assert.Equal("The name '1 bad' is invalid.", messages.Errors.Last());
+                    Assert.Equal(new[] { devices[0].ToString(), "15", "0000 000F", "1.0.0.0", "CAN2" }, arguments.Skip(1).Where((a, i) => i != 1).ToArray());
+                }
+            }
+            finally
+            {
+                project.Close();
+            }
+        }
+
         [Fact]
         public void FileThatIsNoDeviceDescriptionIsRefusedAndNothingIsInstalled()
         {
