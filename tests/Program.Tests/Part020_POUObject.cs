@@ -203,6 +203,26 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void ImplementsTypedIntoTheOpenEditorIsImplementedWithoutASave()
+        {
+            Guid itf = Add(InterfaceFactory, _app, "ITF1", Guid.Empty.ToString(), "INTERFACE ITF1\n");
+            Add(InterfaceMethodFactory, itf, "M1", Guid.Empty.ToString(), "METHOD M1 : BOOL\n");
+            Guid fb3 = AddPou("FB3", "FUNCTION_BLOCK FB3\nVAR\nEND_VAR\n");
+            _frame = new MainFrame();
+            SystemInstances.Engine.Frame = _frame;
+            _frame.Show();
+            IEditorView view = _frame.OpenEditorView(SystemInstances.ObjectMgr.GetMetaObjectStub(_project.Handle, fb3), Guid.Empty, null);
+            EditorFrame.Pump();
+            EditorFrame.SynEd(view.Panes[0]).Buffer.Insert("FUNCTION_BLOCK FB3".Length, " IMPLEMENTS ITF1");
+            EditorFrame.Pump();
+
+            _project.SelectedSVNodes = new[] { Node(fb3) };
+            RunWithDialog(() => ((ICommandManager2)SystemInstances.Engine.CommandManager).ExecuteStandardCommand(ImplementInterfaces, true),
+                dialog => ((Button)dialog.AcceptButton).PerformClick());
+            Assert.Equal(new[] { "M1" }, Children(fb3));
+        }
+
+        [Fact]
         public void WizardRefusesANameThatIsNoIdentifierAndAddsNothing()
         {
             RecordingMessages messages = new RecordingMessages();

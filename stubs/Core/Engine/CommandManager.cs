@@ -110,6 +110,7 @@ namespace PELTELOR.ElreVia.Core.Engine
                 throw new ArgumentException("No command with the GUID " + commandGuid.ToString("B") + " is loaded.");
             try
             {
+                CommitEditors();
                 CommandExecuting?.Invoke(this, new CommandExecutingEventArgs(commandGuid));
                 command.ExecuteBatch(arguments ?? new string[0]);
                 CommandExecuted?.Invoke(this, new CommandExecutedEventArgs(commandGuid, false));
@@ -135,11 +136,20 @@ namespace PELTELOR.ElreVia.Core.Engine
             ICommand command = GetCommand(commandGuid);
             if (command == null || !GetCommandEnabled(commandGuid) || !IsCommandVisible(commandGuid, bContextMenu))
                 return;
+            CommitEditors();
             CommandExecuting?.Invoke(this, new CommandExecutingEventArgs(commandGuid));
             string[] arguments = command is IStandardCommand2 ? ((IStandardCommand2)command).CreateBatchArguments(bContextMenu) : command.CreateBatchArguments();
             if (arguments != null)
                 command.ExecuteBatch(arguments);
             CommandExecuted?.Invoke(this, new CommandExecutedEventArgs(commandGuid, arguments == null));
+        }
+
+        /// <summary>A command acts on the objects as the open editors show them: their changes are committed first (an
+        /// editor holds its object to modify until then, so no child could be added to it).</summary>
+        internal static void CommitEditors()
+        {
+            if (SystemInstances.Engine.EditorManager != null)
+                SystemInstances.Engine.EditorManager.SaveAllEditors(true);
         }
 
         public bool GetCommandEnabled(Guid commandGuid)

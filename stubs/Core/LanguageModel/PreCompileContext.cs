@@ -131,9 +131,13 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             Follow(objectManager);
             Tuple<int, Guid, Guid> key = Tuple.Create(nProjectHandle, objectGuid, applicationGuid);
             DeclaredSignature[] read;
+            bool bModifying;
             lock (s_read)
-                if (s_read.TryGetValue(key, out read))
+            {
+                bModifying = s_modifying.Contains(Tuple.Create(nProjectHandle, objectGuid));
+                if (!bModifying && s_read.TryGetValue(key, out read))
                     return read;
+            }
             IMetaObjectStub mos = objectManager.GetMetaObjectStub(nProjectHandle, objectGuid);
             if (mos == null || !typeof(ILanguageModelProvider).IsAssignableFrom(mos.ObjectType))
                 return new DeclaredSignature[0];
@@ -159,7 +163,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             }
             read = ReadLanguageModel(stLanguageModel, applicationGuid).ToArray();
             lock (s_read)
-                if (nChanges == s_nChanges)
+                if (nChanges == s_nChanges && !bModifying)
                     s_read[key] = read;
             return read;
         }
@@ -167,6 +171,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         /// <summary>The signatures read from each object's language model (by project, object and application): each
         /// model is read once per change of the projects' objects, as the platform compiles it once per change.</summary>
         private static readonly Dictionary<Tuple<int, Guid, Guid>, DeclaredSignature[]> s_read = new Dictionary<Tuple<int, Guid, Guid>, DeclaredSignature[]>();
+        private static readonly HashSet<Tuple<int, Guid>> s_modifying = new HashSet<Tuple<int, Guid>>();
         private static IObjectManager s_followed;
         private static int s_nChanges;
 
@@ -201,6 +206,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             early.EObjectMoved += (sender, e) => Forget();
             early.EObjectRenamed += (sender, e) => Forget();
             early.EObjectPropertyModified += (sender, e) => Forget();
+            // An object handed out to be modified (an open editor's) changes without events until it is committed.
+            objectManager.ObjectModifying += (sender, e) => { lock (s_read) s_modifying.Add(Tuple.Create(e.ProjectHandle, e.ObjectGuid)); };
+            early.EObjectModified += (sender, e) => { lock (s_read) s_modifying.Remove(Tuple.Create(e.ProjectHandle, e.ObjectGuid)); };
         }
 
         /// <summary>The pou, method, global-interface (variable list) and data-type elements of a language model: each one's
