@@ -159,6 +159,31 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void StepRenamedInTheChartOfAReopenedProjectIsKept()
+        {
+            Guid pou = _ef.P.Add(LanguageObjectProject.PouFactory, _ef.P.Application, "P", Guid.Empty.ToString(), SfcFactory.ToString(), string.Empty, "PROGRAM P\nVAR\nEND_VAR\n", "0");
+            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_ef.P.Project.Handle, pou);
+            ISFCSegment root = ((ISFCImplementationObject)((IPOUObject)mo.Object).Implementation).Root;
+            ISFCElementFactory factory = (ISFCElementFactory)ComponentManager.Singleton.CreateInstance(ElementFactory);
+            ISFCStep init = factory.CreateStep();
+            init.Name.Value.Value = "Init";
+            init.InitStep = true;
+            root.AppendElement(init);
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+            // A loaded chart's properties hold the flags that were stored as not in use.
+            _ef.P.Reopen();
+
+            IEditorView view = _ef.Open(pou);
+            GfxEdControl chart = Descendants(view.Control).OfType<GfxEdControl>().Single();
+            Cells(chart.Cells).OfType<PELTELOR.ElreVia.SFCEditor.SFCStepTextCell>().Single(c => c.Text == "Init").DoEdit("Fill");
+            Assert.Equal(new[] { "Fill" }, Cells(chart.Cells).OfType<PELTELOR.ElreVia.SFCEditor.SFCStepTextCell>().Select(c => c.Text));
+            _ef.Frame.CloseView(view);
+            _ef.P.Reopen();
+
+            Assert.Equal(new[] { "Fill" }, Names(pou));
+        }
+
+        [Fact]
         public void EveryOptionPageShows_AndTheSfcEditorPageKeepsTheStepHeight()
         {
             IOptionKey key = SystemInstances.OptionStorage.GetRootKey(OptionRoot.User).CreateSubKey("{A5B6F1B0-2F9C-4F65-8C7E-3D0E5C9B7A11}");

@@ -44,8 +44,10 @@ namespace PELTELOR.ElreVia.SFCObject {
 			}
 			set
 			{
-				// Replaces the entry the constructor created with the loaded value.
-				_flags[Flags.sfcErrorAnalyzation] = value;
+				// Replaces the entry the constructor created with the loaded value; a stored null
+				// (the flag not in use) keeps that entry.
+				if (value != null)
+					_flags[Flags.sfcErrorAnalyzation] = value;
 			}
 		}
 		[DefaultDuplicationAttribute(DuplicationMethod.Clone), DefaultSerializationAttribute("SFCErrorAnalyzationTable"), StorageVersionAttribute("3.5.3.40"), StorageDefaultValueAttribute(null)]
@@ -60,7 +62,8 @@ namespace PELTELOR.ElreVia.SFCObject {
 			}
 			set
 			{
-				_flags[Flags.sfcErrorAnalyzationTable] = value;
+				if (value != null)
+					_flags[Flags.sfcErrorAnalyzationTable] = value;
 			}
 		}
 
