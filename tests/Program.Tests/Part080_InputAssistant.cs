@@ -97,6 +97,12 @@ namespace Program.Tests
         public void TheBodyListsTheVariables_TheDeclarationTheStandardTypes_AndThePickGoesInAtTheCaret()
         {
             Guid fb = _f.P.AddPou("FB1", "FUNCTION_BLOCK FB1\nVAR\n\tcounter : INT;\nEND_VAR\n");
+            PELTELOR.ElreVia.Core.Objects.IObjectFactory factory = (PELTELOR.ElreVia.Core.Objects.IObjectFactory)PELTELOR.ElreVia.Core.Components.ComponentManager.Singleton.CreateInstance(Part109_GVLObject.GvlFactory);
+            Guid gvl = SystemInstances.ObjectMgr.AddObject(_f.P.Project.Handle, _f.P.Application, Guid.NewGuid(), factory.Create(), "GVL_Main", -1);
+            factory.ObjectCreated(_f.P.Project.Handle, gvl);
+            PELTELOR.ElreVia.Core.Objects.IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_f.P.Project.Handle, gvl);
+            mo.Object.EmbeddedObjects.OfType<PELTELOR.ElreVia.VarDeclObject.ITextVarDeclObject>().Single().TextDocument.Text = "VAR_GLOBAL\n\tgTotal : INT;\nEND_VAR\n";
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
             IEditorView view = _f.Open(fb);
             SynEdControl body = EditorFrame.SynEd(view.Panes[1]);
             EditorFrame.Type(view.Panes[1], " := 1;");
@@ -105,6 +111,10 @@ namespace Program.Tests
             string[] variables = RunAndPick(body, "Variables", "counter");
             Assert.Contains("counter", variables);
             Assert.StartsWith("counter := 1;", EditorFrame.Text(view.Panes[1]));
+            // a global of the application's GVL
+            body.CaretPosition = "counter := ".Length;
+            Assert.Contains("GVL_Main.gTotal", RunAndPick(body, "Variables", "GVL_Main.gTotal"));
+            Assert.StartsWith("counter := GVL_Main.gTotal1;", EditorFrame.Text(view.Panes[1]));
 
             SynEdControl declaration = EditorFrame.SynEd(view.Panes[0]);
             declaration.CaretPosition = declaration.Text.IndexOf("INT;");

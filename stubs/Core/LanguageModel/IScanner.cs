@@ -366,11 +366,11 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         REFERENCE, REF_TO, COLON, COMMA, SEMICOLON, ASSIGN, LEFT_PAREN, RIGHT_PAREN, LEFT_BRACKET, RIGHT_BRACKET, DOT,
         CARET, OUTPUT_ASSIGN, RANGE,
         // Keywords that the input assistant filters (the further keywords of types and expressions, the
-        // pragma-like operators of calls) and the POU kind of a variable group.
+        // pragma-like operators of calls).
         UNICODESTRING, UNICODECHAR, X_POINTERTO, X_ANY, NULL, SUPER, NonStrict, PARAM, PARAMTYPE, T_EN, IS, T_ENO,
-        VariableBlock,
-        // The elementary data types (the type list of the input assistant names them by their operators).
-        BOOL, BYTE, WORD, DWORD, LWORD, SINT, USINT, INT, UINT, DINT, UDINT, LINT, ULINT, REAL, LREAL, STRING, WSTRING,
+        // The elementary data types (the type list of the input assistant names them by their operators); their
+        // numbers stay those they had when the POU kind of a variable group had one of its own before them.
+        BOOL = T_ENO + 2, BYTE, WORD, DWORD, LWORD, SINT, USINT, INT, UINT, DINT, UDINT, LINT, ULINT, REAL, LREAL, STRING, WSTRING,
         DATE, TIME_OF_DAY, DATE_AND_TIME,
         // The further spellings of the operators above (aliases; they come last, so that no operator
         // counts on from an alias).
@@ -447,7 +447,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         Colon = COLON, OP_COLON = COLON, Comma = COMMA, Semicolon = SEMICOLON, ColonEqual = ASSIGN,
         // The kinds of POU and the address operators that the online manager reads (a global variable list's
         // signature is of the one kind VAR_GLOBAL, whatever name a part gives it).
-        Implementation = 10000, GlobalVariableList = VAR_GLOBAL, OpContents = 10002, OpComponent = 10003, OpArrayRef = 10004,
+        Implementation = 10000, GlobalVariableList = VAR_GLOBAL, VariableBlock = GlobalVariableList, OpContents = 10002, OpComponent = 10003, OpArrayRef = 10004,
         OpAddress = ADR, OpDeref = Dereference, OpCall = Call,
         // The POUs that a task can call (programs), as the input assistant's filter; no token is this.
         StandardFBs = 10005, Nothing = UnknownOrEmpty,
