@@ -18,12 +18,13 @@ namespace PELTELOR.ElreVia.Controls.Controls
             get { return _listView.Columns; }
         }
 
-        /// <summary>Shares the view's width among the columns by the percentages, one a column.</summary>
+        /// <summary>Shares the view's width among the columns in the proportions given, one a column (40, 60 or 2, 1, 1).</summary>
         public void DistributeColumnWidths(params int[] percentages)
         {
             int nWidth = ClientSize.Width - SystemInformation.VerticalScrollBarWidth;
+            int nSum = Math.Max(1, percentages.Sum());
             for (int i = 0; i < percentages.Length && i < Columns.Count; i++)
-                Columns[i].Width = Math.Max(0, nWidth * percentages[i] / 100);
+                Columns[i].Width = Math.Max(0, nWidth * percentages[i] / nSum);
         }
 
         /// <summary>Raised when the user or the code changes the width of a column.</summary>

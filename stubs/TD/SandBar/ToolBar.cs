@@ -139,7 +139,7 @@ namespace TD.SandBar
             set { _comboBox.DropDownStyle = value; }
         }
 
-        /// <summary>Whether the combo box takes the room left on the bar (kept; the strip does not stretch it).</summary>
+        /// <summary>Whether the combo box takes the room left on the bar (shared with the other stretched ones).</summary>
         public bool Stretch { get; set; }
 
         /// <summary>The combo box's items (not the bar items of the base).</summary>
@@ -200,6 +200,8 @@ namespace TD.SandBar
         private readonly ToolbarItemBaseCollection _items = new ToolbarItemBaseCollection();
         private readonly ToolStrip _strip = new ToolStrip();
         private bool _bFilled;
+        /// <summary>The stretched combo boxes on the strip, each with its least width.</summary>
+        private readonly System.Collections.Generic.Dictionary<ToolStripItem, int> _stretched = new System.Collections.Generic.Dictionary<ToolStripItem, int>();
 
         public ToolBar()
         {
@@ -259,11 +261,32 @@ namespace TD.SandBar
                 if (item is ButtonItem)
                     _strip.Items.Add(((ButtonItem)item).CreateToolbarItem());
                 else if (item is ComboBoxItem)
-                    _strip.Items.Add(((ComboBoxItem)item).CreateToolbarItem());
+                {
+                    ToolStripItem host = ((ComboBoxItem)item).CreateToolbarItem();
+                    _strip.Items.Add(host);
+                    if (((ComboBoxItem)item).Stretch)
+                        _stretched[host] = host.Width;
+                }
                 else if (item is LabelItem)
                     _strip.Items.Add(((LabelItem)item).CreateToolbarItem());
             }
             Height = _strip.PreferredSize.Height + 4;
+            if (_stretched.Count > 0)
+            {
+                _strip.SizeChanged += (s, e) => StretchItems();
+                _strip.VisibleChanged += (s, e) => StretchItems();
+                StretchItems();
+            }
+        }
+
+        /// <summary>The stretched combo boxes share the width that the other items leave on the bar.</summary>
+        private void StretchItems()
+        {
+            int nFree = _strip.DisplayRectangle.Width;
+            foreach (ToolStripItem item in _strip.Items)
+                nFree -= _stretched.ContainsKey(item) ? item.Margin.Horizontal : item.Width + item.Margin.Horizontal;
+            foreach (System.Collections.Generic.KeyValuePair<ToolStripItem, int> stretched in _stretched)
+                stretched.Key.Width = Math.Max(stretched.Value, nFree / _stretched.Count);
         }
     }
 }
