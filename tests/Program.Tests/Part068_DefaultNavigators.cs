@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Windows.Forms;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Commands;
 using PELTELOR.ElreVia.Core.Components;
@@ -99,6 +100,33 @@ namespace Program.Tests
 
                 Assert.Same(devices, f.Frame.ActiveView);
                 Assert.True(editObject.IsVisible(true));
+            }
+        }
+
+        [Fact]
+        public void TheDevicesTreeLiesBelowItsBarAndAPressOnItWhileAnEditorIsInFrontMakesItTheActiveView()
+        {
+            using (EditorFrame f = new EditorFrame())
+            {
+                Guid pou = f.P.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\nEND_VAR\n");
+                SystemInstances.Engine.CommandManager.GetCommand(new Guid("{954125EC-3A22-4054-84FB-10609B9F1F5C}")).ExecuteBatch(new string[0]);
+                INavigatorControl devices = Assert.IsAssignableFrom<INavigatorControl>(f.Frame.ActiveView);
+                EditorFrame.Pump();
+                Control bar = devices.Control.Controls.OfType<TD.SandBar.MenuBar>().Single();
+                Control tree = devices.Control.Controls.OfType<PELTELOR.ElreVia.Controls.Controls.TreeTableView>().Single();
+                Assert.True(tree.Top >= bar.Bottom, "the tree's first row lies under the bar");
+
+                // The editor comes to the front while the tree keeps the focus (a press then gives it no Enter).
+                IEditorView editor = f.Open(pou);
+                tree.Focus();
+                EditorFrame.Pump();
+                f.Frame.ActiveView = editor;
+                Assert.Same(editor, f.Frame.ActiveView);
+                System.Drawing.Point pt = tree.PointToScreen(new System.Drawing.Point(tree.Width / 2, tree.Height - 5));
+                System.Diagnostics.Process.Start("xdotool", "mousemove " + pt.X + " " + pt.Y + " click 1").WaitForExit();
+                EditorFrame.Pump();
+
+                Assert.Same(devices, f.Frame.ActiveView);
             }
         }
 

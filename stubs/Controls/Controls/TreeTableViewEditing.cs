@@ -27,7 +27,8 @@ namespace PELTELOR.ElreVia.Controls.Controls
             _listView.DrawColumnHeader += (s, e) => e.DrawDefault = true;
             _listView.DrawItem += OnDrawItem;
             _listView.DrawSubItem += (s, e) => { };
-            _listView.MouseDown += (s, e) => {  _bWasSelected = e.Button == MouseButtons.Left && IsSelectedAt(e.X, e.Y); OnMouseDown(ToView(e)); };
+            // The second press of a double click is no click on a selected cell (which would edit it after the double click).
+            _listView.MouseDown += (s, e) => {  _bWasSelected = e.Button == MouseButtons.Left && e.Clicks == 1 && IsSelectedAt(e.X, e.Y); OnMouseDown(ToView(e)); };
             // A double click's handler may have closed the view (its list disposed) before the button comes up.
             _listView.MouseUp += (s, e) => { if (!_listView.IsDisposed) { OnMouseUp(ToView(e)); OnListMouseUp(e); } };
             _listView.MouseMove += (s, e) => OnMouseMove(ToView(e));

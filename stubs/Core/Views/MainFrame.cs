@@ -243,6 +243,8 @@ namespace PELTELOR.ElreVia.Core.Views
         private class HelpKeyFilter : IMessageFilter
         {
             private const int WM_KEYDOWN = 0x100;
+            private const int WM_LBUTTONDOWN = 0x201;
+            private const int WM_RBUTTONDOWN = 0x204;
             private static readonly Guid GUID_ONLINEHELPSERVICE = new Guid("{EF0330CE-5108-4f66-BA7A-100F9D4AF87D}");
             private readonly MainFrame _frame;
 
@@ -253,6 +255,14 @@ namespace PELTELOR.ElreVia.Core.Views
 
             public bool PreFilterMessage(ref Message m)
             {
+                // A press of a mouse button in a view makes it the active one (its focus may not change: no Enter).
+                if (m.Msg == WM_LBUTTONDOWN || m.Msg == WM_RBUTTONDOWN)
+                {
+                    Control pressed = Control.FromChildHandle(m.HWnd);
+                    if (pressed != null && pressed.FindForm() == _frame)
+                        _frame.ActivateViewOf(pressed, false);
+                    return false;
+                }
                 if (m.Msg != WM_KEYDOWN || (Keys)(int)(long)m.WParam != Keys.F1 || Control.ModifierKeys != Keys.None)
                     return false;
                 Control focused = Control.FromChildHandle(m.HWnd);
@@ -511,7 +521,8 @@ namespace PELTELOR.ElreVia.Core.Views
 
         private void OpenView(Control control, string stTitle, TabControl area)
         {
-            TabPage page = new TabPage(stTitle);
+            // The page has the area's size before it gets the control, so that a control laid out at its load fills it.
+            TabPage page = new TabPage(stTitle) { Size = area.DisplayRectangle.Size };
             control.Dock = DockStyle.Fill;
             page.Controls.Add(control);
             area.TabPages.Add(page);
@@ -955,9 +966,9 @@ namespace PELTELOR.ElreVia.Core.Views
 
         private static readonly Guid GUID_DEVICECOMMANDCATEGORY = new Guid("{61ACA6D6-F298-47be-972E-99601E7E9410}");
 
-        /// <summary>A right-click makes the clicked view the active one first (its page in front, the control focused),
-        /// so that the commands ask that view and its selection.</summary>
-        private void ActivateViewOf(Control control)
+        /// <summary>A right-click (and a press of a mouse button) makes the clicked view the active one first (its page
+        /// in front, with bFocus the control focused), so that the commands ask that view and its selection.</summary>
+        private void ActivateViewOf(Control control, bool bFocus)
         {
             Control page = control;
             while (page != null && !(page is TabPage && (page.Parent == _viewArea || page.Parent == _sideArea)))
@@ -967,14 +978,14 @@ namespace PELTELOR.ElreVia.Core.Views
             TabControl area = (TabControl)page.Parent;
             area.SelectedTab = (TabPage)page;
             _bSideInFront = area == _sideArea;
-            if (!control.ContainsFocus)
+            if (bFocus && !control.ContainsFocus)
                 control.Focus();
         }
 
         /// <summary>A context menu of the loaded standard commands that are visible in context menus (and pass the filter).</summary>
         public void DisplayContextMenu(Guid contextGuid, Guid[] commandGuids, ContextMenuFilterCallback filter, Control control, System.Drawing.Point pt)
         {
-            ActivateViewOf(control);
+            ActivateViewOf(control, true);
             ContextMenuStrip menu = new ContextMenuStrip();
             foreach (ToolStripMenuItem item in Menus.SelectMany(m => m.DropDownItems.OfType<ToolStripMenuItem>()))
             {

@@ -185,6 +185,15 @@ namespace TD.SandBar
             Application.Idle += SyncStrip;
         }
 
+        /// <summary>Docked at the top, the bar claims its room before the controls added after it (a designer adds it
+        /// first, which lays it out last, over a control that fills the rest).</summary>
+        protected override void OnParentChanged(EventArgs e)
+        {
+            base.OnParentChanged(e);
+            if (Parent != null)
+                Parent.ControlAdded += (s, a) => { if (Dock == DockStyle.Top && a.Control != this) SendToBack(); };
+        }
+
         private void SyncStrip(object sender, EventArgs e)
         {
             if (System.Linq.Enumerable.SequenceEqual(_shownItems, _items))
