@@ -105,6 +105,33 @@ namespace Program.Tests
             }
         }
 
+        /// <summary>With the sample elements installed as the README does (the profile's main library the stand-in VisuElems), a
+        /// visualization with a rectangle builds without the errors of a missing visualization library.</summary>
+        [Fact]
+        public void AVisualizationWithARectangleFindsTheVisuElemsLibrary()
+        {
+            IRepositorySource elements = Part137_VisualEditor.Elements.Install(_stFolder, "Part073V", "VisuFbElemSimple");
+            try
+            {
+                VisualProfileManager profiles = (VisualProfileManager)SystemInstances.Get(typeof(IVisualizationProfileManager).FullName);
+                profiles.ActiveProfile = profiles.AvailableProfiles.Single(p => p.Name == "Part073V");
+                Guid visu = _p.Add(VisualObjectFactory, _p.Application, "Visu1");
+                IVisualElemCreator creator = ((IVisualElemCreatorFactory)ComponentManager.Singleton.CreateInstance(new Guid("{C089B9CC-F170-4570-8EC0-F6ACF1116D4C}"))).CreateInstance("VisuFbElemSimple");
+                IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_p.Project.Handle, visu);
+                ((IVisualObject)mo.Object).VisualElemList.Add(creator.CreateVisualElement("Rectangle"));
+                SystemInstances.ObjectMgr.SetObject(mo, true, null);
+
+                SystemInstances.LanguageModelMgr.Compile(_p.Application);
+
+                string[] errors = SystemInstances.LanguageModelMgr.GetCompilerMessages(_p.Application).Where(m => m.Severity == PELTELOR.ElreVia.Core.Messages.Severity.Error).Select(m => m.Text).ToArray();
+                Assert.DoesNotContain(errors, e => e.Contains("VisuElems") || e.Contains("Visu profile") || e.Contains("lib version") || e.Contains("Visual styles"));
+            }
+            finally
+            {
+                Part137_VisualEditor.Elements.Uninstall(_stFolder, "Part073V", elements);
+            }
+        }
+
         [Fact]
         public void ADeletedVisualizationManagerLeavesNoErrorBehind()
         {

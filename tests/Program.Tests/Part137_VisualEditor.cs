@@ -46,6 +46,8 @@ namespace Program.Tests
         public class Elements : IDisposable
         {
             public const string Library = "VisuSampleElems, 3.5.0.0 (Program)";
+            /// <summary>The main library of the profile, as the script's own install names it.</summary>
+            public const string MainLibrary = "VisuElems, 3.5.4.0 (System)";
             readonly string _stFolder = Path.Combine(Path.GetTempPath(), "Part137_" + Guid.NewGuid().ToString("N"));
             readonly PELTELOR.ElreVia.VisualElemRepository.IRepositorySource _source;
 
@@ -72,7 +74,7 @@ namespace Program.Tests
                 PELTELOR.ElreVia.VisualElemRepository.IRepositorySource source = Repository.Sources.AddRepositorySource(stName, Path.Combine(stFolder, "elements"), false);
                 Repository.BeginUpdate();
                 foreach (string stElement in elements)
-                    Repository.InstallElement(source, stName, Library, Library, stElement);
+                    Repository.InstallElement(source, stName, Library, MainLibrary, stElement);
                 Repository.EndUpdate();
                 return source;
             }
