@@ -427,6 +427,7 @@ namespace Program.Tests
                 Assert.Equal(ApplicationState.Halted, application.ApplicationState);
                 // The Devices view names the application's state.
                 ((IOnlineApplication5)application).Stop();
+                PumpUntil(() => application.ApplicationState == ApplicationState.Stop);
                 Assert.Equal("Application [stop]", NodeText(app, _f.P.Project.Handle));
             }
             finally

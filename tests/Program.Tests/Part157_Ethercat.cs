@@ -226,5 +226,51 @@ namespace Program.Tests
                 onlineMgr.RemoveGateway(gateway.GatewayGuid);
             }
         }
+
+        [Fact]
+        public void AProjectWithTheMasterAndAScannedSlaveBuildsWithoutErrorsAndLogsIn()
+        {
+            // The test PLC 3.5.4.0, whose tasks take intervals in microseconds (the master's bus task).
+            Repository.ImportDevice(Path.Combine(Platform.BinFolder, "Data", "Devices", "TestPlc354.devdesc.xml"), null);
+            OnlineManager onlineMgr = (OnlineManager)SystemInstances.OnlineMgr;
+            IGatewayParams parameters = onlineMgr.CreateGatewayParams();
+            parameters[0] = "localhost";
+            IGateway gateway = onlineMgr.AddGateway("Part157 Local", onlineMgr.GetGatewayDrivers()[0].DriverGuid, parameters);
+            IOnlineApplication application = null;
+            try
+            {
+                Guid plc = Add(Guid.Empty, "4096", "1000 0001", "3.5.4.0", "PLC");
+                Guid master = Add(plc, "64", "0000 0157", "1.0.0.0", "ECM");
+                IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_project.Handle, plc);
+                ((IDeviceObject)mo.Object).CommunicationSettings.Gateway = gateway.GatewayGuid;
+                ((IDeviceObject)mo.Object).CommunicationSettings.Address = gateway.Driver.CreateDeviceAddress("0001");
+                SystemInstances.ObjectMgr.SetObject(mo, true, null);
+                _frame = new MainFrame();
+                SystemInstances.Engine.Frame = _frame;
+                _frame.Show();
+                _project.SelectedSVNodes = new[] { SystemInstances.ObjectMgr.GetStructuredView(_project.Handle, GUID_DEVICESVIEW).GetNode(master) };
+                ((IStandardCommand)SystemInstances.Engine.CommandManager.GetCommand(GUID_DEVICESCANNER)).ExecuteBatch(new string[0]);
+                Assert.Single(SystemInstances.ObjectMgr.GetMetaObjectStub(_project.Handle, master).SubObjectGuids);
+
+                // The bus task named as the master calls its driver instance's method ECM.EtherCAT_Task.
+                Guid app = SystemInstances.ObjectMgr.GetAllObjects(_project.Handle, "Application").Single();
+                Guid task = SystemInstances.ObjectMgr.GetAllObjects(_project.Handle, "ECM").Single(g => typeof(PELTELOR.ElreVia.TaskConfig.ITaskObject).IsAssignableFrom(SystemInstances.ObjectMgr.GetMetaObjectStub(_project.Handle, g).ObjectType));
+                PELTELOR.ElreVia.TaskConfig.ITaskObject busTask = (PELTELOR.ElreVia.TaskConfig.ITaskObject)SystemInstances.ObjectMgr.GetObjectToRead(_project.Handle, task).Object;
+                Assert.Equal(new[] { "ECM.EtherCAT_Task" }, busTask.POUs.Cast<PELTELOR.ElreVia.TaskConfig.IPouObject>().Select(p => p.Name).ToArray());
+                Assert.True(SystemInstances.LanguageModelMgr.Compile(app));
+                Assert.Empty(SystemInstances.LanguageModelMgr.GetCompilerMessages(app).Where(m => m.Severity == PELTELOR.ElreVia.Core.Messages.Severity.Error).Select(m => m.Text));
+
+                _project.ActiveApplication = app;
+                ((ICommand)ComponentManager.Singleton.CreateInstance(new Guid("{3A1F6C20-8E4B-4D7A-9B52-0C6E1D2F3A41}"))).ExecuteBatch(new string[0]);
+                application = SystemInstances.OnlineMgr.GetApplication(app);
+                Assert.True(application.IsLoggedIn);
+            }
+            finally
+            {
+                if (application != null && application.IsLoggedIn)
+                    application.Logout();
+                onlineMgr.RemoveGateway(gateway.GatewayGuid);
+            }
+        }
     }
 }

@@ -106,7 +106,10 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             }
             if (tasks.Count == 0)
                 return;
-            ITaskObject busCycleTask = tasks.Where(t => t.KindOf == KindOfTask.Cyclic).OrderBy(t => GetConverterFromIEC().GetDuration(t.Interval)).FirstOrDefault() ?? tasks[0];
+            // An interval is a duration literal or a number in the task's unit (µs or ms).
+            Func<ITaskObject, decimal> intervalUs = t => t.Interval.Contains("#") ? GetConverterFromIEC().GetDuration(t.Interval) * 1000m
+                : decimal.Parse(t.Interval, System.Globalization.CultureInfo.InvariantCulture) * (t.IntervalUnit == "µs" ? 1 : 1000);
+            ITaskObject busCycleTask = tasks.Where(t => t.KindOf == KindOfTask.Cyclic).OrderBy(intervalUs).FirstOrDefault() ?? tasks[0];
 
             // [task, input/output] -> the mappings of each provider
             Dictionary<ITaskObject, Dictionary<ITaskMappingInfo, List<ITaskMapping>>[]> taskMaps = tasks.ToDictionary(t => t,

@@ -1227,12 +1227,13 @@ namespace PELTELOR.ElreVia.TaskConfigObject
 				switch(s_token.Type)
 				{
 					// An identifier followed directly by EOF is accepted. After an identifier, a
-					// semicolon makes the loop read on; any other token rejects the input.
+					// semicolon or a dot (a qualified name such as an instance's method) makes the
+					// loop read on; any other token rejects the input.
 					case TokenType.Identifier:
 						if(s_scanner.GetNext(ref s_token) == TokenType.EOF)
 							return true;
 						if(s_token.Type == TokenType.Operator)
-							if(s_scanner.GetOperator(s_token) == Operator.Semicolon)
+							if(s_scanner.GetOperator(s_token) == Operator.Semicolon || s_scanner.GetOperator(s_token) == Operator.DOT)
 								continue;
 						return false;
 					default:
