@@ -97,6 +97,12 @@ namespace PELTELOR.ElreVia.DeviceObject
             public string VisibleName { get; private set; }
 
             public string Description { get; private set; }
+
+            /// <summary>As a list shows the value: its visible name.</summary>
+            public override string ToString()
+            {
+                return VisibleName;
+            }
         }
     }
 }
