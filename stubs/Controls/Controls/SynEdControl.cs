@@ -680,11 +680,9 @@ namespace PELTELOR.ElreVia.Controls.Controls
                                 g.DrawString(c == ' ' ? "\u00b7" : "\u2192", _font, whitespace, xs[k], y, StringFormat.GenericTypographic);
                             continue;
                         }
-                        int n = k;
-                        while (n < nEnd && stLine[n] != ' ' && stLine[n] != '\t')
-                            n++;
-                        g.DrawString(stLine.Substring(k, n - k), font ?? _font, brush, xs[k], y, StringFormat.GenericTypographic);
-                        k = n - 1;
+                        // Each character in its own column: a word drawn at once would join letters into the font's
+                        // ligatures (fl, fi), end short of its columns and look followed by a space.
+                        g.DrawString(c.ToString(), font ?? _font, brush, xs[k], y, StringFormat.GenericTypographic);
                     }
                 }
                 Chunk chunk = token as Chunk;
