@@ -66,6 +66,8 @@ namespace Program.Tests
         }
 
         static readonly Guid SetInitStep = new Guid("{ACEF1039-3CAA-49e0-B712-7194FD005368}");
+        static readonly Guid EditUndo = new Guid("{9ECCAF22-3293-4165-943E-88C2C40B4A58}");
+        static readonly Guid EditRedo = new Guid("{871B29A1-9E9F-47f9-A5CE-D56C40976743}");
 
         [Fact]
         public void InitStepOnTheFocusedStepMakesItTheInitialStepAfterReopening()
@@ -104,11 +106,72 @@ namespace Program.Tests
             Assert.True(((IStandardCommand)command).Enabled);
             command.ExecuteBatch(command.CreateBatchArguments());
             EditorFrame.Pump();
+            // The chart draws Fill as the only initial step; Undo brings Start back, Redo Fill.
+            Func<string[]> drawn = () => Cells(chart.Cells).OfType<PELTELOR.ElreVia.SFCEditor.SFCStepCell>().Where(c => c.InitStep)
+                .Select(c => ((ISFCStep)c.Item).Name.Value.Value.ToString()).ToArray();
+            Assert.Equal(new[] { "Fill" }, drawn());
+            Assert.True(editor.CanExecuteStandardCommand(EditUndo));
+            editor.ExecuteStandardCommand(EditUndo);
+            Assert.Equal(new[] { "Start" }, drawn());
+            editor.ExecuteStandardCommand(EditRedo);
+            Assert.Equal(new[] { "Fill" }, drawn());
             _ef.Frame.CloseView(view);
             _ef.P.Reopen();
 
             ISFCSegment root = Root(pou);
             Assert.Equal(new[] { "Fill" }, Enumerable.Range(0, root.ElementCount).Select(i => root.GetElement(i)).OfType<ISFCStep>()
+                .Where(s => s.InitStep).Select(s => s.Name.Value.Value.ToString()));
+        }
+
+        /// <summary>A chart made in the window: its steps are inserted by the editor (cloned elements).</summary>
+        [Fact]
+        public void InitStepOnAStepInsertedInTheEditorMakesItTheOnlyInitialStep()
+        {
+            Guid pou = _ef.P.Add(LanguageObjectProject.PouFactory, _ef.P.Application, "P", Guid.Empty.ToString(), SfcFactory.ToString(), string.Empty, "PROGRAM P\nVAR\nEND_VAR\n", "0");
+            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_ef.P.Project.Handle, pou);
+            ISFCSegment root = ((ISFCImplementationObject)((IPOUObject)mo.Object).Implementation).Root;
+            ISFCElementFactory factory = (ISFCElementFactory)ComponentManager.Singleton.CreateInstance(ElementFactory);
+            ISFCStep init = factory.CreateStep();
+            init.Name.Value.Value = "Init";
+            init.InitStep = true;
+            root.AppendElement(init);
+            root.AppendElement(factory.CreateTransition());
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+
+            IEditorView view = _ef.Open(pou);
+            PELTELOR.ElreVia.SFCEditor.SFCEditor editor = Descendants(view.Control).OfType<PELTELOR.ElreVia.SFCEditor.SFCEditor>().Single();
+            GfxEdControl chart = Descendants(editor).OfType<GfxEdControl>().Single();
+            Func<string, GfxCell> step = n => Cells(chart.Cells).OfType<PELTELOR.ElreVia.SFCEditor.SFCStepCell>().Single(c => ((ISFCStep)c.Item).Name.Value.Value.ToString() == n);
+            Func<string[]> drawn = () => Cells(chart.Cells).OfType<PELTELOR.ElreVia.SFCEditor.SFCStepCell>().Where(c => c.InitStep)
+                .Select(c => ((ISFCStep)c.Item).Name.Value.Value.ToString()).ToArray();
+            Stopwatch watch = Stopwatch.StartNew();
+            while (!chart.ContainsFocus && watch.ElapsedMilliseconds < 5000)
+            {
+                _ef.Frame.Activate();
+                chart.Focus();
+                Application.DoEvents();
+                Thread.Sleep(20);
+            }
+            chart.FocusedCell = step("Init");
+            step("Init").Selected = true;
+            ICommand command = SystemInstances.Engine.CommandManager.GetCommand(InsertTransStepAfter);
+            command.ExecuteBatch(command.CreateBatchArguments());
+            EditorFrame.Pump();
+            chart.DeselectAll();
+            chart.FocusedCell = step("Step0");
+            step("Step0").Selected = true;
+            command = SystemInstances.Engine.CommandManager.GetCommand(SetInitStep);
+            command.ExecuteBatch(command.CreateBatchArguments());
+            EditorFrame.Pump();
+            Assert.Equal(new[] { "Step0" }, drawn());
+            editor.ExecuteStandardCommand(EditUndo);
+            Assert.Equal(new[] { "Init" }, drawn());
+            editor.ExecuteStandardCommand(EditRedo);
+            _ef.Frame.CloseView(view);
+            _ef.P.Reopen();
+
+            root = Root(pou);
+            Assert.Equal(new[] { "Step0" }, Enumerable.Range(0, root.ElementCount).Select(i => root.GetElement(i)).OfType<ISFCStep>()
                 .Where(s => s.InitStep).Select(s => s.Name.Value.Value.ToString()));
         }
 

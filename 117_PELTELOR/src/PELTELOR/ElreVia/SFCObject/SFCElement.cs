@@ -143,6 +143,8 @@ namespace PELTELOR.ElreVia.SFCObject
         public override void AfterClone()
         {
             base.AfterClone();
+            // The clone's index is its own: the copied one still belongs to the original.
+            _attributes = new LDictionary<Guid, ISFCAttribute>();
             foreach(ISFCAttribute attribute in _listAttributes)
             {
                 _attributes[attribute.AttributeId] = attribute;
