@@ -290,7 +290,7 @@ namespace Program.Tests
             ((IComplexElementCallInitialized)call).Initialize(generated.InitParams);
 
             Assert.False(call.ElementCall(generated.Element, null, GeneratedTable.Call((ExtensionConfiguration)42), null));
-            Assert.Equal("Unknown call type 'iCallType' of table complex element delegate", Assert.Single(generated.Messages));
+            Assert.Equal("Unknown call type '42' in 'iCallType' of the complex element delegate", Assert.Single(generated.Messages));
         }
     }
 }
