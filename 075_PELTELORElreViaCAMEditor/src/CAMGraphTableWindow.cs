@@ -66,6 +66,8 @@ namespace PELTELOR.ElreVia.CAMEditor
 		public void UpdateObject()
 		{
 			ICAMObject co = _editor.GetCAMObject(false);
+			// The current cell's column stays current, so that a click on a cell and typing edit that cell.
+			int iColumn = _grid.CurrentCell != null ? _grid.CurrentCell.ColumnIndex : 0;
 			_bUpdating = true;
 			try
 			{
@@ -92,7 +94,7 @@ namespace PELTELOR.ElreVia.CAMEditor
 					row.Cells["SegmentType"].ReadOnly = seg == null;
 				}
 				if (iSelected >= 0 && iSelected < _grid.Rows.Count)
-					_grid.CurrentCell = _grid.Rows[iSelected].Cells[0];
+					_grid.CurrentCell = _grid.Rows[iSelected].Cells[iColumn];
 			}
 			finally
 			{

@@ -147,6 +147,31 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void GraphsShareTheEditorAndACellClickedInTheTableStaysCurrent()
+        {
+            Guid cam = AddCam(_application, "Cam1");
+            CAMEditor editor = Open(cam);
+            CAMGraphWindow graphs = TaskEditorFrame.Field<CAMGraphWindow>(editor, "_graphWindow");
+            foreach (string stBox in new[] { "_pbPosition", "_pbVelocity", "_pbAcceleration" })
+                Assert.True(TaskEditorFrame.Field<PictureBox>(graphs, stBox).Height >= editor.Height / 6, stBox);
+
+            TaskEditorFrame.Field<TabControl>(editor, "_tabControl").SelectedTab = TaskEditorFrame.Field<TabPage>(editor, "_graphTableTab");
+            CAMGraphTableWindow table = TaskEditorFrame.Field<CAMGraphTableWindow>(editor, "_graphTableWindow");
+            DataGridView grid = TaskEditorFrame.Field<DataGridView>(table, "_grid");
+            grid.CurrentCell = grid.Rows[0].Cells[0];
+            TaskEditorFrame.Field<ToolStripMenuItem>(table, "_miInsertPoint").PerformClick();
+            EditorFrame.Pump();
+            // A click on the Y cell of the new point selects the point, and the rows filled again keep that cell current,
+            // so that the keys typed next edit Y (in the window: Y 200 and X 150 typed into their cells are kept).
+            System.Drawing.Rectangle bounds = grid.GetCellDisplayRectangle(grid.Columns["Y"].Index, 1, false);
+            System.Drawing.Point point = grid.PointToScreen(new System.Drawing.Point(bounds.X + bounds.Width / 2, bounds.Y + bounds.Height / 2));
+            grid.CurrentCell = grid.Rows[0].Cells[0];
+            TreeTableCells.Xdo("mousemove " + point.X + " " + point.Y + " click 1 sleep 0.5");
+
+            Assert.Equal(new[] { grid.Columns["Y"].Index, 1 }, new[] { grid.CurrentCell.ColumnIndex, grid.CurrentCell.RowIndex });
+        }
+
+        [Fact]
         public void ACamIsOfferedOnlyUnderTheApplicationOfAMotionController()
         {
             Run(AddDevice, _project.Handle.ToString(), Guid.Empty.ToString(), "-1", "4096", "1000 0001", "1.0.0.0", "PLC");
