@@ -805,7 +805,7 @@ static uint8_t *app_bytes(app_t *app, uint32_t area, uint32_t offset, uint32_t s
  * constant (pushes a signed 4-byte value), operator (an Operator of 153's typed expressions: a comparison,
  * + or - of the two values pushed before). Returns 1 with the value on top in *result, 0 on code that
  * can't be run. */
-enum { OP_ADDRESS = 0x01, OP_BIT = 0x02, OP_CONSTANT = 0x03, OP_READ = 0x10, OP_WRITE = 0x11, OP_FORCE = 0x12, OP_OPERATOR = 0x20 };
+enum { OP_ADDRESS = 0x01, OP_BIT = 0x02, OP_CONSTANT = 0x03, OP_PARAMETER = 0x04, OP_READ = 0x10, OP_WRITE = 0x11, OP_FORCE = 0x12, OP_OPERATOR = 0x20 };
 enum { INT_ADD = 10400, INT_SUB = 10401, INT_LT = 10406, INT_GT, INT_LE, INT_GE, INT_EQ, INT_NE };
 
 static int run_code(app_t *app, span code, const uint8_t *value, uint32_t value_size, int64_t *result)
@@ -1190,15 +1190,18 @@ static uint8_t *code_bytes(app_t *app, span code, uint8_t op, uint32_t *area, ui
     return app_bytes(app, *area, *offset, *size);
 }
 
+static const uint8_t *parameter_bytes(span code, uint32_t *size);
+
 /* Monitoring 2 (27/1): reads the values of the list (tag 2, after the application header, tag 1: the
- * session, the data id): each the variable's id (its size code in the top two bits; code 0: the size
- * follows), the byte code's length and the byte code that reads it. The reply (tag 64) gives each id with
- * the value's bytes, or the id with bit 14 set and the error (4 bytes) where the code can't be run. */
+ * session, the data id; without it the device's parameters): each the variable's id (its size code in the
+ * top two bits; code 0: the size follows), the byte code's length and the byte code that reads it. The reply
+ * (tag 64) gives each id with the value's bytes, or the id with bit 14 set and the error (4 bytes) where the
+ * code can't be run. */
 static void monitoring2_read(const request *rq, reply *rp)
 {
     span header = find_tag(rq->content, 1), list = find_tag(rq->content, 2);
     app_t *app = header.p ? find_session(get_u32(&header)) : NULL;
-    if (!app)
+    if (header.p && !app)
     {
         put_u16_tag(rp, TAG_ERROR, E_INVALID_SESSION);
         return;
@@ -1214,15 +1217,16 @@ static void monitoring2_read(const request *rq, reply *rp)
         uint32_t length = get_number(&list, 2, 1), area, offset, access_size;
         span code = { list.p, list.p + (length < (uint32_t)(list.end - list.p) ? length : (uint32_t)(list.end - list.p)) };
         list.p = code.end;
-        int bit;
+        int bit = -1;
         int64_t value = 0;
-        uint8_t *bytes = code_bytes(app, code, OP_READ, &area, &offset, &access_size, &bit);
+        const uint8_t *bytes = code.p < code.end && *code.p == OP_PARAMETER ? parameter_bytes(code, &access_size)
+            : app ? code_bytes(app, code, OP_READ, &area, &offset, &access_size, &bit) : NULL;
         if (bytes && bit < 0 && access_size == size)
         {
             put_u16(rp, (uint16_t)var);
             put(rp, bytes, size);
         }
-        else if (size <= 8 && run_code(app, code, NULL, 0, &value))
+        else if (app && size <= 8 && run_code(app, code, NULL, 0, &value))
         {
             put_u16(rp, (uint16_t)var);
             for (uint32_t i = 0; i < size; i++, value >>= 8)
@@ -2519,6 +2523,21 @@ static void pnio_service(const request *rq, reply *rp)
 enum { DP_SLAVE_TYPE = 33, DP_SLAVE_DIAG = 0x50100 };
 
 static const uint8_t s_dp_diag[] = { 0x00, 0x0C, 0x00, 0x01, 0x06, 0x90, 0x0A, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0 };
+
+/* The bytes of the device parameter that monitoring 2's byte code reads (parameter: module type, instance,
+ * parameter id, byte offset; then read with its size): those of the DP station's diagnosis, NULL for another. */
+static const uint8_t *parameter_bytes(span code, uint32_t *size)
+{
+    if (code.end - code.p < 22 || *code.p++ != OP_PARAMETER)
+        return NULL;
+    uint32_t module_type = get_number(&code, 4, 0);
+    get_number(&code, 4, 0);
+    uint32_t parameter = get_number(&code, 4, 0), offset = get_number(&code, 4, 0);
+    if (*code.p++ != OP_READ)
+        return NULL;
+    *size = get_number(&code, 4, 0);
+    return module_type == DP_SLAVE_TYPE && parameter == DP_SLAVE_DIAG && offset + *size <= sizeof s_dp_diag ? s_dp_diag + offset : NULL;
+}
 
 static void monitoring_read_parameters(const request *rq, reply *rp)
 {

@@ -98,6 +98,9 @@ namespace Program.Tests
             return ids;
         }
 
+        /// <summary>The version of the test PLC of MasterWithSlaves.</summary>
+        private string _stPlcVersion = "1.0.0.0";
+
         /// <summary>A project with a PLC, the DP master below it and the slaves below the master.</summary>
         private Guid[] MasterWithSlaves(params string[] slaves)
         {
@@ -108,9 +111,9 @@ namespace Program.Tests
         {
             Install("Part069Master", changeMaster);
             Install("Part069Slave");
-            ((IDeviceRepository)Repository).ImportDevice(Path.Combine(Platform.BinFolder, "Data", "Devices", "TestPlc.devdesc.xml"), null);
+            ((IDeviceRepository)Repository).ImportDevice(Path.Combine(Platform.BinFolder, "Data", "Devices", _stPlcVersion == "1.0.0.0" ? "TestPlc.devdesc.xml" : "TestPlc354.devdesc.xml"), null);
             _project = SystemInstances.Engine.Projects.CreateProject(_stFolder, "DP", ProjectAttributes.Primary);
-            Guid plc = Add(Guid.Empty, "4096", "1000 0001", "1.0.0.0", "PLC");
+            Guid plc = Add(Guid.Empty, "4096", "1000 0001", _stPlcVersion, "PLC");
             List<Guid> devices = new List<Guid> { Add(plc, "32", "1681.Part069Master.Part069 DP Master", "Part069Master.gsd - 1.0 (HW=1.0  SW=1.0)", "DPMaster") };
             foreach (string stSlave in slaves)
                 devices.Add(Add(devices[0], "33", "0690 Part069 IO Slave", "Part069Slave.gsd - 1.0 (HW=1.0  SW=1.0)", stSlave));
@@ -267,9 +270,12 @@ namespace Program.Tests
             return gateway;
         }
 
-        [Fact]
-        public void TheSlaveStatusShowsTheDiagnosisOfTheStationOnline()
+        [Theory]
+        [InlineData("1.0.0.0")]
+        [InlineData("3.5.4.0")] // which monitors by byte code
+        public void TheSlaveStatusShowsTheDiagnosisOfTheStationOnline(string stPlcVersion)
         {
+            _stPlcVersion = stPlcVersion;
             Guid[] devices = MasterWithSlaves("Slave1");
             IGateway gateway = Login();
             Guid application = SystemInstances.ObjectMgr.GetAllObjects(_project.Handle, "Application").Single();
@@ -383,7 +389,7 @@ namespace Program.Tests
                 Assert.Equal("3", SlaveParameter(slave, StationAddressId).Value);
                 // The scan dialog, shown again, now finds the station in the project (which has none of its modules yet).
                 Assert.True(dialog.Visible);
-                Assert.Equal("Configuration mismatch", Rows(table.Model.Sentinel).ElementAt(1).GetValue(2).ToString());
+                Assert.Equal("Part069_IO_Slave: configuration mismatch", Rows(table.Model.Sentinel).ElementAt(1).GetValue(2).ToString());
             }
             finally
             {

@@ -16,6 +16,7 @@ namespace PELTELOR.ElreVia.OnlineManager
 		internal const byte OP_WRITE = 0x11;	// size (4 bytes): write the prepared value
 		internal const byte OP_FORCE = 0x12;	// size (4 bytes): force the prepared value
 		internal const byte OP_CONSTANT = 0x03;	// value (4 bytes, signed): push the value
+		internal const byte OP_PARAMETER = 0x04;	// module type, instance, parameter id, byte offset (4 bytes each): the device parameter
 		internal const byte OP_OPERATOR = 0x20;	// operator (2 bytes, Operator): apply it to the values pushed before
 
 		private readonly List<byte> _byteCode = new List<byte>();
@@ -48,6 +49,15 @@ namespace PELTELOR.ElreVia.OnlineManager
 			_byteCode.Add(OP_ADDRESS);
 			AddValue((ushort)nArea, 2);
 			AddValue((uint)(nOffsetBytes * 8 / _nAddressUnitBits), 4);
+		}
+
+		internal void AddParameter(int nModuleType, int nInstance, long lParameterId, int nOffsetBytes)
+		{
+			_byteCode.Add(OP_PARAMETER);
+			AddValue((uint)nModuleType, 4);
+			AddValue((uint)nInstance, 4);
+			AddValue((uint)lParameterId, 4);
+			AddValue((uint)nOffsetBytes, 4);
 		}
 
 		internal void AddBit(byte byBitNr)
@@ -86,7 +96,7 @@ namespace PELTELOR.ElreVia.OnlineManager
 
 	/// <summary>
 	/// Writes the byte code that reads, writes or forces a variable at its address info. The
-	/// target reaches absolute addresses (a bit of one where the address names a bit) and reads
+	/// target reaches absolute addresses (a bit of one where the address names a bit), device parameters and reads
 	/// operators on such values and constants (a breakpoint's condition); other kinds of address
 	/// give no byte code.
 	/// </summary>
@@ -147,6 +157,12 @@ namespace PELTELOR.ElreVia.OnlineManager
 				bcc.AddAddress(absolute.Area, absolute.Offset);
 				if (absolute.BitOffset != 255)
 					bcc.AddBit(absolute.BitOffset);
+				return true;
+			}
+			IParameterAddressInfo parameter = ai as IParameterAddressInfo;
+			if (parameter != null)
+			{
+				bcc.AddParameter(parameter.ModuleType, parameter.ModuleInstance, parameter.ParameterId, parameter.BitOffset / 8);
 				return true;
 			}
 			IBitAddressInfo bit = ai as IBitAddressInfo;
