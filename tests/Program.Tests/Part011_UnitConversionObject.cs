@@ -73,6 +73,23 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void ACallOfTheConversionBuilds_AFactorThatIsNoNumberIsReported()
+        {
+            Guid units = AddConversion("1.8", "32");
+            Guid prg = _p.AddPou("P", "PROGRAM P\nVAR\n\trC, rF : REAL;\nEND_VAR\n");
+            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_p.Project.Handle, prg);
+            ((PELTELOR.ElreVia.STObject.ISTImplementationObject)((PELTELOR.ElreVia.POUObject.IPOUObject)mo.Object).Implementation).TextDocument.Text = "rF := Units.Temp.Convert(rC);";
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+            Assert.True(SystemInstances.LanguageModelMgr.Compile(_p.Application), string.Join("; ", (SystemInstances.LanguageModelMgr.GetCompilerMessages(_p.Application) ?? new PELTELOR.ElreVia.Core.Messages.IMessage[0]).Select(m => m.Text)));
+
+            mo = SystemInstances.ObjectMgr.GetObjectToModify(_p.Project.Handle, units);
+            ((TypeOffsetAndFactorObject)((IUnitConversionObject)mo.Object).GetConversion("Temp").ConversionType).Factor = "abc";
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+            Assert.False(SystemInstances.LanguageModelMgr.Compile(_p.Application));
+            Assert.Contains(SystemInstances.LanguageModelMgr.GetCompilerMessages(_p.Application), m => m.Text.Contains("abc"));
+        }
+
+        [Fact]
         public void AnEmptyOffsetGivesItsMessageAtTheOffset()
         {
             Guid guid = AddConversion("2", string.Empty);

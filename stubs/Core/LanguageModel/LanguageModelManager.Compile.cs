@@ -124,7 +124,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             XmlDocument document = new XmlDocument();
             try
             {
-                document.LoadXml(((ILanguageModelProvider)SystemInstances.ObjectMgr.GetObjectToRead(nProjectHandle, objectGuid).Object).GetLanguageModel() ?? string.Empty);
+                document.LoadXml(TextModelOf((ILanguageModelProvider)SystemInstances.ObjectMgr.GetObjectToRead(nProjectHandle, objectGuid).Object, nProjectHandle, objectGuid) ?? string.Empty);
             }
             catch (Exception)
             {

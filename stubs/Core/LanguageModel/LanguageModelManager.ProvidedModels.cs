@@ -1,7 +1,7 @@
 // Part of the stand-in for the platform: the language models with error pragmas that providers put into the
 // language model manager (PutLanguageModel; a structured provider's structured model, else the text), kept by the ids of their POUs until removed (with their object); a compile of their application
 // reports the error pragmas of their bodies ({messageguid '<object>'} {error '<text>' ...}) as errors, of the conditional pragmas' branches
-// only those that apply.
+// only those that apply. An object that gives its code only as a structured model gives it as text (TextModelOf).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -56,6 +56,19 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                 XmlElement body = pou["body"];
                 _providedModels[XmlConvert.ToGuid(pou.GetAttribute("id"))] = new ProvidedModel { ApplicationGuid = applicationGuid, Body = body != null ? body.InnerText : string.Empty, MetaObject = languageModelProvider.MetaObject };
             }
+        }
+
+        /// <summary>The object's language model as text; an object that gives its code only as a structured model (the
+        /// unit conversions) gives that as text, so that it is compiled as text models are.</summary>
+        internal static string TextModelOf(ILanguageModelProvider provider, int nProjectHandle, Guid objectGuid)
+        {
+            string stModel = provider.GetLanguageModel();
+            IStructuredLanguageModelProvider structuredProvider = provider as IStructuredLanguageModelProvider;
+            if (!string.IsNullOrEmpty(stModel) || structuredProvider == null)
+                return stModel;
+            StructuredLanguageModelBuilder builder = new StructuredLanguageModelBuilder();
+            ILanguageModel model = structuredProvider.GetStructuredLanguageModel(builder);
+            return model == null ? stModel : builder.TextModel(model, ApplicationOf(nProjectHandle, objectGuid), objectGuid);
         }
 
         /// <summary>The provided POUs of the object (by its id, or those that it put).</summary>

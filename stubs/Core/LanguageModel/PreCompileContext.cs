@@ -150,7 +150,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             int nChanges = s_nChanges;
             try
             {
-                stLanguageModel = ((ILanguageModelProvider)objectManager.GetObjectToRead(nProjectHandle, objectGuid).Object).GetLanguageModel();
+                stLanguageModel = LanguageModelManager.TextModelOf((ILanguageModelProvider)objectManager.GetObjectToRead(nProjectHandle, objectGuid).Object, nProjectHandle, objectGuid);
             }
             catch (Exception)
             {

@@ -7,6 +7,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Xml.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 using PELTELOR.ElreVia.Core.Messages;
@@ -687,6 +688,35 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             string[] names = { "BOOL", "BIT", "BYTE", "WORD", "DWORD", "LWORD", "SINT", "INT", "DINT", "LINT", "USINT", "UINT", "UDINT", "ULINT", "REAL", "LREAL", "STRING", "WSTRING", "TIME", "DATE", "DT", "TOD" };
             int n = (int)tc;
             return n >= 0 && n < names.Length ? names[n] : tc.ToString().ToUpperInvariant();
+        }
+
+        /// <summary>The model as the compiler reads a text model (language-model XML): its data types, global variable lists,
+        /// POUs and methods (a POU with a parent) with their declarations and bodies, each body line marked {p n}; the
+        /// builder's messages as message pragmas of the object.</summary>
+        internal string TextModel(ILanguageModel model, Guid applicationGuid, Guid objectGuid)
+        {
+            XElement root = new XElement("language-model");
+            if (applicationGuid != Guid.Empty)
+                root.SetAttributeValue("application-id", applicationGuid);
+            foreach (StDataType type in model.DataTypes.OfType<StDataType>())
+                root.Add(new XElement("data-type", new XAttribute("id", type.Guid), new XAttribute("name", type.Name), new XElement("interface", Text(type.Interface))));
+            foreach (StGlobVarlist gvl in model.GlobalVariableLists.OfType<StGlobVarlist>())
+                root.Add(new XElement("global-interface", new XAttribute("id", gvl.ObjectGuid), new XAttribute("name", gvl.Name), new XElement("interface", Text(gvl.Interface))));
+            int nLine = 0;
+            foreach (StPou pou in model.Pous.OfType<StPou>())
+            {
+                XElement element = new XElement(pou.ParentObjectGuid == Guid.Empty ? "pou" : "method", new XAttribute("id", pou.POUGuid), new XAttribute("name", pou.Name),
+                    new XElement("interface", Text(pou.Interface)));
+                if (pou.ParentObjectGuid != Guid.Empty)
+                    element.SetAttributeValue("pou-id", pou.ParentObjectGuid);
+                if (pou.Body != null)
+                    element.Add(new XElement("body", string.Concat(Text(pou.Body).Split('\n').Select(stLine => "{p " + ++nLine + "}" + stLine + "\n"))));
+                root.Add(element);
+            }
+            if (m_messages.Count > 0)
+                root.Add(new XElement("pou", new XAttribute("id", Guid.NewGuid()), new XAttribute("name", string.Empty), new XElement("interface",
+                    string.Concat(m_messages.Select(m => "{messageguid '" + objectGuid + "'}{" + (m.Severity == Severity.Warning ? "warning" : "error") + " '" + m.Text.Replace("'", "$'") + "'}\n")))));
+            return root.ToString();
         }
 
         private static string Text(IStatement statement)
