@@ -150,6 +150,28 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void EveryObjectsSmallIconIsOfTheSizeTheTreeLeavesForIt()
+        {
+            // A wider icon puts the node's text further right than its siblings' (a DataServer, an alarm group).
+            List<string> wrong = new List<string>();
+            foreach (Guid guid in ComponentManager.Singleton.PlugInCache.GetTypesFast(typeof(IObjectFactory).FullName, null))
+            {
+                System.Drawing.Icon icon;
+                try
+                {
+                    icon = ((IObjectFactory)ComponentManager.Singleton.CreateInstance(guid)).SmallIcon;
+                }
+                catch (Exception)
+                {
+                    continue;
+                }
+                if (icon != null && icon.Width != 16)
+                    wrong.Add(guid + " " + icon.Width);
+            }
+            Assert.Empty(wrong);
+        }
+
+        [Fact]
         public void FolderAddedLaterAppearsAndARemovedOneGoes()
         {
             INavigatorControl navigator = ShowNavigator();
