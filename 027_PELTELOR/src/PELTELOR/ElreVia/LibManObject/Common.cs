@@ -172,7 +172,8 @@ namespace PELTELOR.ElreVia.LibManObject
 
     /// <summary>
     /// Splits on both separators, drops ".", collapses "x/.." pairs, lowercases the other segments
-    /// and joins with '\', e.g. "C:/Libs/./A/../B.lib" gives "c:\libs\b.lib". Empty segments from
+    /// where file names ignore case (Windows) and joins with the system's separator, e.g. "C:/Libs/./A/../B.lib"
+    /// gives "c:\libs\b.lib" on Windows, "/Libs/./A/../B.lib" gives "/Libs/B.lib" here. Empty segments from
     /// doubled separators are kept.
     /// </summary>
     public static string CanonicalizePath(string stPath)
@@ -195,10 +196,10 @@ namespace PELTELOR.ElreVia.LibManObject
           // removed parent's slot.
           index -= 2;
         }
-        else
+        else if (Path.DirectorySeparatorChar == '\\')
           llist[index] = llist[index].ToLowerInvariant();
       }
-      return string.Join("\\", llist.ToArray());
+      return string.Join(Path.DirectorySeparatorChar.ToString(), llist.ToArray());
     }
 
     /// <summary>
