@@ -127,10 +127,36 @@ namespace PELTELOR.ElreVia.Controls.Controls
                 _listView.Columns[0].Width = nFirst;
         }
 
-        /// <summary>The same fitted to the view; the stand-in fits the first column with bAllColumns too.</summary>
+        /// <summary>The same fitted to the view; with bAllColumns each column fits its texts and header, and the
+        /// last one takes the width that they leave, again whenever the view's size changes.</summary>
         public void FitToControl(bool bOnlyGrow, bool bWithHeader, bool bAllColumns)
         {
-            FitToControl(bOnlyGrow, bWithHeader);
+            if (!bAllColumns)
+            {
+                FitToControl(bOnlyGrow, bWithHeader);
+                return;
+            }
+            if (!_bFitAllColumns)
+                SizeChanged += (s, e) => FitAllColumns();
+            _bFitAllColumns = true;
+            FitAllColumns();
+        }
+
+        private bool _bFitAllColumns;
+
+        private void FitAllColumns()
+        {
+            int nCount = _listView.Columns.Count;
+            if (nCount == 0 || _listView.Items.Count == 0)
+                return;
+            int nLeft = ClientSize.Width - SystemInformation.VerticalScrollBarWidth;
+            for (int i = 0; i < nCount; i++)
+            {
+                AdjustColumnWidth(i, true);
+                nLeft -= _listView.Columns[i].Width;
+            }
+            if (nLeft > 0)
+                _listView.Columns[nCount - 1].Width += nLeft;
         }
 
         /// <summary>The row of a node, -1 if it is not shown.</summary>
