@@ -157,6 +157,10 @@ namespace Program.Tests
             commands.ExecuteCommand(LoadTrace, Path.Combine(Platform.BinFolder, "Data", "Trace", "Ramp.csv"));
             Assert.Empty(messages.Errors);
             Assert.Equal(new[] { "PLC_PRG.x" }, Signals(view));
+            // Its curve is drawn in an opaque colour, and the signal list lies below the links above it.
+            PELTELOR.ElreVia.FPlot.FPlotControl plot = Find<PELTELOR.ElreVia.FPlot.FPlotControl>((Control)view);
+            Assert.Equal(255, ((PELTELOR.ElreVia.FPlot.PlotConfig)((System.Collections.IList)Field(plot, "_plotConfigs"))[0]).pen.color.A);
+            Assert.True(((Control)Field(view, "_panelAppearances")).Top >= ((Control)Field(view, "m_panelAddVar")).Bottom);
 
             string stFile = Path.Combine(Path.GetTempPath(), "trace_" + Guid.NewGuid().ToString("N") + ".txt");
             commands.ExecuteCommand(SaveTrace, stFile);
