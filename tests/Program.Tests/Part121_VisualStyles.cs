@@ -4,6 +4,7 @@ using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using System.Windows.Forms;
+using System.Xml;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Commands;
 using PELTELOR.ElreVia.Core.Components;
@@ -186,6 +187,36 @@ namespace Program.Tests
                 user.DeleteSubKey(SUB_KEY);
                 Repository.Sources.RemoveRepositorySource(location, false);
                 Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", stOldConfig);
+            }
+        }
+
+        [Fact]
+        public void StylePickedInTheOptionsIsTakenByANewManagerWhereTheDeviceNamesNone()
+        {
+            IRepositorySource location = Repository.Sources.AddRepositorySource("Part121_" + Guid.NewGuid().ToString("N"), Path.Combine(_stFolder, "styles"), false);
+            IOptionKey user = SystemInstances.OptionStorage.GetRootKey(OptionRoot.User);
+            try
+            {
+                string stStyle = Repository.InstallVisualizationStyle(location, TestStyleFile).Identification.DisplayName;
+                OnStylesPage(control =>
+                {
+                    ComboBox styles = (ComboBox)control("_cbAutomaticFallback");
+                    Assert.True(styles.Enabled);
+                    styles.SelectedItem = styles.Items.Cast<IStyleListItem>().Single(item => item.DisplayNameToStore == stStyle);
+                });
+                // A PLC whose description has no visualization\defaultstyle.
+                using (TaskProject p = new TaskProject(9, doc => { XmlNode section = doc.SelectSingleNode("//TargetSettings/section[@name='visualization']"); section.ParentNode.RemoveChild(section); }))
+                {
+                    p.Add(VisualObjectFactory, p.Application, "Visualization");
+                    IVisualManagerObject manager = p.Read<IVisualManagerObject>(p.Child(p.Application, "Visualization Manager"));
+                    Assert.Equal(stStyle, ((IVisualManagerViewSettings5)manager.ViewSettings).VisualizationStyle);
+                }
+            }
+            finally
+            {
+                user.DeleteSubKey(SUB_KEY);
+                user.CreateSubKey("{246001F4-279D-43AC-B241-948EB31120E1}")["LastUsedVisualizationStyle"] = null;
+                Repository.Sources.RemoveRepositorySource(location, false);
             }
         }
 

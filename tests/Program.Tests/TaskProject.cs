@@ -51,7 +51,7 @@ namespace Program.Tests
         }
 
         /// <summary>The PLC allows nMaxTasks tasks (a variant of its own, "1000 0146" with one task).</summary>
-        public TaskProject(int nMaxTasks)
+        public TaskProject(int nMaxTasks, Action<XmlDocument> edit = null)
         {
             Platform.Start();
             Directory.CreateDirectory(_stFolder);
@@ -62,6 +62,7 @@ namespace Program.Tests
             XmlDocumentFragment fragment = doc.CreateDocumentFragment();
             fragment.InnerXml = TaskSettings.Replace("'maxnumoftasks' type='integer'>1<", "'maxnumoftasks' type='integer'>" + nMaxTasks + "<");
             doc.SelectSingleNode("//TargetSettings").AppendChild(fragment);
+            edit?.Invoke(doc);
             string stFile = Path.Combine(_stFolder, "TaskPlc.devdesc.xml");
             doc.Save(stFile);
             Installed.Add(Repository.ImportDevice(stFile, null));
