@@ -6,14 +6,16 @@ using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Views;
 using PELTELOR.ElreVia.DUTObject;
 using PELTELOR.ElreVia.IECTextEditor;
+using PELTELOR.ElreVia.InterfaceObject;
+using PELTELOR.ElreVia.MethodObject;
 using PELTELOR.ElreVia.TextDocument;
 using PELTELOR.ElreVia.VarDeclObject;
 
 namespace PELTELOR.ElreVia.TabularDeclarationEditor
 {
 	/// <summary>
-	/// Opens a data type (DUT) in the declaration editor, which edits it alone: the DUT's
-	/// declaration is all there is of it.
+	/// Opens a data type (DUT), an interface or a method of an interface in the declaration
+	/// editor, which edits it alone: the declaration is all there is of them.
 	/// </summary>
 	[TypeGuid("{7C1E5A3B-2D94-4F60-8B1A-93E4C0D5F2A7}")]
 	public class DUTEditorViewFactory : IEditorViewFactory
@@ -22,7 +24,7 @@ namespace PELTELOR.ElreVia.TabularDeclarationEditor
 
 		public bool AcceptsObjectType(Type objectType, Type[] embeddedObjectTypes)
 		{
-			return typeof(IDUTObject).IsAssignableFrom(objectType);
+			return typeof(IDUTObject).IsAssignableFrom(objectType) || typeof(IInterfaceObject).IsAssignableFrom(objectType) || typeof(IInterfaceMethodObject).IsAssignableFrom(objectType);
 		}
 
 		public IEditorView Create()
@@ -52,13 +54,13 @@ namespace PELTELOR.ElreVia.TabularDeclarationEditor
 			get { return SmallIcon; }
 		}
 
-		/// <summary>The text of the DUT's declaration; other objects throw ArgumentException.</summary>
+		/// <summary>The text of the declaration; other objects throw ArgumentException.</summary>
 		private class DUTTextDocumentProvider : ITextDocumentProvider
 		{
 			public ITextDocument GetTextDocument(IObject obj)
 			{
-				IDUTObject dut = obj as IDUTObject;
-				ITextVarDeclObject declaration = dut != null ? dut.Interface as ITextVarDeclObject : null;
+				IVarDeclObject varDecl = obj is IDUTObject ? ((IDUTObject)obj).Interface : obj is IInterfaceObject ? ((IInterfaceObject)obj).Interface : obj is IInterfaceMethodObject ? ((IInterfaceMethodObject)obj).Interface : null;
+				ITextVarDeclObject declaration = varDecl as ITextVarDeclObject;
 				if (declaration == null)
 					throw new ArgumentException("Wrong type.");
 				return declaration.TextDocument;

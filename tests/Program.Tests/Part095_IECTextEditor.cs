@@ -56,6 +56,33 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void AnInterfaceMethodOpensInTheDeclarationEditor_TypedInputsReachAnImplementingBlock()
+        {
+            Guid itf = _f.P.Add(new Guid("{BA500454-239A-4e1c-91E7-B63C8126B31B}"), _f.P.Application, "I_Drive", Guid.Empty.ToString(), "INTERFACE I_Drive\n");
+            Guid start = _f.P.Add(new Guid("{B97EC42F-F6F6-4807-B0D7-23504B1C801A}"), itf, "Start", Guid.Empty.ToString(), "METHOD Start : BOOL\nVAR_INPUT\nEND_VAR\n");
+            Assert.Equal("SwitchableDeclarationEditor", _f.Open(itf).GetType().Name);
+            IEditorView view = _f.Open(start);
+            Assert.Equal("SwitchableDeclarationEditor", view.GetType().Name);
+
+            SynEdControl synEd = EditorFrame.SynEd(view.Panes[0]);
+            synEd.Buffer.Insert(synEd.Buffer.GetLineStartOffset(2), "\ttarget : INT;\n");
+            SystemInstances.Engine.EditorManager.SaveEditor(view, true);
+            _f.Frame.CloseView(view);
+
+            // The POU wizard's batch arguments with ST as the language of the interface's methods.
+            string stSt = LanguageObjectProject.StFactory.ToString();
+            Guid fb = _f.P.Add(LanguageObjectProject.PouFactory, _f.P.Application, "FB_Motor", Guid.Empty.ToString(), stSt, stSt, "FUNCTION_BLOCK FB_Motor IMPLEMENTS I_Drive\nVAR\nEND_VAR\n", "0");
+            Assert.Matches(@"target\s*: INT;", Declaration(_f.P.Child(fb, "Start")));
+            _f.P.Reopen();
+            Assert.Contains("target : INT;", Declaration(start));
+        }
+
+        string Declaration(Guid method)
+        {
+            return ((ITextVarDeclObject)((PELTELOR.ElreVia.MethodObject.IMethodObject)_f.P.Read(method).Object).Interface).TextDocument.Text;
+        }
+
+        [Fact]
         public void TheEditorOfAnStBodyShowsAndEditsItsTextDocument()
         {
             Guid pou = _f.P.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\n\tcounter : INT;\nEND_VAR\n");
