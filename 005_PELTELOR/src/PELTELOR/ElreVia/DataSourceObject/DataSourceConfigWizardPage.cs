@@ -35,8 +35,8 @@ namespace PELTELOR.ElreVia.DataSourceObject
 			_nameLabel.SetBounds(8, 8, 300, 16);
 			_nameTextBox.SetBounds(8, 26, 300, 20);
 			_sourceLabel.Text = Strings.DataSourceObject_Description;
-			_sourceLabel.SetBounds(8, 54, 300, 16);
-			_sourceTree.SetBounds(8, 72, 300, 200);
+			_sourceLabel.SetBounds(8, 54, 300, 46);
+			_sourceTree.SetBounds(8, 102, 300, 170);
 			_sourceTree.AfterSelect += SourceTree_AfterSelect;
 			Controls.AddRange(new Control[] { _nameLabel, _nameTextBox, _sourceLabel, _sourceTree });
 			Size = new System.Drawing.Size(320, 280);
