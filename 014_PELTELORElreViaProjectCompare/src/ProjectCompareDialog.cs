@@ -203,8 +203,9 @@ namespace PELTELOR.ElreVia.ProjectCompare
 				{
 					SystemInstances.Engine.MessageService.Error(Resources.ProjectLocationRequired);
 					_projectOnDiskTextBox.Focus();
-					// The OK button has DialogResult.OK, so resetting it to None keeps the dialog
-					// open after a failed check.
+					// The dialog stays open after a failed check: the OK button carries no
+					// DialogResult (Mono closes a modal form as soon as a button sets it, before this
+					// handler runs); the handler sets OK at the end.
 					this.DialogResult = DialogResult.None;
 					return;
 				}
@@ -294,6 +295,7 @@ namespace PELTELOR.ElreVia.ProjectCompare
 			OptionsHelper.IgnoreWhitespace = _ignoreWhitespaceCheckBox.Checked;
 			OptionsHelper.IgnoreComments = _ignoreCommentsCheckBox.Checked;
 			OptionsHelper.IgnoreProperties = _ignorePropertiesCheckBox.Checked;	
+			this.DialogResult = DialogResult.OK;
 		}
 	}
 }

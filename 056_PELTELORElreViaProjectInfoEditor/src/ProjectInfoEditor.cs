@@ -816,7 +816,6 @@ namespace PELTELOR.ElreVia.ProjectInfoEditor
             // _okButton
             // 
             resources.ApplyResources(this._okButton, "_okButton");
-            this._okButton.DialogResult = System.Windows.Forms.DialogResult.OK;
             this._okButton.Name = "_okButton";
             this._okButton.Click += new System.EventHandler(this.OnOkButtonClick);
             // 
@@ -1702,9 +1701,10 @@ namespace PELTELOR.ElreVia.ProjectInfoEditor
                 _tabControl.SelectedTab = _summaryTabPage;
                 SystemInstances.Engine.MessageService.Error(_errorProvider.GetError(_titleTextBox));
                 _titleTextBox.Focus();
-                // The OK button carries DialogResult.OK, so resetting it to None is what keeps the
-                // form open. The checks run in order: title, company, version, firm code, product
-                // code. The first error found selects its tab and stops.
+                // The form closes only when the handler sets OK at the end (the button carries no
+                // DialogResult: Mono closes a modal form as soon as a button sets it, before this
+                // handler runs). The checks run in order: title, company, version, firm code,
+                // product code. The first error found selects its tab and stops.
                 DialogResult = DialogResult.None;
                 return;
             }
@@ -1762,9 +1762,11 @@ namespace PELTELOR.ElreVia.ProjectInfoEditor
                         SystemInstances.Engine.MessageService.Error(string.Format(Strings.ERROR_ChangeSettingGeneratePropertyAccessPOUs, ex.Message));
                         _generateAccessorsCheckBox.Focus();
                         DialogResult = DialogResult.None;
+                        return;
                     }
                 }
             }
+            DialogResult = DialogResult.OK;
         }
         #endregion
 

@@ -8,6 +8,8 @@ namespace PELTELOR.ElreVia.ResourceEditor
 {
 	// The gateway and device dialogs of the resource editor (written here: no part held them; their
 	// members are what ResourceEditorForm and EditDeviceForm use). They lay out their controls in code.
+	// OK carries no DialogResult (Mono closes a modal form as soon as a button sets it, before the
+	// Click handlers run): each handler sets OK once its work is done.
 
 	/// <summary>
 	/// The base of the device dialogs: the gateway (read only), the device's address under it and OK,
@@ -43,7 +45,6 @@ namespace PELTELOR.ElreVia.ResourceEditor
 			_subaddressTextBox.SetBounds(115, 40, 230, 20);
 			_subaddressTextBox.TextChanged += (sender, e) => UpdateControlStates();
 			_okButton.Text = "OK";
-			_okButton.DialogResult = DialogResult.OK;
 			_okButton.SetBounds(190, 85, 75, 25);
 			_cancelButton.Text = "Cancel";
 			_cancelButton.DialogResult = DialogResult.Cancel;
@@ -127,6 +128,7 @@ namespace PELTELOR.ElreVia.ResourceEditor
 			try
 			{
 				_newNode = _networkModel.AddDevice(_gatewayNode, _subaddressTextBox.Text.Trim(), string.Empty);
+				DialogResult = DialogResult.OK;
 			}
 			catch (Exception ex)
 			{
@@ -170,7 +172,6 @@ namespace PELTELOR.ElreVia.ResourceEditor
 			_driverComboBox.SelectedIndexChanged += (sender, e) => ShowDriverParams();
 			_paramsPanel.SetBounds(10, 70, 400, 185);
 			_okButton.Text = "OK";
-			_okButton.DialogResult = DialogResult.OK;
 			_okButton.SetBounds(250, 265, 75, 25);
 			_okButton.Click += OnOkClick;
 			_cancelButton.Text = "Cancel";
@@ -251,13 +252,17 @@ namespace PELTELOR.ElreVia.ResourceEditor
 			if (_configEditor != null)
 				item.Params = _configEditor.Params;
 			if (_networkModel == null)
+			{
+				DialogResult = DialogResult.OK;
 				return;
+			}
 			try
 			{
 				if (_gatewayNode == null)
 					_gatewayNode = _networkModel.AddGateway(GatewayName, item.Driver.DriverGuid, item.Params);
 				else
 					_gatewayNode = _networkModel.ChangeGateway(_gatewayNode, GatewayName, item.Driver.DriverGuid, item.Params);
+				DialogResult = DialogResult.OK;
 			}
 			catch (Exception ex)
 			{

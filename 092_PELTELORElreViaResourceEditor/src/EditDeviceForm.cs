@@ -111,6 +111,7 @@ namespace PELTELOR.ElreVia.ResourceEditor
 			// Writes the dialog's DeviceDescription back to the same node that OnLoad read from.
 			System.Diagnostics.Debug.Assert(!(_networkModel == null));
 			_networkModel.ChangeDeviceDescription(_networkNode, DeviceDescription);
+			DialogResult = DialogResult.OK;
 		}
 
 		/// <summary>

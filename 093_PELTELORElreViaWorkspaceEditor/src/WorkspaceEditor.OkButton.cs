@@ -13,7 +13,8 @@ namespace PELTELOR.ElreVia.WorkspaceEditor
 		/// <summary>
 		/// Lets each option page that was shown save its values. The first page that refuses is
 		/// shown with its message, its failed control gets the focus and the dialog stays open;
-		/// otherwise the button's DialogResult closes it.
+		/// otherwise it closes with OK. (The button carries no DialogResult: Mono closes a modal form
+		/// as soon as a button sets it, before this handler runs.)
 		/// </summary>
 		private void OnOkButtonClick(object sender, EventArgs e)
 		{
@@ -43,6 +44,7 @@ namespace PELTELOR.ElreVia.WorkspaceEditor
 					return;
 				}
 			}
+			DialogResult = DialogResult.OK;
 		}
 	}
 }

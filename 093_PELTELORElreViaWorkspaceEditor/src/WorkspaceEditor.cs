@@ -252,7 +252,6 @@ namespace PELTELOR.ElreVia.WorkspaceEditor
             // 
             // _okButton
             // 
-            this._okButton.DialogResult = System.Windows.Forms.DialogResult.OK;
             resources.ApplyResources(this._okButton, "_okButton");
             this._okButton.Name = "_okButton";
             this._okButton.Click += new System.EventHandler(this.OnOkButtonClick);

@@ -90,7 +90,8 @@ namespace PELTELOR.VisualStylesEditor
             if (!Directory.Exists(_location.Text))
             {
                 ElreVia.Core.SystemInstances.Engine.MessageService.Error(Properties.Resources.LocationNotExisting);
-                // None keeps the dialog open; otherwise the OK button would close it with OK.
+                // The dialog stays open (the OK button carries no DialogResult: Mono closes a modal
+                // form as soon as a button sets it, before this handler runs).
                 this.DialogResult = DialogResult.None;
                 return;
             }
@@ -111,6 +112,7 @@ namespace PELTELOR.VisualStylesEditor
 
             // The folder is remembered only when the dialog closes with OK.
             OptionsHelper.AddNewRecentStylesFolder(_location.Text);
+            this.DialogResult = DialogResult.OK;
         }
 
         #region Private stuff
@@ -214,7 +216,6 @@ namespace PELTELOR.VisualStylesEditor
             // _ok
             // 
             resources.ApplyResources(this._ok, "_ok");
-            this._ok.DialogResult = System.Windows.Forms.DialogResult.OK;
             this._ok.Name = "_ok";
             this._ok.UseVisualStyleBackColor = true;
             this._ok.Click += new System.EventHandler(this._ok_Click);

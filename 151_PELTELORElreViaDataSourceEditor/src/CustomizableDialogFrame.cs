@@ -57,13 +57,17 @@ namespace PELTELOR.ElreVia.DataSourceEditor
 
         /// <summary>
         /// The dialog closes with OK only when the content validates; otherwise its message is
-        /// shown and its failed control gets the focus.
+        /// shown and its failed control gets the focus. (The button carries no DialogResult: Mono
+        /// closes a modal form as soon as a button sets it, before this handler runs.)
         /// </summary>
         private void _btnOk_Click(object sender, EventArgs e)
         {
             IValidateableControl validateable = _controlToDisplay as IValidateableControl;
             if (validateable == null)
+            {
+                DialogResult = DialogResult.OK;
                 return;
+            }
             string stMessage = null;
             Control failedControl = null;
             if (!validateable.Validate(ref stMessage, ref failedControl))
@@ -74,6 +78,8 @@ namespace PELTELOR.ElreVia.DataSourceEditor
                 if (failedControl != null)
                     failedControl.Focus();
             }
+            else
+                DialogResult = DialogResult.OK;
         }
 
         /// <summary>OK is enabled while the content validates.</summary>
@@ -144,7 +150,6 @@ namespace PELTELOR.ElreVia.DataSourceEditor
             // _btnOk
             // 
             resources.ApplyResources(this._btnOk, "_btnOk");
-            this._btnOk.DialogResult = System.Windows.Forms.DialogResult.OK;
             this._btnOk.Name = "_btnOk";
             this._btnOk.UseVisualStyleBackColor = true;
             this._btnOk.Click += new System.EventHandler(this._btnOk_Click);

@@ -394,5 +394,55 @@ namespace Program.Tests
                 Assert.Equal(0, Compare(f, stSecond, true).ChangesCount);
             }
         }
+
+        [Fact]
+        public void TheCompareDialogRefusesAMissingFileAndStaysOpenWithItThenTakesAnExistingOne()
+        {
+            using (EditorFrame f = new EditorFrame())
+            using (Messages messages = new Messages())
+            {
+                f.P.Project.Save();
+                string stMissing = Path.Combine(Path.GetDirectoryName(f.P.Project.Path), "Missing.project");
+                ICommand command = (ICommand)PELTELOR.ElreVia.Core.Components.ComponentManager.Singleton.CreateInstance(CompareCommand);
+                System.Collections.Generic.List<string> steps = new System.Collections.Generic.List<string>();
+                Timer timer = new Timer { Interval = 200 };
+                timer.Tick += (s, e) =>
+                {
+                    // Under Mono a modal form closes as soon as its OK button carries a DialogResult.
+                    Form dialog = Application.OpenForms.Cast<Form>().LastOrDefault(d => d.Modal);
+                    if (dialog == null)
+                        return;
+                    System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+                    ((RadioButton)dialog.GetType().GetField("_projectOnDiskRadioButton", flags).GetValue(dialog)).Checked = true;
+                    TextBox path = (TextBox)dialog.GetType().GetField("_projectOnDiskTextBox", flags).GetValue(dialog);
+                    if (steps.Count == 0)
+                    {
+                        path.Text = stMissing;
+                        ((Button)dialog.AcceptButton).PerformClick();
+                        steps.Add("refused");
+                    }
+                    else if (steps.Count == 1)
+                    {
+                        steps.Add("open with " + path.Text);
+                        path.Text = f.P.Project.Path;
+                        ((Button)dialog.AcceptButton).PerformClick();
+                    }
+                };
+                timer.Start();
+                string[] args;
+                try
+                {
+                    args = command.CreateBatchArguments();
+                }
+                finally
+                {
+                    timer.Dispose();
+                }
+
+                Assert.Equal(new[] { "refused", "open with " + stMissing }, steps);
+                Assert.Single(messages.Recorder.Errors);
+                Assert.Equal(new[] { "FILE", f.P.Project.Path }, args.Take(2).ToArray());
+            }
+        }
     }
 }

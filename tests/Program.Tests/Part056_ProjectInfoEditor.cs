@@ -128,30 +128,34 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void TitleWithAParenthesisIsRefusedAndTheDialogStaysOpen()
+        public void AWrongVersionIsRefusedAndTheDialogStaysOpenWithItsTextThenARightOneIsKept()
         {
             SystemInstances.Engine.Projects.CreateProject(_stFolder, "Refused", ProjectAttributes.Primary);
             ICommand command = (ICommand)ComponentManager.Singleton.CreateInstance(ProjectInfoCommand);
-            List<bool> stayedOpen = new List<bool>();
+            List<string> steps = new List<string>();
             RunWithDialog(command, dialog =>
             {
-                TextBox title = Field<TextBox>(dialog, "_titleTextBox");
-                if (title.Text != "A(1)")
+                // Under Mono a modal form closes as soon as its OK button carries a DialogResult.
+                TextBox version = Field<TextBox>(dialog, "_versionTextBox");
+                if (steps.Count == 0)
                 {
-                    title.Text = "A(1)";
+                    Field<TextBox>(dialog, "_titleTextBox").Text = "Line";
+                    version.Text = "abc";
                     ((Button)dialog.AcceptButton).PerformClick();
-                    stayedOpen.Add(dialog.DialogResult == DialogResult.None);
+                    steps.Add("refused");
                 }
-                else
+                else if (steps.Count == 1)
                 {
-                    ((Button)dialog.CancelButton).PerformClick();
+                    steps.Add("open with " + version.Text);
+                    version.Text = "1.2.0.0";
+                    ((Button)dialog.AcceptButton).PerformClick();
                 }
             });
 
-            Assert.Equal(new[] { true }, stayedOpen);
+            Assert.Equal(new[] { "refused", "open with abc" }, steps);
             Assert.Single(_messages.Errors);
-            List<string> texts = RunScript("print(projects.primary.get_project_info().title)\n");
-            Assert.Equal(new[] { "" }, texts);
+            List<string> texts = RunScript("info = projects.primary.get_project_info()\nprint('%s|%s' % (info.title, info.version))\n");
+            Assert.Equal(new[] { "Line|1.2.0.0" }, texts);
         }
     }
 }

@@ -155,7 +155,6 @@ namespace PELTELOR.ElreVia.ProjectArchive
             // _okButton
             // 
             resources.ApplyResources(this._okButton, "_okButton");
-            this._okButton.DialogResult = System.Windows.Forms.DialogResult.OK;
             this._okButton.Name = "_okButton";
             this._okButton.UseVisualStyleBackColor = true;
             this._okButton.Click += new System.EventHandler(this.OnOkButtonClick);

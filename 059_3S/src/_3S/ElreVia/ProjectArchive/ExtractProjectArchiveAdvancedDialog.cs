@@ -142,14 +142,15 @@ namespace PELTELOR.ElreVia.ProjectArchive
                     if (!Directory.Exists(stFolder))
                     {
                         SystemInstances.Engine.MessageService.Error(string.Format(Properties.Resources.InvalidFolder, stFolder, kvp.Key));
-                        // The OK button has DialogResult.OK, which would close the dialog.
-                        // Resetting it here keeps the dialog open so the user can correct the
-                        // folder.
+                        // The dialog stays open so the user can correct the folder (the OK
+                        // button carries no DialogResult: Mono closes a modal form as soon as a
+                        // button sets it, before this handler runs).
                         DialogResult = DialogResult.None;
                         return;
                     }
                 }
             }
+            DialogResult = DialogResult.OK;
         }
         
         //======================================================================

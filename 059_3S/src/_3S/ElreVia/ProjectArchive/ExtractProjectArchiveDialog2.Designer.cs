@@ -165,7 +165,6 @@ namespace PELTELOR.ElreVia.ProjectArchive
             // _extractButton
             // 
             resources.ApplyResources(this._extractButton, "_extractButton");
-            this._extractButton.DialogResult = System.Windows.Forms.DialogResult.OK;
             this._extractButton.Name = "_extractButton";
             this._extractButton.UseVisualStyleBackColor = true;
             this._extractButton.Click += new System.EventHandler(this.OnExtractButtonClick);

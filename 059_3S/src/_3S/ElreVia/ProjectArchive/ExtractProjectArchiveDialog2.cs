@@ -174,8 +174,8 @@ namespace PELTELOR.ElreVia.ProjectArchive
         }
 
         /// <summary>
-        /// The button's DialogResult is OK, so returning with DialogResult set to None is what
-        /// keeps the dialog open after a failed check.
+        /// The button carries no DialogResult (Mono closes a modal form as soon as a button sets
+        /// it, before this handler runs): the dialog closes with OK only after all checks pass.
         /// </summary>
         private void OnExtractButtonClick(object sender, EventArgs e)
         {
@@ -264,6 +264,7 @@ namespace PELTELOR.ElreVia.ProjectArchive
                     }
                 }
             }
+            this.DialogResult = DialogResult.OK;
         }
 
         private void OnExtractIntoSpecificFolderBrowseButtonClick(object sender, EventArgs e)

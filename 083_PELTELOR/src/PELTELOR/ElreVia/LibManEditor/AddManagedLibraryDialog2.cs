@@ -115,7 +115,8 @@ namespace PELTELOR.ElreVia.LibManEditor
             Guid libraryId;
             if (!_browserControl.GetSelection(out displayName, out libraryId))
             {
-                // _okButton carries DialogResult.OK, so the form would close without this.
+                // _okButton carries no DialogResult (Mono closes a modal form as soon as a button
+                // sets it, before this handler runs); OK is set once both checks passed.
                 DialogResult = DialogResult.None; // cancel closing of the dialog
                 return;
             }
@@ -127,6 +128,7 @@ namespace PELTELOR.ElreVia.LibManEditor
                 DialogResult = DialogResult.None; // cancel closing of the dialog
                 return;
             }
+            DialogResult = DialogResult.OK;
 
             string title;
             AbstractVersion version;
@@ -305,9 +307,7 @@ namespace PELTELOR.ElreVia.LibManEditor
 
         private void OnBrowserControlItemDoubleClick(object sender, EventArgs e)
         {
-            // OK is set before the handler runs. The handler may switch it back to None to keep
-            // the dialog open.
-            DialogResult = DialogResult.OK;
+            // The handler sets OK when a library was found and otherwise keeps the dialog open.
             OnOkButtonClick(this, EventArgs.Empty);
         }
 
@@ -544,7 +544,6 @@ namespace PELTELOR.ElreVia.LibManEditor
             // _okButton
             // 
             resources.ApplyResources(this._okButton, "_okButton");
-            this._okButton.DialogResult = System.Windows.Forms.DialogResult.OK;
             this._okButton.Name = "_okButton";
             this._okButton.UseVisualStyleBackColor = true;
             this._okButton.Click += new System.EventHandler(this.OnOkButtonClick);

@@ -404,8 +404,8 @@ namespace PELTELOR.ElreVia.LibManEditor {
         if (node.CurrentRedirection != null && !Common.ParseDisplayName(node.CurrentRedirection, out redirect, out version, out redirect)) {
           String message = String.Format(Strings.InvalidPlaceholderResolution, node.Name, node.CurrentRedirection);
           SystemInstances.Engine.MessageService.Error(message);
-          // The OK button carries DialogResult.OK. Setting None keeps the dialog open so the user
-          // can correct the entry.
+          // The dialog stays open so the user can correct the entry (the OK button carries no
+          // DialogResult: Mono closes a modal form as soon as a button sets it).
           DialogResult = DialogResult.None;
           return;
         }
@@ -413,7 +413,7 @@ namespace PELTELOR.ElreVia.LibManEditor {
 
       // With nothing changed, the dialog closes with OK and AnythingChanged stays false, so the
       // caller has nothing to save.
-      if (!AnythingChanged) return;
+      if (!AnythingChanged) { DialogResult = DialogResult.OK; return; }
 
       // apply changes to the underlying library object
       ILibManObject5 lmo = Control.GetLibManObject(true) as ILibManObject5;
@@ -432,6 +432,7 @@ namespace PELTELOR.ElreVia.LibManEditor {
       foreach (PlaceholderNode2 node in ChangedPlaceholderNodes()) {
         redirection.SetRedirectedPlaceholderResolution(node.Name, node.CurrentRedirection);
       }
+      DialogResult = DialogResult.OK;
     }
 
     /// <summary>
@@ -656,7 +657,6 @@ namespace PELTELOR.ElreVia.LibManEditor {
       // _okButton
       // 
       resources.ApplyResources(this._okButton, "_okButton");
-      this._okButton.DialogResult = System.Windows.Forms.DialogResult.OK;
       this._okButton.Name = "_okButton";
       this._okButton.UseVisualStyleBackColor = true;
       this._okButton.Click += new System.EventHandler(this.OnOkButtonClick);

@@ -431,6 +431,7 @@ namespace PELTELOR.ElreVia.LibManEditor
 
             if(!_bAnythingChanged)
             {
+                DialogResult = DialogResult.OK;
                 return;
             }
 
@@ -449,6 +450,7 @@ namespace PELTELOR.ElreVia.LibManEditor
                 // A null resolution is passed on as-is for placeholders set back to the default.
                 placeholderRedirection.SetRedirectedPlaceholderResolution(placeholder.Name, placeholder.Resolution);
             }
+            DialogResult = DialogResult.OK;
         }
 
         /// <summary>

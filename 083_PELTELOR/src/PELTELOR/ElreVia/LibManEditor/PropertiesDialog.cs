@@ -391,8 +391,8 @@ namespace PELTELOR.ElreVia.LibManEditor
 					SystemInstances.Engine.MessageService.Error(SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "InvalidNamespace"));
 					_namespaceTextBox.Focus();
 					_namespaceTextBox.SelectAll();
-					// The OK button carries DialogResult.OK. Resetting it keeps the dialog open
-					// after an invalid entry.
+					// The dialog stays open after an invalid entry (the OK button carries no
+					// DialogResult: Mono closes a modal form as soon as a button sets it).
 					DialogResult = DialogResult.None;
 					return;
 				}
@@ -428,6 +428,7 @@ namespace PELTELOR.ElreVia.LibManEditor
 			_publishSymbolsInContainer = _publishCheckBox.CheckState;
 			_hideWhenReferencedAsDependency = _hideCheckBox.CheckState;
 			_qualifiedAccessOnly = _cbQualifiedOnly.CheckState;
+			DialogResult = DialogResult.OK;
 		}
 		#endregion
 		
@@ -656,7 +657,6 @@ namespace PELTELOR.ElreVia.LibManEditor
 			// 
 			// _okButton
 			// 
-			this._okButton.DialogResult = DialogResult.OK;
 			resources.ApplyResources(this._okButton, "_okButton");
 			this._okButton.Name = "_okButton";
 			this._okButton.UseVisualStyleBackColor = true;
@@ -770,10 +770,11 @@ namespace PELTELOR.ElreVia.LibManEditor
 				SystemInstances.Engine.MessageService.Error(SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "InvalidNamespace"));
 				_namespaceTextBox.Focus();
 				_namespaceTextBox.SelectAll();
-				// Resetting the result keeps the dialog open until the namespace is a valid
-				// identifier.
+				// The dialog stays open until the namespace is a valid identifier.
 				DialogResult = DialogResult.None;
 			}
+			else
+				DialogResult = DialogResult.OK;
 		}
 		#endregion
 		
@@ -844,7 +845,6 @@ namespace PELTELOR.ElreVia.LibManEditor
 			// 
 			// _okButton
 			// 
-			this._okButton.DialogResult = DialogResult.OK;
 			resources.ApplyResources(this._okButton, "_okButton");
 			this._okButton.Name = "_okButton";
 			this._okButton.UseVisualStyleBackColor = true;

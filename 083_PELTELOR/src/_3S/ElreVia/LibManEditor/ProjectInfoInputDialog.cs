@@ -189,7 +189,6 @@ namespace PELTELOR.ElreVia.LibManEditor
             this._okButton.AccessibleName = null;
             resources.ApplyResources(this._okButton, "_okButton");
             this._okButton.BackgroundImage = null;
-            this._okButton.DialogResult = System.Windows.Forms.DialogResult.OK;
             this._okButton.Font = null;
             this._okButton.Name = "_okButton";
             this._okButton.Click += new System.EventHandler(this.OnOkButtonClick);
@@ -264,8 +263,8 @@ namespace PELTELOR.ElreVia.LibManEditor
                 string stMessage = SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "PleaseEnterTitle");
                 SystemInstances.Engine.MessageService.Error(stMessage);
                 _titleTextBox.Focus();
-                // The OK button carries DialogResult.OK, which would close the form. Setting None
-                // keeps it open so the user can correct the field.
+                // The form stays open so the user can correct the field (the OK button carries no
+                // DialogResult: Mono closes a modal form as soon as a button sets it).
                 DialogResult = DialogResult.None;
                 return;
             }

@@ -74,7 +74,6 @@ namespace PELTELOR.ElreVia.VisualElemRepository
 			// 
 			// _okButton
 			// 
-			this._okButton.DialogResult = System.Windows.Forms.DialogResult.OK;
 			resources.ApplyResources(this._okButton, "_okButton");
 			this._okButton.Name = "_okButton";
 			this._okButton.Click += new System.EventHandler(this.OnOkButtonClick);
@@ -128,10 +127,13 @@ namespace PELTELOR.ElreVia.VisualElemRepository
 			if (stError != null)
 			{
 				SystemInstances.Engine.MessageService.Error (stError);
-				// None keeps the dialog open after an OK click so the user can correct the name.
+				// The dialog stays open so the user can correct the name (the OK button carries no
+				// DialogResult: Mono closes a modal form as soon as a button sets it).
 				DialogResult = DialogResult.None;
 				_textBox.Focus ();
 			}
+			else
+				DialogResult = DialogResult.OK;
 		}
 
 		private string _stProfile;

@@ -64,6 +64,8 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 				Engine.MessageService.Error(Strings.WrongPassword); ;
 				DialogResult = DialogResult.None; // prevents the form from closing
 			}
+			else
+				DialogResult = DialogResult.OK; // the OK button carries none: Mono would close before this check
 		}
 
 		/// <summary>
@@ -134,7 +136,6 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
             // 
             // _okButton
             // 
-            this._okButton.DialogResult = System.Windows.Forms.DialogResult.OK;
             resources.ApplyResources(this._okButton, "_okButton");
             this._okButton.Name = "_okButton";
             this._okButton.UseVisualStyleBackColor = true;

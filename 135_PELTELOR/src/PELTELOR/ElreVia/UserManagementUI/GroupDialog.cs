@@ -33,7 +33,7 @@ namespace PELTELOR.ElreVia.UserManagementUI
 			_descriptionTextBox.Bounds = new Rectangle(100, 40, 250, 20);
 			_membersListBox.Bounds = new Rectangle(10, 96, 340, 180);
 			_membersListBox.CheckOnClick = true;
-			Button okButton = new Button { Text = "OK", Bounds = new Rectangle(190, 286, 75, 24), DialogResult = DialogResult.OK };
+			Button okButton = new Button { Text = "OK", Bounds = new Rectangle(190, 286, 75, 24) }; // no DialogResult: Mono would close before the checks
 			Button cancelButton = new Button { Text = "Cancel", Bounds = new Rectangle(275, 286, 75, 24), DialogResult = DialogResult.Cancel };
 			okButton.Click += OnOkButtonClick;
 			AcceptButton = okButton;
@@ -102,6 +102,7 @@ namespace PELTELOR.ElreVia.UserManagementUI
 					}
 				}
 				_group = group;
+				DialogResult = DialogResult.OK;
 			}
 			catch (Exception ex)
 			{

@@ -264,7 +264,6 @@ namespace PELTELOR.ElreVia.UserManagementUI
             // 
             // _okButton
             // 
-            this._okButton.DialogResult = System.Windows.Forms.DialogResult.OK;
             resources.ApplyResources(this._okButton, "_okButton");
             this._okButton.Name = "_okButton";
             this._okButton.Click += new System.EventHandler(this.OnOkButtonClick);
@@ -316,8 +315,8 @@ namespace PELTELOR.ElreVia.UserManagementUI
                 PELTELOR.ElreVia.Core.SystemInstances.Engine.MessageService.Error(PELTELOR.ElreVia.Core.SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "LoginNameRequired"));
                 _nameTextBox.SelectAll();
                 _nameTextBox.Focus();
-                // The OK button carries DialogResult.OK, so every failed check resets the result
-                // to None to keep the dialog open.
+                // Every failed check keeps the dialog open; OK is set at the end (the OK button
+                // carries no DialogResult: Mono closes a modal form as soon as a button sets it).
                 DialogResult = DialogResult.None;
                 return;
             }
@@ -411,6 +410,7 @@ namespace PELTELOR.ElreVia.UserManagementUI
             // _user is assigned only after every step has succeeded, so after a failed add User
             // still returns null.
             _user = user;
+            DialogResult = DialogResult.OK;
         }
 
         private void OnPasswordTextBoxTextChanged(object sender, System.EventArgs e)

@@ -35,8 +35,8 @@ namespace PELTELOR.ElreVia.UserManagementUI
 			if (!Common.PasswordMgr.CheckMasterPassword(_oldMasterPasswordTextBox.Text))
 			{
 				SystemInstances.Engine.MessageService.Error(Strings.OldPasswordMismatch);
-				// The OK button carries DialogResult.OK, so resetting to None here is what keeps
-				// the dialog open after an error.
+				// The dialog stays open after an error (the OK button carries no DialogResult: Mono
+				// closes a modal form as soon as a button sets it, before this handler runs).
 				this.DialogResult = DialogResult.None;
 				return;
 			}
