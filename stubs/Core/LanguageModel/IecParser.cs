@@ -88,7 +88,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         private string Name(IToken token)
         {
             return token.Type == TokenType.Identifier || (token.Type == TokenType.Error && char.IsLetter(Text(token).TrimStart('_').FirstOrDefault()))
-                ? Text(token) : null;
+                || token.Type == TokenType.Operator && IecScanner.IsBoxOperator(Text(token)) ? Text(token) : null;
         }
 
         /// <summary>{attribute 'name'} or {attribute 'name' := 'value'}.</summary>
@@ -240,7 +240,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                 case TokenType.BOOLEAN:
                     return ParseLiteral(Text(token).ToUpperInvariant());
                 case TokenType.Operator:
-                    return null;
+                    if (!IecScanner.IsBoxOperator(Text(token)))
+                        return null;
+                    break;
             }
             string stName = Name(token);
             if (stName == null)

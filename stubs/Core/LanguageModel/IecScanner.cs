@@ -74,14 +74,26 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             "ANY_CHARS", "ANY_STRING", "ANY_CHAR", "ANY_DATE"
         };
 
-        /// <summary>The operators that are no keywords (IL: ADD b, MIN b; an FBD box ADD, MIN); followed by '(' they name a call
-        /// (ST: MIN(a, b)), after a '.' a member (fb.MAX).</summary>
+        /// <summary>The IL operators that are no keywords (IL: ADD b, an FBD box ADD); followed by '(' they name a call
+        /// (ST: ADD(a, b)), after a '.' a member (fb.ADD).</summary>
         private static readonly HashSet<string> IL_OPERATORS = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
         {
-            "ADD", "SUB", "MUL", "DIV", "GT", "GE", "EQ", "NE", "LE", "LT",
+            "ADD", "SUB", "MUL", "DIV", "GT", "GE", "EQ", "NE", "LE", "LT"
+        };
+
+        /// <summary>The operators of FBD boxes (a box MIN): an operator only where the word is the whole text (the box type
+        /// that 111 scans), else a name (x > LIMIT, fb.MAX, MIN(a, b)).</summary>
+        private static readonly HashSet<string> BOX_OPERATORS = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
+        {
             "MIN", "MAX", "LIMIT", "SEL", "MUX", "SHL", "SHR", "ROL", "ROR", "ABS", "SQRT", "EXP", "EXPT", "LN", "LOG",
             "SIN", "COS", "TAN", "ASIN", "ACOS", "ATAN", "TRUNC", "MOVE", "ADR", "BITADR", "SIZEOF", "INDEXOF"
         };
+
+        /// <summary>A word that is an operator only as a box's whole text (MIN); the parser reads it as a name.</summary>
+        internal static bool IsBoxOperator(string stWord)
+        {
+            return BOX_OPERATORS.Contains(stWord);
+        }
 
         /// <summary>The type names that may prefix a literal (TYPE#value), and the token each gives.</summary>
         private static readonly Dictionary<string, TokenType> LITERAL_PREFIXES = new Dictionary<string, TokenType>(StringComparer.OrdinalIgnoreCase)
@@ -733,7 +745,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             if (string.Equals(stWord, "TRUE", StringComparison.OrdinalIgnoreCase) || string.Equals(stWord, "FALSE", StringComparison.OrdinalIgnoreCase))
                 return TokenType.BOOLEAN;
             if (IsKeyword(stWord) || IL_OPERATORS.Contains(stWord) && !_stText.Substring(_nPos).TrimStart().StartsWith("(")
-                && !_stText.Substring(0, nStart).TrimEnd().EndsWith("."))
+                && !_stText.Substring(0, nStart).TrimEnd().EndsWith(".") || BOX_OPERATORS.Contains(stWord) && _stText.Trim() == stWord)
                 return TokenType.Operator;
             return !AllowMultipleUnderlines && stWord.Contains("__") ? TokenType.Error : TokenType.Identifier;
         }
