@@ -106,25 +106,32 @@ namespace Program.Tests
         }
 
         /// <summary>With the sample elements installed as the README does (the profile's main library the stand-in VisuElems), a
-        /// visualization with a rectangle builds without the errors of a missing visualization library.</summary>
+        /// visualization with a rectangle on the Test PLC builds with no error: the manager's instance of its start visualization
+        /// (in the global variable list of the model it puts before the compile) is declared, and the PLC's several tasks give
+        /// the visualization its VISU_TASK.</summary>
         [Fact]
-        public void AVisualizationWithARectangleFindsTheVisuElemsLibrary()
+        public void AVisualizationWithARectangleOnTheTestPlcBuildsWithNoError()
         {
             IRepositorySource elements = Part137_VisualEditor.Elements.Install(_stFolder, "Part073V", "VisuFbElemSimple");
             try
             {
                 VisualProfileManager profiles = (VisualProfileManager)SystemInstances.Get(typeof(IVisualizationProfileManager).FullName);
                 profiles.ActiveProfile = profiles.AvailableProfiles.Single(p => p.Name == "Part073V");
-                Guid visu = _p.Add(VisualObjectFactory, _p.Application, "Visu1");
-                IVisualElemCreator creator = ((IVisualElemCreatorFactory)ComponentManager.Singleton.CreateInstance(new Guid("{C089B9CC-F170-4570-8EC0-F6ACF1116D4C}"))).CreateInstance("VisuFbElemSimple");
-                IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_p.Project.Handle, visu);
-                ((IVisualObject)mo.Object).VisualElemList.Add(creator.CreateVisualElement("Rectangle"));
-                SystemInstances.ObjectMgr.SetObject(mo, true, null);
+                using (LanguageObjectProject p = new LanguageObjectProject())
+                {
+                    IObjectFactory factory = (IObjectFactory)ComponentManager.Singleton.CreateInstance(VisualObjectFactory);
+                    Guid visu = SystemInstances.ObjectMgr.AddObject(p.Project.Handle, p.Application, Guid.NewGuid(), factory.Create(), "Visu1", -1);
+                    factory.ObjectCreated(p.Project.Handle, visu);
+                    IVisualElemCreator creator = ((IVisualElemCreatorFactory)ComponentManager.Singleton.CreateInstance(new Guid("{C089B9CC-F170-4570-8EC0-F6ACF1116D4C}"))).CreateInstance("VisuFbElemSimple");
+                    IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(p.Project.Handle, visu);
+                    ((IVisualObject)mo.Object).VisualElemList.Add(creator.CreateVisualElement("Rectangle"));
+                    SystemInstances.ObjectMgr.SetObject(mo, true, null);
 
-                SystemInstances.LanguageModelMgr.Compile(_p.Application);
+                    SystemInstances.LanguageModelMgr.Compile(p.Application);
 
-                string[] errors = SystemInstances.LanguageModelMgr.GetCompilerMessages(_p.Application).Where(m => m.Severity == PELTELOR.ElreVia.Core.Messages.Severity.Error).Select(m => m.Text).ToArray();
-                Assert.DoesNotContain(errors, e => e.Contains("VisuElems") || e.Contains("Visu profile") || e.Contains("lib version") || e.Contains("Visual styles"));
+                    Assert.Empty(SystemInstances.LanguageModelMgr.GetCompilerMessages(p.Application).Where(m => m.Severity == PELTELOR.ElreVia.Core.Messages.Severity.Error).Select(m => m.Text));
+                    Assert.Equal(new[] { "VISU_TASK" }, p.Children(p.Child(p.Application, "Task configuration")));
+                }
             }
             finally
             {

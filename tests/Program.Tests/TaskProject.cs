@@ -61,6 +61,8 @@ namespace Program.Tests
             doc.SelectSingleNode("//DeviceIdentification/Id").InnerText = stId;
             XmlDocumentFragment fragment = doc.CreateDocumentFragment();
             fragment.InnerXml = TaskSettings.Replace("'maxnumoftasks' type='integer'>1<", "'maxnumoftasks' type='integer'>" + nMaxTasks + "<");
+            XmlNode own = doc.SelectSingleNode("//TargetSettings/section[@name='taskconfiguration']");
+            own?.ParentNode.RemoveChild(own);
             doc.SelectSingleNode("//TargetSettings").AppendChild(fragment);
             edit?.Invoke(doc);
             string stFile = Path.Combine(_stFolder, "TaskPlc.devdesc.xml");

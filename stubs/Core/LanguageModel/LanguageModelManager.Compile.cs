@@ -36,7 +36,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                 beforeCompile(this, before);
 
             List<IMessage> messages = new List<IMessage>(before.Messages);
-            PreCompileContext context = PreCompileContext.Build(applicationGuid);
+            PreCompileContext context = PreCompileContext.Build(applicationGuid, ProvidedModels(applicationGuid).SelectMany(m => m.Declarations));
             messages.AddRange(ProvidedModelErrors(applicationGuid, context));
             IObjectManager objectManager = SystemInstances.ObjectMgr;
             foreach (IProject project in SystemInstances.Engine.Projects.Projects)

@@ -1,7 +1,7 @@
 // Part of the stand-in for the platform: the language models with error pragmas that providers put into the
 // language model manager (PutLanguageModel; a structured provider's structured model, else the text), kept by the ids of their POUs until removed (with their object); a compile of their application
 // reports the error pragmas of their bodies ({messageguid '<object>'} {error '<text>' ...}) as errors, of the conditional pragmas' branches
-// only those that apply. An object that gives its code only as a structured model gives it as text (TextModelOf).
+// only those that apply; the declarations of the structured models count in the compile. An object that gives its code only as a structured model gives it as text (TextModelOf).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -19,6 +19,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             internal Guid ApplicationGuid;
             internal string Body;
             internal IMetaObject MetaObject;
+            internal DeclaredSignature[] Declarations = new DeclaredSignature[0];
         }
 
         /// <summary>The provided POUs by their ids.</summary>
@@ -30,11 +31,19 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         {
             // The compiler (3.5.1.0 and newer) asks a structured provider for its structured model; the text where it gives none.
             IStructuredLanguageModelProvider structuredProvider = languageModelProvider as IStructuredLanguageModelProvider;
-            ILanguageModel structuredModel = structuredProvider != null ? structuredProvider.GetStructuredLanguageModel(CreateLanguageModelBuilder()) : null;
+            StructuredLanguageModelBuilder builder = new StructuredLanguageModelBuilder();
+            ILanguageModel structuredModel = structuredProvider != null ? structuredProvider.GetStructuredLanguageModel(builder) : null;
             if (structuredModel != null)
             {
                 IMetaObject mo = languageModelProvider.MetaObject;
                 Guid structuredApplicationGuid = mo != null ? ApplicationOf(mo.ProjectHandle, mo.ObjectGuid) : Guid.Empty;
+                // The model replaces the one the object put before; its declarations (its global variable lists' too) count in the compile.
+                if (mo != null)
+                {
+                    DropProvidedModel(mo.ObjectGuid);
+                    _providedModels[Guid.NewGuid()] = new ProvidedModel { ApplicationGuid = structuredApplicationGuid, Body = string.Empty, MetaObject = mo,
+                        Declarations = PreCompileContext.ReadLanguageModel(builder.TextModel(structuredModel, structuredApplicationGuid, mo.ObjectGuid), structuredApplicationGuid).ToArray() };
+                }
                 foreach (ILMPOU pou in structuredModel.Pous)
                 {
                     string stBody = pou.Body != null ? pou.Body.ToString() : string.Empty;
@@ -79,18 +88,19 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                 _providedModels.Remove(pouGuid);
         }
 
+        /// <summary>The provided models of the application; the model of an object deleted since (or of a project closed since) is no part of it.</summary>
+        private IEnumerable<ProvidedModel> ProvidedModels(Guid applicationGuid)
+        {
+            return _providedModels.Values.Where(m => m.ApplicationGuid == applicationGuid && (m.MetaObject == null || SystemInstances.ObjectMgr.ExistsObject(m.MetaObject.ProjectHandle, m.MetaObject.ObjectGuid))).ToList();
+        }
+
         /// <summary>The errors of the error pragmas in the branches that apply in the application's context of the provided POUs of the application.</summary>
         private IEnumerable<IMessage> ProvidedModelErrors(Guid applicationGuid, PreCompileContext context)
         {
             List<IMessage> messages = new List<IMessage>();
-            foreach (ProvidedModel model in _providedModels.Values)
+            foreach (ProvidedModel model in ProvidedModels(applicationGuid))
             {
-                if (model.ApplicationGuid != applicationGuid)
-                    continue;
                 IMetaObject mo = model.MetaObject;
-                // The model of an object deleted since (or of a project closed since) is no part of the application.
-                if (mo != null && !SystemInstances.ObjectMgr.ExistsObject(mo.ProjectHandle, mo.ObjectGuid))
-                    continue;
                 foreach (Match match in ERROR_PRAGMA.Matches(ConditionalPragmas.Apply(model.Body, stName => context.IsDefined(stName, mo != null ? mo.ProjectHandle : -1, mo != null ? mo.ObjectGuid : Guid.Empty))))
                 {
                     Guid objectGuid = match.Groups[1].Success ? new Guid(match.Groups[1].Value) : Guid.Empty;

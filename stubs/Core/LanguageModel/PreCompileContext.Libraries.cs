@@ -153,7 +153,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         }
 
         /// <summary>Whether defined(stName) holds in the object's code: a compile define of the object or of an
-        /// object above it (build property), or with "variable:" a variable of a global variable list, with
+        /// object above it (build property), or with "variable:" a variable of a global variable list (or a member path through it), with
         /// "pou:" a POU, with "type:" a data type, of the application or of a library (reached through its
         /// namespace, or without one).</summary>
         internal bool IsDefined(string stName, int nProjectHandle, Guid objectGuid)
@@ -178,7 +178,11 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             switch (stKind)
             {
                 case "variable":
-                    return contexts.Any(c => c.GetIdentifierInfo(Guid.Empty, stDeclared).Length > 0);
+                    // A member path (list.instance.member) names a member of the type of what is before it.
+                    int nMember = stDeclared.LastIndexOf('.');
+                    bool bImplementation;
+                    return contexts.Any(c => c.GetIdentifierInfo(Guid.Empty, stDeclared).Length > 0 || nMember > 0 && (c.FindSubelements(Guid.Empty, stDeclared.Substring(0, nMember),
+                        FindSubelementsFlags.None, out bImplementation) ?? new IIdentifierInfo[0]).Any(i => string.Equals(i.Variable.OrgName, stDeclared.Substring(nMember + 1), StringComparison.OrdinalIgnoreCase)));
                 case "pou":
                     return contexts.Any(c => c.FindSignature(stDeclared).Any(s => s.POUType != Operator.VAR_GLOBAL && !IecParser.IsDataType(s.POUType)));
                 case "type":

@@ -103,11 +103,11 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
         /// <summary>
         /// The context of the application (Guid.Empty: the objects outside any application in the primary
-        /// project): the signatures of the objects below it and of those outside any application.
+        /// project): the signatures of the objects below it and of those outside any application (and those given).
         /// </summary>
-        internal static PreCompileContext Build(Guid applicationGuid)
+        internal static PreCompileContext Build(Guid applicationGuid, IEnumerable<DeclaredSignature> provided = null)
         {
-            List<DeclaredSignature> signatures = new List<DeclaredSignature>();
+            List<DeclaredSignature> signatures = new List<DeclaredSignature>(provided ?? new DeclaredSignature[0]);
             IObjectManager objectManager = SystemInstances.ObjectMgr;
             IProjectManager projects = SystemInstances.Engine.Projects;
             foreach (IProject project in projects.Projects)

@@ -51,7 +51,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             return new StLanguageModel();
         }
 
-        /// <summary>Each pou element becomes a POU of its declaration and statements; the stand-in keeps no context.</summary>
+        /// <summary>Each pou element becomes a POU of its declaration and statements, each global-interface element a global
+        /// variable list of its declarations; the stand-in keeps no context.</summary>
         public ILanguageModel CreateLanguageModelOfXml(string stXml, object optContext)
         {
             StLanguageModel model = new StLanguageModel();
@@ -66,6 +67,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                     pou.Body = ParseSTSnippet(element["body"].InnerText);
                 model.AddPou(pou);
             }
+            foreach (System.Xml.XmlElement element in document.DocumentElement.ChildNodes.OfType<System.Xml.XmlElement>().Where(e => e.Name == "global-interface"))
+                model.AddGlobalVariableList(new StGlobVarlist(element.GetAttribute("name"), System.Xml.XmlConvert.ToGuid(element.GetAttribute("id"))) { Interface = ParseInterfaceSnippet(element["interface"].InnerText, false) });
             return model;
         }
 
