@@ -291,8 +291,8 @@ namespace PELTELOR.ElreVia.PrintEngine
 		/// Puts a page's graphics into tenths of a millimetre. On a bitmap libgdiplus ignores
 		/// PageScale, and places and sizes text in pixels whatever the page unit: there (under
 		/// Mono) the unit stays the pixel and a world transform scales, fPixelsPerTenth being 1 on
-		/// the bitmap pages of PagesAsBitmaps and 100 / 254 on Mono's preview pages (a pixel a
-		/// hundredth of an inch). Text keeps its size in screen pixels (96 dpi) then, smaller than
+		/// the bitmap pages of PagesAsBitmaps and 100 / 254 on Mono's preview and printer pages (a
+		/// unit a hundredth of an inch). Text keeps its size in screen pixels (96 dpi) then, smaller than
 		/// on paper.
 		/// </summary>
 		public static void SetTenthsOfMillimetre(Graphics g, bool bBitmap, float fPixelsPerTenth)

@@ -177,6 +177,21 @@ namespace PELTELOR.ElreVia.PrintEngine
     /// </summary>
     protected override void OnBeginPrint(PrintEventArgs e)
     {
+      // Print to file: on Windows the spooler asks for the output file. Mono's printing service
+      // writes to PrintFileName and, with none, ends the program, so under Mono it is asked here.
+      if (Common.PagesAsBitmaps && !PrintController.IsPreview && PrinterSettings.PrintToFile)
+      {
+        using (System.Windows.Forms.SaveFileDialog dialog = new System.Windows.Forms.SaveFileDialog())
+        {
+          dialog.FileName = PrinterSettings.PrintFileName;
+          if (dialog.ShowDialog(SystemInstances.FrameForm) != System.Windows.Forms.DialogResult.OK)
+          {
+            e.Cancel = true;
+            return;
+          }
+          PrinterSettings.PrintFileName = dialog.FileName;
+        }
+      }
       base.OnBeginPrint(e);
       _metafilePaths = new LList<string>();
       _metafilePathToFirstChapter = new LDictionary<string, string>();
@@ -196,8 +211,9 @@ namespace PELTELOR.ElreVia.PrintEngine
     protected override void OnPrintPage(PrintPageEventArgs e)
     {
       base.OnPrintPage(e);
-      // Mono's preview draws each page into a bitmap, a pixel a hundredth of an inch.
-      Common.SetTenthsOfMillimetre(e.Graphics, PrintController.IsPreview, 100f / 254f);
+      // Mono's preview draws each page into a bitmap, a pixel a hundredth of an inch; its printer
+      // page (PostScript) is in hundredths of an inch too and, like a bitmap, ignores PageScale.
+      Common.SetTenthsOfMillimetre(e.Graphics, true, 100f / 254f);
       // Title pages get no header or footer.
       if (!IsTitlePage(_nCurrentPage))
       {
