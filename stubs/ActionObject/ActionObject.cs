@@ -131,9 +131,12 @@ namespace PELTELOR.ElreVia.ActionObject
             get { return "An action of a POU."; }
         }
 
+        private static readonly Icon s_blankIcon = Icon.FromHandle(new Bitmap(16, 16).GetHicon());
+
+        /// <summary>Add Object lists the factories with their icons: a blank one.</summary>
         public Icon SmallIcon
         {
-            get { return null; }
+            get { return s_blankIcon; }
         }
 
         public Icon LargeIcon
@@ -161,14 +164,17 @@ namespace PELTELOR.ElreVia.ActionObject
             get { return "Action"; }
         }
 
+        private readonly ActionWizardPage _wizardPage = new ActionWizardPage();
+
+        /// <summary>The name and the implementation language of the action, as the transition's page asks them.</summary>
         public Control WizardPage
         {
-            get { return null; }
+            get { return _wizardPage; }
         }
 
         public Control ObjectNameControl
         {
-            get { return null; }
+            get { return _wizardPage.NameTextBox; }
         }
 
         public bool AcceptsParentObject(IObject parentObject)
@@ -176,9 +182,11 @@ namespace PELTELOR.ElreVia.ActionObject
             return parentObject is IPOUObject;
         }
 
+        /// <summary>An action in the language picked on the wizard page.</summary>
         public IObject Create()
         {
-            return Create(new string[0]);
+            IImplementationObjectFactory factory = _wizardPage.LanguageComboBox.SelectedItem as IImplementationObjectFactory;
+            return Create(factory == null ? string.Empty : TypeGuidAttribute.FromObject(factory).Guid.ToString());
         }
 
         /// <summary>The argument is the GUID of the implementation factory of the body (none: ST).</summary>
@@ -194,6 +202,40 @@ namespace PELTELOR.ElreVia.ActionObject
 
         public void ObjectCreated(int nProjectHandle, Guid objectGuid)
         {
+        }
+    }
+
+    /// <summary>The page of Add Object for an action: its name and its implementation language (ST first chosen).</summary>
+    internal class ActionWizardPage : UserControl
+    {
+        internal readonly TextBox NameTextBox = new TextBox { Name = "_nameTextBox", Location = new Point(164, 8), Size = new Size(152, 20), TabIndex = 0 };
+        internal readonly ComboBox LanguageComboBox = new ComboBox { Name = "_languageComboBox", Location = new Point(164, 36), Size = new Size(152, 21), TabIndex = 1, DropDownStyle = ComboBoxStyle.DropDownList, DisplayMember = "Name" };
+
+        public ActionWizardPage()
+        {
+            Size = new Size(320, 64);
+            Controls.Add(new Label { Text = "Name:", Location = new Point(8, 11), Size = new Size(136, 17) });
+            Controls.Add(new Label { Text = "Implementation language:", Location = new Point(8, 39), AutoSize = true });
+            Controls.Add(NameTextBox);
+            Controls.Add(LanguageComboBox);
+        }
+
+        protected override void OnLoad(EventArgs e)
+        {
+            base.OnLoad(e);
+            LanguageComboBox.Items.Clear();
+            foreach (Guid guid in ComponentManager.Singleton.PlugInCache.GetTypesFast(typeof(IImplementationObjectFactory).FullName, null))
+            {
+                IImplementationObjectFactory factory = null;
+                try { factory = ComponentManager.Singleton.CreateInstance(guid) as IImplementationObjectFactory; }
+                catch { }
+                if (factory != null && !(factory is IRequiresState) && (!(factory is IImplementationObjectFactory2) || ((IImplementationObjectFactory2)factory).IsAvailable))
+                {
+                    LanguageComboBox.Items.Add(factory);
+                    if (guid == new Guid("{CC393387-A21C-4f68-A3E3-84C36951965D}"))
+                        LanguageComboBox.SelectedItem = factory;
+                }
+            }
         }
     }
 }

@@ -141,6 +141,23 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void ActionAddedInTheWindowTakesTheNameAndLanguageOfItsPage()
+        {
+            Guid prg = AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\nEND_VAR\n");
+            string stLanguage = null;
+            RunAddObject(prg, "Action...", dialog =>
+            {
+                stLanguage = Find<ComboBox>(dialog, "_languageComboBox").Text;
+                Find<TextBox>(dialog, "_nameTextBox").Text = "Count";
+                ((Button)dialog.AcceptButton).PerformClick();
+            });
+            Assert.Equal("Structured Text (ST)", stLanguage);
+            Assert.Equal(new[] { "Count" }, Children(prg));
+            IMetaObject action = SystemInstances.ObjectMgr.GetObjectToRead(_project.Handle, SystemInstances.ObjectMgr.GetAllObjects(_project.Handle, "Count").Single());
+            Assert.IsAssignableFrom<ISTImplementationObject>(((PELTELOR.ElreVia.ActionObject.IActionObject)action.Object).Implementation);
+        }
+
+        [Fact]
         public void FunctionBlockWithMethodAndPropertyAddedInTheWindowStayAfterReopening()
         {
             bool bLanguageShown = false;
