@@ -107,7 +107,7 @@ namespace PELTELOR.ElreVia.LanguageModelUtilities
         /// the ':' is declared (counted as a write, the declaration of the name); the other names are
         /// reads, those before ':=' writes. Each use names the object declaring it: the object of the
         /// text or the nearest object above it with a declaration of the name, else any object of the
-        /// search with one (a global variable list).
+        /// search but a POU with one (a global variable list).
         /// </summary>
         internal IList<ICrossReferenceNode> Collect(int nProjectHandle, IEnumerable<Guid> objectGuids, Func<string, bool> match, CrossRefSearchType type)
         {
@@ -175,7 +175,9 @@ namespace PELTELOR.ElreVia.LanguageModelUtilities
                 if (declares(guid))
                     return guid;
             }
-            CrossReferenceNode global = nodes.FirstOrDefault(n => n.IsDeclaration && string.Equals(n.Name, node.Name, StringComparison.OrdinalIgnoreCase));
+            // A POU's own variables are not seen from outside it.
+            CrossReferenceNode global = nodes.FirstOrDefault(n => n.IsDeclaration && string.Equals(n.Name, node.Name, StringComparison.OrdinalIgnoreCase)
+                && !(SystemInstances.ObjectMgr.GetObjectToRead(nProjectHandle, n.PositionGuid).Object is POUObject.IPOUObject));
             return global != null ? global.PositionGuid : Guid.Empty;
         }
 

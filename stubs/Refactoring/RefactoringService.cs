@@ -37,9 +37,18 @@ namespace PELTELOR.ElreVia.Refactoring
         /// </summary>
         public int Rename(int nProjectHandle, string stOldName, string stNewName)
         {
+            return Rename(nProjectHandle, stOldName, stNewName, Guid.Empty);
+        }
+
+        /// <summary>Where the name is chosen in an object, only the name that it means there is renamed (the uses that its declaration has).</summary>
+        public int Rename(int nProjectHandle, string stOldName, string stNewName, Guid chosenIn)
+        {
             CrossReferenceService crossRefs = new CrossReferenceService();
             IList<ICrossReferenceNode> nodes = crossRefs.Collect(nProjectHandle, SystemInstances.ObjectMgr.GetAllObjects(nProjectHandle),
                 st => string.Equals(st, stOldName, StringComparison.OrdinalIgnoreCase), CrossRefSearchType.AllReferences);
+            ICrossReferenceNode chosen = nodes.FirstOrDefault(n => n.PositionGuid == chosenIn);
+            if (chosen != null)
+                nodes = nodes.Where(n => n.ObjectGuid == chosen.ObjectGuid).ToList();
             RenameVariableOperation operation = new RenameVariableOperation(stOldName, stNewName);
             RefactoringExecutionPerformerEventArgs args = new RefactoringExecutionPerformerEventArgs(new RenameRefactoring.MultiRefactoringOperation(operation));
             int nChanged = 0;
@@ -238,8 +247,8 @@ namespace PELTELOR.ElreVia.Refactoring
     }
 
     /// <summary>
-    /// Refactoring > Rename: renames a name (the identifier at the editor's selection) in the primary
-    /// project. Batch: refactoring rename &lt;old name&gt; &lt;new name&gt;.
+    /// Refactoring > Rename: renames a name (the identifier at the editor's selection, as its object
+    /// means it) in the primary project. Batch: refactoring rename &lt;old name&gt; &lt;new name&gt; [&lt;object guid&gt;].
     /// </summary>
     [TypeGuid("{3B7F1C52-8E0A-4D19-A6C4-5F2B9E8D1A73}")]
     public class RenameCommand : IStandardCommand
@@ -305,17 +314,35 @@ namespace PELTELOR.ElreVia.Refactoring
                 return null;
             using (System.Windows.Forms.Form form = new System.Windows.Forms.Form())
             {
-                System.Windows.Forms.TextBox box = new System.Windows.Forms.TextBox { Text = stOldName, Dock = System.Windows.Forms.DockStyle.Top };
-                System.Windows.Forms.Button ok = new System.Windows.Forms.Button { Text = "OK", DialogResult = System.Windows.Forms.DialogResult.OK, Dock = System.Windows.Forms.DockStyle.Bottom };
+                System.Windows.Forms.Label label = new System.Windows.Forms.Label { Text = string.Format("New name of '{0}':", stOldName), Location = new Point(8, 11), AutoSize = true };
+                System.Windows.Forms.TextBox box = new System.Windows.Forms.TextBox { Name = "_newNameTextBox", Text = stOldName, Location = new Point(8, 32), Size = new Size(284, 20) };
+                System.Windows.Forms.Button ok = new System.Windows.Forms.Button { Text = "OK", Location = new Point(136, 64), Size = new Size(75, 23) };
+                System.Windows.Forms.Button cancel = new System.Windows.Forms.Button { Text = "Cancel", DialogResult = System.Windows.Forms.DialogResult.Cancel, Location = new Point(217, 64), Size = new Size(75, 23) };
+                // A name that is no identifier is told and the dialog stays (OK carries no DialogResult under Mono).
+                ok.Click += (s, e) =>
+                {
+                    if (IsIdentifier(box.Text.Trim()))
+                        form.DialogResult = System.Windows.Forms.DialogResult.OK;
+                    else
+                        SystemInstances.Engine.MessageService.Error(string.Format("'{0}' is no identifier.", box.Text.Trim()));
+                };
                 form.Text = Name;
-                form.Controls.Add(box);
-                form.Controls.Add(ok);
+                form.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;
+                form.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
+                form.MinimizeBox = form.MaximizeBox = false;
+                form.Controls.AddRange(new System.Windows.Forms.Control[] { label, box, ok, cancel });
                 form.AcceptButton = ok;
-                form.ClientSize = new Size(300, box.Height + ok.Height);
+                form.CancelButton = cancel;
+                form.ClientSize = new Size(300, 95);
                 if (form.ShowDialog() != System.Windows.Forms.DialogResult.OK || box.Text.Trim() == stOldName)
                     return null;
-                return new string[] { stOldName, box.Text.Trim() };
+                return new string[] { stOldName, box.Text.Trim(), SystemInstances.Engine.Frame.EditorViewInFront.Editor.ObjectGuid.ToString() };
             }
+        }
+
+        private static bool IsIdentifier(string stName)
+        {
+            return System.Text.RegularExpressions.Regex.IsMatch(stName, "^[A-Za-z_][A-Za-z0-9_]*$");
         }
 
         public void ExecuteBatch(string[] arguments)
@@ -324,10 +351,12 @@ namespace PELTELOR.ElreVia.Refactoring
                 throw new ArgumentNullException("arguments");
             if (arguments.Length < 2)
                 throw new BatchTooFewArgumentsException(BATCH_COMMAND, arguments.Length, 2);
-            if (arguments.Length > 2)
-                throw new BatchTooManyArgumentsException(BATCH_COMMAND, arguments.Length, 2);
+            if (arguments.Length > 3)
+                throw new BatchTooManyArgumentsException(BATCH_COMMAND, arguments.Length, 3);
+            if (!IsIdentifier(arguments[1]))
+                throw new ArgumentException(string.Format("'{0}' is no identifier.", arguments[1]));
             IRefactoringService service = (IRefactoringService)ComponentManager.Singleton.InstanceFactory.GetSystemInstance(typeof(IRefactoringService).FullName);
-            ((RefactoringService)service).Rename(SystemInstances.Engine.Projects.PrimaryProject.Handle, arguments[0], arguments[1]);
+            ((RefactoringService)service).Rename(SystemInstances.Engine.Projects.PrimaryProject.Handle, arguments[0], arguments[1], arguments.Length > 2 ? new Guid(arguments[2]) : Guid.Empty);
         }
 
         public void AddedToUI()

@@ -23,6 +23,7 @@ namespace Program.Tests
     {
         private static readonly Guid ViewCommand = new Guid("{5ED0375D-1278-4af6-B4C8-29BEAFF95F43}");
         private static readonly Guid RenameCommand = new Guid("{3B7F1C52-8E0A-4D19-A6C4-5F2B9E8D1A73}");
+        private static readonly Guid PropertyFactory = new Guid("{60a0a79c-2599-4f02-8d16-43fb48c0a702}");
 
         private readonly LanguageObjectProject _project = new LanguageObjectProject();
         private readonly MainFrame _frame = new MainFrame();
@@ -132,5 +133,21 @@ namespace Program.Tests
             IPOUObject pou = (IPOUObject)_project.Read(_fb).Object;
             Assert.Equal("counter2 := total; (* counter *) s := 'counter';", ((ISTImplementationObject)pou.Implementation).TextDocument.Text);
         }
-    }
+
+        [Fact]
+        public void RenameChosenInAPouRenamesItsVariableOnly_AndRefusesANameThatIsNoIdentifier()
+        {
+            Guid fb2 = _project.AddPou("FB2", "FUNCTION_BLOCK FB2\nVAR\nEND_VAR\n");
+            Guid property = _project.Add(PropertyFactory, fb2, "Counter", Guid.Empty.ToString(), "PROPERTY Counter : INT", LanguageObjectProject.StFactory.ToString());
+            Guid prg = _project.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\n\tcounter : INT;\nEND_VAR\n");
+            ICommand rename = SystemInstances.Engine.CommandManager.GetCommand(RenameCommand);
+            Assert.Throws<ArgumentException>(() => rename.ExecuteBatch(new[] { "counter", "1bad", _fb.ToString() }));
+
+            rename.ExecuteBatch(new[] { "counter", "total", _fb.ToString() });
+            IPOUObject pou = (IPOUObject)_project.Read(_fb).Object;
+            Assert.Equal("x := 1;\ntotal := total + 1;", ((ISTImplementationObject)pou.Implementation).TextDocument.Text);
+            Assert.Contains("\tcounter : INT;", ((ITextVarDeclObject)((IPOUObject)_project.Read(prg).Object).Interface).TextDocument.Text);
+            Assert.Contains("PROPERTY Counter", ((ITextVarDeclObject)((PELTELOR.ElreVia.PropertyObject.IPropertyObject)_project.Read(property).Object).Interface).TextDocument.Text);
+        }
+}
 }
