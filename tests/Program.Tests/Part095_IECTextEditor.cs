@@ -77,6 +77,20 @@ namespace Program.Tests
             Assert.Contains("target : INT;", Declaration(start));
         }
 
+        [Fact]
+        public void TheEditorsOfADeletedObjectAndOfTheObjectsBelowItClose()
+        {
+            Guid itf = _f.P.Add(new Guid("{BA500454-239A-4e1c-91E7-B63C8126B31B}"), _f.P.Application, "I_Drive", Guid.Empty.ToString(), "INTERFACE I_Drive\n");
+            Guid start = _f.P.Add(new Guid("{B97EC42F-F6F6-4807-B0D7-23504B1C801A}"), itf, "Start", Guid.Empty.ToString(), "METHOD Start : BOOL\n");
+            Guid dut = _f.P.Add(DutFactory, _f.P.Application, "MyStruct", "TYPE MyStruct :\nSTRUCT\nEND_STRUCT\nEND_TYPE\n");
+            _f.Open(start);
+            IEditorView dutView = _f.Open(dut);
+
+            SystemInstances.ObjectMgr.RemoveObject(_f.P.Project.Handle, itf);
+            EditorFrame.Pump();
+            Assert.Equal(new[] { dutView }, _f.Frame.GetEditorViews());
+        }
+
         string Declaration(Guid method)
         {
             return ((ITextVarDeclObject)((PELTELOR.ElreVia.MethodObject.IMethodObject)_f.P.Read(method).Object).Interface).TextDocument.Text;

@@ -55,6 +55,15 @@ namespace PELTELOR.ElreVia.Core.Views
             HelpKeyFilter helpKeyFilter = new HelpKeyFilter(this);
             Application.AddMessageFilter(helpKeyFilter);
             Disposed += (s, e) => Application.RemoveMessageFilter(helpKeyFilter);
+            // The editors of a deleted object (and of the objects below it) close.
+            Objects.ObjectRemovedEventHandler onRemoved = (s, e) =>
+            {
+                foreach (IEditorView editorView in GetEditorViews().Where(v => v.Editor.ProjectHandle == e.ProjectHandle
+                    && !SystemInstances.ObjectMgr.ExistsObject(e.ProjectHandle, v.Editor.ObjectGuid)).ToArray())
+                    CloseView(editorView);
+            };
+            SystemInstances.ObjectMgr.ObjectRemoved += onRemoved;
+            Disposed += (s, e) => SystemInstances.ObjectMgr.ObjectRemoved -= onRemoved;
             _viewArea.Enter += (s, e) => _bSideInFront = false;
             _sideArea.Enter += (s, e) => _bSideInFront = _sideArea.TabCount > 0;
             _viewArea.SelectedIndexChanged += (s, e) =>
