@@ -136,7 +136,7 @@ namespace PELTELOR.ElreVia.ExternalFileObject
 			// 
 			this._nameTextBox.Location = new System.Drawing.Point(96, 8);
 			this._nameTextBox.Name = "_nameTextBox";
-			this._nameTextBox.Size = new System.Drawing.Size(290, 20);
+			this._nameTextBox.Size = new System.Drawing.Size(218, 20);
 			this._nameTextBox.TabIndex = 1;
 			// 
 			// _fileLabel
@@ -150,12 +150,12 @@ namespace PELTELOR.ElreVia.ExternalFileObject
 			// 
 			this._fileTextBox.Location = new System.Drawing.Point(96, 36);
 			this._fileTextBox.Name = "_fileTextBox";
-			this._fileTextBox.Size = new System.Drawing.Size(254, 20);
+			this._fileTextBox.Size = new System.Drawing.Size(182, 20);
 			this._fileTextBox.TabIndex = 2;
 			// 
 			// _browseButton
 			// 
-			this._browseButton.Location = new System.Drawing.Point(356, 35);
+			this._browseButton.Location = new System.Drawing.Point(284, 35);
 			this._browseButton.Name = "_browseButton";
 			this._browseButton.Size = new System.Drawing.Size(30, 22);
 			this._browseButton.TabIndex = 3;
@@ -171,7 +171,7 @@ namespace PELTELOR.ElreVia.ExternalFileObject
 			this._referenceGroupBox.Controls.Add(this._staticRadioButton);
 			this._referenceGroupBox.Location = new System.Drawing.Point(8, 66);
 			this._referenceGroupBox.Name = "_referenceGroupBox";
-			this._referenceGroupBox.Size = new System.Drawing.Size(378, 124);
+			this._referenceGroupBox.Size = new System.Drawing.Size(306, 124);
 			this._referenceGroupBox.TabIndex = 4;
 			this._referenceGroupBox.Text = SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "Wizard_Reference");
 			// 
@@ -180,7 +180,7 @@ namespace PELTELOR.ElreVia.ExternalFileObject
 			this._linkRadioButton.Checked = true;
 			this._linkRadioButton.Location = new System.Drawing.Point(8, 20);
 			this._linkRadioButton.Name = "_linkRadioButton";
-			this._linkRadioButton.Size = new System.Drawing.Size(360, 20);
+			this._linkRadioButton.Size = new System.Drawing.Size(290, 20);
 			this._linkRadioButton.TabIndex = 0;
 			this._linkRadioButton.TabStop = true;
 			this._linkRadioButton.Text = SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "Wizard_Link");
@@ -190,7 +190,7 @@ namespace PELTELOR.ElreVia.ExternalFileObject
 			// 
 			this._embedRadioButton.Location = new System.Drawing.Point(8, 44);
 			this._embedRadioButton.Name = "_embedRadioButton";
-			this._embedRadioButton.Size = new System.Drawing.Size(360, 20);
+			this._embedRadioButton.Size = new System.Drawing.Size(290, 20);
 			this._embedRadioButton.TabIndex = 1;
 			this._embedRadioButton.Text = SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "Wizard_Embed");
 			this._embedRadioButton.CheckedChanged += new EventHandler(this.OnReferenceModeChanged);
@@ -207,14 +207,14 @@ namespace PELTELOR.ElreVia.ExternalFileObject
 			this._autoUpdateComboBox.DropDownStyle = ComboBoxStyle.DropDownList;
 			this._autoUpdateComboBox.Location = new System.Drawing.Point(160, 68);
 			this._autoUpdateComboBox.Name = "_autoUpdateComboBox";
-			this._autoUpdateComboBox.Size = new System.Drawing.Size(208, 21);
+			this._autoUpdateComboBox.Size = new System.Drawing.Size(138, 21);
 			this._autoUpdateComboBox.TabIndex = 2;
 			// 
 			// _staticRadioButton
 			// 
 			this._staticRadioButton.Location = new System.Drawing.Point(8, 96);
 			this._staticRadioButton.Name = "_staticRadioButton";
-			this._staticRadioButton.Size = new System.Drawing.Size(360, 20);
+			this._staticRadioButton.Size = new System.Drawing.Size(290, 20);
 			this._staticRadioButton.TabIndex = 3;
 			this._staticRadioButton.Text = SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "Wizard_Static");
 			this._staticRadioButton.CheckedChanged += new EventHandler(this.OnReferenceModeChanged);
@@ -228,7 +228,7 @@ namespace PELTELOR.ElreVia.ExternalFileObject
 			this.Controls.Add(this._browseButton);
 			this.Controls.Add(this._referenceGroupBox);
 			this.Name = "ExternalFileWizardPage";
-			this.Size = new System.Drawing.Size(394, 198);
+			this.Size = new System.Drawing.Size(320, 198);
 			this._referenceGroupBox.ResumeLayout(false);
 			this.ResumeLayout(false);
 			this.PerformLayout();

@@ -11,11 +11,13 @@ namespace PELTELOR.ElreVia.PInvoke
         /// <summary>The return value below which ShellExecute reports an error.</summary>
         public const int SE_ERR_MAX = 32;
         public const int SE_ERR_FNF = 2;
+        public const int SE_ERR_NOASSOC = 31;
 
         /// <summary>
         /// Starts "xdg-open lpFile" in lpDirectory (the verb picks nothing here: the desktop's
-        /// default action is taken). Returns a value above 32 when the opener was started, else
-        /// SE_ERR_FNF (also where lpFile is a file that doesn't exist).
+        /// default action is taken). Returns a value above 32 when the opener was started; SE_ERR_FNF
+        /// where lpFile is a file that doesn't exist; SE_ERR_NOASSOC where no program opens it (no
+        /// opener, or the opener gives up at once).
         /// </summary>
         public static int ShellExecute(IntPtr hwnd, string lpOperation, string lpFile, string lpParameters, string lpDirectory, int nShowCmd)
         {
@@ -31,13 +33,13 @@ namespace PELTELOR.ElreVia.PInvoke
                 info.WorkingDirectory = lpDirectory;
             try
             {
-                using (Process.Start(info))
-                    return SE_ERR_MAX + 1;
+                using (Process process = Process.Start(info))
+                    return process.WaitForExit(2000) && process.ExitCode != 0 ? SE_ERR_NOASSOC : SE_ERR_MAX + 1;
             }
             catch (Exception e)
             {
                 Console.Error.WriteLine("ShellExecute {0}: {1}", lpFile, e.Message);
-                return SE_ERR_FNF;
+                return SE_ERR_NOASSOC;
             }
         }
     }

@@ -111,6 +111,11 @@ namespace Program.Tests
             File.Delete(stFile);
             Edit(guid);
             Assert.Equal(new[] { "The file was not found." }, _messages.Errors);
+
+            // An opener that finds no program for the file: that is told.
+            File.WriteAllText(Path.Combine(_stFolder, "opener", "xdg-open"), "#!/bin/sh\nexit 3\n");
+            Edit(AddExternalFile(NewFile("notes.xyz", "x"), "_linkRadioButton"));
+            Assert.Equal(new[] { "The file was not found.", "No program is associated with this kind of file." }, _messages.Errors);
         }
 
         [Fact]
