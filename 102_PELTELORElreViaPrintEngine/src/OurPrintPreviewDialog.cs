@@ -21,10 +21,11 @@ namespace PELTELOR.ElreVia.PrintEngine
 		public OurPrintPreviewDialog()
 		{
 			Text = Strings.PrintPreviewCaption;
-			StartPosition = FormStartPosition.CenterParent;
+			// Centred on the screen and no higher than it, so that the tool strip is on the screen.
+			StartPosition = FormStartPosition.CenterScreen;
 			ShowInTaskbar = false;
 			Width = 800;
-			Height = 900;
+			Height = Math.Min(900, Screen.PrimaryScreen.WorkingArea.Height);
 
 			_preview = new OurPrintPreviewControl();
 			_preview.Dock = DockStyle.Fill;
