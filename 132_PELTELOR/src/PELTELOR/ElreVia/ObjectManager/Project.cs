@@ -2581,10 +2581,12 @@ namespace PELTELOR.ElreVia.ObjectManager
 
             try
             {
-                // Nothing is done while a modal form is active. Errors from reading ActiveForm are
-                // ignored.
-                if (Form.ActiveForm != null && Form.ActiveForm.Modal)
-                    return;
+                // Nothing is done while a modal form is shown (under Mono the active form is not
+                // the modal one where no window manager focuses it). Errors from reading the forms
+                // are ignored.
+                foreach (Form form in Application.OpenForms)
+                    if (form.Modal)
+                        return;
             }
             catch
             {
