@@ -238,8 +238,6 @@ namespace PELTELOR.ElreVia.Controls.Controls
             if (editor2 != null)
                 editor2.SetPositionOffset(GetEditPositionOffset(node, nColumnIndex), control);
             control.Leave += OnEditControlLeave;
-            // Focus taken by another window (a dialog, a menu's command) ends the edit too.
-            control.LostFocus += OnEditControlLeave;
             HookEditKeys(control);
             control.Focus();
             TextBox textBox = control as TextBox;
@@ -261,7 +259,6 @@ namespace PELTELOR.ElreVia.Controls.Controls
                 return;
             _editControl = null;
             control.Leave -= OnEditControlLeave;
-            control.LostFocus -= OnEditControlLeave;
             bool bFocused = control.ContainsFocus;
             if (bCancel)
             {
