@@ -115,7 +115,8 @@ namespace Program.Tests
                     Assert.False(p.HasExited, "the program ended");
                     Assert.NotEmpty(Desktop.Search("^OK$"));
                     Process.Start("xdotool", "key Return").WaitForExit();
-                    System.Threading.Thread.Sleep(1000);
+                    for (int i = 0; i < 20 && Desktop.Search("^OK$").Length > 0; i++)
+                        System.Threading.Thread.Sleep(500);
                     Assert.Empty(Desktop.Search("^OK$"));
                     Desktop.Close(stMain);
                     Assert.Equal(0, WaitForExit(p));
