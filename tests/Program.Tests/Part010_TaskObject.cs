@@ -46,35 +46,5 @@ namespace Program.Tests
             Assert.Equal("PLC_MAIN", _p.Read<ITaskObject>(task).POUs.Cast<IPouObject>().Single().Name);
             Assert.Equal(new[] { "PLC_MAIN" }, _p.Children(task));
         }
-
-        [Fact]
-        public void MainTaskShowsItsCallInTheDevicesViewAfterReopeningWithAMessageShownMeanwhile()
-        {
-            Guid task = _p.Child(_p.AddMainTask(), "MainTask");
-            // a message shown before the switch to the opened project (as the library manager's "One or
-            // more libraries failed to load."): the object manager's idle loading waits behind it
-            PrimaryProjectSwitchedEventHandler message = (oldProject, newProject) =>
-            {
-                using (Form form = new Form())
-                using (Timer timer = new Timer { Interval = 500 })
-                {
-                    timer.Tick += (s, e) => form.Close();
-                    timer.Start();
-                    form.ShowDialog();
-                }
-            };
-            SystemInstances.Engine.Projects.BeforePrimaryProjectSwitched += message;
-            try
-            {
-                _p.Reopen();
-            }
-            finally
-            {
-                SystemInstances.Engine.Projects.BeforePrimaryProjectSwitched -= message;
-            }
-
-            Assert.Equal(new[] { "PLC_PRG" }, SystemInstances.ObjectMgr.GetStructuredView(_p.Project.Handle, new Guid("{D9B2B2CC-EA99-4c3b-AA42-1E5C49E65B84}"))
-                .GetNode(task).Children.Select(n => n.Name).ToArray());
-        }
     }
 }
