@@ -107,10 +107,12 @@ namespace Program.Tests
             {
                 try
                 {
-                    Assert.NotEmpty(Desktop.WaitForWindow("^OK$", 60000));
+                    string[] box = Desktop.WaitForWindow("^OK$", 60000);
+                    Assert.NotEmpty(box);
                     string stMain = Desktop.Search("^" + stTitle + "$").Except(before).Single();
+                    // Without a window manager, keys go to the window under the pointer.
                     // Mono's message box reads a typed I as its third button, which a box of OK alone lacks.
-                    Process.Start("xdotool", "key i").WaitForExit();
+                    Process.Start("xdotool", "mousemove --window " + box[0] + " 20 20 sleep 0.3 key i").WaitForExit();
                     System.Threading.Thread.Sleep(1000);
                     Assert.False(p.HasExited, "the program ended");
                     Assert.NotEmpty(Desktop.Search("^OK$"));

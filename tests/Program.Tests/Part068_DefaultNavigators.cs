@@ -84,6 +84,44 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void ARenameBoxOfThePousViewEndsWithItsTypedNameWhenADialogOpens()
+        {
+            _frame = new MainFrame();
+            SystemInstances.Engine.Frame = _frame;
+            _frame.Show();
+            IProject project = SystemInstances.Engine.Projects.CreateProject(_stFolder, "Navigators", ProjectAttributes.Primary);
+            SystemInstances.Engine.CommandManager.GetCommand(GUID_VIEWPOUSCOMMAND).ExecuteBatch(new string[0]);
+            INavigatorControl navigator = Assert.IsAssignableFrom<INavigatorControl>(_frame.ActiveView);
+            Guid folder = AddFolder(project.Handle, "Library");
+            EditorFrame.Pump();
+            PELTELOR.ElreVia.Controls.Controls.TreeTableView tree = navigator.Control.Controls.OfType<PELTELOR.ElreVia.Controls.Controls.TreeTableView>().Single();
+            PELTELOR.ElreVia.Controls.Controls.TreeTableViewNode row = Enumerable.Range(0, tree.VisibleRowCount).Select(i => tree.GetNodeAtRow(i))
+                .Single(n => tree.Model.GetColumnRenderer(0).GetStringRepresentation(n, 0) == "Library");
+            TreeTableCells.Click(tree, row, 0);
+            TreeTableCells.Xdo("key F2 sleep 0.3 type Ab");
+            Assert.Single(tree.Controls.OfType<TextBox>());
+
+            // A later dialog (Help > About, Add Object...) takes the focus: the box ends as on leaving it.
+            string stNameInDialog = null;
+            using (Form dialog = new Form())
+            {
+                Timer timer = new Timer { Interval = 500 };
+                timer.Tick += (s, e) =>
+                {
+                    timer.Stop();
+                    stNameInDialog = SystemInstances.ObjectMgr.GetObjectToRead(project.Handle, folder).Name;
+                    dialog.Close();
+                };
+                dialog.Shown += (s, e) => timer.Start();
+                dialog.ShowDialog(_frame);
+                timer.Dispose();
+            }
+
+            Assert.Equal("Ab", stNameInDialog);
+            Assert.Empty(tree.Controls.OfType<TextBox>());
+        }
+
+        [Fact]
         public void ARightClickOnTheDevicesTreeWhileAnEditorIsInFrontMakesTheTreeTheActiveViewOfItsMenu()
         {
             using (EditorFrame f = new EditorFrame())

@@ -83,6 +83,10 @@ namespace Program.Tests
         public void TheStoreLinkOpensTheStorePageAndTheMainWindowStaysUsable()
         {
             // Commands > Package Manager, then the link "Visit the store" of the dialog.
+            // Mono's engine-less browsers share one flag that any browser's finalizer clears: earlier tests' browsers
+            // are finalized first, so that none clears it while the store page's browser is being set up.
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
             using (MainFrame frame = new MainFrame())
             {
                 SystemInstances.Engine.Frame = frame;

@@ -238,6 +238,8 @@ namespace PELTELOR.ElreVia.Controls.Controls
             if (editor2 != null)
                 editor2.SetPositionOffset(GetEditPositionOffset(node, nColumnIndex), control);
             control.Leave += OnEditControlLeave;
+            if (control is TextBox)
+                control.LostFocus += OnEditControlLostFocus;
             HookEditKeys(control);
             control.Focus();
             TextBox textBox = control as TextBox;
@@ -328,6 +330,22 @@ namespace PELTELOR.ElreVia.Controls.Controls
         {
             if (EndEditOnKey(e.KeyData))
                 e.SuppressKeyPress = e.Handled = true;
+        }
+
+        /// <summary>The focus that goes from a plain text box to another window (a command's dialog) ends the edit as
+        /// leaving does; a move within the view's own window is left to Leave, and an editor of its own controls may
+        /// open its dialogs.</summary>
+        private void OnEditControlLostFocus(object sender, EventArgs e)
+        {
+            Control control = _editControl;
+            if (control == null || !IsHandleCreated)
+                return;
+            BeginInvoke((MethodInvoker)delegate
+            {
+                Form form = FindForm();
+                if (control == _editControl && form != null && !form.ContainsFocus)
+                    EndEditCell(false);
+            });
         }
 
         private void HookEditKeys(Control control)
