@@ -136,6 +136,40 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void AProjectBeingOpenedLoadsNoObjectAtIdleWhileAModalFormIsShown()
+        {
+            IProject project = SystemInstances.Engine.Projects.CreateProject(_stFolder, "Idle", ProjectAttributes.Primary);
+            Guid g = Add(project.Handle, "Lazy", "t", 1);
+            string stPath = project.Path;
+            project.Save();
+            project.Close();
+            // a message shown before the switch to the opened project (as the library manager's "One or more
+            // libraries failed to load."): the objects are loaded after the switch, not behind the message
+            bool bLoadedMeanwhile = true;
+            PrimaryProjectSwitchedEventHandler message = (oldProject, newProject) =>
+            {
+                using (System.Windows.Forms.Form form = new System.Windows.Forms.Form())
+                using (System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 500 })
+                {
+                    timer.Tick += (s, e) => { bLoadedMeanwhile = ObjectMgr.IsObjectLoaded(newProject.Handle, g); form.Close(); };
+                    timer.Start();
+                    form.ShowDialog();
+                }
+            };
+            SystemInstances.Engine.Projects.BeforePrimaryProjectSwitched += message;
+            try
+            {
+                SystemInstances.Engine.Projects.OpenProject(stPath, ProjectAttributes.Primary);
+            }
+            finally
+            {
+                SystemInstances.Engine.Projects.BeforePrimaryProjectSwitched -= message;
+            }
+
+            Assert.False(bLoadedMeanwhile);
+        }
+
+        [Fact]
         public void TwoObjectsOfTheSameParentCantHaveOneName()
         {
             IProject project = SystemInstances.Engine.Projects.CreateProject(_stFolder, "Names");
