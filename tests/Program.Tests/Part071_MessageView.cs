@@ -188,5 +188,25 @@ namespace Program.Tests
                 SystemInstances.Engine.Frame = frame;
             }
         }
+
+        [Fact]
+        public void WindowCloseWithTheMessagesInFrontClosesTheEditorNotTheView()
+        {
+            using (EditorFrame f = new EditorFrame())
+            {
+                IEditorView editor = f.Open(f.P.AddPou("Counter", "PROGRAM Counter\nVAR\nEND_VAR"));
+                ICommand command = (ICommand)ComponentManager.Singleton.CreateInstance(GUID_VIEWMESSAGESCOMMAND);
+                command.ExecuteBatch(command.CreateBatchArguments());
+                IView messages = f.Frame.ActiveView;
+                Assert.NotSame(editor, messages);
+
+                f.Frame.Menus.Single(m => m.Text == "Window").DropDownItems.OfType<ToolStripMenuItem>().Single(i => i.ShortcutKeys == (Keys.Control | Keys.F4)).PerformClick();
+                EditorFrame.Pump();
+
+                Assert.Empty(f.Frame.GetEditorViews());
+                Assert.Equal(ViewVisibility.Visible, f.Frame.GetVisibility(messages));
+                f.Frame.CloseView(messages);
+            }
+        }
     }
 }

@@ -238,12 +238,15 @@ namespace PELTELOR.ElreVia.Core.Views
             }
         }
 
-        /// <summary>Window > Close (Ctrl+F4) closes the view or editor whose page is in front.</summary>
+        /// <summary>Window > Close (Ctrl+F4) closes the active document: the editor or document view whose page is in
+        /// front, else the editor in front (a tool view stays); Close View closes the view last clicked, a tool view too.</summary>
         private void AddWindowMenu()
         {
             ToolStripMenuItem window = new ToolStripMenuItem("Window");
-            ToolStripMenuItem close = new ToolStripMenuItem("Close", null, (s, e) => CloseView(ActiveView)) { ShortcutKeys = Keys.Control | Keys.F4 };
+            ToolStripMenuItem close = new ToolStripMenuItem("Close", null, (s, e) => CloseView(ActiveView is IEditorView
+                || (ActiveView != null && ActiveView.DefaultDockingPosition == DockingPosition.Document) ? ActiveView : EditorViewInFront)) { ShortcutKeys = Keys.Control | Keys.F4 };
             window.DropDownItems.Add(close);
+            window.DropDownItems.Add(new ToolStripMenuItem("Close View", null, (s, e) => CloseView(ActiveView)));
             _menu.Items.Add(window);
         }
 
