@@ -79,19 +79,17 @@ namespace Program.Tests
         /// <summary>The page of the device's default editor in a shown main window.</summary>
         private IEditorPage OpenPage(Guid device, string stPageName, out DeviceEditorView view)
         {
-            _frame = new MainFrame();
-            SystemInstances.Engine.Frame = _frame;
-            _frame.Show();
+            if (_frame == null)
+            {
+                _frame = new MainFrame();
+                SystemInstances.Engine.Frame = _frame;
+                _frame.Show();
+            }
             view = Assert.IsType<DeviceEditorView>(_frame.OpenEditorView(SystemInstances.ObjectMgr.GetMetaObjectStub(_project.Handle, device), Guid.Empty, null));
             Pump(300);
             IEditorPage page = view.ConnectorEditors.Pages.Single(p => p.PageName == stPageName);
             // The page's tab in front, as when the user picks it.
-            Control tab = page.Control;
-            while (tab != null && !(tab is TabPage))
-                tab = tab.Parent;
-            if (tab != null)
-                ((TabControl)tab.Parent).SelectedTab = (TabPage)tab;
-            Pump(200);
+            BringToFront(page.Control);
             return page;
         }
 
@@ -118,6 +116,14 @@ namespace Program.Tests
             _project.Close();
             CloseFrame();
             _project = SystemInstances.Engine.Projects.OpenProject(stPath, ProjectAttributes.Primary);
+        }
+
+        private static void BringToFront(Control control)
+        {
+            while (control != null && !(control is TabPage))
+                control = control.Parent;
+            ((TabControl)control.Parent).SelectedTab = (TabPage)control;
+            Pump(200);
         }
 
         /// <summary>Clicks Add PG on the page; in the dialog that opens, the rows of the PGNs are picked and OK clicked.</summary>
@@ -179,6 +185,25 @@ namespace Program.Tests
             IParameterSet host = ((IDeviceObject)SystemInstances.ObjectMgr.GetObjectToRead(_project.Handle, ecu).Object).Connectors.Cast<IConnector>().Single(c => c.ConnectorId == 0).HostParameterSet;
             Assert.Equal("65265", host.GetParameter(FIRST_TXPG_OFFLINE_ID + 1).SubElements["PGN"].Value);
             Assert.Equal(new[] { "65265:84,595" }, Listed(OpenPage(ecu, "Tx Signals", out view)));
+        }
+
+        [Fact]
+        public void EcuAddPgListsTheDatabaseJustPickedInTheManagersEditorLeftOpen()
+        {
+            Guid plc = Add(Guid.Empty, "4096", "1000 0001", "PLC");
+            Guid manager = Add(Add(plc, "15", "0000 000F", "CANbus"), "24", "0000 0018", "J1939_Manager");
+            Guid ecu = Add(manager, "25", "0000 0019", "ECU");
+
+            // The ECU's editor is open; the manager's is opened beside it and a database picked there.
+            DeviceEditorView ecuView, managerView;
+            IEditorPage txPage = OpenPage(ecu, "Tx Signals", out ecuView);
+            ComboBox database = Find<ComboBox>(OpenPage(manager, "J1939 Database", out managerView).Control, "_cbDatabase");
+            database.SelectedValue = Path.GetFileName(_stDatabase);
+            _frame.ValidateChildren();
+
+            // The ECU's editor tab is clicked: the manager's editor, left, commits its choice, which Add PG reads.
+            BringToFront(ecuView.Control);
+            Assert.Equal(new[] { "65265" }, AddPG(txPage, "65265"));
         }
     }
 }

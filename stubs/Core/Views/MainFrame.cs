@@ -66,6 +66,14 @@ namespace PELTELOR.ElreVia.Core.Views
             Disposed += (s, e) => SystemInstances.ObjectMgr.ObjectRemoved -= onRemoved;
             _viewArea.Enter += (s, e) => _bSideInFront = false;
             _sideArea.Enter += (s, e) => _bSideInFront = _sideArea.TabCount > 0;
+            // The editor whose page is left is committed, as the host commits a deactivated editor, so that the others
+            // read its changes (062: an ECU's Add PG lists the database that the J1939 manager's editor has just taken).
+            _viewArea.Deselected += (s, e) =>
+            {
+                IEditorView left = EditorViewOfPage(e.TabPage);
+                if (left != null && SystemInstances.Engine.EditorManager.GetEditors().Contains(left.Editor))
+                    SystemInstances.Engine.EditorManager.SaveEditor(left.Editor, true);
+            };
             _viewArea.SelectedIndexChanged += (s, e) =>
             {
                 _bSideInFront = false;
