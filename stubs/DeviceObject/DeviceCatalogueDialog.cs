@@ -59,12 +59,22 @@ namespace PELTELOR.ElreVia.DeviceObject
             CancelButton = cancel;
         }
 
-        /// <summary>The selected device's name as an identifier becomes the new device's name.</summary>
+        /// <summary>Where set, the parent (Guid.Empty: the top) under which the proposed name is made unique.</summary>
+        internal Guid? NameParentGuid { get; set; }
+
+        /// <summary>The selected device's name as an identifier becomes the new device's name (with a number
+        /// where a device under the parent has it).</summary>
         private void OnSelectionChanged(object sender, EventArgs e)
         {
             IDeviceDescription device = _catalogue.SelectedDevice;
-            if (device != null)
-                _name.Text = Regex.Replace(device.DeviceInfo.Name, "[^A-Za-z0-9_]+", "_");
+            if (device == null)
+                return;
+            string stName = Regex.Replace(device.DeviceInfo.Name, "[^A-Za-z0-9_]+", "_");
+            Guid conflicting;
+            if (NameParentGuid.HasValue && SystemInstances.Engine.Projects.PrimaryProject != null)
+                stName = SystemInstances.ObjectMgr.GetUniqueName(SystemInstances.Engine.Projects.PrimaryProject.Handle, NameParentGuid.Value,
+                    new DeviceObject(device.DeviceIdentification).Namespace, stName, out conflicting);
+            _name.Text = stName;
         }
 
         public IDeviceDescription SelectedDevice

@@ -121,10 +121,11 @@ namespace PELTELOR.ElreVia.DeviceObject
         }
 
         /// <summary>Asks for the device (and its name); null where the user cancels.</summary>
-        protected static IDeviceDescription AskDevice(AddDeviceContext context, string stTitle, string[] interfaces, bool bWithName, out string stName)
+        protected static IDeviceDescription AskDevice(AddDeviceContext context, string stTitle, string[] interfaces, bool bWithName, out string stName, Guid? nameParentGuid = null)
         {
             using (DeviceCatalogueDialog dialog = new DeviceCatalogueDialog(stTitle, context, interfaces, bWithName))
             {
+                dialog.NameParentGuid = nameParentGuid;
                 stName = null;
                 if (dialog.ShowDialog(SystemInstances.FrameForm) != DialogResult.OK || dialog.SelectedDevice == null)
                     return null;
@@ -167,7 +168,7 @@ namespace PELTELOR.ElreVia.DeviceObject
         protected string[] AskAddOrInsert(AddDeviceContext context, Guid parentGuid, int nIndex, string[] interfaces)
         {
             string stName;
-            IDeviceDescription device = AskDevice(context, Name, interfaces, true, out stName);
+            IDeviceDescription device = AskDevice(context, Name, interfaces, true, out stName, parentGuid);
             if (device == null)
                 return null;
             return new[] { SystemInstances.Engine.Projects.PrimaryProject.Handle.ToString(CultureInfo.InvariantCulture), parentGuid.ToString(), nIndex.ToString(CultureInfo.InvariantCulture) }

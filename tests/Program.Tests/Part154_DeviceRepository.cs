@@ -348,7 +348,8 @@ namespace Program.Tests
         }
 
         /// <summary>Add Device follows what the selected device takes: nothing on a CANbus with its one manager; under the
-        /// PLC its catalogue dialog stays open on a name the device refuses, and closes with a good one.</summary>
+        /// PLC its catalogue dialog proposes a name that no device there has, stays open on a name the device refuses, and
+        /// closes with a good one.</summary>
         [Fact]
         public void AddDeviceOffersNothingOnAFullBusAndItsDialogStaysOpenOnARefusedName()
         {
@@ -359,7 +360,7 @@ namespace Program.Tests
             try
             {
                 Guid parent = Guid.Empty;
-                Guid[] devices = new[] { new[] { "4096", "1000 0001", "PLC" }, new[] { "15", "0000 000F", "CANbus" }, new[] { "16", "0000 0010", "Manager" } }.Select(d =>
+                Guid[] devices = new[] { new[] { "4096", "1000 0001", "PLC" }, new[] { "15", "0000 000F", "Test_CANbus" }, new[] { "16", "0000 0010", "Manager" } }.Select(d =>
                 {
                     ((ICommandManager2)SystemInstances.Engine.CommandManager).ExecuteCommand(addDevice, project.Handle.ToString(), parent.ToString(), "-1", d[0], d[1], "1.0.0.0", d[2]);
                     return parent = SystemInstances.ObjectMgr.GetAllObjects(project.Handle, d[2]).Single();
@@ -376,6 +377,7 @@ namespace Program.Tests
                 MessageRecorder messages = (MessageRecorder)SystemInstances.Engine.MessageService;
                 int nErrors = messages.Errors.Count;
                 bool bStayedOpen = false;
+                string stProposed = null;
                 using (Timer timer = new Timer { Interval = 200 })
                 {
                     timer.Tick += (s, e) =>
@@ -387,6 +389,7 @@ namespace Program.Tests
                         TreeTableView view = Field<TreeTableView>(((DeviceCatalogueDialog)dialog).Controls.OfType<Control>().First(c => c is IDeviceCatalogue), "_devicesView");
                         view.GetViewNode(FindNode(view, "Test CANbus")).Selected = true;
                         TextBox name = AllControls(dialog).OfType<TextBox>().Single();
+                        stProposed = name.Text;
                         Button ok = AllControls(dialog).OfType<Button>().Single(b => b.Text == command.Name);
                         name.Text = "1 bad";
                         ok.PerformClick();
@@ -396,6 +399,7 @@ namespace Program.Tests
                     };
                     timer.Start();
                     string[] arguments = command.CreateBatchArguments();
+                    Assert.Equal("Test_CANbus_1", stProposed);
                     Assert.True(bStayedOpen);
                     Assert.Equal("The name '1 bad' is invalid.", messages.Errors.Last());
                     Assert.Equal(new[] { devices[0].ToString(), "15", "0000 000F", "1.0.0.0", "CAN2" }, arguments.Skip(1).Where((a, i) => i != 1).ToArray());
