@@ -379,6 +379,28 @@ namespace Program.Tests
             }
         }
 
+        static System.Collections.Generic.IEnumerable<TreeTableViewNode> Rows(TreeTableViewNodeCollection nodes)
+        {
+            return nodes.Cast<TreeTableViewNode>().SelectMany(n => new[] { n }.Concat(Rows(n.Nodes)));
+        }
+
+        [Fact]
+        public void ASecondCompareShowsTheTreeExpandedAsTheFirstWasLeft()
+        {
+            using (EditorFrame f = new EditorFrame())
+            using (new Messages())
+            {
+                Guid pou = f.P.AddPou("Counter", "PROGRAM Counter\nVAR\n\tx : INT;\nEND_VAR");
+                string stOther = OtherFile(f, pou, "x := 2;", "x := 1;", "F.project");
+                FindControl<TreeTableView>(Compare(f, stOther, false)).ExpandAll();
+                f.Frame.CloseView(f.Frame.OpenView(DiffViewFactory, null));
+
+                TreeTableView tree = FindControl<TreeTableView>(Compare(f, stOther, false));
+                Assert.Contains(Rows(tree.Nodes), n => n.Nodes.Count > 0);
+                Assert.All(Rows(tree.Nodes).Where(n => n.Nodes.Count > 0), n => Assert.True(n.Expanded));
+            }
+        }
+
         [Fact]
         public void IgnoreWhitespaceLeavesOutAWhitespaceOnlyChange()
         {

@@ -69,6 +69,12 @@ namespace PELTELOR.ElreVia.Controls.Controls
 
         public bool Expanded { get; internal set; }
 
+        /// <summary>The row shown now for the row's model node (this row, unless the view rebuilt its rows since).</summary>
+        private TreeTableViewNode Shown
+        {
+            get { return (ModelNode != null ? View.GetViewNode(ModelNode) : null) ?? this; }
+        }
+
         /// <summary>Shows the child rows; AfterExpand tells of it (with the row as it is shown now).</summary>
         /// <summary>Ends the edit of the cell (bCancel: drops the edited value).</summary>
         public void EndEdit(int nColumnIndex, bool bCancel)
@@ -86,6 +92,8 @@ namespace PELTELOR.ElreVia.Controls.Controls
         public void Expand()
         {
             Expanded = true;
+            // A row that the view has shown again since (an expand or collapse rebuilds the rows) expands its new row.
+            Shown.Expanded = true;
             View.Rebuild();
             View.RaiseAfterExpand(View.GetViewNode(ModelNode) ?? this);
         }
@@ -117,6 +125,7 @@ namespace PELTELOR.ElreVia.Controls.Controls
         public void Collapse()
         {
             Expanded = false;
+            Shown.Expanded = false;
             View.Rebuild();
             View.RaiseAfterCollapse(View.GetViewNode(ModelNode) ?? this);
         }
