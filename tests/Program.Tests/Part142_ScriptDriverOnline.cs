@@ -4,6 +4,7 @@ using System.IO;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Messages;
+using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Online;
 using PELTELOR.ElreVia.OnlineManager;
 using PELTELOR.ElreVia.ScriptEngine;
@@ -111,6 +112,27 @@ namespace Program.Tests
                 "print(app.is_logged_in)\n");
 
             Assert.Equal(new[] { "True True", "True", "42", "7", "5", "True", "False" }, texts.ToArray());
+        }
+
+        [Fact]
+        public void ScriptListsTheForcedExpressions()
+        {
+            _project.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\n\tx : INT;\nEND_VAR\n");
+            IObjectFactory factory = (IObjectFactory)ComponentManager.Singleton.CreateInstance(Part109_GVLObject.GvlFactory);
+            Guid gvl = SystemInstances.ObjectMgr.AddObject(_project.Project.Handle, _project.Application, Guid.NewGuid(), factory.Create(), "GVL", -1);
+            factory.ObjectCreated(_project.Project.Handle, gvl);
+            Part109_GVLObject.SetText(_project.Project, gvl, "VAR_GLOBAL\r\n\tg : INT;\r\nEND_VAR");
+            List<string> texts = RunScript(AddLocalGateway() +
+                "app = online.create_online_application(proj.find('Application', True)[0])\n" +
+                "app.login(OnlineChangeOption.Never, True)\n" +
+                "app.set_prepared_value('GVL.g', '7')\n" +
+                "app.force_prepared_values()\n" +
+                "print(list(app.get_forced_expressions()))\n" +
+                "app.unforce_all_values()\n" +
+                "print(list(app.get_forced_expressions()))\n" +
+                "app.logout()\n");
+
+            Assert.Equal(new[] { "['GVL.g']", "[]" }, texts.ToArray());
         }
 
         [Fact]

@@ -172,6 +172,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                 if (variable.GetFlag(VarFlag.Temp) || variable.GetFlag(VarFlag.IN_OUT) || variable.GetFlag(VarFlag.IsConstant))
                     continue;
                 LayoutVariable(stPath + "." + variable.OrgName, variable, variable.Type, nDepth);
+                if (nDepth == 0 && variable is DeclaredVariable)
+                    ((DeclaredVariable)variable).DataLocation = new DataLocation(DATA_AREA, _slots[stPath + "." + variable.OrgName].Offset, false);
             }
         }
 

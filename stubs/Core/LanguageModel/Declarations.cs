@@ -426,11 +426,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             get { return Type as ICompiledType; }
         }
 
-        /// <summary>Only a compiler places variables.</summary>
-        public IDataLocation DataLocation
-        {
-            get { return null; }
-        }
+        /// <summary>Where the compile context placed the variable of a program or global variable list (absolute, in
+        /// its data area); null for other variables.</summary>
+        public IDataLocation DataLocation { get; internal set; }
 
         public bool GetFlag(VarFlag flag)
         {
