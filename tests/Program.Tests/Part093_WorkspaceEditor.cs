@@ -109,5 +109,35 @@ namespace Program.Tests
 
             Assert.Equal(bNew, TextEditorOptions["EolMarkers"]);
         }
+
+        [Fact]
+        public void ProjectSettingsOpensAtTheSamePlaceEachTime()
+        {
+            SystemInstances.Engine.Projects.CreateProject(_stFolder, "Place", ProjectAttributes.Primary);
+            ICommand command = (ICommand)ComponentManager.Singleton.CreateInstance(WorkspaceCommand);
+            _frame.Show();
+            System.Collections.Generic.List<System.Drawing.Point> places = new System.Collections.Generic.List<System.Drawing.Point>();
+            Timer timer = new Timer { Interval = 300 };
+            timer.Tick += (s, e) =>
+            {
+                Form dialog = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal);
+                if (dialog == null || !dialog.Visible)
+                    return;
+                places.Add(dialog.Location);
+                dialog.DialogResult = DialogResult.Cancel;
+            };
+            timer.Start();
+            try
+            {
+                command.ExecuteBatch(new string[0]);
+                command.ExecuteBatch(new string[0]);
+            }
+            finally
+            {
+                timer.Dispose();
+            }
+            Assert.Equal(2, places.Count);
+            Assert.Equal(places[0], places[1]);
+        }
     }
 }

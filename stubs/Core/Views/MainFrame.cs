@@ -794,6 +794,10 @@ namespace PELTELOR.ElreVia.Core.Views
             editor.SetObject(mos.ProjectHandle, mos.ObjectGuid);
             editor.Reload();
             SystemInstances.Engine.EditorManager.AddEditor(editor);
+            // A dialog that names no position opens centred over the frame, as Tools > Options does (Mono puts each
+            // new form further down the screen).
+            if (modal.Form.StartPosition == FormStartPosition.WindowsDefaultLocation)
+                modal.Form.StartPosition = FormStartPosition.CenterParent;
             try
             {
                 bool bCommit = modal.Form.ShowDialog(this) == DialogResult.OK;
