@@ -146,8 +146,15 @@ namespace Program.Tests
             Assert.Equal("Current user: Nobody", status.Text);
 
             string[] arguments = null;
-            WithDialogs(() => arguments = login.CreateBatchArguments(), Answer<PlainLoginDialog>(Login("Ann", "s3cret")));
+            string stProject = null;
+            WithDialogs(() => arguments = login.CreateBatchArguments(), Answer<PlainLoginDialog>(dialog =>
+            {
+                stProject = Field<ComboBox>(dialog, "_projectComboBox").Text;
+                Login("Ann", "s3cret")(dialog);
+            }));
             login.ExecuteBatch(arguments);
+            // The dialog names the project by its file name.
+            Assert.Equal("Project: Users", stProject);
             Assert.Equal("Current user: Ann", status.Text);
             Assert.Empty(_messages.Errors);
         }
