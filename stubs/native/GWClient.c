@@ -565,6 +565,8 @@ typedef struct
     struct { uint16_t area; uint32_t offset; uint32_t ncondition; uint8_t condition[64]; } breakpoints[32];
     uint16_t halt_area;        /* the code position where it halted last */
     uint32_t halt_offset;
+    char info[5][64];          /* the last download's project name, version, author, description, profile */
+    uint32_t build_time;       /* and its last modification (seconds since 1970) */
 } app_t;
 
 static struct
@@ -766,6 +768,39 @@ static void app_download(const request *rq, reply *rp)
         app->nforces = app->nbreakpoints = 0;
         app->state = APP_STOP;
     }
+    /* The application's information (node 129: name 6, version 7, author 3, description 5, profile 26,
+     * build time 4). */
+    span info = find_tag(rq->content, 129);
+    static const uint32_t info_tags[5] = { 6, 7, 3, 5, 26 };
+    for (int i = 0; info.p && i < 5; i++)
+        if (find_tag(info, info_tags[i]).p)
+            get_string(find_tag(info, info_tags[i]), app->info[i], sizeof app->info[i]);
+    span build_time = find_tag(info, 4);
+    if (build_time.p)
+        app->build_time = get_u32(&build_time);
+}
+
+/* Application 2/41: the information of the application of the name (node 129, tag 16), as its last download
+ * gave it: node 135 with the project name (1), version (2), last modification (3), author (4), description
+ * (5) and profile (6). */
+static void app_info(const request *rq, reply *rp)
+{
+    char name[64];
+    get_string(find_tag(find_tag(rq->content, 129), 16), name, sizeof name);
+    app_t *app = find_app(name);
+    if (!app)
+    {
+        put_u16_tag(rp, TAG_ERROR, E_NO_OBJECT);
+        return;
+    }
+    uint32_t t = begin_tag(rp, 135);
+    put_string_tag(rp, 1, app->info[0]);
+    put_string_tag(rp, 2, app->info[1]);
+    put_u32_tag(rp, 3, app->build_time);
+    put_string_tag(rp, 4, app->info[2]);
+    put_string_tag(rp, 5, app->info[3]);
+    put_string_tag(rp, 6, app->info[4]);
+    end_tag(rp, t);
 }
 
 /* Application 2/2: the logout of the application's session (tag 0). */
@@ -3070,6 +3105,7 @@ static const struct
     { 2, 24, app_list },
     { 2, 32, app_release_forces },
     { 2, 33, app_force_list },
+    { 2, 41, app_info },
     { 3, 1, monitoring_read },
     { 3, 2, monitoring_write },
     { 3, 3, monitoring_force },

@@ -135,6 +135,26 @@ namespace Program.Tests
             Assert.Equal(new[] { "['GVL.g']", "[]" }, texts.ToArray());
         }
 
+        /// <summary>The information that the device editor's Applications page shows by Details: what the download gave.</summary>
+        [Fact]
+        public void DeviceGivesTheApplicationInformationOfTheDownload()
+        {
+            _project.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\n\tx : INT;\nEND_VAR\n");
+            RunScript(AddLocalGateway() + "online.create_online_application(proj.find('Application', True)[0]).login(OnlineChangeOption.Never, True)\n");
+            IOnlineApplication application = SystemInstances.OnlineMgr.GetApplication(_project.Application);
+            try
+            {
+                IOnlineApplicationInfo info = ((IOnlineApplication10)application).ReadApplicationInfo();
+
+                Assert.Equal(Path.GetFileNameWithoutExtension(_project.Project.Path), info.ProjectName);
+                Assert.Equal(ComponentManager.Singleton.ActiveProfileName, info.Profile);
+            }
+            finally
+            {
+                application.Logout();
+            }
+        }
+
         [Fact]
         public void FolderIsNoApplication()
         {
