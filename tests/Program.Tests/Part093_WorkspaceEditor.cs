@@ -131,13 +131,15 @@ namespace Program.Tests
             {
                 command.ExecuteBatch(new string[0]);
                 command.ExecuteBatch(new string[0]);
+                // File > Page Setup shows the same dialog at its page.
+                ((ICommand)ComponentManager.Singleton.CreateInstance(new Guid("{85E0C017-3844-4550-9668-09CC4BAF5611}"))).ExecuteBatch(new string[0]);
             }
             finally
             {
                 timer.Dispose();
             }
-            Assert.Equal(2, places.Count);
-            Assert.Equal(places[0], places[1]);
+            Assert.Equal(3, places.Count);
+            Assert.All(places, p => Assert.Equal(places[0], p));
         }
     }
 }
