@@ -1,4 +1,6 @@
 using System;
+using System.Linq;
+using System.Windows.Forms;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Objects;
@@ -55,6 +57,35 @@ namespace Program.Tests
             _f.P.Reopen();
             view = _f.Open(action);
             Assert.Contains("x := 1;", EditorFrame.Text(view.Panes[0]));
+        }
+
+        [Fact]
+        public void AddObjectMethodFromTheMenuWhileTheBlocksEditorHoldsAChangeAddsTheMethod()
+        {
+            Guid fb = _f.P.AddPou("FB1", "FUNCTION_BLOCK FB1\nVAR\nEND_VAR\n");
+            EditorFrame.Type(_f.Open(fb).Panes[1], "x := 1;");
+            _f.P.Project.SelectedSVNodes = new[] { SystemInstances.ObjectMgr.GetStructuredView(_f.P.Project.Handle, new Guid("{D9B2B2CC-EA99-4c3b-AA42-1E5C49E65B84}")).GetNode(fb) };
+            ToolStripMenuItem menu = _f.Frame.Menus.Single(m => m.Text == "Object");
+            menu.ShowDropDown();
+            ToolStripItem method = menu.DropDownItems.OfType<ToolStripMenuItem>().Single(i => i.Text == "Add Object").DropDownItems.Cast<ToolStripItem>().Single(i => i.Text == "Method...");
+            menu.HideDropDown();
+            Timer timer = new Timer { Interval = 200 };
+            timer.Tick += (s, e) =>
+            {
+                Form dialog = Application.OpenForms.Cast<Form>().LastOrDefault(d => d.Modal);
+                if (dialog == null)
+                    return;
+                timer.Stop();
+                dialog.Controls.Find("_nameTextBox", true).Single().Text = "M1";
+                ((Button)dialog.AcceptButton).PerformClick();
+                if (dialog.Visible)
+                    dialog.Close();
+            };
+            timer.Start();
+            method.PerformClick();
+            timer.Dispose();
+
+            Assert.Equal(new[] { "M1" }, _f.P.Children(fb));
         }
     }
 }

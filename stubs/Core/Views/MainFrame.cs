@@ -508,6 +508,7 @@ namespace PELTELOR.ElreVia.Core.Views
                     {
                         string[] arguments = command is IListCommand3 ? ((IListCommand3)command).CreateBatchArguments(nIndex, bContextMenu) : command.CreateBatchArguments(nIndex);
                         RestoreFocus();
+                        Engine.CommandManager.CommitEditors();
                         if (arguments != null)
                             command.ExecuteBatch(arguments);
                     }
