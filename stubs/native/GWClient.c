@@ -540,7 +540,8 @@ static void put_string_tag(reply *r, uint32_t id, const char *text)
 enum
 {
     E_OK = 0, E_FAILED = 1, E_PARAMETER = 2, E_NO_OBJECT = 16, E_DUPLICATE = 18, E_NOT_SUPPORTED = 24,
-    E_INVALID_SESSION = 28, E_VERSION_MISMATCH = 31, E_TYPE_MISMATCH = 32, E_ID_MISMATCH = 33
+    E_INVALID_SESSION = 28, E_VERSION_MISMATCH = 31, E_TYPE_MISMATCH = 32, E_ID_MISMATCH = 33,
+    E_UNKNOWN_CMD_GROUP = 769, E_UNKNOWN_CMD = 770
 };
 
 /* The application states as 153 numbers them (stubs/Core/Online ApplicationState): stopped, running,
@@ -3182,13 +3183,17 @@ static int answer(const uint8_t *request_data, uint32_t n, reply *rp)
     uint32_t start = rp->len;
     trace_cycle();
     handler fn = NULL;
+    int group_known = 0;
     for (size_t i = 0; i < sizeof s_handlers / sizeof s_handlers[0]; i++)
+    {
+        group_known |= s_handlers[i].group == (rq.group & 0x7F);
         if (s_handlers[i].group == (rq.group & 0x7F) && s_handlers[i].cmd == rq.cmd)
             fn = s_handlers[i].fn;
+    }
     if (fn)
         fn(&rq, rp);
-    else
-        put_u16_tag(rp, TAG_NOT_SUPPORTED, E_NOT_SUPPORTED);
+    else /* the layer 7 errors of an unknown command group and of an unknown command */
+        put_u16_tag(rp, TAG_NOT_SUPPORTED, group_known ? E_UNKNOWN_CMD : E_UNKNOWN_CMD_GROUP);
     uint32_t length = rp->len - start;
     if (rp->len > rp->cap)
         return 258; /* message too large */

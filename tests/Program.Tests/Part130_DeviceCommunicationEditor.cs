@@ -169,6 +169,31 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void PlcShellCommandTheDeviceDoesNotKnowEndsWithAnError()
+        {
+            Guid plc = AddPlc();
+            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_project.Handle, plc);
+            ((IDeviceObject)mo.Object).CommunicationSettings.Gateway = _gateway.GatewayGuid;
+            ((IDeviceObject)mo.Object).CommunicationSettings.Address = _gateway.Driver.CreateDeviceAddress("0001");
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+            IOnlineDevice9 device = (IOnlineDevice9)(SystemInstances.OnlineMgr.GetOnlineDevice(plc) ?? SystemInstances.OnlineMgr.CreateOnlineDevice(plc));
+            device.Connect();
+            try
+            {
+                // As the PLC Shell page runs a command (it waits until the command ends): the stand-in device has no shell.
+                IPLCShellServiceHandler shell = device.CreatePLCShellServiceHandler();
+                IAsyncResult result = shell.BeginExecuteShellCommand(null, shell, "?");
+
+                Assert.True(result.AsyncWaitHandle.WaitOne(5000));
+                Assert.Equal("The device does not know the PLC shell service.", Assert.ThrowsAny<Exception>(() => shell.EndExecuteShellCommand(result)).Message);
+            }
+            finally
+            {
+                device.Disconnect();
+            }
+        }
+
+        [Fact]
         public void UsersPageDownloadKeepsTheUserOnTheDeviceForTheNextUpload()
         {
             Guid plc = AddPlc();

@@ -221,12 +221,9 @@ namespace PELTELOR.ElreVia.OnlineManager
 					else if (tag.TagId == 65407)
 					{
 						UInt16 error = tag.ReadUShort();
-						// Codes 769 and 770 map to the unknown-service message.
-						if (error == 770 || error == 769)
-						{
-							handler.Exception = new System.Exception(SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "PlcShellErr_UnknownService"));
-							handler.Complete();
-						}
+						// Codes 769 and 770 map to the unknown-service message, any other to the failed one.
+						handler.Exception = new System.Exception(SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), error == 770 || error == 769 ? "PlcShellErr_UnknownService" : "PlcShellErr_ExecuteCommandFailed"));
+						handler.Complete();
 						return;
 					}
 					else 
