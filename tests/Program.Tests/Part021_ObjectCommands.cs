@@ -196,6 +196,41 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void AddObjectOpensAtTheSamePlaceEachTime()
+        {
+            using (LanguageObjectProject p = new LanguageObjectProject())
+            using (MainFrame frame = new MainFrame())
+            {
+                p.Project.SelectedSVNodes = new[] { SystemInstances.ObjectMgr.GetStructuredView(p.Project.Handle, new Guid("{D9B2B2CC-EA99-4c3b-AA42-1E5C49E65B84}")).GetNode(p.Application) };
+                SystemInstances.Engine.Frame = frame;
+                frame.Show();
+                System.Collections.Generic.List<System.Drawing.Point> places = new System.Collections.Generic.List<System.Drawing.Point>();
+                Timer timer = new Timer { Interval = 300 };
+                timer.Tick += (s, e) =>
+                {
+                    Form dialog = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal);
+                    if (dialog == null || !dialog.Visible)
+                        return;
+                    places.Add(dialog.Location);
+                    dialog.DialogResult = DialogResult.Cancel;
+                };
+                timer.Start();
+                try
+                {
+                    ((ICommand)ComponentManager.Singleton.CreateInstance(AddObject)).ExecuteBatch(new[] { "false" });
+                    ((ICommand)ComponentManager.Singleton.CreateInstance(AddObject)).ExecuteBatch(new[] { "false" });
+                }
+                finally
+                {
+                    timer.Dispose();
+                    SystemInstances.Engine.Frame = null;
+                }
+                Assert.Equal(2, places.Count);
+                Assert.Equal(places[0], places[1]);
+            }
+        }
+
+        [Fact]
         public void SetActiveApplicationIsOfferedOnlyForApplications()
         {
             Platform.Start();
