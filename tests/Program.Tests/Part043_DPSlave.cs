@@ -103,7 +103,10 @@ namespace Program.Tests
         public void ConfigPageKeepsTheStationAddressAfterSaveAndReopen()
         {
             Guid slave = AddSlave();
+            int nInformations = ((MessageRecorder)SystemInstances.Engine.MessageService).Informations.Count;
             DeviceEditorView view = Open(slave);
+            // The modular station's page binds its lengths (244 bytes) without an exception told.
+            Assert.Equal(nInformations, ((MessageRecorder)SystemInstances.Engine.MessageService).Informations.Count);
             IEditorPage page = view.ConnectorEditors.Pages.Single();
             Assert.Equal("DPSlaveDeviceConfigPage", ((IEditorPageAppearance)page).PageIdentifier);
             Assert.Equal(2, Address(page).Value);

@@ -52,6 +52,8 @@ namespace PELTELOR.ElreVia.DeviceEditorProfibusSlave.EditorPages
 				maxOutputLenNumericUpDown.Visible = false;
 				maxInputLenLabel.Visible = false;
 				maxOutputLenLabel.Visible = false;				
+				// The hidden boxes still take the bound lengths (e.g. 244): under Mono a bound value beyond Maximum throws.
+				maxInputLenNumericUpDown.Maximum = maxOutputLenNumericUpDown.Maximum = ushort.MaxValue;
 			}
 			else
 			{
