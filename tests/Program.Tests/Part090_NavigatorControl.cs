@@ -186,6 +186,16 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void ObjectAddedLaterTakesItsSortedPlaceAmongTheShownOnes()
+        {
+            Guid second = AddFolder("B");
+            INavigatorControl navigator = ShowNavigator();
+            Guid first = AddFolder("A");
+            Application.DoEvents();
+            Assert.Equal(new[] { first, second }, navigator.AllSVNodes.Where(n => n.IsFolder).Select(n => n.ObjectGuid));
+        }
+
+        [Fact]
         public void PouCopiedInTheDevicesViewAndPastedOnItsApplicationGivesASecondPouEqualToIt()
         {
             _project.Close();

@@ -272,6 +272,17 @@ namespace PELTELOR.ElreVia.NavigatorControl
 			return (_childObjectGuids.Count - 1);
 		}
 
+		/// <summary>Inserts the object GUID at the index of the child list (at the end where the index is past it).</summary>
+		public void InsertChild(int nIndex, Guid childObjectGuid)
+		{
+			AddChild(childObjectGuid);
+			if (nIndex >= 0 && nIndex < _childObjectGuids.Count - 1)
+			{
+				_childObjectGuids.RemoveAt(_childObjectGuids.Count - 1);
+				_childObjectGuids.Insert(nIndex, childObjectGuid);
+			}
+		}
+
 		/// <summary>
 		/// Removes the specified object GUID from the child list.
 		/// </summary>

@@ -286,7 +286,7 @@ namespace PELTELOR.ElreVia.NavigatorControl
 		}
 
 		/// <summary>Adds the node of the object and its children below parent, unless the filter hides it.</summary>
-		private ObjectNode AddSubtree(IProjectModelNode pmNode, ITreeTableNode parent)
+		private ObjectNode AddSubtree(IProjectModelNode pmNode, ITreeTableNode parent, int nIndex = -1)
 		{
 			if (_callback != null)
 			{
@@ -297,9 +297,9 @@ namespace PELTELOR.ElreVia.NavigatorControl
 			ObjectNode objectNode = new ObjectNode(this, pmNode.ObjectGuid, parent);
 			_objectNodes[pmNode.ObjectGuid] = objectNode;
 			if (parent is ObjectNode)
-				((ObjectNode)parent).AddChild(pmNode.ObjectGuid);
+				((ObjectNode)parent).InsertChild(nIndex, pmNode.ObjectGuid);
 			else
-				((TopLevelNode)parent).AddChild(pmNode.ObjectGuid);
+				((TopLevelNode)parent).InsertChild(nIndex, pmNode.ObjectGuid);
 			foreach (IProjectModelNode childPMNode in Sorted(pmNode.Children))
 				AddSubtree(childPMNode, objectNode);
 			return objectNode;
@@ -359,7 +359,11 @@ namespace PELTELOR.ElreVia.NavigatorControl
 				_bRefillQueued = true;
 				return;
 			}
-			ObjectNode objectNode = AddSubtree(pmNode, parent);
+			// The node goes where the comparer puts it among the shown siblings (a device inserted before another).
+			int nIndex = 0;
+			while (nIndex < parent.ChildCount && _nodeComparer.Compare(GetPMNode(((ObjectNode)parent.GetChild(nIndex)).ObjectGuid), pmNode) <= 0)
+				nIndex++;
+			ObjectNode objectNode = AddSubtree(pmNode, parent, nIndex);
 			if (objectNode == null)
 				return;
 			RaiseInserted(new TreeTableModelEventArgs(parent, parent.GetIndex(objectNode), objectNode));
