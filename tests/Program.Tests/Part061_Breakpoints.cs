@@ -383,6 +383,38 @@ namespace Program.Tests
             }
         }
 
+        [Fact]
+        public void ToggleBreakpointWithTheCaretInsideTheStatementSetsItsBreakpointAndClearsIt()
+        {
+            Guid pou = _f.P.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\nx : INT;\nEND_VAR\n");
+            IEditorView editor = _f.Open(pou);
+            EditorFrame.Type(editor.Panes[1], "x := x + 1;");
+            _f.P.Project.ActiveApplication = _f.P.Application;
+            IGateway gateway = Login(_f.P, false, "");
+            PELTELOR.ElreVia.Core.Commands.ICommand login = (PELTELOR.ElreVia.Core.Commands.ICommand)ComponentManager.Singleton.CreateInstance(new Guid("{3A1F6C20-8E4B-4D7A-9B52-0C6E1D2F3A41}"));
+            PELTELOR.ElreVia.Core.Commands.ICommand toggle = (PELTELOR.ElreVia.Core.Commands.ICommand)ComponentManager.Singleton.CreateInstance(new Guid("{16992649-CE8C-42ab-8650-1FC941F95AFE}"));
+            IOnlineApplication application = SystemInstances.OnlineMgr.GetApplication(_f.P.Application);
+            try
+            {
+                login.ExecuteBatch(login.CreateBatchArguments());
+                EditorFrame.Pump();
+                // The caret after "x :=", as a click there puts it.
+                EditorFrame.SynEd(editor.Panes[1]).CaretPosition = 5;
+                _f.Frame.EditorViewInFront = editor;
+
+                toggle.ExecuteBatch(new string[0]);
+                Assert.Single(Manager.GetBreakpoints(_f.P.Application));
+                toggle.ExecuteBatch(new string[0]);
+                Assert.Empty(Manager.GetBreakpoints(_f.P.Application));
+            }
+            finally
+            {
+                if (application.IsLoggedIn)
+                    application.Logout();
+                ((OnlineManager)SystemInstances.OnlineMgr).RemoveGateway(gateway.GatewayGuid);
+            }
+        }
+
         /// <summary>The text of the object's node in the Devices view (part 068's rendering).</summary>
         static string NodeText(Guid guid, int nHandle)
         {

@@ -199,9 +199,11 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             get { return m_breakpoints[nIndex]; }
         }
 
+        /// <summary>The position whose source (its line, from its offset over its length) holds the given one.</summary>
         public IBreakpoint FindBySourcePosition(ISourcePosition position)
         {
-            return m_breakpoints.FirstOrDefault(bp => bp.Position != null && bp.Position.Position == position.Position && bp.Position.PositionOffset == position.PositionOffset);
+            return m_breakpoints.FirstOrDefault(bp => bp.Position != null && bp.Position.Position == position.Position
+                && position.PositionOffset >= bp.Position.PositionOffset && position.PositionOffset <= bp.Position.PositionOffset + bp.Position.Length);
         }
 
         /// <summary>The stand-in's positions have no calls.</summary>
