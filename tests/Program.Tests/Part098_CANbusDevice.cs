@@ -274,6 +274,10 @@ namespace Program.Tests
                 DeviceEditorView view;
                 IEditorPage[] pages = Open(project, parent, frame, out view);
                 Assert.Equal(new[] { "General", "Object Dictionary", "Receive PDOs", "Send PDOs" }, pages.Select(p => p.PageName));
+                // The PDO list fills the view of its page (it kept a default size of 150 x 150 in the corner).
+                Control pdoView = pages[3].Control.Controls.Find("_pdoView", true).First();
+                pdoView.PerformLayout();
+                Assert.Equal(pdoView.ClientSize, pdoView.Controls.Find("_pdoView", false).Single().Size);
                 NumericUpDown nodeId = (NumericUpDown)pages[0].Control.Controls.Find("_numNodeId", true).Single();
                 Assert.Equal(16, nodeId.Value);
                 nodeId.Value = 5;
