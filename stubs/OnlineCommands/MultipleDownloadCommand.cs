@@ -36,9 +36,12 @@ namespace PELTELOR.ElreVia.OnlineCommands
 
         public string[] BatchCommand { get { return new[] { "online", "multipledownload" }; } }
 
+        /// <summary>From the Online menu: the primary project's active application.</summary>
         public string[] CreateBatchArguments()
         {
-            return new string[0];
+            IProject project = SystemInstances.Engine.Projects.PrimaryProject;
+            IMetaObjectStub active = project != null && project.ActiveApplication != Guid.Empty ? SystemInstances.ObjectMgr.GetMetaObjectStub(project.Handle, project.ActiveApplication) : null;
+            return active == null ? new string[0] : new[] { DevicePrefixedName(project.Handle, active) };
         }
 
         public void ExecuteBatch(string[] arguments)

@@ -155,6 +155,27 @@ namespace Program.Tests
             }
         }
 
+        /// <summary>Online > Multiple Download... in the window: the active application is logged in to and downloaded.</summary>
+        [Fact]
+        public void MultipleDownloadOfTheMenuLogsInToTheActiveApplication()
+        {
+            _project.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\n\tx : INT;\nEND_VAR\n");
+            RunScript(AddLocalGateway());
+            _project.Project.ActiveApplication = _project.Application;
+            PELTELOR.ElreVia.Core.Commands.ICommand command = (PELTELOR.ElreVia.Core.Commands.ICommand)ComponentManager.Singleton.CreateInstance(new Guid("{FE09B175-5F71-413a-B5ED-253520184B64}"));
+            IOnlineApplication application = SystemInstances.OnlineMgr.GetApplication(_project.Application);
+            try
+            {
+                command.ExecuteBatch(command.CreateBatchArguments());
+
+                Assert.True(application.IsLoggedIn);
+            }
+            finally
+            {
+                application.Logout();
+            }
+        }
+
         [Fact]
         public void FolderIsNoApplication()
         {
