@@ -193,6 +193,18 @@ namespace Program.Tests
             }
         }
 
+        /// <summary>Device > Rename Active Device... of the communication page runs the rename command with the arguments
+        /// that the command asks for (the new name; none where no communication page is in front).</summary>
+        [Fact]
+        public void RenameActiveDeviceRunsTheCommandWithTheArgumentsItAsksFor()
+        {
+            Guid rename = new Guid("{A101E9EA-181F-4f34-B417-59E36089BF09}");
+            string[] arguments = ((ICommandManager3)SystemInstances.Engine.CommandManager).CreateStandardCommandBatchArguments(rename, false);
+
+            Assert.Equal(new[] { string.Empty }, arguments);
+            ((ICommandManager2)SystemInstances.Engine.CommandManager).ExecuteCommand(rename, arguments);
+        }
+
         [Fact]
         public void UsersPageDownloadKeepsTheUserOnTheDeviceForTheNextUpload()
         {

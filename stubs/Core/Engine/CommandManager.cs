@@ -10,9 +10,11 @@ namespace PELTELOR.ElreVia.Core.Engine
 {
     public class CommandManager : ICommandManager7
     {
+        /// <summary>The arguments that the command itself asks for (as the menu gets them).</summary>
         public string[] CreateStandardCommandBatchArguments(Guid commandGuid, bool bContextMenu)
         {
-            return new string[0];
+            ICommand command = GetCommand(commandGuid);
+            return command != null ? command.CreateBatchArguments() : new string[0];
         }
 
         private readonly Dictionary<Guid, ICommand> _commands = new Dictionary<Guid, ICommand>();

@@ -1162,6 +1162,11 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
                 // Update label and comboboxes
                 UpdatePlcDescription(GetActiveDeviceData());
             }
+            catch (Exception ex)
+            {
+                // The rename refused or failed (no connection, not supported) is told, as the classic page tells it.
+                SystemInstances.Engine.MessageService.Error(ex.Message);
+            }
             finally
             {
                 UpdateControlStates(true, null);
