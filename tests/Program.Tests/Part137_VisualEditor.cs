@@ -239,6 +239,33 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void XTypedInTheElementPropertiesMovesTheRectangle()
+        {
+            Guid propertyViewFactory = new Guid("{458169A4-3ABD-4340-AB70-8B75496D76AA}");
+            VisualEditor editor = Open();
+            Add(editor, Element(new Rectangle(20, 20, 100, 60), Color.Red, null));
+            Mouse(editor, "MouseDown", 50, 40);
+            Mouse(editor, "MouseUp", 50, 40);
+            ICommand command = SystemInstances.Engine.CommandManager.GetBatchCommand(new[] { "view", "elementproperties" });
+            command.ExecuteBatch(command.CreateBatchArguments());
+            IPropertyViewEx view = (IPropertyViewEx)_frame.GetViews(propertyViewFactory).Single();
+            System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew();
+            while (view.GetPropertyModelProvider() != editor && watch.ElapsedMilliseconds < 5000)
+                EditorFrame.Pump();
+            TreeTableView grid = Descendants(((IView)view).Control).OfType<TreeTableView>().Single();
+            Func<TreeTableViewNode, string> name = row => grid.Model.GetColumnRenderer(0).GetStringRepresentation(row, 0);
+            // The cell's text box gives the typed text.
+            grid.GetModelNode(Rows(grid.Nodes).Single(row => name(row) == "X")).SetValue(1, "200");
+            EditorFrame.Pump();
+            using (Bitmap bmp = new Bitmap(editor.Width, editor.Height))
+            {
+                editor.DrawToBitmap(bmp, new Rectangle(Point.Empty, bmp.Size));
+                Assert.Equal(Color.Red.ToArgb(), bmp.GetPixel(250, 50).ToArgb());
+                Assert.NotEqual(Color.Red.ToArgb(), bmp.GetPixel(70, 50).ToArgb());
+            }
+        }
+
+        [Fact]
         public void FillColourTypedInTheElementPropertiesIsKept()
         {
             Guid propertyViewFactory = new Guid("{458169A4-3ABD-4340-AB70-8B75496D76AA}");

@@ -110,6 +110,11 @@ namespace PELTELOR.ElreVia.Controls.Controls
         {
             if (nColumnIndex != 1 || PropertyItem == null)
                 return;
+            // A text typed for a property that holds a number is taken as a number of its type (a text that is
+            // none throws, and the grid shows why).
+            object old = PropertyItem.ObjectWrapper == null ? PropertyItem.DataObject : null;
+            if (value is string && old != null && old.GetType().IsPrimitive && !(old is bool) && !(old is char))
+                value = System.Convert.ChangeType(value, old.GetType(), System.Globalization.CultureInfo.CurrentCulture);
             if (PropertyItem.ObjectWrapper != null)
                 PropertyItem.ObjectWrapper.StandardObject = value;
             else
