@@ -321,6 +321,16 @@ namespace Program.Tests
             Assert.Equal(2, read.Columns);
             Assert.Equal("{Chapter}", ((TextCellContent)read.GetContent(0, 0)).Text);
             Assert.Equal("{Title} / Part 102", ((TextCellContent)read.GetContent(0, 1)).Text);
+
+            // Its edit dialog fits a 1280x1024 screen, every control inside its parent, each label on its field's row.
+            using (HeaderFooterDialog dlg = new HeaderFooterDialog())
+            {
+                Func<string, Control> field = stName => (Control)typeof(HeaderFooterDialog).GetField(stName, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dlg);
+                Assert.True(dlg.ClientSize.Height < 1000 && dlg.ClientSize.Width < 1200);
+                Assert.All(Descendants(dlg), c => Assert.True(c.Parent.ClientRectangle.Contains(c.Bounds), c.Name));
+                Assert.True(Math.Abs(field("_heightLabel").Top - field("_heightUpDown").Top) < 8 && field("_heightUpDown").Left > field("_heightLabel").Right);
+                Assert.True(field("_leftEdgeColorPicker").Top == field("_leftEdgeCheckBox").Top && field("_leftEdgeUnitLabel").Left >= field("_leftEdgeUpDown").Right);
+            }
         }
     }
 }
