@@ -41,7 +41,7 @@ namespace Program.Tests
         {
             Platform.Start();
             Directory.CreateDirectory(_stFolder);
-            foreach (string stFile in new[] { "TestPlc", "TestEtherCATMaster157" })
+            foreach (string stFile in new[] { "TestPlc", "TestEtherCATMaster", "TestEtherCATMaster157" })
                 Repository.ImportDevice(Path.Combine(Platform.BinFolder, "Data", "Devices", stFile + ".devdesc.xml"), null);
             _slaveId = InstallDescription();
             _project = SystemInstances.Engine.Projects.CreateProject(_stFolder, "EtherCAT", ProjectAttributes.Primary);
@@ -181,6 +181,23 @@ namespace Program.Tests
             // The destination MAC address (broadcast) and the cycle time come from the description's parameters.
             Assert.Equal("FF-FF-FF-FF-FF-FF", page.Controls.Find("_DeviceDest", true).Single().Text);
             Assert.Equal(4000m, ((NumericUpDown)page.Controls.Find("numericUpDown1", true).Single()).Value);
+        }
+
+        [Fact]
+        public void MasterPageOfTheSmallSampleMasterReadsItsParameters()
+        {
+            Guid plc = Add(Guid.Empty, "4096", "1000 0001", "1.0.0.0", "PLC");
+            Guid master = Add(plc, "64", "0000 0040", "1.0.0.0", "EtherCAT_Master");
+            _frame = new MainFrame();
+            SystemInstances.Engine.Frame = _frame;
+            _frame.Show();
+            DeviceEditorView view = Assert.IsType<DeviceEditorView>(_frame.OpenEditorView(SystemInstances.ObjectMgr.GetMetaObjectStub(_project.Handle, master), Guid.Empty, null));
+            Application.DoEvents();
+            Control page = view.ConnectorEditors.Pages.Single().Control;
+
+            // The page reads the image addresses and the autoconfig bit, which the sample description sets.
+            Assert.True(((CheckBox)page.Controls.Find("_checkAutoconfig", true).Single()).Checked);
+            Assert.Equal("FF-FF-FF-FF-FF-FF", page.Controls.Find("_DeviceDest", true).Single().Text);
         }
 
         [Fact]
