@@ -157,13 +157,49 @@ namespace Program.Tests
             DeviceEditorView view = Assert.IsType<DeviceEditorView>(_frame.OpenEditorView(SystemInstances.ObjectMgr.GetMetaObjectStub(_project.Handle, slave), Guid.Empty, null));
             Application.DoEvents();
 
-            // The slave's connector names the page; its rows: channel, direction, type, IEC address (automatic: none).
-            TabPage tab = view.Controls.OfType<TabControl>().Single().TabPages.Cast<TabPage>().Single(t => t.Tag is IoMappingEditorPage);
-            ListView channels = tab.Controls[0].Controls.OfType<ListView>().Single();
-            Assert.Equal(new[] { "Out1 | Output | USINT | ", "In1 | Input | UINT | " },
-                channels.Items.Cast<ListViewItem>().Select(i => string.Join(" | ", i.SubItems.Cast<ListViewItem.ListViewSubItem>().Select(s => s.Text))).ToArray());
+            // The slave's connector names the page; its rows: variable, channel, direction, type, IEC address (automatic: none).
+            Assert.Equal(new[] { " | Out1 | Output | USINT | ", " | In1 | Input | UINT | " }, MappingRows(view));
             // Adding the master (which selects its network adapter by name) left no error on its source address.
             Assert.DoesNotContain(SystemInstances.MessageStorage.Categories.SelectMany(c => SystemInstances.MessageStorage.GetMessages(c)), m => m.Text.Contains("Error set source mac ID"));
+        }
+
+        [Fact]
+        public void VariableTypedForAChannelStaysAfterSaveAndReopening()
+        {
+            Guid plc = Add(Guid.Empty, "4096", "1000 0001", "1.0.0.0", "PLC");
+            Guid master = Add(plc, "64", "0000 0157", "1.0.0.0", "EtherCAT_Master");
+            Guid slave = Add(master, _slaveId.Type.ToString(), _slaveId.Id, _slaveId.Version, "Slave1");
+            _frame = new MainFrame();
+            SystemInstances.Engine.Frame = _frame;
+            _frame.Show();
+            DeviceEditorView view = Assert.IsType<DeviceEditorView>(_frame.OpenEditorView(SystemInstances.ObjectMgr.GetMetaObjectStub(_project.Handle, slave), Guid.Empty, null));
+            Application.DoEvents();
+            DataGridView grid = view.Controls.OfType<TabControl>().Single().TabPages.Cast<TabPage>().Single(t => t.Tag is IoMappingEditorPage).Controls[0].Controls.OfType<DataGridView>().Single();
+            grid.CurrentCell = grid.Rows[1].Cells[0];
+            Assert.True(grid.BeginEdit(true));
+            grid.EditingControl.Text = "bIn1";
+            Assert.True(grid.EndEdit());
+            view.Save(true);
+            CloseFrame();
+
+            string stPath = _project.Path;
+            _project.Save();
+            _project.Close();
+            _project = SystemInstances.Engine.Projects.OpenProject(stPath, ProjectAttributes.Primary);
+            _frame = new MainFrame();
+            SystemInstances.Engine.Frame = _frame;
+            _frame.Show();
+            view = Assert.IsType<DeviceEditorView>(_frame.OpenEditorView(SystemInstances.ObjectMgr.GetMetaObjectStub(_project.Handle, slave), Guid.Empty, null));
+            Application.DoEvents();
+            Assert.Equal(new[] { " | Out1 | Output | USINT | ", "bIn1 | In1 | Input | UINT | " }, MappingRows(view));
+        }
+
+        /// <summary>The rows of the device editor's I/O Mapping page, its cells joined by " | ".</summary>
+        private static string[] MappingRows(DeviceEditorView view)
+        {
+            TabPage tab = view.Controls.OfType<TabControl>().Single().TabPages.Cast<TabPage>().Single(t => t.Tag is IoMappingEditorPage);
+            return tab.Controls[0].Controls.OfType<DataGridView>().Single().Rows.Cast<DataGridViewRow>()
+                .Select(r => string.Join(" | ", r.Cells.Cast<DataGridViewCell>().Select(c => c.Value))).ToArray();
         }
 
         [Fact]
