@@ -240,6 +240,23 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void RenamingAPouWhoseEditorHoldsATypedChangeKeepsTheNewNameInItsHeader()
+        {
+            Guid prg = AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\nEND_VAR\n");
+            _frame = new MainFrame();
+            SystemInstances.Engine.Frame = _frame;
+            _frame.Show();
+            IEditorView view = _frame.OpenEditorView(SystemInstances.ObjectMgr.GetMetaObjectStub(_project.Handle, prg), Guid.Empty, null);
+            EditorFrame.Pump();
+            EditorFrame.Type(view.Panes[0], "(* typed *)");
+
+            SystemInstances.ObjectMgr.RenameObject(_project.Handle, prg, "MAIN");
+            Assert.Equal("PROGRAM MAIN\nVAR\nEND_VAR\n(* typed *)", EditorFrame.Text(view.Panes[0]));
+            _frame.CloseView(view);
+            Assert.Equal("PROGRAM MAIN\nVAR\nEND_VAR\n(* typed *)", Declaration(SystemInstances.ObjectMgr.GetObjectToRead(_project.Handle, prg)));
+        }
+
+        [Fact]
         public void WizardRefusesANameThatIsNoIdentifierAndAddsNothing()
         {
             RecordingMessages messages = new RecordingMessages();

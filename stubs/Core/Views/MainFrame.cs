@@ -64,6 +64,24 @@ namespace PELTELOR.ElreVia.Core.Views
             };
             SystemInstances.ObjectMgr.ObjectRemoved += onRemoved;
             Disposed += (s, e) => SystemInstances.ObjectMgr.ObjectRemoved -= onRemoved;
+            // The editors of a renamed object hand in what they hold before the rename (else their copy would put the
+            // old declaration header back), then show the object under its new name and with the header renamed with it.
+            Objects.ObjectRenamingEventHandler onRenaming = (s, e) =>
+            {
+                foreach (IEditorView editorView in GetEditorViews(e.ProjectHandle, e.ObjectGuid))
+                    SystemInstances.Engine.EditorManager.SaveEditor(editorView.Editor, true);
+            };
+            Objects.ObjectRenamedEventHandler onRenamed = (s, e) =>
+            {
+                foreach (IEditorView editorView in GetEditorViews(e.ProjectHandle, e.ObjectGuid))
+                {
+                    editorView.Reload();
+                    UpdateCaption(editorView);
+                }
+            };
+            SystemInstances.ObjectMgr.ObjectRenaming += onRenaming;
+            SystemInstances.ObjectMgr.ObjectRenamed += onRenamed;
+            Disposed += (s, e) => { SystemInstances.ObjectMgr.ObjectRenaming -= onRenaming; SystemInstances.ObjectMgr.ObjectRenamed -= onRenamed; };
             _viewArea.Enter += (s, e) => _bSideInFront = false;
             _sideArea.Enter += (s, e) => _bSideInFront = _sideArea.TabCount > 0;
             // The editor whose page is left is committed, as the host commits a deactivated editor, so that the others
