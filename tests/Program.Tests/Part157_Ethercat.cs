@@ -194,6 +194,26 @@ namespace Program.Tests
             Assert.Equal(new[] { " | Out1 | Output | USINT | ", "bIn1 | In1 | Input | UINT | " }, MappingRows(view));
         }
 
+        [Fact]
+        public void AVariableCreatedForAChannelIsDeclaredForTheBuild()
+        {
+            Guid plc = Add(Guid.Empty, "4096", "1000 0001", "1.0.0.0", "PLC");
+            Guid slave = Add(Add(plc, "64", "0000 0157", "1.0.0.0", "EtherCAT_Master"), _slaveId.Type.ToString(), _slaveId.Id, _slaveId.Version, "Slave1");
+            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_project.Handle, slave);
+            ((IDeviceObject)mo.Object).Connectors.Cast<IConnector>().SelectMany(c => c.HostParameterSet.Cast<IParameter>()).Single(p => p.VisibleName == "In1" && p.ChannelType == ChannelType.Input).IoMapping.VariableMappings.AddMapping("bIn1", true);
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+            Guid app = SystemInstances.ObjectMgr.GetAllObjects(_project.Handle, "Application").Single();
+            IObjectFactory2 factory = (IObjectFactory2)ComponentManager.Singleton.CreateInstance(new Guid("{39C4ED2B-903C-464c-9041-7DF4ECEE9609}"));
+            string[] args = { Guid.Empty.ToString(), "{CC393387-A21C-4f68-A3E3-84C36951965D}", string.Empty, "PROGRAM PLC_PRG\nVAR\n\tn : UINT;\nEND_VAR\n", "0" };
+            Guid prg = SystemInstances.ObjectMgr.AddObject(_project.Handle, app, Guid.NewGuid(), factory.Create(args), "PLC_PRG", -1);
+            factory.ObjectCreated(_project.Handle, prg, args);
+            mo = SystemInstances.ObjectMgr.GetObjectToModify(_project.Handle, prg);
+            ((PELTELOR.ElreVia.STObject.ISTImplementationObject)((PELTELOR.ElreVia.POUObject.IPOUObject)mo.Object).Implementation).TextDocument.Text = "n := bIn1;";
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+            SystemInstances.LanguageModelMgr.Compile(app);
+            Assert.Empty(SystemInstances.LanguageModelMgr.GetCompilerMessages(app).Where(m => m.Severity == PELTELOR.ElreVia.Core.Messages.Severity.Error).Select(m => m.Text));
+        }
+
         /// <summary>The rows of the device editor's I/O Mapping page, its cells joined by " | ".</summary>
         private static string[] MappingRows(DeviceEditorView view)
         {

@@ -76,6 +76,38 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             }).Select(u => (IIOTaskUsage)u.Value).ToList();
         }
 
+        /// <summary>The input and output parameters of the I/O providers from the device down (the tree walked from the
+        /// top), each with its provider and the bit address in its image: its IEC address, or the next free byte where automatic.</summary>
+        internal static IEnumerable<Tuple<IIoProvider, IParameter, int>> IoChannels(IIoProvider device)
+        {
+            int[] anNextBit = new int[2];
+            Stack<IIoProvider> providers = new Stack<IIoProvider>();
+            providers.Push(device);
+            while (providers.Count > 0)
+            {
+                IIoProvider provider = providers.Pop();
+                foreach (IIoProvider child in Enumerable.Reverse(provider.Children))
+                    providers.Push(child);
+                foreach (IParameter parameter in provider.ParameterSet)
+                {
+                    if (parameter.ChannelType != ChannelType.Input && parameter.ChannelType != ChannelType.Output)
+                        continue;
+                    int nDirection = parameter.ChannelType == ChannelType.Input ? 0 : 1;
+                    Match address = IEC_ADDRESS.Match(parameter.IoMapping.AutomaticIecAddress ? string.Empty : parameter.IoMapping.IecAddress ?? string.Empty);
+                    int nAddress = (anNextBit[nDirection] + 7) / 8 * 8;
+                    if (address.Success)
+                    {
+                        string stSize = address.Groups[1].Value.ToUpperInvariant();
+                        nAddress = int.Parse(address.Groups[2].Value) * (stSize == "W" ? 16 : stSize == "D" ? 32 : stSize == "L" ? 64 : 8)
+                            + (address.Groups[3].Success ? int.Parse(address.Groups[3].Value) : 0);
+                    }
+                    else
+                        anNextBit[nDirection] = nAddress + (int)parameter.GetBitSize();
+                    yield return Tuple.Create(provider, parameter, nAddress);
+                }
+            }
+        }
+
         private void BuildTaskMappings(Guid applicationGuid)
         {
             _taskUsages.Remove(applicationGuid);
@@ -114,32 +146,13 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             // [task, input/output] -> the mappings of each provider
             Dictionary<ITaskObject, Dictionary<ITaskMappingInfo, List<ITaskMapping>>[]> taskMaps = tasks.ToDictionary(t => t,
                 t => new[] { new Dictionary<ITaskMappingInfo, List<ITaskMapping>>(), new Dictionary<ITaskMappingInfo, List<ITaskMapping>>() });
-            int[] anNextBit = new int[2];
-            Stack<IIoProvider> providers = new Stack<IIoProvider>();
-            providers.Push((IIoProvider)device);
-            while (providers.Count > 0)
+            TaskMappingInfo info = null;
+            foreach (Tuple<IIoProvider, IParameter, int> channel in IoChannels((IIoProvider)device))
             {
-                IIoProvider provider = providers.Pop();
-                foreach (IIoProvider child in Enumerable.Reverse(provider.Children))
-                    providers.Push(child);
-                TaskMappingInfo info = new TaskMappingInfo { IoProvider = provider };
-                foreach (IParameter parameter in provider.ParameterSet)
-                {
-                    if (parameter.ChannelType != ChannelType.Input && parameter.ChannelType != ChannelType.Output)
-                        continue;
-                    int nDirection = parameter.ChannelType == ChannelType.Input ? 0 : 1;
-                    Match address = IEC_ADDRESS.Match(parameter.IoMapping.AutomaticIecAddress ? string.Empty : parameter.IoMapping.IecAddress ?? string.Empty);
-                    int nAddress = (anNextBit[nDirection] + 7) / 8 * 8;
-                    if (address.Success)
-                    {
-                        string stSize = address.Groups[1].Value.ToUpperInvariant();
-                        nAddress = int.Parse(address.Groups[2].Value) * (stSize == "W" ? 16 : stSize == "D" ? 32 : stSize == "L" ? 64 : 8)
-                            + (address.Groups[3].Success ? int.Parse(address.Groups[3].Value) : 0);
-                    }
-                    else
-                        anNextBit[nDirection] = nAddress + (int)parameter.GetBitSize();
-                    AddMappings(parameter, parameter, 0, nAddress, provider.GetMetaObject().ObjectGuid, info, nDirection, tasks, busCycleTask, taskMaps);
-                }
+                if (info == null || info.IoProvider != channel.Item1)
+                    info = new TaskMappingInfo { IoProvider = channel.Item1 };
+                int nDirection = channel.Item2.ChannelType == ChannelType.Input ? 0 : 1;
+                AddMappings(channel.Item2, channel.Item2, 0, channel.Item3, channel.Item1.GetMetaObject().ObjectGuid, info, nDirection, tasks, busCycleTask, taskMaps);
             }
 
             List<ISortTaskMapFactory> factories = ComponentManager.Singleton.PlugInCache.GetTypesFast(typeof(ISortTaskMapFactory).FullName, null)
