@@ -124,6 +124,19 @@ namespace Program.Tests
             Assert.Equal(17, Address(Open(slave).ConnectorEditors.Pages.Single()).Value);
         }
 
+        [Fact]
+        public void DeletingTheSlaveWhoseEditorHoldsAChangeClosesTheEditor()
+        {
+            Guid slave = AddSlave();
+            DeviceEditorView view = Open(slave);
+            Address(view.ConnectorEditors.Pages.Single()).Value = 17;
+            Pump(100);
+
+            SystemInstances.ObjectMgr.RemoveObject(_project.Handle, slave);
+
+            Assert.DoesNotContain(view, _frame.GetEditorViews());
+        }
+
         private static IMessage[] Build(Guid application)
         {
             SystemInstances.LanguageModelMgr.Compile(application);

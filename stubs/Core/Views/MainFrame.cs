@@ -137,7 +137,9 @@ namespace PELTELOR.ElreVia.Core.Views
             {
                 if (page.ContainsFocus)
                     area.Focus();
-                SystemInstances.Engine.EditorManager.SaveEditor(editorView.Editor, true);
+                // (a deleted object's editor has nothing to save to)
+                if (SystemInstances.ObjectMgr.ExistsObject(editorView.Editor.ProjectHandle, editorView.Editor.ObjectGuid))
+                    SystemInstances.Engine.EditorManager.SaveEditor(editorView.Editor, true);
                 SystemInstances.Engine.EditorManager.CloseEditor(editorView.Editor);
             }
             // Mono moves the active control of a removed page into the tab control, which fails where it was the last page;
