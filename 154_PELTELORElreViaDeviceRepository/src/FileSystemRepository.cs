@@ -112,7 +112,10 @@ namespace PELTELOR.ElreVia.DeviceRepository
 				// filename is a relative path, tansform to relative to source file path						
 				if(Path.IsPathRooted(stFilePath) == false)
 				{
-					stFilePath = Path.Combine(stSourcePath, stFilePath);					
+					// a converter records the file it read with the folder it was named by (Data/Gsd/x.gsd), which
+					// is the source folder already: there only its name is joined to it
+					string stJoined = Path.Combine(stSourcePath, stFilePath);
+					stFilePath = File.Exists(stJoined) ? stJoined : Path.Combine(stSourcePath, Path.GetFileName(stFilePath));
 				}				
 				string ext = Path.GetExtension(stFilePath);
 				string name = Path.GetFileNameWithoutExtension(stFilePath);

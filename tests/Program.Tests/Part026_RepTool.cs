@@ -17,6 +17,9 @@ namespace Program.Tests
     {
         private readonly string _stRoot = Path.Combine(Path.GetTempPath(), "Part026_" + Guid.NewGuid().ToString("N"));
 
+        /// <summary>Where set, the folder the tool runs in (else the test's root).</summary>
+        private string _stWorkingDirectory;
+
         public Part026_RepTool()
         {
             Directory.CreateDirectory(Path.Combine(_stRoot, "bin"));
@@ -66,7 +69,7 @@ namespace Program.Tests
                 RedirectStandardOutput = true,
                 RedirectStandardError = true,
                 RedirectStandardInput = true,
-                WorkingDirectory = _stRoot
+                WorkingDirectory = _stWorkingDirectory ?? _stRoot
             };
             info.EnvironmentVariables["XDG_CONFIG_HOME"] = Path.Combine(_stRoot, "config");
             using (Process p = Process.Start(info))
@@ -113,6 +116,32 @@ namespace Program.Tests
             Platform.Run run = RepTool("--profile=Standard", "--installDevicesRecurs", "\"" + Path.Combine(_stRoot, "descriptions") + "\"");
             Assert.True(run.ExitCode == 0, run.Output + run.Error);
             Assert.Equal(new[] { "0000 0088", "1000 0001" }, InstalledDevices());
+        }
+
+        /// <summary>A GSD imported by a path relative to bin/ (as the README names the files) is kept beside its
+        /// descriptions in the repository, as one imported by its full path.</summary>
+        [Fact]
+        public void ImportDeviceByARelativePathKeepsTheGsdFile()
+        {
+            _stWorkingDirectory = Path.Combine(_stRoot, "bin");
+            Platform.Run run = RepTool("--profile=Standard", "--importDevice", "Data/Gsd/Part069Master.gsd", "--converter={bc118cc4-7273-4ba0-ad4c-07eb2b94f315}");
+            Assert.True(run.ExitCode == 0, run.Output + run.Error);
+            string stDescription = Directory.GetFiles(DevicesFolder, "device.xml", SearchOption.AllDirectories).Single();
+            Assert.Equal(File.ReadAllText(Path.Combine(Platform.BinFolder, "Data", "Gsd", "Part069Master.gsd")),
+                File.ReadAllText(Path.Combine(Path.GetDirectoryName(stDescription), "Part069Master.gsd")));
+        }
+
+        /// <summary>The README's step for the sample EtherCAT slave, run in bin/ as written, installs the slave (the one
+        /// the stand-in gateway's EtherCAT master finds), so that Scan for Devices can copy it.</summary>
+        [Fact]
+        public void TheReadmeStepInstallsTheSampleEtherCATSlave()
+        {
+            string stStep = File.ReadAllLines(Path.Combine(Path.GetDirectoryName(Platform.BinFolder), "README.md"))
+                .Single(l => l.Contains("RepTool.exe") && l.Contains("Data/EtherCAT/Part157Slave.xml"));
+            _stWorkingDirectory = Path.Combine(_stRoot, "bin");
+            Platform.Run run = RepTool(stStep.Substring(stStep.IndexOf("RepTool.exe") + "RepTool.exe".Length).Trim().Split(' '));
+            Assert.True(run.ExitCode == 0, run.Output + run.Error);
+            Assert.Equal(new[] { "157_0000123400010002" }, InstalledDevices());
         }
 
         [Fact]
