@@ -37,12 +37,15 @@ namespace PELTELOR.ElreVia.DeviceObject
             FlowLayoutPanel bottom = new FlowLayoutPanel { Dock = DockStyle.Bottom, Height = 36, FlowDirection = FlowDirection.RightToLeft };
             Button cancel = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel };
             // OK carries no DialogResult (Mono closes a modal form as soon as a button sets it): a name that the
-            // device's own rule refuses is told and the dialog stays open, as Add Object does.
+            // device's own rule refuses, or that a device under the parent has, is told and the dialog stays open, as Add
+            // Object does.
             Button ok = new Button { Text = stTitle, Width = 120 };
             ok.Click += (s, e) =>
             {
                 if (bWithName && SelectedDevice != null && !new DeviceObject(SelectedDevice.DeviceIdentification).CheckName(DeviceName))
                     SystemInstances.Engine.MessageService.Error(new ObjectNameInvalidException(0, Guid.Empty, DeviceName).Message);
+                else if (bWithName && SelectedDevice != null && IsNameTaken())
+                    SystemInstances.Engine.MessageService.Error(new ObjectNameNotUniqueException(0, Guid.Empty, DeviceName).Message);
                 else
                     DialogResult = DialogResult.OK;
             };
@@ -75,6 +78,15 @@ namespace PELTELOR.ElreVia.DeviceObject
                 stName = SystemInstances.ObjectMgr.GetUniqueName(SystemInstances.Engine.Projects.PrimaryProject.Handle, NameParentGuid.Value,
                     new DeviceObject(device.DeviceIdentification).Namespace, stName, out conflicting);
             _name.Text = stName;
+        }
+
+        /// <summary>A device under the parent has the name already (as the object manager refuses it).</summary>
+        private bool IsNameTaken()
+        {
+            Guid conflicting;
+            return NameParentGuid.HasValue && SystemInstances.Engine.Projects.PrimaryProject != null
+                && SystemInstances.ObjectMgr.GetUniqueName(SystemInstances.Engine.Projects.PrimaryProject.Handle, NameParentGuid.Value,
+                    new DeviceObject(SelectedDevice.DeviceIdentification).Namespace, DeviceName, out conflicting) != DeviceName;
         }
 
         public IDeviceDescription SelectedDevice

@@ -177,7 +177,7 @@ namespace PELTELOR.ElreVia.DeviceObject
     }
 
     /// <summary>Adds a device at the end of the selected device's children, or at the top of the project
-    /// where no device is selected; a selected device that takes no more children offers nothing.</summary>
+    /// where no object is selected; a selected device that takes no more children, or another object, offers nothing.</summary>
     [TypeGuid("{B3FFC7BE-394A-4e9c-8E85-2FE445849EF6}")]
     public class AddDeviceCommand : DeviceCommand
     {
@@ -195,8 +195,9 @@ namespace PELTELOR.ElreVia.DeviceObject
         {
             get
             {
+                // an object selected that is no device (the Application) takes no device, as AddDevice says
                 DeviceObject parent = SystemInstances.Engine.Projects.PrimaryProject == null ? null : SelectedDevice;
-                return SystemInstances.Engine.Projects.PrimaryProject != null && (parent == null || parent.GetPossibleInterfacesForInsert(-1).Length > 0);
+                return SystemInstances.Engine.Projects.PrimaryProject != null && (SelectedObject == null || parent != null && parent.GetPossibleInterfacesForInsert(-1).Length > 0);
             }
         }
 

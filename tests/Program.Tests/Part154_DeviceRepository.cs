@@ -411,6 +411,64 @@ namespace Program.Tests
             }
         }
 
+        /// <summary>Add Device is off on the Application (no device takes a device there); under the PLC its dialog stays
+        /// open on a name that a device there has, and closes with a free one.</summary>
+        [Fact]
+        public void AddDeviceIsOffOnTheApplicationAndItsDialogStaysOpenOnATakenName()
+        {
+            Guid addDevice = new Guid("{B3FFC7BE-394A-4e9c-8E85-2FE445849EF6}");
+            foreach (string stFile in new[] { "TestPlc", "TestCANbus" })
+                Repository.ImportDevice(Path.Combine(Platform.BinFolder, "Data", "Devices", stFile + ".devdesc.xml"), null);
+            IProject project = SystemInstances.Engine.Projects.CreateProject(_stFolder, "AddDeviceTaken", ProjectAttributes.Primary);
+            try
+            {
+                ICommandManager2 commands = (ICommandManager2)SystemInstances.Engine.CommandManager;
+                commands.ExecuteCommand(addDevice, project.Handle.ToString(), Guid.Empty.ToString(), "-1", "4096", "1000 0001", "1.0.0.0", "PLC");
+                Guid plc = SystemInstances.ObjectMgr.GetAllObjects(project.Handle, "PLC").Single();
+                commands.ExecuteCommand(addDevice, project.Handle.ToString(), plc.ToString(), "-1", "15", "0000 000F", "1.0.0.0", "CANbus");
+                IStandardCommand command = (IStandardCommand)ComponentManager.Singleton.CreateInstance(addDevice);
+                Func<Guid, bool> enabledOn = guid =>
+                {
+                    project.SelectedSVNodes = new[] { SystemInstances.ObjectMgr.GetStructuredView(project.Handle, new Guid("{D9B2B2CC-EA99-4c3b-AA42-1E5C49E65B84}")).GetNode(guid) };
+                    return command.Enabled;
+                };
+                Assert.False(enabledOn(SystemInstances.ObjectMgr.GetAllObjects(project.Handle, "Application").Single()));
+                Assert.True(enabledOn(plc));
+
+                MessageRecorder messages = (MessageRecorder)SystemInstances.Engine.MessageService;
+                int nErrors = messages.Errors.Count;
+                bool bStayedOpen = false;
+                using (Timer timer = new Timer { Interval = 200 })
+                {
+                    timer.Tick += (s, e) =>
+                    {
+                        Form dialog = OpenForm(f => f is DeviceCatalogueDialog);
+                        if (dialog == null)
+                            return;
+                        timer.Stop();
+                        TreeTableView view = Field<TreeTableView>(((DeviceCatalogueDialog)dialog).Controls.OfType<Control>().First(c => c is IDeviceCatalogue), "_devicesView");
+                        view.GetViewNode(FindNode(view, "Test CANbus")).Selected = true;
+                        TextBox name = AllControls(dialog).OfType<TextBox>().Single();
+                        Button ok = AllControls(dialog).OfType<Button>().Single(b => b.Text == command.Name);
+                        name.Text = "CANbus";
+                        ok.PerformClick();
+                        bStayedOpen = dialog.Visible && messages.Errors.Count == nErrors + 1;
+                        name.Text = "CAN2";
+                        ok.PerformClick();
+                    };
+                    timer.Start();
+                    string[] arguments = command.CreateBatchArguments();
+                    Assert.True(bStayedOpen);
+                    Assert.Equal("The name 'CANbus' is already used.", messages.Errors.Last());
+                    Assert.Equal("CAN2", arguments.Last());
+                }
+            }
+            finally
+            {
+                project.Close();
+            }
+        }
+
         [Fact]
         public void FileThatIsNoDeviceDescriptionIsRefusedAndNothingIsInstalled()
         {
