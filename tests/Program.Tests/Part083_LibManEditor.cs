@@ -144,6 +144,40 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void ANamespaceSetInPropertiesIsKeptInTheSavedProject()
+        {
+            string stLibrary = Path.Combine(_stFolder, "MyLib.library");
+            Part018_ScriptDriverLibMan.CreateLibrary(stLibrary);
+            Part018_ScriptDriverLibMan.RunScript("repo = librarymanager.insert_repository(r'" + Path.Combine(_stFolder, "repo") + "', 'Part083', -1)\n" +
+                "installed = librarymanager.install_library(r'" + stLibrary + "', repo, True)\n" +
+                "projects.primary.find('Application', True)[0].get_library_manager().add_library(installed.displayname)\n");
+            Guid libMan = _frame.P.Child(_frame.P.Application, "Library Administration");
+            LibManControl editor = Assert.IsType<LibManControl>(_frame.Open(libMan));
+            Field<TreeTableView>(editor, "_libraryTree").Nodes[0].Selected = true;
+            EventHandler idle = (s, e) =>
+            {
+                SimplePropertiesDialog dialog = Application.OpenForms.OfType<SimplePropertiesDialog>().FirstOrDefault(f => f.Visible);
+                if (dialog == null)
+                    return;
+                Field<TextBox>(dialog, "_namespaceTextBox").Text = "MyNs";
+                Field<Button>(dialog, "_okButton").PerformClick();
+            };
+            Application.Idle += idle;
+            try
+            {
+                editor.Properties();
+            }
+            finally
+            {
+                Application.Idle -= idle;
+            }
+
+            // File > Save, close and open: the project holds the namespace given.
+            _frame.P.Reopen();
+            Assert.Equal("MyNs", ((ILibManObject)_frame.P.Read(libMan).Object).GetAllLibraries(false).Single(i => i.Name.StartsWith("MyLib")).Namespace);
+        }
+
+        [Fact]
         public void AddLibraryThroughAdvancedAddsTheLibraryChosenInTheLaidOutDialog()
         {
             string stLibrary = Path.Combine(_stFolder, "MyLib.library");

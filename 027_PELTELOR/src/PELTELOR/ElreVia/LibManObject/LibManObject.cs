@@ -554,6 +554,10 @@ namespace PELTELOR.ElreVia.LibManObject
 
             base.AfterClone();
 
+            // The id table came along with the clone and still holds the source's items, so Find
+            // would hand out items that this clone does not save: it is rebuilt from the clone's own.
+            _idToItem = null;
+
             // Deep duplication produces new item instances, and these need their own subscriptions
             // to this clone.
             foreach (ILibManItem item in _items)
