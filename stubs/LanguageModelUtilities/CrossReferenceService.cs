@@ -107,7 +107,8 @@ namespace PELTELOR.ElreVia.LanguageModelUtilities
         /// the ':' is declared (counted as a write, the declaration of the name); the other names are
         /// reads, those before ':=' writes. Each use names the object declaring it: the object of the
         /// text or the nearest object above it with a declaration of the name, else any object of the
-        /// search but a POU with one (a global variable list).
+        /// search but a POU with one (a global variable list). A name after '.' is a use of a member, of
+        /// no object's variable of that name: it names none.
         /// </summary>
         internal IList<ICrossReferenceNode> Collect(int nProjectHandle, IEnumerable<Guid> objectGuids, Func<string, bool> match, CrossRefSearchType type)
         {
@@ -124,7 +125,7 @@ namespace PELTELOR.ElreVia.LanguageModelUtilities
                     Scan(nProjectHandle, guid, block, match, nodes);
             }
             foreach (CrossReferenceNode node in nodes)
-                node.ObjectGuid = DeclaringObject(nProjectHandle, node, nodes);
+                node.ObjectGuid = node.IsMember ? Guid.Empty : DeclaringObject(nProjectHandle, node, nodes);
             return nodes.Where(n => type != CrossRefSearchType.Declarations || n.IsDeclaration).Cast<ICrossReferenceNode>().ToList();
         }
 
@@ -162,7 +163,8 @@ namespace PELTELOR.ElreVia.LanguageModelUtilities
                 if (nLine < 0)
                     continue;
                 nodes.Add(new CrossReferenceNode(nProjectHandle, guidObject, st, block.PositionIds[nLine],
-                    (short)(tokens[i].Index - block.PositionOffsets[nLine]), bWrite ? AccessFlag.Write : AccessFlag.Read, bDeclaration));
+                    (short)(tokens[i].Index - block.PositionOffsets[nLine]), bWrite ? AccessFlag.Write : AccessFlag.Read, bDeclaration)
+                    { IsMember = tokens[i].Index > 0 && block.Text[tokens[i].Index - 1] == '.' });
             }
         }
 
@@ -343,6 +345,8 @@ namespace PELTELOR.ElreVia.LanguageModelUtilities
                 Access = access;
                 IsDeclaration = bDeclaration;
             }
+
+            public bool IsMember { get; set; }
 
             public IAccessInfo AccessInfo
             {

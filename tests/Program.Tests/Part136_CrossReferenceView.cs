@@ -135,6 +135,19 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void RenameOfALocalLeavesAMemberOfTheSameName()
+        {
+            Guid prg = _project.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\n\tspeed : INT;\n\tm : FB;\nEND_VAR\n");
+            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_project.Project.Handle, prg);
+            ((ISTImplementationObject)((IPOUObject)mo.Object).Implementation).TextDocument.Text = "m.Speed := speed;";
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+            SystemInstances.Engine.CommandManager.GetCommand(RenameCommand).ExecuteBatch(new[] { "speed", "velocity", prg.ToString() });
+            IPOUObject pou = (IPOUObject)_project.Read(prg).Object;
+            Assert.Equal("m.Speed := velocity;", ((ISTImplementationObject)pou.Implementation).TextDocument.Text);
+            Assert.Contains("\tvelocity : INT;", ((ITextVarDeclObject)pou.Interface).TextDocument.Text);
+        }
+
+        [Fact]
         public void RenameChosenInAPouRenamesItsVariableOnly_AndRefusesANameThatIsNoIdentifier()
         {
             Guid fb2 = _project.AddPou("FB2", "FUNCTION_BLOCK FB2\nVAR\nEND_VAR\n");
