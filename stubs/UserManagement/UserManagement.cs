@@ -23,14 +23,15 @@ namespace PELTELOR.ElreVia.UserManagement
 
         public event RequestAuthorizationEventHandler RequestAuthorization;
 
-        /// <summary>The users of an open project, made on first use; null for a handle of no open project.</summary>
+        /// <summary>The users of an open project, made on first use; null for a handle of no open project. The handle -1
+        /// (no project, which the users and groups options page passes then) has users of its own.</summary>
         private ProjectUsers Get(int nProjectHandle)
         {
             ProjectUsers users;
             if (_projects.TryGetValue(nProjectHandle, out users))
                 return users;
             IEngine engine = SystemInstances.Engine;
-            if (engine == null || engine.Projects.GetProjectByHandle(nProjectHandle) == null)
+            if (nProjectHandle != -1 && (engine == null || engine.Projects.GetProjectByHandle(nProjectHandle) == null))
                 return null;
             if (!_bClosedHandled && SystemInstances.ObjectMgr != null)
             {

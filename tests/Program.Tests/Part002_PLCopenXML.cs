@@ -347,13 +347,15 @@ namespace Program.Tests
             string[] bodies = pous.Select(g => Body(SystemInstances.ObjectMgr.GetObjectToRead(_p.Project.Handle, g).Object).Text.Trim()).OrderBy(t => t).ToArray();
             Assert.Equal(answer == ConflictResolve.Skip ? new[] { "nNew := 2;" } : answer == ConflictResolve.Replace ? new[] { "nNew := 1;" } : new[] { "nNew := 1;", "nNew := 2;" }, bodies);
         }
-        [Fact]
-        public void ImportInTheWindowAsksWhenTheNameIsTakenAndSkipsOrReplacesAsAnswered()
+        [Theory]
+        [InlineData("PRG_Main_WithALongNameThatTakesTheQuestionOnto2Lines")]
+        [InlineData("PRG_Main_WithANameOf105CharactersThatTakesTheQuestionOnto4Lines_abcdefghijklmnopqrstuvwxyz_0123456789_ABC")]
+        public void ImportInTheWindowAsksWhenTheNameIsTakenAndSkipsOrReplacesAsAnswered(string stName)
         {
             // Object > Import PLCopenXML of PRG_Main into the Application that has it: the question lists the
-            // choices (its OK within its window where the long name takes the message into a second line); Skip keeps
-            // the object, then Replace takes the file's one.
-            Guid prg = _p.AddPou("PRG_Main_WithALongNameThatTakesTheQuestionOnto2Lines", "PROGRAM PRG_Main_WithALongNameThatTakesTheQuestionOnto2Lines\nVAR\n\tnNew : INT;\nEND_VAR\n");
+            // choices (its OK within its window where the long name takes the message into a second line or a fourth); Skip
+            // keeps the object, then Replace takes the file's one.
+            Guid prg = _p.AddPou(stName, "PROGRAM " + stName + "\nVAR\n\tnNew : INT;\nEND_VAR\n");
             SetText(_p.Project.Handle, prg, Body, "nNew := 1;\n");
             string stXml = Export(false, prg);
             SetText(_p.Project.Handle, prg, Body, "nNew := 2;\n");

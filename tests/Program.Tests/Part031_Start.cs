@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Commands;
 using PELTELOR.ElreVia.Core.Components;
 using Xunit;
@@ -128,6 +129,30 @@ namespace Program.Tests
                     if (!p.HasExited)
                         p.Kill();
                     File.Delete(stScript);
+                }
+            }
+        }
+
+        [Fact]
+        public void ClosingTheMainWindowAsksToSaveTheChangedProjectAndSavesIt()
+        {
+            using (LanguageObjectProject p = new LanguageObjectProject())
+            using (PELTELOR.ElreVia.Core.Views.MainFrame frame = new PELTELOR.ElreVia.Core.Views.MainFrame())
+            {
+                IMessageService old = SystemInstances.Engine.MessageService;
+                // The recorder answers the question with its default, Yes.
+                ((IEngine2)SystemInstances.Engine).SetMessageService(new MessageRecorder());
+                try
+                {
+                    Assert.True(p.Project.Dirty);
+                    frame.Show();
+                    frame.Close();
+                    Assert.Null(SystemInstances.Engine.Projects.PrimaryProject);
+                    Assert.True(File.Exists(p.Project.Path));
+                }
+                finally
+                {
+                    ((IEngine2)SystemInstances.Engine).SetMessageService(old);
                 }
             }
         }

@@ -174,6 +174,25 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void WithoutAProjectEveryOptionsPageOpens()
+        {
+            // Tools > Options with no project open: the Users and groups page shows the users of no project.
+            Assert.Null(SystemInstances.Engine.Projects.PrimaryProject);
+            using (OptionsDialog dialog = new OptionsDialog())
+            {
+                dialog.Show();
+                for (int i = 0; i < dialog.Editors.Count; i++)
+                {
+                    dialog.ShowEditor(i);
+                    Application.DoEvents();
+                }
+                dialog.ShowEditor(dialog.Editors.ToList().FindIndex(editor => editor is UsersAndGroupsOptionEditor));
+                ITreeTableNode users = ((TreeTableView)dialog.Controls.Find("_userTreeTableView", true).Single()).Model.Sentinel;
+                Assert.Equal("Owner", ((IconLabelTreeTableViewCellData)users.GetChild(0).GetValue(0)).Label);
+            }
+        }
+
+        [Fact]
         public void CommandsAreInTheMenusAndTheAccessPageIsAPropertiesPage()
         {
             IProject project = SystemInstances.Engine.Projects.CreateProject(_stFolder, "Access", ProjectAttributes.Primary);

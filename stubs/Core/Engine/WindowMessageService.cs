@@ -138,7 +138,10 @@ namespace PELTELOR.ElreVia.Core.Engine
                 AutoSize = true, AutoSizeMode = AutoSizeMode.GrowAndShrink })
             {
                 FlowLayoutPanel panel = new FlowLayoutPanel { FlowDirection = FlowDirection.TopDown, WrapContents = false, AutoSize = true, Padding = new Padding(10) };
-                panel.Controls.Add(new Label { Text = stMessage, AutoSize = true, MaximumSize = new Size(500, 0), Margin = new Padding(3, 3, 3, 10) });
+                Label label = new Label { Text = stMessage, AutoSize = true, MaximumSize = new Size(500, 0), Margin = new Padding(3, 3, 3, 10) };
+                // Mono's label gives the height of one line as its preferred size, so the dialog would not grow with the wrapped lines.
+                label.MinimumSize = new Size(0, label.GetPreferredSize(new Size(500, 0)).Height);
+                panel.Controls.Add(label);
                 RadioButton[] choices = options.Select((stOption, i) => new RadioButton { Text = stOption, AutoSize = true, Checked = i == nInitialSelection }).ToArray();
                 panel.Controls.AddRange(choices);
                 FlowLayoutPanel buttons = new FlowLayoutPanel { AutoSize = true, Margin = new Padding(3, 10, 3, 3) };

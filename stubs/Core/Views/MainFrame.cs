@@ -244,6 +244,16 @@ namespace PELTELOR.ElreVia.Core.Views
             return true;
         }
 
+        /// <summary>Closing the window closes the primary project as Close Project does; Cancel keeps the window open.</summary>
+        protected override void OnFormClosing(FormClosingEventArgs e)
+        {
+            base.OnFormClosing(e);
+            bool bClosed = false;
+            if (!e.Cancel)
+                FileCommand(() => bClosed = CloseProject());
+            e.Cancel = !bClosed;
+        }
+
         private string AskProjectFile(bool bSave)
         {
             using (FileDialog dialog = bSave ? (FileDialog)new SaveFileDialog() : new OpenFileDialog())
