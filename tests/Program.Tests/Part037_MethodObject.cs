@@ -1,4 +1,7 @@
 using System;
+using System.Windows.Forms;
+using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.MethodObject;
 using PELTELOR.ElreVia.STObject;
 using PELTELOR.ElreVia.VarDeclObject;
@@ -11,6 +14,7 @@ namespace Program.Tests
     public class Part037_MethodObject : IDisposable
     {
         static readonly Guid PouMethodFactory = new Guid("{FE026DD4-7A8C-4957-8914-469AC267B966}");
+        static readonly Guid InterfaceMethodFactory = new Guid("{B97EC42F-F6F6-4807-B0D7-23504B1C801A}");
         static readonly Guid InterfaceFactory = new Guid("{BA500454-239A-4e1c-91E7-B63C8126B31B}");
 
         readonly LanguageObjectProject _p = new LanguageObjectProject();
@@ -34,6 +38,29 @@ namespace Program.Tests
             Assert.Equal("METHOD M1 : INT\nVAR_INPUT\n\ta : INT;\nEND_VAR\n", ((ITextVarDeclObject)m1.Interface).TextDocument.Text);
             Assert.IsAssignableFrom<ISTImplementationObject>(m1.Implementation);
             Assert.Same(m1, m1.Implementation.OwnerObject);
+        }
+
+        [Fact]
+        public void ReturnTypeKeptFromACancelledAddIsReplacedByWhatIsTypedAgain()
+        {
+            // The factory keeps its page, so Add Object > Method shows it again with the return type typed
+            // before (BOOL, Cancel). Tabbing from the name into the box selects that text: typing replaces it.
+            IObjectFactory factory = (IObjectFactory)ComponentManager.Singleton.CreateInstance(InterfaceMethodFactory);
+            TextBox returnType = (TextBox)factory.WizardPage.Controls["_returnTypeTextBox"];
+            for (int i = 0; i < 2; i++)
+            {
+                using (Form dialog = new Form())
+                {
+                    dialog.Controls.Add(factory.WizardPage);
+                    dialog.Show();
+                    Application.DoEvents();
+                    dialog.SelectNextControl(factory.ObjectNameControl, true, true, true, true);
+                    Application.DoEvents();
+                    returnType.SelectedText = "BOOL";
+                    dialog.Controls.Remove(factory.WizardPage);
+                }
+            }
+            Assert.Equal("BOOL", returnType.Text);
         }
 
         [Fact]

@@ -39,6 +39,10 @@ namespace PELTELOR.ElreVia.MethodObject
 		public MethodWizardPage()
 		{
 			InitializeComponent();
+			// The factory keeps this page, so the next Add Object shows the return type typed before. Mono selects
+			// a text box's text only the first time it gets the focus: entered again, the kept text is selected,
+			// so that what is typed replaces it (it was appended: BOOLBOOL).
+			_returnTypeTextBox.Enter += delegate { _returnTypeTextBox.SelectAll(); };
 		}
 		
 
