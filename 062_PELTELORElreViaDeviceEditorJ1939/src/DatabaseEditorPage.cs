@@ -43,6 +43,17 @@ namespace PELTELOR.ElreVia.DeviceEditorJ1939
             // Mono drops the list's data member set while its source had no model yet: it is set again.
             databaseListBindingSource.DataMember = "DatabaseList";
         }
+        /// <summary>
+        /// Mono's combo box goes to the first database of its list when the page gets its binding context (shown
+        /// again in the frame: the second opening of the editor showed another database than the one chosen); the
+        /// chosen one is read again from the model.
+        /// </summary>
+        protected override void OnBindingContextChanged(System.EventArgs e)
+        {
+            base.OnBindingContextChanged(e);
+            if (_updateHandler != null)
+                _cbDatabase.DataBindings["SelectedValue"].ReadValue();
+        }
         internal void unregister()
         {
             // Disposes the handler created in register; the page can't reload or save after this.

@@ -188,6 +188,38 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void ManagersDatabasePageShowsTheSavedDatabaseAtEachOpening()
+        {
+            // A second database beside the test's; the one saved is not the first of the folder's list.
+            string stFolder = Path.GetDirectoryName(_stDatabase);
+            string stOther = Path.Combine(stFolder, "Part062_" + Guid.NewGuid().ToString("N") + ".db");
+            File.Copy(_stDatabase, stOther);
+            try
+            {
+                string stSaved = Path.GetFileName(Directory.GetFiles(stFolder, "*.db")[0] == _stDatabase ? stOther : _stDatabase);
+                Guid manager = Add(Add(Add(Guid.Empty, "4096", "1000 0001", "PLC"), "15", "0000 000F", "CANbus"), "24", "0000 0018", "J1939_Manager");
+                DeviceEditorView view;
+                ComboBox database = Find<ComboBox>(OpenPage(manager, "J1939 Database", out view).Control, "_cbDatabase");
+                database.SelectedValue = stSaved;
+                _frame.ValidateChildren();
+                SaveAndReopen(view);
+
+                // The editor opened, closed and opened again in the session: both times the saved database.
+                for (int i = 0; i < 2; i++)
+                {
+                    database = Find<ComboBox>(OpenPage(manager, "J1939 Database", out view).Control, "_cbDatabase");
+                    Assert.Equal(Path.GetFileNameWithoutExtension(stSaved), database.Text);
+                    _frame.CloseView(view);
+                    Pump(200);
+                }
+            }
+            finally
+            {
+                File.Delete(stOther);
+            }
+        }
+
+        [Fact]
         public void EcuAddPgListsTheDatabaseJustPickedInTheManagersEditorLeftOpen()
         {
             Guid plc = Add(Guid.Empty, "4096", "1000 0001", "PLC");
