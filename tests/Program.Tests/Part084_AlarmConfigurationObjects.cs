@@ -5,7 +5,9 @@ using System.Xml;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Commands;
 using PELTELOR.ElreVia.Core.Online;
+using PELTELOR.ElreVia.Core.Messages;
 using PELTELOR.ElreVia.DeviceObject;
+using PELTELOR.ElreVia.LibManObject;
 using PELTELOR.ElreVia.OnlineManager;
 using PELTELOR.ElreVia.ScriptEngine;
 using Xunit;
@@ -26,15 +28,12 @@ namespace Program.Tests
             _p.Dispose();
         }
 
-        /// <summary>A second PLC (a variant of the test PLC that has alarms, of the id given) and gives its Application.</summary>
+        /// <summary>A second PLC (the test PLC, whose description has alarms, under the id given) and gives its Application.</summary>
         public static Guid AddAlarmPlc(TaskProject p, string stName, string stId = "1000 0084")
         {
             XmlDocument doc = new XmlDocument();
             doc.Load(Path.Combine(Platform.BinFolder, "Data", "Devices", "TestPlc.devdesc.xml"));
             doc.SelectSingleNode("//DeviceIdentification/Id").InnerText = stId;
-            XmlDocumentFragment fragment = doc.CreateDocumentFragment();
-            fragment.InnerXml = "<section name='alarmmanager'><setting name='alarms' type='boolean'>true</setting></section>";
-            doc.SelectSingleNode("//TargetSettings").AppendChild(fragment);
             string stFile = Path.Combine(Path.GetDirectoryName(p.Project.Path), "AlarmPlc.devdesc.xml");
             doc.Save(stFile);
             PELTELOR.ElreVia.Core.Device.IDeviceIdentification id = ((IDeviceRepository)SystemInstances.Get(typeof(IDeviceRepository).FullName)).ImportDevice(stFile, null);
@@ -48,7 +47,8 @@ namespace Program.Tests
         [Fact]
         public void AddObjectOffersOneAlarmConfigurationWhereTheDeviceHasAlarmsAndItIsFoundAfterReopening()
         {
-            Assert.DoesNotContain("Alarm Configuration...", _p.AddObjectEntries(_p.Application));
+            // The sample test PLC's description sets alarmmanager\alarms.
+            Assert.Contains("Alarm Configuration...", _p.AddObjectEntries(_p.Application));
             Guid app2 = AddAlarmPlc(_p, "PLC2");
             Assert.Contains("Alarm Configuration...", _p.AddObjectEntries(app2));
 
@@ -59,6 +59,31 @@ namespace Program.Tests
             _p.Reopen();
             app2 = _p.Child(_p.Child(SystemInstances.ObjectMgr.GetAllObjects(_p.Project.Handle, "PLC2").Single(), "Plc Logic"), "Application");
             Assert.Equal(new[] { "AlarmStorage", "Error", "Info", "Warning" }, _p.Children(_p.Child(app2, "Alarm Configuration")));
+        }
+
+        [Fact]
+        public void AReopenedAlarmConfigurationOpensItsLibrary()
+        {
+            // The stand-in libraries (bin/Data/Libraries/Libraries.py) in a library repository "Part084" of its own.
+            IScriptExecutor executor = ((IScriptEngine)SystemInstances.Get(typeof(IScriptEngine).FullName)).CreateScriptExecutor();
+            executor.LoadDrivers();
+            executor.ProvideObjectForScript("target", Path.GetDirectoryName(_p.Project.Path));
+            executor.ProvideObjectForScript("name", "Part084");
+            executor.ExecuteFile(Path.Combine(Platform.BinFolder, "Data", "Libraries", "Libraries.py"));
+            try
+            {
+                // The configuration puts the placeholder AlarmManager into the application's library manager.
+                _p.Add(AlarmConfigurationFactory, _p.Application, "Alarm Configuration");
+                _p.Reopen();
+
+                IMessageCategory category = SystemInstances.MessageStorage.Categories.SingleOrDefault(c => c is LibManObjectMessageCategory);
+                Assert.DoesNotContain(category == null ? new IMessage[0] : SystemInstances.MessageStorage.GetMessages(category),
+                    m => m.Text.Contains("AlarmManager"));
+            }
+            finally
+            {
+                Part018_ScriptDriverLibMan.RunScript("for r in librarymanager.repositories:\n    if r.name == 'Part084':\n        librarymanager.remove_repository(r, False)\n");
+            }
         }
 
         [Fact]

@@ -17,6 +17,12 @@
 #   namespace Recipe_Management): the recipe manager, definition, selection, factory and recipe interfaces, the blocks
 #   that the recipe manager's code instantiates and calls (RecipeManager, RecipeDefinition, TxtManyFilesPersistantRecipeHelper,
 #   Visu_RecipeCommands), the description types, RecipePStrnCpy and the version constants; it keeps recipes in memory.
+# - "AlarmManager, 3.4.2.0 (System)" (part 084, the default of the alarm configuration's placeholder "AlarmManager"): the
+#   base blocks that the alarm configuration's, groups', classes' and storage's code extends (StandardAlarmConfiguration,
+#   AlarmGroup, AlarmClass, DatabaseFileAlarmStorage), the interfaces that it implements, the Alarm and its observation
+#   ExpressionObservationType, the enumerations and types it names, the handler AlarmGlobals.g_AlarmHandler with which a
+#   configuration registers and Alarm_Prg of the AlarmManagerTask, which has the registered alarms evaluated; no storage,
+#   no notification (the system libraries SysMem, SysTypes, SysProcess, that code names after AlarmManager., are left out).
 # With the variables target (a folder) and name given to it (as the tests give them), it makes the libraries in that
 # folder and installs them into a new library repository "<name>" there, with the profiles.
 import System
@@ -46,7 +52,8 @@ class Reporter(ImportReporter):
 LIBRARIES = [('IecVarAccess', 'System', '3.3.1.20', 'IecVarAccessLibrary'),
              ('IecSfc', 'System', '3.4.2.0', 'IecSfc'),
              ('Analyzation', 'System', '3.5.2.0', 'Analyzation'),
-             ('Recipe Management', 'System', '3.3.1.0', 'Recipe_Management')]
+             ('Recipe Management', 'System', '3.3.1.0', 'Recipe_Management'),
+             ('AlarmManager', 'System', '3.4.2.0', 'AlarmManager')]
 
 
 def make_library(folder, repository, title, company, version, namespace):
