@@ -147,6 +147,15 @@ namespace Program.Tests
                 Enumerable.Range(0, 3).Select(i => scanner.GetNext(out token)).ToArray());
         }
 
+        [Fact]
+        public void ABoxOfUnknownTypeReportsTheWholeInconsistencyMessage()
+        {
+            Guid pou = AddFbdProgram();
+            SetBox(pou, "NO_SUCH_BOX", "a", "b");
+            Assert.False(SystemInstances.LanguageModelMgr.Compile(_project.Application));
+            Assert.Contains("Inconsistency detected; use 'Repair'", SystemInstances.LanguageModelMgr.GetCompilerMessages(_project.Application).Select(m => m.Text));
+        }
+
         /// <summary>The body of the POU's language model without its position pragmas.</summary>
         string ModelBody(Guid pou)
         {

@@ -25,8 +25,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         private static readonly Regex LINE_MARKER = new Regex(@"\{p (\d+)\}");
 
         /// <summary>The line markers, the pragma that names the object of the next message, and the message
-        /// pragmas {warning '...'} and {error '...'} (a quote in the text is $').</summary>
-        private static readonly Regex MESSAGE_PRAGMA = new Regex(@"\{p (\d+)\}|\{messageguid '([^']*)'\}|\{\s*(warning|error)\s+'((?:\$.|[^'$])*)'");
+        /// pragmas {warning '...'} and {error '...'} (a quote in the text is $', or one not before the pragma's end).</summary>
+        private static readonly Regex MESSAGE_PRAGMA = new Regex(@"\{p (\d+)\}|\{messageguid '([^']*)'\}|\{\s*(warning|error)\s+'((?:\$.|[^$])*?)'[^'{}]*\}");
 
         public bool Compile(Guid applicationGuid)
         {
