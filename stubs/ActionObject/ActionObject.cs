@@ -1,10 +1,13 @@
 // Part of the stand-in for the platform: the action object {8AC092E5-...} (a body of its own below a
 // POU; PLCopen import creates it by this GUID) and its factory, which adds it under a POU with the
-// body of an implementation language (ST where none is named).
+// body of an implementation language (ST where none is named). Its language model is its body as an
+// action of its POU (checked by the build in the POU's scope, as a method in its block's).
 using System;
 using System.Drawing;
 using System.Windows.Forms;
+using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.ImplementationObject;
 using PELTELOR.ElreVia.POUObject;
@@ -13,7 +16,7 @@ namespace PELTELOR.ElreVia.ActionObject
 {
     [TypeGuid("{8AC092E5-3128-4e26-9E7E-11016C6684F2}")]
     [StorageVersion("3.3.0.0")]
-    public class ActionObject : GenericObject2, IActionObject2
+    public class ActionObject : GenericObject2, IActionObject2, ILanguageModelProvider
     {
         private static readonly Guid GUID_POUNAMESPACE = new Guid("{E5B60C93-5445-4e40-ADA9-CD9C005549B4}");
 
@@ -113,6 +116,23 @@ namespace PELTELOR.ElreVia.ActionObject
         public IUniqueIdGenerator UniqueIdGenerator
         {
             get { return _idGen; }
+        }
+
+        /// <summary>An "action" of the POU (pou-id) with the header ACTION name and the body, in the POU's application.</summary>
+        public string GetLanguageModel()
+        {
+            if (_metaObject == null || _implementation == null)
+                return string.Empty;
+            IMetaObjectStub pou = SystemInstances.ObjectMgr.GetMetaObjectStub(_metaObject.ProjectHandle, _metaObject.ParentObjectGuid);
+            IMetaObjectStub owner = pou.ParentObjectGuid == Guid.Empty ? null : SystemInstances.ObjectMgr.GetMetaObjectStub(_metaObject.ProjectHandle, pou.ParentObjectGuid);
+            System.Xml.Linq.XElement action = new System.Xml.Linq.XElement("action", new System.Xml.Linq.XAttribute("id", _metaObject.ObjectGuid),
+                new System.Xml.Linq.XAttribute("pou-id", pou.ObjectGuid), new System.Xml.Linq.XAttribute("name", _metaObject.Name),
+                new System.Xml.Linq.XElement("interface", "ACTION " + _metaObject.Name + "\r\n" + _implementation.GetDeclarationSnippet()),
+                new System.Xml.Linq.XElement("body", _implementation.GetImplementationSnippet() ?? string.Empty));
+            System.Xml.Linq.XElement model = new System.Xml.Linq.XElement("language-model", action);
+            if (owner != null && typeof(ApplicationObject.IApplicationObject).IsAssignableFrom(owner.ObjectType))
+                model.SetAttributeValue("application-id", owner.ObjectGuid);
+            return model.ToString();
         }
     }
 

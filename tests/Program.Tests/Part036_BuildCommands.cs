@@ -88,6 +88,22 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void BuildChecksAnActionsBodyInItsProgramsScope()
+        {
+            Guid pou = _project.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\n\tx : INT;\nEND_VAR\n");
+            IObjectFactory factory = (IObjectFactory)ComponentManager.Singleton.CreateInstance(new Guid("{3B8E4F27-6A1D-4C59-B0E2-7D5F9A13C846}"));
+            Guid action = SystemInstances.ObjectMgr.AddObject(_project.Project.Handle, pou, Guid.NewGuid(), factory.Create(), "A1", -1);
+            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_project.Project.Handle, action);
+            ((ISTImplementationObject)((PELTELOR.ElreVia.ActionObject.IActionObject)mo.Object).Implementation).TextDocument.Text = "x := 1;\nyyy := 1;";
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+
+            Assert.False(SystemInstances.LanguageModelMgr.Compile(_project.Application));
+            IMessage error = SystemInstances.LanguageModelMgr.GetCompilerMessages(_project.Application).Single(m => m.Severity == Severity.Error);
+            Assert.Equal("Identifier 'yyy' not defined", error.Text);
+            Assert.Equal(action, error.ObjectGuid);
+        }
+
+        [Fact]
         public void BuildReportsTheWarningAndErrorPragmasOfTheLanguageModelsAtTheirLines()
         {
             Guid pou = _project.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\n\tx : INT;\nEND_VAR\n");

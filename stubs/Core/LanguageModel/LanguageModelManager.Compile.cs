@@ -1,5 +1,5 @@
 // Part of the stand-in for the platform: the compiler's build of an application, as far as the build
-// commands use it. It checks the bodies of the application's POUs and methods against the declarations
+// commands use it. It checks the bodies of the application's POUs, methods and actions against the declarations
 // of its precompile context (a name that nothing declares is an error at its line), reports the language
 // models' {warning '...'} and {error '...'} pragmas at their lines and writes the result
 // to the build messages; a build without errors makes the task mappings of the I/O configuration
@@ -142,7 +142,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                         messages.AddRange(PragmaMessages(ConditionalPragmas.Apply(text.InnerText, stName => context.IsDefined(stName, nProjectHandle, mos.ObjectGuid)), nProjectHandle, mos.ObjectGuid));
                 }
                 XmlElement body = element["body"];
-                if ((element.Name != "pou" && element.Name != "method") || body == null)
+                if ((element.Name != "pou" && element.Name != "method" && element.Name != "action") || body == null)
                     continue;
                 ISignature signature = context.GetSignature(XmlConvert.ToGuid(element.GetAttribute("id")));
                 if (signature == null)

@@ -211,8 +211,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             early.EObjectModified += (sender, e) => { lock (s_read) s_modifying.Remove(Tuple.Create(e.ProjectHandle, e.ObjectGuid)); };
         }
 
-        /// <summary>The pou, method, global-interface (variable list) and data-type elements of a language model: each one's
-        /// interface parsed, with its id (and the pou-id of a method as the parent).</summary>
+        /// <summary>The pou, method, action, global-interface (variable list) and data-type elements of a language model: each one's
+        /// interface parsed, with its id (and the pou-id of a method or action as the parent).</summary>
         internal static IEnumerable<DeclaredSignature> ReadLanguageModel(string stLanguageModel, Guid applicationGuid)
         {
             List<DeclaredSignature> signatures = new List<DeclaredSignature>();
@@ -233,7 +233,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                 return signatures;
             foreach (XmlElement element in root.ChildNodes.OfType<XmlElement>())
             {
-                if (element.Name != "pou" && element.Name != "method" && element.Name != "global-interface" && element.Name != "data-type")
+                if (element.Name != "pou" && element.Name != "method" && element.Name != "action" && element.Name != "global-interface" && element.Name != "data-type")
                     continue;
                 XmlElement declaration = element["interface"];
                 if (declaration == null)
