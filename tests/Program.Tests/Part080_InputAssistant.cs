@@ -94,6 +94,18 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void AnActionsBodyListsItsProgramsVariables()
+        {
+            Guid prg = _f.P.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\n\tcount : INT;\nEND_VAR\n");
+            PELTELOR.ElreVia.Core.Objects.IObjectFactory factory = (PELTELOR.ElreVia.Core.Objects.IObjectFactory)PELTELOR.ElreVia.Core.Components.ComponentManager.Singleton.CreateInstance(new Guid("{3B8E4F27-6A1D-4C59-B0E2-7D5F9A13C846}"));
+            Guid action = SystemInstances.ObjectMgr.AddObject(_f.P.Project.Handle, prg, Guid.NewGuid(), factory.Create(), "Act", -1);
+            IEditorView view = _f.Open(action);
+
+            Assert.Contains("count", RunAndPick(EditorFrame.SynEd(view.Panes[0]), "Variables", "count"));
+            Assert.StartsWith("count", EditorFrame.Text(view.Panes[0]));
+        }
+
+        [Fact]
         public void TheBodyListsTheVariables_TheDeclarationTheStandardTypes_AndThePickGoesInAtTheCaret()
         {
             Guid fb = _f.P.AddPou("FB1", "FUNCTION_BLOCK FB1\nVAR\n\tcounter : INT;\nEND_VAR\n");
