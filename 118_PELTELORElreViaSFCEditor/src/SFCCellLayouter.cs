@@ -999,6 +999,8 @@ namespace PELTELOR.ElreVia.SFCEditor
                     }
                     else if (cell is SFCMonitoringTextCell)
                     {
+                        // The cell was made under the step's name then: a step renamed since has its time watched under its present name.
+                        ((SFCMonitoringTextCell)cell).Expression = sfcstep.VariableName + ".t";
                         LayoutMonitoringCell(cell as SFCMonitoringTextCell);
                         nSumIPropHeight += _rect.Height;
                         _curPos.Y += _rect.Height;

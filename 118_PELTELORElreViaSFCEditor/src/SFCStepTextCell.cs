@@ -18,6 +18,16 @@ namespace PELTELOR.ElreVia.SFCEditor
         {
         }
 
+        /// <summary>
+        /// A name that is no identifier is refused at Return (the build would report it): the edit box
+        /// stays, and Escape leaves the old name.
+        /// </summary>
+        protected override void OnAfterEdit(AfterEditCancelEventArgs e)
+        {
+            e.Cancel = e.PendingText != null && (e.PendingText.Trim().Length == 0 || Common.GetIdentifier(e.PendingText) != e.PendingText.Trim());
+            base.OnAfterEdit(e);
+        }
+
         public override GfxCell GetNeighborCell(GfxDirection direction, bool bAlternative)
         {
             switch (direction)

@@ -246,6 +246,93 @@ namespace Program.Tests
             Assert.Equal(new[] { "Fill" }, Names(pou));
         }
 
+        /// <summary>A step name emptied in its edit box is refused at Return; Escape then leaves the old name, which is saved.</summary>
+        [Fact]
+        public void StepNameEmptiedAtReturnAndLeftWithEscapeKeepsTheOldName()
+        {
+            Guid pou = _ef.P.Add(LanguageObjectProject.PouFactory, _ef.P.Application, "P", Guid.Empty.ToString(), SfcFactory.ToString(), string.Empty, "PROGRAM P\nVAR\nEND_VAR\n", "0");
+            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_ef.P.Project.Handle, pou);
+            ISFCStep init = ((ISFCElementFactory)ComponentManager.Singleton.CreateInstance(ElementFactory)).CreateStep();
+            init.Name.Value.Value = "Init";
+            init.InitStep = true;
+            ((ISFCImplementationObject)((IPOUObject)mo.Object).Implementation).Root.AppendElement(init);
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+
+            IEditorView view = _ef.Open(pou);
+            PELTELOR.ElreVia.SFCEditor.SFCStepTextCell cell = Cells(Descendants(view.Control).OfType<GfxEdControl>().Single().Cells)
+                .OfType<PELTELOR.ElreVia.SFCEditor.SFCStepTextCell>().Single();
+            cell.DoEdit(string.Empty);
+            cell.EndEdit(true);
+            _ef.Frame.CloseView(view);
+            _ef.P.Reopen();
+
+            Assert.Equal(new[] { "Init" }, Names(pou));
+        }
+
+        /// <summary>Logged in with the chart open (the libraries IecSfc and Analyzation made by the libraries script into a
+        /// repository of its own): the step cells watch the step flags, and a script reads the flags that the device holds.</summary>
+        [Fact]
+        public void LoggedInWithTheChartOpenTheChartAndAScriptReadTheStepFlags()
+        {
+            string stFolder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "sfclibs_" + Guid.NewGuid().ToString("N"));
+            System.IO.Directory.CreateDirectory(stFolder);
+            PELTELOR.ElreVia.ScriptEngine.IScriptExecutor executor = ((PELTELOR.ElreVia.ScriptEngine.IScriptEngine)SystemInstances.Get(typeof(PELTELOR.ElreVia.ScriptEngine.IScriptEngine).FullName)).CreateScriptExecutor();
+            executor.LoadDrivers();
+            executor.ProvideObjectForScript("target", stFolder);
+            executor.ProvideObjectForScript("name", "Part118");
+            PELTELOR.ElreVia.Core.Online.IGateway gateway = null;
+            try
+            {
+                executor.ExecuteFile(System.IO.Path.Combine(Platform.BinFolder, "Data", "Libraries", "Libraries.py"));
+                Guid pou = _ef.P.Add(LanguageObjectProject.PouFactory, _ef.P.Application, "P", Guid.Empty.ToString(), SfcFactory.ToString(), string.Empty, "PROGRAM P\nVAR\n\tx : INT;\nEND_VAR\n", "0");
+                IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_ef.P.Project.Handle, pou);
+                ISFCSegment root = ((ISFCImplementationObject)((IPOUObject)mo.Object).Implementation).Root;
+                ISFCElementFactory factory = (ISFCElementFactory)ComponentManager.Singleton.CreateInstance(ElementFactory);
+                ISFCStep init = factory.CreateStep();
+                init.Name.Value.Value = "Init";
+                init.InitStep = true;
+                root.AppendElement(init);
+                ISFCTransition trans = factory.CreateTransition();
+                trans.Name.Value.Value = "TRUE";
+                root.AppendElement(trans);
+                ISFCJump jump = factory.CreateJump();
+                jump.Name.Value.Value = "Start";
+                root.AppendElement(jump);
+                SystemInstances.ObjectMgr.SetObject(mo, true, null);
+                IEditorView view = _ef.Open(pou);
+                // A step renamed in the chart has its time cell made under its former name.
+                GfxEdControl chart = Descendants(view.Control).OfType<GfxEdControl>().Single();
+                Cells(chart.Cells).OfType<PELTELOR.ElreVia.SFCEditor.SFCStepTextCell>().Single().DoEdit("Start");
+
+                System.Collections.Generic.List<string> texts = new System.Collections.Generic.List<string>();
+                PELTELOR.ElreVia.Core.Messages.MessageEventHandler handler = (category, message) => texts.Add(message.Text);
+                SystemInstances.MessageStorage.MessageAdded += handler;
+                try
+                {
+                    gateway = Part061_Breakpoints.Login(_ef.P, "print(app.read_value('P.Start.x'), app.read_value('P.Start._x'), app.read_value('P.Start.t'))\n");
+                }
+                finally
+                {
+                    SystemInstances.MessageStorage.MessageAdded -= handler;
+                }
+                EditorFrame.Pump();
+
+                Assert.Contains("FALSE FALSE T#0ms", texts);
+                Assert.NotNull(Cells(chart.Cells).OfType<PELTELOR.ElreVia.SFCEditor.SFCStepCell>().Single().OnlineVarRef);
+                Assert.NotNull(Cells(chart.Cells).OfType<PELTELOR.ElreVia.SFCEditor.SFCMonitoringTextCell>().Single(c => c.Expression == "Start.t").OnlineVarRef);
+            }
+            finally
+            {
+                if (gateway != null)
+                {
+                    SystemInstances.OnlineMgr.GetApplication(_ef.P.Application).Logout();
+                    ((PELTELOR.ElreVia.OnlineManager.OnlineManager)SystemInstances.OnlineMgr).RemoveGateway(gateway.GatewayGuid);
+                }
+                Part018_ScriptDriverLibMan.RunScript("for r in librarymanager.repositories:\n    if r.name == 'Part118':\n        librarymanager.remove_repository(r, False)\n");
+                System.IO.Directory.Delete(stFolder, true);
+            }
+        }
+
         [Fact]
         public void EveryOptionPageShows_AndTheSfcEditorPageKeepsTheStepHeight()
         {

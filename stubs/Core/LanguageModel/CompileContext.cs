@@ -200,12 +200,13 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             slot.Size = _nDataSize - slot.Offset;
         }
 
-        /// <summary>The function block or data type (TYPE) that a user-defined type names, null for other types.</summary>
+        /// <summary>The function block or data type (TYPE) that a user-defined type names, in the application or in a
+        /// library (such as the step flags' IecSfc.SFCStepType), null for other types.</summary>
         private ISignature TypeSignature(IType type)
         {
             if (!(type is DeclaredUserdefType))
                 return null;
-            ISignature signature = _precompileContext.GetSignature(type.ToString());
+            ISignature signature = _precompileContext.DataType(type.ToString());
             return signature != null && (signature.POUType == Operator.FUNCTION_BLOCK || IecParser.IsDataType(signature.POUType)) ? signature : null;
         }
 

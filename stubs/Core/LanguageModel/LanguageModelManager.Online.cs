@@ -166,7 +166,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                 case TypeClass.SInt: return (sbyte)bytes[0];
                 case TypeClass.Word: case TypeClass.UInt: return BitConverter.ToUInt16(bytes, 0);
                 case TypeClass.Int: return BitConverter.ToInt16(bytes, 0);
-                case TypeClass.DWord: case TypeClass.UDInt: return BitConverter.ToUInt32(bytes, 0);
+                case TypeClass.DWord: case TypeClass.UDInt: case TypeClass.Time: return BitConverter.ToUInt32(bytes, 0);
                 case TypeClass.DInt: return BitConverter.ToInt32(bytes, 0);
                 case TypeClass.LWord: case TypeClass.ULInt: return BitConverter.ToUInt64(bytes, 0);
                 case TypeClass.LInt: return BitConverter.ToInt64(bytes, 0);
@@ -189,7 +189,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                 case TypeClass.SInt: bytes = new byte[] { (byte)Convert.ToSByte(value) }; break;
                 case TypeClass.Word: case TypeClass.UInt: bytes = BitConverter.GetBytes(Convert.ToUInt16(value)); break;
                 case TypeClass.Int: bytes = BitConverter.GetBytes(Convert.ToInt16(value)); break;
-                case TypeClass.DWord: case TypeClass.UDInt: bytes = BitConverter.GetBytes(Convert.ToUInt32(value)); break;
+                case TypeClass.DWord: case TypeClass.UDInt: case TypeClass.Time: bytes = BitConverter.GetBytes(Convert.ToUInt32(value)); break;
                 case TypeClass.DInt: bytes = BitConverter.GetBytes(Convert.ToInt32(value)); break;
                 case TypeClass.LWord: case TypeClass.ULInt: bytes = BitConverter.GetBytes(Convert.ToUInt64(value)); break;
                 case TypeClass.LInt: bytes = BitConverter.GetBytes(Convert.ToInt64(value)); break;
@@ -201,7 +201,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             return bytes;
         }
 
-        /// <summary>The bytes of a value of the elementary type, 0 for other types.</summary>
+        /// <summary>The bytes of a value of the elementary type (TIME: its milliseconds), 0 for other types.</summary>
         private static int RawSize(IType type)
         {
             ICompiledType compiledType = type as ICompiledType;
@@ -211,7 +211,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             {
                 case TypeClass.Bool: case TypeClass.Byte: case TypeClass.SInt: case TypeClass.USInt: return 1;
                 case TypeClass.Word: case TypeClass.Int: case TypeClass.UInt: return 2;
-                case TypeClass.DWord: case TypeClass.DInt: case TypeClass.UDInt: case TypeClass.Real: return 4;
+                case TypeClass.DWord: case TypeClass.DInt: case TypeClass.UDInt: case TypeClass.Real: case TypeClass.Time: return 4;
                 case TypeClass.LWord: case TypeClass.LInt: case TypeClass.ULInt: case TypeClass.LReal: return 8;
                 case TypeClass.String: return 1;
                 default: return 0;

@@ -216,7 +216,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
         /// <summary>The data type or POU of the name in the application or in a library (a namespace before it
         /// names the library); null where none declares it.</summary>
-        private ISignature DataType(string stName)
+        internal ISignature DataType(string stName)
         {
             int nDot = stName.LastIndexOf('.');
             IPreCompileContext library;
