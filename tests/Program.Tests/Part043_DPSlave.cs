@@ -125,6 +125,22 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void ConfigPageOffersTheBaudRatesAndKeepsTheOneChosen()
+        {
+            Guid slave = AddSlave();
+            DeviceEditorView view = Open(slave);
+            ComboBox baudrate = (ComboBox)view.ConnectorEditors.Pages.Single().Control.Controls.Find("baudrateComboBox", true).Single();
+            Assert.Equal(9, baudrate.Items.Count);
+            Assert.Equal("1500", baudrate.Text);
+
+            baudrate.SelectedIndex = 8;
+            Pump(100);
+            _frame.CloseView(view);
+
+            Assert.Equal("12000000", Host(slave).GetParameter(101).Value);
+        }
+
+        [Fact]
         public void DeletingTheSlaveWhoseEditorHoldsAChangeClosesTheEditor()
         {
             Guid slave = AddSlave();
