@@ -11,6 +11,7 @@ using PELTELOR.ElreVia.Core.Commands;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Views;
+using PELTELOR.ElreVia.UserManagement;
 using PELTELOR.ElreVia.UserManagementUI;
 using Xunit;
 
@@ -157,6 +158,23 @@ namespace Program.Tests
             Assert.Equal("Project: Users", stProject);
             Assert.Equal("Current user: Ann", status.Text);
             Assert.Empty(_messages.Errors);
+        }
+
+        [Fact]
+        public void UsersListNamesTheGroupsOfAUserAndAddGroupEachMemberOnce()
+        {
+            IProject project = SystemInstances.Engine.Projects.CreateProject(_stFolder, "Users", ProjectAttributes.Primary);
+            IUser owner = PELTELOR.ElreVia.UserManagementUI.Common.UserMgmt.GetUsers(project.Handle).GetAll().Single();
+            // The Users list: the row below the user Owner names the group it is a member of.
+            Type nodeType = typeof(GroupDialog).Assembly.GetType("PELTELOR.ElreVia.UserManagementUI.UserTreeTableNode");
+            ITreeTableNode node = (ITreeTableNode)Activator.CreateInstance(nodeType, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance, null, new object[] { project.Handle, owner }, null);
+            Assert.Equal("Is member of Owner", ((IconLabelTreeTableViewCellData)node.GetChild(0).GetValue(0)).Label);
+            // Add Group offers the user Owner and the group Owner, told apart.
+            using (GroupDialog dialog = new GroupDialog())
+            {
+                dialog.Initialize(project.Handle, null);
+                Assert.Equal(new[] { "Owner", "Owner (Group)" }, Field<CheckedListBox>(dialog, "_membersListBox").Items.Cast<object>().Select(o => o.ToString()));
+            }
         }
 
         [Fact]

@@ -54,12 +54,13 @@ namespace PELTELOR.ElreVia.UserManagementUI
 				_nameTextBox.Text = _group.Name;
 				_descriptionTextBox.Text = _group.Description;
 			}
-			// Users first, then the groups that may be members (not the group itself, not Everyone).
+			// Users first, then the groups that may be members (not the group itself, not Everyone), named as
+			// groups: the user Owner and the group Owner are two entries.
 			foreach (IUser user in Common.UserMgmt.GetUsers(_nProjectHandle).GetAll())
 				_membersListBox.Items.Add(new Member(user.Id, user.Name), _group != null && _group.IsMember(user.Id));
 			foreach (IGroup other in Common.UserMgmt.GetGroups(_nProjectHandle).GetAll())
 				if (other != _group && !other.IsEveryoneGroup)
-					_membersListBox.Items.Add(new Member(other.Id, other.Name), _group != null && Array.IndexOf(_group.GetAllGroupMembers(), other) >= 0);
+					_membersListBox.Items.Add(new Member(other.Id, string.Format("{0} ({1})", other.Name, SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "Group"))), _group != null && Array.IndexOf(_group.GetAllGroupMembers(), other) >= 0);
 			// Every user is in Everyone: its members are not chosen.
 			_membersListBox.Enabled = _group == null || !_group.IsEveryoneGroup;
 		}

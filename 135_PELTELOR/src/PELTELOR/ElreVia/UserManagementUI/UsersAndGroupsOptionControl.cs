@@ -104,6 +104,11 @@ namespace PELTELOR.ElreVia.UserManagementUI
 				_groupsModel.Initialize(_nProjectHandle);
 				_userTreeTableView.Model		= _usersModel;
 				_groupsTreeTableView.Model		= _groupsModel;
+				// The name columns (and the full names) fit their rows, the groups' once their tab shows (under Mono they kept a
+				// fixed width: "Is member of Ev").
+				_userTreeTableView.AdjustColumnWidth(0, true);
+				_userTreeTableView.AdjustColumnWidth(1, true);
+				_tabControl.SelectedIndexChanged += delegate { _groupsTreeTableView.AdjustColumnWidth(0, true); };
 				
 				//Load authentication settings
 				_trialsCheckBox.Checked						= Common.UserMgmt.GetSession(_nProjectHandle).EnableMaxAuthenticationTrials;
