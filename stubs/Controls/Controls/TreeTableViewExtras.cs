@@ -140,9 +140,15 @@ namespace PELTELOR.ElreVia.Controls.Controls
         {
             if (nColumnIndex < 0 || nColumnIndex >= _listView.Columns.Count || _listView.Items.Count == 0)
                 return;
-            // The cells' texts as drawn (the first column's right of its row's indentation), and the header's text.
-            int nWidth = _listView.Items.Cast<ListViewItem>().Max(item => TextRenderer.MeasureText(nColumnIndex < item.SubItems.Count ? item.SubItems[nColumnIndex].Text : string.Empty, Font).Width
-                + (nColumnIndex == 0 && item.Tag is TreeTableViewNode ? ContentOffset((TreeTableViewNode)item.Tag) : 0));
+            // The cells' texts as drawn (the first column's right of its row's indentation; a cell of a renderer as wide
+            // as it asks, its icon too), and the header's text.
+            ITreeTableViewRenderer renderer = GetColumnRenderer(nColumnIndex);
+            int nWidth;
+            using (Graphics g = CreateGraphics())
+                nWidth = _listView.Items.Cast<ListViewItem>().Max(item => (renderer != null && item.Tag is TreeTableViewNode
+                    ? renderer.GetPreferredWidth((TreeTableViewNode)item.Tag, nColumnIndex, g)
+                    : TextRenderer.MeasureText(nColumnIndex < item.SubItems.Count ? item.SubItems[nColumnIndex].Text : string.Empty, Font).Width)
+                    + (nColumnIndex == 0 && item.Tag is TreeTableViewNode ? ContentOffset((TreeTableViewNode)item.Tag) : 0));
             if (bWithHeader)
                 nWidth = Math.Max(nWidth, TextRenderer.MeasureText(_listView.Columns[nColumnIndex].Text, Font).Width);
             _listView.Columns[nColumnIndex].Width = nWidth + 8;

@@ -265,7 +265,10 @@ namespace TD.SandBar
                     ToolStripItem host = ((ComboBoxItem)item).CreateToolbarItem();
                     _strip.Items.Add(host);
                     if (((ComboBoxItem)item).Stretch)
+                    {
                         _stretched[host] = host.Width;
+                        ((ComboBoxItem)item).ComboBox.TextChanged += (s, e) => StretchItems();
+                    }
                 }
                 else if (item is LabelItem)
                     _strip.Items.Add(((LabelItem)item).CreateToolbarItem());
@@ -279,14 +282,21 @@ namespace TD.SandBar
             }
         }
 
-        /// <summary>The stretched combo boxes share the width that the other items leave on the bar.</summary>
+        /// <summary>The stretched combo boxes share the width that the other items leave on the bar, each at least as
+        /// wide as its longest entry (else its text was cut, as the Log page's "&lt;All components&gt;").</summary>
         private void StretchItems()
         {
             int nFree = _strip.DisplayRectangle.Width;
             foreach (ToolStripItem item in _strip.Items)
                 nFree -= _stretched.ContainsKey(item) ? item.Margin.Horizontal : item.Width + item.Margin.Horizontal;
             foreach (System.Collections.Generic.KeyValuePair<ToolStripItem, int> stretched in _stretched)
-                stretched.Key.Width = Math.Max(stretched.Value, nFree / _stretched.Count);
+            {
+                ComboBox box = (ComboBox)((ToolStripControlHost)stretched.Key).Control;
+                int nFit = stretched.Value;
+                foreach (object entry in box.Items)
+                    nFit = Math.Max(nFit, TextRenderer.MeasureText(box.GetItemText(entry), box.Font).Width + SystemInformation.VerticalScrollBarWidth + 8);
+                stretched.Key.Width = Math.Max(nFit, nFree / _stretched.Count);
+            }
         }
     }
 }

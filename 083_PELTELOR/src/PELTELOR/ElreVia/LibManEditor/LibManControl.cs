@@ -94,6 +94,8 @@ namespace PELTELOR.ElreVia.LibManEditor
 			_repositorySeparator.Visible = Common.EnableRepositoryDialog;
 			// The model is attached only here; InitializeComponent leaves it null.
 			_libraryTree.Model = _libraryTreeModel;
+			// The Name column fits its libraries (under Mono it kept a fixed width that cut their names).
+			_libraryTree.AdjustColumnWidth(0, true);
 		}// OnLoad
 
 		#endregion
@@ -315,6 +317,7 @@ namespace PELTELOR.ElreVia.LibManEditor
 			// cleared because recorded actions refer to the old state.
 			_metaObject = null;
 			_libraryTreeModel.Reload();
+			_libraryTree.AdjustColumnWidth(0, true);
 			_undoMgr.Clear();
 			// let extensions rely on updated library
 			foreach(ILibManEditorExtension extension in _extensions)
