@@ -13,6 +13,9 @@
 #   qualifiers, with its action RESET);
 # - "Analyzation, 3.5.2.0 (System)" (part 117, the default of the placeholder "Analyzation"): the entry type
 #   ExpressionResult and the constant TABLE_UPPER_BOUND of the SFC error analysis table;
+# - "CDS_MemMan, 3.3.2.0 (PELTELOR - Smart Software Solutions GmbH)" (part 123, to which the system placeholder "CDS_MemMan"
+#   of an application with dynamic memory resolves by its profile entry): empty, as the generated code calls none of its
+#   members, so there is no CDS_MemMan.xml;
 # - "Recipe Management, 3.3.1.0 (System)" (part 106, the default of the recipe manager's placeholder "RecipeManagement",
 #   namespace Recipe_Management): the recipe manager, definition, selection, factory and recipe interfaces, the blocks
 #   that the recipe manager's code instantiates and calls (RecipeManager, RecipeDefinition, TxtManyFilesPersistantRecipeHelper,
@@ -52,6 +55,7 @@ class Reporter(ImportReporter):
 LIBRARIES = [('IecVarAccess', 'System', '3.3.1.20', 'IecVarAccessLibrary'),
              ('IecSfc', 'System', '3.4.2.0', 'IecSfc'),
              ('Analyzation', 'System', '3.5.2.0', 'Analyzation'),
+             ('CDS_MemMan', 'PELTELOR - Smart Software Solutions GmbH', '3.3.2.0', 'CDS_MemMan'),
              ('Recipe Management', 'System', '3.3.1.0', 'Recipe_Management'),
              ('AlarmManager', 'System', '3.4.2.0', 'AlarmManager')]
 
@@ -65,7 +69,8 @@ def make_library(folder, repository, title, company, version, namespace):
     pi.company = company
     pi.version = System.Version(version)
     pi.default_namespace = namespace
-    lib.import_xml(Reporter(), Path.Combine(data, title + '.xml'))
+    if File.Exists(Path.Combine(data, title + '.xml')):
+        lib.import_xml(Reporter(), Path.Combine(data, title + '.xml'))
     lib.save()
     lib.close()
     librarymanager.install_library(path, repository, True)
