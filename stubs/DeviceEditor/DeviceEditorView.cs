@@ -1,7 +1,8 @@
 // Part of the stand-in for the platform: the device editor, the editor view of a device object. Its pages
 // come from the device communication editor factory (found by TypeGuid among the loaded parts) that
 // fits the device best; each page is a tab. It is the frame that those pages read the device from. After
-// the connector editors' pages, the I/O mapping page of each connector whose description names it, then a Status page
+// the connector editors' pages, the generic parameter and I/O mapping pages of each connector whose description
+// names them, then a Status page
 // holds the controls that status-page factories add for its connectors.
 using System;
 using System.Drawing;
@@ -217,6 +218,8 @@ namespace PELTELOR.ElreVia.DeviceEditor
                 _connectorEditors.Reload();
             foreach (IoMappingEditorPage page in _tabs.TabPages.Cast<TabPage>().Select(tab => tab.Tag).OfType<IoMappingEditorPage>())
                 page.Reload();
+            foreach (ParameterEditorPage page in _tabs.TabPages.Cast<TabPage>().Select(tab => tab.Tag).OfType<ParameterEditorPage>())
+                page.Reload();
         }
 
         /// <summary>After the communication pages, the pages of the editors of the device's connectors.</summary>
@@ -233,11 +236,17 @@ namespace PELTELOR.ElreVia.DeviceEditor
                 tab.Controls.Add(page.Control);
                 _tabs.TabPages.Add(tab);
             }
-            // The I/O mapping page of each connector whose description names it.
+            // The generic parameter page and the I/O mapping page of each connector whose description names them.
             IDeviceObject device = GetDeviceObject(false);
             foreach (IConnector connector in device == null ? new IConnector[0] : device.Connectors.Cast<IConnector>().ToArray())
             {
                 DeviceConnector deviceConnector = connector as DeviceConnector;
+                if (deviceConnector != null && deviceConnector.ShowsEditor("ParameterEditor")
+                    && !_connectorEditors.Editors.Any(editor => editor.ConnectorId == connector.ConnectorId && editor.HideGenericEditor))
+                {
+                    ParameterEditorPage parameters = new ParameterEditorPage(_connectorEditors, connector.ConnectorId) { Dock = DockStyle.Fill };
+                    _tabs.TabPages.Add(new TabPage(parameters.PageName) { Tag = parameters, Controls = { parameters } });
+                }
                 if (deviceConnector == null || !deviceConnector.ShowsEditor("IoMappingEditor"))
                     continue;
                 IoMappingEditorPage page = new IoMappingEditorPage(_connectorEditors, connector.ConnectorId) { Dock = DockStyle.Fill };

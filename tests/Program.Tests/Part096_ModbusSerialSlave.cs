@@ -86,6 +86,26 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void MasterEditorShowsTheResponseTimeoutAndKeepsTheOneTyped()
+        {
+            Guid master = Add(Add(Guid.Empty, "4096", "1000 0001", "1.0.0.0", "PLC"), "95", "0000 0095", "1.0.0.0", "Master");
+            _frame = new MainFrame();
+            SystemInstances.Engine.Frame = _frame;
+            _frame.Show();
+            DeviceEditorView view = Assert.IsType<DeviceEditorView>(_frame.OpenEditorView(SystemInstances.ObjectMgr.GetMetaObjectStub(_project.Handle, master), Guid.Empty, null));
+            DataGridView grid = view.Controls.OfType<TabControl>().Single().TabPages.Cast<TabPage>().Single(t => t.Tag is ParameterEditorPage).Controls[0].Controls.OfType<DataGridView>().Single();
+            Assert.Equal("1000", grid.Rows[0].Cells[1].Value);
+            grid.CurrentCell = grid.Rows[0].Cells[1];
+            grid.BeginEdit(false);
+            grid.EditingControl.Text = "250";
+            grid.EndEdit();
+            _frame.CloseView(view);
+
+            IDeviceObject device = (IDeviceObject)SystemInstances.ObjectMgr.GetObjectToRead(_project.Handle, master).Object;
+            Assert.Equal("250", device.Connectors.Cast<IConnector>().Single(c => c.ConnectorId == 1).HostParameterSet.GetParameter(1).Value);
+        }
+
+        [Fact]
         public void UpdateFrom3500To3510MakesThePerRegisterParametersArrays()
         {
             Guid slave = AddSlave("3.5.0.0");
