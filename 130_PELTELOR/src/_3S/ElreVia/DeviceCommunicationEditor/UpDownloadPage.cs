@@ -206,6 +206,8 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 			}
 
 			_runtimeTreeTableView.DistributeColumnWidths( new int[]{ 2, 1, 1} );
+			_runtimeTreeTableView.AdjustColumnWidth( 2, true );
+			_runtimeTreeTableView.FitToControl( false, true );
 		}
 			
 		private void OnRuntimeComboBoxDrawItem(object sender, DrawItemEventArgs e)
@@ -876,6 +878,9 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 				finally { _bDuringHostPathChange = false; }
 			
 				_hostTreeTableView.EndUpdate();
+				// Modified as wide as its dates, File name takes what is left (the share of a narrow page cut the dates).
+				_hostTreeTableView.AdjustColumnWidth( 2, true );
+				_hostTreeTableView.FitToControl( false, true );
 
 				Cursor = Cursors.Default;
 
