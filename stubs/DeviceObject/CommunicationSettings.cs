@@ -8,6 +8,7 @@ using PELTELOR.ElreVia.Core.Online;
 namespace PELTELOR.ElreVia.DeviceObject
 {
     [TypeGuid("{4a8ca64c-eaa7-4982-83b9-44066b3d92ce}")]
+    [StorageVersion("3.3.0.0")]
     public class CommunicationSettings : GenericObject2, ICommunicationSettings5
     {
         // The settings of the newer versions: kept in memory while the project is open (not saved). No

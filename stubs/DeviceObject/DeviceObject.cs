@@ -15,6 +15,7 @@ using PELTELOR.ElreVia.Core.Objects;
 namespace PELTELOR.ElreVia.DeviceObject
 {
     [TypeGuid("{7e6b5428-8cb7-4e4e-a0b1-3261c4e6d874}")]
+    [StorageVersion("3.3.0.0")]
     public partial class DeviceObject : GenericObject2, IDeviceObject12, IObject2, IOrderedSubObjects2
     {
         /// <summary>The namespace of the device names: devices under one parent have different names.</summary>
@@ -546,6 +547,7 @@ namespace PELTELOR.ElreVia.DeviceObject
     /// <summary>A slot of a device (its description's Slot adapter): empty, or holding the device plugged
     /// into it, which then is this object itself.</summary>
     [TypeGuid("{085766fd-043e-4545-8e8d-d651d56d5d3b}")]
+    [StorageVersion("3.3.0.0")]
     public class SlotDeviceObject : DeviceObject, ISlotDeviceObject
     {
         [DefaultSerialization("SlotInterface")]

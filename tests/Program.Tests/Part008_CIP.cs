@@ -117,5 +117,23 @@ namespace Program.Tests
             Assert.NotEqual(Host(scanner).GetParameter(256).DefaultValue, Host(scanner).GetParameter(256).Value);
             Assert.Equal("10.0.3.17", Find(Open(scanner).ConnectorEditors.Pages.Single(), "_ipAddressCtrl").Text);
         }
+
+        [Fact]
+        public void CopiedScannerIsPastedUnderThePlc()
+        {
+            Guid plc = Add(Guid.Empty, "4096", "1000 0001", "1.0.0.0", "PLC");
+            Add(plc, "100", "0000 0100", "1.0.0.0", "Scanner");
+            IStructuredView sv = SystemInstances.ObjectMgr.GetStructuredView(_project.Handle, new Guid("{D9B2B2CC-EA99-4c3b-AA42-1E5C49E65B84}"));
+            using (MemoryStream stream = new MemoryStream())
+            {
+                // as Object > Copy and Paste in the device tree do
+                sv.CopyToStream(new[] { sv.GetNode(SystemInstances.ObjectMgr.GetAllObjects(_project.Handle, "Scanner").Single()) }, stream, true);
+                stream.Position = 0;
+                sv.PasteFromStream(sv.GetNode(plc), stream, null, null);
+            }
+
+            Assert.Equal(2, SystemInstances.ObjectMgr.GetObjectToRead(_project.Handle, plc).SubObjectGuids
+                .Count(g => SystemInstances.ObjectMgr.GetObjectToRead(_project.Handle, g).Object is IDeviceObject));
+        }
     }
 }
