@@ -1,11 +1,15 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
 using System.Xml;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Commands;
 using PELTELOR.ElreVia.Core.Online;
 using PELTELOR.ElreVia.Core.Messages;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.Views;
 using PELTELOR.ElreVia.DeviceObject;
 using PELTELOR.ElreVia.LibManObject;
 using PELTELOR.ElreVia.OnlineManager;
@@ -83,6 +87,63 @@ namespace Program.Tests
             finally
             {
                 Part018_ScriptDriverLibMan.RunScript("for r in librarymanager.repositories:\n    if r.name == 'Part084':\n        librarymanager.remove_repository(r, False)\n");
+            }
+        }
+
+        [Fact]
+        public void TheStoragesListingOfTheDevicesFilesThatCompletesAtOnceIsCheckedOnce()
+        {
+            // In the main window the download runs on a thread of its own, where the device's listing of its
+            // files completes at once; the storage then checks the listing itself, as its callback is not run.
+            AddAlarmPlc(_p, "PLC2", "1000 0001");
+            Guid plc2 = SystemInstances.ObjectMgr.GetAllObjects(_p.Project.Handle, "PLC2").Single();
+            OnlineManager onlineMgr = (OnlineManager)SystemInstances.OnlineMgr;
+            IGatewayParams parameters = onlineMgr.CreateGatewayParams();
+            parameters[0] = "localhost";
+            IGateway gateway = onlineMgr.AddGateway("Part084 Local", onlineMgr.GetGatewayDrivers()[0].DriverGuid, parameters);
+            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_p.Project.Handle, plc2);
+            ((IDeviceObject)mo.Object).CommunicationSettings.Gateway = gateway.GatewayGuid;
+            ((IDeviceObject)mo.Object).CommunicationSettings.Address = gateway.Driver.CreateDeviceAddress("0001");
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+            IOnlineDevice3 device = (IOnlineDevice3)(SystemInstances.OnlineMgr.GetOnlineDevice(plc2) ?? SystemInstances.OnlineMgr.CreateOnlineDevice(plc2));
+            MainFrame frame = new MainFrame();
+            SystemInstances.Engine.Frame = frame;
+            frame.Show();
+            device.Connect();
+            try
+            {
+                IDirectoryFunctionService files = device.CreateDirFunctionService();
+                int nChecks = 0;
+                Exception error = null;
+                AsyncCallback check = result => { nChecks++; files.EndGetDirectoryInfo(result); };
+                Thread download = new Thread(() =>
+                {
+                    try
+                    {
+                        IAsyncResult result = files.BeginGetDirectoryInfos(check, files, string.Empty, true);
+                        if (result.CompletedSynchronously)
+                            check(result);
+                    }
+                    catch (Exception e)
+                    {
+                        error = e;
+                    }
+                });
+                download.Start();
+                while (!download.Join(10))
+                    Application.DoEvents();
+
+                Assert.Null(error);
+                Assert.Equal(1, nChecks);
+            }
+            finally
+            {
+                device.Disconnect();
+                SystemInstances.Engine.Frame = null;
+                frame.Dispose();
+                onlineMgr.RemoveGateway(gateway.GatewayGuid);
+                ((IDeviceRepository)SystemInstances.Get(typeof(IDeviceRepository).FullName)).ImportDevice(
+                    Path.Combine(Platform.BinFolder, "Data", "Devices", "TestPlc.devdesc.xml"), null);
             }
         }
 

@@ -83,9 +83,11 @@ namespace PELTELOR.ElreVia.OnlineManager
                 try
                 {
                     // The handle is signalled before the callback runs, so a callback that calls
-                    // the matching End method returns at once instead of blocking.
+                    // the matching End method returns at once instead of blocking. A result that
+                    // completed synchronously runs no callback: its callers see CompletedSynchronously
+                    // and call their callback themselves (a second run found the result disposed).
                     _waitHandle.Set();
-                    if (_callback != null)
+                    if (_callback != null && !_bCompletedSynchronously)
                     {
                         _callback(this); // Call asynchronous callback function
                     }
