@@ -112,6 +112,20 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void TheManagerPageOffersTheNmtErrorBehaviours()
+        {
+            Guid manager = Add(Add(Add(Guid.Empty, "4096", "1000 0001", "1.0.0.0", "PLC"), "15", "0000 000F", "1.0.0.0", "CANbus"), "16", "0000 0011", "1.0.0.0", "Manager");
+            _frame = new MainFrame();
+            SystemInstances.Engine.Frame = _frame;
+            _frame.Show();
+            DeviceEditorView view = Assert.IsType<DeviceEditorView>(_frame.OpenEditorView(SystemInstances.ObjectMgr.GetMetaObjectStub(_project.Handle, manager), Guid.Empty, null));
+            Pump(100);
+            ComboBox behaviour = Find<ComboBox>(view.ConnectorEditors.Pages.Single().Control, "_cmbNMTErrorBehaviour");
+            Assert.Equal(2, behaviour.Items.Count);
+            Assert.Equal("Restart slave", behaviour.Text);
+        }
+
+        [Fact]
         public void TheStatusPageReadsAndWritesAnObjectOfTheNodeAndNmtStopsAndStartsIt()
         {
             Guid plc = Add(Guid.Empty, "4096", "1000 0001", "1.0.0.0", "PLC");
