@@ -171,6 +171,30 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void ExportSymbolicConfigAfterLoadOfACsvWritesAFileThatLoadsBack()
+        {
+            _f.P.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\nx : INT;\nEND_VAR\n");
+            Assert.True(SystemInstances.LanguageModelMgr.GenerateCode(_f.P.Application, false, false));
+            Guid trace = AddTrace();
+            IEditorView view = _f.Open(trace);
+            MessageRecorder messages = new MessageRecorder();
+            ((IEngine2)SystemInstances.Engine).SetMessageService(messages);
+            ICommandManager2 commands = (ICommandManager2)SystemInstances.Engine.CommandManager;
+            commands.ExecuteCommand(LoadTrace, Path.Combine(Platform.BinFolder, "Data", "Trace", "Ramp.csv"));
+
+            // Saved as .csv, the file is one that Load Trace reads (by that extension).
+            string stFile = Path.Combine(Path.GetTempPath(), "trace_" + Guid.NewGuid().ToString("N") + ".csv");
+            commands.ExecuteCommand(ExportSymbolicTraceCfg, stFile);
+            Assert.Empty(messages.Errors);
+            Assert.Contains("0.Variable; PLC_PRG.x\r\n", File.ReadAllText(stFile));
+            // Load Trace reads the file back: the signal is the trace's again.
+            commands.ExecuteCommand(LoadTrace, stFile);
+            File.Delete(stFile);
+            Assert.Empty(messages.Errors);
+            Assert.Equal(new[] { "PLC_PRG.x" }, Signals(view));
+        }
+
+        [Fact]
         public void LoadOfAFileThatIsNoTraceCsvReportsItAndKeepsTheTrace()
         {
             Guid trace = AddTrace();

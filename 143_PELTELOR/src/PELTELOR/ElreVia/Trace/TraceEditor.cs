@@ -2619,6 +2619,9 @@ namespace PELTELOR.ElreVia.Trace
 
 		public void ExportSymbolicTraceConfig(string stFileName)
 		{
+			if (m_metaObject == null)
+				GetObjectToRead();
+
 			string stApplication = this.IsDeviceTrace() ? this.Record.Record.stApplicationName :
 				Helper.GetApplicationName(m_metaObject);
 
