@@ -191,10 +191,12 @@ namespace PELTELOR.ElreVia.DeviceEditor
             return _metaObject;
         }
 
-        /// <summary>The pages save into the device object taken for change, which is then stored.</summary>
+        /// <summary>The pages save into the device object taken for change, which is then stored. The communication
+        /// pages take it when the user changes them; unchanged, they write nothing, so that committing an unchanged
+        /// editor asks for no change (a project compare refuses any change to its project).</summary>
         public void Save(bool bCommit)
         {
-            if (_communicationEditor != null)
+            if (_communicationEditor != null && _metaObject != null && SystemInstances.ObjectMgr.IsObjectToModify(_metaObject))
                 _communicationEditor.Save(bCommit);
             if (_connectorEditors != null)
                 _connectorEditors.Save(bCommit);

@@ -99,6 +99,27 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void CompareWithTheEditorsOfADeviceAndOfPousOpenListsTheChangedPou()
+        {
+            using (EditorFrame f = new EditorFrame())
+            using (Messages messages = new Messages())
+            {
+                Guid pou = f.P.AddPou("Counter", "PROGRAM Counter\nVAR\n\tx : INT;\nEND_VAR");
+                Guid other = f.P.AddPou("Other", "PROGRAM Other\nVAR\n\ty : INT;\nEND_VAR");
+                string stOther = OtherFile(f, pou, "x := 2;", "x := 1;", "G.project");
+                Guid plcLogic = SystemInstances.ObjectMgr.GetMetaObjectStub(f.P.Project.Handle, f.P.Application).ParentObjectGuid;
+                f.Open(SystemInstances.ObjectMgr.GetMetaObjectStub(f.P.Project.Handle, plcLogic).ParentObjectGuid);
+                f.Open(other);
+                f.Open(pou);
+
+                // The device's editor, unchanged, asks for no change while the compare refuses any: no error, and only the POU differs.
+                ProjectDiffView diff = Compare(f, stOther, false);
+                Assert.Equal(1, diff.ChangesCount);
+                Assert.Empty(messages.Recorder.Errors);
+            }
+        }
+
+        [Fact]
         public void CloseProjectFromTheFileMenuTakesTheAcceptedChangeOverBeforeTheProjectCloses()
         {
             using (EditorFrame f = new EditorFrame())
