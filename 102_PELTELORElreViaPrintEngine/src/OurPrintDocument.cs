@@ -211,9 +211,13 @@ namespace PELTELOR.ElreVia.PrintEngine
     protected override void OnPrintPage(PrintPageEventArgs e)
     {
       base.OnPrintPage(e);
-      // Mono's preview draws each page into a bitmap, a pixel a hundredth of an inch; its printer
-      // page (PostScript) is in hundredths of an inch too and, like a bitmap, ignores PageScale.
-      Common.SetTenthsOfMillimetre(e.Graphics, true, 100f / 254f);
+      // Mono's preview draws each page into a bitmap, a pixel a hundredth of an inch. Its printer
+      // page (PostScript) is in points under the unit Display, which libgdiplus converts for lines
+      // but not for text (text landed 100/72 too far right and down, the footer's off the page):
+      // there the unit is the point, and like a bitmap it ignores PageScale.
+      if (Common.PagesAsBitmaps && !PrintController.IsPreview)
+        e.Graphics.PageUnit = GraphicsUnit.Point;
+      Common.SetTenthsOfMillimetre(e.Graphics, true, e.Graphics.PageUnit == GraphicsUnit.Point ? 72f / 254f : 100f / 254f);
       // Title pages get no header or footer.
       if (!IsTitlePage(_nCurrentPage))
       {

@@ -166,6 +166,54 @@ namespace Program.Tests
             Assert.True(ColouredPixelsInTheContent(pages[0]) > 0);
         }
 
+        [Fact]
+        public void PrintToFileOfAnStPouWritesTheHeaderAndTheWholeFooter()
+        {
+            Guid pou = _f.P.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\n\tx : INT;\nEND_VAR\n");
+            _f.Open(pou);
+            string stFile = Path.Combine(Path.GetTempPath(), "print_" + Guid.NewGuid().ToString("N") + ".ps");
+            // The printer's dialog: Print to file and OK; then the file's dialog: its name and Save.
+            Timer timer = new Timer { Interval = 100 };
+            timer.Tick += (s, e) =>
+            {
+                foreach (Form form in Application.OpenForms.Cast<Form>().Where(fo => fo.Visible && fo.GetType().Name == "DialogForm").ToArray())
+                {
+                    CheckBox toFile = Descendants(form).OfType<CheckBox>().FirstOrDefault(c => c.Text.Replace("&", "") == "Print to file");
+                    Button save = Descendants(form).OfType<Button>().FirstOrDefault(b => b.Text.Replace("&", "") == "Save");
+                    if (toFile != null && !toFile.Checked)
+                    {
+                        toFile.Checked = true;
+                        ((Button)form.AcceptButton).PerformClick();
+                    }
+                    else if (save != null)
+                    {
+                        timer.Stop();
+                        Descendants(form).OfType<ComboBox>().First(c => c.GetType() == typeof(ComboBox) && c.DropDownStyle == ComboBoxStyle.DropDown).Text = stFile;
+                        save.PerformClick();
+                    }
+                }
+            };
+            timer.Start();
+            SystemInstances.Engine.CommandManager.GetBatchCommand(new[] { "print", "print" }).ExecuteBatch(new string[0]);
+            timer.Stop();
+            Assert.Equal(new string[0], _messages.Errors);
+
+            // The PostScript's text (ghostscript): the header, and the footer's project name, page count and date.
+            System.Diagnostics.ProcessStartInfo gs = new System.Diagnostics.ProcessStartInfo("gs", "-q -dNOPAUSE -dBATCH -sDEVICE=txtwrite -sOutputFile=- \"" + stFile + "\"")
+                { UseShellExecute = false, RedirectStandardOutput = true };
+            string stText;
+            using (System.Diagnostics.Process process = System.Diagnostics.Process.Start(gs))
+            {
+                stText = process.StandardOutput.ReadToEnd();
+                process.WaitForExit();
+            }
+            File.Delete(stFile);
+            Assert.Contains("POU: PLC_PRG", stText);
+            Assert.Contains(Path.GetFileName(_f.P.Project.Path), stText);
+            Assert.Contains("Page 1 of 1", stText);
+            Assert.Contains(DateTime.Now.Year.ToString(), stText);
+        }
+
         /// <summary>The navigator of the open Document dialog.</summary>
         static INavigatorControl2 Navigator(Form dialog)
         {
