@@ -180,5 +180,37 @@ namespace Program.Tests
             Assert.True(service.ExtractArchiveFile(archive, null, items, new Dictionary<string, string>(), null));
             Assert.Equal("text of 50%/half", Part059TestCategory.Extracted["50%/half"]);
         }
+
+        [Fact]
+        public void ArchiveDialogOpensAtTheSamePlaceEachTime()
+        {
+            IProject project = SystemInstances.Engine.Projects.CreateProject(_stFolder, "Place", ProjectAttributes.Primary);
+            ProjectArchiveService service = new ProjectArchiveService();
+            List<System.Drawing.Point> places = new List<System.Drawing.Point>();
+            using (PELTELOR.ElreVia.Core.Views.MainFrame frame = new PELTELOR.ElreVia.Core.Views.MainFrame())
+            using (System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 300 })
+            {
+                frame.Show();
+                timer.Tick += (s, e) =>
+                {
+                    System.Windows.Forms.Form dialog = System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>().LastOrDefault(f => f.Modal);
+                    if (dialog == null || !dialog.Visible)
+                        return;
+                    places.Add(dialog.Location);
+                    dialog.DialogResult = System.Windows.Forms.DialogResult.Cancel;
+                };
+                timer.Start();
+                for (int i = 0; i < 2; i++)
+                {
+                    bool bIncludeProjectFile, bSendMail;
+                    IEnumerable<IProjectArchiveItem> items;
+                    IEnumerable<string> additionalFiles;
+                    string stComment, stArchiveFileName;
+                    service.SelectArchiveContentsToSave(frame, project.Handle, Guid.NewGuid(), out bIncludeProjectFile, out items, out additionalFiles, out stComment, out stArchiveFileName, out bSendMail);
+                }
+            }
+            Assert.Equal(2, places.Count);
+            Assert.Equal(places[0], places[1]);
+        }
     }
 }

@@ -25,6 +25,7 @@ namespace PELTELOR.ElreVia.LibManEditor
 		{
 			Text = Strings.ColumnLocation;
 			ClientSize = new System.Drawing.Size(600, 300);
+			StartPosition = FormStartPosition.CenterParent;
 			_view.SetBounds(8, 8, 480, 284);
 			_view.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
 			_view.Model = _model;
