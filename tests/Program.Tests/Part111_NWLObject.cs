@@ -156,6 +156,23 @@ namespace Program.Tests
             Assert.Contains("Inconsistency detected; use 'Repair'", SystemInstances.LanguageModelMgr.GetCompilerMessages(_project.Application).Select(m => m.Text));
         }
 
+        [Fact]
+        public void ABoxOfUnknownTypeWithNamedInputsReportsNoInputNameAsUndefined()
+        {
+            // as Import PLCopenXML gives a block without call type and instance, its formal parameters In1, In2
+            Guid pou = AddFbdProgram();
+            SetBox(pou, "NO_SUCH_BOX", "a", "b");
+            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_project.Project.Handle, pou);
+            IBoxTreeBox box = (IBoxTreeBox)((IBoxTreeAssign)((INWLImplementationObject)((IPOUObject)mo.Object).Implementation).GetNetwork(0).GetTree(0)).RValue;
+            box.CallType = Operator.Function;
+            box.Instance.OperandExpr = null;
+            box.InputParams.AppendParam("In1", "BOOL");
+            box.InputParams.AppendParam("In2", "BOOL");
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+            SystemInstances.LanguageModelMgr.Compile(_project.Application);
+            Assert.DoesNotContain("Identifier 'In2' not defined", SystemInstances.LanguageModelMgr.GetCompilerMessages(_project.Application).Select(m => m.Text));
+        }
+
         /// <summary>The body of the POU's language model without its position pragmas.</summary>
         string ModelBody(Guid pou)
         {

@@ -152,15 +152,18 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                 string stAction = parent != null ? signature.OrgName : null;
                 // Of the conditional pragmas' branches only the one that applies is compiled.
                 string[] lines = LINE_MARKER.Split(ConditionalPragmas.Apply(body.InnerText, stName => context.IsDefined(stName, nProjectHandle, mos.ObjectGuid)));
-                // Split gives the text before the first marker, then each line's id and its text.
+                // Split gives the text before the first marker, then each line's id and its text. A call's parameters
+                // go on over several lines: each line is read with the brackets that are open where it starts.
+                int nOpen = 0;
                 for (int i = 1; i + 1 < lines.Length; i += 2)
                 {
-                    foreach (IDeclarationInfo unknown in context.ParseForUnknownIdentifiers(lines[i + 1], stPOU, stAction))
+                    foreach (IDeclarationInfo unknown in context.ParseForUnknownIdentifiers(new string('(', nOpen) + lines[i + 1], stPOU, stAction))
                     {
                         Match match = Regex.Match(lines[i + 1], @"\b" + Regex.Escape(unknown.Name) + @"\b", RegexOptions.IgnoreCase);
                         messages.Add(new CompilerMessage(string.Format("Identifier '{0}' not defined", unknown.Name), Severity.Error,
                             nProjectHandle, mos.ObjectGuid, long.Parse(lines[i]), (short)(match.Success ? match.Index : 0), (short)unknown.Name.Length));
                     }
+                    nOpen = Math.Max(0, nOpen + lines[i + 1].Count(c => c == '(') - lines[i + 1].Count(c => c == ')'));
                 }
             }
             return messages;
