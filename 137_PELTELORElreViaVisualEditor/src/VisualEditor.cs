@@ -350,6 +350,8 @@ namespace PELTELOR.ElreVia.VisualEditor
 				stName = item.Identification.TypeName + "_" + i;
 			IVisualElemCreator creator = ((IVisualElemCreatorFactory)ComponentManager.Singleton.CreateInstance(GUID_ELEMENT_CREATOR_FACTORY)).CreateInstance(item.Identification.TypeName);
 			IVisualElem elem = creator.CreateVisualElement(stName);
+			// Owned by this visualization, so a text set in its properties goes into the global text list.
+			elem.OwningObjectGuid = _objectGuid;
 			Point pt = PointToClient(new Point(e.X, e.Y));
 			Rectangle rect = Rectangle.Empty;
 			elem.GetRect(ref rect, false, false);

@@ -355,6 +355,30 @@ namespace Program.Tests
             Assert.Equal("VisuFbElemSimple", elem.InstanceName);
         }
 
+        /// <summary>A rectangle dropped from the tool box belongs to the visualization: the text typed in its properties
+        /// goes into the project's global text list (it was owned by no object, and the list was not found).</summary>
+        [Fact]
+        public void TextOfADroppedRectangleGoesIntoTheGlobalTextList()
+        {
+            VisualEditor editor = Open();
+            PELTELOR.ElreVia.ToolBox.IToolBoxItem item = ((PELTELOR.ElreVia.ToolBox.IHasToolBoxItems)editor).ToolBoxItems.Single();
+            Point pt = editor.PointToScreen(new Point(200, 150));
+            typeof(Control).GetMethod("OnDragDrop", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(editor, new object[] { new DragEventArgs(new DataObject(item), 0, pt.X, pt.Y, DragDropEffects.Copy, DragDropEffects.Copy) });
+            ICommand command = SystemInstances.Engine.CommandManager.GetBatchCommand(new[] { "view", "elementproperties" });
+            command.ExecuteBatch(command.CreateBatchArguments());
+            IPropertyViewEx view = (IPropertyViewEx)_frame.GetViews(new Guid("{458169A4-3ABD-4340-AB70-8B75496D76AA}")).Single();
+            System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew();
+            while (view.GetPropertyModelProvider() != editor && watch.ElapsedMilliseconds < 5000)
+                EditorFrame.Pump();
+            TreeTableView grid = Descendants(((IView)view).Control).OfType<TreeTableView>().Single();
+            Func<TreeTableViewNode, string> name = row => grid.Model.GetColumnRenderer(0).GetStringRepresentation(row, 0);
+            grid.GetModelNode(Rows(grid.Nodes).Single(row => name(row) == "Text")).SetValue(1, "Motor");
+            EditorFrame.Pump();
+            int nRow;
+            Assert.Contains(SystemInstances.ObjectMgr.GetAllObjects(_p.Project.Handle).Select(guid => SystemInstances.ObjectMgr.GetObjectToRead(_p.Project.Handle, guid).Object),
+                obj => obj is PELTELOR.ElreVia.TextList.IGlobalTextListObject && ((PELTELOR.ElreVia.TextList.IGlobalTextListObject)obj).ContainsText("Motor", 1, out nRow));
+        }
+
         /// <summary>A new project becomes the primary one with its project settings there, into which the profile
         /// manager writes the newest installed profile as the project's.</summary>
         [Fact]
