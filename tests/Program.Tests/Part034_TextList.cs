@@ -172,6 +172,20 @@ namespace Program.Tests
             Assert.Equal(new[] { "No file with replacements available: " + _stFile }, _messages.Errors);
         }
 
+        /// <summary>Textlist Commands > Exports all texts to Textlist.txt writes each list beside the project (the
+        /// project's folder was cut at a backslash, which a path here has none of: "Length cannot be less than zero").</summary>
+        [Fact]
+        public void ExportAllTextsToTxtWritesTheListBesideTheProject()
+        {
+            Guid list;
+            OpenErrorsList(out list);
+
+            SystemInstances.Engine.CommandManager.GetBatchCommand(new[] { "textlist", "exportalltxtfiles" }).ExecuteBatch(new string[0]);
+
+            string stFile = Path.Combine(Path.GetDirectoryName(_frame.P.Project.Path), "application.errors.txt");
+            Assert.Contains("E1;Overflow;Ueberlauf", File.ReadAllLines(stFile));
+        }
+
         [Fact]
         public void CreateGlobalTextListTwiceLeavesOneGlobalTextList()
         {

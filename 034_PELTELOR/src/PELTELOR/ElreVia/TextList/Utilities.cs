@@ -118,7 +118,7 @@ namespace PELTELOR.ElreVia.TextList
 			{
 				// use path of the primary project, independent of the "open project".
 				string stProjectPath = SystemInstances.Engine.Projects.PrimaryProject.Path;
-				int nPathLength = stProjectPath.LastIndexOf("\\");
+				int nPathLength = stProjectPath.LastIndexOf(Path.DirectorySeparatorChar);
 				stProjectPath = stProjectPath.Substring(0,nPathLength);
 				stPath = Path.Combine(stProjectPath, stFile);
 			}
