@@ -5,7 +5,7 @@ using System.Xml;
 
 namespace PELTELOR.ElreVia.DeviceObject
 {
-    public class DeviceDriverInfo : IDriverInfo4
+    public class DeviceDriverInfo : IDriverInfo5
     {
         private readonly XmlElement _driverInfo;
 
@@ -69,10 +69,30 @@ namespace PELTELOR.ElreVia.DeviceObject
 
         private Guid _ioApplication = Guid.Empty;
 
-        /// <summary>The setting kept for the device, SetSafeValue until one is set.</summary>
-        public StopResetBehaviour StopResetBehaviourSetting { get; set; }
+        /// <summary>The setting kept for the device (in its values, saved with it), SetSafeValue until one is set.</summary>
+        public StopResetBehaviour StopResetBehaviourSetting
+        {
+            get { string st = Get("StopResetBehaviour"); return st == null ? default(StopResetBehaviour) : (StopResetBehaviour)Enum.Parse(typeof(StopResetBehaviour), st); }
+            set { Set("StopResetBehaviour", value.ToString()); }
+        }
 
-        public string StopResetBehaviourUserProgram { get; set; }
+        public string StopResetBehaviourUserProgram
+        {
+            get { return Get("StopResetUserProgram"); }
+            set { Set("StopResetUserProgram", value); }
+        }
+
+        /// <summary>A setting of the PLC settings page, kept in the device's values; none where there is no device.</summary>
+        private string Get(string stName)
+        {
+            return _device == null ? null : _device.GetValue("DriverInfo:" + stName);
+        }
+
+        private void Set(string stName, string stValue)
+        {
+            if (_device != null)
+                _device.SetValue("DriverInfo:" + stName, stValue);
+        }
 
         public long GetPositionId(DriverInfoPosition position)
         {
@@ -87,7 +107,20 @@ namespace PELTELOR.ElreVia.DeviceObject
 
         public bool UpdateIOsInStop
         {
-            get { return false; }
+            get { return Get("UpdateIOsInStop") == "true"; }
+            set { Set("UpdateIOsInStop", value ? "true" : "false"); }
+        }
+
+        public Guid BusCycleTaskGuid
+        {
+            get { string st = Get("BusCycleTaskGuid"); return st == null ? Guid.Empty : new Guid(st); }
+            set { Set("BusCycleTaskGuid", value.ToString()); }
+        }
+
+        public string BusCycleTask
+        {
+            get { return Get("BusCycleTask"); }
+            set { Set("BusCycleTask", value); }
         }
     }
 }

@@ -321,5 +321,17 @@ namespace Program.Tests
                 Assert.StartsWith("Device name:\nvm\n", ((RichTextBox)typeof(SelectOnlineDeviceDialog).GetField("_networkPathRichTextBox", flags).GetValue(dialog)).Text);
             }
         }
+
+        [Fact]
+        public void PlcSettingsPageKeepsUpdateIoWhileInStopInTheDevice()
+        {
+            Guid plc = AddPlc();
+            PLCOptionsPage page = Open(plc).PlcOptionsPage;
+            CheckBox updateIo = (CheckBox)typeof(PLCOptionsPage).GetField("_ckbUpdateIO", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(page);
+
+            updateIo.Checked = true;
+
+            Assert.True(((IDriverInfo4)((IDeviceObject2)Device(plc)).DriverInfo).UpdateIOsInStop);
+        }
     }
 }
