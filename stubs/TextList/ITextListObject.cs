@@ -59,15 +59,16 @@ namespace PELTELOR.ElreVia.TextList
     /// <summary>The kinds of text that a text list imports.</summary>
     public enum TextListFileType
     {
-        Txt,
         Xml,
         Csv,
         /// <summary>The same as Csv: separated by the third character of the header.</summary>
         CSV = Csv,
         /// <summary>Tab separated.</summary>
         TAB,
-        /// <summary>Unicode or ASCII text file.</summary>
-        UCSASCII
+        /// <summary>A .txt file of the editor's import: read as TAB (the list's import reads only CSV and TAB).</summary>
+        Txt = TAB,
+        /// <summary>Unicode or ASCII text file of the import of all lists: read as TAB.</summary>
+        UCSASCII = TAB
     }
 
     /// <summary>The text list property of an object (whether the list is downloaded for visualizations).</summary>

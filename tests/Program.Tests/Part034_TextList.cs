@@ -186,6 +186,20 @@ namespace Program.Tests
             Assert.Contains("E1;Overflow;Ueberlauf", File.ReadAllLines(stFile));
         }
 
+        /// <summary>Textlist Commands > Imports all texts from Textlist.txt reads the file of each list beside the project
+        /// (it read none: the kind of text it hands the list was one that the list's import skips).</summary>
+        [Fact]
+        public void ImportAllTextsFromTxtReadsTheFileOfTheList()
+        {
+            Guid list;
+            OpenErrorsList(out list);
+            File.WriteAllLines(Path.Combine(Path.GetDirectoryName(_frame.P.Project.Path), "errors.txt"), new[] { "Id;Default;de", "E1;Too large;Zu gross" }, System.Text.Encoding.Unicode);
+
+            SystemInstances.Engine.CommandManager.GetBatchCommand(new[] { "textlist", "importalltxtfiles" }).ExecuteBatch(new string[0]);
+
+            Assert.Equal("Zu gross", ((ITextListObject)SystemInstances.ObjectMgr.GetObjectToRead(_frame.P.Project.Handle, list).Object).GetTextFromID("E1", "de"));
+        }
+
         [Fact]
         public void CreateGlobalTextListTwiceLeavesOneGlobalTextList()
         {
