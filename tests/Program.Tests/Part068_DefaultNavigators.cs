@@ -169,6 +169,27 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void TheDevicesTreeOfAReopenedProjectShowsTheApplicationWithItsLibraryAdministration()
+        {
+            _frame = new MainFrame();
+            SystemInstances.Engine.Frame = _frame;
+            _frame.Show();
+            // The Test PLC is added with the frame shown, as Add Device adds it; its application puts in its
+            // Library Administration once the frame's parser has read it.
+            using (LanguageObjectProject p = new LanguageObjectProject())
+            {
+                EditorFrame.Pump();
+                p.Reopen();
+                SystemInstances.Engine.CommandManager.GetCommand(new Guid("{954125EC-3A22-4054-84FB-10609B9F1F5C}")).ExecuteBatch(new string[0]);
+                INavigatorControl devices = Assert.IsAssignableFrom<INavigatorControl>(_frame.ActiveView);
+                EditorFrame.Pump();
+                PELTELOR.ElreVia.Controls.Controls.TreeTableView tree = devices.Control.Controls.OfType<PELTELOR.ElreVia.Controls.Controls.TreeTableView>().Single();
+                Assert.Equal(new[] { "Library Administration" }, tree.GetViewNode(((TreeTableModel)tree.Model).GetObjectNode(p.Application)).Nodes
+                    .Select(n => ((ObjectNode)tree.GetModelNode(n)).OrgName).ToArray());
+            }
+        }
+
+        [Fact]
         public void FolderIsSavedAndOpenedWithItsStructuredView()
         {
             IProject project = SystemInstances.Engine.Projects.CreateProject(_stFolder, "Folders", ProjectAttributes.Primary);

@@ -102,19 +102,21 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
         /// <summary>An added object's signatures come through the frame's message loop, after whoever added it is
         /// done (the platform's parser reads it in the background): the POU factory, told of its new POU after the
-        /// add, waits for that POU's signature (else it waits on into a later project with the same POU).</summary>
+        /// add, waits for that POU's signature (else it waits on into a later project with the same POU). It is read
+        /// with no listener too, as the parser reads it: an application of a device added in the frame puts in its
+        /// implicit libraries (its Library Administration) then, not at the first menu that asks for its context.</summary>
         private void OnObjectAdded(ObjectEventArgs e)
         {
             SystemInstances.Engine.InvokeInPrimaryThread(new Action(() =>
             {
                 if (SystemInstances.ObjectMgr.ExistsProject(e.ProjectHandle) && SystemInstances.ObjectMgr.ExistsObject(e.ProjectHandle, e.ObjectGuid))
-                    OnObjectChanged(e);
+                    OnObjectChanged(e, true);
             }), new object[0], true);
         }
 
-        private void OnObjectChanged(ObjectEventArgs e)
+        private void OnObjectChanged(ObjectEventArgs e, bool bAdded = false)
         {
-            if (_signatureInserted == null)
+            if (_signatureInserted == null && !bAdded)
                 return;
             foreach (DeclaredSignature signature in PreCompileContext.ReadLanguageModel(e.ProjectHandle, e.ObjectGuid, ApplicationOf(e.ProjectHandle, e.ObjectGuid)))
             {
