@@ -226,6 +226,8 @@ namespace PELTELOR.ElreVia.Controls.Controls
             {
                 _bRebuilding = false;
             }
+            if (GrowsColumns)
+                GrowColumns();
             // A selected node that is gone (removed from the model, or hidden) changes the selection.
             if (_listView.SelectedItems.Count != selected.Count)
                 SelectionChanged?.Invoke(this, EventArgs.Empty);

@@ -38,7 +38,7 @@ namespace PELTELOR.ElreVia.Controls.Controls
             _listView.DoubleClick += (s, e) => { if (_clickEditTimer != null) _clickEditTimer.Stop(); };
             SizeChanged += (s, e) => AdjustColumnWidths();
             // Columns added to a hidden view (a dialog's OnLoad) take their widths once it is shown.
-            VisibleChanged += (s, e) => AdjustColumnWidths();
+            VisibleChanged += (s, e) => { if (GrowsColumns) GrowColumns(); else AdjustColumnWidths(); };
         }
 
         private MouseEventArgs ToView(MouseEventArgs e)
@@ -55,7 +55,8 @@ namespace PELTELOR.ElreVia.Controls.Controls
 
         #region Drawing
 
-        /// <summary>With KeepColumnWidthsAdjusted the last column takes the width that the others leave.</summary>
+        /// <summary>With KeepColumnWidthsAdjusted the last column takes the width that the others leave (where the
+        /// columns grow, at least its texts' width).</summary>
         private void AdjustColumnWidths()
         {
             int nCount = _listView.Columns.Count;
@@ -65,6 +66,8 @@ namespace PELTELOR.ElreVia.Controls.Controls
             for (int i = 0; i < nCount - 1; i++)
                 nWidth -= _listView.Columns[i].Width;
             _listView.Columns[nCount - 1].Width = Math.Max(nWidth, 20);
+            if (GrowsColumns)
+                AdjustColumnWidth(nCount - 1, true, true);
         }
 
         /// <summary>The left of a row's content in the first column: its level, and the plus/minus sign's place.</summary>
@@ -146,8 +149,9 @@ namespace PELTELOR.ElreVia.Controls.Controls
                 g.ResetClip();
             }
             node.DrawnValues = null;
+            // The focus rectangle ends a line above the row's last one: an underscore lies there, which it would hide.
             if (e.Item.Focused && ContainsFocus)
-                ControlPaint.DrawFocusRectangle(g, row);
+                ControlPaint.DrawFocusRectangle(g, new Rectangle(row.X, row.Y, row.Width, row.Height - 1));
         }
 
         private void DrawPlusMinus(Graphics g, TreeTableViewNode node, Rectangle cell)

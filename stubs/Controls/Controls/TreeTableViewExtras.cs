@@ -138,6 +138,12 @@ namespace PELTELOR.ElreVia.Controls.Controls
         /// <summary>Fits the column's width to its texts (bWithHeader: to the header's too).</summary>
         public void AdjustColumnWidth(int nColumnIndex, bool bWithHeader)
         {
+            AdjustColumnWidth(nColumnIndex, bWithHeader, false);
+        }
+
+        /// <summary>The same; with bOnlyGrow a column already as wide keeps its width.</summary>
+        private void AdjustColumnWidth(int nColumnIndex, bool bWithHeader, bool bOnlyGrow)
+        {
             if (nColumnIndex < 0 || nColumnIndex >= _listView.Columns.Count || _listView.Items.Count == 0)
                 return;
             // The cells' texts as drawn (the first column's right of its row's indentation; a cell of a renderer as wide
@@ -151,7 +157,23 @@ namespace PELTELOR.ElreVia.Controls.Controls
                     + (nColumnIndex == 0 && item.Tag is TreeTableViewNode ? ContentOffset((TreeTableViewNode)item.Tag) : 0));
             if (bWithHeader)
                 nWidth = Math.Max(nWidth, TextRenderer.MeasureText(_listView.Columns[nColumnIndex].Text, Font).Width);
-            _listView.Columns[nColumnIndex].Width = nWidth + 8;
+            if (!bOnlyGrow || nWidth + 8 > _listView.Columns[nColumnIndex].Width)
+                _listView.Columns[nColumnIndex].Width = nWidth + 8;
+        }
+
+        /// <summary>Whether the columns grow to fit their texts and headers (they never shrink): with DoNotShrinkColumnsAutomatically,
+        /// where the header shows (Mono's list scrolls no column wider than itself without one: there a renderer trims its text),
+        /// once the view has its handle (measuring makes none: one made early changes the order its parents are set up in).</summary>
+        private bool GrowsColumns
+        {
+            get { return DoNotShrinkColumnsAutomatically && HeaderStyle != ColumnHeaderStyle.None && IsHandleCreated; }
+        }
+
+        private void GrowColumns()
+        {
+            for (int i = 0; i < _listView.Columns.Count; i++)
+                AdjustColumnWidth(i, true, true);
+            AdjustColumnWidths();
         }
         public event TreeTableViewDragEventHandler NodeDrag;
         public new event EventHandler Scroll;

@@ -28,6 +28,8 @@ namespace PELTELOR.ElreVia.LibManEditor
 			StartPosition = FormStartPosition.CenterParent;
 			_view.SetBounds(8, 8, 480, 284);
 			_view.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
+			// The columns grow to fit the paths and names, which a column of the default width cuts.
+			_view.DoNotShrinkColumnsAutomatically = true;
 			_view.Model = _model;
 			int y = 8;
 			foreach (Button button in new[] { _addButton, _removeButton, _upButton, _downButton })
