@@ -149,9 +149,8 @@ namespace PELTELOR.ElreVia.Controls.Controls
                 g.ResetClip();
             }
             node.DrawnValues = null;
-            // The focus rectangle ends a line above the row's last one: an underscore lies there, which it would hide.
             if (e.Item.Focused && ContainsFocus)
-                ControlPaint.DrawFocusRectangle(g, new Rectangle(row.X, row.Y, row.Width, row.Height - 1));
+                ControlPaint.DrawFocusRectangle(g, row);
         }
 
         private void DrawPlusMinus(Graphics g, TreeTableViewNode node, Rectangle cell)
