@@ -1,4 +1,5 @@
 using System;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -284,6 +285,32 @@ namespace Program.Tests
                 XElement[] nodes = XDocument.Load(Path.Combine(Path.GetDirectoryName(f.P.Project.Path), "Objects.PLC.Application.xml")).Descendants().Where(e => e.Attribute("name") != null).ToArray();
                 Assert.Equal("ReadWrite", (string)nodes.Single(e => (string)e.Attribute("name") == "gRW").Attribute("access"));
                 Assert.Equal(SymbolAccess.Read.ToString(), (string)nodes.Single(e => (string)e.Attribute("name") == "gRO").Attribute("access"));
+            }
+        }
+
+        [Fact]
+        public void TheSymbolsColumnShowsALongNameWholeAfterBuild()
+        {
+            _project.Close();
+            using (EditorFrame f = new EditorFrame())
+            {
+                const string stName = "g_nAVeryLongVariableNameForTheSymbols";
+                Guid gvl = AddObject(f.P.Project, Part109_GVLObject.GvlFactory, f.P.Application, "GVL");
+                Part109_GVLObject.SetText(f.P.Project, gvl, "VAR_GLOBAL\r\n\t" + stName + " : INT;\r\nEND_VAR");
+                IEditorView view = f.Open(AddObject(f.P.Project, SymbolConfigFactory, f.P.Application, "Symbols"));
+                f.P.Project.ActiveApplication = f.P.Application;
+                ((ICommandManager2)SystemInstances.Engine.CommandManager).ExecuteCommand(Build);
+                EditorFrame.Pump();
+                Field<ToolStripMenuItem>(view, "_showUnconfiguredFromProjectToolStripButton").Checked = true;
+                TreeTableView tree = Field<TreeTableView>(view, "_treeTableView");
+                tree.ExpandAll();
+                EditorFrame.Pump();
+
+                // The name cell (right of its row's indentation) is as wide as the name drawn in bold (the columns were made 150 wide).
+                TreeTableViewNode row = Row(tree, stName);
+                using (Font bold = new Font(tree.Font, FontStyle.Bold))
+                    Assert.True(row.GetBounds(0, CellBoundsPortion.Content).Width >= TextRenderer.MeasureText(stName, bold).Width,
+                        "name cell " + row.GetBounds(0, CellBoundsPortion.Content).Width);
             }
         }
 

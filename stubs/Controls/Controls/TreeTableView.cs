@@ -228,6 +228,12 @@ namespace PELTELOR.ElreVia.Controls.Controls
             }
             if (GrowsColumns)
                 GrowColumns();
+            else if (IsHandleCreated && _listView.Columns.Count > 1)
+            {
+                // The tree column shows its indented names whole (the columns are made 150 wide, too narrow for deep ones).
+                AdjustColumnWidth(0, true, true);
+                AdjustColumnWidths();
+            }
             // A selected node that is gone (removed from the model, or hidden) changes the selection.
             if (_listView.SelectedItems.Count != selected.Count)
                 SelectionChanged?.Invoke(this, EventArgs.Empty);
