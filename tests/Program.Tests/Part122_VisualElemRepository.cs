@@ -245,6 +245,24 @@ namespace Program.Tests
             }
         }
 
+        [Fact]
+        public void NewProjectAfterAnotherTakesAVisualizationProfileOfItsOwnAndSavesIt()
+        {
+            using (new Part137_VisualEditor.Elements())
+            {
+                IProject first = SystemInstances.Engine.Projects.CreateProject(_stFolder, "First.project", ProjectAttributes.Primary);
+                first.Save();
+                first.Close();
+                // The options of the closed project are not the new one's: the profile manager assigns it a profile,
+                // kept in its project options (the workspace object), so that it is there when it is opened again.
+                IProject second = SystemInstances.Engine.Projects.CreateProject(_stFolder, "Second.project", ProjectAttributes.Primary);
+                byte[] optionData = ((PELTELOR.ElreVia.WorkspaceObject.IWorkspaceObject)SystemInstances.ObjectMgr.GetObjectToRead(second.Handle, new Guid("{6470A90F-B7CB-43ac-9AE5-94B2338B4573}")).Object).OptionData;
+                second.Close();
+                Assert.NotNull(optionData);
+                Assert.Contains("ActiveVisuProfile", System.Text.Encoding.Unicode.GetString(optionData));
+            }
+        }
+
         /// <summary>An element library: a library project whose text list (at its root) holds one text in English and German.</summary>
         private string ElementLibrary(string stFolder)
         {

@@ -36,6 +36,7 @@ namespace PELTELOR.ElreVia.Core.Engine
                     SaveActiveApplication(oldProject.Path, oldProject.ActiveApplication);
                 }
                 _primaryProject = value;
+                LoadProjectOptions(value);
                 if (value != null)
                 {
                     LoadUserProjectOptions(value.Path);
@@ -103,18 +104,41 @@ namespace PELTELOR.ElreVia.Core.Engine
         /// back with the project.</summary>
         private static void LoadProjectSettings(int nHandle)
         {
-            Guid workspaceObjectGuid = PROJECT_OBJECTS[1][0];
-            if (SystemInstances.OptionStorage == null || !ObjectMgr.ExistsObject(nHandle, workspaceObjectGuid))
-                return;
-            WorkspaceObject.IWorkspaceObject workspaceObject = ObjectMgr.GetObjectToRead(nHandle, workspaceObjectGuid).Object as WorkspaceObject.IWorkspaceObject;
-            if (workspaceObject == null || workspaceObject.OptionData == null)
+            byte[] optionData = GetOptionData(nHandle);
+            if (optionData == null)
                 return;
             // The project's copy is read by a storage of its own and its values are put into the user's
             // options: what the user set since (and the project doesn't hold) stays.
-            using (MemoryStream stream = new MemoryStream(workspaceObject.OptionData))
+            using (MemoryStream stream = new MemoryStream(optionData))
             {
                 MergeOptions(stream);
             }
+        }
+
+        /// <summary>The option data of the project's workspace object (null where there is none).</summary>
+        private static byte[] GetOptionData(int nHandle)
+        {
+            Guid workspaceObjectGuid = PROJECT_OBJECTS[1][0];
+            if (SystemInstances.OptionStorage == null || !ObjectMgr.ExistsObject(nHandle, workspaceObjectGuid))
+                return null;
+            WorkspaceObject.IWorkspaceObject workspaceObject = ObjectMgr.GetObjectToRead(nHandle, workspaceObjectGuid).Object as WorkspaceObject.IWorkspaceObject;
+            return workspaceObject == null ? null : workspaceObject.OptionData;
+        }
+
+        /// <summary>The project options (the Project root, e.g. part 122's visualization profile) are the primary
+        /// project's: what its parts wrote into the workspace object's option data (saved with it); none without.</summary>
+        private static void LoadProjectOptions(IProject project)
+        {
+            if (SystemInstances.OptionStorage == null)
+                return;
+            byte[] optionData = project == null ? null : GetOptionData(project.Handle);
+            if (optionData == null)
+            {
+                MemoryStream empty = new MemoryStream();
+                ((Options.IOptionStorage)PELTELOR.ElreVia.Core.Components.ComponentManager.Singleton.CreateInstance(OPTION_STORAGE_TYPE)).Save(Options.OptionRoot.Project, empty);
+                optionData = empty.ToArray();
+            }
+            SystemInstances.OptionStorage.Load(Options.OptionRoot.Project, new MemoryStream(optionData));
         }
 
         /// <summary>What the user's options changed while the project was the primary one (its plug-ins

@@ -1017,6 +1017,9 @@ namespace PELTELOR.ElreVia.VisualObject
 			// Entries of every project other than the new primary one are dropped. -1 is passed
 			// when no project follows.
 			_interfacesTable.Clear(newProject != null ? newProject.Handle : -1);
+			// So are the constraint checker caches of the old project: a profile assigned to the new one before
+			// they are loaded again would clear them, and their closed project has no path any more.
+			_visualManagerObjectErrorLists.Clear();
 		}
 
 		private static readonly Guid GUID_GLOBALTEXTLISTSEARCHER = new Guid("{3FD0BDD1-F4C3-4E69-B5F6-1C9DE5476845}");
