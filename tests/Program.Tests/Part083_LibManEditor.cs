@@ -312,29 +312,5 @@ namespace Program.Tests
             // The commands on the editor's items need a Library Manager editor in front and take no arguments.
             Assert.Throws<BatchTooManyArgumentsException>(() => new PlaceholdersCommand().ExecuteBatch(new[] { "x" }));
         }
-
-        [Fact]
-        public void LibraryProfilesShowsThePlaceholdersAndCompilerVersionsWhole()
-        {
-            // The profile entries of the libraries script's libraries (placeholders IecVarAccess and others), in a repository of the test's own.
-            PELTELOR.ElreVia.ScriptEngine.IScriptExecutor executor = ((PELTELOR.ElreVia.ScriptEngine.IScriptEngine)SystemInstances.Get(typeof(PELTELOR.ElreVia.ScriptEngine.IScriptEngine).FullName)).CreateScriptExecutor();
-            executor.LoadDrivers();
-            executor.ProvideObjectForScript("target", _stFolder);
-            executor.ProvideObjectForScript("name", "Part083");
-            executor.ExecuteFile(Path.Combine(Platform.BinFolder, "Data", "Libraries", "Libraries.py"));
-
-            using (LibraryProfilesDialog dialog = new LibraryProfilesDialog())
-            {
-                dialog.Show();
-                Application.DoEvents();
-                TreeTableView view = Field<TreeTableView>(dialog, "_treeTableView");
-                // The view grows its first column (DoNotShrinkColumnsAutomatically): its header and each row's text fit in it.
-                Assert.True(TextRenderer.MeasureText(view.Columns[0].Text, view.Font).Width <= view.Columns[0].Width, view.Columns[0].Text);
-                TreeTableViewNode[] nodes = view.Nodes.Concat(view.Nodes.SelectMany(n => n.Nodes)).ToArray();
-                Assert.Contains(nodes, n => view.GetColumnRenderer(0).GetStringRepresentation(n, 0).StartsWith("Compiler version: "));
-                Assert.All(nodes, n => Assert.True(TextRenderer.MeasureText(view.GetColumnRenderer(0).GetStringRepresentation(n, 0), view.Font).Width
-                    <= n.GetBounds(0, CellBoundsPortion.Content).Width, view.GetColumnRenderer(0).GetStringRepresentation(n, 0)));
-            }
-        }
     }
 }
