@@ -374,13 +374,8 @@ namespace PELTELOR.ElreVia.Core.Engine
         private void Closed(Project project)
         {
             _projects.Remove(project);
-            if (PrimaryProject != project)
-                return;
-            PrimaryProject = null;
-            // The library projects that its library managers opened close with it (else the next project takes
-            // them with the closed one's handle in their library items: "...belongs to another library manager object").
-            foreach (Project library in _projects.Where(p => p.Library).ToList())
-                library.Close();
+            if (PrimaryProject == project)
+                PrimaryProject = null;
         }
 
         private class Project : IProject5
