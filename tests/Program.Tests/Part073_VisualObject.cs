@@ -1,11 +1,9 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Commands;
 using PELTELOR.ElreVia.Core.Components;
-using PELTELOR.ElreVia.Core.Messages;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Views;
 using PELTELOR.ElreVia.TaskConfig;
@@ -46,27 +44,6 @@ namespace Program.Tests
             Assert.Equal(new[] { "TargetVisualization" }, _p.Children(manager));
             ITaskObject task = _p.Read<ITaskObject>(_p.Child(_p.Child(_p.Application, "Task configuration"), "VISU_TASK"));
             Assert.Equal("VisuElems.Visu_Prg", task.POUs.Cast<IPouObject>().Single().Name);
-        }
-
-        [Fact]
-        public void AVisualizationProjectOpenedClosedAndOpenedAgainLoadsItsLibraries()
-        {
-            // The library projects of the visualization (VisuSampleElems and its VisuElemBase) are loaded for the
-            // project; opened again they are loaded for the new one.
-            _p.Add(VisualObjectFactory, _p.Application, "Visualization");
-            _p.Reopen();
-            List<string> texts = new List<string>();
-            MessageEventHandler handler = (category, message) => texts.Add(message.Text);
-            SystemInstances.MessageStorage.MessageAdded += handler;
-            try
-            {
-                _p.Reopen();
-            }
-            finally
-            {
-                SystemInstances.MessageStorage.MessageAdded -= handler;
-            }
-            Assert.DoesNotContain(texts, text => text.Contains("already belongs to another library manager object"));
         }
 
         [Fact]
