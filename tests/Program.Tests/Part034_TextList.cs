@@ -172,6 +172,13 @@ namespace Program.Tests
             Assert.Equal(new[] { "No file with replacements available: " + _stFile }, _messages.Errors);
         }
 
+        /// <summary>Moves the project into a folder with capitals (the text list files' path was all lower case, so
+        /// such a folder was not found).</summary>
+        void SaveInFolderWithCapitals()
+        {
+            _frame.P.Project.SaveAs(Path.Combine(Path.GetDirectoryName(_frame.P.Project.Path), "My Projects", "Texts", "p.project"));
+        }
+
         /// <summary>Textlist Commands > Exports all texts to Textlist.txt writes each list beside the project (the
         /// project's folder was cut at a backslash, which a path here has none of: "Length cannot be less than zero").</summary>
         [Fact]
@@ -179,6 +186,7 @@ namespace Program.Tests
         {
             Guid list;
             OpenErrorsList(out list);
+            SaveInFolderWithCapitals();
 
             SystemInstances.Engine.CommandManager.GetBatchCommand(new[] { "textlist", "exportalltxtfiles" }).ExecuteBatch(new string[0]);
 
@@ -193,6 +201,7 @@ namespace Program.Tests
         {
             Guid list;
             OpenErrorsList(out list);
+            SaveInFolderWithCapitals();
             File.WriteAllLines(Path.Combine(Path.GetDirectoryName(_frame.P.Project.Path), "errors.txt"), new[] { "Id;Default;de", "E1;Too large;Zu gross" }, System.Text.Encoding.Unicode);
 
             SystemInstances.Engine.CommandManager.GetBatchCommand(new[] { "textlist", "importalltxtfiles" }).ExecuteBatch(new string[0]);

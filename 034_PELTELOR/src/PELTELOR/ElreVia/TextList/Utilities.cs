@@ -113,7 +113,7 @@ namespace PELTELOR.ElreVia.TextList
 			}
 
 			// An empty option, ".\\" or "\\" means the folder of the primary project. With project
-			// path "C:\\Proj\\A.project" and file "t.txt", the result is "c:/proj/t.txt".
+			// path "C:\\Proj\\A.project" and file "T.txt", the result is "C:/Proj/t.txt".
 			if(stPathFromOptions == ".\\" || stPathFromOptions == "" || stPathFromOptions == "\\")
 			{
 				// use path of the primary project, independent of the "open project".
@@ -127,9 +127,9 @@ namespace PELTELOR.ElreVia.TextList
 				// use path stated in options (full or relative)
 				stPath = Path.Combine(Path.GetFullPath(stPathFromOptions), stFile);
 			}
-			// The path is normalized to forward slashes and lower case, so equal locations give
-			// equal strings.
-			stPath = stPath.Replace("\\", "/").ToLowerInvariant();
+			// The path is normalized to forward slashes; the file name is lower case, as the visu
+			// download names the files, and the folder keeps its own case.
+			stPath = Path.Combine(Path.GetDirectoryName(stPath), Path.GetFileName(stPath).ToLowerInvariant()).Replace("\\", "/");
 			return stPath;
 		}
 
