@@ -1,12 +1,16 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Commands;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Views;
+using PELTELOR.ElreVia.NavigatorControl;
+using PELTELOR.ElreVia.POUObject;
+using PELTELOR.ElreVia.VarDeclObject;
 using Xunit;
 
 namespace Program.Tests
@@ -291,14 +295,72 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void AProjectSavedWithoutActiveApplicationOpensWithItsApplicationActive()
+        public void ANewProjectsFirstApplicationIsActive_OneSavedWithoutOpensWithItsApplicationActive()
         {
-            // as a console script saves it: no Set Active Application before
             using (LanguageObjectProject p = new LanguageObjectProject())
             {
-                Assert.Equal(Guid.Empty, p.Project.ActiveApplication);
+                Assert.Equal(p.Application, p.Project.ActiveApplication);
+                p.Project.ActiveApplication = Guid.Empty;
                 p.Reopen();
                 Assert.Equal(p.Application, p.Project.ActiveApplication);
+            }
+        }
+
+        [Fact]
+        public void ImportOfAnObjectThatExistsOverwritesItWhereTickedElseAddsACopy()
+        {
+            // Object > Import... of P exported before a change, into the Application: the question lists P with a check box.
+            using (EditorFrame f = new EditorFrame())
+            {
+                IStructuredView devices = SystemInstances.ObjectMgr.GetStructuredView(f.P.Project.Handle, DevicesView);
+                Guid pou = f.P.AddPou("P", "PROGRAM P\nVAR x : INT; END_VAR");
+                string stFile = Path.Combine(NewFolder(), "p.export");
+                ((INativeXmlExportService)ComponentManager.Singleton.CreateInstance(ExportService)).Export(new[] { devices.GetNode(pou) }, stFile, false, null, null, null);
+                IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(f.P.Project.Handle, pou);
+                ((ITextVarDeclObject)((IPOUObject)mo.Object).Interface).TextDocument.Text = "PROGRAM P\nVAR y : INT; END_VAR";
+                SystemInstances.ObjectMgr.SetObject(mo, true, null);
+                ((INavigatorControl)f.Frame.OpenView(DevicesView, null, true)).SelectedSVNodes = new[] { devices.GetNode(f.P.Application) };
+                ((IEngine2)SystemInstances.Engine).SetMessageService(null);
+                bool bTick = true;
+                string[] listed = null;
+                Timer timer = new Timer { Interval = 300 };
+                timer.Tick += (s, e) =>
+                {
+                    Form dialog = Application.OpenForms.Cast<Form>().LastOrDefault(d => d.Visible);
+                    CheckedListBox list = dialog.Controls.Cast<Control>().SelectMany(c => c.Controls.OfType<CheckedListBox>()).FirstOrDefault();
+                    if (dialog.GetType().Name == "DialogForm")
+                    {
+                        FileDialog files = (FileDialog)dialog.GetType().GetField("owner", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dialog);
+                        ((ComboBox)typeof(FileDialog).GetField("fileNameComboBox", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(files)).Text = stFile;
+                        ((Button)typeof(FileDialog).GetField("openSaveButton", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(files)).PerformClick();
+                    }
+                    else if (dialog.GetType().Name == "ImportDialog" && dialog.DialogResult == DialogResult.None)
+                        dialog.BeginInvoke((Action)((Button)dialog.Controls.Find("_okButton", true).Single()).PerformClick);
+                    else if (list != null)
+                    {
+                        listed = list.Items.Cast<string>().ToArray();
+                        list.SetItemChecked(0, bTick);
+                        dialog.BeginInvoke((Action)((Button)dialog.AcceptButton).PerformClick);
+                    }
+                    else if (dialog.GetType().Name == "MessageBoxForm")
+                        dialog.Close();
+                };
+                timer.Start();
+                try
+                {
+                    ((ICommand)ComponentManager.Singleton.CreateInstance(new Guid("{10D76368-2418-4935-B52E-4EEA72CEDBE8}"))).ExecuteBatch(new string[0]);
+                    Assert.Equal("P [PLC: Plc Logic: Application]", listed.Single());
+                    Assert.Equal(new[] { "Library Administration", "P" }, f.P.Children(f.P.Application));
+                    Assert.Contains("x : INT", ((ITextVarDeclObject)((IPOUObject)f.P.Read(f.P.Child(f.P.Application, "P")).Object).Interface).TextDocument.Text);
+                    bTick = false;
+                    ((ICommand)ComponentManager.Singleton.CreateInstance(new Guid("{10D76368-2418-4935-B52E-4EEA72CEDBE8}"))).ExecuteBatch(new string[0]);
+                    Assert.Equal(new[] { "Library Administration", "P", "P_1" }, f.P.Children(f.P.Application));
+                }
+                finally
+                {
+                    timer.Dispose();
+                    ((IEngine2)SystemInstances.Engine).SetMessageService(new MessageRecorder());
+                }
             }
         }
 

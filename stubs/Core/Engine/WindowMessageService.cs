@@ -70,7 +70,12 @@ namespace PELTELOR.ElreVia.Core.Engine
                 case PromptChoice.AbortRetryIgnore: buttons = MessageBoxButtons.AbortRetryIgnore; break;
                 default: buttons = MessageBoxButtons.OK; break;
             }
-            switch (MessageBox.Show(Owner, stMessage, Application.ProductName, buttons, MessageBoxIcon.Question))
+            return Result(MessageBox.Show(Owner, stMessage, Application.ProductName, buttons, MessageBoxIcon.Question), defaultResult);
+        }
+
+        private static PromptResult Result(DialogResult result, PromptResult defaultResult)
+        {
+            switch (result)
             {
                 case DialogResult.OK: return PromptResult.OK;
                 case DialogResult.Cancel: return PromptResult.Cancel;
@@ -83,11 +88,43 @@ namespace PELTELOR.ElreVia.Core.Engine
             }
         }
 
-        /// <summary>Lists the items in the message; none is selected.</summary>
+        /// <summary>Lists the items with a check box each, none ticked at first, above the choice's buttons; the
+        /// selection is the items ticked when a button is clicked.</summary>
         public PromptResult Prompt(string stMessage, object[] items, PromptChoice choice, PromptResult defaultResult, out bool[] selection)
         {
-            selection = new bool[items.Length];
-            return Prompt(stMessage + Environment.NewLine + string.Join(Environment.NewLine, items.Select(i => "  " + i)), choice, defaultResult);
+            DialogResult[] answers = choice == PromptChoice.OKCancel ? new[] { DialogResult.OK, DialogResult.Cancel }
+                : choice == PromptChoice.YesNo || choice == PromptChoice.YesNoAll ? new[] { DialogResult.Yes, DialogResult.No }
+                : choice == PromptChoice.YesNoCancel ? new[] { DialogResult.Yes, DialogResult.No, DialogResult.Cancel }
+                : choice == PromptChoice.RetryCancel ? new[] { DialogResult.Retry, DialogResult.Cancel }
+                : choice == PromptChoice.AbortRetryIgnore ? new[] { DialogResult.Abort, DialogResult.Retry, DialogResult.Ignore }
+                : new[] { DialogResult.OK };
+            using (Form form = new Form { Text = Application.ProductName, FormBorderStyle = FormBorderStyle.FixedDialog, ControlBox = answers.Contains(DialogResult.Cancel),
+                MinimizeBox = false, MaximizeBox = false, ShowInTaskbar = false, StartPosition = FormStartPosition.CenterParent,
+                AutoSize = true, AutoSizeMode = AutoSizeMode.GrowAndShrink })
+            {
+                FlowLayoutPanel panel = new FlowLayoutPanel { FlowDirection = FlowDirection.TopDown, WrapContents = false, AutoSize = true, Padding = new Padding(10) };
+                Label label = new Label { Text = stMessage, AutoSize = true, MaximumSize = new Size(500, 0), Margin = new Padding(3, 3, 3, 10) };
+                label.MinimumSize = new Size(0, label.GetPreferredSize(new Size(500, 0)).Height);
+                CheckedListBox list = new CheckedListBox { CheckOnClick = true, IntegralHeight = false };
+                list.Items.AddRange(items);
+                int nWidth = items.Select(i => TextRenderer.MeasureText(Convert.ToString(i), list.Font).Width).DefaultIfEmpty(0).Max() + 40;
+                list.Size = new Size(Math.Min(500, Math.Max(label.GetPreferredSize(new Size(500, 0)).Width, nWidth)), list.ItemHeight * Math.Min(10, Math.Max(3, items.Length)) + 6);
+                FlowLayoutPanel buttons = new FlowLayoutPanel { AutoSize = true, Margin = new Padding(3, 10, 3, 3) };
+                foreach (DialogResult answer in answers)
+                {
+                    Button button = new Button { Text = answer.ToString(), DialogResult = answer };
+                    buttons.Controls.Add(button);
+                    if (Result(answer, defaultResult) == defaultResult)
+                        form.AcceptButton = button;
+                    if (answer == DialogResult.Cancel)
+                        form.CancelButton = button;
+                }
+                panel.Controls.AddRange(new Control[] { label, list, buttons });
+                form.Controls.Add(panel);
+                PromptResult result = Result(form.ShowDialog(Owner), defaultResult);
+                selection = items.Select((item, i) => list.GetItemChecked(i)).ToArray();
+                return result;
+            }
         }
 
         public PromptResult Prompt(string stMessage, PromptChoice choice, PromptResult defaultResult, string stStoreResultText, string stStoredResultKey)
