@@ -395,6 +395,15 @@ namespace PELTELOR.ElreVia.Core.Engine
                 Primary = attributes.Contains(ProjectAttributes.Primary);
                 Library = attributes.Contains(ProjectAttributes.Library);
                 _bReadOnly = attributes.Contains(ProjectAttributes.ReadOnly);
+                ObjectMgr.ObjectAdded += OnObjectAdded;
+            }
+
+            /// <summary>The first application added to a primary project that has no active application becomes the active one.</summary>
+            private void OnObjectAdded(object sender, ObjectEventArgs e)
+            {
+                if (e.ProjectHandle == Handle && Primary && !ObjectMgr.ExistsObject(Handle, ActiveApplication)
+                    && typeof(PELTELOR.ElreVia.ApplicationObject.IApplicationObject).IsAssignableFrom(ObjectMgr.GetMetaObjectStub(Handle, e.ObjectGuid).ObjectType))
+                    ActiveApplication = e.ObjectGuid;
             }
 
             public int Handle { get; private set; }
@@ -556,6 +565,7 @@ namespace PELTELOR.ElreVia.Core.Engine
                     else
                         SystemInstances.Engine.EditorManager.CloseEditor(editor);
                 }
+                ObjectMgr.ObjectAdded -= OnObjectAdded;
                 ObjectMgr.CloseProject(Handle);
                 External.FileReferenceManager.Singleton.Closed(Handle);
                 _bClosed = true;
