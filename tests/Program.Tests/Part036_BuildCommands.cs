@@ -104,6 +104,16 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void BuildCountsACallsBracketsOutsideStringsAndComments()
+        {
+            _project.AddPou("F", "FUNCTION F : INT\nVAR_INPUT\n\tIn1 : STRING;\n\tIn2 : INT;\nEND_VAR\n");
+            Guid pou = _project.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\n\ts : STRING;\n\ti : INT;\nEND_VAR\n");
+            SetBody(pou, "i := F(In1 := 'x)', (* ) *)\n\tIn2 := 5);\ns := 'a(b'; // (\ny := 2;");
+            Assert.False(SystemInstances.LanguageModelMgr.Compile(_project.Application));
+            Assert.Equal(new[] { "Identifier 'y' not defined" }, SystemInstances.LanguageModelMgr.GetCompilerMessages(_project.Application).Select(m => m.Text));
+        }
+
+        [Fact]
         public void BuildReportsTheWarningAndErrorPragmasOfTheLanguageModelsAtTheirLines()
         {
             Guid pou = _project.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\n\tx : INT;\nEND_VAR\n");

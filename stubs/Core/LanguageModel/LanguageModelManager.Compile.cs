@@ -153,7 +153,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                 // Of the conditional pragmas' branches only the one that applies is compiled.
                 string[] lines = LINE_MARKER.Split(ConditionalPragmas.Apply(body.InnerText, stName => context.IsDefined(stName, nProjectHandle, mos.ObjectGuid)));
                 // Split gives the text before the first marker, then each line's id and its text. A call's parameters
-                // go on over several lines: each line is read with the brackets that are open where it starts.
+                // go on over several lines: each line is read with the brackets that are open where it starts (those
+                // outside its strings and comments).
                 int nOpen = 0;
                 for (int i = 1; i + 1 < lines.Length; i += 2)
                 {
@@ -163,7 +164,10 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                         messages.Add(new CompilerMessage(string.Format("Identifier '{0}' not defined", unknown.Name), Severity.Error,
                             nProjectHandle, mos.ObjectGuid, long.Parse(lines[i]), (short)(match.Success ? match.Index : 0), (short)unknown.Name.Length));
                     }
-                    nOpen = Math.Max(0, nOpen + lines[i + 1].Count(c => c == '(') - lines[i + 1].Count(c => c == ')'));
+                    IecScanner scanner = new IecScanner(lines[i + 1], false, false, false);
+                    for (IToken token = null; scanner.GetNext(ref token) != TokenType.EndOfText; )
+                        nOpen += scanner.GetTokenText(token) == "(" ? 1 : scanner.GetTokenText(token) == ")" ? -1 : 0;
+                    nOpen = Math.Max(0, nOpen);
                 }
             }
             return messages;
