@@ -220,6 +220,20 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void FileSaveProjectTakesTheDatabaseJustPickedInTheManagersEditor()
+        {
+            Guid manager = Add(Add(Add(Guid.Empty, "4096", "1000 0001", "PLC"), "15", "0000 000F", "CANbus"), "24", "0000 0018", "J1939_Manager");
+            DeviceEditorView view;
+            ComboBox database = Find<ComboBox>(OpenPage(manager, "J1939 Database", out view).Control, "_cbDatabase");
+            // Picked in the box, which keeps the focus: the menu's click takes none.
+            database.Focus();
+            database.SelectedValue = Path.GetFileName(_stDatabase);
+            _frame.Menus.Single(m => m.Text == "File").DropDownItems.OfType<ToolStripMenuItem>().First(i => i.Text == "Save Project").PerformClick();
+
+            Assert.Equal(Path.GetFileName(_stDatabase), ((IDeviceObject)SystemInstances.ObjectMgr.GetObjectToRead(_project.Handle, manager).Object).Connectors.Cast<IConnector>().Single(c => c.ConnectorId == 1).HostParameterSet.GetParameter(0).Value);
+        }
+
+        [Fact]
         public void EcuAddPgListsTheDatabaseJustPickedInTheManagersEditorLeftOpen()
         {
             Guid plc = Add(Guid.Empty, "4096", "1000 0001", "PLC");

@@ -180,9 +180,10 @@ namespace PELTELOR.ElreVia.Core.Views
                 file = new ToolStripMenuItem("File");
                 _menu.Items.Insert(0, file);
             }
-            ToolStripMenuItem save = new ToolStripMenuItem("Save Project", null, (s, e) => FileCommand(() => Projects.PrimaryProject.Save()));
+            ToolStripMenuItem save = new ToolStripMenuItem("Save Project", null, (s, e) => FileCommand(() => { CommitFocusedControl(); Projects.PrimaryProject.Save(); }));
             ToolStripMenuItem saveAs = new ToolStripMenuItem("Save Project As...", null, (s, e) => FileCommand(() =>
             {
+                CommitFocusedControl();
                 string stPath = AskProjectFile(true);
                 if (stPath != null)
                     Projects.PrimaryProject.SaveAs(stPath);
@@ -209,6 +210,17 @@ namespace PELTELOR.ElreVia.Core.Views
                 save.Enabled = saveAs.Enabled = primary != null && !primary.ReadOnly;
                 close.Enabled = primary != null;
             };
+        }
+
+        /// <summary>The focused control hands in what it shows, as when the user clicks an editor's tab: the focus goes to the
+        /// view area (its bindings write as it is left; a menu click takes no focus, Mono's Validate does nothing) and back.</summary>
+        private void CommitFocusedControl()
+        {
+            Control control = ActiveControl;
+            while (control is ContainerControl && ((ContainerControl)control).ActiveControl != null)
+                control = ((ContainerControl)control).ActiveControl;
+            if (control != null && control != _viewArea && _viewArea.Focus())
+                control.Focus();
         }
 
         private static IProjectManager Projects
