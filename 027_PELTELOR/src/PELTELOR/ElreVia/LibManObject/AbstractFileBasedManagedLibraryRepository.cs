@@ -1617,6 +1617,11 @@ namespace PELTELOR.ElreVia.LibManObject
 			return categories;
 		}
 
+		internal String LibraryProfilePath
+		{
+			get { return Path.Combine(RootFolder, PROFILE_FILE); }
+		}
+
 		public override Stream CreateLibraryProfileStream()
 		{
 			return File.Create(Path.Combine(RootFolder, PROFILE_FILE));

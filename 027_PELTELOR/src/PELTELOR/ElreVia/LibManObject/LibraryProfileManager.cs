@@ -31,6 +31,32 @@ namespace PELTELOR.ElreVia.LibManObject
 		/// The blacklist.
 		/// </summary>
 		private ILibraryProfileBlacklist _blacklist;
+		/// <summary>
+		/// The repositories' profile files and their write times when the tables were read.
+		/// </summary>
+		private string _stProfilesRead;
+
+		/// <summary>
+		/// Whether the tables are to be read: not yet, or a repository has been added or removed or
+		/// its profile written since, by another client of its folder too (the library profile
+		/// import, part 112), as a repository's library cache notices such writes.
+		/// </summary>
+		private bool Unread
+		{
+			get { return _entries == null || _stProfilesRead != ProfilesOnDisk(); }
+		}
+
+		private static string ProfilesOnDisk()
+		{
+			StringBuilder profiles = new StringBuilder();
+			foreach (IManagedLibraryRepository repository in Common.ManagedLibraryMgr.GetAllRepositories())
+				if (repository is AbstractFileBasedManagedLibraryRepository)
+				{
+					string stProfile = ((AbstractFileBasedManagedLibraryRepository)repository).LibraryProfilePath;
+					profiles.Append(stProfile).Append(File.GetLastWriteTimeUtc(stProfile).Ticks).Append('|');
+				}
+			return profiles.ToString();
+		}
 
 		#region ILibraryProfileManager Members
 		//////////////////////////////////////////////////////////////////////////
@@ -47,9 +73,9 @@ namespace PELTELOR.ElreVia.LibManObject
 			// input.
 			if (placeholderName == null) { return null; }
 
-			// The tables are filled lazily from all repositories on first use; Initialize rebuilds
-			// all three tables at once.
-			if (GetEntryTable(defaultResolution) == null)
+			// The tables are filled lazily from all repositories on first use and again after a
+			// profile changed; Initialize rebuilds all three tables at once.
+			if (Unread)
 			{
 				Initialize();
 			}
@@ -91,7 +117,7 @@ namespace PELTELOR.ElreVia.LibManObject
 		//////////////////////////////////////////////////////////////////////////
 		public ILibraryProfileEntry[] GetEntries(bool defaultResolution)
 		{
-			if (GetEntryTable(defaultResolution) == null)
+			if (Unread)
 			{
 				Initialize();
 			}
@@ -116,7 +142,7 @@ namespace PELTELOR.ElreVia.LibManObject
 		{
 			if (placeholderName == null) { throw new ArgumentNullException("stPlaceholderName"); }
 
-			if (GetEntryTable(defaultResolution) == null)
+			if (Unread)
 			{
 				Initialize();
 			}
@@ -177,7 +203,10 @@ namespace PELTELOR.ElreVia.LibManObject
 			Stream stream;
 			// Every repository that supports profile streams receives the complete profile:
 			// regular entries, default resolutions and blacklist. A failure on one repository does
-			// not stop writing to the others.
+			// not stop writing to the others. They are taken before a profile is written, which
+			// would have the tables read again.
+			ILibraryProfileEntry[] entries = GetEntries(false), defaultResolutionEntries = GetEntries(true);
+			ILibraryProfileBlacklist blacklist = Blacklist;
 			foreach (IManagedLibraryRepository repository in Common.ManagedLibraryMgr.GetAllRepositories())
 			{
 				//find all repositories...
@@ -189,11 +218,13 @@ namespace PELTELOR.ElreVia.LibManObject
 						stream = ((IManagedLibraryRepository3)repository).CreateLibraryProfileStream();
 						try
 						{
-							Export(stream, GetEntries(false), GetEntries(true), Blacklist);
+							Export(stream, entries, defaultResolutionEntries, blacklist);
 						}
 						finally
 						{
 							if (stream != null) { stream.Dispose(); stream = null; }
+							// The profile written here is what the tables hold.
+							_stProfilesRead = ProfilesOnDisk();
 						}
 					}
 					catch (Exception) { }// ignore errors (e.g. readonly repository, cannot write stream)
@@ -382,7 +413,7 @@ namespace PELTELOR.ElreVia.LibManObject
 			get
 			{
 				// Lazy load as in Resolve; Initialize also rebuilds the entry tables.
-				if (_blacklist == null)
+				if (Unread)
 				{
 					Initialize();
 				}
@@ -397,9 +428,9 @@ namespace PELTELOR.ElreVia.LibManObject
 		  out ILibraryProfileBlacklist blacklist
 		)
 		{
-			// Initialize replaces the tables, so it only runs when they do not exist yet;
-			// otherwise in-memory changes would be lost.
-			if (_entries == null || _blacklist == null)
+			// Initialize replaces the tables, so it only runs when they do not exist yet or a
+			// profile changed since they were read (the imports are saved at once).
+			if (Unread)
 			{
 				Initialize();
 			}
@@ -441,7 +472,7 @@ namespace PELTELOR.ElreVia.LibManObject
 		  out ILibraryProfileBlacklist blacklist
 		)
 		{
-			if (_entries == null || _defaultResolutionEntries == null || _blacklist == null)
+			if (Unread)
 			{
 				Initialize();
 			}
@@ -603,6 +634,7 @@ namespace PELTELOR.ElreVia.LibManObject
         private void Initialize()
         {
             // Starting from fresh tables means repeated calls do not accumulate entries.
+            _stProfilesRead = ProfilesOnDisk();
             _entries = new LDictionary<string, LDictionary<ICompilerVersionRange, ILibraryProfileEntry>>();
             _defaultResolutionEntries = new LDictionary<string, LDictionary<ICompilerVersionRange, ILibraryProfileEntry>>();
             _blacklist = new LibraryProfileBlacklist();
