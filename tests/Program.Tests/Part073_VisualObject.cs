@@ -1,12 +1,17 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Commands;
 using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Messages;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Views;
 using PELTELOR.ElreVia.TaskConfig;
+using PELTELOR.ElreVia.VisualElemRepository;
+using PELTELOR.ElreVia.VisualElemRepository.Profiles;
 using PELTELOR.ElreVia.VisualObject;
 using Xunit;
 
@@ -44,6 +49,32 @@ namespace Program.Tests
             Assert.Equal(new[] { "TargetVisualization" }, _p.Children(manager));
             ITaskObject task = _p.Read<ITaskObject>(_p.Child(_p.Child(_p.Application, "Task configuration"), "VISU_TASK"));
             Assert.Equal("VisuElems.Visu_Prg", task.POUs.Cast<IPouObject>().Single().Name);
+        }
+
+        [Fact]
+        public void AVisualizationProjectOpenedClosedAndOpenedAgainLoadsItsLibraries()
+        {
+            // The library projects of the visualization (VisuSampleElems and its VisuElemBase, of the sample elements'
+            // profile) are loaded for the project; opened again they are loaded for the new one.
+            string stFolder = Path.Combine(Path.GetTempPath(), "Part073_" + Guid.NewGuid().ToString("N"));
+            IRepositorySource elements = Part137_VisualEditor.Elements.Install(stFolder, "Part073S", "VisuFbElemSimple");
+            List<string> texts = new List<string>();
+            MessageEventHandler handler = (category, message) => texts.Add(message.Text);
+            try
+            {
+                VisualProfileManager profiles = (VisualProfileManager)SystemInstances.Get(typeof(IVisualizationProfileManager).FullName);
+                profiles.ActiveProfile = profiles.AvailableProfiles.Single(p => p.Name == "Part073S");
+                _p.Add(VisualObjectFactory, _p.Application, "Visualization");
+                _p.Reopen();
+                SystemInstances.MessageStorage.MessageAdded += handler;
+                _p.Reopen();
+            }
+            finally
+            {
+                SystemInstances.MessageStorage.MessageAdded -= handler;
+                Part137_VisualEditor.Elements.Uninstall(stFolder, "Part073S", elements);
+            }
+            Assert.DoesNotContain(texts, text => text.Contains("already belongs to another library manager object"));
         }
 
         [Fact]

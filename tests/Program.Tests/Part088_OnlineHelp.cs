@@ -81,7 +81,15 @@ namespace Program.Tests
                 }
                 finally
                 {
+                    // The viewer, ending with the program, holds the program's output pipes, whose reads are pending
+                    // here: it ends before they are closed, else such a read goes on in the next file opened under
+                    // the pipe's number (the next test's File.Copy of the help file spun on the bytes it took).
+                    string stPortFile = Path.Combine(Path.GetTempPath(), "ElreVia.OnlineHelp." + program.Id + ".port");
+                    int nViewerPid = File.Exists(stPortFile) ? int.Parse(File.ReadAllLines(stPortFile)[1]) : -1;
                     program.Kill();
+                    program.WaitForExit();
+                    if (!WaitUntilEnded(nViewerPid, 30000))
+                        Process.GetProcessById(nViewerPid).Kill();
                 }
             }
         }

@@ -64,7 +64,7 @@ namespace PELTELOR.ElreVia.LibManObject
                 }
                 else
                 {
-                    // A library project left open (by a library manager of the project before) is taken as it is.
+                    // A library project open already (a library object's, the element repository's) is taken as it is.
                     project = SystemInstances.Engine.Projects.GetProjectByPath(stPath);
                     if (project == null || !project.Library)
                         project = SystemInstances.Engine.Projects.OpenProject(stPath, stDisplayName, attributes);

@@ -1143,6 +1143,10 @@ namespace PELTELOR.ElreVia.LibManObject
             // Close old libraries:
             if (oldProject != null)
             {
+                // The library projects opened for it close with it (left open, the next project took them with the old
+                // handle in their library items: "This item already belongs to another library manager object").
+                foreach (string stPath in new List<string>(_projectHandles.Keys))
+                    UnloadLibrary(stPath);
                 foreach (IFileReference fr in _fileReferences.Values)
                 {
                     fr.DataChanged -= OnFileReferenceDataChanged;
