@@ -263,13 +263,12 @@ namespace PELTELOR.ElreVia.Controls.Controls
             return node;
         }
 
+        /// <summary>The cell's text on one line: Mono's list makes every row as high as the most lines of a first column's text.</summary>
         private string CellText(TreeTableViewNode node, int nColumnIndex)
         {
             ITreeTableViewRenderer renderer = _model.GetColumnRenderer(nColumnIndex);
-            if (renderer != null)
-                return renderer.GetStringRepresentation(node, nColumnIndex) ?? string.Empty;
-            object value = node.ModelNode.GetValue(nColumnIndex);
-            return value == null ? string.Empty : value.ToString();
+            object value = renderer != null ? renderer.GetStringRepresentation(node, nColumnIndex) : node.ModelNode.GetValue(nColumnIndex);
+            return value == null ? string.Empty : value.ToString().Replace("\r", " ").Replace("\n", " ");
         }
     }
 }
