@@ -120,6 +120,26 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void WindowCloseAfterAClickInTheDevicesTreeClosesTheCompareInFrontNotTheEditorBehind()
+        {
+            using (EditorFrame f = new EditorFrame())
+            using (Messages messages = new Messages())
+            {
+                Guid pou = f.P.AddPou("Counter", "PROGRAM Counter\nVAR\n\tx : INT;\nEND_VAR");
+                string stOther = OtherFile(f, pou, "x := 2;", "x := 1;", "W.project");
+                f.Open(pou);
+                Compare(f, stOther, false);
+                // View > Devices: the tree at the side is the view last clicked.
+                SystemInstances.Engine.CommandManager.GetCommand(new Guid("{954125EC-3A22-4054-84FB-10609B9F1F5C}")).ExecuteBatch(new string[0]);
+                f.Frame.Menus.Single(m => m.Text == "Window").DropDownItems.OfType<ToolStripMenuItem>().Single(i => i.Text == "Close").PerformClick();
+                EditorFrame.Pump();
+
+                Assert.Empty(f.Frame.GetViews(DiffViewFactory));
+                Assert.Single(f.Frame.GetEditorViews());
+            }
+        }
+
+        [Fact]
         public void CloseProjectFromTheFileMenuTakesTheAcceptedChangeOverBeforeTheProjectCloses()
         {
             using (EditorFrame f = new EditorFrame())

@@ -289,12 +289,15 @@ namespace PELTELOR.ElreVia.Core.Views
         }
 
         /// <summary>Window > Close (Ctrl+F4) closes the active document: the editor or document view whose page is in
-        /// front, else the editor in front (a tool view stays); Close View closes the view last clicked, a tool view too.</summary>
+        /// front (also while a tool view of the side was clicked last), else the editor in front (a tool view stays); Close
+        /// View closes the view last clicked, a tool view too.</summary>
         private void AddWindowMenu()
         {
             ToolStripMenuItem window = new ToolStripMenuItem("Window");
             ToolStripMenuItem close = new ToolStripMenuItem("Close", null, (s, e) => CloseView(ActiveView is IEditorView
-                || (ActiveView != null && ActiveView.DefaultDockingPosition == DockingPosition.Document) ? ActiveView : EditorViewInFront)) { ShortcutKeys = Keys.Control | Keys.F4 };
+                || (ActiveView != null && ActiveView.DefaultDockingPosition == DockingPosition.Document) ? ActiveView
+                : _views.Select(v => v.View).FirstOrDefault(v => v.Control.Parent == _viewArea.SelectedTab && v.DefaultDockingPosition == DockingPosition.Document)
+                ?? EditorViewInFront)) { ShortcutKeys = Keys.Control | Keys.F4 };
             window.DropDownItems.Add(close);
             window.DropDownItems.Add(new ToolStripMenuItem("Close View", null, (s, e) => CloseView(ActiveView)));
             _menu.Items.Add(window);
