@@ -298,6 +298,16 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void WithNoLibraryChosenThePaneBelowShowsNoProject()
+        {
+            // The pane below the list shows the chosen library's contents; none is chosen in an editor just opened.
+            Part018_ScriptDriverLibMan.RunScript("projects.primary.find('Application', True)[0].get_library_manager()\n");
+            LibManControl editor = Assert.IsType<LibManControl>(_frame.Open(_frame.P.Child(_frame.P.Application, "Library Administration")));
+            object contents = Field<object>(editor, "_contentsControl");
+            Assert.Empty(Field<PELTELOR.ElreVia.NavigatorControl.INavigatorControl>(contents, "_navigatorControl").AllSVNodes);
+        }
+
+        [Fact]
         public void TheLibraryManagerCommandsAreInTheMenuAndInBatch()
         {
             string[][] batch = { new[] { "libman", "add" }, new[] { "libman", "placeholders" }, new[] { "libman", "properties" },

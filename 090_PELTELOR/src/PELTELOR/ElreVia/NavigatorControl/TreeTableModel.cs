@@ -22,7 +22,8 @@ namespace PELTELOR.ElreVia.NavigatorControl
 		private const string CLIPBOARD_FORMAT = "PELTELOR.ElreVia.NavigatorControl.SVNodes";
 
 		private NavigatorControl _control;
-		private int _nProjectHandle = -1;
+		// Until SetContent names a project, or -1 for the primary one, the navigator shows none.
+		private int _nProjectHandle = -2;
 		private Guid _structuredViewGuid = Guid.Empty;
 		private NavigatorControlFilterCallback _callback;
 		private object _callbackData;
@@ -169,10 +170,11 @@ namespace PELTELOR.ElreVia.NavigatorControl
 				ObjectNodeEditor.Singleton, true);
 		}
 
-		/// <summary>The project handle given by SetContent, else the primary project's; -1 for none.</summary>
+		/// <summary>The project handle given by SetContent; for -1 the primary project's (-1 for none); another
+		/// negative one (the library manager's -2) shows no project.</summary>
 		public int GetEffectiveProjectHandle()
 		{
-			if (_nProjectHandle >= 0)
+			if (_nProjectHandle != -1)
 				return _nProjectHandle;
 			IProject primaryProject = SystemInstances.Engine.Projects.PrimaryProject;
 			return (primaryProject != null) ? primaryProject.Handle : -1;
