@@ -115,6 +115,22 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void EnumerationVariableIsWrittenAndRead()
+        {
+            _project.Add(new Guid("{661FEE33-9787-4975-9672-A21A5E4D3FB2}"), _project.Application, "E_Mode", "TYPE E_Mode :\n(\n\tIdle := 0,\n\tError := 2\n);\nEND_TYPE\n");
+            _project.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\n\te : E_Mode;\nEND_VAR\n");
+            List<string> texts = RunScript(AddLocalGateway() +
+                "app = online.create_online_application(proj.find('Application', True)[0])\n" +
+                "app.login(OnlineChangeOption.Never, True)\n" +
+                "app.set_prepared_value('PLC_PRG.e', '2')\n" +
+                "app.write_prepared_values()\n" +
+                "print(app.read_value('PLC_PRG.e'))\n" +
+                "app.logout()\n");
+
+            Assert.Equal(new[] { "2" }, texts.ToArray());
+        }
+
+        [Fact]
         public void ScriptListsTheForcedExpressions()
         {
             _project.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\n\tx : INT;\nEND_VAR\n");

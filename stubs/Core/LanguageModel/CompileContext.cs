@@ -50,7 +50,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             internal IVariable Variable;
             internal int Offset;
             internal int Size;
-            /// <summary>The type of an array element's slot (else the variable's type holds).</summary>
+            /// <summary>The type of an array element's slot, the base type of an enumeration's (else the variable's type holds).</summary>
             internal IType Type;
         }
 
@@ -194,7 +194,13 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             else if (typeSignature != null && typeSignature.POUType == Operator.FUNCTION_BLOCK)
                 LayoutInstance(stPath, typeSignature, nDepth + 1);
             else if (typeSignature != null && ((DeclaredSignature)typeSignature).DeclaredType != null)
+            {
+                // An enumeration's value is one of its base type (INT where it names none).
+                DeclaredEnumType enumType = ((DeclaredSignature)typeSignature).DeclaredType as DeclaredEnumType;
+                if (enumType != null)
+                    slot.Type = enumType.BaseType ?? new CompiledType(TypeClass.Int);
                 _nDataSize += Math.Max(1, ElementarySize(((DeclaredSignature)typeSignature).DeclaredType));
+            }
             else
                 _nDataSize += Math.Max(1, ElementarySize(type));
             slot.Size = _nDataSize - slot.Offset;
