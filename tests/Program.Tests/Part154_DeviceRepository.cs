@@ -414,6 +414,41 @@ namespace Program.Tests
         /// <summary>Add Device is off on the Application (no device takes a device there); under the PLC its dialog stays
         /// open on a name that a device there has, and closes with a free one.</summary>
         [Fact]
+        public void AddDeviceDialogShowsTheDeviceNamesWhole()
+        {
+            Guid addDevice = new Guid("{B3FFC7BE-394A-4e9c-8E85-2FE445849EF6}");
+            Repository.ImportDevice(Path.Combine(Platform.BinFolder, "Data", "Devices", "TestPlcSingleApp.devdesc.xml"), null);
+            IProject project = SystemInstances.Engine.Projects.CreateProject(_stFolder, "AddDeviceNames", ProjectAttributes.Primary);
+            try
+            {
+                IStandardCommand command = (IStandardCommand)ComponentManager.Singleton.CreateInstance(addDevice);
+                int nCell = 0, nText = 0;
+                using (Timer timer = new Timer { Interval = 200 })
+                {
+                    timer.Tick += (s, e) =>
+                    {
+                        Form dialog = OpenForm(f => f is DeviceCatalogueDialog);
+                        if (dialog == null)
+                            return;
+                        timer.Stop();
+                        TreeTableView view = Field<TreeTableView>(dialog.Controls.OfType<Control>().First(c => c is IDeviceCatalogue), "_devicesView");
+                        nCell = view.GetViewNode(FindNode(view, "Test PLC Single App")).GetBounds(0, CellBoundsPortion.Content).Width;
+                        nText = TextRenderer.MeasureText("Test PLC Single App", view.Font).Width;
+                        dialog.Close();
+                    };
+                    timer.Start();
+                    command.CreateBatchArguments();
+                }
+                // The name column was left 150 wide, too narrow for the name right of its indentation.
+                Assert.True(nCell >= nText, nCell + " < " + nText);
+            }
+            finally
+            {
+                project.Close();
+            }
+        }
+
+        [Fact]
         public void AddDeviceIsOffOnTheApplicationAndItsDialogStaysOpenOnATakenName()
         {
             Guid addDevice = new Guid("{B3FFC7BE-394A-4e9c-8E85-2FE445849EF6}");

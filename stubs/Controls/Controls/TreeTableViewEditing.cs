@@ -37,8 +37,9 @@ namespace PELTELOR.ElreVia.Controls.Controls
             _listView.KeyPress += OnListKeyPress;
             _listView.DoubleClick += (s, e) => { if (_clickEditTimer != null) _clickEditTimer.Stop(); };
             SizeChanged += (s, e) => AdjustColumnWidths();
-            // Columns added to a hidden view (a dialog's OnLoad) take their widths once it is shown.
-            VisibleChanged += (s, e) => { if (GrowsColumns) GrowColumns(); else AdjustColumnWidths(); };
+            // Columns added to a hidden view (a dialog's OnLoad) take their widths once it is shown (its tree column
+            // fitted to its indented names, as Rebuild does for a view with a handle).
+            VisibleChanged += (s, e) => { if (GrowsColumns) GrowColumns(); else { if (Visible && FindForm() != null && IsHandleCreated && _listView.Columns.Count > 1) AdjustColumnWidth(0, true, true); AdjustColumnWidths(); } };
         }
 
         private MouseEventArgs ToView(MouseEventArgs e)
