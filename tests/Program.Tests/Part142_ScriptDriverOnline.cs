@@ -6,8 +6,11 @@ using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Messages;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Online;
+using PELTELOR.ElreVia.NavigatorControl;
 using PELTELOR.ElreVia.OnlineManager;
+using PELTELOR.ElreVia.POUObject;
 using PELTELOR.ElreVia.ScriptEngine;
+using PELTELOR.ElreVia.STObject;
 using Xunit;
 
 namespace Program.Tests
@@ -128,6 +131,25 @@ namespace Program.Tests
                 "app.logout()\n");
 
             Assert.Equal(new[] { "2" }, texts.ToArray());
+        }
+
+        /// <summary>Part 090's code indicator after a download: an unchanged POU is Ok, one whose code changed since is Warning.</summary>
+        [Fact]
+        public void APouChangedAfterTheDownloadIsMarkedAsDifferingFromTheDevice()
+        {
+            Guid pou = _project.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\n\tx : INT;\nEND_VAR\n");
+            RunScript(AddLocalGateway() + "app = online.create_online_application(proj.find('Application', True)[0])\n" +
+                "app.login(OnlineChangeOption.Never, True)\napp.logout()\n");
+            ICodeIndicatorService service = (ICodeIndicatorService)SystemInstances.Get(typeof(ICodeIndicatorService).FullName);
+            IMetaObjectStub stub = SystemInstances.ObjectMgr.GetMetaObjectStub(_project.Project.Handle, pou);
+            SystemInstances.LanguageModelMgr.Compile(_project.Application);
+            Assert.Equal(CodeIndicatorState.Ok, service.GetState(stub));
+
+            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_project.Project.Handle, pou);
+            ((ISTImplementationObject)((IPOUObject)mo.Object).Implementation).TextDocument.Text = "x := 1;";
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+            SystemInstances.LanguageModelMgr.Compile(_project.Application);
+            Assert.Equal(CodeIndicatorState.Warning, service.GetState(stub));
         }
 
         [Fact]

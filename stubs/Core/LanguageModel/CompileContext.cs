@@ -109,6 +109,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                 }
                 _codegenerator.Generate(cpou, false);
                 cpou.TimeStamp = TimeStampContext;
+                cpou.Checksum = signature is DeclaredSignature ? ((DeclaredSignature)signature).ModelChecksum : 0;
                 cpou.Flags = CompiledPOUFlags.BodyExists;
                 _compiledPOUs.Add(cpou);
                 _pouObjects[cpou.SignatureId] = signature.ObjectGuid;

@@ -133,7 +133,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         public IStatement ParseTree { get; private set; }
         public ICompiledCode CompiledCode { get; set; }
         public int ScratchSize { get; set; }
-        public long Checksum { get { return 0; } }
+        /// <summary>Differs from that of the downloaded POU where its declaration or code changed since.</summary>
+        public long Checksum { get; set; }
         public int CodeGeneratorStackSize { get; set; }
         public CompiledPOUFlags Flags { get; set; }
         public IBreakpointList BreakpointList { get; set; }

@@ -484,6 +484,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         internal readonly List<IExpression> _interfaces = new List<IExpression>();
         internal readonly DeclaredAttributes _attributes;
 
+        /// <summary>The CRC of the language model element that declared it (its declaration and its code).</summary>
+        internal long ModelChecksum;
+
         public DeclaredSignature(Operator pouType, string stOrgName, DeclaredAttributes attributes)
         {
             POUType = pouType;

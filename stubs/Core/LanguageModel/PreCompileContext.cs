@@ -244,6 +244,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                 if (signature == null)
                     continue;
                 signature.ObjectGuid = XmlConvert.ToGuid(element.GetAttribute("id"));
+                PELTELOR.ElreVia.Compression.Checksums.Crc32 crc = new PELTELOR.ElreVia.Compression.Checksums.Crc32();
+                crc.Update(System.Text.Encoding.UTF8.GetBytes(element.OuterXml));
+                signature.ModelChecksum = crc.Value;
                 if (element.HasAttribute("pou-id"))
                     signature.ParentObjectGuid = XmlConvert.ToGuid(element.GetAttribute("pou-id"));
                 signatures.Add(signature);
