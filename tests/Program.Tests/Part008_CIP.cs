@@ -119,6 +119,25 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void ScannerPageShowsReestablishTickedAndKeepsItUntickedAfterSaveAndReopen()
+        {
+            Guid scanner = Add(Add(Guid.Empty, "4096", "1000 0001", "1.0.0.0", "PLC"), "100", "0000 0100", "1.0.0.0", "Scanner");
+            DeviceEditorView view = Open(scanner);
+            CheckBox option = (CheckBox)view.ConnectorEditors.Pages.Single().Control.Controls.Find("_cbAutoReestablishConnections", true).Single();
+            Assert.True(option.Checked);
+            option.Checked = false;
+            Pump(100);
+            _frame.CloseView(view);
+            string stPath = _project.Path;
+            _project.Save();
+            _project.Close();
+            CloseFrame();
+            _project = SystemInstances.Engine.Projects.OpenProject(stPath, ProjectAttributes.Primary);
+
+            Assert.False(((CheckBox)Open(scanner).ConnectorEditors.Pages.Single().Control.Controls.Find("_cbAutoReestablishConnections", true).Single()).Checked);
+        }
+
+        [Fact]
         public void CopiedScannerIsPastedUnderThePlc()
         {
             Guid plc = Add(Guid.Empty, "4096", "1000 0001", "1.0.0.0", "PLC");
