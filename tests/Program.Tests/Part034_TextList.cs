@@ -195,14 +195,15 @@ namespace Program.Tests
         }
 
         /// <summary>Textlist Commands > Imports all texts from Textlist.txt reads the file of each list beside the project
-        /// (it read none: the kind of text it hands the list was one that the list's import skips).</summary>
+        /// (it read none: the kind of text it hands the list was one that the list's import skips), under the name that
+        /// the export writes, the parent's name in front (it looked for errors.txt: "Could not find file").</summary>
         [Fact]
         public void ImportAllTextsFromTxtReadsTheFileOfTheList()
         {
             Guid list;
             OpenErrorsList(out list);
             SaveInFolderWithCapitals();
-            File.WriteAllLines(Path.Combine(Path.GetDirectoryName(_frame.P.Project.Path), "errors.txt"), new[] { "Id;Default;de", "E1;Too large;Zu gross" }, System.Text.Encoding.Unicode);
+            File.WriteAllLines(Path.Combine(Path.GetDirectoryName(_frame.P.Project.Path), "application.errors.txt"), new[] { "Id;Default;de", "E1;Too large;Zu gross" }, System.Text.Encoding.Unicode);
 
             SystemInstances.Engine.CommandManager.GetBatchCommand(new[] { "textlist", "importalltxtfiles" }).ExecuteBatch(new string[0]);
 

@@ -627,10 +627,12 @@ namespace PELTELOR.ElreVia.TextList
                         IMetaObject metaObject = SystemInstances.ObjectMgr.GetObjectToRead(
                             metaObjectStub.ProjectHandle,
                             metaObjectStub.ObjectGuid);
-                        // Only the list's own name is used. For example, a list named Errors is
-                        // read from Errors.txt, while the txt exports name a nested list
-                        // Device.Errors.txt.
+                        // The name is the one that the txt exports write: a list below another
+                        // object gets the parent's name in front. For example, parent Device and
+                        // list Errors give Device.Errors.txt, a list without a parent Errors.txt.
                         string fileName = metaObject.Name + @".txt";
+                        if (metaObjectStub.ParentObjectGuid != Guid.Empty)
+                            fileName = SystemInstances.ObjectMgr.GetMetaObjectStub(projektHandle, metaObjectStub.ParentObjectGuid).Name + "." + fileName;
 
                         // Uses the same path rule, with false, as the export commands, so an
                         // exported file is found again when the file names match.
