@@ -114,6 +114,16 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void BuildTakesTheValuesOfTheApplicationsEnumerationsWithoutTheirType()
+        {
+            _project.Add(new Guid("{661FEE33-9787-4975-9672-A21A5E4D3FB2}"), _project.Application, "E_Mode", "TYPE E_Mode : (Idle, Run, Stop);\nEND_TYPE\n");
+            Guid pou = _project.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\n\teState : E_Mode;\nEND_VAR\n");
+            SetBody(pou, "IF eState = Run THEN eState := Stop; END_IF\neState := E_Mode.Idle;\neState := Walk;");
+            Assert.False(SystemInstances.LanguageModelMgr.Compile(_project.Application));
+            Assert.Equal(new[] { "Identifier 'Walk' not defined" }, SystemInstances.LanguageModelMgr.GetCompilerMessages(_project.Application).Select(m => m.Text));
+        }
+
+        [Fact]
         public void BuildReportsTheWarningAndErrorPragmasOfTheLanguageModelsAtTheirLines()
         {
             Guid pou = _project.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\n\tx : INT;\nEND_VAR\n");

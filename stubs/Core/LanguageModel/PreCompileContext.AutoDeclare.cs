@@ -44,6 +44,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             }
             foreach (ISignature gvl in GVLSignatures)
                 known.AddRange(gvl.All);
+            // A value of an enumeration of the application is named without its type too.
+            foreach (ISignature enumeration in _signatures.Where(s => s.POUType == Operator.ENUM))
+                known.AddRange(enumeration.All);
 
             IecScanner scanner = new IecScanner(stContent, false, false, false, false);
             List<IToken> tokens = new List<IToken>();
