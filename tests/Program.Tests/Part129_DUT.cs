@@ -1,11 +1,13 @@
 using System;
 using System.Linq;
 using System.Windows.Forms;
+using PELTELOR.ElreVia.Controls.Controls;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Views;
 using PELTELOR.ElreVia.DUTObject;
+using PELTELOR.ElreVia.InputAssistant;
 using PELTELOR.ElreVia.VarDeclObject;
 using Xunit;
 
@@ -78,6 +80,30 @@ namespace Program.Tests
             Find<TextBox>("_aliasBaseTypeTextBox").Text = "ARRAY [0..9] OF INT";
             Assert.Null(Validate());
             Assert.Equal("TYPE T : ARRAY [0..9] OF INT; END_TYPE\n", _factory.CreateBatchArgumentsFromWizardPage(_factory.WizardPage)[0]);
+        }
+
+        /// <summary>Extends "...": the Input Assistant's data unit types are the application's structures (it listed
+        /// none: the page asks for the data unit kind, which no structure's signature had).</summary>
+        [Fact]
+        public void ExtendsInputAssistantOffersTheStructuresOfTheApplication()
+        {
+            _p.Add(DutFactory, _p.Application, "ST_Point", "TYPE ST_Point :\nSTRUCT\n\tx : INT;\nEND_STRUCT\nEND_TYPE\n");
+            _p.AddObjectEntries(_p.Application);
+            Find<CheckBox>("_extendsCheckBox").Checked = true;
+            string[] offered = null;
+            TaskEditorFrame.WithDialog("InputAssistantDialog", dialog =>
+            {
+                TaskEditorFrame.Field<TabControl>(dialog, "_tabControl").SelectedIndex = 1;
+                TaskEditorFrame.Field<CheckBox>(dialog, "_structuredViewCheckBox").Checked = false;
+                TreeTableView categories = TaskEditorFrame.Field<TreeTableView>(dialog, "_categoryView");
+                foreach (TreeTableViewNode node in categories.Nodes)
+                    node.Selected = true;
+                Application.DoEvents();
+                TreeTableView items = TaskEditorFrame.Field<TreeTableView>(dialog, "_itemsView");
+                offered = items.Nodes.Select(n => ((IInputAssistantItem)items.GetModelNode(n).GetType().GetProperty("Item").GetValue(items.GetModelNode(n), null)).Name).ToArray();
+                dialog.Close();
+            }, () => Find<Button>("_extendsBrowseButton").PerformClick());
+            Assert.Equal(new[] { "ST_Point" }, offered);
         }
 
         [Fact]

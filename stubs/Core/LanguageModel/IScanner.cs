@@ -434,8 +434,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         Public = PUBLIC, Internal = INTERNAL, Protected = PROTECTED, Private = PRIVATE, Undefined = UnknownOrEmpty,
         POUVAR_INPUT = VAR_INPUT, POUVAR_OUTPUT = VAR_OUTPUT, POUVAR_IN_OUT = VAR_IN_OUT, POUVAR_END = END_VAR,
         // The further spellings of the declaration keywords and the punctuation (a property's keyword is
-        // also spelled SbLeftParenthesis).
-        FB = FUNCTION_BLOCK, OP_PROPERTY = PROPERTY, SbLeftParenthesis = PROPERTY, Namespace = NAMESPACE, DataUnit = TYPE,
+        // also spelled SbLeftParenthesis; the data unit that a DUT EXTENDS is a structure).
+        FB = FUNCTION_BLOCK, OP_PROPERTY = PROPERTY, SbLeftParenthesis = PROPERTY, Namespace = NAMESPACE, DataUnit = STRUCT,
         Var = VAR, VarIn = VAR_INPUT, VarOut = VAR_OUTPUT, VarInOut = VAR_IN_OUT, VarGlobal = VAR_GLOBAL,
         VarExternal = VAR_EXTERNAL, TempVar = VAR_TEMP, VarEnd = END_VAR, Constant = CONSTANT, Retain = RETAIN,
         Persistent = PERSISTENT, VarAt = AT, Abstract = ABSTRACT, Unknown = UnknownOrEmpty,
