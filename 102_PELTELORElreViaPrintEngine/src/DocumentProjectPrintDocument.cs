@@ -148,15 +148,17 @@ namespace PELTELOR.ElreVia.PrintEngine
 		}
 
 		/// <summary>
-		/// The number of ancestors below the project root: a top-level object is level 0.
+		/// The number of printed ancestors (chosen and printable): an object below none, such as a POU
+		/// under Device > PLC Logic > Application, is level 0.
 		/// </summary>
-		private static int GetLevel(IMetaObjectStub mos)
+		private int GetLevel(IMetaObjectStub mos)
 		{
 			int nLevel = 0;
 			while (mos.ParentObjectGuid != Guid.Empty)
 			{
 				mos = SystemInstances.ObjectMgr.GetMetaObjectStub(mos.ProjectHandle, mos.ParentObjectGuid);
-				nLevel++;
+				if (Array.IndexOf(_objectGuids, mos.ObjectGuid) >= 0 && Common.GetPrintableEditorViewFactory(mos) != Guid.Empty)
+					nLevel++;
 			}
 			return nLevel;
 		}

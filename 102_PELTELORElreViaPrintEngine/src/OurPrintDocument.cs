@@ -211,6 +211,8 @@ namespace PELTELOR.ElreVia.PrintEngine
     protected override void OnPrintPage(PrintPageEventArgs e)
     {
       base.OnPrintPage(e);
+      // Mono's printer hands the same Graphics to every page: its state is put back after the page.
+      System.Drawing.Drawing2D.GraphicsState pageState = e.Graphics.Save();
       // Mono's preview draws each page into a bitmap, a pixel a hundredth of an inch. Its printer
       // page (PostScript) is in points under the unit Display, which libgdiplus converts for lines
       // but not for text (text landed 100/72 too far right and down, the footer's off the page):
@@ -248,6 +250,7 @@ namespace PELTELOR.ElreVia.PrintEngine
       {
         e.Graphics.DrawImage(metafile, _contentRect.X, _contentRect.Y);
       }
+      e.Graphics.Restore(pageState);
       _nCurrentPage++;
       // Each metafile is exactly one printed page.
       e.HasMorePages = (_nCurrentPage < _metafilePaths.Count);

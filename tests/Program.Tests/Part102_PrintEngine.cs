@@ -132,12 +132,8 @@ namespace Program.Tests
         /// ST text has its keywords in their syntax colour.</summary>
         static int ColouredPixelsInTheContent(Bitmap page)
         {
-            System.Drawing.Printing.PageSettings pageSettings;
-            System.Drawing.Printing.PrinterSettings printerSettings;
-            OptionsHelper.GetPageAndPrinterSettings(out pageSettings, out printerSettings);
-            // The header and footer (tenths of a millimetre) with the 10 mm gaps beside them.
-            int nTop = pageSettings.Margins.Top + (int)((OptionsHelper.GetHeader().CalculateTotalHeight() + 100) / 2.54f);
-            int nBottom = pageSettings.Bounds.Height - pageSettings.Margins.Bottom - (int)((OptionsHelper.GetFooter().CalculateTotalHeight() + 100) / 2.54f);
+            int nTop, nBottom;
+            ContentRows(out nTop, out nBottom);
             int n = 0;
             for (int y = nTop; y < Math.Min(nBottom, page.Height); y++)
                 for (int x = 0; x < page.Width; x++)
@@ -147,6 +143,35 @@ namespace Program.Tests
                         n++;
                 }
             return n;
+        }
+
+        /// <summary>The rows of a preview page between the page setup's header and footer (tenths
+        /// of a millimetre) with the 10 mm gaps beside them.</summary>
+        static void ContentRows(out int nTop, out int nBottom)
+        {
+            System.Drawing.Printing.PageSettings pageSettings;
+            System.Drawing.Printing.PrinterSettings printerSettings;
+            OptionsHelper.GetPageAndPrinterSettings(out pageSettings, out printerSettings);
+            nTop = pageSettings.Margins.Top + (int)((OptionsHelper.GetHeader().CalculateTotalHeight() + 100) / 2.54f);
+            nBottom = pageSettings.Bounds.Height - pageSettings.Margins.Bottom - (int)((OptionsHelper.GetFooter().CalculateTotalHeight() + 100) / 2.54f);
+        }
+
+        /// <summary>The lines of text in the content area of a preview page: runs of rows with a
+        /// dark pixel.</summary>
+        static int TextLinesInTheContent(Bitmap page)
+        {
+            int nTop, nBottom;
+            ContentRows(out nTop, out nBottom);
+            int nLines = 0;
+            bool bInLine = false;
+            for (int y = nTop; y < Math.Min(nBottom, page.Height); y++)
+            {
+                bool bDark = Enumerable.Range(0, page.Width).Any(x => page.GetPixel(x, y).GetBrightness() < 0.5f);
+                if (bDark && !bInLine)
+                    nLines++;
+                bInLine = bDark;
+            }
+            return nLines;
         }
 
         [Fact]
@@ -166,13 +191,10 @@ namespace Program.Tests
             Assert.True(ColouredPixelsInTheContent(pages[0]) > 0);
         }
 
-        [Fact]
-        public void PrintToFileOfAnStPouWritesTheHeaderAndTheWholeFooter()
+        /// <summary>Answers the printer's dialog (Print to file and OK), then the file's dialog (its
+        /// name and Save) once they are shown.</summary>
+        static Timer WhenPrintedToFile(string stFile)
         {
-            Guid pou = _f.P.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\n\tx : INT;\nEND_VAR\n");
-            _f.Open(pou);
-            string stFile = Path.Combine(Path.GetTempPath(), "print_" + Guid.NewGuid().ToString("N") + ".ps");
-            // The printer's dialog: Print to file and OK; then the file's dialog: its name and Save.
             Timer timer = new Timer { Interval = 100 };
             timer.Tick += (s, e) =>
             {
@@ -194,24 +216,71 @@ namespace Program.Tests
                 }
             };
             timer.Start();
+            return timer;
+        }
+
+        /// <summary>What ghostscript writes of the PostScript file (its text, or with the device bbox
+        /// each page's bounding box, on the error stream).</summary>
+        static string Ghostscript(string stArguments, string stFile)
+        {
+            System.Diagnostics.ProcessStartInfo gs = new System.Diagnostics.ProcessStartInfo("gs", "-q -dNOPAUSE -dBATCH " + stArguments + " -sOutputFile=- \"" + stFile + "\"")
+                { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
+            using (System.Diagnostics.Process process = System.Diagnostics.Process.Start(gs))
+            {
+                System.Threading.Tasks.Task<string> error = process.StandardError.ReadToEndAsync();
+                string stText = process.StandardOutput.ReadToEnd();
+                process.WaitForExit();
+                return stText + error.Result;
+            }
+        }
+
+        [Fact]
+        public void PrintToFileOfAnStPouWritesTheHeaderAndTheWholeFooter()
+        {
+            Guid pou = _f.P.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\n\tx : INT;\nEND_VAR\n");
+            _f.Open(pou);
+            string stFile = Path.Combine(Path.GetTempPath(), "print_" + Guid.NewGuid().ToString("N") + ".ps");
+            Timer timer = WhenPrintedToFile(stFile);
             SystemInstances.Engine.CommandManager.GetBatchCommand(new[] { "print", "print" }).ExecuteBatch(new string[0]);
             timer.Stop();
             Assert.Equal(new string[0], _messages.Errors);
 
             // The PostScript's text (ghostscript): the header, and the footer's project name, page count and date.
-            System.Diagnostics.ProcessStartInfo gs = new System.Diagnostics.ProcessStartInfo("gs", "-q -dNOPAUSE -dBATCH -sDEVICE=txtwrite -sOutputFile=- \"" + stFile + "\"")
-                { UseShellExecute = false, RedirectStandardOutput = true };
-            string stText;
-            using (System.Diagnostics.Process process = System.Diagnostics.Process.Start(gs))
-            {
-                stText = process.StandardOutput.ReadToEnd();
-                process.WaitForExit();
-            }
+            string stText = Ghostscript("-sDEVICE=txtwrite", stFile);
             File.Delete(stFile);
             Assert.Contains("POU: PLC_PRG", stText);
             Assert.Contains(Path.GetFileName(_f.P.Project.Path), stText);
             Assert.Contains("Page 1 of 1", stText);
             Assert.Contains(DateTime.Now.Year.ToString(), stText);
+        }
+
+        [Fact]
+        public void DocumentPrintedToFileDrawsEachPageAtItsMargin()
+        {
+            Guid p1 = _f.P.AddPou("P1", "PROGRAM P1\nVAR\n\tx : INT;\nEND_VAR\n");
+            Guid p2 = _f.P.AddPou("P2", "PROGRAM P2\nVAR\n\ty : INT;\nEND_VAR\n");
+            string stFile = Path.Combine(Path.GetTempPath(), "document_" + Guid.NewGuid().ToString("N") + ".ps");
+            Timer timer = null;
+            WhenShown("DocumentProjectDialog", form =>
+            {
+                INavigatorControl2 navigator = Navigator(form);
+                navigator.CheckedSVNodes = navigator.AllSVNodes.Where(n => n.ObjectGuid == p1 || n.ObjectGuid == p2).ToArray();
+                timer = WhenPrintedToFile(stFile);
+                ((Button)form.AcceptButton).PerformClick();
+            });
+            SystemInstances.Engine.CommandManager.GetBatchCommand(new[] { "print", "document" }).ExecuteBatch(new string[0]);
+            timer.Stop();
+            Assert.Equal(new string[0], _messages.Errors);
+            string[] boxes = Ghostscript("-sDEVICE=bbox", stFile).Split('\n').Where(l => l.StartsWith("%%HiResBoundingBox:")).ToArray();
+            File.Delete(stFile);
+            System.Drawing.Printing.PageSettings pageSettings;
+            System.Drawing.Printing.PrinterSettings printerSettings;
+            OptionsHelper.GetPageAndPrinterSettings(out pageSettings, out printerSettings);
+            // The title page, the contents and the POUs' page (in points): each starts at the left
+            // margin, as the first did (the later ones were shrunk towards the corner).
+            Assert.Equal(3, boxes.Length);
+            foreach (string stBox in boxes)
+                Assert.InRange(double.Parse(stBox.Split(' ')[1], System.Globalization.CultureInfo.InvariantCulture), pageSettings.Margins.Left * 0.72 - 1, pageSettings.Margins.Left * 0.72 + 1);
         }
 
         /// <summary>The navigator of the open Document dialog.</summary>
@@ -242,8 +311,10 @@ namespace Program.Tests
             Assert.Contains(p1, listed);
             Assert.Contains(p2, listed);
             Assert.Contains(_f.P.Application, listed);
-            // The title page, the contents, and one page holding both POUs under the header.
+            // The title page, the contents (its caption and a line for each POU of the Application),
+            // and one page holding both POUs under the header.
             Assert.Equal(3, pages.Count);
+            Assert.Equal(3, TextLinesInTheContent(pages[1]));
             Assert.True(DarkPixels(pages[2]) > 0);
             Assert.True(ColouredPixelsInTheContent(pages[2]) > 0);
             // OK leads to the printer's dialog (cancelled here, so nothing is printed).
