@@ -3,3 +3,5 @@
 PELTELOR.ElreVia.OptionStorage
 PELTELOR.ElreVia.VisualStyles
 PELTELOR.ElreVia.VisualElemRepository
+PELTELOR.ElreVia.XmlArchive
+PELTELOR.ElreVia.MessageStorage

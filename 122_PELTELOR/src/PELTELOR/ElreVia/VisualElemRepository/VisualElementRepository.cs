@@ -1401,14 +1401,14 @@ namespace PELTELOR.ElreVia.VisualElemRepository
 
 		/// <summary>
 		/// All four system instances are needed before attaching, since the handlers and Initialize
-		/// use the engine, options, message storage and profile manager.
+		/// use the engine, options, message storage and profile manager (its Singleton, set once it is created).
 		/// </summary>
 		private bool NeededSystemInstancesAvailable()
 		{
 			return ComponentManager.Singleton.InstanceFactory.IsSystemInstanceAvailable(typeof(IOptionStorage).FullName)
 				&& ComponentManager.Singleton.InstanceFactory.IsSystemInstanceAvailable(typeof(IEngine).FullName)
 				&& ComponentManager.Singleton.InstanceFactory.IsSystemInstanceAvailable(typeof(IMessageStorage).FullName)
-				&& ComponentManager.Singleton.InstanceFactory.IsSystemInstanceAvailable(typeof(IVisualizationProfileManager).FullName);
+				&& VisualProfileManager.Singleton != null;
 		}
 
 		/// <summary>
