@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
@@ -11,6 +12,9 @@ using PELTELOR.ElreVia.Controls.Controls;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.Core.Views;
 using PELTELOR.ElreVia.DataSourceEditor;
+using PELTELOR.ElreVia.Core.Messages;
+using PELTELOR.ElreVia.LibManObject;
+using PELTELOR.ElreVia.ScriptEngine;
 
 namespace Program.Tests
 {
@@ -231,6 +235,34 @@ namespace Program.Tests
             Guid server = _p.Child(_p.Application, "Data Server");
             Assert.Equal("DataServerObject", SystemInstances.ObjectMgr.GetMetaObjectStub(_p.Project.Handle, server).ObjectType.Name);
             Assert.DoesNotContain(DataServerEntry, _p.AddObjectEntries(_p.Application));
+        }
+
+        [Fact]
+        public void AnApplicationWithADataServerGeneratesItsCodeAndFindsItsLibraryAfterReopening()
+        {
+            // The stand-in libraries (bin/Data/Libraries/Libraries.py) in a library repository "Part005" of its own.
+            IScriptExecutor executor = ((IScriptEngine)SystemInstances.Get(typeof(IScriptEngine).FullName)).CreateScriptExecutor();
+            executor.LoadDrivers();
+            executor.ProvideObjectForScript("target", Path.GetDirectoryName(_p.Project.Path));
+            executor.ProvideObjectForScript("name", "Part005");
+            executor.ExecuteFile(Path.Combine(Platform.BinFolder, "Data", "Libraries", "Libraries.py"));
+            try
+            {
+                // The data server puts the placeholder DataServer into the application's library manager, its task calls
+                // DataServer_PRG, whose __DSToCall the generated code sets.
+                _p.Add(DataServerFactory, _p.Application, "Data Server");
+                _p.Reopen();
+
+                IMessageCategory category = SystemInstances.MessageStorage.Categories.SingleOrDefault(c => c is LibManObjectMessageCategory);
+                Assert.Empty((category == null ? new IMessage[0] : SystemInstances.MessageStorage.GetMessages(category)).Select(m => m.Text));
+                LanguageModelManager languageModelMgr = (LanguageModelManager)SystemInstances.LanguageModelMgr;
+                Assert.True(languageModelMgr.GenerateCode(_p.Application, false, false),
+                    string.Join("\n", languageModelMgr.GetCompilerMessages(_p.Application).Select(m => m.Text)));
+            }
+            finally
+            {
+                Part018_ScriptDriverLibMan.RunScript("for r in librarymanager.repositories:\n    if r.name == 'Part005':\n        librarymanager.remove_repository(r, False)\n");
+            }
         }
     }
 }

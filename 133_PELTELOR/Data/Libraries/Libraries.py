@@ -26,6 +26,11 @@
 #   ExpressionObservationType, the enumerations and types it names, the handler AlarmGlobals.g_AlarmHandler with which a
 #   configuration registers and Alarm_Prg of the AlarmManagerTask, which has the registered alarms evaluated; no storage,
 #   no notification (the system libraries SysMem, SysTypes, SysProcess, that code names after AlarmManager., are left out).
+# - "Data Server, 3.4.1.0 (System)" (part 005, to which the data server's placeholder "DataServer" resolves by its profile
+#   entry, namespace Data_Server): DataServer_PRG of the DataServerTask with __DSToCall (without it the build reports
+#   "Version at least..."), the data server DataServerImpl with its sources, the interfaces IDataServer2 and IGeneric,
+#   DataServer_FBFrameManager, the data source DataSource and the version constants __DATASERVER_VERSION_... of
+#   GVL_DataServer; no communication (the tree nodes of SymbolicVarsBase and the data sources' driver library are left out).
 # With the variables target (a folder) and name given to it (as the tests give them), it makes the libraries in that
 # folder and installs them into a new library repository "<name>" there, with the profiles.
 import System
@@ -57,7 +62,8 @@ LIBRARIES = [('IecVarAccess', 'System', '3.3.1.20', 'IecVarAccessLibrary'),
              ('Analyzation', 'System', '3.5.2.0', 'Analyzation'),
              ('CDS_MemMan', 'PELTELOR - Smart Software Solutions GmbH', '3.3.2.0', 'CDS_MemMan'),
              ('Recipe Management', 'System', '3.3.1.0', 'Recipe_Management'),
-             ('AlarmManager', 'System', '3.4.2.0', 'AlarmManager')]
+             ('AlarmManager', 'System', '3.4.2.0', 'AlarmManager'),
+             ('Data Server', 'System', '3.4.1.0', 'Data_Server')]
 
 
 def make_library(folder, repository, title, company, version, namespace):
