@@ -157,5 +157,24 @@ namespace Program.Tests
             List<string> texts = RunScript("info = projects.primary.get_project_info()\nprint('%s|%s' % (info.title, info.version))\n");
             Assert.Equal(new[] { "Line|1.2.0.0" }, texts);
         }
+
+        /// <summary>Statistics count a GVL as a Global Variable List (they had no such row and counted it under Network
+        /// Variable List (Sender), the first of the three factories of a GVL in the plug-in cache).</summary>
+        [Fact]
+        public void StatisticsCountAGvlAsGlobalVariableList()
+        {
+            using (LanguageObjectProject p = new LanguageObjectProject())
+            {
+                PELTELOR.ElreVia.Core.Objects.IObjectFactory factory = (PELTELOR.ElreVia.Core.Objects.IObjectFactory)ComponentManager.Singleton.CreateInstance(Part109_GVLObject.GvlFactory);
+                factory.ObjectCreated(p.Project.Handle, SystemInstances.ObjectMgr.AddObject(p.Project.Handle, p.Application, Guid.NewGuid(), factory.Create(), "GVL", -1));
+                string[] rows = null;
+                RunWithDialog((ICommand)ComponentManager.Singleton.CreateInstance(ProjectInfoCommand), dialog =>
+                {
+                    rows = ((ListView)dialog.Controls.Find("_objectCountListView", true).Single()).Items.Cast<ListViewItem>().Select(i => i.Text + ": " + i.SubItems[1].Text).ToArray();
+                    dialog.Close();
+                });
+                Assert.Contains("Global Variable List: 1", rows);
+            }
+        }
     }
 }
