@@ -306,6 +306,24 @@ namespace Program.Tests
             Assert.Single(table.Controls.Find("textBoxValue", true));
         }
 
+        /// <summary>A digit typed on the selected Setpoint row opens its Value editor and starts its text (the part's editor shows the value).</summary>
+        [Fact]
+        public void DigitTypedOnTheSetpointRowStartsItsValue()
+        {
+            Guid plc, master;
+            DeviceEditorView view = Open(AddSensor(out plc, out master));
+            ITreeTableNode setpoint = ParameterMenuRow(view, "V_Setpoint");
+            TreeTableView table = (TreeTableView)ShowParameterPage(view).Controls.Find("treeTableView", true).Single();
+            TreeTableViewNode row = table.GetViewNode(setpoint);
+            row.Selected = true;
+            row.Focus();
+
+            typeof(Control).GetMethod("OnKeyPress", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(table.Controls.OfType<ListView>().Single(), new object[] { new KeyPressEventArgs('4') });
+            Pump(100);
+
+            Assert.Equal("4", table.Controls.Find("textBoxValue", true).Single().Text);
+        }
+
         [Fact]
         public void SetpointOutOfTheDevicesRangeIsRefusedWithTheIOLinkErrorText()
         {

@@ -246,9 +246,28 @@ namespace PELTELOR.ElreVia.Controls.Controls
                 control.LostFocus += OnEditControlLostFocus;
             HookEditKeys(control);
             control.Focus();
-            TextBox textBox = control as TextBox;
+            // The typed key starts the text of the editor's box (also where the editor's own control holds it and
+            // shows the cell's value there).
+            TextBoxBase textBox = FocusedTextBox(control);
             if (textBox != null && cImmediate != '\0')
+            {
+                if (textBox.Text != cImmediate.ToString())
+                    textBox.Text = cImmediate.ToString();
                 textBox.Select(textBox.TextLength, 0);
+            }
+        }
+
+        private static TextBoxBase FocusedTextBox(Control control)
+        {
+            if (control is TextBoxBase)
+                return (TextBoxBase)control;
+            foreach (Control child in control.Controls)
+            {
+                TextBoxBase textBox = child.ContainsFocus ? FocusedTextBox(child) : null;
+                if (textBox != null)
+                    return textBox;
+            }
+            return null;
         }
 
         private void OnEditControlLeave(object sender, EventArgs e)
