@@ -62,6 +62,7 @@ namespace Program.Tests
             foreach (IProject project in SystemInstances.Engine.Projects.Projects)
                 project.Close();
             ((IDeviceRepository)SystemInstances.Get(typeof(IDeviceRepository).FullName)).RemoveDevice(_device, null);
+            Part018_ScriptDriverLibMan.RunScript("for r in librarymanager.repositories:\n    if r.name == 'Part133':\n        librarymanager.remove_repository(r, False)\n");
             Directory.Delete(_stFolder, true);
         }
 
@@ -85,6 +86,7 @@ namespace Program.Tests
         [Fact]
         public void AGvlVariableTickedReadWriteIsInTheSymbolFileAfterGenerateCode()
         {
+            InstallIecVarAccessLibrary();
             Guid gvl = AddGvl(_project, _application);
             Guid symbols = AddObject(_project, SymbolConfigFactory, _application, "Symbols");
             IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_project.Handle, symbols);
@@ -159,6 +161,15 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void WithoutTheIecVarAccessLibraryTheCodeGenerationFailsWithTheSymbolConfigurationsError()
+        {
+            AddObject(_project, SymbolConfigFactory, _application, "Symbols");
+            Assert.False(SystemInstances.LanguageModelMgr.GenerateCode(_application, false, false));
+            Assert.Contains("The symbol configuration needs the IecVarAccess library 3.1.3.0 or later.",
+                SystemInstances.LanguageModelMgr.GetCompilerMessages(_application).Where(m => m.Severity == Severity.Error).Select(m => m.Text));
+        }
+
+        [Fact]
         public void ATickedVariableKeepsItsTypeAndKindAfterReopening()
         {
             Guid gvl = AddGvl(_project, _application);
@@ -221,6 +232,7 @@ namespace Program.Tests
         [Fact]
         public void TheEditorListsTheVariablesOfTheApplication()
         {
+            InstallIecVarAccessLibrary();
             AddGvl(_project, _application);
             Guid symbols = AddObject(_project, SymbolConfigFactory, _application, "Symbols");
             Assert.True(SystemInstances.LanguageModelMgr.GenerateCode(_application, false, false));

@@ -49,18 +49,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                         messages.AddRange(CheckBodies(context, project.Handle, objectGuid, applicationGuid));
                 }
             }
-            _compilerMessages[applicationGuid] = messages.ToArray();
-
-            IMessageStorage storage = SystemInstances.MessageStorage;
-            BuildMessageCategory category = new BuildMessageCategory();
-            storage.ClearMessages(category);
-            string stApplication = applicationGuid == Guid.Empty ? string.Empty : GetApplicationNameByGuid(applicationGuid, true);
-            storage.AddMessage(category, new CompilerMessage(string.Format("------ Build started: Application: {0} -------", stApplication), Severity.Text));
-            foreach (IMessage message in messages)
-                storage.AddMessage(category, message);
             int nErrors = messages.Count(m => (m.Severity & (Severity.Error | Severity.FatalError)) != 0);
-            int nWarnings = messages.Count(m => m.Severity == Severity.Warning);
-            storage.AddMessage(category, new CompilerMessage(string.Format("Compile complete -- {0} errors, {1} warnings", nErrors, nWarnings), Severity.Text));
             if (nErrors == 0)
                 BuildTaskMappings(applicationGuid);
 
@@ -75,16 +64,36 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             // Code generation: the objects that add their own language models make them now, from the context
             // made above (the symbol configuration, part 133, exports the variables it places), before the
             // compile is reported done.
+            // Their models' message pragmas (of the branches that apply) count as the application's own: an error fails the code generation.
             if (_bGeneratingCode && nErrors == 0)
             {
+                AddLanguageModelEventArgs late = new AddLanguageModelEventArgs(applicationGuid);
                 AddLanguageModelEventHandler addLateLanguageModel = AddLateLanguageModel;
                 if (addLateLanguageModel != null)
-                    addLateLanguageModel(this, new AddLanguageModelEventArgs(applicationGuid));
-                _compileContexts[applicationGuid].TakeFingerprint();
-                CompileEventHandler afterLocation = AfterLocation;
-                if (afterLocation != null)
-                    afterLocation(this, new CompileEventArgs(applicationGuid));
+                    addLateLanguageModel(this, late);
+                messages.AddRange(late.LanguageModelList.LanguageModels.SelectMany(stModel => LateModelMessages(stModel, context, applicationGuid)));
+                nErrors = messages.Count(m => (m.Severity & (Severity.Error | Severity.FatalError)) != 0);
+                if (nErrors > 0)
+                    _compileContexts.Remove(applicationGuid);
+                else
+                {
+                    _compileContexts[applicationGuid].TakeFingerprint();
+                    CompileEventHandler afterLocation = AfterLocation;
+                    if (afterLocation != null)
+                        afterLocation(this, new CompileEventArgs(applicationGuid));
+                }
             }
+            _compilerMessages[applicationGuid] = messages.ToArray();
+
+            IMessageStorage storage = SystemInstances.MessageStorage;
+            BuildMessageCategory category = new BuildMessageCategory();
+            storage.ClearMessages(category);
+            string stApplication = applicationGuid == Guid.Empty ? string.Empty : GetApplicationNameByGuid(applicationGuid, true);
+            storage.AddMessage(category, new CompilerMessage(string.Format("------ Build started: Application: {0} -------", stApplication), Severity.Text));
+            foreach (IMessage message in messages)
+                storage.AddMessage(category, message);
+            int nWarnings = messages.Count(m => m.Severity == Severity.Warning);
+            storage.AddMessage(category, new CompilerMessage(string.Format("Compile complete -- {0} errors, {1} warnings", nErrors, nWarnings), Severity.Text));
 
             CompileEventHandler codeChanged = CodeChanged;
             if (_bGeneratingCode && nErrors == 0 && codeChanged != null)
@@ -171,6 +180,23 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                 }
             }
             return messages;
+        }
+
+        /// <summary>The message pragmas of the interfaces and bodies of a late language model, of the branches that apply in the application's context.</summary>
+        private static IEnumerable<IMessage> LateModelMessages(string stModel, PreCompileContext context, Guid applicationGuid)
+        {
+            XmlDocument document = new XmlDocument();
+            try
+            {
+                document.LoadXml(stModel ?? string.Empty);
+            }
+            catch (XmlException)
+            {
+                return new IMessage[0];
+            }
+            int nProjectHandle = SystemInstances.Engine.Projects.Projects.Where(p => SystemInstances.ObjectMgr.ExistsObject(p.Handle, applicationGuid)).Select(p => p.Handle).DefaultIfEmpty(-1).First();
+            return document.DocumentElement.ChildNodes.OfType<XmlElement>().SelectMany(e => new[] { e["interface"], e["body"] }).Where(t => t != null)
+                .SelectMany(t => PragmaMessages(ConditionalPragmas.Apply(t.InnerText, stName => context.IsDefined(stName, nProjectHandle, applicationGuid)), nProjectHandle, applicationGuid)).ToList();
         }
 
         /// <summary>A warning or an error for each message pragma of the text, at the line its {p ID} gives
