@@ -33,10 +33,14 @@ namespace PELTELOR.ElreVia.DeviceObject
         /// <summary>The description's default of a component of a structured parameter (its Default or Element node), null for none.</summary>
         private readonly XmlElement _default;
 
-        internal AddedElement(DeviceObject owner, string stKey, string stIdentifier, string stType, long lBitOffset, XmlElement defaultNode)
+        /// <summary>The visible name that the description gives the component ("" where it gives none).</summary>
+        private readonly string _stVisibleName = "";
+
+        internal AddedElement(DeviceObject owner, string stKey, string stIdentifier, string stType, long lBitOffset, XmlElement defaultNode, string stVisibleName = "")
             : this(owner, stKey, stIdentifier, stType, lBitOffset)
         {
             _default = defaultNode;
+            _stVisibleName = stVisibleName;
         }
 
         internal AddedElement(DeviceObject owner, string stKey, string stIdentifier, string stType, long lBitOffset)
@@ -115,7 +119,7 @@ namespace PELTELOR.ElreVia.DeviceObject
                                     continue;
                                 string stId = component.GetAttribute("identifier");
                                 string stComponentType = component.GetAttribute("type");
-                                elements.Add(new AddedElement(_owner, _stKey + "." + stId, stId, stComponentType, lOffset, DescriptionTypes.DefaultOf(_default, stId)));
+                                elements.Add(new AddedElement(_owner, _stKey + "." + stId, stId, stComponentType, lOffset, DescriptionTypes.DefaultOf(_default, stId), DeviceObject.ChildText(component, "VisibleName")));
                                 lOffset += type.LocalName == "BitfieldType" ? 1 : BitSizeOf(stComponentType);
                             }
                         }
@@ -133,7 +137,7 @@ namespace PELTELOR.ElreVia.DeviceObject
 
         public virtual string VisibleName
         {
-            get { return _owner.GetValue(_stKey + "/name") ?? _stIdentifier; }
+            get { return _owner.GetValue(_stKey + "/name") ?? (_stVisibleName.Length > 0 ? _stVisibleName : _stIdentifier); }
         }
 
         public void SetName(IStringRef name)

@@ -457,7 +457,7 @@ namespace PELTELOR.ElreVia.DeviceObject
                             if (component == null || component.LocalName != "Component")
                                 continue;
                             string stId = component.GetAttribute("identifier");
-                            elements.Add(new AddedElement(_owner, _stKey + "." + stId, stId, component.GetAttribute("type"), lOffset, DescriptionTypes.DefaultOf(defaultNode, stId)));
+                            elements.Add(new AddedElement(_owner, _stKey + "." + stId, stId, component.GetAttribute("type"), lOffset, DescriptionTypes.DefaultOf(defaultNode, stId), DeviceObject.ChildText(component, "VisibleName")));
                             lOffset += type.LocalName == "BitfieldType" ? 1 : ParameterWatch.BitSizeOf(_element.OwnerDocument, component.GetAttribute("type"));
                         }
                         _subElements = elements.ToArray();

@@ -233,8 +233,9 @@ namespace Program.Tests
         {
             Guid[] devices = MasterWithSlaves("Slave1");
             DeviceEditorView master = Open(devices[0]);
-            // The master's page offers the baud rates its GSD supports (9.6, 19.2, 187.5, 500 kBit/s, 1.5 and 12 MBit/s).
-            Assert.Equal(6, ((ComboBox)Page(master, "DPMasterParametersPage").Control.Controls.Find("_baudrate", true).Single()).Items.Count);
+            // The master's page offers the baud rates its GSD supports (9.6, 19.2, 187.5, 500 kBit/s, 1.5 and 12 MBit/s), by their visible names.
+            Assert.Equal(new[] { "9,600", "19,200", "187,500", "500,00", "1500,00", "12000,00" },
+                ((ComboBox)Page(master, "DPMasterParametersPage").Control.Controls.Find("_baudrate", true).Single()).Items.Cast<string>().ToArray());
             _frame.CloseView(master);
 
             DeviceEditorView view = Open(devices[1]);
