@@ -14,7 +14,7 @@ using PELTELOR.ElreVia.DeviceObject;
 
 namespace PELTELOR.ElreVia.DeviceEditor
 {
-    public class ConnectorEditorFrame : IConnectorEditorFrame, IEditorView
+    public class ConnectorEditorFrame : IConnectorEditorFrame, IParameterSetEditorFrame2, IEditorView
     {
         private readonly IDeviceEditorFrame _frame;
         private readonly List<IConnectorEditor> _editors = new List<IConnectorEditor>();
@@ -65,6 +65,15 @@ namespace PELTELOR.ElreVia.DeviceEditor
                 editor.ConnectorEditorFrame = this;
                 _editors.Add(editor);
             }
+        }
+
+        /// <summary>After an editor's pages changed (UpdatePages, the editor the sender): the device editor shows the
+        /// editors' pages again.</summary>
+        public event EventHandler PagesChanged;
+
+        public void UpdatePages(IBaseDeviceEditor editor)
+        {
+            PagesChanged?.Invoke(editor, EventArgs.Empty);
         }
 
         public void Reload()

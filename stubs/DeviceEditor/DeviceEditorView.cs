@@ -59,6 +59,9 @@ namespace PELTELOR.ElreVia.DeviceEditor
         private int _nProjectHandle;
         private Guid _objectGuid;
         private IMetaObject _metaObject;
+        /// <summary>The tab of each page that the connector editors gave, shown or not; their tabs begin at the index.</summary>
+        private readonly System.Collections.Generic.Dictionary<IEditorPage, TabPage> _connectorPageTabs = new System.Collections.Generic.Dictionary<IEditorPage, TabPage>();
+        private int _nFirstConnectorTab;
 
         public DeviceEditorView()
         {
@@ -75,6 +78,9 @@ namespace PELTELOR.ElreVia.DeviceEditor
             {
                 SystemInstances.OnlineMgr.AfterApplicationLogin -= OnLoginOrLogout;
                 SystemInstances.OnlineMgr.AfterApplicationLogout -= OnLoginOrLogout;
+                // The tabs of pages not shown now (those shown go with the tab control).
+                foreach (TabPage tab in _connectorPageTabs.Values.Where(tab => tab.Parent == null))
+                    tab.Dispose();
             }
             base.Dispose(disposing);
         }
@@ -231,13 +237,10 @@ namespace PELTELOR.ElreVia.DeviceEditor
             _connectorEditors.CreateEditors();
             // An editor may make its pages in its Reload: the editors are loaded before their pages are read.
             _connectorEditors.Reload();
+            _nFirstConnectorTab = _tabs.TabPages.Count;
             foreach (IEditorPage page in _connectorEditors.Pages)
-            {
-                TabPage tab = new TabPage(page.PageName) { Tag = page };
-                page.Control.Dock = DockStyle.Fill;
-                tab.Controls.Add(page.Control);
-                _tabs.TabPages.Add(tab);
-            }
+                _tabs.TabPages.Add(TabOf(page));
+            _connectorEditors.PagesChanged += (sender, e) => UpdateConnectorPages();
             // The generic parameter page and the I/O mapping page of each connector whose description names them.
             IDeviceObject device = GetDeviceObject(false);
             foreach (IConnector connector in device == null ? new IConnector[0] : device.Connectors.Cast<IConnector>().ToArray())
@@ -257,6 +260,34 @@ namespace PELTELOR.ElreVia.DeviceEditor
                 _tabs.TabPages.Add(tab);
             }
             CreateStatusPage();
+            UpdateVisibility();
+        }
+
+        private TabPage TabOf(IEditorPage page)
+        {
+            TabPage tab;
+            if (!_connectorPageTabs.TryGetValue(page, out tab))
+            {
+                tab = new TabPage(page.PageName) { Tag = page };
+                page.Control.Dock = DockStyle.Fill;
+                tab.Controls.Add(page.Control);
+                _connectorPageTabs.Add(page, tab);
+            }
+            return tab;
+        }
+
+        /// <summary>The connector editors' pages shown as the editors give them now (one changed its pages): the tabs of
+        /// pages gone are taken out, those of new pages put in their place; the others stay as they are.</summary>
+        private void UpdateConnectorPages()
+        {
+            IEditorPage[] pages = _connectorEditors.Pages;
+            foreach (TabPage tab in _connectorPageTabs.Where(pair => !pages.Contains(pair.Key)).Select(pair => pair.Value))
+                _tabs.TabPages.Remove(tab);
+            for (int i = 0; i < pages.Length; i++)
+            {
+                if (!_tabs.TabPages.Contains(TabOf(pages[i])))
+                    _tabs.TabPages.Insert(_nFirstConnectorTab + i, TabOf(pages[i]));
+            }
             UpdateVisibility();
         }
 

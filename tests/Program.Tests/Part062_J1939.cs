@@ -188,6 +188,19 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void EcuTickedLocalDeviceShowsTheRxSignalsPage()
+        {
+            Guid ecu = Add(Add(Add(Add(Guid.Empty, "4096", "1000 0001", "PLC"), "15", "0000 000F", "CANbus"), "24", "0000 0018", "J1939_Manager"), "25", "0000 0019", "ECU");
+            DeviceEditorView view;
+            CheckBox local = Find<CheckBox>(OpenPage(ecu, "General", out view).Control, "_ckLocalDevice");
+
+            // The PLC itself receives too (ticked as a click does: Mono's Checked raises no CheckStateChanged): the editor's
+            // pages are made again, with the Rx page.
+            local.CheckState = CheckState.Checked;
+            Assert.Equal(new[] { "General", "Tx Signals", "Rx Signals" }, view.Controls.OfType<TabControl>().Single().TabPages.Cast<TabPage>().Select(t => t.Text));
+        }
+
+        [Fact]
         public void ManagersDatabasePageShowsTheSavedDatabaseAtEachOpening()
         {
             // A second database beside the test's; the one saved is not the first of the folder's list.
