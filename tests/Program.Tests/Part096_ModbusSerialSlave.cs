@@ -86,6 +86,26 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void TickedTimeoutTakesTheTimeoutTypedAndKeepsIt()
+        {
+            Guid slave = AddSlave("3.5.1.0");
+            _frame = new MainFrame();
+            SystemInstances.Engine.Frame = _frame;
+            _frame.Show();
+            DeviceEditorView view = Assert.IsType<DeviceEditorView>(_frame.OpenEditorView(SystemInstances.ObjectMgr.GetMetaObjectStub(_project.Handle, slave), Guid.Empty, null));
+            Control page = view.ConnectorEditors.Pages.Single().Control;
+            ((CheckBox)page.Controls.Find("enableTimeOut", true).Single()).Checked = true;
+            Application.DoEvents();
+            NumericUpDown timeout = (NumericUpDown)page.Controls.Find("timeOut", true).Single();
+            Assert.True(timeout.Enabled);
+            timeout.Value = 40;
+            Application.DoEvents();
+            _frame.CloseView(view);
+
+            Assert.Equal("40", Host(slave).GetParameter(11).Value);
+        }
+
+        [Fact]
         public void MasterEditorShowsTheResponseTimeoutAndKeepsTheOneTyped()
         {
             Guid master = Add(Add(Guid.Empty, "4096", "1000 0001", "1.0.0.0", "PLC"), "95", "0000 0095", "1.0.0.0", "Master");

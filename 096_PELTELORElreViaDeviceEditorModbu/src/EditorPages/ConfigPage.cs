@@ -120,13 +120,16 @@ namespace PELTELOR.ElreVia.DeviceEditorModbusSerialSlave.EditorPages
             }
 
             // Ticking the box writes the spinner's current value to the model straight away, so
-            // the shown timeout takes effect without touching the spinner.
+            // the shown timeout takes effect without touching the spinner. The spinner follows the
+            // box at once: under Mono the binding source of a single model pushes no model change
+            // to the controls, so the spinner's Enabled, bound to TimeoutEnabled, is not refreshed.
             this.enableTimeOut.CheckedChanged += delegate(object sender, System.EventArgs e)
             {
                 if (this.enableTimeOut.Checked)
                 {
                     this.configModel.UpdateTimeOut((uint)this.timeOut.Value);
                 }
+                this.timeOut.Enabled = this.enableTimeOut.Checked;
             };
 
             // The register area cap is 1000 for older configuration versions and 0x1000 (4096)
