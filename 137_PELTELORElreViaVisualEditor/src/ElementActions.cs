@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.VisualElem;
+using PELTELOR.ElreVia.VisualObject;
 
 namespace PELTELOR.ElreVia.VisualEditor
 {
@@ -95,6 +96,64 @@ namespace PELTELOR.ElreVia.VisualEditor
 			GenericVisualElem elem = _editor.FindElement(_element) as GenericVisualElem;
 			if (elem != null)
 				elem.SetRect(rect.X, rect.Y, rect.Width, rect.Height);
+			return _editor.ObjectGuid;
+		}
+
+		public bool Merge(IUndoableAction action)
+		{
+			return false;
+		}
+	}
+
+	/// <summary>Inserts elements into the editor's visualization at their indices (ascending), or with bRemove takes them
+	/// out; undo does the other.</summary>
+	internal class InsertElementsAction : IUndoableAction
+	{
+		private readonly VisualEditor _editor;
+		private readonly IVisualElem[] _elements;
+		private readonly int[] _indices;
+		private readonly bool _bRemove;
+		private readonly string _stDescription;
+
+		public InsertElementsAction(VisualEditor editor, IVisualElem[] elements, int[] indices, bool bRemove, string stDescription)
+		{
+			_editor = editor;
+			_elements = elements;
+			_indices = indices;
+			_bRemove = bRemove;
+			_stDescription = stDescription;
+		}
+
+		public string Description
+		{
+			get { return _stDescription; }
+		}
+
+		public object Undo()
+		{
+			return Apply(!_bRemove);
+		}
+
+		public object Redo()
+		{
+			return Apply(_bRemove);
+		}
+
+		private object Apply(bool bRemove)
+		{
+			IMetaObject mo = _editor.GetObjectToModify();
+			if (mo == null)
+				return null;
+			IVisualElemList list = ((IVisualObject)mo.Object).VisualElemList;
+			for (int i = 0; i < _elements.Length; i++)
+			{
+				IVisualElem elem = _editor.FindElement(_elements[i].Identification);
+				if (bRemove && elem != null)
+					list.Remove(elem);
+				else if (!bRemove && elem == null)
+					list.Insert(Math.Min(_indices[i], list.Count), _elements[i]);
+			}
+			_editor.Invalidate();
 			return _editor.ObjectGuid;
 		}
 

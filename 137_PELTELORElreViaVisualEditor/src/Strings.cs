@@ -44,5 +44,7 @@ namespace PELTELOR.ElreVia.VisualEditor
 		internal static string MoveElements_Description { get { return Get("MoveElements_Description"); } }
 		internal static string ResizeElement_Description { get { return Get("ResizeElement_Description"); } }
 		internal static string AlignElements_Description { get { return Get("AlignElements_Description"); } }
+		internal static string DeleteElements_Description { get { return Get("DeleteElements_Description"); } }
+		internal static string PasteElements_Description { get { return Get("PasteElements_Description"); } }
 	}
 }

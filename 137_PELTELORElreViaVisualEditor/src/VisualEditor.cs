@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.IO;
+using System.Text;
 using System.Windows.Forms;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Components;
@@ -37,6 +39,14 @@ namespace PELTELOR.ElreVia.VisualEditor
 		private static readonly Guid GUID_EDITOR_UNDO_MANAGER = new Guid("{80B00ACE-B8B1-454a-83F8-F96F29308EC6}");
 		private static readonly Guid GUID_CMD_UNDO = new Guid("{9ECCAF22-3293-4165-943E-88C2C40B4A58}");
 		private static readonly Guid GUID_CMD_REDO = new Guid("{871B29A1-9E9F-47f9-A5CE-D56C40976743}");
+		private static readonly Guid GUID_CMD_CUT = new Guid("{586FB001-60CA-4dd1-A2F9-F9319EE13C95}");
+		private static readonly Guid GUID_CMD_COPY = new Guid("{E76B8E0B-9247-41e7-93D5-80FE36AF9449}");
+		private static readonly Guid GUID_CMD_PASTE = new Guid("{73A7678B-2707-44f6-963B-8A4B3C05A331}");
+		private static readonly Guid GUID_CMD_DELETE = new Guid("{C5AAECF0-F55A-4864-871E-4584D1CCC9AF}");
+		private static readonly Guid GUID_BINARYARCHIVEWRITER = new Guid("{09F6E846-4A4C-42b7-A18A-FC6B591081D8}");
+		private static readonly Guid GUID_BINARYARCHIVEREADER = new Guid("{FC219EFA-AD09-425e-9F61-DD7D291245D0}");
+		/// <summary>The clipboard format of copied elements: an element list (064), archived.</summary>
+		private const string CLIPBOARD_VISUALELEMENTS = "VisualElements";
 		private static readonly Guid GUID_PROPERTYVIEWFACTORY = new Guid("{458169A4-3ABD-4340-AB70-8B75496D76AA}");
 		private static readonly Guid GUID_ELEMENT_CREATOR_FACTORY = new Guid("{C089B9CC-F170-4570-8EC0-F6ACF1116D4C}");
 
@@ -303,6 +313,14 @@ namespace PELTELOR.ElreVia.VisualEditor
 				PerformUndoActions(new IUndoableAction[] { new MoveElementsAction(this, _selection.ToArray(), dx, dy, Strings.MoveElements_Description) }, true);
 		}
 
+		/// <summary>The Delete key deletes the selected elements, as Edit > Delete does.</summary>
+		protected override void OnKeyDown(KeyEventArgs e)
+		{
+			base.OnKeyDown(e);
+			if (e.KeyCode == Keys.Delete && CanExecuteStandardCommand(GUID_CMD_DELETE))
+				ExecuteStandardCommand(GUID_CMD_DELETE);
+		}
+
 		/// <summary>The topmost element at the point.</summary>
 		private IVisualElem ElementAt(int x, int y)
 		{
@@ -485,6 +503,10 @@ namespace PELTELOR.ElreVia.VisualEditor
 				return _undoManager.CanUndo;
 			if (commandGuid == GUID_CMD_REDO)
 				return _undoManager.CanRedo;
+			if (commandGuid == GUID_CMD_CUT || commandGuid == GUID_CMD_COPY || commandGuid == GUID_CMD_DELETE)
+				return SelectedElements.Length > 0;
+			if (commandGuid == GUID_CMD_PASTE)
+				return Clipboard.ContainsData(CLIPBOARD_VISUALELEMENTS);
 			return false;
 		}
 
@@ -494,6 +516,70 @@ namespace PELTELOR.ElreVia.VisualEditor
 				Undo();
 			else if (commandGuid == GUID_CMD_REDO)
 				Redo();
+			else if (commandGuid == GUID_CMD_PASTE)
+				Paste();
+			if (commandGuid == GUID_CMD_CUT || commandGuid == GUID_CMD_COPY)
+				Copy();
+			if (commandGuid == GUID_CMD_CUT || commandGuid == GUID_CMD_DELETE)
+				Delete();
+		}
+
+		/// <summary>The selected elements to the clipboard, as an element list in an archive.</summary>
+		private void Copy()
+		{
+			VisualElemList list = new VisualElemList();
+			foreach (IVisualElem elem in SelectedElements)
+				list.Add(elem);
+			MemoryStream stream = new MemoryStream();
+			IArchiveWriter writer = (IArchiveWriter)ComponentManager.Singleton.CreateInstance(GUID_BINARYARCHIVEWRITER);
+			writer.Initialize(stream, Encoding.Unicode);
+			writer.Save(list);
+			Clipboard.SetDataObject(new DataObject(CLIPBOARD_VISUALELEMENTS, stream.ToArray()), true);
+		}
+
+		/// <summary>Removes the selected elements, as one undoable step.</summary>
+		private void Delete()
+		{
+			IVisualElemList list = GetObjectToModify() == null ? null : Elements;
+			if (list == null)
+				return;
+			List<IVisualElem> elems = new List<IVisualElem>();
+			List<int> indices = new List<int>();
+			for (int i = 0; i < list.Count; i++)
+				if (_selection.Contains(list[i].Identification))
+				{
+					elems.Add(list[i]);
+					indices.Add(i);
+				}
+			_selection.Clear();
+			PerformUndoActions(new IUndoableAction[] { new InsertElementsAction(this, elems.ToArray(), indices.ToArray(), true, Strings.DeleteElements_Description) }, true);
+			UpdatePropertyView();
+		}
+
+		/// <summary>The clipboard's elements added to the visualization (new identifications, names not yet used), selected.</summary>
+		private void Paste()
+		{
+			byte[] data = Clipboard.GetData(CLIPBOARD_VISUALELEMENTS) as byte[];
+			IVisualElemList list = data == null || GetObjectToModify() == null ? null : Elements;
+			if (list == null)
+				return;
+			IArchiveReader reader = (IArchiveReader)ComponentManager.Singleton.CreateInstance(GUID_BINARYARCHIVEREADER);
+			reader.Initialize(new MemoryStream(data));
+			List<IVisualElem> elems = new List<IVisualElem>();
+			List<int> indices = new List<int>();
+			foreach (IVisualElem elem in (IVisualElemList)reader.Load())
+			{
+				elem.Identification = Guid.NewGuid();
+				elem.OwningObjectGuid = _objectGuid;
+				for (int i = 1; FindByName(list, elem.InstanceName) || elems.Exists(e => string.Equals(e.InstanceName, elem.InstanceName, StringComparison.OrdinalIgnoreCase)); i++)
+					elem.InstanceName = elem.TypeName + "_" + i;
+				indices.Add(list.Count + elems.Count);
+				elems.Add(elem);
+			}
+			PerformUndoActions(new IUndoableAction[] { new InsertElementsAction(this, elems.ToArray(), indices.ToArray(), false, Strings.PasteElements_Description) }, true);
+			_selection.Clear();
+			_selection.AddRange(elems.ConvertAll(e => e.Identification));
+			UpdatePropertyView();
 		}
 
 		/// <summary>Positions are no text positions here: nothing to select or mark by them.</summary>

@@ -36,6 +36,9 @@ namespace Program.Tests
         static readonly Guid AlignLeft = new Guid("{C2B51FC7-2F6A-4035-9E17-15A524FE49C0}");
         static readonly Guid Background = new Guid("{DF2EB79B-29DA-4c1c-84AF-CC6D606890CC}");
         static readonly Guid Undo = new Guid("{9ECCAF22-3293-4165-943E-88C2C40B4A58}");
+        static readonly Guid Copy = new Guid("{E76B8E0B-9247-41e7-93D5-80FE36AF9449}");
+        static readonly Guid Paste = new Guid("{73A7678B-2707-44f6-963B-8A4B3C05A331}");
+        static readonly Guid Delete = new Guid("{C5AAECF0-F55A-4864-871E-4584D1CCC9AF}");
 
         /// <summary>
         /// The element type VisuFbElemSimple (a rectangle with position, fill colour and text) of the sample element
@@ -416,6 +419,29 @@ namespace Program.Tests
             Assert.True(_frame.ActiveView.CanExecuteStandardCommand(Undo));
             _frame.ActiveView.ExecuteStandardCommand(Undo);
             Assert.Equal(new Rectangle(20, 20, 100, 60), Rect(box));
+        }
+
+        /// <summary>Edit > Copy, Paste and Delete (044's commands) of the clicked rectangle; Undo brings the deleted one back.</summary>
+        [Fact]
+        public void CopyPasteAndDeleteOfTheSelectedRectangle()
+        {
+            VisualEditor editor = Open();
+            IVisualElem box = Add(editor, Element(new Rectangle(20, 20, 100, 60), Color.Red, null));
+            Mouse(editor, "MouseDown", 50, 40);
+            Mouse(editor, "MouseUp", 50, 40);
+
+            Run(Copy);
+            Run(Paste);
+            IVisualElem copy = Assert.Single(editor.SelectedElements);
+            Assert.NotEqual(box.Identification, copy.Identification);
+            Assert.NotEqual(box.InstanceName, copy.InstanceName);
+            Assert.Equal(Rect(box), Rect(copy));
+            Assert.Equal(2, editor.CurrentVisualObject.VisualElemList.Count);
+
+            Run(Delete);
+            Assert.Same(box, Assert.Single(editor.CurrentVisualObject.VisualElemList.Cast<IVisualElem>()));
+            Run(Undo);
+            Assert.Equal(2, editor.CurrentVisualObject.VisualElemList.Count);
         }
 
         [Fact]
