@@ -301,6 +301,22 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void TheBusTaskOfAMasterOnAPlcThatNamesNoMicrosecondsTakesMillisecondsAndBuilds()
+        {
+            // The Test PLC Single App sets no task configuration: its tasks take no microseconds (the task configuration's
+            // default), so the master's cycle time (4000 µs) is 4 ms.
+            Repository.ImportDevice(Path.Combine(Platform.BinFolder, "Data", "Devices", "TestPlcSingleApp.devdesc.xml"), null);
+            Guid plc = Add(Guid.Empty, "4096", "1000 0002", "1.0.0.0", "PLC");
+            Add(plc, "64", "0000 0157", "1.0.0.0", "ECM");
+            Guid task = SystemInstances.ObjectMgr.GetAllObjects(_project.Handle, "ECM").Single(g => typeof(PELTELOR.ElreVia.TaskConfig.ITaskObject).IsAssignableFrom(SystemInstances.ObjectMgr.GetMetaObjectStub(_project.Handle, g).ObjectType));
+            PELTELOR.ElreVia.TaskConfig.ITaskObject busTask = (PELTELOR.ElreVia.TaskConfig.ITaskObject)SystemInstances.ObjectMgr.GetObjectToRead(_project.Handle, task).Object;
+            Assert.Equal("4 ms", busTask.Interval + " " + busTask.IntervalUnit);
+            Guid app = SystemInstances.ObjectMgr.GetAllObjects(_project.Handle, "Application").Single();
+            SystemInstances.LanguageModelMgr.Compile(app);
+            Assert.Empty(SystemInstances.LanguageModelMgr.GetCompilerMessages(app).Where(m => m.Severity == PELTELOR.ElreVia.Core.Messages.Severity.Error).Select(m => m.Text));
+        }
+
+        [Fact]
         public void AProjectWithTheMasterAndAScannedSlaveBuildsWithoutErrorsAndLogsIn()
         {
             // The test PLC 3.5.4.0, whose tasks take intervals in microseconds (the master's bus task).

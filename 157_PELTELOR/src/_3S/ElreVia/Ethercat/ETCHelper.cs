@@ -801,12 +801,12 @@ namespace PELTELOR.ElreVia.Ethercat
 
         /// <summary>
         /// Reads the "supportmicroseconds" target setting of the topmost device above the master.
-        /// The result is true when no device is found, the top object is not an IDeviceObject5, no
-        /// target settings exist, or the setting is absent.
+        /// The result is false when no device is found, the top object is not an IDeviceObject5, no
+        /// target settings exist, or the setting is absent (as the task configuration reads it).
         /// </summary>
         internal static bool SupportsMicroSeconds(IDeviceObject masterDevice)
         {
-            bool common = true;
+            bool common = false;
             IMetaObjectStub dev = SystemInstances.ObjectMgr.GetMetaObjectStub(masterDevice.MetaObject.ProjectHandle, masterDevice.MetaObject.ParentObjectGuid);
 
 
@@ -826,7 +826,7 @@ namespace PELTELOR.ElreVia.Ethercat
 
                     if (settings != null)
                     {
-                        common = settings.GetBoolValue("taskconfiguration\\supportmicroseconds", true);
+                        common = settings.GetBoolValue("taskconfiguration\\supportmicroseconds", false);
                     }
                 }
             }
