@@ -196,7 +196,18 @@ namespace PELTELOR.ElreVia.DeviceEditorNetX
 
         public void Save(bool bCommit)
         {
-            
+            // Under Mono a box takes the first change of its text after its value was set for its own, so a number
+            // typed then is not taken when the box is left (no ValueChanged): the numbers shown are taken here,
+            // and ValueChanged writes them before the editor commits.
+            TakeTypedNumber(_numBoardNumber);
+            TakeTypedNumber(_numChannelNumber);
+        }
+
+        private static void TakeTypedNumber(NumericUpDown box)
+        {
+            decimal dValue;
+            if (decimal.TryParse(box.Text, out dValue) && dValue >= box.Minimum && dValue <= box.Maximum)
+                box.Value = dValue;
         }
 
         #region event handler

@@ -118,6 +118,22 @@ namespace Program.Tests
             Assert.False(Find<CheckBox>(page, "autoInitCheckBox").Checked);
         }
 
+        [Fact]
+        public void NetXPageTakesTheNumbersTypedWhenTheEditorCloses()
+        {
+            Guid master = Add(Add(Guid.Empty, "4096", "1000 0001", "PLC"), "88", "0000 0050", "Master");
+            DeviceEditorView view;
+            IEditorPage page = OpenPage(master, out view);
+            // Typed into the boxes just set (Mono takes the first change of a box's text then for its own: no ValueChanged).
+            Find<NumericUpDown>(page, "_numBoardNumber").Controls.OfType<TextBox>().Single().Text = "2";
+            Find<NumericUpDown>(page, "_numChannelNumber").Controls.OfType<TextBox>().Single().Text = "3";
+            _frame.CloseView(view);
+
+            IParameterSet host = Read(master).Connectors.Cast<IConnector>().Single(c => c.ConnectorId == 1).HostParameterSet;
+            Assert.Equal("2", host.GetParameter(0x70002002).Value);
+            Assert.Equal("3", host.GetParameter(0x70002003).Value);
+        }
+
         private class Mapping : ITaskMapping
         {
             public long ParameterId { get; set; }
