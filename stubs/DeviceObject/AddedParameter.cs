@@ -22,12 +22,10 @@ namespace PELTELOR.ElreVia.DeviceObject
         private IDataElement[] _subElements;
         private StoredIoMapping _ioMapping;
 
-        private readonly CustomItemList _elementCustomItems = new CustomItemList();
-
-        /// <summary>An added element's description has no custom items; the list keeps what is added, in memory.</summary>
+        /// <summary>An added element's description has no custom items; the list keeps what is added, with the device.</summary>
         public ICustomItemList CustomItems
         {
-            get { return _elementCustomItems; }
+            get { return new CustomItemList(_owner, _stKey); }
         }
 
         /// <summary>The description's default of a component of a structured parameter (its Default or Element node), null for none.</summary>
@@ -314,13 +312,6 @@ namespace PELTELOR.ElreVia.DeviceObject
         public void MoveToSection(IParameterSection section)
         {
             Section = section;
-        }
-
-        private readonly CustomItemList _customItems = new CustomItemList();
-
-        public ICustomItemList CustomItems
-        {
-            get { return _customItems; }
         }
 
         public string DriverSpecific

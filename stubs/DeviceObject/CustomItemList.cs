@@ -1,47 +1,73 @@
-// Part of the stand-in for the platform: the custom items of a parameter (kept in memory; the stand-in
+// Part of the stand-in for the platform: the custom items of a parameter or of an element of it, kept with the
+// device (in the device's values under the element's key, the items' XML one after another; the stand-in
 // descriptions carry none).
 using System.Collections.Generic;
+using System.Xml;
 
 namespace PELTELOR.ElreVia.DeviceObject
 {
     public class CustomItemList : ICustomItemList2
     {
-        private readonly List<ICustomItem> _items = new List<ICustomItem>();
+        private readonly DeviceObject _owner;
+        private readonly string _stKey;
 
-        public CustomItemList()
+        internal CustomItemList(DeviceObject owner, string stElementKey)
         {
+            _owner = owner;
+            _stKey = stElementKey + "/custom";
+        }
+
+        /// <summary>The items that the device keeps, each its XML.</summary>
+        private List<ICustomItem> Items()
+        {
+            List<ICustomItem> items = new List<ICustomItem>();
+            XmlDocument document = new XmlDocument();
+            document.LoadXml("<Items>" + _owner.GetValue(_stKey) + "</Items>");
+            foreach (XmlNode node in document.DocumentElement.ChildNodes)
+                items.Add(new TextCustomItem(node.OuterXml));
+            return items;
+        }
+
+        private void Store(List<ICustomItem> items)
+        {
+            _owner.SetValue(_stKey, string.Concat(items.ConvertAll(item => item.Data)));
         }
 
         public System.Collections.IEnumerator GetEnumerator()
         {
-            return _items.GetEnumerator();
+            return Items().GetEnumerator();
         }
 
         public void Add(string stXml, int nIndex)
         {
+            List<ICustomItem> items = Items();
             ICustomItem item = new TextCustomItem(stXml);
-            if (nIndex < 0 || nIndex > _items.Count)
-                _items.Add(item);
+            if (nIndex < 0 || nIndex > items.Count)
+                items.Add(item);
             else
-                _items.Insert(nIndex, item);
+                items.Insert(nIndex, item);
+            Store(items);
         }
 
         public void Clear()
         {
-            _items.Clear();
+            Store(new List<ICustomItem>());
         }
 
         public void RemoveAt(int nIndex)
         {
-            _items.RemoveAt(nIndex);
+            List<ICustomItem> items = Items();
+            items.RemoveAt(nIndex);
+            Store(items);
         }
 
         public int[] FindCustomItems(string stName)
         {
+            List<ICustomItem> items = Items();
             List<int> positions = new List<int>();
-            for (int i = 0; i < _items.Count; i++)
+            for (int i = 0; i < items.Count; i++)
             {
-                string stData = (_items[i].Data ?? "").TrimStart('<', ' ');
+                string stData = (items[i].Data ?? "").TrimStart('<', ' ');
                 int nEnd = stData.IndexOfAny(new char[] { ' ', '/', '>' });
                 if ((nEnd < 0 ? stData : stData.Substring(0, nEnd)) == stName)
                     positions.Add(i);

@@ -269,11 +269,9 @@ namespace PELTELOR.ElreVia.DeviceObject
             Section = section;
         }
 
-        private readonly CustomItemList _customItems = new CustomItemList();
-
         public ICustomItemList CustomItems
         {
-            get { return _customItems; }
+            get { return new CustomItemList(_owner, _stKey); }
         }
 
         public string DriverSpecific

@@ -51,7 +51,7 @@ namespace PELTELOR.ElreVia.DeviceObject
         /// <summary>The section of the parameter, null for none.</summary>
         IParameterSection Section { get; }
 
-        /// <summary>The custom items of the parameter (kept in memory).</summary>
+        /// <summary>The custom items of the parameter (kept with the device).</summary>
         ICustomItemList CustomItems { get; }
     }
 

@@ -184,7 +184,10 @@ namespace Program.Tests
 
             IParameterSet host = ((IDeviceObject)SystemInstances.ObjectMgr.GetObjectToRead(_project.Handle, ecu).Object).Connectors.Cast<IConnector>().Single(c => c.ConnectorId == 0).HostParameterSet;
             Assert.Equal("65265", host.GetParameter(FIRST_TXPG_OFFLINE_ID + 1).SubElements["PGN"].Value);
-            Assert.Equal(new[] { "65265:84,595" }, Listed(OpenPage(ecu, "Tx Signals", out view)));
+            txPage = OpenPage(ecu, "Tx Signals", out view);
+            Assert.Equal(new[] { "65265:84,595" }, Listed(txPage));
+            // Added enabled, it is still enabled (the parameter's custom item EnablePG was saved with the device).
+            Assert.Equal(true, Find<TreeTableView>(txPage.Control, "_PGList").Nodes[0].CellValues[0]);
         }
 
         [Fact]
