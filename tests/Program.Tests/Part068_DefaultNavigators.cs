@@ -190,6 +190,35 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void TheDevicesTreeShownWhileTheProjectIsReopenedIsExpandedAsTheUserLeftIt()
+        {
+            _frame = new MainFrame();
+            SystemInstances.Engine.Frame = _frame;
+            _frame.Show();
+            using (LanguageObjectProject p = new LanguageObjectProject())
+            {
+                SystemInstances.Engine.CommandManager.GetCommand(new Guid("{954125EC-3A22-4054-84FB-10609B9F1F5C}")).ExecuteBatch(new string[0]);
+                INavigatorControl devices = Assert.IsAssignableFrom<INavigatorControl>(_frame.ActiveView);
+                EditorFrame.Pump();
+                PELTELOR.ElreVia.Controls.Controls.TreeTableView tree = devices.Control.Controls.OfType<PELTELOR.ElreVia.Controls.Controls.TreeTableView>().Single();
+                Func<string[]> rows = () => Enumerable.Range(0, tree.VisibleRowCount).Select(i => tree.Model.GetColumnRenderer(0).GetStringRepresentation(tree.GetNodeAtRow(i), 0)).ToArray();
+                // The user collapses the Application and expands it again with a click on its sign.
+                for (int nClick = 0; nClick < 2; nClick++)
+                {
+                    System.Drawing.Rectangle content = tree.GetViewNode(((TreeTableModel)tree.Model).GetObjectNode(p.Application)).GetBounds(0, PELTELOR.ElreVia.Controls.Controls.CellBoundsPortion.Cell);
+                    System.Drawing.Point sign = tree.PointToScreen(new System.Drawing.Point(content.X - tree.Indent / 2, content.Y + content.Height / 2));
+                    TreeTableCells.Xdo("mousemove " + sign.X + " " + sign.Y + " click 1");
+                    Assert.Equal(nClick == 1, rows().Contains("Library Administration"));
+                }
+
+                p.Reopen();
+                EditorFrame.Pump();
+
+                Assert.Contains("Library Administration", rows());
+            }
+        }
+
+        [Fact]
         public void FolderIsSavedAndOpenedWithItsStructuredView()
         {
             IProject project = SystemInstances.Engine.Projects.CreateProject(_stFolder, "Folders", ProjectAttributes.Primary);

@@ -340,14 +340,14 @@ namespace PELTELOR.ElreVia.NavigatorControl
 		}
 
 		/// <summary>A tree that follows the primary project listens to the new one and is built anew at once:
-		/// the old tree's objects are gone, and a mouse move would draw them.</summary>
+		/// the old tree's objects are gone, and a mouse move would draw them. It is expanded as the user left
+		/// the view (the old tree's expansion, which a rebuild of the same project keeps, is not the new one's).</summary>
 		private void OnPrimaryProjectSwitched(IProject oldProject, IProject newProject)
 		{
 			if (_nProjectHandle >= 0)
 				return;
 			AttachToEvents();
-			_bRefillQueued = true;
-			ProcessQueuedNodesToUpdate();
+			Refill();
 		}
 
 		private void OnNodeAdded(object sender, SVNodeEventArgs e)
