@@ -5,7 +5,7 @@ using System.Xml;
 
 namespace PELTELOR.ElreVia.DeviceObject
 {
-    public class DeviceDriverInfo : IDriverInfo5
+    public class DeviceDriverInfo : IDriverInfo6
     {
         private readonly XmlElement _driverInfo;
 
@@ -109,6 +109,12 @@ namespace PELTELOR.ElreVia.DeviceObject
         {
             get { return Get("UpdateIOsInStop") == "true"; }
             set { Set("UpdateIOsInStop", value ? "true" : "false"); }
+        }
+
+        public bool PlcAlwaysMapping
+        {
+            get { return Get("PlcAlwaysMapping") == "true"; }
+            set { Set("PlcAlwaysMapping", value ? "true" : "false"); }
         }
 
         public Guid BusCycleTaskGuid

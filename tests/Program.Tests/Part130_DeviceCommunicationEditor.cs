@@ -333,5 +333,18 @@ namespace Program.Tests
 
             Assert.True(((IDriverInfo4)((IDeviceObject2)Device(plc)).DriverInfo).UpdateIOsInStop);
         }
+
+        [Fact]
+        public void PlcSettingsPageShowsAlwaysUpdateVariablesTickedWhenReloaded()
+        {
+            PLCOptionsPage page = Open(AddPlc()).PlcOptionsPage;
+            CheckBox updateAll = (CheckBox)typeof(PLCOptionsPage).GetField("_ckbUpdateAll", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(page);
+
+            updateAll.Checked = true;
+            // Read back from the device, as the editor opened again shows it.
+            page.Reload();
+
+            Assert.True(updateAll.Checked);
+        }
     }
 }
