@@ -144,6 +144,19 @@ namespace Program.Tests
             Assert.Equal(new[] { "157_0000123400010002" }, InstalledDevices());
         }
 
+        /// <summary>The README's repository tool step for the sample IODD, run in bin/ as written, installs the sensor
+        /// through part 140's converter factory (--converter names a factory, not the converter itself).</summary>
+        [Fact]
+        public void TheReadmeStepInstallsTheSampleIodd()
+        {
+            string stStep = File.ReadAllLines(Path.Combine(Path.GetDirectoryName(Platform.BinFolder), "README.md"))
+                .Single(l => l.Contains("RepTool.exe") && l.Contains("Data/IODD/Part140-TestSensor-20261213-IODD1.1.xml"));
+            _stWorkingDirectory = Path.Combine(_stRoot, "bin");
+            Platform.Run run = RepTool(stStep.Substring(stStep.IndexOf("RepTool.exe") + "RepTool.exe".Length).Trim().Split(' '));
+            Assert.True(run.ExitCode == 0, run.Output + run.Error);
+            Assert.True(File.Exists(Path.Combine(DevicesFolder, "163", "01a2001092", "V1.0", "device.xml")), run.Output);
+        }
+
         [Fact]
         public void WithoutProfileTheToolEndsWithOne()
         {
