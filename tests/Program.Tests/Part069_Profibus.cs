@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -250,6 +251,21 @@ namespace Program.Tests
 
             Assert.Equal("7", SlaveParameter(devices[1], StationAddressId).Value);
             Assert.Equal(7, StationAddress(Page(Open(devices[1]), "DPSlaveParametersPage")).Value);
+        }
+
+        [Fact]
+        public void MasterStationAddressTypedIsKept()
+        {
+            Guid master = MasterWithSlaves()[0];
+            DeviceEditorView view = Open(master);
+            NumericUpDown station = StationAddress(Page(view, "DPMasterParametersPage"));
+            Point point = station.PointToScreen(new Point(10, station.Height / 2));
+            TreeTableCells.Xdo("mousemove " + point.X + " " + point.Y + " click 1");
+            TreeTableCells.Xdo("key ctrl+a");
+            TreeTableCells.Xdo("type 1");
+            _frame.CloseView(view);
+
+            Assert.Equal(1, StationAddress(Page(Open(master), "DPMasterParametersPage")).Value);
         }
 
         /// <summary>Logs in to the project's application on the stand-in device behind this machine's gateway, as a

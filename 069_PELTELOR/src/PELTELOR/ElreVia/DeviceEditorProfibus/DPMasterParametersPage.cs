@@ -92,6 +92,18 @@ namespace PELTELOR.ElreVia.DeviceEditorProfibus
 			// Ends any open cell edit; when bCommit is false, the edit is discarded instead of
 			// applied.
 			TreeViewHelper.EndEdit(_parametersTree, !bCommit);
+			// Under Mono a box takes the first change of its text after its value was set for its own and
+			// raises no KeyUp, so an address typed then (a 1 over the 0 shown) reached no ValueChanged: the
+			// addresses shown are taken here, and OnContentChanged writes them before the editor commits.
+			TakeTypedNumber(_stationAddress);
+			TakeTypedNumber(_highestStationAddress);
+		}
+
+		private static void TakeTypedNumber(NumericUpDown box)
+		{
+			decimal dValue;
+			if (decimal.TryParse(box.Text, out dValue) && dValue >= box.Minimum && dValue <= box.Maximum)
+				box.Value = dValue;
 		}
 
 		public void UpdateParameter(IParameter parameter, IDataElement dataelement, string[] path)
