@@ -264,5 +264,37 @@ namespace Program.Tests
                 Part018_ScriptDriverLibMan.RunScript("for r in librarymanager.repositories:\n    if r.name == 'Part005':\n        librarymanager.remove_repository(r, False)\n");
             }
         }
+
+        [Fact]
+        public void ADataSourceMadeFromBatchArgumentsBringsItsDriverLibraryAndBuildsAfterReopening()
+        {
+            // The stand-in libraries, as in AnApplicationWithADataServerGeneratesItsCodeAndFindsItsLibraryAfterReopening.
+            IScriptExecutor executor = ((IScriptEngine)SystemInstances.Get(typeof(IScriptEngine).FullName)).CreateScriptExecutor();
+            executor.LoadDrivers();
+            executor.ProvideObjectForScript("target", Path.GetDirectoryName(_p.Project.Path));
+            executor.ProvideObjectForScript("name", "Part005");
+            executor.ExecuteFile(Path.Combine(Platform.BinFolder, "Data", "Libraries", "Libraries.py"));
+            try
+            {
+                // The provider puts the driver library's placeholder StandardMonitoringDataServer into the application's
+                // library manager and takes the target's default address type (a network scan: no address needed), which
+                // the build stores with the data source.
+                Guid server;
+                AddDataSourceOnSecondApplication(out server);
+                LanguageModelManager languageModelMgr = (LanguageModelManager)SystemInstances.LanguageModelMgr;
+                Assert.True(languageModelMgr.GenerateCode(_p.Application, false, false),
+                    string.Join("\n", languageModelMgr.GetCompilerMessages(_p.Application).Select(m => m.Text)));
+                _p.Reopen();
+
+                IMessageCategory category = SystemInstances.MessageStorage.Categories.SingleOrDefault(c => c is LibManObjectMessageCategory);
+                Assert.Empty((category == null ? new IMessage[0] : SystemInstances.MessageStorage.GetMessages(category)).Select(m => m.Text));
+                Assert.True(languageModelMgr.GenerateCode(_p.Application, false, false),
+                    string.Join("\n", languageModelMgr.GetCompilerMessages(_p.Application).Select(m => m.Text)));
+            }
+            finally
+            {
+                Part018_ScriptDriverLibMan.RunScript("for r in librarymanager.repositories:\n    if r.name == 'Part005':\n        librarymanager.remove_repository(r, False)\n");
+            }
+        }
     }
 }

@@ -30,7 +30,14 @@
 #   entry, namespace Data_Server): DataServer_PRG of the DataServerTask with __DSToCall (without it the build reports
 #   "Version at least..."), the data server DataServerImpl with its sources, the interfaces IDataServer2 and IGeneric,
 #   DataServer_FBFrameManager, the data source DataSource and the version constants __DATASERVER_VERSION_... of
-#   GVL_DataServer; no communication (the tree nodes of SymbolicVarsBase and the data sources' driver library are left out).
+#   GVL_DataServer and the tags DriverInitConstants of a driver's init structure; no communication (the tree nodes of
+#   SymbolicVarsBase are left out).
+# - "Standard Monitoring Data Server Driver, 3.3.0.0 (System)" (part 005, to which the placeholder
+#   "StandardMonitoringDataServer" that a data source puts into its application resolves by its profile entry, namespace
+#   Standard_Monitoring_Data_Server_Driver): the driver DSD_StandardMonitoring of a data source that reads a device by its
+#   addresses, its init structures DSD_StandardMonitoringInit3 and 4 with their types, Guid, DriverInitInfo and the version
+#   constants DSD_STANDARDMONITORING_VERSION_ATLEAST_... (without them the build reports 'Open file failed: "{0}" is an
+#   unsupported version..'); no communication.
 # With the variables target (a folder) and name given to it (as the tests give them), it makes the libraries in that
 # folder and installs them into a new library repository "<name>" there, with the profiles.
 import System
@@ -63,7 +70,8 @@ LIBRARIES = [('IecVarAccess', 'System', '3.3.1.20', 'IecVarAccessLibrary'),
              ('CDS_MemMan', 'PELTELOR - Smart Software Solutions GmbH', '3.3.2.0', 'CDS_MemMan'),
              ('Recipe Management', 'System', '3.3.1.0', 'Recipe_Management'),
              ('AlarmManager', 'System', '3.4.2.0', 'AlarmManager'),
-             ('Data Server', 'System', '3.4.1.0', 'Data_Server')]
+             ('Data Server', 'System', '3.4.1.0', 'Data_Server'),
+             ('Standard Monitoring Data Server Driver', 'System', '3.3.0.0', 'Standard_Monitoring_Data_Server_Driver')]
 
 
 def make_library(folder, repository, title, company, version, namespace):

@@ -110,14 +110,6 @@ namespace PELTELOR.ElreVia.DataSourceObject
 		/// property will mark the profile dirty. Only update guids after a
 		/// compile of the connected application.
 		/// </summary>
-		/// <summary>
-		/// Nothing to take over at creation: the download ids are taken after the next compile of
-		/// the connected application (UpdateDownloadIds).
-		/// </summary>
-		public void ObjectCreated(int nProjectHandle, Guid guidObject)
-		{
-		}
-
 		public void UpdateDownloadIds()
 		{
 			// Both start empty, and GetDownloadIds fills them by ref for the connected
