@@ -140,6 +140,36 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void ARectanglesColourVariableThatDoesNotExistIsABuildError()
+        {
+            IRepositorySource elements = Part137_VisualEditor.Elements.Install(_stFolder, "Part073N", "VisuFbElemSimple");
+            try
+            {
+                VisualProfileManager profiles = (VisualProfileManager)SystemInstances.Get(typeof(IVisualizationProfileManager).FullName);
+                profiles.ActiveProfile = profiles.AvailableProfiles.Single(p => p.Name == "Part073N");
+                using (LanguageObjectProject p = new LanguageObjectProject())
+                {
+                    IObjectFactory factory = (IObjectFactory)ComponentManager.Singleton.CreateInstance(VisualObjectFactory);
+                    Guid visu = SystemInstances.ObjectMgr.AddObject(p.Project.Handle, p.Application, Guid.NewGuid(), factory.Create(), "Visu1", -1);
+                    factory.ObjectCreated(p.Project.Handle, visu);
+                    IVisualElemCreator creator = ((IVisualElemCreatorFactory)ComponentManager.Singleton.CreateInstance(new Guid("{C089B9CC-F170-4570-8EC0-F6ACF1116D4C}"))).CreateInstance("VisuFbElemSimple");
+                    Part109_GVLObject.SetText(p.Project, Part133_SymbolConfig.AddObject(p.Project, Part109_GVLObject.GvlFactory, p.Application, "GVL"), "VAR_GLOBAL\r\n\tdwFill : DWORD;\r\nEND_VAR");
+                    creator.GetType().GetProperty("ColorExpression").SetValue(creator, "GVL.iNoSuch", null);
+                    IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(p.Project.Handle, visu);
+                    ((IVisualObject)mo.Object).VisualElemList.Add(creator.CreateVisualElement("Rectangle"));
+                    SystemInstances.ObjectMgr.SetObject(mo, true, null);
+
+                    Assert.False(SystemInstances.LanguageModelMgr.Compile(p.Application));
+                    Assert.Equal(new[] { "Identifier 'GVL.iNoSuch' not defined" }, SystemInstances.LanguageModelMgr.GetCompilerMessages(p.Application).Where(m => m.Severity == PELTELOR.ElreVia.Core.Messages.Severity.Error).Select(m => m.Text));
+                }
+            }
+            finally
+            {
+                Part137_VisualEditor.Elements.Uninstall(_stFolder, "Part073N", elements);
+            }
+        }
+
+        [Fact]
         public void ADeletedVisualizationManagerLeavesNoErrorBehind()
         {
             Guid[] before = SystemInstances.ObjectMgr.GetMetaObjectStub(_p.Project.Handle, _p.Application).SubObjectGuids;

@@ -174,8 +174,18 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                             nProjectHandle, mos.ObjectGuid, long.Parse(lines[i]), (short)(match.Success ? match.Index : 0), (short)unknown.Name.Length));
                     }
                     IecScanner scanner = new IecScanner(lines[i + 1], false, false, false);
-                    for (IToken token = null; scanner.GetNext(ref token) != TokenType.EndOfText; )
+                    IToken[] before = new IToken[3];
+                    for (IToken token = null; scanner.GetNext(ref token) != TokenType.EndOfText; before = new[] { before[1], before[2], token })
+                    {
                         nOpen += scanner.GetTokenText(token) == "(" ? 1 : scanner.GetTokenText(token) == ")" ? -1 : 0;
+                        // A variable named through its global variable list (GVL.x) is one that the list declares.
+                        ISignature list = before[2] != null && scanner.GetTokenText(before[2]) == "." && before[1] != null && (before[0] == null || scanner.GetTokenText(before[0]) != ".")
+                            ? context.GVLSignatures.FirstOrDefault(l => string.Equals(l.OrgName, scanner.GetIdentifier(before[1]), StringComparison.OrdinalIgnoreCase)) : null;
+                        string stMember = scanner.GetIdentifier(token);
+                        if (list != null && stMember != null && !list.All.Any(v => string.Equals(v.OrgName, stMember, StringComparison.OrdinalIgnoreCase)))
+                            messages.Add(new CompilerMessage(string.Format("Identifier '{0}.{1}' not defined", scanner.GetIdentifier(before[1]), stMember), Severity.Error, nProjectHandle,
+                                mos.ObjectGuid, long.Parse(lines[i]), (short)before[1].SourceOffset, (short)(token.SourceOffset + token.Length - before[1].SourceOffset)));
+                    }
                     nOpen = Math.Max(0, nOpen);
                 }
             }
