@@ -268,6 +268,17 @@ namespace Program.Tests
             Assert.Equal(1, StationAddress(Page(Open(master), "DPMasterParametersPage")).Value);
         }
 
+        [Fact]
+        public void MasterBusParametersShowTheirValuesWhenTheEditorFirstOpens()
+        {
+            DeviceEditorView view = Open(MasterWithSlaves()[0]);
+            IEditorPage page = Page(view, "DPMasterParametersPage");
+            TreeTableView tree = (TreeTableView)page.Control.Controls.Find("_parametersTree", true).Single();
+            // The right edge of the last column (Unit) lies inside the view.
+            int nRight = tree.PointToScreen(new Point(tree.Columns.Cast<ColumnHeader>().Sum(c => c.Width), 0)).X;
+            Assert.InRange(nRight, 0, view.PointToScreen(new Point(view.ClientSize.Width, 0)).X);
+        }
+
         /// <summary>Logs in to the project's application on the stand-in device behind this machine's gateway, as a
         /// script does it (the script object `online` of part 142).</summary>
         private IGateway Login()
