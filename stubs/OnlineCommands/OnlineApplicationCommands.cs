@@ -97,16 +97,26 @@ namespace PELTELOR.ElreVia.OnlineCommands
             // The code is generated before the login, so that the login's listeners (the breakpoints kept
             // with the project) find its positions.
             bool bGenerated = SystemInstances.LanguageModelMgr.GenerateCode(applicationGuid, false, false);
-            if (!application.Login(false))
+            try
             {
-                // The device lacks the application: it is created there, logged in to, and downloaded.
-                ((IOnlineApplication15)application).CreateAppOnDevice(null);
                 if (!application.Login(false))
-                    throw new InvalidOperationException("The device refused the login.");
-                Download(application);
+                {
+                    // The device lacks the application: it is created there, logged in to, and downloaded.
+                    ((IOnlineApplication15)application).CreateAppOnDevice(null);
+                    if (!application.Login(false))
+                        throw new InvalidOperationException("The device refused the login.");
+                    Download(application);
+                }
+                else if (!bGenerated || application.CodeId != SystemInstances.LanguageModelMgr.GetDownloadInfo(applicationGuid, false, false).CodeId)
+                    Download(application);
             }
-            else if (!bGenerated || application.CodeId != SystemInstances.LanguageModelMgr.GetDownloadInfo(applicationGuid, false, false).CodeId)
-                Download(application);
+            catch (GenerateCodeFailedException)
+            {
+                // Code that can't be generated is not downloaded: the login stops with the download's message.
+                if (application.IsLoggedIn)
+                    application.Logout();
+                throw;
+            }
             ((IOnlineUIServices3)ComponentManager.Singleton.InstanceFactory.GetSystemInstance(typeof(IOnlineUIServices).FullName)).Login(applicationGuid);
         }
 

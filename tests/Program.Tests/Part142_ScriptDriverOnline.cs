@@ -214,6 +214,31 @@ namespace Program.Tests
             }
         }
 
+        /// <summary>Online > Login with a name that nothing declares: the code can't be generated, so the login stops with
+        /// the download's message and the application is not left logged in without code.</summary>
+        [Fact]
+        public void LoginOfTheMenuWithAnErrorInTheCodeStopsLoggedOut()
+        {
+            Guid pou = _project.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\n\tx : INT;\nEND_VAR\n");
+            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_project.Project.Handle, pou);
+            ((ISTImplementationObject)((IPOUObject)mo.Object).Implementation).TextDocument.Text = "y := 1;";
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+            RunScript(AddLocalGateway());
+            _project.Project.ActiveApplication = _project.Application;
+            PELTELOR.ElreVia.Core.Commands.ICommand login = (PELTELOR.ElreVia.Core.Commands.ICommand)ComponentManager.Singleton.CreateInstance(new Guid("{3A1F6C20-8E4B-4D7A-9B52-0C6E1D2F3A41}"));
+            IOnlineApplication application = SystemInstances.OnlineMgr.GetApplication(_project.Application);
+            try
+            {
+                Assert.Throws<GenerateCodeFailedException>(() => login.ExecuteBatch(new string[0]));
+                Assert.False(application.IsLoggedIn);
+            }
+            finally
+            {
+                if (application.IsLoggedIn)
+                    application.Logout();
+            }
+        }
+
         [Fact]
         public void FolderIsNoApplication()
         {
