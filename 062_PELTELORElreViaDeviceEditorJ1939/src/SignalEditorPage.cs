@@ -403,7 +403,7 @@ namespace PELTELOR.ElreVia.DeviceEditorJ1939
             // Read afresh from the device on each click rather than taken from _bLocalDevice.
             _AddPGDialog.LocalDevice = 
                 J1939Helper.IsLocalDevice(_editor.ConnectorEditorFrame.GetAssociatedDeviceObject(false));
-            if (_AddPGDialog.ShowDialog() == DialogResult.OK)
+            if (_AddPGDialog.ShowDialog(this) == DialogResult.OK)
             {
                 System.Collections.Generic.List<ParameterGroup> list = _AddPGDialog.GetSelectedPGs();
                 _PGList.BeginUpdate();
@@ -684,7 +684,7 @@ namespace PELTELOR.ElreVia.DeviceEditorJ1939
                 _AddSignalDialog.Dispose();
                 _AddSignalDialog = new AddSignalDialog(sNewDatabasePath);
             }
-            if (_AddSignalDialog.ShowDialog() == DialogResult.OK)
+            if (_AddSignalDialog.ShowDialog(this) == DialogResult.OK)
             {
                 System.Collections.Generic.List<ConfigSignal> list = _AddSignalDialog.GetSelectedSignals();
                 // Relies on UpdateButtons: Add Signal is enabled only when exactly one root node,
