@@ -22,6 +22,7 @@ namespace Program.Tests
     public class Part020_POUObject : IDisposable
     {
         static readonly Guid AddDevice = new Guid("{B3FFC7BE-394A-4e9c-8E85-2FE445849EF6}");
+        static readonly Guid AddObject = new Guid("{C03A1A6F-D66E-4bca-8866-E281F901CCE6}");
         static readonly Guid AddObjectList = new Guid("{A960311A-5FD0-4db6-8368-BD1CAF82E967}");
         static readonly Guid DevicesView = new Guid("{D9B2B2CC-EA99-4c3b-AA42-1E5C49E65B84}");
         static readonly Guid PouFactory = new Guid("{39C4ED2B-903C-464c-9041-7DF4ECEE9609}");
@@ -347,6 +348,27 @@ namespace Program.Tests
             string stModel = ((ILanguageModelProvider)SystemInstances.ObjectMgr.GetObjectToRead(_project.Handle, pou).Object).GetLanguageModel();
 
             Assert.Contains("{attribute '" + CompileAttributes.ATTRIBUTE_OBJECT_NAME + "' := 'Renamed'}", XElement.Parse(stModel).Element("pou").Element("interface").Value);
+        }
+
+        [Fact]
+        public void ImplicitChecksPageShowsItsTextWrappedAtTheWidthOfItsBox()
+        {
+            // Picked in Object > Add Object, the page's text fills the three lines its box shows (it was wrapped at the
+            // box's default width, its start above them).
+            int nFourthLine = 0;
+            _project.SelectedSVNodes = new[] { Node(_app) };
+            RunWithDialog(() => ((ICommand)ComponentManager.Singleton.CreateInstance(AddObject)).ExecuteBatch(new[] { "false" }), dialog =>
+            {
+                ListViewItem item = Find<ListView>(dialog, "_listView").Items.Cast<ListViewItem>().Single(i => i.Text == "POUs for implicit checks");
+                if (!item.Selected)
+                {
+                    item.Selected = true;
+                    return;
+                }
+                nFourthLine = Find<TextBox>(dialog, "textBox1").GetFirstCharIndexFromLine(3);
+                dialog.DialogResult = DialogResult.Cancel;
+            });
+            Assert.Equal(-1, nFourthLine);
         }
 
         [Fact]

@@ -110,6 +110,7 @@ namespace PELTELOR.ElreVia.POUObject
 			resources.ApplyResources(this.textBox1, "textBox1");
 			this.textBox1.Name = "textBox1";
 			this.textBox1.ReadOnly = true;
+			this.textBox1.ScrollBars = System.Windows.Forms.ScrollBars.Vertical;
 			// 
 			// CheckPOUWizardPage
 			// 
