@@ -269,6 +269,25 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void SlaveStationAddressTypedIsKept()
+        {
+            Guid slave = MasterWithSlaves("Slave1")[1];
+            DeviceEditorView view = Open(slave);
+            StationAddress(Page(view, "DPSlaveParametersPage")).Value = 0;
+            _frame.CloseView(view);
+            // Reopened, the box shows the 0 it was made with.
+            view = Open(slave);
+            NumericUpDown station = StationAddress(Page(view, "DPSlaveParametersPage"));
+            Point point = station.PointToScreen(new Point(10, station.Height / 2));
+            TreeTableCells.Xdo("mousemove " + point.X + " " + point.Y + " click 1");
+            TreeTableCells.Xdo("key ctrl+a");
+            TreeTableCells.Xdo("type 5");
+            _frame.CloseView(view);
+
+            Assert.Equal(5, StationAddress(Page(Open(slave), "DPSlaveParametersPage")).Value);
+        }
+
+        [Fact]
         public void MasterBusParametersShowTheirValuesWhenTheEditorFirstOpens()
         {
             DeviceEditorView view = Open(MasterWithSlaves()[0]);

@@ -127,6 +127,12 @@ namespace PELTELOR.ElreVia.DeviceEditorProfibus
 
 		public void Save(bool bCommit)
 		{
+			// Under Mono a box takes the first change of its text after its value was set for its own and
+			// raises no KeyUp, so an address typed over the 0 the box was made with reached no ValueChanged:
+			// the address shown is taken here, and its change handler writes it before the model is saved.
+			decimal dAddress;
+			if (decimal.TryParse(_stationAddress.Text, out dAddress) && dAddress >= _stationAddress.Minimum && dAddress <= _stationAddress.Maximum)
+				_stationAddress.Value = dAddress;
 			updateHandler.Save(bCommit);
 			// Fetched for modification, so that the first save marks the device's meta object as
 			// initialized once.
