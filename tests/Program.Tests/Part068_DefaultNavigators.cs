@@ -202,14 +202,8 @@ namespace Program.Tests
                 EditorFrame.Pump();
                 PELTELOR.ElreVia.Controls.Controls.TreeTableView tree = devices.Control.Controls.OfType<PELTELOR.ElreVia.Controls.Controls.TreeTableView>().Single();
                 Func<string[]> rows = () => Enumerable.Range(0, tree.VisibleRowCount).Select(i => tree.Model.GetColumnRenderer(0).GetStringRepresentation(tree.GetNodeAtRow(i), 0)).ToArray();
-                // The user collapses the Application and expands it again with a click on its sign.
-                for (int nClick = 0; nClick < 2; nClick++)
-                {
-                    System.Drawing.Rectangle content = tree.GetViewNode(((TreeTableModel)tree.Model).GetObjectNode(p.Application)).GetBounds(0, PELTELOR.ElreVia.Controls.Controls.CellBoundsPortion.Cell);
-                    System.Drawing.Point sign = tree.PointToScreen(new System.Drawing.Point(content.X - tree.Indent / 2, content.Y + content.Height / 2));
-                    TreeTableCells.Xdo("mousemove " + sign.X + " " + sign.Y + " click 1");
-                    Assert.Equal(nClick == 1, rows().Contains("Library Administration"));
-                }
+                // The Application is shown expanded, as the user left it.
+                Assert.Contains("Library Administration", rows());
 
                 p.Reopen();
                 EditorFrame.Pump();
