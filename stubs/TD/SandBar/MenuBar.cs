@@ -51,7 +51,8 @@ namespace TD.SandBar
             menuItem.Checked = Checked;
             menuItem.Enabled = Enabled;
             menuItem.DropDownItems.AddRange(CreateToolStripItems(Items));
-            menuItem.Click += (s, e) => OnActivate(EventArgs.Empty);
+            // An item with sub items opens them; only an item without any is picked.
+            menuItem.Click += (s, e) => { if (!menuItem.HasDropDownItems) OnActivate(EventArgs.Empty); };
             return menuItem;
         }
 
