@@ -298,6 +298,21 @@ namespace Program.Tests
             Assert.InRange(nRight, 0, view.PointToScreen(new Point(view.ClientSize.Width, 0)).X);
         }
 
+        [Fact]
+        public void MasterBusParametersTakeTheGsdTimesOfTheBaudRateChosen()
+        {
+            Guid master = MasterWithSlaves()[0];
+            DeviceEditorView view = Open(master);
+            ComboBox baudrate = (ComboBox)Page(view, "DPMasterParametersPage").Control.Controls.Find("_baudrate", true).Single();
+            baudrate.SelectedItem = "12000,00";
+            _frame.CloseView(view);
+
+            IDeviceObject device = (IDeviceObject)SystemInstances.ObjectMgr.GetObjectToRead(_project.Handle, master).Object;
+            IDataElement set = device.Connectors.Cast<IConnector>().Select(c => (IDataElement)c.HostParameterSet.GetParameter(0x30000)).Single(p => p != null);
+            // Part069Master.gsd: Tqui_12M = 9, Tset_12M = 16 (0 and 1 at the other rates).
+            Assert.Equal(new[] { "9", "16" }, new[] { set.SubElements["tQui"].Value, set.SubElements["tSetup"].Value });
+        }
+
         /// <summary>Logs in to the project's application on the stand-in device behind this machine's gateway, as a
         /// script does it (the script object `online` of part 142).</summary>
         private IGateway Login()

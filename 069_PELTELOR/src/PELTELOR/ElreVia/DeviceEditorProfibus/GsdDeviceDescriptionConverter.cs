@@ -2036,13 +2036,15 @@ namespace PELTELOR.ElreVia.DeviceEditorProfibus {
 				BaseParameter component = new BaseParameter(MasterParams.SupportedBaudrates.Type, stBaud, StdTypes.Bool, string.Format("{0},{1:D2}", iSK, iSA), null, null);
 				AddComponent(builder, builderStruct, component);
 			}
-			builderStruct = builder.AddStructType(MasterParams.DefaultsMaxTsdr.Type);
+			foreach(Parameter defaults in new Parameter[] { MasterParams.DefaultsMaxTsdr, MasterParams.DefaultsTqui, MasterParams.DefaultsTrdy, MasterParams.DefaultsTsdi, MasterParams.DefaultsTset }) {
+			builderStruct = builder.AddStructType(defaults.Type);
 			foreach(BaudrateType baudrate in allBaudrates) {
 				int iSK = ((int)baudrate) / 1000;
 				int iSA = ((int)baudrate) - (iSK * 1000);
 				string stBaud = BuildBaudrateComponent(baudrate);
-				BaseParameter component = new BaseParameter(MasterParams.DefaultsMaxTsdr.Type, stBaud, StdTypes.DInt, string.Format("{0},{1:D2}", iSK, iSA), null, null);
+				BaseParameter component = new BaseParameter(defaults.Type, stBaud, StdTypes.DInt, string.Format("{0},{1:D2}", iSK, iSA), null, null);
 				AddComponent(builder, builderStruct, component);
+			}
 			}
 		}
 
