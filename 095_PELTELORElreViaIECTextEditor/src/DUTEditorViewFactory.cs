@@ -18,7 +18,7 @@ namespace PELTELOR.ElreVia.TabularDeclarationEditor
 	/// editor, which edits it alone: the declaration is all there is of them.
 	/// </summary>
 	[TypeGuid("{7C1E5A3B-2D94-4F60-8B1A-93E4C0D5F2A7}")]
-	public class DUTEditorViewFactory : IEditorViewFactory
+	public class DUTEditorViewFactory : IModelessEditorViewFactory
 	{
 		private static readonly ITextDocumentProvider TEXT_DOCUMENT_PROVIDER = new DUTTextDocumentProvider();
 

@@ -331,6 +331,27 @@ namespace Program.Tests
             Assert.Equal(new[] { p1, p2 }.OrderBy(g => g), checkedAgain.OrderBy(g => g));
         }
 
+        /// <summary>File > Document of a DUT prints its declaration on a page after the contents, as of a POU (the
+        /// DUT was greyed in the Document dialog and left out: its editor's factory was no modeless one).</summary>
+        [Fact]
+        public void DocumentOfADutPrintsItsDeclaration()
+        {
+            Guid dut = _f.P.Add(new Guid("{661FEE33-9787-4975-9672-A21A5E4D3FB2}"), _f.P.Application, "ST_Point", "TYPE ST_Point :\nSTRUCT\n\tx : INT;\nEND_STRUCT\nEND_TYPE\n");
+            List<Bitmap> pages = null;
+            WhenShown("DocumentProjectDialog", form =>
+            {
+                INavigatorControl2 navigator = Navigator(form);
+                navigator.CheckedSVNodes = navigator.AllSVNodes.Where(n => n.ObjectGuid == dut).ToArray();
+                pages = WhenPreviewed();
+                ((Button)typeof(DocumentProjectDialog).GetField("_previewButton", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form)).PerformClick();
+                form.Close();
+            });
+            SystemInstances.Engine.CommandManager.GetBatchCommand(new[] { "print", "document" }).ExecuteBatch(new string[0]);
+            Assert.Equal(new string[0], _messages.Errors);
+            Assert.Equal(3, pages.Count);
+            Assert.True(ColouredPixelsInTheContent(pages[2]) > 0);
+        }
+
         [Fact]
         public void ScriptDocumentOfTwoPousOpensThePrinterDialog()
         {
