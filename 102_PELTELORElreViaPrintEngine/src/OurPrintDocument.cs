@@ -43,8 +43,8 @@ namespace PELTELOR.ElreVia.PrintEngine
       // Margins and bounds are in hundredths of an inch; times 2.54 gives tenths of a millimetre,
       // e.g. a 100 margin (1 inch) becomes 254 (25.4 mm).
       _contentRect = new Rectangle((int)(_pageSettings.Margins.Left * 2.54f), (int)(_pageSettings.Margins.Top * 2.54f),
-        (int)((_pageSettings.Bounds.Width - _pageSettings.Margins.Left - _pageSettings.Margins.Right) * 2.54f),
-        (int)((_pageSettings.Bounds.Height - _pageSettings.Margins.Top - _pageSettings.Margins.Bottom) * 2.54f));
+        (int)((PageSize.Width - _pageSettings.Margins.Left - _pageSettings.Margins.Right) * 2.54f),
+        (int)((PageSize.Height - _pageSettings.Margins.Top - _pageSettings.Margins.Bottom) * 2.54f));
       // The header height plus a 100 (10 mm) gap is taken from the top, and the footer height plus
       // another 10 mm from the bottom, hence 200 in the height.
       _contentRect.Y += _header.CalculateTotalHeight() + 100;
@@ -208,6 +208,13 @@ namespace PELTELOR.ElreVia.PrintEngine
       CleanUp();
     }
 
+    /// <summary>The page's size in hundredths of an inch, from its paper as turned: Mono's
+    /// PageSettings.Bounds leaves the margins out, and the content came out narrower by them.</summary>
+    private Size PageSize
+    {
+      get { return _pageSettings.Landscape ? new Size(_pageSettings.PaperSize.Height, _pageSettings.PaperSize.Width) : new Size(_pageSettings.PaperSize.Width, _pageSettings.PaperSize.Height); }
+    }
+
     protected override void OnPrintPage(PrintPageEventArgs e)
     {
       base.OnPrintPage(e);
@@ -238,7 +245,7 @@ namespace PELTELOR.ElreVia.PrintEngine
         // for it plus the 10 mm gap.
         Rectangle footerRectangle = new Rectangle(
           (int)(_pageSettings.Margins.Left * 2.54f),
-          (int)((_pageSettings.Bounds.Height - _pageSettings.Margins.Bottom) * 2.54f) - _footer.CalculateTotalHeight(),
+          (int)((PageSize.Height - _pageSettings.Margins.Bottom) * 2.54f) - _footer.CalculateTotalHeight(),
           _contentRect.Width,
           _footer.CalculateTotalHeight());
         DrawHeaderFooter(_header, e.Graphics, headerRectangle, stChapter);

@@ -277,10 +277,14 @@ namespace Program.Tests
             System.Drawing.Printing.PrinterSettings printerSettings;
             OptionsHelper.GetPageAndPrinterSettings(out pageSettings, out printerSettings);
             // The title page, the contents and the POUs' page (in points): each starts at the left
-            // margin, as the first did (the later ones were shrunk towards the corner).
+            // margin, as the first did (the later ones were shrunk towards the corner), and ends at
+            // the right one (it ended short of it by both margins).
             Assert.Equal(3, boxes.Length);
             foreach (string stBox in boxes)
+            {
                 Assert.InRange(double.Parse(stBox.Split(' ')[1], System.Globalization.CultureInfo.InvariantCulture), pageSettings.Margins.Left * 0.72 - 1, pageSettings.Margins.Left * 0.72 + 1);
+                Assert.InRange(double.Parse(stBox.Split(' ')[3], System.Globalization.CultureInfo.InvariantCulture), (pageSettings.PaperSize.Width - pageSettings.Margins.Right) * 0.72 - 2, (pageSettings.PaperSize.Width - pageSettings.Margins.Right) * 0.72 + 1);
+            }
         }
 
         /// <summary>The navigator of the open Document dialog.</summary>
