@@ -212,5 +212,28 @@ namespace Program.Tests
             Assert.Equal(2, places.Count);
             Assert.Equal(places[0], places[1]);
         }
+
+        [Fact]
+        public void ArchiveDialogShowsWhetherAnItemIsTicked()
+        {
+            IDeviceRepository devices = (IDeviceRepository)SystemInstances.Get(typeof(IDeviceRepository).FullName);
+            if (devices.GetDevice(devices.CreateDeviceIdentification(4096, "1000 0001", "1.0.0.0")) == null)
+                devices.ImportDevice(Path.Combine(Platform.BinFolder, "Data", "Devices", "TestPlc.devdesc.xml"), null);
+            RunInProcess("from System.IO import Path\np = projects.create(Path.Combine(folder, 'Ticks.project'), True)\np.add('PLC', 4096, '1000 0001', '1.0.0.0', None)\n");
+            Type modelType = typeof(ProjectArchiveService).Assembly.GetType("PELTELOR.ElreVia.ProjectArchive.ArchiveModel");
+            PELTELOR.ElreVia.Controls.Controls.DefaultTreeTableModel model = (PELTELOR.ElreVia.Controls.Controls.DefaultTreeTableModel)Activator.CreateInstance(modelType, true);
+            modelType.GetMethod("InitializeSave", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(model, new object[] { SystemInstances.Engine.Projects.PrimaryProject.Handle });
+            PELTELOR.ElreVia.Controls.Controls.ITreeTableNode category = Enumerable.Range(0, model.Sentinel.ChildCount).Select(i => model.Sentinel.GetChild(i)).First(n => n.GetValue(0).ToString() == "Devices");
+            // The item's icon as its pixels, once ticked and once not: a check box that shows which.
+            Func<bool, string> pixels = bCheck =>
+            {
+                modelType.GetMethod("SetCheck", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(model, new object[] { category, bCheck });
+                System.Drawing.Bitmap image = (System.Drawing.Bitmap)((PELTELOR.ElreVia.Controls.Controls.IconLabelTreeTableViewCellData)category.GetChild(0).GetValue(0)).Image;
+                return string.Join(",", Enumerable.Range(0, image.Width * image.Height).Select(i => image.GetPixel(i % image.Width, i / image.Width).ToArgb()));
+            };
+            string stTicked = pixels(true), stUnticked = pixels(false);
+            Assert.NotEqual(stTicked, stUnticked);
+            Assert.Contains(stUnticked.Split(','), p => (int.Parse(p) >> 24 & 0xFF) == 0xFF);
+        }
     }
 }
