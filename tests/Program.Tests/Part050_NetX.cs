@@ -94,7 +94,7 @@ namespace Program.Tests
         [Fact]
         public void NetXPageKeepsBoardChannelAndAutoInitAfterSaveAndReopen()
         {
-            Guid master = Add(Add(Guid.Empty, "4096", "1000 0001", "PLC"), "88", "0000 0050", "Master");
+            Guid master = Add(Add(Guid.Empty, "4096", "1000 0001", "PLC"), "50", "0000 0050", "Master");
             DeviceEditorView view;
             IEditorPage page = OpenPage(master, out view);
             Assert.True(Find<CheckBox>(page, "autoInitCheckBox").Checked);
@@ -121,7 +121,7 @@ namespace Program.Tests
         [Fact]
         public void NetXPageTakesTheNumbersTypedWhenTheEditorCloses()
         {
-            Guid master = Add(Add(Guid.Empty, "4096", "1000 0001", "PLC"), "88", "0000 0050", "Master");
+            Guid master = Add(Add(Guid.Empty, "4096", "1000 0001", "PLC"), "50", "0000 0050", "Master");
             DeviceEditorView view;
             IEditorPage page = OpenPage(master, out view);
             // Typed into the boxes just set (Mono takes the first change of a box's text then for its own: no ValueChanged).
@@ -161,7 +161,7 @@ namespace Program.Tests
         public void CompressingAMastersMappingsMergesAdjacentBytesAndKeepsBits()
         {
             Guid plc = Add(Guid.Empty, "4096", "1000 0001", "PLC");
-            Guid slave = Add(Add(plc, "88", "0000 0050", "Master"), "89", "0000 0051", "Slave");
+            Guid slave = Add(Add(plc, "50", "0000 0050", "Master"), "51", "0000 0051", "Slave");
             Mapping a = Entry(0, 8, 16), b = Entry(8, 8, 24), c = Entry(16, 8, 40), bit = Entry(24, 1, 48);
             Mapping x = Entry(32, 8, 0, "%IB10"), y = Entry(40, 8, 0, "%IB10"), z = Entry(48, 8, 0, "%IB12");
             List<ITaskMapping> mappings = new List<ITaskMapping> { bit, c, b, a, z, y, x };
@@ -201,7 +201,7 @@ namespace Program.Tests
             {
                 _project = tasks.Project;
                 Guid plc = SystemInstances.ObjectMgr.GetAllObjects(_project.Handle, "PLC").Single();
-                Guid slave = Add(Add(plc, "88", "0000 0050", "Master"), "89", "0000 0051", "Slave");
+                Guid slave = Add(Add(plc, "50", "0000 0050", "Master"), "51", "0000 0051", "Slave");
                 tasks.AddPou("PRG_A", "PROGRAM PRG_A VAR a : DWORD; r : BOOL; END_VAR");
                 tasks.AddPou("PRG_B", "PROGRAM PRG_B VAR s : BYTE; END_VAR");
                 Guid config = tasks.Add(TaskProject.TaskConfigFactory, tasks.Application, "Task Configuration");
