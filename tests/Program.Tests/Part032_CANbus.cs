@@ -205,6 +205,22 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void BusNetworkTypedOverTheZeroShownIsKept()
+        {
+            AddNodes();
+            DeviceEditorView view = Open(_bus);
+            NumericUpDown network = Find<NumericUpDown>(view.ConnectorEditors.Pages.Single(), "_numNetID");
+            System.Drawing.Point point = network.PointToScreen(new System.Drawing.Point(10, network.Height / 2));
+            TreeTableCells.Xdo("mousemove " + point.X + " " + point.Y + " click 1");
+            TreeTableCells.Xdo("key ctrl+a");
+            TreeTableCells.Xdo("type 2");
+            _frame.CloseView(view);
+            CloseFrame();
+
+            Assert.Equal(2, Find<NumericUpDown>(Open(_bus).ConnectorEditors.Pages.Single(), "_numNetID").Value);
+        }
+
+        [Fact]
         public void SdoSetupNewOffersTheObjectsOfTheNodesEds()
         {
             Guid node = AddNodes("Node");

@@ -397,6 +397,18 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
             _bReloadActive = false;
         }
 
+        /// <summary>
+        /// Under Mono a box takes the first change of its text after its value was set for its own, so a network
+        /// typed over the 0 the box was made with reached no ValueChanged: the network shown is taken here, and
+        /// its change handler writes it before the editor is saved.
+        /// </summary>
+        public void Save(bool bCommit)
+        {
+            decimal dNetId;
+            if (decimal.TryParse(_numNetID.Text, out dNetId) && dNetId >= _numNetID.Minimum && dNetId <= _numNetID.Maximum)
+                _numNetID.Value = dNetId;
+        }
+
         #endregion
 
         /// <summary>

@@ -176,6 +176,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
 
 		public override void Save(bool bCommit)
 		{
+			_editor.Save(bCommit);
 		}
 	}
 	#endregion
