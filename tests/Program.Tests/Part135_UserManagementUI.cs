@@ -221,5 +221,45 @@ namespace Program.Tests
             IMetaObjectStub mos = SystemInstances.ObjectMgr.GetMetaObjectStub(project.Handle, SystemInstances.ObjectMgr.GetAllObjects(project.Handle)[0]);
             Assert.Contains(PropertiesDialog.GetFactories(mos), factory => factory is ObjectAccessPropertiesEditorViewFactory);
         }
+
+        [Fact]
+        public void PermissionsDialogShowsTheOwnerNoteWhole()
+        {
+            SystemInstances.Engine.Projects.CreateProject(_stFolder, "Note", ProjectAttributes.Primary);
+            using (PermissionsDialog dialog = new PermissionsDialog())
+            {
+                dialog.Show(_frame);
+                Application.DoEvents();
+                Label note = Field<Label>(dialog, "_note2Label");
+                // The note about the owner wrapped at its width fits the label, above the divider.
+                System.Drawing.Size needed = TextRenderer.MeasureText(note.Text, note.Font, new System.Drawing.Size(note.Width, int.MaxValue), TextFormatFlags.WordBreak);
+                Assert.True(needed.Height <= note.Height, needed.Height + " > " + note.Height);
+                Assert.True(note.Bottom <= Field<Control>(dialog, "_divider").Top);
+            }
+        }
+
+        [Fact]
+        public void PermissionsShowGrantedAndDeniedByTheirImages()
+        {
+            SystemInstances.Engine.Projects.CreateProject(_stFolder, "Legend", ProjectAttributes.Primary);
+            // An image as its pixels, with at least one that can be seen.
+            Func<System.Drawing.Image, string> pixels = image =>
+            {
+                System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(image);
+                int[] argb = Enumerable.Range(0, bitmap.Width * bitmap.Height).Select(i => bitmap.GetPixel(i % bitmap.Width, i / bitmap.Width).ToArgb()).ToArray();
+                Assert.Contains(argb, c => (c >> 24 & 0xFF) > 0x80);
+                return string.Join(",", argb);
+            };
+            Type node = typeof(PermissionsDialog).Assembly.GetType("PELTELOR.ElreVia.UserManagementUI.GroupPermissionTreeTableNode");
+            string[] cells = new[] { "IMAGE_GRANTED", "IMAGE_DENIED", "IMAGE_CLEARED_GRANTED", "IMAGE_CLEARED_DENIED" }
+                .Select(stName => pixels((System.Drawing.Image)node.GetField(stName, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null))).ToArray();
+            Assert.Equal(4, cells.Distinct().Count());
+            using (PermissionsDialog dialog = new PermissionsDialog())
+            {
+                string[] legend = new[] { "_grantedPictureBox", "_deniedPictureBox", "_clearedGrantedPictureBox", "_clearedDeniedPictureBox" }
+                    .Select(stName => pixels(Field<PictureBox>(dialog, stName).Image)).ToArray();
+                Assert.Equal(4, legend.Distinct().Count());
+            }
+        }
     }
 }
