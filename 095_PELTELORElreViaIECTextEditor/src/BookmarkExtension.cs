@@ -18,8 +18,9 @@ namespace PELTELOR.ElreVia.IECTextEditor
 	internal class BookmarkExtension : TextAreaExtension
 	{
 		/// <summary>
-		/// Used as a set keyed by physical line number. Values are always null and only key
-		/// presence matters, so a second bookmark on the same line adds nothing.
+		/// Used as a set keyed by the line id of each bookmark, so a mark follows its line when
+		/// lines are added or removed above it. Values are always null and only key presence
+		/// matters, so a second bookmark on the same line adds nothing.
 		/// </summary>
 		private Hashtable _bookmarkLines = new Hashtable();
 		private IECTextEditor _textEditor;
@@ -77,40 +78,33 @@ namespace PELTELOR.ElreVia.IECTextEditor
 		//--------------------------------------------------------------------
 		private void AddBookmarkPosition(long nPosition)
 		{
-			int nLine = this.GetLineByPosition(nPosition);
-			// A position whose text id is not found in the document gives a negative line and is
-			// not recorded.
-			if(nLine >= 0)
-			{
-				this._bookmarkLines[nLine] = null;
-				this._textEditor.SynEdControl.MarginArea.Repaint();
-			}
+			this._bookmarkLines[GetLineId(nPosition)] = null;
+			this._textEditor.SynEdControl.MarginArea.Repaint();
 		}
 
 		//--------------------------------------------------------------------
 		private void RemoveBookmarkPosition(long nPosition)
 		{
-			int nLine = this.GetLineByPosition(nPosition);
-			this._bookmarkLines.Remove(nLine);
+			this._bookmarkLines.Remove(GetLineId(nPosition));
 			this._textEditor.SynEdControl.MarginArea.Repaint();
 		}
 
 		//--------------------------------------------------------------------
 		private bool IsBookmarkLine(int nPhysicalLine)
 		{
-			return this._bookmarkLines.ContainsKey(nPhysicalLine);
+			ITextDocument textDocument = this._textEditor.GetTextDocument(false);
+			return nPhysicalLine < textDocument.LineCount && this._bookmarkLines.ContainsKey(textDocument.GetLineId(nPhysicalLine));
 		}
 
 		//--------------------------------------------------------------------
-		private int GetLineByPosition(long nPosition)
+		private static long GetLineId(long nPosition)
 		{
 			long textId;
 			short nTextOffset;
 			// Only the text id is used and the offset is ignored, so a bookmark always marks a
 			// whole line.
 			PositionHelper.SplitPosition(nPosition, out textId, out nTextOffset);
-			ITextDocument textDocument = this._textEditor.GetTextDocument(false);
-			return (int)textDocument.FindLineById(textId);
+			return textId;
 		}
 
 		//--------------------------------------------------------------------------------
