@@ -421,6 +421,44 @@ namespace Program.Tests
             Assert.Equal(new[] { true, true }, okInside);
         }
 
+        [Fact]
+        public void ExportDialogOpensCentredOverTheWindowEachTime()
+        {
+            // Object > Export PLCopenXML twice: its dialog comes up at the same place, over the middle of the window.
+            IStandardCommand command = (IStandardCommand)ComponentManager.Singleton.CreateInstance(new Guid("{B1550F09-29A6-4547-B460-F5619F66B82C}"));
+            IFrame previous = SystemInstances.Engine.Frame;
+            List<System.Drawing.Point> centres = new List<System.Drawing.Point>();
+            System.Drawing.Point frameCentre;
+            using (MainFrame frame = new MainFrame())
+            using (Timer timer = new Timer { Interval = 300 })
+            {
+                SystemInstances.Engine.Frame = frame;
+                frame.Show();
+                frameCentre = new System.Drawing.Point(frame.Left + frame.Width / 2, frame.Top + frame.Height / 2);
+                timer.Tick += (s, e) =>
+                {
+                    ExportDialog dialog = Application.OpenForms.OfType<ExportDialog>().FirstOrDefault(d => d.Visible && d.DialogResult == DialogResult.None);
+                    if (dialog == null)
+                        return;
+                    centres.Add(new System.Drawing.Point(dialog.Left + dialog.Width / 2, dialog.Top + dialog.Height / 2));
+                    dialog.DialogResult = DialogResult.Cancel;
+                };
+                timer.Start();
+                try
+                {
+                    command.ExecuteBatch(new string[0]);
+                    command.ExecuteBatch(new string[0]);
+                }
+                finally
+                {
+                    SystemInstances.Engine.Frame = previous;
+                }
+            }
+            Assert.Equal(2, centres.Count);
+            Assert.Equal(centres[0], centres[1]);
+            Assert.True(Math.Abs(centres[0].X - frameCentre.X) < 20 && Math.Abs(centres[0].Y - frameCentre.Y) < 20, centres[0] + " " + frameCentre);
+        }
+
         static IEnumerable<Control> AllControls(Control control)
         {
             return control.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(AllControls(c)));
