@@ -261,5 +261,25 @@ namespace Program.Tests
                 Assert.Equal(4, legend.Distinct().Count());
             }
         }
+
+        [Fact]
+        public void PermissionsDialogOpensCentredOverTheWindowEachTime()
+        {
+            SystemInstances.Engine.Projects.CreateProject(_stFolder, "Place", ProjectAttributes.Primary);
+            ICommand command = (ICommand)ComponentManager.Singleton.CreateInstance(new Guid("{7A979090-1138-4b26-AABC-9A10983D6B4D}"));
+            _frame.Show();
+            System.Drawing.Point frameCentre = new System.Drawing.Point(_frame.Left + _frame.Width / 2, _frame.Top + _frame.Height / 2);
+            List<System.Drawing.Point> centres = new List<System.Drawing.Point>();
+            Action<Form> close = dialog =>
+            {
+                centres.Add(new System.Drawing.Point(dialog.Left + dialog.Width / 2, dialog.Top + dialog.Height / 2));
+                dialog.DialogResult = DialogResult.Cancel;
+            };
+            WithDialogs(() => command.ExecuteBatch(new string[0]), Answer<PermissionsDialog>(close));
+            WithDialogs(() => command.ExecuteBatch(new string[0]), Answer<PermissionsDialog>(close));
+            Assert.Equal(2, centres.Count);
+            Assert.Equal(centres[0], centres[1]);
+            Assert.True(Math.Abs(centres[0].X - frameCentre.X) < 20 && Math.Abs(centres[0].Y - frameCentre.Y) < 20, centres[0] + " " + frameCentre);
+        }
     }
 }
