@@ -563,9 +563,10 @@ typedef struct
     int nforces;               /* the forced values: where, and the value they keep */
     struct { uint16_t area; uint32_t offset, size; uint8_t value[8]; } forces[MAX_FORCES];
     int nbreakpoints;          /* the breakpoints set: their code positions, their condition's byte code */
-    struct { uint16_t area; uint32_t offset; uint32_t ncondition; uint8_t condition[64]; } breakpoints[32];
+    struct { uint16_t area; uint32_t offset; uint32_t ncondition; uint8_t condition[64]; uint32_t temporary; } breakpoints[32];
     uint16_t halt_area;        /* the code position where it halted last */
     uint32_t halt_offset;
+    uint64_t run_from;         /* the code position (area, offset) it runs on from: after a halt, the next one */
     char info[5][64];          /* the last download's project name, version, author, description, profile */
     uint32_t build_time;       /* and its last modification (seconds since 1970) */
 } app_t;
@@ -825,6 +826,9 @@ static void app_set_state(const request *rq, reply *rp, uint32_t state)
 
 static void app_start(const request *rq, reply *rp)
 {
+    app_t *app = request_app(rq);
+    if (app)
+        app->run_from = app->state == APP_HALT ? ((uint64_t)app->halt_area << 32 | app->halt_offset) + 1 : 0;
     app_set_state(rq, rp, APP_RUN);
 }
 
@@ -920,22 +924,33 @@ static int condition_holds(app_t *app, int i)
 /* Application 2/20: the state of the application of the session (node 129, tag 16): node 130 with the
  * result, the application state and the operating state (tag 19: 1 where values are forced; halted, also
  * debugging 1 and breakpoint 2), and where it is halted its position (tag 20: area, offset). A running
- * application that has breakpoints halts at the first of them in its code (the stand-in runs no code, so it
- * gets there at once). */
+ * application that has breakpoints halts at the first of them in its code from where it runs on (after a
+ * halt, the position after it; those before come in the next cycle; the stand-in runs no code, so it gets
+ * there at once); halted, it drops its temporary breakpoints (those of a step) and stays until started. */
 static void app_status(const request *rq, reply *rp)
 {
     span session = find_tag(find_tag(rq->content, 129), 16);
     app_t *app = find_session(get_u32(&session));
     int halt = -1;
-    if (app && (app->state == APP_RUN || app->state == APP_HALT))
+    uint64_t first = 0;
+    if (app && app->state == APP_RUN)
     {
         for (int i = 0; i < app->nbreakpoints; i++)
-            if (condition_holds(app, i) != 1)
-                continue;
-            else if (halt < 0 || app->breakpoints[i].area < app->breakpoints[halt].area
-                || (app->breakpoints[i].area == app->breakpoints[halt].area && app->breakpoints[i].offset < app->breakpoints[halt].offset))
-                halt = i;
-        app->state = halt < 0 ? APP_RUN : APP_HALT;
+        {
+            uint64_t position = (uint64_t)app->breakpoints[i].area << 32 | app->breakpoints[i].offset;
+            position += position < app->run_from ? (uint64_t)1 << 48 : 0;
+            if (condition_holds(app, i) == 1 && (halt < 0 || position < first))
+                halt = i, first = position;
+        }
+        if (halt >= 0)
+        {
+            app->state = APP_HALT;
+            app->halt_area = app->breakpoints[halt].area;
+            app->halt_offset = app->breakpoints[halt].offset;
+            for (int i = app->nbreakpoints - 1; i >= 0; i--)
+                if (app->breakpoints[i].temporary)
+                    app->breakpoints[i] = app->breakpoints[--app->nbreakpoints];
+        }
     }
     uint32_t t = begin_tag(rp, 130);
     uint32_t r = begin_tag(rp, 19);
@@ -946,13 +961,11 @@ static void app_status(const request *rq, reply *rp)
         put_u32(rp, (app->nforces ? 1u : 0u) | (app->state == APP_HALT ? 3u : 0u));
     }
     end_tag(rp, r);
-    if (halt >= 0)
+    if (app && app->state == APP_HALT)
     {
-        app->halt_area = app->breakpoints[halt].area;
-        app->halt_offset = app->breakpoints[halt].offset;
         uint32_t p = begin_tag(rp, 20);
-        put_u16(rp, app->breakpoints[halt].area);
-        put_u32(rp, app->breakpoints[halt].offset);
+        put_u16(rp, app->halt_area);
+        put_u32(rp, app->halt_offset);
         end_tag(rp, p);
     }
     end_tag(rp, t);
@@ -980,14 +993,14 @@ static void app_call_stack(const request *rq, reply *rp)
 
 /* The breakpoint of the request (node 129, tag 18: area, then for a set the count of successors and
  * whether it is temporary, then the offset), its index in the application's list or -1. */
-static int request_breakpoint(app_t *app, const request *rq, int set, uint16_t *area, uint32_t *offset)
+static int request_breakpoint(app_t *app, const request *rq, int set, uint16_t *area, uint32_t *offset, uint32_t *temporary)
 {
     span position = find_tag(find_tag(rq->content, 129), 18);
     *area = (uint16_t)get_number(&position, 2, 1);
     if (set)
     {
         get_number(&position, 2, 1);
-        get_u32(&position);
+        *temporary = get_u32(&position);
     }
     *offset = get_u32(&position);
     for (int i = 0; app && i < app->nbreakpoints; i++)
@@ -1001,8 +1014,8 @@ static void app_set_breakpoint(const request *rq, reply *rp)
 {
     app_t *app = request_app(rq);
     uint16_t area;
-    uint32_t offset;
-    int i = request_breakpoint(app, rq, 1, &area, &offset);
+    uint32_t offset, temporary;
+    int i = request_breakpoint(app, rq, 1, &area, &offset, &temporary);
     if (!app)
         put_u16_tag(rp, TAG_ERROR, E_INVALID_SESSION);
     else if (i < 0 && app->nbreakpoints == (int)(sizeof app->breakpoints / sizeof app->breakpoints[0]))
@@ -1018,7 +1031,9 @@ static void app_set_breakpoint(const request *rq, reply *rp)
             return;
         }
         if (i < 0)
-            i = app->nbreakpoints++;
+            app->breakpoints[i = app->nbreakpoints++].temporary = temporary;
+        else
+            app->breakpoints[i].temporary &= temporary; /* a breakpoint set stays where a step passes */
         app->breakpoints[i].area = area;
         app->breakpoints[i].offset = offset;
         app->breakpoints[i].ncondition = ncondition;
@@ -1037,8 +1052,8 @@ static void app_delete_breakpoint(const request *rq, reply *rp)
 {
     app_t *app = request_app(rq);
     uint16_t area;
-    uint32_t offset;
-    int i = request_breakpoint(app, rq, 0, &area, &offset);
+    uint32_t offset, temporary;
+    int i = request_breakpoint(app, rq, 0, &area, &offset, &temporary);
     if (!app)
         put_u16_tag(rp, TAG_ERROR, E_INVALID_SESSION);
     else if (i >= 0)

@@ -384,6 +384,48 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void StepOverFromTheHaltAtTheFirstStatementHaltsAtTheNext()
+        {
+            Guid pou = _f.P.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\nx : INT;\nEND_VAR\n");
+            IEditorView editor = _f.Open(pou);
+            EditorFrame.Type(editor.Panes[1], "x := x + 1;\nx := 0;");
+            _f.P.Project.ActiveApplication = _f.P.Application;
+            IGateway gateway = Login(_f.P, false, "");
+            PELTELOR.ElreVia.Core.Commands.ICommand login = (PELTELOR.ElreVia.Core.Commands.ICommand)ComponentManager.Singleton.CreateInstance(new Guid("{3A1F6C20-8E4B-4D7A-9B52-0C6E1D2F3A41}"));
+            IOnlineApplication application = SystemInstances.OnlineMgr.GetApplication(_f.P.Application);
+            try
+            {
+                login.ExecuteBatch(login.CreateBatchArguments());
+                BreakpointDialog dialog = new BreakpointDialog();
+                dialog.Initialize(new ObjectId(_f.P.Project.Handle, _f.P.Application), null, true);
+                dialog.Show();
+                Field<Button>(dialog, "_okButton").PerformClick();
+                Assert.True(Manager.SetBreakpoint(dialog.Breakpoint));
+                Assert.True(Manager.EnableBreakpoint(dialog.Breakpoint));
+                application.Start();
+                EditorFrame.Pump();
+                object arrow = Field<object>(OnlineModeOf(editor.Panes[1]), "_currentStatementMarginExtension");
+                Assert.Equal(0, Field<int>(arrow, "_nCurrentLine"));
+
+                // Debug > Step Over: halted at the second statement (it halted at the first again).
+                new StepOverCommand().ExecuteBatch(new string[0]);
+                for (int i = 0; i < 100 && Field<int>(arrow, "_nCurrentLine") == 0; i++)
+                {
+                    EditorFrame.Pump();
+                    System.Threading.Thread.Sleep(20);
+                }
+                Assert.Equal(ApplicationState.Halted, application.ApplicationState);
+                Assert.Equal(1, Field<int>(arrow, "_nCurrentLine"));
+            }
+            finally
+            {
+                if (application.IsLoggedIn)
+                    application.Logout();
+                ((OnlineManager)SystemInstances.OnlineMgr).RemoveGateway(gateway.GatewayGuid);
+            }
+        }
+
+        [Fact]
         public void ToggleBreakpointWithTheCaretInsideTheStatementSetsItsBreakpointAndClearsIt()
         {
             Guid pou = _f.P.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\nx : INT;\nEND_VAR\n");

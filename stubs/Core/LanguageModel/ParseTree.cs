@@ -158,10 +158,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         /// <summary>The stand-in keeps no source positions.</summary>
         public ISourcePosition Position { get; set; }
 
-        public int[] Successors
-        {
-            get { return new int[0]; }
-        }
+        /// <summary>The indices (in its POU's breakpoint list) of the positions that run next: the stand-in
+        /// runs the statements in their order, so the next one (none after the last).</summary>
+        public int[] Successors { get; internal set; }
 
         public IStepInPosition[] StepInSuccessors
         {
@@ -177,6 +176,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         public BreakpointList(IEnumerable<IBreakpoint> breakpoints)
         {
             m_breakpoints = breakpoints.ToList();
+            for (int i = 0; i < m_breakpoints.Count; i++)
+                if (m_breakpoints[i] is Breakpoint)
+                    ((Breakpoint)m_breakpoints[i]).Successors = i + 1 < m_breakpoints.Count ? new[] { i + 1 } : new int[0];
         }
 
         public IBreakpoint GetByCodePosition(int nOffset)
