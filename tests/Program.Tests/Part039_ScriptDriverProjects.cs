@@ -112,6 +112,21 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void TestPlcAddedByAScriptHasItsApplicationWithLibraryAdministration()
+        {
+            Platform.Start();
+            ((PELTELOR.ElreVia.DeviceObject.IDeviceRepository)SystemInstances.Get(typeof(PELTELOR.ElreVia.DeviceObject.IDeviceRepository).FullName))
+                .ImportDevice(Path.Combine(Platform.BinFolder, "Data", "Devices", "TestPlc.devdesc.xml"), null);
+            List<string> texts = RunInProcess(
+                "proj = projects.create(folder + '/T.project', True)\n" +
+                "proj.add('PLC', 4096, '1000 0001', '1.0.0.0', None)\n" +
+                "print([c.get_name(False) for c in proj.find('Application', True)[0].get_children(False)])\n" +
+                "proj.close()\n");
+
+            Assert.Equal(new[] { "['Library Administration']" }, texts.ToArray());
+        }
+
+        [Fact]
         public void CompiledLibraryOfAProjectThatIsNotPrimaryIsRefused()
         {
             List<string> texts = RunInProcess(

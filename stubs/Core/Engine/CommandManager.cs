@@ -115,6 +115,7 @@ namespace PELTELOR.ElreVia.Core.Engine
                 CommitEditors();
                 CommandExecuting?.Invoke(this, new CommandExecutingEventArgs(commandGuid));
                 command.ExecuteBatch(arguments ?? new string[0]);
+                (SystemInstances.LanguageModelMgr as LanguageModel.LanguageModelManager)?.ReadAddedObjects();
                 CommandExecuted?.Invoke(this, new CommandExecutedEventArgs(commandGuid, false));
             }
             catch (Exception exception)

@@ -493,8 +493,9 @@ namespace PELTELOR.ElreVia.Core.Engine
                 string stFolder = System.IO.Path.GetDirectoryName(stFullPath);
                 Directory.CreateDirectory(stFolder);
                 string stTempPath = stFullPath + ".tmp";
-                // What the open editors hold goes into the objects first.
+                // What the open editors hold goes into the objects first, and the added objects are read.
                 SystemInstances.Engine.EditorManager.SaveAllEditors(true);
+                (SystemInstances.LanguageModelMgr as LanguageModel.LanguageModelManager)?.ReadAddedObjects();
                 using (FileStream stream = File.Create(stTempPath))
                 {
                     ObjectMgr.SaveProject(Handle, stream, stFullPath);

@@ -100,18 +100,38 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             }
         }
 
+        /// <summary>The added objects not read yet.</summary>
+        private readonly System.Collections.Generic.List<ObjectEventArgs> _addedObjects = new System.Collections.Generic.List<ObjectEventArgs>();
+
         /// <summary>An added object's signatures come through the frame's message loop, after whoever added it is
         /// done (the platform's parser reads it in the background): the POU factory, told of its new POU after the
         /// add, waits for that POU's signature (else it waits on into a later project with the same POU). It is read
         /// with no listener too, as the parser reads it: an application of a device added in the frame puts in its
-        /// implicit libraries (its Library Administration) then, not at the first menu that asks for its context.</summary>
+        /// implicit libraries (its Library Administration) then, not at the first menu that asks for its context.
+        /// Where the frame's thread is busy (a script) or there is no frame, ReadAddedObjects reads them when a
+        /// command executed is done and before a project is saved.</summary>
         private void OnObjectAdded(ObjectEventArgs e)
         {
-            SystemInstances.Engine.InvokeInPrimaryThread(new Action(() =>
-            {
-                if (SystemInstances.ObjectMgr.ExistsProject(e.ProjectHandle) && SystemInstances.ObjectMgr.ExistsObject(e.ProjectHandle, e.ObjectGuid))
-                    OnObjectChanged(e, true);
-            }), new object[0], true);
+            lock (_addedObjects)
+                _addedObjects.Add(e);
+            if (SystemInstances.Engine.Frame != null)
+                SystemInstances.Engine.InvokeInPrimaryThread(new Action(() => ReadAddedObject(e)), new object[0], true);
+        }
+
+        /// <summary>Reads the objects added and not read yet (and those added while they are read).</summary>
+        internal void ReadAddedObjects()
+        {
+            while (_addedObjects.Count > 0)
+                ReadAddedObject(_addedObjects[0]);
+        }
+
+        private void ReadAddedObject(ObjectEventArgs e)
+        {
+            lock (_addedObjects)
+                if (!_addedObjects.Remove(e))
+                    return;
+            if (SystemInstances.ObjectMgr.ExistsProject(e.ProjectHandle) && SystemInstances.ObjectMgr.ExistsObject(e.ProjectHandle, e.ObjectGuid))
+                OnObjectChanged(e, true);
         }
 
         private void OnObjectChanged(ObjectEventArgs e, bool bAdded = false)
