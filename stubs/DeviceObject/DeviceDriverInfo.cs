@@ -99,10 +99,11 @@ namespace PELTELOR.ElreVia.DeviceObject
             return (long)position;
         }
 
-        /// <summary>The descriptions of the stand-in let no application be chosen.</summary>
+        /// <summary>A controller's application for its I/Os is chosen on its PLC Settings page, whose bus cycle
+        /// tasks are those of that application.</summary>
         public bool CanSetIoApplication
         {
-            get { return false; }
+            get { return true; }
         }
 
         public bool UpdateIOsInStop

@@ -26,7 +26,7 @@ namespace Program.Tests
         private static readonly Guid GUID_ADDDEVICE = new Guid("{B3FFC7BE-394A-4e9c-8E85-2FE445849EF6}");
 
         private readonly string _stFolder = Path.Combine(Path.GetTempPath(), "p130_" + Guid.NewGuid().ToString("N"));
-        private readonly IProject _project;
+        private IProject _project;
         private readonly MessageRecorder _messages = new MessageRecorder();
         private readonly IMessageService _originalMessages;
         private readonly IGateway _gateway;
@@ -332,6 +332,20 @@ namespace Program.Tests
             updateIo.Checked = true;
 
             Assert.True(((IDriverInfo4)((IDeviceObject2)Device(plc)).DriverInfo).UpdateIOsInStop);
+        }
+
+        [Fact]
+        public void PlcSettingsPageOffersTheTaskOfTheApplicationAsBusCycleTask()
+        {
+            using (TaskProject tasks = new TaskProject())
+            {
+                _project = tasks.Project;
+                tasks.Add(TaskProject.TaskConfigFactory, tasks.Application, "Task Configuration");
+                PLCOptionsPage page = Open(SystemInstances.ObjectMgr.GetAllObjects(_project.Handle, "PLC").Single()).PlcOptionsPage;
+                ComboBox busCycle = (ComboBox)typeof(PLCOptionsPage).GetField("_cbBusCycle", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(page);
+
+                Assert.Contains("Task", busCycle.Items.Cast<object>().Select(item => item.ToString()));
+            }
         }
 
         [Fact]
