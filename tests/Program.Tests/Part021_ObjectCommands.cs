@@ -235,6 +235,40 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void ExportDialogOpensAtTheSamePlaceEachTime()
+        {
+            using (LanguageObjectProject p = new LanguageObjectProject())
+            using (MainFrame frame = new MainFrame())
+            {
+                SystemInstances.Engine.Frame = frame;
+                frame.Show();
+                System.Collections.Generic.List<System.Drawing.Point> places = new System.Collections.Generic.List<System.Drawing.Point>();
+                Timer timer = new Timer { Interval = 300 };
+                timer.Tick += (s, e) =>
+                {
+                    Form dialog = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal);
+                    if (dialog == null || !dialog.Visible)
+                        return;
+                    places.Add(dialog.Location);
+                    dialog.DialogResult = DialogResult.Cancel;
+                };
+                timer.Start();
+                try
+                {
+                    ((ICommand)ComponentManager.Singleton.CreateInstance(ExportCommand)).ExecuteBatch(new[] { "false" });
+                    ((ICommand)ComponentManager.Singleton.CreateInstance(ExportCommand)).ExecuteBatch(new[] { "false" });
+                }
+                finally
+                {
+                    timer.Dispose();
+                    SystemInstances.Engine.Frame = null;
+                }
+                Assert.Equal(2, places.Count);
+                Assert.Equal(places[0], places[1]);
+            }
+        }
+
+        [Fact]
         public void SetActiveApplicationIsOfferedOnlyForApplications()
         {
             Platform.Start();
