@@ -3,7 +3,7 @@
 // "<device>.<application>", then options (online-change=try|force|never, delete-old-apps,
 // stay-logged-in, omit-result-dialog). It logs in to the application through the online manager
 // (153) and downloads it where the device does not have it (creating it there first) or, online change
-// refused, has other code.
+// refused, has other code, then tells the online user interface (stubs/OnlineUI).
 using System;
 using System.Drawing;
 using System.Linq;
@@ -14,6 +14,7 @@ using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Online;
 using PELTELOR.ElreVia.ApplicationObject;
 using PELTELOR.ElreVia.DeviceObject;
+using PELTELOR.ElreVia.OnlineUI;
 
 namespace PELTELOR.ElreVia.OnlineCommands
 {
@@ -59,13 +60,17 @@ namespace PELTELOR.ElreVia.OnlineCommands
                 // Logged in to code of the device: with online change "never" the project's code replaces it.
                 if (stOnlineChange == "never")
                     application.Download(false);
-                return;
             }
-            // The device lacks the application: it is created there, logged in to, and downloaded.
-            ((IOnlineApplication15)application).CreateAppOnDevice(null);
-            if (!application.Login(false))
-                throw new InvalidOperationException("The device refused the login to " + arguments[0] + ".");
-            application.Download(false);
+            else
+            {
+                // The device lacks the application: it is created there, logged in to, and downloaded.
+                ((IOnlineApplication15)application).CreateAppOnDevice(null);
+                if (!application.Login(false))
+                    throw new InvalidOperationException("The device refused the login to " + arguments[0] + ".");
+                application.Download(false);
+            }
+            // The application's open editors show it online, as after the frame's Login.
+            ((IOnlineUIServices3)ComponentManager.Singleton.InstanceFactory.GetSystemInstance(typeof(IOnlineUIServices).FullName)).Login(applicationGuid);
         }
 
         /// <summary>The application of the primary project whose device-prefixed name ("PLC.Application") is given.</summary>

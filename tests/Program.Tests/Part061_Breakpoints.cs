@@ -298,6 +298,32 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void MultipleDownloadOfTheOnlineMenuShowsTheOpenStEditorOnline()
+        {
+            Guid pou = _f.P.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\nx : INT;\nEND_VAR\n");
+            IEditorView editor = _f.Open(pou);
+            EditorFrame.Type(editor.Panes[1], "x := x + 1;");
+            _f.P.Project.ActiveApplication = _f.P.Application;
+            IGateway gateway = Login(_f.P, false, "");
+            PELTELOR.ElreVia.Core.Commands.ICommand download = (PELTELOR.ElreVia.Core.Commands.ICommand)ComponentManager.Singleton.CreateInstance(new Guid("{FE09B175-5F71-413a-B5ED-253520184B64}"));
+            IOnlineApplication application = SystemInstances.OnlineMgr.GetApplication(_f.P.Application);
+            try
+            {
+                download.ExecuteBatch(download.CreateBatchArguments());
+                Assert.True(application.IsLoggedIn);
+                EditorFrame.Pump();
+                // Logged in, the open editor shows the program's instance (it stayed offline).
+                Assert.Equal("PLC.Application.PLC_PRG", OnlineModeOf(editor.Panes[1]).OnlineState.InstancePath);
+            }
+            finally
+            {
+                if (application.IsLoggedIn)
+                    application.Logout();
+                ((OnlineManager)SystemInstances.OnlineMgr).RemoveGateway(gateway.GatewayGuid);
+            }
+        }
+
+        [Fact]
         public void LoginOfTheFrameShowsTheLiveValueOfXInTheOpenStEditorUntilLogout()
         {
             Guid pou = _f.P.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\nx : INT;\nEND_VAR\n");
