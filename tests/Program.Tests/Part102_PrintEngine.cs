@@ -255,6 +255,23 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void DocumentDialogOpensAtTheSamePlaceEachTime()
+        {
+            List<System.Drawing.Point> places = new List<System.Drawing.Point>();
+            for (int i = 0; i < 2; i++)
+            {
+                WhenShown("DocumentProjectDialog", form =>
+                {
+                    places.Add(form.Location);
+                    form.DialogResult = DialogResult.Cancel;
+                });
+                SystemInstances.Engine.CommandManager.GetBatchCommand(new[] { "print", "document" }).ExecuteBatch(new string[0]);
+            }
+            Assert.Equal(2, places.Count);
+            Assert.Equal(places[0], places[1]);
+        }
+
+        [Fact]
         public void DocumentPrintedToFileDrawsEachPageAtItsMargin()
         {
             Guid p1 = _f.P.AddPou("P1", "PROGRAM P1\nVAR\n\tx : INT;\nEND_VAR\n");
