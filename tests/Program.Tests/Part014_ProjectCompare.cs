@@ -459,6 +459,33 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void TheCompareDialogOpensAtTheSamePlaceEachTime()
+        {
+            using (EditorFrame f = new EditorFrame())
+            {
+                f.P.Project.Save();
+                ICommand command = (ICommand)PELTELOR.ElreVia.Core.Components.ComponentManager.Singleton.CreateInstance(CompareCommand);
+                System.Collections.Generic.List<System.Drawing.Point> places = new System.Collections.Generic.List<System.Drawing.Point>();
+                using (Timer timer = new Timer { Interval = 200 })
+                {
+                    timer.Tick += (s, e) =>
+                    {
+                        Form dialog = Application.OpenForms.Cast<Form>().LastOrDefault(d => d.Modal);
+                        if (dialog == null || !dialog.Visible)
+                            return;
+                        places.Add(dialog.Location);
+                        dialog.DialogResult = DialogResult.Cancel;
+                    };
+                    timer.Start();
+                    command.CreateBatchArguments();
+                    command.CreateBatchArguments();
+                }
+                Assert.Equal(2, places.Count);
+                Assert.Equal(places[0], places[1]);
+            }
+        }
+
+        [Fact]
         public void TheCompareDialogRefusesAMissingFileAndStaysOpenWithItThenTakesAnExistingOne()
         {
             using (EditorFrame f = new EditorFrame())
