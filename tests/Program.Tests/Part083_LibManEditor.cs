@@ -43,6 +43,13 @@ namespace Program.Tests
         }
 
         /// <summary>The texts of all cells of the model's nodes.</summary>
+        /// <summary>The row of MyLib (the application's implicit libraries are listed beside it).</summary>
+        static TreeTableViewNode MyLibRow(TreeTableView tree)
+        {
+            return Enumerable.Range(0, tree.VisibleRowCount).Select(tree.GetNodeAtRow)
+                .First(n => tree.Model.GetColumnRenderer(0).GetStringRepresentation(n, 0).Contains("MyLib"));
+        }
+
         internal static List<string> Texts(ITreeTableModel model)
         {
             List<string> texts = new List<string>();
@@ -115,7 +122,7 @@ namespace Program.Tests
                 "projects.primary.find('Application', True)[0].get_library_manager().add_library(installed.displayname)\n");
             LibManControl editor = Assert.IsType<LibManControl>(_frame.Open(_frame.P.Child(_frame.P.Application, "Library Administration")));
             TreeTableView tree = Field<TreeTableView>(editor, "_libraryTree");
-            tree.Nodes[0].Selected = true;
+            MyLibRow(tree).Selected = true;
 
             // The simplified handling (083's default) shows the namespace dialog, laid out from its resources.
             string stTitle = null;
@@ -153,7 +160,7 @@ namespace Program.Tests
                 "projects.primary.find('Application', True)[0].get_library_manager().add_library(installed.displayname)\n");
             Guid libMan = _frame.P.Child(_frame.P.Application, "Library Administration");
             LibManControl editor = Assert.IsType<LibManControl>(_frame.Open(libMan));
-            Field<TreeTableView>(editor, "_libraryTree").Nodes[0].Selected = true;
+            MyLibRow(Field<TreeTableView>(editor, "_libraryTree")).Selected = true;
             EventHandler idle = (s, e) =>
             {
                 SimplePropertiesDialog dialog = Application.OpenForms.OfType<SimplePropertiesDialog>().FirstOrDefault(f => f.Visible);
