@@ -281,5 +281,23 @@ namespace Program.Tests
             Assert.Equal(centres[0], centres[1]);
             Assert.True(Math.Abs(centres[0].X - frameCentre.X) < 20 && Math.Abs(centres[0].Y - frameCentre.Y) < 20, centres[0] + " " + frameCentre);
         }
+
+        [Fact]
+        public void LoginDialogOpensAtTheSamePlaceEachTime()
+        {
+            SystemInstances.Engine.Projects.CreateProject(_stFolder, "Place", ProjectAttributes.Primary);
+            ICommand login = (ICommand)ComponentManager.Singleton.CreateInstance(LoginCommandGuid);
+            _frame.Show();
+            List<System.Drawing.Point> places = new List<System.Drawing.Point>();
+            Action<Form> close = dialog =>
+            {
+                places.Add(dialog.Location);
+                dialog.DialogResult = DialogResult.Cancel;
+            };
+            WithDialogs(() => login.CreateBatchArguments(), Answer<PlainLoginDialog>(close));
+            WithDialogs(() => login.CreateBatchArguments(), Answer<PlainLoginDialog>(close));
+            Assert.Equal(2, places.Count);
+            Assert.Equal(places[0], places[1]);
+        }
     }
 }
