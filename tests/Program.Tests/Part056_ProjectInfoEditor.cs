@@ -176,5 +176,32 @@ namespace Program.Tests
                 Assert.Contains("Global Variable List: 1", rows);
             }
         }
+
+        [Fact]
+        public void CategoriesDialogOpensAtTheSamePlaceEachTime()
+        {
+            // Project Information, Summary: "..." of Categories twice, each time cancelled.
+            SystemInstances.Engine.Projects.CreateProject(_stFolder, "Categories", ProjectAttributes.Primary);
+            _frame.Show();
+            List<System.Drawing.Point> places = new List<System.Drawing.Point>();
+            Form seen = null;
+            RunWithDialog((ICommand)ComponentManager.Singleton.CreateInstance(ProjectInfoCommand), dialog =>
+            {
+                if (dialog.GetType().Name == "LibraryCategoriesDialog")
+                {
+                    if (dialog == seen || !dialog.Visible)
+                        return;
+                    seen = dialog;
+                    places.Add(dialog.Location);
+                    dialog.DialogResult = DialogResult.Cancel;
+                }
+                else if (places.Count < 2)
+                    dialog.BeginInvoke(new Action(() => Field<Button>(dialog, "_categoriesButton").PerformClick()));
+                else
+                    dialog.DialogResult = DialogResult.Cancel;
+            });
+            Assert.Equal(2, places.Count);
+            Assert.Equal(places[0], places[1]);
+        }
     }
 }
