@@ -96,24 +96,27 @@ namespace Program.Tests
             return new KeyValuePair<Type, Action<Form>>(typeof(T), answer);
         }
 
+        /// <summary>Shows the Users and Groups page of the Project Settings dialog and presses its Add.</summary>
+        static void PressAddUser(Form dialog)
+        {
+            foreach (DictionaryEntry entry in Field<Hashtable>(dialog, "_editors"))
+            {
+                if (entry.Value is UsersAndGroupsOptionEditor)
+                    ((TreeTableViewNode)entry.Key).Selected = true;
+            }
+            Application.DoEvents();
+            Control page = Field<Panel>(dialog, "_panel").Controls.Cast<Control>().Single();
+            Assert.IsType<UsersAndGroupsOptionControl>(page);
+            // The user dialog opens after this tick, its own modal loop answered by the timer.
+            dialog.BeginInvoke(new Action(() => Field<Button>(page, "_addUserButton").PerformClick()));
+        }
+
         /// <summary>Adds the user on the Users and Groups page of Project Settings and presses OK.</summary>
         static void AddUserInProjectSettings(string stName, string stPassword)
         {
             ICommand settings = (ICommand)ComponentManager.Singleton.CreateInstance(WorkspaceCommand);
             WithDialogs(() => settings.ExecuteBatch(new string[0]),
-                Answer<Form>(dialog =>
-                {
-                    foreach (DictionaryEntry entry in Field<Hashtable>(dialog, "_editors"))
-                    {
-                        if (entry.Value is UsersAndGroupsOptionEditor)
-                            ((TreeTableViewNode)entry.Key).Selected = true;
-                    }
-                    Application.DoEvents();
-                    Control page = Field<Panel>(dialog, "_panel").Controls.Cast<Control>().Single();
-                    Assert.IsType<UsersAndGroupsOptionControl>(page);
-                    // The user dialog opens after this tick, its own modal loop answered by the timer.
-                    dialog.BeginInvoke(new Action(() => Field<Button>(page, "_addUserButton").PerformClick()));
-                }),
+                Answer<Form>(PressAddUser),
                 Answer<UserDialog>(dialog =>
                 {
                     Field<TextBox>(dialog, "_nameTextBox").Text = stName;
@@ -296,6 +299,25 @@ namespace Program.Tests
             };
             WithDialogs(() => login.CreateBatchArguments(), Answer<PlainLoginDialog>(close));
             WithDialogs(() => login.CreateBatchArguments(), Answer<PlainLoginDialog>(close));
+            Assert.Equal(2, places.Count);
+            Assert.Equal(places[0], places[1]);
+        }
+
+        [Fact]
+        public void AddUserDialogOpensAtTheSamePlaceEachTime()
+        {
+            SystemInstances.Engine.Projects.CreateProject(_stFolder, "Place", ProjectAttributes.Primary);
+            ICommand settings = (ICommand)ComponentManager.Singleton.CreateInstance(WorkspaceCommand);
+            _frame.Show();
+            List<System.Drawing.Point> places = new List<System.Drawing.Point>();
+            for (int i = 0; i < 2; i++)
+            {
+                WithDialogs(() => settings.ExecuteBatch(new string[0]), Answer<Form>(PressAddUser), Answer<UserDialog>(dialog =>
+                {
+                    places.Add(dialog.Location);
+                    dialog.DialogResult = DialogResult.Cancel;
+                }));
+            }
             Assert.Equal(2, places.Count);
             Assert.Equal(places[0], places[1]);
         }
