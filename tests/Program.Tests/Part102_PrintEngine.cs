@@ -426,6 +426,25 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void PageSetupWithoutStoredSettingsSelectsThePrintersDefaultPaperSourceAndQuality()
+        {
+            // No stored page, and Mono's printers read anew (it keeps a printer's defaults only from its first reading).
+            SystemInstances.OptionStorage.GetRootKey(OptionRoot.User).CreateSubKey("{A50130B7-7601-4571-8749-3172B739A380}").DeleteValue("PageSettings");
+            foreach (object printer in ((Hashtable)typeof(System.Drawing.Printing.PrinterSettings).Assembly.GetType("System.Drawing.Printing.PrintingServicesUnix").GetField("installed_printers", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Values)
+                printer.GetType().GetField("Settings", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).SetValue(printer, null);
+            string[] selected = null;
+            WhenShown("WorkspaceEditor", form =>
+            {
+                EditorFrame.Pump();
+                PrintOptionControl page = Descendants(form).OfType<PrintOptionControl>().First();
+                selected = new[] { "_formatComboBox", "_sourceComboBox", "_qualityComboBox" }.Select(f => string.Concat(((ComboBox)typeof(PrintOptionControl).GetField(f, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(page)).SelectedItem)).ToArray();
+                form.DialogResult = DialogResult.Cancel;
+            });
+            SystemInstances.Engine.CommandManager.GetBatchCommand(new[] { "print", "pagesetup" }).ExecuteBatch(new string[0]);
+            Assert.Equal(new[] { "A4", "Automatic", "300 x 300 dpi" }, selected);
+        }
+
+        [Fact]
         public void PageSetupOkKeepsThePageSettings()
         {
             System.Drawing.Printing.PageSettings original;

@@ -18,6 +18,8 @@ namespace PELTELOR.ElreVia.Core.Printing
     {
         internal const string PrinterName = "ElreVia_Printer";
 
+        // System.Drawing cuts each paper dimension (points * 100 / 72) to whole hundredths of an inch and
+        // knows A4 only as 827 x 1169, so A4's width is 595.5 points here (595 would make a custom 826).
         private const string Ppd =
             "*PPD-Adobe: \"4.3\"\n" +
             "*FormatVersion: \"4.3\"\n" +
@@ -32,11 +34,15 @@ namespace PELTELOR.ElreVia.Core.Printing
             "*PageSize A4/A4: \"<</PageSize[595 842]>>setpagedevice\"\n" +
             "*PageSize Letter/US Letter: \"<</PageSize[612 792]>>setpagedevice\"\n" +
             "*CloseUI: *PageSize\n" +
+            "*OpenUI *InputSlot/Media Source: PickOne\n" +
+            "*DefaultInputSlot: Auto\n" +
+            "*InputSlot Auto/Automatic: \"\"\n" +
+            "*CloseUI: *InputSlot\n" +
             "*DefaultImageableArea: A4\n" +
             "*ImageableArea A4/A4: \"18 36 577 806\"\n" +
             "*ImageableArea Letter/US Letter: \"18 36 594 756\"\n" +
             "*DefaultPaperDimension: A4\n" +
-            "*PaperDimension A4/A4: \"595 842\"\n" +
+            "*PaperDimension A4/A4: \"595.5 842\"\n" +
             "*PaperDimension Letter/US Letter: \"612 792\"\n" +
             "*OpenUI *Resolution/Resolution: PickOne\n" +
             "*DefaultResolution: 300dpi\n" +
