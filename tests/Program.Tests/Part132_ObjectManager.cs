@@ -111,6 +111,24 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void UndoRightAfterACompoundActionWithoutActionsTakesBackNothing()
+        {
+            // As the Devices tree rolls back a drag whose drop made no change.
+            int h = SystemInstances.Engine.Projects.CreateProject(_stFolder, "EmptyGroup", ProjectAttributes.Primary).Handle;
+            IUndoManager undo = ObjectMgr.GetUndoManager(h);
+            Guid g = Add(h, "First", "a", 1);
+            ObjectMgr.RenameObject(h, g, "Second");
+
+            undo.BeginCompoundAction("Drag and drop");
+            undo.EndCompoundAction();
+            undo.Undo();
+
+            Assert.Equal("Second", ObjectMgr.GetMetaObjectStub(h, g).Name);
+            undo.Undo();
+            Assert.Equal("First", ObjectMgr.GetMetaObjectStub(h, g).Name);
+        }
+
+        [Fact]
         public void SavedProjectOpensAgainWithTheObjectsAndTheirFields()
         {
             IProject project = SystemInstances.Engine.Projects.CreateProject(_stFolder, "RoundTrip", ProjectAttributes.Primary);

@@ -29,6 +29,11 @@ namespace PELTELOR.ElreVia.Controls.Controls
             _listView.KeyDown += OnListViewKeyDown;
             // A row dragged with the mouse is a drag of the selected nodes.
             _listView.ItemDrag += (s, e) => OnNodeDrag(SelectedNodes.ToArray(), e.Button);
+            // Drops land on the list: they are the tree table's (where it allows drops).
+            _listView.DragEnter += (s, e) => OnDragEnter(e);
+            _listView.DragOver += (s, e) => OnDragOver(e);
+            _listView.DragDrop += (s, e) => OnDragDrop(e);
+            _listView.DragLeave += (s, e) => OnDragLeave(e);
             // Mono's list leaves its header blank where the columns were made while it was hidden: made again once shown.
             _listView.VisibleChanged += (s, e) => { if (_bColumnsWhileHidden && _listView.Visible) RebuildColumns(); };
             Controls.Add(_listView);
@@ -38,6 +43,12 @@ namespace PELTELOR.ElreVia.Controls.Controls
         }
 
         public event EventHandler SelectionChanged;
+
+        public override bool AllowDrop
+        {
+            get { return base.AllowDrop; }
+            set { base.AllowDrop = _listView.AllowDrop = value; }
+        }
 
         private bool _bRebuilding;
 

@@ -26,6 +26,8 @@ namespace PELTELOR.ElreVia.ObjectManager
 		private int _nCompoundDepth;
 		private bool _bInUndo;
 		private bool _bInRedo;
+		// The last step was a compound action without actions: the next Undo takes back nothing.
+		private bool _bEmptyCompoundLast;
 		// Position (number of done steps) at the last save; -1 if that state can't be reached again.
 		private int _nSavePoint;
 
@@ -58,6 +60,7 @@ namespace PELTELOR.ElreVia.ObjectManager
 				throw new ArgumentNullException("action");
 			if (_bInUndo || _bInRedo)
 				return;
+			_bEmptyCompoundLast = false;
 			if (_compound != null)
 			{
 				_compound.Actions.Add(action);
@@ -116,6 +119,7 @@ namespace PELTELOR.ElreVia.ObjectManager
 				return;
 			Step step = _compound;
 			_compound = null;
+			_bEmptyCompoundLast = step.Actions.Count == 0;
 			if (step.Actions.Count > 0)
 			{
 				if (string.IsNullOrEmpty(step.Description))
@@ -144,6 +148,11 @@ namespace PELTELOR.ElreVia.ObjectManager
 		public object Undo()
 		{
 			object lastResult = null;
+			if (_bEmptyCompoundLast && _compound == null)
+			{
+				_bEmptyCompoundLast = false;
+				return lastResult;
+			}
 			if (!CanUndo)
 				return lastResult;
 			Step step = _undoStack[_undoStack.Count - 1];
@@ -177,6 +186,7 @@ namespace PELTELOR.ElreVia.ObjectManager
 			object lastResult = null;
 			if (!CanRedo)
 				return lastResult;
+			_bEmptyCompoundLast = false;
 			Step step = _redoStack[_redoStack.Count - 1];
 			_redoStack.RemoveAt(_redoStack.Count - 1);
 			_bInRedo = true;
@@ -234,6 +244,7 @@ namespace PELTELOR.ElreVia.ObjectManager
 			_redoStack.Clear();
 			_compound = null;
 			_nCompoundDepth = 0;
+			_bEmptyCompoundLast = false;
 			_nSavePoint = bDirty ? -1 : 0;
 		}
 
