@@ -31,7 +31,7 @@ namespace PELTELOR.ElreVia.ProjectCompare
 			return ValuesEqual(leftProperty, rightProperty, bIgnoreWhitespace, bIgnoreComments, bIgnoreProperties);
 		}
 
-		private static bool ValuesEqual(object left, object right, bool bIgnoreWhitespace, bool bIgnoreComments, bool bIgnoreProperties)
+		internal static bool ValuesEqual(object left, object right, bool bIgnoreWhitespace, bool bIgnoreComments, bool bIgnoreProperties)
 		{
 			if (left == null || right == null)
 				return left == null && right == null;

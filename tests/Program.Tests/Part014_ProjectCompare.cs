@@ -534,5 +534,20 @@ namespace Program.Tests
                 Assert.Equal(new[] { "FILE", f.P.Project.Path }, args.Take(2).ToArray());
             }
         }
+
+        [Fact]
+        public void APouWhoseTextsAreThoseOfTheOtherFileComparesEqual()
+        {
+            using (EditorFrame f = new EditorFrame())
+            using (new Messages())
+            {
+                Guid pou = f.P.AddPou("Counter", "PROGRAM Counter\nVAR\n\tx : INT;\nEND_VAR");
+                string stOther = OtherFile(f, pou, "x := 1;\nx := 2;", "x := 1;", "H.project");
+                // The body typed again as the other file has it: separate but equal objects.
+                SetBody(f.P.Project.Handle, pou, "x := 1;\nx := 2;");
+
+                Assert.Equal(0, Compare(f, stOther, false).ChangesCount);
+            }
+        }
     }
 }
