@@ -52,7 +52,7 @@ namespace PELTELOR.ElreVia.PrintEngine
 					string stChapter = GetChapterNameForObject(nProjectHandle, objectGuid);
 					if (_progress != null)
 						_progress.TaskProgress(stChapter);
-					IEditorView view = CreatePrintableView(mos);
+					object view = CreatePrintableView(mos);
 					if (view == null)
 						continue;
 					try
@@ -70,12 +70,13 @@ namespace PELTELOR.ElreVia.PrintEngine
 						using (Brush brush = new SolidBrush(Color.Black))
 							_page.Graphics.DrawString(mos.Name, headingFont, brush, _page.Rest.Location);
 						Consume(nHeadingHeight);
-						PrintView(view);
+						PrintView(view, stChapter);
 					}
 					finally
 					{
-						if (view.Control != null)
-							view.Control.Dispose();
+						System.Windows.Forms.Control control = view is IModalEditorView ? ((IModalEditorView)view).Form : ((IEditorView)view).Control;
+						if (control != null)
+							control.Dispose();
 					}
 				}
 			}
@@ -122,18 +123,25 @@ namespace PELTELOR.ElreVia.PrintEngine
 		}
 
 		/// <summary>
-		/// A view of the object's printable editor view factory, set to the object; null when the
-		/// object has none.
+		/// A view of the object's printable editor view factory (an editor view, or a modal editor
+		/// view such as Project Information's), set to the object; null when the object has none.
 		/// </summary>
-		private static IEditorView CreatePrintableView(IMetaObjectStub mos)
+		private static object CreatePrintableView(IMetaObjectStub mos)
 		{
 			Guid factoryGuid = Common.GetPrintableEditorViewFactory(mos);
 			if (factoryGuid == Guid.Empty)
 				return null;
-			IModelessEditorViewFactory factory = SystemInstances.Engine.Frame.ViewFactoryManager.GetEditorViewFactory(factoryGuid) as IModelessEditorViewFactory;
-			if (factory == null)
+			IEditorViewFactory factory = SystemInstances.Engine.Frame.ViewFactoryManager.GetEditorViewFactory(factoryGuid);
+			if (factory is IModalEditorViewFactory)
+			{
+				IModalEditorView modal = ((IModalEditorViewFactory)factory).Create();
+				modal.Editor.SetObject(mos.ProjectHandle, mos.ObjectGuid);
+				modal.Editor.Reload();
+				return modal;
+			}
+			if (!(factory is IModelessEditorViewFactory))
 				return null;
-			IEditorView view = factory.Create();
+			IEditorView view = ((IModelessEditorViewFactory)factory).Create();
 			if (view == null)
 				return null;
 			if (!(view is IPrintable) && !(view is IPrintableEx))
@@ -163,7 +171,7 @@ namespace PELTELOR.ElreVia.PrintEngine
 			return nLevel;
 		}
 
-		private void PrintView(IEditorView view)
+		private void PrintView(object view, string stChapter)
 		{
 			IPrintPainterEx printPainter;
 			if (view is IPrintable)
@@ -183,7 +191,6 @@ namespace PELTELOR.ElreVia.PrintEngine
 				bMorePages = printPainter.PrintPage(printContext, out nConsumedHeight);
 				if (bMorePages)
 				{
-					string stChapter = _metafilePathToFirstChapter[_page.Path];
 					NewPage();
 					AddChapter(stChapter);
 				}

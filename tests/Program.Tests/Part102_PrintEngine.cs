@@ -304,6 +304,52 @@ namespace Program.Tests
             }
         }
 
+        /// <summary>The text of each page (header and footer: the content is drawn as an image) of File > Document of the
+        /// objects, printed to a file.</summary>
+        string[] DocumentPages(params Guid[] objects)
+        {
+            string stFile = Path.Combine(Path.GetTempPath(), "document_" + Guid.NewGuid().ToString("N") + ".ps");
+            Timer timer = null;
+            WhenShown("DocumentProjectDialog", form =>
+            {
+                INavigatorControl2 navigator = Navigator(form);
+                navigator.CheckedSVNodes = navigator.AllSVNodes.Where(n => objects.Contains(n.ObjectGuid)).ToArray();
+                timer = WhenPrintedToFile(stFile);
+                ((Button)form.AcceptButton).PerformClick();
+            });
+            SystemInstances.Engine.CommandManager.GetBatchCommand(new[] { "print", "document" }).ExecuteBatch(new string[0]);
+            timer.Stop();
+            int nPages = Ghostscript("-sDEVICE=bbox", stFile).Split('\n').Count(l => l.StartsWith("%%HiResBoundingBox:"));
+            string[] pages = Enumerable.Range(1, nPages).Select(n => Ghostscript("-sDEVICE=txtwrite -dFirstPage=" + n + " -dLastPage=" + n, stFile)).ToArray();
+            File.Delete(stFile);
+            Assert.Equal(new string[0], _messages.Errors);
+            return pages;
+        }
+
+        /// <summary>File > Document of two POUs, the second going on to further pages: those are headed with the second
+        /// POU (they were headed with the first chapter of the page before, the first POU).</summary>
+        [Fact]
+        public void DocumentHeadsAContinuedPageWithItsObject()
+        {
+            Guid p1 = _f.P.AddPou("A_Short", "PROGRAM A_Short\nVAR\n\tx : INT;\nEND_VAR\n");
+            Guid p2 = _f.P.AddPou("B_Long", "PROGRAM B_Long\nVAR\n" + string.Concat(Enumerable.Range(0, 300).Select(i => "\tv" + i + " : INT;\n")) + "END_VAR\n");
+            string[] pages = DocumentPages(p1, p2);
+            // The title page, the contents, the page of both POUs and those of the rest of B_Long.
+            Assert.True(pages.Length > 3);
+            Assert.Contains("POU: A_Short", pages[2]);
+            Assert.All(pages.Skip(3), page => Assert.Contains("POU: B_Long", page));
+        }
+
+        /// <summary>File > Document of Project Information (ticked and shown printable in the dialog) prints it by its
+        /// modal editor's printing, on a page headed with it (it was left out).</summary>
+        [Fact]
+        public void DocumentPrintsProjectInformation()
+        {
+            string[] pages = DocumentPages(new Guid("{11C0FC3A-9BCF-4dd8-AC38-EFB93363E521}"));
+            Assert.Equal(3, pages.Length);
+            Assert.Contains("Project Information", pages[2]);
+        }
+
         /// <summary>The navigator of the open Document dialog.</summary>
         static INavigatorControl2 Navigator(Form dialog)
         {
