@@ -311,6 +311,7 @@ namespace PELTELOR.ElreVia.VisualEditor
 			}
 			else if (_selection.Count > 0)
 				PerformUndoActions(new IUndoableAction[] { new MoveElementsAction(this, _selection.ToArray(), dx, dy, Strings.MoveElements_Description) }, true);
+			UpdatePropertyView();
 		}
 
 		/// <summary>The Delete key deletes the selected elements, as Edit > Delete does.</summary>

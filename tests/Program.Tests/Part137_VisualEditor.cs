@@ -268,6 +268,44 @@ namespace Program.Tests
             }
         }
 
+        /// <summary>Element Properties follow a drag of the selected rectangle (X kept its old value until another element
+        /// was selected).</summary>
+        [Fact]
+        public void ElementPropertiesShowThePositionOfADraggedRectangle()
+        {
+            VisualEditor editor = Open();
+            Add(editor, Element(new Rectangle(20, 20, 100, 60), Color.Red, null));
+            Mouse(editor, "MouseDown", 50, 40);
+            Mouse(editor, "MouseUp", 50, 40);
+            ICommand command = SystemInstances.Engine.CommandManager.GetBatchCommand(new[] { "view", "elementproperties" });
+            command.ExecuteBatch(command.CreateBatchArguments());
+            IPropertyViewEx view = (IPropertyViewEx)_frame.GetViews(new Guid("{458169A4-3ABD-4340-AB70-8B75496D76AA}")).Single();
+            System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew();
+            while (view.GetPropertyModelProvider() != editor && watch.ElapsedMilliseconds < 5000)
+                EditorFrame.Pump();
+            TreeTableView grid = Descendants(((IView)view).Control).OfType<TreeTableView>().Single();
+            Func<TreeTableViewNode, string> name = row => grid.Model.GetColumnRenderer(0).GetStringRepresentation(row, 0);
+
+            // The X cell as the screen shows it.
+            Rectangle cell = grid.RectangleToScreen(Rows(grid.Nodes).Single(row => name(row) == "X").GetBounds(1, CellBoundsPortion.Cell));
+            Func<string> shown = () =>
+            {
+                using (Bitmap bmp = new Bitmap(cell.Width, cell.Height))
+                {
+                    using (Graphics g = Graphics.FromImage(bmp))
+                        g.CopyFromScreen(cell.Location, Point.Empty, cell.Size);
+                    return string.Join(",", Enumerable.Range(0, cell.Width * cell.Height).Select(i => bmp.GetPixel(i % cell.Width, i / cell.Width).ToArgb()));
+                }
+            };
+            string stBefore = shown();
+
+            Mouse(editor, "MouseDown", 50, 40);
+            Mouse(editor, "MouseUp", 350, 40);
+            EditorFrame.Pump();
+            Assert.Equal("320", grid.Model.GetColumnRenderer(1).GetStringRepresentation(Rows(grid.Nodes).Single(row => name(row) == "X"), 1));
+            Assert.NotEqual(stBefore, shown());
+        }
+
         [Fact]
         public void FillColourTypedInTheElementPropertiesIsKept()
         {
