@@ -60,9 +60,10 @@ namespace Program.Tests
         /// <summary>
         /// The second application PLC2.Application with the program Prg2 (nSpeed, bRun), its code generated and on the
         /// device (its context the reference for the addresses), the Data Server of the first application and a data
-        /// source of it whose provider reads PLC2.Application, as the wizard's batch arguments give it.
+        /// source of it whose provider reads PLC2.Application, as the wizard's batch arguments give it (PLC2.Application
+        /// not compiled where !bCompiled).
         /// </summary>
-        Guid AddDataSourceOnSecondApplication(out Guid server)
+        Guid AddDataSourceOnSecondApplication(out Guid server, bool bCompiled = true)
         {
             Guid app2 = Part104_NVLObject.AddNetVarPlc(_p, "PLC2");
             IObjectFactory2 pouFactory = (IObjectFactory2)ComponentManager.Singleton.CreateInstance(PouFactory);
@@ -70,8 +71,11 @@ namespace Program.Tests
             Guid pou = SystemInstances.ObjectMgr.AddObject(_p.Project.Handle, app2, Guid.NewGuid(), pouFactory.Create(pouArgs), "Prg2", -1);
             pouFactory.ObjectCreated(_p.Project.Handle, pou, pouArgs);
             LanguageModelManager languageModelMgr = (LanguageModelManager)SystemInstances.LanguageModelMgr;
-            Assert.True(languageModelMgr.GenerateCode(app2, false, false));
-            languageModelMgr.UpdateDownloadContext(app2);
+            if (bCompiled)
+            {
+                Assert.True(languageModelMgr.GenerateCode(app2, false, false));
+                languageModelMgr.UpdateDownloadContext(app2);
+            }
 
             server = _p.Add(DataServerFactory, _p.Application, "Data Server");
             IObjectFactory2 factory = (IObjectFactory2)ComponentManager.Singleton.CreateInstance(DataSourceFactory);
@@ -295,6 +299,18 @@ namespace Program.Tests
             {
                 Part018_ScriptDriverLibMan.RunScript("for r in librarymanager.repositories:\n    if r.name == 'Part005':\n        librarymanager.remove_repository(r, False)\n");
             }
+        }
+        /// <summary>Build of an application whose data source reads an application not compiled says so (with a raw
+        /// "'{0}'" for the application's name, which the message is given no value for).</summary>
+        [Fact]
+        public void BuildWithADataSourceOnAnApplicationNotCompiledSaysSo()
+        {
+            Guid server;
+            AddDataSourceOnSecondApplication(out server, false);
+            LanguageModelManager languageModelMgr = (LanguageModelManager)SystemInstances.LanguageModelMgr;
+            languageModelMgr.GenerateCode(_p.Application, false, false);
+            Assert.Contains("The connected application is not compiled, but at least one data source is connected to it..",
+                languageModelMgr.GetCompilerMessages(_p.Application).Select(m => m.Text));
         }
     }
 }
