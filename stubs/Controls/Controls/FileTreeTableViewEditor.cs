@@ -22,24 +22,21 @@ namespace PELTELOR.ElreVia.Controls.Controls
         {
         }
 
-        /// <summary>A text box with the cell's path; the path the user picks in the dialog completes the edit.</summary>
+        /// <summary>A text box with the path the user picks in the dialog, which completes the edit; a cancelled dialog
+        /// ends the edit without a value (null).</summary>
         public virtual Control BeginEdit(TreeTableViewNode node, int nColumnIndex, char cImmediate, ref bool bEditComplete)
         {
-            TextBox textBox = new TextBox();
             object value = node.CellValues[nColumnIndex];
-            textBox.Text = value == null ? string.Empty : value.ToString();
             using (OpenFileDialog dialog = new OpenFileDialog())
             {
                 dialog.Filter = _stFilter;
                 dialog.Title = _stTitle;
-                dialog.FileName = textBox.Text;
-                if (dialog.ShowDialog() == DialogResult.OK)
-                {
-                    textBox.Text = dialog.FileName;
-                    bEditComplete = true;
-                }
+                dialog.FileName = value == null ? string.Empty : value.ToString();
+                if (dialog.ShowDialog() != DialogResult.OK)
+                    return null;
+                bEditComplete = true;
+                return new TextBox { Text = dialog.FileName };
             }
-            return textBox;
         }
 
         public virtual object AcceptEdit(TreeTableViewNode node, Control control)
