@@ -42,8 +42,9 @@ namespace Program.Tests
         }
 
         /// <summary>Runs the command on the focused pane; while its dialog is open, selects the item of the
-        /// category and presses OK. The names of the category's items are given back.</summary>
-        private string[] RunAndPick(SynEdControl synEd, string stCategory, string stItem)
+        /// category and presses OK (after the action on the dialog, where given). The names of the category's items are
+        /// given back.</summary>
+        private string[] RunAndPick(SynEdControl synEd, string stCategory, string stItem, Action<Form> act = null)
         {
             Stopwatch watch = Stopwatch.StartNew();
             while (!synEd.ContainsFocus && watch.ElapsedMilliseconds < 5000)
@@ -72,6 +73,7 @@ namespace Program.Tests
                     TreeTableView items = Field<TreeTableView>(dialog, "_itemsView");
                     names = items.Nodes.Select(n => ItemName(items, n)).ToArray();
                     TreeTableViewNode pick = items.Nodes.FirstOrDefault(n => ItemName(items, n) == stItem);
+                    act?.Invoke(dialog);
                     if (pick != null)
                     {
                         pick.Selected = true;
@@ -133,6 +135,23 @@ namespace Program.Tests
             string[] types = RunAndPick(declaration, "Standard Types", "BOOL");
             Assert.Contains("INT", types);
             Assert.Contains("counter : BOOLINT;", EditorFrame.Text(view.Panes[0]));
+        }
+
+        /// <summary>Text search: the Category column of a found entry names its category as the Categories tab does (it
+        /// repeated the entry's name).</summary>
+        [Fact]
+        public void TextSearchShowsTheCategoryOfAFoundEntry()
+        {
+            Guid prg = _f.P.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\n\trRatio : REAL;\nEND_VAR\n");
+            string[] row = null;
+            RunAndPick(EditorFrame.SynEd(_f.Open(prg).Panes[1]), "Variables", null, dialog =>
+            {
+                Field<TabControl>(dialog, "_tabControl").SelectedIndex = 0;
+                Field<TextBox>(dialog, "_findWhatTextBox").Text = "rRatio";
+                TreeTableView found = Field<TreeTableView>(dialog, "_textSearchView");
+                row = new[] { 0, 1 }.Select(i => found.Model.GetColumnRenderer(i).GetStringRepresentation(found.Nodes[0], i)).ToArray();
+            });
+            Assert.Equal(new[] { "rRatio", "Variables" }, row);
         }
     }
 }

@@ -124,7 +124,7 @@ namespace PELTELOR.ElreVia.InputAssistant
 			Children[nIndex2] = node;
 		}
 
-		public object GetValue(int nColumnIndex)
+		public virtual object GetValue(int nColumnIndex)
 		{
 			string stColumn = _model != null ? _model.GetColumnKind(nColumnIndex) : "Name";
 			switch (stColumn)
@@ -331,6 +331,12 @@ namespace PELTELOR.ElreVia.InputAssistant
 		public IInputAssistantCategory Category
 		{
 			get { return _category; }
+		}
+
+		/// <summary>The name, and in the second column the category as the Categories tab names it.</summary>
+		public override object GetValue(int nColumnIndex)
+		{
+			return nColumnIndex == 1 ? _category.Name : base.GetValue(nColumnIndex);
 		}
 
 		public new int ChildCount { get { return 0; } }
