@@ -273,10 +273,14 @@ namespace PELTELOR.ElreVia.Core.Engine
             if (stPath == null)
                 throw new ArgumentNullException("stPath");
             string stFullPath = System.IO.Path.GetFullPath(stPath);
-            if (GetProjectByPath(stFullPath) != null)
+            // A project open already is opened again only to be read, from its saved file (e.g. to install it as a
+            // library), without its file references.
+            bool bOpen = GetProjectByPath(stFullPath) != null;
+            if (bOpen && (attributes == null || !attributes.Contains(ProjectAttributes.ReadOnly)))
                 throw new InvalidOperationException("The project '" + stFullPath + "' is open already.");
             int nHandle;
-            External.FileReferenceManager.Singleton.Load(stFullPath);
+            if (!bOpen)
+                External.FileReferenceManager.Singleton.Load(stFullPath);
             using (FileStream stream = File.OpenRead(stFullPath))
             {
                 nHandle = ObjectMgr.LoadProject(stream, stFullPath, CreateWorkingFolder());

@@ -594,7 +594,7 @@ namespace PELTELOR.ElreVia.LibManObject
 			{
 				try
 				{
-					project = SystemInstances.Engine.Projects.OpenProject(path);
+					project = SystemInstances.Engine.Projects.OpenProject(path, ProjectAttributes.ReadOnly);
 					Debug.Assert(project != null);
 				}
 				catch (Exception ex)
@@ -649,7 +649,7 @@ namespace PELTELOR.ElreVia.LibManObject
 			{
 				try
 				{
-					project = SystemInstances.Engine.Projects.OpenProject(path);
+					project = SystemInstances.Engine.Projects.OpenProject(path, ProjectAttributes.ReadOnly);
 					Debug.Assert(project != null);
 				}
 				catch (Exception ex)
