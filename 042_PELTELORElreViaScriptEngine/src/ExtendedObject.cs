@@ -8,6 +8,8 @@ using System.Collections.Generic;
 using System.Dynamic;
 using System.Linq;
 using System.Reflection;
+using IronPython.Runtime;
+using IronPython.Runtime.Operations;
 
 namespace PELTELOR.ElreVia.ScriptEngine
 {
@@ -214,7 +216,11 @@ namespace PELTELOR.ElreVia.ScriptEngine
                 }
                 catch (MissingMethodException)
                 {
-                    throw new ArgumentException(String.Format("No overload of {0}.{1} takes these {2} argument(s).", _target.GetType().Name, _methods[0].Name, callArgs.Length));
+                    // A Python list or function fits no parameter as it is: IronPython binds the call
+                    // (converting them to the IEnumerable<T>, array or delegate) as for the object's own methods.
+                    CodeContext context = DefaultContext.Default;
+                    result = PythonOps.CallWithContext(context, PythonOps.GetBoundAttr(context, _target, _methods[0].Name), callArgs);
+                    return true;
                 }
                 result = Invoke(() => method.Invoke(_target, callArgs));
                 if (state != null)

@@ -182,6 +182,24 @@ namespace Program.Tests
             Assert.Contains("IndexError", run.Error);
         }
 
+        [Fact]
+        public void PythonListAndFunctionAreTakenAsTheEnumerableAndDelegateArguments()
+        {
+            IScriptExecutor executor = Engine.CreateScriptExecutor();
+            executor.LoadDrivers();
+            string stFolder = Path.Combine(Path.GetTempPath(), "part042_" + Guid.NewGuid().ToString("N"));
+            string stExport = Path.Combine(stFolder, "info.export");
+            string stScript = Script("p = projects.create(r'" + Path.Combine(stFolder, "P.project") + "', True)\n" +
+                "p.export_native([p.find('Project Information', False)[0]], r'" + stExport + "', False, False, None, None)\n" +
+                "names = []\np.import_native(r'" + stExport + "', lambda n, g, t, path: names.append(n) or False, None)\n" +
+                "p.close()\nprint(names)\n");
+
+            List<IMessage> messages = ScriptMessages(() => executor.ExecuteFile(stScript));
+
+            Directory.Delete(stFolder, true);
+            Assert.Equal("['Project Information']", messages.Last().Text);
+        }
+
         private class RecordingMessageService : IMessageService
         {
             public readonly List<string> Errors = new List<string>();
