@@ -1,7 +1,8 @@
 // Part of the stand-in for the platform: the user management of projects (system instance of
 // IUserManagement). It keeps in memory, per open project, the users, the groups (Owner and Everyone
 // from the start, with the user Owner without password in Owner), the salted password hashes and the
-// session with the logged on user. Permission states are the permission checkers'.
+// session with the logged on user. Permission states are the permission checkers'; a logged on user changes an
+// object of the primary project only with its Modify permission.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -36,6 +37,7 @@ namespace PELTELOR.ElreVia.UserManagement
             if (!_bClosedHandled && SystemInstances.ObjectMgr != null)
             {
                 SystemInstances.ObjectMgr.ProjectClosed += (sender, e) => _projects.Remove(e.ProjectHandle);
+                SystemInstances.ObjectMgr.ObjectModificationRequested += OnObjectModificationRequested;
                 _bClosedHandled = true;
             }
             users = new ProjectUsers(nProjectHandle);
@@ -92,6 +94,20 @@ namespace PELTELOR.ElreVia.UserManagement
             RequestAuthorizationEventArgs e = new RequestAuthorizationEventArgs(nProjectHandle, checker, permissionId);
             RequestAuthorization(this, e);
             return !e.Cancel && userId != users.Session.LoggedOnUserId && CheckPermission(nProjectHandle, checker, permissionId, bSilent);
+        }
+
+        /// <summary>A user logged on to the primary project changes an object of it where his groups hold its
+        /// Modify permission (else a login is requested).</summary>
+        private void OnObjectModificationRequested(object sender, ObjectCancelEventArgs e)
+        {
+            ProjectUsers users;
+            IProject primary = SystemInstances.Engine.Projects.PrimaryProject;
+            if (primary == null || primary.Handle != e.ProjectHandle || !_projects.TryGetValue(e.ProjectHandle, out users) || users.Session.LoggedOnUserId == Guid.Empty)
+                return;
+            Guid permissionId = ObjectPermissionChecker.GetListedPermissionId(e.ProjectHandle, e.ObjectGuid, ObjectPermissionKind.Modify);
+            if (!CheckPermission(e.ProjectHandle, new ObjectPermissionCheckerFactory().Create(), permissionId, false))
+                e.Exception = new UnauthorizedAccessException(string.Format("You may not modify the object '{0}'.",
+                    SystemInstances.ObjectMgr.GetMetaObjectStub(e.ProjectHandle, e.ObjectGuid).Name));
         }
 
         public bool CheckPermissionForGroup(int nProjectHandle, IPermissionChecker checker, Guid permissionId, Guid groupId)
@@ -164,8 +180,9 @@ namespace PELTELOR.ElreVia.UserManagement
                 Authentication = new Authentication(Users);
                 Session = new Session(Users, Authentication);
                 IUser owner = Users.Create("Owner");
-                Groups.Add(new Group(Groups, "Owner", true, false)).AddMember(owner.Id);
-                Groups.Add(new Group(Groups, "Everyone", false, true));
+                // The two groups have the same ids in each project, as the objects' access properties keep them.
+                Groups.Add(new Group(Groups, "Owner", true, false, new Guid("{A9B3CD16-3E85-4A0B-8D2C-4F1E6B7A9C01}"))).AddMember(owner.Id);
+                Groups.Add(new Group(Groups, "Everyone", false, true, new Guid("{5C2E8F47-B1D3-4E69-A07F-3D9B2C6E8F02}")));
             }
         }
 
@@ -293,10 +310,10 @@ namespace PELTELOR.ElreVia.UserManagement
             private readonly List<Guid> _members = new List<Guid>();
             private string _stDescription = string.Empty;
 
-            public Group(GroupList list, string stName, bool bOwner, bool bEveryone)
+            public Group(GroupList list, string stName, bool bOwner, bool bEveryone, Guid id)
             {
                 _list = list;
-                Id = Guid.NewGuid();
+                Id = id;
                 Name = stName;
                 IsOwnerGroup = bOwner;
                 IsEveryoneGroup = bEveryone;
@@ -411,7 +428,7 @@ namespace PELTELOR.ElreVia.UserManagement
             public IGroup Create(string stName)
             {
                 CheckNewName(stName);
-                Group group = Add(new Group(this, stName, false, false));
+                Group group = Add(new Group(this, stName, false, false, Guid.NewGuid()));
                 Added?.Invoke(this, new GroupEventArgs(_nProjectHandle, group.Id));
                 return group;
             }

@@ -195,6 +195,59 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void ModifyDeniedToEveryoneIsKeptWithTheObjectAndRefusesTheLoggedOnUsersChange()
+        {
+            IProject project = SystemInstances.Engine.Projects.CreateProject(_stFolder, "Denied", ProjectAttributes.Primary);
+            Guid info = SystemInstances.ObjectMgr.GetAllObjects(project.Handle)[0];
+            ICommand login = (ICommand)ComponentManager.Singleton.CreateInstance(LoginCommandGuid);
+            // Permissions are changed by a member of the group Owner.
+            login.ExecuteBatch(new[] { project.Handle.ToString(), "Owner", "" });
+            using (PropertiesDialog dialog = new PropertiesDialog(project.Handle, info))
+            {
+                dialog.Show();
+                Control page = dialog.Pages.OfType<ObjectAccessPropertiesEditorView>().Single();
+                // The row of the group Everyone, its Modify column.
+                Field<TreeTableView>(page, "_treeTableView").Model.Sentinel.GetChild(0).SetValue(2, (int)PermissionState.Denied);
+                ((Button)dialog.AcceptButton).PerformClick();
+            }
+            string stPath = project.Path;
+            project.Save();
+            project.Close();
+
+            project = SystemInstances.Engine.Projects.OpenProject(stPath, ProjectAttributes.Primary);
+            AddUserInProjectSettings("Ann", "pw");
+            login.ExecuteBatch(new[] { project.Handle.ToString(), "Ann", "pw" });
+            // The login that the change asks for is cancelled.
+            Exception refused = null;
+            WithDialogs(() => refused = Record.Exception(() => SystemInstances.ObjectMgr.GetObjectToModify(project.Handle, info)));
+            Assert.IsType<UnauthorizedAccessException>(refused);
+            Assert.Empty(_messages.Errors);
+        }
+
+        [Fact]
+        public void ObjectAccessListsTheActionsOnTheObjectsAndDenyIsKeptWithTheObject()
+        {
+            IProject project = SystemInstances.Engine.Projects.CreateProject(_stFolder, "Actions", ProjectAttributes.Primary);
+            IMetaObjectStub info = SystemInstances.ObjectMgr.GetMetaObjectStub(project.Handle, SystemInstances.ObjectMgr.GetAllObjects(project.Handle)[0]);
+            using (PermissionsDialog dialog = new PermissionsDialog())
+            {
+                dialog.Show(_frame);
+                TreeTableView actions = Field<TreeTableView>(dialog, "_actionsTreeTableView");
+                Func<TreeTableViewNode, string> label = node => ((IconLabelTreeTableViewCellData)actions.GetModelNode(node).GetValue(0)).Label.ToString();
+                actions.Nodes[0].ExpandAll();
+                TreeTableViewNode modify = actions.Nodes[0].Nodes.Cast<TreeTableViewNode>().Single(node => label(node) == "Modify");
+                modify.Nodes.Cast<TreeTableViewNode>().Single(node => label(node) == info.Name).Selected = true;
+                Field<TreeTableView>(dialog, "_permissionsTreeTableView").Nodes[0].Selected = true;
+                Field<TD.SandBar.ButtonItem>(dialog, "_denyPermissionButtonItem").PerformClick();
+            }
+            IObjectAccessProperty access = (IObjectAccessProperty)info.GetProperty(new Guid("{66E0AA87-603E-4e95-B7AC-DA3C4A099B35}"));
+            IGroup everyone = PELTELOR.ElreVia.UserManagementUI.Common.UserMgmt.GetGroups(project.Handle)["Everyone"];
+            Assert.True(access.IsPermissionSpecified(everyone.Id, access.GetPermissionId("Modify")));
+            Assert.False(access.IsPermissionGranted(everyone.Id, access.GetPermissionId("Modify")));
+            Assert.Empty(_messages.Errors);
+        }
+
+        [Fact]
         public void WithoutAProjectEveryOptionsPageOpens()
         {
             // Tools > Options with no project open: the Users and groups page shows the users of no project.
