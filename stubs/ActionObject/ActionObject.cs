@@ -16,7 +16,7 @@ namespace PELTELOR.ElreVia.ActionObject
 {
     [TypeGuid("{8AC092E5-3128-4e26-9E7E-11016C6684F2}")]
     [StorageVersion("3.3.0.0")]
-    public class ActionObject : GenericObject2, IActionObject2, ILanguageModelProvider
+    public class ActionObject : GenericObject2, IActionObject2, ILanguageModelProvider, IFindReplace
     {
         private static readonly Guid GUID_POUNAMESPACE = new Guid("{E5B60C93-5445-4e40-ADA9-CD9C005549B4}");
 
@@ -106,6 +106,20 @@ namespace PELTELOR.ElreVia.ActionObject
         public string GetContentString(ref long nPosition, ref int nLength, bool bWord)
         {
             return _implementation == null ? null : _implementation.GetContentString(ref nPosition, ref nLength, bWord);
+        }
+
+        /// <summary>Find and replace search the body, as a method's.</summary>
+        public SearchableTextBlock[] GetSearchableTextBlocks()
+        {
+            IFindReplace search = _implementation as IFindReplace;
+            return search == null ? null : search.GetSearchableTextBlocks();
+        }
+
+        public void Replace(long nPosition, int nLength, string stReplacement)
+        {
+            IFindReplace search = _implementation as IFindReplace;
+            if (search != null)
+                search.Replace(nPosition, nLength, stReplacement);
         }
 
         public IEmbeddedObject[] EmbeddedObjects

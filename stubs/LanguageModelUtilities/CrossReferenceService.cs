@@ -108,7 +108,8 @@ namespace PELTELOR.ElreVia.LanguageModelUtilities
         /// reads, those before ':=' writes. Each use names the object declaring it: the object of the
         /// text or the nearest object above it with a declaration of the name, else any object of the
         /// search but a POU with one (a global variable list). A name after '.' is a use of a member, of
-        /// no object's variable of that name: it names none.
+        /// no object's variable of that name: it names none, but after the name of an object declaring it
+        /// (GVL.x, PLC_PRG.x) that object.
         /// </summary>
         internal IList<ICrossReferenceNode> Collect(int nProjectHandle, IEnumerable<Guid> objectGuids, Func<string, bool> match, CrossRefSearchType type)
         {
@@ -125,7 +126,7 @@ namespace PELTELOR.ElreVia.LanguageModelUtilities
                     Scan(nProjectHandle, guid, block, match, nodes);
             }
             foreach (CrossReferenceNode node in nodes)
-                node.ObjectGuid = node.IsMember ? Guid.Empty : DeclaringObject(nProjectHandle, node, nodes);
+                node.ObjectGuid = node.IsMember ? QualifyingObject(nProjectHandle, node, nodes) : DeclaringObject(nProjectHandle, node, nodes);
             return nodes.Where(n => type != CrossRefSearchType.Declarations || n.IsDeclaration).Cast<ICrossReferenceNode>().ToList();
         }
 
@@ -164,8 +165,16 @@ namespace PELTELOR.ElreVia.LanguageModelUtilities
                     continue;
                 nodes.Add(new CrossReferenceNode(nProjectHandle, guidObject, st, block.PositionIds[nLine],
                     (short)(tokens[i].Index - block.PositionOffsets[nLine]), bWrite ? AccessFlag.Write : AccessFlag.Read, bDeclaration)
-                    { IsMember = tokens[i].Index > 0 && block.Text[tokens[i].Index - 1] == '.' });
+                    { IsMember = tokens[i].Index > 0 && block.Text[tokens[i].Index - 1] == '.', Qualifier = i > 0 && tokens[i - 1].Index + tokens[i - 1].Length == tokens[i].Index - 1 ? tokens[i - 1].Value : null });
             }
+        }
+
+        /// <summary>The object that declares the member and has the name before its '.'; none else.</summary>
+        private static Guid QualifyingObject(int nProjectHandle, CrossReferenceNode node, List<CrossReferenceNode> nodes)
+        {
+            CrossReferenceNode declaration = nodes.FirstOrDefault(n => n.IsDeclaration && string.Equals(n.Name, node.Name, StringComparison.OrdinalIgnoreCase)
+                && string.Equals(SystemInstances.ObjectMgr.GetMetaObjectStub(nProjectHandle, n.PositionGuid).Name, node.Qualifier, StringComparison.OrdinalIgnoreCase));
+            return declaration != null ? declaration.PositionGuid : Guid.Empty;
         }
 
         private static Guid DeclaringObject(int nProjectHandle, CrossReferenceNode node, List<CrossReferenceNode> nodes)
@@ -347,6 +356,9 @@ namespace PELTELOR.ElreVia.LanguageModelUtilities
             }
 
             public bool IsMember { get; set; }
+
+            /// <summary>The name before the '.' of a member.</summary>
+            public string Qualifier { get; set; }
 
             public IAccessInfo AccessInfo
             {

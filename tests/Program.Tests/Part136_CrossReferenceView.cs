@@ -147,6 +147,35 @@ namespace Program.Tests
             Assert.Contains("\tvelocity : INT;", ((ITextVarDeclObject)pou.Interface).TextDocument.Text);
         }
 
+        /// <summary>Rename of a global variable chosen in its list: also its uses after the list's name and in an action.</summary>
+        [Fact]
+        public void RenameChosenInAGvlRenamesItsQualifiedUsesAndThoseInAnAction_AndBuildFindsThem()
+        {
+            int h = _project.Project.Handle;
+            IObjectFactory gvlFactory = (IObjectFactory)PELTELOR.ElreVia.Core.Components.ComponentManager.Singleton.CreateInstance(Part109_GVLObject.GvlFactory);
+            Guid gvl = SystemInstances.ObjectMgr.AddObject(h, _project.Application, Guid.NewGuid(), gvlFactory.Create(), "GVL", -1);
+            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(h, gvl);
+            ((ITextVarDeclObject)((PELTELOR.ElreVia.GVLObject.IGVLObject)mo.Object).Interface).TextDocument.Text = "VAR_GLOBAL\n\tgVelocity : INT;\nEND_VAR\n";
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+            Guid prg = _project.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\nEND_VAR\n");
+            mo = SystemInstances.ObjectMgr.GetObjectToModify(h, prg);
+            ((ISTImplementationObject)((IPOUObject)mo.Object).Implementation).TextDocument.Text = "GVL.gVelocity := 5;";
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+            IObjectFactory actionFactory = (IObjectFactory)PELTELOR.ElreVia.Core.Components.ComponentManager.Singleton.CreateInstance(new Guid("{3B8E4F27-6A1D-4C59-B0E2-7D5F9A13C846}"));
+            Guid action = SystemInstances.ObjectMgr.AddObject(h, _fb, Guid.NewGuid(), actionFactory.Create(), "ActClear", -1);
+            mo = SystemInstances.ObjectMgr.GetObjectToModify(h, action);
+            ((ISTImplementationObject)((PELTELOR.ElreVia.ActionObject.IActionObject)mo.Object).Implementation).TextDocument.Text = "gVelocity := 0;";
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+
+            SystemInstances.Engine.CommandManager.GetCommand(RenameCommand).ExecuteBatch(new[] { "gVelocity", "gSpeed", gvl.ToString() });
+
+            Assert.Equal("GVL.gSpeed := 5;", ((ISTImplementationObject)((IPOUObject)_project.Read(prg).Object).Implementation).TextDocument.Text);
+            Assert.Equal("gSpeed := 0;", ((ISTImplementationObject)((PELTELOR.ElreVia.ActionObject.IActionObject)_project.Read(action).Object).Implementation).TextDocument.Text);
+            SystemInstances.LanguageModelMgr.Compile(_project.Application);
+            // Only FB's own body names an undeclared x.
+            Assert.Equal(new[] { "Identifier 'x' not defined" }, SystemInstances.LanguageModelMgr.GetCompilerMessages(_project.Application).Select(m => m.Text));
+        }
+
         [Fact]
         public void RenameChosenInAPouRenamesItsVariableOnly_AndRefusesANameThatIsNoIdentifier()
         {
