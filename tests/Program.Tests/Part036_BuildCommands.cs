@@ -104,6 +104,19 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void BuildReportsANameAfterAProgramsNameThatTheProgramDoesNotDeclare()
+        {
+            Guid main = _project.AddPou("SfcMain", "PROGRAM SfcMain\nVAR\n\tnCount : INT;\nEND_VAR\n");
+            IObjectFactory factory = (IObjectFactory)ComponentManager.Singleton.CreateInstance(new Guid("{3B8E4F27-6A1D-4C59-B0E2-7D5F9A13C846}"));
+            SystemInstances.ObjectMgr.AddObject(_project.Project.Handle, main, Guid.NewGuid(), factory.Create(), "A1", -1);
+            Guid pou = _project.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\nEND_VAR\n");
+            SetBody(pou, "SfcMain.nCount := 1;\nSfcMain.nCountX := 2;\nSfcMain.A1();");
+
+            Assert.False(SystemInstances.LanguageModelMgr.Compile(_project.Application));
+            Assert.Equal(new[] { "Identifier 'SfcMain.nCountX' not defined" }, SystemInstances.LanguageModelMgr.GetCompilerMessages(_project.Application).Select(m => m.Text));
+        }
+
+        [Fact]
         public void BuildCountsACallsBracketsOutsideStringsAndComments()
         {
             _project.AddPou("F", "FUNCTION F : INT\nVAR_INPUT\n\tIn1 : STRING;\n\tIn2 : INT;\nEND_VAR\n");

@@ -178,11 +178,15 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                     for (IToken token = null; scanner.GetNext(ref token) != TokenType.EndOfText; before = new[] { before[1], before[2], token })
                     {
                         nOpen += scanner.GetTokenText(token) == "(" ? 1 : scanner.GetTokenText(token) == ")" ? -1 : 0;
-                        // A variable named through its global variable list (GVL.x) is one that the list declares.
+                        // A variable named through its global variable list (GVL.x) or its program (PLC_PRG.x) is one that the list or
+                        // program declares (or an object below it: a program's action, method or property, PLC_PRG.A()).
                         ISignature list = before[2] != null && scanner.GetTokenText(before[2]) == "." && before[1] != null && (before[0] == null || scanner.GetTokenText(before[0]) != ".")
-                            ? context.GVLSignatures.FirstOrDefault(l => string.Equals(l.OrgName, scanner.GetIdentifier(before[1]), StringComparison.OrdinalIgnoreCase)) : null;
+                            ? context.GVLSignatures.Concat(context.AllSignatures.Where(s => s.POUType == Operator.PROGRAM))
+                                .FirstOrDefault(l => string.Equals(l.OrgName, scanner.GetIdentifier(before[1]), StringComparison.OrdinalIgnoreCase)) : null;
                         string stMember = scanner.GetIdentifier(token);
-                        if (list != null && stMember != null && !list.All.Any(v => string.Equals(v.OrgName, stMember, StringComparison.OrdinalIgnoreCase)))
+                        if (list != null && stMember != null && !list.All.Select(v => v.OrgName).Concat(SystemInstances.ObjectMgr.ExistsObject(nProjectHandle, list.ObjectGuid)
+                            ? SystemInstances.ObjectMgr.GetMetaObjectStub(nProjectHandle, list.ObjectGuid).SubObjectGuids.Select(g => SystemInstances.ObjectMgr.GetMetaObjectStub(nProjectHandle, g).Name)
+                            : new string[0]).Contains(stMember, StringComparer.OrdinalIgnoreCase))
                             messages.Add(new CompilerMessage(string.Format("Identifier '{0}.{1}' not defined", scanner.GetIdentifier(before[1]), stMember), Severity.Error, nProjectHandle,
                                 mos.ObjectGuid, long.Parse(lines[i]), (short)before[1].SourceOffset, (short)(token.SourceOffset + token.Length - before[1].SourceOffset)));
                     }
