@@ -116,6 +116,31 @@ namespace Program.Tests
             Assert.Equal(new[] { "Identifier 'SfcMain.nCountX' not defined" }, SystemInstances.LanguageModelMgr.GetCompilerMessages(_project.Application).Select(m => m.Text));
         }
 
+        /// <summary>The Test PLC allows several cyclic tasks and an event task.</summary>
+        [Fact]
+        public void BuildOfTheTestPlcsApplicationWithTwoCyclicTasksAndAnEventTaskHasNoError()
+        {
+            Guid pou = _project.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\n\tbEvent : BOOL;\nEND_VAR\n");
+            int h = _project.Project.Handle;
+            IObjectFactory configFactory = (IObjectFactory)ComponentManager.Singleton.CreateInstance(TaskProject.TaskConfigFactory);
+            Guid config = SystemInstances.ObjectMgr.AddObject(h, _project.Application, Guid.NewGuid(), configFactory.Create(), "Task Configuration", -1);
+            configFactory.ObjectCreated(h, config);
+            IObjectFactory taskFactory = (IObjectFactory)ComponentManager.Singleton.CreateInstance(TaskProject.TaskFactory);
+            foreach (string stTask in new[] { "Task", "Task2", "EventTask" })
+            {
+                Guid task = stTask == "Task" ? _project.Child(config, "Task") : SystemInstances.ObjectMgr.AddObject(h, config, Guid.NewGuid(), taskFactory.Create(), stTask, -1);
+                IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(h, task);
+                PELTELOR.ElreVia.TaskConfig.ITaskObject taskObject = (PELTELOR.ElreVia.TaskConfig.ITaskObject)mo.Object;
+                taskObject.KindOf = stTask == "EventTask" ? PELTELOR.ElreVia.TaskConfig.KindOfTask.Event : PELTELOR.ElreVia.TaskConfig.KindOfTask.Cyclic;
+                taskObject.Interval = "t#10ms";
+                taskObject.Event = "PLC_PRG.bEvent";
+                taskObject.POUs.Add(taskObject.CreatePOU("PLC_PRG"));
+                SystemInstances.ObjectMgr.SetObject(mo, true, null);
+            }
+
+            Assert.True(SystemInstances.LanguageModelMgr.Compile(_project.Application), string.Join("\n", SystemInstances.LanguageModelMgr.GetCompilerMessages(_project.Application).Select(m => m.Text)));
+        }
+
         [Fact]
         public void BuildCountsACallsBracketsOutsideStringsAndComments()
         {
