@@ -92,11 +92,8 @@ namespace Program.Tests
             Assert.DoesNotContain("The chart has no initial step.", ((ILanguageModelProvider)reopened.Object).GetLanguageModel());
         }
 
-        /// <summary>With the stand-in libraries IecSfc and Analyzation made by the libraries script into a repository of its
-        /// own, the chart Start, x &gt; 5, Fill, TRUE, jump Start builds without errors (its step flags are of the library's
-        /// IecSfc.SFCStepType) and the application logs in.</summary>
-        [Fact]
-        public void TheChartBuildsWithTheIecSfcLibraryAndLogsIn()
+        /// <summary>Runs the job with the stand-in libraries IecSfc and Analyzation made by the libraries script into a repository of its own.</summary>
+        static void WithSfcLibraries(Action job)
         {
             string stFolder = Path.Combine(Path.GetTempPath(), "sfclibs_" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(stFolder);
@@ -107,6 +104,22 @@ namespace Program.Tests
             try
             {
                 executor.ExecuteFile(Path.Combine(Platform.BinFolder, "Data", "Libraries", "Libraries.py"));
+                job();
+            }
+            finally
+            {
+                Part018_ScriptDriverLibMan.RunScript("for r in librarymanager.repositories:\n    if r.name == 'Part117':\n        librarymanager.remove_repository(r, False)\n");
+                Directory.Delete(stFolder, true);
+            }
+        }
+
+        /// <summary>With the stand-in libraries, the chart Start, x &gt; 5, Fill, TRUE, jump Start builds without errors (its step flags are of the library's
+        /// IecSfc.SFCStepType) and the application logs in.</summary>
+        [Fact]
+        public void TheChartBuildsWithTheIecSfcLibraryAndLogsIn()
+        {
+            WithSfcLibraries(() =>
+            {
                 LanguageModelOfChart("Init");
 
                 Assert.True(SystemInstances.LanguageModelMgr.Compile(_p.Application), string.Join("\n", SystemInstances.LanguageModelMgr.GetCompilerMessages(_p.Application).Select(m => m.Text)));
@@ -121,12 +134,35 @@ namespace Program.Tests
                     SystemInstances.OnlineMgr.GetApplication(_p.Application).Logout();
                     ((PELTELOR.ElreVia.OnlineManager.OnlineManager)SystemInstances.OnlineMgr).RemoveGateway(gateway.GatewayGuid);
                 }
-            }
-            finally
+            });
+        }
+
+        /// <summary>A step's action associations with the qualifiers S and N build; X, which the action block has not, is reported.</summary>
+        [Fact]
+        public void AStepsActionAssociationsBuildWithTheirQualifiers_AnUndefinedOneIsReported()
+        {
+            WithSfcLibraries(() =>
             {
-                Part018_ScriptDriverLibMan.RunScript("for r in librarymanager.repositories:\n    if r.name == 'Part117':\n        librarymanager.remove_repository(r, False)\n");
-                Directory.Delete(stFolder, true);
-            }
+                Guid pou = _p.Add(LanguageObjectProject.PouFactory, _p.Application, "P", Guid.Empty.ToString(), SfcFactory.ToString(), string.Empty, "PROGRAM P\nVAR\n\tbLamp : BOOL;\n\tbHorn : BOOL;\n\tbFan : BOOL;\nEND_VAR\n", "0");
+                IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_p.Project.Handle, pou);
+                ISFCSegment root = ((ISFCImplementationObject)((IPOUObject)mo.Object).Implementation).Root;
+                ISFCElementFactory factory = (ISFCElementFactory)ComponentManager.Singleton.CreateInstance(ElementFactory);
+                ISFCStep init = Named(factory.CreateStep(), "Init");
+                init.InitStep = true;
+                root.AppendElement(init);
+                root.AppendElement(Named(factory.CreateTransition(), "TRUE"));
+                root.AppendElement(Named(factory.CreateJump(), "Init"));
+                foreach (string[] association in new[] { new[] { "S", "bLamp" }, new[] { "N", "bHorn" }, new[] { "X", "bFan" } })
+                {
+                    ISFCActionAssociation aa = Named(factory.CreateActionAssociation(), association[1]);
+                    aa.Qualifier.Value.Value = association[0];
+                    init.AppendActionAssociation(aa);
+                }
+                SystemInstances.ObjectMgr.SetObject(mo, true, null);
+
+                SystemInstances.LanguageModelMgr.Compile(_p.Application);
+                Assert.Equal(new[] { "The qualifier 'X' is not defined." }, SystemInstances.LanguageModelMgr.GetCompilerMessages(_p.Application).Where(m => m.Severity == Severity.Error).Select(m => m.Text));
+            });
         }
 
         [Fact]

@@ -63,7 +63,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                     || (nBrackets > 0 && (TextAt(scanner, tokens, i + 1) == ":=" || TextAt(scanner, tokens, i + 1) == "=>"))
                     || IecScanner.IsDataType(stName) || stName.IndexOf("_TO_", StringComparison.OrdinalIgnoreCase) > 0 || GetSignature(stName) != null
                     || FindVariable(known, stName) != null || unknown.Any(d => string.Equals(d.Name, stName, StringComparison.OrdinalIgnoreCase))
-                    || (TextAt(scanner, tokens, i + 1) == "." && Libraries.ContainsKey(stName)))
+                    || (TextAt(scanner, tokens, i + 1) == "." && Libraries.ContainsKey(stName)) || IsSetOrResetAssignment(scanner, tokens, i))
                     continue;
                 IType type = null;
                 if (Array.IndexOf(OPERATOR_NEIGHBOURS, TextAt(scanner, tokens, i + 1)) >= 0)
@@ -73,6 +73,14 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                 unknown.Add(new UnknownIdentifier(stName, type, objectGuid));
             }
             return unknown.ToArray();
+        }
+
+        /// <summary>S or R right before '=' after an operand (a name, ')' or ']'): the S= or R= assignment, no name.</summary>
+        private static bool IsSetOrResetAssignment(IecScanner scanner, List<IToken> tokens, int i)
+        {
+            string stName = scanner.GetIdentifier(tokens[i]).ToUpperInvariant();
+            return (stName == "S" || stName == "R") && TextAt(scanner, tokens, i + 1) == "=" && tokens[i + 1].SourceOffset == tokens[i].SourceOffset + tokens[i].Length
+                && i > 0 && (scanner.GetIdentifier(tokens[i - 1]) != null || TextAt(scanner, tokens, i - 1) == ")" || TextAt(scanner, tokens, i - 1) == "]");
         }
 
         /// <summary>The name of the object in the open projects; null where none is.</summary>

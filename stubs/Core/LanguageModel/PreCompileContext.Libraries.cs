@@ -153,7 +153,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         }
 
         /// <summary>Whether defined(stName) holds in the object's code: a compile define of the object or of an
-        /// object above it (build property), or with "variable:" a variable of a global variable list (or a member path through it), with
+        /// object above it (build property), or with "variable:" a variable of the object, else of a global variable list (or a member path through it), with
         /// "pou:" a POU, with "type:" a data type, of the application or of a library (reached through its
         /// namespace, or without one).</summary>
         internal bool IsDefined(string stName, int nProjectHandle, Guid objectGuid)
@@ -181,6 +181,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                     // A member path (list.instance.member) names a member of the type of what is before it.
                     int nMember = stDeclared.LastIndexOf('.');
                     bool bImplementation;
+                    if (contexts.Contains(this) && Variable(stDeclared, objectGuid, false) != null)
+                        return true;
                     return contexts.Any(c => c.GetIdentifierInfo(Guid.Empty, stDeclared).Length > 0 || nMember > 0 && (c.FindSubelements(Guid.Empty, stDeclared.Substring(0, nMember),
                         FindSubelementsFlags.None, out bImplementation) ?? new IIdentifierInfo[0]).Any(i => string.Equals(i.Variable.OrgName, stDeclared.Substring(nMember + 1), StringComparison.OrdinalIgnoreCase)));
                 case "pou":
@@ -197,14 +199,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         /// hasattribute(variable:name, 'attribute'): the variable is declared with the attribute.</summary>
         private bool HasTypeOrAttribute(bool bType, string stVariable, string stTypeOrAttribute, Guid objectGuid)
         {
-            string[] path = stVariable.Split('.');
-            IIdentifierInfo[] infos = GetIdentifierInfo(objectGuid, path[0]);
-            IVariable variable = (infos.Length > 0 ? infos : GetIdentifierInfo(Guid.Empty, path[0])).Select(i => i.Variable).FirstOrDefault();
-            for (int i = 1; i < path.Length && variable != null; i++)
-            {
-                ISignature type = variable.Type == null ? null : DataType(variable.Type.ToString());
-                variable = type == null ? null : type.All.FirstOrDefault(v => string.Equals(v.OrgName, path[i], StringComparison.OrdinalIgnoreCase));
-            }
+            IVariable variable = Variable(stVariable, objectGuid, true);
             if (variable == null)
                 return false;
             if (!bType)
@@ -212,6 +207,21 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             string stType = System.Text.RegularExpressions.Regex.Replace(stTypeOrAttribute, @"\s+", string.Empty);
             return variable.Type != null && string.Equals(System.Text.RegularExpressions.Regex.Replace(variable.Type.ToString(), @"\s+", string.Empty), stType, StringComparison.OrdinalIgnoreCase)
                 && (IecScanner.IsDataType(stType) || DataType(stType) != null);
+        }
+
+        /// <summary>The variable of the object's signature (else, with bGlobal, a global one) at the end of the member path
+        /// through the types of its parts; null where none is.</summary>
+        private IVariable Variable(string stVariable, Guid objectGuid, bool bGlobal)
+        {
+            string[] path = stVariable.Split('.');
+            IIdentifierInfo[] infos = GetIdentifierInfo(objectGuid, path[0]);
+            IVariable variable = (infos.Length > 0 || !bGlobal ? infos : GetIdentifierInfo(Guid.Empty, path[0])).Select(i => i.Variable).FirstOrDefault();
+            for (int i = 1; i < path.Length && variable != null; i++)
+            {
+                ISignature type = variable.Type == null ? null : DataType(variable.Type.ToString());
+                variable = type == null ? null : type.All.FirstOrDefault(v => string.Equals(v.OrgName, path[i], StringComparison.OrdinalIgnoreCase));
+            }
+            return variable;
         }
 
         /// <summary>The data type or POU of the name in the application or in a library (a namespace before it
