@@ -221,6 +221,41 @@ namespace Program.Tests
                 .Count(c => c.Item is ISFCSegmentElement && !(c.Item is ISFCSegment)));
         }
 
+        /// <summary>Clipboard > Delete with a step's action association selected removes it from the step.</summary>
+        [Fact]
+        public void DeleteOfTheSelectedActionAssociationRemovesItFromTheStep()
+        {
+            Guid pou = _ef.P.Add(LanguageObjectProject.PouFactory, _ef.P.Application, "P", Guid.Empty.ToString(), SfcFactory.ToString(), string.Empty, "PROGRAM P\nVAR\n\tbLamp : BOOL;\nEND_VAR\n", "0");
+            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_ef.P.Project.Handle, pou);
+            ISFCSegment root = ((ISFCImplementationObject)((IPOUObject)mo.Object).Implementation).Root;
+            ISFCElementFactory factory = (ISFCElementFactory)ComponentManager.Singleton.CreateInstance(ElementFactory);
+            ISFCStep init = factory.CreateStep();
+            init.Name.Value.Value = "Init";
+            init.InitStep = true;
+            ISFCActionAssociation association = factory.CreateActionAssociation();
+            association.Name.Value.Value = "bLamp";
+            association.Qualifier.Value.Value = "S";
+            init.AppendActionAssociation(association);
+            root.AppendElement(init);
+            ISFCTransition trans = factory.CreateTransition();
+            trans.Name.Value.Value = "TRUE";
+            root.AppendElement(trans);
+            ISFCJump jump = factory.CreateJump();
+            jump.Name.Value.Value = "Init";
+            root.AppendElement(jump);
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+
+            IEditorView view = _ef.Open(pou);
+            PELTELOR.ElreVia.SFCEditor.SFCEditor editor = Descendants(view.Control).OfType<PELTELOR.ElreVia.SFCEditor.SFCEditor>().Single();
+            GfxEdControl chart = Descendants(editor).OfType<GfxEdControl>().Single();
+            chart.SelectCell(Cells(chart.Cells).OfType<PELTELOR.ElreVia.SFCEditor.SFCCell>().Single(c => c.Item is ISFCActionAssociation), true);
+            editor.ExecuteStandardCommand(new Guid("{C5AAECF0-F55A-4864-871E-4584D1CCC9AF}"));
+            EditorFrame.Pump();
+            _ef.Frame.CloseView(view);
+
+            Assert.Equal(0, ((ISFCStep)Root(pou).GetElement(0)).ActionCount);
+        }
+
         [Fact]
         public void StepRenamedInTheChartOfAReopenedProjectIsKept()
         {

@@ -55,10 +55,16 @@ namespace PELTELOR.ElreVia.Controls.Controls
             get { return _cells; }
         }
 
-        /// <summary>The selected cells, in the order they were selected.</summary>
+        /// <summary>The selected cells, in the order they were selected: a copy, which the caller may go through while it removes them.</summary>
         public GfxCellCollection SelectedCells
         {
-            get { return _selectedCells; }
+            get
+            {
+                GfxCellCollection cells = new GfxCellCollection();
+                foreach (GfxCell cell in _selectedCells)
+                    cells.Add(cell);
+                return cells;
+            }
         }
 
         public GfxCell FocusedCell
