@@ -1,9 +1,9 @@
 // Part of the stand-in for the platform: the online command "multiple download" (by GUID, used by the
 // script driver of part 142 for its logins). Its batch arguments: the application as
 // "<device>.<application>", then options (online-change=try|force|never, delete-old-apps,
-// stay-logged-in, omit-result-dialog). It logs in to the application through the online manager
-// (153) and downloads it where the device does not have it (creating it there first) or, online change
-// refused, has other code, then tells the online user interface (stubs/OnlineUI).
+// stay-logged-in, omit-result-dialog). It logs in to the application as the frame's Login does (the code
+// generated, downloaded where the device does not have it or has other code, with online change "never"
+// always), then tells the online user interface (stubs/OnlineUI).
 using System;
 using System.Drawing;
 using System.Linq;
@@ -55,22 +55,8 @@ namespace PELTELOR.ElreVia.OnlineCommands
             IOnlineApplication application = SystemInstances.OnlineMgr.GetApplication(applicationGuid);
             if (application.IsLoggedIn)
                 return;
-            if (application.Login(false))
-            {
-                // Logged in to code of the device: with online change "never" the project's code replaces it.
-                if (stOnlineChange == "never")
-                    application.Download(false);
-            }
-            else
-            {
-                // The device lacks the application: it is created there, logged in to, and downloaded.
-                ((IOnlineApplication15)application).CreateAppOnDevice(null);
-                if (!application.Login(false))
-                    throw new InvalidOperationException("The device refused the login to " + arguments[0] + ".");
-                application.Download(false);
-            }
-            // The application's open editors show it online, as after the frame's Login.
-            ((IOnlineUIServices3)ComponentManager.Singleton.InstanceFactory.GetSystemInstance(typeof(IOnlineUIServices).FullName)).Login(applicationGuid);
+            // As the frame's Login; with online change "never" the project's code replaces the device's.
+            LoginCommand.Login(application, stOnlineChange == "never");
         }
 
         /// <summary>The application of the primary project whose device-prefixed name ("PLC.Application") is given.</summary>

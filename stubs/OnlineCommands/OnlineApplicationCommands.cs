@@ -93,6 +93,13 @@ namespace PELTELOR.ElreVia.OnlineCommands
 
         protected override void Execute(IOnlineApplication application)
         {
+            Login(application, false);
+        }
+
+        /// <summary>The login of the frame and of Multiple Download; bDownload: the project's code replaces the device's
+        /// even where it is the same (online change "never").</summary>
+        internal static void Login(IOnlineApplication application, bool bDownload)
+        {
             Guid applicationGuid = application.ApplicationGuid;
             // The code is generated before the login, so that the login's listeners (the breakpoints kept
             // with the project) find its positions.
@@ -107,7 +114,7 @@ namespace PELTELOR.ElreVia.OnlineCommands
                         throw new InvalidOperationException("The device refused the login.");
                     Download(application);
                 }
-                else if (!bGenerated || application.CodeId != SystemInstances.LanguageModelMgr.GetDownloadInfo(applicationGuid, false, false).CodeId)
+                else if (bDownload || !bGenerated || application.CodeId != SystemInstances.LanguageModelMgr.GetDownloadInfo(applicationGuid, false, false).CodeId)
                     Download(application);
             }
             catch (GenerateCodeFailedException)

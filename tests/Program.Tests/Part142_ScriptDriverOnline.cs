@@ -214,6 +214,33 @@ namespace Program.Tests
             }
         }
 
+        /// <summary>Multiple Download where the device holds the application already: the code is generated as at the
+        /// frame's Login, so a name that nothing declares stops it with the download's message, logged out.</summary>
+        [Fact]
+        public void MultipleDownloadWithAnErrorInTheCodeStopsLoggedOutWhereTheDeviceHoldsTheApplication()
+        {
+            Guid pou = _project.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\n\tx : INT;\nEND_VAR\n");
+            RunScript(AddLocalGateway());
+            _project.Project.ActiveApplication = _project.Application;
+            PELTELOR.ElreVia.Core.Commands.ICommand command = (PELTELOR.ElreVia.Core.Commands.ICommand)ComponentManager.Singleton.CreateInstance(new Guid("{FE09B175-5F71-413a-B5ED-253520184B64}"));
+            IOnlineApplication application = SystemInstances.OnlineMgr.GetApplication(_project.Application);
+            command.ExecuteBatch(command.CreateBatchArguments());
+            application.Logout();
+            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_project.Project.Handle, pou);
+            ((ISTImplementationObject)((IPOUObject)mo.Object).Implementation).TextDocument.Text = "y := 1;";
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+            try
+            {
+                Assert.Throws<GenerateCodeFailedException>(() => command.ExecuteBatch(command.CreateBatchArguments()));
+                Assert.False(application.IsLoggedIn);
+            }
+            finally
+            {
+                if (application.IsLoggedIn)
+                    application.Logout();
+            }
+        }
+
         /// <summary>Online > Login with a name that nothing declares: the code can't be generated, so the login stops with
         /// the download's message and the application is not left logged in without code.</summary>
         [Fact]
