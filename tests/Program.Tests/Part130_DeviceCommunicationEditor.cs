@@ -348,6 +348,22 @@ namespace Program.Tests
             }
         }
 
+        /// <summary>A task added while the device editor is open is offered at once (not only after the editor is opened again).</summary>
+        [Fact]
+        public void PlcSettingsPageOffersATaskAddedWhileTheEditorIsOpen()
+        {
+            using (TaskProject tasks = new TaskProject())
+            {
+                _project = tasks.Project;
+                PLCOptionsPage page = Open(SystemInstances.ObjectMgr.GetAllObjects(_project.Handle, "PLC").Single()).PlcOptionsPage;
+                ComboBox busCycle = (ComboBox)typeof(PLCOptionsPage).GetField("_cbBusCycle", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(page);
+
+                tasks.Add(TaskProject.TaskConfigFactory, tasks.Application, "Task Configuration");
+
+                Assert.Contains("Task", busCycle.Items.Cast<object>().Select(item => item.ToString()));
+            }
+        }
+
         [Fact]
         public void PlcSettingsPageShowsAlwaysUpdateVariablesTickedWhenReloaded()
         {

@@ -97,6 +97,8 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 						_undoMgr = null;
 					}
 					_deviceEditor.OnlineStateChanged -= new EventHandler(OnOnlineStateChanged);
+					SystemInstances.ObjectMgr.ObjectAdded -= new ObjectEventHandler(ObjectAdded);
+					SystemInstances.ObjectMgr.ObjectRemoved -= new ObjectRemovedEventHandler(ObjectRemoved);
 					
 				}
 				_deviceEditor = value;
@@ -109,6 +111,8 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 							_undoMgr.AfterEndCompoundAction2 += new EventHandler(_undoMgr_AfterEndCompoundAction);
 					}
 					_deviceEditor.OnlineStateChanged += new EventHandler(OnOnlineStateChanged);
+					SystemInstances.ObjectMgr.ObjectAdded += new ObjectEventHandler(ObjectAdded);
+					SystemInstances.ObjectMgr.ObjectRemoved += new ObjectRemovedEventHandler(ObjectRemoved);
 				}
 			
 			}
@@ -121,6 +125,8 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 		{
 			if( disposing )
 			{
+				SystemInstances.ObjectMgr.ObjectAdded -= new ObjectEventHandler(ObjectAdded);
+				SystemInstances.ObjectMgr.ObjectRemoved -= new ObjectRemovedEventHandler(ObjectRemoved);
 				if(_undoMgr != null)
 				{
 					_undoMgr.AfterEndCompoundAction2 -= new EventHandler(_undoMgr_AfterEndCompoundAction);
