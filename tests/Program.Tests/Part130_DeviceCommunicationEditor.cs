@@ -108,15 +108,7 @@ namespace Program.Tests
             MethodInfo refresh = typeof(ApplicationsPage).GetMethod("RefreshList", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
             refresh.Invoke(page, null);
             page.RemoveAllApplications();
-            // An application on the device, as a download creates it.
-            OnlineDevice device = (OnlineDevice)(SystemInstances.OnlineMgr.GetOnlineDevice(plc) ?? SystemInstances.OnlineMgr.CreateOnlineDevice(plc));
-            device.Connect();
-            ITaggedServiceWriter create = device.CreateService(2, 3);
-            IDataNodeWriter name = create.AddComplexTag(0x81).AddDataTag(16, ContentAlignment.Align42);
-            name.Write("Application", System.Text.Encoding.ASCII);
-            name.AlignWithFillByte(0);
-            device.ExecuteService(create);
-            device.Disconnect();
+            OnlineDevice device = CreateApplicationOnDevice(plc);
 
             PropertyInfo existing = typeof(ApplicationsPage).GetProperty("ExistingApplications", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
             refresh.Invoke(page, null);
@@ -125,6 +117,45 @@ namespace Program.Tests
             page.RemoveAllApplications();
             refresh.Invoke(page, null);
             Assert.Empty((string[])existing.GetValue(page, null));
+            device.Connect();
+            Assert.Empty(((IOnlineDevice3)device).ReadApplicationList());
+            device.Disconnect();
+        }
+
+        /// <summary>An application on the device, as a download creates it.</summary>
+        private static OnlineDevice CreateApplicationOnDevice(Guid plc)
+        {
+            OnlineDevice device = (OnlineDevice)(SystemInstances.OnlineMgr.GetOnlineDevice(plc) ?? SystemInstances.OnlineMgr.CreateOnlineDevice(plc));
+            device.Connect();
+            ITaggedServiceWriter create = device.CreateService(2, 3);
+            IDataNodeWriter name = create.AddComplexTag(0x81).AddDataTag(16, ContentAlignment.Align42);
+            name.Write("Application", System.Text.Encoding.ASCII);
+            name.AlignWithFillByte(0);
+            device.ExecuteService(create);
+            device.Disconnect();
+            return device;
+        }
+
+        /// <summary>Remove All of the Applications page runs its command by GUID, as the page does; the command is shown
+        /// in no menu, and runs all the same.</summary>
+        [Fact]
+        public void ApplicationsPageRemoveAllRunsItsCommandThatNoMenuShows()
+        {
+            Guid plc = AddPlc();
+            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_project.Handle, plc);
+            ((IDeviceObject)mo.Object).CommunicationSettings.Gateway = _gateway.GatewayGuid;
+            ((IDeviceObject)mo.Object).CommunicationSettings.Address = _gateway.Driver.CreateDeviceAddress("0001");
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+            ApplicationsPage page = Open(plc).ApplicationsPage;
+            Control tab = page;
+            while (!(tab is TabPage))
+                tab = tab.Parent;
+            ((TabControl)tab.Parent).SelectedTab = (TabPage)tab;
+            OnlineDevice device = CreateApplicationOnDevice(plc);
+            typeof(ApplicationsPage).GetMethod("RefreshList", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(page, null);
+
+            ((ICommandManager2)SystemInstances.Engine.CommandManager).ExecuteStandardCommand(new Guid("{F6818F3A-4BB9-43E5-98B9-F122EE191717}"), false);
+
             device.Connect();
             Assert.Empty(((IOnlineDevice3)device).ReadApplicationList());
             device.Disconnect();

@@ -137,7 +137,7 @@ namespace PELTELOR.ElreVia.Core.Engine
         public void ExecuteStandardCommand(Guid commandGuid, bool bContextMenu)
         {
             ICommand command = GetCommand(commandGuid);
-            if (command == null || !GetCommandEnabled(commandGuid) || !IsCommandVisible(commandGuid, bContextMenu))
+            if (command == null || !GetCommandEnabled(commandGuid))
                 return;
             CommitEditors();
             CommandExecuting?.Invoke(this, new CommandExecutingEventArgs(commandGuid));
