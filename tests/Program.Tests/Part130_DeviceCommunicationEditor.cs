@@ -265,6 +265,23 @@ namespace Program.Tests
             }
         }
 
+        /// <summary>Users and Groups > Groups > Add…: the name of the new group can be typed.</summary>
+        [Fact]
+        public void UsersPageAddGroupLetsTheNameOfTheNewGroupBeTyped()
+        {
+            Guid plc = AddPlc();
+            if (SystemInstances.OnlineMgr.GetOnlineDevice(plc) == null)
+                SystemInstances.OnlineMgr.CreateOnlineDevice(plc);
+            UserManagementPage page = Open(plc).UserManagementPage;
+            Pump(() => TaskEditorFrame.Field<IDeviceUserManagement>(page, "_userMgmt") != null, 3000);
+            bool bReadOnly = true;
+
+            TaskEditorFrame.WithDialog("AddEditGroupDialog", dialog => { bReadOnly = TaskEditorFrame.Field<TextBox>(dialog, "_nameTextBox").ReadOnly; dialog.Close(); },
+                () => typeof(UserManagementPage).GetMethod("_addGroupButton_Click", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(page, new object[] { null, EventArgs.Empty }));
+
+            Assert.False(bReadOnly);
+        }
+
         [Fact]
         public void ClassicCommunicationPageScansListsTheDeviceAndSetsItAsTheActivePath()
         {
