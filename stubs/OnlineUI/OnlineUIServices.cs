@@ -141,7 +141,8 @@ namespace PELTELOR.ElreVia.OnlineUI
         }
 
         /// <summary>An editor of a program or global variable list of the application shows its instance
-        /// (device-prefixed application name and its own), any other of its objects the application without an instance.</summary>
+        /// (device-prefixed application name and its own), any other of its POUs and types the application (its
+        /// device-prefixed name, as the breakpoint manager names a halt without an instance), any other object none.</summary>
         private static void SetOnline(IEditorView view, Guid applicationGuid, bool bOnline)
         {
             IObjectManager objectMgr = Core.SystemInstances.ObjectMgr;
@@ -159,8 +160,10 @@ namespace PELTELOR.ElreVia.OnlineUI
                 state.OnlineApplication = applicationGuid;
                 IPreCompileContext context;
                 ISignature signature = Core.SystemInstances.LanguageModelMgr.FindSignature(view.ObjectGuid, out context);
+                if (signature != null)
+                    state.InstancePath = OnlineCommands.MultipleDownloadCommand.DevicePrefixedName(nHandle, objectMgr.GetMetaObjectStub(nHandle, applicationGuid));
                 if (signature != null && (signature.POUType == Operator.PROGRAM || signature.POUType == Operator.VAR_GLOBAL))
-                    state.InstancePath = OnlineCommands.MultipleDownloadCommand.DevicePrefixedName(nHandle, objectMgr.GetMetaObjectStub(nHandle, applicationGuid)) + "." + signature.Name;
+                    state.InstancePath += "." + signature.Name;
             }
             ((IHasOnlineMode)view).OnlineState = state;
         }

@@ -562,11 +562,14 @@ typedef struct
     uint8_t data[MAX_AREAS][AREA_SIZE];   /* the values of the application's variables, by data area */
     int nforces;               /* the forced values: where, and the value they keep */
     struct { uint16_t area; uint32_t offset, size; uint8_t value[8]; } forces[MAX_FORCES];
-    int nbreakpoints;          /* the breakpoints set: their code positions, their condition's byte code */
-    struct { uint16_t area; uint32_t offset; uint32_t ncondition; uint8_t condition[64]; uint32_t temporary; } breakpoints[32];
-    uint16_t halt_area;        /* the code position where it halted last */
-    uint32_t halt_offset;
-    uint64_t run_from;         /* the code position (area, offset) it runs on from: after a halt, the next one */
+    int nbreakpoints;          /* the breakpoints set: their code positions, their condition's byte code, hit count */
+    struct { uint16_t area; uint32_t offset; uint32_t ncondition; uint8_t condition[64]; uint32_t temporary;
+             uint32_t hits, hit_count; uint16_t hit_condition; } breakpoints[32];
+    uint16_t halt_area;        /* the code position where it halted last, and the hits of its breakpoint */
+    uint32_t halt_offset, halt_hits;
+    uint32_t pc;               /* where its code runs (area 0), the positions of the calls it is in, and */
+    int depth, resume;         /* whether it goes on from a halt there (the halt's position is not checked again) */
+    uint32_t stack[16];
     char info[5][64];          /* the last download's project name, version, author, description, profile */
     uint32_t build_time;       /* and its last modification (seconds since 1970) */
 } app_t;
@@ -745,6 +748,8 @@ static void app_delete(const request *rq, reply *rp)
     end_tag(rp, t);
 }
 
+static uint8_t *app_bytes(app_t *app, uint32_t area, uint32_t offset, uint32_t size);
+
 /* Application 2/5: the download (tag 71: the session, flags, and in the first telegram the code and
  * data ids). The first telegram of a download starts the application anew: stopped, values zero, nothing
  * forced, no breakpoints. */
@@ -769,6 +774,18 @@ static void app_download(const request *rq, reply *rp)
         memset(app->data, 0, sizeof app->data);
         app->nforces = app->nbreakpoints = 0;
         app->state = APP_STOP;
+    }
+    /* The code of the POUs (node 136: each in node 137, its location in tag 70: area, offset; its code in
+     * tag 64: the count of bytes, the bytes), kept in the application's areas. */
+    span pous = find_tag(rq->content, 136), pou;
+    uint32_t id;
+    while (next_tag(&pous, &id, &pou))
+    {
+        span location = find_tag(pou, 70), code = find_tag(pou, 64);
+        uint32_t area = get_number(&location, 2, 1), offset = get_u32(&location), size = get_u32(&code);
+        uint8_t *bytes = id == 137 && code.p && size <= (uint32_t)(code.end - code.p) ? app_bytes(app, area, offset, size) : NULL;
+        if (bytes)
+            memcpy(bytes, code.p, size);
     }
     /* The application's information (node 129: name 6, version 7, author 3, description 5, profile 26,
      * build time 4). */
@@ -824,11 +841,19 @@ static void app_set_state(const request *rq, reply *rp, uint32_t state)
     put_u16_tag(rp, 117, app ? E_OK : E_INVALID_SESSION);
 }
 
+static int next_top(app_t *app, uint32_t from, int *wrapped);
+
 static void app_start(const request *rq, reply *rp)
 {
     app_t *app = request_app(rq);
-    if (app)
-        app->run_from = app->state == APP_HALT ? ((uint64_t)app->halt_area << 32 | app->halt_offset) + 1 : 0;
+    int wrapped;
+    if (app && app->state == APP_HALT)
+        app->resume = 1;
+    else if (app)
+    {
+        app->depth = app->resume = 0;
+        app->pc = (uint32_t)next_top(app, 0, &wrapped);
+    }
     app_set_state(rq, rp, APP_RUN);
 }
 
@@ -836,8 +861,6 @@ static void app_stop(const request *rq, reply *rp)
 {
     app_set_state(rq, rp, APP_STOP);
 }
-
-static uint8_t *app_bytes(app_t *app, uint32_t area, uint32_t offset, uint32_t size);
 
 /* Runs byte code (ops of 153's ByteCmdCreator, its numbers and the values low byte first, the byte order
  * of the device description's target) on the application's values:
@@ -921,36 +944,134 @@ static int condition_holds(app_t *app, int i)
     return run_code(app, code, NULL, 0, &value) ? value != 0 : -1;
 }
 
+/* The code of the stand-in compiler (area 0): POU after POU, each a statement after the other ('S', one byte),
+ * a statement's calls after it ('C' and the code position of the POU called, four bytes low byte first), the
+ * end ('R'), then the POU's checksum (four bytes) and name (ending in a zero byte); a zero byte ends the code. */
+enum { CODE_STATEMENT = 'S', CODE_CALL = 'C', CODE_END = 'R' };
+
+static uint32_t code_target(const uint8_t *code, uint32_t pc)
+{
+    return code[pc + 1] | code[pc + 2] << 8 | code[pc + 3] << 16 | (uint32_t)code[pc + 4] << 24;
+}
+
+/* The position of the end of the POU that starts at the position, AREA_SIZE where the code ends before. */
+static uint32_t pou_end(const uint8_t *code, uint32_t pc)
+{
+    while (pc + 5 <= AREA_SIZE && (code[pc] == CODE_STATEMENT || code[pc] == CODE_CALL))
+        pc += code[pc] == CODE_CALL ? 5 : 1;
+    return pc < AREA_SIZE && code[pc] == CODE_END ? pc : AREA_SIZE;
+}
+
+/* The start of the next POU after the one that starts at the position (AREA_SIZE where there is none). */
+static uint32_t next_pou(const uint8_t *code, uint32_t pc)
+{
+    pc = pou_end(code, pc);
+    if (pc + 5 >= AREA_SIZE)
+        return AREA_SIZE;
+    pc += 5;
+    while (pc < AREA_SIZE && code[pc])
+        pc++;
+    return pc + 1 < AREA_SIZE && code[pc + 1] ? pc + 1 : AREA_SIZE;
+}
+
+/* The first POU from the position on that no code calls (as a task calls it), else the first of the code
+ * (*wrapped then 1); -1 where there is none. */
+static int next_top(app_t *app, uint32_t from, int *wrapped)
+{
+    const uint8_t *code = app->data[0];
+    *wrapped = 0;
+    for (int pass = 0; pass < 2; pass++, from = 0, *wrapped = 1)
+        for (uint32_t start = code[0] ? 0 : AREA_SIZE; start < AREA_SIZE; start = next_pou(code, start))
+        {
+            int called = 0;
+            for (uint32_t pou = 0; pou < AREA_SIZE && !called; pou = next_pou(code, pou))
+                for (uint32_t pc = pou; pc < pou_end(code, pou) && !called; pc += code[pc] == CODE_CALL ? 5 : 1)
+                    called = code[pc] == CODE_CALL && code_target(code, pc) == start;
+            if (start >= from && !called)
+                return (int)start;
+        }
+    return -1;
+}
+
+/* Whether the breakpoint at the position (its condition holding) halts the application there: its hit count
+ * (counted where its condition holds) is that of the hit count condition as 153 numbers them: any, equal to,
+ * greater than or equal to, a multiple of the hit count given (any where that is 0, as a step's). */
+static int breakpoint_halts(app_t *app, uint32_t pc)
+{
+    for (int i = 0; i < app->nbreakpoints; i++)
+    {
+        if (app->breakpoints[i].area || app->breakpoints[i].offset != pc || condition_holds(app, i) != 1)
+            continue;
+        uint32_t hits = ++app->breakpoints[i].hits, n = app->breakpoints[i].hit_count;
+        switch (n ? app->breakpoints[i].hit_condition : 0)
+        {
+        case 2: if (hits != n) continue; break;
+        case 3: if (hits < n) continue; break;
+        case 4: if (hits % n) continue; break;
+        }
+        app->halt_hits = hits;
+        return 1;
+    }
+    return 0;
+}
+
+/* Runs the application's code from where it is, a cycle at most: each statement, entering the POUs that a
+ * statement calls and returning after the call. 1 where it halts at a breakpoint on the way. */
+static int run_cycle(app_t *app)
+{
+    const uint8_t *code = app->data[0];
+    uint32_t start = app->pc;
+    int start_depth = app->depth, wrapped = 0, top;
+    for (int steps = 0; steps < 100000 && app->pc < AREA_SIZE; steps++)
+    {
+        uint32_t pc = app->pc;
+        if (!app->resume && breakpoint_halts(app, pc))
+            return 1;
+        app->resume = 0;
+        if (code[pc] == CODE_STATEMENT)
+            app->pc = pc + 1;
+        else if (code[pc] == CODE_CALL && code_target(code, pc) < AREA_SIZE && app->depth < 16)
+        {
+            app->stack[app->depth++] = pc;
+            app->pc = code_target(code, pc);
+        }
+        else if (code[pc] == CODE_CALL)
+            app->pc = pc + 5;
+        else if (app->depth)
+            app->pc = app->stack[--app->depth] + 5;
+        else
+        {
+            int wraps;
+            top = next_top(app, next_pou(code, pc), &wraps);
+            if (top < 0)
+                return 0;
+            wrapped |= wraps;
+            app->pc = (uint32_t)top;
+        }
+        if (wrapped && app->pc == start && app->depth == start_depth)
+            return 0;
+    }
+    return 0;
+}
+
 /* Application 2/20: the state of the application of the session (node 129, tag 16): node 130 with the
  * result, the application state and the operating state (tag 19: 1 where values are forced; halted, also
- * debugging 1 and breakpoint 2), and where it is halted its position (tag 20: area, offset). A running
- * application that has breakpoints halts at the first of them in its code from where it runs on (after a
- * halt, the position after it; those before come in the next cycle; the stand-in runs no code, so it gets
- * there at once); halted, it drops its temporary breakpoints (those of a step) and stays until started. */
+ * debugging 1 and breakpoint 2), and where it is halted its position (tag 20: area, offset) and the hits of
+ * its breakpoint (tag 21). A running application that has breakpoints runs its code (at once, a cycle a
+ * request) to where one halts it; halted, it drops its temporary breakpoints (those of a step) and stays
+ * until started. */
 static void app_status(const request *rq, reply *rp)
 {
     span session = find_tag(find_tag(rq->content, 129), 16);
     app_t *app = find_session(get_u32(&session));
-    int halt = -1;
-    uint64_t first = 0;
-    if (app && app->state == APP_RUN)
+    if (app && app->state == APP_RUN && app->nbreakpoints && run_cycle(app))
     {
-        for (int i = 0; i < app->nbreakpoints; i++)
-        {
-            uint64_t position = (uint64_t)app->breakpoints[i].area << 32 | app->breakpoints[i].offset;
-            position += position < app->run_from ? (uint64_t)1 << 48 : 0;
-            if (condition_holds(app, i) == 1 && (halt < 0 || position < first))
-                halt = i, first = position;
-        }
-        if (halt >= 0)
-        {
-            app->state = APP_HALT;
-            app->halt_area = app->breakpoints[halt].area;
-            app->halt_offset = app->breakpoints[halt].offset;
-            for (int i = app->nbreakpoints - 1; i >= 0; i--)
-                if (app->breakpoints[i].temporary)
-                    app->breakpoints[i] = app->breakpoints[--app->nbreakpoints];
-        }
+        app->state = APP_HALT;
+        app->halt_area = 0;
+        app->halt_offset = app->pc;
+        for (int i = app->nbreakpoints - 1; i >= 0; i--)
+            if (app->breakpoints[i].temporary)
+                app->breakpoints[i] = app->breakpoints[--app->nbreakpoints];
     }
     uint32_t t = begin_tag(rp, 130);
     uint32_t r = begin_tag(rp, 19);
@@ -967,28 +1088,33 @@ static void app_status(const request *rq, reply *rp)
         put_u16(rp, app->halt_area);
         put_u32(rp, app->halt_offset);
         end_tag(rp, p);
+        put_u32_tag(rp, 21, app->halt_hits);
     }
     end_tag(rp, t);
 }
 
-/* Application 2/22: the call stack of the application of the session (node 129, tag 17): halted, one
- * entry (node 131) with the position (tag 18: area, offset) and the instance its code runs for (tag 19:
- * area, offset; the stand-in runs no code, so it knows none: area 0xFFFF, offset -1). */
+/* Application 2/22: the call stack of the application of the session (node 129, tag 17): halted, an entry
+ * (node 131) for the position and then for each call it is in, innermost first, the position of the call
+ * (tag 18: area, offset) with the instance its code runs for (tag 19: area, offset; the stand-in knows
+ * none: area 0xFFFF, offset -1). */
 static void app_call_stack(const request *rq, reply *rp)
 {
     app_t *app = request_app(rq);
     if (!app || app->state != APP_HALT)
         return;
-    uint32_t t = begin_tag(rp, 131);
-    uint32_t p = begin_tag(rp, 18);
-    put_u16(rp, app->halt_area);
-    put_u32(rp, app->halt_offset);
-    end_tag(rp, p);
-    p = begin_tag(rp, 19);
-    put_u16(rp, 0xFFFF);
-    put_u32(rp, 0xFFFFFFFFu);
-    end_tag(rp, p);
-    end_tag(rp, t);
+    for (int i = app->depth; i >= 0; i--)
+    {
+        uint32_t t = begin_tag(rp, 131);
+        uint32_t p = begin_tag(rp, 18);
+        put_u16(rp, app->halt_area);
+        put_u32(rp, i == app->depth ? app->halt_offset : app->stack[i]);
+        end_tag(rp, p);
+        p = begin_tag(rp, 19);
+        put_u16(rp, 0xFFFF);
+        put_u32(rp, 0xFFFFFFFFu);
+        end_tag(rp, p);
+        end_tag(rp, t);
+    }
 }
 
 /* The breakpoint of the request (node 129, tag 18: area, then for a set the count of successors and
@@ -1030,6 +1156,7 @@ static void app_set_breakpoint(const request *rq, reply *rp)
             put_u16_tag(rp, TAG_ERROR, 1293); /* the condition is too complex */
             return;
         }
+        int fresh = i < 0;
         if (i < 0)
             app->breakpoints[i = app->nbreakpoints++].temporary = temporary;
         else
@@ -1039,6 +1166,15 @@ static void app_set_breakpoint(const request *rq, reply *rp)
         app->breakpoints[i].ncondition = ncondition;
         if (ncondition)
             memcpy(app->breakpoints[i].condition, condition.p, ncondition);
+        /* The hit count and its condition (tag 19, where given; a step's keeps those of a breakpoint set
+         * there), and the hits from now on. */
+        span hit = find_tag(find_tag(rq->content, 129), 19);
+        if (fresh || !temporary)
+        {
+            app->breakpoints[i].hit_count = get_u32(&hit);
+            app->breakpoints[i].hit_condition = hit.p ? (uint16_t)get_number(&hit, 2, 1) : 0;
+            app->breakpoints[i].hits = 0;
+        }
         if (condition_holds(app, i) < 0)
         {
             app->breakpoints[i] = app->breakpoints[--app->nbreakpoints];
@@ -1059,7 +1195,7 @@ static void app_delete_breakpoint(const request *rq, reply *rp)
     else if (i >= 0)
     {
         app->breakpoints[i] = app->breakpoints[--app->nbreakpoints];
-        if (app->state == APP_HALT)
+        if (app->state == APP_HALT && app->halt_area == area && app->halt_offset == offset)
             app->state = APP_RUN;
     }
 }

@@ -452,6 +452,128 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void StepIntoACallHaltsAtTheFunctionsFirstStatementWithItsArrowAndStepOutReturnsAfterTheCall()
+        {
+            Guid function = _f.P.AddPou("AddTen", "FUNCTION AddTen : INT\nVAR_INPUT\nx : INT;\nEND_VAR\n");
+            IEditorView functionEditor = _f.Open(function);
+            EditorFrame.Type(functionEditor.Panes[1], "AddTen := x + 10;");
+            Guid pou = _f.P.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\nx : INT;\ny : INT;\nEND_VAR\n");
+            IEditorView editor = _f.Open(pou);
+            EditorFrame.Type(editor.Panes[1], "y := AddTen(x);\nx := y;");
+            _f.P.Project.ActiveApplication = _f.P.Application;
+            IGateway gateway = Login(_f.P, false, "");
+            PELTELOR.ElreVia.Core.Commands.ICommand login = (PELTELOR.ElreVia.Core.Commands.ICommand)ComponentManager.Singleton.CreateInstance(new Guid("{3A1F6C20-8E4B-4D7A-9B52-0C6E1D2F3A41}"));
+            IOnlineApplication application = SystemInstances.OnlineMgr.GetApplication(_f.P.Application);
+            try
+            {
+                login.ExecuteBatch(login.CreateBatchArguments());
+                BreakpointDialog dialog = new BreakpointDialog();
+                dialog.Initialize(new ObjectId(_f.P.Project.Handle, _f.P.Application), null, true);
+                dialog.Show();
+                ComboBox pous = Field<ComboBox>(dialog, "_pouComboBox");
+                pous.SelectedItem = pous.Items.Cast<ObjectId>().Single(o => o.ObjectGuid == pou);
+                Field<Button>(dialog, "_okButton").PerformClick();
+                Assert.True(Manager.SetBreakpoint(dialog.Breakpoint));
+                Assert.True(Manager.EnableBreakpoint(dialog.Breakpoint));
+                application.Start();
+                EditorFrame.Pump();
+                object arrow = Field<object>(OnlineModeOf(functionEditor.Panes[1]), "_currentStatementMarginExtension");
+
+                // Debug > Step Into at the call: halted at AddTen's statement, whose editor shows the arrow.
+                new StepIntoCommand().ExecuteBatch(new string[0]);
+                for (int i = 0; i < 100 && Field<Guid>(arrow, "_currentObjectGuid") != function; i++)
+                {
+                    EditorFrame.Pump();
+                    System.Threading.Thread.Sleep(20);
+                }
+                Assert.Equal(ApplicationState.Halted, application.ApplicationState);
+                Assert.Equal(function, Field<Guid>(arrow, "_currentObjectGuid"));
+                Assert.Equal(OnlineModeOf(functionEditor.Panes[1]).OnlineState.InstancePath, Field<string>(arrow, "_stCurrentInstancePath"));
+
+                // Debug > Step Out: back in PLC_PRG after the call, at its next statement.
+                arrow = Field<object>(OnlineModeOf(editor.Panes[1]), "_currentStatementMarginExtension");
+                new StepOutCommand().ExecuteBatch(new string[0]);
+                for (int i = 0; i < 100 && Field<Guid>(arrow, "_currentObjectGuid") != pou; i++)
+                {
+                    EditorFrame.Pump();
+                    System.Threading.Thread.Sleep(20);
+                }
+                Assert.Equal(ApplicationState.Halted, application.ApplicationState);
+                Assert.Equal(pou, Field<Guid>(arrow, "_currentObjectGuid"));
+                Assert.Equal(1, Field<int>(arrow, "_nCurrentLine"));
+            }
+            finally
+            {
+                if (application.IsLoggedIn)
+                    application.Logout();
+                ((OnlineManager)SystemInstances.OnlineMgr).RemoveGateway(gateway.GatewayGuid);
+            }
+        }
+
+        /// <summary>A breakpoint of New Breakpoint at the statement of the index, with the hit count condition (index
+        /// of its box, 0 breaks always) and count, set and enabled.</summary>
+        static IBP NewBreakpoint(LanguageObjectProject project, int nStatement, int nHitCondition, int nHitCount)
+        {
+            BreakpointDialog dialog = new BreakpointDialog();
+            dialog.Initialize(new ObjectId(project.Project.Handle, project.Application), null, true);
+            dialog.Show();
+            Field<ComboBox>(dialog, "_positionComboBox").SelectedIndex = nStatement;
+            Field<ComboBox>(dialog, "_hitCountComboBox").SelectedIndex = nHitCondition;
+            if (nHitCondition > 0)
+                Field<NumericUpDown>(dialog, "_hitCountUpDown").Value = nHitCount;
+            Field<Button>(dialog, "_okButton").PerformClick();
+            Assert.True(Manager.SetBreakpoint(dialog.Breakpoint));
+            Assert.True(Manager.EnableBreakpoint(dialog.Breakpoint));
+            return (IBP)dialog.Breakpoint;
+        }
+
+        [Fact]
+        public void ABreakpointOfAMultipleOfThreeHaltsAtTheThirdPassAndRemovingAnotherKeepsTheHalt()
+        {
+            Guid pou = _f.P.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\nx : INT;\nEND_VAR\n");
+            IEditorView editor = _f.Open(pou);
+            EditorFrame.Type(editor.Panes[1], "x := x + 1;\nx := 0;");
+            _f.P.Project.ActiveApplication = _f.P.Application;
+            IGateway gateway = Login(_f.P, false, "");
+            PELTELOR.ElreVia.Core.Commands.ICommand login = (PELTELOR.ElreVia.Core.Commands.ICommand)ComponentManager.Singleton.CreateInstance(new Guid("{3A1F6C20-8E4B-4D7A-9B52-0C6E1D2F3A41}"));
+            IOnlineApplication application = SystemInstances.OnlineMgr.GetApplication(_f.P.Application);
+            try
+            {
+                login.ExecuteBatch(login.CreateBatchArguments());
+                IBP everyThird = NewBreakpoint(_f.P, 0, 2, 3);
+                IBP next = NewBreakpoint(_f.P, 1, 0, 1);
+                // Each start runs on to the next halt: at the second statement until the first has passed three times.
+                for (int nStart = 1; nStart <= 3; nStart++)
+                {
+                    application.Start();
+                    for (int i = 0; i < 100 && application.ApplicationState != ApplicationState.Halted; i++)
+                    {
+                        EditorFrame.Pump();
+                        System.Threading.Thread.Sleep(20);
+                    }
+                    Assert.Equal(nStart == 3, everyThird.IsHit);
+                }
+                Assert.Equal(3, everyThird.CurrentHitCount);
+
+                // The other breakpoint removed, the application stays halted at this one.
+                Manager.ClearBreakpoint(next);
+                for (int i = 0; i < 10; i++)
+                {
+                    EditorFrame.Pump();
+                    System.Threading.Thread.Sleep(20);
+                }
+                Assert.Equal(ApplicationState.Halted, application.ApplicationState);
+                Assert.Equal(3, application.CurrentHitCount);
+            }
+            finally
+            {
+                if (application.IsLoggedIn)
+                    application.Logout();
+                ((OnlineManager)SystemInstances.OnlineMgr).RemoveGateway(gateway.GatewayGuid);
+            }
+        }
+
+        [Fact]
         public void ToggleBreakpointWithTheCaretInsideTheStatementSetsItsBreakpointAndClearsIt()
         {
             Guid pou = _f.P.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\nx : INT;\nEND_VAR\n");

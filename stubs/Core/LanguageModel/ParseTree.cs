@@ -162,10 +162,21 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         /// runs the statements in their order, so the next one (none after the last).</summary>
         public int[] Successors { get; internal set; }
 
-        public IStepInPosition[] StepInSuccessors
-        {
-            get { return new IStepInPosition[0]; }
-        }
+        /// <summary>The calls of the statement, in their order.</summary>
+        public IStepInPosition[] StepInSuccessors { get; internal set; } = new IStepInPosition[0];
+    }
+
+    /// <summary>A call of a statement: the POU it calls, the code offset of the call (the position of the
+    /// caller in a call stack) and the position after it, where a step out of the callee halts.</summary>
+    public class StepInPosition : IStepInPosition
+    {
+        public KindOfCall KindOfCall { get; internal set; }
+
+        public int SignatureId { get; internal set; }
+
+        internal int CallOffset { get; set; }
+
+        public IBreakpoint StepOutBreakpoint { get; internal set; }
     }
 
     /// <summary>The breakpoint positions of a POU's code.</summary>
@@ -208,9 +219,20 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                 && position.PositionOffset >= bp.Position.PositionOffset && position.PositionOffset <= bp.Position.PositionOffset + bp.Position.Length);
         }
 
-        /// <summary>The stand-in's positions have no calls.</summary>
+        /// <summary>The position whose statement makes the call at the code offset (in pos).</summary>
         public IBreakpoint GetByStepOutPosition(int nCodePosition, ref IStepInPosition pos)
         {
+            foreach (IBreakpoint bp in m_breakpoints)
+            {
+                foreach (StepInPosition call in (bp.StepInSuccessors ?? new IStepInPosition[0]).OfType<StepInPosition>())
+                {
+                    if (call.CallOffset == nCodePosition)
+                    {
+                        pos = call;
+                        return bp;
+                    }
+                }
+            }
             return null;
         }
 

@@ -1,7 +1,12 @@
 // Part of the stand-in for the platform: the code generator of the stand-in compiler's code generation
 // (CompileContext). It takes the byte order of the application's device from its target settings and
-// codes a POU as one byte a breakpoint position (a statement) at its place in the code area, with nothing
-// to relocate; it codes no single statements or expressions (no machine code is made).
+// codes a POU at its place in the code area, with nothing to relocate: each breakpoint position (a
+// statement) as 'S', then each call it makes as 'C' with the code position of the POU called (four bytes,
+// low byte first; -1 where that has no code), then 'R' (the end), the POU's checksum (four bytes) and its
+// name (ending in a zero byte), as the stand-in device runs it. It codes no single statements or
+// expressions (no machine code is made).
+using System.Collections.Generic;
+using System.Linq;
 using System.Text;
 using PELTELOR.ElreVia.Core.TargetSettings;
 
@@ -9,7 +14,16 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 {
     internal class PlainCodegenerator : ICodegenerator
     {
+        internal const int CALL_SIZE = 5;
+
         private int _nCodeSize;
+        private readonly List<KeyValuePair<ICompiledPOU, byte[]>> _generated = new List<KeyValuePair<ICompiledPOU, byte[]>>();
+
+        /// <summary>The bytes of a statement's code with its calls.</summary>
+        internal static int StatementSize(int nCalls)
+        {
+            return 1 + CALL_SIZE * nCalls;
+        }
 
         public void Setup(ITargetSettings targetSettings)
         {
@@ -24,17 +38,46 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             get { return _nCodeSize; }
         }
 
+        /// <summary>Codes the POU's statements and calls; the calls' code positions and the checksum follow at the end
+        /// of the generation, when each POU has its place.</summary>
         public void Generate(ICompiledPOU cpou, bool bKeepCodeList)
         {
-            int nLength = System.Math.Max(1, cpou.BreakpointList != null ? cpou.BreakpointList.Count : 0);
-            cpou.CompiledCode = new PlainCompiledCode(Encoding.ASCII.GetBytes(cpou.Name.PadRight(nLength, '\0').Substring(0, nLength)), new DataLocation(CompileContext.CODE_AREA, _nCodeSize, false));
-            _nCodeSize += nLength;
+            IBreakpoint[] statements = cpou.BreakpointList != null ? cpou.BreakpointList.Cast<IBreakpoint>().ToArray() : new IBreakpoint[0];
+            int nEnd = statements.Select(bp => bp.Offset + StatementSize(bp.StepInSuccessors.Length)).DefaultIfEmpty(0).Max();
+            byte[] code = new byte[nEnd + 5 + Encoding.ASCII.GetByteCount(cpou.Name) + 1];
+            foreach (IBreakpoint bp in statements)
+            {
+                code[bp.Offset] = (byte)'S';
+                for (int i = 0; i < bp.StepInSuccessors.Length; i++)
+                    code[bp.Offset + StatementSize(i)] = (byte)'C';
+            }
+            code[nEnd] = (byte)'R';
+            Encoding.ASCII.GetBytes(cpou.Name, 0, cpou.Name.Length, code, nEnd + 5);
+            cpou.CompiledCode = new PlainCompiledCode(code, new DataLocation(CompileContext.CODE_AREA, _nCodeSize, false));
+            _generated.Add(new KeyValuePair<ICompiledPOU, byte[]>(cpou, code));
+            _nCodeSize += code.Length;
         }
 
         public bool GetProperty(CodegeneratorProperties cgpProperty) { return false; }
         public void Initialize(ICodeAdapter codeadapter, IScope scope) { }
-        public void StartGeneration() { _nCodeSize = 0; }
-        public void EndGeneration() { }
+        public void StartGeneration() { _nCodeSize = 0; _generated.Clear(); }
+
+        /// <summary>Puts in the code position of each POU called and each POU's checksum.</summary>
+        public void EndGeneration()
+        {
+            foreach (KeyValuePair<ICompiledPOU, byte[]> generated in _generated)
+            {
+                foreach (IBreakpoint bp in generated.Key.BreakpointList != null ? generated.Key.BreakpointList.Cast<IBreakpoint>() : new IBreakpoint[0])
+                {
+                    for (int i = 0; i < bp.StepInSuccessors.Length; i++)
+                    {
+                        ICompiledPOU callee = _generated.Select(g => g.Key).FirstOrDefault(c => c.SignatureId == bp.StepInSuccessors[i].SignatureId);
+                        System.BitConverter.GetBytes(callee != null ? callee.CompiledCode.Location.Offset : -1).CopyTo(generated.Value, bp.Offset + StatementSize(i) + 1);
+                    }
+                }
+                System.BitConverter.GetBytes((uint)((CompiledPOU)generated.Key).Checksum).CopyTo(generated.Value, generated.Value.Length - Encoding.ASCII.GetByteCount(generated.Key.Name) - 5);
+            }
+        }
         public int StackDisplacement { get { return 0; } }
         public int ParameterDisplacement { get { return 0; } }
         public void Generate(ISequenceStatement seq) { }

@@ -310,8 +310,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         }
 
         /// <summary>The stand-in makes no code; the POU's "compiled" form has a breakpoint position at each
-        /// line of its body that holds a statement (its line id, offset 0, the line's length). Null where the
-        /// object declares no POU or method with a body.</summary>
+        /// line of its body that holds a statement (its line id, offset 0, the line's length), with the calls
+        /// the line makes, at its place in the code that PlainCodegenerator makes. Null where the object
+        /// declares no POU or method with a body.</summary>
         public ICompiledPOU GetCompiledPOU(Guid objectGuid)
         {
             ISignature signature = GetSignature(objectGuid);
@@ -338,6 +339,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                     if (body == null || XmlConvert.ToGuid(element.GetAttribute("id")) != objectGuid)
                         continue;
                     List<IBreakpoint> breakpoints = new List<IBreakpoint>();
+                    int nOffset = 0;
                     string[] lines = System.Text.RegularExpressions.Regex.Split(body.InnerText, @"\{p (\d+)\}");
                     // Split gives the text before the first marker, then each line's id and its text.
                     for (int i = 1; i + 1 < lines.Length; i += 2)
@@ -345,13 +347,42 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                         string stLine = lines[i + 1].Trim();
                         if (stLine.Length == 0 || stLine.StartsWith("//"))
                             continue;
-                        breakpoints.Add(new Breakpoint { Offset = breakpoints.Count, Position = new LineSourcePosition(project.Handle, objectGuid, long.Parse(lines[i]), (short)lines[i + 1].TrimEnd().Length) });
+                        Breakpoint statement = new Breakpoint { Offset = nOffset, Position = new LineSourcePosition(project.Handle, objectGuid, long.Parse(lines[i]), (short)lines[i + 1].TrimEnd().Length) };
+                        statement.StepInSuccessors = Calls(signature, stLine, statement);
+                        nOffset += PlainCodegenerator.StatementSize(statement.StepInSuccessors.Length);
+                        breakpoints.Add(statement);
                     }
                     return new CompiledPOU(new Signature(signature.Id, signature.Name, signature.POUType, 0), null) { BreakpointList = new BreakpointList(breakpoints) };
                 }
                 return null;
             }
             return null;
+        }
+
+        /// <summary>The calls of the statement's line, in their order: of a function, of a function block instance
+        /// of the POU, of a method of one (instance.Method); each after the statement's start in its code.</summary>
+        private IStepInPosition[] Calls(ISignature signature, string stLine, Breakpoint statement)
+        {
+            List<IStepInPosition> calls = new List<IStepInPosition>();
+            foreach (System.Text.RegularExpressions.Match call in System.Text.RegularExpressions.Regex.Matches(stLine, @"\b([A-Za-z_]\w*)(?:\s*\.\s*([A-Za-z_]\w*))?\s*\("))
+            {
+                ISignature callee = call.Groups[2].Success ? null : GetSignature(call.Groups[1].Value);
+                if (callee == null || callee.POUType != Operator.FUNCTION)
+                {
+                    IVariable instance = signature[call.Groups[1].Value];
+                    callee = instance != null && instance.Type != null ? DataType(instance.Type.ToString()) : null;
+                    if (callee != null && call.Groups[2].Success)
+                        callee = GetSubSignatures(callee.ObjectGuid).FirstOrDefault(m => m.POUType == Operator.METHOD && string.Equals(m.OrgName, call.Groups[2].Value, StringComparison.OrdinalIgnoreCase));
+                    else if (callee != null && callee.POUType != Operator.FUNCTION_BLOCK)
+                        callee = null;
+                }
+                if (callee == null)
+                    continue;
+                int nCall = statement.Offset + PlainCodegenerator.StatementSize(calls.Count);
+                calls.Add(new StepInPosition { KindOfCall = call.Groups[2].Success ? KindOfCall.MethodCall : KindOfCall.FunctionCall, SignatureId = callee.Id, CallOffset = nCall,
+                    StepOutBreakpoint = new Breakpoint { Offset = nCall + PlainCodegenerator.CALL_SIZE, Position = statement.Position } });
+            }
+            return calls.ToArray();
         }
 
         /// <summary>A line of an object's body as a source position.</summary>
