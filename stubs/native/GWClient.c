@@ -822,6 +822,36 @@ static void app_info(const request *rq, reply *rp)
     end_tag(rp, t);
 }
 
+static uint32_t pou_end(const uint8_t *code, uint32_t pc);
+static uint32_t next_pou(const uint8_t *code, uint32_t pc);
+
+/* Application 2/53: the content of the application of the name (node 129, tag 16): node 135 with the code
+ * of its last download (tag 5), from which 153 has the language model manager read its POUs. */
+static void app_content(const request *rq, reply *rp)
+{
+    char name[64];
+    get_string(find_tag(find_tag(rq->content, 129), 16), name, sizeof name);
+    app_t *app = find_app(name);
+    if (!app)
+    {
+        put_u16_tag(rp, TAG_ERROR, E_NO_OBJECT);
+        return;
+    }
+    const uint8_t *code = app->data[0];
+    uint32_t size = 0;
+    for (uint32_t pou = code[0] ? 0 : AREA_SIZE; pou < AREA_SIZE; pou = next_pou(code, pou))
+    {
+        for (size = pou_end(code, pou) + 5; size < AREA_SIZE && code[size];)
+            size++;
+        size++;
+    }
+    uint32_t t = begin_tag(rp, 135);
+    uint32_t c = begin_tag(rp, 5);
+    put(rp, code, size < AREA_SIZE ? size : AREA_SIZE);
+    end_tag(rp, c);
+    end_tag(rp, t);
+}
+
 /* Application 2/2: the logout of the application's session (tag 0). */
 static void app_logout(const request *rq, reply *rp)
 {
@@ -3258,6 +3288,7 @@ static const struct
     { 2, 32, app_release_forces },
     { 2, 33, app_force_list },
     { 2, 41, app_info },
+    { 2, 53, app_content },
     { 3, 1, monitoring_read },
     { 3, 2, monitoring_write },
     { 3, 3, monitoring_force },

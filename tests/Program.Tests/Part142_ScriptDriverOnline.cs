@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.Core.Messages;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Online;
@@ -263,6 +264,32 @@ namespace Program.Tests
             {
                 if (application.IsLoggedIn)
                     application.Logout();
+            }
+        }
+
+        /// <summary>The content that the device editor's Applications page shows by Content: the POUs of the download
+        /// beside those of the project's last build, where a POU changed since the download differs.</summary>
+        [Fact]
+        public void DeviceGivesTheContentOfTheDownloadWhichAChangedPouMakesDifferFromTheProjects()
+        {
+            Guid pou = _project.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\n\tx : INT;\nEND_VAR\n");
+            RunScript(AddLocalGateway() + "online.create_online_application(proj.find('Application', True)[0]).login(OnlineChangeOption.Never, True)\n");
+            IOnlineApplication application = SystemInstances.OnlineMgr.GetApplication(_project.Application);
+            try
+            {
+                string stDevice = ((IOnlineApplication14)application).ReadApplicationContent().ToString();
+                Assert.Contains("PLC_PRG", stDevice);
+                Assert.Equal(((ICompileContext9)SystemInstances.LanguageModelMgr.GetCompileContext(_project.Application)).GetApplicationContent().ToString(), stDevice);
+
+                SystemInstances.ObjectMgr.RemoveObject(_project.Project.Handle, pou);
+                _project.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\n\tx : INT;\n\ty : INT;\nEND_VAR\n");
+                Assert.True(SystemInstances.LanguageModelMgr.GenerateCode(_project.Application, false, false));
+                Assert.NotEqual(((ICompileContext9)SystemInstances.LanguageModelMgr.GetCompileContext(_project.Application)).GetApplicationContent().ToString(), stDevice);
+                Assert.Equal(stDevice, ((IOnlineApplication14)application).ReadApplicationContent().ToString());
+            }
+            finally
+            {
+                application.Logout();
             }
         }
 

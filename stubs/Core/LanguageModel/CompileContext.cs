@@ -15,10 +15,13 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 {
     internal class CompileContext : ICompileContext11
     {
-        /// <summary>The stand-in compiler makes no code, so there is no application content to compare.</summary>
+        /// <summary>The content of the code made (its code area), as the device answers that of a download.</summary>
         public IApplicationContent GetApplicationContent()
         {
-            return null;
+            System.IO.MemoryStream code = new System.IO.MemoryStream();
+            foreach (CompiledPOU cpou in _compiledPOUs.OrderBy(c => c.CompiledCode.Location.Offset))
+                cpou.CompiledCode.GetCode(new System.IO.BinaryWriter(code));
+            return new ApplicationContent(code.ToArray());
         }
 
         internal const int CODE_AREA = 0;

@@ -272,10 +272,10 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             return Guid.Empty;
         }
 
-        /// <summary>Nothing is compiled from uploaded bytes.</summary>
+        /// <summary>The content of the code that the device holds (the stand-in's code has no byte order).</summary>
         public IApplicationContent BuildApplicationContentFromUpload(byte[] content, bool bMotorolaByteOrder)
         {
-            return null;
+            return content != null ? new ApplicationContent(content) : null;
         }
 
         public void UpdateDownloadContextSynchWriteContext(Guid applicationGuid, bool bOnlineChange)

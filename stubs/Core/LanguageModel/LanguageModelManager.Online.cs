@@ -136,7 +136,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
         public IApplicationContent BuildApplicationContentFromUpload(byte[] content)
         {
-            return null;
+            return BuildApplicationContentFromUpload(content, false);
         }
 
         public bool CanConvertRaw(byte[] raw, IType type, Guid applicationGuid, ByteOrder byteOrder)
