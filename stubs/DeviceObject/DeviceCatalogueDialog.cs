@@ -37,7 +37,7 @@ namespace PELTELOR.ElreVia.DeviceObject
             FlowLayoutPanel bottom = new FlowLayoutPanel { Dock = DockStyle.Bottom, Height = 36, FlowDirection = FlowDirection.RightToLeft };
             Button cancel = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel };
             // OK carries no DialogResult (Mono closes a modal form as soon as a button sets it): a name that the
-            // device's own rule refuses, or that a device under the parent has, is told and the dialog stays open, as Add
+            // device's own rule refuses, or that a device of the parent's PLC has, is told and the dialog stays open, as Add
             // Object does.
             Button ok = new Button { Text = stTitle, Width = 120 };
             ok.Click += (s, e) =>
@@ -80,7 +80,7 @@ namespace PELTELOR.ElreVia.DeviceObject
             _name.Text = stName;
         }
 
-        /// <summary>A device under the parent has the name already (as the object manager refuses it).</summary>
+        /// <summary>A device of the parent's PLC has the name already (as the object manager refuses it).</summary>
         private bool IsNameTaken()
         {
             Guid conflicting;

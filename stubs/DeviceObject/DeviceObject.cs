@@ -18,8 +18,15 @@ namespace PELTELOR.ElreVia.DeviceObject
     [StorageVersion("3.3.0.0")]
     public partial class DeviceObject : GenericObject2, IDeviceObject12, IObject2, IOrderedSubObjects2
     {
-        /// <summary>The namespace of the device names: devices under one parent have different names.</summary>
-        private static readonly Guid NAMESPACE = new Guid("{d3757f30-8011-4e06-997f-79ca1a7febe9}");
+        /// <summary>The namespace of the device names: devices under one parent (and below one PLC, see DeviceNameConflictChecker) have different names.</summary>
+        internal static readonly Guid NAMESPACE = new Guid("{d3757f30-8011-4e06-997f-79ca1a7febe9}");
+
+        static DeviceObject()
+        {
+            ISVInterceptionProvider provider = ComponentManager.Singleton == null ? null : SystemInstances.ObjectMgr as ISVInterceptionProvider;
+            if (provider != null)
+                provider.SVNodesPastingInterception += SlotDeviceObject.OnNodesPasting;
+        }
 
         /// <summary>The stand-in updates a device in one step: it is never seen in the middle of an update.</summary>
         public bool IsInUpdate
@@ -387,7 +394,8 @@ namespace PELTELOR.ElreVia.DeviceObject
         }
 
         /// <summary>A device goes under a device or an explicit connector whose parent connector has the
-        /// interface of one of its child connectors; without a child connector it stands at the top.</summary>
+        /// interface of one of its child connectors (a device's, as Add Device, only while that connector takes
+        /// more devices); without a child connector it stands at the top.</summary>
         public virtual bool AcceptsParentObject(IObject parentObject)
         {
             string[] interfaces = GetInterfaces(ConnectorRole.Child);
@@ -396,7 +404,7 @@ namespace PELTELOR.ElreVia.DeviceObject
             if (parentObject is IExplicitConnector)
                 return interfaces.Contains(((IExplicitConnector)parentObject).Interface);
             DeviceObject parent = parentObject as DeviceObject;
-            return parent != null && parent.GetInterfaces(ConnectorRole.Parent).Intersect(interfaces).Any();
+            return parent != null && parent.GetPossibleInterfacesForInsert(-1).Intersect(interfaces).Any();
         }
 
         public bool AcceptsTopLevel(int nProjectHandle)
@@ -558,6 +566,36 @@ namespace PELTELOR.ElreVia.DeviceObject
 
         public SlotDeviceObject()
         {
+        }
+
+        /// <summary>A device pasted on an empty slot that fits it is plugged into the slot (as Plug Device does,
+        /// with the pasted device's values and name); its pasted children go below the slot.</summary>
+        internal static void OnNodesPasting(IStructuredView sender, SVNodesPastingEventArgs e)
+        {
+            IMetaObjectStub mos = e.DestNodeGuid == Guid.Empty ? null : SystemInstances.ObjectMgr.GetMetaObjectStub(e.ProjectHandle, e.DestNodeGuid);
+            if (mos == null || mos.ObjectType != typeof(SlotDeviceObject) || e.ObjectsToPaste == null)
+                return;
+            SlotDeviceObject slot = (SlotDeviceObject)SystemInstances.ObjectMgr.GetObjectToRead(e.ProjectHandle, e.DestNodeGuid).Object;
+            IPastedObject pasted = e.ObjectsToPaste.Cast<IPastedObject>().FirstOrDefault(p => p.ParentSVNodeGuid == e.DestNodeGuid && p.Object.GetType() == typeof(DeviceObject)
+                && ((DeviceObject)p.Object).GetInterfaces(ConnectorRole.Child).Contains(slot.SlotInterface));
+            if (!slot.IsEmpty || pasted == null)
+                return;
+            DeviceObject device = (DeviceObject)pasted.Object;
+            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(e.ProjectHandle, e.DestNodeGuid);
+            slot = (SlotDeviceObject)mo.Object;
+            slot.SetIdentification(device.DeviceIdentification);
+            foreach (KeyValuePair<string, string> value in device.GetValues(""))
+                slot.SetValue(value.Key, value.Value);
+            slot.Disable = device.Disable;
+            slot.SimulationMode = device.SimulationMode;
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+            Guid conflicting;
+            SystemInstances.ObjectMgr.RenameObject(e.ProjectHandle, e.DestNodeGuid, SystemInstances.ObjectMgr.GetUniqueName(e.ProjectHandle, mo.ParentObjectGuid, NAMESPACE, pasted.Name, out conflicting));
+            new DeviceObjectFactory().ObjectCreated(e.ProjectHandle, e.DestNodeGuid);
+            e.ObjectsToPaste.Remove(pasted);
+            foreach (IPastedObject child in e.ObjectsToPaste)
+                if (child.ParentSVNodeGuid == pasted.ObjectGuid)
+                    child.ParentSVNodeGuid = e.DestNodeGuid;
         }
 
         internal SlotDeviceObject(string stInterface, string stSlotName)

@@ -8,6 +8,7 @@ using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Views;
+using PELTELOR.ElreVia.DeviceObject;
 using PELTELOR.ElreVia.NavigatorControl;
 using PELTELOR.ElreVia.POUObject;
 using PELTELOR.ElreVia.STObject;
@@ -237,6 +238,75 @@ namespace Program.Tests
             {
                 ((IEngine2)SystemInstances.Engine).SetMessageService(messageService);
             }
+        }
+
+        /// <summary>A device of a test description added by Add Device in batch (parent Guid.Empty: at the top).</summary>
+        private Guid AddDevice(Guid parent, string stName, string stType, string stId)
+        {
+            ((PELTELOR.ElreVia.Core.Commands.ICommandManager2)SystemInstances.Engine.CommandManager).ExecuteCommand(new Guid("{B3FFC7BE-394A-4e9c-8E85-2FE445849EF6}"),
+                new[] { _project.Handle.ToString(), parent.ToString(), "-1", stType, stId, "1.0.0.0", stName });
+            return SystemInstances.ObjectMgr.GetAllObjects(_project.Handle, stName).Single();
+        }
+
+        /// <summary>A PLC with the netX masters NX1 (with the slave S1) and NX2, and the navigator of the Devices view.</summary>
+        private INavigatorControl ShowDevices(out Guid plc)
+        {
+            IDeviceRepository repository = (IDeviceRepository)SystemInstances.Get(typeof(IDeviceRepository).FullName);
+            foreach (string stFile in new[] { "TestPlc", "TestNetxMaster", "TestNetxSlave", "TestSlotRack" })
+                repository.ImportDevice(Path.Combine(Platform.BinFolder, "Data", "Devices", stFile + ".devdesc.xml"), null);
+            plc = AddDevice(Guid.Empty, "PLC", "4096", "1000 0001");
+            AddDevice(AddDevice(plc, "NX1", "50", "0000 0050"), "S1", "51", "0000 0051");
+            AddDevice(plc, "NX2", "50", "0000 0050");
+            INavigatorControl navigator = (INavigatorControl)ComponentManager.Singleton.CreateInstance(GUID_NAVIGATORCONTROL);
+            navigator.SetContent(_project.Handle, GUID_DEVICESVIEW, null, null);
+            _frame.OpenView(navigator.Control, "Devices");
+            _frame.Show();
+            Application.DoEvents();
+            return navigator;
+        }
+
+        /// <summary>Copy of the object and Paste on the target, as Edit > Copy and Paste in the navigator.</summary>
+        private void CopyAndPaste(INavigatorControl navigator, Guid copied, Guid target)
+        {
+            IStructuredView devices = SystemInstances.ObjectMgr.GetStructuredView(_project.Handle, GUID_DEVICESVIEW);
+            navigator.SelectedSVNodes = new[] { devices.GetNode(copied) };
+            navigator.ExecuteStandardCommand(GUID_EDITCOPY);
+            navigator.SelectedSVNodes = new[] { devices.GetNode(target) };
+            navigator.ExecuteStandardCommand(GUID_EDITPASTE);
+        }
+
+        [Fact]
+        public void PastedDeviceGoesOnlyWhereAddDeviceTakesItAndPlugsAnEmptySlot()
+        {
+            Guid plc;
+            INavigatorControl navigator = ShowDevices(out plc);
+            Guid master = SystemInstances.ObjectMgr.GetAllObjects(_project.Handle, "NX1").Single();
+            AddDevice(plc, "NX3", "50", "0000 0050");
+            AddDevice(plc, "NX4", "50", "0000 0050");
+            AddDevice(Guid.Empty, "Rack", "8000", "1000 0010");
+            Guid slot = SystemInstances.ObjectMgr.GetAllObjects(_project.Handle, "Slot1").Single();
+
+            // The PLC's connector takes four devices: Add Device offers no fifth.
+            CopyAndPaste(navigator, master, plc);
+            Assert.Equal(5, SystemInstances.ObjectMgr.GetMetaObjectStub(_project.Handle, plc).SubObjectGuids.Length);
+
+            CopyAndPaste(navigator, master, slot);
+            IMetaObject plugged = SystemInstances.ObjectMgr.GetObjectToRead(_project.Handle, slot);
+            Assert.Equal("NX1", plugged.Name);
+            Assert.Equal("0000 0050", ((IDeviceObject)plugged.Object).DeviceIdentification.Id);
+            Assert.Equal("S1", SystemInstances.ObjectMgr.GetMetaObjectStub(_project.Handle, plugged.SubObjectGuids.Single()).Name);
+        }
+
+        [Fact]
+        public void DevicePastedInItsPlcIsRenamedWhereAnotherDeviceOfThePlcHasItsName()
+        {
+            Guid plc;
+            INavigatorControl navigator = ShowDevices(out plc);
+            Guid other = SystemInstances.ObjectMgr.GetAllObjects(_project.Handle, "NX2").Single();
+
+            CopyAndPaste(navigator, SystemInstances.ObjectMgr.GetAllObjects(_project.Handle, "S1").Single(), other);
+
+            Assert.Equal("S1_1", SystemInstances.ObjectMgr.GetMetaObjectStub(_project.Handle, SystemInstances.ObjectMgr.GetMetaObjectStub(_project.Handle, other).SubObjectGuids.Single()).Name);
         }
 
         [Fact]
