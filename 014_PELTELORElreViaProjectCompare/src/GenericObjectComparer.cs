@@ -61,6 +61,19 @@ namespace PELTELOR.ElreVia.ProjectCompare
 				return true;
 			}
 
+			// Dictionaries by key: equal ones loaded or built apart enumerate in different orders.
+			if (left is IDictionary)
+			{
+				if (((IDictionary)left).Count != ((IDictionary)right).Count)
+					return false;
+				foreach (DictionaryEntry entry in (IDictionary)left)
+				{
+					if (!((IDictionary)right).Contains(entry.Key) || !ValuesEqual(entry.Value, ((IDictionary)right)[entry.Key], bIgnoreWhitespace, bIgnoreComments, bIgnoreProperties))
+						return false;
+				}
+				return true;
+			}
+
 			if (left is IEnumerable && !(left is string))
 			{
 				IEnumerator leftEnum = ((IEnumerable)left).GetEnumerator();

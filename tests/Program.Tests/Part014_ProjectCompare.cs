@@ -549,5 +549,25 @@ namespace Program.Tests
                 Assert.Equal(0, Compare(f, stOther, false).ChangesCount);
             }
         }
+
+        [Fact]
+        public void ProjectInformationAsTheOtherFileSavedItComparesEqual()
+        {
+            using (EditorFrame f = new EditorFrame())
+            using (new Messages())
+            {
+                // File > Project Information, Summary and Properties filled in and OK; the project saved and copied.
+                IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(f.P.Project.Handle, new Guid("{11C0FC3A-9BCF-4dd8-AC38-EFB93363E521}"));
+                foreach (string stKey in new[] { "Title", "Author", "Company", "DefaultNamespace", "Description", "Plant", "Line", "Machine", "Station", "Customer", "Order" })
+                    ((PELTELOR.ElreVia.ProjectInfoObject.IProjectInfoObject)mo.Object).PutValue(stKey, stKey + " of mine");
+                ((PELTELOR.ElreVia.ProjectInfoObject.IProjectInfoObject)mo.Object).PutValue("Version", new PELTELOR.ElreVia.ProjectInfoObject.VersionImpl { Minor = 2 });
+                SystemInstances.ObjectMgr.SetObject(mo, true, null);
+                f.P.Project.Save();
+                string stOther = Path.Combine(Path.GetDirectoryName(f.P.Project.Path), "I.project");
+                File.Copy(f.P.Project.Path, stOther);
+
+                Assert.Equal(0, Compare(f, stOther, false).ChangesCount);
+            }
+        }
     }
 }
