@@ -301,7 +301,8 @@ namespace Program.Tests
             }
         }
         /// <summary>Build of an application whose data source reads an application not compiled says so (with a raw
-        /// "'{0}'" for the application's name, which the message is given no value for).</summary>
+        /// "'{0}'" for the application's name, which the message is given no value for), and without the Data Server
+        /// library that the library is missing or too old (with raw "{0}" and "{1}" for versions it is given none of).</summary>
         [Fact]
         public void BuildWithADataSourceOnAnApplicationNotCompiledSaysSo()
         {
@@ -310,6 +311,8 @@ namespace Program.Tests
             LanguageModelManager languageModelMgr = (LanguageModelManager)SystemInstances.LanguageModelMgr;
             languageModelMgr.GenerateCode(_p.Application, false, false);
             Assert.Contains("The connected application is not compiled, but at least one data source is connected to it..",
+                languageModelMgr.GetCompilerMessages(_p.Application).Select(m => m.Text));
+            Assert.Contains("The Data Server library is missing or its version is too old..",
                 languageModelMgr.GetCompilerMessages(_p.Application).Select(m => m.Text));
         }
     }

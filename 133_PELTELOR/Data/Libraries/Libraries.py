@@ -28,7 +28,7 @@
 #   no notification (the system libraries SysMem, SysTypes, SysProcess, that code names after AlarmManager., are left out).
 # - "Data Server, 3.4.1.0 (System)" (part 005, to which the data server's placeholder "DataServer" resolves by its profile
 #   entry, namespace Data_Server): DataServer_PRG of the DataServerTask with __DSToCall (without it the build reports
-#   "Version at least..."), the data server DataServerImpl with its sources, the interfaces IDataServer2 and IGeneric,
+#   "Data Server library is missing..."), the data server DataServerImpl with its sources, the interfaces IDataServer2 and IGeneric,
 #   DataServer_FBFrameManager, the data source DataSource and the version constants __DATASERVER_VERSION_... of
 #   GVL_DataServer and the tags DriverInitConstants of a driver's init structure; no communication (the tree nodes of
 #   SymbolicVarsBase are left out).
