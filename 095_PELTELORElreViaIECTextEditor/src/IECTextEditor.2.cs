@@ -84,13 +84,13 @@ namespace PELTELOR.ElreVia.IECTextEditor
 		/// <summary>
 		/// A double click on the value of a BOOL monitored in the text prepares the opposite value;
 		/// another double click takes the prepared value back. On a value of another type it asks for
-		/// the value to prepare (an IEC literal; empty: none). Elsewhere the text control selects the
-		/// word as usual.
+		/// the value to prepare (an IEC literal; empty: none). A value that can't be shown (???) is
+		/// not prepared. Elsewhere the text control selects the word as usual.
 		/// </summary>
 		private void OnMouseDoubleClick(object sender, MouseEventArgs e)
 		{
 			WatchBox watchBox = GetWatchBox(e.X, e.Y);
-			if (watchBox == null || watchBox.OnlineVarRef == null)
+			if (watchBox == null || watchBox.OnlineVarRef == null || watchBox.OnlineVarRef.State != PELTELOR.ElreVia.Core.Online.VarRefState.Ok)
 			{
 				return;
 			}

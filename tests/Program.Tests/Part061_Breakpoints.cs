@@ -367,6 +367,72 @@ namespace Program.Tests
             }
         }
 
+        /// <summary>Logged in with the PLC_PRG of the code open in the ST editor (the frame's Login); its application.</summary>
+        IOnlineApplication LoginWithTheEditorOpen(string stDeclaration, string stCode, out IEditorView editor, out IGateway gateway)
+        {
+            editor = _f.Open(_f.P.AddPou("PLC_PRG", stDeclaration));
+            EditorFrame.Type(editor.Panes[1], stCode);
+            _f.P.Project.ActiveApplication = _f.P.Application;
+            gateway = Login(_f.P, false, "");
+            ((PELTELOR.ElreVia.Core.Commands.ICommand)ComponentManager.Singleton.CreateInstance(new Guid("{3A1F6C20-8E4B-4D7A-9B52-0C6E1D2F3A41}"))).ExecuteBatch(new string[0]);
+            EditorFrame.Pump();
+            return SystemInstances.OnlineMgr.GetApplication(_f.P.Application);
+        }
+
+        [Fact]
+        public void AnArrayElementInTheCodeShowsTheElementsValue()
+        {
+            IEditorView editor;
+            IGateway gateway;
+            IOnlineApplication application = LoginWithTheEditorOpen("PROGRAM PLC_PRG\nVAR\naVals : ARRAY[1..3] OF INT;\niOut : INT;\nEND_VAR\n", "iOut := aVals[2];", out editor, out gateway);
+            try
+            {
+                RunOnApplication("app.set_prepared_value('PLC_PRG.aVals[2]', '7')\napp.write_prepared_values()\n");
+                PumpUntil(() => Box(editor, "PLC_PRG.aVals[2]").GetValueString() == "7");
+                Assert.Equal("7", Box(editor, "PLC_PRG.aVals[2]").GetValueString());
+                // The box is drawn after the element's index.
+                PELTELOR.ElreVia.Controls.Controls.Token token = EditorFrame.SynEd(editor.Panes[1]).Buffer.GetTokens(0);
+                while (token != null && (token as PELTELOR.ElreVia.Controls.Controls.Chunk)?.InlineTextBox != Box(editor, "PLC_PRG.aVals[2]"))
+                    token = token.Next;
+                Assert.NotNull(token);
+                Assert.Equal("]", "iOut := aVals[2];".Substring(token.Offset, token.Length));
+            }
+            finally
+            {
+                application.Logout();
+                ((OnlineManager)SystemInstances.OnlineMgr).RemoveGateway(gateway.GatewayGuid);
+            }
+        }
+
+        /// <summary>A double-click on the box of a value that can't be shown (a whole array's ???) prepares nothing
+        /// (it ended the program).</summary>
+        [Fact]
+        public void ADoubleClickOnAValueThatCantBeShownPreparesNothing()
+        {
+            IEditorView editor;
+            IGateway gateway;
+            IOnlineApplication application = LoginWithTheEditorOpen("PROGRAM PLC_PRG\nVAR\naVals : ARRAY[1..3] OF INT;\niOut : INT;\nEND_VAR\n", "iOut := aVals[iOut];", out editor, out gateway);
+            try
+            {
+                WatchBox box = Box(editor, "PLC_PRG.aVals");
+                PumpUntil(() => box.OnlineVarRef.State == VarRefState.BadVarRef);
+                Assert.Equal("???", box.GetValueString());
+                object textEditor = OnlineModeOf(editor.Panes[1]);
+                System.Reflection.MethodInfo getWatchBox = textEditor.GetType().GetMethod("GetWatchBox", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+                int y = EditorFrame.SynEd(editor.Panes[1]).OffsetToXY(0, 0).Y + 2;
+                int x = Enumerable.Range(0, 1000).First(i => getWatchBox.Invoke(textEditor, new object[] { i, y }) == box);
+
+                textEditor.GetType().GetMethod("OnMouseDoubleClick", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic, null, new[] { typeof(object), typeof(MouseEventArgs) }, null)
+                    .Invoke(textEditor, new object[] { null, new MouseEventArgs(MouseButtons.Left, 2, x, y, 0) });
+                Assert.Null(box.OnlineVarRef.PreparedValue);
+            }
+            finally
+            {
+                application.Logout();
+                ((OnlineManager)SystemInstances.OnlineMgr).RemoveGateway(gateway.GatewayGuid);
+            }
+        }
+
         [Fact]
         public void AHaltAtABreakpointShowsTheCurrentStatementInTheOpenStEditor()
         {

@@ -1,6 +1,6 @@
 // Part of the stand-in for the platform: the token marker of the syntax editor SynEdControl for
 // IEC 61131-3 text (structured text and declarations). It splits a line into the kinds of token
-// that have a syntax style; a derived marker may add boxes after identifiers.
+// that have a syntax style; a derived marker may add boxes after identifiers (and after an array element's index).
 using System;
 using System.Collections.Generic;
 
@@ -157,7 +157,7 @@ namespace PELTELOR.ElreVia.Controls.Controls
                     nId = ":=+-*/<>=()[];,.^&#".IndexOf(c) >= 0 ? OPERATOR : ERROR;
                 }
                 Chunk chunk = new Chunk(nId, nStart, i - nStart);
-                if (nId == IDENTIFIER)
+                if (nId == IDENTIFIER || (nId == OPERATOR && c == ']'))
                     chunk.InlineTextBox = GetInlineTextBox(nLine, nStart, i - nStart);
                 chunks.Add(chunk);
             }
@@ -195,7 +195,8 @@ namespace PELTELOR.ElreVia.Controls.Controls
             }
         }
 
-        /// <summary>The box drawn after an identifier of the line (nOffset from the line start), or null.</summary>
+        /// <summary>The box drawn after an identifier (or the bracket that closes an index) of the line (nOffset from the
+        /// line start), or null.</summary>
         protected virtual IInlineTextBox GetInlineTextBox(int nLine, int nOffset, int nLength)
         {
             return null;

@@ -262,9 +262,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
         /// <summary>
         /// The variables of the instance (a program, or a function block instance below one) where they
-        /// stand in the code of its POU: each name in a line of the POU's body that is a variable of the
-        /// instance or a global one, written where an assignment (:=) follows it, else read. Null where
-        /// the path names no instance with code.
+        /// stand in the code of its POU: each name (an array's element with its index) in a line of the POU's
+        /// body that is a variable of the instance or a global one, written where an assignment (:=) follows
+        /// it, else read. Null where the path names no instance with code.
         /// </summary>
         internal IVarRef[] VarReferencesOf(string stInstance)
         {
@@ -298,7 +298,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                     // Split gives the text before the first marker, then each line's id and its text.
                     for (int i = 1; i + 1 < lines.Length; i += 2)
                     {
-                        foreach (System.Text.RegularExpressions.Match name in System.Text.RegularExpressions.Regex.Matches(lines[i + 1], @"\b[A-Za-z_]\w*(\.[A-Za-z_]\w*)*"))
+                        foreach (System.Text.RegularExpressions.Match name in System.Text.RegularExpressions.Regex.Matches(lines[i + 1], @"\b[A-Za-z_]\w*(\.[A-Za-z_]\w*|\[\s*\d+\s*\])*"))
                         {
                             DataSlot slot = FindSlot(stInstance + "." + name.Value) ?? FindSlot(name.Value);
                             if (slot == null)
