@@ -134,6 +134,24 @@ namespace Program.Tests
             Assert.Equal(new[] { "2" }, texts.ToArray());
         }
 
+        /// <summary>A STRING holds its whole value (it held its first character) and leaves the next variable as it is.</summary>
+        [Fact]
+        public void AStringIsWrittenAndReadWholeBesideTheNextVariable()
+        {
+            _project.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\n\tsName : STRING;\n\tn : INT;\nEND_VAR\n");
+            List<string> texts = RunScript(AddLocalGateway() +
+                "app = online.create_online_application(proj.find('Application', True)[0])\n" +
+                "app.login(OnlineChangeOption.Never, True)\n" +
+                "app.set_prepared_value('PLC_PRG.n', '5')\n" +
+                "app.set_prepared_value('PLC_PRG.sName', \"'hello world'\")\n" +
+                "app.write_prepared_values()\n" +
+                "print(app.read_value('PLC_PRG.sName'))\n" +
+                "print(app.read_value('PLC_PRG.n'))\n" +
+                "app.logout()\n");
+
+            Assert.Equal(new[] { "'hello world'", "5" }, texts.ToArray());
+        }
+
         /// <summary>Part 090's code indicator after a download: an unchanged POU is Ok, one whose code changed since is Warning.</summary>
         [Fact]
         public void APouChangedAfterTheDownloadIsMarkedAsDifferingFromTheDevice()

@@ -119,6 +119,16 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         }
 
         public IExpression LengthExpression { get; private set; }
+
+        /// <summary>The declared length (80 where none is given) and the terminator, in bytes (a WSTRING's two
+        /// bytes a character).</summary>
+        public override int Size(IScope scope)
+        {
+            int nLength = 80;
+            if (LengthExpression != null && !int.TryParse(LengthExpression.ToString(), out nLength))
+                return 0;
+            return (nLength + 1) * (Class == TypeClass.WString ? 2 : 1);
+        }
     }
 
     public class DeclaredArrayDimension : IArrayDimension
