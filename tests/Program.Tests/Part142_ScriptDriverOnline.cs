@@ -134,6 +134,25 @@ namespace Program.Tests
             Assert.Equal(new[] { "2" }, texts.ToArray());
         }
 
+        /// <summary>Read on the same online object right after a write: the value written (the one read before came back).</summary>
+        [Fact]
+        public void AValueReadAgainRightAfterAWriteIsTheValueWritten()
+        {
+            _project.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\n\tcounter : DINT;\nEND_VAR\n");
+            List<string> texts = RunScript(AddLocalGateway() +
+                "app = online.create_online_application(proj.find('Application', True)[0])\n" +
+                "app.login(OnlineChangeOption.Never, True)\n" +
+                "app.set_prepared_value('PLC_PRG.counter', '123')\n" +
+                "app.write_prepared_values()\n" +
+                "print(app.read_value('PLC_PRG.counter'))\n" +
+                "app.set_prepared_value('PLC_PRG.counter', '77')\n" +
+                "app.write_prepared_values()\n" +
+                "print(app.read_value('PLC_PRG.counter'))\n" +
+                "app.logout()\n");
+
+            Assert.Equal(new[] { "123", "77" }, texts.ToArray());
+        }
+
         /// <summary>A STRING holds its whole value (it held its first character) and leaves the next variable as it is.</summary>
         [Fact]
         public void AStringIsWrittenAndReadWholeBesideTheNextVariable()

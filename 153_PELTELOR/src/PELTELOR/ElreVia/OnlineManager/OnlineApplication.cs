@@ -431,9 +431,11 @@ namespace PELTELOR.ElreVia.OnlineManager
 			{
 				_device.ExecuteService(msWriter.GetServiceWriter());
 
+				// The value read before is no longer the device's: it is read anew (Refreshing).
 				foreach (IMonitoringExpression monexpr in Expressions)
 				{
 					monexpr.PreparedValue = null;
+					monexpr.State = VarRefState.NotMonitoredYet;
 				}
 			}
 
