@@ -632,6 +632,8 @@ namespace PELTELOR.ElreVia.ScriptDriverOnline
 			if (!_onlineVarRefs.TryGetValue(expression, out onlineVarRef))
 			{
 				IVarRef varRef = LanguageModelManager.GetVarReference(_scriptObject.guid, expression);
+				if (varRef == null)
+					throw new ArgumentException("The application has no variable " + expression + ".", "expression");
 				onlineVarRef = OnlineManager.CreateWatch(varRef);
 				// This instance is registered only when its first watch is created. Dispose
 				// therefore unregisters only if at least one watch exists.

@@ -153,6 +153,22 @@ namespace Program.Tests
             Assert.Equal(new[] { "123", "77" }, texts.ToArray());
         }
 
+        [Fact]
+        public void ANameThatTheApplicationDoesNotDeclareIsAnArgumentError()
+        {
+            _project.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\n\tx : INT;\nEND_VAR\n");
+            List<string> texts = RunScript("import System\n" + AddLocalGateway() +
+                "app = online.create_online_application(proj.find('Application', True)[0])\n" +
+                "app.login(OnlineChangeOption.Never, True)\n" +
+                "try:\n" +
+                "    app.read_value('PLC_PRG.nosuch')\n" +
+                "except System.ArgumentException as e:\n" +
+                "    print('ArgumentException')\n" +
+                "app.logout()\n");
+
+            Assert.Equal(new[] { "ArgumentException" }, texts.ToArray());
+        }
+
         /// <summary>A STRING holds its whole value (it held its first character) and leaves the next variable as it is.</summary>
         [Fact]
         public void AStringIsWrittenAndReadWholeBesideTheNextVariable()
