@@ -18,6 +18,10 @@ namespace PELTELOR.ElreVia.UserManagementUI
 			groupsLabel.Dock = DockStyle.Top;
 			groupsLabel.Height = 20;
 			groupsLabel.Text = String.Format("{0}: {1}", SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "Group"), String.Join(", ", groupNames));
+			// The label takes its room above the dialog's controls, which move down by it.
+			foreach (Control control in Controls)
+				control.Top += groupsLabel.Height;
+			Height += groupsLabel.Height;
 			Controls.Add(groupsLabel);
 		}
 	}
