@@ -346,6 +346,21 @@ namespace Program.Tests
             }
         }
 
+        /// <summary>After the download the variables hold their initial values, a structure's member too (all read 0).</summary>
+        [Fact]
+        public void TheDownloadGivesTheVariablesAndStructureMembersTheirInitialValues()
+        {
+            _project.Add(new Guid("{661FEE33-9787-4975-9672-A21A5E4D3FB2}"), _project.Application, "ST_Motor", "TYPE ST_Motor :\nSTRUCT\n\tspeed : INT;\n\tcount : DINT := 5;\nEND_STRUCT\nEND_TYPE\n");
+            _project.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\n\tx : INT := 7;\n\tmotor : ST_Motor;\nEND_VAR\n");
+            List<string> texts = RunScript(AddLocalGateway() +
+                "app = online.create_online_application(proj.find('Application', True)[0])\n" +
+                "app.login(OnlineChangeOption.Never, True)\n" +
+                "print(app.read_value('PLC_PRG.x'), app.read_value('PLC_PRG.motor.count'))\n" +
+                "app.logout()\n");
+
+            Assert.Equal(new[] { "7 5" }, texts.ToArray());
+        }
+
         [Fact]
         public void FolderIsNoApplication()
         {

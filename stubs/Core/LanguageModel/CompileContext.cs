@@ -210,6 +210,31 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             slot.Size = _nDataSize - slot.Offset;
         }
 
+        /// <summary>The data area as a download sets it: each variable (a member of a structure or function block
+        /// instance too) holds its initial value where that is a literal, the rest is zero.</summary>
+        internal byte[] InitialData()
+        {
+            byte[] data = new byte[DataSize];
+            ByteOrder byteOrder = _codegenerator.MotorolaByteOrder ? ByteOrder.BigEndian : ByteOrder.LittleEndian;
+            foreach (DataSlot slot in _slots.Values.Where(s => s.Variable.Initial != null))
+            {
+                try
+                {
+                    object value = null;
+                    TypeClass typeClass = TypeClass.None;
+                    SystemInstances.LanguageModelMgr.GetConverterFromIEC().GetLiteralValue(slot.Variable.Initial.ToString(), ref value, ref typeClass);
+                    byte[] raw = SystemInstances.LanguageModelMgr.ConvertToRaw(value, slot.Type ?? slot.Variable.Type, ApplicationGuid, byteOrder);
+                    Array.Copy(raw, 0, data, slot.Offset, Math.Min(raw.Length, slot.Size));
+                }
+                catch (Exception)
+                {
+                    // An initial value that is no literal of the slot's type (a constant's name, a structure's
+                    // initialization) leaves the slot zero.
+                }
+            }
+            return data;
+        }
+
         /// <summary>The function block or data type (TYPE) that a user-defined type names, in the application or in a
         /// library (such as the step flags' IecSfc.SFCStepType), null for other types.</summary>
         private ISignature TypeSignature(IType type)

@@ -1,6 +1,7 @@
 // Part of the stand-in for the platform: what the stand-in compiler's code generation hands to a download:
-// the areas of the application's compile context, one code piece a POU, no external references, and the
-// pointers that the device fills (in a small area of their own); and the POUs' plain compiled code.
+// the areas of the application's compile context, one code piece a POU and one of the data area's initial
+// values (not at an online change), no external references, and the pointers that the device fills (in a
+// small area of their own); and the POUs' plain compiled code.
 using System;
 using System.IO;
 using System.Linq;
@@ -11,7 +12,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 {
     internal class DownloadInfo : IDownloadInfo6
     {
-        internal DownloadInfo(CompileContext context)
+        internal DownloadInfo(CompileContext context, bool bOnlineChange)
         {
             Areas = new IArea[]
             {
@@ -21,6 +22,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                 new Area(CompileContext.LONG_MEMORY_AREA, AreaFlags.LongMemory, CompileContext.LONG_MEMORY_START, CompileContext.LONG_MEMORY_SIZE)
             };
             CodePieces = context.CompiledPOUs.Select(c => (ICodePiece)new CodePiece(c.CompiledCode)).ToArray();
+            // A download (not an online change, which keeps the values) sets the data area to the initial values.
+            if (!bOnlineChange)
+                CodePieces = CodePieces.Concat(new[] { new CodePiece(new PlainCompiledCode(context.InitialData(), new DataLocation(CompileContext.DATA_AREA, 0, false))) }).ToArray();
             // The ids are those of the text the code is made of: the same text gives the same ids.
             CodeId = IdOf("code\n" + context.FingerprintText);
             DataId = IdOf("data\n" + context.FingerprintText);

@@ -84,7 +84,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         public IDownloadInfo GetDownloadInfo(Guid applicationGuid, bool bOnlineChange, bool bDownloadOnly)
         {
             CompileContext context;
-            return _compileContexts.TryGetValue(applicationGuid, out context) ? new DownloadInfo(context) : null;
+            return _compileContexts.TryGetValue(applicationGuid, out context) ? new DownloadInfo(context, bOnlineChange) : null;
         }
 
         public bool IsUpToDate(Guid applicationGuid, out bool bChanged)
