@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using PELTELOR.ElreVia.Controls.Controls;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Commands;
 using PELTELOR.ElreVia.Core.Components;
@@ -77,6 +78,62 @@ namespace Program.Tests
             Assert.Equal("installed by the wizard", File.ReadAllText(Path.Combine(_stRoot, "target", "readme.txt")));
             Engine.Uninstall(Engine.GetInstalledPackage(package.Id, new Version(package.Version)));
             Assert.False(File.Exists(Path.Combine(_stRoot, "target", "readme.txt")));
+        }
+
+        /// <summary>A letter typed into the wizard's target directory opens the folder dialog; its Cancel ends the edit
+        /// without a value (the letter stayed in the cell and was taken as the directory: "The target path has to be an
+        /// absolute path.").</summary>
+        [Fact]
+        public void ACancelledFolderDialogKeepsTheTargetDirectory()
+        {
+            TestPackage package = new TestPackage(Path.Combine(_stRoot, "pkg")).File("readme.txt", "documents", "$1").WriteManifest();
+            string stManifest = Path.Combine(package.Folder, "package.manifest");
+            File.WriteAllText(stManifest, File.ReadAllText(stManifest).Replace("<Components>", "<TargetDirectoryDefinitions><TargetDirectoryDefinition>" +
+                @"<Id>1</Id><Name>Documents</Name><DefaultValue>C:\Docs</DefaultValue></TargetDirectoryDefinition></TargetDirectoryDefinitions><Components>"));
+            string stFile = package.Pack();
+            IPackageInstallationContext context;
+            using (Stream stream = File.OpenRead(stFile))
+                context = Engine.CreateContext(Engine.LoadCompressedPackage(stream));
+            IPackageUIService2 service = (IPackageUIService2)ComponentManager.Singleton.CreateInstance(new Guid("{CCCE94F1-FD8D-433a-8BF5-1FD0EF68DDFD}"));
+            // Next up to the directories page, where the keys are typed; the dialogs above the wizard are closed (a timer
+            // of their own, as a timer's tick does not come again while it runs).
+            int nDialogs = 0;
+            bool bTyped = false;
+            using (Timer closer = new Timer { Interval = 200 })
+            using (Timer timer = new Timer { Interval = 200 })
+            {
+                closer.Tick += (s, e) =>
+                {
+                    foreach (Form dialog in Application.OpenForms.Cast<Form>().Where(f => !(f is InstallationWizardDialog) && f.Modal && f.Visible).ToArray())
+                    {
+                        nDialogs++;
+                        dialog.Close();
+                    }
+                };
+                timer.Tick += (s, e) =>
+                {
+                    Form wizard = Application.OpenForms.OfType<InstallationWizardDialog>().FirstOrDefault();
+                    if (wizard == null || bTyped)
+                        return;
+                    TreeTableView list = (TreeTableView)All(wizard).Single(c => c.Name == "_directoryList");
+                    if (!list.Visible)
+                    {
+                        All(wizard).OfType<Button>().Single(b => b.Text == "&Next >").PerformClick();
+                        return;
+                    }
+                    bTyped = true;
+                    TreeTableCells.Click(list, list.Nodes[0], 0);
+                    TreeTableCells.Xdo("type x");
+                    TreeTableCells.Xdo("key Return");
+                    All(wizard).OfType<Button>().Single(b => b.Text == "Cancel").PerformClick();
+                };
+                closer.Start();
+                timer.Start();
+                service.ShowInstallationWizard(null, context, stFile);
+            }
+
+            Assert.Equal(1, nDialogs);
+            Assert.Equal(@"C:\Docs", context.GetTargetDirectory(1));
         }
 
         [Fact]

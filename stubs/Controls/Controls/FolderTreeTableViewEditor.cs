@@ -16,24 +16,21 @@ namespace PELTELOR.ElreVia.Controls.Controls
             _bShowNewFolderButton = bShowNewFolderButton;
         }
 
-        /// <summary>A text box with the cell's folder; the folder the user picks in the dialog completes the edit.</summary>
+        /// <summary>A text box with the folder the user picks in the dialog, which completes the edit; a cancelled dialog
+        /// ends the edit without a value (null).</summary>
         public virtual Control BeginEdit(TreeTableViewNode node, int nColumnIndex, char cImmediate, ref bool bEditComplete)
         {
-            TextBox textBox = new TextBox();
             object value = node.CellValues[nColumnIndex];
-            textBox.Text = value == null ? string.Empty : value.ToString();
             using (FolderBrowserDialog dialog = new FolderBrowserDialog())
             {
                 dialog.Description = _stDescription;
                 dialog.ShowNewFolderButton = _bShowNewFolderButton;
-                dialog.SelectedPath = textBox.Text;
-                if (dialog.ShowDialog() == DialogResult.OK)
-                {
-                    textBox.Text = dialog.SelectedPath;
-                    bEditComplete = true;
-                }
+                dialog.SelectedPath = value == null ? string.Empty : value.ToString();
+                if (dialog.ShowDialog() != DialogResult.OK)
+                    return null;
+                bEditComplete = true;
+                return new TextBox { Text = dialog.SelectedPath };
             }
-            return textBox;
         }
 
         public virtual object AcceptEdit(TreeTableViewNode node, Control control)
