@@ -314,13 +314,23 @@ namespace PELTELOR.ElreVia.DeviceObject
             DeviceObject device = new DeviceObject(identification);
             if (!device.GetInterfaces(ConnectorRole.Child).Contains(slot.SlotInterface))
                 throw new InvalidOperationException(string.Format("The device '{0}' doesn't fit the slot '{1}' ({2}).", device.DeviceInfo.Name, mo.Name, slot.SlotInterface));
-            if (!slot.IsEmpty)
-                ((IDeviceObject8)SystemInstances.ObjectMgr.GetObjectToRead(nProjectHandle, mo.ParentObjectGuid).Object).UnplugDeviceFromSlot(slotGuid);
-            mo = SystemInstances.ObjectMgr.GetObjectToModify(nProjectHandle, slotGuid);
-            ((SlotDeviceObject)mo.Object).SetIdentification(identification);
-            SystemInstances.ObjectMgr.SetObject(mo, true, null);
-            SystemInstances.ObjectMgr.RenameObject(nProjectHandle, slotGuid, arguments[arguments.Length - 1]);
-            new DeviceObjectFactory().ObjectCreated(nProjectHandle, slotGuid);
+            // One step of the undo manager: Undo takes back the whole plug.
+            IUndoManager undoMgr = SystemInstances.ObjectMgr.GetUndoManager(nProjectHandle);
+            undoMgr.BeginCompoundAction(Name);
+            try
+            {
+                if (!slot.IsEmpty)
+                    ((IDeviceObject8)SystemInstances.ObjectMgr.GetObjectToRead(nProjectHandle, mo.ParentObjectGuid).Object).UnplugDeviceFromSlot(slotGuid);
+                mo = SystemInstances.ObjectMgr.GetObjectToModify(nProjectHandle, slotGuid);
+                ((SlotDeviceObject)mo.Object).SetIdentification(identification);
+                SlotDeviceObject.SetObjectUndoable(mo, true);
+                SystemInstances.ObjectMgr.RenameObject(nProjectHandle, slotGuid, arguments[arguments.Length - 1]);
+                new DeviceObjectFactory().ObjectCreated(nProjectHandle, slotGuid);
+            }
+            finally
+            {
+                undoMgr.EndCompoundAction();
+            }
         }
     }
 

@@ -361,7 +361,7 @@ namespace PELTELOR.ElreVia.DeviceObject
             SlotDeviceObject slot = mo.Object as SlotDeviceObject;
             if (slot != null)
                 slot.Unplug();
-            SystemInstances.ObjectMgr.SetObject(mo, slot != null, null);
+            SlotDeviceObject.SetObjectUndoable(mo, slot != null);
             if (slot == null)
                 throw new ArgumentException("The object is no slot of a device.");
             SystemInstances.ObjectMgr.RenameObject(nProjectHandle, deviceGuid, slot.SlotName);
@@ -576,7 +576,7 @@ namespace PELTELOR.ElreVia.DeviceObject
             if (mos == null || mos.ObjectType != typeof(SlotDeviceObject) || e.ObjectsToPaste == null)
                 return;
             SlotDeviceObject slot = (SlotDeviceObject)SystemInstances.ObjectMgr.GetObjectToRead(e.ProjectHandle, e.DestNodeGuid).Object;
-            IPastedObject pasted = e.ObjectsToPaste.Cast<IPastedObject>().FirstOrDefault(p => p.ParentSVNodeGuid == e.DestNodeGuid && p.Object.GetType() == typeof(DeviceObject)
+            IPastedObject pasted = e.ObjectsToPaste.Cast<IPastedObject>().FirstOrDefault(p => p.ParentSVNodeGuid == e.DestNodeGuid && p.Object is DeviceObject
                 && ((DeviceObject)p.Object).GetInterfaces(ConnectorRole.Child).Contains(slot.SlotInterface));
             if (!slot.IsEmpty || pasted == null)
                 return;
@@ -588,7 +588,7 @@ namespace PELTELOR.ElreVia.DeviceObject
                 slot.SetValue(value.Key, value.Value);
             slot.Disable = device.Disable;
             slot.SimulationMode = device.SimulationMode;
-            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+            SetObjectUndoable(mo, true);
             Guid conflicting;
             SystemInstances.ObjectMgr.RenameObject(e.ProjectHandle, e.DestNodeGuid, SystemInstances.ObjectMgr.GetUniqueName(e.ProjectHandle, mo.ParentObjectGuid, NAMESPACE, pasted.Name, out conflicting));
             new DeviceObjectFactory().ObjectCreated(e.ProjectHandle, e.DestNodeGuid);
@@ -596,6 +596,21 @@ namespace PELTELOR.ElreVia.DeviceObject
             foreach (IPastedObject child in e.ObjectsToPaste)
                 if (child.ParentSVNodeGuid == pasted.ObjectGuid)
                     child.ParentSVNodeGuid = e.DestNodeGuid;
+        }
+
+        /// <summary>Sets the slot's object as a step that Undo takes back (the object manager records a set
+        /// object only while it records modifications), so that Undo unplugs a device plugged, or plugs one unplugged.</summary>
+        internal static void SetObjectUndoable(IMetaObject mo, bool bCommit)
+        {
+            SystemInstances.ObjectMgr.SetObjectModificationRecording(mo.ProjectHandle, true, null);
+            try
+            {
+                SystemInstances.ObjectMgr.SetObject(mo, bCommit, null);
+            }
+            finally
+            {
+                SystemInstances.ObjectMgr.SetObjectModificationRecording(mo.ProjectHandle, false, null);
+            }
         }
 
         internal SlotDeviceObject(string stInterface, string stSlotName)

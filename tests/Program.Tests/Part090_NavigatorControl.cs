@@ -30,6 +30,7 @@ namespace Program.Tests
         private static readonly Guid GUID_DEVICESVIEW = new Guid("{D9B2B2CC-EA99-4c3b-AA42-1E5C49E65B84}");
         private static readonly Guid GUID_EDITCOPY = new Guid("{E76B8E0B-9247-41e7-93D5-80FE36AF9449}");
         private static readonly Guid GUID_EDITPASTE = new Guid("{73A7678B-2707-44f6-963B-8A4B3C05A331}");
+        private static readonly Guid GUID_EDITUNDO = new Guid("{9ECCAF22-3293-4165-943E-88C2C40B4A58}");
 
         private readonly string _stFolder = Path.Combine(Path.GetTempPath(), "Part090_" + Guid.NewGuid().ToString("N"));
         private readonly MainFrame _frame;
@@ -295,6 +296,31 @@ namespace Program.Tests
             Assert.Equal("NX1", plugged.Name);
             Assert.Equal("0000 0050", ((IDeviceObject)plugged.Object).DeviceIdentification.Id);
             Assert.Equal("S1", SystemInstances.ObjectMgr.GetMetaObjectStub(_project.Handle, plugged.SubObjectGuids.Single()).Name);
+        }
+
+        [Fact]
+        public void UndoOfPlugDeviceAndOfItsDevicePastedOnAnEmptySlotEmptiesTheSlotsAgain()
+        {
+            Guid plc;
+            INavigatorControl navigator = ShowDevices(out plc);
+            AddDevice(Guid.Empty, "Rack", "8000", "1000 0010");
+            Guid[] slots = { SystemInstances.ObjectMgr.GetAllObjects(_project.Handle, "Slot1").Single(), SystemInstances.ObjectMgr.GetAllObjects(_project.Handle, "Slot2").Single() };
+            ((PELTELOR.ElreVia.Core.Commands.ICommandManager2)SystemInstances.Engine.CommandManager).ExecuteCommand(new Guid("{3c9bacd6-cc7d-4ae7-90a6-d35fe7685028}"),
+                new[] { _project.Handle.ToString(), slots[1].ToString(), "50", "0000 0050", "1.0.0.0", "NX9" });
+            // The device plugged is pasted on the other slot: it plugs that one too.
+            CopyAndPaste(navigator, slots[1], slots[0]);
+            Assert.NotNull(((ISlotDeviceObject)SystemInstances.ObjectMgr.GetObjectToRead(_project.Handle, slots[0]).Object).GetDeviceObject());
+
+            navigator.ExecuteStandardCommand(GUID_EDITUNDO);
+            navigator.ExecuteStandardCommand(GUID_EDITUNDO);
+
+            for (int i = 0; i < 2; i++)
+            {
+                IMetaObject slot = SystemInstances.ObjectMgr.GetObjectToRead(_project.Handle, slots[i]);
+                Assert.Equal("Slot" + (i + 1), slot.Name);
+                Assert.Null(((ISlotDeviceObject)slot.Object).GetDeviceObject());
+                Assert.Empty(slot.SubObjectGuids);
+            }
         }
 
         [Fact]
