@@ -361,6 +361,24 @@ namespace Program.Tests
             Assert.Equal(new[] { "7 5" }, texts.ToArray());
         }
 
+        /// <summary>A structure with a member that is no declaration (ON is a reserved word) keeps its other members:
+        /// they had no slot (the structure read as a type without members), so motor.speed was no variable.</summary>
+        [Fact]
+        public void AStructureMemberBesideOneThatIsNoDeclarationIsWrittenAndRead()
+        {
+            _project.Add(new Guid("{661FEE33-9787-4975-9672-A21A5E4D3FB2}"), _project.Application, "ST_Motor", "TYPE ST_Motor :\nSTRUCT\n\tspeed : INT;\n\ton : BOOL;\nEND_STRUCT\nEND_TYPE\n");
+            _project.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\n\tmotor : ST_Motor;\nEND_VAR\n");
+            List<string> texts = RunScript(AddLocalGateway() +
+                "app = online.create_online_application(proj.find('Application', True)[0])\n" +
+                "app.login(OnlineChangeOption.Never, True)\n" +
+                "app.set_prepared_value('PLC_PRG.motor.speed', '12')\n" +
+                "app.write_prepared_values()\n" +
+                "print(app.read_value('PLC_PRG.motor.speed'))\n" +
+                "app.logout()\n");
+
+            Assert.Equal(new[] { "12" }, texts.ToArray());
+        }
+
         [Fact]
         public void FolderIsNoApplication()
         {

@@ -420,15 +420,17 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             return new DeclaredEnumType(stText, values.ToArray(), initials.ToArray(), baseType);
         }
 
-        /// <summary>The members up to END_STRUCT (END_UNION); after STRUCT (UNION).</summary>
+        /// <summary>The members up to END_STRUCT (END_UNION); after STRUCT (UNION). A member that is no declaration is
+        /// skipped, as in a VAR block.</summary>
         private DeclaredType ParseStruct(bool bUnion)
         {
             List<DeclaredVariable> members = new List<DeclaredVariable>();
             Operator end = bUnion ? Operator.END_UNION : Operator.END_STRUCT;
             while (!Accept(end))
             {
-                if (Peek().Type == TokenType.EndOfText || !ParseDeclaration(members, new VarFlag[0]))
+                if (Peek().Type == TokenType.EndOfText)
                     return null;
+                ParseDeclaration(members, new VarFlag[0]);
             }
             return new DeclaredStructType(bUnion, members.ToArray());
         }
