@@ -495,8 +495,11 @@ namespace PELTELOR.ElreVia.ScriptDriverProjects
         private static ICollection<IPLCopenXMLImportObject> FilterForParents(IPLCopenXMLImportObject[] objects, int nParentProject, Guid parentGuid, IPLCopenXMLImportReporter reporter)
         {
             // Guid.Empty means the project root, and each object is then asked whether it accepts
-            // a null parent.
-            IObject parentObject = parentGuid == Guid.Empty ? null : SI.ObjectMgr.GetObjectToRead(nParentProject, parentGuid).Object;
+            // a null parent. A folder is no parent: its nearest non-folder ancestor is asked.
+            IPSNode node = parentGuid == Guid.Empty ? null : ((IObjectManager8)SI.ObjectMgr).GetProjectStructure(nParentProject).FindNode(parentGuid, true);
+            while (node != null && node.IsFolder)
+                node = node.ParentNode;
+            IObject parentObject = node == null ? null : SI.ObjectMgr.GetObjectToRead(nParentProject, node.ObjectGuid).Object;
             List<IPLCopenXMLImportObject> retVal = new List<IPLCopenXMLImportObject>(objects.Length);
             foreach (IPLCopenXMLImportObject o in objects)
                 if (o.AcceptsParentObject(parentObject))

@@ -139,5 +139,36 @@ namespace Program.Tests
 
             Assert.Equal(new[] { "This command only works for the primary project!" }, texts.ToArray());
         }
+
+        [Fact]
+        public void ImportXmlOfADutIntoAFolderBelowTheApplicationAddsItInTheFolder()
+        {
+            Platform.Start();
+            ((PELTELOR.ElreVia.DeviceObject.IDeviceRepository)SystemInstances.Get(typeof(PELTELOR.ElreVia.DeviceObject.IDeviceRepository).FullName))
+                .ImportDevice(Path.Combine(Platform.BinFolder, "Data", "Devices", "TestPlc.devdesc.xml"), null);
+            List<string> texts = RunInProcess(
+                "class IR(ImportReporter):\n" +
+                "    def error(self, msg): print('error: ' + msg)\n" +
+                "    def warning(self, msg): print('warning: ' + msg)\n" +
+                "    def resolve_conflict(self, obj): return ConflictResolve.Copy\n" +
+                "    def added(self, obj): print('added ' + obj.get_name(False))\n" +
+                "    def replaced(self, obj): pass\n" +
+                "    def skipped(self, name): print('skipped ' + name)\n" +
+                "    @property\n" +
+                "    def aborting(self): return False\n" +
+                "proj = projects.create(folder + '/F.project', True)\n" +
+                "proj.add('PLC', 4096, '1000 0001', '1.0.0.0', None)\n" +
+                "proj.find('Application', True)[0].create_folder('Types')\n" +
+                "types = proj.find('Types', True)[0]\n" +
+                "types.import_xml(IR(), '<project xmlns=\"http://www.plcopen.org/xml/tc6_0200\"><fileHeader companyName=\"c\" productName=\"p\" " +
+                "productVersion=\"1\" creationDateTime=\"2020-01-01T00:00:00\" /><contentHeader name=\"x\"><coordinateInfo><fbd><scaling x=\"1\" y=\"1\" />" +
+                "</fbd><ld><scaling x=\"1\" y=\"1\" /></ld><sfc><scaling x=\"1\" y=\"1\" /></sfc></coordinateInfo></contentHeader><types><dataTypes>" +
+                "<dataType name=\"ST_Motor\"><baseType><struct><variable name=\"speed\"><type><INT /></type></variable></struct></baseType></dataType>" +
+                "</dataTypes><pous /></types><instances><configurations /></instances></project>')\n" +
+                "print([c.get_name(False) for c in types.get_children(False)])\n" +
+                "proj.close()\n");
+
+            Assert.Equal(new[] { "added ST_Motor", "['ST_Motor']" }, texts.ToArray());
+        }
     }
 }
