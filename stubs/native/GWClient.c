@@ -1460,7 +1460,8 @@ static void monitoring2_read(const request *rq, reply *rp)
 
 /* Monitoring 2 (27/2 and 27/3): writes or forces the values of the list (tag 3, after the application
  * header): each a command (0: write, 1: release the force, 2: release it and restore, 3: force), the
- * value's size and bytes, the byte code's length and the byte code that writes or forces it. */
+ * value's size and bytes, the byte code's length and the byte code that writes or forces it (at most the
+ * variable's size; a STRING's value, its text and terminator, may be shorter). */
 static void monitoring2_write(const request *rq, reply *rp)
 {
     span header = find_tag(rq->content, 1), list = find_tag(rq->content, 3);
@@ -1481,8 +1482,8 @@ static void monitoring2_write(const request *rq, reply *rp)
         span code = { list.p, list.p + (length < (uint32_t)(list.end - list.p) ? length : (uint32_t)(list.end - list.p)) };
         list.p = code.end;
         int bit;
-        if (code_bytes(app, code, rq->cmd == 3 ? OP_FORCE : OP_WRITE, &area, &offset, &access_size, &bit) && access_size <= size)
-            put_value(app, area, offset, access_size, value, cmd);
+        if (code_bytes(app, code, rq->cmd == 3 ? OP_FORCE : OP_WRITE, &area, &offset, &access_size, &bit))
+            put_value(app, area, offset, size < access_size ? size : access_size, value, cmd);
     }
 }
 

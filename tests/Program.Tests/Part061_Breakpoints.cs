@@ -404,6 +404,37 @@ namespace Program.Tests
             }
         }
 
+        /// <summary>A STRING prepared in the editor and written on the PLC 3.5.4.0 (monitoring by byte code) shows
+        /// whole: its value (the text and terminator) is shorter than its place (declared length and terminator).</summary>
+        [Fact]
+        public void AStringWrittenFromTheEditorShowsWholeOnThePlcThatMonitorsByByteCode()
+        {
+            Guid app = NewerPlcApplication();
+            Guid pou = _f.P.Add(LanguageObjectProject.PouFactory, app, "PLC_PRG", Guid.Empty.ToString(), LanguageObjectProject.StFactory.ToString(), string.Empty, "PROGRAM PLC_PRG\nVAR\nsName : STRING;\nEND_VAR\n", "0");
+            IEditorView editor = _f.Open(pou);
+            EditorFrame.Type(editor.Panes[1], "sName := sName;");
+            _f.P.Project.ActiveApplication = app;
+            IGateway gateway = Login(_f.P, false, "");
+            ((PELTELOR.ElreVia.Core.Commands.ICommand)ComponentManager.Singleton.CreateInstance(new Guid("{3A1F6C20-8E4B-4D7A-9B52-0C6E1D2F3A41}"))).ExecuteBatch(new string[0]);
+            EditorFrame.Pump();
+            IOnlineApplication application = SystemInstances.OnlineMgr.GetApplication(app);
+            try
+            {
+                object value = null;
+                PELTELOR.ElreVia.Core.LanguageModel.TypeClass typeClass = PELTELOR.ElreVia.Core.LanguageModel.TypeClass.None;
+                SystemInstances.LanguageModelMgr.GetConverterFromIEC().GetLiteralValue("'hello world'", ref value, ref typeClass);
+                Box(editor, "PLC_PRG.sName").OnlineVarRef.PreparedValue = value;
+                ((PELTELOR.ElreVia.Core.Commands.ICommand)ComponentManager.Singleton.CreateInstance(new Guid("{3A1F6C20-8E4B-4D7A-9B52-0C6E1D2F3A45}"))).ExecuteBatch(new string[0]);
+                PumpUntil(() => Box(editor, "PLC_PRG.sName").GetValueString() == "hello world");
+                Assert.Equal("hello world", Box(editor, "PLC_PRG.sName").GetValueString());
+            }
+            finally
+            {
+                application.Logout();
+                ((OnlineManager)SystemInstances.OnlineMgr).RemoveGateway(gateway.GatewayGuid);
+            }
+        }
+
         /// <summary>A double-click on the box of a value that can't be shown (a whole array's ???) prepares nothing
         /// (it ended the program).</summary>
         [Fact]
