@@ -1,6 +1,9 @@
 using System;
 using System.IO;
+using System.Linq;
+using PELTELOR.ElreVia.LibManObject;
 using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Messages;
 using PELTELOR.ElreVia.ScriptEngine;
 using Xunit;
 
@@ -92,6 +95,22 @@ namespace Program.Tests
                 "except Exception as e:\n    System.IO.File.WriteAllText(r'" + stOut + "', str(e))\n");
 
             Assert.Equal("The file must have the extension '.library'.", File.ReadAllText(stOut));
+        }
+
+        [Fact]
+        public void APlaceholderAddedByAScriptResolvesToItsDefaultAfterReopening()
+        {
+            string stLibrary = Path.Combine(_stFolder, "MyLib.library");
+            CreateLibrary(stLibrary);
+            RunScript(InsertRepository() +
+                "librarymanager.install_library(r'" + stLibrary + "', repo, True)\n" +
+                "projects.primary.find('Application', True)[0].get_library_manager().add_placeholder('MyPh', 'MyLib, 1.2.3.4 (ACME)')\n");
+
+            _p.Reopen();
+
+            // No "Could not open the Library #MyPh. The library placeholder could not be resolved." at the opening.
+            IMessageCategory category = SystemInstances.MessageStorage.Categories.SingleOrDefault(c => c is LibManObjectMessageCategory);
+            Assert.DoesNotContain((category == null ? new IMessage[0] : SystemInstances.MessageStorage.GetMessages(category)).Select(m => m.Text), stText => stText.Contains("#MyPh"));
         }
     }
 }

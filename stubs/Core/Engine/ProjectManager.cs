@@ -29,13 +29,15 @@ namespace PELTELOR.ElreVia.Core.Engine
                 IProject oldProject = _primaryProject;
                 if (oldProject == value)
                     return;
+                // The libraries of the new project load before the switch is announced, against the new project
+                // (its placeholder redirections).
+                _primaryProject = value;
                 BeforePrimaryProjectSwitched?.Invoke(oldProject, value);
                 if (oldProject != null)
                 {
                     SaveUserProjectOptions(oldProject.Path, _userOptionsWhenPrimary);
                     SaveActiveApplication(oldProject.Path, oldProject.ActiveApplication);
                 }
-                _primaryProject = value;
                 LoadProjectOptions(value);
                 if (value != null)
                 {

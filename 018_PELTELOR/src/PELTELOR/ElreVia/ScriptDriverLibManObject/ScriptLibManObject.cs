@@ -82,6 +82,10 @@ namespace PELTELOR.ElreVia.ScriptDriverLibManObject
                 ILibManItem item = libManObject.CreatePlaceholderLibManItem(stName, stDefaultResolution, -1);
                 item.Load();
                 libManObject.Add(item);
+                // A placeholder that neither the device nor the library profile resolves is redirected to its
+                // default resolution, as Add Library does, so that it resolves when the project is opened again.
+                if (libManObject is ILibManObject5 && string.IsNullOrEmpty(((IPlaceholderLibManItem4)item).EffectiveResolutionIgnoreRedirection))
+                    ((ILibManObject5)libManObject).PlaceholderRedirection.SetRedirectedPlaceholderResolution(stName, stDefaultResolution);
                 mod.Commit();
             }
         }
