@@ -21,14 +21,15 @@ namespace Program.Tests
         }
 
         /// <summary>A letter typed into the new mapping row opens the library file dialog; Cancel ends the edit without a
-        /// value (the letter stayed as a mapping's source library, with no target).</summary>
+        /// value (the letter stayed as a mapping's source library, with no target), and the list takes the keys again (a
+        /// letter typed then did nothing).</summary>
         [Fact]
         public void ACancelledLibraryFileDialogMakesNoMapping()
         {
             IManagedLibraryManager2 manager = (IManagedLibraryManager2)ComponentManager.Singleton.CreateInstance(new Guid("{2846AD45-4AB1-4511-8FB7-FA0376C588D6}"));
             string[] sources = manager.GetLibraryMappingSources();
             IOptionEditor editor = (IOptionEditor)ComponentManager.Singleton.CreateInstance(new Guid("{C02E5EF4-119F-41b2-AB63-80CDC73C02E7}"));
-            bool bDialog = false;
+            int nDialogs = 0;
             using (Form form = new Form())
             using (Timer timer = new Timer { Interval = 200 })
             {
@@ -49,15 +50,16 @@ namespace Program.Tests
                 {
                     foreach (Form dialog in Application.OpenForms.Cast<Form>().Where(f => f.Modal && f.Visible).ToArray())
                     {
-                        bDialog = true;
+                        nDialogs++;
                         dialog.Close();
                     }
                 };
                 timer.Start();
                 TreeTableCells.Xdo("type x");
                 TreeTableCells.Xdo("key Return");
+                TreeTableCells.Xdo("type x");
             }
-            Assert.True(bDialog);
+            Assert.Equal(2, nDialogs);
             Assert.Equal(sources, manager.GetLibraryMappingSources());
         }
     }

@@ -222,7 +222,12 @@ namespace PELTELOR.ElreVia.Controls.Controls
             node.Focus();
             node.EnsureVisible();
             bool bEditComplete = false;
+            bool bFocused = ContainsFocus;
             Control control = editor.BeginEdit(node, nColumnIndex, cImmediate, ref bEditComplete);
+            // The list takes the focus back from the editor's closed dialog, and from the message about its value (Mono gives
+            // it back only through a window manager).
+            if (bFocused && !ContainsFocus)
+                _listView.Focus();
             if (control == null)
                 return;
             _editNode = node;
@@ -231,6 +236,8 @@ namespace PELTELOR.ElreVia.Controls.Controls
             if (bEditComplete)
             {
                 AcceptEditCell(control);
+                if (bFocused && !ContainsFocus)
+                    _listView.Focus();
                 return;
             }
             _editControl = control;
