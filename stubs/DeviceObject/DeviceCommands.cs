@@ -395,8 +395,18 @@ namespace PELTELOR.ElreVia.DeviceObject
             }
             IDeviceIdentification identificationOld = device.DeviceIdentification;
             DeviceManager.UpdateDevice(device, identification);
-            SystemInstances.ObjectMgr.SetObject(mo, true, null);
-            new DeviceObjectFactory().ObjectCreated(nProjectHandle, deviceGuid);
+            // One step of the undo manager: Undo takes back the whole update.
+            IUndoManager undoMgr = SystemInstances.ObjectMgr.GetUndoManager(nProjectHandle);
+            undoMgr.BeginCompoundAction(Name);
+            try
+            {
+                SlotDeviceObject.SetObjectUndoable(mo, true);
+                new DeviceObjectFactory().ObjectCreated(nProjectHandle, deviceGuid);
+            }
+            finally
+            {
+                undoMgr.EndCompoundAction();
+            }
             DeviceManager.RaiseDeviceUpdated(nProjectHandle, deviceGuid, identificationOld);
         }
     }

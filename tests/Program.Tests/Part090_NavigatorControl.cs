@@ -324,6 +324,21 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void UndoOfUpdateDeviceGivesTheDeviceItsDescriptionBack()
+        {
+            Guid plc;
+            INavigatorControl navigator = ShowDevices(out plc);
+            ((IDeviceRepository)SystemInstances.Get(typeof(IDeviceRepository).FullName)).ImportDevice(Path.Combine(Platform.BinFolder, "Data", "Devices", "TestPlcSingleApp.devdesc.xml"), null);
+            ((PELTELOR.ElreVia.Core.Commands.ICommandManager2)SystemInstances.Engine.CommandManager).ExecuteCommand(new Guid("{361c88a2-559e-4893-9fc5-c2fc635dcbc4}"),
+                new[] { _project.Handle.ToString(), "4096", "1000 0002", "1.0.0.0", plc.ToString() });
+
+            navigator.ExecuteStandardCommand(GUID_EDITUNDO);
+
+            Assert.Equal("1000 0001", ((IDeviceObject)SystemInstances.ObjectMgr.GetObjectToRead(_project.Handle, plc).Object).DeviceIdentification.Id);
+            Assert.Single(SystemInstances.ObjectMgr.GetAllObjects(_project.Handle, "NX2"));
+        }
+
+        [Fact]
         public void DevicePastedInItsPlcIsRenamedWhereAnotherDeviceOfThePlcHasItsName()
         {
             Guid plc;
