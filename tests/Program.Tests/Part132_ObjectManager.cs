@@ -33,7 +33,7 @@ namespace Program.Tests
             public int CheckRelationships(IObject parentObject, IObject[] childObjects) { return 0; }
             public bool CanRename { get { return true; } }
             public bool CheckName(string stName) { return !string.IsNullOrEmpty(stName); }
-            public bool AcceptsParentObject(IObject parentObject) { return true; }
+            public bool AcceptsParentObject(IObject parentObject) { return parentObject == null || ((Part132TestObject)parentObject).Count >= 0; }
             public bool AcceptsChildObject(Type childObjectType) { return true; }
             public Guid Namespace { get { return NamespaceGuid; } }
             public void HandleRenamed() { }
@@ -197,6 +197,16 @@ namespace Program.Tests
             Assert.Throws<ObjectNameNotUniqueException>(() => ObjectMgr.RenameObject(project.Handle, other, "same"));
             Assert.Throws<ObjectNameInvalidException>(() => ObjectMgr.RenameObject(project.Handle, other, ""));
             Assert.Equal("Other", ObjectMgr.GetMetaObjectStub(project.Handle, other).Name);
+        }
+
+        [Fact]
+        public void ARefusedMoveNamesTheObjectAndItsTarget()
+        {
+            IProject project = SystemInstances.Engine.Projects.CreateProject(_stFolder, "Moves");
+            Guid target = Add(project.Handle, "Closed", "a", -1);
+            Guid moved = Add(project.Handle, "Moved", "b", 1);
+            MoveObjectConstraintException e = Assert.Throws<MoveObjectConstraintException>(() => ObjectMgr.MoveObject(project.Handle, moved, target, -1));
+            Assert.Equal("The object 'Moved' can't be moved below 'Closed'.", e.Message);
         }
 
         [Fact]

@@ -79,6 +79,9 @@ namespace PELTELOR.ElreVia.Core.Objects
         { OldParentObjectGuid = oldParentObjectGuid; NewParentObjectGuid = newParentObjectGuid; }
         public Guid OldParentObjectGuid { get; private set; }
         public Guid NewParentObjectGuid { get; private set; }
+        /// <summary>Names the objects when read, after the refused move was rolled back.</summary>
+        public override string Message { get { return "The object " + NameOf(ObjectGuid) + " can't be moved below " + NameOf(NewParentObjectGuid) + "."; } }
+        private string NameOf(Guid guid) { IObjectManager om = SystemInstances.ObjectMgr; return om != null && om.ExistsObject(ProjectHandle, guid) ? "'" + om.GetMetaObjectStub(ProjectHandle, guid).Name + "'" : guid.ToString(); }
     }
 
     public class AuxiliaryFileException : Exception
