@@ -260,6 +260,31 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void TheBreakpointsViewNamesTheCountOfAHitCountCondition()
+        {
+            Guid pou = _f.P.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\nx : INT;\nEND_VAR\n");
+            IEditorView editor = _f.Open(pou);
+            EditorFrame.Type(editor.Panes[1], "x := x + 1;");
+            _f.Frame.CloseView(editor);
+            BreakpointDialog dialog = new BreakpointDialog();
+            dialog.Initialize(new ObjectId(_f.P.Project.Handle, _f.P.Application), null, true);
+            dialog.Show();
+            Field<ComboBox>(dialog, "_hitCountComboBox").SelectedIndex = 2;
+            Field<NumericUpDown>(dialog, "_hitCountUpDown").Value = 3;
+            Field<Button>(dialog, "_okButton").PerformClick();
+            Assert.True(Manager.SetBreakpoint(dialog.Breakpoint));
+            _f.P.Project.ActiveApplication = _f.P.Application;
+            using (Form form = new Form())
+            {
+                BreakpointView view = new BreakpointView();
+                form.Controls.Add(view);
+                form.Show();
+                EditorFrame.Pump();
+                Assert.Equal("Break when the hit count is a multiple of 3", Field<BreakpointModel>(view, "_model").Sentinel.GetChild(0).GetValue(5));
+            }
+        }
+
+        [Fact]
         public void CloseProjectFromTheFileMenuWithABreakpointClearsItWithoutError()
         {
             Guid pou = _f.P.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\nx : INT;\nEND_VAR\n");
