@@ -300,6 +300,23 @@ namespace Program.Tests
                 Part018_ScriptDriverLibMan.RunScript("for r in librarymanager.repositories:\n    if r.name == 'Part005':\n        librarymanager.remove_repository(r, False)\n");
             }
         }
+        [Fact]
+        public void BuildAfterTheConnectedApplicationIsCompiledAgainSaysWhatChanged()
+        {
+            Guid server;
+            AddDataSourceOnSecondApplication(out server);
+            Guid app2 = _p.Child(_p.Child(SystemInstances.ObjectMgr.GetAllObjects(_p.Project.Handle, "PLC2").Single(), "Plc Logic"), "Application");
+            Part109_GVLObject.SetText(_p.Project, _p.Add(Part109_GVLObject.GvlFactory, app2, "GVL"), "VAR_GLOBAL\r\n\tg_n : INT;\r\nEND_VAR");
+            LanguageModelManager languageModelMgr = (LanguageModelManager)SystemInstances.LanguageModelMgr;
+            Assert.True(languageModelMgr.GenerateCode(app2, false, false));
+            System.Collections.Generic.List<string> added = new System.Collections.Generic.List<string>();
+            MessageEventHandler record = (category, message) => added.Add(message.Text);
+            SystemInstances.MessageStorage.MessageAdded += record;
+            languageModelMgr.GenerateCode(_p.Application, false, false);
+            SystemInstances.MessageStorage.MessageAdded -= record;
+            Assert.Contains("The application of the data source DataSource may have been recompiled; changed: the code and data ids of the application.", added);
+        }
+
         /// <summary>Build of an application whose data source reads an application not compiled says so (with a raw
         /// "'{0}'" for the application's name, which the message is given no value for), and without the Data Server
         /// library that the library is missing or too old (with raw "{0}" and "{1}" for versions it is given none of).</summary>
