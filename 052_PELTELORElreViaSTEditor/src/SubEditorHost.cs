@@ -8,18 +8,20 @@ using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Views;
 using PELTELOR.ElreVia.IECTextEditor;
+using PELTELOR.ElreVia.OnlineUI;
 
 namespace PELTELOR.ElreVia.STEditor
 {
 	/// <summary>
 	/// The editor of an object below a POU (method, action): its declaration in an IEC text editor
 	/// above (where it has one), the sub editor of its implementation below, as the property accessor
-	/// editor does.
+	/// editor does; online, an instance bar above both.
 	/// </summary>
-	public abstract class SubEditorHost : UserControl, IEditorView
+	public abstract class SubEditorHost : UserControl, IEditorView, IHasOnlineMode
 	{
 		static readonly Guid GUID_IECTEXTEDITOR = new Guid("{92EABB95-1C9A-4b26-9012-3D9E8A470BE5}");
 
+		InfoBarControl _infoBarControl;
 		SplitContainerEx _splitContainer;
 		IIECTextEditor _interfaceEditorView;
 		IEditorView _implementationEditorView;
@@ -35,7 +37,8 @@ namespace PELTELOR.ElreVia.STEditor
 			_splitContainer.Orientation = Orientation.Horizontal;
 			_splitContainer.SplitterWidth = 6;
 			_splitContainer.Dock = DockStyle.Fill;
-			Controls.Add(_splitContainer);
+			_infoBarControl = new InfoBarControl { Dock = DockStyle.Fill, HeaderVisible = false, ContentControl = _splitContainer };
+			Controls.Add(_infoBarControl);
 
 			if (declarationProvider != null)
 			{
@@ -291,6 +294,32 @@ namespace PELTELOR.ElreVia.STEditor
 				_interfaceEditorView.Reload();
 			if (_implementationEditorView != null && _implementationEditorView.Editor != this)
 				_implementationEditorView.Editor.Reload();
+		}
+
+		#endregion
+
+		#region IHasOnlineMode Members
+
+		public bool SelectOnlineState(IOnlineUIServices uiServices, out OnlineState onlineState)
+		{
+			return uiServices.SelectOnlineState(_nProjectHandle, _objectGuid, out onlineState);
+		}
+
+		OnlineState _onlineState;
+		/// <summary>As the POU editor: the instance bar shows the instance path online, both views get the state.</summary>
+		public OnlineState OnlineState
+		{
+			get { return _onlineState; }
+			set
+			{
+				_infoBarControl.HeaderText = value.InstancePath;
+				_infoBarControl.HeaderVisible = value.OnlineApplication != Guid.Empty;
+				if (_interfaceEditorView is IHasOnlineMode)
+					((IHasOnlineMode)_interfaceEditorView).OnlineState = value;
+				if (_implementationEditorView is IHasOnlineMode)
+					((IHasOnlineMode)_implementationEditorView).OnlineState = value;
+				_onlineState = value;
+			}
 		}
 
 		#endregion

@@ -1,10 +1,13 @@
 using System;
 using System.Linq;
 using System.Windows.Forms;
+using PELTELOR.ElreVia.Breakpoints;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.Online;
 using PELTELOR.ElreVia.Core.Views;
+using PELTELOR.ElreVia.OnlineManager;
 using Xunit;
 
 namespace Program.Tests
@@ -57,6 +60,36 @@ namespace Program.Tests
             _f.P.Reopen();
             view = _f.Open(action);
             Assert.Contains("x := 1;", EditorFrame.Text(view.Panes[0]));
+        }
+
+        /// <summary>A method's editor goes online at the frame's Login (as a POU's): Toggle Breakpoint there sets its breakpoint.</summary>
+        [Fact]
+        public void AtLoginTheMethodsEditorIsOnlineAndToggleBreakpointSetsItsBreakpoint()
+        {
+            Guid fb = _f.P.AddPou("Counter", "FUNCTION_BLOCK Counter\nVAR\nn : INT;\nEND_VAR\n");
+            Guid method = _f.P.Add(PouMethodFactory, fb, "Bump", Guid.Empty.ToString(), "METHOD Bump : INT\n", LanguageObjectProject.StFactory.ToString());
+            IEditorView editor = _f.Open(method);
+            EditorFrame.Type(editor.Panes[1], "n := n + 1;");
+            EditorFrame.Type(_f.Open(_f.P.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\nc : Counter;\nEND_VAR\n")).Panes[1], "c.Bump();");
+            _f.P.Project.ActiveApplication = _f.P.Application;
+            IGateway gateway = Part061_Breakpoints.Login(_f.P, "app.logout()\n");
+            IOnlineApplication application = SystemInstances.OnlineMgr.GetApplication(_f.P.Application);
+            try
+            {
+                PELTELOR.ElreVia.Core.Commands.ICommand login = (PELTELOR.ElreVia.Core.Commands.ICommand)ComponentManager.Singleton.CreateInstance(new Guid("{3A1F6C20-8E4B-4D7A-9B52-0C6E1D2F3A41}"));
+                login.ExecuteBatch(login.CreateBatchArguments());
+                EditorFrame.Pump();
+                _f.Frame.EditorViewInFront = editor;
+                ((PELTELOR.ElreVia.Core.Commands.ICommand)ComponentManager.Singleton.CreateInstance(new Guid("{16992649-CE8C-42ab-8650-1FC941F95AFE}"))).ExecuteBatch(new string[0]);
+                IBPManager3 manager = (IBPManager3)ComponentManager.Singleton.InstanceFactory.GetSystemInstance(typeof(IBPManager).FullName);
+                Assert.Equal(method, manager.GetBreakpoints(_f.P.Application).Single().ObjectGuid);
+            }
+            finally
+            {
+                if (application.IsLoggedIn)
+                    application.Logout();
+                ((OnlineManager)SystemInstances.OnlineMgr).RemoveGateway(gateway.GatewayGuid);
+            }
         }
 
         [Fact]
