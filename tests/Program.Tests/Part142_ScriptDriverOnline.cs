@@ -187,6 +187,22 @@ namespace Program.Tests
             Assert.Equal(new[] { "'hello world'", "5" }, texts.ToArray());
         }
 
+        /// <summary>A STRING(5) written longer keeps its first five characters and its terminator (it read six).</summary>
+        [Fact]
+        public void AStringOfALengthWrittenLongerKeepsItsFirstCharacters()
+        {
+            _project.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\n\tsShort : STRING(5);\nEND_VAR\n");
+            List<string> texts = RunScript(AddLocalGateway() +
+                "app = online.create_online_application(proj.find('Application', True)[0])\n" +
+                "app.login(OnlineChangeOption.Never, True)\n" +
+                "app.set_prepared_value('PLC_PRG.sShort', \"'abcdefgh'\")\n" +
+                "app.write_prepared_values()\n" +
+                "print(app.read_value('PLC_PRG.sShort'))\n" +
+                "app.logout()\n");
+
+            Assert.Equal(new[] { "'abcde'" }, texts.ToArray());
+        }
+
         /// <summary>Part 090's code indicator after a download: an unchanged POU is Ok, one whose code changed since is Warning.</summary>
         [Fact]
         public void APouChangedAfterTheDownloadIsMarkedAsDifferingFromTheDevice()

@@ -183,7 +183,11 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             byte[] bytes;
             switch (compiledType.Class)
             {
-                case TypeClass.String: return Encoding.ASCII.GetBytes(Convert.ToString(value) + "\0");
+                case TypeClass.String:
+                    // A STRING(n) keeps at most n characters before its terminator.
+                    string stValue = Convert.ToString(value);
+                    int nLength = compiledType.Size(null) - 1;
+                    return Encoding.ASCII.GetBytes((nLength >= 0 && stValue.Length > nLength ? stValue.Substring(0, nLength) : stValue) + "\0");
                 case TypeClass.Bool: bytes = new byte[] { Convert.ToBoolean(value) ? (byte)1 : (byte)0 }; break;
                 case TypeClass.Byte: case TypeClass.USInt: bytes = new byte[] { Convert.ToByte(value) }; break;
                 case TypeClass.SInt: bytes = new byte[] { (byte)Convert.ToSByte(value) }; break;

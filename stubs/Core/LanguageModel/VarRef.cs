@@ -12,6 +12,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             ApplicationGuid = applicationGuid;
             ICompiledType type = (slot.Type ?? slot.Variable.Type) as ICompiledType;
             WatchExpression = new VariableExpression(slot.InstancePath, type != null ? type.Class : TypeClass.Userdef, new DataLocation(CompileContext.DATA_AREA, slot.Offset, false));
+            if (type is IStringType)
+                WatchExpression = new StringVariableExpression(slot.InstancePath, type, WatchExpression.DataLocation(null));
             AddressInfo = new AbsoluteAddressInfo(CompileContext.DATA_AREA, slot.Offset, slot.Size);
         }
 
@@ -49,6 +51,16 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         public int SignatureId
         {
             get { return -1; }
+        }
+
+        /// <summary>A STRING(n) variable: its type keeps its length.</summary>
+        private class StringVariableExpression : VariableExpression
+        {
+            internal StringVariableExpression(string stName, ICompiledType type, IDataLocation location)
+                : base(stName, type.Class, location)
+            {
+                Type = type;
+            }
         }
 
         /// <summary>Bytes at an offset of a data area.</summary>
