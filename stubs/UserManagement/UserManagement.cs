@@ -38,6 +38,7 @@ namespace PELTELOR.ElreVia.UserManagement
             {
                 SystemInstances.ObjectMgr.ProjectClosed += (sender, e) => _projects.Remove(e.ProjectHandle);
                 SystemInstances.ObjectMgr.ObjectModificationRequested += OnObjectModificationRequested;
+                SystemInstances.ObjectMgr.ObjectRenaming += OnObjectModificationRequested;
                 _bClosedHandled = true;
             }
             users = new ProjectUsers(nProjectHandle);
@@ -96,18 +97,26 @@ namespace PELTELOR.ElreVia.UserManagement
             return !e.Cancel && userId != users.Session.LoggedOnUserId && CheckPermission(nProjectHandle, checker, permissionId, bSilent);
         }
 
-        /// <summary>A user logged on to the primary project changes an object of it where his groups hold its
+        /// <summary>A user logged on to the primary project changes (or renames) an object of it where his groups hold its
         /// Modify permission (else a login is requested).</summary>
         private void OnObjectModificationRequested(object sender, ObjectCancelEventArgs e)
         {
+            e.Exception = CheckObjectAccess(e.ProjectHandle, e.ObjectGuid, ObjectPermissionKind.Modify) ?? e.Exception;
+        }
+
+        /// <summary>The denial (null where granted) of the access of the user logged on to the primary project to an
+        /// object of it, where his groups don't hold its permission of the kind (else a login is requested).</summary>
+        internal Exception CheckObjectAccess(int nProjectHandle, Guid objectGuid, ObjectPermissionKind kind)
+        {
             ProjectUsers users;
             IProject primary = SystemInstances.Engine.Projects.PrimaryProject;
-            if (primary == null || primary.Handle != e.ProjectHandle || !_projects.TryGetValue(e.ProjectHandle, out users) || users.Session.LoggedOnUserId == Guid.Empty)
-                return;
-            Guid permissionId = ObjectPermissionChecker.GetListedPermissionId(e.ProjectHandle, e.ObjectGuid, ObjectPermissionKind.Modify);
-            if (!CheckPermission(e.ProjectHandle, new ObjectPermissionCheckerFactory().Create(), permissionId, false))
-                e.Exception = new UnauthorizedAccessException(string.Format("You may not modify the object '{0}'.",
-                    SystemInstances.ObjectMgr.GetMetaObjectStub(e.ProjectHandle, e.ObjectGuid).Name));
+            if (primary == null || primary.Handle != nProjectHandle || !_projects.TryGetValue(nProjectHandle, out users) || users.Session.LoggedOnUserId == Guid.Empty)
+                return null;
+            Guid permissionId = ObjectPermissionChecker.GetListedPermissionId(nProjectHandle, objectGuid, kind);
+            if (CheckPermission(nProjectHandle, new ObjectPermissionCheckerFactory().Create(), permissionId, false))
+                return null;
+            return new UnauthorizedAccessException(string.Format("You may not {0} the object '{1}'.", kind == ObjectPermissionKind.AddRemoveChildren
+                ? "add or remove children of" : kind.ToString().ToLowerInvariant(), SystemInstances.ObjectMgr.GetMetaObjectStub(nProjectHandle, objectGuid).Name));
         }
 
         public bool CheckPermissionForGroup(int nProjectHandle, IPermissionChecker checker, Guid permissionId, Guid groupId)

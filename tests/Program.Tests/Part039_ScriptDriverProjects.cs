@@ -95,6 +95,39 @@ namespace Program.Tests
             Assert.Contains("At least one of generate_m4 and generate_c has to be true!", run.Error);
         }
 
+        /// <summary>Folder1, whose Modify the Owner denies the group Everyone, and the user Ann (of Everyone only) logged in.</summary>
+        private const string ModifyDeniedToAnn =
+            "proj = projects.create(folder + '/U.project', True)\n" +
+            "proj.create_folder('Folder1')\n" +
+            "f = proj.find('Folder1', False)[0]\n" +
+            "um = proj.user_management\n" +
+            "um.login('Owner', '')\n" +
+            "um.users.create('Ann').change_password('', 'pw')\n" +
+            "um.get_object_permission(f, ObjectPermissionKind.Modify).set_permission_state(um.groups.everyone_group, PermissionState.Denied)\n" +
+            "um.login('Ann', 'pw')\n";
+
+        [Fact]
+        public void RenameByAUserDeniedModifyIsRefused()
+        {
+            List<string> texts = RunInProcess(ModifyDeniedToAnn +
+                "try:\n    f.rename('Renamed')\nexcept Exception as e:\n    print(str(e))\n" +
+                "print(f.get_name(False))\n" +
+                "proj.close()\n");
+
+            Assert.Equal(new[] { "You may not modify the object 'Folder1'.", "Folder1" }, texts.ToArray());
+        }
+
+        [Fact]
+        public void CheckPermissionExtendedAnswersTheDenialOfTheLoggedInUser()
+        {
+            List<string> texts = RunInProcess(ModifyDeniedToAnn +
+                "print(um.get_object_permission(f, ObjectPermissionKind.Modify).check_permission_extended().Message)\n" +
+                "print(um.get_object_permission(f, ObjectPermissionKind.View).check_permission_extended())\n" +
+                "proj.close()\n");
+
+            Assert.Equal(new[] { "You may not modify the object 'Folder1'.", "None" }, texts.ToArray());
+        }
+
         [Fact]
         public void CreatedProjectIsPrimaryUntilClosedAndOpensAgainFromItsFile()
         {

@@ -125,10 +125,11 @@ namespace PELTELOR.ElreVia.Core.Engine
             SystemInstances.LanguageModelMgr.PutLanguageModel(provider, bLast);
         }
 
-        /// <summary>No user management is loaded, so no access is denied.</summary>
+        /// <summary>The user management's denial of the access, null where it grants it.</summary>
         public Exception CheckObjectAccess(int nProjectHandle, Guid objectGuid, ObjectPermissionKind kind)
         {
-            return null;
+            UserManagement.UserManagement userMgmt = ComponentManager.Singleton.InstanceFactory.GetSystemInstance(typeof(UserManagement.IUserManagement).FullName) as UserManagement.UserManagement;
+            return userMgmt != null ? userMgmt.CheckObjectAccess(nProjectHandle, objectGuid, kind) : null;
         }
 
         public IProjectManager Projects { get; } = new ProjectManager();
