@@ -351,6 +351,37 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void DeviceMovedIntoAnotherPlcWhereAChildNameIsTakenIsRefusedAndKeepsItsChild()
+        {
+            Guid plc;
+            ShowDevices(out plc);
+            Guid plc2 = AddDevice(Guid.Empty, "PLC2", "4096", "1000 0001");
+            SystemInstances.ObjectMgr.RenameObject(_project.Handle, AddDevice(AddDevice(plc2, "NX5", "50", "0000 0050"), "S5", "51", "0000 0051"), "S1");
+            Guid master = SystemInstances.ObjectMgr.GetAllObjects(_project.Handle, "NX1").Single();
+            IStructuredView devices = SystemInstances.ObjectMgr.GetStructuredView(_project.Handle, GUID_DEVICESVIEW);
+            IProjectStructure structure = ((IObjectManager8)SystemInstances.ObjectMgr).GetProjectStructure(_project.Handle);
+
+            // Dropped on PLC2 in the Devices tree, and moved there by a script (copy, remove, paste).
+            Assert.Throws<ObjectNameInvalidException>(() => devices.GetNode(master).MoveObject(devices.GetNode(plc2), -1));
+            Assert.Throws<MoveObjectConstraintException>(() => structure.FindNode(master, true).Move(structure.FindNode(plc2, true), -1));
+
+            Assert.Equal(plc, SystemInstances.ObjectMgr.GetMetaObjectStub(_project.Handle, master).ParentObjectGuid);
+            Assert.Equal("S1", SystemInstances.ObjectMgr.GetMetaObjectStub(_project.Handle, SystemInstances.ObjectMgr.GetMetaObjectStub(_project.Handle, master).SubObjectGuids.Single()).Name);
+        }
+
+        [Fact]
+        public void DeviceRefusedAtTheTopNamesTheProjectAsTheTreeShowsIt()
+        {
+            Guid plc;
+            ShowDevices(out plc);
+            IStructuredView devices = SystemInstances.ObjectMgr.GetStructuredView(_project.Handle, GUID_DEVICESVIEW);
+            Guid master = SystemInstances.ObjectMgr.GetAllObjects(_project.Handle, "NX1").Single();
+
+            MoveObjectConstraintException e = Assert.Throws<MoveObjectConstraintException>(() => devices.GetNode(master).MoveObject(null, -1));
+            Assert.Equal("The object 'NX1' can't be moved below 'Navigator'.", e.Message);
+        }
+
+        [Fact]
         public void CodeIndicatorServiceShowsNoStateBeforeACompileAndNeedsAStub()
         {
             // 068's navigators draw every node with the state of the system instance.

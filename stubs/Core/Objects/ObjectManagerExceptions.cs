@@ -79,9 +79,10 @@ namespace PELTELOR.ElreVia.Core.Objects
         { OldParentObjectGuid = oldParentObjectGuid; NewParentObjectGuid = newParentObjectGuid; }
         public Guid OldParentObjectGuid { get; private set; }
         public Guid NewParentObjectGuid { get; private set; }
-        /// <summary>Names the objects when read, after the refused move was rolled back.</summary>
+        /// <summary>Names the objects when read, after the refused move was rolled back (the top by the project's name, as the tree shows it).</summary>
         public override string Message { get { return "The object " + NameOf(ObjectGuid) + " can't be moved below " + NameOf(NewParentObjectGuid) + "."; } }
-        private string NameOf(Guid guid) { IObjectManager om = SystemInstances.ObjectMgr; return om != null && om.ExistsObject(ProjectHandle, guid) ? "'" + om.GetMetaObjectStub(ProjectHandle, guid).Name + "'" : guid.ToString(); }
+        private string NameOf(Guid guid) { IObjectManager om = SystemInstances.ObjectMgr; IProject project = guid == Guid.Empty ? SystemInstances.Engine.Projects.GetProjectByHandle(ProjectHandle) : null;
+            return project != null ? "'" + System.IO.Path.GetFileNameWithoutExtension(project.Path) + "'" : om != null && om.ExistsObject(ProjectHandle, guid) ? "'" + om.GetMetaObjectStub(ProjectHandle, guid).Name + "'" : guid.ToString(); }
     }
 
     public class AuxiliaryFileException : Exception

@@ -1331,6 +1331,20 @@ namespace PELTELOR.ElreVia.ObjectManager
             }
         }
 
+        /// <summary>The descendants of a moved object go with it: a name that a checker refuses where they go (a device's
+        /// name taken in the new PLC) refuses the move.</summary>
+        private void CheckDescendantNames(Guid newParentObjectGuid, Guid objectGuid)
+        {
+            string errorMessage;
+            foreach (Guid childGuid in GetByGuid(objectGuid).SubObjectGuids)
+            {
+                MetaObject child = GetByGuid(childGuid);
+                if (child.Namespace != Guid.Empty && !CheckNameConflictUsingCheckers(newParentObjectGuid, child.Namespace, child.Object, child.Name, out errorMessage))
+                    throw new ObjectNameInvalidException(Handle, childGuid, child.Name, errorMessage);
+                CheckDescendantNames(newParentObjectGuid, childGuid);
+            }
+        }
+
         private bool CheckNameConflictUsingCheckers(Guid parentObjectGuid, Guid namespaceGuid, IObject obj, string name, out string errorMessage)
         {
             errorMessage = null;
@@ -1465,6 +1479,8 @@ namespace PELTELOR.ElreVia.ObjectManager
                     Exception ex = CheckNameConflict(newParentObjectGuid, objectGuid, obj.Namespace, obj, stName);
                     if (ex != null)
                         throw ex;
+                    if (!bAddingObject)
+                        CheckDescendantNames(newParentObjectGuid, objectGuid);
                 }
 
                 // Ensure that the object to move is not the ancestor of the new parent object.

@@ -994,7 +994,8 @@ namespace PELTELOR.ElreVia.ObjectManager
                             if (conflictHandler != null && stNewName != pasted.Name)
                             {
                                 // we have to resolve a conflict --> conflictHandler != null to check against recursive calls
-                                conflicts[pasted.ObjectGuid] = new PasteConflict(ObjectMgr.GetFullName(this._nProjectHandle, existingObjGuid), existingObjGuid, pasted.ParentSVNodeGuid, pasted.ObjectGuid, pasted.Object, pasted.Properties, pasted);
+                                // A name that a checker refuses (a device's, taken elsewhere in its PLC) has no sibling to name.
+                                conflicts[pasted.ObjectGuid] = new PasteConflict(existingObjGuid != Guid.Empty ? ObjectMgr.GetFullName(this._nProjectHandle, existingObjGuid) : pasted.Name, existingObjGuid, pasted.ParentSVNodeGuid, pasted.ObjectGuid, pasted.Object, pasted.Properties, pasted);
                                 continue;
                             }
                             else
