@@ -105,6 +105,31 @@ namespace Program.Tests
             Assert.DoesNotContain(nodes, e => (string)e.Attribute("name") == "g_bRunning");
         }
 
+        /// <summary>Each type's class is written under the first name that the type classes declare for it (the
+        /// aliases of a class gave TYPECLASS_BOOL, DT_DINT, TC_REAL, cString).</summary>
+        [Fact]
+        public void TheSymbolFileNamesTheTypeClassesByTheirFirstNames()
+        {
+            InstallIecVarAccessLibrary();
+            string[] types = { "BOOL", "INT", "DINT", "REAL", "STRING" };
+            Guid gvl = AddObject(_project, Part109_GVLObject.GvlFactory, _application, "GVL");
+            Part109_GVLObject.SetText(_project, gvl, "VAR_GLOBAL\r\n" + string.Concat(types.Select(t => "\tv" + t + " : " + t + ";\r\n")) + "END_VAR");
+            Guid symbols = AddObject(_project, SymbolConfigFactory, _application, "Symbols");
+            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_project.Handle, symbols);
+            ISymbolConfigObject config = (ISymbolConfigObject)mo.Object;
+            ISymbolConfigSignature signature = config.CreateSignature("GVL", string.Empty, gvl);
+            foreach (string stType in types)
+                signature.Variables.Add(signature.CreateVariable("v" + stType, stType, SymbolAccess.ReadWrite, SymbolAccess.ReadWrite, Operator.Action));
+            config.SelectedSignatures.Add(signature);
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+
+            Assert.True(SystemInstances.LanguageModelMgr.GenerateCode(_application, false, false));
+
+            XElement[] nodes = XDocument.Load(Path.Combine(Path.GetDirectoryName(_project.Path), "Objects.PLC.Application.xml")).Descendants().Where(e => e.Attribute("typeclass") != null).ToArray();
+            Assert.Equal(new[] { "Bool", "Int", "DInt", "Real", "String" },
+                types.Select(t => (string)nodes.First(e => ((string)e.Attribute("iecname")).StartsWith(t)).Attribute("typeclass")));
+        }
+
         /// <summary>The library "IecVarAccess, 3.3.1.20 (System)" that the symbol configuration's placeholder resolves
         /// to, made by the libraries script (bin/Data/Libraries/Libraries.py) into the library repository "Part133" of its own.</summary>
         void InstallIecVarAccessLibrary()

@@ -142,7 +142,8 @@ namespace PELTELOR.ElreVia.SymbolConfigObject
 					return _stTypeClass;
 				if (_type == null)
 					return "Bit";
-                return _type.Class.ToString();
+				// The name declared first for the class (ToString() may give any of its aliases).
+				return Array.Find(typeof(TypeClass).GetFields(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static), f => f.GetValue(null).Equals(_type.Class)).Name;
 			}
 			set
 			{
