@@ -325,6 +325,35 @@ namespace Program.Tests
             }
         }
 
+        /// <summary>Space on a variable's selected row ticks it as a click on its box does (it stepped the access to Error).</summary>
+        [Fact]
+        public void SpaceOnAVariablesRowTicksItAsAClickDoes()
+        {
+            _project.Close();
+            using (EditorFrame f = new EditorFrame())
+            {
+                Guid gvl = AddObject(f.P.Project, Part109_GVLObject.GvlFactory, f.P.Application, "GVL");
+                Part109_GVLObject.SetText(f.P.Project, gvl, "VAR_GLOBAL\r\n\tgRW : INT;\r\nEND_VAR");
+                IEditorView view = f.Open(AddObject(f.P.Project, SymbolConfigFactory, f.P.Application, "Symbols"));
+                f.P.Project.ActiveApplication = f.P.Application;
+                ICommandManager2 commands = (ICommandManager2)SystemInstances.Engine.CommandManager;
+                commands.ExecuteCommand(Build);
+                EditorFrame.Pump();
+                Field<ToolStripMenuItem>(view, "_showUnconfiguredFromProjectToolStripButton").Checked = true;
+                TreeTableView tree = Field<TreeTableView>(view, "_treeTableView");
+                tree.ExpandAll();
+                EditorFrame.Pump();
+
+                // The row selected by a click on its name (right of the box), then Space.
+                TreeTableCells.Click(tree, Row(tree, "gRW"), 0, 60);
+                TreeTableCells.Xdo("key space");
+                commands.ExecuteCommand(GenerateCode);
+
+                XElement[] nodes = XDocument.Load(Path.Combine(Path.GetDirectoryName(f.P.Project.Path), "Objects.PLC.Application.xml")).Descendants().Where(e => e.Attribute("name") != null).ToArray();
+                Assert.Equal("ReadWrite", (string)nodes.Single(e => (string)e.Attribute("name") == "gRW").Attribute("access"));
+            }
+        }
+
         [Fact]
         public void TheSymbolsColumnShowsALongNameWholeAfterBuild()
         {

@@ -454,6 +454,17 @@ namespace PELTELOR.ElreVia.Controls.Controls
             TreeTableViewNode node = FocusedNode;
             if (e.Handled || node == null || char.IsControl(e.KeyChar) || (ModifierKeys & (Keys.Control | Keys.Alt)) != 0)
                 return;
+            // Space on a cell that edits nothing is a click on the check box that the parts draw at its start.
+            int nClicked = Math.Max(_nFocusedColumn, 0);
+            if (e.KeyChar == ' ' && CellEditor(node, nClicked) == null)
+            {
+                Rectangle box = CellBounds(node, nClicked, CellBoundsPortion.Content);
+                MouseEventArgs click = ToView(new MouseEventArgs(MouseButtons.Left, 1, box.X + 5, box.Y + box.Height / 2, 0));
+                OnMouseDown(click);
+                OnMouseUp(click);
+                e.Handled = true;
+                return;
+            }
             int nColumnIndex = EditColumn(node);
             if (nColumnIndex < 0)
                 return;
