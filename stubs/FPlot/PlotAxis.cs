@@ -75,12 +75,16 @@ namespace PELTELOR.ElreVia.FPlot
             {
                 Vector2 end = Horizontal ? new Vector2(Pos.x + Size, Pos.y) : new Vector2(Pos.x, Pos.y - Size);
                 g.DrawLine(pen, (float)Pos.x, (float)Pos.y, (float)end.x, (float)end.y);
-                const int nTicks = 5;
-                for (int i = 0; i <= nTicks; i++)
+                // About five ticks, at the multiples of 1, 2 or 5 times a power of ten, so that a label rounded to the
+                // tick distance's digits gives the value at its tick.
+                double dStep = Math.Pow(10, Math.Floor(Math.Log10(Range.Length / 5)));
+                dStep *= Range.Length / 5 <= dStep ? 1 : Range.Length / 5 <= 2 * dStep ? 2 : Range.Length / 5 <= 5 * dStep ? 5 : 10;
+                double dFirst = Math.Ceiling(Range.Min / dStep);
+                for (int i = 0; i <= 5 && (dFirst + i) * dStep <= Range.Max; i++)
                 {
-                    double dValue = Range.Min + Range.Length * i / nTicks;
+                    double dValue = (dFirst + i) * dStep;
                     Vector2 p = AxisToGlobal(dValue);
-                    string st = Config.tValueToStr != null ? Config.tValueToStr(dValue, Range.Length / nTicks) : dValue.ToString("G4", System.Globalization.CultureInfo.CurrentCulture);
+                    string st = Config.tValueToStr != null ? Config.tValueToStr(dValue, dStep) : dValue.ToString("G4", System.Globalization.CultureInfo.CurrentCulture);
                     if (Horizontal)
                     {
                         g.DrawLine(pen, (float)p.x, (float)p.y, (float)p.x, (float)p.y + 4);

@@ -170,6 +170,26 @@ namespace Program.Tests
             Assert.Equal(new[] { "0 1", "10 4", "20 9", "30 16" }, lines.Skip(3));
         }
 
+        /// <summary>Each label of a value axis reads the value at its tick (the ticks lay at fifths of the range, their
+        /// labels rounded to the tick distance's digits: 0.25 labelled 0, 3.55 labelled 4).</summary>
+        [Fact]
+        public void TheValueAxisLabelsGiveTheValuesAtTheirTicks()
+        {
+            IEditorView view = _f.Open(AddTrace());
+            ((ICommandManager2)SystemInstances.Engine.CommandManager).ExecuteCommand(LoadTrace, Path.Combine(Platform.BinFolder, "Data", "Trace", "Ramp.csv"));
+            PELTELOR.ElreVia.FPlot.FPlotControl plot = Find<PELTELOR.ElreVia.FPlot.FPlotControl>((Control)view);
+            var labels = new System.Collections.Generic.List<Tuple<double, string>>();
+            foreach (PELTELOR.ElreVia.FPlot.PlotAxis axis in ((System.Collections.IEnumerable)Field(plot, "_axes")).Cast<PELTELOR.ElreVia.FPlot.PlotAxis>().Where(a => a.Type == PELTELOR.ElreVia.FPlot.PlotAxisConfig.EType.Value))
+            {
+                PELTELOR.ElreVia.FPlot.TValueToStr toStr = axis.Config.tValueToStr;
+                axis.Config.tValueToStr = (d, dTick) => { labels.Add(Tuple.Create(d, toStr(d, dTick))); return labels.Last().Item2; };
+            }
+            using (System.Drawing.Bitmap bmp = new System.Drawing.Bitmap(plot.Width, plot.Height))
+                plot.DrawToBitmap(bmp, new System.Drawing.Rectangle(0, 0, bmp.Width, bmp.Height));
+            Assert.NotEmpty(labels);
+            Assert.All(labels, l => Assert.Equal(l.Item1, double.Parse(l.Item2, System.Globalization.CultureInfo.InvariantCulture), 9));
+        }
+
         [Fact]
         public void ExportSymbolicConfigAfterLoadOfACsvWritesAFileThatLoadsBack()
         {
