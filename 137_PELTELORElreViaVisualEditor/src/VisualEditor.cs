@@ -211,12 +211,14 @@ namespace PELTELOR.ElreVia.VisualEditor
 		{
 			_undoManager.Undo();
 			Invalidate();
+			UpdatePropertyView();
 		}
 
 		public void Redo()
 		{
 			_undoManager.Redo();
 			Invalidate();
+			UpdatePropertyView();
 		}
 
 		#endregion

@@ -36,6 +36,7 @@ namespace Program.Tests
         static readonly Guid AlignLeft = new Guid("{C2B51FC7-2F6A-4035-9E17-15A524FE49C0}");
         static readonly Guid Background = new Guid("{DF2EB79B-29DA-4c1c-84AF-CC6D606890CC}");
         static readonly Guid Undo = new Guid("{9ECCAF22-3293-4165-943E-88C2C40B4A58}");
+        static readonly Guid Redo = new Guid("{871B29A1-9E9F-47f9-A5CE-D56C40976743}");
         static readonly Guid Copy = new Guid("{E76B8E0B-9247-41e7-93D5-80FE36AF9449}");
         static readonly Guid Paste = new Guid("{73A7678B-2707-44f6-963B-8A4B3C05A331}");
         static readonly Guid Delete = new Guid("{C5AAECF0-F55A-4864-871E-4584D1CCC9AF}");
@@ -303,7 +304,16 @@ namespace Program.Tests
             Mouse(editor, "MouseUp", 350, 40);
             EditorFrame.Pump();
             Assert.Equal("320", grid.Model.GetColumnRenderer(1).GetStringRepresentation(Rows(grid.Nodes).Single(row => name(row) == "X"), 1));
-            Assert.NotEqual(stBefore, shown());
+            string stMoved = shown();
+            Assert.NotEqual(stBefore, stMoved);
+
+            // Undo and Redo of the move show its old and new place there too.
+            editor.ExecuteStandardCommand(Undo);
+            EditorFrame.Pump();
+            Assert.Equal(stBefore, shown());
+            editor.ExecuteStandardCommand(Redo);
+            EditorFrame.Pump();
+            Assert.Equal(stMoved, shown());
         }
 
         [Fact]
