@@ -210,6 +210,18 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void AMoveIsAnUndoStepNamedByTheObject()
+        {
+            int h = SystemInstances.Engine.Projects.CreateProject(_stFolder, "UndoMove", ProjectAttributes.Primary).Handle;
+            Guid target = Add(h, "Open", "a", 1);
+            Guid moved = Add(h, "Moved", "b", 1);
+            ObjectMgr.MoveObject(h, moved, target, -1);
+            Assert.Equal("Move 'Moved'", ObjectMgr.GetUndoManager(h).UndoDescription);
+            ObjectMgr.GetUndoManager(h).Undo();
+            Assert.Equal(Guid.Empty, ObjectMgr.GetMetaObjectStub(h, moved).ParentObjectGuid);
+        }
+
+        [Fact]
         public void AProjectFileIsOpenedOnlyOnceAndAReadOnlyProjectIsNotSaved()
         {
             IProject project = SystemInstances.Engine.Projects.CreateProject(_stFolder, "Once");
