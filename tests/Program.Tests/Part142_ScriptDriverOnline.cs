@@ -263,6 +263,26 @@ namespace Program.Tests
             }
         }
 
+        /// <summary>Details… of the device editor's Applications page while logged out reads the information, and Login after it logs in.</summary>
+        [Fact]
+        public void LoginAfterReadingTheApplicationInformationLoggedOutLogsIn()
+        {
+            _project.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\n\tx : INT;\nEND_VAR\n");
+            RunScript(AddLocalGateway() + "online.create_online_application(proj.find('Application', True)[0]).login(OnlineChangeOption.Never, True)\n");
+            IOnlineApplication application = SystemInstances.OnlineMgr.GetApplication(_project.Application);
+            try
+            {
+                application.Logout();
+                Assert.NotNull(((IOnlineApplication10)application).ReadApplicationInfo());
+                Assert.True(application.Login(false));
+            }
+            finally
+            {
+                if (application.IsLoggedIn)
+                    application.Logout();
+            }
+        }
+
         /// <summary>Online > Multiple Download... in the window: the active application is logged in to and downloaded.</summary>
         [Fact]
         public void MultipleDownloadOfTheMenuLogsInToTheActiveApplication()

@@ -399,9 +399,9 @@ namespace PELTELOR.ElreVia.OnlineManager
                     }
                 }
 
-                // An existing device is reused; a device is only acquired here when none is held
-                // yet.
-                if (_device == null)
+                // A connected device is reused; a device is acquired and connected here when none is
+                // held yet or the one held was disconnected (as after a read of the application's content or info).
+                if (_device == null || !_device.IsConnected)
                 {
                     IOnlineManager onlinemgr = SystemInstances.OnlineMgr;
                     Debug.Assert(null != onlinemgr);
