@@ -782,6 +782,45 @@ namespace Program.Tests
             }
         }
 
+        [Fact]
+        public void LoginAfterACodeChangeSetsTheBreakpointWhoseConditionNamesAVariableOfItsPou()
+        {
+            Guid app = NewerPlcApplication();
+            Guid pou = _f.P.Add(LanguageObjectProject.PouFactory, app, "PLC_PRG", Guid.Empty.ToString(), LanguageObjectProject.StFactory.ToString(), string.Empty, "PROGRAM PLC_PRG\nVAR\nx : INT;\nEND_VAR\n", "0");
+            IEditorView editor = _f.Open(pou);
+            EditorFrame.Type(editor.Panes[1], "x := x + 1;");
+            _f.Frame.CloseView(editor);
+            BreakpointDialog dialog = new BreakpointDialog();
+            dialog.Initialize(new ObjectId(_f.P.Project.Handle, app), null, true);
+            dialog.Show();
+            Field<Button>(dialog, "_okButton").PerformClick();
+            // At the first statement, with a condition on PLC_PRG's x.
+            IBP bp = Manager.CreateBreakpoint(app, _f.P.Project.Handle, pou, dialog.Breakpoint.Position, null, null, HitCountCondition.Always, 0, false, "x = 7");
+            Assert.True(Manager.SetBreakpoint(bp));
+            _f.P.Project.ActiveApplication = app;
+            IGateway gateway = Login(_f.P, false, "");
+            IOnlineApplication application = SystemInstances.OnlineMgr.GetApplication(app);
+            try
+            {
+                PELTELOR.ElreVia.Core.Commands.ICommand login = (PELTELOR.ElreVia.Core.Commands.ICommand)ComponentManager.Singleton.CreateInstance(new Guid("{3A1F6C20-8E4B-4D7A-9B52-0C6E1D2F3A41}"));
+                login.ExecuteBatch(new string[0]);
+                Assert.True(Manager.EnableBreakpoint(bp));
+                application.Logout();
+                editor = _f.Open(pou);
+                EditorFrame.Type(editor.Panes[1], "\nx := 0;");
+                // Logged in again to the older code (then downloaded): the condition is read in PLC_PRG ("Not supported." before).
+                login.ExecuteBatch(new string[0]);
+                Assert.True(application.IsLoggedIn);
+                Assert.True(Manager.GetBreakpoints(app).Single().IsEnabled);
+            }
+            finally
+            {
+                if (application.IsLoggedIn)
+                    application.Logout();
+                ((OnlineManager)SystemInstances.OnlineMgr).RemoveGateway(gateway.GatewayGuid);
+            }
+        }
+
         /// <summary>The watch box of the expression in the editor's text.</summary>
         static WatchBox Box(IEditorView editor, string stExpression)
         {

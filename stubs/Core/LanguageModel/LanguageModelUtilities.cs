@@ -78,6 +78,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                 }
                 ICompileContext context = ((ILanguageModelManager20)SystemInstances.LanguageModelMgr).GetCompileContext(applicationGuid);
                 ISignature scope = context != null && nSignatureId >= 0 ? context.GetSignatureById(nSignatureId) : null;
+                // A breakpoint's compiled POU (its signature id) is that of the download's context where there is one.
+                if (scope == null && nSignatureId >= 0 && (context = ((ILanguageModelManager20)SystemInstances.LanguageModelMgr).GetReferenceContextIfAvailable(applicationGuid)) != null)
+                    scope = context.GetSignatureById(nSignatureId);
                 // A program's body (__MAIN) sees the variables of its program.
                 if (scope != null && scope.Name == "__MAIN")
                     scope = context.GetSignatureById(scope.ParentSignatureId);
