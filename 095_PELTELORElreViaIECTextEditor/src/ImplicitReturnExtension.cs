@@ -54,7 +54,9 @@ namespace PELTELOR.ElreVia.IECTextEditor
 			int offset = this._textEditor.SynEdControl.Buffer.GetLineEndOffset(nPhysicalLine);
 			int left = this._textEditor.SynEdControl.OffsetToXY(nPhysicalLine, offset).X;
 			
-			bool isBreakpoint = this._bHasCurrentStatement && this._bImplicitReturn;
+			// Halted on this editor's implicit return, as the margin's arrow shows it.
+			bool isBreakpoint = this._bHasCurrentStatement && this._bImplicitReturn && this._nCurrentProjectHandle == this._textEditor.ProjectHandle
+				&& this._currentObjectGuid == this._textEditor.ObjectGuid && this._stCurrentInstancePath == this._textEditor.OnlineState.InstancePath;
 			
 			bool breakpointEnabled;
 			bool hasBreakpoint = this.IsBreakpointOnImplicitReturn(out breakpointEnabled);

@@ -632,6 +632,51 @@ namespace Program.Tests
             }
         }
 
+        [Fact]
+        public void StepOutOfACallInTheCallersLastStatementHaltsAtItsEndWithTheArrowThere()
+        {
+            Guid function = _f.P.AddPou("AddTen", "FUNCTION AddTen : INT\nVAR_INPUT\nx : INT;\nEND_VAR\n");
+            IEditorView functionEditor = _f.Open(function);
+            EditorFrame.Type(functionEditor.Panes[1], "AddTen := x + 10;");
+            Guid pou = _f.P.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\nx : INT;\ny : INT;\nEND_VAR\n");
+            IEditorView editor = _f.Open(pou);
+            EditorFrame.Type(editor.Panes[1], "y := AddTen(x);");
+            _f.P.Project.ActiveApplication = _f.P.Application;
+            IGateway gateway = Login(_f.P, false, "");
+            PELTELOR.ElreVia.Core.Commands.ICommand login = (PELTELOR.ElreVia.Core.Commands.ICommand)ComponentManager.Singleton.CreateInstance(new Guid("{3A1F6C20-8E4B-4D7A-9B52-0C6E1D2F3A41}"));
+            IOnlineApplication application = SystemInstances.OnlineMgr.GetApplication(_f.P.Application);
+            try
+            {
+                login.ExecuteBatch(login.CreateBatchArguments());
+                BreakpointDialog dialog = new BreakpointDialog();
+                dialog.Initialize(new ObjectId(_f.P.Project.Handle, _f.P.Application), null, true);
+                dialog.Show();
+                ComboBox pous = Field<ComboBox>(dialog, "_pouComboBox");
+                pous.SelectedItem = pous.Items.Cast<ObjectId>().Single(o => o.ObjectGuid == pou);
+                Field<Button>(dialog, "_okButton").PerformClick();
+                Assert.True(Manager.SetBreakpoint(dialog.Breakpoint));
+                Assert.True(Manager.EnableBreakpoint(dialog.Breakpoint));
+                application.Start();
+                new StepIntoCommand().ExecuteBatch(new string[0]);
+                PumpUntil(() => Field<Guid>(Field<object>(OnlineModeOf(functionEditor.Panes[1]), "_currentStatementMarginExtension"), "_currentObjectGuid") == function);
+
+                // Step Out halts at PLC_PRG's end (no statement follows the call): its editor's arrow stands at the RETURN.
+                object arrow = Field<object>(OnlineModeOf(editor.Panes[1]), "_currentStatementMarginExtension");
+                new StepOutCommand().ExecuteBatch(new string[0]);
+                PumpUntil(() => Field<Guid>(arrow, "_currentObjectGuid") == pou);
+                Assert.Equal(ApplicationState.Halted, application.ApplicationState);
+                Assert.True(Field<bool>(arrow, "_bHasCurrentStatement"));
+                Assert.Equal(pou, Field<Guid>(arrow, "_currentObjectGuid"));
+                Assert.True(Field<bool>(arrow, "_bImplicitReturn"));
+            }
+            finally
+            {
+                if (application.IsLoggedIn)
+                    application.Logout();
+                ((OnlineManager)SystemInstances.OnlineMgr).RemoveGateway(gateway.GatewayGuid);
+            }
+        }
+
         /// <summary>A breakpoint of New Breakpoint at the statement of the index, with the hit count condition (index
         /// of its box, 0 breaks always) and count, set and enabled.</summary>
         static IBP NewBreakpoint(LanguageObjectProject project, int nStatement, int nHitCondition, int nHitCount)

@@ -154,7 +154,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
         public ISourcePosition ImplicitReturnPosition
         {
-            get { return null; }
+            get { BreakpointList list = BreakpointList as BreakpointList; return list != null && list.End != null ? list.End.Position : null; }
         }
     }
 }

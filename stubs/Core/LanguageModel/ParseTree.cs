@@ -192,9 +192,13 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                     ((Breakpoint)m_breakpoints[i]).Successors = i + 1 < m_breakpoints.Count ? new[] { i + 1 } : new int[0];
         }
 
+        /// <summary>The position of the POU's end (its implicit return), where a step out of a call in its last
+        /// statement halts; null where it has none.</summary>
+        public IBreakpoint End { get; internal set; }
+
         public IBreakpoint GetByCodePosition(int nOffset)
         {
-            return m_breakpoints.FirstOrDefault(bp => bp.Offset == nOffset);
+            return m_breakpoints.FirstOrDefault(bp => bp.Offset == nOffset) ?? (End != null && End.Offset == nOffset ? End : null);
         }
 
         public IBreakpoint First
@@ -212,9 +216,11 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             get { return m_breakpoints[nIndex]; }
         }
 
-        /// <summary>The position whose source (its line, from its offset over its length) holds the given one.</summary>
+        /// <summary>The position whose source (its line, from its offset over its length) holds the given one; the end at its own.</summary>
         public IBreakpoint FindBySourcePosition(ISourcePosition position)
         {
+            if (End != null && End.Position.Position == position.Position && End.Position.PositionOffset == position.PositionOffset)
+                return End;
             return m_breakpoints.FirstOrDefault(bp => bp.Position != null && bp.Position.Position == position.Position
                 && position.PositionOffset >= bp.Position.PositionOffset && position.PositionOffset <= bp.Position.PositionOffset + bp.Position.Length);
         }

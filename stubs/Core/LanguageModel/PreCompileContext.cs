@@ -352,7 +352,11 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                         nOffset += PlainCodegenerator.StatementSize(statement.StepInSuccessors.Length);
                         breakpoints.Add(statement);
                     }
-                    return new CompiledPOU(new Signature(signature.Id, signature.Name, signature.POUType, 0), null) { BreakpointList = new BreakpointList(breakpoints) };
+                    // Its end (the implicit return, coded after the last statement) stands at the end of its last line.
+                    BreakpointList list = new BreakpointList(breakpoints);
+                    if (lines.Length >= 3)
+                        list.End = new Breakpoint { Offset = nOffset, Position = new CodeSourcePosition(project.Handle, objectGuid, long.Parse(lines[lines.Length - 2]), (short)lines[lines.Length - 1].TrimEnd('\r', '\n').Length, 0) };
+                    return new CompiledPOU(new Signature(signature.Id, signature.Name, signature.POUType, 0), null) { BreakpointList = list };
                 }
                 return null;
             }
