@@ -176,7 +176,7 @@ namespace Program.Tests
             _p.Add(VisualObjectFactory, _p.Application, "Visu1");
             SystemInstances.LanguageModelMgr.Compile(_p.Application);
             // Without the visual element libraries the manager's code reports the profile.
-            Assert.Contains("Visu profile too old or compiler too new", SystemInstances.LanguageModelMgr.GetCompilerMessages(_p.Application).Select(m => m.Text));
+            Assert.Contains("The visualization profile is too old or the compiler version is too new.", SystemInstances.LanguageModelMgr.GetCompilerMessages(_p.Application).Select(m => m.Text));
 
             // The objects that Add Object > Visualization added (the visualization, its manager, the task configuration, the style) deleted.
             foreach (Guid added in SystemInstances.ObjectMgr.GetMetaObjectStub(_p.Project.Handle, _p.Application).SubObjectGuids.Except(before))

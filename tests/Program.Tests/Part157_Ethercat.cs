@@ -160,7 +160,7 @@ namespace Program.Tests
             // The slave's connector names the page; its rows: variable, channel, direction, type, IEC address (automatic: none).
             Assert.Equal(new[] { " | Out1 | Output | USINT | ", " | In1 | Input | UINT | " }, MappingRows(view));
             // Adding the master (which selects its network adapter by name) left no error on its source address.
-            Assert.DoesNotContain(SystemInstances.MessageStorage.Categories.SelectMany(c => SystemInstances.MessageStorage.GetMessages(c)), m => m.Text.Contains("Error set source mac ID"));
+            Assert.DoesNotContain(SystemInstances.MessageStorage.Categories.SelectMany(c => SystemInstances.MessageStorage.GetMessages(c)), m => m.Text.Contains("No network adapter is set."));
         }
 
         [Fact]
