@@ -44,6 +44,15 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void APlugInWhoseReferencesLoadIsInstalled()
+        {
+            Platform.Run run = ConsoleProgram.Run(Exe, "--install=PELTELOR.ElreVia.VisuGenerated.dll");
+
+            Assert.Equal(0, run.ExitCode);
+            Assert.Contains("The plug-in was installed.", run.Output);
+        }
+
+        [Fact]
         public void APlugInThatIsNotInstalledIsListedMissing()
         {
             File.WriteAllText(ProfileFile, "PELTELOR.ElreVia.MessageStorage\nPart038.NotInstalled\n");

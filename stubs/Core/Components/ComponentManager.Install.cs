@@ -96,7 +96,7 @@ namespace PELTELOR.ElreVia.Core.Components
             {
                 string stFile = folders.Select(f => Path.Combine(f, reference.Name + ".dll")).FirstOrDefault(File.Exists);
                 Assembly inGac = TryLoad(reference.FullName);
-                if (inGac != null && inGac.GlobalAssemblyCache)
+                if (inGac != null && (inGac.GlobalAssemblyCache || stFile == null))
                 {
                     result.Add(new ReferencedAssembly(reference.FullName, ReferencedAssembly.AssemblyResolutionType.Gac, inGac.Location, null));
                 }
