@@ -53,6 +53,17 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void APlugInThatNoProfileListsIsAddedToAProfile()
+        {
+            // Part 047's interfaces: in bin/, in no profile; its GUID is the MD5 of its name (Directory.Build.props).
+            Guid plugIn = new Guid(System.Security.Cryptography.MD5.Create().ComputeHash(System.Text.Encoding.UTF8.GetBytes("PELTELOR.ElreVia.VisuGenerated")));
+            File.WriteAllText(ProfileFile, "PELTELOR.ElreVia.MessageStorage\n");
+
+            Assert.Equal(0, ConsoleProgram.Run(Exe, "--addplugin=" + _stProfile + ";" + plugIn.ToString("B") + ";3.5.4.0").ExitCode);
+            Assert.Contains("PELTELOR.ElreVia.VisuGenerated", File.ReadAllLines(ProfileFile));
+        }
+
+        [Fact]
         public void APlugInThatIsNotInstalledIsListedMissing()
         {
             File.WriteAllText(ProfileFile, "PELTELOR.ElreVia.MessageStorage\nPart038.NotInstalled\n");

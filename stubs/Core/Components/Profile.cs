@@ -84,6 +84,9 @@ namespace PELTELOR.ElreVia.Core.Components
             _entries.RemoveAll(e => plugIns.Any(p => p.AssemblyName == e.AssemblyName) || PlugInInformation.NameGuid(e.AssemblyName) == plugInGuid);
             if (constraint != null && plugIns.Length > 0)
                 _entries.Add(new ProfileEntry { AssemblyName = plugIns[0].AssemblyName, LicenseData = plugIns[0].LicenseProtectionData });
+            else if (constraint != null)
+                _entries.AddRange(Directory.GetFiles(ComponentManager.Singleton.PlugInsFolder, "*.dll").Select(f => Path.GetFileNameWithoutExtension(f))
+                    .Where(n => PlugInInformation.NameGuid(n) == plugInGuid).Take(1).Select(n => new ProfileEntry { AssemblyName = n, LicenseData = new string[0] }));
         }
 
         /// <summary>Whether a plug-in was added to the profile as an extension. A profile file here
