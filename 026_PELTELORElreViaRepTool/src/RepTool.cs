@@ -1941,8 +1941,8 @@ namespace PELTELOR.ElreVia.RepTool
 				{
 					try
 					{
-						CompileLib(stPath);
-						Console.WriteLine("{0} compiled.", stPath);
+						if (CompileLib(stPath) == 0)
+							Console.WriteLine("{0} compiled.", stPath);
 					}
 					catch (System.Exception e)
 					{

@@ -174,6 +174,21 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void ACompiledLibrarySavedByAScriptIsWrittenAndClosed()
+        {
+            List<string> texts = RunInProcess(
+                "import System\n" +
+                "lib = projects.create(folder + '/L.library', True)\n" +
+                "pi = lib.get_project_info()\n" +
+                "pi.title = 'L'\npi.company = 'ACME'\npi.version = System.Version('1.0.0.0')\n" +
+                "lib.save_as_compiled_library(None)\nlib.close()\n" +
+                "System.IO.File.OpenRead(folder + '/L.compiled-library').Dispose()\n" +
+                "print('closed')\n");
+
+            Assert.Equal(new[] { "closed" }, texts.ToArray());
+        }
+
+        [Fact]
         public void ImportXmlOfADutIntoAFolderBelowTheApplicationAddsItInTheFolder()
         {
             Platform.Start();

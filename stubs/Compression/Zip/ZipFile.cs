@@ -179,10 +179,15 @@ namespace PELTELOR.ElreVia.Compression.Zip
                 _entryStream.Flush();
         }
 
+        /// <summary>Closing it closes the stream it writes to, as the zip library's stream owns it.</summary>
         protected override void Dispose(bool disposing)
         {
             if (disposing)
-                Finish();
+            {
+                if (_archive != null)
+                    Finish();
+                _baseStream.Dispose();
+            }
             base.Dispose(disposing);
         }
 

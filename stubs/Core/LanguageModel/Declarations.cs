@@ -497,6 +497,10 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         /// <summary>The CRC of the language model element that declared it (its declaration and its code).</summary>
         internal long ModelChecksum;
 
+        /// <summary>The language model element that declared it, with its attributes and interface only (what a
+        /// compiled library keeps of it).</summary>
+        internal string ModelElement;
+
         public DeclaredSignature(Operator pouType, string stOrgName, DeclaredAttributes attributes)
         {
             POUType = pouType;

@@ -3,6 +3,7 @@
 // precompile contexts hold the signatures that the objects' declarations give; its code generation
 // (LanguageModelManager.Online.cs) leaves a compile context per application.
 using System;
+using System.Linq;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Objects;
 
@@ -302,34 +303,48 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         /// <summary>Never raised: the stand-in keeps no language model to clear.</summary>
         public event EventHandler AfterClearAll;
 
-        /// <summary>Raised by nobody: the stand-in reads no compiled library's precompile context.</summary>
+        /// <summary>Raised by nobody: the stand-in reads a compiled library's precompile context at once, never in the background.</summary>
         public event EventHandler<SetLibraryPreCompileContextCompletionPostProcessEventArgs> SetLibraryPreCompileContextCompletionPostProcess;
 
-        /// <summary>The stand-in has no archive form of a precompile context: compiled libraries can be neither
-        /// read nor written.</summary>
+        /// <summary>The language models of the precompile contexts read from compiled libraries, by library id.</summary>
+        private static readonly System.Collections.Generic.Dictionary<string, string> s_archivedLibraryModels = new System.Collections.Generic.Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+
+        /// <summary>The language model of the compiled library's precompile context, or null where none was read.</summary>
+        internal static string ArchivedLibraryModel(string stLibraryId)
+        {
+            string stModel;
+            lock (s_archivedLibraryModels)
+                return stLibraryId != null && s_archivedLibraryModels.TryGetValue(stLibraryId, out stModel) ? stModel : null;
+        }
+
+        /// <summary>The context of the compiled library: the language model elements that the archive holds.</summary>
         public void SetLibraryPreCompileContextFromArchive(IArchiveReader archiveReader, string stLibraryId)
         {
-            throw new NotSupportedException("The stand-in compiler reads no compiled libraries.");
+            string stModel = ((ArchivedPreCompileContext)archiveReader.Load()).LanguageModel;
+            lock (s_archivedLibraryModels)
+                s_archivedLibraryModels[stLibraryId] = stModel;
         }
 
         public void SetLibraryPreCompileContextFromArchive(IArchiveReader2 archiveReader, string stLibraryId, ISharedDataStorage sharedDataStorage)
         {
-            throw new NotSupportedException("The stand-in compiler reads no compiled libraries.");
+            SetLibraryPreCompileContextFromArchive(archiveReader, stLibraryId);
         }
 
+        /// <summary>There is no background loading (LoadAndSaveOptionsHelper), so nothing is queued.</summary>
         public void EnqueueSetLibraryPreCompileContextFromArchive(System.IO.Stream stream, Guid readerClassId, string stLibraryId, ISharedDataStorage sharedDataStorage, SetLibraryPreCompileContextCompletionHandler completionHandler, object callerData)
         {
-            throw new NotSupportedException("The stand-in compiler reads no compiled libraries.");
+            throw new NotSupportedException("The stand-in compiler reads compiled libraries at once only.");
         }
 
+        /// <summary>Writes the language model elements of the context's signatures (their interfaces, no code).</summary>
         public void SavePreCompileContextToArchive(IPreCompileContext2 context, IArchiveWriter archiveWriter)
         {
-            throw new NotSupportedException("The stand-in compiler writes no compiled libraries.");
+            archiveWriter.Save(new ArchivedPreCompileContext { LanguageModel = "<language-model>" + string.Concat(((PreCompileContext)context)._signatures.Select(s => s.ModelElement)) + "</language-model>" });
         }
 
         public void SavePreCompileContextToArchive(IPreCompileContext2 context, IArchiveWriter2 archiveWriter, ISharedDataStorage sharedDataStorage, Profile profile, IArchiveReporter reporter)
         {
-            throw new NotSupportedException("The stand-in compiler writes no compiled libraries.");
+            SavePreCompileContextToArchive(context, archiveWriter);
         }
 
         /// <summary>The stand-in compares no library interfaces (it compiles nothing): no messages.</summary>
@@ -367,8 +382,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             return new ISignature[0];
         }
 
-        /// <summary>The contexts of the open library projects that give a language model (the libraries that
-        /// the library loader of part 027 loaded): each one's signatures, the project's id as its library path.</summary>
+        /// <summary>The contexts of the open library projects that give a language model and of the open compiled libraries
+        /// (the libraries that the library loader of part 027 loaded): each one's signatures, the project's id as its library path.</summary>
         public IPreCompileContext[] LibraryContexts
         {
             get
@@ -377,7 +392,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                     return new IPreCompileContext[0];
                 System.Collections.Generic.List<IPreCompileContext> contexts = new System.Collections.Generic.List<IPreCompileContext>();
                 foreach (IProject project in SystemInstances.Engine.Projects.Projects)
-                    if (project.Library && project.HasAttribute(ProjectAttributes.ProvidesLanguageModel) && !string.IsNullOrEmpty(project.Id))
+                    if (project.Library && (project.HasAttribute(ProjectAttributes.ProvidesLanguageModel) || project.HasAttribute(ProjectAttributes.CompiledLibrary)) && !string.IsNullOrEmpty(project.Id))
                         contexts.Add(PreCompileContext.BuildLibrary(project));
                 return contexts.ToArray();
             }

@@ -93,7 +93,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
     internal partial class PreCompileContext : IPreCompileContext7
     {
-        private readonly List<DeclaredSignature> _signatures;
+        internal readonly List<DeclaredSignature> _signatures;
 
         internal PreCompileContext(Guid applicationGuid, IEnumerable<DeclaredSignature> signatures)
         {
@@ -247,6 +247,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                 PELTELOR.ElreVia.Compression.Checksums.Crc32 crc = new PELTELOR.ElreVia.Compression.Checksums.Crc32();
                 crc.Update(System.Text.Encoding.UTF8.GetBytes(element.OuterXml));
                 signature.ModelChecksum = crc.Value;
+                XmlElement kept = (XmlElement)element.CloneNode(false);
+                kept.AppendChild(declaration.CloneNode(true));
+                signature.ModelElement = kept.OuterXml;
                 if (element.HasAttribute("pou-id"))
                     signature.ParentObjectGuid = XmlConvert.ToGuid(element.GetAttribute("pou-id"));
                 signatures.Add(signature);
@@ -264,12 +267,17 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
         private string _stLibraryPath;
 
-        /// <summary>The context of a library project: the signatures of its objects.</summary>
+        /// <summary>The context of a library project: the signatures of its objects (of a compiled library: those
+        /// of the context read from its archive).</summary>
         internal static PreCompileContext BuildLibrary(IProject project)
         {
             List<DeclaredSignature> signatures = new List<DeclaredSignature>();
-            foreach (Guid objectGuid in SystemInstances.ObjectMgr.GetAllObjects(project.Handle))
-                signatures.AddRange(ReadLanguageModel(project.Handle, objectGuid, Guid.Empty));
+            string stArchived = LanguageModelManager.ArchivedLibraryModel(project.Id);
+            if (stArchived != null)
+                signatures.AddRange(ReadLanguageModel(stArchived, Guid.Empty));
+            else
+                foreach (Guid objectGuid in SystemInstances.ObjectMgr.GetAllObjects(project.Handle))
+                    signatures.AddRange(ReadLanguageModel(project.Handle, objectGuid, Guid.Empty));
             return new PreCompileContext(Guid.Empty, signatures) { _stLibraryPath = project.Id };
         }
 

@@ -55,6 +55,12 @@ namespace PELTELOR.ElreVia.Core.Objects
     {
     }
 
+    /// <summary>The writer of a compiled library's precompile context; the stand-in encrypts nothing.</summary>
+    [TypeGuid("{7D5B0BC9-D106-49e3-8D91-3546E25CF0A7}")]
+    public class NewEncryptedBinaryArchiveWriter : BinaryArchiveWriterBase
+    {
+    }
+
     public abstract class BinaryArchiveReaderBase : IArchiveReader3
     {
         private static readonly Guid GUID_XMLARCHIVEREADER = new Guid("{0062BBB3-1CC2-4e64-B515-CAB76C9F7EBB}");
@@ -117,6 +123,12 @@ namespace PELTELOR.ElreVia.Core.Objects
 
     [TypeGuid("{786C81E3-E4AF-43b8-A8E3-C458229C1E85}")]
     public class NewBinaryArchiveReader : BinaryArchiveReaderBase
+    {
+    }
+
+    /// <summary>The reader of a compiled library's precompile context (written by NewEncryptedBinaryArchiveWriter).</summary>
+    [TypeGuid("{970A32A2-504F-4ace-ADF0-9B92985B7CF7}")]
+    public class NewEncryptedBinaryArchiveReader : BinaryArchiveReaderBase
     {
     }
 
