@@ -975,9 +975,10 @@ static int condition_holds(app_t *app, int i)
 }
 
 /* The code of the stand-in compiler (area 0): POU after POU, each a statement after the other ('S', one byte),
- * a statement's calls after it ('C' and the code position of the POU called, four bytes low byte first), the
+ * a statement's calls after it ('C', the code position of the POU called, four bytes low byte first, and the
+ * instance it runs for: area, two bytes, and offset, four bytes; 0xFFFF and -1 where that is none), the
  * end ('R'), then the POU's checksum (four bytes) and name (ending in a zero byte); a zero byte ends the code. */
-enum { CODE_STATEMENT = 'S', CODE_CALL = 'C', CODE_END = 'R' };
+enum { CODE_STATEMENT = 'S', CODE_CALL = 'C', CODE_END = 'R', CALL_SIZE = 11 };
 
 static uint32_t code_target(const uint8_t *code, uint32_t pc)
 {
@@ -988,7 +989,7 @@ static uint32_t code_target(const uint8_t *code, uint32_t pc)
 static uint32_t pou_end(const uint8_t *code, uint32_t pc)
 {
     while (pc + 5 <= AREA_SIZE && (code[pc] == CODE_STATEMENT || code[pc] == CODE_CALL))
-        pc += code[pc] == CODE_CALL ? 5 : 1;
+        pc += code[pc] == CODE_CALL ? CALL_SIZE : 1;
     return pc < AREA_SIZE && code[pc] == CODE_END ? pc : AREA_SIZE;
 }
 
@@ -1015,7 +1016,7 @@ static int next_top(app_t *app, uint32_t from, int *wrapped)
         {
             int called = 0;
             for (uint32_t pou = 0; pou < AREA_SIZE && !called; pou = next_pou(code, pou))
-                for (uint32_t pc = pou; pc < pou_end(code, pou) && !called; pc += code[pc] == CODE_CALL ? 5 : 1)
+                for (uint32_t pc = pou; pc < pou_end(code, pou) && !called; pc += code[pc] == CODE_CALL ? CALL_SIZE : 1)
                     called = code[pc] == CODE_CALL && code_target(code, pc) == start;
             if (start >= from && !called)
                 return (int)start;
@@ -1066,9 +1067,9 @@ static int run_cycle(app_t *app)
             app->pc = code_target(code, pc);
         }
         else if (code[pc] == CODE_CALL)
-            app->pc = pc + 5;
+            app->pc = pc + CALL_SIZE;
         else if (app->depth)
-            app->pc = app->stack[--app->depth] + 5;
+            app->pc = app->stack[--app->depth] + CALL_SIZE;
         else
         {
             int wraps;
@@ -1125,8 +1126,8 @@ static void app_status(const request *rq, reply *rp)
 
 /* Application 2/22: the call stack of the application of the session (node 129, tag 17): halted, an entry
  * (node 131) for the position and then for each call it is in, innermost first, the position of the call
- * (tag 18: area, offset) with the instance its code runs for (tag 19: area, offset; the stand-in knows
- * none: area 0xFFFF, offset -1). */
+ * (tag 18: area, offset) with the instance its code runs for (tag 19: area, offset; that of the call that
+ * entered it, none for the POU that the task calls: area 0xFFFF, offset -1). */
 static void app_call_stack(const request *rq, reply *rp)
 {
     app_t *app = request_app(rq);
@@ -1139,9 +1140,10 @@ static void app_call_stack(const request *rq, reply *rp)
         put_u16(rp, app->halt_area);
         put_u32(rp, i == app->depth ? app->halt_offset : app->stack[i]);
         end_tag(rp, p);
+        const uint8_t *instance = i ? app->data[0] + app->stack[i - 1] + 5 : (const uint8_t *)"\xFF\xFF\xFF\xFF\xFF\xFF";
         p = begin_tag(rp, 19);
-        put_u16(rp, 0xFFFF);
-        put_u32(rp, 0xFFFFFFFFu);
+        put_u16(rp, (uint16_t)(instance[0] | instance[1] << 8));
+        put_u32(rp, instance[2] | instance[3] << 8 | instance[4] << 16 | (uint32_t)instance[5] << 24);
         end_tag(rp, p);
         end_tag(rp, t);
     }

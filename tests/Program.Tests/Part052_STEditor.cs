@@ -92,6 +92,55 @@ namespace Program.Tests
             }
         }
 
+        /// <summary>Step Into c.Bump() halts in the method for the instance c: the Call Stack names it, and the method's
+        /// editor shows it with the value of the block's n.</summary>
+        [Fact]
+        public void StepIntoAMethodOfAnInstanceNamesItInTheCallStackAndTheMethodsEditorShowsItsValues()
+        {
+            Guid fb = _f.P.AddPou("Counter", "FUNCTION_BLOCK Counter\nVAR\nn : INT;\nEND_VAR\n");
+            IEditorView editor = _f.Open(_f.P.Add(PouMethodFactory, fb, "Bump", Guid.Empty.ToString(), "METHOD Bump : INT\n", LanguageObjectProject.StFactory.ToString()));
+            EditorFrame.Type(editor.Panes[1], "n := n + 1;");
+            IEditorView program = _f.Open(_f.P.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\nc : Counter;\nEND_VAR\n"));
+            EditorFrame.Type(program.Panes[1], "c.Bump();");
+            _f.P.Project.ActiveApplication = _f.P.Application;
+            IGateway gateway = Part061_Breakpoints.Login(_f.P, "app.logout()\n");
+            IOnlineApplication application = SystemInstances.OnlineMgr.GetApplication(_f.P.Application);
+            try
+            {
+                PELTELOR.ElreVia.Core.Commands.ICommand login = (PELTELOR.ElreVia.Core.Commands.ICommand)ComponentManager.Singleton.CreateInstance(new Guid("{3A1F6C20-8E4B-4D7A-9B52-0C6E1D2F3A41}"));
+                login.ExecuteBatch(login.CreateBatchArguments());
+                _f.Frame.EditorViewInFront = program;
+                ((PELTELOR.ElreVia.Core.Commands.ICommand)ComponentManager.Singleton.CreateInstance(new Guid("{16992649-CE8C-42ab-8650-1FC941F95AFE}"))).ExecuteBatch(new string[0]);
+                application.Start();
+                for (int i = 0; i < 100 && application.ApplicationState != ApplicationState.Halted; i++)
+                    EditorFrame.Pump();
+                new StepIntoCommand().ExecuteBatch(new string[0]);
+                object monitoring = null;
+                for (int i = 0; i < 100 && !(monitoring is PELTELOR.ElreVia.IECTextEditor.InlineMonitoring && Boxes(monitoring).Any(b => b.GetValueString() == "0")); i++)
+                {
+                    EditorFrame.Pump();
+                    Control body = editor.Panes[1];
+                    while (!(body is PELTELOR.ElreVia.OnlineUI.IHasOnlineMode) && body.Controls.Count > 0)
+                        body = body.Controls[0];
+                    monitoring = body.GetType().GetField("_inlineMonitoring", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(body);
+                }
+                Assert.Equal("PLC.Application.PLC_PRG.c.Bump", ((PELTELOR.ElreVia.OnlineUI.IHasOnlineMode)editor).OnlineState.InstancePath);
+                Assert.Equal("0", Boxes(monitoring).Single(b => b.OnlineVarRef.Expression.ToString() == "PLC_PRG.c.n").GetValueString());
+                Assert.Equal("PLC_PRG.c.Bump", new CallstackView().Controls.OfType<PELTELOR.ElreVia.Controls.Controls.TreeTableView>().Single().Model.Sentinel.GetChild(0).GetValue(2));
+            }
+            finally
+            {
+                if (application.IsLoggedIn)
+                    application.Logout();
+                ((OnlineManager)SystemInstances.OnlineMgr).RemoveGateway(gateway.GatewayGuid);
+            }
+        }
+
+        static System.Collections.Generic.IEnumerable<PELTELOR.ElreVia.IECTextEditor.WatchBox> Boxes(object monitoring)
+        {
+            return ((System.Collections.IDictionary)monitoring.GetType().GetField("_offsetToWatchBox", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(monitoring)).Values.Cast<PELTELOR.ElreVia.IECTextEditor.WatchBox>();
+        }
+
         [Fact]
         public void AddObjectMethodFromTheMenuWhileTheBlocksEditorHoldsAChangeAddsTheMethod()
         {

@@ -94,8 +94,19 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                 crc.Update(Encoding.UTF8.GetBytes(signature.OrgName + "(" + string.Join(";", signature.All.Select(v => v.OrgName + ":" + v.Type)) + ")"));
                 signature._attributes.Add(CompileAttributes.ATTRIBUTE_SIGNATURE_CRC, crc.Value.ToString());
             }
+            // A method (an action, a property) of a POU has the POU's signature as its parent.
+            foreach (ISignature signature in _precompileContext.AllSignatures)
+                foreach (DeclaredSignature sub in _precompileContext.GetSubSignatures(signature.ObjectGuid).OfType<DeclaredSignature>())
+                    sub.ParentSignatureId = signature.Id;
             _codegenerator = new PlainCodegenerator();
             _codegenerator.Setup(TargetSettingsOf(applicationGuid));
+            // A program's code calls the instances of its own variables (known before the run, as the program's instance).
+            _codegenerator.InstanceOffset = (cpou, stInstance) =>
+            {
+                Signature body = _bodies.FirstOrDefault(b => b.Id == cpou.SignatureId);
+                DataSlot slot;
+                return body != null && stInstance != null && _slots.TryGetValue(GetSignatureById(body.ParentSignatureId).OrgName + "." + stInstance, out slot) ? slot.Offset : -1;
+            };
             _codegenerator.StartGeneration();
             foreach (ISignature signature in _precompileContext.AllSignatures.SelectMany(s => new[] { s }.Concat(_precompileContext.GetSubSignatures(s.ObjectGuid))))
             {
@@ -299,6 +310,12 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                 DataSlot instance = FindSlot(stInstance);
                 signature = instance != null ? TypeSignature(instance.Variable.Type) : null;
             }
+            // A method of a function block instance ("PLC_PRG.c.Bump"): its code, whose names are those of the instance.
+            int nDot = stInstance.LastIndexOf('.');
+            DataSlot owner = signature == null && nDot > 0 ? FindSlot(stInstance.Substring(0, nDot)) : null;
+            ISignature block = owner != null ? TypeSignature(owner.Variable.Type) : null;
+            if (block != null && (signature = GetSubSignatures(block.ObjectGuid).FirstOrDefault(m => m.POUType == Operator.METHOD && string.Equals(m.OrgName, stInstance.Substring(nDot + 1), StringComparison.OrdinalIgnoreCase))) != null)
+                stInstance = stInstance.Substring(0, nDot);
             if (signature == null)
                 return null;
             List<IVarRef> varRefs = new List<IVarRef>();

@@ -176,6 +176,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
         internal int CallOffset { get; set; }
 
+        /// <summary>The variable of the instance called (of a function block or its method), null for a function.</summary>
+        internal string Instance { get; set; }
+
         public IBreakpoint StepOutBreakpoint { get; internal set; }
     }
 

@@ -2,7 +2,8 @@
 // (CompileContext). It takes the byte order of the application's device from its target settings and
 // codes a POU at its place in the code area, with nothing to relocate: each breakpoint position (a
 // statement) as 'S', then each call it makes as 'C' with the code position of the POU called (four bytes,
-// low byte first; -1 where that has no code), then 'R' (the end), the POU's checksum (four bytes) and its
+// low byte first; -1 where that has no code) and the instance it runs for (area, two bytes, and offset, four
+// bytes; 0xFFFF and -1 where that is none or not known before the run), then 'R' (the end), the POU's checksum (four bytes) and its
 // name (ending in a zero byte), as the stand-in device runs it. It codes no single statements or
 // expressions (no machine code is made).
 using System.Collections.Generic;
@@ -14,7 +15,10 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 {
     internal class PlainCodegenerator : ICodegenerator
     {
-        internal const int CALL_SIZE = 5;
+        internal const int CALL_SIZE = 11;
+
+        /// <summary>The data offset of the instance (the variable of the name) that the POU's code calls, -1 where not known.</summary>
+        internal System.Func<ICompiledPOU, string, int> InstanceOffset = (cpou, stInstance) => -1;
 
         private int _nCodeSize;
         private readonly List<KeyValuePair<ICompiledPOU, byte[]>> _generated = new List<KeyValuePair<ICompiledPOU, byte[]>>();
@@ -73,6 +77,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                     {
                         ICompiledPOU callee = _generated.Select(g => g.Key).FirstOrDefault(c => c.SignatureId == bp.StepInSuccessors[i].SignatureId);
                         System.BitConverter.GetBytes(callee != null ? callee.CompiledCode.Location.Offset : -1).CopyTo(generated.Value, bp.Offset + StatementSize(i) + 1);
+                        int nInstance = InstanceOffset(generated.Key, ((StepInPosition)bp.StepInSuccessors[i]).Instance);
+                        System.BitConverter.GetBytes((ushort)(nInstance < 0 ? 0xFFFF : CompileContext.DATA_AREA)).CopyTo(generated.Value, bp.Offset + StatementSize(i) + 5);
+                        System.BitConverter.GetBytes(nInstance).CopyTo(generated.Value, bp.Offset + StatementSize(i) + 7);
                     }
                 }
                 System.BitConverter.GetBytes((uint)((CompiledPOU)generated.Key).Checksum).CopyTo(generated.Value, generated.Value.Length - Encoding.ASCII.GetByteCount(generated.Key.Name) - 5);

@@ -392,6 +392,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                     continue;
                 int nCall = statement.Offset + PlainCodegenerator.StatementSize(calls.Count);
                 calls.Add(new StepInPosition { KindOfCall = call.Groups[2].Success ? KindOfCall.MethodCall : KindOfCall.FunctionCall, SignatureId = callee.Id, CallOffset = nCall,
+                    Instance = callee.POUType == Operator.FUNCTION ? null : call.Groups[1].Value,
                     StepOutBreakpoint = new Breakpoint { Offset = nCall + PlainCodegenerator.CALL_SIZE, Position = statement.Position } });
             }
             return calls.ToArray();

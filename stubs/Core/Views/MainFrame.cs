@@ -800,6 +800,10 @@ namespace PELTELOR.ElreVia.Core.Views
             IEditorView open = GetEditorViews(mos).FirstOrDefault();
             if (open != null && open.Control.Parent is TabPage)
             {
+                // It shows the online state preselected for the opening (the instance that it is opened for).
+                OnlineUI.OnlineUIServices online = ComponentManager.Singleton.InstanceFactory.GetSystemInstance(typeof(OnlineUI.IOnlineUIServices).FullName) as OnlineUI.OnlineUIServices;
+                if (open is OnlineUI.IHasOnlineMode && online != null && online.PreselectedOnlineState.OnlineApplication != Guid.Empty)
+                    ((OnlineUI.IHasOnlineMode)open).OnlineState = online.PreselectedOnlineState;
                 _viewArea.SelectedTab = (TabPage)open.Control.Parent;
                 _bSideInFront = false;
                 return open;

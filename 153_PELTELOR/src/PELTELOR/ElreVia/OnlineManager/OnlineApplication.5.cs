@@ -506,10 +506,10 @@ namespace PELTELOR.ElreVia.OnlineManager
                             ISignature pousig = cmpcontext.GetSignatureById(onlPOU.SignatureId);
                             if (pousig != null)
                             {
-                                if (pousig.POUType == Operator.Program)
+                                if (pousig.POUType == Operator.Program || pousig.POUType == Operator.Method)
                                 {
-                                    // Only programs that have an __INSTANCEPOINTER get an instance
-                                    // path. The instance comes from the top call-stack entry
+                                    // Only programs and methods that have an __INSTANCEPOINTER get an
+                                    // instance path. The instance comes from the top call-stack entry
                                     // (index 0).
                                     IVariable instanceptr = pousig["__INSTANCEPOINTER"];
                                     if (instanceptr != null)
