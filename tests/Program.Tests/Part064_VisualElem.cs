@@ -1,5 +1,9 @@
 using System;
+using System.Drawing;
+using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.ImagePool;
 using PELTELOR.ElreVia.VisualElem;
 using Xunit;
 
@@ -53,6 +57,28 @@ namespace Program.Tests
             generator.Node = PositionX();
 
             Assert.Equal("inst.iX", generator.Expression);
+        }
+    
+        [Fact]
+        public void ImageChoiceOffersTheImagesOfTheApplicationsPool()
+        {
+            // The image input of an element's property (e.g. the visualization's Background > Bitmap) lists the images
+            // of the pools that the image pool searcher {9FA073FA-...} gives in its search order.
+            using (TaskProject p = new TaskProject())
+            {
+                Guid pool = p.Add(new Guid("{394FA7D9-6F2F-4cd0-8FC5-6C3F0BBF1344}"), p.Application, "ImagePool");
+                IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(p.Project.Handle, pool);
+                ((ImagePoolObject)mo.Object).AddNewItem("Logo", "logo.png", false, false, PELTELOR.ElreVia.Core.External.AutoUpdateMode.Never);
+                SystemInstances.ObjectMgr.SetObject(mo, true, null);
+
+                Icon[] icons;
+                string[] texts, descriptions;
+                bool bKeywords;
+                new InputAssistantImagePoolTreeTableViewEditor(p.Project.Handle, p.Application).TextIntellisenseCallbackHelper(
+                    string.Empty, out icons, out texts, out descriptions, out bKeywords, p.Project.Handle, p.Application);
+
+                Assert.Equal(new[] { "ImagePool.Logo" }, texts);
+            }
         }
     }
 }
