@@ -161,7 +161,7 @@ namespace Program.Tests
         }
 
         /// <summary>Answers the prompts with No and keeps them (and the errors) while it lives.</summary>
-        class AnswerNo : MessageRecorder, IMessageService, IDisposable
+        internal class AnswerNo : MessageRecorder, IMessageService, IDisposable
         {
             readonly IMessageService _original = SystemInstances.Engine.MessageService;
             public readonly System.Collections.Generic.List<string> Prompts = new System.Collections.Generic.List<string>();

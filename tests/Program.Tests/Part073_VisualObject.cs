@@ -78,6 +78,30 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void AVisualizationProjectReopenedTakesItsProfileWithoutAsking()
+        {
+            // Its libraries load when it is opened, their placeholders resolved through its profile ("Assign profile for
+            // existing project" was asked at each reopen: the options of the opened project were not loaded yet).
+            string stFolder = Path.Combine(Path.GetTempPath(), "Part073_" + Guid.NewGuid().ToString("N"));
+            IRepositorySource elements = Part137_VisualEditor.Elements.Install(stFolder, "Part073P", "VisuFbElemSimple");
+            try
+            {
+                VisualProfileManager profiles = (VisualProfileManager)SystemInstances.Get(typeof(IVisualizationProfileManager).FullName);
+                profiles.ActiveProfile = profiles.AvailableProfiles.Single(p => p.Name == "Part073P");
+                _p.Add(VisualObjectFactory, _p.Application, "Visualization");
+                using (Part014_ProjectCompare.AnswerNo messages = new Part014_ProjectCompare.AnswerNo())
+                {
+                    _p.Reopen();
+                    Assert.Empty(messages.Prompts);
+                }
+            }
+            finally
+            {
+                Part137_VisualEditor.Elements.Uninstall(stFolder, "Part073P", elements);
+            }
+        }
+
+        [Fact]
         public void NameThatIsNoIdentifierIsRefused()
         {
             // Add Object > Visualization... with the name "1 Visu": the dialog shows the error and stays open; Cancel.

@@ -30,15 +30,15 @@ namespace PELTELOR.ElreVia.Core.Engine
                 if (oldProject == value)
                     return;
                 // The libraries of the new project load before the switch is announced, against the new project
-                // (its placeholder redirections).
+                // (its placeholder redirections and its options, e.g. its visualization profile).
                 _primaryProject = value;
+                LoadProjectOptions(value);
                 BeforePrimaryProjectSwitched?.Invoke(oldProject, value);
                 if (oldProject != null)
                 {
                     SaveUserProjectOptions(oldProject.Path, _userOptionsWhenPrimary);
                     SaveActiveApplication(oldProject.Path, oldProject.ActiveApplication);
                 }
-                LoadProjectOptions(value);
                 if (value != null)
                 {
                     LoadUserProjectOptions(value.Path);
