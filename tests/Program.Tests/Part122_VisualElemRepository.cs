@@ -10,6 +10,7 @@ using PELTELOR.ElreVia.Core.Commands;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Messages;
 using PELTELOR.ElreVia.DeviceObject;
+using PELTELOR.ElreVia.LibManObject;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.TextList;
 using PELTELOR.ElreVia.VisualElem;
@@ -320,6 +321,32 @@ namespace Program.Tests
             run = Run("PELTELOR.ElreVia.RepTool.exe", "--profile=Standard", "--exportImportElementTextLists", stLibraries, "import");
             Assert.True(run.ExitCode == 0, run.Output + run.Error);
             Assert.Equal("Anfangen", GermanText(stLibrary));
+        }
+
+        [Fact]
+        public void ALibraryInstalledUnderTheRepToolsGuardWithAProfileInstalledTellsNoError()
+        {
+            // RepTool --installLib refuses every write while it installs; the library loader's temporary project (read-only,
+            // primary) got a visualization profile written into its settings, refused: "Denied write access to object 'Project Settings'".
+            MethodInfo guard = Assembly.LoadFrom(Path.Combine(Platform.BinFolder, "PELTELOR.ElreVia.RepTool.exe")).GetType("PELTELOR.ElreVia.RepTool.RepTool").GetMethod("OnObjectModificationRequested", BindingFlags.NonPublic | BindingFlags.Static);
+            ObjectCancelEventHandler handler = (ObjectCancelEventHandler)Delegate.CreateDelegate(typeof(ObjectCancelEventHandler), guard);
+            string stLibrary = Path.Combine(_stFolder, "MyLib.library");
+            using (new Part137_VisualEditor.Elements())
+            {
+                Part018_ScriptDriverLibMan.CreateLibrary(stLibrary);
+                Messages.Errors.Clear();
+                SystemInstances.ObjectMgr.ObjectModificationRequested += handler;
+                try
+                {
+                    IManagedLibraryManager manager = (IManagedLibraryManager)ComponentManager.Singleton.CreateInstance(new Guid("{2846AD45-4AB1-4511-8FB7-FA0376C588D6}"));
+                    manager.InstallLibrary(manager.GetAllRepositories().Single(r => r.Name == "Part137Libs"), stLibrary, true);
+                }
+                finally
+                {
+                    SystemInstances.ObjectMgr.ObjectModificationRequested -= handler;
+                }
+            }
+            Assert.Empty(Messages.Errors);
         }
     }
 }

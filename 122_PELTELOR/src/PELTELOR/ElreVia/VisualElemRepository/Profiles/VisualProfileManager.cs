@@ -1364,7 +1364,8 @@ namespace PELTELOR.ElreVia.VisualElemRepository.Profiles
 					// defeats the setter's reference-equality early return, so the full path runs:
 					// options write, screen updates and events. Because the old value is now null,
 					// the setter falls back to LoadedProfile as the source.
-					if(_bHaveToDoProfileAssignment && !_bPreventAutomaticalProfileAssignment)
+					// A read-only project (e.g. the library loader's temporary one) is not written: the profile stays in memory.
+					if(_bHaveToDoProfileAssignment && !_bPreventAutomaticalProfileAssignment && !newProject.ReadOnly)
 					{
 						this._bAutomaticallyAssigningActiveProfile = true;
 						IVisualizationProfile lastProfile = this._activeProfileInfo.Profile;
