@@ -92,16 +92,18 @@ namespace Program.Tests
             }
         }
 
-        /// <summary>Step Into c.Bump() halts in the method for the instance c: the Call Stack names it, and the method's
-        /// editor shows it with the value of the block's n.</summary>
-        [Fact]
-        public void StepIntoAMethodOfAnInstanceNamesItInTheCallStackAndTheMethodsEditorShowsItsValues()
+        /// <summary>Step Into c.Bump() (c()) halts in the method (the block's body) for the instance c: the Call Stack names
+        /// it, and the method's (the block's) editor shows it with the value of the block's n.</summary>
+        [Theory]
+        [InlineData("c.Bump();", "PLC_PRG.c.Bump")]
+        [InlineData("c();", "PLC_PRG.c")]
+        public void StepIntoACallOfAnInstanceNamesItInTheCallStackAndItsEditorShowsItsValues(string stCall, string stInstance)
         {
             Guid fb = _f.P.AddPou("Counter", "FUNCTION_BLOCK Counter\nVAR\nn : INT;\nEND_VAR\n");
-            IEditorView editor = _f.Open(_f.P.Add(PouMethodFactory, fb, "Bump", Guid.Empty.ToString(), "METHOD Bump : INT\n", LanguageObjectProject.StFactory.ToString()));
+            IEditorView editor = _f.Open(stCall == "c();" ? fb : _f.P.Add(PouMethodFactory, fb, "Bump", Guid.Empty.ToString(), "METHOD Bump : INT\n", LanguageObjectProject.StFactory.ToString()));
             EditorFrame.Type(editor.Panes[1], "n := n + 1;");
             IEditorView program = _f.Open(_f.P.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\nc : Counter;\nEND_VAR\n"));
-            EditorFrame.Type(program.Panes[1], "c.Bump();");
+            EditorFrame.Type(program.Panes[1], stCall);
             _f.P.Project.ActiveApplication = _f.P.Application;
             IGateway gateway = Part061_Breakpoints.Login(_f.P, "app.logout()\n");
             IOnlineApplication application = SystemInstances.OnlineMgr.GetApplication(_f.P.Application);
@@ -124,9 +126,9 @@ namespace Program.Tests
                         body = body.Controls[0];
                     monitoring = body.GetType().GetField("_inlineMonitoring", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(body);
                 }
-                Assert.Equal("PLC.Application.PLC_PRG.c.Bump", ((PELTELOR.ElreVia.OnlineUI.IHasOnlineMode)editor).OnlineState.InstancePath);
+                Assert.Equal("PLC.Application." + stInstance, ((PELTELOR.ElreVia.OnlineUI.IHasOnlineMode)editor).OnlineState.InstancePath);
                 Assert.Equal("0", Boxes(monitoring).Single(b => b.OnlineVarRef.Expression.ToString() == "PLC_PRG.c.n").GetValueString());
-                Assert.Equal("PLC_PRG.c.Bump", new CallstackView().Controls.OfType<PELTELOR.ElreVia.Controls.Controls.TreeTableView>().Single().Model.Sentinel.GetChild(0).GetValue(2));
+                Assert.Equal(stInstance, new CallstackView().Controls.OfType<PELTELOR.ElreVia.Controls.Controls.TreeTableView>().Single().Model.Sentinel.GetChild(0).GetValue(2));
             }
             finally
             {

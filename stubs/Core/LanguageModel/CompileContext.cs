@@ -3,8 +3,8 @@
 // signatures of its objects' declarations): a data area in which each variable of the programs and global
 // variable lists (and, below them, of the function block instances and structures they hold) has an
 // address, and a code area that holds the list of POUs (one byte a statement, so that a breakpoint
-// position of a statement has its own code position); a program's code is that of its body (__MAIN, which
-// gets a pointer to the program's instance). No machine code is made.
+// position of a statement has its own code position); a program's (a function block's) code is that of its
+// body (__MAIN, which gets a pointer to the instance; a function block's is its method). No machine code is made.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -40,7 +40,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         private readonly Dictionary<string, DataSlot> _slots = new Dictionary<string, DataSlot>(StringComparer.OrdinalIgnoreCase);
         private readonly List<CompiledPOU> _compiledPOUs = new List<CompiledPOU>();
         private readonly Dictionary<int, Guid> _pouObjects = new Dictionary<int, Guid>();
-        /// <summary>The signatures of the programs' bodies (__MAIN), whose code the compiled POU of a program is.</summary>
+        /// <summary>The signatures of the programs' and function blocks' bodies (__MAIN), whose code their compiled POU is.</summary>
         private readonly List<Signature> _bodies = new List<Signature>();
         private readonly PlainCodegenerator _codegenerator;
         private int _nDataSize;
@@ -113,11 +113,11 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                 CompiledPOU cpou = _precompileContext.GetCompiledPOU(signature.ObjectGuid) as CompiledPOU;
                 if (cpou == null || _pouObjects.ContainsValue(signature.ObjectGuid))
                     continue;
-                // A program's code is that of its body (__MAIN), called with a pointer to the program's instance
-                // at the start of its frame.
-                if (signature.POUType == Operator.PROGRAM)
+                // A program's (a function block's) code is that of its body (__MAIN, a function block's method),
+                // called with a pointer to the instance at the start of its frame.
+                if (signature.POUType == Operator.PROGRAM || signature.POUType == Operator.FUNCTION_BLOCK)
                 {
-                    Signature body = new Signature(DeclaredSignature.NewId(), "__MAIN", Operator.PROGRAM, 0, new Variable("__INSTANCEPOINTER", TypeClass.Pointer, 0)) { ObjectGuid = signature.ObjectGuid, ParentSignatureId = signature.Id };
+                    Signature body = new Signature(DeclaredSignature.NewId(), "__MAIN", signature.POUType == Operator.PROGRAM ? Operator.PROGRAM : Operator.METHOD, 0, new Variable("__INSTANCEPOINTER", TypeClass.Pointer, 0)) { ObjectGuid = signature.ObjectGuid, ParentSignatureId = signature.Id };
                     _bodies.Add(body);
                     cpou = new CompiledPOU(body, null, cpou.Name) { BreakpointList = cpou.BreakpointList };
                 }

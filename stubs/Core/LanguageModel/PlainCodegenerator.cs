@@ -75,7 +75,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                 {
                     for (int i = 0; i < bp.StepInSuccessors.Length; i++)
                     {
-                        ICompiledPOU callee = _generated.Select(g => g.Key).FirstOrDefault(c => c.SignatureId == bp.StepInSuccessors[i].SignatureId);
+                        ICompiledPOU callee = _generated.Select(g => g.Key).FirstOrDefault(c => c.SignatureId == bp.StepInSuccessors[i].SignatureId
+                            || ((CompiledPOU)c).Signature.Name == "__MAIN" && ((CompiledPOU)c).Signature.ParentSignatureId == bp.StepInSuccessors[i].SignatureId);
                         System.BitConverter.GetBytes(callee != null ? callee.CompiledCode.Location.Offset : -1).CopyTo(generated.Value, bp.Offset + StatementSize(i) + 1);
                         int nInstance = InstanceOffset(generated.Key, ((StepInPosition)bp.StepInSuccessors[i]).Instance);
                         System.BitConverter.GetBytes((ushort)(nInstance < 0 ? 0xFFFF : CompileContext.DATA_AREA)).CopyTo(generated.Value, bp.Offset + StatementSize(i) + 5);
