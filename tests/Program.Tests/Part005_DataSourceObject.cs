@@ -314,7 +314,7 @@ namespace Program.Tests
             SystemInstances.MessageStorage.MessageAdded += record;
             languageModelMgr.GenerateCode(_p.Application, false, false);
             SystemInstances.MessageStorage.MessageAdded -= record;
-            Assert.Contains("The application of the data source DataSource may have been recompiled; changed: the code and data ids of the application.", added);
+            Assert.Contains("The data source DataSource is updated; changed: the code and data ids of the application.", added);
         }
 
         /// <summary>Build of an application whose data source reads an application not compiled says so (with a raw
