@@ -285,6 +285,30 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void TheBreakpointsViewSaysAlwaysForAToggledBreakpoint()
+        {
+            Guid pou = _f.P.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\nx : INT;\nEND_VAR\n");
+            IEditorView editor = _f.Open(pou);
+            EditorFrame.Type(editor.Panes[1], "x := x + 1;");
+            _f.Frame.CloseView(editor);
+            BreakpointDialog dialog = new BreakpointDialog();
+            dialog.Initialize(new ObjectId(_f.P.Project.Handle, _f.P.Application), null, true);
+            dialog.Show();
+            Field<Button>(dialog, "_okButton").PerformClick();
+            // As Debug > Toggle Breakpoint creates it: no hit count condition.
+            Assert.True(Manager.SetBreakpoint(Manager.CreateBreakpoint(_f.P.Application, _f.P.Project.Handle, pou, dialog.Breakpoint.Position, null, null, HitCountCondition.none, -1)));
+            _f.P.Project.ActiveApplication = _f.P.Application;
+            using (Form form = new Form())
+            {
+                BreakpointView view = new BreakpointView();
+                form.Controls.Add(view);
+                form.Show();
+                EditorFrame.Pump();
+                Assert.Equal("Always", Field<BreakpointModel>(view, "_model").Sentinel.GetChild(0).GetValue(5));
+            }
+        }
+
+        [Fact]
         public void CloseProjectFromTheFileMenuWithABreakpointClearsItWithoutError()
         {
             Guid pou = _f.P.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\nx : INT;\nEND_VAR\n");

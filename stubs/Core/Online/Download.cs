@@ -87,8 +87,8 @@ namespace PELTELOR.ElreVia.Core.Online
         EqualToBp,
         GreaterThanOrEqualTo,
         MultipleOf,
-        /// <summary>The names that part 061 (breakpoints) uses.</summary>
-        None = Disabled, none = Disabled,
+        /// <summary>The names that part 061 (breakpoints) uses; its None (no hit count rule, as Toggle Breakpoint sets) breaks always.</summary>
+        None = AlwaysBreak, none = AlwaysBreak,
         Always = AlwaysBreak, BreakAlways = AlwaysBreak,
         EqualTo = EqualToBp, BreakEqual = EqualToBp,
         BreakGreaterOrEqual = GreaterThanOrEqualTo,
