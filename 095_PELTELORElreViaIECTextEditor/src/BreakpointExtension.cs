@@ -83,7 +83,7 @@ namespace PELTELOR.ElreVia.IECTextEditor
 					Debug.Assert(textDocument != null);
 					foreach(IBP breakpoint in breakpoints)
 					{
-						if(bHasImplicitReturnBreakpoint && position == breakpoint.Position)
+						if(bHasImplicitReturnBreakpoint && position == breakpoint.Position && !this._textEditor.IsDeclarationEditor())
 						{
 							// we have a breakpoint on implicit return:
 							// it is displayed on the last line
@@ -172,7 +172,7 @@ namespace PELTELOR.ElreVia.IECTextEditor
 				long nImplicitReturnPosition;
 				int nImplicitReturnLength;
 				bool bHasImplicitReturnBreakpoint = BPMgr.GetImplicitReturnPosition(this._textEditor.ProjectHandle, this._textEditor.ObjectGuid, out nImplicitReturnPosition, out nImplicitReturnLength);
-				if(bHasImplicitReturnBreakpoint)
+				if(bHasImplicitReturnBreakpoint && !this._textEditor.IsDeclarationEditor())
 				{
 					// Uses the same last-line mapping as the active breakpoints, so both caches
 					// agree on where the implicit return sits.

@@ -79,8 +79,8 @@ namespace PELTELOR.ElreVia.IECTextEditor
 				long nImplicitReturnPosition;
 				int nImplicitReturnLength;
 				// True only when the halted position equals the implicit return position. That
-				// position is looked up for the halted object, not for the editor's object.
-				this._bImplicitReturn = BPMgr.GetImplicitReturnPosition(this._nCurrentProjectHandle, this._currentObjectGuid, out nImplicitReturnPosition, out nImplicitReturnLength) && nPosition == nImplicitReturnPosition;
+				// position is looked up for the halted object, not for the editor's object. A declaration has none.
+				this._bImplicitReturn = !this._textEditor.IsDeclarationEditor() && BPMgr.GetImplicitReturnPosition(this._nCurrentProjectHandle, this._currentObjectGuid, out nImplicitReturnPosition, out nImplicitReturnLength) && nPosition == nImplicitReturnPosition;
 
 				this._textEditor.SynEdControl.MarginArea.Repaint();
 				this._textEditor.SynEdControl.TextArea.Invalidate();

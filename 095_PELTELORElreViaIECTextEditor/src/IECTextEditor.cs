@@ -532,8 +532,8 @@ namespace PELTELOR.ElreVia.IECTextEditor
 			}
 			else 
 			{
-				// check breakpoints, whether we have to set the cursor at the end of the text
-				if (OnlineState.OnlineApplication != Guid.Empty)
+				// check breakpoints, whether we have to set the cursor at the end of the text (of an implementation)
+				if (OnlineState.OnlineApplication != Guid.Empty && !IsDeclarationEditor())
 				{
 					long nImplicitReturnPosition;
 					int nImplicitReturnLength;

@@ -46,8 +46,8 @@ namespace PELTELOR.ElreVia.IECTextEditor
 		public override void PaintValidLine(Graphics g, int nScreenLine, int nPhysicalLine, int nStart, int nEnd, int y)
 		{
 			base.PaintValidLine(g, nScreenLine, nPhysicalLine, nStart, nEnd, y);
-			// The marker is drawn only online and only on the last physical line.
-			if(this._textEditor.OnlineState.OnlineApplication == Guid.Empty || nPhysicalLine != this._textEditor.SynEdControl.Buffer.LineCount - 1)
+			// The marker is drawn only online and only on the last physical line of the implementation.
+			if(this._textEditor.OnlineState.OnlineApplication == Guid.Empty || this._textEditor.IsDeclarationEditor() || nPhysicalLine != this._textEditor.SynEdControl.Buffer.LineCount - 1)
 				return;
 			
 			// The label is placed right after the last character of the last line.

@@ -692,6 +692,13 @@ namespace Program.Tests
                 Assert.True(Field<bool>(arrow, "_bHasCurrentStatement"));
                 Assert.Equal(pou, Field<Guid>(arrow, "_currentObjectGuid"));
                 Assert.True(Field<bool>(arrow, "_bImplicitReturn"));
+
+                // The declaration's last line is no implicit return: no arrow or RETURN there, no breakpoint position.
+                object declaration = ((PELTELOR.ElreVia.TabularDeclarationEditor.SwitchableDeclarationEditor)OnlineModeOf(editor.Panes[0])).TextEditor;
+                Assert.False(Field<bool>(Field<object>(declaration, "_currentStatementMarginExtension"), "_bImplicitReturn"));
+                Assert.Equal(0, EditorFrame.SynEd(editor.Panes[0]).CaretPosition);
+                object dots = Field<object>(declaration, "_breakpointMarginExtension");
+                Assert.False((bool)dots.GetType().GetMethod("IsValidBreakpointLine", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(dots, new object[] { EditorFrame.SynEd(editor.Panes[0]).Buffer.LineCount - 1 }));
             }
             finally
             {
