@@ -388,10 +388,10 @@ namespace PELTELOR.ElreVia.Breakpoints
 
         #region Instance path funktions
         /// <summary>
-        /// Returns "???" without a context or POU. It returns an empty string for non-method POUs
-        /// or when no instance address matches. For a method, it returns the instance path of its
-        /// parent whose absolute address equals area and offset, e.g. "PLC_PRG.fb1" with method "M"
-        /// gives "PLC_PRG.fb1.M".
+        /// Returns "???" without a context or POU. It returns an empty string for POUs other than
+        /// methods and actions or when no instance address matches. For a method (an action), it
+        /// returns the instance path of its parent whose absolute address equals area and offset,
+        /// e.g. "PLC_PRG.fb1" with method "M" gives "PLC_PRG.fb1.M".
         /// </summary>
         private string GetInstancePath(ICompileContext comcon, ICompiledPOU cpou, UInt16 usArea, UInt32 uiOffset)
 	    {
@@ -402,7 +402,7 @@ namespace PELTELOR.ElreVia.Breakpoints
 
 		    String instancePath = String.Empty;
 		    ISignature cposig = comcon.GetSignatureById( cpou.SignatureId );
-		    if ( cposig != null && cposig.POUType == Operator.Method )
+		    if ( cposig != null && (cposig.POUType == Operator.Method || cposig.POUType == Operator.Action) )
 		    {
 			    ISignature divsig = comcon.GetSignatureById( cposig.ParentSignatureId );
 			    if ( divsig != null )

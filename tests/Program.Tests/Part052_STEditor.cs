@@ -92,16 +92,18 @@ namespace Program.Tests
             }
         }
 
-        /// <summary>Step Into c.Bump() (c()) halts in the method (the block's body) for the instance c: the Call Stack names
-        /// it, and the method's (the block's) editor shows it with the value of the block's n.</summary>
+        /// <summary>Step Into c.Bump() (c(), c.Act()) halts in the method (the block's body, its action) for the instance c: the
+        /// Call Stack names it, and the method's (the block's, the action's) editor shows it with the value of the block's n.</summary>
         [Theory]
         [InlineData("c.Bump();", "PLC_PRG.c.Bump")]
         [InlineData("c();", "PLC_PRG.c")]
+        [InlineData("c.Act();", "PLC_PRG.c.Act")]
         public void StepIntoACallOfAnInstanceNamesItInTheCallStackAndItsEditorShowsItsValues(string stCall, string stInstance)
         {
             Guid fb = _f.P.AddPou("Counter", "FUNCTION_BLOCK Counter\nVAR\nn : INT;\nEND_VAR\n");
-            IEditorView editor = _f.Open(stCall == "c();" ? fb : _f.P.Add(PouMethodFactory, fb, "Bump", Guid.Empty.ToString(), "METHOD Bump : INT\n", LanguageObjectProject.StFactory.ToString()));
-            EditorFrame.Type(editor.Panes[1], "n := n + 1;");
+            IEditorView editor = _f.Open(stCall == "c();" ? fb : stCall == "c.Act();" ? SystemInstances.ObjectMgr.AddObject(_f.P.Project.Handle, fb, Guid.NewGuid(), ((IObjectFactory)ComponentManager.Singleton.CreateInstance(ActionFactory)).Create(), "Act", -1)
+                : _f.P.Add(PouMethodFactory, fb, "Bump", Guid.Empty.ToString(), "METHOD Bump : INT\n", LanguageObjectProject.StFactory.ToString()));
+            EditorFrame.Type(editor.Panes.Last(), "n := n + 1;");
             IEditorView program = _f.Open(_f.P.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\nc : Counter;\nEND_VAR\n"));
             EditorFrame.Type(program.Panes[1], stCall);
             _f.P.Project.ActiveApplication = _f.P.Application;
@@ -121,7 +123,7 @@ namespace Program.Tests
                 for (int i = 0; i < 100 && !(monitoring is PELTELOR.ElreVia.IECTextEditor.InlineMonitoring && Boxes(monitoring).Any(b => b.GetValueString() == "0")); i++)
                 {
                     EditorFrame.Pump();
-                    Control body = editor.Panes[1];
+                    Control body = editor.Panes.Last();
                     while (!(body is PELTELOR.ElreVia.OnlineUI.IHasOnlineMode) && body.Controls.Count > 0)
                         body = body.Controls[0];
                     monitoring = body.GetType().GetField("_inlineMonitoring", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(body);

@@ -314,7 +314,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             int nDot = stInstance.LastIndexOf('.');
             DataSlot owner = signature == null && nDot > 0 ? FindSlot(stInstance.Substring(0, nDot)) : null;
             ISignature block = owner != null ? TypeSignature(owner.Variable.Type) : null;
-            if (block != null && (signature = GetSubSignatures(block.ObjectGuid).FirstOrDefault(m => m.POUType == Operator.METHOD && string.Equals(m.OrgName, stInstance.Substring(nDot + 1), StringComparison.OrdinalIgnoreCase))) != null)
+            if (block != null && (signature = GetSubSignatures(block.ObjectGuid).FirstOrDefault(m => (m.POUType == Operator.METHOD || m.POUType == Operator.ACTION) && string.Equals(m.OrgName, stInstance.Substring(nDot + 1), StringComparison.OrdinalIgnoreCase))) != null)
                 stInstance = stInstance.Substring(0, nDot);
             if (signature == null)
                 return null;

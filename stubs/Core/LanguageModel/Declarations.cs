@@ -610,11 +610,11 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             get { return _variables.Where(v => v.GetFlag(VarFlag.OUTPUT)).OrderBy(v => v.Name == Name ? 0 : 1).ToArray(); }
         }
 
-        /// <summary>A method's code gets a pointer to its instance (__INSTANCEPOINTER), as a program's body does.</summary>
+        /// <summary>A method's (an action's) code gets a pointer to its instance (__INSTANCEPOINTER), as a program's body does.</summary>
         public IVariable this[string stName]
         {
             get { return (IVariable)_variables.FirstOrDefault(v => string.Equals(v.OrgName, stName, StringComparison.OrdinalIgnoreCase))
-                ?? (POUType == Operator.METHOD && stName == "__INSTANCEPOINTER" ? new Variable(stName, TypeClass.Pointer, 0) : null); }
+                ?? ((POUType == Operator.METHOD || POUType == Operator.ACTION) && stName == "__INSTANCEPOINTER" ? new Variable(stName, TypeClass.Pointer, 0) : null); }
         }
 
         /// <summary>The constants (VAR CONSTANT) of the declaration.</summary>

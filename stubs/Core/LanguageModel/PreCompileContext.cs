@@ -372,7 +372,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         }
 
         /// <summary>The calls of the statement's line, in their order: of a function, of a function block instance
-        /// of the POU, of a method of one (instance.Method); each after the statement's start in its code.</summary>
+        /// of the POU, of a method or action of one (instance.Method); each after the statement's start in its code.</summary>
         private IStepInPosition[] Calls(ISignature signature, string stLine, Breakpoint statement)
         {
             List<IStepInPosition> calls = new List<IStepInPosition>();
@@ -384,7 +384,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                     IVariable instance = signature[call.Groups[1].Value];
                     callee = instance != null && instance.Type != null ? DataType(instance.Type.ToString()) : null;
                     if (callee != null && call.Groups[2].Success)
-                        callee = GetSubSignatures(callee.ObjectGuid).FirstOrDefault(m => m.POUType == Operator.METHOD && string.Equals(m.OrgName, call.Groups[2].Value, StringComparison.OrdinalIgnoreCase));
+                        callee = GetSubSignatures(callee.ObjectGuid).FirstOrDefault(m => (m.POUType == Operator.METHOD || m.POUType == Operator.ACTION) && string.Equals(m.OrgName, call.Groups[2].Value, StringComparison.OrdinalIgnoreCase));
                     else if (callee != null && callee.POUType != Operator.FUNCTION_BLOCK)
                         callee = null;
                 }

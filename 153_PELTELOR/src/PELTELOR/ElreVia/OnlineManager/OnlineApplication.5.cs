@@ -506,9 +506,9 @@ namespace PELTELOR.ElreVia.OnlineManager
                             ISignature pousig = cmpcontext.GetSignatureById(onlPOU.SignatureId);
                             if (pousig != null)
                             {
-                                if (pousig.POUType == Operator.Program || pousig.POUType == Operator.Method)
+                                if (pousig.POUType == Operator.Program || pousig.POUType == Operator.Method || pousig.POUType == Operator.Action)
                                 {
-                                    // Only programs and methods that have an __INSTANCEPOINTER get an
+                                    // Only programs, methods and actions that have an __INSTANCEPOINTER get an
                                     // instance path. The instance comes from the top call-stack entry
                                     // (index 0).
                                     IVariable instanceptr = pousig["__INSTANCEPOINTER"];
