@@ -315,6 +315,8 @@ namespace Program.Tests
             languageModelMgr.GenerateCode(_p.Application, false, false);
             SystemInstances.MessageStorage.MessageAdded -= record;
             Assert.Contains("The data source DataSource is updated; changed: the code and data ids of the application.", added);
+            // The Messages view keeps them (the build cleared its category before the data sources were updated).
+            Assert.Contains("Updating datasources", SystemInstances.MessageStorage.GetMessages(new BuildMessageCategory()).Select(m => m.Text));
         }
 
         /// <summary>Build of an application whose data source reads an application not compiled says so (with a raw

@@ -30,6 +30,12 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
         public bool Compile(Guid applicationGuid)
         {
+            // The category is cleared and the build started before BeforeCompile, whose handlers add messages to it (005's data sources).
+            IMessageStorage storage = SystemInstances.MessageStorage;
+            BuildMessageCategory category = new BuildMessageCategory();
+            storage.ClearMessages(category);
+            string stApplication = applicationGuid == Guid.Empty ? string.Empty : GetApplicationNameByGuid(applicationGuid, true);
+            storage.AddMessage(category, new CompilerMessage(string.Format("------ Build started: Application: {0} -------", stApplication), Severity.Text));
             BeforeCompileEventArgs before = new BeforeCompileEventArgs(applicationGuid);
             CompileEventHandler beforeCompile = BeforeCompile;
             if (beforeCompile != null)
@@ -85,11 +91,6 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             }
             _compilerMessages[applicationGuid] = messages.ToArray();
 
-            IMessageStorage storage = SystemInstances.MessageStorage;
-            BuildMessageCategory category = new BuildMessageCategory();
-            storage.ClearMessages(category);
-            string stApplication = applicationGuid == Guid.Empty ? string.Empty : GetApplicationNameByGuid(applicationGuid, true);
-            storage.AddMessage(category, new CompilerMessage(string.Format("------ Build started: Application: {0} -------", stApplication), Severity.Text));
             foreach (IMessage message in messages)
                 storage.AddMessage(category, message);
             int nWarnings = messages.Count(m => m.Severity == Severity.Warning);
