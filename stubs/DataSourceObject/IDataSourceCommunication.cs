@@ -60,8 +60,9 @@ namespace PELTELOR.ElreVia.DataSourceObject
         Fixed,
         NetworkScan,
         InterruptChannel,
+        /// <summary>The scan information of the device (005 tells it apart from the active path).</summary>
+        Auto,
         ConnectLastUsed = Automatic,
-        Auto = Automatic,
         ELREVIAAutomatic = Automatic,
         UseStaticAddreess = Fixed,
         Scan = NetworkScan,

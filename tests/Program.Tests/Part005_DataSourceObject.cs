@@ -319,6 +319,24 @@ namespace Program.Tests
             Assert.Contains("Updating datasources", SystemInstances.MessageStorage.GetMessages(new BuildMessageCategory()).Select(m => m.Text));
         }
 
+        /// <summary>A data source whose address is the device's (Automatic) builds with no update where nothing changed, and
+        /// says without a placeholder that the device has no address.</summary>
+        [Fact]
+        public void BuildOfADataSourceWithTheDevicesAddressSaysItIsMissingAndUpdatesNothing()
+        {
+            Guid server;
+            Guid source = AddDataSourceOnSecondApplication(out server);
+            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_p.Project.Handle, source);
+            ((StandardPLCDataSourceProviderBase)((IDataSourceObject)mo.Object).Provider)._Communication.AddressDerivationType = PlcCommAddressDerivation.Automatic;
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+            LanguageModelManager languageModelMgr = (LanguageModelManager)SystemInstances.LanguageModelMgr;
+            languageModelMgr.GenerateCode(_p.Application, false, false);
+            languageModelMgr.GenerateCode(_p.Application, false, false);
+            string[] texts = SystemInstances.MessageStorage.GetMessages(new BuildMessageCategory()).Select(m => m.Text).ToArray();
+            Assert.Contains("Communication address of the datasource not available. Datasource must be recreated..", texts);
+            Assert.DoesNotContain(texts, t => t.StartsWith("The data source DataSource is updated"));
+        }
+
         /// <summary>Build of an application whose data source reads an application not compiled says so (with a raw
         /// "'{0}'" for the application's name, which the message is given no value for), and without the Data Server
         /// library that the library is missing or too old (with raw "{0}" and "{1}" for versions it is given none of).</summary>
