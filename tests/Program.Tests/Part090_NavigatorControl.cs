@@ -379,6 +379,11 @@ namespace Program.Tests
 
             MoveObjectConstraintException e = Assert.Throws<MoveObjectConstraintException>(() => devices.GetNode(master).MoveObject(null, -1));
             Assert.Equal("The object 'NX1' can't be moved below 'Navigator'.", e.Message);
+            // A script's move (copy, remove, paste) is refused alike, and keeps the master with its slave.
+            IProjectStructure structure = ((IObjectManager8)SystemInstances.ObjectMgr).GetProjectStructure(_project.Handle);
+            Assert.Throws<MoveObjectConstraintException>(() => structure.FindNode(master, true).Move(structure.FindNode(Guid.Empty, true), -1));
+            Assert.Equal(plc, SystemInstances.ObjectMgr.GetMetaObjectStub(_project.Handle, master).ParentObjectGuid);
+            Assert.Single(SystemInstances.ObjectMgr.GetMetaObjectStub(_project.Handle, master).SubObjectGuids);
         }
 
         [Fact]

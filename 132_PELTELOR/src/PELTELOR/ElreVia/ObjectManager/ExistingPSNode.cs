@@ -210,17 +210,21 @@ namespace PELTELOR.ElreVia.ObjectManager
 							_rollbackMove = true; //rollback 'move'
 						};
 
+					// An object that the target refuses is skipped by the paste: the move is refused as well.
+					bool bSkipped = false;
+					EventHandler<PSPasteSkipEventArgs> skipHandler = delegate { bSkipped = true; };
+
 					// Computed after Remove, so sibling indices no longer include the moved node.
 					newParentNode = CalculateInsertionPosition(oldParentNode, nOldIndex, newParentNode, nNewIndex);
 					// A null target pastes at the project level.
 					if (newParentNode == null)
-						_projectStructure.PasteFromStream(stream, null, conflictHandler);
+						_projectStructure.PasteFromStream(stream, Common.GUID_BINARYARCHIVEREADER, null, conflictHandler, skipHandler);
 					else
-						newParentNode.PasteFromStream(stream, null, conflictHandler);
+						((IPSNode2)newParentNode).PasteFromStream(stream, Common.GUID_BINARYARCHIVEREADER, null, conflictHandler, skipHandler);
 
 					//throw exception only in the end,
 					//since _projectStructure instance is Disposed anyway ...
-					if (conflict != null)
+					if (conflict != null || bSkipped)
 						throw new MoveObjectConstraintException(
 							_projectStructure.ProjectHandle,
 							objectGuid,
