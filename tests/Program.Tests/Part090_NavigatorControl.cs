@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
+using PELTELOR.ElreVia.Controls.Controls;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Objects;
@@ -384,6 +385,29 @@ namespace Program.Tests
             Assert.Throws<MoveObjectConstraintException>(() => structure.FindNode(master, true).Move(structure.FindNode(Guid.Empty, true), -1));
             Assert.Equal(plc, SystemInstances.ObjectMgr.GetMetaObjectStub(_project.Handle, master).ParentObjectGuid);
             Assert.Single(SystemInstances.ObjectMgr.GetMetaObjectStub(_project.Handle, master).SubObjectGuids);
+        }
+
+        [Fact]
+        public void RenameOfTheApplicationAnsweredNoShowsNoErrorAndKeepsItsName()
+        {
+            Guid plc;
+            INavigatorControl navigator = ShowDevices(out plc);
+            Guid app = SystemInstances.ObjectMgr.GetAllObjects(_project.Handle, "Application").Single();
+            navigator.SelectedSVNodes = new[] { SystemInstances.ObjectMgr.GetStructuredView(_project.Handle, GUID_DEVICESVIEW).GetNode(app) };
+            TreeTableView tree = (TreeTableView)navigator.GetType().GetField("_treeTableView", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(navigator);
+            // F2, a new name, Enter: 123 asks whether to rename it, which the tests' message service answers No.
+            typeof(Control).GetMethod("OnKeyDown", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(tree.Controls.OfType<ListView>().Single(), new object[] { new KeyEventArgs(Keys.F2) });
+            tree.Controls.OfType<TextBox>().Single().Text = "App2";
+            bool bMessageBox = false;
+            using (Timer timer = new Timer { Interval = 200 })
+            {
+                timer.Tick += (s, e) => { foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToArray()) { bMessageBox = true; box.Close(); } };
+                timer.Start();
+                typeof(TreeTableView).GetMethod("EndEditCell", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(tree, new object[] { false });
+            }
+
+            Assert.False(bMessageBox);
+            Assert.Equal("Application", SystemInstances.ObjectMgr.GetMetaObjectStub(_project.Handle, app).Name);
         }
 
         [Fact]

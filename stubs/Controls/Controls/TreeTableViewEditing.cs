@@ -334,7 +334,9 @@ namespace PELTELOR.ElreVia.Controls.Controls
             }
             catch (Exception ex)
             {
-                MessageBox.Show(FindForm(), ex.Message, Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                // A change that the user cancelled (a prompt answered No) needs no message.
+                if (!(ex is PELTELOR.ElreVia.Core.CancelledByUserException))
+                    MessageBox.Show(FindForm(), ex.Message, Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }
 
