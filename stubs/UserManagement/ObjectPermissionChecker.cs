@@ -29,6 +29,7 @@ namespace PELTELOR.ElreVia.UserManagement
     public class ObjectPermissionChecker : IObjectPermissionChecker
     {
         private static readonly Guid GUID_OBJECTACCESSPROPERTY = new Guid("{66E0AA87-603E-4e95-B7AC-DA3C4A099B35}");
+        private static readonly Guid GUID_PERMISSIONSCOMMAND = new Guid("{7A979090-1138-4b26-AABC-9A10983D6B4D}");
         private static readonly ObjectPermissionKind[] KINDS = Enum.GetValues(typeof(ObjectPermissionKind)).Cast<ObjectPermissionKind>().Distinct().ToArray();
 
         /// <summary>The primary project, whose objects' permissions the checker governs.</summary>
@@ -83,8 +84,15 @@ namespace PELTELOR.ElreVia.UserManagement
                 return new IPermission[0];
             return SystemInstances.ObjectMgr.GetAllObjects(nProjectHandle)
                 .SelectMany(objectGuid => KINDS.Select(kind => (IPermission)new ObjectPermission(GetListedPermissionId(nProjectHandle, objectGuid, kind),
-                    kind.ToString(), SystemInstances.ObjectMgr.GetMetaObjectStub(nProjectHandle, objectGuid).Name)))
+                    KindText(kind), SystemInstances.ObjectMgr.GetMetaObjectStub(nProjectHandle, objectGuid).Name)))
                 .ToArray();
+        }
+
+        /// <summary>The kind as the permissions dialog names it: the text of 135 (whose command opens the dialog).</summary>
+        private static string KindText(ObjectPermissionKind kind)
+        {
+            Type command = ComponentManager.Singleton.GetPlugInType(GUID_PERMISSIONSCOMMAND);
+            return command != null ? SystemInstances.Engine.ResourceManager.GetString(command.Assembly.GetType("PELTELOR.ElreVia.UserManagementUI.Strings"), kind.ToString()) : kind.ToString();
         }
 
         /// <summary>Sets the states in the access properties of the objects (created where they have none).</summary>

@@ -235,6 +235,7 @@ namespace Program.Tests
                 TreeTableView actions = Field<TreeTableView>(dialog, "_actionsTreeTableView");
                 Func<TreeTableViewNode, string> label = node => ((IconLabelTreeTableViewCellData)actions.GetModelNode(node).GetValue(0)).Label.ToString();
                 actions.Nodes[0].ExpandAll();
+                Assert.Equal(new[] { "Add/Remove...", "Modify", "Remove", "View" }, actions.Nodes[0].Nodes.Cast<TreeTableViewNode>().Select(label));
                 TreeTableViewNode modify = actions.Nodes[0].Nodes.Cast<TreeTableViewNode>().Single(node => label(node) == "Modify");
                 modify.Nodes.Cast<TreeTableViewNode>().Single(node => label(node) == info.Name).Selected = true;
                 Field<TreeTableView>(dialog, "_permissionsTreeTableView").Nodes[0].Selected = true;
