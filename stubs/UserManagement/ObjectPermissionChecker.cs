@@ -129,13 +129,13 @@ namespace PELTELOR.ElreVia.UserManagement
             }
         }
 
-        /// <summary>The permission of the kind in the object's access property, or Guid.Empty.</summary>
+        /// <summary>The permission of the kind, as GetAllPermissions lists it (also where the object's access property
+        /// holds none for the kind), or Guid.Empty for no object.</summary>
         public Guid GetPermissionId(int nProjectHandle, Guid objectGuid, ObjectPermissionKind kind)
         {
             if (!SystemInstances.ObjectMgr.ExistsObject(nProjectHandle, objectGuid))
                 return Guid.Empty;
-            IObjectAccessProperty prop = GetProperty(nProjectHandle, objectGuid);
-            return prop != null ? prop.GetPermissionId(kind.ToString()) : Guid.Empty;
+            return GetListedPermissionId(nProjectHandle, objectGuid, kind);
         }
 
         /// <summary>The object whose permission (listed by GetAllPermissions) it is, or Guid.Empty.</summary>

@@ -129,6 +129,16 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void CheckPermissionOfAKindNeverSetAnswers()
+        {
+            List<string> texts = RunInProcess(ModifyDeniedToAnn +
+                "print(um.get_object_permission(f, ObjectPermissionKind.View).check_permission(True))\n" +
+                "proj.close()\n");
+
+            Assert.Equal(new[] { "True" }, texts.ToArray());
+        }
+
+        [Fact]
         public void CreatedProjectIsPrimaryUntilClosedAndOpensAgainFromItsFile()
         {
             List<string> texts = RunInProcess(
