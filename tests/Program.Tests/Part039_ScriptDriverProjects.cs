@@ -139,6 +139,22 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void AGroupCycleIsRefusedAndMembershipIsAnswered()
+        {
+            List<string> texts = RunInProcess(
+                "proj = projects.create(folder + '/G.project', True)\n" +
+                "um = proj.user_management\n" +
+                "a = um.groups.create('A')\n" +
+                "b = um.groups.create('B')\n" +
+                "b.add_to(a)\n" +
+                "try:\n    a.add_to(b)\nexcept Exception as e:\n    print(str(e))\n" +
+                "print(a.has_member(um.users.create('Ann')))\n" +
+                "proj.close()\n");
+
+            Assert.Equal(new[] { "The membership would be cyclic: 'B' is a member of 'A'.", "False" }, texts.ToArray());
+        }
+
+        [Fact]
         public void CreatedProjectIsPrimaryUntilClosedAndOpensAgainFromItsFile()
         {
             List<string> texts = RunInProcess(
