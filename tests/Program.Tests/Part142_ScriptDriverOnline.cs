@@ -203,6 +203,27 @@ namespace Program.Tests
             Assert.Equal(new[] { "'abcde'" }, texts.ToArray());
         }
 
+        /// <summary>DATE, TOD, DT and LTIME take their initial values and are written and read as their literals (they had no value).</summary>
+        [Fact]
+        public void DateTodDtAndLTimeVariablesTakeTheirInitialValuesAndAreWrittenAndRead()
+        {
+            _project.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\n\tdDay : DATE := D#2024-01-31;\n\ttodAt : TOD := TOD#12:30:00.5;\n" +
+                "\tdtAt : DT := DT#2024-01-31-12:30:00;\n\tltWait : LTIME := LTIME#1s500us;\nEND_VAR\n");
+            string stRead = "print(*[app.read_value('PLC_PRG.' + v) for v in ('dDay', 'todAt', 'dtAt', 'ltWait')])\n";
+            List<string> texts = RunScript(AddLocalGateway() +
+                "app = online.create_online_application(proj.find('Application', True)[0])\n" +
+                "app.login(OnlineChangeOption.Never, True)\n" + stRead +
+                "app.set_prepared_value('PLC_PRG.dDay', 'D#2025-12-24')\n" +
+                "app.set_prepared_value('PLC_PRG.todAt', 'TOD#08:00:00')\n" +
+                "app.set_prepared_value('PLC_PRG.dtAt', 'DT#2025-12-24-18:00:01')\n" +
+                "app.set_prepared_value('PLC_PRG.ltWait', 'LTIME#2ms3ns')\n" +
+                "app.write_prepared_values()\n" + stRead +
+                "app.logout()\n");
+
+            Assert.Equal(new[] { "D#2024-01-31 TOD#12:30:00.5 DT#2024-01-31-12:30:00 LTIME#1s500us",
+                "D#2025-12-24 TOD#08:00:00 DT#2025-12-24-18:00:01 LTIME#2ms3ns" }, texts.ToArray());
+        }
+
         /// <summary>Part 090's code indicator after a download: an unchanged POU is Ok, one whose code changed since is Warning.</summary>
         [Fact]
         public void APouChangedAfterTheDownloadIsMarkedAsDifferingFromTheDevice()

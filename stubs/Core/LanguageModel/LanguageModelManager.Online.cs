@@ -166,9 +166,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                 case TypeClass.SInt: return (sbyte)bytes[0];
                 case TypeClass.Word: case TypeClass.UInt: return BitConverter.ToUInt16(bytes, 0);
                 case TypeClass.Int: return BitConverter.ToInt16(bytes, 0);
-                case TypeClass.DWord: case TypeClass.UDInt: case TypeClass.Time: return BitConverter.ToUInt32(bytes, 0);
+                case TypeClass.DWord: case TypeClass.UDInt: case TypeClass.Time: case TypeClass.Date: case TypeClass.TimeOfDay: case TypeClass.DateAndTime: return BitConverter.ToUInt32(bytes, 0);
                 case TypeClass.DInt: return BitConverter.ToInt32(bytes, 0);
-                case TypeClass.LWord: case TypeClass.ULInt: return BitConverter.ToUInt64(bytes, 0);
+                case TypeClass.LWord: case TypeClass.ULInt: case TypeClass.LTime: return BitConverter.ToUInt64(bytes, 0);
                 case TypeClass.LInt: return BitConverter.ToInt64(bytes, 0);
                 case TypeClass.Real: return BitConverter.ToSingle(bytes, 0);
                 default: return BitConverter.ToDouble(bytes, 0);
@@ -193,9 +193,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                 case TypeClass.SInt: bytes = new byte[] { (byte)Convert.ToSByte(value) }; break;
                 case TypeClass.Word: case TypeClass.UInt: bytes = BitConverter.GetBytes(Convert.ToUInt16(value)); break;
                 case TypeClass.Int: bytes = BitConverter.GetBytes(Convert.ToInt16(value)); break;
-                case TypeClass.DWord: case TypeClass.UDInt: case TypeClass.Time: bytes = BitConverter.GetBytes(Convert.ToUInt32(value)); break;
+                case TypeClass.DWord: case TypeClass.UDInt: case TypeClass.Time: case TypeClass.Date: case TypeClass.TimeOfDay: case TypeClass.DateAndTime: bytes = BitConverter.GetBytes(Convert.ToUInt32(value)); break;
                 case TypeClass.DInt: bytes = BitConverter.GetBytes(Convert.ToInt32(value)); break;
-                case TypeClass.LWord: case TypeClass.ULInt: bytes = BitConverter.GetBytes(Convert.ToUInt64(value)); break;
+                case TypeClass.LWord: case TypeClass.ULInt: case TypeClass.LTime: bytes = BitConverter.GetBytes(Convert.ToUInt64(value)); break;
                 case TypeClass.LInt: bytes = BitConverter.GetBytes(Convert.ToInt64(value)); break;
                 case TypeClass.Real: bytes = BitConverter.GetBytes(Convert.ToSingle(value)); break;
                 default: bytes = BitConverter.GetBytes(Convert.ToDouble(value)); break;
@@ -205,7 +205,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             return bytes;
         }
 
-        /// <summary>The bytes of a value of the elementary type (TIME: its milliseconds), 0 for other types.</summary>
+        /// <summary>The bytes of a value of the elementary type (TIME, TOD: its milliseconds; DATE, DT: seconds
+        /// since 1970; LTIME: nanoseconds), 0 for other types.</summary>
         private static int RawSize(IType type)
         {
             ICompiledType compiledType = type as ICompiledType;
@@ -215,8 +216,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             {
                 case TypeClass.Bool: case TypeClass.Byte: case TypeClass.SInt: case TypeClass.USInt: return 1;
                 case TypeClass.Word: case TypeClass.Int: case TypeClass.UInt: return 2;
-                case TypeClass.DWord: case TypeClass.DInt: case TypeClass.UDInt: case TypeClass.Real: case TypeClass.Time: return 4;
-                case TypeClass.LWord: case TypeClass.LInt: case TypeClass.ULInt: case TypeClass.LReal: return 8;
+                case TypeClass.DWord: case TypeClass.DInt: case TypeClass.UDInt: case TypeClass.Real: case TypeClass.Time:
+                case TypeClass.Date: case TypeClass.TimeOfDay: case TypeClass.DateAndTime: return 4;
+                case TypeClass.LWord: case TypeClass.LInt: case TypeClass.ULInt: case TypeClass.LReal: case TypeClass.LTime: return 8;
                 case TypeClass.String: return 1;
                 default: return 0;
             }
