@@ -203,6 +203,25 @@ namespace Program.Tests
             Assert.Equal(new[] { "'abcde'" }, texts.ToArray());
         }
 
+        /// <summary>A WSTRING(n) takes its initial value, is written and read as a STRING(n), two bytes a character,
+        /// beside the next variable (it read "The raw value could not be converted.").</summary>
+        [Fact]
+        public void AWStringIsWrittenAndReadAsAStringIs()
+        {
+            _project.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\n\twsName : WSTRING(5) := \"abc\";\n\tn : INT;\nEND_VAR\n");
+            List<string> texts = RunScript(AddLocalGateway() +
+                "app = online.create_online_application(proj.find('Application', True)[0])\n" +
+                "app.login(OnlineChangeOption.Never, True)\n" +
+                "print(app.read_value('PLC_PRG.wsName'))\n" +
+                "app.set_prepared_value('PLC_PRG.n', '5')\n" +
+                "app.set_prepared_value('PLC_PRG.wsName', '\"hello world\"')\n" +
+                "app.write_prepared_values()\n" +
+                "print(app.read_value('PLC_PRG.wsName'), app.read_value('PLC_PRG.n'))\n" +
+                "app.logout()\n");
+
+            Assert.Equal(new[] { "\"abc\"", "\"hello\" 5" }, texts.ToArray());
+        }
+
         /// <summary>DATE, TOD, DT and LTIME take their initial values and are written and read as their literals (they had no value).</summary>
         [Fact]
         public void DateTodDtAndLTimeVariablesTakeTheirInitialValuesAndAreWrittenAndRead()

@@ -150,10 +150,11 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             if (!CanConvertRaw(raw, type, applicationGuid, byteOrder))
                 throw new ArgumentException("The bytes are no value of the type.");
             TypeClass tc = ((ICompiledType)type).Class;
-            if (tc == TypeClass.String)
+            if (tc == TypeClass.String || tc == TypeClass.WString)
             {
-                int nEnd = Array.IndexOf(raw, (byte)0);
-                return Encoding.ASCII.GetString(raw, 0, nEnd < 0 ? raw.Length : nEnd);
+                string stRaw = Chars(tc, byteOrder).GetString(raw, 0, raw.Length / RawSize(type) * RawSize(type));
+                int nEnd = stRaw.IndexOf('\0');
+                return nEnd < 0 ? stRaw : stRaw.Substring(0, nEnd);
             }
             byte[] bytes = new byte[RawSize(type)];
             Array.Copy(raw, bytes, bytes.Length);
@@ -183,11 +184,11 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             byte[] bytes;
             switch (compiledType.Class)
             {
-                case TypeClass.String:
-                    // A STRING(n) keeps at most n characters before its terminator.
+                case TypeClass.String: case TypeClass.WString:
+                    // A STRING(n) (WSTRING(n)) keeps at most n characters before its terminator.
                     string stValue = Convert.ToString(value);
-                    int nLength = compiledType.Size(null) - 1;
-                    return Encoding.ASCII.GetBytes((nLength >= 0 && stValue.Length > nLength ? stValue.Substring(0, nLength) : stValue) + "\0");
+                    int nLength = compiledType.Size(null) / RawSize(type) - 1;
+                    return Chars(compiledType.Class, byteOrder).GetBytes((nLength >= 0 && stValue.Length > nLength ? stValue.Substring(0, nLength) : stValue) + "\0");
                 case TypeClass.Bool: bytes = new byte[] { Convert.ToBoolean(value) ? (byte)1 : (byte)0 }; break;
                 case TypeClass.Byte: case TypeClass.USInt: bytes = new byte[] { Convert.ToByte(value) }; break;
                 case TypeClass.SInt: bytes = new byte[] { (byte)Convert.ToSByte(value) }; break;
@@ -205,8 +206,14 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             return bytes;
         }
 
+        /// <summary>A STRING's characters (one byte each) or a WSTRING's (two bytes each, in the byte order).</summary>
+        private static Encoding Chars(TypeClass tc, ByteOrder byteOrder)
+        {
+            return tc == TypeClass.String ? Encoding.ASCII : byteOrder == ByteOrder.BigEndian ? Encoding.BigEndianUnicode : Encoding.Unicode;
+        }
+
         /// <summary>The bytes of a value of the elementary type (TIME, TOD: its milliseconds; DATE, DT: seconds
-        /// since 1970; LTIME: nanoseconds), 0 for other types.</summary>
+        /// since 1970; LTIME: nanoseconds), of a string's character, 0 for other types.</summary>
         private static int RawSize(IType type)
         {
             ICompiledType compiledType = type as ICompiledType;
@@ -220,6 +227,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                 case TypeClass.Date: case TypeClass.TimeOfDay: case TypeClass.DateAndTime: return 4;
                 case TypeClass.LWord: case TypeClass.LInt: case TypeClass.ULInt: case TypeClass.LReal: case TypeClass.LTime: return 8;
                 case TypeClass.String: return 1;
+                case TypeClass.WString: return 2;
                 default: return 0;
             }
         }
