@@ -116,6 +116,8 @@ namespace PELTELOR.ElreVia.OnlineCommands
                 }
                 else if (bDownload || !bGenerated || application.CodeId != SystemInstances.LanguageModelMgr.GetDownloadInfo(applicationGuid, false, false).CodeId)
                     Download(application);
+                else // The device holds the code generated now (as after Close Project and reopen): it is the reference context.
+                    SystemInstances.LanguageModelMgr.UpdateDownloadContext(applicationGuid);
             }
             catch (GenerateCodeFailedException)
             {

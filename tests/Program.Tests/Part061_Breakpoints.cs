@@ -708,6 +708,39 @@ namespace Program.Tests
             }
         }
 
+        [Fact]
+        public void AfterCloseProjectAndReopenALoginWithoutDownloadHaltsWithTheArrowInTheEditor()
+        {
+            Guid pou = _f.P.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\nx : INT;\nEND_VAR\n");
+            IEditorView editor = _f.Open(pou);
+            EditorFrame.Type(editor.Panes[1], "x := x + 1;");
+            _f.Frame.CloseView(editor);
+            IGateway gateway = Login(_f.P, "app.logout()\n");
+            _f.P.Reopen();
+            _f.P.Project.ActiveApplication = _f.P.Application;
+            editor = _f.Open(pou);
+            PELTELOR.ElreVia.Core.Commands.ICommand login = (PELTELOR.ElreVia.Core.Commands.ICommand)ComponentManager.Singleton.CreateInstance(new Guid("{3A1F6C20-8E4B-4D7A-9B52-0C6E1D2F3A41}"));
+            IOnlineApplication application = SystemInstances.OnlineMgr.GetApplication(_f.P.Application);
+            try
+            {
+                // The device holds this code: nothing is downloaded; a halt shows its arrow in the reopened editor.
+                login.ExecuteBatch(new string[0]);
+                NewBreakpoint(_f.P, 0, 0, 1);
+                application.Start();
+                object arrow = Field<object>(OnlineModeOf(editor.Panes[1]), "_currentStatementMarginExtension");
+                PumpUntil(() => Field<Guid>(arrow, "_currentObjectGuid") == pou);
+                Assert.Equal(ApplicationState.Halted, application.ApplicationState);
+                Assert.Equal(pou, Field<Guid>(arrow, "_currentObjectGuid"));
+                Assert.Equal(_f.P.Project.Handle, Field<int>(arrow, "_nCurrentProjectHandle"));
+            }
+            finally
+            {
+                if (application.IsLoggedIn)
+                    application.Logout();
+                ((OnlineManager)SystemInstances.OnlineMgr).RemoveGateway(gateway.GatewayGuid);
+            }
+        }
+
         /// <summary>A breakpoint of New Breakpoint at the statement of the index, with the hit count condition (index
         /// of its box, 0 breaks always) and count, set and enabled.</summary>
         static IBP NewBreakpoint(LanguageObjectProject project, int nStatement, int nHitCondition, int nHitCount)
