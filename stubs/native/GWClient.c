@@ -549,7 +549,7 @@ enum
 enum { APP_STOP = 4, APP_RUN = 5, APP_HALT = 11 };
 
 #define MAX_APPS 8
-#define AREA_SIZE 4096
+#define AREA_SIZE 0x100000 /* room for the data of a visualization manager (its memory: 400000 bytes by default) */
 #define MAX_AREAS 4
 #define MAX_FORCES 32
 

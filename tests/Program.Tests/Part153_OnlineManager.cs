@@ -4,6 +4,7 @@ using System.Linq;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Commands;
 using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Online;
 using PELTELOR.ElreVia.Core.Views;
 using PELTELOR.ElreVia.DeviceObject;
@@ -109,6 +110,39 @@ namespace Program.Tests
 
             second[1] = "b";
             Assert.False(((GatewayParams)first).Equals(second));
+        }
+
+        [Fact]
+        public void AVariableOfAnApplicationWithAVisualizationIsReadAfterLogin()
+        {
+            string stVisu = Path.Combine(_stFolder, "visu");
+            PELTELOR.ElreVia.VisualElemRepository.IRepositorySource elements = Part137_VisualEditor.Elements.Install(stVisu, "Part153V", "VisuFbElemSimple");
+            IGateway gateway = null;
+            System.Collections.Generic.List<string> texts = new System.Collections.Generic.List<string>();
+            PELTELOR.ElreVia.Core.Messages.MessageEventHandler handler = (category, message) => texts.Add(message.Text);
+            try
+            {
+                PELTELOR.ElreVia.VisualElemRepository.Profiles.VisualProfileManager profiles = (PELTELOR.ElreVia.VisualElemRepository.Profiles.VisualProfileManager)SystemInstances.Get(typeof(PELTELOR.ElreVia.VisualElemRepository.Profiles.IVisualizationProfileManager).FullName);
+                using (LanguageObjectProject p = new LanguageObjectProject())
+                {
+                    profiles.ActiveProfile = profiles.AvailableProfiles.Single(v => v.Name == "Part153V");
+                    // The visualization (with its manager) comes before PLC_PRG, whose k then lies after the visualization's data.
+                    IObjectFactory factory = (IObjectFactory)ComponentManager.Singleton.CreateInstance(new Guid("{C351E8A2-C063-47de-A429-EE0BED555955}"));
+                    factory.ObjectCreated(p.Project.Handle, SystemInstances.ObjectMgr.AddObject(p.Project.Handle, p.Application, Guid.NewGuid(), factory.Create(), "Visu1", -1));
+                    p.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\nk : INT;\nEND_VAR\n");
+                    SystemInstances.MessageStorage.MessageAdded += handler;
+                    gateway = Part061_Breakpoints.Login(p, "print('k=' + str(app.read_value('PLC_PRG.k')))\n");
+                    SystemInstances.OnlineMgr.GetApplication(p.Application).Logout();
+                }
+                Assert.Contains("k=0", texts);
+            }
+            finally
+            {
+                SystemInstances.MessageStorage.MessageAdded -= handler;
+                if (gateway != null)
+                    ((OnlineManager)_mgr).RemoveGateway(gateway.GatewayGuid);
+                Part137_VisualEditor.Elements.Uninstall(stVisu, "Part153V", elements);
+            }
         }
 
         [Fact]
