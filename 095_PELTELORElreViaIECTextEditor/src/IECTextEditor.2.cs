@@ -101,7 +101,7 @@ namespace PELTELOR.ElreVia.IECTextEditor
 			else
 			{
 				object current = watchBox.OnlineVarRef.PreparedValue ?? watchBox.OnlineVarRef.Value;
-				string stText = PrepareValueDialog.Ask(this, watchBox.OnlineVarRef.Expression.ToString(), Convert.ToString(current, System.Globalization.CultureInfo.InvariantCulture));
+				string stText = PrepareValueDialog.Ask(this, watchBox.OnlineVarRef.Expression.ToString(), watchBox.FormatValue(current, false));
 				if (stText == null)
 				{
 					return;

@@ -78,7 +78,7 @@ namespace PELTELOR.ElreVia.IECTextEditor
 			return prepared == null ? stValue : stValue + " <" + FormatValue(prepared, true) + ">";
 		}
 
-		private string FormatValue(object value, bool bShorten)
+		internal string FormatValue(object value, bool bShorten)
 		{
 			if (value == null || _onlineVarRef.State == VarRefState.Error || _onlineVarRef.State == VarRefState.Invalid)
 				return "???";
@@ -98,7 +98,10 @@ namespace PELTELOR.ElreVia.IECTextEditor
 			}
 			else
 			{
-				stValue = Convert.ToString(value, CultureInfo.InvariantCulture);
+				// As the IEC literal of the expression's type (T#1s500ms, 'hello'), as a script reads it.
+				ICompiledType type = _varRef.WatchExpression.Type;
+				stValue = type == null ? Convert.ToString(value, CultureInfo.InvariantCulture)
+					: PELTELOR.ElreVia.Core.SystemInstances.LanguageModelMgr.GetConverterToIEC(false, false, _displayMode).GetLiteralText(value, type.Class);
 			}
 			if (bShorten && value is string && stValue.Length > OptionsHelper.MonitoringStringLength)
 				stValue = stValue.Substring(0, OptionsHelper.MonitoringStringLength) + "...";

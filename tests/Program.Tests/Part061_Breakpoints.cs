@@ -454,14 +454,15 @@ namespace Program.Tests
         }
 
         /// <summary>A STRING prepared in the editor and written on the PLC 3.5.4.0 (monitoring by byte code) shows
-        /// whole: its value (the text and terminator) is shorter than its place (declared length and terminator).</summary>
+        /// whole: its value (the text and terminator) is shorter than its place (declared length and terminator).
+        /// It and a TIME, prepared too, show as IEC literals, as a script reads them (they showed hello world and 1500 &lt;2000&gt;).</summary>
         [Fact]
-        public void AStringWrittenFromTheEditorShowsWholeOnThePlcThatMonitorsByByteCode()
+        public void AStringWrittenFromTheEditorShowsWholeOnThePlcThatMonitorsByByteCode_AsATimeItsLiteral()
         {
             Guid app = NewerPlcApplication();
-            Guid pou = _f.P.Add(LanguageObjectProject.PouFactory, app, "PLC_PRG", Guid.Empty.ToString(), LanguageObjectProject.StFactory.ToString(), string.Empty, "PROGRAM PLC_PRG\nVAR\nsName : STRING;\nEND_VAR\n", "0");
+            Guid pou = _f.P.Add(LanguageObjectProject.PouFactory, app, "PLC_PRG", Guid.Empty.ToString(), LanguageObjectProject.StFactory.ToString(), string.Empty, "PROGRAM PLC_PRG\nVAR\nsName : STRING;\ntDelay : TIME := T#1s500ms;\nEND_VAR\n", "0");
             IEditorView editor = _f.Open(pou);
-            EditorFrame.Type(editor.Panes[1], "sName := sName;");
+            EditorFrame.Type(editor.Panes[1], "sName := sName; tDelay := tDelay;");
             _f.P.Project.ActiveApplication = app;
             IGateway gateway = Login(_f.P, false, "");
             ((PELTELOR.ElreVia.Core.Commands.ICommand)ComponentManager.Singleton.CreateInstance(new Guid("{3A1F6C20-8E4B-4D7A-9B52-0C6E1D2F3A41}"))).ExecuteBatch(new string[0]);
@@ -473,9 +474,13 @@ namespace Program.Tests
                 PELTELOR.ElreVia.Core.LanguageModel.TypeClass typeClass = PELTELOR.ElreVia.Core.LanguageModel.TypeClass.None;
                 SystemInstances.LanguageModelMgr.GetConverterFromIEC().GetLiteralValue("'hello world'", ref value, ref typeClass);
                 Box(editor, "PLC_PRG.sName").OnlineVarRef.PreparedValue = value;
+                SystemInstances.LanguageModelMgr.GetConverterFromIEC().GetLiteralValue("T#2s", ref value, ref typeClass);
+                Box(editor, "PLC_PRG.tDelay").OnlineVarRef.PreparedValue = value;
+                PumpUntil(() => Box(editor, "PLC_PRG.tDelay").GetValueString() == "T#1s500ms <T#2s>");
+                Assert.Equal("T#1s500ms <T#2s>", Box(editor, "PLC_PRG.tDelay").GetValueString());
                 ((PELTELOR.ElreVia.Core.Commands.ICommand)ComponentManager.Singleton.CreateInstance(new Guid("{3A1F6C20-8E4B-4D7A-9B52-0C6E1D2F3A45}"))).ExecuteBatch(new string[0]);
-                PumpUntil(() => Box(editor, "PLC_PRG.sName").GetValueString() == "hello world");
-                Assert.Equal("hello world", Box(editor, "PLC_PRG.sName").GetValueString());
+                PumpUntil(() => Box(editor, "PLC_PRG.sName").GetValueString() == "'hello world'");
+                Assert.Equal("'hello world'", Box(editor, "PLC_PRG.sName").GetValueString());
             }
             finally
             {
