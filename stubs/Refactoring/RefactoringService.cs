@@ -40,8 +40,17 @@ namespace PELTELOR.ElreVia.Refactoring
             return Rename(nProjectHandle, stOldName, stNewName, Guid.Empty);
         }
 
-        /// <summary>Where the name is chosen in an object, only the name that it means there is renamed (the uses that its declaration has).</summary>
+        /// <summary>Where the name is chosen in an object, only the name that it means there is renamed (the uses that its
+        /// declaration has). A step of the project's undo manager, which the rename back takes back.</summary>
         public int Rename(int nProjectHandle, string stOldName, string stNewName, Guid chosenIn)
+        {
+            int nChanged = RenameUses(nProjectHandle, stOldName, stNewName, chosenIn);
+            if (nChanged > 0)
+                SystemInstances.ObjectMgr.GetUndoManager(nProjectHandle).AddAction(new RenameAction(this, nProjectHandle, stOldName, stNewName, chosenIn));
+            return nChanged;
+        }
+
+        private int RenameUses(int nProjectHandle, string stOldName, string stNewName, Guid chosenIn)
         {
             CrossReferenceService crossRefs = new CrossReferenceService();
             IList<ICrossReferenceNode> nodes = crossRefs.Collect(nProjectHandle, SystemInstances.ObjectMgr.GetAllObjects(nProjectHandle),
@@ -49,6 +58,9 @@ namespace PELTELOR.ElreVia.Refactoring
             ICrossReferenceNode chosen = nodes.FirstOrDefault(n => n.PositionGuid == chosenIn);
             if (chosen != null)
                 nodes = nodes.Where(n => n.ObjectGuid == chosen.ObjectGuid).ToList();
+            // A keyword or a word that nothing declares is no name to rename.
+            if (!nodes.Any(n => n.IsDeclaration))
+                throw new ArgumentException(string.Format("'{0}' is no declared identifier.", stOldName));
             RenameVariableOperation operation = new RenameVariableOperation(stOldName, stNewName);
             RefactoringExecutionPerformerEventArgs args = new RefactoringExecutionPerformerEventArgs(new RenameRefactoring.MultiRefactoringOperation(operation));
             int nChanged = 0;
@@ -159,6 +171,45 @@ namespace PELTELOR.ElreVia.Refactoring
                 stNewName = ((IRefactoringRenamePropertyOperation)operation).NewName;
             }
             return stOldName != null;
+        }
+
+        /// <summary>A rename as a step of the project's undo manager: Undo renames back (the objects' clones share their texts).</summary>
+        private class RenameAction : IUndoableAction
+        {
+            private readonly RefactoringService _service;
+            private readonly int _nProjectHandle;
+            private readonly RenameVariableOperation _operation;
+            private readonly Guid _chosenIn;
+
+            public RenameAction(RefactoringService service, int nProjectHandle, string stOldName, string stNewName, Guid chosenIn)
+            {
+                _service = service;
+                _nProjectHandle = nProjectHandle;
+                _operation = new RenameVariableOperation(stOldName, stNewName);
+                _chosenIn = chosenIn;
+            }
+
+            public string Description
+            {
+                get { return _operation.Description; }
+            }
+
+            public object Undo()
+            {
+                _service.RenameUses(_nProjectHandle, _operation.NewName, _operation.OldName, _chosenIn);
+                return null;
+            }
+
+            public object Redo()
+            {
+                _service.RenameUses(_nProjectHandle, _operation.OldName, _operation.NewName, _chosenIn);
+                return null;
+            }
+
+            public bool Merge(IUndoableAction action)
+            {
+                return false;
+            }
         }
 
         /// <summary>The rename of a variable (or any name) at its cross references.</summary>
@@ -295,9 +346,11 @@ namespace PELTELOR.ElreVia.Refactoring
             get { return BATCH_COMMAND; }
         }
 
+        /// <summary>In a context menu only where the editor in front is the active view (its selection is what it renames).</summary>
         public bool IsVisible(bool bContextMenu)
         {
-            return true;
+            PELTELOR.ElreVia.Core.Views.IFrame frame = SystemInstances.Engine.Frame;
+            return !bContextMenu || (frame != null && frame.EditorViewInFront != null && frame.ActiveView == frame.EditorViewInFront);
         }
 
         /// <summary>The identifier at the selection of the editor in front and the new name the user gives.</summary>

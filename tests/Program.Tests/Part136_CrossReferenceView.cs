@@ -176,6 +176,29 @@ namespace Program.Tests
             Assert.Equal(new[] { "Identifier 'x' not defined" }, SystemInstances.LanguageModelMgr.GetCompilerMessages(_project.Application).Select(m => m.Text));
         }
 
+        /// <summary>Rename refuses a keyword or an undeclared word (it made IF into XX), shows in a context menu only over the
+        /// editor in front (the tree's showed it), and Undo of the project takes a rename back.</summary>
+        [Fact]
+        public void RenameRefusesAKeyword_ShowsInTheEditorsContextMenuOnly_AndUndoTakesItBack()
+        {
+            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_project.Project.Handle, _fb);
+            ((ISTImplementationObject)((IPOUObject)mo.Object).Implementation).TextDocument.Text = "IF counter > 0 THEN x := 1; END_IF";
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+            IStandardCommand rename = (IStandardCommand)SystemInstances.Engine.CommandManager.GetCommand(RenameCommand);
+            Assert.False(rename.IsVisible(true));
+            _frame.OpenEditorView(SystemInstances.ObjectMgr.GetMetaObjectStub(_project.Project.Handle, _fb), Guid.Empty, null);
+            Assert.True(rename.IsVisible(true));
+
+            Assert.Throws<ArgumentException>(() => rename.ExecuteBatch(new[] { "IF", "XX", _fb.ToString() }));
+            Assert.Throws<ArgumentException>(() => rename.ExecuteBatch(new[] { "x", "y" }));
+            rename.ExecuteBatch(new[] { "counter", "total" });
+            Assert.Equal("IF total > 0 THEN x := 1; END_IF", ((ISTImplementationObject)((IPOUObject)_project.Read(_fb).Object).Implementation).TextDocument.Text);
+            SystemInstances.ObjectMgr.GetUndoManager(_project.Project.Handle).Undo();
+            IPOUObject pou = (IPOUObject)_project.Read(_fb).Object;
+            Assert.Equal("IF counter > 0 THEN x := 1; END_IF", ((ISTImplementationObject)pou.Implementation).TextDocument.Text);
+            Assert.Contains("\tcounter : INT;", ((ITextVarDeclObject)pou.Interface).TextDocument.Text);
+        }
+
         [Fact]
         public void RenameChosenInAPouRenamesItsVariableOnly_AndRefusesANameThatIsNoIdentifier()
         {
