@@ -262,10 +262,14 @@ namespace Program.Tests
                 while (reader.Read()) { }
             Assert.Empty(problems);
         }
+        /// <summary>Made after a Build, the export gives back an alias with its base type and the declarations without
+        /// the compiler's signature_crc.</summary>
         [Fact]
         public void StructuredExportKeepsTheEnumerationsValuesAndImportsIntoANewProjectWithTheSameTree()
         {
             BuildProject();
+            _p.Add(DutFactory, _p.Application, "T_Level", "TYPE T_Level : INT(0..100) := 5; END_TYPE\n");
+            Assert.True(SystemInstances.LanguageModelMgr.Compile(_p.Application));
             string stXml = Path.Combine(_stFolder, "structured.xml");
             List<string> output = RunScript(Reporters +
                 "src = projects.primary\n" +
@@ -280,6 +284,8 @@ namespace Program.Tests
             Func<int, Guid, string[]> tree = (h, root) => Snapshot(h, root).Select(s => s.Split('|')[0]).ToArray();
             Assert.Equal(tree(_p.Project.Handle, _p.Application), tree(copy.Handle, copyApplication));
             Assert.Matches(@"Off\s*:=\s*0\s*,\s*Run\s*:=\s*1", Snapshot(copy.Handle, copyApplication).Single(s => s.StartsWith("/E_Mode|")));
+            Assert.Matches(@"TYPE T_Level :\s*INT\(0\.\.100\) := 5;", Snapshot(copy.Handle, copyApplication).Single(s => s.StartsWith("/T_Level|")));
+            Assert.DoesNotContain(Snapshot(copy.Handle, copyApplication), s => s.Contains("signature_crc"));
         }
 
         /// <summary>Exports the objects with their subtrees through the export service (declarations as plain text).</summary>

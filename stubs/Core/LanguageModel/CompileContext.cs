@@ -85,14 +85,15 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                 }
             }
             // Each compiled signature carries the CRC of its interface (its name, variables and their types) in the
-            // attribute signature_crc, as the compiler gives it (the symbol configuration, part 133, reads it).
+            // attribute signature_crc, as the compiler gives it (the symbol configuration, part 133, reads it), apart from
+            // the declaration's own attributes (the precompile context, which shares the signature, has none such).
             foreach (DeclaredSignature signature in _precompileContext.AllSignatures.OfType<DeclaredSignature>())
             {
-                if (signature._attributes.Has(CompileAttributes.ATTRIBUTE_SIGNATURE_CRC))
+                if (signature.HasAttribute(CompileAttributes.ATTRIBUTE_SIGNATURE_CRC))
                     continue;
                 PELTELOR.ElreVia.Compression.Checksums.Crc32 crc = new PELTELOR.ElreVia.Compression.Checksums.Crc32();
                 crc.Update(Encoding.UTF8.GetBytes(signature.OrgName + "(" + string.Join(";", signature.All.Select(v => v.OrgName + ":" + v.Type)) + ")"));
-                signature._attributes.Add(CompileAttributes.ATTRIBUTE_SIGNATURE_CRC, crc.Value.ToString());
+                signature.SignatureCrc = crc.Value.ToString();
             }
             // A method (an action, a property) of a POU has the POU's signature as its parent.
             foreach (ISignature signature in _precompileContext.AllSignatures)

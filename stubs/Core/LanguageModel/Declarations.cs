@@ -557,14 +557,18 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             return (Flags & flag) == flag && flag != SignatureFlag.None;
         }
 
+        /// <summary>The attribute signature_crc that a compile gives the signature (CompileContext); the declaration's
+        /// attributes (Attributes, as a precompile context gives them) don't list it.</summary>
+        internal string SignatureCrc;
+
         public bool HasAttribute(string stAttribute)
         {
-            return _attributes.Has(stAttribute);
+            return GetAttributeValue(stAttribute) != null;
         }
 
         public string GetAttributeValue(string stAttribute)
         {
-            return _attributes.Get(stAttribute);
+            return _attributes.Get(stAttribute) ?? (string.Equals(stAttribute, CompileAttributes.ATTRIBUTE_SIGNATURE_CRC, StringComparison.OrdinalIgnoreCase) ? SignatureCrc : null);
         }
 
         public string[] Attributes

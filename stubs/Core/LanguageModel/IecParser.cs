@@ -670,7 +670,14 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                 signature.Flags |= SignatureFlag.Enum;
             }
             else if (type != null)
+            {
+                // An alias is a structure of one variable of no name, of its base type and with its initial value, as
+                // its readers (002, 064, 080, 123) take it.
+                string stInitial = Accept(Operator.ASSIGN) ? ReadTextUntil(Operator.SEMICOLON, Operator.END_TYPE) : null;
+                signature._variables.Add(new DeclaredVariable(string.Empty, type, null, stInitial != null ? new TextExpression(stInitial) : null, null, new VarFlag[0]));
+                signature.POUType = Operator.STRUCT;
                 signature.Flags |= SignatureFlag.Type;
+            }
             Accept(Operator.SEMICOLON);
             Accept(Operator.END_TYPE);
             return signature;
