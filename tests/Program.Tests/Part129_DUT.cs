@@ -106,6 +106,15 @@ namespace Program.Tests
             Assert.Equal(new[] { "ST_Point" }, offered);
         }
 
+        /// <summary>A DUT renamed (as one pasted where its name is taken) declares its new name.</summary>
+        [Fact]
+        public void ARenamedDutDeclaresItsNewName()
+        {
+            Guid dut = _p.Add(DutFactory, _p.Application, "E_Mode", "TYPE E_Mode :\n(Off, Run);\nEND_TYPE\n");
+            SystemInstances.ObjectMgr.RenameObject(_p.Project.Handle, dut, "E_Mode_1");
+            Assert.Equal("TYPE E_Mode_1 :\n(Off, Run);\nEND_TYPE\n", Declaration(dut));
+        }
+
         [Fact]
         public void BatchArgumentsGiveTheWizardTheBaseTypeBack()
         {

@@ -350,11 +350,11 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         // Operators of the C28x back end that its switches tell apart from the plain ones: the
         // comparisons with exchanged operands, unary plus and cast, its atomic add, the negation of
         // the accumulator, memset, the long time stamp, the jump (its text names labels) and the POU
-        // type of a class.
+        // type of a class, which is the TYPE keyword's operator (077 takes it as a declaration's keyword before its name).
         EqualReverse, NotEqualReverse, LessReverse, LessEqualReverse, GreaterReverse, GreaterEqualReverse,
-        UnaryPlus, Cast, XADD, AccNot, MEMSET, GetLTimeStamp, Jump, Class,
+        UnaryPlus, Cast, XADD, AccNot, MEMSET, GetLTimeStamp, Jump, Class = TYPE,
         // Keywords of declarations: the interface kind, the access specifiers and the variable sections.
-        INTERFACE, TRANSITION, PUBLIC, INTERNAL, PROTECTED, PRIVATE,
+        INTERFACE = Jump + 2, TRANSITION, PUBLIC, INTERNAL, PROTECTED, PRIVATE,
         VAR, VAR_INPUT, VAR_OUTPUT, VAR_IN_OUT, END_VAR,
         // An operator of the xPIC back end that its switches tell apart from the plain one: the second
         // form of MOD.

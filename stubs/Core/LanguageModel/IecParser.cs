@@ -518,7 +518,6 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                 case Operator.INTERFACE:
                 case Operator.ACTION:
                 case Operator.TRANSITION:
-                case Operator.Class:
                 case Operator.TYPE:
                     break;
                 default:

@@ -123,11 +123,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             { ".", Operator.DOT }, { "^", Operator.CARET }, { "=>", Operator.OUTPUT_ASSIGN }, { "..", Operator.RANGE }
         };
 
-        /// <summary>The keywords whose operator is spelled otherwise than the keyword.</summary>
-        private static readonly Dictionary<string, Operator> KEYWORD_OPERATORS = new Dictionary<string, Operator>(StringComparer.OrdinalIgnoreCase)
-        {
-            { "CLASS", Operator.Class }
-        };
+        /// <summary>The keywords whose operator is spelled otherwise than the keyword (none: TYPE's is also named Class).</summary>
+        private static readonly Dictionary<string, Operator> KEYWORD_OPERATORS = new Dictionary<string, Operator>(StringComparer.OrdinalIgnoreCase);
 
         /// <summary>The text of each operator that a keyword or symbol gives (GetOperatorText).</summary>
         private static readonly Dictionary<Operator, string> OPERATOR_TEXTS = new Dictionary<Operator, string>();
