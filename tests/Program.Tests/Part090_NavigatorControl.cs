@@ -383,6 +383,7 @@ namespace Program.Tests
             // A script's move (copy, remove, paste) is refused alike, and keeps the master with its slave.
             IProjectStructure structure = ((IObjectManager8)SystemInstances.ObjectMgr).GetProjectStructure(_project.Handle);
             Assert.Throws<MoveObjectConstraintException>(() => structure.FindNode(master, true).Move(structure.FindNode(Guid.Empty, true), -1));
+            Assert.False(SystemInstances.ObjectMgr.GetUndoManager(_project.Handle).CanRedo); // a Redo would remove it again
             Assert.Equal(plc, SystemInstances.ObjectMgr.GetMetaObjectStub(_project.Handle, master).ParentObjectGuid);
             Assert.Single(SystemInstances.ObjectMgr.GetMetaObjectStub(_project.Handle, master).SubObjectGuids);
         }

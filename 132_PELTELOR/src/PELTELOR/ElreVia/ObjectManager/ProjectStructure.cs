@@ -669,7 +669,7 @@ namespace PELTELOR.ElreVia.ObjectManager
 						{
 							try
 							{
-								_project.UndoManager.Undo();
+								((UndoManager)_project.UndoManager).Rollback();
 							}
 							catch { }
 

@@ -181,6 +181,15 @@ namespace PELTELOR.ElreVia.ObjectManager
 			return lastResult;
 		}
 
+		/// <summary>Undoes the last step for good (a transaction rolled back): it is not offered for Redo.</summary>
+		internal void Rollback()
+		{
+			int nRedo = _redoStack.Count;
+			Undo();
+			if (_redoStack.Count > nRedo)
+				_redoStack.RemoveAt(nRedo);
+		}
+
 		public object Redo()
 		{
 			object lastResult = null;
