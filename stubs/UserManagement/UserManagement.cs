@@ -349,7 +349,7 @@ namespace PELTELOR.ElreVia.UserManagement
                 if (_list.Users[memberId] == null && _list[memberId] == null)
                     throw new UserNotExistingException(memberId);
                 // As the device user management's groups (153 CheckCyclicMembership): no group contains itself.
-                if (_list[memberId] != null && _list[memberId].IsMember(Id))
+                if (_list[memberId] != null && (memberId == Id || _list[memberId].IsMember(Id)))
                     throw new InvalidOperationException(string.Format("The membership would be cyclic: '{0}' is a member of '{1}'.", Name, _list[memberId].Name));
                 _members.Add(memberId);
                 _list.RaiseChanged(Id);

@@ -148,10 +148,11 @@ namespace Program.Tests
                 "b = um.groups.create('B')\n" +
                 "b.add_to(a)\n" +
                 "try:\n    a.add_to(b)\nexcept Exception as e:\n    print(str(e))\n" +
+                "try:\n    a.add_to(a)\nexcept Exception as e:\n    print(str(e))\n" +
                 "print(a.has_member(um.users.create('Ann')))\n" +
                 "proj.close()\n");
 
-            Assert.Equal(new[] { "The membership would be cyclic: 'B' is a member of 'A'.", "False" }, texts.ToArray());
+            Assert.Equal(new[] { "The membership would be cyclic: 'B' is a member of 'A'.", "The membership would be cyclic: 'A' is a member of 'A'.", "False" }, texts.ToArray());
         }
 
         [Fact]
