@@ -105,6 +105,52 @@ namespace PELTELOR.ElreVia.VisualEditor
 		}
 	}
 
+	/// <summary>Sets values of an element's properties (nodes of its property tree); undo sets back the values they replaced.</summary>
+	internal class ElementPropertiesAction : IUndoableAction
+	{
+		private readonly VisualEditor _editor;
+		private readonly Guid _element;
+		private readonly object[] _nodes;
+		private System.Collections.ArrayList _values;
+
+		public ElementPropertiesAction(VisualEditor editor, Guid element, object[] nodes, System.Collections.ArrayList values)
+		{
+			_editor = editor;
+			_element = element;
+			_nodes = nodes;
+			_values = values;
+		}
+
+		public string Description
+		{
+			get { return Strings.ChangeProperties_Description; }
+		}
+
+		public object Undo()
+		{
+			return Swap();
+		}
+
+		public object Redo()
+		{
+			return Swap();
+		}
+
+		/// <summary>Sets the values kept; the element gives the old ones, which the other direction sets.</summary>
+		private object Swap()
+		{
+			IVisualElem2 elem = _editor.GetObjectToModify() == null ? null : _editor.FindElement(_element) as IVisualElem2;
+			if (elem != null)
+				_values = elem.PropertiesChanged(_nodes, _values);
+			return _editor.ObjectGuid;
+		}
+
+		public bool Merge(IUndoableAction action)
+		{
+			return false;
+		}
+	}
+
 	/// <summary>Inserts elements into the editor's visualization at their indices (ascending), or with bRemove takes them
 	/// out; undo does the other.</summary>
 	internal class InsertElementsAction : IUndoableAction

@@ -722,6 +722,7 @@ namespace PELTELOR.ElreVia.VisualEditor
 					changes.Add(identification, new List<int>());
 				changes[identification].Add(i);
 			}
+			List<IUndoableAction> actions = new List<IUndoableAction>();
 			foreach (KeyValuePair<Guid, List<int>> change in changes)
 			{
 				IVisualElem2 elem = FindElement(change.Key) as IVisualElem2;
@@ -734,8 +735,10 @@ namespace PELTELOR.ElreVia.VisualEditor
 					nodes.Add(e.Nodes[i]);
 					values.Add(e.Values[i]);
 				}
-				elem.PropertiesChanged(nodes.ToArray(), values);
+				actions.Add(new ElementPropertiesAction(this, change.Key, nodes.ToArray(), values));
 			}
+			// One step of the undo history, as a move is.
+			PerformUndoActions(actions.ToArray(), true);
 			if (_ehChangedProperties != null)
 				_ehChangedProperties(this, e);
 			Invalidate();

@@ -242,14 +242,17 @@ namespace Program.Tests
             }
         }
 
+        /// <summary>X typed after an undone drag is an undo step of its own: Redo redoes no older drag (it added the drag's
+        /// offset to the typed X), Undo takes X back.</summary>
         [Fact]
         public void XTypedInTheElementPropertiesMovesTheRectangle()
         {
             Guid propertyViewFactory = new Guid("{458169A4-3ABD-4340-AB70-8B75496D76AA}");
             VisualEditor editor = Open();
-            Add(editor, Element(new Rectangle(20, 20, 100, 60), Color.Red, null));
+            IVisualElem box = Add(editor, Element(new Rectangle(20, 20, 100, 60), Color.Red, null));
             Mouse(editor, "MouseDown", 50, 40);
-            Mouse(editor, "MouseUp", 50, 40);
+            Mouse(editor, "MouseUp", 97, 40);
+            editor.ExecuteStandardCommand(Undo);
             ICommand command = SystemInstances.Engine.CommandManager.GetBatchCommand(new[] { "view", "elementproperties" });
             command.ExecuteBatch(command.CreateBatchArguments());
             IPropertyViewEx view = (IPropertyViewEx)_frame.GetViews(propertyViewFactory).Single();
@@ -261,12 +264,17 @@ namespace Program.Tests
             // The cell's text box gives the typed text.
             grid.GetModelNode(Rows(grid.Nodes).Single(row => name(row) == "X")).SetValue(1, "200");
             EditorFrame.Pump();
+            Assert.False(editor.CanExecuteStandardCommand(Redo));
+            editor.ExecuteStandardCommand(Redo);
             using (Bitmap bmp = new Bitmap(editor.Width, editor.Height))
             {
                 editor.DrawToBitmap(bmp, new Rectangle(Point.Empty, bmp.Size));
                 Assert.Equal(Color.Red.ToArgb(), bmp.GetPixel(250, 50).ToArgb());
                 Assert.NotEqual(Color.Red.ToArgb(), bmp.GetPixel(70, 50).ToArgb());
             }
+            editor.ExecuteStandardCommand(Undo);
+            Assert.Equal(new Rectangle(20, 20, 100, 60), Rect(box));
+            Assert.Equal("20", grid.Model.GetColumnRenderer(1).GetStringRepresentation(Rows(grid.Nodes).Single(row => name(row) == "X"), 1));
         }
 
         /// <summary>Element Properties follow a drag of the selected rectangle (X kept its old value until another element
