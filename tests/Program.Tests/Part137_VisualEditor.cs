@@ -546,6 +546,40 @@ namespace Program.Tests
             Assert.Equal("No trace element was replaced.", Assert.Single(messages.Informations));
         }
 
+        /// <summary>A letter typed into Background... > Bitmap stays in the field: 064's image list opens only with entries, without
+        /// taking the keys (typing "Logo" gave "L" and left empty lists on the screen), and closes when the focus leaves the field.</summary>
+        [Fact]
+        public void LetterTypedIntoTheBitmapFieldLeavesItTheFocusAndItsImageListClosesWhenTheFocusLeaves()
+        {
+            Open();
+            Func<int, int> type = nForms =>
+            {
+                int nOpen = -1;
+                TaskEditorFrame.WithDialog("BackgroundEditor", dialog =>
+                {
+                    TaskEditorFrame.Field<CheckBox>(dialog, "_cbBitmap").Checked = true;
+                    Control field = TaskEditorFrame.Field<Control>(dialog, "_control").Controls[0];
+                    field.Focus();
+                    EditorFrame.Pump();
+                    typeof(Control).GetMethod("OnKeyPress", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(field, new object[] { new KeyPressEventArgs('L') });
+                    EditorFrame.Pump();
+                    Assert.Equal(nForms, Application.OpenForms.Count - 2);
+                    Assert.True(field.Focused);
+                    TaskEditorFrame.Field<CheckBox>(dialog, "_cbBitmap").Focus();
+                    EditorFrame.Pump();
+                    nOpen = Application.OpenForms.Count - 2;
+                    dialog.Close();
+                }, () => Run(Background));
+                return nOpen;
+            };
+            Assert.Equal(0, type(0));
+            Guid pool = _p.Add(new Guid("{394FA7D9-6F2F-4cd0-8FC5-6C3F0BBF1344}"), _p.Application, "ImagePool");
+            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_p.Project.Handle, pool);
+            ((PELTELOR.ElreVia.ImagePool.ImagePoolObject)mo.Object).AddNewItem("Logo", "logo.png", false, false, PELTELOR.ElreVia.Core.External.AutoUpdateMode.Never);
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+            Assert.Equal(0, type(1));
+        }
+
         [Fact]
         public void BackgroundColourIsKeptAfterReopening()
         {

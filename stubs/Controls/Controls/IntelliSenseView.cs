@@ -43,9 +43,12 @@ namespace PELTELOR.ElreVia.Controls.Controls
             _list.KeyDown += OnListKeyDown;
         }
 
-        /// <summary>Shows the list at pt (in the owner's client coordinates), nWidth pixels wide.</summary>
+        /// <summary>Shows the list at pt (in the owner's client coordinates), nWidth pixels wide, owned by the owner's form;
+        /// typing goes on in the owner. A list without entries shows nothing; the list closes when the focus leaves the owner.</summary>
         public void Show(Point pt, int nWidth)
         {
+            if (_list.Items.Count == 0)
+                return;
             _popup = new Form();
             _popup.FormBorderStyle = FormBorderStyle.None;
             _popup.ShowInTaskbar = false;
@@ -54,7 +57,21 @@ namespace PELTELOR.ElreVia.Controls.Controls
             _popup.Controls.Add(_list);
             _popup.Location = _owner != null ? _owner.PointToScreen(pt) : pt;
             _popup.Size = new Size(Math.Max(nWidth, 100), Math.Min(8, Math.Max(1, _list.Items.Count)) * _list.ItemHeight + 4);
-            _popup.Show();
+            _popup.Show(_owner != null ? _owner.FindForm() : null);
+            // The shown form takes the focus (Mono shows no form without activating it): it goes back to the owner.
+            if (_owner != null)
+            {
+                _owner.Focus();
+                _owner.LostFocus += OnLostFocus;
+            }
+            _list.LostFocus += OnLostFocus;
+        }
+
+        /// <summary>The focus leaving the owner (or the list), but for a click into the list, closes the list without a choice.</summary>
+        private void OnLostFocus(object sender, EventArgs e)
+        {
+            if (_popup != null && !_popup.Bounds.Contains(Control.MousePosition))
+                Close(true);
         }
 
         /// <summary>Selects the first entry whose text begins with stToken (case ignored); with bExact only an
@@ -96,6 +113,8 @@ namespace PELTELOR.ElreVia.Controls.Controls
             {
                 _popup.Close();
                 _popup = null;
+                if (_owner != null)
+                    _owner.LostFocus -= OnLostFocus;
             }
             if (Done != null)
                 Done(this, new IntelliSenseEventArgs(item));
