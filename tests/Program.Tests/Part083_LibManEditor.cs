@@ -305,6 +305,24 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void MoreDetailsOfAnInstalledLibraryShowItsSizeInKilobytesAndItsBytes()
+        {
+            string stLibrary = Path.Combine(_stFolder, "MyLib.library");
+            Part018_ScriptDriverLibMan.CreateLibrary(stLibrary);
+            Part018_ScriptDriverLibMan.RunScript("librarymanager.install_library(r'" + stLibrary + "', librarymanager.insert_repository(r'" + Path.Combine(_stFolder, "repo") + "', 'Part083', -1), True)\n");
+            IManagedLibraryManager manager = (IManagedLibraryManager)ComponentManager.Singleton.CreateInstance(new Guid("{2846AD45-4AB1-4511-8FB7-FA0376C588D6}"));
+            IManagedLibraryRepository repository = manager.GetAllRepositories().Single(r => r.Name == "Part083");
+            using (ManagedLibraryMoreDetailsDialog dialog = new ManagedLibraryMoreDetailsDialog())
+            {
+                typeof(ManagedLibraryMoreDetailsDialog).GetMethod("Initialize", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(dialog, new object[] { repository, manager.GetAllLibraries(repository).Single() });
+                dialog.Show();
+                long nBytes = new FileInfo(Path.Combine(_stFolder, "repo", "ACME", "MyLib", "1.2.3.4", "MyLib.library")).Length;
+                Assert.InRange(nBytes, 1024, 1024 * 1024 - 1);
+                Assert.Matches(@"^\d+(\.\d\d?)? KB \(" + nBytes + @" bytes\)$", Field<TextBox>(dialog, "_sizeTextBox").Text);
+            }
+        }
+
+        [Fact]
         public void WithNoLibraryChosenThePaneBelowShowsNoProject()
         {
             // The pane below the list shows the chosen library's contents; none is chosen in an editor just opened.
