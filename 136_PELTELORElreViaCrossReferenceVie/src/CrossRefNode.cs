@@ -32,8 +32,8 @@ namespace PELTELOR.ElreVia.CrossReferenceView
             {
                 ObjectName(node.PositionGuid),
                 node.Name,
-                node.AccessInfo.Access.ToString(),
-                node.IsDeclaration ? CrossReferenceView.I18N("Declaration") : string.Empty,
+                node.IsDeclaration ? CrossReferenceView.I18N("Declaration") : node.AccessInfo.Access.ToString(),
+                DeclaredType(),
                 ObjectName(node.ObjectGuid),
                 string.Empty,
                 PositionText(),
@@ -46,6 +46,15 @@ namespace PELTELOR.ElreVia.CrossReferenceView
             if (guid == Guid.Empty || !SystemInstances.ObjectMgr.ExistsObject(_node.ProjectHandle, guid))
                 return string.Empty;
             return SystemInstances.ObjectMgr.GetMetaObjectStub(_node.ProjectHandle, guid).Name;
+        }
+
+        /// <summary>The data type of the declaration that the name has in its declaring object.</summary>
+        private string DeclaredType()
+        {
+            IPreCompileContext context;
+            ISignature signature = _node.ObjectGuid == Guid.Empty ? null : SystemInstances.LanguageModelMgr.FindSignature(_node.ObjectGuid, out context);
+            IVariable variable = signature != null ? signature[_node.Name] : null;
+            return variable != null && variable.Type != null ? variable.Type.ToString() : string.Empty;
         }
 
         private string PositionText()

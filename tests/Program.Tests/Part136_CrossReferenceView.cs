@@ -90,7 +90,10 @@ namespace Program.Tests
             IMessage[] messages = SystemInstances.MessageStorage.GetMessages(category);
             IMessage[] uses = messages.Where(m => m.ObjectGuid == _fb).ToArray();
             Assert.Equal(3, uses.Length);
-            Assert.Equal(new[] { "Write", "Write", "Read" }, uses.Select(m => m.Text.Split(' ')[2]));
+            Assert.Equal(new[] { "Declaration", "Write", "Read" }, uses.Select(m => m.Text.Split(' ')[2]));
+            // The view's Access and Type columns: the declaration's row and a use's give the variable's data type.
+            ITreeTableNode root = ((TreeTableView)crossRefView.GetType().GetField("_treeTableView", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(crossRefView)).Model.Sentinel;
+            Assert.Equal(new[] { "Declaration", "INT", "Write", "INT" }, new[] { 0, 1 }.SelectMany(i => new[] { root.GetChild(i).GetValue(2), root.GetChild(i).GetValue(3) }));
             Assert.Equal(new short[] { 1, 0, 11 }, uses.Select(m =>
             {
                 long nLine;
