@@ -271,6 +271,7 @@ namespace Program.Tests
             INavigatorControl navigator = Assert.IsAssignableFrom<INavigatorControl>(_frame.ActiveView);
 
             // The dialog is answered as a user does: the name typed, then Enter (its accept button).
+            bool bLabelDrawn = false;
             System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 200 };
             timer.Tick += (s, e) =>
             {
@@ -278,6 +279,13 @@ namespace Program.Tests
                 if (dialog == null)
                     return;
                 timer.Stop();
+                // Its label shows its text (a label lower than its font's line shows none under Mono).
+                Label label = dialog.Controls.OfType<Label>().Single();
+                using (System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(label.Width, label.Height))
+                {
+                    label.DrawToBitmap(bitmap, new System.Drawing.Rectangle(0, 0, label.Width, label.Height));
+                    bLabelDrawn = Enumerable.Range(0, label.Width * label.Height).Any(n => bitmap.GetPixel(n % label.Width, n / label.Width).GetBrightness() < 0.3);
+                }
                 // Keys go to the focused control: typing fills a text box, Enter clicks a focused button, else the accept button.
                 System.Windows.Forms.Control focused = dialog.ActiveControl;
                 if (focused is System.Windows.Forms.TextBoxBase)
@@ -289,6 +297,7 @@ namespace Program.Tests
             timer.Dispose();
 
             Assert.Contains("Folder1", navigator.AllSVNodes.Select(n => n.GetMetaObjectStub().Name));
+            Assert.True(bLabelDrawn);
         }
     }
 }
