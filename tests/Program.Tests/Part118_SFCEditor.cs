@@ -352,7 +352,7 @@ namespace Program.Tests
                 }
                 EditorFrame.Pump();
 
-                Assert.Contains("FALSE FALSE T#0ms", texts);
+                Assert.Contains("FALSE TRUE T#0ms", texts);
                 Assert.NotNull(Cells(chart.Cells).OfType<PELTELOR.ElreVia.SFCEditor.SFCStepCell>().Single().OnlineVarRef);
                 Assert.NotNull(Cells(chart.Cells).OfType<PELTELOR.ElreVia.SFCEditor.SFCMonitoringTextCell>().Single(c => c.Expression == "Start.t").OnlineVarRef);
             }

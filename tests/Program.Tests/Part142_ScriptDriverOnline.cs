@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.LanguageModel;
@@ -435,6 +436,67 @@ namespace Program.Tests
                 "app.logout()\n");
 
             Assert.Equal(new[] { "7 5" }, texts.ToArray());
+        }
+
+        /// <summary>A variable of an alias type (TYPE T_Count : DINT) holds, reads and writes a DINT (it had no bytes of its own).</summary>
+        [Fact]
+        public void AnAliasTypesVariableTakesItsInitialValueAndIsWrittenAndRead()
+        {
+            _project.Add(new Guid("{661FEE33-9787-4975-9672-A21A5E4D3FB2}"), _project.Application, "T_Count", "TYPE T_Count : DINT;\nEND_TYPE\n");
+            _project.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\n\tcnt : T_Count := 99;\nEND_VAR\n");
+            List<string> texts = RunScript(AddLocalGateway() +
+                "app = online.create_online_application(proj.find('Application', True)[0])\n" +
+                "app.login(OnlineChangeOption.Never, True)\n" +
+                "print(app.read_value('PLC_PRG.cnt'))\n" +
+                "app.set_prepared_value('PLC_PRG.cnt', '-5')\n" +
+                "app.write_prepared_values()\n" +
+                "print(app.read_value('PLC_PRG.cnt'))\n" +
+                "app.logout()\n");
+
+            Assert.Equal(new[] { "99", "-5" }, texts.ToArray());
+        }
+
+        /// <summary>The download gives the elements of an array, an enumeration and a structure the values of their
+        /// initializations (they were left zero, the structure with its type's values).</summary>
+        [Fact]
+        public void TheDownloadGivesArraysEnumerationsAndStructuresTheirInitializations()
+        {
+            _project.Add(new Guid("{661FEE33-9787-4975-9672-A21A5E4D3FB2}"), _project.Application, "E_Color", "TYPE E_Color :\n(\n\tRed,\n\tGreen,\n\tBlue := 5\n);\nEND_TYPE\n");
+            _project.Add(new Guid("{661FEE33-9787-4975-9672-A21A5E4D3FB2}"), _project.Application, "ST_Point", "TYPE ST_Point :\nSTRUCT\n\tx : INT;\n\ty : REAL := 0.5;\nEND_STRUCT\nEND_TYPE\n");
+            _project.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\n\taInt : ARRAY[0..4] OF INT := [1, 2, 3(4)];\n\teCol : E_Color := Blue;\n" +
+                "\tstPt : ST_Point := (x := 7, y := 1.25);\n\taPts : ARRAY[1..2] OF ST_Point := [(x := 3)];\nEND_VAR\n");
+            List<string> texts = RunScript(AddLocalGateway() +
+                "app = online.create_online_application(proj.find('Application', True)[0])\n" +
+                "app.login(OnlineChangeOption.Never, True)\n" +
+                "print([app.read_value('PLC_PRG.' + n) for n in ['aInt[1]', 'aInt[4]', 'eCol', 'stPt.x', 'stPt.y', 'aPts[1].x', 'aPts[1].y']])\n" +
+                "app.logout()\n");
+
+            Assert.Equal(new[] { "['2', '4', '5', '7', '1.25', '3', '0.5']" }, texts.ToArray());
+        }
+
+        /// <summary>An element of a two-dimensional array and a member of a structure in an array are written, read and
+        /// found where the code names them (they were no variables of the application).</summary>
+        [Fact]
+        public void ElementsOfATwoDimensionalArrayAndOfAnArrayOfStructuresAreWrittenAndRead()
+        {
+            _project.Add(new Guid("{661FEE33-9787-4975-9672-A21A5E4D3FB2}"), _project.Application, "ST_Point", "TYPE ST_Point :\nSTRUCT\n\tx : INT;\n\ty : REAL;\nEND_STRUCT\nEND_TYPE\n");
+            Guid pou = _project.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\n\ta2D : ARRAY[0..2, 1..3] OF INT;\n\taPts : ARRAY[0..1] OF ST_Point;\nEND_VAR\n");
+            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_project.Project.Handle, pou);
+            ((ISTImplementationObject)((IPOUObject)mo.Object).Implementation).TextDocument.Text = "a2D[1, 2] := a2D[2, 3];\naPts[1].x := aPts[0].x;";
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+            List<string> texts = RunScript(AddLocalGateway() +
+                "app = online.create_online_application(proj.find('Application', True)[0])\n" +
+                "app.login(OnlineChangeOption.Never, True)\n" +
+                "app.set_prepared_value('PLC_PRG.a2D[1, 2]', '12')\n" +
+                "app.set_prepared_value('PLC_PRG.a2D[2,3]', '23')\n" +
+                "app.set_prepared_value('PLC_PRG.aPts[1].x', '-3')\n" +
+                "app.write_prepared_values()\n" +
+                "print([app.read_value('PLC_PRG.' + n) for n in ['a2D[1,2]', 'a2D[2,3]', 'a2D[2,2]', 'aPts[1].x', 'aPts[0].x']])\n" +
+                "app.logout()\n");
+            IVarRef[] refs = SystemInstances.LanguageModelMgr.GetAllVarReferences("PLC.Application.PLC_PRG", null);
+
+            Assert.Equal(new[] { "['12', '23', '0', '-3', '0']" }, texts.ToArray());
+            Assert.Equal(new[] { "PLC_PRG.a2D[1,2]", "PLC_PRG.a2D[2,3]", "PLC_PRG.aPts[1].x", "PLC_PRG.aPts[0].x" }, refs.Select(r => r.WatchExpression.ToString()).ToArray());
         }
 
         /// <summary>A structure with a member that is no declaration (ON is a reserved word) keeps its other members:

@@ -53,8 +53,10 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             internal IVariable Variable;
             internal int Offset;
             internal int Size;
-            /// <summary>The type of an array element's slot, the base type of an enumeration's (else the variable's type holds).</summary>
+            /// <summary>The type of the slot: an array element's, the base type of an enumeration's or an alias's, else the variable's.</summary>
             internal IType Type;
+            /// <summary>The text of the slot's initial value (its declaration's, the structure's or array's part of it, its type's).</summary>
+            internal string Initial;
         }
 
         internal CompileContext(Guid applicationGuid)
@@ -187,35 +189,54 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             {
                 if (variable.GetFlag(VarFlag.Temp) || variable.GetFlag(VarFlag.IN_OUT) || variable.GetFlag(VarFlag.IsConstant))
                     continue;
-                LayoutVariable(stPath + "." + variable.OrgName, variable, variable.Type, nDepth);
+                LayoutVariable(stPath + "." + variable.OrgName, variable, variable.Type, nDepth, variable.Initial?.ToString());
                 if (nDepth == 0 && variable is DeclaredVariable)
                     ((DeclaredVariable)variable).DataLocation = new DataLocation(DATA_AREA, _slots[stPath + "." + variable.OrgName].Offset, false);
             }
         }
 
-        private void LayoutVariable(string stPath, IVariable variable, IType type, int nDepth)
+        private void LayoutVariable(string stPath, IVariable variable, IType type, int nDepth, string stInitial)
         {
-            DataSlot slot = new DataSlot { InstancePath = stPath, Variable = variable };
+            DataSlot slot = new DataSlot { InstancePath = stPath, Variable = variable, Type = type, Initial = stInitial };
             ISignature typeSignature = nDepth < 8 ? TypeSignature(type) : null;
             int nAlign = Math.Min(8, Math.Max(1, ElementarySize(type)));
             _nDataSize = (_nDataSize + nAlign - 1) / nAlign * nAlign;
             slot.Offset = _nDataSize;
             _slots[stPath] = slot;
             DeclaredStructType structType = typeSignature != null ? ((DeclaredSignature)typeSignature).DeclaredType as DeclaredStructType : null;
+            IArrayType arrayType = type as IArrayType;
             if (structType != null)
             {
+                // A member takes its value from the structure's initialization "(x := 7)", else its declaration's.
+                IStructureInitialization init = stInitial != null ? Parser(stInitial).ParseInitialization() as IStructureInitialization : null;
                 foreach (DeclaredVariable member in structType.Members)
-                    LayoutVariable(stPath + "." + member.OrgName, member, member.Type, nDepth + 1);
+                    LayoutVariable(stPath + "." + member.OrgName, member, member.Type, nDepth + 1, init?.CompoInits.Where(a => string.Equals(a.LValue.ToString(), member.OrgName, StringComparison.OrdinalIgnoreCase))
+                        .Select(a => a.RValue.ToString()).FirstOrDefault() ?? member.Initial?.ToString());
             }
             else if (typeSignature != null && typeSignature.POUType == Operator.FUNCTION_BLOCK)
                 LayoutInstance(stPath, typeSignature, nDepth + 1);
+            else if (typeSignature != null && ((DeclaredSignature)typeSignature).DeclaredType is DeclaredEnumType)
+            {
+                // An enumeration's value is one of its base type (INT where it names none), its first one where none is given.
+                DeclaredEnumType enumType = (DeclaredEnumType)((DeclaredSignature)typeSignature).DeclaredType;
+                slot.Type = enumType.BaseType ?? new CompiledType(TypeClass.Int);
+                slot.Initial = EnumValue(enumType, stInitial);
+                _nDataSize += Math.Max(1, ElementarySize(enumType));
+            }
             else if (typeSignature != null && ((DeclaredSignature)typeSignature).DeclaredType != null)
             {
-                // An enumeration's value is one of its base type (INT where it names none).
-                DeclaredEnumType enumType = ((DeclaredSignature)typeSignature).DeclaredType as DeclaredEnumType;
-                if (enumType != null)
-                    slot.Type = enumType.BaseType ?? new CompiledType(TypeClass.Int);
-                _nDataSize += Math.Max(1, ElementarySize(((DeclaredSignature)typeSignature).DeclaredType));
+                // An alias is laid out as its base type.
+                LayoutVariable(stPath, variable, ((DeclaredSignature)typeSignature).DeclaredType, nDepth + 1, stInitial);
+                return;
+            }
+            else if (arrayType != null && nDepth < 8 && TypeSignature(arrayType.Base) != null)
+            {
+                // An array of structures (function blocks, enumerations, aliases): each element laid out as its type,
+                // with its value of the array's initialization "[a, b]".
+                List<string> inits = stInitial != null ? Parser(stInitial).ParseArrayInitialization() : null;
+                int i = 0;
+                foreach (string stIndex in Indexes(arrayType))
+                    LayoutVariable(stPath + "[" + stIndex + "]", variable, arrayType.Base, nDepth + 1, inits != null && i < inits.Count ? inits[i++] : null);
             }
             else
                 _nDataSize += Math.Max(1, ElementarySize(type));
@@ -223,28 +244,81 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         }
 
         /// <summary>The data area as a download sets it: each variable (a member of a structure or function block
-        /// instance too) holds its initial value where that is a literal, the rest is zero.</summary>
+        /// instance, an element of an array too) holds its initial value where that is a literal, the rest is zero.</summary>
         internal byte[] InitialData()
         {
             byte[] data = new byte[DataSize];
             ByteOrder byteOrder = _codegenerator.MotorolaByteOrder ? ByteOrder.BigEndian : ByteOrder.LittleEndian;
-            foreach (DataSlot slot in _slots.Values.Where(s => s.Variable.Initial != null))
+            foreach (DataSlot slot in _slots.Values.Where(s => s.Initial != null).Distinct())
             {
-                try
+                // An array of an elementary type takes the values of its initialization "[a, b]" one after another.
+                IArrayType arrayType = slot.Type as IArrayType;
+                IType type = arrayType != null ? arrayType.Base : slot.Type;
+                List<string> values = arrayType != null ? Parser(slot.Initial).ParseArrayInitialization() ?? new List<string>() : new List<string> { slot.Initial };
+                int nSize = arrayType != null ? ElementarySize(type) : slot.Size;
+                for (int i = 0; i < values.Count && (i + 1) * nSize <= slot.Size; i++)
                 {
-                    object value = null;
-                    TypeClass typeClass = TypeClass.None;
-                    SystemInstances.LanguageModelMgr.GetConverterFromIEC().GetLiteralValue(slot.Variable.Initial.ToString(), ref value, ref typeClass);
-                    byte[] raw = SystemInstances.LanguageModelMgr.ConvertToRaw(value, slot.Type ?? slot.Variable.Type, ApplicationGuid, byteOrder);
-                    Array.Copy(raw, 0, data, slot.Offset, Math.Min(raw.Length, slot.Size));
-                }
-                catch (Exception)
-                {
-                    // An initial value that is no literal of the slot's type (a constant's name, a structure's
-                    // initialization) leaves the slot zero.
+                    try
+                    {
+                        byte[] raw = SystemInstances.LanguageModelMgr.ConvertToRaw(LiteralValue(values[i]), type, ApplicationGuid, byteOrder);
+                        Array.Copy(raw, 0, data, slot.Offset + i * nSize, Math.Min(raw.Length, nSize));
+                    }
+                    catch (Exception)
+                    {
+                        // An initial value that is no literal of the slot's type (a constant's name, a structure's
+                        // initialization) leaves the slot zero.
+                    }
                 }
             }
             return data;
+        }
+
+        private static object LiteralValue(string stLiteral)
+        {
+            object value = null;
+            TypeClass typeClass = TypeClass.None;
+            SystemInstances.LanguageModelMgr.GetConverterFromIEC().GetLiteralValue(stLiteral, ref value, ref typeClass);
+            return value;
+        }
+
+        private static IecParser Parser(string stText)
+        {
+            return new IecParser(new IecScanner(stText, false, false, false, false));
+        }
+
+        /// <summary>The value of the enumeration's value that the text names ("Blue", "E_Color.Blue"; the first one where it
+        /// is null): its initial value, else one more than the one before it (the first: 0); the text where it names none.</summary>
+        private static string EnumValue(DeclaredEnumType enumType, string stValue)
+        {
+            try
+            {
+                long nValue = -1;
+                for (int i = 0; i < enumType.Values.Length; i++)
+                {
+                    nValue = enumType.Members[i].Initial != null ? Convert.ToInt64(LiteralValue(enumType.Members[i].Initial.ToString())) : nValue + 1;
+                    if (stValue == null || string.Equals(enumType.Values[i], stValue.Substring(stValue.LastIndexOf('.') + 1).Trim(), StringComparison.OrdinalIgnoreCase))
+                        return nValue.ToString();
+                }
+            }
+            catch (Exception)
+            {
+                // A value that is no literal: the text stays.
+            }
+            return stValue;
+        }
+
+        /// <summary>The indexes of the array's elements ("1,2" in two dimensions) in the order of their places (the last
+        /// index counting first); none where a bound is no number.</summary>
+        private static List<string> Indexes(IArrayType arrayType)
+        {
+            List<string> indexes = new List<string> { null };
+            foreach (IArrayDimension dimension in arrayType.Dimensions)
+            {
+                bool bNoNumber = false;
+                int nLower = dimension.LowerBorderInt(ref bNoNumber, null), nUpper = dimension.UpperBorderInt(ref bNoNumber, null);
+                indexes = bNoNumber ? new List<string>() : indexes.SelectMany(s => Enumerable.Range(nLower, Math.Max(0, nUpper - nLower + 1)).Select(n => s == null ? n.ToString() : s + "," + n)).ToList();
+            }
+            return indexes;
         }
 
         /// <summary>The function block or data type (TYPE) that a user-defined type names, in the application or in a
@@ -280,21 +354,27 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             string stPath = stInstancePath.Replace(" ", string.Empty);
             if (_slots.TryGetValue(stPath, out slot))
                 return slot;
-            // An element of a one-dimensional array with number bounds: at its offset in the array's slot.
+            // An element of an array of an elementary type with number bounds ("a[1,2]"): at its place in the array's slot.
             int nBracket = stPath.LastIndexOf('[');
-            int nIndex;
-            if (nBracket <= 0 || !stPath.EndsWith("]") || !int.TryParse(stPath.Substring(nBracket + 1, stPath.Length - nBracket - 2), out nIndex))
+            if (nBracket <= 0 || !stPath.EndsWith("]"))
                 return null;
             DataSlot array = FindSlot(stPath.Substring(0, nBracket));
             IArrayType arrayType = array != null ? (array.Type ?? array.Variable.Type) as IArrayType : null;
-            ICompiledType elementType = arrayType != null && arrayType.Dimensions.Length == 1 ? arrayType.Base as ICompiledType : null;
-            bool bNoNumber = false;
-            int nLower = elementType != null ? arrayType.Dimensions[0].LowerBorderInt(ref bNoNumber, null) : 0;
-            int nUpper = elementType != null ? arrayType.Dimensions[0].UpperBorderInt(ref bNoNumber, null) : 0;
-            if (elementType == null || bNoNumber || nIndex < nLower || nIndex > nUpper)
+            ICompiledType elementType = arrayType != null ? arrayType.Base as ICompiledType : null;
+            string[] indexes = stPath.Substring(nBracket + 1, stPath.Length - nBracket - 2).Split(',');
+            if (elementType == null || indexes.Length != arrayType.Dimensions.Length)
                 return null;
+            int nIndex = 0;
+            for (int i = 0; i < indexes.Length; i++)
+            {
+                bool bNoNumber = false;
+                int n, nLower = arrayType.Dimensions[i].LowerBorderInt(ref bNoNumber, null), nUpper = arrayType.Dimensions[i].UpperBorderInt(ref bNoNumber, null);
+                if (bNoNumber || !int.TryParse(indexes[i], out n) || n < nLower || n > nUpper)
+                    return null;
+                nIndex = nIndex * (nUpper - nLower + 1) + n - nLower;
+            }
             int nSize = ElementarySize(elementType);
-            return new DataSlot { InstancePath = stPath, Variable = array.Variable, Offset = array.Offset + (nIndex - nLower) * nSize, Size = nSize, Type = elementType };
+            return new DataSlot { InstancePath = stPath, Variable = array.Variable, Offset = array.Offset + nIndex * nSize, Size = nSize, Type = elementType };
         }
 
         /// <summary>
@@ -341,7 +421,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                     // Split gives the text before the first marker, then each line's id and its text.
                     for (int i = 1; i + 1 < lines.Length; i += 2)
                     {
-                        foreach (System.Text.RegularExpressions.Match name in System.Text.RegularExpressions.Regex.Matches(lines[i + 1], @"\b[A-Za-z_]\w*(\.[A-Za-z_]\w*|\[\s*\d+\s*\])*"))
+                        foreach (System.Text.RegularExpressions.Match name in System.Text.RegularExpressions.Regex.Matches(lines[i + 1], @"\b[A-Za-z_]\w*(\.[A-Za-z_]\w*|\[\s*\d+(\s*,\s*\d+)*\s*\])*"))
                         {
                             DataSlot slot = FindSlot(stInstance + "." + name.Value) ?? FindSlot(name.Value);
                             if (slot == null)

@@ -1,6 +1,9 @@
 // Part of the stand-in for the platform: the parser's list of variable declarations ("name : type := init;"),
-// whose structure initializations ("(a := 1, b := 'x')") give their assignments as expressions of their text.
+// whose structure initializations ("(a := 1, b := 'x')") give their assignments as expressions of their text, and
+// the elements of array initializations ("[1, 2(0)]").
 using System.Collections.Generic;
+using System.Linq;
+using System.Text.RegularExpressions;
 
 namespace PELTELOR.ElreVia.Core.LanguageModel
 {
@@ -27,7 +30,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         }
 
         /// <summary>"(a := x, b := y)" as a structure initialization, any other value as its text.</summary>
-        private IExpression ParseInitialization()
+        internal IExpression ParseInitialization()
         {
             if (!Accept(Operator.LEFT_PAREN))
                 return new TextExpression(ReadTextUntil(Operator.SEMICOLON));
@@ -43,6 +46,21 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             }
             Accept(Operator.RIGHT_PAREN);
             return new StructureInitialization(inits.ToArray());
+        }
+
+        /// <summary>The elements' texts of an array's initialization "[a, b, n(c)]" (n(c): c n times), null for another text.</summary>
+        internal List<string> ParseArrayInitialization()
+        {
+            if (!Accept(Operator.LEFT_BRACKET))
+                return null;
+            List<string> elements = new List<string>();
+            do
+            {
+                Match repeat = Regex.Match(ReadTextUntil(Operator.COMMA, Operator.RIGHT_BRACKET) ?? "", @"^(\d{1,6})\s*\((.*)\)$|^.*$");
+                elements.AddRange(Enumerable.Repeat(repeat.Groups[2].Success ? repeat.Groups[2].Value : repeat.Value, repeat.Groups[1].Success ? int.Parse(repeat.Groups[1].Value) : 1));
+            }
+            while (Accept(Operator.COMMA));
+            return elements;
         }
 
         private class VariableDeclaration : Statement, IVariableDeclarationStatement
