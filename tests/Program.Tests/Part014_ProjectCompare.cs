@@ -361,11 +361,12 @@ namespace Program.Tests
             AcceptInTheWindow(stA, Path.Combine(stFolder, "B.project"), stTitle, () =>
             {
                 // A double click on the row of Counter opens its diff (the tree's list is gone before the button comes up);
-                // the cursor into the first line of the left implementation, where the change is.
+                // the cursor into the first line of the left implementation, where the change is (the panes share the height that the
+                // menu bar leaves, of two rows here).
                 Xdotool("mousemove --window " + Desktop.Search("^Project diff view$").Single() + " 252 58 click --repeat 2 --delay 80 1");
                 string[] label = Desktop.WaitForWindow("^Counter @ Current project$", 10000);
                 Assert.NotEmpty(label);
-                Xdotool("mousemove --window " + label.Single() + " 150 240 click 1");
+                Xdotool("mousemove --window " + label.Single() + " 150 248 click 1");
                 System.Threading.Thread.Sleep(1000);
             });
             IProject a = SystemInstances.Engine.Projects.OpenProject(stA, ProjectAttributes.Primary);

@@ -211,6 +211,18 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void TheTextlistCommandsMenuIsInTheMenuBarOnlyWhileATextListEditorIsInFront()
+        {
+            // Its commands show in the menu bar only for a text list editor; the menu bar looks again every half second.
+            ToolStripMenuItem menu = _frame.Frame.Menus.Single(m => m.Text == "Textlist Commands");
+            Func<bool> available = () => { for (int i = 0; i < 3; i++) EditorFrame.Pump(); return menu.Available; };
+            Assert.False(available());
+            Guid list;
+            OpenErrorsList(out list);
+            Assert.True(available());
+        }
+
+        [Fact]
         public void CreateGlobalTextListTwiceLeavesOneGlobalTextList()
         {
             ICommand command = SystemInstances.Engine.CommandManager.GetBatchCommand(new[] { "textlist", "createglobaltextlist" });

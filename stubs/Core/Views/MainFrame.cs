@@ -52,6 +52,11 @@ namespace PELTELOR.ElreVia.Core.Views
             AddFileMenu();
             AddPropertiesMenu();
             AddWindowMenu();
+            // A category's menu is in the menu bar only while one of its items shows there (as the view in front decides).
+            Timer menuTimer = new Timer { Interval = 500 };
+            menuTimer.Tick += (s, e) => ShowMenusWithItems();
+            menuTimer.Start();
+            Disposed += (s, e) => menuTimer.Dispose();
             HelpKeyFilter helpKeyFilter = new HelpKeyFilter(this);
             Application.AddMessageFilter(helpKeyFilter);
             Disposed += (s, e) => Application.RemoveMessageFilter(helpKeyFilter);
@@ -491,6 +496,14 @@ namespace PELTELOR.ElreVia.Core.Views
                 };
                 command.AddedToUI();
             }
+        }
+
+        private void ShowMenusWithItems()
+        {
+            if (SystemInstances.Engine.Frame != this)
+                return;
+            foreach (ToolStripMenuItem menu in _categoryMenus.Values.Distinct())
+                menu.Visible = menu.DropDownItems.OfType<ToolStripMenuItem>().Any(i => i.Tag is ICommand ? IsVisible((ICommand)i.Tag, false) : i.Available);
         }
 
         private static string CategoryText(Guid category)
