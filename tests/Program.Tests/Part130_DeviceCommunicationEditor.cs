@@ -162,6 +162,22 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void LogPageButtonsWithNoTextShowTheirImages()
+        {
+            // Update, Export, Import and Clear are buttons of an image only; the toggles (Update, Warnings, ...) toggle.
+            BindingFlags flags = BindingFlags.Instance | BindingFlags.NonPublic;
+            object page = typeof(DeviceCommunicationEditor).GetField("_loggerEntries", flags).GetValue(Open(AddPlc()));
+            Control toolBar = (Control)typeof(LoggerPage).GetField("_toolBar", flags).GetValue(page);
+            ToolStripButton[] buttons = toolBar.Controls.OfType<ToolStrip>().Single().Items.OfType<ToolStripButton>().ToArray();
+            Assert.Equal(4, buttons.Count(b => string.IsNullOrEmpty(b.Text)));
+            Assert.All(buttons.Where(b => string.IsNullOrEmpty(b.Text)), b => Assert.True(b.Image != null && Enumerable.Range(0, 256).Any(n => ((System.Drawing.Bitmap)b.Image).GetPixel(n % 16, n / 16).A > 0)));
+            ToolStripButton warnings = buttons.Single(b => b.Text == "Warnings");
+            Assert.True(warnings.Checked);
+            warnings.PerformClick();
+            Assert.False(warnings.Checked);
+        }
+
+        [Fact]
         public void FilesPageDownloadsAFileThatIsListedAndUploadsItBackEqual()
         {
             Guid plc = AddPlc();

@@ -63,7 +63,7 @@ namespace TD.SandBar
             _button.ForeColor = _foreColor;
             _button.Click += (s, e) =>
             {
-                if (AutoToggle == AutoToggleType.OnActivate)
+                if (AutoToggle != AutoToggleType.None)
                     Checked = !Checked;
                 OnActivate(EventArgs.Empty);
             };
