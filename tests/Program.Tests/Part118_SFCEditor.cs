@@ -256,6 +256,66 @@ namespace Program.Tests
             Assert.Equal(0, ((ISFCStep)Root(pou).GetElement(0)).ActionCount);
         }
 
+        /// <summary>With the chart edited (the editor holds its POU), a double-click on a step with no action opens Add Object,
+        /// whose Open adds the action under the POU and names it in the step; an action association that names an action of
+        /// the POU opens no Auto Declare.</summary>
+        [Fact]
+        public void DoubleClickOnAStepAddsItsAction_AnAssociationNamingAnActionDeclaresNothing()
+        {
+            Guid pou = _ef.P.Add(LanguageObjectProject.PouFactory, _ef.P.Application, "P", Guid.Empty.ToString(), SfcFactory.ToString(), string.Empty, "PROGRAM P\nVAR\nEND_VAR\n", "0");
+            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_ef.P.Project.Handle, pou);
+            ISFCElementFactory factory = (ISFCElementFactory)ComponentManager.Singleton.CreateInstance(ElementFactory);
+            ISFCStep init = factory.CreateStep();
+            init.Name.Value.Value = "Init";
+            init.InitStep = true;
+            ISFCActionAssociation association = factory.CreateActionAssociation();
+            association.Name.Value.Value = "x";
+            init.AppendActionAssociation(association);
+            ((ISFCImplementationObject)((IPOUObject)mo.Object).Implementation).Root.AppendElement(init);
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+            IEditorView view = _ef.Open(pou);
+            GfxEdControl chart = Descendants(view.Control).OfType<GfxEdControl>().Single();
+            Cells(chart.Cells).OfType<PELTELOR.ElreVia.SFCEditor.SFCStepTextCell>().Single().DoEdit("Fill");
+            string[] dialogs = new string[0];
+            Form last = null;
+            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 200 };
+            timer.Tick += (s, e) =>
+            {
+                // Add Object: Action, Open (Cancel where it stays open); Auto Declare: Cancel.
+                Form dialog = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal && f.Visible);
+                if (dialog == null)
+                    return;
+                bool bOpen = dialog.GetType().Name == "AddObjectDialog" && dialog != last;
+                if (dialog != last)
+                    dialogs = dialogs.Concat(new[] { dialog.GetType().Name }).ToArray();
+                last = dialog;
+                foreach (ListView types in dialog.Controls.Find("_listView", true).Cast<ListView>())
+                    types.Items[0].Selected = true;
+                Button button = (Button)dialog.Controls.Find(bOpen ? "_openButton" : "_cancelButton", true).Single();
+                dialog.BeginInvoke((Action)button.PerformClick);
+            };
+            timer.Start();
+            try
+            {
+                PELTELOR.ElreVia.SFCEditor.SFCEditor editor = Descendants(view.Control).OfType<PELTELOR.ElreVia.SFCEditor.SFCEditor>().Single();
+                typeof(PELTELOR.ElreVia.SFCEditor.SFCEditor).GetMethod("OnCellDoubleClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                    .Invoke(editor, new object[] { Cells(chart.Cells).OfType<PELTELOR.ElreVia.SFCEditor.SFCStepCell>().Single(), EventArgs.Empty });
+                EditorFrame.Pump();
+                Assert.Equal(new[] { "AddObjectDialog" }, dialogs);
+                Assert.Contains("Fill_active", _ef.P.Children(pou));
+                _ef.Frame.Activate();
+                Cells(chart.Cells).OfType<PELTELOR.ElreVia.SFCEditor.SFCActionTextCell>().Single(c => c.Text == "x").DoEdit("Fill_active");
+                EditorFrame.Pump();
+                Assert.Equal(new[] { "AddObjectDialog" }, dialogs);
+            }
+            finally
+            {
+                timer.Dispose();
+            }
+            _ef.Frame.CloseView(view);
+            Assert.Equal("Fill_active", ((ISFCStep)Root(pou).GetElement(0)).MainAction.Value.Value);
+        }
+
         [Fact]
         public void StepRenamedInTheChartOfAReopenedProjectIsKept()
         {

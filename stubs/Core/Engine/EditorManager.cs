@@ -32,6 +32,19 @@ namespace PELTELOR.ElreVia.Core.Engine
             {
                 _objectManager = SystemInstances.ObjectMgr;
                 _objectManager.ObjectModified += OnObjectModified;
+                _objectManager.ObjectModificationRequested += OnObjectModificationRequested;
+            }
+        }
+
+        /// <summary>An editor holds its object to modify until it is saved: a request of another for that object (118's Add
+        /// Object adding an action under the POU that its editor holds) has the editor hand in its changes first.</summary>
+        private void OnObjectModificationRequested(object sender, ObjectCancelEventArgs e)
+        {
+            foreach (IEditor editor in GetEditors(e.ProjectHandle, e.ObjectGuid))
+            {
+                IMetaObject held = editor.GetObjectToRead();
+                if (held != null && _objectManager.IsObjectToModify(held))
+                    SaveEditor(editor, true);
             }
         }
 

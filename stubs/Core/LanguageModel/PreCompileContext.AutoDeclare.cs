@@ -63,7 +63,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                     || (nBrackets > 0 && (TextAt(scanner, tokens, i + 1) == ":=" || TextAt(scanner, tokens, i + 1) == "=>"))
                     || IecScanner.IsDataType(stName) || stName.IndexOf("_TO_", StringComparison.OrdinalIgnoreCase) > 0 || GetSignature(stName) != null
                     || FindVariable(known, stName) != null || unknown.Any(d => string.Equals(d.Name, stName, StringComparison.OrdinalIgnoreCase))
-                    || (TextAt(scanner, tokens, i + 1) == "." && Libraries.ContainsKey(stName)) || IsSetOrResetAssignment(scanner, tokens, i))
+                    || (TextAt(scanner, tokens, i + 1) == "." && Libraries.ContainsKey(stName)) || IsSetOrResetAssignment(scanner, tokens, i)
+                    || (pou != null && GetSubSignatures(pou.ObjectGuid).Any(sub => sub.POUType == Operator.ACTION && string.Equals(sub.OrgName, stName, StringComparison.OrdinalIgnoreCase))))
                     continue;
                 IType type = null;
                 if (Array.IndexOf(OPERATOR_NEIGHBOURS, TextAt(scanner, tokens, i + 1)) >= 0)
