@@ -1085,6 +1085,32 @@ static int run_cycle(app_t *app)
     return 0;
 }
 
+/* One cycle of the running applications: the tasks' information that their download gave (area 2 from offset 16:
+ * the count, then for each task the data offsets of its status, cycle count and IEC cycle count) is valid and counts it. */
+static void task_cycle(void)
+{
+    for (int i = 0; i < MAX_APPS; i++)
+    {
+        app_t *app = s_state.apps[i];
+        uint32_t n = 0, at[3], count;
+        uint16_t valid = 1;
+        if (app && app->state == APP_RUN)
+            memcpy(&n, app->data[2] + 16, 4);
+        for (uint32_t t = 0; t < n && 32 + 12 * t <= AREA_SIZE; t++)
+        {
+            memcpy(at, app->data[2] + 20 + 12 * t, 12);
+            if (at[0] + 2 <= AREA_SIZE)
+                memcpy(app->data[1] + at[0], &valid, 2);
+            for (int k = 1; k < 3 && at[k] + 4 <= AREA_SIZE; k++)
+            {
+                memcpy(&count, app->data[1] + at[k], 4);
+                count++;
+                memcpy(app->data[1] + at[k], &count, 4);
+            }
+        }
+    }
+}
+
 /* Application 2/20: the state of the application of the session (node 129, tag 16): node 130 with the
  * result, the application state and the operating state (tag 19: 1 where values are forced; halted, also
  * debugging 1 and breakpoint 2), and where it is halted its position (tag 20: area, offset) and the hits of
@@ -3367,6 +3393,7 @@ static int answer(const uint8_t *request_data, uint32_t n, reply *rp)
     put_u32(rp, 0);
     uint32_t start = rp->len;
     trace_cycle();
+    task_cycle();
     handler fn = NULL;
     int group_known = 0;
     for (size_t i = 0; i < sizeof s_handlers / sizeof s_handlers[0]; i++)

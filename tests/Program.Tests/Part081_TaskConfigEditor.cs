@@ -52,5 +52,40 @@ namespace Program.Tests
             Assert.Contains("OnStartDone(", model.Elements("method").Single(e => (string)e.Attribute("name") == "EventCallback").Element("body").Value);
             Assert.Contains("StartDone", model.Elements("pou").Single(e => (string)e.Attribute("name") == "__SystemEventHandlerFB").Element("interface").Value);
         }
+
+        /// <summary>Logged in on the stand-in device (a Test PLC that it answers) and started, Monitor shows MainTask's status
+        /// and its counts of the cycles run.</summary>
+        [Fact]
+        public void MonitorShowsTheStatusAndTheCycleCountsOfTheTaskOnline()
+        {
+            using (EditorFrame f = new EditorFrame())
+            {
+                f.P.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\nx : INT;\nEND_VAR\n");
+                PELTELOR.ElreVia.Core.Objects.IObjectFactory factory = (PELTELOR.ElreVia.Core.Objects.IObjectFactory)ComponentManager.Singleton.CreateInstance(TaskProject.TaskConfigFactory);
+                Guid config = SystemInstances.ObjectMgr.AddObject(f.P.Project.Handle, f.P.Application, Guid.NewGuid(), factory.Create(), "Task Configuration", -1);
+                factory.ObjectCreated(f.P.Project.Handle, config);
+                IEditorView view = f.Open(config);
+                PELTELOR.ElreVia.Core.Online.IGateway gateway = Part061_Breakpoints.Login(f.P);
+                PELTELOR.ElreVia.Core.Online.IOnlineApplication application = SystemInstances.OnlineMgr.GetApplication(f.P.Application);
+                try
+                {
+                    ((PELTELOR.ElreVia.Core.Online.IOnlineApplication5)application).Start();
+                    ListView list = TaskEditorFrame.Field<ListView>(TaskEditorFrame.Field<UserControl>(view, "_monitorWindow"), "_listView");
+                    uint nCycles;
+                    for (int i = 0; i < 20 && !(uint.TryParse(list.Items[0].SubItems[3].Text, out nCycles) && nCycles > 0); i++)
+                        EditorFrame.Pump();
+                    ListViewItem task = list.Items[0];
+                    Assert.Equal("Task", task.Text);
+                    Assert.Equal("valid", task.SubItems[1].Text);
+                    Assert.True(uint.Parse(task.SubItems[3].Text) > 0, task.SubItems[3].Text);
+                    Assert.Equal(task.SubItems[2].Text, task.SubItems[3].Text);
+                }
+                finally
+                {
+                    application.Logout();
+                    ((PELTELOR.ElreVia.OnlineManager.OnlineManager)SystemInstances.OnlineMgr).RemoveGateway(gateway.GatewayGuid);
+                }
+            }
+        }
     }
 }

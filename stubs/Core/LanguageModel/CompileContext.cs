@@ -76,14 +76,13 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                     _slots[signature.OrgName] = new DataSlot { InstancePath = signature.OrgName, Offset = nStart, Size = _nDataSize - nStart,
                         Variable = new DeclaredVariable(signature.OrgName, new DeclaredUserdefType(new NameExpression(signature.OrgName)), null, null, null, new VarFlag[0]) };
             }
-            // The variables of a global variable list are reached by their own names too.
+            // The variables of a global variable list (with their members, as 081's __MainTask.dwCycleCount) are reached by their own names too.
             foreach (ISignature signature in _precompileContext.AllSignatures.Where(s => s.POUType == Operator.VAR_GLOBAL))
             {
-                foreach (IVariable variable in signature.All)
+                foreach (KeyValuePair<string, DataSlot> slot in _slots.Where(p => p.Key.StartsWith(signature.OrgName + ".", StringComparison.OrdinalIgnoreCase)).ToList())
                 {
-                    DataSlot slot;
-                    if (_slots.TryGetValue(signature.OrgName + "." + variable.OrgName, out slot) && !_slots.ContainsKey(variable.OrgName))
-                        _slots[variable.OrgName] = slot;
+                    if (!_slots.ContainsKey(slot.Key.Substring(signature.OrgName.Length + 1)))
+                        _slots[slot.Key.Substring(signature.OrgName.Length + 1)] = slot.Value;
                 }
             }
             // Each compiled signature carries the CRC of its interface (its name, variables and their types) in the
@@ -241,6 +240,18 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             else
                 _nDataSize += Math.Max(1, ElementarySize(type));
             slot.Size = _nDataSize - slot.Offset;
+        }
+
+        /// <summary>The tasks' information that the device keeps (each _Implicit_Task_Info of the task configuration, as 146
+        /// declares it): their count, then the data offsets of each one's wTaskStatus, dwCycleCount and dwIECCycleCount.</summary>
+        internal byte[] TaskTable()
+        {
+            DataSlot[] infos = _slots.Values.Distinct().Where(s => s.Variable.Type != null && s.Variable.Type.ToString() == "_Implicit_Task_Info").ToArray();
+            List<byte> table = new List<byte>(BitConverter.GetBytes(infos.Length));
+            foreach (DataSlot info in infos)
+                foreach (string stMember in new[] { "wTaskStatus", "dwCycleCount", "dwIECCycleCount" })
+                    table.AddRange(BitConverter.GetBytes(_slots[info.InstancePath + "." + stMember].Offset));
+            return table.ToArray();
         }
 
         /// <summary>The data area as a download sets it: each variable (a member of a structure or function block
