@@ -88,7 +88,7 @@ namespace PELTELOR.ElreVia.IECTextEditor
 				double d = Convert.ToDouble(value, CultureInfo.InvariantCulture);
 				stValue = d.ToString(bShorten ? "G" + OptionsHelper.MonitoringFloatPrecision : "R", CultureInfo.InvariantCulture);
 			}
-			else if (_displayMode == DisplayMode.Hex && IsInteger(value))
+			else if (_displayMode == DisplayMode.Hex && IsInteger(value) && _varRef.WatchExpression.Type == null)
 			{
 				stValue = "16#" + Convert.ToUInt64(Convert.ToInt64(value, CultureInfo.InvariantCulture) & unchecked((long)ulong.MaxValue)).ToString("X");
 			}

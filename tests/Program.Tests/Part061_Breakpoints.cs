@@ -489,6 +489,29 @@ namespace Program.Tests
             }
         }
 
+        /// <summary>In the hexadecimal display mode a TIME shows as its literal and an INT in hexadecimal of its own width,
+        /// as the IEC converter gives them (a TIME showed 16#5DC, a negative INT ended the program).</summary>
+        [Fact]
+        public void InTheHexadecimalDisplayModeATimeShowsItsLiteralAndAnIntItsOwnWidth()
+        {
+            PELTELOR.ElreVia.Core.Options.IOptionKey key = SystemInstances.OptionStorage.GetRootKey(PELTELOR.ElreVia.Core.Options.OptionRoot.User).CreateSubKey("{5D4C8A2B-3E1F-4B6A-9C7D-2E8F1A0B3C4D}");
+            key["DisplayMode"] = 1;
+            IEditorView editor;
+            IGateway gateway;
+            IOnlineApplication application = LoginWithTheEditorOpen("PROGRAM PLC_PRG\nVAR\ntDelay : TIME := T#1s500ms;\nn : INT := -7;\nEND_VAR\n", "tDelay := tDelay; n := n;", out editor, out gateway);
+            try
+            {
+                PumpUntil(() => Box(editor, "PLC_PRG.n").GetValueString() != "???");
+                Assert.Equal(new[] { "T#1s500ms", "16#FFF9" }, new[] { Box(editor, "PLC_PRG.tDelay").GetValueString(), Box(editor, "PLC_PRG.n").GetValueString() });
+            }
+            finally
+            {
+                key.DeleteValue("DisplayMode");
+                application.Logout();
+                ((OnlineManager)SystemInstances.OnlineMgr).RemoveGateway(gateway.GatewayGuid);
+            }
+        }
+
         /// <summary>A double-click on the box of a value that can't be shown (a whole array's ???) prepares nothing
         /// (it ended the program).</summary>
         [Fact]
