@@ -392,10 +392,10 @@ typedef struct
 static uint32_t get_mbui(span *s)
 {
     uint32_t value = 0;
-    for (int shift = 0; s->p < s->end && shift < 35; shift += 7)
+    for (int shift = 0; s->p < s->end; shift += 7) /* a length may take more bytes than its value needs */
     {
         uint8_t b = *s->p++;
-        value |= (uint32_t)(b & 0x7F) << shift;
+        value |= shift < 32 ? (uint32_t)(b & 0x7F) << shift : 0;
         if (!(b & 0x80))
             break;
     }

@@ -113,7 +113,7 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void AVariableOfAnApplicationWithAVisualizationIsReadAfterLogin()
+        public void AVariableOfAnApplicationWithAVisualizationIsReadWithItsInitialValueAndABreakpointHalts()
         {
             string stVisu = Path.Combine(_stFolder, "visu");
             PELTELOR.ElreVia.VisualElemRepository.IRepositorySource elements = Part137_VisualEditor.Elements.Install(stVisu, "Part153V", "VisuFbElemSimple");
@@ -129,12 +129,25 @@ namespace Program.Tests
                     // The visualization (with its manager) comes before PLC_PRG, whose k then lies after the visualization's data.
                     IObjectFactory factory = (IObjectFactory)ComponentManager.Singleton.CreateInstance(new Guid("{C351E8A2-C063-47de-A429-EE0BED555955}"));
                     factory.ObjectCreated(p.Project.Handle, SystemInstances.ObjectMgr.AddObject(p.Project.Handle, p.Application, Guid.NewGuid(), factory.Create(), "Visu1", -1));
-                    p.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\nk : INT;\nEND_VAR\n");
+                    Guid pou = p.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\nk : INT := 5;\nEND_VAR\n");
+                    IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(p.Project.Handle, pou);
+                    ((PELTELOR.ElreVia.STObject.ISTImplementationObject)((PELTELOR.ElreVia.POUObject.IPOUObject)mo.Object).Implementation).TextDocument.Text = "k := k + 1;";
+                    SystemInstances.ObjectMgr.SetObject(mo, true, null);
                     SystemInstances.MessageStorage.MessageAdded += handler;
                     gateway = Part061_Breakpoints.Login(p, "print('k=' + str(app.read_value('PLC_PRG.k')))\n");
-                    SystemInstances.OnlineMgr.GetApplication(p.Application).Logout();
+                    // The download (in several telegrams) gave the device the code and the initial values: a breakpoint on the statement halts.
+                    PELTELOR.ElreVia.Breakpoints.IBPManager3 bps = (PELTELOR.ElreVia.Breakpoints.IBPManager3)SystemInstances.Get(typeof(PELTELOR.ElreVia.Breakpoints.IBPManager).FullName);
+                    long[] positions;
+                    int[] lengths;
+                    Assert.True(bps.GetBreakpointPositions(p.Application, p.Project.Handle, pou, out positions, out lengths));
+                    PELTELOR.ElreVia.Breakpoints.IBP bp = bps.CreateBreakpoint(p.Application, p.Project.Handle, pou, positions[0], null, null, HitCountCondition.none, -1);
+                    Assert.True(bps.SetBreakpoint(bp) && bps.EnableBreakpoint(bp));
+                    IOnlineApplication application = SystemInstances.OnlineMgr.GetApplication(p.Application);
+                    application.Start();
+                    Assert.Equal(ApplicationState.Halted, application.ApplicationState);
+                    application.Logout();
                 }
-                Assert.Contains("k=0", texts);
+                Assert.Contains("k=5", texts);
             }
             finally
             {
