@@ -499,6 +499,43 @@ namespace Program.Tests
             Assert.Equal(new[] { "PLC_PRG.a2D[1,2]", "PLC_PRG.a2D[2,3]", "PLC_PRG.aPts[1].x", "PLC_PRG.aPts[0].x" }, refs.Select(r => r.WatchExpression.ToString()).ToArray());
         }
 
+        /// <summary>A subrange variable and one of an alias of a subrange hold, read and write their base type (they showed ???).</summary>
+        [Fact]
+        public void SubrangeVariablesTakeTheirInitialValuesAndAreWrittenAndRead()
+        {
+            _project.Add(new Guid("{661FEE33-9787-4975-9672-A21A5E4D3FB2}"), _project.Application, "T_Level", "TYPE T_Level : INT(0..100); END_TYPE\n");
+            _project.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\n\trng : INT(0..100) := 33;\n\tlvl : T_Level := 50;\nEND_VAR\n");
+            List<string> texts = RunScript(AddLocalGateway() +
+                "app = online.create_online_application(proj.find('Application', True)[0])\n" +
+                "app.login(OnlineChangeOption.Never, True)\n" +
+                "app.set_prepared_value('PLC_PRG.lvl', '7')\n" +
+                "app.write_prepared_values()\n" +
+                "print(app.read_value('PLC_PRG.rng'), app.read_value('PLC_PRG.lvl'))\n" +
+                "app.logout()\n");
+
+            Assert.Equal(new[] { "33 7" }, texts.ToArray());
+        }
+
+        /// <summary>An array of arrays takes its initialization "[[1, 2, 3], [4, 5, 6]]" (it stayed zero), and an element at a
+        /// negative index is found where the code names it (the code named the array alone, which showed ???).</summary>
+        [Fact]
+        public void AnArrayOfArraysTakesItsInitializationAndAnElementAtANegativeIndexIsFoundInTheCode()
+        {
+            Guid pou = _project.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\n\taOfA : ARRAY[0..1] OF ARRAY[0..2] OF INT := [[1, 2, 3], [4, 5, 6]];\n\taLow : ARRAY[-2..2] OF INT;\nEND_VAR\n");
+            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_project.Project.Handle, pou);
+            ((ISTImplementationObject)((IPOUObject)mo.Object).Implementation).TextDocument.Text = "aLow[-1] := aOfA[1][2];";
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+            List<string> texts = RunScript(AddLocalGateway() +
+                "app = online.create_online_application(proj.find('Application', True)[0])\n" +
+                "app.login(OnlineChangeOption.Never, True)\n" +
+                "print([app.read_value('PLC_PRG.aOfA' + n) for n in ['[0][1]', '[1][2]']])\n" +
+                "app.logout()\n");
+            IVarRef[] refs = SystemInstances.LanguageModelMgr.GetAllVarReferences("PLC.Application.PLC_PRG", null);
+
+            Assert.Equal(new[] { "['2', '6']" }, texts.ToArray());
+            Assert.Equal(new[] { "PLC_PRG.aLow[-1]", "PLC_PRG.aOfA[1][2]" }, refs.Select(r => r.WatchExpression.ToString()).ToArray());
+        }
+
         /// <summary>A structure with a member that is no declaration (ON is a reserved word) keeps its other members:
         /// they had no slot (the structure read as a type without members), so motor.speed was no variable.</summary>
         [Fact]

@@ -196,6 +196,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
         private void LayoutVariable(string stPath, IVariable variable, IType type, int nDepth, string stInitial)
         {
+            // A subrange (INT(0..100)) is laid out as its base type.
+            type = (type as ISubrangeType2)?.BaseType ?? type;
             DataSlot slot = new DataSlot { InstancePath = stPath, Variable = variable, Type = type, Initial = stInitial };
             ISignature typeSignature = nDepth < 8 ? TypeSignature(type) : null;
             int nAlign = Math.Min(8, Math.Max(1, ElementarySize(type)));
@@ -228,9 +230,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                 LayoutVariable(stPath, variable, ((DeclaredSignature)typeSignature).DeclaredType, nDepth + 1, stInitial);
                 return;
             }
-            else if (arrayType != null && nDepth < 8 && TypeSignature(arrayType.Base) != null)
+            else if (arrayType != null && nDepth < 8 && (TypeSignature(arrayType.Base) != null || arrayType.Base is IArrayType))
             {
-                // An array of structures (function blocks, enumerations, aliases): each element laid out as its type,
+                // An array of structures (function blocks, enumerations, aliases, arrays): each element laid out as its type,
                 // with its value of the array's initialization "[a, b]".
                 List<string> inits = stInitial != null ? Parser(stInitial).ParseArrayInitialization() : null;
                 int i = 0;
@@ -432,7 +434,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                     // Split gives the text before the first marker, then each line's id and its text.
                     for (int i = 1; i + 1 < lines.Length; i += 2)
                     {
-                        foreach (System.Text.RegularExpressions.Match name in System.Text.RegularExpressions.Regex.Matches(lines[i + 1], @"\b[A-Za-z_]\w*(\.[A-Za-z_]\w*|\[\s*\d+(\s*,\s*\d+)*\s*\])*"))
+                        foreach (System.Text.RegularExpressions.Match name in System.Text.RegularExpressions.Regex.Matches(lines[i + 1], @"\b[A-Za-z_]\w*(\.[A-Za-z_]\w*|\[\s*-?\d+(\s*,\s*-?\d+)*\s*\])*"))
                         {
                             DataSlot slot = FindSlot(stInstance + "." + name.Value) ?? FindSlot(name.Value);
                             if (slot == null)
