@@ -393,9 +393,11 @@ namespace PELTELOR.ElreVia.Refactoring
             }
         }
 
+        /// <summary>An identifier as the scanner reads one (a keyword is none).</summary>
         private static bool IsIdentifier(string stName)
         {
-            return System.Text.RegularExpressions.Regex.IsMatch(stName, "^[A-Za-z_][A-Za-z0-9_]*$");
+            IToken token;
+            return SystemInstances.LanguageModelMgr.CreateScanner(stName).Match(TokenType.Identifier, true, out token) > 0;
         }
 
         public void ExecuteBatch(string[] arguments)

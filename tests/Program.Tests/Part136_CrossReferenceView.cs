@@ -194,6 +194,7 @@ namespace Program.Tests
 
             Assert.Throws<ArgumentException>(() => rename.ExecuteBatch(new[] { "IF", "XX", _fb.ToString() }));
             Assert.Throws<ArgumentException>(() => rename.ExecuteBatch(new[] { "x", "y" }));
+            Assert.Throws<ArgumentException>(() => rename.ExecuteBatch(new[] { "counter", "END_IF" }));
             rename.ExecuteBatch(new[] { "counter", "total" });
             Assert.Equal("IF total > 0 THEN x := 1; END_IF", ((ISTImplementationObject)((IPOUObject)_project.Read(_fb).Object).Implementation).TextDocument.Text);
             SystemInstances.ObjectMgr.GetUndoManager(_project.Project.Handle).Undo();
