@@ -20,6 +20,7 @@
 #include <netdb.h>
 #include <netinet/in.h>
 #include <stdint.h>
+#include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
 #include <sys/socket.h>
@@ -607,6 +608,62 @@ typedef struct
 
 typedef void (*handler)(const request *rq, reply *rp);
 
+/* ---- The device's log (group 5; part 153's LoggerServiceHandler): what happens to the device (logins, creating,
+ * downloading, starting, stopping and deleting applications, refused requests), each entry with its handle (from 1),
+ * time (seconds since 1970), component, class and text; the last MAX_LOG are kept. */
+#define MAX_LOG 64
+enum { LOG_INFO = 1, LOG_WARNING = 2, LOG_ERROR = 4 };
+enum { CMP_DEVICE = 1, CMP_APP = 2 };
+static const char *const s_log_components[] = { "", "CmpDevice", "CmpApp" };
+static struct { uint32_t time, cmp, severity; char text[96]; } s_log[MAX_LOG];
+static uint32_t s_log_count;
+
+static void device_log(uint32_t cmp, uint32_t severity, const char *format, const char *name)
+{
+    s_log[s_log_count % MAX_LOG].time = (uint32_t)time(NULL);
+    s_log[s_log_count % MAX_LOG].cmp = cmp;
+    s_log[s_log_count % MAX_LOG].severity = severity;
+    snprintf(s_log[s_log_count++ % MAX_LOG].text, sizeof s_log[0].text, format, name);
+}
+
+/* Log 5/1: the entries after the handle (tag 2; without it those from the time of tag 3), oldest first, each a
+ * tag 0x81 (handle 1, time 2, tag 3: component, class, error id, info id, text 4), then the end (21). */
+static void log_entries(const request *rq, reply *rp)
+{
+    span after = find_tag(rq->content, 2), from = find_tag(rq->content, 3);
+    uint32_t handle = after.p ? get_u32(&after) : 0, since = get_u32(&from);
+    for (uint32_t i = s_log_count > MAX_LOG ? s_log_count - MAX_LOG : 0; i < s_log_count; i++)
+    {
+        if (i + 1 <= handle || (!after.p && s_log[i % MAX_LOG].time < since))
+            continue;
+        uint32_t t = begin_tag(rp, 0x81);
+        put_u32_tag(rp, 1, i + 1);
+        put_u32_tag(rp, 2, s_log[i % MAX_LOG].time);
+        uint32_t c = begin_tag(rp, 3);
+        put_u32(rp, s_log[i % MAX_LOG].cmp);
+        put_u32(rp, s_log[i % MAX_LOG].severity);
+        put_u32(rp, 0);
+        put_u32(rp, 0);
+        end_tag(rp, c);
+        put_string_tag(rp, 4, s_log[i % MAX_LOG].text);
+        end_tag(rp, t);
+    }
+    put_u16_tag(rp, TAG_ERROR, 21);
+}
+
+/* Log 5/2: the names of the components (tags 5), in the order asked. */
+static void log_components(const request *rq, reply *rp)
+{
+    span s = rq->content, content;
+    uint32_t id;
+    while (next_tag(&s, &id, &content))
+    {
+        uint32_t cmp = get_u32(&content);
+        if (id == 5)
+            put_string_tag(rp, 5, cmp <= CMP_APP ? s_log_components[cmp] : "");
+    }
+}
+
 /* Device 1/1: the identification, compared with what the caller expects. */
 static void device_identify(const request *rq, reply *rp)
 {
@@ -629,6 +686,8 @@ static void device_identify(const request *rq, reply *rp)
         error = E_VERSION_MISMATCH;
     if (expected.p && error == E_OK)
         s_state.flags = version == VERSION_MONITORING_2 ? 2 : 0;
+    if (error != E_OK)
+        device_log(CMP_DEVICE, LOG_WARNING, "Identification refused: another device was expected", NULL);
     put_u16_tag(rp, 5, error);
 }
 
@@ -639,6 +698,7 @@ static void device_login(const request *rq, reply *rp)
     (void)rq;
     if (!s_state.session)
         s_state.session = s_state.next_session++;
+    device_log(CMP_DEVICE, LOG_INFO, "Login", NULL);
     uint32_t t = begin_tag(rp, 130);
     put_u16_tag(rp, 32, E_OK);
     put_u32_tag(rp, 33, s_state.session);
@@ -651,6 +711,7 @@ static void device_logout(const request *rq, reply *rp)
 {
     (void)rq;
     s_state.session = 0;
+    device_log(CMP_DEVICE, LOG_INFO, "Logout", NULL);
     put_u16_tag(rp, 1, E_OK);
 }
 
@@ -726,6 +787,7 @@ static void app_create(const request *rq, reply *rp)
             s_state.apps[i]->state = APP_STOP;
         }
     }
+    device_log(CMP_APP, error ? LOG_ERROR : LOG_INFO, error ? "Application '%s' not created" : "Application '%s' created", name);
     put_u16_tag(rp, 1, error);
 }
 
@@ -743,6 +805,7 @@ static void app_delete(const request *rq, reply *rp)
             s_state.apps[i] = NULL;
             error = E_OK;
         }
+    device_log(CMP_APP, error ? LOG_WARNING : LOG_INFO, error ? "Application '%s' to delete not found" : "Application '%s' deleted", name);
     uint32_t t = begin_tag(rp, 129);
     put_u16_tag(rp, 1, error);
     end_tag(rp, t);
@@ -761,6 +824,7 @@ static void app_download(const request *rq, reply *rp)
     get_number(&prepare, 2, 1);
     if (!app)
     {
+        device_log(CMP_APP, LOG_ERROR, "Download refused: no application logged in", NULL);
         uint32_t t = begin_tag(rp, 72); /* the count of errors, then the errors */
         put_u16(rp, 1);
         put_u16(rp, E_INVALID_SESSION);
@@ -774,6 +838,7 @@ static void app_download(const request *rq, reply *rp)
         memset(app->data, 0, sizeof app->data);
         app->nforces = app->nbreakpoints = 0;
         app->state = APP_STOP;
+        device_log(CMP_APP, LOG_INFO, "Download of application '%s'", app->name);
     }
     /* The code of the POUs (node 136: each in node 137, its location in tag 70: area, offset; its code in
      * tag 64: the count of bytes, the bytes), kept in the application's areas. */
@@ -867,7 +932,10 @@ static void app_set_state(const request *rq, reply *rp, uint32_t state)
 {
     app_t *app = request_app(rq);
     if (app)
+    {
         app->state = state;
+        device_log(CMP_APP, LOG_INFO, state == APP_RUN ? "Application '%s' started" : "Application '%s' stopped", app->name);
+    }
     put_u16_tag(rp, 117, app ? E_OK : E_INVALID_SESSION);
 }
 
@@ -3362,6 +3430,8 @@ static const struct
     { 11, 1, device_scan }, /* part 097: the scan of the device's modules, then the scans before it */
     { 12, 1, um_upload },
     { 12, 2, um_download },
+    { 5, 1, log_entries },
+    { 5, 2, log_components },
 };
 
 /* ---- Sending a request: answered at once into the caller's reply buffer. */

@@ -177,6 +177,35 @@ namespace Program.Tests
             Assert.False(warnings.Checked);
         }
 
+        /// <summary>Update of the Log page shown (a toggle: checked, then its action); the rows (text|component|time) once
+        /// one starts with the text awaited.</summary>
+        private static string[] UpdateLog(DeviceCommunicationEditor editor, string stAwaited)
+        {
+            BindingFlags flags = BindingFlags.Instance | BindingFlags.NonPublic;
+            LoggerPage page = (LoggerPage)typeof(DeviceCommunicationEditor).GetField("_loggerEntries", flags).GetValue(editor);
+            ((TabControl)page.Parent.Parent).SelectedTab = (TabPage)page.Parent;
+            TD.SandBar.ButtonItem update = (TD.SandBar.ButtonItem)typeof(LoggerPage).GetField("_LoggerUpdateButton", flags).GetValue(page);
+            update.Checked = true;
+            update.PerformClick();
+            PELTELOR.ElreVia.Controls.Controls.ITreeTableNode rows = ((PELTELOR.ElreVia.Controls.Controls.ITreeTableModel)typeof(LoggerPage).GetField("_loggerModel", flags).GetValue(page)).Sentinel;
+            Func<string[]> texts = () => Enumerable.Range(0, rows.ChildCount).Select(i => rows.GetChild(i)).Select(n => n.GetValue(2) + "|" + n.GetValue(3) + "|" + n.GetValue(1)).ToArray();
+            Pump(() => texts().Any(r => r.StartsWith(stAwaited)), 5000);
+            return texts();
+        }
+
+        [Fact]
+        public void LogPageUpdateListsWhatTheDeviceRecorded()
+        {
+            Guid plc = AddPlc();
+            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_project.Handle, plc);
+            ((IDeviceObject)mo.Object).CommunicationSettings.Gateway = _gateway.GatewayGuid;
+            ((IDeviceObject)mo.Object).CommunicationSettings.Address = _gateway.Driver.CreateDeviceAddress("0001");
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+            CreateApplicationOnDevice(plc);
+
+            Assert.Contains(UpdateLog(Open(plc), "Application 'Application' created|CmpApp|"), r => r.StartsWith("Application 'Application' created|CmpApp|" + DateTime.Now.ToString("dd.MM.yyy")));
+        }
+
         [Fact]
         public void FilesPageDownloadsAFileThatIsListedAndUploadsItBackEqual()
         {

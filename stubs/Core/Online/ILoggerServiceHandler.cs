@@ -26,11 +26,11 @@ namespace PELTELOR.ElreVia.Core.Online
         DeviceTimeTicks,
         PlcDependentTime,
         TargetTimeOffset,
-        Absolute,
-        AbsoluteMsec,
         MicroSeconds,
         MilliSeconds,
-        NanoSeconds
+        NanoSeconds,
+        Absolute = PlcDependentTime, // seconds since 1970, as 130 shows a date and time
+        AbsoluteMsec = DeviceTimeMs // milliseconds since 1970
     }
 
     public interface ILoggerEntries {
