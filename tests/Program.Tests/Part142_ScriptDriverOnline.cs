@@ -499,21 +499,22 @@ namespace Program.Tests
             Assert.Equal(new[] { "PLC_PRG.a2D[1,2]", "PLC_PRG.a2D[2,3]", "PLC_PRG.aPts[1].x", "PLC_PRG.aPts[0].x" }, refs.Select(r => r.WatchExpression.ToString()).ToArray());
         }
 
-        /// <summary>A subrange variable and one of an alias of a subrange hold, read and write their base type (they showed ???).</summary>
+        /// <summary>A subrange variable, one of an alias of a subrange and an array's element of a subrange hold, read and write
+        /// their base type (they showed ???).</summary>
         [Fact]
         public void SubrangeVariablesTakeTheirInitialValuesAndAreWrittenAndRead()
         {
             _project.Add(new Guid("{661FEE33-9787-4975-9672-A21A5E4D3FB2}"), _project.Application, "T_Level", "TYPE T_Level : INT(0..100); END_TYPE\n");
-            _project.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\n\trng : INT(0..100) := 33;\n\tlvl : T_Level := 50;\nEND_VAR\n");
+            _project.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\n\trng : INT(0..100) := 33;\n\tlvl : T_Level := 50;\n\taRng : ARRAY[0..1] OF INT(0..9) := [3, 4];\nEND_VAR\n");
             List<string> texts = RunScript(AddLocalGateway() +
                 "app = online.create_online_application(proj.find('Application', True)[0])\n" +
                 "app.login(OnlineChangeOption.Never, True)\n" +
                 "app.set_prepared_value('PLC_PRG.lvl', '7')\n" +
                 "app.write_prepared_values()\n" +
-                "print(app.read_value('PLC_PRG.rng'), app.read_value('PLC_PRG.lvl'))\n" +
+                "print(app.read_value('PLC_PRG.rng'), app.read_value('PLC_PRG.lvl'), app.read_value('PLC_PRG.aRng[1]'))\n" +
                 "app.logout()\n");
 
-            Assert.Equal(new[] { "33 7" }, texts.ToArray());
+            Assert.Equal(new[] { "33 7 4" }, texts.ToArray());
         }
 
         /// <summary>An array of arrays takes its initialization "[[1, 2, 3], [4, 5, 6]]" (it stayed zero), and an element at a

@@ -230,9 +230,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                 LayoutVariable(stPath, variable, ((DeclaredSignature)typeSignature).DeclaredType, nDepth + 1, stInitial);
                 return;
             }
-            else if (arrayType != null && nDepth < 8 && (TypeSignature(arrayType.Base) != null || arrayType.Base is IArrayType))
+            else if (arrayType != null && nDepth < 8 && (TypeSignature(arrayType.Base) != null || arrayType.Base is IArrayType || arrayType.Base is ISubrangeType2))
             {
-                // An array of structures (function blocks, enumerations, aliases, arrays): each element laid out as its type,
+                // An array of structures (function blocks, enumerations, aliases, arrays, subranges): each element laid out as its type,
                 // with its value of the array's initialization "[a, b]".
                 List<string> inits = stInitial != null ? Parser(stInitial).ParseArrayInitialization() : null;
                 int i = 0;
