@@ -107,26 +107,28 @@ namespace PELTELOR.ElreVia.LanguageModelUtilities
         /// the ':' is declared (counted as a write, the declaration of the name); the other names are
         /// reads, those before ':=' writes. Each use names the object declaring it: the object of the
         /// text or the nearest object above it with a declaration of the name, else any object of the
-        /// search but a POU with one (a global variable list). A name after '.' is a use of a member, of
+        /// project but a POU with one (a global variable list). A name after '.' is a use of a member, of
         /// no object's variable of that name: it names none, but after the name of an object declaring it
-        /// (GVL.x, PLC_PRG.x) that object.
+        /// (GVL.x, PLC_PRG.x) or typing the variable before it (fb1.x of fb1 : FB) that object.
         /// </summary>
         internal IList<ICrossReferenceNode> Collect(int nProjectHandle, IEnumerable<Guid> objectGuids, Func<string, bool> match, CrossRefSearchType type)
         {
-            List<CrossReferenceNode> nodes = new List<CrossReferenceNode>();
+            List<CrossReferenceNode> all = new List<CrossReferenceNode>();
             if (nProjectHandle < 0)
                 return new List<ICrossReferenceNode>();
-            foreach (Guid guid in objectGuids)
+            // All objects: a name used in the searched ones may be declared in another (a GVL, a function block).
+            foreach (Guid guid in SystemInstances.ObjectMgr.GetAllObjects(nProjectHandle))
             {
                 IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToRead(nProjectHandle, guid);
                 IFindReplace fr = mo != null ? mo.Object as IFindReplace : null;
                 if (fr == null)
                     continue;
                 foreach (SearchableTextBlock block in fr.GetSearchableTextBlocks() ?? new SearchableTextBlock[0])
-                    Scan(nProjectHandle, guid, block, match, nodes);
+                    Scan(nProjectHandle, guid, block, match, all);
             }
+            List<CrossReferenceNode> nodes = objectGuids.SelectMany(g => all.Where(n => n.PositionGuid == g)).ToList();
             foreach (CrossReferenceNode node in nodes)
-                node.ObjectGuid = node.IsMember ? QualifyingObject(nProjectHandle, node, nodes) : DeclaringObject(nProjectHandle, node, nodes);
+                node.ObjectGuid = node.IsMember ? QualifyingObject(nProjectHandle, node, all) : DeclaringObject(nProjectHandle, node, all);
             return nodes.Where(n => type != CrossRefSearchType.Declarations || n.IsDeclaration).Cast<ICrossReferenceNode>().ToList();
         }
 
@@ -169,11 +171,16 @@ namespace PELTELOR.ElreVia.LanguageModelUtilities
             }
         }
 
-        /// <summary>The object that declares the member and has the name before its '.'; none else.</summary>
+        /// <summary>The object that declares the member and has the name before its '.', or is the type of the variable of that
+        /// name in the object of the use (fb1.x of fb1 : FB); none else.</summary>
         private static Guid QualifyingObject(int nProjectHandle, CrossReferenceNode node, List<CrossReferenceNode> nodes)
         {
+            IPreCompileContext context;
+            ISignature signature = node.Qualifier != null ? SystemInstances.LanguageModelMgr.FindSignature(node.PositionGuid, out context) : null;
+            IVariable instance = signature != null ? signature[node.Qualifier] : null;
+            string stType = instance != null && instance.Type != null ? instance.Type.ToString() : null;
             CrossReferenceNode declaration = nodes.FirstOrDefault(n => n.IsDeclaration && string.Equals(n.Name, node.Name, StringComparison.OrdinalIgnoreCase)
-                && string.Equals(SystemInstances.ObjectMgr.GetMetaObjectStub(nProjectHandle, n.PositionGuid).Name, node.Qualifier, StringComparison.OrdinalIgnoreCase));
+                && new[] { node.Qualifier, stType }.Contains(SystemInstances.ObjectMgr.GetMetaObjectStub(nProjectHandle, n.PositionGuid).Name, StringComparer.OrdinalIgnoreCase));
             return declaration != null ? declaration.PositionGuid : Guid.Empty;
         }
 

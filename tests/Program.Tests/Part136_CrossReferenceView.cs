@@ -126,6 +126,32 @@ namespace Program.Tests
             Assert.Equal("x := 1;\ntotal := total + 1;", ((ISTImplementationObject)pou.Implementation).TextDocument.Text);
         }
 
+        /// <summary>Browsing a name in PLC_PRG where it is a member used through an instance (fb1.counter) gives the row the
+        /// member's type and scope (they were empty: the function block declaring it was not looked at, nor fb1's type),
+        /// also where the view's history holds the name already (the program ended in a stack overflow).</summary>
+        [Fact]
+        public void BrowsingAMemberUsedThroughAnInstanceGivesItsTypeAndScope_AlsoForANameOfTheHistory()
+        {
+            Guid prg = _project.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\n\tfb1 : FB;\nEND_VAR\n");
+            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_project.Project.Handle, prg);
+            ((ISTImplementationObject)((IPOUObject)mo.Object).Implementation).TextDocument.Text = "fb1.counter := 2;";
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+            ICommand view = SystemInstances.Engine.CommandManager.GetCommand(ViewCommand);
+            view.ExecuteBatch(view.CreateBatchArguments());
+            Control crossRefView = _frame.ActiveView.Control;
+            System.Reflection.MethodInfo show = crossRefView.GetType().GetMethod("ShowCrossReferences");
+            foreach (string st in new[] { "counter", "x" })
+            {
+                show.Invoke(crossRefView, new object[] { st, _project.Read(_fb) });
+                ClickTool(crossRefView, "Show");
+            }
+            show.Invoke(crossRefView, new object[] { "counter", _project.Read(_fb) });
+            show.Invoke(crossRefView, new object[] { "x", _project.Read(_fb) });
+            show.Invoke(crossRefView, new object[] { "counter", _project.Read(prg) });
+            ITreeTableNode root = ((TreeTableView)crossRefView.GetType().GetField("_treeTableView", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(crossRefView)).Model.Sentinel;
+            Assert.Equal(new[] { "Write INT FB" }, System.Linq.Enumerable.Range(0, root.ChildCount).Select(i => string.Join(" ", new[] { 2, 3, 4 }.Select(c => root.GetChild(i).GetValue(c)))));
+        }
+
         [Fact]
         public void RenameLeavesCommentsStringsAndLongerNamesAlone()
         {

@@ -1,6 +1,7 @@
 // Part of the stand-in for the platform: the TD.SandBar toolbar with buttons and combo boxes that the
 // parts' views put above their contents, built on Windows Forms' ToolStrip.
 using System;
+using System.Linq;
 using System.Windows.Forms;
 
 namespace TD.SandBar
@@ -123,7 +124,18 @@ namespace TD.SandBar
 
     public class ComboBoxItem : ToolbarItemBase
     {
-        private readonly ComboBox _comboBox = new ComboBox();
+        private readonly ComboBox _comboBox = new HostedComboBox();
+
+        /// <summary>A selection that the removal of an item moves raises no SelectedIndexChanged, as in the Windows combo box
+        /// (Mono's raises it, which 136's name history took for a new choice, again and again: a stack overflow).</summary>
+        private class HostedComboBox : ComboBox
+        {
+            protected override void OnSelectedIndexChanged(EventArgs e)
+            {
+                if (!new System.Diagnostics.StackTrace().GetFrames().Any(f => f.GetMethod().Name == "RemoveAt" && f.GetMethod().DeclaringType == typeof(ObjectCollection)))
+                    base.OnSelectedIndexChanged(e);
+            }
+        }
 
         public int ControlHeight { get; set; }
 
