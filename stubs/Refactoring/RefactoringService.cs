@@ -61,6 +61,10 @@ namespace PELTELOR.ElreVia.Refactoring
             // A keyword or a word that nothing declares is no name to rename.
             if (!nodes.Any(n => n.IsDeclaration))
                 throw new ArgumentException(string.Format("'{0}' is no declared identifier.", stOldName));
+            // A name that the declaring object declares already would make two variables one (and Undo both the old one).
+            if (crossRefs.Collect(nProjectHandle, SystemInstances.ObjectMgr.GetAllObjects(nProjectHandle), st => string.Equals(st, stNewName, StringComparison.OrdinalIgnoreCase),
+                CrossRefSearchType.AllReferences).Any(n => n.IsDeclaration && nodes.Any(o => o.IsDeclaration && o.ObjectGuid == n.ObjectGuid)))
+                throw new ArgumentException(string.Format("'{0}' is declared there already.", stNewName));
             RenameVariableOperation operation = new RenameVariableOperation(stOldName, stNewName);
             RefactoringExecutionPerformerEventArgs args = new RefactoringExecutionPerformerEventArgs(new RenameRefactoring.MultiRefactoringOperation(operation));
             int nChanged = 0;

@@ -234,9 +234,10 @@ namespace Program.Tests
         {
             Guid fb2 = _project.AddPou("FB2", "FUNCTION_BLOCK FB2\nVAR\nEND_VAR\n");
             Guid property = _project.Add(PropertyFactory, fb2, "Counter", Guid.Empty.ToString(), "PROPERTY Counter : INT", LanguageObjectProject.StFactory.ToString());
-            Guid prg = _project.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\n\tcounter : INT;\nEND_VAR\n");
+            Guid prg = _project.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\n\tcounter : INT;\n\tsum : INT;\nEND_VAR\n");
             ICommand rename = SystemInstances.Engine.CommandManager.GetCommand(RenameCommand);
             Assert.Throws<ArgumentException>(() => rename.ExecuteBatch(new[] { "counter", "1bad", _fb.ToString() }));
+            Assert.Throws<ArgumentException>(() => rename.ExecuteBatch(new[] { "counter", "sum", prg.ToString() }));
 
             rename.ExecuteBatch(new[] { "counter", "total", _fb.ToString() });
             IPOUObject pou = (IPOUObject)_project.Read(_fb).Object;
