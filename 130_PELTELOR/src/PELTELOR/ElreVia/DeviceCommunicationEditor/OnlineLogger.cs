@@ -291,6 +291,10 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
             {
                 return true;
             }
+            catch (System.NotImplementedException) // Mono has no MemoryFailPoint: nothing to probe
+            {
+                return false;
+            }
             finally
             {
                 if (memoryFailPoint != null)
