@@ -316,6 +316,63 @@ namespace Program.Tests
             Assert.Equal("Fill_active", ((ISFCStep)Root(pou).GetElement(0)).MainAction.Value.Value);
         }
 
+        /// <summary>A double-click on a transition named by an identifier that has no transition object opens Add Object,
+        /// whose Open adds the transition under the POU; one whose text is an expression opens nothing.</summary>
+        [Fact]
+        public void DoubleClickOnATransitionNamedByAnIdentifierAddsItsTransition_AnExpressionAddsNone()
+        {
+            Guid pou = _ef.P.Add(LanguageObjectProject.PouFactory, _ef.P.Application, "P", Guid.Empty.ToString(), SfcFactory.ToString(), string.Empty, "PROGRAM P\nVAR\n\txa : BOOL;\nEND_VAR\n", "0");
+            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_ef.P.Project.Handle, pou);
+            ISFCElementFactory factory = (ISFCElementFactory)ComponentManager.Singleton.CreateInstance(ElementFactory);
+            ISFCSegment root = ((ISFCImplementationObject)((IPOUObject)mo.Object).Implementation).Root;
+            ISFCStep init = factory.CreateStep();
+            init.Name.Value.Value = "Init";
+            init.InitStep = true;
+            root.AppendElement(init);
+            foreach (string text in new[] { "T_Go", "xa AND xa" })
+            {
+                ISFCTransition trans = factory.CreateTransition();
+                trans.Name.Value.Value = text;
+                root.AppendElement(trans);
+            }
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+            IEditorView view = _ef.Open(pou);
+            GfxEdControl chart = Descendants(view.Control).OfType<GfxEdControl>().Single();
+            string[] dialogs = new string[0];
+            Form last = null;
+            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 200 };
+            timer.Tick += (s, e) =>
+            {
+                // Add Object: Transition, Open (Cancel where it stays open).
+                Form dialog = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal && f.Visible);
+                if (dialog == null)
+                    return;
+                if (dialog != last)
+                    dialogs = dialogs.Concat(new[] { dialog.GetType().Name }).ToArray();
+                foreach (ListView types in dialog.Controls.Find("_listView", true).Cast<ListView>())
+                    types.Items[0].Selected = true;
+                Button button = (Button)dialog.Controls.Find(dialog != last ? "_openButton" : "_cancelButton", true).Single();
+                last = dialog;
+                dialog.BeginInvoke((Action)button.PerformClick);
+            };
+            timer.Start();
+            try
+            {
+                PELTELOR.ElreVia.SFCEditor.SFCEditor editor = Descendants(view.Control).OfType<PELTELOR.ElreVia.SFCEditor.SFCEditor>().Single();
+                foreach (GfxCell cell in Cells(chart.Cells).OfType<PELTELOR.ElreVia.SFCEditor.SFCTransitionCell>().ToArray())
+                    typeof(PELTELOR.ElreVia.SFCEditor.SFCEditor).GetMethod("OnCellDoubleClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                        .Invoke(editor, new object[] { cell, EventArgs.Empty });
+                EditorFrame.Pump();
+            }
+            finally
+            {
+                timer.Dispose();
+            }
+            _ef.Frame.CloseView(view);
+            Assert.Equal(new[] { "AddObjectDialog" }, dialogs);
+            Assert.Equal(new[] { "T_Go" }, _ef.P.Children(pou));
+        }
+
         [Fact]
         public void StepRenamedInTheChartOfAReopenedProjectIsKept()
         {

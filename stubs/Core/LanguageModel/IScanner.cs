@@ -64,10 +64,10 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         /// <summary>A comma of its own (the SFC qualifier parameters ask for it); the stand-in scanner gives
         /// Operator for it.</summary>
         Comma = 1000,
-        /// <summary>A colon and a semicolon of their own (the SFC editor asks for them); the stand-in scanner
-        /// gives Operator for them.</summary>
-        Colon = 1001,
-        Semicolon = 1002,
+        /// <summary>The SFC editor's (part 118) names of what follows a transition's or an association's text that is
+        /// one identifier: the end of the text.</summary>
+        Colon = EndOfText,
+        Semicolon = EndOfText,
         // The data sources' (part 005) spellings of the literals.
         CharString = Char, Wide_Char = WChar, Wide_Char_String = WChar, Date_And_Time = DateAndTime, True = BOOLEAN, False = BOOLEAN, BCD = Integer,
         // The CANopen bus editor's (part 032) spellings: TRUE/FALSE, a typed literal (INT#5; the stand-in scanner gives
