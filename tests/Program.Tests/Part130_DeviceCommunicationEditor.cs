@@ -203,7 +203,12 @@ namespace Program.Tests
             SystemInstances.ObjectMgr.SetObject(mo, true, null);
             CreateApplicationOnDevice(plc);
 
-            Assert.Contains(UpdateLog(Open(plc), "Application 'Application' created|CmpApp|"), r => r.StartsWith("Application 'Application' created|CmpApp|" + DateTime.Now.ToString("dd.MM.yyy")));
+            DeviceCommunicationEditor editor = Open(plc);
+            Assert.Contains(UpdateLog(editor, "Application 'Application' created|CmpApp|"), r => r.StartsWith("Application 'Application' created|CmpApp|" + DateTime.Now.ToString("dd.MM.yyy")));
+            // The logger list names the logger shown: the device names none besides its standard one.
+            BindingFlags flags = BindingFlags.Instance | BindingFlags.NonPublic;
+            object page = typeof(DeviceCommunicationEditor).GetField("_loggerEntries", flags).GetValue(editor);
+            Assert.Equal(new[] { "<Standard logger>" }, ((TD.SandBar.ComboBoxItem)typeof(LoggerPage).GetField("_loggerComboBox", flags).GetValue(page)).Items.Cast<object>().Select(o => o.ToString()));
         }
 
         [Fact]

@@ -386,7 +386,6 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 				loggerInfoArray[0] = new LoggerInfo("", Strings.Logger_StandardLogger, false);
 				IDeviceObject3 device = _comEditor.GetDeviceObject(false) as IDeviceObject3;
 				IDeviceAddress address = device.CommunicationSettings.Address;
-				loggerInfoArray[loggerNames.Length] = new LoggerInfo("", "ElreVia-Logger", true);
 				for (int i = 0; i < loggerNames.Length; i++)
 				{
 					LoggerInfo li = new LoggerInfo(loggerNames[i], loggerNames[i], false);
