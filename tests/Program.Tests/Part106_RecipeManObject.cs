@@ -214,5 +214,37 @@ namespace Program.Tests
                 ((OnlineManager)SystemInstances.OnlineMgr).RemoveGateway(gateway.GatewayGuid);
             }
         }
+
+        /// <summary>Persistent Variables > Save Actual Values while logged in to an application with a visualization (whose
+        /// manager's memory lays the persistent variables out far in the device's data) stores their values the first time.</summary>
+        [Fact]
+        public void SaveActualValuesOfThePersistentVariablesBesideAVisualizationStoresTheirValues()
+        {
+            InstallRecipeLibrary();
+            string stVisu = Path.Combine(Path.GetTempPath(), "p106v" + Guid.NewGuid().ToString("N"));
+            PELTELOR.ElreVia.VisualElemRepository.IRepositorySource elements = Part137_VisualEditor.Elements.Install(stVisu, "Part106V", "VisuFbElemSimple");
+            IGateway gateway = null;
+            try
+            {
+                PELTELOR.ElreVia.VisualElemRepository.Profiles.VisualProfileManager profiles = (PELTELOR.ElreVia.VisualElemRepository.Profiles.VisualProfileManager)SystemInstances.Get(typeof(PELTELOR.ElreVia.VisualElemRepository.Profiles.IVisualizationProfileManager).FullName);
+                profiles.ActiveProfile = profiles.AvailableProfiles.Single(v => v.Name == "Part106V");
+                Add(new Guid("{C351E8A2-C063-47de-A429-EE0BED555955}"), _p.Application, "Visu1");
+                Guid pers = Add(new Guid("{509905c1-389c-4ab0-9409-f430cb10cffe}"), _p.Application, "PersistentVars");
+                Part109_GVLObject.SetText(_p.Project, pers, "VAR_GLOBAL PERSISTENT RETAIN\r\n\tnPers : INT := 7;\r\n\tbPers : BOOL := TRUE;\r\nEND_VAR");
+                gateway = Part061_Breakpoints.Login(_p);
+                Assert.Equal(0, ((PELTELOR.ElreVia.GVLObject.IPersistentGVLObject2)_p.Read(pers).Object).SaveActualValues());
+                IRecipeDefinitionObject definition = (IRecipeDefinitionObject)_p.Read(SystemInstances.ObjectMgr.GetAllObjects(_p.Project.Handle, "PersistentVariables").Single()).Object;
+                Assert.Equal(new[] { "7", "TRUE" }, definition.Recipes.Cast<IRecipe>().Single(r => r.Name == "PersVars").RecipeValues.Select(v => v.Value).ToArray());
+            }
+            finally
+            {
+                if (gateway != null)
+                {
+                    SystemInstances.OnlineMgr.GetApplication(_p.Application).Logout();
+                    ((OnlineManager)SystemInstances.OnlineMgr).RemoveGateway(gateway.GatewayGuid);
+                }
+                Part137_VisualEditor.Elements.Uninstall(stVisu, "Part106V", elements);
+            }
+        }
     }
 }
