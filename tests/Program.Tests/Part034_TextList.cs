@@ -213,8 +213,9 @@ namespace Program.Tests
         [Fact]
         public void TheTextlistCommandsMenuIsInTheMenuBarOnlyWhileATextListEditorIsInFront()
         {
-            // Its commands show in the menu bar only for a text list editor; the menu bar looks again every half second.
+            // Its commands show in the menu bar only for a text list editor, also as the window shows; the menu bar looks again every half second.
             ToolStripMenuItem menu = _frame.Frame.Menus.Single(m => m.Text == "Textlist Commands");
+            Assert.False(menu.Available);
             Func<bool> available = () => { for (int i = 0; i < 3; i++) EditorFrame.Pump(); return menu.Available; };
             Assert.False(available());
             Guid list;

@@ -52,10 +52,12 @@ namespace PELTELOR.ElreVia.Core.Views
             AddFileMenu();
             AddPropertiesMenu();
             AddWindowMenu();
-            // A category's menu is in the menu bar only while one of its items shows there (as the view in front decides).
+            // A category's menu is in the menu bar only while one of its items shows there (as the view in front decides),
+            // from the window's first showing on.
             Timer menuTimer = new Timer { Interval = 500 };
             menuTimer.Tick += (s, e) => ShowMenusWithItems();
             menuTimer.Start();
+            Load += (s, e) => ShowMenusWithItems();
             Disposed += (s, e) => menuTimer.Dispose();
             HelpKeyFilter helpKeyFilter = new HelpKeyFilter(this);
             Application.AddMessageFilter(helpKeyFilter);
@@ -629,7 +631,7 @@ namespace PELTELOR.ElreVia.Core.Views
         /// <summary>Opens the view of a factory (created by its TypeGuid); a view of it that is open already comes to the front.</summary>
         public IView OpenView(Guid factoryGuid, string stInstanceArgs)
         {
-            return OpenView(factoryGuid, stInstanceArgs, false);
+            return OpenView(factoryGuid, stInstanceArgs, true);
         }
 
         /// <summary>Opens the view of a factory; a new view comes to the front, an open one only with bActivate.</summary>
