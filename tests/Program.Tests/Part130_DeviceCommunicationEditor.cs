@@ -211,6 +211,21 @@ namespace Program.Tests
             Assert.Equal(new[] { "<Standard logger>" }, ((TD.SandBar.ComboBoxItem)typeof(LoggerPage).GetField("_loggerComboBox", flags).GetValue(page)).Items.Cast<object>().Select(o => o.ToString()));
         }
 
+        /// <summary>Update of a new device's Log page (no address yet), then the device chosen by Scan Network on the simple
+        /// page (which stores the device), then Update again lists the log.</summary>
+        [Fact]
+        public void LogPageUpdateAfterTheScanNetworkChoiceListsTheLog()
+        {
+            Guid plc = AddPlc();
+            DeviceCommunicationEditor editor = Open(plc);
+            UpdateLog(editor, "");
+            BindingFlags flags = BindingFlags.Instance | BindingFlags.NonPublic;
+            ((Control)typeof(SimpleComPage).GetField("_comboPlcs", flags).GetValue(editor.SimpleComPage)).Text = "[0001]";
+            typeof(SimpleComPage).GetMethod("SetActivePath", flags).Invoke(editor.SimpleComPage, null);
+
+            Assert.Contains(UpdateLog(editor, "Login|CmpDevice|"), r => r.StartsWith("Login|CmpDevice|"));
+        }
+
         [Fact]
         public void FilesPageDownloadsAFileThatIsListedAndUploadsItBackEqual()
         {

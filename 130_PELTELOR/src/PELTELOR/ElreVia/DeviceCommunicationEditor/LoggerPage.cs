@@ -178,12 +178,12 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 		public void Initialize(DeviceCommunicationEditor comEditor)
 		{
 			_comEditor = comEditor;
-			// Without ClassicComPage, active path changes are never seen and the model is not
-			// reset on them.
 			if (_comEditor.ClassicComPage != null)
 			{
 				_comEditor.ClassicComPage.ActivePathChanged += new ActivePathChangedEventHandler(OnActivePathChanged);
 			}
+			else if (_comEditor.SimpleComPage != null)
+				_comEditor.SimpleComPage.ActivePathChanged += new ActivePathChangedEventHandler(OnActivePathChanged);
 		}
 
 		private void OnActivePathChanged(object sender, EventArgs e)
@@ -374,6 +374,8 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 			{
 				_comEditor.ClassicComPage.ActivePathChanged -= new ActivePathChangedEventHandler(OnActivePathChanged);
 			}
+			else if (_comEditor.SimpleComPage != null)
+				_comEditor.SimpleComPage.ActivePathChanged -= new ActivePathChangedEventHandler(OnActivePathChanged);
 		}
 
 		private void OnLoggerModelDisconnected(object sender, EventArgs e)
