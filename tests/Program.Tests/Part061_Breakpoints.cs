@@ -584,7 +584,7 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void StepOverFromTheHaltAtTheFirstStatementHaltsAtTheNext()
+        public void StepOverFromTheHaltAtTheFirstStatementHaltsAtTheNext_FromTheLastAtTheEnd()
         {
             Guid pou = _f.P.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\nx : INT;\nEND_VAR\n");
             IEditorView editor = _f.Open(pou);
@@ -616,6 +616,12 @@ namespace Program.Tests
                 }
                 Assert.Equal(ApplicationState.Halted, application.ApplicationState);
                 Assert.Equal(1, Field<int>(arrow, "_nCurrentLine"));
+
+                // Step Over from the last statement halts at PLC_PRG's end, the arrow at its RETURN (it ran on to the next cycle).
+                new StepOverCommand().ExecuteBatch(new string[0]);
+                PumpUntil(() => Field<bool>(arrow, "_bImplicitReturn"));
+                Assert.Equal(ApplicationState.Halted, application.ApplicationState);
+                Assert.True(Field<bool>(arrow, "_bImplicitReturn"));
             }
             finally
             {

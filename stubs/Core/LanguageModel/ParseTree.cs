@@ -159,7 +159,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         public ISourcePosition Position { get; set; }
 
         /// <summary>The indices (in its POU's breakpoint list) of the positions that run next: the stand-in
-        /// runs the statements in their order, so the next one (none after the last).</summary>
+        /// runs the statements in their order, so the next one (after the last its end, where it has one).</summary>
         public int[] Successors { get; internal set; }
 
         /// <summary>The calls of the statement, in their order.</summary>
@@ -187,16 +187,17 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
     {
         private readonly List<IBreakpoint> m_breakpoints;
 
-        public BreakpointList(IEnumerable<IBreakpoint> breakpoints)
+        public BreakpointList(IEnumerable<IBreakpoint> breakpoints, IBreakpoint end = null)
         {
             m_breakpoints = breakpoints.ToList();
+            End = end;
             for (int i = 0; i < m_breakpoints.Count; i++)
                 if (m_breakpoints[i] is Breakpoint)
-                    ((Breakpoint)m_breakpoints[i]).Successors = i + 1 < m_breakpoints.Count ? new[] { i + 1 } : new int[0];
+                    ((Breakpoint)m_breakpoints[i]).Successors = i + 1 < m_breakpoints.Count || end != null ? new[] { i + 1 } : new int[0];
         }
 
         /// <summary>The position of the POU's end (its implicit return), where a step out of a call in its last
-        /// statement halts; null where it has none.</summary>
+        /// statement halts; null where it has none. Its index follows the statements'.</summary>
         public IBreakpoint End { get; internal set; }
 
         public IBreakpoint GetByCodePosition(int nOffset)
@@ -216,7 +217,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
         public IBreakpoint this[int nIndex]
         {
-            get { return m_breakpoints[nIndex]; }
+            get { return nIndex == m_breakpoints.Count && End != null ? End : m_breakpoints[nIndex]; }
         }
 
         /// <summary>The position whose source (its line, from its offset over its length) holds the given one; the end at its own.</summary>

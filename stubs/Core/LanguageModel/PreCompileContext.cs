@@ -361,10 +361,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                         breakpoints.Add(statement);
                     }
                     // Its end (the implicit return, coded after the last statement) stands at the end of its last line.
-                    BreakpointList list = new BreakpointList(breakpoints);
-                    if (lines.Length >= 3)
-                        list.End = new Breakpoint { Offset = nOffset, Position = new CodeSourcePosition(project.Handle, objectGuid, long.Parse(lines[lines.Length - 2]), (short)lines[lines.Length - 1].TrimEnd('\r', '\n').Length, 0) };
-                    return new CompiledPOU(new Signature(signature.Id, signature.Name, signature.POUType, 0), null) { BreakpointList = list };
+                    Breakpoint end = lines.Length < 3 ? null : new Breakpoint { Offset = nOffset, Position = new CodeSourcePosition(project.Handle, objectGuid, long.Parse(lines[lines.Length - 2]), (short)lines[lines.Length - 1].TrimEnd('\r', '\n').Length, 0) };
+                    return new CompiledPOU(new Signature(signature.Id, signature.Name, signature.POUType, 0), null) { BreakpointList = new BreakpointList(breakpoints, end) };
                 }
                 return null;
             }
