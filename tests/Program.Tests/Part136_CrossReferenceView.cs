@@ -22,6 +22,7 @@ namespace Program.Tests
     public class Part136_CrossReferenceView : IDisposable
     {
         private static readonly Guid ViewCommand = new Guid("{5ED0375D-1278-4af6-B4C8-29BEAFF95F43}");
+        private static readonly Guid BrowseCommand = new Guid("{2D499D13-AF93-43b4-AFDA-E98349935B51}");
         private static readonly Guid RenameCommand = new Guid("{3B7F1C52-8E0A-4D19-A6C4-5F2B9E8D1A73}");
         private static readonly Guid PropertyFactory = new Guid("{60a0a79c-2599-4f02-8d16-43fb48c0a702}");
 
@@ -150,6 +151,36 @@ namespace Program.Tests
             show.Invoke(crossRefView, new object[] { "counter", _project.Read(prg) });
             ITreeTableNode root = ((TreeTableView)crossRefView.GetType().GetField("_treeTableView", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(crossRefView)).Model.Sentinel;
             Assert.Equal(new[] { "Write INT FB" }, System.Linq.Enumerable.Range(0, root.ChildCount).Select(i => string.Join(" ", new[] { 2, 3, 4 }.Select(c => root.GetChild(i).GetValue(c)))));
+        }
+
+        /// <summary>The view's list filled while an editor is in front shows its column headers once the view is in front
+        /// (they were blank until Show), and Browse Cross References brings the open view to the front (it stayed behind).</summary>
+        [Fact]
+        public void AListFilledBehindAnEditorShowsItsHeaders_AndBrowseBringsTheOpenViewToTheFront()
+        {
+            ICommand view = SystemInstances.Engine.CommandManager.GetCommand(ViewCommand);
+            view.ExecuteBatch(view.CreateBatchArguments());
+            IView crossRefView = _frame.ActiveView;
+            EditorFrame.Pump();
+            IEditorView editor = _frame.OpenEditorView(SystemInstances.ObjectMgr.GetMetaObjectStub(_project.Project.Handle, _fb), Guid.Empty, null);
+            crossRefView.GetType().GetMethod("ShowCrossReferences").Invoke(crossRefView, new object[] { "counter", _project.Read(_fb) });
+            EditorFrame.Pump();
+            _frame.ActiveView = crossRefView;
+            EditorFrame.Pump();
+            // The header's top shows on screen (a blank one shows the list's background there).
+            ListView list = Descendants(crossRefView.Control).OfType<ListView>().Single();
+            using (System.Drawing.Bitmap shot = new System.Drawing.Bitmap(list.Width, 8))
+            {
+                using (System.Drawing.Graphics g = System.Drawing.Graphics.FromImage(shot))
+                    g.CopyFromScreen(list.PointToScreen(System.Drawing.Point.Empty), System.Drawing.Point.Empty, shot.Size);
+                Assert.NotEqual(list.BackColor.ToArgb(), shot.GetPixel(list.Width - 10, 4).ToArgb());
+            }
+
+            _frame.ActiveView = editor;
+            Editor("x := 1;").CaretPosition = 9;
+            ICommand browse = SystemInstances.Engine.CommandManager.GetCommand(BrowseCommand);
+            browse.ExecuteBatch(browse.CreateBatchArguments());
+            Assert.Same(crossRefView, _frame.ActiveView);
         }
 
         [Fact]

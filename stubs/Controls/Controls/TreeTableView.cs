@@ -34,8 +34,9 @@ namespace PELTELOR.ElreVia.Controls.Controls
             _listView.DragOver += (s, e) => OnDragOver(e);
             _listView.DragDrop += (s, e) => OnDragDrop(e);
             _listView.DragLeave += (s, e) => OnDragLeave(e);
-            // Mono's list leaves its header blank where the columns were made while it was hidden: made again once shown.
-            _listView.VisibleChanged += (s, e) => { if (_bColumnsWhileHidden && _listView.Visible) RebuildColumns(); };
+            // Mono's list leaves its header blank where it was laid out while hidden (columns made, rows filled, widths set):
+            // its columns made again (made while hidden) and the list laid out again once shown.
+            _listView.VisibleChanged += (s, e) => { if (_listView.Visible) { if (_bColumnsWhileHidden) RebuildColumns(); _listView.BeginUpdate(); _listView.EndUpdate(); } };
             Controls.Add(_listView);
             InitCells();
             Indent = 20;
