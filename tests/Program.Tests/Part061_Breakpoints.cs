@@ -390,7 +390,7 @@ namespace Program.Tests
                 Assert.True(application.IsLoggedIn);
                 Assert.False(login.Enabled);
                 RunOnApplication("app.set_prepared_value('PLC_PRG.x', '42')\napp.write_prepared_values()\n");
-                EditorFrame.Pump();
+                PumpUntil(() => Box(editor, "PLC_PRG.x").GetValueString() == "42"); // shared with the script's watch: read again after it
 
                 // The open editor shows the program's instance; the x that the line reads (not the one
                 // it writes) gets a watch box with the device's value.
@@ -905,7 +905,7 @@ namespace Program.Tests
                 login.ExecuteBatch(login.CreateBatchArguments());
                 Assert.True(Manager.GetBreakpoints(app).Single().IsEnabled);
                 RunOnApplication("app.set_prepared_value('PLC_PRG.x', '42')\napp.write_prepared_values()\n");
-                EditorFrame.Pump();
+                PumpUntil(() => Box(editor, "PLC_PRG.x").GetValueString() == "42"); // shared with the script's watch: read again after it
                 object monitoring = Field<object>(OnlineModeOf(editor.Panes[1]), "_inlineMonitoring");
                 System.Collections.IDictionary boxes = Field<System.Collections.IDictionary>(monitoring, "_offsetToWatchBox");
                 Assert.Equal(new[] { "42" }, boxes.Values.Cast<WatchBox>().Select(b => b.GetValueString()).ToArray());
@@ -983,9 +983,9 @@ namespace Program.Tests
         public void WriteForceAndUnforceOfTheFrameActOnTheValuesPreparedInTheEditor()
         {
             Guid app = NewerPlcApplication();
-            Guid pou = _f.P.Add(LanguageObjectProject.PouFactory, app, "PLC_PRG", Guid.Empty.ToString(), LanguageObjectProject.StFactory.ToString(), string.Empty, "PROGRAM PLC_PRG\nVAR\ncounter : DINT;\nflag : BOOL;\nEND_VAR\n", "0");
+            Guid pou = _f.P.Add(LanguageObjectProject.PouFactory, app, "PLC_PRG", Guid.Empty.ToString(), LanguageObjectProject.StFactory.ToString(), string.Empty, "PROGRAM PLC_PRG\nVAR\ncounter : DINT;\nflag : BOOL;\nlast : DINT;\nEND_VAR\n", "0");
             IEditorView editor = _f.Open(pou);
-            EditorFrame.Type(editor.Panes[1], "IF flag THEN counter := counter + 1; END_IF;");
+            EditorFrame.Type(editor.Panes[1], "IF flag THEN counter := counter + 1; END_IF;\nlast := counter;");
             _f.P.Project.ActiveApplication = app;
             IGateway gateway = Login(_f.P, false, "");
             Func<string, PELTELOR.ElreVia.Core.Commands.ICommand> command = stGuid => (PELTELOR.ElreVia.Core.Commands.ICommand)ComponentManager.Singleton.CreateInstance(new Guid(stGuid));
@@ -1016,7 +1016,9 @@ namespace Program.Tests
                 force.ExecuteBatch(new string[0]);
                 PumpUntil(() => Box(editor, "PLC_PRG.counter").GetValueString() == "7");
                 Assert.Equal("7", Box(editor, "PLC_PRG.counter").GetValueString());
-                Assert.True(Box(editor, "PLC_PRG.counter").IsForced());
+                // The second use of counter (last := counter) shows it forced too.
+                Assert.Equal(new[] { true, true }, Field<System.Collections.IDictionary>(Field<object>(OnlineModeOf(editor.Panes[1]), "_inlineMonitoring"), "_offsetToWatchBox")
+                    .Values.Cast<WatchBox>().Where(b => b.OnlineVarRef.Expression.ToString() == "PLC_PRG.counter").Select(b => b.IsForced()));
 
                 unforce.ExecuteBatch(new string[0]);
                 Assert.False(Box(editor, "PLC_PRG.counter").IsForced());

@@ -15,6 +15,21 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             if (type is IStringType)
                 WatchExpression = new StringVariableExpression(slot.InstancePath, type, WatchExpression.DataLocation(null));
             AddressInfo = new AbsoluteAddressInfo(CompileContext.DATA_AREA, slot.Offset, slot.Size);
+            _stPlace = applicationGuid + " " + slot.Offset + " " + slot.Size + " " + WatchExpression.Type.Class;
+        }
+
+        /// <summary>The variable's application, place and type class: every use of it in code is an equal var
+        /// ref, as 153 shares one online variable among equal var refs.</summary>
+        private readonly string _stPlace;
+
+        public override bool Equals(object obj)
+        {
+            return obj is VarRef && ((VarRef)obj)._stPlace == _stPlace;
+        }
+
+        public override int GetHashCode()
+        {
+            return _stPlace.GetHashCode();
         }
 
         /// <summary>The variable where it stands in a POU's code (inline monitoring): its place there and
