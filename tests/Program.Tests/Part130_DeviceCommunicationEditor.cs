@@ -220,6 +220,7 @@ namespace Program.Tests
             DeviceCommunicationEditor editor = Open(plc);
             UpdateLog(editor, "");
             BindingFlags flags = BindingFlags.Instance | BindingFlags.NonPublic;
+            ((TabControl)editor.SimpleComPage.Parent.Parent).SelectedTab = (TabPage)editor.SimpleComPage.Parent;
             ((Control)typeof(SimpleComPage).GetField("_comboPlcs", flags).GetValue(editor.SimpleComPage)).Text = "[0001]";
             typeof(SimpleComPage).GetMethod("SetActivePath", flags).Invoke(editor.SimpleComPage, null);
 

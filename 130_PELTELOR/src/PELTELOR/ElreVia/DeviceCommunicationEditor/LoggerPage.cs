@@ -211,6 +211,7 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 				_curOnlineDevice.AfterDeviceLogin -= onlineDevice_AfterDeviceLogin;
 				_curOnlineDevice = null;
 			}
+			_PLCGuid = Guid.Empty;
 		}
 		
 		private void RemoveEventCallbacks()
