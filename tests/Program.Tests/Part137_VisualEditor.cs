@@ -295,10 +295,10 @@ namespace Program.Tests
             TreeTableView grid = Descendants(((IView)view).Control).OfType<TreeTableView>().Single();
             Func<TreeTableViewNode, string> name = row => grid.Model.GetColumnRenderer(0).GetStringRepresentation(row, 0);
 
-            // The X cell as the screen shows it.
-            Rectangle cell = grid.RectangleToScreen(Rows(grid.Nodes).Single(row => name(row) == "X").GetBounds(1, CellBoundsPortion.Cell));
+            // The X cell as the screen shows it (measured each time: the menu bar may take a row more or less meanwhile).
             Func<string> shown = () =>
             {
+                Rectangle cell = grid.RectangleToScreen(Rows(grid.Nodes).Single(row => name(row) == "X").GetBounds(1, CellBoundsPortion.Cell));
                 using (Bitmap bmp = new Bitmap(cell.Width, cell.Height))
                 {
                     using (Graphics g = Graphics.FromImage(bmp))
