@@ -32,6 +32,10 @@ namespace PELTELOR.ElreVia.Core.Views
                 Icon = (System.Drawing.Icon)oem.GetValue(null, "Icon");
             Width = 1024;
             Height = 768;
+            // It opens at the screen's top-left corner: Mono places each new window 22 pixels further down and to the right,
+            // a dozen windows later past the screen's edge.
+            StartPosition = FormStartPosition.Manual;
+            Location = System.Drawing.Point.Empty;
             _viewArea.Dock = DockStyle.Fill;
             _sideArea.Dock = DockStyle.Fill;
             _split.Dock = DockStyle.Fill;
