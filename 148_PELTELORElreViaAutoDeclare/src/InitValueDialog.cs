@@ -67,6 +67,10 @@ namespace PELTELOR.ElreVia.AutoDeclare
 			}
 			if (pcc == null || string.IsNullOrEmpty(stType))
 				return;
+			// An alias is edited as its base type, the type of its signature's one variable of no name.
+			ISignature[] aliases = pcc.FindSignature(stType);
+			if (aliases != null && aliases.Length == 1 && aliases[0].GetFlag(SignatureFlag.Type) && aliases[0].All.Length == 1)
+				stType = aliases[0].All[0].Type.ToString();
 			NamedType type = new NamedType(stType);
 			IIdentifierInfo[] items = Common.GetEnumerationItems(pcc, Guid.Empty, type);
 			if (items != null)
@@ -92,7 +96,7 @@ namespace PELTELOR.ElreVia.AutoDeclare
 		/// <summary>The init value entered; empty where none.</summary>
 		internal string GetInitValue()
 		{
-			if (!_membersGrid.Visible)
+			if (_membersGrid.Rows.Count == 0)
 				return _valueComboBox.Text.Trim();
 			List<string> assignments = new List<string>();
 			foreach (DataGridViewRow row in _membersGrid.Rows)

@@ -83,11 +83,13 @@ namespace Program.Tests
         }
 
         /// <summary>Extends "...": the Input Assistant's data unit types are the application's structures (it listed
-        /// none: the page asks for the data unit kind, which no structure's signature had).</summary>
+        /// none: the page asks for the data unit kind, which no structure's signature had), not its aliases (an alias's
+        /// signature was a structure's).</summary>
         [Fact]
         public void ExtendsInputAssistantOffersTheStructuresOfTheApplication()
         {
             _p.Add(DutFactory, _p.Application, "ST_Point", "TYPE ST_Point :\nSTRUCT\n\tx : INT;\nEND_STRUCT\nEND_TYPE\n");
+            _p.Add(DutFactory, _p.Application, "T_Speed", "TYPE T_Speed : INT; END_TYPE\n");
             _p.AddObjectEntries(_p.Application);
             Find<CheckBox>("_extendsCheckBox").Checked = true;
             string[] offered = null;

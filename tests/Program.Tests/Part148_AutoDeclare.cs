@@ -124,6 +124,33 @@ namespace Program.Tests
             Assert.Contains(objects, o => o.StartsWith("Get [Application: FB1: Speed]"));
         }
 
+        /// <summary>Initialization "...": a structure's member value gives "(x := 7)" (the hidden value box's text was
+        /// taken), an alias of an enumeration offers the enumeration's values (a grid of one nameless row).</summary>
+        [Fact]
+        public void InitializationDialogGivesAStructuresMemberValues_AnAliasOfAnEnumerationOffersItsValues()
+        {
+            Guid dut = new Guid("{661FEE33-9787-4975-9672-A21A5E4D3FB2}");
+            _f.P.Add(dut, _f.P.Application, "ST_Point", "TYPE ST_Point :\nSTRUCT\n\tx : INT;\n\ty : INT;\nEND_STRUCT\nEND_TYPE\n");
+            _f.P.Add(dut, _f.P.Application, "E_Mode", "TYPE E_Mode :\n(Off, Run);\nEND_TYPE\n");
+            _f.P.Add(dut, _f.P.Application, "T_Mode", "TYPE T_Mode : E_Mode; END_TYPE\n");
+            IEditorView view = _f.Open(_f.P.AddPou("FB1", "FUNCTION_BLOCK FB1\nVAR\nEND_VAR\n"));
+            string stInit = null;
+            string[] values = null;
+            LeaveBodyLine(view, "pt := pt;", d =>
+            {
+                Field<ComboBox>(d, "_typeComboBox").Text = "ST_Point";
+                TaskEditorFrame.WithDialog("InitValueDialog", v => { Field<DataGridView>(v, "_membersGrid").Rows[0].Cells[2].Value = "7"; Field<Button>(v, "_okButton").PerformClick(); },
+                    () => Field<Button>(d, "_initializationButton").PerformClick());
+                stInit = Field<TextBox>(d, "_initializationTextBox").Text;
+                Field<ComboBox>(d, "_typeComboBox").Text = "T_Mode";
+                TaskEditorFrame.WithDialog("InitValueDialog", v => { values = Field<ComboBox>(v, "_valueComboBox").Items.Cast<string>().ToArray(); v.Close(); },
+                    () => Field<Button>(d, "_initializationButton").PerformClick());
+                Field<Button>(d, "_cancelButton").PerformClick();
+            });
+            Assert.Equal("(x := 7)", stInit);
+            Assert.Equal(new[] { "Off", "Run" }, values);
+        }
+
         [Fact]
         public void TurnedOffInSmartCoding_LeavingTheLineOpensNothing()
         {

@@ -670,12 +670,11 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             }
             else if (type != null)
             {
-                // An alias is a structure of one variable of no name, of its base type and with its initial value, as
-                // its readers (002, 064, 080, 123) take it.
+                // An alias is a type signature flagged as one (080, 106, 123 read Type, 064 and 080 Alias), of one variable of
+                // no name, of its base type and with its initial value (002, 064, 080, 123 read it), not a structure.
                 string stInitial = Accept(Operator.ASSIGN) ? ReadTextUntil(Operator.SEMICOLON, Operator.END_TYPE) : null;
                 signature._variables.Add(new DeclaredVariable(string.Empty, type, null, stInitial != null ? new TextExpression(stInitial) : null, null, new VarFlag[0]));
-                signature.POUType = Operator.STRUCT;
-                signature.Flags |= SignatureFlag.Type;
+                signature.Flags |= SignatureFlag.Type | SignatureFlag.Alias;
             }
             Accept(Operator.SEMICOLON);
             Accept(Operator.END_TYPE);

@@ -512,9 +512,9 @@ namespace PELTELOR.ElreVia.PLCopenXML
 
                 writer.WriteEndElement();
             }
-            else if (signature.POUType == Operator.STRUCT)
+            else if (signature.POUType == Operator.STRUCT || signature.GetFlag(SignatureFlag.Type))
             {
-                // A single member with an empty name is taken as a type alias, not as a struct.
+                // A single member with an empty name is taken as a type alias (a type signature flagged Type), not as a struct.
                 // Example: an alias of an INT array with an initial value writes only the array
                 // type here and hands the initial value back to the caller.
                 if (signature.All != null && signature.All.Length == 1 && string.IsNullOrEmpty(signature.All[0].Name))
