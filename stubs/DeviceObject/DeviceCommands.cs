@@ -151,9 +151,21 @@ namespace PELTELOR.ElreVia.DeviceObject
                 if (!device.GetInterfaces(ConnectorRole.Child).Intersect(free).Any())
                     throw new InvalidOperationException(string.Format("The device '{0}' can't be inserted under '{1}': no connector there takes it.", device.DeviceInfo.Name, parent.Name));
             }
-            Guid guid = SystemInstances.ObjectMgr.AddObject(nProjectHandle, parentGuid, Guid.NewGuid(), device, stName, nIndex);
-            new DeviceObjectFactory().ObjectCreated(nProjectHandle, guid);
-            return guid;
+            // One step of the undo manager: Undo takes back the device with its children, also the Library
+            // Administration that the reading of its new application puts in.
+            IUndoManager undoMgr = SystemInstances.ObjectMgr.GetUndoManager(nProjectHandle);
+            undoMgr.BeginCompoundAction("Add Device");
+            try
+            {
+                Guid guid = SystemInstances.ObjectMgr.AddObject(nProjectHandle, parentGuid, Guid.NewGuid(), device, stName, nIndex);
+                new DeviceObjectFactory().ObjectCreated(nProjectHandle, guid);
+                (SystemInstances.LanguageModelMgr as Core.LanguageModel.LanguageModelManager)?.ReadAddedObjects();
+                return guid;
+            }
+            finally
+            {
+                undoMgr.EndCompoundAction();
+            }
         }
 
         /// <summary>Runs add or insert from its arguments.</summary>

@@ -74,12 +74,16 @@ namespace Program.Tests
         [Fact]
         public void AddDeviceAddsThePlcWithPlcLogicAndApplication()
         {
+            int nObjects = SystemInstances.ObjectMgr.GetAllObjects(_project.Handle).Length;
             Guid plc = AddTopLevel("PLC", "4096", "1000 0001");
 
             Assert.StartsWith("PLC > Plc Logic > Application", Chain(plc));
             IDeviceObject device = Assert.IsAssignableFrom<IDeviceObject>(Read(plc).Object);
             Assert.Equal("1000 0001", device.DeviceIdentification.Id);
             Assert.Equal("Test PLC", device.DeviceInfo.Name);
+            // One Undo takes back the device with its children.
+            SystemInstances.ObjectMgr.GetUndoManager(_project.Handle).Undo();
+            Assert.Equal(nObjects, SystemInstances.ObjectMgr.GetAllObjects(_project.Handle).Length);
         }
 
         [Fact]
