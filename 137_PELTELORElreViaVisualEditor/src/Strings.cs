@@ -46,6 +46,7 @@ namespace PELTELOR.ElreVia.VisualEditor
 		internal static string AlignElements_Description { get { return Get("AlignElements_Description"); } }
 		internal static string DeleteElements_Description { get { return Get("DeleteElements_Description"); } }
 		internal static string PasteElements_Description { get { return Get("PasteElements_Description"); } }
+		internal static string DropElement_Description { get { return Get("DropElement_Description"); } }
 		internal static string ChangeProperties_Description { get { return Get("ChangeProperties_Description"); } }
 	}
 }

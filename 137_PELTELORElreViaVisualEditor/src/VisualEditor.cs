@@ -377,7 +377,8 @@ namespace PELTELOR.ElreVia.VisualEditor
 			Rectangle rect = Rectangle.Empty;
 			elem.GetRect(ref rect, false, false);
 			elem.Offset(pt.X - rect.X, pt.Y - rect.Y);
-			list.Add(elem);
+			// One step of the undo history, as a paste is.
+			PerformUndoActions(new IUndoableAction[] { new InsertElementsAction(this, new[] { elem }, new[] { list.Count }, false, Strings.DropElement_Description) }, true);
 			Select(elem, false);
 		}
 

@@ -412,6 +412,9 @@ namespace Program.Tests
             IVisualElem elem = Assert.Single(editor.SelectedElements);
             Assert.Equal(new Point(200, 150), Rect(elem).Location);
             Assert.Equal("VisuFbElemSimple", elem.InstanceName);
+            // The drop is one step of the editor's undo history.
+            editor.ExecuteStandardCommand(Undo);
+            Assert.DoesNotContain(elem, ((IVisualObject)editor.GetObjectToRead().Object).VisualElemList.Cast<IVisualElem>());
         }
 
         /// <summary>A rectangle dropped from the tool box belongs to the visualization: the text typed in its properties
