@@ -561,6 +561,8 @@ typedef struct
     uint8_t code_id[16], data_id[16];
     uint32_t state, op_state;
     uint8_t data[MAX_AREAS][AREA_SIZE];   /* the values of the application's variables, by data area */
+    uint8_t init[MAX_AREAS][AREA_SIZE];   /* and those that its download gave them, which a reset gives back */
+    int reset_login;           /* logged in still after a cold reset, which ended its session (153 goes on with 0) */
     int nforces;               /* the forced values: where, and the value they keep */
     struct { uint16_t area; uint32_t offset, size; uint8_t value[8]; } forces[MAX_FORCES];
     int nbreakpoints;          /* the breakpoints set: their code positions, their condition's byte code, hit count */
@@ -739,6 +741,7 @@ static void app_login(const request *rq, reply *rp)
     {
         if (!app->session)
             app->session = s_state.next_session++;
+        app->reset_login = 0;
         put_u32(rp, app->session);
         put(rp, app->code_id, 16);
         put(rp, app->data_id, 16);
@@ -747,11 +750,11 @@ static void app_login(const request *rq, reply *rp)
     end_tag(rp, t);
 }
 
-/* The application of a session. */
+/* The application of a session; session 0 names the one that a cold reset left logged in. */
 static app_t *find_session(uint32_t session)
 {
     for (int i = 0; i < MAX_APPS; i++)
-        if (s_state.apps[i] && session && s_state.apps[i]->session == session)
+        if (s_state.apps[i] && (session ? s_state.apps[i]->session == session : s_state.apps[i]->reset_login))
             return s_state.apps[i];
     return NULL;
 }
@@ -836,6 +839,7 @@ static void app_download(const request *rq, reply *rp)
         memcpy(app->code_id, prepare.p, 16);
         memcpy(app->data_id, prepare.p + 16, 16);
         memset(app->data, 0, sizeof app->data);
+        memset(app->init, 0, sizeof app->init);
         app->nforces = app->nbreakpoints = 0;
         app->state = APP_STOP;
         device_log(CMP_APP, LOG_INFO, "Download of application '%s'", app->name);
@@ -850,7 +854,10 @@ static void app_download(const request *rq, reply *rp)
         uint32_t area = get_number(&location, 2, 1), offset = get_u32(&location), size = get_u32(&code);
         uint8_t *bytes = id == 137 && code.p && size <= (uint32_t)(code.end - code.p) ? app_bytes(app, area, offset, size) : NULL;
         if (bytes)
+        {
             memcpy(bytes, code.p, size);
+            memcpy(app->init[area] + offset, code.p, size);
+        }
     }
     /* The application's information (node 129: name 6, version 7, author 3, description 5, profile 26,
      * build time 4). */
@@ -923,7 +930,7 @@ static void app_logout(const request *rq, reply *rp)
     span session = find_tag(rq->content, 0);
     app_t *app = session.p ? find_session(get_u32(&session)) : NULL;
     if (app)
-        app->session = 0;
+        app->session = app->reset_login = 0;
     put_u16_tag(rp, 1, app ? E_OK : E_INVALID_SESSION);
 }
 
@@ -958,6 +965,33 @@ static void app_start(const request *rq, reply *rp)
 static void app_stop(const request *rq, reply *rp)
 {
     app_set_state(rq, rp, APP_STOP);
+}
+
+/* Application 2/18: the reset of the application of the session (node 129: the option, tag 16, as 153 numbers
+ * them; the session, tag 17), the result in tag 117. Warm (0) and cold (1) stop it, release its forces and give
+ * its variables the values of its download (the stand-in compiler lays retain and persistent ones out with the
+ * others); a cold reset ends its session, and 153 goes on logged in with session 0. Origin (2) deletes it. */
+static void app_reset(const request *rq, reply *rp)
+{
+    span node = find_tag(rq->content, 129), option = find_tag(node, 16), session = find_tag(node, 17);
+    app_t *app = find_session(get_u32(&session));
+    uint16_t how = (uint16_t)get_number(&option, 2, 1);
+    put_u16_tag(rp, 117, app ? E_OK : E_INVALID_SESSION);
+    if (!app)
+        return;
+    device_log(CMP_APP, LOG_INFO, how == 2 ? "Application '%s' deleted" : "Application '%s' reset", app->name);
+    for (int i = 0; how == 2 && i < MAX_APPS; i++)
+        if (s_state.apps[i] == app)
+        {
+            free(app);
+            s_state.apps[i] = NULL;
+            return;
+        }
+    memcpy(app->data, app->init, sizeof app->data);
+    app->nforces = 0;
+    app->state = APP_STOP;
+    if (how == 1)
+        app->session = 0, app->reset_login = 1;
 }
 
 /* Runs byte code (ops of 153's ByteCmdCreator, its numbers and the values low byte first, the byte order
@@ -1349,9 +1383,14 @@ static void app_force_list(const request *rq, reply *rp)
     if (request_tag.end - request_tag.p >= 16)
         request_tag.p += 16; /* the data id */
     uint32_t first = get_u32(&request_tag);
+    if (!app)
+    {
+        put_u16_tag(rp, TAG_ERROR, E_INVALID_SESSION); /* the request's error, which ends 153's reading */
+        return;
+    }
     uint32_t t = begin_tag(rp, 129);
-    put_u16_tag(rp, 1, app ? E_OK : E_INVALID_SESSION);
-    for (int f = (int)first; app && f < app->nforces; f++)
+    put_u16_tag(rp, 1, E_OK);
+    for (int f = (int)first; f < app->nforces; f++)
     {
         uint32_t v = begin_tag(rp, 17);
         put_u16(rp, app->forces[f].area);
@@ -3377,6 +3416,7 @@ static const struct
     { 2, 5, app_download },
     { 2, 16, app_start },
     { 2, 17, app_stop },
+    { 2, 18, app_reset },
     { 2, 19, app_set_breakpoint },
     { 2, 20, app_status },
     { 2, 21, app_delete_breakpoint },
