@@ -90,7 +90,7 @@ namespace PELTELOR.ElreVia.AutoDeclare
 				_membersGrid.Rows.Add(member.OrgName, member.Type != null ? member.Type.ToString() : string.Empty, stValue ?? string.Empty);
 			}
 			_membersGrid.Visible = _membersGrid.Rows.Count > 0;
-			_valueComboBox.Visible = !_membersGrid.Visible;
+			_valueComboBox.Visible = _membersGrid.Rows.Count == 0;
 		}
 
 		/// <summary>The init value entered; empty where none.</summary>

@@ -124,8 +124,9 @@ namespace Program.Tests
             Assert.Contains(objects, o => o.StartsWith("Get [Application: FB1: Speed]"));
         }
 
-        /// <summary>Initialization "...": a structure's member value gives "(x := 7)" (the hidden value box's text was
-        /// taken), an alias of an enumeration offers the enumeration's values (a grid of one nameless row).</summary>
+        /// <summary>Initialization "...": a structure's member value gives "(x := 7)" (the value box's text was taken, and
+        /// the box was shown over the grid: both asked whether the grid was visible, false while the dialog isn't), an
+        /// alias of an enumeration offers the enumeration's values (a grid of one nameless row).</summary>
         [Fact]
         public void InitializationDialogGivesAStructuresMemberValues_AnAliasOfAnEnumerationOffersItsValues()
         {
@@ -136,10 +137,16 @@ namespace Program.Tests
             IEditorView view = _f.Open(_f.P.AddPou("FB1", "FUNCTION_BLOCK FB1\nVAR\nEND_VAR\n"));
             string stInit = null;
             string[] values = null;
+            bool bValueBoxOverTheGrid = true;
             LeaveBodyLine(view, "pt := pt;", d =>
             {
                 Field<ComboBox>(d, "_typeComboBox").Text = "ST_Point";
-                TaskEditorFrame.WithDialog("InitValueDialog", v => { Field<DataGridView>(v, "_membersGrid").Rows[0].Cells[2].Value = "7"; Field<Button>(v, "_okButton").PerformClick(); },
+                TaskEditorFrame.WithDialog("InitValueDialog", v =>
+                {
+                    bValueBoxOverTheGrid = Field<ComboBox>(v, "_valueComboBox").Visible;
+                    Field<DataGridView>(v, "_membersGrid").Rows[0].Cells[2].Value = "7";
+                    Field<Button>(v, "_okButton").PerformClick();
+                },
                     () => Field<Button>(d, "_initializationButton").PerformClick());
                 stInit = Field<TextBox>(d, "_initializationTextBox").Text;
                 Field<ComboBox>(d, "_typeComboBox").Text = "T_Mode";
@@ -148,6 +155,7 @@ namespace Program.Tests
                 Field<Button>(d, "_cancelButton").PerformClick();
             });
             Assert.Equal("(x := 7)", stInit);
+            Assert.False(bValueBoxOverTheGrid);
             Assert.Equal(new[] { "Off", "Run" }, values);
         }
 
