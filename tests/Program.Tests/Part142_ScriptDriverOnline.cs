@@ -462,22 +462,23 @@ namespace Program.Tests
             Assert.Equal(new[] { "41", "3", "41", "3" }, texts.ToArray());
         }
 
-        /// <summary>A variable of an alias type (TYPE T_Count : DINT) holds, reads and writes a DINT (it had no bytes of its own).</summary>
+        /// <summary>A variable of an alias type (TYPE T_Count : DINT) holds, reads and writes a DINT (it had no bytes of its own);
+        /// one without an initial value of its own starts with the alias's (it started with 0).</summary>
         [Fact]
         public void AnAliasTypesVariableTakesItsInitialValueAndIsWrittenAndRead()
         {
-            _project.Add(new Guid("{661FEE33-9787-4975-9672-A21A5E4D3FB2}"), _project.Application, "T_Count", "TYPE T_Count : DINT;\nEND_TYPE\n");
-            _project.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\n\tcnt : T_Count := 99;\nEND_VAR\n");
+            _project.Add(new Guid("{661FEE33-9787-4975-9672-A21A5E4D3FB2}"), _project.Application, "T_Count", "TYPE T_Count : DINT := 5;\nEND_TYPE\n");
+            _project.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\n\tcnt : T_Count := 99;\n\tcnt0 : T_Count;\nEND_VAR\n");
             List<string> texts = RunScript(AddLocalGateway() +
                 "app = online.create_online_application(proj.find('Application', True)[0])\n" +
                 "app.login(OnlineChangeOption.Never, True)\n" +
-                "print(app.read_value('PLC_PRG.cnt'))\n" +
+                "print(app.read_value('PLC_PRG.cnt'), app.read_value('PLC_PRG.cnt0'))\n" +
                 "app.set_prepared_value('PLC_PRG.cnt', '-5')\n" +
                 "app.write_prepared_values()\n" +
                 "print(app.read_value('PLC_PRG.cnt'))\n" +
                 "app.logout()\n");
 
-            Assert.Equal(new[] { "99", "-5" }, texts.ToArray());
+            Assert.Equal(new[] { "99 5", "-5" }, texts.ToArray());
         }
 
         /// <summary>The download gives the elements of an array, an enumeration and a structure the values of their

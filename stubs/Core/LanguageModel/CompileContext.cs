@@ -226,8 +226,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             }
             else if (typeSignature != null && ((DeclaredSignature)typeSignature).DeclaredType != null)
             {
-                // An alias is laid out as its base type.
-                LayoutVariable(stPath, variable, ((DeclaredSignature)typeSignature).DeclaredType, nDepth + 1, stInitial);
+                // An alias is laid out as its base type, with the alias's initial value where the variable gives none.
+                LayoutVariable(stPath, variable, ((DeclaredSignature)typeSignature).DeclaredType, nDepth + 1, stInitial ?? typeSignature.All.FirstOrDefault()?.Initial?.ToString());
                 return;
             }
             else if (arrayType != null && nDepth < 8 && (TypeSignature(arrayType.Base) != null || arrayType.Base is IArrayType || arrayType.Base is ISubrangeType2))
