@@ -165,20 +165,28 @@ namespace PELTELOR.ElreVia.LanguageModelUtilities
                 int nLine = Array.FindLastIndex(block.PositionOffsets, n => n <= tokens[i].Index);
                 if (nLine < 0)
                     continue;
+                // The text from the token before up to the '.' before this one: a qualifier, also with '^' (THIS^.x, SUPER^.x).
+                string stBefore = i > 0 ? block.Text.Substring(tokens[i - 1].Index, tokens[i].Index - 1 - tokens[i - 1].Index) : null;
                 nodes.Add(new CrossReferenceNode(nProjectHandle, guidObject, st, block.PositionIds[nLine],
                     (short)(tokens[i].Index - block.PositionOffsets[nLine]), bWrite ? AccessFlag.Write : AccessFlag.Read, bDeclaration)
-                    { IsMember = tokens[i].Index > 0 && block.Text[tokens[i].Index - 1] == '.', Qualifier = i > 0 && tokens[i - 1].Index + tokens[i - 1].Length == tokens[i].Index - 1 ? tokens[i - 1].Value : null });
+                    { IsMember = tokens[i].Index > 0 && block.Text[tokens[i].Index - 1] == '.', Qualifier = i > 0 && (stBefore == tokens[i - 1].Value || stBefore == tokens[i - 1].Value + "^") ? stBefore : null });
             }
         }
 
         /// <summary>The object that declares the member and has the name before its '.', or is the type of the variable of that
-        /// name in the object of the use (fb1.x of fb1 : FB); none else.</summary>
+        /// name in the object of the use (fb1.x of fb1 : FB), or is the block of the use (THIS^.x) or its base (SUPER^.x); none else.</summary>
         private static Guid QualifyingObject(int nProjectHandle, CrossReferenceNode node, List<CrossReferenceNode> nodes)
         {
-            IPreCompileContext context;
+            IPreCompileContext context = null;
             ISignature signature = node.Qualifier != null ? SystemInstances.LanguageModelMgr.FindSignature(node.PositionGuid, out context) : null;
             IVariable instance = signature != null ? signature[node.Qualifier] : null;
             string stType = instance != null && instance.Type != null ? instance.Type.ToString() : null;
+            // After THIS^ the block of the use (that of a method or an action, or its own body), after SUPER^ its base.
+            ISignature2 block = (signature != null && signature.ParentObjectGuid != Guid.Empty ? context.GetSignature(signature.ParentObjectGuid) : signature) as ISignature2;
+            if (block != null && string.Equals(node.Qualifier, "THIS^", StringComparison.OrdinalIgnoreCase))
+                stType = block.OrgName;
+            else if (block != null && block.BaseExpression != null && string.Equals(node.Qualifier, "SUPER^", StringComparison.OrdinalIgnoreCase))
+                stType = block.BaseExpression.ToString();
             CrossReferenceNode declaration = nodes.FirstOrDefault(n => n.IsDeclaration && string.Equals(n.Name, node.Name, StringComparison.OrdinalIgnoreCase)
                 && new[] { node.Qualifier, stType }.Contains(SystemInstances.ObjectMgr.GetMetaObjectStub(nProjectHandle, n.PositionGuid).Name, StringComparer.OrdinalIgnoreCase));
             return declaration != null ? declaration.PositionGuid : Guid.Empty;

@@ -207,6 +207,24 @@ namespace Program.Tests
             Assert.Contains("\tvelocity : INT;", ((ITextVarDeclObject)pou.Interface).TextDocument.Text);
         }
 
+        /// <summary>Rename renames a member written through THIS^ in a method of the block and through SUPER^ in a block
+        /// extending it (both were left: the name before '.' was taken as the qualifier, '^' none).</summary>
+        [Fact]
+        public void RenameRenamesAMemberAfterThisAndSuper()
+        {
+            Guid method = _project.Add(new Guid("{FE026DD4-7A8C-4957-8914-469AC267B966}"), _fb, "M_Start", Guid.Empty.ToString(), "METHOD M_Start : BOOL\n", LanguageObjectProject.StFactory.ToString());
+            Guid fb2 = _project.AddPou("FB2", "FUNCTION_BLOCK FB2 EXTENDS FB\nVAR\nEND_VAR\n");
+            foreach (Guid guid in new[] { method, fb2 })
+            {
+                IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_project.Project.Handle, guid);
+                ((ISTImplementationObject)((dynamic)mo.Object).Implementation).TextDocument.Text = guid == method ? "THIS^.counter := 0;" : "SUPER^.counter := 2;";
+                SystemInstances.ObjectMgr.SetObject(mo, true, null);
+            }
+            SystemInstances.Engine.CommandManager.GetCommand(RenameCommand).ExecuteBatch(new[] { "counter", "total", _fb.ToString() });
+            Assert.Equal("THIS^.total := 0;", ((ISTImplementationObject)((PELTELOR.ElreVia.MethodObject.IMethodObject)_project.Read(method).Object).Implementation).TextDocument.Text);
+            Assert.Equal("SUPER^.total := 2;", ((ISTImplementationObject)((IPOUObject)_project.Read(fb2).Object).Implementation).TextDocument.Text);
+        }
+
         /// <summary>Rename of a global variable chosen in its list: also its uses after the list's name and in an action.</summary>
         [Fact]
         public void RenameChosenInAGvlRenamesItsQualifiedUsesAndThoseInAnAction_AndBuildFindsThem()
