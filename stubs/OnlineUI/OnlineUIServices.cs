@@ -141,7 +141,8 @@ namespace PELTELOR.ElreVia.OnlineUI
         }
 
         /// <summary>An editor of a program or global variable list of the application shows its instance
-        /// (device-prefixed application name and its own), any other of its POUs and types the application (its
+        /// (device-prefixed application name and its own), of a program's action the program's with the action's name,
+        /// any other of its POUs and types the application (its
         /// device-prefixed name, as the breakpoint manager names a halt without an instance), any other object none.</summary>
         private static void SetOnline(IEditorView view, Guid applicationGuid, bool bOnline)
         {
@@ -164,6 +165,9 @@ namespace PELTELOR.ElreVia.OnlineUI
                     state.InstancePath = OnlineCommands.MultipleDownloadCommand.DevicePrefixedName(nHandle, objectMgr.GetMetaObjectStub(nHandle, applicationGuid));
                 if (signature != null && (signature.POUType == Operator.PROGRAM || signature.POUType == Operator.VAR_GLOBAL))
                     state.InstancePath += "." + signature.Name;
+                ISignature program = signature != null && signature.POUType == Operator.ACTION ? context.GetSignature(signature.ParentObjectGuid) : null;
+                if (program != null && program.POUType == Operator.PROGRAM)
+                    state.InstancePath += "." + program.Name + "." + signature.OrgName;
             }
             ((IHasOnlineMode)view).OnlineState = state;
         }

@@ -140,6 +140,43 @@ namespace Program.Tests
             }
         }
 
+        /// <summary>At Login a program's action shows the program as its instance ("PLC.Application" and no values before):
+        /// its editor's bar names it, and the program's variable and the global have their values.</summary>
+        [Fact]
+        public void AtLoginAProgramsActionShowsTheProgramAsItsInstanceWithValues()
+        {
+            Guid prg = _f.P.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\ny : INT;\nEND_VAR\n");
+            Part109_GVLObject.SetText(_f.P.Project, SystemInstances.ObjectMgr.AddObject(_f.P.Project.Handle, _f.P.Application, Guid.NewGuid(),
+                ((IObjectFactory)ComponentManager.Singleton.CreateInstance(Part109_GVLObject.GvlFactory)).Create(), "GVL", -1), "VAR_GLOBAL\ng_x : INT;\nEND_VAR\n");
+            IEditorView editor = _f.Open(SystemInstances.ObjectMgr.AddObject(_f.P.Project.Handle, prg, Guid.NewGuid(), ((IObjectFactory)ComponentManager.Singleton.CreateInstance(ActionFactory)).Create(), "Act", -1));
+            EditorFrame.Type(editor.Panes[0], "y := y; g_x := g_x;");
+            _f.P.Project.ActiveApplication = _f.P.Application;
+            IGateway gateway = Part061_Breakpoints.Login(_f.P, "app.logout()\n");
+            IOnlineApplication application = SystemInstances.OnlineMgr.GetApplication(_f.P.Application);
+            try
+            {
+                PELTELOR.ElreVia.Core.Commands.ICommand login = (PELTELOR.ElreVia.Core.Commands.ICommand)ComponentManager.Singleton.CreateInstance(new Guid("{3A1F6C20-8E4B-4D7A-9B52-0C6E1D2F3A41}"));
+                login.ExecuteBatch(login.CreateBatchArguments());
+                object monitoring = null;
+                for (int i = 0; i < 100 && !(monitoring is PELTELOR.ElreVia.IECTextEditor.InlineMonitoring && Boxes(monitoring).Count(b => b.GetValueString() == "0") == 2); i++)
+                {
+                    EditorFrame.Pump();
+                    Control body = editor.Panes[0];
+                    while (!(body is PELTELOR.ElreVia.OnlineUI.IHasOnlineMode) && body.Controls.Count > 0)
+                        body = body.Controls[0];
+                    monitoring = body.GetType().GetField("_inlineMonitoring", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(body);
+                }
+                Assert.Equal("PLC.Application.PLC_PRG.Act", ((PELTELOR.ElreVia.OnlineUI.IHasOnlineMode)editor).OnlineState.InstancePath);
+                Assert.Equal(new[] { "GVL.g_x 0", "PLC_PRG.y 0" }, Boxes(monitoring).Select(b => b.OnlineVarRef.Expression + " " + b.GetValueString()).OrderBy(e => e));
+            }
+            finally
+            {
+                if (application.IsLoggedIn)
+                    application.Logout();
+                ((OnlineManager)SystemInstances.OnlineMgr).RemoveGateway(gateway.GatewayGuid);
+            }
+        }
+
         static System.Collections.Generic.IEnumerable<PELTELOR.ElreVia.IECTextEditor.WatchBox> Boxes(object monitoring)
         {
             return ((System.Collections.IDictionary)monitoring.GetType().GetField("_offsetToWatchBox", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(monitoring)).Values.Cast<PELTELOR.ElreVia.IECTextEditor.WatchBox>();

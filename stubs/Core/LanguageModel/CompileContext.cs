@@ -404,10 +404,11 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                 DataSlot instance = FindSlot(stInstance);
                 signature = instance != null ? TypeSignature(instance.Variable.Type) : null;
             }
-            // A method of a function block instance ("PLC_PRG.c.Bump"): its code, whose names are those of the instance.
+            // A method of a function block instance ("PLC_PRG.c.Bump"), an action of a program ("PLC_PRG.Act"): its code,
+            // whose names are those of the instance.
             int nDot = stInstance.LastIndexOf('.');
             DataSlot owner = signature == null && nDot > 0 ? FindSlot(stInstance.Substring(0, nDot)) : null;
-            ISignature block = owner != null ? TypeSignature(owner.Variable.Type) : null;
+            ISignature block = owner != null ? TypeSignature(owner.Variable.Type) ?? GetSignature(owner.InstancePath) : null;
             if (block != null && (signature = GetSubSignatures(block.ObjectGuid).FirstOrDefault(m => (m.POUType == Operator.METHOD || m.POUType == Operator.ACTION) && string.Equals(m.OrgName, stInstance.Substring(nDot + 1), StringComparison.OrdinalIgnoreCase))) != null)
                 stInstance = stInstance.Substring(0, nDot);
             if (signature == null)
