@@ -541,6 +541,7 @@ namespace PELTELOR.ElreVia.CrossReferenceView
             IView view = Core.SystemInstances.Engine.Frame.OpenView(CrossReferenceViewFactory.TypeGuid, null);
             if (view != null)
             {
+                Core.SystemInstances.Engine.Frame.ActiveView = view;
                 CrossReferenceView pView = (CrossReferenceView)view;
                 if (pView != null)
                 {

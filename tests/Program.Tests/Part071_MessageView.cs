@@ -189,6 +189,21 @@ namespace Program.Tests
             }
         }
 
+        /// <summary>A message added with the Messages view open behind an editor leaves the editor in front.</summary>
+        [Fact]
+        public void AMessageAddedLeavesTheEditorInFrontOfTheOpenMessagesView()
+        {
+            using (EditorFrame f = new EditorFrame())
+            {
+                ICommand command = (ICommand)ComponentManager.Singleton.CreateInstance(GUID_VIEWMESSAGESCOMMAND);
+                command.ExecuteBatch(command.CreateBatchArguments());
+                IEditorView editor = f.Open(f.P.AddPou("Counter", "PROGRAM Counter\nVAR\nEND_VAR"));
+                SystemInstances.MessageStorage.AddMessage(new FilterCategory(), new Message("Part071 behind", Severity.Warning));
+                EditorFrame.Pump();
+                Assert.Same(editor, f.Frame.ActiveView);
+            }
+        }
+
         [Fact]
         public void WindowCloseWithTheMessagesInFrontClosesTheEditorNotTheView()
         {

@@ -19,7 +19,7 @@ namespace PELTELOR.ElreVia.Core.Views
         /// <summary>The view in front, or null.</summary>
         IView ActiveView { get; set; }
 
-        /// <summary>Opens the view of the factory with the given TypeGuid (or brings it to the front).</summary>
+        /// <summary>Opens the view of the factory with the given TypeGuid (or returns the open one).</summary>
         IView OpenView(Guid factoryGuid, string stInstanceArgs);
 
         /// <summary>The view and editor view factories of the loaded parts.</summary>

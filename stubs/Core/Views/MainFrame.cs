@@ -632,10 +632,10 @@ namespace PELTELOR.ElreVia.Core.Views
 
         private readonly List<ViewInfo> _views = new List<ViewInfo>();
 
-        /// <summary>Opens the view of a factory (created by its TypeGuid); a view of it that is open already comes to the front.</summary>
+        /// <summary>Opens the view of a factory (created by its TypeGuid); a view of it that is open already stays where it is.</summary>
         public IView OpenView(Guid factoryGuid, string stInstanceArgs)
         {
-            return OpenView(factoryGuid, stInstanceArgs, true);
+            return OpenView(factoryGuid, stInstanceArgs, false);
         }
 
         /// <summary>Opens the view of a factory; a new view comes to the front, an open one only with bActivate.</summary>
