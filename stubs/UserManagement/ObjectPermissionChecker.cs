@@ -10,6 +10,7 @@ using PELTELOR.ElreVia.Core.Objects;
 
 namespace PELTELOR.ElreVia.UserManagement
 {
+    // Its factory's type GUID, which scripts take for the object access type (the factory, declared first, is the type created by it).
     [TypeGuid("{C7083CF9-901C-4b35-B9F3-F3F3D148746C}")]
     public class ObjectPermissionCheckerFactory : IPermissionCheckerFactory
     {
@@ -26,6 +27,8 @@ namespace PELTELOR.ElreVia.UserManagement
         }
     }
 
+    // Its factory's type GUID, which scripts take for the object access type (the factory, declared first, is the type created by it).
+    [TypeGuid("{C7083CF9-901C-4b35-B9F3-F3F3D148746C}")]
     public class ObjectPermissionChecker : IObjectPermissionChecker
     {
         private static readonly Guid GUID_OBJECTACCESSPROPERTY = new Guid("{66E0AA87-603E-4e95-B7AC-DA3C4A099B35}");
@@ -56,8 +59,8 @@ namespace PELTELOR.ElreVia.UserManagement
             return new Guid(bytes);
         }
 
-        /// <summary>The state in the object's access property; resolved, one not specified is its parent's, and
-        /// granted at the top.</summary>
+        /// <summary>The state in the object's access property; resolved, one not specified is its parent's in the project
+        /// structure (a folder's objects have no parent object of their own there), and granted at the top.</summary>
         public PermissionState GetPermissionState(Guid groupId, Guid permissionId, bool bResolveEffective)
         {
             ObjectPermissionKind kind;
@@ -71,7 +74,8 @@ namespace PELTELOR.ElreVia.UserManagement
                     return prop.IsPermissionGranted(groupId, id) ? PermissionState.Granted : PermissionState.Denied;
                 if (!bResolveEffective)
                     break;
-                objectGuid = SystemInstances.ObjectMgr.GetMetaObjectStub(nProjectHandle, objectGuid).ParentObjectGuid;
+                IPSNode parent = SystemInstances.ObjectMgr.GetProjectStructure(nProjectHandle).FindNode(objectGuid, true).ParentNode;
+                objectGuid = parent != null ? parent.ObjectGuid : Guid.Empty;
             }
             return bResolveEffective ? PermissionState.Granted : PermissionState.NotSpecified;
         }

@@ -129,6 +129,27 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void ADenialOnAFolderHoldsForTheObjectsBelowIt()
+        {
+            List<string> texts = RunInProcess(ModifyDeniedToAnn.Replace("um = ", "f.create_folder('Sub')\nsub = proj.find('Sub', True)[0]\num = ") +
+                "print(um.get_object_permission(sub, ObjectPermissionKind.Modify).get_permission_state(um.groups.everyone_group, True, False))\n" +
+                "try:\n    sub.rename('Renamed')\nexcept Exception as e:\n    print(str(e))\n" +
+                "proj.close()\n");
+
+            Assert.Equal(new[] { "Denied", "You may not modify the object 'Sub'." }, texts.ToArray());
+        }
+
+        [Fact]
+        public void APermissionsTypeIsTheObjectAccessType()
+        {
+            List<string> texts = RunInProcess(ModifyDeniedToAnn +
+                "print(um.get_object_permission(f, ObjectPermissionKind.Modify).type == um.types.objectaccess)\n" +
+                "proj.close()\n");
+
+            Assert.Equal(new[] { "True" }, texts.ToArray());
+        }
+
+        [Fact]
         public void CheckPermissionOfAKindNeverSetAnswers()
         {
             List<string> texts = RunInProcess(ModifyDeniedToAnn +
