@@ -403,6 +403,9 @@ namespace PELTELOR.ElreVia.UserManagement
                 _nProjectHandle = nProjectHandle;
                 Users = users;
                 users.Removing += id => _groups.ForEach(g => g.Forget(id));
+                // Every user is a member of Everyone: a new user changes it; a removed one is gone from it and the groups that held him (all told).
+                users.Added += (sender, e) => _groups.Where(g => g.IsEveryoneGroup).ToList().ForEach(g => RaiseChanged(g.Id));
+                users.Removed += (sender, e) => _groups.ToList().ForEach(g => RaiseChanged(g.Id));
             }
 
             public UserList Users { get; private set; }

@@ -268,6 +268,24 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void UsersAndGroupsListsShowANewMembershipAtOnce()
+        {
+            IProject project = SystemInstances.Engine.Projects.CreateProject(_stFolder, "Lists", ProjectAttributes.Primary);
+            using (OptionsDialog dialog = new OptionsDialog())
+            {
+                dialog.Show();
+                dialog.ShowEditor(dialog.Editors.ToList().FindIndex(editor => editor is UsersAndGroupsOptionEditor));
+                // As the Add User and Add Group dialogs do: a user, then a group that is made, then given the user.
+                IUser ann = PELTELOR.ElreVia.UserManagementUI.Common.UserMgmt.GetUsers(project.Handle).Create("Ann");
+                PELTELOR.ElreVia.UserManagementUI.Common.UserMgmt.GetGroups(project.Handle).Create("Dev").AddMember(ann.Id);
+                Application.DoEvents();
+                Func<string, string[]> rows = stView => Field<ListView>(dialog.Controls.Find(stView, true).Single(), "_listView").Items.Cast<ListViewItem>().Select(item => item.Text.Trim()).ToArray();
+                Assert.Equal(new[] { "Owner", "Has user member Owner", "Everyone", "Has user member Owner", "Has user member Ann", "Dev", "Has user member Ann" }, rows("_groupsTreeTableView"));
+                Assert.Equal(new[] { "Owner", "Is member of Owner", "Is member of Everyone", "Ann", "Is member of Everyone", "Is member of Dev" }, rows("_userTreeTableView"));
+            }
+        }
+
+        [Fact]
         public void CommandsAreInTheMenusAndTheAccessPageIsAPropertiesPage()
         {
             IProject project = SystemInstances.Engine.Projects.CreateProject(_stFolder, "Access", ProjectAttributes.Primary);

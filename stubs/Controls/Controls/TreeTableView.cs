@@ -63,7 +63,7 @@ namespace PELTELOR.ElreVia.Controls.Controls
                     _model.Changed -= OnModelNodeChanged;
                     _model.Inserted -= OnModelChanged;
                     _model.Removed -= OnModelChanged;
-                    _model.StructureChanged -= OnModelChanged;
+                    _model.StructureChanged -= OnModelStructureChanged;
                     _model.ColumnsChanged -= OnColumnsChanged;
                 }
                 _model = value;
@@ -73,7 +73,7 @@ namespace PELTELOR.ElreVia.Controls.Controls
                     _model.Changed += OnModelNodeChanged;
                     _model.Inserted += OnModelChanged;
                     _model.Removed += OnModelChanged;
-                    _model.StructureChanged += OnModelChanged;
+                    _model.StructureChanged += OnModelStructureChanged;
                     _model.ColumnsChanged += OnColumnsChanged;
                 }
                 RebuildColumns();
@@ -164,6 +164,17 @@ namespace PELTELOR.ElreVia.Controls.Controls
         private void OnModelChanged(object sender, TreeTableModelEventArgs e)
         {
             Rebuild();
+        }
+
+        /// <summary>The rows are made again at once, and once more after the model's handling where a node's structure changed: a
+        /// model may tell of it before it fills the node again (so that a view lets go of its rows), and a view reads it as it draws.</summary>
+        private void OnModelStructureChanged(object sender, TreeTableModelEventArgs e)
+        {
+            Rebuild();
+            // Through the form: a view on a tab not shown yet has no window of its own.
+            Form form = FindForm();
+            if (e != null && e.Node != null && form != null && form.IsHandleCreated)
+                form.BeginInvoke((MethodInvoker)(() => { if (!IsDisposed) Rebuild(); }));
         }
 
         /// <summary>A node's changed values repaint its row; the rows are made again only where its children changed.</summary>
