@@ -63,11 +63,20 @@ namespace Program.Tests
         /// source of it whose provider reads PLC2.Application, as the wizard's batch arguments give it (PLC2.Application
         /// not compiled where !bCompiled).
         /// </summary>
-        Guid AddDataSourceOnSecondApplication(out Guid server, bool bCompiled = true)
+        Guid AddDataSourceOnSecondApplication(out Guid server, bool bCompiled = true, string stMoreVariables = "", params string[] typeDeclarations)
         {
             Guid app2 = Part104_NVLObject.AddNetVarPlc(_p, "PLC2");
+            foreach (string stType in typeDeclarations)
+            {
+                // a function block as a POU, a data type as a DUT
+                bool bBlock = stType.StartsWith("FUNCTION_BLOCK");
+                IObjectFactory2 typeFactory = (IObjectFactory2)ComponentManager.Singleton.CreateInstance(bBlock ? PouFactory : new Guid("{661FEE33-9787-4975-9672-A21A5E4D3FB2}"));
+                string[] typeArgs = bBlock ? new[] { Guid.Empty.ToString(), StFactory.ToString(), string.Empty, stType, "0" } : new[] { stType };
+                Guid type = SystemInstances.ObjectMgr.AddObject(_p.Project.Handle, app2, Guid.NewGuid(), typeFactory.Create(typeArgs), stType.Split(' ', ':', '\n')[1], -1);
+                typeFactory.ObjectCreated(_p.Project.Handle, type, typeArgs);
+            }
             IObjectFactory2 pouFactory = (IObjectFactory2)ComponentManager.Singleton.CreateInstance(PouFactory);
-            string[] pouArgs = { Guid.Empty.ToString(), StFactory.ToString(), string.Empty, "PROGRAM Prg2\nVAR\n\tnSpeed : INT;\n\tbRun : BOOL;\nEND_VAR", "0" };
+            string[] pouArgs = { Guid.Empty.ToString(), StFactory.ToString(), string.Empty, "PROGRAM Prg2\nVAR\n\tnSpeed : INT;\n\tbRun : BOOL;\n" + stMoreVariables + "END_VAR", "0" };
             Guid pou = SystemInstances.ObjectMgr.AddObject(_p.Project.Handle, app2, Guid.NewGuid(), pouFactory.Create(pouArgs), "Prg2", -1);
             pouFactory.ObjectCreated(_p.Project.Handle, pou, pouArgs);
             LanguageModelManager languageModelMgr = (LanguageModelManager)SystemInstances.LanguageModelMgr;
@@ -129,6 +138,23 @@ namespace Program.Tests
             Assert.Contains("__Prg2[0]._pstName := ADR('nSpeed');", stSourceModel);
             Assert.Contains("__Prg2[0]._accessRights := 3;", stSourceModel);
             Assert.DoesNotContain("bRun", stSourceModel);
+        }
+
+        /// <summary>The provider's list left out the variables of user-defined types (their types' signatures were not found).</summary>
+        [Fact]
+        public void TheItemListHoldsTheVariablesOfUserDefinedTypes()
+        {
+            Guid server;
+            Guid source = AddDataSourceOnSecondApplication(out server, true, "\tstPt : ST_Point;\n\teCol : E_Color;\n\tcnt : T_Count;\n\tfb : FB_Cnt;\n",
+                "TYPE ST_Point :\nSTRUCT\n\tx : INT;\nEND_STRUCT\nEND_TYPE\n", "TYPE E_Color :\n(Red, Green);\nEND_TYPE\n", "TYPE T_Count : DINT;\nEND_TYPE\n",
+                "FUNCTION_BLOCK FB_Cnt\nVAR_OUTPUT\n\tq : INT;\nEND_VAR\n");
+
+            IDataSourceItem device = _p.Read<IDataSourceObject>(source).Provider.GetItems(true).Single();
+            Func<IDataSourceItem, string, IDataSourceItem> child = (item, stName) => item.GetItems().Single(i => string.Equals(i.Name, stName, StringComparison.OrdinalIgnoreCase));
+            Assert.Equal(new[] { "bRun", "cnt", "eCol", "fb", "nSpeed", "stPt" },
+                child(child(device, "Application"), "Prg2").GetItems().Select(i => i.Name).OrderBy(n => n, StringComparer.Ordinal));
+            // the structure's members under the DataTypes node
+            Assert.Equal("x", child(child(device, "DataTypes"), "ST_Point").GetItems().Single().Name);
         }
 
         [Fact]

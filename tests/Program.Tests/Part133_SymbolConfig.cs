@@ -185,6 +185,51 @@ namespace Program.Tests
             }
         }
 
+        /// <summary>Variables of a structure, an enumeration and an alias type ticked: Login showed "Invalid type class"
+        /// (the compiled types had no class that 133 knows, nor their signatures' ids).</summary>
+        [Fact]
+        public void VariablesOfUserDefinedTypesTickedLogIn()
+        {
+            InstallIecVarAccessLibrary();
+            _project.Close();
+            using (LanguageObjectProject p = new LanguageObjectProject())
+            try
+            {
+                Guid dut = new Guid("{661FEE33-9787-4975-9672-A21A5E4D3FB2}");
+                p.Add(dut, p.Application, "ST_Point", "TYPE ST_Point :\nSTRUCT\n\tx : INT;\n\ty : INT;\nEND_STRUCT\nEND_TYPE\n");
+                p.Add(dut, p.Application, "E_Color", "TYPE E_Color :\n(Red, Green);\nEND_TYPE\n");
+                p.Add(dut, p.Application, "T_Count", "TYPE T_Count : DINT;\nEND_TYPE\n");
+                string[][] vars = { new[] { "stPt", "ST_Point" }, new[] { "eCol", "E_Color" }, new[] { "cnt", "T_Count" } };
+                Guid prg = p.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\n" + string.Concat(vars.Select(v => "\t" + v[0] + " : " + v[1] + ";\n")) + "\tn : INT;\nEND_VAR\n");
+                Guid symbols = AddObject(p.Project, SymbolConfigFactory, p.Application, "Symbols");
+                IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(p.Project.Handle, symbols);
+                ISymbolConfigObject config = (ISymbolConfigObject)mo.Object;
+                ISymbolConfigSignature signature = config.CreateSignature("PLC_PRG", string.Empty, prg);
+                foreach (string[] v in vars)
+                    signature.Variables.Add(signature.CreateVariable(v[0], v[1], SymbolAccess.ReadWrite, SymbolAccess.ReadWrite, Operator.Action));
+                config.SelectedSignatures.Add(signature);
+                SystemInstances.ObjectMgr.SetObject(mo, true, null);
+
+                IGateway gateway = Part061_Breakpoints.Login(p);
+                try
+                {
+                    Assert.True(SystemInstances.OnlineMgr.GetApplication(p.Application).IsLoggedIn, string.Join("\n", SystemInstances.LanguageModelMgr.GetCompilerMessages(symbols).Select(m => m.Text)));
+                }
+                finally
+                {
+                    SystemInstances.OnlineMgr.GetApplication(p.Application).Logout();
+                    ((PELTELOR.ElreVia.OnlineManager.OnlineManager)SystemInstances.OnlineMgr).RemoveGateway(gateway.GatewayGuid);
+                }
+                string[] names = XDocument.Load(Path.Combine(Path.GetDirectoryName(p.Project.Path), "Objects.PLC.Application.xml")).Descendants().Select(e => (string)e.Attribute("name")).ToArray();
+                Assert.Subset(new System.Collections.Generic.HashSet<string>(names), new System.Collections.Generic.HashSet<string>(vars.Select(v => v[0])));
+                Assert.DoesNotContain("n", names);
+            }
+            finally
+            {
+                Part018_ScriptDriverLibMan.RunScript("for r in librarymanager.repositories:\n    if r.name == 'Part133':\n        librarymanager.remove_repository(r, False)\n");
+            }
+        }
+
         [Fact]
         public void WithoutTheIecVarAccessLibraryTheCodeGenerationFailsWithTheSymbolConfigurationsError()
         {

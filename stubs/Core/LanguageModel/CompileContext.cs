@@ -96,6 +96,20 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                 crc.Update(Encoding.UTF8.GetBytes(signature.OrgName + "(" + string.Join(";", signature.All.Select(v => v.OrgName + ":" + v.Type)) + ")"));
                 signature.SignatureCrc = crc.Value.ToString();
             }
+            // The compiler binds each user-defined type of a declaration (an array's element type too) to the signature it names;
+            // a variable of an enumeration (an alias) is compiled as the base type, named as its type.
+            foreach (IVariable variable in _precompileContext.AllSignatures.SelectMany(s => new[] { s }.Concat(_precompileContext.GetSubSignatures(s.ObjectGuid))).SelectMany(s => s.All))
+            {
+                DeclaredUserdefType type = variable.Type as DeclaredUserdefType ?? (variable.Type as IArrayType)?.Base as DeclaredUserdefType;
+                DeclaredSignature typeSignature = type != null ? TypeSignature(type) as DeclaredSignature : null;
+                if (type != null)
+                    type.SignatureId = typeSignature?.Id ?? -1;
+                IType declared = typeSignature?.DeclaredType;
+                ICompiledType baseType = (declared is DeclaredEnumType ? ((DeclaredEnumType)declared).BaseType ?? new CompiledType(TypeClass.Int)
+                    : declared is DeclaredStructType ? null : (declared as ISubrangeType2)?.BaseType ?? declared) as ICompiledType;
+                if (baseType != null && type == variable.Type && variable is DeclaredVariable)
+                    ((DeclaredVariable)variable).Compiled = new DeclaredUserdefType(type.NameExpression, type.SignatureId, baseType);
+            }
             // A method (an action, a property) of a POU has the POU's signature as its parent.
             foreach (ISignature signature in _precompileContext.AllSignatures)
                 foreach (DeclaredSignature sub in _precompileContext.GetSubSignatures(signature.ObjectGuid).OfType<DeclaredSignature>())

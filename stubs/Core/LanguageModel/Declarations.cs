@@ -239,18 +239,26 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             NameExpression = name;
         }
 
-        public IExpression NameExpression { get; private set; }
-
-        /// <summary>Only a compiler gives types their signatures' ids.</summary>
-        public int SignatureId
+        /// <summary>An enumeration or alias as the compile context binds it: of its base type's class and size.</summary>
+        internal DeclaredUserdefType(IExpression name, int nSignatureId, ICompiledType baseType)
+            : base(baseType.Class, name.ToString())
         {
-            get { return -1; }
+            NameExpression = name;
+            SignatureId = nSignatureId;
+            _baseType = baseType;
         }
 
-        /// <summary>The size of a type of the application is known only to a compiler.</summary>
+        private readonly ICompiledType _baseType;
+
+        public IExpression NameExpression { get; private set; }
+
+        /// <summary>The id of the signature that the type names, as the compile context binds it; -1 before.</summary>
+        public int SignatureId { get; internal set; } = -1;
+
+        /// <summary>The size of a type of the application is known only to a compiler (an enumeration's or alias's: its base type's).</summary>
         public override int Size(IScope scope)
         {
-            return 0;
+            return _baseType != null ? _baseType.Size(scope) : 0;
         }
     }
 
@@ -431,10 +439,13 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             _attributes.Add(stName, stValue);
         }
 
+        /// <summary>The type as the compile context binds it (an enumeration or alias as its base type), else the declared one.</summary>
         public ICompiledType CompiledType
         {
-            get { return Type as ICompiledType; }
+            get { return Compiled ?? Type as ICompiledType; }
         }
+
+        internal ICompiledType Compiled { get; set; }
 
         /// <summary>Where the compile context placed the variable of a program or global variable list (absolute, in
         /// its data area); null for other variables.</summary>

@@ -88,8 +88,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         WChar = 37, BCD = 38, UIntBCD = 39, StringPtr = 40, UniPtr = 41, Int32 = 42,
         // The spellings of the POU objects' signature dumper.
         _ARRAY = Array, _POINTER = Pointer, _USERDEFINED = Userdef, _REFERENCE = Reference,
-        // Further spellings used by the online manager; a structure's own class.
-        Struct = 43, STRUCT = Struct, Strukt = Struct, BoolType = Bool, POINTER_TO = Pointer, cString = String, cWString = WString,
+        // Further spellings used by the online manager; a structure is a user-defined type (133 writes DT_STRUCT as TYPE_USERDEF).
+        Struct = Userdef, STRUCT = Struct, Strukt = Struct, BoolType = Bool, POINTER_TO = Pointer, cString = String, cWString = WString,
         // The input assistant's classes: a union, the elementary (IEC) types as a group, and the POU kinds of an instance's type.
         Union = 44, TypIec = 45, FunctionBlock = 46, Program = 47,
         PLC_BLK_USERDEF = Userdef, UserDefined = Userdef, TypPou = Userdef, TypArray = Array,
