@@ -1,5 +1,5 @@
 // Part of the stand-in for the platform: the base of the commands that open a view (View menu): the
-// command opens the view of the factory that the derived class names, in the main frame.
+// command opens the view of the factory that the derived class names, in the main frame, and brings it to the front.
 using System;
 using System.Drawing;
 
@@ -54,7 +54,7 @@ namespace PELTELOR.ElreVia.Core.Commands
                 throw new BatchTooManyArgumentsException(BatchCommand, arguments.Length, 0);
             if (SystemInstances.Engine.Frame == null)
                 throw new BatchInteractiveException(BatchCommand);
-            SystemInstances.Engine.Frame.OpenView(FactoryGuid, null);
+            SystemInstances.Engine.Frame.ActiveView = SystemInstances.Engine.Frame.OpenView(FactoryGuid, null);
         }
 
         public virtual void AddedToUI()
