@@ -551,7 +551,8 @@ enum { APP_STOP = 4, APP_RUN = 5, APP_HALT = 11 };
 
 #define MAX_APPS 8
 #define AREA_SIZE 0x100000 /* room for the data of a visualization manager (its memory: 400000 bytes by default) */
-#define MAX_AREAS 4
+#define MAX_AREAS 5
+#define AREA_RETAIN 0x10 /* the flag of an area whose values a warm reset keeps (that of the retain variables) */
 #define MAX_FORCES 32
 
 typedef struct
@@ -562,6 +563,7 @@ typedef struct
     uint32_t state, op_state;
     uint8_t data[MAX_AREAS][AREA_SIZE];   /* the values of the application's variables, by data area */
     uint8_t init[MAX_AREAS][AREA_SIZE];   /* and those that its download gave them, which a reset gives back */
+    uint16_t area_flags[MAX_AREAS];       /* the flags of the areas, as its download listed them */
     int reset_login;           /* logged in still after a cold reset, which ended its session (153 goes on with 0) */
     int nforces;               /* the forced values: where, and the value they keep */
     struct { uint16_t area; uint32_t offset, size; uint8_t value[8]; } forces[MAX_FORCES];
@@ -844,6 +846,19 @@ static void app_download(const request *rq, reply *rp)
         app->state = APP_STOP;
         device_log(CMP_APP, LOG_INFO, "Download of application '%s'", app->name);
     }
+    /* The areas (tag 8: their count, the word size, the counts of code pieces and external references, the code
+     * and data ids, then each area's size, number and flags). */
+    span toc = find_tag(rq->content, 8);
+    uint32_t nareas = get_number(&toc, 2, 1);
+    if (toc.p)
+        toc.p += 42;
+    while (nareas-- && toc.end - toc.p >= 8)
+    {
+        get_u32(&toc);
+        uint32_t area = get_number(&toc, 2, 1), area_flags = get_number(&toc, 2, 1);
+        if (area < MAX_AREAS)
+            app->area_flags[area] = (uint16_t)area_flags;
+    }
     /* The code of the POUs (node 136: each in node 137, its location in tag 70: area, offset; its code in
      * tag 64: the count of bytes, the bytes), kept in the application's areas. */
     span pous = find_tag(rq->content, 136), pou;
@@ -969,8 +984,8 @@ static void app_stop(const request *rq, reply *rp)
 
 /* Application 2/18: the reset of the application of the session (node 129: the option, tag 16, as 153 numbers
  * them; the session, tag 17), the result in tag 117. Warm (0) and cold (1) stop it, release its forces and give
- * its variables the values of its download (the stand-in compiler lays retain and persistent ones out with the
- * others); a cold reset ends its session, and 153 goes on logged in with session 0. Origin (2) deletes it. */
+ * its variables the values of its download, a warm reset but those of its retain area (the retain and persistent
+ * ones); a cold reset ends its session, and 153 goes on logged in with session 0. Origin (2) deletes it. */
 static void app_reset(const request *rq, reply *rp)
 {
     span node = find_tag(rq->content, 129), option = find_tag(node, 16), session = find_tag(node, 17);
@@ -987,7 +1002,9 @@ static void app_reset(const request *rq, reply *rp)
             s_state.apps[i] = NULL;
             return;
         }
-    memcpy(app->data, app->init, sizeof app->data);
+    for (int a = 0; a < MAX_AREAS; a++)
+        if (how == 1 || !(app->area_flags[a] & AREA_RETAIN))
+            memcpy(app->data[a], app->init[a], AREA_SIZE);
     app->nforces = 0;
     app->state = APP_STOP;
     if (how == 1)

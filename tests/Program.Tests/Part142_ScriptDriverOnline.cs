@@ -439,27 +439,28 @@ namespace Program.Tests
         }
 
         /// <summary>A warm and a cold reset give the variables the values of the download (the device had no reset and kept
-        /// those written); after the cold reset 153 goes on with session 0, and the values are read (the force list of
-        /// session 0 was asked for again and again until the stack overflowed).</summary>
+        /// those written), a warm one all but the retain variable's (which it gave too); after the cold reset 153 goes on with
+        /// session 0, and the values are read (the force list of session 0 was asked for again and again until the stack overflowed).</summary>
         [Fact]
         public void AWarmAndAColdResetGiveTheVariablesTheirInitialValues()
         {
-            _project.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\n\ty : INT := 3;\nEND_VAR\n");
+            _project.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\n\ty : INT := 3;\nEND_VAR\nVAR RETAIN\n\tr : INT := 5;\nEND_VAR\n");
             List<string> texts = RunScript("import time\n" + AddLocalGateway() +
                 "app = online.create_online_application(proj.find('Application', True)[0])\n" +
                 "app.login(OnlineChangeOption.Never, True)\n" +
                 "app.start()\n" +
                 "for option in [ResetOption.Warm, ResetOption.ColdReset]:\n" +
                 "    app.set_prepared_value('PLC_PRG.y', '41')\n" +
+                "    app.set_prepared_value('PLC_PRG.r', '41')\n" +
                 "    app.write_prepared_values()\n" +
-                "    print(app.read_value('PLC_PRG.y'))\n" +
+                "    print(app.read_value('PLC_PRG.y'), app.read_value('PLC_PRG.r'))\n" +
                 "    app.reset(option, False)\n" +
                 // The values are monitored cyclically: those of the reset are read in the next cycle.
                 "    time.sleep(0.5)\n" +
-                "    print(app.read_value('PLC_PRG.y'))\n" +
+                "    print(app.read_value('PLC_PRG.y'), app.read_value('PLC_PRG.r'))\n" +
                 "app.logout()\n");
 
-            Assert.Equal(new[] { "41", "3", "41", "3" }, texts.ToArray());
+            Assert.Equal(new[] { "41 41", "3 41", "41 41", "3 5" }, texts.ToArray());
         }
 
         /// <summary>A variable of an alias type (TYPE T_Count : DINT) holds, reads and writes a DINT (it had no bytes of its own);

@@ -32,6 +32,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         internal const int LONG_MEMORY_AREA = 3;
         internal const int LONG_MEMORY_START = 0x100000;
         internal const int LONG_MEMORY_SIZE = 0x10000;
+        /// <summary>The area of the retain and persistent variables, whose values a warm reset keeps.</summary>
+        internal const int RETAIN_AREA = 4;
 
         private static long s_lTimeStamp;
 
@@ -44,13 +46,17 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         private readonly List<Signature> _bodies = new List<Signature>();
         private readonly PlainCodegenerator _codegenerator;
         private int _nDataSize;
+        private int _nRetainSize;
+        /// <summary>The area that the layout fills: the data area, the retain area for a retain variable (while _nDataSize is its size).</summary>
+        private int _nArea = DATA_AREA;
         private int _nCodeSize;
 
-        /// <summary>Where a variable of an instance path lies in the data area.</summary>
+        /// <summary>Where a variable of an instance path lies in the data area (the retain area).</summary>
         internal class DataSlot
         {
             internal string InstancePath;
             internal IVariable Variable;
+            internal int Area = DATA_AREA;
             internal int Offset;
             internal int Size;
             /// <summary>The type of the slot: an array element's, the base type of an enumeration's or an alias's, else the variable's.</summary>
@@ -202,17 +208,32 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             {
                 if (variable.GetFlag(VarFlag.Temp) || variable.GetFlag(VarFlag.IN_OUT) || variable.GetFlag(VarFlag.IsConstant))
                     continue;
+                // A retain or persistent variable (with its members) lies in the retain area.
+                bool bRetain = _nArea == DATA_AREA && (variable.GetFlag(VarFlag.Retain) || variable.GetFlag(VarFlag.Persistent));
+                if (bRetain)
+                    SwapArea();
                 LayoutVariable(stPath + "." + variable.OrgName, variable, variable.Type, nDepth, variable.Initial?.ToString());
+                if (bRetain)
+                    SwapArea();
                 if (nDepth == 0 && variable is DeclaredVariable)
-                    ((DeclaredVariable)variable).DataLocation = new DataLocation(DATA_AREA, _slots[stPath + "." + variable.OrgName].Offset, false);
+                    ((DeclaredVariable)variable).DataLocation = new DataLocation(_slots[stPath + "." + variable.OrgName].Area, _slots[stPath + "." + variable.OrgName].Offset, false);
             }
+        }
+
+        /// <summary>The layout goes on in the other area (the retain area, then the data area again).</summary>
+        private void SwapArea()
+        {
+            _nArea = _nArea == DATA_AREA ? RETAIN_AREA : DATA_AREA;
+            int nSize = _nDataSize;
+            _nDataSize = _nRetainSize;
+            _nRetainSize = nSize;
         }
 
         private void LayoutVariable(string stPath, IVariable variable, IType type, int nDepth, string stInitial)
         {
             // A subrange (INT(0..100)) is laid out as its base type.
             type = (type as ISubrangeType2)?.BaseType ?? type;
-            DataSlot slot = new DataSlot { InstancePath = stPath, Variable = variable, Type = type, Initial = stInitial };
+            DataSlot slot = new DataSlot { InstancePath = stPath, Variable = variable, Type = type, Initial = stInitial, Area = _nArea };
             ISignature typeSignature = nDepth < 8 ? TypeSignature(type) : null;
             int nAlign = Math.Min(8, Math.Max(1, ElementarySize(type)));
             _nDataSize = (_nDataSize + nAlign - 1) / nAlign * nAlign;
@@ -270,13 +291,13 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             return table.ToArray();
         }
 
-        /// <summary>The data area as a download sets it: each variable (a member of a structure or function block
+        /// <summary>The data area (the retain area) as a download sets it: each variable (a member of a structure or function block
         /// instance, an element of an array too) holds its initial value where that is a literal, the rest is zero.</summary>
-        internal byte[] InitialData()
+        internal byte[] InitialData(int nArea)
         {
-            byte[] data = new byte[DataSize];
+            byte[] data = new byte[nArea == RETAIN_AREA ? RetainSize : DataSize];
             ByteOrder byteOrder = _codegenerator.MotorolaByteOrder ? ByteOrder.BigEndian : ByteOrder.LittleEndian;
-            foreach (DataSlot slot in _slots.Values.Where(s => s.Initial != null).Distinct())
+            foreach (DataSlot slot in _slots.Values.Where(s => s.Initial != null && s.Area == nArea).Distinct())
             {
                 // An array of an elementary type takes the values of its initialization "[a, b]" one after another.
                 IArrayType arrayType = slot.Type as IArrayType;
@@ -401,7 +422,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                 nIndex = nIndex * (nUpper - nLower + 1) + n - nLower;
             }
             int nSize = ElementarySize(elementType);
-            return new DataSlot { InstancePath = stPath, Variable = array.Variable, Offset = array.Offset + nIndex * nSize, Size = nSize, Type = elementType };
+            return new DataSlot { InstancePath = stPath, Variable = array.Variable, Area = array.Area, Offset = array.Offset + nIndex * nSize, Size = nSize, Type = elementType };
         }
 
         /// <summary>
@@ -473,6 +494,11 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         internal int DataSize
         {
             get { return Math.Max(_nDataSize, 1); }
+        }
+
+        internal int RetainSize
+        {
+            get { return Math.Max(_nRetainSize, 1); }
         }
 
         internal int CodeSize
@@ -677,6 +703,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             {
                 case CODE_AREA: return new MemoryManager(CodeSize);
                 case DATA_AREA: return new MemoryManager(DataSize);
+                case RETAIN_AREA: return new MemoryManager(RetainSize);
                 case LONG_MEMORY_AREA: return new MemoryManager(LONG_MEMORY_SIZE, 0);
                 default: return null;
             }

@@ -1,5 +1,5 @@
 // Part of the stand-in for the platform: what the stand-in compiler's code generation hands to a download:
-// the areas of the application's compile context, one code piece a POU and one of the data area's initial
+// the areas of the application's compile context, one code piece a POU and one of the data area's (the retain area's) initial
 // values (not at an online change), no external references, and the pointers that the device fills (in a
 // small area of their own, after them the table of the tasks' information); and the POUs' plain compiled code.
 using System;
@@ -19,14 +19,15 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                 new Area(CompileContext.CODE_AREA, AreaFlags.None, 0, context.CodeSize),
                 new Area(CompileContext.DATA_AREA, AreaFlags.VG | AreaFlags.Instance, 0, context.DataSize),
                 new Area(CompileContext.POINTER_AREA, AreaFlags.None, 0, 16 + context.TaskTable().Length),
-                new Area(CompileContext.LONG_MEMORY_AREA, AreaFlags.LongMemory, CompileContext.LONG_MEMORY_START, CompileContext.LONG_MEMORY_SIZE)
+                new Area(CompileContext.LONG_MEMORY_AREA, AreaFlags.LongMemory, CompileContext.LONG_MEMORY_START, CompileContext.LONG_MEMORY_SIZE),
+                new Area(CompileContext.RETAIN_AREA, AreaFlags.Retain, 0, context.RetainSize)
             };
             CodePieces = context.CompiledPOUs.Select(c => (ICodePiece)new CodePiece(c.CompiledCode)).ToArray();
             // After the pointers, the table of the tasks' information that the device keeps for the cycles it runs.
             CodePieces = CodePieces.Concat(new[] { new CodePiece(new PlainCompiledCode(context.TaskTable(), new DataLocation(CompileContext.POINTER_AREA, 16, false))) }).ToArray();
-            // A download (not an online change, which keeps the values) sets the data area to the initial values.
+            // A download (not an online change, which keeps the values) sets the data and retain areas to the initial values.
             if (!bOnlineChange)
-                CodePieces = CodePieces.Concat(new[] { new CodePiece(new PlainCompiledCode(context.InitialData(), new DataLocation(CompileContext.DATA_AREA, 0, false))) }).ToArray();
+                CodePieces = CodePieces.Concat(new[] { CompileContext.DATA_AREA, CompileContext.RETAIN_AREA }.Select(a => new CodePiece(new PlainCompiledCode(context.InitialData(a), new DataLocation(a, 0, false))))).ToArray();
             // The ids are those of the text the code is made of: the same text gives the same ids.
             CodeId = IdOf("code\n" + context.FingerprintText);
             DataId = IdOf("data\n" + context.FingerprintText);

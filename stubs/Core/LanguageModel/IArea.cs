@@ -12,6 +12,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         VG = 0x01,
         /// <summary>The area holds instances of function blocks and programs.</summary>
         Instance = 0x02,
+        /// <summary>The area holds the retain and persistent variables, whose values a warm reset keeps.</summary>
+        Retain = 0x10,
         /// <summary>The area keeps its content over a restart (the boot application goes there).</summary>
         LongMemory = 0x20
     }

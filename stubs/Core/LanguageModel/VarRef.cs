@@ -11,11 +11,11 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         {
             ApplicationGuid = applicationGuid;
             ICompiledType type = (slot.Type ?? slot.Variable.Type) as ICompiledType;
-            WatchExpression = new VariableExpression(slot.InstancePath, type != null ? type.Class : TypeClass.Userdef, new DataLocation(CompileContext.DATA_AREA, slot.Offset, false));
+            WatchExpression = new VariableExpression(slot.InstancePath, type != null ? type.Class : TypeClass.Userdef, new DataLocation(slot.Area, slot.Offset, false));
             if (type is IStringType)
                 WatchExpression = new StringVariableExpression(slot.InstancePath, type, WatchExpression.DataLocation(null));
-            AddressInfo = new AbsoluteAddressInfo(CompileContext.DATA_AREA, slot.Offset, slot.Size);
-            _stPlace = applicationGuid + " " + slot.Offset + " " + slot.Size + " " + WatchExpression.Type.Class;
+            AddressInfo = new AbsoluteAddressInfo(slot.Area, slot.Offset, slot.Size);
+            _stPlace = applicationGuid + " " + slot.Area + " " + slot.Offset + " " + slot.Size + " " + WatchExpression.Type.Class;
         }
 
         /// <summary>The variable's application, place and type class: every use of it in code is an equal var
