@@ -2,7 +2,6 @@
 // where this machine has no user32.
 using System;
 using System.Drawing;
-using System.Media;
 using System.Windows.Forms;
 
 namespace PELTELOR.ElreVia.PInvoke
@@ -80,11 +79,26 @@ namespace PELTELOR.ElreVia.PInvoke
             return true;
         }
 
+        /// <summary>Rings the bell of the program's X display (Mono has no sound device to play the system sound on:
+        /// its player never ends); false where there is no display.</summary>
         public static bool MessageBeep(uint uType)
         {
-            SystemSounds.Beep.Play();
+            IntPtr display = XOpenDisplay(IntPtr.Zero);
+            if (display == IntPtr.Zero)
+                return false;
+            XBell(display, 0);
+            XCloseDisplay(display);
             return true;
         }
+
+        [System.Runtime.InteropServices.DllImport("libX11")]
+        private static extern IntPtr XOpenDisplay(IntPtr displayName);
+
+        [System.Runtime.InteropServices.DllImport("libX11")]
+        private static extern int XBell(IntPtr display, int nPercent);
+
+        [System.Runtime.InteropServices.DllImport("libX11")]
+        private static extern int XCloseDisplay(IntPtr display);
 
         /// <summary>
         /// WM_NCHITTEST: whether the screen point (x in the low word, y in the high word of lParam)

@@ -291,6 +291,15 @@ namespace Program.Tests
             // The PLC's connector takes four devices: Add Device offers no fifth.
             CopyAndPaste(navigator, master, plc);
             Assert.Equal(5, SystemInstances.ObjectMgr.GetMetaObjectStub(_project.Handle, plc).SubObjectGuids.Length);
+            // A drop beside every node is refused with a beep, and nothing runs on after the beep: the idle program takes
+            // (nearly) no processor time.
+            navigator.GetType().GetMethod("OnTreeTableViewDragDrop", BindingFlags.Instance | BindingFlags.NonPublic)
+                .Invoke(navigator, new object[] { null, new DragEventArgs(new DataObject(), 0, -1000, -1000, DragDropEffects.Copy, DragDropEffects.Copy) });
+            System.Diagnostics.Process process = System.Diagnostics.Process.GetCurrentProcess();
+            TimeSpan before = process.TotalProcessorTime;
+            System.Threading.Thread.Sleep(500);
+            process.Refresh();
+            Assert.InRange((process.TotalProcessorTime - before).TotalMilliseconds, 0, 250);
 
             CopyAndPaste(navigator, master, slot);
             IMetaObject plugged = SystemInstances.ObjectMgr.GetObjectToRead(_project.Handle, slot);
