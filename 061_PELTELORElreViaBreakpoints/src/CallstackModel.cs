@@ -25,8 +25,8 @@ namespace PELTELOR.ElreVia.Breakpoints
 	    private TreeTableView _treeTableView;
 	    private CallstackView _callStackView;
         /// <summary>
-        /// Running draws the table in black and any other value in gray. BuildCallStackList sets
-        /// Running after a rebuild that got past its guards, and None when nothing can be shown.
+        /// Running and halt_on_bp draw the table in black and any other value in gray. BuildCallStackList sets
+        /// the application's state after a rebuild that got past its guards, and None when nothing can be shown.
         /// </summary>
         private ApplicationState _applicationState;
 	    #endregion
@@ -118,7 +118,7 @@ namespace PELTELOR.ElreVia.Breakpoints
                 // node, even when it is unchanged.
                 _applicationState = value ;
 
-                if ( _applicationState == PELTELOR.ElreVia.Core.Online.ApplicationState.Running )
+                if ( _applicationState == PELTELOR.ElreVia.Core.Online.ApplicationState.Running || _applicationState == PELTELOR.ElreVia.Core.Online.ApplicationState.halt_on_bp )
                 {
                     _treeTableView.ForeColor = System.Drawing.Color.Black ;
                 }
@@ -350,10 +350,9 @@ namespace PELTELOR.ElreVia.Breakpoints
 			    }
 		    }	
 
-		    // State becomes Running even when halted on a breakpoint, so the rows are drawn in
-		    // black in both cases.
+		    // State becomes the application's: halted on a breakpoint, a row's position can be shown.
 		    _callStackView.TaskName = taskName;
-		    State = PELTELOR.ElreVia.Core.Online.ApplicationState.Running;
+		    State = app.ApplicationState;
 	    }
 
         #region current breakpoint info

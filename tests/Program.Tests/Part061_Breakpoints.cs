@@ -574,6 +574,12 @@ namespace Program.Tests
                 // View > Call Stack: its header names the halted application.
                 IView callStack = _f.Frame.OpenView(CallstackViewFactory.TypeGuid, null);
                 Assert.Equal("PLC.Application", Field<TD.SandBar.LabelItem>(callStack, "_labelApplicationName").Text);
+                // A double-click on its row shows the halted position in PLC_PRG's editor, closed before.
+                _f.Frame.CloseView(editor);
+                PELTELOR.ElreVia.Controls.Controls.TreeTableView rows = Field<PELTELOR.ElreVia.Controls.Controls.TreeTableView>(callStack, "_treeTableView");
+                rows.Nodes[0].Selected = true;
+                callStack.GetType().GetMethod("OnTreeTableViewDoubleClick", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(callStack, new object[] { rows, EventArgs.Empty });
+                Assert.Equal(pou, SystemInstances.Engine.Frame.EditorViewInFront.Editor.ObjectGuid);
             }
             finally
             {
