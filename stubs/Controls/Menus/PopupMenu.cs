@@ -47,12 +47,14 @@ namespace PELTELOR.ElreVia.Controls.Menus
                     item.Checked = command.Checked;
                     item.Enabled = command.Enabled;
                 }
-                bool bClosed = false;
-                menu.Closed += (sender, e) => bClosed = true;
-                menu.Show(screenPoint);
-                while (!bClosed && menu.Visible)
-                    Application.DoEvents();
-                Application.DoEvents();
+                // A modal loop of a form of no size at the point lasts as long as the menu is shown: Mono closes a menu
+                // (Escape, a click elsewhere) only in the message loop of Windows Forms, not in Application.DoEvents.
+                using (Form host = new Form { FormBorderStyle = FormBorderStyle.None, ShowInTaskbar = false, StartPosition = FormStartPosition.Manual, Location = screenPoint, Size = new Size(1, 1) })
+                {
+                    menu.Closed += (sender, e) => host.Close();
+                    host.Shown += (sender, e) => { menu.Show(screenPoint); if (!menu.Visible) host.Close(); };
+                    host.ShowDialog();
+                }
             }
             return picked;
         }
