@@ -458,6 +458,8 @@ namespace PELTELOR.ElreVia.UserManagement
                 _groups.Remove(group);
                 _groups.ForEach(g => g.Forget(id));
                 Removed?.Invoke(this, new GroupEventArgs(_nProjectHandle, id));
+                // Its users are no longer members of it, nor the groups that held it (all told).
+                _groups.ToList().ForEach(g => RaiseChanged(g.Id));
             }
 
             public void Rename(Guid id, string stNewName)

@@ -277,11 +277,16 @@ namespace Program.Tests
                 dialog.ShowEditor(dialog.Editors.ToList().FindIndex(editor => editor is UsersAndGroupsOptionEditor));
                 // As the Add User and Add Group dialogs do: a user, then a group that is made, then given the user.
                 IUser ann = PELTELOR.ElreVia.UserManagementUI.Common.UserMgmt.GetUsers(project.Handle).Create("Ann");
-                PELTELOR.ElreVia.UserManagementUI.Common.UserMgmt.GetGroups(project.Handle).Create("Dev").AddMember(ann.Id);
+                IGroup dev = PELTELOR.ElreVia.UserManagementUI.Common.UserMgmt.GetGroups(project.Handle).Create("Dev");
+                dev.AddMember(ann.Id);
                 Application.DoEvents();
                 Func<string, string[]> rows = stView => Field<ListView>(dialog.Controls.Find(stView, true).Single(), "_listView").Items.Cast<ListViewItem>().Select(item => item.Text.Trim()).ToArray();
                 Assert.Equal(new[] { "Owner", "Has user member Owner", "Everyone", "Has user member Owner", "Has user member Ann", "Dev", "Has user member Ann" }, rows("_groupsTreeTableView"));
                 Assert.Equal(new[] { "Owner", "Is member of Owner", "Is member of Everyone", "Ann", "Is member of Everyone", "Is member of Dev" }, rows("_userTreeTableView"));
+                // As Remove on the Groups tab does: Ann is no longer a member of Dev.
+                PELTELOR.ElreVia.UserManagementUI.Common.UserMgmt.GetGroups(project.Handle).Remove(dev.Id);
+                Application.DoEvents();
+                Assert.Equal(new[] { "Owner", "Is member of Owner", "Is member of Everyone", "Ann", "Is member of Everyone" }, rows("_userTreeTableView"));
             }
         }
 
