@@ -123,11 +123,11 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             _codegenerator = new PlainCodegenerator();
             _codegenerator.Setup(TargetSettingsOf(applicationGuid));
             // A program's code calls the instances of its own variables (known before the run, as the program's instance).
-            _codegenerator.InstanceOffset = (cpou, stInstance) =>
+            _codegenerator.InstanceSlot = (cpou, stInstance) =>
             {
                 Signature body = _bodies.FirstOrDefault(b => b.Id == cpou.SignatureId);
                 DataSlot slot;
-                return body != null && stInstance != null && _slots.TryGetValue(GetSignatureById(body.ParentSignatureId).OrgName + "." + stInstance, out slot) ? slot.Offset : -1;
+                return body != null && stInstance != null && _slots.TryGetValue(GetSignatureById(body.ParentSignatureId).OrgName + "." + stInstance, out slot) ? slot : null;
             };
             _codegenerator.StartGeneration();
             foreach (ISignature signature in _precompileContext.AllSignatures.SelectMany(s => new[] { s }.Concat(_precompileContext.GetSubSignatures(s.ObjectGuid))))

@@ -17,8 +17,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
     {
         internal const int CALL_SIZE = 11;
 
-        /// <summary>The data offset of the instance (the variable of the name) that the POU's code calls, -1 where not known.</summary>
-        internal System.Func<ICompiledPOU, string, int> InstanceOffset = (cpou, stInstance) => -1;
+        /// <summary>The place of the instance (the variable of the name) that the POU's code calls, null where not known.</summary>
+        internal System.Func<ICompiledPOU, string, CompileContext.DataSlot> InstanceSlot = (cpou, stInstance) => null;
 
         private int _nCodeSize;
         private readonly List<KeyValuePair<ICompiledPOU, byte[]>> _generated = new List<KeyValuePair<ICompiledPOU, byte[]>>();
@@ -78,9 +78,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                         ICompiledPOU callee = _generated.Select(g => g.Key).FirstOrDefault(c => c.SignatureId == bp.StepInSuccessors[i].SignatureId
                             || ((CompiledPOU)c).Signature.Name == "__MAIN" && ((CompiledPOU)c).Signature.ParentSignatureId == bp.StepInSuccessors[i].SignatureId);
                         System.BitConverter.GetBytes(callee != null ? callee.CompiledCode.Location.Offset : -1).CopyTo(generated.Value, bp.Offset + StatementSize(i) + 1);
-                        int nInstance = InstanceOffset(generated.Key, ((StepInPosition)bp.StepInSuccessors[i]).Instance);
-                        System.BitConverter.GetBytes((ushort)(nInstance < 0 ? 0xFFFF : CompileContext.DATA_AREA)).CopyTo(generated.Value, bp.Offset + StatementSize(i) + 5);
-                        System.BitConverter.GetBytes(nInstance).CopyTo(generated.Value, bp.Offset + StatementSize(i) + 7);
+                        CompileContext.DataSlot instance = InstanceSlot(generated.Key, ((StepInPosition)bp.StepInSuccessors[i]).Instance);
+                        System.BitConverter.GetBytes((ushort)(instance == null ? 0xFFFF : instance.Area)).CopyTo(generated.Value, bp.Offset + StatementSize(i) + 5);
+                        System.BitConverter.GetBytes(instance == null ? -1 : instance.Offset).CopyTo(generated.Value, bp.Offset + StatementSize(i) + 7);
                     }
                 }
                 System.BitConverter.GetBytes((uint)((CompiledPOU)generated.Key).Checksum).CopyTo(generated.Value, generated.Value.Length - Encoding.ASCII.GetByteCount(generated.Key.Name) - 5);
