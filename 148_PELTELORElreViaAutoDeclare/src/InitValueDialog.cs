@@ -67,9 +67,9 @@ namespace PELTELOR.ElreVia.AutoDeclare
 			}
 			if (pcc == null || string.IsNullOrEmpty(stType))
 				return;
-			// An alias is edited as its base type, the type of its signature's one variable of no name.
+			// An alias is edited as its base type, the type of its signature's one variable of no name (an alias's as its base type too).
 			ISignature[] aliases = pcc.FindSignature(stType);
-			if (aliases != null && aliases.Length == 1 && aliases[0].GetFlag(SignatureFlag.Type) && aliases[0].All.Length == 1)
+			for (int nDepth = 0; nDepth < 8 && aliases != null && aliases.Length == 1 && aliases[0].GetFlag(SignatureFlag.Type) && aliases[0].All.Length == 1; nDepth++, aliases = pcc.FindSignature(stType))
 				stType = aliases[0].All[0].Type.ToString();
 			NamedType type = new NamedType(stType);
 			IIdentifierInfo[] items = Common.GetEnumerationItems(pcc, Guid.Empty, type);

@@ -126,7 +126,7 @@ namespace Program.Tests
 
         /// <summary>Initialization "...": a structure's member value gives "(x := 7)" (the value box's text was taken, and
         /// the box was shown over the grid: both asked whether the grid was visible, false while the dialog isn't), an
-        /// alias of an enumeration offers the enumeration's values (a grid of one nameless row).</summary>
+        /// alias of an enumeration (also through another alias) offers the enumeration's values (a grid of one nameless row).</summary>
         [Fact]
         public void InitializationDialogGivesAStructuresMemberValues_AnAliasOfAnEnumerationOffersItsValues()
         {
@@ -134,6 +134,7 @@ namespace Program.Tests
             _f.P.Add(dut, _f.P.Application, "ST_Point", "TYPE ST_Point :\nSTRUCT\n\tx : INT;\n\ty : INT;\nEND_STRUCT\nEND_TYPE\n");
             _f.P.Add(dut, _f.P.Application, "E_Mode", "TYPE E_Mode :\n(Off, Run);\nEND_TYPE\n");
             _f.P.Add(dut, _f.P.Application, "T_Mode", "TYPE T_Mode : E_Mode; END_TYPE\n");
+            _f.P.Add(dut, _f.P.Application, "T_Mode2", "TYPE T_Mode2 : T_Mode; END_TYPE\n");
             IEditorView view = _f.Open(_f.P.AddPou("FB1", "FUNCTION_BLOCK FB1\nVAR\nEND_VAR\n"));
             string stInit = null;
             string[] values = null;
@@ -149,7 +150,7 @@ namespace Program.Tests
                 },
                     () => Field<Button>(d, "_initializationButton").PerformClick());
                 stInit = Field<TextBox>(d, "_initializationTextBox").Text;
-                Field<ComboBox>(d, "_typeComboBox").Text = "T_Mode";
+                Field<ComboBox>(d, "_typeComboBox").Text = "T_Mode2";
                 TaskEditorFrame.WithDialog("InitValueDialog", v => { values = Field<ComboBox>(v, "_valueComboBox").Items.Cast<string>().ToArray(); v.Close(); },
                     () => Field<Button>(d, "_initializationButton").PerformClick());
                 Field<Button>(d, "_cancelButton").PerformClick();
