@@ -308,6 +308,24 @@ namespace Program.Tests
             Assert.Equal("S1", SystemInstances.ObjectMgr.GetMetaObjectStub(_project.Handle, plugged.SubObjectGuids.Single()).Name);
         }
 
+        /// <summary>Redo in the Devices navigator of a folder added to the POUs view brings the POUs navigator (opened by its
+        /// factory, as View > POUs does), which shows the folder, forward with the folder selected.</summary>
+        [Fact]
+        public void RedoInOneNavigatorBringsTheNavigatorShowingTheObjectForward()
+        {
+            _frame.Show();
+            INavigatorControl pous = (INavigatorControl)_frame.OpenView(GUID_POUSVIEW, null);
+            Application.DoEvents();
+            INavigatorControl devices = (INavigatorControl)_frame.OpenView(GUID_DEVICESVIEW, null);
+            Application.DoEvents();
+            Guid folder = AddFolder("F");
+            devices.ExecuteStandardCommand(GUID_EDITUNDO);
+            devices.ExecuteStandardCommand(new Guid("{871B29A1-9E9F-47f9-A5CE-D56C40976743}"));
+            Application.DoEvents();
+            Assert.True(pous.Control.Visible);
+            Assert.Equal(folder, pous.SelectedSVNodes.Single().ObjectGuid);
+        }
+
         [Fact]
         public void UndoOfPlugDeviceAndOfItsDevicePastedOnAnEmptySlotEmptiesTheSlotsAgain()
         {
