@@ -116,6 +116,12 @@ namespace Program.Tests
                 ProjectDiffView diff = Compare(f, stOther, false);
                 Assert.Equal(1, diff.ChangesCount);
                 Assert.Empty(messages.Recorder.Errors);
+
+                // Compared again with an editor in front, the open compare comes to the front.
+                f.Open(other);
+                ((ICommandManager2)SystemInstances.Engine.CommandManager).ExecuteCommand(CompareCommand, "FILE", stOther, "True", "False", "False");
+                EditorFrame.Pump();
+                Assert.Same(f.Frame.GetViews(DiffViewFactory).Single(), f.Frame.ActiveView);
             }
         }
 

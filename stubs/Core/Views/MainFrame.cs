@@ -633,13 +633,13 @@ namespace PELTELOR.ElreVia.Core.Views
         private readonly List<ViewInfo> _views = new List<ViewInfo>();
 
         /// <summary>Opens the view of a factory (created by its TypeGuid); a view of it that is open already stays where it is
-        /// (beside the view area it comes to the front of that pane).</summary>
+        /// (beside the view area, or docked as a document, it comes to the front of its pane).</summary>
         public IView OpenView(Guid factoryGuid, string stInstanceArgs)
         {
             return OpenView(factoryGuid, stInstanceArgs, false);
         }
 
-        /// <summary>Opens the view of a factory; a new view comes to the front, an open one only with bActivate (or beside the view area).</summary>
+        /// <summary>Opens the view of a factory; a new view comes to the front, an open one only with bActivate (or beside the view area, or a document).</summary>
         public IView OpenView(Guid factoryGuid, string stInstanceArgs, bool bActivate)
         {
             ViewInfo info = _views.FirstOrDefault(v => v.FactoryGuid == factoryGuid && !v.View.Control.IsDisposed);
@@ -658,10 +658,11 @@ namespace PELTELOR.ElreVia.Core.Views
             }
             else if (bActivate)
                 ActiveView = info.View;
-            // An open view beside the view area comes to the front of that pane, where it covers no editor (090 brings
-            // the navigator that shows an undone object forward so, then focuses it).
-            else if (info.View.Control.Parent is TabPage && info.View.Control.Parent.Parent == _sideArea)
-                _sideArea.SelectedTab = (TabPage)info.View.Control.Parent;
+            // An open view is shown in its pane where that hides no tool view's own pane: beside the view area, or among the
+            // editors when it docks there as a document (090 brings the navigator of an undone object forward so, 014 its
+            // compare, then focus it); a view that docks at the bottom (Messages) would have a pane of its own: it stays.
+            else if (info.View.Control.Parent is TabPage && (DocksAtSide(info.View) || info.View.DefaultDockingPosition == DockingPosition.Document))
+                ((TabControl)info.View.Control.Parent.Parent).SelectedTab = (TabPage)info.View.Control.Parent;
             return info.View;
         }
 
