@@ -185,7 +185,7 @@ namespace Program.Tests
             }
         }
 
-        /// <summary>Variables of a structure, an enumeration and an alias type ticked: Login showed "Invalid type class"
+        /// <summary>Variables of a structure, an enumeration, an alias type and an array of an enumeration ticked: Login showed "Invalid type class"
         /// (the compiled types had no class that 133 knows, nor their signatures' ids).</summary>
         [Fact]
         public void VariablesOfUserDefinedTypesTickedLogIn()
@@ -199,7 +199,7 @@ namespace Program.Tests
                 p.Add(dut, p.Application, "ST_Point", "TYPE ST_Point :\nSTRUCT\n\tx : INT;\n\ty : INT;\nEND_STRUCT\nEND_TYPE\n");
                 p.Add(dut, p.Application, "E_Color", "TYPE E_Color :\n(Red, Green);\nEND_TYPE\n");
                 p.Add(dut, p.Application, "T_Count", "TYPE T_Count : DINT;\nEND_TYPE\n");
-                string[][] vars = { new[] { "stPt", "ST_Point" }, new[] { "eCol", "E_Color" }, new[] { "cnt", "T_Count" } };
+                string[][] vars = { new[] { "aCol", "ARRAY [0..1] OF E_Color" }, new[] { "stPt", "ST_Point" }, new[] { "eCol", "E_Color" }, new[] { "cnt", "T_Count" } };
                 Guid prg = p.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\n" + string.Concat(vars.Select(v => "\t" + v[0] + " : " + v[1] + ";\n")) + "\tn : INT;\nEND_VAR\n");
                 Guid symbols = AddObject(p.Project, SymbolConfigFactory, p.Application, "Symbols");
                 IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(p.Project.Handle, symbols);

@@ -103,7 +103,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                 signature.SignatureCrc = crc.Value.ToString();
             }
             // The compiler binds each user-defined type of a declaration (an array's element type too) to the signature it names;
-            // a variable of an enumeration (an alias) is compiled as the base type, named as its type.
+            // a variable of an enumeration (an alias), or an array's element of one, is compiled as the base type, named as its type.
             foreach (IVariable variable in _precompileContext.AllSignatures.SelectMany(s => new[] { s }.Concat(_precompileContext.GetSubSignatures(s.ObjectGuid))).SelectMany(s => s.All))
             {
                 DeclaredUserdefType type = variable.Type as DeclaredUserdefType ?? (variable.Type as IArrayType)?.Base as DeclaredUserdefType;
@@ -113,8 +113,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                 IType declared = typeSignature?.DeclaredType;
                 ICompiledType baseType = (declared is DeclaredEnumType ? ((DeclaredEnumType)declared).BaseType ?? new CompiledType(TypeClass.Int)
                     : declared is DeclaredStructType ? null : (declared as ISubrangeType2)?.BaseType ?? declared) as ICompiledType;
-                if (baseType != null && type == variable.Type && variable is DeclaredVariable)
-                    ((DeclaredVariable)variable).Compiled = new DeclaredUserdefType(type.NameExpression, type.SignatureId, baseType);
+                if (baseType != null && variable is DeclaredVariable)
+                    ((DeclaredVariable)variable).Compiled = type == variable.Type ? new DeclaredUserdefType(type.NameExpression, type.SignatureId, baseType)
+                        : new DeclaredArrayType(((IArrayType)variable.Type).Dimensions, new DeclaredUserdefType(type.NameExpression, type.SignatureId, baseType));
             }
             // A method (an action, a property) of a POU has the POU's signature as its parent.
             foreach (ISignature signature in _precompileContext.AllSignatures)
@@ -684,10 +685,13 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             return breakpoint;
         }
 
-        /// <summary>The stand-in knows no tasks' order of calls.</summary>
+        /// <summary>The program that the task (its CallTask__ POU) calls after the POU, else its first (that of the next cycle).</summary>
         public ICompiledPOU GetTaskSuccessor(ICompiledPOU cpou, ISignature sigTask)
         {
-            return null;
+            ICompiledPOU task = sigTask != null ? GetCompiledPOUById(sigTask.Id) : null;
+            int[] programs = task != null && task.BreakpointList != null ? task.BreakpointList.Cast<IBreakpoint>().SelectMany(bp => bp.StepInSuccessors).Select(call => call.SignatureId).ToArray() : new int[0];
+            int nAt = cpou != null ? Array.FindIndex(programs, id => GetCompiledPOUById(id) == cpou) : -1;
+            return programs.Length > 0 ? GetCompiledPOUById(programs[(nAt + 1) % programs.Length]) : null;
         }
 
         /// <summary>Up to date while the application's objects give the language models it was made from.</summary>
