@@ -547,6 +547,13 @@ namespace Program.Tests
             Guid pou = _f.P.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\nx : INT;\nEND_VAR\n");
             IEditorView editor = _f.Open(pou);
             EditorFrame.Type(editor.Panes[1], "x := x + 1;");
+            // The task configuration's first task, "Task", calls PLC_PRG.
+            IObjectFactory taskConfig = (IObjectFactory)ComponentManager.Singleton.CreateInstance(TaskConfigFactory);
+            Guid config = SystemInstances.ObjectMgr.AddObject(_f.P.Project.Handle, _f.P.Application, Guid.NewGuid(), taskConfig.Create(), "Task Configuration", -1);
+            taskConfig.ObjectCreated(_f.P.Project.Handle, config);
+            IMetaObject task = SystemInstances.ObjectMgr.GetObjectToModify(_f.P.Project.Handle, SystemInstances.ObjectMgr.GetMetaObjectStub(_f.P.Project.Handle, config).SubObjectGuids[0]);
+            ((PELTELOR.ElreVia.TaskConfig.ITaskObject)task.Object).POUs.Add(((PELTELOR.ElreVia.TaskConfig.ITaskObject)task.Object).CreatePOU("PLC_PRG"));
+            SystemInstances.ObjectMgr.SetObject(task, true, null);
             _f.P.Project.ActiveApplication = _f.P.Application;
             IGateway gateway = Login(_f.P, false, "");
             PELTELOR.ElreVia.Core.Commands.ICommand login = (PELTELOR.ElreVia.Core.Commands.ICommand)ComponentManager.Singleton.CreateInstance(new Guid("{3A1F6C20-8E4B-4D7A-9B52-0C6E1D2F3A41}"));
@@ -574,6 +581,8 @@ namespace Program.Tests
                 // View > Call Stack: its header names the halted application.
                 IView callStack = _f.Frame.OpenView(CallstackViewFactory.TypeGuid, null);
                 Assert.Equal("PLC.Application", Field<TD.SandBar.LabelItem>(callStack, "_labelApplicationName").Text);
+                // and the task that calls the halted program (as 061 shows it halted on a breakpoint).
+                Assert.Equal("TASK (EXCEPTION) ", Field<TD.SandBar.LabelItem>(callStack, "_labelTaskName").Text);
                 // A double-click on its row shows the halted position in PLC_PRG's editor, closed before.
                 _f.Frame.CloseView(editor);
                 PELTELOR.ElreVia.Controls.Controls.TreeTableView rows = Field<PELTELOR.ElreVia.Controls.Controls.TreeTableView>(callStack, "_treeTableView");

@@ -330,7 +330,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             {
                 if (!SystemInstances.ObjectMgr.ExistsObject(project.Handle, objectGuid))
                     continue;
-                IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToRead(project.Handle, objectGuid);
+                // The object whose language model declares it (146 declares each task's CallTask__ POU for the task).
+                string stProvider = new System.Text.RegularExpressions.Regex("^<pou [^>]*object-id=\"([^\"]+)\"").Match(((DeclaredSignature)signature).ModelElement ?? string.Empty).Groups[1].Value;
+                IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToRead(project.Handle, stProvider.Length > 0 ? new Guid(stProvider) : objectGuid);
                 ILanguageModelProvider provider = mo.Object as ILanguageModelProvider;
                 XmlDocument document = new XmlDocument();
                 try
@@ -369,7 +371,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             return null;
         }
 
-        /// <summary>The calls of the statement's line, in their order: of a function, of a function block instance
+        /// <summary>The calls of the statement's line, in their order: of a function or a program, of a function block instance
         /// of the POU, of a method or action of one (instance.Method); each after the statement's start in its code.</summary>
         private IStepInPosition[] Calls(ISignature signature, string stLine, Breakpoint statement)
         {
@@ -377,7 +379,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             foreach (System.Text.RegularExpressions.Match call in System.Text.RegularExpressions.Regex.Matches(stLine, @"\b([A-Za-z_]\w*)(?:\s*\.\s*([A-Za-z_]\w*))?\s*\("))
             {
                 ISignature callee = call.Groups[2].Success ? null : GetSignature(call.Groups[1].Value);
-                if (callee == null || callee.POUType != Operator.FUNCTION)
+                if (callee == null || callee.POUType != Operator.FUNCTION && callee.POUType != Operator.PROGRAM)
                 {
                     IVariable instance = signature[call.Groups[1].Value];
                     callee = instance != null && instance.Type != null ? DataType(instance.Type.ToString()) : null;
@@ -390,7 +392,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                     continue;
                 int nCall = statement.Offset + PlainCodegenerator.StatementSize(calls.Count);
                 calls.Add(new StepInPosition { KindOfCall = call.Groups[2].Success ? KindOfCall.MethodCall : KindOfCall.FunctionCall, SignatureId = callee.Id, CallOffset = nCall,
-                    Instance = callee.POUType == Operator.FUNCTION ? null : call.Groups[1].Value,
+                    Instance = callee.POUType == Operator.FUNCTION || callee.POUType == Operator.PROGRAM ? null : call.Groups[1].Value,
                     StepOutBreakpoint = new Breakpoint { Offset = nCall + PlainCodegenerator.CALL_SIZE, Position = statement.Position } });
             }
             return calls.ToArray();
