@@ -257,6 +257,23 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void AddingAMasterIsOneUndoStepAndRedoBringsBackItsBusTaskWithItsCallOnce()
+        {
+            Guid plc = Add(Guid.Empty, "4096", "1000 0001", "1.0.0.0", "PLC");
+            int nObjects = SystemInstances.ObjectMgr.GetAllObjects(_project.Handle).Length;
+            Add(plc, "64", "0000 0040", "1.0.0.0", "ECM");
+            int nAdded = SystemInstances.ObjectMgr.GetAllObjects(_project.Handle).Length;
+            IUndoManager undoMgr = SystemInstances.ObjectMgr.GetUndoManager(_project.Handle);
+            undoMgr.Undo();
+            Assert.Equal(nObjects, SystemInstances.ObjectMgr.GetAllObjects(_project.Handle).Length);
+            undoMgr.Redo();
+            Assert.Equal(nAdded, SystemInstances.ObjectMgr.GetAllObjects(_project.Handle).Length);
+            Guid task = SystemInstances.ObjectMgr.GetAllObjects(_project.Handle, "ECM").Single(g => typeof(PELTELOR.ElreVia.TaskConfig.ITaskObject).IsAssignableFrom(SystemInstances.ObjectMgr.GetMetaObjectStub(_project.Handle, g).ObjectType));
+            PELTELOR.ElreVia.TaskConfig.ITaskObject busTask = (PELTELOR.ElreVia.TaskConfig.ITaskObject)SystemInstances.ObjectMgr.GetObjectToRead(_project.Handle, task).Object;
+            Assert.Equal(new[] { "ECM.EtherCAT_Task" }, busTask.POUs.Cast<PELTELOR.ElreVia.TaskConfig.IPouObject>().Select(p => p.Name).ToArray());
+        }
+
+        [Fact]
         public void ScanOfTheMasterAddsTheSlaveOfTheDeviceWhoseObjectsEthercatServiceReads()
         {
             OnlineManager onlineMgr = (OnlineManager)SystemInstances.OnlineMgr;

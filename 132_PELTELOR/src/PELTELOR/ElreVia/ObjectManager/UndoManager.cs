@@ -126,10 +126,14 @@ namespace PELTELOR.ElreVia.ObjectManager
 					step.Description = step.Actions[0].Description;
 				PushDone(step);
 			}
+			int nDone = _undoStack.Count;
 			_project.HandleUndoMgrAfterEndCompoundAction(EventArgs.Empty);
 			_project.HandleUndoMgrAfterEndCompoundAction2(EventArgs.Empty);
 			if (AfterEndCompoundAction != null)
 				AfterEndCompoundAction(this, EventArgs.Empty);
+			// What the listeners of the end add (the structure's changes, AfterEndCompoundAction) belongs to this step.
+			for (; nDone > 0 && _undoStack.Count > nDone && _undoStack[nDone - 1] == step; _undoStack.RemoveAt(nDone))
+				step.Actions.AddRange(_undoStack[nDone].Actions);
 		}
 
 		public void RemoveLastAction()
@@ -158,6 +162,8 @@ namespace PELTELOR.ElreVia.ObjectManager
 			Step step = _undoStack[_undoStack.Count - 1];
 			_undoStack.RemoveAt(_undoStack.Count - 1);
 			_bInUndo = true;
+			// The project and the listeners hear of the step's actions once all of them are undone, not of a half-undone step.
+			List<UndoEventArgs> undone = new List<UndoEventArgs>();
 			try
 			{
 				for (int i = step.Actions.Count - 1; i >= 0; i--)
@@ -168,6 +174,10 @@ namespace PELTELOR.ElreVia.ObjectManager
 					object result = action.Undo();
 					lastResult = result;
 					UndoEventArgs e = new UndoEventArgs(action, result);
+					undone.Add(e);
+				}
+				foreach (UndoEventArgs e in undone)
+				{
 					_project.HandleUndoMgrActionUndone(e);
 					if (ActionUndone != null)
 						ActionUndone(this, e);
@@ -199,6 +209,7 @@ namespace PELTELOR.ElreVia.ObjectManager
 			Step step = _redoStack[_redoStack.Count - 1];
 			_redoStack.RemoveAt(_redoStack.Count - 1);
 			_bInRedo = true;
+			List<UndoEventArgs> redone = new List<UndoEventArgs>();
 			try
 			{
 				foreach (IUndoableAction action in step.Actions)
@@ -207,6 +218,10 @@ namespace PELTELOR.ElreVia.ObjectManager
 					object result = action.Redo();
 					lastResult = result;
 					UndoEventArgs e = new UndoEventArgs(action, result);
+					redone.Add(e);
+				}
+				foreach (UndoEventArgs e in redone)
+				{
 					_project.HandleUndoMgrActionRedone(e);
 					if (ActionRedone != null)
 						ActionRedone(this, e);

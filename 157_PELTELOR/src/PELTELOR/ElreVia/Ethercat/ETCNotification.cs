@@ -481,7 +481,9 @@ namespace PELTELOR.ElreVia.Ethercat {
         private void ObjectMgr_ObjectAdded(object sender, Core.Objects.ObjectEventArgs e)
         {
             Core.Objects.IMetaObjectStub stub = Core.SystemInstances.ObjectMgr.GetMetaObjectStub(e.ProjectHandle, e.ObjectGuid);
-            if (typeof(TaskConfig.ITaskConfigObject).IsAssignableFrom(stub.ObjectType))
+            Core.Objects.IUndoManager undoMgr = Core.SystemInstances.ObjectMgr.GetUndoManager(e.ProjectHandle);
+            // A task configuration that Undo or Redo puts back comes with the bus task of its step.
+            if (typeof(TaskConfig.ITaskConfigObject).IsAssignableFrom(stub.ObjectType) && !undoMgr.InUndo && !undoMgr.InRedo)
             {
                 ETCGlobalVariable glob = new ETCGlobalVariable();
                 glob.CheckTaskconfig(true, e.ObjectGuid);
