@@ -566,10 +566,14 @@ namespace Program.Tests
                     EditorFrame.Pump();
                     typeof(Control).GetMethod("OnKeyPress", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(field, new object[] { new KeyPressEventArgs('L') });
                     EditorFrame.Pump();
+                    for (int i = 0; i < 10 && Application.OpenForms.Count - 2 != nForms; i++)
+                        EditorFrame.Pump();
                     Assert.Equal(nForms, Application.OpenForms.Count - 2);
                     Assert.True(field.Focused);
                     TaskEditorFrame.Field<CheckBox>(dialog, "_cbBitmap").Focus();
                     EditorFrame.Pump();
+                    for (int i = 0; i < 10 && Application.OpenForms.Count - 2 != 0; i++)
+                        EditorFrame.Pump();
                     nOpen = Application.OpenForms.Count - 2;
                     dialog.Close();
                 }, () => Run(Background));
