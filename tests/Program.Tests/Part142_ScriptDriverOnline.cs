@@ -439,12 +439,13 @@ namespace Program.Tests
         }
 
         /// <summary>A warm and a cold reset give the variables the values of the download (the device had no reset and kept
-        /// those written), a warm one all but the retain variable's (which it gave too); after the cold reset 153 goes on with
+        /// those written), a warm one all but the retain variable's and the retain structure's member's (which it gave too); after the cold reset 153 goes on with
         /// session 0, and the values are read (the force list of session 0 was asked for again and again until the stack overflowed).</summary>
         [Fact]
         public void AWarmAndAColdResetGiveTheVariablesTheirInitialValues()
         {
-            _project.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\n\ty : INT := 3;\nEND_VAR\nVAR RETAIN\n\tr : INT := 5;\nEND_VAR\n");
+            _project.Add(new Guid("{661FEE33-9787-4975-9672-A21A5E4D3FB2}"), _project.Application, "ST_P", "TYPE ST_P :\nSTRUCT\n\ta : INT := 1;\n\tb : REAL := 2.5;\nEND_STRUCT\nEND_TYPE\n");
+            _project.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\n\ty : INT := 3;\nEND_VAR\nVAR RETAIN\n\tr : INT := 5;\n\tst : ST_P;\nEND_VAR\n");
             List<string> texts = RunScript("import time\n" + AddLocalGateway() +
                 "app = online.create_online_application(proj.find('Application', True)[0])\n" +
                 "app.login(OnlineChangeOption.Never, True)\n" +
@@ -452,15 +453,16 @@ namespace Program.Tests
                 "for option in [ResetOption.Warm, ResetOption.ColdReset]:\n" +
                 "    app.set_prepared_value('PLC_PRG.y', '41')\n" +
                 "    app.set_prepared_value('PLC_PRG.r', '41')\n" +
+                "    app.set_prepared_value('PLC_PRG.st.a', '43')\n" +
                 "    app.write_prepared_values()\n" +
-                "    print(app.read_value('PLC_PRG.y'), app.read_value('PLC_PRG.r'))\n" +
+                "    print(app.read_value('PLC_PRG.y'), app.read_value('PLC_PRG.r'), app.read_value('PLC_PRG.st.a'))\n" +
                 "    app.reset(option, False)\n" +
                 // The values are monitored cyclically: those of the reset are read in the next cycle.
                 "    time.sleep(0.5)\n" +
-                "    print(app.read_value('PLC_PRG.y'), app.read_value('PLC_PRG.r'))\n" +
+                "    print(app.read_value('PLC_PRG.y'), app.read_value('PLC_PRG.r'), app.read_value('PLC_PRG.st.a'))\n" +
                 "app.logout()\n");
 
-            Assert.Equal(new[] { "41 41", "3 41", "41 41", "3 5" }, texts.ToArray());
+            Assert.Equal(new[] { "41 41 43", "3 41 43", "41 41 43", "3 5 1" }, texts.ToArray());
         }
 
         /// <summary>A variable of an alias type (TYPE T_Count : DINT) holds, reads and writes a DINT (it had no bytes of its own);
