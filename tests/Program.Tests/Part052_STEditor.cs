@@ -177,6 +177,44 @@ namespace Program.Tests
             }
         }
 
+        /// <summary>Step Into a program's call of its own action halts in the action, which the Call Stack lists above the
+        /// program (the call was no call: the action ran on its own and Step Into went past it).</summary>
+        [Fact]
+        public void StepIntoAProgramsCallOfItsOwnActionHaltsInTheAction()
+        {
+            Guid prg = _f.P.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\ny : INT;\nEND_VAR\n");
+            EditorFrame.Type(_f.Open(SystemInstances.ObjectMgr.AddObject(_f.P.Project.Handle, prg, Guid.NewGuid(), ((IObjectFactory)ComponentManager.Singleton.CreateInstance(ActionFactory)).Create(), "Act", -1)).Panes[0], "y := y + 1;");
+            IEditorView program = _f.Open(prg);
+            EditorFrame.Type(program.Panes[1], "Act();");
+            _f.P.Project.ActiveApplication = _f.P.Application;
+            IGateway gateway = Part061_Breakpoints.Login(_f.P, "app.logout()\n");
+            IOnlineApplication application = SystemInstances.OnlineMgr.GetApplication(_f.P.Application);
+            try
+            {
+                PELTELOR.ElreVia.Core.Commands.ICommand login = (PELTELOR.ElreVia.Core.Commands.ICommand)ComponentManager.Singleton.CreateInstance(new Guid("{3A1F6C20-8E4B-4D7A-9B52-0C6E1D2F3A41}"));
+                login.ExecuteBatch(login.CreateBatchArguments());
+                _f.Frame.EditorViewInFront = program;
+                ((PELTELOR.ElreVia.Core.Commands.ICommand)ComponentManager.Singleton.CreateInstance(new Guid("{16992649-CE8C-42ab-8650-1FC941F95AFE}"))).ExecuteBatch(new string[0]);
+                application.Start();
+                for (int i = 0; i < 100 && application.ApplicationState != ApplicationState.Halted; i++)
+                    EditorFrame.Pump();
+                new StepIntoCommand().ExecuteBatch(new string[0]);
+                PELTELOR.ElreVia.Controls.Controls.TreeTableView rows = new CallstackView().Controls.OfType<PELTELOR.ElreVia.Controls.Controls.TreeTableView>().Single();
+                for (int i = 0; i < 100 && !rows.Model.Sentinel.GetChild(0).GetValue(0).ToString().StartsWith("Act"); i++)
+                {
+                    EditorFrame.Pump();
+                    System.Threading.Thread.Sleep(20);
+                }
+                Assert.Equal(new[] { "Act", "PLC_PRG" }, Enumerable.Range(0, rows.Model.Sentinel.ChildCount).Select(i => rows.Model.Sentinel.GetChild(i).GetValue(0).ToString().Split(' ')[0]).ToArray());
+            }
+            finally
+            {
+                if (application.IsLoggedIn)
+                    application.Logout();
+                ((OnlineManager)SystemInstances.OnlineMgr).RemoveGateway(gateway.GatewayGuid);
+            }
+        }
+
         static System.Collections.Generic.IEnumerable<PELTELOR.ElreVia.IECTextEditor.WatchBox> Boxes(object monitoring)
         {
             return ((System.Collections.IDictionary)monitoring.GetType().GetField("_offsetToWatchBox", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(monitoring)).Values.Cast<PELTELOR.ElreVia.IECTextEditor.WatchBox>();

@@ -372,7 +372,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         }
 
         /// <summary>The calls of the statement's line, in their order: of a function or a program, of a function block instance
-        /// of the POU, of a method or action of one (instance.Method); each after the statement's start in its code.</summary>
+        /// of the POU, of a method or action of one (instance.Method) or of the POU itself; each after the statement's start in its code.</summary>
         private IStepInPosition[] Calls(ISignature signature, string stLine, Breakpoint statement)
         {
             List<IStepInPosition> calls = new List<IStepInPosition>();
@@ -388,6 +388,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                     else if (callee != null && callee.POUType != Operator.FUNCTION_BLOCK)
                         callee = null;
                 }
+                // An action or method of the POU itself, called by its name.
+                if (callee == null && !call.Groups[2].Success)
+                    callee = GetSubSignatures(signature.ObjectGuid).FirstOrDefault(m => (m.POUType == Operator.METHOD || m.POUType == Operator.ACTION) && string.Equals(m.OrgName, call.Groups[1].Value, StringComparison.OrdinalIgnoreCase));
                 if (callee == null)
                     continue;
                 int nCall = statement.Offset + PlainCodegenerator.StatementSize(calls.Count);
