@@ -564,6 +564,8 @@ namespace Program.Tests
                 BreakpointDialog dialog = new BreakpointDialog();
                 dialog.Initialize(new ObjectId(_f.P.Project.Handle, _f.P.Application), null, true);
                 dialog.Show();
+                // The task's CallTask__ POU, declared under {implicit on}, is no POU to offer.
+                Assert.DoesNotContain(Field<ComboBox>(dialog, "_pouComboBox").Items.Cast<ObjectId>(), item => item.ObjectGuid == task.ObjectGuid);
                 Field<Button>(dialog, "_okButton").PerformClick();
                 Assert.True(Manager.SetBreakpoint(dialog.Breakpoint));
                 Assert.True(Manager.EnableBreakpoint(dialog.Breakpoint));

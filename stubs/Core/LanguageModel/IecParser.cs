@@ -27,6 +27,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         private readonly IScanner _scanner;
         /// <summary>The attributes of the pragmas read since the last declaration.</summary>
         private DeclaredAttributes _pendingAttributes = new DeclaredAttributes();
+        /// <summary>Between {implicit on} and {implicit off}: a POU or type declared there is hidden, as with {attribute 'hide'}.</summary>
+        private bool _bImplicit;
 
         internal IecParser(IScanner scanner)
         {
@@ -94,6 +96,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         /// <summary>{attribute 'name'} or {attribute 'name' := 'value'}.</summary>
         private void ReadAttribute(string stPragma)
         {
+            string[] words = stPragma.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+            if (words.Length == 2 && string.Equals(words[0], "implicit", StringComparison.OrdinalIgnoreCase))
+                _bImplicit = string.Equals(words[1], "on", StringComparison.OrdinalIgnoreCase);
             IecScanner scanner = new IecScanner(stPragma, false, false, false);
             IToken token;
             if (((IScannerBase)scanner).GetNext(out token) != TokenType.Identifier
@@ -524,6 +529,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                     return null;
             }
             DeclaredAttributes attributes = TakeAttributes();
+            if (_bImplicit && !attributes.Has(CompileAttributes.ATTRIBUTE_HIDE))
+                attributes.Add(CompileAttributes.ATTRIBUTE_HIDE, null);
 
             // Access specifiers and ABSTRACT, FINAL: kept as attributes of the signature.
             for (IToken modifier = Peek(); ; modifier = Peek())
