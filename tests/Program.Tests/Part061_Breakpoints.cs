@@ -591,15 +591,26 @@ namespace Program.Tests
                 rows.Nodes[0].Selected = true;
                 callStack.GetType().GetMethod("OnTreeTableViewDoubleClick", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(callStack, new object[] { rows, EventArgs.Empty });
                 Assert.Equal(pou, SystemInstances.Engine.Frame.EditorViewInFront.Editor.ObjectGuid);
-                // The row's context menu closes on Escape as any other menu (a guard hides one that doesn't).
-                System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew();
-                new System.Threading.Thread(() => { System.Threading.Thread.Sleep(1000); System.Diagnostics.Process.Start("xdotool", "key Escape").WaitForExit(); }).Start();
-                using (Timer guard = new Timer { Interval = 6000 })
+                // The row's context menu closes on Escape, pressed once it is open, as any other menu (a guard hides one
+                // that doesn't).
+                System.Diagnostics.Stopwatch watch = null;
+                using (Timer escape = new Timer { Interval = 100 })
                 {
-                    guard.Tick += (sender, e) => { guard.Stop(); ToolStrip open = typeof(Application).GetField("keyboard_capture", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic)?.GetValue(null) as ToolStrip; if (open != null) open.Visible = false; };
-                    guard.Start();
+                    escape.Tick += (sender, e) =>
+                    {
+                        ToolStrip open = typeof(Application).GetField("keyboard_capture", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic)?.GetValue(null) as ToolStrip;
+                        if (open != null && watch == null)
+                        {
+                            watch = System.Diagnostics.Stopwatch.StartNew();
+                            System.Diagnostics.Process.Start("xdotool", "key Escape");
+                        }
+                        else if (open != null && watch.ElapsedMilliseconds > 6000)
+                            open.Visible = false;
+                    };
+                    escape.Start();
                     callStack.GetType().GetMethod("OnTreeTableViewMouseUp", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(callStack, new object[] { rows, new MouseEventArgs(MouseButtons.Right, 1, 5, 5, 0) });
                 }
+                Assert.NotNull(watch);
                 Assert.InRange(watch.ElapsedMilliseconds, 0, 5000);
             }
             finally

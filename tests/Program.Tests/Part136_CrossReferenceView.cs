@@ -84,7 +84,6 @@ namespace Program.Tests
             Control crossRefView = _frame.ActiveView.Control;
             crossRefView.GetType().GetMethod("ShowCrossReferences").Invoke(crossRefView, new object[] { "counter", _project.Read(_fb) });
 
-            Console.WriteLine(string.Join("|", SystemInstances.MessageStorage.Categories.Select(c => c.Text)));
             // The listing goes into the message view: each use with its object and position, then the count.
             ClickTool(crossRefView, "Put into message view");
             IMessageCategory category = SystemInstances.MessageStorage.Categories.Single(c => c.Text == "Cross References");

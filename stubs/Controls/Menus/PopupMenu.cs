@@ -52,6 +52,8 @@ namespace PELTELOR.ElreVia.Controls.Menus
                 using (Form host = new Form { FormBorderStyle = FormBorderStyle.None, ShowInTaskbar = false, StartPosition = FormStartPosition.Manual, Location = screenPoint, Size = new Size(1, 1) })
                 {
                     menu.Closed += (sender, e) => host.Close();
+                    // Hidden by other means than closing (Mono then raises no Closed), the menu ends the loop too.
+                    menu.VisibleChanged += (sender, e) => { if (!menu.Visible) host.Close(); };
                     host.Shown += (sender, e) => { menu.Show(screenPoint); if (!menu.Visible) host.Close(); };
                     host.ShowDialog();
                 }
