@@ -206,6 +206,8 @@ namespace Program.Tests
                     System.Threading.Thread.Sleep(20);
                 }
                 Assert.Equal(new[] { "Act", "PLC_PRG" }, Enumerable.Range(0, rows.Model.Sentinel.ChildCount).Select(i => rows.Model.Sentinel.GetChild(i).GetValue(0).ToString().Split(' ')[0]).ToArray());
+                // The action's row names the program's instance, which a double-click opens its editor with.
+                Assert.Equal("PLC_PRG.Act", rows.Model.Sentinel.GetChild(0).GetValue(2));
             }
             finally
             {

@@ -123,12 +123,12 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                     sub.ParentSignatureId = signature.Id;
             _codegenerator = new PlainCodegenerator();
             _codegenerator.Setup(TargetSettingsOf(applicationGuid));
-            // A program's code calls the instances of its own variables (known before the run, as the program's instance).
+            // A program's code calls the instances of its own variables (known before the run, as the program's instance), and its own actions and methods for its instance.
             _codegenerator.InstanceSlot = (cpou, stInstance) =>
             {
                 Signature body = _bodies.FirstOrDefault(b => b.Id == cpou.SignatureId);
                 DataSlot slot;
-                return body != null && stInstance != null && _slots.TryGetValue(GetSignatureById(body.ParentSignatureId).OrgName + "." + stInstance, out slot) ? slot : null;
+                return body != null && stInstance != null && _slots.TryGetValue((GetSignatureById(body.ParentSignatureId).OrgName + "." + stInstance).TrimEnd('.'), out slot) ? slot : null;
             };
             _codegenerator.StartGeneration();
             foreach (ISignature signature in _precompileContext.AllSignatures.SelectMany(s => new[] { s }.Concat(_precompileContext.GetSubSignatures(s.ObjectGuid))))

@@ -176,7 +176,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
         internal int CallOffset { get; set; }
 
-        /// <summary>The variable of the instance called (of a function block or its method), null for a function or a program.</summary>
+        /// <summary>The variable of the instance called (of a function block or its method), null for a function or a program, empty for the calling POU's own action or method.</summary>
         internal string Instance { get; set; }
 
         public IBreakpoint StepOutBreakpoint { get; internal set; }

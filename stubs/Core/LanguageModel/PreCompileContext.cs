@@ -388,14 +388,15 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                     else if (callee != null && callee.POUType != Operator.FUNCTION_BLOCK)
                         callee = null;
                 }
-                // An action or method of the POU itself, called by its name.
-                if (callee == null && !call.Groups[2].Success)
+                // An action or method of the POU itself, called by its name (for the POU's own instance, the empty name).
+                bool own = callee == null && !call.Groups[2].Success;
+                if (own)
                     callee = GetSubSignatures(signature.ObjectGuid).FirstOrDefault(m => (m.POUType == Operator.METHOD || m.POUType == Operator.ACTION) && string.Equals(m.OrgName, call.Groups[1].Value, StringComparison.OrdinalIgnoreCase));
                 if (callee == null)
                     continue;
                 int nCall = statement.Offset + PlainCodegenerator.StatementSize(calls.Count);
                 calls.Add(new StepInPosition { KindOfCall = call.Groups[2].Success ? KindOfCall.MethodCall : KindOfCall.FunctionCall, SignatureId = callee.Id, CallOffset = nCall,
-                    Instance = callee.POUType == Operator.FUNCTION || callee.POUType == Operator.PROGRAM ? null : call.Groups[1].Value,
+                    Instance = callee.POUType == Operator.FUNCTION || callee.POUType == Operator.PROGRAM ? null : own ? "" : call.Groups[1].Value,
                     StepOutBreakpoint = new Breakpoint { Offset = nCall + PlainCodegenerator.CALL_SIZE, Position = statement.Position } });
             }
             return calls.ToArray();
