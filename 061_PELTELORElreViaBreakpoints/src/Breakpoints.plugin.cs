@@ -754,7 +754,7 @@ namespace PELTELOR.ElreVia.Breakpoints
 			cmdGoTo.Enabled = (_model.State == ApplicationState.halt_on_bp);
             cmdGoTo.Tag = MenuActionType.GoToSourceCode;
             menu.MenuCommands.Add(cmdGoTo);
-            MenuCommand cmd = menu.TrackPopup(this.PointToScreen(new Point(e.X, e.Y)));
+            MenuCommand cmd = menu.TrackPopup(_treeTableView.PointToScreen(new Point(e.X, e.Y)));
             // A null result means the menu was closed without choosing a command.
             if (null == cmd)
                 return;
