@@ -2,8 +2,9 @@
 // script driver of part 142 for its logins). Its batch arguments: the application as
 // "<device>.<application>", then options (online-change=try|force|never, delete-old-apps,
 // stay-logged-in, omit-result-dialog). It logs in to the application as the frame's Login does (the code
-// generated, downloaded where the device does not have it or has other code, with online change "never"
-// always), then tells the online user interface (stubs/OnlineUI).
+// generated, downloaded where the device does not have it or has other code; the online change option only
+// chooses how changed code goes there, and the stand-in device has no online change), then tells the online
+// user interface (stubs/OnlineUI).
 using System;
 using System.Drawing;
 using System.Linq;
@@ -50,13 +51,12 @@ namespace PELTELOR.ElreVia.OnlineCommands
             if (arguments == null || arguments.Length == 0)
                 throw new BatchTooFewArgumentsException(BatchCommand, arguments == null ? 0 : arguments.Length, 1);
             Guid applicationGuid = FindApplication(arguments[0]);
-            string stOnlineChange = arguments.Skip(1).Where(a => a.StartsWith("online-change=")).Select(a => a.Substring(14)).LastOrDefault() ?? "try";
 
             IOnlineApplication application = SystemInstances.OnlineMgr.GetApplication(applicationGuid);
             if (application.IsLoggedIn)
                 return;
-            // As the frame's Login; with online change "never" the project's code replaces the device's.
-            LoginCommand.Login(application, stOnlineChange == "never");
+            // As the frame's Login: the device's code is kept where it is the project's.
+            LoginCommand.Login(application);
         }
 
         /// <summary>The application of the primary project whose device-prefixed name ("PLC.Application") is given.</summary>

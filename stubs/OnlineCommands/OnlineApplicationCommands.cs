@@ -93,12 +93,11 @@ namespace PELTELOR.ElreVia.OnlineCommands
 
         protected override void Execute(IOnlineApplication application)
         {
-            Login(application, false);
+            Login(application);
         }
 
-        /// <summary>The login of the frame and of Multiple Download; bDownload: the project's code replaces the device's
-        /// even where it is the same (online change "never").</summary>
-        internal static void Login(IOnlineApplication application, bool bDownload)
+        /// <summary>The login of the frame and of Multiple Download.</summary>
+        internal static void Login(IOnlineApplication application)
         {
             Guid applicationGuid = application.ApplicationGuid;
             // The code is generated before the login, so that the login's listeners (the breakpoints kept
@@ -114,7 +113,7 @@ namespace PELTELOR.ElreVia.OnlineCommands
                         throw new InvalidOperationException("The device refused the login.");
                     Download(application);
                 }
-                else if (bDownload || !bGenerated || application.CodeId != SystemInstances.LanguageModelMgr.GetDownloadInfo(applicationGuid, false, false).CodeId)
+                else if (!bGenerated || application.CodeId != SystemInstances.LanguageModelMgr.GetDownloadInfo(applicationGuid, false, false).CodeId)
                     Download(application);
                 else // The device holds the code generated now (as after Close Project and reopen): it is the reference context.
                     SystemInstances.LanguageModelMgr.UpdateDownloadContext(applicationGuid);

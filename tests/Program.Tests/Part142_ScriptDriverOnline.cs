@@ -154,6 +154,25 @@ namespace Program.Tests
             Assert.Equal(new[] { "123", "77" }, texts.ToArray());
         }
 
+        /// <summary>Logout and a login again (online change never) of unchanged code: the same object reads the value the device kept.</summary>
+        [Fact]
+        public void TheSameObjectReadsAgainAfterLogoutAndLoginOfUnchangedCode()
+        {
+            _project.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\n\ty : INT;\nEND_VAR\n");
+            List<string> texts = RunScript(AddLocalGateway() +
+                "app = online.create_online_application(proj.find('Application', True)[0])\n" +
+                "app.login(OnlineChangeOption.Never, True)\n" +
+                "app.set_prepared_value('PLC_PRG.y', '9')\n" +
+                "app.write_prepared_values()\n" +
+                "print(app.read_value('PLC_PRG.y'))\n" +
+                "app.logout()\n" +
+                "app.login(OnlineChangeOption.Never, True)\n" +
+                "print(app.read_value('PLC_PRG.y'))\n" +
+                "app.logout()\n");
+
+            Assert.Equal(new[] { "9", "9" }, texts.ToArray());
+        }
+
         [Fact]
         public void ANameThatTheApplicationDoesNotDeclareIsAnArgumentError()
         {
@@ -436,6 +455,25 @@ namespace Program.Tests
                 "app.logout()\n");
 
             Assert.Equal(new[] { "7 5" }, texts.ToArray());
+        }
+
+        /// <summary>A structure that EXTENDS another has its base's members: one is read with its initial value and written (it was no variable).</summary>
+        [Fact]
+        public void TheMemberThatAnExtendedStructureInheritsIsReadAndWritten()
+        {
+            _project.Add(new Guid("{661FEE33-9787-4975-9672-A21A5E4D3FB2}"), _project.Application, "ST_Base", "TYPE ST_Base :\nSTRUCT\n\ta : INT := 4;\nEND_STRUCT\nEND_TYPE\n");
+            _project.Add(new Guid("{661FEE33-9787-4975-9672-A21A5E4D3FB2}"), _project.Application, "ST_Ext", "TYPE ST_Ext EXTENDS ST_Base :\nSTRUCT\n\tb : INT;\nEND_STRUCT\nEND_TYPE\n");
+            _project.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\n\te : ST_Ext;\nEND_VAR\n");
+            List<string> texts = RunScript(AddLocalGateway() +
+                "app = online.create_online_application(proj.find('Application', True)[0])\n" +
+                "app.login(OnlineChangeOption.Never, True)\n" +
+                "print(app.read_value('PLC_PRG.e.a'))\n" +
+                "app.set_prepared_value('PLC_PRG.e.a', '9')\n" +
+                "app.write_prepared_values()\n" +
+                "print(app.read_value('PLC_PRG.e.a'), app.read_value('PLC_PRG.e.b'))\n" +
+                "app.logout()\n");
+
+            Assert.Equal(new[] { "4", "9 0" }, texts.ToArray());
         }
 
         /// <summary>A warm and a cold reset give the variables the values of the download (the device had no reset and kept
