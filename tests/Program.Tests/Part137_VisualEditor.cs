@@ -296,7 +296,7 @@ namespace Program.Tests
             Func<TreeTableViewNode, string> name = row => grid.Model.GetColumnRenderer(0).GetStringRepresentation(row, 0);
 
             // The X cell as the screen shows it (measured each time: the menu bar may take a row more or less meanwhile).
-            Func<string> shown = () =>
+            Func<string> capture = () =>
             {
                 Rectangle cell = grid.RectangleToScreen(Rows(grid.Nodes).Single(row => name(row) == "X").GetBounds(1, CellBoundsPortion.Cell));
                 using (Bitmap bmp = new Bitmap(cell.Width, cell.Height))
@@ -306,22 +306,33 @@ namespace Program.Tests
                     return string.Join(",", Enumerable.Range(0, cell.Width * cell.Height).Select(i => bmp.GetPixel(i % cell.Width, i / cell.Width).ToArgb()));
                 }
             };
-            string stBefore = shown();
+            // painted as wanted and the same twice in a row (up to 3 s: a loaded machine paints late).
+            Func<Func<string, bool>, string> shown = wanted =>
+            {
+                System.Diagnostics.Stopwatch paint = System.Diagnostics.Stopwatch.StartNew();
+                string stLast = null, st = capture();
+                while ((st != stLast || !wanted(st)) && paint.ElapsedMilliseconds < 3000)
+                {
+                    EditorFrame.Pump();
+                    stLast = st;
+                    st = capture();
+                }
+                return st;
+            };
+            string stBefore = shown(st => true);
 
             Mouse(editor, "MouseDown", 50, 40);
             Mouse(editor, "MouseUp", 350, 40);
             EditorFrame.Pump();
             Assert.Equal("320", grid.Model.GetColumnRenderer(1).GetStringRepresentation(Rows(grid.Nodes).Single(row => name(row) == "X"), 1));
-            string stMoved = shown();
+            string stMoved = shown(st => st != stBefore);
             Assert.NotEqual(stBefore, stMoved);
 
             // Undo and Redo of the move show its old and new place there too.
             editor.ExecuteStandardCommand(Undo);
-            EditorFrame.Pump();
-            Assert.Equal(stBefore, shown());
+            Assert.Equal(stBefore, shown(st => st == stBefore));
             editor.ExecuteStandardCommand(Redo);
-            EditorFrame.Pump();
-            Assert.Equal(stMoved, shown());
+            Assert.Equal(stMoved, shown(st => st == stMoved));
         }
 
         [Fact]
