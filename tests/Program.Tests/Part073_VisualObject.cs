@@ -102,9 +102,11 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void NameThatIsNoIdentifierIsRefused()
+        public void NameThatIsNoIdentifierIsRefused_AnIdentifierIsAddedAsOneUndoStepThatRedoBringsBack()
         {
-            // Add Object > Visualization... with the name "1 Visu": the dialog shows the error and stays open; Cancel.
+            // Add Object > Visualization... with the name "1 Visu": the dialog shows the error and stays open; with "Visu"
+            // the visualization comes with its manager and the rest, one Undo takes all of them back and Redo brings them again.
+            int nObjects = SystemInstances.ObjectMgr.GetAllObjects(_p.Project.Handle).Length;
             MessageRecorder messages = new MessageRecorder();
             ((IEngine2)SystemInstances.Engine).SetMessageService(messages);
             MainFrame frame = new MainFrame();
@@ -119,7 +121,8 @@ namespace Program.Tests
                     dialog.Controls.Find("_nameTextBox", true).Single().Text = "1 Visu";
                     TaskEditorFrame.Field<Button>(dialog, "_openButton").PerformClick();
                     Assert.True(dialog.Visible);
-                    TaskEditorFrame.Field<Button>(dialog, "_cancelButton").PerformClick();
+                    dialog.Controls.Find("_nameTextBox", true).Single().Text = "Visu";
+                    TaskEditorFrame.Field<Button>(dialog, "_openButton").PerformClick();
                 }, () => addObject.ExecuteBatch(new[] { nIndex.ToString() }));
             }
             finally
@@ -130,7 +133,13 @@ namespace Program.Tests
             }
 
             Assert.Contains("'1 Visu'", messages.Errors.Single());
-            Assert.Empty(_p.Children(_p.Application).Where(name => name.StartsWith("1 Visu") || name == "Visualization Manager"));
+            Assert.Contains("Visualization Manager", _p.Children(_p.Application));
+            int nAdded = SystemInstances.ObjectMgr.GetAllObjects(_p.Project.Handle).Length;
+            IUndoManager undoMgr = SystemInstances.ObjectMgr.GetUndoManager(_p.Project.Handle);
+            undoMgr.Undo();
+            Assert.Equal(nObjects, SystemInstances.ObjectMgr.GetAllObjects(_p.Project.Handle).Length);
+            undoMgr.Redo();
+            Assert.Equal(nAdded, SystemInstances.ObjectMgr.GetAllObjects(_p.Project.Handle).Length);
         }
     }
 }

@@ -1082,7 +1082,10 @@ namespace PELTELOR.ElreVia.VisualObject
 
 		private void OnObjectAdded(object sender, ObjectEventArgs e)
 		{
-			CheckVisualizationAddedOrMoved(e.ProjectHandle, e.ObjectGuid, VisuAddedOrMovedTasks.VisuInternalUpdates);
+			// A visualization that Undo or Redo brings back comes with the text list that its adding made.
+			IUndoManager undoMgr = SystemInstances.ObjectMgr.GetUndoManager(e.ProjectHandle);
+			if (!undoMgr.InUndo && !undoMgr.InRedo)
+				CheckVisualizationAddedOrMoved(e.ProjectHandle, e.ObjectGuid, VisuAddedOrMovedTasks.VisuInternalUpdates);
 		}
 
 		#endregion
