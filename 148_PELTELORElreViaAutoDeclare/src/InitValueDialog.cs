@@ -83,7 +83,16 @@ namespace PELTELOR.ElreVia.AutoDeclare
 			if (signatures == null || signatures.Length != 1 || signatures[0].POUType != Operator.STRUCT)
 				return;
 			Dictionary<string, string> values = ParseStructuredValue(stInitValue);
-			foreach (IVariable member in signatures[0].All)
+			// A structure that EXTENDS another has the base's members first (the base's base's before them).
+			List<IVariable> members = new List<IVariable>(signatures[0].All);
+			ISignature2 sign = signatures[0] as ISignature2;
+			for (int nDepth = 0; nDepth < 8 && sign != null && sign.BaseExpression != null; nDepth++)
+			{
+				sign = pcc.GetSignature(sign.BaseExpression.ToString()) as ISignature2;
+				if (sign != null)
+					members.InsertRange(0, sign.All);
+			}
+			foreach (IVariable member in members)
 			{
 				string stValue;
 				values.TryGetValue(member.OrgName.ToUpperInvariant(), out stValue);

@@ -130,6 +130,33 @@ namespace Program.Tests
                 types.Select(t => (string)nodes.First(e => ((string)e.Attribute("iecname")).StartsWith(t)).Attribute("typeclass")));
         }
 
+        /// <summary>A structure that EXTENDS another, ticked: its type in the symbol file has the size of its base's and its own members (it had 0).</summary>
+        [Fact]
+        public void AnExtendedStructureHasTheSizeOfItsMembersAndItsBasesInTheSymbolFile()
+        {
+            InstallIecVarAccessLibrary();
+            _project.Close();
+            using (LanguageObjectProject p = new LanguageObjectProject())
+            {
+                Guid dut = new Guid("{661FEE33-9787-4975-9672-A21A5E4D3FB2}");
+                p.Add(dut, p.Application, "ST_Base", "TYPE ST_Base :\nSTRUCT\n\ta : INT;\nEND_STRUCT\nEND_TYPE\n");
+                p.Add(dut, p.Application, "ST_Ext", "TYPE ST_Ext EXTENDS ST_Base :\nSTRUCT\n\tb : DINT;\nEND_STRUCT\nEND_TYPE\n");
+                Guid prg = p.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\n\te : ST_Ext;\nEND_VAR\n");
+                IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(p.Project.Handle, AddObject(p.Project, SymbolConfigFactory, p.Application, "Symbols"));
+                ISymbolConfigObject config = (ISymbolConfigObject)mo.Object;
+                ISymbolConfigSignature signature = config.CreateSignature("PLC_PRG", string.Empty, prg);
+                signature.Variables.Add(signature.CreateVariable("e", "ST_Ext", SymbolAccess.ReadWrite, SymbolAccess.ReadWrite, Operator.Action));
+                config.SelectedSignatures.Add(signature);
+                SystemInstances.ObjectMgr.SetObject(mo, true, null);
+
+                Assert.True(SystemInstances.LanguageModelMgr.GenerateCode(p.Application, false, false));
+
+                XElement type = XDocument.Load(Path.Combine(Path.GetDirectoryName(p.Project.Path), "Objects.PLC.Application.xml")).Descendants().Single(e => (string)e.Attribute("iecname") == "ST_Ext");
+                // a (INT) at 0, b (DINT) at 4, as the data area holds them.
+                Assert.Equal("8", (string)type.Attribute("size"));
+            }
+        }
+
         /// <summary>The library "IecVarAccess, 3.3.1.20 (System)" that the symbol configuration's placeholder resolves
         /// to, made by the libraries script (bin/Data/Libraries/Libraries.py) into the library repository "Part133" of its own.</summary>
         void InstallIecVarAccessLibrary()

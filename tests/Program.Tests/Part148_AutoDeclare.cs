@@ -128,10 +128,12 @@ namespace Program.Tests
         /// the box was shown over the grid: both asked whether the grid was visible, false while the dialog isn't), an
         /// alias of an enumeration (also through another alias) offers the enumeration's values (a grid of one nameless row).</summary>
         [Fact]
-        public void InitializationDialogGivesAStructuresMemberValues_AnAliasOfAnEnumerationOffersItsValues()
+        public void InitializationDialogGivesAStructuresMemberValues_InheritedFirst_AnAliasOfAnEnumerationOffersItsValues()
         {
             Guid dut = new Guid("{661FEE33-9787-4975-9672-A21A5E4D3FB2}");
-            _f.P.Add(dut, _f.P.Application, "ST_Point", "TYPE ST_Point :\nSTRUCT\n\tx : INT;\n\ty : INT;\nEND_STRUCT\nEND_TYPE\n");
+            // x is the member that ST_Point inherits: it comes first (it was not listed).
+            _f.P.Add(dut, _f.P.Application, "ST_Base", "TYPE ST_Base :\nSTRUCT\n\tx : INT;\nEND_STRUCT\nEND_TYPE\n");
+            _f.P.Add(dut, _f.P.Application, "ST_Point", "TYPE ST_Point EXTENDS ST_Base :\nSTRUCT\n\ty : INT;\nEND_STRUCT\nEND_TYPE\n");
             _f.P.Add(dut, _f.P.Application, "E_Mode", "TYPE E_Mode :\n(Off, Run);\nEND_TYPE\n");
             _f.P.Add(dut, _f.P.Application, "T_Mode", "TYPE T_Mode : E_Mode; END_TYPE\n");
             _f.P.Add(dut, _f.P.Application, "T_Mode2", "TYPE T_Mode2 : T_Mode; END_TYPE\n");

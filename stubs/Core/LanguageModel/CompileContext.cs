@@ -71,6 +71,19 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             _stFingerprint = Fingerprint(applicationGuid);
             _precompileContext = PreCompileContext.Build(applicationGuid);
             TimeStampContext = TimeStampPool = System.Threading.Interlocked.Increment(ref s_lTimeStamp);
+            // A structure that EXTENDS another has the base's members first (133, 005, 122 find the base by its id).
+            foreach (DeclaredSignature signature in _precompileContext.AllSignatures.OfType<DeclaredSignature>().Where(s => s.BaseExpression != null && s.DeclaredType is DeclaredStructType))
+            {
+                DeclaredSignature baseSignature = _precompileContext.DataType(signature.BaseExpression.ToString()) as DeclaredSignature;
+                DeclaredStructType baseType = baseSignature?.DeclaredType as DeclaredStructType;
+                for (DeclaredStructType type = baseType; type != null; type = type.Base)
+                    baseType = type == signature.DeclaredType ? null : baseType;
+                if (baseType != null)
+                {
+                    ((DeclaredStructType)signature.DeclaredType).Base = baseType;
+                    signature.BaseSignatureId = baseSignature.Id;
+                }
+            }
             foreach (ISignature signature in _precompileContext.AllSignatures)
             {
                 if (signature.POUType != Operator.PROGRAM && signature.POUType != Operator.VAR_GLOBAL)
@@ -112,7 +125,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                     type.SignatureId = typeSignature?.Id ?? -1;
                 IType declared = typeSignature?.DeclaredType;
                 ICompiledType baseType = (declared is DeclaredEnumType ? ((DeclaredEnumType)declared).BaseType ?? new CompiledType(TypeClass.Int)
-                    : declared is DeclaredStructType ? null : (declared as ISubrangeType2)?.BaseType ?? declared) as ICompiledType;
+                    : (declared as ISubrangeType2)?.BaseType ?? declared) as ICompiledType;
                 if (baseType != null && variable is DeclaredVariable)
                     ((DeclaredVariable)variable).Compiled = type == variable.Type ? new DeclaredUserdefType(type.NameExpression, type.SignatureId, baseType)
                         : new DeclaredArrayType(((IArrayType)variable.Type).Dimensions, new DeclaredUserdefType(type.NameExpression, type.SignatureId, baseType));
@@ -246,7 +259,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             {
                 // A member takes its value from the structure's initialization "(x := 7)", else its declaration's.
                 IStructureInitialization init = stInitial != null ? Parser(stInitial).ParseInitialization() as IStructureInitialization : null;
-                foreach (DeclaredVariable member in structType.Members)
+                foreach (DeclaredVariable member in structType.AllMembers)
                     LayoutVariable(stPath + "." + member.OrgName, member, member.Type, nDepth + 1, init?.CompoInits.Where(a => string.Equals(a.LValue.ToString(), member.OrgName, StringComparison.OrdinalIgnoreCase))
                         .Select(a => a.RValue.ToString()).FirstOrDefault() ?? member.Initial?.ToString());
             }

@@ -341,10 +341,27 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 
         public DeclaredVariable[] Members { get; private set; }
 
+        /// <summary>The structure that this one EXTENDS, as the compile context binds it; null where none.</summary>
+        internal DeclaredStructType Base { get; set; }
+
+        /// <summary>The members of the base (its base's first), then the own ones.</summary>
+        internal IEnumerable<DeclaredVariable> AllMembers
+        {
+            get { return (Base != null ? Base.AllMembers : new DeclaredVariable[0]).Concat(Members); }
+        }
+
+        /// <summary>A member of a user-defined type is of the size that the compile context gives it; a structure's
+        /// members lie one after another, each aligned as the compile context lays them out.</summary>
         public override int Size(IScope scope)
         {
-            IEnumerable<int> sizes = Members.Select(m => m.Type is ICompiledType ? ((ICompiledType)m.Type).Size(scope) : 0);
-            return IsUnion ? sizes.DefaultIfEmpty(0).Max() : sizes.Sum();
+            IEnumerable<int> sizes = AllMembers.Select(m => m.CompiledType != null ? m.CompiledType.Size(scope) : 0);
+            int nAligned = 0;
+            foreach (DeclaredVariable member in AllMembers)
+            {
+                int nAlign = Math.Min(8, Math.Max(1, member.Type is ICompiledType ? ((ICompiledType)member.Type).Size(scope) : 0));
+                nAligned = (nAligned + nAlign - 1) / nAlign * nAlign + (member.CompiledType != null ? member.CompiledType.Size(scope) : 0);
+            }
+            return IsUnion ? sizes.DefaultIfEmpty(0).Max() : nAligned;
         }
     }
 
@@ -670,11 +687,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             get { return new ISignature[0]; }
         }
 
-        /// <summary>The stand-in resolves no ids of bases and interfaces (it has their expressions).</summary>
-        public int BaseSignatureId
-        {
-            get { return -1; }
-        }
+        /// <summary>The id of the structure that this one EXTENDS, as the compile context binds it; -1 where none.</summary>
+        public int BaseSignatureId { get; internal set; } = -1;
 
         /// <summary>None: the stand-in resolves no ids of bases (it has their expressions).</summary>
         public ISignature BaseSignature
