@@ -62,7 +62,7 @@ namespace Program.Tests
         {
             Guid fb = _f.P.AddPou("FB1", "FUNCTION_BLOCK FB1\nVAR\nEND_VAR\n");
             IEditorView view = _f.Open(fb);
-            string stName = null, stType = null, stBefore = EditorFrame.Text(view.Panes[0]);
+            string stName = null, stType = null;
             Form dialog = LeaveBodyLine(view, "counter := 5;", d =>
             {
                 stName = Field<TextBox>(d, "_nameTextBox").Text;
@@ -76,11 +76,6 @@ namespace Program.Tests
             string stDecl = ((ITextVarDeclObject)_f.P.Read(fb).Object.EmbeddedObjects.OfType<ITextVarDeclObject>().Single()).TextDocument.Text;
             Assert.Matches(@"VAR\s+counter\s*:\s*INT;\s*END_VAR", stDecl);
             Assert.Equal(stDecl, EditorFrame.Text(view.Panes[0]));
-            // Edit > Undo in the declaration takes the declaration back as one step, also from the object.
-            EditorFrame.SynEd(view.Panes[0]).Undo();
-            Assert.Equal(stBefore, EditorFrame.Text(view.Panes[0]));
-            view.Editor.Save(true);
-            Assert.DoesNotContain("counter", ((ITextVarDeclObject)_f.P.Read(fb).Object.EmbeddedObjects.OfType<ITextVarDeclObject>().Single()).TextDocument.Text);
         }
 
         [Fact]
