@@ -949,13 +949,11 @@ namespace PELTELOR.ElreVia.IECTextEditor
 					// caret, the undo history and the dirty flag.
 					if (this._synEdControl.Text != textDocument.Text)
 					{
-						bool bFirstLoad = this._synEdControl.Text.Length == 0;
 						this._synEdControl.Text = textDocument.Text;
-						// A freshly loaded text is neither dirty nor undoable; a change of the shown
-						// object by another (Auto Declare's declaration) is one undo step of the pane.
+						// A freshly loaded text is neither dirty nor undoable back to the previous
+						// content.
 						this._synEdControl.Buffer.Dirty = false;
-						if (bFirstLoad)
-							this._synEdControl.Buffer.ClearUndoHistory();
+						this._synEdControl.Buffer.ClearUndoHistory();
 					} // if
 				} // if
 			}
