@@ -189,6 +189,29 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void ObjectRemovedWhileTheTreeAwaitsARebuildLeavesItAtOnce_TheNextSelectionIsPassedOn()
+        {
+            // Undo of Add Object > Visualization moves and removes objects at once; the selection that Undo then made drew
+            // the removed object's node and failed, and the navigator passed on no later selection of the user.
+            Guid library = AddFolder("Library");
+            Guid program = AddObject(library, "Program");
+            Guid gone = AddObject(library, "Gone");
+            Guid target = AddFolder("Target");
+            Guid moved = AddObject(library, "Moved");
+            INavigatorControl navigator = ShowNavigator();
+            navigator.Collapse(library);
+            IStructuredView sv = SystemInstances.ObjectMgr.GetStructuredView(_project.Handle, GUID_POUSVIEW);
+            sv.GetNode(moved).MoveObject(sv.GetNode(target), 0);
+            SystemInstances.ObjectMgr.RemoveObject(_project.Handle, gone);
+
+            int nChanged = 0;
+            navigator.SelectionChanged += (s, e) => nChanged++;
+            navigator.SelectedSVNodes = new[] { sv.GetNode(program) };
+            navigator.SelectedSVNodes = new[] { sv.GetNode(target) };
+            Assert.Equal(2, nChanged);
+        }
+
+        [Fact]
         public void ObjectAddedLaterTakesItsSortedPlaceAmongTheShownOnes()
         {
             Guid second = AddFolder("B");

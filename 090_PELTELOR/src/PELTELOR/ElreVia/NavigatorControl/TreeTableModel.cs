@@ -380,7 +380,7 @@ namespace PELTELOR.ElreVia.NavigatorControl
 			ObjectNode objectNode = GetObjectNode(e.Node.ObjectGuid);
 			ITreeTableNode parent = (objectNode != null) ? objectNode.Parent : null;
 			int nIndex = (parent != null) ? parent.GetIndex(objectNode) : -1;
-			if (nIndex < 0 || _bRefillQueued)
+			if (nIndex < 0)
 			{
 				_bRefillQueued = true;
 				return;
