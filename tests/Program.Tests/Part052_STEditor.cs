@@ -217,6 +217,55 @@ namespace Program.Tests
             }
         }
 
+        /// <summary>Step Into an action's call of the program's other action (of the program's instance c), and a method's call of
+        /// its block's other method, halts in the callee, which the Call Stack lists above the caller with the instance that a call
+        /// from the POU's body gives (the call was no call: the callee ran on its own, Step Into went to the caller's end).</summary>
+        [Theory]
+        [InlineData("Act2();", "Act2 Act PLC_PRG", "PLC_PRG.Act2")]
+        [InlineData("c();", "FB_M Act PLC_PRG", "PLC_PRG.c")]
+        [InlineData("Meth3();", "Meth3 Meth2 PLC_PRG", "")]
+        public void StepIntoAnActionsOrMethodsCallOfItsOwnPousActionMethodOrInstanceHaltsInIt(string stCall, string stRows, string stInstance)
+        {
+            Guid fb = _f.P.AddPou("FB_M", "FUNCTION_BLOCK FB_M\nVAR\nk : INT;\nEND_VAR\n");
+            EditorFrame.Type(_f.Open(fb).Panes[1], "k := k + 1;");
+            EditorFrame.Type(_f.Open(_f.P.Add(PouMethodFactory, fb, "Meth3", Guid.Empty.ToString(), "METHOD Meth3 : INT\n", LanguageObjectProject.StFactory.ToString())).Panes[1], "k := k + 3;");
+            IEditorView meth2 = _f.Open(_f.P.Add(PouMethodFactory, fb, "Meth2", Guid.Empty.ToString(), "METHOD Meth2 : INT\n", LanguageObjectProject.StFactory.ToString()));
+            Guid prg = _f.P.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\nn : INT;\nc : FB_M;\nEND_VAR\n");
+            EditorFrame.Type(_f.Open(SystemInstances.ObjectMgr.AddObject(_f.P.Project.Handle, prg, Guid.NewGuid(), ((IObjectFactory)ComponentManager.Singleton.CreateInstance(ActionFactory)).Create(), "Act2", -1)).Panes[0], "n := n + 4;");
+            IEditorView act = _f.Open(SystemInstances.ObjectMgr.AddObject(_f.P.Project.Handle, prg, Guid.NewGuid(), ((IObjectFactory)ComponentManager.Singleton.CreateInstance(ActionFactory)).Create(), "Act", -1));
+            IEditorView caller = stCall == "Meth3();" ? meth2 : act;
+            EditorFrame.Type(caller.Panes.Last(), stCall);
+            EditorFrame.Type(_f.Open(prg).Panes[1], stCall == "Meth3();" ? "c.Meth2();" : "Act();");
+            _f.P.Project.ActiveApplication = _f.P.Application;
+            IGateway gateway = Part061_Breakpoints.Login(_f.P, "app.logout()\n");
+            IOnlineApplication application = SystemInstances.OnlineMgr.GetApplication(_f.P.Application);
+            try
+            {
+                PELTELOR.ElreVia.Core.Commands.ICommand login = (PELTELOR.ElreVia.Core.Commands.ICommand)ComponentManager.Singleton.CreateInstance(new Guid("{3A1F6C20-8E4B-4D7A-9B52-0C6E1D2F3A41}"));
+                login.ExecuteBatch(login.CreateBatchArguments());
+                _f.Frame.EditorViewInFront = caller;
+                ((PELTELOR.ElreVia.Core.Commands.ICommand)ComponentManager.Singleton.CreateInstance(new Guid("{16992649-CE8C-42ab-8650-1FC941F95AFE}"))).ExecuteBatch(new string[0]);
+                application.Start();
+                for (int i = 0; i < 100 && application.ApplicationState != ApplicationState.Halted; i++)
+                    EditorFrame.Pump();
+                new StepIntoCommand().ExecuteBatch(new string[0]);
+                PELTELOR.ElreVia.Controls.Controls.TreeTableView rows = new CallstackView().Controls.OfType<PELTELOR.ElreVia.Controls.Controls.TreeTableView>().Single();
+                for (int i = 0; i < 100 && !rows.Model.Sentinel.GetChild(0).GetValue(0).ToString().StartsWith(stRows.Split(' ')[0]); i++)
+                {
+                    EditorFrame.Pump();
+                    System.Threading.Thread.Sleep(20);
+                }
+                Assert.Equal(stRows, string.Join(" ", Enumerable.Range(0, rows.Model.Sentinel.ChildCount).Select(i => rows.Model.Sentinel.GetChild(i).GetValue(0).ToString().Split(' ')[0])));
+                Assert.Equal(stInstance, rows.Model.Sentinel.GetChild(0).GetValue(2));
+            }
+            finally
+            {
+                if (application.IsLoggedIn)
+                    application.Logout();
+                ((OnlineManager)SystemInstances.OnlineMgr).RemoveGateway(gateway.GatewayGuid);
+            }
+        }
+
         static System.Collections.Generic.IEnumerable<PELTELOR.ElreVia.IECTextEditor.WatchBox> Boxes(object monitoring)
         {
             return ((System.Collections.IDictionary)monitoring.GetType().GetField("_offsetToWatchBox", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(monitoring)).Values.Cast<PELTELOR.ElreVia.IECTextEditor.WatchBox>();

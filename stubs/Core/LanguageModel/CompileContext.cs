@@ -136,12 +136,12 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                     sub.ParentSignatureId = signature.Id;
             _codegenerator = new PlainCodegenerator();
             _codegenerator.Setup(TargetSettingsOf(applicationGuid));
-            // A program's code calls the instances of its own variables (known before the run, as the program's instance), and its own actions and methods for its instance.
+            // A program's code (its body's, its actions' and methods') calls the instances of its own variables (known before the run, as the program's instance), and its own actions and methods for its instance.
             _codegenerator.InstanceSlot = (cpou, stInstance) =>
             {
-                Signature body = _bodies.FirstOrDefault(b => b.Id == cpou.SignatureId);
+                ISignature code = GetSignatureById(cpou.SignatureId), pou = code != null ? GetSignatureById(code.ParentSignatureId) : null;
                 DataSlot slot;
-                return body != null && stInstance != null && _slots.TryGetValue((GetSignatureById(body.ParentSignatureId).OrgName + "." + stInstance).TrimEnd('.'), out slot) ? slot : null;
+                return pou != null && stInstance != null && _slots.TryGetValue((pou.OrgName + "." + stInstance).TrimEnd('.'), out slot) ? slot : null;
             };
             _codegenerator.StartGeneration();
             foreach (ISignature signature in _precompileContext.AllSignatures.SelectMany(s => new[] { s }.Concat(_precompileContext.GetSubSignatures(s.ObjectGuid))))

@@ -372,16 +372,18 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         }
 
         /// <summary>The calls of the statement's line, in their order: of a function or a program, of a function block instance
-        /// of the POU, of a method or action of one (instance.Method) or of the POU itself; each after the statement's start in its code.</summary>
+        /// of the POU, of a method or action of one (instance.Method) or of the POU itself; each after the statement's start in its code.
+        /// An action's or method's code calls those of its POU, as the POU's body does.</summary>
         private IStepInPosition[] Calls(ISignature signature, string stLine, Breakpoint statement)
         {
             List<IStepInPosition> calls = new List<IStepInPosition>();
+            ISignature pou = (signature.ParentObjectGuid != Guid.Empty ? GetSignature(signature.ParentObjectGuid) : null) ?? signature;
             foreach (System.Text.RegularExpressions.Match call in System.Text.RegularExpressions.Regex.Matches(stLine, @"\b([A-Za-z_]\w*)(?:\s*\.\s*([A-Za-z_]\w*))?\s*\("))
             {
                 ISignature callee = call.Groups[2].Success ? null : GetSignature(call.Groups[1].Value);
                 if (callee == null || callee.POUType != Operator.FUNCTION && callee.POUType != Operator.PROGRAM)
                 {
-                    IVariable instance = signature[call.Groups[1].Value];
+                    IVariable instance = signature[call.Groups[1].Value] ?? pou[call.Groups[1].Value];
                     callee = instance != null && instance.Type != null ? DataType(instance.Type.ToString()) : null;
                     if (callee != null && call.Groups[2].Success)
                         callee = GetSubSignatures(callee.ObjectGuid).FirstOrDefault(m => (m.POUType == Operator.METHOD || m.POUType == Operator.ACTION) && string.Equals(m.OrgName, call.Groups[2].Value, StringComparison.OrdinalIgnoreCase));
@@ -391,7 +393,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                 // An action or method of the POU itself, called by its name (for the POU's own instance, the empty name).
                 bool own = callee == null && !call.Groups[2].Success;
                 if (own)
-                    callee = GetSubSignatures(signature.ObjectGuid).FirstOrDefault(m => (m.POUType == Operator.METHOD || m.POUType == Operator.ACTION) && string.Equals(m.OrgName, call.Groups[1].Value, StringComparison.OrdinalIgnoreCase));
+                    callee = GetSubSignatures(pou.ObjectGuid).FirstOrDefault(m => (m.POUType == Operator.METHOD || m.POUType == Operator.ACTION) && string.Equals(m.OrgName, call.Groups[1].Value, StringComparison.OrdinalIgnoreCase));
                 if (callee == null)
                     continue;
                 int nCall = statement.Offset + PlainCodegenerator.StatementSize(calls.Count);
