@@ -1,10 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Windows.Forms;
 using System.Xml.Linq;
 using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Commands;
+using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.Core.Objects;
+using PELTELOR.ElreVia.Core.Views;
 using PELTELOR.ElreVia.TaskConfig;
 using Xunit;
 
@@ -35,6 +39,35 @@ namespace Program.Tests
 
             Assert.DoesNotContain("Task Configuration...", _p.AddObjectEntries(_p.Application));
             Assert.Contains("Task...", _p.AddObjectEntries(config));
+        }
+
+        [Fact]
+        public void AddObjectAddsTheTaskConfigurationWithItsTaskAsOneUndoStepThatRedoBringsBack()
+        {
+            // Add Object > Task Configuration... > Add: one Undo takes back the configuration with its task, Redo brings both.
+            int nObjects = SystemInstances.ObjectMgr.GetAllObjects(_p.Project.Handle).Length;
+            MainFrame frame = new MainFrame();
+            SystemInstances.Engine.Frame = frame;
+            try
+            {
+                _p.AddObjectEntries(_p.Application);
+                IListCommand addObject = (IListCommand)ComponentManager.Singleton.CreateInstance(new Guid("{A960311A-5FD0-4db6-8368-BD1CAF82E967}"));
+                int nIndex = Array.IndexOf(addObject.Subcommands, "Task Configuration...");
+                TaskEditorFrame.WithDialog("AddObjectNoListDialog", dialog => TaskEditorFrame.Field<Button>(dialog, "_openButton").PerformClick(),
+                    () => addObject.ExecuteBatch(new[] { nIndex.ToString() }));
+            }
+            finally
+            {
+                SystemInstances.Engine.Frame = null;
+                frame.Dispose();
+            }
+
+            Assert.Equal(new[] { "Task" }, _p.Children(_p.Child(_p.Application, "TaskConfiguration")));
+            IUndoManager undoMgr = SystemInstances.ObjectMgr.GetUndoManager(_p.Project.Handle);
+            undoMgr.Undo();
+            Assert.Equal(nObjects, SystemInstances.ObjectMgr.GetAllObjects(_p.Project.Handle).Length);
+            undoMgr.Redo();
+            Assert.Equal(new[] { "Task" }, _p.Children(_p.Child(_p.Application, "TaskConfiguration")));
         }
 
         [Fact]

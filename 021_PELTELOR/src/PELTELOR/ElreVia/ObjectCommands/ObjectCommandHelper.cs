@@ -131,31 +131,41 @@ namespace PELTELOR.ElreVia.ObjectCommands
 			if (!obj.CheckName(stName))
 				throw new ObjectNameInvalidException(nProjectHandle, Guid.Empty, stName);
 
-			Guid objectGuid = Guid.NewGuid();
-			if (parentSVNode is ISVNode2)
+			// One undo step with what the factory adds (the first task of a task configuration).
+			IUndoManager undoMgr = SystemInstances.ObjectMgr.GetUndoManager(nProjectHandle);
+			undoMgr.BeginCompoundAction(string.Empty);
+			try
 			{
-				((ISVNode2)parentSVNode).AddObject(objectGuid, obj, stName, -1, out objectGuid);
-			}
-			else if (parentSVNode != null)
-			{
-				parentSVNode.AddObject(objectGuid, obj, stName, -1);
-			}
-			else if (obj is IFolderObject)
-			{
-				// a folder at the project level belongs to the POU view
-				((IFolderObject)obj).StructuredViewGuid = NativeXmlExportService.GUID_POU_VIEW;
-				SystemInstances.ObjectMgr.GetStructuredView(nProjectHandle, NativeXmlExportService.GUID_POU_VIEW).AddObject(objectGuid, obj, stName);
-			}
-			else
-			{
-				objectGuid = SystemInstances.ObjectMgr.AddObject(nProjectHandle, Guid.Empty, objectGuid, obj, stName, -1);
-			}
+				Guid objectGuid = Guid.NewGuid();
+				if (parentSVNode is ISVNode2)
+				{
+					((ISVNode2)parentSVNode).AddObject(objectGuid, obj, stName, -1, out objectGuid);
+				}
+				else if (parentSVNode != null)
+				{
+					parentSVNode.AddObject(objectGuid, obj, stName, -1);
+				}
+				else if (obj is IFolderObject)
+				{
+					// a folder at the project level belongs to the POU view
+					((IFolderObject)obj).StructuredViewGuid = NativeXmlExportService.GUID_POU_VIEW;
+					SystemInstances.ObjectMgr.GetStructuredView(nProjectHandle, NativeXmlExportService.GUID_POU_VIEW).AddObject(objectGuid, obj, stName);
+				}
+				else
+				{
+					objectGuid = SystemInstances.ObjectMgr.AddObject(nProjectHandle, Guid.Empty, objectGuid, obj, stName, -1);
+				}
 
-			if (factory2 != null && stsArguments != null)
-				factory2.ObjectCreated(nProjectHandle, objectGuid, stsArguments);
-			else
-				factory.ObjectCreated(nProjectHandle, objectGuid);
-			return objectGuid;
+				if (factory2 != null && stsArguments != null)
+					factory2.ObjectCreated(nProjectHandle, objectGuid, stsArguments);
+				else
+					factory.ObjectCreated(nProjectHandle, objectGuid);
+				return objectGuid;
+			}
+			finally
+			{
+				undoMgr.EndCompoundAction();
+			}
 		}
 
 		// ----------------------------------------------------------------

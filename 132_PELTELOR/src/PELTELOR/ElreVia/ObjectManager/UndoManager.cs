@@ -119,7 +119,6 @@ namespace PELTELOR.ElreVia.ObjectManager
 				return;
 			Step step = _compound;
 			_compound = null;
-			_bEmptyCompoundLast = step.Actions.Count == 0;
 			if (step.Actions.Count > 0)
 			{
 				if (string.IsNullOrEmpty(step.Description))
@@ -134,6 +133,8 @@ namespace PELTELOR.ElreVia.ObjectManager
 			// What the listeners of the end add (the structure's changes, AfterEndCompoundAction) belongs to this step.
 			for (; nDone > 0 && _undoStack.Count > nDone && _undoStack[nDone - 1] == step; _undoStack.RemoveAt(nDone))
 				step.Actions.AddRange(_undoStack[nDone].Actions);
+			// Empty is only a step that the listeners of its end added nothing to (their own empty compound actions belong to it).
+			_bEmptyCompoundLast = step.Actions.Count == 0 && _undoStack.Count == nDone;
 		}
 
 		public void RemoveLastAction()
