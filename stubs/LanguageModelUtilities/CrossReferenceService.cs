@@ -106,8 +106,8 @@ namespace PELTELOR.ElreVia.LanguageModelUtilities
         /// The uses of the matching names in the texts of the objects. In a VAR section a name before
         /// the ':' is declared (counted as a write, the declaration of the name); the other names are
         /// reads, those before ':=' writes. Each use names the object declaring it: the object of the
-        /// text or the nearest object above it with a declaration of the name, else any object of the
-        /// project but a POU with one (a global variable list). A name after '.' is a use of a member, of
+        /// text or the nearest object above it with a declaration of the name, or a block that its block
+        /// extends, else any object of the project but a POU with one (a global variable list). A name after '.' is a use of a member, of
         /// no object's variable of that name: it names none, but after the name of an object declaring it
         /// (GVL.x, PLC_PRG.x) or typing the variable before it (fb1.x of fb1 : FB) that object.
         /// </summary>
@@ -174,7 +174,7 @@ namespace PELTELOR.ElreVia.LanguageModelUtilities
         }
 
         /// <summary>The object that declares the member and has the name before its '.', or is the type of the variable of that
-        /// name in the object of the use (fb1.x of fb1 : FB), or is the block of the use (THIS^.x) or its base (SUPER^.x); none else.</summary>
+        /// name in the object of the use (fb1.x of fb1 : FB), or is the block of the use (THIS^.x) or its base (SUPER^.x), or a block that this one extends; none else.</summary>
         private static Guid QualifyingObject(int nProjectHandle, CrossReferenceNode node, List<CrossReferenceNode> nodes)
         {
             IPreCompileContext context = null;
@@ -187,8 +187,10 @@ namespace PELTELOR.ElreVia.LanguageModelUtilities
                 stType = block.OrgName;
             else if (block != null && block.BaseExpression != null && string.Equals(node.Qualifier, "SUPER^", StringComparison.OrdinalIgnoreCase))
                 stType = block.BaseExpression.ToString();
+            // Or a block that the type extends (EXTENDS), whose member it inherits.
+            string[] types = new[] { node.Qualifier, stType }.Concat(stType != null ? Bases(context, context.GetSignature(stType) as ISignature2).Select(b => b.OrgName) : new string[0]).ToArray();
             CrossReferenceNode declaration = nodes.FirstOrDefault(n => n.IsDeclaration && string.Equals(n.Name, node.Name, StringComparison.OrdinalIgnoreCase)
-                && new[] { node.Qualifier, stType }.Contains(SystemInstances.ObjectMgr.GetMetaObjectStub(nProjectHandle, n.PositionGuid).Name, StringComparer.OrdinalIgnoreCase));
+                && types.Contains(SystemInstances.ObjectMgr.GetMetaObjectStub(nProjectHandle, n.PositionGuid).Name, StringComparer.OrdinalIgnoreCase));
             return declaration != null ? declaration.PositionGuid : Guid.Empty;
         }
 
@@ -201,10 +203,29 @@ namespace PELTELOR.ElreVia.LanguageModelUtilities
                 if (declares(guid))
                     return guid;
             }
+            // A block's variable is seen in the blocks that extend it (EXTENDS), by its name alone too.
+            IPreCompileContext context;
+            ISignature signature = SystemInstances.LanguageModelMgr.FindSignature(node.PositionGuid, out context);
+            ISignature2 inherited = signature != null ? Bases(context, (signature.ParentObjectGuid != Guid.Empty ? context.GetSignature(signature.ParentObjectGuid) : signature) as ISignature2)
+                .FirstOrDefault(b => declares(b.ObjectGuid)) : null;
+            if (inherited != null)
+                return inherited.ObjectGuid;
             // A POU's own variables are not seen from outside it.
             CrossReferenceNode global = nodes.FirstOrDefault(n => n.IsDeclaration && string.Equals(n.Name, node.Name, StringComparison.OrdinalIgnoreCase)
                 && !(SystemInstances.ObjectMgr.GetObjectToRead(nProjectHandle, n.PositionGuid).Object is POUObject.IPOUObject));
             return global != null ? global.PositionGuid : Guid.Empty;
+        }
+
+        /// <summary>The block's base (EXTENDS), that one's base and so on.</summary>
+        private static IEnumerable<ISignature2> Bases(IPreCompileContext context, ISignature2 block)
+        {
+            HashSet<ISignature2> seen = new HashSet<ISignature2>();
+            for (ISignature2 current = block; current != null && current.BaseExpression != null && seen.Add(current); )
+            {
+                current = context.GetSignature(current.BaseExpression.ToString()) as ISignature2;
+                if (current != null)
+                    yield return current;
+            }
         }
 
         public ISourcePosition CreateSourcePosition(int nProjectHandle, Guid objectGuid, long nPosition, short? nPositionOffset, short nLength)

@@ -224,6 +224,36 @@ namespace Program.Tests
             Assert.Equal("SUPER^.total := 2;", ((ISTImplementationObject)((IPOUObject)_project.Read(fb2).Object).Implementation).TextDocument.Text);
         }
 
+        /// <summary>A member that a block inherits (EXTENDS) is its base's where used after THIS^ in an action of the block or by its
+        /// name alone in its body: Cross References gives both the member's type and scope, and Rename renames both (it left them),
+        /// and Build takes the name in the body for the inherited member (it found it not defined).</summary>
+        [Fact]
+        public void AnInheritedMemberUsedAfterThisInAnActionOrByItsNameInTheBody_IsTheBasesForCrossReferencesAndRename()
+        {
+            int h = _project.Project.Handle;
+            Guid fb2 = _project.AddPou("FB2", "FUNCTION_BLOCK FB2 EXTENDS FB\nVAR\nEND_VAR\n");
+            IObjectFactory actionFactory = (IObjectFactory)PELTELOR.ElreVia.Core.Components.ComponentManager.Singleton.CreateInstance(new Guid("{3B8E4F27-6A1D-4C59-B0E2-7D5F9A13C846}"));
+            Guid action = SystemInstances.ObjectMgr.AddObject(h, fb2, Guid.NewGuid(), actionFactory.Create(), "ActSet", -1);
+            foreach (Guid guid in new[] { fb2, action })
+            {
+                IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(h, guid);
+                ((ISTImplementationObject)((dynamic)mo.Object).Implementation).TextDocument.Text = guid == fb2 ? "counter := 3;" : "THIS^.counter := 1;";
+                SystemInstances.ObjectMgr.SetObject(mo, true, null);
+            }
+            ICommand view = SystemInstances.Engine.CommandManager.GetCommand(ViewCommand);
+            view.ExecuteBatch(view.CreateBatchArguments());
+            Control crossRefView = _frame.ActiveView.Control;
+            crossRefView.GetType().GetMethod("ShowCrossReferences").Invoke(crossRefView, new object[] { "counter", _project.Read(fb2) });
+            ITreeTableNode root = ((TreeTableView)crossRefView.GetType().GetField("_treeTableView", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(crossRefView)).Model.Sentinel;
+            Assert.Equal(new[] { "Write INT FB", "Write INT FB" }, System.Linq.Enumerable.Range(0, root.ChildCount).Select(i => string.Join(" ", new[] { 2, 3, 4 }.Select(c => root.GetChild(i).GetValue(c)))));
+
+            SystemInstances.Engine.CommandManager.GetCommand(RenameCommand).ExecuteBatch(new[] { "counter", "total", _fb.ToString() });
+            Assert.Equal("total := 3;", ((ISTImplementationObject)((IPOUObject)_project.Read(fb2).Object).Implementation).TextDocument.Text);
+            Assert.Equal("THIS^.total := 1;", ((ISTImplementationObject)((PELTELOR.ElreVia.ActionObject.IActionObject)_project.Read(action).Object).Implementation).TextDocument.Text);
+            SystemInstances.LanguageModelMgr.Compile(_project.Application);
+            Assert.Equal(new[] { "Identifier 'x' not defined" }, SystemInstances.LanguageModelMgr.GetCompilerMessages(_project.Application).Select(m => m.Text));
+        }
+
         /// <summary>Rename of a global variable chosen in its list: also its uses after the list's name and in an action.</summary>
         [Fact]
         public void RenameChosenInAGvlRenamesItsQualifiedUsesAndThoseInAnAction_AndBuildFindsThem()

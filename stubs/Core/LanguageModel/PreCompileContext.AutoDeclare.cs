@@ -29,6 +29,15 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             {
                 known.AddRange(pou.All);
                 objectGuid = pou.ObjectGuid;
+                // A block uses the variables that it inherits (EXTENDS) by their names too.
+                HashSet<ISignature> blocks = new HashSet<ISignature> { pou };
+                for (ISignature2 block = pou as ISignature2; block != null && block.BaseExpression != null; )
+                {
+                    block = GetSignature(block.BaseExpression.ToString()) as ISignature2;
+                    if (block == null || !blocks.Add(block))
+                        break;
+                    known.AddRange(block.All);
+                }
                 // A method or an action is named by its signature, a property accessor by its object (Get, Set): of the
                 // accessors of several properties so named, the one that the editor in front shows.
                 ISignature[] subs = GetSubSignatures(pou.ObjectGuid).Where(sub => string.Equals(sub.OrgName, stActionName, StringComparison.OrdinalIgnoreCase)
