@@ -234,5 +234,26 @@ namespace Program.Tests
             Assert.Same(readOnly, SystemInstances.Engine.Projects.GetProjectByPath(stPath));
             Assert.Throws<InvalidOperationException>(() => readOnly.Save());
         }
+
+        [Fact]
+        public void AfterDeleteAndUndoOfTheTaskConfigurationInTheWindowTheBuildSeesItsTask()
+        {
+            using (TaskEditorFrame f = new TaskEditorFrame())
+            {
+                int h = f.P.Project.Handle;
+                Guid config = f.P.AddMainTask();
+                IUndoManager undoMgr = ObjectMgr.GetUndoManager(h);
+                undoMgr.Clear();
+                ObjectMgr.RemoveObject(h, config);
+                // The window's message loop, idle, writes the removed objects out of memory one at a time; Undo reads them back.
+                for (int i = 0; i < 10; i++)
+                    System.Windows.Forms.Application.RaiseIdle(EventArgs.Empty);
+
+                undoMgr.Undo();
+
+                Assert.Equal(new[] { "MainTask" }, f.P.Children(config));
+                Assert.True(SystemInstances.LanguageModelMgr.Compile(f.P.Application), string.Join("; ", SystemInstances.LanguageModelMgr.GetCompilerMessages(f.P.Application).Select(m => m.Text)));
+            }
+        }
     }
 }

@@ -81,6 +81,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             {
                 SystemInstances.ObjectMgr.ObjectAdded += (sender, e) => OnObjectAdded(e);
                 SystemInstances.ObjectMgr.ObjectModified += (sender, e) => OnObjectChanged(e);
+                // A removed object's provided models go with it: Undo brings the object back, not the models it put before.
+                SystemInstances.ObjectMgr.ObjectRemoved += (sender, e) => DropProvidedModel(e.MetaObject.ObjectGuid);
                 _bObjectEventsAttached = true;
             }
         }
