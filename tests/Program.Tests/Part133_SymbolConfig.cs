@@ -157,6 +157,62 @@ namespace Program.Tests
             }
         }
 
+        /// <summary>Ticks the variables of PLC_PRG (declared "name : type") of a project with the data types and generates the
+        /// code: the symbol file's types by their names.</summary>
+        XElement[] SymbolFileTypes(LanguageObjectProject p, string[] types, string[] variables)
+        {
+            Guid dut = new Guid("{661FEE33-9787-4975-9672-A21A5E4D3FB2}");
+            foreach (string stType in types)
+                p.Add(dut, p.Application, stType.Substring(5, stType.IndexOf(' ', 5) - 5), stType);
+            Guid prg = p.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\n" + string.Concat(variables.Select(v => "\t" + v + ";\n")) + "END_VAR\n");
+            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(p.Project.Handle, AddObject(p.Project, SymbolConfigFactory, p.Application, "Symbols"));
+            ISymbolConfigObject config = (ISymbolConfigObject)mo.Object;
+            ISymbolConfigSignature signature = config.CreateSignature("PLC_PRG", string.Empty, prg);
+            foreach (string[] variable in variables.Select(v => v.Split(new[] { " : " }, StringSplitOptions.None)))
+                signature.Variables.Add(signature.CreateVariable(variable[0], variable[1], SymbolAccess.ReadWrite, SymbolAccess.ReadWrite, Operator.Action));
+            config.SelectedSignatures.Add(signature);
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+            Assert.True(SystemInstances.LanguageModelMgr.GenerateCode(p.Application, false, false));
+            return XDocument.Load(Path.Combine(Path.GetDirectoryName(p.Project.Path), "Objects.PLC.Application.xml")).Descendants().Where(e => e.Attribute("iecname") != null && e.Name.LocalName.StartsWith("Type")).ToArray();
+        }
+
+        /// <summary>An alias of an enumeration, of an alias and of a structure is written as the type it finally names (each
+        /// was an empty structure of one nameless member), and the editor offers the members of the alias of a structure.</summary>
+        [Fact]
+        public void AnAliasOfAUserDefinedTypeIsWrittenAsTheTypeItFinallyNames()
+        {
+            InstallIecVarAccessLibrary();
+            _project.Close();
+            using (LanguageObjectProject p = new LanguageObjectProject())
+            {
+                XElement[] types = SymbolFileTypes(p, new[] { "TYPE E_Color :\n(Red, Green);\nEND_TYPE\n", "TYPE T_Col : E_Color; END_TYPE\n", "TYPE T_Col2 : T_Col; END_TYPE\n",
+                    "TYPE T_Count : DINT; END_TYPE\n", "TYPE T_Cnt2 : T_Count; END_TYPE\n", "TYPE ST_Point :\nSTRUCT\n\tx : INT;\n\ty : INT;\nEND_STRUCT\nEND_TYPE\n", "TYPE T_Pt : ST_Point; END_TYPE\n" },
+                    new[] { "tc : T_Col", "tc2 : T_Col2", "cn2 : T_Cnt2", "tp : T_Pt", "pt : ST_Point" });
+
+                Func<string, string> written = stName => { XElement type = types.Single(e => (string)e.Attribute("iecname") == stName);
+                    return type.Name.LocalName + " " + type.Attribute("typeclass").Value + " " + type.Attribute("size").Value + string.Concat(type.Elements().Select(e => " " + e.Attribute("iecname").Value)); };
+                Assert.Equal(new[] { "TypeSimple Int 2", "TypeSimple Int 2", "TypeSimple DInt 4", "TypeUserDef Userdef 4 x y" }, new[] { "T_Col", "T_Col2", "T_Cnt2", "T_Pt" }.Select(written));
+
+                // The editor offers the members of tp : T_Pt as it does those of pt : ST_Point ("..." in the Members column).
+                MainFrame frame = new MainFrame();
+                SystemInstances.Engine.Frame = frame;
+                frame.Show();
+                IEditorView view = frame.OpenEditorView(SystemInstances.ObjectMgr.GetMetaObjectStub(p.Project.Handle, SystemInstances.ObjectMgr.GetAllObjects(p.Project.Handle, "Symbols").Single()), Guid.Empty, null);
+                try
+                {
+                    EditorFrame.Pump();
+                    ITreeTableNode prg = Nodes(Field<TreeTableView>(view, "_treeTableView").Model.Sentinel).Single(n => Name(n) == "PLC_PRG");
+                    Assert.Equal(new[] { "pt", "tp" }, Nodes(prg).Where(n => n.GetValue(5) == n).Select(Name).OrderBy(s => s));
+                }
+                finally
+                {
+                    frame.CloseView(view);
+                    SystemInstances.Engine.Frame = null;
+                    frame.Dispose();
+                }
+            }
+        }
+
         /// <summary>The library "IecVarAccess, 3.3.1.20 (System)" that the symbol configuration's placeholder resolves
         /// to, made by the libraries script (bin/Data/Libraries/Libraries.py) into the library repository "Part133" of its own.</summary>
         void InstallIecVarAccessLibrary()
@@ -469,16 +525,26 @@ namespace Program.Tests
         /// <summary>The names of the nodes below the node (the editor's nodes keep them in their field Name).</summary>
         static System.Collections.Generic.IEnumerable<string> Names(ITreeTableNode node)
         {
+            return Nodes(node).Select(Name);
+        }
+
+        static System.Collections.Generic.IEnumerable<ITreeTableNode> Nodes(ITreeTableNode node)
+        {
             for (int i = 0; i < node.ChildCount; i++)
             {
                 ITreeTableNode child = node.GetChild(i);
-                FieldInfo name = null;
-                for (Type t = child.GetType(); name == null; t = t.BaseType)
-                    name = t.GetField("Name", BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly);
-                yield return (string)name.GetValue(child);
-                foreach (string stName in Names(child))
-                    yield return stName;
+                yield return child;
+                foreach (ITreeTableNode grandChild in Nodes(child))
+                    yield return grandChild;
             }
+        }
+
+        static string Name(ITreeTableNode node)
+        {
+            FieldInfo name = null;
+            for (Type t = node.GetType(); name == null; t = t.BaseType)
+                name = t.GetField("Name", BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly);
+            return (string)name.GetValue(node);
         }
     }
 }

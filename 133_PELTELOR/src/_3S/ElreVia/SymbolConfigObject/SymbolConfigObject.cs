@@ -2431,6 +2431,11 @@ namespace PELTELOR.ElreVia.SymbolConfigObject
                     symbolVariable.Comment = var.Comment;
                     symbolVariable.ExportedViaAttribute = bByAttribute;
                     symbolVariable.AttributeAccess = sa;
+                    // The type that the variable's type finally names (an alias's structure), by which the editor finds its members.
+                    IUserdefType userdefType = var.CompiledType as IUserdefType;
+                    ISignature typeSign = userdefType != null ? gscope[userdefType.SignatureId] : null;
+                    if (typeSign != null)
+                        symbolVariable.FullQualifiedBaseType = string.Join(".", new List<string>(this.CalculateNamespace(typeSign.LibraryPath)) { typeSign.OrgName }.ToArray());
                     symbolSignature.Variables.Add(symbolVariable);
                 }
                 signatures.Add(symbolSignature);
