@@ -213,6 +213,27 @@ namespace Program.Tests
             }
         }
 
+        /// <summary>Each variable of a structure has the layout whose size the symbol file gives, wherever it lies (a member was
+        /// aligned at its place in the data area, a structure of an alias member counted that one unaligned).</summary>
+        [Fact]
+        public void EachVariableOfAStructureTakesTheSizeThatTheSymbolFileGivesIt()
+        {
+            InstallIecVarAccessLibrary();
+            _project.Close();
+            using (LanguageObjectProject p = new LanguageObjectProject())
+            {
+                XElement[] types = SymbolFileTypes(p, new[] { "TYPE ST_B :\nSTRUCT\n\tb : BYTE;\n\ts : STRING(10);\n\td : DINT;\nEND_STRUCT\nEND_TYPE\n",
+                    "TYPE T_Count : DINT; END_TYPE\n", "TYPE ST_C :\nSTRUCT\n\tb : BYTE;\n\tcnt : T_Count;\nEND_STRUCT\nEND_TYPE\n" },
+                    new[] { "z : INT", "b1 : ST_B", "b2 : ST_B", "c1 : ST_C", "c2 : ST_C", "z2 : INT" });
+
+                IVariable[] variables = SystemInstances.LanguageModelMgr.GetCompileContext(p.Application).GetSignature("PLC_PRG").All;
+                Func<string, int> offset = stName => variables.Single(v => v.OrgName == stName).DataLocation.Offset;
+                // b at 0, s at 8, d at 20; b at 0, cnt at 4.
+                Assert.Equal(new[] { "24", "8" }, new[] { "ST_B", "ST_C" }.Select(t => (string)types.Single(e => (string)e.Attribute("iecname") == t).Attribute("size")));
+                Assert.Equal(new[] { 24, 24, 8, 8 }, new[] { offset("b2") - offset("b1"), offset("c1") - offset("b2"), offset("c2") - offset("c1"), offset("z2") - offset("c2") });
+            }
+        }
+
         /// <summary>The library "IecVarAccess, 3.3.1.20 (System)" that the symbol configuration's placeholder resolves
         /// to, made by the libraries script (bin/Data/Libraries/Libraries.py) into the library repository "Part133" of its own.</summary>
         void InstallIecVarAccessLibrary()

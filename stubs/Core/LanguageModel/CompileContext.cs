@@ -49,6 +49,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         private int _nRetainSize;
         /// <summary>The area that the layout fills: the data area, the retain area for a retain variable (while _nDataSize is its size).</summary>
         private int _nArea = DATA_AREA;
+        /// <summary>Where the structure whose members the layout places starts (0 outside one): a member is aligned from there.</summary>
+        private int _nStructStart;
         private int _nCodeSize;
 
         /// <summary>Where a variable of an instance path lies in the data area (the retain area).</summary>
@@ -252,19 +254,23 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             type = (type as ISubrangeType2)?.BaseType ?? type;
             DataSlot slot = new DataSlot { InstancePath = stPath, Variable = variable, Type = type, Initial = stInitial, Area = _nArea };
             ISignature typeSignature = nDepth < 8 ? TypeSignature(type) : null;
-            int nAlign = Math.Min(8, Math.Max(1, ElementarySize(type)));
-            _nDataSize = (_nDataSize + nAlign - 1) / nAlign * nAlign;
+            int nAlign = Math.Min(8, Math.Max(1, ElementarySize((typeSignature as DeclaredSignature)?.DeclaredType as DeclaredEnumType ?? type)));
+            _nDataSize = _nStructStart + (_nDataSize - _nStructStart + nAlign - 1) / nAlign * nAlign;
             slot.Offset = _nDataSize;
             _slots[stPath] = slot;
             DeclaredStructType structType = typeSignature != null ? ((DeclaredSignature)typeSignature).DeclaredType as DeclaredStructType : null;
             IArrayType arrayType = type as IArrayType;
             if (structType != null)
             {
-                // A member takes its value from the structure's initialization "(x := 7)", else its declaration's.
+                // A member takes its value from the structure's initialization "(x := 7)", else its declaration's; the members
+                // lie as the structure's size counts them, from its start, wherever the structure lies.
                 IStructureInitialization init = stInitial != null ? Parser(stInitial).ParseInitialization() as IStructureInitialization : null;
+                int nStructStart = _nStructStart;
+                _nStructStart = slot.Offset;
                 foreach (DeclaredVariable member in structType.AllMembers)
                     LayoutVariable(stPath + "." + member.OrgName, member, member.Type, nDepth + 1, init?.CompoInits.Where(a => string.Equals(a.LValue.ToString(), member.OrgName, StringComparison.OrdinalIgnoreCase))
                         .Select(a => a.RValue.ToString()).FirstOrDefault() ?? member.Initial?.ToString());
+                _nStructStart = nStructStart;
             }
             else if (typeSignature != null && typeSignature.POUType == Operator.FUNCTION_BLOCK)
                 LayoutInstance(stPath, typeSignature, nDepth + 1);

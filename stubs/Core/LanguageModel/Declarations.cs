@@ -351,14 +351,15 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         }
 
         /// <summary>A member of a user-defined type is of the size that the compile context gives it; a structure's
-        /// members lie one after another, each aligned as the compile context lays them out.</summary>
+        /// members lie one after another, each aligned as the compile context lays them out (an enumeration or alias by its base type).</summary>
         public override int Size(IScope scope)
         {
             IEnumerable<int> sizes = AllMembers.Select(m => m.CompiledType != null ? m.CompiledType.Size(scope) : 0);
             int nAligned = 0;
             foreach (DeclaredVariable member in AllMembers)
             {
-                int nAlign = Math.Min(8, Math.Max(1, member.Type is ICompiledType ? ((ICompiledType)member.Type).Size(scope) : 0));
+                ICompiledType aligned = member.Type is DeclaredUserdefType && member.CompiledType.Class != TypeClass.Userdef ? member.CompiledType : member.Type as ICompiledType;
+                int nAlign = Math.Min(8, Math.Max(1, aligned != null ? aligned.Size(scope) : 0));
                 nAligned = (nAligned + nAlign - 1) / nAlign * nAlign + (member.CompiledType != null ? member.CompiledType.Size(scope) : 0);
             }
             return IsUnion ? sizes.DefaultIfEmpty(0).Max() : nAligned;
