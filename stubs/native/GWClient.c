@@ -1040,7 +1040,7 @@ static int run_code(app_t *app, span code, const uint8_t *value, uint32_t value_
         {
             uint32_t size = get_number(&code, 4, 0);
             uint8_t *bytes = app_bytes(app, area, offset, size);
-            if (!bytes || n == 16 || size > 8)
+            if (!bytes || n == 16 || size - 1 > 7)
                 return 0;
             if (op == OP_WRITE)
             {

@@ -476,6 +476,26 @@ namespace Program.Tests
             Assert.Equal(new[] { "4", "9 0" }, texts.ToArray());
         }
 
+        /// <summary>A function block that EXTENDS another has its base's variables in each instance: one is read with its initial value and written (the instance had none).</summary>
+        [Fact]
+        public void TheVariableThatAnExtendedFunctionBlockInheritsIsReadAndWritten()
+        {
+            _project.AddPou("FB_Base", "FUNCTION_BLOCK FB_Base\nVAR\n\tnBase : INT := 3;\nEND_VAR\n");
+            _project.AddPou("FB_Motor", "FUNCTION_BLOCK FB_Motor EXTENDS FB_Base\n");
+            _project.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\n\tm : FB_Motor;\nEND_VAR\n");
+            List<string> texts = RunScript(AddLocalGateway() +
+                "app = online.create_online_application(proj.find('Application', True)[0])\n" +
+                "app.login(OnlineChangeOption.Never, True)\n" +
+                "app.start()\n" +
+                "print(app.read_value('PLC_PRG.m.nBase'))\n" +
+                "app.set_prepared_value('PLC_PRG.m.nBase', '9')\n" +
+                "app.write_prepared_values()\n" +
+                "print(app.read_value('PLC_PRG.m.nBase'))\n" +
+                "app.logout()\n");
+
+            Assert.Equal(new[] { "3", "9" }, texts.ToArray());
+        }
+
         /// <summary>A warm and a cold reset give the variables the values of the download (the device had no reset and kept
         /// those written), a warm one all but the retain variable's and the retain structure's member's (which it gave too); after the cold reset 153 goes on with
         /// session 0, and the values are read (the force list of session 0 was asked for again and again until the stack overflowed).</summary>

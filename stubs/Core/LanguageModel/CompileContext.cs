@@ -223,6 +223,10 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         /// out member by member below its own path.</summary>
         private void LayoutInstance(string stPath, ISignature signature, int nDepth)
         {
+            // A function block that EXTENDS another has the base's variables first.
+            ISignature baseSignature = nDepth < 8 && (signature as ISignature2)?.BaseExpression != null ? _precompileContext.DataType(((ISignature2)signature).BaseExpression.ToString()) : null;
+            if (baseSignature != null && baseSignature.POUType == Operator.FUNCTION_BLOCK)
+                LayoutInstance(stPath, baseSignature, nDepth + 1);
             foreach (IVariable variable in signature.All)
             {
                 if (variable.GetFlag(VarFlag.Temp) || variable.GetFlag(VarFlag.IN_OUT) || variable.GetFlag(VarFlag.IsConstant))
