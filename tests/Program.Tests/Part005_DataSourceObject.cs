@@ -157,6 +157,46 @@ namespace Program.Tests
             Assert.Equal("x", child(child(device, "DataTypes"), "ST_Point").GetItems().Single().Name);
         }
 
+        /// <summary>A data source of a variable of an alias of a structure and one of the structure builds (the alias was
+        /// compiled under its own name, so the DataTypes node listed the structure twice: "Duplicate items encountered: ST_POINT").</summary>
+        [Fact]
+        public void ADataSourceOfAnAliasOfAStructureAndOfTheStructureBuilds()
+        {
+            Guid server;
+            Guid source = AddDataSourceOnSecondApplication(out server, true, "\ttp : T_Pt;\n\tpt : ST_Point;\n",
+                "TYPE ST_Point :\nSTRUCT\n\tx : INT;\n\ty : INT;\nEND_STRUCT\nEND_TYPE\n", "TYPE T_Pt : ST_Point;\nEND_TYPE\n");
+            ((IEngine2)SystemInstances.Engine).SetMessageService(new MessageRecorder());
+            MainFrame frame = new MainFrame();
+            SystemInstances.Engine.Frame = frame;
+            IEditorView view = null;
+            try
+            {
+                frame.Show();
+                view = frame.OpenEditorView(SystemInstances.ObjectMgr.GetMetaObjectStub(_p.Project.Handle, source), Guid.Empty, null);
+                EditorFrame.Pump();
+                DataSourceItemEditor editor = Field<DataSourceItemEditor>(view, "_itemEditor");
+                TreeTableView providerView = Field<TreeTableView>(editor, "_providerView");
+                foreach (string stVariable in new[] { "pt", "tp" })
+                {
+                    providerView.GetViewNode(Node(providerView, "PLC2", "Application", "Prg2", stVariable)).Selected = true;
+                    Field<Button>(editor, "_btnAdd").PerformClick();
+                }
+                ((IEditor)view).Save(true);
+            }
+            finally
+            {
+                if (view != null)
+                    frame.CloseView(view);
+                SystemInstances.Engine.Frame = null;
+                frame.Dispose();
+            }
+            LanguageModelManager languageModelMgr = (LanguageModelManager)SystemInstances.LanguageModelMgr;
+            languageModelMgr.GenerateCode(_p.Application, false, false);
+            string[] texts = SystemInstances.MessageStorage.GetMessages(new BuildMessageCategory()).Concat(languageModelMgr.GetCompilerMessages(_p.Application)).Select(m => m.Text).ToArray();
+            Assert.DoesNotContain(texts, t => t.StartsWith("Duplicate items") || t.Contains("Object reference"));
+            Assert.NotNull(_p.Read<IDataSourceObject>(source).Selection.FindItemByPath("PLC2.Application.Prg2.tp"));
+        }
+
         [Fact]
         public void AClickOnAVariablesAccessCellMakesItReadOnly()
         {

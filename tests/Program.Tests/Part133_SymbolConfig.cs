@@ -177,7 +177,8 @@ namespace Program.Tests
         }
 
         /// <summary>An alias of an enumeration, of an alias and of a structure is written as the type it finally names (each
-        /// was an empty structure of one nameless member), and the editor offers the members of the alias of a structure.</summary>
+        /// was an empty structure of one nameless member; an alias of a structure is that structure, not a type of its own),
+        /// and the editor offers the members of the alias of a structure.</summary>
         [Fact]
         public void AnAliasOfAUserDefinedTypeIsWrittenAsTheTypeItFinallyNames()
         {
@@ -191,7 +192,8 @@ namespace Program.Tests
 
                 Func<string, string> written = stName => { XElement type = types.Single(e => (string)e.Attribute("iecname") == stName);
                     return type.Name.LocalName + " " + type.Attribute("typeclass").Value + " " + type.Attribute("size").Value + string.Concat(type.Elements().Select(e => " " + e.Attribute("iecname").Value)); };
-                Assert.Equal(new[] { "TypeSimple Int 2", "TypeSimple Int 2", "TypeSimple DInt 4", "TypeUserDef Userdef 4 x y" }, new[] { "T_Col", "T_Col2", "T_Cnt2", "T_Pt" }.Select(written));
+                Assert.Equal(new[] { "TypeSimple Int 2", "TypeSimple Int 2", "TypeSimple DInt 4", "TypeUserDef Userdef 4 x y" }, new[] { "T_Col", "T_Col2", "T_Cnt2", "ST_Point" }.Select(written));
+                Assert.DoesNotContain(types, e => (string)e.Attribute("iecname") == "T_Pt");
 
                 // The editor offers the members of tp : T_Pt as it does those of pt : ST_Point ("..." in the Members column).
                 MainFrame frame = new MainFrame();

@@ -119,7 +119,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             }
             // The compiler binds each user-defined type of a declaration (an array's element type too) to the signature it names;
             // a variable of an enumeration (an alias), or an array's element of one, is compiled as the base type, named as its type;
-            // an alias of a user-defined type as the type it finally names (its signature, through an alias of an alias too).
+            // an alias of a user-defined type as the type it finally names (its signature, through an alias of an alias too),
+            // under that type's name where it is a structure.
             foreach (IVariable variable in _precompileContext.AllSignatures.SelectMany(s => new[] { s }.Concat(_precompileContext.GetSubSignatures(s.ObjectGuid))).SelectMany(s => s.All))
             {
                 DeclaredUserdefType type = variable.Type as DeclaredUserdefType ?? (variable.Type as IArrayType)?.Base as DeclaredUserdefType;
@@ -127,13 +128,15 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                 if (type != null)
                     type.SignatureId = typeSignature?.Id ?? -1;
                 IType declared = typeSignature?.DeclaredType;
+                DeclaredUserdefType named = type;
                 for (int nDepth = 0; nDepth < 8 && (TypeSignature(declared) as DeclaredSignature)?.DeclaredType != null; nDepth++)
-                    declared = (typeSignature = (DeclaredSignature)TypeSignature(declared)).DeclaredType;
+                    declared = (typeSignature = (DeclaredSignature)TypeSignature(named = (DeclaredUserdefType)declared)).DeclaredType;
+                IExpression name = (declared is DeclaredStructType ? named : type)?.NameExpression;
                 ICompiledType baseType = (declared is DeclaredEnumType ? ((DeclaredEnumType)declared).BaseType ?? new CompiledType(TypeClass.Int)
                     : (declared as ISubrangeType2)?.BaseType ?? declared) as ICompiledType;
                 if (baseType != null && variable is DeclaredVariable)
-                    ((DeclaredVariable)variable).Compiled = type == variable.Type ? new DeclaredUserdefType(type.NameExpression, typeSignature.Id, baseType)
-                        : new DeclaredArrayType(((IArrayType)variable.Type).Dimensions, new DeclaredUserdefType(type.NameExpression, typeSignature.Id, baseType));
+                    ((DeclaredVariable)variable).Compiled = type == variable.Type ? new DeclaredUserdefType(name, typeSignature.Id, baseType)
+                        : new DeclaredArrayType(((IArrayType)variable.Type).Dimensions, new DeclaredUserdefType(name, typeSignature.Id, baseType));
             }
             // A method (an action, a property) of a POU has the POU's signature as its parent.
             foreach (ISignature signature in _precompileContext.AllSignatures)
