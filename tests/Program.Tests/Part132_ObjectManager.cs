@@ -129,6 +129,17 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void AnAddRefusedForItsNameLeavesTheUndoStepsAsTheyWere()
+        {
+            // Add Object > GVL (GVL_1), then a DUT named GVL_1 is refused: the first Undo takes back GVL_1.
+            int h = SystemInstances.Engine.Projects.CreateProject(_stFolder, "RefusedAdd", ProjectAttributes.Primary).Handle;
+            Guid g = Add(h, "GVL_1", "a", 1);
+            Assert.Throws<ObjectNameNotUniqueException>(() => Add(h, "GVL_1", "b", 2));
+            ObjectMgr.GetUndoManager(h).Undo();
+            Assert.False(ObjectMgr.ExistsObject(h, g));
+        }
+
+        [Fact]
         public void SavedProjectOpensAgainWithTheObjectsAndTheirFields()
         {
             IProject project = SystemInstances.Engine.Projects.CreateProject(_stFolder, "RoundTrip", ProjectAttributes.Primary);

@@ -16,6 +16,9 @@ namespace PELTELOR.ElreVia.ObjectManager
 		private class Step
 		{
 			public string Description;
+			// Whether the step before was an empty one, and whether actions were taken back (RemoveLastAction).
+			public bool EmptyBefore;
+			public bool TakenBack;
 			public readonly LList<IUndoableAction> Actions = new LList<IUndoableAction>();
 		}
 
@@ -108,6 +111,7 @@ namespace PELTELOR.ElreVia.ObjectManager
 				_project.HandleUndoMgrBeforeBeginCompoundAction(EventArgs.Empty);
 				_compound = new Step();
 				_compound.Description = stDescription;
+				_compound.EmptyBefore = _bEmptyCompoundLast;
 			}
 		}
 
@@ -133,8 +137,9 @@ namespace PELTELOR.ElreVia.ObjectManager
 			// What the listeners of the end add (the structure's changes, AfterEndCompoundAction) belongs to this step.
 			for (; nDone > 0 && _undoStack.Count > nDone && _undoStack[nDone - 1] == step; _undoStack.RemoveAt(nDone))
 				step.Actions.AddRange(_undoStack[nDone].Actions);
-			// Empty is only a step that the listeners of its end added nothing to (their own empty compound actions belong to it).
-			_bEmptyCompoundLast = step.Actions.Count == 0 && _undoStack.Count == nDone;
+			// Empty is only a step that the listeners of its end added nothing to (their own empty compound actions belong to it);
+			// one whose actions were all taken back (a refused add) leaves the steps as they were.
+			_bEmptyCompoundLast = step.Actions.Count == 0 && _undoStack.Count == nDone && (!step.TakenBack || step.EmptyBefore);
 		}
 
 		public void RemoveLastAction()
@@ -142,7 +147,10 @@ namespace PELTELOR.ElreVia.ObjectManager
 			if (_compound != null)
 			{
 				if (_compound.Actions.Count > 0)
+				{
 					_compound.Actions.RemoveAt(_compound.Actions.Count - 1);
+					_compound.TakenBack = true;
+				}
 			}
 			else if (_undoStack.Count > 0)
 			{
