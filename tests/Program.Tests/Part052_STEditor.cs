@@ -177,6 +177,48 @@ namespace Program.Tests
             }
         }
 
+        /// <summary>A variable t and a member d (words of the typed literals T#1s and D#2020-1-1) are identifiers: typed in a body they
+        /// keep their case where t#1s turns upper case when the line is left, and at Login each has its value box.</summary>
+        [Fact]
+        public void AVariableNamedTAndAMemberNamedDKeepTheirCaseAndHaveValueBoxesOnline()
+        {
+            _f.P.Add(new Guid("{661FEE33-9787-4975-9672-A21A5E4D3FB2}"), _f.P.Application, "ST_B", "TYPE ST_B :\nSTRUCT\n\td : DINT;\n\tb : DINT;\nEND_STRUCT\nEND_TYPE\n");
+            IEditorView editor = _f.Open(_f.P.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\nt : TIME;\nx : DINT;\nb1 : ST_B;\nEND_VAR\n"));
+            PELTELOR.ElreVia.Controls.Controls.SynEdControl synEd = EditorFrame.SynEd(editor.Panes[1]);
+            EditorFrame.Type(editor.Panes[1], "\n");
+            synEd.CaretPosition = 1;
+            foreach (char c in "x := b1.d + b1.b; t := t + t#1s;")
+                synEd.GetType().GetMethod("OnTextAreaKeyPress", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(synEd, new object[] { new KeyPressEventArgs(c) });
+            synEd.CaretPosition = 0;
+            Assert.Equal("\nx := b1.d + b1.b; t := t + T#1S;", synEd.Text);
+            _f.P.Project.ActiveApplication = _f.P.Application;
+            IGateway gateway = Part061_Breakpoints.Login(_f.P, "app.logout()\n");
+            IOnlineApplication application = SystemInstances.OnlineMgr.GetApplication(_f.P.Application);
+            try
+            {
+                PELTELOR.ElreVia.Core.Commands.ICommand login = (PELTELOR.ElreVia.Core.Commands.ICommand)ComponentManager.Singleton.CreateInstance(new Guid("{3A1F6C20-8E4B-4D7A-9B52-0C6E1D2F3A41}"));
+                login.ExecuteBatch(login.CreateBatchArguments());
+                string[] boxes = new string[0];
+                for (int i = 0; i < 50 && boxes.Length < 3; i++)
+                {
+                    EditorFrame.Pump();
+                    System.Collections.Generic.List<string> drawn = new System.Collections.Generic.List<string>();
+                    for (PELTELOR.ElreVia.Controls.Controls.Token tok = synEd.GetToken(1, 0); tok != null; tok = tok.Next)
+                        if ((tok as PELTELOR.ElreVia.Controls.Controls.Chunk)?.InlineTextBox is PELTELOR.ElreVia.IECTextEditor.WatchBox box)
+                            drawn.Add(box.OnlineVarRef.Expression.ToString());
+                    boxes = drawn.ToArray();
+                }
+                // The boxes drawn after the words of the line: x and the left t are written, and T#1S is a literal.
+                Assert.Equal(new[] { "PLC_PRG.b1.d", "PLC_PRG.b1.b", "PLC_PRG.t" }, boxes);
+            }
+            finally
+            {
+                if (application.IsLoggedIn)
+                    application.Logout();
+                ((OnlineManager)SystemInstances.OnlineMgr).RemoveGateway(gateway.GatewayGuid);
+            }
+        }
+
         /// <summary>Step Into a program's call of its own action halts in the action, which the Call Stack lists above the
         /// program (the call was no call: the action ran on its own and Step Into went past it).</summary>
         [Fact]

@@ -136,7 +136,7 @@ namespace PELTELOR.ElreVia.Controls.Controls
                         i++;
                     string stWord = stLine.Substring(nStart, i - nStart);
                     nId = WordKind(stWord);
-                    if (i < stLine.Length && stLine[i] == '#' && nId != IDENTIFIER)
+                    if (i < stLine.Length && stLine[i] == '#')
                     {
                         int nLiteral = LiteralKind(stWord);
                         if (nLiteral != 0)
@@ -172,7 +172,7 @@ namespace PELTELOR.ElreVia.Controls.Controls
                 return BOOLEAN;
             if (OPERATOR_WORDS.Contains(stWord))
                 return OPERATOR;
-            if (KEYWORDS.Contains(stWord) || LiteralKind(stWord) != 0)
+            if (KEYWORDS.Contains(stWord))
                 return KEYWORD;
             return IDENTIFIER;
         }
