@@ -236,6 +236,42 @@ namespace Program.Tests
             }
         }
 
+        /// <summary>A subrange variable, an array of a subrange and a structure's subrange member are written as their base type
+        /// (the code generation failed with "Invalid type class"), as an alias of a subrange is.</summary>
+        [Fact]
+        public void ASubrangeVariableIsWrittenAsItsBaseType()
+        {
+            InstallIecVarAccessLibrary();
+            _project.Close();
+            using (LanguageObjectProject p = new LanguageObjectProject())
+            {
+                XElement[] types = SymbolFileTypes(p, new[] { "TYPE ST_S :\nSTRUCT\n\tm : INT(0..10);\nEND_STRUCT\nEND_TYPE\n" },
+                    new[] { "nSub : INT(0..100)", "aSub : ARRAY[0..2] OF INT(0..10)", "st : ST_S" });
+                Assert.Equal(new[] { "TypeSimple Int 2", "TypeArray Array 6", "TypeUserDef Userdef 2" }, new[] { "INT", "ARRAY [0..2] OF INT", "ST_S" }
+                    .Select(t => types.Single(e => (string)e.Attribute("iecname") == t)).Select(e => e.Name.LocalName + " " + e.Attribute("typeclass").Value + " " + e.Attribute("size").Value));
+            }
+        }
+
+        /// <summary>A structure's BIT members are written as the BOOL each holds, the structure with the size it takes online
+        /// (they were left out, the structure written with the size of its other member).</summary>
+        [Fact]
+        public void BitMembersOfAStructureAreInTheSymbolFile()
+        {
+            InstallIecVarAccessLibrary();
+            _project.Close();
+            using (LanguageObjectProject p = new LanguageObjectProject())
+            {
+                XElement[] types = SymbolFileTypes(p, new[] { "TYPE ST_Bits :\nSTRUCT\n\tb0 : BIT;\n\tb1 : BIT;\n\tn : BYTE;\nEND_STRUCT\nEND_TYPE\n" },
+                    new[] { "z : BYTE", "sb : ST_Bits", "zEnd : BYTE" });
+                IVariable[] variables = SystemInstances.LanguageModelMgr.GetCompileContext(p.Application).GetSignature("PLC_PRG").All;
+
+                XElement bits = types.Single(e => (string)e.Attribute("iecname") == "ST_Bits");
+                Assert.Equal(new[] { "3", "3" }, new[] { (string)bits.Attribute("size"), (variables[2].DataLocation.Offset - variables[1].DataLocation.Offset).ToString() });
+                Assert.Equal(new[] { "b0 Bool", "b1 Bool", "n Byte" }, bits.Elements().Select(m => m.Attribute("iecname").Value + " "
+                    + types.Single(t => (string)t.Attribute("name") == (string)m.Attribute("type")).Attribute("typeclass").Value));
+            }
+        }
+
         /// <summary>The library "IecVarAccess, 3.3.1.20 (System)" that the symbol configuration's placeholder resolves
         /// to, made by the libraries script (bin/Data/Libraries/Libraries.py) into the library repository "Part133" of its own.</summary>
         void InstallIecVarAccessLibrary()

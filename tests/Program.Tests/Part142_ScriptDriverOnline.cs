@@ -641,6 +641,25 @@ namespace Program.Tests
             Assert.Equal(new[] { "12" }, texts.ToArray());
         }
 
+        /// <summary>BIT members of a structure are read and written as the BOOL each holds, beside the structure's other
+        /// members and the variables around it (they were taken for a type of no bytes: "The raw value could not be converted.").</summary>
+        [Fact]
+        public void BitMembersOfAStructureAreReadAndWritten()
+        {
+            _project.Add(new Guid("{661FEE33-9787-4975-9672-A21A5E4D3FB2}"), _project.Application, "ST_Bits", "TYPE ST_Bits :\nSTRUCT\n\tb0 : BIT;\n\tb1 : BIT;\n\tn : BYTE;\nEND_STRUCT\nEND_TYPE\n");
+            _project.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\n\tz : BYTE;\n\tsb : ST_Bits;\n\tzEnd : BYTE;\nEND_VAR\n");
+            List<string> texts = RunScript(AddLocalGateway() +
+                "app = online.create_online_application(proj.find('Application', True)[0])\n" +
+                "app.login(OnlineChangeOption.Never, True)\n" +
+                "for v, x in (('b1', 'TRUE'), ('n', '7'), ('zEnd', '9')):\n" +
+                "    app.set_prepared_value('PLC_PRG.' + ('' if v == 'zEnd' else 'sb.') + v, x)\n" +
+                "app.write_prepared_values()\n" +
+                "print(' '.join(str(app.read_value('PLC_PRG.' + v)) for v in ('sb.b0', 'sb.b1', 'sb.n', 'zEnd')))\n" +
+                "app.logout()\n");
+
+            Assert.Equal(new[] { "FALSE TRUE 7 9" }, texts.ToArray());
+        }
+
         [Fact]
         public void FolderIsNoApplication()
         {

@@ -137,6 +137,10 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                 if (baseType != null && variable is DeclaredVariable)
                     ((DeclaredVariable)variable).Compiled = type == variable.Type ? new DeclaredUserdefType(name, typeSignature.Id, baseType)
                         : new DeclaredArrayType(((IArrayType)variable.Type).Dimensions, new DeclaredUserdefType(name, typeSignature.Id, baseType));
+                // A subrange declared directly (an array's element of one) is compiled as its base type, as an alias of one is.
+                ISubrangeType2 subrange = variable.Type as ISubrangeType2 ?? (variable.Type as IArrayType)?.Base as ISubrangeType2;
+                if (subrange != null && variable is DeclaredVariable)
+                    ((DeclaredVariable)variable).Compiled = subrange == variable.Type ? (ICompiledType)subrange.BaseType : new DeclaredArrayType(((IArrayType)variable.Type).Dimensions, subrange.BaseType);
             }
             // A method (an action, a property) of a POU has the POU's signature as its parent.
             foreach (ISignature signature in _precompileContext.AllSignatures)

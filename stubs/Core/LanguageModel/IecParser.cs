@@ -11,7 +11,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
 {
     internal partial class IecParser : IParser4
     {
-        /// <summary>The elementary types and their classes.</summary>
+        /// <summary>The elementary types and their classes (a BIT, as a structure's member, lies in a byte of its own: the BOOL it holds).</summary>
         private static readonly Dictionary<string, TypeClass> ELEMENTARY_TYPES = new Dictionary<string, TypeClass>(StringComparer.OrdinalIgnoreCase)
         {
             { "BOOL", TypeClass.Bool }, { "BYTE", TypeClass.Byte }, { "WORD", TypeClass.Word }, { "DWORD", TypeClass.DWord },
@@ -21,7 +21,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             { "LTIME", TypeClass.LTime }, { "DATE", TypeClass.Date }, { "DATE_AND_TIME", TypeClass.DateAndTime }, { "DT", TypeClass.DateAndTime },
             { "TIME_OF_DAY", TypeClass.TimeOfDay }, { "TOD", TypeClass.TimeOfDay }, { "STRING", TypeClass.String },
             { "WSTRING", TypeClass.WString }, { "CHAR", TypeClass.CHAR }, { "WCHAR", TypeClass.WChar }, { "ANY", TypeClass.Any },
-            { "ANY_BIT", TypeClass.Bitstring }
+            { "ANY_BIT", TypeClass.Bitstring }, { "BIT", TypeClass.Bool }
         };
 
         private readonly IScanner _scanner;

@@ -71,7 +71,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             "DWORD", "LWORD", "STRING", "WSTRING", "CHAR", "WCHAR", "TIME", "LTIME", "DATE", "LDATE", "TIME_OF_DAY", "TOD",
             "LTIME_OF_DAY", "LTOD", "DATE_AND_TIME", "DT", "LDATE_AND_TIME", "LDT", "ANY", "ANY_DERIVED", "ANY_ELEMENTARY",
             "ANY_MAGNITUDE", "ANY_NUM", "ANY_REAL", "ANY_INT", "ANY_UNSIGNED", "ANY_SIGNED", "ANY_DURATION", "ANY_BIT",
-            "ANY_CHARS", "ANY_STRING", "ANY_CHAR", "ANY_DATE"
+            "ANY_CHARS", "ANY_STRING", "ANY_CHAR", "ANY_DATE", "BIT"
         };
 
         /// <summary>The IL operators that are no keywords (IL: ADD b, an FBD box ADD); followed by '(' they name a call
