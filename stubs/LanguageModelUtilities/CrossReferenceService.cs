@@ -16,7 +16,7 @@ namespace PELTELOR.ElreVia.LanguageModelUtilities
     [TypeGuid("{46B78F02-D871-41DF-A993-382AFF8FC20C}")]
     public class CrossReferenceService : ICrossReferenceService
     {
-        private static readonly Regex s_token = new Regex(@"\(\*.*?\*\)|/\*.*?\*/|//[^\n]*|'[^']*'|""[^""]*""|[A-Za-z_][A-Za-z0-9_]*|:=|=>|[:;]", RegexOptions.Singleline);
+        private static readonly Regex s_token = new Regex(@"\(\*.*?\*\)|/\*.*?\*/|//[^\n]*|'[^']*'|""[^""]*""|[A-Za-z_][A-Za-z0-9_]*|:=|=>|[:;()]", RegexOptions.Singleline);
 
         /// <summary>The stand-in compiler knows no inheritance between signatures: none are related.</summary>
         public IList<IRelatedSignature> GetRelatedSignatures(ISignature signature, SignatureRelationFlags flags)
@@ -109,7 +109,8 @@ namespace PELTELOR.ElreVia.LanguageModelUtilities
         /// text or the nearest object above it with a declaration of the name, or a block that its block
         /// extends, else any object of the project but a POU with one (a global variable list). A name after '.' is a use of a member, of
         /// no object's variable of that name: it names none, but after the name of an object declaring it
-        /// (GVL.x, PLC_PRG.x) or typing the variable before it (fb1.x of fb1 : FB) that object.
+        /// (GVL.x, PLC_PRG.x) or typing the variable before it (fb1.x of fb1 : FB) that object. A name before ':=' or '=>' in a
+        /// call's brackets is the called POU's input or output, a member of the name before the bracket (F(a := 1), fb(Q => x)).
         /// </summary>
         internal IList<ICrossReferenceNode> Collect(int nProjectHandle, IEnumerable<Guid> objectGuids, Func<string, bool> match, CrossRefSearchType type)
         {
@@ -138,6 +139,7 @@ namespace PELTELOR.ElreVia.LanguageModelUtilities
                 return;
             bool bInVar = false;
             bool bAfterColon = false;
+            List<string> calls = new List<string>();
             List<Match> tokens = s_token.Matches(block.Text).Cast<Match>().ToList();
             for (int i = 0; i < tokens.Count; i++)
             {
@@ -158,6 +160,10 @@ namespace PELTELOR.ElreVia.LanguageModelUtilities
                     bAfterColon = true;
                 else if (st == ";")
                     bAfterColon = false;
+                else if (st == "(")
+                    calls.Add(i > 0 && (char.IsLetter(tokens[i - 1].Value[0]) || tokens[i - 1].Value[0] == '_') ? tokens[i - 1].Value : null);
+                else if (st == ")" && calls.Count > 0)
+                    calls.RemoveAt(calls.Count - 1);
                 if (!(char.IsLetter(st[0]) || st[0] == '_') || !match(st))
                     continue;
                 bool bDeclaration = bInVar && !bAfterColon;
@@ -167,9 +173,10 @@ namespace PELTELOR.ElreVia.LanguageModelUtilities
                     continue;
                 // The text from the token before up to the '.' before this one: a qualifier, also with '^' (THIS^.x, SUPER^.x).
                 string stBefore = i > 0 ? block.Text.Substring(tokens[i - 1].Index, tokens[i].Index - 1 - tokens[i - 1].Index) : null;
+                string stCallee = calls.Count > 0 && i + 1 < tokens.Count && (tokens[i + 1].Value == ":=" || tokens[i + 1].Value == "=>") ? calls[calls.Count - 1] : null;
                 nodes.Add(new CrossReferenceNode(nProjectHandle, guidObject, st, block.PositionIds[nLine],
                     (short)(tokens[i].Index - block.PositionOffsets[nLine]), bWrite ? AccessFlag.Write : AccessFlag.Read, bDeclaration)
-                    { IsMember = tokens[i].Index > 0 && block.Text[tokens[i].Index - 1] == '.', Qualifier = i > 0 && (stBefore == tokens[i - 1].Value || stBefore == tokens[i - 1].Value + "^") ? stBefore : null });
+                    { IsMember = stCallee != null || (tokens[i].Index > 0 && block.Text[tokens[i].Index - 1] == '.'), Qualifier = stCallee ?? (i > 0 && (stBefore == tokens[i - 1].Value || stBefore == tokens[i - 1].Value + "^") ? stBefore : null) });
             }
         }
 

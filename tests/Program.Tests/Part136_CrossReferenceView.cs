@@ -254,6 +254,33 @@ namespace Program.Tests
             Assert.Equal(new[] { "Identifier 'x' not defined" }, SystemInstances.LanguageModelMgr.GetCompilerMessages(_project.Application).Select(m => m.Text));
         }
 
+        /// <summary>A name before ':=' or '=>' in a call's brackets is the called POU's input or output: Cross References gives it
+        /// the called POU's scope, Rename of the caller's b leaves F_Add(b := 2) (it made bOk of it), and Rename of FB_T's input PT
+        /// renames it in the call (it left it).</summary>
+        [Fact]
+        public void ANamedParameterOfACallIsTheCalledPousForCrossReferencesAndRename()
+        {
+            Guid add = _project.AddPou("F_Add", "FUNCTION F_Add : INT\nVAR_INPUT\n\ta : INT;\n\tb : INT;\nEND_VAR\n");
+            Guid fbT = _project.AddPou("FB_T", "FUNCTION_BLOCK FB_T\nVAR_INPUT\n\tIN : BOOL;\n\tPT : INT;\nEND_VAR\nVAR_OUTPUT\n\tQ : BOOL;\nEND_VAR\n");
+            Guid prg = _project.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\n\tb : INT;\n\tr : INT;\n\tfb : FB_T;\n\tx : BOOL;\nEND_VAR\n");
+            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_project.Project.Handle, prg);
+            ((ISTImplementationObject)((IPOUObject)mo.Object).Implementation).TextDocument.Text = "r := F_Add(a := 1, b := 2);\nfb(IN := TRUE, PT := 10, Q => x);";
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+            ICommand view = SystemInstances.Engine.CommandManager.GetCommand(ViewCommand);
+            view.ExecuteBatch(view.CreateBatchArguments());
+            Control crossRefView = _frame.ActiveView.Control;
+            crossRefView.GetType().GetMethod("ShowCrossReferences").Invoke(crossRefView, new object[] { "b", _project.Read(prg) });
+            ITreeTableNode root = ((TreeTableView)crossRefView.GetType().GetField("_treeTableView", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(crossRefView)).Model.Sentinel;
+            Assert.Equal(new[] { "PLC_PRG Declaration PLC_PRG", "PLC_PRG Write F_Add" }, System.Linq.Enumerable.Range(0, root.ChildCount).Select(i => string.Join(" ", new[] { 0, 2, 4 }.Select(c => root.GetChild(i).GetValue(c)))));
+
+            ICommand rename = SystemInstances.Engine.CommandManager.GetCommand(RenameCommand);
+            rename.ExecuteBatch(new[] { "b", "bOk", prg.ToString() });
+            rename.ExecuteBatch(new[] { "PT", "Preset", fbT.ToString() });
+            IPOUObject pou = (IPOUObject)_project.Read(prg).Object;
+            Assert.Equal("r := F_Add(a := 1, b := 2);\nfb(IN := TRUE, Preset := 10, Q => x);", ((ISTImplementationObject)pou.Implementation).TextDocument.Text);
+            Assert.Contains("\tbOk : INT;", ((ITextVarDeclObject)pou.Interface).TextDocument.Text);
+        }
+
         /// <summary>Rename of a global variable chosen in its list: also its uses after the list's name and in an action.</summary>
         [Fact]
         public void RenameChosenInAGvlRenamesItsQualifiedUsesAndThoseInAnAction_AndBuildFindsThem()
