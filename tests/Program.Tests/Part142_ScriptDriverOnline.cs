@@ -496,6 +496,24 @@ namespace Program.Tests
             Assert.Equal(new[] { "3", "9" }, texts.ToArray());
         }
 
+        /// <summary>The members of a union share its memory: a DINT written is read through the WORD member (which had bytes of its own after the DINT's).</summary>
+        [Fact]
+        public void TheMembersOfAUnionShareItsMemory()
+        {
+            _project.Add(new Guid("{661FEE33-9787-4975-9672-A21A5E4D3FB2}"), _project.Application, "U_D", "TYPE U_D :\nUNION\n\tdd : DINT;\n\tw : WORD;\nEND_UNION\nEND_TYPE\n");
+            _project.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\n\tu : U_D;\n\tq : INT := 5;\nEND_VAR\n");
+            List<string> texts = RunScript(AddLocalGateway() +
+                "app = online.create_online_application(proj.find('Application', True)[0])\n" +
+                "app.login(OnlineChangeOption.Never, True)\n" +
+                "app.start()\n" +
+                "app.set_prepared_value('PLC_PRG.u.dd', '16909060')\n" +
+                "app.write_prepared_values()\n" +
+                "print(app.read_value('PLC_PRG.u.w'), app.read_value('PLC_PRG.q'))\n" +
+                "app.logout()\n");
+
+            Assert.Equal(new[] { "772 5" }, texts.ToArray());
+        }
+
         /// <summary>A warm and a cold reset give the variables the values of the download (the device had no reset and kept
         /// those written), a warm one all but the retain variable's and the retain structure's member's (which it gave too); after the cold reset 153 goes on with
         /// session 0, and the values are read (the force list of session 0 was asked for again and again until the stack overflowed).</summary>

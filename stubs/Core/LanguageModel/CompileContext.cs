@@ -274,13 +274,18 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             if (structType != null)
             {
                 // A member takes its value from the structure's initialization "(x := 7)", else its declaration's; the members
-                // lie as the structure's size counts them, from its start, wherever the structure lies.
+                // lie as the structure's size counts them, from its start, wherever the structure lies (a union's all at its start).
                 IStructureInitialization init = stInitial != null ? Parser(stInitial).ParseInitialization() as IStructureInitialization : null;
-                int nStructStart = _nStructStart;
+                int nStructStart = _nStructStart, nEnd = _nDataSize;
                 _nStructStart = slot.Offset;
                 foreach (DeclaredVariable member in structType.AllMembers)
+                {
+                    _nDataSize = structType.IsUnion ? slot.Offset : _nDataSize;
                     LayoutVariable(stPath + "." + member.OrgName, member, member.Type, nDepth + 1, init?.CompoInits.Where(a => string.Equals(a.LValue.ToString(), member.OrgName, StringComparison.OrdinalIgnoreCase))
                         .Select(a => a.RValue.ToString()).FirstOrDefault() ?? member.Initial?.ToString());
+                    nEnd = Math.Max(nEnd, _nDataSize);
+                }
+                _nDataSize = nEnd;
                 _nStructStart = nStructStart;
             }
             else if (typeSignature != null && typeSignature.POUType == Operator.FUNCTION_BLOCK)
