@@ -272,6 +272,48 @@ namespace Program.Tests
             }
         }
 
+        /// <summary>Each instance of a function block has one layout, whose size the symbol file gives the block's type and an
+        /// array of it (it gave 0, and the instances' members were aligned at their places in the data area).</summary>
+        [Fact]
+        public void EachInstanceOfAFunctionBlockTakesTheSizeThatTheSymbolFileGivesItsType()
+        {
+            InstallIecVarAccessLibrary();
+            _project.Close();
+            using (LanguageObjectProject p = new LanguageObjectProject())
+            {
+                p.AddPou("FB_Count", "FUNCTION_BLOCK FB_Count\nVAR\n\tbEnable : BOOL;\n\tnStep : INT;\n\tnCount : DINT;\n\tsName : STRING(12);\n\trRate : REAL;\nEND_VAR\n");
+                XElement[] types = SymbolFileTypes(p, new string[0], new[] { "z : BYTE", "fb1 : FB_Count", "y : BYTE", "fb2 : FB_Count", "afb : ARRAY[1..2] OF FB_Count", "z2 : BYTE" });
+
+                IVariable[] variables = SystemInstances.LanguageModelMgr.GetCompileContext(p.Application).GetSignature("PLC_PRG").All;
+                Func<string, int> offset = stName => variables.Single(v => v.OrgName == stName).DataLocation.Offset;
+                // bEnable at 0, nStep at 2, nCount at 4, sName at 8, rRate at 24.
+                Assert.Equal(new[] { "28", "56" }, new[] { "FB_Count", "ARRAY [1..2] OF FB_Count" }.Select(t => (string)types.Single(e => (string)e.Attribute("iecname") == t).Attribute("size")));
+                Assert.Equal(new[] { 28, 28, 56 }, new[] { offset("y") - offset("fb1"), offset("afb") - offset("fb2"), offset("z2") - offset("afb") });
+            }
+        }
+
+        /// <summary>A structure with a function block member, and one with arrays of an alias and of an enumeration, takes in each
+        /// variable the size that the symbol file gives it (the block member counted 0; the arrays' elements were aligned each, the arrays not).</summary>
+        [Fact]
+        public void AStructureWithABlockMemberOrArraysOfAnAliasTakesTheSizeThatTheSymbolFileGivesIt()
+        {
+            InstallIecVarAccessLibrary();
+            _project.Close();
+            using (LanguageObjectProject p = new LanguageObjectProject())
+            {
+                p.AddPou("FB_Count", "FUNCTION_BLOCK FB_Count\nVAR\n\tbEnable : BOOL;\n\tnStep : INT;\n\tnCount : DINT;\n\tsName : STRING(12);\n\trRate : REAL;\nEND_VAR\n");
+                XElement[] types = SymbolFileTypes(p, new[] { "TYPE ST_F :\nSTRUCT\n\ta : INT;\n\tf : FB_Count;\n\tz : INT;\nEND_STRUCT\nEND_TYPE\n", "TYPE T_Count : DINT; END_TYPE\n",
+                    "TYPE E_Color :\n(Red, Green);\nEND_TYPE\n", "TYPE ST_A :\nSTRUCT\n\tb : BYTE;\n\ta : ARRAY[0..1] OF T_Count;\n\tc : BYTE;\n\te : ARRAY[0..1] OF E_Color;\nEND_STRUCT\nEND_TYPE\n" },
+                    new[] { "s1 : ST_F", "s2 : ST_F", "x1 : ST_A", "x2 : ST_A", "z2 : BYTE" });
+
+                IVariable[] variables = SystemInstances.LanguageModelMgr.GetCompileContext(p.Application).GetSignature("PLC_PRG").All;
+                Func<string, int> offset = stName => variables.Single(v => v.OrgName == stName).DataLocation.Offset;
+                // a at 0, f at 2 (28 bytes), z at 30; b at 0, a at 4, c at 12, e at 14.
+                Assert.Equal(new[] { "32", "18", "8" }, new[] { "ST_F", "ST_A", "ARRAY [0..1] OF T_Count" }.Select(t => (string)types.Single(e => (string)e.Attribute("iecname") == t).Attribute("size")));
+                Assert.Equal(new[] { 32, 32, 18, 18 }, new[] { offset("s2") - offset("s1"), offset("x1") - offset("s2"), offset("x2") - offset("x1"), offset("z2") - offset("x2") });
+            }
+        }
+
         /// <summary>The library "IecVarAccess, 3.3.1.20 (System)" that the symbol configuration's placeholder resolves
         /// to, made by the libraries script (bin/Data/Libraries/Libraries.py) into the library repository "Part133" of its own.</summary>
         void InstallIecVarAccessLibrary()

@@ -51,6 +51,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         private int _nArea = DATA_AREA;
         /// <summary>Where the structure whose members the layout places starts (0 outside one): a member is aligned from there.</summary>
         private int _nStructStart;
+        /// <summary>The size that each instance of a function block takes (the layout of one from its start).</summary>
+        private readonly Dictionary<ISignature, int> _blockSizes = new Dictionary<ISignature, int>();
         private int _nCodeSize;
 
         /// <summary>Where a variable of an instance path lies in the data area (the retain area).</summary>
@@ -134,6 +136,10 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                 IExpression name = (declared is DeclaredStructType ? named : type)?.NameExpression;
                 ICompiledType baseType = (declared is DeclaredEnumType ? ((DeclaredEnumType)declared).BaseType ?? new CompiledType(TypeClass.Int)
                     : (declared as ISubrangeType2)?.BaseType ?? declared) as ICompiledType;
+                // A function block instance (an array's element of one) is of the size that the layout gives each instance of the block.
+                int nBlockSize;
+                if (typeSignature != null && _blockSizes.TryGetValue(typeSignature, out nBlockSize))
+                    baseType = new DeclaredUserdefType(name) { SignatureId = typeSignature.Id, BlockSize = nBlockSize };
                 if (baseType != null && variable is DeclaredVariable)
                     ((DeclaredVariable)variable).Compiled = type == variable.Type ? new DeclaredUserdefType(name, typeSignature.Id, baseType)
                         : new DeclaredArrayType(((IArrayType)variable.Type).Dimensions, new DeclaredUserdefType(name, typeSignature.Id, baseType));
@@ -240,9 +246,12 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                     continue;
                 // A retain or persistent variable (with its members) lies in the retain area.
                 bool bRetain = _nArea == DATA_AREA && (variable.GetFlag(VarFlag.Retain) || variable.GetFlag(VarFlag.Persistent));
+                int nStructStart = _nStructStart;
                 if (bRetain)
                     SwapArea();
+                _nStructStart = bRetain ? 0 : nStructStart;
                 LayoutVariable(stPath + "." + variable.OrgName, variable, variable.Type, nDepth, variable.Initial?.ToString());
+                _nStructStart = nStructStart;
                 if (bRetain)
                     SwapArea();
                 if (nDepth == 0 && variable is DeclaredVariable)
@@ -289,7 +298,14 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                 _nStructStart = nStructStart;
             }
             else if (typeSignature != null && typeSignature.POUType == Operator.FUNCTION_BLOCK)
+            {
+                // Every instance of a block has one layout, from its start, and takes the size of its type.
+                int nStructStart = _nStructStart;
+                _nStructStart = slot.Offset;
                 LayoutInstance(stPath, typeSignature, nDepth + 1);
+                _nStructStart = nStructStart;
+                _blockSizes[typeSignature] = _nDataSize - slot.Offset;
+            }
             else if (typeSignature != null && ((DeclaredSignature)typeSignature).DeclaredType is DeclaredEnumType)
             {
                 // An enumeration's value is one of its base type (INT where it names none), its first one where none is given.
@@ -307,11 +323,17 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             else if (arrayType != null && nDepth < 8 && (TypeSignature(arrayType.Base) != null || arrayType.Base is IArrayType || arrayType.Base is ISubrangeType2))
             {
                 // An array of structures (function blocks, enumerations, aliases, arrays, subranges): each element laid out as its type,
-                // with its value of the array's initialization "[a, b]".
+                // with its value of the array's initialization "[a, b]"; the array starts where its first element is aligned, the others follow it.
                 List<string> inits = stInitial != null ? Parser(stInitial).ParseArrayInitialization() : null;
-                int i = 0;
+                int i = 0, nStructStart = _nStructStart;
                 foreach (string stIndex in Indexes(arrayType))
-                    LayoutVariable(stPath + "[" + stIndex + "]", variable, arrayType.Base, nDepth + 1, inits != null && i < inits.Count ? inits[i++] : null);
+                {
+                    LayoutVariable(stPath + "[" + stIndex + "]", variable, arrayType.Base, nDepth + 1, inits != null && i < inits.Count ? inits[i] : null);
+                    if (i++ == 0)
+                        slot.Offset = _slots[stPath + "[" + stIndex + "]"].Offset;
+                    _nStructStart = _nDataSize;
+                }
+                _nStructStart = nStructStart;
             }
             else
                 _nDataSize += Math.Max(1, ElementarySize(type));

@@ -255,10 +255,13 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         /// <summary>The id of the signature that the type names, as the compile context binds it; -1 before.</summary>
         public int SignatureId { get; internal set; } = -1;
 
+        /// <summary>The size of a function block's instance, as the compile context lays one out.</summary>
+        internal int BlockSize { get; set; }
+
         /// <summary>The size of a type of the application is known only to a compiler (an enumeration's or alias's: its base type's).</summary>
         public override int Size(IScope scope)
         {
-            return _baseType != null ? _baseType.Size(scope) : 0;
+            return _baseType != null ? _baseType.Size(scope) : BlockSize;
         }
     }
 
@@ -350,7 +353,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             get { return (Base != null ? Base.AllMembers : new DeclaredVariable[0]).Concat(Members); }
         }
 
-        /// <summary>A member of a user-defined type is of the size that the compile context gives it; a structure's
+        /// <summary>A member of a user-defined type (a function block instance too) is of the size that the compile context gives it; a structure's
         /// members lie one after another, each aligned as the compile context lays them out (an enumeration or alias by its base type).</summary>
         public override int Size(IScope scope)
         {
@@ -358,7 +361,10 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             int nAligned = 0;
             foreach (DeclaredVariable member in AllMembers)
             {
-                ICompiledType aligned = member.Type is DeclaredUserdefType && member.CompiledType.Class != TypeClass.Userdef ? member.CompiledType : member.Type as ICompiledType;
+                // An array of an enumeration or alias is aligned as its elements (each by its base type).
+                IArrayType array = member.Type as IArrayType;
+                ICompiledType compiled = array != null ? member.CompiledType.BaseType : member.CompiledType;
+                ICompiledType aligned = (array != null ? array.Base : member.Type) is DeclaredUserdefType && compiled.Class != TypeClass.Userdef ? compiled : member.Type as ICompiledType;
                 int nAlign = Math.Min(8, Math.Max(1, aligned != null ? aligned.Size(scope) : 0));
                 nAligned = (nAligned + nAlign - 1) / nAlign * nAlign + (member.CompiledType != null ? member.CompiledType.Size(scope) : 0);
             }
