@@ -219,6 +219,39 @@ namespace Program.Tests
             }
         }
 
+        /// <summary>A variable lt (the IL operator LT and the prefix of LT#1s) read in a body has its value box online (the stand-in
+        /// compiler took it for the operator, so lt was no variable).</summary>
+        [Fact]
+        public void AVariableNamedLtHasItsValueBoxOnline()
+        {
+            IEditorView editor = _f.Open(_f.P.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\nlt : LTIME;\nx : LTIME;\nEND_VAR\n"));
+            EditorFrame.Type(editor.Panes[1], "IF lt > LT#1S THEN x := lt; END_IF");
+            _f.P.Project.ActiveApplication = _f.P.Application;
+            IGateway gateway = Part061_Breakpoints.Login(_f.P, "app.logout()\n");
+            IOnlineApplication application = SystemInstances.OnlineMgr.GetApplication(_f.P.Application);
+            try
+            {
+                PELTELOR.ElreVia.Core.Commands.ICommand login = (PELTELOR.ElreVia.Core.Commands.ICommand)ComponentManager.Singleton.CreateInstance(new Guid("{3A1F6C20-8E4B-4D7A-9B52-0C6E1D2F3A41}"));
+                login.ExecuteBatch(login.CreateBatchArguments());
+                System.Collections.Generic.List<string> boxes = new System.Collections.Generic.List<string>();
+                for (int i = 0; i < 50 && boxes.Count < 2; i++)
+                {
+                    EditorFrame.Pump();
+                    boxes.Clear();
+                    for (PELTELOR.ElreVia.Controls.Controls.Token tok = EditorFrame.SynEd(editor.Panes[1]).GetToken(0, 0); tok != null; tok = tok.Next)
+                        if ((tok as PELTELOR.ElreVia.Controls.Controls.Chunk)?.InlineTextBox is PELTELOR.ElreVia.IECTextEditor.WatchBox box)
+                            boxes.Add(box.OnlineVarRef.Expression.ToString());
+                }
+                Assert.Equal(new[] { "PLC_PRG.lt", "PLC_PRG.lt" }, boxes);
+            }
+            finally
+            {
+                if (application.IsLoggedIn)
+                    application.Logout();
+                ((OnlineManager)SystemInstances.OnlineMgr).RemoveGateway(gateway.GatewayGuid);
+            }
+        }
+
         /// <summary>Step Into a program's call of its own action halts in the action, which the Call Stack lists above the
         /// program (the call was no call: the action ran on its own and Step Into went past it).</summary>
         [Fact]

@@ -74,8 +74,8 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             "ANY_CHARS", "ANY_STRING", "ANY_CHAR", "ANY_DATE", "BIT"
         };
 
-        /// <summary>The IL operators that are no keywords (IL: ADD b, an FBD box ADD); followed by '(' they name a call
-        /// (ST: ADD(a, b)), after a '.' a member (fb.ADD).</summary>
+        /// <summary>The IL operators that are no keywords (an FBD box ADD): operators, as the box operators, only where the word
+        /// is the whole text, else a name (a variable lt, ST: ADD(a, b), fb.ADD).</summary>
         private static readonly HashSet<string> IL_OPERATORS = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
         {
             "ADD", "SUB", "MUL", "DIV", "GT", "GE", "EQ", "NE", "LE", "LT"
@@ -741,8 +741,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             }
             if (string.Equals(stWord, "TRUE", StringComparison.OrdinalIgnoreCase) || string.Equals(stWord, "FALSE", StringComparison.OrdinalIgnoreCase))
                 return TokenType.BOOLEAN;
-            if (IsKeyword(stWord) || IL_OPERATORS.Contains(stWord) && !_stText.Substring(_nPos).TrimStart().StartsWith("(")
-                && !_stText.Substring(0, nStart).TrimEnd().EndsWith(".") || BOX_OPERATORS.Contains(stWord) && _stText.Trim() == stWord)
+            if (IsKeyword(stWord) || (IL_OPERATORS.Contains(stWord) || BOX_OPERATORS.Contains(stWord)) && _stText.Trim() == stWord)
                 return TokenType.Operator;
             return !AllowMultipleUnderlines && stWord.Contains("__") ? TokenType.Error : TokenType.Identifier;
         }
