@@ -195,7 +195,7 @@ using Utilities               = PELTELOR.ElreVia.Utilities;
 					{
 						string stLine = _textDocument.GetLineText(iLine);
 						int iWordStart = Utilities.TextUtilities.FindWordStart(stLine, iOffset, null);
-						int iWordEnd = Utilities.TextUtilities.FindWordEnd(stLine, iOffset + 1, null);
+						int iWordEnd = Utilities.TextUtilities.FindWordEnd(stLine, iOffset, null);
 
 						nPosition = Utilities.PositionHelper.CombinePosition(nLineId, (short)iWordStart);
 						nLength = iWordEnd - iWordStart;

@@ -166,7 +166,7 @@ namespace PELTELOR.ElreVia.STObject
 					{
 						string line = _textDocument.GetLineText(nIndex);
 						int nStart = TextUtilities.FindWordStart(line, nOffset, null);
-						int nEnd = TextUtilities.FindWordEnd(line, nOffset + 1, null);
+						int nEnd = TextUtilities.FindWordEnd(line, nOffset, null);
 
 						// Update the position and else navigate and select the text from the textpoints that contains the findhit.
 						nPosition = PositionHelper.CombinePosition(nLine, unchecked((short)nStart));

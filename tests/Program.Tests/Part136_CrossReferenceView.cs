@@ -182,6 +182,25 @@ namespace Program.Tests
             Assert.Same(crossRefView, _frame.ActiveView);
         }
 
+        /// <summary>Browse Cross References (and Rename) with the caret right after a name take that name (they took the character
+        /// after it too: 'counter;' was found nowhere, and Rename said "'counter;' is no declared identifier.").</summary>
+        [Fact]
+        public void BrowseTakesTheNameThatTheCaretStandsRightAfter()
+        {
+            ICommand view = SystemInstances.Engine.CommandManager.GetCommand(ViewCommand);
+            view.ExecuteBatch(view.CreateBatchArguments());
+            Control crossRefView = _frame.ActiveView.Control;
+            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_project.Project.Handle, _fb);
+            ((ISTImplementationObject)((IPOUObject)mo.Object).Implementation).TextDocument.Text = "x := counter;";
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+            _frame.ActiveView = _frame.OpenEditorView(SystemInstances.ObjectMgr.GetMetaObjectStub(_project.Project.Handle, _fb), Guid.Empty, null);
+            Editor("x := ").CaretPosition = "x := counter".Length;
+            ICommand browse = SystemInstances.Engine.CommandManager.GetCommand(BrowseCommand);
+            browse.ExecuteBatch(browse.CreateBatchArguments());
+            ITreeTableNode root = ((TreeTableView)crossRefView.GetType().GetField("_treeTableView", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(crossRefView)).Model.Sentinel;
+            Assert.Equal(new[] { "counter", "counter" }, System.Linq.Enumerable.Range(0, root.ChildCount).Select(i => root.GetChild(i).GetValue(1)));
+        }
+
         [Fact]
         public void RenameLeavesCommentsStringsAndLongerNamesAlone()
         {
