@@ -314,6 +314,22 @@ namespace Program.Tests
             }
         }
 
+        /// <summary>A function block that EXTENDS another is written with the base's variables first, as an instance holds them
+        /// (the symbol file listed its own variables alone, within the size that counts the base's too).</summary>
+        [Fact]
+        public void AnExtendedFunctionBlockIsWrittenWithTheBasesVariables()
+        {
+            InstallIecVarAccessLibrary();
+            _project.Close();
+            using (LanguageObjectProject p = new LanguageObjectProject())
+            {
+                p.AddPou("FB_Base", "FUNCTION_BLOCK FB_Base\nVAR\n\tbOn : BOOL;\n\tnBase : INT;\nEND_VAR\n");
+                p.AddPou("FB_Motor", "FUNCTION_BLOCK FB_Motor EXTENDS FB_Base\nVAR\n\tb2 : BYTE;\n\trSpeed : LREAL;\nEND_VAR\n");
+                XElement motor = SymbolFileTypes(p, new string[0], new[] { "am : ARRAY[1..2] OF FB_Motor" }).Single(e => (string)e.Attribute("iecname") == "FB_Motor");
+                Assert.Equal("16 bOn nBase b2 rSpeed", motor.Attribute("size").Value + string.Concat(motor.Elements().Select(e => " " + e.Attribute("iecname").Value)));
+            }
+        }
+
         /// <summary>The library "IecVarAccess, 3.3.1.20 (System)" that the symbol configuration's placeholder resolves
         /// to, made by the libraries script (bin/Data/Libraries/Libraries.py) into the library repository "Part133" of its own.</summary>
         void InstallIecVarAccessLibrary()

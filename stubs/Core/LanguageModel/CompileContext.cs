@@ -88,6 +88,15 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                     signature.BaseSignatureId = baseSignature.Id;
                 }
             }
+            // A function block that EXTENDS another gives its base's id too (133 writes the base's variables first), where its bases don't lead back to it.
+            foreach (DeclaredSignature signature in _precompileContext.AllSignatures.OfType<DeclaredSignature>().Where(s => s.BaseExpression != null && s.POUType == Operator.FUNCTION_BLOCK))
+            {
+                ISignature2 baseSignature = _precompileContext.DataType(signature.BaseExpression.ToString()) as ISignature2, next = baseSignature;
+                for (int nDepth = 0; next != null && next != signature && nDepth < 8; nDepth++)
+                    next = next.BaseExpression != null ? _precompileContext.DataType(next.BaseExpression.ToString()) as ISignature2 : null;
+                if (next == null && baseSignature?.POUType == Operator.FUNCTION_BLOCK)
+                    signature.BaseSignatureId = baseSignature.Id;
+            }
             foreach (ISignature signature in _precompileContext.AllSignatures)
             {
                 if (signature.POUType != Operator.PROGRAM && signature.POUType != Operator.VAR_GLOBAL)
