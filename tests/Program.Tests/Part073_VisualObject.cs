@@ -141,5 +141,40 @@ namespace Program.Tests
             undoMgr.Redo();
             Assert.Equal(nAdded, SystemInstances.ObjectMgr.GetAllObjects(_p.Project.Handle).Length);
         }
+
+        [Fact]
+        public void AnUndoAfterTheUndoOfAVisualizationTakesBackTheStepBefore()
+        {
+            // Add Folder, Add Object > Visualization, Undo (the removed visualization client sets the visualization mode in an
+            // empty compound action while Undo runs), Undo: the folder is taken back.
+            int h = _p.Project.Handle;
+            IFolderObject folder = (IFolderObject)((IObjectFactory)ComponentManager.Singleton.CreateInstance(new Guid("{BA66A801-C738-4176-B072-DFE26ACE36D3}"))).Create();
+            Guid pouView = new Guid("{21AF5390-2942-461a-BF89-951AAF6999F1}"), g = Guid.NewGuid();
+            folder.StructuredViewGuid = pouView;
+            SystemInstances.ObjectMgr.GetStructuredView(h, pouView).AddObject(g, folder, "F1");
+            ((IEngine2)SystemInstances.Engine).SetMessageService(new MessageRecorder());
+            MainFrame frame = new MainFrame();
+            SystemInstances.Engine.Frame = frame;
+            try
+            {
+                int nIndex = Array.IndexOf(_p.AddObjectEntries(_p.Application), "Visualization...");
+                IListCommand addObject = (IListCommand)ComponentManager.Singleton.CreateInstance(new Guid("{A960311A-5FD0-4db6-8368-BD1CAF82E967}"));
+                Assert.Equal("Visualization...", addObject.Subcommands[nIndex]);
+                TaskEditorFrame.WithDialog("AddObjectNoListDialog", dialog =>
+                {
+                    dialog.Controls.Find("_nameTextBox", true).Single().Text = "Visu";
+                    TaskEditorFrame.Field<Button>(dialog, "_openButton").PerformClick();
+                }, () => addObject.ExecuteBatch(new[] { nIndex.ToString() }));
+            }
+            finally
+            {
+                SystemInstances.Engine.Frame = null;
+                frame.Dispose();
+            }
+            IUndoManager undoMgr = SystemInstances.ObjectMgr.GetUndoManager(h);
+            undoMgr.Undo();
+            undoMgr.Undo();
+            Assert.False(SystemInstances.ObjectMgr.ExistsObject(h, g));
+        }
     }
 }

@@ -138,8 +138,9 @@ namespace PELTELOR.ElreVia.ObjectManager
 			for (; nDone > 0 && _undoStack.Count > nDone && _undoStack[nDone - 1] == step; _undoStack.RemoveAt(nDone))
 				step.Actions.AddRange(_undoStack[nDone].Actions);
 			// Empty is only a step that the listeners of its end added nothing to (their own empty compound actions belong to it);
-			// one whose actions were all taken back (a refused add) leaves the steps as they were.
-			_bEmptyCompoundLast = step.Actions.Count == 0 && _undoStack.Count == nDone && (!step.TakenBack || step.EmptyBefore);
+			// one whose actions were all taken back (a refused add), or that a listener of Undo or Redo ran, leaves the steps as they were.
+			if (!_bInUndo && !_bInRedo)
+				_bEmptyCompoundLast = step.Actions.Count == 0 && _undoStack.Count == nDone && (!step.TakenBack || step.EmptyBefore);
 		}
 
 		public void RemoveLastAction()
