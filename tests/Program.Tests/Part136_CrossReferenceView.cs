@@ -369,5 +369,28 @@ namespace Program.Tests
             Assert.Contains("\tcounter : INT;", ((ITextVarDeclObject)((IPOUObject)_project.Read(prg).Object).Interface).TextDocument.Text);
             Assert.Contains("PROPERTY Counter", ((ITextVarDeclObject)((PELTELOR.ElreVia.PropertyObject.IPropertyObject)_project.Read(property).Object).Interface).TextDocument.Text);
         }
+
+        /// <summary>A typed literal gives no name: Rename of d leaves D#2024-01-01 (it made dd#2024-01-01 of it), and Cross References
+        /// of t and of ff list no T of T#2S or T#1S500MS and no FF of 16#FF (they listed them as reads).</summary>
+        [Fact]
+        public void ATypedLiteralIsNoUseOfANameForRenameAndCrossReferences()
+        {
+            Guid prg = _project.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\n\td : INT;\n\tdVal : DATE;\n\tt : TIME := T#2S;\n\tff : WORD;\nEND_VAR\n");
+            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_project.Project.Handle, prg);
+            ((ISTImplementationObject)((IPOUObject)mo.Object).Implementation).TextDocument.Text = "d := d + 1; dVal := D#2024-01-01;\nt := T#1S500MS; ff := 16#FF;";
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+            SystemInstances.Engine.CommandManager.GetCommand(RenameCommand).ExecuteBatch(new[] { "d", "dd", prg.ToString() });
+            Assert.Equal("dd := dd + 1; dVal := D#2024-01-01;\nt := T#1S500MS; ff := 16#FF;", ((ISTImplementationObject)((IPOUObject)_project.Read(prg).Object).Implementation).TextDocument.Text);
+
+            ICommand view = SystemInstances.Engine.CommandManager.GetCommand(ViewCommand);
+            view.ExecuteBatch(view.CreateBatchArguments());
+            Control crossRefView = _frame.ActiveView.Control;
+            ITreeTableNode root = ((TreeTableView)crossRefView.GetType().GetField("_treeTableView", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(crossRefView)).Model.Sentinel;
+            foreach (string st in new[] { "t", "ff" })
+            {
+                crossRefView.GetType().GetMethod("ShowCrossReferences").Invoke(crossRefView, new object[] { st, _project.Read(prg) });
+                Assert.Equal(new[] { "Declaration", "Write" }, System.Linq.Enumerable.Range(0, root.ChildCount).Select(i => root.GetChild(i).GetValue(2)));
+            }
+        }
 }
 }

@@ -96,7 +96,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         }
 
         /// <summary>The type names that may prefix a literal (TYPE#value), and the token each gives.</summary>
-        private static readonly Dictionary<string, TokenType> LITERAL_PREFIXES = new Dictionary<string, TokenType>(StringComparer.OrdinalIgnoreCase)
+        internal static readonly Dictionary<string, TokenType> LITERAL_PREFIXES = new Dictionary<string, TokenType>(StringComparer.OrdinalIgnoreCase)
         {
             { "BOOL", TokenType.Integer }, { "SINT", TokenType.Integer }, { "INT", TokenType.Integer }, { "DINT", TokenType.Integer },
             { "LINT", TokenType.Integer }, { "USINT", TokenType.Integer }, { "UINT", TokenType.Integer }, { "UDINT", TokenType.Integer },
