@@ -392,5 +392,25 @@ namespace Program.Tests
                 Assert.Equal(new[] { "Declaration", "Write" }, System.Linq.Enumerable.Range(0, root.ChildCount).Select(i => root.GetChild(i).GetValue(2)));
             }
         }
+
+        /// <summary>Browse Cross References with the caret in a variable named add (an IL operator's word) lists its uses (the view
+        /// kept its name box empty: the word alone was scanned as the operator ADD).</summary>
+        [Fact]
+        public void BrowseListsAVariableNamedAsAnIlOperator()
+        {
+            ICommand view = SystemInstances.Engine.CommandManager.GetCommand(ViewCommand);
+            view.ExecuteBatch(view.CreateBatchArguments());
+            Control crossRefView = _frame.ActiveView.Control;
+            Guid prg = _project.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\n\tadd : INT;\n\tx : INT;\nEND_VAR\n");
+            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_project.Project.Handle, prg);
+            ((ISTImplementationObject)((IPOUObject)mo.Object).Implementation).TextDocument.Text = "x := x + add;";
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+            _frame.ActiveView = _frame.OpenEditorView(SystemInstances.ObjectMgr.GetMetaObjectStub(_project.Project.Handle, prg), Guid.Empty, null);
+            Editor("x := ").CaretPosition = "x := x + ad".Length;
+            ICommand browse = SystemInstances.Engine.CommandManager.GetCommand(BrowseCommand);
+            browse.ExecuteBatch(browse.CreateBatchArguments());
+            ITreeTableNode root = ((TreeTableView)crossRefView.GetType().GetField("_treeTableView", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(crossRefView)).Model.Sentinel;
+            Assert.Equal(new[] { "add Declaration", "add Read" }, System.Linq.Enumerable.Range(0, root.ChildCount).Select(i => root.GetChild(i).GetValue(1) + " " + root.GetChild(i).GetValue(2)));
+        }
 }
 }

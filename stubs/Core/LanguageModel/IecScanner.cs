@@ -75,13 +75,13 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         };
 
         /// <summary>The IL operators that are no keywords (an FBD box ADD): operators, as the box operators, only where the word
-        /// is the whole text, else a name (a variable lt, ST: ADD(a, b), fb.ADD).</summary>
+        /// is the whole text in capitals (as the FBD and IL editors write them), else a name (a variable lt, also browsed alone; ST: ADD(a, b), fb.ADD).</summary>
         private static readonly HashSet<string> IL_OPERATORS = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
         {
             "ADD", "SUB", "MUL", "DIV", "GT", "GE", "EQ", "NE", "LE", "LT"
         };
 
-        /// <summary>The operators of FBD boxes (a box MIN): an operator only where the word is the whole text (the box type
+        /// <summary>The operators of FBD boxes (a box MIN): an operator only where the word is the whole text in capitals (the box type
         /// that 111 scans), else a name (x > LIMIT, fb.MAX, MIN(a, b)).</summary>
         private static readonly HashSet<string> BOX_OPERATORS = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
         {
@@ -741,7 +741,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             }
             if (string.Equals(stWord, "TRUE", StringComparison.OrdinalIgnoreCase) || string.Equals(stWord, "FALSE", StringComparison.OrdinalIgnoreCase))
                 return TokenType.BOOLEAN;
-            if (IsKeyword(stWord) || (IL_OPERATORS.Contains(stWord) || BOX_OPERATORS.Contains(stWord)) && _stText.Trim() == stWord)
+            if (IsKeyword(stWord) || (IL_OPERATORS.Contains(stWord) || BOX_OPERATORS.Contains(stWord)) && _stText.Trim() == stWord && stWord == stWord.ToUpperInvariant())
                 return TokenType.Operator;
             return !AllowMultipleUnderlines && stWord.Contains("__") ? TokenType.Error : TokenType.Identifier;
         }
