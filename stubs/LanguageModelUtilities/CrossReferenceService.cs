@@ -105,7 +105,7 @@ namespace PELTELOR.ElreVia.LanguageModelUtilities
         }
 
         /// <summary>
-        /// The uses of the matching names in the texts of the objects. In a VAR section a name before
+        /// The uses of the matching names in the texts of the objects. In a VAR section (or a STRUCT of a DUT) a name before
         /// the ':' is declared (counted as a write, the declaration of the name); the other names are
         /// reads, those before ':=' writes. Each use names the object declaring it: the object of the
         /// text or the nearest object above it with a declaration of the name, or a block that its block
@@ -123,7 +123,8 @@ namespace PELTELOR.ElreVia.LanguageModelUtilities
             foreach (Guid guid in SystemInstances.ObjectMgr.GetAllObjects(nProjectHandle))
             {
                 IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToRead(nProjectHandle, guid);
-                IFindReplace fr = mo != null ? mo.Object as IFindReplace : null;
+                // A DUT's text is its declaration's.
+                IFindReplace fr = mo != null ? mo.Object as IFindReplace ?? (mo.Object is DUTObject.IDUTObject ? ((DUTObject.IDUTObject)mo.Object).Interface as IFindReplace : null) : null;
                 if (fr == null)
                     continue;
                 foreach (SearchableTextBlock block in fr.GetSearchableTextBlocks() ?? new SearchableTextBlock[0])
@@ -147,13 +148,13 @@ namespace PELTELOR.ElreVia.LanguageModelUtilities
             {
                 string st = tokens[i].Value;
                 string stUpper = st.ToUpperInvariant();
-                if (stUpper.StartsWith("VAR") && (stUpper.Length == 3 || stUpper[3] == '_'))
+                if (stUpper.StartsWith("VAR") && (stUpper.Length == 3 || stUpper[3] == '_') || stUpper == "STRUCT")
                 {
                     bInVar = true;
                     bAfterColon = false;
                     continue;
                 }
-                if (stUpper == "END_VAR")
+                if (stUpper == "END_VAR" || stUpper == "END_STRUCT")
                 {
                     bInVar = false;
                     continue;
@@ -219,9 +220,10 @@ namespace PELTELOR.ElreVia.LanguageModelUtilities
                 .FirstOrDefault(b => declares(b.ObjectGuid)) : null;
             if (inherited != null)
                 return inherited.ObjectGuid;
-            // A POU's own variables are not seen from outside it.
+            // A POU's own variables are not seen from outside it, nor a structure's members.
             CrossReferenceNode global = nodes.FirstOrDefault(n => n.IsDeclaration && string.Equals(n.Name, node.Name, StringComparison.OrdinalIgnoreCase)
-                && !(SystemInstances.ObjectMgr.GetObjectToRead(nProjectHandle, n.PositionGuid).Object is POUObject.IPOUObject));
+                && !(SystemInstances.ObjectMgr.GetObjectToRead(nProjectHandle, n.PositionGuid).Object is POUObject.IPOUObject)
+                && !(SystemInstances.ObjectMgr.GetObjectToRead(nProjectHandle, n.PositionGuid).Object is DUTObject.IDUTObject));
             return global != null ? global.PositionGuid : Guid.Empty;
         }
 

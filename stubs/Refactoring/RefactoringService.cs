@@ -85,6 +85,8 @@ namespace PELTELOR.ElreVia.Refactoring
                         ((IFindReplace)mo.Object).Replace(node.AccessInfo.Position.PositionCombination, node.Length, stNewName);
                     bChanged = true;
                 }
+                else
+                    bChanged = PerformRefactoringForEmbeddedObjects(args, collection, mo.Object.EmbeddedObjects);
                 SystemInstances.ObjectMgr.SetObject(mo, bChanged, null);
                 if (bChanged)
                     nChanged++;

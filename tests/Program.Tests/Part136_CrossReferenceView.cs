@@ -412,5 +412,30 @@ namespace Program.Tests
             ITreeTableNode root = ((TreeTableView)crossRefView.GetType().GetField("_treeTableView", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(crossRefView)).Model.Sentinel;
             Assert.Equal(new[] { "add Declaration", "add Read" }, System.Linq.Enumerable.Range(0, root.ChildCount).Select(i => root.GetChild(i).GetValue(1) + " " + root.GetChild(i).GetValue(2)));
         }
+
+        /// <summary>Rename of a structure's member, chosen in its DUT or at p.a in PLC_PRG, renames the member and its uses after a
+        /// variable of the type; a global variable a stays (Rename refused: "'a' is no declared identifier.").</summary>
+        [Fact]
+        public void RenameOfAStructureMemberRenamesItAndItsUsesThroughAVariableOfTheType()
+        {
+            int h = _project.Project.Handle;
+            Guid dut = _project.Add(new Guid("{661FEE33-9787-4975-9672-A21A5E4D3FB2}"), _project.Application, "ST_P", "TYPE ST_P :\nSTRUCT\n\ta : INT;\nEND_STRUCT\nEND_TYPE\n");
+            IObjectFactory gvlFactory = (IObjectFactory)PELTELOR.ElreVia.Core.Components.ComponentManager.Singleton.CreateInstance(Part109_GVLObject.GvlFactory);
+            Guid gvl = SystemInstances.ObjectMgr.AddObject(h, _project.Application, Guid.NewGuid(), gvlFactory.Create(), "GVL", -1);
+            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(h, gvl);
+            ((ITextVarDeclObject)((PELTELOR.ElreVia.GVLObject.IGVLObject)mo.Object).Interface).TextDocument.Text = "VAR_GLOBAL\n\ta : INT;\nEND_VAR\n";
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+            Guid prg = _project.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\n\tp : ST_P;\n\tx : INT;\nEND_VAR\n");
+            mo = SystemInstances.ObjectMgr.GetObjectToModify(h, prg);
+            ((ISTImplementationObject)((IPOUObject)mo.Object).Implementation).TextDocument.Text = "x := p.a + a;";
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+            ICommand rename = SystemInstances.Engine.CommandManager.GetCommand(RenameCommand);
+            rename.ExecuteBatch(new[] { "a", "aa", dut.ToString() });
+            Assert.Equal("x := p.aa + a;", ((ISTImplementationObject)((IPOUObject)_project.Read(prg).Object).Implementation).TextDocument.Text);
+            rename.ExecuteBatch(new[] { "aa", "ab", prg.ToString() });
+            Assert.Equal("x := p.ab + a;", ((ISTImplementationObject)((IPOUObject)_project.Read(prg).Object).Implementation).TextDocument.Text);
+            Assert.Equal("TYPE ST_P :\nSTRUCT\n\tab : INT;\nEND_STRUCT\nEND_TYPE\n", ((ITextVarDeclObject)((PELTELOR.ElreVia.DUTObject.IDUTObject)_project.Read(dut).Object).Interface).TextDocument.Text);
+            Assert.Contains("\ta : INT;", ((ITextVarDeclObject)((PELTELOR.ElreVia.GVLObject.IGVLObject)_project.Read(gvl).Object).Interface).TextDocument.Text);
+        }
 }
 }
