@@ -164,13 +164,18 @@ namespace PELTELOR.ElreVia.LanguageModelUtilities
                 else if (st == ";")
                     bAfterColon = false;
                 else if (st == "(")
-                    calls.Add(i > 0 && (char.IsLetter(tokens[i - 1].Value[0]) || tokens[i - 1].Value[0] == '_') ? tokens[i - 1].Value : null);
+                {
+                    // The called name with the one before its '.' (fbm.Meth, GVL.gfb); an initialiser's brackets (fbi : FB_T := (PT := 4)) are its type's.
+                    string stPath = i > 1 ? block.Text.Substring(tokens[i - 2].Index, tokens[i - 1].Index - tokens[i - 2].Index) : null;
+                    calls.Add(i > 0 && (char.IsLetter(tokens[i - 1].Value[0]) || tokens[i - 1].Value[0] == '_') ? (i > 1 && (stPath == tokens[i - 2].Value + "." || stPath == tokens[i - 2].Value + "^.") ? stPath : "") + tokens[i - 1].Value
+                        : bInVar && i > 1 && tokens[i - 1].Value == ":=" ? tokens[i - 2].Value : null);
+                }
                 else if (st == ")" && calls.Count > 0)
                     calls.RemoveAt(calls.Count - 1);
                 if (!(char.IsLetter(st[0]) || st[0] == '_') || !match(st))
                     continue;
                 bool bDeclaration = bInVar && !bAfterColon;
-                bool bWrite = bDeclaration || (!bInVar && i + 1 < tokens.Count && tokens[i + 1].Value == ":=");
+                bool bWrite = bDeclaration || ((!bInVar || calls.Count > 0) && i + 1 < tokens.Count && tokens[i + 1].Value == ":=");
                 int nLine = Array.FindLastIndex(block.PositionOffsets, n => n <= tokens[i].Index);
                 if (nLine < 0)
                     continue;
@@ -189,18 +194,31 @@ namespace PELTELOR.ElreVia.LanguageModelUtilities
         {
             IPreCompileContext context = null;
             ISignature signature = node.Qualifier != null ? SystemInstances.LanguageModelMgr.FindSignature(node.PositionGuid, out context) : null;
-            IVariable instance = signature != null ? signature[node.Qualifier] : null;
-            string stType = instance != null && instance.Type != null ? instance.Type.ToString() : null;
+            // The variable of the name before the '.', or a global one (gfb, GVL.gfb); else a method called through it (fbm.Meth).
+            string stQualifier = node.Qualifier, stMethod = null;
+            Func<string, IVariable> find = st => signature[st] ?? context.GetIdentifierInfo(Guid.Empty, st).Select(info => info.Variable).FirstOrDefault();
+            IVariable instance = signature != null ? find(stQualifier) : null;
+            if (instance == null && signature != null && stQualifier.Contains('.'))
+            {
+                stMethod = stQualifier.Substring(stQualifier.LastIndexOf('.') + 1);
+                stQualifier = stQualifier.Remove(stQualifier.LastIndexOf('.'));
+                instance = find(stQualifier);
+            }
+            // An element of an array of instances (afb[1]) is of the element type.
+            IType type = instance != null && instance.Type is IArrayType ? ((IArrayType)instance.Type).Base : instance != null ? instance.Type : null;
+            string stType = type != null ? type.ToString() : null;
             // After THIS^ the block of the use (that of a method or an action, or its own body), after SUPER^ its base.
             ISignature2 block = (signature != null && signature.ParentObjectGuid != Guid.Empty ? context.GetSignature(signature.ParentObjectGuid) : signature) as ISignature2;
-            if (block != null && string.Equals(node.Qualifier, "THIS^", StringComparison.OrdinalIgnoreCase))
+            if (block != null && string.Equals(stQualifier, "THIS^", StringComparison.OrdinalIgnoreCase))
                 stType = block.OrgName;
-            else if (block != null && block.BaseExpression != null && string.Equals(node.Qualifier, "SUPER^", StringComparison.OrdinalIgnoreCase))
+            else if (block != null && block.BaseExpression != null && string.Equals(stQualifier, "SUPER^", StringComparison.OrdinalIgnoreCase))
                 stType = block.BaseExpression.ToString();
             // Or a block that the type extends (EXTENDS), whose member it inherits.
-            string[] types = new[] { node.Qualifier, stType }.Concat(stType != null ? Bases(context, context.GetSignature(stType) as ISignature2).Select(b => b.OrgName) : new string[0]).ToArray();
+            string[] types = new[] { stQualifier, stType }.Concat(stType != null ? Bases(context, context.GetSignature(stType) as ISignature2).Select(b => b.OrgName) : new string[0]).ToArray();
+            Func<Guid, string> name = g => g != Guid.Empty ? SystemInstances.ObjectMgr.GetMetaObjectStub(nProjectHandle, g).Name : null;
             CrossReferenceNode declaration = nodes.FirstOrDefault(n => n.IsDeclaration && string.Equals(n.Name, node.Name, StringComparison.OrdinalIgnoreCase)
-                && types.Contains(SystemInstances.ObjectMgr.GetMetaObjectStub(nProjectHandle, n.PositionGuid).Name, StringComparer.OrdinalIgnoreCase));
+                && (stMethod == null ? types.Contains(name(n.PositionGuid), StringComparer.OrdinalIgnoreCase) : string.Equals(name(n.PositionGuid), stMethod, StringComparison.OrdinalIgnoreCase)
+                    && types.Contains(name(SystemInstances.ObjectMgr.GetMetaObjectStub(nProjectHandle, n.PositionGuid).ParentObjectGuid), StringComparer.OrdinalIgnoreCase)));
             return declaration != null ? declaration.PositionGuid : Guid.Empty;
         }
 

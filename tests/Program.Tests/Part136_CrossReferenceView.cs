@@ -300,6 +300,43 @@ namespace Program.Tests
             Assert.Contains("\tbOk : INT;", ((ITextVarDeclObject)pou.Interface).TextDocument.Text);
         }
 
+        /// <summary>Rename of FB_M.Meth's input a renames it in fbm.Meth(a := 1) only: FB_N's method of the same name keeps its a
+        /// (the call through the instance fbn was renamed too, to the first method named Meth).</summary>
+        [Fact]
+        public void RenameOfAMethodsInputLeavesTheInputOfAnotherBlocksMethodOfTheSameName()
+        {
+            Guid methodFactory = new Guid("{FE026DD4-7A8C-4957-8914-469AC267B966}");
+            Guid meth = _project.Add(methodFactory, _project.AddPou("FB_M", "FUNCTION_BLOCK FB_M\nVAR\nEND_VAR\n"), "Meth", Guid.Empty.ToString(), "METHOD Meth : BOOL\nVAR_INPUT\n\ta : INT;\n\tk : INT;\nEND_VAR\n", LanguageObjectProject.StFactory.ToString());
+            _project.Add(methodFactory, _project.AddPou("FB_N", "FUNCTION_BLOCK FB_N\nVAR\nEND_VAR\n"), "Meth", Guid.Empty.ToString(), "METHOD Meth : BOOL\nVAR_INPUT\n\ta : INT;\nEND_VAR\n", LanguageObjectProject.StFactory.ToString());
+            Guid prg = _project.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\n\tfbm : FB_M;\n\tfbn : FB_N;\nEND_VAR\n");
+            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_project.Project.Handle, prg);
+            ((ISTImplementationObject)((IPOUObject)mo.Object).Implementation).TextDocument.Text = "fbm.Meth(a := 1, k := 2);\nfbn.Meth(a := 3);";
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+            SystemInstances.Engine.CommandManager.GetCommand(RenameCommand).ExecuteBatch(new[] { "a", "aM", meth.ToString() });
+            Assert.Equal("fbm.Meth(aM := 1, k := 2);\nfbn.Meth(a := 3);", ((ISTImplementationObject)((IPOUObject)_project.Read(prg).Object).Implementation).TextDocument.Text);
+        }
+
+        /// <summary>Rename of FB_T's input PT renames it in the calls of an array's element and of a global instance, also after
+        /// the list's name, and in an initialiser (all kept PT).</summary>
+        [Fact]
+        public void RenameOfAnInputRenamesItInCallsOfAnArraysElementAndOfAGlobalInstance_AndInAnInitialiser()
+        {
+            Guid fbT = _project.AddPou("FB_T", "FUNCTION_BLOCK FB_T\nVAR_INPUT\n\tIN : BOOL;\n\tPT : INT;\nEND_VAR\n");
+            IObjectFactory gvlFactory = (IObjectFactory)PELTELOR.ElreVia.Core.Components.ComponentManager.Singleton.CreateInstance(Part109_GVLObject.GvlFactory);
+            Guid gvl = SystemInstances.ObjectMgr.AddObject(_project.Project.Handle, _project.Application, Guid.NewGuid(), gvlFactory.Create(), "GVL", -1);
+            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_project.Project.Handle, gvl);
+            ((ITextVarDeclObject)((PELTELOR.ElreVia.GVLObject.IGVLObject)mo.Object).Interface).TextDocument.Text = "VAR_GLOBAL\n\tgfb : FB_T;\nEND_VAR\n";
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+            Guid prg = _project.AddPou("P_Call", "PROGRAM P_Call\nVAR\n\tfb : FB_T;\n\tafb : ARRAY[1..2] OF FB_T;\n\tfbi : FB_T := (PT := 4);\nEND_VAR\n");
+            mo = SystemInstances.ObjectMgr.GetObjectToModify(_project.Project.Handle, prg);
+            ((ISTImplementationObject)((IPOUObject)mo.Object).Implementation).TextDocument.Text = "fb(PT := 10); afb[1](PT := 6); gfb(PT := 5); GVL.gfb(PT := 7);";
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+            SystemInstances.Engine.CommandManager.GetCommand(RenameCommand).ExecuteBatch(new[] { "PT", "Preset", fbT.ToString() });
+            IPOUObject pou = (IPOUObject)_project.Read(prg).Object;
+            Assert.Equal("fb(Preset := 10); afb[1](Preset := 6); gfb(Preset := 5); GVL.gfb(Preset := 7);", ((ISTImplementationObject)pou.Implementation).TextDocument.Text);
+            Assert.Contains("\tfbi : FB_T := (Preset := 4);", ((ITextVarDeclObject)pou.Interface).TextDocument.Text);
+        }
+
         /// <summary>Rename of a global variable chosen in its list: also its uses after the list's name and in an action.</summary>
         [Fact]
         public void RenameChosenInAGvlRenamesItsQualifiedUsesAndThoseInAnAction_AndBuildFindsThem()
