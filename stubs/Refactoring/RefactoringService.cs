@@ -41,21 +41,23 @@ namespace PELTELOR.ElreVia.Refactoring
         }
 
         /// <summary>Where the name is chosen in an object, only the name that it means there is renamed (the uses that its
-        /// declaration has). A step of the project's undo manager, which the rename back takes back.</summary>
-        public int Rename(int nProjectHandle, string stOldName, string stNewName, Guid chosenIn)
+        /// declaration has), at the position (the word's in the object, -1: its first use there) as it means it there.
+        /// A step of the project's undo manager, which the rename back takes back.</summary>
+        public int Rename(int nProjectHandle, string stOldName, string stNewName, Guid chosenIn, long nPosition = -1)
         {
-            int nChanged = RenameUses(nProjectHandle, stOldName, stNewName, chosenIn);
+            int nChanged = RenameUses(nProjectHandle, stOldName, stNewName, chosenIn, nPosition);
             if (nChanged > 0)
-                SystemInstances.ObjectMgr.GetUndoManager(nProjectHandle).AddAction(new RenameAction(this, nProjectHandle, stOldName, stNewName, chosenIn));
+                SystemInstances.ObjectMgr.GetUndoManager(nProjectHandle).AddAction(new RenameAction(this, nProjectHandle, stOldName, stNewName, chosenIn, nPosition));
             return nChanged;
         }
 
-        private int RenameUses(int nProjectHandle, string stOldName, string stNewName, Guid chosenIn)
+        private int RenameUses(int nProjectHandle, string stOldName, string stNewName, Guid chosenIn, long nPosition)
         {
             CrossReferenceService crossRefs = new CrossReferenceService();
             IList<ICrossReferenceNode> nodes = crossRefs.Collect(nProjectHandle, SystemInstances.ObjectMgr.GetAllObjects(nProjectHandle),
                 st => string.Equals(st, stOldName, StringComparison.OrdinalIgnoreCase), CrossRefSearchType.AllReferences);
-            ICrossReferenceNode chosen = nodes.FirstOrDefault(n => n.PositionGuid == chosenIn);
+            ICrossReferenceNode chosen = nodes.FirstOrDefault(n => n.PositionGuid == chosenIn && n.AccessInfo.Position.PositionCombination == nPosition)
+                ?? nodes.FirstOrDefault(n => n.PositionGuid == chosenIn);
             if (chosen != null)
                 nodes = nodes.Where(n => n.ObjectGuid == chosen.ObjectGuid).ToList();
             // A keyword or a word that nothing declares is no name to rename.
@@ -186,13 +188,15 @@ namespace PELTELOR.ElreVia.Refactoring
             private readonly int _nProjectHandle;
             private readonly RenameVariableOperation _operation;
             private readonly Guid _chosenIn;
+            private readonly long _nPosition;
 
-            public RenameAction(RefactoringService service, int nProjectHandle, string stOldName, string stNewName, Guid chosenIn)
+            public RenameAction(RefactoringService service, int nProjectHandle, string stOldName, string stNewName, Guid chosenIn, long nPosition)
             {
                 _service = service;
                 _nProjectHandle = nProjectHandle;
                 _operation = new RenameVariableOperation(stOldName, stNewName);
                 _chosenIn = chosenIn;
+                _nPosition = nPosition;
             }
 
             public string Description
@@ -202,13 +206,13 @@ namespace PELTELOR.ElreVia.Refactoring
 
             public object Undo()
             {
-                _service.RenameUses(_nProjectHandle, _operation.NewName, _operation.OldName, _chosenIn);
+                _service.RenameUses(_nProjectHandle, _operation.NewName, _operation.OldName, _chosenIn, _nPosition);
                 return null;
             }
 
             public object Redo()
             {
-                _service.RenameUses(_nProjectHandle, _operation.OldName, _operation.NewName, _chosenIn);
+                _service.RenameUses(_nProjectHandle, _operation.OldName, _operation.NewName, _chosenIn, _nPosition);
                 return null;
             }
 
@@ -305,7 +309,7 @@ namespace PELTELOR.ElreVia.Refactoring
 
     /// <summary>
     /// Refactoring > Rename: renames a name (the identifier at the editor's selection, as its object
-    /// means it) in the primary project. Batch: refactoring rename &lt;old name&gt; &lt;new name&gt; [&lt;object guid&gt;].
+    /// means it) in the primary project. Batch: refactoring rename &lt;old name&gt; &lt;new name&gt; [&lt;object guid&gt; [&lt;position&gt;]].
     /// </summary>
     [TypeGuid("{3B7F1C52-8E0A-4D19-A6C4-5F2B9E8D1A73}")]
     public class RenameCommand : IStandardCommand
@@ -359,7 +363,7 @@ namespace PELTELOR.ElreVia.Refactoring
             return !bContextMenu || (frame != null && frame.EditorViewInFront != null && frame.ActiveView == frame.EditorViewInFront);
         }
 
-        /// <summary>The identifier at the selection of the editor in front and the new name the user gives.</summary>
+        /// <summary>The identifier at the selection of the editor in front (with its position) and the new name the user gives.</summary>
         public string[] CreateBatchArguments()
         {
             if (SystemInstances.Engine.Frame == null || SystemInstances.Engine.Frame.EditorViewInFront == null)
@@ -395,7 +399,7 @@ namespace PELTELOR.ElreVia.Refactoring
                 form.ClientSize = new Size(300, 95);
                 if (form.ShowDialog() != System.Windows.Forms.DialogResult.OK || box.Text.Trim() == stOldName)
                     return null;
-                return new string[] { stOldName, box.Text.Trim(), SystemInstances.Engine.Frame.EditorViewInFront.Editor.ObjectGuid.ToString() };
+                return new string[] { stOldName, box.Text.Trim(), SystemInstances.Engine.Frame.EditorViewInFront.Editor.ObjectGuid.ToString(), nPos.ToString() };
             }
         }
 
@@ -412,12 +416,12 @@ namespace PELTELOR.ElreVia.Refactoring
                 throw new ArgumentNullException("arguments");
             if (arguments.Length < 2)
                 throw new BatchTooFewArgumentsException(BATCH_COMMAND, arguments.Length, 2);
-            if (arguments.Length > 3)
-                throw new BatchTooManyArgumentsException(BATCH_COMMAND, arguments.Length, 3);
+            if (arguments.Length > 4)
+                throw new BatchTooManyArgumentsException(BATCH_COMMAND, arguments.Length, 4);
             if (!IsIdentifier(arguments[1]))
                 throw new ArgumentException(string.Format("'{0}' is no identifier.", arguments[1]));
             IRefactoringService service = (IRefactoringService)ComponentManager.Singleton.InstanceFactory.GetSystemInstance(typeof(IRefactoringService).FullName);
-            ((RefactoringService)service).Rename(SystemInstances.Engine.Projects.PrimaryProject.Handle, arguments[0], arguments[1], arguments.Length > 2 ? new Guid(arguments[2]) : Guid.Empty);
+            ((RefactoringService)service).Rename(SystemInstances.Engine.Projects.PrimaryProject.Handle, arguments[0], arguments[1], arguments.Length > 2 ? new Guid(arguments[2]) : Guid.Empty, arguments.Length > 3 ? long.Parse(arguments[3]) : -1);
         }
 
         public void AddedToUI()

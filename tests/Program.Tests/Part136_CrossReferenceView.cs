@@ -337,6 +337,39 @@ namespace Program.Tests
             Assert.Contains("\tfbi : FB_T := (Preset := 4);", ((ITextVarDeclObject)pou.Interface).TextDocument.Text);
         }
 
+        /// <summary>Rename with the caret on the a of a call's F_Add(a := 1, ...) in PLC_PRG, which declares an a of its own, renames
+        /// F_Add's input (it renamed PLC_PRG's a).</summary>
+        [Fact]
+        public void RenameAtACallsNamedParameterRenamesTheCalledPousInput()
+        {
+            Guid add = _project.AddPou("F_Add", "FUNCTION F_Add : INT\nVAR_INPUT\n\ta : INT;\n\tb : INT;\nEND_VAR\n");
+            Guid prg = _project.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\n\ta : INT;\n\tr : INT;\nEND_VAR\n");
+            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_project.Project.Handle, prg);
+            ((ISTImplementationObject)((IPOUObject)mo.Object).Implementation).TextDocument.Text = "r := F_Add(a := 1, b := 2);\na := r;";
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+            _frame.ActiveView = _frame.OpenEditorView(SystemInstances.ObjectMgr.GetMetaObjectStub(_project.Project.Handle, prg), Guid.Empty, null);
+            Editor("r := ").CaretPosition = "r := F_Add(a".Length;
+            ICommand rename = SystemInstances.Engine.CommandManager.GetCommand(RenameCommand);
+            string[] arguments;
+            using (Timer timer = new Timer { Interval = 100 })
+            {
+                timer.Tick += (s, e) =>
+                {
+                    Form dialog = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal);
+                    if (dialog == null)
+                        return;
+                    timer.Stop();
+                    dialog.Controls["_newNameTextBox"].Text = "aX";
+                    dialog.Controls.OfType<Button>().Single(b => b.Text == "OK").PerformClick();
+                };
+                timer.Start();
+                arguments = rename.CreateBatchArguments();
+            }
+            rename.ExecuteBatch(arguments);
+            Assert.Equal("r := F_Add(aX := 1, b := 2);\na := r;", ((ISTImplementationObject)((IPOUObject)_project.Read(prg).Object).Implementation).TextDocument.Text);
+            Assert.Contains("\taX : INT;", ((ITextVarDeclObject)((IPOUObject)_project.Read(add).Object).Interface).TextDocument.Text);
+        }
+
         /// <summary>Rename of a global variable chosen in its list: also its uses after the list's name and in an action.</summary>
         [Fact]
         public void RenameChosenInAGvlRenamesItsQualifiedUsesAndThoseInAnAction_AndBuildFindsThem()
