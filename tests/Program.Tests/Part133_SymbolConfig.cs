@@ -330,6 +330,24 @@ namespace Program.Tests
             }
         }
 
+        /// <summary>A variable of an alias of an array, and a structure's member of one, are written as that array (they were left
+        /// out with "Object reference not set to an instance of an object", the structure without its member).</summary>
+        [Fact]
+        public void AnAliasOfAnArrayIsWrittenAsThatArray()
+        {
+            InstallIecVarAccessLibrary();
+            _project.Close();
+            using (LanguageObjectProject p = new LanguageObjectProject())
+            {
+                XElement[] types = SymbolFileTypes(p, new[] { "TYPE T_Arr : ARRAY[0..2] OF WORD; END_TYPE\n", "TYPE ST_T :\nSTRUCT\n\tb : BYTE;\n\tta : T_Arr;\nEND_STRUCT\nEND_TYPE\n" },
+                    new[] { "ta : T_Arr", "st : ST_T" });
+                XElement ta = XDocument.Load(Path.Combine(Path.GetDirectoryName(p.Project.Path), "Objects.PLC.Application.xml")).Descendants().Single(e => (string)e.Attribute("name") == "ta");
+                XElement array = types.Single(t => (string)t.Attribute("name") == (string)ta.Attribute("type")), st = types.Single(e => (string)e.Attribute("iecname") == "ST_T");
+                Assert.Equal("TypeArray ARRAY [0..2] OF WORD 6", array.Name.LocalName + " " + array.Attribute("iecname").Value + " " + array.Attribute("size").Value);
+                Assert.Equal(new[] { "b", "ta" }, st.Elements().Select(e => e.Attribute("iecname").Value));
+            }
+        }
+
         /// <summary>The library "IecVarAccess, 3.3.1.20 (System)" that the symbol configuration's placeholder resolves
         /// to, made by the libraries script (bin/Data/Libraries/Libraries.py) into the library repository "Part133" of its own.</summary>
         void InstallIecVarAccessLibrary()

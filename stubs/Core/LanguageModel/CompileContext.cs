@@ -131,7 +131,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             // The compiler binds each user-defined type of a declaration (an array's element type too) to the signature it names;
             // a variable of an enumeration (an alias), or an array's element of one, is compiled as the base type, named as its type;
             // an alias of a user-defined type as the type it finally names (its signature, through an alias of an alias too),
-            // under that type's name where it is a structure.
+            // under that type's name where it is a structure, as that array where it is one.
             foreach (IVariable variable in _precompileContext.AllSignatures.SelectMany(s => new[] { s }.Concat(_precompileContext.GetSubSignatures(s.ObjectGuid))).SelectMany(s => s.All))
             {
                 DeclaredUserdefType type = variable.Type as DeclaredUserdefType ?? (variable.Type as IArrayType)?.Base as DeclaredUserdefType;
@@ -149,9 +149,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                 int nBlockSize;
                 if (typeSignature != null && _blockSizes.TryGetValue(typeSignature, out nBlockSize))
                     baseType = new DeclaredUserdefType(name) { SignatureId = typeSignature.Id, BlockSize = nBlockSize };
+                ICompiledType compiled = baseType is IArrayType ? baseType : baseType != null ? new DeclaredUserdefType(name, typeSignature.Id, baseType) : null;
                 if (baseType != null && variable is DeclaredVariable)
-                    ((DeclaredVariable)variable).Compiled = type == variable.Type ? new DeclaredUserdefType(name, typeSignature.Id, baseType)
-                        : new DeclaredArrayType(((IArrayType)variable.Type).Dimensions, new DeclaredUserdefType(name, typeSignature.Id, baseType));
+                    ((DeclaredVariable)variable).Compiled = type == variable.Type ? compiled : new DeclaredArrayType(((IArrayType)variable.Type).Dimensions, compiled);
                 // A subrange declared directly (an array's element of one) is compiled as its base type, as an alias of one is.
                 ISubrangeType2 subrange = variable.Type as ISubrangeType2 ?? (variable.Type as IArrayType)?.Base as ISubrangeType2;
                 if (subrange != null && variable is DeclaredVariable)
