@@ -176,6 +176,11 @@ namespace PELTELOR.ElreVia.LanguageModelUtilities
                     continue;
                 bool bDeclaration = bInVar && !bAfterColon;
                 bool bWrite = bDeclaration || ((!bInVar || calls.Count > 0) && i + 1 < tokens.Count && tokens[i + 1].Value == ":=");
+                // A POU's name after its keyword is its declaration; as a type (fb : FB_T, ARRAY[1..2] OF FB_T) or a base (EXTENDS) it is
+                // a use of the POU, as a call is.
+                string stPrevious = i > 0 ? tokens[i - 1].Value.ToUpperInvariant() : null;
+                bDeclaration |= stPrevious == "PROGRAM" || stPrevious == "FUNCTION" || stPrevious == "FUNCTION_BLOCK";
+                AccessFlag access = bDeclaration || bWrite ? AccessFlag.Write : stPrevious == "EXTENDS" || bInVar && (stPrevious == ":" || stPrevious == "OF" || stPrevious == "TO") ? AccessFlag.Execute : AccessFlag.Read;
                 int nLine = Array.FindLastIndex(block.PositionOffsets, n => n <= tokens[i].Index);
                 if (nLine < 0)
                     continue;
@@ -183,7 +188,7 @@ namespace PELTELOR.ElreVia.LanguageModelUtilities
                 string stBefore = i > 0 ? block.Text.Substring(tokens[i - 1].Index, tokens[i].Index - 1 - tokens[i - 1].Index) : null;
                 string stCallee = calls.Count > 0 && i + 1 < tokens.Count && (tokens[i + 1].Value == ":=" || tokens[i + 1].Value == "=>") ? calls[calls.Count - 1] : null;
                 nodes.Add(new CrossReferenceNode(nProjectHandle, guidObject, st, block.PositionIds[nLine],
-                    (short)(tokens[i].Index - block.PositionOffsets[nLine]), bWrite ? AccessFlag.Write : AccessFlag.Read, bDeclaration)
+                    (short)(tokens[i].Index - block.PositionOffsets[nLine]), access, bDeclaration)
                     { IsMember = stCallee != null || (tokens[i].Index > 0 && block.Text[tokens[i].Index - 1] == '.'), Qualifier = stCallee ?? (i > 0 && (stBefore == tokens[i - 1].Value || stBefore == tokens[i - 1].Value + "^") ? stBefore : null) });
             }
         }
@@ -238,6 +243,11 @@ namespace PELTELOR.ElreVia.LanguageModelUtilities
                 .FirstOrDefault(b => declares(b.ObjectGuid)) : null;
             if (inherited != null)
                 return inherited.ObjectGuid;
+            // A POU's name is the POU's (its declaration after PROGRAM, FUNCTION or FUNCTION_BLOCK), wherever it is used.
+            CrossReferenceNode pou = nodes.FirstOrDefault(n => n.IsDeclaration && string.Equals(n.Name, node.Name, StringComparison.OrdinalIgnoreCase)
+                && string.Equals(SystemInstances.ObjectMgr.GetMetaObjectStub(nProjectHandle, n.PositionGuid).Name, n.Name, StringComparison.OrdinalIgnoreCase));
+            if (pou != null)
+                return pou.PositionGuid;
             // A POU's own variables are not seen from outside it, nor a structure's members.
             CrossReferenceNode global = nodes.FirstOrDefault(n => n.IsDeclaration && string.Equals(n.Name, node.Name, StringComparison.OrdinalIgnoreCase)
                 && !(SystemInstances.ObjectMgr.GetObjectToRead(nProjectHandle, n.PositionGuid).Object is POUObject.IPOUObject)

@@ -67,6 +67,14 @@ namespace PELTELOR.ElreVia.Refactoring
             if (crossRefs.Collect(nProjectHandle, SystemInstances.ObjectMgr.GetAllObjects(nProjectHandle), st => string.Equals(st, stNewName, StringComparison.OrdinalIgnoreCase),
                 CrossRefSearchType.AllReferences).Any(n => n.IsDeclaration && nodes.Any(o => o.IsDeclaration && o.ObjectGuid == n.ObjectGuid)))
                 throw new ArgumentException(string.Format("'{0}' is declared there already.", stNewName));
+            // A POU's name is renamed with the POU, whose rename renames its uses (a step of its own, as in the tree).
+            ICrossReferenceNode pou = nodes.FirstOrDefault(n => n.IsDeclaration && SystemInstances.ObjectMgr.GetObjectToRead(nProjectHandle, n.PositionGuid).Object is POUObject.IPOUObject
+                && string.Equals(SystemInstances.ObjectMgr.GetMetaObjectStub(nProjectHandle, n.PositionGuid).Name, stOldName, StringComparison.OrdinalIgnoreCase));
+            if (pou != null)
+            {
+                SystemInstances.ObjectMgr.RenameObject(nProjectHandle, pou.PositionGuid, stNewName);
+                return 0;
+            }
             RenameVariableOperation operation = new RenameVariableOperation(stOldName, stNewName);
             RefactoringExecutionPerformerEventArgs args = new RefactoringExecutionPerformerEventArgs(new RenameRefactoring.MultiRefactoringOperation(operation));
             int nChanged = 0;

@@ -423,6 +423,40 @@ namespace Program.Tests
             Assert.Contains("\tcounter : INT;", ((ITextVarDeclObject)pou.Interface).TextDocument.Text);
         }
 
+        /// <summary>Rename of a POU chosen at its call (it was refused: "'F_Add' is no declared identifier."), and the rename of a
+        /// block's object as the tree and a script do it (its uses kept the old name), rename its calls, its instances and EXTENDS,
+        /// each in one undo step.</summary>
+        [Fact]
+        public void RenameOfAPouAtItsCallOrOfItsObjectRenamesItsUses_InOneUndoStep()
+        {
+            int h = _project.Project.Handle;
+            Guid add = _project.AddPou("F_Add", "FUNCTION F_Add : INT\nVAR_INPUT\n\ta : INT;\nEND_VAR\n");
+            Guid fb2 = _project.AddPou("FB2", "FUNCTION_BLOCK FB2 EXTENDS FB\nVAR\nEND_VAR\n");
+            Guid dut = _project.Add(new Guid("{661FEE33-9787-4975-9672-A21A5E4D3FB2}"), _project.Application, "ST_H", "TYPE ST_H :\nSTRUCT\n\tf : FB;\nEND_STRUCT\nEND_TYPE\n");
+            Guid prg = _project.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\n\tx : INT;\n\tfb1 : FB;\nEND_VAR\n");
+            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(h, prg);
+            ((ISTImplementationObject)((IPOUObject)mo.Object).Implementation).TextDocument.Text = "x := F_Add(a := 1);\nfb1();";
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+            Func<Guid, string> body = g => ((ISTImplementationObject)((IPOUObject)_project.Read(g).Object).Implementation).TextDocument.Text;
+            Func<Guid, string> declaration = g => ((ITextVarDeclObject)((dynamic)_project.Read(g).Object).Interface).TextDocument.Text;
+
+            SystemInstances.Engine.CommandManager.GetCommand(RenameCommand).ExecuteBatch(new[] { "F_Add", "F_Sum", prg.ToString() });
+            Assert.Equal("F_Sum", SystemInstances.ObjectMgr.GetMetaObjectStub(h, add).Name);
+            Assert.Equal("x := F_Sum(a := 1);\nfb1();", body(prg));
+            SystemInstances.ObjectMgr.RenameObject(h, _fb, "FB_X");
+            Assert.Equal(new[] { "FUNCTION_BLOCK FB2 EXTENDS FB_X\nVAR\nEND_VAR\n", "PROGRAM PLC_PRG\nVAR\n\tx : INT;\n\tfb1 : FB_X;\nEND_VAR\n", "TYPE ST_H :\nSTRUCT\n\tf : FB_X;\nEND_STRUCT\nEND_TYPE\n" },
+                new[] { declaration(fb2), declaration(prg), declaration(dut) });
+
+            IUndoManager undo = SystemInstances.ObjectMgr.GetUndoManager(h);
+            undo.Undo();
+            Assert.Equal(new[] { "FUNCTION_BLOCK FB2 EXTENDS FB\nVAR\nEND_VAR\n", "PROGRAM PLC_PRG\nVAR\n\tx : INT;\n\tfb1 : FB;\nEND_VAR\n", "TYPE ST_H :\nSTRUCT\n\tf : FB;\nEND_STRUCT\nEND_TYPE\n" },
+                new[] { declaration(fb2), declaration(prg), declaration(dut) });
+            Assert.Equal("x := F_Sum(a := 1);\nfb1();", body(prg));
+            undo.Undo();
+            Assert.Equal("F_Add", SystemInstances.ObjectMgr.GetMetaObjectStub(h, add).Name);
+            Assert.Equal("x := F_Add(a := 1);\nfb1();", body(prg));
+        }
+
         [Fact]
         public void RenameChosenInAPouRenamesItsVariableOnly_AndRefusesANameThatIsNoIdentifier()
         {
