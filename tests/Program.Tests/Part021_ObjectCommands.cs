@@ -200,6 +200,41 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void AddObjectRefusedForItsNameLeavesTheUndoStepsAsTheyWere()
+        {
+            // Add Object > Global Variable List named P1 as a POU ("The name 'P1' is already used."), Cancel, Undo: P1 is taken back.
+            using (LanguageObjectProject p = new LanguageObjectProject())
+            using (MainFrame frame = new MainFrame())
+            {
+                Guid pou = p.AddPou("P1", "PROGRAM P1\n");
+                MessageRecorder messages = new MessageRecorder();
+                ((IEngine2)SystemInstances.Engine).SetMessageService(messages);
+                SystemInstances.Engine.Frame = frame;
+                try
+                {
+                    int nIndex = Array.IndexOf(p.AddObjectEntries(p.Application), "Global Variable List...");
+                    IListCommand addObject = (IListCommand)ComponentManager.Singleton.CreateInstance(new Guid("{A960311A-5FD0-4db6-8368-BD1CAF82E967}"));
+                    Assert.Equal("Global Variable List...", addObject.Subcommands[nIndex]);
+                    TaskEditorFrame.WithDialog("AddObjectNoListDialog", dialog =>
+                    {
+                        dialog.Controls.Find("_nameTextBox", true).Single().Text = "P1";
+                        TaskEditorFrame.Field<Button>(dialog, "_openButton").PerformClick();
+                        dialog.Close();
+                    }, () => addObject.ExecuteBatch(new[] { nIndex.ToString() }));
+                }
+                finally
+                {
+                    SystemInstances.Engine.Frame = null;
+                    ((IEngine2)SystemInstances.Engine).SetMessageService(new MessageRecorder());
+                }
+
+                Assert.Contains("'P1' is already used", messages.Errors.Single());
+                SystemInstances.ObjectMgr.GetUndoManager(p.Project.Handle).Undo();
+                Assert.False(SystemInstances.ObjectMgr.ExistsObject(p.Project.Handle, pou));
+            }
+        }
+
+        [Fact]
         public void AddObjectOpensAtTheSamePlaceEachTime()
         {
             using (LanguageObjectProject p = new LanguageObjectProject())

@@ -140,6 +140,26 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void UndoRightAfterACompoundActionWithARefusedMoveTakesBackNothing()
+        {
+            // As the Devices tree rolls back a drop refused for its name (B's X dropped on A, which has an X): the step before stays.
+            int h = SystemInstances.Engine.Projects.CreateProject(_stFolder, "RefusedDrop", ProjectAttributes.Primary).Handle;
+            IUndoManager undo = ObjectMgr.GetUndoManager(h);
+            Guid a = Add(h, "A", "a", 1);
+            ObjectMgr.AddObject(h, a, Guid.NewGuid(), new Part132TestObject(), "X", -1);
+            Guid x = ObjectMgr.AddObject(h, Add(h, "B", "b", 1), Guid.NewGuid(), new Part132TestObject(), "X", -1);
+
+            undo.BeginCompoundAction("Drag and drop");
+            Assert.ThrowsAny<Exception>(() => ObjectMgr.MoveObject(h, x, a, -1));
+            undo.EndCompoundAction();
+            undo.Undo();
+
+            Assert.True(ObjectMgr.ExistsObject(h, x));
+            undo.Undo();
+            Assert.False(ObjectMgr.ExistsObject(h, x));
+        }
+
+        [Fact]
         public void SavedProjectOpensAgainWithTheObjectsAndTheirFields()
         {
             IProject project = SystemInstances.Engine.Projects.CreateProject(_stFolder, "RoundTrip", ProjectAttributes.Primary);

@@ -134,6 +134,7 @@ namespace PELTELOR.ElreVia.ObjectCommands
 			// One undo step with what the factory adds (the first task of a task configuration).
 			IUndoManager undoMgr = SystemInstances.ObjectMgr.GetUndoManager(nProjectHandle);
 			undoMgr.BeginCompoundAction(string.Empty);
+			bool bAdded = false;
 			try
 			{
 				Guid objectGuid = Guid.NewGuid();
@@ -155,6 +156,7 @@ namespace PELTELOR.ElreVia.ObjectCommands
 				{
 					objectGuid = SystemInstances.ObjectMgr.AddObject(nProjectHandle, Guid.Empty, objectGuid, obj, stName, -1);
 				}
+				bAdded = true;
 
 				if (factory2 != null && stsArguments != null)
 					factory2.ObjectCreated(nProjectHandle, objectGuid, stsArguments);
@@ -165,6 +167,9 @@ namespace PELTELOR.ElreVia.ObjectCommands
 			finally
 			{
 				undoMgr.EndCompoundAction();
+				// An add refused (e.g. for its name) leaves the undo steps as they were: its empty step is rolled back.
+				if (!bAdded)
+					undoMgr.Undo();
 			}
 		}
 

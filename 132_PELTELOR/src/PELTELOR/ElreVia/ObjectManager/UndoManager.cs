@@ -16,7 +16,8 @@ namespace PELTELOR.ElreVia.ObjectManager
 		private class Step
 		{
 			public string Description;
-			// Whether the step before was an empty one, and whether actions were taken back (RemoveLastAction).
+			// Whether the step before was an empty one, and whether its own action was taken back (RemoveLastAction in
+			// no compound nested in it: a caller's compound around a refused action stays a step that Undo takes back as nothing).
 			public bool EmptyBefore;
 			public bool TakenBack;
 			public readonly LList<IUndoableAction> Actions = new LList<IUndoableAction>();
@@ -138,7 +139,7 @@ namespace PELTELOR.ElreVia.ObjectManager
 			for (; nDone > 0 && _undoStack.Count > nDone && _undoStack[nDone - 1] == step; _undoStack.RemoveAt(nDone))
 				step.Actions.AddRange(_undoStack[nDone].Actions);
 			// Empty is only a step that the listeners of its end added nothing to (their own empty compound actions belong to it);
-			// one whose actions were all taken back (a refused add), or that a listener of Undo or Redo ran, leaves the steps as they were.
+			// one whose own action was taken back (a refused add), or that a listener of Undo or Redo ran, leaves the steps as they were.
 			if (!_bInUndo && !_bInRedo)
 				_bEmptyCompoundLast = step.Actions.Count == 0 && _undoStack.Count == nDone && (!step.TakenBack || step.EmptyBefore);
 		}
@@ -150,7 +151,7 @@ namespace PELTELOR.ElreVia.ObjectManager
 				if (_compound.Actions.Count > 0)
 				{
 					_compound.Actions.RemoveAt(_compound.Actions.Count - 1);
-					_compound.TakenBack = true;
+					_compound.TakenBack = _nCompoundDepth == 1;
 				}
 			}
 			else if (_undoStack.Count > 0)
