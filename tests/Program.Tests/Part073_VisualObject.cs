@@ -176,5 +176,24 @@ namespace Program.Tests
             undoMgr.Undo();
             Assert.False(SystemInstances.ObjectMgr.ExistsObject(h, g));
         }
+
+        [Fact]
+        public void AnUndoAfterTheRedoOfDeletingTheTargetVisualizationBringsItBackWithTheVisuTask()
+        {
+            // Delete TargetVisualization (VISU_TASK goes with it), Undo, Redo, Undo: both are back.
+            _p.Add(VisualObjectFactory, _p.Application, "Visualization");
+            int h = _p.Project.Handle;
+            Guid target = _p.Child(_p.Child(_p.Application, "Visualization Manager"), "TargetVisualization");
+            Guid taskConfig = _p.Child(_p.Application, "Task configuration");
+            SystemInstances.ObjectMgr.RemoveObject(h, target);
+            Assert.DoesNotContain("VISU_TASK", _p.Children(taskConfig));
+            IUndoManager undoMgr = SystemInstances.ObjectMgr.GetUndoManager(h);
+            undoMgr.Undo();
+            undoMgr.Redo();
+            Assert.DoesNotContain("VISU_TASK", _p.Children(taskConfig));
+            undoMgr.Undo();
+            Assert.True(SystemInstances.ObjectMgr.ExistsObject(h, target));
+            Assert.Contains("VISU_TASK", _p.Children(taskConfig));
+        }
     }
 }

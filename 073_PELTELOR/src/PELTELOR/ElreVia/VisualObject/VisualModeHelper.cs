@@ -43,9 +43,9 @@ namespace PELTELOR.ElreVia.VisualObject {
                 callback.NextTask(Strings.UpdatingVisuCompileInformation, 1, "");
                 RemoveLanguageModel();
                 AssureLibrariesLoaded(callback);
-                // Skipped while the undo manager is undoing. Only the compile information and
-                // libraries are updated then.
-                if (!SystemInstances.ObjectMgr.GetUndoManager(_iProjectHandle).InUndo) {
+                // Skipped while the undo manager is undoing or redoing (the step removes it itself). Only the
+                // compile information and libraries are updated then.
+                if (!SystemInstances.ObjectMgr.GetUndoManager(_iProjectHandle).InUndo && !SystemInstances.ObjectMgr.GetUndoManager(_iProjectHandle).InRedo) {
                     RemoveVisuTask();
                 }
 
