@@ -348,6 +348,45 @@ namespace Program.Tests
             }
         }
 
+        /// <summary>An array of an elementary type (one of two dimensions, an array of arrays) is aligned as its element, in a structure as
+        /// in a program, and its elements are written and read beside their neighbours (it was aligned by its whole size, up to 8).</summary>
+        [Fact]
+        public void AnArrayOfAnElementaryTypeIsAlignedAsItsElement()
+        {
+            InstallIecVarAccessLibrary();
+            _project.Close();
+            using (LanguageObjectProject p = new LanguageObjectProject())
+            {
+                XElement[] types = SymbolFileTypes(p, new[] { "TYPE ST_T :\nSTRUCT\n\tb : BYTE;\n\tta : ARRAY[0..2] OF WORD;\n\tc : BYTE;\n\tmd : ARRAY[0..1, 0..1] OF DWORD;\nEND_STRUCT\nEND_TYPE\n" },
+                    new[] { "z : BYTE", "aw : ARRAY[0..2] OF WORD", "st : ST_T", "z2 : BYTE", "aa : ARRAY[0..1] OF ARRAY[0..2] OF WORD", "zEnd : BYTE" });
+                IVariable[] variables = SystemInstances.LanguageModelMgr.GetCompileContext(p.Application).GetSignature("PLC_PRG").All;
+                Func<string, int> offset = stName => variables.Single(v => v.OrgName == stName).DataLocation.Offset;
+                // b at 0, ta at 2, c at 8, md at 12.
+                Assert.Equal("28", (string)types.Single(e => (string)e.Attribute("iecname") == "ST_T").Attribute("size"));
+                Assert.Equal(new[] { 2, 6, 28, 2, 12 }, new[] { offset("aw") - offset("z"), offset("st") - offset("aw"), offset("z2") - offset("st"), offset("aa") - offset("z2"), offset("zEnd") - offset("aa") });
+
+                IGateway gateway = Part061_Breakpoints.Login(p);
+                IOnlineApplication application = SystemInstances.OnlineMgr.GetApplication(p.Application);
+                try
+                {
+                    string[] names = { "z", "aw[0]", "aw[2]", "st.b", "st.ta[0]", "st.ta[2]", "st.c", "st.md[1,1]", "z2", "aa[1][0]", "zEnd" };
+                    IOnlineVarRef[] watches = names.Select(v => SystemInstances.OnlineMgr.CreateWatch(SystemInstances.LanguageModelMgr.GetVarReference(p.Application, "PLC_PRG." + v))).ToArray();
+                    for (int i = 0; i < watches.Length; i++)
+                        watches[i].PreparedValue = names[i].StartsWith("z") || names[i] == "st.b" || names[i] == "st.c" ? (object)(byte)(i + 1) : names[i] == "st.md[1,1]" ? (object)(uint)(i + 1) : (ushort)(i + 1);
+                    application.WriteVariables(watches);
+                    EditorFrame.Pump();
+                    Assert.Equal(Enumerable.Range(1, names.Length).Select(i => i.ToString()), watches.Select(w => Convert.ToString(w.Value)));
+                    foreach (IOnlineVarRef watch in watches)
+                        watch.Release();
+                }
+                finally
+                {
+                    application.Logout();
+                    ((PELTELOR.ElreVia.OnlineManager.OnlineManager)SystemInstances.OnlineMgr).RemoveGateway(gateway.GatewayGuid);
+                }
+            }
+        }
+
         /// <summary>The library "IecVarAccess, 3.3.1.20 (System)" that the symbol configuration's placeholder resolves
         /// to, made by the libraries script (bin/Data/Libraries/Libraries.py) into the library repository "Part133" of its own.</summary>
         void InstallIecVarAccessLibrary()

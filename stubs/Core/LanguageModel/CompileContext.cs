@@ -283,7 +283,11 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             type = (type as ISubrangeType2)?.BaseType ?? type;
             DataSlot slot = new DataSlot { InstancePath = stPath, Variable = variable, Type = type, Initial = stInitial, Area = _nArea };
             ISignature typeSignature = nDepth < 8 ? TypeSignature(type) : null;
-            int nAlign = Math.Min(8, Math.Max(1, ElementarySize((typeSignature as DeclaredSignature)?.DeclaredType as DeclaredEnumType ?? type)));
+            // An array (of arrays) is aligned as its element.
+            IType element = type;
+            while (element is IArrayType)
+                element = ((IArrayType)element).Base;
+            int nAlign = Math.Min(8, Math.Max(1, ElementarySize((typeSignature as DeclaredSignature)?.DeclaredType as DeclaredEnumType ?? element)));
             _nDataSize = _nStructStart + (_nDataSize - _nStructStart + nAlign - 1) / nAlign * nAlign;
             slot.Offset = _nDataSize;
             _slots[stPath] = slot;

@@ -361,10 +361,12 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             int nAligned = 0;
             foreach (DeclaredVariable member in AllMembers)
             {
-                // An array of an enumeration or alias is aligned as its elements (each by its base type).
+                // An array (of arrays, an alias of one) is aligned as its elements (an enumeration's or alias's by its base type).
                 IArrayType array = member.Type as IArrayType;
                 ICompiledType compiled = array != null ? member.CompiledType.BaseType : member.CompiledType;
                 ICompiledType aligned = (array != null ? array.Base : member.Type) is DeclaredUserdefType && compiled.Class != TypeClass.Userdef ? compiled : member.Type as ICompiledType;
+                while (aligned is IArrayType)
+                    aligned = aligned.BaseType;
                 int nAlign = Math.Min(8, Math.Max(1, aligned != null ? aligned.Size(scope) : 0));
                 nAligned = (nAligned + nAlign - 1) / nAlign * nAlign + (member.CompiledType != null ? member.CompiledType.Size(scope) : 0);
             }
