@@ -119,6 +119,29 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void TheUndoRedoMenuOffersUndoOfTheViewThatHadTheFocusBeforeAWindowLeftItNowhere()
+        {
+            ShowFrame();
+            IProject project = SystemInstances.Engine.Projects.CreateProject(_stFolder, "EditUndoMenu", ProjectAttributes.Primary);
+            Run(GUID_VIEWPOUSCOMMAND);
+            Focus(_frame.ActiveView.Control);
+            IObject folder = ((IObjectFactory)ComponentManager.Singleton.CreateInstance(GUID_FOLDEROBJECTFACTORY)).Create();
+            SystemInstances.ObjectMgr.AddObject(project.Handle, Guid.Empty, Guid.NewGuid(), folder, "Folder", -1);
+            // Closed with OK, a refused drop's message ("The name ... is already used.") leaves the focus in no window (Mono
+            // without a window manager), as another window that took it does.
+            using (Form other = new Form())
+            {
+                other.Show();
+                Focus(other);
+            }
+            Assert.False(_frame.ContainsFocus);
+            ToolStripMenuItem menu = _frame.Menus.Single(m => m.Text == "Undo/Redo");
+            menu.ShowDropDown();
+            Assert.True(menu.DropDownItems.OfType<ToolStripMenuItem>().Single(i => i.Tag.GetType() == Command(GUID_UNDO).GetType()).Enabled);
+            menu.HideDropDown();
+        }
+
+        [Fact]
         public void DeleteOnTheNavigatorRemovesTheSelectedFolderAndUndoBringsItBack()
         {
             ShowFrame();

@@ -492,6 +492,8 @@ namespace PELTELOR.ElreVia.Core.Views
                 bool bOtherOfSameName = command is IHasContextlessName && ((IHasContextlessName)command).ContextlessName != item.Text;
                 menu.DropDownOpening += (s, e) =>
                 {
+                    // The commands are asked with the focus back where a dialog took it from, as they run (Run).
+                    RestoreFocus();
                     // A command that is shown only in context menus (IsVisible(false)) leaves the menu bar.
                     item.Visible = IsVisible(command, false) && !(bOtherOfSameName && menu.DropDownItems.OfType<ToolStripMenuItem>().Any(i => i != item && i.Text == item.Text));
                     item.Enabled = command.Enabled;
