@@ -16,8 +16,8 @@ namespace PELTELOR.ElreVia.LanguageModelUtilities
     [TypeGuid("{46B78F02-D871-41DF-A993-382AFF8FC20C}")]
     public class CrossReferenceService : ICrossReferenceService
     {
-        /// <summary>A typed literal (T#1S500MS, D#2024-01-01, 16#FF, INT#5) gives no name: neither its prefix nor the letters after its '#'.</summary>
-        private static readonly Regex s_token = new Regex(@"\(\*.*?\*\)|/\*.*?\*/|//[^\n]*|'[^']*'|""[^""]*""|(?<!\w|\d#)(?!(?:" + string.Join("|", IecScanner.LITERAL_PREFIXES.Keys)
+        /// <summary>A typed literal (T#1S500MS, D#2024-01-01, 16#FF, INT#5) gives no name: neither its prefix nor the letters after its '#' (as an enumeration's value after its type, E_Col#Red).</summary>
+        private static readonly Regex s_token = new Regex(@"\(\*.*?\*\)|/\*.*?\*/|//[^\n]*|'[^']*'|""[^""]*""|(?<!\w|#)(?!(?:" + string.Join("|", IecScanner.LITERAL_PREFIXES.Keys)
             + @")#)[A-Za-z_][A-Za-z0-9_]*|:=|=>|[:;()]", RegexOptions.Singleline | RegexOptions.IgnoreCase);
 
         /// <summary>The stand-in compiler knows no inheritance between signatures: none are related.</summary>

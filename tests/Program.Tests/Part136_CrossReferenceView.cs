@@ -541,5 +541,18 @@ namespace Program.Tests
             Assert.Equal("TYPE ST_P :\nSTRUCT\n\tab : INT;\nEND_STRUCT\nEND_TYPE\n", ((ITextVarDeclObject)((PELTELOR.ElreVia.DUTObject.IDUTObject)_project.Read(dut).Object).Interface).TextDocument.Text);
             Assert.Contains("\ta : INT;", ((ITextVarDeclObject)((PELTELOR.ElreVia.GVLObject.IGVLObject)_project.Read(gvl).Object).Interface).TextDocument.Text);
         }
+
+        /// <summary>Rename of a variable named as an enumeration's value leaves the value after its type (E_Col#Red became E_Col#Rot).</summary>
+        [Fact]
+        public void RenameOfAVariableNamedAsAnEnumerationsValueLeavesTheValueAfterItsType()
+        {
+            _project.Add(new Guid("{661FEE33-9787-4975-9672-A21A5E4D3FB2}"), _project.Application, "E_Col", "TYPE E_Col :\n(\n\tRed,\n\tGreen\n);\nEND_TYPE\n");
+            Guid prg = _project.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\n\tc : E_Col;\n\tRed : INT;\nEND_VAR\n");
+            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_project.Project.Handle, prg);
+            ((ISTImplementationObject)((IPOUObject)mo.Object).Implementation).TextDocument.Text = "c := E_Col#Red; Red := 1;";
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+            SystemInstances.Engine.CommandManager.GetCommand(RenameCommand).ExecuteBatch(new[] { "Red", "Rot", prg.ToString() });
+            Assert.Equal("c := E_Col#Red; Rot := 1;", ((ISTImplementationObject)((IPOUObject)_project.Read(prg).Object).Implementation).TextDocument.Text);
+        }
 }
 }
