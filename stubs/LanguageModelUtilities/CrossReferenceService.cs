@@ -20,6 +20,9 @@ namespace PELTELOR.ElreVia.LanguageModelUtilities
         private static readonly Regex s_token = new Regex(@"\(\*.*?\*\)|/\*.*?\*/|//[^\n]*|'[^']*'|""[^""]*""|(?<!\w|#)(?!(?:" + string.Join("|", IecScanner.LITERAL_PREFIXES.Keys)
             + @")#)[A-Za-z_][A-Za-z0-9_]*|:=|=>|[:;()]", RegexOptions.Singleline | RegexOptions.IgnoreCase);
 
+        /// <summary>The path before a member's '.' or a call's '(': names, each maybe with an index and a '^' (p.q, arr[1], pp^, THIS^).</summary>
+        private static readonly Regex s_path = new Regex(@"(?:[A-Za-z_]\w*(?:\[[^\]]*\])*\^?\.)*[A-Za-z_]\w*(?:\[[^\]]*\])*\^?$", RegexOptions.RightToLeft);
+
         /// <summary>The stand-in compiler knows no inheritance between signatures: none are related.</summary>
         public IList<IRelatedSignature> GetRelatedSignatures(ISignature signature, SignatureRelationFlags flags)
         {
@@ -165,9 +168,8 @@ namespace PELTELOR.ElreVia.LanguageModelUtilities
                     bAfterColon = false;
                 else if (st == "(")
                 {
-                    // The called name with the one before its '.' (fbm.Meth, GVL.gfb); an initialiser's brackets (fbi : FB_T := (PT := 4)) are its type's.
-                    string stPath = i > 1 ? block.Text.Substring(tokens[i - 2].Index, tokens[i - 1].Index - tokens[i - 2].Index) : null;
-                    calls.Add(i > 0 && (char.IsLetter(tokens[i - 1].Value[0]) || tokens[i - 1].Value[0] == '_') ? (i > 1 && (stPath == tokens[i - 2].Value + "." || stPath == tokens[i - 2].Value + "^.") ? stPath : "") + tokens[i - 1].Value
+                    // The called name with the path before its '.' (fbm.Meth, GVL.gfb, afbm[1].Meth); an initialiser's brackets (fbi : FB_T := (PT := 4)) are its type's.
+                    calls.Add(i > 0 && (char.IsLetter(tokens[i - 1].Value[0]) || tokens[i - 1].Value[0] == '_') ? s_path.Match(block.Text.Substring(0, tokens[i - 1].Index + tokens[i - 1].Length)).Value
                         : bInVar && i > 1 && tokens[i - 1].Value == ":=" ? tokens[i - 2].Value : null);
                 }
                 else if (st == ")" && calls.Count > 0)
@@ -184,12 +186,12 @@ namespace PELTELOR.ElreVia.LanguageModelUtilities
                 int nLine = Array.FindLastIndex(block.PositionOffsets, n => n <= tokens[i].Index);
                 if (nLine < 0)
                     continue;
-                // The text from the token before up to the '.' before this one: a qualifier, also with '^' (THIS^.x, SUPER^.x).
-                string stBefore = i > 0 ? block.Text.Substring(tokens[i - 1].Index, tokens[i].Index - 1 - tokens[i - 1].Index) : null;
+                // The path up to the '.' before this one: a qualifier, also with '^' (THIS^.x, SUPER^.x), a member (p.q.x) or an element (arr[1].x).
+                Match path = tokens[i].Index > 0 && block.Text[tokens[i].Index - 1] == '.' ? s_path.Match(block.Text.Substring(0, tokens[i].Index - 1)) : Match.Empty;
                 string stCallee = calls.Count > 0 && i + 1 < tokens.Count && (tokens[i + 1].Value == ":=" || tokens[i + 1].Value == "=>") ? calls[calls.Count - 1] : null;
                 nodes.Add(new CrossReferenceNode(nProjectHandle, guidObject, st, block.PositionIds[nLine],
                     (short)(tokens[i].Index - block.PositionOffsets[nLine]), access, bDeclaration)
-                    { IsMember = stCallee != null || (tokens[i].Index > 0 && block.Text[tokens[i].Index - 1] == '.'), Qualifier = stCallee ?? (i > 0 && (stBefore == tokens[i - 1].Value || stBefore == tokens[i - 1].Value + "^") ? stBefore : null) });
+                    { IsMember = stCallee != null || (tokens[i].Index > 0 && block.Text[tokens[i].Index - 1] == '.'), Qualifier = stCallee ?? (path.Success ? path.Value : null) });
             }
         }
 
@@ -199,9 +201,17 @@ namespace PELTELOR.ElreVia.LanguageModelUtilities
         {
             IPreCompileContext context = null;
             ISignature signature = node.Qualifier != null ? SystemInstances.LanguageModelMgr.FindSignature(node.PositionGuid, out context) : null;
-            // The variable of the name before the '.', or a global one (gfb, GVL.gfb); else a method called through it (fbm.Meth).
+            // The variable of the name before the '.', or a global one (gfb, GVL.gfb), or a member of the type of the path before it (p.q,
+            // arr[2].q, pp^.q); else a method called through it (fbm.Meth).
             string stQualifier = node.Qualifier, stMethod = null;
-            Func<string, IVariable> find = st => signature[st] ?? context.GetIdentifierInfo(Guid.Empty, st).Select(info => info.Variable).FirstOrDefault();
+            Func<string, IVariable> find = null;
+            find = st =>
+            {
+                st = Regex.Replace(st, @"\[[^\]]*\]|\^", "");
+                IVariable owner = st.Contains('.') ? find(st.Remove(st.LastIndexOf('.'))) : null;
+                ISignature members = owner != null ? context.GetSignature(Convert.ToString(Element(owner.Type))) : null;
+                return signature[st] ?? context.GetIdentifierInfo(Guid.Empty, st).Select(info => info.Variable).FirstOrDefault() ?? (members != null ? members[st.Substring(st.LastIndexOf('.') + 1)] : null);
+            };
             IVariable instance = signature != null ? find(stQualifier) : null;
             if (instance == null && signature != null && stQualifier.Contains('.'))
             {
@@ -209,8 +219,7 @@ namespace PELTELOR.ElreVia.LanguageModelUtilities
                 stQualifier = stQualifier.Remove(stQualifier.LastIndexOf('.'));
                 instance = find(stQualifier);
             }
-            // An element of an array of instances (afb[1]) is of the element type.
-            IType type = instance != null && instance.Type is IArrayType ? ((IArrayType)instance.Type).Base : instance != null ? instance.Type : null;
+            IType type = instance != null ? Element(instance.Type) : null;
             string stType = type != null ? type.ToString() : null;
             // After THIS^ the block of the use (that of a method or an action, or its own body), after SUPER^ its base.
             ISignature2 block = (signature != null && signature.ParentObjectGuid != Guid.Empty ? context.GetSignature(signature.ParentObjectGuid) : signature) as ISignature2;
@@ -253,6 +262,12 @@ namespace PELTELOR.ElreVia.LanguageModelUtilities
                 && !(SystemInstances.ObjectMgr.GetObjectToRead(nProjectHandle, n.PositionGuid).Object is POUObject.IPOUObject)
                 && !(SystemInstances.ObjectMgr.GetObjectToRead(nProjectHandle, n.PositionGuid).Object is DUTObject.IDUTObject));
             return global != null ? global.PositionGuid : Guid.Empty;
+        }
+
+        /// <summary>An array's element type (afb[1]), a pointer's or reference's base (pp^); else the type.</summary>
+        private static IType Element(IType type)
+        {
+            return type is IArrayType ? Element(((IArrayType)type).Base) : type is IPointerType ? ((IPointerType)type).Base : type;
         }
 
         /// <summary>The block's base (EXTENDS), that one's base and so on.</summary>

@@ -542,6 +542,27 @@ namespace Program.Tests
             Assert.Contains("\ta : INT;", ((ITextVarDeclObject)((PELTELOR.ElreVia.GVLObject.IGVLObject)_project.Read(gvl).Object).Interface).TextDocument.Text);
         }
 
+        /// <summary>Rename of a structure's member renames its uses after a path (p.q.a, arr[1].q.a, pp^.q.a), and of a method's input
+        /// its calls after one (afbm[1].Meth, p.q.fb.Meth), not those of another block's method (they kept a, and afbn[2].Meth got aM).</summary>
+        [Fact]
+        public void RenameOfAMemberOrAMethodsInputRenamesItsUsesAfterAPath()
+        {
+            Guid methodFactory = new Guid("{FE026DD4-7A8C-4957-8914-469AC267B966}"), dutFactory = new Guid("{661FEE33-9787-4975-9672-A21A5E4D3FB2}");
+            Guid meth = _project.Add(methodFactory, _project.AddPou("FB_M", "FUNCTION_BLOCK FB_M\nVAR\nEND_VAR\n"), "Meth", Guid.Empty.ToString(), "METHOD Meth : BOOL\nVAR_INPUT\n\ta : INT;\nEND_VAR\n", LanguageObjectProject.StFactory.ToString());
+            _project.Add(methodFactory, _project.AddPou("FB_N", "FUNCTION_BLOCK FB_N\nVAR\nEND_VAR\n"), "Meth", Guid.Empty.ToString(), "METHOD Meth : BOOL\nVAR_INPUT\n\ta : INT;\nEND_VAR\n", LanguageObjectProject.StFactory.ToString());
+            Guid dut = _project.Add(dutFactory, _project.Application, "ST_Q", "TYPE ST_Q :\nSTRUCT\n\ta : INT;\n\tfb : FB_M;\nEND_STRUCT\nEND_TYPE\n");
+            _project.Add(dutFactory, _project.Application, "ST_P", "TYPE ST_P :\nSTRUCT\n\tq : ST_Q;\nEND_STRUCT\nEND_TYPE\n");
+            Guid prg = _project.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\n\tp : ST_P;\n\tarr : ARRAY[1..2] OF ST_P;\n\tpp : POINTER TO ST_P;\n\tafbm : ARRAY[1..2] OF FB_M;\n\tafbn : ARRAY[1..2] OF FB_N;\n\tb : BOOL;\nEND_VAR\n");
+            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_project.Project.Handle, prg);
+            ((ISTImplementationObject)((IPOUObject)mo.Object).Implementation).TextDocument.Text = "p.q.a := arr[1].q.a + pp^.q.a;\nb := afbm[1].Meth(a := 1) AND afbn[2].Meth(a := 2) AND p.q.fb.Meth(a := 3);";
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+            ICommand rename = SystemInstances.Engine.CommandManager.GetCommand(RenameCommand);
+            rename.ExecuteBatch(new[] { "a", "aa", dut.ToString() });
+            rename.ExecuteBatch(new[] { "a", "aM", meth.ToString() });
+            Assert.Equal("p.q.aa := arr[1].q.aa + pp^.q.aa;\nb := afbm[1].Meth(aM := 1) AND afbn[2].Meth(a := 2) AND p.q.fb.Meth(aM := 3);",
+                ((ISTImplementationObject)((IPOUObject)_project.Read(prg).Object).Implementation).TextDocument.Text);
+        }
+
         /// <summary>Rename of a variable named as an enumeration's value leaves the value after its type (E_Col#Red became E_Col#Rot).</summary>
         [Fact]
         public void RenameOfAVariableNamedAsAnEnumerationsValueLeavesTheValueAfterItsType()
