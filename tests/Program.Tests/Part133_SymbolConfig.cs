@@ -374,8 +374,12 @@ namespace Program.Tests
                     for (int i = 0; i < watches.Length; i++)
                         watches[i].PreparedValue = names[i].StartsWith("z") || names[i] == "st.b" || names[i] == "st.c" ? (object)(byte)(i + 1) : names[i] == "st.md[1,1]" ? (object)(uint)(i + 1) : (ushort)(i + 1);
                     application.WriteVariables(watches);
-                    EditorFrame.Pump();
-                    Assert.Equal(Enumerable.Range(1, names.Length).Select(i => i.ToString()), watches.Select(w => Convert.ToString(w.Value)));
+                    // The values as monitoring reads them, which takes longer on a busy machine.
+                    string[] expected = Enumerable.Range(1, names.Length).Select(i => i.ToString()).ToArray();
+                    Func<string[]> values = () => watches.Select(w => w.State == VarRefState.Ok ? Convert.ToString(w.Value) : "-").ToArray();
+                    for (int n = 0; n < 50 && !Enumerable.SequenceEqual(values(), expected); n++)
+                        EditorFrame.Pump();
+                    Assert.Equal(expected, values());
                     foreach (IOnlineVarRef watch in watches)
                         watch.Release();
                 }
