@@ -10,18 +10,21 @@ namespace PELTELOR.ElreVia.PInvoke
 {
     public static class Gdi32
     {
-        private static readonly Dictionary<IntPtr, Graphics> s_displayContexts = new Dictionary<IntPtr, Graphics>();
+        // Each context keeps its bitmap too: a graphics holds no reference to its image, whose finalizer would free the
+        // pixels and the image that the handle's graphics (Graphics.FromHdc) still uses.
+        private static readonly Dictionary<IntPtr, Tuple<Graphics, Bitmap>> s_displayContexts = new Dictionary<IntPtr, Tuple<Graphics, Bitmap>>();
 
         public static IntPtr CreateDC(string lpszDriver, string lpszDevice, string lpszOutput, IntPtr lpInitData)
         {
             Rectangle bounds = Screen.PrimaryScreen.Bounds;
-            Graphics g = Graphics.FromImage(new Bitmap(Math.Max(1, bounds.Width), Math.Max(1, bounds.Height)));
+            Bitmap screen = new Bitmap(Math.Max(1, bounds.Width), Math.Max(1, bounds.Height));
+            Graphics g = Graphics.FromImage(screen);
             IntPtr hdc = g.GetHdc();
             // The context stays usable through the handle; released here so that the graphics is
             // not left busy.
             g.ReleaseHdc(hdc);
             lock (s_displayContexts)
-                s_displayContexts[hdc] = g;
+                s_displayContexts[hdc] = Tuple.Create(g, screen);
             return hdc;
         }
 
