@@ -201,16 +201,17 @@ namespace PELTELOR.ElreVia.LanguageModelUtilities
         {
             IPreCompileContext context = null;
             ISignature signature = node.Qualifier != null ? SystemInstances.LanguageModelMgr.FindSignature(node.PositionGuid, out context) : null;
-            // The variable of the name before the '.', or a global one (gfb, GVL.gfb), or a member of the type of the path before it (p.q,
-            // arr[2].q, pp^.q); else a method called through it (fbm.Meth).
+            ISignature2 block = (signature != null && signature.ParentObjectGuid != Guid.Empty ? context.GetSignature(signature.ParentObjectGuid) : signature) as ISignature2;
+            // The variable of the name before the '.' (also the block's, after THIS^), or a global one (gfb, GVL.gfb), or a member of the
+            // type of the path before it (p.q, arr[2].q, pp^.q, THIS^.p.q); else a method called through it (fbm.Meth).
             string stQualifier = node.Qualifier, stMethod = null;
             Func<string, IVariable> find = null;
             find = st =>
             {
-                st = Regex.Replace(st, @"\[[^\]]*\]|\^", "");
+                st = Regex.Replace(st, @"^THIS\^\.|\[[^\]]*\]|\^", "", RegexOptions.IgnoreCase);
                 IVariable owner = st.Contains('.') ? find(st.Remove(st.LastIndexOf('.'))) : null;
                 ISignature members = owner != null ? context.GetSignature(Convert.ToString(Element(owner.Type))) : null;
-                return signature[st] ?? context.GetIdentifierInfo(Guid.Empty, st).Select(info => info.Variable).FirstOrDefault() ?? (members != null ? members[st.Substring(st.LastIndexOf('.') + 1)] : null);
+                return signature[st] ?? (block != null ? block[st] : null) ?? context.GetIdentifierInfo(Guid.Empty, st).Select(info => info.Variable).FirstOrDefault() ?? (members != null ? members[st.Substring(st.LastIndexOf('.') + 1)] : null);
             };
             IVariable instance = signature != null ? find(stQualifier) : null;
             if (instance == null && signature != null && stQualifier.Contains('.'))
@@ -222,7 +223,6 @@ namespace PELTELOR.ElreVia.LanguageModelUtilities
             IType type = instance != null ? Element(instance.Type) : null;
             string stType = type != null ? type.ToString() : null;
             // After THIS^ the block of the use (that of a method or an action, or its own body), after SUPER^ its base.
-            ISignature2 block = (signature != null && signature.ParentObjectGuid != Guid.Empty ? context.GetSignature(signature.ParentObjectGuid) : signature) as ISignature2;
             if (block != null && string.Equals(stQualifier, "THIS^", StringComparison.OrdinalIgnoreCase))
                 stType = block.OrgName;
             else if (block != null && block.BaseExpression != null && string.Equals(stQualifier, "SUPER^", StringComparison.OrdinalIgnoreCase))

@@ -563,6 +563,19 @@ namespace Program.Tests
                 ((ISTImplementationObject)((IPOUObject)_project.Read(prg).Object).Implementation).TextDocument.Text);
         }
 
+        /// <summary>Rename of a structure's member renames its use after THIS^ and a variable of the block in a method (THIS^.p.a kept a).</summary>
+        [Fact]
+        public void RenameOfAStructureMemberRenamesItsUseAfterThisAndAVariableOfTheBlock()
+        {
+            Guid dut = _project.Add(new Guid("{661FEE33-9787-4975-9672-A21A5E4D3FB2}"), _project.Application, "ST_P", "TYPE ST_P :\nSTRUCT\n\ta : INT;\nEND_STRUCT\nEND_TYPE\n");
+            Guid meth = _project.Add(new Guid("{FE026DD4-7A8C-4957-8914-469AC267B966}"), _project.AddPou("FB_M", "FUNCTION_BLOCK FB_M\nVAR\n\tp : ST_P;\nEND_VAR\n"), "Meth", Guid.Empty.ToString(), "METHOD Meth : BOOL\nVAR\nEND_VAR\n", LanguageObjectProject.StFactory.ToString());
+            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_project.Project.Handle, meth);
+            ((ISTImplementationObject)((PELTELOR.ElreVia.MethodObject.IMethodObject)mo.Object).Implementation).TextDocument.Text = "THIS^.p.a := 1;";
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+            SystemInstances.Engine.CommandManager.GetCommand(RenameCommand).ExecuteBatch(new[] { "a", "aa", dut.ToString() });
+            Assert.Equal("THIS^.p.aa := 1;", ((ISTImplementationObject)((PELTELOR.ElreVia.MethodObject.IMethodObject)_project.Read(meth).Object).Implementation).TextDocument.Text);
+        }
+
         /// <summary>Rename of a variable named as an enumeration's value leaves the value after its type (E_Col#Red became E_Col#Rot).</summary>
         [Fact]
         public void RenameOfAVariableNamedAsAnEnumerationsValueLeavesTheValueAfterItsType()
