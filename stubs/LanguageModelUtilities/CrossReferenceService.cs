@@ -178,10 +178,10 @@ namespace PELTELOR.ElreVia.LanguageModelUtilities
                     continue;
                 bool bDeclaration = bInVar && !bAfterColon;
                 bool bWrite = bDeclaration || ((!bInVar || calls.Count > 0) && i + 1 < tokens.Count && tokens[i + 1].Value == ":=");
-                // A POU's name after its keyword is its declaration; as a type (fb : FB_T, ARRAY[1..2] OF FB_T) or a base (EXTENDS) it is
-                // a use of the POU, as a call is.
+                // A POU's or a method's name after its keyword is its declaration; as a type (fb : FB_T, ARRAY[1..2] OF FB_T) or a base
+                // (EXTENDS) it is a use of the POU, as a call is.
                 string stPrevious = i > 0 ? tokens[i - 1].Value.ToUpperInvariant() : null;
-                bDeclaration |= stPrevious == "PROGRAM" || stPrevious == "FUNCTION" || stPrevious == "FUNCTION_BLOCK";
+                bDeclaration |= stPrevious == "PROGRAM" || stPrevious == "FUNCTION" || stPrevious == "FUNCTION_BLOCK" || stPrevious == "METHOD";
                 AccessFlag access = bDeclaration || bWrite ? AccessFlag.Write : stPrevious == "EXTENDS" || bInVar && (stPrevious == ":" || stPrevious == "OF" || stPrevious == "TO") ? AccessFlag.Execute : AccessFlag.Read;
                 int nLine = Array.FindLastIndex(block.PositionOffsets, n => n <= tokens[i].Index);
                 if (nLine < 0)
@@ -227,11 +227,11 @@ namespace PELTELOR.ElreVia.LanguageModelUtilities
                 stType = block.OrgName;
             else if (block != null && block.BaseExpression != null && string.Equals(stQualifier, "SUPER^", StringComparison.OrdinalIgnoreCase))
                 stType = block.BaseExpression.ToString();
-            // Or a block that the type extends (EXTENDS), whose member it inherits.
+            // Or a block that the type extends (EXTENDS), whose member it inherits; a method (fbm.Meth, THIS^.Meth) is the object of its name below one of them.
             string[] types = new[] { stQualifier, stType }.Concat(stType != null ? Bases(context, context.GetSignature(stType) as ISignature2).Select(b => b.OrgName) : new string[0]).ToArray();
             Func<Guid, string> name = g => g != Guid.Empty ? SystemInstances.ObjectMgr.GetMetaObjectStub(nProjectHandle, g).Name : null;
             CrossReferenceNode declaration = nodes.FirstOrDefault(n => n.IsDeclaration && string.Equals(n.Name, node.Name, StringComparison.OrdinalIgnoreCase)
-                && (stMethod == null ? types.Contains(name(n.PositionGuid), StringComparer.OrdinalIgnoreCase) : string.Equals(name(n.PositionGuid), stMethod, StringComparison.OrdinalIgnoreCase)
+                && (stMethod == null && types.Contains(name(n.PositionGuid), StringComparer.OrdinalIgnoreCase) || string.Equals(name(n.PositionGuid), stMethod ?? node.Name, StringComparison.OrdinalIgnoreCase)
                     && types.Contains(name(SystemInstances.ObjectMgr.GetMetaObjectStub(nProjectHandle, n.PositionGuid).ParentObjectGuid), StringComparer.OrdinalIgnoreCase)));
             return declaration != null ? declaration.PositionGuid : Guid.Empty;
         }
@@ -252,14 +252,16 @@ namespace PELTELOR.ElreVia.LanguageModelUtilities
                 .FirstOrDefault(b => declares(b.ObjectGuid)) : null;
             if (inherited != null)
                 return inherited.ObjectGuid;
-            // A POU's name is the POU's (its declaration after PROGRAM, FUNCTION or FUNCTION_BLOCK), wherever it is used.
+            // A POU's name is the POU's (its declaration after PROGRAM, FUNCTION or FUNCTION_BLOCK), wherever it is used; a method's is called after an instance or THIS^.
             CrossReferenceNode pou = nodes.FirstOrDefault(n => n.IsDeclaration && string.Equals(n.Name, node.Name, StringComparison.OrdinalIgnoreCase)
-                && string.Equals(SystemInstances.ObjectMgr.GetMetaObjectStub(nProjectHandle, n.PositionGuid).Name, n.Name, StringComparison.OrdinalIgnoreCase));
+                && string.Equals(SystemInstances.ObjectMgr.GetMetaObjectStub(nProjectHandle, n.PositionGuid).Name, n.Name, StringComparison.OrdinalIgnoreCase)
+                && !(SystemInstances.ObjectMgr.GetObjectToRead(nProjectHandle, n.PositionGuid).Object is MethodObject.IMethodObject));
             if (pou != null)
                 return pou.PositionGuid;
-            // A POU's own variables are not seen from outside it, nor a structure's members.
+            // A POU's (a method's) own variables are not seen from outside it, nor a structure's members.
             CrossReferenceNode global = nodes.FirstOrDefault(n => n.IsDeclaration && string.Equals(n.Name, node.Name, StringComparison.OrdinalIgnoreCase)
                 && !(SystemInstances.ObjectMgr.GetObjectToRead(nProjectHandle, n.PositionGuid).Object is POUObject.IPOUObject)
+                && !(SystemInstances.ObjectMgr.GetObjectToRead(nProjectHandle, n.PositionGuid).Object is MethodObject.IMethodObject)
                 && !(SystemInstances.ObjectMgr.GetObjectToRead(nProjectHandle, n.PositionGuid).Object is DUTObject.IDUTObject));
             return global != null ? global.PositionGuid : Guid.Empty;
         }

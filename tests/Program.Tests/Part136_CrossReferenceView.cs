@@ -563,6 +563,34 @@ namespace Program.Tests
                 ((ISTImplementationObject)((IPOUObject)_project.Read(prg).Object).Implementation).TextDocument.Text);
         }
 
+        /// <summary>The rename of a method's object (as the tree and a script do it) and Rename at its call rename its calls through
+        /// an instance and after THIS^ and its result in its body, not those of another block's method of the same name, in one undo step (the calls kept Meth,
+        /// and Rename at a call said "'Meth' is no declared identifier.").</summary>
+        [Fact]
+        public void RenameOfAMethodsObjectOrAtItsCallRenamesItsCalls_InOneUndoStep()
+        {
+            int h = _project.Project.Handle;
+            Guid methodFactory = new Guid("{FE026DD4-7A8C-4957-8914-469AC267B966}");
+            Guid fbM = _project.AddPou("FB_M", "FUNCTION_BLOCK FB_M\nVAR\nEND_VAR\n");
+            Guid meth = _project.Add(methodFactory, fbM, "Meth", Guid.Empty.ToString(), "METHOD Meth : BOOL\nVAR_INPUT\n\ta : INT;\nEND_VAR\n", LanguageObjectProject.StFactory.ToString());
+            _project.Add(methodFactory, _project.AddPou("FB_N", "FUNCTION_BLOCK FB_N\nVAR\nEND_VAR\n"), "Meth", Guid.Empty.ToString(), "METHOD Meth : BOOL\nVAR_INPUT\n\ta : INT;\nEND_VAR\n", LanguageObjectProject.StFactory.ToString());
+            Guid prg = _project.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\n\tfbm : FB_M;\n\tfbn : FB_N;\nEND_VAR\n");
+            foreach (Guid guid in new[] { prg, fbM, meth })
+            {
+                IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(h, guid);
+                ((ISTImplementationObject)((dynamic)mo.Object).Implementation).TextDocument.Text = guid == prg ? "fbm.Meth(a := 1); fbn.Meth(a := 2);" : guid == fbM ? "THIS^.Meth();" : "Meth := TRUE;";
+                SystemInstances.ObjectMgr.SetObject(mo, true, null);
+            }
+            Func<Guid, string> body = g => ((ISTImplementationObject)((dynamic)_project.Read(g).Object).Implementation).TextDocument.Text;
+
+            SystemInstances.ObjectMgr.RenameObject(h, meth, "Meth2");
+            Assert.Equal(new[] { "fbm.Meth2(a := 1); fbn.Meth(a := 2);", "THIS^.Meth2();", "Meth2 := TRUE;" }, new[] { body(prg), body(fbM), body(meth) });
+            SystemInstances.ObjectMgr.GetUndoManager(h).Undo();
+            Assert.Equal(new[] { "Meth", "fbm.Meth(a := 1); fbn.Meth(a := 2);", "THIS^.Meth();", "Meth := TRUE;" }, new[] { SystemInstances.ObjectMgr.GetMetaObjectStub(h, meth).Name, body(prg), body(fbM), body(meth) });
+            SystemInstances.Engine.CommandManager.GetCommand(RenameCommand).ExecuteBatch(new[] { "Meth", "Meth3", prg.ToString() });
+            Assert.Equal(new[] { "Meth3", "fbm.Meth3(a := 1); fbn.Meth(a := 2);", "THIS^.Meth3();", "Meth3 := TRUE;" }, new[] { SystemInstances.ObjectMgr.GetMetaObjectStub(h, meth).Name, body(prg), body(fbM), body(meth) });
+        }
+
         /// <summary>Rename of a structure's member renames its use after THIS^ and a variable of the block in a method (THIS^.p.a kept a).</summary>
         [Fact]
         public void RenameOfAStructureMemberRenamesItsUseAfterThisAndAVariableOfTheBlock()
