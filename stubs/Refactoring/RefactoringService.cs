@@ -67,7 +67,7 @@ namespace PELTELOR.ElreVia.Refactoring
             if (crossRefs.Collect(nProjectHandle, SystemInstances.ObjectMgr.GetAllObjects(nProjectHandle), st => string.Equals(st, stNewName, StringComparison.OrdinalIgnoreCase),
                 CrossRefSearchType.AllReferences).Any(n => n.IsDeclaration && nodes.Any(o => o.IsDeclaration && o.ObjectGuid == n.ObjectGuid)))
                 throw new ArgumentException(string.Format("'{0}' is declared there already.", stNewName));
-            // A POU's (a method's) name is renamed with the object, whose rename renames its uses (a step of its own, as in the tree).
+            // A POU's (a method's, a DUT's) name is renamed with the object, whose rename renames its uses (a step of its own, as in the tree).
             ICrossReferenceNode pou = nodes.FirstOrDefault(n => n.IsDeclaration && RenameRefactoring.DeclaresItsName(SystemInstances.ObjectMgr.GetObjectToRead(nProjectHandle, n.PositionGuid).Object)
                 && string.Equals(SystemInstances.ObjectMgr.GetMetaObjectStub(nProjectHandle, n.PositionGuid).Name, stOldName, StringComparison.OrdinalIgnoreCase));
             if (pou != null)

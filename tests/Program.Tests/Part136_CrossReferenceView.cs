@@ -604,6 +604,22 @@ namespace Program.Tests
             Assert.Equal("THIS^.p.aa := 1;", ((ISTImplementationObject)((PELTELOR.ElreVia.MethodObject.IMethodObject)_project.Read(meth).Object).Implementation).TextDocument.Text);
         }
 
+        /// <summary>Rename of a DUT at its name in a declaration, and the rename of its object, rename the variables' types (Rename said
+        /// "'ST_P' is no declared identifier.", and p : ST_P stayed after the object's rename).</summary>
+        [Fact]
+        public void RenameOfADutAtItsNameOrOfItsObjectRenamesTheDeclarationsOfItsType()
+        {
+            int h = _project.Project.Handle;
+            Guid dut = _project.Add(new Guid("{661FEE33-9787-4975-9672-A21A5E4D3FB2}"), _project.Application, "ST_P", "TYPE ST_P :\nSTRUCT\n\ta : INT;\nEND_STRUCT\nEND_TYPE\n");
+            Guid prg = _project.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\n\tp : ST_P;\n\tarr : ARRAY[1..2] OF ST_P;\nEND_VAR\n");
+            Func<string> declaration = () => ((ITextVarDeclObject)((IPOUObject)_project.Read(prg).Object).Interface).TextDocument.Text;
+            SystemInstances.Engine.CommandManager.GetCommand(RenameCommand).ExecuteBatch(new[] { "ST_P", "ST_Q", prg.ToString() });
+            Assert.Equal(new[] { "ST_Q", "PROGRAM PLC_PRG\nVAR\n\tp : ST_Q;\n\tarr : ARRAY[1..2] OF ST_Q;\nEND_VAR\n" }, new[] { SystemInstances.ObjectMgr.GetMetaObjectStub(h, dut).Name, declaration() });
+            SystemInstances.ObjectMgr.RenameObject(h, dut, "ST_R");
+            Assert.Equal("PROGRAM PLC_PRG\nVAR\n\tp : ST_R;\n\tarr : ARRAY[1..2] OF ST_R;\nEND_VAR\n", declaration());
+            Assert.StartsWith("TYPE ST_R :", ((ITextVarDeclObject)((PELTELOR.ElreVia.DUTObject.IDUTObject)_project.Read(dut).Object).Interface).TextDocument.Text);
+        }
+
         /// <summary>Rename of a variable named as an enumeration's value leaves the value after its type (E_Col#Red became E_Col#Rot).</summary>
         [Fact]
         public void RenameOfAVariableNamedAsAnEnumerationsValueLeavesTheValueAfterItsType()
