@@ -331,7 +331,8 @@ namespace Program.Tests
         }
 
         /// <summary>A variable of an alias of an array, and a structure's member of one, are written as that array (they were left
-        /// out with "Object reference not set to an instance of an object", the structure without its member).</summary>
+        /// out with "Object reference not set to an instance of an object", the structure without its member); an alias of an
+        /// array of structures with the size of its elements (it had the size 0).</summary>
         [Fact]
         public void AnAliasOfAnArrayIsWrittenAsThatArray()
         {
@@ -339,11 +340,13 @@ namespace Program.Tests
             _project.Close();
             using (LanguageObjectProject p = new LanguageObjectProject())
             {
-                XElement[] types = SymbolFileTypes(p, new[] { "TYPE T_Arr : ARRAY[0..2] OF WORD; END_TYPE\n", "TYPE ST_T :\nSTRUCT\n\tb : BYTE;\n\tta : T_Arr;\nEND_STRUCT\nEND_TYPE\n" },
-                    new[] { "ta : T_Arr", "st : ST_T" });
-                XElement ta = XDocument.Load(Path.Combine(Path.GetDirectoryName(p.Project.Path), "Objects.PLC.Application.xml")).Descendants().Single(e => (string)e.Attribute("name") == "ta");
-                XElement array = types.Single(t => (string)t.Attribute("name") == (string)ta.Attribute("type")), st = types.Single(e => (string)e.Attribute("iecname") == "ST_T");
+                XElement[] types = SymbolFileTypes(p, new[] { "TYPE T_Arr : ARRAY[0..2] OF WORD; END_TYPE\n", "TYPE ST_T :\nSTRUCT\n\tb : BYTE;\n\tta : T_Arr;\nEND_STRUCT\nEND_TYPE\n",
+                    "TYPE T_AS : ARRAY[0..1] OF ST_T; END_TYPE\n" }, new[] { "tas : T_AS", "ta : T_Arr", "st : ST_T" });
+                XElement[] nodes = XDocument.Load(Path.Combine(Path.GetDirectoryName(p.Project.Path), "Objects.PLC.Application.xml")).Descendants().ToArray();
+                Func<string, XElement> typeOf = stName => types.Single(t => (string)t.Attribute("name") == (string)nodes.Single(e => (string)e.Attribute("name") == stName).Attribute("type"));
+                XElement array = typeOf("ta"), st = types.Single(e => (string)e.Attribute("iecname") == "ST_T");
                 Assert.Equal("TypeArray ARRAY [0..2] OF WORD 6", array.Name.LocalName + " " + array.Attribute("iecname").Value + " " + array.Attribute("size").Value);
+                Assert.Equal("ARRAY [0..1] OF ST_T 16 8", typeOf("tas").Attribute("iecname").Value + " " + typeOf("tas").Attribute("size").Value + " " + st.Attribute("size").Value);
                 Assert.Equal(new[] { "b", "ta" }, st.Elements().Select(e => e.Attribute("iecname").Value));
             }
         }

@@ -131,8 +131,9 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             // The compiler binds each user-defined type of a declaration (an array's element type too) to the signature it names;
             // a variable of an enumeration (an alias), or an array's element of one, is compiled as the base type, named as its type;
             // an alias of a user-defined type as the type it finally names (its signature, through an alias of an alias too),
-            // under that type's name where it is a structure, as that array where it is one.
-            foreach (IVariable variable in _precompileContext.AllSignatures.SelectMany(s => new[] { s }.Concat(_precompileContext.GetSubSignatures(s.ObjectGuid))).SelectMany(s => s.All))
+            // under that type's name where it is a structure, as that array where it is one (as the alias's own variable is compiled, its element
+            // bound: so all of them twice, the second time with each alias's variable compiled).
+            foreach (IVariable variable in Enumerable.Range(0, 2).SelectMany(nPass => _precompileContext.AllSignatures.SelectMany(s => new[] { s }.Concat(_precompileContext.GetSubSignatures(s.ObjectGuid))).SelectMany(s => s.All)))
             {
                 DeclaredUserdefType type = variable.Type as DeclaredUserdefType ?? (variable.Type as IArrayType)?.Base as DeclaredUserdefType;
                 DeclaredSignature typeSignature = type != null ? TypeSignature(type) as DeclaredSignature : null;
@@ -149,7 +150,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                 int nBlockSize;
                 if (typeSignature != null && _blockSizes.TryGetValue(typeSignature, out nBlockSize))
                     baseType = new DeclaredUserdefType(name) { SignatureId = typeSignature.Id, BlockSize = nBlockSize };
-                ICompiledType compiled = baseType is IArrayType ? baseType : baseType != null ? new DeclaredUserdefType(name, typeSignature.Id, baseType) : null;
+                ICompiledType compiled = baseType is IArrayType ? typeSignature.All[0].CompiledType : baseType != null ? new DeclaredUserdefType(name, typeSignature.Id, baseType) : null;
                 if (baseType != null && variable is DeclaredVariable)
                     ((DeclaredVariable)variable).Compiled = type == variable.Type ? compiled : new DeclaredArrayType(((IArrayType)variable.Type).Dimensions, compiled);
                 // A subrange declared directly (an array's element of one) is compiled as its base type, as an alias of one is.
