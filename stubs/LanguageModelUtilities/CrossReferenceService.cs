@@ -202,16 +202,16 @@ namespace PELTELOR.ElreVia.LanguageModelUtilities
             IPreCompileContext context = null;
             ISignature signature = node.Qualifier != null ? SystemInstances.LanguageModelMgr.FindSignature(node.PositionGuid, out context) : null;
             ISignature2 block = (signature != null && signature.ParentObjectGuid != Guid.Empty ? context.GetSignature(signature.ParentObjectGuid) : signature) as ISignature2;
-            // The variable of the name before the '.' (also the block's, after THIS^), or a global one (gfb, GVL.gfb), or a member of the
-            // type of the path before it (p.q, arr[2].q, pp^.q, THIS^.p.q); else a method called through it (fbm.Meth).
+            // The variable of the name before the '.' (also the block's or a base's, after THIS^ or SUPER^), or a global one (gfb, GVL.gfb), or a
+            // member of the type of the path before it (p.q, arr[2].q, pp^.q, THIS^.p.q, SUPER^.p.q); else a method called through it (fbm.Meth).
             string stQualifier = node.Qualifier, stMethod = null;
             Func<string, IVariable> find = null;
             find = st =>
             {
-                st = Regex.Replace(st, @"^THIS\^\.|\[[^\]]*\]|\^", "", RegexOptions.IgnoreCase);
+                st = Regex.Replace(st, @"^(?:THIS|SUPER)\^\.|\[[^\]]*\]|\^", "", RegexOptions.IgnoreCase);
                 IVariable owner = st.Contains('.') ? find(st.Remove(st.LastIndexOf('.'))) : null;
                 ISignature members = owner != null ? context.GetSignature(Convert.ToString(Element(owner.Type))) : null;
-                return signature[st] ?? (block != null ? block[st] : null) ?? context.GetIdentifierInfo(Guid.Empty, st).Select(info => info.Variable).FirstOrDefault() ?? (members != null ? members[st.Substring(st.LastIndexOf('.') + 1)] : null);
+                return signature[st] ?? (block != null ? block[st] : null) ?? Bases(context, block).Select(b => b[st]).FirstOrDefault(v => v != null) ?? context.GetIdentifierInfo(Guid.Empty, st).Select(info => info.Variable).FirstOrDefault() ?? (members != null ? members[st.Substring(st.LastIndexOf('.') + 1)] : null);
             };
             IVariable instance = signature != null ? find(stQualifier) : null;
             if (instance == null && signature != null && stQualifier.Contains('.'))

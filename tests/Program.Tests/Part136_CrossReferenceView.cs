@@ -591,17 +591,23 @@ namespace Program.Tests
             Assert.Equal(new[] { "Meth3", "fbm.Meth3(a := 1); fbn.Meth(a := 2);", "THIS^.Meth3();", "Meth3 := TRUE;" }, new[] { SystemInstances.ObjectMgr.GetMetaObjectStub(h, meth).Name, body(prg), body(fbM), body(meth) });
         }
 
-        /// <summary>Rename of a structure's member renames its use after THIS^ and a variable of the block in a method (THIS^.p.a kept a).</summary>
+        /// <summary>Rename of a structure's member renames its use after THIS^ and a variable of the block in a method (THIS^.p.a kept a),
+        /// and after SUPER^ and a variable of the base in a block extending it (SUPER^.p.a kept a).</summary>
         [Fact]
-        public void RenameOfAStructureMemberRenamesItsUseAfterThisAndAVariableOfTheBlock()
+        public void RenameOfAStructureMemberRenamesItsUseAfterThisOrSuperAndAVariableOfTheBlock()
         {
             Guid dut = _project.Add(new Guid("{661FEE33-9787-4975-9672-A21A5E4D3FB2}"), _project.Application, "ST_P", "TYPE ST_P :\nSTRUCT\n\ta : INT;\nEND_STRUCT\nEND_TYPE\n");
             Guid meth = _project.Add(new Guid("{FE026DD4-7A8C-4957-8914-469AC267B966}"), _project.AddPou("FB_M", "FUNCTION_BLOCK FB_M\nVAR\n\tp : ST_P;\nEND_VAR\n"), "Meth", Guid.Empty.ToString(), "METHOD Meth : BOOL\nVAR\nEND_VAR\n", LanguageObjectProject.StFactory.ToString());
-            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_project.Project.Handle, meth);
-            ((ISTImplementationObject)((PELTELOR.ElreVia.MethodObject.IMethodObject)mo.Object).Implementation).TextDocument.Text = "THIS^.p.a := 1;";
-            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+            Guid fbX = _project.AddPou("FB_X", "FUNCTION_BLOCK FB_X EXTENDS FB_M\nVAR\nEND_VAR\n");
+            foreach (Guid guid in new[] { meth, fbX })
+            {
+                IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_project.Project.Handle, guid);
+                ((ISTImplementationObject)((dynamic)mo.Object).Implementation).TextDocument.Text = guid == meth ? "THIS^.p.a := 1;" : "SUPER^.p.a := 2;";
+                SystemInstances.ObjectMgr.SetObject(mo, true, null);
+            }
             SystemInstances.Engine.CommandManager.GetCommand(RenameCommand).ExecuteBatch(new[] { "a", "aa", dut.ToString() });
             Assert.Equal("THIS^.p.aa := 1;", ((ISTImplementationObject)((PELTELOR.ElreVia.MethodObject.IMethodObject)_project.Read(meth).Object).Implementation).TextDocument.Text);
+            Assert.Equal("SUPER^.p.aa := 2;", ((ISTImplementationObject)((IPOUObject)_project.Read(fbX).Object).Implementation).TextDocument.Text);
         }
 
         /// <summary>Rename of a DUT at its name in a declaration, and the rename of its object, rename the variables' types (Rename said
