@@ -220,6 +220,12 @@ namespace PELTELOR.ElreVia.LanguageModelUtilities
                 stQualifier = stQualifier.Remove(stQualifier.LastIndexOf('.'));
                 instance = find(stQualifier);
             }
+            // A call of a method by its name alone (Meth(a := 1)) in its block is one after THIS^.
+            else if (instance == null && OwnMethod(nProjectHandle, context, block, stQualifier) != Guid.Empty)
+            {
+                stMethod = stQualifier;
+                stQualifier = "THIS^";
+            }
             IType type = instance != null ? Element(instance.Type) : null;
             string stType = type != null ? type.ToString() : null;
             // After THIS^ the block of the use (that of a method or an action, or its own body), after SUPER^ its base.
@@ -248,10 +254,14 @@ namespace PELTELOR.ElreVia.LanguageModelUtilities
             // A block's variable is seen in the blocks that extend it (EXTENDS), by its name alone too.
             IPreCompileContext context;
             ISignature signature = SystemInstances.LanguageModelMgr.FindSignature(node.PositionGuid, out context);
-            ISignature2 inherited = signature != null ? Bases(context, (signature.ParentObjectGuid != Guid.Empty ? context.GetSignature(signature.ParentObjectGuid) : signature) as ISignature2)
-                .FirstOrDefault(b => declares(b.ObjectGuid)) : null;
+            ISignature2 block = signature != null ? (signature.ParentObjectGuid != Guid.Empty ? context.GetSignature(signature.ParentObjectGuid) : signature) as ISignature2 : null;
+            ISignature2 inherited = Bases(context, block).FirstOrDefault(b => declares(b.ObjectGuid));
             if (inherited != null)
                 return inherited.ObjectGuid;
+            // A method called by its name alone (Meth(), in its block's body or another of its methods) is the block's own, or one of a block it extends.
+            Guid method = OwnMethod(nProjectHandle, context, block, node.Name);
+            if (method != Guid.Empty)
+                return method;
             // A POU's name is the POU's (its declaration after PROGRAM, FUNCTION or FUNCTION_BLOCK), wherever it is used; a method's is called after an instance or THIS^.
             CrossReferenceNode pou = nodes.FirstOrDefault(n => n.IsDeclaration && string.Equals(n.Name, node.Name, StringComparison.OrdinalIgnoreCase)
                 && string.Equals(SystemInstances.ObjectMgr.GetMetaObjectStub(nProjectHandle, n.PositionGuid).Name, n.Name, StringComparison.OrdinalIgnoreCase)
@@ -264,6 +274,14 @@ namespace PELTELOR.ElreVia.LanguageModelUtilities
                 && !(SystemInstances.ObjectMgr.GetObjectToRead(nProjectHandle, n.PositionGuid).Object is MethodObject.IMethodObject)
                 && !(SystemInstances.ObjectMgr.GetObjectToRead(nProjectHandle, n.PositionGuid).Object is DUTObject.IDUTObject));
             return global != null ? global.PositionGuid : Guid.Empty;
+        }
+
+        /// <summary>The block's method of the name, else that of the nearest block that it extends (EXTENDS).</summary>
+        private static Guid OwnMethod(int nProjectHandle, IPreCompileContext context, ISignature2 block, string stName)
+        {
+            return new[] { block }.Concat(Bases(context, block)).Where(b => b != null && SystemInstances.ObjectMgr.ExistsObject(nProjectHandle, b.ObjectGuid))
+                .SelectMany(b => SystemInstances.ObjectMgr.GetMetaObjectStub(nProjectHandle, b.ObjectGuid).SubObjectGuids).FirstOrDefault(g => string.Equals(SystemInstances.ObjectMgr
+                .GetMetaObjectStub(nProjectHandle, g).Name, stName, StringComparison.OrdinalIgnoreCase) && SystemInstances.ObjectMgr.GetObjectToRead(nProjectHandle, g).Object is MethodObject.IMethodObject);
         }
 
         /// <summary>An array's element type (afb[1]), a pointer's or reference's base (pp^); else the type.</summary>

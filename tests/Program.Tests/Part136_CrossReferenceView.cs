@@ -610,6 +610,35 @@ namespace Program.Tests
             Assert.Equal("SUPER^.p.aa := 2;", ((ISTImplementationObject)((IPOUObject)_project.Read(fbX).Object).Implementation).TextDocument.Text);
         }
 
+        /// <summary>A call of a method by its name alone, in its block's body, in another of its methods or in a block extending it, is
+        /// the block's method: Rename of its input renames the call's (it went to FB_N's Meth, met first), the rename of FB_N's Meth
+        /// leaves the calls (it renamed them), and Rename at such a call renames the method and its calls (it was refused).</summary>
+        [Fact]
+        public void ACallOfAMethodByItsNameAloneIsItsBlocksMethodForRename()
+        {
+            int h = _project.Project.Handle;
+            Guid methodFactory = new Guid("{FE026DD4-7A8C-4957-8914-469AC267B966}");
+            Guid methN = _project.Add(methodFactory, _project.AddPou("FB_N", "FUNCTION_BLOCK FB_N\nVAR\nEND_VAR\n"), "Meth", Guid.Empty.ToString(), "METHOD Meth : BOOL\nVAR_INPUT\n\ta : INT;\nEND_VAR\n", LanguageObjectProject.StFactory.ToString());
+            Guid fbM = _project.AddPou("FB_M", "FUNCTION_BLOCK FB_M\nVAR\nEND_VAR\n");
+            Guid meth = _project.Add(methodFactory, fbM, "Meth", Guid.Empty.ToString(), "METHOD Meth : BOOL\nVAR_INPUT\n\ta : INT;\nEND_VAR\n", LanguageObjectProject.StFactory.ToString());
+            Guid other = _project.Add(methodFactory, fbM, "Other", Guid.Empty.ToString(), "METHOD Other : BOOL\nVAR\nEND_VAR\n", LanguageObjectProject.StFactory.ToString());
+            Guid fbX = _project.AddPou("FB_X", "FUNCTION_BLOCK FB_X EXTENDS FB_M\nVAR\nEND_VAR\n");
+            foreach (Guid guid in new[] { fbM, other, fbX })
+            {
+                IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(h, guid);
+                ((ISTImplementationObject)((dynamic)mo.Object).Implementation).TextDocument.Text = guid == fbM ? "Meth(a := 1);" : guid == other ? "Other := Meth(a := 2);" : "Meth();";
+                SystemInstances.ObjectMgr.SetObject(mo, true, null);
+            }
+            Func<string[]> bodies = () => new[] { fbM, other, fbX }.Select(g => (string)((ISTImplementationObject)((dynamic)_project.Read(g).Object).Implementation).TextDocument.Text).ToArray();
+            ICommand rename = SystemInstances.Engine.CommandManager.GetCommand(RenameCommand);
+            rename.ExecuteBatch(new[] { "a", "aM", meth.ToString() });
+            Assert.Equal(new[] { "Meth(aM := 1);", "Other := Meth(aM := 2);", "Meth();" }, bodies());
+            SystemInstances.ObjectMgr.RenameObject(h, methN, "MethN");
+            Assert.Equal(new[] { "Meth(aM := 1);", "Other := Meth(aM := 2);", "Meth();" }, bodies());
+            rename.ExecuteBatch(new[] { "Meth", "Meth2", fbM.ToString() });
+            Assert.Equal(new[] { "Meth2(aM := 1);", "Other := Meth2(aM := 2);", "Meth2();" }, bodies());
+        }
+
         /// <summary>Rename of a DUT at its name in a declaration, and the rename of its object, rename the variables' types (Rename said
         /// "'ST_P' is no declared identifier.", and p : ST_P stayed after the object's rename).</summary>
         [Fact]
