@@ -142,6 +142,25 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void UndoRightAfterDeletingAnObjectWhoseEditorIsInFrontTakesTheDeleteBack()
+        {
+            using (EditorFrame f = new EditorFrame())
+            {
+                f.Open(f.P.AddPou("P_Next", "PROGRAM P_Next\nVAR\nEND_VAR\n"));
+                Guid pou = f.P.AddPou("P_Del", "PROGRAM P_Del\nVAR\nEND_VAR\n");
+                f.Open(pou);
+                INavigatorControl devices = (INavigatorControl)f.Frame.OpenView(new Guid("{D9B2B2CC-EA99-4c3b-AA42-1E5C49E65B84}"), null);
+                Focus(devices.Control);
+                devices.SelectedSVNodes = devices.AllSVNodes.Where(n => n.ObjectGuid == pou).ToArray();
+                Run(GUID_DELETE);
+                Assert.False(SystemInstances.ObjectMgr.ExistsObject(f.P.Project.Handle, pou));
+                // The closed editor's page hands the front to P_Next's; the Devices tree keeps the focus.
+                Run(GUID_UNDO);
+                Assert.True(SystemInstances.ObjectMgr.ExistsObject(f.P.Project.Handle, pou));
+            }
+        }
+
+        [Fact]
         public void DeleteOnTheNavigatorRemovesTheSelectedFolderAndUndoBringsItBack()
         {
             ShowFrame();

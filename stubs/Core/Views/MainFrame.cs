@@ -155,7 +155,11 @@ namespace PELTELOR.ElreVia.Core.Views
             }
             // Mono moves the active control of a removed page into the tab control, which fails where it was the last page;
             // and it keeps the index in front, which fails to draw once it is past the last page: the page before (or
-            // after) the closed one comes to the front first, and the page in front stays there.
+            // after) the closed one comes to the front first, and the page in front stays there. Mono's tab control takes the
+            // focus as its page in front changes: a control outside the closed page that had it takes it back.
+            Control focused = ActiveControl;
+            while (focused is ContainerControl && ((ContainerControl)focused).ActiveControl != null)
+                focused = ((ContainerControl)focused).ActiveControl;
             int nIndex = area.TabPages.IndexOf(page);
             if (area.SelectedTab == page)
                 area.SelectedIndex = area.TabPages.Count == 1 ? -1 : nIndex > 0 ? nIndex - 1 : 1;
@@ -163,6 +167,8 @@ namespace PELTELOR.ElreVia.Core.Views
             area.TabPages.Remove(page);
             if (front != null)
                 area.SelectedTab = front;
+            if (focused != null && ContainsFocus && !page.Contains(focused))
+                focused.Focus();
             if (area == _sideArea && _sideArea.TabCount == 0)
             {
                 _split.Panel1Collapsed = true;
