@@ -244,7 +244,8 @@ namespace PELTELOR.ElreVia.LanguageModelUtilities
 
         private static Guid DeclaringObject(int nProjectHandle, CrossReferenceNode node, List<CrossReferenceNode> nodes)
         {
-            Func<Guid, bool> declares = g => nodes.Any(n => n.IsDeclaration && n.PositionGuid == g && string.Equals(n.Name, node.Name, StringComparison.OrdinalIgnoreCase));
+            // A name as a type or a base (Execute: p : ST_P, EXTENDS FB) is no variable's, also where a variable has its name.
+            Func<Guid, bool> declares = g => node.Access != AccessFlag.Execute && nodes.Any(n => n.IsDeclaration && n.PositionGuid == g && string.Equals(n.Name, node.Name, StringComparison.OrdinalIgnoreCase));
             for (Guid guid = node.PositionGuid; guid != Guid.Empty && SystemInstances.ObjectMgr.ExistsObject(nProjectHandle, guid);
                  guid = SystemInstances.ObjectMgr.GetMetaObjectStub(nProjectHandle, guid).ParentObjectGuid)
             {

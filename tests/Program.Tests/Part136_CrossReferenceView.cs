@@ -639,6 +639,25 @@ namespace Program.Tests
             Assert.Equal(new[] { "Meth2(aM := 1);", "Other := Meth2(aM := 2);", "Meth2();" }, bodies());
         }
 
+        /// <summary>A DUT's name as a type is the DUT's where a variable of the block has that name too: the DUT's rename renames the type
+        /// (p : ST_P was left), the variable's rename leaves it (it gave p : vP).</summary>
+        [Fact]
+        public void ADutsNameAsATypeIsTheDutsBesideAVariableOfThatName()
+        {
+            int h = _project.Project.Handle;
+            Guid dut = _project.Add(new Guid("{661FEE33-9787-4975-9672-A21A5E4D3FB2}"), _project.Application, "ST_P", "TYPE ST_P :\nSTRUCT\n\ta : INT;\nEND_STRUCT\nEND_TYPE\n");
+            Guid prg = _project.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\n\tST_P : INT;\n\tp : ST_P;\nEND_VAR\n");
+            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(h, prg);
+            ((ISTImplementationObject)((IPOUObject)mo.Object).Implementation).TextDocument.Text = "ST_P := p.a;";
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+            Func<string> text = () => ((ITextVarDeclObject)((IPOUObject)_project.Read(prg).Object).Interface).TextDocument.Text + ((ISTImplementationObject)((IPOUObject)_project.Read(prg).Object).Implementation).TextDocument.Text;
+            SystemInstances.ObjectMgr.RenameObject(h, dut, "ST_R");
+            Assert.Equal("PROGRAM PLC_PRG\nVAR\n\tST_P : INT;\n\tp : ST_R;\nEND_VAR\nST_P := p.a;", text());
+            SystemInstances.ObjectMgr.GetUndoManager(h).Undo();
+            SystemInstances.Engine.CommandManager.GetCommand(RenameCommand).ExecuteBatch(new[] { "ST_P", "vP", prg.ToString() });
+            Assert.Equal("PROGRAM PLC_PRG\nVAR\n\tvP : INT;\n\tp : ST_P;\nEND_VAR\nvP := p.a;", text());
+        }
+
         /// <summary>Rename of a DUT at its name in a declaration, and the rename of its object, rename the variables' types (Rename said
         /// "'ST_P' is no declared identifier.", and p : ST_P stayed after the object's rename).</summary>
         [Fact]
