@@ -194,6 +194,37 @@ namespace Program.Tests
             Assert.True(watch.ElapsedMilliseconds < 10000, watch.ElapsedMilliseconds + " ms");
         }
 
+        /// <summary>The middle of the row's name as its renderer draws it (right of its 16-px icon and 6 px), on the screen.</summary>
+        static Point NameOnScreen(TreeTableView tree, TreeTableViewNode node)
+        {
+            Rectangle content = node.GetBounds(0, CellBoundsPortion.All);
+            int nWidth = TextRenderer.MeasureText(((INavigatorControlObjectNodeData)node.CellValues[0]).Text, tree.Font).Width;
+            return tree.PointToScreen(new Point(content.X + 22 + nWidth / 2, content.Y + content.Height / 2));
+        }
+
+        [Fact]
+        public void DragFromARowsNameInTheDevicesTreeDropsItsObjectOnAnotherRow()
+        {
+            IFolderObject folder = (IFolderObject)PELTELOR.ElreVia.Core.Components.ComponentManager.Singleton.CreateInstance(new Guid("{738BEA1E-99BB-4F04-90BB-A7A567E74E3A}"));
+            folder.StructuredViewGuid = new Guid("{D9B2B2CC-EA99-4c3b-AA42-1E5C49E65B84}");
+            IStructuredView view = SystemInstances.ObjectMgr.GetStructuredView(_frame.P.Project.Handle, folder.StructuredViewGuid);
+            Guid target = Guid.NewGuid();
+            view.GetNode(_frame.P.Application).AddObject(target, folder, "Target", -1);
+            Guid pou = _frame.P.AddPou("P_Moved", "PROGRAM P_Moved\nEND_PROGRAM\n");
+            INavigatorControl navigator;
+            TreeTableView tree = DevicesTree(out navigator);
+            Point from = NameOnScreen(tree, Row(tree, pou));
+            Point to = NameOnScreen(tree, Row(tree, target));
+
+            // Pressed on the name, moved off it and onto the folder's name, released there.
+            Xdo("mousemove " + from.X + " " + from.Y + " mousedown 1 sleep 0.3 mousemove " + (from.X + 8) + " " + (from.Y - 8) + " sleep 0.3 mousemove "
+                + to.X + " " + (to.Y + 8) + " sleep 0.3 mousemove " + to.X + " " + to.Y + " sleep 0.5 mouseup 1");
+            for (int i = 0; i < 50 && view.GetNode(pou).Parent.Name != "Target"; i++)
+                Xdo("sleep 0.1");
+
+            Assert.Equal("Target", view.GetNode(pou).Parent.Name);
+        }
+
         [Fact]
         public void FocusedNodeWithTheMouseOffTheTreeKeepsTheColumnPressed()
         {

@@ -275,7 +275,7 @@ namespace PELTELOR.ElreVia.Controls.Controls
                 {
                     string stText = CellText(node, i);
                     if (i == 0)
-                        item.Text = new string(' ', node.Level * Math.Max(1, Indent / 5)) + stText;
+                        item.Text = s_stListPadding + new string(' ', node.Level * Math.Max(1, Indent / 5)) + stText;
                     else
                         item.SubItems.Add(stText);
                 }
@@ -285,6 +285,10 @@ namespace PELTELOR.ElreVia.Controls.Controls
                 node.Nodes.Add(AddRow(node, modelNode.GetChild(i), bVisible && node.Expanded));
             return node;
         }
+
+        /// <summary>Put before the first column's text in the list: the view draws the cells, and Mono's list takes a press in the first
+        /// column for one on the row only left of where that text ends (right of it, a box selection of the rows, no drag of the row).</summary>
+        private static readonly string s_stListPadding = new string('\u2003', 200);
 
         /// <summary>The cell's text on one line: Mono's list makes every row as high as the most lines of a first column's text.</summary>
         private string CellText(TreeTableViewNode node, int nColumnIndex)

@@ -140,7 +140,7 @@ namespace PELTELOR.ElreVia.Controls.Controls
                     if (renderer != null)
                         renderer.DrawCell(node, i, g);
                     else
-                        TextRenderer.DrawText(g, i < e.Item.SubItems.Count ? e.Item.SubItems[i].Text : string.Empty, Font, CellBounds(node, i, CellBoundsPortion.Content), ForeColor,
+                        TextRenderer.DrawText(g, i < e.Item.SubItems.Count ? e.Item.SubItems[i].Text.Substring(i == 0 ? s_stListPadding.Length : 0) : string.Empty, Font, CellBounds(node, i, CellBoundsPortion.Content), ForeColor,
                             TextFormatFlags.VerticalCenter | TextFormatFlags.EndEllipsis | TextFormatFlags.NoPrefix);
                 }
                 catch (Exception)
@@ -181,7 +181,7 @@ namespace PELTELOR.ElreVia.Controls.Controls
             for (int i = 0; i < _model.ColumnCount && i < item.SubItems.Count; i++)
             {
                 string stText = CellText(node, i);
-                item.SubItems[i].Text = i == 0 ? new string(' ', node.Level * Math.Max(1, Indent / 5)) + stText : stText;
+                item.SubItems[i].Text = i == 0 ? s_stListPadding + new string(' ', node.Level * Math.Max(1, Indent / 5)) + stText : stText;
             }
             _listView.Invalidate(item.Bounds);
         }

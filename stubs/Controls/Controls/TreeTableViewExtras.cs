@@ -153,7 +153,7 @@ namespace PELTELOR.ElreVia.Controls.Controls
             using (Graphics g = CreateGraphics())
                 nWidth = _listView.Items.Cast<ListViewItem>().Max(item => (renderer != null && item.Tag is TreeTableViewNode
                     ? renderer.GetPreferredWidth((TreeTableViewNode)item.Tag, nColumnIndex, g)
-                    : TextRenderer.MeasureText(nColumnIndex < item.SubItems.Count ? item.SubItems[nColumnIndex].Text : string.Empty, Font).Width)
+                    : TextRenderer.MeasureText(nColumnIndex < item.SubItems.Count ? item.SubItems[nColumnIndex].Text.Substring(nColumnIndex == 0 ? s_stListPadding.Length : 0) : string.Empty, Font).Width)
                     + (nColumnIndex == 0 && item.Tag is TreeTableViewNode ? ContentOffset((TreeTableViewNode)item.Tag) : 0));
             if (bWithHeader)
                 nWidth = Math.Max(nWidth, TextRenderer.MeasureText(_listView.Columns[nColumnIndex].Text, Font).Width);

@@ -39,7 +39,7 @@ namespace PELTELOR.ElreVia.Controls.Controls
                 object value = node.CellValues[i];
                 string stText = value == null ? string.Empty : value.ToString();
                 if (i == 0)
-                    item.Text = stText;
+                    item.Text = s_stListPadding + stText;
                 else
                     item.SubItems.Add(stText);
             }
