@@ -16,12 +16,13 @@ namespace PELTELOR.ElreVia.LanguageModelUtilities
     [TypeGuid("{46B78F02-D871-41DF-A993-382AFF8FC20C}")]
     public class CrossReferenceService : ICrossReferenceService
     {
-        /// <summary>A typed literal (T#1S500MS, D#2024-01-01, 16#FF, INT#5) gives no name: neither its prefix nor the letters after its '#' (as an enumeration's value after its type, E_Col#Red).</summary>
-        private static readonly Regex s_token = new Regex(@"\(\*.*?\*\)|/\*.*?\*/|//[^\n]*|'[^']*'|""[^""]*""|(?<!\w|#)(?!(?:" + string.Join("|", IecScanner.LITERAL_PREFIXES.Keys)
+        /// <summary>A typed literal (T#1S500MS, D#2024-01-01, 16#FF, INT#5) gives no name: neither its prefix nor the letters after its '#' (as an enumeration's value after its type, E_Col#Red);
+        /// nor does a comment (also one with comments nested in it) or a string (also after its quote written as $' or $").</summary>
+        private static readonly Regex s_token = new Regex(@"\(\*(?>\(\*(?<c>)|\*\)(?<-c>)|(?!\(\*|\*\)).)*\*\)|/\*.*?\*/|//[^\n]*|'(?:\$.|[^'$])*'|""(?:\$.|[^""$])*""|(?<!\w|#)(?!(?:" + string.Join("|", IecScanner.LITERAL_PREFIXES.Keys)
             + @")#)[A-Za-z_][A-Za-z0-9_]*|:=|=>|[:;()]", RegexOptions.Singleline | RegexOptions.IgnoreCase);
 
-        /// <summary>The path before a member's '.' or a call's '(': names, each maybe with an index and a '^' (p.q, arr[1], pp^, THIS^).</summary>
-        private static readonly Regex s_path = new Regex(@"(?:[A-Za-z_]\w*(?:\[[^\]]*\])*\^?\.)*[A-Za-z_]\w*(?:\[[^\]]*\])*\^?$", RegexOptions.RightToLeft);
+        /// <summary>The path before a member's '.' or a call's '(': names, each maybe with an index (also one with an index in it) and a '^' (p.q, arr[1], arr[i[1]], pp^, THIS^).</summary>
+        private static readonly Regex s_path = new Regex(@"(?:[A-Za-z_]\w*(?:\[(?:[^\[\]]|\[[^\]]*\])*\])*\^?\.)*[A-Za-z_]\w*(?:\[(?:[^\[\]]|\[[^\]]*\])*\])*\^?$", RegexOptions.RightToLeft);
 
         /// <summary>The stand-in compiler knows no inheritance between signatures: none are related.</summary>
         public IList<IRelatedSignature> GetRelatedSignatures(ISignature signature, SignatureRelationFlags flags)
@@ -208,7 +209,7 @@ namespace PELTELOR.ElreVia.LanguageModelUtilities
             Func<string, IVariable> find = null;
             find = st =>
             {
-                st = Regex.Replace(st, @"^(?:THIS|SUPER)\^\.|\[[^\]]*\]|\^", "", RegexOptions.IgnoreCase);
+                st = Regex.Replace(st, @"^(?:THIS|SUPER)\^\.|\[(?:[^\[\]]|\[[^\]]*\])*\]|\^", "", RegexOptions.IgnoreCase);
                 IVariable owner = st.Contains('.') ? find(st.Remove(st.LastIndexOf('.'))) : null;
                 ISignature members = owner != null ? context.GetSignature(Convert.ToString(Element(owner.Type))) : null;
                 return signature[st] ?? (block != null ? block[st] : null) ?? Bases(context, block).Select(b => b[st]).FirstOrDefault(v => v != null) ?? context.GetIdentifierInfo(Guid.Empty, st).Select(info => info.Variable).FirstOrDefault() ?? (members != null ? members[st.Substring(st.LastIndexOf('.') + 1)] : null);

@@ -201,15 +201,17 @@ namespace Program.Tests
             Assert.Equal(new[] { "counter", "counter" }, System.Linq.Enumerable.Range(0, root.ChildCount).Select(i => root.GetChild(i).GetValue(1)));
         }
 
+        /// <summary>Also a comment with a comment nested in it and a string with a quote written as $' or $" (the name after the inner
+        /// comment or the $' was renamed).</summary>
         [Fact]
         public void RenameLeavesCommentsStringsAndLongerNamesAlone()
         {
             IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_project.Project.Handle, _fb);
-            ((ISTImplementationObject)((IPOUObject)mo.Object).Implementation).TextDocument.Text = "counter2 := COUNTER; (* counter *) s := 'counter';";
+            ((ISTImplementationObject)((IPOUObject)mo.Object).Implementation).TextDocument.Text = "counter2 := COUNTER; (* counter (* x *) counter *) s := 'counter$'counter'; w := \"$\"counter\";";
             SystemInstances.ObjectMgr.SetObject(mo, true, null);
             SystemInstances.Engine.CommandManager.GetCommand(RenameCommand).ExecuteBatch(new[] { "counter", "total" });
             IPOUObject pou = (IPOUObject)_project.Read(_fb).Object;
-            Assert.Equal("counter2 := total; (* counter *) s := 'counter';", ((ISTImplementationObject)pou.Implementation).TextDocument.Text);
+            Assert.Equal("counter2 := total; (* counter (* x *) counter *) s := 'counter$'counter'; w := \"$\"counter\";", ((ISTImplementationObject)pou.Implementation).TextDocument.Text);
         }
 
         [Fact]
@@ -542,7 +544,7 @@ namespace Program.Tests
             Assert.Contains("\ta : INT;", ((ITextVarDeclObject)((PELTELOR.ElreVia.GVLObject.IGVLObject)_project.Read(gvl).Object).Interface).TextDocument.Text);
         }
 
-        /// <summary>Rename of a structure's member renames its uses after a path (p.q.a, arr[1].q.a, pp^.q.a), and of a method's input
+        /// <summary>Rename of a structure's member renames its uses after a path (p.q.a, arr[1].q.a, pp^.q.a, arr[i[1]].q.a: it was left), and of a method's input
         /// its calls after one (afbm[1].Meth, p.q.fb.Meth), not those of another block's method (they kept a, and afbn[2].Meth got aM).</summary>
         [Fact]
         public void RenameOfAMemberOrAMethodsInputRenamesItsUsesAfterAPath()
@@ -552,14 +554,14 @@ namespace Program.Tests
             _project.Add(methodFactory, _project.AddPou("FB_N", "FUNCTION_BLOCK FB_N\nVAR\nEND_VAR\n"), "Meth", Guid.Empty.ToString(), "METHOD Meth : BOOL\nVAR_INPUT\n\ta : INT;\nEND_VAR\n", LanguageObjectProject.StFactory.ToString());
             Guid dut = _project.Add(dutFactory, _project.Application, "ST_Q", "TYPE ST_Q :\nSTRUCT\n\ta : INT;\n\tfb : FB_M;\nEND_STRUCT\nEND_TYPE\n");
             _project.Add(dutFactory, _project.Application, "ST_P", "TYPE ST_P :\nSTRUCT\n\tq : ST_Q;\nEND_STRUCT\nEND_TYPE\n");
-            Guid prg = _project.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\n\tp : ST_P;\n\tarr : ARRAY[1..2] OF ST_P;\n\tpp : POINTER TO ST_P;\n\tafbm : ARRAY[1..2] OF FB_M;\n\tafbn : ARRAY[1..2] OF FB_N;\n\tb : BOOL;\nEND_VAR\n");
+            Guid prg = _project.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\n\tp : ST_P;\n\tarr : ARRAY[1..2] OF ST_P;\n\tpp : POINTER TO ST_P;\n\tafbm : ARRAY[1..2] OF FB_M;\n\tafbn : ARRAY[1..2] OF FB_N;\n\tb : BOOL;\n\ti : ARRAY[1..2] OF INT;\nEND_VAR\n");
             IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_project.Project.Handle, prg);
-            ((ISTImplementationObject)((IPOUObject)mo.Object).Implementation).TextDocument.Text = "p.q.a := arr[1].q.a + pp^.q.a;\nb := afbm[1].Meth(a := 1) AND afbn[2].Meth(a := 2) AND p.q.fb.Meth(a := 3);";
+            ((ISTImplementationObject)((IPOUObject)mo.Object).Implementation).TextDocument.Text = "p.q.a := arr[1].q.a + pp^.q.a + arr[i[1]].q.a;\nb := afbm[1].Meth(a := 1) AND afbn[2].Meth(a := 2) AND p.q.fb.Meth(a := 3);";
             SystemInstances.ObjectMgr.SetObject(mo, true, null);
             ICommand rename = SystemInstances.Engine.CommandManager.GetCommand(RenameCommand);
             rename.ExecuteBatch(new[] { "a", "aa", dut.ToString() });
             rename.ExecuteBatch(new[] { "a", "aM", meth.ToString() });
-            Assert.Equal("p.q.aa := arr[1].q.aa + pp^.q.aa;\nb := afbm[1].Meth(aM := 1) AND afbn[2].Meth(a := 2) AND p.q.fb.Meth(aM := 3);",
+            Assert.Equal("p.q.aa := arr[1].q.aa + pp^.q.aa + arr[i[1]].q.aa;\nb := afbm[1].Meth(aM := 1) AND afbn[2].Meth(a := 2) AND p.q.fb.Meth(aM := 3);",
                 ((ISTImplementationObject)((IPOUObject)_project.Read(prg).Object).Implementation).TextDocument.Text);
         }
 
