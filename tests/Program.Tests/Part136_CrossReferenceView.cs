@@ -459,6 +459,23 @@ namespace Program.Tests
             Assert.Equal("x := F_Add(a := 1);\nfb1();", body(prg));
         }
 
+        /// <summary>The rename of a function's object renames its calls in initialisers, a POU's and a GVL's (they kept F_Add).</summary>
+        [Fact]
+        public void RenameOfAPousObjectRenamesItsCallsInInitialisers()
+        {
+            int h = _project.Project.Handle;
+            Guid add = _project.AddPou("F_Add", "FUNCTION F_Add : INT\nVAR_INPUT\n\ta : INT;\nEND_VAR\n");
+            Guid prg = _project.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\n\tv : INT := F_Add(a := 9);\nEND_VAR\n");
+            IObjectFactory gvlFactory = (IObjectFactory)PELTELOR.ElreVia.Core.Components.ComponentManager.Singleton.CreateInstance(Part109_GVLObject.GvlFactory);
+            Guid gvl = SystemInstances.ObjectMgr.AddObject(h, _project.Application, Guid.NewGuid(), gvlFactory.Create(), "GVL", -1);
+            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(h, gvl);
+            ((ITextVarDeclObject)((PELTELOR.ElreVia.GVLObject.IGVLObject)mo.Object).Interface).TextDocument.Text = "VAR_GLOBAL\n\tg : INT := F_Add(a := 4);\nEND_VAR\n";
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+            SystemInstances.ObjectMgr.RenameObject(h, add, "F_Sum");
+            Assert.Equal(new[] { "PROGRAM PLC_PRG\nVAR\n\tv : INT := F_Sum(a := 9);\nEND_VAR\n", "VAR_GLOBAL\n\tg : INT := F_Sum(a := 4);\nEND_VAR\n" },
+                new[] { ((ITextVarDeclObject)((IPOUObject)_project.Read(prg).Object).Interface).TextDocument.Text, ((ITextVarDeclObject)((PELTELOR.ElreVia.GVLObject.IGVLObject)_project.Read(gvl).Object).Interface).TextDocument.Text });
+        }
+
         [Fact]
         public void RenameChosenInAPouRenamesItsVariableOnly_AndRefusesANameThatIsNoIdentifier()
         {
