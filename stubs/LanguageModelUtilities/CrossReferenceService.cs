@@ -177,6 +177,9 @@ namespace PELTELOR.ElreVia.LanguageModelUtilities
                     calls.RemoveAt(calls.Count - 1);
                 if (!(char.IsLetter(st[0]) || st[0] == '_') || !match(st))
                     continue;
+                // An operator called by its word (MAX(max, x), ADD(add, 1)) is no use of a variable of that name; a method's (fb.MAX()) is.
+                if (i + 1 < tokens.Count && tokens[i + 1].Value == "(" && IecScanner.IsOperatorWord(st) && (tokens[i].Index == 0 || block.Text[tokens[i].Index - 1] != '.'))
+                    continue;
                 bool bDeclaration = bInVar && !bAfterColon;
                 bool bWrite = bDeclaration || ((!bInVar || calls.Count > 0) && i + 1 < tokens.Count && tokens[i + 1].Value == ":=");
                 // A POU's, a method's or a DUT's name after its keyword is its declaration; as a type (fb : FB_T, ARRAY[1..2] OF FB_T), a

@@ -517,7 +517,7 @@ namespace Program.Tests
         }
 
         /// <summary>Browse Cross References with the caret in a variable named add (an IL operator's word) lists its uses (the view
-        /// kept its name box empty: the word alone was scanned as the operator ADD).</summary>
+        /// kept its name box empty: the word alone was scanned as the operator ADD), not the call of the operator ADD (listed as a read).</summary>
         [Fact]
         public void BrowseListsAVariableNamedAsAnIlOperator()
         {
@@ -526,10 +526,10 @@ namespace Program.Tests
             Control crossRefView = _frame.ActiveView.Control;
             Guid prg = _project.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\n\tadd : INT;\n\tx : INT;\nEND_VAR\n");
             IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_project.Project.Handle, prg);
-            ((ISTImplementationObject)((IPOUObject)mo.Object).Implementation).TextDocument.Text = "x := x + add;";
+            ((ISTImplementationObject)((IPOUObject)mo.Object).Implementation).TextDocument.Text = "x := ADD(x, add);";
             SystemInstances.ObjectMgr.SetObject(mo, true, null);
             _frame.ActiveView = _frame.OpenEditorView(SystemInstances.ObjectMgr.GetMetaObjectStub(_project.Project.Handle, prg), Guid.Empty, null);
-            Editor("x := ").CaretPosition = "x := x + ad".Length;
+            Editor("x := ").CaretPosition = "x := ADD(x, ad".Length;
             ICommand browse = SystemInstances.Engine.CommandManager.GetCommand(BrowseCommand);
             browse.ExecuteBatch(browse.CreateBatchArguments());
             ITreeTableNode root = ((TreeTableView)crossRefView.GetType().GetField("_treeTableView", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(crossRefView)).Model.Sentinel;

@@ -95,6 +95,12 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
             return BOX_OPERATORS.Contains(stWord);
         }
 
+        /// <summary>A word of an IL or box operator (ADD, MIN), which names the operator where it is called (MIN(a, b)).</summary>
+        internal static bool IsOperatorWord(string stWord)
+        {
+            return IL_OPERATORS.Contains(stWord) || BOX_OPERATORS.Contains(stWord);
+        }
+
         /// <summary>The type names that may prefix a literal (TYPE#value), and the token each gives.</summary>
         internal static readonly Dictionary<string, TokenType> LITERAL_PREFIXES = new Dictionary<string, TokenType>(StringComparer.OrdinalIgnoreCase)
         {
