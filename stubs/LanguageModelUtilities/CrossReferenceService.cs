@@ -24,6 +24,9 @@ namespace PELTELOR.ElreVia.LanguageModelUtilities
         /// <summary>The path before a member's '.' or a call's '(': names, each maybe with an index (also one with an index in it) and a '^' (p.q, arr[1], arr[i[1]], pp^, THIS^).</summary>
         private static readonly Regex s_path = new Regex(@"(?:[A-Za-z_]\w*(?:\[(?:[^\[\]]|\[[^\]]*\])*\])*\^?\.)*[A-Za-z_]\w*(?:\[(?:[^\[\]]|\[[^\]]*\])*\])*\^?$", RegexOptions.RightToLeft);
 
+        /// <summary>The text before a base's name: EXTENDS or IMPLEMENTS and the names listed before it (IMPLEMENTS I_A, I_X).</summary>
+        private static readonly Regex s_base = new Regex(@"\b(?:EXTENDS|IMPLEMENTS)\s+(?:[\w.]+\s*,\s*)*$", RegexOptions.RightToLeft | RegexOptions.IgnoreCase);
+
         /// <summary>The stand-in compiler knows no inheritance between signatures: none are related.</summary>
         public IList<IRelatedSignature> GetRelatedSignatures(ISignature signature, SignatureRelationFlags flags)
         {
@@ -177,8 +180,10 @@ namespace PELTELOR.ElreVia.LanguageModelUtilities
                     calls.RemoveAt(calls.Count - 1);
                 if (!(char.IsLetter(st[0]) || st[0] == '_') || !match(st))
                     continue;
-                // An operator called by its word (MAX(max, x), ADD(add, 1)) is no use of a variable of that name; a method's (fb.MAX()) is.
-                if (i + 1 < tokens.Count && tokens[i + 1].Value == "(" && IecScanner.IsOperatorWord(st) && (tokens[i].Index == 0 || block.Text[tokens[i].Index - 1] != '.'))
+                // An operator called by its word (MAX(max, x), ADD(add, 1)) is no use of a variable of that name; a method's (fb.MAX()) is, and so is
+                // an instance's call, with named inputs or none (lt(IN := x), lt()).
+                if (i + 1 < tokens.Count && tokens[i + 1].Value == "(" && IecScanner.IsOperatorWord(st) && (tokens[i].Index == 0 || block.Text[tokens[i].Index - 1] != '.')
+                    && !(i + 3 < tokens.Count && (tokens[i + 3].Value == ":=" || tokens[i + 3].Value == "=>")) && !block.Text.Substring(tokens[i + 1].Index + 1).TrimStart().StartsWith(")"))
                     continue;
                 bool bDeclaration = bInVar && !bAfterColon;
                 bool bWrite = bDeclaration || ((!bInVar || calls.Count > 0) && i + 1 < tokens.Count && tokens[i + 1].Value == ":=");
@@ -186,7 +191,7 @@ namespace PELTELOR.ElreVia.LanguageModelUtilities
                 // base (EXTENDS, IMPLEMENTS) or called in a declaration (v : INT := F_Add(a := 1)) it is a use of the POU, as a call is.
                 string stPrevious = i > 0 ? tokens[i - 1].Value.ToUpperInvariant() : null;
                 bDeclaration |= stPrevious == "PROGRAM" || stPrevious == "FUNCTION" || stPrevious == "FUNCTION_BLOCK" || stPrevious == "METHOD" || stPrevious == "TYPE" || stPrevious == "INTERFACE";
-                AccessFlag access = bDeclaration || bWrite ? AccessFlag.Write : stPrevious == "EXTENDS" || stPrevious == "IMPLEMENTS" || bInVar && (stPrevious == ":" || stPrevious == "OF" || stPrevious == "TO" || i + 1 < tokens.Count && tokens[i + 1].Value == "(") ? AccessFlag.Execute : AccessFlag.Read;
+                AccessFlag access = bDeclaration || bWrite ? AccessFlag.Write : s_base.IsMatch(block.Text.Substring(0, tokens[i].Index)) || bInVar && (stPrevious == ":" || stPrevious == "OF" || stPrevious == "TO" || i + 1 < tokens.Count && tokens[i + 1].Value == "(") ? AccessFlag.Execute : AccessFlag.Read;
                 int nLine = Array.FindLastIndex(block.PositionOffsets, n => n <= tokens[i].Index);
                 if (nLine < 0)
                     continue;

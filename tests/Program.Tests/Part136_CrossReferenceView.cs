@@ -476,19 +476,19 @@ namespace Program.Tests
                 new[] { ((ITextVarDeclObject)((IPOUObject)_project.Read(prg).Object).Interface).TextDocument.Text, ((ITextVarDeclObject)((PELTELOR.ElreVia.GVLObject.IGVLObject)_project.Read(gvl).Object).Interface).TextDocument.Text });
         }
 
-        /// <summary>Rename at an interface's name and the rename of its object rename IMPLEMENTS and the variables of its type (Rename said
-        /// "'I_X' is no declared identifier.", and the object's rename left both).</summary>
+        /// <summary>Rename at an interface's name and the rename of its object rename IMPLEMENTS, also after another interface, and the variables
+        /// of its type (Rename said "'I_X' is no declared identifier.", and the object's rename left them; IMPLEMENTS I_A, I_X kept I_X).</summary>
         [Fact]
         public void RenameOfAnInterfaceAtItsNameOrOfItsObjectRenamesImplementsAndItsVariables()
         {
             Guid itf = _project.Add(new Guid("{BA500454-239A-4e1c-91E7-B63C8126B31B}"), _project.Application, "I_X", Guid.Empty.ToString(), "INTERFACE I_X\n");
-            Guid fbI = _project.AddPou("FB_I", "FUNCTION_BLOCK FB_I IMPLEMENTS I_X\nVAR\nEND_VAR\n");
+            Guid fbI = _project.AddPou("FB_I", "FUNCTION_BLOCK FB_I IMPLEMENTS I_A, I_X\nVAR\nEND_VAR\n");
             Guid prg = _project.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\n\tix : I_X;\nEND_VAR\n");
             Func<string[]> declarations = () => new[] { itf, fbI, prg }.Select(g => (string)((ITextVarDeclObject)((dynamic)_project.Read(g).Object).Interface).TextDocument.Text).ToArray();
             SystemInstances.Engine.CommandManager.GetCommand(RenameCommand).ExecuteBatch(new[] { "I_X", "I_Y", prg.ToString() });
-            Assert.Equal(new[] { "INTERFACE I_Y\n", "FUNCTION_BLOCK FB_I IMPLEMENTS I_Y\nVAR\nEND_VAR\n", "PROGRAM PLC_PRG\nVAR\n\tix : I_Y;\nEND_VAR\n" }, declarations());
+            Assert.Equal(new[] { "INTERFACE I_Y\n", "FUNCTION_BLOCK FB_I IMPLEMENTS I_A, I_Y\nVAR\nEND_VAR\n", "PROGRAM PLC_PRG\nVAR\n\tix : I_Y;\nEND_VAR\n" }, declarations());
             SystemInstances.ObjectMgr.RenameObject(_project.Project.Handle, itf, "I_Z");
-            Assert.Equal(new[] { "INTERFACE I_Z\n", "FUNCTION_BLOCK FB_I IMPLEMENTS I_Z\nVAR\nEND_VAR\n", "PROGRAM PLC_PRG\nVAR\n\tix : I_Z;\nEND_VAR\n" }, declarations());
+            Assert.Equal(new[] { "INTERFACE I_Z\n", "FUNCTION_BLOCK FB_I IMPLEMENTS I_A, I_Z\nVAR\nEND_VAR\n", "PROGRAM PLC_PRG\nVAR\n\tix : I_Z;\nEND_VAR\n" }, declarations());
         }
 
         [Fact]
