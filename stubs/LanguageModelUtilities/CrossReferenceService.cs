@@ -180,8 +180,10 @@ namespace PELTELOR.ElreVia.LanguageModelUtilities
                     calls.RemoveAt(calls.Count - 1);
                 if (!(char.IsLetter(st[0]) || st[0] == '_') || !match(st))
                     continue;
-                // An operator called by its word (MAX(max, x), ADD(add, 1)) is no use of a variable of that name; a method's (fb.MAX()) is.
-                if (i + 1 < tokens.Count && tokens[i + 1].Value == "(" && IecScanner.IsOperatorWord(st) && (tokens[i].Index == 0 || block.Text[tokens[i].Index - 1] != '.'))
+                // An operator called by its word (MAX(max, x), ADD(add, 1)) is no use of a variable of that name; a method's (fb.MAX()) is, and so is
+                // an instance's call, with named inputs or none (lt(IN := x), lt()).
+                if (i + 1 < tokens.Count && tokens[i + 1].Value == "(" && IecScanner.IsOperatorWord(st) && (tokens[i].Index == 0 || block.Text[tokens[i].Index - 1] != '.')
+                    && !(i + 3 < tokens.Count && (tokens[i + 3].Value == ":=" || tokens[i + 3].Value == "=>")) && !block.Text.Substring(tokens[i + 1].Index + 1).TrimStart().StartsWith(")"))
                     continue;
                 bool bDeclaration = bInVar && !bAfterColon;
                 bool bWrite = bDeclaration || ((!bInVar || calls.Count > 0) && i + 1 < tokens.Count && tokens[i + 1].Value == ":=");
