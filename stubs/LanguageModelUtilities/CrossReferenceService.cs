@@ -24,7 +24,7 @@ namespace PELTELOR.ElreVia.LanguageModelUtilities
         /// <summary>The path before a member's '.' or a call's '(': names, each maybe with an index (also one with an index in it) and a '^' (p.q, arr[1], arr[i[1]], pp^, THIS^).</summary>
         private static readonly Regex s_path = new Regex(@"(?:[A-Za-z_]\w*(?:\[(?:[^\[\]]|\[[^\]]*\])*\])*\^?\.)*[A-Za-z_]\w*(?:\[(?:[^\[\]]|\[[^\]]*\])*\])*\^?$", RegexOptions.RightToLeft);
 
-        /// <summary>The text before a base's name: EXTENDS or IMPLEMENTS and the names listed before it (IMPLEMENTS I_A, I_X).</summary>
+        /// <summary>The text before a base's name: EXTENDS or IMPLEMENTS (a keyword, not a comment's word) and the names listed before it (IMPLEMENTS I_A, I_X).</summary>
         private static readonly Regex s_base = new Regex(@"\b(?:EXTENDS|IMPLEMENTS)\s+(?:[\w.]+\s*,\s*)*$", RegexOptions.RightToLeft | RegexOptions.IgnoreCase);
 
         /// <summary>The stand-in compiler knows no inheritance between signatures: none are related.</summary>
@@ -191,7 +191,8 @@ namespace PELTELOR.ElreVia.LanguageModelUtilities
                 // base (EXTENDS, IMPLEMENTS) or called in a declaration (v : INT := F_Add(a := 1)) it is a use of the POU, as a call is.
                 string stPrevious = i > 0 ? tokens[i - 1].Value.ToUpperInvariant() : null;
                 bDeclaration |= stPrevious == "PROGRAM" || stPrevious == "FUNCTION" || stPrevious == "FUNCTION_BLOCK" || stPrevious == "METHOD" || stPrevious == "TYPE" || stPrevious == "INTERFACE";
-                AccessFlag access = bDeclaration || bWrite ? AccessFlag.Write : s_base.IsMatch(block.Text.Substring(0, tokens[i].Index)) || bInVar && (stPrevious == ":" || stPrevious == "OF" || stPrevious == "TO" || i + 1 < tokens.Count && tokens[i + 1].Value == "(") ? AccessFlag.Execute : AccessFlag.Read;
+                Match bases = s_base.Match(block.Text.Substring(0, tokens[i].Index));
+                AccessFlag access = bDeclaration || bWrite ? AccessFlag.Write : bases.Success && tokens.Any(t => t.Index == bases.Index) || bInVar && (stPrevious == ":" || stPrevious == "OF" || stPrevious == "TO" || i + 1 < tokens.Count && tokens[i + 1].Value == "(") ? AccessFlag.Execute : AccessFlag.Read;
                 int nLine = Array.FindLastIndex(block.PositionOffsets, n => n <= tokens[i].Index);
                 if (nLine < 0)
                     continue;
