@@ -249,7 +249,8 @@ namespace PELTELOR.ElreVia.LanguageModelUtilities
             CrossReferenceNode declaration = nodes.FirstOrDefault(n => n.IsDeclaration && string.Equals(n.Name, node.Name, StringComparison.OrdinalIgnoreCase)
                 && (stMethod == null && types.Contains(name(n.PositionGuid), StringComparer.OrdinalIgnoreCase) || string.Equals(name(n.PositionGuid), stMethod ?? node.Name, StringComparison.OrdinalIgnoreCase)
                     && types.Contains(name(SystemInstances.ObjectMgr.GetMetaObjectStub(nProjectHandle, n.PositionGuid).ParentObjectGuid), StringComparer.OrdinalIgnoreCase)));
-            return declaration != null ? declaration.PositionGuid : Guid.Empty;
+            // An action (fbm.Act(), no declaration of its name) is the object of its name below the type or a block it extends.
+            return declaration != null ? declaration.PositionGuid : stMethod == null && stType != null ? OwnMethod(nProjectHandle, context, context.GetSignature(stType) as ISignature2, node.Name) : Guid.Empty;
         }
 
         private static Guid DeclaringObject(int nProjectHandle, CrossReferenceNode node, List<CrossReferenceNode> nodes)
@@ -287,12 +288,12 @@ namespace PELTELOR.ElreVia.LanguageModelUtilities
             return global != null ? global.PositionGuid : Guid.Empty;
         }
 
-        /// <summary>The block's method of the name, else that of the nearest block that it extends (EXTENDS).</summary>
+        /// <summary>The block's method or action of the name, else that of the nearest block that it extends (EXTENDS).</summary>
         private static Guid OwnMethod(int nProjectHandle, IPreCompileContext context, ISignature2 block, string stName)
         {
             return new[] { block }.Concat(Bases(context, block)).Where(b => b != null && SystemInstances.ObjectMgr.ExistsObject(nProjectHandle, b.ObjectGuid))
                 .SelectMany(b => SystemInstances.ObjectMgr.GetMetaObjectStub(nProjectHandle, b.ObjectGuid).SubObjectGuids).FirstOrDefault(g => string.Equals(SystemInstances.ObjectMgr
-                .GetMetaObjectStub(nProjectHandle, g).Name, stName, StringComparison.OrdinalIgnoreCase) && SystemInstances.ObjectMgr.GetObjectToRead(nProjectHandle, g).Object is MethodObject.IMethodObject);
+                .GetMetaObjectStub(nProjectHandle, g).Name, stName, StringComparison.OrdinalIgnoreCase) && SystemInstances.ObjectMgr.GetObjectToRead(nProjectHandle, g).Object is var o && (o is MethodObject.IMethodObject || o is ActionObject.IActionObject));
         }
 
         /// <summary>An array's element type (afb[1]), a pointer's or reference's base (pp^); else the type.</summary>

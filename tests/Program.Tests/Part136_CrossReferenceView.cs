@@ -491,6 +491,30 @@ namespace Program.Tests
             Assert.Equal(new[] { "INTERFACE I_Z\n", "FUNCTION_BLOCK FB_I IMPLEMENTS I_A, I_Z\nVAR\nEND_VAR\n", "PROGRAM PLC_PRG\nVAR\n\tix : I_Z;\nEND_VAR\n" }, declarations());
         }
 
+        /// <summary>The rename of an action's object renames its calls through an instance and by its name alone in its block, not those of
+        /// another block's action of the same name, in one undo step (they kept Act).</summary>
+        [Fact]
+        public void RenameOfAnActionsObjectRenamesItsCalls()
+        {
+            int h = _project.Project.Handle;
+            IObjectFactory actionFactory = (IObjectFactory)PELTELOR.ElreVia.Core.Components.ComponentManager.Singleton.CreateInstance(new Guid("{3B8E4F27-6A1D-4C59-B0E2-7D5F9A13C846}"));
+            Guid fbN = _project.AddPou("FB_N", "FUNCTION_BLOCK FB_N\nVAR\nEND_VAR\n");
+            SystemInstances.ObjectMgr.AddObject(h, fbN, Guid.NewGuid(), actionFactory.Create(), "Act", -1);
+            Guid act = SystemInstances.ObjectMgr.AddObject(h, _fb, Guid.NewGuid(), actionFactory.Create(), "Act", -1);
+            Guid prg = _project.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\n\tfb1 : FB;\n\tfbn : FB_N;\nEND_VAR\n");
+            foreach (Guid guid in new[] { prg, _fb })
+            {
+                IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(h, guid);
+                ((ISTImplementationObject)((IPOUObject)mo.Object).Implementation).TextDocument.Text = guid == prg ? "fb1.Act(); fbn.Act();" : "Act();";
+                SystemInstances.ObjectMgr.SetObject(mo, true, null);
+            }
+            Func<string[]> bodies = () => new[] { prg, _fb }.Select(g => ((ISTImplementationObject)((IPOUObject)_project.Read(g).Object).Implementation).TextDocument.Text).ToArray();
+            SystemInstances.ObjectMgr.RenameObject(h, act, "Act2");
+            Assert.Equal(new[] { "fb1.Act2(); fbn.Act();", "Act2();" }, bodies());
+            SystemInstances.ObjectMgr.GetUndoManager(h).Undo();
+            Assert.Equal(new[] { "fb1.Act(); fbn.Act();", "Act();" }, bodies());
+        }
+
         [Fact]
         public void RenameChosenInAPouRenamesItsVariableOnly_AndRefusesANameThatIsNoIdentifier()
         {
