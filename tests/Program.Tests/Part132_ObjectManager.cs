@@ -160,6 +160,30 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void APasteThatEachObjectRefusesLeavesTheUndoStepsAsTheyWere()
+        {
+            // Devices tree: GVL_X copied, a DUT renamed, Paste on the DUT (which takes no GVL): the first Undo takes back the rename.
+            using (LanguageObjectProject p = new LanguageObjectProject())
+            {
+                int h = p.Project.Handle;
+                IObjectFactory factory = (IObjectFactory)ComponentManager.Singleton.CreateInstance(new Guid("{5B8AA524-6574-48c0-B33E-215C0DABB02D}"));
+                Guid gvl = ObjectMgr.AddObject(h, p.Application, Guid.NewGuid(), factory.Create(new string[0]), "GVL_X", -1);
+                Guid dut = p.Add(new Guid("{661FEE33-9787-4975-9672-A21A5E4D3FB2}"), p.Application, "T_Arr", "TYPE T_Arr : ARRAY[0..2] OF WORD; END_TYPE\n");
+                IStructuredView sv = ObjectMgr.GetStructuredView(h, new Guid("{D9B2B2CC-EA99-4c3b-AA42-1E5C49E65B84}"));
+                using (MemoryStream stream = new MemoryStream())
+                {
+                    sv.CopyToStream(new[] { sv.GetNode(gvl) }, stream, true);
+                    ObjectMgr.RenameObject(h, dut, "T_A");
+                    stream.Position = 0;
+                    sv.PasteFromStream(sv.GetNode(dut), stream, null, null);
+                }
+                Assert.Empty(ObjectMgr.GetMetaObjectStub(h, dut).SubObjectGuids);
+                ObjectMgr.GetUndoManager(h).Undo();
+                Assert.Equal("T_Arr", ObjectMgr.GetMetaObjectStub(h, dut).Name);
+            }
+        }
+
+        [Fact]
         public void SavedProjectOpensAgainWithTheObjectsAndTheirFields()
         {
             IProject project = SystemInstances.Engine.Projects.CreateProject(_stFolder, "RoundTrip", ProjectAttributes.Primary);

@@ -695,6 +695,7 @@ namespace PELTELOR.ElreVia.ObjectManager
             // add to structured view
             bool bPasteFinished = false;
             IUndoManager undoMgr = ObjectMgr.GetUndoManager(this._nProjectHandle);
+            int nModCount = ObjectMgr.GetProject(this._nProjectHandle).GetModCount();
             try
             {
                 undoMgr.BeginCompoundAction(string.Empty);
@@ -704,10 +705,11 @@ namespace PELTELOR.ElreVia.ObjectManager
             finally
             {
                 // The compound action is closed before Undo so that Undo reverts the whole group.
-                // A paste that throws is rolled back, and the exception still propagates.
+                // A paste that throws is rolled back, and the exception still propagates; so is one that changed
+                // nothing (each object refused where it goes), which then leaves no step for the next Undo to take back.
                 undoMgr.EndCompoundAction();
 
-                if (!bPasteFinished)
+                if (!bPasteFinished || ObjectMgr.GetProject(this._nProjectHandle).GetModCount() == nModCount)
                     undoMgr.Undo();
             }
         }
