@@ -45,21 +45,28 @@ namespace PELTELOR.ElreVia.Refactoring
         /// A step of the project's undo manager, which the rename back takes back.</summary>
         public int Rename(int nProjectHandle, string stOldName, string stNewName, Guid chosenIn, long nPosition = -1)
         {
-            int nChanged = RenameUses(nProjectHandle, stOldName, stNewName, chosenIn, nPosition);
+            RenameAction action = new RenameAction(this, nProjectHandle, stOldName, stNewName);
+            int nChanged = RenameUses(nProjectHandle, action.Operation, chosenIn, nPosition, ref action.Declaring);
             if (nChanged > 0)
-                SystemInstances.ObjectMgr.GetUndoManager(nProjectHandle).AddAction(new RenameAction(this, nProjectHandle, stOldName, stNewName, chosenIn, nPosition));
+                SystemInstances.ObjectMgr.GetUndoManager(nProjectHandle).AddAction(action);
             return nChanged;
         }
 
-        private int RenameUses(int nProjectHandle, string stOldName, string stNewName, Guid chosenIn, long nPosition)
+        /// <summary>declaring: the object that declares the name renamed (Undo and Redo give the one the rename took), null: the one
+        /// at the position, or every one where the name is chosen in no object.</summary>
+        private int RenameUses(int nProjectHandle, RenameVariableOperation operation, Guid chosenIn, long nPosition, ref Guid? declaring)
         {
+            string stOldName = operation.OldName, stNewName = operation.NewName;
             CrossReferenceService crossRefs = new CrossReferenceService();
             IList<ICrossReferenceNode> nodes = crossRefs.Collect(nProjectHandle, SystemInstances.ObjectMgr.GetAllObjects(nProjectHandle),
                 st => string.Equals(st, stOldName, StringComparison.OrdinalIgnoreCase), CrossRefSearchType.AllReferences);
-            ICrossReferenceNode chosen = nodes.FirstOrDefault(n => n.PositionGuid == chosenIn && n.AccessInfo.Position.PositionCombination == nPosition)
-                ?? nodes.FirstOrDefault(n => n.PositionGuid == chosenIn);
-            if (chosen != null)
-                nodes = nodes.Where(n => n.ObjectGuid == chosen.ObjectGuid).ToList();
+            ICrossReferenceNode chosen = nodes.FirstOrDefault(n => n.PositionGuid == chosenIn && (nPosition < 0 || n.AccessInfo.Position.PositionCombination == nPosition));
+            // A word at the position that is no use of a name (the T of T#1S, a word in a comment or a string) is no name to rename.
+            if (chosen == null && nPosition >= 0)
+                throw new ArgumentException(string.Format("'{0}' is no declared identifier.", stOldName));
+            Guid? declaringObject = declaring = chosen != null ? chosen.ObjectGuid : declaring;
+            if (declaringObject != null)
+                nodes = nodes.Where(n => n.ObjectGuid == declaringObject).ToList();
             // A keyword or a word that nothing declares is no name to rename.
             if (!nodes.Any(n => n.IsDeclaration))
                 throw new ArgumentException(string.Format("'{0}' is no declared identifier.", stOldName));
@@ -75,7 +82,6 @@ namespace PELTELOR.ElreVia.Refactoring
                 SystemInstances.ObjectMgr.RenameObject(nProjectHandle, pou.PositionGuid, stNewName);
                 return 0;
             }
-            RenameVariableOperation operation = new RenameVariableOperation(stOldName, stNewName);
             RefactoringExecutionPerformerEventArgs args = new RefactoringExecutionPerformerEventArgs(new RenameRefactoring.MultiRefactoringOperation(operation));
             int nChanged = 0;
             foreach (IGrouping<Guid, ICrossReferenceNode> group in nodes.GroupBy(n => n.PositionGuid))
@@ -92,7 +98,7 @@ namespace PELTELOR.ElreVia.Refactoring
                 {
                     // From the last place back, so that the places before keep their offsets.
                     foreach (ICrossReferenceNode node in group.OrderByDescending(n => n.Position).ThenByDescending(n => n.PositionOffset))
-                        ((IFindReplace)mo.Object).Replace(node.AccessInfo.Position.PositionCombination, node.Length, stNewName);
+                        ((IFindReplace)mo.Object).Replace(node.AccessInfo.Position.PositionCombination, node.Length, operation.Write(node));
                     bChanged = true;
                 }
                 else
@@ -129,7 +135,7 @@ namespace PELTELOR.ElreVia.Refactoring
                     || !string.Equals(textDocument.GetText(nOffset, stOldName.Length), stOldName, StringComparison.OrdinalIgnoreCase))
                     continue;
                 textDocument.Remove(nOffset, stOldName.Length);
-                textDocument.Insert(nOffset, stNewName);
+                textDocument.Insert(nOffset, collection.Operation is RenameVariableOperation ? ((RenameVariableOperation)collection.Operation).Write(node) : stNewName);
                 bChanged = true;
             }
             return bChanged;
@@ -189,38 +195,36 @@ namespace PELTELOR.ElreVia.Refactoring
             return stOldName != null;
         }
 
-        /// <summary>A rename as a step of the project's undo manager: Undo renames back (the objects' clones share their texts).</summary>
+        /// <summary>A rename as a step of the project's undo manager: Undo renames back, each use to its own spelling (the objects' clones share their texts).</summary>
         private class RenameAction : IUndoableAction
         {
             private readonly RefactoringService _service;
             private readonly int _nProjectHandle;
-            private readonly RenameVariableOperation _operation;
-            private readonly Guid _chosenIn;
-            private readonly long _nPosition;
+            public RenameVariableOperation Operation;
+            public Guid? Declaring;
 
-            public RenameAction(RefactoringService service, int nProjectHandle, string stOldName, string stNewName, Guid chosenIn, long nPosition)
+            public RenameAction(RefactoringService service, int nProjectHandle, string stOldName, string stNewName)
             {
                 _service = service;
                 _nProjectHandle = nProjectHandle;
-                _operation = new RenameVariableOperation(stOldName, stNewName);
-                _chosenIn = chosenIn;
-                _nPosition = nPosition;
+                Operation = new RenameVariableOperation(stOldName, stNewName);
             }
 
             public string Description
             {
-                get { return _operation.Description; }
+                get { return Operation.Description; }
             }
 
             public object Undo()
             {
-                _service.RenameUses(_nProjectHandle, _operation.NewName, _operation.OldName, _chosenIn, _nPosition);
+                _service.RenameUses(_nProjectHandle, new RenameVariableOperation(Operation.NewName, Operation.OldName) { Spellings = Operation.Written }, Guid.Empty, -1, ref Declaring);
                 return null;
             }
 
             public object Redo()
             {
-                _service.RenameUses(_nProjectHandle, _operation.OldName, _operation.NewName, _chosenIn, _nPosition);
+                Operation = new RenameVariableOperation(Operation.OldName, Operation.NewName);
+                _service.RenameUses(_nProjectHandle, Operation, Guid.Empty, -1, ref Declaring);
                 return null;
             }
 
@@ -247,6 +251,23 @@ namespace PELTELOR.ElreVia.Refactoring
             public string OldName { get; private set; }
 
             public string NewName { get; private set; }
+
+            /// <summary>Of a rename back: each use's spelling before the rename, at its place after it (object, line, offset).</summary>
+            public List<Tuple<Guid, long, int, string>> Spellings { get; set; }
+
+            /// <summary>The uses written, each with its spelling before, at its place after the writing.</summary>
+            public List<Tuple<Guid, long, int, string>> Written = new List<Tuple<Guid, long, int, string>>();
+
+            /// <summary>The name written at the use (its own spelling where a rename is taken back), kept with the use's spelling; the uses
+            /// after it on its line, written before it (from the last one back), move by the difference in length.</summary>
+            internal string Write(ICrossReferenceNode node)
+            {
+                Tuple<Guid, long, int, string> spelling = Spellings == null ? null : Spellings.FirstOrDefault(w => w.Item1 == node.PositionGuid && w.Item2 == node.Position && w.Item3 == node.PositionOffset);
+                string stName = spelling != null ? spelling.Item4 : NewName;
+                Written = Written.Select(w => w.Item1 == node.PositionGuid && w.Item2 == node.Position && w.Item3 > node.PositionOffset ? Tuple.Create(w.Item1, w.Item2, w.Item3 + stName.Length - node.Length, w.Item4) : w).ToList();
+                Written.Add(Tuple.Create(node.PositionGuid, node.Position, (int)node.PositionOffset, node.Name));
+                return stName;
+            }
         }
 
         private class RenamePropertyOperation : IRefactoringRenamePropertyOperation

@@ -372,6 +372,52 @@ namespace Program.Tests
             Assert.Contains("\taX : INT;", ((ITextVarDeclObject)((IPOUObject)_project.Read(add).Object).Interface).TextDocument.Text);
         }
 
+        /// <summary>Rename with the caret on the T of T#1S500MS (no name) is refused and changes nothing (it renamed the variable t), and
+        /// Undo of a rename chosen at a use written T gives each use its own spelling back (all read T, also t's declaration).</summary>
+        [Fact]
+        public void RenameAtALiteralIsRefused_AndUndoGivesEachUseItsOwnSpelling()
+        {
+            Guid prg = _project.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\n\tt : TIME;\nEND_VAR\n");
+            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_project.Project.Handle, prg);
+            ((ISTImplementationObject)((IPOUObject)mo.Object).Implementation).TextDocument.Text = "T := T + T#1S500MS;";
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+            _frame.ActiveView = _frame.OpenEditorView(SystemInstances.ObjectMgr.GetMetaObjectStub(_project.Project.Handle, prg), Guid.Empty, null);
+            ICommand rename = SystemInstances.Engine.CommandManager.GetCommand(RenameCommand);
+            Func<int, string[]> renameAt = nCaret =>
+            {
+                Editor("T := ").CaretPosition = nCaret;
+                using (Timer timer = new Timer { Interval = 100 })
+                {
+                    timer.Tick += (s, e) =>
+                    {
+                        Form dialog = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal);
+                        if (dialog == null)
+                            return;
+                        timer.Stop();
+                        dialog.Controls["_newNameTextBox"].Text = "tt";
+                        dialog.Controls.OfType<Button>().Single(b => b.Text == "OK").PerformClick();
+                    };
+                    timer.Start();
+                    return rename.CreateBatchArguments();
+                }
+            };
+            Func<string> texts = () => ((ITextVarDeclObject)((IPOUObject)_project.Read(prg).Object).Interface).TextDocument.Text + ((ISTImplementationObject)((IPOUObject)_project.Read(prg).Object).Implementation).TextDocument.Text;
+            string stBefore = texts();
+            string[] arguments = renameAt("T := T + T".Length);
+            Assert.Throws<ArgumentException>(() => rename.ExecuteBatch(arguments));
+            Assert.Equal(stBefore, texts());
+            rename.ExecuteBatch(renameAt("T := T".Length));
+            string stRenamed = "PROGRAM PLC_PRG\nVAR\n\ttt : TIME;\nEND_VAR\ntt := tt + T#1S500MS;";
+            Assert.Equal(stRenamed, texts());
+            IUndoManager undo = SystemInstances.ObjectMgr.GetUndoManager(_project.Project.Handle);
+            undo.Undo();
+            Assert.Equal(stBefore, texts());
+            undo.Redo();
+            Assert.Equal(stRenamed, texts());
+            undo.Undo();
+            Assert.Equal(stBefore, texts());
+        }
+
         /// <summary>Rename of a global variable chosen in its list: also its uses after the list's name and in an action.</summary>
         [Fact]
         public void RenameChosenInAGvlRenamesItsQualifiedUsesAndThoseInAnAction_AndBuildFindsThem()
