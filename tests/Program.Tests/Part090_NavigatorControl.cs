@@ -114,6 +114,42 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void ACopyDroppedWhereNothingTakesItIsRefused()
+        {
+            // Ctrl+drag of GVL_X onto a DUT (which takes no GVL): nothing is pasted, so the drop is refused (beep), and the
+            // navigator rolls it back, leaving no step for the next Undo to take back as nothing.
+            Guid plc;
+            INavigatorControl navigator = ShowDevices(out plc);
+            Guid application = SystemInstances.ObjectMgr.GetAllObjects(_project.Handle, "Application").Single();
+            IObjectFactory gvlFactory = (IObjectFactory)ComponentManager.Singleton.CreateInstance(new Guid("{5B8AA524-6574-48c0-B33E-215C0DABB02D}"));
+            Guid gvl = SystemInstances.ObjectMgr.AddObject(_project.Handle, application, Guid.NewGuid(), gvlFactory.Create(new string[0]), "GVL_X", -1);
+            IObjectFactory2 dutFactory = (IObjectFactory2)ComponentManager.Singleton.CreateInstance(new Guid("{661FEE33-9787-4975-9672-A21A5E4D3FB2}"));
+            Guid dut = SystemInstances.ObjectMgr.AddObject(_project.Handle, application, Guid.NewGuid(), dutFactory.Create(new[] { "TYPE T_Arr : ARRAY[0..2] OF WORD; END_TYPE\n" }), "T_Arr", -1);
+            Application.DoEvents();
+            PELTELOR.ElreVia.NavigatorControl.TreeTableModel model = (PELTELOR.ElreVia.NavigatorControl.TreeTableModel)navigator.GetType().GetField("_model", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(navigator);
+            bool bDragDropOk;
+            model.DragDrop(model.GetObjectNode(dut), model.NodesDrag(new[] { model.GetObjectNode(gvl) }), false, out bDragDropOk);
+            Assert.Empty(SystemInstances.ObjectMgr.GetMetaObjectStub(_project.Handle, dut).SubObjectGuids);
+            Assert.False(bDragDropOk);
+        }
+
+        [Fact]
+        public void ADragOfNoObjectLeavesTheUndoStepsAsTheyWere()
+        {
+            // A drag that starts with nothing selected (Ctrl+press on the only selected row) drags nothing: the next Undo takes
+            // back the rename before it (it took back nothing).
+            Guid library = AddFolder("Library");
+            Guid program = AddObject(library, "Program");
+            INavigatorControl navigator = ShowNavigator();
+            SystemInstances.ObjectMgr.RenameObject(_project.Handle, program, "Renamed");
+            navigator.SelectedSVNodes = new ISVNode[0];
+            navigator.GetType().GetMethod("OnTreeTableViewNodeDrag", BindingFlags.Instance | BindingFlags.NonPublic)
+                .Invoke(navigator, new object[] { null, new TreeTableViewDragEventArgs(new TreeTableViewNode[0], MouseButtons.Left) });
+            SystemInstances.ObjectMgr.GetUndoManager(_project.Handle).Undo();
+            Assert.Equal("Program", SystemInstances.ObjectMgr.GetMetaObjectStub(_project.Handle, program).Name);
+        }
+
+        [Fact]
         public void DoubleClickOnOneFolderOpensOrClosesItInsteadOfPerformingTheAction()
         {
             Guid library = AddFolder("Library");

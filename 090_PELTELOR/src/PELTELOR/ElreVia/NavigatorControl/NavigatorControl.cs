@@ -1449,8 +1449,7 @@ namespace PELTELOR.ElreVia.NavigatorControl
 				return;
 
 			// The undo step is set only after DoDragDrop returns. An early return, such as for an
-			// unknown object, still ends the compound action in finally, but nothing is undone.
-			bool bCompoundActionStarted = false;
+			// unknown object or no object dragged, still ends the compound action in finally and rolls it back.
 			bool bDataTransferredSuccessfully = false;
 			int objCount = SystemInstances.ObjectMgr.GetObjectCount(nProjectHandle);
 			// Expansion and selection are saved before the drag so a rolled-back drag can bring
@@ -1477,7 +1476,6 @@ namespace PELTELOR.ElreVia.NavigatorControl
 					// OnTreeTableViewDragDrop forces the effect to None on failure, which triggers
 					// the rollback below.
 					DragDropEffects dde = _treeTableView.DoDragDrop(dataObject, DragDropEffects.Copy | DragDropEffects.Move);
-					bCompoundActionStarted = true;
 					bDataTransferredSuccessfully = (dde != DragDropEffects.None); // all the rest is not allowed to throw anyway. not sure
 
 					int objCount2 = SystemInstances.ObjectMgr.GetObjectCount(nProjectHandle); // paranoic#5: just to provoke an exception if informations are out of date
@@ -1493,7 +1491,7 @@ namespace PELTELOR.ElreVia.NavigatorControl
 			finally
 			{
 				SystemInstances.ObjectMgr.GetUndoManager(nProjectHandle).EndCompoundAction();
-				if (bCompoundActionStarted && !bDataTransferredSuccessfully)
+				if (!bDataTransferredSuccessfully)
 				{
 					try
 					{

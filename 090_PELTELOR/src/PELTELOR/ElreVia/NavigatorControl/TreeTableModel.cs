@@ -623,13 +623,16 @@ namespace PELTELOR.ElreVia.NavigatorControl
 				bDragDropOk = true;
 				return dragData.ObjectGuids;
 			}
+			DateTime lastChange;
 			using (MemoryStream stream = new MemoryStream())
 			{
 				sv.CopyToStream(svNodes, stream, true);
 				stream.Position = 0;
+				lastChange = SystemInstances.ObjectMgr.GetLastChange(GetEffectiveProjectHandle());
 				sv.PasteFromStream(destNode, stream, null, null);
 			}
-			bDragDropOk = true;
+			// A copy that every object refuses where it goes changes nothing: the drop is refused (and rolled back).
+			bDragDropOk = SystemInstances.ObjectMgr.GetLastChange(GetEffectiveProjectHandle()) != lastChange;
 			return null;
 		}
 		#endregion Clipboard and drag and drop
