@@ -172,8 +172,8 @@ namespace PELTELOR.ElreVia.LanguageModelUtilities
                     bAfterColon = false;
                 else if (st == "(")
                 {
-                    // The called name with the path before its '.' (fbm.Meth, GVL.gfb, afbm[1].Meth); an initialiser's brackets (fbi : FB_T := (PT := 4)) are its type's.
-                    calls.Add(i > 0 && (char.IsLetter(tokens[i - 1].Value[0]) || tokens[i - 1].Value[0] == '_') ? s_path.Match(block.Text.Substring(0, tokens[i - 1].Index + tokens[i - 1].Length)).Value
+                    // The called name with the path before its '.' and its '^' (fbm.Meth, GVL.gfb, afbm[1].Meth, SUPER^); an initialiser's brackets (fbi : FB_T := (PT := 4)) are its type's.
+                    calls.Add(i > 0 && (char.IsLetter(tokens[i - 1].Value[0]) || tokens[i - 1].Value[0] == '_') ? s_path.Match(block.Text.Substring(0, tokens[i].Index).TrimEnd()).Value
                         : bInVar && i > 1 && tokens[i - 1].Value == ":=" ? tokens[i - 2].Value : null);
                 }
                 else if (st == ")" && calls.Count > 0)

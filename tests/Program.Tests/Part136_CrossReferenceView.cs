@@ -319,7 +319,7 @@ namespace Program.Tests
         }
 
         /// <summary>Rename of FB_T's input PT renames it in the calls of an array's element and of a global instance, also after
-        /// the list's name, and in an initialiser (all kept PT).</summary>
+        /// the list's name, in an initialiser and in the base's body call of a block extending FB_T (SUPER^(PT := 3)) (all kept PT).</summary>
         [Fact]
         public void RenameOfAnInputRenamesItInCallsOfAnArraysElementAndOfAGlobalInstance_AndInAnInitialiser()
         {
@@ -333,7 +333,12 @@ namespace Program.Tests
             mo = SystemInstances.ObjectMgr.GetObjectToModify(_project.Project.Handle, prg);
             ((ISTImplementationObject)((IPOUObject)mo.Object).Implementation).TextDocument.Text = "fb(PT := 10); afb[1](PT := 6); gfb(PT := 5); GVL.gfb(PT := 7);";
             SystemInstances.ObjectMgr.SetObject(mo, true, null);
+            Guid fbD = _project.AddPou("FB_D", "FUNCTION_BLOCK FB_D EXTENDS FB_T\nVAR\nEND_VAR\n");
+            mo = SystemInstances.ObjectMgr.GetObjectToModify(_project.Project.Handle, fbD);
+            ((ISTImplementationObject)((IPOUObject)mo.Object).Implementation).TextDocument.Text = "SUPER^(PT := 3);";
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
             SystemInstances.Engine.CommandManager.GetCommand(RenameCommand).ExecuteBatch(new[] { "PT", "Preset", fbT.ToString() });
+            Assert.Equal("SUPER^(Preset := 3);", ((ISTImplementationObject)((IPOUObject)_project.Read(fbD).Object).Implementation).TextDocument.Text);
             IPOUObject pou = (IPOUObject)_project.Read(prg).Object;
             Assert.Equal("fb(Preset := 10); afb[1](Preset := 6); gfb(Preset := 5); GVL.gfb(Preset := 7);", ((ISTImplementationObject)pou.Implementation).TextDocument.Text);
             Assert.Contains("\tfbi : FB_T := (Preset := 4);", ((ITextVarDeclObject)pou.Interface).TextDocument.Text);
