@@ -67,19 +67,20 @@ namespace PELTELOR.ElreVia.Refactoring
             Guid? declaringObject = declaring = chosen != null ? chosen.ObjectGuid : declaring;
             if (declaringObject != null)
                 nodes = nodes.Where(n => n.ObjectGuid == declaringObject).ToList();
-            // A keyword or a word that nothing declares is no name to rename.
-            if (!nodes.Any(n => n.IsDeclaration))
+            // A keyword or a word that nothing declares is no name to rename; an action is declared by its object alone (its call, fb1.Act(), means it).
+            Guid action = chosen != null && chosen.ObjectGuid != Guid.Empty && SystemInstances.ObjectMgr.GetObjectToRead(nProjectHandle, chosen.ObjectGuid).Object is ActionObject.IActionObject ? chosen.ObjectGuid : Guid.Empty;
+            if (!nodes.Any(n => n.IsDeclaration) && action == Guid.Empty)
                 throw new ArgumentException(string.Format("'{0}' is no declared identifier.", stOldName));
             // A name that the declaring object declares already would make two variables one (and Undo both the old one).
             if (crossRefs.Collect(nProjectHandle, SystemInstances.ObjectMgr.GetAllObjects(nProjectHandle), st => string.Equals(st, stNewName, StringComparison.OrdinalIgnoreCase),
                 CrossRefSearchType.AllReferences).Any(n => n.IsDeclaration && nodes.Any(o => o.IsDeclaration && o.ObjectGuid == n.ObjectGuid)))
                 throw new ArgumentException(string.Format("'{0}' is declared there already.", stNewName));
-            // A POU's (a method's, a DUT's) name is renamed with the object, whose rename renames its uses (a step of its own, as in the tree).
+            // A POU's (a method's, an action's, a DUT's) name is renamed with the object, whose rename renames its uses (a step of its own, as in the tree).
             ICrossReferenceNode pou = nodes.FirstOrDefault(n => n.IsDeclaration && RenameRefactoring.DeclaresItsName(SystemInstances.ObjectMgr.GetObjectToRead(nProjectHandle, n.PositionGuid).Object)
                 && string.Equals(SystemInstances.ObjectMgr.GetMetaObjectStub(nProjectHandle, n.PositionGuid).Name, stOldName, StringComparison.OrdinalIgnoreCase));
-            if (pou != null)
+            if (pou != null || action != Guid.Empty)
             {
-                SystemInstances.ObjectMgr.RenameObject(nProjectHandle, pou.PositionGuid, stNewName);
+                SystemInstances.ObjectMgr.RenameObject(nProjectHandle, pou != null ? pou.PositionGuid : action, stNewName);
                 return 0;
             }
             RefactoringExecutionPerformerEventArgs args = new RefactoringExecutionPerformerEventArgs(new RenameRefactoring.MultiRefactoringOperation(operation));

@@ -542,8 +542,8 @@ namespace Program.Tests
             Assert.Equal(new[] { "INTERFACE I_Z\n", "FUNCTION_BLOCK FB_I IMPLEMENTS I_A, I_Z\nVAR\nEND_VAR\n", "PROGRAM PLC_PRG\nVAR\n\tix : I_Z;\nEND_VAR\n" }, declarations());
         }
 
-        /// <summary>The rename of an action's object renames its calls through an instance and by its name alone in its block, not those of
-        /// another block's action of the same name, in one undo step (they kept Act).</summary>
+        /// <summary>The rename of an action's object, and Rename at its call, rename its calls through an instance and by its name alone in its block, not those of
+        /// another block's action of the same name, in one undo step (they kept Act; Rename at fb1.Act said "'Act' is no declared identifier.").</summary>
         [Fact]
         public void RenameOfAnActionsObjectRenamesItsCalls()
         {
@@ -564,6 +564,8 @@ namespace Program.Tests
             Assert.Equal(new[] { "fb1.Act2(); fbn.Act();", "Act2();" }, bodies());
             SystemInstances.ObjectMgr.GetUndoManager(h).Undo();
             Assert.Equal(new[] { "fb1.Act(); fbn.Act();", "Act();" }, bodies());
+            SystemInstances.Engine.CommandManager.GetCommand(RenameCommand).ExecuteBatch(new[] { "Act", "Act3", prg.ToString() });
+            Assert.Equal(new[] { "Act3", "fb1.Act3(); fbn.Act();", "Act3();" }, new[] { SystemInstances.ObjectMgr.GetMetaObjectStub(h, act).Name }.Concat(bodies()));
         }
 
         [Fact]
