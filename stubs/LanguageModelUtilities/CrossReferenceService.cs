@@ -187,10 +187,10 @@ namespace PELTELOR.ElreVia.LanguageModelUtilities
                     continue;
                 bool bDeclaration = bInVar && !bAfterColon;
                 bool bWrite = bDeclaration || ((!bInVar || calls.Count > 0) && i + 1 < tokens.Count && tokens[i + 1].Value == ":=");
-                // A POU's, a method's, a DUT's or an interface's name after its keyword is its declaration; as a type (fb : FB_T, ARRAY[1..2] OF FB_T), a
+                // A POU's, a method's, a property's, a DUT's or an interface's name after its keyword is its declaration; as a type (fb : FB_T, ARRAY[1..2] OF FB_T), a
                 // base (EXTENDS, IMPLEMENTS) or called in a declaration (v : INT := F_Add(a := 1)) it is a use of the POU, as a call is.
                 string stPrevious = i > 0 ? tokens[i - 1].Value.ToUpperInvariant() : null;
-                bDeclaration |= stPrevious == "PROGRAM" || stPrevious == "FUNCTION" || stPrevious == "FUNCTION_BLOCK" || stPrevious == "METHOD" || stPrevious == "TYPE" || stPrevious == "INTERFACE";
+                bDeclaration |= stPrevious == "PROGRAM" || stPrevious == "FUNCTION" || stPrevious == "FUNCTION_BLOCK" || stPrevious == "METHOD" || stPrevious == "PROPERTY" || stPrevious == "TYPE" || stPrevious == "INTERFACE";
                 Match bases = s_base.Match(block.Text.Substring(0, tokens[i].Index));
                 AccessFlag access = bDeclaration || bWrite ? AccessFlag.Write : bases.Success && tokens.Any(t => t.Index == bases.Index) || bInVar && (stPrevious == ":" || stPrevious == "OF" || stPrevious == "TO" || i + 1 < tokens.Count && tokens[i + 1].Value == "(") ? AccessFlag.Execute : AccessFlag.Read;
                 int nLine = Array.FindLastIndex(block.PositionOffsets, n => n <= tokens[i].Index);

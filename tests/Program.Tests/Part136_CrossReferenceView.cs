@@ -568,6 +568,28 @@ namespace Program.Tests
             Assert.Equal(new[] { "Act3", "fb1.Act3(); fbn.Act();", "Act3();" }, new[] { SystemInstances.ObjectMgr.GetMetaObjectStub(h, act).Name }.Concat(bodies()));
         }
 
+        /// <summary>The rename of a property's object (as the tree and a script do it) and Rename at its use rename its PROPERTY line and its uses through an
+        /// instance, not another block's property of the same name, in one undo step (they kept Prop).</summary>
+        [Fact]
+        public void RenameOfAPropertysObjectRenamesItsDeclarationAndUses()
+        {
+            int h = _project.Project.Handle;
+            Guid prop = _project.Add(PropertyFactory, _fb, "Prop", Guid.Empty.ToString(), "PROPERTY Prop : INT", LanguageObjectProject.StFactory.ToString());
+            _project.Add(PropertyFactory, _project.AddPou("FB_N", "FUNCTION_BLOCK FB_N\nVAR\nEND_VAR\n"), "Prop", Guid.Empty.ToString(), "PROPERTY Prop : INT", LanguageObjectProject.StFactory.ToString());
+            Guid prg = _project.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\n\tfby : FB;\n\tfbn : FB_N;\n\tx : INT;\nEND_VAR\n");
+            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(h, prg);
+            ((ISTImplementationObject)((IPOUObject)mo.Object).Implementation).TextDocument.Text = "x := fby.Prop; fby.Prop := 2; fbn.Prop := x;";
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+            Func<string[]> texts = () => new[] { SystemInstances.ObjectMgr.GetMetaObjectStub(h, prop).Name, ((ITextVarDeclObject)((PELTELOR.ElreVia.PropertyObject.IPropertyObject)_project.Read(prop).Object).Interface).TextDocument.Text,
+                ((ISTImplementationObject)((IPOUObject)_project.Read(prg).Object).Implementation).TextDocument.Text };
+            SystemInstances.ObjectMgr.RenameObject(h, prop, "Prop2");
+            Assert.Equal(new[] { "Prop2", "PROPERTY Prop2 : INT", "x := fby.Prop2; fby.Prop2 := 2; fbn.Prop := x;" }, texts());
+            SystemInstances.ObjectMgr.GetUndoManager(h).Undo();
+            Assert.Equal(new[] { "Prop", "PROPERTY Prop : INT", "x := fby.Prop; fby.Prop := 2; fbn.Prop := x;" }, texts());
+            SystemInstances.Engine.CommandManager.GetCommand(RenameCommand).ExecuteBatch(new[] { "Prop", "Prop3", prg.ToString() });
+            Assert.Equal(new[] { "Prop3", "PROPERTY Prop3 : INT", "x := fby.Prop3; fby.Prop3 := 2; fbn.Prop := x;" }, texts());
+        }
+
         [Fact]
         public void RenameChosenInAPouRenamesItsVariableOnly_AndRefusesANameThatIsNoIdentifier()
         {
