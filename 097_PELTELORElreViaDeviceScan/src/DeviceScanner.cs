@@ -1337,6 +1337,7 @@ namespace PELTELOR.ElreVia.DeviceScan
                         bool bResult = false;
 
 						IUndoManager undoMgr = SystemInstances.ObjectMgr.GetUndoManager(stub.ProjectHandle);
+						DateTime lastChange = SystemInstances.ObjectMgr.GetLastChange(stub.ProjectHandle);
 						IProgressCallback callback = null;
 						try
 						{
@@ -1437,8 +1438,9 @@ namespace PELTELOR.ElreVia.DeviceScan
 							undoMgr.EndCompoundAction();
 							// Any failure reported by AddDevices, and any exception thrown out of
 							// it, undoes the whole compound action, so the changes recorded during
-							// the scan are rolled back together.
-							if (!bResult)
+							// the scan are rolled back together; so is a scan that changed nothing (each
+							// device skipped), which then leaves no empty step for the next Undo.
+							if (!bResult || SystemInstances.ObjectMgr.GetLastChange(stub.ProjectHandle) == lastChange)
 							{
 								undoMgr.Undo();
 							}

@@ -194,6 +194,46 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void ACopyOfDevicesWithoutDescriptionsLeavesTheUndoStepsAsTheyWere()
+        {
+            OnlineManager onlineMgr = (OnlineManager)SystemInstances.OnlineMgr;
+            IGatewayParams parameters = onlineMgr.CreateGatewayParams();
+            parameters[0] = "localhost";
+            IGateway gateway = onlineMgr.AddGateway("Part097 Local", onlineMgr.GetGatewayDrivers()[0].DriverGuid, parameters);
+            try
+            {
+                Guid plc = AddPlc();
+                IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_project.Handle, plc);
+                ((IDeviceObject)mo.Object).CommunicationSettings.Gateway = gateway.GatewayGuid;
+                ((IDeviceObject)mo.Object).CommunicationSettings.Address = gateway.Driver.CreateDeviceAddress("0001");
+                SystemInstances.ObjectMgr.SetObject(mo, true, null);
+                ((ICommandManager2)SystemInstances.Engine.CommandManager).ExecuteCommand(GUID_ADDDEVICE,
+                    _project.Handle.ToString(), Guid.Empty.ToString(), "-1", "4096", "1000 0001", "1.0.0.0", "PLC2");
+                Select(plc);
+
+                // OK once the scan has listed the device's four masters, none of whose descriptions is installed.
+                RunScanCommand(dialog =>
+                {
+                    ScanControl control = (ScanControl)dialog.Controls.Find("scanControl1", true).Single();
+                    System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew();
+                    while ((control.ScannedDevices == null || control.ScannedDevices.Count() < 4) && watch.ElapsedMilliseconds < 10000)
+                    {
+                        Application.DoEvents();
+                        System.Threading.Thread.Sleep(50);
+                    }
+                }, DialogResult.OK);
+                SystemInstances.ObjectMgr.GetUndoManager(_project.Handle).Undo();
+
+                // The scan added nothing, so Undo takes back the step before it.
+                Assert.Empty(SystemInstances.ObjectMgr.GetAllObjects(_project.Handle, "PLC2"));
+            }
+            finally
+            {
+                onlineMgr.RemoveGateway(gateway.GatewayGuid);
+            }
+        }
+
+        [Fact]
         public void ScanForDevicesIsOffForADeviceWhoseDescriptionDoesNotAllowIt()
         {
             Guid plc = AddPlc();
