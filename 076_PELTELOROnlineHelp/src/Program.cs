@@ -87,14 +87,28 @@ namespace PELTELOR.OnlineHelp
                 ((IPEndPoint)listener.LocalEndpoint).Port + Environment.NewLine + Process.GetCurrentProcess().Id + Environment.NewLine);
             Thread accept = new Thread(() =>
             {
-                while (true)
+                try
                 {
-                    TcpClient client = listener.AcceptTcpClient();
-                    Thread serve = new Thread(() => ServeClient(client)) { IsBackground = true };
-                    serve.Start();
+                    while (true)
+                    {
+                        TcpClient client = listener.AcceptTcpClient();
+                        Thread serve = new Thread(() => ServeClient(client)) { IsBackground = true };
+                        serve.Start();
+                    }
+                }
+                catch (SocketException)
+                {
+                    // The listener was stopped as the window closed (while the thread waited in accept).
+                }
+                catch (InvalidOperationException)
+                {
+                    // The listener was stopped as the window closed (before the thread's next accept).
                 }
             }) { IsBackground = true };
             accept.Start();
+            // Mono's end of the process can wait for ever for a thread that its abort missed in accept():
+            // the listener is closed with the window, which ends the thread first.
+            s_form.FormClosed += (s, e) => listener.Stop();
 
             System.Windows.Forms.Timer watch = new System.Windows.Forms.Timer { Interval = 1000 };
             watch.Tick += (s, e) =>
