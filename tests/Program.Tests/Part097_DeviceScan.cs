@@ -207,21 +207,26 @@ namespace Program.Tests
                 ((IDeviceObject)mo.Object).CommunicationSettings.Gateway = gateway.GatewayGuid;
                 ((IDeviceObject)mo.Object).CommunicationSettings.Address = gateway.Driver.CreateDeviceAddress("0001");
                 SystemInstances.ObjectMgr.SetObject(mo, true, null);
+                // OK once the scan has listed the device's four masters: the first copy adds those whose
+                // descriptions are installed (the earlier tests may have installed some), the second none.
+                Action scanAndCopy = () =>
+                {
+                    Select(plc);
+                    RunScanCommand(dialog =>
+                    {
+                        ScanControl control = (ScanControl)dialog.Controls.Find("scanControl1", true).Single();
+                        System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew();
+                        while ((control.ScannedDevices == null || control.ScannedDevices.Count() < 4) && watch.ElapsedMilliseconds < 10000)
+                        {
+                            Application.DoEvents();
+                            System.Threading.Thread.Sleep(50);
+                        }
+                    }, DialogResult.OK);
+                };
+                scanAndCopy();
                 ((ICommandManager2)SystemInstances.Engine.CommandManager).ExecuteCommand(GUID_ADDDEVICE,
                     _project.Handle.ToString(), Guid.Empty.ToString(), "-1", "4096", "1000 0001", "1.0.0.0", "PLC2");
-                Select(plc);
-
-                // OK once the scan has listed the device's four masters, none of whose descriptions is installed.
-                RunScanCommand(dialog =>
-                {
-                    ScanControl control = (ScanControl)dialog.Controls.Find("scanControl1", true).Single();
-                    System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew();
-                    while ((control.ScannedDevices == null || control.ScannedDevices.Count() < 4) && watch.ElapsedMilliseconds < 10000)
-                    {
-                        Application.DoEvents();
-                        System.Threading.Thread.Sleep(50);
-                    }
-                }, DialogResult.OK);
+                scanAndCopy();
                 SystemInstances.ObjectMgr.GetUndoManager(_project.Handle).Undo();
 
                 // The scan added nothing, so Undo takes back the step before it.
