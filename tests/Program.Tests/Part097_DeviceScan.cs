@@ -77,6 +77,8 @@ namespace Program.Tests
         /// given to inspect and then closed with the result (OK copies the scanned devices).</summary>
         private void RunScanCommand(Action<Form> inspectDialog, DialogResult result = DialogResult.Cancel)
         {
+            if (_frame != null)
+                _frame.Dispose();
             _frame = new MainFrame();
             SystemInstances.Engine.Frame = _frame;
             _frame.Show();
