@@ -184,7 +184,8 @@ namespace Program.Tests
             TreeTableViewNode row = Row(tree, pous[0]);
             Rectangle cell = row.GetBounds(0, CellBoundsPortion.Cell);
             Point inside = tree.PointToScreen(new Point(cell.X + 60, cell.Y + cell.Height / 2));
-            Point outside = tree.PointToScreen(new Point(-20, -20));
+            // Right of the tree: left of or above it can lie off the screen, where xdotool takes the coordinate for an option.
+            Point outside = tree.PointToScreen(new Point(tree.Width + 20, cell.Y + cell.Height / 2));
 
             Stopwatch watch = Stopwatch.StartNew();
             for (int i = 0; i < 3; i++)
