@@ -6,6 +6,7 @@ using System.Windows.Forms;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Commands;
 using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Device;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Online;
 using PELTELOR.ElreVia.Core.Views;
@@ -209,8 +210,16 @@ namespace Program.Tests
                 ((IDeviceObject)mo.Object).CommunicationSettings.Gateway = gateway.GatewayGuid;
                 ((IDeviceObject)mo.Object).CommunicationSettings.Address = gateway.Driver.CreateDeviceAddress("0001");
                 SystemInstances.ObjectMgr.SetObject(mo, true, null);
-                // OK once the scan has listed the device's four masters: the first copy adds those whose
-                // descriptions are installed (the earlier tests may have installed some), the second none.
+                // Three of the four masters' descriptions are installed, whatever the earlier tests left: the
+                // first copy adds those three at the scanned positions, the second copy none.
+                IDeviceRepository repository = (IDeviceRepository)SystemInstances.Get(typeof(IDeviceRepository).FullName);
+                foreach (string stFile in new[] { "TestEtherCATMaster157", "TestASiMaster", "TestPnController", "TestIOLinkMaster" })
+                {
+                    IDeviceIdentification id = repository.ImportDevice(Path.Combine(Platform.BinFolder, "Data", "Devices", stFile + ".devdesc.xml"), null);
+                    if (stFile == "TestIOLinkMaster")
+                        repository.RemoveDevice(id, null);
+                }
+                // OK once the scan has listed the device's four masters.
                 Action scanAndCopy = () =>
                 {
                     Select(plc);
