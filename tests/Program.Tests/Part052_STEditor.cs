@@ -252,6 +252,41 @@ namespace Program.Tests
             }
         }
 
+        /// <summary>An operator's call (MIN(x, 3), SEL, LIMIT, ADD) and an enumeration's value (E_Col#Red) have no value box online (they had
+        /// that of a variable of their name); min read as a variable and an instance's call (lt(IN := x)) keep theirs.</summary>
+        [Fact]
+        public void OperatorCallsAndEnumerationValuesHaveNoValueBoxOnline()
+        {
+            _f.P.Add(new Guid("{661FEE33-9787-4975-9672-A21A5E4D3FB2}"), _f.P.Application, "E_Col", "TYPE E_Col :\n(\n\tRed,\n\tGreen\n);\nEND_TYPE\n");
+            _f.P.AddPou("FB_L", "FUNCTION_BLOCK FB_L\nVAR_INPUT\nIN : BOOL;\nEND_VAR\n");
+            IEditorView editor = _f.Open(_f.P.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\nmin : INT;\nsel : INT;\nlimit : INT;\nadd : INT;\nred : INT;\nlt : FB_L;\ne : E_Col;\nx : INT;\nEND_VAR\n"));
+            EditorFrame.Type(editor.Panes[1], "x := MIN(x, 3) + SEL(TRUE, 1, 2) + LIMIT(0, 1, 10) + ADD(min, 1); e := E_Col#Red; lt(IN := TRUE);");
+            _f.P.Project.ActiveApplication = _f.P.Application;
+            IGateway gateway = Part061_Breakpoints.Login(_f.P, "app.logout()\n");
+            IOnlineApplication application = SystemInstances.OnlineMgr.GetApplication(_f.P.Application);
+            try
+            {
+                PELTELOR.ElreVia.Core.Commands.ICommand login = (PELTELOR.ElreVia.Core.Commands.ICommand)ComponentManager.Singleton.CreateInstance(new Guid("{3A1F6C20-8E4B-4D7A-9B52-0C6E1D2F3A41}"));
+                login.ExecuteBatch(login.CreateBatchArguments());
+                System.Collections.Generic.List<string> boxes = new System.Collections.Generic.List<string>();
+                for (int i = 0; i < 50 && boxes.Count < 3; i++)
+                {
+                    EditorFrame.Pump();
+                    boxes.Clear();
+                    for (PELTELOR.ElreVia.Controls.Controls.Token tok = EditorFrame.SynEd(editor.Panes[1]).GetToken(0, 0); tok != null; tok = tok.Next)
+                        if ((tok as PELTELOR.ElreVia.Controls.Controls.Chunk)?.InlineTextBox is PELTELOR.ElreVia.IECTextEditor.WatchBox box)
+                            boxes.Add(box.OnlineVarRef.Expression.ToString());
+                }
+                Assert.Equal(new[] { "PLC_PRG.x", "PLC_PRG.min", "PLC_PRG.lt" }, boxes);
+            }
+            finally
+            {
+                if (application.IsLoggedIn)
+                    application.Logout();
+                ((OnlineManager)SystemInstances.OnlineMgr).RemoveGateway(gateway.GatewayGuid);
+            }
+        }
+
         /// <summary>Step Into a program's call of its own action halts in the action, which the Call Stack lists above the
         /// program (the call was no call: the action ran on its own and Step Into went past it).</summary>
         [Fact]

@@ -545,10 +545,12 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
                     // Split gives the text before the first marker, then each line's id and its text.
                     for (int i = 1; i + 1 < lines.Length; i += 2)
                     {
-                        foreach (System.Text.RegularExpressions.Match name in System.Text.RegularExpressions.Regex.Matches(lines[i + 1], @"\b[A-Za-z_]\w*(\.[A-Za-z_]\w*|\[\s*-?\d+(\s*,\s*-?\d+)*\s*\])*"))
+                        // No letters after a '#' are a name (E_Col#Red); an operator called by its word (MIN(x, 3)) is no read of a variable
+                        // of that name, an instance's call with named inputs or none is (lt(IN := x), lt()).
+                        foreach (System.Text.RegularExpressions.Match name in System.Text.RegularExpressions.Regex.Matches(lines[i + 1], @"(?<!#)\b[A-Za-z_]\w*(\.[A-Za-z_]\w*|\[\s*-?\d+(\s*,\s*-?\d+)*\s*\])*"))
                         {
                             DataSlot slot = FindSlot(stInstance + "." + name.Value) ?? FindSlot(name.Value);
-                            if (slot == null)
+                            if (slot == null || IecScanner.IsOperatorWord(name.Value) && System.Text.RegularExpressions.Regex.IsMatch(lines[i + 1].Substring(name.Index + name.Length), @"^\s*\((?!\s*(\)|\w+\s*(:=|=>)))"))
                                 continue;
                             bool bWritten = lines[i + 1].Substring(name.Index + name.Length).TrimStart().StartsWith(":=");
                             varRefs.Add(new VarRef(ApplicationGuid, slot, new CodeSourcePosition(project.Handle, signature.ObjectGuid, long.Parse(lines[i]), (short)name.Index, (short)name.Length),
