@@ -443,8 +443,8 @@ namespace PELTELOR.ElreVia.NWLObject
             // At most three tokens are read. Only two patterns are accepted: a single operator
             // token other than NOT, or NOT followed directly by a CallEnd token. Anything else
             // gives Operator.Empty, including trailing tokens, an empty string or a non-operator
-            // first token.
-            var oScaner = SystemInstances.LanguageModelMgr.CreateScanner(stString, false, false, false, false);
+            // first token. A box's operator is one in any case (min); the scanner takes such a word alone for one in capitals only.
+            var oScaner = SystemInstances.LanguageModelMgr.CreateScanner(stString?.ToUpperInvariant(), false, false, false, false);
             IToken oToken1, oToken2 = null, oToken3 = null;
             oScaner.GetNext(out oToken1);
             if (oToken1.Type != TokenType.EndOfInput)

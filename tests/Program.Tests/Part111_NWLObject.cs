@@ -133,10 +133,10 @@ namespace Program.Tests
         public void OperatorBoxesMinMaxSelLimitShlGiveTheirCallWithoutAnInconsistencyAndBuild_TheWordsStayMemberNames()
         {
             Guid pou = AddFbdProgram();
-            foreach (string[] box in new[] { new[] { "MIN", "a", "b" }, new[] { "MAX", "a", "b" }, new[] { "SEL", "a", "b", "c" }, new[] { "LIMIT", "a", "b", "c" }, new[] { "SHL", "a", "b" } })
+            foreach (string[] box in new[] { new[] { "MIN", "a", "b" }, new[] { "MAX", "a", "b" }, new[] { "SEL", "a", "b", "c" }, new[] { "LIMIT", "a", "b", "c" }, new[] { "SHL", "a", "b" }, new[] { "min", "a", "b" } })
             {
                 SetBox(pou, box[0], box.Skip(1).ToArray());
-                Assert.Contains("c := " + box[0] + "(" + string.Join(",", box.Skip(1)) + ");", ModelBody(pou));
+                Assert.Contains("c := " + box[0].ToUpperInvariant() + "(" + string.Join(",", box.Skip(1)) + ");", ModelBody(pou));
                 Assert.DoesNotContain("error", ModelBody(pou));
                 Assert.True(SystemInstances.LanguageModelMgr.Compile(_project.Application), box[0]);
             }
