@@ -405,6 +405,14 @@ namespace PELTELOR.ElreVia.Refactoring
             string stOldName = mo != null ? mo.Object.GetContentString(ref nPos, ref nLength, true) : null;
             if (string.IsNullOrEmpty(stOldName))
                 return null;
+            // A selection that the caret ends (a double-click, a drag to the right) is given at the caret, its length negative: the name starts before it.
+            if (nLength < 0)
+            {
+                long nLine;
+                short nOffset;
+                Utilities.PositionHelper.SplitPosition(nPos, out nLine, out nOffset);
+                nPos = Utilities.PositionHelper.CombinePosition(nLine, (short)(nOffset + nLength));
+            }
             using (System.Windows.Forms.Form form = new System.Windows.Forms.Form())
             {
                 System.Windows.Forms.Label label = new System.Windows.Forms.Label { Text = string.Format("New name of '{0}':", stOldName), Location = new Point(8, 11), AutoSize = true };

@@ -423,6 +423,43 @@ namespace Program.Tests
             Assert.Equal(stBefore, texts());
         }
 
+        /// <summary>A name selected up to the caret (a double-click, a drag to the right), in the body or in a declaration, renames as the
+        /// caret in it does (it was refused: "'speed' is no declared identifier.": the caret's place, the selection's end, is no use's).</summary>
+        [Fact]
+        public void RenameOfANameSelectedUpToTheCaret()
+        {
+            Guid prg = _project.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\n\tspeed : INT;\nEND_VAR\n");
+            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_project.Project.Handle, prg);
+            ((ISTImplementationObject)((IPOUObject)mo.Object).Implementation).TextDocument.Text = "x := 1; speed := speed + 1;";
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+            _frame.ActiveView = _frame.OpenEditorView(SystemInstances.ObjectMgr.GetMetaObjectStub(_project.Project.Handle, prg), Guid.Empty, null);
+            ICommand rename = SystemInstances.Engine.CommandManager.GetCommand(RenameCommand);
+            Action<string, int, int, string> renameSelected = (stEditor, nStart, nEnd, stNew) =>
+            {
+                Editor(stEditor).Focus();
+                Editor(stEditor).CaretPosition = nEnd;
+                Editor(stEditor).SetSelection(new RangeSelection(nStart, nEnd));
+                using (Timer timer = new Timer { Interval = 100 })
+                {
+                    timer.Tick += (s, e) =>
+                    {
+                        Form dialog = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal);
+                        if (dialog == null)
+                            return;
+                        timer.Stop();
+                        dialog.Controls["_newNameTextBox"].Text = stNew;
+                        dialog.Controls.OfType<Button>().Single(b => b.Text == "OK").PerformClick();
+                    };
+                    timer.Start();
+                    rename.ExecuteBatch(rename.CreateBatchArguments());
+                }
+            };
+            renameSelected("x := ", 8, 13, "velocity");
+            renameSelected("PROGRAM", 21, 29, "v");
+            IPOUObject pou = (IPOUObject)_project.Read(prg).Object;
+            Assert.Equal("PROGRAM PLC_PRG\nVAR\n\tv : INT;\nEND_VAR\nx := 1; v := v + 1;", ((ITextVarDeclObject)pou.Interface).TextDocument.Text + ((ISTImplementationObject)pou.Implementation).TextDocument.Text);
+        }
+
         /// <summary>Rename of a global variable chosen in its list: also its uses after the list's name and in an action.</summary>
         [Fact]
         public void RenameChosenInAGvlRenamesItsQualifiedUsesAndThoseInAnAction_AndBuildFindsThem()
