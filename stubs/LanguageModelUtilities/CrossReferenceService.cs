@@ -246,9 +246,11 @@ namespace PELTELOR.ElreVia.LanguageModelUtilities
             // Or a block that the type extends (EXTENDS), whose member it inherits; a method (fbm.Meth, THIS^.Meth) is the object of its name below one of them.
             string[] types = new[] { stQualifier, stType }.Concat(stType != null ? Bases(context, context.GetSignature(stType) as ISignature2).Select(b => b.OrgName) : new string[0]).ToArray();
             Func<Guid, string> name = g => g != Guid.Empty ? SystemInstances.ObjectMgr.GetMetaObjectStub(nProjectHandle, g).Name : null;
-            CrossReferenceNode declaration = nodes.FirstOrDefault(n => n.IsDeclaration && string.Equals(n.Name, node.Name, StringComparison.OrdinalIgnoreCase)
-                && (stMethod == null && types.Contains(name(n.PositionGuid), StringComparer.OrdinalIgnoreCase) || string.Equals(name(n.PositionGuid), stMethod ?? node.Name, StringComparison.OrdinalIgnoreCase)
-                    && types.Contains(name(SystemInstances.ObjectMgr.GetMetaObjectStub(nProjectHandle, n.PositionGuid).ParentObjectGuid), StringComparer.OrdinalIgnoreCase)));
+            // A property's line (PROPERTY Speed, also while a rename has given its object the new name) before a variable of its name in any case (speed : INT).
+            Func<CrossReferenceNode, bool> property = n => stMethod == null && SystemInstances.ObjectMgr.GetObjectToRead(nProjectHandle, n.PositionGuid).Object is PropertyObject.IPropertyObject;
+            CrossReferenceNode declaration = nodes.Where(n => n.IsDeclaration && string.Equals(n.Name, node.Name, StringComparison.OrdinalIgnoreCase)
+                && (stMethod == null && types.Contains(name(n.PositionGuid), StringComparer.OrdinalIgnoreCase) || (string.Equals(name(n.PositionGuid), stMethod ?? node.Name, StringComparison.OrdinalIgnoreCase) || property(n))
+                    && types.Contains(name(SystemInstances.ObjectMgr.GetMetaObjectStub(nProjectHandle, n.PositionGuid).ParentObjectGuid), StringComparer.OrdinalIgnoreCase))).OrderBy(n => !property(n)).FirstOrDefault();
             // An action (fbm.Act(), no declaration of its name) is the object of its name below the type or a block it extends.
             return declaration != null ? declaration.PositionGuid : stMethod == null && stType != null ? OwnMethod(nProjectHandle, context, context.GetSignature(stType) as ISignature2, node.Name) : Guid.Empty;
         }

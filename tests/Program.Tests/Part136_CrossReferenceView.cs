@@ -627,6 +627,32 @@ namespace Program.Tests
             Assert.Equal(new[] { "Prop3", "PROPERTY Prop3 : INT", "x := fby.Prop3; fby.Prop3 := 2; fbn.Prop := x;" }, texts());
         }
 
+        /// <summary>Rename at a property's use (fb.Speed) renames the property, its line and uses, not its block's variable speed; that one's rename leaves
+        /// fb.Speed (both took the variable for the property).</summary>
+        [Fact]
+        public void RenameAtAPropertysUseRenamesThePropertyNotAVariableOfItsBlock()
+        {
+            int h = _project.Project.Handle;
+            Guid fbA = _project.AddPou("FB_A", "FUNCTION_BLOCK FB_A\nVAR\n\tspeed : INT;\nEND_VAR\n");
+            Guid prop = _project.Add(PropertyFactory, fbA, "Speed", Guid.Empty.ToString(), "PROPERTY Speed : INT", LanguageObjectProject.StFactory.ToString());
+            Guid prg = _project.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\n\tfb : FB_A;\n\tx : INT;\nEND_VAR\n");
+            Guid[] bodies = { fbA, prg, _project.Child(prop, "Get") };
+            foreach (Guid g in bodies)
+            {
+                IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(h, g);
+                ((ISTImplementationObject)((dynamic)mo.Object).Implementation).TextDocument.Text = new[] { "speed := speed + 1;", "x := fb.Speed; fb.Speed := x;", "Speed := 5;" }[Array.IndexOf(bodies, g)];
+                SystemInstances.ObjectMgr.SetObject(mo, true, null);
+            }
+            Func<string> texts = () => SystemInstances.ObjectMgr.GetMetaObjectStub(h, prop).Name + "|" + ((ITextVarDeclObject)((dynamic)_project.Read(prop).Object).Interface).TextDocument.Text
+                + string.Concat(bodies.Select(g => "|" + ((ISTImplementationObject)((dynamic)_project.Read(g).Object).Implementation).TextDocument.Text));
+            ICommand rename = SystemInstances.Engine.CommandManager.GetCommand(RenameCommand);
+            rename.ExecuteBatch(new[] { "Speed", "Velo", prg.ToString() });
+            Assert.Equal("Velo|PROPERTY Velo : INT|speed := speed + 1;|x := fb.Velo; fb.Velo := x;|Velo := 5;", texts());
+            SystemInstances.ObjectMgr.GetUndoManager(h).Undo();
+            rename.ExecuteBatch(new[] { "speed", "spd", fbA.ToString() });
+            Assert.Equal("Speed|PROPERTY Speed : INT|spd := spd + 1;|x := fb.Speed; fb.Speed := x;|Speed := 5;", texts());
+        }
+
         [Fact]
         public void RenameChosenInAPouRenamesItsVariableOnly_AndRefusesANameThatIsNoIdentifier()
         {
