@@ -116,6 +116,10 @@ namespace PELTELOR.ElreVia.DeviceEditorSoftMotion
         {
             Guid appGuid = m_smc.GetAppGuid();
             IOnlineApplication onlineApp = SystemInstances.OnlineMgr.GetApplication(appGuid);
+            if (onlineApp == null)
+            {
+                return;
+            }
             // Only the LoggedIn flag counts. State changes that keep it unchanged raise no event.
             bool bWasLoggedIn = (m_operatingState & OperatingState.LoggedIn) != 0;
             bool bIsLoggedIn = (onlineApp.OperatingState & OperatingState.LoggedIn) != 0;
