@@ -361,7 +361,10 @@ namespace PELTELOR.ElreVia.DeviceEditorSoftMotion
 					}					
 				}
 				else
+				{
+					_bUpdatingData = false;
 					ReadParams();
+				}
 
 				_bUpdatingData = false;
 				CheckIfInputsCorrect();
@@ -374,6 +377,7 @@ namespace PELTELOR.ElreVia.DeviceEditorSoftMotion
 			// Despite its name, bError is true for valid input. The explicit checks below set it
 			// to false on failure.
 			bool bError = true;
+			bool bCheck;
 			double dSWLimitNeg = 0.0, dSWLimitPos = 0.0;
 
 			TypeClass	typeClass;
@@ -383,7 +387,8 @@ namespace PELTELOR.ElreVia.DeviceEditorSoftMotion
 			IConnector conn = m_smc.GetConnector(false);
 			// check
 			dSWLimitNeg = General.CheckREALSetEP(epSWLimitNeg, tbSWLimitNeg, tbSWLimitNeg.Text, true, true, true, out bError);
-			dSWLimitPos = General.CheckREALSetEP(epSWLimitPos, tbSWLimitPos, tbSWLimitPos.Text, true, true, true, out bError);
+			dSWLimitPos = General.CheckREALSetEP(epSWLimitPos, tbSWLimitPos, tbSWLimitPos.Text, true, true, true, out bCheck);
+			bError = bError && bCheck;
 			// The ordering error is set only when both values parsed without error, so a parse
 			// message is not overwritten. Example: negative 100 and positive 50 flags both boxes.
 			if (dSWLimitNeg > dSWLimitPos &&
@@ -394,7 +399,8 @@ namespace PELTELOR.ElreVia.DeviceEditorSoftMotion
 				epSWLimitPos.SetError(tbSWLimitPos, Strings.NegativeValueLessPositive);
 			}
 
-            General.CheckREALSetEP(epPositionPeriod, tbPositionPeriod, tbPositionPeriod.Text, true, false, false, out bError);
+            General.CheckREALSetEP(epPositionPeriod, tbPositionPeriod, tbPositionPeriod.Text, true, false, false, out bCheck);
+            bError = bError && bCheck;
             // This runs after the generic REAL check on the same provider and text box.
             ScalingSettings_Full.CheckPositionPeriod(conn, epPositionPeriod, tbPositionPeriod);
 			
@@ -419,21 +425,31 @@ namespace PELTELOR.ElreVia.DeviceEditorSoftMotion
 				epName.SetError(tbName, Strings.MaxChars15);	
 			}
 			
-			General.CheckREALSetEP(epCAVelocity, tbSWMaxVelocity, tbSWMaxVelocity.Text, true, false, false, out bError);
-			General.CheckREALSetEP(epCAAcceleration, tbSWMaxAcceleration, tbSWMaxAcceleration.Text, true, false, false, out bError);
-			General.CheckREALSetEP(epCADeceleration, tbSWMaxDeceleration, tbSWMaxDeceleration.Text, true, false, false, out bError);
+			General.CheckREALSetEP(epCAVelocity, tbSWMaxVelocity, tbSWMaxVelocity.Text, true, false, false, out bCheck);
+			bError = bError && bCheck;
+			General.CheckREALSetEP(epCAAcceleration, tbSWMaxAcceleration, tbSWMaxAcceleration.Text, true, false, false, out bCheck);
+			bError = bError && bCheck;
+			General.CheckREALSetEP(epCADeceleration, tbSWMaxDeceleration, tbSWMaxDeceleration.Text, true, false, false, out bCheck);
+			bError = bError && bCheck;
 
-			General.CheckREALSetEP(epMaxPosLag, tbMaxPosLag, tbMaxPosLag.Text, true, false, false, out bError);
+			General.CheckREALSetEP(epMaxPosLag, tbMaxPosLag, tbMaxPosLag.Text, true, false, false, out bCheck);
+			bError = bError && bCheck;
 
 			// Hidden fields get their errors cleared, so no icon stays on a control the user
 			// cannot see.
 			if (tbSWLimitDeceleration.Visible)
-				General.CheckREALSetEP(epSWLimitDeceleration, tbSWLimitDeceleration, tbSWLimitDeceleration.Text, true, true, false, out bError);
+			{
+				General.CheckREALSetEP(epSWLimitDeceleration, tbSWLimitDeceleration, tbSWLimitDeceleration.Text, true, true, false, out bCheck);
+				bError = bError && bCheck;
+			}
 			else
 				epSWLimitDeceleration.SetError(tbSWLimitDeceleration, null);
 			
 			if (tbMaxDistance.Visible)
-				General.CheckREALSetEP(epMaxDistance, tbMaxDistance, tbMaxDistance.Text, true, true, false, out bError);
+			{
+				General.CheckREALSetEP(epMaxDistance, tbMaxDistance, tbMaxDistance.Text, true, true, false, out bCheck);
+				bError = bError && bCheck;
+			}
 			else
 				epMaxDistance.SetError(tbMaxDistance, null);
 						
