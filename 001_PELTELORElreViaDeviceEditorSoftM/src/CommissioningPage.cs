@@ -1086,9 +1086,13 @@ namespace PELTELOR.ElreVia.DeviceEditorSoftMotion
             // Execute is set.
             if (appGuid != Guid.Empty && !m_bWriteCommand)
             {
-                CheckAndWriteLREALValue("mcwp.Value", tbPreparedValue, DeviceParameter.COMM_MCWP_VALUE, null);
-                OCH.WriteValue("mcwp.Execute", appGuid, "_Comm_" + m_smc.GetDevice(false).MetaObject.Name, true);
-                m_bWriteCommand = true;
+                System.ComponentModel.CancelEventArgs ce = new System.ComponentModel.CancelEventArgs();
+                CheckAndWriteLREALValue("mcwp.Value", tbPreparedValue, DeviceParameter.COMM_MCWP_VALUE, ce);
+                if (!ce.Cancel)
+                {
+                    OCH.WriteValue("mcwp.Execute", appGuid, "_Comm_" + m_smc.GetDevice(false).MetaObject.Name, true);
+                    m_bWriteCommand = true;
+                }
             }
             UpdateButtonIcons();
         }
