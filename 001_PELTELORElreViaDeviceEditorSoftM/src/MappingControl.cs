@@ -147,8 +147,9 @@ namespace PELTELOR.ElreVia.DeviceEditorSoftMotion
                     m_sms.ReadParamsFromMappingTable(m_iNumberInputs, DeviceParameter.NUMBEROFINPUTSTANDARDMAPPINGS, m_dgvInputs);
                     m_sms.ReadParamsFromMappingTable(m_iNumberOutputs, DeviceParameter.NUMBEROFOUTPUTSTANDARDMAPPINGS, m_dgvOutputs);
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {                
+                    Engine.MessageService.Error(ex.Message);
                 }
                 m_bUpdatingData = false;
             }
