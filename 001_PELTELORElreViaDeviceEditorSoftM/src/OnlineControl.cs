@@ -242,7 +242,7 @@ namespace PELTELOR.ElreVia.DeviceEditorSoftMotion
 		private void OnErrorChanged(IOnlineVarRef varRef)
 		{
 			if (varRef.State == VarRefState.ok)
-				epAxisError.SetError(tbAxisError, (bool)varRef.Value ? "" : null);
+				epAxisError.SetError(tbAxisError, (bool)varRef.Value ? "error" : "");
 		}
 
 		private void OnErrorIDChanged(IOnlineVarRef varRef)
@@ -604,11 +604,18 @@ namespace PELTELOR.ElreVia.DeviceEditorSoftMotion
 
 				IVarRef volt = lmm.GetVarReference(gdApp, stDriveInstPath + "." + var);
 				IOnlineVarRef ovr = olmm.CreateWatch(volt);
-				ovr.PreparedValue = o;
+				try
+				{
+					ovr.PreparedValue = o;
 
-				IOnlineApplication app = SystemInstances.OnlineMgr.GetApplication(gdApp);
-				IOnlineVarRef []ovrs = new IOnlineVarRef[] { ovr };
-				app.WriteVariables(ovrs);
+					IOnlineApplication app = SystemInstances.OnlineMgr.GetApplication(gdApp);
+					IOnlineVarRef []ovrs = new IOnlineVarRef[] { ovr };
+					app.WriteVariables(ovrs);
+				}
+				finally
+				{
+					ovr.Release();
+				}
 
 				return true;
 
