@@ -89,9 +89,9 @@ namespace PELTELOR.ElreVia.DeviceEditorSoftMotion
             set
             {
                 // Detach runs before _parentFrame is overwritten, since detaching unsubscribes
-                // from the frame stored there. Handlers are detached only when the frame is
-                // cleared to null.
-                if (value == null && _parentFrame != null)
+                // from the frame stored there. Handlers are detached whenever a frame was
+                // attached before.
+                if (_parentFrame != null)
                     DetachEventHandlers();
 
                 _parentFrame = value;
@@ -142,11 +142,17 @@ namespace PELTELOR.ElreVia.DeviceEditorSoftMotion
         }
 
         /// <summary>
-        /// Pages are appended without clearing _pages, so every call adds another set. A module
-        /// type not listed here gets no pages. All pages share one context.
+        /// Pages are made on the first call only; a later call reads the parameters into them
+        /// again. A module type not listed here gets no pages. All pages share one context.
         /// </summary>
         public void Reload()
         {
+            if (_pages.Count > 0)
+            {
+                foreach (ISMEditorPage page in _pages)
+                    page.ReadParams();
+                return;
+            }
             SMDeviceContext ctx = new SMDeviceContext(this);
             if (_iModuleType == SMConstants.SM_DRIVE_GENERAL)
             {

@@ -168,6 +168,17 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void ReloadingTheDriveEditorKeepsItsShownPages()
+        {
+            // the editor is loaded again (e.g. after the drive was renamed): the same two pages, the ones in the tabs
+            DeviceEditorView view = Open(AddAxis(AddSlave("4102", "1006 0001")));
+            IEditorPage scaling = view.ConnectorEditors.Pages[1];
+            view.Reload();
+            Assert.Equal(new[] { "SM_Basic", "SM_ScalingMapping" }, PageIdentifiers(view));
+            Assert.Same(scaling, view.ConnectorEditors.Pages[1]);
+        }
+
+        [Fact]
         public void ZeroUnitsAreNoPositiveValueAndGiveAnInvalidRatio()
         {
             IEditorPage scaling = Open(AddAxis(AddSlave("4102", "1006 0001"))).ConnectorEditors.Pages[1];
