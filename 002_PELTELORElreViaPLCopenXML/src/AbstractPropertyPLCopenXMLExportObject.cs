@@ -113,10 +113,6 @@ namespace PELTELOR.ElreVia.PLCopenXML
 			ExportCustomerAddData(writer, ref bOpen, this._propertyObject, PLCopenXMLObjectType.Property, reporter);
 			if (bOpen)
 				writer.WriteEndElement();
-			if (!string.IsNullOrEmpty(var.Comment))
-			{
-				ExportDocumentation(writer, var.Comment);
-			}
 			writer.WriteEndElement();
 		}
 
