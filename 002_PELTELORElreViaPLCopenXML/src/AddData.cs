@@ -218,9 +218,15 @@ namespace PELTELOR.ElreVia.PLCopenXML
                 {
                     writer.WriteStartElement("data");
                     writer.WriteAttributeString("name", data.Key);
-                    // Every entry is written as "implementation", whatever mode was read or added.
+                    // The stored mode is written; entries without a recorded mode are written as "implementation".
+                    HandleUnknown handleUnknown = HandleUnknown.Implementation;
+                    if (_handleUnknown.ContainsKey(data.Key))
+                    {
+                        handleUnknown = _handleUnknown[data.Key];
+                    }
                     writer.WriteAttributeString(
-                            "handleUnknown", "implementation");
+                            "handleUnknown", handleUnknown == HandleUnknown.Preserve ? "preserve"
+                                : handleUnknown == HandleUnknown.Discard ? "discard" : "implementation");
                     // The stored document's content becomes the child of the data element.
                     data.Value.WriteTo(writer);
                     writer.WriteEndElement();
