@@ -1343,7 +1343,7 @@ namespace PELTELOR.ElreVia.PLCopenXML
 						stName,				// formalParameter
 						bNegated,			// Negated
 						EdgeModifier.None,	// edge
-						StorageModifier.None,// storage
+						storage,			// storage
 						false,				// noDesiredExecutionTime
 						cpo					// connectionPointOut
 						); 
@@ -1415,7 +1415,7 @@ namespace PELTELOR.ElreVia.PLCopenXML
 						stName,				// formalParameter
 						bNegated,			// Negated
 						EdgeModifier.None,	// edge
-						StorageModifier.None,// storage
+						storage,			// storage
 						false,				// noDesiredExecutionTime
 						cpi					// connectionPointIn
 						);
