@@ -52,9 +52,9 @@ namespace PELTELOR.ElreVia.PLCopenXML
             _storage = GraphicalXmlHelper.ReadPPXStorageModifierType(element, "storage", reporter);
 
             // XmlConvert.ToBoolean accepts only "true", "false", "1" and "0". Any other value
-            // throws FormatException instead of being reported, and so does an absent attribute,
-            // because GetAttribute then returns an empty string.
-            _negated = XmlConvert.ToBoolean(element.GetAttribute("negated"));
+            // throws FormatException instead of being reported. An absent attribute gives false,
+            // because it is checked for before parsing.
+            _negated = element.HasAttribute("negated") && XmlConvert.ToBoolean(element.GetAttribute("negated"));
         }
 
         internal Coil(Position position, AddData addData, string stDocumentation,

@@ -679,6 +679,24 @@ namespace Program.Tests
             string[] after = new[] { "P_FBD", "P_LD", "P_SFC" }.Select(n => Describe(((IPOUObject)_p.Read(_p.Child(_p.Application, n)).Object).Implementation)).ToArray();
             Assert.Equal(before, after);
         }
+
+        /// <summary>A coil without the optional negated attribute is imported as a plain coil.</summary>
+        [Fact]
+        public void ACoilWithoutTheNegatedAttributeIsImportedAsAPlainCoil()
+        {
+            Guid ld = AddGraphicalPou("P_LD", LdFactory, body => SetNetwork(body, Operand("a"), "c"));
+            string stXml = Export(false, ld);
+            string stText = File.ReadAllText(stXml);
+            string stWithout = System.Text.RegularExpressions.Regex.Replace(stText, "(<coil [^>]*) negated=\"false\"", "$1");
+            Assert.NotEqual(stText, stWithout);
+            File.WriteAllText(stXml, stWithout);
+            SystemInstances.ObjectMgr.RemoveObject(_p.Project.Handle, ld);
+
+            Reporter reporter = new Reporter();
+            Import(_p.Project.Handle, _p.Application, stXml, false, reporter);
+            Assert.DoesNotContain(reporter.Texts, t => t.StartsWith("error"));
+            Assert.Equal("a => c", Describe(((IPOUObject)_p.Read(_p.Child(_p.Application, "P_LD")).Object).Implementation));
+        }
         /// <summary>
         /// The dialogs of Object > Export PLCopenXML and Import PLCopenXML in the main window: the
         /// export dialog lists the project's objects; the import dialog offers the file's objects
