@@ -100,6 +100,8 @@ namespace PELTELOR.ElreVia.PLCopenXML
         {
             // The instance is created from TypeGuid and must implement ICustomPLCopenXMLObject.
             ICustomPLCopenXMLObject customerObject = ComponentManager.Singleton.CreateInstance(_guidCustomerObject) as ICustomPLCopenXMLObject;
+            if (customerObject == null)
+                throw new XmlSchemaException(Resources.ImportError_CustomObject_InvalidTypeGuid);
             IBuildProperty build = GetBuildProperty(RootElement, false, reporter);
 
             // The Data element is imported into the object before it is added, so it is added with
