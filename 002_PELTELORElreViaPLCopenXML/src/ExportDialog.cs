@@ -144,6 +144,7 @@ namespace PELTELOR.ElreVia.PLCopenXML
 			}
 
 			// finally show the menu
+			menu.Closed += (s, a) => BeginInvoke ((System.Action) (() => menu.Dispose ()));
 			menu.Show (_selectButton, new Point (0, _selectButton.Height));
 		}
 
@@ -170,6 +171,7 @@ namespace PELTELOR.ElreVia.PLCopenXML
 			}
 
 			// finally show the menu
+			menu.Closed += (s, a) => BeginInvoke ((System.Action) (() => menu.Dispose ()));
 			menu.Show (_deselectButton, new Point (0, _deselectButton.Height));
 		}
 
@@ -189,6 +191,7 @@ namespace PELTELOR.ElreVia.PLCopenXML
 				string stObjectType = menuItem != null ? menuItem.Tag as string : null;
 
 				_model.SetCheck (stObjectType, true);
+				UpdateControlStates ();
 			}
 			finally
 			{
@@ -210,6 +213,7 @@ namespace PELTELOR.ElreVia.PLCopenXML
 				string stObjectType = menuItem != null ? menuItem.Tag as string : null;
 
 				_model.SetCheck (stObjectType, false);
+				UpdateControlStates ();
 			}
 			finally
 			{
