@@ -109,7 +109,10 @@ namespace PELTELOR.ElreVia.PLCopenXML
 
             var dialog = new ExportDialog();
             if (dialog.ShowDialog(SystemInstances.FrameForm) != DialogResult.OK)
+            {
+                dialog.Dispose();
                 return;
+            }
 
             var saveFileDialog = new SaveFileDialog();
             saveFileDialog.Title = Resources.SaveFileDialogTitle;
@@ -120,7 +123,11 @@ namespace PELTELOR.ElreVia.PLCopenXML
             var guid = new Guid("{F259D093-6D2A-4418-B5AC-2D31EDA7A945}");
             FileDialogHelper.RestoreState(saveFileDialog, guid);
             if (saveFileDialog.ShowDialog(SystemInstances.FrameForm) != DialogResult.OK)
+            {
+                saveFileDialog.Dispose();
+                dialog.Dispose();
                 return;
+            }
             FileDialogHelper.StoreState(saveFileDialog, guid);
 
             // Any failure while creating the file or exporting is shown as an error message and is
@@ -145,6 +152,9 @@ namespace PELTELOR.ElreVia.PLCopenXML
             {
                 SystemInstances.Engine.MessageService.Error(ex.Message);
             }
+
+            saveFileDialog.Dispose();
+            dialog.Dispose();
         }
     }
 }
