@@ -359,7 +359,8 @@ namespace PELTELOR.ElreVia.PLCopenXML
                 ret.BoxType = stTypeName;
 
             // instance name
-            ret.Instance.OperandExpr = null;
+            if (ret.Instance != null)
+                ret.Instance.OperandExpr = null;
             if (stInstanceName != null && ret.Instance != null)
                 ret.Instance.OperandExpr = stInstanceName;
 
@@ -664,7 +665,7 @@ namespace PELTELOR.ElreVia.PLCopenXML
                         if (box != null)
                         {
                             IBoxTree connectedBox = this.ConnectToExistingBoxTree(
-                                new KeyValuePair<ulong, IBoxTree>(connection.RefLocalId, box),
+                                new KeyValuePair<ulong, IBoxTree>(nReferencedLocalId, box),
                                 new KeyValuePair<ulong, IBoxTree>(nLocalId, _results[nLocalId]), 
                                 stFormalParameter);
                             if (connectedBox != null)

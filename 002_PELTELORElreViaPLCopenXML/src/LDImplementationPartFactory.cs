@@ -407,7 +407,8 @@ namespace PELTELOR.ElreVia.PLCopenXML
 
 			if (stTypeName != null)
 				boxTree.BoxType = stTypeName;
-			boxTree.Instance.OperandExpr = null;
+			if (boxTree.Instance != null)
+				boxTree.Instance.OperandExpr = null;
 			if (stInstanceName != null && boxTree.Instance != null)
 				boxTree.Instance.OperandExpr = stInstanceName;
 
