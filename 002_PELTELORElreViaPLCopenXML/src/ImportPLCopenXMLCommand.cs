@@ -44,17 +44,19 @@ namespace PELTELOR.ElreVia.PLCopenXML
         /// </summary>
         public string[] CreateBatchArguments()
         {
-            var dialog = new OpenFileDialog();
-            dialog.Title = Resources.OpenFileDialogTitle;
-            dialog.DefaultExt = "xml";
-            dialog.Filter = Resources.OpenFileDialogFilter;
-            var guid = new Guid("{049774E2-09EE-4566-89B0-335759D5961E}");
-            FileDialogHelper.RestoreState(dialog, guid);
-            if (dialog.ShowDialog(SystemInstances.FrameForm) != DialogResult.OK)
-                return null;
-            FileDialogHelper.StoreState(dialog, guid);
+            using (var dialog = new OpenFileDialog())
+            {
+                dialog.Title = Resources.OpenFileDialogTitle;
+                dialog.DefaultExt = "xml";
+                dialog.Filter = Resources.OpenFileDialogFilter;
+                var guid = new Guid("{049774E2-09EE-4566-89B0-335759D5961E}");
+                FileDialogHelper.RestoreState(dialog, guid);
+                if (dialog.ShowDialog(SystemInstances.FrameForm) != DialogResult.OK)
+                    return null;
+                FileDialogHelper.StoreState(dialog, guid);
 
-            return new string[] { dialog.FileName };
+                return new string[] { dialog.FileName };
+            }
         }
 
         public void AddedToUI() { }
