@@ -658,7 +658,9 @@ namespace PELTELOR.ElreVia.PLCopenXML
 								bConnectedToExistingBoxTree = true;
 								
 								// If this is a jump it is connected and we need to return it.
-								return new LDImplementationPart(newBoxTree, _networks[firstConnection.RefLocalId]);
+								INetwork connectedNetwork;
+								_networks.TryGetValue(firstConnection.RefLocalId, out connectedNetwork);
+								return new LDImplementationPart(newBoxTree, connectedNetwork);
 							}
 						}
 						
@@ -828,7 +830,9 @@ namespace PELTELOR.ElreVia.PLCopenXML
 			if (destinationInfo != null)
 			{
 				// Get existing destination box (source must already exist).
-				INetwork network = _networks[source.Key];
+				INetwork network;
+				if (!_networks.TryGetValue(source.Key, out network))
+					network = _currentNetwork;
 				Debug.Assert(network != null);
 				
 				// Search through box trees for a demux with requested operand.
@@ -880,7 +884,9 @@ namespace PELTELOR.ElreVia.PLCopenXML
 					((IBoxTreeBox)destinationUnderConstruction.Value).AppendInputItem(newLink);
 				
 				// We add this new link in a network AFTER the network of the source object (no matter where this target object is).
-				network.AppendTree(_results[_nTerminalLocalId]);
+				// A source in the network under construction gets it when that network is done.
+				if (network != _currentNetwork)
+					network.AppendTree(_results[_nTerminalLocalId]);
 				
 				return newLink;
 			}
