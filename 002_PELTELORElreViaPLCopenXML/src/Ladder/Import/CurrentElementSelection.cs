@@ -109,19 +109,17 @@ namespace PELTELOR.ElreVia.PLCopenXML.Ladder.Import
                             RecordSelectedItem(ilLine);
                             RecordSelectedItem(ilLine.Operand);
 
-                            // Returning stops the scan, so selected items in later IL lines stay
-                            // null.
-                            if (ilLine.Id == _idFocused)
+                            // The scan goes on after the focus is found, so selected items in
+                            // later IL lines are recorded too; the first match keeps the focus.
+                            if (_objFocused == null && ilLine.Id == _idFocused)
                             {
                                 _iIndexInParent = i;
                                 _objFocused = ilLine;
-                                return;
                             }
-                            else if (ilLine.Operand.Id == _idFocused)
+                            else if (_objFocused == null && ilLine.Operand.Id == _idFocused)
                             {
                                 _iIndexInParent = i;
                                 _objFocused = ilLine.Operand;
-                                return;
                             }
                         }
                     }
