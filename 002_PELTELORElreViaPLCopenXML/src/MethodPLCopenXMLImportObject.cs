@@ -229,7 +229,7 @@ namespace PELTELOR.ElreVia.PLCopenXML
                 text = sb.ToString();
 
                 // add data
-                IData[] intfAddData = GetAddData(interfaceElement["addData"], reporter);
+                IData[] intfAddData = interfaceElement != null ? GetAddData(interfaceElement["addData"], reporter) : null;
                 if (intfAddData != null && intfAddData.Length > 0)
                 {
                     foreach (IPLCopenXMLAddDataReader addDataReader in PLCopenXMLImportService.AddDataReaders)
