@@ -125,7 +125,7 @@ namespace PELTELOR.ElreVia.PLCopenXML
 
         public bool Aborting
         {
-            get { return _callback.Aborting; }
+            get { return _callback != null && _callback.Aborting; }
         }
     }
 }
