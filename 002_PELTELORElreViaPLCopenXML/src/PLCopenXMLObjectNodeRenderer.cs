@@ -115,8 +115,8 @@ namespace PELTELOR.ElreVia.PLCopenXML
                 }
                 imageRect = new Rectangle(bounds.Left, bounds.Top + (bounds.Height - data.Image.Height) / 2, data.Image.Width, data.Image.Height);
                 g.DrawImage(data.Image, imageRect);
-                bounds.X += data.Image.Width + 6;
-                bounds.Width -= data.Image.Width + 6;
+                bounds.X += data.Image.Width + 4;
+                bounds.Width -= data.Image.Width + 4;
                 // The brush is disposed after each cell.
                 using (Brush brush = new SolidBrush(view.ForeColor))
                 {
