@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using PELTELOR.ElreVia.Utilities;
 
 namespace PELTELOR.ElreVia.PLCopenXML
@@ -16,7 +17,7 @@ namespace PELTELOR.ElreVia.PLCopenXML
 		public ProjectStructure(System.Xml.XmlElement element)
 		{			
 			// explore child nodes
-			foreach (System.Xml.XmlElement cElement in element.ChildNodes)
+			foreach (System.Xml.XmlElement cElement in element.ChildNodes.OfType<System.Xml.XmlElement>())
 			{
 				// Only Folder and Object children become roots; one with a missing or empty Name
 				// is dropped with its whole subtree.

@@ -496,6 +496,34 @@ namespace Program.Tests
             Assert.Equal(bFolders, parent.IsFolder);
         }
 
+        /// <summary>XML comments in the file's project structure are skipped: the folder still comes back.</summary>
+        [Fact]
+        public void CommentsInTheProjectStructureKeepTheFolders()
+        {
+            int h = _p.Project.Handle;
+            IFolderObject folder = (IFolderObject)ComponentManager.Singleton.CreateInstance(new Guid("{738BEA1E-99BB-4F04-90BB-A7A567E74E3A}"));
+            folder.StructuredViewGuid = new Guid("{D9B2B2CC-EA99-4c3b-AA42-1E5C49E65B84}");
+            Guid folderGuid = Guid.NewGuid();
+            SystemInstances.ObjectMgr.GetStructuredView(h, folder.StructuredViewGuid).GetNode(_p.Application).AddObject(folderGuid, folder, "Motors", -1);
+            IObjectFactory2 pouFactory = (IObjectFactory2)ComponentManager.Singleton.CreateInstance(LanguageObjectProject.PouFactory);
+            Guid fb = Guid.NewGuid();
+            SystemInstances.ObjectMgr.GetStructuredView(h, folder.StructuredViewGuid).GetNode(folderGuid).AddObject(fb,
+                pouFactory.Create(new[] { Guid.Empty.ToString(), LanguageObjectProject.StFactory.ToString(), string.Empty, "FUNCTION_BLOCK FB_Motor\nVAR\nEND_VAR\n", "0" }), "FB_Motor", -1);
+            string stXml = Export(true, fb);
+            string stText = File.ReadAllText(stXml);
+            Assert.Contains("<ProjectStructure>", stText);
+            Assert.Contains("<Folder Name=\"Motors\"", stText);
+            File.WriteAllText(stXml, stText.Replace("<ProjectStructure>", "<ProjectStructure><!-- root -->").Replace("<Folder Name=\"Motors\">", "<Folder Name=\"Motors\"><!-- motors -->"));
+            SystemInstances.ObjectMgr.RemoveObject(h, fb);
+            SystemInstances.ObjectMgr.RemoveObject(h, folderGuid);
+
+            Reporter reporter = new Reporter();
+            Import(h, _p.Application, stXml, true, reporter);
+            Assert.DoesNotContain(reporter.Texts, t => t.StartsWith("error"));
+            Guid imported = SystemInstances.ObjectMgr.GetAllObjects(h, "FB_Motor").Single();
+            Assert.Equal("Motors", SystemInstances.ObjectMgr.GetStructuredView(h, folder.StructuredViewGuid).GetNode(imported).Parent.Name);
+        }
+
         [Fact]
         public void ALibraryReferenceAndTheProjectInformationExportAndImportBack()
         {
