@@ -28,8 +28,13 @@ namespace PELTELOR.ElreVia.PLCopenXML
 			}
 
 			// explore child nodes
-			foreach (System.Xml.XmlElement cElement in element.ChildNodes)
+			foreach (System.Xml.XmlNode cNode in element.ChildNodes)
 			{
+				System.Xml.XmlElement cElement = cNode as System.Xml.XmlElement;
+				if (cElement == null)
+				{
+					continue;
+				}
 				switch (cElement.Name)
 				{
 					case "Documentation":
