@@ -56,7 +56,7 @@ namespace PELTELOR.ElreVia.PLCopenXML
 					// example, T#10ms gives 10000 µs, 100000 ticks and "PT0.01S". An unparseable
 					// interval gives 0, which is written as "PT0S".
 					uint ui = GetIntervalUs(_taskObject.Interval, _taskObject.IntervalUnit);
-					TimeSpan ts = new TimeSpan((long)(ui * 10u));
+					TimeSpan ts = new TimeSpan((long)ui * 10L);
 					writer.WriteAttributeString("interval", System.Xml.XmlConvert.ToString(ts));
 				}
 			}

@@ -725,6 +725,18 @@ namespace Program.Tests
             Assert.DoesNotContain(reporter.Texts, t => t.StartsWith("error"));
             Assert.Equal("a => c", Describe(((IPOUObject)_p.Read(_p.Child(_p.Application, "P_LD")).Object).Implementation));
         }
+
+        /// <summary>A cyclic task of 500 s is exported with that interval (the microseconds times 10 overflowed 32 bits).</summary>
+        [Fact]
+        public void ACyclicTaskOfFiveHundredSecondsIsExportedWithItsInterval()
+        {
+            Guid config = AddPlain(TaskConfigFactory, _p.Application, "Task Configuration");
+            Guid task = _p.Child(config, "Task");
+            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_p.Project.Handle, task);
+            ((ITaskObject)mo.Object).Interval = "t#500s";
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+            Assert.Contains("interval=\"PT8M20S\"", File.ReadAllText(Export(false, _p.Application)));
+        }
         /// <summary>
         /// The dialogs of Object > Export PLCopenXML and Import PLCopenXML in the main window: the
         /// export dialog lists the project's objects; the import dialog offers the file's objects
