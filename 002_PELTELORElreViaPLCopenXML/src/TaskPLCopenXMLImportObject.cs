@@ -93,7 +93,7 @@ namespace PELTELOR.ElreVia.PLCopenXML
 
             IPouObject tcPouObject;
             IData[] addData;
-            foreach (XmlElement childElement in RootElement.ChildNodes)
+            foreach (XmlElement childElement in RootElement.SelectNodes("*"))
             {
                 if (childElement.Name == "pouInstance")
                 {
