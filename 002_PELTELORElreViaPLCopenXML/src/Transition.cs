@@ -142,6 +142,11 @@ namespace PELTELOR.ElreVia.PLCopenXML
 
                 DumpAttributes(writer, false);
 
+                if (_ulPriority != 0)
+                {
+                    writer.WriteAttributeString("priority", XmlConvert.ToString(_ulPriority));
+                }
+
                 DumpPosition(writer);
                 
                 if (_connectionPointIn != null)
