@@ -64,7 +64,7 @@ namespace PELTELOR.ElreVia.PLCopenXML
                 IData[] pTempData;
                 // The variable list is wrapped in a "TYPE name :" and UNION header and an
                 // END_UNION and END_TYPE footer. The data returned through pTempData is not used.
-                stText = ReadPPXVarListPlain(RootElement, "TYPE " + Name + " :\n\rUNION", "END_UNION\n\rEND_TYPE", out pTempData, reporter);
+                stText = ReadPPXVarListPlain(RootElement, "TYPE " + Name + " :\r\nUNION", "END_UNION\r\nEND_TYPE", out pTempData, reporter);
             }
 
             IBuildProperty bp = GetBuildProperty(RootElement, true, reporter);
