@@ -218,9 +218,6 @@ namespace PELTELOR.ElreVia.PLCopenXML
         {
             _pending.Remove(connector.LocalId);
 
-            ICFCConnection comp = (ICFCConnection)CreateItemAndRegister(connector.LocalId, GUID_CFCCONNECTION);
-            comp.Bounds = new Rectangle((int)connector.Position.X, (int)connector.Position.Y, (int)connector.Width, (int)connector.Height);
-
             String opName;
             IEnumerable<Connection> connections = connector.GetInputConnections();
             Connection con = GetFirst(connections);
@@ -231,6 +228,9 @@ namespace PELTELOR.ElreVia.PLCopenXML
                     String.Format(Properties.Resources.ImportWarning_CFC_ConnectionIgnored, connector.LocalId));
                 return null;
             }
+
+            ICFCConnection comp = (ICFCConnection)CreateItemAndRegister(connector.LocalId, GUID_CFCCONNECTION);
+            comp.Bounds = new Rectangle((int)connector.Position.X, (int)connector.Position.Y, (int)connector.Width, (int)connector.Height);
 
             // No input pin is passed, because this connector is the source side of the link, not a
             // consumer.
@@ -513,6 +513,13 @@ namespace PELTELOR.ElreVia.PLCopenXML
                     string dummy;
                     GetOrCreateItemForConnectionPointIn((ICFCPin)comp.Inputs[i], connectionPointIns[i], out dummy);
                 }
+            }
+
+            if (comp == null)
+            {
+                _reporter.ReportWarning(
+                    String.Format(Properties.Resources.ImportWarning_CFC_UnknownVendorElement, vendorElement.LocalId));
+                return null;
             }
 
             ReadAddData(vendorElement.AddData, comp, _reporter);
