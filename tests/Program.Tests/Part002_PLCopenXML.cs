@@ -737,6 +737,33 @@ namespace Program.Tests
             SystemInstances.ObjectMgr.SetObject(mo, true, null);
             Assert.Contains("interval=\"PT8M20S\"", File.ReadAllText(Export(false, _p.Application)));
         }
+
+        /// <summary>An output variable whose input is not connected is imported with an empty input, beside the rest of the body.</summary>
+        [Fact]
+        public void AnOutputVariableWithoutConnectionIsImportedWithAnEmptyInput()
+        {
+            Guid fbd = AddGraphicalPou("P_FBD", FbdFactory, body =>
+            {
+                IBoxTreeBox and = Create<IBoxTreeBox>("{ACFC6F68-8E3A-4af5-BF81-3DD512095A46}");
+                and.BoxType = "AND";
+                and.AppendInputItem(Operand("a"));
+                and.InputParams.AppendParam(string.Empty, string.Empty);
+                and.AppendInputItem(Operand("b"));
+                and.InputParams.AppendParam(string.Empty, string.Empty);
+                SetNetwork(body, and, "c");
+            });
+            string stXml = Export(false, fbd);
+            string stText = File.ReadAllText(stXml);
+            string stWithout = System.Text.RegularExpressions.Regex.Replace(stText, "(<outVariable (?:(?!</outVariable>).)*?)<connection [^>]*/>", "$1", System.Text.RegularExpressions.RegexOptions.Singleline);
+            Assert.NotEqual(stText, stWithout);
+            File.WriteAllText(stXml, stWithout);
+            SystemInstances.ObjectMgr.RemoveObject(_p.Project.Handle, fbd);
+
+            Reporter reporter = new Reporter();
+            Import(_p.Project.Handle, _p.Application, stXml, false, reporter);
+            Assert.DoesNotContain(reporter.Texts, t => t.StartsWith("error"));
+            Assert.Equal("AND(a, b) | ??? => c", Describe(((IPOUObject)_p.Read(_p.Child(_p.Application, "P_FBD")).Object).Implementation));
+        }
         /// <summary>
         /// The dialogs of Object > Export PLCopenXML and Import PLCopenXML in the main window: the
         /// export dialog lists the project's objects; the import dialog offers the file's objects

@@ -851,6 +851,13 @@ namespace PELTELOR.ElreVia.PLCopenXML
                     _sortIndices[iWalker++] = branchEx.InitialSubnetwork;
                     ProcessBranch(bi);
                 }
+                else
+                {
+                    for (int n = 0; n < iNetworkItemCount; n++)
+                    {
+                        _sortIndices[n] = n;
+                    }
+                }
 
                 // sort
                 for (int n = 0; n < iNetworkItemCount; n++)
@@ -1494,7 +1501,8 @@ namespace PELTELOR.ElreVia.PLCopenXML
                     // postponed to queuedIntermediates. It is retried once no other terminal is
                     // left. Only the first input connection is examined.
                     bool bUseMe = true;
-                    Connection c = System.Linq.Enumerable.First(gob.GetInputConnections());
+                    IEnumerable<Connection> inputConnections = gob.GetInputConnections();
+                    Connection c = (inputConnections != null) ? System.Linq.Enumerable.FirstOrDefault(inputConnections) : null;
                     if (null != c)
                     {
                         ulong ulInputBlockId = c.RefLocalId;
