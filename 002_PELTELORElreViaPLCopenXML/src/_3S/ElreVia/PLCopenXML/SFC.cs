@@ -318,7 +318,7 @@ namespace PELTELOR.ElreVia.PLCopenXML
                     Debug.Assert(container.SFCItem != null);
                     retSegment = container.SFCItem as ISFCSegment;
                 }
-                else if (container is ISFCBranch)
+                else if (container.SFCItem is ISFCBranch)
                 {
                     Debug.Assert(container.SFCItem is ISFCBranch);
                     retSegment = _sfcElementFactory.CreateSegment();
@@ -537,7 +537,11 @@ namespace PELTELOR.ElreVia.PLCopenXML
                             }
                             // The absorbing container takes over the tail of the one it swallowed.
                             // The next pass can then link it to whatever followed that container.
-                            seg2.Touch.Touches[TouchDirection.Tail] = seg1.Touch.Touches[TouchDirection.Tail];
+                            ulong nSwallowedTail;
+                            if (seg1.Touch.Touches.TryGetValue(TouchDirection.Tail, out nSwallowedTail))
+                            {
+                                seg2.Touch.Touches[TouchDirection.Tail] = nSwallowedTail;
+                            }
                             mergedSegments.Add(tail.Key);
                             processed.Add(seg1);
                         }
