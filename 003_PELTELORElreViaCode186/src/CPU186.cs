@@ -86,6 +86,7 @@ namespace PELTELOR.ElreVia.Code186
 		public void StartGeneration()
 		{
 			m_nFPUEntries = 0;
+			m_nMaxCodegenStack = 0;
 			m_uiLastLoadedDSSegment = uint.MaxValue;
 			m_iLastLoadedArea = -1;
 		}

@@ -89,6 +89,33 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void EachPouReportsItsOwnCodegenStackSize()
+        {
+            // d := (x + d) + (d + x) in DINT keeps an operand on the stack; r := a + 1, the next POU of the same
+            // generation, needs no more than on its own.
+            CodeAdapter adapter;
+            int nAlone = Compile(RIsAPlusOne(), out adapter).CodeGeneratorStackSize;
+            VariableExpression d = new VariableExpression("d", TypeClass.DInt, new DataLocation(0, -4, true));
+            VariableExpression x = new VariableExpression("x", TypeClass.DInt, new DataLocation(3, 0x104, false));
+            ICodegenerator cg = (ICodegenerator)ComponentManager.Singleton.CreateInstance(GUID_CODE186);
+            cg.Setup(new DeviceTargetSettings());
+            CompiledPOU deep = new CompiledPOU(s_signF, new ExpressionStatement(new AssignmentExpression(d, new OperatorExpression(Operator.ADD, TypeClass.DInt,
+                new OperatorExpression(Operator.ADD, TypeClass.DInt, x, d), new OperatorExpression(Operator.ADD, TypeClass.DInt, d, x)))));
+            CompiledPOU small = new CompiledPOU(s_signF, RIsAPlusOne());
+            adapter = new CodeAdapter(cg, s_signF, s_signG);
+            cg.Initialize(adapter, adapter.Scope);
+            cg.StartGeneration();
+            foreach (CompiledPOU pou in new[] { deep, small })
+            {
+                adapter.CurrentPOU = pou;
+                cg.Generate(pou, true);
+            }
+            cg.EndGeneration();
+            Assert.True(deep.CodeGeneratorStackSize > nAlone);
+            Assert.Equal(nAlone, small.CodeGeneratorStackSize);
+        }
+
+        [Fact]
         public void ListingShowsTheInstructions()
         {
             CodeAdapter adapter;
