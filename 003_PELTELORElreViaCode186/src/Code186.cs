@@ -1574,6 +1574,7 @@ namespace PELTELOR.ElreVia.Code186
                         if (Use2Reg(tc))
                             m_cpu.CodeExchange(Register.ECX, Register.EDI);
                         m_cpu.CodeCaseLabel(Operator.Equal, tc, stCaseEnd);
+                        SetLabel(caselabel.cases[i], null);
                     }
                     else
                     {
@@ -1678,7 +1679,7 @@ namespace PELTELOR.ElreVia.Code186
                 stFOR,
                 forloop.CounterStart.ToString(),
                 forloop.UpperBound.ToString(),
-                forloop.By.ToString()
+                (forloop.By != null) ? forloop.By.ToString() : String.Empty
                 );
             AppendComment(stComment);
             // evaluate FOR counter start e.g: FOR index := 5
@@ -2488,8 +2489,16 @@ namespace PELTELOR.ElreVia.Code186
 
                         // take the second operand
                         m_cpu.DefineInternalLabel(stOp1Label);
-                        m_cpu.CodeMove(Register.EAX, regRightLow);
-                        m_cpu.CodeMove(Register.ECX, regRightHigh);
+                        if (bPushed)
+                        {
+                            m_cpu.CodeLoad(Register.EAX, TypeClass.Word, SegmentRegister.SS, BaseRegister.ESI, IndexRegister.NONE, temp);
+                            m_cpu.CodeLoad(Register.ECX, TypeClass.Word, SegmentRegister.SS, BaseRegister.ESI, IndexRegister.NONE, temp + 2);
+                        }
+                        else
+                        {
+                            m_cpu.CodeMove(Register.EAX, regRightLow);
+                            m_cpu.CodeMove(Register.ECX, regRightHigh);
+                        }
                         m_cpu.DefineInternalLabel(stEndLabel);
 
                         // This discards the 4 bytes of the right operand that were never popped.
@@ -3884,7 +3893,6 @@ namespace PELTELOR.ElreVia.Code186
             if (access != Access.Read)
             {
                 // the modified variable value is written back
-                m_cpu.CodeMove(Register.EAX, Register.EDX);
 
                 // release the temporary register
                 m_cpu.FreeReg(Register.EDX);

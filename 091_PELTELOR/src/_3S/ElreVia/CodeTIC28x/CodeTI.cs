@@ -1196,7 +1196,7 @@ namespace PELTELOR.ElreVia.CodeTIC28x
 					stFOROperator,
 					forloop.CounterStart.ToString(),
 					forloop.UpperBound.ToString(),
-					forloop.By.ToString());
+					(forloop.By != null) ? forloop.By.ToString() : string.Empty);
 				AppendComment(stFor);
 			}
 			// The start assignment runs once, before the condition label.
