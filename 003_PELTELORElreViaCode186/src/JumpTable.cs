@@ -95,16 +95,17 @@ namespace PELTELOR.ElreVia.Code186
 		public void ResolveLabel(int nDistance, string stLabel)
 		{
 			int nOffset = Length;
+			bool bFound = false;
 			
 			for (int i = 0; i< m_arLabels.Length; i++)
 			{
 				if (m_arLabels[i] == stLabel)
 				{
 					m_arOffsets[i] = (short)(nOffset + nDistance);
-					return;
+					bFound = true;
 				}
 			}
-			Debug.Assert(false, "Label in jumptable not found");
+			Debug.Assert(bFound, "Label in jumptable not found");
 		}
 	}
 }
