@@ -122,6 +122,7 @@ namespace PELTELOR.ElreVia.TransitionEditor
 			_basePanel.HeaderVisible = false;
 			_basePanel.ContentControl = implementationEditorView.Control;
 			_basePanel.Dock = DockStyle.Fill;
+			_basePanel.HeaderClick -= new EventHandler(OnBasePanelHeaderClick);
 			_basePanel.HeaderClick += new EventHandler(OnBasePanelHeaderClick);
 			// Clearing first means a repeated call replaces the earlier content instead of
 			// stacking a second panel.
