@@ -27,7 +27,7 @@ namespace PELTELOR.ElreVia.DataSourceObject.CodeGeneration
 
         internal bool RuntimeChecks
         {
-            get { return _attributes.Contains(NO_CHECK_ATTR); }
+            get { return !_attributes.Contains(NO_CHECK_ATTR); }
             set
             {
                 if (value)

@@ -29,7 +29,7 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGeneration
     {
       get
       {
-        return _attributes.ContainsKey(CompileAttributes.ATTRIBUTE_NO_CHECK);
+        return !_attributes.ContainsKey(CompileAttributes.ATTRIBUTE_NO_CHECK);
       }
       set
       {
