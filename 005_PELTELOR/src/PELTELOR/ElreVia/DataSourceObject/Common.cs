@@ -341,14 +341,13 @@ namespace PELTELOR.ElreVia.DataSourceObject
 			Debug.Assert(elem != null, "elem != null");
 			Debug.Assert(replacementList != null, "replacementList != null");
 			// get new set of visu data
+			// The structure update runs before the description tree is read.
+			elem.Update(VisualUpdateFlags.VisualElemStructureUpdate);
 			ITypeNodeTree desc = elem.DescriptionTree;
 			foreach (ITypeNode inst in desc.TypeNodes)
 			{
 				ExtractVisualizationNodesRecursive(inst, replacementList);
 			}
-
-			// The structure update runs only after the description tree has been read.
-			elem.Update(VisualUpdateFlags.VisualElemStructureUpdate);
 		}
 
 		/// <summary>
@@ -776,11 +775,11 @@ namespace PELTELOR.ElreVia.DataSourceObject
 			ArrayList alAddedItems,
 			bool bDataSource)
 		{
-			// The child count is read from itemOrg before the walk. The signature item that
-			// WalkSignature appends is then read back at that index. For a data source, the walk
-			// goes into itemOrg itself, so the new item is its last child.
+			// The child count is read from the item the walk goes into, before the walk. The
+			// signature item that WalkSignature appends is then read back at that index. For a
+			// data source, the walk goes into itemOrg itself, so the new item is its last child.
 			DataSourceItemBase block = (DataSourceItemBase) itemOrg.Parent.Duplicate();
-			int iBlockOrgCount = itemOrg.ChildCount;
+			int iBlockOrgCount = bDataSource ? itemOrg.ChildCount : block.ChildCount;
 			block.Parent = itemOrg.Parent.Parent;
 			if(bDataSource)
 			{
