@@ -99,6 +99,11 @@ namespace PELTELOR.ElreVia.DataSourceObject
             {
                 get { return _members.Count; }
             }
+
+            public Component Root
+            {
+                get { return _parent != null ? _parent.Root : this; }
+            }
             #endregion
         }
         #endregion
@@ -209,8 +214,8 @@ namespace PELTELOR.ElreVia.DataSourceObject
 
         #region public void GenerateCode()
         /// <summary>
-        /// Does nothing when no component is current. Writing starts from the current component,
-        /// not necessarily the "Target" root. Afterwards it clears the current component, so the
+        /// Does nothing when no component is current. Writing starts from the root of the current
+        /// component's tree. Afterwards it clears the current component, so the
         /// next StartHeader begins a new tree.
         /// </summary>
         public void GenerateCode()
@@ -219,7 +224,7 @@ namespace PELTELOR.ElreVia.DataSourceObject
             {
                 _codestring = new StringBuilder();
                 StartDocument();
-                _component.GenerateNodeString();
+                _component.Root.GenerateNodeString();
                 _component = null;
             }
         }
@@ -245,15 +250,15 @@ namespace PELTELOR.ElreVia.DataSourceObject
         #endregion
         #region public void StartMember(string name, string type)
         /// <summary>
-        /// When the current component has no members yet, the new one links to it as parent but is
-        /// not added to its member list. Otherwise it is added as a member. Either way it becomes
+        /// When the current component has no members yet, the new one links to it as parent and is
+        /// added to its member list. Otherwise it is added as a member. Either way it becomes
         /// current, and EndMember does not move back up.
         /// </summary>
         public void StartMember(string name, string type)
         {
             if (_component != null && this._component.MemberCount == 0)
             {
-                _component = new Component(this, name, type, _component);
+                _component = _component.AddMember(name, type);
             }
             else
             {
