@@ -131,7 +131,7 @@ namespace PELTELOR.ElreVia.DataSourceObject
             get { return _stUserName; }
             set
             {
-                if (_stUserName == null)
+                if (value == null)
                     throw new ArgumentNullException("UserName");
 
                 _stUserName = value;
