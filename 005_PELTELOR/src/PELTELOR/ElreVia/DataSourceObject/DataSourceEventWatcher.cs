@@ -431,7 +431,7 @@ namespace PELTELOR.ElreVia.DataSourceObject
                 // are being reset.
                 if ((updateFlags & UpdateDatasourceFlags.ResetGuidsOnly) == 0)
                 {
-                    dsoToModify.Selection.UpdateItems(dso.Provider.GetItems(true));
+                    dsoToModify.Selection.UpdateItems(dsoToModify.Provider.GetItems(true));
                     dsoToModify.Selection.UpdateItems(null); // Force update symbols.
                 }
             }
