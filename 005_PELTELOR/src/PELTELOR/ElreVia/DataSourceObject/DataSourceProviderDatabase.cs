@@ -34,9 +34,12 @@ namespace PELTELOR.ElreVia.DataSourceObject
       // The root item passed to the constructor is indexed too, and the tree is walked depth-first
       // so parents are indexed before their children.
       string key = GetPathTypeKey(item.Path, item.Type);
-      if (_dictPathType2Item.ContainsKey(key) && lstErrors != null)
+      if (_dictPathType2Item.ContainsKey(key))
       {
-        lstErrors.Add(string.Format(Strings.DuplicateItemsErrorPattern, item.Name));
+        if (lstErrors != null)
+        {
+          lstErrors.Add(string.Format(Strings.DuplicateItemsErrorPattern, item.Name));
+        }
       }
       else
       {
