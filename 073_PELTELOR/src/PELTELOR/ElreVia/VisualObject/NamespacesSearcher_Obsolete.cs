@@ -165,6 +165,7 @@ namespace PELTELOR.ElreVia.VisualObject
                     try
                     {
                         ILibManItem curLibManItem = araManLibs[i];
+                        string stProjectId = GetProjectIdFromLibManItem(curLibManItem);
                         // The namespace is pushed before the comparison so that on a match it
                         // stays on the stack as the last path element. It is popped only on a
                         // mismatch.
@@ -174,7 +175,7 @@ namespace PELTELOR.ElreVia.VisualObject
 
                         // The project id is compared, ignoring case, against the resolved display
                         // name or the item name.
-                        if (string.Compare(GetProjectIdFromLibManItem(curLibManItem), proToLookFor.Id, StringComparison.OrdinalIgnoreCase) == 0) // Found the Project 
+                        if (string.Compare(stProjectId, proToLookFor.Id, StringComparison.OrdinalIgnoreCase) == 0) // Found the Project 
                         {
                             return true;
                         }

@@ -96,9 +96,10 @@ namespace PELTELOR.ElreVia.DataSourceObject.Obsolete
                     try
                     {
                         ILibManItem c = l[i];
+                        string stItemId = GetProjectIdFromLibManItem(c);
                         stNamespacePath.Push(c.Namespace);
                         // Project ids are compared ignoring case.
-                        if (String.Compare(GetProjectIdFromLibManItem(c), proToLookFor.Id, StringComparison.OrdinalIgnoreCase) == 0)
+                        if (String.Compare(stItemId, proToLookFor.Id, StringComparison.OrdinalIgnoreCase) == 0)
                             return true;
 
                         // Reached only on a mismatch. On a match the namespace stays on the stack
