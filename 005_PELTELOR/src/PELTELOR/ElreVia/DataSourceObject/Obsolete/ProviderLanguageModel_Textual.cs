@@ -327,8 +327,8 @@ namespace PELTELOR.ElreVia.DataSourceObject.Obsolete
                         if (_provider._Communication.LoginType == LoginType.CredentialsNeeded)
                         {
                             stBody.AppendLine(string.Format("{0}.bAskForCredentials := FALSE;\r\n", stInitInstance));
-                            stBody.AppendLine(string.Format("{0}.credentials.stUser := '{1}';\r\n", stInitInstance, _provider._Communication.Credentials.UserName));
-                            stBody.AppendLine(string.Format("{0}.credentials.stPassword := '{1}';\r\n", stInitInstance, _provider._Communication.Credentials.Password));
+                            stBody.AppendLine(string.Format("{0}.credentials.stUser := '{1}';\r\n", stInitInstance, EscapeIecString(_provider._Communication.Credentials.UserName)));
+                            stBody.AppendLine(string.Format("{0}.credentials.stPassword := '{1}';\r\n", stInitInstance, EscapeIecString(_provider._Communication.Credentials.Password)));
                         }
                     }
 
@@ -466,6 +466,16 @@ namespace PELTELOR.ElreVia.DataSourceObject.Obsolete
                 // Emptying the builder here keeps successive getters independent.
                 _sbTemp.Remove(0, _sbTemp.Length);
                 return stReturn;
+            }
+
+            /// <summary>
+            /// Escapes '$' and the single quote for use inside an IEC string literal.
+            /// </summary>
+            private static string EscapeIecString(string st)
+            {
+                if (st == null)
+                    return null;
+                return st.Replace("$", "$$").Replace("'", "$'");
             }
 
             /// <summary>
