@@ -72,7 +72,8 @@ namespace PELTELOR.ElreVia.TaskConfigUtilities
                 }
             }
             catch
-            {                
+            {
+                throw;
             }
         }
 

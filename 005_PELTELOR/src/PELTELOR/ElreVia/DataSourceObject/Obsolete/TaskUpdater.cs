@@ -51,7 +51,7 @@ namespace PELTELOR.ElreVia.DataSourceObject.Obsolete
         public void AddTask(string stPouToCall, string stTaskIfAdded, string stTaskKey, int iDefaultInterval, bool bCreateAlways)
         {
             // Both checks sit before the try block, so these argument exceptions reach the caller,
-            // while exceptions inside the try do not.
+            // as do exceptions inside the try, which are rethrown.
             if (stPouToCall == null)
             {
                 throw new ArgumentNullException("stPouToCall");
@@ -81,6 +81,7 @@ namespace PELTELOR.ElreVia.DataSourceObject.Obsolete
             }
             catch (Exception)
             {
+                throw;
             }
         }
 
