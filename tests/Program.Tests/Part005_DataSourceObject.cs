@@ -255,6 +255,33 @@ namespace Program.Tests
             }
         }
 
+        class AbsoluteAddress : IAbsoluteAddressInfo
+        {
+            public int Size { get { return 2; } }
+            public int Area { get { return 1; } }
+            public int Offset { get { return 8; } }
+            public byte BitOffset { get { return 255; } }
+        }
+
+        class BitAddress : IBitAddressInfo
+        {
+            public int Size { get { return 1; } }
+            public IAddressInfo Base { get { return new AbsoluteAddress(); } }
+            public int BitOffset { get { return 3; } }
+        }
+
+        /// <summary>The address of a bit, as a variable of a data source stores it, keeps its area, offset and bit.</summary>
+        [Fact]
+        public void TheStoredAddressOfABitKeepsItsBitOffset()
+        {
+            Type factoryType = typeof(Credentials).Assembly.GetType("PELTELOR.ElreVia.DataSourceObject.SerializableAddressInfoFactory");
+            object factory = factoryType.GetProperty("Singleton").GetValue(null, null);
+            IAbsoluteAddressInfo stored = Assert.IsAssignableFrom<IAbsoluteAddressInfo>(factoryType.GetMethod("Create").Invoke(factory, new object[] { new BitAddress() }));
+            Assert.Equal(1, stored.Area);
+            Assert.Equal(8, stored.Offset);
+            Assert.Equal(3, stored.BitOffset);
+        }
+
         [Fact]
         public void DataSourcesAreOfferedUnderTheDataServerOnly()
         {

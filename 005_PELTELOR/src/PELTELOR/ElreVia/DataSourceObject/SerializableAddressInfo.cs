@@ -153,6 +153,15 @@ namespace PELTELOR.ElreVia.DataSourceObject
         }
 
         /// <summary>
+        /// A bit of the value at the given address.
+        /// </summary>
+        internal SerializableAbsoluteAddressInfo(IAbsoluteAddressInfo addrInfo, byte btBitOffset)
+            : this(addrInfo)
+        {
+            _btBitOffset = btBitOffset;
+        }
+
+        /// <summary>
         /// The size comes from the base ctor; area, offset and bit offset are copied here.
         /// </summary>
         private void Initialize(IAbsoluteAddressInfo addrInfo)

@@ -44,7 +44,8 @@ namespace PELTELOR.ElreVia.DataSourceObject
             }
             if (info is IBitAddressInfo && Common.CompilerVersionManager.CompilerVersionToUse() >= new System.Version(3, 2, 1, 20))
             {
-                return new SerializableAbsoluteAddressInfo(((IBitAddressInfo)info).Base);
+                IBitAddressInfo bitInfo = (IBitAddressInfo)info;
+                return new SerializableAbsoluteAddressInfo((IAbsoluteAddressInfo)bitInfo.Base, (byte)bitInfo.BitOffset);
             }
             if (info is IPropertyAddressInfo && CompilerVersions.GE_V34_1)
             {
