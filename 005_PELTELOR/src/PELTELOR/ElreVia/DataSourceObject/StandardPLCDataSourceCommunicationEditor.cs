@@ -676,6 +676,7 @@ namespace PELTELOR.ElreVia.DataSourceObject
                     _cbSearchType.Hide();
                 else
                 {
+                    _cbSearchType.Items.Clear();
                     _cbSearchType.Items.AddRange(poss);
                     // Index 0 of the search type list stands for SearchAll. Any other flag state
                     // selects index 1, so the list needs at least two entries in that case.
@@ -957,8 +958,8 @@ namespace PELTELOR.ElreVia.DataSourceObject
         {
             if (!_bDuringLoad)
             {
-                // The modifiable provider only decides view mode here. The new index goes to the
-                // provider returned by GetObjectToRead.
+                // The modifiable provider decides view mode here. The new index goes to the
+                // provider returned by GetObjectToModify.
                 IDataSourceProvider dataSourceProviderToModify = GetObjectToModify();
                 StandardSymbolicDataSourceProvider symbolicProvider = GetObjectToRead() as StandardSymbolicDataSourceProvider;
                 if (dataSourceProviderToModify == null)
@@ -967,7 +968,7 @@ namespace PELTELOR.ElreVia.DataSourceObject
                         _cbMonitoringType.SelectedIndex = symbolicProvider.MonitoringModeIndex;
                     return;
                 }
-                symbolicProvider.MonitoringModeIndex = _cbMonitoringType.SelectedIndex;
+                ((StandardSymbolicDataSourceProvider)dataSourceProviderToModify).MonitoringModeIndex = _cbMonitoringType.SelectedIndex;
             }
         }
         #endregion
