@@ -135,8 +135,8 @@ namespace Program.Tests
             Assert.Contains("name=\"PLC2\"", stServerModel);
             Assert.Contains("Application : __DataServer_DataSource_Application;", stServerModel);
             string stSourceModel = dso.GetLanguageModel();
-            Assert.Contains("__Prg2[0]._pstName := ADR('nSpeed');", stSourceModel);
-            Assert.Contains("__Prg2[0]._accessRights := 3;", stSourceModel);
+            Assert.Contains("____PLC2_0_Prg2[0]._pstName := ADR('nSpeed');", stSourceModel);
+            Assert.Contains("____PLC2_0_Prg2[0]._accessRights := 3;", stSourceModel);
             Assert.DoesNotContain("bRun", stSourceModel);
         }
 

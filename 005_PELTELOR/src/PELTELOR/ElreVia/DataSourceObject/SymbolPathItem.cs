@@ -379,9 +379,10 @@ namespace PELTELOR.ElreVia.DataSourceObject
 			if(childs == null || childs.Count == 0)
 				return;
 			
-			// The prefix grows by one "_" per level but does not include the parent's name. With
-			// root "Dev" and child "App", the arrays are "Dev" and "_App".
-			ChildVariableName = stPrefix + Name;
+			// The root uses the prefix and its name; every other array extends the parent's array
+			// name by "_" and its index. With root "Dev" and child "App" at index 0, the arrays are
+			// "Dev" and "Dev_0".
+			ChildVariableName = Parent != null ? ((SymbolPathItem)Parent).ChildVariableName + "_" + _iIndex : stPrefix + Name;
 			
 			// The array is sized to the child count: three children give ARRAY[0..2].
 			sbBranches.AppendFormat("\t{0} : ARRAY[0..{1}] OF {2};\n", ChildVariableName, SortedContent.Count-1, "Data_Server.SymbolicVarsBase.BranchTreeNode");
@@ -411,7 +412,7 @@ namespace PELTELOR.ElreVia.DataSourceObject
 		        return;
 		    // Without children this method returns before reaching here, so ChildVariableName
 		    // keeps its previous value.
-		    ChildVariableName = prefix + Name;
+		    ChildVariableName = Parent != null ? ((SymbolPathItem)Parent).ChildVariableName + "_" + _iIndex : prefix + Name;
 		    // Same layout as AddDeclarations; both must agree with the init code.
 		    result.Add(new Variable(ChildVariableName, string.Format("ARRAY[0..{0}] OF {1}", SortedContent.Count - 1, "Data_Server.SymbolicVarsBase.BranchTreeNode"), VarFlag.Static));
             result.Add(new Variable(ChildVariableNameInterface, string.Format("ARRAY[0..{0}] OF {1}", SortedContent.Count - 1, "Data_Server.SymbolicVarsBase.Collections.IBaseTreeNode"), VarFlag.Static));
@@ -458,8 +459,8 @@ namespace PELTELOR.ElreVia.DataSourceObject
 	{
 	    private static readonly System.Drawing.Icon DEFAULT_ICON = SystemInstances.Engine.ResourceManager.GetIcon(typeof(SignatureDataSourceItem), "PELTELOR.ElreVia.DataSourceObject.Resources.VarSmall.ico");
 	    /// <summary>
-	    /// The array name is "__" plus Name, e.g. "__Main". The prefix from the parent is not used,
-	    /// so uniqueness rests on Name.
+	    /// The array name is "__" plus the parent's array name, "_" and Name, e.g. "__Dev_0_Main".
+	    /// The prefix passed from the parent is not used.
 	    /// </summary>
 	    private static readonly string NAME_PREFIX = "__";
 
@@ -511,7 +512,7 @@ namespace PELTELOR.ElreVia.DataSourceObject
 		{
 			get
 			{
-				return NAME_PREFIX + Name;
+				return NAME_PREFIX + (Parent == null ? Name : ((SymbolPathItem)Parent).ChildVariableName + "_" + Name);
 			}
 			set
 			{
