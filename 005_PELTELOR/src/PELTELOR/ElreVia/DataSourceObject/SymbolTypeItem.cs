@@ -742,7 +742,7 @@ namespace PELTELOR.ElreVia.DataSourceObject
 				case TypeClass.WString:
 					result.AddStatement(lmHelp.CreateAssignToCompo(lmHelp.DUP(varExpr), "_typeClass", lmHelp.Builder.ParseExpression(TypeId, true)));
 					result.AddStatement(lmHelp.CreateAssignToCompo(lmHelp.DUP(varExpr), "_dwSize", lmHelp.LIT(this._size)));
-					result.AddStatement(lmHelp.CreateAssignToCompo(lmHelp.DUP(varExpr), "_dwSwapSize", lmHelp.LIT(1)));
+					result.AddStatement(lmHelp.CreateAssignToCompo(lmHelp.DUP(varExpr), "_dwSwapSize", lmHelp.LIT(2)));
 					break;
 				default:
 					result.AddStatement(lmHelp.CreateAssignToCompo(lmHelp.DUP(varExpr), "_typeClass", lmHelp.Builder.ParseExpression(TypeId, true)));
@@ -769,7 +769,7 @@ namespace PELTELOR.ElreVia.DataSourceObject
 			// e.g. "stStructVarName__dwSize := 0;
 			result.AddStatement(lmHelp.CreateAssignToCompo(varStructVarName, "_dwSize", lmHelp.LIT(0)));
 			// e.g. "stStructVarName__dwNativeSize := 20;
-			result.AddStatement(lmHelp.CreateAssignToCompo(varStructVarName, "_dwNativeSize", lmHelp.LIT(this._size)));
+			result.AddStatement(lmHelp.CreateAssignToCompo(lmHelp.DUP(varStructVarName), "_dwNativeSize", lmHelp.LIT(this._size)));
 
 			// e.g. "stStructVarName__dwLocalNativeSize := SIZEOF(FB_SomeFb);
 			// or
@@ -875,7 +875,7 @@ namespace PELTELOR.ElreVia.DataSourceObject
 					result.AddStatement(lmHelp.Builder.CreateAssignmentStatement(null, lmHelp.DUP(dupDwSizeComponent), plusOperator));
 
 					// ADR(FB_EleganceGenerated.stEleganceGenerated_BookComponents[0]);
-					IExpression dupComponentsPtrIndex = lmHelp.CreateLiteralArrayAccess(varComponentsPtr, iCount);
+					IExpression dupComponentsPtrIndex = lmHelp.CreateLiteralArrayAccess(lmHelp.DUP(varComponentsPtr), iCount);
 					IExpression addressOfCompoExpression = lmHelp.CreateAdrExpression(lmHelp.DUP(componentsVarExprIndex));
 					result.AddStatement(lmHelp.Builder.CreateAssignmentStatement(null, dupComponentsPtrIndex, addressOfCompoExpression));
 
