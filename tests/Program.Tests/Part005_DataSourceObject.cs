@@ -157,6 +157,19 @@ namespace Program.Tests
             Assert.Equal("x", child(child(device, "DataTypes"), "ST_Point").GetItems().Single().Name);
         }
 
+        /// <summary>The item list holds an array of a type whose name is one letter long (deriving its type hung).</summary>
+        [Fact]
+        public void TheItemListHoldsAnArrayOfATypeWithAOneLetterName()
+        {
+            Guid server;
+            Guid source = AddDataSourceOnSecondApplication(out server, true, "\tap : ARRAY[0..1] OF P;\n", "TYPE P :\nSTRUCT\n\tx : INT;\nEND_STRUCT\nEND_TYPE\n");
+            IDataSourceProvider provider = _p.Read<IDataSourceObject>(source).Provider;
+            System.Threading.Tasks.Task<IDataSourceItem[]> items = System.Threading.Tasks.Task.Run(() => provider.GetItems(true));
+            Assert.True(items.Wait(60000), "GetItems does not return");
+            IDataSourceItem application = items.Result.Single().GetItems().Single(i => i.Name == "Application");
+            Assert.Contains("ap", application.GetItems().Single(i => i.Name == "Prg2").GetItems().Select(i => i.Name));
+        }
+
         /// <summary>A data source of a variable of an alias of a structure and one of the structure builds (the alias was
         /// compiled under its own name, so the DataTypes node listed the structure twice: "Duplicate items encountered: ST_POINT").</summary>
         [Fact]

@@ -162,7 +162,7 @@ namespace PELTELOR.ElreVia.DataSourceObject
             System.Diagnostics.Debug.Assert(stReplacement != null);
             int nIndex = stValue.Length - 1;
             int nFound;
-            while ((nFound = stValue.LastIndexOf(stToReplace, nIndex)) != -1)
+            while (nIndex >= 0 && (nFound = stValue.LastIndexOf(stToReplace, nIndex)) != -1)
             {
                 if (nFound == 0 || !IsIdentifierChar(stValue[nFound - 1]))
                 {
@@ -172,7 +172,7 @@ namespace PELTELOR.ElreVia.DataSourceObject
                         stValue = stValue.Insert(nFound, stReplacement);
                     }
                 }
-                nIndex = nFound;
+                nIndex = nFound - 1;
             }
             return stValue;
         }
