@@ -268,8 +268,17 @@ namespace PELTELOR.ElreVia.DataSourceObject
                 List<KeyValuePair<IDataSourceItem, IDataSourceItem>> itemsToChange
                     = new List<KeyValuePair<IDataSourceItem, IDataSourceItem>>();
                 CheckSelection(database, _sentinel, itemsToChange);
-                // DUT guids are not refreshed on this path, only when no items or no sentinel are
-                // given.
+                foreach (KeyValuePair<IDataSourceItem, IDataSourceItem> pair in itemsToChange)
+                {
+                    if (pair.Key == _sentinel)
+                    {
+                        _sentinel = pair.Value;
+                    }
+                }
+                _pathToItem.Clear();
+                this.CreatePathToItemTable();
+                // Parent links and DUT guids are rebuilt after the replacements are applied.
+                this.UpdateAfterChanges();
                 return;
             }
             this.UpdateDutsGuids();
@@ -614,7 +623,13 @@ namespace PELTELOR.ElreVia.DataSourceObject
                 // Without a compile context and without stored types there is nothing to build
                 // DUTs from.
                 if (ccAppl == null && _alTypes == null)
+                {
+                    if (stRoot != null)
+                    {
+                        _sentinel.AddItem(stRoot);
+                    }
                     return;
+                }
 
                 GeneratedTypeList uniqueList = new GeneratedTypeList();
                 ArrayList alAddedItems = new System.Collections.ArrayList();
@@ -931,7 +946,6 @@ namespace PELTELOR.ElreVia.DataSourceObject
         public override void AfterDeserialize()
         {
             base.AfterDeserialize();
-            this.CreatePathToItemTable();
 
             // Loading a legacy tree converts it and requests one address refresh in the next DUT
             // update.
@@ -940,6 +954,7 @@ namespace PELTELOR.ElreVia.DataSourceObject
                 _bUpdateAddressInfo = true;
                 _sentinel = this.MapToNewSymbolicItems(_sentinel);
             }
+            this.CreatePathToItemTable();
         }
 
         internal bool UpdateAddressInfo
