@@ -96,6 +96,9 @@ namespace PELTELOR.ElreVia.DataSourceObject
             // generated sequence.
             base.FillInitCode(result, lmHelp, dataSourceName);
 
+            if (!CompilerVersions.GE_V34_1)
+                return;
+
             IExpression compoAccess = lmHelp.CreateCompoAccess(lmHelp.CreateVarExpr(VariableName), "_info");
             result.AddStatement(lmHelp.CreateAssignToCompo(compoAccess, "AreaCode", lmHelp.LIT(_iAreaCode)));
             result.AddStatement(lmHelp.CreateAssignToCompo(compoAccess, "OffsetGet", lmHelp.LIT(_iOffsetGetter)));
