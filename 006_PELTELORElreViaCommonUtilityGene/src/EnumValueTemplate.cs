@@ -385,7 +385,7 @@ namespace PELTELOR.ElreVia.CommonUtility.GenericValue
 			// The parsed number must equal a member's value. A number that is inside the range but
 			// matches no member is still rejected.
 			enve = Get( lValue );
-			if ( enve == null )
+			if ( again || unsigned > (UInt64)long.MaxValue + ( bNegative ? 1UL : 0UL ) || enve == null )
 			{
 				stMessage = Strings.GetString( "Message.Enum.InvalidNumeric" );
 				return false;

@@ -203,7 +203,7 @@ namespace PELTELOR.ElreVia.CommonUtility.GenericValue
 				lValue = (long)unsigned;
 			}
 			// Both bounds are inclusive. With 0..100, "100" passes and "101" is out of range.
-			if ( lValue < _lLower || lValue > _lUpper )
+			if ( again || unsigned > (UInt64)long.MaxValue + ( bNegative ? 1UL : 0UL ) || lValue < _lLower || lValue > _lUpper )
 			{
 				stMessage = Strings.GetString( "Message.Subrange.OutOfRange" );
 				return false;

@@ -31,5 +31,23 @@ namespace Program.Tests
             Assert.False(value.Validate("x", out stMessage));
             Assert.Equal("The value must be a whole number.", stMessage);
         }
+
+        [Fact]
+        public void SubrangeRefusesANumberBeyondTheLargestInteger()
+        {
+            Platform.Start();
+            IGenericValueFactory factory = (IGenericValueFactory)ComponentManager.Singleton.CreateInstance(GenericValueFactory);
+            ISubrangeValueTemplate template = (ISubrangeValueTemplate)factory.CreateTemplate(typeof(ISubrangeValueTemplate));
+            template.BaseType = "LINT";
+            template.LowerBound = -10;
+            template.UpperBound = 10;
+            ISubrangeValue value = factory.Create(template);
+
+            string stMessage;
+            Assert.False(value.Validate("18446744073709551615", out stMessage));   // 2^64 - 1, not -1
+            Assert.Equal("The value is out of the range.", stMessage);
+            Assert.False(value.Validate("18446744073709551616", out stMessage));   // 2^64, too large to read, not 0
+            Assert.Equal("The value is out of the range.", stMessage);
+        }
     }
 }
