@@ -142,18 +142,34 @@ namespace PELTELOR.ElreVia.VisualPaintCommands
 
                 case TypeClass.String:
                     param = new byte[m_ResultParameter.dwSize];
-                    Encoding.Default.GetBytes(obj.ToString(), 0, obj.ToString().Length, param, 0);
-                    param[obj.ToString().Length] = 0;
+                    byte[] strBytes = Encoding.Default.GetBytes(obj.ToString());
+                    int strLen = Math.Max(0, Math.Min(strBytes.Length, param.Length - 1));
+                    Array.Copy(strBytes, param, strLen);
+                    if( strLen < param.Length)
+                        param[strLen] = 0;
                     break;
 
                 case TypeClass.WString:
                     param = new byte[m_ResultParameter.dwSize];
-                    Encoding.Unicode.GetBytes(obj.ToString(), 0, obj.ToString().Length, param, 0);
-                    param[obj.ToString().Length * 2] = 0;
+                    byte[] wstrBytes = Encoding.Unicode.GetBytes(obj.ToString());
+                    int wstrLen = Math.Max(0, Math.Min(wstrBytes.Length, param.Length - 2)) & ~1;
+                    Array.Copy(wstrBytes, param, wstrLen);
+                    if( wstrLen < param.Length)
+                        param[wstrLen] = 0;
                     break;
             }
 
             return param;
+        }
+
+        /// <summary>
+        /// Add a warning message to the message storage
+        /// </summary>
+        /// <param name="msg">message text</param>
+        private void AddErrorMessage( string msg)
+        {
+            IMessageCategory msgCat = (IMessageCategory)PELTELOR.ElreVia.Core.Components.ComponentManager.Singleton.CreateInstance( Guids.VisualMessageCategory);
+            SystemInstances.MessageStorage.AddMessage( msgCat, new VisualMessage( Guid.Empty, -1, msg, Severity.Warning));
         }
 
         /// <summary>
@@ -306,12 +322,12 @@ namespace PELTELOR.ElreVia.VisualPaintCommands
                                                     BindingFlags.GetProperty,
                                                     null, 
                                                     ctrl.GetOcx(), 
-                                                    parameters);
+                                                    null);
                     }
                     else
                     {
                         // get member as .net-object
-                        var = var.GetType().InvokeMember(   methodList[1], 
+                        var = var.GetType().InvokeMember(   methodList[0], 
                                                             BindingFlags.InvokeMethod,
                                                             null, 
                                                             var, 
@@ -324,6 +340,7 @@ namespace PELTELOR.ElreVia.VisualPaintCommands
                 }
 
                 // try invoke mehtod
+                bool bInvoked = false;
                 try
                 {
                     object obj = null;
@@ -337,11 +354,14 @@ namespace PELTELOR.ElreVia.VisualPaintCommands
                         // on additional object
                         obj = var.GetType().InvokeMember( methodList[0], BindingFlags.InvokeMethod, null, var, parameters );
                     }
+                    bInvoked = true;
                     SendResult( obj, rend);
                 }
-                catch(Exception ) 
+                catch(Exception ex) 
                 {
-                    bMethod = false;
+                    bMethod = bInvoked;
+                    if( bInvoked)
+                        AddErrorMessage( ex.Message);
                 }
 
                 if( !bMethod)
@@ -369,9 +389,10 @@ namespace PELTELOR.ElreVia.VisualPaintCommands
                         }
                         SendResult( obj, rend);
                     }
-                    catch(Exception ) 
+                    catch(Exception ex) 
                     {
                         bMethod = false;
+                        AddErrorMessage( ex.Message);
                     }
                 }
 
