@@ -89,6 +89,7 @@ namespace PELTELOR.ElreVia.VisualPaintCommands
 					}
 				}
 			}
+			_htControls.Clear();
 		}
 	}
 
@@ -157,6 +158,12 @@ namespace PELTELOR.ElreVia.VisualPaintCommands
 					try
 					{
 						// create ActiveX-Control
+						if( state.NativeControlManager != null)
+						{
+							Control existing = state.NativeControlManager.FindControl( m_dwID);
+							if( existing != null && !existing.IsDisposed)
+								return;
+						}
 						Type clsType = System.Type.GetTypeFromProgID( m_stControlName, true);
 						ActiveXControl axControl = new ActiveXControl( clsType.GUID.ToString());
 						((System.ComponentModel.ISupportInitialize)(axControl)).BeginInit();
