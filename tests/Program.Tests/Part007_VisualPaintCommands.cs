@@ -109,6 +109,16 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void ARaisedWhiteButtonHasAWhiteHighlight()
+        {
+            // DrawButtonOnClient (10,10)-(50,30), not pressed, raised (1), one shade ring, base colour white
+            IVisualPaintCommand button = new Stream(true, 23).Word(10).Word(10).Word(50).Word(10).Word(50).Word(30).Word(10).Word(30)
+                .Word(0x0100).Word(1).DWord(0x00FFFFFF).Decode();
+            using (Bitmap bmp = Draw(button))
+                Assert.Equal(Color.White.ToArgb(), bmp.GetPixel(10, 20).ToArgb());
+        }
+
+        [Fact]
         public void UnknownTagGivesCommandThatDrawsNothing()
         {
             IVisualPaintCommand cmd = new Stream(true, 99).DWord(0x00FF0000).Decode();

@@ -127,8 +127,10 @@ namespace PELTELOR.ElreVia.VisualPaintCommands
         /// </summary>
         void DrawBaseRectangle(System.Drawing.Graphics g, Rectangle r, Color cBase, Color cFrame)
         {
-            g.FillRectangle (new SolidBrush(cBase), r);
-            g.DrawRectangle (new Pen(cFrame), r);
+            using (SolidBrush brushBase = new SolidBrush(cBase))
+                g.FillRectangle (brushBase, r);
+            using (Pen penFrame = new Pen(cFrame))
+                g.DrawRectangle (penFrame, r);
         }
 
         /// <summary>
@@ -138,6 +140,7 @@ namespace PELTELOR.ElreVia.VisualPaintCommands
         void DrawBaseRectangle(System.Drawing.Graphics g, Rectangle r, Color cFrame, IVisualEditorRenderer rend)
         {
             System.Drawing.Brush brush = rend.VisuState.FillState;
+            bool bOwnBrush = false;
 
             IVisuState3 state3 = rend.VisuState as IVisuState3;
             if(state3 != null && state3.CurrentGradient != null && state3.bUseGradient)
@@ -147,12 +150,16 @@ namespace PELTELOR.ElreVia.VisualPaintCommands
                 // Example: r = (10,10,50,20) gives a gradient area of (9,9,52,22), one pixel
                 // larger on every side.
                 brush = state3.CurrentGradient.CreateGradientBrush(r2);
+                bOwnBrush = true;
             }
             g.FillRectangle (brush, r);
-            g.DrawRectangle (new Pen(cFrame), r);
+            if(bOwnBrush)
+                brush.Dispose();
+            using (Pen penFrame = new Pen(cFrame))
+                g.DrawRectangle (penFrame, r);
             // The gradient flag is cleared after one fill, so later fills use FillState until the
             // flag is set again.
-            if(state3.bUseGradient)
+            if(state3 != null && state3.bUseGradient)
                 state3.bUseGradient = false;
         }
         #endregion
@@ -296,9 +303,10 @@ namespace PELTELOR.ElreVia.VisualPaintCommands
                 p[1] = new Point(lLeft, lTop);
                 p[2] = new Point(lRight, lTop);
 
-                g.DrawLines(
-                    new Pen(_cLight), 
-                    p);
+                using (Pen penLight = new Pen(_cLight))
+                    g.DrawLines(
+                        penLight,
+                        p);
 
                 // Starts one row below the top and ends one column right of the left edge, so the
                 // dark line leaves the light corners untouched. Example: (59,11) to (59,29) to
@@ -307,9 +315,10 @@ namespace PELTELOR.ElreVia.VisualPaintCommands
                 p[1] = new Point(lRight, lBottom);
                 p[2] = new Point(lLeft + 1, lBottom);
 
-                g.DrawLines(
-                    new Pen(_cDark),
-                    p);
+                using (Pen penDark = new Pen(_cDark))
+                    g.DrawLines(
+                        penDark,
+                        p);
             }
             #endregion
         }
@@ -408,17 +417,19 @@ namespace PELTELOR.ElreVia.VisualPaintCommands
                 p[1] = new Point(lLeft, lTop);
                 p[2] = new Point(lRight, lTop);
         
-                g.DrawLines(
-                    new Pen(_cLight), 
-                    p);
+                using (Pen penLight = new Pen(_cLight))
+                    g.DrawLines(
+                        penLight,
+                        p);
 
                 p[0] = new Point(lRight, lTop + 1);
                 p[1] = new Point(lRight, lBottom);
                 p[2] = new Point(lLeft + 1, lBottom);
 
-                g.DrawLines(
-                    new Pen(_cDark),
-                    p);
+                using (Pen penDark = new Pen(_cDark))
+                    g.DrawLines(
+                        penDark,
+                        p);
             }
             #endregion
         }
@@ -516,17 +527,19 @@ namespace PELTELOR.ElreVia.VisualPaintCommands
                     p[1] = new Point(lLeft  + iDistance, lTop  + iDistance);
                     p[2] = new Point(lRight - iDistance, lTop  + iDistance);
 
-                    g.DrawLines(
-                        new Pen(c2), 
-                        p);
+                    using (Pen penLight = new Pen(c2))
+                        g.DrawLines(
+                            penLight,
+                            p);
 
                     p[0] = new Point(lRight - iDistance, lTop + 1 + iDistance);
                     p[1] = new Point(lRight - iDistance, lBottom - iDistance);
                     p[2] = new Point(lLeft + 1 + iDistance, lBottom - iDistance);
 
-                    g.DrawLines(
-                        new Pen(c1),
-                        p);
+                    using (Pen penDark = new Pen(c1))
+                        g.DrawLines(
+                            penDark,
+                            p);
                 }
             }
             #endregion
@@ -557,7 +570,7 @@ namespace PELTELOR.ElreVia.VisualPaintCommands
                         // Integer arithmetic throughout. Lightness climbs from the base toward 128
                         // + btL/2. With btL 100 and 4 rings the values are 119, 139, 158, 178,
                         // stored in reverse so index 0 holds 178.
-                        byte	btNewL = Real2Byte(btL + ((i+1) * (128 - btL/2))/iColorCount);
+                        byte	btNewL = Real2Byte(Math.Min(255, btL + ((i+1) * (128 - btL/2))/iColorCount));
 
                         _lightColors[iColorCount - i - 1] = GetColorFromHSL (btH, btS, btNewL);
 
@@ -821,17 +834,19 @@ namespace PELTELOR.ElreVia.VisualPaintCommands
                     p[1] = new Point(lLeft  + iDistance, lTop  + iDistance);
                     p[2] = new Point(lRight - iDistance, lTop  + iDistance);
 
-                    g.DrawLines(
-                        new Pen(c2), 
-                        p);
+                    using (Pen penLight = new Pen(c2))
+                        g.DrawLines(
+                            penLight,
+                            p);
 
                     p[0] = new Point(lRight - iDistance, lTop + 1 + iDistance);
                     p[1] = new Point(lRight - iDistance, lBottom - iDistance);
                     p[2] = new Point(lLeft + 1 + iDistance, lBottom - iDistance);
 
-                    g.DrawLines(
-                        new Pen(c1),
-                        p);
+                    using (Pen penDark = new Pen(c1))
+                        g.DrawLines(
+                            penDark,
+                            p);
                     
                 }
             }
@@ -861,7 +876,7 @@ namespace PELTELOR.ElreVia.VisualPaintCommands
 
                     for (int i=0; i < iColorCount; i++)
                     {
-                        byte	btNewL = Real2Byte(btL + ((i+1) * (128 - btL/2))/iColorCount);
+                        byte	btNewL = Real2Byte(Math.Min(255, btL + ((i+1) * (128 - btL/2))/iColorCount));
 
                         _lightColors[iColorCount - i - 1] = GetColorFromHSL (btH, btS, btNewL);
 
@@ -1041,7 +1056,7 @@ namespace PELTELOR.ElreVia.VisualPaintCommands
 
             public override void Execute(System.Drawing.Graphics g, IVisualEditorRenderer rend, bool bPressed)
             {
-                Draw (g,rend, _parent.Rectangle);
+                Draw (g,rend, _parent.TransformedRectangle(rend));
             }
 
             /// <summary>
