@@ -59,12 +59,16 @@ namespace PELTELOR.ElreVia.VisualPaintCommands
 				Rectangle rDest = GetTooltipRect(onlineRend.Size, _ptPosition, szText.ToSize());
 
 				g.ResetClip();
-				g.FillRectangle(new SolidBrush(Color.FromArgb(255, 255, 225)), rDest);
-				g.DrawRectangle(new Pen(Color.Black), rDest);
+				using (SolidBrush brushBack = new SolidBrush(Color.FromArgb(255, 255, 225)))
+					g.FillRectangle(brushBack, rDest);
+				using (Pen penBorder = new Pen(Color.Black))
+					g.DrawRectangle(penBorder, rDest);
 
 				Point ptText = rDest.Location;
 				ptText.Offset(2, 2);
-				g.DrawString(_stTooltip, fontToolTip, new SolidBrush(Color.Black), ptText);
+				using (SolidBrush brushText = new SolidBrush(Color.Black))
+					g.DrawString(_stTooltip, fontToolTip, brushText, ptText);
+				fontToolTip.Dispose();
 
 				VisuStateData rendData = VisuStateData.AssureAvailable(rend);
 
