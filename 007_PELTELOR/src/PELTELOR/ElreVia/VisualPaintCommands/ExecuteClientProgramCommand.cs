@@ -70,7 +70,9 @@ namespace PELTELOR.ElreVia.VisualPaintCommands
 				if( (_Flags & Flags.BringToFront) == 0 )
 					PsInfo.WindowStyle = ProcessWindowStyle.Minimized;
 
-				Process.Start(PsInfo);
+				Process proc = Process.Start(PsInfo);
+				if( proc != null )
+					proc.Dispose();
 			}
 			catch(Exception exc)
 			{
