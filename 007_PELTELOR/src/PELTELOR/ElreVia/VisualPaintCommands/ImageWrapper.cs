@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.Drawing;
 using PELTELOR.ElreVia.ImagePool;
@@ -111,6 +112,7 @@ namespace PELTELOR.ElreVia.VisualPaintCommands
         private readonly bool _disposeImgInfo;
         private ElreVia.Utilities.LRUCache<Key, Image> _cache = new ElreVia.Utilities.LRUCache<Key, Image>(3); /* limited to keep the memory 
                                                                                                  * consumption low */
+        private readonly HashSet<Key> _renderedKeys = new HashSet<Key>();
 
         class Key
         {
@@ -165,6 +167,7 @@ namespace PELTELOR.ElreVia.VisualPaintCommands
             {
                 res = _vectorImg.RenderImage(requiredSize, scalingMode);
                 _cache.Add(key, res);
+                _renderedKeys.Add(key);
             }
             return res;
         }
@@ -187,6 +190,14 @@ namespace PELTELOR.ElreVia.VisualPaintCommands
 
         public override void Dispose()
         {
+            foreach (Key renderedKey in _renderedKeys)
+            {
+                Image cached;
+                if (_cache.TryGetValue(renderedKey, out cached) && cached != null)
+                    cached.Dispose();
+            }
+            _renderedKeys.Clear();
+            _cache = new ElreVia.Utilities.LRUCache<Key, Image>(3);
             // The image info must implement IDisposable when the dispose flag is set, otherwise
             // the cast throws.
             if (_disposeImgInfo)
