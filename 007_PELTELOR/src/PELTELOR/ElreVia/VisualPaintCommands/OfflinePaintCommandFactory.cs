@@ -53,7 +53,7 @@ namespace PELTELOR.ElreVia.VisualPaintCommands
             List<byte> cmd = new List<byte>();
 			WriteDWord(cmd, 19);
 			WriteWord(cmd, 0);										// copy mode
-			WriteWord(cmd, (ushort)stBitmapId.Length);				// bitmap id length
+			WriteWord(cmd, (ushort)tmp.Length);				// bitmap id length
 			cmd.AddRange(tmp);										// bitmap id (ansi)
 			
 			WriteWord(cmd, (ushort)rOrig.X);
