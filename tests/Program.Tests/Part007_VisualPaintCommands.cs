@@ -43,6 +43,11 @@ namespace Program.Tests
                 IVisualPaintCommandFactoryEx factory = (IVisualPaintCommandFactoryEx)ComponentManager.Singleton.CreateInstance(PaintCommandFactory);
                 return factory.CreateCommand(_bytes.ToArray(), _bIntel, (uint)_bytes.Count);
             }
+
+            public IVisualPaintCommand DecodeOffline()
+            {
+                return new OfflinePaintCommandFactory().CreateCommand(_bytes.ToArray(), _bIntel, (uint)_bytes.Count);
+            }
         }
 
         /// <summary>SetFill, not hollow, in red.</summary>
@@ -116,6 +121,15 @@ namespace Program.Tests
                 .Word(0x0100).Word(1).DWord(0x00FFFFFF).Decode();
             using (Bitmap bmp = Draw(button))
                 Assert.Equal(Color.White.ToArgb(), bmp.GetPixel(10, 20).ToArgb());
+        }
+
+        [Fact]
+        public void AnOfflineRectangleScaledByMinusOneIsMirroredAboutTheReferencePoint()
+        {
+            // DrawRect (10,10)-(40,30) through the offline factory, mirrored about x = 50
+            IOfflinePositionablePaintCommand cmd = (IOfflinePositionablePaintCommand)new Stream(true, 1).Word(0).Word(10).Word(10).Word(40).Word(10).Word(40).Word(30).Word(10).Word(30).DecodeOffline();
+            cmd.Scale(new Point(50, 0), -1, 1);
+            Assert.Equal(new Rectangle(60, 10, 30, 20), cmd.SurroundingRectangle);
         }
 
         [Fact]

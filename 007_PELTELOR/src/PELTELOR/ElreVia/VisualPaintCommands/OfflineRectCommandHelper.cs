@@ -30,8 +30,8 @@ namespace PELTELOR.ElreVia.VisualPaintCommands
 				dTop = ptRef.Y - (dTop - ptRef.Y);
 			}
 
-			dLeft = (dLeft - ptRef.X) * xFact + ptRef.X;
-			dTop = (dTop - ptRef.Y) * yFact + ptRef.Y;
+			dLeft = (dLeft - ptRef.X) * Math.Abs(xFact) + ptRef.X;
+			dTop = (dTop - ptRef.Y) * Math.Abs(yFact) + ptRef.Y;
 
 			double dWidth = Math.Abs(rOld.Width * xFact);
 			if (rOld.Width > 0)
