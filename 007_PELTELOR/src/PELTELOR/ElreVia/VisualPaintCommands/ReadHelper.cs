@@ -178,7 +178,7 @@ namespace PELTELOR.ElreVia.VisualPaintCommands
 		/// <returns>read string</returns>
 		public string ReadWString(int dwSize, Encoding enc)
 		{
-			string stReturn = enc.GetString(m_Data, m_iReadIndex, dwSize);
+			string stReturn = enc.GetString(m_Data, m_iReadIndex, dwSize*2);
 			m_iReadIndex += dwSize*2;
 			return stReturn;
 		}
