@@ -376,6 +376,7 @@ namespace PELTELOR.ElreVia.VisualPaintCommands
 				gPath.AddEllipse(pRect);
 			
 				PathGradientBrush pgb = new PathGradientBrush(gPath);
+				gPath.Dispose();
 			
 				pgb.CenterColor = color1;
 				pgb.CenterPoint = center;
