@@ -209,7 +209,7 @@ namespace PELTELOR.ElreVia.VisualPaintCommands
 				}
 			}
 
-            rend.VisuState.LineState = this.m_Pen;	// Set default settings of visuState
+            rend.VisuState.LineState = TransformedPen(rend);	// Set default settings of visuState
 		}
 
 		#region Transformation
@@ -217,8 +217,10 @@ namespace PELTELOR.ElreVia.VisualPaintCommands
 		{
 			if (renderer is ITransformingRenderer)
 			{
-				// The returned pen carries only the brush and the scaled width.
-				return new Pen(m_Pen.Brush, (float)((ITransformingRenderer)renderer).TransformDouble(m_Pen.Width));
+				// The returned pen is a copy of the pen with the scaled width.
+				Pen scaled = (Pen)m_Pen.Clone();
+				scaled.Width = (float)((ITransformingRenderer)renderer).TransformDouble(m_Pen.Width);
+				return scaled;
 			}
 
 			return m_Pen;
