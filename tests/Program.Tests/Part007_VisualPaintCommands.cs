@@ -133,6 +133,13 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void TextWithTheWrapBitMayWrap()
+        {
+            using (StringFormat sf = TextPropertiesService.DetermineStringFormatStatic(0x10))
+                Assert.Equal((StringFormatFlags)0, sf.FormatFlags & StringFormatFlags.NoWrap);
+        }
+
+        [Fact]
         public void UnknownTagGivesCommandThatDrawsNothing()
         {
             IVisualPaintCommand cmd = new Stream(true, 99).DWord(0x00FF0000).Decode();

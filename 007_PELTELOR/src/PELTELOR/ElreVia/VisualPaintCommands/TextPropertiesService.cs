@@ -27,7 +27,7 @@ namespace PELTELOR.ElreVia.VisualPaintCommands
             }
             else
             {
-                sf = new System.Drawing.StringFormat(System.Drawing.StringFormatFlags.NoWrap);
+                sf = new System.Drawing.StringFormat();
                 sf.Trimming = System.Drawing.StringTrimming.EllipsisCharacter;
             }
 
