@@ -140,6 +140,16 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void APieOfAFullTurnOnAWideRectangleIsFilledWhole()
+        {
+            // DrawPie (10,10) (50,10) (50,30) (10,30), start 45, sweep 360, type pie
+            IVisualPaintCommand pie = new Stream(false, 36).Word(10).Word(10).Word(50).Word(10).Word(50).Word(30).Word(10).Word(30)
+                .Word(45).Word(360).Word(1).Decode();
+            using (Bitmap bmp = Draw(SetFill(false), pie))
+                Assert.Equal(Color.Red.ToArgb(), bmp.GetPixel(20, 20).ToArgb());
+        }
+
+        [Fact]
         public void UnknownTagGivesCommandThatDrawsNothing()
         {
             IVisualPaintCommand cmd = new Stream(true, 99).DWord(0x00FF0000).Decode();

@@ -136,7 +136,7 @@ namespace PELTELOR.ElreVia.VisualPaintCommands
         public override string ToString()
         {
             System.Text.StringBuilder sb = new System.Text.StringBuilder();
-            sb.AppendFormat("EndMeasureStringCommand:\n\tFlags: {0}, Count: {1}", m_dwCount);
+            sb.AppendFormat("EndMeasureStringCommand:\n\tCount: {0}", m_dwCount);
             return sb.ToString();
         }
 
@@ -174,6 +174,12 @@ namespace PELTELOR.ElreVia.VisualPaintCommands
                 if (_sweepAngle < 0)
                 {
                     _sweepAngle += 360;
+                }
+
+                // A sweep of a full turn or more is kept as given, so a full ellipse is drawn.
+                if (Math.Abs(sweepAngle) >= 360)
+                {
+                    _sweepAngle = sweepAngle;
                 }
             }
             public float StartAngleDegrees
@@ -315,6 +321,7 @@ namespace PELTELOR.ElreVia.VisualPaintCommands
             {
                 Rectangle visibleArea = TransformedRectangle(rend);
                 Brush brush = rend.VisuState.FillState;
+                Brush gradientBrush = null;
 
                 IVisuState3 state3 = rend.VisuState as IVisuState3;
                 if (state3 != null && state3.CurrentGradient != null && state3.bUseGradient)
@@ -322,7 +329,7 @@ namespace PELTELOR.ElreVia.VisualPaintCommands
                     // The gradient area is one pixel larger on every side than the drawn shape.
                     // For example, 10,10 50x20 becomes 9,9 52x22.
                     Rectangle r = new Rectangle(visibleArea.X - 1, visibleArea.Y - 1, visibleArea.Width + 2, visibleArea.Height + 2);                    
-                    brush = state3.CurrentGradient.CreateGradientBrush(r);
+                    brush = gradientBrush = state3.CurrentGradient.CreateGradientBrush(r);
                 }
                 // Angles are transformed for the rectangle actually drawn, after
                 // TransformedRectangle, and not for the stored one.
@@ -357,6 +364,10 @@ namespace PELTELOR.ElreVia.VisualPaintCommands
                 if (state3 != null && state3.bUseGradient)
                 {
                     state3.bUseGradient = false;
+                }
+                if (gradientBrush != null)
+                {
+                    gradientBrush.Dispose();
                 }
             }
         }
