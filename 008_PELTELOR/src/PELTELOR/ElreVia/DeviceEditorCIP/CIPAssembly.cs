@@ -128,7 +128,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCIP
                                 uint uiMemberSize;
                                 // A non-numeric size adds nothing, so the following reference gets
                                 // bit size 0.
-                                if (uint.TryParse(readString, out uiMemberSize))
+                                if (uint.TryParse(readString, style, null, out uiMemberSize))
                                 {
                                     uiSumBitSize += uiMemberSize;
                                     bSizeValid = true;
