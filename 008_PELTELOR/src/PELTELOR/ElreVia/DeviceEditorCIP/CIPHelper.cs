@@ -129,7 +129,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCIP
             iIndex++;
           }
         }
-        catch{}
+        catch{ byAddress = null; }
       }
       return byAddress;
     }
@@ -575,7 +575,7 @@ public class EnumType
                                         acrights, acrights, ChannelType.None, 
                                         "std:" + configparamlist[i].stDatatype, paramSection );
             }
-            catch{}
+            catch{ throw; }
           }
           if ( val != null )
             val.Value = configparamlist[i].stValue;

@@ -149,8 +149,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
                 object value = null;
 				TypeClass tc = TypeClass.Unknown;
 
-				// A conversion failure, or a value Convert.ToByte rejects as above 255, ends the
-				// loop. The later bytes stay 0, and the partly filled array is still returned.
+				// A conversion failure, or a value Convert.ToByte rejects as above 255, gives null.
 				try
 				{
 					foreach (string temp in address)
@@ -162,6 +161,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
 				}
 				catch
 				{
+					byAddress = null;
 				}
 			}
 			return byAddress;
