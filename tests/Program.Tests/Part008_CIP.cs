@@ -137,6 +137,16 @@ namespace Program.Tests
             Assert.False(((CheckBox)Open(scanner).ConnectorEditors.Pages.Single().Control.Controls.Find("_cbAutoReestablishConnections", true).Single()).Checked);
         }
 
+        /// <summary>An EDS parameter line's hexadecimal minimum, maximum and default are kept as IEC literals.</summary>
+        [Fact]
+        public void AParameterLinesHexLimitsAreKeptAsIecLiterals()
+        {
+            Type tParam = System.Reflection.Assembly.LoadFrom(Path.Combine(Platform.BinFolder, "PELTELOR.ElreVia.DeviceEditorCIP.dll")).GetType("PELTELOR.ElreVia.DeviceEditorCIP.CIPParameter", true);
+            object param = Activator.CreateInstance(tParam);
+            Assert.True((bool)tParam.GetMethod("ParseParamLine").Invoke(param, new object[] { "0,6,\"20 0F 24 01 30 01\",0x0000,0xC7,2,\"Speed\",\"\",\"\",0x0A,0xFF,0x10" }));
+            Assert.Equal(new[] { "16#0a", "16#ff", "16#10" }, new[] { "stMinimum", "stMaximum", "stDefault" }.Select(st => (string)tParam.GetField(st).GetValue(param)));
+        }
+
         [Fact]
         public void CopiedScannerIsPastedUnderThePlc()
         {

@@ -184,9 +184,9 @@ namespace PELTELOR.ElreVia.DeviceEditorCIP
                     case 8: stHelpString = stEntry.Replace("\"", ""); break;
                     // Hex limits are kept as IEC literals. For example, "0x1F" becomes "16#1f",
                     // already lowercased.
-                    case 9: stMinimum = readString.Replace("0x", "16#"); break;
-                    case 10: stMaximum = readString.Replace("0x", "16#"); break;
-                    case 11: stDefault = readString.Replace("0x", "16#"); break;
+                    case 9: stMinimum = stEntry.Trim().ToLowerInvariant().Replace("0x", "16#"); break;
+                    case 10: stMaximum = stEntry.Trim().ToLowerInvariant().Replace("0x", "16#"); break;
+                    case 11: stDefault = stEntry.Trim().ToLowerInvariant().Replace("0x", "16#"); break;
                     case 12: uint.TryParse(readString, style,  null, out uiScalingMultiplier); break;
                     case 13: uint.TryParse(readString, style,  null, out uiScalingDivider); break;
                     case 14: uint.TryParse(readString, style,  null, out uiScalingBase); break;
