@@ -260,13 +260,13 @@ namespace PELTELOR.ElreVia.DeviceEditorCIP
 			{
 				if (_bChanged || _usrCtrlConfiguration.Change)
 				{
-					_bChanged = false;
-					_usrCtrlConfiguration.Change = false;
 					IConnector iConnector = ConnectorEditorFrame.GetConnector(ConnectorId, true);
 					if (iConnector == null)
 					{
 						return;
 					}
+					_bChanged = false;
+					_usrCtrlConfiguration.Change = false;
 
 					if (_editor.device.DeviceType == CIPDeviceType.ETHERNETIP)
 					{
@@ -459,6 +459,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCIP
 				{
 					newObject = connForm.GetForm();
 				}
+				connForm.Dispose();
 			}
 			else
 			{
@@ -483,6 +484,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCIP
 					{
 						newObject = connForm.GetForm();
 					}
+					connForm.Dispose();
 				}
 			}
 
@@ -639,6 +641,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCIP
 							}
 						}
 					}
+					connForm.Dispose();
 				}
 				else
 				{
@@ -672,6 +675,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCIP
 								}
 							}
 						}
+						connForm.Dispose();
 					}
 				}
 				if (newObject != null)
