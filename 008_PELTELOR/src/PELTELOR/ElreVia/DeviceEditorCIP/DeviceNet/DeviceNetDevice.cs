@@ -703,7 +703,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCIP.DeviceNet
                     // Config parameters are written only when there is a configuration assembly
                     // with nonempty data and a nonempty link path. Otherwise all three config
                     // parameters are removed.
-                    if (configassembly != null && byConfigData.Length > 0 && configassembly.LinkPath.Length > 0)
+                    if (configassembly != null && byConfigData != null && byConfigData.Length > 0 && configassembly.LinkPath.Length > 0)
                     {
                         uint pathSize = configassembly.LinkPath.Length;
                         long plParamID = 0x2000L;
