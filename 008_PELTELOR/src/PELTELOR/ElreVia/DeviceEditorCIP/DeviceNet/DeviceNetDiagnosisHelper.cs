@@ -209,7 +209,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCIP.DeviceNet
 							IMetaObject obj = null;
 							obj = SystemInstances.ObjectMgr.GetObjectToRead(NetHandle, subObjectGuid);
 							//Get the object
-							if (typeof(IDeviceObject).IsAssignableFrom(obj.Object.GetType()))
+							if ((obj != null) && typeof(IDeviceObject).IsAssignableFrom(obj.Object.GetType()))
 							{
 
 								isEditor = false;
@@ -260,7 +260,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCIP.DeviceNet
 
 													if (!_htNodes.Contains(macId))
 														_htNodes.Add(macId, obj.Name);
-													else
+													else if ((_htNodes[macId] as string) != obj.Name)
 													{
 														if (!_htDoubledID.ContainsKey(macId))
 														{
@@ -404,9 +404,10 @@ namespace PELTELOR.ElreVia.DeviceEditorCIP.DeviceNet
 						// first check if scanner exists outside checking errors for subobjects to be generic
 						if (device.DeviceIdentification.Type == 48)
 						{
-							// Without ShowErrors, only the last scanner's results stay in the
-							// fields afterwards.
+							// Must run inside the loop, because the next CheckAllSlaves call
+							// clears the collected results.
 							CheckAllSlaves(device);
+							ShowErrors();
 						}
 					}
 				}
