@@ -121,6 +121,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCIP.DeviceNet
                         // Only "true" in any letter case checks the box; SaveParameter writes
                         // "TRUE" or "FALSE".
                         _chkUCMM.Checked = ipAddr.Value.Equals("true", StringComparison.CurrentCultureIgnoreCase);
+                        _cmbMessageGroup.Enabled = _chkUCMM.Checked;
                     }
                 }
 
@@ -163,8 +164,10 @@ namespace PELTELOR.ElreVia.DeviceEditorCIP.DeviceNet
                     if (ipAddr != null)
                     {
                         ushort timeout = 1600; // Default...
-                        // Text that does not parse as a ushort, such as "abc", loads as 1600.
-                        if (ushort.TryParse(ipAddr.Value, out timeout) == true)
+                        // Text that does not parse as a ushort, such as "abc", or a value outside
+                        // the control's range, loads as 1600.
+                        if (ushort.TryParse(ipAddr.Value, out timeout) == true
+                            && timeout >= _numFragTimeout.Minimum && timeout <= _numFragTimeout.Maximum)
                         {
                             _numFragTimeout.Value = timeout;
                         }
