@@ -147,6 +147,21 @@ namespace Program.Tests
             Assert.Equal(new[] { "16#0a", "16#ff", "16#10" }, new[] { "stMinimum", "stMaximum", "stDefault" }.Select(st => (string)tParam.GetField(st).GetValue(param)));
         }
 
+        /// <summary>An EDS link path's class and instance (16 bit, least significant byte first; a padded 8-bit class with a hex letter).</summary>
+        [Fact]
+        public void ALinkPathGivesItsClassAndInstance()
+        {
+            Type tPath = System.Reflection.Assembly.LoadFrom(Path.Combine(Platform.BinFolder, "PELTELOR.ElreVia.DeviceEditorCIP.dll")).GetType("PELTELOR.ElreVia.DeviceEditorCIP.EPath", true);
+            foreach (var c in new[] { new { stPath = "21 04 01 25 34 12 30 03", nType = 1 /* PACKED */, usClass = 0x0104, uiInstance = 0x1234 }, new { stPath = "20 0A 24 01 30 03", nType = 0 /* PADDED */, usClass = 0x0A, uiInstance = 1 } })
+            {
+                object path = Activator.CreateInstance(tPath, Enum.ToObject(tPath.GetNestedType("EPathType"), c.nType));
+                Assert.True((bool)tPath.GetMethod("SetEPath", new[] { typeof(string), typeof(bool) }).Invoke(path, new object[] { c.stPath, true }));
+                object cip = ((Array)tPath.GetMethod("GetCIPObjects").Invoke(path, null)).GetValue(0);
+                Assert.Equal(c.usClass, (int)(ushort)cip.GetType().GetField("usClass").GetValue(cip));
+                Assert.Equal((uint)c.uiInstance, (uint)cip.GetType().GetField("uiInstance").GetValue(cip));
+            }
+        }
+
         [Fact]
         public void CopiedScannerIsPastedUnderThePlc()
         {

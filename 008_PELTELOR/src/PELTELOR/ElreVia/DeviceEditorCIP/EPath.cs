@@ -162,7 +162,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCIP
                                 byte byLine = 0;
                           
                                 byte.TryParse(stlstLine[i], out byLine);
-                                stlstLine[i] = byLine.ToString("x");
+                                stlstLine[i] = byLine.ToString("X2");
                             }                        
                         }                    
                     }
@@ -445,7 +445,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCIP
                                 if (Segment.byFormat == 0)
                                 {
                                     //one byte is missing so I extract length from data
-                                    byte SymbolLine = byte.Parse(stlstLine[i + 1]);
+                                    byte SymbolLine = byte.Parse(stlstLine[i + 1], NumberStyles.AllowHexSpecifier);
                                     //1110 0000
                                     byte SymbolType = (byte)((SymbolLine  &0xE0) >> 5);
                                     //0001 1111
@@ -933,12 +933,11 @@ namespace PELTELOR.ElreVia.DeviceEditorCIP
                     bLogicSegment = false;
                     for (int j = 0; j < Segment.astSegment.Length; j++)
                     {
-                        // In padded form a leading zero byte is the pad and is skipped. Bytes are
-                        // read from the last stored one backwards, since values are stored least
-                        // significant byte first.
+                        // In padded form a leading zero byte is the pad and is skipped. Values are
+                        // stored least significant byte first.
                         if ((j == 0) && bIsPadded)
                         {
-                            if (byte.Parse(Segment.astSegment[0])==0)
+                            if (byte.Parse(Segment.astSegment[0], NumberStyles.AllowHexSpecifier)==0)
                             {
                                 continue;
                             }
@@ -950,7 +949,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCIP
                         }
                         else
                         {
-                            usLogicClass |= (UInt16)(byte.Parse(Segment.astSegment[(Segment.astSegment.Length) - j - 1], NumberStyles.AllowHexSpecifier) << (j * 2));
+                            usLogicClass |= (UInt16)(byte.Parse(Segment.astSegment[j], NumberStyles.AllowHexSpecifier) << ((bIsPadded ? j - 1 : j) * 8));
                         }
                     }
                     bLogicSegment = true;
@@ -968,7 +967,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCIP
                         {
                             if ((j == 0) && bIsPadded)
                             {
-                                if (byte.Parse(Segment.astSegment[0]) == 0)
+                                if (byte.Parse(Segment.astSegment[0], NumberStyles.AllowHexSpecifier) == 0)
                                 {
                                     continue;
                                 }
@@ -980,7 +979,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCIP
                             }
                             else
                             {
-                                iInstance |= (uint)(byte.Parse(Segment.astSegment[(Segment.astSegment.Length) - j - 1], NumberStyles.AllowHexSpecifier) << (j * 2));
+                                iInstance |= ((uint)byte.Parse(Segment.astSegment[j], NumberStyles.AllowHexSpecifier) << ((bIsPadded ? j - 1 : j) * 8));
                             }
                         }
                         
@@ -991,7 +990,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCIP
                             {
                                 if ((j == 0) && bIsPadded)
                                 {
-                                    if (byte.Parse(Segments[i + 1].astSegment[0]) == 0)
+                                    if (byte.Parse(Segments[i + 1].astSegment[0], NumberStyles.AllowHexSpecifier) == 0)
                                     {
                                         continue;
                                     }
@@ -1003,7 +1002,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCIP
                                 }
                                 else
                                 {
-                                    usAttribute |= (UInt16)(byte.Parse(Segments[i + 1].astSegment[(Segments[i + 1].astSegment.Length) - j - 1], NumberStyles.AllowHexSpecifier) << (j * 2));
+                                    usAttribute |= (UInt16)(byte.Parse(Segments[i + 1].astSegment[j], NumberStyles.AllowHexSpecifier) << ((bIsPadded ? j - 1 : j) * 8));
                                 }
                             }
                             bAttribute = true;
