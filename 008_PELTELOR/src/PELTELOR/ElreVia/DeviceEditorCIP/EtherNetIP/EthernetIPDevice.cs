@@ -213,8 +213,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCIP.EtherNetIP
 
                         if (!bfound)
                         {
-                            EthernetIPConnection conc = new EthernetIPConnection();
-                            conc.GenericConnection();
+                            connectionconfig.GenericConnection();
                         }
                     }
 
@@ -826,16 +825,18 @@ namespace PELTELOR.ElreVia.DeviceEditorCIP.EtherNetIP
                             // Mirrors left directly after the last one written are removed up to
                             // the first free ID. A later connection in the list adds its mirror
                             // again at the next ID.
-                            while (con.HostParameterSet.Contains(lastInputMappedParameterID))
+                            long lStaleInputMappedID = lastInputMappedParameterID;
+                            while (con.HostParameterSet.Contains(lStaleInputMappedID))
                             {
-                                con.HostParameterSet.RemoveParameter(lastInputMappedParameterID);
-                                lastInputMappedParameterID++;
+                                con.HostParameterSet.RemoveParameter(lStaleInputMappedID);
+                                lStaleInputMappedID++;
                             }
 
-                            while (con.HostParameterSet.Contains(lastOutputMappedParameterID))
+                            long lStaleOutputMappedID = lastOutputMappedParameterID;
+                            while (con.HostParameterSet.Contains(lStaleOutputMappedID))
                             {
-                                con.HostParameterSet.RemoveParameter(lastOutputMappedParameterID);
-                                lastOutputMappedParameterID++;
+                                con.HostParameterSet.RemoveParameter(lStaleOutputMappedID);
+                                lStaleOutputMappedID++;
                             }
                             break;
                     }
