@@ -147,6 +147,20 @@ namespace Program.Tests
             Assert.Equal(new[] { "16#0a", "16#ff", "16#10" }, new[] { "stMinimum", "stMaximum", "stDefault" }.Select(st => (string)tParam.GetField(st).GetValue(param)));
         }
 
+        /// <summary>Automatic picked, then the page reloaded (as an undo does): the stored fixed IP is shown again.</summary>
+        [Fact]
+        public void ScannerPageShowsTheStoredFixedIPAgainAfterAReload()
+        {
+            Guid scanner = Add(Add(Guid.Empty, "4096", "1000 0001", "1.0.0.0", "PLC"), "100", "0000 0100", "1.0.0.0", "Scanner");
+            IEditorPage page = Open(scanner).ConnectorEditors.Pages.Single();
+            ((RadioButton)page.Control.Controls.Find("_rbAutomaticIP", true).Single()).Checked = true;
+            Pump(100);
+            page.GetType().GetMethod("Reload").Invoke(page, null);
+
+            Assert.True(((RadioButton)page.Control.Controls.Find("_rbFixedIP", true).Single()).Checked);
+            Assert.False(((RadioButton)page.Control.Controls.Find("_rbAutomaticIP", true).Single()).Checked);
+        }
+
         /// <summary>An EDS link path's class and instance (16 bit, least significant byte first; a padded 8-bit class with a hex letter).</summary>
         [Fact]
         public void ALinkPathGivesItsClassAndInstance()

@@ -332,6 +332,11 @@ namespace PELTELOR.ElreVia.DeviceEditorCIP.EtherNetIP
 						_rbDHCP.Enabled = false;
 					}
 
+					if (bitCapabilities[2] && !bitConfiguration[3] && !bitConfiguration[4])
+					{
+						_rbFixedIP.Checked = true;
+					}
+
 					if (!bitCapabilities[0] && !bitCapabilities[1])
 					{
 						_grpAutomaticIP.Enabled = false;
