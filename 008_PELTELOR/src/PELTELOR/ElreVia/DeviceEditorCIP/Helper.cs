@@ -108,8 +108,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCIP
 
                 using (IIoModuleIterator it = scanner.CreateModuleIterator())
                 {
-                    it.MoveToFirstChild();
-                    while (it.MoveToNextSibling())
+                    for (bool bOk = it.MoveToFirstChild(); bOk; bOk = it.MoveToNextSibling())
                     {
                         if (it.Current.IsConnector)
                         {
