@@ -203,10 +203,10 @@ namespace PELTELOR.ElreVia.DeviceEditorCIP
             }
             else
             {
+                _parametersTree.ShowPlusMinus = false;
                 if(_ModelWithoutGroups == null)
                 {
                    _ModelWithoutGroups = new ParamSelectModel(_parametersTree);
-                    _parametersTree.ShowPlusMinus = false;
                     foreach (CIPParameter param in _parameters)
                     {
                         if (!param.IsReadonly && param.LinkPath != null && !param.LinkPath.IsZero)
@@ -434,6 +434,8 @@ namespace PELTELOR.ElreVia.DeviceEditorCIP
                             else
                                 _tbValue.Text = "0";
                         }
+                        else
+                            _itemholder.stValue = _tbValue.Text;
                     }
                 }
 
@@ -617,11 +619,11 @@ namespace PELTELOR.ElreVia.DeviceEditorCIP
                     if (stDT.Contains("real"))
                     {
                         double dMin, dMax, dValue;
-                        // A bound or value that fails to parse counts as 0. Parsing follows the
-                        // current culture.
-                        double.TryParse(_itemholder.stMinimum, out dMin);
-                        double.TryParse(_itemholder.stMaximum, out dMax);
-                        double.TryParse(sValue, out dValue);
+                        // A bound or value that fails to parse counts as 0. Parsing uses the
+                        // invariant culture.
+                        double.TryParse(_itemholder.stMinimum, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out dMin);
+                        double.TryParse(_itemholder.stMaximum, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out dMax);
+                        double.TryParse(sValue, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out dValue);
 
                         if (dValue < dMin || dValue > dMax)
                         {
