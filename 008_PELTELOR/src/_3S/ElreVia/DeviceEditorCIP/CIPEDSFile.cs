@@ -211,6 +211,8 @@ namespace PELTELOR.ElreVia.DeviceEditorCIP
         
                 OpenEdsFile();
                 
+                try
+                {
                 if (_stream != null)
                 {
                     _iniFile = new IniFile();
@@ -235,9 +237,13 @@ namespace PELTELOR.ElreVia.DeviceEditorCIP
                     }
 
                 }
+                }
+                finally
+                {
                 // Runs whether or not parsing happened. All sections must be read before this
                 // point because the stream is closed here.
                 CloseEdsFile();
+                }
             
            
             return _parameterlist;
