@@ -186,9 +186,10 @@ namespace PELTELOR.ElreVia.DeviceEditorCIP.DeviceNet
                     if (_parent != null)
                     {
                         int iIndex = this._parent.GetIndex(this);
-                        // The second child of a strobed connection with the output bit is shown as
+                        // The added output bit entry of a strobed connection is shown as
                         // one bit, not in bytes.
-                        if ((iIndex == 1) &&
+                        if (!object.ReferenceEquals(this._IOEntry, this._parent._node.InputObject) &&
+                            !object.ReferenceEquals(this._IOEntry, this._parent._node.OutputObject) &&
                             (this._parent._node.Type == DeviceNetConnection.ConnectionType.STROBED) &&
                             (this._parent._node.bUseOutputBit))
                         {
