@@ -67,7 +67,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCIP.DeviceNet
 		/// </summary>
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return this.stName != null ? this.stName.GetHashCode() : 0;
         }
 
         public string stName = String.Empty;
