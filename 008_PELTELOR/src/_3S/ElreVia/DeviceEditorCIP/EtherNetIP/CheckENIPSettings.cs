@@ -111,6 +111,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCIP.EtherNetIP
                                         // model.
                                         bool bIsCurrentlyActiveApplicationFine = guidApp == guidCorrespondingIO;
 
+                                        _liGenericErrors.Clear();
                                         CheckErrors(deviceScanner);
                                         ShowErrors(deviceScanner, bIsCurrentlyActiveApplicationFine);
                                     }
@@ -215,7 +216,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCIP.EtherNetIP
                                         }
 
                                         //check duplicates of IP addresses configured
-                                        if (!Helper.CheckDuplicateIP(childConnector, EtherNetIPHelper.GetAssignedScanner(idevadapter)))
+                                        if (i == 0 && !Helper.CheckDuplicateIP(childConnector, EtherNetIPHelper.GetAssignedScanner(idevadapter)))
                                         {
                                             _liGenericErrors.Add(new ENIPErrors(ENIPErrors.ENIPErrorType.Error2, guidTreeItem, new string[] { EtherNetIPHelper.GetIP(childConnector) }));
                                         }
@@ -237,8 +238,8 @@ namespace PELTELOR.ElreVia.DeviceEditorCIP.EtherNetIP
 
             if (_liGenericErrors.Count > 0)
             {
-                // The error list is cleared only at the start of CheckData, so each call here
-                // walks every entry collected so far in that run, not just this scanner's.
+                // The error list is cleared before each scanner is checked, so each call here
+                // walks only this scanner's entries.
                 System.Collections.Generic.List<ENIPErrors>.Enumerator enumErrors = _liGenericErrors.GetEnumerator();
                 while (enumErrors.MoveNext())
                 {
