@@ -511,7 +511,7 @@ namespace PELTELOR.ElreVia.ComposerSequenceEditor
       List<IModule> m = new List<IModule>();
       // Slots without a declaration, or that are not connectable, accept no modules and give an
       // empty list.
-      if(mso.Declaration == null)
+      if(mso == null || mso.Declaration == null)
         return m;
       if(mso.Declaration.SlotType != ESlotType.ConnectableSlot)
         return m;
