@@ -80,6 +80,8 @@ namespace PELTELOR.ElreVia.ComposerSequenceEditor
                 // White pixels become transparent so the tile face shows through the icon.
                 m_IconBitmap.MakeTransparent(System.Drawing.Color.White);
 
+                if (m_TextFont != null)
+                    m_TextFont.Dispose();
                 m_TextFont = new Font(MSECellConstants.FontText.FontFamily, MSECellConstants.FontText.Size * Scale, MSECellConstants.FontText.Style, GraphicsUnit.Pixel);
 
                 IModuleStepDecl mD = (IModuleStepDecl)md.GetExtensionDecl(ModuleStepDeclCreator.ID);
@@ -120,7 +122,7 @@ namespace PELTELOR.ElreVia.ComposerSequenceEditor
                                 else if (mD.BConnectionColor.Contains((ChildMIO.ParentSlotObject as ISlotInstance).SlotId))     //connected to B (Jump or branching 2)
                                     ChildStep.ConnectionLineColor = MSECellConstants.ColorBConnectionLine;
                                 else
-                                    m_Sequence.ConnectionLineColor = MSECellConstants.ColorConnectionLine;
+                                    ChildStep.ConnectionLineColor = MSECellConstants.ColorConnectionLine;
                             }
                         }
                     }
@@ -454,9 +456,10 @@ namespace PELTELOR.ElreVia.ComposerSequenceEditor
             // subtracting it turns the view-relative point into a content coordinate. For example,
             // scrolled 200 down with the cell at 50 in view gives 50 - (-200) = 250.
             m_MSE.MSEGfxControl.GfxControl.AutoScrollPosition =
-                new Point(CellPoint.X - m_MSE.MSEGfxControl.GfxControl.AutoScrollPosition.X +
-                    m_MSE.MSEGfxControl.GfxControl.AutoScrollMinSize.Width / 2,
-                    CellPoint.Y - m_MSE.MSEGfxControl.GfxControl.AutoScrollPosition.Y);
+                new Point(CellPoint.X - m_MSE.MSEGfxControl.GfxControl.AutoScrollPosition.X -
+                    m_MSE.MSEGfxControl.GfxControl.ClientSize.Width / 2,
+                    CellPoint.Y - m_MSE.MSEGfxControl.GfxControl.AutoScrollPosition.Y -
+                    m_MSE.MSEGfxControl.GfxControl.ClientSize.Height / 2);
         }
 
         /// <summary>
@@ -924,6 +927,7 @@ namespace PELTELOR.ElreVia.ComposerSequenceEditor
                             Scaled(MSECellConstants.iTilesWidth - 3), m_iTileNameHeight), SF);
                 }
                 catch (ArgumentException) { }
+            SF.Dispose();
         }
 
         /// <summary>
