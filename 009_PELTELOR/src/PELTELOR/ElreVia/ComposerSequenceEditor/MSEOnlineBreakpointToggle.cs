@@ -169,6 +169,12 @@ namespace PELTELOR.ElreVia.ComposerSequenceEditor
         /// </summary>
         public void SearchNextBreakpointAbles(ISequenceStep mS, ref IList<ISequenceStep> sList)
         {
+            SearchNextBreakpointAbles(mS, ref sList, new HashSet<ISequenceStep>());
+        }
+
+        private void SearchNextBreakpointAbles(ISequenceStep mS, ref IList<ISequenceStep> sList, HashSet<ISequenceStep> visited)
+        {
+            if (!visited.Add(mS)) return;
             // foreach casts every element of Cells to IMSETextCell and throws if one is not.
             foreach(IMSETextCell mCell in mS.Cell.Cells)
             {
@@ -180,7 +186,7 @@ namespace PELTELOR.ElreVia.ComposerSequenceEditor
                     if (refStep.Cell.HasOnlineBreakpointMode)
                         sList.Add(refStep);
                     else
-                        SearchNextBreakpointAbles(refStep, ref sList);
+                        SearchNextBreakpointAbles(refStep, ref sList, visited);
                 }
             }
 
@@ -189,7 +195,7 @@ namespace PELTELOR.ElreVia.ComposerSequenceEditor
                 if (mSubS.Cell.HasOnlineBreakpointMode)
                     sList.Add(mSubS);
                 else
-                    SearchNextBreakpointAbles(mSubS, ref sList);
+                    SearchNextBreakpointAbles(mSubS, ref sList, visited);
             }
         }
         public void ExecuteBatch(string[] arguments)
