@@ -8,6 +8,7 @@ using PELTELOR.ElreVia.ComposerSequenceEditor;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Commands;
 using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Options;
 using PELTELOR.ElreVia.Core.Views;
 using PELTELOR.ElreVia.NavigatorControl;
@@ -81,6 +82,32 @@ namespace Program.Tests
                 IModuleInstance added = (IModuleInstance)editor.P.Read(step).Object;
                 Assert.Equal("SeqStep", added.MetaData.ModuleName);
                 Assert.Equal("Seq1", added.Parent.InstanceName);
+            }
+        }
+
+        [Fact]
+        public void ClosedSequenceEditorNoLongerFollowsTheProject()
+        {
+            using (EditorFrame editor = new EditorFrame())
+            {
+                ((ICommandManager2)SystemInstances.Engine.CommandManager).ExecuteCommand(ReadModuleDecls, Path.Combine(Platform.BinFolder, "Data", "Part009Modules"));
+                editor.P.Add(InterfaceFactory, editor.P.Application, "I_SeqStep", Guid.Empty.ToString(), "INTERFACE I_SeqStep\n");
+                editor.P.AddPou("FB_SeqStep", "FUNCTION_BLOCK FB_SeqStep IMPLEMENTS I_SeqStep\nVAR\nEND_VAR\n");
+                editor.P.AddPou("FB_SeqRoot", "FUNCTION_BLOCK FB_SeqRoot\nVAR\nEND_VAR\n");
+                editor.P.AddPou("FB_Machine", "FUNCTION_BLOCK FB_Machine\nVAR\nEND_VAR\n");
+                ComposerHelper helper = new ComposerHelper();
+                Guid machine = helper.AddToplevelModule("Machine1", ComposerHelper.Repository.Find("Machine"));
+                Guid root = helper.AddSubModuleAtIndex("Seq1", ComposerHelper.Repository.Find("SeqRoot"), 0,
+                    (IModuleSlotObject)editor.P.Read(editor.P.Child(machine, "Sequence")).Object, SystemInstances.ObjectMgr.GetMetaObjectStub(editor.P.Project.Handle, machine));
+                IEditorView view = editor.Open(root);
+                Assert.IsType<ModuleStepEditor>(((ModuleInstanceEditorView)view).SelectedEditor);
+
+                // Closed while the project stays open, the editor is no longer called on its changes.
+                editor.Frame.CloseView(view);
+                EditorFrame.Pump();
+                object structure = ((IObjectManager8)SystemInstances.ObjectMgr).GetProjectStructure(editor.P.Project.Handle);
+                Delegate changed = (Delegate)structure.GetType().GetField("Changed", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(structure);
+                Assert.DoesNotContain(changed == null ? new Delegate[0] : changed.GetInvocationList(), d => d.Target is ModuleStepEditor);
             }
         }
 

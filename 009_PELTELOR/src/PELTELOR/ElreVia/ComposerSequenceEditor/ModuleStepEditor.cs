@@ -150,6 +150,13 @@ namespace PELTELOR.ElreVia.ComposerSequenceEditor
 				IObjectManager4 om = (IObjectManager4)SystemInstances.ObjectMgr;
 				om.ProjectClosing -= new ProjectClosingEventHandler(OnProjectClosing);
 
+				if (Common.PrimaryProject() != null)
+				{
+					IProjectStructure projStruct = OH.OM.GetProjectStructure(Common.PrimaryProject().Handle);
+					if (projStruct != null)
+						projStruct.Changed -= new EventHandler<PSChangedEventArgs>(OnProjectStructureChanged);
+				}
+
 				if (m_SequenceLookUp != null)
 				{
 					m_SequenceLookUp.Clear();
@@ -453,6 +460,9 @@ namespace PELTELOR.ElreVia.ComposerSequenceEditor
 		{
 			ISequenceStep seq;
 
+			if (mI == null)
+				return;
+
 			if (mI != null)
 			{
 				// An instance already present is not added again. Only owned slot connections are
@@ -675,7 +685,7 @@ namespace PELTELOR.ElreVia.ComposerSequenceEditor
 					}
 					// A step with several parents is placed halfway to the rightmost parent:
 					// parents at X 0 and 4 give X 2.
-					iX = iRight / 2;
+					iX = (iX + iRight) / 2;
 				}
 
 				SetSeqTilePositions(mSChild, mSRoot, ref RowWidths, ref RootRows, iX, iY);
