@@ -305,7 +305,9 @@ namespace PELTELOR.ElreVia.ComposerSequenceEditor
 											if (tok.TokenType == EMTokenType.IDENTIFIER) {
 												id = tok as IMTokenId;
 												if (MSEH.StrCmpIC(id.Name, stRefArg)) {
-													actSlot.Add(vrstr);
+													if (!actSlot.Contains(vrstr)) {
+														actSlot.Add(vrstr);
+													}
 													break;
 												}
 											}
