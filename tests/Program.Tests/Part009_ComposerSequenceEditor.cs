@@ -1,4 +1,6 @@
 using System;
+using System.ComponentModel;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -108,6 +110,24 @@ namespace Program.Tests
                 object structure = ((IObjectManager8)SystemInstances.ObjectMgr).GetProjectStructure(editor.P.Project.Handle);
                 Delegate changed = (Delegate)structure.GetType().GetField("Changed", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(structure);
                 Assert.DoesNotContain(changed == null ? new Delegate[0] : changed.GetInvocationList(), d => d.Target is ModuleStepEditor);
+            }
+        }
+
+        [Fact]
+        public void TextFontOfFourPointsGivesAVerticalFontOfItsSize()
+        {
+            Platform.Start();
+            IOptionKey key = SystemInstances.OptionStorage.GetRootKey(OptionRoot.User).CreateSubKey("{8C97A723-1CD9-4961-95EF-05D77A068C59}");
+            try
+            {
+                using (Font font = new Font(FontFamily.GenericMonospace, 4))
+                    key["MSEFontText"] = TypeDescriptor.GetConverter(typeof(Font)).ConvertToString(font);
+                MSECellConstants.ReLoadCellConstants();
+                Assert.Equal(4, MSECellConstants.FontVerticalText.Size);
+            }
+            finally
+            {
+                key.DeleteValue("MSEFontText");
             }
         }
 

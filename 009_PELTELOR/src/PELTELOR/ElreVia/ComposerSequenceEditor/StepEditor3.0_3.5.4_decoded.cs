@@ -289,9 +289,9 @@ public static class MSECellConstants
         FontReference = FontComment;
         FontIOMapping = FontComment;
         // The vertical font is the text font made 4 points smaller, in the same family and style.
-        // The default 14 pt bold text font gives 10 pt bold. Math.Max keeps the size from going
-        // below zero.
-        FontVerticalText = new Font(FontText.Name, Math.Max(0, FontText.Size - 4), FontText.Style);
+        // The default 14 pt bold text font gives 10 pt bold. A text font of 4 points or less keeps
+        // its own size.
+        FontVerticalText = new Font(FontText.Name, (FontText.Size > 4) ? FontText.Size - 4 : FontText.Size, FontText.Style);
     }
     /// <summary>
     /// Fields keep their references after disposal, so ReLoadCellConstants must run again before
@@ -593,8 +593,9 @@ internal static class MSEConstantOptions
             // Fonts are stored as converter strings. Every read builds a new Font, and the caller
             // owns and must dispose it.
             if (UserOptions.HasValue(TEXT_FONT, typeof(string))) { return (Font)FONT_CONVERTER.ConvertFromString((string)(UserOptions[TEXT_FONT])); }
-            UserOptions[TEXT_FONT] = FONT_CONVERTER.ConvertToString(new Font(FontFamily.GenericMonospace.Name, 14, FontStyle.Bold));
-            return new Font(FontFamily.GenericMonospace.Name, 14, FontStyle.Bold);
+            Font fontDefault = new Font(FontFamily.GenericMonospace.Name, 14, FontStyle.Bold);
+            UserOptions[TEXT_FONT] = FONT_CONVERTER.ConvertToString(fontDefault);
+            return fontDefault;
         }
         set { UserOptions[TEXT_FONT] = FONT_CONVERTER.ConvertToString(value); }
     }
@@ -603,8 +604,9 @@ internal static class MSEConstantOptions
         get
         {
             if (UserOptions.HasValue(TEXT_COMMENT_FONT, typeof(string))) { return (Font)FONT_CONVERTER.ConvertFromString((string)(UserOptions[TEXT_COMMENT_FONT])); }
-            UserOptions[TEXT_COMMENT_FONT] = FONT_CONVERTER.ConvertToString(new Font(FontFamily.GenericMonospace.Name, 12));
-            return new Font(FontFamily.GenericMonospace.Name, 12);
+            Font fontDefault = new Font(FontFamily.GenericMonospace.Name, 12);
+            UserOptions[TEXT_COMMENT_FONT] = FONT_CONVERTER.ConvertToString(fontDefault);
+            return fontDefault;
         }
         set { UserOptions[TEXT_COMMENT_FONT] = FONT_CONVERTER.ConvertToString(value); }
     }
