@@ -12,11 +12,11 @@ namespace PELTELOR.ElreVia.ComposerSequenceEditor
     {
         public Bitmap m_Bitmap;
  		/// <summary>
- 		/// Shared by all branch tiles. Each constructor resets it to the unscaled 20 and 10, then
+ 		/// Held per branch tile. The constructor sets it to the unscaled 20 and 10, then
  		/// replaces it with the scaled value.
  		/// </summary>
- 		public static int m_iDiamondSize;
- 		public static int m_iHalfDiamondSize;
+ 		public int m_iDiamondSize;
+ 		public int m_iHalfDiamondSize;
 		/// <summary>
 		/// Diamond position relative to the tile, set in PrepareTileBitmap. Painting and
 		/// highlighting add it to the tile's absolute position.
