@@ -10,10 +10,10 @@ namespace PELTELOR.ElreVia.ComposerSequenceEditor
     internal class MSECellParallel : MSECell {
         public Bitmap m_Bitmap;
         /// <summary>
-        /// Shared by all parallel tiles. Each constructor resets it to the unscaled 10 and scales
+        /// Radius of this tile's circle. The constructor sets it to the unscaled 10 and scales
         /// it only after the points are computed.
         /// </summary>
-        public static int m_iRadius;
+        public int m_iRadius;
 		public Rectangle m_CircleRect;
  		/// <summary>
  		/// True only when the title height exceeds 1. Otherwise only the circle is drawn and
@@ -91,7 +91,7 @@ namespace PELTELOR.ElreVia.ComposerSequenceEditor
 				m_sTileName = GetTileName(macro);
 				Size Sz;
 				int tmpY;
-				MSEH.FitString(m_sTileName, MSECellConstants.iTilesWidth - 6, (int)(m_TextFont.Size * 2.4f), m_TextFont, out Sz, m_bPrinting);
+				MSEH.FitString(m_sTileName, Scaled(MSECellConstants.iTilesWidth - 6), (int)(m_TextFont.Size * 2.4f), m_TextFont, out Sz, m_bPrinting);
 				m_iTileNameHeight = Sz.Height;
 				// Header space of Scaled(23) above the fitted name and Scaled(3) below it.
 				iCellHeightSum = Scaled(23) + m_iTileNameHeight + Scaled(3);
