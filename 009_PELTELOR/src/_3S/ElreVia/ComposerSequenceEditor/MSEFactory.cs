@@ -876,7 +876,7 @@ namespace PELTELOR.ElreVia.ComposerSequenceEditor {
                     m_ModuleList.Clear();
 					// Outside a branch or parallel, the list stays empty and the command hides
 					// itself.
-					if (MSEH.IsParallel(step.Parent.Parent) || MSEH.IsBranch(step.Parent.Parent))
+					if (step.Parent != null && (MSEH.IsParallel(step.Parent.Parent) || MSEH.IsBranch(step.Parent.Parent)))
 					{
 						foreach (IModule v in MSEH.GetCompatibleModules(step, MIE, false))
 						{
