@@ -200,7 +200,7 @@ namespace PELTELOR.ElreVia.ComposerSequenceEditor
             this.m_sToolTipText = this.m_sName;
             // The tooltip keeps the full name. The shown text is fitted to the tile width less 3
             // and the icon width, and to at most 2.4 font sizes in height.
-            this.m_sText = MSEH.FitString(this.m_sName, this.m_Parent.Scaled(MSECellConstants.iTilesWidth - 3 - (int)(this.m_ReferenceFont.Size * 1.2f)), (int)(this.m_ReferenceFont.Size * 2.4f), this.m_ReferenceFont, out this.m_Size, this.m_Parent.Printing);
+            this.m_sText = MSEH.FitString(this.m_sName, this.m_Parent.Scaled(MSECellConstants.iTilesWidth - 3) - (int)(this.m_ReferenceFont.Size * 1.2f), (int)(this.m_ReferenceFont.Size * 2.4f), this.m_ReferenceFont, out this.m_Size, this.m_Parent.Printing);
             this.m_Size.Height = this.m_Size.Height + 1;
             // The icon width is added back so the bounds cover both icon and text.
             this.m_Size.Width = this.m_Size.Width + 1 + (int)(this.m_ReferenceFont.Size * 1.2f);
