@@ -307,9 +307,10 @@ namespace PELTELOR.ElreVia.TaskObject
           e.ObjectsToPaste.Clear();
         }
       }
-      catch
+      catch (Exception ex)
       {
         e.ObjectsToPaste.Clear();
+        SystemInstances.Engine.MessageService.Error(ex.Message);
       }
     }
 
