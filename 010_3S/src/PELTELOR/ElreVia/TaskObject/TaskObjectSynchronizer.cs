@@ -266,6 +266,7 @@ namespace PELTELOR.ElreVia.TaskObject
 			if(typeof(TaskObject).IsAssignableFrom(metaStub.ObjectType))
 			{
 				if(!SystemInstances.ObjectMgr.ExistsObject(e.ProjectHandle, e.ObjectGuid)) return;
+				if(TaskCallsEqualized(e.ProjectHandle, e.ObjectGuid)) return;
 				IMetaObject objectTask = SystemInstances.ObjectMgr.GetObjectToRead(e.ProjectHandle, e.ObjectGuid);
 				TaskObject task = objectTask.Object as TaskObject;
 
