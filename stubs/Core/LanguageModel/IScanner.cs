@@ -449,8 +449,7 @@ namespace PELTELOR.ElreVia.Core.LanguageModel
         // signature is of the one kind VAR_GLOBAL, whatever name a part gives it).
         Implementation = 10000, GlobalVariableList = VAR_GLOBAL, VariableBlock = GlobalVariableList, OpContents = 10002, OpComponent = 10003, OpArrayRef = 10004,
         OpAddress = ADR, OpDeref = Dereference, OpCall = Call,
-        // The POUs that a task can call (programs), as the input assistant's filter; no token is this.
-        StandardFBs = 10005, Nothing = UnknownOrEmpty,
+        Nothing = UnknownOrEmpty,
         // The input assistant's spellings.
         REFERENCETO = REF_TO, X_POINTER = POINTER, X_ARRAY = ARRAY, CALL = Call, GlobalVarList = GlobalVariableList, Structure = STRUCT,
         // The 64 bit data types that auto declare offers only where the target has them; the kinds of a signature it tells apart.

@@ -165,7 +165,7 @@ namespace PELTELOR.ElreVia.TaskObject
         /// <summary>
         /// This is static, so every page instance shares it.
         /// </summary>
-        static Operator[] s_InputAssistantOperators = new Operator[] { Operator.StandardFBs };
+        static Operator[] s_InputAssistantOperators = new Operator[] { Operator.PROGRAM };
         /// <summary>
         /// Signatures marked hidden from task configuration are not offered. The other arguments
         /// are ignored.
