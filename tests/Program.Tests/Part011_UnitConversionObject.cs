@@ -25,7 +25,7 @@ namespace Program.Tests
         }
 
         /// <summary>A unit conversion object with one conversion "Temp" of factor and offset.</summary>
-        Guid AddConversion(string stFactor, string stOffset)
+        Guid AddConversion(string stFactor, string stOffset, ConversionCondition condition = ConversionCondition.ConditionNone, string stCondition = "")
         {
             Guid guid = _p.Add(UnitConversionFactory, _p.Application, "Units");
             IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_p.Project.Handle, guid);
@@ -33,7 +33,7 @@ namespace Program.Tests
             TypeOffsetAndFactorObject type = (TypeOffsetAndFactorObject)((IConversionTypeFactory)ComponentManager.Singleton.CreateInstance(OffsetAndFactorFactory)).CreateConversionType();
             type.Factor = stFactor;
             type.Offset = stOffset;
-            obj.AddConversion(obj.CreateConversion("Temp", type, type.TypeSettingsInfo(), ConversionCondition.ConditionNone, string.Empty));
+            obj.AddConversion(obj.CreateConversion("Temp", type, type.TypeSettingsInfo(), condition, stCondition));
             SystemInstances.ObjectMgr.SetObject(mo, true, null);
             return guid;
         }
@@ -87,6 +87,30 @@ namespace Program.Tests
             SystemInstances.ObjectMgr.SetObject(mo, true, null);
             Assert.False(SystemInstances.LanguageModelMgr.Compile(_p.Application));
             Assert.Contains(SystemInstances.LanguageModelMgr.GetCompilerMessages(_p.Application), m => m.Text.Contains("abc"));
+        }
+
+        [Fact]
+        public void ALanguageConditionOfSeparatorsOnlyIsReportedAsMissing()
+        {
+            Guid guid = AddConversion("2", "5", ConversionCondition.ConditionByLanguage, ",;");
+
+            StructuredLanguageModelBuilder builder;
+            string stModel = Build(SystemInstances.ObjectMgr.GetObjectToRead(_p.Project.Handle, guid), out builder);
+
+            Assert.Contains("Convert := (rValue * 2) + 5;", stModel);
+            Assert.Equal(new[] { "The condition value is missing or incomplete." }, builder.Messages.Select(m => m.Text));
+        }
+
+        [Fact]
+        public void AVariableConditionWithOneSideKeepsTheOffsetMessageAndWarnsOnce()
+        {
+            Guid guid = AddConversion("2", string.Empty, ConversionCondition.ConditionByVariable, "bOn==");
+
+            StructuredLanguageModelBuilder builder;
+            Build(SystemInstances.ObjectMgr.GetObjectToRead(_p.Project.Handle, guid), out builder);
+
+            Assert.Equal(new[] { "The condition value is missing or incomplete.", "The factor and the offset must both be given." },
+                builder.Messages.Select(m => m.Text).OrderBy(st => st));
         }
 
         [Fact]

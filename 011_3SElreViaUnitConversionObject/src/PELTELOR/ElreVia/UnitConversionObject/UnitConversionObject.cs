@@ -461,6 +461,7 @@ namespace PELTELOR.ElreVia.UnitConversionObject
 		
 		private void CreateTheConversionFBs(ref ILanguageModelBuilder lmbuilder, ref ILanguageModel langModel)
 		{
+			_assignmentValues.Clear();
 			// Reset before each generation pass, so the init program gets a new GUID only when a
 			// conversion in this pass needed one.
 			bCreateNewGuidForInit = false; 
@@ -848,13 +849,13 @@ namespace PELTELOR.ElreVia.UnitConversionObject
 
 					UnitConversionPosition errorPosAutoLang = new UnitConversionPosition();
 					errorPosAutoLang.SetConditionSettingPos(conversion.ConversionId, 1);
-					autoErrorText = new UnitConversionMessage(Strings.Error_language, Severity.Warning, _metaObject.ObjectGuid, this._metaObject.ProjectHandle, errorPosAutoLang.Position);
+					IMessage langMessage = new UnitConversionMessage(Strings.Error_language, Severity.Warning, _metaObject.ObjectGuid, this._metaObject.ProjectHandle, errorPosAutoLang.Position);
 					// The parsed code goes in the first branch, used when
 					// VisuElems.CURRENTLANGUAGE is defined. Otherwise only an empty statement
 					// carrying the Error_language warning at condition position 1 is compiled.
 					IStatement emptyStmt1 = lmbuilder.CreateEmptyStatement(null);
-					IExprementPosition exprPos1 = lmbuilder.CreateExprementPosition(autoErrorText.Position);
-					lmbuilder.CreateCompilerMessage(exprPos1, emptyStmt1, autoErrorText.Text, autoErrorText.Severity, ShowAttribute.OnlineExpression);
+					IExprementPosition exprPos1 = lmbuilder.CreateExprementPosition(langMessage.Position);
+					lmbuilder.CreateCompilerMessage(exprPos1, emptyStmt1, langMessage.Text, langMessage.Severity, ShowAttribute.OnlineExpression);
 					IStatement[] ifTrue = { emptyStmt1 };
 					List<IStatement> nList = new List<IStatement>(ifTrue);
 					ISequenceStatement ifTrueSeq = lmbuilder.CreateSequenceStatement(exprPos1, nList);
@@ -933,10 +934,10 @@ namespace PELTELOR.ElreVia.UnitConversionObject
 							{
 								UnitConversionPosition errorPos = new UnitConversionPosition();
 								errorPos.SetConditionSettingPos(conversion.ConversionId, iErrorPointer);
-								autoErrorText = new UnitConversionMessage (Strings.ConditionVal, Severity.Warning, _metaObject.ObjectGuid, this._metaObject.ProjectHandle, errorPos.Position);
+								IMessage conditionMessage = new UnitConversionMessage (Strings.ConditionVal, Severity.Warning, _metaObject.ObjectGuid, this._metaObject.ProjectHandle, errorPos.Position);
 								IStatement emptyStmt1 = lmbuilder.CreateEmptyStatement(null);
-								IExprementPosition exprPos1 = lmbuilder.CreateExprementPosition(autoErrorText.Position);
-								lmbuilder.CreateCompilerMessage(exprPos1, emptyStmt1, autoErrorText.Text, autoErrorText.Severity, ShowAttribute.OnlineExpression);
+								IExprementPosition exprPos1 = lmbuilder.CreateExprementPosition(conditionMessage.Position);
+								lmbuilder.CreateCompilerMessage(exprPos1, emptyStmt1, conditionMessage.Text, conditionMessage.Severity, ShowAttribute.OnlineExpression);
 
 								seqBody.AddStatement(emptyStmt1);
 							}
@@ -980,10 +981,10 @@ namespace PELTELOR.ElreVia.UnitConversionObject
 						{
 							UnitConversionPosition errorPos = new UnitConversionPosition();
 							errorPos.SetConditionSettingPos(conversion.ConversionId, 1);
-							autoErrorText = new UnitConversionMessage (Strings.ConditionVal, Severity.Warning, _metaObject.ObjectGuid, this._metaObject.ProjectHandle, errorPos.Position);
+							IMessage conditionMessage = new UnitConversionMessage (Strings.ConditionVal, Severity.Warning, _metaObject.ObjectGuid, this._metaObject.ProjectHandle, errorPos.Position);
 							IStatement emptyStmt1 = lmbuilder.CreateEmptyStatement(null);
-							IExprementPosition exprPos1 = lmbuilder.CreateExprementPosition(autoErrorText.Position);
-							lmbuilder.CreateCompilerMessage(exprPos1, emptyStmt1, autoErrorText.Text, autoErrorText.Severity, ShowAttribute.OnlineExpression);
+							IExprementPosition exprPos1 = lmbuilder.CreateExprementPosition(conditionMessage.Position);
+							lmbuilder.CreateCompilerMessage(exprPos1, emptyStmt1, conditionMessage.Text, conditionMessage.Severity, ShowAttribute.OnlineExpression);
 
 							seqBody.AddStatement(emptyStmt1);
 						}
@@ -992,7 +993,7 @@ namespace PELTELOR.ElreVia.UnitConversionObject
 				else if (conversion.ConversionCondition == ConversionCondition.ConditionByLanguage)
 				{
 					string str = conversion.ConditionValue;
-					if (string.IsNullOrEmpty(str) == false)
+					if (string.IsNullOrEmpty(str) == false && str.Trim(',', ';').Length > 0)
 					{
 						char[] delimiters = { ',', ';' };
 						// Both ',' and ';' separate languages, and empty entries such as those
@@ -1026,10 +1027,10 @@ namespace PELTELOR.ElreVia.UnitConversionObject
 
 						UnitConversionPosition errorPosAutoLang = new UnitConversionPosition();
 						errorPosAutoLang.SetConditionSettingPos(conversion.ConversionId, 1);
-						autoErrorText = new UnitConversionMessage(Strings.Error_language, Severity.Warning, _metaObject.ObjectGuid, this._metaObject.ProjectHandle, errorPosAutoLang.Position);
+						IMessage langMessage = new UnitConversionMessage(Strings.Error_language, Severity.Warning, _metaObject.ObjectGuid, this._metaObject.ProjectHandle, errorPosAutoLang.Position);
 						IStatement emptyStmt1 = lmbuilder.CreateEmptyStatement(null);
-						IExprementPosition exprPos1 = lmbuilder.CreateExprementPosition(autoErrorText.Position);
-						lmbuilder.CreateCompilerMessage(exprPos1, emptyStmt1, autoErrorText.Text, autoErrorText.Severity, ShowAttribute.OnlineExpression);
+						IExprementPosition exprPos1 = lmbuilder.CreateExprementPosition(langMessage.Position);
+						lmbuilder.CreateCompilerMessage(exprPos1, emptyStmt1, langMessage.Text, langMessage.Severity, ShowAttribute.OnlineExpression);
 						IStatement[] ifTrue = { emptyStmt1 };
 						List<IStatement> nList = new List<IStatement>(ifTrue);
 						ISequenceStatement ifTrueSeq = lmbuilder.CreateSequenceStatement(exprPos1, nList);
