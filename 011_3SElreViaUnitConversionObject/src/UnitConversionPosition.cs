@@ -112,8 +112,8 @@ namespace PELTELOR.ElreVia.UnitConversionObject
             }
             set
             {
-                // ORs into the existing id bits, so assigning over a nonzero id yields the bitwise
-                // union of both ids, not the new value.
+                // Clears the existing id bits first, so the new id replaces the old one.
+                _lPositionId &= ~UnitConversionPosition.CONVERSIONMASK;
                 _lPositionId |= ((value & (UnitConversionPosition.CONVERSIONMASK >> 16)) << 16);
             }
         }
@@ -131,7 +131,8 @@ namespace PELTELOR.ElreVia.UnitConversionObject
             set
             {
                 // Behaves the same way as the ConversionId setter: only the low 16 bits are used,
-                // and earlier info bits are not cleared.
+                // and earlier info bits are cleared first.
+                _lPositionId &= ~UnitConversionPosition.INFOMASK;
                 _lPositionId |= (value & UnitConversionPosition.INFOMASK);
             }
         }
