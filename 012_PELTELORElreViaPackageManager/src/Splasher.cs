@@ -14,6 +14,9 @@ namespace PELTELOR.ElreVia.PackageManager {
     // SPLASH THREAD
     static Thread _thread;
 
+    // SIGNALLED ONCE THE FORM'S HANDLE EXISTS
+    static readonly ManualResetEvent _ready = new ManualResetEvent(false);
+
     // PUBLIC METHODS ////////////////////////////////////////////////////
     public static void Show() {
 
@@ -24,6 +27,7 @@ namespace PELTELOR.ElreVia.PackageManager {
       _thread = new Thread(new ThreadStart(Splasher.ThreadProc));
       _thread.IsBackground = true;
       _thread.SetApartmentState(ApartmentState.STA);
+      _ready.Reset();
       _thread.Start();
 
     }  // Show()
@@ -31,12 +35,12 @@ namespace PELTELOR.ElreVia.PackageManager {
     public static void Close() {
 
       // make sure it does stuff only once
-      if (_form == null || _thread == null)
+      if (_thread == null)
         return;
+      _ready.WaitOne();
 
       try {
-        // Close runs on the splash thread. Failures such as the handle not existing yet are
-        // ignored.
+        // Close runs on the splash thread once the form's handle exists. Failures are ignored.
         _form.Invoke(new MethodInvoker(_form.Close));
       }
       catch {
@@ -58,8 +62,9 @@ namespace PELTELOR.ElreVia.PackageManager {
     // THREAD PROC
     private static void ThreadProc() {
 
-      _form = new SplashForm();
-      Application.Run(_form);
+      SplashForm form = new SplashForm();
+      form.HandleCreated += delegate { _form = form; _ready.Set(); };
+      Application.Run(form);
 
     }  // ThreadProc()
 

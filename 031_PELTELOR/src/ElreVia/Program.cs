@@ -433,6 +433,8 @@ namespace ElreVia
 	{
 		private static SplashForm _form;
 		private static Thread _thread;
+		// Set once the form's handle exists.
+		private static readonly ManualResetEvent _ready = new ManualResetEvent(false);
 
 		//**************************************************************************
 		public static void Show()
@@ -444,18 +446,20 @@ namespace ElreVia
 			_thread = new Thread(new ThreadStart(Splasher.ThreadProc));
 			_thread.IsBackground = true;
 			_thread.SetApartmentState(ApartmentState.STA);
+			_ready.Reset();
 			_thread.Start();
 		}
 
 		//**************************************************************************
 		public static void Close()
 		{
-			if (_form == null || _thread == null)
+			if (_thread == null)
 				return;
+			_ready.WaitOne();
 			try
 			{
 				// The form belongs to the splash thread, so it must be closed through Invoke.
-				// Failures are ignored, for example when the form's handle does not exist yet.
+				// Failures are ignored.
 				_form.Invoke(new MethodInvoker(_form.Close));
 			}
 			catch
@@ -480,8 +484,9 @@ namespace ElreVia
 		//**************************************************************************
 		private static void ThreadProc()
 		{
-			_form = new SplashForm();
-			Application.Run(_form);
+			SplashForm form = new SplashForm();
+			form.HandleCreated += delegate { _form = form; _ready.Set(); };
+			Application.Run(form);
 		}
 	}
 

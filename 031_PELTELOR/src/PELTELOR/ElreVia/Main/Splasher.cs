@@ -14,6 +14,8 @@ namespace PELTELOR.ElreVia.Main
     {
         static SplashForm _form;
         static Thread _thread;
+        // Set once the form's handle exists.
+        static readonly ManualResetEvent _ready = new ManualResetEvent(false);
 
         public static void Show()
         {
@@ -26,13 +28,15 @@ namespace PELTELOR.ElreVia.Main
             _thread = new Thread(new ThreadStart(ThreadProc));
             _thread.IsBackground = true;
             _thread.SetApartmentState(ApartmentState.STA);
+            _ready.Reset();
             _thread.Start();
         }
 
         public static void Close()
         {
-            if (_form != null && _thread != null)
+            if (_thread != null)
             {
+                _ready.WaitOne();
                 try
                 {
                     // Invoke runs Close on the splash thread that owns the form; exceptions from
@@ -58,8 +62,9 @@ namespace PELTELOR.ElreVia.Main
 
         static void ThreadProc()
         {
-            _form = new SplashForm();
-            Application.Run(_form);
+            SplashForm form = new SplashForm();
+            form.HandleCreated += delegate { _form = form; _ready.Set(); };
+            Application.Run(form);
         }
     }
 }
