@@ -244,6 +244,7 @@ namespace PELTELOR.ElreVia.ScriptDriverApplicationComposer
 
         public ModuleInstRef()
         {
+            m_instances = new List<string>();
         }
 
         public ModuleInstRef(string stDeclId, IEnumerable<string> instances)
