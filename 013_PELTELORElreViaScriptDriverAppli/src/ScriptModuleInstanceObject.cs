@@ -64,13 +64,13 @@ namespace PELTELOR.ElreVia.ScriptDriverApplicationComposer
         {
             get
             {
-                // Reading module first goes through ModuleInstanceObject and refreshes m_mio, so
-                // the MetaData read below uses the current object. Every call builds new wrapper
+                // The MetaData read below goes through ModuleInstanceObject, so it uses the
+                // current object. Every call builds new wrapper
                 // objects.
                 if (module != null)
                 {
                     return SDH.CreatePythonListOfTpye<IScriptModuleParameterInstance>(
-                            from dcl in m_mio.MetaData.Params
+                            from dcl in ModuleInstanceObject.MetaData.Params
                             select new ScriptModuleParameterInstance(dcl, this.ModuleInstanceObject));
                 }
                 else
@@ -88,7 +88,7 @@ namespace PELTELOR.ElreVia.ScriptDriverApplicationComposer
                 if (module != null)
                 {
                     return SDH.CreatePythonListOfTpye<IScriptModuleIoInstance>(
-                            from dcl in m_mio.MetaData.Ios
+                            from dcl in ModuleInstanceObject.MetaData.Ios
                             select new ScriptModuleIoInstance(dcl, this.ModuleInstanceObject));
                 }
                 else
@@ -105,7 +105,7 @@ namespace PELTELOR.ElreVia.ScriptDriverApplicationComposer
                 if (module != null)
                 {
                     return SDH.CreatePythonListOfTpye<IScriptModuleSlotInstance>(
-                            from dcl in m_mio.MetaData.Slots
+                            from dcl in ModuleInstanceObject.MetaData.Slots
                             select new ScriptModuleSlotInstance(dcl, this.ModuleInstanceObject));
                 }
                 else
@@ -122,7 +122,7 @@ namespace PELTELOR.ElreVia.ScriptDriverApplicationComposer
                 if (module != null)
                 {
                     return SDH.CreatePythonListOfTpye<IScriptModuleInstRefInstance>(
-                            from dcl in m_mio.MetaData.InstanceRefs
+                            from dcl in ModuleInstanceObject.MetaData.InstanceRefs
                             select new ScriptModuleInstRefInstance(dcl, this.ModuleInstanceObject));
                 }
                 else
@@ -141,9 +141,9 @@ namespace PELTELOR.ElreVia.ScriptDriverApplicationComposer
                 {
                     // Top-level info is optional even when a module exists; null is returned when
                     // either is missing.
-                    if (m_mio.MetaData.ToplevelInfo != null)
+                    if (ModuleInstanceObject.MetaData.ToplevelInfo != null)
                     {
-                        return new ScriptModuleToplevelInfoInstance(m_mio.MetaData.ToplevelInfo, this.ModuleInstanceObject);
+                        return new ScriptModuleToplevelInfoInstance(ModuleInstanceObject.MetaData.ToplevelInfo, this.ModuleInstanceObject);
                     }
                     else
                         return null;
