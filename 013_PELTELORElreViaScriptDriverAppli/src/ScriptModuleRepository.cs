@@ -60,7 +60,7 @@ namespace PELTELOR.ElreVia.ScriptDriverApplicationComposer
 					{
 						string[] args = cmd.CreateBatchArguments();
 						if (null != args)
-							cmd.ExecuteBatch(new string[0]);
+							cmd.ExecuteBatch(args);
 					}
 				}
 			}
