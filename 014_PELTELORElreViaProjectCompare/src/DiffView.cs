@@ -767,7 +767,12 @@ namespace PELTELOR.ElreVia.ProjectCompare
       // This must be set before SetEmbeddedDiffViewer, which passes Checked on to the new viewer's
       // UpdateContents.
       _opposeChangesButton.Checked = bOpposeChanges;
-      SetEmbeddedDiffViewer(viewer);
+      if (!SetEmbeddedDiffViewer(viewer))
+      {
+        if (viewer.EmbeddedControl != null)
+          viewer.EmbeddedControl.Dispose();
+        return;
+      }
       _leftObjectGuid = leftObjectGuid;
       _rightObjectGuid = rightObjectGuid;
 
@@ -943,7 +948,7 @@ namespace PELTELOR.ElreVia.ProjectCompare
               return false;
           }
         }
-        else
+        else if (_currentEmbeddedDiffViewer != null)
         {
           _currentEmbeddedDiffViewer.Finish(false);
         }

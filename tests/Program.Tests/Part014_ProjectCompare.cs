@@ -576,5 +576,18 @@ namespace Program.Tests
                 Assert.Equal(0, Compare(f, stOther, false).ChangesCount);
             }
         }
+
+        [Fact]
+        public void ACompareViewThatComparedNothingYetClosesWithoutAnError()
+        {
+            using (EditorFrame f = new EditorFrame())
+            using (Messages messages = new Messages())
+            {
+                f.Frame.CloseView(f.Frame.OpenView(DiffViewFactory, null));
+                EditorFrame.Pump();
+                Assert.Empty(messages.Recorder.Errors);
+                Assert.Empty(f.Frame.GetViews(DiffViewFactory));
+            }
+        }
     }
 }
