@@ -220,13 +220,14 @@ namespace PELTELOR.ElreVia.ProjectCompare {
 		/// <summary>
 		/// Answer returned in place of a suppressed prompt. The caller's defaultResult is not used,
 		/// so a filtered prompt can answer differently from one the user merely confirms. Example:
-		/// YesNoCancel yields Cancel, OK yields OK, and any choice not listed yields No.
+		/// YesNoCancel and OKCancel yield Cancel, OK yields OK, and any choice not listed yields No.
 		/// </summary>
 		private static PromptResult DefaultPromptResult(PromptChoice choice)
 		{
 			switch (choice)
 			{
 				case PromptChoice.OKCancel:
+					return PromptResult.Cancel;
 				case PromptChoice.YesNo:
 					return PromptResult.No;
 				case PromptChoice.Abort:
@@ -442,6 +443,9 @@ namespace PELTELOR.ElreVia.ProjectCompare {
 			if( ms != null )
 			{
 				return ms.Prompt( stMessage, choice, defaultResult, stStoreResultText, stStoredResultKey, stMessageKey, messageArguments );
+			} else if( m_msOrig is IMessageService2 )
+			{
+				return ( (IMessageService2) m_msOrig ).Prompt( stMessage, choice, defaultResult, stStoreResultText, stStoredResultKey );
 			} else
 			{
 				return m_msOrig.Prompt( stMessage, choice, defaultResult );
