@@ -113,8 +113,9 @@ namespace PELTELOR.ElreVia.ProjectCompare
                 throw new ArgumentException("The node is not associated with a view.");
             GenericDiffViewNodeData nodeData = node.CellValues[nColumnIndex] as GenericDiffViewNodeData;
             int nWidth = 0;
-            using (Font font = new Font(view.Font, nodeData.FontStyle))
-                nWidth += (int)g.MeasureString(GetString(nodeData.Node, node.Nodes.Count > 0), font, -1, STRING_FORMAT).Width;
+            if (nodeData != null)
+                using (Font font = new Font(view.Font, nodeData.FontStyle))
+                    nWidth += (int)g.MeasureString(GetString(nodeData.Node, node.Nodes.Count > 0), font, -1, STRING_FORMAT).Width;
             if (_bIndent)
                 nWidth += GetLevel(node) * node.View.Indent;
             return nWidth;
@@ -191,15 +192,21 @@ namespace PELTELOR.ElreVia.ProjectCompare
             // Save requires one of the Initialize overloads to have run first.
             if (!_bInitialized)
                 throw new InvalidOperationException("The writer has not been initialized yet.");
-            _xmlWriter.WriteStartDocument();
-            // A null root is written under the element name "Nothing".
-            _objectWriter.Write(_xmlWriter, obj == null ? "Nothing" : obj.GetType().Name, obj, true);
-            _xmlWriter.WriteEndDocument();
-            _xmlWriter.Flush();
-            // Only a writer opened from a file name is closed here. A stream passed in stays open
-            // for its caller, and the Flush above ensures it has all the data.
-            if (_bCloseWriter)
-                _xmlWriter.Close();
+            try
+            {
+                _xmlWriter.WriteStartDocument();
+                // A null root is written under the element name "Nothing".
+                _objectWriter.Write(_xmlWriter, obj == null ? "Nothing" : obj.GetType().Name, obj, true);
+                _xmlWriter.WriteEndDocument();
+                _xmlWriter.Flush();
+            }
+            finally
+            {
+                // Only a writer opened from a file name is closed here. A stream passed in stays open
+                // for its caller, and the Flush above ensures it has all the data.
+                if (_bCloseWriter)
+                    _xmlWriter.Close();
+            }
         }
 
         private XmlTextWriter _xmlWriter;
@@ -266,7 +273,7 @@ namespace PELTELOR.ElreVia.ProjectCompare
                 {
                     // Primitive arrays are written as base64 of their raw bytes. An int[3] gives 3
                     // * 4 = 12 bytes, which becomes 16 base64 characters.
-                    byte[] data = new byte[cnt * System.Runtime.InteropServices.Marshal.SizeOf(elementType)];
+                    byte[] data = new byte[System.Buffer.ByteLength(arr)];
                     System.Buffer.BlockCopy(arr, 0, data, 0, data.Length);
                     writer.WriteBase64(data, 0, data.Length);
                 }
