@@ -857,7 +857,7 @@ namespace PELTELOR.ElreVia.ProjectCompare
                 if (leftChild == null)
                 {
                     ProjectDiffViewNode diffNode = new ProjectDiffViewNode(this, parentNode, Guid.Empty, rightChild.ObjectGuid, DiffState.Deleted, parentNode != null ? parentNode.ChildCount : Sentinel.ChildCount, failures);
-                    callback.TaskProgress(string.Empty, 2);
+                    callback.TaskProgress(string.Empty, 1);
                     ++_nDeletionsCount;
 
                     MarkSubtree(diffNode, rightChild, DiffState.Deleted, failures);
