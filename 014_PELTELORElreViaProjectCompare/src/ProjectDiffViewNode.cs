@@ -591,8 +591,9 @@ namespace PELTELOR.ElreVia.ProjectCompare
 		{
 			Debug.Assert(mos != null);
 			
-			Icon icon = SystemInstances.Engine.Frame.GetIconForObject(mos, false);
-			if (icon == null) icon = SystemInstances.Engine.Frame.GetIconForObject(mos, true);
+			IFrame frame = SystemInstances.Engine.Frame;
+			Icon icon = (frame != null) ? frame.GetIconForObject(mos, false) : null;
+			if (icon == null && frame != null) icon = frame.GetIconForObject(mos, true);
 			// Falls back to Common.EmptyIcon when the frame has no icon either way.
 			if (icon == null) icon = Common.EmptyIcon;
 			return icon;
