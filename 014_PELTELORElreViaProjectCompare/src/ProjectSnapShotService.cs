@@ -55,6 +55,7 @@ namespace PELTELOR.ElreVia.ProjectCompare
 		private readonly List<IProjectSourceNode> _rootNodes = new List<IProjectSourceNode>();
 		private int _sourceHandle;
 		private int _snapshotHandle;
+		private readonly int _snapshotProjectHandle;
 		private readonly string _wcDir;
 		private readonly ProjectSourceFlags _flags;
 		#endregion
@@ -100,6 +101,7 @@ namespace PELTELOR.ElreVia.ProjectCompare
 			_wcDir = wcDir;
 
 			_snapshotHandle = snapshotProject.Handle;
+			_snapshotProjectHandle = _snapshotHandle;
 
 			// Source changes are rescued only from here on. Changes made before this point are not
 			// copied.
@@ -159,7 +161,7 @@ namespace PELTELOR.ElreVia.ProjectCompare
 			// Closing the snapshot disposes this source and deletes the working directory on the
 			// next idle. Closing the source sets its handle to -1, so later events no longer match
 			// it.
-			if (e.ProjectHandle == _snapshotHandle)
+			if (e.ProjectHandle == _snapshotProjectHandle)
 			{
 				Dispose();
 				SystemInstances.ObjectMgr.ProjectClosed -= ObjectMgr_ProjectClosed;
