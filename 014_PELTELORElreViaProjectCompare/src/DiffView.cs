@@ -511,6 +511,15 @@ namespace PELTELOR.ElreVia.ProjectCompare
       if (rightProject == null)
         throw new ArgumentNullException("project2");
 
+      ProjectDiffView viewer = new ProjectDiffView();
+      viewer.Initialize(leftProject, rightProject,
+        bIgnoreWhitespace, bIgnoreComments, bIgnoreProperties);
+
+      // If the user cancels the pending-changes prompt, the current viewer and projects stay and no
+      // equality message is shown.
+      if (!SetEmbeddedDiffViewer(viewer))
+        return;
+
       // Handlers are removed from the old project structures before the fields are replaced. Once
       // the fields change, the old structures could no longer be found.
       UnsubscribeFromProjectStructures();
@@ -539,15 +548,6 @@ namespace PELTELOR.ElreVia.ProjectCompare
       // buttons stay disabled otherwise.
       _bReadOnly = !(SystemInstances.Engine.Projects.PrimaryProject != null &&
         SystemInstances.Engine.Projects.PrimaryProject.Handle == _leftProject.ProjectHandle);
-
-      ProjectDiffView viewer = new ProjectDiffView();
-      viewer.Initialize(_leftProject, _rightProject,
-        _bIgnoreWhitespace, _bIgnoreComments, _bIgnoreProperties);
-
-      // If the user cancels the pending-changes prompt, the current viewer stays and no equality
-      // message is shown.
-      if (!SetEmbeddedDiffViewer(viewer))
-        return;
 
       // All three counts at zero means the projects are equal, which is worth telling the user.
       // IMessageService3 also takes a message key and both projects.

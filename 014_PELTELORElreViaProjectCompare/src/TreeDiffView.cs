@@ -646,6 +646,13 @@ namespace PELTELOR.ElreVia.ProjectCompare
                 throw new ArgumentNullException("options");
             }
 
+            ProjectDiffView projView = new ProjectDiffView();
+            projView.Initialize(leftProject, rightProject, options);
+            // False means the user cancelled the commit of the previous comparison, and the new
+            // tree is not shown.
+            if (!SetProjectDiffViewer(projView))
+                return;
+
             // Unsubscribes while the old projects are still set. A project passed again with the
             // same handle stays open; only replaced ones are unloaded.
             UnsubscribeFromProjectStructures();
@@ -665,13 +672,6 @@ namespace PELTELOR.ElreVia.ProjectCompare
             _rightObjectGuid = Guid.Empty;
 
             _options = options;
-
-            ProjectDiffView projView = new ProjectDiffView();
-            projView.Initialize(_leftProject, _rightProject, _options);
-            // False means the user cancelled the commit of the previous comparison, and the new
-            // tree is not shown.
-            if (!SetProjectDiffViewer(projView))
-                return;
 
             // The message appears only when additions, deletions and changes are all zero.
             if (_options.ShowProjectsAreEqualMessage && projView.AdditionsCount == 0 && projView.DeletionsCount == 0 && projView.ChangesCount == 0)
@@ -1148,13 +1148,10 @@ namespace PELTELOR.ElreVia.ProjectCompare
 
                 if (_currentObjectDiffViewer != null)
                 {
-                    if (_currentObjectDiffViewer.IsDirty())
-                    {
-                        DetachKeyboardEvents(
-                            _currentObjectDiffViewer.EmbeddedControl,
-                            OnKeyDownObjectView,
-                            MouseClickObjectHandler);
-                    }
+                    DetachKeyboardEvents(
+                        _currentObjectDiffViewer.EmbeddedControl,
+                        OnKeyDownObjectView,
+                        MouseClickObjectHandler);
 
                     // The previous viewer stays cached and in Panel2; it is only no longer
                     // current.
@@ -1351,7 +1348,7 @@ namespace PELTELOR.ElreVia.ProjectCompare
 
             _contextMenuStrip.Tag = _currentObjectDiffViewer;
 
-            bool bCanAccept = _currentProjectDiffViewer.CanAcceptBlock || _currentProjectDiffViewer.CanAcceptSingle;
+            bool bCanAccept = _currentObjectDiffViewer.CanAcceptBlock || _currentObjectDiffViewer.CanAcceptSingle;
             // Wrapped viewers get the toggle item; other viewers get separate accept and reject
             // items.
             bool bIsWrapper = _currentObjectDiffViewer is IEmbeddedDiffViewerWrapper;

@@ -589,5 +589,24 @@ namespace Program.Tests
                 Assert.Empty(f.Frame.GetViews(DiffViewFactory));
             }
         }
+
+        [Fact]
+        public void ASecondCompareTakesTheAcceptedChangeOfTheFirstOverWhenAnsweredYes()
+        {
+            using (EditorFrame f = new EditorFrame())
+            using (Messages messages = new Messages())
+            {
+                Guid pou = f.P.AddPou("Counter", "PROGRAM Counter\nVAR\n\tx : INT;\nEND_VAR");
+                string stOther = OtherFile(f, pou, "x := 2;", "x := 1;", "S.project");
+                string stSecond = Path.ChangeExtension(stOther, ".2.project");
+                File.Copy(stOther, stSecond);
+                Compare(f, stOther, false).SetAllAcceptStates(AcceptState.Accepted);
+
+                // The view asks whether to take the accepted change over (the recorder answers Yes).
+                Compare(f, stSecond, false);
+                Assert.Empty(messages.Recorder.Errors);
+                Assert.Equal("x := 2;", Body(f.P.Project.Handle, pou));
+            }
+        }
     }
 }
