@@ -310,16 +310,20 @@ namespace PELTELOR.ElreVia.OptionStorage
 				// deleted, whatever order they actually happened in. Example: two nested batches
 				// that set a new value on one key twice yield one created and one changed event
 				// after the outer EndUpdate, both with a null value name.
-				foreach( IOptionKey key in new LList<IOptionKey>( _queuedCreated ) )
-					RaiseCreated( key, null );
-				foreach( IOptionKey key in new LList<IOptionKey>( _queuedChanged ) )
-					RaiseChanged( key, null );
-				foreach( IOptionKey key in new LList<IOptionKey>( _queuedDeleted ) )
-					RaiseDeleted( key, null );
+				LList<IOptionKey> created = new LList<IOptionKey>( _queuedCreated );
+				LList<IOptionKey> changed = new LList<IOptionKey>( _queuedChanged );
+				LList<IOptionKey> deleted = new LList<IOptionKey>( _queuedDeleted );
 
 				_queuedCreated.Clear();
 				_queuedChanged.Clear();
 				_queuedDeleted.Clear();
+
+				foreach( IOptionKey key in created )
+					RaiseCreated( key, null );
+				foreach( IOptionKey key in changed )
+					RaiseChanged( key, null );
+				foreach( IOptionKey key in deleted )
+					RaiseDeleted( key, null );
 			}
 		}
 

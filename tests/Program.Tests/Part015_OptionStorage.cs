@@ -105,6 +105,36 @@ namespace Program.Tests
             Assert.Throws<InvalidOperationException>(() => storage.EndUpdate());
         }
 
+        /// <summary>A handler that runs a batch of its own while the end of a batch raises its events gets each event once.</summary>
+        [Fact]
+        public void AHandlersOwnBatchDoesNotRaiseTheQueuedEventsAgain()
+        {
+            IOptionStorage2 storage = NewStorage();
+            IOptionKey key = storage.GetRootKey(OptionRoot.Machine).CreateSubKey("K");
+            List<string> events = new List<string>();
+            bool bNested = false;
+            OptionEventHandler created = (s, e) =>
+            {
+                events.Add("created " + e.OptionKey.Name);
+                if (!bNested)
+                {
+                    bNested = true;
+                    storage.BeginUpdate();
+                    storage.EndUpdate();
+                }
+            };
+            OptionEventHandler changed = (s, e) => events.Add("changed " + e.OptionKey.Name);
+            storage.OptionCreated += created;
+            storage.OptionChanged += changed;
+
+            storage.BeginUpdate();
+            key["A"] = 1;
+            storage.EndUpdate();
+            Assert.Equal(new[] { "created K", "changed K" }, events);
+            GC.KeepAlive(created);
+            GC.KeepAlive(changed);
+        }
+
         [Fact]
         public void LoadReplacesTheRootAndReportsOldAndNewValues()
         {
