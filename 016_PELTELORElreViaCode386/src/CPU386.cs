@@ -119,7 +119,7 @@ namespace PELTELOR.ElreVia.Code386
             // The selector is rebased to zero. Example: Start 10 and Length 16 give 4 entries;
             // selector 12 becomes index 2, while selector 9 becomes 16#FFFFFFFF and fails the
             // unsigned bound check below.
-            if (jt.Start != 0)
+            if (jt.Start != 0 || m_Adapter.IsLType(jt.Typeclass))
             {
                 if (m_Adapter.IsLType(jt.Typeclass))
                 {
@@ -682,8 +682,8 @@ namespace PELTELOR.ElreVia.Code386
         {
             this.DebugAssert(byBitNr >= 0 && byBitNr < 64, "Invalid bit access");
 
-            m_ms.SetLength(0);
             CodeClearCaryFlag();
+            m_ms.SetLength(0);
             m_bw.Write((byte)0x0f);
             m_bw.Write((byte)0xba);
             // Bits 32 to 63 are read from the second dword at offset 4. Example: bit 40 becomes
@@ -1006,7 +1006,7 @@ namespace PELTELOR.ElreVia.Code386
             bool bDispShort = false;
             // With bRelocate the displacement is always a full 4 bytes, even for 0 or small
             // values, so the relocation has a dword to patch.
-            if (nOffset == 0 && !bRelocate) {
+            if (nOffset == 0 && !bRelocate && byRegBase != Register.EBP) {
                 bDisplacement = false;
             }
             // Offsets in -128..127 use the 1-byte form with mod 01. Example: offset -8 gives the
