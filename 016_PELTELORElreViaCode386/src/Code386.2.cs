@@ -384,7 +384,7 @@ namespace PELTELOR.ElreVia.Code386
 			// In the 2-byte forms the displacement is byte 1. E9/E8 hold a 32-bit value from byte
 			// 1, and 0F 8x jcc hold it from byte 2, after the two opcode bytes.
 			if(byCode.Length == 2)						// short version jxx or JMP
-				nOffset = byCode[1];
+				nOffset = (sbyte)byCode[1];
 			else if(byCode[0] == 0xe9 || byCode[0] == 0xe8)		// near version JMP
 				nOffset = BitConverter.ToInt32(byCode, 1);
 			else										// near version jxx
@@ -513,7 +513,7 @@ namespace PELTELOR.ElreVia.Code386
 				// BitConverter yields the host byte order, which on x86 is the little-endian order
 				// the instruction encoding expects.
 				byte[] nDist = BitConverter.GetBytes(nDistance);
-				if(code[0] == 0xe9) {      // e9 is near relative jump
+				if(code[0] == 0xe9 || code[0] == 0xe8) {      // e9 is near relative jump, e8 near relative call
 					nDist.CopyTo(code, 1);
 				} else {
 					nDist.CopyTo(code, 2);  // else jcc will have been inserted on offset 2 : [0f|jcc]

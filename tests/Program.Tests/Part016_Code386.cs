@@ -189,6 +189,22 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void BreakpointOnABackwardJumpGoesOnAtItsLabel()
+        {
+            // L: r := a + 1; JMP L, with breakpoints of 1 byte, so the jump is a short one back (EB F5 at 13h).
+            Platform.Start();
+            ICodegenerator cg = (ICodegenerator)ComponentManager.Singleton.CreateInstance(GUID_CODE386);
+            DeviceTargetSettings ts = new DeviceTargetSettings();
+            ts.Set(CGConstants.TRG_BREAKPOINT_SIZE, 1);
+            cg.Setup(ts);
+            CompiledPOU pou = new CompiledPOU(s_signF, new SequenceStatement(new LabelStatement("L"), RIsAPlusOne(), new JumpStatement("L", null)));
+            CodeAdapter adapter = new CodeAdapter(cg, s_signF, s_signG);
+            adapter.Compile(pou, true);
+            Assert.Equal(Hex(PROLOG + "8B4508 83C001 8945FC EBF5" + EPILOG), Code(pou.CompiledCode));
+            Assert.Equal(new[] { 0x0A }, adapter.Breakpoints.GetByCodePosition(0x13).AssemblySuccessors);   // the label: mov eax,[ebp+8]
+        }
+
+        [Fact]
         public void CompiledCodeSavedAndReadBackHoldsBytesAndRelocations()
         {
             ICompiledCode code = Compile(SmallFunction()).CompiledCode;
