@@ -201,7 +201,10 @@ namespace PELTELOR.ElreVia.Code386
                     {
                         this.AppendComment(text);
                     }
-                    this.SetLabel(caselabel.cases[i], label);
+                    if (caselabel.cases[i] is ICaseRangeExpression)
+                    {
+                        this.SetLabel(caselabel.cases[i], label);
+                    }
                     // A range emits its own two bound checks and jump, so only plain expressions
                     // need the save, generate and exchange sequence here.
                     if (!(caselabel.cases[i] is ICaseRangeExpression))
