@@ -193,7 +193,10 @@ namespace PELTELOR.ElreVia.Code386
                         if (m_cpu.IsRealWithFPU(tc))
                         {
                             AdapterGenerate(operandMemory);
-                            m_cpu.CodeRegMemOp(op.Code, tc, Register.NONE, location.Area, location.Offset);
+                            OperatorFlags flags = OperatorFlags.None;
+                            if (swapped)
+                                flags = OperatorFlags.Reverse;
+                            m_cpu.CodeRegMemOp(op.Code, tc, Register.NONE, location.Area, location.Offset, flags);
                             return true;
                         }
                         // Integer subtraction returns false without emitting any code.

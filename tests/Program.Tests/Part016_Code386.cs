@@ -205,6 +205,16 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void RealSubtractionFromAGlobalKeepsTheOrder()
+        {
+            // x := gx - x, gx a REAL at 104h of data area 3: x is loaded and subtracted from gx (fsubr).
+            VariableExpression gx = new VariableExpression("gx", TypeClass.Real, new DataLocation(3, 0x104, false));
+            Assert.Equal(Hex(PROLOG +
+                "D945F8 D82D04010000 D95DF8" +   // fld dword [ebp-8]; fsubr dword [104h]; fstp dword [ebp-8]
+                EPILOG), Code(Compile(new ExpressionStatement(new AssignmentExpression(X(), new OperatorExpression(Operator.SUB, TypeClass.Real, gx, X())))).CompiledCode));
+        }
+
+        [Fact]
         public void CompiledCodeSavedAndReadBackHoldsBytesAndRelocations()
         {
             ICompiledCode code = Compile(SmallFunction()).CompiledCode;
