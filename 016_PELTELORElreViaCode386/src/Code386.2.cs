@@ -551,7 +551,7 @@ namespace PELTELOR.ElreVia.Code386
 
 		private void GenerateJump(string stLabel)
 		{
-			m_cpu.CodeJump(Condition.TRUE, stLabel);
+			m_cpu.CodeJump(Condition.VOID, stLabel);
 		}
 
 		private void GenerateJump(Condition cond, string stLabel, bool bJumpIfFalse)

@@ -121,9 +121,9 @@ namespace PELTELOR.ElreVia.Code386
 					TypeClass tcSel = op.Operands[1].Type.Class;
 					bool bIsSSE = UseSSE(tcSel);
 
-					// A zero selector jumps to operand 2; any other value falls through to operand
+					// A TRUE selector jumps to operand 2; a FALSE selector falls through to operand
 					// 1.
-					m_cpu.CodeJump(Condition.jz, strNextSel, Register.EAX);
+					m_cpu.CodeJump(Condition.TRUE, strNextSel, Register.EAX);
 
 					int nSelFPUEntriesStart = m_cpu.FPUEntries;
 					XMMRegister result = AdapterGenerate(op.Operands[1]);
@@ -303,7 +303,9 @@ namespace PELTELOR.ElreVia.Code386
                         m_cpu.CodeMove(Register.EDX, Register.EAX);
 						
 						AdapterGenerate (op.Operands [1]);
-						if (op.Code == Operator.DivideReverse || op.Code == Operator.ModuloReverse)
+						if (op.Code == Operator.DivideReverse || op.Code == Operator.ModuloReverse ||
+							op.Code == Operator.Subtract || op.Code == Operator.SubtractReverse ||
+							op.Code == Operator.BitwiseAndNot)
                         {
                             m_cpu.CodeExchange(Register.EDX, Register.EAX);
                         }

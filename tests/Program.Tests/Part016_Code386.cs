@@ -215,6 +215,29 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void SelOfAFalseSelectorGivesItsFirstInput()
+        {
+            // r := SEL(b, 2, 4), b a BOOL local at [EBP-8]: a TRUE selector jumps to IN1 (4), a FALSE one runs on into IN0 (2)
+            // and jumps over IN1.
+            VariableExpression b = new VariableExpression("b", TypeClass.Bool, new DataLocation(0, -8, true));
+            byte[] by = Code(Compile(new ExpressionStatement(new AssignmentExpression(R(), new OperatorExpression(Operator.SEL, TypeClass.DInt, b, DInt(2), DInt(4))))).CompiledCode);
+            Assert.Equal(Hex(PROLOG + "0FB645F8 A801 75"), by.Take(17).ToArray());    // movzx eax,byte [ebp-8]; test al,1; jnz
+            Assert.Equal(Hex("B802000000 EB05"), by.Skip(18).Take(7).ToArray());       // mov eax,2; jmp over IN1
+            Assert.Equal(Hex("B804000000 8945FC"), by.Skip(18 + by[17]).Take(8).ToArray());   // the jump's target: mov eax,4; mov [ebp-4],eax
+        }
+
+        [Fact]
+        public void SubtractionWithTheDeeperOperandLeftKeepsTheOrder()
+        {
+            // r := (a + r) - a: the left operand goes through EDX and comes back to EAX before sub eax,edx.
+            Assert.Equal(Hex(PROLOG +
+                "8B45FC 8BD0 8B4508 03C2" +      // a + r: mov eax,[ebp-4]; mov edx,eax; mov eax,[ebp+8]; add eax,edx
+                "8BD0 8B4508 92 2BC2 8945FC" +   // mov edx,eax; mov eax,[ebp+8]; xchg eax,edx; sub eax,edx; mov [ebp-4],eax
+                EPILOG), Code(Compile(new ExpressionStatement(new AssignmentExpression(R(),
+                    new OperatorExpression(Operator.SUB, TypeClass.DInt, new OperatorExpression(Operator.ADD, TypeClass.DInt, A(), R()), A())))).CompiledCode));
+        }
+
+        [Fact]
         public void CompiledCodeSavedAndReadBackHoldsBytesAndRelocations()
         {
             ICompiledCode code = Compile(SmallFunction()).CompiledCode;
