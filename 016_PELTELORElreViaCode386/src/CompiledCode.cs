@@ -424,20 +424,21 @@ namespace PELTELOR.ElreVia.Code386
             /// <summary>
             /// Slot values are relative to the table's first byte. The distance is measured from
             /// the table's end, so the table length is added. Example: a 20-byte table and a label
-            /// 12 bytes past its end store 32. Only the first slot holding the label text is set.
+            /// 12 bytes past its end store 32. Every slot holding the label text is set.
             /// </summary>
             public void ResolveLabel(int nDistance, string stLabel)
             {
                 int nActualLoc = Length;
+                bool bFound = false;
                 for (int i = 0; i < m_arLabels.Length; i++)
                 {
                     if (m_arLabels[i] == stLabel)
                     {
                         m_arOffsets[i] = nActualLoc + nDistance;
-                        return;
+                        bFound = true;
                     }
                 }
-                Debug.Assert(false, "Label in jumptable not found");
+                Debug.Assert(bFound, "Label in jumptable not found");
             }
 
             #endregion
