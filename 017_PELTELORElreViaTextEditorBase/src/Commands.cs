@@ -159,16 +159,17 @@ namespace PELTELOR.ElreVia.TextEditorBase
 			
 			Debug.Assert(buffer != null);
 
-			GoToLineDialog dlg = new GoToLineDialog();
-
-			// Use the line the cursor is on as default
-			dlg.Initialize(Common.SynEdControl_GetCaretLine(focused) + 1,
-						   Common.Buffer_GetLineCount(buffer));
-
-			if (dlg.ShowDialog(SystemInstances.FrameForm) == DialogResult.OK)
+			using (GoToLineDialog dlg = new GoToLineDialog())
 			{
-				// This single argument is parsed back by ExecuteBatch.
-				return new string[1] { dlg.Line.ToString() };
+				// Use the line the cursor is on as default
+				dlg.Initialize(Common.SynEdControl_GetCaretLine(focused) + 1,
+							   Common.Buffer_GetLineCount(buffer));
+
+				if (dlg.ShowDialog(SystemInstances.FrameForm) == DialogResult.OK)
+				{
+					// This single argument is parsed back by ExecuteBatch.
+					return new string[1] { dlg.Line.ToString() };
+				}
 			}
 
 			// Null is returned when the dialog is cancelled. The commands that need no arguments

@@ -83,6 +83,7 @@ namespace Program.Tests
         {
             string stError = null;
             bool bOkEnabled = true;
+            Form shown = null;
             System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 };
             timer.Tick += (s, e) =>
             {
@@ -90,6 +91,7 @@ namespace Program.Tests
                 if (dialog == null)
                     return;
                 timer.Stop();
+                shown = dialog;
                 TextBox box = Field<TextBox>(dialog, "_textBox");
                 Button ok = Field<Button>(dialog, "_okButton");
                 box.Text = "99";
@@ -105,6 +107,8 @@ namespace Program.Tests
 
             Assert.Equal("The line number must be between 1 and 6.", stError);
             Assert.False(bOkEnabled);
+            // The dialog is disposed once the command has its line.
+            Assert.True(shown.IsDisposed);
             Assert.Equal(3, _editor.CaretLine);
             Assert.Equal(TEXT.IndexOf("END_VAR"), _editor.CaretPosition);
         }
