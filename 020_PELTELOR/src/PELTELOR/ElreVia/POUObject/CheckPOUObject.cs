@@ -486,7 +486,7 @@ namespace PELTELOR.ElreVia.POUObject
 			{
 				IObject objNewPou = CreateByCFS(lSelected[k]);
 				if (objNewPou != null)
-					SystemInstances.ObjectMgr.AddObject(SystemInstances.Engine.Projects.PrimaryProject.Handle, mosAdd.ParentObjectGuid, Guid.NewGuid(), objNewPou, CheckPOUWizardPage.GetFunctionName(lSelected[k]), -1);
+					SystemInstances.ObjectMgr.AddObject(nProjectHandle, mosAdd.ParentObjectGuid, Guid.NewGuid(), objNewPou, CheckPOUWizardPage.GetFunctionName(lSelected[k]), -1);
 			}
 			
 		}
