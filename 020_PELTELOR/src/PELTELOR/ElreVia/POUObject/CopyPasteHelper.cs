@@ -206,16 +206,18 @@ namespace PELTELOR.ElreVia.POUObject
 								// ask for the implementation type
 								if (factory == null)
 								{
-									SelectImplementationLanguageDialog d = 
-										new SelectImplementationLanguageDialog(true);
-									// Cancelling, or closing without a factory, aborts the paste.
-									if (d.ShowDialog(SystemInstances.FrameForm) == DialogResult.OK
-									    && d.Factory != null)
-										factory = d.Factory;
-									else
+									using (SelectImplementationLanguageDialog d = 
+										new SelectImplementationLanguageDialog(true))
 									{
-										e.ObjectsToPaste.Clear();
-										return; // cancel the copy operation
+										// Cancelling, or closing without a factory, aborts the paste.
+										if (d.ShowDialog(SystemInstances.FrameForm) == DialogResult.OK
+										    && d.Factory != null)
+											factory = d.Factory;
+										else
+										{
+											e.ObjectsToPaste.Clear();
+											return; // cancel the copy operation
+										}
 									}
 								}
 
@@ -269,14 +271,16 @@ namespace PELTELOR.ElreVia.POUObject
 									// ask for the implementation type
 									if (factory == null)
 									{
-										SelectImplementationLanguageDialog d = new SelectImplementationLanguageDialog(true);
-										if (d.ShowDialog(SystemInstances.FrameForm) == DialogResult.OK
-										    && d.Factory != null)
-											factory = d.Factory;
-										else
+										using (SelectImplementationLanguageDialog d = new SelectImplementationLanguageDialog(true))
 										{
-											e.ObjectsToPaste.Clear();
-											return; // cancel the copy operation
+											if (d.ShowDialog(SystemInstances.FrameForm) == DialogResult.OK
+											    && d.Factory != null)
+												factory = d.Factory;
+											else
+											{
+												e.ObjectsToPaste.Clear();
+												return; // cancel the copy operation
+											}
 										}
 									}
 									IPOUMethodObject method = (IPOUMethodObject)
