@@ -348,6 +348,12 @@ namespace PELTELOR.ElreVia.POUObject
                     string stText = String.Format("{0}PROPERTY {1} : {2}\n", stComment, v.OrgName, SignatureDumper.GetTypeText(v.Type, prec3, precomInterface as IPreCompileContext2, ns));
                     // The property is created without checking for an existing one. A name clash
                     // is absorbed inside CreatePropertyObject.
+                    cancomplete = true;
+                    if (implfactory == null)
+                    {
+                        // kommando zurück
+                        return cancomplete;
+                    }
                     CreatePropertyObject(v.OrgName, stText, (sgetname != null), (ssetname != null), implfactory, mosPOUToComplete);
                 }
             }
