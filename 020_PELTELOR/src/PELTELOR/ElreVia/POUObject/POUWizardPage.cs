@@ -203,7 +203,9 @@ namespace PELTELOR.ElreVia.POUObject
 						}
 						else
 						{
-							_fbExtendsCheckBox.Checked = _implementsCheckBox.Checked = true;
+							_fbExtendsCheckBox.Checked = _implementsCheckBox.Checked = false;
+							_fbExtendsTextBox.Text = "";
+							_implementsTextBox.Text = "";
 							break;
 						}
 						break;
