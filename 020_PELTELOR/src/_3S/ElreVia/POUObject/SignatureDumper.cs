@@ -149,6 +149,11 @@ namespace PELTELOR.ElreVia.POUObject
                     {
                         section = Operator.POUVAR_IN_OUT;
                     }
+                    // Only input, output and in-out variables are written; other kinds are skipped.
+                    if (section == Operator.UNKNOWN)
+                    {
+                        continue;
+                    }
 
                     // A new section opens only when the kind changes from the previous variable.
                     // Variables keep the order of sign.All, so interleaved kinds produce repeated
