@@ -200,6 +200,53 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void AddObjectAddsAPouASecondTime()
+        {
+            // Object > Add Object... > POU "FB1", Open; again Add Object... > POU "FB2", Open: the POU's page is shown again.
+            using (LanguageObjectProject p = new LanguageObjectProject())
+            using (MainFrame frame = new MainFrame())
+            {
+                p.Project.SelectedSVNodes = new[] { SystemInstances.ObjectMgr.GetStructuredView(p.Project.Handle, DevicesView).GetNode(p.Application) };
+                SystemInstances.Engine.Frame = frame;
+                ((IEngine2)SystemInstances.Engine).SetMessageService(null);
+                string stName = null;
+                Timer timer = new Timer { Interval = 300 };
+                timer.Tick += (s, e) =>
+                {
+                    Form dialog = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal);
+                    if (dialog == null || dialog.GetType().Name != "AddObjectDialog" || stName == null)
+                    {
+                        if (dialog != null && dialog.GetType().Name != "AddObjectDialog")
+                            dialog.Close();
+                        return;
+                    }
+                    ((ListView)dialog.Controls.Find("_listView", true).Single()).Items.Cast<ListViewItem>().Single(i => i.Text == "POU").Selected = true;
+                    dialog.Controls.Find("_nameTextBox", true).Single().Text = stName;
+                    stName = null;
+                    dialog.BeginInvoke((Action)((Button)dialog.Controls.Find("_openButton", true).Single()).PerformClick);
+                };
+                timer.Start();
+                try
+                {
+                    foreach (string stPou in new[] { "FB1", "FB2" })
+                    {
+                        stName = stPou;
+                        ((ICommand)ComponentManager.Singleton.CreateInstance(AddObject)).ExecuteBatch(new[] { "false" });
+                    }
+                }
+                finally
+                {
+                    timer.Dispose();
+                    SystemInstances.Engine.Frame = null;
+                    ((IEngine2)SystemInstances.Engine).SetMessageService(new MessageRecorder());
+                }
+
+                Assert.Contains("FB1", p.Children(p.Application));
+                Assert.Contains("FB2", p.Children(p.Application));
+            }
+        }
+
+        [Fact]
         public void AddObjectRefusedForItsNameLeavesTheUndoStepsAsTheyWere()
         {
             // Add Object > Global Variable List named P1 as a POU ("The name 'P1' is already used."), Cancel, Undo: P1 is taken back.

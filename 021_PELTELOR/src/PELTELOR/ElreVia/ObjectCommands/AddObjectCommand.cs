@@ -154,16 +154,18 @@ namespace PELTELOR.ElreVia.ObjectCommands
 			if (SystemInstances.Engine.Frame == null)
 				throw new BatchInteractiveException (this.BatchCommand);
 
-			AddObjectDialog dlg = new AddObjectDialog();
-			dlg.Initialize (bInvokedFromContextMenu);
-			// Only OK counts as success; Cancel or closing the window leaves the object unedited.
-			bool dialogResult = (dlg.ShowDialog (SystemInstances.FrameForm) == DialogResult.OK);
-
-			// The object is edited only if the dialog succeeded, reported a GUID and has not
-			// already completed the editing itself.
-			if (dialogResult && dlg.ObjectGuid != Guid.Empty && !dlg.CompletelyInitialized)
+			using (AddObjectDialog dlg = new AddObjectDialog())
 			{
-				ObjectCommandHelper.EditObject (SystemInstances.Engine.Projects.PrimaryProject.Handle, dlg.ObjectGuid);
+				dlg.Initialize (bInvokedFromContextMenu);
+				// Only OK counts as success; Cancel or closing the window leaves the object unedited.
+				bool dialogResult = (dlg.ShowDialog (SystemInstances.FrameForm) == DialogResult.OK);
+
+				// The object is edited only if the dialog succeeded, reported a GUID and has not
+				// already completed the editing itself.
+				if (dialogResult && dlg.ObjectGuid != Guid.Empty && !dlg.CompletelyInitialized)
+				{
+					ObjectCommandHelper.EditObject (SystemInstances.Engine.Projects.PrimaryProject.Handle, dlg.ObjectGuid);
+				}
 			}
 		}
 

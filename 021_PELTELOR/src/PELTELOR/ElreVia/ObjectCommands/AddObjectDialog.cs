@@ -130,6 +130,9 @@ namespace PELTELOR.ElreVia.ObjectCommands
 			{
 				components.Dispose();
 			}
+			// The wizard page is its factory's, which shows it again next time: it is not disposed here.
+			if (disposing && _wizardPanel.Controls.Count > 0 && _wizardPanel.Controls[0] != _pleaseSelectLabel)
+				_wizardPanel.Controls.Clear();
 			base.Dispose(disposing);
 		}
 
