@@ -243,7 +243,7 @@ namespace PELTELOR.ElreVia.ObjectCommands
 						}
 						else
 						{
-							if (CheckObjectRelationships(project.Handle, null, factory))
+							if (CheckObjectRelationships(project.Handle, null, factory) && (_filter == null || _filter (factory.ObjectType)))
 							{
 								bGotValidParent = true;
 								// A selected folder, or a folder chain without an object, is still
