@@ -247,6 +247,26 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void AddObjectListWithAnIndexPastTheListIsRefusedAsAWrongArgument()
+        {
+            using (LanguageObjectProject p = new LanguageObjectProject())
+            using (MainFrame frame = new MainFrame())
+            {
+                p.Project.SelectedSVNodes = new[] { SystemInstances.ObjectMgr.GetStructuredView(p.Project.Handle, DevicesView).GetNode(p.Application) };
+                SystemInstances.Engine.Frame = frame;
+                try
+                {
+                    IListCommand addObject = (IListCommand)ComponentManager.Singleton.CreateInstance(new Guid("{A960311A-5FD0-4db6-8368-BD1CAF82E967}"));
+                    Assert.Throws<BatchWrongArgumentTypeException>(() => addObject.ExecuteBatch(new[] { addObject.Subcommands.Length.ToString() }));
+                }
+                finally
+                {
+                    SystemInstances.Engine.Frame = null;
+                }
+            }
+        }
+
+        [Fact]
         public void AddObjectRefusedForItsNameLeavesTheUndoStepsAsTheyWere()
         {
             // Add Object > Global Variable List named P1 as a POU ("The name 'P1' is already used."), Cancel, Undo: P1 is taken back.

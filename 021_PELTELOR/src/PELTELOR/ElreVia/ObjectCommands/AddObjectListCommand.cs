@@ -92,9 +92,12 @@ namespace PELTELOR.ElreVia.ObjectCommands
 		/// </summary>
 		public void AddedToUI()
 		{
-			// Selection-change handlers are attached per project in OnPrimaryProjectSwitched. This
-			// only tracks which project is primary.
+			// The selection-change handler goes on the primary project here and moves with it in
+			// OnPrimaryProjectSwitched; RemovedFromUI takes it off again.
 			SystemInstances.Engine.Projects.PrimaryProjectSwitched += OnPrimaryProjectSwitched;
+			if (SystemInstances.Engine.Projects.PrimaryProject != null)
+				SystemInstances.Engine.Projects.PrimaryProject.SelectionChanged += OnSelectionChanged;
+			ClearCache();
 		}
 
 		/// <summary>
@@ -103,6 +106,9 @@ namespace PELTELOR.ElreVia.ObjectCommands
 		public void RemovedFromUI()
 		{
 			SystemInstances.Engine.Projects.PrimaryProjectSwitched -= OnPrimaryProjectSwitched;
+			if (SystemInstances.Engine.Projects.PrimaryProject != null)
+				SystemInstances.Engine.Projects.PrimaryProject.SelectionChanged -= OnSelectionChanged;
+			ClearCache();
 		}
 
 		/// <summary>
@@ -236,7 +242,10 @@ namespace PELTELOR.ElreVia.ObjectCommands
 
 			// The index is resolved against the cache from the last UpdateCache call, so it must
 			// come from the list shown for the same selection.
-			AddObjectNoListDialog dlg = new AddObjectNoListDialog();
+			UpdateCache();
+			if (nIndex < 0 || nIndex >= _cachedFactories.Length)
+				throw new BatchWrongArgumentTypeException(BatchCommand, 0, typeof(int).FullName);
+			using (AddObjectNoListDialog dlg = new AddObjectNoListDialog()) {
 			dlg.Initialize(_cachedSelectedSVNode, _cachedFactories[nIndex]);
 			// The editor opens only if the dialog returned OK with a real object GUID, it did not
 			// fully initialize the object itself, and the object still exists in the primary
@@ -247,6 +256,7 @@ namespace PELTELOR.ElreVia.ObjectCommands
 				&& SystemInstances.ObjectMgr.ExistsObject(SystemInstances.Engine.Projects.PrimaryProject.Handle, dlg.ObjectGuid))
 			{
 				ObjectCommandHelper.EditObject(SystemInstances.Engine.Projects.PrimaryProject.Handle, dlg.ObjectGuid);
+			}
 			}
 		}
 

@@ -213,6 +213,8 @@ namespace PELTELOR.ElreVia.ObjectCommands
 				{
 					this.components.Dispose();
 				}
+				// The wizard page is its factory's, which shows it again next time: it is not disposed here.
+				this._wizardPanel.Controls.Clear();
 			}
 			base.Dispose (disposing);
 		}
