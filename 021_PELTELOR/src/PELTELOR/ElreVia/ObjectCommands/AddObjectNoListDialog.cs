@@ -209,6 +209,12 @@ namespace PELTELOR.ElreVia.ObjectCommands
 		{
 			if (disposing)
 			{
+				if (this._pictureBox != null && this._pictureBox.Image != null)
+				{
+					Image image = this._pictureBox.Image;
+					this._pictureBox.Image = null;
+					image.Dispose();
+				}
 				if (this.components != null)
 				{
 					this.components.Dispose();
