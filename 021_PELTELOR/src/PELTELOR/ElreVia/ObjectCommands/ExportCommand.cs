@@ -173,7 +173,8 @@ namespace PELTELOR.ElreVia.ObjectCommands
 			}
 			else
 			{
-			    ExportDialog exportDialog = new ExportDialog();
+			    using (ExportDialog exportDialog = new ExportDialog())
+			    {
 				if (exportDialog.ShowDialog(SystemInstances.FrameForm) == DialogResult.OK)
 				{
 					svNodes = exportDialog.SelectedSVNodes;
@@ -183,6 +184,7 @@ namespace PELTELOR.ElreVia.ObjectCommands
 				}
 				else
 					return;
+			    }
 			}
 
 			if (svNodes.Count == 0)
