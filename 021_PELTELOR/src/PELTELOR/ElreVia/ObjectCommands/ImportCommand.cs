@@ -186,9 +186,17 @@ namespace PELTELOR.ElreVia.ObjectCommands
 							// The element's inner XML is copied to a temp file so that a second
 							// paste attempt can read it again from the start.
 							string stTempFile = Path.GetTempFileName();
-							using (XmlTextWriter writer = new XmlTextWriter(stTempFile, null))
+							try
 							{
-								XmlHelper.DumpInnerXml(writer, reader);
+								using (XmlTextWriter writer = new XmlTextWriter(stTempFile, null))
+								{
+									XmlHelper.DumpInnerXml(writer, reader);
+								}
+							}
+							catch
+							{
+								File.Delete(stTempFile);
+								throw;
 							}
 							try
 							{
