@@ -240,9 +240,11 @@ namespace PELTELOR.ElreVia.ObjectCommands
 
 		private void OnShowContentsButtonClick(object sender, EventArgs e)
 		{
-			ShowContentsDialog dlg = new ShowContentsDialog();
-			dlg.Initialize(_model.ProjectHandle, _model.Entries);
-			dlg.ShowDialog(this);
+			using (ShowContentsDialog dlg = new ShowContentsDialog())
+			{
+				dlg.Initialize(_model.ProjectHandle, _model.Entries);
+				dlg.ShowDialog(this);
+			}
 		}
 
 	}
