@@ -61,9 +61,9 @@ namespace PELTELOR.ElreVia.ObjectCommands
 
             ImportObjectNodeData nodeData = node.CellValues[nColumnIndex] as ImportObjectNodeData;
 
-            // Width is the icon plus a 4 px gap, plus the text, plus the checkbox if shown.
-            // Example: a 16 px icon, 80 px of text and a 13 px checkbox give 113.
-            int nWidth = nodeData.Image.Width + 4;
+            // Width is the icon plus a 6 px gap, plus the text, plus the checkbox if shown.
+            // Example: a 16 px icon, 80 px of text and a 13 px checkbox give 115.
+            int nWidth = nodeData.Image.Width + 6;
             nWidth += TextRenderer.MeasureText(nodeData.Text, view.Font).Width;
             nWidth += _showCheckboxes ? IMAGE_CHECKED.Width : 0;
 
