@@ -135,7 +135,7 @@ namespace PELTELOR.ElreVia.ObjectCommands.MultipleSelectionDialog
 				rect.X = HORIZONTAL_BORDER_MARGIN;
 				// This equals the lists' bottom edge when the checkbox is visible, so it sits
 				// directly beneath them.
-				rect.Y = multipleSelectionDialog.ClientRectangle.Height - LISTBOX_BOTTOM_MARGIN;
+				rect.Y = multipleSelectionDialog.ClientRectangle.Height - LISTBOX_BOTTOM_MARGIN - multipleSelectionDialog._cbAll.Height;
 				multipleSelectionDialog._cbAll.Bounds = rect;
 
 				// calculate ok and cancel button position
