@@ -109,9 +109,10 @@ namespace PELTELOR.ElreVia.ObjectCommands
 			foreach (IPSNode p in psNodes)
 			{
 				IStructuredView sv = GetStructuredView(p);
-				// A node missing from the chosen view is added as null.
+				// A node missing from the chosen view is skipped.
 				ISVNode node = sv.GetNode(p.ObjectGuid);
-				nodes.Add(node);
+				if (node != null)
+					nodes.Add(node);
 			}
 
 			Export (nodes, stDestination, bOneFilePerSubtree, profile, stProfileName, archiveReporter);
