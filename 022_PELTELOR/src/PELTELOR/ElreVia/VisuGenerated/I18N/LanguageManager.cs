@@ -85,11 +85,12 @@ namespace PELTELOR.ElreVia.VisuGenerated.I18N
 				if (typeof(IApplicationObject).IsAssignableFrom(metaObjectStub.ObjectType))
 				{
 					// A logout of another application keeps the caches. Any other logout clears
-					// them, but _appGuid itself is kept.
+					// them, and a logout of the tracked application also clears _appGuid.
 					if (metaObjectStub.ObjectGuid != _appGuid)
 					{
 						return;
 					}
+					_appGuid = Guid.Empty;
 				}
 			}
 			_currentLanguageObject = null;
