@@ -280,11 +280,14 @@ namespace PELTELOR.ElreVia.VisuGenerated.Input
                         else {
                             string stErrorMsg = string.Format(StringsVisuGenerated.InvalidExpression_Error, stExpressionOrg);
                             AddErrorMessage(stErrorMsg, visualElement, iInputEventNr, iInputActionNr);
+                            onlineVarRef.Release();
                         }
                 }
                 else {
                     string stErrorMsg = string.Format(StringsVisuGenerated.InvalidExpression_Error, stExpressionOrg);
                     AddErrorMessage(stErrorMsg, visualElement, iInputEventNr, iInputActionNr);
+                    if (onlineVarRef != null)
+                        onlineVarRef.Release();
                 }
             }
             catch (InvalidVarRefException) {
