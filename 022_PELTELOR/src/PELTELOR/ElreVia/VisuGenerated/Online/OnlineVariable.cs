@@ -225,7 +225,12 @@ namespace PELTELOR.ElreVia.VisuGenerated.Online
 					((IOnlineVarRef5)_onlineVar).SetPreparedRawValue(ibdata);
 				}
 				else
-					_onlineVar.PreparedValue = Utilities.ChangeType(obj, _onlineVar.Value.GetType());
+				{
+					object currentValue = _onlineVar.Value;
+					if (currentValue == null)
+						return;
+					_onlineVar.PreparedValue = Utilities.ChangeType(obj, currentValue.GetType());
+				}
 				// Add the IOnlineVariable to the list of IOnlineVariables which should be written
 				if (_onlineManager != null)
 				{
