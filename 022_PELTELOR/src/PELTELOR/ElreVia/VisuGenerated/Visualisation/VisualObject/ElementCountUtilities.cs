@@ -42,7 +42,7 @@ namespace PELTELOR.ElreVia.VisuGenerated.Visualisation.VisualObject
 
             if (elem.IsFrame)
             {         //get method content and count element in those objects
-                System.Diagnostics.Debug.Assert(elem.FrameInformation != null ||
+                System.Diagnostics.Debug.Assert(elem.FrameInformation != null &&
                     elem.FrameInformation.ContainedVisualizations != null);
 
                 // Names that cannot be resolved are skipped and add nothing to the maximum.
@@ -72,7 +72,7 @@ namespace PELTELOR.ElreVia.VisuGenerated.Visualisation.VisualObject
                     nMaxCount = 1;      //also this element
                     for (int i = 0; i < visualElem5.NestedElements.Length; ++i)
                     {
-                        nMaxCount += CalculateMaximalElementCountInElement(visualElem5.NestedElements[i], nSearchingProjectHandle, gdVisuSearchApplication);
+                        nMaxCount += CalculateMaximalElementCountInElement(visualElem5.NestedElements[i], nSearchingProjectHandle, gdVisuSearchApplication, objStack);
                     }
                 }
                 else        //this element itself
