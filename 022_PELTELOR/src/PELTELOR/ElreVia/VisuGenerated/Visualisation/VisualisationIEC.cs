@@ -138,9 +138,10 @@ namespace PELTELOR.ElreVia.VisuGenerated.Visualisation
                     if (_visualObject == null)
                     {
                         // With no visual object there are no elements, one input delegate without
-                        // elements, and no update assignments. _ElemIdArray, _updateAssignable and
+                        // elements, and no update assignments. _updateAssignable and
                         // _hierarchicalVisualElements stay unassigned.
                         _ElemArray = new IVisualElementIEC[0];
+                        _ElemIdArray = new short[0];
                         _lstInputDelegates.Add(new InputDelegate(_createArguments, null, null, this, inputVariablesChecker.RegisterInputVariables(null, null), typeNodeCollector, _visualisationFactory));
                         this._updateAssignments = new UpdateAssignments[0];
                     }
@@ -317,8 +318,7 @@ namespace PELTELOR.ElreVia.VisuGenerated.Visualisation
                 }
                 finally
                 {
-                    // This always switches the filter off and removes the current visualization,
-                    // also when Paint or Update had set them before calling Initialize.
+                    // This always switches the filter off and removes the current visualization.
                     _createArguments.VisuMessageManager.Filter = false;
                     _createArguments.VisuMessageManager.RemoveCurrentVisualization();
                 }
@@ -606,13 +606,13 @@ namespace PELTELOR.ElreVia.VisuGenerated.Visualisation
 		}
 		public bool Paint(long dwFlags, IGlobalContext globalContext) 
 		{
+            Initialize();
+
             try
             {
                 _createArguments.VisuMessageManager.SetCurrentVisualization(this);
                 // Switch messagemanager to filter mode for error-messages
                 _createArguments.VisuMessageManager.Filter = true;
-
-                Initialize();
 
                 short nX = 0, nY = 0;
                 long addPaintFlags = _globalContextAccess.GetVisuDbfFixedValue();
@@ -872,7 +872,8 @@ namespace PELTELOR.ElreVia.VisuGenerated.Visualisation
 
                     for (int cnt = 0, len = allVisualElements.Length; cnt < len; cnt++)
 					{
-						allVisualElements[cnt].VisualElementIEC.ElementInfo(pData, globalContext);
+						if (Array.IndexOf(_ElemArray, allVisualElements[cnt].VisualElementIEC) < 0)
+							allVisualElements[cnt].VisualElementIEC.ElementInfo(pData, globalContext);
 					}
                     
 				}
@@ -887,13 +888,13 @@ namespace PELTELOR.ElreVia.VisuGenerated.Visualisation
 		}
         public bool Update(IGlobalContext globalContext)
         {
+            Initialize();
+
             try
             {
                 _createArguments.VisuMessageManager.SetCurrentVisualization(this);
                 // Switch messagemanager to filter mode for error-messages
                 _createArguments.VisuMessageManager.Filter = true;
-
-                Initialize();
 
                 // Update assignments
                 OnlineManager onlineManager = (OnlineManager)_createArguments.VisuOnlineManager; //casting unlocks methods which should not be exposed by the interface
@@ -1034,11 +1035,12 @@ namespace PELTELOR.ElreVia.VisuGenerated.Visualisation
                         // Each top-level element takes SubElementCount consecutive element
                         // numbers, so the next element starts after them. Example: elemIndex 10
                         // with counts 1, 5 and 1 gives start indices 10, 11 and 16. If an element
-                        // throws, this line is skipped and the following elements start lower.
+                        // throws, the catch below advances the index the same way.
                         elemIdx += _hierarchicalVisualElements[i].SubElementCount;
                     }
                     catch (Exception e)
                     {
+                        elemIdx += _hierarchicalVisualElements[i].SubElementCount;
                         _exceptionHandler.HandleException(_hierarchicalVisualElements[i], e);
                     }
                 }
