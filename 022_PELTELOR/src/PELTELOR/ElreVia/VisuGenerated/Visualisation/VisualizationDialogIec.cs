@@ -66,7 +66,7 @@ namespace PELTELOR.ElreVia.VisuGenerated.Visualisation
 						object valueObject = pInterface.GetValue(param.Parameter);
 						if (VisualElem.BasicTypeNodeFlags.TextType == param.Type)
 						{
-							if (null == param.Value)
+							if (null == param.Value && null != valueObject)
 								param.Value = valueObject.ToString();
 							// Text parameters are keyed by upper-case name so the unused-variable
 							// check below matches without regard to case; Hashtable.Add throws
