@@ -248,8 +248,8 @@ namespace PELTELOR.ElreVia.VisuGenerated.Input
                 {
                     inputEvents = visualElem.InputConfiguration.InputEvents;
                 }
-                // inputEvents must be non-null here.
-                if (inputEvents.Length > 0)
+                // A null inputEvents means the element has no input events.
+                if (null != inputEvents && inputEvents.Length > 0)
                 {
                     bool bFound = false;
                     int i = 0;
@@ -270,7 +270,7 @@ namespace PELTELOR.ElreVia.VisuGenerated.Input
                 
                 // Complex inputs are returned even when no input event matched, so they run for
                 // every event type.
-                if (_mapVisualElemToComplexInputs.ContainsKey(visualElem))
+                if (null != _mapVisualElemToComplexInputs && _mapVisualElemToComplexInputs.ContainsKey(visualElem))
                 {
                     complexInputs = _mapVisualElemToComplexInputs[visualElem];
                 }
@@ -294,7 +294,7 @@ namespace PELTELOR.ElreVia.VisuGenerated.Input
                 {
                     _integratedVisuInputActionExecuteArguments.VisualElementIEC = _eventHandlingElement;
                 }
-                else if (_mapVisualElemToVisualElementIEC.ContainsKey(visualElem))
+                else if (null != _mapVisualElemToVisualElementIEC && _mapVisualElemToVisualElementIEC.ContainsKey(visualElem))
                 {
                     _integratedVisuInputActionExecuteArguments.VisualElementIEC = _mapVisualElemToVisualElementIEC[visualElem];
                 }
@@ -381,7 +381,7 @@ namespace PELTELOR.ElreVia.VisuGenerated.Input
             {
                 veiec = _eventHandlingElement;
             }
-            else if (null != visualElem && _mapVisualElemToVisualElementIEC.ContainsKey(visualElem))
+            else if (null != visualElem && null != _mapVisualElemToVisualElementIEC && _mapVisualElemToVisualElementIEC.ContainsKey(visualElem))
             {
                 veiec = _mapVisualElemToVisualElementIEC[visualElem];
             }
