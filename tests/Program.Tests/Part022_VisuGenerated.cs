@@ -199,5 +199,18 @@ namespace Program.Tests
             Assert.Equal("GVL.dwLineColor", Assert.Single(update).Value);
             Assert.Contains("GVL.dwLineColor", Assert.Single(generated.Errors));
         }
+
+        [Fact]
+        public void ALocalVariableWrittenWithTheValueItHoldsTellsNoChange()
+        {
+            // a visualization's local variable (an INT parameter of a dialog) set to 5 twice: one change
+            object variable = ComponentManager.Singleton.CreateInstance(new Guid("{D6BC57C4-08CE-4564-A14B-9E23C2C325C8}"));
+            ((ILocalVisualizationVariable)variable).Initialize("x", TypeClass.Int);
+            int nChanges = 0;
+            variable.GetType().GetEvent("Changed").AddEventHandler(variable, (EventHandler)((s, e) => nChanges++));
+            ((IVisuOnlineVariable)variable).WriteValue((short)5, null);
+            ((IVisuOnlineVariable)variable).WriteValue((short)5, null);
+            Assert.Equal(1, nChanges);
+        }
     }
 }

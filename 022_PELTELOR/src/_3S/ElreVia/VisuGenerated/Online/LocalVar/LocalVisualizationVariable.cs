@@ -91,7 +91,7 @@ namespace PELTELOR.ElreVia.VisuGenerated.Online.LocalVar
         /// </summary>
         public void WriteValue(object obj, IGlobalContext globalContext)
         {
-            bool bChanged = obj != this._value;
+            bool bChanged = !object.Equals(obj, this._value);
             this._value = obj;
             if (bChanged)
                 RaiseChanged();
