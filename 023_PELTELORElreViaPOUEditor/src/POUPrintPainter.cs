@@ -89,7 +89,7 @@ namespace PELTELOR.ElreVia.POUEditor
 		IPrintPainterEx _interfacePrintPainter;
 		IPrintPainterEx _implementationPrintPainter;
 
-		Font _font = new Font(FontFamily.GenericSansSerif, 12.0f);
+		static readonly Font _font = new Font(FontFamily.GenericSansSerif, 12.0f);
 		bool _bInterfacePrinted;
 	}
 }

@@ -80,7 +80,7 @@ namespace PELTELOR.ElreVia.PropertyEditor
 
 		IPrintPainterEx _interfacePrintPainter;
 		IPrintPainterEx _implementationPrintPainter;
-		Font _font = new Font(FontFamily.GenericSansSerif, 12.0f);
+		static readonly Font _font = new Font(FontFamily.GenericSansSerif, 12.0f);
 		bool _bInterfacePrinted;
 	}
 }
