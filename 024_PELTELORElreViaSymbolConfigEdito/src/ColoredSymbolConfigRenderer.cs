@@ -42,10 +42,10 @@ namespace PELTELOR.ElreVia.SymbolConfigEditor
 
             // Expects the cell to hold SymbolConfigSymbolData.
             SymbolConfigSymbolData data = node.CellValues[nColumnIndex] as SymbolConfigSymbolData;
-            // The width adds up as icon plus 4, then the regular prefix, the bold rest and the
+            // The width adds up as icon plus 6, then the regular prefix, the bold rest and the
             // check box. For example, a 16 px icon, a 40 px prefix, a 50 px rest and a 13 px box
-            // give 123.
-            int nXPos = data.Icon.Width + 4;
+            // give 125.
+            int nXPos = data.Icon.Width + 6;
             // Without bold there is no split, so the whole name is measured in the bold font.
             int nLastBackslashPos = data.Bold ? data.Name.LastIndexOf('\\') : -1;
             if (nLastBackslashPos >= 0)
