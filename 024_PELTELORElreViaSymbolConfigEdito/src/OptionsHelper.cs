@@ -104,6 +104,8 @@ namespace PELTELOR.ElreVia.SymbolConfigEditor
                         .GetRootKey(OptionRoot.CurrentUserSettings)
                         .CreateSubKey(SUB_KEY);
 
+                    SystemInstances.OptionStorage.OptionChanged -= new OptionEventHandler(OptionStorage_OptionChanged);
+                    SystemInstances.OptionStorage.OptionDeleted -= new OptionEventHandler(OptionStorage_OptionDeleted);
                     SystemInstances.OptionStorage.OptionChanged += new OptionEventHandler(OptionStorage_OptionChanged);
                     SystemInstances.OptionStorage.OptionDeleted += new OptionEventHandler(OptionStorage_OptionDeleted);
                 }
