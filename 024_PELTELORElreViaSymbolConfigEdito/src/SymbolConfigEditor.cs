@@ -595,10 +595,16 @@ namespace PELTELOR.ElreVia.SymbolConfigEditor
 							onlineConfiguration.Login(false);
 							bLoggedInHere = true;
 						}
-						onlineConfiguration.Download(false);
-						if (bLoggedInHere)
+						try
 						{
-							onlineConfiguration.Logout();
+							onlineConfiguration.Download(false);
+						}
+						finally
+						{
+							if (bLoggedInHere)
+							{
+								onlineConfiguration.Logout();
+							}
 						}
 					}
 				}
@@ -703,7 +709,10 @@ namespace PELTELOR.ElreVia.SymbolConfigEditor
 						this.Cursor = Cursors.WaitCursor;
 						// Gets the object for modification before any check state changes, so the
 						// edit applies to a modifiable object.
-						GetObjectToModify();
+						if (GetObjectToModify() is null)
+						{
+							return;
+						}
 
 						var newCheckState = abstractNode.HandleCheckBoxClick();
 						LList<AbstractSymbolConfigTreeTableNode> selectedNodes = new LList<AbstractSymbolConfigTreeTableNode>();

@@ -97,7 +97,8 @@ namespace PELTELOR.ElreVia.SymbolConfigEditor
         {
             if (nColumnIndex == (int)icolVariable.RightsDesired)
             {
-                base.Model._symbolConfigEditor.GetObjectToModify();
+                if (base.Model._symbolConfigEditor.GetObjectToModify() == null)
+                    return;
                 this.SetAccessStateOriginal((SymbolAccessRightsData)value);
             }
         }
