@@ -88,10 +88,8 @@ namespace PELTELOR.ElreVia.SymbolConfigEditor
 
         public void Dispose()
         {
-            // Without an undo manager nothing is unsubscribed, so construction and disposal have
-            // to agree on this.
-            if (UndoManager == null)
-                return;
+            // The constructor subscribes with or without an undo manager, so disposal always
+            // unsubscribes.
 
             if (SystemInstances.LanguageModelMgr is ILanguageModelManager6)
             {
