@@ -605,8 +605,8 @@ namespace PELTELOR.ElreVia.SymbolConfigEditor
                     int nIndex = _visibleChildren.Count;
 
                     Model.RaiseRemoved(new TreeTableModelEventArgs(ThisAsVisibleNode, nIndex, oldChildrenEnumerator.Current));
-                    // The hidden-children flag is assigned from removed children only.
-                    bHasHiddenExistingChildren = oldChildrenEnumerator.Current.HasHiddenExistingChildren;
+                    // The hidden-children flag is accumulated from the old children, removed and kept.
+                    bHasHiddenExistingChildren |= oldChildrenEnumerator.Current.HasHiddenExistingChildren;
                     bOldHasMoreElements = oldChildrenEnumerator.MoveNext();
                     continue;
                 }
@@ -630,6 +630,7 @@ namespace PELTELOR.ElreVia.SymbolConfigEditor
                 // A kept child raises no event, because the viewer already shows it at this
                 // position.
                 _visibleChildren.Add(currentNewChild);
+                bHasHiddenExistingChildren |= currentNewChild.HasHiddenExistingChildren;
 
                 bOldHasMoreElements = oldChildrenEnumerator.MoveNext();
                 bNewHasMoreElements= newChildrenEnumerator.MoveNext();
