@@ -144,9 +144,9 @@ namespace PELTELOR.ElreVia.SymbolConfigEditor
 
         public string GetStringRepresentation(TreeTableViewNode node, int nColumnIndex)
         {
-            SymbolAccess? sa = node.CellValues[nColumnIndex] as SymbolAccess?;
+            SymbolAccessRightsData sa = node.CellValues[nColumnIndex] as SymbolAccessRightsData;
             if (sa != null)
-                return sa.ToString();
+                return sa.Access.ToString();
             else
                 return "";
         }

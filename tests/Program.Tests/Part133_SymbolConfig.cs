@@ -626,6 +626,8 @@ namespace Program.Tests
                     TreeTableCells.Xdo("sleep 0.6");
                     TreeTableCells.Click(tree, gRO, 1);
                 }
+                // The access cell's text (as copied or searched) names the access.
+                Assert.Equal(SymbolAccess.Read.ToString(), tree.Model.GetColumnRenderer(1).GetStringRepresentation(gRO, 1));
                 commands.ExecuteCommand(GenerateCode);
 
                 XElement[] nodes = XDocument.Load(Path.Combine(Path.GetDirectoryName(f.P.Project.Path), "Objects.PLC.Application.xml")).Descendants().Where(e => e.Attribute("name") != null).ToArray();
