@@ -172,7 +172,7 @@ namespace PELTELOR.ElreVia.SymbolConfigEditor
                         this.AttributeAccess = SymbolAccess.Hide;
                     }
 
-                    if (myVar2 != null && myVar2.Comment != this._stComment)
+                    if (myVar2 != null && Common.FilterComments(myVar2.Comment ?? "") != this._stComment)
                     {
                         bChanged = true;
                         this._stComment = Common.FilterComments(myVar2.Comment ?? "");
@@ -186,10 +186,8 @@ namespace PELTELOR.ElreVia.SymbolConfigEditor
                     break;
                 case SignatureType.FromObject:
                     if (this.FromObjectOld != variable.Access)
-                    {
                         bChanged = true;
-                        this.FromObject = variable.Access;
-                    }
+                    this.FromObject = variable.Access;
                     // PrepareForUpdate reset CurrentValue to Hide, so any object entry with
                     // visible access counts as a change here.
                     if (this.CurrentValue != variable.Access)
