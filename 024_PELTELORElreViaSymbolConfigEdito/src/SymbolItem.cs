@@ -287,7 +287,8 @@ namespace PELTELOR.ElreVia.SymbolConfigEditor
 
       for (int i = 0; i < _children.Count; i++)
       {
-        if (!_children[i].IsEqual(siRight._children[i], bIgnoreConfigurableSettings, out bChildrenDiffer))
+        bool bChildDiffers;
+        if (!_children[i].IsEqual(siRight._children[i], bIgnoreConfigurableSettings, out bChildDiffers) || bChildDiffers)
         {
           bChildrenDiffer = true;
           return true;
