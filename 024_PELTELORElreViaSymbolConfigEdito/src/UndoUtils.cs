@@ -279,8 +279,11 @@ namespace PELTELOR.ElreVia.SymbolConfigEditor
 
       // Two empty signatures with the same name, library and guid as the node. PerformAndRecord
       // fills one with the new state and the other with the prior state.
-      _configuredVariables = symConfig.CreateSignature(typeNode.Signature.Name, typeNode.Signature.LibraryId, typeNode.Signature.SignatureGuid);
-      _backupVariables = symConfig.CreateSignature(typeNode.Signature.Name, typeNode.Signature.LibraryId, typeNode.Signature.SignatureGuid);
+      if (typeNode != null)
+      {
+        _configuredVariables = symConfig.CreateSignature(typeNode.Signature.Name, typeNode.Signature.LibraryId, typeNode.Signature.SignatureGuid);
+        _backupVariables = symConfig.CreateSignature(typeNode.Signature.Name, typeNode.Signature.LibraryId, typeNode.Signature.SignatureGuid);
+      }
     }
 
     internal void PerformAndRecord()
@@ -307,7 +310,7 @@ namespace PELTELOR.ElreVia.SymbolConfigEditor
       // The node is looked up again on each call rather than held, so replay uses the node
       // currently in the base model.
       SymbolConfigPouTreeTableNode pou = _baseModel.GetPouNode(_symbolId, _fullQualifiedTypeName);
-      if (pou != null)
+      if (pou != null && _backupVariables != null)
       {
         UpdateNode(pou, _backupVariables);
       }
@@ -317,7 +320,7 @@ namespace PELTELOR.ElreVia.SymbolConfigEditor
     public override object Redo()
     {
       SymbolConfigPouTreeTableNode pou = _baseModel.GetPouNode(_symbolId, _fullQualifiedTypeName);
-      if (pou != null)
+      if (pou != null && _configuredVariables != null)
       {
         UpdateNode(pou, _configuredVariables);
       }
