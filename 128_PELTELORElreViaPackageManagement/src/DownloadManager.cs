@@ -66,7 +66,9 @@ namespace PELTELOR.ElreVia.PackageManagementUI
             try
             {
                 bool canceled = false;
-                packagefilename = Path.GetTempFileName() + PACKAGE_EXTENSION;
+                string tempfilename = Path.GetTempFileName();
+                File.Delete(tempfilename);
+                packagefilename = tempfilename + PACKAGE_EXTENSION;
                 using (FTPWebclient wc = new FTPWebclient(60000))
                 {
                     wc.DownloadProgressChanged += new DownloadProgressChangedEventHandler(WebClientDownloadProgressChanged);
@@ -77,8 +79,8 @@ namespace PELTELOR.ElreVia.PackageManagementUI
                     //Reset the state before starting the download
                     _lastErrorMessage = string.Empty;
                     _downloadProgressPercentage = 0;
-                    wc.DownloadFileAsync(url, packagefilename);
                     _downloadstate = DownloadState.Downloading;
+                    wc.DownloadFileAsync(url, packagefilename);
 
                     //Continue to modify the progress bar while we are downloading and there has
                     //been no cancel.

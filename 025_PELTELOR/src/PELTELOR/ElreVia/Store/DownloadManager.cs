@@ -70,7 +70,9 @@ namespace PELTELOR.ElreVia.Store
             try
             {
                 bool cancelDownload = false;
-                packageFilename = Path.GetTempFileName() + PACKAGE_EXTENSION;
+                string tempFilename = Path.GetTempFileName();
+                File.Delete(tempFilename);
+                packageFilename = tempFilename + PACKAGE_EXTENSION;
                 using (FTPWebclient webclient = new FTPWebclient(60000))
                 {
                     webclient.DownloadProgressChanged += new DownloadProgressChangedEventHandler(WebClientDownloadProgressChanged);
@@ -84,8 +86,8 @@ namespace PELTELOR.ElreVia.Store
                     // download asynchron
                     _lastErrorMessage = string.Empty;
                     _downloadProgressPercentage = 0;
-                    webclient.DownloadFileAsync(url, packageFilename);
                     _downloadstate = DownloadState.Downloading;
+                    webclient.DownloadFileAsync(url, packageFilename);
                     while (!cancelDownload && _downloadstate == DownloadState.Downloading)
                     {
                         progressDialog.UpdateProgress(_downloadProgressPercentage, 100);
@@ -232,7 +234,7 @@ namespace PELTELOR.ElreVia.Store
                 package = engine.LoadCompressedPackage(input);
             }
 
-            IPackageInstallationContext context = engine.GetInstalledPackage(package.Id, package.Version);
+            IPackageInstallationContext context = package != null ? engine.GetInstalledPackage(package.Id, package.Version) : null;
             if (package != null && context != null)
             {
                 if (!automaticInstaller)
