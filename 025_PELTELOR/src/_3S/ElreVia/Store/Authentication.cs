@@ -67,8 +67,8 @@ namespace PELTELOR.ElreVia.Store
         /// </summary>
         internal static bool PromptForPassword(IntPtr hwndParent, string targetName, string captionText, string messageText, bool showAlways, bool saveAlways, out string user, out string password)
         {
-            StringBuilder pswd = new StringBuilder();
-            StringBuilder u = new StringBuilder();
+            StringBuilder pswd = new StringBuilder(100);
+            StringBuilder u = new StringBuilder(100);
 
             CREDUI_INFO info = new CREDUI_INFO();
             info.cbSize = Marshal.SizeOf(info);
