@@ -54,6 +54,8 @@ namespace PELTELOR.ElreVia.RepTool
 				throw new ArgumentNullException("allCategories");
 
 			StringBuilder sb = new StringBuilder();
+			Dictionary<Guid, bool> seenIds = new Dictionary<Guid, bool>();
+			seenIds[categoryId] = true;
 			ILibraryCategory childCat;
 			allCategories.TryGetValue(categoryId, out childCat);
 			while (childCat != null)
@@ -61,8 +63,9 @@ namespace PELTELOR.ElreVia.RepTool
 				if (sb.Length > 0)
 					sb.Insert(0, "|");
 				sb.Insert(0, childCat.GetLocalizedName((CultureInfo)CultureInfo.CurrentUICulture, true));
-				if (childCat.ParentCategoryId == Guid.Empty)
+				if (childCat.ParentCategoryId == Guid.Empty || seenIds.ContainsKey(childCat.ParentCategoryId))
 					break;
+				seenIds[childCat.ParentCategoryId] = true;
 				allCategories.TryGetValue(childCat.ParentCategoryId, out childCat);
 			}
 			return sb.ToString();
@@ -73,9 +76,10 @@ namespace PELTELOR.ElreVia.RepTool
 			// Keys are lowercased, so a file that is reached again (for example by mutual
 			// includes) is parsed only once, even when the casing differs. This also makes include
 			// cycles terminate.
-			if (visitedFiles.ContainsKey(stFile.ToLowerInvariant()))
+			string stFileKey = Path.GetFullPath(stFile).ToLowerInvariant();
+			if (visitedFiles.ContainsKey(stFileKey))
 				return;
-			visitedFiles[stFile.ToLowerInvariant()] = stFile.ToLowerInvariant();
+			visitedFiles[stFileKey] = stFileKey;
 
 			XmlDocument doc = new XmlDocument();
 			doc.Load(stFile);

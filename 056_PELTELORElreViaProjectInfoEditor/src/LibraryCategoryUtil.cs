@@ -63,6 +63,8 @@ namespace PELTELOR.ElreVia.ProjectInfoEditor
 			if (allCategories == null)
 				throw new ArgumentNullException("allCategories");
 			StringBuilder category = new StringBuilder();
+			Dictionary<Guid, bool> seenIds = new Dictionary<Guid, bool>();
+			seenIds[categoryId] = true;
 			LibraryCategory cat;
 			allCategories.TryGetValue(categoryId, out cat);
 			// The name is built by prepending ancestors, so it reads root first. For category X
@@ -73,8 +75,9 @@ namespace PELTELOR.ElreVia.ProjectInfoEditor
 				if (category.Length > 0)
 					category.Insert(0, "|");
 				category.Insert(0, cat.GetLocalizedName(CultureInfo.CurrentUICulture, true));
-				if (cat.ParentCategoryId == Guid.Empty)
+				if (cat.ParentCategoryId == Guid.Empty || seenIds.ContainsKey(cat.ParentCategoryId))
 					break;
+				seenIds[cat.ParentCategoryId] = true;
 				allCategories.TryGetValue(cat.ParentCategoryId, out cat);
 			}
 			return category.ToString();

@@ -158,6 +158,25 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void CategoryFilesThatIncludeEachOtherByAPathUpAndBackAreReadOnce()
+        {
+            string stLibs = Path.Combine(_stRoot, "Libs");
+            Directory.CreateDirectory(stLibs);
+            string stCategory = "<LibraryCategory><Id>{{{0}}}</Id><Version>1.0.0.0</Version><ParentCategory><Id>{{{1}}}</Id>"
+                + "<Path>../Libs/{2}</Path></ParentCategory><DefaultName>{3}</DefaultName></LibraryCategory>";
+            string stBase = "11111111-0000-0000-0000-000000000001", stMore = "11111111-0000-0000-0000-000000000002";
+            File.WriteAllText(Path.Combine(stLibs, "LibraryCategoryBase.libcat.xml"), "<LibraryCategories><LibraryCategory><Id>{" + stBase
+                + "}</Id><Version>1.0.0.0</Version><DefaultName>Base</DefaultName></LibraryCategory>"
+                + string.Format(stCategory, "11111111-0000-0000-0000-000000000003", stMore, "More.libcat.xml", "Util") + "</LibraryCategories>");
+            File.WriteAllText(Path.Combine(stLibs, "More.libcat.xml"), "<LibraryCategories>"
+                + string.Format(stCategory, stMore, stBase, "LibraryCategoryBase.libcat.xml", "More") + "</LibraryCategories>");
+            File.WriteAllText(Path.Combine(stLibs, "LibraryCategoryBase.libcatmap.xml"), "<LibraryCategoryMappings />");
+
+            Platform.Run run = RepTool("--profile=Standard", "--adaptLibsRecurs", "\"" + stLibs + "\"");
+            Assert.True(run.ExitCode == 0, run.Output + run.Error);
+        }
+
+        [Fact]
         public void WithoutProfileTheToolEndsWithOne()
         {
             Platform.Run run = RepTool("--installDevice", "\"" + TestDevice("TestPlc") + "\"");
