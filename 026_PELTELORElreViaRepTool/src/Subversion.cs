@@ -19,9 +19,11 @@ namespace PELTELOR.ElreVia.RepTool
 			// "svn" is found through PATH. All arguments travel in one string, which is why each
 			// value is passed through QuoteArgument. The call blocks until svn exits, with no
 			// timeout. The raw exit code is returned for the caller to judge.
-			Process p = Process.Start("svn", stArguments);
-			p.WaitForExit();
-			return p.ExitCode;
+			using (Process p = Process.Start("svn", stArguments))
+			{
+				p.WaitForExit();
+				return p.ExitCode;
+			}
 		}
 
 		/// <summary>
