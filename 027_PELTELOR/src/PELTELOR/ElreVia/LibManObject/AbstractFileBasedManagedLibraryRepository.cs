@@ -210,7 +210,11 @@ namespace PELTELOR.ElreVia.LibManObject
 				xmldoc.XmlResolver = null;
 				xmldoc.Load(stFile);
 				if (xmldoc.DocumentElement.Name != "LibraryRepository")
+				{
+					cachedLibraries = null;
+					cachedLibraryCategories = null;
 					return false;
+				}
 
 				foreach (XmlNode node in xmldoc.DocumentElement.ChildNodes)
 				{
