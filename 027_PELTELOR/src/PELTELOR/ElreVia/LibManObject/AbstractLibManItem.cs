@@ -434,6 +434,7 @@ namespace PELTELOR.ElreVia.LibManObject
 			_bHideWhenReferencedAsDependency  = source._bHideWhenReferencedAsDependency;
 			_bPublishSymbolsInContainer = source._bPublishSymbolsInContainer;
 			_bLinkAllContent = source._bLinkAllContent;
+			_bQualifiedOnly = source._bQualifiedOnly;
 
 			// Each ParameterInfo is cloned, so the clone's dictionary is separate from the
 			// source's.
