@@ -188,7 +188,7 @@ namespace PELTELOR.ElreVia.LibManObject
           llist.RemoveAt(index);
           --index;
         }
-        else if (llist[index] == "..")
+        else if (llist[index] == ".." && index > 0 && llist[index - 1] != "..")
         {
           llist.RemoveAt(index);
           llist.RemoveAt(index - 1);
