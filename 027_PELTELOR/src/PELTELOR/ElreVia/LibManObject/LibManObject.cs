@@ -1409,7 +1409,7 @@ namespace PELTELOR.ElreVia.LibManObject
                             xmlWriter.WriteAttributeString("link-all-content", ((AbstractLibManItem)root).LinkAllContent ? "true" : "false");
 
                         // system library
-                        if (root is IExtendedLibManItemAttributes)
+                        if (root is IExtendedLibManItemAttributes2)
                         {
                             IExtendedLibManItemAttributes2 extendedAttributes = (root as IExtendedLibManItemAttributes2);
                             if (extendedAttributes.SystemLibrary)
