@@ -131,7 +131,7 @@ namespace PELTELOR.ElreVia.LibManObject
             if (null != parameterValuesLeft)
             {
                 if (null == parameterValuesRight)
-                    return false;
+                    return parameterValuesLeft.Count == 0;
 
                 foreach (KeyValuePair<string, PELTELOR.ElreVia.Core.LanguageModel.IExpression> kvp in parameterValuesLeft)
                 {
@@ -146,6 +146,8 @@ namespace PELTELOR.ElreVia.LibManObject
                         if (exprLeft.ToString() != exprRight.ToString())
                             return false;
                     }
+                    else if (null != exprRight)
+                        return false;
                 }
                 foreach (KeyValuePair<string, PELTELOR.ElreVia.Core.LanguageModel.IExpression> kvp in parameterValuesRight)
                     if (!parameterValuesLeft.ContainsKey(kvp.Key))

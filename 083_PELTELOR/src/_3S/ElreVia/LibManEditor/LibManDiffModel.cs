@@ -300,7 +300,7 @@ namespace PELTELOR.ElreVia.LibManEditor
             {
                 if (dictParameterValuesRight == null)
                 {
-                    return false;
+                    return dictParameterValuesLeft.Count == 0;
                 }
 
                 //--- for each parameter which is set in the left item,
@@ -323,6 +323,10 @@ namespace PELTELOR.ElreVia.LibManEditor
                         {
                             return false;
                         }
+                    }
+                    else if (expValueRight != null)
+                    {
+                        return false;
                     }
                 }
 
