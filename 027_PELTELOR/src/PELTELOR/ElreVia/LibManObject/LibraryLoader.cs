@@ -2405,7 +2405,7 @@ namespace PELTELOR.ElreVia.LibManObject
                 {
                     stLibName = ((IManagedLibManItem2)item).GetManagedLibrary(ctx).DisplayName;
                 }
-                if (item is IManagedLibManItem && ((IManagedLibManItem)item).ManagedLibrary != null)
+                else if (item is IManagedLibManItem && ((IManagedLibManItem)item).ManagedLibrary != null)
                 {
                     stLibName = ((IManagedLibManItem)item).ManagedLibrary.DisplayName;
                 }
