@@ -44,6 +44,7 @@ namespace PELTELOR.ElreVia.LibManObject
             {
                 newValue = node.CellValues[nColumnIndex];
             }
+            dialog.Dispose();
 
             TextBox popupRenderer = new TextBox();
             popupRenderer.Bounds = Rectangle.Empty;
