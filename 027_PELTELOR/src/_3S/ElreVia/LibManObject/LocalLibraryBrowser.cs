@@ -161,11 +161,24 @@ namespace PELTELOR.ElreVia.LibManObject
 			LibraryBrowserLibrary library = new LibraryBrowserLibrary(manlib, _stFile);
 			// This overwrites any existing per-library cache file.
 			XmlTextWriter writer = new XmlTextWriter(_stFileCache, Encoding.UTF8);
-			writer.Formatting = Formatting.Indented;
-			writer.WriteStartDocument();
-			library.Save(writer);
-			writer.WriteEndDocument();
-			writer.Close();
+			try
+			{
+				writer.Formatting = Formatting.Indented;
+				writer.WriteStartDocument();
+				library.Save(writer);
+				writer.WriteEndDocument();
+			}
+			catch
+			{
+				// Close ends the open elements, so a half-written cache would be read as a whole one.
+				writer.Close();
+				File.Delete(_stFileCache);
+				throw;
+			}
+			finally
+			{
+				writer.Close();
+			}
 
 			return library;
 		}
@@ -273,16 +286,22 @@ namespace PELTELOR.ElreVia.LibManObject
 			System.Diagnostics.Debug.Assert(libraries != null);
 
 			XmlTextWriter writer = new XmlTextWriter(stFile, System.Text.Encoding.UTF8);
-			writer.Formatting = Formatting.Indented;
-			// Unlike the per-library files, no XML declaration is written here.
-			writer.WriteStartElement("LibraryBrowser");
-			foreach (ILibraryBrowserLibrary library in libraries)
+			try
 			{
-				LibraryBrowserLibrary lib = (LibraryBrowserLibrary)library;
-				lib.Save(writer);
+				writer.Formatting = Formatting.Indented;
+				// Unlike the per-library files, no XML declaration is written here.
+				writer.WriteStartElement("LibraryBrowser");
+				foreach (ILibraryBrowserLibrary library in libraries)
+				{
+					LibraryBrowserLibrary lib = (LibraryBrowserLibrary)library;
+					lib.Save(writer);
+				}
+				writer.WriteEndElement();
 			}
-			writer.WriteEndElement();
-			writer.Close();
+			finally
+			{
+				writer.Close();
+			}
 		}
 
 
