@@ -29,7 +29,7 @@ namespace PELTELOR.ElreVia.DeviceEditorASInterface.Scan
 			// _btCopyAllProject
 			// 
 			resources.ApplyResources( this._btCopyAllProject, "_btCopyAllProject" );
-			this._btCopyAllProject.DialogResult = System.Windows.Forms.DialogResult.OK;
+			this._btCopyAllProject.DialogResult = System.Windows.Forms.DialogResult.None;
 			this._btCopyAllProject.Name = "_btCopyAllProject";
 			this._btCopyAllProject.UseVisualStyleBackColor = true;
 			this._btCopyAllProject.Click += new System.EventHandler( this._btCopyAllProject_Click );
