@@ -101,8 +101,12 @@ namespace PELTELOR.ElreVia.DeviceEditorASInterface.Scan
 
         private void checkNotInProject_CheckedChanged(object sender, EventArgs e)
         {
-            // _model exists only after DisplaySlaves has run, so toggling the checkbox before the
-            // first scan would fail here.
+            // _model exists only after DisplaySlaves has run; until then the checkbox state is
+            // taken over when the model is built.
+            if (_model == null)
+            {
+                return;
+            }
             _model.ShowOnlyDifferences = checkNotInProject.Checked;
             _parametersTree.Refresh();
         }
