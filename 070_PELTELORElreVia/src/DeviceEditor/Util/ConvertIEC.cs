@@ -183,7 +183,7 @@ namespace PELTELOR.ElreVia.DeviceEditor.Util
         /// </summary>
         private static bool TryParseString(string stIEC, out object stValue)
         {
-            if (stIEC != null && stIEC.StartsWith("'") && stIEC.EndsWith("'"))
+            if (stIEC != null && stIEC.Length >= 2 && stIEC.StartsWith("'") && stIEC.EndsWith("'"))
             {
                 stValue = stIEC.Substring(1, stIEC.Length - 2);
                 return true;

@@ -204,7 +204,7 @@ namespace PELTELOR.ElreVia.DeviceEditorASInterface.Util
       [System.Diagnostics.CodeAnalysis.SuppressMessage("Microsoft.Design", "CA1021:AvoidOutParameters", MessageId = "2#")]
       public static bool TryParseString(string stIEC, out string stValue)
       {
-         if (stIEC != null && stIEC.StartsWith("'") && stIEC.EndsWith("'"))
+         if (stIEC != null && stIEC.Length >= 2 && stIEC.StartsWith("'") && stIEC.EndsWith("'"))
          {
             // Strips only the outer quotes; nothing inside is unescaped. "'ab'" gives "ab".
             stValue = stIEC.Substring(1, stIEC.Length - 2);
