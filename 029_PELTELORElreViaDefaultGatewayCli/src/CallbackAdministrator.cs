@@ -28,11 +28,13 @@ namespace PELTELOR.ElreVia.DefaultGatewayClient
 					_bInitialised = true;
 					SystemInstances.Engine.Projects.AfterPrimaryProjectSwitched +=new PrimaryProjectSwitchedEventHandler(Projects_AfterPrimaryProjectSwitched);
 				}
-				// Entries are keyed by hash code, so a callback whose hash code is already present
-				// is not stored again.
+				// Entries are keyed by hash code; a different callback whose hash code is already
+				// present is kept in a separate list.
 				int hashCode = callback.GetHashCode();
 				if ( !_dictCallbacks.ContainsKey( hashCode ) )
 					_dictCallbacks.Add( hashCode, callback );
+				else if ( !Object.ReferenceEquals( callback, _dictCallbacks[hashCode] ) && !_listCollidingCallbacks.Exists( o => Object.ReferenceEquals( o, callback ) ) )
+					_listCollidingCallbacks.Add( callback );
 			}
 			catch( Exception ex)
 			{
@@ -49,6 +51,7 @@ namespace PELTELOR.ElreVia.DefaultGatewayClient
 				try
 				{
 					_dictCallbacks.Clear();				
+					_listCollidingCallbacks.Clear();
 				}
 				catch( Exception ex)
 				{
@@ -72,7 +75,8 @@ namespace PELTELOR.ElreVia.DefaultGatewayClient
 					if ( _dictCallbacks.ContainsKey( hashCode ))
 					{
 						GC.KeepAlive( callback);
-						_dictCallbacks.Remove( hashCode);
+						if ( _listCollidingCallbacks.RemoveAll( o => Object.ReferenceEquals( o, callback ) ) == 0 )
+							_dictCallbacks.Remove( hashCode);
 					}
 				}				
 			}
@@ -88,5 +92,9 @@ namespace PELTELOR.ElreVia.DefaultGatewayClient
 		/// The key is the hashcode of the object and the value is the object
 		/// </summary>
 		private static Dictionary<int, object> _dictCallbacks = new Dictionary<int, object>();
+		/// <summary>
+		/// Callbacks whose hash code is already used by another entry of the dictionary
+		/// </summary>
+		private static List<object> _listCollidingCallbacks = new List<object>();
 	}
 }
