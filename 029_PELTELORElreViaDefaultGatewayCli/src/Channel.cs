@@ -205,10 +205,18 @@ namespace PELTELOR.ElreVia.DefaultGatewayClient
                 throw new ArgumentException("Invalid IAsyncResult");
             }
 
-            // Synchronous completions need no wait, so they skip the identity check and the handle
-            // reset below.
+            // Synchronous completions need no wait. A close this channel started resets its handle
+            // here; other synchronous results return at once.
             if( closeChannelAsyncResult.CompletedSynchronously)
             {
+                lock( this)
+                {
+                    if( Object.Equals(result, _closeChannelAsyncResult))
+                    {
+                        _closeChannelAsyncResult = null;
+                        _hChannel = Utils.INVALID_HANDLE;
+                    }
+                }
                 return;
             }
 
