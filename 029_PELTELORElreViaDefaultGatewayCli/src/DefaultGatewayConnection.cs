@@ -115,6 +115,12 @@ namespace PELTELOR.ElreVia.DefaultGatewayClient
 						_connectAsyncResult.GatewayHandle = gatewayHandle;
 					}
 
+					//Without a pending request the callback is not called, so its delegate is released here.
+					if (eRet != ERROR.Pending)
+					{
+						CallbackAdministrator.DeRegisterGcHandle(_connectAsyncResult._nativeAsyncRes.pfCallback);
+					}
+
 					//ERROR.Pending indicates, that the gateway connects asynchronously, so it will be notified later
 					//	through _connectAsyncResult._nativeAsyncRes.pfCallback (ConnectCallback()). So the CompletedSynchronously property
 					//	of the connectasyncresult class is FALSE.
@@ -157,17 +163,18 @@ namespace PELTELOR.ElreVia.DefaultGatewayClient
 			}
 
 			//Wait until the connection was established, but not longer than the timeout.
+			bool bCompleted = true;
 			if (result.IsCompleted == false)
 			{
 				if (_driver.ConnectionTimeoutSeconds < 40)
 				{
 					//Realistic initial timeout of 120 seconds
-					ActiveWaitWithTimeout(result, 120);
+					bCompleted = ActiveWaitWithTimeout(result, 120);
 				}
 				else
 				{
 					//Use ConnectionTimoutSeconds property of driver
-					ActiveWaitWithTimeout(result, _driver.ConnectionTimeoutSeconds);
+					bCompleted = ActiveWaitWithTimeout(result, _driver.ConnectionTimeoutSeconds);
 				}
 			}
 
@@ -175,6 +182,12 @@ namespace PELTELOR.ElreVia.DefaultGatewayClient
 			{
 				try
 				{
+					//The request still pends; the memory containing the request id is released by the callback.
+					if (bCompleted == false && result.IsCompleted == false)
+					{
+						Utils.ThrowResultException(ERROR.Timeout);
+					}
+
 					//Close the wait handle in the calling thread.
 					if (_connectAsyncResult.HasWaitHandle)
 					{
@@ -437,7 +450,10 @@ namespace PELTELOR.ElreVia.DefaultGatewayClient
 							sc.WaitForStatus(ServiceControllerStatus.Stopped, new TimeSpan(0, 0, 1));
 						
 						if (sc.Status == ServiceControllerStatus.Stopped)
+						{
 							sc.Start();
+							sc.Refresh();
+						}
 
 						DateTime dtStart = DateTime.Now;
 						TimeSpan timespan = new TimeSpan(0, 0, 5);
@@ -446,6 +462,7 @@ namespace PELTELOR.ElreVia.DefaultGatewayClient
 							if (DateTime.Now - dtStart >= timespan)
 								break;
 							System.Threading.Thread.Sleep(100);
+							sc.Refresh();
 						}
 						sc.Dispose();
 					}
@@ -483,7 +500,12 @@ namespace PELTELOR.ElreVia.DefaultGatewayClient
 			uint gatewayHandle = Utils.INVALID_HANDLE;
 
 			//Check, if all parameter are in a consistent state.
-			if (_connectAsyncResult._nativeAsyncRes.pUser.Equals(pAsyncRes.pUser) == false ||
+			if (_connectAsyncResult == null)
+			{
+				//The connect request was abandoned after a timeout. Release the memory containing the request id.
+				Marshal.FreeHGlobal(pAsyncRes.pUser);
+			}
+			else if (_connectAsyncResult._nativeAsyncRes.pUser.Equals(pAsyncRes.pUser) == false ||
 				 pAsyncRes.pUser == IntPtr.Zero)
 			{
 				//No! It is likely an unknown callback sent to the instance. Cleanup is not performed.
@@ -627,7 +649,7 @@ namespace PELTELOR.ElreVia.DefaultGatewayClient
 				{					
 					if (_enumDevicesAsyncResult != null)
 					{
-						CallbackAdministrator.DeRegisterGcHandle(_enumDevicesAsyncResult.AsyncCallback);
+						CallbackAdministrator.DeRegisterGcHandle(pAsyncRes.pfCallback);
 					}
 
 					//Store the _enumDevicesAsyncResult member in the temporary variable, to set the wait handle and
