@@ -28,6 +28,21 @@ namespace PELTELOR.ElreVia.PInvoke
             return hdc;
         }
 
+        /// <summary>Frees a context that CreateDC made: false for any other handle.</summary>
+        public static bool DeleteDC(IntPtr hdc)
+        {
+            Tuple<Graphics, Bitmap> context;
+            lock (s_displayContexts)
+            {
+                if (!s_displayContexts.TryGetValue(hdc, out context))
+                    return false;
+                s_displayContexts.Remove(hdc);
+            }
+            context.Item1.Dispose();
+            context.Item2.Dispose();
+            return true;
+        }
+
         /// <summary>The bytes of an enhanced metafile. There are no GDI metafile handles here (System.Drawing
         /// under Mono records no EMF records), so there are no bytes to give: 0.</summary>
         public static uint GetEnhMetaFileBits(IntPtr hemf, uint cbBuffer, byte[] lpbBuffer)

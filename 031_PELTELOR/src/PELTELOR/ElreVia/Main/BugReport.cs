@@ -185,7 +185,8 @@ namespace PELTELOR.ElreVia.Main
 
 		private void SendTo(string stName, string stAddress)
 		{
-			string stBugReportZip = CreateBugReportArchive(Path.ChangeExtension(Path.GetTempFileName(), ".zip"));
+			string stTempFile = Path.GetTempFileName();
+			string stBugReportZip = CreateBugReportArchive(Path.ChangeExtension(stTempFile, ".zip"));
 			bool bMapiInitialized = false;
 			IntPtr pRecipDesc = IntPtr.Zero;
 			IntPtr pToRecipDesc = IntPtr.Zero;
@@ -290,6 +291,8 @@ namespace PELTELOR.ElreVia.Main
 				
 				if (File.Exists(stBugReportZip))
 					File.Delete(stBugReportZip);
+				if (File.Exists(stTempFile))
+					File.Delete(stTempFile);
 			}
 		}
 
@@ -452,6 +455,7 @@ namespace PELTELOR.ElreVia.Main
 		private static string CreateScreenshotFile()
 		{
 			IntPtr hdcScreen = Gdi32.CreateDC("DISPLAY", null, null, IntPtr.Zero);
+			IntPtr hdcDisplay = hdcScreen;
 			Graphics gfxScreen = Graphics.FromHdc(hdcScreen);
 			// Only the primary screen is captured, starting at its origin.
 			Rectangle bounds = Screen.PrimaryScreen.Bounds;
@@ -462,8 +466,12 @@ namespace PELTELOR.ElreVia.Main
 			Gdi32.BitBlt(hdcImage, 0, 0, Screen.PrimaryScreen.Bounds.Width, Screen.PrimaryScreen.Bounds.Height, hdcScreen, 0, 0, SRCCOPY);
 			gfxImage.ReleaseHdc(hdcImage);
 			gfxScreen.ReleaseHdc(hdcScreen);
+			gfxImage.Dispose();
+			gfxScreen.Dispose();
+			Gdi32.DeleteDC(hdcDisplay);
 			string stFileName = Path.GetTempFileName();
 			bm.Save(stFileName);
+			bm.Dispose();
 			return stFileName;
 		}
 
