@@ -360,7 +360,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
                 // value but has its Download flag cleared. The change is made on a connector
                 // fetched again with true.
                 bool bNeedToSet = false;
-                if (conn.HostParameterSet.Contains(CANConstants.CAN_CANBUS_FDTBLOCKACCESS))
+                if (conn != null && conn.HostParameterSet.Contains(CANConstants.CAN_CANBUS_FDTBLOCKACCESS))
                         {
                     param = conn.HostParameterSet.GetParameter(CANConstants.CAN_CANBUS_FDTBLOCKACCESS);
                     if (param != null && param.Download)
