@@ -469,6 +469,10 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
             catch {
                 if (metaDev != null && metaDev.IsToModify)
                     SystemInstances.ObjectMgr.SetObject(metaDev, false);
+                foreach (IMetaObject metaMod in devContainer.lMetaModuleList) {
+                    if (metaMod != null && metaMod.IsToModify)
+                        SystemInstances.ObjectMgr.SetObject(metaMod, false);
+                }
                 return null;
             }
 
