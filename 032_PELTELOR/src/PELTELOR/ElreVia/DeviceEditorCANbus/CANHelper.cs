@@ -184,9 +184,9 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
 						return false;
 					}
 
-					if (token.Type != TokenType.LSQBracket)
+					if (token.Type != TokenType.LSQBracket && token.Type != TokenType.Comma)
 						nValueStringCount++;
-					// Every token other than '[' counts against the element limit nTypeSize /
+					// Every token other than '[' and ',' counts against the element limit nTypeSize /
 					// nBaseTypeSize. An array of six INT elements gives a limit of 6, and a scalar
 					// gives 1.
 					if (nValueStringCount > nTypeSize / nBaseTypeSize)
