@@ -658,7 +658,10 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
                             ICanEdsFile2 edsFile = helper.EDSFile as ICanEdsFile2;
                             IConnector remoteConnector = CANHelper.GetRemoteDeviceConnector(newDevice);
                             if (remoteConnector == null)
+                            {
+                                check.Dispose();
                                 return;
+                            }
                             bool bNodeIdSaved = false;
                             bNodeIdSaved = remoteConnector.HostParameterSet.Contains(CANConstants.CAN_DEVICE_NODEIDSAVED);
 
@@ -971,6 +974,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
                                 }
                                 #endregion check cobid
                             }
+                            check.Dispose();
 
                             
                         }
@@ -1075,6 +1079,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
             {
                 CheckCANbusSettings check = new CheckCANbusSettings();
                 check.CheckData();
+                check.Dispose();
             }
         }
         #endregion Component callbacks
