@@ -172,6 +172,8 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
             _editor.ConnectorEditorFrame = this.ConnectorEditorFrame;
 			_editor.ConnectorId = this.ConnectorId;
 			_editor.Reload();
+
+			GeneralReload(_editor);
 		}
 
 		public override void Save(bool bCommit)
