@@ -45,7 +45,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
                 // and line, is the order in which the components are added to the SDO struct.
                 IBuilderComponent comp = structType.AddComponent(CANConstants.CAN_PARAMETER_SDO_INDEX, typeRef, null, nameStriRef);
                 typeRef = "std:USINT";
-                nameStriRef = builder.AddStringRef(null, CANConstants.CAN_PARAMETER_PDO_SUBINDEX, CANConstants.CAN_PARAMETER_PDO_SUBINDEX);
+                nameStriRef = builder.AddStringRef(null, CANConstants.CAN_PARAMETER_SDO_SUBINDEX, CANConstants.CAN_PARAMETER_SDO_SUBINDEX);
                 comp = structType.AddComponent(CANConstants.CAN_PARAMETER_SDO_SUBINDEX, typeRef, null, nameStriRef);
                 // The SDO value is held in a 32-bit std:UDINT, while the size component beside it
                 // is a separate 16-bit std:UINT.
