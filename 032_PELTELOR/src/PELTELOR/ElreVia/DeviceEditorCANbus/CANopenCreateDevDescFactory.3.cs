@@ -151,7 +151,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
 								break;
 						}
 					}
-					XmlNodeList pdoaddrList = doc.GetElementsByTagName("PDOAddress");
+					XmlNodeList pdoaddrList = ((XmlElement)channelNode).GetElementsByTagName("PDOAddress");
 					foreach (XmlNode pdoaddr in pdoaddrList)
 					{
 						attr = pdoaddr.Attributes["cobId"];
@@ -175,7 +175,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
 							uint.TryParse(attr.Value, out dtmProcCh.uiBitOffset);
 						}
 					}
-					XmlNodeList sdoaddrList = doc.GetElementsByTagName("SDOAddress");
+					XmlNodeList sdoaddrList = ((XmlElement)channelNode).GetElementsByTagName("SDOAddress");
 					foreach (XmlNode sdoaddr in sdoaddrList)
 					{
 						attr = sdoaddr.Attributes["index"];
