@@ -255,14 +255,15 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
 				{
 					try
 					{
-						// Failures here are swallowed. deviceObject then stays null, the whole
-						// configuration block is skipped, and the method still returns true.
+						// A failure here ends the method with false.
 						metaObject = SystemInstances.ObjectMgr.GetObjectToModify(nProjectHandle, ObjectGuid);
 						if (metaObject != null && metaObject.Object is IDeviceObject)
 							deviceObject = metaObject.Object as IDeviceObject;
 					}
 					catch
-					{ }
+					{
+						return false;
+					}
 				}
 				else // editor is open
 				{
@@ -1168,7 +1169,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
 								{
 									ICanEdsFile3 canEdsFile3 = new EDSFileHelper(deviceObject.MetaObject).EDSFile as ICanEdsFile3;
 									List<Int32> accessRights = canEdsFile3.GetSDOServerChannelAccessRights();
-									if (/*SDOC channel exists*/accessRights != null && accessRights.Count >= 1 && accessRights[1] != (int)SDOAccessRight.notExisting && accessRights[1] != (int)SDOAccessRight.readWriteStatic)
+									if (/*SDOC channel exists*/accessRights != null && accessRights.Count >= 2 && accessRights[1] != (int)SDOAccessRight.notExisting && accessRights[1] != (int)SDOAccessRight.readWriteStatic)
 									{
 										// Create SDO channel configuration
 										CheckCANbusSettings CheckCANIdInDcf = new CheckCANbusSettings();
