@@ -428,6 +428,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
 							if (pdo != null)
 							{
 								// pdo found
+								uint uiSkippedBits = 0;
 								foreach (XmlNode pdonode in node)
 								{
 									if (pdonode.Name == stNamespace + "MappingEntry")
@@ -445,6 +446,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
 											stmappedobjectname = att.Value;
 										}
 										// get the mappped channels
+										dictRequiredChannels.Clear();
 										foreach (XmlNode mappchnode in pdonode)
 										{
 											if (mappchnode.Name == "fdt:ChannelReferences")
@@ -518,13 +520,13 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
 										{		// channels found
 											if (bIsArray)
 											{   // create subelements for bitwise mappings
-												uint uiCurrentBitpos = 0;
+												uint uiCurrentBitpos = uiSkippedBits;
 												#region -- if it's a bit array
 												if (lstChannels.Count > 0)
 												{
 													mapping.IoChannel.SubElements = new SubElementsList();
 													// The mapping's start bit in the PDO is the sum of
-													// the lengths of the mappings already added to it,
+													// the lengths of the mappings before it, added or not,
 													// so mappings must be appended in XML order. E.g.
 													// earlier mappings of 8 and 16 bits and a channel
 													// offset of 27 put that channel at bit 3.
@@ -556,6 +558,8 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
 											// to the PDO.
 											pdo.pdomapping.Add(mapping);
 										}
+										else
+											uiSkippedBits += mapping.uiLength;
 									}
 								}
 							}
