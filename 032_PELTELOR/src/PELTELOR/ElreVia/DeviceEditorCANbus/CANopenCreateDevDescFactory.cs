@@ -169,9 +169,11 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
                             string sDevType = infoA.DeviceTypes[nIndex].Name.Replace("/", ".");
                             sDevType = sDevType.Replace(@"\", ".");
                             // FileMode.Create overwrites an existing file of the same name.
-                            FileStream stream = new FileStream(stPath + "\\" + infoA.ProgID + @"_CANopen_" + sDevType + @"_" + nIndex + ".devdesc.xml", FileMode.Create, FileAccess.ReadWrite);
-                            devDescStream.WriteTo(stream);
-                            stream.Close();
+                            using (FileStream stream = new FileStream(stPath + "\\" + infoA.ProgID + @"_CANopen_" + sDevType + @"_" + nIndex + ".devdesc.xml", FileMode.Create, FileAccess.ReadWrite))
+                            {
+                                devDescStream.WriteTo(stream);
+                                stream.Close();
+                            }
                             devDescStream.Close();
                         }
                     }
