@@ -367,7 +367,10 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
                     if (deviceDescription.DeviceIdentification.Type == CANConstants.REMOTE_DEVICE)
                     {
                         // and find those with the correct name...
-                        if (deviceDescription.DeviceIdentification.Id.ToUpperInvariant().StartsWith(scannerItem.DeviceType.ToUpperInvariant()))
+                        string strDescId = deviceDescription.DeviceIdentification.Id.ToUpperInvariant();
+                        string strScanType = scannerItem.DeviceType.ToUpperInvariant();
+                        if (strDescId.StartsWith(strScanType)
+                            && (strDescId.Length == strScanType.Length || !Uri.IsHexDigit(strDescId[strScanType.Length])))
                         {
                             // The continue also skips the fallback check below for this entry.
                             if (deviceDescription.DeviceInfo.Description.ToUpperInvariant().Contains(".DCF"))
