@@ -57,6 +57,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
         private bool _bSDORequestPending = false;
         private bool _bPending = false;
         private bool _bEmcySubscripted = false;
+        private bool _bEmcyReadPending = false;
         private Guid _guidCommunicationReference = Guid.Empty;
         private string _stInvokeID = String.Empty;
         #endregion
@@ -448,6 +449,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
             // counted as busy.
             _bPending = false;
             _bSDORequestPending = false;
+            _bEmcyReadPending = false;
             // disconnect in PrimaryThread:
             IEngine engine = SystemInstances.Engine;
             DisconnectInPrimaryDelegate disconnect = new DisconnectInPrimaryDelegate(DisconnectInPrimary);
@@ -478,14 +480,15 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
         {
             // Only one transaction at a time is allowed: both a parsing or dispatching request and
             // an outstanding SDO service refuse new ones.
-            if (_bPending || _bSDORequestPending)
+            if (_bPending || _bSDORequestPending || _transactionTimer != null)
             {
                 Debug.WriteLine("ERROR: TransactionRequest denied, a request is already in progress!");
                 return false;
             }
             // The request is handed to a 5 ms one-shot timer so that this method returns at once.
             // The field keeps the timer referenced until it fires, and the callback disposes it.
-            _transactionTimer = new Timer(new TimerCallback(TimedTransactionRequest), new TempTransactionRequest(stInvokeId, stFieldbusFrame ), 5, Timeout.Infinite);
+            _transactionTimer = new Timer(new TimerCallback(TimedTransactionRequest), new TempTransactionRequest(stInvokeId, stFieldbusFrame ), Timeout.Infinite, Timeout.Infinite);
+            _transactionTimer.Change(5, Timeout.Infinite);
             return true;
         }
 
@@ -494,13 +497,13 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
             if (_transactionTimer != null)
             {
                 _transactionTimer.Dispose();
-                _transactionTimer = null;
             }
             TempTransactionRequest TTransactionRequest = tempTransactionRequest as TempTransactionRequest;
             if (TTransactionRequest != null)
             {
                 DelayedTransactionRequest(TTransactionRequest.InvokeID, TTransactionRequest.FieldbusFrame);
             }
+            _transactionTimer = null;
         }
 
         /// <summary>
@@ -719,7 +722,12 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
 
                     if(bSubscribeRequest)
                     {
-                        _onlineService.CANopenEmergency((byte)_uiNodeID, guidInvokeID, (UInt16)_uiEmcyId, new AsyncCallback(EmcyServiceFinished));
+                        if (!_bEmcyReadPending)
+                        {
+                            _bEmcyReadPending = true;
+                            if (!_onlineService.CANopenEmergency((byte)_uiNodeID, guidInvokeID, (UInt16)_uiEmcyId, new AsyncCallback(EmcyServiceFinished)))
+                                _bEmcyReadPending = false;
+                        }
                         // The flag is set after the first read is started. EmcyServiceFinished
                         // checks it both to report results and to re-arm the read.
                         _bEmcySubscripted = true;
@@ -734,7 +742,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
                     bResult = false;
                     stError = e.Message;
                 }
-                if (bResult)
+                if (bResult || stError == String.Empty)
                 {
                     if (bSubscribeRequest || bUnsubscribeRequest)
                     {
@@ -1093,6 +1101,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
         public void EmcyServiceFinished(IAsyncResult result)
         {
 			Guid guidServiceInvokeId = new Guid(_stInvokeID);
+            _bEmcyReadPending = false;
 
             IFdtService service = result.AsyncState as IFdtService;
             // When the subscription is off, nothing is reported to the DTM and the chain is not
@@ -1165,7 +1174,9 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
             // Unsubscribing only stops the chain when the next callback arrives.
             if (_bEmcySubscripted)
             {
-                _onlineService.CANopenEmergency((byte)_uiNodeID, guidServiceInvokeId, (UInt16)_uiEmcyId, new AsyncCallback(EmcyServiceFinished));
+                _bEmcyReadPending = true;
+                if (!_onlineService.CANopenEmergency((byte)_uiNodeID, guidServiceInvokeId, (UInt16)_uiEmcyId, new AsyncCallback(EmcyServiceFinished)))
+                    _bEmcyReadPending = false;
             }
         }
 
