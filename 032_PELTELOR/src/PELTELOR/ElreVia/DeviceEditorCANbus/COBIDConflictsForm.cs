@@ -277,6 +277,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
 		/// <param name="pdolist">PDOs to save</param>
 		private void SavePDOParameter(string stDeviceName, List<PDO> pdolist)
 		{
+			IMetaObject toModify = null;
 			try
 			{
 				bool editorWasOpen = false;
@@ -318,7 +319,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
 				{
 					if (subObjectToModify != null)
 					{
-						IMetaObject toModify = SystemInstances.ObjectMgr.GetObjectToModify(_managerDevice.MetaObject.ProjectHandle, editorSubGuid);
+						toModify = SystemInstances.ObjectMgr.GetObjectToModify(_managerDevice.MetaObject.ProjectHandle, editorSubGuid);
 						//modify ok?
 						if (toModify != null)
 						{
@@ -365,6 +366,10 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
 			}
 			catch
 			{
+				// A checked-out object is released without committing, so a failed
+				// save leaves no half-written change.
+				if (toModify != null && toModify.IsToModify == true)
+					SystemInstances.ObjectMgr.SetObject(toModify, false, null);
 			}
 		}
 
@@ -685,7 +690,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
 							// The suggested ID is copied into the row's PDO before saving, because
 							// SavePDOParameter writes the values held by the PDO.
 							treenode.NodeData.pdodata.uiCobID = treenode.NodeData.uiSuggestedCobID;
-							treenode.NodeData.stGenericCobID = "'" + converterToIec.GetInteger(treenode.NodeData.uiSuggestedCobID, TypeClass.UDInt) + "'";
+							treenode.NodeData.stGenericCobID = converterToIec.GetInteger(treenode.NodeData.uiSuggestedCobID, TypeClass.UDInt);
 
 							// pdolist device have to be saved, list have to be cleared
 

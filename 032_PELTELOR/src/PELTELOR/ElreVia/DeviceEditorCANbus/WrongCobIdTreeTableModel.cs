@@ -209,10 +209,10 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
                     break;
                 case COLUMN_SUGGESTION:
                     // The suggestion replaces the whole COB-ID, top two bits included. The formula
-                    // becomes the quoted hexadecimal literal, and the passed value is ignored.
+                    // becomes the hexadecimal literal, and the passed value is ignored.
                     _pdo.pdodata.uiCobID = _pdo.uiSuggestedCobID;
                     IConverterToIEC converterToIEC = SystemInstances.LanguageModelMgr.GetConverterToIEC(true, true, DisplayMode.Hexadecimal);
-                    _pdo.stGenericCobID="'"+ converterToIEC.GetInteger(_pdo.uiSuggestedCobID, TypeClass.UDInt) +"'";
+                    _pdo.stGenericCobID=converterToIEC.GetInteger(_pdo.uiSuggestedCobID, TypeClass.UDInt);
                     bSetModified = true;
                     break;
             }
