@@ -418,5 +418,44 @@ namespace Program.Tests
             Assert.DoesNotContain("513", astSuggested);
             Assert.DoesNotContain("385", astSuggested);
         }
+
+        // Mends of issue 100 (the bus check).
+
+        [Fact]
+        public void HeartbeatOfANodeAfterItsConsumerIsFoundAsProduced()
+        {
+            // A node of an EDS that consumes node 2's heartbeat (500 ms), then a node 2 that produces it every 100 ms.
+            string stEds = Path.Combine(_stFolder, "Part032Consumer.eds");
+            File.WriteAllText(stEds, File.ReadAllText(Path.Combine(Platform.BinFolder, "Data", "Eds", "Part040Node.eds")).Replace("ProductNumber=0x00000040", "ProductNumber=0x00000041")
+                + "\n[1016]\nParameterName=Consumer Heartbeat Time\nObjectType=0x8\nSubNumber=2\n\n[1016sub1]\nParameterName=Consumer 1\nObjectType=0x7\nDataType=0x0007\nAccessType=rw\nDefaultValue=0x000201F4\nPDOMapping=0\n");
+            IDeviceDescriptionConverter converter = (IDeviceDescriptionConverter)ComponentManager.Singleton.CreateInstance(AllConvertersGuid);
+            using (FileStream file = File.OpenRead(stEds))
+                Assert.True(converter.Import(file, stEds));
+            IDeviceIdentification consumerId;
+            using (MemoryStream stream = new MemoryStream())
+            {
+                converter.GetDeviceDescription(0, stream);
+                stream.Position = 0;
+                consumerId = Repository.ImportDevice(stream, Repository.Sources[0], _stFolder);
+            }
+            try
+            {
+                AddNodes();
+                Add(_manager, consumerId.Type.ToString(), consumerId.Id, consumerId.Version, "Consumer");
+                Guid producer = Add(_manager, _slaveId.Type.ToString(), _slaveId.Id, _slaveId.Version, "Producer");
+                IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_project.Handle, producer);
+                IConnector connector = ((IDeviceObject)mo.Object).Connectors.Cast<IConnector>().Single(c => c.ModuleType == 18);
+                Assert.Equal("2", connector.HostParameterSet.GetParameter(1).Value);
+                connector.HostParameterSet.GetParameter(0x1017000).Value = "100";
+                SystemInstances.ObjectMgr.SetObject(mo, true, null);
+
+                new PELTELOR.ElreVia.DeviceEditorCANbus.CheckCANbusSettings().CheckData();
+                Assert.DoesNotContain(CANbusMessages(), m => m.Text.Contains("heartbeat"));
+            }
+            finally
+            {
+                Repository.RemoveDevice(consumerId, null);
+            }
+        }
     }
 }

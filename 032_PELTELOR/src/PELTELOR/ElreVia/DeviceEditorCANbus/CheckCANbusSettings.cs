@@ -273,6 +273,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
                 _htMultipleConsumers.Clear();
 
                 _bSyncProducerAvailable = false;
+                _uiBaudrate = 0;
 
                 _htDoubleCobID.Clear();
                 _liTimingErrors.Clear();
@@ -520,6 +521,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
                             }
 
                             _features.bDeviceScan = CANHelper.IsDeviceScanSupported(device as IDeviceObject2);
+                            List<KeyValuePair<IDeviceObject, HeartbeatConsumingParameter>> liDeferredConsumers = new List<KeyValuePair<IDeviceObject, HeartbeatConsumingParameter>>();
 
                             foreach (Guid subGuid in metaDevice.SubObjectGuids)
                             {
@@ -900,39 +902,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
                                                             }
                                                             else
                                                             {
-                                                                HeartbeatProducingParameter producer;
-                                                                if (!_dtHeartbeatProducer.TryGetValue(slaveConsumerParameter.uiNodeID, out producer))
-                                                                {
-                                                                    string stBuf = slaveConsumerParameter.uiNodeID.ToString() + " ({0})";
-                                                                    NodeIDInfo nodeIDInfo;
-                                                                    if (_dtNodeIDInfo.TryGetValue(slaveConsumerParameter.uiNodeID, out nodeIDInfo))
-                                                                    {
-                                                                        stBuf = string.Format(stBuf, nodeIDInfo.metadevice.Name);
-                                                                    }
-                                                                    else
-                                                                    {
-                                                                        string stBuf2 = Strings.UnknownDevice;
-                                                                        stBuf = string.Format(stBuf, stBuf2);
-                                                                    }
-
-                                                                    _liGenericErrors.Add(new CANErrors(CANErrors.CANErrorType.HEARTBEAT_CONSUMER_WITHOUT_PRODUCER, slaveDevice.MetaObject.ObjectGuid, new string[] { slaveDevice.MetaObject.Name, stBuf }));
-                                                                }
-                                                                else // consumer time not greater than producer time -> show warning
-                                                                {
-                                                                    // The consumer time must be strictly greater than
-                                                                    // the producer time, otherwise a timing warning is
-                                                                    // raised. Example: producer 100 ms and consumer 100
-                                                                    // ms gives a warning, consumer 150 ms does not. The
-                                                                    // producer's node ID is looked up directly in
-                                                                    // _dtNodeIDInfo, which throws KeyNotFoundException
-                                                                    // if it is missing.
-                                                                    if (slaveConsumerParameter.uiConsumingTime <= producer.uiProducerTime)
-                                                                    {
-                                                                        NodeIDInfo prodNodeIDInfo;
-                                                                        prodNodeIDInfo = _dtNodeIDInfo[producer.uiNodeID];
-                                                                        _liTimingErrors.Add(new TimingError(TimingError.TimingErrorType.HEARTBEAT_CONSUMING_TIME, slaveDevice.MetaObject.ObjectGuid, new string[] { slaveDevice.MetaObject.Name, slaveConsumerParameter.uiConsumingTime.ToString(), prodNodeIDInfo.metadevice.Name, producer.uiProducerTime.ToString() }));
-                                                                    }
-                                                                }
+                                                                liDeferredConsumers.Add(new KeyValuePair<IDeviceObject, HeartbeatConsumingParameter>(slaveDevice, slaveConsumerParameter));
                                                             }
                                                         }
                                                     }
@@ -1024,6 +994,46 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
                                                 }
                                             }
                                         }
+                                    }
+                                }
+                            }
+
+                            // Consumers are checked once all producers of this manager are registered.
+                            foreach (KeyValuePair<IDeviceObject, HeartbeatConsumingParameter> deferredConsumer in liDeferredConsumers)
+                            {
+                                IDeviceObject slaveDevice = deferredConsumer.Key;
+                                HeartbeatConsumingParameter slaveConsumerParameter = deferredConsumer.Value;
+                                HeartbeatProducingParameter producer;
+                                if (!_dtHeartbeatProducer.TryGetValue(slaveConsumerParameter.uiNodeID, out producer))
+                                {
+                                    string stBuf = slaveConsumerParameter.uiNodeID.ToString() + " ({0})";
+                                    NodeIDInfo nodeIDInfo;
+                                    if (_dtNodeIDInfo.TryGetValue(slaveConsumerParameter.uiNodeID, out nodeIDInfo))
+                                    {
+                                        stBuf = string.Format(stBuf, nodeIDInfo.metadevice.Name);
+                                    }
+                                    else
+                                    {
+                                        string stBuf2 = Strings.UnknownDevice;
+                                        stBuf = string.Format(stBuf, stBuf2);
+                                    }
+
+                                    _liGenericErrors.Add(new CANErrors(CANErrors.CANErrorType.HEARTBEAT_CONSUMER_WITHOUT_PRODUCER, slaveDevice.MetaObject.ObjectGuid, new string[] { slaveDevice.MetaObject.Name, stBuf }));
+                                }
+                                else // consumer time not greater than producer time -> show warning
+                                {
+                                    // The consumer time must be strictly greater than
+                                    // the producer time, otherwise a timing warning is
+                                    // raised. Example: producer 100 ms and consumer 100
+                                    // ms gives a warning, consumer 150 ms does not. The
+                                    // producer's node ID is looked up directly in
+                                    // _dtNodeIDInfo, which throws KeyNotFoundException
+                                    // if it is missing.
+                                    if (slaveConsumerParameter.uiConsumingTime <= producer.uiProducerTime)
+                                    {
+                                        NodeIDInfo prodNodeIDInfo;
+                                        prodNodeIDInfo = _dtNodeIDInfo[producer.uiNodeID];
+                                        _liTimingErrors.Add(new TimingError(TimingError.TimingErrorType.HEARTBEAT_CONSUMING_TIME, slaveDevice.MetaObject.ObjectGuid, new string[] { slaveDevice.MetaObject.Name, slaveConsumerParameter.uiConsumingTime.ToString(), prodNodeIDInfo.metadevice.Name, producer.uiProducerTime.ToString() }));
                                     }
                                 }
                             }
@@ -1404,6 +1414,10 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
 
                 if (rdevConnector == null)
                 {
+                    if (editedSlave != null && editedSlave.IsToModify)
+                    {
+                        SystemInstances.ObjectMgr.SetObject(editedSlave, false, null);
+                    }
                     return;
                 }
 
