@@ -196,7 +196,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus.Controls
 		}
 
 			// A shared disconnect releases only the connection held under _connectObject.
-			if (this._connectObject != null)
+			if (this._bShared)
 			{
 				IOnlineDevice3 onlineDevice = this._onlineDevice as IOnlineDevice3;
 				if (onlineDevice != null)
