@@ -261,7 +261,8 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
                         // is searched recursively. PDOs of nested remote devices are therefore
                         // collected depth first, in sub-object order.
                         List<PDO> aChildPDOs = ((Child != null && (Child.DeviceIdentification.Type == CANConstants.REMOTE_DEVICE || Child.DeviceIdentification.Type == CANConstants.SAFE_REMOTE_DEVICE)) ? GetAllCobIDFromDevice(Child) : GetAllCobID(Child));
-                        aListOfPDOs.AddRange(aChildPDOs);
+                        if (aChildPDOs != null)
+                            aListOfPDOs.AddRange(aChildPDOs);
                     }
                 }
             }
@@ -398,8 +399,8 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
                             }
                             catch { }
                         }
-                        j++;
                     }
+                    j++;
                 }
             }
 			return aListOfPDOs;
