@@ -93,10 +93,12 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
                             try
                             {
 
-                                FileStream edsFileStream = cr.OpenFileStream() as System.IO.FileStream;
-                                _EdsFile = new PELTELOR.ElreVia.DeviceEditorCANbus.DefaultCanEdsFile();
-                                _EdsFile.CanEdsFile(edsFileStream, edsFileStream.Name);
-                                edsFileStream.Close();
+                                using (FileStream edsFileStream = cr.OpenFileStream() as System.IO.FileStream)
+                                {
+                                    _EdsFile = new PELTELOR.ElreVia.DeviceEditorCANbus.DefaultCanEdsFile();
+                                    _EdsFile.CanEdsFile(edsFileStream, edsFileStream.Name);
+                                    edsFileStream.Close();
+                                }
                                 EDSBuffer.SaveToBuffer(_EdsFile, cr);
                             }
                             catch
@@ -132,10 +134,12 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
                 {
                     try
                     {
-                        FileStream edsFileStream = edsFile.OpenFileStream() as System.IO.FileStream;
-                        edsFileObject = new PELTELOR.ElreVia.DeviceEditorCANbus.DefaultCanEdsFile();
-                        edsFileObject.CanEdsFile(edsFileStream, edsFileStream.Name);
-                        edsFileStream.Close();
+                        using (FileStream edsFileStream = edsFile.OpenFileStream() as System.IO.FileStream)
+                        {
+                            edsFileObject = new PELTELOR.ElreVia.DeviceEditorCANbus.DefaultCanEdsFile();
+                            edsFileObject.CanEdsFile(edsFileStream, edsFileStream.Name);
+                            edsFileStream.Close();
+                        }
                         EDSBuffer.SaveToBuffer(edsFileObject, edsFile);
                         return edsFileObject;
                     }
@@ -408,7 +412,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
 
             GetDataType(retVal, iIndex, iSubIndex, -1, false);
 
-            retVal.sDefault = edsFile2.GetDefaultValue(iIndex, iSubIndex);
+            retVal.sDefault = EDSFile.GetDefaultValue(iIndex, iSubIndex);
 
             if (string.IsNullOrWhiteSpace(retVal.sDefault))
             {
@@ -423,7 +427,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
                 }
 
             }
-            retVal.sValue = edsFile2.GetValue(iIndex, iSubIndex).ToUpperInvariant().Replace("0X", "16#");
+            retVal.sValue = EDSFile.GetValue(iIndex, iSubIndex).ToUpperInvariant().Replace("0X", "16#");
             if (retVal.sValue.StartsWith("0") && retVal.sValue.Length > 1 && Char.IsNumber(retVal.sValue[1]))
             {
                 retVal.sValue = "8#" + retVal.sValue.Substring(1);
@@ -444,8 +448,8 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
                 iSubIndex = 0;
                 retVal.sGroupName = null;
             }
-            retVal.sHighLimit = edsFile2.GetHighLimit(iIndex, iSubIndex).ToString();
-            retVal.sLowLimit = edsFile2.GetLowLimit(iIndex, iSubIndex).ToString();
+            retVal.sHighLimit = EDSFile.GetHighLimit(iIndex, iSubIndex).ToString();
+            retVal.sLowLimit = EDSFile.GetLowLimit(iIndex, iSubIndex).ToString();
             retVal.usSubIndex = (UInt16)iSubIndex;
             return retVal;
         }
@@ -660,6 +664,11 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
                                             if (freeBits == 0)
                                             {
                                                 SDO actSDO2 = GetItemData(iObjIndex, extendedObj.usSubIndex+1, module, true);
+                                                if (actSDO2.uiBitSize == 0)
+                                                {
+                                                    Debug.Assert(actSDO2.uiBitSize != 0, string.Format("Object dictionary entry with zero length 0x{0:X4}:sub{1:X2}", actSDO2.uiIndex, actSDO2.usSubIndex));
+                                                    break;
+                                                }
                                                 actSDO2.sGroupName = extendedObj.sGroupName;
                                                 actSDO2.ExtendedObjectInfo = new ExtendedObject();
                                                 odobj.Add(actSDO2);
