@@ -103,7 +103,10 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
 
 		public override int GetHashCode()
 		{
-			return base.GetHashCode();
+			return (bAsyncPDOs ? 1 : 0) | (bDeviceScan ? 2 : 0) | (bDiagStrings ? 4 : 0) |
+				(bHeartbeat ? 8 : 0) | (bHeartbeatProducing ? 16 : 0) | (bModularDevices ? 32 : 0) |
+				(bNodeguarding ? 64 : 0) | (bSyncPDOs ? 128 : 0) | (bSyncProducing ? 256 : 0) |
+				(bTimeProducing ? 512 : 0);
 		}
 	}
 
@@ -329,8 +332,8 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
 				}
 				// The same message is emitted twice, once for precompile and once for compile
 				// display.
-				stModel += string.Format("{{" + messageSeverity + " '" + stError + "' show_precompile}}\n");
-				stModel += string.Format("{{" + messageSeverity + " '" + stError + "' show_compile}}\n\r");
+				stModel += string.Format("{{{0} '{1}' show_precompile}}\n", messageSeverity, stError);
+				stModel += string.Format("{{{0} '{1}' show_compile}}\n\r", messageSeverity, stError);
 				return stModel;
 			}
 		}

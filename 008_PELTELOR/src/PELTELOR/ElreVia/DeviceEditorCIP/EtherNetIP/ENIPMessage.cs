@@ -184,10 +184,10 @@ namespace PELTELOR.ElreVia.DeviceEditorCIP.EtherNetIP
                 }
                 
                 //Errors will be shown during next coding NOT after min-load => so we have to use first the "precompile" pragma.
-                stPragma += string.Format("{{{0} '" + stErrorText + "' show_precompile}}\n", stSeverity);
-                // The text is placed inside the format string, and {{{0} produces for example
-                // "{warning 'text' show_compile}". This line ends in "\n\r".
-                stPragma += string.Format("{{{0} '" + stErrorText + "' show_compile}}\n\r", stSeverity);
+                stPragma += string.Format("{{{0} '{1}' show_precompile}}\n", stSeverity, stErrorText);
+                // {{{0} produces for example "{warning 'text' show_compile}". This line ends in
+                // "\n\r".
+                stPragma += string.Format("{{{0} '{1}' show_compile}}\n\r", stSeverity, stErrorText);
                 return stPragma;
             }
         }
