@@ -502,8 +502,12 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
                 {
                     _ParentFrame.ParameterChanged -= new ParameterChangedEventHandler(this._ehParameterChanged);
                 }
-                else
+                else if (value != null)
                 {
+                    if (_ParentFrame != null)
+                    {
+                        _ParentFrame.ParameterChanged -= new ParameterChangedEventHandler(this._ehParameterChanged);
+                    }
                     _ParentFrame = value;
                     _ParentFrame.ParameterChanged += new ParameterChangedEventHandler(this._ehParameterChanged);
                 }
@@ -736,7 +740,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
                             // A value that fails to parse leaves value at 0, which is below the
                             // sync period minimum of 100.
                             uint.TryParse(parameter.Value, out value);
-                            _numSyncPeriod.Value = value;
+                            _numSyncPeriod.Value = Math.Max(value, _numSyncPeriod.Minimum);
                         }
                     }
                     else
@@ -777,7 +781,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
                         {
                             uint value;
                             uint.TryParse(sVal, out value);
-                            _numSyncCobID.Value = value;
+                            _numSyncCobID.Value = Math.Max(value, _numSyncCobID.Minimum);
                         }
                     }
                     #endregion
@@ -962,6 +966,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
                 }
                 catch
                 {
+                    SystemInstances.Engine.MessageService.Error(Strings.ErrorReadingParams);
                     _ckbTIMEProducing.Checked = false;
                     _numTIMECOBID.Enabled = false;
                     _numTIMEProducerTime.Enabled = false;
@@ -1029,8 +1034,9 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
                                         }
                                     }
                                 }
-                                catch
+                                catch (Exception ex)
                                 { 
+                                    SystemInstances.Engine.MessageService.Error(ex.Message);
                                 }
                                 finally
                                 {
@@ -1412,8 +1418,10 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
                 // Saves and commits the editor first, so the dialog works on the current values.
                 // Any exception from saving or from the dialog is swallowed.
                 ConnectorEditorFrame.Editor.Save(true);
-                PELTELOR.ElreVia.DeviceEditorCANbus.Controls.CheckAndFix cf = new Controls.CheckAndFix(ConnectorEditorFrame.GetAssociatedDeviceObject(false));
-                cf.ShowDialog();
+                using (PELTELOR.ElreVia.DeviceEditorCANbus.Controls.CheckAndFix cf = new Controls.CheckAndFix(ConnectorEditorFrame.GetAssociatedDeviceObject(false)))
+                {
+                    cf.ShowDialog();
+                }
             }
             catch
             {
@@ -1693,8 +1701,10 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
 
             if (nPosition == ConflictMessagePosition)
             {
-                COBIDConflictsForm form = new COBIDConflictsForm(ConnectorEditorFrame.GetAssociatedDeviceObject(false));
-                form.ShowDialog();
+                using (COBIDConflictsForm form = new COBIDConflictsForm(ConnectorEditorFrame.GetAssociatedDeviceObject(false)))
+                {
+                    form.ShowDialog();
+                }
                 ret = true;
             }
             else if (nPosition == CheckAndFixPosition)

@@ -260,11 +260,10 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
             {
                 // A null value only detaches the ParameterChanged handler; the current frame is
                 // kept.
-                if (value == null && _ParentFrame != null)
-                {
+                if (_ParentFrame != null)
                     _ParentFrame.ParameterChanged -= _ehParameterChanged;
+                if (value == null)
                     return;
-                }
                 _ParentFrame = value;
                 _ParentFrame.ParameterChanged += _ehParameterChanged;
             }

@@ -30,8 +30,10 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
                 {
                     _ParentFrame.ParameterChanged -= new ParameterChangedEventHandler(_ehParameterChanged);
                 }
-                else
+                else if (value != null)
                 {
+                    if (_ParentFrame != null)
+                        _ParentFrame.ParameterChanged -= new ParameterChangedEventHandler(_ehParameterChanged);
                     _ParentFrame = value;
                     _ParentFrame.ParameterChanged += new ParameterChangedEventHandler(_ehParameterChanged);
                 }
