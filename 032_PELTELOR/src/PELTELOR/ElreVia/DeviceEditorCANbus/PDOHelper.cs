@@ -1697,6 +1697,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
                     if (bModify)
                     {
                         //find out if module has already been marked as to modify
+                        connectorMod = null;
                         bool bMarked = false;
                         if (lModulesToModify != null)
                         {
@@ -1840,7 +1841,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
                         }
                         else
                         {
-                            pdomapping.usEndbit = (ushort)pdomapping.uiLength;
+                            pdomapping.usEndbit = (ushort)(pdomapping.uiLength - 1);
                         }
                         return true;
                     }
@@ -2524,6 +2525,10 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
             // GetMaxNumberOfPDO is only known after LoadPDOFromConfig, which CreateAutoConfig
             // calls first.
             newPDOs = AutoMapDelegate(con, OD, _bReceivePDO, GetMaxNumberOfPDO);
+            if (newPDOs == null)
+            {
+                return null;
+            }
 
             if (_bReceivePDO)
             {
@@ -2967,9 +2972,12 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
                         if (pdomapping.Count > 0)
                         {
                             PDO newPdo = CreateNewPdo(con, OD, iCobId - iPDOIndex, GetMaxNumberOfPDO, _bReceivePDO);
-                            newPdo.pdomapping.AddRange(pdomapping);
+                            if (newPdo != null)
+                            {
+                                newPdo.pdomapping.AddRange(pdomapping);
 
-                            newPDOs.Add(newPdo);
+                                newPDOs.Add(newPdo);
+                            }
                         }
                     }
                 }
