@@ -573,7 +573,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
                             _bMultipleSDOChannelsSupported = sStr.ToUpperInvariant() == Boolean.TrueString.ToUpperInvariant();
                         }
                     }
-                    _btSDOChannelProperties.Enabled = true;
+                    _btSDOChannelProperties.Enabled = _bMultipleSDOChannelsSupported;
                     // Must run after the node ID is read above, because channel 1 copies the node
                     // ID control.
                     LoadSDOChannelConfig(con, conv);
@@ -842,9 +842,9 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
                             conv.GetInteger(sStr, ref obj, ref type);
                             heartbeat.usHeartbeatTime = Convert.ToUInt16(obj);
                         }
-                        // A consumer counts as enabled when its time is non-zero, whatever its
-                        // node ID.
-                        if (heartbeat.usHeartbeatTime != 0)
+                        // A consumer counts as enabled when both its time and its node ID are
+                        // non-zero.
+                        if (heartbeat.usHeartbeatTime != 0 && heartbeat.usNodeID != 0)
                         {
                             heartbeat.bEnabled = true;
                         }
@@ -1187,6 +1187,9 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
                             // the finally still marks the page changed so the commit runs.
                             _numNodeId.Value = uiNeuNodeId;
                         }
+                        catch (ArgumentOutOfRangeException)
+                        {
+                        }
                         finally
                         {
                             _bChanged = true;
@@ -1347,12 +1350,13 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
                         SDOHelper sdoHelper = new SDOHelper(device, false, _editor.EDSHelper);
                         sdoHelper.GenerateAndSaveSDOs();
 
-                        // Reached only when everything above succeeded. An exception is swallowed
+                        // Reached only when everything above succeeded. An exception is reported
                         // and leaves _bReload set.
                         _bReload = false;
                     }
                     catch
                     {
+                        SystemInstances.Engine.MessageService.Error(Strings.ErrorSavingParams);
                     }
                 }
                 finally
@@ -2600,7 +2604,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
                         {
                             UInt32 value = (UInt32)heartbeat.usNodeID;
                             // A disabled consumer is stored with node ID 0 and keeps its time.
-                            // LoadConfig sets bEnabled from the time alone.
+                            // LoadConfig reads node ID 0 back as disabled.
                             if (!heartbeat.bEnabled) value = 0;
                             par.SubElements[CANConstants.CAN_HEARTBEAT_CONSUMING_NODE_ID].Value = value.ToString();
                             par.SubElements[CANConstants.CAN_HEARTBEAT_CONSUMING_HEARTBEATTIME].Value = heartbeat.usHeartbeatTime.ToString();
