@@ -98,13 +98,13 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
             }
             set
             {
-                if (null == value && null != _ParentFrame) // unsubscribe previous frame's handler
+                if (null != _ParentFrame) // unsubscribe previous frame's handler
                 {
                     _ParentFrame.ParameterChanged -= _ehParameterChanged;
                 }
-                else
+                _ParentFrame = value;
+                if (null != _ParentFrame)
                 {
-                    _ParentFrame = value;
                     _ParentFrame.ParameterChanged += _ehParameterChanged;
                 }
             }
@@ -262,6 +262,10 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
                         catch { }
                     }
                 }
+            }
+            else
+            {
+                ShowConfig();
             }
             if (null != _parametersTree.TopNode)
             {
