@@ -72,7 +72,7 @@ namespace PELTELOR.ElreVia.DeviceEditorJ1939
                 case ENABLE_ID: _node.bEnabled = (bool)value; break;
             }
 
-            _model.RaiseChanged(new TreeTableModelEventArgs(this, nColumnIndex, this));
+            _model.RaiseChanged(new TreeTableModelEventArgs(this, _model.Sentinel.GetIndex(this), this));
         }
 
         /// <summary>

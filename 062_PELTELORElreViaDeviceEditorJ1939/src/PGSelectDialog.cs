@@ -124,7 +124,7 @@ namespace PELTELOR.ElreVia.DeviceEditorJ1939
         /// </summary>
         public void SetValue(int nColumnIndex, object value)
         {
-            _model.RaiseChanged(new TreeTableModelEventArgs(this, nColumnIndex, this));
+            _model.RaiseChanged(new TreeTableModelEventArgs(this, _model.Sentinel.GetIndex(this), this));
         }
 
         public int GetIndex(ITreeTableNode node)

@@ -238,7 +238,7 @@ class DeviceScanNode : ITreeTableNode {
 		}
 		// A column that none of the branches handled is treated as read-only and throws.
 		if (bChanged)
-			_model.RaiseChanged(new TreeTableModelEventArgs(this, nColumnIndex, this));
+			_model.RaiseChanged(new TreeTableModelEventArgs(this, _parent != null ? _parent.GetIndex(this) : _model.Sentinel.GetIndex(this), this));
 		else 
 			throw new InvalidOperationException("This cell is read-only.");
 	}

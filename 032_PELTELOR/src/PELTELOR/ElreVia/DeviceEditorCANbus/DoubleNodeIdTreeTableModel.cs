@@ -198,7 +198,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
 
             // Only a node ID change notifies the model; a set on any other column is ignored.
             if (bSetModified)
-                _model.RaiseChanged(new TreeTableModelEventArgs(this, nColumnIndex, this));
+                _model.RaiseChanged(new TreeTableModelEventArgs(this, _model.Sentinel.GetIndex(this), this));
         }
 
         /// <summary>

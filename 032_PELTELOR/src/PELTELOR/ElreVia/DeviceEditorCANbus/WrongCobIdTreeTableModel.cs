@@ -218,7 +218,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
             }
 
             if (bSetModified)
-                _model.RaiseChanged(new TreeTableModelEventArgs(this, nColumnIndex, this));
+                _model.RaiseChanged(new TreeTableModelEventArgs(this, _model.Sentinel.GetIndex(this), this));
         }
 
         /// <summary>

@@ -171,7 +171,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
 			// An unknown column index changes nothing and raises no event.
 			if(bChanged)
 			{
-				_model.RaiseChanged(new TreeTableModelEventArgs(this, nColumnIndex, this));
+				_model.RaiseChanged(new TreeTableModelEventArgs(this, _parent != null ? _parent.GetIndex(this) : _model.Sentinel.GetIndex(this), this));
 			}
 		}
 

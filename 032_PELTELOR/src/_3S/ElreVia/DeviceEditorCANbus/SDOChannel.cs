@@ -248,8 +248,8 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
                     SDOChannelNode node = (SDOChannelNode)ttnView.View.GetModelNode(ttnView);
                     NumericUpDown control = sender as NumericUpDown;
                     node.ItemData.usNodeID = (ushort)control.Value;
-                    // Column 2 is the node-ID column; the event redraws that row.
-                    _model.RaiseChanged(new TreeTableModelEventArgs(node, 2, node));
+                    // The event redraws the channel's row.
+                    _model.RaiseChanged(new TreeTableModelEventArgs(node, _model.Sentinel.GetIndex(node), node));
                 }
                 CheckErrors();
             }
@@ -347,7 +347,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
                 // Writes back PreviousNodeID, which _ChannelTreeView_BeforeEdit sets when a
                 // node-ID edit starts, then refreshes the row and the error state.
                 node.ItemData.usNodeID = node.PreviousNodeID;
-                _model.RaiseChanged(new TreeTableModelEventArgs(node, 2, node));
+                _model.RaiseChanged(new TreeTableModelEventArgs(node, _model.Sentinel.GetIndex(node), node));
                 CheckErrors();
             }
         }
@@ -615,7 +615,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
             // Only columns 1 and 2 can be written; any other column is ignored without an event.
             if (bRaiseChangedEvent)
             {
-                _model.RaiseChanged(new TreeTableModelEventArgs(this, nColumnIndex, this));
+                _model.RaiseChanged(new TreeTableModelEventArgs(this, _parent != null ? _parent.GetIndex(this) : _model.Sentinel.GetIndex(this), this));
             }
         }
 

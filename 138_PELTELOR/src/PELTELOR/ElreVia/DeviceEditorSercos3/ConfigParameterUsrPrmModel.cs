@@ -804,7 +804,7 @@ namespace PELTELOR.ElreVia.DeviceEditorSercos3
                   PrmDataUtil.SetValue(byArrDataImage, this._param.uiOffset / 8, eDataType, lValue,this._param.IsBigEndian);
                }
             }
-            this._model.RaiseChanged(new TreeTableModelEventArgs(this, nColumnIndex, this));
+            this._model.RaiseChanged(this);
 
             // if Value is changed check if there are other conditioned parameters
             if (this._param.possibleValueList != null)

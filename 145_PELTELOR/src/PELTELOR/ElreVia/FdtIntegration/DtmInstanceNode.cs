@@ -141,7 +141,7 @@ namespace PELTELOR.ElreVia.FdtIntegration
                 // The value must be a bool; any other type throws InvalidCastException. The change
                 // event lets the view redraw the checkbox.
                 _bDispose = (bool)value;
-                _model.RaiseChanged(new TreeTableModelEventArgs(this, nColumnIndex, this));
+                _model.RaiseChanged(new TreeTableModelEventArgs(this, _model.Sentinel.GetIndex(this), this));
             }
             else
             {

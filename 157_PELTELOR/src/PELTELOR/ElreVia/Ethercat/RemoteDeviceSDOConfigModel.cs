@@ -393,7 +393,7 @@ namespace PELTELOR.ElreVia.Ethercat
             // The change event is raised only when something was stored, so rejected values raise
             // nothing.
             if (bChanged)
-                _model.RaiseChanged(new TreeTableModelEventArgs(this, nColumnIndex, this));
+                _model.RaiseChanged(this);
 
 
         }

@@ -234,7 +234,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCIP.EtherNetIP
                     _node.uiRPI = minRPI;
 
                 // Raise the change so the view shows the clamped value, not the typed one.
-                _model.RaiseChanged(new TreeTableModelEventArgs(this, nColumnIndex, this));
+                _model.RaiseChanged(new TreeTableModelEventArgs(this, _model.Sentinel.GetIndex(this), this));
             }
         }
 

@@ -201,7 +201,7 @@ namespace PELTELOR.ElreVia.DeviceEditorIOLink.Editor
                 setRawValueString((string)value);
             }
 
-            model.RaiseChanged(new TreeTableModelEventArgs(this, nColumnIndex, this));
+            model.RaiseChanged(new TreeTableModelEventArgs(this, parent != null ? parent.GetIndex(this) : model.Sentinel.GetIndex(this), this));
         }
 
         public override bool IsEditable(int nColumnIndex)
