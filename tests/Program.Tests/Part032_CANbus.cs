@@ -253,7 +253,7 @@ namespace Program.Tests
         }
 
         /// <summary>The rows (cells joined by " | ") of a tree of a dialog that the action shows; the dialog is closed then, with the result given.</summary>
-        private static string[] RowsOfDialog<TForm>(Action show, string stTree, DialogResult result = DialogResult.Cancel) where TForm : Form
+        private static string[] RowsOfDialog<TForm>(Action show, string stTree, DialogResult result = DialogResult.Cancel, Action<TreeTableView> pick = null) where TForm : Form
         {
             string[] astRows = null;
             System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 200 };
@@ -265,6 +265,8 @@ namespace Program.Tests
                 timer.Stop();
                 TreeTableView tree = (TreeTableView)form.Controls.Find(stTree, true).Single();
                 astRows = Rows(tree.Model, tree.Model.Sentinel).ToArray();
+                if (pick != null)
+                    pick(tree);
                 form.DialogResult = result;
                 form.Close();
             };
@@ -417,6 +419,35 @@ namespace Program.Tests
             Assert.Equal(4, astSuggested.Distinct().Count());
             Assert.DoesNotContain("513", astSuggested);
             Assert.DoesNotContain("385", astSuggested);
+        }
+
+        // Mends of issue 100 (the SDO Setup page and its dialog).
+
+        [Fact]
+        public void SdoSetupNewWithSeveralObjectsInsertsThemInTheirOrderWithTheirDefaults()
+        {
+            Guid node = AddNodes("Node");
+            DeviceEditorView view = Open(node);
+            IEditorPage sdo = ((PELTELOR.ElreVia.DeviceEditorCANbus.CANopenRemoteDeviceConnectorEditor)view.ConnectorEditors.Editors.Single()).AllPages[4];
+            TabControl tabs = view.Controls.OfType<TabControl>().Single();
+            tabs.SelectedTab = tabs.TabPages.Cast<TabPage>().Single(t => t.Tag == sdo);
+            Pump(200);
+            TreeTableView page = Find<TreeTableView>(sdo, "_parametersTree");
+            int nRows = Rows(page.Model, page.Model.Sentinel).Count();
+
+            // A new entry (selected then), then RPDO1's transmission type and COB-ID taken at once: both go in before
+            // it, in their order, with their defaults (255, $NODEID+16#200 of node 1, past the 8 bits of the first).
+            RowsOfDialog<PELTELOR.ElreVia.DeviceEditorCANbus.RemoteDeviceSDOSelect>(() => Find<Button>(sdo, "_btNew").PerformClick(), "_parametersTree", DialogResult.OK);
+            RowsOfDialog<PELTELOR.ElreVia.DeviceEditorCANbus.RemoteDeviceSDOSelect>(() => Find<Button>(sdo, "_btNew").PerformClick(), "_parametersTree", DialogResult.OK, tree =>
+            {
+                ITreeTableNode rpdo = Enumerable.Range(0, tree.Model.Sentinel.ChildCount).Select(i => tree.Model.Sentinel.GetChild(i)).Single(n => (string)n.GetValue(1) == "RPDO1 communication parameter");
+                tree.GetViewNode(rpdo).Expand();
+                tree.GetViewNode(rpdo.GetChild(1)).Selected = true;
+                tree.GetViewNode(rpdo.GetChild(0)).Selected = true;
+            });
+            string[] astRows = Rows(page.Model, page.Model.Sentinel).Skip(nRows).Select(r => string.Join("|", r.Split('|').Take(4).Select(c => c.Trim()))).ToArray();
+            Assert.Equal(new[] { (nRows + 1) + "|5120:01|COB-ID|16#201", (nRows + 2) + "|5120:02|Transmission type|255" }, astRows.Take(2).ToArray());
+            Assert.Equal(3, astRows.Length);
         }
 
         // Mends of issue 100 (the bus check).

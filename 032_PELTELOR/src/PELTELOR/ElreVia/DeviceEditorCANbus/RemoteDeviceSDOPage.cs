@@ -682,10 +682,11 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
                                 newSdos[i].uiLine = ndxCount;
 
                                 _model.InsertSDONode((int)newSdos[i].uiLine - 1, newSdos[i]);
+                                ChangeLineNumbers();
                             }
                         }
                         // InsertSDONode does not renumber, so lines are made to match tree
-                        // positions only here, after all inserts.
+                        // positions after each insert and again here.
                         ChangeLineNumbers();
                     }
                     finally
