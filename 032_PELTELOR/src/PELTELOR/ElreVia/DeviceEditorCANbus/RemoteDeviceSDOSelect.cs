@@ -731,7 +731,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
 								stValue = stValue.Replace("0X", "16#");
 							}
 
-							if (!CANHelper.CheckValues((byte)_numLength.Value, modelNode.ItemData.sDataType, stValue))
+							if (!CANHelper.CheckValues((byte)modelNode.ItemData.uiBitSize, modelNode.ItemData.sDataType, stValue))
 							{
 								stValue = "0";
 							}
