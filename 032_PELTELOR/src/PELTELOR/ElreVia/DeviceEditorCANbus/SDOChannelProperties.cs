@@ -50,7 +50,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return bReadOnly.GetHashCode() ^ (byChannel << 1) ^ (bEnabled.GetHashCode() << 9) ^ (usNodeID << 10);
         }
     }
 }
