@@ -438,8 +438,11 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
                         if (_helper != null && _helper.EDSFile != null)
                         {
                             // retrieve eds file data sync cob id
-                            SDO sdo = odDictionary.GetObject(0x1005, 0);
-                            uiEdsDataSyncCobId = CobIDHelper.CalcCobID(sdo.sValue);
+                            if (odDictionary == null)
+                                odDictionary = _helper.CreateObjectDirectory();
+                            SDO sdo = odDictionary != null ? odDictionary.GetObject(0x1005, 0) : null;
+                            if (sdo != null)
+                                uiEdsDataSyncCobId = CobIDHelper.CalcCobID(sdo.sValue);
                         }
 
                         if (con.HostParameterSet.Contains(CANConstants.CAN_DEVICE_SYNC))
@@ -1876,9 +1879,9 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
                 {
                     param = paramset.GetParameter(lParamId);
                     // An existing parameter is reused only when its visible name, description and
-                    // GetAccessRight(true) value still match. Otherwise it is recreated, in its
+                    // both access rights still match. Otherwise it is recreated, in its
                     // old section when bReuseSections is set.
-                    if (param.VisibleName != name || param.Description != item.sComment || param.GetAccessRight(true) != AccessRight.Read)
+                    if (param.VisibleName != name || param.Description != item.sComment || param.GetAccessRight(true) != AccessRight.Read || param.GetAccessRight(false) != accessRight)
                     {
                         if (bReuseSections)
                             section = param.Section as IParameterSection2;
