@@ -111,7 +111,15 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
                         }
                     }
                 }
-                catch { }
+                catch (Exception ex)
+                {
+                    if (File.Exists(EdsFile))
+                    {
+                        string loadMessage = "[" + DeviceName + "] " + ex.Message;
+                        CANbusMessage loadCanMessage = new CANbusMessage(loadMessage, Severity.Warning);
+                        SystemInstances.MessageStorage.AddMessage(CANbusMessageCategory.Instance, loadCanMessage);
+                    }
+                }
 
                 // 1. check the EDS file from the FDTXml
                 if (!File.Exists(EdsFile))
@@ -429,6 +437,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
                 int iSendBeforeCount = 0;
                 int iSendAfterCount = 0;
                 string EntryType = string.Empty;
+                bool bSdoTimeoutAdded = false;
 
                 // Every tool section found in the EDS is read here, including those whose library
                 // was not valid. Entries from all sections go into the same two lists.
@@ -484,9 +493,10 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
                         // 0 or an unparsable value adds no timeout parameter.
                         UInt32 res_uint = 0;
                         UInt32.TryParse(value.GetValue(), out res_uint);
-                        if ((SdoParameterSec != null) && (res_uint > 0))
+                        if ((SdoParameterSec != null) && (res_uint > 0) && !bSdoTimeoutAdded)
                         {
                             // SDO Timeout
+                            bSdoTimeoutAdded = true;
                             EntryType = "std:UDINT";
                             param_type = PluginBuilder.CreateValueType(EntryType);
                             param_type.SetDefaultValue(res_uint.ToString());
@@ -498,7 +508,8 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
                             param1.SetAttributeOfflineAccess(AccessRight.ReadWrite);
                         }
                     }
-                    if (SdoParameterSec != null)
+                }
+                    if (SdoParameterSec != null && additionalSections.Count > 0)
                     {
                         int iParameterCount = 0;
                         // Phase 0 emits the send-before list and phase 1 the send-after list. The
@@ -627,7 +638,6 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
                         IBuilderParameter2 param10 = (IBuilderParameter2)SdoParameterSec.AddParameter(sdoCountParameterId, EntryType, str_param10, param_type);
                         param10.SetAttributeOnlineAccess(AccessRight.ReadOnly);
                     }
-                }
 
                 // define editor dialog pages
                 connector.AddShowEditor("DtmMainEditorPage");
