@@ -804,9 +804,9 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus.Controls
                             heartbeatProperties.usHeartbeatTime = Convert.ToUInt16(oValue);
                         }
 
-                        // A consumer counts as enabled only when its heartbeat time is nonzero. A
-                        // node ID alone does not enable it.
-                        if (heartbeatProperties.usHeartbeatTime != 0)
+                        // A consumer counts as enabled only when its heartbeat time and its node
+                        // ID are nonzero. A node ID alone does not enable it.
+                        if (heartbeatProperties.usHeartbeatTime != 0 && heartbeatProperties.usNodeID != 0)
                         {
                             heartbeatProperties.bEnabled = true;
                         }
@@ -2291,9 +2291,9 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus.Controls
                             ownSDOChannelList.Add(prop);
                         }
                     }
-                    // If the EDS lists more entries than the stored array holds, the content
-                    // counts as changed so the array is rewritten with the new length.
-                    if (sdoServerAccessRights.Count > arySDOServerConfig.Length)
+                    // If the EDS lists more channels above channel 1 than the stored array holds,
+                    // the content counts as changed so the array is rewritten with the new length.
+                    if (sdoServerAccessRights.Count - 1 > arySDOServerConfig.Length)
                     {// Length was changed, too!
                         bContentChanged = true;
                     }
