@@ -402,6 +402,8 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
 				pdo.pdodata.uiEventTimer = (uint)_numEventTime.Value;				
 			}
 			// Transmission Type
+			if(_cbbTransmissionType.SelectedItem == null)
+				return;
 			if(_cbbTransmissionType.SelectedItem.ToString() == Strings.TransmissionType0)
 			{
 				pdo.pdodata.usTransmissionType = 0;					
