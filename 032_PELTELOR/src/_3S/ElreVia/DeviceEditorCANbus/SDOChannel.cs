@@ -294,6 +294,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
                     bDoubleID = bDoubleID ? bDoubleID : bDouble;
                 }
             }
+            Image oldImage = _pictureBox.Image;
             if (bDoubleID)
             {
                 _lblError.Text = Strings.ErrorSDOChannelDoubleID;
@@ -303,6 +304,10 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
             {
                 _lblError.Text = Strings.SDOChannelConfigurationOK;
                 _pictureBox.Image = Strings.Check.ToBitmap();
+            }
+            if (oldImage != null)
+            {
+                oldImage.Dispose();
             }
             // Redraws so SDOChannelLabelViewRenderer picks up the new DoubleNodeID flags.
             _ChannelTreeView.Refresh();
