@@ -44,6 +44,9 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
                 if (targetMos == null || targetMos != mos)
                 {
                     targetMos = mos;
+                    bUpdateVersion = false;
+                    bIsCANopenSlave = false;
+                    deviceID = null;
                     IDeviceManagerBuffer buffer = CANNotification.MasterBuffer;
 
                     // The cached flags are evaluated only when the master buffer exists and lists

@@ -38,6 +38,10 @@ namespace PELTELOR.ElreVia.DeviceEditorProfibus.Config
             if (targetMos == null || targetMos != mos)
             {
                 targetMos = mos;
+                updateVersion = false;
+                isPBSlave = false;
+                deviceID = null;
+                identInfo = null;
 
                 ProfibusConfigController pccontrol = ProfibusConfigController.GetInstance();
                 if (pccontrol != null && pccontrol.MasterGuids.DeviceGuids.Length > 0)
