@@ -91,16 +91,18 @@ namespace PELTELOR.ElreVia.TextList
 			if (textlisteditor != null)
 			{
 				// A modal dialog is shown even when the command is run as a batch command.
-				ImportExportDialog dialog = new ImportExportDialog();
-				if (dialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+				using (ImportExportDialog dialog = new ImportExportDialog())
 				{
-					textlisteditor.ImportExportFromFile(dialog.ImportFileName, dialog.ExportFileName, dialog.ImportExportType);
+					if (dialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+					{
+						textlisteditor.ImportExportFromFile(dialog.ImportFileName, dialog.ExportFileName, dialog.ImportExportType);
+					}
+					// The dialog's type and file names are stored as the last-used values whether the
+					// user confirmed or cancelled.
+					OptionHelper.LastTextListImportExportType = (uint)dialog.ImportExportType;
+					OptionHelper.LastTextListImportFileName = dialog.ImportFileName;
+					OptionHelper.LastTextListExportFileName = dialog.ExportFileName;
 				}
-				// The dialog's type and file names are stored as the last-used values whether the
-				// user confirmed or cancelled.
-				OptionHelper.LastTextListImportExportType = (uint)dialog.ImportExportType;
-				OptionHelper.LastTextListImportFileName = dialog.ImportFileName;
-				OptionHelper.LastTextListExportFileName = dialog.ExportFileName;
 			}
 		}
 
