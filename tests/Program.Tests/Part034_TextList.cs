@@ -194,6 +194,23 @@ namespace Program.Tests
             Assert.Contains("E1;Overflow;Ueberlauf", File.ReadAllLines(stFile));
         }
 
+        /// <summary>Exports all texts into Textlist.xml writes two lists of the same name under different parents to two
+        /// files, the parent's name in front as in the txt export (both went to errors.xml: the second overwrote the first).</summary>
+        [Fact]
+        public void ExportAllXmlWritesSameNamedListsOfTwoParentsToTwoFiles()
+        {
+            Guid list;
+            OpenErrorsList(out list);
+            IObjectFactory factory = (IObjectFactory)PELTELOR.ElreVia.Core.Components.ComponentManager.Singleton.CreateInstance(TextListFactory);
+            factory.ObjectCreated(_frame.P.Project.Handle, SystemInstances.ObjectMgr.AddObject(_frame.P.Project.Handle, Guid.Empty, Guid.NewGuid(), factory.Create(), "Errors", -1));
+            SaveInFolderWithCapitals();
+
+            SystemInstances.Engine.CommandManager.GetBatchCommand(new[] { "textlist", "exportallxmlfiles" }).ExecuteBatch(new string[0]);
+
+            string stFolder = Path.GetDirectoryName(_frame.P.Project.Path);
+            Assert.True(File.Exists(Path.Combine(stFolder, "errors.xml")) && File.Exists(Path.Combine(stFolder, "application.errors.xml")));
+        }
+
         /// <summary>Textlist Commands > Imports all texts from Textlist.txt reads the file of each list beside the project
         /// (it read none: the kind of text it hands the list was one that the list's import skips), under the name that
         /// the export writes, the parent's name in front (it looked for errors.txt: "Could not find file").</summary>

@@ -496,10 +496,13 @@ namespace PELTELOR.ElreVia.TextList
                 throw new BatchInteractiveException(BatchCommand);
             }
 
-            // Depends on the state that Enabled checks: an active, writable editor with one
-            // selected row. The new text goes in at that row.
-            TextListCommandHelper.CurrentTextListEditor.InsertNewText(
-                TextListCommandHelper.CurrentTextListEditor.SelectedRowIndices[0]);
+            // Does nothing without a current editor or a selected row. The new text goes in at
+            // the first selected row.
+            TextListEditor textListEditor = TextListCommandHelper.CurrentTextListEditor;
+            if (textListEditor != null && textListEditor.SelectedRowIndices.Length > 0)
+            {
+                textListEditor.InsertNewText(textListEditor.SelectedRowIndices[0]);
+            }
         }
 
         #endregion
@@ -662,23 +665,25 @@ namespace PELTELOR.ElreVia.TextList
                                 // FileMode.Open throws when the file is missing. The exception is
                                 // caught below and reported, and the remaining lists are still
                                 // imported.
-                                FileStream fileStream = new FileStream(filePathName, FileMode.Open, FileAccess.Read);
-                                // This reader detects a byte order mark, so a file from the
-                                // Unicode export (UTF-16 with a mark) and a UTF-8 file with a mark
-                                // both decode correctly. A file without a mark is decoded as
-                                // UTF-8.
-                                StreamReader reader = new StreamReader(fileStream);
+                                using (FileStream fileStream = new FileStream(filePathName, FileMode.Open, FileAccess.Read))
+                                {
+                                    // This reader detects a byte order mark, so a file from the
+                                    // Unicode export (UTF-16 with a mark) and a UTF-8 file with a mark
+                                    // both decode correctly. A file without a mark is decoded as
+                                    // UTF-8.
+                                    StreamReader reader = new StreamReader(fileStream);
 
-                                // The whole file is read into one string before Import sees any of
-                                // it.
-                                string buff = reader.ReadToEnd();
+                                    // The whole file is read into one string before Import sees any of
+                                    // it.
+                                    string buff = reader.ReadToEnd();
 
-                                textListObject.Import(buff, fileType);
+                                    textListObject.Import(buff, fileType);
 
-                                // Closing the reader also closes the underlying stream, so the
-                                // second Close has nothing left to do.
-                                reader.Close();
-                                fileStream.Close();
+                                    // Closing the reader also closes the underlying stream, so the
+                                    // second Close has nothing left to do.
+                                    reader.Close();
+                                    fileStream.Close();
+                                }
                             }
                         }
                         catch (Exception e)
@@ -868,6 +873,7 @@ namespace PELTELOR.ElreVia.TextList
 
             int projektHandle = SystemInstances.Engine.Projects.PrimaryProject.Handle;
             Guid[] objectGuids = SystemInstances.ObjectMgr.GetAllObjects(projektHandle);
+            ArrayList errors = new ArrayList();
 
             if (objectGuids != null)
             {
@@ -906,33 +912,42 @@ namespace PELTELOR.ElreVia.TextList
                             {
                                 // FileMode.Create replaces an existing file of the same name or
                                 // creates a new one.
-                                FileStream fileStream = new FileStream(filePathName, FileMode.Create);
-                                // Encoding.Unicode writes UTF-16 little-endian with a byte order
-                                // mark, which the all-files import reader recognises.
-                                StreamWriter writer = new StreamWriter(fileStream, Encoding.Unicode);
+                                using (FileStream fileStream = new FileStream(filePathName, FileMode.Create))
+                                {
+                                    // Encoding.Unicode writes UTF-16 little-endian with a byte order
+                                    // mark, which the all-files import reader recognises.
+                                    StreamWriter writer = new StreamWriter(fileStream, Encoding.Unicode);
 
-                                textListObject.Dump(writer);
+                                    textListObject.Dump(writer);
 
-                                // The writer is flushed first so its buffered, encoded text
-                                // reaches the stream before the stream itself is flushed.
-                                writer.Flush();
-                                fileStream.Flush();
+                                    // The writer is flushed first so its buffered, encoded text
+                                    // reaches the stream before the stream itself is flushed.
+                                    writer.Flush();
+                                    fileStream.Flush();
 
-                                // Closing the writer also closes the file stream; the second Close
-                                // does nothing more.
-                                writer.Close();
-                                fileStream.Close();
+                                    // Closing the writer also closes the file stream; the second Close
+                                    // does nothing more.
+                                    writer.Close();
+                                    fileStream.Close();
+                                }
                             }
                         }
                         catch (Exception e)
                         {
-                            // Errors such as a write-protected file go only to the debug output.
-                            // The user sees no message, and the loop goes on with the next list.
+                            // Errors such as a write-protected file go to the debug output and are
+                            // reported at the end, and the loop goes on with the next list.
                             Debug.WriteLine(e.ToString());
+                            errors.Add(e.Message);
                             //catch exception in case of write protection
                         }
                     }
                 }
+            }
+
+            if (errors.Count > 0)
+            {
+                string message = String.Join(Environment.NewLine, (string[]) errors.ToArray(typeof (string)));
+                SystemInstances.Engine.MessageService.Error(message);
             }
         }
 
@@ -1086,6 +1101,7 @@ namespace PELTELOR.ElreVia.TextList
 
             int projektHandle = SystemInstances.Engine.Projects.PrimaryProject.Handle;
             Guid[] objectGuids = SystemInstances.ObjectMgr.GetAllObjects(projektHandle);
+            ArrayList errors = new ArrayList();
 
             if (objectGuids != null)
             {
@@ -1118,29 +1134,38 @@ namespace PELTELOR.ElreVia.TextList
 
                             if (textListObject != null)
                             {
-                                FileStream fileStream = new FileStream(filePathName, FileMode.Create);
-                                // Encoding.Default is the system's ANSI code page, so characters
-                                // outside that page are not kept as written.
-                                StreamWriter writer = new StreamWriter(fileStream, Encoding.Default);
+                                using (FileStream fileStream = new FileStream(filePathName, FileMode.Create))
+                                {
+                                    // Encoding.Default is the system's ANSI code page, so characters
+                                    // outside that page are not kept as written.
+                                    StreamWriter writer = new StreamWriter(fileStream, Encoding.Default);
 
-                                textListObject.Dump(writer);
+                                    textListObject.Dump(writer);
 
-                                writer.Flush();
-                                fileStream.Flush();
+                                    writer.Flush();
+                                    fileStream.Flush();
 
-                                writer.Close();
-                                fileStream.Close();
+                                    writer.Close();
+                                    fileStream.Close();
+                                }
                             }
                         }
                         catch (Exception e)
                         {
-                            // As in the Unicode export, a failed file is only logged for
-                            // debugging, and the other lists are still written.
+                            // As in the Unicode export, a failed file is logged for debugging and
+                            // reported at the end, and the other lists are still written.
                             Debug.WriteLine(e.ToString());
+                            errors.Add(e.Message);
                             //catch exception in case of write protection
                         }
                     }
                 }
+            }
+
+            if (errors.Count > 0)
+            {
+                string message = String.Join(Environment.NewLine, (string[]) errors.ToArray(typeof (string)));
+                SystemInstances.Engine.MessageService.Error(message);
             }
         }
 
@@ -1209,8 +1234,8 @@ namespace PELTELOR.ElreVia.TextList
                                                              {"textlist", "exportallxmlfiles"};
 
         /// <summary>
-        /// Writes each text list in the primary project as XML to a UTF-8 file named after the list
-        /// alone.
+        /// Writes each text list in the primary project as XML to a UTF-8 file whose name combines
+        /// the parent name and the list name.
         /// </summary>
         public string[] CreateBatchArguments()
         {
@@ -1294,6 +1319,7 @@ namespace PELTELOR.ElreVia.TextList
 
             int projektHandle = SystemInstances.Engine.Projects.PrimaryProject.Handle;
             Guid[] objectGuids = SystemInstances.ObjectMgr.GetAllObjects(projektHandle);
+            ArrayList errors = new ArrayList();
 
             if (objectGuids != null)
             {
@@ -1306,9 +1332,17 @@ namespace PELTELOR.ElreVia.TextList
                     {
                         IMetaObject metaObject = SystemInstances.ObjectMgr.GetObjectToRead(projektHandle, objectGuid);
 
-                        // XML file names carry no parent prefix. For example, a list Errors is
-                        // written to Errors.xml wherever it sits in the project.
+                        // Same naming rule as the txt exports. For example, parent Device and list
+                        // Errors give Device.Errors.xml.
                         string fileName = metaObject.Name + @".xml";
+                        if (metaObjectStub.ParentObjectGuid != Guid.Empty)
+                        {
+                            IMetaObjectStub metaObjectStubParent =
+                                SystemInstances.ObjectMgr.GetMetaObjectStub(projektHandle,
+                                                                            metaObjectStub.ParentObjectGuid);
+                            //insert the name of the parent object
+                            fileName = metaObjectStubParent.Name + "." + fileName;
+                        }
 
                         string filePathName = Utilities.GetGlobalTextListFilePath(fileName, false);
 
@@ -1318,32 +1352,41 @@ namespace PELTELOR.ElreVia.TextList
 
                             if (textListObject != null)
                             {
-                                FileStream fileStream = new FileStream(filePathName, FileMode.Create);
-                                // Without an encoding argument, StreamWriter writes UTF-8 without
-                                // a byte order mark.
-                                StreamWriter writer = new StreamWriter(fileStream);
-                                // Dump gets the XML writer, which sends its output through the
-                                // stream writer above into the file.
-                                XmlTextWriter xmlWriter = new XmlTextWriter(writer);
+                                using (FileStream fileStream = new FileStream(filePathName, FileMode.Create))
+                                {
+                                    // Without an encoding argument, StreamWriter writes UTF-8 without
+                                    // a byte order mark.
+                                    StreamWriter writer = new StreamWriter(fileStream);
+                                    // Dump gets the XML writer, which sends its output through the
+                                    // stream writer above into the file.
+                                    XmlTextWriter xmlWriter = new XmlTextWriter(writer);
 
-                                textListObject.Dump(xmlWriter);
+                                    textListObject.Dump(xmlWriter);
 
-                                writer.Flush();
-                                fileStream.Flush();
+                                    writer.Flush();
+                                    fileStream.Flush();
 
-                                writer.Close();
-                                fileStream.Close();
+                                    writer.Close();
+                                    fileStream.Close();
+                                }
                             }
                         }
                         catch (Exception e)
                         {
-                            // A failure is only logged for debugging; the remaining lists are
-                            // still exported.
+                            // A failure is logged for debugging and reported at the end; the
+                            // remaining lists are still exported.
                             Debug.WriteLine(e.ToString());
+                            errors.Add(e.Message);
                             //catch exception in case of write protection
                         }
                     }
                 }
+            }
+
+            if (errors.Count > 0)
+            {
+                string message = String.Join(Environment.NewLine, (string[]) errors.ToArray(typeof (string)));
+                SystemInstances.Engine.MessageService.Error(message);
             }
         }
 
@@ -1412,8 +1455,8 @@ namespace PELTELOR.ElreVia.TextList
                                                              {"textlist", "exportallunicodexmlfiles"};
 
         /// <summary>
-        /// Writes each text list in the primary project as XML to a UTF-16 file named after the
-        /// list alone.
+        /// Writes each text list in the primary project as XML to a UTF-16 file whose name
+        /// combines the parent name and the list name.
         /// </summary>
         public string[] CreateBatchArguments()
         {
@@ -1497,6 +1540,7 @@ namespace PELTELOR.ElreVia.TextList
 
             int projektHandle = SystemInstances.Engine.Projects.PrimaryProject.Handle;
             Guid[] objectGuids = SystemInstances.ObjectMgr.GetAllObjects(projektHandle);
+            ArrayList errors = new ArrayList();
 
             if (objectGuids != null)
             {
@@ -1509,8 +1553,17 @@ namespace PELTELOR.ElreVia.TextList
                     {
                         IMetaObject metaObject = SystemInstances.ObjectMgr.GetObjectToRead(projektHandle, objectGuid);
 
-                        // No parent prefix here either, so a list Errors becomes Errors.xml.
+                        // Same naming rule as the txt exports, so parent Device and list Errors
+                        // give Device.Errors.xml.
                         string fileName = metaObject.Name + @".xml";
+                        if (metaObjectStub.ParentObjectGuid != Guid.Empty)
+                        {
+                            IMetaObjectStub metaObjectStubParent =
+                                SystemInstances.ObjectMgr.GetMetaObjectStub(projektHandle,
+                                                                            metaObjectStub.ParentObjectGuid);
+                            //insert the name of the parent object
+                            fileName = metaObjectStubParent.Name + "." + fileName;
+                        }
 
                         string filePathName = Utilities.GetGlobalTextListFilePath(fileName, false);
 
@@ -1520,30 +1573,39 @@ namespace PELTELOR.ElreVia.TextList
 
                             if (textListObject != null)
                             {
-                                FileStream fileStream = new FileStream(filePathName, FileMode.Create);
-                                // UTF-16 little-endian with a byte order mark, the same encoding
-                                // as the Unicode txt export.
-                                StreamWriter writer = new StreamWriter(fileStream, Encoding.Unicode);
-                                XmlTextWriter xmlWriter = new XmlTextWriter(writer);
+                                using (FileStream fileStream = new FileStream(filePathName, FileMode.Create))
+                                {
+                                    // UTF-16 little-endian with a byte order mark, the same encoding
+                                    // as the Unicode txt export.
+                                    StreamWriter writer = new StreamWriter(fileStream, Encoding.Unicode);
+                                    XmlTextWriter xmlWriter = new XmlTextWriter(writer);
 
-                                textListObject.Dump(xmlWriter);
+                                    textListObject.Dump(xmlWriter);
 
-                                writer.Flush();
-                                fileStream.Flush();
+                                    writer.Flush();
+                                    fileStream.Flush();
 
-                                writer.Close();
-                                fileStream.Close();
+                                    writer.Close();
+                                    fileStream.Close();
+                                }
                             }
                         }
                         catch (Exception e)
                         {
-                            // A failure is only logged for debugging; the remaining lists are
-                            // still exported.
+                            // A failure is logged for debugging and reported at the end; the
+                            // remaining lists are still exported.
                             Debug.WriteLine(e.ToString());
+                            errors.Add(e.Message);
                             //catch exception in case of write protection
                         }
                     }
                 }
+            }
+
+            if (errors.Count > 0)
+            {
+                string message = String.Join(Environment.NewLine, (string[]) errors.ToArray(typeof (string)));
+                SystemInstances.Engine.MessageService.Error(message);
             }
         }
 
