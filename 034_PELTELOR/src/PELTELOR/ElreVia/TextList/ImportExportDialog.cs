@@ -333,12 +333,14 @@ namespace PELTELOR.ElreVia.TextList
         /// </summary>
         private void _btChooseFile_Click(object sender, EventArgs e)
         {
-            OpenFileDialog fileDialog = new OpenFileDialog();
+            using (OpenFileDialog fileDialog = new OpenFileDialog())
+            {
             fileDialog.Filter = Strings.TextListFiles_Filter_Csv ;
             fileDialog.Title = Strings.ChooseTextListFile_Name;
 
             if (fileDialog.ShowDialog(this) == DialogResult.OK)
                 _tbChooseFile.Text = fileDialog.FileName;
+            }
         }
 
         private void _tbExportFile_TextChanged(object sender, EventArgs e)
@@ -348,7 +350,8 @@ namespace PELTELOR.ElreVia.TextList
 
         private void _btExportFile_Click(object sender, EventArgs e)
         {
-            OpenFileDialog fileDialog = new OpenFileDialog();
+            using (OpenFileDialog fileDialog = new OpenFileDialog())
+            {
             // Lets the user type the name of a file that does not exist yet as the export target.
             fileDialog.CheckFileExists = false;
             fileDialog.Filter = Strings.TextListFiles_Filter_Csv;
@@ -356,6 +359,7 @@ namespace PELTELOR.ElreVia.TextList
 
             if (fileDialog.ShowDialog(this) == DialogResult.OK)
                 _tbExportFile.Text = fileDialog.FileName;
+            }
         }
 
         /// <summary>
