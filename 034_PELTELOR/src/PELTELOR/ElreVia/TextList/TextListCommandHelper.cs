@@ -228,6 +228,7 @@ namespace PELTELOR.ElreVia.TextList
 						file.Close();
 					}
 				}
+				saveFileDialog.Dispose();
 			}
 			else
 			{
