@@ -679,7 +679,7 @@ namespace PELTELOR.ElreVia.TextList
 				List<string> fileLanguages = null;
 				if (streamReader != null)
 				{
-					sHeaderLine = streamReader.ReadLine();
+					sHeaderLine = streamReader.ReadLine() ?? string.Empty;
 					headerColumns = sHeaderLine.Split(sep);
 					// A header without tabs that starts with "TextList" uses another separator.
 					// "TextList" has 8 characters, so index 8 is the separator:
@@ -908,7 +908,7 @@ namespace PELTELOR.ElreVia.TextList
                         }
                         else
                         {
-                            writeText = string.Format(string.Format("{0}\t", language));
+                            writeText = string.Format("{0}\t", language);
                         }
 
                         streamWriter.Write(writeText);
@@ -1014,7 +1014,7 @@ namespace PELTELOR.ElreVia.TextList
 				if(streamReader == null)
 					return;
 					
-				string sReadLine=streamReader.ReadLine();
+				string sReadLine=streamReader.ReadLine() ?? string.Empty;
 
 				string[] array = sReadLine.Split(sep);
 
@@ -1169,8 +1169,9 @@ namespace PELTELOR.ElreVia.TextList
 						// the object itself below.
 						_bIgnoreSave = true;
 
-						FileStream fs = new FileStream(fileName, FileMode.Open, FileAccess.Read);
-						StreamReader data = new StreamReader(fs, System.Text.Encoding.Default);
+						using (FileStream fs = new FileStream(fileName, FileMode.Open, FileAccess.Read))
+						using (StreamReader data = new StreamReader(fs, System.Text.Encoding.Default))
+						{
 					
 						// read from declaration string
 						string text = data.ReadToEnd();
@@ -1178,6 +1179,7 @@ namespace PELTELOR.ElreVia.TextList
 
 						data.Close();
 						fs.Close();
+						}
 
 						LoadTextList(true);
 
@@ -1542,6 +1544,7 @@ namespace PELTELOR.ElreVia.TextList
 							string defaultText = (string)textList[i+1];
 							
 							ArrayList languageTexts = (ArrayList)textList[i+2];
+							ITextListRow oldRow = (ITextListRow)rowData.Clone();
 
 							if(!rowData.ID.Equals(id))
 							{
@@ -1559,6 +1562,7 @@ namespace PELTELOR.ElreVia.TextList
 							{
 								rowLanguageTexts[save] = languageTexts[save];
 							}
+							this.PerformTextListAction(oldRow, (ITextListRow)rowData.Clone(), row, TextListActionTypes.ChangeTestListRowAction);
 						}
 
 						LoadTextList(true);
