@@ -437,6 +437,7 @@ namespace PELTELOR.ElreVia.TextList
                         {
                             bFound = true;
                             dictLanguage2IndexMapping.Add(language, iLng);
+                            break;
                         }
                     }
                     if (!bFound)
