@@ -72,9 +72,10 @@ namespace PELTELOR.ElreVia.TextList
 			{
 				IMetaObjectStub mosParent;
 
-				// Only the direct parent is examined. An object nested deeper below an application
-				// leaves _appGuid empty.
+				// The parents are walked upwards until an application or the top level is reached.
 				mosParent = SystemInstances.ObjectMgr.GetMetaObjectStub(_iSearchingProjectHandle, _mosSearchingObject.ParentObjectGuid);
+				while (!typeof(IApplicationObject).IsAssignableFrom(mosParent.ObjectType) && mosParent.ParentObjectGuid != Guid.Empty)
+					mosParent = SystemInstances.ObjectMgr.GetMetaObjectStub(_iSearchingProjectHandle, mosParent.ParentObjectGuid);
 
 				// check if parent is an applicationObject
                 if (typeof(IApplicationObject).IsAssignableFrom(mosParent.ObjectType))
@@ -177,11 +178,10 @@ namespace PELTELOR.ElreVia.TextList
                 if(typeof(IGlobalTextListObject).IsAssignableFrom(mos.ObjectType))
                 {
                     // With pool objects disabled, only lists directly under _appGuid are
-                    // collected. With no application GUID the result is empty, which leads to a
-                    // new list being created.
+                    // collected. With no application GUID the top-level lists are collected.
                     if (Utilities.NoPoolObjects)
                     {
-                        if (_appGuid != Guid.Empty && mos.ParentObjectGuid == _appGuid)
+                        if (mos.ParentObjectGuid == _appGuid)
                         {
                             guids.Add(mos);
                         }
