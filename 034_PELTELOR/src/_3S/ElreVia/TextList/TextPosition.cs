@@ -61,8 +61,8 @@ namespace PELTELOR.ElreVia.TextList
 		{
 			// Row is held in bits 16 to 31 of PositionId and Column in bits 0 to 15. Example:
 			// PositionId 0x00030005 gives Row 3 and Column 5.
-			get { return (int)(_lPositionId & ROWMASK) >> 16; }
-			set { _lPositionId |= (value & (ROWMASK >> 16)) << 16; }
+			get { return (int)((_lPositionId & ROWMASK) >> 16); }
+			set { _lPositionId = (_lPositionId & ~ROWMASK) | ((value & (ROWMASK >> 16)) << 16); }
 		}
 
 		/// <summary>
@@ -71,7 +71,7 @@ namespace PELTELOR.ElreVia.TextList
 		public int Column
 		{
 			get { return (int)(_lPositionId & COLUMNMASK); }
-			set { _lPositionId |= (int)(value & COLUMNMASK); }
+			set { _lPositionId = (_lPositionId & ~COLUMNMASK) | (int)(value & COLUMNMASK); }
 		}
 
 	}
