@@ -117,8 +117,9 @@ namespace PELTELOR.ElreVia.BuildCommands
             // skips the plain build.
             if (project != null && appGuid != Guid.Empty)
             {
-                // Any exception in the lookup or the wrapper call is swallowed and falls through
-                // to the plain build below.
+                // Any exception in the lookup is swallowed and falls through to the plain build
+                // below; an exception from the wrapper call is passed on.
+                bool wrapperCalled = false;
                 try
                 {
                     IMetaObject metaObj = SystemInstances.ObjectMgr.GetObjectToRead(project.Handle, appGuid);
@@ -127,12 +128,19 @@ namespace PELTELOR.ElreVia.BuildCommands
                         IApplicationObjectWrapBuildCommand wrapBuildCommand = metaObj.Object as IApplicationObjectWrapBuildCommand;
                         if (wrapBuildCommand != null)
                         {
+                            wrapperCalled = true;
                             wrapBuildCommand.BuildActiveApplication(appGuid, BuildCommandHelper.Build);
                             return;
                         }
                     }
                 }
-                catch { }
+                catch
+                {
+                    if (wrapperCalled)
+                    {
+                        throw;
+                    }
+                }
             }
             // Also reached when there is no primary project or the GUID is empty.
             BuildCommandHelper.Build(appGuid);
