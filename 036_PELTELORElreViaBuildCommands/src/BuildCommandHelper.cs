@@ -193,7 +193,7 @@ namespace PELTELOR.ElreVia.BuildCommands
 			}
 
 			string stFileName = string.Empty;
-			StreamWriter sw;
+			StreamWriter sw = null;
 			HexFile hf;
 			try
 			{
@@ -217,6 +217,10 @@ namespace PELTELOR.ElreVia.BuildCommands
 			{
 				// Any exception ends here and is reported as the same error, including a missing
 				// primary project or an unwritable path.
+				if(sw != null)
+				{
+					try { sw.Close(); } catch { }
+				}
 				stMessage = SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "HexFileNotGenerated");
 				BuildCommandHelper.AddMessage(GUID_BUILDMESSAGECATEGORY, new BuildMessage(stMessage, Severity.Error));
 				return;
