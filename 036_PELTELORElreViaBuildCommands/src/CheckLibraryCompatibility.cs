@@ -137,12 +137,16 @@ namespace PELTELOR.ElreVia.BuildCommands
                 throw new BatchTooManyArgumentsException(BATCH_COMMAND, arguments.Length, 0);
             }
 
-            // Debug.Assert is dropped in release builds. Execution relies on Enabled having found
-            // a library, otherwise lib.Version throws.
+            // Debug.Assert is dropped in release builds. Without a matching library, execution
+            // ends early.
             Debug.Assert(this.LMM20 != null);
                
             IManagedLibrary lib = this.GetLastLibrary();
             Debug.Assert(lib != null);
+            if (lib == null)
+            {
+                return;
+            }
                                                                                                                     
             string stCurrentProjTitle, stCurrentProjCompany;
             System.Version currentProjVersion;
