@@ -89,7 +89,7 @@ namespace PELTELOR.ElreVia.BuildCommands
             // One argument at most; with none, the active application is built.
             if (arguments.Length > 1)
             {
-                throw new BatchTooManyArgumentsException(BATCH_COMMAND, arguments.Length, 0);
+                throw new BatchTooManyArgumentsException(BATCH_COMMAND, arguments.Length, 1);
             }
 
             Guid appGuid;

@@ -137,7 +137,7 @@ namespace PELTELOR.ElreVia.BuildCommands
             // argument is ignored.
             if (arguments.Length > 1)
             {
-                throw new BatchTooManyArgumentsException(BATCH_COMMAND, arguments.Length, 0);
+                throw new BatchTooManyArgumentsException(BATCH_COMMAND, arguments.Length, 1);
             }
 
             // A ".library" project (extension compared case-insensitively) with no active

@@ -82,7 +82,7 @@ namespace PELTELOR.ElreVia.BuildCommands
             // with "--applicationGuid=".
             if (arguments.Length > 1)
             {
-                throw new BatchTooManyArgumentsException(BATCH_COMMAND, arguments.Length, 0);
+                throw new BatchTooManyArgumentsException(BATCH_COMMAND, arguments.Length, 1);
             }
 
             Guid appGuid;

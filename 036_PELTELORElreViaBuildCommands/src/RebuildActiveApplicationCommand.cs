@@ -85,7 +85,7 @@ namespace PELTELOR.ElreVia.BuildCommands
             // throws BatchWrongArgumentTypeException.
             if (arguments.Length > 1)
             {
-                throw new BatchTooManyArgumentsException(BATCH_COMMAND, arguments.Length, 0);
+                throw new BatchTooManyArgumentsException(BATCH_COMMAND, arguments.Length, 1);
             }
 
             Guid appGuid;
