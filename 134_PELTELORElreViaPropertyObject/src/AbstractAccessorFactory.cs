@@ -174,7 +174,7 @@ namespace PELTELOR.ElreVia.PropertyObject
 			// At least two entries are required, although only slot 2 is read below. Fewer entries
 			// throw.
 			if (stsArguments.Length < 2)
-				throw new ArgumentNullException("too few arguments passed", "stsArguments");
+				throw new ArgumentException("too few arguments passed", "stsArguments");
 			// Any control other than a PropertyWizardPage throws InvalidCastException here.
 			PropertyWizardPage pageTyped = (PropertyWizardPage)wizardPage;
 

@@ -206,7 +206,7 @@ namespace PELTELOR.ElreVia.MethodObject
             }
             if (stsArguments.Length < 2)
             {
-                throw new ArgumentNullException("too few arguments passed", "stsArguments");
+                throw new ArgumentException("too few arguments passed", "stsArguments");
             }
 
             MethodWizardPage page = (MethodWizardPage)wizardPage;
