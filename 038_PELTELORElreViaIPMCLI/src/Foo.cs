@@ -568,16 +568,18 @@ namespace PELTELOR.ElreVia.IPMCLI
             bool bResult = true;
             // The reader throws for a missing file, and File has no catch, so that exception
             // leaves InnerMain. Each line, empty ones included, goes to Install unchanged.
-            StreamReader inputReader = new StreamReader(stValue);
-            string stInstallPath = inputReader.ReadLine();
-            while (stInstallPath != null)
+            using (StreamReader inputReader = new StreamReader(stValue))
             {
-                Console.WriteLine();
-                Console.WriteLine("{0}...", stInstallPath);
-                // Install is called before the && so every line is attempted. With bResult first,
-                // the first failure would short-circuit and skip all later installs.
-                bResult = (Install(stInstallPath, false) == 0) && bResult;
-                stInstallPath = inputReader.ReadLine();
+                string stInstallPath = inputReader.ReadLine();
+                while (stInstallPath != null)
+                {
+                    Console.WriteLine();
+                    Console.WriteLine("{0}...", stInstallPath);
+                    // Install is called before the && so every line is attempted. With bResult first,
+                    // the first failure would short-circuit and skip all later installs.
+                    bResult = (Install(stInstallPath, false) == 0) && bResult;
+                    stInstallPath = inputReader.ReadLine();
+                }
             }
 
             // Any failing line makes the result 1, whether Install returned 1 or 2.
