@@ -100,6 +100,11 @@ namespace PELTELOR.ElreVia.ScriptDriverProjects
         /// </summary>
         public bool Equals(ScriptEngine.IExtendedObject<ScriptEngine.BasicFunctionality.IScriptPermissionTypes> other)
         {
+            if (other == null)
+            {
+                return false;
+            }
+
             return Equals(other.BaseObject as ScriptPermissionTypes);
         }
 
