@@ -757,6 +757,11 @@ namespace PELTELOR.ElreVia.ScriptDriverProjects
 				{
 					if (mo.ProjectInfo.ContainsValue(key))
 					{
+						if (key == PROPERTY_LIBRARYCATEGORIES || key == PROPERTY_LIBRARYCATEGORYIDS)
+						{
+							object value = null;
+							Verify(key, ref value, mo.ProjectInfo);
+						}
 						mo.ProjectInfo.RemoveValue(key);
 						mo.Commit();
 						return true;
@@ -872,7 +877,7 @@ namespace PELTELOR.ElreVia.ScriptDriverProjects
 			public bool Contains(KeyValuePair<string, object> item)
 			{
 				var ro = _scriptProjectInfo.GetReadable();
-				return ro.ContainsValue(item.Key) && item.Value == ConvertOutValue(item.Key, ro.GetValue(item.Key));
+				return ro.ContainsValue(item.Key) && object.Equals(item.Value, ConvertOutValue(item.Key, ro.GetValue(item.Key)));
 			}
 
 			private IEnumerable<KeyValuePair<string, object>> CreateKVPList()
@@ -906,7 +911,7 @@ namespace PELTELOR.ElreVia.ScriptDriverProjects
 			{
 				using (var mo = _scriptProjectInfo.GetModifyable())
 				{
-					if (mo.ProjectInfo.ContainsValue(item.Key) && item.Value == ConvertOutValue(item.Key, mo.ProjectInfo.GetValue(item.Key)))
+					if (mo.ProjectInfo.ContainsValue(item.Key) && object.Equals(item.Value, ConvertOutValue(item.Key, mo.ProjectInfo.GetValue(item.Key))))
 					{
 						object value = null;
 						// This runs the same checks as assigning null. Removing a firm code while

@@ -236,6 +236,22 @@ namespace Program.Tests
             Assert.Equal(new[] { "closed" }, texts.ToArray());
         }
 
+        /// <summary>The project information's values hold a pair of a version value: Contains finds it and Remove removes
+        /// it (the version read back was another object than the one given, so both answered False).</summary>
+        [Fact]
+        public void APairOfTheProjectInformationWithAVersionValueIsFoundAndRemoved()
+        {
+            List<string> texts = RunInProcess(
+                "import System\nfrom System.Collections.Generic import KeyValuePair\n" +
+                "values = projects.create(folder + '/V.project', True).get_project_info().values\n" +
+                "values['Release'] = System.Version('1.2.3.4')\n" +
+                "pair = KeyValuePair[str, object]('Release', System.Version('1.2.3.4'))\n" +
+                "print(values.Contains(pair))\nprint(values.Remove(pair))\nprint('Release' in values)\n" +
+                "projects.primary.close()\n");
+
+            Assert.Equal(new[] { "True", "True", "False" }, texts.ToArray());
+        }
+
         [Fact]
         public void ImportXmlOfADutIntoAFolderBelowTheApplicationAddsItInTheFolder()
         {
