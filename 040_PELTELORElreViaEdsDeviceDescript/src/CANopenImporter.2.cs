@@ -227,7 +227,7 @@ namespace PELTELOR.ElreVia.EdsDeviceDescriptionConverter
             builderComponent = builderStructSDO.AddComponent(CANOpenConstants.CAN_PARAMETER_SDO_INDEX, stValue, null, builderStringRef);
 
             stValue = "std:USINT";
-            builderStringRef = _builder.AddStringRef(null, CANOpenConstants.CAN_PARAMETER_PDO_SUBINDEX, CANOpenConstants.CAN_PARAMETER_PDO_SUBINDEX);
+            builderStringRef = _builder.AddStringRef(null, CANOpenConstants.CAN_PARAMETER_SDO_SUBINDEX, CANOpenConstants.CAN_PARAMETER_SDO_SUBINDEX);
             builderComponent = builderStructSDO.AddComponent(CANOpenConstants.CAN_PARAMETER_SDO_SUBINDEX, stValue, null, builderStringRef);
 
             stValue = "std:UDINT";
@@ -2110,8 +2110,15 @@ namespace PELTELOR.ElreVia.EdsDeviceDescriptionConverter
                                                 bSigned = true;
                                                 uint uiVal = 0;
                                                 int iVal = 0;
-                                                int.TryParse(stValue_COBIDTmp, out iVal);
-                                                uiVal = (uint)iVal;
+                                                if (stValue_COBIDTmp.StartsWith("16#", StringComparison.Ordinal))
+                                                {
+                                                    uint.TryParse(stValue_COBIDTmp.Substring(3), NumberStyles.AllowHexSpecifier, null, out uiVal);
+                                                }
+                                                else
+                                                {
+                                                    int.TryParse(stValue_COBIDTmp, out iVal);
+                                                    uiVal = (uint)iVal;
+                                                }
                                                 stValue_COBIDTmp = uiVal.ToString();
                                             }
                                             builderValueType.AddElementValue(CANOpenConstants.CAN_PARAMETER_SDO_VALUE, stValue_COBIDTmp);

@@ -134,6 +134,25 @@ namespace Program.Tests
                 m => m.Severity == DeviceDescriptionMessageSeverity.Warning && m.Message == "The EDS file has no vendor number.");
         }
 
+        /// <summary>A DCF's start-up SDO of a signed type whose value is in hex (ParameterValue=0x10 of an INTEGER16) is
+        /// sent with that value, 16 (the hex text, already in IEC form 16#10, failed the decimal parse: 0).</summary>
+        [Fact]
+        public void DcfValueOfASignedObjectInHexIsTheStartupSdosValue()
+        {
+            string stPath = Eds("Part040Node.eds", null);
+            File.AppendAllText(stPath, "\n[2200]\nParameterName=Offset\nObjectType=0x7\nDataType=0x0003\nAccessType=rw\nDefaultValue=0\nParameterValue=0x10\nPDOMapping=0\n\n[DeviceComissioning]\nNodeId=2\nNodeName=Node\n");
+            bool bImported;
+            IDeviceDescriptionConverter3 converter = Import(stPath, out bImported);
+            XmlDocument doc = new XmlDocument();
+            using (MemoryStream stream = new MemoryStream())
+            {
+                converter.GetDeviceDescription(0, stream);
+                stream.Position = 0;
+                doc.Load(stream);
+            }
+            Assert.Equal("16", doc.SelectSingleNode("//Parameter[Name='Offset']/Default/Element[@name='Value']").InnerText);
+        }
+
         [Fact]
         public void FileThatIsNoEdsGivesNoEDSFile()
         {
