@@ -265,6 +265,7 @@ namespace PELTELOR.ElreVia.EdsDeviceDescriptionConverter
                         // Only ETHERNETIP and DEVICENET files produce a device; any other detected
                         // type ends the import with false.
                         CurrentEDSType = EDSType.UNKNOWN;
+                        _builder = null;
                         return false;
                     }
                 return true;
@@ -806,7 +807,7 @@ namespace PELTELOR.ElreVia.EdsDeviceDescriptionConverter
                 valuetype = _builder.CreateValueType(PREFIX_STD_STRING);
                 // The vendor name is wrapped in single quotes so the default becomes a STRING
                 // literal.
-                valuetype.SetDefaultValue("'" + dev.stVendName.ToString() + "'");
+                valuetype.SetDefaultValue("'" + dev.stVendName.ToString().Replace("$", "$$").Replace("'", "$'") + "'");
                 diag = (IBuilderParameter2)deviceParameters.AddParameter(518, PREFIX_STD_STRING, strVendorName, valuetype);
                 diag.SetAttributeOfflineAccess(AccessRight.ReadWrite);
                 diag.SetAttributeDownload(true);
@@ -971,19 +972,19 @@ namespace PELTELOR.ElreVia.EdsDeviceDescriptionConverter
             t_CIPConnection.AddComponent("ConnectionFlags", PREFIX_STD_WORD, gtVal, strConnection_1);
             //--Connection Path Size
             strConnection_1 = _builder.AddStringRef("en-en", ETHERNETIP_PREFX_PARAMETER_CONNECTIONPATHSIZE, ETHERNETIP_NAME_CONNECTIONPATHSIZE);
-            gtVal = _builder.CreateValueType(PREFIX_STD_DWORD);
+            gtVal = _builder.CreateValueType(PREFIX_STD_WORD);
             gtVal.SetDefaultValue("0");
             t_CIPConnection.AddComponent("ConnectionPathSize", PREFIX_STD_WORD, gtVal, strConnection_1);
 
             //--Config1 Size
             strConnection_1 = _builder.AddStringRef("en-en", ETHERNETIP_PREFX_PARAMETER_CONFIG1SIZE, ETHERNETIP_NAME_CONFIG1SIZE);
-            gtVal = _builder.CreateValueType(PREFIX_STD_DWORD);
+            gtVal = _builder.CreateValueType(PREFIX_STD_WORD);
             gtVal.SetDefaultValue("0");
             t_CIPConnection.AddComponent("Config1Size", PREFIX_STD_WORD, gtVal, strConnection_1);
 
             //--Config2 Size
             strConnection_1 = _builder.AddStringRef("en-en", ETHERNETIP_PREFX_PARAMETER_CONFIG2SIZE, ETHERNETIP_NAME_CONFIG2SIZE);
-            gtVal = _builder.CreateValueType(PREFIX_STD_DWORD);
+            gtVal = _builder.CreateValueType(PREFIX_STD_WORD);
             gtVal.SetDefaultValue("0");
             t_CIPConnection.AddComponent("Config2Size", PREFIX_STD_WORD, gtVal, strConnection_1);
         }
