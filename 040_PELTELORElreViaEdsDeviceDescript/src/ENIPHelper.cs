@@ -67,7 +67,8 @@ namespace PELTELOR.ElreVia.EdsDeviceDescriptionConverter
                         if (pos != -1)
                         {
                             int pos2 = line.IndexOf(';');
-                            if (pos2 != -1)
+                            int pos3 = line.IndexOf('$');
+                            if (pos2 != -1 && (pos3 == -1 || pos2 < pos3))
                             {
                                 string stValue = line.Substring(pos + 1, pos2 - pos - 1);
                                 iniSec.AddSectionEntry(line.Substring(0, pos), stValue);
