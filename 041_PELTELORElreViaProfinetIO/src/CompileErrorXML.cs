@@ -50,7 +50,7 @@ namespace PELTELOR.ElreVia.ProfinetIO
             {
                 string error;
                 error = string.Format("{{messageguid '{0}'}}\n", compileError.objectGuid);
-                error += "{error '"+compileError.errorMessage+"' show_compile}\n\r";
+                error += "{error '"+compileError.errorMessage.Replace("'", "\"")+"' show_compile}\n\r";
 
                 sbBody.Append(error);
             }

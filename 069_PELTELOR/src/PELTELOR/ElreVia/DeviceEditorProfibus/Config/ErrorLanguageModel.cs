@@ -25,7 +25,7 @@ namespace PELTELOR.ElreVia.DeviceEditorProfibus.Config
             foreach (CompileError myError in compileErrors)
             {
                 myBuilder.AppendFormat("{{messageguid '{0}'}}\n", myError.objectGuid);
-                myBuilder.Append("{error '" + myError.errorMessage + "' show_compile}\n\r");
+                myBuilder.Append("{error '" + myError.errorMessage.Replace("'", "\"") + "' show_compile}\n\r");
             }
             detail = myBuilder.ToString();
 
