@@ -37,6 +37,7 @@ namespace PELTELOR.ElreVia.ProfinetIO
 				}
 				catch
 				{
+					return new byte[0];
 				}
 				return bStationNr;
 			}
@@ -62,6 +63,7 @@ namespace PELTELOR.ElreVia.ProfinetIO
 					}
 					catch
 					{
+						return new byte[0];
 					}
 				}
 			}
