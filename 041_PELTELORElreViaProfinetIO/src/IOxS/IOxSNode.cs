@@ -202,15 +202,14 @@ namespace PELTELOR.ElreVia.ProfinetIO.IOxS
         /// <param name="value">New display value.</param>
         public override void SetValue(int nColumnIndex, object value)
         {
-			// The cast runs before the switch, so value must be a bool for every column, including
-			// 1 to 3, or it throws InvalidCastException.
-			bool bActive = (bool)value;
+			// Only column 0 casts value to bool. Columns 1 to 3 open the mapping editor and ignore
+			// value.
             switch(nColumnIndex)
             {
 				case 0:
 					// Active is not changed here. The controller gets the requested state and
 					// applies it.
-					controller.UpdateIOXS(this, bActive);
+					controller.UpdateIOXS(this, (bool)value);
 					break;
                 case 1:
                 case 2:
