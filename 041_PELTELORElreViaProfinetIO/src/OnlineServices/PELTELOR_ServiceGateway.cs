@@ -615,7 +615,10 @@ namespace PELTELOR.ElreVia.ProfinetIO.OnlineServices
 						if (conn.ModuleType == rootDevice.DeviceIdentification.Type)
 						{
 							if (oIModEditorHelper.ObjectGuid == ((IObject)rootDevice).MetaObject.ObjectGuid)
+							{
+								((IDisposable)oIModEditorHelper).Dispose();
 								return moduleInstance;
+							}
 							moduleInstance++;
 						}
 						((IDisposable)oIModEditorHelper).Dispose();
