@@ -221,7 +221,7 @@ namespace PELTELOR.ElreVia.ProfinetIO.OnlineStatus
         /// <param name="e">monitoring event arguments.</param>
 		private void StartMonitoring(object sender, EventArgs e)
 		{
-			LoadDiagButton.Enabled = true;
+			LoadDiagButton.Enabled = module != null;
 			// Clears any alarms left from an earlier monitoring session.
 			diagModel.ClearRootNodes();
 
@@ -362,12 +362,14 @@ namespace PELTELOR.ElreVia.ProfinetIO.OnlineStatus
                             if (!_service.SendGetDiagService(getDiagCommand, GetDiagServiceFinished))
                             {
                                 _service.CloseService();
+                                if (allModuleAlarms) processedAlarms.Clear(); else processedAlarms.Remove(alarmModel);
                             }
                         }
                     }
                     catch
                     {
                         _service.CloseService();
+                        if (allModuleAlarms) processedAlarms.Clear(); else processedAlarms.Remove(alarmModel);
                     }
                 }
             }
@@ -565,7 +567,7 @@ namespace PELTELOR.ElreVia.ProfinetIO.OnlineStatus
             {
                 foreach (AlarmModel alarmModel in alarmModels)
                 {
-                    if (alarmModel.Submodule.subslotNumber == ackDiagCommand.Subslot)
+                    if (alarmModel.Submodule.subslotNumber == ackDiagCommand.Subslot && alarmModel.Alarms != null)
                     {
                         alarmModel.Alarms.Clear();
                     }
