@@ -95,6 +95,10 @@ namespace PELTELOR.ElreVia.ProfinetIO
 					_hiddenParams.Add(param.ParamID);
 				}
 			}
+			else
+			{
+				_hiddenParams = null;
+			}
 		}
 
 		/// <summary>
