@@ -153,7 +153,8 @@ namespace PELTELOR.ElreVia.ProfinetIO.RecordDataEditor
 							{
                             	UsrPrmGroupNode recordDataNode = this.CreateRecordDataNode(gsd, recordData, gsdRecordData);
 							
-								this.userPrmGroupNodes.Add(recordDataNode);
+								if (recordDataNode != null)
+									this.userPrmGroupNodes.Add(recordDataNode);
 							}
                         }
                     }
@@ -191,13 +192,17 @@ namespace PELTELOR.ElreVia.ProfinetIO.RecordDataEditor
 					}
 				);
 
+				if (recordData == null)
+					continue;
+
 				dataLength += gsdRecordData.length;
 				
 				if (!recordData.isMappedLogical)
 				{
 					UsrPrmGroupNode recordDataNode = this.CreateRecordDataNode(gsd, recordData, gsdRecordData);
 				
-					this.userPrmGroupNodes.Add(recordDataNode);
+					if (recordDataNode != null)
+						this.userPrmGroupNodes.Add(recordDataNode);
 				}
 			}
 			
