@@ -31,14 +31,14 @@ namespace PELTELOR.ElreVia.ProfinetIO.RecordDataEditor
 
 			this.identNr = Primitives.ReadIdentNr(virtualSubmodule.SubmoduleIdentNumber);
 
-			if (virtualSubmodule.IOData.Input != null && virtualSubmodule.IOData.Input.DataItem != null)
+			if (virtualSubmodule.IOData != null && virtualSubmodule.IOData.Input != null && virtualSubmodule.IOData.Input.DataItem != null)
 			{
 				// Bit 0x01 marks input data and bit 0x02 marks output data. A submodule with both
 				// gets 0x03.
 				submoduleprop |= (0x01);
 			}
 			
-			if (virtualSubmodule.IOData.Output != null && virtualSubmodule.IOData.Output.DataItem != null)
+			if (virtualSubmodule.IOData != null && virtualSubmodule.IOData.Output != null && virtualSubmodule.IOData.Output.DataItem != null)
 			{
 				submoduleprop |= (0x02);
 			}
