@@ -519,6 +519,7 @@ namespace PELTELOR.ElreVia.ProfinetIO.RecordDataEditor
                 if (!bRes)
                 {
                     SystemInstances.Engine.MessageService.Error("Failed sending request !");             
+                    this.ContinueProcessing();
                 }
             }
             else
