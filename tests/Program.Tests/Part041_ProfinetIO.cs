@@ -34,6 +34,7 @@ namespace Program.Tests
         private static readonly Guid GUID_PNIOSCANFACTORY = new Guid("{3ABF5ACD-9882-4453-8DB0-DF53866F9F8D}");
         private const long ScanStationNameId = 10;
         private const long ScanIPId = 12;
+        private const long ScanSubnetMaskId = 13;
         private const long StationNameId = 0x50003;
         private const long IPAddressId = 0x50001;
 
@@ -334,6 +335,16 @@ namespace Program.Tests
             DeviceScanAdditionalParameters stationName = new DeviceScanAdditionalParameters { lParameterID = ScanStationNameId, nIndex = 0 };
 
             Assert.Equal(bRefused, factory.CheckInput(stationName, stName));
+        }
+
+        [Fact]
+        public void ScanListRefusesASubnetMaskThatIsNoAddress()
+        {
+            IDeviceScannerFactory factory = (IDeviceScannerFactory)ComponentManager.Singleton.CreateInstance(GUID_PNIOSCANFACTORY);
+            DeviceScanAdditionalParameters mask = new DeviceScanAdditionalParameters { lParameterID = ScanSubnetMaskId, nIndex = 4 };
+
+            Assert.True(factory.CheckInput(mask, "255.255.0"));
+            Assert.False(factory.CheckInput(mask, "255.255.255.0"));
         }
     }
 }

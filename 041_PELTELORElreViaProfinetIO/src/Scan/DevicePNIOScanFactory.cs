@@ -426,6 +426,7 @@ namespace PELTELOR.ElreVia.ProfinetIO.Scan
                     break;
                 case 2:
                 case 3:
+                case 4:
                     if (!CheckIPAddress(stData))
                     {
                         bReturn = true;
