@@ -409,16 +409,17 @@ namespace PELTELOR.ElreVia.ProfinetIO.Scan
 						}
 						// Only the first selected device is read. Every branch leaves the loop
 						// after one attempt.
-						break;
+						return;
 					}
 					else
 					{
 						SystemInstances.Engine.MessageService.Error(Strings.ScanValidIPRequired);
 						UnlockControls();
-						break;
+						return;
 					}
 				}
 			}
+			UnlockControls();
 		}
 
         public void GetIMDataFinished(RecordDataReadCommand cmd, PNScanInfo scanInfo)
@@ -961,19 +962,28 @@ namespace PELTELOR.ElreVia.ProfinetIO.Scan
                         cmd.Mac = selectedSlave.Mac;
 
                         // When sending succeeds, ResetFactorySettingsServiceFinished closes the
-                        // service and unlocks. Only a failed send or an exception does that here.
+                        // service and unlocks. Otherwise the unlock is done here.
                         if (!_service.SendResetFactorySettingsService(cmd, new AsyncCallback(ResetFactorySettingsServiceFinished)))
                         {
                             _service.CloseService();
                             UnlockControls();
                         }
                     }
+                    else
+                    {
+                        UnlockControls();
+                    }
                 }
-                catch
+                catch (Exception ex)
                 {
                     _service.CloseService();
                     UnlockControls();
+                    SystemInstances.Engine.MessageService.Error(ex.Message);
                 }
+            }
+            else
+            {
+                UnlockControls();
             }
 		}
 
@@ -1110,6 +1120,10 @@ namespace PELTELOR.ElreVia.ProfinetIO.Scan
 				// and method.
 				dialogModel.ScannedDevicesChanged -= new ScanViewEventHandler(ScannedDevicesChanged);
 				dialogModel.SelectedScannedDevicesChanged -= new ScanViewEventHandler(SelectedScannedDevicesChanged);
+				if (dialogModel is IScanViewModel2)
+				{
+					((IScanViewModel2)dialogModel).SelectedConfiguredDeviceChanged -= new ScanViewEventHandler(SelectedConfiguredDeviceChanged);
+				}
             }
             if (this.dialogService is IScanDialogService2)
             {
