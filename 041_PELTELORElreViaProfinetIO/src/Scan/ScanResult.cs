@@ -135,8 +135,11 @@ namespace PELTELOR.ElreVia.ProfinetIO.Scan
 					List<IDeviceDescription> slaveDevdesc = new List<IDeviceDescription>();
 					slaveDevdesc.Add(device.Devdesc);
 					ScanItemRef slaveRef = ScanItemRef.GetFromScannerDevice(item);
-					string slaveRefString = slaveRef.CreateID();
-					devdescs[slaveRefString] = slaveDevdesc;
+					if (slaveRef != null)
+					{
+						string slaveRefString = slaveRef.CreateID();
+						devdescs[slaveRefString] = slaveDevdesc;
+					}
 					if (device.IdentData != null)
 					{
 						Dictionary<uint, List<IDeviceDescription>> moduleDevdescs = FindModuleDevdescsByIdentNr(device.Devdesc);
