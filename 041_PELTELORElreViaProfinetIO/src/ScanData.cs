@@ -216,7 +216,7 @@ namespace PELTELOR.ElreVia.ProfinetIO
 				   }
 				}
 				IList<IConnector> mast = deviceinfo.FindConnectors(82, ConnectorRole.Child);
-				if (connectors.Count > 0)
+				if (mast.Count > 0)
 				{
 				    return true;
 				}
