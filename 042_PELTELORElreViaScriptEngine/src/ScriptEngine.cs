@@ -242,6 +242,7 @@ namespace PELTELOR.ElreVia.ScriptEngine
             // initialization instead of calling this directly.
             if (!ComponentManager.Singleton.InstanceFactory.IsSystemInstanceAvailable(typeof(IEngine).FullName))
                 throw new InvalidOperationException("IEngine not yet available!");
+            s_bInitialized = true;
 
             // Both branches read the same switch and option. IEngine9 offers a command-line
             // manager, and other engines fall back to parsing the process command line with
@@ -403,7 +404,7 @@ namespace PELTELOR.ElreVia.ScriptEngine
 
                             if (bInSeparator)
                                 currentArg.Append(' ');
-                            else
+                            else if (currentArg.Length > 0)
                             {
                                 args.Add(currentArg.ToString());
                                 currentArg.Clear();
@@ -638,9 +639,11 @@ namespace PELTELOR.ElreVia.ScriptEngine
             if (CODECS == null)
                 CODECS = MakeCodecsDict();
 
-            // A name missing from the table makes the indexer throw KeyNotFoundException rather
-            // than return null.
-            return CODECS[stName].GetEncoding();
+            // A name missing from the table raises ArgumentException rather than returning null.
+            EncodingInfo info;
+            if (!CODECS.TryGetValue(stName, out info))
+                throw new ArgumentException("Unknown encoding name: " + stName);
+            return info.GetEncoding();
         }
 
         private static String NormalizeEncodingName(String stName)

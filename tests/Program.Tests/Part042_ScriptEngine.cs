@@ -171,6 +171,17 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void ScriptArgumentsSeparatedBySeveralSpacesAreNoEmptyArguments()
+        {
+            IScriptEngine2 engine = Engine;
+            List<object> args = new List<object>();
+
+            engine.GetType().GetMethod("CommandLinetoArgs", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(engine, new object[] { args, " a  \"b c\"   d" });
+
+            Assert.Equal(new object[] { "a", "b c", "d" }, args.ToArray());
+        }
+
+        [Fact]
         public void ConsoleStartReportsTheScriptErrorWithItsLineAndFails()
         {
             string stScript = Script("x = 1\ny = [1, 2]\nz = y[5]\n");
