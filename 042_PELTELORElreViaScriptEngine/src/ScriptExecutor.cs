@@ -38,7 +38,7 @@ namespace PELTELOR.ElreVia.ScriptEngine
 		/// In CheckPrintStatement, a matching line ahead of any old-style print ends the check
 		/// without a warning.
 		/// </summary>
-		private static Regex MATCH_IMPORT = new Regex(@"^\s+from\s+__future__\s+import\s+print_function", RegexOptions.Multiline | RegexOptions.Compiled);
+		private static Regex MATCH_IMPORT = new Regex(@"^\s*from\s+__future__\s+import\s+print_function", RegexOptions.Multiline | RegexOptions.Compiled);
 
         /// <summary>
         /// "print x" and a bare "print" match. "print(x)" and "print (x)" do not, because the text
