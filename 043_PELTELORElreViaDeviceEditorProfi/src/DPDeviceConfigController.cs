@@ -190,6 +190,8 @@ namespace PELTELOR.ElreVia.DeviceEditorProfibusSlave
         {
             DPDeviceData deviceData = new DPDeviceData(DeviceManager);
             DPDevice device = deviceData.LoadDevice(projectHandle, deviceGuid, true);
+            if (device == null)
+                return new List<CompileError>();
             int inSize = 0;
             int outSize = 0;
             foreach (ModuleConfig module in device.modules)
@@ -286,7 +288,7 @@ namespace PELTELOR.ElreVia.DeviceEditorProfibusSlave
                     SystemInstances.ObjectMgr.SetObject(obj, changed, null);
             }
 
-            return false;
+            return changed;
         }
 
         /// <summary>
