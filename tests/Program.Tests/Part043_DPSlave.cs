@@ -185,5 +185,19 @@ namespace Program.Tests
             Assert.Equal(new long[] { 2000, 2001 }, io.Where(p => p.ChannelType == ChannelType.Output).Select(p => p.Id).ToArray());
             Assert.Empty(Host(modular).Cast<IParameter>().Where(p => p.ChannelType != ChannelType.None));
         }
+
+        /// <summary>The arrows of a size box step through the allowed sizes from the one typed in.</summary>
+        [Fact]
+        public void SizeArrowStepsFromTheSizeTypedIn()
+        {
+            Type type = System.Reflection.Assembly.Load("PELTELOR.ElreVia.DeviceEditorProfibusSlave").GetType("PELTELOR.ElreVia.DeviceEditorProfibusSlave.EditorPages.ExtNumericUpDown", true);
+            using (NumericUpDown sizes = (NumericUpDown)Activator.CreateInstance(type, true))
+            {
+                type.GetMethod("RestrictValues").Invoke(sizes, new object[] { new ushort[] { 8, 16, 32, 64 }, (ushort)8 });
+                sizes.Value = 32;
+                sizes.UpButton();
+                Assert.Equal(64m, sizes.Value);
+            }
+        }
     }
 }

@@ -20,6 +20,8 @@ namespace PELTELOR.ElreVia.DeviceEditorProfibusSlave.EditorPages
 				{
 					if ( !CheckValid( Value ) )
 						Value = (decimal)range[index];
+					else if ( RangeCheck )
+						index = FindIndex( (ushort)Value );
 				};
 		}
 
