@@ -184,6 +184,11 @@ namespace PELTELOR.ElreVia.ScriptDriverSystem
 		/// </summary>
 		public void delay(int nMilliSeconds)
 		{
+			if (nMilliSeconds <= 0)
+			{
+				return;
+			}
+
 			bool bHaveToWait = true;
 			using (var timer = new Timer())
 			{

@@ -88,6 +88,12 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void DelayOfZeroReturnsAtOnce()
+        {
+            Assert.Equal(new[] { "after" }, RunInProcess("system.delay(0)\nprint('after')\n").ToArray());
+        }
+
+        [Fact]
         public void UnknownCommandIsAnErrorTheScriptSees()
         {
             List<string> texts = RunInProcess(
