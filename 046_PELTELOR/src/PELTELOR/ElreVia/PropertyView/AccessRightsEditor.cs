@@ -56,25 +56,26 @@ namespace PELTELOR.ElreVia.PropertyView
                 // unchanged.
                 if (inputDialog.NoUserMgmtConfigured == false)
                 {
-                    AccessRightsDialog dlg = new AccessRightsDialog(arAll, inputDialog.ShowErrorProvider, OptionsHelperAccessRights.UseGroupHierarchy);
-
-                    ITreeTableNode modelNode = view.GetModelNode(AccessRightsNodeData.Node);
-                    if (modelNode == null)
-                        throw new ArgumentException("The node is not associated to a model node.");
-
-                    AccessRightsNodeData.Node.EndEdit(AccessRightsNodeData.ColumnIndex, true);
-
-                    if (dlg.ShowDialog(view) == DialogResult.OK)
+                    using (AccessRightsDialog dlg = new AccessRightsDialog(arAll, inputDialog.ShowErrorProvider, OptionsHelperAccessRights.UseGroupHierarchy))
                     {
-                        // Resetting to default stores an empty list instead of the chosen groups
-                        // and rights.
-                        if (dlg.SetNodeToDefault() == false)
+                        ITreeTableNode modelNode = view.GetModelNode(AccessRightsNodeData.Node);
+                        if (modelNode == null)
+                            throw new ArgumentException("The node is not associated to a model node.");
+
+                        AccessRightsNodeData.Node.EndEdit(AccessRightsNodeData.ColumnIndex, true);
+
+                        if (dlg.ShowDialog(view) == DialogResult.OK)
                         {
-                            modelNode.SetValue(AccessRightsNodeData.ColumnIndex, dlg.GroupsAndRights);
-                        }
-                        else
-                        {
-                            modelNode.SetValue(AccessRightsNodeData.ColumnIndex, new ArrayList());
+                            // Resetting to default stores an empty list instead of the chosen groups
+                            // and rights.
+                            if (dlg.SetNodeToDefault() == false)
+                            {
+                                modelNode.SetValue(AccessRightsNodeData.ColumnIndex, dlg.GroupsAndRights);
+                            }
+                            else
+                            {
+                                modelNode.SetValue(AccessRightsNodeData.ColumnIndex, new ArrayList());
+                            }
                         }
                     }
                 }
