@@ -184,6 +184,19 @@ namespace Program.Tests
             }
         }
 
+        [Fact]
+        public void ARankedAccessRightsEditWithoutAGroupNamedNoneSetsTheRight()
+        {
+            Platform.Start();
+            AccessRightsModel model = new AccessRightsModel();
+            model.Initialize(new System.Collections.ArrayList {
+                new PELTELOR.ElreVia.VisualElem.VisuAccessRightInfo("Admin", 0, PELTELOR.ElreVia.VisualElem.VisuAccessRightType.Invisible),
+                new PELTELOR.ElreVia.VisualElem.VisuAccessRightInfo("Operator", 1, PELTELOR.ElreVia.VisualElem.VisuAccessRightType.Invisible) }, true);
+            model.SetChangedNodeIndex(0);
+            model.GetAllNodes()[0].SetValue(AccessRightsNode.COLIDX_OPERABLE, true);
+            Assert.Equal(PELTELOR.ElreVia.VisualElem.VisuAccessRightType.Operable, model.GetAllNodes()[0].GetNodeAccessRight());
+        }
+
         static GfxCell FindStep(GfxCellCollection cells)
         {
             foreach (GfxCell cell in cells)

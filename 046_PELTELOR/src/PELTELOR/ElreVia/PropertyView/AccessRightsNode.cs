@@ -175,7 +175,7 @@ namespace PELTELOR.ElreVia.PropertyView
 						}
 						// Afterwards the "None" row is raised to at least the last row's right,
 						// unless it is itself the last row.
-						if (noneIndex != (iRightLength - 1))
+						if (noneIndex != -1 && noneIndex != (iRightLength - 1))
 						{
 							if (accessData[noneIndex].GetNodeAccessRight() < accessData[iRightLength - 1].GetNodeAccessRight())
 							{
@@ -212,7 +212,7 @@ namespace PELTELOR.ElreVia.PropertyView
 							}
 						}
 
-						if (noneRight < maxRigthType)
+						if (noneIndex != -1 && noneRight < maxRigthType)
 						{
 							accessData[noneIndex].SetNodeAccessRight(maxRigthType);
 							_model.RaiseColumnsChanged();
