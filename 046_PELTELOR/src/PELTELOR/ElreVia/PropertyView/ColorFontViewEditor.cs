@@ -98,7 +98,8 @@ namespace PELTELOR.ElreVia.PropertyView
 		{
 			Button fontButton = sender as Button;
 
-			FontDialog fontDialog = new FontDialog();
+			using (FontDialog fontDialog = new FontDialog())
+			{
 			fontDialog.ShowColor = true;
 			fontDialog.ShowEffects = true;
 			
@@ -131,6 +132,7 @@ namespace PELTELOR.ElreVia.PropertyView
 					modelNode.SetValue(fontNodeData.ColumnIndex, font);
 				}
 
+			}
 			}
 		}
 		#endregion
@@ -177,6 +179,8 @@ namespace PELTELOR.ElreVia.PropertyView
 					Font originalFont = font.Font;
 					// Parsing errors from the font type converter propagate to the caller.
 					Font convertedFont = (Font)ConvertFromString(textBox.Text, originalFont.GetType());
+					if (convertedFont == null)
+						convertedFont = originalFont;
                     font.Font = new Font(convertedFont.Name, convertedFont.Size * 96 / 72, convertedFont.Style, GraphicsUnit.Pixel);
                     font.FontName = convertedFont.Name;
                     return font;
