@@ -72,6 +72,7 @@ namespace PELTELOR.ElreVia.PropertyView
 			finally
 			{ 
 				g.Clip = g_oldClip;
+				font.Dispose();
 			}
 		}
 
