@@ -197,6 +197,20 @@ namespace Program.Tests
             Assert.Equal(PELTELOR.ElreVia.VisualElem.VisuAccessRightType.Operable, model.GetAllNodes()[0].GetNodeAccessRight());
         }
 
+        [Fact]
+        public void AClearedFontTextKeepsTheFontAndAnEmptyFontListSelectsNone()
+        {
+            Platform.Start();
+            ColorFontView font = new ColorFontView(System.Drawing.Color.Black, new System.Drawing.Font("Arial", 12));
+            using (Panel panel = new Panel())
+            {
+                panel.Controls.Add(new TextBox { Tag = font, Text = string.Empty });
+                Assert.Equal(16f, ((ColorFontView)ColorFontViewEditor.ColorFontEditor.AcceptEdit(null, panel)).Font.Size);
+            }
+            using (FontPicker picker = new FontPicker(new PELTELOR.ElreVia.VisualElem.INamedFontDescription[0]))
+                Assert.Null(picker.ExplicitFontSelection);
+        }
+
         static GfxCell FindStep(GfxCellCollection cells)
         {
             foreach (GfxCell cell in cells)

@@ -46,9 +46,9 @@ namespace PELTELOR.ElreVia.PropertyView {
 				foreach (IFontItem itm in availableFonts) {
 					this._comboBox.Items.Add(itm);
 				}
-				// A non-null sequence should hold at least one item, since the first item is
-				// selected after filling.
-				this._comboBox.SelectedIndex = 0;
+				// The first item, if any, is selected after filling.
+				if (this._comboBox.Items.Count > 0)
+					this._comboBox.SelectedIndex = 0;
 			}
 		}
 
@@ -59,7 +59,7 @@ namespace PELTELOR.ElreVia.PropertyView {
 		/// <remarks>If <paramref name="availableFonts"/> is <c>null</c>, no
 		/// standard fonts are available and all font selections are explicit.</remarks>
 		public void Initialize(IEnumerable<INamedFontDescription> availableFonts) {
-			// Null differs from an empty sequence: it leaves the list empty without selecting
+			// Null, like an empty sequence, leaves the list empty without selecting
 			// anything.
 			if (availableFonts == null) {
 				IEnumerable<IFontItem> items = null;
