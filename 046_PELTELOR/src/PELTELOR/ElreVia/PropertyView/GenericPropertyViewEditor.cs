@@ -115,10 +115,10 @@ namespace PELTELOR.ElreVia.PropertyView
 		}
 
         /// <summary>
-        /// Tries the input with ',' swapped for '.' and then with '.' swapped for ','. Both parses
+        /// Tries the input with ',' swapped for '.' and, if that fails, with '.' swapped for ','. Both parses
         /// use Single.Parse with the current culture. Returns true if either variant parsed, and
-        /// stText holds the last variant that did. Example: for "1,5", step one yields "1.5"; if
-        /// that parses, step two turns it back into "1,5", which is kept if it also parses. Text
+        /// stText holds the variant that did. Example: for "1,5", step one yields "1.5"; if
+        /// that parses, it is kept and step two is skipped. Text
         /// without either separator returns false. Only FormatException is caught, so an
         /// OverflowException from Single.Parse escapes.
         /// </summary>
@@ -139,8 +139,8 @@ namespace PELTELOR.ElreVia.PropertyView
                 {
                 }
             }
-            // Runs on the already rewritten text, so the second step can undo the first.
-            if (stText.IndexOf('.') >= 0)
+            // Runs only when the first step did not parse, so it cannot undo the first.
+            if (!bCommaCorrect && stText.IndexOf('.') >= 0)
             {
                 stChanges = stText.Replace('.', ',');
                 try
