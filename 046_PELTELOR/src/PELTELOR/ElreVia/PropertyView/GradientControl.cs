@@ -68,6 +68,11 @@ namespace PELTELOR.ElreVia.PropertyView
 				{
 					components.Dispose();
 				}
+				if(gradientBrush != null)
+				{
+					gradientBrush.Dispose();
+					gradientBrush = null;
+				}
 			}
 			base.Dispose(disposing);
 		}
@@ -105,6 +110,7 @@ namespace PELTELOR.ElreVia.PropertyView
 			// 330x160 gives -1,-1 332x162, so the colour ramp's end points lie just outside the
 			// painted rectangle.
 			Rectangle r = new Rectangle(rect.X - 1, rect.Y - 1, rect.Width + 2, rect.Height + 2);
+			System.Drawing.Brush previousBrush = gradientBrush;
 
 			// If GradientType matches none of the three looks, gradientBrush keeps the brush of
 			// the previous call.
@@ -146,6 +152,7 @@ namespace PELTELOR.ElreVia.PropertyView
 				
 				pfGradientPath.AddEllipse(rectEllipse);
 				Drawing2D.PathGradientBrush  pthGradientBrush = new Drawing2D.PathGradientBrush (pfGradientPath);
+				pfGradientPath.Dispose();
 				pthGradientBrush.CenterColor = Utilities.GetColorOrNamedColor(_gradient.Color_1);
 				pthGradientBrush.CenterPoint = pfPoint;
 
@@ -217,10 +224,16 @@ namespace PELTELOR.ElreVia.PropertyView
 					gradientBrush = myBrush;
 				}
 			}
+			if (previousBrush != null && previousBrush != gradientBrush)
+			{
+				previousBrush.Dispose();
+			}
 			// Draws on a Graphics of its own rather than the paint event's, so PaintGradient can
 			// also be called directly to refresh.
-			System.Drawing.Graphics equipedGraphics = this.CreateGraphics();
-			equipedGraphics.FillRectangle(gradientBrush, rect);
+			using (System.Drawing.Graphics equipedGraphics = this.CreateGraphics())
+			{
+				equipedGraphics.FillRectangle(gradientBrush, rect);
+			}
 		}
 
 		/// <summary>
