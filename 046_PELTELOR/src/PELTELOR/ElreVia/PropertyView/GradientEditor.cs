@@ -59,12 +59,19 @@ namespace PELTELOR.ElreVia.PropertyView
 
                 // The inline edit is ended before the modal dialog is shown.
                 gradientNodeData.Node.EndEdit(gradientNodeData.ColumnIndex, true);
-                if (editor.ShowDialog() == DialogResult.OK)
+                try
                 {
-                    panel.Tag = editor.Gradient;
+                    if (editor.ShowDialog() == DialogResult.OK)
+                    {
+                        panel.Tag = editor.Gradient;
+                    }
+                    else
+                        return null;
                 }
-                else
-                    return null;
+                finally
+                {
+                    editor.Dispose();
+                }
             }
             // Tells the caller the edit is already complete.
             bEditComplete = true;
