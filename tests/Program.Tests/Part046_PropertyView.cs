@@ -211,6 +211,19 @@ namespace Program.Tests
                 Assert.Null(picker.ExplicitFontSelection);
         }
 
+        [Fact]
+        public void TheGradientDialogInOneColourModeShadesANewFirstColour()
+        {
+            Platform.Start();
+            GradientView gradient = new GradientView(new ColorOrNamedColor(System.Drawing.Color.Red), new ColorOrNamedColor(System.Drawing.Color.Blue), 0,
+                new System.Drawing.Point(50, 50), GradientLookType.Linear, UseTwoColor.OneColor, 25, new ColorOrNamedColor(System.Drawing.Color.Black), null);
+            using (GradientEditorDialog dialog = new GradientEditorDialog(gradient))
+            {
+                Descendants(dialog).OfType<ColorPicker>().Single(c => c.Name == "GradientWnd_col1").Color = System.Drawing.Color.Blue;
+                Assert.Equal(System.Drawing.Color.FromArgb(0, 0, 127).ToArgb(), dialog.Gradient.Color_Brightness.Color.Value.ToArgb());
+            }
+        }
+
         static GfxCell FindStep(GfxCellCollection cells)
         {
             foreach (GfxCell cell in cells)

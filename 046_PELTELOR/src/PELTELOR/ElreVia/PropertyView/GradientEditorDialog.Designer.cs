@@ -581,6 +581,7 @@ namespace PELTELOR.ElreVia.PropertyView
                     {
                         _color_1.NamedColor = GradientWnd_col1.SelectedNamedColor;
                     }
+                    if (this.bUseOneColor.Checked) { this.CalculateBrightness(); }
                 }
                 UpdatePreview();
             }
@@ -874,6 +875,7 @@ namespace PELTELOR.ElreVia.PropertyView
                     this.GradientWnd_col1.Color = this.colorDialog1.Color;
                     this._color_1.Color = GradientWnd_col1.Color;
                     this._color_1.NamedColor = null;
+                    if (this.bUseOneColor.Checked) { this.CalculateBrightness(); }
                 }
                 this.UpdatePreview();
             }
