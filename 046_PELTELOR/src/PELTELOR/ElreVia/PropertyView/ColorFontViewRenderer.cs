@@ -73,6 +73,7 @@ namespace PELTELOR.ElreVia.PropertyView
 			{ 
 				g.Clip = g_oldClip;
 				font.Dispose();
+				g_oldClip.Dispose();
 			}
 		}
 

@@ -61,6 +61,7 @@ namespace PELTELOR.ElreVia.PropertyView
 					// gives 20x11 at offset 5,5.
 					Rectangle rectGradient = new Rectangle(rc.X + 5, rc.Y + 5, rc.Height, rc.Height - 9);
 					Rectangle r = new Rectangle(rectGradient.X - 1, rectGradient.Y - 1, rectGradient.Width + 2, rectGradient.Height + 2);
+					Brush previousBrush = gradientBrush;
 
 					if (value.GradientType.Equals(GradientLookType.Horizontal))
 					{
@@ -98,6 +99,7 @@ namespace PELTELOR.ElreVia.PropertyView
 						pfGradientPath.AddEllipse(rectGradientRect);
 
 						Drawing2D.PathGradientBrush pthGradientBrush = new Drawing2D.PathGradientBrush(pfGradientPath);
+						pfGradientPath.Dispose();
 						pthGradientBrush.CenterColor = Utilities.GetColorOrNamedColor(value.Color_1);
 						System.Drawing.PointF pfPoint = new PointF();
 						// Center is a percentage of the swatch: Center.X 50 on a width of 20 adds
@@ -178,6 +180,8 @@ namespace PELTELOR.ElreVia.PropertyView
 					g.FillRectangle(blackBrush, rc.X + 4, rc.Y + 4, rc.Height + 2, rc.Height - 7);
 
 					g.FillRectangle(gradientBrush, rc.X + 5, rc.Y + 5, rc.Height, rc.Height - 9);
+					if (previousBrush != null && previousBrush != gradientBrush)
+						previousBrush.Dispose();
 					// Text begins 3 pixels after the border's right edge, which lies at X + Height
 					// + 6.
 					rc.X += rc.Height + 9;
@@ -190,6 +194,7 @@ namespace PELTELOR.ElreVia.PropertyView
 			finally
 			{ 
 				g.Clip = g_oldClip;
+				g_oldClip.Dispose();
 			}
 		}
 
