@@ -88,33 +88,38 @@ namespace PELTELOR.ElreVia.PropertyView
         {
             Button fontButton = sender as Button;
 
-            FontDialog fontDialog = new FontDialog();
-            fontDialog.ShowEffects = true;
-
-            NodeIndexCellData fontNodeData = fontButton.Tag as NodeIndexCellData;
-            if (fontNodeData != null)
+            using (FontDialog fontDialog = new FontDialog())
             {
-                TreeTableView view = fontNodeData.Node.View;
-                if (view == null)
-                    throw new ArgumentException("The node is not associated with a view.");
+                fontDialog.ShowEffects = true;
 
-                ITreeTableNode modelNode = view.GetModelNode(fontNodeData.Node);
-                if (modelNode == null)
-                    throw new ArgumentException("The node is not associated to a model node.");
-
-                IFontDescription fontDescription = fontNodeData.Node.CellValues[fontNodeData.ColumnIndex] as IFontDescription;
-
-                // The inline edit is closed before the dialog opens.
-                fontNodeData.Node.EndEdit(fontNodeData.ColumnIndex, true);
-                // The description's size is taken as pixels.
-                fontDialog.Font = new Font(fontDescription.Name, (float)fontDescription.Size, fontDescription.Style, GraphicsUnit.Pixel);
-
-                if (HighDpiHelper.ShowDialog(fontDialog, view) == DialogResult.OK)
+                NodeIndexCellData fontNodeData = fontButton.Tag as NodeIndexCellData;
+                if (fontNodeData != null)
                 {
-                    IFontDescription description = new ExplicitFontDescription(fontDialog.Font, fontDialog.Color);
-                    modelNode.SetValue(fontNodeData.ColumnIndex, description);
-                }
+                    TreeTableView view = fontNodeData.Node.View;
+                    if (view == null)
+                        throw new ArgumentException("The node is not associated with a view.");
 
+                    ITreeTableNode modelNode = view.GetModelNode(fontNodeData.Node);
+                    if (modelNode == null)
+                        throw new ArgumentException("The node is not associated to a model node.");
+
+                    IFontDescription fontDescription = fontNodeData.Node.CellValues[fontNodeData.ColumnIndex] as IFontDescription;
+
+                    // The inline edit is closed before the dialog opens.
+                    fontNodeData.Node.EndEdit(fontNodeData.ColumnIndex, true);
+                    // The description's size is taken as pixels.
+                    using (Font initialFont = new Font(fontDescription.Name, (float)fontDescription.Size, fontDescription.Style, GraphicsUnit.Pixel))
+                    {
+                        fontDialog.Font = initialFont;
+
+                        if (HighDpiHelper.ShowDialog(fontDialog, view) == DialogResult.OK)
+                        {
+                            IFontDescription description = new ExplicitFontDescription(fontDialog.Font, fontDialog.Color);
+                            modelNode.SetValue(fontNodeData.ColumnIndex, description);
+                        }
+                    }
+
+                }
             }
         }
         #endregion
