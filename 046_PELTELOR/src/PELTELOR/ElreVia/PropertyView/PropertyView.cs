@@ -171,6 +171,13 @@ namespace PELTELOR.ElreVia.PropertyView {
 		#region Dispose
 		protected override void Dispose( bool disposing ) {
 			if( disposing ) {
+				SystemInstances.OnlineMgr.AfterApplicationLogin -= new AfterApplicationLoginEventHandler(OnAfterApplicationLogin);
+				SystemInstances.OnlineMgr.AfterApplicationLogout -= new AfterApplicationLogoutEventHandler(OnAfterApplicationLogout);
+				if(SystemInstances.Engine.Frame is IFrame9)
+				{
+					IPerspectiveManager pm = ((IFrame9)SystemInstances.Engine.Frame).PerspectiveMgr;
+					pm.PerspectiveActivated -= new EventHandler<PerspectiveActivatedEventArgs>(OnPerspectiveActivated);
+				}
 				if (components != null)
 				{
 					components.Dispose();
