@@ -224,6 +224,36 @@ namespace Program.Tests
             }
         }
 
+        class TargetFont : PELTELOR.ElreVia.VisualElem.IVisualTargetFont, PELTELOR.ElreVia.VisualElem.IVisualTargetFonts
+        {
+            public string FontName { get; set; }
+            public string WindowsMatchingFontName { get { return "Arial"; } }
+            public string Sizes { get; set; }
+            public string Styles { get { return "bold|italic"; } }
+            public PELTELOR.ElreVia.VisualElem.IVisualTargetFont[] TargetFonts { get; set; }
+        }
+
+        [Fact]
+        public void TheTargetFontDialogKeepsSizeAndStyleForAnotherFontAndTakesNoOKWithoutASize()
+        {
+            Platform.Start();
+            TargetFont fonts = new TargetFont { TargetFonts = new[] { new TargetFont { FontName = "Arial", Sizes = "10|12" },
+                new TargetFont { FontName = "Courier", Sizes = "12|14" }, new TargetFont { FontName = "Symbol", Sizes = "8" } } };
+            ColorFontView font = new ColorFontView(System.Drawing.Color.Black, new System.Drawing.Font("Arial", 12, System.Drawing.FontStyle.Bold));
+            font.FontName = "Arial";
+            using (TargetFontDialog dialog = new TargetFontDialog(fonts, null))
+            {
+                dialog.ColorFontView = font;
+                ListBox fontList = Descendants(dialog).OfType<ListBox>().Single(l => l.Name == "_lbvFont");
+                Button ok = Descendants(dialog).OfType<Button>().Single(b => b.Name == "_okButton");
+                fontList.SelectedIndex = 1;
+                Assert.Equal(new object[] { "Courier", 12f, System.Drawing.FontStyle.Bold, true },
+                    new object[] { dialog.ColorFontView.FontName, dialog.ColorFontView.Font.Size, dialog.ColorFontView.Font.Style, ok.Enabled });
+                fontList.SelectedIndex = 2;
+                Assert.False(ok.Enabled);
+            }
+        }
+
         static GfxCell FindStep(GfxCellCollection cells)
         {
             foreach (GfxCell cell in cells)

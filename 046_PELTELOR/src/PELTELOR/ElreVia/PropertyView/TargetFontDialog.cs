@@ -227,8 +227,11 @@ namespace PELTELOR.ElreVia.PropertyView
                     // The font list index doubles as an index into TargetFonts. This holds only
                     // because the list is filled once, in TargetFonts order.
                     IVisualTargetFont selectedFont = _fonts.TargetFonts[_lbvFont.SelectedIndex];
+                    bool bPrevInInit = _bInInit;
+                    _bInInit = true;
                     FillSizes(selectedFont.Sizes, true);
                     FillStyles(selectedFont.Styles, true);
+                    _bInInit = bPrevInInit;
                 }
             }
             // OK is enabled only once a font, a style and a size are all selected.
@@ -237,6 +240,10 @@ namespace PELTELOR.ElreVia.PropertyView
                 _lbvFontSize.SelectedIndex >= 0)
             {
                 _okButton.Enabled = true;
+            }
+            else
+            {
+                _okButton.Enabled = false;
             }
             SelectFont();
         }
