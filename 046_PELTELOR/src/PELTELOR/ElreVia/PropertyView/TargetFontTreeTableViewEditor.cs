@@ -35,7 +35,8 @@ namespace PELTELOR.ElreVia.PropertyView
             if (view == null)
                 throw new ArgumentException("The node is not associated with a view.");
 
-            TargetFontDialog dlg = new TargetFontDialog(_fonts, _colors);
+            using (TargetFontDialog dlg = new TargetFontDialog(_fonts, _colors))
+            {
 
             NodeIndexCellData fontNodeData = new NodeIndexCellData(node, nColumnIndex);
             if (fontNodeData != null)
@@ -59,6 +60,7 @@ namespace PELTELOR.ElreVia.PropertyView
                 {
                     modelNode.SetValue(fontNodeData.ColumnIndex, dlg.ColorFontView);
                 }
+            }
             }
             // No inline control is returned, and AcceptEdit returns null accordingly.
             return null;
