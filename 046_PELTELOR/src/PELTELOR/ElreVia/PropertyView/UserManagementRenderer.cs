@@ -40,7 +40,7 @@ namespace PELTELOR.ElreVia.PropertyView
 			{
 				// The background is filled first so the text is drawn over the cell's back colour.
 				g.FillRectangle(backBrush, rc);
-				g.DrawString(strValue, node.View.Font, br, rc, sf);
+				g.DrawString(strValue, valueFont, br, rc, sf);
 			}
 		}
 	}
