@@ -155,14 +155,15 @@ namespace PELTELOR.ElreVia.PropertyView
                     IMetaObjectStub subStub = SystemInstances.ObjectMgr.GetMetaObjectStub(iProjectHandle, guidSubObject);
 
                     // The parent's own visual manager is skipped so that it can never select
-                    // itself. The first other manager found in SubObjectGuids order wins.
+                    // itself. The first other manager with a visu-usermgmt found in
+                    // SubObjectGuids order wins.
                     if (typeof(IVisualManagerObject).IsAssignableFrom(subStub.ObjectType) &&
                         ((IObject)visManObjParent).MetaObject.ObjectGuid != subStub.ObjectGuid)
                     {
                         IMetaObject subObj = SystemInstances.ObjectMgr.GetObjectToRead(iProjectHandle, subStub.ObjectGuid);
                         IVisualManagerObject5 visManObjSub = subObj.Object as IVisualManagerObject5;
                         // 1st visual manager with a visu-usermgmt should be used
-                        if (visManObjSub != null)
+                        if (visManObjSub != null && visManObjSub.VisuUserMgmt != null)
                         {
                             visuUserMgmtToUse = visManObjSub.VisuUserMgmt;
                             return true;
