@@ -539,7 +539,7 @@ namespace PELTELOR.ElreVia.ProjectInfoObject
                 stringBuilder.AppendFormat(
                     "{0} stKey = \"{1}\" THEN\n",
                     bRecognizedFirst ? "ELSIF" : "IF",
-                    stKey);
+                    EscapeWString(stKey));
                 stringBuilder.AppendFormat(
                     "	GetNumberProperty := {0};\n",
                     nValue.ToString(CultureInfo.InvariantCulture));
@@ -575,7 +575,7 @@ namespace PELTELOR.ElreVia.ProjectInfoObject
                 stringBuilder.AppendFormat(
                     "{0} stKey = \"{1}\" THEN\n",
                     bRecognizedFirst ? "ELSIF" : "IF",
-                    stKey);
+                    EscapeWString(stKey));
                 stringBuilder.AppendFormat(
                     "	GetBooleanProperty := {0};\n",
                     (bool)oValue ? "TRUE" : "FALSE");
@@ -614,7 +614,7 @@ namespace PELTELOR.ElreVia.ProjectInfoObject
                 stringBuilder.AppendFormat(
                     "{0} stKey = \"{1}\" THEN\n",
                     bRecognizedFirst ? "ELSIF" : "IF",
-                    stKey);
+                    EscapeWString(stKey));
                 stringBuilder.AppendFormat(
                     "	GetVersionProperty.uiMajor := {0};\n",
                     version.Major.ToString(CultureInfo.InvariantCulture));
@@ -930,13 +930,13 @@ namespace PELTELOR.ElreVia.ProjectInfoObject
         #region Helpers for implicit code generation
 
         /// <summary>
-        /// A double quote is written as $" inside the generated WSTRING literal, because $ is the
-        /// escape character of IEC 61131-3 strings. Example: Say "Hi" becomes Say $"Hi$".
+        /// A double quote is written as $" and a $ as $$ inside the generated WSTRING literal, because
+        /// $ is the escape character of IEC 61131-3 strings. Example: Say "Hi" becomes Say $"Hi$".
         /// </summary>
         private static string EscapeWString(string st)
         {
             Debug.Assert(st != null);
-            return st.Replace("\"", "$\"");
+            return st.Replace("$", "$$").Replace("\"", "$\"");
         }
 
         #endregion

@@ -75,5 +75,21 @@ namespace Program.Tests
             SystemInstances.ObjectMgr.SetObject(mo, true, null);
             Assert.False(SystemInstances.ObjectMgr.ExistsObject(project.Handle, getTitle));
         }
+
+        [Fact]
+        public void DollarAndQuoteInTheProjectInformationAreEscapedInTheGeneratedFunctions()
+        {
+            IProject project = SystemInstances.Engine.Projects.CreateProject(_stFolder, "Escaped", ProjectAttributes.Primary);
+            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(project.Handle, ProjectInfoGuid);
+            IProjectInfoObject info = (IProjectInfoObject)mo.Object;
+            info.PutValue("Title", "5$ off");
+            info.PutValue("Say \"n\"", 7);
+            info.GeneratePropertyAccessorFunctions = true;
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+            Func<string, string> body = stName => ((PELTELOR.ElreVia.STObject.ISTImplementationObject)((PELTELOR.ElreVia.POUObject.IPOUObject)SystemInstances.ObjectMgr.GetObjectToRead(
+                project.Handle, SystemInstances.ObjectMgr.GetAllObjects(project.Handle, stName).Single()).Object).Implementation).TextDocument.Text;
+            Assert.Contains("GetTitle := \"5$$ off\";", body("GetTitle"));
+            Assert.Contains("IF stKey = \"Say $\"n$\"\" THEN", body("GetNumberProperty"));
+        }
     }
 }
