@@ -22,30 +22,30 @@ namespace PELTELOR.ElreVia.ProjectInfoObject
 
         /// <summary>
         /// System.Version is immutable, so each setter builds a new instance. Every part must be
-        /// non-negative, or the constructor throws.
+        /// non-negative, or the constructor throws. A missing Build or Revision is taken as zero.
         /// </summary>
         public int Major
         {
             get { return _version.Major; }
-            set { _version = new Version (value, Minor, Build, Revision); }
+            set { _version = new Version (value, Minor, Math.Max (Build, 0), Math.Max (Revision, 0)); }
         }
 
         public int Minor
         {
             get { return _version.Minor; }
-            set { _version = new Version (Major, value, Build, Revision); }
+            set { _version = new Version (Major, value, Math.Max (Build, 0), Math.Max (Revision, 0)); }
         }
 
         public int Build
         {
             get { return _version.Build; }
-            set { _version = new Version (Major, Minor, value, Revision); }
+            set { _version = new Version (Major, Minor, value, Math.Max (Revision, 0)); }
         }
 
         public int Revision
         {
             get { return _version.Revision; }
-            set { _version = new Version (Major, Minor, Build, value); }
+            set { _version = new Version (Major, Minor, Math.Max (Build, 0), value); }
         }
         
         #endregion
