@@ -77,7 +77,8 @@ namespace PELTELOR.ElreVia.UnitConversionEditor.ConditionSettingControls
 				// Example: "x==5" loses its first '=' and becomes "x=5", and the split then gives
 				// ["x", "5"].
 				int pos = conditionSetting.IndexOf('=');
-				conditionSetting = conditionSetting.Remove(pos, 1);
+				if (pos >= 0)
+					conditionSetting = conditionSetting.Remove(pos, 1);
 				string[] values = conditionSetting.Split(new char[] { '=' });
 				if (values != null)
 				{
@@ -159,10 +160,10 @@ namespace PELTELOR.ElreVia.UnitConversionEditor.ConditionSettingControls
 							else
 							{
 								//reset to old value
-								string[] values = OldValue.Split(new char[] { '=' }, StringSplitOptions.RemoveEmptyEntries);
+								string[] values = OldValue.Split(new string[] { "==" }, StringSplitOptions.None);
 								// The old value is put back into the boxes when the conversion is
-								// not found by name. With RemoveEmptyEntries, "a==b" splits to
-								// ["a", "b"].
+								// not found by name. Splitting on "==" keeps empty parts, so "a==b"
+								// splits to ["a", "b"] and "==b" to ["", "b"].
 								if (values != null)
 								{
 									if (values.Length >= 1)
