@@ -86,23 +86,27 @@ namespace PELTELOR.ElreVia.UnitConversionEditor.ConversionTable
 
 					if (stText == null)
 					{
-						SolidBrush emptySolidBrush = new SolidBrush(System.Drawing.Color.DarkGray);
-						stText = Strings.TypeEmpty;
-						g.DrawString(stText, view.Font, emptySolidBrush, rect, stringFormat);
+						using (SolidBrush emptySolidBrush = new SolidBrush(System.Drawing.Color.DarkGray))
+						{
+							stText = Strings.TypeEmpty;
+							g.DrawString(stText, view.Font, emptySolidBrush, rect, stringFormat);
+						}
 					}
 					else
 					{
-						SolidBrush foreBrush = new SolidBrush(view.ForeColor);
-						if (icon != null)
+						using (SolidBrush foreBrush = new SolidBrush(view.ForeColor))
 						{
-							// The icon is drawn at its native size. The text then starts after the
-							// icon width plus a 6 px gap, so a 16 px icon shifts the text 22 px
-							// right.
-							g.DrawIcon(icon, rect.Left, rect.Top);
-							rect.X += (icon.Size.Width + 6);
-							rect.Width -= (icon.Size.Width + 6);
+							if (icon != null)
+							{
+								// The icon is drawn at its native size. The text then starts after the
+								// icon width plus a 6 px gap, so a 16 px icon shifts the text 22 px
+								// right.
+								g.DrawIcon(icon, rect.Left, rect.Top);
+								rect.X += (icon.Size.Width + 6);
+								rect.Width -= (icon.Size.Width + 6);
+							}
+							g.DrawString(stText, view.Font, foreBrush, rect, stringFormat);
 						}
-						g.DrawString(stText, view.Font, foreBrush, rect, stringFormat);
 					}
 				}
 			}
