@@ -282,6 +282,7 @@ namespace PELTELOR.ElreVia.UnitConversionEditor.ConversionTable
 
                 case 4:
                     this._conversion.ConditionValue = (String)value;
+                    this.SetCurrentConditionSettingValue(this._conversion);
                     this._model.RaiseChangedForView(this);
                     break;
 
