@@ -60,6 +60,7 @@ namespace PELTELOR.ElreVia.UnitConversionEditor.ConversionTable
 						{
 							SwitchableConversionNode switchableNode = view.GetModelNode(node) as SwitchableConversionNode;
 							stText = switchableNode.GetCurrentName;
+							foreBrush.Dispose();
 							foreBrush = new SolidBrush(System.Drawing.Color.Red);
 						}
 					}
@@ -74,11 +75,13 @@ namespace PELTELOR.ElreVia.UnitConversionEditor.ConversionTable
                         SolidBrush emptySolidBrush = new SolidBrush(System.Drawing.Color.DarkGray);
 						stText = _stDefault;
                         g.DrawString(stText, view.Font, emptySolidBrush, rect, stringFormat);
+                        emptySolidBrush.Dispose();
                     }
                     else
                     {
                         g.DrawString(stText, view.Font, foreBrush, rect, stringFormat);
                     }
+                    foreBrush.Dispose();
                 }
             }
         }
