@@ -30,6 +30,7 @@ namespace PELTELOR.ElreVia.UnitConversionEditor.ConversionTable
                      SolidBrush emptySolidBrush = new SolidBrush(System.Drawing.Color.DarkGray);
 						stText = Strings.NameEmpty;
 						g.DrawString(stText, view.Font, emptySolidBrush, rect, stringFormat);
+						emptySolidBrush.Dispose();
                     }
                     else
                     {
@@ -38,6 +39,7 @@ namespace PELTELOR.ElreVia.UnitConversionEditor.ConversionTable
 						string stConcat = stText + " : " + stText + "_Impl";
                         SolidBrush foreBrush = new SolidBrush(view.ForeColor);
                         g.DrawString(stConcat, view.Font, foreBrush, rect, stringFormat);
+                        foreBrush.Dispose();
                     }
                 }
             }
