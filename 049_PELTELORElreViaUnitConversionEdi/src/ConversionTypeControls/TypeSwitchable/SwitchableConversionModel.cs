@@ -443,8 +443,9 @@ namespace PELTELOR.ElreVia.UnitConversionEditor.ConversionTypeControls.TypeSwitc
 			SwitchableConversionNode node = this.FindNodeByEntryIndex(EntryIndex);
 			if (node != null)
             {
+                TreeTableModelEventArgs args = this.CreateEventArgs(node);
                 this.RemoveRootNode(node);
-                this.RaiseRemoved(this.CreateEventArgs(node));
+                this.RaiseRemoved(args);
             }
             this.EnsureEmptyNode();
 		}
