@@ -51,8 +51,8 @@ namespace PELTELOR.ElreVia.UnitConversionEditor.ConversionTypeControls
         /// </summary>
         internal void Initialize(List<ISwitchableTypeEntry> EntryList, String ExcludeConvName)
         {
-            // Any failure while rebuilding is swallowed, and the view can be left with no model or
-            // a partly set up one.
+            // Any failure while rebuilding is passed on to the caller, and the view can be left with
+            // no model or a partly set up one.
             try
             {
                 _ttvSwitchable.BeginUpdate();
@@ -77,11 +77,11 @@ namespace PELTELOR.ElreVia.UnitConversionEditor.ConversionTypeControls
                 // a single entry is selected.
                 Editor.HideAllConditionSettings();
             }
-            catch { }
+            catch { throw; }
             finally
             {
                 // EndUpdate has its own try so a failure there does not escape the finally block
-                // either.
+                // or hide the original failure.
                 try
                 {
                     _ttvSwitchable.EndUpdate();
