@@ -40,6 +40,10 @@ namespace PELTELOR.ElreVia.UnitConversionEditor.ConversionTypeControls
         /// </summary>
         [StorageVersion("3.5.4.0"), DefaultSerialization("EntryId"), DefaultDuplication(DuplicationMethod.CopyReference)]
         private int _EntryId = 0;
+        /// <summary>
+        /// Set when the last copy to the clipboard reported an error.
+        /// </summary>
+        private bool _CopyFailed = false;
         #endregion Members
         #region ------ Properties ------
         /// <summary>
@@ -340,6 +344,7 @@ namespace PELTELOR.ElreVia.UnitConversionEditor.ConversionTypeControls
             {
                 throw new ArgumentException("control");
             }
+            _CopyFailed = false;
             try
             {
                 TypeSwitchableControl ts = control as TypeSwitchableControl;
@@ -372,8 +377,9 @@ namespace PELTELOR.ElreVia.UnitConversionEditor.ConversionTypeControls
             }
             catch (Exception ex)
             {
-                // Errors go to the message service and are not rethrown, so callers cannot see
-                // that the copy failed.
+                // Errors go to the message service and are not rethrown; the failure is
+                // remembered for cut.
+                _CopyFailed = true;
                 SystemInstances.Engine.MessageService.Error(ex.Message);
             }
         }
@@ -383,9 +389,10 @@ namespace PELTELOR.ElreVia.UnitConversionEditor.ConversionTypeControls
         /// <param name="control">TypeSwitchableControl</param>
         public void ExecuteCutToClipboard(System.Windows.Forms.Control control)
         {
-            // Copy runs before delete, and delete runs even when copy only reported an error.
+            // Copy runs before delete, and delete runs only when copy reported no error.
             ExecuteCopyToClipboard(control);
-            Delete(control);
+            if (!_CopyFailed)
+                Delete(control);
         }
 
         public void ExecutePasteFromClipboard(System.Windows.Forms.Control control)
@@ -633,7 +640,7 @@ namespace PELTELOR.ElreVia.UnitConversionEditor.ConversionTypeControls
                 else if (conversion.ConversionCondition == ConversionCondition.Language)
                 {
                     string condString=refconv.SwitchConditionValue;
-                    if (!string.IsNullOrEmpty(condString))
+                    if (!string.IsNullOrEmpty(condString) && condString.Trim(',', ';').Length > 0)
                     {
                         char[] spilt = { ',', ';' };
                         // Example: "en, de;fr" gives en, " de" and fr, trimmed below. At least one
@@ -716,7 +723,7 @@ namespace PELTELOR.ElreVia.UnitConversionEditor.ConversionTypeControls
         public List<string> GetConditionValue()
         {
             List<string> lstConditionValues = new List<string>();
-            foreach (ISwitchableTypeEntry entry in this.RefConversions)
+            foreach (ISwitchableTypeEntry entry in this.RefConversions ?? new List<ISwitchableTypeEntry>())
             {
                 lstConditionValues.Add(entry.SwitchConditionValue);
             }
@@ -728,7 +735,7 @@ namespace PELTELOR.ElreVia.UnitConversionEditor.ConversionTypeControls
             int i = 0;
             // Values apply by position and only when the count matches the entries; otherwise
             // nothing changes.
-            if (lstUpdatedValues != null && lstUpdatedValues.Count == this.RefConversions.Count)
+            if (lstUpdatedValues != null && this.RefConversions != null && lstUpdatedValues.Count == this.RefConversions.Count)
             {
                 foreach (ISwitchableTypeEntry entry in this.RefConversions)
                 {
