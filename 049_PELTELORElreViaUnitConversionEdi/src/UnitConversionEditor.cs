@@ -690,13 +690,14 @@ namespace PELTELOR.ElreVia.UnitConversionEditor
                 HideAllConditionSettings();
                 InitializeConditionSettingControls(_nProjectHandle, _objectGuid);
             }
-            catch
+            catch (Exception ex)
             {
+                SystemInstances.Engine.MessageService.Error(ex.Message);
             }
             finally
 			{
 				// EndUpdate has its own try, so an exception there does not leave this method.
-				// Exceptions in the reload above are dropped as well.
+				// Exceptions in the reload above are reported to the user.
 				try
 				{
 					_ttvConversions.EndUpdate();
@@ -1587,7 +1588,7 @@ namespace PELTELOR.ElreVia.UnitConversionEditor
 			if (_grSetting.Controls.Count > 0)
 			{
 				Control currentControl = _grSetting.Controls[0];
-				if (currentControl.Tag.GetType() != NewType.GetType())
+				if (currentControl.Tag.GetType() != NewType.ConversionType.GetType())
 				{
 					SaveCurrentTypeControlValues();
 					ShowNewTypeControl(NewType, -1);
