@@ -77,11 +77,11 @@ namespace PELTELOR.ElreVia.DeviceEditorNetX
             {
                 // Passing null only detaches the handler from the current frame. Any other value
                 // is stored and subscribed.
-                if (value == null && _ParentFrame != null)
+                if (_ParentFrame != null)
                 {
                     _ParentFrame.ParameterChanged -= _ehParameterChanged;
                 }
-                else
+                if (value != null)
                 {
                     _ParentFrame = value;
                     _ParentFrame.ParameterChanged += _ehParameterChanged;
