@@ -63,7 +63,7 @@ namespace ApplicationComposerDeviceDiagnosis
     {
       byte[] bytes = new byte[1];
       foreach (int i in integers) {
-        byte[] bs = new byte[] { (byte)((i & 0x000000ff)), (byte)((i & 0x0000ff00)), (byte)((i & 0x00ff0000)), (byte)((i & 0xff000000)), };
+        byte[] bs = new byte[] { (byte)((i & 0x000000ff)), (byte)((i & 0x0000ff00) >> 8), (byte)((i & 0x00ff0000) >> 16), (byte)((i & 0xff000000) >> 24), };
         // Each integer folds the running value into a fresh 16-byte MD5 digest, so the order of
         // the integers changes the result.
         bytes = CombinedHash(bytes, bs);
