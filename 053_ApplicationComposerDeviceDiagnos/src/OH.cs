@@ -39,7 +39,7 @@ namespace ApplicationComposerDeviceDiagnosis
         o = GH.Resolve<T>(nProj, gd);
         o = CH.AddAutoGenProperty<T>((IObject)(object)o);
       }
-      catch { }
+      catch { throw; }
       return o;
     }
     /// <summary>
@@ -61,7 +61,7 @@ namespace ApplicationComposerDeviceDiagnosis
         t = GH.Resolve<T>(nProj, gd);
         t = CH.AddAutoGenProperty<T>((IObject)(object)t);
       }
-      catch { }
+      catch { throw; }
       return t;
     }
     public static ISTImplementationObject CreateSTImplementation()
