@@ -104,11 +104,13 @@ namespace PELTELOR.ElreVia.VersionCompatibilityManager
             if (SystemInstances.Engine.Frame == null)
                 throw new BatchInteractiveException(this.BatchCommand);
 
-            VersionCompatibilityDialog dlg = new VersionCompatibilityDialog();
-            // false selects a manual check: every provider tab is shown, not only those with
-            // updates, and open editors are saved before the controls initialize.
-            dlg.Initialize(false);
-            dlg.ShowDialog(SystemInstances.FrameForm);
+            using (VersionCompatibilityDialog dlg = new VersionCompatibilityDialog())
+            {
+                // false selects a manual check: every provider tab is shown, not only those with
+                // updates, and open editors are saved before the controls initialize.
+                dlg.Initialize(false);
+                dlg.ShowDialog(SystemInstances.FrameForm);
+            }
         }
         #endregion
     }
