@@ -242,9 +242,9 @@ namespace PELTELOR.ElreVia.VersionCompatibilityManager
                 //Only show the pages where updates are available
                 foreach (TabPage tb in liTabs)
                 {
-                    // Each tab's first control must implement IVersionSelectionControl, and this
-                    // cast is not guarded.
-                    if (((IVersionSelectionControl)tb.Controls[0]).NewVersionAvailable(true))
+                    // A tab is kept only if its first control implements IVersionSelectionControl
+                    // and reports a new version.
+                    if (tb.Controls.Count > 0 && tb.Controls[0] is IVersionSelectionControl && ((IVersionSelectionControl)tb.Controls[0]).NewVersionAvailable(true))
                         _tabs.TabPages.Add(tb);
                 }
             }
