@@ -174,6 +174,8 @@ namespace PELTELOR.ElreVia.VersionCompatibilityManager
             {
                 //reset the flags
                 _flags = VersionUpdateFlags.USE_NONE;
+                if (dlg != null)
+                    dlg.Dispose();
             }
         }
         #endregion        
