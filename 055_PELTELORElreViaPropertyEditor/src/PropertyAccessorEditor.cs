@@ -718,7 +718,8 @@ namespace PELTELOR.ElreVia.PropertyEditor
                     return true;
                 // Unlike the interface branch, the generic function is looked up on the sub-view's
                 // editor, not on the view itself.
-                if (_implementationEditorView.Editor is IGenericInterfaceExtensionProvider
+                if (_implementationEditorView.Editor != this
+                    && _implementationEditorView.Editor is IGenericInterfaceExtensionProvider
                     && ((IGenericInterfaceExtensionProvider)
                         _implementationEditorView.Editor).IsFunctionAvailable("UndoableReplace"))
                 {
