@@ -89,11 +89,12 @@ namespace PELTELOR.ElreVia.ProjectInfoEditor
 		private static void ParseLibraryCategoriesFile(string stFile, bool bRootFile, Dictionary<Guid, LibraryCategory> categories, Dictionary<string, string> visitedFiles, List<Guid> categoriesInRootFile)
 		{
 			// solve circular references (e.g. A includes B, B includes A)
-			if (visitedFiles.ContainsKey(stFile.ToLowerInvariant()))
+			string stFileKey = Path.GetFullPath(stFile).ToLowerInvariant();
+			if (visitedFiles.ContainsKey(stFileKey))
 				return;
 			// Paths are compared lower-cased, so the same file referenced with different casing is
 			// parsed only once.
-			visitedFiles[stFile.ToLowerInvariant()] = stFile.ToLowerInvariant();
+			visitedFiles[stFileKey] = stFileKey;
 
 			XmlDocument document = new XmlDocument();
 			// With no resolver, the loader does not fetch external DTDs or entities that the file

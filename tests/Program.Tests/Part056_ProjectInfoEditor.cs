@@ -203,5 +203,27 @@ namespace Program.Tests
             Assert.Equal(2, places.Count);
             Assert.Equal(places[0], places[1]);
         }
+
+        static string Category(string stId, string stParent)
+        {
+            return "<LibraryCategory><Id>" + stId + "</Id><Version>1.0.0.0</Version>" + stParent + "<DefaultName>" + stId + "</DefaultName></LibraryCategory>";
+        }
+
+        [Fact]
+        public void CategoryFilesThatNameEachOtherThroughAParentFolderAreReadOnce()
+        {
+            // a.xml: A, its parent B in s...s\b.xml; b.xml: B and C, C's parent A in ..\a.xml. The
+            // folder's long name makes a reading of them round and round soon fail on the path.
+            string stA = "{00000000-0000-0000-0000-00000000000a}", stB = "{00000000-0000-0000-0000-00000000000b}", stSub = new string('s', 200);
+            Directory.CreateDirectory(Path.Combine(_stFolder, stSub));
+            File.WriteAllText(Path.Combine(_stFolder, "a.xml"), "<LibraryCategories>" + Category(stA, "<ParentCategory><Id>" + stB + "</Id><Path>" + stSub + "/b.xml</Path></ParentCategory>") + "</LibraryCategories>");
+            File.WriteAllText(Path.Combine(_stFolder, stSub, "b.xml"), "<LibraryCategories>" + Category(stB, "") +
+                Category("{00000000-0000-0000-0000-00000000000c}", "<ParentCategory><Id>" + stA + "</Id><Path>../a.xml</Path></ParentCategory>") + "</LibraryCategories>");
+            MethodInfo parse = ComponentManager.Singleton.CreateInstance(ProjectInfoCommand).GetType().Assembly.GetType("PELTELOR.ElreVia.ProjectInfoEditor.LibraryCategoryUtil")
+                .GetMethod("ParseLibraryCategoriesFile", BindingFlags.Public | BindingFlags.Static);
+            object[] arguments = { Path.Combine(_stFolder, "a.xml"), null };
+            Assert.Equal(3, ((Array)parse.Invoke(null, arguments)).Length);
+            Assert.Equal(new[] { new Guid(stA) }, (Guid[])arguments[1]);
+        }
     }
 }
