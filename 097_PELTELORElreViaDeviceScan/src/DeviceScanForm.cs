@@ -388,6 +388,9 @@ namespace PELTELOR.ElreVia.DeviceScan
 
 		protected override void Dispose(bool disposing)
 		{
+			// A scan without the dialog (the batch command) never closes it: its connection is closed here.
+			if (disposing && scanControl1 != null && scanControl1.OnlineDevice != null && scanControl1.OnlineDevice.IsConnected)
+				scanControl1.OnlineDevice.Disconnect();
 			if (disposing && (components != null))
 			{
 				components.Dispose();

@@ -310,6 +310,10 @@ namespace Program.Tests
                 Assert.Equal(0x1234u, BitConverter.ToUInt32(abyData, 0));
                 Assert.False(coe.CoE_SdoRead(slave, 0x3000, 0, out abyData, out uiAbortCode));
                 Assert.Equal(0x06020000u, uiAbortCode);
+                // The scan without dialog keeps none of the stand-in device's four channels: four connections open.
+                IOnlineDevice[] devices = Enumerable.Range(0, 4).Select(i => onlineMgr.CreateOnlineDevice(plc)).ToArray();
+                try { foreach (IOnlineDevice device in devices) device.Connect(); }
+                finally { foreach (IOnlineDevice device in devices.Where(d => d.IsConnected)) device.Disconnect(); }
             }
             finally
             {
