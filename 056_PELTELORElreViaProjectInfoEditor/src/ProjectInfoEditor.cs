@@ -1025,6 +1025,7 @@ namespace PELTELOR.ElreVia.ProjectInfoEditor
                 if(pc != null)
                     pc.Finish();
 
+                _objectCountListView.Items.Clear();
                 _objectCountListView.SmallImageList = new ImageList();
                 foreach (DictionaryEntry entry in ot)
                 {
