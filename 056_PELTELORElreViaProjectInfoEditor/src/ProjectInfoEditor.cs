@@ -1790,18 +1790,20 @@ namespace PELTELOR.ElreVia.ProjectInfoEditor
             if (selectedCategoryIds == null)
                 selectedCategoryIds = new Guid[0];
 
-            LibraryCategoriesDialog dlg = new LibraryCategoriesDialog();
-            dlg.Initialize(allCategories, selectedCategoryIds);
-            if (dlg.ShowDialog(this) != DialogResult.OK)
-                return;
-
-            pio = GetProjectInfoObject(true);
-            if (pio != null)
+            using (LibraryCategoriesDialog dlg = new LibraryCategoriesDialog())
             {
-                pio.PutValue(PROPERTY_LIBRARYCATEGORIES, dlg.AllCategories);
-                pio.PutValue(PROPERTY_LIBRARYCATEGORYIDS, dlg.SelectedCategories);
+                dlg.Initialize(allCategories, selectedCategoryIds);
+                if (dlg.ShowDialog(this) != DialogResult.OK)
+                    return;
 
-                _categoriesTextBox.Text = GetLibraryCategoriesString();
+                pio = GetProjectInfoObject(true);
+                if (pio != null)
+                {
+                    pio.PutValue(PROPERTY_LIBRARYCATEGORIES, dlg.AllCategories);
+                    pio.PutValue(PROPERTY_LIBRARYCATEGORYIDS, dlg.SelectedCategories);
+
+                    _categoriesTextBox.Text = GetLibraryCategoriesString();
+                }
             }
         }
         #endregion

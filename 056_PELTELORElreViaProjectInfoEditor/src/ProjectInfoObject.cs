@@ -82,21 +82,23 @@ namespace PELTELOR.ElreVia.ProjectInfoEditor
 
 		public bool LibraryCategoriesDialog(IWin32Window dlgowner, ref ILibraryCategory[] categoryDescriptions, ref Guid[] selectedCategories)
 		{
-			LibraryCategoriesDialog dlg = new LibraryCategoriesDialog();
-			LibraryCategory[] libCat = (LibraryCategory[])categoryDescriptions;
-			// The cast lets null through, so a null array is rejected here.
-			if (libCat == null)
+			using (LibraryCategoriesDialog dlg = new LibraryCategoriesDialog())
 			{
-				throw new ArgumentException("Array of ProjectInfoEditor.LibraryCategory[] expected in ProjectInfoServices.LibraryCategoriesDialog ", "categoryDescriptions");
+				LibraryCategory[] libCat = (LibraryCategory[])categoryDescriptions;
+				// The cast lets null through, so a null array is rejected here.
+				if (libCat == null)
+				{
+					throw new ArgumentException("Array of ProjectInfoEditor.LibraryCategory[] expected in ProjectInfoServices.LibraryCategoriesDialog ", "categoryDescriptions");
+				}
+				dlg.Initialize(libCat, selectedCategories);
+				if (dlg.ShowDialog(dlgowner) != DialogResult.OK)
+					return false;
+				// Both ref arrays are replaced only on OK. On cancel, the caller's arrays are left
+				// unchanged.
+				categoryDescriptions = dlg.AllCategories;
+				selectedCategories = dlg.SelectedCategories;
+				return true;
 			}
-			dlg.Initialize(libCat, selectedCategories);
-			if (dlg.ShowDialog(dlgowner) != DialogResult.OK)
-				return false;
-			// Both ref arrays are replaced only on OK. On cancel, the caller's arrays are left
-			// unchanged.
-			categoryDescriptions = dlg.AllCategories;
-			selectedCategories = dlg.SelectedCategories;
-			return true;
 		}
 
 		#endregion
