@@ -108,7 +108,7 @@ namespace ApplicationComposerAlarmGenerator
 				{
 					// For example, if "x > MAXV" is the expression and MAXV evaluates to 10, the
 					// text becomes "x > 10".
-					m_stExpr = m_stExpr.Replace(((IExprement)expr).ToString(), stReplacement);
+					m_stExpr = ReplaceWhole(m_stExpr, ((IExprement)expr).ToString(), stReplacement);
 				}
 				// Return here so that a replaced constant is never also prefixed with the instance
 				// path.
@@ -120,8 +120,39 @@ namespace ApplicationComposerAlarmGenerator
 				string stAddress = GeneratorHelpers.GetInstFBPath(ModuleHelpers.GetModuleRepository(), m_Inst, true);
 				// For example, "bAlarm" with the instance path "App.Inst" becomes
 				// "App.Inst.bAlarm".
-				m_stExpr = m_stExpr.Replace(((IExprement)expr).ToString(), stAddress + "." + ((IExprement)expr).ToString());
+				m_stExpr = ReplaceWhole(m_stExpr, ((IExprement)expr).ToString(), stAddress + "." + ((IExprement)expr).ToString());
 			}
+		}
+		/// <summary>
+		/// Replaces only occurrences of key that stand as a whole identifier and are not
+		/// already qualified by a preceding '.'
+		/// </summary>
+		private static string ReplaceWhole(string text, string key, string replacement)
+		{
+			if (key.Length == 0)
+				return text;
+			System.Text.StringBuilder sb = new System.Text.StringBuilder();
+			int start = 0;
+			int pos;
+			while ((pos = text.IndexOf(key, start, StringComparison.Ordinal)) >= 0)
+			{
+				int end = pos + key.Length;
+				bool bBefore = pos == 0 || !(Char.IsLetterOrDigit(text[pos - 1]) || text[pos - 1] == '_' || text[pos - 1] == '.');
+				bool bAfter = end >= text.Length || !(Char.IsLetterOrDigit(text[end]) || text[end] == '_');
+				sb.Append(text, start, pos - start);
+				if (bBefore && bAfter)
+				{
+					sb.Append(replacement);
+					start = end;
+				}
+				else
+				{
+					sb.Append(text[pos]);
+					start = pos + 1;
+				}
+			}
+			sb.Append(text, start, text.Length - start);
+			return sb.ToString();
 		}
 		/// <summary>
 		/// Useful helper to parse an instance path

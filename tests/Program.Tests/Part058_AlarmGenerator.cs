@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using ApplicationComposerAlarmGenerator;
 using PELTELOR.ElreVia.Composer;
@@ -20,6 +21,7 @@ namespace Program.Tests
     /// </summary>
     public class Part058_AlarmGenerator : IDisposable
     {
+        private static readonly Guid ReadModuleDecls = new Guid("{32B0EB92-CE70-43b8-83D8-1AEACD8181E2}");
         private static readonly Guid GenerateCommand = new Guid("{7E3C1F4A-9B52-4D8E-A0C6-3F1B2D5E8A71}");
 
         private readonly TaskProject _p = new TaskProject();
@@ -62,6 +64,33 @@ namespace Program.Tests
             Assert.Null(alarm.Error);
             Assert.Equal("Conv1", alarm.InstancePath);
             Assert.Equal("Conv1.x > 10", alarm.Condition);
+        }
+
+        [Fact]
+        public void LimitThatIsAVariableStartingWithTheAlarmsVariableGetsTheInstancePathOnce()
+        {
+            string stFolder = Path.Combine(Path.GetTempPath(), "p058_" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(stFolder);
+            File.WriteAllText(Path.Combine(stFolder, "Tank.module"),
+                "MODULE Tank IMPLEMENTED_BY FB_Tank\r\nSEC MetaData\r\n    Desc := 'A tank';\r\nEND_SEC\r\n" +
+                "SEC alg.Alarms\r\n    SEC Compare : Overfill\r\n        Expression := x;\r\n        Comparer := GT;\r\n        Limit := xMax;\r\n" +
+                "        Class := Error;\r\n    END_SEC\r\nEND_SEC\r\n");
+            try
+            {
+                Platform.Start();
+                ((ICommandManager2)SystemInstances.Engine.CommandManager).ExecuteCommand(ReadModuleDecls, stFolder);
+                _p.AddPou("FB_Tank", "FUNCTION_BLOCK FB_Tank\r\nVAR\r\n\tx : INT;\r\n\txMax : INT;\r\nEND_VAR\r\n");
+                ((IModuleHelpers2)new ComposerHelper()).AddToplevelModule("Tank1", ComposerHelper.Repository.Find("Tank"));
+
+                GeneratedAlarm alarm = Generate().Single();
+
+                Assert.Null(alarm.Error);
+                Assert.Equal("Tank1.x > Tank1.xMax", alarm.Condition);
+            }
+            finally
+            {
+                Directory.Delete(stFolder, true);
+            }
         }
 
         [Fact]
