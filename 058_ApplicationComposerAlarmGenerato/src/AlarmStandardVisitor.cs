@@ -362,7 +362,7 @@ namespace ApplicationComposerAlarmGenerator
 		/// <param name="expstat">expression statement</param>
 		public void visit(ILib.IExpressionStatement expstat)
 		{
-			expstat.AcceptVisitor(this);
+			expstat.Expr.AcceptVisitor(this);
 		}
 		/// <summary>
 		/// Call expression, usually a call
