@@ -79,8 +79,9 @@ namespace ApplicationComposerAlarmGenerator
 			try
 			{
 				lfb = CreateInstance<T>(gdType);
-				gd = Guid.NewGuid();
-				svn.AddObject(gd, (lfb as IObject), stName, -1);
+				Guid gdNew = Guid.NewGuid();
+				svn.AddObject(gdNew, (lfb as IObject), stName, -1);
+				gd = gdNew;
 				AddAutoGenProperty(nProj, gd);
 			}
 			catch { }
