@@ -106,6 +106,7 @@ namespace PELTELOR.ElreVia.ProjectArchive {
                             metaObjectStateToArchive = SystemInstances.ObjectMgr.GetMetaObjectStub(nProjectHandle, guidPlcToArchive);
 
                             string tempdir = GetTempDirectory();
+                            try {
 
                             if (actualProject != null && metaObjectStateToArchive != null && tempdir != null) {
                                 string entryName = string.Format("{0}.project", Path.GetFileNameWithoutExtension(actualProject.Path));
@@ -157,6 +158,8 @@ namespace PELTELOR.ElreVia.ProjectArchive {
                                 byte[] data = newDatastream.ToArray();
                                 zipStream.Write(data, 0, data.Length);
 
+                            }
+                            } finally {
                                 try {
                                     Directory.Delete(tempdir, true);
                                 } catch {}// temp folder could not be deleted						
