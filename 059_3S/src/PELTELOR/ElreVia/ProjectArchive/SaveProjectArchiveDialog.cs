@@ -147,6 +147,7 @@ namespace PELTELOR.ElreVia.ProjectArchive
                 // The file list is replaced only on OK; cancelling keeps the earlier list.
                 _additionalFiles = dlg.AdditionalFiles;
             }
+            dlg.Dispose();
         }
 
         private void _commentButton_Click(object sender, EventArgs e)
@@ -157,6 +158,7 @@ namespace PELTELOR.ElreVia.ProjectArchive
             {
                 _stComment = dlg.Comment;
             }       
+            dlg.Dispose();
         }
 
         private void _contentView_MouseDown(object sender, MouseEventArgs e)
