@@ -158,7 +158,7 @@ namespace PELTELOR.ElreVia.ProjectArchive
 				{
 					IProject project = SystemInstances.Engine.Projects.GetProjectByHandle(nProjectHandle);
 					string stProjectName = project != null ? System.IO.Path.GetFileNameWithoutExtension(project.Path) : "UNTITLED";
-					stProjectName = System.IO.Path.ChangeExtension(stProjectName, ".projectarchive");
+					stProjectName = stProjectName + ".projectarchive";
 
 					stPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), stProjectName);
 				}
