@@ -279,15 +279,17 @@ namespace PELTELOR.ElreVia.ProjectArchive
 
         private void OnAdvancedButtonClick(object sender, EventArgs e)
         {
-            ExtractProjectArchiveAdvancedDialog ext = new ExtractProjectArchiveAdvancedDialog();
-            // The current choices are passed in, so reopening shows earlier edits. They are
-            // replaced only when the advanced dialog closes with OK.
-            ext.Initialize(DeviceRepositoryPath, LibraryRepositoryPath, _additionalFiles, AdditionalFilesToExtract);
-            if (DialogResult.OK == ext.ShowDialog(this))
+            using (ExtractProjectArchiveAdvancedDialog ext = new ExtractProjectArchiveAdvancedDialog())
             {
-                DeviceRepositoryPath = ext.SelectedDeviceRepositoryPath;
-                LibraryRepositoryPath = ext.SelectedLibraryRepositoryPath;
-                AdditionalFilesToExtract = ext.AdditionalFilesToExtract;
+                // The current choices are passed in, so reopening shows earlier edits. They are
+                // replaced only when the advanced dialog closes with OK.
+                ext.Initialize(DeviceRepositoryPath, LibraryRepositoryPath, _additionalFiles, AdditionalFilesToExtract);
+                if (DialogResult.OK == ext.ShowDialog(this))
+                {
+                    DeviceRepositoryPath = ext.SelectedDeviceRepositoryPath;
+                    LibraryRepositoryPath = ext.SelectedLibraryRepositoryPath;
+                    AdditionalFilesToExtract = ext.AdditionalFilesToExtract;
+                }
             }
         }
     }
