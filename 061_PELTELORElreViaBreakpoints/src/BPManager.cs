@@ -861,9 +861,12 @@ namespace PELTELOR.ElreVia.Breakpoints
 				// Settings temporary bp at current editor position !
 				if (cpou != null)
 				{
-					IOnlineApplication onlappl = SystemInstances.OnlineMgr.GetApplication(Common.ActiveApplicationGuid);
-					onlappl.SetTemporaryBreakpoint(cpou, breakpoint, bp.InstancePath, bp.Tasks);
-					onlappl.Start();
+					IOnlineApplication onlappl = SystemInstances.OnlineMgr.GetApplication(guidApplication);
+					if (onlappl != null)
+					{
+						onlappl.SetTemporaryBreakpoint(cpou, breakpoint, bp.InstancePath, bp.Tasks);
+						onlappl.Start();
+					}
 				}
 			}
 		}
@@ -997,7 +1000,7 @@ namespace PELTELOR.ElreVia.Breakpoints
 						ISignature icsiSignatureHost = null;
 						IVariable irvVariableInstancePointer = null;
 						ICompiledPOU ihmCompiledPOU = Common.FindCompiledPOU(icmcCompileContext, editorView.Editor.ProjectHandle, editorView.Editor.ObjectGuid);
-						if (null != icmcCompileContext)
+						if (null != icmcCompileContext && null != ihmCompiledPOU)
 							icsiSignatureHost = icmcCompileContext.GetSignatureById(ihmCompiledPOU.SignatureId);
 						if (null != icsiSignatureHost)
 							irvVariableInstancePointer = icsiSignatureHost["__INSTANCEPOINTER"];
@@ -1140,7 +1143,7 @@ namespace PELTELOR.ElreVia.Breakpoints
 								stInstancePath += "." + sigHost.OrgName;
 							// For a class host only the class name is appended. Otherwise host and
 							// member follow, e.g. "App.FB1.M1".
-							if (sigHost.POUType != Operator.Class)
+							if (sigHost == null || sigHost.POUType != Operator.Class)
 								stInstancePath += "." + signature.OrgName;
 						}
 					}
