@@ -45,9 +45,11 @@ namespace PELTELOR.ElreVia.Breakpoints
                         Point vertUp = new Point(rect.Left + half, rect.Top + 2);
                         Point vertDown = new Point(rect.Left + half, rect.Bottom - 1);
 
-                        Pen cross = new Pen(Brushes.White, 3);
-                        g.DrawLine(cross, horLeft, horRight);
-                        g.DrawLine(cross, vertUp, vertDown);
+                        using (Pen cross = new Pen(Brushes.White, 3))
+                        {
+                            g.DrawLine(cross, horLeft, horRight);
+                            g.DrawLine(cross, vertUp, vertDown);
+                        }
                     }
                 }
             }
