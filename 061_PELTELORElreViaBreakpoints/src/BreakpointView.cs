@@ -59,6 +59,10 @@ namespace PELTELOR.ElreVia.Breakpoints
 
 			// register event handlers
 			SystemInstances.Engine.Projects.PrimaryProjectSwitched += new PrimaryProjectSwitchedEventHandler(OnPrimaryProjectSwitched);
+			if (SystemInstances.Engine.Projects.PrimaryProject != null)
+			{
+				SystemInstances.Engine.Projects.PrimaryProject.ActiveApplicationChanged += new ProjectChangedEventHandler(OnActiveApplicationChanged);
+			}
 			SystemInstances.ObjectMgr.ObjectAdded += new ObjectEventHandler(OnObjectAdded);
 			SystemInstances.ObjectMgr.ObjectRemoved += new ObjectRemovedEventHandler(OnObjectRemoved);
 			SystemInstances.ObjectMgr.ObjectMoved += new ObjectMovedEventHandler(OnObjectMoved);
@@ -81,6 +85,10 @@ namespace PELTELOR.ElreVia.Breakpoints
 			// Removing a new delegate instance still detaches the handler, because delegate
 			// removal matches target and method.
 			SystemInstances.Engine.Projects.PrimaryProjectSwitched -= new PrimaryProjectSwitchedEventHandler(OnPrimaryProjectSwitched);
+			if (SystemInstances.Engine.Projects.PrimaryProject != null)
+			{
+				SystemInstances.Engine.Projects.PrimaryProject.ActiveApplicationChanged -= new ProjectChangedEventHandler(OnActiveApplicationChanged);
+			}
 			SystemInstances.ObjectMgr.ObjectAdded -= new ObjectEventHandler(OnObjectAdded);
 			SystemInstances.ObjectMgr.ObjectRemoved -= new ObjectRemovedEventHandler(OnObjectRemoved);
 			SystemInstances.ObjectMgr.ObjectMoved -= new ObjectMovedEventHandler(OnObjectMoved);
