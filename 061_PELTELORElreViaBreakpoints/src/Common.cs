@@ -399,6 +399,7 @@ namespace PELTELOR.ElreVia.Breakpoints
 		//-----------------------------------------------------------------------------
 		public static bool OpenOnlineEditorView(int nProjectHandle, Guid objectGuid, long nPosition, string stInstancePath)
 		{
+			bool bPreselectBegun = false;
 			try{
 				IMetaObjectStub iMetaObjectStub = SystemInstances.ObjectMgr.GetMetaObjectStub(nProjectHandle, objectGuid);
 				System.Diagnostics.Debug.Assert(iMetaObjectStub != null);
@@ -412,6 +413,7 @@ namespace PELTELOR.ElreVia.Breakpoints
 				// Paired with EndPreselectOnlineState in the finally block, which runs on every
 				// return and on exceptions.
 				OnlineUIServices.BeginPreselectOnlineState(state);
+				bPreselectBegun = true;
 
 				IEditorView iEditorView = SystemInstances.Engine.Frame.OpenEditorView(iMetaObjectStub, viewFactoryGuid, null);
 				// If no editor view could be opened for this project (i.e. because of no source code), try to load the source code.
@@ -466,6 +468,7 @@ namespace PELTELOR.ElreVia.Breakpoints
 									} else {
 										done = true;
 									}
+									dlg.Dispose();
 								}
 							}
 						}
@@ -506,7 +509,8 @@ namespace PELTELOR.ElreVia.Breakpoints
 				return false;
 			}
 			finally{
-				OnlineUIServices.EndPreselectOnlineState();
+				if (bPreselectBegun)
+					OnlineUIServices.EndPreselectOnlineState();
 			}
 		}
 		//-----------------------------------------------------------------------------
