@@ -5,6 +5,7 @@ using PELTELOR.ElreVia.DeviceObject;
 using PELTELOR.ElreVia.DeviceEditorJ1939.DAOLayer;
 using System.ComponentModel;
 using System.Xml.Serialization;
+using System.Globalization;
 using PELTELOR.ElreVia.Core.LanguageModel;
 
 namespace PELTELOR.ElreVia.DeviceEditorJ1939{
@@ -360,7 +361,7 @@ namespace PELTELOR.ElreVia.DeviceEditorJ1939{
 			set
 			{
 				if (this._PropertyList != null)
-					this._PropertyList[DATATYPE_ID].Value = value;
+					this._PropertyList[DATATYPE_ID].Value = value == J1939Datatype.UNSIGNED ? Strings.Unsigned : value == J1939Datatype.SIGNED ? Strings.Signed : value == J1939Datatype.FLOAT ? Strings.Float : value == J1939Datatype.DOUBLE ? Strings.Double : String.Empty;
 
 				base.eDatatype = value;
 			}
@@ -373,7 +374,7 @@ namespace PELTELOR.ElreVia.DeviceEditorJ1939{
 			set
 			{
 				if (this._PropertyList != null)
-					this._PropertyList[BYTEORDER_ID].Value = value;
+					this._PropertyList[BYTEORDER_ID].Value = value ? Strings.ByteOrderBigEnd : Strings.ByteOrderLittleEnd;
 
 				base.bBigEndian = value;
 			}
@@ -499,6 +500,19 @@ namespace PELTELOR.ElreVia.DeviceEditorJ1939{
         private void UpdateIECDatatypeProperty()
         {
             this._PropertyList[IECTYPE_ID].Value = IECDatatypeDisplayString;
+        }
+
+        /// <summary>
+        /// Returns the number of fractional digits of the value, also for exponent notation
+        /// </summary>
+        private static int FractionDigits(double value)
+        {
+            string[] parts = value.ToString(CultureInfo.InvariantCulture).Split('E');
+            string[] mantissa = parts[0].Split('.');
+            int count = mantissa.Length > 1 ? mantissa[1].Length : 0;
+            if (parts.Length > 1)
+                count -= int.Parse(parts[1], CultureInfo.InvariantCulture);
+            return Math.Max(count, 0);
         }
 
         /// <summary>
@@ -648,21 +662,18 @@ namespace PELTELOR.ElreVia.DeviceEditorJ1939{
 						//Calc either Float or Double
 						if (min >= float.MinValue && max <= float.MaxValue)
 						{
-							string digits = String.Empty;
 							//Check digits
 							if (!bScalingInteger)
 							{
-								// Splitting on both ',' and '.' finds the fractional digits
-								// whatever the culture's decimal separator. For example, 0.125 has
+								// The fractional digits are counted from the invariant text form,
+								// including exponent notation. For example, 0.125 has
 								// 3 digits and stays REAL, while 0.00390625 has 8 and needs LREAL.
-								digits = dScaling.ToString().Split(',', '.')[1];
-								if (digits.Length > 7)
+								if (FractionDigits(dScaling) > 7)
 									return "std:LREAL";
 							}
 							if (!bOffsetInteger)
 							{
-								digits = dOffset.ToString().Split(',', '.')[1];
-								if (digits.Length > 7)
+								if (FractionDigits(dOffset) > 7)
 									return "std:LREAL";
 							}
 

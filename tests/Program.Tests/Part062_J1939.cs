@@ -191,6 +191,69 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void EcuTxSignalSavedInAGermanCultureShowsItsMaximumWhenOpenedAgain()
+        {
+            System.Globalization.CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                Guid manager = Add(Add(Add(Guid.Empty, "4096", "1000 0001", "PLC"), "15", "0000 000F", "CANbus"), "24", "0000 0018", "J1939_Manager");
+                Guid ecu = Add(manager, "25", "0000 0019", "ECU");
+                DeviceEditorView view;
+                Find<ComboBox>(OpenPage(manager, "J1939 Database", out view).Control, "_cbDatabase").SelectedValue = Path.GetFileName(_stDatabase);
+                _frame.ValidateChildren();
+                SaveAndReopen(view);
+                AddPG(OpenPage(ecu, "Tx Signals", out view), "65265");
+                SaveAndReopen(view);
+
+                // Opened again, the page reads the saved signal back: its properties show its maximum (property 11), as saved.
+                IEditorPage txPage = OpenPage(ecu, "Tx Signals", out view);
+                TreeTableView list = Find<TreeTableView>(txPage.Control, "_PGList");
+                list.Nodes[0].Expand();
+                list.Nodes[0].Nodes[0].Selected = true;
+                object max = ((System.Collections.IDictionary)Find<PropertyGrid>(txPage.Control, "_propertyGrid").SelectedObject)[11u];
+                Assert.Equal(250.996, max.GetType().GetProperty("Value").GetValue(max));
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
+        public void EcuTxSignalOfAFineResolutionGetsItsIecTypeWhenItsConversionIsSwitchedOn()
+        {
+            // The database's vehicle speed group gets a latitude (SPN 584) of resolution 0.0000001 deg/bit.
+            string stScript = Path.Combine(_stFolder, "latitude.py");
+            File.WriteAllText(stScript, "import clr\nclr.AddReference('Mono.Data.Sqlite')\nfrom Mono.Data.Sqlite import SqliteConnection\n" +
+                "db = SqliteConnection('Data Source=' + target)\ndb.Open()\ncommand = db.CreateCommand()\n" +
+                "command.CommandText = \"INSERT INTO Signal VALUES (584, 'Latitude', 'Latitude', 'deg', 0, 32, 0, -210, 211.1008122, 0.0000001, -210); INSERT INTO PG_Signal VALUES (65265, 584, 32)\"\n" +
+                "command.ExecuteNonQuery()\ndb.Close()\n");
+            PELTELOR.ElreVia.ScriptEngine.IScriptExecutor executor = ((PELTELOR.ElreVia.ScriptEngine.IScriptEngine)SystemInstances.Get(typeof(PELTELOR.ElreVia.ScriptEngine.IScriptEngine).FullName)).CreateScriptExecutor();
+            executor.LoadDrivers();
+            executor.ProvideObjectForScript("target", _stDatabase);
+            executor.ExecuteFile(stScript);
+            Guid manager = Add(Add(Add(Guid.Empty, "4096", "1000 0001", "PLC"), "15", "0000 000F", "CANbus"), "24", "0000 0018", "J1939_Manager");
+            Guid ecu = Add(manager, "25", "0000 0019", "ECU");
+            DeviceEditorView view;
+            Find<ComboBox>(OpenPage(manager, "J1939 Database", out view).Control, "_cbDatabase").SelectedValue = Path.GetFileName(_stDatabase);
+            _frame.ValidateChildren();
+            SaveAndReopen(view);
+            IEditorPage txPage = OpenPage(ecu, "Tx Signals", out view);
+            AddPG(txPage, "65265");
+
+            // The latitude picked in the list; in its properties, Enable conversion (property 9) set to True as the
+            // grid sets it: the IEC data type (property 14) follows.
+            TreeTableView list = Find<TreeTableView>(txPage.Control, "_PGList");
+            list.Nodes[0].Expand();
+            list.Nodes[0].Nodes.Cast<TreeTableViewNode>().Single(n => (string)n.CellValues[1] == "584").Selected = true;
+            System.Collections.IDictionary properties = (System.Collections.IDictionary)Find<PropertyGrid>(txPage.Control, "_propertyGrid").SelectedObject;
+            object enable = properties[9u], iecType = properties[14u];
+            enable.GetType().GetProperty("Value").SetValue(enable, "True");
+            Assert.Equal("REAL", iecType.GetType().GetProperty("Value").GetValue(iecType));
+        }
+
+        [Fact]
         public void EcuTickedLocalDeviceShowsTheRxSignalsPage()
         {
             Guid ecu = Add(Add(Add(Add(Guid.Empty, "4096", "1000 0001", "PLC"), "15", "0000 000F", "CANbus"), "24", "0000 0018", "J1939_Manager"), "25", "0000 0019", "ECU");
