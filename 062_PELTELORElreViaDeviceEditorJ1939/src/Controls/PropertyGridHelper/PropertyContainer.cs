@@ -134,7 +134,7 @@ namespace PELTELOR.ElreVia.DeviceEditorJ1939.Controls.PropertyGridHelper
 
         public PropertyDescriptorCollection GetProperties()
         {
-            return TypeDescriptor.GetProperties(this, true);
+            return GetProperties(null);
         }
 
         /// <summary>
