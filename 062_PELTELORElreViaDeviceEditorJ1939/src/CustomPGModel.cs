@@ -124,7 +124,7 @@ namespace PELTELOR.ElreVia.DeviceEditorJ1939
             set
             {
                 _pgn.Datapage = value;
-                NotifyPropertyChanged("DataPage");
+                NotifyPropertyChanged("Datapage");
             }
         }
         public byte Reserved
