@@ -136,7 +136,7 @@ namespace PELTELOR.ElreVia.DeviceEditorJ1939.DAOLayer
 			// query and an empty table therefore both give an empty list.
 			try
 			{
-				if (_getAllPGsStm == null)
+				if (_getAllPGsStm == null || _getAllPGsStm.Connection == null)
 				{
 					_getAllPGsStm = new SQLiteCommand(this.DBConnection);
 					_getAllPGsStm.CommandText = "SELECT * FROM PG";
@@ -171,7 +171,7 @@ namespace PELTELOR.ElreVia.DeviceEditorJ1939.DAOLayer
 
 			try
 			{
-				if (_getAllPGsConditionStm == null)
+				if (_getAllPGsConditionStm == null || _getAllPGsConditionStm.Connection == null)
 				{
 					_getAllPGsConditionStm = new SQLiteCommand(this.DBConnection);
 					// The first placeholder is the lower bound and the second is the upper bound.
@@ -207,7 +207,7 @@ namespace PELTELOR.ElreVia.DeviceEditorJ1939.DAOLayer
 			SQLiteDataReader reader = null;
 			try
 			{
-				if (_getPGByIDStm == null)
+				if (_getPGByIDStm == null || _getPGByIDStm.Connection == null)
 				{
 					_getPGByIDStm = new SQLiteCommand(this.DBConnection);
 					_getPGByIDStm.CommandText = "SELECT * FROM PG WHERE PGN = (?)";
@@ -247,6 +247,8 @@ namespace PELTELOR.ElreVia.DeviceEditorJ1939.DAOLayer
 		{
 			// Replaces the group's signal list with a fresh query result. On error this is an
 			// empty list, never null.
+			if (_SigDAO == null)
+				_SigDAO = new Signal_DAO_SQLite(_sDatabasePath);
 			PG.SignalList = _SigDAO.FindSignalsByPGN(PG.uiPGN);
 		}
 
@@ -256,7 +258,7 @@ namespace PELTELOR.ElreVia.DeviceEditorJ1939.DAOLayer
 			SQLiteDataReader reader = null;
 			try
 			{
-				if (_FindByTextStm == null)
+				if (_FindByTextStm == null || _FindByTextStm.Connection == null)
 				{
 					_FindByTextStm = new SQLiteCommand(this.DBConnection);
 					// A group is found only through its signal links. A group with no PG_Signal
@@ -407,7 +409,7 @@ namespace PELTELOR.ElreVia.DeviceEditorJ1939.DAOLayer
 			SQLiteDataReader reader = null;
 			try
 			{
-				if (_getAllSignalsStm == null)
+				if (_getAllSignalsStm == null || _getAllSignalsStm.Connection == null)
 				{
 					_getAllSignalsStm = new SQLiteCommand(this.DBConnection);
 					_getAllSignalsStm.CommandText = "SELECT * FROM Signal";
@@ -436,7 +438,7 @@ namespace PELTELOR.ElreVia.DeviceEditorJ1939.DAOLayer
 			SQLiteDataReader reader = null;
 			try
 			{
-				if (_getSignalByIDStm == null)
+				if (_getSignalByIDStm == null || _getSignalByIDStm.Connection == null)
 				{
 					_getSignalByIDStm = new SQLiteCommand(this.DBConnection);
 					_getSignalByIDStm.CommandText = "SELECT * FROM Signal WHERE SPN = (?)";
@@ -468,7 +470,7 @@ namespace PELTELOR.ElreVia.DeviceEditorJ1939.DAOLayer
 			SQLiteDataReader reader = null;
 			try
 			{
-				if (_getSignalsByPGStm == null)
+				if (_getSignalsByPGStm == null || _getSignalsByPGStm.Connection == null)
 				{
 					_getSignalsByPGStm = new SQLiteCommand(this.DBConnection);
 					// Columns 0 to 10 follow the order that CreateSignal reads, and BitPos is
@@ -514,7 +516,7 @@ namespace PELTELOR.ElreVia.DeviceEditorJ1939.DAOLayer
 			SQLiteDataReader reader = null;
 			try
 			{
-				if (_FindByTextStm == null)
+				if (_FindByTextStm == null || _FindByTextStm.Connection == null)
 				{
 					_FindByTextStm = new SQLiteCommand(this.DBConnection);
 					_FindByTextStm.CommandText = "SELECT * FROM Signal WHERE (spn LIKE (?) or name LIKE (?))";
