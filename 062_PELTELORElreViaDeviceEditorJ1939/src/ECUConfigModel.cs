@@ -60,10 +60,9 @@ namespace PELTELOR.ElreVia.DeviceEditorJ1939
         public bool bArbitraryAddress
         {
             get { return Convert.ToBoolean((_ulName >> 63) & 1); }
-            // Each field setter first clears its bits in _ulName directly, then ORs in the new
-            // bits through ulName. So the ulName event fires only if the OR changes the value;
-            // setting a field to zero raises only the field's own event.
-            set { if (this.bArbitraryAddress != value) { _ulName &= 0x7FFFFFFFFFFFFFFF; ulName |= (ulong)(value ? 1 : 0) << 63; NotifyPropertyChanged("bArbitraryAddress"); } }
+            // Each field setter clears its bits and ORs in the new bits, assigning the result
+            // through ulName, so the ulName event fires whenever the name changes.
+            set { if (this.bArbitraryAddress != value) { ulName = (_ulName & 0x7FFFFFFFFFFFFFFF) | ((ulong)(value ? 1 : 0) << 63); NotifyPropertyChanged("bArbitraryAddress"); } }
         }
         /// <summary>
         /// byIndustryGroup - bit 60..62
@@ -73,7 +72,7 @@ namespace PELTELOR.ElreVia.DeviceEditorJ1939
             get { return (byte)((_ulName >> 60) & 7); }
             // Example: industry group 2 ORs in 2 << 60 = 0x2000000000000000. The mask keeps bit 63
             // and every bit below 60.
-            set { if (this.byIndustryGroup != value) { _ulName &= 0x8FFFFFFFFFFFFFFF; ulName |= ((ulong)value << 60); NotifyPropertyChanged("byIndustryGroup"); } }
+            set { if (this.byIndustryGroup != value) { ulName = (_ulName & 0x8FFFFFFFFFFFFFFF) | ((ulong)value << 60); NotifyPropertyChanged("byIndustryGroup"); } }
         }
         /// <summary>
         /// byVehicleSystemInstance - bit 56..59
@@ -81,7 +80,7 @@ namespace PELTELOR.ElreVia.DeviceEditorJ1939
         public byte byVehicleSystemInstance
         {
             get { return (byte)((_ulName >> 56) & 15); }
-            set { if (this.byVehicleSystemInstance != value) { _ulName &= 0xf0FFFFFFFFFFFFFF; ulName |= ((ulong)value << 56); NotifyPropertyChanged("byVehicleSystemInstance"); } }
+            set { if (this.byVehicleSystemInstance != value) { ulName = (_ulName & 0xf0FFFFFFFFFFFFFF) | ((ulong)value << 56); NotifyPropertyChanged("byVehicleSystemInstance"); } }
         }
         /// <summary>
         /// byVehicleSystem - 49..55
@@ -91,7 +90,7 @@ namespace PELTELOR.ElreVia.DeviceEditorJ1939
             get { return (byte)((_ulName >> 49) & 127); }
             // The mask byte 0x01 in bits 48..55 keeps bit 48 while clearing 49..55. Vehicle system
             // 3 adds 0x0006000000000000.
-            set { if (this.byVehicleSystem != value) { _ulName &= 0xFF01FFFFFFFFFFFF; ulName |= ((ulong)value << 49); NotifyPropertyChanged("byVehicleSystem"); } }
+            set { if (this.byVehicleSystem != value) { ulName = (_ulName & 0xFF01FFFFFFFFFFFF) | ((ulong)value << 49); NotifyPropertyChanged("byVehicleSystem"); } }
         }
         /// <summary>
         /// ucReserved - bit 48
@@ -99,7 +98,7 @@ namespace PELTELOR.ElreVia.DeviceEditorJ1939
         public bool bReserved
         {
             get { return Convert.ToBoolean((_ulName >> 48) & 1); }
-            set { if (this.bReserved != value) { _ulName &= 0xFFFEFFFFFFFFFFFF; ulName |= ((ulong)(value ? 1 : 0) << 48); NotifyPropertyChanged("bReserved"); } }
+            set { if (this.bReserved != value) { ulName = (_ulName & 0xFFFEFFFFFFFFFFFF) | ((ulong)(value ? 1 : 0) << 48); NotifyPropertyChanged("bReserved"); } }
         }
         /// <summary>
         /// byFunction - bit 40..47
@@ -107,7 +106,7 @@ namespace PELTELOR.ElreVia.DeviceEditorJ1939
         public byte byFunction
         {
             get { return (byte)((_ulName >> 40) & 255); }
-            set { if (this.byFunction != value) { _ulName &= 0xFFFF00FFFFFFFFFF; ulName |= ((ulong)value << 40); NotifyPropertyChanged("byFunction"); } }
+            set { if (this.byFunction != value) { ulName = (_ulName & 0xFFFF00FFFFFFFFFF) | ((ulong)value << 40); NotifyPropertyChanged("byFunction"); } }
         }
         /// <summary>
         /// byFunctionInstance - bit 35..39
@@ -117,7 +116,7 @@ namespace PELTELOR.ElreVia.DeviceEditorJ1939
             get { return (byte)((_ulName >> 35) & 31); }
             // The mask byte 0x07 in bits 32..39 keeps the ECU instance bits while clearing 35..39.
             // Function instance 1 adds 0x0000000800000000.
-            set { if (this.byFunctionInstance != value) { _ulName &= 0xFFFFFF07FFFFFFFF; ulName |= ((ulong)value << 35); NotifyPropertyChanged("byFunctionInstance"); } }
+            set { if (this.byFunctionInstance != value) { ulName = (_ulName & 0xFFFFFF07FFFFFFFF) | ((ulong)value << 35); NotifyPropertyChanged("byFunctionInstance"); } }
         }
         /// <summary>
         /// byECUInstance - bit 32..34
@@ -125,7 +124,7 @@ namespace PELTELOR.ElreVia.DeviceEditorJ1939
         public byte byECUInstance
         {
             get { return (byte)((_ulName >> 32) & 7); }
-            set { if (this.byECUInstance != value) { _ulName &= 0xFFFFFFF8FFFFFFFF; ulName |= ((ulong)value << 32); NotifyPropertyChanged("byECUInstance"); } }
+            set { if (this.byECUInstance != value) { ulName = (_ulName & 0xFFFFFFF8FFFFFFFF) | ((ulong)value << 32); NotifyPropertyChanged("byECUInstance"); } }
         }
         /// <summary>
         /// usManufacturerCode - bit 21..31
@@ -135,7 +134,7 @@ namespace PELTELOR.ElreVia.DeviceEditorJ1939
             get { return (ushort)((_ulName >> 21) & 2047); }
             // Manufacturer code 1 adds 1 << 21 = 0x200000. The 21 bits below it hold the identity
             // number.
-            set { if (this.usManufacturerCode != value) { _ulName &= 0xFFFFFFFF001FFFFF; ulName |= ((ulong)value << 21); NotifyPropertyChanged("usManufacturerCode"); } }
+            set { if (this.usManufacturerCode != value) { ulName = (_ulName & 0xFFFFFFFF001FFFFF) | ((ulong)value << 21); NotifyPropertyChanged("usManufacturerCode"); } }
         }
         /// <summary>
         /// ulIdentityNumber - bit 0..20
@@ -144,7 +143,7 @@ namespace PELTELOR.ElreVia.DeviceEditorJ1939
         {
             get { return (uint)(_ulName & 0x1FFFFF); }
             // The value is ORed in without shifting because the field starts at bit 0.
-            set { if (this.uiIdentityNumber != value) { _ulName &= 0xFFFFFFFFFFE00000; ulName |= value; NotifyPropertyChanged("uiIdentityNumber"); } }
+            set { if (this.uiIdentityNumber != value) { ulName = (_ulName & 0xFFFFFFFFFFE00000) | value; NotifyPropertyChanged("uiIdentityNumber"); } }
         }
 
         List<KeyValuePair<byte, string>> _IndustryGroupList;
@@ -264,8 +263,9 @@ namespace PELTELOR.ElreVia.DeviceEditorJ1939
                     }
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                SystemInstances.Engine.MessageService.Error(ex.Message);
             }
         }
 
