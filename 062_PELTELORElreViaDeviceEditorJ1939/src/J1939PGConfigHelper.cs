@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using PELTELOR.ElreVia.DeviceObject;
 using PELTELOR.ElreVia.Core.LanguageModel;
@@ -130,9 +131,9 @@ namespace PELTELOR.ElreVia.DeviceEditorJ1939
                                     sig.sUnit = iecFrom.GetDoubleByteString(par.SubElements[J1939Constants.SIGNAL_OFFLINE_UNIT].Value);
                                     double d;
                                     // An unparsable limit leaves d at 0.
-                                    double.TryParse(par.SubElements[J1939Constants.SIGNAL_OFFLINE_MIN].Value, out d);
+                                    double.TryParse(par.SubElements[J1939Constants.SIGNAL_OFFLINE_MIN].Value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out d);
                                     sig.dMin = d;
-                                    double.TryParse(par.SubElements[J1939Constants.SIGNAL_OFFLINE_MAX].Value, out d);
+                                    double.TryParse(par.SubElements[J1939Constants.SIGNAL_OFFLINE_MAX].Value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out d);
                                     sig.dMax = d;
 
                                     par = par2.GetParameter(j + 1L);
@@ -218,7 +219,7 @@ namespace PELTELOR.ElreVia.DeviceEditorJ1939
         public void SavePGsToConfig(IConnector WritableCon)
         {
             IParameterSet2 par2 = WritableCon.HostParameterSet as IParameterSet2;
-            IStringTable strTab = par2.StringTable;
+            IStringTable strTab = par2 != null ? par2.StringTable : null;
             IConverterToIEC3 iecTo = (IConverterToIEC3)SystemInstances.LanguageModelMgr.GetConverterToIEC(true, true, DisplayMode.DisplayName);
             IParameter12 param = null;
             IStringRef strRef;
@@ -754,10 +755,13 @@ namespace PELTELOR.ElreVia.DeviceEditorJ1939
                                     ulong.TryParse(par.SubElements[J1939Constants.SIGNAL_CONVERT_SCALING].Value, out ul);
                                     double dScaling = BitConverter.Int64BitsToDouble((long)ul);
                                     // Changing the local-device status changes whether Tx factors
-                                    // are stored as reciprocals, so every stored factor is
-                                    // inverted in place. For example, 4.0 becomes 0.25. Running
+                                    // are stored as reciprocals, so every stored non-zero factor
+                                    // is inverted in place. For example, 4.0 becomes 0.25. Running
                                     // this twice restores the original values.
-                                    dScaling = 1 / dScaling;
+                                    if (dScaling != 0)
+                                    {
+                                        dScaling = 1 / dScaling;
+                                    }
                                     par.SubElements[J1939Constants.SIGNAL_CONVERT_SCALING].Value = ((ulong)BitConverter.DoubleToInt64Bits(dScaling)).ToString();
                                 }
                             }
