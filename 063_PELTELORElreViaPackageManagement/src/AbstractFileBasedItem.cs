@@ -76,8 +76,9 @@ namespace PELTELOR.ElreVia.PackageManagement
                 // A non-Path IPath makes this cast throw. The old value was taken first so the
                 // event can carry it.
                 _path = (Path)value;
-                if (_onPathChanged != null)
-                    _onPathChanged(this, new PathChangedEventArgs(this, oldPath, _path));
+                PathChangedEventHandler handler = _onPathChanged;
+                if (handler != null)
+                    handler(this, new PathChangedEventArgs(this, oldPath, _path));
             }
         }
 

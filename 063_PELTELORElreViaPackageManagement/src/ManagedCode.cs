@@ -221,8 +221,9 @@ namespace PELTELOR.ElreVia.PackageManagement
                 // old and the new path.
                 IPath oldPath = _assemblyPath;
                 _assemblyPath = (Path)value;
-                if (_onPathChanged != null)
-                    _onPathChanged(this, new PathChangedEventArgs(this, oldPath, _assemblyPath));
+                PathChangedEventHandler handler = _onPathChanged;
+                if (handler != null)
+                    handler(this, new PathChangedEventArgs(this, oldPath, _assemblyPath));
             }
         }
 
