@@ -274,6 +274,19 @@ namespace PELTELOR.ElreVia.PackageManagement
         /// <param name="bNeedRestart">(Output) Showing if a restart of ELREVIA Development System is necessary or not.</param>
         public override void OverwriteTarget(IPackageInstallationContext context, out bool bNeedRestart)
         {
+            if (context == null)
+            {
+                throw new ArgumentNullException("context");
+            }
+            Debug.Assert(s_cache != null);
+
+            IMenuConfiguration menuConfiguration = s_cache.LoadMenuConfiguration(context.CurrentTargetProfile, context.CurrentCallDataValue);
+            IPopupMenuItem popupItem = (InsertionPath2 != null ? FindPopupMenuItem(menuConfiguration, InsertionPath2) : FindPopupMenuItem(menuConfiguration, this.InsertionPath));
+            int nPos = (popupItem != null ? FindCommandMenuItem(popupItem.Items, CommandGuid) : -1);
+            if (nPos >= 0)
+            {
+                popupItem.Items.RemoveAt(nPos);
+            }
             CreateTarget(context, out bNeedRestart);
         }
 
