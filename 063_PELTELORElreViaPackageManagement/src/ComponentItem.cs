@@ -587,6 +587,10 @@ namespace PELTELOR.ElreVia.PackageManagement
 				// then.
 				if (_requiredComponents == null)
 				{
+					if (_requiredComponentIds == null)
+					{
+						return new IComponent[0];
+					}
 					_requiredComponents = new IComponent[_requiredComponentIds.Length];
 					for (int i = 0; i < _requiredComponentIds.Length; i++)
 					{
@@ -692,6 +696,7 @@ namespace PELTELOR.ElreVia.PackageManagement
 			set
 			{
 				_requiredComponentIds = value;
+				_requiredComponents = null;
 			}
 		}
 		
