@@ -251,6 +251,7 @@ namespace PELTELOR.ElreVia.PackageManagement
                     if(!string.IsNullOrEmpty(msg))
                     {
                         Messages.AddMessage(Severity.Error, CreateMessage(msg, item, null));
+                        msg = null;
                     }
                 }
             }
@@ -301,6 +302,7 @@ namespace PELTELOR.ElreVia.PackageManagement
                     if (!string.IsNullOrEmpty(msg))
                     {
                         Messages.AddMessage(Severity.Error, CreateMessage(msg, action, null));
+                        msg = null;
                     }
                 }
             }
@@ -627,7 +629,7 @@ namespace PELTELOR.ElreVia.PackageManagement
             }
             else
             {
-                return string.Empty;
+                return error;
             }
         }
 
