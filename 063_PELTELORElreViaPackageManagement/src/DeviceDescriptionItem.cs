@@ -61,8 +61,8 @@ namespace PELTELOR.ElreVia.PackageManagement
 				{
 					stDescription = PropertyGridStrings.PropertyGridDeviceDescriptionItemDescriptionAttributePath;
 				}
-				// Every property, not only Path, gets the device description editor.
-				returnPropertyDescriptorCollection.Add(new CustomPropertyDescriptor(propertyDescriptor, stDescription, new DeviceDescriptionEditor()));
+				// Only Path gets the device description editor.
+				returnPropertyDescriptorCollection.Add(new CustomPropertyDescriptor(propertyDescriptor, stDescription, propertyDescriptor.Name == "Path" ? new DeviceDescriptionEditor() : null));
 			}
 
 			return returnPropertyDescriptorCollection;

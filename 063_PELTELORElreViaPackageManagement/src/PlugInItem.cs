@@ -64,9 +64,8 @@ namespace PELTELOR.ElreVia.PackageManagement
                 if (pd.Name == "Path")
                     stDesc = PropertyGridStrings.PropertyGridPluginItemDescriptionAttributePath;
                
-                // The same PathEditor, filtered to "*.plugin.dll", is handed to every wrapped
-                // descriptor.
-                coll.Add(new CustomPropertyDescriptor(pd, stDesc, new PathEditor("Plugin |*.plugin.dll")));
+                // Only Path gets the PathEditor, filtered to "*.plugin.dll".
+                coll.Add(new CustomPropertyDescriptor(pd, stDesc, pd.Name == "Path" ? new PathEditor("Plugin |*.plugin.dll") : null));
             }
             return coll;
         }

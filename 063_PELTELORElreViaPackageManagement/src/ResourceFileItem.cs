@@ -51,7 +51,7 @@ namespace PELTELOR.ElreVia.PackageManagement
 				if (pd.Name == "Path")
 					stText = PropertyGridStrings.PropertyGridResourceFileItemDescriptionAttributePath;
 				customPdc.Add(new CustomPropertyDescriptor(pd, stText,
-					new PathEditor("Resource file |*.resources.dll")));
+					pd.Name == "Path" ? new PathEditor("Resource file |*.resources.dll") : null));
 			}
 
 			return customPdc;
@@ -438,7 +438,7 @@ namespace PELTELOR.ElreVia.PackageManagement
 				if (pd.Name == "Path")
 					stText = PropertyGridStrings.PropertyGridResourceFileItemDescriptionAttributePath;
 				customPdc.Add(new CustomPropertyDescriptor(pd, stText,
-					new PathEditor("Resource file |*.resources.dll")));
+					pd.Name == "Path" ? new PathEditor("Resource file |*.resources.dll") : null));
 			}
 
 			return customPdc;
