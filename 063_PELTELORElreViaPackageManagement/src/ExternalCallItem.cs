@@ -216,10 +216,13 @@ namespace PELTELOR.ElreVia.PackageManagement
 			// the shell, and Process.Start rejects EnvironmentVariables otherwise.
 			psi.UseShellExecute = false;
 
-			Process process = Process.Start(psi);
-			// No timeout, so installation blocks until the called program ends.
-			process.WaitForExit();
-			int nExitCode = process.ExitCode;
+			int nExitCode;
+			using (Process process = Process.Start(psi))
+			{
+				// No timeout, so installation blocks until the called program ends.
+				process.WaitForExit();
+				nExitCode = process.ExitCode;
+			}
 
 			IProcessExit fallback = null;
 			foreach (IProcessExit exit in processInfo.Exits)
