@@ -182,9 +182,9 @@ namespace PELTELOR.ElreVia.PackageManagement
 
 			// Removes directories upward while they are empty and stops at the first one with
 			// entries. Deleting a/b/c/f.xml, where b holds only c, removes c and then b.
-			// GetFileSystemEntries throws when a directory is missing, so the target directory
-			// must exist.
-			for (string dir = System.IO.Path.GetDirectoryName(targetPath); Directory.GetFileSystemEntries(dir).Length == 0; dir = System.IO.Path.GetDirectoryName(dir))
+			// A missing directory ends the loop, so a target directory that is already gone
+			// is treated as removed.
+			for (string dir = System.IO.Path.GetDirectoryName(targetPath); Directory.Exists(dir) && Directory.GetFileSystemEntries(dir).Length == 0; dir = System.IO.Path.GetDirectoryName(dir))
 				Directory.Delete(dir);
 			bNeedRestart = false;
 		}
