@@ -115,7 +115,15 @@ namespace PELTELOR.ElreVia.PackageManagement
         public string TargetFolder
         {
             get { return _stTargetDirectory; }
-            set { _stTargetDirectory = value; }
+            set
+            {
+                _stTargetDirectory = value;
+                int nId;
+                if (value != null && value.StartsWith("$") && int.TryParse(value.Substring(1), out nId))
+                    _nTargetDirectoryId = nId;
+                else
+                    _nTargetDirectoryId = -1;
+            }
         }
 
         [LocalizedDisplayName("PropertyGridFileItemDisplayNameAttributeOverwrite"), LocalizedDescription("PropertyGridFileItemDescriptionAttributeOverwrite")]
@@ -204,9 +212,9 @@ namespace PELTELOR.ElreVia.PackageManagement
             string stTargetDirectory = System.IO.Path.GetDirectoryName(stTargetPath);
             // Climbs upward, deleting each folder left empty. For example, removing A\B\C\f.dll
             // when C and B hold nothing else deletes C, then B, and stops at A once A has other
-            // entries. If the file's own folder does not exist, GetFileSystemEntries throws
-            // DirectoryNotFoundException.
-            while (System.IO.Directory.GetFileSystemEntries(stTargetDirectory).Length == 0)
+            // entries. If the file's own folder does not exist, nothing more is deleted.
+            while (System.IO.Directory.Exists(stTargetDirectory) &&
+                   System.IO.Directory.GetFileSystemEntries(stTargetDirectory).Length == 0)
             {
                 System.IO.Directory.Delete(stTargetDirectory);
                 stTargetDirectory = System.IO.Path.GetDirectoryName(stTargetDirectory);

@@ -102,7 +102,15 @@ namespace PELTELOR.ElreVia.PackageManagement
         public string TargetFolder
         {
             get { return _stTargetDirectory; }
-            set { _stTargetDirectory = value; }
+            set
+            {
+                _stTargetDirectory = value;
+                int nId;
+                if (value != null && value.StartsWith("$") && int.TryParse(value.Substring(1), out nId))
+                    _nTargetDirectoryId = nId;
+                else
+                    _nTargetDirectoryId = -1;
+            }
         }
         #endregion
 
