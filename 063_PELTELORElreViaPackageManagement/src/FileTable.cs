@@ -58,9 +58,9 @@ namespace PELTELOR.ElreVia.PackageManagement
                 if (value.Keys.Contains(culture))
                 {
                     value.Remove(culture);
-                    // An entry left without cultures leaves the localized dictionary; its neutral
-                    // path stays.
-                    if (value.Count == 0)
+                    // An entry left without cultures and without a neutral path leaves the
+                    // localized dictionary; an entry with a neutral path keeps an empty one.
+                    if (value.Count == 0 && !_neutralPaths.ContainsKey(kv.Key))
                     {
                         if (lstDelete == null)
                             lstDelete = new List<string>();
