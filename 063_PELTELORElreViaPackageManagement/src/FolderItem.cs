@@ -164,7 +164,7 @@ namespace PELTELOR.ElreVia.PackageManagement
             string stTargetDirectory = System.IO.Path.GetDirectoryName(stTargetPath);
             // Climbs upward, deleting each parent folder left empty, and stops at the first one
             // that still has entries.
-            while (System.IO.Directory.GetFileSystemEntries(stTargetDirectory).Length == 0)
+            while (Directory.Exists(stTargetDirectory) && System.IO.Directory.GetFileSystemEntries(stTargetDirectory).Length == 0)
             {
                 System.IO.Directory.Delete(stTargetDirectory);
                 stTargetDirectory = System.IO.Path.GetDirectoryName(stTargetDirectory);
