@@ -58,7 +58,7 @@ namespace PELTELOR.ElreVia.PackageManagement
                     return false;
                 // Post-install actions are skipped in a simulated run.
                 if (_context.Mode != InstallationMode.Simulate)
-                    ExecutePostInstallActions(components);
+                    ExecutePostInstallActions(components, true);
                 return true;
             }
             finally
@@ -124,7 +124,7 @@ namespace PELTELOR.ElreVia.PackageManagement
         internal bool ExecutePostInstallActions(string stAction)
         {
             IComponent[] components = EvaluateExecutionOrder();
-            return ExecutePostInstallActions(components);
+            return ExecutePostInstallActions(components, false);
         }
         #endregion
         #region Private
@@ -293,11 +293,11 @@ namespace PELTELOR.ElreVia.PackageManagement
         }
 
         /// <summary>
-        /// An action is taken when its mode is EveryTime, or FirstTimeOnly during simulation. A
-        /// component's actions are all collected before any runs so the progress total is known.
-        /// Returns false when a progress report answers false.
+        /// An action is taken when its mode is EveryTime, or FirstTimeOnly in the installation's
+        /// own run. A component's actions are all collected before any runs so the progress total
+        /// is known. Returns false when a progress report answers false.
         /// </summary>
-        private bool ExecutePostInstallActions(IComponent[] components)
+        private bool ExecutePostInstallActions(IComponent[] components, bool bInstallation)
         {
             Debug.Assert(components != null);
             for (int i1 = 0; i1 < components.Length; i1++)
@@ -311,7 +311,7 @@ namespace PELTELOR.ElreVia.PackageManagement
                         for (int i2 = 0; i2 < component5.PostInstallActions.Length; i2++)
                         {
                             if (component5.PostInstallActions[i2].ExecutionMode == ExecutionMode.EveryTime ||
-                                (component5.PostInstallActions[i2].ExecutionMode == ExecutionMode.FirstTimeOnly && _context.Mode == InstallationMode.Simulate))
+                                (component5.PostInstallActions[i2].ExecutionMode == ExecutionMode.FirstTimeOnly && bInstallation))
                                 list.Add(component5.PostInstallActions[i2]);
                         }
                         for (int i2 = 0; i2 < list.Count; i2++)
