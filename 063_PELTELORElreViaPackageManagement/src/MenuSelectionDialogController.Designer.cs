@@ -361,22 +361,22 @@ namespace PELTELOR.ElreVia.PackageManagement
 			// 
 			// _loadMenuFileDialog
 			// 
-			this._loadMenuFileDialog.DefaultExt = "*.opt.menu";
+			this._loadMenuFileDialog.DefaultExt = "opt.menu";
 			resources.ApplyResources(this._loadMenuFileDialog, "_loadMenuFileDialog");
 			// 
 			// _saveMenuFileDialog
 			// 
-			this._saveMenuFileDialog.DefaultExt = "*.opt.menu";
+			this._saveMenuFileDialog.DefaultExt = "opt.menu";
 			resources.ApplyResources(this._saveMenuFileDialog, "_saveMenuFileDialog");
 			// 
 			// _loadToolbarsFileDialog
 			// 
-			this._loadToolbarsFileDialog.DefaultExt = "*.opt.tbar";
+			this._loadToolbarsFileDialog.DefaultExt = "opt.tbar";
 			resources.ApplyResources(this._loadToolbarsFileDialog, "_loadToolbarsFileDialog");
 			// 
 			// _saveToolbarsFileDialog
 			// 
-			this._saveToolbarsFileDialog.DefaultExt = "*.opt.tbar";
+			this._saveToolbarsFileDialog.DefaultExt = "opt.tbar";
 			resources.ApplyResources(this._saveToolbarsFileDialog, "_saveToolbarsFileDialog");
 			// 
 			// MenuSelectionDialog

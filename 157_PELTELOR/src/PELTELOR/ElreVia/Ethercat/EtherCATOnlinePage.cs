@@ -601,7 +601,7 @@ namespace PELTELOR.ElreVia.Ethercat
 		{
 		
 			openFileDialog1.Filter = Strings.EtherCATFirmwareFiles_Filter;
-			openFileDialog1.DefaultExt = "*.efw";
+			openFileDialog1.DefaultExt = "efw";
 			if( DialogResult.OK == openFileDialog1.ShowDialog() )
 			{
 				FileUpDownloadForm updownDlg = new FileUpDownloadForm();
@@ -653,7 +653,7 @@ namespace PELTELOR.ElreVia.Ethercat
 		{
 		
 			saveFileDialog1.Filter = Strings.EtherCATFirmwareFiles_Filter;
-			saveFileDialog1.DefaultExt = "*.efw";
+			saveFileDialog1.DefaultExt = "efw";
 			if( DialogResult.OK == saveFileDialog1.ShowDialog() )
 			{
 				FileUpDownloadForm updownDlg = new FileUpDownloadForm();
@@ -686,7 +686,7 @@ namespace PELTELOR.ElreVia.Ethercat
 		private void _btWriteEeprom_Click(object sender, System.EventArgs e)
 		{
 			openFileDialog1.Filter = Strings.EtherCATTerminalConfiguration_Filter;
-			openFileDialog1.DefaultExt = "*.bin";
+			openFileDialog1.DefaultExt = "bin";
 			if( DialogResult.OK == openFileDialog1.ShowDialog() )
 			{
 				Stream filereader = null;
@@ -724,7 +724,7 @@ namespace PELTELOR.ElreVia.Ethercat
 				saveFileDialog1.FileName = slave.MetaObject.Name;
 			}
 			saveFileDialog1.Filter = Strings.EtherCATTerminalConfiguration_Filter;
-			saveFileDialog1.DefaultExt = "*.bin";
+			saveFileDialog1.DefaultExt = "bin";
 			if( DialogResult.OK == saveFileDialog1.ShowDialog() )
 			{
 				ETCUpDownload request = new ETCUpDownload();
