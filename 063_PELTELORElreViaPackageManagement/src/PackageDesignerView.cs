@@ -276,9 +276,10 @@ namespace PELTELOR.ElreVia.PackageManagement
         private void InitNewPackage()
         {
             this.Cursor = Cursors.WaitCursor;
-            // Only the file name is cleared, so the next Save prompts for a file in Package mode.
-            // The saving mode keeps its previous value.
+            // The file name is cleared and the saving mode goes back to Package, so the next Save
+            // prompts for a file.
             this._stSaveFilename = string.Empty;
+            this._savingMode = PackageSavingMode.Package;
 
             if (NewPackage != null)
             {
@@ -512,8 +513,6 @@ namespace PELTELOR.ElreVia.PackageManagement
             if (Manager.Package != null)
             {
                 this.SaveTableChanges();
-                // With an empty file name in Unzipped mode none of the three branches applies, and
-                // nothing is saved.
                 if (string.IsNullOrEmpty(this._stSaveFilename) && this._savingMode == PackageSavingMode.Package)
                 {
                     SaveFileDialog dialog = new SaveFileDialog();
@@ -531,6 +530,7 @@ namespace PELTELOR.ElreVia.PackageManagement
                         // clicks write to it without prompting.
                         this._stSaveFilename = dialog.FileName;
                     }
+                    dialog.Dispose();
                 }
                 else if (!string.IsNullOrEmpty(this._stSaveFilename) && this._savingMode == PackageSavingMode.Package)
                 {
@@ -632,8 +632,10 @@ namespace PELTELOR.ElreVia.PackageManagement
             openPackageDialog.Title = Properties.Resources.OpenFileDialogTitle;
             if (openPackageDialog.ShowDialog(SystemInstances.FrameForm) == DialogResult.OK)
             {
-                // The name and mode are set before the open handler runs, so they are already
-                // updated if the handler throws.
+                // The name and mode are set before the open handler runs and are put back to
+                // their previous values if it throws.
+                string stPreviousFilename = this._stSaveFilename;
+                PackageSavingMode previousSavingMode = this._savingMode;
                 this._stSaveFilename = openPackageDialog.FileName;
 
                 // The extension decides the saving mode without regard to case: ".manifest" opens
@@ -665,9 +667,12 @@ namespace PELTELOR.ElreVia.PackageManagement
                 }
                 catch (Exception exp)
                 {
+                    this._stSaveFilename = stPreviousFilename;
+                    this._savingMode = previousSavingMode;
                     ShowError(exp.Message);
                 }
             }
+            openPackageDialog.Dispose();
         }
 
         private void OnInstallClick(object sender, EventArgs e)
@@ -750,13 +755,11 @@ namespace PELTELOR.ElreVia.PackageManagement
 
         private void OnTreeViewDrawNode(object sender, DrawTreeNodeEventArgs e)
         {
-            // The tree is drawn by its owner. While the tree is unfocused, the selected node keeps
-            // the blue-on-white colours set in OnTreeViewBeforeSelect instead of being drawn the
-            // default way.
+            // The tree is drawn by its owner. While the tree is unfocused, the selected node is
+            // drawn the default way with the blue-on-white colours set in OnTreeViewBeforeSelect.
             if ((e.State & TreeNodeStates.Selected) != 0 && !_treeView.Focused)
             {
-                e.Node.BackColor = Color.Blue;
-                e.Node.ForeColor = Color.White;
+                e.DrawDefault = true;
                 return;
             }
 
@@ -837,6 +840,10 @@ namespace PELTELOR.ElreVia.PackageManagement
 
         protected override void Dispose(bool disposing)
         {
+            if (disposing)
+            {
+                ItemsCollectionEditor.ItemsChanged -= new EventHandler(OnItemsCollectionEditorItemsChanged);
+            }
             if (disposing && components != null)
             {
                 components.Dispose();
