@@ -246,7 +246,12 @@ namespace PELTELOR.ElreVia.PackageManagement
         private void CutNode()
         {
             object objToRemove = _view.TreeViewSelectedNode.Tag;
-            if (_view.TreeViewSelectedNode.Parent.Tag is IContainerObject)
+            if (_view.TreeViewSelectedNode.Parent == null)
+            {
+                Manager.Package.RemoveObject(objToRemove);
+                _view.Tree.Nodes.Remove(_view.TreeViewSelectedNode);
+            }
+            else if (_view.TreeViewSelectedNode.Parent.Tag is IContainerObject)
             {
                 ((IContainerObject)_view.TreeViewSelectedNode.Parent.Tag).RemoveObject(_view.TreeViewSelectedNode.Tag);
                 _view.TreeViewSelectedNode.Parent.Nodes.Remove(_view.TreeViewSelectedNode);
@@ -343,6 +348,8 @@ namespace PELTELOR.ElreVia.PackageManagement
             // Set while the tree is rebuilt so Item_PathChanged does not offer profile-change
             // items for paths set during loading. It is reset only at the end of this method.
             _bLoadingPackage = true;
+            try
+            {
             Messages.Clear();
             // Clearing the adaptation answer makes this open ask the user again, at most once.
             _bAdaptPackageDirectories = null;
@@ -393,7 +400,11 @@ namespace PELTELOR.ElreVia.PackageManagement
                 CreatePackageTree(package);
             }
             SetInstallButtonsEnabled();
-            _bLoadingPackage = false;
+            }
+            finally
+            {
+                _bLoadingPackage = false;
+            }
         }
 
         private void SetInstallButtonsEnabled()
@@ -679,7 +690,7 @@ namespace PELTELOR.ElreVia.PackageManagement
             _installationContext = null;
             _bIsPackageInstalled = false;
             CreatePackageTree(Manager.Package);
-            _view.InstallButtonEnabled = true;
+            SetInstallButtonsEnabled();
         }
 
         private void CreatePackageTree(Package package)
@@ -839,7 +850,7 @@ namespace PELTELOR.ElreVia.PackageManagement
                                     if(object.Equals(fullNameOld, fullNameNew))
                                         continue;
 
-                                    if (!_convertedDirectories.Contains(stRootDirectory))
+                                    if (!_convertedDirectories.Contains(stRootDirectory) && !(fullNameOld + System.IO.Path.DirectorySeparatorChar).StartsWith(new DirectoryInfo(stRootDirectory).FullName.TrimEnd(System.IO.Path.DirectorySeparatorChar) + System.IO.Path.DirectorySeparatorChar, StringComparison.OrdinalIgnoreCase))
                                         _convertedDirectories.Add(stRootDirectory);
 
                                     if (!Directory.Exists(stNewFilepath))
@@ -1283,7 +1294,7 @@ namespace PELTELOR.ElreVia.PackageManagement
                 // The first count used the node's initial text. The number it yields is appended
                 // here, e.g. a count of 2 turns "Component" into "Component 3".
                 objectToAdd.Text = CreateTreeNodeText(!string.IsNullOrEmpty(stAlternativeText) ? stAlternativeText : objectToAdd.Tag.GetType().Name.Replace("Item", ""), treeNodeCount);
-                if(objectToAdd is IPostInstallAction)
+                if(objectToAdd.Tag is IPostInstallAction)
                 {
                     objectToAdd.Text = CreateTreeNodeText(!string.IsNullOrEmpty(stAlternativeText) ? 
                         stAlternativeText : objectToAdd.Tag.GetType().Name.Replace("PostInstallAction", ""), treeNodeCount);
@@ -1392,7 +1403,7 @@ namespace PELTELOR.ElreVia.PackageManagement
                 ((AbstractResourceFileItem)selected.Tag).CultureChanged -= new AbstractResourceFileItem.CultureChangedEventHandler(ResourceFileItem_CultureChanged);
             if(selected.Tag is OnlineHelpFileItem)
                 ((OnlineHelpFileItem)selected.Tag).CultureChanged -= new OnlineHelpFileItem.CultureChangedEventHandler(OnlineHelpFileItem_CultureChanged);
-            //check if the path is already used by another path based item..
+            //delete the item's own folder, only if it lies below the package base folder..
             if(selected.Tag is IPathBasedItem && ((IPathBasedItem)selected.Tag).Path != null && ((IPathBasedItem)selected.Tag).Path.ToString() != null)
             {
                 ((IPathBasedItem)selected.Tag).PathChanged -= Item_PathChanged;
@@ -1402,7 +1413,8 @@ namespace PELTELOR.ElreVia.PackageManagement
                 else
                     stDir = ((IPathBasedItem)selected.Tag).Path.ToString();
                 
-                if(Directory.Exists(System.IO.Path.GetDirectoryName(stDir)))
+                string stBase = System.IO.Path.GetFullPath(Manager.Package.BaseDirectory).TrimEnd(System.IO.Path.DirectorySeparatorChar) + System.IO.Path.DirectorySeparatorChar;
+                if(Directory.Exists(System.IO.Path.GetDirectoryName(stDir)) && System.IO.Path.GetFullPath(System.IO.Path.GetDirectoryName(stDir)).StartsWith(stBase, StringComparison.OrdinalIgnoreCase))
                 {
                     Directory.Delete(System.IO.Path.GetDirectoryName(stDir), true);
                 }
