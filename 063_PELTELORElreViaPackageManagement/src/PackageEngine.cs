@@ -102,9 +102,12 @@ namespace PELTELOR.ElreVia.PackageManagement
 						using (Stream source = zipFile.GetInputStream(entry))
 						{
 							int nRead;
-							while ((nRead = source.Read(BUFFER, 0, BUFFER.Length)) > 0)
+							lock (BUFFER)
 							{
-								dest.Write(BUFFER, 0, nRead);
+								while ((nRead = source.Read(BUFFER, 0, BUFFER.Length)) > 0)
+								{
+									dest.Write(BUFFER, 0, nRead);
+								}
 							}
 						}
 					}
@@ -596,10 +599,9 @@ namespace PELTELOR.ElreVia.PackageManagement
 					CreateNoWindow = true
 				};
 
-				Process process = Process.Start(psi);
-
 				bool bUserCanceled = false;
 				// Polls every 100 ms until the helper exits.
+				using (Process process = Process.Start(psi))
 				while (!process.HasExited)
 				{
 					ProcessProgressFileResult res = ProcessProgressFile(progressFile, (PackageInstallationContext)context);
@@ -706,7 +708,7 @@ namespace PELTELOR.ElreVia.PackageManagement
 					CreateNoWindow = true
 				};
 
-				Process process = Process.Start(psi);
+				using (Process process = Process.Start(psi))
 				while (!process.HasExited)
 				{
 					// Results are ignored, so an uninstall cannot be cancelled from here. 'E'
@@ -770,10 +772,18 @@ namespace PELTELOR.ElreVia.PackageManagement
 			{
 				try
 				{
-					lines = File.ReadAllLines(progressFile);
+					using (FileStream fs = new FileStream(progressFile, FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+					{
+						List<string> readLines = new List<string>();
+						StreamReader reader = new StreamReader(fs);
+						string readLine;
+						while ((readLine = reader.ReadLine()) != null)
+							readLines.Add(readLine);
 
-					// clear progress file
-					File.WriteAllText(progressFile, string.Empty);
+						// clear progress file
+						fs.SetLength(0);
+						lines = readLines.ToArray();
+					}
 				}
 				catch
 				{
