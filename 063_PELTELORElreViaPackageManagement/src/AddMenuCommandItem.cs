@@ -492,11 +492,13 @@ namespace PELTELOR.ElreVia.PackageManagement
                     nPosition = itemList.Count;
                     break;
                 case Where.Before:
-                    // A non-empty guid anchors to a command. Otherwise the anchor is the sibling
-                    // popup matched by PopupName.
+                    // A non-empty guid anchors to a command. Otherwise, or when that command is
+                    // not found, the anchor is the sibling popup matched by PopupName.
                     if (position.CommandGuid != Guid.Empty)
                     {
                         nPosition = FindCommandMenuItem(itemList, position.CommandGuid);
+                        if (nPosition < 0 && position.PopupName != null)
+                            nPosition = FindPopupMenuItem(itemList, position.PopupName);
                     }
                     else
                     {
@@ -512,6 +514,8 @@ namespace PELTELOR.ElreVia.PackageManagement
                     if (position.CommandGuid != Guid.Empty)
                     {
                         nPosition = FindCommandMenuItem(itemList, position.CommandGuid);
+                        if (nPosition < 0 && position.PopupName != null)
+                            nPosition = FindPopupMenuItem(itemList, position.PopupName);
                     }
                     else
                     {

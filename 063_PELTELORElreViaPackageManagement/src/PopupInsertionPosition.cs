@@ -70,10 +70,10 @@ namespace PELTELOR.ElreVia.PackageManagement
                 case "Before":
                     _where = Where.Before;
 
-                    // A non-empty Command wins. PopupName is then neither required nor read,
-                    // though it is still allowed.
+                    // A non-empty Command wins. PopupName is then not required, but is still
+                    // read as a fallback when present.
                     _commandGuid = XmlHelper.GetOptionalGuidElement(element, "Command", Guid.Empty);
-                    if (_commandGuid == Guid.Empty)
+                    if (_commandGuid == Guid.Empty || element["PopupName"] != null)
                     {
                         // Without a usable Command, the anchor popup name is mandatory.
                         _lstPopupName = XmlHelper.GetRequiredLocalizedStringElement(element, "PopupName", package.StringTable);
@@ -87,7 +87,7 @@ namespace PELTELOR.ElreVia.PackageManagement
                     _where = Where.After;
 
                     _commandGuid = XmlHelper.GetOptionalGuidElement(element, "Command", Guid.Empty);
-                    if (_commandGuid == Guid.Empty)
+                    if (_commandGuid == Guid.Empty || element["PopupName"] != null)
                     {
                         _lstPopupName = XmlHelper.GetRequiredLocalizedStringElement(element, "PopupName", package.StringTable);
                     }
