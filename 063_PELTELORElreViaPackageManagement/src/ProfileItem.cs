@@ -87,7 +87,7 @@ namespace PELTELOR.ElreVia.PackageManagement
 					// Each found title overwrites the previous one, so the last version with
 					// information wins. An exception for one version only costs the display name.
 					string s = plugInGuid.ToString("B");
-					foreach (Version version in _env.ComponentManager.PlugInCache.GetPlugInVersionsFast(plugInGuid))
+					foreach (Version version in _env.ComponentManager.PlugInCache.GetPlugInVersionsFast(plugInGuid) ?? new Version[0])
 					{
 						try
 						{
