@@ -68,6 +68,8 @@ namespace PELTELOR.ElreVia.PackageManagement
             // manifest holds Strings, then General, then TargetDirectoryDefinitions, then
             // Components.
             System.Xml.XmlTextWriter writer = new System.Xml.XmlTextWriter(System.IO.Path.Combine(package.BaseDirectory, "package.manifest"), System.Text.Encoding.UTF8);
+            try
+            {
             writer.Formatting = Formatting.Indented;
             // true writes standalone="yes" in the XML declaration.
             writer.WriteStartDocument(true);
@@ -80,8 +82,11 @@ namespace PELTELOR.ElreVia.PackageManagement
             writer.WriteEndElement();
 
             writer.WriteEndElement();
-
+            }
+            finally
+            {
             writer.Close();
+            }
         }
 
         private static void CreateComponents(IComponent[] components, XmlTextWriter writer)
@@ -358,11 +363,12 @@ namespace PELTELOR.ElreVia.PackageManagement
 
         private static void WriteElement(XmlTextWriter writer, string stElementName, object obj)
         {
-            // A string containing '<', '>' or '/' is written with WriteRaw, so its text goes into
-            // the manifest unescaped, exactly as given. All other values go through
+            // A string containing '<', '>' or '/' that is well-formed markup is written with
+            // WriteRaw, so its text goes into the manifest unescaped, exactly as given. All other
+            // values go through
             // WriteElementString, which escapes them. The raw branch also keeps "Guid" in the
             // element name.
-            if (obj != null && obj.GetType().Name == "String" && ContainsEscapeCharacters(obj.ToString()))
+            if (obj != null && obj.GetType().Name == "String" && ContainsEscapeCharacters(obj.ToString()) && IsWellFormedFragment(obj.ToString()))
             {
                 writer.WriteStartElement(stElementName);
                 writer.WriteRaw(obj.ToString());
@@ -373,6 +379,22 @@ namespace PELTELOR.ElreVia.PackageManagement
             // "Component". The text comes from ToString(), which uses the current culture: 1.5 is
             // written as "1,5" under de-DE, and a bool becomes "True" or "False".
             writer.WriteElementString(stElementName.Replace("Guid", ""), obj.ToString());
+        }
+
+        private static bool IsWellFormedFragment(string st)
+        {
+            try
+            {
+                using (XmlReader reader = XmlReader.Create(new StringReader(st), new XmlReaderSettings { ConformanceLevel = ConformanceLevel.Fragment }))
+                {
+                    while (reader.Read()) { }
+                }
+                return true;
+            }
+            catch (XmlException)
+            {
+                return false;
+            }
         }
 
         private static bool ContainsEscapeCharacters(string st)

@@ -68,6 +68,31 @@ namespace Program.Tests
             Assert.Null(Engine.GetInstalledPackage(package.Id, new Version(package.Version)));
         }
 
+        /// <summary>The package designer's Save: the manifest of the package written into its folder.</summary>
+        private static void SaveManifest(IPackage package)
+        {
+            package.GetType().Assembly.GetType("PELTELOR.ElreVia.PackageManagement.Serializer")
+                .GetMethod("CreatePackageManifest", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, new object[] { package });
+        }
+
+        private static IPackage LoadManifest(TestPackage package, string stOld = null, string stNew = null)
+        {
+            string stManifest = Path.Combine(package.Folder, "package.manifest");
+            if (stOld != null)
+                File.WriteAllText(stManifest, File.ReadAllText(stManifest).Replace(stOld, stNew));
+            using (Stream stream = File.OpenRead(stManifest))
+                return Engine.LoadExtractedPackage(stream, package.Folder);
+        }
+
+        [Fact]
+        public void AnAnnotationWithALessThanSignIsSavedIntoAManifestThatLoadsAgain()
+        {
+            TestPackage package = new TestPackage(Path.Combine(_stRoot, "pkg")).File("a.txt", "a", _stRoot).WriteManifest();
+            SaveManifest(LoadManifest(package, "<Name>Main</Name>", "<Name>Main</Name><Annotation>Speed &lt; 10</Annotation>"));
+
+            Assert.Equal("Speed < 10", LoadManifest(package).Components[0].Annotation);
+        }
+
         [Fact]
         public void AnItemOfAnUnknownKindIsRefused()
         {
