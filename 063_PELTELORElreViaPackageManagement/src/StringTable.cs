@@ -337,9 +337,9 @@ namespace PELTELOR.ElreVia.PackageManagement
                 if (value.Keys.Contains(culture))
                 {
                     value.Remove(culture);
-                    // An entry left with no cultures is dropped from the localized dictionary; its
-                    // neutral text is kept.
-                    if (value.Count == 0)
+                    // An entry left with no cultures and no neutral text is dropped from the
+                    // localized dictionary; an entry with a neutral text is kept with no cultures.
+                    if (value.Count == 0 && !_neutralStrings.ContainsKey(kv.Key))
                     {
                         if (lstDelete == null)
                             lstDelete = new List<string>();

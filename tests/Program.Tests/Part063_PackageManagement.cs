@@ -94,6 +94,19 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void AStringKeepsItsNeutralTextWhenItsOnlyLanguageIsDeleted()
+        {
+            TestPackage package = new TestPackage(Path.Combine(_stRoot, "pkg")).WriteManifest();
+            IPackage loaded = LoadManifest(package, "<Package><General>", "<Package><Strings><String Id=\"S1\"><Neutral>Main</Neutral>" +
+                "<Localized Culture=\"de\">Haupt</Localized></String></Strings><General>");
+            object strings = loaded.GetType().GetProperty("StringTable", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance).GetValue(loaded);
+            System.Globalization.CultureInfo german = new System.Globalization.CultureInfo("de");
+            strings.GetType().GetMethod("DeleteLanguage").Invoke(strings, new object[] { german });
+
+            Assert.Equal("Main", strings.GetType().GetMethod("GetLocalizedString", new[] { typeof(string), typeof(System.Globalization.CultureInfo) }).Invoke(strings, new object[] { "S1", german }));
+        }
+
+        [Fact]
         public void AnItemOfAnUnknownKindIsRefused()
         {
             TestPackage package = new TestPackage(Path.Combine(_stRoot, "pkg")).WriteManifest();
