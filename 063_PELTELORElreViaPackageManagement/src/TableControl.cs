@@ -77,6 +77,7 @@ namespace PELTELOR.ElreVia.PackageManagement
         private ITable _table;
         private IView _view;
         private DataGridViewValueColumnTypes _columtype;
+        private readonly ToolTip _toolTip = new ToolTip();
         #endregion
 
         #region construction & destruction
@@ -276,6 +277,8 @@ namespace PELTELOR.ElreVia.PackageManagement
                 catch (Exception)
                 {
                     _bList = new BindingList<TableEntry>();
+                    _bList.AddingNew += OnBindingListAddingNew;
+                    _bs.DataSource = _bList;
                 }
 
                 foreach (KeyValuePair<string, string> pair in from p in dict orderby p.Key select p)
@@ -369,8 +372,8 @@ namespace PELTELOR.ElreVia.PackageManagement
 
         private void OnContextMenuTranslationsOpening(object sender, System.ComponentModel.CancelEventArgs e)
         {
-            if (IsPlaceholderReadOnly) //language is not neutral
-                addValueToolStripMenuItem.Enabled = false;
+            //disabled when language is not neutral
+            addValueToolStripMenuItem.Enabled = !IsPlaceholderReadOnly;
 
             if (_lvTranslations.SelectedRows.Count > 0)
                 deleteValueToolStripMenuItem.Enabled = true;
@@ -727,10 +730,9 @@ namespace PELTELOR.ElreVia.PackageManagement
         /// </summary>
         /// <param name="control">The control.</param>
         /// <param name="text">The text.</param>
-        private static void SetToolTip(Control control, string text)
+        private void SetToolTip(Control control, string text)
         {
-            ToolTip tTip = new ToolTip();
-            tTip.SetToolTip(control, text);
+            _toolTip.SetToolTip(control, text);
         }
 
         private void OnLvTranslationsCellContentClick(object sender, DataGridViewCellEventArgs e)
@@ -781,6 +783,8 @@ namespace PELTELOR.ElreVia.PackageManagement
             {
                 components.Dispose();
             }
+            if (disposing)
+                _toolTip.Dispose();
 
             base.Dispose(disposing);
         } 
