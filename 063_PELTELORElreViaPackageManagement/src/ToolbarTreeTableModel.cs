@@ -127,6 +127,28 @@ namespace PELTELOR.ElreVia.PackageManagement
 
 
 		/// <summary>
+		/// Maps a child index in the tree to the index of the same item in the toolbar's
+		/// configuration, skipping items that are not shown.
+		/// </summary>
+		private static int GetItemIndex(ToolbarTreeTableNode parentNode, int nTreeIndex)
+		{
+			int nShown = 0;
+			int nIndex = 0;
+			foreach (IToolbarItemBase item in parentNode.Toolbar.Items)
+			{
+				if (item is ICommandToolbarItem || item is ISeparatorToolbarItem)
+				{
+					if (nShown == nTreeIndex)
+						return nIndex;
+					++nShown;
+				}
+				++nIndex;
+			}
+			return nIndex;
+		}
+
+
+		/// <summary>
 		/// 
 		/// </summary>
 		internal IEnumerable<ITreeTableNode> AddCommands(IEnumerable<Guid> commandGuids, ITreeTableNode anchorNode)
@@ -147,7 +169,7 @@ namespace PELTELOR.ElreVia.PackageManagement
 						ICommandToolbarItem item = this._toolbarStructure.CreateCommandToolbarItem(commandGuid);
 
 						// Add the command to the configuration
-						parentNode.Toolbar.Items.Insert(nIndex, item);
+						parentNode.Toolbar.Items.Insert(GetItemIndex(parentNode, nIndex), item);
 						ITreeTableNode node = CreateTreeTableNode(parentNode, item);
 						parentNode.InsertChild(nIndex, node);
 						this.RaiseInserted(new TreeTableModelEventArgs(parentNode, nIndex, node));
@@ -180,7 +202,7 @@ namespace PELTELOR.ElreVia.PackageManagement
 					ISeparatorToolbarItem item = this._toolbarStructure.CreateSeparatorToolbarItem();
 
 					// Add the separator to the configuration
-					parentNode.Toolbar.Items.Insert(nIndex, item);
+					parentNode.Toolbar.Items.Insert(GetItemIndex(parentNode, nIndex), item);
 					ITreeTableNode node = CreateTreeTableNode(parentNode, item);
 					parentNode.InsertChild(nIndex, node);
 					this.RaiseInserted(new TreeTableModelEventArgs(parentNode, nIndex, node));
@@ -225,12 +247,12 @@ namespace PELTELOR.ElreVia.PackageManagement
 					else
 						this.UnderlyingModel.RemoveRootNode(nNodeIndex);
 
-					// The configuration entry is removed at the same index the node had in the
-					// tree.
+					// The configuration entry is removed at the index that matches the node's
+					// position in the tree.
 					if (parentNode != null)
 					{
 						if (parentNode is ToolbarTreeTableNode)
-							((ToolbarTreeTableNode)parentNode).Toolbar.Items.RemoveAt(nNodeIndex);
+							((ToolbarTreeTableNode)parentNode).Toolbar.Items.RemoveAt(GetItemIndex((ToolbarTreeTableNode)parentNode, nNodeIndex));
 					}
 					else
 						this._toolbarStructure.Toolbars.RemoveAt(nNodeIndex);
@@ -330,9 +352,10 @@ namespace PELTELOR.ElreVia.PackageManagement
 				{
 					// The item is read at its old index before removal. The tree has already
 					// moved, and this step applies the same move to the configuration.
-					IToolbarItemBase item = ((ToolbarTreeTableNode)parentNode).Toolbar.Items[nNodeIndex];
-					((ToolbarTreeTableNode)parentNode).Toolbar.Items.RemoveAt(nNodeIndex);
-					((ToolbarTreeTableNode)parentNode).Toolbar.Items.Insert(nNodeIndexNew, item);
+					int nItemIndex = GetItemIndex((ToolbarTreeTableNode)parentNode, nNodeIndex);
+					IToolbarItemBase item = ((ToolbarTreeTableNode)parentNode).Toolbar.Items[nItemIndex];
+					((ToolbarTreeTableNode)parentNode).Toolbar.Items.RemoveAt(nItemIndex);
+					((ToolbarTreeTableNode)parentNode).Toolbar.Items.Insert(GetItemIndex((ToolbarTreeTableNode)parentNode, nNodeIndexNew), item);
 				}
 			}
 			else

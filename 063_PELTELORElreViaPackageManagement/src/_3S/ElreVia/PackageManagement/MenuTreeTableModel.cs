@@ -16,7 +16,7 @@ namespace PELTELOR.ElreVia.PackageManagement
 
 	/// <summary>
 	/// Tree model over a menu configuration. Every edit changes the row tree and the stored item
-	/// list at the same index, so the two lists are kept in the same order.
+	/// list at the matching index (items without a row skipped), so both keep the same order.
 	/// </summary>
 	internal class MenuTreeTableModel :
 		AbstractTreeTableModel
@@ -199,7 +199,7 @@ namespace PELTELOR.ElreVia.PackageManagement
 			if (nIndex < 0)
 				return null;
 
-			// The row is inserted first, then the stored item goes in at the same index.
+			// The row is inserted first, then the stored item goes in at the matching index.
 			ITreeTableNode node = CreateTreeTableNode(parent, item);
 
 			if (parent != null)
@@ -223,7 +223,7 @@ namespace PELTELOR.ElreVia.PackageManagement
 				PopupMenuTreeTableNode pmtt = parent as PopupMenuTreeTableNode;
 				if (pmtt != null)
 				{
-					pmtt.Item.Items.Insert(nIndex, item);
+					pmtt.Item.Items.Insert(GetItemIndex(pmtt.Item.Items, nIndex), item);
 				}	
 				else
 				{
@@ -231,7 +231,7 @@ namespace PELTELOR.ElreVia.PackageManagement
 				}
 			}				
 			else
-				_menuStructure.Items.Insert(nIndex, item);
+				_menuStructure.Items.Insert(GetItemIndex(_menuStructure.Items, nIndex), item);
 
 			return node;			
 		}
@@ -254,6 +254,25 @@ namespace PELTELOR.ElreVia.PackageManagement
 
 			// Root nodes have no parent, so the sentinel is reported as the container.
 			this.RaiseChanged(new TreeTableModelEventArgs(parent ?? this.Sentinel, nIndex, node));
+		}
+
+		/// <summary>
+		/// Maps a row index among siblings to the index of the same item in the stored list,
+		/// skipping items that get no row.
+		/// </summary>
+		private static int GetItemIndex(IList<IMenuItemBase> items, int nTreeIndex)
+		{
+			int nShown = 0;
+			for (int nIndex = 0; nIndex < items.Count; nIndex++)
+			{
+				if (items[nIndex] is IPopupMenuItem || items[nIndex] is ICommandMenuItem || items[nIndex] is ISeparatorMenuItem)
+				{
+					if (nShown == nTreeIndex)
+						return nIndex;
+					++nShown;
+				}
+			}
+			return items.Count;
 		}
 
 		private int GetNodeIndex(ITreeTableNode node)
@@ -307,11 +326,11 @@ namespace PELTELOR.ElreVia.PackageManagement
 					PopupMenuTreeTableNode pmtt = parent as PopupMenuTreeTableNode;
 					if (pmtt != null)
 					{
-						pmtt.Item.Items.RemoveAt(nIndex);
+						pmtt.Item.Items.RemoveAt(GetItemIndex(pmtt.Item.Items, nIndex));
 					}	
 				}					
 				else
-					_menuStructure.Items.RemoveAt(nIndex);
+					_menuStructure.Items.RemoveAt(GetItemIndex(_menuStructure.Items, nIndex));
 			}
 		}
 						
@@ -332,7 +351,7 @@ namespace PELTELOR.ElreVia.PackageManagement
 
 		/// <summary>
 		/// Moves the row and its stored item by the same remove-and-insert. For example, index 2
-		/// with delta -1 is removed at 2 and reinserted at 1 in both lists.
+		/// with delta -1 is removed at row 2 and reinserted at row 1, and its stored item likewise.
 		/// </summary>
 		private void Move(ITreeTableNode node, int delta)
 		{
@@ -375,16 +394,18 @@ namespace PELTELOR.ElreVia.PackageManagement
 				PopupMenuTreeTableNode pmtt = parent as PopupMenuTreeTableNode;
 				if (pmtt != null)
 				{
-					IMenuItemBase item = pmtt.Item.Items[nIndex];
-					pmtt.Item.Items.RemoveAt(nIndex);
-					pmtt.Item.Items.Insert(newIndex, item);
+					int nItemIndex = GetItemIndex(pmtt.Item.Items, nIndex);
+					IMenuItemBase item = pmtt.Item.Items[nItemIndex];
+					pmtt.Item.Items.RemoveAt(nItemIndex);
+					pmtt.Item.Items.Insert(GetItemIndex(pmtt.Item.Items, newIndex), item);
 				}	
 			}					
 			else
 			{
-				IMenuItemBase item = _menuStructure.Items[nIndex];
-				_menuStructure.Items.RemoveAt(nIndex);
-				_menuStructure.Items.Insert(newIndex, item);
+				int nItemIndex = GetItemIndex(_menuStructure.Items, nIndex);
+				IMenuItemBase item = _menuStructure.Items[nItemIndex];
+				_menuStructure.Items.RemoveAt(nItemIndex);
+				_menuStructure.Items.Insert(GetItemIndex(_menuStructure.Items, newIndex), item);
 			}
 		}
 
