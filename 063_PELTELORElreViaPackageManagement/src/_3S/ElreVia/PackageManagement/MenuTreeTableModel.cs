@@ -156,7 +156,7 @@ namespace PELTELOR.ElreVia.PackageManagement
 					{
 						if (parent != null)
 						{
-				            if (node.Parent.ToString() == parent.ToString())
+				            if (node.Parent != null && node.Parent.ToString() == parent.ToString())
 				            {
 								matchedNode = node;
 								break;
