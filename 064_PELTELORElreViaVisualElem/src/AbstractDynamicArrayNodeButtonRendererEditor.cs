@@ -180,6 +180,8 @@ namespace PELTELOR.ElreVia.VisualElem
 			rectButton.X += (rectButton.Width - iRectWidth) / 2;
 			SolidBrush brush = new SolidBrush(Color.Black);
 			g.DrawString(_sLabel, nodeDescription.Font, brush, rectButton);
+			brush.Dispose();
+			border.Dispose();
 
 			// Draw icon if given
 			if (_icon != null)
