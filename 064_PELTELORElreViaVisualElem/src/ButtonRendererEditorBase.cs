@@ -62,7 +62,7 @@ namespace PELTELOR.ElreVia.VisualElem
             int we = (int)g.MeasureString(_sLabel, (Font)nodeDescription.Font, -1, _format).Width + 1;
             b.X += (b.Width - we) / 2;
 
-            Brush textbrush = new SolidBrush(Color.Black);
+            Brush textbrush = Brushes.Black;
             g.DrawString(_sLabel, (Font)nodeDescription.Font, textbrush, b);
 
         }
