@@ -266,7 +266,7 @@ namespace PELTELOR.ElreVia.VisualElem
             // becomes "de\0". A null language throws here.
             string stLang = _stLanguage;
 
-            if (!stLang.EndsWith(NULL_CHAR))
+            if (!stLang.EndsWith(NULL_CHAR, StringComparison.Ordinal))
                 stLang += NULL_CHAR;
 
             IVisuStructGlobalClientData globaldata = arguments.ClientData.Get_globaldata();

@@ -781,7 +781,7 @@ namespace PELTELOR.ElreVia.VisuElementImplementationExtensions.AlarmTable
         /// </summary>
         private static String ToIecString(String stString)
         {
-            if (!stString.EndsWith(NULL_CHAR))
+            if (!stString.EndsWith(NULL_CHAR, StringComparison.Ordinal))
             {
                 stString += NULL_CHAR;
             }

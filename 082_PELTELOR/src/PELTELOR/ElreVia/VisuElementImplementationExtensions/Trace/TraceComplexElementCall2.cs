@@ -1004,7 +1004,7 @@ public class TraceComplexElementCall2 : IComplexElementCall, IComplexElementCall
     {
         // A trailing NUL is added only once. For example, "abc" becomes "abc\0" (4 chars), and
         // "abc\0" stays as it is. stString must not be null.
-        if(!stString.EndsWith(NULL_CHAR))
+        if(!stString.EndsWith(NULL_CHAR, StringComparison.Ordinal))
         {
             stString += NULL_CHAR;
         }
