@@ -112,7 +112,7 @@ namespace PELTELOR.ElreVia.VisualElem
 		{
 			if ( elem == null )
 			{
-				throw new ArgumentNullException( "Argument must not be null for a call to Load(Control, IVisualElem)", "elem" );
+				throw new ArgumentNullException( "elem", "Argument must not be null for a call to Load(Control, IVisualElem)" );
 			}
 			Load( control, PELTELOR.ElreVia.Core.SystemInstances.Engine.Projects.PrimaryProject.Handle, elem.OwningObjectGuid, elem );
 		}

@@ -202,7 +202,7 @@ namespace PELTELOR.ElreVia.VisualElem
 		{
 			if (elem == null)
 			{
-				throw new System.ArgumentNullException("Argument must not be null for a call to Load(Control, IVisualElem)", "elem");
+				throw new System.ArgumentNullException("elem", "Argument must not be null for a call to Load(Control, IVisualElem)");
 			}
 			// ...else delegate to alternative overload
 			this.Load(control, SystemInstances.Engine.Projects.PrimaryProject.Handle, elem.OwningObjectGuid, elem);
