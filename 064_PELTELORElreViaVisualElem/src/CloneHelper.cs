@@ -134,6 +134,7 @@ namespace PELTELOR.ElreVia.VisualElem
 			{
 				IDictionary innerDictionary = (IDictionary)obj;
 				IDictionary clonedDict = (IDictionary)result;
+				clonedDict.Clear();
 				foreach (DictionaryEntry de in innerDictionary)
 				{
 					object key = de.Key;
