@@ -57,7 +57,7 @@ namespace PELTELOR.ElreVia.VisualElem
         [DefaultSerialization("Description")]
         [DefaultDuplication(DuplicationMethod.CopyReference)]
         private string _stDescription = String.Empty;
-        private string _stDescriptionLocalized = String.Empty;
+        private string _stDescriptionLocalized;
 
         #endregion
 
@@ -278,7 +278,7 @@ namespace PELTELOR.ElreVia.VisualElem
                 }
                 else
                 {
-                    ivem = new VisualElemMember(id, pvn.Item.Name, null);
+                    ivem = new VisualElemMember(id, String.Empty, null);
                 }
 
                 _memberList.Add(ivem);
