@@ -548,6 +548,7 @@ namespace PELTELOR.ElreVia.VisuElementImplementationExtensions.VisuFbAnalyzeTwoD
 					|| TypeClass.INT == typeClass 
 					|| TypeClass.DINT == typeClass 
 					|| TypeClass.LINT == typeClass
+					|| TypeClass.USINT == typeClass
 					|| TypeClass.UINT == typeClass
 					|| TypeClass.UDINT == typeClass
 					|| TypeClass.ULINT == typeClass
