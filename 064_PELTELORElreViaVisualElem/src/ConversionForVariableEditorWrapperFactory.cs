@@ -179,7 +179,8 @@ namespace PELTELOR.ElreVia.VisualElem
             Panel pnlName = control.Tag as Panel;
             VariableWithConversion variableWrapper = pnlName.Tag as VariableWithConversion;
             // The wrapper is cleared at once, before AcceptEdit runs.
-            variableWrapper.Conversion = string.Empty;
+            if(variableWrapper != null)
+                variableWrapper.Conversion = string.Empty;
             
             ISingleLineIECTextEditor _editor = pnlName.Controls[0] as ISingleLineIECTextEditor;
             if(_editor != null)
