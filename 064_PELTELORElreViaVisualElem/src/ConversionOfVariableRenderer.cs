@@ -35,7 +35,9 @@ namespace PELTELOR.ElreVia.VisualElem
 
                 // determine bounds, where the text is drawn
                 Rectangle bounds = nodeDescription.Bounds;
-                g.DrawString(stText, nodeDescription.Font, new SolidBrush(nodeDescription.ForeColor), bounds);
+                using (SolidBrush brush = new SolidBrush(nodeDescription.ForeColor)) {
+                    g.DrawString(stText, nodeDescription.Font, brush, bounds);
+                }
             }
 		}
 
