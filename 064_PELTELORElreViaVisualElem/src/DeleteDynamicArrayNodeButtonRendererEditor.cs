@@ -59,10 +59,10 @@ namespace PELTELOR.ElreVia.VisualElem
                 return;
             }
 
-            // Takes the text between the first "[" and the "]" after it. For a path ending in
+            // Takes the text between the last "[" and the "]" after it. For a path ending in
             // "[3]" the index is 3. Non-numeric or empty text keeps -1, and nothing is deleted.
             int iDynamicArrayNodeChildIndex = -1;
-            int iStartIndex = stPath.IndexOf("[");
+            int iStartIndex = stPath.LastIndexOf("[");
             if (-1 < iStartIndex)
             {
                 int iEndIndex = stPath.IndexOf("]", iStartIndex);
