@@ -67,7 +67,7 @@ namespace PELTELOR.ElreVia.VisualElem.ElementCreation.Elements
             }
             set
             {
-                if (value.Substring(0, 1) != "'" && value.Substring(value.Length - 1, 1) != "'")
+                if (value.Length == 0 || (value.Substring(0, 1) != "'" && value.Substring(value.Length - 1, 1) != "'"))
                     _textlist = "'" + value + "'";
                 else
                     _textlist = value;
