@@ -24,6 +24,7 @@ namespace PELTELOR.ElreVia.VisualElem
             _model.CommandValueChanged += OnCommandValueChanged;
             _model.Load(this._executeCommandList);
 
+            this._treeTableView.Columns[0].Width = 120;
             this.UpdateColumnWidths(true);
 		
             ExecuteCommandMappingItem[] items = ExecuteCommandMapping.AllItems;
