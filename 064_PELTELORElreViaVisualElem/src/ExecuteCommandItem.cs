@@ -89,6 +89,7 @@ namespace PELTELOR.ElreVia.VisualElem
             // generation pastes it verbatim into an assignment.
             if (_stCommand == "ExecuteProgram")
             {
+                _stCommand = "ExecuteClientProgram";
                 _stParameter1 = string.Format("'{0}'", _stParameter1);
             }
         }

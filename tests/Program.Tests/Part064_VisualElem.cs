@@ -80,5 +80,22 @@ namespace Program.Tests
                 Assert.Equal(new[] { "ImagePool.Logo" }, texts);
             }
         }
+
+        [Fact]
+        public void AnOldExecuteProgramCommandRunsTheClientProgramAfterEveryLoad()
+        {
+            // An Execute Command input action of an old version ("ExecuteProgram", the program's name bare) is
+            // converted when the project is loaded; saved and loaded again it stays as it was converted.
+            Platform.Start();
+            ExecuteCommandItem item = new ExecuteCommandItem();
+            item.Command = "ExecuteProgram";
+            item.Parameter1 = "notepad.exe";
+
+            item.AfterDeserialize();
+            item.AfterDeserialize();
+
+            Assert.Equal("ExecuteClientProgram", item.Command);
+            Assert.Equal("'notepad.exe'", item.Parameter1);
+        }
     }
 }
