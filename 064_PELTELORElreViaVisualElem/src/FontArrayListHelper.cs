@@ -143,7 +143,7 @@ namespace PELTELOR.ElreVia.VisualElem
 
 			// Only name and size are checked. Integer sizes must be non-zero, while a float size
 			// is accepted whatever its value.
-			if (al.Count < 3)
+			if (al.Count < 5)
 			{
 				return false;
 			}
