@@ -639,7 +639,7 @@ namespace PELTELOR.ElreVia.VisualElem
                 {
                     IVisualisationIECFrameAccess visualisation = (IVisualisationIECFrameAccess)arguments.Visualisation;
 
-                    IFrameElementBase frameInstance = visualisation.FindFrameInstance(_selection.guidFrameElement);
+                    IFrameElementBase frameInstance = null != _selection ? visualisation.FindFrameInstance(_selection.guidFrameElement) : null;
                     if (null == frameInstance)
                     {
                         throw new IntegratedVisuInputActionException(Strings.FrameNotFound_Error);
@@ -824,8 +824,11 @@ namespace PELTELOR.ElreVia.VisualElem
             {
                 // A local selection stores only the frame element guid and the index, with no
                 // expressions.
-                xmlwriter.WriteElementString("FrameElement", _selection.guidFrameElement.ToString());
-                xmlwriter.WriteElementString("Index", System.Xml.XmlConvert.ToString(_selection.selectedindex));
+                if (null != _selection)
+                {
+                    xmlwriter.WriteElementString("FrameElement", _selection.guidFrameElement.ToString());
+                    xmlwriter.WriteElementString("Index", System.Xml.XmlConvert.ToString(_selection.selectedindex));
+                }
             }
             return null;
         }

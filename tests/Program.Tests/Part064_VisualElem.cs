@@ -1,5 +1,7 @@
 using System;
 using System.Drawing;
+using System.IO;
+using System.Xml;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Objects;
@@ -79,6 +81,22 @@ namespace Program.Tests
 
                 Assert.Equal(new[] { "ImagePool.Logo" }, texts);
             }
+        }
+
+        [Fact]
+        public void WebVisualizationXmlOfANewFrameSelectionActionNamesItsLocalType()
+        {
+            // A "change the frame's visualization" action as its factory makes it is a local selection with no frame
+            // chosen yet; the web visualization's XML of it is its configuration type alone.
+            FrameSelectionChangeInputAction action = (FrameSelectionChangeInputAction)new FrameSelectionChangeInputActionFactory().CreateInputAction();
+            StringWriter text = new StringWriter();
+            XmlTextWriter writer = new XmlTextWriter(text);
+            writer.WriteStartElement("Action");
+            action.AppendConfigurationXmlSnippet(null, null, writer);
+            writer.WriteEndElement();
+            writer.Flush();
+
+            Assert.Equal("<Action><ConfigurationType>Locally</ConfigurationType></Action>", text.ToString());
         }
 
         [Fact]
