@@ -77,9 +77,10 @@ namespace PELTELOR.ElreVia.VisualElem
 		public FrameSelectionControl()
 		{
 			InitializeComponent();
-			// The global control is shown first. The panel follows the radios only through
-			// UpdateShownControl.
+			// The panel follows the radios only through UpdateShownControl, so it is called
+			// here to match the radio checked by default.
 			_pnConfiguration.Controls.Add(_globalSelection);
+			UpdateShownControl();
 		}
 
 		/// <summary>
