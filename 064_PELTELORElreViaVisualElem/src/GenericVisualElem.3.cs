@@ -159,7 +159,7 @@ namespace PELTELOR.ElreVia.VisualElem
 				int nNewType = (int)currentValue;
 
 				// if TargetVisu and not plain but rect, 1 to 2
-				if (bTargetVisuLight && ei.TypeName == "VisuFbElemSimple" && (int)currentValue == 1)
+				if (bTargetVisuLight && ei != null && ei.TypeName == "VisuFbElemSimple" && (int)currentValue == 1)
 					++nNewType;
 
 				if (ei != null && ei.SubElementTypes.Length > 0)
