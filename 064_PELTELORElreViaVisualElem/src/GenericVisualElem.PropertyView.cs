@@ -858,7 +858,10 @@ namespace PELTELOR.ElreVia.VisualElem
                 yOff = rNew.Y - rOld.Y;
                 // Stretch is recomputed from the final integer height so the element scales to
                 // exactly the rectangle written back through rNew.
-                yStretch = ((double)rNew.Height) / rOld.Height;
+                if (rOld.Height != 0)
+                {
+                    yStretch = ((double)rNew.Height) / rOld.Height;
+                }
 
                 // Same centring for the horizontal axis, based on rOld.Width.
                 double dXStretch = xStretch * 2 - 1;
@@ -873,7 +876,10 @@ namespace PELTELOR.ElreVia.VisualElem
                 rNew.Width = (int)Math.Round(rOld.Width + dHeightFrame);
                 rNew.X = rOld.X - (int)Math.Round((rNew.Width - rOld.Width) / 2.0);
                 xOff = rNew.X - rOld.X;
-                xStretch = ((double)rNew.Width) / rOld.Width;
+                if (rOld.Width != 0)
+                {
+                    xStretch = ((double)rNew.Width) / rOld.Width;
+                }
             }
         }
 
