@@ -429,7 +429,7 @@ namespace PELTELOR.ElreVia.VisualElem
 											// pointer lies. Example: center (100,100), rect
 											// 200x100, pointer (100,150) gives an angle near 0 and
 											// then 270.
-											double tmp = ((pCenter.Y - pNext.Y) * dx)/ dy;
+											double tmp = ((double)(pCenter.Y - pNext.Y) * dx)/ dy;
 											if(tmp == 0) tmp = 0.00001;
 											double a = (pCenter.X - pNext.X)/tmp;
 											if(a == 0) a = 0.00001;
