@@ -317,12 +317,17 @@ namespace PELTELOR.ElreVia.VisualElem
 			al.Add(gradientUseTwoColors);
 			int brightness = grad.Brightness;
 			al.Add(brightness);
-			// The brightness color is written only when it has a plain color value; otherwise the
-			// list ends after brightness with eight entries.
+			// The brightness color is written as a plain color value or as a named style color.
 			if (grad.Color_Brightness.Color.HasValue)
 			{
 				int brightnessColor = Utilities.GetColorOrNamedColor(grad.Color_Brightness).ToArgb();
 				al.Add((uint)brightnessColor); 
+			}
+			else if ((object[])grad.Color_Brightness.NamedColor != null)
+			{
+				object[] oInfo = (object[])grad.Color_Brightness.NamedColor;
+				al.Add(new NamedStyleColor
+					(NamedColorHelper.GetColor(oInfo), NamedColorHelper.GetCanonicalName(oInfo)));
 			}
 			return al;
 		}
