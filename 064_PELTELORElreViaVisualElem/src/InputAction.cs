@@ -230,6 +230,7 @@ namespace PELTELOR.ElreVia.VisualElem
 				if (img != null) 
 				{
 					g.DrawImageUnscaled(img, r.Left + 2, r.Top + (r.Height - SystemInformation.SmallIconSize.Height) / 2, SystemInformation.SmallIconSize.Width, SystemInformation.SmallIconSize.Height);					
+					img.Dispose();
 				}
 
 				// draw the type informtion
