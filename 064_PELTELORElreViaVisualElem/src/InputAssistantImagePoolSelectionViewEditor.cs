@@ -219,7 +219,7 @@ namespace PELTELOR.ElreVia.VisualElem
 					// The match is exact and case-sensitive. An empty icon name never matches,
 					// because the ID must be non-empty. Items without a FileID are skipped, and
 					// the first match wins.
-					if (imgPoolItem.ID.Equals(stIconName) && !String.IsNullOrEmpty(imgPoolItem.ID) && !String.IsNullOrEmpty(imgPoolItem.FileID))
+					if (!String.IsNullOrEmpty(imgPoolItem.ID) && imgPoolItem.ID.Equals(stIconName) && !String.IsNullOrEmpty(imgPoolItem.FileID))
 					{
 						defaultItem = imgPoolItem as IP.IImagePoolItem3;
 						
@@ -697,6 +697,7 @@ namespace PELTELOR.ElreVia.VisualElem
 							IP.IImagePoolUtilities iPUtil = 
 								CS.Components.ComponentManager.Singleton.CreateInstance(ImagePoolUtilities) as IP.IImagePoolUtilities;
 							iPUtil.SetImageInImagePoolItem(imgPoolItem, nRequestingProjHandle, gdrequestingObj);
+							image = imgPoolItem.Image;
 						}
 
 						// Entries follow the pool's index order.
