@@ -445,12 +445,12 @@ namespace PELTELOR.ElreVia.VisualElem
         }
 
         /// <summary>
-        /// Returns an empty string unless the panel's first child is an ISingleLineIECTextEditor.
+        /// Returns an empty string unless the panel's first child is a TextBox.
         /// </summary>
         public string ConvertToString(Control control)
         {
-            Panel panel = control != null ? control.Tag as Panel : null;
-            ISingleLineIECTextEditor editor = panel != null && panel.Controls.Count > 0 ? panel.Controls[0] as ISingleLineIECTextEditor : null;
+            Panel panel = control as Panel;
+            TextBox editor = panel != null && panel.Controls.Count > 0 ? panel.Controls[0] as TextBox : null;
             if (editor == null)
             {
                 return string.Empty;
@@ -460,8 +460,8 @@ namespace PELTELOR.ElreVia.VisualElem
 
         public void ConvertFromString(string stText, Control control)
         {
-            Panel panel = control != null ? control.Tag as Panel : null;
-            ISingleLineIECTextEditor editor = panel != null && panel.Controls.Count > 0 ? panel.Controls[0] as ISingleLineIECTextEditor : null;
+            Panel panel = control as Panel;
+            TextBox editor = panel != null && panel.Controls.Count > 0 ? panel.Controls[0] as TextBox : null;
             if (editor != null)
             {
                 editor.Text = stText;
@@ -693,7 +693,7 @@ namespace PELTELOR.ElreVia.VisualElem
             {
                 // Enter closes the popup with false; every other non-token key closes it with
                 // true.
-                if (ch == '\n')
+                if (ch == '\r' || ch == '\n')
                 {
                     _intellisense.Close(false);
                     return;
