@@ -293,6 +293,8 @@ namespace PELTELOR.ElreVia.VisualElem
 		public string ConvertToString(Control control)
 		{			
 			ISingleLineIECTextEditor textEditor = (control != null) ? control.Tag as ISingleLineIECTextEditor : null;
+			if (textEditor == null && control != null && control.Controls.Count > 0)
+				textEditor = control.Controls[0] as ISingleLineIECTextEditor;
 			if(textEditor == null)
 				return String.Empty;
 			
