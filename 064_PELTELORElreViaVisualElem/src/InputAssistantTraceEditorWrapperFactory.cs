@@ -265,9 +265,9 @@ namespace PELTELOR.ElreVia.VisualElem
 
         public string ConvertToString(System.Windows.Forms.Control control)
         {
-            // Expects a control whose Tag is the editing panel, as the button's is; anything else
-            // yields an empty string.
-            Panel panel = control != null ? control.Tag as Panel : null;
+            // Expects the editing panel itself, or a control whose Tag is the panel, as the button's
+            // is; anything else yields an empty string.
+            Panel panel = control as Panel ?? (control != null ? control.Tag as Panel : null);
             ISingleLineIECTextEditor _editor = (panel != null && panel.Controls.Count > 0) ? panel.Controls[0] as ISingleLineIECTextEditor : null;
             if (_editor == null)
                 return string.Empty;
@@ -278,7 +278,7 @@ namespace PELTELOR.ElreVia.VisualElem
         public void ConvertFromString(string stText, System.Windows.Forms.Control control)
         {
             // Same lookup as ConvertToString; if no editor is found, the text is dropped.
-            Panel panel = control != null ? control.Tag as Panel : null;
+            Panel panel = control as Panel ?? (control != null ? control.Tag as Panel : null);
             ISingleLineIECTextEditor _editor = (panel != null && panel.Controls.Count > 0) ? panel.Controls[0] as ISingleLineIECTextEditor : null;
             if (_editor != null)
                 _editor.Text = stText;
