@@ -223,8 +223,9 @@ namespace PELTELOR.ElreVia.VisualElem
 				}
 				else
 				{
+					int nSelectionStart = textEd.SelectionStart;
 					textEd.Text = textEd.Text.Substring(0, textEd.SelectionStart) + stInsert + textEd.Text.Substring(textEd.SelectionStart+textEd.SelectionLength);
-					textEd.Select(textEd.SelectionStart, stInsert.Length);
+					textEd.Select(nSelectionStart, stInsert.Length);
 				}
 			}
 			// this is to make sure that no visual problems occur when changes were made

@@ -215,8 +215,9 @@ namespace PELTELOR.ElreVia.LibManEditor
 				{
 					// A selection is replaced: "a+b" with "b" selected and "x1" chosen becomes
 					// "a+x1".
+					int nSelectionStart = syntaxCalcTextEd.SelectionStart;
 					syntaxCalcTextEd.Text = syntaxCalcTextEd.Text.Substring(0, syntaxCalcTextEd.SelectionStart) + stInsert + syntaxCalcTextEd.Text.Substring(syntaxCalcTextEd.SelectionStart + syntaxCalcTextEd.SelectionLength);
-					syntaxCalcTextEd.Select(syntaxCalcTextEd.SelectionStart, stInsert.Length);
+					syntaxCalcTextEd.Select(nSelectionStart, stInsert.Length);
 				}
 			}
 
