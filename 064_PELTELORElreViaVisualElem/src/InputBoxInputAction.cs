@@ -1087,6 +1087,12 @@ namespace PELTELOR.ElreVia.VisualElem
                         stClientDataVar, stVariable));
                 }
             }
+            else
+            {
+                sbCode.AppendLine(string.Format(
+                    "{0}^.Inputdata.EditboxInput.Set_Generic_Input(ADR({1}), __TYPEOF({1}), SIZEOF({1}));",
+                    stClientDataVar, stVariable));
+            }
             sbCode.AppendLine(String.Format("{0}^.Inputdata.editboxInput.SetCallingElement({1});",
                                             stClientDataVar, stElemName));
 
@@ -1182,13 +1188,10 @@ namespace PELTELOR.ElreVia.VisualElem
             sbCode.AppendLine(String.Format("{0} := {1}.GetClientInterface({2}, {3});", stPad, stDialogManager,
                                             stDialog, stClientDataVar));
 
-            // bInit is set through the pad pointer before the pad is checked for 0 on the next
-            // line.
-            sbCode.AppendLine(String.Format("{0}^.bInit := TRUE;\r\n", stPad));
-
             // The pad fields are written only when GetClientInterface returned a pad. bInit is set
-            // just above this check, so it is assigned before any pad check is made.
+            // first inside this check.
             sbCode.AppendLine(String.Format("IF {0} <> 0 THEN", stPad));
+            sbCode.AppendLine(String.Format("{0}^.bInit := TRUE;\r\n", stPad));
             // DialogTitle
             if (!String.IsNullOrEmpty(_stDialogTitle))
             {
