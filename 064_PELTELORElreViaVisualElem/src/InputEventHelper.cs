@@ -275,9 +275,8 @@ namespace PELTELOR.ElreVia.VisualElem
                 XmlDocument generatedDoc = new XmlDocument();
                 generatedDoc.AppendChild(generatedDoc.CreateElement("Input"));
                 generatedDoc.DocumentElement.AppendChild(generatedDoc.CreateElement("Value"));
-                // Unlike the event node, this XML id carries the action's description, not its
-                // name.
-                generatedDoc.DocumentElement["Value"].InnerText = newItem.Description;
+                // Like the node id, this XML id carries the action's name.
+                generatedDoc.DocumentElement["Value"].InnerText = newItem.Name;
                 ((IGenericInterfaceExtensionProvider)newNode).CallFunction("SetId", generatedDoc);
             }
 
@@ -322,9 +321,9 @@ namespace PELTELOR.ElreVia.VisualElem
             internal InputEventHelperImpl(IVisualElem elem)
                 : base(elem)
             {
-                // The direct cast throws InvalidCastException if the found element lacks
-                // IVisualElementIdentification2. Only an element that is not found gives null.
-                IVisualElementIdentification2 elementId = (IVisualElementIdentification2)Common.VisualElementRepository.FindInstalledElement(elem.TypeName);
+                // An element that is not found, or whose identification lacks
+                // IVisualElementIdentification2, gives null.
+                IVisualElementIdentification2 elementId = Common.VisualElementRepository.FindInstalledElement(elem.TypeName) as IVisualElementIdentification2;
                 if(elementId != null)
                 {
                     IAvailableInputEvent[] events = elementId.AvailableInputEvents;
