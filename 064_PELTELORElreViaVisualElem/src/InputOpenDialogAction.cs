@@ -561,7 +561,7 @@ namespace PELTELOR.ElreVia.VisualElem
 			{
 				ILibraryIdentifiers libIds = LibraryIdentifiersFactory.CreateLibraryIdentifiers();
 				Debug.Assert(libIds != null);
-				if (CompilerVersions.GE_34)
+				if (CompilerVersions.GE_34 && data != null)
 				{
 					// If the dialog's instance is not declared on the PLC, compilation gets a
 					// warning instead of failing on the GetDialog call that follows.
@@ -574,7 +574,11 @@ namespace PELTELOR.ElreVia.VisualElem
 				sb.AppendLine(string.Format("IF {0} <> 0 THEN", stDialog));
 				Hashtable tblParameters = new Hashtable();
 				bool bFound;
-				IVisualInterfaceVariable[] parameters = Utilities.DetermineDialogParameters(_stDialog, data.ProjectHandle, data.OwningObject, out bFound);
+				IVisualInterfaceVariable[] parameters;
+				if (data != null)
+					parameters = Utilities.DetermineDialogParameters(_stDialog, data.ProjectHandle, data.OwningObject, out bFound);
+				else
+					parameters = Utilities.DetermineDialogParameters(_stDialog, -1, Guid.Empty, out bFound);
 				Debug.Assert(parameters != null);
 				if (CompilerVersions.GE_V35_4)
 				{
@@ -591,7 +595,7 @@ namespace PELTELOR.ElreVia.VisualElem
 					tblParameters.Add(parameter.Name, parameter);
 				}
 				// First thing: Update all constant input variables regardless whether there are any results LW-243813
-				if (data.DeclaredVariables.Length == 3)
+				if (data != null && data.DeclaredVariables.Length == 3)
 				{
 					// Index 2 exists only when GetVariablesToDeclareRecent declared the __vis
 					// pointer, which it does exactly when a VarInput_Const parameter is
@@ -1255,10 +1259,11 @@ namespace PELTELOR.ElreVia.VisualElem
 				foreach (object key in _htParameters.Keys)
 				{
 					object value = _htParameters[key];
-					// Dictionary's indexer throws KeyNotFoundException when a configured key is
-					// not among the parameters the dialog currently reports.
-					IVisualInterfaceVariable visualInterfaceVariable = VisualInterfaceVariables[key.ToString()];
-					if (value != null)
+					// A configured key that is not among the parameters the dialog currently
+					// reports is skipped.
+					IVisualInterfaceVariable visualInterfaceVariable;
+					VisualInterfaceVariables.TryGetValue(key.ToString(), out visualInterfaceVariable);
+					if (value != null && visualInterfaceVariable != null)
 					{
 						String sValue = value.ToString();
 						IScanner scanner = SystemInstances.LanguageModelMgr.CreateScanner(sValue, false, false, false, false);
