@@ -76,7 +76,7 @@ namespace PELTELOR.ElreVia.VisualElem
         /// <summary>
         /// Slot layout from iPos: output text, variable text and init flag, then the password flag
         /// (iParameters &gt; 3) and the text to append (iParameters &gt; 4). The password flag
-        /// counts as set only when its value prints as "1".
+        /// counts as set when it is a true boolean or its value prints as "1".
         /// </summary>
         private static void DoFunctionCall(IIntegratedVisuInputActionExecuteArguments arguments, string stFunctionCall, IInputVariable[] variables, int iPos, int iParameters)
         {
@@ -87,7 +87,8 @@ namespace PELTELOR.ElreVia.VisualElem
             bool pbPassword = false;
             if (iParameters > 3)
             {
-                pbPassword = variables[iPos + 3].OnlineVarRef.Value.ToString().Equals("1");
+                object obPassword = variables[iPos + 3].OnlineVarRef.Value;
+                pbPassword = obPassword is bool ? (bool)obPassword : obPassword.ToString().Equals("1");
             }
             String pstToAppend = String.Empty;
             if (iParameters > 4)
