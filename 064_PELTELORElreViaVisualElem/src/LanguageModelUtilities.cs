@@ -10,7 +10,7 @@ namespace PELTELOR.ElreVia.VisualElem
 	internal abstract class LanguageModelUtilities
 	{
 		/// <summary>
-		/// Collects the sub-signatures of sign, then those of each base signature up the
+		/// Collects the sub-signatures of sign, then, if bWithBaseSignatures is set, those of each base signature up the
 		/// inheritance chain. Throws if sign is null.
 		/// </summary>
 		public static ISignature[] GetSubSignatures(ISignature sign, bool bWithBaseSignatures)
@@ -25,7 +25,7 @@ namespace PELTELOR.ElreVia.VisualElem
 			// Base signatures are only walked when the manager implements ILanguageModelManager4;
 			// otherwise only sign's own sub-signatures are returned.
 			ILanguageModelManager4 lmMgr = SystemInstances.LanguageModelMgr as ILanguageModelManager4;
-			if (curBaseSign != null && lmMgr != null)
+			if (bWithBaseSignatures && curBaseSign != null && lmMgr != null)
 			{
 				// Stops at the first signature without a base expression or whose base cannot be
 				// resolved.
