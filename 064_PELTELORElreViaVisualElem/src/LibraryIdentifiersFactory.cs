@@ -293,7 +293,7 @@ namespace PELTELOR.ElreVia.VisualElem
 
     public override int GetHashCode()
     {
-      return base.GetHashCode();
+      return typeof(PublishSymbolsLibraryIdentifiers).GetHashCode();
     }
     
   }

@@ -165,7 +165,7 @@ namespace PELTELOR.ElreVia.RecipeManObject
         }
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return typeof(PublishSymbolsLibraryIdentifiers).GetHashCode();
         }
     }
 

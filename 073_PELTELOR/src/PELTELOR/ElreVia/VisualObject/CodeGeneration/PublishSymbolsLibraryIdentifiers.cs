@@ -289,7 +289,7 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGeneration
         }
         
         public override int GetHashCode() {
-        	return base.GetHashCode();
+        	return typeof(PublishSymbolsLibraryIdentifiers).GetHashCode();
         }
         
         /// <summary>
