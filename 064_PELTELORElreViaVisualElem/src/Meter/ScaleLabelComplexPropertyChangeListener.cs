@@ -90,8 +90,8 @@ namespace PELTELOR.ElreVia.VisualElem.Meter
 		
 		/// <summary>
 		/// These sets decide which steps run for a path. Sub scale is only checked, label format is
-		/// checked and measured, font is only measured, and main scale is checked and adjusted but
-		/// never measured.
+		/// checked and measured, font is only measured, and main scale is checked, adjusted and
+		/// measured.
 		/// </summary>
 		private static readonly Hashtable STRING_WIDTH_PATHS = new Hashtable ();
 		private static readonly Hashtable SCALE_PATHS = new Hashtable ();
@@ -106,6 +106,7 @@ namespace PELTELOR.ElreVia.VisualElem.Meter
 			STRING_WIDTH_PATHS.Add ( PATH_LABEL_FORMAT, null );
 			STRING_WIDTH_PATHS.Add ( PATH_SCALE_END, null );
 			STRING_WIDTH_PATHS.Add ( PATH_SCALE_START, null );
+			STRING_WIDTH_PATHS.Add ( PATH_MAIN_SCALE, null );
 			
 			SCALE_PATHS.Add ( PATH_SCALE_END, null );
 			SCALE_PATHS.Add ( PATH_SCALE_START, null );
@@ -145,17 +146,17 @@ namespace PELTELOR.ElreVia.VisualElem.Meter
 					return true;
 				}
 			}
-			// Laenge des Strings (Skalenmarkierungstext) bestimmen
-			if ( STRING_WIDTH_PATHS.ContainsKey ( stPath ) )
-			{
-				// Measuring runs before AdjustMainScale, so the label size uses the end value
-				// before it may be rounded up.
-				GetLongestStringSize ( visualElemMemberProvider, typeNode, currentValue );
-				bOk = true;
-			}
 			if ( SCALE_PATHS.ContainsKey ( stPath ) )
 			{
 				AdjustMainScale ( visualElemMemberProvider, typeNode, ref currentValue );
+				bOk = true;
+			}
+			// Laenge des Strings (Skalenmarkierungstext) bestimmen
+			if ( STRING_WIDTH_PATHS.ContainsKey ( stPath ) )
+			{
+				// Measuring runs after AdjustMainScale, so the label size uses the end value
+				// after it may be rounded up.
+				GetLongestStringSize ( visualElemMemberProvider, typeNode, currentValue );
 				bOk = true;
 			}
 			
@@ -245,7 +246,7 @@ namespace PELTELOR.ElreVia.VisualElem.Meter
 			
 			// Skips past the "f" so only the text after it is kept as a literal suffix.
 			endPos += 1;
-			if ( stCFormat.Length > endPos )
+			if ( ( 0 <= startPos ) && ( startPos < endPos ) && ( stCFormat.Length > endPos ) )
 			{
 				sb.Append ( stCFormat.Substring ( endPos ) );
 			}
@@ -268,7 +269,7 @@ namespace PELTELOR.ElreVia.VisualElem.Meter
 			// Defaults used when the font member is not one of the two recognised list forms.
 			float fHeight = 11;
 			FontStyle fontStyle = FontStyle.Regular;
-			Object fontValue = GetVisualElemMemberValue ( visualElemMemberProvider, PATH_FONT, typeNode, currentValue, false );
+			Object fontValue = GetVisualElemMemberValue ( visualElemMemberProvider, PATH_FONT, typeNode, currentValue, true );
 			ArrayList arrList = fontValue as ArrayList;
 			if ( arrList != null )
 			{
@@ -299,6 +300,7 @@ namespace PELTELOR.ElreVia.VisualElem.Meter
 			// are stored.
 			Size size1 = TextRenderer.MeasureText ( stValue1, font );
 			Size size2 = TextRenderer.MeasureText ( stValue2, font );
+			font.Dispose ();
 			
 			int maxWidth = Math.Max ( size1.Width, size2.Width );
 			int maxHeight = Math.Max ( size1.Height, size2.Height );
@@ -393,6 +395,13 @@ namespace PELTELOR.ElreVia.VisualElem.Meter
 					mainScale = (float)currentValue;
 				}
 			}
+			else if ( PATH_LABEL_FORMAT.Equals ( stPath ) )
+			{
+				if ( ( currentValue != null ) && ( currentValue is String ) )
+				{
+					stLabelFormat = (String)currentValue;
+				}
+			}
 			else if ( PATH_SUB_SCALE.Equals ( stPath ) )
 			{
 				if ( ( currentValue != null ) && ( currentValue is float ) )
@@ -467,8 +476,8 @@ namespace PELTELOR.ElreVia.VisualElem.Meter
 				return false;
 			}
 
-			// The stored format is read here, not an edited one. A format without % only warns and
-			// the value is still accepted.
+			// The edited format is used when it is the one being changed. A format without % only
+			// warns and the value is still accepted.
 			if ( stLabelFormat.IndexOf ( "%" ) < 0 )
 			{
 				IMessageService messageService = SystemInstances.Engine.MessageService;
