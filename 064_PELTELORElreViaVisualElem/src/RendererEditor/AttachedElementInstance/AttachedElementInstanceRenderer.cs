@@ -93,7 +93,10 @@ namespace PELTELOR.ElreVia.VisualElem.RendererEditor.AttachedElementInstance
             rc.Width -= (icon.Width + 2);
           }
           stText = GetTruncatedText(stText, rc.Width, nodeDescription.Font);
-          g.DrawString(stText, nodeDescription.Font, new SolidBrush(nodeDescription.ForeColor), rc);
+          using (SolidBrush brush = new SolidBrush(nodeDescription.ForeColor))
+          {
+            g.DrawString(stText, nodeDescription.Font, brush, rc);
+          }
         }
       }
     }
