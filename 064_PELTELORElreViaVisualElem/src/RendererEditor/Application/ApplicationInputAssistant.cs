@@ -472,15 +472,15 @@ namespace PELTELOR.ElreVia.VisualElem.RendererEditor.Application
     }
 
     /// <summary>
-    /// The control is expected to be the button, whose Tag is the panel. Any other control yields
-    /// null, and callers then treat the text as empty.
+    /// The control is the panel itself or the button, whose Tag is the panel. Any other control
+    /// yields null, and callers then treat the text as empty.
     /// </summary>
     private ISingleLineIECTextEditor GetEditor(System.Windows.Forms.Control control)
     {
       ISingleLineIECTextEditor editor = null;
       System.Windows.Forms.Panel panel = null;
       if (control != null)
-        panel = control.Tag as System.Windows.Forms.Panel;
+        panel = (control.Tag as System.Windows.Forms.Panel) ?? (control as System.Windows.Forms.Panel);
 
       if (panel != null && panel.Controls.Count > 0)
         editor = panel.Controls[0] as ISingleLineIECTextEditor;

@@ -257,15 +257,15 @@ namespace PELTELOR.ElreVia.VisualElem.RendererEditor.AttachedElementInstance
     }
 
     /// <summary>
-    /// Only a control whose Tag is the panel, i.e. the button, yields the editor. Anything else
-    /// gives null, and callers use empty text.
+    /// The panel itself, or a control whose Tag is the panel (i.e. the button), yields the editor.
+    /// Anything else gives null, and callers use empty text.
     /// </summary>
     private ISingleLineIECTextEditor GetEditor(System.Windows.Forms.Control control)
     {
       ISingleLineIECTextEditor editor = null;
       System.Windows.Forms.Panel panel = null;
       if (control != null)
-        panel = control.Tag as System.Windows.Forms.Panel;
+        panel = (control.Tag as System.Windows.Forms.Panel) ?? (control as System.Windows.Forms.Panel);
 
       if (panel != null && panel.Controls.Count > 0)
         editor = panel.Controls[0] as ISingleLineIECTextEditor;
