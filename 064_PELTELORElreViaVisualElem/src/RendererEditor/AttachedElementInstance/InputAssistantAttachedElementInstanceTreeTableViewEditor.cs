@@ -494,9 +494,9 @@ namespace PELTELOR.ElreVia.VisualElem.RendererEditor.AttachedElementInstance
 
             if (control != null)
             {
-                // Works only for the button, whose Tag is the panel. Any other control, or a panel
-                // with no children, yields null, and callers treat null as "no editor".
-                panel = control.Tag as Panel;
+                // Works for the button, whose Tag is the panel, and for the panel itself. Any other
+                // control, or a panel with no children, yields null, and callers treat null as "no editor".
+                panel = control.Tag as Panel ?? control as Panel;
             }
             if (panel != null)
             {
