@@ -56,7 +56,10 @@ namespace PELTELOR.ElreVia.VisualElem.RendererEditor.Object
                         stValue = Strings.All_Text;
                     }
                     stValue = GetTruncatedText(stValue, bounds.Width, nodeDescription.Font);
-                    g.DrawString(stValue, nodeDescription.Font, new SolidBrush(nodeDescription.ForeColor), bounds);
+                    using (SolidBrush brush = new SolidBrush(nodeDescription.ForeColor))
+                    {
+                        g.DrawString(stValue, nodeDescription.Font, brush, bounds);
+                    }
                 }
             }
         }
