@@ -52,7 +52,10 @@ namespace PELTELOR.ElreVia.VisualElem.RendererEditor.Trace
                     //Truncate text if necessary (MS0000031590)
                     stText = GetTruncatedText(stText, boundsText.Width, nodeDescription.Font);
                     
-                    g.DrawString(stText, nodeDescription.Font, new SolidBrush(nodeDescription.ForeColor), boundsText);
+                    using (SolidBrush brush = new SolidBrush(nodeDescription.ForeColor))
+                    {
+                        g.DrawString(stText, nodeDescription.Font, brush, boundsText);
+                    }
                 }
             }
         }
