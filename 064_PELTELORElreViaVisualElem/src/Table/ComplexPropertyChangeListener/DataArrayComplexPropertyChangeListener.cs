@@ -308,7 +308,7 @@ namespace PELTELOR.ElreVia.VisualElem.Table.ComplexPropertyChangeListener {
 
         private static IMetaObjectStub GetVisualizationMetaObjectStub(int iProjectHandle, Guid gdVisualization) {
             if(SystemInstances.ObjectMgr.ExistsObject(iProjectHandle, gdVisualization)) {
-                return SystemInstances.ObjectMgr.GetMetaObjectStub(SystemInstances.Engine.Projects.PrimaryProject.Handle, gdVisualization);
+                return SystemInstances.ObjectMgr.GetMetaObjectStub(iProjectHandle, gdVisualization);
             } else {
                 return null;
             }
