@@ -188,10 +188,10 @@ namespace PELTELOR.ElreVia.VisualElem.Table.Obsolete
 			IScope scope = Core.SystemInstances.LanguageModelMgr.GlobalSignatures(false);
 			ILiteralValue val = literal.Literal(scope);
 			bool bSuccess = false;
-			// _bFound is set whatever bSuccess says, so the value GetInt returns is taken as the
-			// constant either way.
+			// _bFound follows bSuccess, so the value GetInt returns is taken as the constant only
+			// when the conversion succeeds.
 			_iConstValue = val.GetInt(out bSuccess);
-			_bFound = true;
+			_bFound = bSuccess;
 		}
 
 		//----------------------------------------------------------
@@ -497,6 +497,10 @@ namespace PELTELOR.ElreVia.VisualElem.Table.Obsolete
 					iConstValue = evaluator.GetValue(init, _guidLanguageModelContext, _stOwner);
 				}
 			}
+			else {
+				throw new ConstantEvaluatorException(
+					String.Format(Strings.NoConstantValue_Error, stConstantName));
+			}
 			return iConstValue;
 		}
 
@@ -507,6 +511,7 @@ namespace PELTELOR.ElreVia.VisualElem.Table.Obsolete
 		//----------------------------------------------------------
 		internal int GetValue(IExpression expr, Guid guidLanguageModelContext, string stOwner) {
 			_bFound = false;
+			_ownerSignature = null;
 			_guidLanguageModelContext = guidLanguageModelContext;
 			_stOwner = stOwner;
 			
