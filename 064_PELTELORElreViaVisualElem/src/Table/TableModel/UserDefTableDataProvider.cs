@@ -243,7 +243,8 @@ namespace PELTELOR.ElreVia.VisualElem.Table.TableModel
             }
             if (null != signatureCurrent)
             {
-                if (iColumnIndex < signatureCurrent.All.Length) // belongs to current?
+                int iMemberCount = (signatureCurrent.All != null) ? signatureCurrent.All.Length : 0;
+                if (iColumnIndex < iMemberCount) // belongs to current?
                 {
                     signature = signatureCurrent;
                     iIndex = iColumnIndex;
@@ -252,7 +253,7 @@ namespace PELTELOR.ElreVia.VisualElem.Table.TableModel
                 }
                 else // is in base type!
                 {
-                    iColumnIndex -= signatureCurrent.All.Length;
+                    iColumnIndex -= iMemberCount;
                     ++iSignatureIndex;
                     return FindSignatureAndIndex(iSignatureIndex, iColumnIndex, out signature, out iIndex);
 
