@@ -121,6 +121,10 @@ namespace PELTELOR.ElreVia.VisualElem.Table
                     tableDataProvider.SetVariableName(stVariable);
                 }
             }
+            if (null == tableModel)
+            {
+                return;
+            }
 
             // set the variable name into the colum title and column variable nodes
             IDynamicArrayNode dynamicArrayNode = FindDynamicArrayNode(typeNodeColumnRoot);
