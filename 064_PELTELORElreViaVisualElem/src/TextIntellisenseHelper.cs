@@ -43,17 +43,31 @@ namespace PELTELOR.ElreVia.VisualElem
 
 			if (bRegisterFileSystemWatcher)
 			{
+				if (fsw != null)
+				{
+					fsw.EnableRaisingEvents = false;
+					fsw.Changed -= new System.IO.FileSystemEventHandler(this._fsw_Changed);
+					fsw.Dispose();
+					fsw = null;
+				}
 				// A new watcher is made only when the file name changes, and it watches last-write
 				// changes only.
-				fsw = new System.IO.FileSystemWatcher (System.IO.Path.GetDirectoryName(s_stStandardTextFile), System.IO.Path.GetFileName(s_stStandardTextFile));
-				fsw.NotifyFilter = System.IO.NotifyFilters.LastWrite;
-				fsw.Changed += new System.IO.FileSystemEventHandler(this._fsw_Changed);
-				fsw.EnableRaisingEvents = true;
+				try
+				{
+					fsw = new System.IO.FileSystemWatcher (System.IO.Path.GetDirectoryName(s_stStandardTextFile), System.IO.Path.GetFileName(s_stStandardTextFile));
+					fsw.NotifyFilter = System.IO.NotifyFilters.LastWrite;
+					fsw.Changed += new System.IO.FileSystemEventHandler(this._fsw_Changed);
+					fsw.EnableRaisingEvents = true;
+				}
+				catch (System.ArgumentException)
+				{
+					fsw = null;
+				}
 			}
 
-			// The old texts are dropped before reading. A failure part way keeps only the lines
+			// The old texts are replaced by those read here. A failure part way keeps only the lines
 			// read before it.
-			s_ht = new System.Collections.Hashtable();
+			System.Collections.Hashtable ht = new System.Collections.Hashtable();
 			try
 			{
 				using (FileStream textStream = new FileStream(s_stStandardTextFile, FileMode.Open, FileAccess.Read))
@@ -102,7 +116,7 @@ namespace PELTELOR.ElreVia.VisualElem
 					{
 						String[] fields = s.Split(splitChars);
 						String t = fields[defaultTextColumn];
-						s_ht[t] = t;
+						ht[t] = t;
 						s = reader.ReadLine();
 					}
 				}
@@ -111,6 +125,7 @@ namespace PELTELOR.ElreVia.VisualElem
 			catch (System.Exception)
 			{
 			}
+			s_ht = ht;
 			
 			InUpdate = false;
 		}
@@ -133,7 +148,8 @@ namespace PELTELOR.ElreVia.VisualElem
 		// case-sensitively, or none is set yet.
 		this.StandardTextFile = OptionHelper.StandardTextFile;
 
-		int iEntryCount = s_ht.Count;
+		System.Collections.Hashtable ht = s_ht;
+		int iEntryCount = ht.Count;
 		int i = 0;
 		icons = new System.Drawing.Icon[ iEntryCount ];
 		texts = new String[ iEntryCount ];
@@ -142,7 +158,7 @@ namespace PELTELOR.ElreVia.VisualElem
 		String stText = String.Empty;
 	    // Hashtable order is unspecified, so suggestions come in no fixed order, each with the
 	    // same icon and an empty description.
-	    foreach (System.Collections.DictionaryEntry de in s_ht )
+	    foreach (System.Collections.DictionaryEntry de in ht )
 	    {
 			stText = (String)de.Key;
 			icons [ i ] = s_TextListIcon;

@@ -115,5 +115,28 @@ namespace Program.Tests
             Assert.Equal("ExecuteClientProgram", item.Command);
             Assert.Equal("'notepad.exe'", item.Parameter1);
         }
+
+        [Fact]
+        public void TextSuggestionsComeEmptyWhenTheStandardTextFilesFolderIsGone()
+        {
+            // The standard text file of the visualization options names a file in a folder that was removed since; a letter
+            // typed into an element's text asks the text helper for the suggestions.
+            Platform.Start();
+            PELTELOR.ElreVia.Core.Options.IOptionKey options = SystemInstances.OptionStorage.GetRootKey(PELTELOR.ElreVia.Core.Options.OptionRoot.SystemUser).CreateSubKey("{246001F4-279D-43AC-B241-948EB31120E1}");
+            options["StandardTextFile"] = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid().ToString("N"), "Texts.txt");
+            try
+            {
+                Icon[] icons;
+                string[] texts, descriptions;
+                bool bKeywords;
+                TextIntellisenseHelper.Singleton.TextIntellisenseCallbackHelper("a", out icons, out texts, out descriptions, out bKeywords, -1, Guid.Empty);
+
+                Assert.Empty(texts);
+            }
+            finally
+            {
+                options.DeleteValue("StandardTextFile");
+            }
+        }
     }
 }
