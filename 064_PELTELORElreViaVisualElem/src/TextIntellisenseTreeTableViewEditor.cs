@@ -295,9 +295,6 @@ namespace PELTELOR.ElreVia.VisualElem
                     System.Drawing.Icon[] icons;
                     string[] texts, descriptions;
                     bool bIncludeKeywordsIfAppropriate;
-                    TextIntellisenseHelper.Singleton.TextIntellisenseCallbackHelper(_stIntellisenseToken,out icons,out texts,out descriptions,out bIncludeKeywordsIfAppropriate,_nProjectHandle,_gdObject);
-
-                    IntelliSenseItem[] isits = new IntelliSenseItem[icons.Length];
                     string[] stLines = _textBox.Lines;
                     _stIntellisenseToken = String.Empty;
 
@@ -321,6 +318,9 @@ namespace PELTELOR.ElreVia.VisualElem
                     }
                     else
                         _stIntellisenseToken = _stIntellisenseToken + ch;
+                    TextIntellisenseHelper.Singleton.TextIntellisenseCallbackHelper(_stIntellisenseToken,out icons,out texts,out descriptions,out bIncludeKeywordsIfAppropriate,_nProjectHandle,_gdObject);
+
+                    IntelliSenseItem[] isits = new IntelliSenseItem[icons.Length];
                     for(int i = 0;i<icons.Length;i++)
                     {
                         isits[i] = new IntelliSenseItem(icons[i], texts[i], descriptions[i]);
@@ -342,7 +342,7 @@ namespace PELTELOR.ElreVia.VisualElem
             }
             else if (_intellisense != null)
             {
-                if (ch == '\n')
+                if (ch == '\r' || ch == '\n')
                 {
                     _intellisense.Close(false);
                 }
