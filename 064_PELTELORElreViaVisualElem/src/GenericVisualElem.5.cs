@@ -558,7 +558,7 @@ namespace PELTELOR.ElreVia.VisualElem
 		public void Load(Control control, IVisualElem elem)
 		{
 			if (elem == null)
-				throw new ArgumentNullException("Argument must not be null for a call to Load(Control, IVisualElem)", "elem");
+				throw new ArgumentNullException("elem", "Argument must not be null for a call to Load(Control, IVisualElem)");
 			// The handle of the primary project is used, not one taken from the element. elem must
 			// not be null because its owning object guid is passed on.
 			Load(control, SystemInstances.Engine.Projects.PrimaryProject.Handle, elem.OwningObjectGuid, elem);

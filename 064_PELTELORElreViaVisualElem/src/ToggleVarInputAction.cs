@@ -80,7 +80,7 @@ namespace PELTELOR.ElreVia.VisualElem
 		public void Load(Control control, IVisualElem elem)
 		{
 			if (elem == null)
-				throw new ArgumentNullException("Argument must not be null for a call to Load(Control, IVisualElem)", "elem");
+				throw new ArgumentNullException("elem", "Argument must not be null for a call to Load(Control, IVisualElem)");
 			Load(control, SystemInstances.Engine.Projects.PrimaryProject.Handle, elem.OwningObjectGuid, elem);
 		}
 
