@@ -189,11 +189,12 @@ namespace PELTELOR.ElreVia.VisualElem.Trace.Appearance.Axis
 		{
 			double dMin;
 			double dMax;
-			// Only the edited bound is stored. A rejected pair leaves the previous value in the
+			// A valid pair stores both bounds. A rejected pair leaves the previous values in the
 			// working copy.
 			if (CheckMinMax(true, stMinimumValue, stMaximumValue, out dMin, out dMax))
 			{
 				_axisSettingsWorkingCopy.MinVal = dMin;
+				_axisSettingsWorkingCopy.MaxVal = dMax;
 			}
 			double dummy;
 			// The range is max minus min, so the tick distance ratio must be checked again.
@@ -208,6 +209,7 @@ namespace PELTELOR.ElreVia.VisualElem.Trace.Appearance.Axis
 			double dMax;
 			if (CheckMinMax(false, stMinimumValue, stMaximumValue, out dMin, out dMax))
 			{
+				_axisSettingsWorkingCopy.MinVal = dMin;
 				_axisSettingsWorkingCopy.MaxVal = dMax;
 			}
 			double dummy;

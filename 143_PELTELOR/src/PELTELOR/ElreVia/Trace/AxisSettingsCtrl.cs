@@ -206,7 +206,10 @@ namespace PELTELOR.ElreVia.Trace
 			if (!m_bInInit && CheckMinMax(true, out dMin, out dMax))
 			{
 				foreach(IAxisSettings ac in m_acs)
+				{
 					ac.MinVal = dMin;
+					ac.MaxVal = dMax;
+				}
 
 				double dDistTmp;
 				// Runs after MinVal is written because the allowed tick distance depends on the
@@ -222,7 +225,10 @@ namespace PELTELOR.ElreVia.Trace
 			if (!m_bInInit && CheckMinMax(false, out dMin, out dMax))
 			{
 				foreach (IAxisSettings ac in m_acs)
+				{
+					ac.MinVal = dMin;
 					ac.MaxVal = dMax;
+				}
 
 				double dDistTmp;
 				CheckTickMarkDistance(out dDistTmp); //update tick distance (range has changed)
