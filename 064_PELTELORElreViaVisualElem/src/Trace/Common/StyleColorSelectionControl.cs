@@ -117,7 +117,8 @@ namespace PELTELOR.ElreVia.VisualElem.Trace.Common
 
 		private void _btSelectColor_Click( object sender, EventArgs e )
 		{
-			ColorDialog dlg = new ColorDialog();
+			using (ColorDialog dlg = new ColorDialog())
+			{
 
 			object[] oNamedColor = _colorPicker.SelectedNamedColor as object[];
             // The dialog starts from the selected box when it has the three-slot layout, otherwise
@@ -149,6 +150,7 @@ namespace PELTELOR.ElreVia.VisualElem.Trace.Common
                     oNamedColor[2] = dlg.Color.Name;
                 
 				_colorPicker.SelectedNamedColor = oNamedColor;
+			}
 			}
 		}
 
