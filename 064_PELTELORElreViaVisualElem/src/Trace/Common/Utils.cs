@@ -148,9 +148,9 @@ namespace PELTELOR.ElreVia.VisualElem.Trace.Common
 				// Example: a 10,000,000 µs axis, a 10,000 µs cycle and every 2nd cycle give
 				// ceil(10,000,000 / 20,000) + 1 = 501 entries.
 				double ulBufferSize = Math.Ceiling((double)ulTimeAxisDurationMicros / (ulFactor * ulCycleTimeInMicros)) + 1;
-				if (ulBufferSize > ulong.MaxValue)
+				if (ulBufferSize > uint.MaxValue)
 				{
-					ulBufferSize = ulong.MaxValue;
+					ulBufferSize = uint.MaxValue;
 				}
 				uint uiBufferSize = (uint)ulBufferSize;
 				// The same count is written to both the per-variable buffer and the buffer
