@@ -39,7 +39,7 @@ namespace PELTELOR.ElreVia.VisualElem.Trace.Converter
 			IMetaObjectStub mosApplCurrent = ObjectManagerUtilities.FindOwningObject(moVisu.ProjectHandle, moVisu.ObjectGuid, typeof(IApplicationObject));
 			// An application reference is set only when the trace belongs to a different
 			// application than the visualization.
-			if (!mosAppl.ObjectGuid.Equals(mosApplCurrent.ObjectGuid))
+			if ((null != mosAppl) && !mosAppl.ObjectGuid.Equals(mosApplCurrent.ObjectGuid))
 			{
 				INameGuidObject ngo = new NameGuidObject();
 				ngo.Name = ObjectManagerUtilities.GetFullApplicationName(mosAppl);
@@ -85,13 +85,14 @@ namespace PELTELOR.ElreVia.VisualElem.Trace.Converter
 					// New version 2.3.9.19: A new TraceManager must be initialized
 					SystemInstances.LanguageModelMgr.RemoveLanguageModelOfObject(moTrace.ProjectHandle, moTrace.ObjectGuid);
 					
+					IMetaObject moTraceToModify = null;
 					try
 					{
-						moTrace = SystemInstances.ObjectMgr.GetObjectToModify(moTrace.ProjectHandle, moTrace.ObjectGuid);
+						moTraceToModify = SystemInstances.ObjectMgr.GetObjectToModify(moTrace.ProjectHandle, moTrace.ObjectGuid);
 						
-						if (moTrace.Object is ITraceObject6)
+						if (moTraceToModify.Object is ITraceObject6)
 						{
-							traceObj = (ITraceObject6) moTrace.Object;
+							traceObj = (ITraceObject6) moTraceToModify.Object;
 							ITraceRecord traceRec = traceObj.Record;
 							traceRec.bGenerateVisuCode = false;
 						}
@@ -102,9 +103,9 @@ namespace PELTELOR.ElreVia.VisualElem.Trace.Converter
 					}
 					finally
 					{
-						if (null != moTrace)
+						if (null != moTraceToModify)
 						{
-							SystemInstances.ObjectMgr.SetObject(moTrace, true);
+							SystemInstances.ObjectMgr.SetObject(moTraceToModify, true);
 						}
 					}
 				}
@@ -141,10 +142,10 @@ namespace PELTELOR.ElreVia.VisualElem.Trace.Converter
 
 				// read packet name
 				string[] arstSplitted = traceObject.Name.Split('.');
-				// This changes the member's object in place. For example, "A.B.C" becomes name
+				// For example, "A.B.C" becomes name
 				// "A.B" with packet "C". A name with no dot becomes "" with packet equal to the
 				// whole name.
-				traceObject.Name = string.Join(".", arstSplitted, 0, (arstSplitted.Length - 1));
+				string stTraceName = string.Join(".", arstSplitted, 0, (arstSplitted.Length - 1));
 				stPacketName = arstSplitted[arstSplitted.Length - 1];
 
 				// find the trace object on the basis of the guid
@@ -168,7 +169,7 @@ namespace PELTELOR.ElreVia.VisualElem.Trace.Converter
 					searchableObjectTypes.Add(typeof(IApplicationObject));
 					searchableObjectTypes.Add(typeof(ITraceObject));
 
-					IMetaObjectStub mostTraceByName = ObjectManagerUtilities.FindObject(iProjectHandle, typeof(ITraceObject), traceObject.Name, searchableObjectTypes);
+					IMetaObjectStub mostTraceByName = ObjectManagerUtilities.FindObject(iProjectHandle, typeof(ITraceObject), stTraceName, searchableObjectTypes);
 					if (null != mostTraceByName)
 					{
 						moTrace = SystemInstances.ObjectMgr.GetObjectToRead(iProjectHandle, mostTraceByName.ObjectGuid);
