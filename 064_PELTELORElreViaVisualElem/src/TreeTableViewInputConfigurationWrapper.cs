@@ -34,19 +34,21 @@ namespace PELTELOR.ElreVia.VisualElem
             {
                 InputEditorData inputEditorData = GetInputEditorData(nodeDescription.Value, nColumnIndex);
                 if (inputEditorData == null) throw new InvalidOperationException("Wrong/Invalid data for visuinputconfiguration");
-                InputConfigurationEditor editor = new InputConfigurationEditor();
-                editor.ElementToConfigure = inputEditorData.elem;
-                editor.InputActions = AllInputActionFactories;
-                editor.ConfigurationEvent = inputEditorData.configurationEvent;
-                editor.ConfiguredInputActions = inputEditorData.selectedActions;
-                // bRet is false for any result other than OK. The edited selection is still passed
-                // on, but AcceptEdit ignores it in that case.
-                bool bRet = editor.ShowDialog(PELTELOR.ElreVia.Core.SystemInstances.FrameForm) == DialogResult.OK;
+                using (InputConfigurationEditor editor = new InputConfigurationEditor())
+                {
+                    editor.ElementToConfigure = inputEditorData.elem;
+                    editor.InputActions = AllInputActionFactories;
+                    editor.ConfigurationEvent = inputEditorData.configurationEvent;
+                    editor.ConfiguredInputActions = inputEditorData.selectedActions;
+                    // bRet is false for any result other than OK. The edited selection is still passed
+                    // on, but AcceptEdit ignores it in that case.
+                    bool bRet = editor.ShowDialog(PELTELOR.ElreVia.Core.SystemInstances.FrameForm) == DialogResult.OK;
 
-                bEditComplete = true;
-                // The zero-size Label only carries the NodeData in its Tag, holding the cell, the
-                // dialog's selection and whether it was confirmed.
-                return new Label() { Size = new Size(0, 0), Tag = new NodeData(new NodeDescriptionIndexData(nodeDescription, nColumnIndex), editor.ConfiguredInputActions, bRet) };;
+                    bEditComplete = true;
+                    // The zero-size Label only carries the NodeData in its Tag, holding the cell, the
+                    // dialog's selection and whether it was confirmed.
+                    return new Label() { Size = new Size(0, 0), Tag = new NodeData(new NodeDescriptionIndexData(nodeDescription, nColumnIndex), editor.ConfiguredInputActions, bRet) };;
+                }
             }
             catch (Exception ex)
             {
