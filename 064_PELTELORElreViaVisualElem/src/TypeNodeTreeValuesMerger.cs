@@ -125,8 +125,8 @@ namespace PELTELOR.ElreVia.VisualElem
         /// <param name="node"></param>
         public void visit(IArrayTypeNode node)
         {
-            // If the node kinds differ, the whole subtree is left alone.
-            if (_currentDestinationNode is IArrayTypeNode)
+            // Outside member creation, if the node kinds differ, the whole subtree is left alone.
+            if (_bCreateElemMembers || _currentDestinationNode is IArrayTypeNode)
                 MergeStructural(node);
         }
 
@@ -136,7 +136,7 @@ namespace PELTELOR.ElreVia.VisualElem
         /// <param name="node"></param>
         public void visit(IPointerTypeNode node)
         {
-            if (_currentDestinationNode is IPointerTypeNode)
+            if (_bCreateElemMembers || _currentDestinationNode is IPointerTypeNode)
                 MergeStructural(node);
         }
 
