@@ -261,12 +261,12 @@ namespace PELTELOR.ElreVia.VisualElem
             {
                 if (operand2.GetType() == typeof(System.Byte))
                 {//prio2
-                    System.Byte res = (byte)((System.UInt16)operandValue1 + (byte)operand2);
+                    System.UInt16 res = (System.UInt16)((System.UInt16)operandValue1 + (byte)operand2);
                     result = (System.UInt16)res;
                 }
                 else if (operand2.GetType() == typeof(sbyte))
                 {//prio2
-                    sbyte res = (sbyte)((System.UInt16)operandValue1 + (sbyte)operand2);
+                    System.UInt16 res = (System.UInt16)((System.UInt16)operandValue1 + (sbyte)operand2);
                     result = (System.UInt16)res;
                 }
                 else if (operand2.GetType() == typeof(System.UInt16))
@@ -314,12 +314,12 @@ namespace PELTELOR.ElreVia.VisualElem
             {
                 if (operand2.GetType() == typeof(System.Byte))
                 {//prio1
-                    byte res = (byte)((System.Int16)operandValue1 + (byte)operand2);
+                    System.Int16 res = (System.Int16)((System.Int16)operandValue1 + (byte)operand2);
                     result = (System.Int16)res;
                 }
                 else if (operand2.GetType() == typeof(sbyte))
                 {//prio1
-                    sbyte res = (sbyte)((System.Int16)operandValue1 + (sbyte)operand2);
+                    System.Int16 res = (System.Int16)((System.Int16)operandValue1 + (sbyte)operand2);
                     result = (System.Int16)res;
                 }
                 else if (operand2.GetType() == typeof(System.UInt16))
@@ -369,22 +369,22 @@ namespace PELTELOR.ElreVia.VisualElem
             {
                 if (operand2.GetType() == typeof(System.Byte))
                 {//prio1
-                    byte res = (byte)((System.UInt32)operandValue1 + (byte)operand2);
+                    System.UInt32 res = (System.UInt32)((System.UInt32)operandValue1 + (byte)operand2);
                     result = (System.UInt32)res;
                 }
                 else if (operand2.GetType() == typeof(sbyte))
                 {//prio1
-                    sbyte res = (sbyte)((System.UInt32)operandValue1 + (sbyte)operand2);
+                    System.UInt32 res = (System.UInt32)((System.UInt32)operandValue1 + (sbyte)operand2);
                     result = (System.UInt32)res;
                 }
                 else if (operand2.GetType() == typeof(System.UInt16))
                 {//prio2
-                    System.UInt16 res = (System.UInt16)((System.UInt32)operandValue1 + (System.UInt16)operand2);
+                    System.UInt32 res = (System.UInt32)((System.UInt32)operandValue1 + (System.UInt16)operand2);
                     result = (System.UInt32)res;
                 }
                 else if (operand2.GetType() == typeof(System.Int16))
                 {//prio2
-                    System.Int16 res = (System.Int16)((System.UInt32)operandValue1 + (System.Int16)operand2);
+                    System.UInt32 res = (System.UInt32)((System.UInt32)operandValue1 + (System.Int16)operand2);
                     result = (System.UInt32)res;
                 }
                 else if (operand2.GetType() == typeof(System.UInt32))
@@ -425,22 +425,22 @@ namespace PELTELOR.ElreVia.VisualElem
             {
                 if (operand2.GetType() == typeof(System.Byte))
                 {//prio1
-                    byte res = (byte)((System.Int32)operandValue1 + (byte)operand2);
+                    System.Int32 res = (System.Int32)((System.Int32)operandValue1 + (byte)operand2);
                     result = (System.Int32)res;
                 }
                 else if (operand2.GetType() == typeof(sbyte))
                 {//prio1
-                    sbyte res = (sbyte)((System.Int32)operandValue1 + (sbyte)operand2);
+                    System.Int32 res = (System.Int32)((System.Int32)operandValue1 + (sbyte)operand2);
                     result = (System.Int32)res;
                 }
                 else if (operand2.GetType() == typeof(System.UInt16))
                 {//prio2
-                    System.UInt16 res = (System.UInt16)((System.Int32)operandValue1 + (System.UInt16)operand2);
+                    System.Int32 res = (System.Int32)((System.Int32)operandValue1 + (System.UInt16)operand2);
                     result = (System.Int32)res;
                 }
                 else if (operand2.GetType() == typeof(System.Int16))
                 {//prio2
-                    System.Int16 res = (System.Int16)((System.Int32)operandValue1 + (System.Int16)operand2);
+                    System.Int32 res = (System.Int32)((System.Int32)operandValue1 + (System.Int16)operand2);
                     result = (System.Int32)res;
                 }
                 else if (operand2.GetType() == typeof(System.UInt32))
@@ -485,32 +485,32 @@ namespace PELTELOR.ElreVia.VisualElem
             {
                 if (operand2.GetType() == typeof(System.Byte))
                 {//prio1
-                    byte res = (byte)((System.UInt64)operandValue1 + (byte)operand2);
+                    System.UInt64 res = (System.UInt64)((System.UInt64)operandValue1 + (byte)operand2);
                     result = (System.UInt64)res;
                 }
                 else if (operand2.GetType() == typeof(sbyte))
                 {//prio1
-                    sbyte res = (sbyte)((sbyte)(System.UInt64)operandValue1 + (sbyte)operand2);
+                    System.UInt64 res = (System.UInt64)((System.UInt64)operandValue1 + (System.UInt64)(sbyte)operand2);
                     result = (System.UInt64)res;
                 }
                 else if (operand2.GetType() == typeof(System.UInt16))
                 {//prio2
-                    System.UInt16 res = (System.UInt16)((System.UInt64)operandValue1 + (System.UInt16)operand2);
+                    System.UInt64 res = (System.UInt64)((System.UInt64)operandValue1 + (System.UInt16)operand2);
                     result = (System.UInt64)res;
                 }
                 else if (operand2.GetType() == typeof(System.Int16))
                 {//prio2
-                    System.Int16 res = (System.Int16)((System.Int16)(System.UInt64)operandValue1 + (System.Int16)operand2);
+                    System.UInt64 res = (System.UInt64)operandValue1 + (System.UInt64)(System.Int16)operand2;
                     result = (System.UInt64)res;
                 }
                 else if (operand2.GetType() == typeof(System.UInt32))
                 {//prio3
-                    System.UInt32 res = (System.UInt32)(System.UInt64)operandValue1 + (System.UInt32)operand2;
+                    System.UInt64 res = (System.UInt64)operandValue1 + (System.UInt32)operand2;
                     result = (System.UInt64)res;
                 }
                 else if (operand2.GetType() == typeof(System.Int32))
                 {//prio3
-                    System.Int32 res = (System.Int32)(System.UInt64)operandValue1 + (System.Int32)operand2;
+                    System.UInt64 res = (System.UInt64)operandValue1 + (System.UInt64)(System.Int32)operand2;
                     result = (System.UInt64)res;
                 }
                 else if (operand2.GetType() == typeof(System.UInt64))
@@ -544,32 +544,32 @@ namespace PELTELOR.ElreVia.VisualElem
             {
                 if (operand2.GetType() == typeof(System.Byte))
                 {//prio1
-                    byte res = (byte)((System.Int64)operandValue1 + (byte)operand2);
+                    System.Int64 res = (System.Int64)((System.Int64)operandValue1 + (byte)operand2);
                     result = (System.Int64)res;
                 }
                 else if (operand2.GetType() == typeof(sbyte))
                 {//prio1
-                    sbyte res = (sbyte)((System.Int64)operandValue1 + (sbyte)operand2);
+                    System.Int64 res = (System.Int64)((System.Int64)operandValue1 + (sbyte)operand2);
                     result = (System.Int64)res;
                 }
                 else if (operand2.GetType() == typeof(System.UInt16))
                 {//prio2
-                    System.UInt16 res = (System.UInt16)((System.Int64)operandValue1 + (System.UInt16)operand2);
+                    System.Int64 res = (System.Int64)((System.Int64)operandValue1 + (System.UInt16)operand2);
                     result = (System.Int64)res;
                 }
                 else if (operand2.GetType() == typeof(System.Int16))
                 {//prio2
-                    System.Int16 res = (System.Int16)((System.Int64)operandValue1 + (System.Int16)operand2);
+                    System.Int64 res = (System.Int64)((System.Int64)operandValue1 + (System.Int16)operand2);
                     result = (System.Int64)res;
                 }
                 else if (operand2.GetType() == typeof(System.UInt32))
                 {//prio3
-                    System.UInt32 res = (System.UInt32)(System.Int64)operandValue1 + (System.UInt32)operand2;
+                    System.Int64 res = (System.Int64)operandValue1 + (System.UInt32)operand2;
                     result = (System.Int64)res;
                 }
                 else if (operand2.GetType() == typeof(System.Int32))
                 {//prio3
-                    System.Int32 res = (System.Int32)(System.Int64)operandValue1 + (System.Int32)operand2;
+                    System.Int64 res = (System.Int64)operandValue1 + (System.Int32)operand2;
                     result = (System.Int64)res;
                 }
                 else if (operand2.GetType() == typeof(System.UInt64))
@@ -742,12 +742,12 @@ namespace PELTELOR.ElreVia.VisualElem
             {
                 if (operand2.GetType() == typeof(System.Byte))
                 {//prio2
-                    System.Byte res = (byte)((System.UInt16)operandValue1 - (byte)operand2);
+                    System.UInt16 res = (System.UInt16)((System.UInt16)operandValue1 - (byte)operand2);
                     result = (System.UInt16)res;
                 }
                 else if (operand2.GetType() == typeof(sbyte))
                 {//prio2
-                    sbyte res = (sbyte)((System.UInt16)operandValue1 - (sbyte)operand2);
+                    System.UInt16 res = (System.UInt16)((System.UInt16)operandValue1 - (sbyte)operand2);
                     result = (System.UInt16)res;
                 }
                 else if (operand2.GetType() == typeof(System.UInt16))
@@ -796,12 +796,12 @@ namespace PELTELOR.ElreVia.VisualElem
             {
                 if (operand2.GetType() == typeof(System.Byte))
                 {//prio2
-                    byte res = (byte)((System.Int16)operandValue1 - (byte)operand2);
+                    System.Int16 res = (System.Int16)((System.Int16)operandValue1 - (byte)operand2);
                     result = (System.Int16)res;
                 }
                 else if (operand2.GetType() == typeof(sbyte))
                 {//prio2
-                    sbyte res = (sbyte)((System.Int16)operandValue1 - (sbyte)operand2);
+                    System.Int16 res = (System.Int16)((System.Int16)operandValue1 - (sbyte)operand2);
                     result = (System.Int16)res;
                 }
                 else if (operand2.GetType() == typeof(System.UInt16))
@@ -849,22 +849,22 @@ namespace PELTELOR.ElreVia.VisualElem
             {
                 if (operand2.GetType() == typeof(System.Byte))
                 {//prio1
-                    byte res = (byte)((System.UInt32)operandValue1 - (byte)operand2);
+                    System.UInt32 res = (System.UInt32)((System.UInt32)operandValue1 - (byte)operand2);
                     result = (System.UInt32)res;
                 }
                 else if (operand2.GetType() == typeof(sbyte))
                 {//prio1
-                    sbyte res = (sbyte)((System.UInt32)operandValue1 - (sbyte)operand2);
+                    System.UInt32 res = (System.UInt32)((System.UInt32)operandValue1 - (sbyte)operand2);
                     result = (System.UInt32)res;
                 }
                 else if (operand2.GetType() == typeof(System.UInt16))
                 {//prio2
-                    System.UInt16 res = (System.UInt16)((System.UInt32)operandValue1 - (System.UInt16)operand2);
+                    System.UInt32 res = (System.UInt32)((System.UInt32)operandValue1 - (System.UInt16)operand2);
                     result = (System.UInt32)res;
                 }
                 else if (operand2.GetType() == typeof(System.Int16))
                 {//prio2
-                    System.Int16 res = (System.Int16)((System.UInt32)operandValue1 - (System.Int16)operand2);
+                    System.UInt32 res = (System.UInt32)((System.UInt32)operandValue1 - (System.Int16)operand2);
                     result = (System.UInt32)res;
                 }
                 else if (operand2.GetType() == typeof(System.UInt32))
@@ -904,22 +904,22 @@ namespace PELTELOR.ElreVia.VisualElem
             {
                 if (operand2.GetType() == typeof(System.Byte))
                 {//prio1
-                    byte res = (byte)((System.Int32)operandValue1 - (byte)operand2);
+                    System.Int32 res = (System.Int32)((System.Int32)operandValue1 - (byte)operand2);
                     result = (System.Int32)res;
                 }
                 else if (operand2.GetType() == typeof(sbyte))
                 {//prio1
-                    sbyte res = (sbyte)((System.Int32)operandValue1 - (sbyte)operand2);
+                    System.Int32 res = (System.Int32)((System.Int32)operandValue1 - (sbyte)operand2);
                     result = (System.Int32)res;
                 }
                 else if (operand2.GetType() == typeof(System.UInt16))
                 {//prio2
-                    System.UInt16 res = (System.UInt16)((System.Int32)operandValue1 - (System.UInt16)operand2);
+                    System.Int32 res = (System.Int32)((System.Int32)operandValue1 - (System.UInt16)operand2);
                     result = (System.Int32)res;
                 }
                 else if (operand2.GetType() == typeof(System.Int16))
                 {//prio2
-                    System.Int16 res = (System.Int16)((System.Int32)operandValue1 - (System.Int16)operand2);
+                    System.Int32 res = (System.Int32)((System.Int32)operandValue1 - (System.Int16)operand2);
                     result = (System.Int32)res;
                 }
                 else if (operand2.GetType() == typeof(System.UInt32))
@@ -957,32 +957,32 @@ namespace PELTELOR.ElreVia.VisualElem
             {
                 if (operand2.GetType() == typeof(System.Byte))
                 {//prio1
-                    byte res = (byte)((System.UInt64)operandValue1 - (byte)operand2);
+                    System.UInt64 res = (System.UInt64)((System.UInt64)operandValue1 - (byte)operand2);
                     result = (System.UInt64)res;
                 }
                 else if (operand2.GetType() == typeof(sbyte))
                 {//prio1
-                    sbyte res = (sbyte)((sbyte)(System.UInt64)operandValue1 - (sbyte)operand2);
+                    System.UInt64 res = (System.UInt64)((System.UInt64)operandValue1 - (System.UInt64)(sbyte)operand2);
                     result = (System.UInt64)res;
                 }
                 else if (operand2.GetType() == typeof(System.UInt16))
                 {//prio2
-                    System.UInt16 res = (System.UInt16)((System.UInt64)operandValue1 - (System.UInt16)operand2);
+                    System.UInt64 res = (System.UInt64)((System.UInt64)operandValue1 - (System.UInt16)operand2);
                     result = (System.UInt64)res;
                 }
                 else if (operand2.GetType() == typeof(System.Int16))
                 {//prio2
-                    System.Int16 res = (System.Int16)((System.Int16)(System.UInt64)operandValue1 - (System.Int16)operand2);
+                    System.UInt64 res = (System.UInt64)operandValue1 - (System.UInt64)(System.Int16)operand2;
                     result = (System.UInt64)res;
                 }
                 else if (operand2.GetType() == typeof(System.UInt32))
                 {//prio3
-                    System.UInt32 res = (System.UInt32)(System.UInt64)operandValue1 - (System.UInt32)operand2;
+                    System.UInt64 res = (System.UInt64)operandValue1 - (System.UInt32)operand2;
                     result = (System.UInt64)res;
                 }
                 else if (operand2.GetType() == typeof(System.Int32))
                 {//prio3
-                    System.Int32 res = (System.Int32)(System.UInt64)operandValue1 - (System.Int32)operand2;
+                    System.UInt64 res = (System.UInt64)operandValue1 - (System.UInt64)(System.Int32)operand2;
                     result = (System.UInt64)res;
                 }
                 else if (operand2.GetType() == typeof(System.UInt64))
@@ -1010,32 +1010,32 @@ namespace PELTELOR.ElreVia.VisualElem
             {
                 if (operand2.GetType() == typeof(System.Byte))
                 {//prio1
-                    byte res = (byte)((System.Int64)operandValue1 - (byte)operand2);
+                    System.Int64 res = (System.Int64)((System.Int64)operandValue1 - (byte)operand2);
                     result = (System.Int64)res;
                 }
                 else if (operand2.GetType() == typeof(sbyte))
                 {//prio1
-                    sbyte res = (sbyte)((System.Int64)operandValue1 - (sbyte)operand2);
+                    System.Int64 res = (System.Int64)((System.Int64)operandValue1 - (sbyte)operand2);
                     result = (System.Int64)res;
                 }
                 else if (operand2.GetType() == typeof(System.UInt16))
                 {//prio2
-                    System.UInt16 res = (System.UInt16)((System.Int64)operandValue1 - (System.UInt16)operand2);
+                    System.Int64 res = (System.Int64)((System.Int64)operandValue1 - (System.UInt16)operand2);
                     result = (System.Int64)res;
                 }
                 else if (operand2.GetType() == typeof(System.Int16))
                 {//prio2
-                    System.Int16 res = (System.Int16)((System.Int64)operandValue1 - (System.Int16)operand2);
+                    System.Int64 res = (System.Int64)((System.Int64)operandValue1 - (System.Int16)operand2);
                     result = (System.Int64)res;
                 }
                 else if (operand2.GetType() == typeof(System.UInt32))
                 {//prio3
-                    System.UInt32 res = (System.UInt32)(System.Int64)operandValue1 - (System.UInt32)operand2;
+                    System.Int64 res = (System.Int64)operandValue1 - (System.UInt32)operand2;
                     result = (System.Int64)res;
                 }
                 else if (operand2.GetType() == typeof(System.Int32))
                 {//prio3
-                    System.Int32 res = (System.Int32)(System.Int64)operandValue1 - (System.Int32)operand2;
+                    System.Int64 res = (System.Int64)operandValue1 - (System.Int32)operand2;
                     result = (System.Int64)res;
                 }
                 else if (operand2.GetType() == typeof(System.UInt64))
@@ -1193,12 +1193,12 @@ namespace PELTELOR.ElreVia.VisualElem
             {
                 if (operand2.GetType() == typeof(System.Byte))
                 {//prio2
-                    System.Byte res = (byte)((System.UInt16)operandValue1 * (byte)operand2);
+                    System.UInt16 res = (System.UInt16)((System.UInt16)operandValue1 * (byte)operand2);
                     result = (System.UInt16)res;
                 }
                 else if (operand2.GetType() == typeof(sbyte))
                 {//prio2
-                    sbyte res = (sbyte)((System.UInt16)operandValue1 * (sbyte)operand2);
+                    System.UInt16 res = (System.UInt16)((System.UInt16)operandValue1 * (sbyte)operand2);
                     result = (System.UInt16)res;
                 }
                 else if (operand2.GetType() == typeof(System.UInt16))
@@ -1246,12 +1246,12 @@ namespace PELTELOR.ElreVia.VisualElem
             {
                 if (operand2.GetType() == typeof(System.Byte))
                 {//prio2
-                    byte res = (byte)((System.Int16)operandValue1 * (byte)operand2);
+                    System.Int16 res = (System.Int16)((System.Int16)operandValue1 * (byte)operand2);
                     result = (System.Int16)res;
                 }
                 else if (operand2.GetType() == typeof(sbyte))
                 {//prio2
-                    sbyte res = (sbyte)((System.Int16)operandValue1 * (sbyte)operand2);
+                    System.Int16 res = (System.Int16)((System.Int16)operandValue1 * (sbyte)operand2);
                     result = (System.Int16)res;
                 }
                 else if (operand2.GetType() == typeof(System.UInt16))
@@ -1299,22 +1299,22 @@ namespace PELTELOR.ElreVia.VisualElem
             {
                 if (operand2.GetType() == typeof(System.Byte))
                 {//prio1
-                    byte res = (byte)((System.UInt32)operandValue1 * (byte)operand2);
+                    System.UInt32 res = (System.UInt32)((System.UInt32)operandValue1 * (byte)operand2);
                     result = (System.UInt32)res;
                 }
                 else if (operand2.GetType() == typeof(sbyte))
                 {//prio1
-                    sbyte res = (sbyte)((System.UInt32)operandValue1 * (sbyte)operand2);
+                    System.UInt32 res = (System.UInt32)((System.UInt32)operandValue1 * (sbyte)operand2);
                     result = (System.UInt32)res;
                 }
                 else if (operand2.GetType() == typeof(System.UInt16))
                 {//prio2
-                    System.UInt16 res = (System.UInt16)((System.UInt32)operandValue1 * (System.UInt16)operand2);
+                    System.UInt32 res = (System.UInt32)((System.UInt32)operandValue1 * (System.UInt16)operand2);
                     result = (System.UInt32)res;
                 }
                 else if (operand2.GetType() == typeof(System.Int16))
                 {//prio2
-                    System.Int16 res = (System.Int16)((System.UInt32)operandValue1 * (System.Int16)operand2);
+                    System.UInt32 res = (System.UInt32)((System.UInt32)operandValue1 * (System.Int16)operand2);
                     result = (System.UInt32)res;
                 }
                 else if (operand2.GetType() == typeof(System.UInt32))
@@ -1352,22 +1352,22 @@ namespace PELTELOR.ElreVia.VisualElem
             {
                 if (operand2.GetType() == typeof(System.Byte))
                 {//prio1
-                    byte res = (byte)((System.Int32)operandValue1 * (byte)operand2);
+                    System.Int32 res = (System.Int32)((System.Int32)operandValue1 * (byte)operand2);
                     result = (System.Int32)res;
                 }
                 else if (operand2.GetType() == typeof(sbyte))
                 {//prio1
-                    sbyte res = (sbyte)((System.Int32)operandValue1 * (sbyte)operand2);
+                    System.Int32 res = (System.Int32)((System.Int32)operandValue1 * (sbyte)operand2);
                     result = (System.Int32)res;
                 }
                 else if (operand2.GetType() == typeof(System.UInt16))
                 {//prio2
-                    System.UInt16 res = (System.UInt16)((System.Int32)operandValue1 * (System.UInt16)operand2);
+                    System.Int32 res = (System.Int32)((System.Int32)operandValue1 * (System.UInt16)operand2);
                     result = (System.Int32)res;
                 }
                 else if (operand2.GetType() == typeof(System.Int16))
                 {//prio2
-                    System.Int16 res = (System.Int16)((System.Int32)operandValue1 * (System.Int16)operand2);
+                    System.Int32 res = (System.Int32)((System.Int32)operandValue1 * (System.Int16)operand2);
                     result = (System.Int32)res;
                 }
                 else if (operand2.GetType() == typeof(System.UInt32))
@@ -1406,32 +1406,32 @@ namespace PELTELOR.ElreVia.VisualElem
             {
                 if (operand2.GetType() == typeof(System.Byte))
                 {//prio1
-                    byte res = (byte)((System.UInt64)operandValue1 * (byte)operand2);
+                    System.UInt64 res = (System.UInt64)((System.UInt64)operandValue1 * (byte)operand2);
                     result = (System.UInt64)res;
                 }
                 else if (operand2.GetType() == typeof(sbyte))
                 {//prio1
-                    sbyte res = (sbyte)((sbyte)(System.UInt64)operandValue1 * (sbyte)operand2);
+                    System.UInt64 res = (System.UInt64)((System.UInt64)operandValue1 * (System.UInt64)(sbyte)operand2);
                     result = (System.UInt64)res;
                 }
                 else if (operand2.GetType() == typeof(System.UInt16))
                 {//prio2
-                    System.UInt16 res = (System.UInt16)((System.UInt64)operandValue1 * (System.UInt16)operand2);
+                    System.UInt64 res = (System.UInt64)((System.UInt64)operandValue1 * (System.UInt16)operand2);
                     result = (System.UInt64)res;
                 }
                 else if (operand2.GetType() == typeof(System.Int16))
                 {//prio2
-                    System.Int16 res = (System.Int16)((System.Int16)(System.UInt64)operandValue1 * (System.Int16)operand2);
+                    System.UInt64 res = (System.UInt64)operandValue1 * (System.UInt64)(System.Int16)operand2;
                     result = (System.UInt64)res;
                 }
                 else if (operand2.GetType() == typeof(System.UInt32))
                 {//prio3
-                    System.UInt32 res = (System.UInt32)(System.UInt64)operandValue1 * (System.UInt32)operand2;
+                    System.UInt64 res = (System.UInt64)operandValue1 * (System.UInt32)operand2;
                     result = (System.UInt64)res;
                 }
                 else if (operand2.GetType() == typeof(System.Int32))
                 {//prio3
-                    System.Int32 res = (System.Int32)(System.UInt64)operandValue1 * (System.Int32)operand2;
+                    System.UInt64 res = (System.UInt64)operandValue1 * (System.UInt64)(System.Int32)operand2;
                     result = (System.UInt64)res;
                 }
                 else if (operand2.GetType() == typeof(System.UInt64))
@@ -1461,32 +1461,32 @@ namespace PELTELOR.ElreVia.VisualElem
             {
                 if (operand2.GetType() == typeof(System.Byte))
                 {//prio1
-                    byte res = (byte)((System.Int64)operandValue1 * (byte)operand2);
+                    System.Int64 res = (System.Int64)((System.Int64)operandValue1 * (byte)operand2);
                     result = (System.Int64)res;
                 }
                 else if (operand2.GetType() == typeof(sbyte))
                 {//prio1
-                    sbyte res = (sbyte)((System.Int64)operandValue1 * (sbyte)operand2);
+                    System.Int64 res = (System.Int64)((System.Int64)operandValue1 * (sbyte)operand2);
                     result = (System.Int64)res;
                 }
                 else if (operand2.GetType() == typeof(System.UInt16))
                 {//prio2
-                    System.UInt16 res = (System.UInt16)((System.Int64)operandValue1 * (System.UInt16)operand2);
+                    System.Int64 res = (System.Int64)((System.Int64)operandValue1 * (System.UInt16)operand2);
                     result = (System.Int64)res;
                 }
                 else if (operand2.GetType() == typeof(System.Int16))
                 {//prio2
-                    System.Int16 res = (System.Int16)((System.Int64)operandValue1 * (System.Int16)operand2);
+                    System.Int64 res = (System.Int64)((System.Int64)operandValue1 * (System.Int16)operand2);
                     result = (System.Int64)res;
                 }
                 else if (operand2.GetType() == typeof(System.UInt32))
                 {//prio3
-                    System.UInt32 res = (System.UInt32)(System.Int64)operandValue1 * (System.UInt32)operand2;
+                    System.Int64 res = (System.Int64)operandValue1 * (System.UInt32)operand2;
                     result = (System.Int64)res;
                 }
                 else if (operand2.GetType() == typeof(System.Int32))
                 {//prio3
-                    System.Int32 res = (System.Int32)(System.Int64)operandValue1 * (System.Int32)operand2;
+                    System.Int64 res = (System.Int64)operandValue1 * (System.Int32)operand2;
                     result = (System.Int64)res;
                 }
                 else if (operand2.GetType() == typeof(System.UInt64))
@@ -1542,7 +1542,7 @@ namespace PELTELOR.ElreVia.VisualElem
                 }
                 else if (operand2.GetType() == typeof(sbyte))
                 {
-                    sbyte res = (sbyte)((sbyte)(byte)operandValue1 / (sbyte)operand2);
+                    sbyte res = (sbyte)((byte)operandValue1 / (sbyte)operand2);
                     result = (byte)res;//due to ALL ends up with byte (=operant1)
                 }
                 else if (operand2.GetType() == typeof(System.UInt16))
@@ -1591,7 +1591,7 @@ namespace PELTELOR.ElreVia.VisualElem
             {
                 if (operand2.GetType() == typeof(System.Byte))
                 {//prio1
-                    byte res = (byte)((byte)(sbyte)operandValue1 / (byte)operand2);
+                    byte res = (byte)((sbyte)operandValue1 / (byte)operand2);
                     result = (sbyte)res;//due to ALL ends up with sbyte (=operant1)
                 }
                 else if (operand2.GetType() == typeof(sbyte))
@@ -1603,7 +1603,7 @@ namespace PELTELOR.ElreVia.VisualElem
                 }
                 else if (operand2.GetType() == typeof(System.UInt16))
                 {//prio2
-                    System.UInt16 res = (System.UInt16)((System.UInt16)(sbyte)operandValue1 / (System.UInt16)operand2);
+                    System.UInt16 res = (System.UInt16)((sbyte)operandValue1 / (System.UInt16)operand2);
                     result = (sbyte)res; //due to ALL ends up with sbyte (=operant1)
                 }
                 else if (operand2.GetType() == typeof(System.Int16))
@@ -1647,12 +1647,12 @@ namespace PELTELOR.ElreVia.VisualElem
             {
                 if (operand2.GetType() == typeof(System.Byte))
                 {//prio2
-                    System.Byte res = (byte)((byte)(System.UInt16)operandValue1 / (byte)operand2);
+                    System.UInt16 res = (System.UInt16)((System.UInt16)operandValue1 / (byte)operand2);
                     result = (System.UInt16)res;
                 }
                 else if (operand2.GetType() == typeof(sbyte))
                 {//prio2
-                    sbyte res = (sbyte)((sbyte)(System.UInt16)operandValue1 / (sbyte)operand2);
+                    System.UInt16 res = (System.UInt16)((System.UInt16)operandValue1 / (sbyte)operand2);
                     result = (System.UInt16)res;
                 }
                 else if (operand2.GetType() == typeof(System.UInt16))
@@ -1662,7 +1662,7 @@ namespace PELTELOR.ElreVia.VisualElem
                 }
                 else if (operand2.GetType() == typeof(System.Int16))
                 {//prio3
-                    System.Int16 res = (System.Int16)((System.Int16)(System.UInt16)operandValue1 / (System.Int16)operand2);
+                    System.Int16 res = (System.Int16)((System.UInt16)operandValue1 / (System.Int16)operand2);
                     result = (System.UInt16)res;
                 }
                 else if (operand2.GetType() == typeof(System.UInt32))
@@ -1700,17 +1700,17 @@ namespace PELTELOR.ElreVia.VisualElem
             {
                 if (operand2.GetType() == typeof(System.Byte))
                 {//prio2
-                    byte res = (byte)((byte)(System.Int16)operandValue1 / (byte)operand2);
+                    System.Int16 res = (System.Int16)((System.Int16)operandValue1 / (byte)operand2);
                     result = (System.Int16)res;
                 }
                 else if (operand2.GetType() == typeof(sbyte))
                 {//prio2
-                    sbyte res = (sbyte)((sbyte)(System.Int16)operandValue1 / (sbyte)operand2);
+                    System.Int16 res = (System.Int16)((System.Int16)operandValue1 / (sbyte)operand2);
                     result = (System.Int16)res;
                 }
                 else if (operand2.GetType() == typeof(System.UInt16))
                 {//prio2
-                    System.UInt16 res = (System.UInt16)((System.UInt16)(System.Int16)operandValue1 / (System.UInt16)operand2);
+                    System.UInt16 res = (System.UInt16)((System.Int16)operandValue1 / (System.UInt16)operand2);
                     result = (System.Int16)res;
                 }
                 else if (operand2.GetType() == typeof(System.Int16))
@@ -1753,22 +1753,22 @@ namespace PELTELOR.ElreVia.VisualElem
             {
                 if (operand2.GetType() == typeof(System.Byte))
                 {//prio1
-                    byte res = (byte)((byte)(System.UInt32)operandValue1 / (byte)operand2);
+                    System.UInt32 res = (System.UInt32)((System.UInt32)operandValue1 / (byte)operand2);
                     result = (System.UInt32)res;
                 }
                 else if (operand2.GetType() == typeof(sbyte))
                 {//prio1
-                    sbyte res = (sbyte)((sbyte)(System.UInt32)operandValue1 / (sbyte)operand2);
+                    System.UInt32 res = (System.UInt32)((System.UInt32)operandValue1 / (sbyte)operand2);
                     result = (System.UInt32)res;
                 }
                 else if (operand2.GetType() == typeof(System.UInt16))
                 {//prio2
-                    System.UInt16 res = (System.UInt16)((System.UInt16)(System.UInt32)operandValue1 / (System.UInt16)operand2);
+                    System.UInt32 res = (System.UInt32)((System.UInt32)operandValue1 / (System.UInt16)operand2);
                     result = (System.UInt32)res;
                 }
                 else if (operand2.GetType() == typeof(System.Int16))
                 {//prio2
-                    System.Int16 res = (System.Int16)((System.Int16)(System.UInt32)operandValue1 / (System.Int16)operand2);
+                    System.UInt32 res = (System.UInt32)((System.UInt32)operandValue1 / (System.Int16)operand2);
                     result = (System.UInt32)res;
                 }
                 else if (operand2.GetType() == typeof(System.UInt32))
@@ -1806,22 +1806,22 @@ namespace PELTELOR.ElreVia.VisualElem
             {
                 if (operand2.GetType() == typeof(System.Byte))
                 {//prio1
-                    byte res = (byte)((byte)(System.Int32)operandValue1 / (byte)operand2);
+                    System.Int32 res = (System.Int32)((System.Int32)operandValue1 / (byte)operand2);
                     result = (System.Int32)res;
                 }
                 else if (operand2.GetType() == typeof(sbyte))
                 {//prio1
-                    sbyte res = (sbyte)((sbyte)(System.Int32)operandValue1 / (sbyte)operand2);
+                    System.Int32 res = (System.Int32)((System.Int32)operandValue1 / (sbyte)operand2);
                     result = (System.Int32)res;
                 }
                 else if (operand2.GetType() == typeof(System.UInt16))
                 {//prio2
-                    System.UInt16 res = (System.UInt16)((System.UInt16)(System.Int32)operandValue1 / (System.UInt16)operand2);
+                    System.Int32 res = (System.Int32)((System.Int32)operandValue1 / (System.UInt16)operand2);
                     result = (System.Int32)res;
                 }
                 else if (operand2.GetType() == typeof(System.Int16))
                 {//prio2
-                    System.Int16 res = (System.Int16)((System.Int16)(System.Int32)operandValue1 / (System.Int16)operand2);
+                    System.Int32 res = (System.Int32)((System.Int32)operandValue1 / (System.Int16)operand2);
                     result = (System.Int32)res;
                 }
                 else if (operand2.GetType() == typeof(System.UInt32))
@@ -1859,32 +1859,32 @@ namespace PELTELOR.ElreVia.VisualElem
             {
                 if (operand2.GetType() == typeof(System.Byte))
                 {//prio1
-                    byte res = (byte)((byte)(System.UInt64)operandValue1 / (byte)operand2);
+                    System.UInt64 res = (System.UInt64)((System.UInt64)operandValue1 / (byte)operand2);
                     result = (System.UInt64)res;
                 }
                 else if (operand2.GetType() == typeof(sbyte))
                 {//prio1
-                    sbyte res = (sbyte)((sbyte)(System.UInt64)operandValue1 / (sbyte)operand2);
+                    System.Int64 res = (long)(System.UInt64)operandValue1 / (sbyte)operand2;
                     result = (System.UInt64)res;
                 }
                 else if (operand2.GetType() == typeof(System.UInt16))
                 {//prio2
-                    System.UInt16 res = (System.UInt16)((System.UInt16)(System.UInt64)operandValue1 / (System.UInt16)operand2);
+                    System.UInt64 res = (System.UInt64)((System.UInt64)operandValue1 / (System.UInt16)operand2);
                     result = (System.UInt64)res;
                 }
                 else if (operand2.GetType() == typeof(System.Int16))
                 {//prio2
-                    System.Int16 res = (System.Int16)((System.Int16)(System.UInt64)operandValue1 / (System.Int16)operand2);
+                    System.Int64 res = (long)(System.UInt64)operandValue1 / (System.Int16)operand2;
                     result = (System.UInt64)res;
                 }
                 else if (operand2.GetType() == typeof(System.UInt32))
                 {//prio3
-                    System.UInt32 res = (System.UInt32)(System.UInt64)operandValue1 / (System.UInt32)operand2;
+                    System.UInt64 res = (System.UInt64)((System.UInt64)operandValue1 / (System.UInt32)operand2);
                     result = (System.UInt64)res;
                 }
                 else if (operand2.GetType() == typeof(System.Int32))
                 {//prio3
-                    System.Int32 res = (System.Int32)(System.UInt64)operandValue1 / (System.Int32)operand2;
+                    System.Int64 res = (long)(System.UInt64)operandValue1 / (System.Int32)operand2;
                     result = (System.UInt64)res;
                 }
                 else if (operand2.GetType() == typeof(System.UInt64))
@@ -1912,32 +1912,32 @@ namespace PELTELOR.ElreVia.VisualElem
             {
                 if (operand2.GetType() == typeof(System.Byte))
                 {//prio1
-                    byte res = (byte)((byte)(System.Int64)operandValue1 / (byte)operand2);
+                    System.Int64 res = (System.Int64)((System.Int64)operandValue1 / (byte)operand2);
                     result = (System.Int64)res;
                 }
                 else if (operand2.GetType() == typeof(sbyte))
                 {//prio1
-                    sbyte res = (sbyte)((sbyte)(System.Int64)operandValue1 / (sbyte)operand2);
+                    System.Int64 res = (System.Int64)((System.Int64)operandValue1 / (sbyte)operand2);
                     result = (System.Int64)res;
                 }
                 else if (operand2.GetType() == typeof(System.UInt16))
                 {//prio2
-                    System.UInt16 res = (System.UInt16)((System.UInt16)(System.Int64)operandValue1 / (System.UInt16)operand2);
+                    System.Int64 res = (System.Int64)((System.Int64)operandValue1 / (System.UInt16)operand2);
                     result = (System.Int64)res;
                 }
                 else if (operand2.GetType() == typeof(System.Int16))
                 {//prio2
-                    System.Int16 res = (System.Int16)((System.Int16)(System.Int64)operandValue1 / (System.Int16)operand2);
+                    System.Int64 res = (System.Int64)((System.Int64)operandValue1 / (System.Int16)operand2);
                     result = (System.Int64)res;
                 }
                 else if (operand2.GetType() == typeof(System.UInt32))
                 {//prio3
-                    System.UInt32 res = (System.UInt32)(System.Int64)operandValue1 / (System.UInt32)operand2;
+                    System.Int64 res = (System.Int64)((System.Int64)operandValue1 / (System.UInt32)operand2);
                     result = (System.Int64)res;
                 }
                 else if (operand2.GetType() == typeof(System.Int32))
                 {//prio3
-                    System.Int32 res = (System.Int32)(System.Int64)operandValue1 / (System.Int32)operand2;
+                    System.Int64 res = (System.Int64)((System.Int64)operandValue1 / (System.Int32)operand2);
                     result = (System.Int64)res;
                 }
                 else if (operand2.GetType() == typeof(System.UInt64))

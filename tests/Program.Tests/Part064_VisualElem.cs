@@ -83,6 +83,23 @@ namespace Program.Tests
             }
         }
 
+        /// <summary>Operator op_Xxx of 064's internal TypeSafeInteger (the elements' geometry computes with it) on value1 and value2.</summary>
+        static object Calculate(string stOperator, object value1, object value2)
+        {
+            Type type = typeof(GenericVisualElem).Assembly.GetType("PELTELOR.ElreVia.VisualElem.TypeSafeInteger");
+            object operand1 = type.GetConstructor(new[] { typeof(object) }).Invoke(new[] { value1 });
+            return type.GetMethod(stOperator).Invoke(null, new[] { operand1, value2 });
+        }
+
+        [Fact]
+        public void ArithmeticOnADintWithAByteKeepsTheDintsRange()
+        {
+            // The result has the type of the first operand: 1000 + a byte 1 gave 233, cut to the byte's 8 bits.
+            Assert.Equal(1001, Calculate("op_Addition", 1000, (byte)1));
+            Assert.Equal(999, Calculate("op_Subtraction", 1000, (byte)1));
+            Assert.Equal(500, Calculate("op_Division", 1000, (byte)2));
+        }
+
         [Fact]
         public void WebVisualizationXmlOfANewFrameSelectionActionNamesItsLocalType()
         {
