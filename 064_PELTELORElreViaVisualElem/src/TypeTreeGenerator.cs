@@ -326,8 +326,8 @@ namespace PELTELOR.ElreVia.VisualElem
             string stType = type.ToString();
             string stRemain = stType.Substring(stType.IndexOf("[") + 1);
             string stLower = stRemain.Substring(0,stRemain.IndexOf("."));
-            string stUpper = stRemain.Substring(stRemain.LastIndexOf(".")+1);
-            stUpper = stUpper.Substring(0, stUpper.IndexOf("]"));
+            string stUpper = stRemain.Substring(0, stRemain.IndexOf("]"));
+            stUpper = stUpper.Substring(stUpper.LastIndexOf(".")+1);
             try
             {
                 iLower = int.Parse(stLower.Trim());
@@ -492,14 +492,14 @@ namespace PELTELOR.ElreVia.VisualElem
         private TypeNode CreatePointerTypeNode(TypeNode parent, IType type, IVariable iVar, string stLibraryId)
         {
             string stVarName = string.Empty;
-            bool bAnimation = false;
+            bool bAnimation = InAnimation();
             bool bDynamicArray = false;
             LocalizationInfo localizationInfo = new LocalizationInfo(stLibraryId);
             if(iVar != null)
             {
                 stVarName = iVar.OrgName;
                 // recursive attribute check
-                bAnimation = iVar.HasAttribute("Animation") || m_RecursiveAttrStack.HasAttributeIfRecursive("Animation", null);
+                bAnimation = bAnimation || iVar.HasAttribute("Animation");
                 // A DynamicArray attribute on the parent turns the pointer into a dynamic array
                 // node. This is checked only when a variable is given.
                 bDynamicArray = parent != null && parent.Attributes.HasAttribute("DynamicArray");

@@ -100,6 +100,23 @@ namespace Program.Tests
             Assert.Equal(500, Calculate("op_Division", 1000, (byte)2));
         }
 
+        /// <summary>The type-node tree (the element's properties) of a function block with the input a of the given type.</summary>
+        static TypeNode[] Tree(string stType)
+        {
+            Platform.Start();
+            PELTELOR.ElreVia.Core.LanguageModel.IParser3 parser = (PELTELOR.ElreVia.Core.LanguageModel.IParser3)SystemInstances.LanguageModelMgr.CreateParser(
+                SystemInstances.LanguageModelMgr.CreateScanner("FUNCTION_BLOCK FB_Test VAR_INPUT a : " + stType + "; END_VAR"));
+            return new TypeTreeGenerator(parser.ParseInterface()).BuildTree();
+        }
+
+        [Fact]
+        public void AnArrayOfArraysHasANodePerIndexOfItsOwnBounds()
+        {
+            // The upper bound was read from the inner array's bounds: 2 nodes for the 3 indexes.
+            Assert.Equal(3, Assert.Single(Tree("ARRAY [1..3] OF ARRAY [1..2] OF INT")).ChildCount);
+            Assert.Single(Tree("ARRAY [1..3, 1..2] OF INT"));
+        }
+
         [Fact]
         public void WebVisualizationXmlOfANewFrameSelectionActionNamesItsLocalType()
         {
