@@ -87,9 +87,9 @@ namespace PELTELOR.ElreVia.VisualElem
 			IMetaObject metaObjectForEdit = null;
 			string stID = String.Empty;
 			bool createMetaObjectForEdit = false;
+			bool bExist = false;
 			try
 			{
-				bool bExist;
 				int iVisualProjectHandle = SystemInstances.Engine.Projects.PrimaryProject != null ? SystemInstances.Engine.Projects.PrimaryProject.Handle : -1;
 				System.Diagnostics.Debug.Assert(iVisualProjectHandle >= 0);
 				Guid globalTextListGuid = GetGlobalTextListGuid(guidOwningObject, stText, out bExist, out stID);
@@ -125,6 +125,8 @@ namespace PELTELOR.ElreVia.VisualElem
 				IMessageCategory msgCategory = (IMessageCategory)ComponentManager.Singleton.CreateInstance(Guids.VisualMessageCategory);
 				string stMessage = String.Format(Strings.ModifyingGlobalTextListFailed_Pattern, ex.Message);
 				SystemInstances.MessageStorage.AddMessage(msgCategory, new VisualMessage(Severity.Error, stMessage, guidOwningObject));
+				if (!bExist)
+					stID = null;
 			}
 
 			if (metaObjectForEdit != null)
@@ -202,6 +204,7 @@ namespace PELTELOR.ElreVia.VisualElem
 				IMessageCategory msgCategory = (IMessageCategory)ComponentManager.Singleton.CreateInstance(Guids.VisualMessageCategory);
 				string stMessage = String.Format(Strings.ModifyingGlobalImagePoolFailed_Pattern, ex.Message);
 				SystemInstances.MessageStorage.AddMessage(msgCategory, new VisualMessage(Severity.Error, stMessage, guidOwningObject));
+				stId = String.Empty;
 			}
 			if (metaGlImagePool != null)
 			{
