@@ -71,7 +71,10 @@ namespace PELTELOR.ElreVia.VisualElem
 
                 Rectangle drawBounds = nodeDescription.Bounds;
 
-                g.DrawString(stVariable, (Font)nodeDescription.Font, new SolidBrush(nodeDescription.ForeColor), drawBounds);
+                using (SolidBrush brush = new SolidBrush(nodeDescription.ForeColor))
+                {
+                    g.DrawString(stVariable, (Font)nodeDescription.Font, brush, drawBounds);
+                }
             }
 
         }
