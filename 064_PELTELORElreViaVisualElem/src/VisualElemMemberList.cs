@@ -135,8 +135,7 @@ namespace PELTELOR.ElreVia.VisualElem
         public IVisualElemMember GetVisualElemMemberByTypeNodeId(long id)
         {
             // The hashtable is the fast path. The linear scan below covers members that are in the
-            // list without a hashtable entry, such as those loaded from storage or set through the
-            // indexer.
+            // list without a hashtable entry, such as those loaded from storage.
             if (m_htIdToElementMember.ContainsKey(id))
                 return (IVisualElemMember)m_htIdToElementMember[id];
 
@@ -160,7 +159,12 @@ namespace PELTELOR.ElreVia.VisualElem
             }
             set
             {
+                m_htIdToElementMember.Remove(_vecElemMemberList[nIndex].Id);
+                m_htIdToElementMember[value.Id] = value;
+                ((VisualElemMember)value).SetOwner(_owner);
                 _vecElemMemberList[nIndex] = value;
+
+                InvalidateOwner();
             }
         }
 
