@@ -137,7 +137,6 @@ namespace PELTELOR.ElreVia.VisualElem
 			{
 				tn.Accept( this );
 			}
-			WriteAttributes(node);
 			m_writer.WriteEndElement();
 		}
 
