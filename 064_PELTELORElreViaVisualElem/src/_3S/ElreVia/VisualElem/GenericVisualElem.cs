@@ -253,17 +253,17 @@ namespace PELTELOR.ElreVia.VisualElem {
                         } else if(null != lineFromTopLeft) { 
                             lineFromTopLeft.Value = false;
                         }
-                        // Negative extents are made positive and the origin moves by their size.
-                        // For example, iX 50 with iWidth -30 becomes iX 80 with iWidth 30. The
+                        // Negative extents are made positive and the origin moves to the opposite corner.
+                        // For example, iX 50 with iWidth -30 becomes iX 20 with iWidth 30. The
                         // arithmetic uses the snapshots, so a width rewritten above never feeds
                         // back in.
                         if(tssiWidth.AsInt < 0) {
                             iWidth.Value = -tssiWidth.AsInt;
-                            iX.Value = tssiX.AsInt - tssiWidth.AsInt;
+                            iX.Value = tssiX.AsInt + tssiWidth.AsInt;
                         }
                         if(tssiHeight.AsInt < 0) {
                             iHeight.Value = -tssiHeight.AsInt;
-                            iY.Value = tssiY.AsInt - tssiHeight.AsInt;
+                            iY.Value = tssiY.AsInt + tssiHeight.AsInt;
                         }
                         // The line is rebuilt as a rectangle element. The direction now lives only
                         // in _bLineFromTopLeft and the normalized rectangle.
