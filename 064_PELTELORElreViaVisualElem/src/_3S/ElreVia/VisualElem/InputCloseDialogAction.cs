@@ -616,7 +616,7 @@ namespace PELTELOR.ElreVia.VisualElem
             // VISU_FB_EXTENSION.
             return new IVariableToDeclare[]
             {
-                new InputVariableToDeclare( string.Format("POINTER TO {0}", string.IsNullOrEmpty(_stDialog) ? "DWORD" : stDialogName + Constants.VISU_FB_EXTENSION) ),
+                new InputVariableToDeclare( string.Format("POINTER TO {0}", string.IsNullOrEmpty(stDialogName) ? "DWORD" : stDialogName + Constants.VISU_FB_EXTENSION) ),
                 new InputVariableToDeclare( "INT" )
                 , new InputVariableToDeclare(libIdentifiers.IDialogManager)
                 , new InputVariableToDeclare(libIdentifiers.IVisualisationDialog)
@@ -765,7 +765,7 @@ namespace PELTELOR.ElreVia.VisualElem
                     if (_bPad && variables.Length == 1)
                     {//check result, input to variable, deny closing of dlg, reset input etc.
                         IVisu_EditboxInput edInput = arguments.ClientData.Get_inputdata().Get_editboxinput();
-                        if (nResult == 1)
+                        if (nResult == 1 && variables[0].OnlineVarRef.Value != null)
                         {//0 is dialog result close, 1 is dialog result ok
                             // nResult is reused for the write result, where 0 means success. A
                             // non-zero value keeps the dialog open.
