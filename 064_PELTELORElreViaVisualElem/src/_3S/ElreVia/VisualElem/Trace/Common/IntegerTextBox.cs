@@ -10,6 +10,7 @@ namespace PELTELOR.ElreVia.VisualElem.Trace.Common
 		public IntegerTextBox()
 		{
 			this.KeyDown +=new KeyEventHandler(OnKeyDown);
+			this.KeyPress +=new KeyPressEventHandler(OnKeyPress);
 		}
 
 		public bool AllowNegativeValues
@@ -46,6 +47,14 @@ namespace PELTELOR.ElreVia.VisualElem.Trace.Common
 				e.SuppressKeyPress = true;
 				e.Handled = true;
 			}
+		}
+
+		private void OnKeyPress(object sender, KeyPressEventArgs e)
+		{
+			// The key codes above let a shifted digit key through; the character it types (a
+			// symbol on most layouts, a digit on some) decides.
+			if(!char.IsControl(e.KeyChar) && !('0' <= e.KeyChar && e.KeyChar <= '9') && !(_bAllowNegativeValues && '-' == e.KeyChar))
+				e.Handled = true;
 		}
 	}
 }
