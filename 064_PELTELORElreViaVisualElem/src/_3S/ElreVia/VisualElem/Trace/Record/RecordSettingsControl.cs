@@ -978,7 +978,10 @@ namespace PELTELOR.ElreVia.VisualElem.Trace.Record
             }
            
             // will notify the controller to execute the intended validation
-            _recordSettingsControlViewListener.BeforeVariableSelection(eKindOfVariable);
+            if (_recordSettingsControlViewListener != null)
+            {
+                _recordSettingsControlViewListener.BeforeVariableSelection(eKindOfVariable);
+            }
  
             if (Keys.F2 == e.KeyCode)
             {
@@ -1074,7 +1077,7 @@ namespace PELTELOR.ElreVia.VisualElem.Trace.Record
 
         private void _cbEnableTrigger_CheckedChanged(object sender, EventArgs e)
         {
-            if (_recordSettingsControlViewListener != null)
+            if (!_bFromController && _recordSettingsControlViewListener != null)
             {
                 _recordSettingsControlViewListener.TriggerEnabledChanged(_cbEnableTrigger.Checked);
             }
