@@ -332,7 +332,7 @@ namespace PELTELOR.ElreVia.VisualElem
                 result.Append(", ID: ").Append(_Id);
                 result.Append(", Value: ");
                 // For lists, only the first element is shown.
-                if (_Value is ArrayList)
+                if (_Value is ArrayList && ((ArrayList)_Value).Count > 0)
                     result.Append("(ArrayList) ").Append(((ArrayList)_Value)[0]);
                 else
                     result.Append(_Value);
