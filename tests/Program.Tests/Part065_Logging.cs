@@ -124,6 +124,25 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void TheFirstEntryOfACategoryAnnouncesTheCategory()
+        {
+            SystemInstances.Engine.Projects.CreateProject(_stFolder, "Announced", ProjectAttributes.Primary);
+            System.Collections.Generic.List<string> added = new System.Collections.Generic.List<string>();
+            LogCategoryEventHandler handler = c => added.Add(c.Name);
+            Logging.CategoryAdded += handler;
+            try
+            {
+                Logging.AddEntry(new Part065TestCategory(), LogSeverity.Information, "first");
+                Logging.AddEntry(new Part065TestCategory(), LogSeverity.Information, "second");
+            }
+            finally
+            {
+                Logging.CategoryAdded -= handler;
+            }
+            Assert.Equal(new[] { "Part065" }, added.ToArray());
+        }
+
+        [Fact]
         public void AProjectOnlyCategoryNeedsAnOpenProject()
         {
             InvalidOperationException e = Assert.Throws<InvalidOperationException>(() => Logging.AddEntry(new Part065TestCategory(), LogSeverity.Information, "no project"));

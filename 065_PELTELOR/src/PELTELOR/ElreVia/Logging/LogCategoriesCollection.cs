@@ -174,6 +174,7 @@ namespace PELTELOR.ElreVia.Logging
             int iNextId = _idMan.NextId;
             _dictCategory2Id.Add(key, iNextId);
             _dictId2Category.Add(iNextId, category);
+            RaiseCategoryAdded(category);
 
             return iNextId;
         }
