@@ -35,8 +35,10 @@ namespace Zallevia.Brandlabeling.About
     private void detailsLinkLabel_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
     {
       // Shown modally, so the About box stays blocked until the details list is closed.
-      DetailedAboutDialog dlg = new DetailedAboutDialog();
-      dlg.ShowDialog();
+      using (DetailedAboutDialog dlg = new DetailedAboutDialog())
+      {
+        dlg.ShowDialog();
+      }
     }
 
     #endregion
