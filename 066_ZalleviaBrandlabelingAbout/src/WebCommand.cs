@@ -124,7 +124,8 @@ namespace Zallevia.Brandlabeling.About
       }
 
       // A null verb lets the shell use the default handler for the URL.
-      Shell32.ShellExecute(IntPtr.Zero, null, URL, null, null, 0);
+      // Show command 1 (SW_SHOWNORMAL) opens the handler's window normally.
+      Shell32.ShellExecute(IntPtr.Zero, null, URL, null, null, 1);
     }
 
     public void AddedToUI()
