@@ -332,13 +332,13 @@ namespace PELTELOR.ElreVia.CodeCortexM3
                     }
 
                     {
-                        // MVNS sets every upper bit for narrow types. The zero extension
-                        // afterwards cuts the result back to the type width.
+                        // MVNS sets every upper bit for narrow types. The extension by the
+                        // type's signedness afterwards brings the result back to the type width.
                         UInt16 usInstruction = 0x43C0;
                         SetReg(ref usInstruction, RegDest, 0);
                         SetReg(ref usInstruction, Reg1, 3);
                         AppendInstruction(usInstruction);
-                        _cpu.CodeZeroExtend(RegDest, RegDest, tc);
+                        _cpu.CodeExtendRegister(tc, RegDest);
                         return true;
                     }
                 case Operator.Ror:

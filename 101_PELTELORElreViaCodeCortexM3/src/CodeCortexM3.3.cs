@@ -537,9 +537,10 @@ namespace PELTELOR.ElreVia.CodeCortexM3
                         SetRegD(ref uInst, RegDest);
                         SetRegM(ref uInst, Reg1);
                         this.AppendInstruction(uInst);
-                        // MVN sets the bits above the type width, and zero extension clears them.
-                        // For example, byte 0x0F becomes 0xFFFFFFF0 and then 0xF0.
-                        CodeZeroExtend(RegDest, RegDest, tc);
+                        // MVN sets the bits above the type width, which are then extended from it by
+                        // its signedness. For example, byte 0x0F becomes 0xFFFFFFF0 and then 0xF0;
+                        // SINT 0 becomes -1.
+                        CodeExtendRegister(tc, RegDest);
                         break;
                     }
                 case Operator.Mul:

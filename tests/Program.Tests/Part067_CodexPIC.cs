@@ -166,6 +166,28 @@ namespace Program.Tests
             Assert.Equal(0x74, Assert.Single(code.RelocationList.GetRelocations(1)).Offset);
         }
 
+        /// <summary>r := ABS(a) into a register other than a's: a is copied there first, so that a
+        /// non-negative a, for which the negation is jumped over, gives a.</summary>
+        [Fact]
+        public void AbsOfAValueIntoAnotherRegisterCopiesItBeforeTheNegationIsJumpedOver()
+        {
+            RiscFrontEnd fe;
+            CodeAdapter adapter;
+            CompiledPOU pou;
+            IRiscBackEnd6 be = BackEnd(out fe, out adapter, out pou);
+            IRegister reg = be.AllocateRegister(TypeClass.DInt);
+            IRegister regAbs = be.AllocateRegister(TypeClass.DInt);
+            be.CodeLoad(TypeClass.DInt, be.FramePointer, null, 8, reg, 0);
+            be.CodeOperator(Operator.ABS, TypeClass.DInt, reg, null, ref regAbs);
+            be.CodeStore(TypeClass.DInt, be.FramePointer, null, 12, regAbs, 0);
+            StringBuilder sb = new StringBuilder();
+            Assert.True(fe.Disassemble(End(be, pou), 0, sb));
+            string[] lines = sb.ToString().Split(new[] { "\r\n", "\n" }, StringSplitOptions.RemoveEmptyEntries);
+            Assert.Equal(new[] { "load     u0, [u4 + #8]d", "mov      u1, u0", "cmp      z0, u0, #0", "jmp      ges, #8   (0x0000002C)", "sub      u1, z0, u1", "store    [u4 + #12]d, u1" },
+                lines.Skip(6).Take(6).Select(l => l.Substring(23).TrimEnd()).ToArray());
+            Assert.Empty(adapter.Errors);
+        }
+
         [Fact]
         public void WordThatNoOpcodeMatchesListsAsUnknown()
         {

@@ -1742,7 +1742,7 @@ namespace PELTELOR.ElreVia.CodexPIC {
 							uint ui = MakeRRROp(OPCODE.nor, RegDest, Reg1, Reg1);
 							AppendInstruction(ui, RegDest);
 						}
-						CodeZeroExtend(RegDest, RegDest, tc);
+						CodeExtendRegister(tc, RegDest);
 						return;
 					}
 				case Operator.Equal:
@@ -1777,9 +1777,10 @@ namespace PELTELOR.ElreVia.CodexPIC {
 					}
 				case Operator.Abs: {
 						CheckConstantTable(24);
+						CodeMove(Reg1, RegDest);
 						AppendInstruction(MakeCompare(Reg1, 0), 16, null);
 						AppendInstruction(MakeJump(CONDITION_FLAG.ges, 8), null);
-						CodeOperator(Operator.Sub2, tc, R_ZERO, Reg1, ref RegDest);
+						CodeOperator(Operator.Sub2, tc, R_ZERO, RegDest, ref RegDest);
 						return;
 					}
 
@@ -2044,6 +2045,8 @@ namespace PELTELOR.ElreVia.CodexPIC {
 							return false;
 						if (!FitsIn15BitsSigned(uiConstant))
 							return false;
+						if (bLType && !FitsIn15BitsSigned((uint)(l >> 32)))
+							return false;
 						OPCODE opc = OPCODE.unknown;
 						switch (op) {
 							case Operator.And:
@@ -2065,11 +2068,11 @@ namespace PELTELOR.ElreVia.CodexPIC {
 
 						uint uiConstOpBits = MakeRCROp(opc, RegDest, Reg1, uiConstant);
 						AppendInstruction(uiConstOpBits, RegDest);
-						// The constant is taken as 32-bit, so for a 64-bit operand the high word
-						// is combined with 0.
+						// For a 64-bit operand the high word is combined with the upper 32 bits
+						// of the constant.
 						if (bLType) {
 							IRegister RegDestTmp2 = RegDest.PartnerReg;
-							CodeOperatorConst(op, TypeClass.DWord, Reg1.PartnerReg, 0, ref RegDestTmp2, false);
+							CodeOperatorConst(op, TypeClass.DWord, Reg1.PartnerReg, l >> 32, ref RegDestTmp2, false);
 						}
 
 						return true;
@@ -2089,6 +2092,8 @@ namespace PELTELOR.ElreVia.CodexPIC {
 						// A constant first operand reverses the order, so only the symmetric = and
 						// <> can be used. Constants are limited to 0..31 by the compare encoding.
 						if (bOp1IsConst && op != Operator.Equal && op != Operator.Equal2 && op != Operator.Unequal && op != Operator.Unequal2)
+							return false;
+						if (bLType)
 							return false;
 						if (l < 0 || l > 31) // value n 0-31
 							return false; // nothing

@@ -2846,10 +2846,10 @@ namespace PELTELOR.ElreVia.CodeRX
 						}
 						else
 							this.Code(0xfc, (byte)0x3b, GetRegs(Reg1, RegDest));
-						// For wider types the bitwise NOT sets the upper bits, so they are cleared
-						// to the type width. Example: BYTE 0x0F gives 0xFFFFFFF0, which is cut to
-						// 0xF0.
-						this.CodeZeroExtend(RegDest, RegDest, tc);
+						// For wider types the bitwise NOT sets the upper bits, so the result is
+						// extended from the type width by its signedness. Example: BYTE 0x0F gives
+						// 0xFFFFFFF0, which is cut to 0xF0; SINT 0 gives -1.
+						this.CodeExtendRegister(tc, RegDest);
 						break;
 					}
 				case Operator.TestAndSet:
