@@ -123,7 +123,7 @@ namespace PELTELOR.ElreVia.DefaultNavigators
 				// whatever was selected when the command ran.
 				ISVNode svSelectedCollection = iNavControl.SelectedSVNodes.Length == 1 ? iNavControl.SelectedSVNodes[0] : null;
 
-				AddFolderDialog dlg	= new AddFolderDialog();
+				using (AddFolderDialog dlg	= new AddFolderDialog())
 				if (dlg.ShowDialog(SystemInstances.FrameForm) == DialogResult.OK)
 				{
 					FolderObject folder= new FolderObject();
