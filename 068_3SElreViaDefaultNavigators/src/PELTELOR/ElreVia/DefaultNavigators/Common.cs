@@ -176,7 +176,7 @@ namespace PELTELOR.ElreVia.DefaultNavigators
 			}
 
 			// Online state is shown only for objects of the primary project.
-			if (typeof(IOnlineApplicationObject).IsAssignableFrom(mos.ObjectType) && primaryProject.Handle == mos.ProjectHandle)
+			if (typeof(IOnlineApplicationObject).IsAssignableFrom(mos.ObjectType) && primaryProject != null && primaryProject.Handle == mos.ProjectHandle)
 			{
 				IOnlineApplication application = SystemInstances.OnlineMgr.GetApplication(mos.ObjectGuid);
 				if (application != null && application.IsLoggedIn)
@@ -210,7 +210,7 @@ namespace PELTELOR.ElreVia.DefaultNavigators
 				}
 			}
 
-			else if (typeof(IDeviceObject).IsAssignableFrom(mos.ObjectType) && primaryProject.Handle == mos.ProjectHandle)
+			else if (typeof(IDeviceObject).IsAssignableFrom(mos.ObjectType) && primaryProject != null && primaryProject.Handle == mos.ProjectHandle)
 			{
 				// Show 'connected' node in title bar
 				IOnlineDevice onlineDevice = SystemInstances.OnlineMgr.GetOnlineDevice(mos.ObjectGuid);
@@ -415,10 +415,10 @@ namespace PELTELOR.ElreVia.DefaultNavigators
 							ok = true;
 							if ((moduleInfo.Status & ModuleStatus.OK) != ModuleStatus.OK)
 								allModulesOk = false;
-							// Each module's status is XORed with the listed flag mask and the
+							// Each module's status has the listed flags masked out and the
 							// results of all modules are ORed into moduleStatus, so one module's
 							// bits are never cleared by another's.
-							ModuleStatus check = moduleInfo.Status ^ (ModuleStatus.OK | ModuleStatus.Warning | ModuleStatus.Unknown | ModuleStatus.Unused | ModuleStatus.ByOtherConfiguration);
+							ModuleStatus check = moduleInfo.Status & ~(ModuleStatus.OK | ModuleStatus.Warning | ModuleStatus.Unknown | ModuleStatus.Unused | ModuleStatus.ByOtherConfiguration);
 							moduleStatus |= check;
 						}
 					}
@@ -427,11 +427,9 @@ namespace PELTELOR.ElreVia.DefaultNavigators
 					if (!allModulesOk)
 						foreColor = Color.LightGray;
 
-					// A device icon is added only when at least one module reported a status and
-					// every such module has the OK bit.
+					// A device icon is added only when at least one module reported a status.
 					if (ok)
 					{
-						if (allModulesOk)
 						{
 							if (allModulesOk)
 								foreColor = defaultForeColor;
