@@ -193,6 +193,9 @@ namespace PELTELOR.ElreVia.DeviceEditorProfibus.Config
 						if (busInitConfirm) {
 							// Only one online application is tracked; a later login overwrites the
 							// reference.
+							if (_onlineApp != null) {
+								_onlineApp.AfterApplicationReset -= new AfterApplicationResetEventHandler(AfterApplicationReset);
+							}
 							_onlineApp = Core.SystemInstances.OnlineMgr.GetApplication(e.GuidObject) as IOnlineApplication9;
 							if(_onlineApp != null) {
 								_onlineApp.AfterApplicationReset += AfterApplicationReset;
@@ -326,13 +329,15 @@ namespace PELTELOR.ElreVia.DeviceEditorProfibus.Config
 				
 				if (param != null && param.CanWatch) {
 					IOnlineVarRef varRef = param.CreateWatch();
-					varRef.PreparedValue = initBus;
-					
-					// Writes every prepared variable reference of the online device, not only the
-					// one created above.
-					olDevice.WriteVariables(olDevice.PreparedVarRefs);
-					
-					varRef.Release();
+					try {
+						varRef.PreparedValue = initBus;
+						
+						// Writes every prepared variable reference of the online device, not only the
+						// one created above.
+						olDevice.WriteVariables(olDevice.PreparedVarRefs);
+					} finally {
+						varRef.Release();
+					}
 				}
 			} catch (OnlineManagerException ex) {
 				Core.SystemInstances.Engine.MessageService.Error(string.Format(Strings.ErrorDeviceConnection, ex.Message));
@@ -598,6 +603,8 @@ namespace PELTELOR.ElreVia.DeviceEditorProfibus.Config
 									break;
 								}
 							}
+						} else {
+							lstStationAddresses.Add(iStationAddr);
 						}
 
 						// The information wheter the parameter structure bit is set or not is stored during device initialization 
