@@ -128,7 +128,7 @@ namespace PELTELOR.ElreVia.DeviceEditorProfibus
 					{
 						_baudrate.SelectedIndex = (int)_htBaudrateToSelection[index];
 					}
-					else
+					else if (_baudrate.Items.Count > 0)
 					{
 						_baudrate.SelectedIndex = 0; //default
 					}
@@ -687,7 +687,7 @@ namespace PELTELOR.ElreVia.DeviceEditorProfibus
 					{
 						_baudrate.SelectedIndex = (int)_htBaudrateToSelection[index];
 					}
-					else
+					else if (_baudrate.Items.Count > 0)
 					{
 						_baudrate.SelectedIndex = 0; //default
 					}
@@ -763,6 +763,7 @@ namespace PELTELOR.ElreVia.DeviceEditorProfibus
 					}
 				}
 			}
+			form.Dispose();
 		}
 	}
 
