@@ -33,7 +33,7 @@ namespace PELTELOR.ElreVia.DeviceEditorProfibus
 
             IUsrPrmFactory factoryziel = null;
             DPFParameterPage page2 = null;
-            String[] path = new String[] { SlavePrmDataComponents.userPrmData.Name, UsrPrmDataComponents.FParameter.Name };
+            String[] path = new String[] { SlavePrmDataComponents.userPrmData.Name };
             String[] path2 = new String[] { SlavePrmDataComponents.userPrmData.Name, UsrPrmDataComponents.FParameter.Name };
 
             // A null filter hides nothing. If the filter hides the user parameter path, neither
