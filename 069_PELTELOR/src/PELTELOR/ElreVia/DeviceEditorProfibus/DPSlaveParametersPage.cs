@@ -218,12 +218,14 @@ namespace PELTELOR.ElreVia.DeviceEditorProfibus
 
 		private void _btGroups_Click(object sender, System.EventArgs e)
 		{
-			var form = new DPMasterGroupForm(this._helper);
-			var device = this._helper.GetDevice(false);
-			form.SetSlave(device);
-			if (form.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+			using (var form = new DPMasterGroupForm(this._helper))
 			{
-				form.SaveSlaveGroupSetting();
+				var device = this._helper.GetDevice(false);
+				form.SetSlave(device);
+				if (form.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+				{
+					form.SaveSlaveGroupSetting();
+				}
 			}
 		}
 
