@@ -131,6 +131,7 @@ namespace PELTELOR.ElreVia.DeviceEditorProfibus {
 			// Reset here so that GetDeviceDescription's index range covers only this file.
 			_errorlog.Clear();
 			_devdescbuilders.Clear();
+			_externalConverters.Clear();
 			_gsdfile = new GsdFile(stream, stStreamName, _errorlog);
 			_gsdfile.DevdescConverterMessages = this;
 			_streamName = stStreamName;
@@ -1562,10 +1563,12 @@ namespace PELTELOR.ElreVia.DeviceEditorProfibus {
 							IBuilderParameter builderParameter = AddChannelParameter(builder, connector, ModuleParams.Output, numOutput, stChanneltype);
 							SetChannelParameter(builderParameter, outputChannelType);
 							numOutput++;
-							AddModuleChannelType(builder, 10, nInputLen, out stChanneltype);
-							builderParameter = AddChannelParameter(builder, connector, ModuleParams.Input, numInput, stChanneltype);
-							SetChannelParameter(builderParameter, ChannelType.Input);
-							numInput++;
+							if(nInputLen > 0) {
+								AddModuleChannelType(builder, 10, nInputLen, out stChanneltype);
+								builderParameter = AddChannelParameter(builder, connector, ModuleParams.Input, numInput, stChanneltype);
+								SetChannelParameter(builderParameter, ChannelType.Input);
+								numInput++;
+							}
 						}
 						else {
 							while(nInputLen > 0) {
@@ -1683,6 +1686,13 @@ namespace PELTELOR.ElreVia.DeviceEditorProfibus {
 			List<BaseParameter> components = new List<BaseParameter>();
 			StringBuilder typesb = new StringBuilder("TChannelSafe");
 			while(nLen > 0) {
+				if(nIndex + 1 >= abyConfig.Length) {
+					if(components.Count == 0) {
+						stType = string.Empty;
+						return 0;
+					}
+					break;
+				}
 				nIndex++;
 				string stAlternativeType;
 				string stAlternativeTypename;
