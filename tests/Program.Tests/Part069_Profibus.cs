@@ -230,6 +230,26 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void GsdEndingInsideAnExtUserPrmDataBlockIsReportedAndTheImportEnds()
+        {
+            // A file cut off before EndExtUserPrmData: the import reports the block not closed (it ran on forever).
+            string stPath = Path.Combine(_stFolder, "Cut.gsd");
+            File.WriteAllLines(stPath, File.ReadAllLines(Gsd("Part069Slave")).Concat(new[] { "ExtUserPrmData = 1 \"Mode\"", "Unsigned8 0 0-3" }));
+            IDeviceDescriptionConverterMessages converter = (IDeviceDescriptionConverterMessages)ComponentManager.Singleton.CreateInstance(new Guid("{C250D992-E487-4b8d-9B38-1CC94C504684}"));
+            Thread import = new Thread(() =>
+            {
+                using (FileStream file = File.OpenRead(stPath))
+                    ((IDeviceDescriptionConverter)converter).Import(file, stPath);
+            }) { IsBackground = true };
+            import.Start();
+            bool bEnded = import.Join(10000);
+            if (!bEnded)
+                import.Abort();
+            Assert.True(bEnded);
+            Assert.Contains(converter.Messages, m => m.Message.Contains("Unexpected EOF"));
+        }
+
+        [Fact]
         public void MasterAndSlaveOpenInTheirEditorsAndTheStationAddressIsKept()
         {
             Guid[] devices = MasterWithSlaves("Slave1");

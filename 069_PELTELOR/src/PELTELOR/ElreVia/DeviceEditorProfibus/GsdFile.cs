@@ -2012,6 +2012,10 @@ namespace PELTELOR.ElreVia.DeviceEditorProfibus
                             throw scanner.CreateErrorUnknownKeyword(keyword);
                         }
                     }
+                    catch(GsdEndOfFileException)
+                    {
+                        throw;
+                    }
                     catch(GsdException ex)
                     {
                         AddError(ex);
@@ -2097,6 +2101,10 @@ namespace PELTELOR.ElreVia.DeviceEditorProfibus
                         {
                             throw scanner.CreateErrorUnknownKeyword(keyword);
                         }
+                    }
+                    catch (GsdEndOfFileException)
+                    {
+                        throw;
                     }
                     catch (GsdException ex)
                     {
@@ -2202,6 +2210,10 @@ namespace PELTELOR.ElreVia.DeviceEditorProfibus
                                 scanner.SkipLine();
                             }
                         }
+                    }
+                    catch (GsdEndOfFileException)
+                    {
+                        throw;
                     }
                     catch (GsdException ex)
                     {
@@ -2311,6 +2323,10 @@ namespace PELTELOR.ElreVia.DeviceEditorProfibus
                         throw CreateErrorInvalidLine(scanner);
                     }
                 }
+                catch(GsdEndOfFileException)
+                {
+                    throw;
+                }
                 catch(GsdException ex)
                 {
                     AddError(ex);
@@ -2387,6 +2403,10 @@ namespace PELTELOR.ElreVia.DeviceEditorProfibus
                             return type;
                     }
                 }
+                catch(GsdEndOfFileException)
+                {
+                    throw;
+                }
                 catch(GsdException ex)
                 {
                     AddError(ex);
@@ -2440,6 +2460,10 @@ namespace PELTELOR.ElreVia.DeviceEditorProfibus
                     {
                         throw CreateErrorInvalidLine(scanner);
                     }
+                }
+                catch (GsdEndOfFileException)
+                {
+                    throw;
                 }
                 catch (GsdException ex)
                 {
@@ -2511,6 +2535,7 @@ namespace PELTELOR.ElreVia.DeviceEditorProfibus
             if (scanner.EndOfLine)
             {
                 prmData.Values = new Int64[] { prmData.Default };
+                scanner.ReadEndOfLine(true);
             }
             else
             {
