@@ -229,7 +229,7 @@ namespace PELTELOR.ElreVia.DeviceEditorProfibus
 			// is only needed in case of multi line string
 			string stOld = null;
 
-			while (_nLineOffset < _stLine.Length)
+			while (_stLine != null && _nLineOffset < _stLine.Length)
 			{
 				int offset = _stLine.IndexOfAny(visibleStringDelimiters, _nLineOffset, _stLine.Length - _nLineOffset);
 				if (offset >= 0)
@@ -329,6 +329,8 @@ namespace PELTELOR.ElreVia.DeviceEditorProfibus
 						if (_stLine.TrimEnd().Length == _nLineOffset + 1)
 							// if so, continue with next line
 							GotoNextLine();
+						else
+							return;
 				    break;
 					default:
 						return;
@@ -546,7 +548,7 @@ namespace PELTELOR.ElreVia.DeviceEditorProfibus
 				// makes the search go on.
 				if (_stLine.TrimStart().StartsWith(stStart, StringComparison.CurrentCultureIgnoreCase))
 				{
-					_nLineOffset = stStart.Length;
+					_nLineOffset = _stLine.Length - _stLine.TrimStart().Length + stStart.Length;
 					scanToken = this.NextToken(true, false);
 					if (scanToken.TokenType == GsdTokenType.EndOfLine)
 					{
