@@ -180,9 +180,9 @@ namespace PELTELOR.ElreVia.DeviceEditorProfibus.ModularDevice
                     diagsSlaves.Entries.Add(diag);
                 }
                 // Pads to a multiple of 16 bits, counting the placeholder. 3 slaves use 4 bits, so
-                // 12 padding bits are added. 15 slaves use 16 bits, so offset is 16 and a whole
-                // extra word is added.
-                int offset = 16 - (int)(stIdx+1) % 16;
+                // 12 padding bits are added. 15 slaves use 16 bits, so offset is 0 and no
+                // padding is added.
+                int offset = (16 - (int)(stIdx+1) % 16) % 16;
                 if (offset > 0)
                 {
                     DictionaryObject unused2 = new DictionaryObject();
