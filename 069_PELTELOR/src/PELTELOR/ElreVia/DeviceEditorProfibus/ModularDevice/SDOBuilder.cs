@@ -42,6 +42,7 @@ namespace PELTELOR.ElreVia.DeviceEditorProfibus.ModularDevice
 
             // Offsets start at 2 because the packed data begins with the UInt16 element count.
             int offset = 2;
+            Dictionary<int, int> sizes = new Dictionary<int, int>();
             foreach (System.Reflection.FieldInfo info in type.GetFields())
             {
                 foreach (Attribute attr in info.GetCustomAttributes(true))
@@ -74,9 +75,17 @@ namespace PELTELOR.ElreVia.DeviceEditorProfibus.ModularDevice
                             default: throw new Exception("Unsupported dataytpe!");
                         }
                         offset += size;
+                        sizes[(int)si.SubIndex] = size;
                     }
 
                 }
+            }
+
+            offset = 2;
+            foreach (DataObjectElement element in subindexData.Values)
+            {
+                element.byteOffset = offset;
+                offset += sizes[element.subIndex];
             }
 
             return subindexData;
