@@ -324,9 +324,9 @@ namespace PELTELOR.ElreVia.DeviceEditorProfibus.OnlineStatus {
             }
             //areas
             foreach (DiagArea diagArea in diagAreas) {
-                // Areas starting before offset or ending past offset plus desc.Length*8 are
+                // Areas starting before offset or ending at or past offset plus desc.Length*8 are
                 // skipped.
-                if (diagArea.lFirstBit >= offset && diagArea.lLastBit <= offset + desc.Length * 8) {
+                if (diagArea.lFirstBit >= offset && diagArea.lLastBit < offset + desc.Length * 8) {
                     ushort value = GetValue(offset, diagArea, desc);
                     DiagMessage diag = new DiagMessage();
                     diag.diagTxt = diagArea.GetText(value);
