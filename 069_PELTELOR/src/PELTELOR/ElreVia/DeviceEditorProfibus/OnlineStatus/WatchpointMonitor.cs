@@ -282,6 +282,7 @@ namespace PELTELOR.ElreVia.DeviceEditorProfibus.OnlineStatus
 					// Monitoring stops as soon as the Run bit is clear.
 					if ((operatingState & OperatingState.Run) == 0)
 					{
+						pending = true;
 						FireStop();
 					}
 				}
