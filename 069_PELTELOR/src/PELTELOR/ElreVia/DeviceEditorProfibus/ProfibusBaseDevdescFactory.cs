@@ -448,6 +448,10 @@ namespace PELTELOR.ElreVia.DeviceEditorProfibus
                     }
                     catch
                     {
+                        if (filestream != null)
+                        {
+                            filestream.Close();
+                        }
                         // The fallback id joins the DTM device type ID, the cleaned name and the
                         // index. ID "X", name "Dev A" and index 2 give "X.Dev A_2". The version is
                         // the DTM version, not a GSD version.
@@ -591,8 +595,7 @@ namespace PELTELOR.ElreVia.DeviceEditorProfibus
                             int i = (int)module;
                             for (int j = 0; j < gsdFile.Modules.Count; j++)
                             {
-                                m = (Module)gsdFile.Modules[j];
-                                if (m.Reference == i) { break; }
+                                if (((Module)gsdFile.Modules[j]).Reference == i) { m = (Module)gsdFile.Modules[j]; break; }
                             }
                             if (m != null)
                             {
