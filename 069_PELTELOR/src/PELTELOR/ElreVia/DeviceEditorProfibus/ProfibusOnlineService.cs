@@ -218,6 +218,7 @@ namespace PELTELOR.ElreVia.DeviceEditorProfibus
                         {
                             if (ioModuleEditorHelper.ObjectGuid == rootDevice.MetaObject.ObjectGuid)
                             {
+                                ioModuleEditorHelper.Dispose();
                                 return num;
                             }
                             num += 1u;
