@@ -273,6 +273,9 @@ namespace PELTELOR.ElreVia.DeviceEditorProfibus
 
 		internal byte GetUnusedNodeId(IDeviceObject slavedevice)
 		{
+			_htDoubledID.Clear();
+			_htNodes.Clear();
+			_duplicateStationAddrGuids.Clear();
 			try
 			{
 				IDeviceObject masterdevice = ProfibusHelper.GetMaster(slavedevice);
@@ -281,7 +284,12 @@ namespace PELTELOR.ElreVia.DeviceEditorProfibus
 					GetSlaveData(masterdevice, false);
 				}
 			}
-			catch { }
+			catch
+			{
+				_htDoubledID.Clear();
+				_htNodes.Clear();
+				_duplicateStationAddrGuids.Clear();
+			}
 			// A free address is searched only when some address is taken twice. 0 means no change,
 			// which InitSlave treats as keeping the current address.
 			if (_htDoubledID.Count > 0)
@@ -543,7 +551,7 @@ namespace PELTELOR.ElreVia.DeviceEditorProfibus
 							preparamlen = preparamlen + ((uint)md.module.fParam.Length);
 
 						if (md.module.ioConfig != null)
-							confDataLen = ((uint)md.module.ioConfig.Length);
+							confDataLen = confDataLen + ((uint)md.module.ioConfig.Length);
 					}
 					
 					Guid deviceGuid = ((IObject)slaveDevice).MetaObject.ObjectGuid;
