@@ -153,20 +153,26 @@ namespace PELTELOR.ElreVia.DeviceEditorProfibus.Scan
             try
             {
                 _treeTable.BeginUpdate();
-                tableModel.ClearRootNodes();
-                nodes.Clear();
-                ScanTableNode node;
-                foreach (var scanInfo in scanInfos)
+                try
                 {
-                    node = CreateSlaveNode(scanInfo);
-                    nodes.Add(node);
-                    tableModel.AddRootNode(node);
-                    if(expandedNodes.Contains(scanInfo.stationAddress))
+                    tableModel.ClearRootNodes();
+                    nodes.Clear();
+                    ScanTableNode node;
+                    foreach (var scanInfo in scanInfos)
                     {
-                        _treeTable.GetViewNode(node).Expand();
+                        node = CreateSlaveNode(scanInfo);
+                        nodes.Add(node);
+                        tableModel.AddRootNode(node);
+                        if(expandedNodes.Contains(scanInfo.stationAddress))
+                        {
+                            _treeTable.GetViewNode(node).Expand();
+                        }
                     }
                 }
-                _treeTable.EndUpdate();
+                finally
+                {
+                    _treeTable.EndUpdate();
+                }
                 _treeTable.FitToControl(true, false, true);
             }
             catch(Exception exception)
