@@ -311,7 +311,7 @@ namespace PELTELOR.ElreVia.DeviceEditorProfibus.Scan
                 }
                 catch
                 {
-                    io.bytes = Copy(cfg, startIdx, cfg.Length-1);
+                    io.bytes = Copy(cfg, startIdx, cfg.Length);
                     invalidFormat = io;
                     return configIdentifiers;
                 }
