@@ -64,7 +64,7 @@ namespace PELTELOR.ElreVia.DeviceEditorProfibus.Util
             {
                 if (ConvertIEC.GetTypeClass(element.BaseType) == TypeClass.String)
                 {
-                    element.Value = "'" + txt + "'";
+                    element.Value = "'" + (txt ?? string.Empty).Replace("$", "$$").Replace("'", "$'") + "'";
                 }
                 else
                 {
