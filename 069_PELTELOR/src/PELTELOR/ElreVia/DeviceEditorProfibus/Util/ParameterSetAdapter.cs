@@ -55,9 +55,9 @@ namespace PELTELOR.ElreVia.DeviceEditorProfibus.Util {
             IParameter data = pset.GetParameter(paramID);
             if (data != null) {
                 // String-typed parameters take a quoted IEC literal, so abc is stored as 'abc'.
-                // txt goes between the quotes unchanged.
+                // txt goes between the quotes with $ and ' written as $$ and $'.
                 if (ConvertIEC.GetTypeClass(data.BaseType) == TypeClass.String) {
-                    data.Value = "'" + txt + "'";
+                    data.Value = "'" + (txt ?? string.Empty).Replace("$", "$$").Replace("'", "$'") + "'";
                 }
                 else {
                     data.Value = txt;
