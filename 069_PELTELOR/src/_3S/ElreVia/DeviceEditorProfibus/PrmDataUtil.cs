@@ -43,7 +43,7 @@ namespace PELTELOR.ElreVia.DeviceEditorProfibus
 				// size 2.
 				for(int i = 0; i < type.Size; i++)
 				{
-					long lBuf = data[lOffset + (type.Size - i - 1)] << (i*8);
+					long lBuf = (long)data[lOffset + (type.Size - i - 1)] << (i*8);
 					lValue |= lBuf;
 				}
 
