@@ -73,9 +73,9 @@ namespace PELTELOR.ElreVia.DeviceEditorProfibus
 			switch(nColumnIndex)
 			{
 				case BaseDPUsrPrmTreeModel.COLIDX_VALUE:
-					// The number is narrowed to one byte. In an unchecked context only the low 8
-					// bits are kept, so 256 becomes 0.
-					byte nNewValue = (byte)ParameterUtil.GetNumeric(value.ToString());
+					// The number is narrowed to one byte. A value outside 0..255 raises an
+					// OverflowException instead of being stored.
+					byte nNewValue = checked((byte)ParameterUtil.GetNumeric(value.ToString()));
 					byte[] byteData = _model.UsrPrm.DataImage;
 					byteData[_idx] = nNewValue;
 					// The write back through the setter is required: UsrPrmContainer returns a
