@@ -76,7 +76,7 @@ namespace PELTELOR.ElreVia.DeviceEditorModbusSerialSlave.Util
                 // STRING-class parameters keep their value in single quotes, so abc is stored as
                 // 'abc'. Other types take the text unchanged.
                 if (ConvertIEC.GetTypeClass(param.BaseType) == TypeClass.STRING)
-                    param.Value = "'" + txt + "'";
+                    param.Value = "'" + (txt ?? string.Empty).Replace("$", "$$").Replace("'", "$'") + "'";
                 else
                     param.Value = txt;
             }

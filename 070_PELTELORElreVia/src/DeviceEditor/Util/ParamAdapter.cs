@@ -242,7 +242,7 @@ namespace PELTELOR.ElreVia.DeviceEditor.Util
             {
                 if (ConvertIEC.getTypeClass(p.BaseType) == TypeClass.String)
                 {   //string parameters must be put within quotation marks!
-                    p.Value = "'" + txt + "'";
+                    p.Value = "'" + (txt ?? string.Empty).Replace("$", "$$").Replace("'", "$'") + "'";
                     return;
                 }
                 p.Value = txt;

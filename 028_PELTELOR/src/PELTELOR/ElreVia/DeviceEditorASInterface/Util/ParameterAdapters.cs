@@ -351,9 +351,9 @@ namespace PELTELOR.ElreVia.DeviceEditorASInterface.Util
          if (param != null)
          {
             TypeClass tc = ConvertIEC.GetTypeClass(param.BaseType);
-            // Quotes are added without escaping, so a quote inside txt is written as it is.
+            // $ and quotes inside txt are escaped as $$ and $'.
             if (tc == TypeClass.TYPECLASS_STRING)
-               param.Value = "'" + txt + "'";
+               param.Value = "'" + (txt ?? string.Empty).Replace("$", "$$").Replace("'", "$'") + "'";
             else
                param.Value = txt;
          }
