@@ -63,7 +63,7 @@ namespace PELTELOR.ElreVia.DeviceEditor.Util
         internal T GetValue<T>(IOnlineVarRef varRef)
         {
             // The runtime type must match T exactly. A boxed int read as long returns default(T).
-            if (varRef != null && varRef.State == VarRefState.Good && varRef.Value.GetType() == typeof(T))
+            if (varRef != null && varRef.State == VarRefState.Good && varRef.Value != null && varRef.Value.GetType() == typeof(T))
                 return (T)varRef.Value;
             return default(T);
         }

@@ -64,7 +64,7 @@ namespace PELTELOR.ElreVia.DeviceEditor.Util
         {
             // Returns default(T) (0 for ushort) unless the state is Ok and the runtime type is
             // exactly T. There is no conversion, so a boxed int is not read as a ushort.
-            if (varRef.State == VarRefState.Ok && varRef.Value.GetType() == typeof(T))
+            if (varRef.State == VarRefState.Ok && varRef.Value != null && varRef.Value.GetType() == typeof(T))
             {
                 return (T)varRef.Value;
             }

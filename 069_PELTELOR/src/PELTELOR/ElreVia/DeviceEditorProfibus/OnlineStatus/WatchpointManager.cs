@@ -53,7 +53,7 @@ namespace PELTELOR.ElreVia.DeviceEditorProfibus.OnlineStatus
         {
             // The runtime type must match T exactly; for example, a boxed int read as long gives
             // default.
-            if (varRef.State == VarRefState.Valid && varRef.Value.GetType() == typeof(T))
+            if (varRef.State == VarRefState.Valid && varRef.Value != null && varRef.Value.GetType() == typeof(T))
             {
                 return (T)varRef.Value;
             }
