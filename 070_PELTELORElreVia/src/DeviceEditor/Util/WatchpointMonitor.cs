@@ -283,6 +283,7 @@ namespace PELTELOR.ElreVia.DeviceEditor.Util
                 // stays registered.
                 if (this.monitoring && (this.operatingState & OperatingState.Connected) == 0) //strong closing of connection...
                 {
+                    this.pending = true;
                     FireStop();
                 }
             }
