@@ -38,6 +38,7 @@ namespace PELTELOR.ElreVia.DeviceEditorModbusTCPSlave
           if (CheckConnector(con))
           {
             UpdateSlave(e.ProjectHandle, e.ObjectGuid);
+            break;
           }
         }
       }
@@ -46,6 +47,7 @@ namespace PELTELOR.ElreVia.DeviceEditorModbusTCPSlave
     internal bool UpdateSlave(int nProjectHandle, Guid guidDevice)
     {
       IMetaObject mo = null;
+      bool bUpdated = false;
 
       try
       {
@@ -60,8 +62,8 @@ namespace PELTELOR.ElreVia.DeviceEditorModbusTCPSlave
               ModbusTCPSlaveModel model = new ModbusTCPSlaveModel();
               model.LoadData(con);
               model.AdjustIOAssemblySize(con);
-              // Returns after the first matching connector, so one call adjusts one connector.
-              return true;
+              // Every matching connector is adjusted in one call.
+              bUpdated = true;
             }
           }
         }
@@ -75,7 +77,7 @@ namespace PELTELOR.ElreVia.DeviceEditorModbusTCPSlave
         }
       }
 
-      return false;
+      return bUpdated;
     }
   }
 }
