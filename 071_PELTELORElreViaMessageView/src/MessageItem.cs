@@ -50,6 +50,16 @@ namespace PELTELOR.ElreVia.MessageView
 		private string _stPosition;
 
 		/// <summary>
+		/// The bitmap created from the message's own icon.
+		/// </summary>
+		private Image _iconImage;
+
+		/// <summary>
+		/// The icon that <see cref="_iconImage"/> was created from.
+		/// </summary>
+		private Icon _iconImageSource;
+
+		/// <summary>
 		/// Icons for fatal error.
 		/// </summary>
 		private static readonly Image IMAGE_FATALERROR;
@@ -190,7 +200,14 @@ namespace PELTELOR.ElreVia.MessageView
 					{
 						IMessage4 iMessage4 = _message as IMessage4;
 						if (iMessage4.Icon != null)
-							image = Bitmap.FromHicon(iMessage4.Icon.Handle);
+						{
+							if (_iconImage == null || _iconImageSource != iMessage4.Icon)
+							{
+								_iconImage = Bitmap.FromHicon(iMessage4.Icon.Handle);
+								_iconImageSource = iMessage4.Icon;
+							}
+							image = _iconImage;
+						}
 
 						if (iMessage4.Number != null && !string.IsNullOrEmpty(iMessage4.Prefix))
 						{
