@@ -212,13 +212,14 @@ namespace PELTELOR.ElreVia.TaskEditor
 			Position last = posSeq;
 			foreach (IStatement st in seq.Statements)
 			{
+				int depth = _stBreak.Count;
 				st.AcceptVisitor(this);
 				i++;
 				Position next = new Position(st.Position.Position);
 				last.Append(next);
 				BreakType bt = BreakType.None;
 				// A statement whose visit pushes nothing counts as no break.
-				if (_stBreak.Count > 0)
+				if (_stBreak.Count > depth)
 				{
 					bt = (BreakType)_stBreak.Peek();
 				}
@@ -262,7 +263,10 @@ namespace PELTELOR.ElreVia.TaskEditor
 						brkType = bt;
 					}
 				}
-				_stBreak.Pop();
+				if (_stBreak.Count > depth)
+				{
+					_stBreak.Pop();
+				}
 			}
 			if (_instrument == true)
 			{
