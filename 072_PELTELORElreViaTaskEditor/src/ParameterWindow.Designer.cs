@@ -126,7 +126,8 @@ namespace PELTELOR.ElreVia.TaskEditor
 
 		public void Initialize(bool firstCall)
 		{
-			_parameterList = new TableView();
+			if (_parameterList == null)
+				_parameterList = new TableView();
 			_parameterList.Name = "Parameter List";
 		}
 
