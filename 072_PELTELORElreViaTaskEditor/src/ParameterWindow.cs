@@ -387,6 +387,10 @@ namespace PELTELOR.ElreVia.TaskEditor
 			}
 			ParameterTag tag = (ParameterTag)cell.Tag;
 			IParamInstance instanceOrg = instancesOrg.FindParameter(tag.Name) as IParamInstance;
+			if (instanceOrg == null && tag.Configuration == null)
+			{
+				return;
+			}
 
 			this.SetRow(cell.Row, instanceOrg, tag.Configuration);
 		}
