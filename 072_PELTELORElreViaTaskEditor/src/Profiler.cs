@@ -179,7 +179,7 @@ namespace PELTELOR.ElreVia.TaskEditor
 				EventArgs e = new EventArgs();
 				OnCalltreeChanged( e );
 			}			
-			return true;
+			return updated;
 		}
 		
 		private void BuildCallTreeRecursive( 
@@ -358,12 +358,12 @@ namespace PELTELOR.ElreVia.TaskEditor
 				if ( seqs != null && seqs.Statements.Length == 1 )
 				{
 					ICommentStatement csta = seqs.Statements[0] as ICommentStatement;
-					if ( csta.Text == "instrumented code: timing" )
+					if ( csta != null && csta.Text == "instrumented code: timing" )
 					{
 						type = InstrType.Timing;
 						found = true;
 					}
-					else if ( csta.Text == "instrumented code: coverage" )
+					else if ( csta != null && csta.Text == "instrumented code: coverage" )
 					{
 						type = InstrType.Coverage;
 						found = true;
