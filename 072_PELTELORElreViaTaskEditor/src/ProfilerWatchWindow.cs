@@ -68,6 +68,8 @@ namespace PELTELOR.ElreVia.TaskEditor
 				return;
 				
 			Profiler profiler = GetProfiler();
+			if (profiler == null)
+				return;
 			ProfilingInfoNode infoNode = profiler.GetCallTree(task.Name) as ProfilingInfoNode;
 
 			profiler.UnmarkUnits();
@@ -121,6 +123,12 @@ namespace PELTELOR.ElreVia.TaskEditor
 				{
 					profiler.UpdateWatches();
 				}
+			}
+			else if (_bRegistered)
+			{
+				profiler.ControlWatchesChanged -= OnControlWatchesChanged;
+				_profilerResults.SelectionChanged -= OnSelectionChanged;
+				_bRegistered = false;
 			}
 		}
 
