@@ -161,10 +161,10 @@ namespace PELTELOR.ElreVia.TaskEditor
                             PELTELOR.ElreVia.Core.SystemInstances.Engine.MessageService.Information(msg);
                             break;
                         }
-                        profiler.CurrentTaskGuid = task.MetaObject.ObjectGuid;
+                        if (this != _root)
+                            profiler.CurrentTaskGuid = task.MetaObject.ObjectGuid;
                     }
-                    // The claim above happens before this check, so checking the root still sets
-                    // CurrentTaskGuid.
+                    // The root makes no claim above, since checking it marks nothing.
                     if (this == _root) // root node(= task) has no coverage value
                     {
                         break;
