@@ -195,6 +195,7 @@ namespace PELTELOR.ElreVia.TaskEditor
 						// On a bad watch state, only the text shows the state, and the previous
 						// value is kept.
 						_text[i] = "<" + varRef.State.ToString() + ">";
+						RaiseChanged(false);
 						
 						break;
 					}
