@@ -611,7 +611,7 @@ namespace PELTELOR.ElreVia.TaskEditor
 			}
 			string taskAppDottedName = SystemInstances.ObjectMgr.GetDottedFullName(_editor.ProjectHandle, taskApp);
 			string pouAppDottedName = SystemInstances.ObjectMgr.GetDottedFullName(nProjectHandle, pouApp);
-			if (taskAppDottedName.StartsWith(pouAppDottedName))
+			if (taskAppDottedName.StartsWith(pouAppDottedName + "."))
 			{
 				return true;
 			}
@@ -1057,6 +1057,7 @@ namespace PELTELOR.ElreVia.TaskEditor
 				// No item matches event, select first one
 				if (!string.IsNullOrEmpty(task.ExternalEvent))
 				{
+					_cbExternalEvent.Items.Add(task.ExternalEvent);
 					_cbExternalEvent.SelectedItem = task.ExternalEvent;
 				}
 				else
@@ -1291,6 +1292,7 @@ namespace PELTELOR.ElreVia.TaskEditor
 			this._paramsPanel.Controls.Add(this._externalEventParams);
 			this._paramsPanel.Controls.Add(this._eventParams);
 			this._paramsPanel.Controls.Add(this._intervalParams);
+			this._paramsPanel.Controls.Add(this._freewheelingParams);
 			resources.ApplyResources(this._paramsPanel, "_paramsPanel");
 			this._paramsPanel.Name = "_paramsPanel";
 			// 
@@ -2025,7 +2027,7 @@ namespace PELTELOR.ElreVia.TaskEditor
 			IInputAssistantService assSvc = (IInputAssistantService)ComponentManager.Singleton.CreateInstance(GUID_INPUTASSISTANTSERVICE);
 			Debug.Assert(assSvc != null);
 			string stTypename = assSvc.Invoke(InputAssistantCategories, null, null, null, null, null, task.MetaObject.ProjectHandle, task.MetaObject.ObjectGuid, this);
-			if (stTypename != null)
+			if (stTypename != null && stTypename != string.Empty)
 			{
 				PouNode[] nodes = GetSelectedPOUNodes();
 				if (nodes.Length != 1)

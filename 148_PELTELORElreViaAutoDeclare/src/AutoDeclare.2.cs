@@ -846,7 +846,7 @@ namespace PELTELOR.ElreVia.AutoDeclare
                                     {
                                         string stAppName = SystemInstances.ObjectMgr.GetDottedFullName(_invokedBy.ProjectHandle, appGuid);
                                         string stGvlAppName = SystemInstances.ObjectMgr.GetDottedFullName(ProjectHandle, gvlAppGuid);
-                                        if (!stAppName.StartsWith(stGvlAppName))
+                                        if (stAppName != stGvlAppName && !stAppName.StartsWith(stGvlAppName + "."))
                                             bIsGVL = false;
                                     } // if
                                 } // else

@@ -91,6 +91,21 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void AnExternalEventTaskShowsItsStoredEventThatTheTargetDoesNotList()
+        {
+            Guid task = AddMainTask();
+            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_f.P.Project.Handle, task);
+            ((ITaskObject)mo.Object).KindOf = KindOfTask.ExternalEvent;
+            ((ITaskObject)mo.Object).ExternalEvent = "MyEvent";
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+
+            UserControl window = TaskWindow(_f.Open(task));
+
+            Assert.Equal("MyEvent", TaskEditorFrame.Field<ComboBox>(window, "_cbExternalEvent").Text);
+            Assert.Equal("MyEvent", _f.P.Read<ITaskObject>(task).ExternalEvent);
+        }
+
+        [Fact]
         public void CallOfPLC_PRGPickedInTheInputAssistantIsKeptAfterReopening()
         {
             Guid task = AddMainTask();
