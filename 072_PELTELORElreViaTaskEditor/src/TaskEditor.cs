@@ -1197,7 +1197,7 @@ namespace PELTELOR.ElreVia.TaskEditor
                 nConsumedHeight = 0;
 
                 Font font = _taskEd.Font;
-                Brush brush = new SolidBrush(Color.Black);
+                Brush brush = Brushes.Black;
 
                 int y = pageRect.Top;
                 while (_iCurrentLine < _alLines.Count)
