@@ -82,8 +82,8 @@ namespace PELTELOR.ElreVia.VisualObject
                         if (subNode != null)
                         {
                             IBasicTypeNode testNode = subNode as IBasicTypeNode;
-                            String stValue = testNode.Value.ToString();
-                            if (stValue.Equals("<default>"))
+                            String stValue = (testNode != null && testNode.Value != null) ? testNode.Value.ToString() : null;
+                            if ("<default>".Equals(stValue))
                             {
                                 bOverrideDefaultImageIDs = true;
                                 member = elem.GetVisualElemMember(node.GetChild(0).CompletePath);
