@@ -317,8 +317,7 @@ namespace PELTELOR.ElreVia.VisualObject
         }
 
         /// <summary>
-        /// Every identifier is renewed and the element entries are dropped, so
-        /// GetElementDataIfExisting returns null for any element until its entry is added again.
+        /// Every identifier is renewed, including those of each element entry.
         /// The settings and memory-manager POUs are left as they are.
         /// </summary>
         public void Update()
@@ -334,7 +333,10 @@ namespace PELTELOR.ElreVia.VisualObject
             if (_visuInputsPou != null)
                 _visuInputsPou.UpdateGuids();
 
-            _ElementEntries.Clear();
+            foreach (GeneratedElementLanguageModelEntriesData generationData in _ElementEntries.Values)
+            {
+                generationData.Update();
+            }
 
             _dialogDutGuid = Guid.NewGuid();
         }
