@@ -94,6 +94,23 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGeneration
                 }
             }
 
+            // Ids already given to groups are not handed out to unassigned group names.
+            List<int> ListofUsedGroupIds = new List<int>(ListofUsergroupIDfromGroupIdAndName);
+            foreach (FlatVisualElementEntry visualElemEntry in _context.AllElementsFlat)
+            {
+                IVisualElem14 visElem = visualElemEntry.Element as IVisualElem14;
+                if (visElem != null && _hashVisualElemBuild8[visElem] != null && visElem.UserManagementAccessRights != null)
+                {
+                    foreach (IVisuAccessRightInfo item in visElem.UserManagementAccessRights)
+                    {
+                        if (item.GroupId != -1)
+                        {
+                            ListofUsedGroupIds.Add(item.GroupId);
+                        }
+                    }
+                }
+            }
+
             foreach (FlatVisualElementEntry visualElemEntry in _context.AllElementsFlat)
             {
                
@@ -120,7 +137,7 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGeneration
                                         // collected so far, and the result is written back into
                                         // the element's own access-right entry. Names are compared
                                         // case-sensitively. An unknown name gets the next number
-                                        // from iMaximumGroupNumber, starting at 0. Example:
+                                        // from iMaximumGroupNumber that no group uses, starting at 0. Example:
                                         // unassigned entries "Op", "Svc", "Op" on three elements
                                         // get 0, 1, 0, because the first "Op" is already in
                                         // ListofGroupIdAndName when the third is checked.
@@ -139,6 +156,10 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGeneration
                                         }
                                         if (!_isDuplicate)
                                         {
+                                            while (ListofUsedGroupIds.Contains(iMaximumGroupNumber))
+                                            {
+                                                iMaximumGroupNumber++;
+                                            }
                                             item.GroupId = (int)iMaximumGroupNumber;
                                             iMaximumGroupNumber++;
                                         }
