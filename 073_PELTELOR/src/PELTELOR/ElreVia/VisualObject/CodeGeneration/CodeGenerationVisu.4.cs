@@ -89,7 +89,7 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGeneration
       IExpression concatExpr = LMHelp.CreateFunctionCallExpression(_context.Identifiers.StandardConcat,
                                                                    namespaceExpr,
                                                                    LMBuilder.CreateLiteralExpression(null, "." + fullVisuName));
-      IExpression eqExpr = LMBuilder.CreateOperatorExpression(null, Operator.Equals, 
+      IExpression eqExpr = LMBuilder.CreateOperatorExpression(null, Operator.NotEquals, 
                                                               LMHelp.CreateFunctionCallExpression(_context.Identifiers.StandardLen, DUP(namespaceExpr)),
                                                               LMHelp.Value_0_Literal);
 
