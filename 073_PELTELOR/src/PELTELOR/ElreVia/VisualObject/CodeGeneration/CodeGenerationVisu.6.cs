@@ -91,7 +91,7 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGeneration
                 var bgColorOn =
                     LMBuilder.CreateOperatorExpression(
                         null, 
-                        Operator.Power, 
+                        Operator.Xor, 
                         DUP(bgFlagsTemp), 
                         LMHelp.CreateObjectExpression(_context.Identifiers.Visu_Dbf_NoBgColor)
                     );
