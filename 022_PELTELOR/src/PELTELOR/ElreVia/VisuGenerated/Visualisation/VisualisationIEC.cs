@@ -1390,6 +1390,8 @@ namespace PELTELOR.ElreVia.VisuGenerated.Visualisation
                               System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Information);
                             continue;
                         }
+                        if (check == null)
+                            continue;
                         check.Initialize(current, elem,visObj);
                         IMessage m = check.Check();
                         // A message is stored only when the check returns one.

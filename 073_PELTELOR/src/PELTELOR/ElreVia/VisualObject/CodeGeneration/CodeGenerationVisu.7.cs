@@ -196,7 +196,7 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGeneration
 									MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
 						}
 
-						if (success)
+						if (success && additionalCheck != null)
 						{
 							additionalCheck.Initialize(val, elem, visObj);
 							IMessage message = additionalCheck.Check();
