@@ -132,12 +132,12 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGeneration
 				visu.MetaObject.ObjectGuid);
 			lightTarget.MaxNumOfPolygonPolylinePoints(ref iMaxNumOfPoints, ref iMaxNumOfPolylinePoints);
 
-			if (_iMaxNumOfPolygonPoints > iMaxNumOfPoints)
+			if (iMaxNumOfPoints != -1 && _iMaxNumOfPolygonPoints > iMaxNumOfPoints)
 			{
 				string s = Strings.VisuLightMaxPolygonPoints_Error;
 				_sbErrors.AppendLine(String.Format("{{error '{0}' show_compile}}", s));
 			}
-			if (_iMaxNumOfPolylinePoints > iMaxNumOfPolylinePoints)
+			if (iMaxNumOfPolylinePoints != -1 && _iMaxNumOfPolylinePoints > iMaxNumOfPolylinePoints)
 			{
 				string s = Strings.VisuLightMaxPolylinePoints_Error;
 				_sbErrors.AppendLine(String.Format("{{error '{0}' show_compile}}", s));
