@@ -123,6 +123,8 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGeneration
                 entry.GetLMGuids(out fbGuid, out methodGuid);
 
                 FunctionBlock fb = new FunctionBlock(entry.FbName);
+                fb.LanguageModelGuid = fbGuid;
+                fb.MessageGuid = context.VisualObject.MetaObject.ObjectGuid;
                 fb.AssureImplementation(context.LMHelp.Builder);
                 fb.Implementation.AddStatement(context.LMHelp.CreateMessageStatement("Internal Error (ComplexElemInit): " + ex.Message, Core.Messages.Severity.Error, false));
                 return fb;
