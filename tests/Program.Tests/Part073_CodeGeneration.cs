@@ -105,6 +105,43 @@ namespace Program.Tests
             }
         }
 
+        /// <summary>Instance names are identifiers, in which case does not count (as the editor's paste takes them): two
+        /// rectangles named "Lamp" and "lamp" share a name.</summary>
+        [Fact]
+        public void TwoElementsWhoseNamesDifferOnlyInCaseAreADuplicateName()
+        {
+            IRepositorySource elements = Part137_VisualEditor.Elements.Install(_stFolder, "Part073C", "VisuFbElemSimple");
+            try
+            {
+                VisualProfileManager profiles = (VisualProfileManager)SystemInstances.Get(typeof(IVisualizationProfileManager).FullName);
+                profiles.ActiveProfile = profiles.AvailableProfiles.Single(p => p.Name == "Part073C");
+                using (LanguageObjectProject p = new LanguageObjectProject())
+                {
+                    IObjectFactory factory = (IObjectFactory)ComponentManager.Singleton.CreateInstance(VisualObjectFactory);
+                    Guid visu = SystemInstances.ObjectMgr.AddObject(p.Project.Handle, p.Application, Guid.NewGuid(), factory.Create(), "Visu1", -1);
+                    factory.ObjectCreated(p.Project.Handle, visu);
+                    IVisualElemCreator creator = ((IVisualElemCreatorFactory)ComponentManager.Singleton.CreateInstance(new Guid("{C089B9CC-F170-4570-8EC0-F6ACF1116D4C}"))).CreateInstance("VisuFbElemSimple");
+                    IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(p.Project.Handle, visu);
+                    foreach (string stName in new[] { "Lamp", "lamp" })
+                    {
+                        IVisualElem rectangle = creator.CreateVisualElement("Rectangle");
+                        rectangle.InstanceName = stName;
+                        ((IVisualObject)mo.Object).VisualElemList.Add(rectangle);
+                    }
+                    SystemInstances.ObjectMgr.SetObject(mo, true, null);
+
+                    string stModel = ((ILanguageModelProvider)SystemInstances.ObjectMgr.GetObjectToRead(p.Project.Handle, visu).Object).GetLanguageModel();
+
+                    // The second one gets no slot of its own; its Initialize names the duplicate.
+                    Assert.Contains("The instance name lamp is already used by element 0.", stModel);
+                }
+            }
+            finally
+            {
+                Part137_VisualEditor.Elements.Uninstall(_stFolder, "Part073C", elements);
+            }
+        }
+
         /// <summary>With the sample elements installed as the README does (the profile's main library the stand-in VisuElems), a
         /// visualization with a rectangle on the Test PLC builds with no error: the manager's instance of its start visualization
         /// (in the global variable list of the model it puts before the compile) is declared, and the PLC's several tasks give

@@ -212,7 +212,7 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGeneration
 
         /// <summary>Maps instance names to array access code.
         /// The key of the dictionary is the instance name, the value is the array access as text and as expression.</summary>
-        private Dictionary<string, KeyValuePair<string, IExpression>> _dictInstanceName2ArrayAccess = new Dictionary<string, KeyValuePair<string, IExpression>>();
+        private Dictionary<string, KeyValuePair<string, IExpression>> _dictInstanceName2ArrayAccess = new Dictionary<string, KeyValuePair<string, IExpression>>(StringComparer.OrdinalIgnoreCase);
         
         /// <summary>Maps type names to all instance names of elements of that typey.
         /// ordinal ignore case compare type names</summary>

@@ -11,7 +11,7 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGeneration.Obsolete
     internal class ElementInstanceNameHelper_Textual : IInstanceNameHelper
     {
         /// <summary>Instance name -> array access text ("_button[2]").</summary>
-        private Dictionary<string, string> _dictInstanceName2ArrayAccess = new Dictionary<string, string>();
+        private Dictionary<string, string> _dictInstanceName2ArrayAccess = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 
         /// <summary>Type name (lower case) -> the instance names of the elements of that type, in slot order.</summary>
         private SortedDictionary<string, List<string>> _dictVisualElemTypeList = new SortedDictionary<string, List<string>>(StringComparer.OrdinalIgnoreCase);
