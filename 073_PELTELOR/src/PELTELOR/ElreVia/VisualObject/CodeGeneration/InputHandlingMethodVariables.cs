@@ -47,9 +47,9 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGeneration
 
         public void AddDefaultEditTypeInfo(IInputActionTypeDefault action)
         {
-            // The last call wins, so a later non-default action clears a flag set by an earlier
-            // one.
-            _bVariableForEditTypeDefault = action.ActionTypeIsDefault;
+            // Once set by a default-type action, the flag stays set for later non-default
+            // actions.
+            _bVariableForEditTypeDefault |= action.ActionTypeIsDefault;
         }
 
         public void AddInputActionDeclarations(IInputActionHasDeclaration2 action, int nProjectHandle, Guid gdOwningObject, IVisualElem elem)
@@ -100,7 +100,8 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGeneration
                 // old: simply convert dictionary into a list
                 List<IVariableToDeclare> vars = new List<IVariableToDeclare>();
                 foreach (var decls in _action2Variables.Values)
-                    vars.AddRange(decls);
+                    if (decls != null)
+                        vars.AddRange(decls);
                 return vars;
 			}
 		}
