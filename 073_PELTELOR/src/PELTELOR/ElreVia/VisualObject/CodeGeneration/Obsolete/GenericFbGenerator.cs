@@ -113,10 +113,12 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGeneration.Obsolete {
             // does not match an embedded resource, GetManifestResourceStream returns null and the
             // reader constructor throws.
             Assembly assembly = Assembly.GetAssembly(typeof(InputsFbUtil));
-            Stream stream = assembly.GetManifestResourceStream("PELTELOR.ElreVia.VisualObject.Resources.IVisualisationMethods.xml");
-
-            StreamReader reader = new StreamReader(stream);
-            string stXML = reader.ReadToEnd();
+            string stXML;
+            using (Stream stream = assembly.GetManifestResourceStream("PELTELOR.ElreVia.VisualObject.Resources.IVisualisationMethods.xml"))
+            using (StreamReader reader = new StreamReader(stream))
+            {
+                stXML = reader.ReadToEnd();
+            }
             ILibraryIdentifiers idents = LibraryIdentifiersFactory.CreateLibraryIdentifiers(null);
             XmlDocument doc = new XmlDocument();
             doc.LoadXml(stXML);
