@@ -31,6 +31,7 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGeneration.Obsolete
 			// Every construction refills the static tables, and any change of library identifiers
 			// refills them again, because method declarations are resolved against the current
 			// identifiers.
+			LibraryIdentifiersFactory.LibraryIdentifersChanged -= new EventHandler(OnLibraryIdentifiersChanged);
 			LibraryIdentifiersFactory.LibraryIdentifersChanged += new EventHandler(OnLibraryIdentifiersChanged);
 			FillInformation();
     }
@@ -40,6 +41,7 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGeneration.Obsolete
 			// Must be set before FillInformation, which passes it to FromXml. The flag is static,
 			// so it also governs every later refill, not just this instance.
 			GenerateAccessRightsCode = bGenerateAccessRightsCode;
+			LibraryIdentifiersFactory.LibraryIdentifersChanged -= new EventHandler(OnLibraryIdentifiersChanged);
 			LibraryIdentifiersFactory.LibraryIdentifersChanged += new EventHandler(OnLibraryIdentifiersChanged);
 			FillInformation();
 		}
@@ -260,9 +262,12 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGeneration.Obsolete
 			Assembly thisAssembly = Assembly.GetAssembly(typeof(InputsFbUtil));
 			// The name must match the embedded resource path; GetManifestResourceStream returns
 			// null if it does not.
-			Stream xmlData = thisAssembly.GetManifestResourceStream("PELTELOR.ElreVia.VisualObject.Resources.InputMethodDeclarations.xml");
-			StreamReader sr = new StreamReader(xmlData);
-			string stXML = sr.ReadToEnd();
+			string stXML;
+			using (Stream xmlData = thisAssembly.GetManifestResourceStream("PELTELOR.ElreVia.VisualObject.Resources.InputMethodDeclarations.xml"))
+			using (StreamReader sr = new StreamReader(xmlData))
+			{
+				stXML = sr.ReadToEnd();
+			}
 
 			// Resolved once per fill and shared by all methods, so a library change takes effect
 			// only through a refill.
