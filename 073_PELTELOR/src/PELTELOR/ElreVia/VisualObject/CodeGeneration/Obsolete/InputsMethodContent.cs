@@ -67,7 +67,7 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGeneration.Obsolete
                 foreach (KeyValuePair<int, string> kvp in _content)
                 {
                     sbOut.AppendLine(string.Format("\t{0}:", kvp.Key));
-                    sbOut.Append(kvp.Value);
+                    sbOut.AppendLine(kvp.Value);
                 }
                 sbOut.AppendLine("END_CASE");
             }
