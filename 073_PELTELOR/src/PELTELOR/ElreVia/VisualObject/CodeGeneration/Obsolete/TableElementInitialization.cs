@@ -218,8 +218,7 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGeneration.Obsolete
                 {
                     foreach (IVariableToDeclare decl in methodVariables.AllVariablesToDeclare)
                     {
-                        // ToLowerInvariant makes the match independent of the current culture; the
-                        // other branch uses the culture-dependent ToLower.
+                        // ToLowerInvariant makes the match independent of the current culture.
                         if (CompilerVersions.GE_V35_3_40 && !CompilerVersions.GE_V35_4)
                         {
                             if (decl.Type.ToLowerInvariant().Contains("numpad_visu_struct"))
@@ -240,7 +239,7 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGeneration.Obsolete
                         }
                         else
                         {
-                            if (decl.Type.ToLower().Contains("numpad_visu_struct"))
+                            if (decl.Type.ToLowerInvariant().Contains("numpad_visu_struct"))
                             {
                                 if (decl.VariableNames.Length > 0)
                                 {
@@ -248,7 +247,7 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGeneration.Obsolete
                                     _stNumpadVar = decl.VariableNames[0];
                                 }
                             }
-                            if (decl.Type.ToLower().Contains("keypad_visu_struct"))
+                            if (decl.Type.ToLowerInvariant().Contains("keypad_visu_struct"))
                             {
                                 if (decl.VariableNames.Length > 0)
                                 {
@@ -748,7 +747,7 @@ pClientData := pTable^.GetClientData();
 
                 if (CompilerVersions.GE_V35)
                 {
-                    int iRowCount = _tableComplexElementDelegate.GetVisualElemMemberIntValue(string.Format("Columns.Column.[{0}].RowCount", iCol), 1);
+                    int iRowCount = _tableComplexElementDelegate.GetVisualElemMemberIntValue(string.Format("Columns.Column.[{0}].RowCount", iVisibleColumn), 1);
                     iNextRow = Math.Min(iNextRow, iLowerBound + (iRowCount - 1));
                 }
 
