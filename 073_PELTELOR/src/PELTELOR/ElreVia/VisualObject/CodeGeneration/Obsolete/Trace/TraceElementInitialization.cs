@@ -169,7 +169,7 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGeneration.Obsolete.Trace
 
 			if (CompilerVersions.GE_V35_3)
 			{
-				string stAxisDescription = _traceMgrPacket.Appearance.YAxisCommon.Description;
+				string stAxisDescription = _traceMgrPacket != null ? _traceMgrPacket.Appearance.YAxisCommon.Description : null;
 				if (stAxisDescription == null || !(_traceMgrPacket.Appearance.YAxisCommon.DrawDescription))
 				{
 					stAxisDescription = string.Empty;
