@@ -665,11 +665,11 @@ END_IF");
 			// uiBufferEntries, the space reserved per vector in the Init block.
 			sb.AppendWithoutPrefix("FOR i := nStarting TO nLength + nStarting DO");
 			sb.AppendWithoutPrefix("nIndexWrite := i - nStarting;");
-			// The read index wraps modulo nLength, so the copy starts at the trace counter
+			// The read index wraps modulo nLength + 1, so the copy starts at the trace counter
 			// position and continues from the start of the ring. Example: uiBufferEntries 100
 			// gives nLength 99; with nStarting 40, i runs 40..139, write indices 0..99, and read
-			// index 40 at write index 0, then index 0 again when i reaches 99.
-			sb.AppendWithoutPrefix("nIndexRead := i MOD nLength;");
+			// index 40 at write index 0, then index 0 when i reaches 100.
+			sb.AppendWithoutPrefix("nIndexRead := i MOD (nLength + 1);");
 			sb.AppendWithoutPrefix("// set data for X axis");
 
 			if (CompilerVersions.GE_V35_1 && _bTraceOverDataserver)
@@ -709,7 +709,7 @@ END_IF");
 
 			sb.AppendWithoutPrefix("FOR i := nStarting TO nLength + nStarting DO");
 			sb.AppendWithoutPrefix("nIndexWrite := i - nStarting;");
-			sb.AppendWithoutPrefix("nIndexRead := i MOD nLength;");
+			sb.AppendWithoutPrefix("nIndexRead := i MOD (nLength + 1);");
 			// For a variable without data, the X values still come from the time stamps when
 			// variable 0 is set, and are 0.0 otherwise. The Y values are always 0.0.
 			sb.AppendWithoutPrefix("IF {0}.TraceManager.m_arrTraceVars[0].bSet THEN", _stTracePrgName);
