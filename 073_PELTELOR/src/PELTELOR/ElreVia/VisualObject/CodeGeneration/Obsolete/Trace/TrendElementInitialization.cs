@@ -82,7 +82,7 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGeneration.Obsolete.Trace
             // Both counts default to 0, so with no packet or no variables the check below never
             // fires.
             int iNumberOfVariables = 0;
-            byte bMaxNumberOfVariables = 0;
+            ushort bMaxNumberOfVariables = 0;
 
             if (_traceMgrPacket != null && _traceMgrPacket.Variables != null)
             {
@@ -90,11 +90,10 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGeneration.Obsolete.Trace
             }
             {
                 // If this member is missing, the maximum stays 0, and any packet with at least one
-                // variable then triggers the error. Values above 255 make Convert.ToByte throw
-                // OverflowException.
+                // variable then triggers the error.
                 IVisualElemMember member = _elem.GetVisualElemMember("m_StorageConfiguration.m_uiMaxNumberOfVariables");
                 if (member != null && member.Value != null)
-                    bMaxNumberOfVariables = Convert.ToByte(member.Value);
+                    bMaxNumberOfVariables = Convert.ToUInt16(member.Value);
             }
             if (bMaxNumberOfVariables < iNumberOfVariables)
             {
@@ -210,8 +209,8 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGeneration.Obsolete.Trace
                         member = _elem.GetVisualElemMember("m_StorageConfiguration.m_uiMaxNumberOfVariables");
                         if (member != null && member.Value != null)
                         {
-                            // Read as a byte like in the error check, so the range is 0..255.
-                            uiMaxNumberOfVariables = Convert.ToByte(member.Value);
+                            // Read as a ushort like in the error check, so the range is 0..65535.
+                            uiMaxNumberOfVariables = Convert.ToUInt16(member.Value);
                         }
 
 						// Every packet starts with a header.
