@@ -377,7 +377,7 @@ END_VAR
 
 				string[] columnNames = _arrayVariableDescription.ColumnNames;
 
-				for (int i = 0; i < _arrayVariableDescription.ColumnCount; ++i)
+				for (int i = 0; columnNames != null && i < _arrayVariableDescription.ColumnCount && i < columnNames.Length; ++i)
 				{
 					string stSourceElement = string.Format("sVariable := pVisuFbAnalyzeTwoDimensionalArray^.prvReplaceRowIndex('{0}', diIndex);", columnNames[i]);
 					monitoringBuilder.AppendLine(stSourceElement);
