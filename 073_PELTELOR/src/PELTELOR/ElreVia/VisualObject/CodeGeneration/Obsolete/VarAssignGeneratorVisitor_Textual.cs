@@ -541,6 +541,8 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGeneration.Obsolete
                 if (node.IsPointerToAnimation == false)
                 {
                     // if this is a normal multiinstance pointer we must not initialize the reference
+                    if (_blobInit != null && stBlobInitBlocked != null)
+                        _blobInit.RemoveIgnoreType(stBlobInitBlocked);
                     return;
                 }
             }
@@ -1508,7 +1510,7 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGeneration.Obsolete
         private bool HandleTextStringAssignment(IBasicTypeNode btn, string stCurAccess)
         {
             // [2.0.0.0-gold-b] added check for btn != null
-            if (btn != null && _AssignLocation.InitMethod)
+            if (btn != null && _AssignLocation.InitMethod && m_UsedDynInstances != null)
             {
                 if (Utilities.NodeHasOldAttribute(btn, CommonAttributes.AllocateText, "AllocateText"))
                 {
