@@ -40,7 +40,7 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGeneration.Obsolete
                         sbDecls.Append(string.Format("{0} : {1}", varToDecl.VariableNames[0], varToDecl.Type));
                         if (varToDecl.InitialValues != null && !string.IsNullOrEmpty(varToDecl.InitialValues[0]))
                         {
-                            sbDecls.AppendLine(string.Format(" := {0}", varToDecl.InitialValues[0]));
+                            sbDecls.AppendLine(string.Format(" := {0};", varToDecl.InitialValues[0]));
                         }
                         else
                         {
