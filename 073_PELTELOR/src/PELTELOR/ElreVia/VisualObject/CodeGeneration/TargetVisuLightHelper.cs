@@ -581,7 +581,11 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGeneration
             GenerateElementSpecific(sb, sbErrors, ive, mo, ref iMaxNumOfPolygonPoints, ref iMaxNumOfPolylinePoints, ref iMaxNumOfPolyPoints);
 
             if (ivem != null && !String.IsNullOrEmpty(ivem.Value.ToString()))
+            {
                 sb.AppendLine("END_IF");
+                ResetStaticState();
+                s_LastFont = null;
+            }
         }
 
         /// <summary>
@@ -727,16 +731,15 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGeneration
                         sb.AppendLine("{ELSE}");
                         sb.AppendLine(String.Format("TVL.g_stHelp2 := {0};", ivemText.Value.ToString()));
                         sb.AppendLine("{END_IF}");
-                        sb.AppendLine(String.Format("TVL.Printf(cbpResult := ADR(TVL.g_stHelp), uiResultCapacity := 255, cbpFormat := ADR('{0}'), pValue := ADR(TVL.g_stHelp2), typeClass := __TYPEOF(TVL.g_stHelp2));", stText));
+                        sb.AppendLine(String.Format("TVL.Printf(cbpResult := ADR(TVL.g_stHelp), uiResultCapacity := 255, cbpFormat := ADR('{0}'), pValue := ADR(TVL.g_stHelp2), typeClass := __TYPEOF(TVL.g_stHelp2));", Utilities.MaskIecEscapeCharacters(stText)));
                     }
                     else
-                        sb.AppendLine(String.Format("TVL.Printf(cbpResult := ADR(TVL.g_stHelp), uiResultCapacity := 255, cbpFormat := ADR('{0}'), pValue := ADR({1}), typeClass := __TYPEOF({1}));", stText, ivemText.Value.ToString()));
+                        sb.AppendLine(String.Format("TVL.Printf(cbpResult := ADR(TVL.g_stHelp), uiResultCapacity := 255, cbpFormat := ADR('{0}'), pValue := ADR({1}), typeClass := __TYPEOF({1}));", Utilities.MaskIecEscapeCharacters(stText), ivemText.Value.ToString()));
                     sb.AppendLine(String.Format("TVL.DrawText(hDisplayContext := hDisplayContext, {0}, {1}, {2}, {3}, ADR(TVL.g_stHelp), udiDrawFlags := {4});",
                         stX, stY, stWidth, stHeight, stFormat));
                 }
                 else
                 {
-                    // Only the date/time format is passed through MaskIecEscapeCharacters.
                     if (stText.StartsWith("%t"))
                     {
                         String stMasked = Utilities.MaskIecEscapeCharacters(stText);
@@ -746,9 +749,9 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGeneration
                     }
                     else
                     {
-                        // No need to encode anything here 
+                        // The text is masked so it fits into the string literal
                         sb.AppendLine(String.Format("TVL.DrawText(hDisplayContext := hDisplayContext, {0}, {1}, {2}, {3}, ADR('{4}'), udiDrawFlags := {5});", 
-                            stX, stY, stWidth, stHeight, ive.Text, stFormat));
+                            stX, stY, stWidth, stHeight, Utilities.MaskIecEscapeCharacters(ive.Text), stFormat));
                     }
                 }
             }
@@ -1133,7 +1136,10 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGeneration
             // Closes the IF opened for the toggle variable. The check must stay the same as the
             // one above.
             if (MemberHasValue(ivemToggle))
+            {
                 sb.AppendLine("END_IF");
+                ResetStaticState();
+            }
         }
 
         /// <summary>
