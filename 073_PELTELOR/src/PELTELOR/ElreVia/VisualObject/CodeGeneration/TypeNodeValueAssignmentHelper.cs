@@ -58,8 +58,8 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGeneration
 				return lmHelp.Duplicate<LM.IExpression>( expr );		// duplicate because LM is not freezable --> otherwise it might be reused in another position
 			}
 			
-			if( btn.Value is IVariableWithConversion ) {
-				IVariableWithConversion varconv = btn.Value as IVariableWithConversion;
+			if( val is IVariableWithConversion ) {
+				IVariableWithConversion varconv = val as IVariableWithConversion;
 				if (btn.AcceptsExpression)
 					return lmHelp.Builder.ParseExpression(position.PositionPragma + varconv.Variable.ToString(), true);
 			}
