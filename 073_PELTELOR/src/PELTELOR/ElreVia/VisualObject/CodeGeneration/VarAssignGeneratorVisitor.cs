@@ -650,6 +650,10 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGeneration
 				// Otherwise continue with the children.
 				if (!node.IsPointerToAnimation)
 				{
+					if (_optBlobInit != null && optIgnoreType != null)
+					{
+						_optBlobInit.RemoveIgnoreType(optIgnoreType);
+					}
 					// Pop the temporary off the stack
 					if (!string.IsNullOrEmpty(node.Name))
 					{
@@ -727,7 +731,7 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGeneration
 				{
 					// Once a builder is set, nested structs feed into it until the struct that
 					// created it closes.
-					if ((!_optBlobInit.IsToIgnore(node.Type.Name)))
+					if (_blobInitBuilder == null && (!_optBlobInit.IsToIgnore(node.Type.Name)))
 					{
 						_blobInitBuilder = new VisuBlobInitCodeBuilder(node, _context.OptionalTypesMap, _context.LMHelp);
 					}
@@ -1080,7 +1084,7 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGeneration
 					else
 					{
 						return
-							literalValue.KindOf == KindOfLiteral.Real && literalValue.Float < 1e+15 ||
+							literalValue.KindOf == KindOfLiteral.Real && Math.Abs(literalValue.Float) < 1e-15 ||
 							literalValue.KindOf == KindOfLiteral.Int && literalValue.SignedLong == 0 ||
 							literalValue.KindOf == KindOfLiteral.UDInt && literalValue.UnsignedLong == 0;
 					}
@@ -1610,7 +1614,7 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGeneration
 				IStatement elseStmt = LMBuilder.CreateAssignmentStatement(pos, curAccess.DuplicatedExpression, initValLiteral);
 
 				IStatement elseAssignmentsAndWarning =
-					LMHelp.CreateMessageStatement(warning, Severity.Warning, pos.Position, true);
+					LMHelp.CreateMessageStatement(warning, Severity.Warning, (pos != null) ? pos.Position : 0, true);
 
 				IStatement readValueFromNamedObjectIf = 
 					LMBuilder.CreatePragmaIfStatement(pos, assignValue,

@@ -617,7 +617,7 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGeneration.Obsolete
                 
                 // Blob init applies only from GE_V32 on, and only to structs marked VisuBlobInit
                 // whose type is not on the ignore list set by an enclosing PreventBlobInitRec.
-                if (CompilerVersions.GE_V32
+                if (CompilerVersions.GE_V32 && _blobInitBuilder == null
                     && (Utilities.NodeHasOldAttribute(node, CommonAttributes.VisuBlobInit, "VisuBlobInit")
                         && this._blobInit.IsToIgnore(node.Type.Name) == false)
                 )
