@@ -44,6 +44,7 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGeneration
             :this(desc, gdGvl, new List<VisuRegistrationObject>(new VisuRegistrationObject[]{visuObject}), stMsgGuidPragma, bStartvisu, null, null, null, false, idents, lProfileCompatibilityId)
         {
             _bUseCommonRegistrationPou = false;
+            _fbdesc.FbName = FbName;
         }
 
         public VisuRegistrationCodeGeneration(GenericFbDescription desc, System.Guid gdGvl, List<VisuRegistrationObject> visusToRegister, string stMsgGuidPragma, bool bFirstStartvisu, string[] stsTypes, string[] stsInitCodes, string[] stsExitCodes, bool bBeforDownload, ILibraryIdentifiers idents, long lProfileCompatibilityId)
@@ -230,6 +231,8 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGeneration
             fbReinit.Declaration.AddVariable(Operator.Comma, "BOOL", "bInCopyCode");
 
             StatementList sl = new StatementList();
+
+            sl.AddStatement("{implicit on}");
 
             if(_stsInitCodes != null)
             {
