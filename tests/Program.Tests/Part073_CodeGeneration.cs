@@ -239,6 +239,20 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void ManagersStartupLanguageWithAQuoteIsOneStringInItsCode()
+        {
+            _p.Add(VisualObjectFactory, _p.Application, "Visu1");
+            Guid manager = _p.Child(_p.Application, "Visualization Manager");
+            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_p.Project.Handle, manager);
+            ((VisualManagerViewSettings)((VisualManagerObject)mo.Object).ViewSettings).Language = "Children's";
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+
+            string stModel = _p.Read<ILanguageModelProvider>(manager).GetLanguageModel();
+
+            Assert.Contains("GetStringValue := 'Children$'s';", stModel);
+        }
+
+        [Fact]
         public void ManagersCodeLogsUserGroupsOffAfterTheirTimeInTheirUnit()
         {
             _p.Add(VisualObjectFactory, _p.Application, "Visu1");

@@ -239,7 +239,8 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGeneration
                 // Unquoted values are padded with spaces in place of quotes. For example, "TRUE"
                 // becomes " TRUE ", while a quoted "abc" becomes "'abc'".
                 char c = _useQuotes ? '\'' : ' ';
-                return  string.Format("{0}{1}{0}", c, _stValue);
+                string stValue = _useQuotes ? _stValue.Replace("$", "$$").Replace("'", "$'") : _stValue;
+                return  string.Format("{0}{1}{0}", c, stValue);
             }
         }
     }
