@@ -16,7 +16,7 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGeneration
 
         public VisualElemMemberIDToTypeNodeHelper(ITypeNodeTree tntree)
         {
-            // The table is static, so building a new helper drops the entries of any earlier tree.
+            // Each helper owns its table, so it holds only the entries of this tree.
             _htTypeNodeTable.Clear();
             tntree.Accept(this);
         }
@@ -74,6 +74,6 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGeneration
             return (ITypeNode)_htTypeNodeTable[ulId];
         }
 
-        private static Hashtable _htTypeNodeTable = new Hashtable();
+        private Hashtable _htTypeNodeTable = new Hashtable();
     }
 }
