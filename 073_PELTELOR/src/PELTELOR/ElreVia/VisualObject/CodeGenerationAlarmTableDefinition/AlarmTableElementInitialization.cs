@@ -56,7 +56,7 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGenerationAlarmTableDefinition
         /// <summary>
         /// The list of alarm fonts used for retrieving alarms.
         /// </summary>
-        private AlarmFontDescription[] _usedFonts;
+        private AlarmFontDescription[] _usedFonts = new AlarmFontDescription[] { new AlarmFontDescription("Arial", 12, 0) };
 
         #region IComplexElementInitializationProvider members
 
@@ -124,7 +124,7 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGenerationAlarmTableDefinition
                         stCheckAlarmGroupsReturn = string.Format(Strings.AlarmGroupNotFound_Error, stAlarmGroupToCheck);
                         sbCheckForAlarmGroups.AppendLine(string.Format("\r\n{{IF NOT defined(variable:{0}.g_inst.gen_Inst_{1}_AlarmGroup)}}\r\n\t{{error '{2}' show_compile}}\r\n{{END_IF}}", stGeneratedAlarmGVL, stAlarmGroupToCheck, stCheckAlarmGroupsReturn));
                     }
-                    sbCheckForAlarmGroups.AppendLine("{implicit of}");
+                    sbCheckForAlarmGroups.AppendLine("{implicit off}");
                     _stAlarmGroupsCheckPragma = sbCheckForAlarmGroups.ToString();
                 }
 
@@ -183,7 +183,7 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGenerationAlarmTableDefinition
                             stCheckAlarmGroupsReturn = string.Format(Strings.AlarmClassNotFound_Error, stAlarmClassesToCheck);
                             sbCheckForAlarmClasses.AppendLine(string.Format("\r\n{{IF NOT defined(variable:{0}.g_inst.gen_Inst_{1}_AlarmClass)}}\r\n\t{{error '{2}' show_compile}}\r\n{{END_IF}}", stGeneratedAlarmGVL, stAlarmClassesToCheck, stCheckAlarmGroupsReturn));
                         }
-                        sbCheckForAlarmClasses.AppendLine("{implicit of}");
+                        sbCheckForAlarmClasses.AppendLine("{implicit off}");
                         _stAlarmClassesCheckPragma = sbCheckForAlarmClasses.ToString();
                     }
                 }
@@ -220,8 +220,8 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGenerationAlarmTableDefinition
 
             // For example, two groups with 3 and 2 alarms give iCountAlarms 5 and bound 4, so the
             // array is [0..4].
-            _iArrayUpperBoundIndexActive = iCountAlarms - 1;
-            _iArrayUpperBoundIndexAlarmGroupInformation = iCountAlarmGroups - 1;
+            _iArrayUpperBoundIndexActive = Math.Max(0, iCountAlarms - 1);
+            _iArrayUpperBoundIndexAlarmGroupInformation = Math.Max(0, iCountAlarmGroups - 1);
             // The storage bound is the row count itself, not the count minus one, so the storage
             // arrays hold one entry more than the visible rows. For example, 20 rows gives
             // [0..20], which is 21 elements. The three bounds set here are read later by
@@ -626,7 +626,7 @@ pAlarmTabularElement := pVisElement;
                     // The three name substrings from the toolkit are passed on with the upper
                     // bound and the application moniker.
                     sbRegisterStatements.AppendLine(string.Format("VisuFctRegisterAlarmVariables(generatedCodeCallback, ADR(gen_sarrName), ADR(gen_iarrCountAlarms), ADR(gen_iarrCountEvents), {0}, '{1}', '{2}', '{3}', '{4}', pElementCallParam^.bUnregister);",
-                        _iArrayUpperBoundIndexAlarmGroupInformation,
+                        _alarmGroups.Length - 1,
                         this.AlarmConfigurationContainingApplication,
                         stGeneratedArrayNameSubstringAlarm, stGeneratedArrayNameSubstringEvent, stGeneratedArrayNameSubstringEventHistory));
                     sbRegisterStatements.AppendLine("{END_IF}");
