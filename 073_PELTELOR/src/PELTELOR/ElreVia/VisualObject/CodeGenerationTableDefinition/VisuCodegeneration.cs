@@ -58,7 +58,7 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGenerationTableDefinition
                     sGeneratedInstanceName = GetGeneratedInstanceName(i);
                     builder.Append(sGeneratedInstanceName).Append(" : STRING(");    
                     builder.Append(sValue.Length).Append(") := '");                                        
-                    builder.Append(sValue).Append("';");
+                    builder.Append(Utilities.MaskIecEscapeCharacters(sValue)).Append("';");
                     arrDeclarations[i] = builder.ToString();                
                 }
             }
