@@ -343,6 +343,7 @@ namespace PELTELOR.ElreVia.VisualObject.HMI
 				// Check-only pass with no destination. The last argument is true when the
 				// visualization belongs to a different project than the HMI object.
 				visuProcessor.ProcessVisualization((IVisualObject)moVisu.Object, null, (mosVisu.ProjectHandle != ProjectHandle));
+				_progress.TaskProgress(iIndex++);
 			}
 		}
 
