@@ -404,14 +404,20 @@ namespace PELTELOR.ElreVia.VisualObject.HMI
 					onlApp.Login(true);
 				}
 				Debug.Assert(onlApp.IsLoggedIn, "onlApp.IsLoggedIn");
-				onlApp.Download(false);
-				if (hmiObject.BuildType.BuildType == HMIBuildType.DownloadAndStart)
+				try
 				{
-					msgHelper.AddMessage(hmiObject, HMIMessages.AutomaticallyStartingHMI, Severity.Text);
-					onlApp.Start();
+					onlApp.Download(false);
+					if (hmiObject.BuildType.BuildType == HMIBuildType.DownloadAndStart)
+					{
+						msgHelper.AddMessage(hmiObject, HMIMessages.AutomaticallyStartingHMI, Severity.Text);
+						onlApp.Start();
+					}
 				}
-				if (!bWasLoggedIn)
-					onlApp.Logout();
+				finally
+				{
+					if (!bWasLoggedIn)
+						onlApp.Logout();
+				}
 			}
 			catch (System.Exception ex)
 			{
