@@ -133,8 +133,8 @@ namespace PELTELOR.ElreVia.VisualObject.HMI
                 VisualManagerObject vmo = (VisualManagerObject)SystemInstances.ObjectMgr.GetObjectToRead(mosVisuMan.ProjectHandle, mosVisuMan.ObjectGuid).Object;
 
                 IMetaObjectStub mosTargetVisu = Utilities.FindFirstChildObjectStub<ITargetVisualizationObject>(
-                    this._mosApplication.ProjectHandle,
-                    this._mosApplication.ObjectGuid);
+                    mosVisuMan.ProjectHandle,
+                    mosVisuMan.ObjectGuid);
                 if (mosTargetVisu != null)
                 {
                     IVisualObjectIdentification logindIdent = this.GetLoginDlgIdent();
