@@ -167,7 +167,7 @@ namespace PELTELOR.ElreVia.VisualObject.HMI
                 // truncates. For range 20..60 with 10 sub-steps, step 5 gives 20 + 5*40/10 = 40,
                 // and step 12 is capped to 10, giving 60.
                 int iCapped = Math.Min(iCurrentSubStep, _iCurrentTaskNrItems);
-                int iPergentage = _curTaskRange.Key + iCapped * (_curTaskRange.Value - _curTaskRange.Key) / _iCurrentTaskNrItems;
+                int iPergentage = _iCurrentTaskNrItems == 0 ? _curTaskRange.Value : _curTaskRange.Key + iCapped * (_curTaskRange.Value - _curTaskRange.Key) / _iCurrentTaskNrItems;
                 ((IProgressCallback2)_callback).TaskProgressAbsolute("", iPergentage);
             }
             else
