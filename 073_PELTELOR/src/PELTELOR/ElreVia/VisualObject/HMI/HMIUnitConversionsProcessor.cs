@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using PELTELOR.ElreVia.Core;
 using System.Diagnostics;
+using System.Text.RegularExpressions;
 using PELTELOR.ElreVia.Core.Messages;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.UnitConversionObject;
@@ -215,7 +216,8 @@ namespace PELTELOR.ElreVia.VisualObject.HMI
                     foreach (string var in exprs)
                     {
                         // With several distinct accesses, each name is replaced inside the setting
-                        // text. string.Replace changes every occurrence of that text.
+                        // text. Every whole occurrence of that name is changed; parts of other
+                        // identifiers or of dotted names are left alone.
                         if (iArrayLength > 1)
                         {
                             // rValue is never qualified.
@@ -226,7 +228,7 @@ namespace PELTELOR.ElreVia.VisualObject.HMI
                                 if (idx > -1)
                                 {
                                     string chkExpr = CheckAndReplace(var);
-                                    repl = repl.Replace(var, chkExpr);
+                                    repl = Regex.Replace(repl, @"(?<![\w.])" + Regex.Escape(var) + @"(?![\w.])", m => chkExpr);
                                 }
                                 newrepl[i] = repl; 
                             }
