@@ -210,7 +210,7 @@ namespace PELTELOR.ElreVia.VisualObject
                         // The package is named after the project and placed on the desktop. For
                         // example, a project file Line1.project gives Line1.hmipackage.
                         string stPackageName = System.IO.Path.GetFileNameWithoutExtension(SystemInstances.Engine.Projects.GetProjectByHandle(nProjectHandle).Path);
-                        stPackageName = System.IO.Path.ChangeExtension(stPackageName, "hmipackage");
+                        stPackageName = stPackageName + ".hmipackage";
                         obj.BuildType.HMIPackagePath =
                             System.IO.Path.Combine(
                                 Environment.GetFolderPath(Environment.SpecialFolder.Desktop),
