@@ -119,14 +119,14 @@ namespace PELTELOR.ElreVia.VisualObject.Hotkeys
 					int i = -1;
 					// -1 is always accepted besides the listed groups. Example: groups {2, 5} give
 					// _dwUserGroup = -1 OR = 2 OR = 5.
-					IExpression exprUserGroup0 = LMBuilder.CreateOperatorExpression(null, Operator.Equal, localUserGroupExpr, LMBuilder.CreateLiteralExpression(null, i));
+					IExpression exprUserGroup0 = LMBuilder.CreateOperatorExpression(null, Operator.Equal, DUP(localUserGroupExpr), LMBuilder.CreateLiteralExpression(null, i));
 					var lstIfExpr = new List<IExpression>();
 					
 					lstIfExpr.Add(exprUserGroup0);
 					foreach (int gr in inputsGroup.OperableGroupIds)
 					{
 						i = gr;
-						IExpression exprN = LMBuilder.CreateOperatorExpression(null, Operator.Equal, localUserGroupExpr, LMBuilder.CreateLiteralExpression(null, i));
+						IExpression exprN = LMBuilder.CreateOperatorExpression(null, Operator.Equal, DUP(localUserGroupExpr), LMBuilder.CreateLiteralExpression(null, i));
 						lstIfExpr.Add(exprN);
 					}
 					IExpression expr = LMBuilder.CreateOperatorExpression(null, Operator.OpLogicalOr, lstIfExpr);
