@@ -48,7 +48,7 @@ namespace PELTELOR.ElreVia.VisualObject.Instantiation
                 if (value == null)
                     throw new ArgumentNullException("VisualizationIdentification");
 
-                if (_id.LibraryDisplayName != string.Empty && _id.ObjectGuid != Guid.Empty &&
+                if (value.ObjectGuid != Guid.Empty &&
                     ObjectUtils.FindVisualObject(value.LibraryDisplayName, value.ObjectGuid) == null)
                     throw new VisualObjectNotExistingException(value);
 
@@ -228,8 +228,8 @@ namespace PELTELOR.ElreVia.VisualObject.Instantiation
             {
                 // StringWriter still returns its text after Close, which the ToString below relies
                 // on.
-                if (sw != null) sw.Close();
                 if (writer != null) writer.Close();
+                if (sw != null) sw.Close();
             }
 
             return sw.ToString();
