@@ -184,7 +184,7 @@ namespace PELTELOR.ElreVia.VisualObject
         {
             get 
             { 
-                return ((TypeGuidAttribute)typeof(VisualProperty).GetCustomAttributes(
+                return ((TypeGuidAttribute)typeof(VisualManagerViewSettings).GetCustomAttributes(
                     typeof(TypeGuidAttribute), false)[0]).Guid; 
             }
         }
