@@ -113,7 +113,7 @@ namespace PELTELOR.ElreVia.VisualObject
                         IMetaObjectStub moRoot = om.GetMetaObjectStub(iOurProj, gdObjectRoot);
 
                         // is it a visualization container, not nested or not nested in root
-                        if (typeof (IVisualObject).IsAssignableFrom(moRoot.ObjectType) && moRoot.ParentObjectGuid != Guid.Empty
+                        if (metaResult == null && typeof (IVisualObject).IsAssignableFrom(moRoot.ObjectType) && moRoot.ParentObjectGuid != Guid.Empty
                             && moRoot.Name.Equals(stPath))
                         {
                             metaResult = moRoot;
