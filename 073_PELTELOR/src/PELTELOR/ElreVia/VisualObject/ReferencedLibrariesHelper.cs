@@ -128,7 +128,7 @@ namespace PELTELOR.ElreVia.VisualObject
 		{
 			private readonly IDeviceIdentification _deviceId = null;
 			private readonly ReferencedLibrariesHelper _parent;
-			private Dictionary<string, IPreCompileContext> _dictAllPreComs = new Dictionary<string, IPreCompileContext>();
+			private Dictionary<string, IPreCompileContext> _dictAllPreComs = new Dictionary<string, IPreCompileContext>(StringComparer.OrdinalIgnoreCase);
 			private ILanguageModelManager _lmm;
             private List<IProject> _allLibraries = new List<IProject>();
 			
