@@ -52,6 +52,19 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void ACopyOfAnHmiVisualizationKeepsTheTypeOfItsDevice()
+        {
+            // Copy and Paste, and the object manager's modifiable copies, duplicate the object by its Clone.
+            HMIVisualizationObject hmi = new HMIVisualizationObject();
+            hmi.HMIDeviceIdentification = ((PELTELOR.ElreVia.DeviceObject.IDeviceRepository)SystemInstances.Get(typeof(PELTELOR.ElreVia.DeviceObject.IDeviceRepository).FullName)).CreateDeviceIdentification(4096, "1000 0001", "3.5.4.0");
+
+            HMIVisualizationObject copy = (HMIVisualizationObject)hmi.Clone();
+
+            Assert.Equal(4096, copy.HMIDeviceIdentification.Type);
+            Assert.Equal("1000 0001", copy.HMIDeviceIdentification.Id);
+        }
+
+        [Fact]
         public void AVisualizationProjectOpenedClosedAndOpenedAgainLoadsItsLibraries()
         {
             // The library projects of the visualization (VisuSampleElems and its VisuElemBase, of the sample elements'

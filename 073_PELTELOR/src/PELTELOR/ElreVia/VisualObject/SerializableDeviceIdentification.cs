@@ -15,7 +15,7 @@ namespace PELTELOR.ElreVia.VisualObject
     {
         [DefaultSerializationAttribute("Type"),
 		 StorageVersion("3.4.3.0"),
-		 DefaultDuplication(DuplicationMethod.Skip)]
+		 DefaultDuplication(DuplicationMethod.Cloned)]
         private int _type;
 
         [DefaultSerializationAttribute("Id"),
