@@ -142,7 +142,7 @@ namespace PELTELOR.ElreVia.VisualObject
 		{
 			// This uses the same three fields as Equals. TimeStamp is left out so that updating it
 			// keeps dictionary keys findable.
-			return _objectGuid.GetHashCode() ^ this._stProjectId.GetHashCode() ^ this._stName.GetHashCode();
+			return _objectGuid.GetHashCode() ^ (this._stProjectId == null ? 0 : this._stProjectId.GetHashCode()) ^ (this._stName == null ? 0 : this._stName.GetHashCode());
 		}
 		#endregion
 	}

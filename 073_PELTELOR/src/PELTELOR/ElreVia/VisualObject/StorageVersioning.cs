@@ -53,7 +53,7 @@ namespace PELTELOR.ElreVia.VisualObject
 		{
 			// Combines the base hash with the item name, so instances that are equal under Equals
 			// also hash equally.
-			return base.GetHashCode() ^ _stItem.GetHashCode();
+			return base.GetHashCode() ^ (_stItem == null ? 0 : _stItem.GetHashCode());
 		}
 	}
 	
