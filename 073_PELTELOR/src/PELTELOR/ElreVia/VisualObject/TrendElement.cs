@@ -21,10 +21,11 @@ namespace PELTELOR.ElreVia.VisualObject
 
         internal static void ExecuteCommand(SQLiteConnection con, string stCommand)
         {
-            var command = con.CreateCommand();
-            command.CommandText = stCommand;
-            command.ExecuteNonQuery();
-            command.Dispose();
+            using (var command = con.CreateCommand())
+            {
+                command.CommandText = stCommand;
+                command.ExecuteNonQuery();
+            }
         }
 
         internal static SQLiteConnection OpenConnection(string stFileName)
