@@ -107,6 +107,8 @@ namespace PELTELOR.ElreVia.VisualObject
 
             // find related task
             List<IObject> typeList = TrendRecordingObjectFactory.ObjectManagerUtilities.GetAllObjects(_metaObject.ProjectHandle, typeof(ITaskConfigObject), owningApplicationStub.ObjectGuid);
+            _bPouFound = false;
+            _uiCycleTimeMillis = 0;
             // no task config => no trend recording possible at all
             if (1 == typeList.Count)
             {
