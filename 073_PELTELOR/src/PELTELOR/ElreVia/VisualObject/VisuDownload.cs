@@ -227,7 +227,9 @@ namespace PELTELOR.ElreVia.VisualObject
                 // Download all the files
                 foreach (string file in downloadFiles)
                 {
-                    File.Copy(file.ToLowerInvariant(), Path.Combine(stPath, Path.GetFileName(file)).ToLowerInvariant(), true);
+                    string localPath, targetPath;
+                    SplitFilePath(file, out localPath, out targetPath);
+                    File.Copy(localPath.ToLowerInvariant(), Path.Combine(stPath, Path.GetFileName(targetPath)).ToLowerInvariant(), true);
                 }
 
                 foreach (MemoryDataFile file in memFiles)
@@ -1056,7 +1058,8 @@ namespace PELTELOR.ElreVia.VisualObject
                             if (prgResolution > 1)
                             {
                                 delta = delta / (int)prgResolution;
-                                while (delta > 1)
+                                prevFrite += (long)delta * (int)prgResolution;
+                                while (delta > 0)
                                 {
                                     cb.TaskProgress("Download", 1);
                                     delta--;
@@ -1065,9 +1068,9 @@ namespace PELTELOR.ElreVia.VisualObject
                             else
                             {
                                 cb.TaskProgress("Download", delta);
+                                prevFrite = currentWrite;
                             }
                             
-                            prevFrite = currentWrite;
                             if (fileSize >= MAXIMUM_PROGRESSBAR_VALUE)
                             {
                                 prgResolution = fileSize / MAXIMUM_PROGRESSBAR_VALUE;
