@@ -327,6 +327,8 @@ namespace PELTELOR.ElreVia.VisualObject
 
         private void OnLoaderStart(object sender, EventArgs e)
         {
+            if (_ticking)
+                return;
             _ticking = true;
             Application.Idle += OnIdle;
         }
