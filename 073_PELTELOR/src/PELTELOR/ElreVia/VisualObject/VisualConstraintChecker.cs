@@ -182,11 +182,11 @@ namespace PELTELOR.ElreVia.VisualObject
 		/// </summary>
 		public static IAvailableTargetConstraintsProvider5 FindTargetConstraintProvider(IAvailableTargetProvider[] targetProviders)
 		{
-			// Returns the first provider that implements IAvailableTargetConstraintsProvider2, or
+			// Returns the first provider that implements IAvailableTargetConstraintsProvider5, or
 			// null when there is none. targetProviders must not be null.
 			foreach (IAvailableTargetProvider targetProvider in targetProviders)
 			{
-				if (targetProvider is IAvailableTargetConstraintsProvider2)
+				if (targetProvider is IAvailableTargetConstraintsProvider5)
 				{
 					return (IAvailableTargetConstraintsProvider5)targetProvider;
 				}
