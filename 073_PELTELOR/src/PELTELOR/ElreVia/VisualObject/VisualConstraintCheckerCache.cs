@@ -267,9 +267,9 @@ namespace PELTELOR.ElreVia.VisualObject
 			if (formatIsSupported == false)
 			{
 				// This takes the last four characters of FileID. For example, "logo.jpeg" gives
-				// "jpeg" and "logo.png" gives ".png". A FileID shorter than four characters makes
-				// Substring throw.
-				string format = item.FileID.Substring(item.FileID.Length - 4);
+				// "jpeg" and "logo.png" gives ".png". A FileID shorter than four characters is
+				// taken whole.
+				string format = item.FileID.Substring(Math.Max(0, item.FileID.Length - 4));
 				string error = string.Format(Strings.UnsupportedImageFormat_Error, format);
 				int imageIndex = 0;
 				imagePool.ContainsFileID(item.FileID, ref imageIndex);
