@@ -34,11 +34,10 @@ namespace PELTELOR.ElreVia.VisualObject
                     vmoTarget._ViewSettings.InternalVisualization = vmoSource._ViewSettings.InternalVisualizationWithoutTargetCheck;
                     vmoTarget._ViewSettings.UseCurrentVisuGlobally = vmoSource._ViewSettings.UseCurrentVisuGlobally;
                 }
-                catch { }
                 finally
                 {
                     // Runs even when copying throws, so the object checked out for modification is
-                    // handed back. The failure itself is swallowed.
+                    // handed back. The failure itself is passed on to the caller.
                     if (mo != null && mo.IsToModify)
                         SystemInstances.ObjectMgr.SetObject(mo, true, null);
                 }
