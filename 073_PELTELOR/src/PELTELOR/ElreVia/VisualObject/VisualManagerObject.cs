@@ -948,9 +948,9 @@ namespace PELTELOR.ElreVia.VisualObject
 				// Alle Texte, die für die Codegenerierung gebraucht werden, kommen als TEXT in das LanguageModel.
 
 				ILanguageModelBuilder3 lmb3 = lmbuilder as ILanguageModelBuilder3;
-				// The structured path is taken from V35_1, or when the builder lacks
-				// ILanguageModelBuilder3. Only the remaining case returns null.
-				if (CompilerVersions.GE_V35_1 || lmb3 == null)
+				// The structured path is taken from V35_1 when the builder implements
+				// ILanguageModelBuilder3. Otherwise null is returned.
+				if (CompilerVersions.GE_V35_1 && lmb3 != null)
 
 					// for v35 use structured text by default, for this we need structured text support in the language model (ILanguageModelBuilder3)
 				{
@@ -1542,7 +1542,7 @@ namespace PELTELOR.ElreVia.VisualObject
                         // object belongs to.
                         int nCurrentProjectHandle = PELTELOR.ElreVia.Core.SystemInstances.Engine.Projects.PrimaryProject.Handle;
                         IMetaObjectStub device = Utilities.FindDeviceObject(pathStr[0], nCurrentProjectHandle);
-                        if (device != null)
+                        if (device != null && pathStr.Length > 1)
                         {
                             IMetaObjectStub app = Utilities.FindApplicationObject(device, pathStr[1]);
                             if (app != null)
@@ -2312,8 +2312,8 @@ namespace PELTELOR.ElreVia.VisualObject
 				_stWarningDialogs = new string[3];
 				if (!foundInput)
 				{
-					// The flag is static and is consumed and reset by WriteAfterInitPou from
-					// V35_4, which then emits one warning per missing dialog.
+					// The per-instance dialog names are consumed and reset by WriteAfterInitPou
+					// from V35_4, which then emits one warning per missing dialog.
 					_bAddWarningDefaultDialogs = true;
 					_stWarningDialogs[0] = stInputWithLimitsDialog;
 				}
@@ -2796,9 +2796,9 @@ namespace PELTELOR.ElreVia.VisualObject
 					"\r\n{{IF NOT defined(variable:{0})}}\r\n\t{{error '{1}' show_compile}}\r\n{{END_IF}}", idents.VersionIdentifiers.VisuElemBase_3_5_4_0, Strings.VisuProfileTooOldOrCompilerTooNew));
             }
 
-			if (_bAddWarningDefaultDialogs && CompilerVersions.GE_V35_4)
+			if (this._stWarningDialogs != null && CompilerVersions.GE_V35_4)
 			{
-				// The flag is reset first, so the warnings appear in one build only.
+				// The flag and the dialog names are reset, so the warnings appear in one build only.
 				_bAddWarningDefaultDialogs = false;
 
 				if (this._stWarningDialogs != null)
@@ -2812,6 +2812,7 @@ namespace PELTELOR.ElreVia.VisualObject
 								"{{warning '{0}' show_compile}}", stWarningMessage));
 						}
 					}
+					this._stWarningDialogs = null;
 				}
 			}
 
