@@ -1066,12 +1066,12 @@ namespace PELTELOR.ElreVia.VisualObject
 			long iPos;
 			short iColPos;
 
-			// Unlike GetContentString, the position flags below are decoded from the full packed
-			// value, column included.
+			// As in GetContentString, the position flags below are decoded from the packed value
+			// without its column part.
 			PositionHelper.SplitPosition(nPosition, out iPos, out iColPos);
 
 			VisualSourcePosition pos = new VisualSourcePosition();
-			pos.Position = nPosition;
+			pos.Position = iPos;
 
 			// Hotkey Replacement
 			if (pos.HotkeyPosition)
