@@ -1161,7 +1161,7 @@ namespace PELTELOR.ElreVia.VisualObject
 				}
 			}
 
-			foreach (IVisualElem visuElem in newVo.VisualElemList)
+			foreach (IVisualElem visuElem in vo.VisualElemList)
 			{
 				// The owner guid is cleared on every element. It is assigned again by
 				// AssignOwningObjectGuidsAndMaybeUpdateTextIds once the object exists.
@@ -1727,6 +1727,7 @@ namespace PELTELOR.ElreVia.VisualObject
 				if (mo != null)
 				{
 					SystemInstances.ObjectMgr.SetObject(mo, true, null);
+					mo = null;
 				}
 
 				if (SystemInstances.Engine.Projects.PrimaryProject != null)
