@@ -248,6 +248,8 @@ namespace PELTELOR.ElreVia.VisualObject
                     else if (visualProperties.VisuSizeMode == VisualVisuSizeMode.Auto)
                     {
                         _rbAutoVisuSize.Checked = true;
+
+                        _cbIncludeBackgroundImage.Checked = false;
                     }
                     else
                     {
@@ -259,6 +261,10 @@ namespace PELTELOR.ElreVia.VisualObject
                     if (!this._rbAutoVisuSize.Checked)
                     {
                         this._cbIncludeBackgroundImage.Enabled = false;
+                    }
+                    else
+                    {
+                        this._cbIncludeBackgroundImage.Enabled = true;
                     }
 
                     // Any usage type other than Visu or Dialog shows as numeric keypad. This
@@ -283,6 +289,8 @@ namespace PELTELOR.ElreVia.VisualObject
                     sHeight = VisualProperty.DefaultHeight.ToString();
 
                     _rbAutoVisuSize.Checked = true;
+                    _cbIncludeBackgroundImage.Checked = false;
+                    _cbIncludeBackgroundImage.Enabled = true;
                     _rbTypeVisu.Checked = true;
                     _cbInternalUsage.Checked = false;
                 }
