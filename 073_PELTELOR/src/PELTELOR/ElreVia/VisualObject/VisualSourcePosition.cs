@@ -422,7 +422,7 @@ namespace PELTELOR.ElreVia.VisualObject
 		   get
 		    {
 				if (VisuInputdefinition)
-					return (int) (_lSourcePosition & Constants.InputPosition.LineMask) >> 16;
+					return (int) ((_lSourcePosition & Constants.InputPosition.LineMask) >> 16);
 				else
 				    return -1;
 		    }
@@ -432,7 +432,7 @@ namespace PELTELOR.ElreVia.VisualObject
 				// bits overwrite the element number.
 				VisuInputdefinition = true;
 				_lSourcePosition &= ~ Constants.InputPosition.LineMask;
-				_lSourcePosition |= (value << 16) & Constants.InputPosition.LineMask; 
+				_lSourcePosition |= ((long)value << 16) & Constants.InputPosition.LineMask; 
            	}
 		}
 		public bool ConfiguredInput
