@@ -500,7 +500,7 @@ namespace PELTELOR.ElreVia.VisualObject.VisualizationChecking
                         {
                             // The error position is derived from the parent element's Id.
                             _checker.ElementNotInstalledError(subElem.ElementName, visuElem8.Id);
-                            break;
+                            continue;
                         }
 
                         _visuNodeProcessor.Reset();
@@ -1725,7 +1725,7 @@ namespace PELTELOR.ElreVia.VisualObject.VisualizationChecking
         {
             /// <summary>
             /// Gathers the frame parameter assignments reported while the collector runs. Reset
-            /// clears only this list.
+            /// clears this list and the messages.
             /// </summary>
             private List<FrameParameterAssignmentInfo> _lstAssignments = new List<FrameParameterAssignmentInfo>();
             private List<IMessage> _lstMessages = new List<IMessage>();
@@ -1733,6 +1733,7 @@ namespace PELTELOR.ElreVia.VisualObject.VisualizationChecking
             public void Reset()
             {
                 _lstAssignments.Clear();
+                _lstMessages.Clear();
             }
 
             public ICollection<FrameParameterAssignmentInfo> FrameParamAssigns
