@@ -311,7 +311,7 @@ namespace PELTELOR.ElreVia.VisualObject
                 lst.Add( kvp );
             }
 
-            lst.Sort( (kvpLeft, kvpRight) => (int)kvpLeft.Key - (int)kvpRight.Key );
+            lst.Sort( (kvpLeft, kvpRight) => kvpLeft.Key.CompareTo( kvpRight.Key ) );
 
 
             //calculate id checksums within clients behaviours
