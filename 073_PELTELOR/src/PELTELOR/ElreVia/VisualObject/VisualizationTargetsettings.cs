@@ -787,7 +787,10 @@ namespace PELTELOR.ElreVia.VisualObject
                 // Adds the long spelling next to each short one, so "*.png|*.jpg" becomes
                 // "*.png|*.jpg|*.jpeg".
                 formats = formats.Replace("*.jpg", "*.jpg|*.jpeg");
-                formats = formats.Replace("*.tif", "*.tif|*.tiff");
+                if (!formats.Contains("*.tiff"))
+                {
+                    formats = formats.Replace("*.tif", "*.tif|*.tiff");
+                }
 
                 return formats;
             }
