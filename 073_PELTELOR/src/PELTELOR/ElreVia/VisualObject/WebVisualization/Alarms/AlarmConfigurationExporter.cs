@@ -242,7 +242,18 @@ namespace PELTELOR.ElreVia.VisualObject.WebVisualization.Alarms
                     xmlwriter.WriteStartElement("IAlarmGroupObject");
                     xmlwriter.WriteElementString("Name", ((IObject)alarmgroup).MetaObject.Name);
                     xmlwriter.WriteElementString("InternalID", XmlConvert.ToString(((IAlarmGroupObject3)alarmgroup).InternalID));
-                    xmlwriter.WriteElementString("Textlist", ((IObject)alarmgroup.TextList).MetaObject.Name);
+                    try
+                    {
+                        ITextListObject textList = alarmgroup.TextList;
+                        if (textList != null)
+                        {
+                            xmlwriter.WriteElementString("Textlist", ((IObject)textList).MetaObject.Name);
+                        }
+                    }
+                    catch (TextListNotFoundException)
+                    {
+                        // GetTextLists reports the missing text list in the same download.
+                    }
 
                     // Each group also records the name of the array generated for it, as returned
                     // by the toolkit.
