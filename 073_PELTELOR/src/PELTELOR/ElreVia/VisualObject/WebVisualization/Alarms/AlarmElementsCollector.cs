@@ -57,6 +57,7 @@ namespace PELTELOR.ElreVia.VisualObject.WebVisualization.Alarms
                 _htVariables.Add(visualElem, variables);
             }
 
+            errors.Clear();
             ICollection<string> expressions = WebVisuXmlGeneratorHelper.GetAdditionalExpressions(visualElem, _gdApplication, _iProjectHandle, errors);
             foreach (string error in errors)
             {
