@@ -87,7 +87,10 @@ namespace PELTELOR.ElreVia.VisualObject.WebVisualization
             // Ordinary parameters are looked up first, then placeholders.
             if (false == _index.TryGetValue(stParameter, out i))
             {
-                _indexAdditionalElementPlaceholders.TryGetValue(stParameter, out i);
+                if (false == _indexAdditionalElementPlaceholders.TryGetValue(stParameter, out i))
+                {
+                    i = -1;
+                }
             }
             return i;
         }
