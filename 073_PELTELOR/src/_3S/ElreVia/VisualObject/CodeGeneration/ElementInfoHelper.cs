@@ -49,7 +49,7 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGeneration
                 {
                     IVisualElemList visElemList = _codeGen._context.VisualElemList;
                     int nrVisuElements = visElemList.Count;
-                    for (int i = 0; i < (nrVisuElements - 1); i++)
+                    for (int i = 0; i < nrVisuElements; i++)
                     {
                         // The instance name must match exactly, including case. The first match
                         // wins, and its index is written to dwParam1.
@@ -93,20 +93,19 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGeneration
 
                     /* "ChangeRange>Min" option> */
                     IExpression flags_errorRangeMin_AndNot = LMBuilder.CreateOperatorExpression(null, Operator.BitAnd, LMHelp.CreateVarExpr("flags"),
-                        LMBuilder.CreateCompoAccessExpression(null, inputFlagsExpr, LMHelp.CreateVarExpr("ErrorMax")));
+                        LMBuilder.CreateOperatorExpression(null, Operator.Not, LMBuilder.CreateCompoAccessExpression(null, inputFlagsExpr, LMHelp.CreateVarExpr("ErrorMax"))));
                     IStatement flagsAssignment_conv_errorMAX_AndNOT = LMBuilder.CreateAssignmentStatement(null, LMHelp.CreateVarExpr("flags"),
                         LMHelp.Builder.CreateConversionExpression(null, TypeClass.T_UDINT, TypeClass.T_DWORD, flags_errorRangeMin_AndNot));
                     /* </"ChangeRange>Min" option */
 
                     /* "ChangeRange>Max" option> */
                     IExpression flags_errorRangeMax_AndNot = LMBuilder.CreateOperatorExpression(null, Operator.BitAnd, LMHelp.CreateVarExpr("flags"),
-                        LMBuilder.CreateCompoAccessExpression(null, inputFlagsExpr, LMHelp.CreateVarExpr("ErrorMin")));
+                        LMBuilder.CreateOperatorExpression(null, Operator.Not, LMBuilder.CreateCompoAccessExpression(null, inputFlagsExpr, LMHelp.CreateVarExpr("ErrorMin"))));
                     IStatement flagsAssignment_conv_errorMIN_AndNOT = LMBuilder.CreateAssignmentStatement(null, LMHelp.CreateVarExpr("flags"),
                         LMHelp.Builder.CreateConversionExpression(null, TypeClass.T_UDINT, TypeClass.T_DWORD, flags_errorRangeMax_AndNot));
                     ISequenceStatement2 sequence_flags_errorMAX_AndNot = LMHelp.CreateSequenceStatement();
-                    // For -1, flags is masked with ErrorMin first and then with ErrorMax. The
-                    // result is flags AND ErrorMin AND ErrorMax, so if the two masks share no
-                    // bits, flags becomes zero.
+                    // For -1, the ErrorMin bits are cleared from flags first and then the ErrorMax
+                    // bits. All other bits of flags are kept.
                     sequence_flags_errorMAX_AndNot.AddStatement(flagsAssignment_conv_errorMIN_AndNOT);
                     sequence_flags_errorMAX_AndNot.AddStatement(flagsAssignment_conv_errorMAX_AndNOT);
                     /* </"ChangeRange>Max" option */
