@@ -272,6 +272,7 @@ namespace PELTELOR.ElreVia.VisualObject {
 				// catch below, which deletes the file.
 				ReadCacheIndex();
 			} catch {
+				_path2image.Clear();
 				if (_cacheFile != null) {
 					_cacheFile.Close();
 				}
