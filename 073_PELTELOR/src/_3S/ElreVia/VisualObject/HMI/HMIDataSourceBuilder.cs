@@ -486,7 +486,7 @@ namespace PELTELOR.ElreVia.VisualObject.HMI
                 Dictionary<string, IDataSourceItem> name2Item;
                 // If the given library has no group, the lookup falls back to the group of items
                 // without a library id.
-                if (!_dictLib2_Name2Item.TryGetValue(stLibraryId, out name2Item) &&
+                if (!_dictLib2_Name2Item.TryGetValue(DictionaryKey(stLibraryId), out name2Item) &&
                     !_dictLib2_Name2Item.TryGetValue(DictionaryKey(null), out name2Item))
                     return null;
 
