@@ -112,10 +112,9 @@ namespace  PELTELOR.ElreVia.VisualObject
     /// </summary>
     public static Guid Guid
     {
-      // Reads the TypeGuid attribute of VisualProperty, not of this class.
       get
       {
-        return ((TypeGuidAttribute)typeof(VisualProperty).GetCustomAttributes(typeof(TypeGuidAttribute), false)[0]).Guid;
+        return ((TypeGuidAttribute)typeof(TargetVisualizationViewSettings).GetCustomAttributes(typeof(TypeGuidAttribute), false)[0]).Guid;
       }
     }
 

@@ -521,7 +521,7 @@ namespace PELTELOR.ElreVia.VisualObject
 			{
 				return (
 					(PELTELOR.ElreVia.Core.Components.TypeGuidAttribute)
-					typeof(VisualProperty).GetCustomAttributes(
+					typeof(WebVisualizationViewSettings).GetCustomAttributes(
 					typeof(PELTELOR.ElreVia.Core.Components.TypeGuidAttribute), false)[0]).Guid;
 			}
 		}
