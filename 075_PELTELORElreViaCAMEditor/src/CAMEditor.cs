@@ -26,10 +26,10 @@ namespace PELTELOR.ElreVia.CAMEditor
 	{
 		#region Members...
 		/// <summary>
-		/// Static, so it is shared by every CAMEditor. Each UpdateToolBoxItems call replaces it for
-		/// all instances.
+		/// Held per instance, so each CAMEditor keeps its own list. Each UpdateToolBoxItems call
+		/// replaces it for this instance only.
 		/// </summary>
-		private static IToolBoxItem[] s_toolBoxItems = null;
+		private IToolBoxItem[] s_toolBoxItems = null;
 		public static IToolBoxItem s_pointerToolBoxItem = new CAMPointerToolBoxItem();
 		public static IToolBoxItem s_pointToolBoxItem = new CAMPointToolBoxItem();
 		public static IToolBoxItem s_tappetToolBoxItem = new CAMTappetToolBoxItem();
@@ -225,6 +225,12 @@ namespace PELTELOR.ElreVia.CAMEditor
 			if(disposing && components != null)
 			{
 				components.Dispose();
+			}
+			if (disposing && _toolBoxView != null)
+			{
+				_toolBoxView.SelectedItemChanged -= 
+					new EventHandler(_toolBoxView_SelectedItemChanged);
+				_toolBoxView = null;
 			}
 			base.Dispose(disposing);
 		}
@@ -889,6 +895,11 @@ namespace PELTELOR.ElreVia.CAMEditor
 		{
 			// get the meta object which need to be modified
 			IMetaObject mo = GetObjectToModify();
+			if (mo == null)
+			{
+				UpdatePropertyView();
+				return;
+			}
 			ICAMObject co = (ICAMObject) mo.Object;
 			// retrieve the content of the cam-editor and save them for undo-Actions
 			ICAMDataContent camsave = co.GetCAMDataContent(); 				
