@@ -188,11 +188,6 @@ namespace PELTELOR.ElreVia.CAMEditor
 		// sets the associated object to the graph after graphwindow is initialized
 		public void UpdateObject()
 		{
-			_plPosition.BeginUpdate();
-			_plVelocity.BeginUpdate();
-			_plAcceleration.BeginUpdate();
-			_plJerk.BeginUpdate();
-
 			ICAMObject co = _editor.GetCAMObject(false);
 			if( co == null) 
 			{
@@ -204,6 +199,11 @@ namespace PELTELOR.ElreVia.CAMEditor
 				return;
 			}
 			ICAMObject2 co2 = (ICAMObject2) co;
+
+			_plPosition.BeginUpdate();
+			_plVelocity.BeginUpdate();
+			_plAcceleration.BeginUpdate();
+			_plJerk.BeginUpdate();
 
 			// Set X Values
 			SetMasterScale(_plPosition, co2.Dimension);
@@ -1416,7 +1416,7 @@ namespace PELTELOR.ElreVia.CAMEditor
 						Point p1 = new Point(e.X, e.Y);
 						ICAMObject co = _editor.GetCAMObject( false);
 
-						if( ObjectWithPosition( p1, co ) != null )
+						if( co != null && ObjectWithPosition( p1, co ) != null )
 						{
 							Cursor = _cursorFinger;
 						}
@@ -1628,7 +1628,7 @@ namespace PELTELOR.ElreVia.CAMEditor
 						Point p1 = new Point(e.X, e.Y);
 						ICAMObject co = _editor.GetCAMObject( false);
 
-						if( ObjectWithVelocity( p1, co ) != null )
+						if( co != null && ObjectWithVelocity( p1, co ) != null )
 						{
 							Cursor = _cursorFinger;
 						}
@@ -1814,7 +1814,7 @@ namespace PELTELOR.ElreVia.CAMEditor
 						Point p1 = new Point(e.X, e.Y);
 						ICAMObject co = _editor.GetCAMObject( false);
 
-						if( ObjectWithAcceleration( p1, co ) != null )
+						if( co != null && ObjectWithAcceleration( p1, co ) != null )
 						{
 							Cursor = _cursorFinger;
 						}
@@ -2001,7 +2001,7 @@ namespace PELTELOR.ElreVia.CAMEditor
 						Point p1 = new Point(e.X, e.Y);
 						ICAMObject co = _editor.GetCAMObject( false);
 
-						if( ObjectWithJerk( p1, co ) != null )
+						if( co != null && ObjectWithJerk( p1, co ) != null )
 						{
 							Cursor = _cursorFinger;
 						}
