@@ -285,7 +285,8 @@ namespace PELTELOR.ElreVia.CAMEditor
 			// Clipping to the page rectangle keeps the chart inside this page. The previous clip
 			// is restored after printing.
 			Region reg = g.Clip;
-			g.Clip = new Region(rThisPage);
+			using(Region rClip = new Region(rThisPage))
+				g.Clip = rClip;
 			Color backcolor1 = _plPosition.BackColorOnSelection;
 			Color backcolor2 =  _plPosition.BackColor;
 			switch(_iCall)
@@ -312,6 +313,7 @@ namespace PELTELOR.ElreVia.CAMEditor
 					break;
 			}
 			g.Clip = reg;
+			reg.Dispose();
 			// Returns true after the first three charts and false after the jerk chart.
 			return _iCall++ != 3;
 		}
