@@ -107,6 +107,7 @@ namespace PELTELOR.ElreVia.CAMEditor
 			{
 				track.Paint(e);
 			}
+			font.Dispose();
         }
         
         /// <summary>
@@ -205,11 +206,11 @@ namespace PELTELOR.ElreVia.CAMEditor
 						
                 }
 				
-                // Whatever is left in OldTracks has no row any more.
-                foreach (TappetTrackDisplayConfig ttdTrack in OldTracks.Values)
-                    this.Controls.Remove(ttdTrack._tbTrackID);
-                
    			}
+                
+            // Whatever is left in OldTracks has no row any more.
+            foreach (TappetTrackDisplayConfig ttdTrack in OldTracks.Values)
+                this.Controls.Remove(ttdTrack._tbTrackID);
 			
             Select();
             
