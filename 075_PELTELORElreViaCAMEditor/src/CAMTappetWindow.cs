@@ -306,7 +306,7 @@ namespace PELTELOR.ElreVia.CAMEditor
 		private void eh_MouseUp(object sender, System.Windows.Forms.MouseEventArgs e)
 		{
 			TimeSpan dt = DateTime.Now - _dtTimeClick;
-			if (e.Button == MouseButtons.Left && dt.TotalMilliseconds > 300)
+			if (e.Button == MouseButtons.Left && dt.TotalMilliseconds > 300 && _iMouseDragState != 0)
 				UpdateTappetWithActualPosition(e.X,e.Y);
 				
 			_iMouseDragState = 0;
