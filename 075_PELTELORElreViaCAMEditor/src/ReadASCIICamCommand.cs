@@ -125,7 +125,9 @@ namespace PELTELOR.ElreVia.CAMEditor
                 }
             }
             catch
-            { }
+            {
+                Controls.MessageBoxes.DisplayMessage.Error(SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "ImportNotSuccessful"));
+            }
             finally
             {
                 // The object is stored back through ObjectMgr only when its meta-object is marked
@@ -241,6 +243,7 @@ namespace PELTELOR.ElreVia.CAMEditor
                 }
             }
 
+            dlg.Dispose();
             return tmp;
         }
 
