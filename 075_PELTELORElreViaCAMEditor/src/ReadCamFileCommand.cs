@@ -123,7 +123,9 @@ namespace PELTELOR.ElreVia.CAMEditor
                 }
             }
             catch
-            { }
+            {
+                Controls.MessageBoxes.DisplayMessage.Error(SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "ImportNotSuccessful"));
+            }
             finally
             {
                 // The object is written back through ObjectMgr only if its meta-object is marked
@@ -238,6 +240,7 @@ namespace PELTELOR.ElreVia.CAMEditor
                 }
             }
 
+            dlg.Dispose();
             return tmp;
         }
 
