@@ -333,7 +333,11 @@ namespace PELTELOR.ElreVia.CAMEditor
     if (fru.ShowDialog(SystemInstances.FrameForm) == DialogResult.OK)
      numPoints = fru.Value;
     else
+    {
+     fru.Dispose();
      return true;
+    }
+    fru.Dispose();
     bool bPeriodic = co.Periodic;
     co.Periodic = false;
     co.Dimension.dMasterStart = dMin;

@@ -104,7 +104,7 @@ namespace PELTELOR.ElreVia.CAMEditor
 
             if (arguments.Length > 2)
             {
-                throw new BatchTooManyArgumentsException(this.BatchCommand, arguments.Length, 1);
+                throw new BatchTooManyArgumentsException(this.BatchCommand, arguments.Length, 2);
             }
 
             string fileName = arguments[0];
@@ -225,12 +225,14 @@ namespace PELTELOR.ElreVia.CAMEditor
                     // ExecuteBatch.
                     tmp[1] = numberDialog.Value.ToString();
                 }
+                numberDialog.Dispose();
             }
             else
             {
                 tmp = new string[0];
             }
 
+            dlg.Dispose();
             return tmp;
         }
 
