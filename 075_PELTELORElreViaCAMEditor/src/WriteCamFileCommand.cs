@@ -120,8 +120,10 @@ namespace PELTELOR.ElreVia.CAMEditor
                     Controls.MessageBoxes.DisplayMessage.Error(SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "ImportNotSuccessful"));
                 }
             }
-            catch
-            { }
+            catch (Exception ex)
+            {
+                Controls.MessageBoxes.DisplayMessage.Error(ex.Message);
+            }
             finally
             {
                 // The object is stored through ObjectMgr only when its meta-object is flagged

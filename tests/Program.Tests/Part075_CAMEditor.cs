@@ -239,6 +239,28 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void WriteCamFileIntoAFolderThatDoesNotExistShowsAnError()
+        {
+            Guid cam = AddCam(_application, "Cam1");
+            string stFile = Path.Combine(_stFolder, "NoFolder", "Cam1.cam");
+            Open(cam);
+            IMessageService original = SystemInstances.Engine.MessageService;
+            MessageRecorder recorder = new MessageRecorder();
+            ((IEngine2)SystemInstances.Engine).SetMessageService(recorder);
+            try
+            {
+                Run(WriteCamFile, stFile);
+            }
+            finally
+            {
+                ((IEngine2)SystemInstances.Engine).SetMessageService(original);
+            }
+
+            Assert.Single(recorder.Errors);
+            Assert.False(File.Exists(stFile));
+        }
+
+        [Fact]
         public void WriteAsciiThenReadAsciiKeepsThePromptsNumberOfPoints()
         {
             Guid cam1 = AddCam(_application, "Cam1"), cam2 = AddCam(_application, "Cam2");
