@@ -228,7 +228,15 @@ namespace PELTELOR.OnlineHelp
                 // so an escaped quote does not toggle the quote state.
                 text.Append(_input.Consume(1));
 
-                if (ch == '<' && _input.Peek(0) == '!' && _input.Peek(1) == '-' && _input.Peek(2) == '-')
+                if (inComment)
+                {
+                    if (ch == '-' && _input.Peek(0) == '-' && _input.Peek(1) == '>')
+                    {
+                        text.Append(_input.Consume(2)); // Consume ->
+                        inComment = false;
+                    }
+                }
+                else if (ch == '<' && _input.Peek(0) == '!' && _input.Peek(1) == '-' && _input.Peek(2) == '-')
                 {
                     inComment = true;
                 }
