@@ -38,6 +38,7 @@ namespace PELTELOR.OnlineHelp
 		private string _stFallbackRootChm;
 		private string _stNextRedirectUrl;
 		private string _stHighlightText;
+		private bool _bDefaultTopicScheduled;
 
 		#endregion  // Member
 
@@ -287,7 +288,11 @@ namespace PELTELOR.OnlineHelp
             else
             {
                 // Without redirect calculation only the first URL is used, so urls must hold at
-                // least one entry.
+                // least one entry. Outside a pending redirect, old candidates are dropped.
+                if (_stNextRedirectUrl == null)
+                {
+                    _redirectUrlQueue.Clear();
+                }
                 redirectUrl = urls[0];
             }
 
@@ -356,9 +361,16 @@ namespace PELTELOR.OnlineHelp
             {
                 stNextRedirectUrl = _redirectUrlQueue.Dequeue();
             }
+            else if (_bDefaultTopicScheduled)
+            {
+                _bDefaultTopicScheduled = false;
+                _stNextRedirectUrl = null;
+                return;
+            }
             else
             {
                 stNextRedirectUrl = Program.Help.DefaultTopic;
+                _bDefaultTopicScheduled = true;
             }
 
             string stNextLocalPath = new Uri(stNextRedirectUrl).LocalPath;
@@ -618,6 +630,7 @@ namespace PELTELOR.OnlineHelp
 			}
 			else
 			{
+				_bDefaultTopicScheduled = false;
 				string stTitle = browser.DocumentTitle;
 				// Pages without a title fall back to the name of their table of contents entry, if
 				// there is one.
@@ -1047,12 +1060,19 @@ namespace PELTELOR.OnlineHelp
 			{
 				history = new StringCollection();
 			}
-			history.Remove(_lookForComboBox.Text);
-			history.Insert(0, _lookForComboBox.Text);
-            _lookForComboBox.Items.Insert(0, _lookForComboBox.Text);
+			string stLookFor = _lookForComboBox.Text;
+			history.Remove(stLookFor);
+			history.Insert(0, stLookFor);
+            _lookForComboBox.Items.Remove(stLookFor);
+            _lookForComboBox.Items.Insert(0, stLookFor);
+            _lookForComboBox.Text = stLookFor;
 			while (history.Count > 32)
 			{
 				history.RemoveAt(history.Count - 1);
+			}
+			while (_lookForComboBox.Items.Count > 32)
+			{
+				_lookForComboBox.Items.RemoveAt(_lookForComboBox.Items.Count - 1);
 			}
 			Properties.Settings.Default.LookForHistory = history;
 

@@ -63,5 +63,21 @@ namespace Program.Tests
                 Assert.Equal(new[] { "Motor axis" }, results.Items.Cast<ListViewItem>().Select(i => i.Text));
             }
         }
+
+        [Fact]
+        public void TheSameSearchRunTwiceIsListedOnceInTheSearchBox()
+        {
+            using (MainForm form = OpenViewer())
+            {
+                Click(form, "Search");
+                ComboBox lookFor = Find<ComboBox>(form, "_lookForComboBox");
+                lookFor.Text = "conveyor";
+                Find<Button>(form, "_doSearchButton").PerformClick();
+                Find<Button>(form, "_doSearchButton").PerformClick();
+
+                Assert.Equal(new[] { "conveyor" }, lookFor.Items.Cast<string>().Where(st => st == "conveyor"));
+                Assert.Equal("conveyor", lookFor.Text);
+            }
+        }
     }
 }
