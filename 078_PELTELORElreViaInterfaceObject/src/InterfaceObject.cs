@@ -680,8 +680,11 @@ using PELTELOR.ElreVia.VarDeclObject;
 
                 if (sstate != null)
                 {
-                    foreach (IStatement s in sstate.Statements)
-                        decl.AddStatement(s);
+                    if (decl == null)
+                        decl = sstate;
+                    else
+                        foreach (IStatement s in sstate.Statements)
+                            decl.AddStatement(s);
                 }
             }
 
