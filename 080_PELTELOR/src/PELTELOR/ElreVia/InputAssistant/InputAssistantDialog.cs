@@ -296,8 +296,8 @@ namespace PELTELOR.ElreVia.InputAssistant
 			_itemsViewImages.Dispose();
 
 			(_categoryView.Model as InputAssistantCategoryModel).ClearRootNodes();
-			_categoryView.Dispose();
 			_categoryView.Clear();
+			_categoryView.Dispose();
 			
 			_itemModel = null;
 			_itemsView = null;
@@ -1031,6 +1031,8 @@ namespace PELTELOR.ElreVia.InputAssistant
 				if (image != null)
 					e.Graphics.FillRectangle(imageBrush, drawRect);
 				e.Graphics.FillRectangle(textBrush, textRect);
+				imageBrush.Dispose();
+				textBrush.Dispose();
 				bSelected = true;
 			}
 
@@ -1038,7 +1040,10 @@ namespace PELTELOR.ElreVia.InputAssistant
 			format.Trimming = StringTrimming.EllipsisCharacter;
 			format.Alignment = StringAlignment.Center;
 			format.LineAlignment = StringAlignment.Far;
-			e.Graphics.DrawString(e.Item.Text, _itemsViewImages.Font, new SolidBrush(bSelected ? Color.White : Color.Black), textRect, format);
+			Brush fontBrush = new SolidBrush(bSelected ? Color.White : Color.Black);
+			e.Graphics.DrawString(e.Item.Text, _itemsViewImages.Font, fontBrush, textRect, format);
+			fontBrush.Dispose();
+			format.Dispose();
 		}
 
 		/// <summary>
@@ -1435,7 +1440,7 @@ namespace PELTELOR.ElreVia.InputAssistant
 					GetCallingSignatures(item, out pcc, out callingSignatures);
 					// If arguments were requested but there is no single signature that is not a
 					// parameter list, nothing is inserted and false keeps the dialog open.
-					if (callingSignatures != null && callingSignatures.Length == 1 && !callingSignatures[0].GetFlag(SignatureFlag.IsParaList))
+					if (callingSignatures != null && callingSignatures.Length == 1 && callingSignatures[0] != null && !callingSignatures[0].GetFlag(SignatureFlag.IsParaList))
 					{
 						signature = callingSignatures[0];
 					}
@@ -2096,7 +2101,7 @@ namespace PELTELOR.ElreVia.InputAssistant
 				pcc = ((AccessInputAssistantItem)item).PreCompileContext;
 				IType baseType = ((AccessInputAssistantItem)item).BaseType;
 
-				if (baseType.Class == TypeClass.Userdef)
+				if (baseType != null && baseType.Class == TypeClass.Userdef)
 				{
 					ISignature[] methodSignatures = (pcc != null && baseType != null) ? pcc.FindSignature(baseType.ToString()) : null;
 					methodSignatures = Common.CondenseSignatures(methodSignatures, _assistantScope);
@@ -2138,6 +2143,8 @@ namespace PELTELOR.ElreVia.InputAssistant
 		/// </summary>
 		public static ISignature FindSignature(IPreCompileContext pcc, IType type)
 		{
+			if (type == null)
+				return null;
 			switch (type.Class)
 			{
 				case TypeClass.Userdef:
