@@ -215,9 +215,9 @@ namespace PELTELOR.ElreVia.InputAssistant
 			PropertyInputAssistantItem propertyItem = new PropertyInputAssistantItem(_iasScope, _iapccTopLevel,
 				signature, node, stName, stCombinedName, true, transition);
 
-			IntPlusGuid g2 = new IntPlusGuid(node.ProjectHandle, node.ObjectGuid);
-			// If an item is already registered for this node, that item is returned and the new
-			// one is discarded.
+			IntPlusGuid g2 = new IntPlusGuid(svNode.ProjectHandle, svNode.ObjectGuid);
+			// If an item is already registered for the property's own node, that item is returned
+			// and the new one is discarded.
 			if (_items.ContainsKey(g2))
 				return _items[g2] as InputAssistantItemBase;
 
