@@ -394,7 +394,7 @@ namespace PELTELOR.ElreVia.TaskConfigEditor
 		{
 			// Guards against re-entry: a MouseUp that arrives while this handler is still running
 			// returns at once. The finally block clears the flag even when an exception is
-			// swallowed.
+			// caught.
 			if (_bInMouseUp)
 				return;			
 
@@ -463,8 +463,9 @@ namespace PELTELOR.ElreVia.TaskConfigEditor
 				arrOnlVarRef.CopyTo(irv);
 				oa.WriteVariables(irv);
 			}
-			catch (Exception)
+			catch (Exception ex)
 			{
+				SystemInstances.Engine.MessageService.Error(ex.Message);
 			}
 			finally
 			{
