@@ -154,7 +154,7 @@ namespace PELTELOR.ElreVia.TaskConfigEditor
             {
                 ITaskConfigObject4 tco4 = tco as ITaskConfigObject4;
                 ITargetTaskInfo6 tt4 = _targetTaskInfo as ITargetTaskInfo6;
-                if (tco4.SystemEventList.Count > 0 || tt4.SystemEventList.Count > 0)
+                if (tco4.SystemEventList.Count > 0 || (tt4 != null && tt4.SystemEventList.Count > 0))
                 {
                     _bShowSysEventWindow = true;
                 }
@@ -392,6 +392,10 @@ namespace PELTELOR.ElreVia.TaskConfigEditor
 			{
 				components.Dispose();
 			}
+			if (disposing && _syseventsTab != null && !_tabControl.TabPages.Contains(_syseventsTab))
+			{
+				_syseventsTab.Dispose();
+			}
 			base.Dispose(disposing);
 		}
         #endregion
@@ -436,7 +440,7 @@ namespace PELTELOR.ElreVia.TaskConfigEditor
             ITaskConfigObject tco = this.GetTaskConfigObject(false);
             if (Helper.IsOnline(tco))
             {
-                _monitorWindow.StopMonitoring();
+                this.StopMonitoring();
             }
 
             // New delegate instances still unsubscribe, because delegates compare equal by target
@@ -680,7 +684,7 @@ namespace PELTELOR.ElreVia.TaskConfigEditor
                 nConsumedHeight = 0;
 
                 Font font = _taskConfigEd.Font;
-                Brush brush = new SolidBrush(Color.Black);
+                Brush brush = Brushes.Black;
                 int y = pageRect.Top;
                 while (_iCurrentLine < _alLines.Count)
                 {
