@@ -172,13 +172,16 @@ namespace PELTELOR.ElreVia.VisuElementImplementationExtensions.AlarmTable
 
                     string stExpression = alarmObservationTypeExpression.Expression;
 
-                    _onlineExprCurrentValue = onlineExpressionInterpreter.Parse(gdOnlineApplication, stExpression);
-                    _allOnlineExpressions.Add(_onlineExprCurrentValue);
+                    if(!string.IsNullOrEmpty(stExpression))
+                    {
+                        _onlineExprCurrentValue = onlineExpressionInterpreter.Parse(gdOnlineApplication, stExpression);
+                        _allOnlineExpressions.Add(_onlineExprCurrentValue);
 
-                    // The shared list is passed along. The resume and release loops act on
-                    // whatever the list holds when they run.
-                    _valueTypeBundleTriggerValue = new ValueTypeBundle(stExpression, htVariables[AlarmMonitoringVariable.TriggerValue],
-                        gdOnlineApplication, onlineManager, onlineExpressionInterpreter, _allOnlineVariables, pVisElement, globalContext);
+                        // The shared list is passed along. The resume and release loops act on
+                        // whatever the list holds when they run.
+                        _valueTypeBundleTriggerValue = new ValueTypeBundle(stExpression, htVariables[AlarmMonitoringVariable.TriggerValue],
+                            gdOnlineApplication, onlineManager, onlineExpressionInterpreter, _allOnlineVariables, pVisElement, globalContext);
+                    }
                 }
             }
 
