@@ -400,8 +400,9 @@ namespace PELTELOR.ElreVia.VisuElementImplementationExtensions
 			IVisuFbAnalyzeTextVarsConverted textService;
 			// for all cells..
 			int i = 0;
-			// i counts providers in enumeration order. It matches a column index only while every
-			// earlier column added a provider.
+			// i counts providers in enumeration order. Both maps are filled together, so columns[i]
+			// is the column index of the i-th provider.
+			List<int> columns = new List<int>(_selectionText.Keys);
 			foreach (IGenericSetterProvider textProvider in _selectionTextAssignments.Keys)
 			{
 				initialAssignment = new IAssignment[1];
@@ -423,14 +424,14 @@ namespace PELTELOR.ElreVia.VisuElementImplementationExtensions
 
 				// Evaluate the Formatparameters of the active cell. The active
 				// cell is identified by the use of the _iSelectedColumn
-				if(i == _iSelectedColumn && textProvider is IVisuFbAnalyzeTextVarsConverted)
+				if(columns[i] == _iSelectedColumn && textProvider is IVisuFbAnalyzeTextVarsConverted)
 				{
 					textService = (IVisuFbAnalyzeTextVarsConverted)textProvider;
                     // Acts as a key lookup for the active column; nothing happens when that column
                     // has no _selectionText entry.
                     foreach (Int32 col in _selectionText.Keys)
 					{
-						if (col == i)
+						if (col == columns[i])
 						{
 							// Passes the fixed "%s" format held in sFormat.
 							textService.Seteffectivetext(this.sFormat, globalContext);
