@@ -250,7 +250,10 @@ namespace PELTELOR.ElreVia.VisuElementImplementationExtensions.Trace.Obsolete
 
                             // Reads _plPlotLib, so it is reached only after a plot block has been
                             // bound from "m_plotLib".
-                            Initialize(visuObjectFactory, traceObjectFactory, globalContext);
+                            if (_plPlotLib != null)
+                            {
+                                Initialize(visuObjectFactory, traceObjectFactory, globalContext);
+                            }
 
                             if (globalContext is IVisuGlobalContextTraceAccess)
                             {
@@ -415,7 +418,7 @@ namespace PELTELOR.ElreVia.VisuElementImplementationExtensions.Trace.Obsolete
 
                     long lMaxWarningColorVal = GetColorValue(graphTypeConfig.GetMaximumWarningPen().Color);
 
-                    IVisuStructColors colorsWarning = visuObjectFactory.CreateIVisuStructColors(lColorVal, 0, globalContext);
+                    IVisuStructColors colorsWarning = visuObjectFactory.CreateIVisuStructColors(lMaxWarningColorVal, 0, globalContext);
 
                     IVisuStructElementPen warningPen = traceObjectFactory.CreateIVisuStructElementPen(sLineWidth, colorsWarning, look, globalContext);
 
@@ -460,11 +463,11 @@ namespace PELTELOR.ElreVia.VisuElementImplementationExtensions.Trace.Obsolete
             // Direction components are truncated to short.
             IVisuStructPoint start = visuObjectFactory.CreateIVisuStructPoint((short)sdcc.GetDirection().X, (short)sdcc.GetDirection().Y, globalContext);
 
-            long lPenColorVal = GetColorValue(sdcc.GetGridPen().Color);
+            long lPenColorVal = GetColorValue(sdcc.GetPen().Color);
             IVisuStructColors penColors = visuObjectFactory.CreateIVisuStructColors(lPenColorVal, lPenColorVal, globalContext);
             short sPenStyle = (short)sdcc.GetPen().DashStyle;
             IVisuStructElementLook penLook = visuObjectFactory.CreateIVisuStructElementLook(1, sPenStyle, sPenStyle, globalContext);
-            short sPenWidth = (short)sdcc.GetGridPen().Width;
+            short sPenWidth = (short)sdcc.GetPen().Width;
             IVisuStructElementPen lineGridPen = traceObjectFactory.CreateIVisuStructElementPen(sPenWidth, penColors, penLook, globalContext);
 
             long lPenColorValGrid = GetColorValue(sdcc.GetGridPen().Color);
