@@ -113,6 +113,10 @@ namespace PELTELOR.ElreVia.VisuElementImplementationExtensions.Trace
 					{
 						_varRef = lmm9.GetVarReference(gdOnlineApplication, stVariable, true);
 					}
+					if (_varRef == null)
+					{
+						return;
+					}
 					_absoluteAddressInfo = _varRef.AddressInfo as IAbsoluteAddressInfo;
 					_bitAddressInfo = _varRef.AddressInfo as IBitAddressInfo;
 					_propertyAddressInfo = _varRef.AddressInfo as IPropertyAddressInfo;
