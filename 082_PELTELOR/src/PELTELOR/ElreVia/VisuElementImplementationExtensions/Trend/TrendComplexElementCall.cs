@@ -185,7 +185,7 @@ namespace PELTELOR.ElreVia.VisuElementImplementationExtensions.Trend
 			{
 				case 13:
 					// Nothing is requested offline, and then the state is left unchanged.
-					if (_bVisualizationOnline && _traceMgrPacketConf != null)
+					if (_bVisualizationOnline && _traceMgrPacketConf != null && visuStructElementCallParamTrace5 != null)
 					{
 						_trendStorageServiceClient.DetermineMinMaxTimestamps(_traceMgrPacketConf, visuStructElementCallParamTrace5);
 						iVal = GetTrendEnumComplexElementCallStateValue("GetMinMaxTimestampsCompleted");
@@ -195,9 +195,13 @@ namespace PELTELOR.ElreVia.VisuElementImplementationExtensions.Trend
 				case 12:
 					// Hands out the display objects, which carry the names and colors filled in
 					// from the controller's reply.
+					if (null == visuStructElementCallParamTrace5)
+					{
+						break;
+					}
 					visuStructElementCallParamTrace5.Set_itftracemgrpacket(_packetDisplay);
 					visuStructElementCallParamTrace5.Set_paitftracemgrvariables(_variablesDisplay);
-					visuStructElementCallParamTrace5.Set_icountvariables((short)(_variablesDisplay.Length));
+					visuStructElementCallParamTrace5.Set_icountvariables((short)(_variablesDisplay != null ? _variablesDisplay.Length : 0));
 
 					break;
 				// The binary search below expects the X values of each plot data to be in
@@ -225,7 +229,7 @@ namespace PELTELOR.ElreVia.VisuElementImplementationExtensions.Trend
 									long isample = 0;
 									// Index suchen
 									int iLo = 0; 
-									int iHi = _iCount;
+									int iHi = _iCount - 1;
 									int iFoundIndex = -1;
 									while (iLo <= iHi  && iFoundIndex < 0)
 									{
@@ -253,7 +257,7 @@ namespace PELTELOR.ElreVia.VisuElementImplementationExtensions.Trend
 									// backward walk moves to index 1, and the value at 20 is used.
 									if (iFoundIndex < 0)
 									{
-										while(isample < litimestamp && iIndex < _iCount)
+										while(isample < litimestamp && iIndex < _iCount - 1)
 										{
 											iIndex++;
 											isample = _plotData.GetDataPointX(iIndex, globalContext);
@@ -266,7 +270,10 @@ namespace PELTELOR.ElreVia.VisuElementImplementationExtensions.Trend
 										iFoundIndex = iIndex;
 									}
 									// A variable without usable plot data keeps 0 in its slot.
-									fValues[i] = _plotData.GetDataPointY(iFoundIndex, globalContext);
+									if (_iCount > 0)
+									{
+										fValues[i] = _plotData.GetDataPointY(iFoundIndex, globalContext);
+									}
 								}
 							}
 							// One value per configured variable, in configuration order.
