@@ -521,7 +521,7 @@ namespace PELTELOR.ElreVia.VisuElementImplementationExtensions.Trend.TrendStorag
 									if (paTraceConfigEntries[i2].bRelevantVariable)
 									{
 										// Nur von der SPS zurückgelieferten samples verwenden
-										if (paTraceConfigEntries[i2].iVarSize <= currentTag.UnreadContentSize)
+										if ((paTraceConfigEntries[i2].iVarSize + 7) / 8 <= currentTag.UnreadContentSize)
 										{
 											fVal = ReadVariableValue(currentTag, paTraceConfigEntries[i2].iVarType);
 										}
