@@ -119,6 +119,7 @@ namespace PELTELOR.ElreVia.VisuElementImplementationExtensions.VisuFbAnalyzeTwoD
 					case (short)EArrayComplexElementCallType.GET_VALUE_AS_REAL:
 						//Reset the return value as error indication
 						_callParams.Set_m_svalue(string.Empty);
+						_callParams.Set_m_rvalue(0.0f);
 						// IsNumericType reads m_itype, so the column type has to be set before the
 						// check.
 						DetermineColumnType();
@@ -167,8 +168,8 @@ namespace PELTELOR.ElreVia.VisuElementImplementationExtensions.VisuFbAnalyzeTwoD
 					
 					case (short)EArrayComplexElementCallType.SET_VALUE:
 						DetermineColumnType();
-						// Only an InvalidCastException from the casts below sets the mismatch
-						// flag.
+						// A cast, format or null value error from the conversions below sets the
+						// mismatch flag.
 						bool xTypeMismatchForSetValue = false;
 						object newCellValue = _callParams.Get_m_pbyvalue();
 						if (_monitoringTable != null && !(IsOutOfRange()))
@@ -208,6 +209,14 @@ namespace PELTELOR.ElreVia.VisuElementImplementationExtensions.VisuFbAnalyzeTwoD
 									}
 								}
 								catch (InvalidCastException)
+								{
+									xTypeMismatchForSetValue = true;
+								}
+								catch (FormatException)
+								{
+									xTypeMismatchForSetValue = true;
+								}
+								catch (NullReferenceException)
 								{
 									xTypeMismatchForSetValue = true;
 								}
