@@ -105,6 +105,7 @@ namespace PELTELOR.ElreVia.VisuElementImplementationExtensions.AlarmTable {
 					stString = this.MeasureString(stString, font, iMaxLength, bInsertLineBreaks, out iLength.value, out iCountLines.value);
 					result = AlarmTableComplexElementCall.ToIecCharArray(stString);
 				}
+				font.Dispose();
 			}
 			// At least one line is always reported, including for null or empty input.
 			if(0 == iCountLines.value) {
@@ -152,7 +153,7 @@ namespace PELTELOR.ElreVia.VisuElementImplementationExtensions.AlarmTable {
 				int lastWidth = 0;
 				int wort = 0;
 				StringBuilder sb = new StringBuilder();
-				while(!(lastWidth >= iMaxLength || wort >= worte.Length)) {
+				while(!(wort >= worte.Length)) {
 					if(0 < lastWidth) {
 						sb.Append(" ");
 					}
@@ -160,7 +161,7 @@ namespace PELTELOR.ElreVia.VisuElementImplementationExtensions.AlarmTable {
 					string s = sb.ToString();
 					System.Drawing.Size dimension = new System.Drawing.Size(10, 20);
 					size = System.Windows.Forms.TextRenderer.MeasureText(s, font, dimension, System.Windows.Forms.TextFormatFlags.NoPadding);
-					if(size.Width <= iMaxLength) {
+					if(size.Width <= iMaxLength || 0 == lastWidth) {
 						line = s;
 						iWidth = size.Width;
 					} else {
