@@ -194,6 +194,7 @@ namespace PELTELOR.ElreVia.VisuElementImplementationExtensions.AlarmTable.AlarmS
 					}
 				}
 			} catch(EndOfBufferException) {
+				_visuMessageManager.AddError(StringsVisuElementImplementationExtensions.NoServiceResponse_Error, 0);
 			}
 			alarmTableElementCallParam.Set_browidvalid(bRowIDValid);
 			alarmTableElementCallParam.Set_dirowid((int) iTempRowId);
