@@ -103,11 +103,13 @@ namespace Program.Tests
             public readonly ITableElement Element;
             readonly Guid _application;
 
-            public GeneratedTable(Guid application, string stCellExpression, short nRows)
+            public GeneratedTable(Guid application, string stCellExpression, short nRows, string stColorExpression = null)
             {
                 _application = application;
-                // The column: selected, three rows, its template's value from the array at the row's INDEX.
-                INode template = Node("Template", null, "ColumnTemplate", Node("dwValue", stCellExpression, null));
+                // The column: selected, three rows, its template's value from the array at the row's INDEX (and its color
+                // from a second expression, where given).
+                INode template = stColorExpression == null ? Node("Template", null, "ColumnTemplate", Node("dwValue", stCellExpression, null))
+                    : Node("Template", null, "ColumnTemplate", Node("dwValue", stCellExpression, null), Node("dwColor", stColorExpression, null));
                 INode column = Node("[0]", null, null, Node("Selected", true, "AssignDest"), Node("RowCount", nRows, "RowCount"), template);
                 INode columns = Node("Columns", null, null, Node("Column", null, null, column), Node("iColumnCount", (short)1, null));
                 Dictionary<string, object> members = new Dictionary<string, object>
@@ -225,8 +227,10 @@ namespace Program.Tests
                 return new DeviceValue(_application, CompletePath, (string)value) { Id = Id };
             }
 
-            public void ResumeMonitoring() { }
-            public void SuspendMonitoring() { }
+            public bool Suspended { get; private set; }
+
+            public void ResumeMonitoring() { Suspended = false; }
+            public void SuspendMonitoring() { Suspended = true; }
 
             public object Read()
             {
@@ -280,6 +284,24 @@ namespace Program.Tests
             Assert.True(call.ElementCall(generated.Element, null, GeneratedTable.Call(ExtensionConfiguration.CycleUpdateCall_Event), null));
             Assert.Equal(new object[] { (short)11, (short)99, (short)33 }, generated.Cells.Select(c => c[lId]).ToArray());
             Assert.Empty(generated.Messages);
+        }
+
+        /// <summary>InitializeVariables again (the table scrolled): the row copies of the rows left are suspended, an
+        /// expression without INDEX, which every row shares, is still monitored.</summary>
+        [Fact]
+        public void AnotherStartRowSuspendsTheRowCopiesLeftButNotTheSharedExpression()
+        {
+            GeneratedTable generated = new GeneratedTable(_p.Application, "PLC_PRG.arr[INDEX]", 3, "PLC_PRG.color");
+            IComplexElementCall call = (IComplexElementCall)ComponentManager.Singleton.CreateInstance(TableComplexElementCall);
+            ((IComplexElementCallInitialized)call).Initialize(generated.InitParams);
+            Assert.True(call.ElementCall(generated.Element, null, GeneratedTable.Call(ExtensionConfiguration.Initialization_Event), null));
+            Assert.True(call.ElementCall(generated.Element, null, GeneratedTable.Call(ExtensionConfiguration.InitializeVariables_Event), null));
+            IDictionary rows = (IDictionary)call.GetType().GetField("_adjustedUpdateAssignments", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(call);
+            DeviceValue[] first = rows.Values.Cast<IUpdateAssignment[]>().SelectMany(a => a).Cast<DeviceValue>().ToArray();
+
+            Assert.True(call.ElementCall(generated.Element, null, GeneratedTable.Call(ExtensionConfiguration.InitializeVariables_Event), null));
+            Assert.Equal(new[] { "PLC_PRG.arr[0]", "PLC_PRG.arr[1]", "PLC_PRG.arr[2]" }, first.Where(v => v.Suspended).Select(v => (string)v.Value).OrderBy(v => v));
+            Assert.Equal(new[] { "PLC_PRG.color" }, first.Where(v => !v.Suspended).Select(v => (string)v.Value).Distinct());
         }
 
         [Fact]

@@ -295,6 +295,10 @@ namespace PELTELOR.ElreVia.VisuElementImplementationExtensions
 			string messageText = null;
 			// Re-initialize element when VisuElement passed by necessary.
 			Initialize(pVisElement);
+			if (null == _tableComplexElementDelegate)
+			{
+				return false;
+			}
 			System.Diagnostics.Debug.Assert(!((null) == _tableComplexElementDelegate));
 			bool success = true;
 			if (callParams is IGenericGetterProvider)

@@ -138,6 +138,10 @@ namespace PELTELOR.ElreVia.VisuElementImplementationExtensions
 			// The body runs only once per instance, guarded by _bInitialized. The column and
 			// visible row counts fixed there hold for the lifetime of this object.
 			this.Initialize(pVisElement); //initializes the delegate and fills the private member variables
+			if (null == _tableComplexElementDelegate)
+			{
+				return false;
+			}
 
 			Debug.Assert(! (null == _tableComplexElementDelegate));
 			bool retVal=true;
@@ -508,6 +512,7 @@ namespace PELTELOR.ElreVia.VisuElementImplementationExtensions
                     if (null == _tableComplexElementDelegate)
                     {
                         this.AddInterfaceError("_tableComplexElementDelegate", "TableComplexElementDelegate3");
+                        return;
                     }
                     else
                     {
@@ -749,6 +754,10 @@ namespace PELTELOR.ElreVia.VisuElementImplementationExtensions
 
 
                         IVisualisationElement[] visuElems = this.CreateTemplateInstances(subelements, visuFbsElemSimpleTmp, iRowIndex, this._iFirstRowIndex);
+                        if (null == visuElems)
+                        {
+                            continue;
+                        }
 
                         // Reset just before CreateInstances, which gets this object as variable
                         // preprocessor. While the call type is Initialization_Event, each
@@ -1280,7 +1289,26 @@ namespace PELTELOR.ElreVia.VisuElementImplementationExtensions
                 }
             }
 
-            // build a dictionary that corresponds exactly to the visuElems dictionary
+            // build a dictionary that corresponds exactly to the visuElems dictionary; the row copies
+            // of the previous start row are suspended, the assignments without INDEX are shared by
+            // every row and go on
+            foreach (IVisualElementIECGenericAccess[] visuElems in this._updateAssignments.Keys)
+            {
+                IUpdateAssignment[] oldUpdateAssignments = null;
+                foreach (IVisualElementIECGenericAccess visuElem in visuElems)
+                {
+                    if (this._adjustedUpdateAssignments.TryGetValue(visuElem, out oldUpdateAssignments) && null != oldUpdateAssignments)
+                    {
+                        for (int i = 0; i < oldUpdateAssignments.Length; ++i)
+                        {
+                            if (oldUpdateAssignments[i] != this._updateAssignments[visuElems][i])
+                            {
+                                oldUpdateAssignments[i].SuspendMonitoring();
+                            }
+                        }
+                    }
+                }
+            }
             this._adjustedUpdateAssignments.Clear();
             IUpdateAssignment[] updateAssignments = null;
             IUpdateAssignment[] updateAssignmentsCopy = null;
@@ -1505,9 +1533,10 @@ namespace PELTELOR.ElreVia.VisuElementImplementationExtensions
             {
                 bool bReplaced = false;
                 // The row written into the expression is _iFirstRowIndex + _iFirstVisibleRow +
-                // currRowIndex; for example 1 + 10 + 3 gives "14". Only Initialization_Event and
-                // Event_Event get here; every other call type returns the expression unchanged.
-                string stCurrRowIndex = string.Format("{0}", (this._iFirstRowIndex + this._iFirstVisibleRow + currRowIndex));
+                // currRowIndex, clamped to _iMaxArrayRowIndex; for example 1 + 10 + 3 gives "14".
+                // Only Initialization_Event and Event_Event get here; every other call type
+                // returns the expression unchanged.
+                string stCurrRowIndex = string.Format("{0}", Math.Min(this._iFirstRowIndex + this._iFirstVisibleRow + currRowIndex, this._iMaxArrayRowIndex));
                 variableExpression = this._tableComplexElementDelegate.GetResolvedIndexExpression(variableExpression, stCurrRowIndex, this._onlineVarRefCreateArgumentsFactory, this.GetVisualObject(), out bReplaced);
 
                 // in this case the index reference is totaly consumend so we just decrement the row to get back to the old position
