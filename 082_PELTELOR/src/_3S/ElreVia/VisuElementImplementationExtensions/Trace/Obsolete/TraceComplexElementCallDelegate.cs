@@ -115,7 +115,7 @@ namespace PELTELOR.ElreVia.VisuElementImplementationExtensions.Trace.Obsolete
 
             if (traceObject is ITraceObject6)
             {
-                traceRecord = ((ITraceObject6)_trace).Record;
+                traceRecord = ((ITraceObject6)traceObject).Record;
             }
             else
             {
