@@ -154,7 +154,7 @@ namespace PELTELOR.ElreVia.VisuElementImplementationExtensions.Trace.Obsolete
         /// </summary>
         internal bool IsVariableGood(int i, IGlobalContext globalContext)
         {
-            return m_variables[i].IsGood(globalContext);
+            return m_variables[i] != null && m_variables[i].IsGood(globalContext);
         }
 
         /// <summary>
@@ -246,7 +246,7 @@ namespace PELTELOR.ElreVia.VisuElementImplementationExtensions.Trace.Obsolete
 
             // An out-of-range timestamp position gives bOk false and an empty string instead of
             // throwing.
-            if(iVariableIndex < this.m_variables.Length && this.m_variables[iVariableIndex].IsGood(globalContext))
+            if(iVariableIndex < this.m_variables.Length && this.m_variables[iVariableIndex] != null && this.m_variables[iVariableIndex].IsGood(globalContext))
             {
                 object[] arrVars = (object[])m_variables[iVariableIndex].GetValue(globalContext);
                 if (iTimestampPos < arrVars.Length)
