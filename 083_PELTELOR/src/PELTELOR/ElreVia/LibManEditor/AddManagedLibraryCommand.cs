@@ -73,6 +73,7 @@ namespace PELTELOR.ElreVia.LibManEditor
                     }
 
                     DialogHelper.StoreState(dlg, guid);
+                    dlg.Dispose();
                 }
                 else
                 {
@@ -83,6 +84,7 @@ namespace PELTELOR.ElreVia.LibManEditor
             // The new dialog's state is stored on every path, including cancel and the legacy
             // path.
             DialogHelper.StoreState(dlg2, guid2);
+            dlg2.Dispose();
 
             return result;
         }
