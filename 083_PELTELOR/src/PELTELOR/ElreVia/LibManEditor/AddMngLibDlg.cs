@@ -595,6 +595,7 @@ namespace PELTELOR.ElreVia.LibManEditor
         {
             LibraryRepositoryDialog dlg = new LibraryRepositoryDialog();
             dlg.ShowDialog(SystemInstances.FrameForm);
+            dlg.Dispose();
 
             // Both browsers are rebuilt after the repository dialog closes, so added or removed
             // repositories show up in the lists.
@@ -780,6 +781,7 @@ namespace PELTELOR.ElreVia.LibManEditor
 					ManagedLibraryDetailsDialog dlg = new ManagedLibraryDetailsDialog();
 					dlg.Initialize(lib, repository, Guid.Empty);
 					dlg.ShowDialog(this);
+					dlg.Dispose();
 				}
 			}
 		}

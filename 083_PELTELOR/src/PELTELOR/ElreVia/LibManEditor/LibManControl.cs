@@ -1615,6 +1615,7 @@ namespace PELTELOR.ElreVia.LibManEditor
 							ManagedLibraryDetailsDialog dlg = new ManagedLibraryDetailsDialog();
 							dlg.Initialize(lib, repository, Guid.Empty);
 							dlg.ShowDialog(this);
+							dlg.Dispose();
 						}
 					}
 				}
@@ -1753,6 +1754,7 @@ namespace PELTELOR.ElreVia.LibManEditor
 		{
 			LibraryRepositoryDialog dlg = new LibraryRepositoryDialog();
 			dlg.ShowDialog(SystemInstances.FrameForm);
+			dlg.Dispose();
 			_libraryTree.Focus();
 			_libraryTree.Select();
 		}
