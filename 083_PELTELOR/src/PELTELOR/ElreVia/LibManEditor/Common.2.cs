@@ -167,7 +167,7 @@ namespace PELTELOR.ElreVia.LibManEditor
 			}
 
 			foreach (Enum e in EnumHelper.GetFlags(checkFlags)) {
-				if (signature.GetFlag(checkFlags)) {
+				if (signature.GetFlag((SignatureFlag)e)) {
 					return true;
 				}
 			}
