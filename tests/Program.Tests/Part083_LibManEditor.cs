@@ -333,6 +333,17 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void TheDocumentationPaneOffersNoCopyBeforeAPageIsShown()
+        {
+            // Edit > Copy and Select All ask the pane while its browser has no document yet.
+            using (DocumentationView view = new DocumentationView())
+            {
+                Assert.False(view.CanExecuteStandardCommand(new Guid("{E76B8E0B-9247-41e7-93D5-80FE36AF9449}")));
+                Assert.False(view.CanExecuteStandardCommand(new Guid("{1C36CA5E-E26D-4edc-9AB7-C7D87690C328}")));
+            }
+        }
+
+        [Fact]
         public void TheLibraryManagerCommandsAreInTheMenuAndInBatch()
         {
             string[][] batch = { new[] { "libman", "add" }, new[] { "libman", "placeholders" }, new[] { "libman", "properties" },

@@ -292,11 +292,11 @@ namespace PELTELOR.ElreVia.LibManEditor
 		public bool CanExecuteStandardCommand(Guid commandGuid)
 		{
 			if (commandGuid == GUID_EDITCOPY) {
-				IHTMLDocument2 iHtmlDoc = _webBrowser.Document.DomDocument as IHTMLDocument2;
+				IHTMLDocument2 iHtmlDoc = (_webBrowser.Document != null) ? _webBrowser.Document.DomDocument as IHTMLDocument2 : null;
 				return (iHtmlDoc != null) && iHtmlDoc.queryCommandEnabled("Copy");
 			}
 			else if (commandGuid == GUID_EDITSELECTALL) {
-				IHTMLDocument2 iHtmlDoc = _webBrowser.Document.DomDocument as IHTMLDocument2;
+				IHTMLDocument2 iHtmlDoc = (_webBrowser.Document != null) ? _webBrowser.Document.DomDocument as IHTMLDocument2 : null;
 				return (iHtmlDoc != null) && iHtmlDoc.queryCommandEnabled("SelectAll");
 			}
 
