@@ -70,6 +70,8 @@ namespace PELTELOR.ElreVia.LibManEditor
 								break;
 						}
 					}
+					else
+						continue;
 
 					// Only exact matches count toward the limit, so partial and comment hits never
 					// end the search early.
@@ -100,7 +102,7 @@ namespace PELTELOR.ElreVia.LibManEditor
 			}
 			foreach (AbstractFindResultsTreeTableNode node in _result)
 			{
-				if (node.Match == MatchType.None)
+				if (node.Match == MatchType.Comment)
 					if (maxResults-- > 0)
 						UnderlyingModel.AddRootNode(node);
 			}
