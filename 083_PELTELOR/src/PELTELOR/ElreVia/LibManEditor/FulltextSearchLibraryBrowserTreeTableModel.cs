@@ -100,7 +100,7 @@ namespace PELTELOR.ElreVia.LibManEditor
 					string libTitle;
 					AbstractVersion libVersion;
 					string libCompany;
-					if (Common.ParseDisplayName(lib.Name, out libTitle, out libVersion, out libCompany))
+					if (Common.ParseDisplayName(lib.Name, out libTitle, out libVersion, out libCompany) && libVersion is ExactVersion)
 					{
 						switch (GetMatchQuality(libTitle.ToLower(), findWhat))
 						{
@@ -117,6 +117,9 @@ namespace PELTELOR.ElreVia.LibManEditor
 					}
 					if (frWorkingResult.ExactMatchCount >= MAX_RESULTS)
 						break;
+
+					if (!(libVersion is ExactVersion))
+						continue;
 
 					// The objects of a library are searched even when its title did not match.
 					FindInLibrary(frWorkingResult, lib.Name, libTitle, ((ExactVersion)libVersion).ToVersion(),
