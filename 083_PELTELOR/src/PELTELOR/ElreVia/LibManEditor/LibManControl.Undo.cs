@@ -243,20 +243,22 @@ namespace PELTELOR.ElreVia.LibManEditor
         #region implements IUndoableAction
 
         /// <summary>
-        /// A null old namespace is taken to mean that Redo never ran.
+        /// Undo needs a Redo to have run first. An item that had no namespace gets an empty one
+        /// back, as an item's namespace can't be set to null.
         /// </summary>
         public override object Undo()
         {
-            if (_stOldNamespace == null)
+            if (!_bRedone)
                 throw new InvalidOperationException("This action has never been redone.");
 
-            Control.DoChangeNamespace(this._nItemId, this._stOldNamespace);
+            Control.DoChangeNamespace(this._nItemId, this._stOldNamespace ?? string.Empty);
             return new long[] { this._nItemId };
         }
 
         public override object Redo()
         {
             _stOldNamespace = Control.DoChangeNamespace(this._nItemId, this._stNewNamespace);
+            _bRedone = true;
             return new long[] { this._nItemId };
         }
 
@@ -268,6 +270,7 @@ namespace PELTELOR.ElreVia.LibManEditor
         private long _nItemId;
         private string _stOldNamespace;
         private string _stNewNamespace;
+        private bool _bRedone;
 
         #endregion
     }
