@@ -315,6 +315,8 @@ namespace PELTELOR.ElreVia.LibManEditor
 		{
 			// Dropping the cached object makes the next access fetch it again. The undo history is
 			// cleared because recorded actions refer to the old state.
+			if(_metaObject != null)
+				DetachEventHandlers((ILibManObject)_metaObject.Object);
 			_metaObject = null;
 			_libraryTreeModel.Reload();
 			_libraryTree.AdjustColumnWidth(0, true);
