@@ -333,6 +333,30 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void PrintingTheLibrariesOnSmallPagesPrintsEveryLineOnce()
+        {
+            string stLibrary = Path.Combine(_stFolder, "MyLib.library");
+            Part018_ScriptDriverLibMan.CreateLibrary(stLibrary);
+            Part018_ScriptDriverLibMan.RunScript("repo = librarymanager.insert_repository(r'" + Path.Combine(_stFolder, "repo") + "', 'Part083', -1)\n" +
+                "installed = librarymanager.install_library(r'" + stLibrary + "', repo, True)\n" +
+                "projects.primary.find('Application', True)[0].get_library_manager().add_library(installed.displayname)\n");
+            LibManControl editor = Assert.IsType<LibManControl>(_frame.Open(_frame.P.Child(_frame.P.Application, "Library Administration")));
+            using (System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(100, 100))
+            using (System.Drawing.Graphics g = System.Drawing.Graphics.FromImage(bitmap))
+            {
+                // On one tall page the whole text takes nHeight; pages half as high take the same lines in all.
+                int nHeight;
+                Assert.False(editor.CreatePrintPainter(0, 0).PrintPage(g, new System.Drawing.Rectangle(0, 0, 500, 100000), out nHeight));
+                PELTELOR.ElreVia.Core.Printing.IPrintPainter painter = editor.CreatePrintPainter(0, 0);
+                int nPrinted = 0, nPages = 0, nConsumed;
+                while (painter.PrintPage(g, new System.Drawing.Rectangle(0, 0, 500, nHeight / 2), out nConsumed) && ++nPages < 100)
+                    nPrinted += nConsumed;
+                Assert.Equal(nHeight, nPrinted + nConsumed);
+                Assert.True(nPages > 0);
+            }
+        }
+
+        [Fact]
         public void TheDocumentationPaneOffersNoCopyBeforeAPageIsShown()
         {
             // Edit > Copy and Select All ask the pane while its browser has no document yet.

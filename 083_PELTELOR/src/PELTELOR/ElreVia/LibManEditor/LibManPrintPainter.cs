@@ -80,7 +80,7 @@ namespace PELTELOR.ElreVia.LibManEditor
 
 				int y = pageRect.Top;
 				string strLine;
-				while ((strLine = _reader.ReadLine()) != null)
+				while (_reader.Peek() != -1)
 				{
 					if (y + nLineHeight > pageRect.Bottom)
 					{
@@ -88,6 +88,7 @@ namespace PELTELOR.ElreVia.LibManEditor
 						// True asks for another page.
 						return true;
 					}
+					strLine = _reader.ReadLine();
 					g.DrawString(strLine, font, Brushes.Black, pageRect.Left, y);
 					y += nLineHeight;
 				}
