@@ -130,6 +130,7 @@ namespace PELTELOR.ElreVia.LibManEditor
 					_fulltextSearchControl.SelectionChanged -= OnFulltextSearchControlSelectionChanged;
 					_fulltextSearchControl.ListDoubleClick -= OnFulltextSearchControlListDoubleClick;
 					Parent.Controls.Remove(_fulltextSearchControl);
+					_fulltextSearchControl.Dispose();
 					_fulltextSearchControl = null;
 
 					// Switching back to the tree drops the cached selection and notifies
