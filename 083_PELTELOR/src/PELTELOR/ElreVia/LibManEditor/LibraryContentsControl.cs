@@ -322,6 +322,10 @@ namespace PELTELOR.ElreVia.LibManEditor
 			{
 				Cursor = Cursors.WaitCursor;
 
+				_pleaseWaitPanel.Visible = false;
+				_pleaseWaitTimer.Enabled = false;
+				_nPleaseWaitProjectHandle = -1;
+
 				int nCurrProjectHandle = _navigatorControl.ProjectHandle;
 
 				int nNewProjectHandle = -2;
