@@ -97,7 +97,8 @@ namespace PELTELOR.ElreVia.LibManEditor
 
             if (Common.EnableRepositoryDialog)
             { 
-                LibraryRepositoryDialog dlgLibraryRepository = new LibraryRepositoryDialog();
+                using (LibraryRepositoryDialog dlgLibraryRepository = new LibraryRepositoryDialog())
+                {
 
                 // Fixed key for the dialog's saved size and position. Changing it drops the layout
                 // stored under the old key.
@@ -110,6 +111,7 @@ namespace PELTELOR.ElreVia.LibManEditor
                 // Stored after the modal dialog closes, so the next opening starts where the user
                 // left it.
                 DialogHelper.StoreState(dlgLibraryRepository, guidInstallationDlg);
+                }
             }
             else
             {
