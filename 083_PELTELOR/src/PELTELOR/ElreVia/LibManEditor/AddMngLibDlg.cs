@@ -820,6 +820,7 @@ namespace PELTELOR.ElreVia.LibManEditor
 						                                     new IManagedLibraryRepository[] { repository }, true);
 				}
 			}
+			dlg.Dispose();
 		}
 
 		private LibraryBrowserControl ActiveLibraryBrowser

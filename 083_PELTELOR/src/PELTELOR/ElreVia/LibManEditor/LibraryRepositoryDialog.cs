@@ -167,9 +167,11 @@ namespace  PELTELOR.ElreVia.LibManEditor
 			// Relies on the details button being enabled only for exactly one selected library.
 			Debug.Assert(libraries.Length == 1 && repositories.Length == 1);
 
-			ManagedLibraryDetailsDialog dialog = new ManagedLibraryDetailsDialog();
-			dialog.Initialize(libraries[0], repositories[0], Guid.Empty); 
-			dialog.ShowDialog(this);
+			using (ManagedLibraryDetailsDialog dialog = new ManagedLibraryDetailsDialog())
+			{
+				dialog.Initialize(libraries[0], repositories[0], Guid.Empty); 
+				dialog.ShowDialog(this);
+			}
 		}
 
 		private void DisplayDependencies()
@@ -569,6 +571,7 @@ namespace  PELTELOR.ElreVia.LibManEditor
 						_browser.SetSelectedLibraries(new IManagedLibrary[] { selLibrary }, new IManagedLibraryRepository[] { selLibRepository }, true);
 				}
 			}
+			dlg.Dispose();
 		}
 		
 	}
@@ -668,13 +671,16 @@ namespace  PELTELOR.ElreVia.LibManEditor
 		public IManagedLibrary ConvertAndInstallLibrary(IWin32Window owner, IManagedLibraryRepository repos, string stPath, Guid converterFactoryGuid)
 		{
 			string stLibraryName = null;
+			string stTempFolder = null;
 			IProject proj = null;
 
 			try
 			{
-				// The converted file goes next to the source with only the extension replaced,
-				// e.g. "C:\libs\Old.lib" becomes "C:\libs\Old.library".
-				stLibraryName = System.IO.Path.ChangeExtension(stPath, ".library");
+				// The converted file goes into a fresh temporary folder with only the extension
+				// replaced, e.g. "C:\libs\Old.lib" becomes "<temp folder>\Old.library".
+				stTempFolder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+				System.IO.Directory.CreateDirectory(stTempFolder);
+				stLibraryName = System.IO.Path.Combine(stTempFolder, System.IO.Path.GetFileName(System.IO.Path.ChangeExtension(stPath, ".library")));
 
 				proj = SystemInstances.Engine.Projects.ImportProject(stPath, stLibraryName, converterFactoryGuid, new Guid[] {ProjectAttributes.ProvidesLanguageModel, ProjectAttributes.Library});
 
@@ -730,10 +736,12 @@ namespace  PELTELOR.ElreVia.LibManEditor
 				// Save and Close; the project is then closed here without saving.
 				if (proj != null)
 					proj.Close();
-				// The converted .library file beside the source is deleted on every exit path,
+				// The converted .library file in the temporary folder is deleted on every exit path,
 				// including success, so it only has to live until InstallLibrary has returned.
 				if (System.IO.File.Exists(stLibraryName))
 					System.IO.File.Delete(stLibraryName);
+				if (stTempFolder != null && System.IO.Directory.Exists(stTempFolder))
+					System.IO.Directory.Delete(stTempFolder, true);
 			}
 		}
 		#endregion
