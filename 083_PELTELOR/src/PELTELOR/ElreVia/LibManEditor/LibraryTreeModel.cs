@@ -135,7 +135,7 @@ namespace PELTELOR.ElreVia.LibManEditor
 				if (!visitedItemIds.Contains(node.ItemId))
 					visitedItemIds.Add(node.ItemId);
 				else
-					return null;
+					continue;
 
 				if (node != null && node.ItemId == nItemId)
 					return node;
@@ -371,15 +371,15 @@ namespace PELTELOR.ElreVia.LibManEditor
 						if (ml != null)
 							strName = string.Format("{0} ({1})", ml.Title, ml.Company);
 						else
-							strName = item.ToString();
+							strName = item != null ? item.ToString() : string.Empty;
 						return new IconLabelTreeTableViewCellData(iconImage, strName);
 					}
 					else
-						return new IconLabelTreeTableViewCellData(iconImage, item.ToString());
+						return new IconLabelTreeTableViewCellData(iconImage, item != null ? item.ToString() : string.Empty);
 
 
 				case COLIDX_NAMESPACE:
-					return item.Namespace;
+					return item != null ? item.Namespace : string.Empty;
 
 				case COLIDX_EFFECTIVEVERSION:
 					if (item is IManagedLibManItem && ((IManagedLibManItem)item).ManagedLibrary != null)
