@@ -342,6 +342,7 @@ namespace PELTELOR.ElreVia.LibManEditor {
 
     private bool _lookingForwardForContextMenu = false;
     private bool _inContextMenu = false;
+    private ContextMenuStrip _contextMenu;
 
     private System.ComponentModel.IContainer components;
     private System.Windows.Forms.Button _okButton;
@@ -498,10 +499,15 @@ namespace PELTELOR.ElreVia.LibManEditor {
       if (_inContextMenu) return;
 
       try {
-        using (Font boldItalic = new Font(Font, FontStyle.Bold | FontStyle.Underline)) {
+        Font boldItalic = new Font(Font, FontStyle.Bold | FontStyle.Underline);
+        {
           _inContextMenu = true;
 
           ContextMenuStrip menu = new ContextMenuStrip();
+          menu.Disposed += (s, ea) => { boldItalic.Dispose(); };
+          menu.Closed += (s, ea) => { _inContextMenu = false; };
+          if (_contextMenu != null) _contextMenu.Dispose();
+          _contextMenu = menu;
 
           if (actions.Reset != null) {
             ToolStripMenuItem reset = new ToolStripMenuItem();
@@ -579,7 +585,7 @@ namespace PELTELOR.ElreVia.LibManEditor {
             ToolStripMenuItem other = new ToolStripMenuItem();
             other.Text = Strings.OtherLibrary;
             other.Click += (s, ea) => {
-              AddManagedLibraryDialog dlg = new AddManagedLibraryDialog();
+              using (AddManagedLibraryDialog dlg = new AddManagedLibraryDialog()) {
               dlg.Initialize(Strings.BrowseResolutionCaption, Strings.BrowseResolutionDescription, false, -1, Guid.Empty);
 
               if (dlg.ShowDialog(this) == DialogResult.OK) {
@@ -614,6 +620,7 @@ namespace PELTELOR.ElreVia.LibManEditor {
 
                 model.SetRedirection(dlg.SelectedLibraries[0]);
               }
+              }
             };
 
             menu.Items.Add(other);
@@ -629,8 +636,9 @@ namespace PELTELOR.ElreVia.LibManEditor {
           menu.Show(_treeTableView, new Point(r.Left, r.Bottom + 1));
         }
       }
-      finally {
+      catch {
         _inContextMenu = false;
+        throw;
       }
     }
 
@@ -643,6 +651,9 @@ namespace PELTELOR.ElreVia.LibManEditor {
     protected override void Dispose(bool disposing) {
       if (disposing && (components != null)) {
         components.Dispose();
+      }
+      if (disposing && _contextMenu != null) {
+        _contextMenu.Dispose();
       }
       base.Dispose(disposing);
     }
