@@ -134,7 +134,12 @@ namespace PELTELOR.ElreVia.LibManEditor
                 if(SelectedPlaceholderNode.Parent != null &&
                     SelectedPlaceholderNode.Parent.ChildCount > 1)
                 {
+                    Image oldWarningImage = _warningPictureBox.Image;
                     _warningPictureBox.Image = System.Drawing.Bitmap.FromHicon(SystemIcons.Warning.Handle);
+                    if(oldWarningImage != null)
+                    {
+                        oldWarningImage.Dispose();
+                    }
                     _warningPictureBox.Visible = true;
                     _warningLabel.Visible = true;
                 }
@@ -317,6 +322,7 @@ namespace PELTELOR.ElreVia.LibManEditor
                     {
                         _resolutionComboBox.SelectedIndex = 0;
                     }
+                    dialog.Dispose();
                 }
             }
             else if(SelectedPlaceholderGroupNode != null)
