@@ -210,6 +210,12 @@ namespace PELTELOR.ElreVia.LibManEditor {
       if (nColumnIndex == 0)
         return _stName;
 
+      if (nColumnIndex == 1)
+        return (_stCurrentRedirection != null && _stCurrentRedirection.Length > 0) ? _stCurrentRedirection : _stEffectiveResolution;
+
+      if (nColumnIndex == 2)
+        return _stResolutionInfo;
+
       throw new ArgumentOutOfRangeException("nColumnIndex");
     }
 
