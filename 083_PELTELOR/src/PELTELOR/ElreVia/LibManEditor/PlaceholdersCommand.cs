@@ -112,7 +112,7 @@ namespace PELTELOR.ElreVia.LibManEditor
 
         /// <summary>
         /// Takes no arguments and needs an interactive frame. Opens the placeholder dialog of the
-        /// library manager in front. The assert checks this only in debug builds.
+        /// library manager in front, and reports a batch error when none is in front.
         /// </summary>
         public void ExecuteBatch(string[] arguments)
         {
@@ -125,6 +125,8 @@ namespace PELTELOR.ElreVia.LibManEditor
 
             LibManControl ctrl = SystemInstances.Engine.Frame.EditorViewInFront as LibManControl;
             Debug.Assert(ctrl != null);
+            if (ctrl == null)
+                throw new BatchInteractiveException(BatchCommand);
 
             ctrl.Placeholders();		// execute the dialog
         }

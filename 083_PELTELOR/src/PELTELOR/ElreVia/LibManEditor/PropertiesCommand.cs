@@ -123,7 +123,7 @@ namespace PELTELOR.ElreVia.LibManEditor
 
 		/// <summary>
 		/// Takes no arguments and needs an interactive frame. Acts on the selection of the library
-		/// manager in front. The assert checks this only in debug builds.
+		/// manager in front, and reports a batch error when none is in front.
 		/// </summary>
 		public void ExecuteBatch(string[] arguments)
 		{
@@ -136,6 +136,8 @@ namespace PELTELOR.ElreVia.LibManEditor
 
 			LibManControl ctrl = SystemInstances.Engine.Frame.EditorViewInFront as LibManControl;
 			Debug.Assert(ctrl != null);
+			if (ctrl == null)
+				throw new BatchInteractiveException(BatchCommand);
 
 			ctrl.Properties();		// execute the properties dialog of the library
 		}
