@@ -74,6 +74,16 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void TheLibraryManagerCommandsInBatchWithNoLibraryManagerInFrontGiveABatchError()
+        {
+            // The frame is shown with no editor open: the commands say so, they don't fail on the missing editor.
+            Assert.Throws<BatchInteractiveException>(() => new PropertiesCommand().ExecuteBatch(new string[0]));
+            Assert.Throws<BatchInteractiveException>(() => new TryToReloadLibraryCommand().ExecuteBatch(new string[0]));
+            Assert.Throws<BatchInteractiveException>(() => new PlaceholdersCommand().ExecuteBatch(new string[0]));
+            Assert.Throws<BatchInteractiveException>(() => new AddManagedLibraryCommand().ExecuteBatch(new[] { "Util, 1.0.0.0 (Acme)" }));
+        }
+
+        [Fact]
         public void TheEditorListsTheReferencedLibraryAndTheRepositoryShowsItInstalled()
         {
             string stLibrary = Path.Combine(_stFolder, "MyLib.library");

@@ -142,8 +142,8 @@ namespace PELTELOR.ElreVia.LibManEditor
 
         /// <summary>
         /// Takes either the structured form that AbstractAddInfo parses or a plain list of names
-        /// and "#" placeholder specs. The front editor must be a library manager. The assert checks
-        /// this only in debug builds.
+        /// and "#" placeholder specs. The front editor must be a library manager; a batch error is
+        /// reported when none is in front.
         /// </summary>
         public void ExecuteBatch(string[] arguments)
         {
@@ -154,6 +154,8 @@ namespace PELTELOR.ElreVia.LibManEditor
 
             LibManControl ctrl = SystemInstances.Engine.Frame.EditorViewInFront as LibManControl;
             Debug.Assert(ctrl != null);
+            if (ctrl == null)
+                throw new BatchInteractiveException(BatchCommand);
 
             AbstractAddInfo info = AbstractAddInfo.ParseBatchArguments(BatchCommand, arguments);
             if (info != null)

@@ -88,7 +88,7 @@ namespace PELTELOR.ElreVia.LibManEditor
 
 		/// <summary>
 		/// Takes no arguments and needs an interactive frame. Reloads the library selected in the
-		/// library manager in front. The assert checks this only in debug builds.
+		/// library manager in front. Without a library manager in front, a batch error is raised.
 		/// </summary>
 		public void ExecuteBatch(string[] arguments)
 		{
@@ -100,6 +100,8 @@ namespace PELTELOR.ElreVia.LibManEditor
 				throw new BatchInteractiveException(BatchCommand);
 
 			LibManControl ctrl = SystemInstances.Engine.Frame.EditorViewInFront as LibManControl;
+			if (ctrl == null)
+				throw new BatchInteractiveException(BatchCommand);
 			Debug.Assert(ctrl != null);
 
 			ctrl.TryToReloadLibrary();		// try to reload the selected library
