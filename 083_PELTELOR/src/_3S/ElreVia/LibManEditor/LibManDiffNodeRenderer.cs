@@ -60,11 +60,11 @@ namespace PELTELOR.ElreVia.LibManEditor
 
 				{
 	            // The icon is centred vertically: a 20 pixel cell and a 16 pixel icon give a top
-	            // offset of 2. The text then starts 6 pixels to the right of the icon.
+	            // offset of 2. The text then starts 4 pixels to the right of the icon.
 	            Rectangle rectBitmap = new Rectangle(rectCell.Left, rectCell.Top + (rectCell.Height - data.Image.Height) / 2, data.Image.Width, data.Image.Height);
 	            g.DrawImage(data.Image, rectBitmap);
-	            rectCell.X += data.Image.Width + 6;
-	            rectCell.Width -= data.Image.Width + 6;
+	            rectCell.X += data.Image.Width + 4;
+	            rectCell.Width -= data.Image.Width + 4;
 
 	            using (Brush brush = new SolidBrush(data.ForeColor))
 	            {
@@ -111,6 +111,10 @@ namespace PELTELOR.ElreVia.LibManEditor
             }
 
             LibManDiffNodeData nodeData = node.CellValues[nColumnIndex] as LibManDiffNodeData;
+            if (nodeData == null)
+            {
+                return 0;
+            }
             // Icon width plus 4 pixels plus the measured text width; a 16 pixel icon and 80 pixels
             // of text give 100.
             int nWidth = nodeData.Image.Width + 4;
