@@ -84,6 +84,20 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void TheLibraryBrowserSortsATitleBeforeTheLongerTitlesThatBeginWithIt()
+        {
+            // "Util" of Zeta comes before "Utils" of Acme (title and company nodes), "Util" 1.0.0.0 before "Util Ext" 1.0.0.0.
+            Assembly part = typeof(LibManControl).Assembly;
+            object model = Activator.CreateInstance(part.GetType("PELTELOR.ElreVia.LibManEditor.LibraryBrowserModel"), false, false);
+            Type titleCompany = part.GetType("PELTELOR.ElreVia.LibManEditor.LibraryTitleCompanyNode");
+            Type titleVersionCompany = part.GetType("PELTELOR.ElreVia.LibManEditor.LibraryTitleVersionCompanyNode");
+            System.Collections.IComparer comparer = (System.Collections.IComparer)part.GetType("PELTELOR.ElreVia.LibManEditor.LibraryBrowserComparer").GetField("Singleton").GetValue(null);
+            Assert.True(comparer.Compare(Activator.CreateInstance(titleCompany, model, null, "Util", "Zeta"), Activator.CreateInstance(titleCompany, model, null, "Utils", "Acme")) < 0);
+            Assert.True(comparer.Compare(Activator.CreateInstance(titleVersionCompany, model, null, "Util", "1.0.0.0", "Acme", null, null, false),
+                Activator.CreateInstance(titleVersionCompany, model, null, "Util Ext", "1.0.0.0", "Acme", null, null, false)) < 0);
+        }
+
+        [Fact]
         public void TheEditorListsTheReferencedLibraryAndTheRepositoryShowsItInstalled()
         {
             string stLibrary = Path.Combine(_stFolder, "MyLib.library");

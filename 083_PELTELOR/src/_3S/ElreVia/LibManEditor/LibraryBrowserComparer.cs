@@ -36,10 +36,10 @@ namespace PELTELOR.ElreVia.LibManEditor
                 }
                 else if (y is LibraryTitleCompanyNode)
                 {
-                    // Title and company are joined with no separator. When one title is a prefix
-                    // of the other, the comparison runs on into the company text.
-                    return string.Compare(((LibraryTitleCompanyNode)x).Title + ((LibraryTitleCompanyNode)x).Company,
-                        ((LibraryTitleCompanyNode)y).Title + ((LibraryTitleCompanyNode)y).Company, StringComparison.OrdinalIgnoreCase);
+                    // Titles are compared first; the company text only decides between equal titles.
+                    int titleResult = string.Compare(((LibraryTitleCompanyNode)x).Title, ((LibraryTitleCompanyNode)y).Title, StringComparison.OrdinalIgnoreCase);
+                    return titleResult != 0 ? titleResult : string.Compare(((LibraryTitleCompanyNode)x).Company,
+                        ((LibraryTitleCompanyNode)y).Company, StringComparison.OrdinalIgnoreCase);
                 }
                 return 1;
             }
@@ -62,8 +62,9 @@ namespace PELTELOR.ElreVia.LibManEditor
             {
                 if (y is LibraryTitleVersionCompanyNode)
                 {
-                    return string.Compare(((LibraryTitleVersionCompanyNode)x).Title + ((LibraryTitleVersionCompanyNode)x).Version + ((LibraryTitleVersionCompanyNode)x).Company,
-                        ((LibraryTitleVersionCompanyNode)y).Title + ((LibraryTitleVersionCompanyNode)y).Version + ((LibraryTitleVersionCompanyNode)y).Company, StringComparison.OrdinalIgnoreCase);
+                    int titleResult = string.Compare(((LibraryTitleVersionCompanyNode)x).Title, ((LibraryTitleVersionCompanyNode)y).Title, StringComparison.OrdinalIgnoreCase);
+                    return titleResult != 0 ? titleResult : string.Compare(((LibraryTitleVersionCompanyNode)x).Version + ((LibraryTitleVersionCompanyNode)x).Company,
+                        ((LibraryTitleVersionCompanyNode)y).Version + ((LibraryTitleVersionCompanyNode)y).Company, StringComparison.OrdinalIgnoreCase);
                 }
                 return -1;
             }

@@ -671,7 +671,7 @@ namespace PELTELOR.ElreVia.VisualStyles
 
 	/// <summary>
 	/// Sort order for the tree. Version nodes and flat nodes sort before name/company nodes. Nodes
-	/// of the same type compare by their concatenated text, ignoring case.
+	/// of the same type compare by name first, then by the rest of their text, ignoring case.
 	/// </summary>
 	internal class StyleBrowserComparer : IComparer
 	{
@@ -681,7 +681,10 @@ namespace PELTELOR.ElreVia.VisualStyles
 			if (x is StyleNameCompanyNode)
 			{
 				if (y is StyleNameCompanyNode)
-					return string.Compare((x as StyleNameCompanyNode).Name + (x as StyleNameCompanyNode).Company, (y as StyleNameCompanyNode).Name + (y as StyleNameCompanyNode).Company, StringComparison.OrdinalIgnoreCase);
+				{
+					int nNameResult = string.Compare((x as StyleNameCompanyNode).Name, (y as StyleNameCompanyNode).Name, StringComparison.OrdinalIgnoreCase);
+					return nNameResult != 0 ? nNameResult : string.Compare((x as StyleNameCompanyNode).Company, (y as StyleNameCompanyNode).Company, StringComparison.OrdinalIgnoreCase);
+				}
 				else
 					return 1;
 			}
@@ -699,7 +702,10 @@ namespace PELTELOR.ElreVia.VisualStyles
 			else if (x is StyleNameVersionCompanyNode)
 			{
 				if (y is StyleNameVersionCompanyNode)
-					return string.Compare((x as StyleNameVersionCompanyNode).Name + (x as StyleNameVersionCompanyNode).Version + (x as StyleNameVersionCompanyNode).Company, (y as StyleNameVersionCompanyNode).Name + (y as StyleNameVersionCompanyNode).Version + (y as StyleNameVersionCompanyNode).Company, StringComparison.OrdinalIgnoreCase);
+				{
+					int nNameResult = string.Compare((x as StyleNameVersionCompanyNode).Name, (y as StyleNameVersionCompanyNode).Name, StringComparison.OrdinalIgnoreCase);
+					return nNameResult != 0 ? nNameResult : string.Compare((x as StyleNameVersionCompanyNode).Version + (x as StyleNameVersionCompanyNode).Company, (y as StyleNameVersionCompanyNode).Version + (y as StyleNameVersionCompanyNode).Company, StringComparison.OrdinalIgnoreCase);
+				}
 				else
 					return -1;
 			}
