@@ -196,7 +196,7 @@ namespace PELTELOR.ElreVia.LibManEditor
                     {
                         // An existing search model is reused across keystrokes; only its search
                         // string changes.
-                        model = _resultView.Model as FullTextSearchLibraryBrowserTreeTableModel;
+                        model = action == ToolStripAction.Advanced ? null : _resultView.Model as FullTextSearchLibraryBrowserTreeTableModel;
                         if (model == null)
                         {
                             //The current model is not a full text search model (or null). Create a new one.
