@@ -122,6 +122,10 @@ namespace PELTELOR.ElreVia.LibManEditor
 			{
 				throw new InvalidOperationException(@"Unbalanced calls to SuspendUpdate/ResumeUpdate");
 			}
+			if (_nSuspendUpdate > 0)
+			{
+				return;
+			}
 			
 			// The replay uses the repository filter and grouping mode in force now, not those from
 			// when the event arrived.
@@ -597,6 +601,10 @@ namespace PELTELOR.ElreVia.LibManEditor
 			// While updates are suspended, events are only queued; nothing is added or sorted.
 			if (_nSuspendUpdate == 0)
 			{
+				if (_repositoryFilter != null && _repositoryFilter != e.Repository)
+				{
+					return;
+				}
 				if (_bGroupByCategory)
 				{
 					AddNodesForLibrary_GroupByCategory(e.Library, e.Repository);
