@@ -98,6 +98,26 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void AnEmptySubcategoryThatEmptiedIsShownAgainForTheNextLibrary()
+        {
+            // Category "IEC|" gives the subcategory "" (shown as Miscellaneous) under "IEC": its only library is uninstalled, then another comes.
+            Assembly part = typeof(LibManControl).Assembly;
+            object model = Activator.CreateInstance(part.GetType("PELTELOR.ElreVia.LibManEditor.LibraryBrowserModel"), false, false);
+            Type categoryType = part.GetType("PELTELOR.ElreVia.LibManEditor.LibraryCategoryNode");
+            ITreeTableNode iec = (ITreeTableNode)Activator.CreateInstance(categoryType, model, null, "IEC");
+            MethodInfo addCategory = categoryType.GetMethod("AddCategory");
+            MethodInfo addLibrary = categoryType.GetMethod("AddTitleVersionCompany");
+            addLibrary.Invoke(addCategory.Invoke(iec, new object[] { "Test" }), new object[] { "Other", "1.0.0.0", "Acme", null, null });
+            object first = addLibrary.Invoke(addCategory.Invoke(iec, new object[] { "" }), new object[] { "Util", "1.0.0.0", "Acme", null, null });
+            first.GetType().GetMethod("Remove").Invoke(first, null);
+            Assert.Equal(1, iec.ChildCount);
+
+            ITreeTableNode again = (ITreeTableNode)addCategory.Invoke(iec, new object[] { "" });
+            Assert.Equal(2, iec.ChildCount);
+            Assert.Same(again, iec.GetChild(1));
+        }
+
+        [Fact]
         public void TheEditorListsTheReferencedLibraryAndTheRepositoryShowsItInstalled()
         {
             string stLibrary = Path.Combine(_stFolder, "MyLib.library");

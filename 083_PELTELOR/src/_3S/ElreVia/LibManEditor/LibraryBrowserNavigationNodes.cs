@@ -110,6 +110,9 @@ namespace PELTELOR.ElreVia.LibManEditor
 		
 		private string _stCategory;
 
+		// The key this node has in its parent's _childCategoryNodes.
+		private string _stCategoryKey;
+
 		// Only contains LibraryCategoryNodes.
 		private LDictionary<string, LibraryCategoryNode> _childCategoryNodes
 			= new LDictionary<string, LibraryCategoryNode>();
@@ -133,6 +136,7 @@ namespace PELTELOR.ElreVia.LibManEditor
 			_stCategory = String.IsNullOrEmpty(stCategory) ?
 				MISCELLANEOUS
 				: stCategory;
+			_stCategoryKey = stCategory;
 		}
 		
 		#endregion
@@ -224,7 +228,7 @@ namespace PELTELOR.ElreVia.LibManEditor
 					}
 					else if (ttn is LibraryCategoryNode)
 					{
-						_childCategoryNodes.Remove(((LibraryCategoryNode) ttn).Category);
+						_childCategoryNodes.Remove(((LibraryCategoryNode) ttn)._stCategoryKey);
 					}
 					else if (ttn is LibraryTitleVersionCompanyNode)
 					{
