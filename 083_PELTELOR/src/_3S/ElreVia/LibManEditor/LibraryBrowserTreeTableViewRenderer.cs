@@ -99,6 +99,7 @@ namespace PELTELOR.ElreVia.LibManEditor
                 g.DrawIcon(icon, rect.X, rect.Y);
                 // Text starts 4 pixels after the icon.
                 rect.X += icon.Width + 4;
+                rect.Width -= icon.Width + 4;
             }
             if (modelNode is LibraryCategoryNode)
             {

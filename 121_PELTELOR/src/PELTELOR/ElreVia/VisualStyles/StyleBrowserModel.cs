@@ -569,6 +569,7 @@ namespace PELTELOR.ElreVia.VisualStyles
 			{
 				g.DrawIcon(icon, rectCell.X, rectCell.Y);
 				rectCell.X += icon.Width + 4;
+				rectCell.Width -= icon.Width + 4;
 			}
 
 			if (ttn is StyleNameCompanyNode)
