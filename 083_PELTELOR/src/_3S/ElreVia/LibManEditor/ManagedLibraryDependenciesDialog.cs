@@ -175,9 +175,11 @@ namespace PELTELOR.ElreVia.LibManEditor
             System.Diagnostics.Debug.Assert(library != null);
             System.Diagnostics.Debug.Assert(repos != null);
 
-            ManagedLibraryDetailsDialog dlg = new ManagedLibraryDetailsDialog();
-            dlg.Initialize(library, repos, Guid.Empty);
-            dlg.ShowDialog(this);
+            using (ManagedLibraryDetailsDialog dlg = new ManagedLibraryDetailsDialog())
+            {
+                dlg.Initialize(library, repos, Guid.Empty);
+                dlg.ShowDialog(this);
+            }
         }
 
         private void OnLibraryListViewSelectionChanged(object sender, EventArgs e)
