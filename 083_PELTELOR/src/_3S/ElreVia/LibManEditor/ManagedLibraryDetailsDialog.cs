@@ -272,9 +272,11 @@ namespace PELTELOR.ElreVia.LibManEditor
 
         private void _moreButton_Click(object sender, EventArgs e)
         {
-            ManagedLibraryMoreDetailsDialog dlg = new ManagedLibraryMoreDetailsDialog();
-            dlg.Initialize(_repository, _managedLibrary);
-            dlg.ShowDialog(this);
+            using (ManagedLibraryMoreDetailsDialog dlg = new ManagedLibraryMoreDetailsDialog())
+            {
+                dlg.Initialize(_repository, _managedLibrary);
+                dlg.ShowDialog(this);
+            }
         }
     }
 }
