@@ -152,9 +152,9 @@ namespace PELTELOR.ElreVia.LibManEditor
                 result.Reset = this.ResolutionWithoutRedirection;
             }
 
-            // This is the displayed text, so it may be a redirection or the localized not-required
-            // text rather than a real resolution.
-            var currentResolution = (string)GetValue(1);
+            // This is the displayed text, so it may be a redirection rather than a real resolution.
+            // The localized not-required text is not taken.
+            var currentResolution = this.NotRequired ? null : (string)GetValue(1);
             if (!string.IsNullOrWhiteSpace(currentResolution))
             {
                 // we are in the redirection tab of the library manager
