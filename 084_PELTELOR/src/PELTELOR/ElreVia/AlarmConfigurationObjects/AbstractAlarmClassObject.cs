@@ -599,7 +599,10 @@ namespace PELTELOR.ElreVia.AlarmConfigurationObjects
                     IAlarmNotificationAction notificationAction = null;
                     AlarmNotificationActionProperty NotificationActionProperty = DetermineAlarmNotificationAction(iRowIdentifier, byCol, out notificationAction);
                     // The action itself performs the replacement for the resolved property.
-                    message = notificationAction.Replace(NotificationActionProperty, position, nPositionOffset, nLength, stReplacement);
+                    if (notificationAction != null)
+                    {
+                        message = notificationAction.Replace(NotificationActionProperty, position, nPositionOffset, nLength, stReplacement);
+                    }
                     break;
 
                 case EmbeddedSubelement.DisplayOptions:
