@@ -66,7 +66,7 @@ namespace PELTELOR.ElreVia.AlarmConfigurationObjects
 			AlarmClassCodeGenerator acCodeGenerator = new AlarmClassCodeGenerator(this,
 				LibraryManagerHelper.LibraryManager.GetTargetSettings().AlarmManagerSupportedAcknowledgementMode,
 				stPrefix, stAppPath);
-			string stCode = acCodeGenerator.GetLanguageModel(true);
+			string stCode = acCodeGenerator.GetLanguageModel(bIncludeCodeTables);
 		
 			return stCode;
 		}
