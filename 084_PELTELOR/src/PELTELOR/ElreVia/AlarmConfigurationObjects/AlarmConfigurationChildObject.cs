@@ -39,8 +39,17 @@ using PELTELOR.ElreVia.Core.Commands;
 			get { return _metaObject; }
 			set
 			{ 
-				// The handler is attached on every non-null assignment. It is never detached in
-				// this class, and a null assignment does not detach it either.
+				// The handler is detached from the previous object's project structure and
+				// attached again on every non-null assignment.
+				if(null != _metaObject)
+				{
+					IObjectManager8 oldOm = SystemInstances.ObjectMgr as IObjectManager8;
+					IProjectStructure oldPs = (null != oldOm) ? oldOm.GetProjectStructure(_metaObject.ProjectHandle) : null;
+					if(null != oldPs)
+					{
+						oldPs.Changed -= new EventHandler<PSChangedEventArgs>(ProjectStructure_OnProjectChanged);
+					}
+				}
 				_metaObject = value;
 				if(null != _metaObject)
 				{
@@ -371,17 +380,17 @@ using PELTELOR.ElreVia.Core.Commands;
             int iRowIdentifier = 0;
             byte byCol = 0;
 
-            // Decoding uses the position without the offset. The overrides still get the unsplit
-            // nPosition together with the offset split out of it.
+            // Decoding uses the position without the offset. The overrides get that position
+            // together with the offset split out of it.
             if (EditorPositionCalculator.DetermineEditorPosition((EditorPosition)nRealPosition, out subElement, out iRowIdentifier, out byCol))
             {
                 // A null result means the replacement succeeded. Any message returned describes
                 // why it failed.
-                return Replace(nPosition, subElement, iRowIdentifier, byCol, position, nPositionOffset, nLength, stReplacement);
+                return Replace(nRealPosition, subElement, iRowIdentifier, byCol, position, nPositionOffset, nLength, stReplacement);
             }
             else
             {
-                return Replace(nPosition, position, nPositionOffset, nLength, stReplacement);
+                return Replace(nRealPosition, position, nPositionOffset, nLength, stReplacement);
             }
         }
 
