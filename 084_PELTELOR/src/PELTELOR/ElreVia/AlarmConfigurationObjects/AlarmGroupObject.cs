@@ -864,6 +864,11 @@ namespace PELTELOR.ElreVia.AlarmConfigurationObjects
 
 			_idGen.Use(max);
 
+			if (hasUpdatedAlarms)
+			{
+				FillEnumValuesHashtable();
+			}
+
 			return hasUpdatedAlarms;
 		}
 
