@@ -73,7 +73,7 @@ namespace PELTELOR.ElreVia.AlarmConfigurationObjects.CodeGeneration
 						if ((null == alarmClass2) || (currentIDs.ContainsKey(alarmClass2.InternalID)))
 							continue;
 						currentIDs.Add(alarmClass2.InternalID, null);
-						if (0 < i)
+						if (bHasMembers)
 							sbEnumDecl.Append(",");
 						// Example: class "Error" with InternalID 2 yields "ID_Error := 2". The
 						// name comes from the array entry and the value from its
