@@ -4,8 +4,10 @@ using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
 using System.Xml;
+using PELTELOR.ElreVia.AlarmConfigurationObjects;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Commands;
+using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.Core.Online;
 using PELTELOR.ElreVia.Core.Messages;
 using PELTELOR.ElreVia.Core.Objects;
@@ -185,6 +187,17 @@ namespace Program.Tests
                 ((IDeviceRepository)SystemInstances.Get(typeof(IDeviceRepository).FullName)).ImportDevice(
                     Path.Combine(Platform.BinFolder, "Data", "Devices", "TestPlc.devdesc.xml"), null);
             }
+        }
+
+        [Fact]
+        public void TheCodeOfAnAlarmConfigurationWithoutGroupsOrAlarmsDeclaresNoArrayUpToMinusOne()
+        {
+            Guid configuration = _p.Add(AlarmConfigurationFactory, _p.Application, "Alarm Configuration");
+            Assert.DoesNotContain("..-1]", ((ILanguageModelProvider)_p.Read<IAlarmConfigurationObject>(configuration)).GetLanguageModel());
+
+            Guid group = _p.Add(new Guid("{060F8799-F661-4043-8D59-FE05CD42AB6A}"), configuration, "AlarmGroup");
+            Assert.DoesNotContain("..-1]", ((ILanguageModelProvider)_p.Read<IAlarmConfigurationObject>(configuration)).GetLanguageModel());
+            Assert.DoesNotContain("..-1]", ((ILanguageModelProvider)_p.Read<IAlarmGroupObject>(group)).GetLanguageModel());
         }
     }
 }

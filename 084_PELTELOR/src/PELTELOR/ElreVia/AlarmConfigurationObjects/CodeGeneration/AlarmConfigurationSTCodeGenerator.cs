@@ -266,9 +266,9 @@ namespace PELTELOR.ElreVia.AlarmConfigurationObjects.CodeGeneration
                     stringBuilder.AppendFormat("\t{0} : {1};", alarmGroupFbInstanceName, alarmGroupFbName);
                     stringBuilder.AppendLine();
 
-                    // A group whose Alarms is null still gets a one-element array [0..0].
+                    // A group without alarms still gets a one-element array [0..0].
                     int maxIndex = 0;
-                    if (null != _alarmGroups[i].Alarms)
+                    if (null != _alarmGroups[i].Alarms && 0 < _alarmGroups[i].Alarms.Length)
                     {
                         maxIndex = _alarmGroups[i].Alarms.Length - 1;
                     }
@@ -283,7 +283,7 @@ namespace PELTELOR.ElreVia.AlarmConfigurationObjects.CodeGeneration
                 string alarmClassInstances = string.Empty;
                 string alarmClassFbInstances = string.Empty;
                 AlarmClassObject[] usedAlarmClasses = this.DetermineUsedAlarmClasses(_alarmConfigurationObject.MetaObject.ProjectHandle);
-                if (null != usedAlarmClasses)
+                if (null != usedAlarmClasses && 0 < usedAlarmClasses.Length)
                 {
                     // The bound is the count minus one, so 3 used classes give ARRAY [0..2].
                     alarmClassFbInstances = string.Format("\t{0} : ARRAY [0..{1}] OF POINTER TO {2}AlarmClass;", "__genArrAlarmClasses", usedAlarmClasses.Length - 1, "AlarmManager.");
@@ -345,7 +345,7 @@ namespace PELTELOR.ElreVia.AlarmConfigurationObjects.CodeGeneration
                   "AlarmManager.",
                   alarmClassInstances,
                   alarmGroupFbInstances,
-                  _alarmGroups.Length - 1,
+                  Math.Max(0, _alarmGroups.Length - 1),
                   alarmClassFbInstances,
                   alarmStorageFbInstances,
                   existsAlarmStorage);
@@ -544,7 +544,7 @@ namespace PELTELOR.ElreVia.AlarmConfigurationObjects.CodeGeneration
                 // AlarmClasses
                 {
                     AlarmClassObject[] usedAlarmClasses = this.DetermineUsedAlarmClasses(_alarmConfigurationObject.MetaObject.ProjectHandle);
-                    if (null != usedAlarmClasses)
+                    if (null != usedAlarmClasses && 0 < usedAlarmClasses.Length)
                     {
                         stringBuilder.AppendLine("{implicit on}");
                         for (int i = 0; i < usedAlarmClasses.Length; i++)

@@ -344,7 +344,7 @@ END_VAR
    "AlarmManager.",
    stAllAlarms,
    stAllEvents,
-   iAlarmEventCount - 1,
+   Math.Max(0, iAlarmEventCount - 1),
    stExpressionEvaluator,
    stObservationTypeFB,
    stDeactivator,
