@@ -7,6 +7,7 @@ using System.Xml;
 using PELTELOR.ElreVia.AlarmConfigurationObjects;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Commands;
+using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.Core.Online;
 using PELTELOR.ElreVia.Core.Messages;
@@ -198,6 +199,24 @@ namespace Program.Tests
             Guid group = _p.Add(new Guid("{060F8799-F661-4043-8D59-FE05CD42AB6A}"), configuration, "AlarmGroup");
             Assert.DoesNotContain("..-1]", ((ILanguageModelProvider)_p.Read<IAlarmConfigurationObject>(configuration)).GetLanguageModel());
             Assert.DoesNotContain("..-1]", ((ILanguageModelProvider)_p.Read<IAlarmGroupObject>(group)).GetLanguageModel());
+        }
+
+        [Fact]
+        public void TheMinimumPendingTimeOfAnEventIsSetOnTheGroupsEvent()
+        {
+            Guid configuration = _p.Add(AlarmConfigurationFactory, _p.Application, "Alarm Configuration");
+            Guid group = _p.Add(new Guid("{060F8799-F661-4043-8D59-FE05CD42AB6A}"), configuration, "AlarmGroup");
+            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_p.Project.Handle, group);
+            IAlarm alarm = (IAlarm)ComponentManager.Singleton.CreateInstance(new Guid("{24DB3D30-991E-4330-9002-3D2815BBA445}"));
+            alarm.ID = "1";
+            alarm.ObservationType = (IObservationType)ComponentManager.Singleton.CreateInstance(new Guid("{747C23BA-4267-4407-BBE0-2E3D0C150C3C}"));
+            alarm.MinPendingTime = "T#2s";
+            ((IAlarmGroupObject)mo.Object).AddAlarm(alarm);
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+
+            string stCode = ((ILanguageModelProvider)_p.Read<IAlarmGroupObject>(group)).GetLanguageModel();
+            Assert.Contains("gen_ArrAllEvents[0].SetMinPendingTime(T#2s);", stCode);
+            Assert.DoesNotContain("gen_ArrAllAlarms", stCode.Replace("gen_ArrAllAlarmsAndEvents", ""));
         }
     }
 }

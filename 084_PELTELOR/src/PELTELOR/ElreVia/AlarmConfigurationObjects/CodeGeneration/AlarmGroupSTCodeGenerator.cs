@@ -1003,7 +1003,9 @@ END_VAR
                 try
                 {
                     SystemInstances.LanguageModelMgr.GetConverterFromIEC().GetDuration(stMinPendingTime);
-                    sbMinPendingTimeAssignment.AppendFormat("gen_ArrAllAlarms[{0}].SetMinPendingTime({1});", i, stMinPendingTime);
+                    IObservationType observationType = alarm.ObservationType;
+                    string stArrayName = ((null != observationType) && (ObservationType.Event == observationType.Type)) ? "gen_ArrAllEvents" : "gen_ArrAllAlarms";
+                    sbMinPendingTimeAssignment.AppendFormat("{0}[{1}].SetMinPendingTime({2});", stArrayName, i, stMinPendingTime);
                 }
                 catch (FormatException exc)
                 {
