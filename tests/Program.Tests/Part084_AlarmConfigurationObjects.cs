@@ -218,5 +218,25 @@ namespace Program.Tests
             Assert.Contains("gen_ArrAllEvents[0].SetMinPendingTime(T#2s);", stCode);
             Assert.DoesNotContain("gen_ArrAllAlarms", stCode.Replace("gen_ArrAllAlarmsAndEvents", ""));
         }
+
+        [Fact]
+        public void AnExecutablesPathWithADollarSignIsWrittenIntoTheCommandsLiteralAsItIs()
+        {
+            Guid configuration = _p.Add(AlarmConfigurationFactory, _p.Application, "Alarm Configuration");
+            Guid error = _p.Child(configuration, "Error");
+            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_p.Project.Handle, error);
+            IAlarmClassObject alarmClass = (IAlarmClassObject)mo.Object;
+            IAlarmNotificationAction action = ((IAlarmNotificationActionFactory)ComponentManager.Singleton.CreateInstance(
+                new Guid("{A8EA5042-02A0-4953-8709-91E7BF1B297E}"))).CreateInstance(alarmClass.AcknowledgeMethod);
+            IExecuteNotifiable execute = (IExecuteNotifiable)ComponentManager.Singleton.CreateInstance(new Guid("{084D18AD-0BBB-4941-AC36-893CB95A791E}"));
+            execute.Executable = @"\\server\c$\tools\notify.exe";
+            execute.Parameters = new[] { "-m", "Motor" };
+            action.Executable = execute;
+            action.AddRelevantTransition(AlarmStateTransition.Acknowledge);
+            alarmClass.AddNotificationAction(action);
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+
+            Assert.Contains(@"stCmd := '\\server\c$$\tools\notify.exe -m Motor';", ((ILanguageModelProvider)_p.Read<IAlarmClassObject>(error)).GetLanguageModel());
+        }
     }
 }

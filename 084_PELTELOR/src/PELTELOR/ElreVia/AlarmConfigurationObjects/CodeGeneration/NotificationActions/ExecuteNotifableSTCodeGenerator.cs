@@ -48,12 +48,12 @@ namespace PELTELOR.ElreVia.AlarmConfigurationObjects.CodeGeneration.Notification
 					// quoted literal. For example, "app" with {"-a", "b"} gives stCmd := 'app -a
 					// b';.
 					sb.Append("stCmd := '");
-					sb.Append(_executeNotifiable.Executable);
+					sb.Append(EscapeSTString(_executeNotifiable.Executable));
 					if (_executeNotifiable.Parameters != null)
 					{
 						for (int i = 0; i < _executeNotifiable.Parameters.Length; i++)
 						{
-							sb.Append(" ").Append(_executeNotifiable.Parameters[i]);
+							sb.Append(" ").Append(EscapeSTString(_executeNotifiable.Parameters[i]));
 						}
 					}
 					sb.AppendLine("';");
@@ -74,6 +74,11 @@ namespace PELTELOR.ElreVia.AlarmConfigurationObjects.CodeGeneration.Notification
 		protected override string NotifiableType
 		{
 			get { return "ExecuteNotifiable"; }
+		}
+
+		private static string EscapeSTString(string st)
+		{
+			return st == null ? st : st.Replace("$", "$$").Replace("'", "$'");
 		}
 	}
 }
