@@ -558,7 +558,7 @@ namespace PELTELOR.ElreVia.AlarmConfigurationObjects
 		private void AddPredefinedAlarmClass(int iProjectHandle, Guid gdAlarmConfiguration, string stLocalizedName, string stDefaultName, byte byPriority, AcknowledgeMethod eAcknowledgeMethod)
 		{
 			string stObjectName = stLocalizedName;
-			if (AlarmConfigurationChildObject.IsValidObjectName(stObjectName))
+			if (!AlarmConfigurationChildObject.IsValidObjectName(stObjectName))
 			{
 				stObjectName = stDefaultName;
 			}
@@ -582,7 +582,7 @@ namespace PELTELOR.ElreVia.AlarmConfigurationObjects
 		private void AddPredefinedObject(int iProjectHandle, Guid gdImplementingClass, Guid gdAlarmConfiguration, string stLocalizedName, string stDefaultName)
 		{
 			string stObjectName = stLocalizedName;
-			if (AlarmConfigurationChildObject.IsValidObjectName(stObjectName))
+			if (!AlarmConfigurationChildObject.IsValidObjectName(stObjectName))
 			{
 				stObjectName = stDefaultName;
 			}
