@@ -271,7 +271,7 @@ public class TraceComplexElementCall2 : IComplexElementCall, IComplexElementCall
             errorHandling = _initParams.VisualizationData.ErrorHandling;
         }
         // Analyze element call type:
-        if ( callParams is IVisuStructElementCallParamTrace2)
+        if ( callParams is IVisuStructElementCallParamTrace3)
         {
             IVisuStructElementCallParamTrace3 visuStructElementCallParamTrace = (IVisuStructElementCallParamTrace3)callParams;
             IVisuStructElementCallParamTrace4 visuStructElementCallParamTrace4 = callParams as IVisuStructElementCallParamTrace4;
