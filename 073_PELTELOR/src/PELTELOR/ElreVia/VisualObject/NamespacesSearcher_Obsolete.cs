@@ -211,7 +211,16 @@ namespace PELTELOR.ElreVia.VisualObject
                             stNamespacePath.Push(curLibManItem.Namespace);
                             // Nested levels pass an empty guid, so the application filter only
                             // narrows the primary project's library managers.
-                            bool bProjectFound = GetNamespaceFromProjectRecursive(stNamespacePath, proInnerLib, System.Guid.Empty, proToLookFor); // search recursive
+                            bool bProjectFound;
+                            try
+                            {
+                                bProjectFound = GetNamespaceFromProjectRecursive(stNamespacePath, proInnerLib, System.Guid.Empty, proToLookFor); // search recursive
+                            }
+                            catch
+                            {
+                                stNamespacePath.Pop(); // remove from top of stack
+                                throw;
+                            }
                             if (bProjectFound)
                             {
                                 return true; // reached super Project (proToLookFor)

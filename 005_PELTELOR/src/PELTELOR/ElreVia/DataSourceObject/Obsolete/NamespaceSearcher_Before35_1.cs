@@ -122,7 +122,16 @@ namespace PELTELOR.ElreVia.DataSourceObject.Obsolete
                         if (!stNamespacePath.Contains(c.Namespace)) // ensure that the surrounding namespace is not already in the path
                         {
                             stNamespacePath.Push(c.Namespace);
-                            bool fFound = GetNamespaceFromProjectRecursive(stNamespacePath, p, Guid.Empty, proToLookFor);
+                            bool fFound;
+                            try
+                            {
+                                fFound = GetNamespaceFromProjectRecursive(stNamespacePath, p, Guid.Empty, proToLookFor);
+                            }
+                            catch
+                            {
+                                stNamespacePath.Pop();
+                                throw;
+                            }
                             if (fFound)
                                 return true;
                             else
