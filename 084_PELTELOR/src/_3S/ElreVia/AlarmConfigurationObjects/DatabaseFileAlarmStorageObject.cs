@@ -245,12 +245,17 @@ namespace PELTELOR.ElreVia.AlarmConfigurationObjects
           // Check existence of the database file...
           CheckDatabaseFileExists(directoryFunctionService);
         }
+        else
+        {
+          _onlineDevice.SharedDisconnect(directoryFunctionService);
+        }
       }
       catch (Exception)
       {
         // Any failure while listing or creating the directory is reported with one generic
         // message.
         SystemInstances.Engine.MessageService.Error(Strings.ProblemWhileCreateDirectory_Error);
+        _onlineDevice.SharedDisconnect(directoryFunctionService);
       }
     }
 
