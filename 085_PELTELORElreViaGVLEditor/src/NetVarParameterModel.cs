@@ -188,7 +188,7 @@ namespace PELTELOR.ElreVia.GVLEditor
             // Legal values....................
             bool conversionFailed = false;
             Operator errorOp = default(Operator);
-            bool overflow = false;
+            bool negative = false;
             ulong number = 0;
             ICompiledType type;
 
@@ -216,8 +216,8 @@ namespace PELTELOR.ElreVia.GVLEditor
                     s_scanner.GetNext(ref s_token);
                     if (s_token.Type == TokenType.IntegerType)
                     {
-                        s_scanner.GetInteger(s_token, ref number, ref overflow, ref errorOp, ref conversionFailed);
-                        if (conversionFailed)
+                        s_scanner.GetInteger(s_token, ref number, ref negative, ref errorOp, ref conversionFailed);
+                        if (conversionFailed || number > MaxMagnitude(type.Class, negative))
                             return false;
                     }
                     else
@@ -325,6 +325,36 @@ namespace PELTELOR.ElreVia.GVLEditor
                 return false;
 
             return true;
+        }
+
+        /// <summary>
+        /// The largest magnitude that an integer type class holds, of a negative value where
+        /// bNegative: INT holds -32768 to 32767, WORD 0 to 65535.
+        /// </summary>
+        private static ulong MaxMagnitude(TypeClass typeClass, bool bNegative)
+        {
+            switch (typeClass)
+            {
+                case TypeClass.SINT:
+                    return bNegative ? 0x80UL : 0x7FUL;
+                case TypeClass.INT:
+                    return bNegative ? 0x8000UL : 0x7FFFUL;
+                case TypeClass.DINT:
+                    return bNegative ? 0x80000000UL : 0x7FFFFFFFUL;
+                case TypeClass.LINT:
+                    return bNegative ? 0x8000000000000000UL : 0x7FFFFFFFFFFFFFFFUL;
+                case TypeClass.BYTE:
+                case TypeClass.USINT:
+                    return bNegative ? 0UL : 0xFFUL;
+                case TypeClass.WORD:
+                case TypeClass.UINT:
+                    return bNegative ? 0UL : 0xFFFFUL;
+                case TypeClass.DWORD:
+                case TypeClass.UDINT:
+                    return bNegative ? 0UL : 0xFFFFFFFFUL;
+                default:
+                    return bNegative ? 0UL : ulong.MaxValue;
+            }
         }
 
         #endregion;

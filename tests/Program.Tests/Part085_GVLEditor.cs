@@ -1,8 +1,10 @@
 using System;
 using System.Collections;
 using System.Diagnostics;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
+using PELTELOR.ElreVia.ApplicationObject;
 using PELTELOR.ElreVia.Controls.Controls;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Commands;
@@ -124,6 +126,37 @@ namespace Program.Tests
             Run(ClearList);
             SystemInstances.Engine.EditorManager.SaveEditor(view, true);
             Assert.Empty(Layout(persistent));
+        }
+
+        /// <summary>A parameter of a network protocol's block, of the given type, as the protocol's library gives it.</summary>
+        class NetVarParameter : INetVarParameter
+        {
+            public NetVarParameter(string stType) { Type = stType; Value = "0"; }
+            public string Name { get { return "nParam"; } }
+            public ISignature Signature { get { return null; } }
+            public string VariableName { get { return "nParam"; } }
+            public string Type { get; private set; }
+            public string DefaultValue { get { return "0"; } }
+            public string Value { get; set; }
+            public bool IsUniqueTaskId() { return false; }
+        }
+
+        [Fact]
+        public void NetworkSettingsRefuseAValueBeyondTheParametersTypeAndKeepANegativeOneOfASignedType()
+        {
+            NetVarParameter port = new NetVarParameter("WORD"), offset = new NetVarParameter("INT");
+            Type settings = Type.GetType("PELTELOR.ElreVia.GVLEditor.NetworkProtocolSettings, PELTELOR.ElreVia.GVLEditor", true);
+            using (Form dialog = (Form)Activator.CreateInstance(settings, new object[] { new INetVarParameter[] { port, offset } }))
+            {
+                ITreeTableModel model = (ITreeTableModel)settings.GetField("_model", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dialog);
+                // Column 1 of the table takes the values typed by the user.
+                model.Sentinel.GetChild(0).SetValue(1, "70000");
+                Assert.Equal("0", port.Value);
+                model.Sentinel.GetChild(0).SetValue(1, "1202");
+                Assert.Equal("1202", port.Value);
+                model.Sentinel.GetChild(1).SetValue(1, "-5");
+                Assert.Equal("-5", offset.Value);
+            }
         }
 
         private IEnumerable Layout(Guid persistent)
