@@ -455,6 +455,7 @@ namespace PELTELOR.ElreVia.GVLEditor
 				ArrayList protocolNames = _nwTarget.GetProtocolNames();   
 				
 				
+				_comboBoxNetworktype.Items.Clear();
 				foreach (string protocolName in protocolNames)
 				{
 					_comboBoxNetworktype.Items.Add(protocolName);
@@ -553,6 +554,7 @@ namespace PELTELOR.ElreVia.GVLEditor
 			// Only OK writes anything. The same array shown in the dialog is stored on the
 			// modifiable object, and Cancel leaves the object untouched.
 			DialogResult result = dialog.ShowDialog();
+			dialog.Dispose();
 			if (result == DialogResult.OK)
 			{
 				gvl = GetObjectToModify();
