@@ -154,8 +154,8 @@ namespace PELTELOR.ElreVia.TraceObject
 			ht.Add("Axis SubDivision Label Font Style 0 0 " + idx, (int)FontStyle.Regular);
 			ht.Add("Axis SubDivision Label Brush Color 0 0 " + idx, col.ToArgb());
 			// A default StringFormat has Near alignment, stored here as its int value.
-			StringFormat fmt = new StringFormat();
-			ht.Add("Axis SubDivision Label Format Alignment 0 0 " + idx, (int)fmt.Alignment);
+			using (StringFormat fmt = new StringFormat())
+				ht.Add("Axis SubDivision Label Format Alignment 0 0 " + idx, (int)fmt.Alignment);
 			ht.Add(keys.SubDivisionGridPaint + idx, bGrid);//ScaleIdx 0=minor, 1=intermed, 2=major
 			ht.Add("Axis SubDivision Grid Pen Width 0 0 " + idx, 1.0f);
 			ht.Add(keys.SubDivisionGridColor + idx, colGrid.ToArgb());
@@ -315,8 +315,8 @@ namespace PELTELOR.ElreVia.TraceObject
 			return EAxisScaleMode.Constant;
 		}
 		/// <summary>
-		/// Only 0, 2 and 8 give Actual. The MinPlusMax flags 18, 24 and 16 give Constant, so a Y
-		/// mode of MinPlusMax reads back as Constant.
+		/// Only 0, 2 and 8 give Actual. The MinPlusMax flags 18, 24 and 16 give MinPlusMax, and
+		/// other values give Constant.
 		/// </summary>
 		public static EAxisScaleMode GetFronierModeY(int nFrontierFlag)
 		{
@@ -326,6 +326,10 @@ namespace PELTELOR.ElreVia.TraceObject
 				case 8:  //dito maxY
 				case 0:  //actX == const, ActY maps to Actual
 					return EAxisScaleMode.Actual;
+				case 18:
+				case 24:
+				case 16:
+					return EAxisScaleMode.MinPlusMax;
 			}
 			return EAxisScaleMode.Constant;
 		}
