@@ -672,7 +672,7 @@ namespace PELTELOR.ElreVia.TraceObject
             else// analog trigger
             {
                 stOldTriggerVar = stPrefix + stOldTrigger + stUniqueName;
-                sbItf.Append(stOldTriggerVar + ": " + iei.Type.Class + ":= 0;");
+                sbItf.Append(stOldTriggerVar + ": " + iei.Type.ToString() + ":= 0;");
 
                 switch (tr.teTriggerEdge)
                 {
@@ -1961,7 +1961,7 @@ namespace PELTELOR.ElreVia.TraceObject
                               " END_IF " +
                               " CYLCLESINCESTART:=CYLCLESINCESTART+1;" +
                               "END_IF " +
-                              "CYCLECOUNTER:=CYCLECOUNTER + 1 MOD CYCLETOLEAVE;" +
+                              "CYCLECOUNTER:=(CYCLECOUNTER + 1) MOD CYCLETOLEAVE;" +
                               "]]>");
             xmlwriter.WriteEndElement();
 
