@@ -27,6 +27,7 @@ namespace PELTELOR.ElreVia.TraceObject
             // Without a new primary project there is no structure to watch.
             if (newProject != null) {
                 IProjectStructure ps = OM.GetProjectStructure(newProject.Handle);
+                ps.Changed -= OnProjectStructureChanged;
                 ps.Changed += OnProjectStructureChanged;
             }
             
