@@ -529,7 +529,7 @@ namespace PELTELOR.ElreVia._PlotLib
 				fXMax = fXEnd;
 				// m_pPosition.X places the X axis vertically: 1 at the top and -1 at the bottom.
 				// For other values, the axis sits at the zero row when the product of the Y
-				// frontiers is below 1. Otherwise -2 puts it at the bottom, 2 at the top, and
+				// frontiers is at most 0. Otherwise -2 puts it at the bottom, 2 at the top, and
 				// anything else in the middle.
 				switch (this.m_pPosition.X)
 				{
@@ -541,7 +541,7 @@ namespace PELTELOR.ElreVia._PlotLib
 						break;
 					case 0:
 					default:
-						if (this.m_tcYYConverter.ConvertToNumber(this.m_oFrontiersY[1]) * this.m_tcYYConverter.ConvertToNumber(this.m_oFrontiersY[0]) < 1)
+						if (this.m_tcYYConverter.ConvertToNumber(this.m_oFrontiersY[1]) * this.m_tcYYConverter.ConvertToNumber(this.m_oFrontiersY[0]) <= 0)
 						{
 							// The zero row is a fraction of the height. Example: Y -10..50 in rows
 							// 0..99 gives 99 * 10 / 60 = 16.5, mirrored to 82.5 when the Y
@@ -616,21 +616,21 @@ namespace PELTELOR.ElreVia._PlotLib
 						break;
 					case 0:
 					default:
-						if (this.m_tcYYConverter.ConvertToNumber(this.m_oFrontiersX[1]) * this.m_tcYYConverter.ConvertToNumber(this.m_oFrontiersX[0]) < 1)
+						if (this.m_tcXXConverter.ConvertToNumber(this.m_oFrontiersX[1]) * this.m_tcXXConverter.ConvertToNumber(this.m_oFrontiersX[0]) <= 0)
 						{
-							fYAxisX2 = fYAxisX1 = Math.Abs((fXEnd - fXOrigin) * this.m_tcXXConverter.ConvertToNumber(this.m_oFrontiersX[0]) / (this.m_tcXXConverter.ConvertToNumber(this.m_oFrontiersX[1]) - this.m_tcXXConverter.ConvertToNumber(this.m_oFrontiersX[0])));
+							fYAxisX2 = fYAxisX1 = fXOrigin + Math.Abs((fXEnd - fXOrigin) * this.m_tcXXConverter.ConvertToNumber(this.m_oFrontiersX[0]) / (this.m_tcXXConverter.ConvertToNumber(this.m_oFrontiersX[1]) - this.m_tcXXConverter.ConvertToNumber(this.m_oFrontiersX[0])));
 							if (this.m_pDirection.X == -1)
 							{
-								fYAxisX2 = fYAxisX1 = fXEnd - fXOrigin - fYAxisX2;
+								fYAxisX2 = fYAxisX1 = fXEnd + fXOrigin - fYAxisX2;
 							}
 						}
 						else
 						{
-							if (this.m_pPosition.X == 2)
+							if (this.m_pPosition.Y == 2)
 							{
 								fYAxisX2 = fYAxisX1 = fXOrigin;
 							}
-							else if (this.m_pPosition.X == -2)
+							else if (this.m_pPosition.Y == -2)
 							{
 								fYAxisX2 = fYAxisX1 = fXEnd;
 							}
@@ -863,7 +863,7 @@ namespace PELTELOR.ElreVia._PlotLib
 								tickEndY = py + tickEndY;
 							}
 							e.Graphics.DrawLine(psub[i].pPen, px, py, tickEndX, tickEndY);
-							das[i].Add(new RectangleF(px, py, tickEndX, tickEndY));
+							das[i].Add(new RectangleF(px, py, tickEndX - px, tickEndY - py));
 						}
 						else if (psub[i].fDistance != 0) // Modus 2
 						{
@@ -1552,6 +1552,7 @@ namespace PELTELOR.ElreVia._PlotLib
 				m_alMinWarning.Clear();
 
 				int xLength, yLength, yCounter, dataCounter, dataLength, lastArea;
+				long nMinIndex = 0;
 
 				xLength = this.m_pYData.GetLength(0);
 				this.m_pPoints = new PointF[this.m_pYData.GetLength(0)][];
@@ -1607,7 +1608,7 @@ namespace PELTELOR.ElreVia._PlotLib
 					#endregion
 
 					lastArea = -1;
-					dataLength = Math.Max(yCounter < m_pXData.GetLength(0) ? m_pXData[yCounter].GetLength(0) : m_pYData[yCounter].GetLength(0), yCounter < m_pYData.GetLength(0) ? m_pYData[yCounter].GetLength(0) : m_pXData[yCounter].GetLength(0));
+					dataLength = yLength;
 					for (dataCounter = 0; dataCounter < dataLength; dataCounter++)
 					{
 						#region Collect data
@@ -1633,10 +1634,10 @@ namespace PELTELOR.ElreVia._PlotLib
 						{
 							if (xValue < xMin)
 							{
-								pMin[0] = m_pXData[yCounter][dataCounter];
+								pMin[0] = m_pXData[yCounter][(dataCounter + this.nRing) % yLength];
 								// nRing becomes the index of the smallest X. AddSingleDataPoint
 								// writes there next and Paint starts reading there.
-								nRing = dataCounter;
+								nMinIndex = (dataCounter + this.nRing) % yLength;
 								xMin = m_aAxisSystem.m_tcXXConverter.ConvertToNumber(this.pMin[0]);
 							}
 							else if (xValue > xMax)
@@ -1662,6 +1663,7 @@ namespace PELTELOR.ElreVia._PlotLib
 					}
 					lastArea = AddLastPointToColoredRegion(dataLength, lastArea, yCounter);
 				}
+				this.nRing = nMinIndex;
 				this.bInvalidate = true;
 				if (m_aAxisSystem != null)
 				{
@@ -1759,15 +1761,15 @@ namespace PELTELOR.ElreVia._PlotLib
 
 				for (yCounter = 0; yCounter < xLength; yCounter++)
 				{
+					m_alNormal.Add(new ArrayList());
+					m_alMaxWarning.Add(new ArrayList());
+					m_alMinWarning.Add(new ArrayList());
 					if (this.m_pPoints[yCounter] == null)
 					{
 						continue;
 					}
 					yLength = this.m_pPoints[yCounter].Length;
 					lastArea = -1;
-					m_alNormal.Add(new ArrayList());
-					m_alMaxWarning.Add(new ArrayList());
-					m_alMinWarning.Add(new ArrayList());
 					for (dataCounter = 0; dataCounter < yLength; dataCounter++)
 					{
 						this.m_pRealPoints[yCounter][dataCounter] = m_aAxisSystem.VirtualToReal(this.m_pPoints[yCounter][dataCounter], pl);
@@ -1946,12 +1948,19 @@ namespace PELTELOR.ElreVia._PlotLib
 
 							this.m_pPoints[i] = new PointF[Math.Min(this.m_pYData[i].GetLength(0), this.m_pXData[0].GetLength(0))];
 							this.m_pRealPoints[i] = new PointF[Math.Min(this.m_pYData[i].GetLength(0), this.m_pXData[0].GetLength(0))];
+							float fMaxWarning = m_aAxisSystem.m_tcYYConverter.ConvertToNumber(this.m_pConfig.oMaximumWarning), fMinWarning = m_aAxisSystem.m_tcYYConverter.ConvertToNumber(this.m_pConfig.oMinimumWarning);
+							int lastArea = -1;
+							((ArrayList)m_alNormal[i]).Clear();
+							((ArrayList)m_alMaxWarning[i]).Clear();
+							((ArrayList)m_alMinWarning[i]).Clear();
 							for (int j = 0; j < l; j++)
 							{
 								this.m_pPoints[i][j].X = m_aAxisSystem.m_tcXXConverter.ConvertToNumber(this.m_pXData[0][(j + nRing) % l]);
 								this.m_pPoints[i][j].Y = m_aAxisSystem.m_tcYYConverter.ConvertToNumber(this.m_pYData[i][(j + nRing) % l]);
 								this.m_pRealPoints[i][j] = m_aAxisSystem.VirtualToReal(this.m_pPoints[i][j], pb);
+								lastArea = AddPointToColoredRegion(this.m_pPoints[i][j].Y, fMaxWarning, fMinWarning, i, j, lastArea);
 							}
+							AddLastPointToColoredRegion(l, lastArea, i);
 						}
 						// The additional lines are drawn once per series, clipped to the painting
 						// area. With the X axis hidden, the clip extends to the full control
@@ -2084,7 +2093,9 @@ namespace PELTELOR.ElreVia._PlotLib
 											Pen hairPen = new Pen(Color.White, m_pConfig.pPen.Width / 2);
 											e.Graphics.DrawLine(hairPen, p.X, p.Y - 2 - m_pConfig.pPen.Width, p.X, p.Y + 3 + m_pConfig.pPen.Width);
 											e.Graphics.DrawLine(hairPen, p.X + 3 + m_pConfig.pPen.Width, p.Y, p.X - 2 - m_pConfig.pPen.Width, p.Y);
+											hairPen.Dispose();
 										}
+										myBrush.Dispose();
 									}
 									break;
 								case 7:
@@ -2495,6 +2506,7 @@ namespace PELTELOR.ElreVia._PlotLib
 		public PlotLib()
 		{
 			this.Init();
+			this.m_brushBack = new SolidBrush(this.BackColor);
 			this.m_pOrigin = new Point(0, 0);
 			this.m_pSize = new Point(0, 0);
 			this.Height = this.Width = this.Left = this.Top = 0;
@@ -2686,6 +2698,7 @@ namespace PELTELOR.ElreVia._PlotLib
 		{
 			try
 			{
+				((Graph)this.m_gGraph[n]).Dispose();
 				this.m_gGraph.RemoveAt(n);
 			}
 			catch
@@ -2708,6 +2721,7 @@ namespace PELTELOR.ElreVia._PlotLib
 				{
 					if (g.GetProperties().stTypeName == stName)
 					{
+						g.Dispose();
 						this.m_gGraph.Remove(g);
 						return true;
 					}
