@@ -83,6 +83,7 @@ namespace PELTELOR.ElreVia._PlotLib
                     if (!m_tc.CanConvertTo(typeof(float)))
                     {	// unsupported conversion, give last type another chance
                         m_lastType = m_type;
+                        m_tc = TypeDescriptor.GetConverter(m_lastType);
                         return 0f;
                     }
                 }
