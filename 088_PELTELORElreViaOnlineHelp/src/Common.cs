@@ -71,8 +71,8 @@ namespace PELTELOR.ElreVia.OnlineHelp
 			{
 				string stOnlineHelpExeFile = Path.Combine(ComponentManager.Singleton.CommonFolder, "OnlineHelp2.exe");
 				// Creates an empty file whose path is handed to the viewer. The loop below polls
-				// every 500 ms while it exists and has no time limit, so attaching waits until the
-				// file is gone.
+				// every 500 ms while it exists and the viewer process runs, so attaching waits
+				// until the file is gone or the viewer has exited.
 				stSyncFile = Path.GetTempFileName();
 
 				string logFile;
@@ -108,13 +108,15 @@ namespace PELTELOR.ElreVia.OnlineHelp
 					arguments.AppendFormat(" --logfile=\"{0}\"", EscapeArgument(logFile));
 				}
 
-				Process process = Process.Start(stOnlineHelpExeFile, arguments.ToString());
-				// Kept so later calls can check whether the viewer is still running.
-				s_nRemoteOnlineHelpProcessId = process.Id;
-
-				while (File.Exists(stSyncFile))
+				using (Process process = Process.Start(stOnlineHelpExeFile, arguments.ToString()))
 				{
-					System.Threading.Thread.Sleep(500);
+					// Kept so later calls can check whether the viewer is still running.
+					s_nRemoteOnlineHelpProcessId = process.Id;
+
+					while (File.Exists(stSyncFile) && !process.HasExited)
+					{
+						System.Threading.Thread.Sleep(500);
+					}
 				}
 
 				RemoteOnlineHelpClient remoteOnlineHelpClient = new RemoteOnlineHelpClient();
