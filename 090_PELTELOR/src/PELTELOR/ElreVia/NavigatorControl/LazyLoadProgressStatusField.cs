@@ -51,9 +51,9 @@ namespace PELTELOR.ElreVia.NavigatorControl
 		public Color ForeColor { get { return SystemColors.ControlText; } }
 
 		/// <summary>
-		/// The field is always reported as not visible.
+		/// The field is visible while it has a progress text to show.
 		/// </summary>
-		public bool Visible { get { return false; } }
+		public bool Visible { get { return Text.Length > 0; } }
 
 		private int _nObjectsTotal;
 		private void OnPrimaryProjectSwitched(IProject oldProject, IProject newProject)
