@@ -150,6 +150,38 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void DeleteOfAnObjectOfUnknownTypeAnsweredNoKeepsItAndDeletesTheOthers()
+        {
+            // Delete asks before it deletes an object whose type no plug-in knows ("Delete it anyway?"): No keeps it.
+            Guid library = AddFolder("Library");
+            Guid program = AddObject(library, "Program");
+            Guid unknown = Guid.NewGuid();
+            IObject unknownObject = (IObject)ComponentManager.Singleton.CreateInstance(new Guid("{5B880F90-ED88-492b-9DEC-5E72801AA77C}"));
+            SystemInstances.ObjectMgr.AddObjectUnchecked(_project.Handle, library, unknown, unknownObject, "Unknown", -1);
+            INavigatorControl navigator = ShowNavigator();
+            navigator.SelectedSVNodes = new[] { program, unknown }.Select(g => SystemInstances.ObjectMgr.GetStructuredView(_project.Handle, GUID_POUSVIEW).GetNode(g)).ToArray();
+            using (Part014_ProjectCompare.AnswerNo answerNo = new Part014_ProjectCompare.AnswerNo())
+            {
+                ((IView)navigator).ExecuteStandardCommand(new Guid("{C5AAECF0-F55A-4864-871E-4584D1CCC9AF}"));
+                Assert.Single(answerNo.Prompts);
+            }
+            Assert.True(SystemInstances.ObjectMgr.ExistsObject(_project.Handle, unknown));
+            Assert.False(SystemInstances.ObjectMgr.ExistsObject(_project.Handle, program));
+        }
+
+        [Fact]
+        public void TreeIsFilledAgainWhenItsWindowIsMadeAnew()
+        {
+            // Docking the view elsewhere makes its window anew: the tree shows the objects again.
+            Guid library = AddFolder("Library");
+            Guid program = AddObject(library, "Program");
+            INavigatorControl navigator = ShowNavigator();
+            typeof(Control).GetMethod("RecreateHandle", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(navigator.Control, null);
+            Application.DoEvents();
+            Assert.Contains(program, navigator.AllSVNodes.Select(n => n.ObjectGuid));
+        }
+
+        [Fact]
         public void DoubleClickOnOneFolderOpensOrClosesItInsteadOfPerformingTheAction()
         {
             Guid library = AddFolder("Library");

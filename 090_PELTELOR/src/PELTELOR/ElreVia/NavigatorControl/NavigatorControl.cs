@@ -386,7 +386,8 @@ namespace PELTELOR.ElreVia.NavigatorControl
 			if (objectNode != null)
 			{
 				TreeTableViewNode viewNode = _treeTableView.GetViewNode(objectNode);
-				viewNode.Collapse();
+				if (viewNode != null)
+					viewNode.Collapse();
 			}
 		}
 
@@ -397,7 +398,8 @@ namespace PELTELOR.ElreVia.NavigatorControl
 			if (objectNode != null)
 			{
 				TreeTableViewNode viewNode = _treeTableView.GetViewNode(objectNode);
-				viewNode.Expand();
+				if (viewNode != null)
+					viewNode.Expand();
 			}
 		}
 
@@ -696,8 +698,8 @@ namespace PELTELOR.ElreVia.NavigatorControl
 			_model.AttachToEvents();
 			if (SystemInstances.Engine.Frame is IFrame8)
 				((IFrame8)SystemInstances.Engine.Frame).ActiveViewChanged += new EventHandler(OnFrameActiveViewChanged);
-			// Refill returns early without a handle, so the first fill happens here on first
-			// handle creation.
+			// Refill returns early without a handle, so the fill happens here when the
+			// handle is created.
 			if (!_onceRefilled)
 				Refill();
 			if (_needToAttachToUndoMgr)
@@ -718,6 +720,8 @@ namespace PELTELOR.ElreVia.NavigatorControl
 			// The model is cleared after it stops listening, so no event re-adds nodes during
 			// teardown.
 			_model.Clear();
+			_onceRefilled = false;
+			_needToAttachToUndoMgr = true;
 			if (SystemInstances.Engine.Frame is IFrame8)
 				((IFrame8)SystemInstances.Engine.Frame).ActiveViewChanged -= new EventHandler(OnFrameActiveViewChanged);
 		}
@@ -2228,9 +2232,9 @@ namespace PELTELOR.ElreVia.NavigatorControl
         {
             try
             {
-                // Copy reports its own errors and does not rethrow, so Delete runs whatever the
-                // copy outcome.
-                this.Copy();
+                // The copy runs on the model directly, so a failed copy skips Delete and its
+                // error is reported below.
+                _model.Copy(GetSelectedObjectNodes());
                 this.Delete();
             }
             catch (SilentOperationCancelledException)
@@ -2368,14 +2372,15 @@ namespace PELTELOR.ElreVia.NavigatorControl
 						PromptResult pr = SystemInstances.Engine.MessageService.Prompt(stMessage,
 							PromptChoice.YesNoCancel, PromptResult.Yes);
 						if (pr == PromptResult.No) // skip this one
+						{
+							objectNodes.RemoveAt(i);
 							continue;
+						}
 						// Cancel returns before the model delete, so nothing is deleted. The
 						// finally still ends the update.
 						if (pr == PromptResult.Cancel) // cancel deletion
 							return;
-						// really delete this. remove from list so to prevent it from being prompted again
-						// when deleting children (or parent)
-                        objectNodes.RemoveAt(i);
+						// really delete this. it stays in the list
                     }
                 }
 
@@ -2441,6 +2446,7 @@ namespace PELTELOR.ElreVia.NavigatorControl
             }
 			// The dialog position is saved whether it was confirmed or cancelled.
 			PELTELOR.ElreVia.Controls.Common.DialogHelper.StoreState(dlg, restorationGuid);
+			dlg.Dispose();
 		}
 
 
