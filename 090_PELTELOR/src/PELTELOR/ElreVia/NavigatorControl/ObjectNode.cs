@@ -40,6 +40,9 @@ namespace PELTELOR.ElreVia.NavigatorControl
 		/// </summary>
 		private ITreeTableNode _parent;
 		private bool _bChecked;
+		private Icon _lastIcon;
+		private Bitmap _iconBitmap;
+		private static Icon s_unknownIcon;
 		#endregion Fields
 
 		#region Constructor
@@ -423,7 +426,12 @@ namespace PELTELOR.ElreVia.NavigatorControl
 			}
 			if(icon == null)
 			{
-				icon = SystemInstances.Engine.ResourceManager.GetIcon(typeof(TreeTableModel), "PELTELOR.ElreVia.NavigatorControl.Resources.Unknown.ico");
+				// One instance for all nodes, so the bitmap made from it is kept (see GetComplexIcon).
+				if(s_unknownIcon == null)
+				{
+					s_unknownIcon = SystemInstances.Engine.ResourceManager.GetIcon(typeof(TreeTableModel), "PELTELOR.ElreVia.NavigatorControl.Resources.Unknown.ico");
+				}
+				icon = s_unknownIcon;
 			}
 			return icon;
 		}
@@ -460,7 +468,16 @@ namespace PELTELOR.ElreVia.NavigatorControl
 			Icon icon = GetIcon();
 			if(icon != null)
 			{
-				return Bitmap.FromHicon(icon.Handle);
+				if((_iconBitmap == null) || (icon != _lastIcon))
+				{
+					if(_iconBitmap != null)
+					{
+						_iconBitmap.Dispose();
+					}
+					_iconBitmap = Bitmap.FromHicon(icon.Handle);
+					_lastIcon = icon;
+				}
+				return _iconBitmap;
 			}
 			return null;
 		}
