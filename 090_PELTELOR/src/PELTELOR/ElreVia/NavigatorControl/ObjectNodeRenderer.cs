@@ -71,7 +71,7 @@ namespace PELTELOR.ElreVia.NavigatorControl
 				nWidth += TextRenderer.MeasureText(data.Text, f).Width;
 			if (data.DecoratingIcons != null)
 				foreach (Icon iconCur in data.DecoratingIcons)
-					nWidth += iconCur.Width;
+					if (iconCur != null) nWidth += iconCur.Width;
 			if (data.Checkable)
 				nWidth += IMAGE_CHECKED.Width;
 			// The button strip is counted whether or not the node is hovered, with a 4-px gap
@@ -82,6 +82,7 @@ namespace PELTELOR.ElreVia.NavigatorControl
 				bool bIconFound = false;
 				foreach (Icon iconCur in data.ActionButtonIcons)
 				{
+					if (iconCur == null) continue;
 					nWidth += iconCur.Width;
 					bIconFound = true;
 				}
