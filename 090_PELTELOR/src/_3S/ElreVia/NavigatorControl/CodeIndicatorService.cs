@@ -102,7 +102,7 @@ namespace PELTELOR.ElreVia.NavigatorControl
 
 		/// <summary>
 		/// Rebuilds the state table for the active application of the primary project, then
-		/// refreshes navigator nodes whose state changed. Each early return leaves the table empty,
+		/// refreshes navigator nodes whose state changed. Each early exit leaves the table empty,
 		/// which reads as None for every object.
 		/// </summary>
 		private void UpdateStateTable()
@@ -118,11 +118,11 @@ namespace PELTELOR.ElreVia.NavigatorControl
 			IProject proj = SystemInstances.Engine.Projects.PrimaryProject;
 			_nPrimaryProjectHandle = proj != null ? proj.Handle : -1;
 			if (_nPrimaryProjectHandle < 0)
-				{ return; }
+				{ goto UpdateViews; }
 			if (proj.ActiveApplication == Guid.Empty)
-				{ return; }
+				{ goto UpdateViews; }
 			if (!(SystemInstances.LanguageModelMgr is ILanguageModelManager2))
-				{ return; }
+				{ goto UpdateViews; }
 
 			//iterate over all POU objects and set state
 			//Alg1: if compile idle: do nothing, state is none or changed
@@ -132,7 +132,7 @@ namespace PELTELOR.ElreVia.NavigatorControl
 			{	//Alg2
 				ICompileContext ctx = SystemInstances.LanguageModelMgr
 					.GetCompileContext(proj.ActiveApplication);
-				if (ctx == null) { return; }
+				if (ctx == null) { goto UpdateViews; }
 				foreach (Guid guid in SystemInstances.ObjectMgr.GetAllObjects(_nPrimaryProjectHandle))
 				{
 					IMetaObjectStub objectStub = SystemInstances.ObjectMgr.GetMetaObjectStub(_nPrimaryProjectHandle, guid);
@@ -152,7 +152,7 @@ namespace PELTELOR.ElreVia.NavigatorControl
 						if (cuOnline != null && cuOnline2 == null)
 						{ //old CU
 							_stateTable.Clear();
-							return;
+							goto UpdateViews;
 						}
 
 						// The object has no compiled unit in the active context, so it is shown as
@@ -172,7 +172,7 @@ namespace PELTELOR.ElreVia.NavigatorControl
 							if (cuOffline != null && cuOffline3 == null)
 							{ //old CU
 								_stateTable.Clear();
-								return;
+								goto UpdateViews;
 							}
 
 							// Warning when there is no reference unit or its checksum differs from
@@ -202,6 +202,7 @@ namespace PELTELOR.ElreVia.NavigatorControl
 			//ELSE Alg1
 		
 			//update views
+			UpdateViews:
 			{ //anonym for vars
 				//find states to be updated
 				List<Guid> guidsToUpdate = new List<Guid>();
