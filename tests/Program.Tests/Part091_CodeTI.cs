@@ -188,6 +188,34 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void ZeroAssignedAfterATestAndSetIsLoaded()
+        {
+            // r := TestAndSet(p) (p: a pointer at byte 6 of the frame); r := 0. ACC holds the flag read by the test and set,
+            // so the 0 is loaded again (MOVB ACC,#0) before it is stored.
+            VariableExpression p = new VariableExpression("p", TypeClass.Pointer, new DataLocation(0, 6, true));
+            CodeAdapter adapter;
+            byte[] by = Code(Compile(out adapter,
+                new ExpressionStatement(new AssignmentExpression(R(), new OperatorExpression(Operator.TestAndSet, TypeClass.Bool, p))),
+                new ExpressionStatement(new AssignmentExpression(R(), Int(0)))).CompiledCode);
+            Assert.Equal(Words(
+                "0004 AABD 5AAD FE04 C2BD" +         // PUSH RPC; PUSH XAR2; MOVZ AR2,@SP; ADDB SP,#4; PUSH XAR6
+                " 06DA 1EA6" +                       // the address p: MOVL ACC,*+XAR2[3]; MOVL @XAR6,ACC
+                " 0200 2B0D 00A6 56BD 01A9 96D2" +   // the test and set of the word at XAR6, its flag in AL: r := AL
+                " 0200 96D2" +                       // r := 0: MOVB ACC,#0; MOV *+XAR2[2],AL
+                " C4BE FE84 86BE 0007 0006"), by);   // POP XAR6; SUBB SP,#4; POP XAR2; POP RPC; LRETR
+            Assert.Empty(adapter.Errors);
+        }
+
+        [Fact]
+        public void ClrcOfTwoFlagsListsItsMask()
+        {
+            // 2903h clears SXM and OVM at once; like SETC, CLRC lists a mask of several flags as its immediate.
+            StringBuilder sb = new StringBuilder();
+            Assert.True(TIC28xDisassembler16.DisassembleInstruction(0x2903, 0, false, sb, NewCodeTI()));
+            Assert.Equal("00000000    2903:      CLRC      #3", sb.ToString());
+        }
+
+        [Fact]
         public void WordThatNoOpcodeMatchesListsAsUnknown()
         {
             // 0000h is no instruction (it traps as illegal).

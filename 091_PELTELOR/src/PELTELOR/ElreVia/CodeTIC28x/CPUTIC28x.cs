@@ -969,8 +969,8 @@ namespace PELTELOR.ElreVia.CodeTIC28x
             if (RegDest.loc == RegisterLoc.XT)
             {
                 Assert(false == bRelocate, "Invalid destination register");
-                CodeLoad16BitConstant(SpecialLoc.XT, (ushort)ui);
-                CodeLoad16BitConstant(SpecialLoc.XT, (ushort)(ui >> 16));
+                CodePushConstant(ui);
+                CodePop(RegDest);
                 RegDest.SetConstantLoaded(ui, bRelocate, iArea);
                 return;
             }
@@ -2824,6 +2824,7 @@ namespace PELTELOR.ElreVia.CodeTIC28x
             CodeLoadConstant(R_ACC, 0);
             Code(0x2b, 0x0d, 0x00, (byte)R_XAR6_DATA.loc);   // OR [R6], #1
             Code(0x56, 0xbd, 0x01, (byte)R_ACC.loc);   // AND AL, #1
+            R_ACC.InvalidateConstant();
             R_XAR6_DATA.Free();
         }
 
@@ -2875,17 +2876,21 @@ namespace PELTELOR.ElreVia.CodeTIC28x
                 case Operator.Eq_Compare:
                 case Operator.Ne_Compare:
                     LNextSectionStart = ((ICodeAdapter)Adapter).MakeUniqueLabel("__LCompareEnd__");
-                    opTemp = Operator.Eq;
-                    if (op == Operator.Eq)
+                    opTemp = Operator.Ne;
+                    string stTarget = LNextSectionStart;
+                    if (op == Operator.Ne || op == Operator.Ne_Compare)
                     {
-                        opTemp = Operator.Ne;
+                        stTarget = stLabel;
                     }
                     CodeCompareAcc(RegData);
-                    CodeJump(TranslateCondition(opTemp, bSigned), LNextSectionStart);
+                    CodeJump(TranslateCondition(opTemp, bSigned), stTarget);
                     CodeMove(AccuP, Accu);
                     CodeCompareAcc(RegTemp);
-                    CodeJump(TranslateCondition(opTemp, bSigned), LNextSectionStart);
-                    CodeJump(stLabel);
+                    CodeJump(TranslateCondition(opTemp, bSigned), stTarget);
+                    if (stTarget == LNextSectionStart)
+                    {
+                        CodeJump(stLabel);
+                    }
                     DefineLabel(LNextSectionStart);
                     break;
                 case Operator.Le:
@@ -2907,7 +2912,7 @@ namespace PELTELOR.ElreVia.CodeTIC28x
                     DefineLabel(LCompareNext);
                     CodeMove(AccuP, Accu);
                     CodeCompareAcc(RegTemp);
-                    CodeJump(TranslateCondition(op, bSigned), stLabel);
+                    CodeJump(TranslateCondition(op, false), stLabel);
                     DefineLabel(LSwitchEnd);
                     break;
 
