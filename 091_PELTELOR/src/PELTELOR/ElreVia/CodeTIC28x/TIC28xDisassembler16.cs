@@ -374,7 +374,7 @@ namespace PELTELOR.ElreVia.CodeTIC28x
                             }
 
                         default:
-                            break;
+                            return String.Format("{0,-10}#{1}", "CLRC", byteLSB);
                     }
                     break;
 
