@@ -851,7 +851,7 @@ namespace PELTELOR.ElreVia.CodeTIC28x
             {
                 _Breakpoint.AddAssemblySuccessor(nCurrentOffset + (Int32)(this.CodeSize));
             }
-            _Breakpoint.AddAssemblySuccessor(nCurrentOffset + _nDistance);
+            _Breakpoint.AddAssemblySuccessor(nCurrentOffset + (Int32)(this.CodeSize) + _nDistance);
         }
 
         public override PELTELOR.ElreVia.Core.LanguageModel.IBreakpoint Breakpoint
