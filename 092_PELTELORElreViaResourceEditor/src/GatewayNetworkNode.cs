@@ -137,9 +137,9 @@ namespace PELTELOR.ElreVia.ResourceEditor
 				// Created before BeginConnect because a synchronous completion goes through
 				// ConnectForNetworkScanComplete, which uses this result.
 				_networkScanAsyncResult = new NetworkScanAsyncResult(state, callback);
+				_deviceCallback = deviceCallback;
 				IAsyncResult asyncRes = _gatewayForEnumDevices.BeginConnect(
 					new AsyncCallback(ConnectForNetworkScanComplete), this);
-				_deviceCallback = deviceCallback;
 
 				// On synchronous completion the connect is finished here with bSynchronousCall
 				// true, so a failure is thrown to the caller of BeginNetworkScan.
@@ -153,6 +153,8 @@ namespace PELTELOR.ElreVia.ResourceEditor
 				// Reset so NetworkScanInProgress is false again and a new scan can be started.
 				_gatewayForEnumDevices = null;
 				_deviceCallback = null;
+				if (_networkScanAsyncResult != null)
+					_networkScanAsyncResult.AsyncWaitHandle.Close();
 				_networkScanAsyncResult = null;
 				throw;
 			}
@@ -196,12 +198,16 @@ namespace PELTELOR.ElreVia.ResourceEditor
 				_gatewayForEnumDevices = null;
 				_deviceCallback = null;
 				_asyncResForEnumDevices = null;
+				if (_networkScanAsyncResult != null)
+					_networkScanAsyncResult.AsyncWaitHandle.Close();
 				_networkScanAsyncResult = null;
 			}
 		}
 
 		private void ConnectForNetworkScanComplete(IAsyncResult asyncResult)
 		{
+			if(asyncResult.CompletedSynchronously)
+				return;
 			ConnectForNetworkScanComplete(asyncResult, false);
 		}
 
@@ -243,6 +249,7 @@ namespace PELTELOR.ElreVia.ResourceEditor
 					_gatewayForEnumDevices = null;
 					_deviceCallback = null;
 					_asyncResForEnumDevices = null;
+					_networkScanAsyncResult.AsyncWaitHandle.Close();
 					_networkScanAsyncResult = null;
 					throw;
 				}
@@ -269,7 +276,7 @@ namespace PELTELOR.ElreVia.ResourceEditor
 			// gateway object are ignored.
 			if(asyncRes.AsyncState != _gatewayForEnumDevices)
 				return;
-			if(asyncRes != _asyncResForEnumDevices)
+			if(_asyncResForEnumDevices != null && asyncRes != _asyncResForEnumDevices)
 			{
 				Debug.Fail("Unexpected callback");
 				return;

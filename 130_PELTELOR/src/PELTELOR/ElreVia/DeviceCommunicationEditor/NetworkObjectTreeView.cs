@@ -795,8 +795,8 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 				_byAddress = byAddress;
 				_byAddrLength = byAddrComponentLength;
 
-				IAsyncResult res = _gatewayForEnumDevices.BeginConnect(new System.AsyncCallback(this.ConnectForNetworkScanComplete), this);
 				this._deviceCallback = deviceCallback;
+				IAsyncResult res = _gatewayForEnumDevices.BeginConnect(new System.AsyncCallback(this.ConnectForNetworkScanComplete), this);
 
 				// If the connect finished inside BeginConnect, the follow-up request is started
 				// here, and an exception from it reaches this method's caller.
@@ -809,6 +809,8 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 				// Clears the state so NetworkScanInProgress is false again, then rethrows.
 				this._gatewayForEnumDevices = null;
 				this._deviceCallback = null;
+				if (this._networkScanAsyncResult != null)
+					this._networkScanAsyncResult.AsyncWaitHandle.Close();
 				this._networkScanAsyncResult = null;
 				
 				throw;
@@ -835,8 +837,8 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 				
 				_gatewayInteraction = GatewayInteraction.ResolveBlkDrvAddress;
 				
-				IAsyncResult res = _gatewayForEnumDevices.BeginConnect(new System.AsyncCallback(this.ConnectForNetworkScanComplete), this);
 				this._deviceCallback = deviceCallback;
+				IAsyncResult res = _gatewayForEnumDevices.BeginConnect(new System.AsyncCallback(this.ConnectForNetworkScanComplete), this);
 
 				if (res.CompletedSynchronously)
 					ConnectForNetworkScanComplete(res, true);
@@ -846,6 +848,8 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 			{
 				this._gatewayForEnumDevices = null;
 				this._deviceCallback = null;
+				if (this._networkScanAsyncResult != null)
+					this._networkScanAsyncResult.AsyncWaitHandle.Close();
 				this._networkScanAsyncResult = null;
 				
 				throw;
@@ -888,6 +892,8 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 				this._gatewayForEnumDevices = null;
 				this._deviceCallback = null;
 				this._asyncResForEnumDevices = null;
+				if (this._networkScanAsyncResult != null)
+					this._networkScanAsyncResult.AsyncWaitHandle.Close();
 				this._networkScanAsyncResult = null;
 				this._blkDrvType = default(BlockDriverType);
 			}
@@ -924,6 +930,8 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 				this._gatewayForEnumDevices = null;
 				this._deviceCallback = null;
 				this._asyncResForEnumDevices = null;
+				if (this._networkScanAsyncResult != null)
+					this._networkScanAsyncResult.AsyncWaitHandle.Close();
 				this._networkScanAsyncResult = null;
 				// Resets the interaction kind so the next call starts from a known value.
 				this._gatewayInteraction = GatewayInteraction.ResolveAddress;
@@ -948,8 +956,8 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 				
 				_gatewayInteraction = GatewayInteraction.ScanNetwork;
 
-				IAsyncResult res = _gatewayForEnumDevices.BeginConnect(new System.AsyncCallback(this.ConnectForNetworkScanComplete), this);
 				this._deviceCallback = deviceCallback;
+				IAsyncResult res = _gatewayForEnumDevices.BeginConnect(new System.AsyncCallback(this.ConnectForNetworkScanComplete), this);
 
 				if (res.CompletedSynchronously)
 					ConnectForNetworkScanComplete(res, true);
@@ -959,6 +967,8 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 			{
 				this._gatewayForEnumDevices = null;
 				this._deviceCallback = null;
+				if (this._networkScanAsyncResult != null)
+					this._networkScanAsyncResult.AsyncWaitHandle.Close();
 				this._networkScanAsyncResult = null;
 				
 				throw;
@@ -999,12 +1009,16 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 				this._gatewayForEnumDevices = null;
 				this._deviceCallback = null;
 				this._asyncResForEnumDevices = null;
+				if (this._networkScanAsyncResult != null)
+					this._networkScanAsyncResult.AsyncWaitHandle.Close();
 				this._networkScanAsyncResult = null;
 			}
 		}
 
 		private void ConnectForNetworkScanComplete(IAsyncResult asyncResult)
 		{
+			if (asyncResult.CompletedSynchronously)
+				return;
 			ConnectForNetworkScanComplete(asyncResult, false);
 		}
 		
@@ -1060,6 +1074,7 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 					this._gatewayForEnumDevices = null;
 					this._deviceCallback = null;
 					this._asyncResForEnumDevices = null;
+					this._networkScanAsyncResult.AsyncWaitHandle.Close();
 					this._networkScanAsyncResult = null;
 					throw;
 				}
@@ -1088,7 +1103,7 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 			if (asyncRes.AsyncState != this._gatewayForEnumDevices)
 			    return;
 
-			if (asyncRes != this._asyncResForEnumDevices)
+			if (this._asyncResForEnumDevices != null && asyncRes != this._asyncResForEnumDevices)
 			{
 				Debug.Fail("Unexpected callback");
 				return;
