@@ -139,6 +139,7 @@ namespace PELTELOR.ElreVia.ResourceEditor
 				}
 				else
 					_activeDevice = found;
+				_activeDevice.Active = true;
 			}
 		}
 
@@ -249,7 +250,7 @@ namespace PELTELOR.ElreVia.ResourceEditor
 			GatewayNetworkNode gwNode = NetworkModelHelper.GetGatewayNode(device);
 
 			// Remove the old node and add the new one from the model.
-			DeviceNetworkNode newNode = AddDeviceToModel(gwNode, newDescription);
+			DeviceNetworkNode newNode = this.AddDevice(gwNode, newDescription);
 			this.RemoveDevice(device);
 
 			// If the node is active, restore it from the new node.

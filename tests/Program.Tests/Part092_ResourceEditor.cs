@@ -99,5 +99,38 @@ namespace Program.Tests
                 frame.Dispose();
             }
         }
+
+        [Fact]
+        public void ADeviceGivenANewAddressIsStillListedWhenTheEditorIsFilledAgain()
+        {
+            IGatewayDriver driver = SystemInstances.OnlineMgr.GetGatewayDrivers()[0];
+            SystemInstances.OnlineMgr.AddGateway("Gateway-092-Edit", driver.DriverGuid, driver.CreateParams());
+            try
+            {
+                IProject project = SystemInstances.Engine.Projects.CreateProject(_stFolder, "Res");
+                Guid guid = SystemInstances.ObjectMgr.AddObject(project.Handle, Guid.Empty, Guid.NewGuid(),
+                    (IObject)ComponentManager.Singleton.CreateInstance(PELTELOR.ElreVia.ResourceObject.ResourceObject.TypeGuid), "Resource", -1);
+                using (ResourceEditorForm form = Assert.IsType<ResourceEditorForm>(new ResourceEditorFactory().Create()))
+                {
+                    form.SetObject(project.Handle, guid);
+                    form.Reload();
+                    NetworkModel model = (NetworkModel)Member(form, "_networkModel");
+                    GatewayNetworkNode gateway = model.FindGateway("Gateway-092-Edit");
+                    DeviceNetworkNode device = model.AddDevice(gateway, "0002", "Drive");
+
+                    // What the Edit Device dialog's OK does with a new address.
+                    model.ChangeDeviceDescription(device, SystemInstances.OnlineMgr.CreateTargetDescription(
+                        driver.CreateDeviceAddress("0003"), driver.CreateDeviceAddress(""), "Drive"));
+                    model.Rebuild();
+
+                    DeviceNetworkNode listed = Assert.IsType<DeviceNetworkNode>(Assert.Single(model.FindGateway("Gateway-092-Edit").Children));
+                    Assert.Equal("0003", listed.DeviceAddress.ToString());
+                }
+            }
+            finally
+            {
+                SystemInstances.OnlineMgr.RemoveGateway("Gateway-092-Edit");
+            }
+        }
     }
 }
