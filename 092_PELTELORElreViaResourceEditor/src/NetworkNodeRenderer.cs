@@ -54,8 +54,8 @@ namespace PELTELOR.ElreVia.ResourceEditor
 		//	The preferred widht of the cell.
 		public int GetPreferredWidth(TreeTableViewNode node, int nColumnIndex, Graphics g)
 		{
-			// Width is text width plus icon width plus 4. For example, a 60 px label with a 16 px
-			// icon gives 80. The cell value must be NetworkNodeData.
+			// Width is text width plus icon width plus 6. For example, a 60 px label with a 16 px
+			// icon gives 82. The cell value must be NetworkNodeData.
 			if(node == null)
 				throw new ArgumentNullException("node");
 
@@ -74,7 +74,7 @@ namespace PELTELOR.ElreVia.ResourceEditor
 			int nWidth;
 			// A font is created for each call, in the node's style, and disposed after measuring.
 			using(Font f = new Font(view.Font, style))
-				nWidth = (int) g.MeasureString(data.Label, f, -1, STRING_FORMAT).Width + GetIcon(data).Width + 4;
+				nWidth = (int) g.MeasureString(data.Label, f, -1, STRING_FORMAT).Width + GetIcon(data).Width + 6;
 
 			return nWidth;
 		}
@@ -98,7 +98,7 @@ namespace PELTELOR.ElreVia.ResourceEditor
 			NetworkNodeData data = node.CellValues[nColumnIndex] as NetworkNodeData;
 
 			// Construct a rectangle by removing the area already taken up by the icon and the edges.
-			int nIconWidth = GetIcon(data).Width;
+			int nIconWidth = data != null ? GetIcon(data).Width : 0;
 			Rectangle rect = node.GetBounds(nColumnIndex, CellBoundsPortion.Cell);
 			// The editor starts 4 px past the icon. For example, with a 16 px icon and a cell at
 			// x=100 that is 200 wide, the editor is at x=120 and 180 wide.

@@ -51,11 +51,11 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 			
 			NetworkNodeData value = node.CellValues[nColumnIndex] as NetworkNodeData;
 			FontStyle fontStyle = value.FontStyle;
-			// Width = text + icon + 4, e.g. 50 px text and a 16 px icon give 70.
+			// Width = text + icon + 6, e.g. 50 px text and a 16 px icon give 72.
 			using (Font boldFont = new Font(view.Font, fontStyle))
 			{
 				return System.Windows.Forms.TextRenderer.MeasureText(value.Label, boldFont).Width
-					+ GetIcon(value).Width + 4;
+					+ GetIcon(value).Width + 6;
 			}
 		}
 
@@ -66,10 +66,10 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 			
 			NetworkNodeData value = node.CellValues[nColumnIndex] as NetworkNodeData;
 			
-			int nIconWidth = GetIcon(value).Width;
+			int nIconWidth = value != null ? GetIcon(value).Width : 0;
 			
 			Rectangle bounds = node.GetBounds(nColumnIndex, CellBoundsPortion.TextBounds);
-			// Skips the icon plus 4 px, the same gap that GetPreferredWidth adds.
+			// Skips the icon plus 4 px.
 			bounds.X += nIconWidth+4;
 			bounds.Width -= nIconWidth+4;
 			
