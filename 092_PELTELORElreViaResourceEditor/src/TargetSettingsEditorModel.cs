@@ -62,7 +62,11 @@ namespace PELTELOR.ElreVia.ResourceEditor
 
 			int nAdded = 0;
 			for(; nAdded < Subsections.Count; nAdded++)
-				_nodes[nAdded] = new TargetSettingsCategoryNode(Subsections[nAdded], tarset, tsem);
+			{
+				TargetSettingsCategoryNode subnode = new TargetSettingsCategoryNode(Subsections[nAdded], tarset, tsem);
+				subnode._parent = this;
+				_nodes[nAdded] = subnode;
+			}
 
 			foreach(ITargetSetting tsy in Settings)
 				_nodes[nAdded++] = new TargetSettingsKeyNode(tsy, this, tarset, tsem);
@@ -132,7 +136,7 @@ namespace PELTELOR.ElreVia.ResourceEditor
 		{
 			get	
 			{
-				return null;
+				return _parent;
 			}
 		}
 		#endregion
@@ -141,6 +145,7 @@ namespace PELTELOR.ElreVia.ResourceEditor
 		// additional Fields
 		private ITargetSection _category;
 		private ITreeTableNode[] _nodes;
+		private ITreeTableNode _parent;
 		#endregion
 	}
 
