@@ -1311,7 +1311,9 @@ namespace PELTELOR.ElreVia.ResourceEditor
 			{
 				// If the object cannot be modified, the checkbox is flipped back so the UI keeps
 				// matching the stored value.
+				_promptNetworkPathAtLoginCheckBox.CheckedChanged -= new System.EventHandler(this._promptNetworkPathAtLoginCheckBox_CheckedChanged);
 				_promptNetworkPathAtLoginCheckBox.Checked = !_promptNetworkPathAtLoginCheckBox.Checked;
+				_promptNetworkPathAtLoginCheckBox.CheckedChanged += new System.EventHandler(this._promptNetworkPathAtLoginCheckBox_CheckedChanged);
 			}
 		}
 
@@ -1482,7 +1484,11 @@ namespace PELTELOR.ElreVia.ResourceEditor
 					// None was chosen
 					this.ClearTargetTreeTableView();
 					if (ObjectGuid != Guid.Empty)
-						GetResourceObject(true).TargetId = 0;
+					{
+						IResourceObject ro = GetResourceObject(true);
+						if (ro != null)
+							ro.TargetId = 0;
+					}
 				}
 				else if ((_cbTargetFileSelection.SelectedIndex > 0) && (_cbTargetFileSelection.SelectedIndex <= list.Count))
 				{
@@ -1490,7 +1496,11 @@ namespace PELTELOR.ElreVia.ResourceEditor
 					// -1 caused by empty None entry
 					this.RefillTargetTreeTableView(list[_cbTargetFileSelection.SelectedIndex - 1]);
 					if (ObjectGuid != Guid.Empty)
-						GetResourceObject(true).TargetId = list[_cbTargetFileSelection.SelectedIndex - 1].Id;
+					{
+						IResourceObject ro = GetResourceObject(true);
+						if (ro != null)
+							ro.TargetId = list[_cbTargetFileSelection.SelectedIndex - 1].Id;
+					}
 				}
 			}
 			this.CheckTargetMatch();
