@@ -73,6 +73,13 @@ namespace PELTELOR.ElreVia.WorkspaceEditor
 				{
 					components.Dispose();
 				}
+				foreach (Control ctrl in _editorControls.Values)
+				{
+					if (ctrl != null)
+					{
+						ctrl.Dispose();
+					}
+				}
 			}
 			base.Dispose(disposing);
 		}
@@ -110,7 +117,7 @@ namespace PELTELOR.ElreVia.WorkspaceEditor
 				System.IO.MemoryStream stream = new System.IO.MemoryStream();
 				SystemInstances.OptionStorage.Save(OptionRoot.User, stream);
 				stream.Close();
-				_optionData = stream.GetBuffer();
+				_optionData = stream.ToArray();
 
 				// Select the requested one, otherwise the first one.
 				{
@@ -382,7 +389,7 @@ namespace PELTELOR.ElreVia.WorkspaceEditor
                 Debug.Assert(wsObject != null);
                 // The whole set of user options is stored in the workspace object as one
                 // serialized block.
-                wsObject.OptionData = stream.GetBuffer();
+                wsObject.OptionData = stream.ToArray();
 
                 SystemInstances.ObjectMgr.SetObject(this._metaObject, bCommit, this);
                 // Cleared so the next access fetches the object again from the object manager.
