@@ -264,6 +264,7 @@ namespace PELTELOR.ElreVia.IECTextEditor
                 ResetVisibleMonitoringLines();
                 if (progressCallback != null) progressCallback.Finish();
                 if (progressCallbackLengthy != null) progressCallbackLengthy.Finish();
+                _bDuringVacuuming = false;
                 _bDuringRefill = false;
             }
         }
