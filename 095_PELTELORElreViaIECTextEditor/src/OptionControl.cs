@@ -140,6 +140,8 @@ namespace PELTELOR.ElreVia.IECTextEditor
         private Label _flowControlSampleLabel;
         private Label _flowControlSampleLabel2;
         private System.ComponentModel.Container components;
+        private Font _monitoringSampleFont;
+        private Font _flowControlSampleFont;
 
         #endregion ControlFields
 
@@ -237,6 +239,19 @@ namespace PELTELOR.ElreVia.IECTextEditor
                 this.components.Dispose();
             }
             base.Dispose(disposing);
+            if (disposing)
+            {
+                if (_monitoringSampleFont != null)
+                {
+                    _monitoringSampleFont.Dispose();
+                    _monitoringSampleFont = null;
+                }
+                if (_flowControlSampleFont != null)
+                {
+                    _flowControlSampleFont.Dispose();
+                    _flowControlSampleFont = null;
+                }
+            }
         }
 
         /// <summary>
@@ -503,11 +518,31 @@ namespace PELTELOR.ElreVia.IECTextEditor
         {
             _monitoringSampleLabel2.ForeColor = _monitoringForegroundColorPicker.Color;
             _monitoringSampleLabel2.BackColor = _monitoringBackgroundColorPicker.Color;
-            _monitoringSampleLabel2.Font = CombineFont(FontFamily.GenericSansSerif.Name, 3f/4f * OptionsHelper.FontSize, FontStyle.Regular);
+            // A new font only for a new size: a label given a font equal to its own keeps its own
+            // (.NET), so the one replaced here could still be in use.
+            if (_monitoringSampleFont == null || _monitoringSampleFont.Size != 3f/4f * OptionsHelper.FontSize)
+            {
+                Font oldMonitoringFont = _monitoringSampleFont;
+                _monitoringSampleFont = CombineFont(FontFamily.GenericSansSerif.Name, 3f/4f * OptionsHelper.FontSize, FontStyle.Regular);
+                _monitoringSampleLabel2.Font = _monitoringSampleFont;
+                if (oldMonitoringFont != null)
+                {
+                    oldMonitoringFont.Dispose();
+                }
+            }
 
             _flowControlSampleLabel2.ForeColor = _flowControlForegroundColorPicker.Color;
             _flowControlSampleLabel2.BackColor = _flowControlBackgroundColorPicker.Color;
-            _flowControlSampleLabel2.Font = CombineFont(FontFamily.GenericSansSerif.Name, 3f/4f * OptionsHelper.FontSize, FontStyle.Regular);
+            if (_flowControlSampleFont == null || _flowControlSampleFont.Size != 3f/4f * OptionsHelper.FontSize)
+            {
+                Font oldFlowControlFont = _flowControlSampleFont;
+                _flowControlSampleFont = CombineFont(FontFamily.GenericSansSerif.Name, 3f/4f * OptionsHelper.FontSize, FontStyle.Regular);
+                _flowControlSampleLabel2.Font = _flowControlSampleFont;
+                if (oldFlowControlFont != null)
+                {
+                    oldFlowControlFont.Dispose();
+                }
+            }
         }
         #endregion Private
 
