@@ -164,7 +164,7 @@ namespace PELTELOR.ElreVia.DeviceScan
 				for (int i = 0; i < charsfromoneByte; ++i) // and add the ones that are not the 0-termination
 				{
 					if (chars[i] == 0)
-						break;
+						return result.ToString(); //terminator reached, stop reading
 					result.Append(chars[i]);
 				}
 			}

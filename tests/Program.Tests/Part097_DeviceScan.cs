@@ -299,6 +299,29 @@ namespace Program.Tests
             Assert.Equal(stIdentifier, scanner.GetMethod("BuildIecIdentifier").Invoke(null, new object[] { stName }));
         }
 
+        [Fact]
+        public void TheScanDialogListsTheDevicesConfiguredUnderThePlc()
+        {
+            Guid plc = AddPlc();
+            ((ICommandManager2)SystemInstances.Engine.CommandManager).ExecuteCommand(GUID_INSERTDEVICE,
+                _project.Handle.ToString(), plc.ToString(), "0", "88", "0000 0088", "1.0.0.0", "Master");
+            Select(plc);
+
+            string[] configured = null;
+            RunScanCommand(dialog => configured = ((ScanControl)dialog.Controls.Find("scanControl1", true).Single()).ConfigDevices
+                .Select(d => d.DeviceName + " " + d.devIdent.Id).ToArray());
+
+            Assert.Contains("Master 0000 0088", configured);
+        }
+
+        [Fact]
+        public void AStringParameterReadFromTheDeviceEndsAtItsTerminator()
+        {
+            ByteData data = new ByteData(System.Text.Encoding.ASCII.GetBytes("Drive\0old name"), PELTELOR.ElreVia.Core.LanguageModel.TypeClass.String, TargetByteOrder.LittleEndian);
+
+            Assert.Equal("Drive", data.ReadString());
+        }
+
         private class RecordingMessageService : IMessageService
         {
             public readonly List<string> Errors = new List<string>();
