@@ -82,8 +82,8 @@ class DeviceScanNode : ITreeTableNode {
     private MultipleDeviceTreeTableViewEditor _DevicesEditor;
 
 	/// <summary>
-	/// Built once and cached. Keys join Id and Version, plus ModuleId for modules, so duplicate
-	/// descriptions appear only once and the first one wins.
+	/// Built once and cached. Keys join Id and Version, plus ModuleId for modules. A repeated key
+	/// is made unique, so each description keeps its position in the list.
 	/// </summary>
 	public ITreeTableViewEditor GetDevicesEditor() 
 	{
@@ -101,8 +101,12 @@ class DeviceScanNode : ITreeTableNode {
 					else
 						key = desc.DeviceIdentification.Id + desc.DeviceIdentification.Version;
 					value = desc.DeviceInfo.Name + " (" + desc.DeviceIdentification.Version + ")";
-					if (desc != null && !lDevices.ContainsKey(key))
+					if (desc != null)
+					{
+						while (lDevices.ContainsKey(key))
+							key += "#";
 						lDevices.Add(key, value);
+					}
 				}
 				_DevicesEditor = new MultipleDeviceTreeTableViewEditor(lDevices);
 			}
