@@ -284,7 +284,7 @@ namespace PELTELOR.ElreVia.DeviceScan
                         {
                             // Only non-client connectors whose module type equals the scanned one
                             // are searched.
-                            foreach (IConnector conn in (metaAbstractParent.Object as IDeviceObject).Connectors)
+                            foreach (IConnector conn in (metaAbstractParent.Object is IDeviceObject ? (IDeviceObject)metaAbstractParent.Object : ((IExplicitConnector)metaAbstractParent.Object).GetDeviceObject()).Connectors)
                             {
                                 if ((conn.ConnectorRole != ConnectorRole.ConnectorRoleClient) &&
                                     (conn.ModuleType == sd.uiModuleType))
@@ -727,7 +727,6 @@ namespace PELTELOR.ElreVia.DeviceScan
                                 factory.ObjectCreated(nProjectHandle, guidAbstractDeviceToReplace);
 
                                 sd.GuidDevice = guidAbstractDeviceToReplace;
-                                bReturn = true;
                             }
                             catch
                             {
