@@ -28,7 +28,7 @@ class MyLabelTreeTableViewRenderer : LabelTreeTableViewRenderer {
 			// Without an active comparison, the name and type use a very light variant of the
 			// view's fore color.
 			return new SolidBrush(ControlPaint.LightLight(node.View.ForeColor));
-		} else {
+		} else if (scannode != null) {
 			// additional parameters
 			if (scannode.ItemData.AdditionalParams != null) {
 				foreach (DeviceScanAdditionalParameters p in scannode.ItemData.AdditionalParams) {
@@ -57,7 +57,7 @@ class MyLabelTreeTableViewRenderer : LabelTreeTableViewRenderer {
 					style |= FontStyle.Bold;
 				return style;
 			}
-		} else {
+		} else if (scannode != null) {
 		// additional parameters
 			if (scannode.ItemData.AdditionalParams != null) {
 				foreach (DeviceScanAdditionalParameters p in scannode.ItemData.AdditionalParams) {
