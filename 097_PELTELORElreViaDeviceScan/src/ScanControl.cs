@@ -860,7 +860,7 @@ namespace PELTELOR.ElreVia.DeviceScan
 										bFoundDev = true;
 
 										if ( iRun == 0 )
-											lastDevFound = scanSlot;
+											lastDevFound = sdList;
 									}
 								}
 							}
@@ -2218,6 +2218,8 @@ namespace PELTELOR.ElreVia.DeviceScan
 				ScanDeviceFromTarget scanOp = new ScanDeviceFromTarget( _factory );
 
 				DeviceScanNode node = this.GetSelectedNode();
+				if (node == null)
+					return;
 				// The description is uploaded before the factory is notified, and the list is
 				// refreshed afterwards.
 				scanOp.UploadDeviceDescription( _rootdevice, node.ItemData );
@@ -2845,7 +2847,7 @@ namespace PELTELOR.ElreVia.DeviceScan
 						{
 							return true;
 						}
-						else if (nextcn is IConnector7 || cn is IConnector7)
+						else if (nextcn is IConnector7 && cn is IConnector7)
 						{
 							foreach (string st in (cn as IConnector7).AdditionalInterfaces)
 							{
