@@ -81,6 +81,7 @@ namespace PELTELOR.ElreVia.DeviceScan
 		/// <returns>Gateway GUID</returns>
 		internal Guid GetGatewayGuid(IDeviceObject rootDevice)
 		{
+			_plcidentification = null;
 			// compiler context des eingeloggten applications ermitteln um aktuelle byteorder zu holen
 			IProject project = SystemInstances.Engine.Projects.PrimaryProject;
 			if (project != null)
@@ -343,7 +344,10 @@ namespace PELTELOR.ElreVia.DeviceScan
 						if (connector.ModuleType == iModuleType)
 						{
 							if (helper.ObjectGuid == ((IObject)rootDevice).MetaObject.ObjectGuid)
+							{
+								helper.Dispose();
 								return i64Instance;
+							}
 							i64Instance++;
 						}
 						helper.Dispose();
@@ -674,7 +678,7 @@ namespace PELTELOR.ElreVia.DeviceScan
 			{
 				reader = _dev.EndExecuteService(result);
 			}
-			catch { }
+			catch (Exception ex) { SystemInstances.Engine.MessageService.Error(ex.Message); }
 			if (reader != null)
 			{
 				try
@@ -1106,7 +1110,7 @@ namespace PELTELOR.ElreVia.DeviceScan
 									tempBuffer.Close();
 								}
 							}
-							catch { }
+							catch (Exception ex) { SystemInstances.Engine.MessageService.Error(ex.Message); }
 							finally
 							{
 								if (fs != null) fs.Close();
@@ -1115,6 +1119,7 @@ namespace PELTELOR.ElreVia.DeviceScan
 					}
 				}
 			}
+			File.Delete(filename);
 		}
 
 		/// <summary>
