@@ -109,6 +109,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbusDevice
             }
 
             IMetaObject metaNew = null;
+            bool bError = false;
             
             try
             {
@@ -136,15 +137,16 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbusDevice
             }
             catch
             {
+                bError = true;
             }
             finally
             {
-                // The object is committed even if writing the configuration failed part way.
+                // The object is committed only if writing the configuration succeeded.
                 if (null != metaNew)
                 {
                     if (metaNew.IsToModify)
                     {
-                        SystemInstances.ObjectMgr.SetObject(metaNew, true);
+                        SystemInstances.ObjectMgr.SetObject(metaNew, (!bError));
                     }
                 }
                 // Reset here so that a later update never reuses the old device's parameters.
@@ -250,6 +252,11 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbusDevice
             }
             catch
             {
+                if (_bConfigUpgrade)
+                {
+                    _bConfigUpgrade = false;
+                    e.Cancel(new Exception(Strings.ConfigConversionError));
+                }
             }
         }
 
@@ -434,6 +441,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbusDevice
                             // Stays false when the root has no IDriverInfo4, so the parameter is
                             // then written as FALSE.
                             bool debugModeActivated = false;
+                            bActivatedUpdateIoWhileInStop = false;
                             gIter.MoveNext();
                             stub = SystemInstances.ObjectMgr.GetMetaObjectStub(prjHandle, gIter.Current);
                             // Walks up to the root of this buffered device to see whether the
@@ -509,6 +517,11 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbusDevice
                                     {
                                         par.Value = (debugModeActivated) ? "TRUE" : "FALSE";
                                     }
+                                    if (metaMaster.IsToModify)
+                                    {
+                                        SystemInstances.ObjectMgr.SetObject(metaMaster, true);
+                                        metaMaster = null;
+                                    }
                                 }
                             }
                         }
@@ -524,7 +537,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbusDevice
                 {
                     if (metaMaster.IsToModify)
                     {
-                        // Commits the last object opened for modification.
+                        // Commits an object still open for modification.
                         SystemInstances.ObjectMgr.SetObject(metaMaster, true);
                     }
                 }
