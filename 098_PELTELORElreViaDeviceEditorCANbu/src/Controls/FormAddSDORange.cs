@@ -42,6 +42,12 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbusDevice.Controls
         /// <param name="e">Eventargumente</param>
         private void _btOK_Click(object sender, EventArgs e)
         {
+            if (!PELTELOR.ElreVia.DeviceEditorCANbusDevice.IECHelper.CheckIecIdentifier(_tbRangeName.Text)
+                || !checkRangeName(_tbRangeName.Text))
+            {
+                DialogResult = DialogResult.None;
+                return;
+            }
             DialogResult = DialogResult.OK;
             this.Close();
         }
