@@ -70,6 +70,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbusDevice.Controls
                 ShowConfig();
                 _bConfigChanged = true;
             }
+            dlgAddIoRange.Dispose();
         }
 
         private void _btDelete_Click(object sender, EventArgs e)
