@@ -78,17 +78,19 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbusDevice.Controls
         {
             // The add dialog works on the live list, so it sees earlier adds and deletes from this
             // session.
-            FormAddSDORange form = new FormAddSDORange(_liSdoRange, _slaveparams.OD, _hDeletedObjects);
-            form.SdoRangeList = _liSdoRange;
-            if (form.ShowDialog() == DialogResult.OK)
+            using (FormAddSDORange form = new FormAddSDORange(_liSdoRange, _slaveparams.OD, _hDeletedObjects))
             {
-                SDOParameter sdoNew;
-                form.GetForm(out sdoNew);
-                _liSdoRange.Add(sdoNew);
-                // A range added again with the same index is no longer counted as deleted.
-                _hDeletedObjects.Remove(sdoNew.uiIndex);
-                ShowConfig();
-                _bConfigChanged = true;
+                form.SdoRangeList = _liSdoRange;
+                if (form.ShowDialog() == DialogResult.OK)
+                {
+                    SDOParameter sdoNew;
+                    form.GetForm(out sdoNew);
+                    _liSdoRange.Add(sdoNew);
+                    // A range added again with the same index is no longer counted as deleted.
+                    _hDeletedObjects.Remove(sdoNew.uiIndex);
+                    ShowConfig();
+                    _bConfigChanged = true;
+                }
             }
         }
 
