@@ -279,6 +279,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbusDevice
                         var cfgVersion = ConfigVersionManager.GetConfigVersion(obj);
                         if (cfgVersion != null && cfgVersion >= new Version(3, 5, 4, 0))
                         {
+                            bool bSaved = false;
                             try
                             {
                                 // Switches obj to the modifiable instance, so the finally block
@@ -288,14 +289,15 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbusDevice
                                 List<string> notUsedParts;
                                 CANObjectDictionary od = eds.GetObjectDictionary(out notUsedParts);
                                 od.SaveToConfig(ConfigHelper.GetCANDeviceConnector(obj));
+                                bSaved = true;
                             }
                             finally
                             {
-                                // Committed even when the import throws. The exception then ends
-                                // in the outer catch.
+                                // Committed only when the dictionary was saved whole. An exception
+                                // of the import or the save ends in the outer catch.
                                 if(null != obj.MetaObject && obj.MetaObject.IsToModify)
                                 {
-                                    SystemInstances.ObjectMgr.SetObject(obj.MetaObject, true);
+                                    SystemInstances.ObjectMgr.SetObject(obj.MetaObject, bSaved);
                                 }
                             }
                         }

@@ -42,6 +42,23 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbusDevice.ObjectDictionary
         private HashSet<DataTypes> _hsSupportedDataTypes;
 
         /// <summary>
+        /// Enumerator over the values of _liObjects, used by the IEnumerator members.
+        /// </summary>
+        private IEnumerator<IODObject> _enObjects;
+
+        private IEnumerator<IODObject> ObjectsEnumerator
+        {
+            get
+            {
+                if (_enObjects == null)
+                {
+                    _enObjects = _liObjects.Values.GetEnumerator();
+                }
+                return _enObjects;
+            }
+        }
+
+        /// <summary>
         /// Indices that are not in the map yield the enum's default value.
         /// </summary>
         public InformationDirection GetSRDODirection(uint uiSRDOIndex)
@@ -149,7 +166,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbusDevice.ObjectDictionary
         {
             get
             {
-                return (_liObjects.Values as IEnumerator<IODObject>).Current;
+                return ObjectsEnumerator.Current;
             }
         }
 
@@ -158,7 +175,8 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbusDevice.ObjectDictionary
         /// </summary>
         public void Dispose()
         {
-            (_liObjects.Values as IEnumerator<IODObject>).Dispose();
+            ObjectsEnumerator.Dispose();
+            _enObjects = null;
         }
 
         /// <summary>
@@ -168,7 +186,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbusDevice.ObjectDictionary
         {
             get
             {
-                return (_liObjects.Values as IEnumerator<IODObject>).Current;
+                return ObjectsEnumerator.Current;
             }
         }
 
@@ -178,7 +196,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbusDevice.ObjectDictionary
         /// <returns>true if still valid entry</returns>
         public bool MoveNext()
         {
-            return (_liObjects.Values as IEnumerator<IODObject>).MoveNext();
+            return ObjectsEnumerator.MoveNext();
         }
 
         /// <summary>
@@ -186,7 +204,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbusDevice.ObjectDictionary
         /// </summary>
         public void Reset()
         {
-            (_liObjects.Values as IEnumerator<IODObject>).Reset();
+            _enObjects = _liObjects.Values.GetEnumerator();
         }
 
         /// <summary>
@@ -522,8 +540,8 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbusDevice.ObjectDictionary
         /// <param name="ConToModify"></param>
         public void SaveToConfig(IConnector ConToModify)
         {
-            // Exceptions are swallowed here as well as inside each save method, so a save can stop
-            // part way without notice.
+            // Exceptions from the safe save are swallowed inside it, so that save can stop part
+            // way without notice. Failures of the unsafe save are passed on to the caller.
             try
             {
                 if (ConToModify.ModuleType == CANConstants.CAN_LOCALDEVICE_MODULETYPE)
@@ -537,6 +555,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbusDevice.ObjectDictionary
             }
             catch
             {
+                throw;
             }
         }
 
@@ -667,6 +686,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbusDevice.ObjectDictionary
             }
             catch
             {
+                throw;
             }
         }
 
@@ -922,7 +942,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbusDevice.ObjectDictionary
             {
                 // The type is compared in lower case. When ParamType is empty, "std:" plus the
                 // base type stands in for it.
-                string stDataType = paramIO.ParamType.ToLowerInvariant();
+                string stDataType = (paramIO.ParamType ?? string.Empty).ToLowerInvariant();
                 try
                 {
                     if (string.IsNullOrEmpty(paramIO.ParamType))
