@@ -10,6 +10,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbusDevice.ObjectDictionary {
     #region IODSubObjectList Members
     private OD_StructuredObject _ParentObject;
     private SortedList<uint, OD_SimpleObject> _lSubObjectList;
+    private IEnumerator<IODSimpleObject> _Enumerator;
     public OD_SubObjectList(OD_StructuredObject ParentObject, SortedList<uint, OD_SimpleObject> lSubObjectList) {
       _ParentObject = ParentObject;
       _lSubObjectList = lSubObjectList;
@@ -48,7 +49,8 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbusDevice.ObjectDictionary {
       if (uiSubIndex >= 255)
         throw new Exception("Invalid SubIndex!");
       OD_SimpleObject oSubObject;
-      _lSubObjectList.TryGetValue(uiSubIndex, out oSubObject);
+      if (!_lSubObjectList.TryGetValue(uiSubIndex, out oSubObject))
+        return;
       _lSubObjectList.Remove(uiSubIndex);
       // The entry keeps the parent's index as its own, so its Index value does not change once
       // detached. Its subindex resets to 0.
@@ -66,27 +68,31 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbusDevice.ObjectDictionary {
 
     public IODSimpleObject Current {
       get { 
-        return (_lSubObjectList.Values as IEnumerator<IODSimpleObject>).Current; 
+        return _Enumerator != null ? _Enumerator.Current : null; 
       }
     }
 
     public void Dispose() {
-      (_lSubObjectList.Values as IEnumerator<IODSimpleObject>).Dispose();
+      if (_Enumerator != null)
+        _Enumerator.Dispose();
+      _Enumerator = null;
     }
 
     #region IEnumerator
     object System.Collections.IEnumerator.Current {
       get {
-        return (_lSubObjectList.Values as IEnumerator<IODSimpleObject>).Current;
+        return Current;
       }
     }
 
     public bool MoveNext() {
-      return (_lSubObjectList.Values as IEnumerator<IODSimpleObject>).MoveNext();
+      if (_Enumerator == null)
+        _Enumerator = GetEnumerator();
+      return _Enumerator.MoveNext();
     }
 
     public void Reset() {
-      (_lSubObjectList.Values as IEnumerator<IODSimpleObject>).Reset();
+      Dispose();
     }
     #endregion IEnumerator
 
