@@ -627,7 +627,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbusDevice.OldImplementation
                     // range is removed. param is set to null so the parameter is created again
                     // below with the current name, type and mapping. An empty base type is not
                     // counted as a mismatch.
-                    if (param.VisibleName != sdoParam.stRangeName || 
+                    if (param.VisibleName != sdoParam.stRangeName + "_" + (i + 1).ToString() || 
                         (type != string.Empty && type != baseType))
                     {
                         //From an older version -> Fix!
