@@ -104,11 +104,13 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbusDevice
                     _RxPDOPage.ConnectorEditorFrame = value;
                 if (_TxPDOPage != null)
                     _TxPDOPage.ConnectorEditorFrame = value;
-                // The field is only overwritten with non-null frames, so on null the handler is
-                // detached from the frame stored before.
+                // On null the handler is detached from the frame stored before, if any, and the
+                // field is cleared.
                 if (value == null)
                 {
-                    ((IParameterSetEditorFrame)_frame).ParameterChanged -= new ParameterChangedEventHandler(_frame_ParameterChanged);
+                    if (_frame != null)
+                        ((IParameterSetEditorFrame)_frame).ParameterChanged -= new ParameterChangedEventHandler(_frame_ParameterChanged);
+                    _frame = null;
                 }
                 else
                 {

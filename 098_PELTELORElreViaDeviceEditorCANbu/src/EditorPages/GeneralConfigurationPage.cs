@@ -101,11 +101,12 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbusDevice.EditorPages
          }
          set
          {
-            // A null value detaches the handler from the current frame but leaves the frame
-            // reference in place.
+            // A null value detaches the handler from the current frame, if any, and clears it.
             if (value == null)
             {
-               frame.ParameterChanged -= frame_ParameterChanged;
+               if (frame != null)
+                  frame.ParameterChanged -= frame_ParameterChanged;
+               frame = null;
             }
             else
             {

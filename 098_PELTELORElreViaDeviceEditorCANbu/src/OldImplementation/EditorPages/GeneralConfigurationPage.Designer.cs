@@ -90,7 +90,11 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbusDevice.OldImplementation.EditorPage
             set
             {
                 if (value == null)
-                    ((DeviceEditor.IParameterSetEditorFrame)this.frame).ParameterChanged -= frame_ParameterChanged;
+                {
+                    if (this.frame != null)
+                        ((DeviceEditor.IParameterSetEditorFrame)this.frame).ParameterChanged -= frame_ParameterChanged;
+                    this.frame = null;
+                }
                 else
                 {
                     this.frame = value;
@@ -224,14 +228,12 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbusDevice.OldImplementation.EditorPage
                 }
                 else
                 {
+                    int i = 0;
                     foreach (IORange rangeorg in _editor.SlaveParams.liIoRange)
                     {
-                        foreach (IORange rangenow in dlg.IoRangeList)
+                        if (!dlg.IoRangeList[i++].Equals(rangeorg))
                         {
-                            if (!rangenow.Equals(rangeorg))
-                            {
-                                bChanged = true;
-                            }
+                            bChanged = true;
                         }
                     }
                 }
@@ -261,14 +263,12 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbusDevice.OldImplementation.EditorPage
                 }
                 else
                 {
+                    int i = 0;
                     foreach (SDOParameter rangeorg in _editor.SlaveParams.liSdoRange)
                     {
-                        foreach (SDOParameter rangenow in dlg.SdoRangeList)
+                        if (!dlg.SdoRangeList[i++].Equals(rangeorg))
                         {
-                            if (!rangenow.Equals(rangeorg))
-                            {
-                                bChanged = true;
-                            }
+                            bChanged = true;
                         }
                     }
                 }
