@@ -159,6 +159,33 @@ namespace Program.Tests
             Assert.Contains("Inputs_1", names);
         }
 
+        /// <summary>Edit I/O area: an input area of twelve bytes takes two TxPDOs; the area's object counts its twelve
+        /// entries in sub-index 0.</summary>
+        [Fact]
+        public void InputAreaInTwoPdosCountsAllItsEntries()
+        {
+            CANObjectDictionary od = new CANObjectDictionary();
+            List<IORange> ranges = new List<IORange> { new IORange { IOType = IORangeEnum.Input, stRangeName = "Inputs", stDatatype = "USINT", nCount = 12 } };
+            object helper = Activator.CreateInstance(typeof(ConfigHelper).Assembly.GetType("PELTELOR.ElreVia.DeviceEditorCANbusDevice.IoRangeHelper", true), od, ranges);
+            helper.GetType().GetMethod("CreatePDOMappings").Invoke(helper, null);
+            helper.GetType().GetMethod("SaveToOD").Invoke(helper, null);
+            Assert.Equal(2u, new PDOInfo(od).uiNrOfTxPDOs);
+            Assert.Equal("12", ((IODStructuredObject)od.GetObject(0x3800)).SubObjectList.GetSubObject(0).DefaultValue);
+        }
+
+        /// <summary>The Edit I/O area dialogs count the PDO bytes of the areas as the PDOs lay them out: a double word
+        /// that would pass a PDO's 8 bytes starts the next PDO.</summary>
+        [Fact]
+        public void PdoBytesOfInputAreasStartTheNextPdoWhereAnItemPassesEightBytes()
+        {
+            List<IORange> ranges = new List<IORange>
+            {
+                new IORange { IOType = IORangeEnum.Input, stRangeName = "Status", stDatatype = "USINT", nCount = 1 },
+                new IORange { IOType = IORangeEnum.Input, stRangeName = "Counters", stDatatype = "UDINT", nCount = 3, bForceNewPdo = false },
+            };
+            Assert.Equal(16u, PELTELOR.ElreVia.DeviceEditorCANbusDevice.OldImplementation.SimpleSlaveODCreator.GetNumberBytesTxPdos(ranges));
+        }
+
         [Theory]
         [InlineData("$NODEID+384")]
         [InlineData("$NODEID + 0x180")]

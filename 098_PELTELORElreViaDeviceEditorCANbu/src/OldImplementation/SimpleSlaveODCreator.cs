@@ -556,7 +556,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbusDevice.OldImplementation
                     // TryParse leaves u at 0 when the text does not parse, so the count then
                     // becomes 1. The new value is written back as plain decimal text, not as the
                     // hex string set when the record was created.
-                    uint.TryParse(subObj.DefaultValue, System.Globalization.NumberStyles.AllowHexSpecifier, null, out u);
+                    uint.TryParse(subObj.DefaultValue, out u);
                     subObj.DefaultValue = (++u).ToString();
                 }
             }
@@ -762,14 +762,15 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbusDevice.OldImplementation
                     for (int i = 0; i < ioRange.nCount; i++)
                     {
                         // The total is rounded up to a multiple of 8 before adding an item only
-                        // when the offset plus the item size would pass 8. nBitOffset is read once
-                        // per range and is not updated inside this loop.
+                        // when the offset plus the item size would pass 8. nBitOffset is updated
+                        // after each item inside this loop.
                         if ((nBitOffset + uiSize) > 8)
                         {
                             // next gap,
                             _uiNumberBytesRxPdos = ((_uiNumberBytesRxPdos + 7) / 8) * 8;
                         }
                         _uiNumberBytesRxPdos += uiSize;
+                        nBitOffset = _uiNumberBytesRxPdos % 8;
 
 
                     }
@@ -801,6 +802,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbusDevice.OldImplementation
                             _uiNumberBytesTxPdos = ((_uiNumberBytesTxPdos + 7) / 8) * 8;
                         }
                         _uiNumberBytesTxPdos += uiSize;
+                        nBitOffset = _uiNumberBytesTxPdos % 8;
                     }
                 }
             }
