@@ -87,7 +87,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbusDevice.Safety
         {
             // Does nothing when the connector lookup returns null.
             IConnector connector = ConnectorEditorFrame.GetConnector(ConnectorId, false);
-            if (connector != null)
+            if (connector != null && UnsafeEditor != null)
             {
                 UnsafeEditor.SlaveParameter.OD.LoadFromConfig(connector);
             }
@@ -106,7 +106,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbusDevice.Safety
             if (bCommit)
             {
                 IConnector connector = ConnectorEditorFrame.GetConnector(ConnectorId, true);
-                if (connector != null)
+                if (connector != null && UnsafeEditor != null)
                 {
                     UnsafeEditor.SlaveParameter.OD.SaveToConfig(connector);
                 }
