@@ -30,9 +30,10 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbusDevice.ObjectDictionary
             if (reference != null)
             {
                 // The stream must be a FileStream, because its Name is passed on as the file path.
-                System.IO.FileStream edsFileStream = reference.OpenFileStream() as System.IO.FileStream;
-                this._EdsFile = new CanEdsFile(edsFileStream, edsFileStream.Name);
-                edsFileStream.Close();
+                using (System.IO.FileStream edsFileStream = reference.OpenFileStream() as System.IO.FileStream)
+                {
+                    this._EdsFile = new CanEdsFile(edsFileStream, edsFileStream.Name);
+                }
             }
         }
 
