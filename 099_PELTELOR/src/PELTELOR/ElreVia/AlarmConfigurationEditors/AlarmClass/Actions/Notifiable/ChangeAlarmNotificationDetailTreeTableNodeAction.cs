@@ -219,6 +219,10 @@ namespace PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmClass.Actions.Notifiab
                         i++;
                     }
                 }
+                else
+                {
+                    i++;
+                }
             }
             if (!bFound)
             { alarmNotifiable = s_possibleAlarmNotifiables[s_IndexExecuteNotifiable]; }
