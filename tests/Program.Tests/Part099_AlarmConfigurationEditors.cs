@@ -7,6 +7,7 @@ using PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmClass;
 using PELTELOR.ElreVia.AlarmConfigurationObjects;
 using PELTELOR.ElreVia.Controls.Controls;
 using PELTELOR.ElreVia.Core;
+using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Views;
@@ -19,6 +20,8 @@ namespace Program.Tests
     public class Part099_AlarmConfigurationEditors : IDisposable
     {
         static readonly Guid AlarmGroupFactory = new Guid("{060F8799-F661-4043-8D59-FE05CD42AB6A}");
+        static readonly Guid AlarmNotifiableFactory = new Guid("{9A525753-9044-4495-96C0-D18F11279AE1}");
+        static readonly Guid EditUndo = new Guid("{9ECCAF22-3293-4165-943E-88C2C40B4A58}");
 
         readonly TaskProject _p = new TaskProject();
         readonly MessageRecorder _messages = new MessageRecorder();
@@ -137,6 +140,28 @@ namespace Program.Tests
             _p.Reopen();
             Guid configuration = SystemInstances.ObjectMgr.GetAllObjects(_p.Project.Handle, "Alarm Configuration").Single();
             Assert.Equal(AcknowledgeMethod.ACK_REP_ACK, _p.Read<IAlarmClassObject>(_p.Child(configuration, "Warning")).AcknowledgeMethod);
+        }
+
+        [Fact]
+        public void NotificationAddedAfterAnUndoneAcknowledgeMethodChangeIsStoredOnce()
+        {
+            Guid error = _p.Child(_configuration, "Error");
+            _view = _frame.OpenEditorView(SystemInstances.ObjectMgr.GetMetaObjectStub(_p.Project.Handle, error), Guid.Empty, null);
+            EditorFrame.Pump();
+            Func<string, object> field = stName => typeof(AbstractAlarmClassObjectEditorView).GetField(stName, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(_view);
+            ComboBox combo = (ComboBox)field("_cmbAcknownledgement");
+            TreeTableView table = (TreeTableView)field("_tblNotificationActions");
+
+            combo.SelectedItem = AcknowledgeMethod.ACK_REP_ACK;
+            EditorFrame.Pump();
+            table.Focus();
+            EditorFrame.Pump();
+            _view.ExecuteStandardCommand(EditUndo);
+            EditorFrame.Pump();
+            Set(table, 0, 0, ((IAlarmNotifiableFactory)ComponentManager.Singleton.CreateInstance(AlarmNotifiableFactory)).SupportedInstances[0]);
+            _view.Save(true);
+
+            Assert.Single(_p.Read<IAlarmClassObject>(error).NotificationActions);
         }
 
         [Fact]

@@ -318,9 +318,9 @@ namespace PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmClass
             // Paste (Ctrl+V)
             if (Guids.EDIT_PASTE == commandGuid)
             {
-                // Paste needs only some selected index, even one on an empty row, whereas delete,
-                // copy and cut need at least one non-empty row.
-                return (null != _selectedNotificationActions && 0 < _selectedNotificationActions.Length) ? true : false;
+                // Paste needs matching clipboard data, whereas delete, copy and cut need at least
+                // one non-empty row.
+                return CanPaste();
             }
             // Select All (Ctrl+A)
             if (Guids.EDIT_SELECT_ALL == commandGuid)
@@ -461,6 +461,7 @@ namespace PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmClass
                     // LoadObjectForEditing passes the object's notification actions. The new
                     // display options model is built without the alarm class object.
                     AlarmNotificationTreeTableModel oldAlarmNotificationTreeTableModel = _alarmNotificationTreeTableModel;
+                    DetachFromModels();
                     _alarmNotificationTreeTableModel = new AlarmNotificationTreeTableModel(this._alarmClassObjectEditorModelListener, this._possibleNotifiables, acknowledgeMethod, null,
                                                                                             _nProjectHandle, _applObjectGuid,
                                                                                             InputAssistantHelper.DeactivationVariableCategory,
@@ -471,6 +472,7 @@ namespace PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmClass
 
                     DisplayOptionsTreeTableModel oldDisplayOptionsTreeTableModel = _displayOptionsTreeTableModel;
                     _displayOptionsTreeTableModel = new DisplayOptionsTreeTableModel(acknowledgeMethod, _nProjectHandle, _applObjectGuid, _objectGuid);
+                    AttachToModels();
 
                     IUndoableAction action = new ChangeAcknowledgeMethodAction(oldAcknowledgeMethod, acknowledgeMethod, oldAlarmNotificationTreeTableModel, _alarmNotificationTreeTableModel, oldDisplayOptionsTreeTableModel, _displayOptionsTreeTableModel, this, _alarmClassObjectEditorModelListener);
                     this.ExecuteUndoableAction(action);

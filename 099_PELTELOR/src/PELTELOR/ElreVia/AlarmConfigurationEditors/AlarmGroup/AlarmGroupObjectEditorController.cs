@@ -591,9 +591,9 @@ namespace PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmGroup
             }
             if (Guids.EDIT_PASTE == commandGuid)
             {
-                // Paste only needs some selected row, even an empty one, while delete, copy and
-                // cut need at least one non-empty node.
-                return (null != _selectedAlarms && 0 < _selectedAlarms.Length);
+                // Paste needs matching clipboard data, while delete, copy and cut need at least
+                // one non-empty node.
+                return CanPaste();
             }
             if (Guids.EDIT_SELECT_ALL == commandGuid)
             {
