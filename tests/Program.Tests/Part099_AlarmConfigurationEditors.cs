@@ -104,6 +104,20 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void RefusedConditionKeepsTheAlarmsCondition()
+        {
+            TreeTableView table = OpenAlarmTable();
+            Set(table, 0, 2, "GVL.bAlarm = TRUE");
+            _view.Save(true);
+
+            Set(table, 0, 2, "GVL.bAlarm GVL.bAlarm");
+            _view.Save(true);
+
+            Assert.NotEmpty(_messages.Errors);
+            Assert.Equal("GVL.bAlarm", ((IDigitalObservation)_p.Read<IAlarmGroupObject>(_group).Alarms.Single().ObservationType).Expression);
+        }
+
+        [Fact]
         public void DuplicateAlarmIdIsRefused()
         {
             TreeTableView table = OpenAlarmTable();

@@ -255,14 +255,13 @@ namespace PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmGroup.Actions.Alarm
         }
 
         /// <summary>
-        /// Each copy receives its own NewInstance, so the group object and the node never share one
-        /// observation object. A switch back therefore restores fresh instances of the saved types,
-        /// not the saved objects.
+        /// The caller passes a separate instance for each copy, so the group object and the node never
+        /// share one observation object. A switch back therefore restores the saved objects themselves.
         /// </summary>
         private void SwitchObservationType(IAlarm alarm, IObservationType observationTypeAlarm, IObservationType observationTypeNode)
         {
-            alarm.ObservationType = observationTypeAlarm.NewInstance;
-            _node.Alarm.ObservationType = observationTypeNode.NewInstance;
+            alarm.ObservationType = observationTypeAlarm;
+            _node.Alarm.ObservationType = observationTypeNode;
             _alarmGroupObjectModel.AlarmTreeTableModel.RaiseChanged(_node);
             ChangeAlarmObservationTypeTreeTableNodeAction.HandleObservationTypeChanged(_node.Alarm.ObservationType, _alarmGroupObjectEditorModelListener);
         }
