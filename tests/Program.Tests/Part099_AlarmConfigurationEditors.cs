@@ -134,6 +134,20 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void EmptyAlarmIdIsRefused()
+        {
+            TreeTableView table = OpenAlarmTable();
+            Set(table, 0, 2, "GVL.bAlarm = TRUE");
+            _view.Save(true);
+            string stId = _p.Read<IAlarmGroupObject>(_group).Alarms.Single().ID;
+
+            Set(table, 0, 0, "");
+            _view.Save(true);
+
+            Assert.Equal(stId, _p.Read<IAlarmGroupObject>(_group).Alarms.Single().ID);
+        }
+
+        [Fact]
         public void AlarmClassEditorOpensForEachClassAndKeepsTheAcknowledgeMethodChosenInItsList()
         {
             foreach (string stClass in new[] { "Error", "Warning", "Info" })

@@ -56,9 +56,8 @@ namespace PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmGroup.Actions.Alarm
                 bool IdIsValid = true;
                 if (IdIsValid)
                 {
-                    // Examples: "A_1" passes, while "_A" and "A__B" are rejected. An empty string
-                    // passes both this check and the pattern below.
-                    IdIsValid = !stNewID.Contains("__") && !stNewID.StartsWith("_");
+                    // Examples: "A_1" passes, while "_A", "A__B" and an empty string are rejected.
+                    IdIsValid = stNewID.Length > 0 && !stNewID.Contains("__") && !stNewID.StartsWith("_");
                 }
                 if (IdIsValid)
                 {
