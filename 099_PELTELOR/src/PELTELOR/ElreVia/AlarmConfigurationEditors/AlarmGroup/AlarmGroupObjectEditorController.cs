@@ -164,11 +164,11 @@ namespace PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmGroup
                 try
                 {
                     ITextListObject textListObject = AlarmGroupObjectToRead.TextList;
-                    Guid readableObjGuid = textListObject.MetaObject.ObjectGuid;
-                    int readableProjGuid = textListObject.MetaObject.ProjectHandle;
+                    Guid readableObjGuid = (textListObject != null) ? textListObject.MetaObject.ObjectGuid : Guid.Empty;
+                    int readableProjGuid = (textListObject != null) ? textListObject.MetaObject.ProjectHandle : 0;
                     // Both project handle and GUID must match, since a GUID alone is compared per
                     // project here.
-                    if ((readableProjGuid == nProjectHandle) && (readableObjGuid.Equals(objectGuid)))
+                    if ((textListObject != null) && (readableProjGuid == nProjectHandle) && (readableObjGuid.Equals(objectGuid)))
                     {
                         IMetaObject textListMetaObject = SystemInstances.ObjectMgr.GetObjectToRead(nProjectHandle, objectGuid);
                         textListObject = (ITextListObject)textListMetaObject.Object;
@@ -384,9 +384,9 @@ namespace PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmGroup
                 try
                 {
                     ITextListObject textListObject = AlarmGroupObjectToRead.TextList;
-                    Guid readableObjGuid = textListObject.MetaObject.ObjectGuid;
-                    int readableProjGuid = textListObject.MetaObject.ProjectHandle;
-                    if ((readableProjGuid == e.ProjectHandle) && (readableObjGuid.Equals(e.ObjectGuid)))
+                    Guid readableObjGuid = (textListObject != null) ? textListObject.MetaObject.ObjectGuid : Guid.Empty;
+                    int readableProjGuid = (textListObject != null) ? textListObject.MetaObject.ProjectHandle : 0;
+                    if ((textListObject != null) && (readableProjGuid == e.ProjectHandle) && (readableObjGuid.Equals(e.ObjectGuid)))
                     {
                         //first we check whether our text list has been modified in other editors
                         //if this is the case we have to flush these changes to get actual information
