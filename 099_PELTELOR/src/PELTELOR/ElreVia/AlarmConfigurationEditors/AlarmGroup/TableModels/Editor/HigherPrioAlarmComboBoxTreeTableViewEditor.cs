@@ -17,6 +17,8 @@ namespace PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmGroup.TableModels.Edit
 
         private TabularComboBox _cb = new TabularComboBox();
 
+        private Font _monospaceFont = new Font(System.Drawing.FontFamily.GenericMonospace, 8, FontStyle.Regular);
+
         /// <summary>
         /// Creates an intance of HigherPrioAlarmComboBoxTreeTableViewEditor class
         /// </summary>
@@ -96,7 +98,7 @@ namespace PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmGroup.TableModels.Edit
                 AlarmTreeTableNode[] nodes = _tableModel.Nodes;
                 _cb.Items.Clear();
 
-                _cb.Font = new Font(System.Drawing.FontFamily.GenericMonospace, 8, FontStyle.Regular);
+                _cb.Font = _monospaceFont;
                 // _cb font must be monospace in order to work tabular features
 
                 if (null != nodes)
