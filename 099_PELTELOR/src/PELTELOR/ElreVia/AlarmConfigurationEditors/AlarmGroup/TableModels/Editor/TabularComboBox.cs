@@ -89,7 +89,8 @@ namespace PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmGroup.TableModels.Edit
             ea.DrawFocusRectangle();
 
             Rectangle rectBounds = ea.Bounds;
-            SolidBrush brush = new SolidBrush(ea.ForeColor);
+            using (SolidBrush brush = new SolidBrush(ea.ForeColor))
+            {
 
             // Both widths are measured over all items on every draw, so every row uses the same
             // column positions.
@@ -122,6 +123,7 @@ namespace PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmGroup.TableModels.Edit
                 return;
             }
             DrawAlarm(alarm, ea.Graphics, rectBounds, brush, ea.Font, iMaxLengthID, iMaxLengthDetails);
+            }
         }
 
         /// <summary>
