@@ -265,6 +265,8 @@ namespace PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmGroup.Textlist
 					if (Find(stOldID, out row, out iIndex))
 					{
 						row.ID = stNewID;
+
+						bRetVal = true;
 					}
 				}
 				finally
