@@ -332,7 +332,7 @@ namespace PELTELOR.ElreVia.AlarmConfigurationEditors.Common
 				aw.Initialize(wStream, Encoding.Unicode);
 				aw.Save(clipboardData);
 				wStream.Close();
-				byte[] ReferenceArray = wStream.GetBuffer();
+				byte[] ReferenceArray = wStream.ToArray();
 				// Paste has to ask for the same format string to find these bytes.
 				DataObject dataObject = new DataObject(clipboardData.Format, ReferenceArray);
 				// Passing true keeps the data on the clipboard after the application exits.
