@@ -140,9 +140,9 @@ namespace PELTELOR.ElreVia.AlarmConfigurationEditors.Common.Messages
 
             AlarmManagementMessage message = (AlarmManagementMessage)obj;
 
-            // Equality goes through the hash of ToString, and ToString leaves out PositionOffset
+            // Equality goes through ToString, and ToString leaves out PositionOffset
             // and Length. Messages differing only in those two values are therefore equal.
-            return (this.GetHashCode() == message.GetHashCode());
+            return string.Equals(this.ToString(), message.ToString(), StringComparison.Ordinal);
         }
 
         public override int GetHashCode()
