@@ -62,9 +62,9 @@ namespace PELTELOR.ElreVia.AlarmConfigurationEditors.Common.Messages
             AlarmManagementMessage message = new AlarmManagementMessage();
             message.ProjectHandle = iProjectHandle;
             message.Severity = Severity.Error;
-            // String.Format with no arguments still parses braces. A text containing a lone { or }
-            // must be escaped, or Format throws FormatException.
-            message.Text = String.Format(stErrMsg);
+            // The text is stored as given, not passed through String.Format, so braces in it
+            // need no escaping.
+            message.Text = stErrMsg;
             message.ObjectGuid = gdObject;
             // The EditorPosition travels in Position as its numeric value, so it must be cast back
             // to EditorPosition when read.
