@@ -60,7 +60,7 @@ namespace PELTELOR.ElreVia.AlarmConfigurationEditors.Common.Renderer
 						IObservationType observationType = node.CellValues[1] as IObservationType;
 						if (null == observationType)
 						{
-							brush = new SolidBrush(Color.DarkGray);
+							brush = Brushes.DarkGray;
 
 							// language dependent message for empty details row
 							stDetail = GetTruncatedText(_stMessageForEmptyRow, contentBounds.Width, view.Font);
@@ -74,6 +74,7 @@ namespace PELTELOR.ElreVia.AlarmConfigurationEditors.Common.Renderer
 						brush = GetForeColorBrush(node, nColumnIndex);
 						stDetail = GetTruncatedText(view, node, nColumnIndex, contentBounds.Width);
 						g.DrawString(stDetail, view.Font, brush, contentBounds.Left, contentBounds.Top);
+						brush.Dispose();
 
 						DrawCellProblemIndicating(node, nColumnIndex, g);
 					}

@@ -66,6 +66,7 @@ namespace PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmClass.TableModels.Rend
                         {
                             g.DrawString(s, view.Font, brush, rect.Left, rect.Top);
                         }
+                        brush.Dispose();
                         // The icon is drawn on top of the message, even though the message was
                         // truncated to the full cell width.
                         DrawCellProblemIndicating(node, nColumnIndex, g);

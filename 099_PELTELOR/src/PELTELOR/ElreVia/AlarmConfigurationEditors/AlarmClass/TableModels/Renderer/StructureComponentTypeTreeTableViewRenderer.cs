@@ -70,6 +70,7 @@ namespace PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmClass.TableModels.Rend
                         g.DrawString(stTruncatedText, view.Font, brush, rect.Left, rect.Top);
                         DrawCellProblemIndicating(node, nColumnIndex, g);
                     }
+                    brush.Dispose();
                 }
             }
         }
