@@ -240,9 +240,9 @@ namespace PELTELOR.ElreVia.AlarmConfigurationEditors.Common
 
         private void OnButtonClick(object sender, System.EventArgs e)
         {  
-            // The assistant opens only with a non-negative project handle and a loaded primary
-            // project.
-            if ((0 <= _iProjectHandle) && (SystemInstances.Engine.Projects.PrimaryProject != null))
+            // The assistant opens only with a loaded primary project; a negative project handle
+            // stands for the primary project.
+            if (SystemInstances.Engine.Projects.PrimaryProject != null)
             {
                 int projectHandle = _iProjectHandle;
 
