@@ -259,9 +259,9 @@ namespace PELTELOR.ElreVia.AlarmConfigurationEditors.Common
                     StringFormat stringFormat = GetStringFormat(view, nColumnIndex);
                     using (Font font = new Font(view.Font, GetFontStyle(node, nColumnIndex)))
                     {
-                        // Measured width plus 2 px padding, capped at _iMinWidth.
+                        // Measured width plus 2 px padding, at least _iMinWidth.
                         int iPreferredWidth = TextRenderer.MeasureText(stText, font).Width + 2;
-                        return Math.Min(_iMinWidth, iPreferredWidth);
+                        return Math.Max(_iMinWidth, iPreferredWidth);
                     }
                 }
             }
@@ -312,6 +312,8 @@ namespace PELTELOR.ElreVia.AlarmConfigurationEditors.Common
                 textDrawRect.Width = PREVIEW_BUTTON_WIDTH - 1;
                 textDrawRect.Height = PREVIEW_BUTTON_HEIGHT - 4;
                 g.DrawString("...", view.Font, brush, textDrawRect);
+                pen.Dispose();
+                brush.Dispose();
             }
         }
 
