@@ -4,6 +4,7 @@ using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmClass;
+using PELTELOR.ElreVia.AlarmConfigurationEditors.DatabaseFileAlarmStorage;
 using PELTELOR.ElreVia.AlarmConfigurationObjects;
 using PELTELOR.ElreVia.Controls.Controls;
 using PELTELOR.ElreVia.Core;
@@ -11,6 +12,7 @@ using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.LanguageModel;
 using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Views;
+using PELTELOR.ElreVia.RuntimeStorage;
 using Xunit;
 
 namespace Program.Tests
@@ -211,6 +213,26 @@ namespace Program.Tests
             Assert.Equal("AlarmGroup", _p.Read<IAlarmGroupObject>(_group).TextList.MetaObject.Name);
             Assert.Equal("", TextListError());
             Assert.False(string.IsNullOrEmpty(_p.Read<IAlarmGroupObject>(_group).Alarms.Single().ID));
+        }
+
+        [Fact]
+        public void CircularBufferTickedInTheStorageEditorIsSavedAndShownAgain()
+        {
+            Guid storage = _p.Child(_configuration, "AlarmStorage");
+            Func<string, object> field = stName => typeof(AbstractAlarmStorageObjectEditorView).GetField(stName, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(_view);
+            _view = _frame.OpenEditorView(SystemInstances.ObjectMgr.GetMetaObjectStub(_p.Project.Handle, storage), Guid.Empty, null);
+            EditorFrame.Pump();
+
+            ((RadioButton)field("_rbMaxRecordCount")).Checked = true;
+            ((CheckBox)field("_cbCircularBuffer")).Checked = true;
+            _view.Save(true);
+            _frame.CloseView(_view);
+            _view = null;
+
+            Assert.True(_p.Read<IDatabaseFileRuntimeStorage>(storage).CircularBuffer);
+            _view = _frame.OpenEditorView(SystemInstances.ObjectMgr.GetMetaObjectStub(_p.Project.Handle, storage), Guid.Empty, null);
+            EditorFrame.Pump();
+            Assert.True(((CheckBox)field("_cbCircularBuffer")).Checked);
         }
 
         string TextListError()

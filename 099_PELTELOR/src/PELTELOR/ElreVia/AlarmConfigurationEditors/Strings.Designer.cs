@@ -559,6 +559,15 @@ namespace PELTELOR.ElreVia.AlarmConfigurationEditors {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Change circular buffer.
+        /// </summary>
+        internal static string ChangeCircularBufferAction_Description {
+            get {
+                return ResourceManager.GetString("ChangeCircularBufferAction_Description", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Change compare expression.
         /// </summary>
         internal static string ChangeCompareExpression_Description {

@@ -262,6 +262,7 @@ namespace PELTELOR.ElreVia.AlarmConfigurationEditors.DatabaseFileAlarmStorage
 			resources.ApplyResources(this._cbCircularBuffer, "_cbCircularBuffer");
 			this._cbCircularBuffer.Name = "_cbCircularBuffer";
 			this._cbCircularBuffer.UseVisualStyleBackColor = true;
+			this._cbCircularBuffer.CheckedChanged += new System.EventHandler(this._cbCircularBuffer_CheckedChanged);
 			// 
 			// DatabaseFileAlarmStorageObjectEditorView
 			// 
@@ -339,6 +340,14 @@ namespace PELTELOR.ElreVia.AlarmConfigurationEditors.DatabaseFileAlarmStorage
 				// selected item unboxes to that enum.
 				StorageSizeUnit unit = (StorageSizeUnit)this._cmbUnit.SelectedItem;
 				_databaseFileAlarmStorageObjectEditorViewListener.StorageSizeUnitChanged(unit);
+			}
+		}
+
+		private void _cbCircularBuffer_CheckedChanged(object sender, EventArgs e)
+		{
+			if(!_bFromController)
+			{
+				_databaseFileAlarmStorageObjectEditorViewListener.CircularBufferChanged(this._cbCircularBuffer.Checked);
 			}
 		}
 

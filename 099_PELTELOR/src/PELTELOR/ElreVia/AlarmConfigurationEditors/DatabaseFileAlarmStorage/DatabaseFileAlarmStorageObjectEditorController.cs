@@ -142,6 +142,31 @@ namespace PELTELOR.ElreVia.AlarmConfigurationEditors.DatabaseFileAlarmStorage
         }
 
         /// <summary>
+        /// To be called when the circular buffer attribute has changed
+        /// </summary>
+        public void CircularBufferChanged(bool bCircularBuffer)
+        {
+            if (this.CanApplyChange)
+            {
+                IDatabaseFileAlarmStorageObject databaseFileAlarmStorageObject = this.DatabaseFileAlarmStorageObjectToRead;
+                bool bCurrentCircularBuffer = (databaseFileAlarmStorageObject as IDatabaseFileRuntimeStorage).CircularBuffer;
+                if (bCircularBuffer != bCurrentCircularBuffer)
+                {
+                    IDatabaseFileAlarmStorageObject databaseFileAlarmStorageObjectToModify = this.DatabaseFileAlarmStorageObjectToModify;
+                    if (null == databaseFileAlarmStorageObjectToModify)
+                    {
+                        _databaseFileAlarmStorageObjectEditorModelListener.CircularBufferChanged(bCurrentCircularBuffer);
+                    }
+                    else
+                    {
+                        IUndoableAction action = new PELTELOR.ElreVia.AlarmConfigurationEditors.DatabaseFileAlarmStorage.Actions.ChangeCircularBufferAction(bCurrentCircularBuffer, bCircularBuffer, this, _databaseFileAlarmStorageObjectEditorModelListener);
+                        ExecuteUndoableAction(action);
+                    }
+                }
+            }
+        }
+
+        /// <summary>
         /// To be called when the count records attribute has changed
         /// </summary>
         public void CountRecordsChanged(ulong ulCountRecords)
@@ -300,6 +325,7 @@ namespace PELTELOR.ElreVia.AlarmConfigurationEditors.DatabaseFileAlarmStorage
             // ChangeLimitAction uses. That way load and undo/redo leave the view in the same
             // state.
             PELTELOR.ElreVia.AlarmConfigurationEditors.DatabaseFileAlarmStorage.Actions.ChangeLimitAction.EnableComponents(fileLimit.Type, _databaseFileAlarmStorageObjectEditorModelListener);
+            _databaseFileAlarmStorageObjectEditorModelListener.CircularBufferChanged((databaseFileAlarmStorageObject as IDatabaseFileRuntimeStorage).CircularBuffer);
             switch (fileLimit.Type)
             {
                 case FileLimit.CountRecords:

@@ -49,6 +49,7 @@ namespace PELTELOR.ElreVia.AlarmConfigurationEditors.DatabaseFileAlarmStorage
     {
         void SubDirectoryChanged( string stSubDirectory );
         void LimitChanged( FileLimit limit );
+        void CircularBufferChanged( bool bCircularBuffer );
         void CountRecordsChanged( ulong ulCountRecords );
         void StorageSizeChanged( ulong ulSize );
         void StorageSizeUnitChanged( StorageSizeUnit unit );

@@ -141,7 +141,7 @@ namespace PELTELOR.ElreVia.AlarmConfigurationEditors.DatabaseFileAlarmStorage.Ac
 		}
 
 		/// <summary>
-		/// Only the value fields of the chosen limit stay enabled. The circular buffer is checked
+		/// Only the value fields of the chosen limit stay enabled. The circular buffer is enabled
 		/// exactly when some limit is set.
 		/// </summary>
 		internal static void EnableComponents(FileLimit limit, IDatabaseFileAlarmStorageObjectEditorModelListener databaseFileAlarmStorageObjectEditorModelListener)
@@ -152,7 +152,7 @@ namespace PELTELOR.ElreVia.AlarmConfigurationEditors.DatabaseFileAlarmStorage.Ac
 			// enable the count textbox line 
 			databaseFileAlarmStorageObjectEditorModelListener.SetEnabled(EditorPosition.CountRecordsValue, FileLimit.Count == limit);
 			// enable the circular buffer
-			databaseFileAlarmStorageObjectEditorModelListener.CircularBufferChanged(FileLimit.None != limit);
+			databaseFileAlarmStorageObjectEditorModelListener.SetEnabled(EditorPosition.CircularBuffer, FileLimit.None != limit);
 		}
 
 		#endregion
