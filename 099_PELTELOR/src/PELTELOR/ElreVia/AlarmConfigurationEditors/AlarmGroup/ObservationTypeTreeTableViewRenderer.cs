@@ -90,6 +90,7 @@ namespace PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmGroup
 						string stName = ProblemIndicatingTreeTableViewRenderer.GetTruncatedText(Strings.AddNewAlarmHint_Text, contentBounds.Width, view.Font);
 						
 						g.DrawString(stName, view.Font, brush, contentBounds.Left, contentBounds.Top);
+						brush.Dispose();
 						
 						return;
 					}
@@ -112,6 +113,7 @@ namespace PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmGroup
 						// draw name
 						g.DrawString(observationType.Name, view.Font, brushDefault, contentBounds.Left + iconSize.Width, contentBounds.Top);
 					}
+					brushDefault.Dispose();
 				}
 			}
 		}

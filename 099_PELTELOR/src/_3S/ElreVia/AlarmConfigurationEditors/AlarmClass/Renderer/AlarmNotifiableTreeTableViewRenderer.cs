@@ -76,8 +76,14 @@ namespace PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmClass.Renderer
 					using (Font f = new Font(view.Font, GetFontStyle(node, nColumnIndex)))
 					{
 						// The text is measured with the cell's font style so that styled names
-						// fit. A name measuring 60 pixels yields 62.
-						return TextRenderer.MeasureText(stText, f).Width + 2; // + 2 represents the margin left and right
+						// fit. A name measuring 60 pixels without an icon yields 62.
+						int iIconWidth = 0;
+						Icon icon = (null != alarmNotifiable) ? AlarmNotificationTreeTableModel.DetermineIcon(alarmNotifiable) : null;
+						if (null != icon)
+						{
+							iIconWidth = icon.Size.Width;
+						}
+						return TextRenderer.MeasureText(stText, f).Width + 2 + iIconWidth; // + 2 represents the margin left and right
 					}
 				}
 			}
@@ -124,6 +130,7 @@ namespace PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmClass.Renderer
 				// Only the grey hint text is truncated to the cell width. The names of set
 				// notifiables are drawn at full length.
 				g.DrawString(stTruncatedText, view.Font, brush, rectBounds.Left, rectBounds.Top);
+				brush.Dispose();
 			}
 			else
 			{
@@ -145,6 +152,7 @@ namespace PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmClass.Renderer
 					// Draw name of notifiable
 					g.DrawString(((IConfigurable) alarmNotifiable).Name, view.Font, brush, rectBounds.Left + iconSize.Width, rectBounds.Top);
 				}
+				brush.Dispose();
 			}
 		} // DrawCell()
 	} // AlarmNotifiableTreeTableViewRenderer
