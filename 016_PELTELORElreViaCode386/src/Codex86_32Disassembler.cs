@@ -55,8 +55,9 @@ namespace PELTELOR.ElreVia.Code386
 
 				// An instruction starting with 0xE8 carries inline data: its 32-bit operand is
 				// read as the byte count of a string constant stored right after it. Those bytes
-				// are printed and skipped so they are not disassembled as code.
-				if (arrCodebytes != null && arrCodebytes[0] == 0xe8)
+				// are printed and skipped so they are not disassembled as code. A negative operand
+				// is an ordinary backward call and is not read as a count.
+				if (arrCodebytes != null && arrCodebytes[0] == 0xe8 && BitConverter.ToInt32(arrCodebytes, 1) >= 0)
 				{
 					var msArg = new MemoryStream(arrCodebytes, 1, nInstructionLen - 1);
 					var brArg = new BinaryReader(msArg);
@@ -66,7 +67,7 @@ namespace PELTELOR.ElreVia.Code386
 					var stream = new BinaryReader(streamCodeBuffer);
 					var bytes = stream.ReadBytes((int)size);
 					// The last byte of the block is left out of the printed text.
-					String stringConstant = System.Text.Encoding.Default.GetString(bytes, 0, bytes.Length - 1);
+					String stringConstant = System.Text.Encoding.Default.GetString(bytes, 0, Math.Max(0, bytes.Length - 1));
 					tw.WriteLine($"stringconstant: {stringConstant}");
 					nInstructionLen += (int)size;
 				}

@@ -177,8 +177,9 @@ namespace PELTELOR.ElreVia.Codex86_64
                 tw.WriteLine(stLine);
                 // After a call opcode E8, the rel32 operand is read as the length of a string
                 // stored right after the call. Example: E8 0C 00 00 00 at 0x100 means 12 string
-                // bytes at 0x105, and the listing resumes at 0x111.
-                if (null != codebytes && codebytes[0] == 0xe8)
+                // bytes at 0x105, and the listing resumes at 0x111. A negative rel32 is an
+                // ordinary backward call and is not read as a length.
+                if (null != codebytes && codebytes[0] == 0xe8 && BitConverter.ToInt32(codebytes, 1) >= 0)
                 {
                     // call -> probably a stringconstant after call
                     MemoryStream ms = new MemoryStream(codebytes,1,instructionsize -1);
@@ -193,7 +194,7 @@ namespace PELTELOR.ElreVia.Codex86_64
                     if (2 <=bytes.Length && bytes[1] == 0)
                         st = Encoding.Unicode.GetString(bytes, 0, bytes.Length-2);
                     else
-                        st = Encoding.Default.GetString(bytes, 0, bytes.Length-2);
+                        st = Encoding.Default.GetString(bytes, 0, Math.Max(0, bytes.Length-2));
                     tw.WriteLine("stringconstant: " + st);
                     instructionsize += (int)ui32;
                 }

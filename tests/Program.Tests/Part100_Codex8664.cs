@@ -111,6 +111,15 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void ListingOfACodeBufferGoesOnAfterABackwardCall()
+        {
+            StringWriter sw = new StringWriter();
+            Assert.True(Codex86_64Disassembler.DisassembleCodeBuffer(new MemoryStream(Hex("E8F0FFFFFF C3")), null, null, sw));   // call -16; ret
+            Assert.Contains("00000005    C3                  : ret", sw.ToString());
+            Assert.DoesNotContain("stringconstant", sw.ToString());
+        }
+
+        [Fact]
         public void FarJumpIsCodedLongAndNearOneShort()
         {
             CPUx86_64 cpu = new CPUx86_64();
