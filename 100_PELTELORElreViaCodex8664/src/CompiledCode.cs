@@ -227,7 +227,7 @@ namespace PELTELOR.ElreVia.Codex86_64
 					// added until that length is reached. String constants directly after it are
 					// taken in as well. The successor offset is the first byte after the covered
 					// range.
-					for (int j = i+1; nBPLength < CPUx86_64.s_nBPLENGTH 
+					for (int j = i+1; (nBPLength < CPUx86_64.s_nBPLENGTH && j < this.m_alCompiledEntries.Count)
 						|| (j < this.m_alCompiledEntries.Count-1 && 
 						this.m_alCompiledEntries[j] is StringConstantEntry); j++)
 					{// StringConstants are never executed, and will be part of the preceeding
@@ -790,7 +790,7 @@ namespace PELTELOR.ElreVia.Codex86_64
 			// A conditional jump can also fall through, so the next offset is a successor too.
 			if (m_condition != Condition.UNCONDITIONAL)
 				Breakpoint.AddAssemblySuccessor(nSuccessorOffset);
-			Breakpoint.AddAssemblySuccessor(nCurrentOffset + m_nDistance);
+			Breakpoint.AddAssemblySuccessor(nCurrentOffset + (int)CodeSize + m_nDistance);
 
 		}
 
@@ -944,6 +944,7 @@ namespace PELTELOR.ElreVia.Codex86_64
 		public bool ResolveLabel(int nDistance, string stLabel)
 		{
 			uint tablesize = CodeSize;
+			bool bFound = false;
 			for (int i = 0; i < m_arLabels.Length; i++)
 			{
 				if (m_arLabels[i] == stLabel)
@@ -952,10 +953,10 @@ namespace PELTELOR.ElreVia.Codex86_64
 					// makes the offset relative to the table start. A 20-byte table and a label 8
 					// bytes after it store 28.
 					m_arOffsets[i] = (int)(tablesize + nDistance);
-					return true;
+					bFound = true;
 				}
 			}
-			return false;                              
+			return bFound;                              
 		}
 
 		#region JumpTable properties

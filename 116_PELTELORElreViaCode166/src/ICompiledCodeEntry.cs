@@ -744,6 +744,7 @@ namespace PELTELOR.ElreVia.Code166
 			cpu.Assert(nDistance>0, "Invalid jump table");
 
 			uint uiCodeSize = CodeSize;
+			bool bFound = false;
 
 			for(int i=0;i<m_arLabels.Length;i++)
 			{
@@ -753,11 +754,11 @@ namespace PELTELOR.ElreVia.Code166
 					uint uiSeg = uiDestOffset>>16;
 					uint uiOffset = uiDestOffset & 0x0000FFFF;
 					m_arIntersegmentJumps[i] = new Instruction32(cpu.JMPS(uiSeg, uiOffset));
-					return true;
+					bFound = true;
 				}
 			}
 
-			return false;
+			return bFound;
 		}
 
 		public void AddLabel(string stLabel, long lValue)

@@ -494,6 +494,7 @@ namespace PELTELOR.ElreVia.CodePPC
 			// into an offset from the table start, which is what Disassemble adds back to the
 			// start address.
 			uint uiSize = CodeSize;
+			bool bFound = false;
 			for(int i = 0; i < m_arLabels.Length; i++)
 			{
 				if(m_arLabels[i] == stLabel)
@@ -501,10 +502,10 @@ namespace PELTELOR.ElreVia.CodePPC
 					// The ulong arithmetic wraps for a negative distance, and the cast back to int
 					// restores the sign. With size 20 and distance -40, the stored offset is -20.
 					m_arOffsets[i] = (int)((ulong)uiSize+(ulong)nDistance);
-					return true;
+					bFound = true;
 				}
 			}
-			return false;
+			return bFound;
 		}
 
 		/// <summary>

@@ -85,17 +85,17 @@ namespace PELTELOR.ElreVia.CodeMIPS
             // This is the table size, not an address. The stored offset is size plus nDistance.
             // Example: 5 slots (20 bytes) and nDistance 8 store 28.
             uint uiOwnAddress = this.CodeSize;
+            bool bFound = false;
             for (int i = 0; i < m_arLabels.Length; i++)
             {
                 if (m_arLabels[i] == stLabel)
                 {
-                    // Only the first slot with this label is filled, and the method returns there.
-                    // Slots never matched keep 0.
+                    // Every slot with this label is filled. Slots never matched keep 0.
                     m_arOffsets[i] = (int)((uint)uiOwnAddress + nDistance);
-                    return true;
+                    bFound = true;
                 }    
             }
-            return false;
+            return bFound;
         }
         #endregion
 

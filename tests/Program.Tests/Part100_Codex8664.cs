@@ -154,6 +154,25 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void JumpTableSlotsOfOneLabelAllGetItsOffset()
+        {
+            CPUx86_64 cpu = new CPUx86_64();
+            JumpTable jt = new JumpTable(TypeClass.DInt, 0, 2);
+            jt.AddLabel("A", 0);
+            jt.AddLabel("B", 1);
+            jt.AddLabel("A", 2);
+            cpu.CompiledCode.AppendEntry(jt);
+            jt.UseLabels(cpu.CompiledCode);
+            cpu.Code(Nops(4));
+            cpu.CompiledCode.DefineLabel("A");
+            cpu.Code(Nops(2));
+            cpu.CompiledCode.DefineLabel("B");
+            cpu.Code(Hex("C3"));
+            // Offsets from the table's start: A at 12 + 4, B at 12 + 6.
+            Assert.Equal(Hex("10000000 12000000 10000000").Concat(Nops(6)).Concat(Hex("C3")), Generate(cpu));
+        }
+
+        [Fact]
         public void RelocationIsAtItsInstructionAfterTheJumpsAreShortened()
         {
             CPUx86_64 cpu = new CPUx86_64();

@@ -259,6 +259,28 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void JumpTableSlotsOfOneLabelAllJumpToIt()
+        {
+            CPU166 cpu = Cpu();
+            cpu.GeneratePOUProlog(false, s_signF);
+            JumpTable jt = cpu.CreateJumpTable(TypeClass.INT, 0, 2);
+            jt.AddLabel("A", 0);
+            jt.AddLabel("B", 1);
+            jt.AddLabel("A", 2);
+            Register reg = cpu.AllocateRegister(TypeClass.INT);
+            cpu.CodeLoadRelative(TypeClass.INT, cpu.FramePointer, null, 6, reg, 1);
+            cpu.CodeJumpTable(reg, jt);
+            cpu.DefineLabel("A");
+            cpu.CodeOperatorConst(Operator.ADD, TypeClass.INT, reg, 1, false);
+            cpu.DefineLabel("B");
+            cpu.FreeRegister(reg);
+            byte[] by = Code(End(cpu, 0x200));
+            // After the prolog (16 bytes), the load, the compare, the jump past the table and the call over it: jmps to A
+            // (1022Eh) in slots 0 and 2, to B (10230h) in slot 1.
+            Assert.Equal(Hex("FA012E02 FA013002 FA012E02"), by.Skip(26).Take(12).ToArray());
+        }
+
+        [Fact]
         public void WordsThatNoOpcodeMatchesListAsUnknown()
         {
             StringBuilder sb = new StringBuilder();
