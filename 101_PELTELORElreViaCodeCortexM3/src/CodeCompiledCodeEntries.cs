@@ -324,7 +324,7 @@ namespace PELTELOR.ElreVia.CodeCortexM3
             if (IsConditional()) {
                 Breakpoint.AddAssemblySuccessor(nCurrentOffset + (int)CodeSize);
             }
-            Breakpoint.AddAssemblySuccessor(nCurrentOffset + _nDistance);
+            Breakpoint.AddAssemblySuccessor(nCurrentOffset + (int)CodeSize + _nDistance);
         }
 
         /// <summary>
@@ -392,12 +392,12 @@ namespace PELTELOR.ElreVia.CodeCortexM3
         /// </summary>
         public override void AddBreakpointSuccessors(int nCurrentOffset, IRiscCompiledCode rcc) {
             // Same successor rule as the 32-bit branch: the fall-through only when conditional,
-            // plus the target at nCurrentOffset + distance.
+            // plus the target, the distance after the branch's end.
             System.Diagnostics.Debug.Assert(!(Breakpoint == null), "No breakpoint position");
             if (IsConditional()) {
                 Breakpoint.AddAssemblySuccessor(nCurrentOffset + (int)CodeSize);
             }
-            Breakpoint.AddAssemblySuccessor(nCurrentOffset + _nDistance);
+            Breakpoint.AddAssemblySuccessor(nCurrentOffset + (int)CodeSize + _nDistance);
         }
 
         /// <summary>
@@ -528,19 +528,20 @@ namespace PELTELOR.ElreVia.CodeCortexM3
 
         /// <summary>
         /// Stores the table's byte size plus the distance; for example, a 5-slot table with
-        /// distance 12 stores 20 + 12 = 32. Only the first slot carrying the label is set, and
+        /// distance 12 stores 20 + 12 = 32. Every slot carrying the label is set, and
         /// slots whose label never resolves keep 0.
         /// </summary>
         public bool ResolveLabel(int nDistance, string stLabel, IRiscBackEnd BackEnd) {
             uint uiSize = this.CodeSize;
+            bool bFound = false;
             for (int i = 0; i < m_arLabels.Length; ++i) {
                 if (m_arLabels[i] == stLabel) {
                     m_arOffsets[i] = (int)((long)uiSize + nDistance);
-                    return true;
+                    bFound = true;
                 }
             }
 
-            return false;
+            return bFound;
         }
 
         #endregion

@@ -171,6 +171,122 @@ namespace Program.Tests
             Assert.Equal(expected, ms.ToArray());
         }
 
+        /// <summary>The instructions of the listing, without addresses and code bytes.</summary>
+        private static string[] Instructions(RiscFrontEnd fe, ICompiledCode code)
+        {
+            StringBuilder sb = new StringBuilder();
+            Assert.True(fe.Disassemble(code, 0, sb));
+            return sb.ToString().Split('\n').Where(st => st.Contains('\t')).Select(st => st.Substring(st.IndexOf('\t') + 1).TrimEnd()).ToArray();
+        }
+
+        [Fact]
+        public void JumpTableSlotsOfOneLabelAllLeadToIt()
+        {
+            RiscFrontEnd fe;
+            CompiledPOU pou;
+            IRiscBackEnd6 be = BackEnd(out fe, out pou);
+            CodeCortexM3 cortex = (CodeCortexM3)be;
+            IRiscJumpTable jt = cortex.CreateJumpTable(TypeClass.DInt, 0, 2);
+            jt.AddLabel("CASE_0_2", 0);
+            jt.AddLabel("CASE_1", 1);
+            jt.AddLabel("CASE_0_2", 2);
+            IRegister reg = be.AllocateRegister(TypeClass.DInt);
+            be.CodeLoad(TypeClass.DInt, be.FramePointer, null, 8, reg, 0);
+            cortex.CodeJumpTable(reg, jt);
+            be.DefineLabel("CASE_0_2");
+            Assert.True(be.CodeOperatorConst(Operator.ADD, TypeClass.DInt, reg, 1, ref reg, false));
+            be.DefineLabel("CASE_1");
+            be.CodeStore(TypeClass.DInt, be.FramePointer, null, -4, reg, 0);
+            be.FreeRegister(reg);
+            StringBuilder sb = new StringBuilder();
+            Assert.True(fe.Disassemble(End(be, pou), 0, sb));
+            // The table at 1Ch: slots 0 and 2 lead to CASE_0_2 at 36h, slot 1 to CASE_1 at 38h.
+            Assert.Contains("0000001C\t0000001A\t(@00000036)\r\n00000020\t0000001C\t(@00000038)\r\n00000024\t0000001A\t(@00000036)", sb.ToString());
+        }
+
+        [Fact]
+        public void BreakpointOnAJumpGoesOnAtItsLabel()
+        {
+            RiscFrontEnd fe;
+            CompiledPOU pou;
+            IRiscBackEnd6 be = BackEnd(out fe, out pou);
+            CodeCortexM3 cortex = (CodeCortexM3)be;
+            IRegister reg = be.AllocateRegister(TypeClass.DInt);
+            JumpStatement jumpNear = new JumpStatement("NEAR", null);
+            cortex.DefineBreakpoint(jumpNear);
+            be.CodeJump("NEAR");
+            be.CodeLoadConstant(0, TypeClass.DInt, reg);
+            be.DefineLabel("NEAR");
+            JumpStatement jumpFar = new JumpStatement("FAR", null);
+            cortex.DefineBreakpoint(jumpFar);
+            be.CodeJump("FAR");
+            for (int i = 0; i < 1100; i++)
+                be.CodeLoadConstant(0, TypeClass.DInt, reg);
+            be.DefineLabel("FAR");
+            be.FreeRegister(reg);
+            End(be, pou);
+            // A 2-byte B over a 2-byte movs, and a 4-byte B over 1100 of them: the label lies after the jump's end.
+            Assert.Equal(new[] { jumpNear.Breakpoint.Offset + 2 + 2 }, jumpNear.Breakpoint.AssemblySuccessors);
+            Assert.Equal(new[] { jumpFar.Breakpoint.Offset + 4 + 2200 }, jumpFar.Breakpoint.AssemblySuccessors);
+        }
+
+        [Fact]
+        public void NegOfALintBorrowsFromTheHighWord()
+        {
+            RiscFrontEnd fe;
+            CompiledPOU pou;
+            IRiscBackEnd6 be = BackEnd(out fe, out pou);
+            IRegister reg = be.AllocateRegister(TypeClass.LInt);
+            IRegister regDest = be.AllocateRegister(TypeClass.LInt);
+            be.CodeOperator(Operator.Neg, TypeClass.LInt, reg, null, ref regDest);
+            be.FreeRegister(reg);
+            be.FreeRegister(regDest);
+            // R1:R2 := -(R4:R5); the low word's borrow reaches the high word through the carry.
+            Assert.Equal(new[] { "RSBS    R1, R4, #0", "MVN     R2, R5", "ADC     R2, R2, #0" },
+                Instructions(fe, End(be, pou)).Skip(5).Take(3));
+        }
+
+        [Fact]
+        public void LongBranchesListTheirTargets()
+        {
+            RiscFrontEnd fe;
+            CompiledPOU pou;
+            CodeCortexM3 cortex = (CodeCortexM3)BackEnd(out fe, out pou);
+            // B by 4 MB: S 0, I1 0, I2 1, so J1 = NOT(I1 XOR S) = 1 and J2 = 0.
+            uint uiB = cortex.MakeBranchInstruction(Condition.AL, 0x400000, false);
+            Assert.Equal(0xF000B000u, uiB);
+            StringBuilder sb = new StringBuilder();
+            Assert.True(Disassembler32.DisassembleInstruction(uiB, 0x100, sb));
+            Assert.Equal("B       4194304 (0x00400104)", sb.ToString());
+            // BNE.W back to itself: S, J1 and J2 set, imm6 3Fh, imm11 7FEh.
+            uint uiBne = cortex.MakeBranchInstruction(Condition.NE, -4, false);
+            Assert.Equal(0xF47FAFFEu, uiBne);
+            sb.Clear();
+            Assert.True(Disassembler32.DisassembleInstruction(uiBne, 0x100, sb));
+            Assert.Equal("BNE     -4 (0x00000100)", sb.ToString());
+        }
+
+        [Fact]
+        public void AbsIntoAnotherRegisterKeepsANonNegativeValue()
+        {
+            RiscFrontEnd fe;
+            CompiledPOU pou;
+            IRiscBackEnd6 be = BackEnd(out fe, out pou);
+            IRegister reg = be.AllocateRegister(TypeClass.DInt);
+            be.CodeLoad(TypeClass.DInt, be.FramePointer, null, 8, reg, 0);
+            IRegister regDest = be.AllocateRegister(TypeClass.DInt);
+            be.CodeOperator(Operator.Abs, TypeClass.DInt, reg, null, ref regDest);
+            be.CodeStore(TypeClass.DInt, be.FramePointer, null, -4, regDest, 0);
+            be.FreeRegister(reg);
+            be.FreeRegister(regDest);
+            // The value is copied first, so a non-negative one, which skips the negation, is kept.
+            Assert.Equal(new[]
+            {
+                "LDR     R4, [R7, #8]", "MOV     R5, R4", "CMP     R4, #0", "BGE     2 (0x0000001A)",
+                "RSB     R5, R4, #0", "STR     R5, [R7, #-0x0004]"
+            }, Instructions(fe, End(be, pou)).Skip(5).Take(6));
+        }
+
         [Fact]
         public void WordsThatNoOpcodeMatchesListAsUnknown()
         {
