@@ -306,18 +306,10 @@ namespace PELTELOR.ElreVia.CodeCortexM3
 												case TypeClass.TcLTime:
 												case TypeClass.TcUlint:
 												case TypeClass.TcUint64:
-													// Of the non-float targets from a 64-bit source,
-													// only TcInt64 gets a helper.
-													switch(tcTo)
-													{
-														case TypeClass.TcInt64:
-															tcWithType = tcTo;
-															stFunctionName = CGConstants.int64_to_any32;
-															return true;
-
-														default:
-															return false;
-													}
+													// A non-float target from a 64-bit source needs no
+													// helper: CodeConvert narrows to a 32-bit target inline
+													// and keeps a 64-bit target as it is.
+													return false;
 							
 											}
 											// Reached for any other source with a non-float,
