@@ -258,10 +258,24 @@ namespace PELTELOR.ElreVia.CodeCortexM3
                     break;
 
                 case Operator.Neg:
-                    CodeOperator(op, TypeClass.DWord, Reg1, null, ref RegDest);
-                    IRegister tempReg = RegDest.PartnerReg;
-                    CodeOperator(op, TypeClass.DWord, Reg1.PartnerReg, null, ref tempReg);
-                    RegDest.PartnerReg = tempReg;
+                    {
+                        // -x = ~x + 1. RSBS on the low word sets the carry only when the low word
+                        // is 0; MVN keeps the flags and ADC adds that carry to the high word.
+                        uint uiInstruction = 0xF1D00000; // RSBS #0
+                        SetRegN(ref uiInstruction, Reg1);
+                        SetRegD(ref uiInstruction, RegDest);
+                        AppendInstruction(uiInstruction);
+
+                        uiInstruction = 0xEA6F0000; // MVN
+                        SetRegM(ref uiInstruction, Reg1.PartnerReg);
+                        SetRegD(ref uiInstruction, RegDest.PartnerReg);
+                        AppendInstruction(uiInstruction);
+
+                        uiInstruction = 0xF1400000; // ADC #0
+                        SetRegN(ref uiInstruction, RegDest.PartnerReg);
+                        SetRegD(ref uiInstruction, RegDest.PartnerReg);
+                        AppendInstruction(uiInstruction);
+                    }
                     break;
 
                 // These operators are applied to each 32-bit half on its own, low half first.
@@ -701,6 +715,10 @@ namespace PELTELOR.ElreVia.CodeCortexM3
                                     }
                                     else if (cte.ConstantType == ConstantType.INT || cte.ConstantType == ConstantType.LReal)
                                     {
+                                        if (!FitsInImmediate8U(Math.Abs(nPCOffset) >> 2))
+                                        {
+                                            throw new Exception("Invalid PC relative offset");
+                                        }
                                         uint uiNewInstruction = LTI.Instruction;
                                         if (nPCOffset >= 0)
                                         {
