@@ -272,6 +272,8 @@ namespace PELTELOR.ElreVia.CodeCortexM3
 				return false;
 			if (tc != TypeClass.REAL && union.m_double != 0)
 				return false;
+			if (bOp1IsConst && op != Operator.Equal && op != Operator.NotEqual && op != Operator.SelE && op != Operator.SelNE)
+				return false;
 
 			uint fpuOperatorInstruction;
 			switch (op)
