@@ -193,10 +193,12 @@ namespace PELTELOR.ElreVia.CodeCortexM3
             else if (uiOpcode == 1)
             {
                 stOpCode = "LSR";
+                if (uiImm5 == 0) { uiImm5 = 32; }
             }
             else if (uiOpcode == 2)
             {
                 stOpCode = "ASR";
+                if (uiImm5 == 0) { uiImm5 = 32; }
             }
 
             return String.Format("{0,-8}{1}, {2}, #{3}", stOpCode, stRdmove, stRmmove, uiImm5);
