@@ -1306,8 +1306,8 @@ namespace PELTELOR.ElreVia.CodeCortexM3
                 uint S = BitHelper.GetBit(uiDist, 23);
                 uint imm11 = BitHelper.GetBits(uiDist, 0, 11);
                 uint imm10 = BitHelper.GetBits(uiDist, 11, 10);
-                uint I1 = BitHelper.GetBit(uiDist, 21);
-                uint I2 = BitHelper.GetBit(uiDist, 22);
+                uint I1 = BitHelper.GetBit(uiDist, 22);
+                uint I2 = BitHelper.GetBit(uiDist, 21);
 
                 bool J1 = ((I1 ^ S) == 1);
                 J1 = !J1;

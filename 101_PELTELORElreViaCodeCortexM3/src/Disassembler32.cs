@@ -614,6 +614,8 @@ namespace PELTELOR.ElreVia.CodeCortexM3
 					string sOpCode = "LSR";
 					if (uiType == 0x02)
 						sOpCode = "ASR";
+					if (uiShiftN == 0)
+						uiShiftN = 32;
 
 					return string.Format("{0,-8}{1}, {2}, #{3}",
 						sOpCode + sFlags,
@@ -1425,7 +1427,7 @@ namespace PELTELOR.ElreVia.CodeCortexM3
                 if (uiI2 == 1) uiI2 = 0; else uiI2 = 1;
 
                 // SignExtend(S:I1:I2:imm10:imm11:’0’, 32),
-                uint uiValue = uiImm11 | uiImm10 << 11 | uiI1 << 21 | uiI2 << 22 | uiS << 23;
+                uint uiValue = uiImm11 | uiImm10 << 11 | uiI2 << 21 | uiI1 << 22 | uiS << 23;
                 uiValue <<= 1;
 
                 // Worked example: S=1, J1=J2=1, imm10=0x3FF and imm11=0x7FE give 0xFFFFFE. Shifted
@@ -1467,10 +1469,10 @@ namespace PELTELOR.ElreVia.CodeCortexM3
                 uint uiImm6 = GetBits(uiInstruction, 16, 6);
 
                 // SignExtend(S:J2:J1:imm6:imm11:'0' , 32)
-                uint uiValue = uiImm11 | uiImm6 << 11 | uiJ1 << 18 | uiJ2 << 19 | uiS << 20;
+                uint uiValue = uiImm11 | uiImm6 << 11 | uiJ1 << 17 | uiJ2 << 18 | uiS << 19;
                 uiValue <<= 1;
                 if (uiS == 1)
-                    uiValue |= 0xFFFC0000;
+                    uiValue |= 0xFFE00000;
 
                 // Address = Address of current instruction + 4 + SignExtend(S:J2:J1:imm6:imm11:'0', 32)
                 int iCalculatedAddress = (int)(uiInstructionAddress + (int)uiValue) + 4;
@@ -1558,8 +1560,8 @@ namespace PELTELOR.ElreVia.CodeCortexM3
 			// encoding T1
 			uint uiImm8 = GetBits(uiInstruction, 0, 8);
 
-			if ((uiImm8 & 0xFF00) == 0xFF00)
-				return string.Format("{0,-8}#{1}", "DBG", uiImm8 & 0xFF);
+			if ((uiImm8 & 0xF0) == 0xF0)
+				return string.Format("{0,-8}#{1}", "DBG", uiImm8 & 0xF);
 
 			// encoding T2
 			switch (uiImm8)
@@ -1732,7 +1734,7 @@ namespace PELTELOR.ElreVia.CodeCortexM3
 					{
 						cType = 'X';
 						if (iUImm8 > 3)
-							sRegisterList = string.Format("{{D{0:D}-D{1:D}}}", iVd, (iUImm8 - 1) / 2 - 1);
+							sRegisterList = string.Format("{{D{0:D}-D{1:D}}}", iVd, iVd + (iUImm8 - 1) / 2 - 1);
 						else
 							sRegisterList = string.Format("{{D{0:D}}}", iVd);
 					}
@@ -1740,7 +1742,7 @@ namespace PELTELOR.ElreVia.CodeCortexM3
 					{
 						cType = 'D';
 						if (iUImm8 > 2)
-							sRegisterList = string.Format("{{D{0:D}-D{1:D}}}", iVd, (iUImm8 / 2) - 1);
+							sRegisterList = string.Format("{{D{0:D}-D{1:D}}}", iVd, iVd + (iUImm8 / 2) - 1);
 						else
 							sRegisterList = string.Format("{{D{0:D}}}", iVd);
 					}
@@ -1782,11 +1784,11 @@ namespace PELTELOR.ElreVia.CodeCortexM3
 				string bLastString = string.Empty;
 
 				// In the PC-relative form the address in parentheses is Align(address, 4) + 4 plus
-				// the scaled offset. Rn is printed as R15, which the caller renames to PC.
+				// or minus the scaled offset. Rn is printed as R15, which the caller renames to PC.
 				if (iRn == 15)
 				{
                     // PC relative
-                    var calculated = (int)CodeCortexM3.Align(uiInstructionAddress, 4) + 4 + iUImm8;
+                    var calculated = (int)CodeCortexM3.Align(uiInstructionAddress, 4) + 4 + (uiOpType == 4 ? -iUImm8 : iUImm8);
                     bLastString = string.Format("(@0x{0:X8})", calculated);
 				}
 
@@ -2004,7 +2006,7 @@ namespace PELTELOR.ElreVia.CodeCortexM3
                                 else
                                 {
                                     sVd = FormatFPURegister(iVd, false, false);
-                                    sVm = FormatFPURegister(iVm, true, false);
+                                    sVm = FormatFPURegister(GetFPURegister(FPURegister.Fm, uiInstruction, true), true, false);
                                     sOp = "FUITOD";
                                 }
 
@@ -2020,7 +2022,7 @@ namespace PELTELOR.ElreVia.CodeCortexM3
                                 else
                                 {
                                     sVd = FormatFPURegister(iVd, false, false);
-                                    sVm = FormatFPURegister(iVm, true, false);
+                                    sVm = FormatFPURegister(GetFPURegister(FPURegister.Fm, uiInstruction, true), true, false);
                                     sOp = "FSITOD";
                                 }
                             }
@@ -2033,13 +2035,13 @@ namespace PELTELOR.ElreVia.CodeCortexM3
                             {
                                 if (bSinglePrecision)
                                 {
-                                    sVd = FormatFPURegister(iVd * 2, true, false);
+                                    sVd = FormatFPURegister(iVd, true, false);
                                     sVm = FormatFPURegister(iVm, true, false);
                                     sOp = "FTOUIS";
                                 }
                                 else
                                 {
-                                    sVd = FormatFPURegister(iVd * 2, true, false);
+                                    sVd = FormatFPURegister(GetFPURegister(FPURegister.Fd, uiInstruction, true), true, false);
                                     sVm = FormatFPURegister(iVm, false, false);
                                     sOp = "FTOUID";
                                 }
@@ -2049,13 +2051,13 @@ namespace PELTELOR.ElreVia.CodeCortexM3
                             {
                                 if (bSinglePrecision)
                                 {
-                                    sVd = FormatFPURegister(iVd * 2, true, false);
+                                    sVd = FormatFPURegister(iVd, true, false);
                                     sVm = FormatFPURegister(iVm, true, false);
                                     sOp = "FTOUIZS";
                                 }
                                 else
                                 {
-                                    sVd = FormatFPURegister(iVd * 2, true, false);
+                                    sVd = FormatFPURegister(GetFPURegister(FPURegister.Fd, uiInstruction, true), true, false);
                                     sVm = FormatFPURegister(iVm, false, false);
                                     sOp = "FTOUIZD";
                                 }
@@ -2067,13 +2069,13 @@ namespace PELTELOR.ElreVia.CodeCortexM3
                             {
                                 if (bSinglePrecision)
                                 {
-                                    sVd = FormatFPURegister(iVd * 2, true, false);
+                                    sVd = FormatFPURegister(iVd, true, false);
                                     sVm = FormatFPURegister(iVm, true, false);
                                     sOp = "FTOSIS";
                                 }
                                 else
                                 {
-                                    sVd = FormatFPURegister(iVd * 2, true, false);
+                                    sVd = FormatFPURegister(GetFPURegister(FPURegister.Fd, uiInstruction, true), true, false);
                                     sVm = FormatFPURegister(iVm, false, false);
                                     sOp = "FTOSID";
                                 }
@@ -2082,13 +2084,13 @@ namespace PELTELOR.ElreVia.CodeCortexM3
                             {
                                 if (bSinglePrecision)
                                 {
-                                    sVd = FormatFPURegister(iVd * 2, true, false);
+                                    sVd = FormatFPURegister(iVd, true, false);
                                     sVm = FormatFPURegister(iVm, true, false);
                                     sOp = "FTOSIZS";
                                 }
                                 else
                                 {
-                                    sVd = FormatFPURegister(iVd * 2, true, false);
+                                    sVd = FormatFPURegister(GetFPURegister(FPURegister.Fd, uiInstruction, true), true, false);
                                     sVm = FormatFPURegister(iVm, false, false);
                                     sOp = "FTOSIZD";
                                 }
