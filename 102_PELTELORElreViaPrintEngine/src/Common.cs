@@ -94,6 +94,7 @@ namespace PELTELOR.ElreVia.PrintEngine
 				g.DrawString(stText, font, brush, textArea, stringFormat);
 
 				g.Transform = mOld;
+				stringFormat.Dispose();
 			}
 		}
 
