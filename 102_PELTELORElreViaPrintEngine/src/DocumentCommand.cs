@@ -82,7 +82,10 @@ namespace PELTELOR.ElreVia.PrintEngine
 			// shown.
 			DocumentProjectDialog dlg = new DocumentProjectDialog();
 			if (dlg.ShowDialog(SystemInstances.FrameForm) != DialogResult.OK)
+			{
+				dlg.Dispose();
 				return;
+			}
 
 			
             System.Drawing.Printing.PageSettings pageSettings;
@@ -97,7 +100,10 @@ namespace PELTELOR.ElreVia.PrintEngine
 			pdialog.PrinterSettings = printerSettings;
 			
 			if(pdialog.ShowDialog(SystemInstances.FrameForm) != DialogResult.OK)
+			{
+				dlg.Dispose();
 				return;
+			}
 
 			// Settings are stored before printing starts, so they are kept even if printing
 			// throws.
@@ -107,9 +113,10 @@ namespace PELTELOR.ElreVia.PrintEngine
 
 			try
 			{
-				DocumentProjectPrintDocument document = new DocumentProjectPrintDocument(dlg.SelectedObjects, dlg.TitlePage, dlg.Toc, PrintType.DocumentProject, progress, false);
-				document.Print();
-				document.Dispose();
+				using (DocumentProjectPrintDocument document = new DocumentProjectPrintDocument(dlg.SelectedObjects, dlg.TitlePage, dlg.Toc, PrintType.DocumentProject, progress, false))
+				{
+					document.Print();
+				}
 			}
 			catch(Exception ex)
 			{
@@ -118,6 +125,7 @@ namespace PELTELOR.ElreVia.PrintEngine
 			}
 			finally
 			{
+				dlg.Dispose();
 				if(progress != null)
 					progress.Finish();
 			}
