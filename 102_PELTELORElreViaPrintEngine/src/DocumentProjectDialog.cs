@@ -125,6 +125,8 @@ namespace PELTELOR.ElreVia.PrintEngine
 				// This must run after Refill, because it looks nodes up in AllSVNodes. A null or
 				// empty stored list means "all objects", which matches what the OK handler saves.
 				SelectAndCheckSVNodes(UserProjectOptionsHelper.DocumentProjectSelectedObjects);
+				OnNavigatorCheckChanged(this, EventArgs.Empty);
+				OnNavigatorSelectionChanged(this, EventArgs.Empty);
 				_navigator.Focus();
 
 				_titlePageCheckBox.Checked = UserProjectOptionsHelper.DocumentProjectTitlePage;
@@ -438,6 +440,11 @@ namespace PELTELOR.ElreVia.PrintEngine
 				{
 					cb.Finish();
 				}
+				if (dlg.Document != null)
+				{
+					dlg.Document.Dispose();
+				}
+				dlg.Dispose();
 			}
 		}
 
@@ -456,6 +463,7 @@ namespace PELTELOR.ElreVia.PrintEngine
 				item.Tag = objectType;
 				item.Click += new EventHandler(OnSelectMenuItemClick);
 			}
+			menu.Closed += delegate { BeginInvoke(new MethodInvoker(menu.Dispose)); };
 			menu.Show(_selectButton, new Point(0, _selectButton.Height));
 		}
 		
@@ -473,6 +481,7 @@ namespace PELTELOR.ElreVia.PrintEngine
 				item.Tag = objectType;
 				item.Click += new EventHandler(OnDeselectMenuItemClick);
 			}
+			menu.Closed += delegate { BeginInvoke(new MethodInvoker(menu.Dispose)); };
 			menu.Show(_deselectButton, new Point(0, _deselectButton.Height));
 		}
 
