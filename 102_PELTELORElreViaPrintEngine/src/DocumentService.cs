@@ -38,9 +38,10 @@ namespace PELTELOR.ElreVia.PrintEngine
 
 			try
 			{
-				DocumentProjectPrintDocument document = new DocumentProjectPrintDocument(guidObjectsToDocument, bTitlePage, bTableOfContents, PrintType.DocumentProject, progress, false);
-				document.Print();
-				document.Dispose();
+				using(DocumentProjectPrintDocument document = new DocumentProjectPrintDocument(guidObjectsToDocument, bTitlePage, bTableOfContents, PrintType.DocumentProject, progress, false))
+				{
+					document.Print();
+				}
 			}
 			catch(Exception ex)
 			{
@@ -62,13 +63,13 @@ namespace PELTELOR.ElreVia.PrintEngine
 			OurPrintPreviewDialog printDlg = new OurPrintPreviewDialog();
 			IProgressCallback progress = printDlg.StartLengthyOperation();
 
+			DocumentProjectPrintDocument document = null;
 			try
 			{
-				DocumentProjectPrintDocument document = new DocumentProjectPrintDocument(guidObjectsToDocument, bTitlePage, bTableOfContents, PrintType.DocumentProject, progress, false);
+				document = new DocumentProjectPrintDocument(guidObjectsToDocument, bTitlePage, bTableOfContents, PrintType.DocumentProject, progress, false);
 
 				printDlg.Document = document;
 				printDlg.ShowDialog(parentWindow);
-				document.Dispose();
 			}
 			catch(Exception ex)
 			{
@@ -80,6 +81,9 @@ namespace PELTELOR.ElreVia.PrintEngine
 			{
 				if(progress != null)
 					progress.Finish();
+				if(document != null)
+					document.Dispose();
+				printDlg.Dispose();
 			}
 		}
 
