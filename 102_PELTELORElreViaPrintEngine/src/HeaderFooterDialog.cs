@@ -352,6 +352,8 @@ namespace PELTELOR.ElreVia.PrintEngine
 					{
 						_textRadioButton.Checked = true;
 						_contentTextBox.Text = ((TextCellContent) cellContent).Text;
+						_pictureBox.Image = null;
+						_pictureBox.Tag = null;
 					}
 					else if (cellContent is PictureCellContent)
 					{
@@ -506,6 +508,16 @@ namespace PELTELOR.ElreVia.PrintEngine
 			}
 			else
 			{
+				if (_pictureBox.Tag == null)
+				{
+					// No picture loaded yet: enable the picture controls and wait for a file.
+					_contentTextBox.Enabled = false;
+					_placeholderButton.Enabled = false;
+					_pictureBox.Enabled = true;
+					_pictureButton.Enabled = true;
+					return;
+				}
+
 				cellContent = new PictureCellContent((byte[]) _pictureBox.Tag);
 			}
 
@@ -2085,6 +2097,8 @@ namespace PELTELOR.ElreVia.PrintEngine
 
 					_headerFooter.SetContent(_nSelectedRow, _nSelectedColumn, pictureCellContent);
 					_pictureBox.Image = pictureCellContent.Image;
+					_pictureBox.Tag = imageData;
+					UpdateControlStates();
 				}
 				catch (Exception exc)
 				{

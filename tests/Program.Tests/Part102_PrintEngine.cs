@@ -529,6 +529,21 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void HeaderCellOfTextKeepsItsTextWhenPictureIsTickedBeforeAFileIsChosen()
+        {
+            using (HeaderFooterDialog dlg = new HeaderFooterDialog())
+            {
+                dlg.Initialize("Header", OptionsHelper.GetHeader(), 1000);
+                dlg.Show();
+                EditorFrame.Pump();
+                ((RadioButton)typeof(HeaderFooterDialog).GetField("_pictureRadioButton", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dlg)).Checked = true;
+                EditorFrame.Pump();
+                Assert.Equal("{Chapter}", Assert.IsType<TextCellContent>(dlg.HeaderFooter.GetContent(0, 0)).Text);
+                dlg.Close();
+            }
+        }
+
+        [Fact]
         public void PageSetupHeaderIsKeptInTheUserOptions()
         {
             HeaderFooter header = OptionsHelper.GetHeader();
