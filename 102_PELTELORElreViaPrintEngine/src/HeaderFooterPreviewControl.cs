@@ -25,6 +25,7 @@ namespace PELTELOR.ElreVia.PrintEngine
 			this.SetStyle(ControlStyles.AllPaintingInWmPaint, true);
 			this.SetStyle(ControlStyles.DoubleBuffer, true);
 			this.SetStyle(ControlStyles.UserPaint, true);
+			this.SetStyle(ControlStyles.ResizeRedraw, true);
 		}
 		
 		/// <summary>
@@ -110,6 +111,7 @@ namespace PELTELOR.ElreVia.PrintEngine
 			Debug.Assert(matrix != null);
 			
 			e.Graphics.Transform = matrix;
+			matrix.Dispose();
 			e.Graphics.PageUnit = GraphicsUnit.Millimeter;
 			e.Graphics.PageScale = 0.1F;
 			
