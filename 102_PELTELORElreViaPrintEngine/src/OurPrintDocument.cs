@@ -54,7 +54,7 @@ namespace PELTELOR.ElreVia.PrintEngine
       try
       {
         FileInfo fileInfo = new FileInfo(SystemInstances.Engine.Projects.PrimaryProject.Path);
-        _stSize = GetFileSizeText((int)fileInfo.Length);
+        _stSize = GetFileSizeText(fileInfo.Length);
         StringBuilder lpszLongPath = new StringBuilder(261);
         Kernel32.GetShortPathName(fileInfo.FullName, lpszLongPath, 261u);
         _stMsdosName = lpszLongPath.ToString();
@@ -90,7 +90,7 @@ namespace PELTELOR.ElreVia.PrintEngine
     /// Uses the largest unit the size reaches; each pattern gets the scaled value and the raw byte
     /// count, e.g. 1536 gives the KB pattern with 1.5 and 1536.
     /// </summary>
-    private static string GetFileSizeText(int nFileSize)
+    private static string GetFileSizeText(long nFileSize)
     {
       if (nFileSize < 1024)
         return string.Format(SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "B_Pattern"), nFileSize);
@@ -252,7 +252,7 @@ namespace PELTELOR.ElreVia.PrintEngine
         DrawHeaderFooter(_footer, e.Graphics, footerRectangle, stChapter);
       }
       // Clipping keeps the metafile from drawing into the header or footer area.
-      e.Graphics.Clip = new Region(_contentRect);
+      e.Graphics.SetClip(_contentRect);
       using (Image metafile = Image.FromFile(_metafilePaths[_nCurrentPage]))
       {
         e.Graphics.DrawImage(metafile, _contentRect.X, _contentRect.Y);
