@@ -224,8 +224,11 @@ namespace PELTELOR.ElreVia.PrintEngine
 			{
 				Size originalImageSize;
 
-				// Only the start page is decoded for sizing; every cell in the grid is laid out
-				// with its size.
+				// Only the start page is decoded for sizing, or the document's default page size is
+				// used when it has no data; every cell in the grid is laid out with its size.
+				if (_pageInfo[_nStartPage] == null || _pageInfo[_nStartPage].Length == 0)
+					originalImageSize = PhysicalToPixels(_document.DefaultPageSettings.Bounds.Size, new Point((int) e.Graphics.DpiX, (int) e.Graphics.DpiY));
+				else
 				using (MemoryStream mem = new MemoryStream(_pageInfo[_nStartPage]))
 				using (ZipInputStream zipStream = new ZipInputStream(mem))
 				using (ChunkedMemoryStream decompressedStream = new ChunkedMemoryStream())
@@ -322,6 +325,7 @@ namespace PELTELOR.ElreVia.PrintEngine
 				finally
 				{
 					e.Graphics.Clip = oldClip;
+					oldClip.Dispose();
 				}
 
 				using (System.Drawing.Brush brush = new SolidBrush(ForeColor))
@@ -396,7 +400,7 @@ namespace PELTELOR.ElreVia.PrintEngine
 			{
 				int nNewStartPage = Math.Max(0, value);
 				if (_pageInfo != null)
-					nNewStartPage = Math.Min(nNewStartPage, _pageInfo.Count - 1);
+					nNewStartPage = Math.Max(0, Math.Min(nNewStartPage, _pageInfo.Count - 1));
 				else
 					nNewStartPage = 0;
 				if (_nStartPage != nNewStartPage)
