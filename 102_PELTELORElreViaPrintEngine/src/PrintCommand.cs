@@ -102,8 +102,14 @@ namespace PELTELOR.ElreVia.PrintEngine
 				{
 					// The flag is true only when the user picked Selection as the print range.
 					SingleEditorPrintDocument document = new SingleEditorPrintDocument(SystemInstances.Engine.Frame.EditorViewInFront, dialog.PrinterSettings.PrintRange == System.Drawing.Printing.PrintRange.Selection, PELTELOR.ElreVia.Core.Printing.PrintType.SingleEditor, false);
-					document.Print();
-					document.Dispose();
+					try
+					{
+						document.Print();
+					}
+					finally
+					{
+						document.Dispose();
+					}
 					return;
 				}
 
