@@ -92,7 +92,7 @@ namespace PELTELOR.ElreVia.PrintEngine
             System.Drawing.Printing.PrinterSettings printerSettings;
 			OptionsHelper.GetPageAndPrinterSettings(out pageSettings, out printerSettings);
 
-			PrintDialog pdialog = new PrintDialog();
+			using PrintDialog pdialog = new PrintDialog();
 			pdialog.AllowPrintToFile = true;
 			// Selection and page ranges are turned off; the whole chosen set is always printed.
 			pdialog.AllowSelection = false;

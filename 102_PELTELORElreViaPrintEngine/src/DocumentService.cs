@@ -23,7 +23,7 @@ namespace PELTELOR.ElreVia.PrintEngine
 			System.Drawing.Printing.PrinterSettings printerSettings;
 			OptionsHelper.GetPageAndPrinterSettings(out pageSettings, out printerSettings);
 
-			PrintDialog pdialog = new PrintDialog();
+			using PrintDialog pdialog = new PrintDialog();
 			pdialog.AllowPrintToFile = true;
 			pdialog.AllowSelection = false;
 			pdialog.AllowSomePages = false;

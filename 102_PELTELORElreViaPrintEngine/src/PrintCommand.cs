@@ -83,7 +83,7 @@ namespace PELTELOR.ElreVia.PrintEngine
 			// The dialog starts from the stored settings, so it shows the user's last choices.
 			OptionsHelper.GetPageAndPrinterSettings(out pageSettings, out printerSettings);
 
-			System.Windows.Forms.PrintDialog dialog = new System.Windows.Forms.PrintDialog();
+			using System.Windows.Forms.PrintDialog dialog = new System.Windows.Forms.PrintDialog();
 			dialog.AllowPrintToFile = true;
 			// Selection is offered because the chosen range is passed to the document below.
 			dialog.AllowSelection = true;

@@ -23,19 +23,27 @@ namespace PELTELOR.ElreVia.PrintEngine
       System.Drawing.Printing.PageSettings pageSettings;
       System.Drawing.Printing.PrinterSettings printerSettings;
       OptionsHelper.GetPageAndPrinterSettings(out pageSettings, out printerSettings);
-      PrintDialog printDialog = new PrintDialog();
-      printDialog.AllowPrintToFile = true;
-      printDialog.AllowSelection = printableObject.AllowSelection();
-      // Page ranges are not offered, so every rendered page is printed.
-      printDialog.AllowSomePages = false;
-      printDialog.PrinterSettings = printerSettings;
-      if (printDialog.ShowDialog(SystemInstances.FrameForm) == DialogResult.OK)
+      using (PrintDialog printDialog = new PrintDialog())
       {
-        OptionsHelper.SetPageAndPrinterSettings(pageSettings, printDialog.PrinterSettings);
-        PrintEnginePrintDocument printDocument = new PrintEnginePrintDocument(printableObject,
-          printDialog.PrinterSettings.PrintRange == System.Drawing.Printing.PrintRange.Selection, false);
-        printDocument.Print();
-        printDocument.Dispose();
+        printDialog.AllowPrintToFile = true;
+        printDialog.AllowSelection = printableObject.AllowSelection();
+        // Page ranges are not offered, so every rendered page is printed.
+        printDialog.AllowSomePages = false;
+        printDialog.PrinterSettings = printerSettings;
+        if (printDialog.ShowDialog(SystemInstances.FrameForm) == DialogResult.OK)
+        {
+          OptionsHelper.SetPageAndPrinterSettings(pageSettings, printDialog.PrinterSettings);
+          PrintEnginePrintDocument printDocument = new PrintEnginePrintDocument(printableObject,
+            printDialog.PrinterSettings.PrintRange == System.Drawing.Printing.PrintRange.Selection, false);
+          try
+          {
+            printDocument.Print();
+          }
+          finally
+          {
+            printDocument.Dispose();
+          }
+        }
       }
     }
 
