@@ -180,7 +180,7 @@ namespace PELTELOR.ElreVia.PrintEngine
 
 				// Both sides of this check are in hundredths of an inch. Any overflow is reported
 				// against the top spinner, whichever edge caused it.
-				if ((_pageSettings.Margins.Top + _pageSettings.Margins.Bottom >= _pageSettings.PaperSize.Height) || (_pageSettings.Margins.Left + _pageSettings.Margins.Right >= _pageSettings.PaperSize.Width))
+				if ((_pageSettings.Margins.Top + _pageSettings.Margins.Bottom >= (_pageSettings.Landscape ? _pageSettings.PaperSize.Width : _pageSettings.PaperSize.Height)) || (_pageSettings.Margins.Left + _pageSettings.Margins.Right >= (_pageSettings.Landscape ? _pageSettings.PaperSize.Height : _pageSettings.PaperSize.Width)))
 				{
 					stMessage = SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "MarginsDoNotFitOntoPage");
 					failedControl = _topUpDown;
@@ -1187,8 +1187,8 @@ namespace PELTELOR.ElreVia.PrintEngine
 			if (dlg.ShowDialog(this) == DialogResult.OK)
 			{
 				_header = dlg.HeaderFooter;
+				UpdateControlStates(false);
 			}
-			UpdateControlStates(false);
 		}
 
 		private void OnFooterButtonClick(object sender, System.EventArgs e)

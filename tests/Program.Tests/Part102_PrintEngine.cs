@@ -544,6 +544,43 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void PageSetupTakesSideMarginsThatFitTheLandscapeWidth()
+        {
+            System.Drawing.Printing.PageSettings original;
+            System.Drawing.Printing.PrinterSettings printer;
+            OptionsHelper.GetPageAndPrinterSettings(out original, out printer);
+            WhenShown("WorkspaceEditor", form =>
+            {
+                EditorFrame.Pump();
+                PrintOptionControl page = Descendants(form).OfType<PrintOptionControl>().First();
+                Func<string, Control> field = stName => (Control)typeof(PrintOptionControl).GetField(stName, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(page);
+                ComboBox format = (ComboBox)field("_formatComboBox");
+                format.SelectedItem = format.Items.Cast<object>().First(i => i.ToString() == "US Letter");
+                ((RadioButton)field("_landscapeRadioButton")).Checked = true;
+                // 2 x 12 cm is wider than the paper's 21.6 cm but fits its 27.9 cm across in landscape.
+                ((NumericUpDown)field("_leftUpDown")).Value = 12m;
+                ((NumericUpDown)field("_rightUpDown")).Value = 12m;
+                ((Button)form.AcceptButton).PerformClick();
+                if (form.DialogResult == DialogResult.None)
+                    form.DialogResult = DialogResult.Cancel;
+            });
+            try
+            {
+                SystemInstances.Engine.CommandManager.GetBatchCommand(new[] { "print", "pagesetup" }).ExecuteBatch(new string[0]);
+                Assert.Equal(new string[0], _messages.Errors);
+                System.Drawing.Printing.PageSettings kept;
+                OptionsHelper.GetPageAndPrinterSettings(out kept, out printer);
+                Assert.True(kept.Landscape);
+                Assert.Equal((int)(12m * 100 / 2.54m), kept.Margins.Left);
+                Assert.Equal((int)(12m * 100 / 2.54m), kept.Margins.Right);
+            }
+            finally
+            {
+                OptionsHelper.SetPageAndPrinterSettings(original, printer);
+            }
+        }
+
+        [Fact]
         public void PageSetupHeaderIsKeptInTheUserOptions()
         {
             HeaderFooter header = OptionsHelper.GetHeader();
