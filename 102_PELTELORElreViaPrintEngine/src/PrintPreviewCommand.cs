@@ -83,15 +83,15 @@ namespace PELTELOR.ElreVia.PrintEngine
 				// paths.
 				Core.IProgressCallback progress = printDlg.StartLengthyOperation();
 
+				SingleEditorPrintDocument document = null;
 				try
 				{
 					// Selection is always false, so the preview shows the whole view.
-					SingleEditorPrintDocument document = new SingleEditorPrintDocument(SystemInstances.Engine.Frame.EditorViewInFront, false, PELTELOR.ElreVia.Core.Printing.PrintType.SingleEditor, false);
+					document = new SingleEditorPrintDocument(SystemInstances.Engine.Frame.EditorViewInFront, false, PELTELOR.ElreVia.Core.Printing.PrintType.SingleEditor, false);
 					printDlg.Document = document;
 					// Blocks until the preview is closed; the document is disposed only after
 					// that.
 					printDlg.ShowDialog(SystemInstances.FrameForm);
-					document.Dispose();
 				}
 				catch (Exception ex)
 				{
@@ -101,6 +101,9 @@ namespace PELTELOR.ElreVia.PrintEngine
 				{
 					if (progress != null)
 						progress.Finish();
+					if (document != null)
+						document.Dispose();
+					printDlg.Dispose();
 				}
 			}
 			else
