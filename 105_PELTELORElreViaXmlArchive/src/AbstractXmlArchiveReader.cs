@@ -17,6 +17,7 @@ namespace PELTELOR.ElreVia.XmlArchive
 		XmlTextReader _xmlReader;
 		ObjectReader _reader;
 		bool _bInitialized;
+		bool _bOwnsFile;
 		/// <summary>
 		/// The default is true, so a missing type makes Load throw unless a caller switches this
 		/// off.
@@ -39,6 +40,7 @@ namespace PELTELOR.ElreVia.XmlArchive
 		public void Initialize (string stFileName)
 		{
 			this._xmlReader = new XmlTextReader (File.OpenRead (stFileName));
+			this._bOwnsFile = true;
 			// With no resolver, external entities and DTDs named in the document are not fetched.
 			// Loading never opens other files or URLs on the document's behalf.
 			this._xmlReader.XmlResolver = null;
@@ -52,6 +54,7 @@ namespace PELTELOR.ElreVia.XmlArchive
 		public void Initialize (Stream stream)
 		{
 			this._xmlReader = new XmlTextReader (stream);
+			this._bOwnsFile = false;
 			this._xmlReader.XmlResolver = null;
 			this._bInitialized = true;
 		}
@@ -73,7 +76,17 @@ namespace PELTELOR.ElreVia.XmlArchive
 			bool dummyAssStriped;
 			// A null result casts to null. A root that is not IArchivable throws an
 			// InvalidCastException at this cast.
-			return (IArchivable)this._reader.Read (this._xmlReader, null, null, this._bThrowIfTypeIsMissing, out dummyException, out dummyAssStriped);
+			try
+			{
+				return (IArchivable)this._reader.Read (this._xmlReader, null, null, this._bThrowIfTypeIsMissing, out dummyException, out dummyAssStriped);
+			}
+			finally
+			{
+				if (this._bOwnsFile)
+				{
+					this._xmlReader.Close ();
+				}
+			}
 		}
 
         /// <summary>
