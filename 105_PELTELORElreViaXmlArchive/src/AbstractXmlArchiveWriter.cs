@@ -106,15 +106,21 @@ namespace PELTELOR.ElreVia.XmlArchive
 			{
 				throw new InvalidOperationException ("The writer has not been initialized yet.");
 			}
-			this._xmlWriter.WriteStartDocument ();
-			// No name, no owner and no version info are passed. That selects the pre-version path,
-			// where any IArchivable is written via SerializableValueNames.
-			this._objectWriter.Write (this._xmlWriter, null, rootObject, null, false, true, null, null);
-			this._xmlWriter.WriteEndDocument ();
-			this._xmlWriter.Flush ();
-			if (this._bCloseWriter)
+			try
 			{
-				this._xmlWriter.Close ();
+				this._xmlWriter.WriteStartDocument ();
+				// No name, no owner and no version info are passed. That selects the pre-version path,
+				// where any IArchivable is written via SerializableValueNames.
+				this._objectWriter.Write (this._xmlWriter, null, rootObject, null, false, true, null, null);
+				this._xmlWriter.WriteEndDocument ();
+				this._xmlWriter.Flush ();
+			}
+			finally
+			{
+				if (this._bCloseWriter)
+				{
+					this._xmlWriter.Close ();
+				}
 			}
 		}
 
@@ -138,14 +144,19 @@ namespace PELTELOR.ElreVia.XmlArchive
 			// whose ranges hold its target version, or an ObjectNotSerializableException is
 			// thrown.
 			ArchiveVersionInfo versionInfo = new ArchiveVersionInfo (profile);
-			this._xmlWriter.WriteStartDocument ();
-			this._objectWriter.Write (this._xmlWriter, null, rootObject, null, false, true, versionInfo, reporter);
-			this._xmlWriter.WriteEndDocument ();
-			this._xmlWriter.Flush ();
-
-			if (this._bCloseWriter)
+			try
 			{
-				this._xmlWriter.Close ();
+				this._xmlWriter.WriteStartDocument ();
+				this._objectWriter.Write (this._xmlWriter, null, rootObject, null, false, true, versionInfo, reporter);
+				this._xmlWriter.WriteEndDocument ();
+				this._xmlWriter.Flush ();
+			}
+			finally
+			{
+				if (this._bCloseWriter)
+				{
+					this._xmlWriter.Close ();
+				}
 			}
 		}
 
