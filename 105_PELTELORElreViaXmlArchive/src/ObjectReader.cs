@@ -172,7 +172,7 @@ namespace PELTELOR.ElreVia.XmlArchive
             if (_bCompact && typeInfo.Type.IsPrimitive)
             {
                 byte[] arrTemp = Convert.FromBase64String(xmlReader.ReadString());
-                obj = Array.CreateInstance(typeInfo.Type, arrTemp.Length / System.Runtime.InteropServices.Marshal.SizeOf(typeInfo.Type));
+                obj = Array.CreateInstance(typeInfo.Type, arrTemp.Length / Buffer.ByteLength(Array.CreateInstance(typeInfo.Type, 1)));
                 Buffer.BlockCopy(arrTemp, 0, obj, 0, arrTemp.Length);
             }
             else
