@@ -292,7 +292,7 @@ namespace PELTELOR.ElreVia.XmlArchive
 			// machine's byte order.
 			if (this._bCompact && type.IsPrimitive)
 			{
-				byte[] aData = new byte[obj.Length * Marshal.SizeOf (type)];
+				byte[] aData = new byte[Buffer.ByteLength (obj)];
 				Buffer.BlockCopy (obj, 0, aData, 0, aData.Length);
 				writer.WriteBase64 (aData, 0, aData.Length);
 			}
@@ -338,7 +338,7 @@ namespace PELTELOR.ElreVia.XmlArchive
 
 			if (this._bCompact && type.IsPrimitive)
 			{
-				int size = Marshal.SizeOf(type);
+				int size = Buffer.ByteLength(Array.CreateInstance(type, 1));
 				byte[] aData = new byte[obj.Count * size];
 				// BlockCopy needs an Array, not a boxed value, so each item is copied into a
 				// one-element array first. Example: a List<short> of 3 items gives 6 bytes, and

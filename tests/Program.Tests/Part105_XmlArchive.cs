@@ -135,6 +135,17 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void CompactArchive_ReadsBoolAndCharArraysBackWhole()
+        {
+            IOptionKey root = NewKey();
+            root["Flags"] = new[] { true, false, true };
+            root["Chars"] = new[] { 'a', 'b', 'c' };
+            string stXml = Write(CompactWriterGuid, (IArchivable)root);
+            IOptionKey loaded = (IOptionKey)Reader(CompactReaderGuid, stXml).Load();
+            AssertSameTree(root, loaded);
+        }
+
+        [Fact]
         public void Fill_SetsTheStoredValuesIntoAnExistingObject()
         {
             IOptionKey root = SampleTree();
