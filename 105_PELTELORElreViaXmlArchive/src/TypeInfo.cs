@@ -16,6 +16,7 @@ namespace PELTELOR.ElreVia.XmlArchive
 	{
 		static LDictionary<Type, string> s_typeToName = new LDictionary<Type,string>();
 		static LDictionary<Type, TypeConverter> s_typeToConverter = new LDictionary<Type,TypeConverter>();
+		static LDictionary<Type, StorageVersionAttribute> s_typeToStorageVersion = new LDictionary<Type,StorageVersionAttribute>();
 
 		private string _stName;
 		private TypeConverter _converter;
@@ -111,10 +112,15 @@ namespace PELTELOR.ElreVia.XmlArchive
 					if (attributes != null && attributes.Length > 0 && attributes[0] is StorageVersionAttribute)
 					{
 						storageVersionAttribute = (StorageVersionAttribute)attributes[0];
+						s_typeToStorageVersion[type] = storageVersionAttribute;
 					}
 				}
 
 				s_typeToName[type] = stName;
+			}
+			else if (!s_typeToStorageVersion.TryGetValue(type, out storageVersionAttribute))
+			{
+				storageVersionAttribute = null;
 			}
 
 			// Only two-way string converters are cached. A type without one is looked up again on
