@@ -131,7 +131,7 @@ namespace PELTELOR.ElreVia.RecipeManObject
                 // file.
                 bFirst = _binReader.ReadByte();
             }
-            catch (System.IO.IOException)
+            catch (System.IO.EndOfStreamException)
             {
                 return null;
             }
