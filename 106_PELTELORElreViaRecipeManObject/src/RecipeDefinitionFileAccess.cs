@@ -169,6 +169,8 @@ namespace PELTELOR.ElreVia.RecipeManObject
 			}
 			catch (Exception rfe)
 			{
+				if (rfe is RecipeOperationCanceledException || rfe is RecipesFileException)
+					throw;
 				throw new RecipesFileException(Strings.InvalidFileFormat_Error, rfe);
 			}
 		}

@@ -132,10 +132,9 @@ namespace Program.Tests
             File.WriteAllLines(_stFile, File.ReadAllLines(_stFile).Take(1));
             Modify(d => SetValues(d, "0", "0"));
 
-            RecipesFileException e = Assert.Throws<RecipesFileException>(() => _p.Read<IRecipeDefinitionObject2>(_definition).CreateFileAccess().LoadRecipe("R1", _stFile, null, null));
+            // The user declines to load a recipe with missing variables: the load is cancelled, not a bad file.
+            Assert.Throws<RecipeOperationCanceledException>(() => _p.Read<IRecipeDefinitionObject2>(_definition).CreateFileAccess().LoadRecipe("R1", _stFile, null, null));
 
-            Assert.Equal("The file is no recipe file.", e.Message);
-            Assert.IsType<RecipeOperationCanceledException>(e.InnerException);
             Assert.Equal(new[] { "0", "0" }, Values());
         }
     }
