@@ -194,6 +194,10 @@ namespace PELTELOR.ElreVia.RecipeManObject
 			}
 			catch (EndOfBufferException)
 			{
+				if (vars.Count < 2)
+				{
+					throw;
+				}
 				List<IOnlineVarRef> varsHalf1;
 				List<IOnlineVarRef> varsHalf2;
 				SplitListIntoHalfs(vars, out varsHalf1, out varsHalf2);
@@ -809,6 +813,7 @@ namespace PELTELOR.ElreVia.RecipeManObject
 			{
 				bIgnore = true;
 				bGood = true;
+				return;
 			}
 
 			if (var.MinMaxVariables.MaxOnlineVar.Configured
@@ -1181,7 +1186,7 @@ namespace PELTELOR.ElreVia.RecipeManObject
 						{
 							bool b1 = (bool)obj1;
 							bool b2 = (bool)obj2;
-							return b1 || b2;
+							return b1 || !b2;
 						}
 					case ComparisonType.SignedInteger:
 						{
