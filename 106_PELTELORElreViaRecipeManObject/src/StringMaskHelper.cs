@@ -45,7 +45,7 @@ namespace PELTELOR.ElreVia.RecipeManObject
             // are put back afterwards.
             char cEnclosingQuote = '\0'; // zero for "no enclosing quote"
             // in case of string literals: remove enclosing quotes, and restore them in the end
-            if (st.StartsWith("'") && st.EndsWith("'") || st.StartsWith("\"") && st.EndsWith("\""))
+            if (st.Length >= 2 && (st.StartsWith("'") && st.EndsWith("'") || st.StartsWith("\"") && st.EndsWith("\"")))
             {
                 cEnclosingQuote = st[0];
                 st = st.Substring(1, st.Length - 2);
@@ -127,10 +127,29 @@ namespace PELTELOR.ElreVia.RecipeManObject
                 return st;
 
             // $N and $R are not in the table and stay as written.
-            foreach (KeyValuePair<string, string> p in s_dictMaskedStrings)
-                st = st.Replace(MaskingChar + p.Value, p.Key);
-
-            st = st.Replace(MaskingChar + MaskingChar, MaskingChar);
+            // The string is read from left to right, so the second $ of a $$ never starts a $T, $P, $" or $'.
+            StringBuilder sb = new StringBuilder(st.Length);
+            for (int i = 0; i < st.Length; i++)
+            {
+                string stUnmasked = null;
+                if (st[i] == MaskingChar[0] && i + 1 < st.Length)
+                {
+                    string stNext = st[i + 1].ToString();
+                    if (stNext == MaskingChar)
+                        stUnmasked = MaskingChar;
+                    foreach (KeyValuePair<string, string> p in s_dictMaskedStrings)
+                        if (p.Value == stNext)
+                            stUnmasked = p.Key;
+                }
+                if (stUnmasked != null)
+                {
+                    sb.Append(stUnmasked);
+                    i++;
+                }
+                else
+                    sb.Append(st[i]);
+            }
+            st = sb.ToString();
 
             return st;
         }

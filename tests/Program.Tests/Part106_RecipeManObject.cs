@@ -126,6 +126,26 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void StringWithADollarBeforeALetterIsLoadedBackEqual()
+        {
+            Part109_GVLObject.SetText(_p.Project, _p.Child(_p.Application, "GVL"), "VAR_GLOBAL\r\n\tnSpeed : INT;\r\n\trTemp : REAL;\r\n\tsUnit : STRING;\r\nEND_VAR");
+            Modify(d =>
+            {
+                d.Recipes.Remove(d.Recipes.Cast<IRecipe>().Single());
+                IRecipeVariableList2 variables = (IRecipeVariableList2)d.Variables;
+                variables.InsertVariableAt(d.CreateVariable(), variables.Count).VariableName = "GVL.sUnit";
+                d.Recipes.Add(d.CreateRecipe("R1"));
+                SetValues(d, "12", "2.5", "'US$$Total'");
+            });
+            _p.Read<IRecipeDefinitionObject2>(_definition).CreateFileAccess().SaveRecipe("R1", _stFile, 1000);
+            Modify(d => SetValues(d, "0", "0", "''"));
+
+            _p.Read<IRecipeDefinitionObject2>(_definition).CreateFileAccess().LoadRecipe("R1", _stFile, null, null);
+
+            Assert.Equal(new[] { "12", "2.5", "'US$$Total'" }, Values());
+        }
+
+        [Fact]
         public void FileWithAnotherEntryCountIsRefused()
         {
             _p.Read<IRecipeDefinitionObject2>(_definition).CreateFileAccess().SaveRecipe("R1", _stFile, 1000);
