@@ -175,6 +175,7 @@ namespace PELTELOR.ElreVia.RecipeManObject
 				case TypeClass.DATE: return DateType;
 				case TypeClass.LTIME: return LTimeType;
 				case TypeClass.TOD: return TimeOfDayType;
+				case TypeClass.DT: return DateAndTimeType;
 				default: return null;
 			}
 		}
