@@ -143,10 +143,10 @@ namespace PELTELOR.ElreVia.RecipeManObject
 										sbErrorDialogText.Append(failedObjects[i]);
 										sbErrorDialogText.Append(Environment.NewLine);
 										const int ERRORS_IN_DIALOG_MAX = 10;
-										// The check runs after the entry is appended. Up to 11
-										// failures are all listed. With 12 or more, the first 12
-										// (i = 0..11) are listed, followed by "<...>".
-										if (i > ERRORS_IN_DIALOG_MAX)
+										// The check runs after the entry is appended. Up to 10
+										// failures are all listed. With more, the first 10
+										// (i = 0..9) are listed, followed by "<...>".
+										if (i + 1 >= ERRORS_IN_DIALOG_MAX && i + 1 < failedObjects.Count)
 										{
 												sbErrorDialogText.Append("• <...>");
 												sbErrorDialogText.Append(Environment.NewLine);
