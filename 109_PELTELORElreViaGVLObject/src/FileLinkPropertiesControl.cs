@@ -73,6 +73,8 @@ namespace PELTELOR.ElreVia.GVLObject
         // FileLink gets.
         if (fileLink == null)
         {
+          _textBoxFileName.Text = String.Empty;
+          _errorProvider.SetError (_textBoxFileName, "");
           _radioButtonExportBeforeCompile.Checked = true;
           return;
         }
