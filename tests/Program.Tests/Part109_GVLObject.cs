@@ -92,5 +92,19 @@ namespace Program.Tests
 
             Assert.Empty(pers.MyPersistents);
         }
+
+        [Fact]
+        public void APlaceholderForAStoredPersistentVariableKeepsItsAttributeValues()
+        {
+            PersVariable stored = new PersVariable { Name = "g_nOld", Type = "INT", Attributes = new[] { "displaymode", "qualified_only" } };
+            stored.AttributesValue.Add("hex");
+            stored.AttributesValue.Add(null);
+
+            PersVariable placeholder;
+            PersistentVariableManager.CopyVar2(stored, "g_nOld_0", out placeholder);
+
+            Assert.Equal(new[] { "displaymode", "qualified_only" }, placeholder.Attributes);
+            Assert.Equal(new[] { "hex", null }, placeholder.AttributesValue);
+        }
     }
 }

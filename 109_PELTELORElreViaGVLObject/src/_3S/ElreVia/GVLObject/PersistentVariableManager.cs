@@ -111,6 +111,8 @@ namespace PELTELOR.ElreVia.GVLObject
 
                 else if (SystemInstances.ObjectMgr is IObjectManager8)
                 {
+                    if (_savedHandle != -1)
+                        (SystemInstances.ObjectMgr as IObjectManager8).GetProjectStructure(_savedHandle).Changed -= new EventHandler<PSChangedEventArgs>(this.ProjectStructure_Changed);
                     IProjectStructure ps = (SystemInstances.ObjectMgr as IObjectManager8).GetProjectStructure(newProject.Handle);
                     ps.Changed += new EventHandler<PSChangedEventArgs>(this.ProjectStructure_Changed);
                     // The handle is kept so that OnProjectClosing unsubscribes from the same
@@ -137,13 +139,16 @@ namespace PELTELOR.ElreVia.GVLObject
                 {
                     int hProj = SystemInstances.Engine.Projects.PrimaryProject.Handle;
 
+                    List<Guid> toRemove = new List<Guid>();
                     foreach (Guid guid in this.PersistentVariables.Keys)
                     {
                         if (!SystemInstances.ObjectMgr.ExistsObject(hProj, guid))
                         {
-                            PersistentVariables.Remove(guid);
+                            toRemove.Add(guid);
                         }
                     }
+                    foreach (Guid guid in toRemove)
+                        PersistentVariables.Remove(guid);
                 }
             }
             catch { }
@@ -597,7 +602,7 @@ namespace PELTELOR.ElreVia.GVLObject
                                     break;
                                 i++;
                             }
-                            if (_errors.Count > 30)
+                            if (_errors.Count > 31)
                                 sb.AppendLine("...");
                             sb.AppendLine(I18N("VarPersTypeChangedListQuery"));
 
@@ -890,7 +895,7 @@ namespace PELTELOR.ElreVia.GVLObject
 
             persVarNew.SourcePosition = persVarOld.SourcePosition;
             persVarNew.Attributes = persVarOld.Attributes;
-            foreach (string st in persVarOld.Attributes)
+            foreach (var st in persVarOld.AttributesValue)
             {
                 persVarNew.AttributesValue.Add(st);
             }
