@@ -262,7 +262,7 @@ namespace PELTELOR.ElreVia.NWLObject
 		{
 			get
 			{
-				string typeName = this.BoxType.Trim();
+				string typeName = this.BoxType.ToUpperInvariant().Trim();
 				return typeName != null && typeName.IndexOf("_TO_") >= 0;
 			}
 		}
@@ -400,7 +400,7 @@ namespace PELTELOR.ElreVia.NWLObject
 		/// </summary>
 		public void SetInputFlag(int nIndex, IFlags2 flags)
 		{
-			if (_inputFlags == null)
+			if (_inputFlags == null && flags != null)
 			{
 				if (flags.Modifier != FlagsModifier.None || ((IFlags)flags).Ftrig || ((IFlags)flags).Rtrig)
 				{
