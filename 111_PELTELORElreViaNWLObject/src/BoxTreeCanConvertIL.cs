@@ -132,7 +132,7 @@ namespace PELTELOR.ElreVia.NWLObject
             IBoxTreeBox6 box6 = ibtb as IBoxTreeBox6;
 			for (int i=0;i<inputItems.Length;++i)
 			{
-                if (box6.InputFlags[i].Rtrig || box6.InputFlags[i].Ftrig)
+                if (box6 != null && (box6.InputFlags[i].Rtrig || box6.InputFlags[i].Ftrig))
 				{
 					_bResult=false;
 					return;

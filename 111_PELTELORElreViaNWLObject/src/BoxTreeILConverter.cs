@@ -74,7 +74,7 @@ namespace PELTELOR.ElreVia.NWLObject
 				bool [] arrVarinin=new bool[inputItems.Length];
 				for (int i=0;i<inputItems.Length;++i)
 				{
-                    bool bNegatedInput = ((ibtb as IBoxTreeBox6).InputFlags[i] as IFlags2).Negation2;
+                    bool bNegatedInput = ibtb is IBoxTreeBox6 && ((ibtb as IBoxTreeBox6).InputFlags[i] as IFlags2).Negation2;
                     bool bNegatedOperand = inputItems[i].IsOperand() ? (inputItems[i].Flags as IFlags2).Negation2 : false;
                     if (inputItems[i].IsOperand() && !bNegatedInput && !bNegatedOperand)
 					{
@@ -254,7 +254,7 @@ namespace PELTELOR.ElreVia.NWLObject
 				}
 				for (int i=0;i<inputItems.Length;++i)
 				{
-                    bool bNegatedInput = ((ibtb as IBoxTreeBox6).InputFlags[i] as IFlags2).Negation2;
+                    bool bNegatedInput = ibtb is IBoxTreeBox6 && ((ibtb as IBoxTreeBox6).InputFlags[i] as IFlags2).Negation2;
 					bool bAppendBrackets=false;
 					if (i != 0)
 					{
