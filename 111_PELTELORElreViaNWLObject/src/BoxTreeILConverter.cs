@@ -328,9 +328,9 @@ namespace PELTELOR.ElreVia.NWLObject
 						Negation();
 					if (i>0 && i<inputItems.Length-1 && stOperator=="")
 					{
-						if (_inwil.ILLineCount>0 && _inwilLocal.ILLineCount >= _inwil.ILLineCount-1)
+						if (_inwilLocal.ILLineCount>0)
 						{
-							IILStatement il=_inwilLocal.GetILLine(_inwil.ILLineCount-1);
+							IILStatement il=_inwilLocal.GetILLine(_inwilLocal.ILLineCount-1);
 							il.PostFix=",";
 						}
 					}
