@@ -25,10 +25,10 @@ namespace PELTELOR.ElreVia.NWLObject
 		/// <param name="dm">display mode</param>
 		public NWLFormatRepairer(RepairerParams parameters, int nProjectHandle, Guid objGuid, NWLDisplayMode dm)
 		{
-			// Each flag is read by masking; any parameter bit shared with the tested value turns
-			// the option on.
+			// Each flag is read by masking; an option is on only when all bits of its tested value
+			// are set.
 			_bTransferFromRValueToAssignment = ((parameters & RepairerParams.TransferFromRValueToAssignment) > 0);
-			_bClearTopLevelAssignmentModifier = (parameters & RepairerParams.ClearTopLevelAssignmentModifier) > 0;
+			_bClearTopLevelAssignmentModifier = (parameters & RepairerParams.ClearTopLevelAssignmentModifier) == RepairerParams.ClearTopLevelAssignmentModifier;
 			_bTransferFromInputToBoxInput = ((parameters & RepairerParams.TransferFromInputToBoxInput) > 0);
 			_typeProvider = new TypeProvider();
 			_typeProvider.Initialize(nProjectHandle, objGuid);
@@ -194,7 +194,7 @@ namespace PELTELOR.ElreVia.NWLObject
 			// Operand right values keep their modifier. For any other right value, the modifier is
 			// copied onto the assignment before the right value is cleared; reversing the two
 			// steps would lose it.
-			if (!(ibta.RValue is IBoxTreeOperand) && _bTransferFromRValueToAssignment)
+			if (ibta.RValue != null && !(ibta.RValue is IBoxTreeOperand) && _bTransferFromRValueToAssignment)
 			{
 				if (!(ibta.RValue.Flags as Flags).Fixed)
 				{
