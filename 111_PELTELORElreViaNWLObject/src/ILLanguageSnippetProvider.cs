@@ -147,7 +147,7 @@ namespace PELTELOR.ElreVia.NWLObject
 
                         //if there is no more line behind this one it is not a problem, that this
                         //doesnt produce a warning
-                        while (i < _inwil.ILLineCount - 1)
+                        while (i + iLinesRemaining < _inwil.ILLineCount)
                         {
                             //there is a bug in 3.4.2.x compiler. if a LD is in the last line 
                             //the IL editor removes the line in the IL editor, so we dont have to check it.
