@@ -92,7 +92,7 @@ namespace PELTELOR.ElreVia.NWLObject
 
 
 				//EOL-commentline, EOL comment, emptyline
-				if (stOperator == "" && !(stmt.Operand.OperandExpr != null && stmt.Operand.OperandExpr.TrimEnd() != "") && 
+				if (stOperator == "" && !(stmt.Operand != null && stmt.Operand.OperandExpr != null && stmt.Operand.OperandExpr.TrimEnd() != "") && 
 					!(stmt.PreFix != null && stmt.PreFix.TrimEnd() != ""))
 				{
 					continue;
@@ -390,6 +390,7 @@ namespace PELTELOR.ElreVia.NWLObject
 							}
 						}
 					}
+					_bTopLevelElement = false;
 					for (int i = nInputNWLOperatorIndex; i < aInputs.Length; ++i)
 					{
 						aInputs[i].Visit(this);
@@ -407,7 +408,7 @@ namespace PELTELOR.ElreVia.NWLObject
 					{
 						IOperand invoutop = ibtb.Outputs.List[1];
 						// Unlike the call case above, a blank name does not count here.
-						if (invoutop.OperandExpr.Trim().StartsWith("?"))
+						if (invoutop != null && invoutop.OperandExpr.Trim().StartsWith("?"))
 						{
 							_implVars.Add(_stActionName, invoutop.Id, 0);
 						}
