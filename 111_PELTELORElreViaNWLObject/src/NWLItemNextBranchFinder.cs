@@ -28,7 +28,7 @@ namespace PELTELOR.ElreVia.NWLObject
       {
         // Example: "_B105" parses to 105 and raises the counter to 106. Text that does not parse,
         // such as _BPARALLEL_xxx, throws and is skipped.
-        if (iop.OperandExpr.Length > 4 && iop.OperandExpr.Substring(0, 2) == "_B")
+        if (iop.OperandExpr.Length > 2 && iop.OperandExpr.Substring(0, 2) == "_B")
         {
             // ignore _BPARALLEL_xxx
             try

@@ -270,5 +270,67 @@ namespace Program.Tests
         {
             return (INWLImplementationObject)((IPOUObject)_project.Read(pou).Object).Implementation;
         }
+
+        [Fact]
+        public void AnFbdActionsBoxWithEnAndEnoTestsAndGivesTheEnEnoVariableThatItDeclares()
+        {
+            // the action A1 of P in FBD: b := AND(EN := a, b, b) with ENO, its result on c
+            Guid pou = AddFbdProgram();
+            PELTELOR.ElreVia.ActionObject.ActionObjectFactory factory = (PELTELOR.ElreVia.ActionObject.ActionObjectFactory)ComponentManager.Singleton.CreateInstance(new Guid("{3B8E4F27-6A1D-4C59-B0E2-7D5F9A13C846}"));
+            Guid action = SystemInstances.ObjectMgr.AddObject(_project.Project.Handle, pou, Guid.NewGuid(), factory.Create(FbdFactory.ToString()), "A1", -1);
+            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_project.Project.Handle, action);
+            INWLImplementationObject body = (INWLImplementationObject)((PELTELOR.ElreVia.ActionObject.IActionObject)mo.Object).Implementation;
+            IBoxTreeAssign assign = (IBoxTreeAssign)body.GetNetwork(0).GetTree(0);
+            IBoxTreeBox box = (IBoxTreeBox)ComponentManager.Singleton.CreateInstance(new Guid("{ACFC6F68-8E3A-4af5-BF81-3DD512095A46}"));
+            box.BoxType = "AND";
+            foreach (string stInput in new[] { "a", "b", "b" })
+            {
+                IBoxTreeOperand input = (IBoxTreeOperand)ComponentManager.Singleton.CreateInstance(new Guid("{9DE7F100-1B87-424c-A62E-45B0CFC85ED2}"));
+                input.Operand.OperandExpr = stInput;
+                box.AppendInputItem(input);
+            }
+            ((IBoxTreeBox5)box).En = true;
+            ((IBoxTreeBox5)box).Eno = true;
+            IOperand result = (IOperand)ComponentManager.Singleton.CreateInstance(new Guid("{C9B2F165-48A2-4a45-8326-3952D8A3D708}"));
+            result.OperandExpr = "c";
+            box.Outputs.AppendOutputItem(null);
+            box.Outputs.AppendOutputItem(result);
+            assign.RValue = box;
+            assign.Outputs.List[0].OperandExpr = "b";
+            body.ReplaceNetwork(0, body.GetNetwork(0));
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+            _project.Reopen();
+
+            string stModel = ModelBody(action);
+            string stEnEno = "__A1__ENENO" + box.Id;
+            Assert.Contains("{attribute 'hide'} " + stEnEno + " : BOOL;", stModel);
+            Assert.Contains(stEnEno + " := a;\nIF " + stEnEno + " THEN\n\tc := (b AND b);\nEND_IF", stModel);
+            Assert.Contains("b := " + stEnEno + ";", stModel);
+            Assert.True(SystemInstances.LanguageModelMgr.Compile(_project.Application));
+        }
+
+        [Fact]
+        public void RenameOfAVariableThatAnOperandNamesTwiceRenamesBoth()
+        {
+            Guid pou = AddFbdProgram();
+            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_project.Project.Handle, pou);
+            ((IBoxTreeOperand)((IBoxTreeAssign)((INWLImplementationObject)((IPOUObject)mo.Object).Implementation).GetNetwork(0).GetTree(0)).RValue).Operand.OperandExpr = "a AND a";
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+
+            ((ICommandManager2)SystemInstances.Engine.CommandManager).ExecuteCommand(Rename, "a", "xyz");
+
+            Assert.Equal("xyz AND xyz", ((IBoxTreeOperand)((IBoxTreeAssign)Body(pou).GetNetwork(0).GetTree(0)).RValue).Operand.OperandExpr);
+        }
+
+        [Fact]
+        public void TheNextBranchNumberFollowsAOneDigitBranchOperand()
+        {
+            Guid pou = AddFbdProgram();
+            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_project.Project.Handle, pou);
+            ((IBoxTreeOperand)((IBoxTreeAssign)((INWLImplementationObject)((IPOUObject)mo.Object).Implementation).GetNetwork(0).GetTree(0)).RValue).Operand.OperandExpr = "_B3";
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+
+            Assert.Equal(4, Body(pou).GetNextBranchCounter());
+        }
     }
 }
