@@ -185,8 +185,8 @@ namespace PELTELOR.ElreVia.NWLObject
                     return false;
                 }
 
-                INetworkWithIL _leftNILNetw = (INetworkWithIL)leftItem;
-                INetworkWithIL _rightNILNetw = (INetworkWithIL)rightItem;
+                INetworkWithIL _leftNILNetw = leftItem as INetworkWithIL;
+                INetworkWithIL _rightNILNetw = rightItem as INetworkWithIL;
 
                 // Both INetworkWithIL?
                 if (_leftNILNetw != null && _rightNILNetw == null
@@ -270,8 +270,10 @@ namespace PELTELOR.ElreVia.NWLObject
                 }
                 // The operand is a dependency and is overlooked when dependencies are ignored.
                 // Operator, prefix and postfix are always compared.
-                if (!this.Equals(_leftILStatement.Operand, _rightILStatement.Operand, bIgnoreWhitespace, bIgnoreComments, bIgnoreProperties) 
-                    && !_bIgnoreDependencies)
+                if (!_bIgnoreDependencies
+                    && (_leftILStatement.Operand != null || _rightILStatement.Operand != null)
+                    && (_leftILStatement.Operand == null || _rightILStatement.Operand == null
+                        || !this.Equals(_leftILStatement.Operand, _rightILStatement.Operand, bIgnoreWhitespace, bIgnoreComments, bIgnoreProperties)))
                 {
                     return false;
                 }
@@ -310,8 +312,10 @@ namespace PELTELOR.ElreVia.NWLObject
                     }
 
                     // Check instance if present and allowed (not ignored) 
-                    if (!this.Equals(_leftBoxIB.Instance, _rightBoxIB.Instance, bIgnoreWhitespace, bIgnoreComments, bIgnoreProperties)
-                        && !_bIgnoreDependencies)
+                    if (!_bIgnoreDependencies
+                        && (_leftBoxIB.Instance != null || _rightBoxIB.Instance != null)
+                        && (_leftBoxIB.Instance == null || _rightBoxIB.Instance == null
+                            || !this.Equals(_leftBoxIB.Instance, _rightBoxIB.Instance, bIgnoreWhitespace, bIgnoreComments, bIgnoreProperties)))
                     {
                         return false;
                     }
