@@ -464,7 +464,7 @@ namespace PELTELOR.ElreVia.NWLObject
 				}
 			}
 			// The position information is prepended to the callee text for the parser.
-			string stText = "{p " + this.CurrentPosition.Position + "}" + callee;
+			string stText = (this.CurrentPosition != null ? "{p " + this.CurrentPosition.Position + "}" : string.Empty) + callee;
 			IExpression parsed = this._builder.ParseExpression(stText, true);
 			return this._builder.CreateCallExpression(
 				this.CurrentPosition,
@@ -535,7 +535,7 @@ namespace PELTELOR.ElreVia.NWLObject
 		public IStatement CreateNotIsEnumTypeAssertionStatement(string instance, string error)
 		{
 			// For instance "x" and error "bad" this yields assert(NOT isenumtype(x), 'bad').
-			string stText = string.Format("assert(NOT isenumtype({0}), '{1}')", instance, error);
+			string stText = string.Format("assert(NOT isenumtype({0}), '{1}')", instance, (error ?? string.Empty).Replace("'", "$'"));
 			return _builder.CreatePragmaStatement2(this.CurrentPosition, stText);
 		}
 
