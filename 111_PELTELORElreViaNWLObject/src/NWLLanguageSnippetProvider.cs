@@ -773,12 +773,7 @@ namespace PELTELOR.ElreVia.NWLObject
 
                     sbExpression.Append(" := ");
                     sbExpression.Append(sbEnEnoOperatorPrefix);
-                    sbExpression.Append(";\r\nIF " + Common.EnEno);
-                    sbExpression.Append(ibtb.Id.ToString());
-                    if (_stActionName != null)
-                    {
-                        sbExpression.Append("_" + _stActionName);
-                    }
+                    sbExpression.Append(";\r\nIF " + EnEnoVariableName(ibtb));
                     sbExpression.Append(" THEN\r\n\t");
 
                     // Output 1 is the target assigned inside the IF.
@@ -812,7 +807,7 @@ namespace PELTELOR.ElreVia.NWLObject
 
                             if (_stActionName != null)
                             {
-                                _sExpression = (Common.EnEno) + ibtb.Id.ToString() + "_" + _stActionName;
+                                _sExpression = EnEnoVariableName(ibtb);
                             }
                             else
                             {
@@ -834,7 +829,7 @@ namespace PELTELOR.ElreVia.NWLObject
                     // A negated target opens NOT( here; it is closed after the inputs.
                     if (_bInVersionsRangeB)
                     {
-                        if (((op.Flags as IFlags2).Negation2))
+                        if (op != null && ((op.Flags as IFlags2).Negation2))
                         {
                             sbExpression.Append("NOT(");
                             bInvertedNoCheckOutput = true;
@@ -1013,8 +1008,8 @@ namespace PELTELOR.ElreVia.NWLObject
                     sbExpression.Append(")");
                 }
 
-                // Closes the EnEno IF and writes it out. The box value is then the EnEno variable
-                // in suffix form: the EnEno constant, the box id and the action suffix.
+                // Closes the EnEno IF and writes it out. The box value is then the EnEno variable,
+                // named as it is declared.
                 if (bSingleEnEno_Or_None && !_bIgnoreEnEno)
                 {
                     sbExpression.Append(";\r\nEND_IF\r\n");
@@ -1024,7 +1019,7 @@ namespace PELTELOR.ElreVia.NWLObject
 
                     if (_stActionName != null)
                     {
-                        stExpressionResult = Common.EnEno + ibtb.Id.ToString() + "_" + _stActionName;
+                        stExpressionResult = EnEnoVariableName(ibtb);
                     }
                     else
                     {
@@ -1183,12 +1178,7 @@ namespace PELTELOR.ElreVia.NWLObject
 
                     sbExpression.Append(" := ");
                     sbExpression.Append(sbEnEnoOperatorPrefix);
-                    sbExpression.Append(";\r\nIF " + Common.EnEno);
-                    sbExpression.Append(ibtb.Id.ToString());
-                    if (_stActionName != null)
-                    {
-                        sbExpression.Append("_" + _stActionName);
-                    }
+                    sbExpression.Append(";\r\nIF " + EnEnoVariableName(ibtb));
                     sbExpression.Append(" THEN\r\n\t");
 
                     if ((ibtb.CallType == Operator.MemberCall || ibtb.CallType == Operator.FunctionCall) && ibtb.Outputs.List.Length > 1)
@@ -1209,7 +1199,7 @@ namespace PELTELOR.ElreVia.NWLObject
 
                                 if (_stActionName != null)
                                 {
-                                    _sExpression = GetPositionPragma(ibtb) + Common.EnEno + ibtb.Id.ToString() + "_" + _stActionName;
+                                    _sExpression = GetPositionPragma(ibtb) + EnEnoVariableName(ibtb);
                                 }
                                 else
                                 {
@@ -1223,7 +1213,7 @@ namespace PELTELOR.ElreVia.NWLObject
 
                                 if (_stActionName != null)
                                 {
-                                    _sExpression = GetPositionPragma(ibtb) + Common.EnEno + ibtb.Id.ToString() + "_" + _stActionName;
+                                    _sExpression = GetPositionPragma(ibtb) + EnEnoVariableName(ibtb);
                                 }
                                 else
                                 {
@@ -1449,7 +1439,7 @@ namespace PELTELOR.ElreVia.NWLObject
                             {
                                 sbExpression.Append(outputs[i].OperandExpr);
                             }
-                            else if (i == iMainOutputIndex)
+                            else if (i == iMainOutputIndex && _bImplicitVars)
                             {
                                 stPrefix = _implVarGen.Vars.GetName(_stActionName, ibtb.Id, i);
                                 sbExpression.Append(stPrefix);
@@ -1671,7 +1661,7 @@ namespace PELTELOR.ElreVia.NWLObject
 
                     if (_stActionName != null)
                     {
-                        stExpressionResult = Common.EnEno + ibtb.Id.ToString() + "_" + _stActionName;
+                        stExpressionResult = EnEnoVariableName(ibtb);
                     }
                     else
                     {
@@ -2302,7 +2292,7 @@ namespace PELTELOR.ElreVia.NWLObject
             if (!_bOffsetFound && _ids != null)
             {
                 _ids.Add(ibta.Id);
-                foreach (IOperand op in outputs)
+                foreach (IOperand op in outputs ?? new IOperand[0])
                 {
                     _ids.Add(op.Id);
                 }
@@ -2557,6 +2547,7 @@ namespace PELTELOR.ElreVia.NWLObject
                 }
 
                 _sExpression = parallel.ToString();
+                _stack.Pop();
 
                 if (bTop)
                 {
@@ -2774,6 +2765,19 @@ namespace PELTELOR.ElreVia.NWLObject
                     _ids.Clear();
             }
             _stringbuilder.Append(st);
+        }
+
+        private string EnEnoVariableName(IBoxTreeBox ibtb)
+        {
+            if (_stActionName == null)
+            {
+                return Common.EnEno + ibtb.Id.ToString();
+            }
+            if (Common.CompilerVersionManager.CompilerVersionToUse() >= Common.V3_5_1_0)
+            {
+                return "__" + _stActionName + Common.EnEno + ibtb.Id.ToString();
+            }
+            return Common.EnEno + ibtb.Id.ToString() + "_" + _stActionName;
         }
 
         private void ReleaseSwitch(bool bFlush)
