@@ -762,7 +762,8 @@ namespace PELTELOR.ElreVia.NWLObject
         public void RemoveParam(int i)
         {
             this._names.RemoveAt(i);
-            this._types.RemoveAt(i);
+            if (i < this._types.Count)
+                this._types.RemoveAt(i);
         }
 
         #endregion
