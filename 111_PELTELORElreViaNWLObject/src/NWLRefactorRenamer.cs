@@ -89,6 +89,7 @@ namespace PELTELOR.ElreVia.NWLObject
             // An Id without an entry returns the text unchanged, with bChanged false.
             if (_dict.TryGetValue(lId, out matches))
             {
+                var shifts = new List<KeyValuePair<int, int>>();
                 foreach (ICrossReferenceNode node in matches)
                 {
                     var op = matches[node] as PELTELOR.ElreVia.Refactoring.IRefactoringRenameOperation;
@@ -98,6 +99,15 @@ namespace PELTELOR.ElreVia.NWLObject
                         string oldName = op.OldName;
                         short posOffset = node.PositionOffset;
                         int length = node.Length;
+                        int lenBefore = stNew.Length;
+                        // Earlier replacements before this position move it by their length change.
+                        foreach (var s in shifts)
+                        {
+                            if (s.Key < node.PositionOffset)
+                            {
+                                posOffset = (short)(posOffset + s.Value);
+                            }
+                        }
 
                         // Event accesses are never renamed here.
                         if (node.AccessInfo.Access != AccessFlag.Event)
@@ -132,6 +142,10 @@ namespace PELTELOR.ElreVia.NWLObject
                                     bChanged |= DoTextChangeIfPossible(ref stNew, newNameEx, oldName, posOffset, length, bShiftAllowed);
                                 }
                             }
+                        }
+                        if (stNew.Length != lenBefore)
+                        {
+                            shifts.Add(new KeyValuePair<int, int>(node.PositionOffset, stNew.Length - lenBefore));
                         }
                     }
                 }
