@@ -936,11 +936,9 @@ namespace PELTELOR.ElreVia.NWLObject
                         // function with no output, used as folded macro
                         exprCallLike = exprCall;
                     }
-                    if (exprAssn != null)
+                    if (exprAssn != null && stMainOutputIdx.HasValue)
                     {
                         bEnsureStatement = true;
-                        // Reading stMainOutputIdx.Value assumes the box has a main output whenever
-                        // exprAssn is set.
                         string strVariable = ImplVarList.GetImplicitVariableName(_stActionName, ibtb.Id, stMainOutputIdx.Value);
                         IExpression expr = ((INWLLanguageModelBuilder)_builder).CreateVariableExpression(strVariable);
                         stmtCall = ((INWLLanguageModelBuilder)_builder).CreateAssignmentStatement(expr, exprCallLike, new Flags(), false);
@@ -1013,7 +1011,7 @@ namespace PELTELOR.ElreVia.NWLObject
                         exprCallLike = ((INWLLanguageModelBuilder)_builder).CreateNegatedExpression(exprCallLike);
                         // At top level, exprEN is complemented as well, so the implicit assignment
                         // below stores the negated EN.
-                        if (bIsTopLevel)
+                        if (bIsTopLevel && exprEN != null)
                             exprEN = ((INWLLanguageModelBuilder)_builder).CreateNegatedExpression(exprEN);
                     }
                 }
