@@ -916,7 +916,7 @@ namespace PELTELOR.ElreVia.NWLObject
 											IVariable var=output[outIndex];
 											// An output with the box type's name is the function
 											// return value and gets an empty parameter name.
-											if (outIndex == 0 && var.OrgName == ibt.BoxType)
+											if (outIndex == 0 && string.Equals(var.OrgName, ibt.BoxType, StringComparison.OrdinalIgnoreCase))
 											{
 												// first return value
 												ibt.OutputParams.AppendParam("", var.Type.ToString());
