@@ -226,7 +226,7 @@ namespace PELTELOR.ElreVia.NWLObject
 				if (ibtb6 != null)
 				{
 					// check if VAR_OUTPUTS are modified (not supported in NWL FBD and NWL LD)
-					if (ibtb.BoxType == "OR" || ibtb.BoxType == "AND")
+					if (stUpperBoxType == "OR" || stUpperBoxType == "AND")
 					{
 						for (int i = 0; i < ibtb6.InputFlags.Length; i++)
 						{
@@ -245,7 +245,7 @@ namespace PELTELOR.ElreVia.NWLObject
 					}
 				}
 				// Special logic for boxes
-				if (bFirst && ibtb.BoxType == "OR")
+				if (bFirst && stUpperBoxType == "OR")
 				{
 					//All pins have to be boolean
 					for (int i = 0; i < input.Length; i++)
