@@ -113,7 +113,9 @@ namespace PELTELOR.ElreVia.NWLObject
 			Initialize();
 			_bFindByReference = true;
 			_itemToFind = itemToFind;
-			return Find(_itemToFind.Id, inw);
+			bool bFound = Find(_itemToFind.Id, inw);
+			_bFindByReference = false;
+			return bFound;
 		}
 
 		public bool Find(INWLItem itemToFind, INWLImplementationObject2 implObj)
@@ -121,7 +123,9 @@ namespace PELTELOR.ElreVia.NWLObject
 			Initialize();
 			_bFindByReference = true;
 			_itemToFind = itemToFind;
-			return Find(_itemToFind.Id, implObj);
+			bool bFound = Find(_itemToFind.Id, implObj);
+			_bFindByReference = false;
+			return bFound;
 		}
 		
 		/// <summary>
@@ -332,6 +336,7 @@ namespace PELTELOR.ElreVia.NWLObject
 				{
 					_itemParent = ibtp;
 					_itemParentParent = oldParent;
+					_iIndexInParentParent = tmpIdxInParent;
 					_iIndexInParent = i;
 				}
 				child.Visit(this);
@@ -501,7 +506,12 @@ namespace PELTELOR.ElreVia.NWLObject
 
 		public void Visit(IBoxTreeParallel ibtp)
 		{
-			// Only the input is followed here. The parallel's branch trees are not walked.
+			// The parallel's branch trees are walked, then its input.
+			for (int i = 0; i < ibtp.Trees.Length; ++i)
+			{
+				IBoxTree child = ibtp.GetTree(i);
+				if (child != null) child.Visit(this);
+			}
 			if (ibtp.Input != null) ibtp.Input.Visit(this);
 		}
 
