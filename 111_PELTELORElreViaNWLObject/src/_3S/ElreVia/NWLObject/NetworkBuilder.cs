@@ -369,7 +369,7 @@ namespace PELTELOR.ElreVia.NWLObject
             // Loops over the larger of the parameter count and the assignment count. Parameters
             // are listed as inputs first, then in-outs. Assignments are paired with them by
             // position, not by name.
-            int nAINum = inputs.Length;
+            int nAINum = inputs.Length + inouts.Length;
             if (inputAssignments.Length > nAINum)
                 nAINum = inputAssignments.Length;
            
