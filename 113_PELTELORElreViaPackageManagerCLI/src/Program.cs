@@ -406,6 +406,8 @@ namespace PELTELOR.ElreVia.PackageManagerCLI
 				foreach (IPackageInstallationInfo piForAll in instPackages)
 				{
 					IPackageInstallationContext pic = packageEngine.GetInstalledPackage(piForAll.Id, piForAll.Version);
+					if (pic == null)
+						continue;
           if (s_output.Verbose == true)
 					{
 						String text = String.Format(Resources.UninstallingPackage, piForAll.Name.LocalizedString, piForAll.Version);
