@@ -107,7 +107,8 @@ namespace PELTELOR.VisualStylesEditor.Commands
             if (form == null)
                 throw new ArgumentNullException ("form"); 
                  
-            NewStyleDlg dlg = new NewStyleDlg ();
+            using (NewStyleDlg dlg = new NewStyleDlg ())
+            {
             
             // Fixed key for this dialog's stored state; a different key would start with no stored
             // state.
@@ -140,6 +141,7 @@ namespace PELTELOR.VisualStylesEditor.Commands
                 {
                     form.Cursor = Cursors.Default;
                 }
+            }
             }
         }
     }
