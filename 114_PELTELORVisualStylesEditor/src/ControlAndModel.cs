@@ -37,7 +37,7 @@ namespace PELTELOR.VisualStylesEditor
         private ControlAndModel(string path)
         {
             if (path == null)
-                throw new ArgumentNullException(path);
+                throw new ArgumentNullException("path");
             if (path == string.Empty)
                 throw new ArgumentException("Filepath must not be empty", "stPath");
 
@@ -80,7 +80,7 @@ namespace PELTELOR.VisualStylesEditor
         public bool SaveAs(string stPath)
         {
             if (stPath == null)
-                throw new ArgumentNullException(stPath);
+                throw new ArgumentNullException("stPath");
             if (stPath == string.Empty)
                 throw new ArgumentException("Filepath must not be empty", "stPath");
 
