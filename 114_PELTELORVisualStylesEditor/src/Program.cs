@@ -90,11 +90,11 @@ namespace PELTELOR.VisualStylesEditor
             }
             finally
             {
-                // Hide the splash (if still visible)
+                // Close the splash
                 if (sf != null)
                 {
-                    // The splash is only hidden, on both the success and the failure path.
-                    sf.Hide();
+                    // The splash is closed, on both the success and the failure path.
+                    sf.Close();
                 }
             }
         }
