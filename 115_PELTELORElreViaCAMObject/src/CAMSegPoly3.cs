@@ -73,9 +73,11 @@ namespace PELTELOR.ElreVia.CAMObject
 			_p2 = 3 * (y1-y0) - v1 - 2*v0;
 			_p3 = 2 * (y0-y1) + v1 +   v0;
 
-			// A cubic has constant jerk 6*p3. The fit counts as valid only if both end points ask
-			// for that jerk within _cEpsilon.
-			return Math.Abs(_cp0.J - 6*_p3) < _cEpsilon && Math.Abs(_cp1.J - 6*_p3) < _cEpsilon;
+			// A cubic has constant jerk 6*p3 in t, i.e. 6*p3/(X1-X0)^3 per unit X. The fit counts as
+			// valid only if both end points ask for that jerk within _cEpsilon.
+			double	dx = _cp1.X - _cp0.X;
+			double	j = 6*_p3 / (dx*dx*dx);
+			return Math.Abs(_cp0.J - j) < _cEpsilon && Math.Abs(_cp1.J - j) < _cEpsilon;
 		}
 
 		public override bool CalcMinMax()
@@ -87,8 +89,9 @@ namespace PELTELOR.ElreVia.CAMObject
 			_dMinA = 0;
 			_dMaxA = 0;
 			// Only jerk gets a real bound here, because it is the same everywhere on a cubic.
-			_dMinJ = 6 * _p3;
-			_dMaxJ = 6 * _p3;
+			double	dx = _cp1.X - _cp0.X;
+			_dMinJ = 6 * _p3 / (dx*dx*dx);
+			_dMaxJ = 6 * _p3 / (dx*dx*dx);
 			return true;
 		}
 

@@ -32,6 +32,20 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void Poly3OverTwoUnitsOfXAcceptsPointsOfItsJerkAndReportsIt()
+        {
+            // y = 0.75 x^2 - 0.25 x^3 on [0, 2]: from 0 to 1, no velocity at either end, jerk -1.5.
+            CAMPoint p0 = new CAMPoint(0, 0, 0, 1.5, -1.5), p1 = new CAMPoint(2, 1, 0, -1.5, -1.5);
+            CAMSegPoly3 segment = new CAMSegPoly3();
+
+            Assert.True(segment.SetPoints(p0, p1));
+
+            Assert.Equal(-1.5, segment.GetJ(1), 12);
+            Assert.Equal(-1.5, segment.MinJ, 12);
+            Assert.Equal(-1.5, segment.MaxJ, 12);
+        }
+
+        [Fact]
         public void ANumberMinusAPolynomialIsTheNumberLessEachValue()
         {
             Polynomial p = new Polynomial(new double[] { 1, -2, 3 });
