@@ -143,7 +143,17 @@ namespace PELTELOR.ElreVia.CAMObject
 			if (!(obj is CAMTappetTrack))
 				return false;
 			CAMTappetTrack	track	= (CAMTappetTrack) obj;
-			return (this._iID == track._iID) && (this._Tappets.Equals(track._Tappets));
+			return (this._iID == track._iID) && TappetsEqual(this._Tappets, track._Tappets);
+		}
+
+		private static bool TappetsEqual(ArrayList a, ArrayList b)
+		{
+			if (a.Count != b.Count)
+				return false;
+			for (int i = 0; i < a.Count; ++i)
+				if (!Object.Equals(a[i], b[i]))
+					return false;
+			return true;
 		}
 
 		public override int GetHashCode()
