@@ -53,7 +53,7 @@ namespace PELTELOR.ElreVia.CAMObject
 			if (n == 0)
 			{
 				// A near-zero constant vanishes everywhere, so t1 stands for the whole interval.
-				if (Math.Abs(p.Co(0)) < epsX)
+				if (Math.Abs(p.Co(0)) < epsFun)
 					result.Add(t1);
 			}
 			// Special case for degree 1
