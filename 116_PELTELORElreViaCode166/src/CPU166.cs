@@ -1522,10 +1522,10 @@ namespace PELTELOR.ElreVia.Code166
 				{
 					//signed
 					StartGroupInstruction();
-					AppendInstruction(OC.JB, RegSrc, MKWORD(3, MKBYTE(15, 0)));
-					AppendInstruction(OC.OR_RI, reg, (ushort)0xffff);
-					AppendInstruction(JMPR(CC.UC, 1));
+					AppendInstruction(OC.JB, RegSrc, MKWORD(2, MKBYTE(15, 0)));
 					AppendInstruction(OC.MOV_RD4, reg, (byte)0x00);
+					AppendInstruction(JMPR(CC.UC, 2));
+					AppendInstruction(OC.OR_RI, reg, (ushort)0xffff);
 					EndGroupInstruction();
 					return RegSrc;
 				}

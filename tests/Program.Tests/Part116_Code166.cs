@@ -226,6 +226,23 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void SignedIntWidenedToDintTakesItsSignIntoTheHighWord()
+        {
+            CPU166 cpu = Cpu();
+            cpu.GeneratePOUProlog(false, s_signF);
+            Register reg = cpu.AllocateRegister(TypeClass.INT);
+            cpu.CodeLoadRelative(TypeClass.INT, cpu.FramePointer, null, 6, reg, 1);
+            reg = cpu.CodeConvert(reg, TypeClass.INT, TypeClass.DINT, false);
+            cpu.FreeRegister(reg.PartnerReg);
+            cpu.FreeRegister(reg);
+            byte[] by = Code(End(cpu, 0x200));
+
+            // After the prolog (16 bytes, pushing r14 and r15) and the load into r14: jb r14.15 over two words
+            // to or r15,#0FFFFh (a negative value); else mov r15,#0 and jmpr cc_UC over the or.
+            Assert.Equal(Hex("D4ED0600 8AFE02F0 E00F 0D02 76FFFFFF FCFF"), by.Skip(16).Take(18).ToArray());
+        }
+
+        [Fact]
         public void TaskingCompilerUsesItsRegisters()
         {
             CPU166 cpu = Cpu("Tasking VX");
