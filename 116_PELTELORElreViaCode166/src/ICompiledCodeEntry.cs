@@ -35,7 +35,10 @@ namespace PELTELOR.ElreVia.Code166
 			}
 			set
 			{
-				m_gdDelimiter = GroupDelimiter.StartGroup;
+				if(value)
+					m_gdDelimiter = GroupDelimiter.StartGroup;
+				else if(m_gdDelimiter==GroupDelimiter.StartGroup)
+					m_gdDelimiter = GroupDelimiter.None;
 			}
 		}
 		
@@ -47,7 +50,10 @@ namespace PELTELOR.ElreVia.Code166
 			}
 			set
 			{
-				m_gdDelimiter = GroupDelimiter.EndGroup;
+				if(value)
+					m_gdDelimiter = GroupDelimiter.EndGroup;
+				else if(m_gdDelimiter==GroupDelimiter.EndGroup)
+					m_gdDelimiter = GroupDelimiter.None;
 			}
 		}
 		
@@ -802,11 +808,11 @@ namespace PELTELOR.ElreVia.Code166
 			}
 		}
 
-		public uint JumpSize//size of each jump in the jump table
+		public uint JumpSize//size of the whole jump table in words: the distance of the CALLR over it
 		{
 			get
 			{
-				//Always a Jmps
+				//Always a Jmps (4 bytes) per entry
 				return CodeSize/2;
 			}
 		}
