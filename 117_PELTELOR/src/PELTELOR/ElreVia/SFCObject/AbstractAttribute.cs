@@ -177,13 +177,16 @@ namespace PELTELOR.ElreVia.SFCObject
                     if (localizer != null)
                     {
                         // Same key scheme as the title, but with the description token; a missing
-                        // or empty text also falls back to the Identifier.
+                        // or empty text falls back to the stored description, else the Identifier.
                         string strKeyBase = StringIdPrefix + "." + Identifier + "." + SFCAttributeFactory.TOKEN_DESCRIPTION;
                         string strTitle = localizer.GetLocalizedString(strKeyBase);
                         if (strTitle != null && strTitle != string.Empty)
                             return strTitle;
                     }
                 }
+
+                if (_description != null && _description != string.Empty)
+                    return _description;
 
                 return Identifier;
             }
