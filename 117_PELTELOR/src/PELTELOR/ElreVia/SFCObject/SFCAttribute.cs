@@ -98,8 +98,9 @@ namespace PELTELOR.ElreVia.SFCObject
 			_bReadOnlyInst = true;
 
 			// Cloning sets the field directly and bypasses the Value setter, so the change handler
-			// is attached here; a value must already be present.
-			_value.ValueChanged += HandleValueChanged;
+			// is attached here when a value is present.
+			if (_value != null)
+				_value.ValueChanged += HandleValueChanged;
 		}
 		
 		public override void AfterDeserialize()
@@ -110,7 +111,8 @@ namespace PELTELOR.ElreVia.SFCObject
 
 			// Deserializing also bypasses the Value setter, so the change handler is attached here
 			// as well.
-			_value.ValueChanged += HandleValueChanged;
+			if (_value != null)
+				_value.ValueChanged += HandleValueChanged;
 		}
 
 		#endregion
