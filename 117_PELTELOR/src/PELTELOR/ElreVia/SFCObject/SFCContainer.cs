@@ -134,7 +134,7 @@ namespace PELTELOR.ElreVia.SFCObject
         {
             SFCItem item = e.Element as SFCItem;
             if (item == null)
-                throw new ArgumentException("e","e.Element is not an SFCItem");
+                throw new ArgumentException("e.Element is not an SFCItem", "e");
             // A new child gets this container's Id as its parent; a child that is not an SFCItem
             // throws.
             item.IdParent = Id;
@@ -144,7 +144,7 @@ namespace PELTELOR.ElreVia.SFCObject
         {
             SFCItem item = e.Element as SFCItem;
             if (item == null)
-                throw new ArgumentException("e", "e.Element is not an SFCItem");
+                throw new ArgumentException("e.Element is not an SFCItem", "e");
             // A removed child loses its parent and, through IdParent, its own Id.
             item.IdParent = item.IDVOID;
         }
