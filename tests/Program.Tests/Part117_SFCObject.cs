@@ -165,6 +165,36 @@ namespace Program.Tests
             });
         }
 
+        /// <summary>A jump to B1 after the parallel branch labelled "B1 " (the label B1 with a blank after it) activates the steps of the branch again.</summary>
+        [Fact]
+        public void AJumpToTheLabelOfAParallelBranchActivatesItsSteps()
+        {
+            Guid pou = _p.Add(LanguageObjectProject.PouFactory, _p.Application, "P", Guid.Empty.ToString(), SfcFactory.ToString(), string.Empty, "PROGRAM P\nVAR\nEND_VAR\n", "0");
+            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_p.Project.Handle, pou);
+            ISFCSegment root = ((ISFCImplementationObject)((IPOUObject)mo.Object).Implementation).Root;
+            ISFCElementFactory factory = (ISFCElementFactory)ComponentManager.Singleton.CreateInstance(ElementFactory);
+            ISFCStep init = Named(factory.CreateStep(), "Init");
+            init.InitStep = true;
+            root.AppendElement(init);
+            root.AppendElement(Named(factory.CreateTransition(), "TRUE"));
+            ISFCBranch branch = Named(factory.CreateBranch(), "B1 ");
+            branch.Parallel = true;
+            foreach (string stStep in new[] { "S1", "S2" })
+            {
+                ISFCSegment segment = factory.CreateSegment();
+                segment.AppendElement(Named(factory.CreateStep(), stStep));
+                branch.AppendSegment(segment);
+            }
+            root.AppendElement(branch);
+            root.AppendElement(Named(factory.CreateTransition(), "TRUE"));
+            root.AppendElement(Named(factory.CreateJump(), "B1"));
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+
+            string stBody = XElement.Parse(((ILanguageModelProvider)_p.Read(pou).Object).GetLanguageModel()).Element("pou").Element("body").Value;
+            Assert.DoesNotContain("B1._x", stBody);
+            Assert.Equal(2, stBody.Split(new[] { "S2._x := TRUE;" }, StringSplitOptions.None).Length - 1);
+        }
+
         [Fact]
         public void AJumpToALabelThatNoStepHasPutsUndefinedLabelIntoTheLanguageModel()
         {

@@ -177,7 +177,7 @@ namespace PELTELOR.ElreVia.SFCObject
 				{
 					SFCBranchLabelCollector visitor = new SFCBranchLabelCollector();
 					((ISFCElement)sfcbranch).Accept(visitor);
-					_branches.Add(((ISFCElement)sfcbranch).Name.Value.Value, visitor.Labels);
+					_branches.Add(stId, visitor.Labels);
 				}
 			}
 
