@@ -470,7 +470,7 @@ namespace PELTELOR.ElreVia.SFCObject
                       s_projectOptionsKey[OptionsHelper.LIBRARY_VERSION] = (string)subOptionKey[OptionsHelper.LIBRARY_VERSION];
                     if (subOptionKey.HasValue(OptionsHelper.LIBRARY_NAMESPACE, typeof(string)))
                       s_projectOptionsKey[OptionsHelper.LIBRARY_NAMESPACE] = (string)subOptionKey[OptionsHelper.LIBRARY_NAMESPACE];
-                    if (subOptionKey.HasValue(OptionsHelper.CALCACTIVETRANSONLY, typeof(string)))
+                    if (subOptionKey.HasValue(OptionsHelper.CALCACTIVETRANSONLY, typeof(bool)))
                       s_projectOptionsKey[OptionsHelper.CALCACTIVETRANSONLY] = (bool)subOptionKey[OptionsHelper.CALCACTIVETRANSONLY];
 
                     // save project options
