@@ -180,7 +180,7 @@ namespace PELTELOR.ElreVia.SFCObject
                 if (pouObject != null)
                     pouObject.ImplementationObject.InitSFCItemsIdParent();
             }
-            else if (Id == IDVOID)
+            else if (m_id == IDVOID)
                 Id = Element.Board.IDGen.Get();
         }
 
