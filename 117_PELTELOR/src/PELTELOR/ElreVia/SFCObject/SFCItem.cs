@@ -136,7 +136,7 @@ namespace PELTELOR.ElreVia.SFCObject
                     = (InputAssistant.IVariablesInputAssistantCategory)ComponentManager.Singleton.CreateInstance(Common.GUID_CATEGORY_VARIABLES);
 
                 // Hide the library managers (they cannot be accepted)
-                ((InputAssistant.IInputAssistantCategory2)catVariables).SetFlag(InputAssistant.CategoryFlags.HideLibManager, false);
+                ((InputAssistant.IInputAssistantCategory2)catVariables).SetFlag(InputAssistant.CategoryFlags.HideLibManager, true);
                 // Limits the selectable variables to those a transition condition can use.
                 catVariables.CallbackVariable = OnTransitionInputAssistantVariableAccept;
 
@@ -162,7 +162,7 @@ namespace PELTELOR.ElreVia.SFCObject
                     = (InputAssistant.IVariablesInputAssistantCategory)ComponentManager.Singleton.CreateInstance(Common.GUID_CATEGORY_VARIABLES);
 
                 // Hide the library managers (they cannot be accepted)
-                ((InputAssistant.IInputAssistantCategory2)catVariables).SetFlag(InputAssistant.CategoryFlags.HideLibManager, false);
+                ((InputAssistant.IInputAssistantCategory2)catVariables).SetFlag(InputAssistant.CategoryFlags.HideLibManager, true);
                 catVariables.CallbackVariable = OnActionInputAssistantVariableAccept;
 
                 categories[0] = catVariables;
