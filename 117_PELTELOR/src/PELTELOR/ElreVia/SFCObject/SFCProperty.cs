@@ -396,6 +396,7 @@ namespace PELTELOR.ElreVia.SFCObject {
 								flagsToSave.Remove(Flags.sfcErrorAnalyzationTable);
 							return flagsToSave;
 						}
+						return flagsToSave;
 					}
 					break;
 				case "CalcActiveTransOnly" :
