@@ -134,7 +134,11 @@ namespace PELTELOR.ElreVia.SFCObject {
 			if (_dict.TryGetValue(lId, out coll))
 			{
 				string stFQName;
-				foreach(ICrossReferenceNode node in coll)
+				List<ICrossReferenceNode> nodes = new List<ICrossReferenceNode>();
+				foreach (ICrossReferenceNode n in coll)
+					nodes.Add(n);
+				nodes.Sort((a, b) => b.PositionOffset.CompareTo(a.PositionOffset));
+				foreach(ICrossReferenceNode node in nodes)
 				{
 					IRefactoringRenameOperation oper = coll[node] as IRefactoringRenameOperation;
 					if (oper != null)
