@@ -88,6 +88,8 @@ namespace PELTELOR.ElreVia.SFCObject
             {
                 if (ch == '\'')
                     pragma.Append("$'");
+                else if (ch == '$')
+                    pragma.Append("$$");
                 else
                     pragma.Append(ch);
             }
@@ -157,6 +159,8 @@ namespace PELTELOR.ElreVia.SFCObject
             {
                 if (ch == '\'')
                     pragma.Append("$'");
+                else if (ch == '$')
+                    pragma.Append("$$");
                 else
                     pragma.Append(ch);
             }
