@@ -126,7 +126,7 @@ namespace PELTELOR.ElreVia.SFCObject
 
         private void OnSizeChanged(object sender, System.EventArgs e)
         {
-            if (sender == this)
+            if (sender == _flagsTreeTableView)
             {
                 this.AdjustColumnWidths(true);
             }        
