@@ -445,9 +445,10 @@ namespace PELTELOR.ElreVia.SFCObject
         public void VisitSegment(ISFCSegment sfcsegment)
         {
             int iElementOld = _iElement;
-            // The check runs only for a segment visited before any step, transition, branch or
-            // jump, which is the outermost segment of the chart.
-            if (_bFirst)
+            ISFCSegment currentSegmentOld = _currentSegment;
+            // The check runs only for the outermost segment of the chart, visited before any
+            // step, transition, branch or jump.
+            if (_bFirst && currentSegmentOld == null)
             {
                 SFCFinalElementFinder seef = new SFCFinalElementFinder();
                 sfcsegment.Accept(seef);
@@ -480,6 +481,7 @@ namespace PELTELOR.ElreVia.SFCObject
             }
 
             _iElement = iElementOld;
+            _currentSegment = currentSegmentOld;
         }
 
 		#endregion
