@@ -179,7 +179,7 @@ namespace PELTELOR.ElreVia.SFCObject
 			Debug.Assert(parser != null);
 
 		    expr = (parser as IParser2).ParseExpression();
-			if (expr != null)
+			if (expr != null && scope != null)
 			{
 				ISignature sig = scope.FindSignatureGlobal(expr);
 				
