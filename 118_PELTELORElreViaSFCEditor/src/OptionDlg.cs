@@ -456,7 +456,7 @@ namespace PELTELOR.ElreVia.SFCEditor
 			
 			// Root nodes have no Parent, so their index is looked up in the sentinel.
 			int nIndex = (node.Parent != null ? node.Parent.GetIndex(node) : UnderlyingModel.Sentinel.GetIndex(node));
-			RaiseChanged(new TreeTableModelEventArgs(node, nIndex, node));
+			RaiseChanged(new TreeTableModelEventArgs(node.Parent, nIndex, node));
 		}
 		public void Invalidate()
 		{
@@ -542,6 +542,8 @@ namespace PELTELOR.ElreVia.SFCEditor
 		
 		void InsertCategoryNodes(ISFCImplementationObject impl, AbstractShowPropertyNode parent, LDictionary<Guid, AbstractShowPropertyNode> dictCategories, ISFCAttributeDescription desc)
 		{
+			if(desc.ParentCategory == Guid.Empty)
+				return;
 			ISFCAttributeCategory category = impl.GetCategory(desc.ParentCategory);
 			InsertCategoryNodes(impl, parent, dictCategories, category);
 		}
@@ -550,19 +552,18 @@ namespace PELTELOR.ElreVia.SFCEditor
 		{
 			AbstractShowPropertyNode categoryNode;
 			// Categories are keyed by Id in a dictionary made once per element class, so a
-			// category shared by several attributes yields one node per class. It is registered
-			// before the recursion, and a parent category is inserted first, so the child category
-			// is added under it.
+			// category shared by several attributes yields one node per class. A parent category
+			// is inserted first, so the child category is made and added under it.
 			if(!dictCategories.TryGetValue(category.Id, out categoryNode))
 			{
-				categoryNode = new CategoryNode(this, parent, category.Title);
-				dictCategories[category.Id] = categoryNode;
-				
 				if(category.ParentCategory != Guid.Empty)
 				{
 					ISFCAttributeCategory parentCateogry = impl.GetCategory(category.ParentCategory);
 					parent = InsertCategoryNodes(impl, parent, dictCategories, parentCateogry);
 				}
+				
+				categoryNode = new CategoryNode(this, parent, category.Title);
+				dictCategories[category.Id] = categoryNode;
 				
 				parent.AddChild(categoryNode);
 			}

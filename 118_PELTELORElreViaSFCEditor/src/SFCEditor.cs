@@ -603,6 +603,8 @@ namespace PELTELOR.ElreVia.SFCEditor
 		private void InsertCategoryNodes(ISFCImplementationObject impl, IPropertyViewNode parent,
 			LDictionary<Guid, IPropertyViewNode> dictCategories, ISFCAttributeDescription desc)
 		{
+			if (desc.ParentCategory == Guid.Empty)
+				return;
 			ISFCAttributeCategory category = impl.GetCategory(desc.ParentCategory);
 			InsertCategoryNodes(impl, parent, dictCategories, category);
 		}
