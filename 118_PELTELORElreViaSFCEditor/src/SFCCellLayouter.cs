@@ -79,6 +79,8 @@ namespace PELTELOR.ElreVia.SFCEditor
         public SFCCellLayouter(int nProjectHandle, Guid objGuid, SFCGfxAdapter adapter, IPrintContext ctx, bool bReadOnly )
         {
             this._adapter = adapter;
+            this._nProjectHandle = nProjectHandle;
+            this._objGuid = objGuid;
             this._onlineState = new OnlineState();
             this._curPos = new Point(2, 0);
             this._bToplevel = true;
@@ -1059,9 +1061,9 @@ namespace PELTELOR.ElreVia.SFCEditor
                 // Tallest of the action stack, the property stack and the step box.
                 layoutRect.Height = Math.Max(Math.Max(nSumActionHeight, nSumIPropHeight), sc.Size.Height);
 
-                // Adds the gap above the step, without the page shift, and a half grid below for
+                // Adds the gap above the step, including the page shift, and a half grid below for
                 // the outgoing pin.
-                layoutRect.Height += sc.YOffset + GridSize - nYOffset;
+                layoutRect.Height += sc.YOffset + GridSize;
                 if (layoutRect.Height < sc.LayoutRectangle.Height)
                 {
                     layoutRect.Height = sc.LayoutRectangle.Height;

@@ -373,6 +373,66 @@ namespace Program.Tests
             Assert.Equal(new[] { "T_Go" }, _ef.P.Children(pou));
         }
 
+        /// <summary>Positions in a transition condition (its name's id with the offset in the text) come in the order of their
+        /// offsets, as the editor view tells them (e.g. to sort breakpoints or messages).</summary>
+        [Fact]
+        public void PositionsInATransitionConditionComeInTheOrderOfTheirOffsets()
+        {
+            Guid pou = _ef.P.Add(LanguageObjectProject.PouFactory, _ef.P.Application, "P", Guid.Empty.ToString(), SfcFactory.ToString(), string.Empty, "PROGRAM P\nVAR\n\tx : INT;\nEND_VAR\n", "0");
+            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_ef.P.Project.Handle, pou);
+            ISFCSegment root = ((ISFCImplementationObject)((IPOUObject)mo.Object).Implementation).Root;
+            ISFCElementFactory factory = (ISFCElementFactory)ComponentManager.Singleton.CreateInstance(ElementFactory);
+            ISFCStep init = factory.CreateStep();
+            init.Name.Value.Value = "Init";
+            init.InitStep = true;
+            root.AppendElement(init);
+            ISFCTransition transition = factory.CreateTransition();
+            transition.Name.Value.Value = "x > 5";
+            root.AppendElement(transition);
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+
+            IEditorView view = _ef.Open(pou);
+            long lCondition = ((ISFCTransition)Root(pou).GetElement(1)).Name.Id;
+            long lFirst = PELTELOR.ElreVia.Utilities.PositionHelper.CombinePosition(lCondition, 0);
+            long lLast = PELTELOR.ElreVia.Utilities.PositionHelper.CombinePosition(lCondition, 4);
+            Assert.True(view.ComparePositions(lLast, lFirst) > 0);
+            Assert.True(view.ComparePositions(lFirst, lLast) < 0);
+            _ef.Frame.CloseView(view);
+        }
+
+        /// <summary>A transition named by the program's transition T_Go is printed as a named transition, as the chart shows it.</summary>
+        [Fact]
+        public void ATransitionNamedByATransitionObjectIsPrintedAsNamedTransition()
+        {
+            Guid pou = _ef.P.Add(LanguageObjectProject.PouFactory, _ef.P.Application, "P", Guid.Empty.ToString(), SfcFactory.ToString(), string.Empty, "PROGRAM P\nVAR\n\tx : INT;\nEND_VAR\n", "0");
+            _ef.P.Add(Part051_TransitionObject.TransitionFactory, pou, "T_Go", LanguageObjectProject.StFactory.ToString());
+            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_ef.P.Project.Handle, pou);
+            ISFCSegment root = ((ISFCImplementationObject)((IPOUObject)mo.Object).Implementation).Root;
+            ISFCElementFactory factory = (ISFCElementFactory)ComponentManager.Singleton.CreateInstance(ElementFactory);
+            ISFCStep init = factory.CreateStep();
+            init.Name.Value.Value = "Init";
+            init.InitStep = true;
+            root.AppendElement(init);
+            ISFCTransition transition = factory.CreateTransition();
+            transition.Name.Value.Value = "T_Go";
+            root.AppendElement(transition);
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+
+            IEditorView view = _ef.Open(pou);
+            PELTELOR.ElreVia.SFCEditor.SFCEditor editor = Descendants(view.Control).OfType<PELTELOR.ElreVia.SFCEditor.SFCEditor>().Single();
+            Assert.True(Cells(Descendants(editor).OfType<GfxEdControl>().Single().Cells).OfType<PELTELOR.ElreVia.SFCEditor.SFCTransitionCell>().Single().Transition);
+            PELTELOR.ElreVia.Core.Printing.IPrintPainterEx painter = editor.CreatePrintPainter(0, 0);
+            using (System.Drawing.Bitmap page = new System.Drawing.Bitmap(800, 1100))
+            using (System.Drawing.Graphics graphics = System.Drawing.Graphics.FromImage(page))
+            {
+                int nConsumedHeight;
+                painter.PrintPage(new PELTELOR.ElreVia.Core.Printing.PrintContext { Graphics = graphics, ThisPageRect = new System.Drawing.Rectangle(0, 0, 800, 1100), FullPageRect = new System.Drawing.Rectangle(0, 0, 800, 1100) }, out nConsumedHeight);
+            }
+            PELTELOR.ElreVia.SFCEditor.SFCGfxAdapter printed = (PELTELOR.ElreVia.SFCEditor.SFCGfxAdapter)painter.GetType().GetField("_adapter", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(painter);
+            Assert.True(Cells(printed.Control.Cells).OfType<PELTELOR.ElreVia.SFCEditor.SFCTransitionCell>().Single().Transition);
+            _ef.Frame.CloseView(view);
+        }
+
         [Fact]
         public void StepRenamedInTheChartOfAReopenedProjectIsKept()
         {
