@@ -96,7 +96,7 @@ namespace PELTELOR.ElreVia.SFCEditor
             }
             else
             {
-                this._lCurrentSegment = this._implObj.IDVOID;
+                this._lCurrentSegment = -1;
             }
             this._sfcDiff = sfcDiff;
             RefreshEditorContent(true);
