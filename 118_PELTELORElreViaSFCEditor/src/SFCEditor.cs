@@ -773,7 +773,7 @@ namespace PELTELOR.ElreVia.SFCEditor
 			}
 			else 
 			{
-				_lCurrentSegment = impl.IDVOID;
+				_lCurrentSegment = -1;
 			}
 			RefreshEditorContent(true);
 		}
@@ -2604,7 +2604,7 @@ namespace PELTELOR.ElreVia.SFCEditor
 		/// <paramref name="nPosition1"/> succeeds <paramref name="nPosition2"/>.</returns>
 		public int ComparePositions(long nPosition1, long nPosition2)
 		{
-			return (int)(nPosition1 - nPosition2);
+			return nPosition1.CompareTo(nPosition2);
 		}
 
 		#endregion
@@ -4156,6 +4156,7 @@ namespace PELTELOR.ElreVia.SFCEditor
 			Debug.Assert(e != null);
 			try
 			{
+				_gfxEdControl.BeginUpdate();
 				bool bEmpty = _gfxEdControl.Cells.Count == 0;
 				Point canvasPoint = _gfxEdControl.PointToCanvas(_gfxEdControl.PointToClient(new Point(e.X, e.Y)));
 				SFCCell cell = _gfxEdControl.GetCellAt(canvasPoint) as SFCCell;
@@ -4175,7 +4176,6 @@ namespace PELTELOR.ElreVia.SFCEditor
 
 				AbstractSFCToolBoxItem item = _adapter.ToolBoxItemFromDataObject(e.Data, _toolBoxItems) as AbstractSFCToolBoxItem;
 
-				_gfxEdControl.BeginUpdate();
 				_gfxEdControl.DeselectAll();
 				if (cell != null)
 				{
