@@ -583,6 +583,7 @@ namespace PELTELOR.ElreVia.SFCEditor
                 }
                 Debug.Assert(nVirtualElement != -1);
                 SetAcceptState(nVirtualElement, AcceptState.Selected);
+                result = nVirtualElement;
                 for (int i = 0; i < sfcStep.ActionCount; i++)
                 {
                     result = ApplyAcceptForSubelements(sfcStep.GetActionAssociation(i), diffState);
