@@ -49,6 +49,9 @@ namespace PELTELOR.ElreVia.SFCEditor
 		GfxCellAttributes _stepBoxAttrs = new GfxCellAttributes();
 		GfxCellAttributes _booleanLiteralAttrs = new GfxCellAttributes();
 		GfxCellAttributes _errorTextAttrs = new GfxCellAttributes();
+		Font _orgFont;
+		Font _boldFont;
+		Font _boldStrikedFont;
 		
 		/// <summary>
 		/// Static, so every adapter shares these colours and the last UpdateProperties call wins
@@ -334,6 +337,15 @@ namespace PELTELOR.ElreVia.SFCEditor
 			_errorTextAttrs. Define(StandardCellAttributes.FORE_COLOR, ErrorTextColor);
 			_errorTextAttrs.Define(StandardCellAttributes.BACK_COLOR, BackColor);
 			_errorTextAttrs.Define(StandardCellAttributes.FONT, boldStrikedFont);
+			if (_orgFont != null)
+				_orgFont.Dispose();
+			if (_boldFont != null)
+				_boldFont.Dispose();
+			if (_boldStrikedFont != null)
+				_boldStrikedFont.Dispose();
+			_orgFont = orgFont;
+			_boldFont = boldFont;
+			_boldStrikedFont = boldStrikedFont;
 			
 			_nStepHeight = OptionsHelper.StepHeight;
 			_nStepWidth = OptionsHelper.StepWidth;
