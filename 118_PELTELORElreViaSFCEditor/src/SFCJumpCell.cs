@@ -447,7 +447,7 @@ namespace PELTELOR.ElreVia.SFCEditor
 		/// <summary>
 		/// The Before zone is a grid-wide strip centred on the line, running from the cell top down
 		/// to the horizontal line, then stretched by ExtentToPredecesssor. The After zone starts 4
-		/// px below the line. With GridSize 20, Height 40 and YOffset 30, that gives a 20x10 Before
+		/// px below the line. With GridSize 20, Height 40 and YOffset 30, that gives a 20x30 Before
 		/// strip and a 20x14 After strip.
 		/// </summary>
 		public bool Contains(Pos position, Point p, out Rectangle r)
@@ -462,7 +462,7 @@ namespace PELTELOR.ElreVia.SFCEditor
 			{
 				case Pos.BeforeElement:
 					r.Location = new Point(rcSelf.Location.X + this.LineX - Adapter.GridSize / 2, rcSelf.Location.Y);
-					r.Height = this.LineHeight - YOffset;
+					r.Height = YOffset;
 					r.Width = Adapter.GridSize;
 					r = this.ExtentToPredecesssor(r);
 					break;		
