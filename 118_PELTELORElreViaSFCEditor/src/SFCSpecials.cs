@@ -453,6 +453,7 @@ namespace PELTELOR.ElreVia.SFCEditor
 					stNewText = InlineEditor.Text;
 				}
 				
+				_panel.Dispose(); // also disposes the button and the editor control it contains
 				_panel = null;
 				if (!bCancel)
 				{
