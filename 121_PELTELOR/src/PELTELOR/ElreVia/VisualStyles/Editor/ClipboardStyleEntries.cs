@@ -73,7 +73,7 @@ namespace PELTELOR.ElreVia.VisualStyles.Editor
         [StorageVersion( "3.5.0.0" )]
         [DefaultSerialization( "Attributes" )]
         string _attributes;
-        [DefaultSerialization( "Attributes" )]
+        [DefaultSerialization( "Value" )]
         [StorageVersion( "3.5.0.0" )]
         object _value;
 
