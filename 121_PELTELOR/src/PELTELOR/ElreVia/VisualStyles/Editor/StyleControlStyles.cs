@@ -1435,7 +1435,7 @@ namespace PELTELOR.ElreVia.VisualStyles.Editor
         {            
             // Virtual node paths are included so a new entry does not take the path of a virtual
             // node, which would turn that node into a real entry.
-            HashSet<string> set = new HashSet<string>();
+            HashSet<string> set = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
             foreach (var entry in DataModel.Entries)
             {
                 set.Add(entry.Name);
