@@ -1167,7 +1167,7 @@ namespace PELTELOR.ElreVia.VisualStyles.Editor
                     g.FillRectangle(brushBackColor, rectCell);
                     // Category cells are filled grey and drawn here directly instead of through
                     // the base renderer.
-                    g.DrawString(ConvertToString(modelNode.GetValue(nColumnIndex)), node.View.Font, brushForeColor, rectCell, format);
+                    g.DrawString(ConvertToString(modelNode.GetValue(nColumnIndex)), font, brushForeColor, rectCell, format);
                 }
                 return;
             }
@@ -1235,7 +1235,7 @@ namespace PELTELOR.ElreVia.VisualStyles.Editor
                 {
                     g.FillRectangle(brushBackColor, rectCell);
                     // The cast holds because a category node's GetValue always returns a string.
-                    g.DrawString((String)modelNode.GetValue(nColumnIndex), node.View.Font, brushForeColor, rectCell, format);
+                    g.DrawString((String)modelNode.GetValue(nColumnIndex), font, brushForeColor, rectCell, format);
                 }
                 return;
             }
