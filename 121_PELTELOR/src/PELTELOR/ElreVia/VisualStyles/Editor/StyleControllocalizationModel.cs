@@ -33,6 +33,12 @@ namespace PELTELOR.ElreVia.VisualStyles.Editor
 		{
 			_readonly = model.ReadOnly;
 
+			// remove rows of a previously loaded style from the editor board
+			for (int i = Sentinel.ChildCount - 1; i >= 0; i--)
+			{
+				UnderlyingModel.RemoveRootNode(Sentinel.GetChild(i) as StyleControlLocalizationNode);
+			}
+
 			// remove language columns from the editor board
 			for (int i = UnderlyingModel.ColumnCount - 1; i >= 1; i--)
 			{
