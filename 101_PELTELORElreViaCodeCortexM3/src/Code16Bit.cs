@@ -161,14 +161,14 @@ namespace PELTELOR.ElreVia.CodeCortexM3
             UInt32 dest = (UInt32)(nDistance - 2) >> 1;
             if (cond == Condition.AL)
             {
-                _cpu.Assert(nDistance >= -0x800 && nDistance <= 0x800, "Branch distance too long");
+                _cpu.Assert(nDistance >= -0x7FE && nDistance <= 0x800, "Branch distance too long");
                 // Unconditional B takes an 11-bit signed halfword offset in bits 0-10.
                 usInstruction = 0xE000;
                 SetBits(ref usInstruction, 0, 11, dest);
             }
             else
             {
-                _cpu.Assert(nDistance >= -0x100 && nDistance <= 0x100, "Branch distance too long");
+                _cpu.Assert(nDistance >= -0xFE && nDistance <= 0x100, "Branch distance too long");
                 // Conditional B puts the condition code in bits 8-11 and an 8-bit signed halfword
                 // offset in bits 0-7.
                 usInstruction = 0xD000;

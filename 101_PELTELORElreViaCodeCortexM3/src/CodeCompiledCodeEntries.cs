@@ -407,13 +407,14 @@ namespace PELTELOR.ElreVia.CodeCortexM3
         /// <param name="nDistance">the distance</param>
         /// <returns></returns>
         public static bool IsAdequateDistance(Condition cond, int nDistance) {
-            // Unconditional 16-bit branches reach -2048..2046 bytes, conditional ones only
-            // -256..254. Distances are halfword multiples, hence the even upper bounds.
+            // Unconditional 16-bit branches reach -2048..2046 bytes from the PC, conditional ones
+            // only -256..254. The distance counts from the end of the branch, 2 bytes before the
+            // PC, so its lower bounds are -2046 and -254.
             if (cond == Condition.AL) {
-                if (nDistance < -2048 || nDistance > 2046)
+                if (nDistance < -2046 || nDistance > 2046)
                     return false;
             } else {
-                if (nDistance < -256 || nDistance > 254)
+                if (nDistance < -254 || nDistance > 254)
                     return false;
             }
             return true;
