@@ -361,6 +361,7 @@ namespace PELTELOR.ElreVia.CodeCortexM3
                 case Operator.Abs:
                     {
                         string label = Adapter.MakeUniqueLabel("__ABS_END__");
+                        CodeMove(Reg1, RegDest);
                         // Values that are already non-negative skip the negation.
                         CodeJump(Operator.Ge, tc, Reg1, 0, label, false);
                         CodeOperatorConst(Operator.Sub, tc, Reg1, 0, ref RegDest, true);
