@@ -13,6 +13,12 @@ namespace PELTELOR.ElreVia.Controls.Controls
         /// that an edit of the cell starts at; the row is selected and shown.</summary>
         public void SetEditPositionOffset(TreeTableViewNode node, int nColumnIndex, long lPositionOffset, bool bSelect)
         {
+            if (node == null)
+            {
+                // A null row clears the positions set before.
+                _editPositionOffsets.Clear();
+                return;
+            }
             _editPositionOffsets[new KeyValuePair<TreeTableViewNode, int>(node, nColumnIndex)] = lPositionOffset;
             node.Selected = true;
             node.EnsureVisible(nColumnIndex);
