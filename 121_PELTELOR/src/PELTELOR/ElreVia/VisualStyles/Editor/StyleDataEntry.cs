@@ -99,7 +99,17 @@ namespace PELTELOR.ElreVia.VisualStyles.Editor
 					throw new VisualStylesModificationException(Strings.NoChangeOfSpecialType);
 				}
 
+				VisualizationStyleEntryType oldType = _type;
 				_type = value;
+				try
+				{
+					CheckValue(_value);
+				}
+				catch
+				{
+					_type = oldType;
+					throw;
+				}
 			}
 		}
 
