@@ -144,9 +144,12 @@ namespace PELTELOR.ElreVia.VisualStyles.Editor
 			// Update this object
             bool b = DoSave(path);
             // This runs after DoSave because DoSave compares the previous _optPath with the target
-            // to decide whether images need copying. The path is adopted whatever DoSave returns.
-            _optPath = path;
-            SaveVisuProfileToOptions();
+            // to decide whether images need copying. The path is adopted only when DoSave succeeds.
+            if (b)
+            {
+                _optPath = path;
+                SaveVisuProfileToOptions();
+            }
 
             return b;
         }
