@@ -147,7 +147,7 @@ namespace PELTELOR.ElreVia.VisualStyles.Editor {
             IVisualizationStyleImage imageElem = (IVisualizationStyleImage)entry.Value;
             VisualizationStyleImage actElem = imageElem as VisualizationStyleImage;
             // RelativePath is written when set; otherwise ImageFilePath is written.
-            string stImageFile = actElem != null && actElem.RelativePath != null ? actElem.RelativePath : actElem.ImageFilePath;
+            string stImageFile = actElem != null && actElem.RelativePath != null ? actElem.RelativePath : imageElem.ImageFilePath;
             writer.WriteString(stImageFile);
         }
 
