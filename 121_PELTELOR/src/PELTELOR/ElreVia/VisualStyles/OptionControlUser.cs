@@ -174,6 +174,8 @@ namespace PELTELOR.ElreVia.VisualStyles
                 OptionsHelper.POULibStyleUsageAutoFallback = newStyleName;
             else if(senderComboBox == _cbExplicitStyle)
                 OptionsHelper.POULibStyleUsageExplicit = newStyleName;
+
+            SetNotInstalledError(senderComboBox, selectedItem is UnavailableStyleItem);
             // The style picked last is the one a new visualization manager takes where its device names none (part 073).
             PELTELOR.ElreVia.Core.SystemInstances.OptionStorage.GetRootKey(PELTELOR.ElreVia.Core.Options.OptionRoot.User)
                 .CreateSubKey("{246001F4-279D-43AC-B241-948EB31120E1}")["LastUsedVisualizationStyle"] = newStyleName;
@@ -246,6 +248,11 @@ namespace PELTELOR.ElreVia.VisualStyles
             if (disposing && (components != null))
             {
                 components.Dispose();
+            }
+            if (disposing && (_italicFont != null))
+            {
+                _italicFont.Dispose();
+                _italicFont = null;
             }
             base.Dispose(disposing);
         }
