@@ -86,7 +86,7 @@ namespace PELTELOR.ElreVia.VisualStyles
                         // A visual manager is skipped when its settings name no style or the style
                         // is not found in any repository source.
                         IVisualizationStyle style = Repository.Singleton.FindStyle( vsettings.VisualizationStyle, out source );
-                        if( style != null )
+                        if( style != null && !lstArchiveItemIds.Contains( style.Identification.DisplayName ) )
                         {
                             lstArchiveItemIds.Add( style.Identification.DisplayName );
                         }
@@ -215,6 +215,11 @@ namespace PELTELOR.ElreVia.VisualStyles
                         Utilities.CopyStream(zipStream, out1);
                     }
                 }
+            }
+            catch
+            {
+                Directory.Delete( stTempFolder, true );
+                throw;
             }
             finally
             {
