@@ -113,10 +113,9 @@ namespace PELTELOR.ElreVia.VisualStyles
             RaiseStyleInstalling(repository, st);
             repos.Install(st, stream, stLocation);
 
-            // The returned style is read back from the installed file. The lookup runs over all
-            // sources in order, so a source listed earlier with the same identification is the one
-            // found and reported.
-            st = FindStyle(st.Identification);
+            // The returned style is read back from the installed file. The lookup covers only the
+            // target source.
+            st = repos.FindStyleByIdent(st.Identification);
             RaiseStyleInstalled(repository, st);
             return st;
         }
