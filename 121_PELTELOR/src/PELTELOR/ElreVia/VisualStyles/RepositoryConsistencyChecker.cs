@@ -56,7 +56,7 @@ namespace PELTELOR.ElreVia.VisualStyles
             // Any exception from the file system checks becomes one more message rather than
             // escaping Check.
             try { DoChecks(e); }
-            catch (Exception ex) { e.Add(ex.Message); }
+            catch (Exception ex) { e.Add("{0}", ex.Message); }
 
             messages = e.ErrorMessages;
             // True only when no check added a message.
