@@ -176,6 +176,7 @@ namespace PELTELOR.ElreVia.VisualStyles
             DialogHelper.RestoreStateWithPosition(dlg, persistenceKey);
             dlg.ShowDialog(this);
             DialogHelper.StoreState(dlg, persistenceKey);
+            dlg.Dispose();
 
             RefillLocations();
 

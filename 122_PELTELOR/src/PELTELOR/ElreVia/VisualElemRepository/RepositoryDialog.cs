@@ -751,6 +751,7 @@ namespace PELTELOR.ElreVia.VisualElemRepository
             DialogHelper.RestoreStateWithPosition(dialog, guid);
             dialog.ShowDialog(this);
             DialogHelper.StoreState(dialog, guid);
+            dialog.Dispose();
 
             RefillLocations();
             this.SelectedRepository = cur;
