@@ -130,9 +130,11 @@ namespace PELTELOR.ElreVia.VisualStyles
         internal void Install(IVisualizationStyle style, Stream stream, string stLocation)
         {
             IVisualizationStyleIdentification ident = style.Identification;
+            bool bRepositoryValid = false;
             try
             {
                 AssureRepository();
+                bRepositoryValid = true;
 
                 // get folder path from ident and test if there is one allready
                 // if so delete it
@@ -168,7 +170,7 @@ namespace PELTELOR.ElreVia.VisualStyles
             catch (Exception ex)
             {
                 string stFailedPath = FolderPathFromIdent(ident);
-                if (Directory.Exists(stFailedPath))
+                if (bRepositoryValid && Directory.Exists(stFailedPath))
                     Directory.Delete(stFailedPath, true);
                 throw new VisualStylesRepositoryException(string.Format(Resources.Strings.InstallationFailed, DisplayNameHelper.BuildDisplayName(ident), ex.Message), ex);
             }
