@@ -127,6 +127,7 @@ namespace PELTELOR.ElreVia.VisualStyles
 						{
 							if (!_bSelectMode || !usedStyleNames.ContainsKey(style.DisplayName))
 							{
+								usedStyleNames[style.DisplayName] = style.DisplayName;
 								styles.Add(style);
 								repositories.Add(source);
 							}
@@ -311,6 +312,8 @@ namespace PELTELOR.ElreVia.VisualStyles
 		{
 			if (_nSuspendUpdate == 0)
 			{
+				if (_repositoryFilter != null && e.RepositorySource != _repositoryFilter)
+					return;
 				AddNodesForStyle_Flat(e.VisualizationStyle.Identification, e.RepositorySource);
 				this.Sort(null, true, StyleBrowserComparer.Singleton);
 			}
