@@ -101,7 +101,7 @@ namespace PELTELOR.ElreVia.VisualStyles
             // Seeking is required because the stream is read twice: once here to parse it, then
             // again by RepositorySource.Install, which rewinds it to copy the content.
             if (!stream.CanRead || !stream.CanSeek)
-                throw new ArgumentException("stream", "A readable stream that can be seeked to the start position is necessary");
+                throw new ArgumentException("A readable stream that can be seeked to the start position is necessary", "stream");
             if (stLocation == null)
                 throw new ArgumentNullException("stLocation");
 

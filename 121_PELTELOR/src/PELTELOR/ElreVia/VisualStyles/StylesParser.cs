@@ -31,7 +31,7 @@ namespace PELTELOR.ElreVia.VisualStyles
 			if (stream == null)
 				throw new ArgumentNullException("stream");
 			if (!stream.CanRead)
-				throw new ArgumentException("stream", "Readable Stream required");
+				throw new ArgumentException("Readable Stream required", "stream");
 			if (stLocation == null)
 				throw new ArgumentNullException("stLocation");
 			// Directory against which relative image paths are resolved.
