@@ -115,6 +115,17 @@ namespace Program.Tests
             }
         }
 
+        [Fact]
+        public void TwentyMessageLinesAreShownWithoutTheOmissionMarker()
+        {
+            System.Text.StringBuilder sb = new System.Text.StringBuilder();
+            for (int i = 1; i <= 20; i++)
+                sb.AppendLine("Error " + i);
+            Assert.Equal(sb.ToString(), PELTELOR.ElreVia.VisualStyles.Utilities.LimitNumberOfLines(sb));
+            sb.AppendLine("Error 21");
+            Assert.EndsWith("Error 20" + Environment.NewLine + "<...>" + Environment.NewLine, PELTELOR.ElreVia.VisualStyles.Utilities.LimitNumberOfLines(sb));
+        }
+
         /// <summary>Opens Tools > Options at the Visualization Styles page; handler works on the page's controls; OK closes it.</summary>
         private static void OnStylesPage(Action<Func<string, Control>> handler)
         {

@@ -20,7 +20,7 @@ namespace PELTELOR.ElreVia.VisualStyles
 	public static class Utilities
 	{
 		/// <summary>
-		/// Shared by every CopyStream call; each read moves at most 4096 bytes.
+		/// Sets the buffer size for CopyStream; each read moves at most 4096 bytes.
 		/// </summary>
 		private static byte[] s_buffer = new byte[4096];
 
@@ -405,10 +405,11 @@ namespace PELTELOR.ElreVia.VisualStyles
 				throw new ArgumentNullException("dest");
 
 			int bytesRead;
+			var buffer = new byte[s_buffer.Length];
 			// Copies from each stream's current position until Read returns 0. Neither stream is
 			// rewound, flushed or closed.
-			while ((bytesRead = source.Read(s_buffer, 0, s_buffer.Length)) > 0)
-				dest.Write(s_buffer, 0, bytesRead);
+			while ((bytesRead = source.Read(buffer, 0, buffer.Length)) > 0)
+				dest.Write(buffer, 0, bytesRead);
 		}
 
 		/// <summary>
@@ -438,9 +439,9 @@ namespace PELTELOR.ElreVia.VisualStyles
 			// Splitting on both '\r' and '\n' with RemoveEmptyEntries makes "\r\n" count as one
 			// line and drops blank lines from the count.
 			string[] astLines = sbProblems.ToString().Split(new char[] { '\n', '\r' }, StringSplitOptions.RemoveEmptyEntries);
-			// Short input is returned as is, blank lines included. With numLines 0, the result is
-			// only the "<...>" marker.
-			if (astLines.Length < numLines)
+			// Short input is returned as is, blank lines included. With numLines 0, non-empty input
+			// gives only the "<...>" marker.
+			if (astLines.Length <= numLines)
 				return sbProblems.ToString();
 
 			StringBuilder sbCapped = new StringBuilder();
