@@ -109,6 +109,7 @@ namespace PELTELOR.ElreVia.VisualStyles
                 DialogHelper.RestoreStateWithPosition( dlg, guidPosId );
                 dlg.ShowDialog(SystemInstances.FrameForm );
                 DialogHelper.StoreState( dlg, guidPosId );
+                dlg.Dispose();
             }
             else
             {
