@@ -14,7 +14,7 @@ namespace PELTELOR.ElreVia.VisualStyles
 		public VisualizationStyle(IVisualizationStyleIdentification ident, ILocalizationTable localization)
 		{
 			if (ident == null)
-				throw new ArgumentException("ident");
+				throw new ArgumentNullException("ident");
 			if (localization == null)
 				throw new ArgumentNullException("localization");
 			_ident = ident;
