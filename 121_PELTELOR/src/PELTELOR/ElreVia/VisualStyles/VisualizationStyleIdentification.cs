@@ -43,11 +43,11 @@ namespace PELTELOR.ElreVia.VisualStyles
 			if (stName == null)
 				throw new ArgumentNullException("stName");
 			if (stName == string.Empty)
-				throw new ArgumentException("stName", "Must be a non empty string");
+				throw new ArgumentException("Must be a non empty string", "stName");
 			if (stCompany == null)
 				throw new ArgumentNullException("stCompany");
 			if (stCompany == string.Empty)
-				throw new ArgumentException("stCompany", "Must be a non empty string");
+				throw new ArgumentException("Must be a non empty string", "stCompany");
 			CheckForInvalidChars(stName);
 			CheckForInvalidChars(stCompany);
 			_stName = stName;

@@ -51,7 +51,7 @@ namespace PELTELOR.ElreVia.VisualStyles.Editor
 			}
 			if (stName == string.Empty)
 			{
-				throw new ArgumentException("stName", "Must be a non empty string");
+				throw new ArgumentException("Must be a non empty string", "stName");
 			}
 			if (stCompany == null)
 			{
@@ -59,7 +59,7 @@ namespace PELTELOR.ElreVia.VisualStyles.Editor
 			}
 			if (stCompany == string.Empty)
 			{
-				throw new ArgumentException("stCompany", "Must be a non empty string");
+				throw new ArgumentException("Must be a non empty string", "stCompany");
 			}
 			if (localization == null)
 			{
