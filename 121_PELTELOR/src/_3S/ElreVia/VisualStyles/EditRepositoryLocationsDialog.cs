@@ -234,25 +234,27 @@ namespace PELTELOR.ElreVia.VisualStyles
                 // uses.
                 const string stKey = "{BB10ABA0-D718-4a77-9AB3-E42063A40A73}";
 
-                EditRepositoryLocationDialog dlg = new EditRepositoryLocationDialog();
-                dlg.Initialize(null);
-                Guid dlgId = new Guid(stKey);
-                DialogHelper.RestoreStateWithPosition(dlg, dlgId);
-                DialogResult dr = dlg.ShowDialog(this);
-                // State is stored only for accepted, consistent entries. A cancelled or rejected
-                // add changes nothing.
-                if (dr == DialogResult.OK && AssertConsistency(dlg.ReposLocation, dlg.ReposName))
+                using (EditRepositoryLocationDialog dlg = new EditRepositoryLocationDialog())
                 {
-                    DialogHelper.StoreState(dlg, dlgId);
-
-                    // The new location is added relative to the focused repository, which may be
-                    // null.
-                    RepositoryNode node = Model.Add(dlg.ReposLocation, dlg.ReposName, SelectedRepository);
-                    TreeTableViewNode viewNode = _repositoriesView.GetViewNode(node);
-                    if (viewNode != null)
+                    dlg.Initialize(null);
+                    Guid dlgId = new Guid(stKey);
+                    DialogHelper.RestoreStateWithPosition(dlg, dlgId);
+                    DialogResult dr = dlg.ShowDialog(this);
+                    // State is stored only for accepted, consistent entries. A cancelled or rejected
+                    // add changes nothing.
+                    if (dr == DialogResult.OK && AssertConsistency(dlg.ReposLocation, dlg.ReposName))
                     {
-                        viewNode.Selected = true;
-                        viewNode.Focus(0);
+                        DialogHelper.StoreState(dlg, dlgId);
+
+                        // The new location is added relative to the focused repository, which may be
+                        // null.
+                        RepositoryNode node = Model.Add(dlg.ReposLocation, dlg.ReposName, SelectedRepository);
+                        TreeTableViewNode viewNode = _repositoriesView.GetViewNode(node);
+                        if (viewNode != null)
+                        {
+                            viewNode.Selected = true;
+                            viewNode.Focus(0);
+                        }
                     }
                 }
             }
@@ -289,33 +291,37 @@ namespace PELTELOR.ElreVia.VisualStyles
         {
             try
             {
-                EditRepositoryLocationDialog dlg = new EditRepositoryLocationDialog();
-                dlg.Initialize(SelectedRepository);
-
-                DialogResult dr = dlg.ShowDialog(this);
-                if (dr == DialogResult.OK)
+                using (EditRepositoryLocationDialog dlg = new EditRepositoryLocationDialog())
                 {
-                    bool bMove = false;
+                    dlg.Initialize(SelectedRepository);
 
-                    // Both paths are normalized the same way, so two spellings of one folder do
-                    // not count as a change.
-                    string stOldLocation = Utilities.NormalizePath(SelectedRepository.RootFolder, true);
-                    string stNewLocation = Utilities.NormalizePath(dlg.ReposLocation, true);
-                    // Consistency is checked and the move question asked only when the location
-                    // changes. Cancel returns before Modify, leaving the repository unchanged.
-                    if (stOldLocation != stNewLocation && AssertConsistency(stNewLocation, dlg.ReposName))
+                    DialogResult dr = dlg.ShowDialog(this);
+                    if (dr == DialogResult.OK)
                     {
-                        string stPrompt = Strings.ModifyRepositoryPrompt;
-                        switch (SystemInstances.Engine.MessageService.Prompt(stPrompt, PromptChoice.YesNoCancel, PromptResult.Yes))
-                        {
-                            case PromptResult.Yes: bMove = true; break;
-                            case PromptResult.No: bMove = false; break;
-                            default: return;
-                        }
-                    }
+                        bool bMove = false;
 
-                    // An unchanged location goes through with bMove false.
-                    Model.Modify(SelectedRepository, dlg.ReposLocation, dlg.ReposName, bMove);
+                        // Both paths are normalized the same way, so two spellings of one folder do
+                        // not count as a change.
+                        string stOldLocation = Utilities.NormalizePath(SelectedRepository.RootFolder, true);
+                        string stNewLocation = Utilities.NormalizePath(dlg.ReposLocation, true);
+                        // Consistency is checked and the move question asked only when the location
+                        // changes. Cancel returns before Modify, leaving the repository unchanged.
+                        if (stOldLocation != stNewLocation)
+                        {
+                            if (!AssertConsistency(stNewLocation, dlg.ReposName))
+                                return;
+                            string stPrompt = Strings.ModifyRepositoryPrompt;
+                            switch (SystemInstances.Engine.MessageService.Prompt(stPrompt, PromptChoice.YesNoCancel, PromptResult.Yes))
+                            {
+                                case PromptResult.Yes: bMove = true; break;
+                                case PromptResult.No: bMove = false; break;
+                                default: return;
+                            }
+                        }
+
+                        // An unchanged location goes through with bMove false.
+                        Model.Modify(SelectedRepository, dlg.ReposLocation, dlg.ReposName, bMove);
+                    }
                 }
             }
             catch (Exception ex)
