@@ -83,6 +83,8 @@ namespace PELTELOR.ElreVia.VisualStyles
                     SystemInstances.Engine.MessageService.Error(Utilities.LimitNumberOfLines(sbExceptions));
             }
 
+            openVisuStyleDialog.Dispose();
+
             // Both out lists are always set, and they are empty when the dialog is cancelled or
             // every install fails. The result is true only when at least one style was installed.
             installedStyleIdents = aInstalledStyleIdents;
