@@ -139,6 +139,7 @@ namespace PELTELOR.ElreVia.VisualElemRepository
                 _reposDialog.Cursor = Cursors.WaitCursor;
                 // Integrate the already installed elements in the library
                 UpdateContent(true);
+                _bOnLoadCalled = true;
                 UpdateControlStates();
             }
             finally
