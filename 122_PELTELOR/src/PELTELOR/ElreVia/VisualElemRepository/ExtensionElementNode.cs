@@ -336,7 +336,7 @@ namespace PELTELOR.ElreVia.VisualElemRepository
                             else if (this.SubElementNode)
                             {
                                 stText = _element.SubElementTypes[this.SubElementIndex];
-                                if (_element.SmallIcons.Length > 0 && _element.SmallIcons[this.SubElementIndex] != null)
+                                if (_element.SmallIcons.Length > this.SubElementIndex && _element.SmallIcons[this.SubElementIndex] != null)
                                     image = _element.SmallIcons[this.SubElementIndex].ToBitmap();
                             }
                             else
