@@ -219,9 +219,9 @@ namespace PELTELOR.ElreVia.VisualElemRepository
 				FileInfo[] files = diFolder.GetFiles();
 				// Only description and numbered smallicon/largeicon bitmaps are accepted, ignoring
 				// case. Any other file is reported by its folder-relative path.
-				Regex regSmallIcon = new Regex(string.Format(@"^{0}\d+.{1}",
+				Regex regSmallIcon = new Regex(string.Format(@"^{0}\d+\.{1}$",
 					"smallicon", "bmp"), RegexOptions.IgnoreCase);
-				Regex regLargeIcon = new Regex(string.Format(@"^{0}\d+.{1}",
+				Regex regLargeIcon = new Regex(string.Format(@"^{0}\d+\.{1}$",
 					"largeicon", "bmp"), RegexOptions.IgnoreCase);
 				// collect the files which are allowed and compare it to the existing files
 				foreach (FileInfo fi in files)
