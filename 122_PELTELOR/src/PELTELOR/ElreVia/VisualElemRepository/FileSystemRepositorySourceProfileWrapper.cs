@@ -433,7 +433,7 @@ namespace PELTELOR.ElreVia.VisualElemRepository
                         VisuLibraryUsage usage = VisuLibraryUsage.ElementLibrary;
                         // Only the placeholder main library is marked as the main element library;
                         // every other consumed library is a plain element library.
-                        if (stLibDisplayName == placeholdersToDefine.MainLibDisplayName)
+                        if (string.Equals(stLibDisplayName, placeholdersToDefine.MainLibDisplayName, StringComparison.OrdinalIgnoreCase))
                         {
                             usage = VisuLibraryUsage.MainElementLibrary;
                         }
