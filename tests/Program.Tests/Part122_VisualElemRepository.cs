@@ -151,6 +151,24 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void ClearingAFolderGivenByARelativePathDeletesItsFilesAndFolders()
+        {
+            string stCurrent = Environment.CurrentDirectory;
+            Environment.CurrentDirectory = _stFolder;
+            try
+            {
+                Directory.CreateDirectory(Path.Combine("root", "Elem1"));
+                File.WriteAllText(Path.Combine("root", "formatinfo"), "3.3");
+                typeof(RepositoryDialog).Assembly.GetType("PELTELOR.ElreVia.VisualElemRepository.FileUtilities").GetMethod("DeleteFolderContents").Invoke(null, new object[] { "root" });
+                Assert.Empty(Directory.GetFileSystemEntries("root"));
+            }
+            finally
+            {
+                Environment.CurrentDirectory = stCurrent;
+            }
+        }
+
+        [Fact]
         public void CheckElementsOfAProjectWithoutVisualElementsShowsNoVisualElements()
         {
             using (LanguageObjectProject project = new LanguageObjectProject())

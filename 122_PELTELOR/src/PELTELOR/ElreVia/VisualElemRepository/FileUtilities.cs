@@ -50,7 +50,7 @@ namespace PELTELOR.ElreVia.VisualElemRepository
 			string[] stOldFiles = Directory.GetFiles(stPath);
 			foreach (string strFile in stOldFiles)
 			{
-                undoMan.DoAction(new DeleteFileAction(Path.Combine(stPath, strFile)));
+                undoMan.DoAction(new DeleteFileAction(strFile));
 			}
 		}
 		///<summary>
@@ -67,7 +67,7 @@ namespace PELTELOR.ElreVia.VisualElemRepository
 			string[] stOldFolders = Directory.GetDirectories(stPath);
 			foreach (string strFolder in stOldFolders)
 			{
-                undoMan.DoAction(new DeleteFolderAction(Path.Combine(stPath, strFolder)));
+                undoMan.DoAction(new DeleteFolderAction(strFolder));
 			}
 		}
 	}
