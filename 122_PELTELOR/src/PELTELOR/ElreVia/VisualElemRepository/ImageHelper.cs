@@ -41,13 +41,16 @@ namespace PELTELOR.ElreVia.VisualElemRepository
             if (iNewSize < 0)
                 throw new ArgumentOutOfRangeException("iNewSize");
 
-            Bitmap biggerSource = new Bitmap(iNewSize, iNewSize);
+            using (Bitmap biggerSource = new Bitmap(iNewSize, iNewSize))
+            using (Bitmap smallSource = ico.ToBitmap())
+            {
             using (Graphics gr = Graphics.FromImage(biggerSource))
             {            
-                gr.DrawImage(ico.ToBitmap(), new Rectangle(0, 0, iNewSize, iNewSize));
+                gr.DrawImage(smallSource, new Rectangle(0, 0, iNewSize, iNewSize));
             }
             
             return ImageHelper.IconFromBitmap(biggerSource);
+            }
         }
 
         public static Icon StretchIcon(Icon ico, int iNewSize, Color transparentColor)
@@ -57,12 +60,13 @@ namespace PELTELOR.ElreVia.VisualElemRepository
             if (iNewSize < 0)
                 throw new ArgumentOutOfRangeException("iNewSize");
 
-            Bitmap smallSource = ico.ToBitmap();
+            using (Bitmap smallSource = ico.ToBitmap())
+            {
             // Transparency is applied at the original size, before scaling, so the key color is
             // matched on unblended pixels.
             smallSource.MakeTransparent(transparentColor);
-            Bitmap biggerSource = new Bitmap(iNewSize, iNewSize);
-
+            using (Bitmap biggerSource = new Bitmap(iNewSize, iNewSize))
+            {
             Icon ret;
             using (Graphics gr = Graphics.FromImage(biggerSource))
             {
@@ -75,6 +79,8 @@ namespace PELTELOR.ElreVia.VisualElemRepository
             }
 
             return ret;
+            }
+            }
         }
 
         /// <summary>
@@ -100,7 +106,8 @@ namespace PELTELOR.ElreVia.VisualElemRepository
                 if (imgProp != null)
                 {
 
-                    Bitmap image = new Bitmap(imgProp.OriginalImage);
+                    using (Bitmap image = new Bitmap(imgProp.OriginalImage))
+                    {
                     transparancyCol = imgProp.TransparencyColor;                    
                     // Applied to the whole strip before cutting, so every slice keeps the
                     // transparency.
@@ -136,7 +143,7 @@ namespace PELTELOR.ElreVia.VisualElemRepository
                             {
                                 // Slice i covers rows Width*i up to Width*(i+1). For width 32,
                                 // slice 2 spans rows 64 to 96.
-                                Bitmap single = new Bitmap(image.Width, image.Width);
+                                using (Bitmap single = new Bitmap(image.Width, image.Width))
                                 using (Graphics gr = Graphics.FromImage(single))
                                 {
                                     Rectangle destRect = Rectangle.FromLTRB(0, 0, image.Width, image.Width);
@@ -154,6 +161,7 @@ namespace PELTELOR.ElreVia.VisualElemRepository
 
                             return icos.ToArray();
                         }
+                    }
                     }
                 }
             }
