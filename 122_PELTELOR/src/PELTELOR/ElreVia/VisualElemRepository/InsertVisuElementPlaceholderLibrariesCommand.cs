@@ -104,6 +104,9 @@ namespace PELTELOR.ElreVia.VisualElemRepository
 			// The name is validated before the project is touched.
 			Utilities.CheckProfileNameAndThrow(profileName, false, 1);
 
+			if (SystemInstances.Engine.Projects.PrimaryProject == null)
+				throw new InvalidOperationException("A project must be open");
+
 			int primaryProject = SystemInstances.Engine.Projects.PrimaryProject.Handle;
 
 			// find the right visulization profile
