@@ -280,7 +280,7 @@ namespace PELTELOR.ElreVia.VisualElemRepository {
 			int i = 0;
 			while (i < retVal.Count - 1)
 			{
-				while (i < retVal.Count - 1 && retVal[i].Company == retVal[i+1].Company && retVal[i].Title == retVal[i+1].Title)
+				while (i < retVal.Count - 1 && String.Equals(retVal[i].Company, retVal[i+1].Company, StringComparison.OrdinalIgnoreCase) && String.Equals(retVal[i].Title, retVal[i+1].Title, StringComparison.OrdinalIgnoreCase))
 				{
 					// i stays put while duplicates after it are removed.
 					retVal.RemoveAt(i + 1);
