@@ -158,6 +158,8 @@ namespace PELTELOR.ElreVia.VisualElemRepository {
 										  ProjectAttributes.ReadOnly
 									  });
 					}
+					// The handles recorded here are the ones UndoAll closes.
+					this._alOpenedLibraryProjects.Add(prj.Handle);
 					// The id is set to the display name, the same key later passed to
 					// ProjectHandleIfOpened and GetProjectById.
 					// (The id is given to OpenProject above; IProject.Id has no setter.)
@@ -176,8 +178,6 @@ namespace PELTELOR.ElreVia.VisualElemRepository {
 						lmgr9.ProcessQueuedLibraryPreCompileContexts(true);
 					}
 					SystemInstances.ObjectMgr.FinishLoadProject(prj.Handle);
-					// The handles recorded here are the ones UndoAll closes.
-					this._alOpenedLibraryProjects.Add(prj.Handle);
 				}
 				else
 				{
@@ -385,10 +385,20 @@ namespace PELTELOR.ElreVia.VisualElemRepository {
 
 			Guid[] objGuids = SystemInstances.ObjectMgr.GetAllObjects(project.Handle);
 			Debug.Assert(objGuids != null);
+			Guid gdLastProvider = Guid.Empty;
+			for (int i = objGuids.Length - 1; i >= 0; i--)
+			{
+				IMetaObjectStub lastStub = SystemInstances.ObjectMgr.GetMetaObjectStub(project.Handle, objGuids[i]);
+				if (lastStub != null && typeof(ILanguageModelProvider).IsAssignableFrom(lastStub.ObjectType))
+				{
+					gdLastProvider = objGuids[i];
+					break;
+				}
+			}
 			foreach (Guid guid in objGuids)
 			{
-				// True only for the final entry of objGuids.
-				bool bIsLast = guid == objGuids[objGuids.Length - 1];
+				// True only for the last language model provider in objGuids.
+				bool bIsLast = guid == gdLastProvider;
 				IMetaObjectStub metaObjStub = SystemInstances.ObjectMgr.GetMetaObjectStub(project.Handle, guid);
 				Debug.Assert(metaObjStub != null);
 				// The type is checked on the stub, so only language model providers are actually
