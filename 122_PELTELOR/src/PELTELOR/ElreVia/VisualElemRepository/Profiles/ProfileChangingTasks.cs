@@ -493,21 +493,21 @@ namespace PELTELOR.ElreVia.VisualElemRepository.Profiles
                     // outer block only has to end the undo action.
                     collector.Collect();
 
-                    // The text ID check and the element check run on the stubs of all
-                    // language-model projects, before any visualization is modified by the update
-                    // steps.
-                    CheckAndMentionInvalidTextIds(collector.AllVisualObjects);
-
-                    CheckVisuElements(collector.AllVisualObjects, _oldProfile, _newProfile);
-
-                    progress.NextTask(Strings.ClosingOpenVisuEditors, 1, string.Empty);
-                    // update opened visu editors first because the runtime control could close the object with the visu control
-                    CloseOpenVisuEditors();
-
                     // Any failure from here on hands back all taken objects unsaved; on success
                     // they are saved together below.
                     try
                     {
+                        // The text ID check and the element check run on the stubs of all
+                        // language-model projects, before any visualization is modified by the update
+                        // steps.
+                        CheckAndMentionInvalidTextIds(collector.AllVisualObjects);
+
+                        CheckVisuElements(collector.AllVisualObjects, _oldProfile, _newProfile);
+
+                        progress.NextTask(Strings.ClosingOpenVisuEditors, 1, string.Empty);
+                        // update opened visu editors first because the runtime control could close the object with the visu control
+                        CloseOpenVisuEditors();
+
                         progress.NextTask(Strings.UpdatingLibraryManagers, 1, string.Empty);
                         // Runs after Collect. It skips managers already held and adds only those
                         // created here or not yet taken.
@@ -996,7 +996,7 @@ namespace PELTELOR.ElreVia.VisualElemRepository.Profiles
                                 {
                                     if (visuElem.ElementName.Equals("Bar Display") || visuElem.ElementName.Equals("BarDisplayImage"))
                                     {
-                                        changed = false;
+                                        bool elemChanged = false;
                                         // Holds the position of bUseColorAreas when it comes
                                         // before ColorAreas. If it comes after, the loop stops at
                                         // ColorAreas first and the search further down finds it.
@@ -1024,7 +1024,7 @@ namespace PELTELOR.ElreVia.VisualElemRepository.Profiles
 
                                                         // Only a positive pair count leads to setting
                                                         // bUseColorAreas back to true.
-                                                        changed = true;
+                                                        elemChanged = changed = true;
                                                         break;
                                                     }
                                                     else if (child.Name.Equals("bUseColorAreas"))
@@ -1032,7 +1032,7 @@ namespace PELTELOR.ElreVia.VisualElemRepository.Profiles
                                                         index = i;
                                                     }
                                                 }
-                                                if (changed)
+                                                if (elemChanged)
                                                 {
                                                     if (index != -1)
                                                     {
