@@ -232,6 +232,9 @@ namespace PELTELOR.ElreVia.VisualElemRepository.Profiles
 			foreach (PluginVersionConstraint constraint2 in constraints2)
 				constraintsFrom2[constraint2.PluginGuid] = constraint2.MinimumVersion;
 
+			if (constraintsFrom1.Count != constraintsFrom2.Count)
+				return false;
+
 			Version versionBuffer;
 			// Every guid of the first map must exist in the second with the same version.
 			// System.Version's != compares values, not references, and treats two nulls as equal.
@@ -702,7 +705,8 @@ namespace PELTELOR.ElreVia.VisualElemRepository.Profiles
 					Debug.Assert(lib != null);
 					Debug.Assert(_stComparison != null);
 
-					return lib.Company.Equals(this._stComparison, StringComparison.OrdinalIgnoreCase);
+					return lib.Company.Equals(this._stComparison, StringComparison.OrdinalIgnoreCase) &&
+						AllowedByUsage(lib);
 				}
 
 				public bool TitleMatches(IVisualizationLibrary lib)
