@@ -118,7 +118,7 @@ namespace PELTELOR.ElreVia.VisualElemRepository.Profiles
 				foreach (IVisualizationProfile visuProfileInterface in profiles)
 				{
 					VisualizationProfile visuProfile = (VisualizationProfile)visuProfileInterface;
-					if (selectedProfile != null && IsEqualWithCompatibility(visuProfile, selectedProfile, false))
+					if (selectedProfile != null && _cbProfiles.Items.Contains(visuProfile) && IsEqualWithCompatibility(visuProfile, selectedProfile, false))
 					{
 						_cbProfiles.SelectedItem = visuProfile;
 						this._prevSelectedProfile = visuProfile;
