@@ -153,6 +153,7 @@ namespace PELTELOR.ElreVia.VisualElemRepository
 		internal static string TooFewParameters { get { return ResourceManager.GetString("TooFewParameters", Culture); } }
 		internal static string TooLowRuntimeDllMinorVersion_Pattern { get { return ResourceManager.GetString("TooLowRuntimeDllMinorVersion_Pattern", Culture); } }
 		internal static string UninstallingElements_Title { get { return ResourceManager.GetString("UninstallingElements_Title", Culture); } }
+		internal static string UnknownProviderType_Pattern { get { return ResourceManager.GetString("UnknownProviderType_Pattern", Culture); } }
 		internal static string Upating_Repository { get { return ResourceManager.GetString("Upating_Repository", Culture); } }
 		internal static string UpdateAnythingNecessaryException { get { return ResourceManager.GetString("UpdateAnythingNecessaryException", Culture); } }
 		internal static string UpdateProviderTypeNotFound_Pattern { get { return ResourceManager.GetString("UpdateProviderTypeNotFound_Pattern", Culture); } }

@@ -120,7 +120,7 @@ namespace PELTELOR.ElreVia.VisualElemRepository.Profiles {
 				} else if (ProfileSwitchUpdaterType.UpdateVisualization == _type) {
 					ExecuteForVisualizations(obj, oProvider, bToNewer);
 				} else {
-					throw new AutomaticVisuUpdateFailedException(string.Format("UnknownProviderType_Pattern", (int)_type));
+					throw new AutomaticVisuUpdateFailedException(string.Format(Strings.UnknownProviderType_Pattern, (int)_type));
 				}
 			} catch (TypeNotFoundException) {
 				throw new AutomaticVisuUpdateFailedException(string.Format(Strings.UpdateProviderTypeNotFound_Pattern, gdUpdater.ToString()));
