@@ -688,7 +688,7 @@ namespace PELTELOR.ElreVia.VisualElemRepository
 							stCaption = _element.SubElementTypes[SubElementIndex];
 							// A sub-element takes the icon at its own sub-index, so SmallIcons is
 							// read in parallel with SubElementTypes.
-							if (_element.SmallIcons.Length > 0 && _element.SmallIcons[SubElementIndex] != null)
+							if (_element.SmallIcons.Length > SubElementIndex && _element.SmallIcons[SubElementIndex] != null)
 								vImageToUse = _element.SmallIcons[SubElementIndex].ToBitmap();
 						}
 
