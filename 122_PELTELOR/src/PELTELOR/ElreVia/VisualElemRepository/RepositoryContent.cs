@@ -111,10 +111,10 @@ namespace PELTELOR.ElreVia.VisualElemRepository
         /// <returns>Shallow copy.</returns>
         public RepositoryContent Duplicate()
         {
-            // Element and input arrays and both parents are shared with the original. The
-            // persistent texts table is not carried over, so the duplicate keeps the empty table
-            // from its field initializer.
+            // Element and input arrays, both parents and the persistent texts table are shared
+            // with the original.
             RepositoryContent duplicate = new RepositoryContent();
+            duplicate._textsTable = _textsTable;
             duplicate._elements = _elements;
             duplicate._inputs = _inputs;
             duplicate._srcParent = _srcParent;
@@ -417,9 +417,9 @@ namespace PELTELOR.ElreVia.VisualElemRepository
         internal void InvalidateLocalization()
         {
             VisualElementIdentification idf;
-            // Items that are not the concrete types are skipped. The arrays themselves must not be
-            // null.
-            foreach(IVisualElementIdentification i in _elements)
+            // Items that are not the concrete types are skipped, as is a null element array. The
+            // input array must not be null.
+            foreach(IVisualElementIdentification i in _elements ?? new IVisualElementIdentification[0])
             {
                 idf = i as VisualElementIdentification;
                 if (idf != null)
