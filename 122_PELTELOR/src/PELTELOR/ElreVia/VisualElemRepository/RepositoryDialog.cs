@@ -721,14 +721,14 @@ namespace PELTELOR.ElreVia.VisualElemRepository
         private void OnLocationComboBoxSelectedIndexChanged(object sender, EventArgs e)
         {
             // Steps run in this order: notify the new repository, refill profiles keeping the
-            // current one if it exists there, reset the extension list to its first entry,
-            // re-evaluate the buttons, then raise ProfileChanged.
+            // current one if it exists there, refill extensions keeping the current one if it
+            // exists there, re-evaluate the buttons, then raise ProfileChanged.
             try
             {
                 Cursor = Cursors.WaitCursor;
                 RaiseSelectedRepositoryChanged();
-                FillAccordingProfiles(this.SelectedActiveProfile);
-                FillAccordingExtensions(null);
+                FillAccordingProfiles(this.SelectedProfile);
+                FillAccordingExtensions(this.SelectedExtension);
                 UpdateControlStates();
                 RaiseProfileChanged(UseExtension);
             }
@@ -815,6 +815,7 @@ namespace PELTELOR.ElreVia.VisualElemRepository
             this._cbOverwriteWithoutPrompt.Enabled = bEnable;
             this._locationComboBox.Enabled = bEnable;
             this._profileComboBox.Enabled = bEnable;
+            this._extensionComboBox.Enabled = bEnable && UseExtension;
         }
         /// <summary>
         /// This re-enables all inputs, then lets UpdateControlStates disable the buttons whose
