@@ -342,6 +342,17 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void ALocationMovedForwardEndsAtTheIndexAskedFor()
+        {
+            RepositorySourceCollection sources = RepositorySourceCollection.SourcesWithSystemRepository;
+            foreach (string stName in new[] { "A", "B", "C" })
+                sources.AddRepositorySource(stName, Directory.CreateDirectory(Path.Combine(_stFolder, stName)).FullName, false);
+            object system = sources[0];
+            sources.MoveRepositorySource(sources[0], 3);
+            Assert.Same(system, sources[3]);
+        }
+
+        [Fact]
         public void ALibraryInstalledUnderTheRepToolsGuardWithAProfileInstalledTellsNoError()
         {
             // RepTool --installLib refuses every write while it installs; the library loader's temporary project (read-only,

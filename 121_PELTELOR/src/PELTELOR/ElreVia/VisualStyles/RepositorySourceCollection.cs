@@ -246,13 +246,8 @@ namespace PELTELOR.ElreVia.VisualStyles
             RaiseSourceMoving(src, iOldIndex, iNewIndex);
 
             _lstSources.RemoveAt(iOldIndex);
-            // The new index is applied after removal with this adjustment. In a list of five,
-            // moving from 0 to 3 inserts at 2, while moving from 0 to 1 inserts at 1. Moved still
-            // reports iNewIndex.
-            if (iOldIndex < iNewIndex-1)
-                _lstSources.Insert(iNewIndex - 1, repo);
-            else
-                _lstSources.Insert(iNewIndex, repo);
+            // The source ends at iNewIndex: in a list of five, moving from 0 to 3 inserts at 3.
+            _lstSources.Insert(iNewIndex, repo);
 
             RaiseSourceMoved(src, iNewIndex);
         }

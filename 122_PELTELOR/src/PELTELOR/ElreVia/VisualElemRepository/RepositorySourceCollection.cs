@@ -233,15 +233,9 @@ namespace PELTELOR.ElreVia.VisualElemRepository {
 			}
 
 			// Removing first shifts every later index down by one. Example: with A B C D, moving A
-			// from 0 to 3 leaves B C D, and A is inserted at 2, giving B C A D.
+			// from 0 to 3 leaves B C D, and A is inserted at 3, giving B C D A.
 			_alCollection.RemoveAt(iOldIndex);
-			if (iOldIndex < iNewIndex - 1) {
-				// --> --> iNewIndex - 1
-				_alCollection.Insert(iNewIndex - 1, src);
-			} else {
-				// iNewIndex < <-- <-- iOldIndex
-				_alCollection.Insert(iNewIndex, src);
-			}
+			_alCollection.Insert(iNewIndex, src);
 			RaiseSourceMoved(new RepositorySourceMovedEventArgs(src, iNewIndex));
 		}
 
