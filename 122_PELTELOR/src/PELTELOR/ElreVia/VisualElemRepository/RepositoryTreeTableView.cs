@@ -300,7 +300,8 @@ namespace PELTELOR.ElreVia.VisualElemRepository
 		{
 			try
 			{
-				EditRepositoryLocationDialog dlg = new EditRepositoryLocationDialog ();
+				using (EditRepositoryLocationDialog dlg = new EditRepositoryLocationDialog ())
+				{
 				dlg.Initialize (null);
 				if (dlg.ShowDialog (this) == DialogResult.OK)
 				{
@@ -314,6 +315,7 @@ namespace PELTELOR.ElreVia.VisualElemRepository
 							viewNode.Focus (0);
 						}
 					}
+				}
 				}
 			}
 			catch (Exception ex)
@@ -358,7 +360,8 @@ namespace PELTELOR.ElreVia.VisualElemRepository
 		{
 			try
 			{
-				EditRepositoryLocationDialog dlg = new EditRepositoryLocationDialog ();
+				using (EditRepositoryLocationDialog dlg = new EditRepositoryLocationDialog ())
+				{
 				dlg.Initialize (SelectedRepository);
 				if (dlg.ShowDialog (this) == DialogResult.OK)
 				{
@@ -395,9 +398,12 @@ namespace PELTELOR.ElreVia.VisualElemRepository
 								}
 							}
 						}
+						else
+							return;
 					}
 
 					Model.Modify (SelectedRepository, dlg.ReposLocation, dlg.ReposName, bCopyExisting);
+				}
 				}
 			}
 			catch (Exception ex)
