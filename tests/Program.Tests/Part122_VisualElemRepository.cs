@@ -353,6 +353,16 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void ARewrittenTimeStampFileHoldsOnlyTheNewStamp()
+        {
+            string stFile = Path.Combine(_stFolder, "timestamp");
+            Type type = typeof(RepositoryDialog).Assembly.GetType("PELTELOR.ElreVia.VisualElemRepository.WriteTimeStampFileAction");
+            ((AbstractWriteFileAction)Activator.CreateInstance(type, stFile, 637000000000000000L)).Redo();
+            ((AbstractWriteFileAction)Activator.CreateInstance(type, stFile, 42L)).Redo();
+            Assert.Equal("42", File.ReadAllText(stFile));
+        }
+
+        [Fact]
         public void ALibraryInstalledUnderTheRepToolsGuardWithAProfileInstalledTellsNoError()
         {
             // RepTool --installLib refuses every write while it installs; the library loader's temporary project (read-only,

@@ -197,7 +197,7 @@ namespace PELTELOR.ElreVia.VisualElemRepository {
 			FileStream stream = null;
 
 			try {
-				stream = new FileStream (DescriptionFileName, FileMode.OpenOrCreate);
+				stream = new FileStream (DescriptionFileName, FileMode.Create);
 				LoadSaveHelper.SaveObject (_element.ForPersistency, stream);
 				_bWritten = true;
 			}
@@ -241,7 +241,7 @@ namespace PELTELOR.ElreVia.VisualElemRepository {
 			try {
 				// The flag is set before writing, so a partly written file is still removed by
 				// Undo.
-				stream = new FileStream (_stFileName, FileMode.OpenOrCreate);
+				stream = new FileStream (_stFileName, FileMode.Create);
 				_bWritten = true;
 
 				WriteToFile (stream);			
@@ -281,7 +281,8 @@ namespace PELTELOR.ElreVia.VisualElemRepository {
 		}
 
 		public override void WriteToFile (Stream stream) {
-			_icon.ToBitmap ().Save (stream, System.Drawing.Imaging.ImageFormat.Tiff);
+			using (System.Drawing.Bitmap bmp = _icon.ToBitmap ())
+				bmp.Save (stream, System.Drawing.Imaging.ImageFormat.Tiff);
 		}
 
 		private System.Drawing.Icon _icon;
