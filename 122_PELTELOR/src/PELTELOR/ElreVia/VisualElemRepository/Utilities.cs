@@ -175,6 +175,13 @@ namespace PELTELOR.ElreVia.VisualElemRepository
                 fileStream = new FileStream(stTempFile, FileMode.Create, FileAccess.Write);
                 CopyStream(stream, fileStream);
             }
+            catch
+            {
+                if (fileStream != null)
+                    fileStream.Close();
+                SafeDeleteTempFile(stTempFile);
+                throw;
+            }
             finally
             {
                 if (fileStream != null)
@@ -198,8 +205,14 @@ namespace PELTELOR.ElreVia.VisualElemRepository
             const int TIME_TO_WAIT = 250;
             for (int i = 0; i < NUMBER_OF_TRIES; i++)
             {
-                if (File.Exists(stFile))
-                    File.Delete(stFile);
+                try
+                {
+                    if (File.Exists(stFile))
+                        File.Delete(stFile);
+                }
+                catch (IOException)
+                {
+                }
                 if (!File.Exists(stFile))
                     return;
                 Thread.Sleep(TIME_TO_WAIT);
