@@ -247,10 +247,12 @@ namespace PELTELOR.ElreVia.VisualElemRepository
             }
             catch
             {
+                tmpVP.Clear();
                 tmpVP.AddRange(VisualProfileManager.Singleton.AvailableProfiles);
                 tmpVP.Sort();
             }
 
+            _availableProfileList.Clear();
             _availableProfileList.AddRange(tmpVP);
             _activeProfile = VisualProfileManager.Singleton.ActiveProfile;
         }
