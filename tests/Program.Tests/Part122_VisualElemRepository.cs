@@ -258,8 +258,9 @@ namespace Program.Tests
                 // The conversion service built the check application (PLC_PRG on the converter device).
                 IMessage[] build = SystemInstances.MessageStorage.GetMessages(new BuildMessageCategory());
                 Assert.Contains(build, m => m.Text.StartsWith("Compile complete"));
+                // The element implements no IVisualElement: its check reports an error, and so does the summary.
                 IMessage[] messages = SystemInstances.MessageStorage.GetMessages(VisualElementRepositoryMessageCategory.Singleton);
-                Assert.Equal(Text("LocalizationCheck_Success"), messages.Last().Text);
+                Assert.Equal(Text("LocalizationCheck_Errors"), messages.Last().Text);
                 Assert.Empty(SystemInstances.ObjectMgr.GetAllObjects(project.Project.Handle, "InternalConversionDevice"));
             }
         }

@@ -242,10 +242,12 @@ namespace PELTELOR.ElreVia.VisualElemRepository.VisuCodeConverter
 					if(signatures == null || signatures.Length == 0)
 					{
 						AddMessage(String.Format(Strings.SignatureNotFound, installable.TypeName), Severity.Error);
+						if(Severity.Error < sevMin) sevMin = Severity.Error;
 					}
 					else if(signatures.Length != 1)
 					{
 						AddMessage(String.Format(Strings.SignatureAmbigous, installable.TypeName), Severity.Error);
+						if(Severity.Error < sevMin) sevMin = Severity.Error;
 					}
 					else
 					{
@@ -253,6 +255,7 @@ namespace PELTELOR.ElreVia.VisualElemRepository.VisuCodeConverter
 						if(!wrapper.Valid)
 						{
 							AddMessage(String.Format(Strings.NoValidVisualElement, installable.TypeName), Severity.Error);
+							if(Severity.Error < sevMin) sevMin = Severity.Error;
 						}
 						else
 						{
@@ -268,6 +271,7 @@ namespace PELTELOR.ElreVia.VisualElemRepository.VisuCodeConverter
 							if(targetGeneratorTypeNodeTree == null)
 							{
 								AddMessage(String.Format(Strings.CouldNotCreateTypenodeTree, installable.TypeName), Severity.Error);
+								if(Severity.Error < sevMin) sevMin = Severity.Error;
 							}
 							else
 							{
@@ -286,6 +290,7 @@ namespace PELTELOR.ElreVia.VisualElemRepository.VisuCodeConverter
 					if(sign == null)
 					{
 						AddMessage(String.Format(Strings.SignatureNotFound, input.TypeName), Severity.Error);
+						if(Severity.Error < sevMin) sevMin = Severity.Error;
 					}
 					else
 					{
@@ -364,9 +369,17 @@ namespace PELTELOR.ElreVia.VisualElemRepository.VisuCodeConverter
 			ConversionApplicationGenerator generator = new ConversionApplicationGenerator(null);
 			string stGlobalArchive;
 			// Path.GetTempFileName creates an empty file on disk and returns its path.
-			generator.Generate(elements.ToArray(), null, Path.GetTempFileName(), string.Empty,
-				string.Empty, PercentageLongRunningDummyCallback, true, false, eConversionFlags,
-				false, false, true, out gdDevice, out stGlobalArchive);
+			string stTempFile = Path.GetTempFileName();
+			try
+			{
+				generator.Generate(elements.ToArray(), null, stTempFile, string.Empty,
+					string.Empty, PercentageLongRunningDummyCallback, true, false, eConversionFlags,
+					false, false, true, out gdDevice, out stGlobalArchive);
+			}
+			finally
+			{
+				File.Delete(stTempFile);
+			}
 			
 		}
 
