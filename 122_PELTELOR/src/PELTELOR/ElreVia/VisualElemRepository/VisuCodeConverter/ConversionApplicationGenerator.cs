@@ -271,10 +271,13 @@ namespace PELTELOR.ElreVia.VisualElemRepository.VisuCodeConverter
             catch (ConversionException)
             {
                 // The original exception text is replaced by the formatted converter messages.
-                // When no Execute call produced messages, the new exception carries an empty
-                // string.
+                // When these give an empty text, the original exception is rethrown.
                 Severity mostImportantSeverity = Severity.Verbose;
                 String sMessages = this.RetrieveMessages( messages, out mostImportantSeverity );
+                if (string.IsNullOrEmpty(sMessages))
+                {
+                    throw;
+                }
                 throw new ConversionException( sMessages );
             }
             catch (Exception e)
@@ -365,6 +368,9 @@ namespace PELTELOR.ElreVia.VisualElemRepository.VisuCodeConverter
             // second, opened after it, groups the generated program.
             IUndoManager undoManager = SystemInstances.ObjectMgr.GetUndoManager(SystemInstances.Engine.Projects.PrimaryProject.Handle);
             undoManager.BeginCompoundAction( "AddingImplicitObjects" );
+            bool bCompoundActionOpen = true;
+            try
+            {
             gdDevice = Guid.NewGuid();
             int nProjectHandle = SystemInstances.Engine.Projects.PrimaryProject.Handle;
 
@@ -395,7 +401,9 @@ namespace PELTELOR.ElreVia.VisualElemRepository.VisuCodeConverter
                     CopyPoolLibManToApplication(nProjectHandle, gdAppl);
                 }
                 undoManager.EndCompoundAction();
+                bCompoundActionOpen = false;
                 undoManager.BeginCompoundAction("AddingImplicitObjects2");
+                bCompoundActionOpen = true;
 
                 // One counter numbers every local variable across all elements, additional POUs,
                 // inputs and interface declarations, so the names var0, var1, … stay unique in the
@@ -482,6 +490,15 @@ END_VAR", CompileAttributes.ATTRIBUTE_SIGNATURE_FLAG, 1073741824L, sbLocalDeclar
 
                 stVersionInfo = this.CreateVersionInfo(elements, nProjectHandle, gdAppl);
                 undoManager.EndCompoundAction();
+                bCompoundActionOpen = false;
+            }
+            }
+            finally
+            {
+                if (bCompoundActionOpen)
+                {
+                    undoManager.EndCompoundAction();
+                }
             }
             return gdAppl;
         }
