@@ -278,6 +278,8 @@ namespace PELTELOR.ElreVia.VisualElemRepository.VisuCodeConverter
                     switch (ixEssential)
                     {
                         case 0:
+                            if (newList.Count == 0)
+                                return CheckPublicElementInterfaceResult.VisualElementRepositoryPublicPartsNotCombatible;
                             string[] arrtempNew = newList[0].Split(new char[] { ':' });
                             // Header lines look like "Version:1.0", so index 1 is the version
                             // text. System.Version needs at least major and minor, so a value such
@@ -309,6 +311,8 @@ namespace PELTELOR.ElreVia.VisualElemRepository.VisuCodeConverter
                 }
                 else //check identifiers
                 {
+                    if (ixEssential >= newList.Count)
+                        return CheckPublicElementInterfaceResult.VisualElementRepositoryPublicPartsNotCombatible;
                     if (bCheckVersion == true)
                     {
                         if (stPrev.Equals(newList[ixEssential]) == false)
