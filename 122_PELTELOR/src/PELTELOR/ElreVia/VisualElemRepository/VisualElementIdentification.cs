@@ -302,10 +302,17 @@ namespace PELTELOR.ElreVia.VisualElemRepository
                             {
                                 System.Diagnostics.Debug.Assert(locSubTypes[j] == null);
                                 KeyValuePair<string, LocalizedEntity<string>> subElem = subElements[j];
-                                locSubTypes[j] = subElem.Value.GetDefault();
+                                locSubTypes[j] = GetBestPossibleDefaultLocalization(subElem);
                             }
                         }
                         locSubTypes[i] = pair.Value;
+                    }
+                    foreach (KeyValuePair<string, string[]> langEntry in dictLanguage2SubElements)
+                    {
+                        if (langEntry.Value[i] == null)
+                        {
+                            langEntry.Value[i] = GetBestPossibleDefaultLocalization(subElement);
+                        }
                     }
                 }
                 else
