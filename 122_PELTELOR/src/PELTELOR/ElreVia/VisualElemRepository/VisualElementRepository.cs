@@ -676,12 +676,11 @@ namespace PELTELOR.ElreVia.VisualElemRepository
 				Path.GetDirectoryName(profile.Content.ContentAssembly), tempPath, false);
 			CopyDirectoryRecursivelyAction undoMoveProfileLib = new CopyDirectoryRecursivelyAction(tempPath,
 				Path.GetDirectoryName(profile.Content.ContentAssembly), false);
+			// The backup copy has to exist before anything is uninstalled, because the restore
+			// path copies it back.
+			moveProfileLib.Redo();
 			try
 			{
-				// The backup copy has to exist before anything is uninstalled, because the restore
-				// path copies it back.
-				moveProfileLib.Redo();
-
 				// Uninstall the current elements if they will be reinstalled later on
 				BeginUpdate();
 				foreach(IVisualElementIdentification element in elements)
@@ -689,11 +688,30 @@ namespace PELTELOR.ElreVia.VisualElemRepository
 					UninstallElement(repository, profile.Profile, element);
 				}
 			}
+			catch(Exception ex)
+			{
+				bRepoMoved = true;
+				exception = ex;
+			}
 			finally
 			{
 				// This outermost EndUpdate flushes all the uninstalls to the source before
 				// reinstalling starts.
 				EndUpdate();
+			}
+
+			if(bRepoMoved)
+			{
+				// restore the saved profile folder
+				undoMoveProfileLib.Redo();
+				moveProfileLib.Undo();
+
+				// force reloading profile information in VisuProfileManager
+				VisualizationProfile restoredProfile = src.GetVisualizationProfile(profile.Profile.Name);
+				restoredProfile.LoadVisuProfileInformation();
+
+				// rethrow exception
+				throw exception;
 			}
 
 			Dictionary<string, string> customElementPlaceholders = null;
@@ -1479,7 +1497,7 @@ namespace PELTELOR.ElreVia.VisualElemRepository
 		{
 			if(_currentCallback != null)
 			{
-				_currentCallback(iPercentFinished / Math.Min(1, _htChangedRepositorySources.Count));
+				_currentCallback(iPercentFinished / Math.Max(1, _htChangedRepositorySources.Count));
 			}
 		}
 
