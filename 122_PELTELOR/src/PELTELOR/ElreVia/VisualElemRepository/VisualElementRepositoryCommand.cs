@@ -141,15 +141,17 @@ namespace PELTELOR.ElreVia.VisualElemRepository
 			// The consistency message box appears before the repository dialog opens.
 			CheckConsistency();
 
-			RepositoryDialog dlg = new RepositoryDialog();
-			// This fixed GUID keys the stored dialog size and position. Changing it loses the
-			// state saved from earlier sessions.
-			Guid dlgGuid = new Guid("{8BCCC92F-FB6E-4f70-B37B-E0F69DE28818}");
-			// State is restored before ShowDialog and stored after it returns, so the next opening
-			// reuses the last layout.
-			Controls.Common.DialogHelper.RestoreStateWithPosition(dlg, dlgGuid);
-			dlg.ShowDialog(SystemInstances.FrameForm);
-			Controls.Common.DialogHelper.StoreState(dlg, dlgGuid);
+			using (RepositoryDialog dlg = new RepositoryDialog())
+			{
+				// This fixed GUID keys the stored dialog size and position. Changing it loses the
+				// state saved from earlier sessions.
+				Guid dlgGuid = new Guid("{8BCCC92F-FB6E-4f70-B37B-E0F69DE28818}");
+				// State is restored before ShowDialog and stored after it returns, so the next opening
+				// reuses the last layout.
+				Controls.Common.DialogHelper.RestoreStateWithPosition(dlg, dlgGuid);
+				dlg.ShowDialog(SystemInstances.FrameForm);
+				Controls.Common.DialogHelper.StoreState(dlg, dlgGuid);
+			}
 
 		}
 
