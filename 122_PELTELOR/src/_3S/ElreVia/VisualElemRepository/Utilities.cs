@@ -455,9 +455,9 @@ namespace PELTELOR.ElreVia.VisualElemRepository
 						sbMessage.Append(sMsg);
 						sbMessage.Append(Environment.NewLine);
 						++i;
-						// The check comes after the tenth bullet is written, so the "<...>" marker
-						// is also appended when there are exactly ten messages.
-						if (i == 10)
+						// The check comes after the tenth bullet is written, and the "<...>" marker
+						// is appended only when more than ten messages exist.
+						if (i == 10 && compEx.Messages.Length > 10)
 						{
 							sbMessage.Append("<...>");
 							sbMessage.Append(Environment.NewLine);
