@@ -49,10 +49,10 @@ namespace PELTELOR.ElreVia.VisualElemRepository
          // Extract specific attributes!
          foreach(DictionaryEntry de in htAttrs)
          {
-            // Only the EventSink2 key is used. Other attributes are dropped, so for objects built
-            // here _htAttributes stays empty and HasAttribute returns false.
+            // Every attribute is kept in _htAttributes; the EventSink2 key also marks an event method.
             if(de.Value == null)
                throw new ArgumentException("htAttrs");
+            _htAttributes[de.Key] = de.Value;
             // A key that is not a string throws InvalidCastException. The match ignores case, so
             // "eventsink2" also counts. If several keys match, the last one enumerated wins.
             if(string.Compare((string) de.Key, 
