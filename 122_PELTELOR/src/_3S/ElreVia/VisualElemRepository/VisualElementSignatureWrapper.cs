@@ -257,7 +257,7 @@ namespace PELTELOR.ElreVia.VisualElemRepository
 				 || var.HasAttribute("TypeAssignSource")
 				 || var.HasAttribute("TypeAssignDest")
 				 || var.HasAttribute("SizeAssignSource")
-				 || var.HasAttribute("TypeAssignDest")
+				 || var.HasAttribute("SizeAssignDest")
 				 || var.HasAttribute("AddressAssign"))
 			{
 				return false;
@@ -322,6 +322,10 @@ namespace PELTELOR.ElreVia.VisualElemRepository
 							ret = Int32.Parse(attrValue);
 						}
 						catch (FormatException)
+						{
+							msgKey = "NonnumericSortFlag_Message";
+						}
+						catch (OverflowException)
 						{
 							msgKey = "NonnumericSortFlag_Message";
 						}
