@@ -554,6 +554,7 @@ namespace PELTELOR.ElreVia.ApplicationObject
 			string stVarDiag = PREFIX_NETVARTXDIAG+ ProtocolName;
 			stVarDiag = stVarDiag.Replace(" ", "_");
 			stVarDiag = stVarDiag.Replace(".", "_");
+			sb.Append("\t" + NetVarLanguageModel.ATTRIBUTE_INIT_ON_ONLCHANGE + "\r\n");
 			sb.Append("\t" + stVarDiag +": ");			
 			
 			// There is one diagnosis entry per send PDO, so the upper bound is the count minus
@@ -564,7 +565,6 @@ namespace PELTELOR.ElreVia.ApplicationObject
 				nCount = 0;
 			}
 
-			sb.Append("\t" + NetVarLanguageModel.ATTRIBUTE_INIT_ON_ONLCHANGE + "\r\n");
 			sb.AppendFormat("ARRAY[0..{0}] OF {1};\r\n", nCount, _signDiagnosisTx.Name);
 
 			return stVarDiag;
@@ -581,6 +581,7 @@ namespace PELTELOR.ElreVia.ApplicationObject
 			string stVarDiag = PREFIX_NETVARRXDIAG+ ProtocolName;
 			stVarDiag = stVarDiag.Replace(" ", "_");
 			stVarDiag = stVarDiag.Replace(".", "_");
+			sb.Append("\t" + NetVarLanguageModel.ATTRIBUTE_INIT_ON_ONLCHANGE + "\r\n");
 			sb.Append("\t" + stVarDiag +": ");			
 			
 			// There is one diagnosis entry per receive PDO, so the upper bound is the count minus
@@ -591,7 +592,6 @@ namespace PELTELOR.ElreVia.ApplicationObject
 				nCount = 0;
 			}
 
-			sb.Append("\t" + NetVarLanguageModel.ATTRIBUTE_INIT_ON_ONLCHANGE + "\r\n");
 			sb.AppendFormat("ARRAY[0..{0}] OF {1};\r\n", nCount, _signDiagnosisRx.Name);
 
 			return stVarDiag;
@@ -690,7 +690,7 @@ namespace PELTELOR.ElreVia.ApplicationObject
 							sbVarInit.Append("\r\n\t\t");
 						}
 						
-						sbVarInit.Append(nwPDO.GetRxInit(nwList.NetVarProperties, _netVarLib, _signTxFB, stVarDataItems, stVarDiag, nPDOIndex));
+						sbVarInit.Append(nwPDO.GetRxInit(nwList.NetVarProperties, _netVarLib, _signRxFB, stVarDataItems, stVarDiag, nPDOIndex));
 						nPDOIndex = nPDOIndex + 1;
 					}										
 				}							
