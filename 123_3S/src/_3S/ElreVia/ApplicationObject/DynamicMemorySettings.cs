@@ -98,7 +98,11 @@ namespace PELTELOR.ElreVia.ApplicationObject
 			{
 				this._bReloadActive = true;
 				Core.Objects.IMetaObject moappl = GetObjectToRead();
-				ApplicationObject appobj = moappl.Object as ApplicationObject;
+				ApplicationObject appobj = moappl != null ? moappl.Object as ApplicationObject : null;
+				if (appobj == null)
+				{
+					return;
+				}
 
 				// A size of -1 means dynamic memory is off. In that case the box shows 1000, the
 				// smallest size the text handler accepts.
@@ -106,6 +110,7 @@ namespace PELTELOR.ElreVia.ApplicationObject
 				{
 					this._tbSize.Text = appobj.SizeForDynamicMemory.ToString();
 					this._cbSupport.Checked = true;
+					this._tbSize.Enabled = true;
 				}
 				else
 				{
@@ -294,7 +299,7 @@ namespace PELTELOR.ElreVia.ApplicationObject
 
 		/// <summary>
 		/// Unchecking stores -1. Checking parses the box, and Int32.Parse throws on empty,
-		/// non-numeric or overflowing text, which the catch maps to -1.
+		/// non-numeric or overflowing text, which the catch maps to -1, as it does a size below 1000.
 		/// </summary>
 		private void _cbSupport_CheckedChanged(object sender, EventArgs e)
 		{
@@ -312,8 +317,9 @@ namespace PELTELOR.ElreVia.ApplicationObject
 							{
 								try
 								{
-									appobj.SizeForDynamicMemory = Int32.Parse(this._tbSize.Text);
 									this._tbSize.Enabled = true;
+									int nSize = Int32.Parse(this._tbSize.Text);
+									appobj.SizeForDynamicMemory = nSize >= 1000 ? nSize : -1;
 								}
 								catch
 								{
