@@ -515,6 +515,8 @@ namespace PELTELOR.ElreVia.ApplicationObject
 							}
 						}
 					}
+					if (nSize < 0)
+						stError = Helper.I18N("NetVarsError", stVarName);
 					break;
 				case TypeClass.Array:
 					IArrayType arType = type as IArrayType;
