@@ -247,6 +247,26 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void AbsAndBoolNotWriteTheirResultIntoAnotherRegister()
+        {
+            RiscFrontEnd fe;
+            CodeAdapter adapter;
+            CompiledPOU pou;
+            IRiscBackEnd6 be = BackEnd(new DeviceTargetSettings(), out fe, out adapter, out pou);
+            IRegister reg = be.AllocateRegister(TypeClass.DInt);
+            IRegister regDest = be.AllocateRegister(TypeClass.DInt);
+            be.CodeOperator(Operator.ABS, TypeClass.DInt, reg, null, ref regDest);
+            be.CodeOperator(Operator.BoolNot, TypeClass.Bool, reg, null, ref regDest);
+            be.FreeRegister(reg);
+            be.FreeRegister(regDest);
+            be.GeneratePOUEpilog(false, 8);
+            Assert.Empty(adapter.Errors);
+            // ABS: mov r8,r9; cmp/pl r8; bt +0; neg r9,r9. NOT: mov #0,r0; cmp/hi r0,r8; movt r9;
+            // tst r9,r9; movt r9.
+            Assert.Equal(LE("6983 4815 8900 699B E000 3806 0929 2998 0929"), Code(be.GenerateCode(pou)).Skip(12).Take(18).ToArray());
+        }
+
+        [Fact]
         public void WordThatNoOpcodeMatchesListsAsUnknown()
         {
             StringBuilder sb = new StringBuilder();

@@ -1783,7 +1783,10 @@ namespace PELTELOR.ElreVia.CodeSH
 				// logical negation
 				case Operator.BoolNot:
 				{
-					AppendInstruction( MakeInstruction( 4, Reg1.Num, 1,  11 ) );
+					// mov #0,r0
+					CodeLoadByteConstImmediate( 0, R_0.Num );
+					// cmp/hi r0,Reg1
+					AppendInstruction( MakeInstruction( 3, Reg1.Num, R_0.Num, 6 ) );
 					CodeMoveT( RegDest );
 					AppendInstruction( MakeInstruction( 2, RegDest.Num, RegDest.Num, 8 ) );
 					CodeMoveT( RegDest );
@@ -1929,8 +1932,8 @@ namespace PELTELOR.ElreVia.CodeSH
 							if (Adapter.IsLInteger(tc))
 							{
 								IRegister reg;
-								reg = RegDest.PartnerReg;
-								CodeOperator(op, TypeClass.DWord, Reg1.PartnerReg, Reg2.PartnerReg, ref reg);
+								reg = ColdIntern.PartnerReg;
+								CodeOperator(op, TypeClass.DWord, ColdIntern.PartnerReg, CnewIntern.PartnerReg, ref reg);
 							}
 							break;
 						}
@@ -1965,11 +1968,12 @@ namespace PELTELOR.ElreVia.CodeSH
 					// cmp/pz sets T for Reg1 ≥ 0, and bt with displacement 0 skips the one neg
 					// after it, so neg runs only for negative values. The 4 reserved bytes keep
 					// the branch and neg together.
+					CodeMove( Reg1, RegDest );
 					CodeCmpGt0( Reg1 );
 					// bt
 					AppendInstruction( MakeInstruction( 8, 9, 0, 0 ), 4 );
 					// neg
-					AppendInstruction( MakeInstruction( 6, Reg1.Num, RegDest.Num, 11 ) );
+					AppendInstruction( MakeInstruction( 6, RegDest.Num, RegDest.Num, 11 ) );
 					return;
 				}
 					
@@ -2165,11 +2169,11 @@ namespace PELTELOR.ElreVia.CodeSH
 					// receives Reg2 only when Reg1 is 0.
 					if( Reg2.PartnerReg != null )
 					{
-						AppendInstruction( MakeInstruction( 8, 9, 0, 1 ), 2 );
+						AppendInstruction( MakeInstruction( 8, 9, 0, 1 ), 6 );
 					}
 					else
 					{
-						AppendInstruction( MakeInstruction( 8, 9, 0, 0 ), 2 );
+						AppendInstruction( MakeInstruction( 8, 9, 0, 0 ), 4 );
 					}
 					CodeMove( Reg2, RegDest );
 					return;
