@@ -269,8 +269,8 @@ namespace PELTELOR.ElreVia.OnlineExpressionInterpreter
                         else if (value is System.DateTime)
                         {
                             // Fields are written without zero padding, so a single-digit month or
-                            // minute appears as one digit. Any other class leaves st null and
-                            // falls back to ToString.
+                            // minute appears as one digit; only the TOD milliseconds take three
+                            // digits. Any other class leaves st null and falls back to ToString.
                             if (ovr.Expression.Type != null)
                             {
                                 System.DateTime dt = (System.DateTime)value;
@@ -284,7 +284,7 @@ namespace PELTELOR.ElreVia.OnlineExpressionInterpreter
                                         st = String.Format("DATE#{0}-{1}-{2}", dt.Year, dt.Month, dt.Day);
                                         break;
                                     case TypeClass.TOD:
-                                        st = String.Format("TOD#{0}:{1}:{2}.{3}", dt.Hour, dt.Minute, dt.Second, dt.Millisecond);
+                                        st = String.Format("TOD#{0}:{1}:{2}.{3:D3}", dt.Hour, dt.Minute, dt.Second, dt.Millisecond);
                                         break;
                                 }
                             }
