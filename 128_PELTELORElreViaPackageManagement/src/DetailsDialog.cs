@@ -151,6 +151,11 @@ namespace PELTELOR.ElreVia.PackageManagementUI
             {
                 components.Dispose();
             }
+            if (disposing && (_boldFont != null))
+            {
+                _boldFont.Dispose();
+                _boldFont = null;
+            }
             base.Dispose(disposing);
         }
 

@@ -342,9 +342,11 @@ namespace PELTELOR.ElreVia.PackageManagementUI
                 IPackageInstallationContext p = Common.PackageEngine.GetInstalledPackage(packageId, version);
                 if(p == null)
                     return;
-                DetailsDialog d = new DetailsDialog();
-                d.Initialize(p);
-                d.ShowDialog(this);
+                using (DetailsDialog d = new DetailsDialog())
+                {
+                    d.Initialize(p);
+                    d.ShowDialog(this);
+                }
             }
             catch (Exception ex)
             {
