@@ -135,8 +135,8 @@ namespace PELTELOR.ElreVia.PackageManagementUI
 			if (SystemInstances.Engine.Frame == null)
 				throw new BatchInteractiveException(BATCH_COMMAND);
 
-			PackageManagerDialog dlg = new PackageManagerDialog(InstallationMode.StartManually);
-			dlg.ShowDialog(SystemInstances.FrameForm);
+			using (PackageManagerDialog dlg = new PackageManagerDialog(InstallationMode.StartManually))
+				dlg.ShowDialog(SystemInstances.FrameForm);
 		}
 
 		#endregion
@@ -164,8 +164,8 @@ namespace PELTELOR.ElreVia.PackageManagementUI
 							{
 								string SKU = info2.StoreInfo.SKUNumber;
 								string name = info2.Name.NeutralString;
-								RatingDialog dlg = new RatingDialog(name, SKU, true);
-								dlg.ShowDialog(SystemInstances.FrameForm);
+								using (RatingDialog dlg = new RatingDialog(name, SKU, true))
+									dlg.ShowDialog(SystemInstances.FrameForm);
 							}
 						}
 						else
