@@ -83,6 +83,11 @@ namespace PELTELOR.ElreVia.PackageManagementUI
 				{
 					components.Dispose();
 				}
+				if(_boldFont != null)
+				{
+					_boldFont.Dispose();
+					_boldFont = null;
+				}
 			}
 			base.Dispose( disposing );
 		}
