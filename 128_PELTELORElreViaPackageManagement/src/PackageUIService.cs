@@ -20,6 +20,7 @@ namespace PELTELOR.ElreVia.PackageManagementUI
 			// A dialog without an owner is listed in the taskbar so it can still be found.
 			dialog.ShowInTaskbar = owner == null;
 			dialog.ShowDialog(owner);
+			dialog.Dispose();
 		}
 
 		public DialogResult ShowInstallationWizard(IWin32Window owner, IPackageInstallationContext context)
