@@ -29,12 +29,14 @@ namespace PELTELOR.ElreVia.PackageManagementUI
 			_parentNode		= parentNode;
 			if (null != package.Icon)
 			{
-				Bitmap icon		= Bitmap.FromHicon(package.Icon.Handle);
-				_bitmap			= new Bitmap(16, 16);
-				using (Graphics g = Graphics.FromImage(_bitmap))
+				using (Bitmap icon = Bitmap.FromHicon(package.Icon.Handle))
 				{
-					g.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
-					g.DrawImage(icon, 0, 0, 16, 16);
+					_bitmap			= new Bitmap(16, 16);
+					using (Graphics g = Graphics.FromImage(_bitmap))
+					{
+						g.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
+						g.DrawImage(icon, 0, 0, 16, 16);
+					}
 				}
 			}
 			else if (package is IPackageInstallationInfo2 && ((IPackageInstallationInfo2)package).StorePackage)
