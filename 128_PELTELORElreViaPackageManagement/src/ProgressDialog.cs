@@ -120,9 +120,20 @@ namespace PELTELOR.ElreVia.PackageManagementUI
 		{
 			_cancelLabel.Enabled = true;
 			_closeButton.Enabled = false;
+			_startDownloadButton.Enabled = false;
 			_downloadStatus.Text = Resources.DownloadInProgress;
 			_state = DialogState.DOWNLOAD;
-			DownloadManager.Instance().Download(_url, this);
+			try
+			{
+				DownloadManager.Instance().Download(_url, this);
+			}
+			finally
+			{
+				if (!IsDisposed)
+				{
+					_startDownloadButton.Enabled = true;
+				}
+			}
 		}
 
 		private void _closeButton_Click(object sender, EventArgs e)
