@@ -235,8 +235,8 @@ namespace PELTELOR.ElreVia.PackageManagementUI
 
         private void _rememberLaterButton_Click(object sender, EventArgs e)
         {
-            // The 14 days are added to the stored reminder date, not to today.
-            OptionHelper.ReminderDate = OptionHelper.ReminderDate.AddDays(14);
+            // The 14 days are added to today, not to the stored reminder date.
+            OptionHelper.ReminderDate = DateTime.Now.AddDays(14);
             Dispose();
         }
 

@@ -185,6 +185,25 @@ namespace Program.Tests
             }
         }
 
+        /// <summary>Remind later on a rating reminder a month overdue asks again in 14 days from today (the days
+        /// were added to the old date, which was still past: the prompt came again at the next start).</summary>
+        [Fact]
+        public void RemindLaterOnAnOverdueRatingReminderAsksAgainInTwoWeeks()
+        {
+            OptionHelper.ReminderDate = DateTime.Now.AddDays(-30);
+            try
+            {
+                RatingDialog dialog = new RatingDialog("Package", "SKU", true);
+                typeof(RatingDialog).GetMethod("_rememberLaterButton_Click", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                    .Invoke(dialog, new object[] { dialog, EventArgs.Empty });
+                Assert.True(OptionHelper.ReminderDate > DateTime.Now.AddDays(13));
+            }
+            finally
+            {
+                OptionHelper.ReminderDate = DateTime.MaxValue;
+            }
+        }
+
         [Fact]
         public void ThePackageManagerIsTheBatchCommandInstallationPackagemanager()
         {
