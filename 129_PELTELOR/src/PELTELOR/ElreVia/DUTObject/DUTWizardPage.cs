@@ -46,6 +46,10 @@ namespace PELTELOR.ElreVia.DUTObject
 		private CheckBox _extendsCheckBox;
 		private RadioButton _unionRadioButton;
 		private Container components = null;
+		/// <summary>
+		/// Context menu shown by the browse button.
+		/// </summary>
+		private ContextMenu _browseMenu = null;
 
 		#endregion
 
@@ -158,6 +162,11 @@ namespace PELTELOR.ElreVia.DUTObject
 			{
 				if (components != null)
 					components.Dispose();
+				if (_browseMenu != null)
+				{
+					_browseMenu.Dispose();
+					_browseMenu = null;
+				}
 			}
 			base.Dispose(disposing);
 		}
@@ -400,7 +409,10 @@ namespace PELTELOR.ElreVia.DUTObject
 
 		private void _aliasBaseTypeBrowseButton_Click(object sender, System.EventArgs e)
 		{
+			if (_browseMenu != null)
+				_browseMenu.Dispose();
 			ContextMenu contextMenu = new ContextMenu();
+			_browseMenu = contextMenu;
 			contextMenu.MenuItems.AddRange(new MenuItem[] {
 												  new MenuItem(SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "InputAssistant"), new System.EventHandler(this.OnInputAssistant)),
 												  new MenuItem(SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "ArrayWizard"), new System.EventHandler(this.OnArrayWizard))});

@@ -71,6 +71,11 @@ namespace PELTELOR.ElreVia.DUTObject
 		/// </summary>
 		private System.ComponentModel.Container components = null;
 
+		/// <summary>
+		/// Context menu shown by the browse button.
+		/// </summary>
+		private ContextMenu _browseMenu = null;
+
 		#endregion
 
 		#region constructor
@@ -183,8 +188,15 @@ namespace PELTELOR.ElreVia.DUTObject
 		protected override void Dispose( bool disposing )
 		{
 			if( disposing )
+			{
 				if( components != null )
 					components.Dispose();
+				if( _browseMenu != null )
+				{
+					_browseMenu.Dispose();
+					_browseMenu = null;
+				}
+			}
 			base.Dispose( disposing );
 		}
 
@@ -356,7 +368,10 @@ namespace PELTELOR.ElreVia.DUTObject
 
 		private void _aliasBaseTypeBrowseButton_Click(object sender, System.EventArgs e)
 		{
+			if (_browseMenu != null)
+				_browseMenu.Dispose();
 			ContextMenu	menu = new ContextMenu();
+			_browseMenu = menu;
 			menu.MenuItems.Add(SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "InputAssistant"), new EventHandler(OnInputAssistant));
 			menu.MenuItems.Add(SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "ArrayWizard"), new EventHandler(OnArrayWizard));
 			menu.Show(_aliasBaseTypeBrowseButton, new Point(0, _aliasBaseTypeBrowseButton.Height+1));
