@@ -482,6 +482,15 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 								{
 									IDeviceUser newUser = _userMgmt.UserList.Add(stUserName);
 									newUser.SetPassword(dlg.Password);
+									if (_astGroupMemberships != null && i < _astGroupMemberships.Length && _astGroupMemberships[i] != null)
+									{
+										foreach (string stGroupName in _astGroupMemberships[i])
+										{
+											IDeviceGroup group = _userMgmt.GroupList[stGroupName];
+											if (group != null && !group.UserMembers.Contains(stUserName))
+												group.UserMembers.Add(stUserName);
+										}
+									}
 									_userListModel.AddNode(newUser);
 									_lstImportedUsers.Add(newUser);
 								}
@@ -492,6 +501,7 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 							}
 						}
 					}
+					_groupListModel.Refill();
 				}
 				else
 				{
