@@ -140,6 +140,8 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
                             bIsConnected = true;
                         }
 
+                        try
+                        {
 						online.DeleteApplication(stApp);
                         try
                         {
@@ -154,9 +156,13 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
                         {
                         }
 
-                        if (!bIsConnected)
+                        }
+                        finally
                         {
-                            online.Disconnect();
+                            if (!bIsConnected)
+                            {
+                                online.Disconnect();
+                            }
                         }
 					}
 				}
