@@ -583,11 +583,13 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 					online14.ReadApplicationContent();
 				}
 
-				ApplicationDetailsDialog detailsDialog = new ApplicationDetailsDialog();
-				// Long date plus short time, both in the current culture's formats.
-				detailsDialog.Initialize(info.ProjectName, info.LastModification.ToLongDateString() + " " + info.LastModification.ToShortTimeString(),
-					 info.Profile, info.Author, info.Version, info.Description);
-				detailsDialog.ShowDialog(this);
+				using (ApplicationDetailsDialog detailsDialog = new ApplicationDetailsDialog())
+				{
+					// Long date plus short time, both in the current culture's formats.
+					detailsDialog.Initialize(info.ProjectName, info.LastModification.ToLongDateString() + " " + info.LastModification.ToShortTimeString(),
+						 info.Profile, info.Author, info.Version, info.Description);
+					detailsDialog.ShowDialog(this);
+				}
 			}
 			catch
 			{
@@ -709,9 +711,11 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 					}
 				}
 				
-				ApplicationContentDialog contentDialog = new ApplicationContentDialog();
-				contentDialog.Initialize(stApp, content, referenceContent);
-				contentDialog.ShowDialog(this);
+				using (ApplicationContentDialog contentDialog = new ApplicationContentDialog())
+				{
+					contentDialog.Initialize(stApp, content, referenceContent);
+					contentDialog.ShowDialog(this);
+				}
 			}
 			catch
 			{
