@@ -81,10 +81,10 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
                                     else
                                     {   //special case - its the same device but with a removed gateway - we want to update that anyway
                                         // Activates only if the online manager knows no gateway
-                                        // with the scanning gateway's GUID. Address and name must
+                                        // with the recorded gateway's GUID. Address and name must
                                         // also equal the last active ones, type and ID must match,
                                         // and no OEM safety popup may be configured.
-                                        IGateway wrongGw = SystemInstances.OnlineMgr.GetGateway(gwNode.Gateway.GatewayGuid);
+                                        IGateway wrongGw = SystemInstances.OnlineMgr.GetGateway(device.CommunicationSettings.Gateway);
 
                                         if (wrongGw == null && //only if our recorded gateway gets gets deleted later on (without an assigned gateway!)
                                             devNode.DeviceAddress.ToString() == OptionsHelper.LastActiveDeviceAddress &&          //same address
@@ -286,6 +286,10 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 							else
 								devNode = _networkModel.AddDeviceWithBlockDriverAddress(gwNode, (ITargetDescription3)devDesc, _nodeResolverInfo);
                         }
+
+						// When the add returns null, the existing node with that address is used.
+						if (devNode == null)
+							devNode = _networkModel.FindDevice(gwNode.Gateway.GatewayGuid, (newDevDesc2 ?? devDesc).Address);
 
 						// Clears the failure mark that the scan start set.
 						devNode.PingFailed = false;
