@@ -168,6 +168,10 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 			_networkModel.ActivePathChanged += new ActivePathChangedHandler(OnActivePathChanged);
 			_networkPathTreeTableView.Model = _networkModel;
 
+			// OnHandleDestroyed detaches the tick handler, so it is attached again here exactly once.
+			_updateTimer.Tick -= new EventHandler(_updateTimer_Tick);
+			_updateTimer.Tick += new EventHandler(_updateTimer_Tick);
+
 			UpdateControlStates();
 
 			_networkPathTreeTableView.ExpandAll();
@@ -221,11 +225,10 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 		/// <param name="e"></param>
 		protected override void OnHandleDestroyed(EventArgs e)
 		{
-			// The timer is released here. OnVisibleChanged asserts that it is non-null, so it must
-			// not run after this point.
+			// The timer is stopped and detached here. OnHandleCreated attaches it again if the
+			// handle is recreated.
 			_updateTimer.Stop();
 			_updateTimer.Tick -= new EventHandler(_updateTimer_Tick);
-			_updateTimer = null;
 
 			// Removing a new delegate instance works because delegates compare equal by target and
 			// method. Without these removals the model, online device and device manager would
@@ -273,10 +276,8 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 					return true;
 				}
 			}
-			// The base result is not passed on, so this method returns true only for the two Tab
-			// cases above.
-			base.ProcessDialogKey(keyData);
-			return false;
+			// All other keys are left to the base implementation, and its result is passed on.
+			return base.ProcessDialogKey(keyData);
 		}
 
 		#endregion
@@ -352,7 +353,17 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 
 				// Each reload discards the previous model and builds a new one from the image list
 				// and the device identity.
+				if (IsHandleCreated && _networkModel != null)
+				{
+					_networkModel.BeforeActivePathChanged -= new BeforeActivePathChangedHandler(OnBeforeActivePathChanged);
+					_networkModel.ActivePathChanged -= new ActivePathChangedHandler(OnActivePathChanged);
+				}
 				_networkModel = new NetworkModel(_networkImageList, deviceID, deviceType);
+				if (IsHandleCreated)
+				{
+					_networkModel.BeforeActivePathChanged += new BeforeActivePathChangedHandler(OnBeforeActivePathChanged);
+					_networkModel.ActivePathChanged += new ActivePathChangedHandler(OnActivePathChanged);
+				}
 
 				ICommunicationSettingsWithStorageLocation commWithStorage = commSettings as ICommunicationSettingsWithStorageLocation;
 
@@ -706,6 +717,8 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 					// Set while the communication settings are written, so handlers triggered by
 					// those writes do not write again.
 					s_bInUpdate = true;
+					try
+					{
 
 					DeviceNetworkNode node = _networkModel.ActiveDeviceNode;
 
@@ -770,7 +783,11 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 						_comEditor.UpDownloadPage.Reset();
 					}
 
-					s_bInUpdate = false;
+					}
+					finally
+					{
+						s_bInUpdate = false;
+					}
 				}
 			}
 
@@ -1260,6 +1277,7 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 				}
 				catch (Exception ex)
 				{
+					_nodeResolverInfo = null;
 					SystemInstances.Engine.MessageService.Error(ex.Message);
 				}
 			}
@@ -1356,6 +1374,8 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 
 				if (onldev.IsConnected)
 				{
+					try
+					{
 					// set new device name
 					if (bForceName)
 					{
@@ -1380,8 +1400,12 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 						}
 					}
 
-					// disconnect from target
-					onldev.Disconnect();
+					}
+					finally
+					{
+						// disconnect from target
+						onldev.Disconnect();
+					}
 
 					// 0 means success, or that nothing needed writing.
 					if (usResult == 0)

@@ -1246,8 +1246,7 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
             }
             else
             {
-                base.ProcessDialogKey(keyData);
-                return false;
+                return base.ProcessDialogKey(keyData);
             }
         }
 
