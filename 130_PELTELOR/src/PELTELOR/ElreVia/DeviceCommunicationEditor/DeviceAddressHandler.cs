@@ -61,6 +61,7 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 
                        // The block driver and flags stored here decide which answers
                        // DeviceCallback accepts.
+                       _address = null;
                        _nodeInfo = new NodeResolverInfo( localIp, sPort, type, flags, string.Empty, null, false );
 
                        // _gw is set before the request starts so the callbacks can reject results
@@ -141,6 +142,7 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
                     if (gateway.IsConnected)
                     {
 
+                        _address = null;
                         _nodeInfo = new NodeResolverInfo( stDeviceName, null, false );
                         _gw = gateway;
 
@@ -263,7 +265,8 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
                   _gw = gateway;
                   // Only the address is set, and the callback compares it with each answering
                   // device.
-                  _nodeInfo = new NodeResolverInfo( string.Empty, address, false );
+                  NodeResolverInfo nodeInfo = new NodeResolverInfo( string.Empty, address, false );
+                  _nodeInfo = nodeInfo;
                   _bScanInProgress = true;
 
                   DateTime StartTime = System.DateTime.Now;
@@ -283,12 +286,13 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
                         }
                         // Returns as soon as DeviceCallbackResolveAddress records a matching
                         // description. On timeout, targetDescription stays null.
-                        if( _nodeInfo.TargetDescription != null )
+                        if( nodeInfo.TargetDescription != null )
                         {
-                           targetDescription = _nodeInfo.TargetDescription;
+                           targetDescription = nodeInfo.TargetDescription;
                            break;
                         }
                      }
+                     targetDescription = nodeInfo.TargetDescription;
                   }
                }
                else
@@ -417,11 +421,11 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
                   return;
                }
 
-               // _asyncResForEnumDevices is used rather than asyncRes. This relies on it being
-               // assigned before this callback runs.
-               if( _asyncResForEnumDevices != null )
+               // The async result passed to this callback is ended, so it does not matter whether
+               // _asyncResForEnumDevices has been assigned yet.
+               if( asyncRes != null )
                {
-                  gateway.EndResolveBlockDriverAddress( _asyncResForEnumDevices );
+                  gateway.EndResolveBlockDriverAddress( asyncRes );
                }
 
                if( gateway.IsConnected == true )
