@@ -70,7 +70,7 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 
             if( _device != null )
             {
-                stKey = MakeIdentifierString(stComponentName, uiInfoID);
+                stKey = MakeIdentifierString(stComponentName, uiInfoID) + "_" + stFallbackLanguage;
                 bResolved = _stringcache.TryGetValue(stKey, out stValueToReturn);
                 // A cached empty or null text counts as unresolved, so the default text is used.
                 // The table is not searched again until an object or device event clears the
@@ -377,7 +377,7 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
         /// </summary>
         public void Invoke( IWin32Window window, out string stGateway, out IDeviceAddress address, out IDeviceIdentification deviceIdent )
         {
-            SelectOnlineDeviceDialog dlg = new SelectOnlineDeviceDialog();
+            using ( SelectOnlineDeviceDialog dlg = new SelectOnlineDeviceDialog() )
             if ( dlg.ShowDialog( window ) == DialogResult.OK )
             {
                 stGateway = dlg.GetSelectedGateway;
@@ -394,7 +394,7 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 
         public void Invoke( IWin32Window window, out string stGateway, out ITargetDescription2 targetDesc, out IDeviceIdentification deviceIdent )
         {
-            SelectOnlineDeviceDialog dlg = new SelectOnlineDeviceDialog();
+            using ( SelectOnlineDeviceDialog dlg = new SelectOnlineDeviceDialog() )
             if ( dlg.ShowDialog( window ) == DialogResult.OK )
             {
                 stGateway = dlg.GetSelectedGateway;
