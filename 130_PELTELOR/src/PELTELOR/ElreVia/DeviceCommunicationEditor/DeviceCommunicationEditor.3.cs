@@ -612,9 +612,9 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 									}
 								}
 								
-								// Children get the same groups and the same change, and their
+								// Children get the same group and the same change, and their
 								// action is found again through their own parent chain.
-								ChangeDevicePermissions(childObjectNodes, groupNodes, dlgt, ref errorDisplayedFor);
+								ChangeDevicePermissions(childObjectNodes, new GroupPermissionNode[] { groupNode }, dlgt, ref errorDisplayedFor);
 							}
 						}
 					}
