@@ -248,13 +248,13 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
                                 try
                                 {
                                     // start editing
-                                    foundChild.CommunicationSettings.Gateway = deviceObject.CommunicationSettings.Gateway;
                                     // SetObject below needs the object returned by
                                     // GetObjectToModify. The read-only instance fetched during the
                                     // search is replaced.
                                     foundChild = SystemInstances.ObjectMgr.GetObjectToModify(deviceObject.MetaObject.ProjectHandle, foundChild.MetaObject.ObjectGuid).Object as IDeviceObject;
 
                                     // set path
+                                    foundChild.CommunicationSettings.Gateway = deviceObject.CommunicationSettings.Gateway;
                                     foundChild.CommunicationSettings.Address = address;
 
                                     Cursor.Current = Cursors.WaitCursor;
@@ -593,6 +593,7 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
                 }
                 catch { }
             }
+            gwForm.Dispose();
             return gateway;
         }
         
