@@ -33,14 +33,14 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 		{
 			_lTargetID = lTargetID;
 			_lTargetType = lTargetType;
-			_deviceDescription = deviceDescription as ITargetDescription3;
+			_deviceDescription = deviceDescription as ITargetDescription2;
 
 			if (deviceDescription.Name != null)
 				_stName = deviceDescription.Name;
 
 			// A description with this type name marks the node as a dummy from the start, which
 			// makes it italic with icon 2.
-			if (_deviceDescription.TypeName  == "89A6DC71-DA43-43e6-BD3C-DAEC43D49856")
+			if (_deviceDescription != null && _deviceDescription.TypeName  == "89A6DC71-DA43-43e6-BD3C-DAEC43D49856")
 				_bIsDummy = true;	// calculator for unelrevia-Hardware
 			
 			// Writing through base skips the overriding setter below, which rejects every set, so
