@@ -106,8 +106,8 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 
 		/// <summary>
 		/// Returns true only when an editor opened. An unresolved position gives a warning naming
-		/// the POU, or an error when no POU was found. An InvalidObjectGuidException is swallowed
-		/// and gives false with no message.
+		/// the POU, or an error when no POU was found. An InvalidObjectGuidException gives false
+		/// and a warning naming the POU.
 		/// </summary>
 		private bool ShowExceptionPositionInEditor(ExceptionLogEntryInformation exceptionInformation)
 		{
@@ -147,7 +147,9 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 					return editorView != null;
 				}
 				catch (InvalidObjectGuidException)
-				{ }
+				{
+					SystemInstances.Engine.MessageService.Warning(string.Format(Strings.NoSourceCodeAvailableForPOU, exceptionInformation.POUName));
+				}
 			}
 			else
 			{
