@@ -194,7 +194,7 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor.GatewayConfig
     public int NumRouters
     {
       get { return _NumRouters; }
-      set { _NumRouters = value; }
+      set { _NumRouters = value; NotifyPropertyChanged("NumRouters"); }
     }
 
     /// <summary>
