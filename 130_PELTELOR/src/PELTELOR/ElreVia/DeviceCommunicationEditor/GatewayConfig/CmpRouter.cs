@@ -76,8 +76,13 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor.GatewayConfig
         {
           case "EnableParallelRouting":
             bool bvalue = false;
-            // bool.TryParse accepts "true" or "false" in any letter case, but not "1" or "0".
-            if (bool.TryParse(data.Setting, out bvalue))
+            // The offered option texts are matched first. bool.TryParse accepts "true" or "false"
+            // in any letter case, but not "1" or "0".
+            if (data.Setting == Strings.TRUE || data.Setting == Strings.FALSE)
+            {
+              EnableParallelRouting = data.Setting == Strings.TRUE;
+            }
+            else if (bool.TryParse(data.Setting, out bvalue))
             {
               EnableParallelRouting = bvalue;
             }

@@ -78,10 +78,19 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor.GatewayConfig
                     case "EnableAutoAddressing":
                         bool enableAutoAddressing = false;
                         // A null setting means no choice was made and becomes Indeterminate. Text
-                        // that Boolean.TryParse rejects leaves the previous state untouched.
+                        // that matches neither option and that Boolean.TryParse rejects leaves the
+                        // previous state untouched.
                         if (data.Setting == null)
                         {
                             EnableAutoAddressing = CheckState.Indeterminate;
+                        }
+                        else if (data.Setting == Strings.TRUE)
+                        {
+                            EnableAutoAddressing = CheckState.Checked;
+                        }
+                        else if (data.Setting == Strings.FALSE)
+                        {
+                            EnableAutoAddressing = CheckState.Unchecked;
                         }
                         else if (Boolean.TryParse(data.Setting, out enableAutoAddressing))
                         {
