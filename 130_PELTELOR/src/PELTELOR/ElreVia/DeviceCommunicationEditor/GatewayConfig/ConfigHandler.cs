@@ -226,9 +226,9 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor.GatewayConfig
                     if (dr.TagId == 1)
                     {
                         ushort error = dr.ReadUShort();
-                        // Statuses 0 and 16 are not returned directly and scanning continues. Any
+                        // Status 16 is not returned directly and scanning continues. Any
                         // following tag other than 1, or the end of the reply, yields 65407.
-                        if (error == 16 || error == 0)
+                        if (error == 16)
                         {
                             continue;
                         }
