@@ -45,7 +45,7 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor.GatewayConfig
 			if(nColumnIndex == Helper.COLUMN_INTERFACE) 
 			{
 				using(Font font = new Font(treeTableView.Font, FontStyle.Regular))
-				return TextRenderer.MeasureText(data.ID, font).Width +4;
+				return TextRenderer.MeasureText(data.ID, font, Size.Empty, TextFormatFlags.NoPrefix).Width +4;
 			}
 			else //SETTING COLUMN
 			{
