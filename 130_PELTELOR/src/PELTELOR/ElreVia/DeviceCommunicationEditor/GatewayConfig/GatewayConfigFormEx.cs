@@ -654,6 +654,7 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor.GatewayConfig
         {
             //create a general error message
             bool bSucceed = false;
+            bool bInUpdate = false;
             String strNote = Strings.Info_ReadingGatewayConfigFailed;
 
             try
@@ -666,6 +667,7 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor.GatewayConfig
                 if (gateway != null && this._controller.Load(gateway))
                 {
                     this._treeTableView.BeginUpdate();
+                    bInUpdate = true;
 
                     //Process the online router instances
                     foreach (CmpRouterInstance inst in this._controller.OnlineRouterInstances)
@@ -748,6 +750,7 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor.GatewayConfig
                         }
                     }
 
+                    bInUpdate = false;
                     this._treeTableView.EndUpdate();
                     strNote = Strings.Info_SelectItemForAdditionalInfo;
                     bSucceed = true;
@@ -755,6 +758,8 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor.GatewayConfig
             }
             catch (Exception ex)
             {
+                if (bInUpdate)
+                    this._treeTableView.EndUpdate();
                 strNote = Strings.Info_ReadingGatewayConfigFailed + " " + ex.Message;
             }
 
@@ -1144,7 +1149,6 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor.GatewayConfig
                         {
                             this._controller.OnlineRouterInstances[kndex].InstanceNr = kndex;
                         }
-                        UpdateRouterInstanceOrder();
                     }
                     else if (node.ConfigType == ConfigNodeType.SubNet)
                     {
@@ -1212,6 +1216,8 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor.GatewayConfig
                     {
                         //remove node from
                         this._model.RemoveNode((node.Parent as ConfigNode), node);
+                        if (node.ConfigType == ConfigNodeType.MainNetwork)
+                            UpdateRouterInstanceOrder();
                         //if the parent node is still visible select it
                         if (node.Parent != null)
                             this._treeTableView.GetViewNode(node.Parent).Selected = true;
