@@ -830,12 +830,11 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor.GatewayConfig
         internal void DeleteTcpDriverInstance(int instanceNr)
         {
             ConfigComponent cmpTcp = new ConfigComponent(_configHandler, "CmpBlkDrvTcp");
-            ConfigItem udpList = cmpTcp["itf"][instanceNr];
 
-            udpList["Name"].Delete();
-            udpList["ListenPort"].Delete();
-            udpList["ipaddress"].Delete();
-            udpList["InactivityTimeout"].Delete();
+            cmpTcp["Name"].Delete();
+            cmpTcp["ListenPort"].Delete();
+            cmpTcp["ipaddress"].Delete();
+            cmpTcp["InactivityTimeout"].Delete();
         }
 
         /// <summary>
