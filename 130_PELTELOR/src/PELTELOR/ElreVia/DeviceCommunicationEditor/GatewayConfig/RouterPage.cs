@@ -314,6 +314,7 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor.GatewayConfig
             _controller.RouterPage = this;
 
             detailsPage.Initialize(controller);
+            _bIsInitialized = true;
         }
         
         void RouterPage_Load(object sender, System.EventArgs e)
