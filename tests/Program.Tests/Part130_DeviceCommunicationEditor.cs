@@ -436,6 +436,16 @@ namespace Program.Tests
             }
         }
 
+        /// <summary>Gateway configuration: a forced shared memory address up to 255, as its numeric editor offers, is valid.</summary>
+        [Fact]
+        public void SharedMemoryDriverTakesAForcedAddressItsEditorOffers()
+        {
+            PELTELOR.ElreVia.DeviceCommunicationEditor.GatewayConfig.ShmDrv driver = new PELTELOR.ElreVia.DeviceCommunicationEditor.GatewayConfig.ShmDrv();
+            driver.ForcedAddress = "200";
+
+            Assert.Equal(string.Empty, driver["ForcedAddress"]);
+        }
+
         [Fact]
         public void PlcSettingsPageKeepsUpdateIoWhileInStopInTheDevice()
         {

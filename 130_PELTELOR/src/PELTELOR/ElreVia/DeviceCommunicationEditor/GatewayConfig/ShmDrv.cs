@@ -97,7 +97,7 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor.GatewayConfig
                     this._InterfaceSettings.Add(Name);
 
                     // The numeric editor is given -1, 255 and -1, while CheckForcedAddress runs a
-                    // uint check against 0u and 100u on any non-empty text.
+                    // uint check against 0u and 255u on any non-empty text.
                     List<string> rangeParam = new List<string>();
                     rangeParam.Add("-1");
                     rangeParam.Add("255");
@@ -171,7 +171,7 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor.GatewayConfig
         {
             if (!String.IsNullOrEmpty(this.ForcedAddress))
             {
-                return Validator.CheckNumber<uint>(ForcedAddress, out message, 0u, 100u);
+                return Validator.CheckNumber<uint>(ForcedAddress, out message, 0u, 255u);
             }
             message = String.Empty;
             return true;
