@@ -112,7 +112,7 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 				base.UnderlyingModel.Sort(null, true, UserGroupNodeComparer.SINGLETON);
 
 				//Das aktuelle GroupNode weiterhin selektieren
-				TreeTableViewNode viewNode = _view.GetViewNode(groupNode);
+				TreeTableViewNode viewNode = _view != null ? _view.GetViewNode(groupNode) : null;
 				// The node is selected again because the sort may have moved it; other selected
 				// rows are not cleared here.
 				if (viewNode != null)
