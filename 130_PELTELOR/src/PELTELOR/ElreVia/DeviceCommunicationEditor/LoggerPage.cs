@@ -311,6 +311,11 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 			if (iDevice != null && iDevice.MetaObject != null)
 				_PLCGuid = iDevice.MetaObject.ObjectGuid;
 			
+			if (_loggerModel != null)
+			{
+				RemoveEventCallbacks();
+				_loggerModel.StopLogger();
+			}
 			_loggerModel = new OnlineLoggerModel(_comEditor, _loggerTreeTableView);
 			((OnlineLoggerModel)_loggerModel).UTCTimeFormat = _bUTCTime;
 			// Callbacks must be attached before InitializeLogger so the model's events fill the
@@ -321,6 +326,8 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 			_cmpIdComboBox.ComboBox.SelectedIndex = 0;
 			_exceptionLogentryEventHandler.PLCGuid = _PLCGuid;
 			_loggerTreeTableView.Model = _loggerModel;
+			if (_timerLogger != null)
+				_timerLogger.Dispose();
 			_timerLogger = new System.Windows.Forms.Timer();		    
 		    // Polls the model once per second, but only while the model has enabled the timer.
 		    _timerLogger.Interval = 1000; 
@@ -645,7 +652,10 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 				}
 				return true;
 			}
-			catch {}
+			catch (Exception ex)
+			{
+				MessageBox.Show(Strings.ErrorExportXml, Strings.Error + ": " + ex.Message);
+			}
 			finally
 			{
 				this.Cursor = Cursors.Default;
@@ -748,6 +758,7 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 					
 					// Only the online model is stopped here. The tool log is read through the
 					// static ILogging service found in the constructor.
+					RemoveEventCallbacks();
 					if (_loggerModel is OnlineLoggerModel)
 					{
 						_loggerModel.StopLogger();
@@ -766,6 +777,9 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 				}
 				else
 				{
+					RemoveEventCallbacks();
+					if (_loggerModel != null)
+						_loggerModel.StopLogger();
 					_loggerModel = new OnlineLoggerModel(_comEditor, _loggerTreeTableView);
 					((OnlineLoggerModel)_loggerModel).UTCTimeFormat = _bUTCTime;
 					_cmpIdComboBox.ComboBox.Items.Clear();
