@@ -50,6 +50,8 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 				throw new ArgumentException("The node is not associated with a view.");
 			
 			NetworkNodeData value = node.CellValues[nColumnIndex] as NetworkNodeData;
+			if (value == null)
+				return 0;
 			FontStyle fontStyle = value.FontStyle;
 			// Width = text + icon + 6, e.g. 50 px text and a 16 px icon give 72.
 			using (Font boldFont = new Font(view.Font, fontStyle))
@@ -1035,16 +1037,19 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 				return;
 			}
 
+			bool bUnresolved = false;
 			if (_nodeResolverInfo != null 
 				&&(_nodeResolverInfo.AddressString == AddressMode.UNRESOLVED_ADDRESS))
 			{
 				Debug.WriteLine("UnresolvedAddress");
-				return;
+				bUnresolved = true;
 			}
 			
 			try
 			{
 				_gatewayForEnumDevices.EndConnect(asyncResult);
+				if (bUnresolved)
+					throw new InvalidOperationException("Unresolved address");
 				
 				// Picks the gateway request that was recorded by the Begin method that started
 				// this scan. Each request passes _gatewayForEnumDevices as state, so
