@@ -159,7 +159,8 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
                                 ComponentInfoAdded(this, new ComponentEventArgs(comp));
                             components.Add(log.CmpID);
                         }
-                        latestLogEntry = log;
+                        if (latestLogEntry == null)
+                            latestLogEntry = log;
                     }
                     // Listeners receive _entries in reversed storage order. The finally block
                     // reverses it back so storage order is restored even if a handler throws.
@@ -186,8 +187,8 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
                 {
                     foreach (uint componentId in changedComponentIds)
                     {
-                        if (ComponentInfoAdded != null)
-                            ComponentInfoAdded(this, new ComponentEventArgs(_components[componentId]));
+                        if (ComponentInfoChanged != null)
+                            ComponentInfoChanged(this, new ComponentEventArgs(_components[componentId]));
                     }
                 }
             }
@@ -503,15 +504,15 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
                     // [C,B,A] and batch [D,E], the result is [E,D,C,B,A].
                     _entries.InsertRange(0, newEntries);
                     _entries.Reverse(0, newEntries.Count);
-                    // No null check here: this is only reached from CBGetNewLogEntries when
-                    // EntriesAdded has a subscriber.
-                    EntriesAdded(this, new EntriesAddedEventArgs(newEntries));
                     if (latestLogEntry != null)
                     {
                         Handle = latestLogEntry.EntryHandle;
                         TimeStamp = latestLogEntry.TimestampTick;
                         _oldTimeStamp = latestLogEntry.TimeStamp;
                     }
+                    // No null check here: this is only reached from CBGetNewLogEntries when
+                    // EntriesAdded has a subscriber.
+                    EntriesAdded(this, new EntriesAddedEventArgs(newEntries));
                 }
             }
             catch (Exception e)
