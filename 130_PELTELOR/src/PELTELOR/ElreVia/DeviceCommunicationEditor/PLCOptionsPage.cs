@@ -851,7 +851,7 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 			 				// Every open editor whose root object is this device and is a device
 			 				// or explicit connector gets reloaded.
 			 				IMetaObjectStub hostObject = GetHostStub(editor.ProjectHandle, editor.ObjectGuid);
-							if (hostObject.ObjectGuid == devObj.MetaObject.ObjectGuid)
+							if (hostObject != null && hostObject.ObjectGuid == devObj.MetaObject.ObjectGuid)
 							{
 								if (typeof(IDeviceObject).IsAssignableFrom(hostObject.ObjectType)||typeof(IExplicitConnector).IsAssignableFrom(hostObject.ObjectType))
 								{
