@@ -75,6 +75,8 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 
 			if( disposing && components != null )
 				components.Dispose();
+			if( disposing && _dialog != null )
+				_dialog.Dispose();
 			base.Dispose( disposing );
 		}
 
@@ -260,6 +262,8 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 			}
 			// The dialog is asked to browse the controller only while no command list has been
 			// cached yet.
+			if (_dialog != null)
+				_dialog.Dispose();
 			_dialog = new SelectStandardCommandDialog(!_bInitialized, _onlineDevice);
 			_dialog.Initialize(Strings.PlcShellInsertStandardCommand, _astCommands);
 			DialogResult result = _dialog.ShowDialog(this);
