@@ -89,6 +89,7 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 					_compage.SelectedNetworkNode is DeviceNetworkNode           &&
 					!_compage.IsScanInProgress(null)                            &&
 					_compage.CheckUniqueName(_compage.SelectedNetworkNode as DeviceNetworkNode) &&
+                    ((DeviceNetworkNode)_compage.SelectedNetworkNode).ResolverInfo != null &&
                     ((DeviceNetworkNode)_compage.SelectedNetworkNode).ResolverInfo.BlockDriver == BlockDriverType.TCP) 
 				{
                     return true;
