@@ -220,6 +220,7 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 				bConnected = true;
 				_rightsMgmt.Upload();
                 _actionsModel.Refill();
+				_groupPermissionModel.Refill();
 			}
 			catch (Exception ex)
 			{
