@@ -540,7 +540,8 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
                 }
 
                 // A failure in EndNetworkScan is reported as a gateway-settings error.
-                node.EndNetworkScan(asyncRes);
+                if (!asyncRes.CompletedSynchronously)
+                    node.EndNetworkScan(asyncRes);
                 // The scan can complete after the dialog is gone, so the UI is only touched while
                 // it is alive.
                 if (!IsDisposed)
@@ -570,6 +571,11 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
         {
             // The timer polls online state only while the dialog is visible. No interval is set,
             // so the Windows Forms default of 100 ms applies.
+            if (_updateTimer == null)
+            {
+                _updateTimer = new Timer(components);
+                _updateTimer.Tick += new EventHandler(_updateTimer_Tick);
+            }
             Debug.Assert(_updateTimer != null);
 
             if (Visible)
