@@ -131,6 +131,7 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
             if (_bGetCommands && _onlineDevice != null && _onlineDevice.IsConnected && _plcShellServiceHandler != null)
             {
                 _plcShellServiceHandler.CancelCommand(_asyncResult);
+                _asyncResult = null;
             }
             if (_onlineDevice != null && _onlineDevice.IsConnected)
             {
@@ -181,6 +182,9 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
             // discarded, so it can neither fill the list nor close the dialog.
             if (!object.ReferenceEquals(asyncResult, _asyncResult))
             {
+                // A request that finished during Begin is handled by the explicit call after Begin.
+                if (asyncResult.CompletedSynchronously)
+                    return;
                 IPLCShellServiceHandler sh = asyncResult.AsyncState as IPLCShellServiceHandler;
                 try
                 {
