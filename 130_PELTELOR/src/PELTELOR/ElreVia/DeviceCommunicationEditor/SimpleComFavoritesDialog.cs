@@ -161,8 +161,7 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
                 return true;
             }
 
-            base.ProcessDialogKey(keyData);
-            return false;
+            return base.ProcessDialogKey(keyData);
         }
 
         protected override void Dispose(bool disposing)
@@ -296,15 +295,16 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
                     FavoriteNode favNode = this._treeTableView.GetModelNode(this._treeTableView.SelectedNodes[0]) as FavoriteNode;
                     
                     // Device entries are always removed. A gateway entry is removed only if
-                    // RemoveGateway reports success, and that result becomes the change flag.
-                    this._bIsChanged = !_bIsGateway;
+                    // RemoveGateway reports success, and a removal sets the change flag.
+                    bool bRemoved = !_bIsGateway && null != favNode;
                     if (_bIsGateway)
                     {
-                        this._bIsChanged = DeviceCommunicationHelper.RemoveGateway(favNode.Data.Gateway);
+                        bRemoved = DeviceCommunicationHelper.RemoveGateway(favNode.Data.Gateway);
                     }
-                    if (_bIsChanged)
+                    if (bRemoved)
                     {
                         this._model.RemoveFavorite(favNode);
+                        this._bIsChanged = true;
 
                         // Selection goes back to the first row rather than to a neighbour. With no
                         // entries left, nothing is selected.
