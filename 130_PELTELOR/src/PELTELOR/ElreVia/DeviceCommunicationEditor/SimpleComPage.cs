@@ -139,7 +139,7 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
             _lbGwInfo.Text = String.Empty;
             _lbPlcInfo.Text = String.Empty;
 
-            if (iDeviceObject is IDeviceObject4 && ((IDeviceObject12)iDeviceObject).SimulationMode)
+            if (iDeviceObject is IDeviceObject12 && ((IDeviceObject12)iDeviceObject).SimulationMode)
             {
                 // In simulation mode the favorites are not read, and the combo boxes only show the
                 // simulation text.
@@ -1093,8 +1093,15 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 	                }
                     if (((IOnlineDevice)tmpDevice).IsConnected)
                     {
-                        ushort usStatus = ConfigHelper.WriteConfigString(tmpDevice, "SysTarget", "NodeName", stNewName);
-                        ((IOnlineDevice)tmpDevice).Disconnect();
+                        ushort usStatus;
+                        try
+                        {
+                            usStatus = ConfigHelper.WriteConfigString(tmpDevice, "SysTarget", "NodeName", stNewName);
+                        }
+                        finally
+                        {
+                            ((IOnlineDevice)tmpDevice).Disconnect();
+                        }
                         // Only status 0 counts as success.
                         if (usStatus == 0)
                         {
@@ -1390,8 +1397,8 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
         }
 
         /// <summary>
-        /// Stands in for a ping that could not even be started. It reports IsCompleted true and
-        /// CompletedSynchronously false, and EndUpdateOnlineState turns it into Offline. Its
+        /// Stands in for a ping that could not even be started. It reports IsCompleted and
+        /// CompletedSynchronously true, and EndUpdateOnlineState turns it into Offline. Its
         /// AsyncWaitHandle throws, so nothing may wait on it.
         /// </summary>
         private class ConnectFailedAsyncRes : IAsyncResult
@@ -1407,7 +1414,7 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
             }
             public bool CompletedSynchronously
             {
-                get { return false; }
+                get { return true; }
             }
             public bool IsCompleted
             {
