@@ -348,6 +348,25 @@ namespace Program.Tests
             Assert.False(bReadOnly);
         }
 
+        /// <summary>Users and Groups: groups kept in the project that are members of each other are listed.</summary>
+        [Fact]
+        public void UsersPageListsGroupsThatAreMembersOfEachOther()
+        {
+            Guid plc = AddPlc();
+            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_project.Handle, plc);
+            ((IDeviceObject6)mo.Object).UserManagement = "<DeviceUserManagement><UserList><User Name=\"Anna\" PasswordHash=\"\" /></UserList><GroupList>"
+                + "<Group Name=\"A\"><UserMember>Anna</UserMember><GroupMember>B</GroupMember></Group><Group Name=\"B\"><GroupMember>A</GroupMember></Group>"
+                + "</GroupList></DeviceUserManagement>";
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+            if (SystemInstances.OnlineMgr.GetOnlineDevice(plc) == null)
+                SystemInstances.OnlineMgr.CreateOnlineDevice(plc);
+            UserManagementPage page = Open(plc).UserManagementPage;
+            Pump(() => TaskEditorFrame.Field<IDeviceUserManagement>(page, "_userMgmt") != null, 3000);
+
+            Assert.Equal(2, TaskEditorFrame.Field<PELTELOR.ElreVia.Controls.Controls.TreeTableView>(page, "_groupsView").Nodes.Count);
+            Assert.Equal(1, TaskEditorFrame.Field<PELTELOR.ElreVia.Controls.Controls.TreeTableView>(page, "_usersView").Nodes.Count);
+        }
+
         [Fact]
         public void ClassicCommunicationPageScansListsTheDeviceAndSetsItAsTheActivePath()
         {

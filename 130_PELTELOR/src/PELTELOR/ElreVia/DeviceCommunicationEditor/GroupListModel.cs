@@ -235,10 +235,13 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 				//Einen neuen GroupNode generieren
 				GroupNode childNode = new GroupNode(parentGroupNode, group);
 
-				//ChildNodes holen (rekursiv)
-				ITreeTableNode[] grandchildNodes = GetHasMemberNodes(childNode);
+				//ChildNodes holen (rekursiv), aber nicht für eine Gruppe, die darüber schon steht
+				bool bOnPath = false;
+				for (ITreeTableNode node = parentGroupNode; node != null; node = node.Parent)
+					bOnPath |= ((GroupNode)node).Group.Name == group.Name;
 				// Only group members recurse; user nodes stay leaves.
-				childNode.SetChildNodes(grandchildNodes);
+				if (!bOnPath)
+					childNode.SetChildNodes(GetHasMemberNodes(childNode));
 
 				//Den GroupNode zur Liste hinzufügen
 				childNodes[i] = childNode;

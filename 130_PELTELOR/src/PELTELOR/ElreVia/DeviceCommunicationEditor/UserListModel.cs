@@ -22,6 +22,9 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 		//Die Benutzerverwaltung des anzuzeigenden Geräts
 		private IDeviceUserManagement _userMgmt;
 
+		//Namen der Gruppen auf dem aktuellen Pfad beim rekursiven Aufbau
+		private readonly List<string> _groupPath = new List<string>();
+
 		//Konstruktion mit Angabe aller benötigten Parameter
 		internal UserListModel(TreeTableView view, IDeviceUserManagement userMgmt)
 		{
@@ -206,6 +209,7 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 		private ITreeTableNode[] GetIsMemberOfGroupNodes(UserNode parentUserNode)
 		{
 			System.Diagnostics.Debug.Assert(!(parentUserNode == null));
+			_groupPath.Clear();
 
 			// A group appears once for every chain of memberships that leads to it, so one group
 			// can occur several times in a user's subtree.
@@ -241,12 +245,13 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 			System.Diagnostics.Debug.Assert(!(parentGroupNode == null));
 
 			List<ITreeTableNode> childNodes = new List<ITreeTableNode>();
+			_groupPath.Add(parentGroupNode.Group.Name);
 
 			//Alle Gruppen durchgehen
 			foreach(IDeviceGroup group in _userMgmt.GroupList)
 			{
 				//Ist die mitgegebene ParentGruppe ein Mitglied in dieser Gruppe?
-				if(group.GroupMembers.Contains(parentGroupNode.Group.Name))
+				if(group.GroupMembers.Contains(parentGroupNode.Group.Name) && !_groupPath.Contains(group.Name))
 				{
 					//Einen neuen GroupNode generieren
 					GroupNode childNode = new GroupNode(parentGroupNode, group);
@@ -260,6 +265,7 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 				}
 			}
 
+			_groupPath.RemoveAt(_groupPath.Count - 1);
 			return childNodes.ToArray();
 		}
 
