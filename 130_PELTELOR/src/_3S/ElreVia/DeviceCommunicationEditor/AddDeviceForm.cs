@@ -57,6 +57,7 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
             // handler is already wired and runs once on the empty text.
             _boxAssignment.SelectedIndex = _boxAssignment.Items.Add(Strings.Mode_AddDevice_Automatic);
             _boxAssignment.Items.Add(Strings.Mode_AddDevice_NodeAddress);
+            _boxAssignment.Items.Add(Strings.Mode_AddDevice_IP_UDP);
             _boxAssignment.Items.Add(Strings.Mode_AddDevice_IP_TCP);   
             _noteLabel.Text = Strings.Info_AddDevice_Auto;
             _okButton.Enabled = false;
