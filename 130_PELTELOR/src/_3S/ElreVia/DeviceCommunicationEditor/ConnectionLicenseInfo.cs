@@ -205,6 +205,8 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 
 // upload context file to the device
 				Stream stream = new FileStream(stFilename, FileMode.Open);
+				try
+				{
 				IFileDownload2 fileUpload = _onlineDevice.CreateFileDownload(stream, stTargetFilename_Device) as IFileDownload2;
 				if (fileUpload != null)
 				{
@@ -262,6 +264,11 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 				}
 				else
 					stream.Close();	// Download not found (not supported)
+				}
+				finally
+				{
+					stream.Close();
+				}
 
 
 // service ActivateUpdatedContextFile to activate previously updated context
@@ -415,6 +422,8 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 						// resolve outside it.
 						stDestinationFilename = LicenseHelper.GetTemporaryAbsoluteFilename(stSourceFilename);
 						Stream stream = new FileStream(stDestinationFilename, FileMode.Create);
+						try
+						{
 						IFileUpload2 fileDownload = _onlineDevice.CreateFileUpload(stream, stSourceFilename) as IFileUpload2;
 						if (fileDownload != null)
 						{
@@ -473,6 +482,11 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 						}
 						else
 							stream.Close();	// Upload not found (not supported)
+						}
+						finally
+						{
+							stream.Close();
+						}
 					}
 				}
 			}
