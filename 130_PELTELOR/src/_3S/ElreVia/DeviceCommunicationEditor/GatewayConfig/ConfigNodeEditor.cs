@@ -40,8 +40,10 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor.GatewayConfig
             ConfigNodeData data = node.CellValues[Helper.COLUMN_INTERFACE] as ConfigNodeData;
 
             //update from dialog
+            System.Windows.Forms.CheckBox box = control as System.Windows.Forms.CheckBox;
             return new ConfigNodeData(data.InterfaceType, data.ConfigType, data.ConfigEditor, 
-                                        data.NetworkIcon, data.ConfigString, data.ID, control.Text);
+                                        data.NetworkIcon, data.ConfigString, data.ID,
+                                        box != null ? box.Checked.ToString() : control.Text);
         }
 
         /// <summary>
