@@ -275,7 +275,7 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor.GatewayConfig
             new Guid("{A21BC4A1-B9C4-4AE2-B63C-F7784C548E64}");
 
         /// <summary>
-        /// NONE, ROUTER_INSTANCE and any type not listed, such as TCP or ROUTER, give an empty
+        /// NONE, ROUTER_INSTANCE and any type not listed, such as USB or ROUTER, give an empty
         /// string.
         /// </summary>
         public static string GetComponentName(GatewayConfigInterfaceType type)
@@ -286,7 +286,7 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor.GatewayConfig
                 case GatewayConfigInterfaceType.SERIAL_PORT: return "CmpBlkDrvCom";
                 case GatewayConfigInterfaceType.UDP: return "CmpBlkDrvUdp";
                 case GatewayConfigInterfaceType.SHARED_MEMORY: return "CmpBlkDrvShm";
-                case GatewayConfigInterfaceType.USB: return "CmpBlkDrvTcp";
+                case GatewayConfigInterfaceType.TCP: return "CmpBlkDrvTcp";
                 case GatewayConfigInterfaceType.ROUTER_INSTANCE: 
                 default: return string.Empty;
             }
