@@ -522,7 +522,8 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor.GatewayConfig
 
     public IBlockDriverReference AssignSubnetDriver(CmpRouterInstance cmpRouterInstance)
     {
-      SelectDriverForm dlg = new SelectDriverForm();
+      using (SelectDriverForm dlg = new SelectDriverForm())
+      {
       dlg.DriverManager = this;
       // Only serial, UDP and shared-memory drivers are offered here.
       dlg.DisplayDrivers(_comPorts, _udpDrivers, _shmDrivers);
@@ -538,13 +539,15 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor.GatewayConfig
           return dref;
         }
       }
+      }
 
       return null;
     }
 
     public IBlockDriverReference ChangeMainNetDriver(CmpRouterInstance cmpRouterInstance)
     {
-      SelectDriverForm dlg = new SelectDriverForm();
+      using (SelectDriverForm dlg = new SelectDriverForm())
+      {
       dlg.DriverManager = this;
       dlg.DisplayDrivers(_comPorts, _udpDrivers, _shmDrivers);
 
@@ -557,6 +560,7 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor.GatewayConfig
 
           return cmpRouterInstance.MainNet;
         }
+      }
       }
 
       return null;
@@ -735,6 +739,7 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor.GatewayConfig
           // The router count is written after the instances so it matches what SaveRouters wrote.
           _cmpRouter.NumRouters = _routers.Count;
           _gatewayData.UpdateRouter(_cmpRouter);
+          bRetVal = true;
         }
         else
           throw new Exception("Connecting to Gateway failed !");
@@ -889,7 +894,7 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor.GatewayConfig
       }
 
       for (int i = iRouterIndex; i < _cmpRouter.NumRouters; i++)
-        _gatewayData.DeleteRouterInstance(iRouterIndex);
+        _gatewayData.DeleteRouterInstance(i);
 
       // Update counter per se
       _gatewayData.UpdateRouterCounter(iRouterIndex);
