@@ -53,7 +53,7 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor.GatewayConfig
                             object.Equals(ipGateway, IPAddress.Loopback))
                         {
                             addr.SetAddress(stTargetId.ToUpperInvariant());
-                            break;
+                            return (IOnlineDevice5) SystemInstances.OnlineMgr.CreateOnlineDevice(gwNode.Gateway.Name, addr);
                         }
 
                         //search all unicast addresses (ip adds)
