@@ -87,7 +87,7 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
             }
             _rtsCm = rtsCm;
             _dongle = dongle;
-            _bDeviceAvailable = true;
+            _bDeviceAvailable = bDeviceAvailable;
         }
 
         #endregion
