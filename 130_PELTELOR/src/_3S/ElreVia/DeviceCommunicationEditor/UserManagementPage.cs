@@ -176,6 +176,7 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
             }
             catch
             {
+                _userMgmt = null;
                 Enabled = false;
             }
 		}
@@ -597,13 +598,13 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
                 return;
             }
 
-            if (!AcquireWriteAccess())
-            {
-                return;
-            }
-            // The confirmation comes after write access is acquired and defaults to Yes.
+            // The confirmation comes before write access is acquired and defaults to Yes.
             if (SystemInstances.Engine.MessageService.Prompt(string.Format(Strings.DeleteGroup, node.Group.Name), PromptChoice.YesNo, PromptResult.Yes) == PromptResult.Yes)
             {
+                if (!AcquireWriteAccess())
+                {
+                    return;
+                }
                 try
                 {
                     RecordAction(new DeleteGroupAction(_groupListModel, _userListModel, _rightsMgmtPage, _userMgmt, node.Group.Name), true);
