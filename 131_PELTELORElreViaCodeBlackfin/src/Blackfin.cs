@@ -2408,7 +2408,7 @@ namespace PELTELOR.ElreVia.CodeBlackfin
               }
 
               long lShift = 0;
-              if (IsResolvableByShift(lValue, out lShift))
+              if (!Adapter.IsSigned(tc) && IsResolvableByShift(lValue, out lShift))
               {
                 IRegister RegTmpDest = RegDest;
                 IRegister RegTmpA = RegOpA;
@@ -3361,6 +3361,8 @@ namespace PELTELOR.ElreVia.CodeBlackfin
       CodePush(ReturnAddress, true);
       AppendComment("stack size is bigger than the maximum of 256 KB for the LINK instruction -> link is done manually (CodeLink)");
       CodePush(FramePointer, true);
+      // return address and frame pointer are released by the unlink instruction of the epilog
+      this.RecordCodegenStack(-8);
       CodeMove(StackPointer, FramePointer);
       ms_Int64Union.m_long = nStackSize;
       IRegister RegTarget = StackPointer;
@@ -3478,14 +3480,14 @@ namespace PELTELOR.ElreVia.CodeBlackfin
       {
         uiInstruction = 0x000004C0;
         Set_ra(ref uiInstruction, PRegEnd);
-        size = (6 - ((int)PRegEnd.Num)) * 4;
+        size = (14 - ((int)PRegEnd.Num)) * 4;
       }
       else
       {
         uiInstruction = 0x000005C0;
         Set_ra(ref uiInstruction, PRegEnd);
         Set_rb(ref uiInstruction, DRegEnd);
-        size = (14 - ((int)DRegEnd.Num) - ((int)PRegEnd.Num)) * 4;
+        size = (22 - ((int)DRegEnd.Num) - ((int)PRegEnd.Num)) * 4;
       }
 
       if (bAppendInstruction)
@@ -3591,14 +3593,14 @@ namespace PELTELOR.ElreVia.CodeBlackfin
       {
         uiInstruction = 0x00000480;
         Set_ra(ref uiInstruction, PRegEnd);
-        size = (6 - ((int)PRegEnd.Num)) * 4;
+        size = (14 - ((int)PRegEnd.Num)) * 4;
       }
       else
       {
         uiInstruction = 0x00000580;
         Set_ra(ref uiInstruction, PRegEnd);
         Set_rb(ref uiInstruction, DRegEnd);
-        size = (14 - ((int)DRegEnd.Num) - ((int)PRegEnd.Num)) * 4;
+        size = (22 - ((int)DRegEnd.Num) - ((int)PRegEnd.Num)) * 4;
       }
 
       AppendInstruction(uiInstruction);
@@ -4359,19 +4361,20 @@ namespace PELTELOR.ElreVia.CodeBlackfin
                 if (lImmediate == 1)
                 {
                   uiInstr = 0x5A00;
-                  Set_rb(ref uiInstr, RegDest);
-                  Set_rc(ref uiInstr, RegOpA);
+                  Set_ra(ref uiInstr, RegOpA);
+                  Set_rb(ref uiInstr, RegOpA);
+                  Set_rc(ref uiInstr, RegDest);
                 }
                 else if (lImmediate == 2)
                 {
                   uiInstr = 0x4440;
                   Set_rb(ref uiInstr, RegOpA);
+                  Set_ra(ref uiInstr, RegDest);
                 }
                 else
                 {
                   return (false);
                 }
-                Set_ra(ref uiInstr, RegDest);
               }
               else if (IsDataRegister(RegDest) && IsDataRegister(RegOpA))
               {

@@ -35,7 +35,7 @@ namespace Program.Tests
         }
 
         /// <summary>The back end behind a RISC front end after the prolog of F (8 bytes of locals).</summary>
-        private static IRiscBackEnd6 BackEnd(out RiscFrontEnd fe, out CodeAdapter adapter, out CompiledPOU pou)
+        private static IRiscBackEnd6 BackEnd(out RiscFrontEnd fe, out CodeAdapter adapter, out CompiledPOU pou, int nLocals = 8)
         {
             Platform.Start();
             IRiscBackEnd6 be = (IRiscBackEnd6)ComponentManager.Singleton.CreateInstance(GUID_BLACKFIN);
@@ -44,7 +44,7 @@ namespace Program.Tests
             adapter = new CodeAdapter(null, pou.Signature);
             adapter.CurrentPOU = pou;
             fe = new RiscFrontEnd(be, adapter, adapter.Scope);
-            be.GeneratePOUProlog(false, 8, 0, pou);
+            be.GeneratePOUProlog(false, nLocals, 0, pou);
             return be;
         }
 
@@ -164,6 +164,37 @@ namespace Program.Tests
             expected[0x27] = 0x80;
             expected[0x2A] = 0x34; expected[0x2B] = 0x12;
             Assert.Equal(expected, ms.ToArray());
+        }
+
+        /// <summary>The code generator's stack size counts the registers the epilog saves (R7 and P5 to P2:
+        /// 20 bytes); a function with locals beyond the 256 KB of LINK pushes RETS and FP by hand, which the
+        /// UNLINK of the epilog takes back, and compiles without an internal error.</summary>
+        [Fact]
+        public void TheCodeGeneratorStackCountsSavedRegistersAndAManualLink()
+        {
+            RiscFrontEnd fe;
+            CodeAdapter adapter;
+            SmallFunction(out fe, out adapter);
+            Assert.Equal(20, ((CompiledPOU)adapter.CurrentPOU).CodeGeneratorStackSize);
+
+            CompiledPOU pou;
+            IRiscBackEnd6 be = BackEnd(out fe, out adapter, out pou, 0x50000);
+            be.GeneratePOUEpilog(false, 0x50000);
+            Assert.Empty(adapter.Errors);
+        }
+
+        /// <summary>P registers shifted left by one: Pd = Ps + Ps (0101 101 d s s).</summary>
+        [Fact]
+        public void ShiftLeftByOneOfAPointerRegisterSetsTheDestination()
+        {
+            RiscFrontEnd fe;
+            CodeAdapter adapter;
+            CompiledPOU pou;
+            IRiscBackEnd6 be = BackEnd(out fe, out adapter, out pou);
+            IRegister regA = be.AllocateRegister(TypeClass.Pointer);
+            IRegister regDest = be.AllocateRegister(TypeClass.Pointer);
+            Assert.True(be.CodeOperatorConst(Operator.SHL, TypeClass.Pointer, regA, 1, ref regDest, false));
+            Assert.Equal(Words((0x5A00 | (regDest.Num % 8) << 6 | (regA.Num % 8) << 3 | regA.Num % 8).ToString("X4")), Code(End(be, pou)).Skip(6).Take(2).ToArray());
         }
 
         /// <summary>The compare takes a constant of 3 bits only (-4 to 3); for a greater one the back end
