@@ -65,6 +65,8 @@ namespace PELTELOR.ElreVia.ObjectManager
 				{
 					DoRemoveObjectRecurs(_nProjectHandle, undoData.NewGuid, undoData.NewGuid);
 				}
+				undoData.NewGuid = Guid.Empty;
+				undoData.EventArgs = null;
 			}
 			return null;
 		}
@@ -115,13 +117,14 @@ namespace PELTELOR.ElreVia.ObjectManager
 			//Do after all objects were inserted
 			foreach (MultiAddUndoData data in _dataList)
 			{
+				IPastedObject pastedObject = data.PastedObject;
 				data.PastedObject = null;
 				// Records without a NewGuid get no child handling and no events.
 				if (data.NewGuid == Guid.Empty)
 					continue;
 				try
 				{
-					data.EventArgs = _objectMgr.DoAddObjectHandleChildAttition(_nProjectHandle, data.Index, data.PastedObject, data.MergeTarget, data.NewGuid, out data.EventIndex);
+					data.EventArgs = _objectMgr.DoAddObjectHandleChildAttition(_nProjectHandle, data.Index, pastedObject, data.MergeTarget, data.NewGuid, out data.EventIndex);
 				}
 				catch (Exception exception)
 				{
