@@ -144,6 +144,7 @@ namespace PELTELOR.ElreVia.ObjectManager
 			}
 
 			_cachedObjectType = node.ObjectType;
+			_objectTypeGuid = TypeGuidAttribute.FromType(_cachedObjectType).Guid;
 		}
 
 		#region IMetaObject3 Members
