@@ -927,6 +927,8 @@ namespace PELTELOR.ElreVia.ObjectManager
             {
                 ProjectLoadingEventArgs e2 = new ProjectLoadingEventArgs(Stream.Null, String.Empty, stWorkingFolder);
                 OnProjectLoading( e2 );
+                if (e2.Exception != null)
+                    throw e2.Exception;
             }
             else
             {
