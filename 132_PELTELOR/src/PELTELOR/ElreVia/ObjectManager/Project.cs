@@ -1133,7 +1133,14 @@ namespace PELTELOR.ElreVia.ObjectManager
                                 break;
                             }
 
-                            _metaObjects.TryGetValue(o.ParentObjectGuid, out o);
+                            MetaObject parent;
+                            _metaObjects.TryGetValue(o.ParentObjectGuid, out parent);
+                            if (parent == null)
+                            {
+                                bNamePathMatches = false;
+                                break;
+                            }
+                            o = parent;
                         }
                     }
 
