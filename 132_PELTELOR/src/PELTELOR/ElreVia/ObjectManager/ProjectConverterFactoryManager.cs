@@ -57,8 +57,9 @@ namespace PELTELOR.ElreVia.ObjectManager
 					IProjectConverterFactory factory = (IProjectConverterFactory)ComponentManager.Singleton.CreateInstance(factoryGuid);
 					factories.Add(factory);
 				}
-				catch
+				catch (Exception ex)
 				{
+					System.Diagnostics.Trace.WriteLine(string.Format("Failed to create project converter factory {0}: {1}", factoryGuid, ex));
 				}
 			}
 
@@ -95,7 +96,7 @@ namespace PELTELOR.ElreVia.ObjectManager
 			if (_ehAfterProjectConversion != null)
 			{
 				ProjectAfterImportEventArgs args = new ProjectAfterImportEventArgs(converter, nProjectHandle, exProblem);
-				_ehAfterProjectConversion.Invoke(new object[] { converter, args });
+				_ehAfterProjectConversion.Invoke(new object[] { this, args });
 			}
 		}
 
