@@ -890,7 +890,7 @@ namespace PELTELOR.ElreVia.ObjectManager
                                     {
                                         if (childPasted.ParentSVNodeGuid == pasted.ObjectGuid &&
                                             !(childPasted.Object is IFolderObject) &&
-                                            !ObjectMgr.ObjectRelationshipChecker.AcceptsParentObject(this._nProjectHandle, pasted.Object, null))
+                                            !ObjectMgr.ObjectRelationshipChecker.AcceptsParentObject(this._nProjectHandle, childPasted.Object, null))
                                         {
                                             bSkip = true;
                                             break;
