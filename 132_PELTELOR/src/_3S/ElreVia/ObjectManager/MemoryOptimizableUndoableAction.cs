@@ -203,6 +203,8 @@ namespace PELTELOR.ElreVia.ObjectManager
 					mo = _objectMgr.GetObjectToModify(_nProjectHandle, _mergeTarget);
 					Debug.Assert(mo != null);
 					((MetaObject) mo).ReplaceObject(_mergeTargetOriginal.GetObject());
+					if (_mergeTargetOriginal.IsMemoryOptimized)
+						_mergeTargetOriginal.Dispose();
 					_mergeTargetOriginal = null;
 				}
 				finally {
