@@ -96,7 +96,7 @@ namespace PELTELOR.ElreVia.SymbolConfigObject
 					{
 						// Compare
 						string stIdConstraintTemp = stLibrary + " (" + stCompany + ")";
-						if (stOurIdConstraint.ToLower() == stIdConstraintTemp.ToLower())
+						if (stOurIdConstraint != null && stOurIdConstraint.ToLower() == stIdConstraintTemp.ToLower())
 						{
 							// Found a namespace for a library of another version
 							stFoundLibId = stLibIdTemp;
@@ -149,7 +149,7 @@ namespace PELTELOR.ElreVia.SymbolConfigObject
 				}
 			}
 
-			string[] stsShortestNamespace = namespaces[nIndex];
+			string[] stsShortestNamespace = (string[])namespaces[nIndex].Clone();
 
 			// Namespace is reverse, so reverse it
 			Array.Reverse(stsShortestNamespace);
