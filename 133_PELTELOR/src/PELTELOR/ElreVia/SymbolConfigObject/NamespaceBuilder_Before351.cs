@@ -217,16 +217,21 @@ namespace PELTELOR.ElreVia.SymbolConfigObject
 						// Pushed before the id lookup so the stored path includes this library's
 						// own namespace.
 						stNamespacePath.Push(lmiToProcess.Namespace);
-						string stLibraryId = LibraryIdByLibManItem(lmiToProcess);
-						// Items without a resolvable id are left out of the table.
-						if (stLibraryId != null)
+						try
 						{
-							string[] stNamespaceArray = stNamespacePath.ToArray();
+							string stLibraryId = LibraryIdByLibManItem(lmiToProcess);
+							// Items without a resolvable id are left out of the table.
+							if (stLibraryId != null)
+							{
+								string[] stNamespaceArray = stNamespacePath.ToArray();
 
-							_namespaceTable.AddNamespace(stLibraryId, stNamespaceArray);
+								_namespaceTable.AddNamespace(stLibraryId, stNamespaceArray);
+							}
 						}
-
-						stNamespacePath.Pop();
+						finally
+						{
+							stNamespacePath.Pop();
+						}
 					}
 					catch
 					{
