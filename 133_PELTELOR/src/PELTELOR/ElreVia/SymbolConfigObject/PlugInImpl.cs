@@ -230,7 +230,7 @@ namespace PELTELOR.ElreVia.SymbolConfigObject
                     SymbolPathEntry entry = Content as SymbolPathEntry;
                     if (entry != null)
                         _sortedContent.Add(entry);
-                    Index = 0;
+                    if (entry != null) entry.Index = 0;
                 }
                 return _sortedContent;
             }
@@ -741,7 +741,7 @@ namespace PELTELOR.ElreVia.SymbolConfigObject
 				}
 				else
 				{
-                    string stError = string.Format(Strings.GetString("SymbolConfig.Error.PropertyNotSupported"), father.Name.ToString() + "." + variable.OrgName);
+                    string stError = string.Format(Strings.GetString("SymbolConfig.Error.PropertyNotSupported"), Father.Name.ToString() + "." + variable.OrgName);
 					AppendError(sbInit, stError);
 				}
 			}
