@@ -123,7 +123,7 @@ namespace PELTELOR.ElreVia.SymbolConfigObject
 					// For DT_BIT, the data location's bit number overrides it.
 					_bitoffset = dirVar.Components[dirVar.Components.Length-1] % 8;
 				}
-				if(this._type.Class == TypeClass.DT_BIT)
+				if(this._type != null && this._type.Class == TypeClass.DT_BIT)
 					_bitoffset = this._variable.DataLocation.BitNr;
 				return _bitoffset;
 			}
@@ -162,7 +162,7 @@ namespace PELTELOR.ElreVia.SymbolConfigObject
 			
 			if (_libVersion >= s_version35350 && _type.Class == TypeClass.DT_REFERENCE)
 			{
-                string stBaseType = _type.ToString();
+                string stBaseType = _type.BaseType.ToString();
 				return "REFERENCE TO " + stBaseType;
 			}
 
@@ -215,8 +215,8 @@ namespace PELTELOR.ElreVia.SymbolConfigObject
                 case TypeClass.DT_LTIME:
 				case TypeClass.DT_STRING:
 				case TypeClass.DT_WSTRING:
-					// The enum name is kept in full, so DT_INT yields TYPE_DT_INT.
-					stIecTypeClass= "TYPE_" + tc.ToString().ToUpperInvariant();
+					// The DT_ prefix of the enum name is dropped, so DT_INT yields TYPE_INT.
+					stIecTypeClass= "TYPE_" + tc.ToString().Substring(3).ToUpperInvariant();
 					break;
 				case TypeClass.DT_ARRAY_LENGTH:
 				case TypeClass.EtherCAT_Address:
@@ -541,8 +541,7 @@ namespace PELTELOR.ElreVia.SymbolConfigObject
                                         spe.Name = sign.OrgName;
                                         spe.Content = new LDictionary<string, SymbolPathEntry>(StringComparer.OrdinalIgnoreCase);
                                         toplevelVars2Entry[spe.Name] = spe;
-                                        if (parent == null)
-                                            parent = spe;
+                                        parent = spe;
                                     }
 
                                     VariablePathEntry vpe = new VariablePathEntry(_libVersion);
