@@ -1766,7 +1766,7 @@ namespace PELTELOR.ElreVia.SymbolConfigObject
 				}
 				else
 				{
-					stGlobalNamespace.Insert(0, spac+".");
+					stGlobalNamespace = stGlobalNamespace.Insert(0, spac+".");
 				}
 			}
 			return stsNamespace;
@@ -2950,7 +2950,7 @@ namespace PELTELOR.ElreVia.SymbolConfigObject
             ISymbolConfigObject2 xmlSymbols = this as ISymbolConfigObject2;
             if (xmlSymbols != null)
             {
-                xmlSymbols.GenerateXML(null);
+                xmlSymbols.GenerateXML(stPath);
             }
         }
 
@@ -3095,7 +3095,7 @@ namespace PELTELOR.ElreVia.SymbolConfigObject
         }
 
         /// <summary>
-        /// Returns the inconsistency flag from CheckFileConsistency, and false without an
+        /// Returns CheckFileConsistency's first result (boot project up to date), and false without an
         /// IOnlineApplication8. It logs in temporarily and logs out only if it logged in itself.
         /// </summary>
         public bool ParentBootAppUpToDate
