@@ -204,16 +204,8 @@ namespace PELTELOR.ElreVia.SymbolConfigObject
 
                         _xmlwriterExport.WriteAttributeString(SymbolicXmlConstants.ATTR_TYPE_BYTE_OFFSET,
                             iOffset.ToString());
-                        // For a reference, the size of the referenced type is tracked rather than
-                        // that of the reference itself.
-                        if (variable.CompiledType.Class == TypeClass.Reference)
-                        {
-                            iLastSize = variable.CompiledType.BaseType.Size(scope);
-                        }
-                        else
-                        {
-                            iLastSize = variable.CompiledType.Size(scope);
-                        }
+                        // A reference counts with its own size (a pointer), not that of its data.
+                        iLastSize = variable.CompiledType.Size(scope);
 
                         equalLvlElement = iOffset;
                     }
