@@ -272,7 +272,7 @@ namespace PELTELOR.ElreVia.PropertyObject
 
             string varDecl = ((ILanguageModelSnippetProvider)this.Interface).GetDeclarationSnippet();
 
-            string stPrefix = stError;
+            string stPrefix = string.Empty;
             if (Common.CompilerVersionManager.CompilerVersionToUse() >= new Version(3, 4, 4, 0))
             {
                 IScanner scanner = SystemInstances.LanguageModelMgr.CreateScanner(varDecl, false, false, false, false);
