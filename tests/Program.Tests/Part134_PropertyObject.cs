@@ -13,6 +13,7 @@ namespace Program.Tests
     {
         static readonly Guid PropertyFactory = new Guid("{60a0a79c-2599-4f02-8d16-43fb48c0a702}");
         static readonly Guid InterfaceFactory = new Guid("{BA500454-239A-4e1c-91E7-B63C8126B31B}");
+        static readonly Guid InterfacePropertyFactory = new Guid("{6f3f0bf8-38de-4ed8-81f4-7129e604770d}");
 
         readonly LanguageObjectProject _p = new LanguageObjectProject();
 
@@ -69,6 +70,20 @@ namespace Program.Tests
             string[] entries = _p.AddObjectEntries(property);
             Assert.Contains("Get accessor...", entries);
             Assert.DoesNotContain("Set accessor...", entries);
+        }
+
+        /// <summary>A property holding Get and Set, of a function block and of an interface, is offered no
+        /// further accessor (both were offered again).</summary>
+        [Fact]
+        public void APropertyWithGetAndSetIsOfferedNoFurtherAccessor()
+        {
+            Guid property = AddProperty(_p.AddPou("FB1", "FUNCTION_BLOCK FB1\nVAR\nEND_VAR\n"), "P1");
+            Guid itf = _p.Add(InterfaceFactory, _p.Application, "ITF1", Guid.Empty.ToString(), "INTERFACE ITF1\n");
+            Guid itfProperty = _p.Add(InterfacePropertyFactory, itf, "P2", Guid.Empty.ToString(), "PROPERTY P2 : INT");
+
+            Assert.Equal(new[] { "Get", "Set" }, _p.Children(itfProperty));
+            foreach (Guid guid in new[] { property, itfProperty })
+                Assert.DoesNotContain(_p.AddObjectEntries(guid), s => s.EndsWith("accessor..."));
         }
     }
 }
