@@ -95,6 +95,8 @@ namespace PELTELOR.ElreVia.PropertyObject
 				// be an interface accessor of the other kind. With no children, either kind
 				// passes.
 				Guid[] guidChildren = parentObject.MetaObject.SubObjectGuids;
+				if (guidChildren.Length > 1)
+					return false;
 				if (guidChildren.Length == 1)
 				{
 					IMetaObjectStub metaStub = SystemInstances.ObjectMgr.GetMetaObjectStub(parentObject.MetaObject.ProjectHandle, guidChildren[0]);
