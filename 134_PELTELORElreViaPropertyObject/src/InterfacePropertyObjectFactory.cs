@@ -33,7 +33,7 @@ namespace PELTELOR.ElreVia.PropertyObject
 		/// <summary>
 		/// Creates and adds the get accessor and the set accessor
 		/// </summary>
-		/// <param name="nProjectHandle">Not used.</param>
+		/// <param name="nProjectHandle">handle of the project containing the property object</param>
 		/// <param name="guidObject">guid of property object</param>
 		/// <param name="stBatchArguments">Not used.</param>
 		public override void ObjectCreated(int nProjectHandle, Guid guidObject, string[] stBatchArguments)
@@ -49,8 +49,8 @@ namespace PELTELOR.ElreVia.PropertyObject
 				// Set is added before Get, each under the property with a fresh guid and -1 as the
 				// last argument. Both calls share one try, so if adding Set throws, Get is not
 				// added.
-				SystemInstances.ObjectMgr.AddObject(SystemInstances.Engine.Projects.PrimaryProject.Handle, guidObject, Guid.NewGuid(), setAccessor, "Set", -1);
-				SystemInstances.ObjectMgr.AddObject(SystemInstances.Engine.Projects.PrimaryProject.Handle, guidObject, Guid.NewGuid(), getAccessor, "Get", -1);
+				SystemInstances.ObjectMgr.AddObject(nProjectHandle, guidObject, Guid.NewGuid(), setAccessor, "Set", -1);
+				SystemInstances.ObjectMgr.AddObject(nProjectHandle, guidObject, Guid.NewGuid(), getAccessor, "Get", -1);
 			}
 			catch (Exception e)
 			{
