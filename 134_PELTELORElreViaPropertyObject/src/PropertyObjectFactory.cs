@@ -69,8 +69,8 @@ namespace PELTELOR.ElreVia.PropertyObject
 			try
 			{
 				// Set goes in before Get. If the first call throws, the second is skipped.
-				SystemInstances.ObjectMgr.AddObject(SystemInstances.Engine.Projects.PrimaryProject.Handle, guidObject, Guid.NewGuid(), setAccessor, "Set", -1);
-				SystemInstances.ObjectMgr.AddObject(SystemInstances.Engine.Projects.PrimaryProject.Handle, guidObject, Guid.NewGuid(), getAccessor, "Get", -1);
+				SystemInstances.ObjectMgr.AddObject(nProjectHandle, guidObject, Guid.NewGuid(), setAccessor, "Set", -1);
+				SystemInstances.ObjectMgr.AddObject(nProjectHandle, guidObject, Guid.NewGuid(), getAccessor, "Get", -1);
 			}
 			catch (Exception e)
 			{
