@@ -56,7 +56,7 @@ namespace PELTELOR.ElreVia.PropertyObject
 							var guidParent = rel.Signature.ParentObjectGuid;
 							var sPropName = sMethodName.Substring(5);
 							if (sPropName.Length <= 0) continue;
-							var keyMethod = Tuple.Create(guidParent, sPropName);
+							var keyMethod = Tuple.Create(guidParent, sPropName.ToUpperInvariant());
 							if (allRenames.ContainsKey(keyMethod)) continue;
 							var sOrgPropName = rel.Signature.OrgName.Substring(5);
 							// A rename is only derived when the related accessor's original
