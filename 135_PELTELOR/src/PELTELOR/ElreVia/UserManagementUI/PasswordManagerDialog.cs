@@ -81,8 +81,10 @@ namespace PELTELOR.ElreVia.UserManagementUI
 		
 		private void OnChangeMasterPasswordButtonClick( object sender, System.EventArgs e )
 		{
-			ChangeMasterPasswordDialog dialog = new ChangeMasterPasswordDialog();
-			dialog.ShowDialog(this);
+			using(ChangeMasterPasswordDialog dialog = new ChangeMasterPasswordDialog())
+			{
+				dialog.ShowDialog(this);
+			}
 		}
 		
 		/// <summary>
