@@ -502,7 +502,7 @@ namespace PELTELOR.ElreVia.UserManagementUI
 					}
 					
 					// Combine the state of the last with the ones already checked
-					if (groupPermission == GroupPermission.None)
+					if (i == 0)
 						// First permission checked
 						groupPermission = groupPermission2;
 					else if (groupPermission != groupPermission2)
