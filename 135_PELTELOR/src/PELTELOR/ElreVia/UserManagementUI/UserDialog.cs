@@ -21,6 +21,11 @@ namespace PELTELOR.ElreVia.UserManagementUI
         /// even if it is empty.
         /// </summary>
         private bool _bPasswordChanged;
+        /// <summary>
+        /// Account created by an earlier OK in add mode whose configuration did not complete; a
+        /// later OK configures it instead of creating another one.
+        /// </summary>
+        private IUser _createdUser;
 
         private System.Windows.Forms.GroupBox _propertiesGroupBox;
 		private System.Windows.Forms.Label _confirmPasswordLabel;
@@ -344,7 +349,7 @@ namespace PELTELOR.ElreVia.UserManagementUI
             }
 
             // Create a new user if neccessary
-            IUser user = _user;
+            IUser user = _user != null ? _user : _createdUser;
             if (user == null)
             {
                 try
@@ -352,6 +357,7 @@ namespace PELTELOR.ElreVia.UserManagementUI
                     // The exception message from Create is shown and the dialog stays open for
                     // another try.
                     user = Common.UserMgmt.GetUsers(_nProjectHandle).Create(_nameTextBox.Text.Trim());
+                    _createdUser = user;
                 }
                 catch (Exception ex)
                 {
