@@ -654,9 +654,16 @@ namespace PELTELOR.ElreVia.UserManagementUI
 		/// <param name="e">Event context.</param>
 		private void OnRemoveGroupButtonClick(object sender, System.EventArgs e)
 		{
+			ArrayList GroupNodesList = new ArrayList();
+
 			foreach (TreeTableViewNode ttvnode in _groupsTreeTableView.SelectedNodes)
 			{
-				GroupTreeTableNode node		= _groupsTreeTableView.GetModelNode(ttvnode) as GroupTreeTableNode;
+				GroupTreeTableNode selNode	= _groupsTreeTableView.GetModelNode(ttvnode) as GroupTreeTableNode;
+				if (selNode != null)
+					GroupNodesList.Add(selNode);
+			}
+			foreach (GroupTreeTableNode node in GroupNodesList)
+			{
 				if (node != null)
 				{
 					// A failed removal is reported and the loop goes on with the next selected
