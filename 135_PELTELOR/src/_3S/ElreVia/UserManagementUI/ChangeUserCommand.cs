@@ -194,16 +194,21 @@ namespace PELTELOR.ElreVia.UserManagementUI
 			if (project == null)
 				return;
 
+			ISession session = Common.UserMgmt.GetSession(project.Handle);
+			// Without a session the command silently does nothing.
+			if (session == null)
+				return;
+
 			String userName = arguments[0];
 			// An empty or null user name logs the current user out instead of switching.
 			if (String.IsNullOrEmpty(userName))
 			{
-				Common.UserMgmt.GetSession(project.Handle).Logout();
+				session.Logout();
 				return;
 			}
 			// A missing or null password is sent as an empty string.
 			String password = (arguments.Length > 1 ? arguments[1] : null) ?? String.Empty;
-			Common.UserMgmt.GetSession(project.Handle).Login(userName, password);
+			session.Login(userName, password);
 		}
 		#endregion
 		#region IHidable implementation
