@@ -194,6 +194,22 @@ namespace Program.Tests
             Assert.Equal("Current user: Nobody", status.Text);
         }
 
+        /// <summary>Change User logs in a user whose password begins and ends with a space (the password was
+        /// passed on trimmed and refused).</summary>
+        [Fact]
+        public void ChangeUserLogsInWithAPasswordBetweenSpaces()
+        {
+            SystemInstances.Engine.Projects.CreateProject(_stFolder, "Spaces", ProjectAttributes.Primary);
+            AddUserInProjectSettings("Ann", " s3cret ");
+            IStandardCommand change = (IStandardCommand)ComponentManager.Singleton.CreateInstance(new Guid("{AA65559B-3BCB-40B3-A6FE-871E3BAA8191}"));
+            ITextStatusField status = (ITextStatusField)ComponentManager.Singleton.CreateInstance(StatusFieldGuid);
+
+            string[] arguments = null;
+            WithDialogs(() => arguments = change.CreateBatchArguments(), Answer<SimplePlainLoginDialog>(Login("Ann", " s3cret ")));
+            change.ExecuteBatch(arguments);
+            Assert.Equal("Current user: Ann", status.Text);
+        }
+
         [Fact]
         public void ModifyDeniedToEveryoneIsKeptWithTheObjectAndRefusesTheLoggedOnUsersChange()
         {

@@ -84,8 +84,8 @@ namespace PELTELOR.ElreVia.UserManagementUI
 		private void OnPasswordTextBoxTextChanged(object sender, EventArgs e)
 		{
 			UpdateControlStates();
-            // Surrounding spaces are dropped, so " pw " is returned as "pw".
-            Password = _passwordTextBox.Text.Trim();
+            // Kept exactly as typed, so " pw " is returned as " pw ".
+            Password = _passwordTextBox.Text;
 
 
 		}
