@@ -281,7 +281,7 @@ namespace PELTELOR.ElreVia.CrossReferenceView
         {
             // A new painter is created per print job, because the painter keeps the current entry
             // and the column widths across pages.
-            return new CrossRefPainter(this, _treeTableView.Font, new SolidBrush(Color.Black), bSelectionOnly);
+            return new CrossRefPainter(this, _treeTableView.Font, Brushes.Black, bSelectionOnly);
         }
 
         /// <summary>
@@ -463,6 +463,11 @@ namespace PELTELOR.ElreVia.CrossReferenceView
                 ComputeColumnWidths(g, pageRect);
             }
 
+            if (_pen == null)
+            {
+                _pen = new Pen(_brush);
+            }
+
             nConsumedHeight = 0;
             int iY = pageRect.Top;
 
@@ -498,6 +503,8 @@ namespace PELTELOR.ElreVia.CrossReferenceView
                     // rows are not printed.
                     if (bStartOfPage)
                     {
+                        _pen.Dispose();
+                        _pen = null;
                         return false;
                     }
 
@@ -513,6 +520,8 @@ namespace PELTELOR.ElreVia.CrossReferenceView
                 bStartOfPage = false;
             }
 
+            _pen.Dispose();
+            _pen = null;
             return false;
         }
 
