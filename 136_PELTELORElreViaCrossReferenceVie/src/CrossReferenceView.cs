@@ -188,6 +188,13 @@ namespace PELTELOR.ElreVia.CrossReferenceView
 		{
 			if( disposing )
 			{
+				SystemInstances.Engine.Projects.PrimaryProjectSwitched -= new PrimaryProjectSwitchedEventHandler(this.OnPrimaryProjectSwitched);
+				SystemInstances.OptionStorage.OptionChanged -= new OptionEventHandler(this.OnOptionsChanged);
+				if (m_timer != null)
+				{
+					m_timer.Stop();
+					m_timer.Dispose();
+				}
 				if( components != null )
 					components.Dispose();
 			}
@@ -499,7 +506,8 @@ namespace PELTELOR.ElreVia.CrossReferenceView
 			IEditorView edView = SystemInstances.Engine.Frame.OpenEditorView(mos, defView, null);
 			if (edView != null)
 			{
-				edView.Select(ai.Position.PositionCombination, (int)ai.Position.Length);
+				if (ai != null)
+					edView.Select(ai.Position.PositionCombination, (int)ai.Position.Length);
 				try
 				{
                     _treeTableView.BeginUpdate();
@@ -842,7 +850,8 @@ namespace PELTELOR.ElreVia.CrossReferenceView
 				if(ied!=null)
 				{
 					IMetaObject mo = ied.Editor.GetObjectToRead();
-					guidObject = mo.ObjectGuid;
+					if (mo != null)
+						guidObject = mo.ObjectGuid;
 				}
 				
 				FillCrossRefTable(st, guidObject, null, false);
