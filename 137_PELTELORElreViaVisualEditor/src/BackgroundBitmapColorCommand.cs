@@ -102,7 +102,8 @@ namespace PELTELOR.ElreVia.VisualEditor
 				IBackgroundSettings settings = elemList.Background;
 
 				// initialize dialog
-				BackgroundEditor dlgEditor = new BackgroundEditor();
+				using (BackgroundEditor dlgEditor = new BackgroundEditor())
+				{
 				// The dialog starts from the screen's current background settings.
 				dlgEditor.Initialize(visualObject.MetaObject.ProjectHandle, visualObject.MetaObject.ObjectGuid, settings.BackgroundBitmapId, settings.BackgroundColor, settings.UseBackgroundColor, settings.UseBackgroundBitmap);
 
@@ -127,6 +128,7 @@ namespace PELTELOR.ElreVia.VisualEditor
 				
 					// Repaints so the new background shows at once.
 					editor.Invalidate();
+				}
 				}
 			}
 		}
