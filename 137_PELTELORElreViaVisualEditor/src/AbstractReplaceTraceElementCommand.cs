@@ -77,8 +77,7 @@ namespace PELTELOR.ElreVia.VisualEditor
 		/// </summary>
 		public bool Enabled
 		{
-			// Subclasses dereference this editor in ExecuteBatch without a null check, so they
-			// rely on being enabled only while it is open.
+			// Subclasses need this editor; their ExecuteBatch does nothing without it.
 			get { return (null != VisualCommandHelper.CurrentOpenVisualEditorWithinCompoundElementList); }
 		}
 

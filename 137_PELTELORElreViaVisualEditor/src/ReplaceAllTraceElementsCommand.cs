@@ -75,6 +75,8 @@ namespace PELTELOR.ElreVia.VisualEditor
 		public void ExecuteBatch(string[] arguments)
 		{
 			VisualEditor editor = VisualCommandHelper.CurrentOpenVisualEditorWithinCompoundElementList;
+			if (null == editor)
+				return;
 			// Saved first, so the open screen is read below from its saved state like every other
 			// screen.
 			editor.Save(true);
