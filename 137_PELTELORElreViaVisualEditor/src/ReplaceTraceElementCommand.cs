@@ -136,6 +136,8 @@ namespace PELTELOR.ElreVia.VisualEditor
 		public void ExecuteBatch(string[] arguments)
 		{
 			VisualEditor editor = VisualCommandHelper.CurrentOpenVisualEditorWithinCompoundElementList;
+			if (null == editor)
+				return;
 			// Saved before the converter reads the screen.
 			editor.Save(true);
 
