@@ -245,7 +245,11 @@ namespace PELTELOR.ElreVia.DeviceEditorSercos3
 
       public void SetToDefault()
       {
-         this._dataImage = this._default;
+         this._dataImage = new Dictionary<int, byte[]>();
+         foreach (KeyValuePair<int, byte[]> entry in this._default)
+         {
+            this._dataImage.Add(entry.Key, entry.Value == null ? null : (byte[])entry.Value.Clone());
+         }
       }
 
       public bool Symbolic
