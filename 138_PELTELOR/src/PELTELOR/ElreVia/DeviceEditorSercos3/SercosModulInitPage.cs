@@ -640,6 +640,7 @@ namespace PELTELOR.ElreVia.DeviceEditorSercos3
             }
 
 			_parametersTree.Focus();
+			idnSelectDlg.Dispose();
 		}
 
 		private void _parametersTree_DoubleClick(object sender, System.EventArgs e)
@@ -715,6 +716,7 @@ namespace PELTELOR.ElreVia.DeviceEditorSercos3
 				}	
 				
 				_parametersTree.Focus();
+				idnSelectDlg.Dispose();
 			}
 		}
 
