@@ -74,7 +74,7 @@ namespace PELTELOR.ElreVia.DeviceEditorSercos3
 				{
 					_ParentFrame.ParameterChanged -= new ParameterChangedEventHandler(_ehParameterChanged);
 				}
-				else
+				else if (value != null)
 				{
 					_ParentFrame = value;
 					_ParentFrame.ParameterChanged += new ParameterChangedEventHandler(_ehParameterChanged);
@@ -385,6 +385,7 @@ namespace PELTELOR.ElreVia.DeviceEditorSercos3
                 }
                 SetProjectChange(sender, e);
             }
+			form.Dispose();
 		}
 
 
@@ -506,6 +507,7 @@ namespace PELTELOR.ElreVia.DeviceEditorSercos3
                             _crossTree.EndUpdate();
                         }
                     }
+                    form.Dispose();
                 }           
             }
         }
