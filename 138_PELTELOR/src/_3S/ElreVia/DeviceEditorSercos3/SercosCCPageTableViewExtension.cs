@@ -119,8 +119,7 @@ namespace PELTELOR.ElreVia.DeviceEditorSercos3
             try
             {
                 // The index is taken before the child is removed, because afterwards GetIndex
-                // returns -1. Any failure is swallowed, so the view and the data can diverge
-                // silently.
+                // returns -1. Any failure is passed on to the caller.
                 int nIndex = node.Parent != null ? node.Parent.GetIndex(node) : base.UnderlyingModel.Sentinel.GetIndex(node);
                 if (node.Parent != null)
                 {
@@ -135,6 +134,7 @@ namespace PELTELOR.ElreVia.DeviceEditorSercos3
             }
             catch
             {
+                throw;
             }
         }
 
