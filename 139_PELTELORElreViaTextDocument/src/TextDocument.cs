@@ -35,7 +35,13 @@ namespace PELTELOR.ElreVia.TextDocument
         public void AppendEmptyLine(long nLineId)
         {
             // Insert generates IDs, so the ID generator must be set.
+            int nLast = this.LineCount - 1;
+            long nOldId = _lineInfo.GetLineId(nLast);
+            IArchivable oldTag = _lineInfo.GetLineTag(nLast);
             this.Insert(this.Length, "\n");
+            _lineInfo.SetLineId(nLast, nOldId);
+            _lineInfo.SetLineTag(nLast, oldTag);
+            _lineInfo.SetLineTag(this.LineCount - 1, null);
             _lineInfo.SetLineId(this.LineCount - 1, nLineId);
         }
 
@@ -54,8 +60,6 @@ namespace PELTELOR.ElreVia.TextDocument
             if (nLength == 0)
                 return;
 
-            _content.Insert(nOffset, stText);
-
             // _tempList is reused across calls, so it must be cleared. It collects '\n' indexes
             // within stText.
             _tempList.Clear();
@@ -69,6 +73,7 @@ namespace PELTELOR.ElreVia.TextDocument
             int nStartLine = _lineInfo.FindLineByOffset(nOffset);
             int nNumLines = _tempList.Count;
             _lineInfo.Insert(nStartLine, nOffset, nNumLines, nLength, _tempList, bGenerateLineIds);
+            _content.Insert(nOffset, stText);
         }
 
 		public int Length

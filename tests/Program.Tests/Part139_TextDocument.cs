@@ -82,6 +82,21 @@ namespace Program.Tests
             Assert.Equal(Enumerable.Range(0, 4).Select(doc.GetLineId), Enumerable.Range(0, 4).Select(loaded.GetLineId));
         }
 
+        [Fact]
+        public void AppendedEmptyLine_GetsTheGivenId_AndTheLineBeforeKeepsItsIdAndTag()
+        {
+            ITextDocument doc = NewDocument();
+            doc.Insert(0, "a\nb");
+            long idB = doc.GetLineId(1);
+            ITextDocument tag = NewDocument();
+            doc.SetLineTag(1, tag);
+            doc.GetType().GetMethod("AppendEmptyLine").Invoke(doc, new object[] { 1000L });
+            AssertLines(doc, "a", "b", "");
+            Assert.Equal(new[] { idB, 1000L }, new[] { 1, 2 }.Select(doc.GetLineId));
+            Assert.Same(tag, doc.GetLineTag(1));
+            Assert.Null(doc.GetLineTag(2));
+        }
+
         private static ITextDocument ReadBack(ITextDocument doc)
         {
             IArchiveWriter writer = (IArchiveWriter)ComponentManager.Singleton.CreateInstance(ArchiveWriterGuid);
@@ -114,6 +129,8 @@ namespace Program.Tests
             Platform.Start();
             ITextDocument doc = (ITextDocument)ComponentManager.Singleton.CreateInstance(TextDocumentGuid);
             doc.SetSerializableValue("Content", "one\ntwo\nthree");
+            Assert.Throws<InvalidOperationException>(() => doc.Insert(0, "x\n"));
+            AssertLines(doc, "one", "two", "three");
             IdGenerator gen = new IdGenerator();
             doc.SetUniqueIdGenerator(gen);
             long[] ids = Enumerable.Range(0, 3).Select(doc.GetLineId).ToArray();
