@@ -20,15 +20,17 @@ namespace PELTELOR.ElreVia.DeviceEditorIOLink
 		public DevDescTools()
 		{
 			// load the embedded devdesc-template-file
-			Stream s = Resources.ResourceManager.GetStreamFromResource("DeviceDescription.template.devdesc.xml");
+			using (Stream s = Resources.ResourceManager.GetStreamFromResource("DeviceDescription.template.devdesc.xml"))
+			{
 
 			// and deserialize it
 			XmlSerializer xmlSerializer = new XmlSerializer(typeof(DeviceDescription));
 
 			// XmlSerializer throws InvalidOperationException if the template's root element does
 			// not match DeviceDescription.
-			XmlReader rdr = XmlReader.Create(s);
-			this.DevDesc = (DeviceDescription)xmlSerializer.Deserialize(rdr);
+			using (XmlReader rdr = XmlReader.Create(s))
+				this.DevDesc = (DeviceDescription)xmlSerializer.Deserialize(rdr);
+			}
 		}
 
 		/// <summary>
