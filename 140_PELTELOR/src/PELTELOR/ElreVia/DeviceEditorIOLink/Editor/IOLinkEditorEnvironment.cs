@@ -110,7 +110,11 @@ namespace PELTELOR.ElreVia.DeviceEditorIOLink.Editor
             {
                 return null;
             }
-            Image image = Image.FromStream(stream);
+            Image image;
+            using (Image source = Image.FromStream(stream))
+            {
+                image = new Bitmap(source);
+            }
             stream.Close();
             return image;
         }
@@ -177,8 +181,14 @@ namespace PELTELOR.ElreVia.DeviceEditorIOLink.Editor
                 return null;
             }
             stream = repoFile.OpenFileStream();
-            ioddTools.LoadIODD(stream);
-            stream.Close();
+            try
+            {
+                ioddTools.LoadIODD(stream);
+            }
+            finally
+            {
+                stream.Close();
+            }
 
             foreach (string identifier in ((IRepositoryFileReferenceCollection2)deviceObject.DeviceInfo.AdditionalFiles).FileRefKeys)
             {
@@ -193,8 +203,14 @@ namespace PELTELOR.ElreVia.DeviceEditorIOLink.Editor
                         return null;
                     }
                     stream = repoFile.OpenFileStream();
-                    ioddTools.AddAdditionalLanguageFile(stream);
-                    stream.Close();
+                    try
+                    {
+                        ioddTools.AddAdditionalLanguageFile(stream);
+                    }
+                    finally
+                    {
+                        stream.Close();
+                    }
                 }
             }
 
