@@ -131,7 +131,10 @@ namespace PELTELOR.ElreVia.DeviceEditorIOLink.Editor
 
         public void Save(bool bCommit)
         {
-            environment.Save();
+            if (environment != null)
+            {
+                environment.Save();
+            }
         }
         #endregion
     }
