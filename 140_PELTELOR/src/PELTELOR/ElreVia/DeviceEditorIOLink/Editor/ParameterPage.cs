@@ -488,11 +488,10 @@ namespace PELTELOR.ElreVia.DeviceEditorIOLink.Editor {
         /// </summary>
         void readCallback(Services.ParameterServiceResult result, object sender, byte[] values) {
             if (result == Services.ParameterServiceResult.ReadOk) {
-                if (!(sender is VariableInstance) || values == null) {
-                    return;
+                if (sender is VariableInstance && values != null) {
+                    VariableInstance vi = sender as VariableInstance;
+                    vi.SetRawValue(values);
                 }
-                VariableInstance vi = sender as VariableInstance;
-                vi.SetRawValue(values);
             } else {
                 environment.ParameterError.DisplayError(sender, values);
             }
@@ -703,9 +702,12 @@ namespace PELTELOR.ElreVia.DeviceEditorIOLink.Editor {
                 environment.GenericParameters.Add(param);
                 variableInstances.Add(param.variableInstance);
 
-                environment.ConnectorEditorFrame.GetConnector(environment.ConnectorId, true);
+                if (environment.ConnectorEditorFrame != null) {
+                    environment.ConnectorEditorFrame.GetConnector(environment.ConnectorId, true);
+                }
                 loadMenu();
             }
+            addParameter.Dispose();
         }
 
         private void btnRemoveGenericParam_Click(object sender, System.EventArgs e) {
@@ -716,7 +718,9 @@ namespace PELTELOR.ElreVia.DeviceEditorIOLink.Editor {
             }
             environment.GenericParameters.Clear();
 
-            environment.ConnectorEditorFrame.GetConnector(environment.ConnectorId, true);
+            if (environment.ConnectorEditorFrame != null) {
+                environment.ConnectorEditorFrame.GetConnector(environment.ConnectorId, true);
+            }
             loadMenu();
         }
 
