@@ -101,7 +101,10 @@ namespace PELTELOR.ElreVia.DeviceEditorIOLink.Editor
 
             // A cancelled dialog leaves the parameter set untouched.
             if (dlg.DialogResult != DialogResult.OK)
+            {
+                dlg.Dispose();
                 return;
+            }
 
             IConnector connector = this.environment.ConnectorEditorFrame.GetConnector(this.environment.ConnectorId, true);
             IParameterSet2 deviceParameterSet = connector.HostParameterSet as IParameterSet2;
@@ -144,6 +147,7 @@ namespace PELTELOR.ElreVia.DeviceEditorIOLink.Editor
 
             // Any channel other than "Input" is treated as Output.
             ChannelType channelType = dlg.Channel == "Input" ? ChannelType.Input : ChannelType.Output;
+            dlg.Dispose();
             this.processDataManager.addIOParameter(deviceParameterSet, datatype, channelType, null);
             this.refreshList();
         }
