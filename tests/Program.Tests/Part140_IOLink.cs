@@ -368,6 +368,14 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void SignedValueWithoutValueListRangesFromTheLowestValueOfItsBitLength()
+        {
+            ValueItem range = Assert.Single(ValueItem.FromSimpleDatatype(null, new PELTELOR.ElreVia.DeviceEditorIOLink.IODD_generic.IntegerT(8), null));
+            Assert.True(range.TestValue(-128L));
+            Assert.False(range.TestValue(-129L));
+        }
+
+        [Fact]
         public void StartCreatesThePlugServiceAndTheConverterAndEditorFactory()
         {
             Assert.NotNull(SystemInstances.Get("PELTELOR.ElreVia.DeviceEditorIOLink.I_IOLinkDevicePlugService"));

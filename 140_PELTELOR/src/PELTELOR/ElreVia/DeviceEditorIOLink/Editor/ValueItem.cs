@@ -221,7 +221,7 @@ namespace PELTELOR.ElreVia.DeviceEditorIOLink.Editor
                 if (lst.Count == 0)
                 {
                     // if no value is defined use lower and upper boundary of BitLength
-                    Int64 lower = (Int64)(-Math.Pow(2, it.BitLength -1)) + 1;
+                    Int64 lower = (Int64)(-Math.Pow(2, it.BitLength -1));
                     // For BitLength 8 the upper bound is 2^7 - 1 = 127.
                     Int64 upper = (Int64)Math.Pow(2, it.BitLength -1) - 1;
                     lst.Add(new ValueItem(lower, upper, "", defaultValue));
