@@ -155,7 +155,7 @@ namespace PELTELOR.ElreVia.DeviceEditorIOLink.Editor
 				aggregateValuesFromSubElements();
 
 			// An identical value raises no ValueChanged.
-			if (byteArrayAreEqual(this.rawValue, rawValue) && usedStringLength == rawValue.Length)
+			if (byteArrayAreEqual(GetRawValue(), rawValue) && usedStringLength == rawValue.Length)
 				return;
 
 			// A longer value is only reported. No branch below stores it.
@@ -518,6 +518,7 @@ namespace PELTELOR.ElreVia.DeviceEditorIOLink.Editor
 				// This uses the same position formula as aggregation. Child buffers are assigned
 				// directly, so the children raise no ValueChanged.
 				variable.rawValue = value.GetByteRange(ByteLength * 8 - variable.BitLength - variable.bitOffset, variable.bitLength);
+				variable.usedStringLength = variable.rawValue.Length;
 			}
 		}
 
