@@ -177,7 +177,6 @@ namespace PELTELOR.ElreVia.PackageManagementUI
         public void WebClientDownloadProgressChanged(object sender, DownloadProgressChangedEventArgs e)
         {
             _downloadProgressPercentage = e.ProgressPercentage;
-            _downloadstate = DownloadState.Downloading;
         }
         
         public void WebClientDownloadFileCompleted(object sender, System.ComponentModel.AsyncCompletedEventArgs e)

@@ -393,7 +393,6 @@ namespace PELTELOR.ElreVia.Store
         public void WebClientDownloadProgressChanged(object sender, DownloadProgressChangedEventArgs e)
         {
             this._downloadProgressPercentage = e.ProgressPercentage;
-            this._downloadstate = DownloadState.Downloading;
         }
 
         public void WebClientDownloadFileCompleted(object sender, AsyncCompletedEventArgs e)
