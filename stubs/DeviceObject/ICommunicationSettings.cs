@@ -17,13 +17,16 @@ namespace PELTELOR.ElreVia.DeviceObject
     /// <summary>How the address of a device is kept up to date when the device moves.</summary>
     public enum DeviceTrackingMode
     {
+        // The first four follow the list of part 130's AddDeviceForm, which casts the list index to the mode.
+        Automatic,
+        ClassicMode,
+        UdpIp,
+        TcpIp,
         NoTracking,
         TrackingOnDeviceName,
         TrackingOnIPAddress,
         Active,
         ActiveGateway,
-        Automatic,
-        ClassicMode,
         DirectDevice,
         Disabled,
         ElreviaAddress,
@@ -42,8 +45,6 @@ namespace PELTELOR.ElreVia.DeviceObject
         TCP,
         TCPB_Scan,
         TCP_IP,
-        TcpIp,
-        UdpIp,
         VirtualDevice
     }
 

@@ -519,5 +519,18 @@ namespace Program.Tests
 
             Assert.True(updateAll.Checked);
         }
+
+        [Fact]
+        public void AddDeviceDialogGivesTheModeChosenInItsList()
+        {
+            using (AddDeviceForm form = new AddDeviceForm(null))
+            {
+                ComboBox modes = (ComboBox)typeof(AddDeviceForm).GetField("_boxAssignment", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
+
+                modes.SelectedIndex = 3;
+
+                Assert.Equal(DeviceTrackingMode.TcpIp, form.TrackingMode);
+            }
+        }
     }
 }
