@@ -77,9 +77,9 @@ namespace Program.Tests
         }
 
         /// <summary>A project with a PLC, the test IO-Link master in it and the installed test sensor on its first port.</summary>
-        private Guid AddSensor(out Guid plc, out Guid master)
+        private Guid AddSensor(out Guid plc, out Guid master, string stSetpointMenuItems = null)
         {
-            IDeviceIdentification id = InstallTestIodd();
+            IDeviceIdentification id = InstallTestIodd(stSetpointMenuItems);
             foreach (string stFile in new[] { "TestPlc", "TestIOLinkMaster" })
                 Repository.ImportDevice(Path.Combine(Platform.BinFolder, "Data", "Devices", stFile + ".devdesc.xml"), null);
             _project = SystemInstances.Engine.Projects.CreateProject(_stFolder, "IOLink", ProjectAttributes.Primary);
@@ -168,11 +168,14 @@ namespace Program.Tests
         /// Installs the test IODD as the Device Repository dialog does with the file filter of the
         /// IODD converter factory: the factory's converter converts it, the repository imports the
         /// description with the file's name (its folder holds the files the description names).
+        /// stSetpointMenuItems, where given, replaces the Setpoint's reference in the parameter menu.
         /// </summary>
-        private IDeviceIdentification InstallTestIodd()
+        private IDeviceIdentification InstallTestIodd(string stSetpointMenuItems = null)
         {
             string stPath = Path.Combine(_stFolder, TestIodd);
             File.Copy(Path.Combine(Platform.BinFolder, "Data", "IODD", TestIodd), stPath);
+            if (stSetpointMenuItems != null)
+                File.WriteAllText(stPath, File.ReadAllText(stPath).Replace("<VariableRef variableId=\"V_Setpoint\" />", stSetpointMenuItems));
             IDeviceDescriptionConverterFactory factory = ComponentManager.Singleton.PlugInCache
                 .GetTypesFast(typeof(IDeviceDescriptionConverterFactory).FullName, null)
                 .Select(g => (IDeviceDescriptionConverterFactory)ComponentManager.Singleton.CreateInstance(g))
@@ -322,6 +325,16 @@ namespace Program.Tests
             Pump(100);
 
             Assert.Equal("4", table.Controls.Find("textBoxValue", true).Single().Text);
+        }
+
+        /// <summary>A menu that refers to a menu the IODD does not hold: the reference is left out, the rest of the parameter menu is shown.</summary>
+        [Fact]
+        public void MenuReferenceToAnUnknownMenuIsLeftOutOfTheParameterPage()
+        {
+            Guid plc, master;
+            DeviceEditorView view = Open(AddSensor(out plc, out master, "<VariableRef variableId=\"V_Setpoint\" /><MenuRef menuId=\"M_Missing\" />"));
+
+            Assert.Equal(new byte[] { 0, 100 }, Variable(ParameterMenuRow(view, "V_Setpoint")).GetRawValue());
         }
 
         [Fact]

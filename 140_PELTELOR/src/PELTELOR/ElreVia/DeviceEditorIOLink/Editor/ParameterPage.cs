@@ -388,6 +388,9 @@ namespace PELTELOR.ElreVia.DeviceEditorIOLink.Editor {
                     return;
                 }
                 IODD_generic.MenuT menu = ioddTools.DereferenceMenu(menuRef);
+                if (menu == null) {
+                    return;
+                }
                 MenuNode node = new MenuNode(menu, parent, ioddTools);
                 model.AddNode(node, parent);
                 foreach (var subitem in menu.Items) {

@@ -160,6 +160,8 @@ namespace PELTELOR.ElreVia.DeviceEditorIOLink.Editor
 						variable.IsMenuCondition = true;
 				}
 				MenuT submenu = ioddTools.IODD.ProfileBody.DeviceFunction.UserInterface.MenuCollection.Menu.Find(m => m.Id == menuRef.MenuId);
+				if (submenu == null)
+					return;
 				foreach (object subitem in submenu.Items)
 					scanMenuItemForCondition(subitem);
 			}
