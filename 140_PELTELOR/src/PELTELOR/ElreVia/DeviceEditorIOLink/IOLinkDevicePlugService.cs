@@ -114,7 +114,7 @@ namespace PELTELOR.ElreVia.DeviceEditorIOLink
             if (e.DeviceIdentification == null)
                 return;
             // Any exception ends processing without reaching the event source, and edits not yet
-            // saved are dropped.
+            // saved are dropped. The exception is written to the trace output.
             try
             {
                 IMetaObject device = SystemInstances.ObjectMgr.GetObjectToRead(e.ProjectHandle, e.ObjectGuid);
@@ -187,7 +187,10 @@ namespace PELTELOR.ElreVia.DeviceEditorIOLink
                     }
                 }
             }
-            catch { }
+            catch (Exception ex)
+            {
+                System.Diagnostics.Trace.WriteLine(ex.ToString());
+            }
         }        
     }
 
