@@ -104,9 +104,11 @@ namespace PELTELOR.ElreVia.DeviceEditorIOLink.Installer
                 devDescTools.AddAdditionalFile(Path.GetFileName(languageFile), "IODDLanguageFile" + sLang);
                 // The stream is closed right after merging, so AddAdditionalLanguageFile must read
                 // it completely.
-                Stream langsteam = File.Open(languageFile, FileMode.Open, FileAccess.Read);
-                ioddTools.AddAdditionalLanguageFile(langsteam);
-                langsteam.Close();
+                using (Stream langsteam = File.Open(languageFile, FileMode.Open, FileAccess.Read))
+                {
+                    ioddTools.AddAdditionalLanguageFile(langsteam);
+                    langsteam.Close();
+                }
             }
 
             AddLanguages();
@@ -280,17 +282,18 @@ namespace PELTELOR.ElreVia.DeviceEditorIOLink.Installer
             // The icon must be embedded as
             // "PELTELOR.ElreVia.DeviceEditorIOLink.Resources.IO-Link_Device.ico". It is copied to
             // disk in 4096-byte chunks until Read returns 0.
-            Stream streamIcon = ResourceManager.GetStreamFromResource("Resources." + sIconName);
-
-            Stream output = File.OpenWrite(sIconPath);
-            int bytesRead = 0;
-            byte[] buffer = new byte[4096];
-            while ((bytesRead = streamIcon.Read(buffer, 0, 4096)) != 0)
+            using (Stream streamIcon = ResourceManager.GetStreamFromResource("Resources." + sIconName))
+            using (Stream output = File.OpenWrite(sIconPath))
             {
-                output.Write(buffer, 0, bytesRead);
+                int bytesRead = 0;
+                byte[] buffer = new byte[4096];
+                while ((bytesRead = streamIcon.Read(buffer, 0, 4096)) != 0)
+                {
+                    output.Write(buffer, 0, bytesRead);
+                }
+                streamIcon.Close();
+                output.Close();
             }
-            streamIcon.Close();
-            output.Close();
 
             // Device icon
             devDescTools.DevDesc.Device.DeviceInfo.Icon = new FileRefType("localFiles:DeviceIcon", sIconName);
