@@ -147,6 +147,7 @@ namespace PELTELOR.ElreVia.DeviceEditorIOLink {
 
 				// revert the change by deleting local copy of IODD
 				iodd = null;
+				ioddIsValid = false;
 			}
 		}
 		
