@@ -28,8 +28,11 @@ namespace PELTELOR.ElreVia.DeviceEditorIOLink.Resources
             {
                 return null;
             }
-            Icon image = new Icon(stream);
-            return image;
+            using (stream)
+            {
+                Icon image = new Icon(stream);
+                return image;
+            }
         }
 
         public static Image GetImageFromResource(string name)
