@@ -100,6 +100,7 @@ namespace PELTELOR.ElreVia.DeviceEditorIOLink.Services
             Guid guid = conn.GetHost().MetaObject.ObjectGuid;
 			if (guid == Guid.Empty)
 			{
+				services.Clear();
 				return;
 			}
             device = SystemInstances.OnlineMgr.CreateOnlineDevice(guid);
@@ -180,6 +181,8 @@ namespace PELTELOR.ElreVia.DeviceEditorIOLink.Services
             {
                 EndProgress();
                 // all has been processed. Disconnect.
+                blockMode = BlockParameterState.NoBlock;
+                blockResults.Clear();
                 if (device != null)
                 {
                     device.Disconnect();
@@ -220,6 +223,9 @@ namespace PELTELOR.ElreVia.DeviceEditorIOLink.Services
         {
             if (!device.IsConnected)
             {
+                services.Clear();
+                blockMode = BlockParameterState.NoBlock;
+                blockResults.Clear();
                 EndProgress();
                 return;
             }
@@ -250,11 +256,13 @@ namespace PELTELOR.ElreVia.DeviceEditorIOLink.Services
 				services.Clear();
 				EndProgress();
                 IOLinkMessage.PostMessage(Severity.Error, e.Message);
+                work();
                 return;
             }
             switch ((ServiceResult)res)
             {
                 case ServiceResult.InvalidRequest:
+                    services.Dequeue();
                     UpdateProgress();
 					IOLinkMessage.PostMessage(Severity.Error, Strings.ParameterInvalidRequest);
                     break;
@@ -264,7 +272,7 @@ namespace PELTELOR.ElreVia.DeviceEditorIOLink.Services
 						services.Clear();
 						EndProgress();
 						IOLinkMessage.PostMessage(Severity.Error, string.Format(Strings.ParameterProgressTooManyRetries, MAX_RETRIES));
-						return;
+						break;
                     }
                     else
                     {
@@ -493,6 +501,7 @@ namespace PELTELOR.ElreVia.DeviceEditorIOLink.Services
                         {
 							if (helper.ObjectGuid == rootDevice.MetaObject.ObjectGuid)
                             {
+								helper.Dispose();
 								return instance;
 							}
 							instance++;                            
