@@ -66,12 +66,16 @@ namespace PELTELOR.ElreVia.DeviceEditorIOLink.Editor
                 // new Bitmap throws ArgumentException for a zero width, so a collapsed column
                 // skips the button image.
                 if (rect.Width == 0) return;
-                Button button = new Button();
-                button.Width = rect.Width;
-                button.Height = rect.Height;
-                Bitmap objBitmap = new Bitmap(button.Width, button.Height);
-                button.DrawToBitmap(objBitmap, new Rectangle(0, 0, button.Width, button.Height));
-                g.DrawImage(objBitmap, rect);
+                using (Button button = new Button())
+                {
+                    button.Width = rect.Width;
+                    button.Height = rect.Height;
+                    using (Bitmap objBitmap = new Bitmap(button.Width, button.Height))
+                    {
+                        button.DrawToBitmap(objBitmap, new Rectangle(0, 0, button.Width, button.Height));
+                        g.DrawImage(objBitmap, rect);
+                    }
+                }
             }
             StringFormat stringFormat = GetStringFormat(view, nColumnIndex);
             // With NoWrap, MeasureString counts the characters that fit on one line, which is what
