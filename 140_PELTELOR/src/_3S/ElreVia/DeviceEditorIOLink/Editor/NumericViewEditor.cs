@@ -46,7 +46,9 @@ namespace PELTELOR.ElreVia.DeviceEditorIOLink.Editor
         /// </summary>
         private void IntegerEditor_Load(object sender, EventArgs e)
         {
-            ToolTip ttPostfix = new ToolTip();
+            if (this.components == null)
+                this.components = new Container();
+            ToolTip ttPostfix = new ToolTip(this.components);
             ttPostfix.AutoPopDelay = 5000;
             ttPostfix.InitialDelay = 500;
             ttPostfix.ReshowDelay = 500;
