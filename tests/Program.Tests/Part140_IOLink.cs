@@ -327,6 +327,24 @@ namespace Program.Tests
             Assert.Equal("4", table.Controls.Find("textBoxValue", true).Single().Text);
         }
 
+        /// <summary>The Setpoint shown scaled in Hex, typed in lower case: b is a hex digit, and the hex text is the raw value as shown.</summary>
+        [Fact]
+        public void SetpointTypedInLowerCaseHexIsTakenAsItsRawValue()
+        {
+            Guid plc, master;
+            DeviceEditorView view = Open(AddSensor(out plc, out master, "<VariableRef variableId=\"V_Setpoint\" gradient=\"0.5\" displayFormat=\"Hex\" />"));
+            ITreeTableNode setpoint = ParameterMenuRow(view, "V_Setpoint");
+            TreeTableView table = (TreeTableView)ShowParameterPage(view).Controls.Find("treeTableView", true).Single();
+
+            TreeTableViewNode row = table.GetViewNode(setpoint);
+            row.BeginEdit(ColumnConfig.VALUE);
+            Pump(100);
+            ((TextBox)table.Controls.Find("textBoxValue", true).Single()).Text = "2bch";
+            row.EndEdit(ColumnConfig.VALUE, false);
+
+            Assert.Equal(new byte[] { 2, 188 }, Variable(setpoint).GetRawValue());
+        }
+
         /// <summary>A menu that refers to a menu the IODD does not hold: the reference is left out, the rest of the parameter menu is shown.</summary>
         [Fact]
         public void MenuReferenceToAnUnknownMenuIsLeftOutOfTheParameterPage()

@@ -29,6 +29,7 @@ namespace PELTELOR.ElreVia.DeviceEditorIOLink.Editor
                     // shows ".50".
                     string format = "#.".PadRight(2 + variableRef.DigitsAfterComma, '0');
                     result = scaledVal.ToString(format);
+                    if (result == "") result = "0";
                     break;
                 case TDisplayFormat.Default:
                 case TDisplayFormat.Dec:
@@ -53,6 +54,7 @@ namespace PELTELOR.ElreVia.DeviceEditorIOLink.Editor
                 case TDisplayFormat.DecX:
                     string format = "#.".PadRight(2 + variableRef.DigitsAfterComma, '0');
                     result = scaledVal.ToString(format);
+                    if (result == "") result = "0";
                     break;
                 case TDisplayFormat.Default:
                 case TDisplayFormat.Dec:
@@ -74,6 +76,7 @@ namespace PELTELOR.ElreVia.DeviceEditorIOLink.Editor
                 case TDisplayFormat.DecX:
                     string format = "#.".PadRight(2 + variableRef.DigitsAfterComma, '0');
                     result = scaledVal.ToString(format);
+                    if (result == "") result = "0";
                     break;
                 case TDisplayFormat.Default:
                 case TDisplayFormat.Dec:
@@ -131,12 +134,13 @@ namespace PELTELOR.ElreVia.DeviceEditorIOLink.Editor
         }
 
         /// <summary>
-        /// Every lowercase b and h is removed, which strips the suffixes added on output; "true"
+        /// Every lowercase h, and outside Hex display every lowercase b, is removed, which strips the suffixes added on output; "true"
         /// and "false" become 1 and 0 for BooleanT.
         /// </summary>
         private static ulong getULongFromString(string value, UIVariableRefT variableRef)
         {
-            value = value.Replace("b", "");
+            if (variableRef.DisplayFormat != TDisplayFormat.Hex)
+                value = value.Replace("b", "");
             value = value.Replace("h", "");
             value = value.Replace("true", "1");
             value = value.Replace("false", "0");
@@ -144,7 +148,7 @@ namespace PELTELOR.ElreVia.DeviceEditorIOLink.Editor
             // This is the inverse of the scaling: (text-Offset)/Gradient, rounded to even. For
             // example, "5" with Gradient 0.1 and Offset -5 gives 100. A zero Gradient throws
             // DivideByZeroException.
-            if (variableRef.IsScaled)
+            if (variableRef.IsScaled && variableRef.DisplayFormat != TDisplayFormat.Bin && variableRef.DisplayFormat != TDisplayFormat.Hex)
             {
                 decimal dVal = decimal.Parse(value);
                 decimal unscaledVal = (dVal - variableRef.Offset) / variableRef.Gradient;
@@ -174,10 +178,11 @@ namespace PELTELOR.ElreVia.DeviceEditorIOLink.Editor
 
         private static long getLongFromString(string value, UIVariableRefT variableRef)
         {
-            value = value.Replace("b", "");
+            if (variableRef.DisplayFormat != TDisplayFormat.Hex)
+                value = value.Replace("b", "");
             value = value.Replace("h", "");
             long result;
-            if (variableRef.IsScaled)
+            if (variableRef.IsScaled && variableRef.DisplayFormat != TDisplayFormat.Bin && variableRef.DisplayFormat != TDisplayFormat.Hex)
             {
                 decimal dVal = decimal.Parse(value);
                 decimal unscaledVal = (dVal - variableRef.Offset) / variableRef.Gradient;
@@ -248,6 +253,8 @@ namespace PELTELOR.ElreVia.DeviceEditorIOLink.Editor
         /// </summary>
         private static TimeSpan getTimeSpanFromString(string value, UIVariableRefT variableRef)
         {
+            if (value.Contains(":"))
+                return TimeSpan.Parse(value, System.Globalization.CultureInfo.InvariantCulture);
             string[] items = value.Split(new string[] { "+", "-", "PT", "S" }, StringSplitOptions.RemoveEmptyEntries);
             System.Globalization.NumberFormatInfo format = new System.Globalization.NumberFormatInfo();
             format.NumberDecimalSeparator = ".";
