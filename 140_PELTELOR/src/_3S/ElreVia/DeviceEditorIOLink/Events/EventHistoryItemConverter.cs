@@ -73,7 +73,7 @@ namespace PELTELOR.ElreVia.DeviceEditorIOLink.Events
                 });
 
             //check validity
-            valid |= Array.TrueForAll<string>(names, delegate(string name) { return values.ContainsKey(name); });
+            valid &= Array.TrueForAll<string>(names, delegate(string name) { return values.ContainsKey(name); });
         }
 
         /// <summary>
