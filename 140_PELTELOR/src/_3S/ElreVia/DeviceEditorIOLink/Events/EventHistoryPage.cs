@@ -41,7 +41,8 @@ namespace PELTELOR.ElreVia.DeviceEditorIOLink.Events
                         continue;
 
                     var item = EventHistoryItemConverter.ToListViewItem(row, port, eventStringEnum);
-                    item.Tag = row;
+                    if (item != null)
+                        item.Tag = row;
 
                     // Each kept row is inserted at the top, so the last row of data appears first.
                     if (item != null)
