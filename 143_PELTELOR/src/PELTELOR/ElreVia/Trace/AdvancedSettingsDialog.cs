@@ -86,7 +86,7 @@ namespace PELTELOR.ElreVia.Trace
                 m_tbRTSBufferRecommended.ReadOnly = true;
                 m_cbOverride.Enabled = false;
                 m_tbRTSBufferOverride.ReadOnly = true;
-                UpdateBufferDurations();
+                MeasurementCycleChanged();
             }
             else
             {
@@ -220,9 +220,9 @@ namespace PELTELOR.ElreVia.Trace
 
         private void MeasurementCycleChanged()
         {
-            // The recommendation is recomputed only when the cycle time is known and no field is
-            // in error, since the value getters throw on error.
-            if (m_ulTaskCycleTimeMicros.HasValue && !InError)
+            // The recommendation is recomputed only when the cycle time is known and the refresh
+            // rate is not in error, since its getter throws on error.
+            if (m_ulTaskCycleTimeMicros.HasValue && !HasError(m_tbRefreshRate))
             {
                 // The refresh rate is at most 10000 ms, so times 1000 it stays within uint.
                 uint uiRecCount = ConfH.RecRTSBufferSize(m_ulTaskCycleTimeMicros.Value, EveryNCycles, RefreshRateMillis*1000, m_uiMaxVarSize, m_bTraceManager);
@@ -305,14 +305,19 @@ namespace PELTELOR.ElreVia.Trace
 
         private void EveryNthChanged(object sender, EventArgs e)
         {
+            // The buffer size rules depend on the recommendation, so it is recomputed first and
+            // all fields are revalidated against it.
             MeasurementCycleChanged();
+            CheckContentValid();
+            UpdateBufferDurations();
         }
 
         private void OverrideChanged(object sender, EventArgs e)
         {
-            // Setting the override text raises RTSBufferOverrideChanged, which revalidates all
-            // fields.
+            // Setting the override text raises RTSBufferOverrideChanged only when the text
+            // changes, so all fields are revalidated here as well.
             FillOverrideRTSBufferSize();
+            CheckContentValid();
             UpdateBufferDurations();
         }
 
