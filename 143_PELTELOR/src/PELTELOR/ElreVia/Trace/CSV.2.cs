@@ -178,8 +178,8 @@ namespace PELTELOR.ElreVia.Trace
 				// The trigger position is turned into a sample count, rounded up. Position 25 with
 				// 1000 entries gives 250, and position 33 with 10 entries gives 3.3, which becomes
 				// 4.
-				double percentage = uiTriggerPosition / 100.0;
-				tr3.uiPostTriggerSamples = (uint)Math.Ceiling(percentage * uiBufferEntries);
+				ulong product = (ulong)uiTriggerPosition * uiBufferEntries;
+				tr3.uiPostTriggerSamples = (uint)((product + 99) / 100);
 			}
 		}
 
@@ -570,7 +570,7 @@ namespace PELTELOR.ElreVia.Trace
 			// enumerated once.
 			if (m_sr.BaseStream.Position != 0)
 			{
-				if (m_sr.BaseStream.CanSeek) { m_sr.BaseStream.Position = 0; }
+				if (m_sr.BaseStream.CanSeek) { m_sr.BaseStream.Position = 0; m_sr.DiscardBufferedData(); }
 				else { throw new InvalidOperationException("The stream cannot be reset"); }
 			}
 			// Read returns -1 at end of stream, otherwise one UTF-16 code unit.
