@@ -198,7 +198,7 @@ namespace PELTELOR.ElreVia.Trace
             // did Trigger fire once:
             if (m_ulTriggerTimeStamp != 0 || m_dtTimeOfTriggerStart.Year != 1970)
             {
-                stat.tsTriggerState = TriggerState.aborted;
+                stat.tsTriggerState = TriggerState.Triggered;
             }
             else
             {
