@@ -455,7 +455,7 @@ namespace PELTELOR.ElreVia.Trace
                     return 0;
 
 				ICompiledType ct = CompiledType(iee.Type);
-				return (uint) ct.Size(null);
+				return ct != null ? (uint) ct.Size(null) : 0;
 			}
 		}
 
