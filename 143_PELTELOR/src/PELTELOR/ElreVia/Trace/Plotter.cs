@@ -322,10 +322,9 @@ namespace PELTELOR.ElreVia.Trace {
                 if (range.Length == 0.0) {
                     IAxisSettings axs = Record.Appearance.TimeAxis;
                     range = new Interval(axs.MinVal * 1000, Math.Max(axs.MinVal, axs.MaxVal) * 1000);
-                } else {
-                    avs.dTMin = range.Min;
-                    avs.dTMax = range.Max;
                 }
+                avs.dTMin = range.Min;
+                avs.dTMax = range.Max;
                 break;
             }
             case EAxisScaleMode.ScrollOn: {
