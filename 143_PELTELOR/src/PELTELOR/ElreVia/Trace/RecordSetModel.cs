@@ -51,8 +51,9 @@ namespace PELTELOR.ElreVia.Trace
 					g.FillRectangle(brush, rectColor);
 					g.DrawRectangle(pen, rectColor);
 				}
-				// The text is moved right by the swatch width.
-				nodeBounds.Offset(width, 0);
+				// The text is moved right by the swatch width and its margin, and narrowed to match.
+				nodeBounds.X += width + 4;
+				nodeBounds.Width -= width + 4;
 			}
 
 			string text = nodeData.Text;
@@ -408,6 +409,7 @@ namespace PELTELOR.ElreVia.Trace
 			}
 			else
 			{
+				nodeVariable.Parent = this;
 				_alVariableNodes.Insert(iIndex, nodeVariable);
 			}
 			_model.RaiseInserted(new PELTELOR.ElreVia.Controls.Controls.TreeTableModelEventArgs(this, iIndex, nodeVariable));
