@@ -61,6 +61,7 @@ namespace PELTELOR.ElreVia.Trace {
             if(UserProjectOptions.IsHideInstancePathsKey(e.OptionKey, e.Value)) {
 
                 InvalidateValues();
+                m_ttv.Invalidate(true);
             }
         }
 
@@ -305,7 +306,7 @@ namespace PELTELOR.ElreVia.Trace {
             Point pt = new Point(m_ttv.Width - 3, 3);
             pt = m_ttv.PointToScreen(pt);
 
-            int nHitTest = User32.SendMessage(m_ttv.Controls[0].Handle, User32.WM_NCHITTEST, 0, (uint)pt.X | ((uint)pt.Y << 16));
+            int nHitTest = User32.SendMessage(m_ttv.Controls[0].Handle, User32.WM_NCHITTEST, 0, ((uint)pt.X & 0xFFFF) | ((uint)pt.Y << 16));
 
             return nHitTest == User32.HTVSCROLL;
         }
