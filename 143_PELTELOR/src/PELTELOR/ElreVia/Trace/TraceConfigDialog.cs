@@ -129,6 +129,10 @@ namespace PELTELOR.ElreVia.Trace
 				{
 					components.Dispose();
 				}
+				if(_recordSettingsDialog != null)
+					_recordSettingsDialog.Dispose();
+				if(_variableSettingsDialog != null)
+					_variableSettingsDialog.Dispose();
 			}
 			base.Dispose( disposing );
 		}
