@@ -170,6 +170,14 @@ namespace Program.Tests
             Assert.Equal(new[] { "0 1", "10 4", "20 9", "30 16" }, lines.Skip(3));
         }
 
+        [Fact]
+        public void SaveAsTxtThatCannotBeWrittenIsReported()
+        {
+            _f.Open(AddTrace());
+            string stFile = Path.Combine(Path.GetTempPath(), "missing_" + Guid.NewGuid().ToString("N"), "trace.txt");
+            Assert.ThrowsAny<IOException>(() => ((ICommandManager2)SystemInstances.Engine.CommandManager).ExecuteCommand(SaveTrace, stFile));
+        }
+
         /// <summary>Each label of a value axis reads the value at its tick (the ticks lay at fifths of the range, their
         /// labels rounded to the tick distance's digits: 0.25 labelled 0, 3.55 labelled 4).</summary>
         [Fact]

@@ -2612,7 +2612,10 @@ namespace PELTELOR.ElreVia.Trace
 			// Only an exact lowercase ".txt" selects the text format. Any other extension,
 			// including ".TXT", is saved as XML.
 			if (stExtension == ".txt")
-				SaveASCIITraceValues(stFileName);
+			{
+				if (!SaveASCIITraceValues(stFileName))
+					throw new IOException(String.Format("Cannot open file '{0}' for writing.", stFileName));
+			}
 			else
 				SaveTraceXML(stFileName);
 		}
@@ -2623,7 +2626,7 @@ namespace PELTELOR.ElreVia.Trace
 				GetObjectToRead();
 
 			string stApplication = this.IsDeviceTrace() ? this.Record.Record.stApplicationName :
-				Helper.GetApplicationName(m_metaObject);
+				Helper.GetApplicationName(GetObjectToRead());
 
 			StringBuilder sb = new StringBuilder();
 			string stError = WriteCSV.SaveSymbolicConfig(
@@ -2644,7 +2647,7 @@ namespace PELTELOR.ElreVia.Trace
 		Pair<IType, String> DetermineType(String stVarName)
 		{
 			String stError;
-			IType type = DetermineTypeS(m_metaObject, stVarName, out stError);
+			IType type = DetermineTypeS(GetObjectToRead(), stVarName, out stError);
 			return Fun.Pair(type, stError);
 		}
 
@@ -2676,7 +2679,7 @@ namespace PELTELOR.ElreVia.Trace
 		private void OnSplitterMoved(object sender, SplitterEventArgs e)
 		{
 			UserProjectOptions.SetSplitterPosition(
-				m_metaObject.ObjectGuid, _splitter.SplitPosition);
+				this.ObjectGuid, _splitter.SplitPosition);
 			m_tCursorTimer.Enabled = GetNumFCursors() != 0;
 		}
 
