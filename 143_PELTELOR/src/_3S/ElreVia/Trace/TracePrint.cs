@@ -306,6 +306,13 @@ namespace PELTELOR.ElreVia.Trace
 			    TracePrintLine = _alTracePrintLines[_nCurrentLine];
 			    System.Drawing.Rectangle	rectT = new System.Drawing.Rectangle(ctx.ThisPageRect.X, nTopDistance, ctx.ThisPageRect.Width, ctx.ThisPageRect.Height - nConsumedHeight);
 			    nRequiredHeight = TracePrintLine.Print(_g, rectT, _font, _brush);
+			    if (nRequiredHeight < 0 && nTopDistance == ctx.FullPageRect.Top)
+			    {
+				    // A line taller than a whole page never fits, so at the top of a new page it is
+				    // drawn cut off at the page end.
+				    rectT.Height = int.MaxValue / 2;
+				    nRequiredHeight = Math.Min(TracePrintLine.Print(_g, rectT, _font, _brush), pageRect.Height);
+			    }
 			    if (nRequiredHeight < 0)
 			    {
 				    // The line that didn't fit stays current and is printed first on the next
@@ -397,13 +404,12 @@ namespace PELTELOR.ElreVia.Trace
 	    {
             TraceRec tr =  _trace.Record;
             ITraceRecord3 record = tr.Record;
-            // This reads _rectPage before it is reassigned below for the current page.
-            nConsumedHeight = _rectPage.Height;
-
             // After this translation every drawing call works in page-local coordinates. That is
             // why _rectPage is placed at 0,0 and PageBreakNeeded can compare against its height.
             _g.TranslateTransform(ctx.ThisPageRect.Left, ctx.ThisPageRect.Top);
             _rectPage = new System.Drawing.Rectangle(0, 0, ctx.ThisPageRect.Width, ctx.ThisPageRect.Height);
+            // This reads _rectPage after it is set for the current page.
+            nConsumedHeight = _rectPage.Height;
 		
             // text height required
             _nTextHeight = _g.MeasureString("GgXxYy|", _font, _rectPage.Width).ToSize().Height;
@@ -696,7 +702,7 @@ namespace PELTELOR.ElreVia.Trace
                         int nD = (int)(_nTextHeight * 0.15);
                         int nDistance = 10;
                         int nNr = LEGEND_WIDTH / (nD + nDistance);
-                        using (System.Drawing.Pen penMarks = new System.Drawing.Pen(new System.Drawing.SolidBrush(System.Drawing.Color.FromArgb(tvar.nGraphColor)), 3))
+                        using (System.Drawing.Pen penMarks = new System.Drawing.Pen(System.Drawing.Color.FromArgb(tvar.nGraphColor), 3))
                         {
                             System.Drawing.PointF markPos = new System.Drawing.PointF(pos.X + nD, pos.Y + _nTextHeight / 2);
                             for (int i = 0; i < nNr; i++)
@@ -713,7 +719,7 @@ namespace PELTELOR.ElreVia.Trace
                     {
                         // The step is drawn 10 inside the top and bottom of the text line.
                         int nDebug = 10;
-                        using (System.Drawing.Pen penMarksSTEP = new System.Drawing.Pen(new System.Drawing.SolidBrush(System.Drawing.Color.FromArgb(tvar.nGraphColor)), 5))
+                        using (System.Drawing.Pen penMarksSTEP = new System.Drawing.Pen(System.Drawing.Color.FromArgb(tvar.nGraphColor), 5))
                         {
                             _g.DrawLine(penMarksSTEP, pos.X, pos.Y + _nTextHeight - nDebug, pos.X + LEGEND_WIDTH / 2, pos.Y + _nTextHeight - nDebug);
                             _g.DrawLine(penMarksSTEP, pos.X + LEGEND_WIDTH / 2, pos.Y + _nTextHeight - nDebug, pos.X + LEGEND_WIDTH / 2, pos.Y + nDebug);
@@ -742,7 +748,7 @@ namespace PELTELOR.ElreVia.Trace
                     // Graph types not listed here show a solid line.
                     default:
                     {
-                        using (System.Drawing.Pen pen = new System.Drawing.Pen(new System.Drawing.SolidBrush(System.Drawing.Color.FromArgb(tvar.nGraphColor)), 5))
+                        using (System.Drawing.Pen pen = new System.Drawing.Pen(System.Drawing.Color.FromArgb(tvar.nGraphColor), 5))
                         {
                             _g.DrawLine(pen, pos.X, pos.Y + _nTextHeight / 2, pos.X + LEGEND_WIDTH, pos.Y + _nTextHeight / 2);
                         }
