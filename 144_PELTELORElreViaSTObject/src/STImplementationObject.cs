@@ -462,11 +462,11 @@ namespace PELTELOR.ElreVia.STObject
 		}
 		public bool Perform(RefactoringExecutionPerformerEventArgs args, ICrossRefCollection crossReferences) {
 			// Only the first operation in args is used to build the cross-reference collection.
-			RefactoringHelper.CreateCrossRefCollection(crossReferences.
+			var filteredReferences = RefactoringHelper.CreateCrossRefCollection(crossReferences.
 				// sort out CrossReferenceType.Modify (see 20983: ST useless rename operation for parameter 'counter' in FOR-statement)
 				Where(p=>p.AccessInfo.Access!=PELTELOR.ElreVia.Core.LanguageModel.AccessFlag.Modify)
 				, args.Operation[0]);
-			return RefactoringHelper.PerformRenameInText(crossReferences, this, _textDocument);
+			return RefactoringHelper.PerformRenameInText(filteredReferences, this, _textDocument);
 		}
 		#endregion
 	}
