@@ -109,9 +109,11 @@ namespace PELTELOR.ElreVia.FdtIntegration
 
             // The dialog lists DtmInstanceController.LockedInstances. ShowDialog blocks until the
             // dialog is closed and uses the frame form as its owner.
-            DtmInstanceControlForm dialog = new DtmInstanceControlForm();
-            dialog.Initialize(DtmInstanceController.LockedInstances, _fdt);
-            dialog.ShowDialog(SystemInstances.FrameForm);
+            using (DtmInstanceControlForm dialog = new DtmInstanceControlForm())
+            {
+                dialog.Initialize(DtmInstanceController.LockedInstances, _fdt);
+                dialog.ShowDialog(SystemInstances.FrameForm);
+            }
         }
 
         public bool IsVisible(bool bContextMenu)
