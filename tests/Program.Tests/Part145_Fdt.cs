@@ -16,6 +16,7 @@ using PELTELOR.ElreVia.DeviceEditor;
 using PELTELOR.ElreVia.DeviceObject;
 using PELTELOR.ElreVia.FdtIntegration;
 using PELTELOR.ElreVia.NavigatorControl;
+using PELTELOR.ElreVia.ProjectArchive;
 using Xunit;
 
 namespace Program.Tests
@@ -213,6 +214,23 @@ namespace Program.Tests
             Assert.False(Fdt.DtmImport(_project.Handle, device, true, stFile, out parent, out stResult));
             Assert.Equal("1", Parameter(device, "Gain"));
             Assert.Contains(FdtMessages(), m => m.Text.Contains("Other.xml"));
+        }
+
+        private class OverwriteYes : IExtractProjectArchiveNotifyHandler
+        {
+            public PromptOverwriteResult PromptOverwrite(string stItemOrFile, string stAdditionalText) { return PromptOverwriteResult.Yes; }
+            public PromptErrorResult PromptError(string stItemOrFile, string stReason) { return PromptErrorResult.Abort; }
+        }
+
+        [Fact]
+        public void ArchivedBulkDataThatFailsToUnpackOverTheDevicesOwnIsReportedAsFailed()
+        {
+            // Extract Archive, Yes to overwrite the device's bulk data, which then fails to unpack: the old data
+            // is left moved aside, so the extraction must not count as done.
+            string stGuid = Guid.NewGuid().ToString();
+            Directory.CreateDirectory(Path.Combine(FdtHelper.GetBulkDataDirectory(), stGuid));
+            Assert.False(new FdtProjectArchiveCategory().ExtractArchiveItem(_stFolder, "Sensor." + stGuid + ".zip",
+                new MemoryStream(new byte[] { 1, 2, 3 }), new OverwriteYes()));
         }
 
         [Fact]

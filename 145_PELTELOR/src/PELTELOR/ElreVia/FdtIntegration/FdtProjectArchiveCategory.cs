@@ -116,11 +116,11 @@ namespace PELTELOR.ElreVia.FdtIntegration
                     // which is removed afterwards.
                     stTemp = Path.GetTempFileName ();
                     
-                    //Create the Zip File
-                    ZipUtil.ZipDirectory (stBulkDataPath, stTemp, true);
-
                     try
                     {
+                        //Create the Zip File
+                        ZipUtil.ZipDirectory (stBulkDataPath, stTemp, true);
+
                         s = File.OpenRead (stTemp);
                         int count;
                         // The buffer is static and shared by save and extract, so these calls must
@@ -132,10 +132,9 @@ namespace PELTELOR.ElreVia.FdtIntegration
                     {
                         if (s != null)
                             s.Close ();
+                        DeleteTempFile (stTemp);
                     }
                 }
-
-                DeleteTempFile(stTemp);                
             }
         }
 
@@ -225,10 +224,10 @@ namespace PELTELOR.ElreVia.FdtIntegration
                                 catch (Exception e)
                                 {
                                     // On a failed move or unzip the error is logged, the backup
-                                    // folder stays and true is still returned.
+                                    // folder stays and false is returned.
                                     FdtHelper.LogFdtMessage (LogEventTypeEnum.ERROR, "source",
                                         string.Format (Strings.ErrorRestoreBulkData, stDeviceName) + " " + e.Message);
-                                    return true;
+                                    return false;
                                 }
                         default:
                             return true;
