@@ -106,7 +106,7 @@ namespace PELTELOR.ElreVia.FdtIntegration
             Initialize();
             // The selection is checked again because it may have changed since Enabled ran. If it
             // is no longer DTM enabled, the call does nothing.
-            if(_fdt.IsSelectedObjectDtmEnabled(out _nProjectHandle, out _objectGuid))
+            if(_fdt != null && _fdt.IsSelectedObjectDtmEnabled(out _nProjectHandle, out _objectGuid))
                 _fdt.GoOffline(_nProjectHandle, _objectGuid, false);
         }
 
