@@ -110,7 +110,7 @@ namespace PELTELOR.ElreVia.FdtIntegration
             Initialize();
             // The selection is read again at execution time because it may have changed since
             // Enabled ran. Nothing happens if it is no longer DTM enabled.
-            if (_fdt.IsSelectedObjectDtmEnabled(out _nProjectHandle, out _objectGuid)) 
+            if (_fdt != null && _fdt.IsSelectedObjectDtmEnabled(out _nProjectHandle, out _objectGuid)) 
                 _fdt.GoOnline(_nProjectHandle, _objectGuid);
         }
 
