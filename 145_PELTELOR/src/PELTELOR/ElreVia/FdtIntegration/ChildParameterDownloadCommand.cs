@@ -97,7 +97,8 @@ namespace PELTELOR.ElreVia.FdtIntegration
             Initialize();
             // Uses the handle and guid from the last Enabled or IsVisible call. The selection is
             // not checked again here.
-            _fdt.TriggerDtmParameterDownload(_nProjectHandle, _objectGuid, true);
+            if (_fdt != null)
+                _fdt.TriggerDtmParameterDownload(_nProjectHandle, _objectGuid, true);
         }
 
         public bool IsVisible(bool bContextMenu)

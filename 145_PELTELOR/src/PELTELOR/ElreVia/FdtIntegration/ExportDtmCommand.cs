@@ -116,7 +116,8 @@ namespace PELTELOR.ElreVia.FdtIntegration
             string resultXml;
             // Uses the handle and guid from the last Enabled or IsVisible call. The resulting XML
             // is not used afterwards.
-            _fdt.DtmExport(_nProjectHandle, _objectGuid, false, string.Empty, string.Empty, out resultXml);
+            if (_fdt != null)
+                _fdt.DtmExport(_nProjectHandle, _objectGuid, false, string.Empty, string.Empty, out resultXml);
         }
 
         public bool IsVisible(bool bContextMenu)

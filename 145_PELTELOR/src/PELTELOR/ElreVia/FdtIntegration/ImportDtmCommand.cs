@@ -104,7 +104,8 @@ namespace PELTELOR.ElreVia.FdtIntegration
             string strValue;
             // The target is the handle and guid from the last Enabled or IsVisible call. The
             // returned parent object and string are not used afterwards.
-            _fdt.DtmImport(_nProjectHandle, _objectGuid, false, string.Empty, out parentObject, out strValue);
+            if (_fdt != null)
+                _fdt.DtmImport(_nProjectHandle, _objectGuid, false, string.Empty, out parentObject, out strValue);
         }
 
         public bool IsVisible(bool bContextMenu)

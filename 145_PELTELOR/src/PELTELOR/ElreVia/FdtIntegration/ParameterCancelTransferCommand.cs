@@ -116,7 +116,8 @@ namespace PELTELOR.ElreVia.FdtIntegration
             Initialize();
             // Acts on the handle and guid from the last Enabled or IsVisible call. The selection
             // is not checked again.
-            _fdt.ParameterCancelTransfer(_nProjectHandle, _objectGuid);
+            if (_fdt != null)
+                _fdt.ParameterCancelTransfer(_nProjectHandle, _objectGuid);
         }
 
         public bool IsVisible(bool bContextMenu)

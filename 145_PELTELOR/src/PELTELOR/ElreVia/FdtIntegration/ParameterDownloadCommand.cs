@@ -123,7 +123,8 @@ namespace PELTELOR.ElreVia.FdtIntegration
             Initialize();
             // The target is the handle and guid left by the last Enabled or IsVisible call, not a
             // fresh read of the selection.
-            _fdt.ParameterDownload(_nProjectHandle, _objectGuid, true);
+            if (_fdt != null)
+                _fdt.ParameterDownload(_nProjectHandle, _objectGuid, true);
         }
 
         public bool IsVisible(bool bContextMenu)

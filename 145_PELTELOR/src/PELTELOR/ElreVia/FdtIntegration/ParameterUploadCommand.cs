@@ -122,7 +122,8 @@ namespace PELTELOR.ElreVia.FdtIntegration
             Initialize();
             // Acts on the handle and guid from the last Enabled or IsVisible call. The selection
             // is not checked again here.
-            _fdt.ParameterUpload(_nProjectHandle, _objectGuid, true);
+            if (_fdt != null)
+                _fdt.ParameterUpload(_nProjectHandle, _objectGuid, true);
         }
 
         public bool IsVisible(bool bContextMenu)
