@@ -36,12 +36,14 @@ namespace PELTELOR.ElreVia.FdtIntegration
 
 		protected override void OnHandleCreated(EventArgs e)
 		{
+			base.OnHandleCreated(e);
 			_treeTableView.SelectionChanged += OnSelectionChanged;
 		}
 
 		protected override void OnHandleDestroyed(EventArgs e)
 		{
 			_treeTableView.SelectionChanged -= OnSelectionChanged;
+			base.OnHandleDestroyed(e);
 		}
 
 		public string SelectedChannelID
