@@ -370,6 +370,9 @@ namespace PELTELOR.ElreVia.FdtIntegration
         /// </summary>
         internal void SubscribeToDtmListEvents()
         {
+            UnsubscribeFromDtmListEvents();
+            _bProjectLoadRegistered = false;
+
             if (this._frameProject == null)
             {
                 _frameProject = FdtHelper.GetFrameProject(_stDtmID);
@@ -517,6 +520,7 @@ namespace PELTELOR.ElreVia.FdtIntegration
             if (devObj == null)
             {
                 SystemInstances.Engine.Frame.MessageService.Error(Strings.ErrorLoadingDtmData);
+                _bReloadActive = false;
                 return;
             }
 
