@@ -97,6 +97,7 @@ namespace PELTELOR.ElreVia.FdtIntegration
                             // half-built control is added.
                             if (System.Environment.Version < minVersion)
                             {
+                                ResumeLayout();
                                 throw new InvalidOperationException(Strings.ErrorWrongDotNetVersion);
                             }
                         }
@@ -145,12 +146,11 @@ namespace PELTELOR.ElreVia.FdtIntegration
 
         protected override void OnClosing(CancelEventArgs e)
         {
-            // The flag is set before the callback runs. Later closings then skip the callback, and
-            // CloseWindow does nothing, so the close sequence runs at most once.
+            // The flag is set by CloseWindow or a forced close. Until then, a closing asks the DTM
+            // and waits for CloseWindow; once set, closings skip the callback and CloseWindow does
+            // nothing, so the close sequence runs at most once.
             if (!_bCloseRequested)
             {
-                _bCloseRequested = true;
-
                 if (_callback != null)
                 {
                     try
@@ -164,25 +164,32 @@ namespace PELTELOR.ElreVia.FdtIntegration
                         {
                             _callback.CloseRequest(false);
                         }
+                        e.Cancel = !_bCloseRequested;
                     }
                     catch
                     {
                         // If the DTM refuses or fails, the user decides. OK forces the close,
-                        // disposes the control and reports the editor closed. Cancel does nothing
-                        // more, but the flag stays set.
+                        // disposes the control and reports the editor closed. Cancel keeps the
+                        // dialog open.
                         string stError = string.Format(Strings.ErrorClosingDtmGui, _stDtmName);
                         FdtHelper.LogFdtMessage(LogEventTypeEnum.Error, this.ToString(), stError);
                         PromptResult result = SystemInstances.Engine.Frame.MessageService.Prompt(stError, PromptChoice.OKCancel, PromptResult.OK);
                         if (result == PromptResult.OK)
                         {
+                            _bCloseRequested = true;
                             _callback.CloseRequest(true);
                             DisposeActiveX();
                             DialogResult = DialogResult.OK;
                             _fdt.TriggerDtmEditorClosed(_objectGuid);
                         }
+                        else
+                        {
+                            e.Cancel = true;
+                        }
                     }
                 }
             }
+            base.OnClosing(e);
         }
 
         #endregion Overridden Protected Methods of Form
@@ -222,7 +229,7 @@ namespace PELTELOR.ElreVia.FdtIntegration
                 else if (_activeXHost != null)
                 {
                     object axhost = _activeXHost.GetOcx();
-                    if ((axhost != null) && (System.Type.GetTypeFromProgID("__ComObject").IsAssignableFrom(axhost.GetType())))
+                    if ((axhost != null) && Marshal.IsComObject(axhost))
                     {
                         if (!_activeXHost.Disposing)
                         {
