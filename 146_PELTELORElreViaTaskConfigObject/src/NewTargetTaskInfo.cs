@@ -178,6 +178,7 @@ namespace PELTELOR.ElreVia.TaskConfigObject
                     }
                     catch (Exception)
                     {
+                        _htPriorityInfo = null;
                         return null;
                     }
                 }
