@@ -36,17 +36,15 @@ namespace PELTELOR.ElreVia.TaskConfigObject
 		/// </summary>
 		public void GenerateCode(XmlWriter xmlwriter)
 		{
-			if (!_tco.ProfilingSupported())
-				return;
-
-			if (_tco.Tasks == null || _tco.Tasks.Length == 0)
+			bool bProfiling = _tco.ProfilingSupported() && _tco.Tasks != null && _tco.Tasks.Length != 0;
+			if (!bProfiling && !m_bLanguageModelAdded)
 				return;
 
 			Guid gProject = _tco.MetaObject.ParentObjectGuid;
 			int iDevice = _tco.MetaObject.ProjectHandle;
 			IProfilerManager manProfiler = (IProfilerManager)PELTELOR.ElreVia.Core.Components.ComponentManager.Singleton.InstanceFactory.GetSystemInstance(typeof(IProfilerManager).FullName);
-			IProfiler2 profiler = manProfiler.GetProfiler(gProject, iDevice) as IProfiler2;
-			ITaskObject taskProfiled = GetProfilingTask(profiler);
+			IProfiler2 profiler = bProfiling ? manProfiler.GetProfiler(gProject, iDevice) as IProfiler2 : null;
+			ITaskObject taskProfiled = bProfiling ? GetProfilingTask(profiler) : null;
 
 			// Global variables come before the init and cycle code that refer to them. Setting the
 			// flag is what allows the removal branch to run once profiling is switched off.
@@ -328,9 +326,10 @@ namespace PELTELOR.ElreVia.TaskConfigObject
 			}
 			else if (node.Coverage)
 			{
-				// Only row 0 of each _LINES array is cleared here, one DWORD per column.
-				for (int i = 0; i <= (node.Lines / 32); i++)
-					stb.AppendFormat("\t{0}{1}_LINES[0,{2}]:=0;", "__PRF_", node.Name, i);
+				// Every row of each _LINES array is cleared here, one DWORD per column.
+				for (int j = 0; j <= (node.Instances.Length > 0 ? (node.Instances.Length - 1) : 0); j++)
+					for (int i = 0; i <= (node.Lines / 32); i++)
+						stb.AppendFormat("\t{0}{1}_LINES[{3},{2}]:=0;", "__PRF_", node.Name, i, j);
 			}
 
 			foreach (IProfilingInfoNode n in node.Children)
