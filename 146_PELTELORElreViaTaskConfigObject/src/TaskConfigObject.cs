@@ -1051,13 +1051,13 @@ END_VAR
 				IF __prf_on THEN
 					ty := LTIME();
 										
-					IF __prf_stackindex >= 0 THEN
+					IF __prf_stackindex > 0 THEN
+						__prf_stackindex := __prf_stackindex - 1;
 						top := __prf_stack[__prf_stackindex];
 						korrtime := INT_TO_DWORD(top) * __prf_calib_time;
 						
 						IF __prf_stackindex > 0 THEN
-							__prf_stackindex := __prf_stackindex - 1;
-							__prf_stack[__prf_stackindex] := __prf_stack[__prf_stackindex] + top + 1;
+							__prf_stack[__prf_stackindex - 1] := __prf_stack[__prf_stackindex - 1] + top + 1;
 						END_IF
 					ELSE
 						__prf_stackindex := 0;
@@ -1086,7 +1086,8 @@ END_VAR
 					
 					IF acttime > maxtime THEN
 						maxtime := acttime;
-					ELSIF acttime < mintime THEN
+					END_IF
+					IF acttime < mintime THEN
 						mintime := acttime;
 					END_IF
 
@@ -1095,7 +1096,11 @@ END_VAR
 					sumsqrtime := sumsqrtime + (racttime * racttime);
 					
 					avgtime := sumtime / count;
-					vartime := (count * sumsqrtime - sumtime * sumtime) / (count * (count - 1));
+					IF count > 1.0 THEN
+						vartime := (count * sumsqrtime - sumtime * sumtime) / (count * (count - 1));
+					ELSE
+						vartime := 0.0;
+					END_IF
 					
 					IF __PRF_COUNT <> 0 THEN						
 						avgcount := count / DWORD_TO_LREAL(__PRF_COUNT);
