@@ -151,6 +151,18 @@ namespace Program.Tests
             Assert.Equal("x := 1;\ncount := count + 1;", Body());
         }
 
+        /// <summary>Find offers no Selection only: one left as the scope by Replace gives Entire project (it gave the
+        /// first item of the sorted list, Active editor).</summary>
+        [Fact]
+        public void FindAfterReplaceInTheSelection_SearchesTheEntireProject()
+        {
+            ComboBox scope = (ComboBox)OpenView(ReplaceCommand).Controls.Find("_searchComboBox", true).Single();
+            scope.SelectedIndex = scope.FindStringExact("Selection only");
+            string stFindScope = OpenView(FindCommand).Controls.Find("_searchComboBox", true).Single().Text;
+            scope.SelectedIndex = scope.FindStringExact("Entire project");
+            Assert.Equal("Entire project", stFindScope);
+        }
+
         [Fact]
         public void FindAllShowsEachPlacesColumn_AndGoingToAPlaceSelectsIt()
         {

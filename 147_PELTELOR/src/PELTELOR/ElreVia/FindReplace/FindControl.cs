@@ -39,7 +39,8 @@ namespace PELTELOR.ElreVia.FindReplace
 			_searchComboBox.Items.Clear();
 			// _searchComboBox is sorted, so an item's index follows its text, not the order it was
 			// added. Indexes here therefore come only from Add or IndexOf.
-			_searchComboBox.Items.Add(new SearchFilterItem(new EntireProjectSearchFilter()));
+			SearchFilterItem entireProjectItem = new SearchFilterItem(new EntireProjectSearchFilter());
+			_searchComboBox.Items.Add(entireProjectItem);
 			_searchComboBox.Items.Add(new SearchFilterItem(new AllOpenEditorsSearchFilter()));
 			_searchComboBox.Items.Add(new SearchFilterItem(new ActiveEditorSearchFilter()));
 			string[] userDefinedSearchFilterNames = OptionsHelper.UserDefinedSearchFilterNames;
@@ -61,7 +62,7 @@ namespace PELTELOR.ElreVia.FindReplace
 				{
 					// If the Selection Only search filter is saved as the selected search filter,
 					// overwrite it to Entire Project search filter.
-					index = 0;
+					index = _searchComboBox.Items.IndexOf(entireProjectItem);
 				}
 				else
 				{
@@ -70,7 +71,7 @@ namespace PELTELOR.ElreVia.FindReplace
 			}
 			// Setting SelectedIndex raises SelectedIndexChanged, which writes the shown filter
 			// back to OptionsHelper. A saved Selection Only filter is therefore replaced by the
-			// item at index 0.
+			// Entire Project item.
 			_searchComboBox.SelectedIndex = index;
 			// Each assignment that changes a box raises CheckedChanged, which stores the same
 			// value back into OptionsHelper.
@@ -106,6 +107,10 @@ namespace PELTELOR.ElreVia.FindReplace
 
 		protected override void Dispose(bool disposing)
 		{
+			if (disposing)
+			{
+				SystemInstances.Engine.Projects.PrimaryProjectSwitched -= new PrimaryProjectSwitchedEventHandler(OnPrimaryProjectSwitched);
+			}
 			if (disposing && (components != null))
 			{
 				components.Dispose();
@@ -651,18 +656,20 @@ namespace PELTELOR.ElreVia.FindReplace
 		/// </summary>
 		private void OnSearchButtonClick(object sender, EventArgs e)
 		{
-			SearchDialog dialog = new SearchDialog();
-			dialog.Filter = OptionsHelper.SelectedSearchFilter;
-			if (DialogResult.OK == dialog.ShowDialog(this))
+			using (SearchDialog dialog = new SearchDialog())
 			{
-				OptionsHelper.SelectedSearchFilter = dialog.Filter;
-				SearchFilterItem searchFilterItem = new SearchFilterItem(dialog.Filter);
-				int index = _searchComboBox.Items.IndexOf(searchFilterItem);
-				if (index < 0)
+				dialog.Filter = OptionsHelper.SelectedSearchFilter;
+				if (DialogResult.OK == dialog.ShowDialog(this))
 				{
-					index = _searchComboBox.Items.Add(searchFilterItem);
+					OptionsHelper.SelectedSearchFilter = dialog.Filter;
+					SearchFilterItem searchFilterItem = new SearchFilterItem(dialog.Filter);
+					int index = _searchComboBox.Items.IndexOf(searchFilterItem);
+					if (index < 0)
+					{
+						index = _searchComboBox.Items.Add(searchFilterItem);
+					}
+					_searchComboBox.SelectedIndex = index;
 				}
-				_searchComboBox.SelectedIndex = index;
 			}
 		}
 
