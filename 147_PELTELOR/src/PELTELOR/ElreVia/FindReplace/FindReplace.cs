@@ -74,6 +74,12 @@ namespace PELTELOR.ElreVia.FindReplace
 				_projectStructure2.TransactionCompleted -= OnTransactionCompleted;
 				_projectStructure2 = null;
 			}
+			else
+			{
+				SystemInstances.ObjectMgr.ObjectModified -= OnObjectModified;
+				SystemInstances.ObjectMgr.ObjectRemoved -= OnObjectRemoved;
+				SystemInstances.ObjectMgr.ObjectAdded -= OnObjectAdded;
+			}
 		}
         void OnTransactionCompleted(object sender, PSChangedEventArgs e)
         {
@@ -360,7 +366,12 @@ namespace PELTELOR.ElreVia.FindReplace
 				if (nLength > 0 && Matcher.NextMatch(text, ref nOffset, out nLength, out stReplacement) && nLength > 0)
 				{
 					if (nOffset != 0)
-						nPosition	= PositionHelper.CombinePosition(nPosition, (short)nOffset);
+					{
+						long nLineId;
+						short nColumn;
+						PositionHelper.SplitPosition(nPosition, out nLineId, out nColumn);
+						nPosition	= PositionHelper.CombinePosition(nLineId, (short)(nColumn + nOffset));
+					}
 					
 					// The editor window may have already a replace method
 					bool bReplaceHandled	= false;
@@ -383,7 +394,7 @@ namespace PELTELOR.ElreVia.FindReplace
 						XmlDocument resultDoc	= ((IGenericInterfaceExtensionProvider)editorView.Editor).CallFunction("UndoableReplace", paramDoc);
 						// The reply's root text is parsed as a boolean to tell whether the editor
 						// handled the replace.
-						bReplaceHandled			= bool.Parse(resultDoc.DocumentElement.InnerText);
+						bReplaceHandled			= (resultDoc != null && bool.Parse(resultDoc.DocumentElement.InnerText));
 					}
 					if (! bReplaceHandled)
 					{
@@ -706,6 +717,7 @@ namespace PELTELOR.ElreVia.FindReplace
 				{
 					callback.Finish();
 				}
+				callback = null;
 			}
 			// Every SetObject runs inside one compound action, and EndCompoundAction is in finally
 			// so the group is closed even if storing throws. After a cancel, no new progress
