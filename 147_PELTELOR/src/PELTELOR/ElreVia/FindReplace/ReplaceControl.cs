@@ -118,6 +118,7 @@ namespace PELTELOR.ElreVia.FindReplace
             // components owns the timer, so disposing it stops the selection polling.
             if( disposing )
             {
+                Core.SystemInstances.Engine.Projects.PrimaryProjectSwitched -= new Core.PrimaryProjectSwitchedEventHandler(OnPrimaryProjectSwitched);
                 if(components != null)
                 {
                     components.Dispose();
@@ -813,21 +814,23 @@ namespace PELTELOR.ElreVia.FindReplace
         /// </summary>
         private void OnSearchButtonClick(object sender, System.EventArgs e)
         {
-            SearchDialog searchDialog = new SearchDialog();
-            searchDialog.Filter = OptionsHelper.SelectedSearchFilter;
-
-            if (searchDialog.ShowDialog(this) == DialogResult.OK) 
+            using (SearchDialog searchDialog = new SearchDialog())
             {
-                OptionsHelper.SelectedSearchFilter = searchDialog.Filter;
-                SearchFilterItem searchFilterItem = new SearchFilterItem(searchDialog.Filter);
-                int i = _searchComboBox.Items.IndexOf(searchFilterItem);
+                searchDialog.Filter = OptionsHelper.SelectedSearchFilter;
 
-                if (i < 0)
-                    i = _searchComboBox.Items.Add(searchFilterItem);
+                if (searchDialog.ShowDialog(this) == DialogResult.OK) 
+                {
+                    OptionsHelper.SelectedSearchFilter = searchDialog.Filter;
+                    SearchFilterItem searchFilterItem = new SearchFilterItem(searchDialog.Filter);
+                    int i = _searchComboBox.Items.IndexOf(searchFilterItem);
 
-                // If the index actually changes, SelectedIndexChanged stores the same filter a
-                // second time.
-                _searchComboBox.SelectedIndex = i;
+                    if (i < 0)
+                        i = _searchComboBox.Items.Add(searchFilterItem);
+
+                    // If the index actually changes, SelectedIndexChanged stores the same filter a
+                    // second time.
+                    _searchComboBox.SelectedIndex = i;
+                }
             }
         }
 
