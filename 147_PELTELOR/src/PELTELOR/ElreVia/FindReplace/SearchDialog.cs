@@ -66,7 +66,7 @@ namespace PELTELOR.ElreVia.FindReplace
 
         public override int GetHashCode()
         {
-            return _filter.GetHashCode ();
+            return _filter.DisplayName == null ? 0 : _filter.DisplayName.GetHashCode ();
         }
 
         #endregion
@@ -580,7 +580,7 @@ namespace PELTELOR.ElreVia.FindReplace
 
         private void OnSaveAsButtonClick(object sender, System.EventArgs e)
         {
-            SaveSchemeDialog dialog = new SaveSchemeDialog();
+            using (SaveSchemeDialog dialog = new SaveSchemeDialog())
             if (dialog.ShowDialog(this) == DialogResult.OK)
             {
                 string schemeName = dialog.SchemeName;
