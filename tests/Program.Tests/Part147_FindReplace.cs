@@ -163,6 +163,43 @@ namespace Program.Tests
             Assert.Equal("Entire project", stFindScope);
         }
 
+        /// <summary>Replace on a selection with text before the match replaces the match (it replaced at the
+        /// selection's offset to the match, taken as a column); a regular expression's look-behind sees the text
+        /// before the match (the replacement was made on the match alone, so nothing was replaced).</summary>
+        [Fact]
+        public void ReplaceReplacesTheMatchInTheSelection_ARegularExpressionSeesTheTextBeforeIt()
+        {
+            OpenView(ReplaceCommand);
+            IView replace = _frame.ActiveView;
+            Type(replace.Control, "_findWhatComboBox", "counter");
+            Type(replace.Control, "_replaceWithComboBox", "count");
+            ClickInFront(replace, "_findNextButton");
+            ClickInFront(replace, "_findNextButton");
+            SynEdControl body = Descendants(_frame.EditorViewInFront.Control).OfType<SynEdControl>().Single(e => e.Text.StartsWith("x := 1;"));
+            int nLine = body.Buffer.GetLineStartOffset(1);
+            body.CaretPosition = nLine + 8;
+            body.SetSelection(new RangeSelection(nLine + 8, nLine + 18));
+            ClickInFront(replace, "_replaceButton");
+            Assert.Equal("x := 1;\ncounter := count + 1;", Body());
+
+            CheckBox regex = (CheckBox)replace.Control.Controls.Find("_useRegularExpressionsCheckBox", true).Single();
+            regex.Checked = true;
+            try
+            {
+                Type(replace.Control, "_findWhatComboBox", "(?<=:= )count");
+                Type(replace.Control, "_replaceWithComboBox", "n");
+                body.Focus();
+                body.CaretPosition = nLine + 8;
+                body.SetSelection(new RangeSelection(nLine + 8, nLine + 16));
+                ClickInFront(replace, "_replaceButton");
+            }
+            finally
+            {
+                regex.Checked = false;
+            }
+            Assert.Equal("x := 1;\ncounter := n + 1;", Body());
+        }
+
         [Fact]
         public void FindAllShowsEachPlacesColumn_AndGoingToAPlaceSelectsIt()
         {

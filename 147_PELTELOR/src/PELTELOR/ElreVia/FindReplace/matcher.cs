@@ -44,6 +44,7 @@ namespace PELTELOR.ElreVia.FindReplace
 
 			// An offset outside the block, including one equal to its length, ends the search with
 			// no match, so an empty block never matches.
+			retry:
 			if (nOffset < 0 || nOffset >= stBlock.Length)
             {
 				nOffset = -1;
@@ -94,8 +95,8 @@ namespace PELTELOR.ElreVia.FindReplace
                         {
 							nOffset = nOffset + 1;
 						}
-						// Each rejected candidate adds one level of recursion.
-						return NextMatch(stBlock, ref nOffset, out nLength, out stReplacement);
+						// Each rejected candidate restarts the search from the new offset.
+						goto retry;
 					}
 				}
 				return true;
@@ -168,9 +169,9 @@ namespace PELTELOR.ElreVia.FindReplace
 			{
 				nOffset			= match.Index;
 				nLength			= match.Length;
-				// The replacement runs the regex on the matched text alone, so anchors and
-				// boundaries see that text's edges rather than the block's.
-				stReplacement	= _regex.Replace(stBlock.Substring(nOffset, nLength), _stReplaceWith);
+				// The replacement is expanded from this match, so anchors and boundaries see
+				// the block's context.
+				stReplacement	= match.Result(_stReplaceWith);
 				// A zero-length match, such as one from "^", is reported with length 1, so a
 				// successful match never has length 0.
 				if (nLength == 0)
