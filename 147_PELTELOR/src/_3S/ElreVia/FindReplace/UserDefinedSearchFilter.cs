@@ -105,9 +105,9 @@ namespace PELTELOR.ElreVia.FindReplace {
 			// An empty name filter accepts every name of the chosen types.
 			if (accept && _stNameFilter.Length > 0) {
 				// "?" becomes one arbitrary character and "*" any run of characters. All other
-				// characters are passed to Regex unchanged. The pattern has no anchors, so "Main*"
+				// characters are matched literally. The pattern has no anchors, so "Main*"
 				// becomes "Main.*" and also matches "MyMainProg".
-				string rx = _stNameFilter.Replace("?", ".").Replace("*", ".*");
+				string rx = Regex.Escape(_stNameFilter).Replace(@"\?", ".").Replace(@"\*", ".*");
 				Regex filter = new Regex(rx, RegexOptions.IgnoreCase | RegexOptions.Singleline);
 				accept = filter.IsMatch(mos.Name);
 			}
@@ -140,7 +140,7 @@ namespace PELTELOR.ElreVia.FindReplace {
 				}
 			}
 			if (accept && _stNameFilter.Length > 0) {
-				string rx = _stNameFilter.Replace("?", ".").Replace("*", ".*");
+				string rx = Regex.Escape(_stNameFilter).Replace(@"\?", ".").Replace(@"\*", ".*");
 				Regex filter = new Regex(rx, RegexOptions.IgnoreCase | RegexOptions.Singleline);
 				accept = filter.IsMatch(metaObject.Name);
 			}
