@@ -12,12 +12,14 @@ namespace PELTELOR.ElreVia.AutoDeclare
 
 		public string Invoke(System.Windows.Forms.IWin32Window owner, string stType)
 		{
-			ArrayTypeDialog dlg = new ArrayTypeDialog();
-			// The dialog is initialized before it is shown, so it opens with the given type.
-			dlg.Initialize(stType);
-			// It returns null for any result other than OK. Callers must tell null apart from an
-			// empty string.
-			return (dlg.ShowDialog(owner) == DialogResult.OK) ? dlg.Result : null;
+			using (ArrayTypeDialog dlg = new ArrayTypeDialog())
+			{
+				// The dialog is initialized before it is shown, so it opens with the given type.
+				dlg.Initialize(stType);
+				// It returns null for any result other than OK. Callers must tell null apart from an
+				// empty string.
+				return (dlg.ShowDialog(owner) == DialogResult.OK) ? dlg.Result : null;
+			}
 		}
 		#endregion
 	}
