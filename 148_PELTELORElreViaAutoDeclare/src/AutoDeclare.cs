@@ -173,9 +173,13 @@ namespace PELTELOR.ElreVia.AutoDeclare
                                 ad = new AutoDeclare(stub, varInfo, stPreselectedType);
 							}
                             // ok, dlg time
-							AutoDeclareDialog autoDeclareDialog = new AutoDeclareDialog();
-                            autoDeclareDialog.Initialize(ad);
-                            if (autoDeclareDialog.ShowDialog(Core.SystemInstances.FrameForm) == DialogResult.OK)
+							DialogResult dlgResult;
+							using (AutoDeclareDialog autoDeclareDialog = new AutoDeclareDialog())
+							{
+                                autoDeclareDialog.Initialize(ad);
+                                dlgResult = autoDeclareDialog.ShowDialog(Core.SystemInstances.FrameForm);
+							}
+                            if (dlgResult == DialogResult.OK)
 							{
                                 // sth was committed -> need to reparse
 								varInfos = precompilecontext.ParseForUnknownIdentifiers(stContent, stPOUName, stActionName);
@@ -290,7 +294,7 @@ namespace PELTELOR.ElreVia.AutoDeclare
                                     Core.SystemInstances.Engine.MessageService.Information(stMsg);
                                     return null;
                                 }
-                                Core.LanguageModel.IIdentifierInfo[] variableInfos = pccTmp.GetIdentifierInfo(metaObj.ObjectGuid, stIdentifier);
+                                Core.LanguageModel.IIdentifierInfo[] variableInfos = pccTmp != null ? pccTmp.GetIdentifierInfo(metaObj.ObjectGuid, stIdentifier) : null;
                                 if (variableInfos == null || variableInfos.Length == 0)
                                 {
                                     string stMsg = Core.SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "NothingToAutoDeclare");
@@ -315,9 +319,11 @@ namespace PELTELOR.ElreVia.AutoDeclare
                                 Core.Objects.IMetaObjectStub stub = Core.SystemInstances.ObjectMgr.GetMetaObjectStub(metaObj.ProjectHandle, metaObj.ObjectGuid);
                                 adResult = new AutoDeclare(stub, variableInfos[0], applicationGuidForType);
 
-                                AutoDeclareDialog autoDeclareDialog = new AutoDeclareDialog();
-                                autoDeclareDialog.Initialize((object)adResult as AutoDeclare);
-                                result = autoDeclareDialog.ShowDialog(Core.SystemInstances.FrameForm);
+                                using (AutoDeclareDialog autoDeclareDialog = new AutoDeclareDialog())
+                                {
+                                    autoDeclareDialog.Initialize((object)adResult as AutoDeclare);
+                                    result = autoDeclareDialog.ShowDialog(Core.SystemInstances.FrameForm);
+                                }
                             }
                             catch
                             {
@@ -331,9 +337,11 @@ namespace PELTELOR.ElreVia.AutoDeclare
                     // use the AutoDeclareDialog as the main dialog for declaration
                     Core.Objects.IMetaObjectStub stub = Core.SystemInstances.ObjectMgr.GetMetaObjectStub(metaObj.ProjectHandle, metaObj.ObjectGuid);
                     adResult = new AutoDeclare(stub);
-                    AutoDeclareDialog autoDeclareDialog = new AutoDeclareDialog();
-                    autoDeclareDialog.Initialize((object)adResult as AutoDeclare);
-                    result = autoDeclareDialog.ShowDialog(Core.SystemInstances.FrameForm);
+                    using (AutoDeclareDialog autoDeclareDialog = new AutoDeclareDialog())
+                    {
+                        autoDeclareDialog.Initialize((object)adResult as AutoDeclare);
+                        result = autoDeclareDialog.ShowDialog(Core.SystemInstances.FrameForm);
+                    }
                 }
             }
             catch
@@ -397,9 +405,11 @@ namespace PELTELOR.ElreVia.AutoDeclare
                 ad = new AutoDeclare(stub);
                 ad.Type = stPreselectedType;
                 ad.Name = stPreselectedVariable;
-                AutoDeclareDialog autoDeclareDialog = new AutoDeclareDialog();
-                autoDeclareDialog.Initialize((object)ad as AutoDeclare);
-                dlgResult = autoDeclareDialog.ShowDialog(Core.SystemInstances.FrameForm);
+                using (AutoDeclareDialog autoDeclareDialog = new AutoDeclareDialog())
+                {
+                    autoDeclareDialog.Initialize((object)ad as AutoDeclare);
+                    dlgResult = autoDeclareDialog.ShowDialog(Core.SystemInstances.FrameForm);
+                }
             }
             catch
             {
@@ -418,12 +428,12 @@ namespace PELTELOR.ElreVia.AutoDeclare
 
         public IAutoDeclare[] Invoke2(IEditorView editorView, long nPosition, int nLength, bool bInvokedByCommand, string stPreselectedType, string stPreselectedVariable)
         {
-            return InvokeAndReturn(editorView, nPosition, nLength, bInvokedByCommand, stPreselectedType, null);
+            return InvokeAndReturn(editorView, nPosition, nLength, bInvokedByCommand, stPreselectedType, stPreselectedVariable);
         }
 
         public IAutoDeclare[] Invoke2(int nProjectHandle, System.Guid objectGuid, string stContent, bool bInvokedByCommand, string stPreselectedType, string stPreselectedVariable)
         {
-            return InvokeAndReturn(nProjectHandle, objectGuid, stContent, bInvokedByCommand, stPreselectedType, null);
+            return InvokeAndReturn(nProjectHandle, objectGuid, stContent, bInvokedByCommand, stPreselectedType, stPreselectedVariable);
         }
         #endregion // 
     }
