@@ -639,13 +639,15 @@ namespace PELTELOR.ElreVia.AutoDeclare
 		/// </summary>
 		private void _arrayWizardMenuItem_Click(object sender, System.EventArgs e)
 		{
-			ArrayTypeDialog dlg = new ArrayTypeDialog();
-			dlg.Initialize(this._typeComboBox.Text);
-			if (dlg.ShowDialog(this) == System.Windows.Forms.DialogResult.OK)
+			using (ArrayTypeDialog dlg = new ArrayTypeDialog())
 			{
-				// Setting Text raises _typeComboBox_TextChanged, which passes the new type to the
-				// session.
-				this._typeComboBox.Text = dlg.Result;
+				dlg.Initialize(this._typeComboBox.Text);
+				if (dlg.ShowDialog(this) == System.Windows.Forms.DialogResult.OK)
+				{
+					// Setting Text raises _typeComboBox_TextChanged, which passes the new type to the
+					// session.
+					this._typeComboBox.Text = dlg.Result;
+				}
 			}
 		}
 
@@ -654,14 +656,16 @@ namespace PELTELOR.ElreVia.AutoDeclare
 		/// </summary>
 		private void _initializationButton_Click(object sender, System.EventArgs e)
 		{
-			InitValueDialog dlg = new InitValueDialog();
-			// The helper dialog receives the current control texts, so it sees unapplied edits.
-			dlg.Initialize(this._nameTextBox.Text, this._typeComboBox.Text, this._initializationTextBox.Text, this._autoDeclare.InvokedBy);
-			if (dlg.ShowDialog(this) == System.Windows.Forms.DialogResult.OK)
+			using (InitValueDialog dlg = new InitValueDialog())
 			{
-				// Setting Text raises _initializationTextBox_TextChanged, which passes the value
-				// to the session.
-				this._initializationTextBox.Text = dlg.GetInitValue();
+				// The helper dialog receives the current control texts, so it sees unapplied edits.
+				dlg.Initialize(this._nameTextBox.Text, this._typeComboBox.Text, this._initializationTextBox.Text, this._autoDeclare.InvokedBy);
+				if (dlg.ShowDialog(this) == System.Windows.Forms.DialogResult.OK)
+				{
+					// Setting Text raises _initializationTextBox_TextChanged, which passes the value
+					// to the session.
+					this._initializationTextBox.Text = dlg.GetInitValue();
+				}
 			}
 		}
 		#endregion
