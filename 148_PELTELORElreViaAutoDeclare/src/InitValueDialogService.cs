@@ -12,11 +12,13 @@ namespace PELTELOR.ElreVia.AutoDeclare
 
 		public string Invoke(System.Windows.Forms.IWin32Window owner, string stVariable, string stType, string stInitValue, IMetaObjectStub invokedBy)
 		{
-			InitValueDialog dlg = new InitValueDialog();
-			// The dialog is primed with the variable, type and current value before it is shown.
-			dlg.Initialize(stVariable, stType, stInitValue, invokedBy);
-			// The init value is read only after OK. Null means the dialog was not confirmed.
-			return (dlg.ShowDialog(owner) == DialogResult.OK) ? dlg.GetInitValue() : null;
+			using (InitValueDialog dlg = new InitValueDialog())
+			{
+				// The dialog is primed with the variable, type and current value before it is shown.
+				dlg.Initialize(stVariable, stType, stInitValue, invokedBy);
+				// The init value is read only after OK. Null means the dialog was not confirmed.
+				return (dlg.ShowDialog(owner) == DialogResult.OK) ? dlg.GetInitValue() : null;
+			}
 		}
 		#endregion
 	}
