@@ -281,13 +281,15 @@ namespace PELTELOR.ElreVia.AutoDeclare
 
 		private void _arrayWizardMenuItem_Click(object sender, EventArgs e)
 		{
-			ArrayTypeDialog arrayTypeDialog = new ArrayTypeDialog();
-			// Opens a nested dialog on the base type text, so arrays of arrays can be edited, e.g.
-			// "ARRAY[1..2] OF ARRAY[0..3] OF INT". Its result replaces the base type only on OK.
-			arrayTypeDialog.Initialize(this._baseTypeTextBox.Text);
-			if (arrayTypeDialog.ShowDialog(this) == DialogResult.OK)
+			using (ArrayTypeDialog arrayTypeDialog = new ArrayTypeDialog())
 			{
-				this._baseTypeTextBox.Text = arrayTypeDialog.Result;
+				// Opens a nested dialog on the base type text, so arrays of arrays can be edited, e.g.
+				// "ARRAY[1..2] OF ARRAY[0..3] OF INT". Its result replaces the base type only on OK.
+				arrayTypeDialog.Initialize(this._baseTypeTextBox.Text);
+				if (arrayTypeDialog.ShowDialog(this) == DialogResult.OK)
+				{
+					this._baseTypeTextBox.Text = arrayTypeDialog.Result;
+				}
 			}
 		}
 
