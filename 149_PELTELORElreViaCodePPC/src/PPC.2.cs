@@ -29,13 +29,15 @@ namespace PELTELOR.ElreVia.CodePPC
         code = InsertBits(0, 31, 0, 6);
         code = InsertBits(code, RegDest.Num, 6, 5);
         code = InsertBits(code, 371, 21, 10);        //mftb  x,TBL
-        code = InsertBits(code, 268, 11, 10);
+        code = InsertBits(code, 268 & 0x1F, 11, 5);
+        code = InsertBits(code, 268 >> 5, 16, 5);
         AppendInstruction(code);
 
         code = InsertBits(0, 31, 0, 6);
         code = InsertBits(code, RegDest.PartnerReg.Num, 6, 5);
         code = InsertBits(code, 371, 21, 10);        //mftb  x,TBU
-        code = InsertBits(code, 269, 11, 10);
+        code = InsertBits(code, 269 & 0x1F, 11, 5);
+        code = InsertBits(code, 269 >> 5, 16, 5);
         AppendInstruction(code);
       }
       else if (Adapter.IsReal(tc) && AnyAPU)
@@ -459,12 +461,14 @@ namespace PELTELOR.ElreVia.CodePPC
             else if (tc == TypeClass.Byte || tc == TypeClass.USInt || tc == TypeClass.SInt)
             {
               // xori with 0xFF complements only the low byte and leaves the bits above as they
-              // were, so 0x0F becomes 0xF0.
+              // were, so 0x0F becomes 0xF0. Signed values are then sign-extended again.
               code = InsertBits(0, 26, 0, 6);
               code = InsertBits(code, Reg1.Num, 6, 5);
               code = InsertBits(code, RegDest.Num, 11, 5);
               code = InsertBits(code, 0xFF, 16, 16);
               AppendInstruction(code);
+              if (tc == TypeClass.SInt)
+                CodeSignExtend(RegDest, tc);
             }
 
             else if (tc == TypeClass.Word || tc == TypeClass.UInt || tc == TypeClass.Int)
@@ -474,6 +478,8 @@ namespace PELTELOR.ElreVia.CodePPC
               code = InsertBits(code, RegDest.Num, 11, 5);
               code = InsertBits(code, 0xFFFF, 16, 16);
               AppendInstruction(code);
+              if (tc == TypeClass.Int)
+                CodeSignExtend(RegDest, tc);
             }
             else
             {
