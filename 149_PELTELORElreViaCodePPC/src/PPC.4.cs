@@ -94,16 +94,16 @@ namespace PELTELOR.ElreVia.CodePPC
 			CodeLoad(TypeClass.DINT, RegDufus1, RegIndex, 0, RegDufus, 4);
 			CodeOperator (Operator.ADD, TypeClass.DINT, RegDufus1, RegDufus, ref RegDufus1);
 
-			CodeMoveToLinkRegister (RegDufus1);			// Move into the Link register 
+			CodeMoveToCountRegister (RegDufus1);			// Move into the Count register 
 
-			// This is bclr with BO 20, which always branches to the link register. LK is 0, so the
+			// This is bcctr with BO 20, which always branches to the count register. LK is 0, so the
 			// link register is not overwritten.
 			uiInst =	InsertBits (0, 19, 0, 6);
 			uiInst =	InsertBits (uiInst, 20, 6, 5);			// BranchOnAlways
-			uiInst =	InsertBits (uiInst, 16, 21, 10);		// Opcode
+			uiInst =	InsertBits (uiInst, 528, 21, 10);		// Opcode
 			uiInst =	InsertBits (uiInst, 0, 31, 1);
 
-			AppendInstruction (uiInst);	// Branch to Link Register
+			AppendInstruction (uiInst);	// Branch to Count Register
 
 			#endregion
 

@@ -185,6 +185,37 @@ namespace Program.Tests
             Assert.Equal(expected, ms.ToArray());
         }
 
+        private static uint[] Words(byte[] by)
+        {
+            return Enumerable.Range(0, by.Length / 4).Select(i => (uint)(by[4 * i] << 24 | by[4 * i + 1] << 16 | by[4 * i + 2] << 8 | by[4 * i + 3])).ToArray();
+        }
+
+        [Fact]
+        public void SwitchJumpsThroughTheCountRegisterAndKeepsTheReturnAddress()
+        {
+            CodeAdapter adapter;
+            CompiledPOU pou;
+            IRiscBackEnd6 be = BackEnd(new DeviceTargetSettings(), out adapter, out pou);
+            PPC ppc = (PPC)be;
+            IRegister reg = be.AllocateRegister(TypeClass.DInt);
+            be.CodeLoad(TypeClass.DInt, be.FramePointer, null, 8, reg, 0);
+            IRiscJumpTable jt = ppc.CreateJumpTable(TypeClass.DInt, 0, 1);
+            jt.AddLabel("CASE0", 0);
+            jt.AddLabel("CASE1", 1);
+            ppc.CodeJumpTable(reg, jt);
+            be.DefineLabel("CASE0");
+            be.DefineLabel("CASE1");
+            be.FreeRegister(reg);
+            uint[] words = Words(Code(End(be, pou)));
+
+            // mtctr rX; bctr (4E800420): the link register keeps the caller's return address, so
+            // the epilog's blr (4E800020) is the only branch to it.
+            int i = Array.IndexOf(words, 0x4E800420u);
+            Assert.True(i > 0);
+            Assert.Equal(0x7C0903A6u, words[i - 1] & 0xFC1FFFFFu);
+            Assert.Single(words, w => w == 0x4E800020u);
+        }
+
         [Fact]
         public void WordThatNoOpcodeMatchesListsAsIllegal()
         {
