@@ -371,7 +371,7 @@ namespace PELTELOR.ElreVia.CodePPC
                     // make checks 
                     if (ul.m_ulong > ushort.MaxValue)
                         return false;
-                    i = InsertBits(0, 28 /* xori/xoris */, 0, 6);
+                    i = InsertBits(0, 26 /* xori/xoris */, 0, 6);
                     i = InsertBits(i, Reg1.Num, 6, 5);
                     i = InsertBits(i, RegDest.Num, 11, 5);
                     i = InsertBits(i, ul.m_ushort0, 16, 16);
@@ -380,7 +380,7 @@ namespace PELTELOR.ElreVia.CodePPC
                     // it it islongint, this instruction must be coded twice
                     if (Adapter.IsLInteger(tc))
                     {
-                        i = InsertBits(0, 28 /* xori/xoris */, 0, 6);
+                        i = InsertBits(0, 26 /* xori/xoris */, 0, 6);
                         i = InsertBits(i, Reg1.PartnerReg.Num, 6, 5);
                         i = InsertBits(i, RegDest.PartnerReg.Num, 11, 5);
                         AppendInstruction(i);
@@ -394,7 +394,7 @@ namespace PELTELOR.ElreVia.CodePPC
                     // make checks 
                     if (ul.m_ulong > ushort.MaxValue)
                         return false;
-                    i = InsertBits(0, 26 /* ori/oris */, 0, 6);
+                    i = InsertBits(0, 24 /* ori/oris */, 0, 6);
                     i = InsertBits(i, Reg1.Num, 6, 5);
                     i = InsertBits(i, RegDest.Num, 11, 5);
                     i = InsertBits(i, ul.m_ushort0, 16, 16);
@@ -403,7 +403,7 @@ namespace PELTELOR.ElreVia.CodePPC
                     // it it islongint, this instruction must be coded twice
                     if (Adapter.IsLInteger(tc))
                     {
-                        i = InsertBits(0, 26 /* ori/oris */, 0, 6);
+                        i = InsertBits(0, 24 /* ori/oris */, 0, 6);
                         i = InsertBits(i, Reg1.PartnerReg.Num, 6, 5);
                         i = InsertBits(i, RegDest.PartnerReg.Num, 11, 5);
                         AppendInstruction(i);
@@ -416,7 +416,7 @@ namespace PELTELOR.ElreVia.CodePPC
                     // make checks 
                     if (ul.m_ulong > ushort.MaxValue)
                         return false;
-                    i = InsertBits(0, 24 /* andi/andis */, 0, 6);
+                    i = InsertBits(0, 28 /* andi/andis */, 0, 6);
                     i = InsertBits(i, Reg1.Num, 6, 5);
                     i = InsertBits(i, RegDest.Num, 11, 5);
                     i = InsertBits(i, ul.m_ushort0, 16, 16);
@@ -425,7 +425,7 @@ namespace PELTELOR.ElreVia.CodePPC
                     // it it islongint, this instruction must be coded twice
                     if (Adapter.IsLInteger(tc))
                     {
-                        i = InsertBits(0, 24 /* andi/andis */, 0, 6);
+                        i = InsertBits(0, 28 /* andi/andis */, 0, 6);
                         i = InsertBits(i, Reg1.PartnerReg.Num, 6, 5);
                         i = InsertBits(i, RegDest.PartnerReg.Num, 11, 5);
                         AppendInstruction(i);
@@ -633,7 +633,11 @@ namespace PELTELOR.ElreVia.CodePPC
                         }
 
                         if (op == Operator.Mul || op == Operator.Mul_Assign)
+                        {
+                            if (Adapter.IsLInteger(tc))
+                                return false;
                             i = InsertBits(0, 7 /* mulli */, 0, 6);
+                        }
                         else if (bVersionGreaterEqualV34300 && Adapter.IsLInteger(tc))
                             i = InsertBits(0, 12 /* addic */, 0, 6);
                         else
@@ -655,7 +659,7 @@ namespace PELTELOR.ElreVia.CodePPC
                                     // addze: add the carry to the high word
                                     i = InsertBits(0, 31, 0, 6);
                                     i = InsertBits(i, RegDest.PartnerReg.Num, 6, 5);
-                                    i = InsertBits(i, RegDest.PartnerReg.Num, 11, 5);
+                                    i = InsertBits(i, Reg1.PartnerReg.Num, 11, 5);
                                     i = InsertBits(i, 202, 22, 9);
                                 }
                                 else
