@@ -639,7 +639,7 @@ namespace PELTELOR.ElreVia.CodePPC
                 }
                 else
                 {
-                    CodeLoadConstant((uint)(constTableOffset + 12), R_HELP);
+                    CodeLoadConstant((uint)(constTableOffset + 4), R_HELP);
                     CodeOperator(Operator.Sub, TypeClass.DInt, R_CONSTANTTABLE, R_HELP, ref R_CONSTANTTABLE);
                 }
             }
