@@ -869,16 +869,16 @@ namespace PELTELOR.ElreVia.CodePPC
                             sb.Append("tlbsync");
                             break;
 
-                        case 567:   //lfsx
-                            sb.AppendFormat("lfsx\tfr{0:D}, r{1:D}, r{2:D}", by__secondary_opcode1, by__crm, by__secondary_opcode2);
+                        case 567:   //lfsux
+                            sb.AppendFormat("lfsux\tfr{0:D}, r{1:D}, r{2:D}", by__secondary_opcode1, by__crm, by__secondary_opcode2);
                             break;
 
                         case 595:   // mfsr (6.7.3.3.17)
                             sb.AppendFormat("mfsr\tr{0:D}, {1:D}", by__secondary_opcode1, by__crm);
                             break;
 
-                        case 597:   // lfsux (6.7.4.4.1)
-                            sb.AppendFormat("lfsux\tfr{0:D}, r{1:D}, {2:D}", by__secondary_opcode1, by__crm, by__secondary_opcode2);
+                        case 597:   // lswi (6.7.3.3.13)
+                            sb.AppendFormat("lswi\tr{0:D}, r{1:D}, {2:D}", by__secondary_opcode1, by__crm, by__secondary_opcode2);
                             break;
 
                         case 598:   // sync (6.7.3.3.14)
