@@ -217,6 +217,25 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void ResetBitClearsOnlyThatBitOfTheRegister()
+        {
+            CodeAdapter adapter;
+            CompiledPOU pou;
+            IRiscBackEnd6 be = BackEnd(new DeviceTargetSettings(), out adapter, out pou);
+            IRegister cond = be.AllocateRegister(TypeClass.Bool);
+            IRegister reg = be.AllocateRegister(TypeClass.DWord);
+            ((PPC)be).CodeRegisterBitAccess(cond, reg, Access.ResetBit, 3);
+            ((PPC)be).CodeRegisterBitAccess(cond, reg, Access.ResetBit, 20);
+            uint[] words = Words(Code(End(be, pou)));
+
+            // rlwinm r,r,0,29,27 and rlwinm r,r,0,12,10: masks of every bit but 3 and 20; andi. and
+            // andis. would clear the other half of the register as well.
+            uint uiReg = (uint)reg.Num;
+            Assert.Contains(0x54000000u | uiReg << 21 | uiReg << 16 | 29u << 6 | 27u << 1, words);
+            Assert.Contains(0x54000000u | uiReg << 21 | uiReg << 16 | 12u << 6 | 10u << 1, words);
+        }
+
+        [Fact]
         public void WordThatNoOpcodeMatchesListsAsIllegal()
         {
             StringBuilder sb = new StringBuilder();

@@ -103,25 +103,15 @@ namespace PELTELOR.ElreVia.CodePPC
 						}
 						case Access.ResetBit:
 						{
-							if(nBitNr < 16) 
 							{
-								UNSIGNED uWord = InsertBits(0, 28, 0, 6);
+								UNSIGNED uWord = InsertBits(0, 21, 0, 6);
 
 								uWord = InsertBits(uWord, RegDest.Num, 6, 5);
 								uWord = InsertBits(uWord, RegDest.Num, 11, 5);
-								// The mask is the complement of the bit, cut to the 16-bit
-								// immediate.
-								uWord = InsertBits(uWord, (ushort)~(1 << nBitNr), 16, 16);
-
-								AppendInstruction(uWord);
-							}
-							else
-							{
-								UNSIGNED uWord = InsertBits(0, 29, 0, 6);
-
-								uWord = InsertBits(uWord, RegDest.Num, 6, 5);
-								uWord = InsertBits(uWord, RegDest.Num, 11, 5);
-								uWord = InsertBits(uWord, (ushort)~(1 << (nBitNr - 16)), 16, 16);
+								// rlwinm with a wrap-around mask that covers every bit except
+								// bit n, so all other bits of RegDest are kept.
+								uWord = InsertBits(uWord, (UNSIGNED)((32 - nBitNr) & 31), 21, 5);
+								uWord = InsertBits(uWord, (UNSIGNED)((30 - nBitNr) & 31), 26, 5);
 
 								AppendInstruction(uWord);
 							}
