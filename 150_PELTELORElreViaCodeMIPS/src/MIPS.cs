@@ -2707,7 +2707,7 @@ namespace PELTELOR.ElreVia.CodeMIPS
        // One compare covers both ends of the range only if the value is already normalised by
        // subtracting Start. An out-of-range value makes RegDelta3 nonzero, and the next branch
        // skips to END_JT.
-       if(! CodeOperatorConst( Operator.GT, TypeClass.DInt, RegDelta2, jt.Length - 1, ref RegDelta3, false ) )
+       if(! CodeOperatorConst( Operator.GT, TypeClass.UInt32, RegDelta2, jt.Length - 1, ref RegDelta3, false ) )
          Assert(false, "Jumptable too big");
 
        CodeJump( RegDelta3, szEndJT, false );

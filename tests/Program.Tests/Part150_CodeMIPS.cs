@@ -186,6 +186,30 @@ namespace Program.Tests
             Assert.Equal(Words(expected), ms.ToArray());
         }
 
+        /// <summary>CASE a OF 1..3: with a below 1, a - 1 is negative: the bounds check compares it unsigned (sltiu),
+        /// so it counts as too large and the switch goes to its end, not through the table.</summary>
+        [Fact]
+        public void JumpTableBoundsCheckIsUnsigned()
+        {
+            RiscFrontEnd fe;
+            CodeAdapter adapter;
+            CompiledPOU pou;
+            MIPS be = (MIPS)BackEnd(out fe, out adapter, out pou);
+            IRegister reg = be.AllocateRegister(TypeClass.DInt);
+            be.CodeLoad(TypeClass.DInt, be.FramePointer, null, 8, reg, 0);
+            IRiscJumpTable jt = be.CreateJumpTable(TypeClass.DInt, 1, 3);
+            for (int i = 1; i <= 3; i++)
+                jt.AddLabel("C" + i, i);
+            be.CodeJumpTable(reg, jt);
+            be.FreeRegister(reg);
+            for (int i = 1; i <= 3; i++)
+                be.DefineLabel("C" + i);
+            StringBuilder sb = new StringBuilder();
+            Assert.True(fe.Disassemble(End(be, pou), 0, sb));
+            Assert.Contains("SLTIU  \t$20, $19, 3", sb.ToString());
+            Assert.Empty(adapter.Errors);
+        }
+
         [Fact]
         public void WordThatNoOpcodeMatchesIsNotListedAndOneOfAnotherISAIsMarked()
         {
