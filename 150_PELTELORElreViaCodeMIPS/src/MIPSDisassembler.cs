@@ -362,8 +362,8 @@ namespace PELTELOR.ElreVia.CodeMIPS
 				case 1 :
 					// Word offset times four, added to the address of the delay slot. Example:
 					// uOffset 0x0003 gives start + 4 + 0x0C.
-					ushort code1r = (ushort)(uOffset << 2);
-					uint bgeaddr = uiStartAddress + 4 + code1r;
+					int code1r = iOffset << 2;
+					uint bgeaddr = (uint)(uiStartAddress + 4 + code1r);
 
 					// REGIMM selects the operation by the rt field.
 					switch((byte) (BitHelper.GetBits(uiInstruction, 16, 5)))
@@ -521,7 +521,7 @@ namespace PELTELOR.ElreVia.CodeMIPS
 
 					// LUI
 				case 15 :
-					sb.AppendFormat("LUI    \t${0:D}, 0x{1:X}", rt, iOffset);
+					sb.AppendFormat("LUI    \t${0:D}, 0x{1:X}", rt, uOffset);
 					ID = ISA.MISA_I | ISA.MISA_32;
 					break;
 
@@ -663,8 +663,8 @@ namespace PELTELOR.ElreVia.CodeMIPS
 							}
 							// Same target rule as the REGIMM branches: uOffset 0x0002 gives start
 							// + 4 + 8.
-							ushort code = (ushort) (uOffset << 2);
-							uint bc1Addr = uiStartAddress + 4 + code;
+							int code = iOffset << 2;
+							uint bc1Addr = (uint) (uiStartAddress + 4 + code);
 							switch(cc)
 							{
 									// BC1F
@@ -998,22 +998,22 @@ namespace PELTELOR.ElreVia.CodeMIPS
 							break;
 						case 32 :
 						case 33 :
-							sb.AppendFormat("MADD{0} \t$f%{1:D}, $r{2:D}, $f{3:D}, $f{4:D}", stfm3, sa, rs, rd, rt);
+							sb.AppendFormat("MADD{0} \t$f{1:D}, $r{2:D}, $f{3:D}, $f{4:D}", stfm3, sa, rs, rd, rt);
 							ID = ISA.MISA_FP | ISA.MISA_IV | ISA.MISA_64;
 							break;
 						case 40 :
 						case 41 :
-							sb.AppendFormat("MSUB{0} \t$f%{1:D}, $r{2:D}, $f{3:D}, $f{4:D}", stfm3, sa, rs, rd, rt);
+							sb.AppendFormat("MSUB{0} \t$f{1:D}, $r{2:D}, $f{3:D}, $f{4:D}", stfm3, sa, rs, rd, rt);
 							ID = ISA.MISA_FP | ISA.MISA_IV | ISA.MISA_64;
 							break;
 						case 48 :
 						case 49 :
-							sb.AppendFormat("NMADD{0}\t$f%{1:D}, $r{2:D}, $f{3:D}, $f{4:D}", stfm3, sa, rs, rd, rt);
+							sb.AppendFormat("NMADD{0}\t$f{1:D}, $r{2:D}, $f{3:D}, $f{4:D}", stfm3, sa, rs, rd, rt);
 							ID = ISA.MISA_FP | ISA.MISA_IV | ISA.MISA_64;
 							break;
 						case 56 :
 						case 57 :
-							sb.AppendFormat("NMSUB{0}\t$f%{1:D}, $r{2:D}, $f{3:D}, $f{4:D}", stfm3, sa, rs, rd, rt);
+							sb.AppendFormat("NMSUB{0}\t$f{1:D}, $r{2:D}, $f{3:D}, $f{4:D}", stfm3, sa, rs, rd, rt);
 							ID = ISA.MISA_FP | ISA.MISA_IV | ISA.MISA_64;
 							break;
 						default :
