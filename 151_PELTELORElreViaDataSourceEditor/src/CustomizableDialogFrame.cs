@@ -53,6 +53,7 @@ namespace PELTELOR.ElreVia.DataSourceEditor
         protected override void OnHandleDestroyed(EventArgs e)
         {
             _timerOkActive.Stop();
+            base.OnHandleDestroyed(e);
         }
 
         /// <summary>
