@@ -73,9 +73,11 @@ namespace PELTELOR.ElreVia.DataSourceEditor
 					string stDisplayName = dsItem.Name;
 					if (dsItem.Structured == false)
 						stDisplayName = dsItem.QualifiedName;
-					// Items without children are drawn bold, so they are measured bold as in
-					// DrawCell.
-					if (dsItem.ChildCount == 0)
+					if (dsItem.HasAttribute("AlarmConfiguration"))
+						stDisplayName = Strings.AlarmConfiguration;
+					// Items without children and alarm configuration items are drawn bold, so they
+					// are measured bold as in DrawCell.
+					if (dsItem.ChildCount == 0 || dsItem.HasAttribute("AlarmConfiguration"))
 					{
 						using (Font font = new Font(view.Font, FontStyle.Bold))
 						{
@@ -88,7 +90,7 @@ namespace PELTELOR.ElreVia.DataSourceEditor
 					}
 					nWidth += 12;
 				}
-				if (dsItem.Type != null)
+				if (dsItem.Type != null && !dsItem.HasAttribute("AlarmConfiguration"))
 				{
 					using (Font font = new Font(view.Font, FontStyle.Italic))
 					{
