@@ -181,7 +181,10 @@ namespace PELTELOR.ElreVia.DataSourceEditor
 			if (item.Parent == null)
 			{
 				// Item is a root item -> add it to the browse tree root
-				DataSourceItemNode node = new DataSourceItemNode(null, item, this) as DataSourceItemNode;
+				DataSourceItemNode node = FindNodeByPath(item.Path);
+				if (node != null)
+					return node;
+				node = new DataSourceItemNode(null, item, this) as DataSourceItemNode;
 				AddRootNode(node);
 				return node;
 			}
