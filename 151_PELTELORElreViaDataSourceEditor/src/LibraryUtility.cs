@@ -80,7 +80,7 @@ namespace PELTELOR.ElreVia.DataSourceEditor
         }
 
 		/// <summary>
-		/// Returns the first referenced library whose parsed version and namespace equal those of
+		/// Returns the first referenced library whose parsed name, version and namespace equal those of
 		/// stLibtoLoad. Entries that cannot be parsed are skipped. Returns null if stLibtoLoad does
 		/// not parse or nothing matches.
 		/// </summary>
@@ -102,6 +102,7 @@ namespace PELTELOR.ElreVia.DataSourceEditor
 					{
 						// A null namespace on either side never matches, even when both are null.
 						if (   stCurrentVersion   == stLibtoLoadVersion
+							&& stCurrentName      == stLibtoLoadName
 							&& stCurrentNamespace != null && stLibtoLoadNamespace != null 
 							&& stCurrentNamespace == stLibtoLoadNamespace)
 						{
