@@ -244,21 +244,21 @@ namespace PELTELOR.ElreVia.DataSourceEditor
 			IDataSourceProvider provider = dso.Provider;
 
 			// view structured ?
-			if (provider.StructuredView == DataSourceStructuredProvider.False)
+			if (provider != null && provider.StructuredView == DataSourceStructuredProvider.False)
 			{	// unchecked
 				_structuredViewCheckBox.Checked = false; 
 			}
-			if (provider.StructuredView == DataSourceStructuredProvider.True)
+			if (provider != null && provider.StructuredView == DataSourceStructuredProvider.True)
 			{	// checked
 				_structuredViewCheckBox.Checked = true; 
 			}
-			if (provider.StructuredView == DataSourceStructuredProvider.NoOption)
+			if (provider != null && provider.StructuredView == DataSourceStructuredProvider.NoOption)
 			{	// grayed
 				_structuredViewCheckBox.Enabled = false; 
 			}
 
 			// show data source type
-			if (provider.TypeName != null)
+			if (provider != null && provider.TypeName != null)
 				_lblDataSourceType.Text = provider.TypeName;
 
 			// update the provider items
@@ -368,7 +368,7 @@ namespace PELTELOR.ElreVia.DataSourceEditor
 			System.Text.StringBuilder sb = new System.Text.StringBuilder();
 			sb.Append(Strings.InvalidProviderPlural);
 			foreach (string objectName in missingObjectNames)
-				sb.Append("• " + objectName);
+				sb.Append(Environment.NewLine + "• " + objectName);
 
 			stMessage = sb.ToString();
 			return true;
@@ -655,8 +655,8 @@ namespace PELTELOR.ElreVia.DataSourceEditor
 					//Insert node into selection
 					this.InsertNodeToDataSource(selectedItem, dso.Selection);
 
+					CheckAndInsertAlarmManagerLibrary(selectedItem);
 				}
-				CheckAndInsertAlarmManagerLibrary(selectedItem);
 			}
 		}
 
