@@ -150,6 +150,34 @@ namespace Program.Tests
             Assert.Empty(adapter.Errors);
         }
 
+        /// <summary>x := x XOR 5 on an LWORD in a register pair: the immediate form is coded once on each half and
+        /// reported done, so the front end codes no register form after it (which would undo the XOR).</summary>
+        [Fact]
+        public void LWordXorWithAConstantIsCodedOnce()
+        {
+            RiscFrontEnd fe;
+            CodeAdapter adapter;
+            IRiscBackEnd6 be = BackEnd(out fe, out adapter);
+            IRegister reg = be.AllocateRegister(TypeClass.LWord);
+            Assert.True(be.CodeOperatorConst(Operator.Xor, TypeClass.LWord, reg, 5, ref reg, false));
+            be.FreeRegister(reg);
+            be.GeneratePOUEpilog(false, 4);
+            byte[] by = Code(be.GenerateCode(s_pou));
+            Assert.Equal(Hex("FD74DA05 FD74DB00"), by.Skip(8).Take(8).ToArray());
+        }
+
+        /// <summary>A POU that uses the instance pointer (R9) and no other register saves and restores just R9.</summary>
+        [Fact]
+        public void PouThatUsesOnlyTheInstancePointerSavesIt()
+        {
+            RiscFrontEnd fe;
+            CodeAdapter adapter;
+            IRiscBackEnd6 be = BackEnd(out fe, out adapter);
+            Assert.NotNull(be.InstancePointer);
+            be.GeneratePOUEpilog(false, 4);
+            Assert.Equal(Hex("7EA6 EF06 6040 7EA9 7EB9 6240 7EB6 02"), Code(be.GenerateCode(s_pou)));
+        }
+
         [Fact]
         public void RelocationChangesExactlyTheAreaAddress()
         {

@@ -1326,22 +1326,22 @@ namespace PELTELOR.ElreVia.CodeRX
 			if (m_bInstancePointerUsed)
 			{
 				if (R_IP.Num < minregnumused) { minregnumused = R_IP.Num; }
-				else if (R_IP.Num > maxregnumused) { maxregnumused = R_IP.Num; }
+				if (maxregnumused == uint.MaxValue || R_IP.Num > maxregnumused) { maxregnumused = R_IP.Num; }
 			}
 			// R_CONSTANTTABLE is written by the prolog whenever a string constant table exists, so
 			// it must be saved as well.
 			if (m_StringConstantTable != null)
 			{
 				if (R_CONSTANTTABLE.Num < minregnumused) { minregnumused = R_CONSTANTTABLE.Num; }
-				else if (R_CONSTANTTABLE.Num > maxregnumused) { maxregnumused = R_CONSTANTTABLE.Num; }
+				if (maxregnumused == uint.MaxValue || R_CONSTANTTABLE.Num > maxregnumused) { maxregnumused = R_CONSTANTTABLE.Num; }
 			}
 
 			if (bSystemExit)
 			{
 				if (R_GP_FIX.Num < minregnumused) { minregnumused = R_GP_FIX.Num; }
-				else if (R_GP_FIX.Num > maxregnumused) { maxregnumused = R_GP_FIX.Num; }
+				if (maxregnumused == uint.MaxValue || R_GP_FIX.Num > maxregnumused) { maxregnumused = R_GP_FIX.Num; }
 				if (R_BP.Num < minregnumused) { minregnumused = R_BP.Num; }
-				else if (R_BP.Num > maxregnumused) { maxregnumused = R_BP.Num; }
+				if (maxregnumused == uint.MaxValue || R_BP.Num > maxregnumused) { maxregnumused = R_BP.Num; }
 			}
 
 			// The register pop is emitted here, and the prolog push is patched with the same
@@ -3302,8 +3302,8 @@ namespace PELTELOR.ElreVia.CodeRX
 		}
 
 		/// <summary>
-		/// Returns false in all cases, so callers treat the operation as not done with an
-		/// immediate.
+		/// Returns false when no immediate form applies, so callers treat the operation as not
+		/// done with an immediate.
 		/// </summary>
 		private bool CodeOperatorLIntegerConst(Operator op, TypeClass tc, IRegister Reg, long l, ref IRegister RegDest, bool bOp1IsConst)
 		{
@@ -3318,10 +3318,10 @@ namespace PELTELOR.ElreVia.CodeRX
 			case Operator.BXor:
 			case Operator.Xor:
 				{
-					CodeOperatorConst(op, TypeClass.DWORD, Reg, l, ref RegDest, bOp1IsConst);
+					if (!CodeOperatorConst(op, TypeClass.DWORD, Reg, l, ref RegDest, bOp1IsConst))
+						return false;
 					IRegister Reg_dest1 = RegDest.PartnerReg;
-					CodeOperatorConst(op, TypeClass.DWORD, Reg.PartnerReg, (uint)(l >> 32), ref Reg_dest1, bOp1IsConst);
-					break;
+					return CodeOperatorConst(op, TypeClass.DWORD, Reg.PartnerReg, (uint)(l >> 32), ref Reg_dest1, bOp1IsConst);
 				}
 			}
 			return false;
