@@ -189,7 +189,7 @@ namespace PELTELOR.ElreVia.OnlineManager
             //area
             parameterNode.Write( (short)absAddrInfo.Area );
             //offset
-            parameterNode.Write( absAddrInfo.Offset );
+            parameterNode.Write( rawDataToWrite != null && absAddrInfo.BitOffset != 255 ? absAddrInfo.Offset + absAddrInfo.BitOffset / ( bByteSupport ? 8 : 16 ) : absAddrInfo.Offset );
 
             //byte count or variable id
             if( rawDataToWrite != null && absAddrInfo.BitOffset == 255 )
