@@ -147,7 +147,8 @@ namespace PELTELOR.ElreVia.OnlineManager
 				{
 					// The writer must be flushed first, or bytes still buffered in it would be
 					// missing from the copy.
-					_contentWriter.Flush();
+					if (_contentWriter != null)
+						_contentWriter.Flush();
                                         byte[] data = new byte[_contentBuffer.Length];
                                         Array.Copy(_contentBuffer.ToArray(), data, _contentBuffer.Length);
 					return data;
@@ -184,7 +185,7 @@ namespace PELTELOR.ElreVia.OnlineManager
 			if (IsDataTag)
 			{
 				byte[] abyData = Content;
-				Marshal.Copy(abyData, 0, new IntPtr((int)dest + nOffset), abyData.Length);
+				Marshal.Copy(abyData, 0, new IntPtr(dest.ToInt64() + nOffset), abyData.Length);
 				nOffset += abyData.Length;
 			}
 			else
@@ -213,7 +214,7 @@ namespace PELTELOR.ElreVia.OnlineManager
 					throw new Exception(string.Format("Invalid document: Unexpected end of document in tag {0:x}", _nTagId));
 
                                 byte[] bydata = new byte[nConSize];
-				Marshal.Copy(new IntPtr((int)src + nOffset), bydata, 0, (int)nConSize);
+				Marshal.Copy(new IntPtr(src.ToInt64() + nOffset), bydata, 0, (int)nConSize);
                                 _contentBuffer = new ChunkedMemoryStream( bydata);
                                 _contentReader = new BinaryReader(_contentBuffer);
                                 _contentWriter = null;
@@ -257,7 +258,7 @@ namespace PELTELOR.ElreVia.OnlineManager
 			{
 				uint nSize;
 				if (IsDataTag)
-                                        nSize = (uint)_contentBuffer.Position;
+                                        nSize = (uint)_contentBuffer.Length;
 				else
 				{
 					nSize = 0;
