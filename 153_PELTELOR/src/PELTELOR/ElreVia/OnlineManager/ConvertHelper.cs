@@ -40,10 +40,11 @@ namespace PELTELOR.ElreVia.OnlineManager
         {
             // Spaces are removed, leading zeros are stripped, and the rest is parsed as hex, so
             // "00 1A 2B" becomes "1A2B", which is 0x1A2B (6699). There is no catch here: a null
-            // id, non-hex text, more than eight digits, or an id of only zeros (empty after
-            // trimming) throws to the caller.
-            return Convert.ToUInt32(stId.Replace(" ", string.Empty).
-                                                                 TrimStart(new char[] { '0' }), 16);
+            // id, non-hex text, or more than eight digits throws to the caller. An id of only
+            // zeros (empty after trimming) gives 0.
+            string stHex = stId.Replace(" ", string.Empty).
+                                                                 TrimStart(new char[] { '0' });
+            return Convert.ToUInt32(stHex.Length == 0 ? "0" : stHex, 16);
         }
 
         /// <summary>
