@@ -177,5 +177,26 @@ namespace Program.Tests
             Assert.Contains(plc, navigator.AllSVNodes.Select(n => n.ObjectGuid));
             Assert.False(_mgr.GetOnlineDevice(plc).IsConnected);
         }
+
+        [Fact]
+        public void AGroupsUserMembersKeepTheirNamesAndOrderAndItsOnlyUserCanBeReplaced()
+        {
+            using (LanguageObjectProject p = new LanguageObjectProject())
+            {
+                Guid plc = SystemInstances.ObjectMgr.GetAllObjects(p.Project.Handle, "PLC").Single();
+                IDeviceUserManagement users = ((IOnlineDevice5)(_mgr.GetOnlineDevice(plc) ?? _mgr.CreateOnlineDevice(plc))).CreateUserManagement();
+                System.Xml.XmlDocument doc = new System.Xml.XmlDocument();
+                doc.LoadXml("<DeviceUserManagement><UserList><User Name=\"Tom &amp; Jerry\" /><User Name=\"Anna\" /><User Name=\"Ben\" /></UserList>"
+                    + "<GroupList><Group Name=\"Service\" Flags=\"AddMember RemoveMember\"><UserMember>Tom &amp; Jerry</UserMember></Group></GroupList></DeviceUserManagement>");
+                users.Load(doc.DocumentElement);
+                System.Collections.Generic.IList<string> members = users.GroupList["Service"].UserMembers;
+                Assert.Equal("Tom & Jerry", members.Single());
+
+                // The only user of a group that is not the administrators' is replaced: the group keeps one.
+                members[0] = "Anna";
+                members.Add("Ben");
+                Assert.Equal(new[] { "Anna", "Ben" }, members.ToArray());
+            }
+        }
     }
 }

@@ -54,9 +54,9 @@ namespace PELTELOR.ElreVia.OnlineManager
             foreach (XmlNode node in element.ChildNodes)
             {
                 if (node is XmlElement && node.Name == "UserMember")
-                    _userMembers.AddNoCheck(node.InnerXml);
+                    _userMembers.AddNoCheck(node.InnerText);
                 else if (node is XmlElement && node.Name == "GroupMember")
-                    _groupMembers.AddNoCheck(node.InnerXml);
+                    _groupMembers.AddNoCheck(node.InnerText);
             }
         }
 
@@ -166,9 +166,13 @@ namespace PELTELOR.ElreVia.OnlineManager
                 throw new ArgumentNullException("stNewGroupMember");
             LQueue<string> memberQueue = new LQueue<string>();
             memberQueue.Enqueue(stNewGroupMember);
+            LDictionary<string, object> visited = new LDictionary<string, object>();
             while (memberQueue.Count > 0)
             {
                 string member = memberQueue.Dequeue();
+                if (visited.ContainsKey(member))
+                    continue;
+                visited.Add(member, null);
                 if (member == _stName)
                     return true;
                 // A name that is not a group ends this branch of the walk.
@@ -275,8 +279,8 @@ namespace PELTELOR.ElreVia.OnlineManager
                     if ((_group.Flags & DeviceUserManagementFlags.RemoveMember) != DeviceUserManagementFlags.RemoveMember)
                         throw new NotSupportedException();
                     EditCheck(value); // Must not throw if already contained
-                    this.RemoveAt(index);
                     this.Insert(index, value);
+                    this.RemoveAt(index + 1);
                 }
             }
 
@@ -329,7 +333,8 @@ namespace PELTELOR.ElreVia.OnlineManager
 
             public void CopyTo(string[] array, int arrayIndex)
             {
-                _dictionary.Keys.CopyTo(array, arrayIndex);
+                for (int i = 0; i < _list.Count; i++)
+                    array[arrayIndex + i] = _list[i];
             }
 
             public int Count
