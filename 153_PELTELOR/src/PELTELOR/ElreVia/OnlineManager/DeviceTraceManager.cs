@@ -1359,7 +1359,7 @@ namespace PELTELOR.ElreVia.OnlineManager
             }
 
             var tmp2 = tmp as ITraceMgrPacket2;
-            if (tmp != null)
+            if (tmp2 != null)
             {
                 Guid gdDevObj;
                 // Without a device object GUID, Guid.Empty is passed on for the byte order lookup.
