@@ -198,5 +198,19 @@ namespace Program.Tests
                 Assert.Equal(new[] { "Anna", "Ben" }, members.ToArray());
             }
         }
+
+        [Fact]
+        public void ADirectoryListingOfADeviceThatIsNotConnectedEndsWithItsError()
+        {
+            using (LanguageObjectProject p = new LanguageObjectProject())
+            {
+                Guid plc = SystemInstances.ObjectMgr.GetAllObjects(p.Project.Handle, "PLC").Single();
+                IOnlineDevice3 device = (IOnlineDevice3)(_mgr.GetOnlineDevice(plc) ?? _mgr.CreateOnlineDevice(plc));
+                IDirectoryFunctionService files = device.CreateDirFunctionService();
+                IAsyncResult result = files.BeginGetDirectoryInfos(null, null, string.Empty, true);
+                Assert.True(result.AsyncWaitHandle.WaitOne(5000));
+                Assert.Throws<DeviceNotConnectedException>(() => files.EndGetDirectoryInfo(result));
+            }
+        }
     }
 }

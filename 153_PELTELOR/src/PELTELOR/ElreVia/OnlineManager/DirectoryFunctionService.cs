@@ -213,8 +213,10 @@ namespace PELTELOR.ElreVia.OnlineManager
                     ReadDirInfoCallback(res); // Call asynchronous callback function
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                syncHandle.Exception = ex;
+                syncHandle.Complete();
             }
             return syncHandle;
         }
@@ -335,6 +337,7 @@ namespace PELTELOR.ElreVia.OnlineManager
                             // object.
                             handler.Error = tag1.ReadShort();
                         }
+                }
 
                     // This part's entries are merged into the entries of earlier parts.
                     if (handler._dir == null || handler._dir.Length == 0)
@@ -369,16 +372,17 @@ namespace PELTELOR.ElreVia.OnlineManager
                             asRes = _onlineDevice.BeginExecuteService(serviceWriter, new AsyncCallback(this.ReadDirInfoCallback), handler);
                             if (asRes.CompletedSynchronously)
                             {
-                                handler.SetCompletedSynchronously = true;
                                 ReadDirInfoCallback(asRes);
                             }
                         }
-                        catch
+                        catch (Exception ex)
                         {
+                            handler.Exception = ex;
+                            handler.Complete();
                         }
-                        // Skips the error mapping and Complete, so the caller keeps waiting until
-                        // the callback for the next part completes the handler.
-                        continue;
+                        // Skips the error mapping and Complete below. The handler is completed by
+                        // the callback for the next part, or by the catch above.
+                        return;
                         #endregion
                     }
 
@@ -420,12 +424,12 @@ namespace PELTELOR.ElreVia.OnlineManager
                     }
 
                     handler.Complete();
-                }
             }
-            catch
+            catch (Exception ex)
             {
-                // No Exception is set on this path, so EndGetDirectoryInfo does not throw. It
-                // returns whatever _dir holds, which is null if no part was merged yet.
+                // The exception is stored, so EndGetDirectoryInfo rethrows it instead of
+                // returning _dir.
+                handler.Exception = ex;
                 handler.SetErrorDir = true;
                 handler.Complete();
             }
