@@ -1135,9 +1135,9 @@ namespace PELTELOR.ElreVia.OnlineManager
                         else
                             (SystemInstances.LanguageModelMgr as ILanguageModelManager11).UpdateDownloadContext(_app.ApplicationGuid, true);
                     }
-                    else if (ProjectOptionsHelper.SourceDownloadTiming == DOWNLOAD_SOURCE_AFTER_PROGRAM_DOWNLOAD
-                           || (ProjectOptionsHelper.SourceDownloadTiming == DOWNLOAD_SOURCE_AFTER_BOOT_PROJECT_AND_PROGRAM_DOWNLOAD
-                           && (SystemInstances.LanguageModelMgr is ILanguageModelManager7)))
+                    else if ((ProjectOptionsHelper.SourceDownloadTiming == DOWNLOAD_SOURCE_AFTER_PROGRAM_DOWNLOAD
+                           || ProjectOptionsHelper.SourceDownloadTiming == DOWNLOAD_SOURCE_AFTER_BOOT_PROJECT_AND_PROGRAM_DOWNLOAD)
+                           && (SystemInstances.LanguageModelMgr is ILanguageModelManager7))
                     {
                         // only synchronous source download should write synchronous values to the source conection
                         (SystemInstances.LanguageModelMgr as ILanguageModelManager7).UpdateDownloadContextSynchWriteContext(_app.ApplicationGuid);
