@@ -126,9 +126,9 @@ namespace PELTELOR.ElreVia.OnlineManager
 		internal void SetComplete(bool bCompletedSynchronously, Exception exception)
 		{
 			_bCompletedSynchronously = bCompletedSynchronously;
-			_bIsCompleted = true;
 			// A failure is stored, not thrown; readers check Exception after completion.
 			_exception = exception;
+			_bIsCompleted = true;
 			_asyncWaitHandle.Set();
 			// The callback runs only on asynchronous completion; a synchronous completion never
 			// invokes it.
