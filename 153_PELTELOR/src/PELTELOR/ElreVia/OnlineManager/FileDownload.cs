@@ -292,11 +292,11 @@ namespace PELTELOR.ElreVia.OnlineManager
                     datatag.Write((uint)_file.Length);
                 }
 				datatag = asWriter.AddDataTag((int)CmpFileTransfer.TagInvokeSrv.Overwrite, ContentAlignment.Align40);
-                datatag.Write(1);
+                datatag.Write(bForceOverwrite ? 1 : 0);
+                _bdAsyncHandler.Progress = DownloadProgress.NotStarted;
                 asResult = _onlineDevice.BeginExecuteService(asWriter, new AsyncCallback(CBExecuteDownloadData), _bdAsyncHandler);
                 if (asResult.CompletedSynchronously)
                     CBExecuteDownloadData(asResult);
-                _bdAsyncHandler.Progress = DownloadProgress.NotStarted;
             }
             catch(Exception exc2)
             {
@@ -322,6 +322,7 @@ namespace PELTELOR.ElreVia.OnlineManager
 		    {
                 asResultDownload.Exception  = exc;
                 asResultDownload.Complete();
+                return;
 			}
             int state = 0;
 
@@ -357,11 +358,13 @@ namespace PELTELOR.ElreVia.OnlineManager
                     asResultDownload.Exception  = new Exception(SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "CommunicationError"));
                     asResultDownload.Complete();
                     state = 0x0000E;
+                    return;
                 }
                 if(asResultDownload.Cancel)
                 {
                     asResultDownload.Exception  = new Exception(SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "DownloadCancel"));
                     asResultDownload.Complete();
+                    return;
                 }
                 // The controller reports an existing file by a non-zero size and a name. Identical
                 // means size and whole-file CRC both match the local stream; then no data is sent
@@ -383,7 +386,7 @@ namespace PELTELOR.ElreVia.OnlineManager
                         default:
                             asResultDownload.Exception  = new Exception(SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "FileNotValid"));
                             asResultDownload.Complete();
-                            break;
+                            return;
                     }
                 }
 
@@ -410,8 +413,8 @@ namespace PELTELOR.ElreVia.OnlineManager
                     datatag = service.AddDataTag((int)CmpFileTransfer.TagInvokeSrv.FileInfo, ContentAlignment.Align40);
                     datatag.Write((uint)BuildCRCSum((ulong)_file.Length));
                     datatag.Write((uint)_file.Length);
-                    IAsyncResult asResult = _onlineDevice.BeginExecuteService(service, new AsyncCallback(CBExecuteStartDownload), asResultDownload);
                     asResultDownload.Progress = DownloadProgress.PreparingTransfer;
+                    IAsyncResult asResult = _onlineDevice.BeginExecuteService(service, new AsyncCallback(CBExecuteStartDownload), asResultDownload);
                     if(asResult.CompletedSynchronously)
                         CBExecuteStartDownload(asResult);
                 }
@@ -466,6 +469,7 @@ namespace PELTELOR.ElreVia.OnlineManager
                     asResultDownload.Exception  = new Exception(SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "CommunicationError"));
                     asResultDownload.Complete();
                     state = 0x0000E;
+                    return;
                 }
                 if(state == (int)CmpFileTransfer.ErrorCode.NoError)
                 {
@@ -665,6 +669,7 @@ namespace PELTELOR.ElreVia.OnlineManager
                 {
                     asyncHandler.Exception  = new Exception(Strings.DownloadCancel);
                     asyncHandler.Complete();
+                    return;
                 }
                 asyncHandler.Complete();
             }
@@ -675,7 +680,7 @@ namespace PELTELOR.ElreVia.OnlineManager
             }
 		}
         /// <summary>
-        /// Ends the actual filetransfer: throws its error, if any, otherwise waits for its completion
+        /// Ends the actual filetransfer: waits for its completion, then throws its error, if any
         /// </summary>
         /// <param name="result">Associated Result</param>
 		public void EndDownload(IAsyncResult result)
@@ -686,15 +691,17 @@ namespace PELTELOR.ElreVia.OnlineManager
             if(asyncHandler == null)
                 throw new ArgumentException(String.Format("IAsyncResult == null"));
 
-            // A stored error is thrown before waiting, and the handler is not disposed in that
-            // case.
-            if(asyncHandler.Exception != null)
-                throw asyncHandler.Exception;
-            asyncHandler.Validate();
-            asyncHandler.AsyncWaitHandle.WaitOne();
+            // The handler is waited for and disposed first; a stored error is thrown afterwards.
+            if(asyncHandler.Exception == null)
+                asyncHandler.Validate();
+            if(!asyncHandler.IsCompleted)
+                asyncHandler.AsyncWaitHandle.WaitOne();
+            Exception exc = asyncHandler.Exception;
             // After Dispose, a further call on the same result fails in Validate unless an error
             // was stored.
             asyncHandler.Dispose();
+            if(exc != null)
+                throw exc;
         }
         /// <summary>
         /// Calculates the CRCCheckSum of this.file. It uses the CRC32 Checksum
@@ -782,6 +789,7 @@ namespace PELTELOR.ElreVia.OnlineManager
             }
             catch
             {
+                throw;
             }
         }
         /// <summary>
@@ -819,6 +827,7 @@ namespace PELTELOR.ElreVia.OnlineManager
             }
             catch
             {
+                throw;
             }
             return uiS;
         }
