@@ -129,10 +129,11 @@ namespace PELTELOR.ElreVia.OnlineManager
 			} 
 			catch (Exception ex) 
 			{
-				hdlr.Exception = new Exception(PELTELOR.ElreVia.Core.SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "GetFileInfoFailed " + ex.Message));
+				hdlr.Exception = new Exception(PELTELOR.ElreVia.Core.SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "GetFileInfoFailed") + " " + ex.Message);
 				// Also sets the wait handle, so EndUpload does not block on a request that never
 				// started.
 				hdlr.SetCompletedSynchronously = true;
+				hdlr.Complete();
 			}
 			return hdlr;
 		}
@@ -152,15 +153,15 @@ namespace PELTELOR.ElreVia.OnlineManager
 				{
 					throw new System.ArgumentException(String.Format("IAsyncResult == null)", new object[0]));
 				}
-				if (ar.Exception != null) 
-				{
-					throw ar.Exception;
-				}
 				// Throws InvalidOperationException if this handler was already ended, because
 				// Dispose clears the wait handle.
 				ar.Validate();
 				ar.AsyncWaitHandle.WaitOne();
 				ar.Dispose();
+				if (ar.Exception != null) 
+				{
+					throw ar.Exception;
+				}
 			}
 			catch (Exception ex) 
 			{
@@ -213,6 +214,7 @@ namespace PELTELOR.ElreVia.OnlineManager
 						handlerUpload.Exception = new Exception(PELTELOR.ElreVia.Core.SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "CommunicationError"));
 						handlerUpload.Complete();
 						usError = 14;
+						return;
 					}
 				}
 				if (handlerUpload.Cancel)
@@ -364,6 +366,7 @@ namespace PELTELOR.ElreVia.OnlineManager
 						handler.Exception = new Exception(PELTELOR.ElreVia.Core.SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "CommunicationError"));
 						handler.Complete();
 						nError = 14;
+						return;
 					}
 				}
 				if (handler.Cancel)
@@ -478,6 +481,7 @@ namespace PELTELOR.ElreVia.OnlineManager
 					{
 						handler.Exception = new Exception("Upload has been canceled");
 						handler.Complete();
+						return;
 					}
 				}
 				if ((long)_dfi.Size != _file.Length || _dfi.CRCCheckSum != BuildCRCSum((ulong)_file.Length))
