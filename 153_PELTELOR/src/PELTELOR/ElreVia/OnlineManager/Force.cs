@@ -246,7 +246,8 @@ namespace PELTELOR.ElreVia.OnlineManager
 
         public override bool Equals(object obj)
         {
-            AbsoluteAddressInfo aai = (AbsoluteAddressInfo) obj;
+            AbsoluteAddressInfo aai = obj as AbsoluteAddressInfo;
+            if (aai == null) return false;
 
             return aai._nArea == _nArea && aai._nOffset == _nOffset && aai._byBitOffset == _byBitOffset && aai._nSize == _nSize;
         }
@@ -311,7 +312,8 @@ namespace PELTELOR.ElreVia.OnlineManager
 
         public override bool Equals(object obj)
         {
-            PropertyAddressInfo pai = (PropertyAddressInfo)obj;
+            PropertyAddressInfo pai = obj as PropertyAddressInfo;
+            if (pai == null) return false;
             return _nSize == pai.Size && _nAreaProperty == pai.AreaProperty && _nOffsetGet == pai.OffsetGet && _nOffsetSet == pai.OffsetSet
                 && _nAreaInstance == pai.AreaInstance && _nOffsetInstance == pai.OffsetInstance;
         }
