@@ -39,9 +39,19 @@ namespace PELTELOR.ElreVia.OnlineManager
             }
             set
             {
-                if (_ldictGatewaysByGuid.ContainsKey(guid))
+                GatewayInstance oldGateway = null;
+                if (_ldictGatewaysByGuid.TryGetValue(guid, out oldGateway))
                 {
                     _ldictGatewaysByGuid.Remove(guid);
+                    if (oldGateway != null)
+                    {
+                        GatewayInstance oldByName = null;
+                        if (_ldictGateways.TryGetValue(oldGateway.Name, out oldByName) && oldByName == oldGateway)
+                        {
+                            _ldictGateways.Remove(oldGateway.Name);
+                        }
+                        oldGateway.GatewayChanged -= new EventHandler(OnGatewayChanged);
+                    }
                 }
                 _ldictGatewaysByGuid.Add(guid, value);
 
@@ -57,7 +67,8 @@ namespace PELTELOR.ElreVia.OnlineManager
 
                 RaiseGatewaysChanged();
                 
-                // The handler is added on every set, including a re-set of the same gateway.
+                // Any earlier handler on this gateway is removed first, so it is attached once.
+                value.GatewayChanged -= new EventHandler(OnGatewayChanged);
                 value.GatewayChanged += new EventHandler(OnGatewayChanged);
             }
         }
@@ -74,9 +85,14 @@ namespace PELTELOR.ElreVia.OnlineManager
             // map is keyed by the gateway's own GatewayGuid.
             set
             {
-                if (_ldictGateways.ContainsKey(stName))
+                GatewayInstance oldGateway = null;
+                if (_ldictGateways.TryGetValue(stName, out oldGateway))
                 {
                     _ldictGateways.Remove(stName);
+                    if (oldGateway != null)
+                    {
+                        oldGateway.GatewayChanged -= new EventHandler(OnGatewayChanged);
+                    }
                 }
                 _ldictGateways.Add(stName, value);
 
@@ -92,6 +108,7 @@ namespace PELTELOR.ElreVia.OnlineManager
 
                 RaiseGatewaysChanged();
 
+                value.GatewayChanged -= new EventHandler(OnGatewayChanged);
                 value.GatewayChanged += new EventHandler(OnGatewayChanged);
             }
         }
