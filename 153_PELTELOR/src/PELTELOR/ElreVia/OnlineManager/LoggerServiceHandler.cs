@@ -219,6 +219,7 @@ namespace PELTELOR.ElreVia.OnlineManager
         }
 
         private uint[] _nCmpIDs;
+        private int _nCmpIndex;
         private IOnlineDevice3 _onlineDevice;
         bool _bEndIsReached = true;
         /// <summary>
@@ -315,12 +316,9 @@ namespace PELTELOR.ElreVia.OnlineManager
                                     break;
                                 case 21:
                                     // Tag 21 ends the listing. Remaining is cleared so no further
-                                    // page is requested, and every entry gathered so far is copied
-                                    // into the result.
+                                    // page is requested, and every entry gathered is copied into
+                                    // the result once the reply has been read.
                                     ownAsyncResult.Remaining = false;
-                                    ownAsyncResult._leContainer = new LoggerEntries[_tempdir.Count];
-                                    _tempdir.CopyTo(ownAsyncResult._leContainer);
-                                    ownAsyncResult.Complete();
                                     break;
                                 case 5:
                                     break;
@@ -373,6 +371,8 @@ namespace PELTELOR.ElreVia.OnlineManager
                 }
                 else
                 {
+                    ownAsyncResult._leContainer = new LoggerEntries[_tempdir.Count];
+                    _tempdir.CopyTo(ownAsyncResult._leContainer);
                     ownAsyncResult.Complete();
                 }
             }
@@ -419,9 +419,10 @@ namespace PELTELOR.ElreVia.OnlineManager
                     CBGetLoggerEntries(tResult);
                 }
             }
-            catch
+            catch (Exception ex)
             {
-
+                uleAsyncResult.Exception = ex;
+                uleAsyncResult.Complete();
             }
         }
 
@@ -439,15 +440,15 @@ namespace PELTELOR.ElreVia.OnlineManager
             if (localResult == null)
                 throw new ArgumentException(string.Format("result"));
 
-            if (localResult.Exception != null)
-            {
-                throw localResult.Exception;
-            }
             localResult.Validate();
             // Blocks until Complete sets the handle. Dispose then makes Validate throw
             // InvalidOperationException, so each result can be ended only once.
             localResult.AsyncWaitHandle.WaitOne();
             localResult.Dispose();
+            if (localResult.Exception != null)
+            {
+                throw localResult.Exception;
+            }
             return localResult._leContainer;
         }
 
@@ -461,6 +462,7 @@ namespace PELTELOR.ElreVia.OnlineManager
             try
             {
 
+                _alLoggerNames = new LList<string>();
                 writer = ((IOnlineDevice)_onlineDevice).CreateService(5, 3);
 
 
@@ -472,9 +474,10 @@ namespace PELTELOR.ElreVia.OnlineManager
                     CBGetLoggerNames(tResult);
                 }
             }
-            catch
+            catch (Exception ex)
             {
-
+                asyncResult.Exception = ex;
+                asyncResult.Complete();
             }
             // If the reply was handled before this point, the flag stays true and the caller's
             // callback is never invoked. The caller must then read the result through the returned
@@ -540,6 +543,7 @@ namespace PELTELOR.ElreVia.OnlineManager
                         handler.Exception = ex;
                         handler.Complete();
                     }
+                    return;
                 }
                 else
                 {
@@ -552,6 +556,7 @@ namespace PELTELOR.ElreVia.OnlineManager
             {
                 handler.Exception = ex;
                 handler.Complete();
+                return;
             }
             handler.Complete();
 
@@ -565,14 +570,14 @@ namespace PELTELOR.ElreVia.OnlineManager
             LoggerServiceAsyncHandler localResult = result as LoggerServiceAsyncHandler;
             if (localResult == null)
                 throw new ArgumentException(string.Format("result"));
-            if (localResult.Exception != null)
-            {
-                throw localResult.Exception;
-            }
             localResult.Validate();
             // Same wait-and-dispose sequence as EndGetLoggerEntries.
             localResult.AsyncWaitHandle.WaitOne();
             localResult.Dispose();
+            if (localResult.Exception != null)
+            {
+                throw localResult.Exception;
+            }
             return localResult.loggerNames;
         }
 
@@ -589,6 +594,7 @@ namespace PELTELOR.ElreVia.OnlineManager
             // Kept on the handler so CBGetCmpNames can map names back to IDs. Starting another
             // request before one finishes replaces the list that the callback maps against.
             _nCmpIDs = nCmpIDs;
+            _nCmpIndex = 0;
             try
             {
                 writer = ((IOnlineDevice)_onlineDevice).CreateService(5, 2);
@@ -607,9 +613,10 @@ namespace PELTELOR.ElreVia.OnlineManager
                     CBGetCmpNames(tResult);
                 }
             }
-            catch
+            catch (Exception ex)
             {
-
+                asyncResult.Exception = ex;
+                asyncResult.Complete();
             }
             // Same rule as in BeginGetLoggerNames.
             if (!asyncResult.IsCompleted) //since CB is not synchronous, set marker to false!
@@ -627,8 +634,9 @@ namespace PELTELOR.ElreVia.OnlineManager
 
             LoggerServiceAsyncHandler ownAsyncResult = result.AsyncState as LoggerServiceAsyncHandler;
             ownAsyncResult.Remaining = false;
-            ownAsyncResult.Cmp = new Hashtable();
-            int index = 0;
+            if (ownAsyncResult.Cmp == null)
+                ownAsyncResult.Cmp = new Hashtable();
+            int index = _nCmpIndex;
             try
             {
                 IServiceReader reader;
@@ -676,7 +684,8 @@ namespace PELTELOR.ElreVia.OnlineManager
                     ITaggedServiceWriter writer = ((IOnlineDevice)_onlineDevice).CreateService(5, 2);
 
                     // The follow-up request resends the IDs starting at index.
-                    for (int i = index; i < _nCmpIDs.Length - 1; i++)
+                    _nCmpIndex = index;
+                    for (int i = index; i < _nCmpIDs.Length; i++)
                     {
                         IDataNodeWriter node = writer.AddDataTag(5, ContentAlignment.Align40);
                         node.Write(_nCmpIDs[i]);
@@ -712,14 +721,14 @@ namespace PELTELOR.ElreVia.OnlineManager
             LoggerServiceAsyncHandler localResult = result as LoggerServiceAsyncHandler;
             if (localResult == null)
                 throw new ArgumentException(string.Format("result"));
-            if (localResult.Exception != null)
-            {
-                throw localResult.Exception;
-            }
             localResult.Validate();
             // Same wait-and-dispose sequence as EndGetLoggerEntries.
             localResult.AsyncWaitHandle.WaitOne();
             localResult.Dispose();
+            if (localResult.Exception != null)
+            {
+                throw localResult.Exception;
+            }
             return localResult.Cmp;
         }
         #endregion
@@ -740,6 +749,7 @@ namespace PELTELOR.ElreVia.OnlineManager
                 asyncResult.Handle = uiHandle;
             }
             asyncResult.TimeStamp = uiTimeStamp;
+            _tempdir = new LList<LoggerEntries>();
 
             try
             {
