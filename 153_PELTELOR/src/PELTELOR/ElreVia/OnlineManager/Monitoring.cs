@@ -184,7 +184,15 @@ namespace PELTELOR.ElreVia.OnlineManager
 				IOnlineApplication oa = _onlineManager.GetApplication(varRef.ApplicationGuid);
 
 				if (oa != null && variable != null)
-					oa.RemoveMonitoringExpression( variable );
+				{
+					if (varRef is IFlowVarRef)
+					{
+						if (oa is IOnlineApplication13)
+							(oa as IOnlineApplication13).RemoveFlowExpression( variable );
+					}
+					else
+						oa.RemoveMonitoringExpression( variable );
+				}
 
 				_ldictVarRefToOnlineVariable.Remove( varRef );
 			}
