@@ -122,6 +122,7 @@ namespace PELTELOR.ElreVia.OnlineManager
         /// </summary>
         public bool UpdateWatchList()
         {
+            int applied = 0;
             try
             {
                 // The cache is reset before the early return, so every call rebuilds the suspended
@@ -149,9 +150,10 @@ namespace PELTELOR.ElreVia.OnlineManager
                     {
                         _watchList.Remove(monact.MonitoringExpression);
                     }
+                    applied++;
                 }
                 // The queues are cleared only after all actions have been applied. On an exception
-                // they remain, and false is returned.
+                // the actions already applied are dropped, the rest remain, and false is returned.
                 _watchChanges.Clear();
                 _stateChangedList.Clear();
                 return true;
@@ -159,6 +161,7 @@ namespace PELTELOR.ElreVia.OnlineManager
             catch (Exception ex)
             {
                 Debug.WriteLine(ex);
+                _watchChanges.RemoveRange(0, applied);
             }
             return false;
         }
