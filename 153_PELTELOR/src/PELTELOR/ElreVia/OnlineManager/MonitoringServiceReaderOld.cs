@@ -33,6 +33,7 @@ namespace PELTELOR.ElreVia.OnlineManager
             if ((reply.Header.CommandGroup != 0x83) || (reply.Header.Command != 1))
             {
                 this.m_errorCode = MonitoringErrorCode.Unknown;
+                yield break;
             }
 
             foreach (IServiceTagReader tag in reply)
