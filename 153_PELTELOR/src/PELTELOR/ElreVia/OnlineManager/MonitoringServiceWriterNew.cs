@@ -142,7 +142,7 @@ namespace PELTELOR.ElreVia.OnlineManager
             // This holds only when the size code is 0, meaning the size is not 1, 2 or 4. For
             // example, id 5 with size 8 stays 5 and gets the 4-byte size appended. Id 5 with size
             // 4 becomes 0xC005 and gets no size field.
-            bool bExtendedVarSize = id < 16383; // Larger values reserved for error codes
+            bool bExtendedVarSize = id <= 16383; // Larger values reserved for error codes
             // The entry takes 2 bytes of id, 4 bytes of optional size, 2 bytes of code length and
             // then the code. The 3 spare bytes match the fill of up to 3 bytes that EndExpressions
             // may add for 4-byte alignment.
@@ -261,7 +261,7 @@ namespace PELTELOR.ElreVia.OnlineManager
 
         private static ushort CreateIdWithSize(ushort usVarId, int iSize)
         {            
-            Debug.Assert((usVarId < 16383) && (iSize > 0));
+            Debug.Assert((usVarId <= 16383) && (iSize > 0));
 
             // The size code goes in the top two bits: 1 byte gives 1, 2 bytes give 2, 4 bytes give
             // 3, and any other size gives 0. For example, id 100 with size 2 gives 100 | 0x8000 =
