@@ -108,12 +108,14 @@ namespace PELTELOR.ElreVia.OnlineManager
                 if (addressInfoWriter == null)
                 {
                     stErrorMsg = string.Format("Unknown type of addressInfo '{0}'", ai.GetType().FullName);
+                    this.m_tagList.RemoveAt(count);
                     return false;
                 }
 
                 if (!this.m_bComplexMonitoringSupported && !addressInfoWriter.IsSupported(ai, false))
                 {
                     stErrorMsg = string.Format("Cannot monitor the given expression of type '{0}'", ai.GetType().FullName);
+                    this.m_tagList.RemoveAt(count);
                     return false;
                 }
 
