@@ -147,6 +147,7 @@ public unsafe partial class OnlineApplication : IOnlineApplication17, IOnlineApp
 			}
 			catch
 			{
+				throw;
 			}
 
 		if (!string.IsNullOrEmpty (stCondition))
