@@ -199,12 +199,19 @@ namespace PELTELOR.ElreVia.OnlineManager
 			}
 		}
 
+		// Held while a request's async result is stored, so a callback that comes on another
+		// thread before that compares against the stored result.
+		private readonly object _asyncResultLock = new object();
+
 		void FlowCallback(IAsyncResult asyncResult)
 		{
 			// Only the answer to the request still in flight is evaluated; a late callback from an
 			// earlier request is ignored.
-			if (asyncResult != _flowAsyncResult)
-				return;
+			lock (_asyncResultLock)
+			{
+				if (asyncResult != _flowAsyncResult)
+					return;
+			}
 
 			LDictionary<IMonitoringExpression, IMonitoringExpression> received = new LDictionary<IMonitoringExpression, IMonitoringExpression>();
 			try
@@ -341,7 +348,9 @@ namespace PELTELOR.ElreVia.OnlineManager
 					flowTag.Write(uiOffset);
 				}
 
-				_flowAsyncResult = OnlineDevice.BeginExecuteService(sw, new AsyncCallback(FlowCallback), null);
+				_flowTimeStamp = DateTime.Now;
+				lock (_asyncResultLock)
+					_flowAsyncResult = OnlineDevice.BeginExecuteService(sw, new AsyncCallback(FlowCallback), null);
 				// A synchronously completed request is evaluated right away.
 				if (_flowAsyncResult.CompletedSynchronously)
 					FlowCallback(_flowAsyncResult);

@@ -448,7 +448,8 @@ namespace PELTELOR.ElreVia.OnlineManager
 				if (num_added_expressions > 0)
 				{
 					IServiceWriter writer = ms.GetServiceWriter();
-					this._monitoringAsyncResult = this.OnlineDevice.BeginExecuteService(writer, this.MonitoringCallback, null);
+					lock (_asyncResultLock)
+						this._monitoringAsyncResult = this.OnlineDevice.BeginExecuteService(writer, this.MonitoringCallback, null);
 					// A synchronous completion does not invoke the callback, so it is called here.
 					if (this._monitoringAsyncResult.CompletedSynchronously)
 					{
@@ -472,7 +473,10 @@ namespace PELTELOR.ElreVia.OnlineManager
 				return;
 			}
 
-			if (asyncResult != this._monitoringAsyncResult)
+			IAsyncResult pending;
+			lock (_asyncResultLock)
+				pending = this._monitoringAsyncResult;
+			if (asyncResult != pending)
 			{	// don't process it, it's a service that has been issued
 				// on behalf of an elapsed or finished monitoring task.
 				// Just release it, otherwise the components of this target

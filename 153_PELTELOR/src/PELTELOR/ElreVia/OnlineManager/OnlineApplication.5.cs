@@ -340,7 +340,8 @@ namespace PELTELOR.ElreVia.OnlineManager
                 // Only one status request is in flight at a time. This field is cleared in the
                 // callback's finally block and in the catch below; if it stayed set, no further
                 // status would ever be read.
-                _readStatusAsyncResult = _device.BeginExecuteService(service, new AsyncCallback(ReadStatusCallback), null);
+                lock (_asyncResultLock)
+                    _readStatusAsyncResult = _device.BeginExecuteService(service, new AsyncCallback(ReadStatusCallback), null);
                 if (_readStatusAsyncResult.CompletedSynchronously)
                     ReadStatusCallback(_readStatusAsyncResult);
             }
@@ -366,7 +367,10 @@ namespace PELTELOR.ElreVia.OnlineManager
             // closed, so the request is completed, but it must not change any state. If the
             // callback runs from inside BeginExecuteService, the field is not assigned yet, so it
             // takes this path and the direct call below does the parsing.
-            if (!object.ReferenceEquals(asyncResult, this._readStatusAsyncResult))
+            IAsyncResult pending;
+            lock (_asyncResultLock)
+                pending = this._readStatusAsyncResult;
+            if (!object.ReferenceEquals(asyncResult, pending))
             {
                 try
                 {
