@@ -45,6 +45,7 @@ namespace PELTELOR.ElreVia.OnlineManager
 			// Set only while flow control is being switched off below; a nested call made during
 			// that switch returns early here instead of rebuilding the flow request.
 			if (_bFlowReentranceBreak) return true;
+			IServiceReader reader = null;
 			
 			try
 			{
@@ -191,7 +192,7 @@ namespace PELTELOR.ElreVia.OnlineManager
 
 				// All code sections travel in one service. A non-Ok result in tag 1 throws, which
 				// ends the exchange.
-				IServiceReader reader = this.OnlineDevice.ExecuteService(service);
+				reader = this.OnlineDevice.ExecuteService(service);
 				foreach (IServiceTagReader tagReader in reader)
 				{
 					if (tagReader.TagId == 1)
@@ -223,6 +224,8 @@ namespace PELTELOR.ElreVia.OnlineManager
 			{
 				// Cleared on every exit, so a failure never leaves rebuilds blocked.
 				this._bFlowReentranceBreak = false;
+				if (reader != null)
+					reader.Close();
 			}
 			return true;
 		}
@@ -305,6 +308,8 @@ namespace PELTELOR.ElreVia.OnlineManager
 
 			if (ms.EmbedFlowExpression(sectionWriter, fvr, this._flowvarid, hasvalue) == false)
 			{
+				this._dicflows.Remove(_flowvarid);
+				this._dicdoreached.Remove(_flowvarid);
 				return new byte[0];
 			}
 			byte[] buffer = new byte[sectionWriter.Size];
@@ -510,7 +515,7 @@ namespace PELTELOR.ElreVia.OnlineManager
 				IList<IMonitoringExpression> exps = null;
 
 				if (_bIsCycleIndependentMonitoringInProgress)
-					exps = _pendingMonitoringExpressions;
+					exps = _pendingMonitoringExpressions.ToArray();
 				else
 					exps = this._monitoringHelper.WatchList.GetExpressions();
 				
@@ -610,6 +615,8 @@ namespace PELTELOR.ElreVia.OnlineManager
 			}
 			finally
 			{
+				if (reader != null)
+					reader.Close();
 				// After a buffer overflow the pending list is kept for the follow-up read;
 				// otherwise every pending expression counts as served.
 				if(_bBufferException == false)
