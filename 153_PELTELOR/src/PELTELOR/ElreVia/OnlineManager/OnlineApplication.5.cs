@@ -117,11 +117,11 @@ namespace PELTELOR.ElreVia.OnlineManager
                 }
             }
 
-            //subscribing to monitoring timer of ol.plugin
-            MonitoringTimerController.ApplicationMonitoringTimer.Tick += TimerElapsed;
-
             if (!bOK)
                 throw new ArgumentException("applicationGuid must be a valid id for an IOnlineApplicationObject object!");
+
+            //subscribing to monitoring timer of ol.plugin
+            MonitoringTimerController.ApplicationMonitoringTimer.Tick += TimerElapsed;
         }
 
         #region Disposing
@@ -447,7 +447,7 @@ namespace PELTELOR.ElreVia.OnlineManager
                                     // Caption and text are separated by '|'.
                                     string[] strings = stAll.Split('|');
                                     string stCaption = strings[0];
-                                    string stText = strings[1];
+                                    string stText = strings.Length > 1 ? strings[1] : string.Empty;
                                     IOnlineManager8 men = SystemInstances.OnlineMgr as IOnlineManager8;
                                     if (men != null)
                                         men.SendUserNotification(_device, stCaption, stx, lnumber, asyn, flags, stText);
