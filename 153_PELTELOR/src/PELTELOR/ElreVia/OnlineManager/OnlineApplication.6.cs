@@ -82,7 +82,7 @@ namespace PELTELOR.ElreVia.OnlineManager
             }
             public override int GetHashCode()
             {
-                return _stInstancePath.GetHashCode() ^ _cpou.SignatureId.GetHashCode();
+                return StringComparer.InvariantCultureIgnoreCase.GetHashCode(_stInstancePath) ^ _cpou.SignatureId.GetHashCode();
             }
         }
 
