@@ -550,13 +550,14 @@ namespace PELTELOR.ElreVia.OnlineManager
 			IServiceReader sr = null;
 			try
 			{
-				// A communication failure is only logged. The method then goes on as if started,
-				// clearing the position, raising the event and reading the status.
+				// A communication failure is logged and passed on to the caller, so the position,
+				// the event and the status read are skipped.
 				sr = _device.ExecuteService(ts);
 			}
 			catch (Exception e)
 			{
 				Debug.WriteLine("Starting the application failed: " + e.Message);
+				throw;
 			}
 
 			if (sr != null)
