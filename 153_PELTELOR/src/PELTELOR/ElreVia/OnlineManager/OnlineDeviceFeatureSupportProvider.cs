@@ -339,6 +339,8 @@ namespace PELTELOR.ElreVia.OnlineManager
                     foreach (Guid subGuid in originalList)
                     {
                         plcStub = SystemInstances.ObjectMgr.GetMetaObjectStub(topLevelDeviceMeta.ProjectHandle, subGuid);
+                        if (plcStub == null)
+                            continue;
 
                         if (plcStub != null && typeof(PELTELOR.ElreVia.ApplicationObject.IApplicationObject).IsAssignableFrom(plcStub.ObjectType))
                         {
