@@ -212,5 +212,29 @@ namespace Program.Tests
                 Assert.Throws<DeviceNotConnectedException>(() => files.EndGetDirectoryInfo(result));
             }
         }
+
+        [Fact]
+        public void ReplyTagsAreReadToTheEndOfTheirComplexTagAndATruncatedTagIsReported()
+        {
+            // A header of 16 bytes (content length at its end), then complex tag 129 holding data tags 1 and 2 of 4 bytes each;
+            // low byte first, read in the byte order that 029 gives the stand-in device (BigEndian: 153 swaps no bytes).
+            byte[] header = { 0x55, 0xCD, 12, 0, 2, 0, 16, 0, 0, 0, 0, 0, 15, 0, 0, 0 };
+            byte[] content = { 0x81, 0x01, 12, 1, 4, 1, 0, 0, 0, 2, 4, 2, 0, 0, 0 };
+            IServiceReader reader = new ServiceReaderFactory().Create(new MemoryStream(header.Concat(content).ToArray()), TargetByteOrder.BigEndian);
+            IServiceTagEnumerator tags = reader.GetEnumerator();
+            Assert.True(tags.MoveNext());
+            System.Collections.Generic.List<ushort> values = new System.Collections.Generic.List<ushort>();
+            // Each tag is read in part: the enumeration still ends at the complex tag's end.
+            foreach (IServiceTagReader tag in (IComplexNodeReader)tags.Current)
+                values.Add(tag.ReadUShort());
+            Assert.Equal(new ushort[] { 1, 2 }, values);
+            Assert.False(tags.MoveNext());
+
+            // Data tag 1 says 16 bytes of content, but the reply ends after 2.
+            header[12] = 4;
+            reader = new ServiceReaderFactory().Create(new MemoryStream(header.Concat(new byte[] { 1, 16, 0, 0 }).ToArray()), TargetByteOrder.BigEndian);
+            Assert.Throws<EndOfBufferException>(() => reader.GetEnumerator().MoveNext());
+        }
+
     }
 }

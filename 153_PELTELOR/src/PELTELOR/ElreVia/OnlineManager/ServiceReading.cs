@@ -128,9 +128,9 @@ namespace PELTELOR.ElreVia.OnlineManager
             }
             catch( EndOfBufferException )
             {
-                // A truncated or malformed tag ends the enumeration instead of throwing, so the
-                // caller cannot tell it from a normal end.
-                return false;
+                // A truncated or malformed tag is reported to the caller instead of ending the
+                // enumeration as if the packet were complete.
+                throw;
             }
 		}
 
@@ -188,6 +188,10 @@ namespace PELTELOR.ElreVia.OnlineManager
 				// Every failure above, including the size check, surfaces as InvalidResultPackage.
 				// The original exception only goes to debug output.
 				System.Diagnostics.Debug.WriteLine( e );
+				if( !_bDoNotCloseBaseStream )
+				{
+					_reply.Close();
+				}
 				throw new OnlineManagerException( Strings.InvalidResultPackage );
 			}
 		}
@@ -638,16 +642,16 @@ namespace PELTELOR.ElreVia.OnlineManager
             {
                 throw new TagTypeException( "Cannot enumerate subtags on a data tag", (int) _uiTagId );
             }
-            if( _root.Position >= _nEndOfTag )
-            {
-                _currentTag = null; // make sure we give an error when Current is called
-                return false;
-            }
             if( _currentTag != null )
             {
                 // Skip the unread rest of the previous subtag so the next one starts at its
                 // header.
                 _currentTag.Finish();
+            }
+            if( _root.Position >= _nEndOfTag )
+            {
+                _currentTag = null; // make sure we give an error when Current is called
+                return false;
             }
             // Subtags are bounded by this tag's end, not by the stream's end.
             _currentTag = new ServiceTagReader( _root, _nEndOfTag );
