@@ -76,7 +76,7 @@ namespace PELTELOR.ElreVia.OnlineManager
         {
             get
             {
-                return _nMaxServiceSize - HeaderSize;
+                return _nMaxServiceSize - HeaderSize - sizeof( uint );
             }
         }
         
