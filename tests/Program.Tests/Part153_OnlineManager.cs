@@ -236,5 +236,27 @@ namespace Program.Tests
             Assert.Throws<EndOfBufferException>(() => reader.GetEnumerator().MoveNext());
         }
 
+        [Fact]
+        public void RightsLoadedWithOnlyAllowedOrOnlyDeniedEntriesOfAGroupAreKept()
+        {
+            using (LanguageObjectProject p = new LanguageObjectProject())
+            {
+                Guid plc = SystemInstances.ObjectMgr.GetAllObjects(p.Project.Handle, "PLC").Single();
+                IDeviceRightsManagement rights = ((IOnlineDevice5)(_mgr.GetOnlineDevice(plc) ?? _mgr.CreateOnlineDevice(plc))).CreateRightsManagement();
+                System.Xml.XmlDocument doc = new System.Xml.XmlDocument();
+                doc.LoadXml("<DeviceRightsManagement><Object Name=\"Device\"><Allowed Group=\"Service\" Permissions=\"View Modify\" />"
+                    + "<Denied Group=\"Watch\" Permissions=\"Modify\" /></Object></DeviceRightsManagement>");
+                rights.Load(doc.DocumentElement);
+                IDeviceRightsObject device = rights.TopLevelObjects.Single();
+                DevicePermissions allowed, denied;
+                Assert.True(device.GetPermissions("Service", out allowed, out denied));
+                Assert.Equal(DevicePermissions.View | DevicePermissions.Modify, allowed);
+                Assert.Equal(DevicePermissions.None, denied);
+                Assert.True(device.GetPermissions("Watch", out allowed, out denied));
+                Assert.Equal(DevicePermissions.Modify, denied);
+                // Both groups go to the device with a download (which sends the groups that the object lists).
+                Assert.Equal(new[] { "Service", "Watch" }, device.GetType().GetProperty("Groups").GetValue(device));
+            }
+        }
     }
 }

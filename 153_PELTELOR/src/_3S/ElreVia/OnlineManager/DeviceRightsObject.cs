@@ -176,12 +176,12 @@ namespace PELTELOR.ElreVia.OnlineManager
 		{
 			if (stGroup == null) throw new ArgumentNullException("stGroup");
 
-			// True only when the group has both an allowed and a denied entry. A group loaded with
-			// just an Allowed or just a Denied element gives false and zero masks.
-			if (_explicitelyAllowedPermissions.ContainsKey(stGroup) && _explicitelyDeniedPermissions.ContainsKey(stGroup))
+			// True when the group has an allowed or a denied entry. A mask without an entry for
+			// the group is given as zero.
+			if (_explicitelyAllowedPermissions.ContainsKey(stGroup) || _explicitelyDeniedPermissions.ContainsKey(stGroup))
 			{
-				explicitelyAllowedPermissions = _explicitelyAllowedPermissions[stGroup];
-				explicitelyDeniedPermissions = _explicitelyDeniedPermissions[stGroup];
+				explicitelyAllowedPermissions = _explicitelyAllowedPermissions.ContainsKey(stGroup) ? _explicitelyAllowedPermissions[stGroup] : (DevicePermissions)0;
+				explicitelyDeniedPermissions = _explicitelyDeniedPermissions.ContainsKey(stGroup) ? _explicitelyDeniedPermissions[stGroup] : (DevicePermissions)0;
 				return true;
 			}
 			else
@@ -212,9 +212,15 @@ namespace PELTELOR.ElreVia.OnlineManager
 		/// </summary>
 		public string[] Groups
 		{
-			// Only keys of the allowed map are listed, so a group that appears only under Denied
-			// is absent here.
-			get { return new LList<string>(_explicitelyAllowedPermissions.Keys).ToArray(); }
+			// A group that appears only under Denied is listed too.
+			get
+			{
+				LList<string> groups = new LList<string>(_explicitelyAllowedPermissions.Keys);
+				foreach (string stGroup in _explicitelyDeniedPermissions.Keys)
+					if (!groups.Contains(stGroup))
+						groups.Add(stGroup);
+				return groups.ToArray();
+			}
 		}
 
 		#endregion
