@@ -374,7 +374,10 @@ namespace PELTELOR.ElreVia.OnlineManager
 				}
 
 			if ( _connection == null )
+			{
 				_nConnectionCounter--;
+				throw new GWNotConnectedException( Strings.GatewayNotConnected );
+			}
 
 			// Wait for the connect job to finish:
 			int connectTimeout = 120;
@@ -479,6 +482,7 @@ namespace PELTELOR.ElreVia.OnlineManager
 				// and GWException is thrown.
 				if ( result.AsyncResult.CompletedSynchronously )
 				{
+					_enumAsyncResult = null;
 					_connection.EndEnumDevices( result.AsyncResult );
 					throw new GWException( "Enum devices failed." );
 				}
@@ -516,6 +520,7 @@ namespace PELTELOR.ElreVia.OnlineManager
 			// the stored exception is rethrown, so a new request can start even after a failure.
 			result.AsyncWaitHandle.WaitOne();
 			_enumAsyncResult = null;
+			result.Dispose();
 			result.ThrowResultException();
 		}
 		#region IGateway2 Members
@@ -543,6 +548,7 @@ namespace PELTELOR.ElreVia.OnlineManager
 				result.AsyncResult = ((IGatewayConnection2)_connection).BeginResolveBlockDriverAddress( blkDrvType, byBlkDrvFlags, byAddrBitLength, byAddress, DeviceCallback, EnumDevicesAsyncCallback, null );
 				if ( result.AsyncResult.CompletedSynchronously )
 				{
+					_enumAsyncResult = null;
 					((IGatewayConnection2)_connection).EndResolveBlockDriverAddress( result.AsyncResult );
 					throw new GWException( "Enum devices failed." );
 				}
@@ -564,6 +570,7 @@ namespace PELTELOR.ElreVia.OnlineManager
 				throw new ArgumentException( "Invalid asyncResult" );
 			result.AsyncWaitHandle.WaitOne();
 			_enumAsyncResult = null;
+			result.Dispose();
 			result.ThrowResultException();
 		}
 
@@ -587,6 +594,7 @@ namespace PELTELOR.ElreVia.OnlineManager
 				result.AsyncResult = ((IGatewayConnection2)_connection).BeginResolveAddress( byAddrComponentLength, byAddress, DeviceCallback, EnumDevicesAsyncCallback, null );
 				if ( result.AsyncResult.CompletedSynchronously )
 				{
+					_enumAsyncResult = null;
 					((IGatewayConnection2)_connection).EndResolveAddress( result.AsyncResult );
 					throw new GWException( "Enum devices failed." );
 				}
@@ -608,6 +616,7 @@ namespace PELTELOR.ElreVia.OnlineManager
 				throw new ArgumentException( "Invalid asyncResult" );
 			result.AsyncWaitHandle.WaitOne();
 			_enumAsyncResult = null;
+			result.Dispose();
 			result.ThrowResultException();
 		}
 
@@ -635,12 +644,12 @@ namespace PELTELOR.ElreVia.OnlineManager
 		{
 			// While no connect request is recorded, the completion is ignored and pending results
 			// stay pending.
-			if ( _connectAsyncResult == null )
-				return;
-
 			System.Diagnostics.Debug.WriteLine( string.Format( "ConnectCallback: {0}, {1}", Environment.TickCount, this.Name ) );
 			lock ( _mutexConnection )
 			{
+				if ( _connectAsyncResult == null )
+					return;
+
 				Exception connectExceptionResult = null;
 				try
 				{
@@ -818,7 +827,7 @@ namespace PELTELOR.ElreVia.OnlineManager
 			IChannel channel;
 			// The channel is created under a lock, but it is connected after the lock is released.
 			// The blocking channel connect therefore does not hold the lock.
-			lock ( this )
+			lock ( _mutexConnection )
 			{
 				if ( _connection == null || !_connection.IsConnected )
 					throw new GWNotConnectedException( "A connection must be open on a channel to proceed." );
