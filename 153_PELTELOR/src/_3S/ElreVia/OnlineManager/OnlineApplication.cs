@@ -805,8 +805,14 @@ namespace PELTELOR.ElreVia.OnlineManager
                 {
                     this._dwSessionId = 0x4711; //temporarily for CreateBootProject
                 }
-                downloadCommand.CreateBootProject(writer, false);
-                this._dwSessionId = uiSavedSessionId;
+                try
+                {
+                    downloadCommand.CreateBootProject(writer, false);
+                }
+                finally
+                {
+                    this._dwSessionId = uiSavedSessionId;
+                }
 
                 // A .crc file is written only when the writer wraps a FileStream, e.g. "Boot.app"
                 // gets "Boot.crc" beside it. Other streams and the compact path get none.
@@ -844,8 +850,14 @@ namespace PELTELOR.ElreVia.OnlineManager
             {
                 this._dwSessionId = 0x4711; //temporarily for CreateBootProject
             }
-            downloadCommand.CreateBootProject(writer, true);
-            this._dwSessionId = uiSavedSessionId;
+            try
+            {
+                downloadCommand.CreateBootProject(writer, true);
+            }
+            finally
+            {
+                this._dwSessionId = uiSavedSessionId;
+            }
         }
 
         /// <summary>
