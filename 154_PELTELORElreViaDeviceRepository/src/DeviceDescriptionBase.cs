@@ -192,8 +192,8 @@ namespace PELTELOR.ElreVia.DeviceRepository
                                             }
                                         }
 
-                                        reader.Read();
                                     }
+                                    reader.Read();
                                 }
                                 break;
                             default:
@@ -227,7 +227,7 @@ namespace PELTELOR.ElreVia.DeviceRepository
             IDeviceDescription desc = obj as IDeviceDescription;
             if (desc == null)
             {
-                throw new ArgumentException("'obj' is null or not of type IDeviceDescription");
+                return false;
             }
 
             return this.DeviceIdentification.Equals(desc.DeviceIdentification);

@@ -528,6 +528,22 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void DescriptionWithAnEmptyDependentDeviceElementInstalls()
+        {
+            IDeviceIdentification id;
+            string stFile = Description("TestModbusTcpMaster", "0154 0020", "Part154 No Dependents", out id);
+            XmlDocument doc = new XmlDocument();
+            doc.Load(stFile);
+            doc.DocumentElement["Device"].AppendChild(doc.CreateElement("DependentDevice", doc.DocumentElement.NamespaceURI));
+            doc.Save(stFile);
+
+            // The reader has to step over the empty element, else the import never ends.
+            System.Threading.Tasks.Task<IDeviceIdentification> import = System.Threading.Tasks.Task.Run(() => Repository.ImportDevice(stFile, null));
+            Assert.True(import.Wait(60000), "The import did not end.");
+            Assert.Equal(id, import.Result);
+        }
+
+        [Fact]
         public void NewRepositoryReadsTheInstalledDescriptionsFromTheDeviceCache()
         {
             IDeviceIdentification plc, master;
