@@ -47,13 +47,13 @@ namespace PELTELOR.ElreVia.DeviceRepository
             switch (severity)
             {
                 case DeviceDescriptionMessageSeverity.Error:
-                    image = Bitmap.FromHicon(ERROR_ICON.Handle);
+                    image = s_errorImage;
                     break;
                 case DeviceDescriptionMessageSeverity.Information:
-                    image = Bitmap.FromHicon(INFORMATION_ICON.Handle);
+                    image = s_informationImage;
                     break;
                 case DeviceDescriptionMessageSeverity.Warning:
-                    image = Bitmap.FromHicon(WARNING_ICON.Handle);
+                    image = s_warningImage;
                     break;
             }
 
@@ -97,6 +97,11 @@ namespace PELTELOR.ElreVia.DeviceRepository
         public readonly static System.Drawing.Icon WARNING_ICON = SystemInstances.Engine.ResourceManager.GetIcon(typeof(AbstractDeviceGroupNode), "PELTELOR.ElreVia.DeviceRepository.Images.InfoWarning.ico");
         public readonly static System.Drawing.Icon ERROR_ICON = SystemInstances.Engine.ResourceManager.GetIcon(typeof(AbstractDeviceGroupNode), "PELTELOR.ElreVia.DeviceRepository.Images.Error.ico");
         public readonly static System.Drawing.Icon INFORMATION_ICON = SystemInstances.Engine.ResourceManager.GetIcon(typeof(AbstractDeviceGroupNode), "PELTELOR.ElreVia.DeviceRepository.Images.Info.ico");
+
+        // Node images are built once from the icons above and shared by all nodes.
+        static readonly Image s_warningImage = Bitmap.FromHicon(WARNING_ICON.Handle);
+        static readonly Image s_errorImage = Bitmap.FromHicon(ERROR_ICON.Handle);
+        static readonly Image s_informationImage = Bitmap.FromHicon(INFORMATION_ICON.Handle);
 
         #endregion
     }
