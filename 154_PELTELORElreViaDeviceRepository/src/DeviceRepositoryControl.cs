@@ -387,8 +387,9 @@ namespace PELTELOR.ElreVia.DeviceRepository
                                         _addDeviceContext);
 
                 RepositoryControlStateCache.CacheEntry entry = s_stateCache.GetCurrentEntry(_filter, _context);
-                // Expanding nodes here raises AfterExpand, which writes the expansion back into
-                // the same cache entry.
+                // Expanding nodes here raises AfterExpand. The flag keeps it from writing a
+                // partial expansion back into the same cache entry.
+                _bDuringStoreRestoreExpandedNodes = true;
                 ExpandedDeviceCategories = entry.ExpandedCategories;
                 SetSelectedDevice(entry.LastSelectedNode);
 
@@ -398,6 +399,7 @@ namespace PELTELOR.ElreVia.DeviceRepository
             }
             finally
             {
+                _bDuringStoreRestoreExpandedNodes = false;
                 this.Cursor = Cursors.Default;
             }
         }
