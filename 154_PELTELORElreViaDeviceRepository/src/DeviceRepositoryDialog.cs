@@ -382,6 +382,7 @@ namespace PELTELOR.ElreVia.DeviceRepository
 			DeviceRepositoryDetailsDialog dlg = new DeviceRepositoryDetailsDialog();
 			dlg.Initialize(device, false);
             dlg.ShowDialog(this);
+            dlg.Dispose();
 		}
 
 		#endregion
@@ -690,9 +691,9 @@ namespace PELTELOR.ElreVia.DeviceRepository
                 splitContainer1.Panel2Collapsed = false;
                 DeviceInstallModel.Instance.Clear();
 
+                LList<IDeviceIdentification> deviceIds = new LList<IDeviceIdentification>();
                 if (converter != null)
                 {
-                    LList<IDeviceIdentification> deviceIds = new LList<IDeviceIdentification>();
 
                     try
                     {
@@ -881,7 +882,7 @@ namespace PELTELOR.ElreVia.DeviceRepository
                     _treetableFiles.FitToControl(false, false);
                     _treetableFiles.Update();
 
-                    if (converter.DeviceDescriptionCount > 0)
+                    if (deviceIds.Count > 0)
                     {
                         try
                         {
@@ -923,7 +924,7 @@ namespace PELTELOR.ElreVia.DeviceRepository
                 if (converter2 != null)
                     converter2.CleanUp();
 
-                if (converter.DeviceDescriptionCount > 0)
+                if (deviceIds.Count > 0)
                 {
                     (Common.Repository as DeviceRepository).SaveDeviceCache();
                     RefillNavigator();
@@ -1114,6 +1115,7 @@ namespace PELTELOR.ElreVia.DeviceRepository
         {
             EditRepositoryLocationsDialog dlg = new EditRepositoryLocationsDialog();
             dlg.ShowDialog();
+            dlg.Dispose();
             // The location list is rebuilt before the device cache is reinitialized.
             RefillSources();
             (Common.Repository as DeviceRepository).InitializeDeviceCache();
