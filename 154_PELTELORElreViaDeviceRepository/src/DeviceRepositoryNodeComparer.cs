@@ -33,7 +33,7 @@ namespace PELTELOR.ElreVia.DeviceRepository
 				if(node2 is DefinedDeviceCategoryNode)
 					return ((DefinedDeviceCategoryNode)node1).CompareTo(node2);
 				
-				if(node2 is DeviceDescriptionNode)
+				if(node2 is DeviceDescriptionNode || node2 is DeviceFamilyNode)
 					return -1;
 				else
 					return 1;
