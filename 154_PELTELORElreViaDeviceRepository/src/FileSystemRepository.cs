@@ -83,6 +83,7 @@ namespace PELTELOR.ElreVia.DeviceRepository
 							{
 								XmlNode substNode = subNode.ChildNodes[0].CloneNode(true);
 								elem.ReplaceChild(substNode, subNode);
+								subNode = substNode;
 							}
 							catch
 							{
@@ -150,8 +151,16 @@ namespace PELTELOR.ElreVia.DeviceRepository
 				// the path of the device repository is combined with the path of the source file so it could be too long if the path of the source location is already too long
 				throw new Exception(stInstallationPath + Environment.NewLine + e.Message);
 			}
-			catch (Exception)
+			catch (Exception e)
 			{
+				if (localNode != null)
+				{
+					DeviceInstallModel.Instance.AddNode(
+						DeviceInstallModel.Instance.LastRootNode, 
+						e.Message,
+						string.Empty, 
+						DeviceDescriptionMessageSeverity.Warning);
+				}
 				if (localNode == null)
 				{
 					localNode = node.OwnerDocument.CreateElement("LocalFile");
@@ -194,8 +203,9 @@ namespace PELTELOR.ElreVia.DeviceRepository
 						if (customizationFactory.CustomizeDevdesc(xmlDoc, xmlStream))
 						{
 							xmlStream.Position = 0;
-							xmlDoc = new XmlDocument();
-							xmlDoc.Load(xmlStream);
+							XmlDocument customizedDoc = new XmlDocument();
+							customizedDoc.Load(xmlStream);
+							xmlDoc = customizedDoc;
 							XmlElement xmlID = (xmlDoc as XmlDocument).DocumentElement["Device"]["DeviceIdentification"];
 							// changes are also reflected in existing device object presented to caller.
 							if (xmlID != null)
@@ -567,7 +577,7 @@ namespace PELTELOR.ElreVia.DeviceRepository
                     string cachePath = Path.Combine(uri.LocalPath, @"devicecache.xml");
                     if (File.Exists(cachePath))
                     {
-                        cacheStream = File.Open(cachePath, FileMode.Open);
+                        cacheStream = File.Open(cachePath, FileMode.Open, FileAccess.Read, FileShare.Read);
 
                         if (cacheStream != null)
                         {
