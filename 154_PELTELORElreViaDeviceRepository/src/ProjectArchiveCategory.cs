@@ -545,7 +545,11 @@ namespace PELTELOR.ElreVia.DeviceRepository
             }
 
             catch
-            { }
+            {
+                if (tempStream != null)
+                    tempStream.Close();
+                throw;
+            }
             
             //unzip it into a temp file
             tempStream = File.Open(stTempZipFile, FileMode.Open);
@@ -588,10 +592,12 @@ namespace PELTELOR.ElreVia.DeviceRepository
                         Stream s = zip.GetInputStream(ent);
                         FileStream oneFileStream = null;
                        
-                        oneFileStream = File.Create(stZipedFile);
                         // The CRC is computed while writing, so each extracted file is read only
                         // once before it is compared.
                         Crc32 chksum = new Crc32();
+                        try
+                        {
+                        oneFileStream = File.Create(stZipedFile);
                         if (oneFileStream != null)
                         {
                             int Size;
@@ -601,6 +607,13 @@ namespace PELTELOR.ElreVia.DeviceRepository
                                 chksum.Update(s_buffer, 0, Size);
                             }
                             oneFileStream.Close();
+                        }
+                        }
+                        finally
+                        {
+                            if (oneFileStream != null)
+                                oneFileStream.Close();
+                            s.Close();
                         }
 
                         //now we check if the item already exist in filesystem or it has to be added
@@ -642,14 +655,14 @@ namespace PELTELOR.ElreVia.DeviceRepository
                         if (notifyHandler != null)
                             prompt = notifyHandler.PromptOverwrite(deviceName, null);
 
-                        // Only Yes falls through to the import below. No returns false, while
-                        // YesToAll and any other answer return true without importing.
+                        // Yes and YesToAll fall through to the import below. No returns false,
+                        // while any other answer returns true without importing.
                         switch (prompt)
                         {
                             case PromptOverwriteResult.Yes:
                                 break;
                             case PromptOverwriteResult.YesToAll:
-                                return true;
+                                break;
                             case PromptOverwriteResult.No:
                                 return false;
                             default:
@@ -713,6 +726,11 @@ namespace PELTELOR.ElreVia.DeviceRepository
                         }
                     }
                 }
+            }
+            else if (tempStream != null)
+            {
+                tempStream.Close();
+                File.Delete(stTempZipFile);
             }
 
             return true;
