@@ -193,7 +193,7 @@ namespace PELTELOR.ElreVia.DeviceRepository
 			RepositoryIconLabelTreeTableViewCellData repoData = node.CellValues[nColumnIndex] as RepositoryIconLabelTreeTableViewCellData;
 
 			// This width has to cover what DrawCell draws, otherwise the text is trimmed. With 16
-			// px icons and 50 px of text: 50 + 2 + 20 = 72, or 92 with an additional image.
+			// px icons and 50 px of text: 50 + 2 + 20 = 72, or 94 with an additional image.
 			string str = ConvertToString(repoData);
 
 			int nWidth = 0;
@@ -216,7 +216,7 @@ namespace PELTELOR.ElreVia.DeviceRepository
 			nWidth += SystemInformation.SmallIconSize.Width + 4;
 			if(repoData.AdditionalImage != null)
 			{
-				nWidth += SystemInformation.SmallIconSize.Width + 4;
+				nWidth += SystemInformation.SmallIconSize.Width + 6;
 			}
 			return nWidth;
 			}
