@@ -179,6 +179,19 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void FixedAndHalfwordRegistersList()
+        {
+            Platform.Start();
+            // mov d15,5 (16 bits) names the fixed register D15; mul.h e2,d1,d3ll,0 the lower halves of D3.
+            StringBuilder sb = new StringBuilder();
+            Assert.Equal(2, TriCoreDisassembler.DisassembleInstruction(0x05DA, 0, sb));
+            Assert.Equal("16_MOV\tD15, 5", sb.ToString().TrimEnd());
+            sb.Clear();
+            Assert.Equal(4, TriCoreDisassembler.DisassembleInstruction(0x206831B3, 0, sb));
+            Assert.StartsWith("MUL.H\tE2, D1, D3LL, ", sb.ToString());
+        }
+
+        [Fact]
         public void WordThatNoOpcodeMatchesListsAsUnknown()
         {
             // Op1 0x4B with op2 0xFF has no instruction.

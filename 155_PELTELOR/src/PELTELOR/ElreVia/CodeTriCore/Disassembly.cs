@@ -126,9 +126,12 @@ namespace PELTELOR.ElreVia.CodeTriCore
 								default:
 									break;
 							}
-							PrintReg(sb,charArray[0],uiRegNum,true);
-							if(charArray.Length > 2)
-								sb.AppendFormat("{0}",stParam.Substring(2,stParam.Length - 1));
+							// A suffix such as the L of "DaL" follows the register; a fixed register
+							// such as "D15" has none.
+							bool bSuffix = charArray.Length > 2 && charArray[1] != '1';
+							PrintReg(sb,charArray[0],uiRegNum,!bSuffix);
+							if(bSuffix)
+								sb.AppendFormat("{0}, ",stParam.Substring(2));
 							break;
 						}
 						case 'c':
@@ -141,7 +144,7 @@ namespace PELTELOR.ElreVia.CodeTriCore
 							}
 							else if(stParam.StartsWith("const9"))
 							{
-								if(stParam[5] == 'u')
+								if(stParam.StartsWith("const9u"))
 								{
 									uint uiValue = (BitHelper.GetBits(m_uiInstruction,12,9));
 									sb.AppendFormat("{0:D}, ",uiValue);
@@ -157,7 +160,7 @@ namespace PELTELOR.ElreVia.CodeTriCore
 							}
 							else if(stParam.StartsWith("const4"))
 							{
-								if(stParam[5] == 'u')
+								if(stParam.StartsWith("const4u"))
 								{
 									uint uiValue = (BitHelper.GetBits(m_uiInstruction,12,4));
 									sb.AppendFormat("{0:D}, ",uiValue);
@@ -368,7 +371,8 @@ namespace PELTELOR.ElreVia.CodeTriCore
 					}
 				}
 				//remove last comma
-				sb.Remove(sb.Length-2,1);
+				if(sb.Length > 1 && sb[sb.Length-2] == ',')
+					sb.Remove(sb.Length-2,1);
 			}
 		}
 
