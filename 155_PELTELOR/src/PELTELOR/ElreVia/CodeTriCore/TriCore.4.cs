@@ -299,6 +299,8 @@ namespace PELTELOR.ElreVia.CodeTriCore
 					AppendInstruction(InstructionWord);
 					if (bMoveResult)
 					{
+						if (orgDest != null)
+							FreeRegister(orgDest);
 						orgDest = RegDest;
 						RegDest = AllocateRegister(TypeClass.LTYPE);
 						CodeMove(orgDest, RegDest);
@@ -379,7 +381,7 @@ namespace PELTELOR.ElreVia.CodeTriCore
 					// partner registers for the second half.
 					if (Adapter.IsLType(tc))
 						// CH: do not load pointer, use partner register
-						CodeBoolOpRegister(op, RegOpA.PartnerReg, RegOpB.PartnerReg, RegDest.PartnerReg, true);
+						CodeBoolOpRegister(op, RegOpA.PartnerReg, (RegOpB != null) ? RegOpB.PartnerReg : null, RegDest.PartnerReg, true);
 					break;
 				case Operator.Equal:
 				case Operator.NotEqual:
