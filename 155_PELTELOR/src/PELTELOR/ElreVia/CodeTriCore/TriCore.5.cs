@@ -298,7 +298,7 @@ namespace PELTELOR.ElreVia.CodeTriCore
 					}
 
 					lImmediateCpy = 0;
-					if( IsResolvableByShift( lImmediate, ref lImmediateCpy ) )
+					if( !Adapter.IsSigned(tc) && IsResolvableByShift( lImmediate, ref lImmediateCpy ) )
 					{
 						IRegister RegDestCpy = RegDest;
 						IRegister RegOpACpy = RegOpA;
