@@ -27,7 +27,7 @@ namespace PELTELOR.ElreVia.CodeTriCore
 			{
 				if(m_compman == null)
 					return false;
-				else return true;
+				else return (System.Version)m_compman.CompilerVersionToUse() >= s_v3430;
 			}
 		}
 		

@@ -183,7 +183,7 @@ namespace PELTELOR.ElreVia.CodeTriCore
                 if (m_compman == null)
                     return false;
                 else
-                    return true;
+                    return (System.Version)m_compman.CompilerVersionToUse() >= s_v3430;
             }
         }
         public bool bVersionGreaterEqualV3500
