@@ -700,11 +700,11 @@ namespace PELTELOR.ElreVia.CodeTriCore
                 case 0x6D: dis.Set("CALL", "disp24", uiInstruction, uiStartAddress);
                     break;
 
-                // The selector is the four bits at bit 22, so it ranges from 0 to 15. Example:
-                // 0x0180000D has 6 in bits 22-25 and prints RET. Both 0xD and 0xF print DISABLE,
+                // The selector is the six bits at bit 22, so it ranges from 0 to 63. Example:
+                // 0x0180000D has 6 in bits 22-27 and prints RET. Both 0xD and 0xF print DISABLE,
                 // but only 0xD adds operand text.
                 case 0x0D:
-                    b = (byte)BitHelper.GetBits(uiInstruction, 22, 4);
+                    b = (byte)BitHelper.GetBits(uiInstruction, 22, 6);
                     switch (b)
                     {
                     // These entries pass no instruction word, so their operand text is the fixed
