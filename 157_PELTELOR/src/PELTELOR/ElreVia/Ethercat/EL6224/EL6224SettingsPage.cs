@@ -58,6 +58,10 @@ namespace PELTELOR.ElreVia.Ethercat.EL6224
                 }
                 else
                 {
+                    if (_ParentFrame != null)
+                    {
+                        _ParentFrame.ParameterChanged -= new ParameterChangedEventHandler(_ehParameterChanged);
+                    }
                     _ParentFrame = value;
                     _ParentFrame.ParameterChanged += new ParameterChangedEventHandler(_ehParameterChanged);
                 }
@@ -109,6 +113,10 @@ namespace PELTELOR.ElreVia.Ethercat.EL6224
                             {
                                 _ckbCheckVendor.Checked = true;
                             }
+                            else
+                            {
+                                _ckbCheckVendor.Checked = false;
+                            }
                         }
                     }
                     if (par.SubElements.Contains("DeviceID"))
@@ -121,6 +129,10 @@ namespace PELTELOR.ElreVia.Ethercat.EL6224
                             if (iDevice != 0)
                             {
                                 _ckbDeviceID.Checked = true;
+                            }
+                            else
+                            {
+                                _ckbDeviceID.Checked = false;
                             }
                         }
                     }
