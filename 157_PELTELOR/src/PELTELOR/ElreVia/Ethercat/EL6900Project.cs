@@ -738,8 +738,10 @@ namespace PELTELOR.ElreVia.Ethercat
                     _uiTimeout = 0;
                     // After an abort the failed subindex is not stored; step 3 continues with the
                     // next one.
-                    if (_bySubIndex <= _byMaxSubIndex)
+                    if (_bySubIndex < _byMaxSubIndex)
                         _uiStep = 3;
+                    else
+                        _uiStep = 6;
                     break;
             }
             if (_uiTimeout > 100)
