@@ -193,7 +193,7 @@ namespace PELTELOR.ElreVia.Ethercat
                 }
                 // With no stored name, the object name is used, cut to 31 characters to fit the
                 // STRING(31) parameter.
-                if (string.IsNullOrEmpty(_tbDNSName.Text))
+                if (string.IsNullOrEmpty(_tbDNSName.Text) && obj != null)
                 {
                     string sName = obj.Name;
                     if(sName.Length > 31)
