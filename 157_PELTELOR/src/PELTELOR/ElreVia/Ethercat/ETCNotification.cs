@@ -369,9 +369,12 @@ namespace PELTELOR.ElreVia.Ethercat {
 
             // Removing a newly created delegate works because delegates compare by target and
             // method. Removing a handler that was never added has no effect.
-            _undoMgr.AfterEndCompoundAction -= new EventHandler(_undoMgr_AfterEndCompoundAction);
-            _undoMgr.ActionUndone -= new Core.Objects.UndoEventHandler(_undoMgr_ActionUndone);
-            _undoMgr.ActionRedone -= new Core.Objects.UndoEventHandler(_undoMgr_ActionRedone);
+            if (_undoMgr != null)
+            {
+                _undoMgr.AfterEndCompoundAction -= new EventHandler(_undoMgr_AfterEndCompoundAction);
+                _undoMgr.ActionUndone -= new Core.Objects.UndoEventHandler(_undoMgr_ActionUndone);
+                _undoMgr.ActionRedone -= new Core.Objects.UndoEventHandler(_undoMgr_ActionRedone);
+            }
         }
 
         /// <summary>
