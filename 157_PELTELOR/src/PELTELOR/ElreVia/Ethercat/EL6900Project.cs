@@ -186,7 +186,7 @@ namespace PELTELOR.ElreVia.Ethercat
 
         private void CoEServiceFinished(System.IAsyncResult result)
         {
-            IETCOnlineService etcService = result.AsyncState as IETCOnlineService;
+            IETCOnlineService etcService = (result != null) ? result.AsyncState as IETCOnlineService : null;
             bool bCommErr = false;
             if (etcService == null)
                 bCommErr = true;

@@ -44,6 +44,11 @@ namespace PELTELOR.ElreVia.Ethercat
         /// same way it was opened.
         /// </summary>
         private bool _bSharedConnect;
+        /// <summary>
+        /// True only after Connect was called by this class, so that CloseService releases only a
+        /// connection it opened itself.
+        /// </summary>
+        private bool _bConnect;
 
         private ushort _uiSlaveAddress;
         private System.Windows.Forms.ProgressBar _progress;
@@ -141,7 +146,7 @@ namespace PELTELOR.ElreVia.Ethercat
                         shared3.SharedDisconnect(_ConnectObject);
                     }
                 }
-                else
+                else if (_bConnect)
                 {
                     _onlineDevice.Disconnect();
                 }
@@ -150,6 +155,8 @@ namespace PELTELOR.ElreVia.Ethercat
             finally
             {
                 _onlineDevice = null;
+                _bSharedConnect = false;
+                _bConnect = false;
             }
         }
 
@@ -283,6 +290,7 @@ namespace PELTELOR.ElreVia.Ethercat
                     if (_onlineDevice.IsConnected == false)
                     {
                         _onlineDevice.Connect();
+                        _bConnect = true;
                     }
                 }
             }
@@ -376,7 +384,7 @@ namespace PELTELOR.ElreVia.Ethercat
         /// shows an error. Busy schedules a resend and returns. The reader gets the mailbox
         /// response only when the reference tag before it in the same IO mapping tag matched.
         /// ServiceEndCallback gets the result only when the reader returned true. If
-        /// EndExecuteService throws, nothing is raised.
+        /// EndExecuteService throws, the error is shown and ServiceEndCallback is raised with null.
         /// </summary>
         private void EtcCallback(IAsyncResult result)
         {
@@ -387,7 +395,15 @@ namespace PELTELOR.ElreVia.Ethercat
             {
                 response_service = _onlineDevice.EndExecuteService(result);
             }
-            catch(System.Exception ){}
+            catch(System.Exception ex)
+            {
+                Core.SystemInstances.Engine.MessageService.Error(ex.Message);
+                if (etcService != null && etcService.ServiceEndCallback != null)
+                {
+                    etcService.ServiceEndCallback(null);
+                }
+                return;
+            }
 
             bool bFinished = false;
 
