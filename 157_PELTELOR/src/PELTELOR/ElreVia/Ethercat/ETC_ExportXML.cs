@@ -140,7 +140,7 @@ namespace PELTELOR.ElreVia.Ethercat
                         // Copy rules are built from the slave data in _arrSlaveData, so the slave
                         // settings are gathered first.
                         GetAllSlaveSettings(device, -1);
-                        GenerateFSoECopyInfos(nProjectHandle, masterGuid);
+                        GenerateFSoECopyInfos(nProjectHandle, device.MetaObject.ObjectGuid);
 
                         ExportMasterParameters( device, configData.Config );
 
@@ -157,7 +157,10 @@ namespace PELTELOR.ElreVia.Ethercat
                 {
                     throw new Exception( Strings.ErrorExportingXML );
                 }
-                myFile.Close();
+                finally
+                {
+                    myFile.Close();
+                }
                 return true;
             }
             #endregion
@@ -256,31 +259,31 @@ namespace PELTELOR.ElreVia.Ethercat
                                                             // Each safety module entry gets both rules, and the
                                                             // module offsets advance after each one. With 32
                                                             // input bits and 16 output bits on the axis, the
-                                                            // input offset grows by 4 and the output offset by
+                                                            // output offset grows by 4 and the input offset by
                                                             // 2. The offsets carry on to the next mapped axis,
                                                             // so axes are packed one after another.
                                                             foreach (List<EthercatCyclicData> dataAxisList in dataEL6900.dictCyclicCmds.Values)
                                                                 foreach (EthercatCyclicData dataAxisSub in dataAxisList)
                                                                 {
-                                                                    // The first rule copies from the safety module's
-                                                                    // output area into the axis data. The second copies
-                                                                    // from the axis data into the module's input area.
+                                                                    // The first rule copies from the axis data into the
+                                                                    // safety module's output area. The second copies
+                                                                    // from the module's input area into the axis data.
                                                                     EthercatCopyInfo copyinfo = new EthercatCopyInfo();
                                                                     copyinfo.uiBitSize = uiAxisInputSize;
-                                                                    copyinfo.uiDstOffset = data.uiStartOffset;
-                                                                    copyinfo.uiSrcOffset = uiEL6900Outputs;
+                                                                    copyinfo.uiDstOffset = uiEL6900Outputs;
+                                                                    copyinfo.uiSrcOffset = data.uiStartOffset;
                                                                     dataAxisSub.liCopyInfos.Add(copyinfo);                                                                    
 
                                                                     copyinfo = new EthercatCopyInfo();
                                                                     copyinfo.uiBitSize = uiAxisOutputSize;
-                                                                    copyinfo.uiDstOffset = uiEL6900Inputs;
-                                                                    copyinfo.uiSrcOffset = data.uiStartOffset;
+                                                                    copyinfo.uiDstOffset = data.uiStartOffset;
+                                                                    copyinfo.uiSrcOffset = uiEL6900Inputs;
                                                                     dataAxisSub.liCopyInfos.Add(copyinfo);
 
                                                                     // Sizes are summed in bits but offsets count bytes,
                                                                     // hence the division by 8.
-                                                                    uiEL6900Inputs += uiAxisInputSize / 8;
-                                                                    uiEL6900Outputs += uiAxisOutputSize / 8;
+                                                                    uiEL6900Outputs += uiAxisInputSize / 8;
+                                                                    uiEL6900Inputs += uiAxisOutputSize / 8;
                                                                 }
                                                             // Both directions were already added above, so the
                                                             // per-direction rule must not run again for this
