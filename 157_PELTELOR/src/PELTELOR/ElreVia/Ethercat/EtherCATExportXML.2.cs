@@ -2225,7 +2225,7 @@ namespace PELTELOR.ElreVia.Ethercat
                                                         }
                                                     }
                                                     else
-                                                        data.uiStartOffset = (uint)(iStartOffset+7)/8;
+                                                        data.uiStartOffset = (uint)iStartOffset/8;
                                                     data.uiStartAddress = uiGlobStartAdr;
                                                     data.uiStartBit = byStartBit;
 
