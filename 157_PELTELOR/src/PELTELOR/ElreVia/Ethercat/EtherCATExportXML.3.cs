@@ -37,7 +37,7 @@ namespace PELTELOR.ElreVia.Ethercat
 
                 char[] seps = {','};
                 string[] splitted = stValue.Split(seps);
-                for (int i = 0; i < splitted.Length; i++)
+                for (int i = 0; i < splitted.Length && i < buffer.Length; i++)
                 {
                     ConvertHelper.ConvertToByte(converter, splitted[i], out buffer[i]);
                 }
@@ -111,7 +111,7 @@ namespace PELTELOR.ElreVia.Ethercat
                 char[] seps = { ',' };
                 IConverterFromIEC converter = SystemInstances.LanguageModelMgr.GetConverterFromIEC();
                 string[] splitted = stValue.Split(seps);
-                for (int i = 0; i < splitted.Length; i++)
+                for (int i = 0; i < splitted.Length && i < buffer.Length; i++)
                 {
                     ConvertHelper.ConvertToByte(converter, splitted[i], out buffer[i]);
                 }
@@ -295,6 +295,8 @@ namespace PELTELOR.ElreVia.Ethercat
                         }
                         catch
                         {
+                            lDuration = 0;
+                            return false;
                         }
                         return true;
                     }
