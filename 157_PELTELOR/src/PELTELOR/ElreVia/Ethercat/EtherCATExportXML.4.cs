@@ -456,7 +456,7 @@ namespace PELTELOR.ElreVia.Ethercat
                         }
                     }
 
-                    offset += iSendFrameSize;
+                    offset = Math.Max(offset, iSendFrameSize);
                 } // if inputs or outputs > 0
 
                 // The foreach casts every element of _arrSlaveData, not only the first
@@ -529,6 +529,7 @@ namespace PELTELOR.ElreVia.Ethercat
                         _iNumberMailboxFMMUSlaves, offset, offset, null);
 
                     AddCyclicCmd(cycCmd, dictConfigFrames[_guidBusTask]);
+                    offset += (_iMailboxOffset + 7) / 8;
                 }
 
                 if (_uiSyncWindowMonitoring > 0)
