@@ -94,7 +94,7 @@ namespace PELTELOR.ElreVia.Ethercat
 				{
 					_ParentFrame.ParameterChanged -= new ParameterChangedEventHandler(_ehParameterChanged);
 				}
-				else
+				else if (value != null)
 				{
 					_ParentFrame = value;
 					_ParentFrame.ParameterChanged += new ParameterChangedEventHandler(_ehParameterChanged);
@@ -411,10 +411,12 @@ namespace PELTELOR.ElreVia.Ethercat
 					{
 						try
 						{
-							Stream writer = File.Create(request.stFilename);
-							// Write errors are swallowed; the buttons are re-enabled either way.
-							writer.Write(request.byData, 0, (int)request.uiCompleteDataSize);
-							writer.Close();
+							using (Stream writer = File.Create(request.stFilename))
+							{
+								// Write errors are swallowed; the buttons are re-enabled either way.
+								writer.Write(request.byData, 0, (int)request.uiCompleteDataSize);
+								writer.Close();
+							}
 						}
 						catch{}
 
@@ -611,7 +613,7 @@ namespace PELTELOR.ElreVia.Ethercat
 					Stream filereader = null;
 					if( File.Exists(openFileDialog1.FileName) )
 					{
-						filereader = File.Open(openFileDialog1.FileName, FileMode.Open);
+						filereader = File.Open(openFileDialog1.FileName, FileMode.Open, FileAccess.Read);
 						if (filereader != null)
 						{
 							ETCUpDownload request = new ETCUpDownload();
@@ -692,7 +694,7 @@ namespace PELTELOR.ElreVia.Ethercat
 				Stream filereader = null;
 				if( File.Exists(openFileDialog1.FileName) )
 				{
-					filereader = File.Open(openFileDialog1.FileName, FileMode.Open);
+					filereader = File.Open(openFileDialog1.FileName, FileMode.Open, FileAccess.Read);
 					if (filereader != null)
 					{
 						ETCUpDownload request = new ETCUpDownload();
@@ -762,7 +764,10 @@ namespace PELTELOR.ElreVia.Ethercat
 		{
 			string fbname = String.Empty;
 			_numVars = _varname.Length;
-			_ovr = new IOnlineVarRef[_numVars];
+			if (_ovr == null || _ovr.Length != _numVars)
+			{
+				_ovr = new IOnlineVarRef[_numVars];
+			}
 
 			IDeviceObject doSlave = ConnectorEditorFrame.GetAssociatedDeviceObject(false);
 			if (doSlave != null)
