@@ -687,11 +687,12 @@ namespace PELTELOR.ElreVia.Ethercat
 			if(nodes != null)
 			{
                 SDOITEM item = null;
+				uint uiTop = 1;
 				for(int i=0; i<nodes.Length;i++)
 				{
 					item = nodes[i].ItemData;
 
-					if(item.uiLine > 1)
+					if(item.uiLine > uiTop)
 					{
 						SDONode node1 = GetNode((int)item.uiLine - 2);
 						if(node1 == null)
@@ -702,6 +703,8 @@ namespace PELTELOR.ElreVia.Ethercat
 						item1.uiLine++;
 						item.uiLine--;
 					}
+					else
+						uiTop = item.uiLine + 1;
 
                     _model.Sort(null, true, new ComparerNode());
 
@@ -723,13 +726,14 @@ namespace PELTELOR.ElreVia.Ethercat
 			if(nodes != null)
 			{
                 SDOITEM item = null;
+				uint uiBottom = (uint)GetNodeCount();
 				for(int i=nodes.Length-1; i>=0; i--)
 				{
 					item = nodes[i].ItemData;
 
 					// The row count equals the highest line number, so the last row never moves
 					// down.
-					if(item.uiLine < GetNodeCount())
+					if(item.uiLine < uiBottom)
 					{
 						// Row index is uiLine - 1, so GetNode(uiLine) is the row below.
 						SDONode node1 = GetNode((int)item.uiLine);
@@ -743,6 +747,8 @@ namespace PELTELOR.ElreVia.Ethercat
 
                         _model.Sort(null, true, new ComparerNode());
 					}
+					else
+						uiBottom = item.uiLine - 1;
 				}
 				SetProjectChange(sender, e);
 
@@ -911,7 +917,7 @@ namespace PELTELOR.ElreVia.Ethercat
 				return;
 			}
 
-			if (e.KeyCode == Keys.Delete)
+			if (e.KeyCode == Keys.Delete && _btDelete.Enabled)
 				_btDelete_Click(sender, new EventArgs());
 		}
 		#endregion
@@ -987,10 +993,10 @@ namespace PELTELOR.ElreVia.Ethercat
             DialogResult dialogResult = dialog.ShowDialog();
             if (dialogResult == DialogResult.OK)
             {
+                Stream myStream = null;
                 try
                 {
-                    Stream myStream = null;
-                    myStream = File.Open(dialog.FileName, FileMode.Open);
+                    myStream = File.Open(dialog.FileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
                     if (myStream != null)
                     {
                         XmlDocument myXMLDoc = new XmlDocument();
@@ -1154,6 +1160,11 @@ namespace PELTELOR.ElreVia.Ethercat
                 catch
                 {
                 }
+                finally
+                {
+                    if (myStream != null)
+                        myStream.Close();
+                }
             }
         }
 
@@ -1176,9 +1187,9 @@ namespace PELTELOR.ElreVia.Ethercat
             DialogResult dialogResult = dialog.ShowDialog();
             if (dialogResult == DialogResult.OK)
             {
+                Stream myStream = null;
                 try
                 {
-                    Stream myStream = null;
                     myStream = File.Open(dialog.FileName, FileMode.Create);
                     if (myStream != null)
                     {
@@ -1266,7 +1277,7 @@ namespace PELTELOR.ElreVia.Ethercat
                                 IConverterFromIEC converter = SystemInstances.LanguageModelMgr.GetConverterFromIEC();
                                 char[] delim = { ',' };
                                 string[] tokens = item.sValue.Split(delim);
-                                for (int i = 0; i < tokens.Length; i++)
+                                for (int i = 0; i < tokens.Length && i < n; i++)
                                     ConvertHelper.ConvertToByte(converter, tokens[i], out data[i]);
                             }
                             else
@@ -1274,7 +1285,12 @@ namespace PELTELOR.ElreVia.Ethercat
                                 // A scalar is written least significant byte first. For example,
                                 // 4660 (0x1234) at 16 bits gives 34 12.
                                 ulong value = 0;
-                                ulong.TryParse(item.sValue, out value);
+                                if (!ulong.TryParse(item.sValue, out value))
+                                {
+                                    long signedValue = 0;
+                                    if (long.TryParse(item.sValue, out signedValue))
+                                        value = (ulong)signedValue;
+                                }
                                 for (int i = 0; i < n; i++)
                                 {
                                     data[i] = (byte)(value & 0xFF);
@@ -1301,6 +1317,11 @@ namespace PELTELOR.ElreVia.Ethercat
                 }
                 catch
                 {
+                }
+                finally
+                {
+                    if (myStream != null)
+                        myStream.Close();
                 }
             }
         }
