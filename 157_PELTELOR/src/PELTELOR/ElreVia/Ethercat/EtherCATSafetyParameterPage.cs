@@ -166,6 +166,7 @@ namespace PELTELOR.ElreVia.Ethercat
 
                 // Hidden by default. It is shown only when a matching module is found below.
                 _panelDownload.Visible = false;
+                bool bShowDownload = false;
 
                 IDeviceObject devTop = ConnectorEditorFrame.GetAssociatedDeviceObject(false);
                 if (devTop != null)
@@ -178,11 +179,12 @@ namespace PELTELOR.ElreVia.Ethercat
                         if (connector.ModuleType == 1067)
                         {
                             _panelDownload.Visible = true;
+                            bShowDownload = true;
                         }
                     }
                 }
                 //checking, if master is configured for automatic address assignment
-                if (_panelDownload.Visible)
+                if (bShowDownload)
                 {
                     IConnector connectorMaster = _editor.GetConnectorMaster();
                     if (connectorMaster != null)
@@ -656,6 +658,7 @@ namespace PELTELOR.ElreVia.Ethercat
             }
             VersionHistoryForm form = new VersionHistoryForm(listVersions);
             form.ShowDialog();
+            form.Dispose();
         }
 
         private void _numVersion_ValueChanged(object sender, EventArgs e)
@@ -1032,10 +1035,7 @@ namespace PELTELOR.ElreVia.Ethercat
                 }
                 // At most eight users are offered. Add is enabled only below that count, and
                 // delete or change waits for a new selection.
-                if (_userListView.Nodes.Count < 8)
-                {
-                    _btAddUser.Enabled = true;
-                }
+                _btAddUser.Enabled = _userListView.Nodes.Count < 8;
                 _btDeleteUser.Enabled = false;
                 _btChangePassword.Enabled = false;
             }
@@ -1236,6 +1236,7 @@ namespace PELTELOR.ElreVia.Ethercat
                     }
                 }
             }
+            form.Dispose();
         }
 
         private void _btDelete_Click(object sender, EventArgs e)
