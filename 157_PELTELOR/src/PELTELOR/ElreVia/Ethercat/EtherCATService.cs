@@ -174,6 +174,7 @@ namespace PELTELOR.ElreVia.Ethercat
                 // Any parse failure is turned into an SDO error with size 0; true is still
                 // returned, so the wait loop ends.
                 coeService.uiCompleteDataSize = 0;
+                coeService.byData = new byte[0];
                 coeService.bySDOCommand = ETCCoERequestResponse.ETCCoESDOCommands.SDOERROR;
             }
             return true;
@@ -316,7 +317,8 @@ namespace PELTELOR.ElreVia.Ethercat
             if (ETCState.bySDOCommand == ETCCoERequestResponse.ETCCoESDOCommands.SDOERROR)
             {
                 // On an SDO error, the payload holds the abort code in its first four bytes.
-                uiAbortCode = System.BitConverter.ToUInt32(ETCState.byData, 0);
+                if (ETCState.byData != null && ETCState.byData.Length >= 4)
+                    uiAbortCode = System.BitConverter.ToUInt32(ETCState.byData, 0);
             }
             else
             {
@@ -386,7 +388,8 @@ namespace PELTELOR.ElreVia.Ethercat
 
             if (ETCState.bySDOCommand == ETCCoERequestResponse.ETCCoESDOCommands.SDOERROR)
             {
-                uiAbortCode = System.BitConverter.ToUInt32(ETCState.byData, 0);
+                if (ETCState.byData != null && ETCState.byData.Length >= 4)
+                    uiAbortCode = System.BitConverter.ToUInt32(ETCState.byData, 0);
             }
             else
             {
