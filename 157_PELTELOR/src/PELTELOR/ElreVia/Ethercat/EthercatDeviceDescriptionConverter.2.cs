@@ -46,17 +46,19 @@ namespace PELTELOR.ElreVia.Ethercat
         //-----------------------------------------------------------------------------
         private string SHA1StringHash(string strString)
         {
-		    SHA1CryptoServiceProvider objSHA1 = new SHA1CryptoServiceProvider(); 
 		    string strResult = String.Empty; 
 		    string strHashData = String.Empty;
+		    byte[] hash;
 
 		    // The argument is a file path; the file's contents are hashed, not the string.
-		    FileStream files = new FileStream(strString, FileMode.Open, FileAccess.Read, FileShare.Read, 8192);  
-            objSHA1.ComputeHash(files);
-            files.Close();
+		    using (SHA1CryptoServiceProvider objSHA1 = new SHA1CryptoServiceProvider())
+		    using (FileStream files = new FileStream(strString, FileMode.Open, FileAccess.Read, FileShare.Read, 8192))
+            {
+                hash = objSHA1.ComputeHash(files);
+            }
 
             //turn the hasHed byte array into a string. 
-            foreach (var b in objSHA1.Hash)
+            foreach (var b in hash)
             {
                 // A byte below 16 has one hex digit and gets a leading zero, so every byte gives
                 // two characters and the result is always 40 lowercase hex characters.
