@@ -44,7 +44,7 @@ namespace PELTELOR.ElreVia.Ethercat
             // Example: "Drive" with a module type and Crc32 "0A1B" gives "Drive FSoE 0A1B".
             // Without a type or CRC it gives "Drive FSoE".
             name += " FSoE";
-            if (safetymodule.Type != null && !String.IsNullOrEmpty(safetymodule.Crc32))
+            if (safetymodule != null && safetymodule.Type != null && !String.IsNullOrEmpty(safetymodule.Crc32))
             {
                 name += " " + safetymodule.Crc32.ToString();
             }
@@ -67,7 +67,7 @@ namespace PELTELOR.ElreVia.Ethercat
             IBuilderStringRef nameStrId = null;
             // The localized module name is preferred. If it has no 1031 or 1033 entry, the English
             // fallback uses dev.sName.
-            if (safetymodule.Name != null)
+            if (safetymodule != null && safetymodule.Name != null)
             {
                 nameStrId = this.CreateNameType(builder as IBuilder3, "devicename", String.Empty, safetymodule.Name);
             }
