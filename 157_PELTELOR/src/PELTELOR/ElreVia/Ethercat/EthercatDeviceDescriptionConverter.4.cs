@@ -297,7 +297,7 @@ namespace PELTELOR.ElreVia.Ethercat
                         // Bytes are packed little-endian, with byte i shifted left by i*8. Data
                         // bytes 0x34, 0x12 give uiData 0x1234. In complete access the value stays
                         // 0, and the data goes into the array parameter below instead.
-                        for (int i = 0; i < EtherCATSDOConfigEntry.Data.Value.Length; i++)
+                        for (int i = 0; i < EtherCATSDOConfigEntry.Data.Value.Length && i < sizeof(uint); i++)
                         {
                             uint uData = 0;
                             try
