@@ -489,7 +489,7 @@ namespace PELTELOR.ElreVia.Ethercat
 				IParser2 parser = SystemInstances.LanguageModelMgr.CreateParser(scanner) as IParser2;
 				// The parsed type is handed out so callers do not parse the text a second time.
 				ctVar = parser.ParseTypeDeclaration();
-				return (ctVar.Class == TypeClass.Array);
+				return (ctVar != null && ctVar.Class == TypeClass.Array);
 			}
 
 			/// <summary>
