@@ -240,6 +240,27 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void MasterPageShowsTheSyncWindowMonitoringTimeItStored()
+        {
+            Guid plc = Add(Guid.Empty, "4096", "1000 0001", "1.0.0.0", "PLC");
+            Guid master = Add(plc, "64", "0000 0157", "1.0.0.0", "EtherCAT_Master");
+            // The page stores the time it shows in ms as µs: 5 as 5000.
+            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_project.Handle, master);
+            IConnector connector = ((IDeviceObject)mo.Object).Connectors.Cast<IConnector>().Single(c => c.ModuleType == ETCConstants.MASTER_TYPE);
+            connector.HostParameterSet.AddParameter(ETCConstants.ETC_MASTER_SYNCWINDOWMONITORING, "SyncWindowMonitoring", AccessRight.ReadWrite, AccessRight.ReadWrite, ChannelType.None, "std:DWORD").Value = "5000";
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+            _frame = new MainFrame();
+            SystemInstances.Engine.Frame = _frame;
+            _frame.Show();
+            DeviceEditorView view = Assert.IsType<DeviceEditorView>(_frame.OpenEditorView(SystemInstances.ObjectMgr.GetMetaObjectStub(_project.Handle, master), Guid.Empty, null));
+            Application.DoEvents();
+            Control page = view.ConnectorEditors.Pages.Single().Control;
+
+            Assert.True(((CheckBox)page.Controls.Find("_ckbSyncMonitoring", true).Single()).Checked);
+            Assert.Equal(5m, ((NumericUpDown)page.Controls.Find("_numSyncMonitoring", true).Single()).Value);
+        }
+
+        [Fact]
         public void MasterPageOfTheSmallSampleMasterReadsItsParameters()
         {
             Guid plc = Add(Guid.Empty, "4096", "1000 0001", "1.0.0.0", "PLC");

@@ -701,7 +701,12 @@ namespace PELTELOR.ElreVia.Ethercat
 			TypeClass retTypeClass = default(TypeClass);
 			object retObject = null;
 			IConnector conn = _ParentFrame.GetConnector(ConnectorId, false);
-			if (conn == null) return;
+			if (conn == null)
+			{
+				ResumeLayout();
+				this._bReloadActive = false;
+				return;
+			}
 			_checkBroadcast.Enabled = true;
 
 			try
@@ -772,17 +777,14 @@ namespace PELTELOR.ElreVia.Ethercat
 			{
 			}
 
-			// The LRW box is only ever checked here, never cleared.
+			// The LRW box follows the stored value.
 			if (conn.HostParameterSet.Contains(ETCConstants.ETC_MASTER_USELRW))
 			{
 				_ckbUseLRW.Enabled = true;
 				String value = ((IDataElement)conn.HostParameterSet.GetParameter(ETCConstants.ETC_MASTER_USELRW)).Value;
 				bool val;
 				bool.TryParse(value, out val);
-				if (val)
-				{
-					_ckbUseLRW.Checked = true;
-				}
+				_ckbUseLRW.Checked = val;
 			}
 			else
 			{
@@ -1047,13 +1049,13 @@ namespace PELTELOR.ElreVia.Ethercat
 					UInt32.TryParse(st, out val);
 					if (val > 0)
 					{
-						// The stored value is in microseconds. The shown value is (val + 1000) /
-						// 1000 in integer division, so 500 shows 1, 1000 shows 2 and 2500 shows 3.
+						// The stored value is in microseconds. The shown value is val / 1000 in
+						// integer division, so 1000 shows 1 and 2500 shows 2.
 						// It is then clamped to 1..32768. Checked is set before Value because the
 						// checkbox handler resets Value to Minimum when Checked changes.
 						_ckbSyncMonitoring.Checked = true;
 						// us -> ms
-						val = ((val + 1000) / 1000);
+						val = (val / 1000);
 						if (val > _numSyncMonitoring.Maximum)
 						{
 							_numSyncMonitoring.Value = _numSyncMonitoring.Maximum;
@@ -1140,7 +1142,10 @@ namespace PELTELOR.ElreVia.Ethercat
 			string rootPath = string.Empty;
 
 			_numVars = _varname.Length;
-			_ovr = new IOnlineVarRef[_numVars];
+			if (_ovr == null || _ovr.Length != _numVars)
+			{
+				_ovr = new IOnlineVarRef[_numVars];
+			}
 
 			IDeviceObject rootDevice = this.ConnectorEditorFrame.GetAssociatedDeviceObject(false);
 			if (rootDevice != null)
@@ -1518,7 +1523,7 @@ namespace PELTELOR.ElreVia.Ethercat
 			if (!string.IsNullOrEmpty(st))
 			{
 				this._DeviceSource.Text = st;
-				this._tbNetworkName.Text = stNetworkName.Replace("'", "$'");
+				this._tbNetworkName.Text = stNetworkName;
 			}
 		}
 
@@ -1531,9 +1536,10 @@ namespace PELTELOR.ElreVia.Ethercat
 			// compared with each adapter's stMacAddress. This way the adapter already used by the
 			// other side is not offered.
 			stExcludeMacAddress = stExcludeMacAddress.Replace("-", "").ToUpperInvariant();
+			NetworkAdaptersForm form = null;
 			try
 			{
-				NetworkAdaptersForm form = new NetworkAdaptersForm();
+				form = new NetworkAdaptersForm();
 				IConnector3 con = (IConnector3)(_ParentFrame.GetConnector(ConnectorId, false));
 				Guid guidGateway = con.GetHost().MetaObject.ObjectGuid;
 				if (guidGateway != System.Guid.Empty)
@@ -1581,6 +1587,13 @@ namespace PELTELOR.ElreVia.Ethercat
 			catch (Exception ex2)
 			{
 				SystemInstances.Engine.MessageService.Error(ex2.Message.ToString());
+			}
+			finally
+			{
+				if (form != null)
+				{
+					form.Dispose();
+				}
 			}
 			// Every failure is reported through the message service and an empty string is
 			// returned, so the caller changes nothing.
@@ -1815,7 +1828,11 @@ namespace PELTELOR.ElreVia.Ethercat
 						break;
 					}
 
-					UpdateSlavesRecursive(nProjectHandle, obj.SubObjectGuids);
+					bOk = UpdateSlavesRecursive(nProjectHandle, obj.SubObjectGuids);
+					if (!bOk)
+					{
+						break;
+					}
 				}
 			}
 			return bOk;
@@ -2051,7 +2068,7 @@ namespace PELTELOR.ElreVia.Ethercat
 			if (!string.IsNullOrEmpty(st))
 			{
 				this._RedundancyDeviceSource.Text = st;
-				this._tbRedundancyNetworkName.Text = stNetworkName.Replace("'", "$'");
+				this._tbRedundancyNetworkName.Text = stNetworkName;
 			}
 		}
 
