@@ -132,11 +132,12 @@ namespace PELTELOR.ElreVia.Ethercat
                     }
                 }
             }
-            catch
+            catch (Exception ex)
             {
                 // Any exception closes the service. Disabling the window is the last step, so an
                 // earlier exception leaves the UI enabled.
                 _service.CloseService();
+                SystemInstances.Engine.MessageService.Error(ex.Message);
             }
 
         }
