@@ -2324,6 +2324,7 @@ namespace PELTELOR.ElreVia.Ethercat
                     }
                     else
                     {
+                        sSync1CylceTime = icyclesync1temp.ToString();
                         IParameter parameter = CreateSyncParameter(connector, ETCConstants.ETC_DC_SYNC1CYCLETIME, ETCConstants.ETC_NAME_DC_SYNC1CYCLETIME, "std:DWORD");
                         if(parameter != null)
                             parameter.Value = sSync1CylceTime;
@@ -2453,7 +2454,7 @@ namespace PELTELOR.ElreVia.Ethercat
                         if (dc.iSync1Factor == 0)
                         {
                             iValue = dc.iCycleTimeSync1Factor;
-                            if (iValue > 0)
+                            if (iValue >= 0)
                                 _cbSync1UnitCycle.Text = "x " + iValue.ToString();
                             else
                                 _cbSync1UnitCycle.Text = "/ " + ((-1) * iValue).ToString();
