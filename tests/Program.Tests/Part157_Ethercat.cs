@@ -61,11 +61,14 @@ namespace Program.Tests
             get { return (IDeviceRepository3)SystemInstances.Get(typeof(IDeviceRepository).FullName); }
         }
 
-        /// <summary>Installs the test description as the Device Repository installs a file (through the converter of all formats).</summary>
-        private IDeviceIdentification InstallDescription()
+        /// <summary>Installs the test description (or the text given) as the Device Repository installs a file (through the converter of all formats).</summary>
+        private IDeviceIdentification InstallDescription(string stXml = null)
         {
-            string stPath = Path.Combine(_stFolder, "Part157Slave.xml");
-            File.Copy(Path.Combine(Platform.BinFolder, "Data", "EtherCAT", "Part157Slave.xml"), stPath);
+            string stPath = Path.Combine(_stFolder, stXml == null ? "Part157Slave.xml" : "Part157Slave2.xml");
+            if (stXml == null)
+                File.Copy(Path.Combine(Platform.BinFolder, "Data", "EtherCAT", "Part157Slave.xml"), stPath);
+            else
+                File.WriteAllText(stPath, stXml);
             IDeviceDescriptionConverter converter = (IDeviceDescriptionConverter)ComponentManager.Singleton.CreateInstance(AllConvertersGuid);
             using (FileStream file = File.OpenRead(stPath))
                 Assert.True(converter.Import(file, stPath));
@@ -212,6 +215,34 @@ namespace Program.Tests
             SystemInstances.ObjectMgr.SetObject(mo, true, null);
             SystemInstances.LanguageModelMgr.Compile(app);
             Assert.Empty(SystemInstances.LanguageModelMgr.GetCompilerMessages(app).Where(m => m.Severity == PELTELOR.ElreVia.Core.Messages.Severity.Error).Select(m => m.Text));
+        }
+
+        [Fact]
+        public void MappingOfAChannelAfterA64BitEntryIsReadBackFromItsChannel()
+        {
+            // A second slave whose input PDO has a 64-bit ULINT entry before In1: one channel each.
+            string stXml = File.ReadAllText(Path.Combine(Platform.BinFolder, "Data", "EtherCAT", "Part157Slave.xml"))
+                .Replace("#x00001234", "#x00001235").Replace("<Sm DefaultSize=\"2\"", "<Sm DefaultSize=\"10\"")
+                .Replace("<Entry>\n            <Index>#x6000</Index>", "<Entry><Index>#x6000</Index><SubIndex>2</SubIndex><BitLen>64</BitLen><Name>Count</Name><DataType>ULINT</DataType></Entry>\n          <Entry>\n            <Index>#x6000</Index>");
+            IDeviceIdentification slaveId = InstallDescription(stXml);
+            try
+            {
+                Guid plc = Add(Guid.Empty, "4096", "1000 0001", "1.0.0.0", "PLC");
+                Guid slave = Add(Add(plc, "64", "0000 0157", "1.0.0.0", "EtherCAT_Master"), slaveId.Type.ToString(), slaveId.Id, slaveId.Version, "Slave2");
+                IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_project.Handle, slave);
+                ((IDeviceObject)mo.Object).Connectors.Cast<IConnector>().SelectMany(c => c.HostParameterSet.Cast<IParameter>()).Single(p => p.VisibleName == "In1" && p.ChannelType == ChannelType.Input).IoMapping.VariableMappings.AddMapping("bIn1", true);
+                SystemInstances.ObjectMgr.SetObject(mo, true, null);
+
+                // The PDOs as the EtherCAT editors read them: In1 takes its variable from its own channel.
+                IDeviceObject device = (IDeviceObject)SystemInstances.ObjectMgr.GetObjectToRead(_project.Handle, slave).Object;
+                ArrayList pdos = new ArrayList();
+                new LoadSavePDOData().LoadDataFromConfig(pdos, device.Connectors.Cast<IConnector>().Single(c => c.ModuleType == ETCConstants.SLAVE_TYPE));
+                Assert.Equal(new[] { "Count:", "In1:bIn1" }, pdos.Cast<PDOITEM>().Where(p => p.uiIndex == 0x1A00).SelectMany(p => p.Entry).Select(e => e.sName + ":" + e.stMappingVariable).ToArray());
+            }
+            finally
+            {
+                Repository.RemoveDevice(slaveId, null);
+            }
         }
 
         /// <summary>The rows of the device editor's I/O Mapping page, its cells joined by " | ".</summary>

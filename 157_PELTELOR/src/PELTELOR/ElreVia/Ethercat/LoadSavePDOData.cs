@@ -260,7 +260,7 @@ namespace PELTELOR.ElreVia.Ethercat
                             // not hold item yet. So iVarCount is the number of output channels
                             // before this entry, and + 1 gives the key of its first channel, the
                             // same numbering SaveMappingToConfig uses (ETC_OUT + count + 1).
-                            // Example: earlier entries of 16, 8 and 12 bits give 1 + 1 + 12 = 14
+                            // Example: earlier untyped entries of 16, 8 and 12 bits give 1 + 1 + 12 = 14
                             // channels, so this entry's mapping is read from ETC_OUT + 15.
                             long lKey = ETCConstants.ETC_OUT + iVarCount + 1;
                             IParameter IOParameter = null;
@@ -314,15 +314,28 @@ namespace PELTELOR.ElreVia.Ethercat
         }
 
         /// <summary>
-        /// Adds onto iCount the number of I/O channels one PDO occupies. Sizes of 1, 8, 16 and 32
-        /// bits count as one channel each, and any other size counts one bit channel per bit. For
-        /// example, a 12-bit entry adds 12 and a 0-bit entry adds nothing. AddData derives channel
+        /// Adds onto iCount the number of I/O channels one PDO occupies, as SaveMappingToConfig
+        /// creates them. A BIT or BOOL type wider than one bit counts one channel per bit, and any
+        /// other entry with a data type and a non-zero index one channel. Otherwise sizes of 1, 8, 16 and
+        /// 32 bits count as one channel each, and any other size counts one bit channel per bit. For
+        /// example, an untyped 12-bit entry adds 12 and a 0-bit entry adds nothing. AddData derives channel
         /// keys from this count.
         /// </summary>
         private void CalcInOutParamCount(PDOITEM item, ref int iCount)
         {
             foreach (PDOITEMENTRY entry in item.Entry)
             {
+                string stType = entry.sDataType != null ? entry.sDataType.ToUpperInvariant() : "";
+                if ((stType.StartsWith("BIT") || stType == "BOOL") && entry.uiSize > 1)
+                {
+                    iCount = iCount + (int)entry.uiSize;
+                    continue;
+                }
+                if (stType != "" && entry.uiIndex != 0)
+                {
+                    iCount++;
+                    continue;
+                }
                 switch (entry.uiSize)
                 {
                     case 1:
@@ -732,9 +745,8 @@ namespace PELTELOR.ElreVia.Ethercat
                     {
                         foreach (PDOITEMENTRY entry in pdoItem.Entry)
                         {
-                            if (entry.sDataType != null)
+                            stDataType = entry.sDataType != null ? entry.sDataType.ToUpperInvariant() : "";
                             {
-                                stDataType = entry.sDataType.ToUpperInvariant();
                                 switch (stDataType)
                                 {
                                     case "BOOL": stDataType = "BIT";
@@ -1599,9 +1611,10 @@ namespace PELTELOR.ElreVia.Ethercat
                     {
                         con.HostParameterSet.RemoveParameter(ETCConstants.ETC_RXPDO_ENTRIES + (i * ETCConstants.ETX_RXPDO_INCREMENT));
                         DeleteExcludes(item.Type, i, con);
-                        if (item.iPdoEntryCount > 0)
+                        foreach (PDOITEM entryItem in ItemsCopy)
                         {
-                            DeleteAllEntries(PDOItems, item, con);
+                            if (entryItem.Type == item.Type && entryItem.iConfigIndex == i && entryItem.iPdoEntryCount > 0)
+                                DeleteAllEntries(PDOItems, entryItem, con);
                         }
                     }
                     con.HostParameterSet.GetParameter(ETCConstants.ETC_NORXPDO).Value = "0";
@@ -1628,9 +1641,10 @@ namespace PELTELOR.ElreVia.Ethercat
                     {
                         con.HostParameterSet.RemoveParameter(ETCConstants.ETC_TXPDO_ENTRIES + (i * ETCConstants.ETX_RXPDO_INCREMENT));
                         DeleteExcludes(item.Type, i, con);
-                        if (item.iPdoEntryCount > 0)
+                        foreach (PDOITEM entryItem in ItemsCopy)
                         {
-                            DeleteAllEntries(PDOItems, item, con);
+                            if (entryItem.Type == item.Type && entryItem.iConfigIndex == i && entryItem.iPdoEntryCount > 0)
+                                DeleteAllEntries(PDOItems, entryItem, con);
                         }
                     }
                     con.HostParameterSet.GetParameter(ETCConstants.ETC_NOTXPDO).Value = "0";
@@ -1699,7 +1713,9 @@ namespace PELTELOR.ElreVia.Ethercat
                         }
                         if (preitem.iPdoEntryCount > 0 && preitem.Type == PDOTYPE.RX)
                         {
-                            DeleteAllEntries(PDOItems, preitem, con);
+                            PDOITEM delItem = new PDOITEM();
+                            delItem.Clone(preitem);
+                            DeleteAllEntries(PDOItems, delItem, con);
                             pdoIndex++;
                         }
                     }
@@ -1757,7 +1773,9 @@ namespace PELTELOR.ElreVia.Ethercat
                             }
                             if (preitem.iPdoEntryCount > 0 && preitem.Type == PDOTYPE.TX)
                             {
-                                DeleteAllEntries(PDOItems, preitem, con);
+                                PDOITEM delItem = new PDOITEM();
+                                delItem.Clone(preitem);
+                                DeleteAllEntries(PDOItems, delItem, con);
                                 pdoIndex++;
                             }
                         }
