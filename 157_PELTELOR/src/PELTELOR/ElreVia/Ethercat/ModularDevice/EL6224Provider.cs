@@ -344,7 +344,7 @@ namespace PELTELOR.ElreVia.Ethercat.ModularDevice
                                     if (uBitLengthOut > 31)
                                     {
                                         // Byte gerundet
-                                        data[13] = (byte)(0x40 + (((uBitLengthOut + 7) / 8) & 0x1f)); //addr 13                                  
+                                        data[13] = (byte)(0xc0 + (((uBitLengthOut + 7) / 8) & 0x1f)); //addr 13                                  
                                     }
                                     else
                                     {
