@@ -64,6 +64,7 @@ namespace PELTELOR.ElreVia.Ethercat
         {
             if (connector.ConnectorRole == PELTELOR.ElreVia.DeviceObject.ConnectorRole.Child)
             {
+                _sdoList = null;
                 // Any exception ends the start step silently. Removals already made stay in place.
                 try
                 {
@@ -97,6 +98,7 @@ namespace PELTELOR.ElreVia.Ethercat
 
                             if (bModular == false)
                             {
+                                _bKeepSettings = true;
                                 uint nRxpdoOld = 0;
                                 uint nTxpdoOld = 0;
                                 long sizeOldTxPdo = 0;
