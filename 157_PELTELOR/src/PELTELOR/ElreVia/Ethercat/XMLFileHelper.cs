@@ -168,7 +168,7 @@ namespace PELTELOR.ElreVia.Ethercat
 		{
 			try
 			{
-				Stream file = OpenDictXMLFile();
+				using (Stream file = OpenDictXMLFile())
 				if (file != null)
 				{
 					XmlTextReader reader = new XmlTextReader(file);
@@ -204,7 +204,7 @@ namespace PELTELOR.ElreVia.Ethercat
 			{
 				try
 				{
-					Stream file = OpenXMLFile();
+					using (Stream file = OpenXMLFile())
 					if (file != null)
 					{
 						XmlTextReader reader = new XmlTextReader(file);
@@ -1116,6 +1116,10 @@ namespace PELTELOR.ElreVia.Ethercat
 									// and slot increments are separate from this device's. The
 									// increments used above come from the module's description.
 									ArrayList lst = moduleXML.CreateObjectDirectoryFromXML();
+									if (lst == null)
+									{
+										continue;
+									}
 									foreach (ArrayList listitem in lst)
 									{
 										bool bIndexFound = false;
@@ -1804,7 +1808,7 @@ namespace PELTELOR.ElreVia.Ethercat
 						}
 						if (item.SubElements.Contains(ETCConstants.SERCOS_PARAMETER_SOE_TRANSITION))
 						{
-							IDataElement enumItem = item.SubElements[ETCConstants.CAN_PARAMETER_SDO_TRANSITION];
+							IDataElement enumItem = item.SubElements[ETCConstants.SERCOS_PARAMETER_SOE_TRANSITION];
 							if (enumItem.IsEnumeration)
 							{
 								data.sTransition = enumItem.EnumerationValue.VisibleName;
@@ -2471,6 +2475,7 @@ namespace PELTELOR.ElreVia.Ethercat
 			}
 			if (_sdoarray != null && _sdoarray.Count > 0)
 			{
+				CloseEdsFile();
 				return _sdoarray;
 			}
 			_sdoarray = new ArrayList();
