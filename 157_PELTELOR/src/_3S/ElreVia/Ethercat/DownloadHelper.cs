@@ -274,6 +274,10 @@ namespace PELTELOR.ElreVia.Ethercat
                 // Each character is cut to its low byte. stValue must hold at least Size
                 // characters.
                 char[] abyField = stValue.ToCharArray();
+                if (abyField.Length < type.Size)
+                {
+                    throw new ArgumentException("Value has to hold at least size characters", "stValue");
+                }
                 for (int i = 0; i < type.Size; i++)
                 {
 
@@ -296,7 +300,7 @@ namespace PELTELOR.ElreVia.Ethercat
             IConverterFromIEC fromIEC = SystemInstances.LanguageModelMgr.GetConverterFromIEC();
             stValue = stValue.Replace("[", "");
             stValue = stValue.Replace("]", "");
-            string[] stSubValues = stValue.Split(',');
+            string[] stSubValues = stValue.Length == 0 ? new string[0] : stValue.Split(',');
 
             // if uiNumber = 0: There is no fix length of array
             if (uiNumber == 0)
