@@ -584,6 +584,14 @@ namespace PELTELOR.ElreVia.Ethercat
                         ((IDataElement)con.HostParameterSet.GetParameter(ETCConstants.ETC_DC_SYNC1CYCLETIME)).Value = strSync1CyCle;
                     }
                 }
+                else
+                {
+                    string syncCycle1 = ((IDataElement)con.HostParameterSet.GetParameter(ETCConstants.ETC_DC_SYNC1CYCLETIME)).Value;
+                    if (!String.IsNullOrEmpty(syncCycle1))
+                    {
+                        int.TryParse(syncCycle1, out iSlaveCycleTime1);
+                    }
+                }
             }
             // Shifts are derived only when both time and factor exist, and from the cycle of the
             // same signal. Example: a Sync0 cycle of 2000 with "/ 4" gives a shift of 500.
