@@ -47,15 +47,18 @@ namespace PELTELOR.ElreVia.Ethercat
 			if (rootDevice.DeviceIdentification.Type == ETCConstants.MASTER_TYPE)
 				return rootDevice;
 
-			// Otherwise, the selected device itself is returned only if it has a parent connector
-			// on the common EtherCAT interface.
+			// Otherwise, if the selected device has a parent connector on the common EtherCAT
+			// interface, it is returned when that connector is a master's; a slave's (a slave with
+			// slaves below it) leads up its parent chain to the master device.
 			foreach (IConnector connector in rootDevice.Connectors)
 			{
 				if (connector.ConnectorRole == ConnectorRole.Parent
 				    && connector.Interface == EthercatDeviceDescriptionConverter.INTERFACE_COMMON_ETHC)
 				{
-					IDeviceObject master = rootDevice;
-					return master;
+					if (connector.ModuleType == ETCConstants.MASTER_TYPE)
+						return rootDevice;
+					IMetaObject master = ETCNotification.GetMaster(metaObject.ProjectHandle, metaObject.ObjectGuid);
+					return (master != null) ? master.Object as IDeviceObject : null;
 				}
 			}
 			return null;
