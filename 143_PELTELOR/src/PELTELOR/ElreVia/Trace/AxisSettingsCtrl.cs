@@ -147,6 +147,9 @@ namespace PELTELOR.ElreVia.Trace
 			m_cbFixedSpacing.Enabled = ac.Mode != EAxisScaleMode.Auto;
 			m_tbTickMarkDistance.Enabled = ac.Mode != EAxisScaleMode.Auto && m_cbFixedSpacing.Checked;
 			m_tbTickMarkSubdivisions.Enabled = ac.Mode != EAxisScaleMode.Auto && m_cbFixedSpacing.Checked;
+
+			double dDistTmp;
+			CheckTickMarkDistance(out dDistTmp); //update error state of tick mark distance edit (range may have changed)
 		}
 
 		#endregion
@@ -296,7 +299,8 @@ namespace PELTELOR.ElreVia.Trace
 			{
 				IAxisSettings ac = m_acs.First();
 				// Only font name and size are passed to the dialog and written back.
-				dlg.Font = new Font(ac.Font.Name, ac.Font.Size);
+				Font dlgFont = new Font(ac.Font.Name, ac.Font.Size);
+				dlg.Font = dlgFont;
 				dlg.Color = ac.Color;
 				if (dlg.ShowDialog(this) == DialogResult.OK)
 				{
@@ -308,6 +312,7 @@ namespace PELTELOR.ElreVia.Trace
 					}
 					ValueChanged();
 				}
+				dlgFont.Dispose();
 			}
 		}
 
@@ -406,8 +411,9 @@ namespace PELTELOR.ElreVia.Trace
 			// or length to the axes before calling this check.
 			double dRange = GetRange();
 			d = 0;
-			// When spacing is not fixed, d stays 0 and the check passes.
-			if (!m_cbFixedSpacing.Checked)
+			// When spacing is not fixed or the mode is Auto (the edit is disabled then), d stays 0
+			// and the check passes.
+			if (!m_cbFixedSpacing.Checked || m_acs.First().Mode == EAxisScaleMode.Auto)
 			{
 				ClearError(m_tbTickMarkDistance);
 				return true;
@@ -424,7 +430,6 @@ namespace PELTELOR.ElreVia.Trace
 			}
 			// The range must hold more than 1 and at most 20 tick distances. With range 100,
 			// distance 5 gives 20 and passes, 4 gives 25 (too small) and 100 gives 1 (too large).
-			// GetRange returns 0 in Auto mode, so there any positive distance fails as too large.
 			if (dRange / d > 20)
 			{
 				SetError(m_tbTickMarkDistance, Strings.ErrTickMarkDistanceTooSmall);
