@@ -421,7 +421,7 @@ namespace Program.Tests
             Assert.DoesNotContain("385", astSuggested);
         }
 
-        // Mends of issue 100 (the SDO Setup page and its dialog).
+        // The SDO Setup page and its dialog.
 
         [Fact]
         public void SdoSetupNewWithSeveralObjectsInsertsThemInTheirOrderWithTheirDefaults()
@@ -450,7 +450,7 @@ namespace Program.Tests
             Assert.Equal(3, astRows.Length);
         }
 
-        // Mends of issue 100 (the bus check).
+        // The bus check.
 
         [Fact]
         public void HeartbeatOfANodeAfterItsConsumerIsFoundAsProduced()
