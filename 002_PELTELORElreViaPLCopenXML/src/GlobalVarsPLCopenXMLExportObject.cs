@@ -74,8 +74,8 @@ namespace PELTELOR.ElreVia.PLCopenXML
 					
 					else if (!bWarning)
 					{
-						VarListAttributes list2 = new VarListAttributes(var);
-						if (!list2.Equals(attributes))
+						VarListAttributes varAttributes = new VarListAttributes(var);
+						if (!varAttributes.Equals(attributes))
 						{
 							reporter.ReportWarning(ProjectHandle, ObjectGuid, Properties.Resources.ExportWarning_MixedVariableAttributesInGlobalVarList);
 							bWarning = true;
@@ -87,12 +87,12 @@ namespace PELTELOR.ElreVia.PLCopenXML
 			// With no exported variables the list is still written, as plain "globalVars".
 			if (attributes == null)
 				attributes = new VarListAttributes("globalVars");
-			string stname = null;
+			string comment = null;
 			// The signature comment is used only through ISignature3 and only when non-empty.
 			// Otherwise null is passed.
 			if (sig is ISignature3 && (!string.IsNullOrEmpty(((ISignature3)sig).Comment)))
-				stname = ((ISignature3)sig).Comment;
-			AbstractPLCopenXMLExportObject.ExportVarList(writer, attributes, this.Name, list, stname, this.ProjectHandle, this.ObjectGuid, sig, bp, this._gvlObject.Interface, settings, reporter);
+				comment = ((ISignature3)sig).Comment;
+			AbstractPLCopenXMLExportObject.ExportVarList(writer, attributes, this.Name, list, comment, this.ProjectHandle, this.ObjectGuid, sig, bp, this._gvlObject.Interface, settings, reporter);
 		}
 		#endregion
 	}
