@@ -45,15 +45,15 @@ namespace PELTELOR.ElreVia.LibManObject
 
     public override string ToString()
     {
-      string str1 = string.Format("{0}.{1}", (object) this.Major, (object) this.Minor);
+      string majorMinor = string.Format("{0}.{1}", this.Major, this.Minor);
       if (this.Build >= 0)
       {
-        string str2 = str1 + string.Format(".{0}", (object) this.Build);
+        string fullVersion = majorMinor + string.Format(".{0}", this.Build);
         if (this.Revision >= 0)
-          str2 += string.Format(".{0}", (object) this.Revision);
-        return str2;
+          fullVersion += string.Format(".{0}", this.Revision);
+        return fullVersion;
       }
-      return str1;
+      return majorMinor;
     }
 
     /// <summary>
