@@ -42,7 +42,7 @@ namespace PELTELOR.ElreVia.LibManObject
     /// </summary>
     private static int GetLibManObjectCount(int nProjectHandle, Guid parentObjectGuid)
     {
-      int num = 0;
+      int count = 0;
       Guid[] allObjects = __SI.ObjectMgr.GetAllObjects(nProjectHandle);
       Debug.Assert(!(allObjects == null));
       foreach (Guid guid in allObjects)
@@ -50,9 +50,9 @@ namespace PELTELOR.ElreVia.LibManObject
         __OB.IMetaObjectStub metaObjectStub = __SI.ObjectMgr.GetMetaObjectStub(nProjectHandle, guid);
         Debug.Assert(!(metaObjectStub == null));
         if (metaObjectStub.ParentObjectGuid == parentObjectGuid && typeof(ILibManObject).IsAssignableFrom(metaObjectStub.ObjectType))
-          ++num;
+          ++count;
       }
-      return num;
+      return count;
     }
 
     /// <summary>
@@ -77,16 +77,16 @@ namespace PELTELOR.ElreVia.LibManObject
     /// </summary>
     public static string GetDefaultNamespace(IManagedLibrary manlib)
     {
-      string str1 = MakeValidIdentifier(manlib.DefaultNamespace);
-      string str2 = MakeValidIdentifier(manlib.Title);
-      string str3;
-      if (str1 != null && str1.Length > 0)
-        str3 = str1;
-      else if (str2 != null)
-        str3 = str2;
+      string namespaceName = MakeValidIdentifier(manlib.DefaultNamespace);
+      string title = MakeValidIdentifier(manlib.Title);
+      string result;
+      if (namespaceName != null && namespaceName.Length > 0)
+        result = namespaceName;
+      else if (title != null)
+        result = title;
       else
-        str3 = string.Empty;
-      return str3;
+        result = string.Empty;
+      return result;
     }
 
     /// <summary>
@@ -141,24 +141,24 @@ namespace PELTELOR.ElreVia.LibManObject
     {
       Debug.Assert(!(stDisplayName == null));
       int index = 0;
-      _UT.LStringBuilder stringBuilder1 = new _UT.LStringBuilder();
-      _UT.LStringBuilder stringBuilder2 = new _UT.LStringBuilder();
-      _UT.LStringBuilder stringBuilder3 = new _UT.LStringBuilder();
+      _UT.LStringBuilder titleBuilder = new _UT.LStringBuilder();
+      _UT.LStringBuilder versionBuilder = new _UT.LStringBuilder();
+      _UT.LStringBuilder companyBuilder = new _UT.LStringBuilder();
       while (index < stDisplayName.Length && stDisplayName[index] != ',')
-        stringBuilder1.Append(stDisplayName[index++]);
+        titleBuilder.Append(stDisplayName[index++]);
       // Skips the separator. When it is absent, index passes the end and the later loops collect
       // nothing, so the empty version then fails to parse.
       ++index;
       while (index < stDisplayName.Length && stDisplayName[index] != '(')
-        stringBuilder2.Append(stDisplayName[index++]);
+        versionBuilder.Append(stDisplayName[index++]);
       ++index;
       while (index < stDisplayName.Length && stDisplayName[index] != ')')
-        stringBuilder3.Append(stDisplayName[index++]);
+        companyBuilder.Append(stDisplayName[index++]);
       try
       {
-        stTitle = stringBuilder1.ToString();
-        version = AbstractVersion.Parse(stringBuilder2.ToString());
-        stCompany = stringBuilder3.ToString();
+        stTitle = titleBuilder.ToString();
+        version = AbstractVersion.Parse(versionBuilder.ToString());
+        stCompany = companyBuilder.ToString();
         return stTitle.Trim().Length > 0;
       }
       catch
@@ -180,26 +180,26 @@ namespace PELTELOR.ElreVia.LibManObject
     {
       if (stPath == null)
         return null;
-      _UT.LList<string> llist = new _UT.LList<string>((IEnumerable<string>) stPath.Split(Path.AltDirectorySeparatorChar, Path.DirectorySeparatorChar));
-      for (int index = 0; index < llist.Count; ++index)
+      _UT.LList<string> segments = new _UT.LList<string>(stPath.Split(Path.AltDirectorySeparatorChar, Path.DirectorySeparatorChar));
+      for (int index = 0; index < segments.Count; ++index)
       {
-        if (llist[index] == ".")
+        if (segments[index] == ".")
         {
-          llist.RemoveAt(index);
+          segments.RemoveAt(index);
           --index;
         }
-        else if (llist[index] == ".." && index > 0 && llist[index - 1] != "..")
+        else if (segments[index] == ".." && index > 0 && segments[index - 1] != "..")
         {
-          llist.RemoveAt(index);
-          llist.RemoveAt(index - 1);
+          segments.RemoveAt(index);
+          segments.RemoveAt(index - 1);
           // Steps back two so that the loop increment lands on the element that moved into the
           // removed parent's slot.
           index -= 2;
         }
         else if (Path.DirectorySeparatorChar == '\\')
-          llist[index] = llist[index].ToLowerInvariant();
+          segments[index] = segments[index].ToLowerInvariant();
       }
-      return string.Join(Path.DirectorySeparatorChar.ToString(), llist.ToArray());
+      return string.Join(Path.DirectorySeparatorChar.ToString(), segments.ToArray());
     }
 
     /// <summary>
@@ -208,20 +208,20 @@ namespace PELTELOR.ElreVia.LibManObject
     /// </summary>
     internal static object GetResolver(Guid resolverGuid)
     {
-      object obj1;
-      if (s_resolvers.TryGetValue(resolverGuid, out obj1))
-        return obj1;
-      object obj2;
+      object cachedResolver;
+      if (s_resolvers.TryGetValue(resolverGuid, out cachedResolver))
+        return cachedResolver;
+      object resolver;
       try
       {
-        obj2 = __CC.ComponentManager.Singleton.CreateInstance(resolverGuid);
+        resolver = __CC.ComponentManager.Singleton.CreateInstance(resolverGuid);
       }
       catch
       {
-        obj2 = null;
+        resolver = null;
       }
-      s_resolvers[resolverGuid] = obj2;
-      return obj2;
+      s_resolvers[resolverGuid] = resolver;
+      return resolver;
     }
 
     /// <summary>
