@@ -11,43 +11,43 @@ namespace PELTELOR.ElreVia.Code386
     {
         public bool Generate(IRepeatStatement repeat)
         {
-            string text = this.Adapter.GetOperatorText(Operator.REPEAT);
+            string stRepeat = this.Adapter.GetOperatorText(Operator.REPEAT);
             if (this.m_bDisassemble)
             {
-                this.AppendComment(text);
+                this.AppendComment(stRepeat);
             }
             // This label marks the top of the body; the conditional jump at the UNTIL test targets
             // it to loop again.
-            string stEndLabel = this.DefineLabel(this.Adapter.MakeUniqueLabel(text));
-            string label = this.Adapter.MakeUniqueLabel(text + "__COND");
-            string str3 = this.Adapter.GetOperatorText(Operator.END_REPEAT);
-            string str4 = this.Adapter.MakeUniqueLabel(str3);
+            string stStartLabel = this.DefineLabel(this.Adapter.MakeUniqueLabel(stRepeat));
+            string stCondLabel = this.Adapter.MakeUniqueLabel(stRepeat + "__COND");
+            string stEndRepeat = this.Adapter.GetOperatorText(Operator.END_REPEAT);
+            string stEndLabel = this.Adapter.MakeUniqueLabel(stEndRepeat);
             // Exit and continue targets are saved and restored around the body so nested loops
             // keep their own targets, and EXIT inside this body lands after END_REPEAT.
-            string m_stExitLabel = this.m_stExitLabel;
-            this.m_stExitLabel = str4;
-            string str6 = this.m_stContinueLabel;
+            string stOuterExitLabel = this.m_stExitLabel;
+            this.m_stExitLabel = stEndLabel;
+            string stOuterContinueLabel = this.m_stContinueLabel;
             // CONTINUE jumps to the condition test, not to the top of the body, so the UNTIL test
             // still runs.
-            this.m_stContinueLabel = label;
+            this.m_stContinueLabel = stCondLabel;
             this.AdapterGenerate((IExprement)repeat.Controlled);
             // Restored before the condition so that the outer targets are current again once the
             // body is done.
-            this.m_stExitLabel = m_stExitLabel;
-            this.m_stContinueLabel = str6;
+            this.m_stExitLabel = stOuterExitLabel;
+            this.m_stContinueLabel = stOuterContinueLabel;
             this.m_cpu.DefineBreakpoint(repeat.Condition);
             if (this.m_bDisassemble)
             {
-                string text3 = string.Format("{0} ({1})", this.Adapter.GetOperatorText(Operator.UNTIL), repeat.Condition.ToString());
-                this.AppendComment(text3);
+                string stUntil = string.Format("{0} ({1})", this.Adapter.GetOperatorText(Operator.UNTIL), repeat.Condition.ToString());
+                this.AppendComment(stUntil);
             }
-            this.DefineLabel(label);
-            this.GenerateConditionalJump(repeat.Condition, stEndLabel, true);
+            this.DefineLabel(stCondLabel);
+            this.GenerateConditionalJump(repeat.Condition, stStartLabel, true);
             if (this.m_bDisassemble)
             {
-                this.AppendComment(str3);
+                this.AppendComment(stEndRepeat);
             }
-            this.DefineLabel(str4);
+            this.DefineLabel(stEndLabel);
             return true;
         }
 
@@ -83,13 +83,13 @@ namespace PELTELOR.ElreVia.Code386
 
         public bool Generate(ICaseRangeExpression caserange)
         {
-            string text = this.Adapter.MakeUniqueLabel("ENDLABEL");
+            string stEndLabel = this.Adapter.MakeUniqueLabel("ENDLABEL");
             TypeClass tClass = caserange.Low.Type.Class;
             Int64Union union = new Int64Union();
             if (caserange.Low.IsLiteral)
             {
                 union.m_ulong = this.GetLiteral(caserange.Low.Literal(this.m_scope));
-                this.m_cpu.CodeCaseLabel(Operator.LT, tClass, union, text);
+                this.m_cpu.CodeCaseLabel(Operator.LT, tClass, union, stEndLabel);
             }
             else
             {
@@ -108,13 +108,13 @@ namespace PELTELOR.ElreVia.Code386
                 {
                     this.m_cpu.CodeExchange(Register.ECX, Register.EDI);
                 }
-                this.m_cpu.CodeCaseLabel(Operator.LT, tClass, text);
+                this.m_cpu.CodeCaseLabel(Operator.LT, tClass, stEndLabel);
             }
             tClass = caserange.High.Type.Class;
             if (caserange.High.IsLiteral)
             {
                 union.m_ulong = this.GetLiteral(caserange.High.Literal(this.m_scope));
-                this.m_cpu.CodeCaseLabel(Operator.GT, tClass, union, text);
+                this.m_cpu.CodeCaseLabel(Operator.GT, tClass, union, stEndLabel);
             }
             else
             {
@@ -129,7 +129,7 @@ namespace PELTELOR.ElreVia.Code386
                 {
                     this.m_cpu.CodeExchange(Register.ECX, Register.EDI);
                 }
-                this.m_cpu.CodeCaseLabel(Operator.GT, tClass, text);
+                this.m_cpu.CodeCaseLabel(Operator.GT, tClass, stEndLabel);
             }
             // Reached only when the value lies inside [Low, High], so the jump goes to the shared
             // label that Generate(ICaseLabelStatement) assigned to this range before generating
@@ -139,7 +139,7 @@ namespace PELTELOR.ElreVia.Code386
             // the same label and defines it in the body loop of Generate(ICaseStatement); leaving
             // it set would define the same label twice.
             this.SetLabel(caserange, null);
-            this.DefineLabel(text);
+            this.DefineLabel(stEndLabel);
             return true;
         }
 
@@ -154,13 +154,13 @@ namespace PELTELOR.ElreVia.Code386
                 {
                     // The table index suffix keeps labels from different tables of the same
                     // statement apart.
-                    string str = this.Adapter.MakeUniqueLabel("JT") + "_" + k.ToString();
+                    string stLabel = this.Adapter.MakeUniqueLabel("JT") + "_" + k.ToString();
                     Int64Union union = new Int64Union();
                     union.m_ulong = this.GetLiteral(jumpTables[k][m].Literal(this.m_scope));
                     // Entries are compared as signed 64-bit values against the table range.
                     this.DebugAssert((union.m_long >= jTable.Start) && (union.m_long <= jTable.End), "Unknown jumptable entry");
-                    this.SetLabel(jumpTables[k][m], str);
-                    jTable.AddLabel(str, union.m_long);
+                    this.SetLabel(jumpTables[k][m], stLabel);
+                    jTable.AddLabel(stLabel, union.m_long);
                 }
                 this.m_cpu.AppendJumpTable(jTable);
             }
@@ -168,14 +168,14 @@ namespace PELTELOR.ElreVia.Code386
 
         public bool Generate(ICaseLabelStatement caselabel)
         {
-            bool flag = false;
+            bool bLabelUsed = false;
             string label = this.Adapter.MakeUniqueLabel("CASE");
             for (int i = 0; i < caselabel.cases.Length; i++)
             {
-                string text = string.Empty;
+                string stCase = string.Empty;
                 if (this.m_bDisassemble)
                 {
-                    text = caselabel.cases[i].ToString();
+                    stCase = caselabel.cases[i].ToString();
                 }
                 TypeClass tClass = caselabel.cases[i].Type.Class;
                 if (caselabel.cases[i].IsLiteral)
@@ -187,19 +187,19 @@ namespace PELTELOR.ElreVia.Code386
                     {
                         if (this.m_bDisassemble)
                         {
-                            this.AppendComment(text);
+                            this.AppendComment(stCase);
                         }
                         Int64Union union = new Int64Union();
                         union.m_ulong = this.GetLiteral(caselabel.cases[i].Literal(this.m_scope));
                         this.m_cpu.CodeCaseLabel(Operator.EQ, tClass, union, label);
-                        flag = true;
+                        bLabelUsed = true;
                     }
                 }
                 else
                 {
                     if (this.m_bDisassemble)
                     {
-                        this.AppendComment(text);
+                        this.AppendComment(stCase);
                     }
                     if (caselabel.cases[i] is ICaseRangeExpression)
                     {
@@ -226,12 +226,12 @@ namespace PELTELOR.ElreVia.Code386
                     {
                         this.AdapterGenerate(caselabel.cases[i]);
                     }
-                    flag = true;
+                    bLabelUsed = true;
                 }
             }
             // If every literal was served by a jump table, no compare jumps to this label, so it
             // is not attached and never defined.
-            if (flag)
+            if (bLabelUsed)
             {
                 this.SetLabel(caselabel, label);
             }
@@ -241,19 +241,19 @@ namespace PELTELOR.ElreVia.Code386
         public bool Generate(ICaseStatement casest)
         {
             string operatorText = this.Adapter.GetOperatorText(Operator.CASE);
-            string str2 = this.Adapter.GetOperatorText(Operator.DO);
+            string stDo = this.Adapter.GetOperatorText(Operator.DO);
             if (this.m_bDisassemble)
             {
-                string text3 = string.Format("{0} ({1}) {2}", operatorText, casest.Switch.ToString(), str2);
-                this.AppendComment(text3);
+                string stComment = string.Format("{0} ({1}) {2}", operatorText, casest.Switch.ToString(), stDo);
+                this.AppendComment(stComment);
             }
             string stEndLabel = this.Adapter.MakeUniqueLabel("END_CASE");
             this.AdapterGenerate(casest.Switch);
             // Order matters: tables must assign labels to their literal entries before the case
             // labels are generated, otherwise those literals would also get compare code.
             this.GenerateJumpTable(casest);
-            ICase[] array = casest.Cases;
-            foreach (ICase iCase in array)
+            ICase[] cases = casest.Cases;
+            foreach (ICase iCase in cases)
             {
                 this.AdapterGenerate(iCase.Label);
             }
@@ -273,31 +273,31 @@ namespace PELTELOR.ElreVia.Code386
             {
                 this.GenerateJump(stEndLabel);
             }
-            int num3 = 0;
-            while (num3 < array.Length)
+            int nCase = 0;
+            while (nCase < cases.Length)
             {
-                ICase case3 = array[num3];
-                string text4 = this.GetLabel(case3.Label);
-                if (text4 != null)
+                ICase currentCase = cases[nCase];
+                string stLabel = this.GetLabel(currentCase.Label);
+                if (stLabel != null)
                 {
-                    this.DefineLabel(text4);
+                    this.DefineLabel(stLabel);
                 }
-                for (int j = 0; j < case3.Label.cases.Length; j++)
+                for (int j = 0; j < currentCase.Label.cases.Length; j++)
                 {
-                    string str4 = this.GetLabel(case3.Label.cases[j]);
-                    if (str4 != null)
+                    string stCaseLabel = this.GetLabel(currentCase.Label.cases[j]);
+                    if (stCaseLabel != null)
                     {
-                        this.DefineLabel(str4);
+                        this.DefineLabel(stCaseLabel);
                     }
                 }
-                this.m_cpu.DefineBreakpoint(case3.Controlled);
-                this.AdapterGenerate((IExprement)case3.Controlled);
+                this.m_cpu.DefineBreakpoint(currentCase.Controlled);
+                this.AdapterGenerate((IExprement)currentCase.Controlled);
                 // The last body falls through into the end label directly, saving one jump.
-                if (num3 != (array.Length - 1))
+                if (nCase != (cases.Length - 1))
                 {
                     this.GenerateJump(stEndLabel);
                 }
-                num3++;
+                nCase++;
             }
             if (this.m_bDisassemble)
             {
@@ -310,35 +310,35 @@ namespace PELTELOR.ElreVia.Code386
         public bool Generate(IForStatement forloop)
         {
             string operatorText = this.Adapter.GetOperatorText(Operator.FOR);
-            string str2 = this.Adapter.GetOperatorText(Operator.END_FOR);
+            string stEndFor = this.Adapter.GetOperatorText(Operator.END_FOR);
             if (this.m_bDisassemble)
             {
-                string str3 = "{0} {1} TO {2} BY {3} DO";
+                string stFormat = "{0} {1} TO {2} BY {3} DO";
                 object[] args = new object[] { operatorText, forloop.CounterStart.ToString(), forloop.UpperBound.ToString(), (forloop.By != null) ? forloop.By.ToString() : string.Empty };
-                string format = string.Format(str3, args);
-                this.AppendComment(format);
+                string stComment = string.Format(stFormat, args);
+                this.AppendComment(stComment);
             }
             XMMRegister reg = this.AdapterGenerate(forloop.CounterStart);
             // The counter initialisation is a statement; any XMM register holding its value is
             // released.
             this.FreeLeftOverRegister(reg);
-            string stEndLabel = this.Adapter.MakeUniqueLabel(str2);
-            string str5 = this.Adapter.MakeUniqueLabel(operatorText + "__COUNT");
+            string stEndLabel = this.Adapter.MakeUniqueLabel(stEndFor);
+            string stCountLabel = this.Adapter.MakeUniqueLabel(operatorText + "__COUNT");
             string stStartLabel = this.DefineLabel(this.Adapter.MakeUniqueLabel(operatorText));
             this.m_cpu.DefineBreakpoint(forloop.UpperBound);
             // The bound is tested before each pass, so a loop whose start already exceeds the
             // bound runs zero times.
             this.GenerateConditionalJump(forloop.Condition, stEndLabel, true);
-            string m_stExitLabel = this.m_stExitLabel;
+            string stOuterExitLabel = this.m_stExitLabel;
             this.m_stExitLabel = stEndLabel;
-            string str7 = this.m_stContinueLabel;
+            string stOuterContinueLabel = this.m_stContinueLabel;
             // CONTINUE skips to the counter step, so the increment still runs before the next
             // test.
-            this.m_stContinueLabel = str5;
+            this.m_stContinueLabel = stCountLabel;
             this.AdapterGenerate((IExprement)forloop.Controlled);
-            this.m_stExitLabel = m_stExitLabel;
-            this.m_stContinueLabel = str7;
-            this.DefineLabel(str5);
+            this.m_stExitLabel = stOuterExitLabel;
+            this.m_stContinueLabel = stOuterContinueLabel;
+            this.DefineLabel(stCountLabel);
             if (forloop.By != null)
             {
                 this.m_cpu.DefineBreakpoint(forloop.By);
@@ -351,18 +351,18 @@ namespace PELTELOR.ElreVia.Code386
             this.DefineLabel(stEndLabel);
             if (this.m_bDisassemble)
             {
-                this.AppendComment(str2);
+                this.AppendComment(stEndFor);
             }
             return true;
         }
 
         public bool Generate(IAssignmentExpression assign)
         {
-            string text;
+            string stComment;
             if (this.m_bDisassemble)
             {
-                text = ((IExprement)assign).ToString();
-                this.AppendComment(text);
+                stComment = ((IExprement)assign).ToString();
+                this.AppendComment(stComment);
             }
             TypeClass tClass = assign.LValue.Type.Class;
             XMMRegister reg = null;
@@ -376,15 +376,15 @@ namespace PELTELOR.ElreVia.Code386
                 this.AdapterGenerate(assign.LValue);
                 this.m_cpu.UseReg(Register.EDI);
                 this.m_cpu.CodeMove(Register.EDI, Register.EAX);
-                uint num = (uint)assign.RValue.Type.DeRefType.Size(this.Scope);
-                uint num2 = (uint)assign.LValue.Type.DeRefType.Size(this.Scope);
+                uint nSourceSize = (uint)assign.RValue.Type.DeRefType.Size(this.Scope);
+                uint nCopySize = (uint)assign.LValue.Type.DeRefType.Size(this.Scope);
                 // Only the smaller of the two sizes is copied, e.g. an 8-byte source into a 6-byte
                 // target copies 6 bytes, so the target is never overrun.
-                if (num <= num2)
+                if (nSourceSize <= nCopySize)
                 {
-                    num2 = num;
+                    nCopySize = nSourceSize;
                 }
-                this.m_cpu.CodeMemcopy(Register.EDI, Register.ESI, num2, tClass);
+                this.m_cpu.CodeMemcopy(Register.EDI, Register.ESI, nCopySize, tClass);
                 this.m_cpu.FreeReg(Register.EDI);
                 this.m_cpu.FreeReg(Register.ESI);
             }
@@ -531,7 +531,7 @@ namespace PELTELOR.ElreVia.Code386
                 case Operator.REM:
                     this.DebugAssert(length == 2, "2 operands expected");
                 {
-                    bool flag = false;
+                    bool bReverse = false;
                     if (anNestingDepths[0] > anNestingDepths[1])
                     {
                         this.AdapterGenerate(op.Operands[0]);
@@ -543,9 +543,9 @@ namespace PELTELOR.ElreVia.Code386
                         this.AdapterGenerate(op.Operands[0]);
                         // Operand 0 is now on top of the stack, so the reversed form of the
                         // operation is requested to keep a - b and a / b in source order.
-                        flag = true;
+                        bReverse = true;
                     }
-                    this.m_cpu.CodeFPUOp(op.Code, flag);
+                    this.m_cpu.CodeFPUOp(op.Code, bReverse);
                     return true;
                 }
                 case Operator.NEG:
