@@ -328,9 +328,9 @@ namespace PELTELOR.ElreVia.DataSourceObject
 
 		public override IDataSourceItem Duplicate()
 		{
-			NamespacePathItem lorvara = new NamespacePathItem();
-			DuplicateBase(lorvara);
-			return lorvara;
+			NamespacePathItem item = new NamespacePathItem();
+			DuplicateBase(item);
+			return item;
 		}
 
 		
