@@ -71,9 +71,9 @@ namespace PELTELOR.ElreVia.DeviceEditorCIP.DeviceNet
                 // result is then an empty list.
                 uint count = 0;
 
-                if (con.HostParameterSet.Contains(0x10000000L))
+                if (con.HostParameterSet.Contains(CIPConstants.CIP_NUMBEROFCONNECTIONS))
                 {
-                    lString = con.HostParameterSet.GetParameter(0x10000000L).Value;
+                    lString = con.HostParameterSet.GetParameter(CIPConstants.CIP_NUMBEROFCONNECTIONS).Value;
                     uint.TryParse(lString, out count);
                 }
                 for (int i = 0; i < count; i++)
@@ -355,11 +355,11 @@ namespace PELTELOR.ElreVia.DeviceEditorCIP.DeviceNet
                 int prevConnsCount = 0;
                 // The count is only rewritten when the count parameter already exists. It is never
                 // created here.
-                if (con.HostParameterSet.Contains(0x10000000L))
+                if (con.HostParameterSet.Contains(CIPConstants.CIP_NUMBEROFCONNECTIONS))
                 {
-                    string str = con.HostParameterSet.GetParameter(0x10000000L).Value;
-                    int.TryParse(str, out prevConnsCount);
-                    con.HostParameterSet.GetParameter(0x10000000L).Value = connectionconfiglist.Count.ToString();
+                    string stCount = con.HostParameterSet.GetParameter(CIPConstants.CIP_NUMBEROFCONNECTIONS).Value;
+                    int.TryParse(stCount, out prevConnsCount);
+                    con.HostParameterSet.GetParameter(CIPConstants.CIP_NUMBEROFCONNECTIONS).Value = connectionconfiglist.Count.ToString();
                 }
                 /*check if we have less of our own connection, than we have configured in Elrevia before */
                 if (prevConnsCount > connectionconfiglist.Count)
