@@ -306,14 +306,14 @@ namespace PELTELOR.ElreVia.DeviceEditorCIP
                             {
                                 param.enumtypelist = new List<EnumType>();
                             }
-                            var e0 = new EnumType();
-                            var e1 = new EnumType();
-                            e0.stEnumString = "FALSE";
-                            e0.usEnumValue = 0;
-                            param.enumtypelist.Add(e0);
-                            e1.stEnumString = "TRUE";
-                            e1.usEnumValue = 1;
-                            param.enumtypelist.Add(e1);
+                            var falseEntry = new EnumType();
+                            var trueEntry = new EnumType();
+                            falseEntry.stEnumString = "FALSE";
+                            falseEntry.usEnumValue = 0;
+                            param.enumtypelist.Add(falseEntry);
+                            trueEntry.stEnumString = "TRUE";
+                            trueEntry.usEnumValue = 1;
+                            param.enumtypelist.Add(trueEntry);
                         }
                         _parameterlist.Add (param);
                         // A key that appears twice makes Hashtable.Add throw, which leaves the
