@@ -89,8 +89,7 @@ namespace PELTELOR.ElreVia.ScriptDriverApplicationComposer
         public static T GetObjToRead<T>(int nProj, Guid gdObj)
         {
             IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToRead(nProj, gdObj);
-            T o = (T)mo.Object;
-            return o;
+            return (T)mo.Object;
         }
         public static T GetObjToRead<T>(IScriptObject scrObj)
         {
@@ -103,12 +102,11 @@ namespace PELTELOR.ElreVia.ScriptDriverApplicationComposer
         public static T GetObjToWrite<T>(int nProj, Guid gdObj)
         {
             IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(nProj, gdObj);
-            T o = (T)mo.Object;
-            return o;
+            return (T)mo.Object;
         }
-        public static void Commit(IMetaObject obj)
+        public static void Commit(IMetaObject metaObject)
         {
-            SystemInstances.ObjectMgr.SetObject(obj, true, null);
+            SystemInstances.ObjectMgr.SetObject(metaObject, true, null);
         }
         public static T GetObjToWrite<T>(IScriptObject scrObj)
         {
@@ -145,10 +143,10 @@ namespace PELTELOR.ElreVia.ScriptDriverApplicationComposer
         {
             foreach (Guid gd in SystemInstances.ObjectMgr.GetAllObjects(nProj))
             {
-                IMetaObject obj = SystemInstances.ObjectMgr.GetObjectToRead(nProj, gd);
-                if (typeof(T).IsAssignableFrom(obj.Object.GetType()))
+                IMetaObject metaObject = SystemInstances.ObjectMgr.GetObjectToRead(nProj, gd);
+                if (typeof(T).IsAssignableFrom(metaObject.Object.GetType()))
                 {
-                    if (pred((T)obj.Object))
+                    if (pred((T)metaObject.Object))
                         yield return GetObjToRead<T>(nProj, gd);
                 }
             }
@@ -220,9 +218,9 @@ namespace PELTELOR.ElreVia.ScriptDriverApplicationComposer
         /// <summary>
         /// Two nulls compare equal. A null never equals a non-null string.
         /// </summary>
-        public static bool StrEqIC(string str1, string str2)
+        public static bool StrEqIC(string first, string second)
         {
-            return string.Compare(str1, str2, StringComparison.InvariantCultureIgnoreCase) == 0;
+            return string.Compare(first, second, StringComparison.InvariantCultureIgnoreCase) == 0;
         }
         /// <summary>
         /// Splits at the first hyphen: "de-DE" gives "de" and "DE", and "zh-Hans-CN" gives "zh" and
