@@ -193,8 +193,8 @@ namespace PELTELOR.ElreVia.VisuGenerated.Assignments
                             // parse and typify the expression of the assignment
                             IParser2 p = PluginAccess.LanguageModelManagerAccess.CreateParser2( objFrameParameterAssignment.Value );
                             IExpression exp = p.ParseExpression();
-                            IExpressionTypifier2 obj = CreateExpressionTypifier2( gdOnlineApplication, exp );
-                            obj.TypifyExpression( exp );
+                            IExpressionTypifier2 typifier = CreateExpressionTypifier2( gdOnlineApplication, exp );
+                            typifier.TypifyExpression( exp );
 
                             ICompiledType expType = exp.Type;
                             // Falls back to the watch expression's type when the typifier cannot
@@ -381,20 +381,20 @@ namespace PELTELOR.ElreVia.VisuGenerated.Assignments
         /// </summary>
         TypeClass DeriveComplexTypeClass( Guid gdOnlineApplication, string stType )
         {
-            IParser2 obj = PluginAccess.LanguageModelManagerAccess.CreateParser2( stType );
-            ICompiledType type = ( (IParser)obj ).ParseTypeDeclaration();
+            IParser2 parser = PluginAccess.LanguageModelManagerAccess.CreateParser2( stType );
+            ICompiledType type = ( (IParser)parser ).ParseTypeDeclaration();
             if( type != null )
                 if( type.Class == TypeClass.String || type.Class == TypeClass.WString )
                     return type.Class;
 
             // second chance: maybe the derived data type is built up with terms, like ARRAY[1..4] OF FB_Test
-            obj = PluginAccess.LanguageModelManagerAccess.CreateParser2( stType );
+            parser = PluginAccess.LanguageModelManagerAccess.CreateParser2( stType );
             // parse as an Expression
-            IExpression exp = obj.ParseExpression();
+            IExpression exp = parser.ParseExpression();
 
-            IExpressionTypifier2 obj2 = CreateExpressionTypifier2( gdOnlineApplication, exp );
+            IExpressionTypifier2 typifier = CreateExpressionTypifier2( gdOnlineApplication, exp );
             // typify this expression
-            obj2.TypifyExpression( exp );
+            typifier.TypifyExpression( exp );
 
             // if it's of function block type, take the type class of the initial value of its first local
             if( ( exp != null ) && ( exp.Type != null ) && ( exp.Type is IUserdefType ) )
@@ -424,15 +424,15 @@ namespace PELTELOR.ElreVia.VisuGenerated.Assignments
             VisualisationParameters ccp = (VisualisationParameters)parameters;
             if( HasAssignments && ccp.HasAssignments )
             {
-                IFrameParameterAssignment[] a1 = Assignments;
-                IFrameParameterAssignment[] a2 = ccp.Assignments;
-                for( int a1Index = 0; a1Index < a1.Length; a1Index++ )
+                IFrameParameterAssignment[] outerAssignments = Assignments;
+                IFrameParameterAssignment[] innerAssignments = ccp.Assignments;
+                for( int outerIndex = 0; outerIndex < outerAssignments.Length; outerIndex++ )
                 {
-                    for( int a2Index = 0; a2Index < a2.Length; a2Index++ )
+                    for( int innerIndex = 0; innerIndex < innerAssignments.Length; innerIndex++ )
                     {
-                        FrameParameterAssignment fpa1 = (FrameParameterAssignment)a1[a1Index];
-                        string stValue = PlaceholderResolver.ReplacePlaceholder( a2[a2Index].Value, fpa1.Parameter, fpa1.Value, a2[a2Index] is InstancePathFrameParameterAssignment );
-                        ( (FrameParameterAssignment)a2[a2Index] ).Value = stValue;
+                        FrameParameterAssignment outerAssignment = (FrameParameterAssignment)outerAssignments[outerIndex];
+                        string stValue = PlaceholderResolver.ReplacePlaceholder( innerAssignments[innerIndex].Value, outerAssignment.Parameter, outerAssignment.Value, innerAssignments[innerIndex] is InstancePathFrameParameterAssignment );
+                        ( (FrameParameterAssignment)innerAssignments[innerIndex] ).Value = stValue;
                     }
                 }
             }
@@ -563,8 +563,8 @@ namespace PELTELOR.ElreVia.VisuGenerated.Assignments
             if( VisualisationParameterType.LocalVariable == parameterType )
                 if( !_localVisualisationVariables.ContainsKey( lookupInput ) )
                 {
-                    IParser2 obj = PluginAccess.LanguageModelManagerAccess.CreateParser2( stExpression );
-                    IExpression exp = obj.ParseExpression();
+                    IParser2 parser = PluginAccess.LanguageModelManagerAccess.CreateParser2( stExpression );
+                    IExpression exp = parser.ParseExpression();
                     if( !( exp is IVariableExpression ) )
                     {
                         // replace the local visualization variables with suitable default values to find a correct type
@@ -748,8 +748,7 @@ namespace PELTELOR.ElreVia.VisuGenerated.Assignments
             if( lmm == null )
                 throw ( new OnlineExpressionException( ( (IExprement)expression ).ToString(), "No ILanguageModelManager9 available" ) );
 
-            IExpressionTypifier2 obj2 = (IExpressionTypifier2)lmm.CreateTypifier( gdOnlineApplication, scopeId, false, false );
-            return obj2;
+            return (IExpressionTypifier2)lmm.CreateTypifier( gdOnlineApplication, scopeId, false, false );
         }
 
         private static ICompiledType GetTypeForComparison( string typeText, TypeClass tcExpected, Guid onlineApplication, int projectHandleScope )
@@ -812,10 +811,10 @@ namespace PELTELOR.ElreVia.VisuGenerated.Assignments
                 IExpression exp = parser.ParseExpression();
                 if( exp != null )
                 {
-                    IExpressionTypifier2 obj2 = CreateExpressionTypifier2( onlineApplication, exp, GetSignatureIdFromProjectHandle( onlineApplication, projectHandleScope ) );
-                    if( obj2 != null )
+                    IExpressionTypifier2 typifier = CreateExpressionTypifier2( onlineApplication, exp, GetSignatureIdFromProjectHandle( onlineApplication, projectHandleScope ) );
+                    if( typifier != null )
                     {
-                        obj2.TypifyExpression( exp );
+                        typifier.TypifyExpression( exp );
                         return exp.Type;
                     }
                 }
