@@ -402,9 +402,9 @@ namespace PELTELOR.ElreVia.Code386
 				ICodeAdapter6 adapter = m_codeadapter as ICodeAdapter6;
 				if(adapter != null)
 				{
-					object obj = adapter.GetExpressionProperty(ExpressionProperties.IsIntermediate, expr);
-					if(obj != null && obj is bool)
-						return (bool)obj;
+					object property = adapter.GetExpressionProperty(ExpressionProperties.IsIntermediate, expr);
+					if(property != null && property is bool)
+						return (bool)property;
 				}
 			}
 			return false;
