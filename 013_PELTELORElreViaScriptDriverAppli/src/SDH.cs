@@ -178,7 +178,7 @@ namespace PELTELOR.ElreVia.ScriptDriverApplicationComposer
                 foreach (IModuleInstance mi in GetAllObjectsOfType<IModuleInstanceObject>(prj.Handle))
                 {
                     if (pred(mi))
-                        lstRes.Add((object)CreateScriptObject(mi.InstanceGuid, null));
+                        lstRes.Add(CreateScriptObject(mi.InstanceGuid, null));
                 }
             }
             return lstRes.Cast<IExtendedObject<IScriptObject>>().ToList();
@@ -191,7 +191,7 @@ namespace PELTELOR.ElreVia.ScriptDriverApplicationComposer
             IList<object> lstRes = ScriptEngine.CreatePythonList();
             if (list != null)
                 foreach (T o in list)
-                    lstRes.Add((object)o);
+                    lstRes.Add(o);
             return lstRes.Cast<T>().ToList();
         }
         public static IExtendedObject<IScriptObject> CreateScriptObject(Guid gd, IExtendedObject<IScriptProject> project)
