@@ -411,8 +411,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCIP
             string st = stParam.ToLowerInvariant();
             if (st.StartsWith("param") && _htParameters.Contains(st))
             {
-                CIPParameter par = (CIPParameter)_htParameters[st];
-                return par;
+                return (CIPParameter)_htParameters[st];
             }
 
             return null;
@@ -469,8 +468,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCIP
             string st = stAssembly.ToLowerInvariant();
             if (st.StartsWith("assem") && _htAssemblies.Contains(st))
             {
-                CIPAssembly assem = (CIPAssembly)_htAssemblies[st];
-                return assem;
+                return (CIPAssembly)_htAssemblies[st];
             }
 
             return null;
