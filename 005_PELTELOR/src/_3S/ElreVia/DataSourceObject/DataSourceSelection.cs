@@ -527,11 +527,11 @@ namespace PELTELOR.ElreVia.DataSourceObject
                 // dropped.
                 foreach (KeyValuePair<IDataSourceItem, IDataSourceItem> pair in lstChildToReplace)
                 {
-                    DataSourceItemBase item1 = item as DataSourceItemBase;
-                    if (item1 != null)
+                    DataSourceItemBase itemBase = item as DataSourceItemBase;
+                    if (itemBase != null)
                     {
-                        item1.RemoveItem(pair.Key);
-                        item1.AddItem(pair.Value);
+                        itemBase.RemoveItem(pair.Key);
+                        itemBase.AddItem(pair.Value);
                     }
                 }
             }
@@ -904,40 +904,40 @@ namespace PELTELOR.ElreVia.DataSourceObject
         /// <returns></returns>
         private IDataSourceItem MapToNewSymbolicItems(IDataSourceItem item)
         {
-            IDataSourceItem item2 = null;
+            IDataSourceItem mappedItem = null;
             // Legacy items are mapped to the newer item types; a signature directly below an
             // application becomes a SignaturePathItem, all other signatures, arrays and variables
             // become volatile leaf items.
             if (item is DeviceDataSourceItem || item is ApplicationDataSourceItem)
             {
-                item2 = new NamespacePathItem(item.Name, item.QualifiedName, item.Guid);
+                mappedItem = new NamespacePathItem(item.Name, item.QualifiedName, item.Guid);
             }
             else if (item is SignatureDataSourceItem && item.Parent is ApplicationDataSourceItem)
             {
-                item2 = new SignaturePathItem(item.Name, item.QualifiedName, item.Guid, item.Type, (Icon)item.Icon);
+                mappedItem = new SignaturePathItem(item.Name, item.QualifiedName, item.Guid, item.Type, (Icon)item.Icon);
             }
             else if (item is SignatureDataSourceItem)
             {
-                item2 = new VolatileVariablePathItem(item.Name, item.QualifiedName, (Icon)item.Icon);
+                mappedItem = new VolatileVariablePathItem(item.Name, item.QualifiedName, (Icon)item.Icon);
             }
             else if (item is ArrayDataSourceItem)
             {
-                item2 = new VolatileVariablePathItem(item.Name, item.QualifiedName, (Icon)item.Icon);
+                mappedItem = new VolatileVariablePathItem(item.Name, item.QualifiedName, (Icon)item.Icon);
             }
             else if (item is VariableDataSourceItem)
             {
-                item2 = new VolatileVariablePathItem(item.Name, item.QualifiedName, (Icon)item.Icon);
-                ((VolatileVariablePathItem)item2).AccessRight = ((VariableDataSourceItem)item).AccessRight;
+                mappedItem = new VolatileVariablePathItem(item.Name, item.QualifiedName, (Icon)item.Icon);
+                ((VolatileVariablePathItem)mappedItem).AccessRight = ((VariableDataSourceItem)item).AccessRight;
             }
             // Volatile items are leaves, so their children are not mapped.
-            if (item2 != null && (!(item2 is VolatileVariablePathItem)))
+            if (mappedItem != null && (!(mappedItem is VolatileVariablePathItem)))
             {
                 foreach (IDataSourceItem child in item.GetItems())
                 {
-                    item2.AddItem(this.MapToNewSymbolicItems(child));
+                    mappedItem.AddItem(this.MapToNewSymbolicItems(child));
                 }
             }
-            return item2;
+            return mappedItem;
         }
 
         /// <summary>
