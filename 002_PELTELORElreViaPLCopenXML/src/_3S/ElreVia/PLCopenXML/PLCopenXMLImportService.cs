@@ -396,24 +396,24 @@ namespace PELTELOR.ElreVia.PLCopenXML
                     {
                         // An existing folder with the same display name is reused instead of
                         // creating a duplicate.
-                        foreach (IPSNode node2 in parentNode.GetNodes())
+                        foreach (IPSNode existingNode in parentNode.GetNodes())
                         {
-                            if (node2.GetName(true) == foldersToCreate[i].Name && node2.IsFolder)
+                            if (existingNode.GetName(true) == foldersToCreate[i].Name && existingNode.IsFolder)
                             {
                                 bFolderExists = true;
-                                parentNode = node2;
+                                parentNode = existingNode;
                                 break;
                             }
                         }
                     }
                     else
                     {
-                        foreach (IPSNode node2 in projStructure.GetNodes())
+                        foreach (IPSNode existingNode in projStructure.GetNodes())
                         {
-                            if (node2.GetName(true) == foldersToCreate[i].Name && node2.IsFolder)
+                            if (existingNode.GetName(true) == foldersToCreate[i].Name && existingNode.IsFolder)
                             {
                                 bFolderExists = true;
-                                parentNode = node2;
+                                parentNode = existingNode;
                                 break;
                             }
                         }
