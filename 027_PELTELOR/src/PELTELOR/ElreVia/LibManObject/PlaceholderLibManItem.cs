@@ -111,22 +111,22 @@ namespace PELTELOR.ElreVia.LibManObject
     /// </summary>
     private void SetEffective(IManagedLibrary effectiveResolution, IManagedLibraryRepository effectiveRepos, bool resolutionNotRequired)
     {
-      bool flag = false;
+      bool bChanged = false;
       if (effectiveResolution != null)
       {
         if (this._effectiveResolution == null)
-          flag = true;
+          bChanged = true;
         else if (this._effectiveResolution.DisplayName != effectiveResolution.DisplayName)
-          flag = true;
+          bChanged = true;
       }
       else if (this._effectiveResolution != null)
-        flag = true;
+        bChanged = true;
       if (resolutionNotRequired != this._resolutionNotRequired)
-        flag = true;
+        bChanged = true;
       this._effectiveResolution = effectiveResolution;
       this._effectiveRepos = effectiveRepos;
       this._resolutionNotRequired = resolutionNotRequired;
-      if (!flag)
+      if (!bChanged)
         return;
       this.OnContentChanged(EventArgs.Empty);
     }
@@ -239,9 +239,9 @@ namespace PELTELOR.ElreVia.LibManObject
     {
       // Resolves on every call, so formatting can update resolution state and raise
       // ContentChanged.
-      string str = this.Resolve(null);
-      if (str != null)
-        return string.Format("{0} = {1}", this._stPlaceholderName, str);
+      string stManLibPath = this.Resolve(null);
+      if (stManLibPath != null)
+        return string.Format("{0} = {1}", this._stPlaceholderName, stManLibPath);
       if (this.ResolutionNotRequired)
         return string.Format("{0} = {1}", this._stPlaceholderName, NOT_REQUIRED);
       return string.Format("{0} = {1}", this._stPlaceholderName, NOT_RESOLVED);
@@ -314,10 +314,10 @@ namespace PELTELOR.ElreVia.LibManObject
       if (this._dicParams == null)
       {
         __LM.IPreCompileContext[] libraryContexts = __SI.LanguageModelMgr.LibraryContexts;
-        string str = this.Resolve(ctx);
+        string stManLibPath = this.Resolve(ctx);
         foreach (__LM.IPreCompileContext preCompileContext in libraryContexts)
         {
-          if (string.Compare(preCompileContext.LibraryPath, str, true) == 0)
+          if (string.Compare(preCompileContext.LibraryPath, stManLibPath, true) == 0)
           {
             foreach (__LM.ISignature signature in preCompileContext.GVLSignatures)
             {
@@ -346,14 +346,14 @@ namespace PELTELOR.ElreVia.LibManObject
     {
       if (Common.CompilerVersionManager.CompilerVersionToUse() < new Version(3, 5, 4, 0))
         return this.WrongGetParameterValues(ctx);
-      string str = this.Resolve(ctx);
+      string stManLibPath = this.Resolve(ctx);
       if (this._effectiveResolution == null)
         return new Dictionary<string, __LM.IExpression>();
       if (this._dicParams == null)
         this._dicParams = new Dictionary<string, __LM.IExpression>();
       foreach (__LM.IPreCompileContext preCompileContext in __SI.LanguageModelMgr.LibraryContexts)
       {
-        if (string.Compare(preCompileContext.LibraryPath, str, true) == 0)
+        if (string.Compare(preCompileContext.LibraryPath, stManLibPath, true) == 0)
         {
           foreach (__LM.ISignature signature in preCompileContext.GVLSignatures)
           {
