@@ -206,10 +206,10 @@ namespace PELTELOR.ElreVia.DeviceEditorCIP.DeviceNet
 
 						foreach (Guid subObjectGuid in metaObj.SubObjectGuids)
 						{
-							IMetaObject obj = null;
-							obj = SystemInstances.ObjectMgr.GetObjectToRead(NetHandle, subObjectGuid);
+							IMetaObject subMetaObject = null;
+							subMetaObject = SystemInstances.ObjectMgr.GetObjectToRead(NetHandle, subObjectGuid);
 							//Get the object
-							if ((obj != null) && typeof(IDeviceObject).IsAssignableFrom(obj.Object.GetType()))
+							if ((subMetaObject != null) && typeof(IDeviceObject).IsAssignableFrom(subMetaObject.Object.GetType()))
 							{
 
 								isEditor = false;
@@ -229,7 +229,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCIP.DeviceNet
 								}
 								if (!isEditor)
 								{
-									subObject = obj.Object as IDeviceObject;
+									subObject = subMetaObject.Object as IDeviceObject;
 								}
 								else
 								{
@@ -259,12 +259,12 @@ namespace PELTELOR.ElreVia.DeviceEditorCIP.DeviceNet
 													UInt32.TryParse(stNodeId, out macId);
 
 													if (!_htNodes.Contains(macId))
-														_htNodes.Add(macId, obj.Name);
-													else if ((_htNodes[macId] as string) != obj.Name)
+														_htNodes.Add(macId, subMetaObject.Name);
+													else if ((_htNodes[macId] as string) != subMetaObject.Name)
 													{
 														if (!_htDoubledID.ContainsKey(macId))
 														{
-															DeviceNetErrors errors = new DeviceNetErrors(obj.ObjectGuid, _htNodes[macId] as string);
+															DeviceNetErrors errors = new DeviceNetErrors(subMetaObject.ObjectGuid, _htNodes[macId] as string);
 															_htDoubledID.Add(macId, errors);
 															_htAllDoubleId.Add(_htNodes[macId], macId);
 														}
@@ -272,8 +272,8 @@ namespace PELTELOR.ElreVia.DeviceEditorCIP.DeviceNet
 														// throw, unlike the block for the scanner node
 														// above.
 														DeviceNetErrors row = _htDoubledID[macId] as DeviceNetErrors;
-														row.ErrorMsg += ", " + obj.Name;
-														_htAllDoubleId.Add(obj.Name, macId);
+														row.ErrorMsg += ", " + subMetaObject.Name;
+														_htAllDoubleId.Add(subMetaObject.Name, macId);
 													}
 												}
 												catch
@@ -327,8 +327,8 @@ namespace PELTELOR.ElreVia.DeviceEditorCIP.DeviceNet
 																}
 
 																string errString = String.Format(Strings.ErrorRPINotMultiple,
-																	conType, obj.Name, rpi / 1000, busCycleTime / 1000);
-																_liTimingErrors.Add(new DeviceNetErrors(obj.ObjectGuid, errString));
+																	conType, subMetaObject.Name, rpi / 1000, busCycleTime / 1000);
+																_liTimingErrors.Add(new DeviceNetErrors(subMetaObject.ObjectGuid, errString));
 															}
 														}
 													}
