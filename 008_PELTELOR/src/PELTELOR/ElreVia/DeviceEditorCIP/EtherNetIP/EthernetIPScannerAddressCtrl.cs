@@ -101,7 +101,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCIP.EtherNetIP
 			{
 			{
 				BitArray config;
-				int[] array;
+				int[] configWords;
 				if (con.HostParameterSet.Contains(273))
 				{
 					// The 32 bits are packed into one int through CopyTo, with bit 0 as the least
@@ -156,9 +156,9 @@ namespace PELTELOR.ElreVia.DeviceEditorCIP.EtherNetIP
 							config.Set(4, true);
 						}
 					}
-					array = new int[1];
-					config.CopyTo(array, 0);
-					((IDataElement)con.HostParameterSet.GetParameter(273)).Value = array[0].ToString();
+					configWords = new int[1];
+					config.CopyTo(configWords, 0);
+					((IDataElement)con.HostParameterSet.GetParameter(273)).Value = configWords[0].ToString();
 				}
 			}
 			//Autoreestablish
@@ -193,7 +193,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCIP.EtherNetIP
 				// true bits, so all options stay enabled.
 				uint iCapabilities = uint.MaxValue;
 				BitArray bitCapabilities;
-				bool[] array;
+				bool[] capabilityBits;
 				uint configuration;
 				BitArray bitConfiguration;
 				if (con.HostParameterSet.Contains(0))
@@ -201,8 +201,8 @@ namespace PELTELOR.ElreVia.DeviceEditorCIP.EtherNetIP
 					value = ((IDataElement)con.HostParameterSet.GetParameter(0)).Value;
 					// The capability bits are read up to index 7, so the parsed array must hold at
 					// least 8 bits. Otherwise the BitArray indexer throws.
-					array = CIPHelper.ConvertStringToArray(value.Replace('{', '[').Replace('}', ']'));
-					bitCapabilities = new BitArray(array);
+					capabilityBits = CIPHelper.ConvertStringToArray(value.Replace('{', '[').Replace('}', ']'));
+					bitCapabilities = new BitArray(capabilityBits);
 				}
 				else
 				{
