@@ -14,16 +14,16 @@ namespace PELTELOR.ElreVia.VisuGenerated.Online
 		{
 		}
 
-		internal static bool IsConstant(string stInstancePath, out object obj)
+		internal static bool IsConstant(string stInstancePath, out object value)
 		{
 			TypeClass tc = TypeClass.BOOL;
 			// The type class is discarded by this overload.
-			return IsConstant(stInstancePath, out obj, out tc);
+			return IsConstant(stInstancePath, out value, out tc);
 		}
 
-		internal static bool IsConstant(string stInstancePath, out object obj, out TypeClass typeClass)
+		internal static bool IsConstant(string stInstancePath, out object value, out TypeClass typeClass)
 		{
-			obj = null;
+			value = null;
 			typeClass = TypeClass.BOOL;
 			bool bIsConstant = false;
 
@@ -38,13 +38,13 @@ namespace PELTELOR.ElreVia.VisuGenerated.Online
 				{
 					// Any exception from the converter means the string is not treated as a
 					// constant.
-					_converterFromIEC.GetLiteralValue(stInstancePath, ref obj, ref typeClass);
-					bIsConstant = (null != obj);
+					_converterFromIEC.GetLiteralValue(stInstancePath, ref value, ref typeClass);
+					bIsConstant = (null != value);
 					// For an ENUM literal, the type class is replaced by the class of the
 					// constant's type when OnlineConstant provides one.
 					if (bIsConstant && typeClass == TypeClass.ENUM)
 					{
-						OnlineConstant onlineConstant = new OnlineConstant(obj, true);
+						OnlineConstant onlineConstant = new OnlineConstant(value, true);
 						if (null != onlineConstant.Type)
 						{
 							Core.LanguageModel.IType enumType = onlineConstant.Type;
