@@ -132,8 +132,7 @@ namespace PELTELOR.ElreVia.PLCopenXML
 		private static IPLCopenDeviceImporterFactory GetImporterFactory()
 		{
 			Guid GUID_DEVICEIMPORTERFACTORY = new Guid("{BA96D5DF-9F29-43F3-B5BD-4C613474D548}");
-			IPLCopenDeviceImporterFactory factory = (IPLCopenDeviceImporterFactory)ComponentManager.Singleton.CreateInstance(GUID_DEVICEIMPORTERFACTORY);
-			return factory;
+			return (IPLCopenDeviceImporterFactory)ComponentManager.Singleton.CreateInstance(GUID_DEVICEIMPORTERFACTORY);
 		}
 
 
