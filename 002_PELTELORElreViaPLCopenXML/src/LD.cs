@@ -535,8 +535,7 @@ namespace PELTELOR.ElreVia.PLCopenXML
     {
       get
       {
-        var gob = UniqueIdGenerator.GetGob(nLocalId);
-        return gob;
+        return UniqueIdGenerator.GetGob(nLocalId);
       }
     }
 
