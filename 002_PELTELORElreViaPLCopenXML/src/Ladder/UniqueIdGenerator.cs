@@ -25,8 +25,7 @@ namespace PELTELOR.ElreVia.PLCopenXML.Ladder
         
         public Boolean ContainsKey(UInt64 localId)
         {
-            Boolean result = this.table.ContainsKey(localId);
-            return result;
+            return this.table.ContainsKey(localId);
         }
 
         public void AddGob(GraphicalObjectBase gob)
