@@ -448,8 +448,7 @@ namespace PELTELOR.ElreVia.DataSourceObject
         {
             get
             {
-                string[] aslPossibilities = new string[] { Strings.FirstFoundDevice, Strings.ExactlyFoundDevice };
-                return aslPossibilities;
+                return new string[] { Strings.FirstFoundDevice, Strings.ExactlyFoundDevice };
             }
         }
 
