@@ -205,8 +205,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCIP
       // The pattern has only non-capturing groups, so Split returns just the fields; a capturing
       // group would insert its text into the result. Fields keep their quotes and spaces:
       // a,"b,c",d gives a | "b,c" | d.
-      string[] s = trimmer.Split( stLine );
-      return s;
+      return trimmer.Split( stLine );
     }
 	
     /// <summary>
