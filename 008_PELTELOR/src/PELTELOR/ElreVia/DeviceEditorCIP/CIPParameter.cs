@@ -451,8 +451,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCIP
                 ICompiledType compiltype = _OwnParser.ParseTypeDeclaration();
 
                 // Size gives bytes, so 8 is the factor. For example, a 4-byte type gives 32.
-                uint bitsize = (uint)(compiltype.Size(null) * 8);
-                return bitsize;
+                return (uint)(compiltype.Size(null) * 8);
             }
             else
                 return 0;
