@@ -312,8 +312,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCIP
 				return null;
 			}
 			TreeTableViewNode tv = _ConnectionTree.SelectedNodes[0];
-			ITreeTableNode mn = _ConnectionTree.GetModelNode(tv);
-			return mn;
+			return _ConnectionTree.GetModelNode(tv);
 		}
 
 		/// <summary>
