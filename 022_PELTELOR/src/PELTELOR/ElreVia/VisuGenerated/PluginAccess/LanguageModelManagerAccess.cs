@@ -20,8 +20,7 @@ namespace PELTELOR.ElreVia.VisuGenerated.PluginAccess
 			newScanner.AllowMultipleUnderlines = bAllowMultipleUnderlines;
 			// Uses "as", so the result is null when the created parser does not implement
 			// IParser2.
-			IParser2 parser = SystemInstances.LanguageModelMgr.CreateParser(newScanner) as IParser2;
-			return parser;
+			return SystemInstances.LanguageModelMgr.CreateParser(newScanner) as IParser2;
 		}
 
 		internal static IConverterToIEC ConverterToIEC
