@@ -30,8 +30,7 @@ namespace PELTELOR.ElreVia.VisuGenerated.VisualElement.TypeNode
     /// </summary>
     public bool IsValidInstance(ref object obj)
     {
-      bool retVal = (obj is IComplexElementCall);
-      return retVal;
+      return (obj is IComplexElementCall);
     }
 
     #endregion
