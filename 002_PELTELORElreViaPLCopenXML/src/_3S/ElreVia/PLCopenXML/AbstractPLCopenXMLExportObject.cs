@@ -709,17 +709,17 @@ namespace PELTELOR.ElreVia.PLCopenXML
                     // it.
                     writer.WriteStartElement("derived");
                     writer.WriteAttributeString("name", type.ToString());
-                    LList<IData> dataList1 = new LList<IData>();
+                    LList<IData> derivedDataList = new LList<IData>();
                     foreach (IPLCopenXMLAddDataProvider adp in PLCopenXMLExportService.AddDataProviders)
                     {
                         IData[] arrData = adp.GetAddDataDerived(nProjectHandle, objectGuid, type, reporter);
                         if (arrData != null)
-                            dataList1.AddRange(arrData);
+                            derivedDataList.AddRange(arrData);
                     }
 
-                    bool bAddDataWritten1 = false;
-                    AbstractPLCopenXMLExportObject.WriteDataElements(writer, dataList1.ToArray(), ref bAddDataWritten1);
-                    if (bAddDataWritten1)
+                    bool bDerivedAddDataWritten = false;
+                    AbstractPLCopenXMLExportObject.WriteDataElements(writer, derivedDataList.ToArray(), ref bDerivedAddDataWritten);
+                    if (bDerivedAddDataWritten)
                         writer.WriteEndElement();
 
                     writer.WriteEndElement();
@@ -997,13 +997,13 @@ namespace PELTELOR.ElreVia.PLCopenXML
             // List-level addData collects, in this order, signature attributes, build properties,
             // the declaration text (only when the settings ask for it) and provider data, all in
             // one addData element.
-            bool bAddDataWritten1 = false;
+            bool bListAddDataWritten = false;
             if (signature != null)
-                ExportAttributes(writer, signature, ref bAddDataWritten1);
+                ExportAttributes(writer, signature, ref bListAddDataWritten);
             if (buildProperty != null)
-                ExportBuildProperty(writer, buildProperty, ref bAddDataWritten1);
+                ExportBuildProperty(writer, buildProperty, ref bListAddDataWritten);
             if (varDeclObject != null && settings.ExportDeclarationsAsPlainText)
-                ExportInterfaceAsPlainText(writer, varDeclObject, ref bAddDataWritten1);
+                ExportInterfaceAsPlainText(writer, varDeclObject, ref bListAddDataWritten);
 
             // The object is read again here so that providers can be asked for
             // global-variable-list data instead of plain var-list data. For a GVL, the variables
@@ -1013,24 +1013,24 @@ namespace PELTELOR.ElreVia.PLCopenXML
             if (metaObjectTmp.Object is IGVLObject)
                 bIsObjectGlobalVarList = true;
 
-            LList<IData> addData1 = new LList<IData>();
-            IData[] arrData1;
+            LList<IData> listAddData = new LList<IData>();
+            IData[] arrListData;
             foreach (IPLCopenXMLAddDataProvider adp in PLCopenXMLExportService.AddDataProviders)
             {
                 if (bIsObjectGlobalVarList)
-                    arrData1 = adp.GetAddDataGlobalVars((IGVLObject)metaObjectTmp.Object, reporter);
+                    arrListData = adp.GetAddDataGlobalVars((IGVLObject)metaObjectTmp.Object, reporter);
                 else
                 {
                     // Providers get a copy of the list as an array, so they cannot change varList.
                     IVariable[] arrVariables = new IVariable[varList.Count];
                     varList.CopyTo(arrVariables, 0);
-                    arrData1 = adp.GetAddDataVarList(attrs.Scope, nProjectHandle, objectGuid, arrVariables, reporter);
+                    arrListData = adp.GetAddDataVarList(attrs.Scope, nProjectHandle, objectGuid, arrVariables, reporter);
                 }
-                if (arrData1 != null)
-                    addData1.AddRange(arrData1);
+                if (arrListData != null)
+                    listAddData.AddRange(arrListData);
             }
-            AbstractPLCopenXMLExportObject.WriteDataElements(writer, addData1.ToArray(), ref bAddDataWritten1);
-            if (bAddDataWritten1)
+            AbstractPLCopenXMLExportObject.WriteDataElements(writer, listAddData.ToArray(), ref bListAddDataWritten);
+            if (bListAddDataWritten)
                 writer.WriteEndElement();
 
             if (!string.IsNullOrEmpty(stDocumentation))
