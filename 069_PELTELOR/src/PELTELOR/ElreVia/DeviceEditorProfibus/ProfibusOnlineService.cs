@@ -50,10 +50,9 @@ namespace PELTELOR.ElreVia.DeviceEditorProfibus
         {
             Guid guid = guidRootDevice;
             IMetaObjectStub metaObjectStub = SystemInstances.ObjectMgr.GetMetaObjectStub(nProjectHandle, guid);
-            Guid result;
             if (typeof(IDeviceObject).IsAssignableFrom(metaObjectStub.ObjectType))
             {
-                bool flag = false;
+                bool done = false;
                 do
                 {
                     IMetaObject objectToRead = SystemInstances.ObjectMgr.GetObjectToRead(nProjectHandle, guid);
@@ -65,27 +64,25 @@ namespace PELTELOR.ElreVia.DeviceEditorProfibus
                             // Side effect: remembers the identification of the device that owns
                             // the gateway setting.
                             this._plcidentification = deviceObject.DeviceIdentification;
-                            flag = true;
+                            done = true;
                         }
                     }
-                    if (!flag)
+                    if (!done)
                     {
                         guid = objectToRead.ParentObjectGuid;
                         if (guid == Guid.Empty)
                         {
-                            flag = true;
+                            done = true;
                         }
                     }
                 }
-                while (!flag);
-                if (flag)
+                while (!done);
+                if (done)
                 {
-                    result = guid;
-                    return result;
+                    return guid;
                 }
             }
-            result = Guid.Empty;
-            return result;
+            return Guid.Empty;
         }
 
         /// <summary>
@@ -161,8 +158,8 @@ namespace PELTELOR.ElreVia.DeviceEditorProfibus
         /// </summary>
         private uint GetModuleInstance(IDeviceObject rootDevice)
         {
-            bool flag = false;
-            uint num = 0u;
+            bool done = false;
+            uint instance = 0u;
             Guid gatewayGuid = rootDevice.MetaObject.ObjectGuid;
             IMetaObjectStub metaObjectStub = SystemInstances.ObjectMgr.GetMetaObjectStub(rootDevice.MetaObject.ProjectHandle, gatewayGuid);
             IDeviceObject3 deviceObject = null;
@@ -171,43 +168,43 @@ namespace PELTELOR.ElreVia.DeviceEditorProfibus
                 do
                 {
                     IMetaObject objectToRead = SystemInstances.ObjectMgr.GetObjectToRead(rootDevice.MetaObject.ProjectHandle, gatewayGuid);
-                    IDeviceObject deviceObject2 = null;
+                    IDeviceObject currentDevice = null;
                     if (objectToRead.Object is IDeviceObject)
                     {
-                        deviceObject2 = (IDeviceObject)objectToRead.Object;
+                        currentDevice = (IDeviceObject)objectToRead.Object;
                     }
                     // A connector object is replaced by the device it belongs to, so the gateway
                     // check and the next parent step use that device.
                     if (objectToRead.Object is IExplicitConnector)
                     {
                         IExplicitConnector explicitConnector = objectToRead.Object as IExplicitConnector;
-                        deviceObject2 = explicitConnector.GetDeviceObject();
-                        if (deviceObject2 != null)
+                        currentDevice = explicitConnector.GetDeviceObject();
+                        if (currentDevice != null)
                         {
-                            gatewayGuid = deviceObject2.MetaObject.ObjectGuid;
+                            gatewayGuid = currentDevice.MetaObject.ObjectGuid;
                         }
                     }
-                    if (deviceObject2 != null && deviceObject2.CommunicationSettings.Gateway != Guid.Empty)
+                    if (currentDevice != null && currentDevice.CommunicationSettings.Gateway != Guid.Empty)
                     {
-                        flag = true;
-                        deviceObject = (IDeviceObject3)deviceObject2;
+                        done = true;
+                        deviceObject = (IDeviceObject3)currentDevice;
                     }
                     else
                     {
                         gatewayGuid = objectToRead.ParentObjectGuid;
                         if (gatewayGuid == Guid.Empty)
                         {
-                            flag = true;
-                            deviceObject = (IDeviceObject3)deviceObject2;
+                            done = true;
+                            deviceObject = (IDeviceObject3)currentDevice;
                         }
                     }
                 }
-                while (!flag);
+                while (!done);
             }
-            if (flag)
+            if (done)
             {
                 IIoModuleIterator ioModuleIterator = deviceObject.CreateModuleIterator();
-                int num2 = 0;
+                int depth = 0;
                 do
                 {
                     if (ioModuleIterator.Current.IsConnector)
@@ -219,28 +216,28 @@ namespace PELTELOR.ElreVia.DeviceEditorProfibus
                             if (ioModuleEditorHelper.ObjectGuid == rootDevice.MetaObject.ObjectGuid)
                             {
                                 ioModuleEditorHelper.Dispose();
-                                return num;
+                                return instance;
                             }
-                            num += 1u;
+                            instance += 1u;
                         }
                         ioModuleEditorHelper.Dispose();
                     }
-                    // Depth-first walk. num2 tracks depth below the start node, and the walk ends
+                    // Depth-first walk. depth counts levels below the start node, and the walk ends
                     // once it climbs back to depth 0 with no more siblings.
                     if (ioModuleIterator.MoveToFirstChild())
                     {
-                        num2++;
+                        depth++;
                         continue;
                     }
-                    while (!ioModuleIterator.MoveToNextSibling() && num2 > 0)
+                    while (!ioModuleIterator.MoveToNextSibling() && depth > 0)
                     {
                         ioModuleIterator.MoveToParent();
-                        num2--;
+                        depth--;
                     }
                 }
-                while (num2 > 0);
+                while (depth > 0);
             }
-            return num;
+            return instance;
         }
 
         /// <summary>
@@ -268,9 +265,9 @@ namespace PELTELOR.ElreVia.DeviceEditorProfibus
                     // the packet is cut from abyData at the current offset.
                     if (profibusService.byPacketSize > 0)
                     {
-                        byte[] array = new byte[(int)profibusService.byPacketSize];
-                        Buffer.BlockCopy(profibusService.abyData, (int)profibusService.uiPacketOffset, array, 0, (int)profibusService.byPacketSize);
-                        writer.Write(array);
+                        byte[] packet = new byte[profibusService.byPacketSize];
+                        Buffer.BlockCopy(profibusService.abyData, profibusService.uiPacketOffset, packet, 0, profibusService.byPacketSize);
+                        writer.Write(packet);
                     }
                     writer.AlignWithFillByte(0);
                 }
@@ -299,35 +296,34 @@ namespace PELTELOR.ElreVia.DeviceEditorProfibus
                     // skipped byte, total size, offset, packet length and payload.
                     profibusService.abyErrorCode = reader.ReadBytes(4);
                     reader.ReadByte();
-                    uint num = (uint)reader.ReadUShort();
-                    ushort num2 = reader.ReadUShort();
-                    byte b = reader.ReadByte();
-                    byte[] array = reader.ReadBytes();
+                    uint completeSize = reader.ReadUShort();
+                    ushort packetOffset = reader.ReadUShort();
+                    byte packetLength = reader.ReadByte();
+                    byte[] packet = reader.ReadBytes();
                     if (profibusServices == ProfibusServices.READRESPONSE)
                     {
                         // A packet at offset 0 starts a new read, so the buffer is sized to the
                         // full record length given by the device.
-                        if (num2 == 0)
+                        if (packetOffset == 0)
                         {
-                            profibusService.abyData = new byte[(long)((ulong)num)];
+                            profibusService.abyData = new byte[completeSize];
                         }
                         // Every packet must match the allocated total and fit inside it. A
                         // mismatch throws into the catch below, which ends the service with type
                         // and size reset to 0.
-                        if (profibusService.abyData == null || (ulong)profibusService.abyData.Length != (ulong)num || array == null || array.Length < (int)b || profibusService.abyData.Length < (int)num2 + (int)b)
+                        if (profibusService.abyData == null || (ulong)profibusService.abyData.Length != (ulong)completeSize || packet == null || packet.Length < packetLength || profibusService.abyData.Length < packetOffset + packetLength)
                         {
                             throw new InvalidOperationException();
                         }
-                        Buffer.BlockCopy(array, 0, profibusService.abyData, (int)num2, (int)b);
-                        // The b > 0 test stops endless resending of empty packets. Example: a
+                        Buffer.BlockCopy(packet, 0, profibusService.abyData, packetOffset, packetLength);
+                        // The packetLength > 0 test stops endless resending of empty packets. Example: a
                         // 600-byte record arrives as 255 at 0, 255 at 255 and 90 at 510. Since 510
                         // + 90 is not below 600, the third packet ends the read.
-                        if (b > 0 && (ulong)num > (ulong)num2 + (ulong)b)
+                        if (packetLength > 0 && (ulong)completeSize > (ulong)packetOffset + (ulong)packetLength)
                         {
-                            profibusService.uiPacketOffset += b;
+                            profibusService.uiPacketOffset += packetLength;
                             this._asyncservice.SendAsyncService(this._onlineDevice, fdtservice);
-                            bool result = false;
-                            return result;
+                            return false;
                         }
                     }
                     // Writes advance by the packet just sent, and the next packet is at most 255
@@ -336,19 +332,18 @@ namespace PELTELOR.ElreVia.DeviceEditorProfibus
                     if (profibusServices == ProfibusServices.WRITERESPONSE && profibusService.uiPacketOffset + (uint)profibusService.byPacketSize < (uint)profibusService.uiCompleteDataSize)
                     {
                         profibusService.uiPacketOffset += profibusService.byPacketSize;
-                        ushort num3 = (ushort)((uint)profibusService.uiCompleteDataSize - profibusService.uiPacketOffset);
-                        if (num3 > 255)
+                        ushort nextPacketSize = (ushort)((uint)profibusService.uiCompleteDataSize - profibusService.uiPacketOffset);
+                        if (nextPacketSize > 255)
                         {
-                            num3 = 255;
+                            nextPacketSize = 255;
                         }
-                        profibusService.byPacketSize = (byte)num3;
+                        profibusService.byPacketSize = (byte)nextPacketSize;
                         this._asyncservice.SendAsyncService(this._onlineDevice, fdtservice);
-                        bool result = false;
-                        return result;
+                        return false;
                     }
                     // Callers tell the outcome by byServiceType, which now holds the response
                     // type, and by the completed size.
-                    profibusService.uiCompleteDataSize = (ushort)num;
+                    profibusService.uiCompleteDataSize = (ushort)completeSize;
                     profibusService.byServiceType = (byte)profibusServices;
                 }
             }
@@ -379,11 +374,9 @@ namespace PELTELOR.ElreVia.DeviceEditorProfibus
             profibusService.byPacketSize = 0;
             if (this._onlineDevice == null)
             {
-                bool flag = this.GetOnlineService();
-                if (!flag)
+                if (!this.GetOnlineService())
                 {
-                    bool result = false;
-                    return result;
+                    return false;
                 }
             }
             if (this._asyncservice != null)
@@ -391,8 +384,7 @@ namespace PELTELOR.ElreVia.DeviceEditorProfibus
                 IFdtService fdtService = this._asyncservice.CreateService(32u, this._uiModuleInstance, guidInvokeId, FdtServiceTypes.Fieldbus, new FdtWriterCallback(this.Writer), new FdtReaderCallback(this.Reader), ServiceEndCallback);
                 fdtService.FieldbusService = profibusService;
                 this._asyncservice.SendAsyncService(this._onlineDevice, fdtService);
-                bool result = true;
-                return result;
+                return true;
             }
             throw new SystemException(Strings.Error_Unkown_service);
         }
@@ -485,15 +477,13 @@ namespace PELTELOR.ElreVia.DeviceEditorProfibus
                     profibusService.uiPacketOffset = reader.ReadUShort();
                     profibusService.byPacketSize = reader.ReadByte();
                     profibusService.abyData = reader.ReadBytes((int)profibusService.byPacketSize);
-                    bool result = true;
-                    return result;
+                    return true;
                 }
             }
             catch
             {
             }
-            bool result2 = false;
-            return result2;
+            return false;
         }
 
         /// <summary>
@@ -509,11 +499,9 @@ namespace PELTELOR.ElreVia.DeviceEditorProfibus
             profibusService.byPacketSize = 0;
             if (this._onlineDevice == null)
             {
-                bool flag = this.GetOnlineService();
-                if (!flag)
+                if (!this.GetOnlineService())
                 {
-                    bool result = false;
-                    return result;
+                    return false;
                 }
             }
             if (this._asyncservice != null)
@@ -521,8 +509,7 @@ namespace PELTELOR.ElreVia.DeviceEditorProfibus
                 IFdtService fdtService = this._asyncservice.CreateService(32u, this._uiModuleInstance, guidInvokeId, FdtServiceTypes.Fieldbus, new FdtWriterCallback(this.DiagnosisWriter), new FdtReaderCallback(this.DiagnosisReader), ServiceEndCallback);
                 fdtService.FieldbusService = profibusService;
                 this._asyncservice.SendAsyncService(this._onlineDevice, fdtService);
-                bool result = true;
-                return result;
+                return true;
             }
             throw new SystemException(Strings.Error_Unkown_service);
         }
@@ -553,15 +540,13 @@ namespace PELTELOR.ElreVia.DeviceEditorProfibus
                 {
                     profibusMasterServiceDPV.byServiceType = reader.ReadByte();
                     profibusMasterServiceDPV.ProfibusMasterState = reader.ReadByte();
-                    bool result = true;
-                    return result;
+                    return true;
                 }
             }
             catch
             {
             }
-            bool result2 = false;
-            return result2;
+            return false;
         }
 
         public bool ProfibusReadMasterRequestDPV0(Guid guidInvokeId, AsyncCallback ServiceEndCallback)
@@ -570,11 +555,9 @@ namespace PELTELOR.ElreVia.DeviceEditorProfibus
             profibusMasterServiceDPV.byServiceType = 6;
             if (this._onlineDevice == null)
             {
-                bool flag = this.GetOnlineService();
-                if (!flag)
+                if (!this.GetOnlineService())
                 {
-                    bool result = false;
-                    return result;
+                    return false;
                 }
             }
             if (this._asyncservice != null)
@@ -582,8 +565,7 @@ namespace PELTELOR.ElreVia.DeviceEditorProfibus
                 IFdtService fdtService = this._asyncservice.CreateService(32u, this._uiModuleInstance, guidInvokeId, FdtServiceTypes.Fieldbus, new FdtWriterCallback(this.MasterWriterDPV0), new FdtReaderCallback(this.MasterReaderDPV0), ServiceEndCallback);
                 fdtService.FieldbusService = profibusMasterServiceDPV;
                 this._asyncservice.SendAsyncService(this._onlineDevice, fdtService);
-                bool result = true;
-                return result;
+                return true;
             }
             throw new SystemException(Strings.Error_Unkown_service);
         }
@@ -614,15 +596,13 @@ namespace PELTELOR.ElreVia.DeviceEditorProfibus
                     profibusMasterServiceDPV.byBusAddress = reader.ReadByte();
                     profibusMasterServiceDPV.byApi = reader.ReadByte();
                     profibusMasterServiceDPV.abyErrorCode = reader.ReadBytes(4);
-                    bool result = true;
-                    return result;
+                    return true;
                 }
             }
             catch
             {
             }
-            bool result2 = false;
-            return result2;
+            return false;
         }
 
         public bool ProfibusReadMasterRequestDPV1(byte byBusAddress, byte byApi, Guid guidInvokeId, AsyncCallback ServiceEndCallback)
@@ -633,11 +613,9 @@ namespace PELTELOR.ElreVia.DeviceEditorProfibus
             profibusMasterServiceDPV.byBusAddress = byBusAddress;
             if (this._onlineDevice == null)
             {
-                bool flag = this.GetOnlineService();
-                if (!flag)
+                if (!this.GetOnlineService())
                 {
-                    bool result = false;
-                    return result;
+                    return false;
                 }
             }
             if (this._asyncservice != null)
@@ -645,8 +623,7 @@ namespace PELTELOR.ElreVia.DeviceEditorProfibus
                 IFdtService fdtService = this._asyncservice.CreateService(32u, this._uiModuleInstance, guidInvokeId, FdtServiceTypes.Fieldbus, new FdtWriterCallback(this.MasterWriterDPV1), new FdtReaderCallback(this.MasterReaderDPV1), ServiceEndCallback);
                 fdtService.FieldbusService = profibusMasterServiceDPV;
                 this._asyncservice.SendAsyncService(this._onlineDevice, fdtService);
-                bool result = true;
-                return result;
+                return true;
             }
             throw new SystemException(Strings.Error_Unkown_service);
         }
