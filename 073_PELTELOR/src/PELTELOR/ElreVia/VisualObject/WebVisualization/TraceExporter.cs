@@ -105,13 +105,13 @@ namespace PELTELOR.ElreVia.VisualObject.WebVisualization
 			{
 				// Name of the generated manager instance. For example, trace "Trace1" with record
 				// "Rec" gives "Trace1_Rec_Visu.TraceManager".
-				string text = string.Format("{0}_{1}_Visu.TraceManager", this._stTrace, traceRecord.stRecordName);
+				string managerInstance = string.Format("{0}_{1}_Visu.TraceManager", this._stTrace, traceRecord.stRecordName);
 				int count = traceRecord.VariableList.Count;
 				// This becomes the upper bound of the cast arrays: 100 entries gives
 				// ARRAY[0..100], which is 101 elements.
-				int num = (int)((ITraceMgrPacket)traceRecord).uiBufferEntries;
-				string text2 = string.Format("{0}.m_arrTraceBufferTimeStamps", text);
-				rpnGenerator.CollectVariable(text2, text2);
+				int bufferEntries = (int)((ITraceMgrPacket)traceRecord).uiBufferEntries;
+				string variable = string.Format("{0}.m_arrTraceBufferTimeStamps", managerInstance);
+				rpnGenerator.CollectVariable(variable, variable);
 				// i is the position in VariableList, so m_pArrTraceVar_{i} keeps its index even
 				// when an earlier variable is skipped because its type is unknown.
 				for (int i = 0; i < count; i++)
@@ -124,14 +124,14 @@ namespace PELTELOR.ElreVia.VisualObject.WebVisualization
 						// Argument {3} (buffer entries) appears before {2} (type). For example, i
 						// = 0, type INT and 100 entries give "...m_pArrTraceVar_0, POINTER TO
 						// ARRAY[0..100] OF INT)^".
-						text2 = string.Format("__CAST({0}.m_pArrTraceVar_{1}, POINTER TO ARRAY[0..{3}] OF {2})^", new object[]
+						variable = string.Format("__CAST({0}.m_pArrTraceVar_{1}, POINTER TO ARRAY[0..{3}] OF {2})^", new object[]
 						{
-							text,
+							managerInstance,
 							i,
 							variableType,
-							num
+							bufferEntries
 						});
-						rpnGenerator.CollectVariable(text2, text2);
+						rpnGenerator.CollectVariable(variable, variable);
 					}
 				}
 				// The version flag picks dedicated manager members or members of the first
@@ -139,22 +139,22 @@ namespace PELTELOR.ElreVia.VisualObject.WebVisualization
 				// variable count.
 				if (CompilerVersions.GE_V341)
 				{
-					text2 = string.Format("{0}.m_nCounter", text);
+					variable = string.Format("{0}.m_nCounter", managerInstance);
 				}
 				else
 				{
-					text2 = string.Format("{0}.m_arrTraceVars[0].instTrace.COUNTER", text);
+					variable = string.Format("{0}.m_arrTraceVars[0].instTrace.COUNTER", managerInstance);
 				}
-				rpnGenerator.CollectVariable(text2, text2);
+				rpnGenerator.CollectVariable(variable, variable);
 				if (CompilerVersions.GE_V341)
 				{
-					text2 = string.Format("{0}.m_udiTriggerTimeStamp", text);
+					variable = string.Format("{0}.m_udiTriggerTimeStamp", managerInstance);
 				}
 				else
 				{
-					text2 = string.Format("{0}.m_arrTraceVars[0].instTrace.TRIGGERTIMESTAMP", text);
+					variable = string.Format("{0}.m_arrTraceVars[0].instTrace.TRIGGERTIMESTAMP", managerInstance);
 				}
-				rpnGenerator.CollectVariable(text2, text2);
+				rpnGenerator.CollectVariable(variable, variable);
 			}
 		}
 
@@ -184,35 +184,35 @@ namespace PELTELOR.ElreVia.VisualObject.WebVisualization
 				AxisSystemInterface[] axis = plotLib.GetAxis();
 				xmlwriter.WriteStartElement("AxisSystemInterface");
 				xmlwriter.WriteStartElement("AxisSystemConfigClass");
-				int num = axis.Length;
-				int num2 = 0;
-				int num3 = 0;
+				int axisCount = axis.Length;
+				int subXCount = 0;
+				int subYCount = 0;
 				AxisSystemConfigClass axisSystemConfigClass = null;
-				// num3 ends as the psubY count of the last axis. num2 ends as the psubX count of
+				// subYCount ends as the psubY count of the last axis. subXCount ends as the psubX count of
 				// the last axis whose psubX is set, or 0 if no axis has one.
-				for (int i = 0; i < num; i++)
+				for (int i = 0; i < axisCount; i++)
 				{
 					axisSystemConfigClass = axis[i].GetProperties();
 					if (axisSystemConfigClass.psubX != null)
 					{
-						num2 = axisSystemConfigClass.psubX.Length;
+						subXCount = axisSystemConfigClass.psubX.Length;
 					}
-					num3 = axisSystemConfigClass.psubY.Length;
+					subYCount = axisSystemConfigClass.psubY.Length;
 				}
 				// Subdivisions, position, direction and frontiers are all read from the first
 				// axis.
-				SubDivisionConfigClass[] array = plotLib.GetAxis()[0].GetProperties().psubX;
+				SubDivisionConfigClass[] subDivisions = plotLib.GetAxis()[0].GetProperties().psubX;
 				xmlwriter.WriteStartElement("psubX");
-				for (int j = 0; j < num2; j++)
+				for (int j = 0; j < subXCount; j++)
 				{
-					this.ExportSubDivisionConfig(xmlwriter, array[j], j);
+					this.ExportSubDivisionConfig(xmlwriter, subDivisions[j], j);
 				}
 				xmlwriter.WriteEndElement();
-				array = plotLib.GetAxis()[0].GetProperties().psubY;
+				subDivisions = plotLib.GetAxis()[0].GetProperties().psubY;
 				xmlwriter.WriteStartElement("psubY");
-				for (int k = 0; k < num3; k++)
+				for (int k = 0; k < subYCount; k++)
 				{
-					this.ExportSubDivisionConfig(xmlwriter, array[k], k);
+					this.ExportSubDivisionConfig(xmlwriter, subDivisions[k], k);
 				}
 				xmlwriter.WriteEndElement();
 				axisSystemConfigClass = plotLib.GetAxis()[0].GetProperties();
@@ -248,18 +248,18 @@ namespace PELTELOR.ElreVia.VisualObject.WebVisualization
 				xmlwriter.WriteEndElement();
 				xmlwriter.WriteEndElement();
 				xmlwriter.WriteEndElement();
-				// Graphs are matched to visible variables in order, since num4 advances only on a
+				// Graphs are matched to visible variables in order, since graphIndex advances only on a
 				// visible one. With A visible, B hidden and C visible, A gets graph[0] and C gets
 				// graph[1]. Visible variables beyond the graph count get no entry.
 				xmlwriter.WriteStartElement("GraphInterfaces");
 				GraphInterface[] graph = plotLib.GetGraph();
-				int num4 = 0;
+				int graphIndex = 0;
 				for (int l = 0; l < traceRecord.VariableList.Count; l++)
 				{
 					ITraceVariable2 traceVariable = traceRecord.VariableList[l] as ITraceVariable2;
-					if (traceVariable != null && traceVariable.bVisible && num4 < graph.Length)
+					if (traceVariable != null && traceVariable.bVisible && graphIndex < graph.Length)
 					{
-						GraphTypeConfigClass properties = graph[num4].GetProperties();
+						GraphTypeConfigClass properties = graph[graphIndex].GetProperties();
 						xmlwriter.WriteStartElement("GraphInterface");
 						xmlwriter.WriteStartElement("GraphTypeConfigClass");
 						xmlwriter.WriteStartElement("pPen");
@@ -277,7 +277,7 @@ namespace PELTELOR.ElreVia.VisualObject.WebVisualization
 						xmlwriter.WriteElementString("stTypeName", properties.stTypeName);
 						xmlwriter.WriteEndElement();
 						xmlwriter.WriteEndElement();
-						num4++;
+						graphIndex++;
 					}
 				}
 				xmlwriter.WriteEndElement();
