@@ -244,11 +244,11 @@ namespace PELTELOR.ElreVia.DefaultNavigators
 				Debug.Assert(mo != null);
 				PELTELOR.ElreVia.POUObject.IPOUObject pou = mo.Object as PELTELOR.ElreVia.POUObject.IPOUObject;
 				Debug.Assert(pou != null);
-				string text2 = pou.Interface.GetDeclarationSnippet();
-				if (text2 != null)
+				string declarationSnippet = pou.Interface.GetDeclarationSnippet();
+				if (declarationSnippet != null)
 				{
 					IToken token = null;
-					IScanner scanner = SystemInstances.LanguageModelMgr.CreateScanner(text2, false, false, false, false);
+					IScanner scanner = SystemInstances.LanguageModelMgr.CreateScanner(declarationSnippet, false, false, false, false);
 					Debug.Assert(scanner != null);
 					Operator type = Operator.UnknownOrEmpty;
 					while (true)
@@ -284,11 +284,11 @@ namespace PELTELOR.ElreVia.DefaultNavigators
 				Debug.Assert(mo != null);
 				PELTELOR.ElreVia.DUTObject.IDUTObject dut = mo.Object as PELTELOR.ElreVia.DUTObject.IDUTObject;
 				Debug.Assert(dut != null);
-				string text2 = dut.Interface.GetDeclarationSnippet();
-				if (text2 != null)
+				string declarationSnippet = dut.Interface.GetDeclarationSnippet();
+				if (declarationSnippet != null)
 				{
 					IToken token = null;
-					IScanner scanner = SystemInstances.LanguageModelMgr.CreateScanner(text2, false, false, false, false);
+					IScanner scanner = SystemInstances.LanguageModelMgr.CreateScanner(declarationSnippet, false, false, false, false);
 					Debug.Assert(scanner != null);
 					Operator type = Operator.UnknownOrEmpty;
 					while (true)
