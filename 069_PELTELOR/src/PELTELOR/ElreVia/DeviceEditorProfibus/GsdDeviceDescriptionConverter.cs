@@ -2368,11 +2368,11 @@ namespace PELTELOR.ElreVia.DeviceEditorProfibus {
 		/// </summary>
 		internal static void SetDiagParameter(IBuilderParameter parameter,
 			DiagType diagType, AccessRight offineaccess, AccessRight onlineaccess) {
-			IBuilderParameter2 param2 = parameter as IBuilderParameter2;
-			if(param2 == null) {
+			IBuilderParameter2 diagParameter = parameter as IBuilderParameter2;
+			if(diagParameter == null) {
 				throw new InvalidOperationException("Diag attribute can be set for IBuilderParameter2 only");
 			}
-			param2.SetAttributeDiag(diagType);
+			diagParameter.SetAttributeDiag(diagType);
 			parameter.SetAttributeDownload(true);
 			parameter.SetAttributeFunctional(false);
 			parameter.SetAttributeOfflineAccess(offineaccess);
