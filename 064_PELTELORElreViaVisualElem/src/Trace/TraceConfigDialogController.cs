@@ -592,13 +592,13 @@ namespace PELTELOR.ElreVia.VisualElem.Trace
 			VariableNode copyNode = null;
 			ITraceNode copyTraceNode = null;
 			TraceClipboardData clipboardData = null;
-			IDataObject obj2 = Clipboard.GetDataObject();
+			IDataObject dataObject = Clipboard.GetDataObject();
 			byte[] buffer = null;
-			if (null != obj2)
+			if (null != dataObject)
 			{
 				// Paste only finds data stored under the name "TraceVariable". CopyToClipboard
 				// stores under clipboardData.Format, so the two must agree.
-				buffer = obj2.GetData("TraceVariable") as byte[];
+				buffer = dataObject.GetData("TraceVariable") as byte[];
 			}
 			if (null != buffer)
 			{
