@@ -794,17 +794,17 @@ namespace PELTELOR.ElreVia.VisualElem
         /// </summary>
         public override int CompareTo(Object obj)
         {
-            string text1 = base.MainText ?? String.Empty;
-            string text2 = ((IntelliSenseItem)obj).MainText ?? String.Empty;
-            if (text1.Equals("<default>"))
+            string ownText = base.MainText ?? String.Empty;
+            string otherText = ((IntelliSenseItem)obj).MainText ?? String.Empty;
+            if (ownText.Equals("<default>"))
             {
                 return -1;
             }
-            else if (text2.Equals("<default>"))
+            else if (otherText.Equals("<default>"))
             {
                 return 1;
             }
-            return text1.CompareTo(text2);
+            return ownText.CompareTo(otherText);
         }
     }
 
