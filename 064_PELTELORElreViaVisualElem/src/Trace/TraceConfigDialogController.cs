@@ -296,10 +296,10 @@ namespace PELTELOR.ElreVia.VisualElem.Trace
 			if (null == _currSelection || _currSelection.IsRecord())
 				return;
 
-			VariableNode variableNode1 = _currSelection as VariableNode;
+			VariableNode variableNode = _currSelection as VariableNode;
 			// Cut is a copy followed by a delete. The clipboard holds a duplicate, not the removed
 			// node.
-			CopyToClipboard(new TraceClipboardData(variableNode1.Duplicate(false)));
+			CopyToClipboard(new TraceClipboardData(variableNode.Duplicate(false)));
 			DeleteVariable();
 		}
 		/// <summary>
@@ -310,18 +310,18 @@ namespace PELTELOR.ElreVia.VisualElem.Trace
 			if (null == _currSelection || _currSelection.IsRecord())
 				return;
 
-			VariableNode variableNode1 = _currSelection as VariableNode;
-			CopyToClipboard(new TraceClipboardData(variableNode1.Duplicate(false)));
+			VariableNode variableNode = _currSelection as VariableNode;
+			CopyToClipboard(new TraceClipboardData(variableNode.Duplicate(false)));
 		}
 		/// <summary>
 		/// Pasting a variable node
 		/// </summary>
 		public void PasteVariable()
 		{
-			VariableNode variableNode1 = GetFromClipboard();
-			if (null != variableNode1 && !variableNode1.IsRecord())
+			VariableNode variableNode = GetFromClipboard();
+			if (null != variableNode && !variableNode.IsRecord())
 			{
-				AddVariable(variableNode1);
+				AddVariable(variableNode);
 			}
 		}
 		/// <summary>
