@@ -303,12 +303,12 @@ class InputVariableType : PELTELOR.ElreVia.VisuGenerated.IInputVariableType
   /// when this class is first used. An exception here surfaces as a TypeInitializationException on
   /// every access to the class.
   /// </summary>
-  private static PELTELOR.ElreVia.VisuGenerated.IInputVariableType CreateType(string st)
+  private static PELTELOR.ElreVia.VisuGenerated.IInputVariableType CreateType(string stType)
   {
-    Debug.Assert(!(st == null));
-    IScanner scanner = (ElreVia.Core.SystemInstances.LanguageModelMgr.CreateScanner(st, false, false, false, false));
+    Debug.Assert(!(stType == null));
+    IScanner scanner = (ElreVia.Core.SystemInstances.LanguageModelMgr.CreateScanner(stType, false, false, false, false));
     IParser parser = (ElreVia.Core.SystemInstances.LanguageModelMgr.CreateParser(scanner) as IParser2);
-    ICompiledType type = (ICompiledType) (parser.ParseTypeDeclaration());
+    ICompiledType type = parser.ParseTypeDeclaration();
     Debug.Assert(!(type == null));
     return new InputVariableType((type));
   }
@@ -783,24 +783,24 @@ public class VisualizationVariableInputAssistantItem : IInputAssistantItem5, IIn
    {
      get
      {
-       string s = String.Empty;
+       string sectionKeyword = String.Empty;
                    
        // Any variable type other than in-out, input or output is labelled VAR.
        if (Operator.VarInOut == _variable.VariableType)
        {
-           s = "VAR_IN_OUT";
+           sectionKeyword = "VAR_IN_OUT";
        }
        else if (Operator.VarInput == _variable.VariableType)
        {
-           s = "VAR_INPUT";
+           sectionKeyword = "VAR_INPUT";
        }
        else if (Operator.VarOutput == _variable.VariableType)
        {
-           s = "VAR_OUTPUT";
+           sectionKeyword = "VAR_OUTPUT";
        }
        else
        {
-           s = "VAR";
+           sectionKeyword = "VAR";
        }
        
        LStringBuilder sb = new LStringBuilder();
@@ -814,7 +814,7 @@ public class VisualizationVariableInputAssistantItem : IInputAssistantItem5, IIn
        sb.Append(": " + _variable.Type.ToString());
        sb.Append(";");
        sb.AppendLine("<br>");
-       sb.AppendLine("(" + s + ")");
+       sb.AppendLine("(" + sectionKeyword + ")");
        sb.AppendLine("<p>");
        sb.AppendLine("");
        sb.AppendLine("</font>");
