@@ -153,9 +153,9 @@ namespace PELTELOR.ElreVia.VisualElem
 		private bool SafeSetStringValue(string stNewValue, ref string stDataValue)
 		{
 			// String != compares text, so assigning equal text reports no change.
-			bool fReturn = (stNewValue != stDataValue);
+			bool fChanged = (stNewValue != stDataValue);
 			stDataValue = stNewValue;
-			return fReturn;
+			return fChanged;
 		}
 
 		public void SetValue(int nColumnIndex, object value)
