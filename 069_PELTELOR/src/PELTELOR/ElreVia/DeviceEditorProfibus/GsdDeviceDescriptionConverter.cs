@@ -162,9 +162,9 @@ namespace PELTELOR.ElreVia.DeviceEditorProfibus {
 			}
 			catch(GsdException e) {
 				string stError = Strings.InvalidGSD + e.Message;
-				DeviceConverterNotificationEventArgs e2 = new DeviceConverterNotificationEventArgs(stStreamName, stError);
+				DeviceConverterNotificationEventArgs notification = new DeviceConverterNotificationEventArgs(stStreamName, stError);
 				if(handler != null) {
-					handler(this, e2);
+					handler(this, notification);
 				}
 				return false;
 			}
