@@ -1436,8 +1436,7 @@ namespace PELTELOR.ElreVia.DeviceEditorProfibus {
 			foreach(byte b in hashBytes) {
 				sb.AppendFormat("{0:X2}", b);
 			}
-			string result = sb.ToString();
-			return result;
+			return sb.ToString();
 		}
 
 		/// <summary>
