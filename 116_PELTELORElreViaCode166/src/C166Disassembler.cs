@@ -323,15 +323,15 @@ namespace PELTELOR.ElreVia.Code166 {
         /// six hex digits, then the segment in two and the segment offset in four.
         /// </summary>
         public static string GetLineHeader (uint uiStartAddress, uint uiOffset) {
-            byte num = 0;
-            ushort segment = 0;
-            string text = string.Empty;
+            byte bySegment = 0;
+            ushort usSegmentOffset = 0;
+            string stError = string.Empty;
             // On failure the line is still produced with the truncated segment byte, and the error
             // text is appended.
-            if (!SplitLinearAddress(uiStartAddress, out num, out segment)) {
-                text = "ERROR: Invalid address";
+            if (!SplitLinearAddress(uiStartAddress, out bySegment, out usSegmentOffset)) {
+                stError = "ERROR: Invalid address";
             }
-            return string.Format("  {0:X6}   {1:X2} {2:X4}   {3}", uiOffset, num, segment, text);
+            return string.Format("  {0:X6}   {1:X2} {2:X4}   {3}", uiOffset, bySegment, usSegmentOffset, stError);
         }
         /// <summary>
         /// Two-word (4-byte) form. It decodes operands only for opcodes whose table entry is not
@@ -350,35 +350,35 @@ namespace PELTELOR.ElreVia.Code166 {
             C166Disassembler._us1 = C166Disassembler._union.m_ushort1;
             C166Disassembler._usData16 = C166Disassembler._union.m_ushort1;
             // Group marker column: 'S' starts a group, 'E' ends it, and a blank is used otherwise.
-            char c = ' ';
+            char chGroupMark = ' ';
             if (gdDelimiter == GroupDelimiter.StartGroup) {
-                c = 'S';
+                chGroupMark = 'S';
             }
             else {
                 if (gdDelimiter == GroupDelimiter.EndGroup) {
-                    c = 'E';
+                    chGroupMark = 'E';
                 }
             }
-            byte num = 0;
-            ushort segment = 0;
-            string text = string.Empty;
+            byte bySegment = 0;
+            ushort usSegmentOffset = 0;
+            string stError = string.Empty;
             
             // Segment byte and segment offset come from the linear address. Values above 0xFFFFFF
             // are flagged but still listed.
-            if (!SplitLinearAddress(uiStartAddress, out num, out segment)) {
-                text = "ERROR: Invalid address";
+            if (!SplitLinearAddress(uiStartAddress, out bySegment, out usSegmentOffset)) {
+                stError = "ERROR: Invalid address";
             }
             
             // Eight hex digits plus six spaces here, against four digits plus ten in the one-word
             // form. Both come to 14 characters, so the operand column lines up in both forms.
-            string text2 = string.Format("  {0:X6} {1} {2:X2} {3:X4}  {4}  {5:X8}      {6}", new object[] {
+            string stLine = string.Format("  {0:X6} {1} {2:X2} {3:X4}  {4}  {5:X8}      {6}", new object[] {
                 uiOffset,
-                c,
-                num,
-                segment,
+                chGroupMark,
+                bySegment,
+                usSegmentOffset,
                 bBreakpoint ? "BP" : "  ",
                 Utilities.BitHelper.Swap(uiInstruction),
-                text
+                stError
             });
             // "???" doubles as the failure marker that the return value tests for.
             string stOperands = "???";
@@ -389,7 +389,7 @@ namespace PELTELOR.ElreVia.Code166 {
                 // "???" and returns false.
                 stOperands = C166Disassembler.DisassembleInstruction(uiStartAddress);
             }
-            sb.Append(text2 + stOperands + "\r\n");
+            sb.Append(stLine + stOperands + "\r\n");
             // True only when no '?' appears anywhere in the operand text.
             return stOperands.IndexOf('?') < 0;
         }
@@ -410,31 +410,31 @@ namespace PELTELOR.ElreVia.Code166 {
             C166Disassembler._by3 = 0;
             C166Disassembler._usData16 = 0;
             C166Disassembler._us1 = 0;
-            char c = ' ';
+            char chGroupMark = ' ';
             if (gdDelimiter == GroupDelimiter.StartGroup) {
-                c = 'S';
+                chGroupMark = 'S';
             }
             else {
                 if (gdDelimiter == GroupDelimiter.EndGroup) {
-                    c = 'E';
+                    chGroupMark = 'E';
                 }
             }
-            byte num = 0;
-            ushort segment = 0;
-            string text = string.Empty;
-            if (!SplitLinearAddress(uiStartAddress, out num, out segment)) {
-                text = "ERROR: Invalid address";
+            byte bySegment = 0;
+            ushort usSegmentOffset = 0;
+            string stError = string.Empty;
+            if (!SplitLinearAddress(uiStartAddress, out bySegment, out usSegmentOffset)) {
+                stError = "ERROR: Invalid address";
             }
 
             //Formatting instruction
-            string text2 = string.Format("  {0:X6} {1} {2:X2} {3:X4}  {4}  {5:X4}          {6}", new object[] {
+            string stLine = string.Format("  {0:X6} {1} {2:X2} {3:X4}  {4}  {5:X4}          {6}", new object[] {
                 uiOffset,
-                c,
-                num,
-                segment,
+                chGroupMark,
+                bySegment,
+                usSegmentOffset,
                 bBreakpoint ? "BP" : "  ",
                 Utilities.BitHelper.Swap(usInstruction),
-                text
+                stError
             });
 
             //Formatting instruction params
@@ -444,7 +444,7 @@ namespace PELTELOR.ElreVia.Code166 {
             if (C166Disassembler._opDesc[(int)((byte)C166Disassembler._oc)]._bSingleWord) {
                 stOperands = C166Disassembler.DisassembleInstruction(uiStartAddress);
             }
-            sb.Append(text2 + stOperands + "\r\n");
+            sb.Append(stLine + stOperands + "\r\n");
             return stOperands.IndexOf('?') < 0;
         }
 
@@ -455,8 +455,8 @@ namespace PELTELOR.ElreVia.Code166 {
         private static string DisassembleInstruction (uint uiStartAddress) {
             // Byte-operation flag from the table. It selects RLn/RHn naming for register operands
             // in most cases below.
-            bool b = C166Disassembler._opDesc[(int)((byte)C166Disassembler._oc)]._bByteOp;
-            string text = "???";
+            bool bByteOp = C166Disassembler._opDesc[(int)((byte)C166Disassembler._oc)]._bByteOp;
+            string stOperands = "???";
             switch (C166Disassembler._oc) {
                 case OC.IDLE:
                 case OC.PWRDN:
@@ -469,7 +469,7 @@ namespace PELTELOR.ElreVia.Code166 {
                 case OC.RETS:
                 case OC.RETI:
                     // These opcodes take no operands, so the template prints the bare mnemonic.
-                    text = string.Empty;
+                    stOperands = string.Empty;
                     break;
                 case OC.DIV:
                 case OC.DIVU:
@@ -480,8 +480,8 @@ namespace PELTELOR.ElreVia.Code166 {
                         //DIVL    Rn
                         //DIVLU   Rn
 
-                        string stReg = C166Disassembler.Reg4((byte)((C166Disassembler._by1 & 240) >> 4), b);
-                        text = string.Format("{0}", stReg);
+                        string stReg = C166Disassembler.Reg4((byte)((C166Disassembler._by1 & 240) >> 4), bByteOp);
+                        stOperands = string.Format("{0}", stReg);
                         break;
                     }
                 case OC.NEG:
@@ -497,8 +497,8 @@ namespace PELTELOR.ElreVia.Code166 {
                         // Only a zero low nibble is decoded. Any other value leaves "???" and the
                         // call reports failure.
                         if (0 == b2) {
-                            string stReg = C166Disassembler.Reg4((byte)((C166Disassembler._by1 & 240) >> 4), b);
-                            text = string.Format("{0}", stReg);
+                            string stReg = C166Disassembler.Reg4((byte)((C166Disassembler._by1 & 240) >> 4), bByteOp);
+                            stOperands = string.Format("{0}", stReg);
                         }
                         break;
                     }
@@ -555,9 +555,9 @@ namespace PELTELOR.ElreVia.Code166 {
                         //MOV     Rw/bn, Rw/Bm
                         //MOVB    Rw/bn, Rw/bm
 
-                        string stReg = Reg4((byte)((C166Disassembler._by1 & 240) >> 4), b);
-                        string stReg2 = Reg4((byte)(C166Disassembler._by1 & 15), b);
-                        text = string.Format("{0}, {1}", stReg, stReg2);
+                        string stReg = Reg4((byte)((C166Disassembler._by1 & 240) >> 4), bByteOp);
+                        string stReg2 = Reg4((byte)(C166Disassembler._by1 & 15), bByteOp);
+                        stOperands = string.Format("{0}, {1}", stReg, stReg2);
                         break;
                     }
                 case OC.MOVBZ_R4_R4:
@@ -567,7 +567,7 @@ namespace PELTELOR.ElreVia.Code166 {
 
                         string stReg = Reg4((byte)(C166Disassembler._by1 & 15), false);
                         string stReg2 = Reg4((byte)((C166Disassembler._by1 & 240) >> 4), true);
-                        text = string.Format("{0}, {1}", stReg, stReg2);
+                        stOperands = string.Format("{0}, {1}", stReg, stReg2);
                         break;
                     }
                 case OC.ADD_R4_R2D3:
@@ -605,23 +605,23 @@ namespace PELTELOR.ElreVia.Code166 {
                         //OR      Rn, #data3
                         //ORB     Rn, #data3
 
-                        string stReg = C166Disassembler.Reg4((byte)((C166Disassembler._by1 & 240) >> 4), b);
+                        string stReg = C166Disassembler.Reg4((byte)((C166Disassembler._by1 & 240) >> 4), bByteOp);
                         // Bit 3 chooses the operand form. Clear means a 3-bit immediate in bits
                         // 2..0. Set means indirect through R0..R3 (bits 1..0), with bit 2
                         // selecting post-increment. For example 0x2D on a word opcode gives "R2,
                         // [R1+]", and 0x25 gives "R2, #5h".
                         if (0 == (C166Disassembler._by1 & 8)) {
-                            byte b2 = (byte)(C166Disassembler._by1 & 7);
-                            text = string.Format("{0}, #{1:X1}h", stReg, b2);
+                            byte byImmediate = (byte)(C166Disassembler._by1 & 7);
+                            stOperands = string.Format("{0}, #{1:X1}h", stReg, byImmediate);
                         }
                         else {
-                            byte stReg2 = (byte)(C166Disassembler._by1 & 3);
-                            string str = string.Format("R{0}", stReg2);
+                            byte byPointerReg = (byte)(C166Disassembler._by1 & 3);
+                            string stPointerReg = string.Format("R{0}", byPointerReg);
                             if (0 == (C166Disassembler._by1 & 4)) {
-                                text = string.Format("{0}, [{1}]", stReg, str);
+                                stOperands = string.Format("{0}, [{1}]", stReg, stPointerReg);
                             }
                             else {
-                                text = string.Format("{0}, [{1}+]", stReg, str);
+                                stOperands = string.Format("{0}, [{1}+]", stReg, stPointerReg);
                             }
                         }
                         break;
@@ -649,8 +649,8 @@ namespace PELTELOR.ElreVia.Code166 {
                         //MOV     Rn, #data4
                         //MOVB    Rn, #data4
 
-                        string stReg = C166Disassembler.Reg4((byte)(C166Disassembler._by1 & 15), b);
-                        text = string.Format("{0}, #{1:X1}h", stReg, (byte)((C166Disassembler._by1 & 240) >> 4));
+                        string stReg = C166Disassembler.Reg4((byte)(C166Disassembler._by1 & 15), bByteOp);
+                        stOperands = string.Format("{0}, #{1:X1}h", stReg, (byte)((C166Disassembler._by1 & 240) >> 4));
                         break;
                     }
                 case OC.MOV_R4_R4I:
@@ -658,11 +658,11 @@ namespace PELTELOR.ElreVia.Code166 {
                         //MOV     Rn, [Rm]
                         //MOVB    Rn, [Rm]
 
-                        string stReg = C166Disassembler.Reg4((byte)((C166Disassembler._by1 & 240) >> 4), b);
+                        string stReg = C166Disassembler.Reg4((byte)((C166Disassembler._by1 & 240) >> 4), bByteOp);
                         // The pointer register is always given a word name, whatever the byte flag
                         // says.
                         string stReg2 = C166Disassembler.Reg4((byte)(C166Disassembler._by1 & 15), false);
-                        text = string.Format("{0}, [{1}]", stReg, stReg2);
+                        stOperands = string.Format("{0}, [{1}]", stReg, stReg2);
                         break;
                     }
                 case OC.MOV_R4_R4II:
@@ -670,20 +670,20 @@ namespace PELTELOR.ElreVia.Code166 {
                         //MOV     Rn, [Rm+]
                         //MOVB    Rn, [Rm+]
 
-                        string stReg = C166Disassembler.Reg4((byte)((C166Disassembler._by1 & 240) >> 4), b);
+                        string stReg = C166Disassembler.Reg4((byte)((C166Disassembler._by1 & 240) >> 4), bByteOp);
                         string stReg2 = C166Disassembler.Reg4((byte)(C166Disassembler._by1 & 15), false);
-                        text = string.Format("{0}, [{1}+]", stReg, stReg2);
+                        stOperands = string.Format("{0}, [{1}+]", stReg, stReg2);
                         break;
                     }
                 case OC.MOV_R4I_R4:
                 case OC.MOVB_R4I_R4: {
                     //MOV     [Rn], Rm
                     //MOVB    [Rn], Rm
-                        string stReg = C166Disassembler.Reg4((byte)((C166Disassembler._by1 & 240) >> 4), b);
+                        string stReg = C166Disassembler.Reg4((byte)((C166Disassembler._by1 & 240) >> 4), bByteOp);
                         string stReg2 = C166Disassembler.Reg4((byte)(C166Disassembler._by1 & 15), false);
                         // The low-nibble register is printed first, as the bracketed operand, and
                         // the high-nibble register second.
-                        text = string.Format("[{0}], {1}", stReg2, stReg);
+                        stOperands = string.Format("[{0}], {1}", stReg2, stReg);
                         break; 
                     }
                 case OC.MOV_R4I_R4I:
@@ -693,7 +693,7 @@ namespace PELTELOR.ElreVia.Code166 {
 
                         string stReg = C166Disassembler.Reg4((byte)((C166Disassembler._by1 & 240) >> 4), false);
                         string stReg2 = C166Disassembler.Reg4((byte)(C166Disassembler._by1 & 15), false);
-                        text = string.Format("[{0}], [{1}]", stReg, stReg2);
+                        stOperands = string.Format("[{0}], [{1}]", stReg, stReg2);
                         break;
                     }
                 case OC.MOV_R4I_R4II:
@@ -703,7 +703,7 @@ namespace PELTELOR.ElreVia.Code166 {
 
                         string stReg = C166Disassembler.Reg4((byte)((C166Disassembler._by1 & 240) >> 4), false);
                         string stReg2 = C166Disassembler.Reg4((byte)(C166Disassembler._by1 & 15), false);
-                        text = string.Format("[{0}], [{1}+]", stReg, stReg2);
+                        stOperands = string.Format("[{0}], [{1}+]", stReg, stReg2);
                         break;
                     }
                 case OC.MOV_R4ID_R4:
@@ -712,10 +712,10 @@ namespace PELTELOR.ElreVia.Code166 {
                         //MOVB    [-Rn], Rm
 
                         string stReg = C166Disassembler.Reg4((byte)((C166Disassembler._by1 & 240) >> 4), false);
-                        string stReg2 = C166Disassembler.Reg4((byte)(C166Disassembler._by1 & 15), b);
+                        string stReg2 = C166Disassembler.Reg4((byte)(C166Disassembler._by1 & 15), bByteOp);
                         // The low-nibble register goes in the pre-decrement brackets and the
                         // high-nibble register is printed second.
-                        text = string.Format("[-{0}], {1}", stReg2, stReg);
+                        stOperands = string.Format("[-{0}], {1}", stReg2, stReg);
                         break;
                     }
                 case OC.MOV_R4II_R4I:
@@ -725,7 +725,7 @@ namespace PELTELOR.ElreVia.Code166 {
 
                         string stReg = C166Disassembler.Reg4((byte)((C166Disassembler._by1 & 240) >> 4), false);
                         string stReg2 = C166Disassembler.Reg4((byte)(C166Disassembler._by1 & 15), false);
-                        text = string.Format("[{0}+], [{1}]", stReg, stReg2);
+                        stOperands = string.Format("[{0}+], [{1}]", stReg, stReg2);
                         break;
                     }
                 case OC.EXT_REG4: {
@@ -735,8 +735,8 @@ namespace PELTELOR.ElreVia.Code166 {
                         string stReg2 = C166Disassembler.Range2(C166Disassembler._by1);
                         // Extracts bits 7..6 as 0..3. For example 0xC3 gives high nibble C, masked
                         // to 12 and shifted to 3, which selects "EXTPR   ".
-                        int num = ((int)(C166Disassembler._by1 & 240) >> 4 & 12) >> 2;
-                        text = string.Format("{0}{1}, {2}", C166Disassembler.D7DCMnemonic[num], stReg, stReg2);
+                        int iMnemonic = ((int)(C166Disassembler._by1 & 240) >> 4 & 12) >> 2;
+                        stOperands = string.Format("{0}{1}, {2}", C166Disassembler.D7DCMnemonic[iMnemonic], stReg, stReg2);
                         break;
                     }
                 case OC.RETP:
@@ -746,8 +746,8 @@ namespace PELTELOR.ElreVia.Code166 {
                         // PUSH    Reg8
                         // POP     Reg8
 
-                        string stReg = C166Disassembler.Reg8(C166Disassembler._by1, b);
-                        text = string.Format("{0}", stReg);
+                        string stReg = C166Disassembler.Reg8(C166Disassembler._by1, bByteOp);
+                        stOperands = string.Format("{0}", stReg);
                         break;
                     }
                 case OC.BCLR_0:
@@ -816,7 +816,7 @@ namespace PELTELOR.ElreVia.Code166 {
                         //BSET_F  bitaddr8.bitaddr8
 
                         string stBit = C166Disassembler.Bit8(C166Disassembler._by1, C166Disassembler.HINIBBLE((byte)C166Disassembler._oc));
-                        text = string.Format("{0}", stBit);
+                        stOperands = string.Format("{0}", stBit);
                         break;
                     }
                 case OC.JMPI:
@@ -824,10 +824,10 @@ namespace PELTELOR.ElreVia.Code166 {
                         //JMPI    cc, [Rn]
                         //CALLI   cc, [Rn]
 
-                        string str = C166Disassembler.Reg4((byte)(C166Disassembler._by1 & 15), false);
+                        string stReg = C166Disassembler.Reg4((byte)(C166Disassembler._by1 & 15), false);
                         // Condition in the high nibble and register in the low nibble. For example
                         // 0x32 prints "cc_NZ(NE), [R2]".
-                        text = string.Format("{0}, [{1}]", C166Disassembler._ConditionCodeStrings[(int)((C166Disassembler._by1 & 240) >> 4)], str);
+                        stOperands = string.Format("{0}, [{1}]", C166Disassembler._ConditionCodeStrings[(int)((C166Disassembler._by1 & 240) >> 4)], stReg);
                         break;
                     }
                 case OC.JMPR_UC:
@@ -866,30 +866,30 @@ namespace PELTELOR.ElreVia.Code166 {
                         string stReg = C166Disassembler.Rel8(uiStartAddress, (sbyte)C166Disassembler._by1, C166Disassembler._opDesc[(int)((byte)C166Disassembler._oc)]._bSingleWord);
                         // The condition index is the opcode's high nibble. For example opcode 0x3D
                         // selects "cc_NZ(NE)".
-                        text = string.Format("{0}, [{1}]", C166Disassembler._ConditionCodeStrings[(int)C166Disassembler.HINIBBLE((byte)C166Disassembler._oc)], stReg);
+                        stOperands = string.Format("{0}, [{1}]", C166Disassembler._ConditionCodeStrings[(int)C166Disassembler.HINIBBLE((byte)C166Disassembler._oc)], stReg);
                         break;
                     }
                 case OC.CALLR: {
                         //CALLR   rel
 
                         string stReg = C166Disassembler.Rel8(uiStartAddress, (sbyte)C166Disassembler._by1, C166Disassembler._opDesc[(int)((byte)C166Disassembler._oc)]._bSingleWord);
-                        text = string.Format("{0}", stReg);
+                        stOperands = string.Format("{0}", stReg);
                         break;
                     }
                 case OC.TRAP: {
                         //TRAP    #trap7
 
                         byte b2 = (byte)(C166Disassembler._by1>>1 & 127);
-                        text = string.Format("#{0:X1}h", b2);
+                        stOperands = string.Format("#{0:X1}h", b2);
                         break;
                     }
                 case OC.ATOMIC_EXTR: {
                         string range = Range2(_by1);
-                        int num = (HINIBBLE(_by1) & 48) == 0 ? 0 : 1;
+                        int iMnemonic = (HINIBBLE(_by1) & 48) == 0 ? 0 : 1;
 
                         //ATOMIC  #n
                         //EXTR    #n
-                        text = string.Format("{0}{1}", D1Mnemonic[num], range);
+                        stOperands = string.Format("{0}{1}", D1Mnemonic[iMnemonic], range);
                         break;
                     }
                 case OC.CMPI1_R4_M16:
@@ -901,9 +901,9 @@ namespace PELTELOR.ElreVia.Code166 {
                         //CMPD1   Rn, memphy16
                         //CMPD2   Rn, memphy16
 
-                        string stReg = C166Disassembler.Reg4((byte)(C166Disassembler._by1 & 15), b);
+                        string stReg = C166Disassembler.Reg4((byte)(C166Disassembler._by1 & 15), bByteOp);
                         // The second word is shown as a plain 16-bit address, with no SFR name.
-                        text = string.Format("{0}, [{1:X4}h]", stReg, C166Disassembler._usData16);
+                        stOperands = string.Format("{0}, [{1:X4}h]", stReg, C166Disassembler._usData16);
                         break;
                     }
                 case OC.MOV_R4_R4O16:
@@ -911,17 +911,17 @@ namespace PELTELOR.ElreVia.Code166 {
                         //MOV     Rn, [Rm+off16]
                         //MOVB    Rn, [Rm+off16]
 
-                        string stReg = C166Disassembler.Reg4((byte)((C166Disassembler._by1 & 240) >> 4), b);
+                        string stReg = C166Disassembler.Reg4((byte)((C166Disassembler._by1 & 240) >> 4), bByteOp);
                         string stReg2 = C166Disassembler.Reg4((byte)(C166Disassembler._by1 & 15), false);
                         ushort uoff = C166Disassembler._usData16;
                         // A set top bit is shown as a subtraction of the two's-complement
                         // magnitude. For example 0xFFFE prints "[R1-#0002h]".
                         if ((uoff & C166Disassembler.MSB_USHORT) == C166Disassembler.MSB_USHORT) {
                             uoff = (ushort)(~(uoff - 1));
-                            text = string.Format("{0}, [{1}-#{2:X4}h]", stReg, stReg2, uoff);
+                            stOperands = string.Format("{0}, [{1}-#{2:X4}h]", stReg, stReg2, uoff);
                         }
                         else {
-                            text = string.Format("{0}, [{1}+#{2:X4}h]", stReg, stReg2, uoff);
+                            stOperands = string.Format("{0}, [{1}+#{2:X4}h]", stReg, stReg2, uoff);
                         }
                         break;
                     }
@@ -930,17 +930,17 @@ namespace PELTELOR.ElreVia.Code166 {
                         //MOV     [Rm+off16], Rn
                         //MOVB    [Rm+off16], Rn
 
-                        string stReg = C166Disassembler.Reg4((byte)((C166Disassembler._by1 & 240) >> 4), b);
+                        string stReg = C166Disassembler.Reg4((byte)((C166Disassembler._by1 & 240) >> 4), bByteOp);
                         string stReg2 = C166Disassembler.Reg4((byte)(C166Disassembler._by1 & 15), false);
                         ushort uoff = C166Disassembler._usData16;
                         // Same sign handling as the load form above, with the operands in reverse
                         // order.
                         if ((uoff & C166Disassembler.MSB_USHORT) == C166Disassembler.MSB_USHORT) {
                             uoff = (ushort)(~(uoff - 1));
-                            text = string.Format("[{0}-#{1:X4}h], {2}", stReg2, uoff, stReg);
+                            stOperands = string.Format("[{0}-#{1:X4}h], {2}", stReg2, uoff, stReg);
                         }
                         else {
-                            text = string.Format("[{0}+#{1:X4}h], {2}", stReg2, uoff, stReg);
+                            stOperands = string.Format("[{0}+#{1:X4}h], {2}", stReg2, uoff, stReg);
                         }
                         break;
                     }
@@ -950,7 +950,7 @@ namespace PELTELOR.ElreVia.Code166 {
                         //MOVB    [Rm], [memphy16]
 
                         string stReg = C166Disassembler.Reg4((byte)(C166Disassembler._by1 & 15), false);
-                        text = string.Format("[{0}], [{1:X4}h]", stReg, C166Disassembler._usData16);
+                        stOperands = string.Format("[{0}], [{1:X4}h]", stReg, C166Disassembler._usData16);
                         break;
                     }
                 case OC.CMPI1_R4_D16:
@@ -962,9 +962,9 @@ namespace PELTELOR.ElreVia.Code166 {
                         //CMPD1   Rn, #data16
                         //CMPD2   Rn, #data16
 
-                        string stReg = C166Disassembler.Reg4((byte)(C166Disassembler._by1 & 15), b);
+                        string stReg = C166Disassembler.Reg4((byte)(C166Disassembler._by1 & 15), bByteOp);
                         // Negative-looking immediates get an extra "(-#...)" note from Data16.
-                        text = C166Disassembler.Data16(stReg, C166Disassembler._usData16);
+                        stOperands = C166Disassembler.Data16(stReg, C166Disassembler._usData16);
                         break;
                     }
                 case OC.ADD_R8_D16:
@@ -988,8 +988,8 @@ namespace PELTELOR.ElreVia.Code166 {
                         //SCXT    Rw/Reg8, #data16
                         //MOV     Rw/Reg8, #data16
 
-                        string stReg = C166Disassembler.Reg8(C166Disassembler._by1, b);
-                        text = C166Disassembler.Data16(stReg, C166Disassembler._usData16);
+                        string stReg = C166Disassembler.Reg8(C166Disassembler._by1, bByteOp);
+                        stOperands = C166Disassembler.Data16(stReg, C166Disassembler._usData16);
                         break;
                     }
                 case OC.ADDB_R8_D16:
@@ -1011,9 +1011,9 @@ namespace PELTELOR.ElreVia.Code166 {
                         //ORB     Rl/Reg8, #data8
                         //MOVB    Rl/Reg8, #data8
 
-                        string stReg = C166Disassembler.Reg8(C166Disassembler._by1, b);
+                        string stReg = C166Disassembler.Reg8(C166Disassembler._by1, bByteOp);
                         // Byte forms use only byte 2 as the immediate. Byte 3 is ignored.
-                        text = C166Disassembler.Data8(stReg, C166Disassembler._by2);
+                        stOperands = C166Disassembler.Data8(stReg, C166Disassembler._by2);
                         break;
                     }
                 case OC.ADD_R8_M16:
@@ -1061,11 +1061,11 @@ namespace PELTELOR.ElreVia.Code166 {
                         //MOV     Rw/Reg8, [memphy16]
                         //MOVB    Rl/Reg8, [memphy16]
 
-                        string stReg = C166Disassembler.Reg8(C166Disassembler._by1, b);
+                        string stReg = C166Disassembler.Reg8(C166Disassembler._by1, bByteOp);
                         // SFR adds a bracketed name only for addresses at or above 0xFE00.
                         // Otherwise it is empty, which leaves a trailing space.
                         string stSfr = C166Disassembler.SFR(C166Disassembler._usData16);
-                        text = string.Format("{0}, [{1:X4}h] {2}", stReg, C166Disassembler._usData16, stSfr);
+                        stOperands = string.Format("{0}, [{1:X4}h] {2}", stReg, C166Disassembler._usData16, stSfr);
                         break;
                     }
                 case OC.BCMP:
@@ -1083,7 +1083,7 @@ namespace PELTELOR.ElreVia.Code166 {
                         string stBitSource = C166Disassembler.Bit8(C166Disassembler._by1, (byte)((C166Disassembler._by3 & 240) >> 4));
                         string stBitDest = C166Disassembler.Bit8(C166Disassembler._by2, (byte)(C166Disassembler._by3 & 15));
                         // The byte-2 operand is printed first and the byte-1 operand second.
-                        text = string.Format("{0}, {1}", stBitDest, stBitSource);
+                        stOperands = string.Format("{0}, {1}", stBitDest, stBitSource);
                         break;
                     }
                 case OC.JB:
@@ -1098,7 +1098,7 @@ namespace PELTELOR.ElreVia.Code166 {
                         // This is a two-word opcode, so the displacement in byte 2 is relative to
                         // address + 4.
                         string stRel = C166Disassembler.Rel8(uiStartAddress, (sbyte)C166Disassembler._by2, C166Disassembler._opDesc[(int)((byte)C166Disassembler._oc)]._bSingleWord);
-                        text = string.Format("{0}, {1}", stReg, stRel);
+                        stOperands = string.Format("{0}, {1}", stReg, stRel);
                         break;
                     }
                 case OC.BFLDL:
@@ -1108,7 +1108,7 @@ namespace PELTELOR.ElreVia.Code166 {
 
                         //RMW    --        **   ****    Bit Field Low
                         //RMW    --        **   ****    Bit Field High
-                        text = string.Format("{0:X}, #{1:X2}h, #{2:X2}h", C166Disassembler._by1, C166Disassembler._by3, C166Disassembler._by2);
+                        stOperands = string.Format("{0:X}, #{1:X2}h, #{2:X2}h", C166Disassembler._by1, C166Disassembler._by3, C166Disassembler._by2);
                         break;
                     }
                 case OC.MOV_M16_R4I:
@@ -1117,7 +1117,7 @@ namespace PELTELOR.ElreVia.Code166 {
                         //MOVB    [memphy16], Rn
 
                         string stReg = C166Disassembler.Reg4((byte)(C166Disassembler._by1 & 15), false);
-                        text = string.Format("[{0:X4}h], {1}", C166Disassembler._usData16, stReg);
+                        stOperands = string.Format("[{0:X4}h], {1}", C166Disassembler._usData16, stReg);
                         break;
                     }
                 case OC.ADD_M16_R8:
@@ -1157,9 +1157,9 @@ namespace PELTELOR.ElreVia.Code166 {
                         //MOV     [memphy16], Rw/Reg8
                         //MOVB    [memphy16], Rl/Reg8
 
-                        string stReg = C166Disassembler.Reg8(C166Disassembler._by1, b);
+                        string stReg = C166Disassembler.Reg8(C166Disassembler._by1, bByteOp);
                         string stSfr = C166Disassembler.SFR(C166Disassembler._usData16);
-                        text = string.Format("[{0:X4}h] {1}, {2}", C166Disassembler._usData16, stSfr, stReg);
+                        stOperands = string.Format("[{0:X4}h] {1}, {2}", C166Disassembler._usData16, stSfr, stReg);
                         break;
                     }
                 case OC.CALLA:
@@ -1167,7 +1167,7 @@ namespace PELTELOR.ElreVia.Code166 {
                         //CALLA   cc, caddr16
                         //JMPA    cc, caddr16
 
-                        text = string.Format("{0}, {1:X4}h", C166Disassembler._ConditionCodeStrings[(int)((C166Disassembler._by1 & 240) >> 4)], C166Disassembler._usData16);
+                        stOperands = string.Format("{0}, {1:X4}h", C166Disassembler._ConditionCodeStrings[(int)((C166Disassembler._by1 & 240) >> 4)], C166Disassembler._usData16);
                         break;
                     }
                 case OC.CALLS:
@@ -1176,29 +1176,29 @@ namespace PELTELOR.ElreVia.Code166 {
                         //JMPS    seg, caddr16
 
                         string stSeg = C166Disassembler.Seg8(C166Disassembler._by1);
-                        text = string.Format("{0}, {1:X4}h", stSeg, C166Disassembler._usData16);
+                        stOperands = string.Format("{0}, {1:X4}h", stSeg, C166Disassembler._usData16);
                         break;
                     }
                 case OC.EXT_PAGE_SEG: {
                         string stReg = C166Disassembler.Range2(C166Disassembler._by1);
-                        int num2 = (((int)C166Disassembler._by1 & 240) >> 4 & 12) >> 2;
+                        int iMnemonic = (((int)C166Disassembler._by1 & 240) >> 4 & 12) >> 2;
                         // Odd indexes are the page variants. They print the whole second word
                         // inside #PAG(). Even indexes print only byte 2 as a segment. For example
                         // 0x40 gives index 1, which is EXTP.
-                        if ((num2 & 1) != 0) {
-                            text = string.Format("{0}#PAG({1:X4}h), {2}", C166Disassembler.D7DCMnemonic[num2], C166Disassembler._us1, stReg);
+                        if ((iMnemonic & 1) != 0) {
+                            stOperands = string.Format("{0}#PAG({1:X4}h), {2}", C166Disassembler.D7DCMnemonic[iMnemonic], C166Disassembler._us1, stReg);
                         }
                         else {
                             string stSegNum = C166Disassembler.Seg8(C166Disassembler._by2);
-                            text = string.Format("{0}{1}, {2}", C166Disassembler.D7DCMnemonic[num2], stSegNum, stReg);
+                            stOperands = string.Format("{0}{1}, {2}", C166Disassembler.D7DCMnemonic[iMnemonic], stSegNum, stReg);
                         }
                         break;
                     }
             }
-            // The template is applied even when text is still "???", so unhandled forms print the
+            // The template is applied even when stOperands is still "???", so unhandled forms print the
             // mnemonic followed by "???".
             string format = C166Disassembler._opDesc[(int)((byte)C166Disassembler._oc)]._stMnemonic;
-            return string.Format(format, text);
+            return string.Format(format, stOperands);
         }
         private static byte HINIBBLE (byte byValue) {
             // Upper four bits as 0..15. For example 0x5E gives 5.
@@ -1219,8 +1219,8 @@ namespace PELTELOR.ElreVia.Code166 {
                 // Only the low byte counts, halved to a word index. So 0xFE12 gives 9, which is
                 // "(SP)", and 0xFExx and 0xFFxx share names. Unnamed indexes print as "SFR" plus
                 // two hex digits.
-                byte b = (byte)((usData & 255) / 2);
-                switch (b) {
+                byte byWordIndex = (byte)((usData & 255) / 2);
+                switch (byWordIndex) {
                     case 0:
                         result += "DPP0";
                         break;
@@ -1255,7 +1255,7 @@ namespace PELTELOR.ElreVia.Code166 {
                         result += "ZEROS";
                         break;
                     default:
-                        result += string.Format("SFR{0:X2}", b);
+                        result += string.Format("SFR{0:X2}", byWordIndex);
                         break;
                 }
                 result += ")";
@@ -1268,17 +1268,17 @@ namespace PELTELOR.ElreVia.Code166 {
         /// gives "R5".
         /// </summary>
         private static string Reg4 (byte byReg, bool bByteOp) {
-            string str = "";
+            string stHalf = "";
             if (bByteOp) {
                 if (byReg % 2 == 1) {
-                    str = "H";
+                    stHalf = "H";
                 }
                 else {
-                    str = "L";
+                    stHalf = "L";
                 }
                 byReg /= 2;
             }
-            return string.Format("R{0}{1}", str, byReg);
+            return string.Format("R{0}{1}", stHalf, byReg);
         }
         /// <summary>
         /// Codes 0xF0..0xFF are the short GPR form and go to Reg4 with the low nibble. Other codes
@@ -1326,25 +1326,25 @@ namespace PELTELOR.ElreVia.Code166 {
         /// of the address are used, and the result wraps within 64 KB.
         /// </summary>
         private static string Rel8 (uint uiAddress, sbyte byDistance, bool b16BitInstruction) {
-            ushort num = (ushort)(uiAddress & 65535u);
+            ushort usTarget = (ushort)(uiAddress & 65535u);
             // The displacement is relative to the next instruction: +2 after a one-word opcode and
             // +4 after a two-word opcode.
             if (b16BitInstruction) {
-                num += 2;
+                usTarget += 2;
             }
             else {
-                num += 4;
+                usTarget += 4;
             }
             // The displacement counts words, so it is doubled into bytes. For example, at 0x2340 a
             // one-word JMPR with 0xFD (-3) gives 0x2342 - 6 = 0x233C and prints "233Ch (-#03h)".
-            short num2 = (short)(2 * (int)byDistance);
-            num += (ushort)num2;
+            short sByteDistance = (short)(2 * byDistance);
+            usTarget += (ushort)sByteDistance;
             if (byDistance < 0) {
                 // The two's-complement magnitude, still counted in words. -128 gives 0x80.
-                byte b = (byte)(~((byte)(byDistance - 1)));
-                return string.Format("{0:X4}h (-#{1:X2}h)", num, b);
+                byte byMagnitude = (byte)(~((byte)(byDistance - 1)));
+                return string.Format("{0:X4}h (-#{1:X2}h)", usTarget, byMagnitude);
             }
-            return string.Format("{0:X4}h (+#{1:X2}h)", num, byDistance);
+            return string.Format("{0:X4}h (+#{1:X2}h)", usTarget, byDistance);
         }
         private static string Seg8 (byte byCode) {
             return string.Format("SEG({0:X2}h)", byCode);
@@ -1374,8 +1374,8 @@ namespace PELTELOR.ElreVia.Code166 {
         /// </summary>
         private static string Data16 (string stReg, ushort usData) {
             if ((usData & C166Disassembler.MSB_USHORT) == C166Disassembler.MSB_USHORT) {
-                ushort num = (ushort)(~(usData - 1));
-                return string.Format("{0}, #{1:X4}h (-#{2:X4}h)", stReg, usData, num);
+                ushort usMagnitude = (ushort)(~(usData - 1));
+                return string.Format("{0}, #{1:X4}h (-#{2:X4}h)", stReg, usData, usMagnitude);
             }
             return string.Format("{0}, #{1:X4}h", stReg, usData);
         }
@@ -1384,8 +1384,8 @@ namespace PELTELOR.ElreVia.Code166 {
         /// </summary>
         private static string Data8 (string stReg, byte byData) {
             if ((byData & C166Disassembler.MSB_BYTE) == C166Disassembler.MSB_BYTE) {
-                byte b = (byte)(~(byData - 1));
-                return string.Format("{0}, #{1:X2}h (-#{2:X2}h)", stReg, byData, b);
+                byte byMagnitude = (byte)(~(byData - 1));
+                return string.Format("{0}, #{1:X2}h (-#{2:X2}h)", stReg, byData, byMagnitude);
             }
             return string.Format("{0}, #{1:X2}h", stReg, byData);
         }
@@ -1395,10 +1395,10 @@ namespace PELTELOR.ElreVia.Code166 {
         /// upper part exceeds 0xFF. The segment byte is then truncated, so 0x01234567 yields 23.
         /// </summary>
         private static bool SplitLinearAddress (uint uiAddress, out byte bySegment, out ushort usOffset) {
-            uint num = uiAddress >> 16;
-            bySegment = (byte)num;
+            uint uiSegment = uiAddress >> 16;
+            bySegment = (byte)uiSegment;
             usOffset = (ushort)(uiAddress & 65535u);
-            return num <= 255u;
+            return uiSegment <= 255u;
         }
     }
 }
