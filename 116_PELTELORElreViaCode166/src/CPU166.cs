@@ -970,12 +970,12 @@ namespace PELTELOR.ElreVia.Code166
 					
 					if (bDataValid4) 
 					{
-						byte s = (byte)((uint)i.m_byte0 & 0x0f);
+						byte byShift = (byte)((uint)i.m_byte0 & 0x0f);
 						
 						if (Adapter.IsSigned(tc))
-							AppendInstruction(OC.ASHR_RI, s, Reg.Num);
+							AppendInstruction(OC.ASHR_RI, byShift, Reg.Num);
 						else
-							AppendInstruction(OC.SHR_RI, s, Reg.Num);
+							AppendInstruction(OC.SHR_RI, byShift, Reg.Num);
 						return true;
 					}
 					return false;
@@ -985,9 +985,9 @@ namespace PELTELOR.ElreVia.Code166
 
 					if (bDataValid4) 
 					{
-						byte s = (byte)((uint)i.m_byte0 & 0x0f);
+						byte byShift = (byte)((uint)i.m_byte0 & 0x0f);
 						
-						AppendInstruction(OC.SHL_RI, s, Reg.Num);
+						AppendInstruction(OC.SHL_RI, byShift, Reg.Num);
 
 						if (Adapter.IsSigned(tc))
 							CodeSignExtend(Reg, tc);
