@@ -45,10 +45,10 @@ namespace PELTELOR.ElreVia.CAMObject {
 		/// </summary>
 		internal static bool IsMotionDevice(IDeviceObject devObj) {
 			Debug.Assert(devObj != null);
-			IDeviceObject5 obj5 = devObj as IDeviceObject5;
+			IDeviceObject5 devObj5 = devObj as IDeviceObject5;
 			// Uses the NoSimulation identification where the device offers IDeviceObject5, and the
 			// plain one otherwise.
-			IDeviceIdentification devIdent = obj5 != null ? obj5.DeviceIdentificationNoSimulation : devObj.DeviceIdentification;
+			IDeviceIdentification devIdent = devObj5 != null ? devObj5.DeviceIdentificationNoSimulation : devObj.DeviceIdentification;
 			return devIdent.Type == MOTION_DEVICE_TYPE;
 		}
 
