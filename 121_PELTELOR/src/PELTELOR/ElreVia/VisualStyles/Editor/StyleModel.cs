@@ -142,16 +142,16 @@ namespace PELTELOR.ElreVia.VisualStyles.Editor
             }
 
 			// Update this object
-            bool b = DoSave(path);
+            bool bSaved = DoSave(path);
             // This runs after DoSave because DoSave compares the previous _optPath with the target
             // to decide whether images need copying. The path is adopted only when DoSave succeeds.
-            if (b)
+            if (bSaved)
             {
                 _optPath = path;
                 SaveVisuProfileToOptions();
             }
 
-            return b;
+            return bSaved;
         }
 
 		/// <summary>
