@@ -365,11 +365,11 @@ namespace PELTELOR.ElreVia.VisualElemRepository
         private static string[] LibraryTitlesFromProjectInfo(IProjectInfoObject projectInfo
             , string stAttribute)
         {
-            object obj = projectInfo.GetValue(stAttribute);
-            if (obj == null)
+            object value = projectInfo.GetValue(stAttribute);
+            if (value == null)
                 return new string[0];                
 
-            return obj.ToString().Split(';');
+            return value.ToString().Split(';');
         }
 
         /// <summary>
