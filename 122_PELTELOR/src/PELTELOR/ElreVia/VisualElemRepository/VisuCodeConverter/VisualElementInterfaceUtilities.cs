@@ -666,8 +666,8 @@ namespace PELTELOR.ElreVia.VisualElemRepository.VisuCodeConverter
                         IMetaObjectStub metaObject = SystemInstances.ObjectMgr.GetMetaObjectStub(proj.Handle, guid);
                         if (metaObject.Name.Equals(PublicPartsFolderName) && typeof(IFolderObject).IsAssignableFrom(metaObject.ObjectType))
                         {
-                            IMetaObject obj = (IMetaObject)SystemInstances.ObjectMgr.GetMetaObjectStub(proj.Handle, metaObject.ObjectGuid);
-                            IFolderObject folder = (IFolderObject)obj.Object;
+                            IMetaObject folderMetaObject = (IMetaObject)SystemInstances.ObjectMgr.GetMetaObjectStub(proj.Handle, metaObject.ObjectGuid);
+                            IFolderObject folder = (IFolderObject)folderMetaObject.Object;
 
                             IStructuredView structView = SystemInstances.ObjectMgr.GetStructuredView(proj.Handle, folder.StructuredViewGuid);
 
@@ -695,13 +695,13 @@ namespace PELTELOR.ElreVia.VisualElemRepository.VisuCodeConverter
                             CreateSortedSVNodeList(structView.Children, sorted);
 
 
-                            foreach (NameSVNodeObject obj1 in sorted)
+                            foreach (NameSVNodeObject nameNode in sorted)
                             {
                                 // Only a child named exactly "Public Parts" is descended into;
                                 // other top-level nodes of the view are ignored.
-                                if (obj1.Name.Equals(PublicPartsFolderName))
+                                if (nameNode.Name.Equals(PublicPartsFolderName))
                                 {
-                                    SeachForElementInterfaceObjectsRecursiv(projectPrecom, obj1.SVNode, interfaceList, identifierTypes, declList, implList);
+                                    SeachForElementInterfaceObjectsRecursiv(projectPrecom, nameNode.SVNode, interfaceList, identifierTypes, declList, implList);
                                 }
                             }
 
