@@ -131,59 +131,59 @@ namespace PELTELOR.ElreVia.ApplicationObject
 		/// turned into text with ToString.
 		/// </summary>
 		private string GetVersion(IApplicationInfoObjectProperty property) {
-			string str = null;
+			string strVersion = null;
 			
 			if (property != null) {
 				if (property.ContainsValue("Version")) {
-					str = property.GetValue("Version") as string;
+					strVersion = property.GetValue("Version") as string;
 				}
 			}
 			
-			if (str == null) {
+			if (strVersion == null) {
 				IProjectInfoObject projectInfoObject = GetProjectInfoObject();
 				if (projectInfoObject != null) {
 					if (projectInfoObject.ContainsValue("Version")) {
 						IVersion version = projectInfoObject.GetValue("Version") as IVersion;
 						
 						if (version != null) {
-							str = version.ToString();
+							strVersion = version.ToString();
 						}
 					}
 				}
 			}
 			
-			if (str == null) {
-				str = String.Empty;
+			if (strVersion == null) {
+				strVersion = String.Empty;
 			}
 			
 
-			return str;
+			return strVersion;
 		}
 
 		private string GetDescription(IApplicationInfoObjectProperty property) {
-			string str = null;
+			string strDescription = null;
 			
 			if (property != null) {
 				if (property.ContainsValue("Description")) {
-					str = property.GetValue("Description") as string;
+					strDescription = property.GetValue("Description") as string;
 				}
 			}
 			
-			if (str == null) {
+			if (strDescription == null) {
 				IProjectInfoObject projectInfoObject = GetProjectInfoObject();
 				if (projectInfoObject != null) {
 					if (projectInfoObject.ContainsValue("Description")) {
-						str = projectInfoObject.GetValue("Description") as string;
+						strDescription = projectInfoObject.GetValue("Description") as string;
 					}
 				}
 			}
 			
-			if (str == null) {
-				str = String.Empty;
+			if (strDescription == null) {
+				strDescription = String.Empty;
 			}
 			
 
-			return str;
+			return strDescription;
 		}
 
 		
