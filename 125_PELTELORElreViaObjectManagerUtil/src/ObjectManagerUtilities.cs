@@ -198,20 +198,20 @@ namespace PELTELOR.ElreVia.ObjectManagerUtilities
         /// </summary>
         public string GetFullApplicationName(IMetaObjectStub mosApp)
         {
-            string s = string.Empty;
+            string stFullName = string.Empty;
             if (null != mosApp)
             {
                 if (typeof(IApplicationObject).IsAssignableFrom(mosApp.ObjectType))
                 {
                     IMetaObjectStub mosTemp = mosApp;
-                    s = mosApp.Name;
+                    stFullName = mosApp.Name;
                     do
                     {
                         // The first pass tests the application stub itself, so its own name is
                         // prefixed again if it is also a device.
                         if (typeof(IDeviceObject).IsAssignableFrom(mosTemp.ObjectType))
                         {
-                            s = string.Format("{0}.{1}", mosTemp.Name, s);
+                            stFullName = string.Format("{0}.{1}", mosTemp.Name, stFullName);
                         }
                         if (Guid.Empty == mosTemp.ParentObjectGuid)
                             break;
@@ -219,7 +219,7 @@ namespace PELTELOR.ElreVia.ObjectManagerUtilities
                     } while (true);                    
                 }
             }
-            return s;
+            return stFullName;
         }
         #endregion
 
