@@ -384,7 +384,7 @@ namespace PELTELOR.ElreVia.Code166 {
             string stOperands = "???";
 
             //Formatting instruction params
-            if (!C166Disassembler._opDesc[(int)((byte)C166Disassembler._oc)]._bSingleWord) {
+            if (!C166Disassembler._opDesc[(byte)C166Disassembler._oc]._bSingleWord) {
                 // A word-size mismatch, such as a one-word opcode passed to this overload, leaves
                 // "???" and returns false.
                 stOperands = C166Disassembler.DisassembleInstruction(uiStartAddress);
@@ -441,7 +441,7 @@ namespace PELTELOR.ElreVia.Code166 {
             string stOperands = "???";
             // Only single-word opcodes are decoded here. All others print "???" and make the call
             // return false.
-            if (C166Disassembler._opDesc[(int)((byte)C166Disassembler._oc)]._bSingleWord) {
+            if (C166Disassembler._opDesc[(byte)C166Disassembler._oc]._bSingleWord) {
                 stOperands = C166Disassembler.DisassembleInstruction(uiStartAddress);
             }
             sb.Append(stLine + stOperands + "\r\n");
@@ -455,7 +455,7 @@ namespace PELTELOR.ElreVia.Code166 {
         private static string DisassembleInstruction (uint uiStartAddress) {
             // Byte-operation flag from the table. It selects RLn/RHn naming for register operands
             // in most cases below.
-            bool bByteOp = C166Disassembler._opDesc[(int)((byte)C166Disassembler._oc)]._bByteOp;
+            bool bByteOp = C166Disassembler._opDesc[(byte)C166Disassembler._oc]._bByteOp;
             string stOperands = "???";
             switch (C166Disassembler._oc) {
                 case OC.IDLE:
@@ -735,7 +735,7 @@ namespace PELTELOR.ElreVia.Code166 {
                         string stReg2 = C166Disassembler.Range2(C166Disassembler._by1);
                         // Extracts bits 7..6 as 0..3. For example 0xC3 gives high nibble C, masked
                         // to 12 and shifted to 3, which selects "EXTPR   ".
-                        int iMnemonic = ((int)(C166Disassembler._by1 & 240) >> 4 & 12) >> 2;
+                        int iMnemonic = ((C166Disassembler._by1 & 240) >> 4 & 12) >> 2;
                         stOperands = string.Format("{0}{1}, {2}", C166Disassembler.D7DCMnemonic[iMnemonic], stReg, stReg2);
                         break;
                     }
@@ -827,7 +827,7 @@ namespace PELTELOR.ElreVia.Code166 {
                         string stReg = C166Disassembler.Reg4((byte)(C166Disassembler._by1 & 15), false);
                         // Condition in the high nibble and register in the low nibble. For example
                         // 0x32 prints "cc_NZ(NE), [R2]".
-                        stOperands = string.Format("{0}, [{1}]", C166Disassembler._ConditionCodeStrings[(int)((C166Disassembler._by1 & 240) >> 4)], stReg);
+                        stOperands = string.Format("{0}, [{1}]", C166Disassembler._ConditionCodeStrings[(C166Disassembler._by1 & 240) >> 4], stReg);
                         break;
                     }
                 case OC.JMPR_UC:
@@ -863,16 +863,16 @@ namespace PELTELOR.ElreVia.Code166 {
                         //JMPR    cc_UGT, rel
                         //JMPR    cc_ULE, rel
 
-                        string stReg = C166Disassembler.Rel8(uiStartAddress, (sbyte)C166Disassembler._by1, C166Disassembler._opDesc[(int)((byte)C166Disassembler._oc)]._bSingleWord);
+                        string stReg = C166Disassembler.Rel8(uiStartAddress, (sbyte)C166Disassembler._by1, C166Disassembler._opDesc[(byte)C166Disassembler._oc]._bSingleWord);
                         // The condition index is the opcode's high nibble. For example opcode 0x3D
                         // selects "cc_NZ(NE)".
-                        stOperands = string.Format("{0}, [{1}]", C166Disassembler._ConditionCodeStrings[(int)C166Disassembler.HINIBBLE((byte)C166Disassembler._oc)], stReg);
+                        stOperands = string.Format("{0}, [{1}]", C166Disassembler._ConditionCodeStrings[C166Disassembler.HINIBBLE((byte)C166Disassembler._oc)], stReg);
                         break;
                     }
                 case OC.CALLR: {
                         //CALLR   rel
 
-                        string stReg = C166Disassembler.Rel8(uiStartAddress, (sbyte)C166Disassembler._by1, C166Disassembler._opDesc[(int)((byte)C166Disassembler._oc)]._bSingleWord);
+                        string stReg = C166Disassembler.Rel8(uiStartAddress, (sbyte)C166Disassembler._by1, C166Disassembler._opDesc[(byte)C166Disassembler._oc]._bSingleWord);
                         stOperands = string.Format("{0}", stReg);
                         break;
                     }
@@ -1097,7 +1097,7 @@ namespace PELTELOR.ElreVia.Code166 {
                         string stReg = C166Disassembler.Bit8(C166Disassembler._by1, (byte)((C166Disassembler._by3 & 240) >> 4));
                         // This is a two-word opcode, so the displacement in byte 2 is relative to
                         // address + 4.
-                        string stRel = C166Disassembler.Rel8(uiStartAddress, (sbyte)C166Disassembler._by2, C166Disassembler._opDesc[(int)((byte)C166Disassembler._oc)]._bSingleWord);
+                        string stRel = C166Disassembler.Rel8(uiStartAddress, (sbyte)C166Disassembler._by2, C166Disassembler._opDesc[(byte)C166Disassembler._oc]._bSingleWord);
                         stOperands = string.Format("{0}, {1}", stReg, stRel);
                         break;
                     }
@@ -1167,7 +1167,7 @@ namespace PELTELOR.ElreVia.Code166 {
                         //CALLA   cc, caddr16
                         //JMPA    cc, caddr16
 
-                        stOperands = string.Format("{0}, {1:X4}h", C166Disassembler._ConditionCodeStrings[(int)((C166Disassembler._by1 & 240) >> 4)], C166Disassembler._usData16);
+                        stOperands = string.Format("{0}, {1:X4}h", C166Disassembler._ConditionCodeStrings[(C166Disassembler._by1 & 240) >> 4], C166Disassembler._usData16);
                         break;
                     }
                 case OC.CALLS:
@@ -1181,7 +1181,7 @@ namespace PELTELOR.ElreVia.Code166 {
                     }
                 case OC.EXT_PAGE_SEG: {
                         string stReg = C166Disassembler.Range2(C166Disassembler._by1);
-                        int iMnemonic = (((int)C166Disassembler._by1 & 240) >> 4 & 12) >> 2;
+                        int iMnemonic = ((C166Disassembler._by1 & 240) >> 4 & 12) >> 2;
                         // Odd indexes are the page variants. They print the whole second word
                         // inside #PAG(). Even indexes print only byte 2 as a segment. For example
                         // 0x40 gives index 1, which is EXTP.
@@ -1197,7 +1197,7 @@ namespace PELTELOR.ElreVia.Code166 {
             }
             // The template is applied even when stOperands is still "???", so unhandled forms print the
             // mnemonic followed by "???".
-            string format = C166Disassembler._opDesc[(int)((byte)C166Disassembler._oc)]._stMnemonic;
+            string format = C166Disassembler._opDesc[(byte)C166Disassembler._oc]._stMnemonic;
             return string.Format(format, stOperands);
         }
         private static byte HINIBBLE (byte byValue) {
@@ -1353,7 +1353,7 @@ namespace PELTELOR.ElreVia.Code166 {
         /// Maps bits 5..4 to an instruction count of 1..4. For example 0x20 gives "#03h".
         /// </summary>
         private static string Range2 (byte byCode) {
-            byCode = (byte)((int)(C166Disassembler.HINIBBLE(byCode) & 3) + 1);
+            byCode = (byte)((C166Disassembler.HINIBBLE(byCode) & 3) + 1);
             return string.Format("#{0:X2}h", byCode);
         }
         /// <summary>
@@ -1364,7 +1364,7 @@ namespace PELTELOR.ElreVia.Code166 {
         private static string Bit8 (byte byBitOffset, byte byBit) {
             if (byBitOffset < 128) {
                 // 64768 is 0xFD00.
-                return string.Format("{0:X}.{1:X2}", 64768u + (uint)byBitOffset, byBit);
+                return string.Format("{0:X}.{1:X2}", 64768u + byBitOffset, byBit);
             }
             return string.Format("{0}.{1:X}", C166Disassembler.Reg8(byBitOffset, false), byBit);
         }
