@@ -644,8 +644,7 @@ namespace PELTELOR.ElreVia.VisualStyles.Editor
                             case VisualizationStyleEntryType.Font:
                                 IVisualizationStyleFont font = (IVisualizationStyleFont)StyleEntry.Value;
                                 // The colour is fixed to black for display.
-                                ColorFont cf = new ColorFont(Color.Black, font.CreateFont());
-                                return cf;
+                                return new ColorFont(Color.Black, font.CreateFont());
 
                             case VisualizationStyleEntryType.Base:
                             case VisualizationStyleEntryType.Int:
