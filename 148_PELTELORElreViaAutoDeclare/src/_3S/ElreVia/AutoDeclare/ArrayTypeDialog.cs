@@ -64,59 +64,59 @@ namespace PELTELOR.ElreVia.AutoDeclare
 				}
 				// All values go into locals before any text box is set, so an exception while
 				// reading leaves every field unchanged. Borders that are missing stay empty.
-				string text = string.Empty;
-				string text2 = string.Empty;
-				string text3 = string.Empty;
-				string text4 = string.Empty;
-				string text5 = string.Empty;
-				string text6 = string.Empty;
-				string text7 = string.Empty;
+				string dim0From = string.Empty;
+				string dim0To = string.Empty;
+				string dim1From = string.Empty;
+				string dim1To = string.Empty;
+				string dim2From = string.Empty;
+				string dim2To = string.Empty;
+				string baseType = string.Empty;
 				if (arrayType.Dimensions.Length > 0)
 				{
 					if (arrayType.Dimensions[0].LowerBorder != null)
 					{
-						text = arrayType.Dimensions[0].LowerBorder.ToString();
+						dim0From = arrayType.Dimensions[0].LowerBorder.ToString();
 					}
 					if (arrayType.Dimensions[0].UpperBorder != null)
 					{
-						text2 = arrayType.Dimensions[0].UpperBorder.ToString();
+						dim0To = arrayType.Dimensions[0].UpperBorder.ToString();
 					}
 				}
 				if (arrayType.Dimensions.Length > 1)
 				{
 					if (arrayType.Dimensions[1].LowerBorder != null)
 					{
-						text3 = arrayType.Dimensions[1].LowerBorder.ToString();
+						dim1From = arrayType.Dimensions[1].LowerBorder.ToString();
 					}
 					if (arrayType.Dimensions[1].UpperBorder != null)
 					{
-						text4 = arrayType.Dimensions[1].UpperBorder.ToString();
+						dim1To = arrayType.Dimensions[1].UpperBorder.ToString();
 					}
 				}
 				if (arrayType.Dimensions.Length > 2)
 				{
 					if (arrayType.Dimensions[2].LowerBorder != null)
 					{
-						text5 = arrayType.Dimensions[2].LowerBorder.ToString();
+						dim2From = arrayType.Dimensions[2].LowerBorder.ToString();
 					}
 					if (arrayType.Dimensions[2].UpperBorder != null)
 					{
-						text6 = arrayType.Dimensions[2].UpperBorder.ToString();
+						dim2To = arrayType.Dimensions[2].UpperBorder.ToString();
 					}
 				}
 				if (arrayType.Base != null)
 				{
-					text7 = arrayType.Base.ToString();
+					baseType = arrayType.Base.ToString();
 				}
 				// Each assignment raises TextChanged, so the result is rebuilt once per changed
 				// field.
-				this._dim0FromTextBox.Text = text;
-				this._dim0ToTextBox.Text = text2;
-				this._dim1FromTextBox.Text = text3;
-				this._dim1ToTextBox.Text = text4;
-				this._dim2FromTextBox.Text = text5;
-				this._dim2ToTextBox.Text = text6;
-				this._baseTypeTextBox.Text = text7;
+				this._dim0FromTextBox.Text = dim0From;
+				this._dim0ToTextBox.Text = dim0To;
+				this._dim1FromTextBox.Text = dim1From;
+				this._dim1ToTextBox.Text = dim1To;
+				this._dim2FromTextBox.Text = dim2From;
+				this._dim2ToTextBox.Text = dim2To;
+				this._baseTypeTextBox.Text = baseType;
 			}
 			catch
 			{
@@ -153,7 +153,7 @@ namespace PELTELOR.ElreVia.AutoDeclare
 			this._errorProvider.SetError(this._dim2FromTextBox, null);
 			this._errorProvider.SetError(this._dim2ToTextBox, null);
 			this._errorProvider.SetError(this._baseTypeTextBox, null);
-			bool flag = false;
+			bool isIncomplete = false;
 			StringBuilder stringBuilder = new StringBuilder();
 			stringBuilder.Append("ARRAY[");
 			if (this._dim0FromTextBox.Text.Trim().Length > 0)
@@ -163,7 +163,7 @@ namespace PELTELOR.ElreVia.AutoDeclare
 			else
 			{
 				this._errorProvider.SetError(this._dim0FromTextBox, Strings.LowerBoundExpected);
-				flag = true;
+				isIncomplete = true;
 				stringBuilder.Append("?");
 			}
 			if (this._dim0ToTextBox.Text.Trim().Length > 0)
@@ -173,7 +173,7 @@ namespace PELTELOR.ElreVia.AutoDeclare
 			else
 			{
 				this._errorProvider.SetError(this._dim0ToTextBox, Strings.UpperBoundExpected);
-				flag = true;
+				isIncomplete = true;
 				stringBuilder.Append("..?");
 			}
 			// Dimension 1 is written when any field of dimension 1 or 2 has text. If only
@@ -189,7 +189,7 @@ namespace PELTELOR.ElreVia.AutoDeclare
 				else
 				{
 					this._errorProvider.SetError(this._dim1FromTextBox, Strings.LowerBoundExpected);
-					flag = true;
+					isIncomplete = true;
 					stringBuilder.Append(", ?");
 				}
 				if (this._dim1ToTextBox.Text.Trim().Length > 0)
@@ -199,7 +199,7 @@ namespace PELTELOR.ElreVia.AutoDeclare
 				else
 				{
 					this._errorProvider.SetError(this._dim1ToTextBox, Strings.UpperBoundExpected);
-					flag = true;
+					isIncomplete = true;
 					stringBuilder.Append("..?");
 				}
 			}
@@ -212,7 +212,7 @@ namespace PELTELOR.ElreVia.AutoDeclare
 				else
 				{
 					this._errorProvider.SetError(this._dim2FromTextBox, Strings.LowerBoundExpected);
-					flag = true;
+					isIncomplete = true;
 					stringBuilder.Append(", ?");
 				}
 				if (this._dim2ToTextBox.Text.Trim().Length > 0)
@@ -222,7 +222,7 @@ namespace PELTELOR.ElreVia.AutoDeclare
 				else
 				{
 					this._errorProvider.SetError(this._dim2ToTextBox, Strings.UpperBoundExpected);
-					flag = true;
+					isIncomplete = true;
 					stringBuilder.Append("..?");
 				}
 			}
@@ -234,14 +234,14 @@ namespace PELTELOR.ElreVia.AutoDeclare
 			else
 			{
 				this._errorProvider.SetError(this._baseTypeTextBox, Strings.BaseTypeExpected);
-				flag = true;
+				isIncomplete = true;
 				stringBuilder.Append("?");
 			}
 			this._stResult = stringBuilder.ToString();
 			this._resultTextBox.Text = this._stResult;
 			// OK is enabled only when no '?' placeholder was written. While incomplete, _stResult
 			// still holds the text with placeholders.
-			this._okButton.Enabled = !flag;
+			this._okButton.Enabled = !isIncomplete;
 		}
 
 		private void _dim0FromTextBox_TextChanged(object sender, EventArgs e)
