@@ -72,9 +72,9 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor.GatewayConfig
                         return box; //return to use a CheckBox
 
                     case GatewayConfigNodeEditorType.EditorNumericalUpDown:
-                        System.Windows.Forms.NumericUpDown num = new System.Windows.Forms.NumericUpDown();
-                        FillNumericalUpDownValues(num, node, nColumnIndex);
-                        return num; //return to use a NumericalUpDown
+                        System.Windows.Forms.NumericUpDown upDown = new System.Windows.Forms.NumericUpDown();
+                        FillNumericalUpDownValues(upDown, node, nColumnIndex);
+                        return upDown; //return to use a NumericalUpDown
 
                     case GatewayConfigNodeEditorType.EditorEnum:
                         System.Windows.Forms.ComboBox comboBox = new System.Windows.Forms.ComboBox();
@@ -82,12 +82,12 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor.GatewayConfig
                         return comboBox;
 
                     case GatewayConfigNodeEditorType.EditorDropDown:
-                        System.Windows.Forms.ComboBox comboBox2 = new System.Windows.Forms.ComboBox();
+                        System.Windows.Forms.ComboBox dropDownBox = new System.Windows.Forms.ComboBox();
                         // FillEnumValues forces DropDownList, so the style must be switched after
                         // the call. DropDown lets the user type a value that is not in the list.
-                        FillEnumValues(comboBox2, node, nColumnIndex);
-                        comboBox2.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDown;
-                        return comboBox2;
+                        FillEnumValues(dropDownBox, node, nColumnIndex);
+                        dropDownBox.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDown;
+                        return dropDownBox;
 
                     case GatewayConfigNodeEditorType.EditorIpAddress:
                         //use system IP control
@@ -184,15 +184,15 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor.GatewayConfig
         /// beyond colours and bounds is set when the cell has no data, the interface is not in the
         /// form, or no default matches.
         /// </summary>
-        private void FillNumericalUpDownValues(System.Windows.Forms.NumericUpDown num, TreeTableViewNode node, int nColumnIndex)
+        private void FillNumericalUpDownValues(System.Windows.Forms.NumericUpDown upDown, TreeTableViewNode node, int nColumnIndex)
         {
-            if (node != null && num != null && Helper.GatewayConfigForm != null)
+            if (node != null && upDown != null && Helper.GatewayConfigForm != null)
             {
-                num.BackColor = ((System.Windows.Forms.Control)node.View).BackColor;
-                num.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
-                num.Bounds = node.GetBounds(nColumnIndex, CellBoundsPortion.EditControl);
-                num.Font = ((System.Windows.Forms.Control)node.View).Font;
-                num.ForeColor = ((System.Windows.Forms.Control)node.View).ForeColor;
+                upDown.BackColor = ((System.Windows.Forms.Control)node.View).BackColor;
+                upDown.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
+                upDown.Bounds = node.GetBounds(nColumnIndex, CellBoundsPortion.EditControl);
+                upDown.Font = ((System.Windows.Forms.Control)node.View).Font;
+                upDown.ForeColor = ((System.Windows.Forms.Control)node.View).ForeColor;
 
                 ConfigNodeData data = node.CellValues[Helper.COLUMN_INTERFACE] as ConfigNodeData;
                 if (data == null)
@@ -206,11 +206,11 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor.GatewayConfig
                     if (gwDefaultSetting != null)
                     {
                         // Full int range first; the three-entry default list may narrow it below.
-                        num.Minimum = new decimal(int.MinValue);
-                        num.Maximum = new decimal(int.MaxValue);
+                        upDown.Minimum = new decimal(int.MinValue);
+                        upDown.Maximum = new decimal(int.MaxValue);
                         // ReadOnly blocks only typing; the spin buttons still change the value
                         // within the range.
-                        num.ReadOnly = !gwDefaultSetting.AllowCustomUserValues;
+                        upDown.ReadOnly = !gwDefaultSetting.AllowCustomUserValues;
 
                         int value = 0;
 
@@ -223,21 +223,21 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor.GatewayConfig
                             if (gwDefaultSetting.DefaultValues != null && gwDefaultSetting.DefaultValues.Count == 3)
                             {
                                 if (int.TryParse(gwDefaultSetting.DefaultValues[0], out value))
-                                    num.Minimum = value;
+                                    upDown.Minimum = value;
 
                                 if (int.TryParse(gwDefaultSetting.DefaultValues[1], out value))
-                                    num.Maximum = value;
+                                    upDown.Maximum = value;
 
                                 // The preset applies only to SettingDummy nodes. A Setting node
                                 // takes its configured value below instead.
                                 if (int.TryParse(gwDefaultSetting.DefaultValues[2], out value) && 
                                     data.ConfigType == ConfigNodeType.SettingDummy)
-                                    num.Value = value;
+                                    upDown.Value = value;
                             }
 
                             //overwrite values by configuration
                             if (int.TryParse(data.Setting, out value) && data.ConfigType == ConfigNodeType.Setting)
-                                num.Value = value;
+                                upDown.Value = value;
                         }
                         catch (Exception ex)
                         {
