@@ -483,15 +483,15 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
             string[] strs = address.ToString().Split(new char[] { '.' });
 
             // The upper four bits of the first address unit must be zero, otherwise the address is not valid.
-            UInt16 num = 0;
+            UInt16 firstUnit = 0;
             // A first unit that is not hex makes TryParse fail, and the method falls through to
             // false.
             if (UInt16.TryParse(
-               strs[0], System.Globalization.NumberStyles.HexNumber, null, out num))
+               strs[0], System.Globalization.NumberStyles.HexNumber, null, out firstUnit))
             {
                // Any of the upper four bits set makes the address invalid, for example a first
                // unit of 1000.
-               if ((num & 0xF000) > 0)
+               if ((firstUnit & 0xF000) > 0)
                {
                   return false;
                }
@@ -502,7 +502,7 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
                // A first unit counts as FFFF when its low twelve bits are all set, because the
                // upper four bits were already required to be zero. "0FFF.FFFF" with Length 2 gives
                // countFFFF = 2, so it is rejected.
-               if ((num & 0x0FFF) == 0x0FFF)
+               if ((firstUnit & 0x0FFF) == 0x0FFF)
                {
                   countFFFF++;
                }
