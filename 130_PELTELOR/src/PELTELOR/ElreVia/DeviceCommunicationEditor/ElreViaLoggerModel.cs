@@ -55,9 +55,9 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
             Hashtable hideObjects = new Hashtable(); // Objects not in my device list
             Guid currentDeviceId = _comEditor.DeviceEditorFrame.GetDeviceObject(false).MetaObject.ObjectGuid;
 
-            // num adds up the entry counts of the categories before this one and is passed as the
+            // startIndex adds up the entry counts of the categories before this one and is passed as the
             // start index along with this category's count.
-            int num = 0;
+            int startIndex = 0;
             // Raised before the categories are announced again below.
             OnRemoveItems();
             foreach (ILogCategory category in _categories)
@@ -68,7 +68,7 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 
                 ILogEntry[] entries;
                 ILogCategory outFirstCategory;
-                _elreViaLogging.GetEntries(category, num, nItems, out entries, out outFirstCategory);
+                _elreViaLogging.GetEntries(category, startIndex, nItems, out entries, out outFirstCategory);
 
                 foreach (ILogEntry entry in entries)
                 {
@@ -85,7 +85,7 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
                         _alElreViaEntries.Insert(0, new ElreViaLoggerNode(entry, category, this));
                     }
                 }
-                num += nItems;
+                startIndex += nItems;
             }
         }
 
