@@ -67,7 +67,7 @@ namespace PELTELOR.ElreVia.TaskConfigObject
 			Debug.Assert(parentObject != null);
 			Debug.Assert(parentObject.MetaObject != null);
 			Guid[] subObjectGuids = parentObject.MetaObject.SubObjectGuids;
-			int num = 0;
+			int count = 0;
 			if (subObjectGuids != null)
 			{
 				foreach (Guid guid in subObjectGuids)
@@ -76,11 +76,11 @@ namespace PELTELOR.ElreVia.TaskConfigObject
 					Debug.Assert(metaObjectStub != null);
 					if (ReflectionHelper.CheckImplementsInterface(metaObjectStub.ObjectType, typeof(ITaskConfigObject).FullName))
 					{
-						num++;
+						count++;
 					}
 				}
 			}
-			return num;
+			return count;
 		}
 
 		/// <summary>
