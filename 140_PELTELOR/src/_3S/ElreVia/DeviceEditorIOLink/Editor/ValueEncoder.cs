@@ -18,12 +18,12 @@ namespace PELTELOR.ElreVia.DeviceEditorIOLink.Editor
         private static void encodeULong(ulong value, VariableInstance variableInst)
         {
             byte[] encoded = new byte[variableInst.ByteLength];
-            byte[] array = BitConverter.GetBytes(value);
+            byte[] littleEndianBytes = BitConverter.GetBytes(value);
 
             //SDCI is big endian
             for (int i = 0; i < variableInst.ByteLength; i++)
             {
-                encoded[i] = array[variableInst.ByteLength - 1 - i];
+                encoded[i] = littleEndianBytes[variableInst.ByteLength - 1 - i];
             }
 
             variableInst.SetRawValue(encoded);
@@ -35,13 +35,13 @@ namespace PELTELOR.ElreVia.DeviceEditorIOLink.Editor
         private static void encodeLong(long value, VariableInstance variableInst)
         {
             byte[] encoded = new byte[variableInst.ByteLength];
-            byte[] array = BitConverter.GetBytes(value); //long is 8 byte
+            byte[] littleEndianBytes = BitConverter.GetBytes(value); //long is 8 byte
 
             //long is little endian
             //only fill the bytes of variableInst.ByteLength
             for (int i = 0; i < variableInst.ByteLength; i++)
             {
-                encoded[i] = array[variableInst.ByteLength - 1 - i];
+                encoded[i] = littleEndianBytes[variableInst.ByteLength - 1 - i];
             }
 
             //if bitlength not a multiple of 8 the bits over the length need to be set to zero:
@@ -91,7 +91,7 @@ namespace PELTELOR.ElreVia.DeviceEditorIOLink.Editor
         private static void encodeDateTime(DateTime value, VariableInstance variableInst)
         {
             byte[] encoded = new byte[8];
-            byte[] array;
+            byte[] wordBytes;
 
             DateTime datetimeLow = new DateTime(1900, 1, 1, 0, 0, 0);
             DateTime datetimeHigh = new DateTime(2036, 2, 7, 6, 28, 16);
@@ -110,8 +110,8 @@ namespace PELTELOR.ElreVia.DeviceEditorIOLink.Editor
             }
 
             uint high = (uint)(difference / TimeSpan.TicksPerSecond);
-            array = getReversedArray(BitConverter.GetBytes(high));
-            array.CopyTo(encoded, 0);
+            wordBytes = getReversedArray(BitConverter.GetBytes(high));
+            wordBytes.CopyTo(encoded, 0);
 
             long tmpl = difference % TimeSpan.TicksPerSecond;
             // Example: 1.5 s after 1900 gives high 1 and 5,000,000 ticks. Then 5,000,000 *
@@ -119,8 +119,8 @@ namespace PELTELOR.ElreVia.DeviceEditorIOLink.Editor
             double tmpd = tmpl * UInt32.MaxValue / (double)TimeSpan.TicksPerSecond;
 
             uint low = (uint)Math.Round(tmpd, MidpointRounding.AwayFromZero);
-            array = getReversedArray(BitConverter.GetBytes(low));
-            array.CopyTo(encoded, 4);
+            wordBytes = getReversedArray(BitConverter.GetBytes(low));
+            wordBytes.CopyTo(encoded, 4);
 
             variableInst.SetRawValue(encoded);
         }
@@ -131,7 +131,7 @@ namespace PELTELOR.ElreVia.DeviceEditorIOLink.Editor
         private static void encodeTimeSpan(TimeSpan value, VariableInstance variableInst)
         {
             byte[] encoded = new byte[8];
-            byte[] array;
+            byte[] wordBytes;
 
             byte firstBit = 0;
             if (value.Ticks < 0)
@@ -143,8 +143,8 @@ namespace PELTELOR.ElreVia.DeviceEditorIOLink.Editor
             }
 
             uint high = (uint)value.TotalSeconds;
-            array = getReversedArray(BitConverter.GetBytes(high));
-            array.CopyTo(encoded, 0);
+            wordBytes = getReversedArray(BitConverter.GetBytes(high));
+            wordBytes.CopyTo(encoded, 0);
             encoded[0] |= firstBit;
 
             long tmpLong = value.Ticks % TimeSpan.TicksPerSecond;
@@ -153,8 +153,8 @@ namespace PELTELOR.ElreVia.DeviceEditorIOLink.Editor
             // 10,000,000 truncated to 1073741823. The product stays within long range because
             // tmpLong is under 10,000,000.
             uint low = (uint)(tmpLong * UInt32.MaxValue / TimeSpan.TicksPerSecond);
-            array = getReversedArray(BitConverter.GetBytes(low));
-            array.CopyTo(encoded, 4);
+            wordBytes = getReversedArray(BitConverter.GetBytes(low));
+            wordBytes.CopyTo(encoded, 4);
 
             variableInst.SetRawValue(encoded);
         }
@@ -203,10 +203,10 @@ namespace PELTELOR.ElreVia.DeviceEditorIOLink.Editor
             byte[] encoded = getReversedArray(variableInst.GetRawValue());
 
             //expand buffer to 8 byte long -> for BitConverter needed
-            byte[] array = new byte[8];
-            encoded.CopyTo(array, 0);
+            byte[] paddedBytes = new byte[8];
+            encoded.CopyTo(paddedBytes, 0);
 
-            return BitConverter.ToUInt64(array,0);
+            return BitConverter.ToUInt64(paddedBytes,0);
         }
         private static long decodeLong(VariableInstance variableInst)
         {
@@ -268,8 +268,8 @@ namespace PELTELOR.ElreVia.DeviceEditorIOLink.Editor
                 i++;
             }
             //copy string without terminator
-            byte[] str = new byte[i];
-            Array.Copy(encoded, str, i);
+            byte[] stringBytes = new byte[i];
+            Array.Copy(encoded, stringBytes, i);
 
             // Uses the same encoding choice as encodeString, so text written there reads back the
             // same.
@@ -280,7 +280,7 @@ namespace PELTELOR.ElreVia.DeviceEditorIOLink.Editor
             else
                 encoding = new ASCIIEncoding();
 
-            return encoding.GetString(str);
+            return encoding.GetString(stringBytes);
         }
         private static byte[] decodeOctetString(VariableInstance variableInst)
         {
@@ -289,21 +289,21 @@ namespace PELTELOR.ElreVia.DeviceEditorIOLink.Editor
         private static DateTime decodeDateTime(VariableInstance variableInst)
         {
             byte[] encoded = variableInst.GetRawValue();
-            byte[] array = new byte[4];
+            byte[] wordBytes = new byte[4];
 
             //copy seconds, they are stored in inverse order
             for (int i = 3; i >= 0; i--)
             {
-                array[i] = encoded[3 - i];
+                wordBytes[i] = encoded[3 - i];
             }
-            uint high = BitConverter.ToUInt32(array, 0);
+            uint high = BitConverter.ToUInt32(wordBytes, 0);
    
             //copy fraction, also stored in inverse order
             for (int i = 3; i >= 0; i--)
             {
-                array[i] = encoded[7 - i];
+                wordBytes[i] = encoded[7 - i];
             }
-            uint low = BitConverter.ToUInt32(array, 0);
+            uint low = BitConverter.ToUInt32(wordBytes, 0);
                  
             // This is the inverse of the encoder's fraction. Example: low 2147483648 gives
             // 5,000,000.0012 ticks, which rounds to 5,000,000, i.e. 0.5 s.
