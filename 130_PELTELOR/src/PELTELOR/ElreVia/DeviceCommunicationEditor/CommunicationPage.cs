@@ -1925,36 +1925,36 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
                                             // Room for up to 16 components of 2 bytes each.
                                             byte[] abyDeviceAddress = new byte[32];
                                             int nIdx;
-                                            string str;
+                                            string remainingAddress;
 
-                                            int j = -1;
-                                            int k = -1;
+                                            int componentEnd = -1;
+                                            int componentValue = -1;
 
                                             byte n = 0;
 
-                                            str = devnode.DeviceAddress.ToString();
+                                            remainingAddress = devnode.DeviceAddress.ToString();
                                             // Each dot-separated component is parsed as hex and
                                             // stored big-endian in two bytes. For example,
                                             // "0A.1F03" gives 00 0A 1F 03, and the count passed on
                                             // is 2.
                                             for (n = 0; n < 15; ++n)
                                             {
-                                                if (str.Contains("."))
-                                                    j = str.IndexOf(".");
+                                                if (remainingAddress.Contains("."))
+                                                    componentEnd = remainingAddress.IndexOf(".");
                                                 else
-                                                    j = str.Length;
+                                                    componentEnd = remainingAddress.Length;
 
                                                 // A component above FFFF throws, and the catch below
                                                 // reports it.
-                                                k = Convert.ToUInt16(str.Substring(0, j), 16);
-                                                abyDeviceAddress[2 * n] = (byte)(k >> 8);
-                                                abyDeviceAddress[2 * n + 1] = (byte)(k);
+                                                componentValue = Convert.ToUInt16(remainingAddress.Substring(0, componentEnd), 16);
+                                                abyDeviceAddress[2 * n] = (byte)(componentValue >> 8);
+                                                abyDeviceAddress[2 * n + 1] = (byte)(componentValue);
 
 
-                                                if (j >= str.Length)
+                                                if (componentEnd >= remainingAddress.Length)
                                                     break;
 
-                                                str = str.Substring(j + 1);
+                                                remainingAddress = remainingAddress.Substring(componentEnd + 1);
                                                 
                                             }
                                             // The loop leaves n as the last index, so it is
