@@ -763,23 +763,23 @@ using PELTELOR.ElreVia.ProjectCompare;
 				}
 				
 				//Check functions
-				foreach(IPouObject item2 in ((ITaskObject)taskObject).POUs)
+				foreach(IPouObject pouObject in ((ITaskObject)taskObject).POUs)
 				{
 					// POU names must be identifiers. The error is located at the POU's Id.
-					if(!LanguageModelContents.IsIdentifier(item2.Name))
+					if(!LanguageModelContents.IsIdentifier(pouObject.Name))
 					{
 						string stMessage = SystemInstances.Engine.ResourceManager.GetString(typeof(Resources), "ErrIdentifierExpected");
-						stMessage = string.Format(stMessage, item2.Name);
-						stErrors += LanguageModelContents.GetErrorLine(taskObjectGuid, taskName, item2.Id, stMessage);
+						stMessage = string.Format(stMessage, pouObject.Name);
+						stErrors += LanguageModelContents.GetErrorLine(taskObjectGuid, taskName, pouObject.Id, stMessage);
 						bNoError  = false;
 					}
 				}	
 				
 				//Check identical task names				
 				int nSameNameCounter = 0;
-				foreach (ITaskObject item2 in this.Tasks)
+				foreach (ITaskObject otherTask in this.Tasks)
 				{
-					if(item2.Name == ((ITaskObject)taskObject).Name)
+					if(otherTask.Name == ((ITaskObject)taskObject).Name)
 					{
 						nSameNameCounter++;
 					}
