@@ -195,23 +195,23 @@ namespace PELTELOR.ElreVia.DeviceEditorIOLink.Editor
         /// </summary>
         private string getCellText(object value, VariableNode varNode)
         {
-            string str = ValueConverter.getStringFromObject(value, varNode.variableRef, varNode.ioddTools);
+            string cellText = ValueConverter.getStringFromObject(value, varNode.variableRef, varNode.ioddTools);
 
             // variable with value range item ?
             ValueItem valueItem = varNode.variableInstance.ValueItems.Find(v => v.TestValue(value));
             if (valueItem != null && valueItem.Name != "")
             {
                 if (valueItem.IsSingleValue)
-                    str = valueItem.Name;
+                    cellText = valueItem.Name;
                 else
-                    str = str + " (" + valueItem.Name + ")";
+                    cellText = cellText + " (" + valueItem.Name + ")";
             }
 
             //multiline string in cell
-            str = str.Replace("\r\n", "  ");
-            str = str.Replace("\r", "  ");
-            str = str.Replace("\n", "  ");
-            return str;
+            cellText = cellText.Replace("\r\n", "  ");
+            cellText = cellText.Replace("\r", "  ");
+            cellText = cellText.Replace("\n", "  ");
+            return cellText;
         }
 
         /// <summary>
