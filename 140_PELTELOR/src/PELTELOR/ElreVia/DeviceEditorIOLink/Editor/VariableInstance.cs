@@ -455,13 +455,13 @@ namespace PELTELOR.ElreVia.DeviceEditorIOLink.Editor
 				return 32;
 			else if (simpleDatatype is OctetStringT)
 			{
-				var ostr = simpleDatatype as OctetStringT;
-				return (UInt16)(ostr.FixedLength * 8);
+				var octetStringType = simpleDatatype as OctetStringT;
+				return (UInt16)(octetStringType.FixedLength * 8);
 			}
 			else if (simpleDatatype is StringT)
 			{
-				var str = simpleDatatype as StringT;
-				return (UInt16)(str.FixedLength * 8);
+				var stringType = simpleDatatype as StringT;
+				return (UInt16)(stringType.FixedLength * 8);
 			}
 			else if (simpleDatatype is TimeT)
 				return 64;
