@@ -44,28 +44,28 @@ namespace PELTELOR.ElreVia.DeviceEditorIOLink.Editor
 			RichSimpleDatatype simpleType;
 			if (dataType is IODD.ArrayT)
 			{
-				IODD.ArrayT array = (IODD.ArrayT)dataType;
+				IODD.ArrayT arrayType = (IODD.ArrayT)dataType;
 				// ParameterSection is set only for arrays and records. It stays null for a single
 				// simple type.
 				this.ParameterSection = pdItem.Name.TextId;
 
-				if (array.Item is IODD.DatatypeRefT)
+				if (arrayType.Item is IODD.DatatypeRefT)
 				{
 					// The "as" cast yields null if the referenced type is not simple.
-					sType = ioddTools.DereferenceDatatype((IODD.DatatypeRefT)array.Item) as IODD.SimpleDatatypeT;
+					sType = ioddTools.DereferenceDatatype((IODD.DatatypeRefT)arrayType.Item) as IODD.SimpleDatatypeT;
 				}
 				else
 				{
-					sType = (IODD.SimpleDatatypeT)array.Item;
+					sType = (IODD.SimpleDatatypeT)arrayType.Item;
 				}
 
-				for (int i = 0; i < (int)array.Count; i++)
+				for (int i = 0; i < (int)arrayType.Count; i++)
 				{
 					simpleType = new RichSimpleDatatype(ioddTools, sType);
 					simpleType.name = "[" + i.ToString() + "]";
 					// Element 0 gets the highest offset. With Count 4 and bitLength 8, [0] is at
 					// bit 24 and [3] is at bit 0. Offsets above 65535 wrap in the ushort cast.
-					simpleType.bitOffset = (ushort)(simpleType.bitLength * ((int)array.Count - i - 1));
+					simpleType.bitOffset = (ushort)(simpleType.bitLength * ((int)arrayType.Count - i - 1));
 					this.ParameterList.Add(simpleType);
 				}  // for
 			} // if ( dataType is ArrayT )
