@@ -1174,12 +1174,12 @@ namespace PELTELOR.ElreVia.DeviceEditorIOLink.IODD_11
 				
 				if(stdVar.Item is ArrayT)
 				{
-					ArrayT array = (stdVar.Item as ArrayT);
-					if(array.Item is DatatypeRefT)
+					ArrayT arrayType = (stdVar.Item as ArrayT);
+					if(arrayType.Item is DatatypeRefT)
 					{
-						DatatypeRefT dtRef = (array.Item as DatatypeRefT);
+						DatatypeRefT dtRef = (arrayType.Item as DatatypeRefT);
 						object datatype = dtCollection.Datatype.Find(dt => dt.Id == dtRef.DatatypeId);
-						array.Item = ObjectCopier.Clone(datatype);
+						arrayType.Item = ObjectCopier.Clone(datatype);
 					}
 				}
 			}
