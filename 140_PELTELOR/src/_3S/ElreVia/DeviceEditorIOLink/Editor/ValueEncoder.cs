@@ -113,12 +113,12 @@ namespace PELTELOR.ElreVia.DeviceEditorIOLink.Editor
             wordBytes = getReversedArray(BitConverter.GetBytes(high));
             wordBytes.CopyTo(encoded, 0);
 
-            long tmpl = difference % TimeSpan.TicksPerSecond;
+            long fractionTicks = difference % TimeSpan.TicksPerSecond;
             // Example: 1.5 s after 1900 gives high 1 and 5,000,000 ticks. Then 5,000,000 *
             // 4294967295 / 10,000,000 = 2147483647.5, which rounds away from zero to 2147483648.
-            double tmpd = tmpl * UInt32.MaxValue / (double)TimeSpan.TicksPerSecond;
+            double scaledFraction = fractionTicks * UInt32.MaxValue / (double)TimeSpan.TicksPerSecond;
 
-            uint low = (uint)Math.Round(tmpd, MidpointRounding.AwayFromZero);
+            uint low = (uint)Math.Round(scaledFraction, MidpointRounding.AwayFromZero);
             wordBytes = getReversedArray(BitConverter.GetBytes(low));
             wordBytes.CopyTo(encoded, 4);
 
@@ -147,12 +147,12 @@ namespace PELTELOR.ElreVia.DeviceEditorIOLink.Editor
             wordBytes.CopyTo(encoded, 0);
             encoded[0] |= firstBit;
 
-            long tmpLong = value.Ticks % TimeSpan.TicksPerSecond;
+            long fractionTicks = value.Ticks % TimeSpan.TicksPerSecond;
             // The fraction is truncated here, not rounded as in encodeDateTime. Example: -2.25 s
             // gives bytes 0x80 0x00 0x00 0x02, and a fraction of 2,500,000 * 4294967295 /
             // 10,000,000 truncated to 1073741823. The product stays within long range because
-            // tmpLong is under 10,000,000.
-            uint low = (uint)(tmpLong * UInt32.MaxValue / TimeSpan.TicksPerSecond);
+            // fractionTicks is under 10,000,000.
+            uint low = (uint)(fractionTicks * UInt32.MaxValue / TimeSpan.TicksPerSecond);
             wordBytes = getReversedArray(BitConverter.GetBytes(low));
             wordBytes.CopyTo(encoded, 4);
 
@@ -307,8 +307,8 @@ namespace PELTELOR.ElreVia.DeviceEditorIOLink.Editor
                  
             // This is the inverse of the encoder's fraction. Example: low 2147483648 gives
             // 5,000,000.0012 ticks, which rounds to 5,000,000, i.e. 0.5 s.
-            double tmp = low * TimeSpan.TicksPerSecond / (double)UInt32.MaxValue;
-            long ticks = (long)Math.Round(tmp, MidpointRounding.AwayFromZero);
+            double fractionTicks = low * TimeSpan.TicksPerSecond / (double)UInt32.MaxValue;
+            long ticks = (long)Math.Round(fractionTicks, MidpointRounding.AwayFromZero);
             ticks += high * TimeSpan.TicksPerSecond;
 
             DateTime datetimeLow;
@@ -328,22 +328,22 @@ namespace PELTELOR.ElreVia.DeviceEditorIOLink.Editor
         private static TimeSpan decodeTimeSpan(VariableInstance variableInst)
         {
             byte[] encoded = variableInst.GetRawValue();
-            byte[] tmp = new byte[4];
+            byte[] wordBytes = new byte[4];
 
             //decode high byte
-            Array.Copy(encoded, 0, tmp, 0, 4);
-            Array.Reverse(tmp);
-            // After the reversal, tmp[3] is raw byte 0, which carries the sign bit.
-            tmp[3] &= 0x7F;//delete the sign bit form value
-            uint high = BitConverter.ToUInt32(tmp, 0);
+            Array.Copy(encoded, 0, wordBytes, 0, 4);
+            Array.Reverse(wordBytes);
+            // After the reversal, wordBytes[3] is raw byte 0, which carries the sign bit.
+            wordBytes[3] &= 0x7F;//delete the sign bit form value
+            uint high = BitConverter.ToUInt32(wordBytes, 0);
 
             //decode low byte
-            Array.Copy(encoded, 4, tmp, 0, 4);
-            Array.Reverse(tmp);
-            uint low = BitConverter.ToUInt32(tmp, 0);
+            Array.Copy(encoded, 4, wordBytes, 0, 4);
+            Array.Reverse(wordBytes);
+            uint low = BitConverter.ToUInt32(wordBytes, 0);
 
-            double tmpd = low * TimeSpan.TicksPerSecond / (double)UInt32.MaxValue;
-            long ticks = (long)Math.Round(tmpd, MidpointRounding.AwayFromZero);
+            double fractionTicks = low * TimeSpan.TicksPerSecond / (double)UInt32.MaxValue;
+            long ticks = (long)Math.Round(fractionTicks, MidpointRounding.AwayFromZero);
             ticks += high * TimeSpan.TicksPerSecond;
 
             TimeSpan result = TimeSpan.FromTicks(ticks);
