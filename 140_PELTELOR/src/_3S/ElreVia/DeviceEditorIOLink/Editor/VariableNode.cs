@@ -221,16 +221,16 @@ namespace PELTELOR.ElreVia.DeviceEditorIOLink.Editor
         /// </summary>
         private string getRawValueString(byte[] rawValue)
         {
-            string tmp = "[";
+            string rawValueText = "[";
 
             foreach (byte data in rawValue)
             {
-                if (tmp.Length > 1) tmp += ",";
-                tmp += data;
+                if (rawValueText.Length > 1) rawValueText += ",";
+                rawValueText += data;
             }
-            tmp += "]";
+            rawValueText += "]";
 
-            return tmp;
+            return rawValueText;
         }
         /// <summary>
         /// Accepts the text that getRawValueString produces. The part count must equal ByteLength
