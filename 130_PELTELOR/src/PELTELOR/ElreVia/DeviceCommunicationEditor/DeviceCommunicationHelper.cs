@@ -208,13 +208,13 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
                                 if (guid == deviceObject.MetaObject.ObjectGuid)
                                     continue;
 
-                                var obj = SystemInstances.ObjectMgr.GetMetaObjectStub(deviceObject.MetaObject.ProjectHandle, guid);
-                                if (obj != null && typeof(IDeviceObject).IsAssignableFrom(obj.ObjectType))
+                                var childStub = SystemInstances.ObjectMgr.GetMetaObjectStub(deviceObject.MetaObject.ProjectHandle, guid);
+                                if (childStub != null && typeof(IDeviceObject).IsAssignableFrom(childStub.ObjectType))
                                 {
-                                    var objChild = SystemInstances.ObjectMgr.GetObjectToRead(obj.ProjectHandle, obj.ObjectGuid).Object as IDeviceObject;
-                                    if (objChild != null && objChild.AllowsDirectCommunication && obj.ParentObjectGuid != Guid.Empty)
+                                    var objChild = SystemInstances.ObjectMgr.GetObjectToRead(childStub.ProjectHandle, childStub.ObjectGuid).Object as IDeviceObject;
+                                    if (objChild != null && objChild.AllowsDirectCommunication && childStub.ParentObjectGuid != Guid.Empty)
                                     {
-                                        IMetaObjectStub parent = SystemInstances.ObjectMgr.GetMetaObjectStub(obj.ProjectHandle, obj.ParentObjectGuid);
+                                        IMetaObjectStub parent = SystemInstances.ObjectMgr.GetMetaObjectStub(childStub.ProjectHandle, childStub.ParentObjectGuid);
                                         // This walks up to the root ancestor. A device counts as a
                                         // child of deviceObject when that root is deviceObject,
                                         // however deep it sits.
