@@ -259,23 +259,23 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
             {
                 // The as-cast yields null for anything that is not an Image, such as an Icon, so
                 // those results keep the default picture.
-                object obj = imgProvider.GetCustomImageOrIcon(CustomImageType.Plc, device.DeviceIdentification) as Image;
-                if (obj is Image)
+                object customImage = imgProvider.GetCustomImageOrIcon(CustomImageType.Plc, device.DeviceIdentification) as Image;
+                if (customImage is Image)
                 {
-                    imgPlc = (Image)obj;
+                    imgPlc = (Image)customImage;
                     // Stretched because a custom image need not match the size of the default one.
                     _pbPlc.SizeMode = PictureBoxSizeMode.StretchImage;
                 }
-                obj = imgProvider.GetCustomImageOrIcon(CustomImageType.Laptop, device.DeviceIdentification) as Image;
-                if (obj is Image)
+                customImage = imgProvider.GetCustomImageOrIcon(CustomImageType.Laptop, device.DeviceIdentification) as Image;
+                if (customImage is Image)
                 {
-                    imgLaptop = (Image)obj;
+                    imgLaptop = (Image)customImage;
                     _pbLaptop.SizeMode = PictureBoxSizeMode.StretchImage;
                 }
-                obj = imgProvider.GetCustomImageOrIcon(CustomImageType.Gateway, device.DeviceIdentification) as Image;
-                if (obj is Image)
+                customImage = imgProvider.GetCustomImageOrIcon(CustomImageType.Gateway, device.DeviceIdentification) as Image;
+                if (customImage is Image)
                 {
-                    imgGateway = (Image)obj;
+                    imgGateway = (Image)customImage;
                     _pbGateway.SizeMode = PictureBoxSizeMode.StretchImage;
                 }
             }
