@@ -317,9 +317,9 @@ using PELTELOR.ElreVia.ProjectCompare;
 				foreach (Guid g in asubobjectguid)
 				{
 					IMetaObject metaObj = SystemInstances.ObjectMgr.GetObjectToRead(_metaObject.ProjectHandle, g);
-					object obj = metaObj.Object;
-					if (obj is TaskConfig.ITaskObject)
-						alTasks.Add(obj);
+					object childObject = metaObj.Object;
+					if (childObject is TaskConfig.ITaskObject)
+						alTasks.Add(childObject);
 				}
 				ITaskObject[] aTasks = new ITaskObject[alTasks.Count];
 				alTasks.CopyTo(aTasks);
