@@ -1206,9 +1206,7 @@ using PELTELOR.ElreVia.ProjectCompare;
                 = SystemInstances.TargetSettingsMgr.Settings.GetTargetSettingsById(devId);
 			if (targetSettings == null) return false;
 
-			bool bRet = targetSettings.GetBoolValue("runtime_features\\cycle_control_in_iec", false);
-
-			return bRet;
+			return targetSettings.GetBoolValue("runtime_features\\cycle_control_in_iec", false);
 		}
         private bool HasByteSupport()
         {
@@ -1226,9 +1224,7 @@ using PELTELOR.ElreVia.ProjectCompare;
             // here, which default to false.
             if (targetSettings == null) return true;
 
-            bool bRet = targetSettings.GetBoolValue(CGConstants.TRG_BYTESUPPORT, true);
-
-            return bRet;
+            return targetSettings.GetBoolValue(CGConstants.TRG_BYTESUPPORT, true);
         }
 		/// <summary>
 		/// Always replaces _targetTaskInfo. Without a device or target settings it becomes a
@@ -1311,8 +1307,7 @@ using PELTELOR.ElreVia.ProjectCompare;
 				= SystemInstances.TargetSettingsMgr.Settings.GetTargetSettingsById(devId);
 			if (targetSettings == null) return false;
 
-			bool bRet = targetSettings.GetBoolValue("taskconfiguration\\supportprofiling", false);
-			return bRet;
+			return targetSettings.GetBoolValue("taskconfiguration\\supportprofiling", false);
 		}
 
 		public bool Simplified()
@@ -1325,8 +1320,7 @@ using PELTELOR.ElreVia.ProjectCompare;
 				= SystemInstances.TargetSettingsMgr.Settings.GetTargetSettingsById(devId);
 			if (targetSettings == null) return false;
 
-            bool bRet = targetSettings.GetBoolValue("runtime_features\\simple_cycle", false);
-			return bRet;
+            return targetSettings.GetBoolValue("runtime_features\\simple_cycle", false);
 		}
 
         static void OnObjectRemoved (object sender, ObjectRemovedEventArgs e)
