@@ -1016,8 +1016,7 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
                 stIdent = Strings.NoActiveGateway;
             }
             // A placeholder entry with mode Disabled and no gateway, used when nothing is active.
-            FavoriteData data = new FavoriteData(stIdent, new List<Tuple<string, string>>(), DeviceTrackingMode.Disabled, Guid.Empty, String.Empty);
-            return data;
+            return new FavoriteData(stIdent, new List<Tuple<string, string>>(), DeviceTrackingMode.Disabled, Guid.Empty, String.Empty);
         }
 
         internal static DeviceTrackingMode DetermineAddDeviceMode(String stInput)
