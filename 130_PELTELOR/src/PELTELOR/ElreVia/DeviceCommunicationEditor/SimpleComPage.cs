@@ -515,8 +515,7 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
                 // In simulation mode null is returned instead of the two info labels.
                 if (_bSimulationMode)
                     return null;
-                List<Control> excludeList = new List<Control>(new Control[] { _lbPlcInfo, _lbGwInfo });
-                return excludeList;
+                return new List<Control>(new Control[] { _lbPlcInfo, _lbGwInfo });
             }
         }
 
