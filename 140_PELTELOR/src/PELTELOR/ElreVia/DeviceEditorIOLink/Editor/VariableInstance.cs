@@ -137,8 +137,7 @@ namespace PELTELOR.ElreVia.DeviceEditorIOLink.Editor
 			}
 
 			// A copy is returned, so callers cannot change the stored buffer through the result.
-			byte[] returnValueArray = (byte[])rawValue.Clone();
-			return returnValueArray;
+			return (byte[])rawValue.Clone();
 		}
 
 		/// <summary>
