@@ -1111,13 +1111,13 @@ namespace PELTELOR.ElreVia.ObjectManager
 
                 foreach (MetaObject mo in _metaObjects.Values)
                 {
-                    MetaObject o = mo;
+                    MetaObject pathObject = mo;
 
                     bool bNamePathMatches = true;
                     for (int i = namePath.Length - 1; i >= 0; i--)
                     {
                         // Is current name identical to expected name?
-                        if (string.Compare(o.Name, namePath[i], StringComparison.OrdinalIgnoreCase) != 0)
+                        if (string.Compare(pathObject.Name, namePath[i], StringComparison.OrdinalIgnoreCase) != 0)
                         {
                             bNamePathMatches = false;
                             break;
@@ -1127,24 +1127,24 @@ namespace PELTELOR.ElreVia.ObjectManager
                         if (i > 0)
                         {
                             // Parent object present?
-                            if (o.ParentObjectGuid == Guid.Empty)
+                            if (pathObject.ParentObjectGuid == Guid.Empty)
                             {
                                 bNamePathMatches = false;
                                 break;
                             }
 
                             MetaObject parent;
-                            _metaObjects.TryGetValue(o.ParentObjectGuid, out parent);
+                            _metaObjects.TryGetValue(pathObject.ParentObjectGuid, out parent);
                             if (parent == null)
                             {
                                 bNamePathMatches = false;
                                 break;
                             }
-                            o = parent;
+                            pathObject = parent;
                         }
                     }
 
-                    bool bIsRootNode = o.ParentObjectGuid == Guid.Empty;
+                    bool bIsRootNode = pathObject.ParentObjectGuid == Guid.Empty;
                     if (bNamePathMatches && bIsRootNode)
                         result.Add(mo.ObjectGuid);
                 }
@@ -1493,17 +1493,17 @@ namespace PELTELOR.ElreVia.ObjectManager
                 // Ensure that the object to move is not the ancestor of the new parent object.
                 if (newParentObjectGuid != Guid.Empty)
                 {
-                    MetaObject tmp = GetByGuid(newParentObjectGuid);
-                    Debug.Assert(tmp != null);
-                    while (tmp.ParentObjectGuid != Guid.Empty)
+                    MetaObject ancestor = GetByGuid(newParentObjectGuid);
+                    Debug.Assert(ancestor != null);
+                    while (ancestor.ParentObjectGuid != Guid.Empty)
                     {
                         // With bNoChecks, moving an object below its own descendant is not
                         // rejected here.
-                        if (tmp.ParentObjectGuid == objectGuid && !bNoChecks)
+                        if (ancestor.ParentObjectGuid == objectGuid && !bNoChecks)
                             throw new ChildObjectIsAncestorException(Handle, objectGuid);
 
-                        tmp = GetByGuid(tmp.ParentObjectGuid);
-                        Debug.Assert(tmp != null);
+                        ancestor = GetByGuid(ancestor.ParentObjectGuid);
+                        Debug.Assert(ancestor != null);
                     }
                 }
 
@@ -2741,7 +2741,7 @@ namespace PELTELOR.ElreVia.ObjectManager
                 if (bUndo) // if one or more object need the "undo" operation
                 {
                     // undo all pending objects and delete temporary files
-                    LDictionary<Guid, object> tmp = _pendingObjectsToSave;
+                    LDictionary<Guid, object> savedPendingObjects = _pendingObjectsToSave;
                     // Nulling the field during Undo keeps the nested undo handlers from processing
                     // this same set. The field is put back afterwards whatever they did. Errors
                     // from Undo are ignored, and the reload below still runs.
@@ -2755,7 +2755,7 @@ namespace PELTELOR.ElreVia.ObjectManager
                     catch { }
                     finally
                     {
-                        _pendingObjectsToSave = tmp;
+                        _pendingObjectsToSave = savedPendingObjects;
                     }
 
                     // The temporary files of the undone action are not promoted. Each object still
