@@ -144,14 +144,14 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor.GatewayConfig
             cmpRouter["NumRouters"].Save(config.NumRouters);
             cmpRouter["MaxRouters"].Save(config.MaxRouters);
 
-            ConfigItem temp = cmpRouter["EnableParallelRouting"];
+            ConfigItem parallelRouting = cmpRouter["EnableParallelRouting"];
             if (config.EnableParallelRouting == true)
             {
-                temp.Save(1);
+                parallelRouting.Save(1);
             }
             else
             {
-                temp.Save(0);
+                parallelRouting.Save(0);
             }
         }
 
