@@ -862,19 +862,19 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 
         private string FormatDescription()
         {
-            string str = string.Empty;
+            string description = string.Empty;
             if (null != _data.Descriptions)
             {
                 foreach (var tuple in _data.Descriptions)
                 {
                     if (!(string.IsNullOrWhiteSpace(tuple.Item1) || string.IsNullOrWhiteSpace(tuple.Item2)))
                     {
-                        str += tuple.Item1 + ": " + tuple.Item2 + " ";
+                        description += tuple.Item1 + ": " + tuple.Item2 + " ";
                     }
                 }
             }
             
-            return str;
+            return description;
         }
         #endregion
     }
