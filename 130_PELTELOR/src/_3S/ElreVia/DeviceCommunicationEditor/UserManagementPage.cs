@@ -730,14 +730,14 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
             {
                 try
                 {
-                    string s = deviceObject.UserManagement;
-                    XmlDocument d = new XmlDocument();
+                    string userManagementXml = deviceObject.UserManagement;
+                    XmlDocument document = new XmlDocument();
                     // With no resolver, DTDs and external entities in the stored XML are not
                     // fetched.
-                    d.XmlResolver = null;
-                    d.LoadXml(s);
+                    document.XmlResolver = null;
+                    document.LoadXml(userManagementXml);
 
-                    _userMgmt.Load(d.DocumentElement);
+                    _userMgmt.Load(document.DocumentElement);
                 }
                 catch (Exception ex)
                 {
