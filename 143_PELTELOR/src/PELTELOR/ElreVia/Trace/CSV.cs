@@ -154,12 +154,12 @@ namespace PELTELOR.ElreVia.Trace
 			record.teTriggerEdge = (TriggerEdge)(byte)uiTriggerEdge;
 			if (ulTraceStartTimestamp != null) { record.tmsStatus.ulTraceStartTimeStamp = ulTraceStartTimestamp.Value; }
 			if (triggerDate != null) {
-				DateTime d = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+				DateTime triggerStartDate = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 				// Trigger.Date is seconds since the Unix epoch, and a second is 10,000,000 ticks.
 				// The cast to long comes before the multiplication so uint cannot overflow. For
 				// example, 86400 gives 1970-01-02 00:00 UTC.
-				d = d.Add(new TimeSpan((long)triggerDate.Value*1000*1000*10));
-				record.tmsStatus.dtTriggerStartDate = d; 
+				triggerStartDate = triggerStartDate.Add(new TimeSpan((long)triggerDate.Value*1000*1000*10));
+				record.tmsStatus.dtTriggerStartDate = triggerStartDate; 
 			}
 			if (triggerTimestamp != null) { record.tmsStatus.ulTriggerTimeStamp = triggerTimestamp.Value; }
 			if (triggerState != null) { record.tmsStatus.tsTriggerState = (TriggerState)triggerState.Value; }
@@ -282,13 +282,13 @@ namespace PELTELOR.ElreVia.Trace
 
 			// An unmapped type class only fails once a sample is read. A variable with no data
 			// lines passes.
-			Type t = TypeFromTypeClass(tc);
-			if (t == null) { ctx.Error(Strings.CSV_InvalidTypeClass); return PairH.Create<uint,object>(0,null); }
+			Type sampleType = TypeFromTypeClass(tc);
+			if (sampleType == null) { ctx.Error(Strings.CSV_InvalidTypeClass); return PairH.Create<uint,object>(0,null); }
 			
-			object o = TraceSample.ParseValue(line[2].Trim(), t);
-			if (o == null) { ctx.Error(Strings.CSV_InvalidMeasurement); return PairH.Create<uint,object>(0,null); }
+			object sampleValue = TraceSample.ParseValue(line[2].Trim(), sampleType);
+			if (sampleValue == null) { ctx.Error(Strings.CSV_InvalidMeasurement); return PairH.Create<uint,object>(0,null); }
 			
-			return PairH.Create(timestamp, o);
+			return PairH.Create(timestamp, sampleValue);
 		}
 
 		/// <summary>
@@ -335,11 +335,11 @@ namespace PELTELOR.ElreVia.Trace
 
 		static uint? ReadFlagOpt(CSVParserContext ctx, string stKey, Type enumType)
 		{
-			uint? o = ReadUIntOpt(ctx, stKey);
-			if (o == null || ctx.Failed) { return null; }
+			uint? value = ReadUIntOpt(ctx, stKey);
+			if (value == null || ctx.Failed) { return null; }
 			// On error this returns 0 rather than null; callers check ctx.Failed.
-			if (!FlagDefined(enumType, o.Value)) { ctx.Error(string.Format(Strings.CSV_InvalidFlag_3, enumType, stKey, o.Value)); return 0; }
-			return o;
+			if (!FlagDefined(enumType, value.Value)) { ctx.Error(string.Format(Strings.CSV_InvalidFlag_3, enumType, stKey, value.Value)); return 0; }
+			return value;
 		}
 
 		/// <summary>
@@ -362,63 +362,63 @@ namespace PELTELOR.ElreVia.Trace
 		static uint ReadUInt(CSVParserContext ctx, string stKey)
 		{
 			uint ret = 0;
-			string s = ReadString(ctx, stKey);
+			string stValue = ReadString(ctx, stKey);
 			if (ctx.Failed) { return 0; }
 			// NumberStyles.Integer accepts surrounding whitespace, so no Trim is needed.
-			if (!uint.TryParse(s, NumberStyles.Integer, NumberFormatInfo.InvariantInfo, out ret)) { ctx.Error(string.Format(Strings.CSV_InvalidUInt_2, stKey, s)); return 0; }
+			if (!uint.TryParse(stValue, NumberStyles.Integer, NumberFormatInfo.InvariantInfo, out ret)) { ctx.Error(string.Format(Strings.CSV_InvalidUInt_2, stKey, stValue)); return 0; }
 			return ret;
 		}
 
 		static uint? ReadUIntOpt(CSVParserContext ctx, string stKey)
 		{
 			uint ret = 0;
-			string s = ReadStringOpt(ctx, stKey);
+			string stValue = ReadStringOpt(ctx, stKey);
 			// A missing key gives null without an error. A present key with a bad number sets the
 			// error and returns 0.
-			if (s == null) { return null; }
-			if (!uint.TryParse(s, NumberStyles.Integer, NumberFormatInfo.InvariantInfo, out ret)) { ctx.Error(string.Format(Strings.CSV_InvalidUInt_2, stKey, s)); return 0; }
+			if (stValue == null) { return null; }
+			if (!uint.TryParse(stValue, NumberStyles.Integer, NumberFormatInfo.InvariantInfo, out ret)) { ctx.Error(string.Format(Strings.CSV_InvalidUInt_2, stKey, stValue)); return 0; }
 			return ret;
 		}
 
 		static ulong? ReadULongOpt(CSVParserContext ctx, string stKey)
 		{
 			ulong ret = 0;
-			string s = ReadStringOpt(ctx, stKey);
-			if (s == null) { return null; }
-			if (!ulong.TryParse(s, NumberStyles.Integer, NumberFormatInfo.InvariantInfo, out ret)) { ctx.Error(string.Format(Strings.CSV_InvalidULong_2, stKey, s)); return 0; }
+			string stValue = ReadStringOpt(ctx, stKey);
+			if (stValue == null) { return null; }
+			if (!ulong.TryParse(stValue, NumberStyles.Integer, NumberFormatInfo.InvariantInfo, out ret)) { ctx.Error(string.Format(Strings.CSV_InvalidULong_2, stKey, stValue)); return 0; }
 			return ret;
 		}
 
 		static uint ReadUIntHex(CSVParserContext ctx, string stKey)
 		{
 			uint ret = 0;
-			string s = ReadString(ctx, stKey);
+			string stValue = ReadString(ctx, stKey);
 			if (ctx.Failed) { return 0; }
-			string sTrim = s.Trim();
+			string sTrim = stValue.Trim();
 			// The 0x prefix is required and stripped, because HexNumber parsing does not accept
 			// it.
-			if (!sTrim.StartsWith("0x") && !sTrim.StartsWith("0X")) { ctx.Error(string.Format(Strings.CSV_InvalidHex_2, stKey, s)); return 0; }
-			if (!uint.TryParse(sTrim.Substring(2), NumberStyles.HexNumber, NumberFormatInfo.InvariantInfo, out ret)) { ctx.Error(string.Format(Strings.CSV_InvalidHex_2, stKey, s)); return 0; }
+			if (!sTrim.StartsWith("0x") && !sTrim.StartsWith("0X")) { ctx.Error(string.Format(Strings.CSV_InvalidHex_2, stKey, stValue)); return 0; }
+			if (!uint.TryParse(sTrim.Substring(2), NumberStyles.HexNumber, NumberFormatInfo.InvariantInfo, out ret)) { ctx.Error(string.Format(Strings.CSV_InvalidHex_2, stKey, stValue)); return 0; }
 			return ret;
 		}
 
 		static bool ReadBool(CSVParserContext ctx, string stKey)
 		{
 			uint ret = 0;
-			string s = ReadString(ctx, stKey);
+			string stValue = ReadString(ctx, stKey);
 			if (ctx.Failed) { return false; }
 			// Only "0" and "1" are accepted.
-			if (!uint.TryParse(s, NumberStyles.Integer, NumberFormatInfo.InvariantInfo, out ret) || (ret != 0 && ret != 1)) { ctx.Error(string.Format(Strings.CSV_InvalidBool_2, stKey, s)); return false; }
+			if (!uint.TryParse(stValue, NumberStyles.Integer, NumberFormatInfo.InvariantInfo, out ret) || (ret != 0 && ret != 1)) { ctx.Error(string.Format(Strings.CSV_InvalidBool_2, stKey, stValue)); return false; }
 			return ret == 1;
 		}
 
 		static double ReadDouble(CSVParserContext ctx, string stKey)
 		{
 			double ret = 0;
-			string s = ReadString(ctx, stKey);
+			string stValue = ReadString(ctx, stKey);
 			if (ctx.Failed) { return 0; }
 			// Parsing uses the invariant culture, so the decimal separator is always a dot.
-			if (!double.TryParse(s, NumberStyles.Float, NumberFormatInfo.InvariantInfo, out ret)) { ctx.Error(string.Format(Strings.CSV_InvalidDouble_2, stKey, s)); return 0; }
+			if (!double.TryParse(stValue, NumberStyles.Float, NumberFormatInfo.InvariantInfo, out ret)) { ctx.Error(string.Format(Strings.CSV_InvalidDouble_2, stKey, stValue)); return 0; }
 			return ret;
 		}
 
