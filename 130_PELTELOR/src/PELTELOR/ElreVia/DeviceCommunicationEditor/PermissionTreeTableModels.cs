@@ -60,33 +60,33 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 				ActionTreeTableNode viewFsActionNode = new ActionTreeTableNode(DevicePermissions.View, filesystemObjects);
 				filesystemObjects.SetChildNodes(new ITreeTableNode[] { delFsActionNode, execFsActionNode, modFsActionNode, viewFsActionNode });
 				
-				foreach (IDeviceRightsObject obj in _rightsMgmt.TopLevelObjects)
+				foreach (IDeviceRightsObject rightsObject in _rightsMgmt.TopLevelObjects)
 				{
 					// Names starting with a back or forward slash go under the file-system folder,
 					// and all others under runtime objects.
-					if (obj.Name.StartsWith("\\") || obj.Name.StartsWith("/"))
+					if (rightsObject.Name.StartsWith("\\") || rightsObject.Name.StartsWith("/"))
 					{
 						// Each action gets its own ObjectTreeTableNode tree for the object. A node
 						// finds its action by walking up its parents, so one node cannot serve two
 						// actions.
-						ObjectTreeTableNode delFsNode = new ObjectTreeTableNode(obj, delFsActionNode);
+						ObjectTreeTableNode delFsNode = new ObjectTreeTableNode(rightsObject, delFsActionNode);
 						delFsActionNode.AddChildNode(delFsNode);
-						ObjectTreeTableNode execFsNode = new ObjectTreeTableNode(obj, execFsActionNode);
+						ObjectTreeTableNode execFsNode = new ObjectTreeTableNode(rightsObject, execFsActionNode);
 						execFsActionNode.AddChildNode(execFsNode);
-						ObjectTreeTableNode modFsNode = new ObjectTreeTableNode(obj, modFsActionNode);
+						ObjectTreeTableNode modFsNode = new ObjectTreeTableNode(rightsObject, modFsActionNode);
 						modFsActionNode.AddChildNode(modFsNode);
-						ObjectTreeTableNode viewFsNode = new ObjectTreeTableNode(obj, viewFsActionNode);
+						ObjectTreeTableNode viewFsNode = new ObjectTreeTableNode(rightsObject, viewFsActionNode);
 						viewFsActionNode.AddChildNode(viewFsNode);
 					}
 					else
 					{
-						ObjectTreeTableNode delRtNode = new ObjectTreeTableNode(obj, delRtActionNode);
+						ObjectTreeTableNode delRtNode = new ObjectTreeTableNode(rightsObject, delRtActionNode);
 						delRtActionNode.AddChildNode(delRtNode);
-						ObjectTreeTableNode execRtNode = new ObjectTreeTableNode(obj, execRtActionNode);
+						ObjectTreeTableNode execRtNode = new ObjectTreeTableNode(rightsObject, execRtActionNode);
 						execRtActionNode.AddChildNode(execRtNode);
-						ObjectTreeTableNode modRtNode = new ObjectTreeTableNode(obj, modRtActionNode);
+						ObjectTreeTableNode modRtNode = new ObjectTreeTableNode(rightsObject, modRtActionNode);
 						modRtActionNode.AddChildNode(modRtNode);
-						ObjectTreeTableNode viewRtNode = new ObjectTreeTableNode(obj, viewRtActionNode);
+						ObjectTreeTableNode viewRtNode = new ObjectTreeTableNode(rightsObject, viewRtActionNode);
 						viewRtActionNode.AddChildNode(viewRtNode);
 					}
 				}
