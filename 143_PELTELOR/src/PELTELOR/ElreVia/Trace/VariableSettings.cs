@@ -146,10 +146,10 @@ namespace PELTELOR.ElreVia.Trace
 
 			    _editorTraceVariable.Control.Select() ;
 			
-			    double d; 
+			    double limit; 
 			    // Called directly, so _bInInit does not block it. It flags loaded limits that are
 			    // not numeric or are out of order.
-			    CheckLimits(true, out d);
+			    CheckLimits(true, out limit);
 			}
 			finally
 			{
@@ -629,8 +629,8 @@ namespace PELTELOR.ElreVia.Trace
 			foreach (VariableNode node in _configDialog.SelectedVariables)
 				if (node != _varNode)
 					node.Signal.bActivateMinWarning = _tv.bActivateMinWarning;
-			double d;
-			CheckLimits(true, out d);
+			double limit;
+			CheckLimits(true, out limit);
 		}
 
 		private void OncheckBoxActivateMaxWarningArea_CheckedChanged(object sender, EventArgs e)
@@ -644,8 +644,8 @@ namespace PELTELOR.ElreVia.Trace
 			foreach (VariableNode node in _configDialog.SelectedVariables)
 				if (node != _varNode)
 					node.Signal.bActivateMaxWarning = _tv.bActivateMaxWarning;
-			double d;
-			CheckLimits(false, out d);
+			double limit;
+			CheckLimits(false, out limit);
 		}
 
 		private void OnTextBoxCriticalLowerLimit_TextChanged(object sender, EventArgs e)
@@ -653,11 +653,11 @@ namespace PELTELOR.ElreVia.Trace
 			if (_bInInit)
 				return;
 			
-			double d;
-			if (CheckLimits(true, out d))
+			double limit;
+			if (CheckLimits(true, out limit))
 			{
 				// The limit is narrowed to float, so digits beyond float precision are lost.
-				_tv.fMinWarningArea = (float) d;
+				_tv.fMinWarningArea = (float) limit;
 				foreach (VariableNode node in _configDialog.SelectedVariables)
 					if (node != _varNode)
 						node.Signal.fMinWarningArea = _tv.fMinWarningArea;
@@ -669,11 +669,11 @@ namespace PELTELOR.ElreVia.Trace
 			if (_bInInit)
 				return;
 			
-			double d;
-			if (CheckLimits(false, out d))
+			double limit;
+			if (CheckLimits(false, out limit))
 			{
 				_errorProvider.SetError(_textBoxCriticalUpperLimit, "");
-				_tv.fMaxWarningArea = (float) d;
+				_tv.fMaxWarningArea = (float) limit;
 				foreach (VariableNode node in _configDialog.SelectedVariables)
 					if (node != _varNode)
 						node.Signal.fMaxWarningArea = _tv.fMaxWarningArea;
