@@ -241,11 +241,11 @@ namespace PELTELOR.ElreVia.Trace
 
 		private void m_tbLength_TextChanged(object sender, System.EventArgs e)
 		{
-			double d;
-			if (!m_bInInit && CheckLength(out d))
+			double dLength;
+			if (!m_bInInit && CheckLength(out dLength))
 			{
 				foreach (IAxisSettings ac in m_acs)
-					ac.Range = d;
+					ac.Range = dLength;
 
 				double dDistTmp;
 				CheckTickMarkDistance(out dDistTmp); //update tick distance (range has changed)
@@ -335,11 +335,11 @@ namespace PELTELOR.ElreVia.Trace
 
 		private void m_tbTickMarkDistance_TextChanged(object sender, System.EventArgs e)
 		{
-			double d;
-			if (!m_bInInit && CheckTickMarkDistance(out d))
+			double dTickMarkDistance;
+			if (!m_bInInit && CheckTickMarkDistance(out dTickMarkDistance))
 			{
 				foreach (IAxisSettings2 ac in m_acs)
-					ac.TickMarkFixedDistance = d;
+					ac.TickMarkFixedDistance = dTickMarkDistance;
 				ValueChanged();
 			}
 		}
