@@ -367,13 +367,13 @@ namespace PELTELOR.ElreVia.DeviceEditorIOLink.Editor {
             if (instance == null) {
                 return false;
             }
-            object o = ValueEncoder.decodeObject(instance);
+            object currentValue = ValueEncoder.decodeObject(instance);
             bool condFulfilled = true;
-            if (o is long) {
-                condFulfilled = (long)o == (long)cond.Value;
+            if (currentValue is long) {
+                condFulfilled = (long)currentValue == (long)cond.Value;
             }
-            if (o is ulong) {
-                condFulfilled = (ulong)o == cond.Value;
+            if (currentValue is ulong) {
+                condFulfilled = (ulong)currentValue == cond.Value;
             }
             return condFulfilled;
         }
@@ -633,8 +633,8 @@ namespace PELTELOR.ElreVia.DeviceEditorIOLink.Editor {
             // The button value is converted with the variable's own reference, then encoded into
             // the instance. This overwrites the current value, so the write service sends the
             // button value.
-            object o = ValueConverter.getObjectFromString(button.ButtonValue, node.variableRef, node.variableInstance);
-            ValueEncoder.encodeObject(o, node.variableInstance);
+            object buttonValue = ValueConverter.getObjectFromString(button.ButtonValue, node.variableRef, node.variableInstance);
+            ValueEncoder.encodeObject(buttonValue, node.variableInstance);
             bool changed = variableInstances.VariableValueHasChanged;
             Services.WriteParameterService service = new Services.WriteParameterService(node.variableInstance, writeCallback);
             environment.ServiceHandler.Work(service);
