@@ -88,15 +88,15 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor.GatewayConfig
             }
             break;
           case "NumRouters":
-            int n = 0;
-            if (int.TryParse(data.Setting, out n))
+            int numRouters = 0;
+            if (int.TryParse(data.Setting, out numRouters))
             {
-              NumRouters = n;
+              NumRouters = numRouters;
             }
             break;
           case "MaxRouters":
-            int m = 0;
-            if (int.TryParse(data.Setting, out m))
+            int maxRouters = 0;
+            if (int.TryParse(data.Setting, out maxRouters))
             {
               // The original text is kept once it parses as an int, because MaxRouters is a
               // string. The byte check happens only in the indexer below.
