@@ -232,11 +232,11 @@ namespace PELTELOR.ElreVia.DeviceEditorIOLink.Editor
             // OverflowException, and an empty string gives an empty array.
             string[] items = value.Split(new string[] { "0x", "," }, StringSplitOptions.RemoveEmptyEntries);
             byte[] result = new byte[items.Length];
-            int n = 0;
+            int index = 0;
             foreach (string item in items)
             {
-                result[n] = byte.Parse(item, System.Globalization.NumberStyles.HexNumber);
-                n++;
+                result[index] = byte.Parse(item, System.Globalization.NumberStyles.HexNumber);
+                index++;
             }
             return result;
         }
@@ -258,8 +258,8 @@ namespace PELTELOR.ElreVia.DeviceEditorIOLink.Editor
             string[] items = value.Split(new string[] { "+", "-", "PT", "S" }, StringSplitOptions.RemoveEmptyEntries);
             System.Globalization.NumberFormatInfo format = new System.Globalization.NumberFormatInfo();
             format.NumberDecimalSeparator = ".";
-            double val = double.Parse(items[0], format);
-            TimeSpan result = TimeSpan.FromSeconds(val);
+            double seconds = double.Parse(items[0], format);
+            TimeSpan result = TimeSpan.FromSeconds(seconds);
             if (value.StartsWith("-"))
                 result = result.Negate();
             return result;
