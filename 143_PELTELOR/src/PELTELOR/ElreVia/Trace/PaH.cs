@@ -167,8 +167,8 @@ namespace PELTELOR.ElreVia.Trace
 			int nPos=st.IndexOf( '#' );
 			if ( nPos == -1 )
 			{
-				string s =  bMicroSeconds ? "ltime#" : "t#";
-				st=s+st_;
+				string stPrefix =  bMicroSeconds ? "ltime#" : "t#";
+				st=stPrefix+st_;
 			}
 
 			// The parsed value is scaled by 1000, or by 0.001 for LTIME. A parsed 5000 gives
