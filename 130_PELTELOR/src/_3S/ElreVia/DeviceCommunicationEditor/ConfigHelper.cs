@@ -36,14 +36,14 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 			// tag 1 or a nonzero result code yields null.
 			if (readerService.Header.CommandGroup == 134 && readerService.Header.Command == 3)
 			{
-				foreach (IServiceTagReader op4 in readerService)
+				foreach (IServiceTagReader tagReader in readerService)
 				{
-					if (op4.TagId == 1)
+					if (tagReader.TagId == 1)
 					{
-						ushort result = op4.ReadUShort();
+						ushort result = tagReader.ReadUShort();
 						if (result == 0)
 						{
-							return op4.ReadString(Encoding.ASCII);
+							return tagReader.ReadString(Encoding.ASCII);
 						}
 					}
 				}
@@ -72,14 +72,14 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 			IServiceReader readerService = onlinedevice.ExecuteService(writerService);
 			if (readerService.Header.CommandGroup == 134 && readerService.Header.Command == 1)
 			{
-				foreach (IServiceTagReader op4 in readerService)
+				foreach (IServiceTagReader tagReader in readerService)
 				{
-					if (op4.TagId == 1)
+					if (tagReader.TagId == 1)
 					{
-						ushort result = op4.ReadUShort();
+						ushort result = tagReader.ReadUShort();
 						if (result == 0)
 						{
-							return op4.ReadInt();
+							return tagReader.ReadInt();
 						}
 					}
 				}
@@ -123,11 +123,11 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 			if (readerService.Header.CommandGroup == 134 && readerService.Header.Command == 5)
 			{
 				#region Check results
-				foreach (IServiceTagReader op4 in readerService)
+				foreach (IServiceTagReader tagReader in readerService)
 				{
-					if (op4.TagId == 1)
+					if (tagReader.TagId == 1)
 					{
-						errorIfPresent = op4.ReadUShort();
+						errorIfPresent = tagReader.ReadUShort();
 						if (errorIfPresent == 0x10 /* error 16 is ignored, the value is written below anyway */ 
 						    || errorIfPresent == 0 /* no error */
 						    )
@@ -170,11 +170,11 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 			{
 				#region Check results
 				// The first tag 1 holds the device's result code, which is returned as is.
-				foreach (IServiceTagReader op4 in readerService)
+				foreach (IServiceTagReader tagReader in readerService)
 				{
-					if (op4.TagId == 1)
+					if (tagReader.TagId == 1)
 					{
-						errorIfPresent = op4.ReadUShort();
+						errorIfPresent = tagReader.ReadUShort();
                         return errorIfPresent; // return error code of the write service
                     }
 				}
