@@ -83,7 +83,7 @@ namespace PELTELOR.ElreVia.OnlineManager
 
         public bool AddReadExpression(IAddressInfo ai, ushort usVarId, out string stErrorMsg)
         {
-            int count = -1;
+            int tagIndex = -1;
             // Ids must fit in 15 bits because the old reader masks replies with 0x7fff and treats
             // the top bit 0x8000 as an error flag.
             if (usVarId > 32767)
@@ -95,12 +95,12 @@ namespace PELTELOR.ElreVia.OnlineManager
             {
                 IDataNodeWriter dataNode =
                     this.m_tagList.AddDataTag(
-                        (int) 0x14, 
+                        0x14, 
                         new ContentAlignment(4, 0));
                 // Index of the tag just added, so that an EndOfBufferException while filling it
                 // can remove the partial entry. It stays -1 if AddDataTag itself throws, and then
                 // nothing is removed.
-                count = this.m_tagList.Count - 1;
+                tagIndex = this.m_tagList.Count - 1;
                 dataNode.Write(usVarId);
                 // The size is truncated to 16 bits.
                 dataNode.Write((ushort) ai.Size);
@@ -108,14 +108,14 @@ namespace PELTELOR.ElreVia.OnlineManager
                 if (addressInfoWriter == null)
                 {
                     stErrorMsg = string.Format("Unknown type of addressInfo '{0}'", ai.GetType().FullName);
-                    this.m_tagList.RemoveAt(count);
+                    this.m_tagList.RemoveAt(tagIndex);
                     return false;
                 }
 
                 if (!this.m_bComplexMonitoringSupported && !addressInfoWriter.IsSupported(ai, false))
                 {
                     stErrorMsg = string.Format("Cannot monitor the given expression of type '{0}'", ai.GetType().FullName);
-                    this.m_tagList.RemoveAt(count);
+                    this.m_tagList.RemoveAt(tagIndex);
                     return false;
                 }
 
@@ -123,16 +123,16 @@ namespace PELTELOR.ElreVia.OnlineManager
                     this.m_tagList,
                     this.m_bByteSupport,
                     ai,
-                    new int?(usVarId),
+                    usVarId,
                     null,
                     null, 
                     out stErrorMsg);
             }
             catch (EndOfBufferException)
             {
-                if (count >= 0)
+                if (tagIndex >= 0)
                 {
-                    this.m_tagList.RemoveAt(count);
+                    this.m_tagList.RemoveAt(tagIndex);
                 }
                 // Rethrown after the rollback, so the container keeps only the entries that were
                 // fully written.
@@ -172,7 +172,7 @@ namespace PELTELOR.ElreVia.OnlineManager
                 addressInfo,
                 null,
                 preparedRawValue,
-                new ushort?(), 
+                null, 
                 out stErrorMsg);
         }
        
@@ -193,39 +193,39 @@ namespace PELTELOR.ElreVia.OnlineManager
                 return false;
             }
 
-            ushort num2;
+            ushort usForceFlags;
             // Unforce and UnforceAndRestore are recognised by reference to the shared sentinel
             // objects. Any other prepared value, even an equal one, is forced as a value. The
             // codes are 0 for unforce, 1 for unforce and restore, and 0xffff for force.
             if (ReferenceEquals(var.PreparedValue, PreparedValues.Unforce))
             {
-                num2 = 0;
+                usForceFlags = 0;
             }
             else if (ReferenceEquals(var.PreparedValue, PreparedValues.UnforceAndRestore))
             {
-                num2 = 1;
+                usForceFlags = 1;
             }
             else
             {
-                num2 = 0xffff;
+                usForceFlags = 0xffff;
             }
 
-            int count = addressInfoWriter.GetNecessaryWriteSize(this.m_bByteSupport, addressInfo);
+            int necessaryWriteSize = addressInfoWriter.GetNecessaryWriteSize(this.m_bByteSupport, addressInfo);
             byte[] buffer;
-            if ((num2 == 0) || (num2 == 1))
+            if ((usForceFlags == 0) || (usForceFlags == 1))
             {
                 // Unforcing sends a zero-filled buffer of the full write size, so the size check
                 // below cannot fail for it.
-                buffer = new byte[count];
+                buffer = new byte[necessaryWriteSize];
             }
             else
             {
                 buffer = var.PreparedRawValue;
             }
 
-            if (buffer.Length > count)
+            if (buffer.Length > necessaryWriteSize)
             {
-                stErrorMsg = string.Format("Size of raw value ({0}) exceeds the size of the address info ({1}) of expression '{2}'", buffer.Length, count, var.VarRef.WatchExpression.ToString());
+                stErrorMsg = string.Format("Size of raw value ({0}) exceeds the size of the address info ({1}) of expression '{2}'", buffer.Length, necessaryWriteSize, var.VarRef.WatchExpression.ToString());
                 return false;
             }
 
@@ -235,7 +235,7 @@ namespace PELTELOR.ElreVia.OnlineManager
                 addressInfo,
                 null,
                 buffer,
-                new ushort?(num2), 
+                usForceFlags, 
                 out stErrorMsg);
         }
 
@@ -258,8 +258,8 @@ namespace PELTELOR.ElreVia.OnlineManager
             IAddressInfoWriter addressInfoWriter = AddressInfoWriterCollection.GetAddressInfoWriter(flowvarref.AddressInfo);
             if (addressInfoWriter != null)
             {
-                string str;
-                return addressInfoWriter.WriteAddressInfo(cnode, this.m_bByteSupport, flowvarref.AddressInfo, new int?(iId), null, null, out str);
+                string stErrorMsg;
+                return addressInfoWriter.WriteAddressInfo(cnode, this.m_bByteSupport, flowvarref.AddressInfo, iId, null, null, out stErrorMsg);
             }
 
             return false;
