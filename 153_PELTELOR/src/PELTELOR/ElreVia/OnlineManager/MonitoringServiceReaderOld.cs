@@ -102,22 +102,22 @@ namespace PELTELOR.ElreVia.OnlineManager
         /// </summary>
         public static bool EvaluateBitAccess(IAddressInfo ai, byte[] value, bool bByteSupport, ByteOrder boTarget)
         {
-            if ((ai is IParameterAddressInfo) && (((IParameterAddressInfo) ((object) ai)).BitSize == 1))
+            if ((ai is IParameterAddressInfo) && (((IParameterAddressInfo) ai).BitSize == 1))
             {
-                int bitOffset = ((IParameterAddressInfo) ((object) ai)).BitOffset % 8;
+                int bitOffset = ((IParameterAddressInfo) ai).BitOffset % 8;
                 value[0] = (byte) ((value[0] >> bitOffset) & 1);
                 return true;
             }
 
             // An absolute address with BitOffset 0xff is not a bit access and falls through
             // unchanged.
-            if ((ai is IAbsoluteAddressInfo) && (((IAbsoluteAddressInfo) (object)ai).BitOffset != 0xff))
+            if ((ai is IAbsoluteAddressInfo) && (((IAbsoluteAddressInfo) ai).BitOffset != 0xff))
             {
-                ConvertAbsoluteBitValue(bByteSupport, (IAbsoluteAddressInfo) (object) ai, value);
+                ConvertAbsoluteBitValue(bByteSupport, (IAbsoluteAddressInfo) ai, value);
                 return true;
             }
 
-            return !(ai is IBitAddressInfo) || ConvertBitAddressValue(boTarget, (IBitAddressInfo) (object) ai, value);
+            return !(ai is IBitAddressInfo) || ConvertBitAddressValue(boTarget, (IBitAddressInfo) ai, value);
         }
 
         public MonitoringErrorCode ErrorCode
@@ -168,10 +168,10 @@ namespace PELTELOR.ElreVia.OnlineManager
             }
 
             int index = aiBit.BitOffset / 8;
-            int num2 = aiBit.BitOffset % 8;
+            int bitInByte = aiBit.BitOffset % 8;
             if (index < value.Length)
             {
-                value[0] = (byte) ((value[index] >> num2) & 1);
+                value[0] = (byte) ((value[index] >> bitInByte) & 1);
                 return true;
             }
 
