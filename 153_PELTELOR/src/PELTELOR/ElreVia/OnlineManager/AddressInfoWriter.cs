@@ -38,8 +38,8 @@ namespace PELTELOR.ElreVia.OnlineManager
             }
 
             IAddressInfoWriter writer;
-            Type type1 = addrInfo.GetType();
-            if( s_dictType2Writer.TryGetValue( type1, out writer ) )
+            Type type = addrInfo.GetType();
+            if( s_dictType2Writer.TryGetValue( type, out writer ) )
             {
                 //already in dictionary
                 return writer;
@@ -50,15 +50,15 @@ namespace PELTELOR.ElreVia.OnlineManager
                 // The first registered interface in the registry's enumeration order that the
                 // concrete type implements wins, so a type implementing several of them, such as
                 // both property interfaces, gets only one writer.
-                if( pair.Key.IsAssignableFrom( type1 ) )
+                if( pair.Key.IsAssignableFrom( type ) )
                 {
-                    s_dictType2Writer.Add( type1, pair.Value );
+                    s_dictType2Writer.Add( type, pair.Value );
                     return pair.Value;
                 }
             }
             // Unknown types are cached with a null writer too, so TryGetValue above succeeds for
             // them later and the interface scan runs at most once per concrete type.
-            s_dictType2Writer.Add( type1, null );
+            s_dictType2Writer.Add( type, null );
             return null;
         }
 
