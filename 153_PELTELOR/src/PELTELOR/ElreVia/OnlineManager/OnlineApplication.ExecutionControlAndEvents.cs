@@ -45,8 +45,8 @@ public unsafe partial class OnlineApplication : IOnlineApplication17, IOnlineApp
 		oNode.Write( area );
 		oNode.Write( successors );
 		if ( bTemporary ) 
-			oNode.Write( (int)1 );
-		else oNode.Write( (int)0 );
+			oNode.Write( 1 );
+		else oNode.Write( 0 );
 		oNode.Write( offset );
 
 		foreach ( int successor in breakpoint.AssemblySuccessors )
@@ -61,8 +61,8 @@ public unsafe partial class OnlineApplication : IOnlineApplication17, IOnlineApp
 			try
 			{
 				// get the instance path ( area, address and offset )
-				ushort area1 = 0xFFFF;
-				int offset1 = -1;
+				ushort instanceArea = 0xFFFF;
+				int instanceOffset = -1;
 				int instancePointerOffset = -1;
 				uint taskMask = 0;
 				if ( stInstancePath != null && stInstancePath != String.Empty )
@@ -80,8 +80,8 @@ public unsafe partial class OnlineApplication : IOnlineApplication17, IOnlineApp
 							instancepointer = signature[ "__INSTANCEPOINTER" ];
 						if ( instancepointer != null )
 						{
-							area1 = (ushort)iaa.Area;
-							offset1 = iaa.Offset;
+							instanceArea = (ushort)iaa.Area;
+							instanceOffset = iaa.Offset;
 							instancePointerOffset = instancepointer.DataLocation.Offset;
                             bool frameMirroringRelative = false;
                             ICodegenerator3 cg = cc.Codegenerator as ICodegenerator3;
@@ -140,8 +140,8 @@ public unsafe partial class OnlineApplication : IOnlineApplication17, IOnlineApp
 				IDataNodeWriter oNode1 = oContainer.AddDataTag( 19, ContentAlignment.Align40 );
 				oNode1.Write( nHitCount );
 				oNode1.Write( (ushort)hitCountCondition );
-				oNode1.Write( area1 );
-				oNode1.Write( offset1 );
+				oNode1.Write( instanceArea );
+				oNode1.Write( instanceOffset );
 				oNode1.Write( instancePointerOffset );
 				oNode1.Write( taskMask );
 			}
