@@ -59,20 +59,20 @@ namespace PELTELOR.ElreVia.OnlineManager
                 else if (tagReader.TagId == 131)
                 {
                     containsData = true;
-                    DeviceRightsObject obj = new DeviceRightsObject();
+                    DeviceRightsObject rightsObject = new DeviceRightsObject();
                     foreach (IServiceTagReader subTagReader in tagReader)
                     {
                         if (subTagReader.TagId == 3)
                         {
                             string stName = subTagReader.ReadString(Encoding.ASCII);
-                            obj.SetName(stName);
+                            rightsObject.SetName(stName);
                         }
                         else if (subTagReader.TagId == 10)
                         {
                             uint id = subTagReader.ReadUInt();
                             // A later object with a repeated id replaces the earlier one in the id
                             // map.
-                            idObjDict[id] = obj;
+                            idObjDict[id] = rightsObject;
                         }
                         else if (subTagReader.TagId == 11)
                         {
@@ -88,10 +88,10 @@ namespace PELTELOR.ElreVia.OnlineManager
                                     children = new LList<IDeviceRightsObject>();
                                     idChildrenDict[parentId] = children;
                                 }
-                                children.Add(obj);
+                                children.Add(rightsObject);
                             }
                             else
-                                topLevelObjects.Add(obj);
+                                topLevelObjects.Add(rightsObject);
                         }
                         else if (subTagReader.TagId == 130)
                         {
@@ -110,7 +110,7 @@ namespace PELTELOR.ElreVia.OnlineManager
                             // Group blocks without a name are dropped; missing read or write
                             // values count as 0.
                             if (stGroupName != null)
-                                obj.SetPermissions(stGroupName, (DevicePermissions)read, (DevicePermissions)written);
+                                rightsObject.SetPermissions(stGroupName, (DevicePermissions)read, (DevicePermissions)written);
                         }
                     }
                 }
@@ -119,14 +119,14 @@ namespace PELTELOR.ElreVia.OnlineManager
             // parent. Child lists whose parent id never appeared are not attached anywhere.
             foreach (uint id in idObjDict.Keys)
             {
-                DeviceRightsObject obj = idObjDict[id];
+                DeviceRightsObject rightsObject = idObjDict[id];
                 LList<IDeviceRightsObject> children;
                 idChildrenDict.TryGetValue(id, out children);
                 if (children != null)
                 {
-                    obj.SetChildObjects(children.ToArray());
+                    rightsObject.SetChildObjects(children.ToArray());
                     foreach (DeviceRightsObject child in children)
-                        child.SetParentObject(obj);
+                        child.SetParentObject(rightsObject);
                 }
             }
             _topLevelObjects = topLevelObjects.ToArray();
@@ -146,43 +146,43 @@ namespace PELTELOR.ElreVia.OnlineManager
             LDictionary<IDeviceRightsObject, uint> idDict = new LDictionary<IDeviceRightsObject, uint>();
             LQueue<IDeviceRightsObject> queue = new LQueue<IDeviceRightsObject>();
             LList<IDeviceRightsObject> objects = new LList<IDeviceRightsObject>();
-            foreach (IDeviceRightsObject obj in _topLevelObjects)
-                queue.Enqueue(obj);
+            foreach (IDeviceRightsObject rightsObject in _topLevelObjects)
+                queue.Enqueue(rightsObject);
             uint currentId = 0;
             while (queue.Count > 0)
             {
-                IDeviceRightsObject var = queue.Dequeue();
-                idDict[var] = currentId++;
-                objects.Add(var);
-                foreach (IDeviceRightsObject child in var.ChildObjects)
+                IDeviceRightsObject rightsObject = queue.Dequeue();
+                idDict[rightsObject] = currentId++;
+                objects.Add(rightsObject);
+                foreach (IDeviceRightsObject child in rightsObject.ChildObjects)
                     queue.Enqueue(child);
             }
             ITaggedServiceWriter sendItem = _onlineDevice.CreateService(12, 4);
             // Every object must be a DeviceRightsObject; any other IDeviceRightsObject
             // implementation makes the cast throw.
-            foreach (DeviceRightsObject obj in objects)
+            foreach (DeviceRightsObject rightsObject in objects)
             {
                 IComplexNodeWriter topTag = sendItem.AddComplexTag(131);
                 IDataNodeWriter data = topTag.AddDataTag(3, ContentAlignment.Align42);
-                data.Write(obj.Name, Encoding.ASCII);
+                data.Write(rightsObject.Name, Encoding.ASCII);
                 // Names are ASCII and padded with zero bytes up to the tag alignment.
                 data.AlignWithFillByte(0);
                 IDataNodeWriter idTag = topTag.AddDataTag(10, ContentAlignment.Align40);
-                idTag.Write(idDict[obj]);
+                idTag.Write(idDict[rightsObject]);
                 IDataNodeWriter parentTag = topTag.AddDataTag(11, ContentAlignment.Align40);
                 // A parent must itself be reachable from TopLevelObjects, or the id lookup throws.
-                if (obj.ParentObject != null)
-                    parentTag.Write(idDict[obj.ParentObject]);
+                if (rightsObject.ParentObject != null)
+                    parentTag.Write(idDict[rightsObject.ParentObject]);
                 else
                     parentTag.Write(UInt32.MaxValue);
-                foreach (string stGroup in obj.Groups)
+                foreach (string stGroup in rightsObject.Groups)
                 {
                     IComplexNodeWriter groupTag = topTag.AddComplexTag(130);
                     IDataNodeWriter nameData = groupTag.AddDataTag(3, ContentAlignment.Align42);
                     nameData.Write(stGroup, Encoding.ASCII);
                     nameData.AlignWithFillByte(0);
                     DevicePermissions readPermissions, writePermissions;
-                    obj.GetPermissions(stGroup, out readPermissions, out writePermissions);
+                    rightsObject.GetPermissions(stGroup, out readPermissions, out writePermissions);
                     IDataNodeWriter readData = groupTag.AddDataTag(8, ContentAlignment.Align40);
                     readData.Write((uint)readPermissions);
                     IDataNodeWriter writeData = groupTag.AddDataTag(9, ContentAlignment.Align40);
@@ -219,8 +219,8 @@ namespace PELTELOR.ElreVia.OnlineManager
             {
                 if (node is XmlElement && node.Name == "Object")
                 {
-                    DeviceRightsObject obj = new DeviceRightsObject(null, (XmlElement)node);
-                    topLevelObjects.Add(obj);
+                    DeviceRightsObject rightsObject = new DeviceRightsObject(null, (XmlElement)node);
+                    topLevelObjects.Add(rightsObject);
                 }
             }
             // Replaces the whole tree. Only direct Object children of the element become top-level
@@ -233,11 +233,11 @@ namespace PELTELOR.ElreVia.OnlineManager
             if (writer == null)
                 throw new ArgumentNullException("writer");
             writer.WriteStartElement("DeviceRightsManagement");
-            foreach (IDeviceRightsObject tlo in _topLevelObjects)
+            foreach (IDeviceRightsObject topLevelObject in _topLevelObjects)
             {
                 // Same cast requirement as in Download.
-                DeviceRightsObject obj = (DeviceRightsObject)tlo;
-                obj.Save(writer);
+                DeviceRightsObject rightsObject = (DeviceRightsObject)topLevelObject;
+                rightsObject.Save(writer);
             }
             writer.WriteEndElement();
         }
