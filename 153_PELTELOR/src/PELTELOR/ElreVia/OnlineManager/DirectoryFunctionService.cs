@@ -390,37 +390,37 @@ namespace PELTELOR.ElreVia.OnlineManager
                     // exception that EndGetDirectoryInfo rethrows.
                     if (handler.Error != Std66Result.Ok && handler.Error != Std66Result.Nmo_LastDir)
                     {
-                        string str = "";
+                        string stError = "";
                         switch (handler.Error)
                         {
                             case ErrorCodes.Nmo_DcAccessError:
-                                str = SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "InvalidFile");
+                                stError = SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "InvalidFile");
                                 break;
                             case ErrorCodes.Nmo_DcInvalidId:
-                                str = SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "CommunicationError");
+                                stError = SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "CommunicationError");
                                 break;
                             case ErrorCodes.Nmo_DcInvalidResult:
-                                str = SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "ErrInvalidResultPackage");
+                                stError = SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "ErrInvalidResultPackage");
                                 break;
                             case ErrorCodes.Nmo_DcDuplicateFileTransfer:
-                                str = SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "ErrFileTransferDuplicate");
+                                stError = SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "ErrFileTransferDuplicate");
                                 break;
                             case ErrorCodes.Nmp_DcFileSize:
-                                str = SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "FileSizeError");
+                                stError = SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "FileSizeError");
                                 break;
                             case ErrorCodes.Nmp_DcFileCrc:
-                                str = SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "FileCRCError");
+                                stError = SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "FileCRCError");
                                 break;
                             // The literal code 770 has its own message. Any code not listed gets
                             // the generic DirectoryInfoFailed text.
                             case 770:
-                                str = SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "ErrCmdGroupNotFound");
+                                stError = SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "ErrCmdGroupNotFound");
                                 break;
                             default:
-                                str = SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "DirectoryInfoFailed");
+                                stError = SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "DirectoryInfoFailed");
                                 break;
                         }
-                        handler.Exception = new Exception(str);
+                        handler.Exception = new Exception(stError);
                     }
 
                     handler.Complete();
@@ -537,32 +537,32 @@ namespace PELTELOR.ElreVia.OnlineManager
                 // rethrows.
                 if (nError != 0)
                 {
-                    string str = "";
+                    string stError = "";
                     switch (nError)
                     {
                         case ErrorCodes.Nmo_DcAccessError:
-                            str = Strings.FileOperationFailed;
+                            stError = Strings.FileOperationFailed;
                             break;
                         case ErrorCodes.Nmo_DcInvalidId:
-                            str = Strings.CommunicationError;
+                            stError = Strings.CommunicationError;
                             break;
                         case ErrorCodes.Nmp_DcFileSize:
-                            str = Strings.FileSizeError;
+                            stError = Strings.FileSizeError;
                             break;
                         case ErrorCodes.Nmp_DcFileCrc:
-                            str = Strings.FileCRCError;
+                            stError = Strings.FileCRCError;
                             break;
                         case ErrorCodes.Nmo_DcDuplicateFileTransfer:
-                            str = Strings.ErrFileTransferDuplicate;
+                            stError = Strings.ErrFileTransferDuplicate;
                             break;
                         case ErrorCodes.Nmo_DcInvalidResult:
-                            str = Strings.ErrInvalidResultPackage;
+                            stError = Strings.ErrInvalidResultPackage;
                             break;
                         default:
-                            str = Strings.FileOperationFailed;
+                            stError = Strings.FileOperationFailed;
                             break;
                     }
-                    _handler.Exception = new Exception(str);
+                    _handler.Exception = new Exception(stError);
                 }
             }
             catch (Exception ex)
@@ -724,32 +724,32 @@ namespace PELTELOR.ElreVia.OnlineManager
 
                 if (nError != 0)
                 {
-                    string str = "";
+                    string stError = "";
                     switch (nError)
                     {
                         case ErrorCodes.Nmo_DcAccessError:
-                            str = SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "InvalidFile");
+                            stError = SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "InvalidFile");
                             break;
                         case ErrorCodes.Nmo_DcInvalidId:
-                            str = SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "CommunicationError");
+                            stError = SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "CommunicationError");
                             break;
                         case ErrorCodes.Nmo_DcInvalidResult:
-                            str = SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "ErrInvalidResultPackage");
+                            stError = SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "ErrInvalidResultPackage");
                             break;
                         case ErrorCodes.Nmo_DcDuplicateFileTransfer:
-                            str = SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "ErrFileTransferDuplicate");
+                            stError = SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "ErrFileTransferDuplicate");
                             break;
                         case ErrorCodes.Nmp_DcFileSize:
-                            str = SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "FileSizeError");
+                            stError = SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "FileSizeError");
                             break;
                         case ErrorCodes.Nmp_DcFileCrc:
-                            str = SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "FileCRCError");
+                            stError = SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "FileCRCError");
                             break;
                         default:
-                            str = SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "RenameFailed");
+                            stError = SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "RenameFailed");
                             break;
                     }
-                    _handler.Exception = new Exception(str);
+                    _handler.Exception = new Exception(stError);
                 }
                 
             }
@@ -820,34 +820,34 @@ namespace PELTELOR.ElreVia.OnlineManager
 
                 if (nError != 0)
                 {
-                    string str = "";
+                    string stError = "";
                     switch (nError)
                     {
                         case ErrorCodes.Nmo_DcAccessError:
-                            str = SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "InvalidFile");
+                            stError = SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "InvalidFile");
                             break;
                         case ErrorCodes.Nmo_DcInvalidId:
-                            str = SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "CommunicationError");
+                            stError = SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "CommunicationError");
                             break;
                         case ErrorCodes.Nmo_DcInvalidResult:
-                            str = SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "ErrInvalidResultPackage");
+                            stError = SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "ErrInvalidResultPackage");
                             break;
                         case ErrorCodes.Nmo_DcDuplicateFileTransfer:
-                            str = SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "ErrFileTransferDuplicate");
+                            stError = SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "ErrFileTransferDuplicate");
                             break;
                         case ErrorCodes.Nmp_DcFileSize:
-                            str = SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "FileSizeError");
+                            stError = SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "FileSizeError");
                             break;
                         case ErrorCodes.Nmp_DcFileCrc:
-                            str = SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "FileCRCError");
+                            stError = SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "FileCRCError");
                             break;
                         default:
-                            str = SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "CreateDirectoryFailed");
+                            stError = SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "CreateDirectoryFailed");
                             break;
                     }
                     // Thrown inside the try, so it passes through the general catch below before
                     // reaching the caller.
-                    throw new Exception(str);
+                    throw new Exception(stError);
                 }
             }
             catch (CancelledByUserException)
@@ -943,32 +943,32 @@ namespace PELTELOR.ElreVia.OnlineManager
 
                 if (nError != 0)
                 {
-                    string str = "";
+                    string stError = "";
                     switch (nError)
                     {
                         case ErrorCodes.Nmo_DcAccessError:
-                            str = SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "InvalidFile");
+                            stError = SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "InvalidFile");
                             break;
                         case ErrorCodes.Nmo_DcInvalidId:
-                            str = SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "CommunicationError");
+                            stError = SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "CommunicationError");
                             break;
                         case ErrorCodes.Nmo_DcInvalidResult:
-                            str = SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "ErrInvalidResultPackage");
+                            stError = SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "ErrInvalidResultPackage");
                             break;
                         case ErrorCodes.Nmo_DcDuplicateFileTransfer:
-                            str = SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "ErrFileTransferDuplicate");
+                            stError = SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "ErrFileTransferDuplicate");
                             break;
                         case ErrorCodes.Nmp_DcFileSize:
-                            str = SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "FileSizeError");
+                            stError = SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "FileSizeError");
                             break;
                         case ErrorCodes.Nmp_DcFileCrc:
-                            str = SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "FileCRCError");
+                            stError = SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "FileCRCError");
                             break;
                         default:
-                            str = SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "RenameFailed");
+                            stError = SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "RenameFailed");
                             break;
                     }
-                    _handler.Exception = new Exception(str);
+                    _handler.Exception = new Exception(stError);
                 }
                 
             }
