@@ -306,11 +306,11 @@ namespace PELTELOR.ElreVia.OnlineManager
 
         public bool EmbedFlowExpression(IComplexNodeWriter cnode, IFlowVarRef flowvarref, int iId, bool bWrite)
         {
-            string str;
+            string stErrorMsg;
             ByteCmdCreator bcc = new ByteCmdCreator(this.m_bByteSupport ? 8 : 16, this.m_iPointerSizeBytes, this.m_vRTI, this.m_byteOrderTarget);
             
-            if ((bWrite && !ByteCode.CreateWriteByteCode(bcc, flowvarref.AddressInfo, out str))
-                || (!bWrite && !ByteCode.CreateReadByteCode(bcc, flowvarref.AddressInfo, out str)))
+            if ((bWrite && !ByteCode.CreateWriteByteCode(bcc, flowvarref.AddressInfo, out stErrorMsg))
+                || (!bWrite && !ByteCode.CreateReadByteCode(bcc, flowvarref.AddressInfo, out stErrorMsg)))
             {
                 return false;
             }
