@@ -227,8 +227,8 @@ namespace PELTELOR.ElreVia.OnlineManager
                 }
 
                 // If the key is absent, the simulation generator guid is the default.
-                string str = ts.GetStringValue("codegenerator\\codegenerator-guid", gdSimCodegen.ToString());
-																var guidGenericCodegenerator = new Guid(str);
+                string stCodegeneratorGuid = ts.GetStringValue("codegenerator\\codegenerator-guid", gdSimCodegen.ToString());
+																var guidGenericCodegenerator = new Guid(stCodegeneratorGuid);
                 var generator = CreateInst<ICodegenerator>(guidGenericCodegenerator);
                 generator.Setup(ts);
                 return generator;
