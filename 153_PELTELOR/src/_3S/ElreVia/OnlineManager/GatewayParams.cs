@@ -23,10 +23,10 @@ namespace PELTELOR.ElreVia.OnlineManager
 		{
 			get
 			{
-				object obj = null;
-				_params.TryGetValue(lParamId, out obj);
+				object paramValue = null;
+				_params.TryGetValue(lParamId, out paramValue);
 
-				return obj;
+				return paramValue;
 			}
 			set
 			{
