@@ -126,7 +126,7 @@ namespace PELTELOR.ElreVia.DeviceRepository
 						g.DrawImage(repoData.AdditionalImage,bounds.Left + 4 + SystemInformation.SmallIconSize.Width,bounds.Top+(bounds.Height - SystemInformation.SmallIconSize.Height)/2,SystemInformation.SmallIconSize.Width,SystemInformation.SmallIconSize.Height);
 				}
 
-				string str = ConvertToString(repoData);
+				string stLabel = ConvertToString(repoData);
 				
 				// The text starts after one icon slot plus 6 px, even when no main image is set. A
 				// second icon shifts it one slot further. With 16 px icons the text starts 22 px
@@ -141,13 +141,13 @@ namespace PELTELOR.ElreVia.DeviceRepository
 				}
 				
 
-				if(str != null && bounds.Width>0)
+				if(stLabel != null && bounds.Width>0)
 				{
 					// The formats use NoWrap, so line breaks become two spaces to keep a
 					// multi-line label readable on one line.
-					str = str.Replace("\r\n","  ");
-					str = str.Replace("\r","  ");
-					str = str.Replace("\n","  ");
+					stLabel = stLabel.Replace("\r\n","  ");
+					stLabel = stLabel.Replace("\r","  ");
+					stLabel = stLabel.Replace("\n","  ");
 					StringFormat stringFormat = GetStringFormat(view,nColumnIndex);
 					
 					// Brushes and fonts are created per cell and disposed here. The string format
@@ -161,7 +161,7 @@ namespace PELTELOR.ElreVia.DeviceRepository
 					{
 						using(Font font = new Font(view.Font, GetFontStyle(node,nColumnIndex)))
 						{
-							g.DrawString(str,font,brush,bounds,stringFormat);
+							g.DrawString(stLabel,font,brush,bounds,stringFormat);
 						}
 					}
 				}
@@ -194,20 +194,20 @@ namespace PELTELOR.ElreVia.DeviceRepository
 
 			// This width has to cover what DrawCell draws, otherwise the text is trimmed. With 16
 			// px icons and 50 px of text: 50 + 2 + 20 = 72, or 94 with an additional image.
-			string str = ConvertToString(repoData);
+			string stLabel = ConvertToString(repoData);
 
 			int nWidth = 0;
-			if(str != null)
+			if(stLabel != null)
 			{
-				str = str.Replace("\r\n","  ");
-				str = str.Replace("\r","  ");
-				str = str.Replace("\n","  ");
+				stLabel = stLabel.Replace("\r\n","  ");
+				stLabel = stLabel.Replace("\r","  ");
+				stLabel = stLabel.Replace("\n","  ");
 				
 				StringFormat stringFormat = GetStringFormat(view,nColumnIndex);
 				
 				using(Font font = new Font(view.Font, GetFontStyle(node,nColumnIndex)))
 				{
-					Size size = TextRenderer.MeasureText(str,font);
+					Size size = TextRenderer.MeasureText(stLabel,font);
 					nWidth = size.Width;
 				}
 				nWidth += 2;	// just a rescue....
