@@ -68,8 +68,7 @@ namespace PELTELOR.ElreVia.OnlineManager
 			_header.DeviceHeaderSize = (uint)deviceTargetSettings.GetIntValue( "memory-layout\\code-segment-header-size", 0 );
 			if( _header.DeviceHeaderSize < 104 )
 			{
-				string s = string.Format( Strings.WrongTargetSetting, "memory-layout\\code-segment-header-size" );
-				throw new Exception( s );
+				throw new Exception( string.Format( Strings.WrongTargetSetting, "memory-layout\\code-segment-header-size" ) );
 			}
 			_header.DeviceType    = (uint)deviceIdentification.Type;
 		    _header.DeviceId      = _ch.ConvertIdToNumber( deviceIdentification.Id );				
@@ -131,11 +130,9 @@ namespace PELTELOR.ElreVia.OnlineManager
 					// but the target has started code or constants in own segments with index:     
 					if( OnlineApplication.CompilerVersionManager.CompilerVersionToUse() < new Version(3,4,4,10) )
 					{
-						string s = string.Format( Strings.CompilerVersionUpdate, ">= V3.4.4.10" );
-						throw new Exception( s );
+						throw new Exception( string.Format( Strings.CompilerVersionUpdate, ">= V3.4.4.10" ) );
 					}                                                                                                               
-					string s1 = string.Format( Strings.TargetSettingMissing, "<memory-layout\\constants-in-own-segment>" );
-					throw new Exception( s1 );
+					throw new Exception( string.Format( Strings.TargetSettingMissing, "<memory-layout\\constants-in-own-segment>" ) );
 				}
 				if( pce.Code == null || pce.Code.Length == 0 )
 					continue;
@@ -343,10 +340,10 @@ namespace PELTELOR.ElreVia.OnlineManager
 				}
 				else
 				{
-					uint o = 0;
-					_binwriter.Write( _ch.ConvertUint32(o) );
-					_binwriter.Write( _ch.ConvertUint32(o) );
-					_binwriter.Write( _ch.ConvertUint32(o) );
+					uint uiZero = 0;
+					_binwriter.Write( _ch.ConvertUint32(uiZero) );
+					_binwriter.Write( _ch.ConvertUint32(uiZero) );
+					_binwriter.Write( _ch.ConvertUint32(uiZero) );
 				}
 				_binwriter.Write( _ch.ConvertUint32( (uint)extRefs[i].PointerLocation.Offset) );
 				_binwriter.Write( _ch.ConvertUint16( extRefs[i].PointerLocation.Area ) );
