@@ -524,8 +524,7 @@ namespace PELTELOR.ElreVia.OnlineManager
                         IDirectVariable directVar = (ReferenceContext as ICompileContext11).FindDirectVariable(forceItem.AddressInfo as IAbsoluteAddressInfo);
                         if (directVar != null)
                         {
-                            string stDirectVar = (string)directVar.ToString();
-                            return stDirectVar;
+                            return directVar.ToString();
                         }
                     }
                 }
