@@ -461,9 +461,8 @@ public partial class PPC : IRiscBackEnd6, IRiscBackEnd5, IRiscBackEnd4, IRiscBac
 		// nLength, so a negative offset cast to uint keeps only its low 16 bits. For example
 		// InsertBits(0, 31, 0, 6) gives 0x7C000000. The value is only ORed in, so the field must
 		// still be zero.
-		uint uiShifted = (uint) (uiToInsert << (32 - nLength)) >> nBitNrStart;
-		uint Result = uiShifted | uiInput;
-		return	Result;
+		uint uiShifted = (uiToInsert << (32 - nLength)) >> nBitNrStart;
+		return	uiShifted | uiInput;
 	}
 
 	private InstructionEntry AppendInstruction(uint uiInstruction){
