@@ -604,12 +604,12 @@ namespace PELTELOR.ElreVia.OnlineManager
 		/// </summary>
 		private static IProjectInfoObject GetProjectInfoObject( int nProjectHandle )
 		{
-			IMetaObject obj = null;
+			IMetaObject metaObject = null;
 			try
 			{
-				obj = SystemInstances.ObjectMgr.GetObjectToRead( nProjectHandle, GUID_PROJECTINFOOBJECT );
-                System.Diagnostics.Debug.Assert( obj != null );
-				return obj.Object as IProjectInfoObject;
+				metaObject = SystemInstances.ObjectMgr.GetObjectToRead( nProjectHandle, GUID_PROJECTINFOOBJECT );
+                System.Diagnostics.Debug.Assert( metaObject != null );
+				return metaObject.Object as IProjectInfoObject;
 			}
 			catch
 			{
