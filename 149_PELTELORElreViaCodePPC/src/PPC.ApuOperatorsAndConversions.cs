@@ -273,8 +273,8 @@ namespace PELTELOR.ElreVia.CodePPC
 					AppendInstruction(opcode);
 					// bc 12,1,+8
 					opcode = InsertBits(0U, 16, 0, 6);
-					opcode = InsertBits(opcode, 12, 6, 5);
-					opcode = InsertBits(opcode, 1, 11, 5);
+					opcode = InsertBits(opcode, PPC_BRANCH_IF_TRUE, 6, 5);
+					opcode = InsertBits(opcode, PPC_COND_GT, 11, 5);
 					// The displacement of 8 bytes skips exactly one instruction, so CodeMove below
 					// must emit a single 4-byte instruction or the branch lands inside it.
 					opcode = InsertBits(opcode, 8, 16, 16);
@@ -366,7 +366,7 @@ namespace PELTELOR.ElreVia.CodePPC
 		public void CodeNop()
 		{
 			// The canonical PowerPC no-op word.
-			AppendInstruction(0x60000000);
+			AppendInstruction(PPC_NOP);
 		}
 
 		IRegister CodeAPUConvert(IRegister RegSrc, TypeClass tcFrom, TypeClass tcTo)
@@ -560,8 +560,8 @@ namespace PELTELOR.ElreVia.CodePPC
 								dwOpcode = InsertBits(dwOpcode, RegSrc.Num, 11, 5);
 								AppendInstruction(dwOpcode);
 								dwOpcode = InsertBits(0U, 16, 0, 6);		/* bc */
-								dwOpcode = InsertBits(dwOpcode, 12, 6, 5);		/* 12/2 */
-								dwOpcode = InsertBits(dwOpcode, 2, 11, 5);		/* CR 0 EQ */
+								dwOpcode = InsertBits(dwOpcode, PPC_BRANCH_IF_TRUE, 6, 5);		/* 12/2 */
+								dwOpcode = InsertBits(dwOpcode, PPC_COND_EQ, 11, 5);		/* CR 0 EQ */
 								// The 14-bit field counts words: 3 jumps 12 bytes, from the bc to
 								// the last addi, which loads 0 because an RA field of 0 reads as
 								// the value 0, not r0.
@@ -619,8 +619,8 @@ namespace PELTELOR.ElreVia.CodePPC
 								dwOpcode = InsertBits(dwOpcode, 1, 31, 1);
 								AppendInstruction(dwOpcode);
 								dwOpcode = InsertBits(0U, 16, 0, 6);		/* bc */
-								dwOpcode = InsertBits(dwOpcode, 12, 6, 5);		/* 12/2 */
-								dwOpcode = InsertBits(dwOpcode, 2, 11, 5);		/* CR 0 EQ */
+								dwOpcode = InsertBits(dwOpcode, PPC_BRANCH_IF_TRUE, 6, 5);		/* 12/2 */
+								dwOpcode = InsertBits(dwOpcode, PPC_COND_EQ, 11, 5);		/* CR 0 EQ */
 								dwOpcode = InsertBits(dwOpcode, 3, 16, 14);		/* ==> false */
 								AppendInstruction(dwOpcode);
 								dwOpcode = InsertBits(0U, 14, 0, 6);		/* addi */

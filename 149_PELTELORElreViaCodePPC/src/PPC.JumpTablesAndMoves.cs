@@ -48,7 +48,7 @@ namespace PELTELOR.ElreVia.CodePPC
 
 			uint uiInst =	InsertBits (0, 31, 0, 6);		//opcode
 			uiInst =	InsertBits (uiInst, RegDufus.Num, 6, 5);			//rd
-			uiInst =	InsertBits (uiInst, 8, 11, 5);		// spr = LR
+			uiInst =	InsertBits (uiInst, PPC_LRSPR, 11, 5);		// spr = LR
 			uiInst =	InsertBits (uiInst, 339, 21, 10);	// mfspr
 
 			AppendInstruction (uiInst);	// mfspr rd, LR
@@ -76,7 +76,7 @@ namespace PELTELOR.ElreVia.CodePPC
 
 			uiInst =	InsertBits (0, 31, 0, 6);			//Opcode
 			uiInst =	InsertBits (uiInst, RegDufus1.Num, 6, 5);			// rd = tmpreg
-			uiInst =	InsertBits (uiInst, 8, 11, 5);		// spr = LR
+			uiInst =	InsertBits (uiInst, PPC_LRSPR, 11, 5);		// spr = LR
 			uiInst =	InsertBits (uiInst, 339, 21, 10);	// mfspr
 
 			// The link register still holds the table address set by the bl above.
@@ -84,7 +84,7 @@ namespace PELTELOR.ElreVia.CodePPC
 
 			uiInst =	InsertBits (0, 31, 0, 6);			//Opcode
 			uiInst =	InsertBits (uiInst, RegDufus.Num, 6, 5);			// rs
-			uiInst =	InsertBits (uiInst, 8, 11, 5);		// spr = LR
+			uiInst =	InsertBits (uiInst, PPC_LRSPR, 11, 5);		// spr = LR
 			uiInst =	InsertBits (uiInst, 467, 21, 10);	// mtspr
 
 			AppendInstruction (uiInst);	// mtspr LR, rs
@@ -99,7 +99,7 @@ namespace PELTELOR.ElreVia.CodePPC
 			// This is bcctr with BO 20, which always branches to the count register. LK is 0, so the
 			// link register is not overwritten.
 			uiInst =	InsertBits (0, 19, 0, 6);
-			uiInst =	InsertBits (uiInst, 20, 6, 5);			// BranchOnAlways
+			uiInst =	InsertBits (uiInst, PPC_BCALWAYS, 6, 5);			// BranchOnAlways
 			uiInst =	InsertBits (uiInst, 528, 21, 10);		// Opcode
 			uiInst =	InsertBits (uiInst, 0, 31, 1);
 

@@ -606,7 +606,7 @@ public partial class PPC : IRiscBackEnd6, IRiscBackEnd5, IRiscBackEnd4, IRiscBac
 		uiCmd = InsertBits(uiCmd, RegDest.Num, 6, 5);
 		// SPR 8 is the link register and 9 the count register. Numbers below 32 fit the split SPR
 		// field by going in bits 11..15 alone. 339 is mfspr and 467 is mtspr.
-		uiCmd = InsertBits(uiCmd, 8, 11, 5);
+		uiCmd = InsertBits(uiCmd, PPC_LRSPR, 11, 5);
 		uiCmd = InsertBits(uiCmd, 339, 21, 10);
 		AppendInstruction(uiCmd);
 	}
@@ -616,7 +616,7 @@ public partial class PPC : IRiscBackEnd6, IRiscBackEnd5, IRiscBackEnd4, IRiscBac
 		uint uiCmd = 0;
 		uiCmd = InsertBits(uiCmd, 31, 0, 6);
 		uiCmd = InsertBits(uiCmd, RegSrc.Num, 6, 5);
-		uiCmd = InsertBits(uiCmd, 8, 11, 5);
+		uiCmd = InsertBits(uiCmd, PPC_LRSPR, 11, 5);
 		uiCmd = InsertBits(uiCmd, 467, 21, 10);
 		AppendInstruction(uiCmd);
 	}
@@ -625,7 +625,7 @@ public partial class PPC : IRiscBackEnd6, IRiscBackEnd5, IRiscBackEnd4, IRiscBac
 		uint uiCmd = 0;
 		uiCmd = InsertBits(uiCmd, 31, 0, 6);
 		uiCmd = InsertBits(uiCmd, RegSrc.Num, 6, 5);
-		uiCmd = InsertBits(uiCmd, 9, 11, 5);
+		uiCmd = InsertBits(uiCmd, PPC_CTRSPR, 11, 5);
 		uiCmd = InsertBits(uiCmd, 467, 21, 10);
 		AppendInstruction(uiCmd);
 	}
@@ -634,7 +634,7 @@ public partial class PPC : IRiscBackEnd6, IRiscBackEnd5, IRiscBackEnd4, IRiscBac
 		uint uiCmd = 0;
 		uiCmd = InsertBits(uiCmd, 31, 0, 6);
 		uiCmd = InsertBits(uiCmd, RegDest.Num, 6, 5);
-		uiCmd = InsertBits(uiCmd, 9, 11, 5);
+		uiCmd = InsertBits(uiCmd, PPC_CTRSPR, 11, 5);
 		uiCmd = InsertBits(uiCmd, 339, 21, 10);
 		AppendInstruction(uiCmd);
 	}

@@ -540,8 +540,8 @@ namespace PELTELOR.ElreVia.CodePPC
                 // negatives are negated. neg of zero is zero, and the most negative 32-bit value
                 // comes back unchanged.
                 code = InsertBits(0, 16, 0, 6);            //bc 12,gt,+8
-                code = InsertBits(code, 12, 6, 5);
-                code = InsertBits(code, 1, 11, 5);
+                code = InsertBits(code, PPC_BRANCH_IF_TRUE, 6, 5);
+                code = InsertBits(code, PPC_COND_GT, 11, 5);
                 code = InsertBits(code, 8, 16, 16);
                 AppendInstruction(code);
                 code = InsertBits(0, 31, 0, 6);
@@ -567,11 +567,11 @@ namespace PELTELOR.ElreVia.CodePPC
                 // Branches over the move when Reg1 already wins (GT for Max, LT for Min).
                 // Otherwise, equal values included, Reg2 is copied into Reg1.
                 code = InsertBits(0, 16, 0, 6);
-                code = InsertBits(code, 12, 6, 5);
+                code = InsertBits(code, PPC_BRANCH_IF_TRUE, 6, 5);
                 if (op == PELTELOR.ElreVia.Core.LanguageModel.Operator.Max)
-                  code = InsertBits(code, 1, 11, 5);
+                  code = InsertBits(code, PPC_COND_GT, 11, 5);
                 else
-                  code = InsertBits(code, 0, 11, 5);
+                  code = InsertBits(code, PPC_COND_LT, 11, 5);
                 code = InsertBits(code, 8, 16, 16);
                 AppendInstruction(code);
                 // fmr Reg1,Reg2; the +8 branch skips exactly this one instruction.
@@ -605,11 +605,11 @@ namespace PELTELOR.ElreVia.CodePPC
                   AppendInstruction(code);
                 }
                 code = InsertBits(0, 16, 0, 6);
-                code = InsertBits(code, 12, 6, 5);
+                code = InsertBits(code, PPC_BRANCH_IF_TRUE, 6, 5);
                 if (op == PELTELOR.ElreVia.Core.LanguageModel.Operator.Max)
-                  code = InsertBits(code, 1, 11, 5);
+                  code = InsertBits(code, PPC_COND_GT, 11, 5);
                 else
-                  code = InsertBits(code, 0, 11, 5);
+                  code = InsertBits(code, PPC_COND_LT, 11, 5);
                 code = InsertBits(code, 8, 16, 16);
                 AppendInstruction(code);
                 // or Reg1,Reg2,Reg2 is the register move, the single instruction skipped by the +8

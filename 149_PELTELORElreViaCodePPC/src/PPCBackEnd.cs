@@ -175,9 +175,9 @@ namespace PELTELOR.ElreVia.CodePPC
                                 // branches if the bit is clear, 12 if set). Here the conditional
                                 // branch hops over the jump instead of reaching the label.
                                 if (instr.JumpIfFalse)
-                                    uCoded = InsertBits(uCoded, 4, 6, 5);
+                                    uCoded = InsertBits(uCoded, PPC_BRANCH_IF_FALSE, 6, 5);
                                 else
-                                    uCoded = InsertBits(uCoded, 12, 6, 5);
+                                    uCoded = InsertBits(uCoded, PPC_BRANCH_IF_TRUE, 6, 5);
 
                                 uCoded = InsertBits(uCoded, PPC_COND_EQ, 11, 5);
                                 // BD is a 14-bit word displacement, so 2 targets the instruction
@@ -231,9 +231,9 @@ namespace PELTELOR.ElreVia.CodePPC
                                 // With JumpIfFalse the branch is taken when the EQ bit is set (BO
                                 // 12); otherwise it is taken when the bit is clear (BO 4).
                                 if (instr.JumpIfFalse)
-                                    uCoded = InsertBits(uCoded, 12, 6, 5);
+                                    uCoded = InsertBits(uCoded, PPC_BRANCH_IF_TRUE, 6, 5);
                                 else
-                                    uCoded = InsertBits(uCoded, 4, 6, 5);
+                                    uCoded = InsertBits(uCoded, PPC_BRANCH_IF_FALSE, 6, 5);
 
                                 uCoded = InsertBits(uCoded, PPC_COND_EQ, 11, 5);
                                 ins[0] = new InstructionEntry(uCoded);
