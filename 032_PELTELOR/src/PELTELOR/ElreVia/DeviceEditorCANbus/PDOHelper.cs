@@ -347,8 +347,8 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
                                     break;
                                 }
 
-                                IParameter param2 = remConnector.HostParameterSet.GetParameter(lTemp);
-                                if (param2 != null)
+                                IParameter mappingParam = remConnector.HostParameterSet.GetParameter(lTemp);
+                                if (mappingParam != null)
                                 {
                                     PDOMapping pdomap = new PDOMapping();
 
@@ -356,23 +356,23 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
                                     // the PDO are kept.
                                     try
                                     {
-                                        pdomap.stName = ((IDataElement)param2).VisibleName;
+                                        pdomap.stName = ((IDataElement)mappingParam).VisibleName;
 
-                                        stTemp = ((IDataElement)param2).SubElements[CANConstants.CAN_PARAMETER_PDO_MAPPING_INDEX].Value;
+                                        stTemp = ((IDataElement)mappingParam).SubElements[CANConstants.CAN_PARAMETER_PDO_MAPPING_INDEX].Value;
                                         if ((stTemp != null) && (stTemp != ""))
                                         {
                                             converterFromIEC.GetInteger(stTemp, ref objValue, ref isType);
                                             pdomap.uiIndex = Convert.ToUInt32(objValue);
                                         }
 
-                                        stTemp = ((IDataElement)param2).SubElements[CANConstants.CAN_PARAMETER_PDO_MAPPING_SUBINDEX].Value;
+                                        stTemp = ((IDataElement)mappingParam).SubElements[CANConstants.CAN_PARAMETER_PDO_MAPPING_SUBINDEX].Value;
                                         if ((stTemp != null) && (stTemp != ""))
                                         {
                                             converterFromIEC.GetInteger(stTemp, ref objValue, ref isType);
                                             pdomap.usSubIndex = Convert.ToUInt16(objValue);
                                         }
 
-                                        stTemp = ((IDataElement)param2).SubElements[CANConstants.CAN_PARAMETER_PDO_MAPPING_OBJECTLENGTH].Value;
+                                        stTemp = ((IDataElement)mappingParam).SubElements[CANConstants.CAN_PARAMETER_PDO_MAPPING_OBJECTLENGTH].Value;
                                         if ((stTemp != null) && (stTemp != ""))
                                         {
                                             converterFromIEC.GetInteger(stTemp, ref objValue, ref isType);
