@@ -447,7 +447,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
         private void LoadConfig()
         {
             TypeClass type = default(TypeClass);
-            object obj = null;
+            object value = null;
             IConnector con = ConnectorEditorFrame.GetConnector(ConnectorId, false);
             // Without the connector nothing is loaded, and the controls keep their current values.
             if (con == null)
@@ -464,8 +464,8 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
                 if (sStr != null && sStr != "")
                     try
                     {
-                        conv.GetInteger(sStr, ref obj, ref type);
-                        _numNodeId.Value = Convert.ToUInt32(obj);
+                        conv.GetInteger(sStr, ref value, ref type);
+                        _numNodeId.Value = Convert.ToUInt32(value);
                     }
                     catch
                     {
@@ -482,8 +482,8 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
                 {
                     try
                     {
-                        conv.GetInteger(sStr, ref obj, ref type);
-                        _uiNodeIDSaved = Convert.ToUInt32(obj);
+                        conv.GetInteger(sStr, ref value, ref type);
+                        _uiNodeIDSaved = Convert.ToUInt32(value);
                     }
                     catch
                     {
@@ -669,8 +669,8 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
                         sStr = par.SubElements[CANConstants.CAN_TIMESTAMP_TIME_PRODUCING_COBID].Value;
                         if (!string.IsNullOrWhiteSpace(sStr))
                         {
-                            conv.GetInteger(sStr, ref obj, ref type);
-                            UInt32 cobid = Convert.ToUInt32(obj);
+                            conv.GetInteger(sStr, ref value, ref type);
+                            UInt32 cobid = Convert.ToUInt32(value);
                             // Only the low 29 bits are shown. Example: 0x80000100 shows as 0x100.
                             // A result above 2047, the control's maximum, throws and is reported
                             // like a read error.
@@ -695,14 +695,14 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
                         sStr = par.SubElements[CANConstants.CAN_NODEGUARDING_GUARDTIME].Value;
                         if (sStr != null && sStr != "")
                         {
-                            conv.GetInteger(sStr, ref obj, ref type);
-                            _numGuardTime.Value = Convert.ToUInt32(obj);
+                            conv.GetInteger(sStr, ref value, ref type);
+                            _numGuardTime.Value = Convert.ToUInt32(value);
                         }
                         sStr = par.SubElements[CANConstants.CAN_NODEGUARDING_LIFETIMEFACTOR].Value;
                         if (sStr != null && sStr != "")
                         {
-                            conv.GetInteger(sStr, ref obj, ref type);
-                            _numLifeTimeFactor.Value = Convert.ToUInt16(obj);
+                            conv.GetInteger(sStr, ref value, ref type);
+                            _numLifeTimeFactor.Value = Convert.ToUInt16(value);
                         }
                     }
                     catch
@@ -794,8 +794,8 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
                 {
                     try
                     {
-                        conv.GetInteger(sStr, ref obj, ref type);
-                        _numHeartbeatProducerTime.Value = Convert.ToUInt32(obj);
+                        conv.GetInteger(sStr, ref value, ref type);
+                        _numHeartbeatProducerTime.Value = Convert.ToUInt32(value);
                     }
                     catch
                     {
@@ -833,14 +833,14 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
                         sStr = par.SubElements[CANConstants.CAN_HEARTBEAT_CONSUMING_NODE_ID].Value;
                         if (sStr != null && sStr != "")
                         {
-                            conv.GetInteger(sStr, ref obj, ref type);
-                            heartbeat.usNodeID = Convert.ToUInt16(obj);
+                            conv.GetInteger(sStr, ref value, ref type);
+                            heartbeat.usNodeID = Convert.ToUInt16(value);
                         }
                         sStr = par.SubElements[CANConstants.CAN_HEARTBEAT_CONSUMING_HEARTBEATTIME].Value;
                         if (sStr != null && sStr != "")
                         {
-                            conv.GetInteger(sStr, ref obj, ref type);
-                            heartbeat.usHeartbeatTime = Convert.ToUInt16(obj);
+                            conv.GetInteger(sStr, ref value, ref type);
+                            heartbeat.usHeartbeatTime = Convert.ToUInt16(value);
                         }
                         // A consumer counts as enabled when both its time and its node ID are
                         // non-zero.
@@ -895,8 +895,8 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
                         UInt32 syncObj = 0;
                         try
                         {
-                            conv.GetInteger(par.SubElements[CANConstants.CAN_SYNC_SYNCCOBID].Value, ref obj, ref type);
-                            syncObj = Convert.ToUInt32(obj);
+                            conv.GetInteger(par.SubElements[CANConstants.CAN_SYNC_SYNCCOBID].Value, ref value, ref type);
+                            syncObj = Convert.ToUInt32(value);
                         }
                         catch
                         {
@@ -1159,7 +1159,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
                     IConnector conToModify = ConnectorEditorFrame.GetConnector(ConnectorId, false);
                     IConverterFromIEC conv = SystemInstances.LanguageModelMgr.GetConverterFromIEC();
                     String sIn;
-                    object obj = null;
+                    object value = null;
                     TypeClass tcOut = default(TypeClass);
                     UInt32 uiNeuNodeId = 0;
                     // Read NodeID
@@ -1169,8 +1169,8 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
                         if (sIn != null && sIn != "")
                             try
                             {
-                                conv.GetInteger(sIn, ref obj, ref tcOut);
-                                uiNeuNodeId = Convert.ToUInt32(obj);
+                                conv.GetInteger(sIn, ref value, ref tcOut);
+                                uiNeuNodeId = Convert.ToUInt32(value);
                             }
                             catch
                             {
@@ -1580,13 +1580,13 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
         /// subsection, and creates it when missing. Creation needs the parameter set's string
         /// table; without one, null is returned.
         /// </summary>
-        private IParameterSection2 GetOrCreateSection(IParameterSet2 param, IParameterSection2 subsection, string stName)
+        private IParameterSection2 GetOrCreateSection(IParameterSet2 paramSet, IParameterSection2 subsection, string stName)
         {
             IParameterSection2 foundSection;
             IParameterSection2[] sections;
             if (subsection == null)
             {
-                sections = Array.ConvertAll(param.GetTopLevelSections(), s => (IParameterSection2)s);
+                sections = Array.ConvertAll(paramSet.GetTopLevelSections(), s => (IParameterSection2)s);
             }
             else
             {
@@ -1595,15 +1595,15 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
             foundSection = FindSection(sections, stName);
             if (foundSection == null)
             {
-                if (param.StringTable != null)
+                if (paramSet.StringTable != null)
                 {
                     // found no second level subsection and there is an iec string table:
                     // create a new parameter child section for device specific parameters.
 
-                    IStringTable stTable = param.StringTable;
+                    IStringTable stTable = paramSet.StringTable;
                     if (subsection == null)
                     {
-                        foundSection = (IParameterSection2)param.AddParameterSection(stTable.CreateStringRef("", "", stName), stTable.CreateStringRef("", "", ""), -1);
+                        foundSection = (IParameterSection2)paramSet.AddParameterSection(stTable.CreateStringRef("", "", stName), stTable.CreateStringRef("", "", ""), -1);
                     }
                     else
                     {
@@ -2551,12 +2551,12 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
                 IConnector con = ConnectorEditorFrame.GetConnector(ConnectorId, true);
                 if (con != null)
                 {
-                    IParameterSet2 param = null;
+                    IParameterSet2 paramSet = null;
                     IStringTable stTable = null;
                     try
                     {
-                        param = (IParameterSet2)con.HostParameterSet;
-                        stTable = param.StringTable;
+                        paramSet = (IParameterSet2)con.HostParameterSet;
+                        stTable = paramSet.StringTable;
                     }
                     catch
                     {
@@ -2567,13 +2567,13 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
                     // Sections are looked up or created as CAN-Parameter > Heartbeating >
                     // Heartbeat-Consuming. Without a string table no section is created, and new
                     // consumer parameters are not added.
-                    can = GetOrCreateSection(param, null, "CAN-Parameter");
+                    can = GetOrCreateSection(paramSet, null, "CAN-Parameter");
                     if (can != null)
                     {
-                        heartbeating = GetOrCreateSection(param, can, "Heartbeating");
+                        heartbeating = GetOrCreateSection(paramSet, can, "Heartbeating");
                         if (heartbeating != null)
                         {
-                            heartbeatconsuming = GetOrCreateSection(param, heartbeating, "Heartbeat-Consuming");
+                            heartbeatconsuming = GetOrCreateSection(paramSet, heartbeating, "Heartbeat-Consuming");
                         }
                     }
 
@@ -2598,7 +2598,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
                                 IStringRef parameterName;
                                 String paramName = "Heartbeat-Consuming" + i.ToString();
                                 parameterName = stTable.CreateStringRef("", "", paramName);
-                                par = param.AddParameter(CANConstants.CAN_DEVICE_HEARTBEATCONSUMER1 + i * 16, parameterName, paramDescription, AccessRight.ReadOnly, AccessRight.ReadOnly, ChannelType.Runtime, "localTypes:" + CANConstants.CAN_STRUCT_HEARTBEAT, heartbeatconsuming);
+                                par = paramSet.AddParameter(CANConstants.CAN_DEVICE_HEARTBEATCONSUMER1 + i * 16, parameterName, paramDescription, AccessRight.ReadOnly, AccessRight.ReadOnly, ChannelType.Runtime, "localTypes:" + CANConstants.CAN_STRUCT_HEARTBEAT, heartbeatconsuming);
                             }
                         if (par != null)
                         {
@@ -2712,13 +2712,13 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
                             IConverterToIEC conv = SystemInstances.LanguageModelMgr.GetConverterToIEC(true, true, DisplayMode.Hexadecimal);
                             IConverterFromIEC convf = SystemInstances.LanguageModelMgr.GetConverterFromIEC();
                             TypeClass type = default(TypeClass);
-                            object obj = null;
+                            object value = null;
                             UInt32 syncCobId = 0;
                             try
                             {
                                 // A missing or unparsable value is treated as 0.
-                                convf.GetInteger(paramSync.SubElements[CANConstants.CAN_SYNC_SYNCCOBID].Value, ref obj, ref type);
-                                syncCobId = Convert.ToUInt32(obj);
+                                convf.GetInteger(paramSync.SubElements[CANConstants.CAN_SYNC_SYNCCOBID].Value, ref value, ref type);
+                                syncCobId = Convert.ToUInt32(value);
                             }
                             catch { }
 
@@ -2858,7 +2858,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
         private void _ckbCreateAllSDO_CheckedChanged(object sender, EventArgs e)
         {
             TypeClass typeClass = default(TypeClass), typeClass2 = default(TypeClass);
-            object obj1 = null, obj2 = null;
+            object defaultValue = null, sdoValue = null;
             IConverterFromIEC conv = SystemInstances.LanguageModelMgr.GetConverterFromIEC();
             try
             {
@@ -2931,7 +2931,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
                         bool bRemoveUserSDO = false;
 
                         Version confVersion = CANConfigVersionManager.GetConfigVersion(manager);
-                        List<SDO> list = new List<SDO>();
+                        List<SDO> sdoList = new List<SDO>();
 
                         if (confVersion == new Version(3, 5, 0, 0))
                         {
@@ -2972,7 +2972,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
                                             sdo.uiJumpLine = (uint)(Convert.ToInt64(sdo.uiJumpLine) + jumpOffset);
                                         }
                                     }
-                                    list.Add(sdo);
+                                    sdoList.Add(sdo);
                                 }
                                 else
                                 {
@@ -2988,7 +2988,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
                             {
                                 if (sdo.eSDOType != SDOType.UserSDO)
                                 {
-                                    list.Add(sdo);
+                                    sdoList.Add(sdo);
                                     continue;
                                 }
                                 // A user SDO whose index or sub-index is not found in the object
@@ -3011,39 +3011,39 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
                                             // cannot be parsed or converted keeps the SDO.
                                             try
                                             {
-                                                conv.GetLiteralValue(comparingSDO.sDefault, ref obj1, ref typeClass);
-                                                conv.GetLiteralValue(sdo.sValue, ref obj2, ref typeClass2);
+                                                conv.GetLiteralValue(comparingSDO.sDefault, ref defaultValue, ref typeClass);
+                                                conv.GetLiteralValue(sdo.sValue, ref sdoValue, ref typeClass2);
                                                 if (comparingSDO.IsSignedType)
                                                 {
-                                                    Int32 setval = Convert.ToInt32(obj1);
-                                                    Int32 outval = Convert.ToInt32(obj2);
+                                                    Int32 setval = Convert.ToInt32(defaultValue);
+                                                    Int32 outval = Convert.ToInt32(sdoValue);
                                                     if (setval != outval)
                                                     {
-                                                        list.Add(sdo);
+                                                        sdoList.Add(sdo);
                                                     }
                                                 }
                                                 else if (comparingSDO.eDataType == TypeClass.T_REAL)
                                                 {
-                                                    float setvalf = Convert.ToSingle(obj1);
-                                                    float outvalf = Convert.ToSingle(obj2);
+                                                    float setvalf = Convert.ToSingle(defaultValue);
+                                                    float outvalf = Convert.ToSingle(sdoValue);
                                                     if (setvalf != outvalf)
                                                     {
-                                                        list.Add(sdo);
+                                                        sdoList.Add(sdo);
                                                     }
                                                 }
                                                 else
                                                 {
-                                                    UInt32 setval = Convert.ToUInt32(obj1);
-                                                    UInt32 outval = Convert.ToUInt32(obj2);
+                                                    UInt32 setval = Convert.ToUInt32(defaultValue);
+                                                    UInt32 outval = Convert.ToUInt32(sdoValue);
                                                     if (setval != outval)
                                                     {
-                                                        list.Add(sdo);
+                                                        sdoList.Add(sdo);
                                                     }
                                                 }
                                             }
                                             catch
                                             {
-                                                list.Add(sdo);
+                                                sdoList.Add(sdo);
                                             }
                                             break;
                                         }
@@ -3051,7 +3051,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
                                 }
                             }
                         }
-                        sdoHelper.SDOList = list;
+                        sdoHelper.SDOList = sdoList;
                     }
                     sdoHelper.SaveSDOToConfig();
                     SetProjectChange(sender, e);
@@ -3124,12 +3124,12 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
                     }
                     else
                     {
-                        IParameterSet2 param = null;
+                        IParameterSet2 paramSet = null;
                         IStringTable stTable = null;
                         try
                         {
-                            param = (IParameterSet2)conToModify.HostParameterSet;
-                            stTable = param.StringTable;
+                            paramSet = (IParameterSet2)conToModify.HostParameterSet;
+                            stTable = paramSet.StringTable;
                         }
                         catch
                         {
@@ -3137,14 +3137,14 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
                         IParameterSection2 can = null;
                         // The parameter is created in the CAN-Parameter section. Without a string
                         // table no section exists and nothing is stored.
-                        can = GetOrCreateSection(param, null, "CAN-Parameter");
+                        can = GetOrCreateSection(paramSet, null, "CAN-Parameter");
                         if (can != null)
                         {
                             IStringRef paramDescription = stTable.CreateStringRef("", "", "SubIndex for reset node");
                             IStringRef parameterName = stTable.CreateStringRef("", "", "ResetSubIndex");
                             try
                             {
-                                par = param.AddParameter(CANConstants.CAN_DEVICE_RESETNODE_SUBINDEX, parameterName, paramDescription, AccessRight.ReadWrite, AccessRight.ReadWrite, ChannelType.Runtime, "std:USINT", can);
+                                par = paramSet.AddParameter(CANConstants.CAN_DEVICE_RESETNODE_SUBINDEX, parameterName, paramDescription, AccessRight.ReadWrite, AccessRight.ReadWrite, ChannelType.Runtime, "std:USINT", can);
                             }
                             catch{}
                         }
@@ -3270,9 +3270,9 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
             get
             {
                 // The expert checkbox stays usable online, so the view can still be switched.
-                List<Control> list = new List<Control>();
-                list.Add(_ckbExpert);
-                return list;
+                List<Control> controls = new List<Control>();
+                controls.Add(_ckbExpert);
+                return controls;
             }
         }
 
