@@ -1409,7 +1409,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus.Controls
 
             this.UpdateHeartbeatNodeguarding();
 
-            IParameter param2;
+            IParameter consumerParam;
 
             IConnector connector = _connEditorFrame.GetConnector(_conn.ConnectorId, true);
             if (connector != null)
@@ -1426,14 +1426,14 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus.Controls
                 catch { }
 
                 IParameterSection2 sCANPar = null;
-                IParameterSection2 s0 = null;
-                IParameterSection2 s1 = null;
+                IParameterSection2 heartbeatingSection = null;
+                IParameterSection2 consumingSection = null;
 
                 sCANPar = this.GetOrCreateSection(paramSet, null, "CAN-Parameter");
                 if (sCANPar != null)
                 {
-                    s0 = this.GetOrCreateSection(paramSet, sCANPar, "Heartbeating");
-                    if (s0 != null) s1 = this.GetOrCreateSection(paramSet, s0, "Heartbeat-Consuming");
+                    heartbeatingSection = this.GetOrCreateSection(paramSet, sCANPar, "Heartbeating");
+                    if (heartbeatingSection != null) consumingSection = this.GetOrCreateSection(paramSet, heartbeatingSection, "Heartbeat-Consuming");
 
                 }
 
@@ -1441,31 +1441,31 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus.Controls
                 {
                     HeartbeatProperties heartbeatProperties = (HeartbeatProperties)_heartbeatConsumer[i];
 
-                    param2 = null;
+                    consumerParam = null;
                     // List index i is written to parameter HEARTBEATCONSUMER1 + 16*i, the same
                     // spacing LoadParameter reads. A missing parameter is created under
                     // CAN-Parameter/Heartbeating/Heartbeat-Consuming, and only if that section
                     // path exists.
                     if (connector.HostParameterSet.Contains(CANConstants.CAN_DEVICE_HEARTBEATCONSUMER1 + i * 16))
                     {
-                        param2 = connector.HostParameterSet.GetParameter(CANConstants.CAN_DEVICE_HEARTBEATCONSUMER1 + i * 16);
+                        consumerParam = connector.HostParameterSet.GetParameter(CANConstants.CAN_DEVICE_HEARTBEATCONSUMER1 + i * 16);
                     }
                     else
                     {
-                        if (s1 != null)
+                        if (consumingSection != null)
                         {
-                            IStringRef name0;
-                            IStringRef name1;
-                            name0 = stringTable.CreateStringRef("", "", "");
-                            name1 = stringTable.CreateStringRef("", "", "Heartbeat-Consuming" + i.ToString());
+                            IStringRef descriptionRef;
+                            IStringRef nameRef;
+                            descriptionRef = stringTable.CreateStringRef("", "", "");
+                            nameRef = stringTable.CreateStringRef("", "", "Heartbeat-Consuming" + i.ToString());
                             // New consumer parameters are read-only and typed with the local
                             // heartbeat structure.
-                            param2 = paramSet.AddParameter(CANConstants.CAN_DEVICE_HEARTBEATCONSUMER1 + i * 16, name1, name0,
-                            AccessRight.ReadOnly, AccessRight.ReadOnly, ChannelType.std, "localTypes:" + CANConstants.CAN_STRUCT_HEARTBEAT, s1);
+                            consumerParam = paramSet.AddParameter(CANConstants.CAN_DEVICE_HEARTBEATCONSUMER1 + i * 16, nameRef, descriptionRef,
+                            AccessRight.ReadOnly, AccessRight.ReadOnly, ChannelType.std, "localTypes:" + CANConstants.CAN_STRUCT_HEARTBEAT, consumingSection);
                         }
                     }
 
-                    if (param2 != null)
+                    if (consumerParam != null)
                     {
                         // A disabled consumer is stored with node ID 0 but keeps its heartbeat
                         // time.
@@ -1475,8 +1475,8 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus.Controls
                             iConsumerNodeID = 0;
                         }
 
-                        param2.SubElements[CANConstants.CAN_HEARTBEAT_CONSUMING_NODE_ID].Value = iConsumerNodeID.ToString();
-                        param2.SubElements[CANConstants.CAN_HEARTBEAT_CONSUMING_HEARTBEATTIME].Value = heartbeatProperties.usHeartbeatTime.ToString();
+                        consumerParam.SubElements[CANConstants.CAN_HEARTBEAT_CONSUMING_NODE_ID].Value = iConsumerNodeID.ToString();
+                        consumerParam.SubElements[CANConstants.CAN_HEARTBEAT_CONSUMING_HEARTBEATTIME].Value = heartbeatProperties.usHeartbeatTime.ToString();
                     }
                 }
             }
@@ -2355,11 +2355,11 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus.Controls
                 // starts at channel 2.
                 ownSDOChannelList.RemoveAt(0); // Remove default Channel!
 
-                foreach (SDOChannelProperties prop2 in ownSDOChannelList)
+                foreach (SDOChannelProperties channelProperties in ownSDOChannelList)
                 {
-                    if (prop2.byChannel > iMaxChannel)
+                    if (channelProperties.byChannel > iMaxChannel)
                     {
-                        iMaxChannel = prop2.byChannel;
+                        iMaxChannel = channelProperties.byChannel;
                     }
                 }
 
