@@ -81,7 +81,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
 
             try
             {
-                NumericUpDown num = (NumericUpDown)control;
+                NumericUpDown numericUpDown = (NumericUpDown)control;
 
                 // Handlers are detached before the control is released, so later changes on it no
                 // longer raise ValueChanged.
@@ -91,7 +91,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
 
                 // Returned as UInt16 because the nodes unbox it as that type. The largest range,
                 // 65535, still fits.
-                return (UInt16)num.Value;
+                return (UInt16)numericUpDown.Value;
             }
             catch
             {
@@ -122,7 +122,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
             {
                 // The cell value must be a boxed UInt16. Any other type throws here, and the catch
                 // makes BeginEdit return null, so no editor opens.
-                UInt16 num = (UInt16)node.CellValues[nColumnIndex];
+                UInt16 value = (UInt16)node.CellValues[nColumnIndex];
                 // create the NumericUpDown Control
                 _num = new NumericUpDown();
                 _num.BackColor = System.Drawing.SystemColors.Window;
@@ -159,9 +159,9 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
                 _num.TextChanged += new System.EventHandler(this.num_ValueChanged); 
 
                 // set value of our numeric control to the current one...
-                if (num >= _minValue && num <= _maxValue)
+                if (value >= _minValue && value <= _maxValue)
                 {
-                    _num.Value = num;
+                    _num.Value = value;
                 }
                 else
                 {
