@@ -500,12 +500,12 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
                             EntryType = "std:UDINT";
                             param_type = PluginBuilder.CreateValueType(EntryType);
                             param_type.SetDefaultValue(res_uint.ToString());
-                            IBuilderStringRef str_param1 = PluginBuilder.AddStringRef(null, "SDO_Timeout", "SDO Timeout");
-                            IBuilderParameter2 param1 = (IBuilderParameter2)SdoParameterSec.AddParameter(17, EntryType, str_param1, param_type);
-                            IBuilderStringRef str_unitparam1 = PluginBuilder.AddStringRef(null, "unit_us", "us");
-                            param1.SetUnit(str_unitparam1);
-                            param1.SetAttributeOnlineAccess(AccessRight.ReadOnly);
-                            param1.SetAttributeOfflineAccess(AccessRight.ReadWrite);
+                            IBuilderStringRef timeoutName = PluginBuilder.AddStringRef(null, "SDO_Timeout", "SDO Timeout");
+                            IBuilderParameter2 timeoutParam = (IBuilderParameter2)SdoParameterSec.AddParameter(17, EntryType, timeoutName, param_type);
+                            IBuilderStringRef timeoutUnit = PluginBuilder.AddStringRef(null, "unit_us", "us");
+                            timeoutParam.SetUnit(timeoutUnit);
+                            timeoutParam.SetAttributeOnlineAccess(AccessRight.ReadOnly);
+                            timeoutParam.SetAttributeOfflineAccess(AccessRight.ReadWrite);
                         }
                     }
                 }
