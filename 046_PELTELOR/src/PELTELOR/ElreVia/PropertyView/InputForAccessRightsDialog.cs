@@ -75,66 +75,66 @@ namespace PELTELOR.ElreVia.PropertyView
             ArrayList userManagementSettings = this.GetUserManagementSettings();
             // Counts configured groups that found a stored entry. It is used below to detect
             // stored data that no longer matches the configuration.
-            int num = 0;
+            int matchedCount = 0;
             if (!this.bOnlyGroupNameList)
             {
                 if (this._bForPropView)
                 {
-                    foreach (IVisuAccessRightInfo info in userManagementSettings)
+                    foreach (IVisuAccessRightInfo groupRight in userManagementSettings)
                     {
                         // A null or empty stored list leaves every group at its default right.
                         if ((this._nodeDataProperty != null) && (this._nodeDataProperty.Count > 0))
                         {
-                            foreach (IVisuAccessRightInfo info2 in this._nodeDataProperty)
+                            foreach (IVisuAccessRightInfo storedRight in this._nodeDataProperty)
                             {
-                                if (info2.GroupId == info.GroupId)
+                                if (storedRight.GroupId == groupRight.GroupId)
                                 {
                                     // The first stored entry with the same GroupId wins; later
                                     // duplicates are ignored.
-                                    info.AccessRight = info2.AccessRight;
-                                    num++;
+                                    groupRight.AccessRight = storedRight.AccessRight;
+                                    matchedCount++;
                                     break;
                                 }
                             }
                         }
                         // Every configured group is returned, matched or not, so groups without
                         // stored data keep None here or IsOperable true in the hotkey branch.
-                        this._retListProperty.Add(info);
+                        this._retListProperty.Add(groupRight);
                     }
                 }
                 else
                 {
-                    foreach (IVisuAccessRightHotkeyInfo info3 in userManagementSettings)
+                    foreach (IVisuAccessRightHotkeyInfo groupHotkey in userManagementSettings)
                     {
                         if ((this._nodeDateHotkey != null) && (this._nodeDateHotkey.Count > 0))
                         {
-                            foreach (IVisuAccessRightHotkeyInfo info4 in this._nodeDateHotkey)
+                            foreach (IVisuAccessRightHotkeyInfo storedHotkey in this._nodeDateHotkey)
                             {
-                                if (info4.GroupId == info3.GroupId)
+                                if (storedHotkey.GroupId == groupHotkey.GroupId)
                                 {
-                                    info3.IsOperable = info4.IsOperable;
-                                    num++;
+                                    groupHotkey.IsOperable = storedHotkey.IsOperable;
+                                    matchedCount++;
                                     break;
                                 }
                             }
                         }
-                        this._retListHotkey.Add(info3);
+                        this._retListHotkey.Add(groupHotkey);
                     }
                 }
                 // For external visualizations the stored entries must match the configuration
                 // exactly. With three groups and two stored entries the counts differ; with three
-                // and three but one unknown id, num is 2, not 3. An empty stored list never raises
+                // and three but one unknown id, matchedCount is 2, not 3. An empty stored list never raises
                 // the flag.
                 if (this._bExternalVisu)
                 {
                     if (this._bForPropView)
                     {
-                        if (((userManagementSettings.Count != this._nodeDataProperty.Count) || (num != userManagementSettings.Count)) && (this._nodeDataProperty.Count > 0))
+                        if (((userManagementSettings.Count != this._nodeDataProperty.Count) || (matchedCount != userManagementSettings.Count)) && (this._nodeDataProperty.Count > 0))
                         {
                             this.bShowErrorProvider = true;
                         }
                     }
-                    else if (((userManagementSettings.Count != this._nodeDateHotkey.Count) || (num != userManagementSettings.Count)) && (this._nodeDateHotkey.Count > 0))
+                    else if (((userManagementSettings.Count != this._nodeDateHotkey.Count) || (matchedCount != userManagementSettings.Count)) && (this._nodeDateHotkey.Count > 0))
                     {
                         this.bShowErrorProvider = true;
                     }
@@ -144,8 +144,8 @@ namespace PELTELOR.ElreVia.PropertyView
             {
                 // Here the settings list is enumerated as group names, not info objects. Matching
                 // therefore goes by name, and each entry gets GroupId -1 because no id is known.
-                IVisuAccessRightInfo info5;
-                IVisuAccessRightHotkeyInfo info6;
+                IVisuAccessRightInfo newRight;
+                IVisuAccessRightHotkeyInfo newHotkey;
                 if (this._bExternalVisu)
                 {
                     if (this._bForPropView)
@@ -162,47 +162,47 @@ namespace PELTELOR.ElreVia.PropertyView
                         this.bShowErrorProvider = true;
                     }
                 }
-                foreach (string str in userManagementSettings)
+                foreach (string groupName in userManagementSettings)
                 {
                     if (this._bForPropView)
                     {
-                        info5 = (IVisuAccessRightInfo)ComponentManager.Singleton.CreateInstance(Utils.Guids.VisuAccessRightInfo);
-                        info5.GroupName = str;
-                        info5.GroupId = -1;
-                        info5.AccessRight = VisuAccessRightType.None;
+                        newRight = (IVisuAccessRightInfo)ComponentManager.Singleton.CreateInstance(Utils.Guids.VisuAccessRightInfo);
+                        newRight.GroupName = groupName;
+                        newRight.GroupId = -1;
+                        newRight.AccessRight = VisuAccessRightType.None;
                         if ((this._nodeDataProperty != null) && (this._nodeDataProperty.Count > 0))
                         {
-                            foreach (IVisuAccessRightInfo info7 in this._nodeDataProperty)
+                            foreach (IVisuAccessRightInfo storedRight in this._nodeDataProperty)
                             {
                                 // Names are compared with string ==, which is ordinal and
                                 // case-sensitive.
-                                if (info7.GroupName == str)
+                                if (storedRight.GroupName == groupName)
                                 {
-                                    info5.AccessRight = info7.AccessRight;
+                                    newRight.AccessRight = storedRight.AccessRight;
                                     break;
                                 }
                             }
                         }
-                        this._retListProperty.Add(info5);
+                        this._retListProperty.Add(newRight);
                     }
                     else
                     {
-                        info6 = (IVisuAccessRightHotkeyInfo)ComponentManager.Singleton.CreateInstance(Utils.Guids.VisuAccessRightHotkey);
-                        info6.GroupName = str;
-                        info6.GroupId = -1;
-                        info6.IsOperable = true;
+                        newHotkey = (IVisuAccessRightHotkeyInfo)ComponentManager.Singleton.CreateInstance(Utils.Guids.VisuAccessRightHotkey);
+                        newHotkey.GroupName = groupName;
+                        newHotkey.GroupId = -1;
+                        newHotkey.IsOperable = true;
                         if ((this._nodeDateHotkey != null) && (this._nodeDateHotkey.Count > 0))
                         {
-                            foreach (IVisuAccessRightHotkeyInfo info8 in this._nodeDateHotkey)
+                            foreach (IVisuAccessRightHotkeyInfo storedHotkey in this._nodeDateHotkey)
                             {
-                                if (info8.GroupName == str)
+                                if (storedHotkey.GroupName == groupName)
                                 {
-                                    info6.IsOperable = info8.IsOperable;
+                                    newHotkey.IsOperable = storedHotkey.IsOperable;
                                     break;
                                 }
                             }
                         }
-                        this._retListHotkey.Add(info6);
+                        this._retListHotkey.Add(newHotkey);
                     }
                 }
             }
@@ -215,10 +215,10 @@ namespace PELTELOR.ElreVia.PropertyView
         /// </summary>
         private ArrayList GetUserManagementSettings()
         {
-            IVisuAccessRightInfo info;
-            IVisuAccessRightHotkeyInfo info2;
-            ArrayList list = new ArrayList();
-            if (this.GetVisuUserManagementObject(out list))
+            IVisuAccessRightInfo rightInfo;
+            IVisuAccessRightHotkeyInfo hotkeyInfo;
+            ArrayList settings = new ArrayList();
+            if (this.GetVisuUserManagementObject(out settings))
             {
                 IVisuGroup[] all = this._userMgmt.GetGroups().GetAll();
                 if ((all != null) && (all.Length > 0))
@@ -227,19 +227,19 @@ namespace PELTELOR.ElreVia.PropertyView
                     {
                         if (this._bForPropView)
                         {
-                            info = (IVisuAccessRightInfo)ComponentManager.Singleton.CreateInstance(Utils.Guids.VisuAccessRightInfo);
-                            info.GroupName = group.Name;
-                            info.GroupId = group.Id;
-                            info.AccessRight = VisuAccessRightType.None;
-                            list.Add(info);
+                            rightInfo = (IVisuAccessRightInfo)ComponentManager.Singleton.CreateInstance(Utils.Guids.VisuAccessRightInfo);
+                            rightInfo.GroupName = group.Name;
+                            rightInfo.GroupId = group.Id;
+                            rightInfo.AccessRight = VisuAccessRightType.None;
+                            settings.Add(rightInfo);
                         }
                         else
                         {
-                            info2 = (IVisuAccessRightHotkeyInfo)ComponentManager.Singleton.CreateInstance(Utils.Guids.VisuAccessRightHotkey);
-                            info2.GroupName = group.Name;
-                            info2.GroupId = group.Id;
-                            info2.IsOperable = true;
-                            list.Add(info2);
+                            hotkeyInfo = (IVisuAccessRightHotkeyInfo)ComponentManager.Singleton.CreateInstance(Utils.Guids.VisuAccessRightHotkey);
+                            hotkeyInfo.GroupName = group.Name;
+                            hotkeyInfo.GroupId = group.Id;
+                            hotkeyInfo.IsOperable = true;
+                            settings.Add(hotkeyInfo);
                         }
                     }
                 }
@@ -251,7 +251,7 @@ namespace PELTELOR.ElreVia.PropertyView
                     MessageBox.Show(Strings.GetString("UserMgmt_NoGroups"), Strings.GetString("Information"), MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                 }
             }
-            return list;
+            return settings;
         }
 
         /// <summary>
