@@ -223,7 +223,7 @@ namespace PELTELOR.ElreVia.PackageManagement
 			_bSelectedByDefault = XmlHelper.GetOptionalBoolElement(generalElement, "SelectedByDefault", true);
 			_stAnnotation = XmlHelper.GetOptionalStringElement(generalElement, "Annotation");
 			XmlElement childComponentsElement = XmlHelper.GetOptionalSingleElement(element, "ChildComponents");
-			List<Component> list = new List<Component>();
+			List<Component> childComponents = new List<Component>();
 			
 			if (childComponentsElement != null)
 			{
@@ -239,23 +239,23 @@ namespace PELTELOR.ElreVia.PackageManagement
 					// Passing this as parent makes every nested component link back to the
 					// component that contains it.
 					Component component = new Component(env, (XmlElement)node, package, this);
-					list.Add(component);
+					childComponents.Add(component);
 					package.RegisterComponent(component);
 				}
 			}
-			_childComponents = list.ToArray();
+			_childComponents = childComponents.ToArray();
 			XmlElement requiredComponentsElement = XmlHelper.GetOptionalSingleElement(element, "RequiredComponents");
-			List<int> list2 = new List<int>();
+			List<int> requiredIds = new List<int>();
 			if (requiredComponentsElement != null)
 			{
 				XmlHelper.CheckAllowedElementsNoAttributes(requiredComponentsElement, "ComponentId");
-				foreach (XmlNode node2 in requiredComponentsElement.ChildNodes)
+				foreach (XmlNode idNode in requiredComponentsElement.ChildNodes)
 				{
-					if (node2.NodeType != XmlNodeType.Element)
+					if (idNode.NodeType != XmlNodeType.Element)
 					{
 						continue;
 					}
-					XmlElement idElement = (XmlElement)node2;
+					XmlElement idElement = (XmlElement)idNode;
 					// No child elements or attributes are allowed, so the id is taken from the
 					// element's text alone.
 					XmlHelper.CheckAllowedElements(idElement);
@@ -267,144 +267,144 @@ namespace PELTELOR.ElreVia.PackageManagement
 					try
 					{
 						int nId = int.Parse(idString);
-						list2.Add(nId);
+						requiredIds.Add(nId);
 					}
 					catch
 					{
-						throw new XmlSchemaException(string.Format(Properties.Resources.ElementIsNotAnInt, node2.Name));
+						throw new XmlSchemaException(string.Format(Properties.Resources.ElementIsNotAnInt, idNode.Name));
 					}
 				}
 			}
-			_requiredComponentIds = list2.ToArray();
+			_requiredComponentIds = requiredIds.ToArray();
 			XmlElement dependenciesElement = XmlHelper.GetOptionalSingleElement(element, "Dependencies");
-			List<IDependency> list3 = new List<IDependency>();
+			List<IDependency> dependencies = new List<IDependency>();
 			if (dependenciesElement != null)
 			{
 				// Must match the switch cases below, as with the item list.
 				XmlHelper.CheckAllowedElementsNoAttributes(dependenciesElement, "MinimumProfile", "MinimumPlugInVersion", "External");
-				foreach (XmlNode node3 in dependenciesElement.ChildNodes)
+				foreach (XmlNode dependencyNode in dependenciesElement.ChildNodes)
 				{
-					if (node3.NodeType != XmlNodeType.Element)
+					if (dependencyNode.NodeType != XmlNodeType.Element)
 					{
 						continue;
 					}
-					switch (node3.Name)
+					switch (dependencyNode.Name)
 					{
 						case "MinimumProfile":
-							list3.Add(new MinimumProfileDependency((XmlElement)node3, package));
+							dependencies.Add(new MinimumProfileDependency((XmlElement)dependencyNode, package));
 							break;
 						case "MinimumPlugInVersion":
-							list3.Add(new MinimumPlugInVersionDependency((XmlElement)node3));
+							dependencies.Add(new MinimumPlugInVersionDependency((XmlElement)dependencyNode));
 							break;
 						case "External":
-							list3.Add(new ExternalDependency((XmlElement)node3, package));
+							dependencies.Add(new ExternalDependency((XmlElement)dependencyNode, package));
 							break;
 						default:
-							throw new XmlSchemaException(string.Format(Properties.Resources.UnknownElement, node3.Name, dependenciesElement.Name));
+							throw new XmlSchemaException(string.Format(Properties.Resources.UnknownElement, dependencyNode.Name, dependenciesElement.Name));
 					}
 				}
 			}
-			_dependencies = list3.ToArray();
+			_dependencies = dependencies.ToArray();
 			// Items is the only required section. Every other section yields an empty array, or a
 			// null selection list, when absent.
 			XmlElement itemsElement = XmlHelper.GetRequiredSingleElement(element, "Items");
-			List<IItem> list4 = new List<IItem>();
+			List<IItem> items = new List<IItem>();
 			// This list must match the case labels below. A name allowed here without a case still
 			// reaches the default branch and throws UnknownElement.
 			XmlHelper.CheckAllowedElementsNoAttributes(itemsElement, "PlugIn", "Library", "DeviceDescription", "VendorDescription", "Profile", "InformationalProfile", "ProfileChange", "File", "AddMenuCommand", "AddToolbarCommand", "AssignShortcut", "AddView", "OnlineHelpFile", "OnlineHelpMerge", "MenuConfiguration", "ToolbarConfiguration", "KeyboardConfiguration", "VisualizationExtension", "Option", "LibraryProfile", "VisualizationStyle", "ExternalCall", "Folder", "PlugInResourceFile", "InterfaceResourceFile", "GACResourceFile");
-			foreach (XmlNode node4 in itemsElement.ChildNodes)
+			foreach (XmlNode itemNode in itemsElement.ChildNodes)
 			{
-				if (node4.NodeType != XmlNodeType.Element)
+				if (itemNode.NodeType != XmlNodeType.Element)
 				{
 					continue;
 				}
 				IItem item;
-				switch (node4.Name)
+				switch (itemNode.Name)
 				{
 					case "PlugIn":
-						item = new PlugInItem(env, (XmlElement)node4, package);
+						item = new PlugInItem(env, (XmlElement)itemNode, package);
 						break;
 					case "Library":
-						item = new LibraryItem(env, (XmlElement)node4, package);
+						item = new LibraryItem(env, (XmlElement)itemNode, package);
 						break;
 					case "DeviceDescription":
-						item = new DeviceDescriptionItem(env, (XmlElement)node4, package);
+						item = new DeviceDescriptionItem(env, (XmlElement)itemNode, package);
 						break;
 					case "VendorDescription":
-						item = new VendorDescriptionItem(env, (XmlElement)node4, package);
+						item = new VendorDescriptionItem(env, (XmlElement)itemNode, package);
 						break;
 					case "Profile":
-						item = new ProfileItem(env, (XmlElement)node4, package);
+						item = new ProfileItem(env, (XmlElement)itemNode, package);
 						break;
 					case "InformationalProfile":
-						item = new InformationalProfileItem(env, (XmlElement)node4, package);
+						item = new InformationalProfileItem(env, (XmlElement)itemNode, package);
 						break;
 					case "ProfileChange":
-						item = new ProfileChangeItem(env, (XmlElement)node4);
+						item = new ProfileChangeItem(env, (XmlElement)itemNode);
 						break;
 					case "File":
-						item = new FileItem(env, (XmlElement)node4, package);
+						item = new FileItem(env, (XmlElement)itemNode, package);
 						break;
 					case "AddMenuCommand":
-						item = new AddMenuCommandItem(env, (XmlElement)node4, package);
+						item = new AddMenuCommandItem(env, (XmlElement)itemNode, package);
 						break;
 					case "AddToolbarCommand":
-						item = new AddToolbarCommandItem(env, (XmlElement)node4, package);
+						item = new AddToolbarCommandItem(env, (XmlElement)itemNode, package);
 						break;
 					case "AssignShortcut":
-						item = new AssignShortcutItem(env, (XmlElement)node4);
+						item = new AssignShortcutItem(env, (XmlElement)itemNode);
 						break;
 					case "AddView":
-						item = new AddViewItem(env, (XmlElement)node4);
+						item = new AddViewItem(env, (XmlElement)itemNode);
 						break;
 					case "OnlineHelpFile":
-						item = new OnlineHelpFileItem(env, (XmlElement)node4, package);
+						item = new OnlineHelpFileItem(env, (XmlElement)itemNode, package);
 						break;
 					case "OnlineHelpMerge":
-						item = new OnlineHelpMergeItem(env, (XmlElement)node4, package);
+						item = new OnlineHelpMergeItem(env, (XmlElement)itemNode, package);
 						break;
 					case "MenuConfiguration":
-						item = new MenuConfigurationItem(env, (XmlElement)node4, package);
+						item = new MenuConfigurationItem(env, (XmlElement)itemNode, package);
 						break;
 					case "ToolbarConfiguration":
-						item = new ToolbarConfigurationItem(env, (XmlElement)node4, package);
+						item = new ToolbarConfigurationItem(env, (XmlElement)itemNode, package);
 						break;
 					case "KeyboardConfiguration":
-						item = new KeyboardConfigurationItem(env, (XmlElement)node4, package);
+						item = new KeyboardConfigurationItem(env, (XmlElement)itemNode, package);
 						break;
 					case "VisualizationExtension":
-						item = new VisualizationExtensionItem(env, (XmlElement)node4, package);
+						item = new VisualizationExtensionItem(env, (XmlElement)itemNode, package);
 						break;
 					case "Option":
-						item = new OptionItem(env, (XmlElement)node4, package);
+						item = new OptionItem(env, (XmlElement)itemNode, package);
 						break;
 					case "LibraryProfile":
-						item = new LibraryProfileItem(env, (XmlElement)node4, package);
+						item = new LibraryProfileItem(env, (XmlElement)itemNode, package);
 						break;
 					case "VisualizationStyle":
-						item = new VisualizationStyleItem(env, (XmlElement)node4, package);
+						item = new VisualizationStyleItem(env, (XmlElement)itemNode, package);
 						break;
 					case "ExternalCall":
-						item = new ExternalCallItem(env, (XmlElement)node4, package);
+						item = new ExternalCallItem(env, (XmlElement)itemNode, package);
 						break;
 					case "Folder":
-						item = new FolderItem(env, (XmlElement)node4, package);
+						item = new FolderItem(env, (XmlElement)itemNode, package);
 						break;
 					case "PlugInResourceFile":
-						item = new PlugInResourceFileItem(env, (XmlElement)node4, package);
+						item = new PlugInResourceFileItem(env, (XmlElement)itemNode, package);
 						break;
 					case "InterfaceResourceFile":
-						item = new InterfaceResourceFileItem(env, (XmlElement)node4, package);
+						item = new InterfaceResourceFileItem(env, (XmlElement)itemNode, package);
 						break;
 					case "GACResourceFile":
-						item = new GACResourceFileItem(env, (XmlElement)node4, package);
+						item = new GACResourceFileItem(env, (XmlElement)itemNode, package);
 						break;
 					default:
-						throw new XmlSchemaException(string.Format(Properties.Resources.UnknownElement, node4.Name, itemsElement.Name));
+						throw new XmlSchemaException(string.Format(Properties.Resources.UnknownElement, itemNode.Name, itemsElement.Name));
 				}
-				list4.Add(item);
+				items.Add(item);
 			}
-			_items = list4.ToArray();
+			_items = items.ToArray();
 			XmlElement profileSelectionListElement = XmlHelper.GetOptionalSingleElement(element, "ProfileSelectionList");
 			if (profileSelectionListElement != null)
 			{
@@ -412,32 +412,31 @@ namespace PELTELOR.ElreVia.PackageManagement
 				_profileSelectionList = new ProfileSelectionList(profileSelectionListElement);
 			}
 			XmlElement postInstallActionsElement = XmlHelper.GetOptionalSingleElement(element, "PostInstallActions");
-			List<IPostInstallAction> list6 = new List<IPostInstallAction>();
+			List<IPostInstallAction> postInstallActions = new List<IPostInstallAction>();
 			if (postInstallActionsElement != null)
 			{
 				XmlHelper.CheckAllowedElementsNoAttributes(postInstallActionsElement, "OpenProject");
-				foreach (XmlNode node5 in postInstallActionsElement.ChildNodes)
+				foreach (XmlNode actionNode in postInstallActionsElement.ChildNodes)
 				{
-					if (node5.NodeType != XmlNodeType.Element)
+					if (actionNode.NodeType != XmlNodeType.Element)
 					{
 						continue;
 					}
-					string name = node5.Name;
-					string text = name;
+					string name = actionNode.Name;
 					IPostInstallAction action;
-					if (name != null && text == "OpenProject")
+					if (name != null && name == "OpenProject")
 					{
 						// The owning component is passed so the action can refer back to it.
-						action = new OpenProjectPostInstallAction(env, (XmlElement)node5, this);
+						action = new OpenProjectPostInstallAction(env, (XmlElement)actionNode, this);
 					}
 					else
 					{
-						throw new XmlSchemaException(string.Format(Properties.Resources.UnknownElement, node5.Name, postInstallActionsElement.Name));
+						throw new XmlSchemaException(string.Format(Properties.Resources.UnknownElement, actionNode.Name, postInstallActionsElement.Name));
 					}
-					list6.Add(action);
+					postInstallActions.Add(action);
 				}
 			}
-			_postInstallActions = list6.ToArray();
+			_postInstallActions = postInstallActions.ToArray();
 		}
 
 		/// <summary>
