@@ -34,20 +34,20 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
         /// touch the caller's list; the results come back through GetFormData. Every entry must be
         /// a HeartbeatProperties or the cast throws.
         /// </summary>
-        public void SetFormData(ArrayList array, int iDefaultNodeID, int iDefaultTime)
+        public void SetFormData(ArrayList consumers, int iDefaultNodeID, int iDefaultTime)
         {
             _iDefaultNodeID = iDefaultNodeID;
             _iDefaultTime = iDefaultTime;
             
 
-            for (Int32 ni = 0; ni < array.Count; ni++)
+            for (Int32 ni = 0; ni < consumers.Count; ni++)
             {
                 HeartbeatProperties node = new HeartbeatProperties();
-                HeartbeatProperties newnode = (HeartbeatProperties)array[ni];
+                HeartbeatProperties original = (HeartbeatProperties)consumers[ni];
 
-                node.bEnabled = newnode.bEnabled;
-                node.usNodeID = newnode.usNodeID;
-                node.usHeartbeatTime = newnode.usHeartbeatTime;
+                node.bEnabled = original.bEnabled;
+                node.usNodeID = original.usNodeID;
+                node.usHeartbeatTime = original.usHeartbeatTime;
 
                 _heartbeatConsumer.Add(node);
 
