@@ -2602,7 +2602,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
                             }
                         if (par != null)
                         {
-                            UInt32 value = (UInt32)heartbeat.usNodeID;
+                            UInt32 value = heartbeat.usNodeID;
                             // A disabled consumer is stored with node ID 0 and keeps its time.
                             // LoadConfig reads node ID 0 back as disabled.
                             if (!heartbeat.bEnabled) value = 0;
