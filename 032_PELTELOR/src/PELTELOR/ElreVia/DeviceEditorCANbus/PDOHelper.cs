@@ -525,12 +525,12 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
                             iChannels++;
 
                             // iChannels is raised first, so the first channel lands at offset 0.
-                            long l2 = lStart + MODULE_CHANNEL_OFFSET + (iChannels - 1) * 2;
+                            long mappingParamId = lStart + MODULE_CHANNEL_OFFSET + (iChannels - 1) * 2;
 
                             IParameter modIo = null;
-                            if (con.HostParameterSet.Contains(l2))
+                            if (con.HostParameterSet.Contains(mappingParamId))
                             {
-                                modIo = con.HostParameterSet.GetParameter(l2);
+                                modIo = con.HostParameterSet.GetParameter(mappingParamId);
                                 if (((IDataElement)modIo).VisibleName != pdoMapping.stName)
                                 {
                                     return true;
@@ -575,9 +575,9 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
 
                             if (ConfigVersion != null && ConfigVersion >= VERSION_3_5_1_0)
                             {
-                                if (con.HostParameterSet.Contains(l2 + 1))
+                                if (con.HostParameterSet.Contains(mappingParamId + 1))
                                 {
-                                    modIo = con.HostParameterSet.GetParameter(l2 + 1);
+                                    modIo = con.HostParameterSet.GetParameter(mappingParamId + 1);
                                     if (!DwDriverSpecificCheck(pdo, modIo))
                                     {
                                         return true;
@@ -730,25 +730,25 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
                         {
                             iChannels++;
 
-                            long l2 = lStart + MODULE_CHANNEL_OFFSET + (iChannels - 1) * 2;
+                            long mappingParamId = lStart + MODULE_CHANNEL_OFFSET + (iChannels - 1) * 2;
                             uint uiStartBit = uiBitsum;
                             uint uiEndBit = uiBitsum + io.uiBitLength - 1;
 
                             //the mapping parameter: index, subindex, startbit and endbit
                             IParameter par = null;
-                            if (conToModify.HostParameterSet.Contains(l2))
+                            if (conToModify.HostParameterSet.Contains(mappingParamId))
                             {
-                                par = conToModify.HostParameterSet.GetParameter(l2);
+                                par = conToModify.HostParameterSet.GetParameter(mappingParamId);
                                 if ((((IDataElement)par).VisibleName != pdoMapping.stName) || (par.GetAccessRight(true) != AccessRight.Read))
                                 {
-                                    conToModify.HostParameterSet.RemoveParameter(l2);
+                                    conToModify.HostParameterSet.RemoveParameter(mappingParamId);
                                     par = null;
                                 }
                             }
 
                             if (par == null)
                             {
-                                par = conToModify.HostParameterSet.AddParameter(l2, pdoMapping.stName, AccessRight.Read, AccessRight.ReadWrite, ChannelType.None, "localTypes:Struct_PDOParameters");
+                                par = conToModify.HostParameterSet.AddParameter(mappingParamId, pdoMapping.stName, AccessRight.Read, AccessRight.ReadWrite, ChannelType.None, "localTypes:Struct_PDOParameters");
                             }
 
                             if ((par != null) && ((IDataElement)par).HasSubElements)
@@ -768,21 +768,21 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
 
                             //the io-channel itself
                             par = null;
-                            if (conToModify.HostParameterSet.Contains(l2 + 1))
+                            if (conToModify.HostParameterSet.Contains(mappingParamId + 1))
                             {
-                                par = conToModify.HostParameterSet.GetParameter(l2 + 1);
+                                par = conToModify.HostParameterSet.GetParameter(mappingParamId + 1);
                                 if ((((IDataElement)par).VisibleName != pdoMapping.stName) ||
                                     (((IDataElement)par).BaseType != io.stDataType) ||
                                     (par.GetAccessRight(true) != AccessRight.Read))
                                 {
-                                    conToModify.HostParameterSet.RemoveParameter(l2 + 1);
+                                    conToModify.HostParameterSet.RemoveParameter(mappingParamId + 1);
                                     par = null;
                                 }
                             }
 
                             if (par == null)
                             {
-                                par = conToModify.HostParameterSet.AddParameter(l2 + 1, pdoMapping.stName, AccessRight.Read, AccessRight.ReadWrite, chanType, "std:" + io.stDataType);
+                                par = conToModify.HostParameterSet.AddParameter(mappingParamId + 1, pdoMapping.stName, AccessRight.Read, AccessRight.ReadWrite, chanType, "std:" + io.stDataType);
                             }
 
                             //mark the mappings, for which we generate IO-channels with additional information
@@ -919,35 +919,35 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
                     {
                         for (int iLoop2 = 0; iLoop2 < iNumberOfPdoMapping; iLoop2++)
                         {
-                            long l2 = lStart + iCountPDOs * CANConstants.CAN_PDORECEIVE_MAPPING_INCREMENT_PER_PDO + iLoop2 * CANConstants.CAN_PDORECEIVE_MAPPING_INCREMENT_PER_PARAM;
+                            long mappingParamId = lStart + iCountPDOs * CANConstants.CAN_PDORECEIVE_MAPPING_INCREMENT_PER_PDO + iLoop2 * CANConstants.CAN_PDORECEIVE_MAPPING_INCREMENT_PER_PARAM;
 
-                            if (!conToModify.HostParameterSet.Contains(l2 + 1))
+                            if (!conToModify.HostParameterSet.Contains(mappingParamId + 1))
                             {
                                 break;
                             }
 
-                            conToModify.HostParameterSet.RemoveParameter(l2 + 1);
+                            conToModify.HostParameterSet.RemoveParameter(mappingParamId + 1);
                         }
                     }
 
                     for (int iLoop2 = iNumberOfPdoMapping; iLoop2 < 255; iLoop2++)
                     {
-                        long l2 = lStart + iCountPDOs * CANConstants.CAN_PDORECEIVE_MAPPING_INCREMENT_PER_PDO + iLoop2 * CANConstants.CAN_PDORECEIVE_MAPPING_INCREMENT_PER_PARAM;
+                        long mappingParamId = lStart + iCountPDOs * CANConstants.CAN_PDORECEIVE_MAPPING_INCREMENT_PER_PDO + iLoop2 * CANConstants.CAN_PDORECEIVE_MAPPING_INCREMENT_PER_PARAM;
 
-                        var b2 = false;
-                        if (conToModify.HostParameterSet.Contains(l2))
+                        var bRemoved = false;
+                        if (conToModify.HostParameterSet.Contains(mappingParamId))
                         {
-                            b2 = true;
-                            conToModify.HostParameterSet.RemoveParameter(l2);
+                            bRemoved = true;
+                            conToModify.HostParameterSet.RemoveParameter(mappingParamId);
                         }
 
-                        if (conToModify.HostParameterSet.Contains(l2 + 1))
+                        if (conToModify.HostParameterSet.Contains(mappingParamId + 1))
                         {
-                            b2 = true;
-                            conToModify.HostParameterSet.RemoveParameter(l2 + 1);
+                            bRemoved = true;
+                            conToModify.HostParameterSet.RemoveParameter(mappingParamId + 1);
                         }
 
-                        if (!b2)
+                        if (!bRemoved)
                         {
                             break;
                         }
@@ -1032,7 +1032,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
                             }
                         }
 
-                        long l2 = lStart + iPDOIndex * CANConstants.CAN_PDORECEIVE_MAPPING_INCREMENT_PER_PDO +
+                        long mappingParamId = lStart + iPDOIndex * CANConstants.CAN_PDORECEIVE_MAPPING_INCREMENT_PER_PDO +
                                   uiMappingOffset * CANConstants.CAN_PDORECEIVE_MAPPING_INCREMENT_PER_PARAM;
 
                         // Device-level channels always cover the whole object, bits 0 to length -
@@ -1043,10 +1043,10 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
                         var ioChannelDesc = GenerateIoChannelList(OD, pdoMapping);
 
                         IParameter par = null;
-                        if (conToModify.HostParameterSet.Contains(l2 + 1))
+                        if (conToModify.HostParameterSet.Contains(mappingParamId + 1))
                         {
                             bool bModify = false;
-                            par = conToModify.HostParameterSet.GetParameter(l2 + 1);
+                            par = conToModify.HostParameterSet.GetParameter(mappingParamId + 1);
 
                             // The stored type comes from ParamType, or else from the base type
                             // with the std: prefix, so it can be compared with the std: type from
@@ -1128,7 +1128,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
 
                             if (bModify)
                             {
-                                conToModify.HostParameterSet.RemoveParameter(l2 + 1);
+                                conToModify.HostParameterSet.RemoveParameter(mappingParamId + 1);
                                 par = null;
                             }
                         }
@@ -1139,7 +1139,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
                             {
                                 if (pdoMapping.IoChannel == null)
                                 {
-                                    par = conToModify.HostParameterSet.AddParameter(l2 + 1, pdoMapping.stName, AccessRight.Read, AccessRight.ReadWrite, chanType, ioChannelDesc.stDataType);
+                                    par = conToModify.HostParameterSet.AddParameter(mappingParamId + 1, pdoMapping.stName, AccessRight.Read, AccessRight.ReadWrite, chanType, ioChannelDesc.stDataType);
                                 }
                                 else
                                 {
@@ -1158,7 +1158,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
                                     // The new channel is named from the saved description rather
                                     // than from the mapping. The description is applied without
                                     // merging, since the parameter has just been added.
-                                    par = conToModify.HostParameterSet.AddParameter(l2 + 1, pdoMapping.IoChannel.stName, AccessRight.Read, AccessRight.ReadWrite, chanType, ioChannelDesc.stDataType) as IParameter3;
+                                    par = conToModify.HostParameterSet.AddParameter(mappingParamId + 1, pdoMapping.IoChannel.stName, AccessRight.Read, AccessRight.ReadWrite, chanType, ioChannelDesc.stDataType) as IParameter3;
                                     UpdateIOChannelInfo(par, pdoMapping.IoChannel, strTable, false);
                                 }
                             }
@@ -1936,13 +1936,13 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
                             //delete orphaned pdo mappings
                             for (int iLoop2 = 0; iLoop2 < 0xff; iLoop2++)
                             {
-                                long l2 = lAddress3 + iLoop1 * CANConstants.CAN_PDORECEIVE_MAPPING_INCREMENT_PER_PDO + iLoop2 * CANConstants.CAN_PDORECEIVE_MAPPING_INCREMENT_PER_PARAM;
+                                long mappingParamId = lAddress3 + iLoop1 * CANConstants.CAN_PDORECEIVE_MAPPING_INCREMENT_PER_PDO + iLoop2 * CANConstants.CAN_PDORECEIVE_MAPPING_INCREMENT_PER_PARAM;
 
-                                if (!con.HostParameterSet.Contains(l2))
+                                if (!con.HostParameterSet.Contains(mappingParamId))
                                 {
                                     break;
                                 }
-                                con.HostParameterSet.RemoveParameter(l2);
+                                con.HostParameterSet.RemoveParameter(mappingParamId);
                             }
                         }
                     }
@@ -3160,14 +3160,14 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
                         int iMappingLoop = 0;
                         while (ii < 0x1ff)
                         {
-                            var l2 = lStartMapping + 0x1000 * ii + 0x10 * iMappingLoop;
+                            var mappingParamId = lStartMapping + 0x1000 * ii + 0x10 * iMappingLoop;
 
-                            if (!conductor.HostParameterSet.Contains(l2))
+                            if (!conductor.HostParameterSet.Contains(mappingParamId))
                             {
                                 break;
                             }
 
-                            var param = conductor.HostParameterSet.GetParameter(l2) as IParameter4;
+                            var param = conductor.HostParameterSet.GetParameter(mappingParamId) as IParameter4;
                             param.SetDownload(bLoopDownloadMapping);
 
                             iMappingLoop++;
