@@ -1442,12 +1442,12 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
                     if (pSet2 != null && pSet2.StringTable != null)
                     {
                         IParameterSection2[] pSections = Array.ConvertAll(pSet2.GetTopLevelSections(), s => (IParameterSection2)s);
-                        foreach (IParameterSection2 paramSection2 in pSections)
+                        foreach (IParameterSection2 topSection in pSections)
                         {
                             // there should be no subsections because all new parameters are added in top level
-                            if (string.Equals(paramSection2.Name, "CAN-Parameter"))
+                            if (string.Equals(topSection.Name, "CAN-Parameter"))
                             {
-                                pSection = paramSection2 as IParameterSection2;
+                                pSection = topSection;
                                 break;
                             }
                         }
@@ -1493,12 +1493,12 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbus
                         if (pSection == null) // Search
                         {
                             IParameterSection2[] pSections = Array.ConvertAll(pSet2.GetTopLevelSections(), s => (IParameterSection2)s);
-                            foreach (IParameterSection2 paramSection2 in pSections)
+                            foreach (IParameterSection2 topSection in pSections)
                             {
                                 // there should be no subsections because all new parameters are added in top level
-                                if (string.Equals(paramSection2.Name, "CAN-Parameter"))
+                                if (string.Equals(topSection.Name, "CAN-Parameter"))
                                 {
-                                    pSection = paramSection2 as IParameterSection2;
+                                    pSection = topSection;
                                     break;
                                 }
                             }
