@@ -87,9 +87,9 @@ namespace PELTELOR.ElreVia.AlarmConfigurationObjects
 
           // All groups of the project are fetched and then narrowed to those below mosAppl, so
           // groups of other applications in the same project are never returned.
-          List<IObject> list = objectManagerUtilities.GetAllObjects(mosAppl.ProjectHandle, typeof(IAlarmGroupObject));
+          List<IObject> projectAlarmGroups = objectManagerUtilities.GetAllObjects(mosAppl.ProjectHandle, typeof(IAlarmGroupObject));
           List<IObject> fullyQualifiedList = new List<IObject>();
-          foreach (IObject alarmGroup in list)
+          foreach (IObject alarmGroup in projectAlarmGroups)
           {
             if (objectManagerUtilities.HasParent(alarmGroup.MetaObject, mosAppl))
             {
@@ -97,22 +97,22 @@ namespace PELTELOR.ElreVia.AlarmConfigurationObjects
             }
           }
 
-          List<IObject> list2 = new List<IObject>();
+          List<IObject> selectedAlarmGroups = new List<IObject>();
           foreach (IObject alarmGroup in fullyQualifiedList)
           {
             // Matching uses the default dictionary comparer, so it is exact and case-sensitive.
             // The result order follows the project listing, not the filter order.
             if (bAllSelected || dictSelectedAlarmGroupNames.ContainsKey(alarmGroup.MetaObject.Name))
             {
-              list2.Add(alarmGroup);
+              selectedAlarmGroups.Add(alarmGroup);
             }
           }
 
           // If no name matches, the result is a zero-length array with a null return value, not an
           // error.
-          alarmGroups = new IAlarmGroupObject[list2.Count];
+          alarmGroups = new IAlarmGroupObject[selectedAlarmGroups.Count];
           iCount = 0;
-          foreach (IObject amg in list2)
+          foreach (IObject amg in selectedAlarmGroups)
           {
             alarmGroups[iCount] = (IAlarmGroupObject)amg.MetaObject.Object;
             iCount++;
@@ -180,29 +180,29 @@ namespace PELTELOR.ElreVia.AlarmConfigurationObjects
 
           // Only classes below mosAppl are kept, so classes of other applications in the project
           // are excluded.
-          List<IObject> list = objectManagerUtilities.GetAllObjects(mosAppl.ProjectHandle, typeof(IAlarmClassObject));
+          List<IObject> projectAlarmClasses = objectManagerUtilities.GetAllObjects(mosAppl.ProjectHandle, typeof(IAlarmClassObject));
           List<IObject> fullyQualifiedList = new List<IObject>();
-          foreach (IObject alarmGroup in list)
+          foreach (IObject alarmClass in projectAlarmClasses)
           {
-            if (objectManagerUtilities.HasParent(alarmGroup.MetaObject, mosAppl))
+            if (objectManagerUtilities.HasParent(alarmClass.MetaObject, mosAppl))
             {
-              fullyQualifiedList.Add(alarmGroup);
+              fullyQualifiedList.Add(alarmClass);
             }
           }
 
-          List<IObject> list2 = new List<IObject>();
+          List<IObject> selectedAlarmClasses = new List<IObject>();
           foreach (IObject alarmClass in fullyQualifiedList)
           {
             if (bAllSelected || dictSelectedAlarmClassNames.ContainsKey(alarmClass.MetaObject.Name))
             {
-              list2.Add(alarmClass);
+              selectedAlarmClasses.Add(alarmClass);
             }
           }
 
           // A filter that matches nothing yields an empty array and a null return value.
-          alarmClasses = new IAlarmClassObject[list2.Count];
+          alarmClasses = new IAlarmClassObject[selectedAlarmClasses.Count];
           iCount = 0;
-          foreach (IObject amc in list2)
+          foreach (IObject amc in selectedAlarmClasses)
           {
             alarmClasses[iCount] = (IAlarmClassObject)amc.MetaObject.Object;
             iCount++;
