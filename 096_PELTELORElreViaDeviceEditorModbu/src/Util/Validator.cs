@@ -46,14 +46,14 @@ namespace PELTELOR.ElreVia.DeviceEditorModbusSerialSlave.Util
         /// Null or empty text is valid, so a blank field is accepted. The message is always set,
         /// and it is empty on success.
         /// </summary>
-        public static bool CheckNumber<T>(string txt, out string message)
+        public static bool CheckNumber<T>(string text, out string message)
             where T : IConvertible
         {
-            if (txt != null && txt.Length > 0)
+            if (text != null && text.Length > 0)
             {
-                T num;
+                T value;
                 bool isOutOfRange;
-                if (!ConvertIEC.TryParseNumeric<T>(txt, out num, out isOutOfRange))
+                if (!ConvertIEC.TryParseNumeric<T>(text, out value, out isOutOfRange))
                 {
                     // A number that does not fit T gets a different message from text that is not
                     // a number at all.
@@ -85,16 +85,16 @@ namespace PELTELOR.ElreVia.DeviceEditorModbusSerialSlave.Util
         /// Both bounds are inclusive. With min 1 and max 247, "247" passes and "248" fails with
         /// "[1, 247]". Blank text still passes.
         /// </summary>
-        public static bool CheckNumber<T>(string txt, out string message, T min, T max)
+        public static bool CheckNumber<T>(string text, out string message, T min, T max)
             where T : IConvertible, IComparable<T>
         {
-            if (txt != null && txt.Length > 0)
+            if (text != null && text.Length > 0)
             {
-                T num;
+                T value;
                 bool isOutOfRange;
-                if (ConvertIEC.TryParseNumeric<T>(txt, out num, out isOutOfRange))
+                if (ConvertIEC.TryParseNumeric<T>(text, out value, out isOutOfRange))
                 {
-                    if (num.CompareTo(min) >= 0 && num.CompareTo(max) <= 0)
+                    if (value.CompareTo(min) >= 0 && value.CompareTo(max) <= 0)
                     {
                         message = string.Empty;
                         return true;
