@@ -824,10 +824,10 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbusDevice.ObjectDictionary
                 {
                     IODStructuredObject odStructObj = (odObj as IODStructuredObject);
 
-                    foreach (IODSimpleObject obj in odStructObj.SubObjectList)
+                    foreach (IODSimpleObject odSubObj in odStructObj.SubObjectList)
                     {
                         bool bIoChannel, bDeleted;
-                        long lParamId = UpdateIOChannel(conToModify, obj, SRDO_Info, out bIoChannel, out bDeleted);
+                        long lParamId = UpdateIOChannel(conToModify, odSubObj, SRDO_Info, out bIoChannel, out bDeleted);
                         // When UpdateIOChannel returns 0 for an object on the other connector
                         // kind, both flags are false and nothing is removed or recorded.
                         if (bDeleted == true || bIoChannel == true)
@@ -840,11 +840,11 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbusDevice.ObjectDictionary
                         {
                             if (bConnectorIsSafe == true)
                             {
-                                _dtSafeIoChannelsInConfig.Add(lParamId, obj);
+                                _dtSafeIoChannelsInConfig.Add(lParamId, odSubObj);
                             }
                             else
                             {
-                                _dtIoChannelsInConfig.Add(lParamId, obj);
+                                _dtIoChannelsInConfig.Add(lParamId, odSubObj);
                             }
                         }
                     }
@@ -883,7 +883,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbusDevice.ObjectDictionary
         /// exists for it, and bDeleted is true when an existing one was removed because the object
         /// no longer has a channel.
         /// </summary>
-        private long UpdateIOChannel(IConnector conToModify, IODSimpleObject obj, SRDOInfo SRDO_Info, out bool bIoChannel, out bool bDeleted)
+        private long UpdateIOChannel(IConnector conToModify, IODSimpleObject odObj, SRDOInfo SRDO_Info, out bool bIoChannel, out bool bDeleted)
         {
             IParameter10 paramIO = null;
             bool bCreateNew = false;
@@ -893,7 +893,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbusDevice.ObjectDictionary
 
             // Each object is written only to the connector kind matching its Safety flag. A
             // mismatch returns 0 and touches nothing.
-            if (bConnectorIsSafe != obj.IoChannelDescription.Safety)
+            if (bConnectorIsSafe != odObj.IoChannelDescription.Safety)
             {
                 return 0;
             }
@@ -902,7 +902,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbusDevice.ObjectDictionary
             Int64 lParamId = 0;
             if (bConnectorIsSafe == true)
             {
-                map = SRDO_Info.GetMapping(obj.Index, (byte)obj.SubIndex);
+                map = SRDO_Info.GetMapping(odObj.Index, (byte)odObj.SubIndex);
                 // The safety id is built from the SRDO mapping sub-object, not from the mapped
                 // object itself. For example, a mapping entry at index 0x1381 sub-index 2 gives
                 // 0x10000001 + 0x1381000 + 0x20 = 0x11381021. map is dereferenced without a check,
@@ -918,8 +918,8 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbusDevice.ObjectDictionary
                 // index 0x2000 sub-index 3 gives 0x1000000 + 0x200000 + 3 = 0x1200003.
                 // LoadFromUnsafeConfig uses the same formula, so the two must stay in step.
                 lParamId = 0x1000000u +
-                    (obj.Index << 8) +
-                    (byte)obj.SubIndex;
+                    (odObj.Index << 8) +
+                    (byte)odObj.SubIndex;
             }
 
             if (conToModify.HostParameterSet.Contains(lParamId))
@@ -929,7 +929,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbusDevice.ObjectDictionary
 
             if (paramIO == null)
             { // Parameter does not exist
-                if (obj.IoChannelDescription.IOChannelType == ChannelType.None)
+                if (odObj.IoChannelDescription.IOChannelType == ChannelType.None)
                 {
                     return lParamId;
                 }
@@ -951,10 +951,10 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbusDevice.ObjectDictionary
                 catch { }
                 // A parameter with a different channel type or data type is removed, and it is
                 // recreated only if the object still has a channel.
-                if (paramIO.ChannelType != obj.IoChannelDescription.IOChannelType ||
-                    obj.IoChannelDescription.stDataType.ToLowerInvariant().Equals(stDataType) == false)
+                if (paramIO.ChannelType != odObj.IoChannelDescription.IOChannelType ||
+                    odObj.IoChannelDescription.stDataType.ToLowerInvariant().Equals(stDataType) == false)
                 { // Parameter does exist, but is of bad ChannelType or Type
-                    if (obj.IoChannelDescription.IOChannelType == ChannelType.None)
+                    if (odObj.IoChannelDescription.IOChannelType == ChannelType.None)
                     {
                         conToModify.HostParameterSet.RemoveParameter(lParamId);
                         bDeleted = true;
@@ -980,45 +980,45 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbusDevice.ObjectDictionary
 
             // The section chain is created before the parameter is added and is applied afterwards
             // by MoveToSection.
-            if (obj.IoChannelDescription.Section != null)
+            if (odObj.IoChannelDescription.Section != null)
             {
-                iParamSection = CreateSection((conToModify.HostParameterSet as IParameterSet2), obj.IoChannelDescription.Section);
+                iParamSection = CreateSection((conToModify.HostParameterSet as IParameterSet2), odObj.IoChannelDescription.Section);
             }
 
             if (bCreateNew == true)
             {
-                paramIO = conToModify.HostParameterSet.AddParameter(lParamId, obj.IoChannelDescription.stName,
-                    AccessRight.ReadWriteAndStore, AccessRight.ReadWriteAndStore, obj.IoChannelDescription.IOChannelType,
-                    obj.IoChannelDescription.stDataType) as IParameter10;
+                paramIO = conToModify.HostParameterSet.AddParameter(lParamId, odObj.IoChannelDescription.stName,
+                    AccessRight.ReadWriteAndStore, AccessRight.ReadWriteAndStore, odObj.IoChannelDescription.IOChannelType,
+                    odObj.IoChannelDescription.stDataType) as IParameter10;
             }
 
             // Name and description are rewritten on every save, even for a reused parameter.
-            paramIO.SetName((conToModify.HostParameterSet as IParameterSet2).StringTable.CreateStringRef("", "", obj.IoChannelDescription.stName));
-            paramIO.SetDescription((conToModify.HostParameterSet as IParameterSet2).StringTable.CreateStringRef("", "", obj.IoChannelDescription.stDescription));
+            paramIO.SetName((conToModify.HostParameterSet as IParameterSet2).StringTable.CreateStringRef("", "", odObj.IoChannelDescription.stName));
+            paramIO.SetDescription((conToModify.HostParameterSet as IParameterSet2).StringTable.CreateStringRef("", "", odObj.IoChannelDescription.stDescription));
 
-            if (obj.IoChannelDescription.VariableMapping != null && string.IsNullOrEmpty(obj.IoChannelDescription.VariableMapping.stVariable) == false)
+            if (odObj.IoChannelDescription.VariableMapping != null && string.IsNullOrEmpty(odObj.IoChannelDescription.VariableMapping.stVariable) == false)
             {
                 // An existing variable mapping is kept as it is, so user assignments survive a
                 // save. The default variable below is always refreshed.
                 if (paramIO.IoMapping.VariableMappings.Count == 0)      // Only add if not already available
                 {
-                    paramIO.IoMapping.VariableMappings.AddMapping(obj.IoChannelDescription.VariableMapping.stVariable, obj.IoChannelDescription.VariableMapping.bCreateVariable);
+                    paramIO.IoMapping.VariableMappings.AddMapping(odObj.IoChannelDescription.VariableMapping.stVariable, odObj.IoChannelDescription.VariableMapping.bCreateVariable);
                 }
                 if (paramIO.IoMapping.VariableMappings[0] is IVariableMapping2)
                 {
-                    (paramIO.IoMapping.VariableMappings[0] as IVariableMapping2).DefaultVariable = obj.IoChannelDescription.VariableMapping.stDefaultVariable;
+                    (paramIO.IoMapping.VariableMappings[0] as IVariableMapping2).DefaultVariable = odObj.IoChannelDescription.VariableMapping.stDefaultVariable;
                 }
             }
             // Sub-element mappings are paired by position. Extra sub-elements or extra mappings
             // are ignored, and null entries are skipped.
-            if (paramIO.HasSubElements && (obj.IoChannelDescription.SubVariableMapping != null && obj.IoChannelDescription.SubVariableMapping.Count > 0))
+            if (paramIO.HasSubElements && (odObj.IoChannelDescription.SubVariableMapping != null && odObj.IoChannelDescription.SubVariableMapping.Count > 0))
             {
                 int iCurrentIndex = 0;
                 foreach (IDataElement subElem in paramIO.SubElements)
                 {
-                    if (iCurrentIndex < obj.IoChannelDescription.SubVariableMapping.Count)
+                    if (iCurrentIndex < odObj.IoChannelDescription.SubVariableMapping.Count)
                     {
-                        VariableMapping variableMapping = obj.IoChannelDescription.SubVariableMapping[iCurrentIndex];
+                        VariableMapping variableMapping = odObj.IoChannelDescription.SubVariableMapping[iCurrentIndex];
                         if (variableMapping != null)
                         {
                             if (subElem.IoMapping.VariableMappings.Count == 0)      // Only add if not already available
@@ -1179,18 +1179,18 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbusDevice.ObjectDictionary
             stSectionName = @"MandatoryObjects";        //5.5.3.4, also generated within editor
 
             iniFile.AddSection(stSectionName);
-            uint uiCount = 0;
+            uint uiMandatoryCount = 0;
 
             // The count is taken before the entries are written and must match the entries
             // numbered below.
             if (_liObjects.ContainsKey(0x1000))               //Check if the necessary objects are available...
-                uiCount++;
+                uiMandatoryCount++;
             if (_liObjects.ContainsKey(0x1001))
-                uiCount++;
+                uiMandatoryCount++;
             if (_liObjects.ContainsKey(0x1018))
-                uiCount++;
+                uiMandatoryCount++;
 
-            iniFile.AddEntry(stSectionName, @"SupportedObjects", uiCount.ToString());
+            iniFile.AddEntry(stSectionName, @"SupportedObjects", uiMandatoryCount.ToString());
 
             uint uiIdx = 1;
 
@@ -1230,63 +1230,63 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbusDevice.ObjectDictionary
             }
 
             //Optional list
-            uint uiCount2 = 0;
+            uint uiOptionalCount = 0;
             // This count and the list below must use the same range test, or SupportedObjects will
             // disagree with the numbered entries. 0x1018 is excluded because it is listed as
             // mandatory.
-            foreach (IODObject obj in _liObjects.Values)
+            foreach (IODObject odObj in _liObjects.Values)
             {
-                if (obj.Index >= 0x1002 && obj.Index <= 0x1FFF ||
-                    obj.Index >= 0x6000 && obj.Index <= 0xFFFF)
-                    if (obj.Index != 0x1018)
+                if (odObj.Index >= 0x1002 && odObj.Index <= 0x1FFF ||
+                    odObj.Index >= 0x6000 && odObj.Index <= 0xFFFF)
+                    if (odObj.Index != 0x1018)
                     {
-                        uiCount2++;
+                        uiOptionalCount++;
                     }
             }
 
 
             stSectionName = @"OptionalObjects";
             iniFile.AddSection(stSectionName);
-            iniFile.AddEntry(stSectionName, @"SupportedObjects", uiCount2.ToString());
+            iniFile.AddEntry(stSectionName, @"SupportedObjects", uiOptionalCount.ToString());
 
             uiIdx = 1;
-            foreach (IODObject obj2 in _liObjects.Values)
+            foreach (IODObject odObj in _liObjects.Values)
             {
-                if (obj2.Index >= 0x1002 && obj2.Index <= 0x1FFF ||
-                    obj2.Index >= 0x6000 && obj2.Index <= 0xFFFF)
-                    if (obj2.Index != 0x1018)
+                if (odObj.Index >= 0x1002 && odObj.Index <= 0x1FFF ||
+                    odObj.Index >= 0x6000 && odObj.Index <= 0xFFFF)
+                    if (odObj.Index != 0x1018)
                     {
-                        iniFile.AddEntry(stSectionName, uiIdx.ToString(), EDSHelper.ConvertStringAsHex(obj2.Index, 4));
+                        iniFile.AddEntry(stSectionName, uiIdx.ToString(), EDSHelper.ConvertStringAsHex(odObj.Index, 4));
                         uiIdx++;
                     }
             }
 
             //manufacturer list
-            uint uiCount3 = 0;
+            uint uiManufacturerCount = 0;
             // The range 0x2000..0x5FFF here must match the one in the list loop below.
-            foreach (var obj in _liObjects.Values)
+            foreach (var odObj in _liObjects.Values)
             {
-                if (obj.Index >= 0x2000 && obj.Index < 0x6000)
+                if (odObj.Index >= 0x2000 && odObj.Index < 0x6000)
                 {
-                    uiCount3++;
+                    uiManufacturerCount++;
                 }
             }
 
             stSectionName = @"ManufacturerObjects";
             iniFile.AddSection(stSectionName);
-            iniFile.AddEntry(stSectionName, @"SupportedObjects", uiCount3.ToString());
+            iniFile.AddEntry(stSectionName, @"SupportedObjects", uiManufacturerCount.ToString());
 
             uiIdx = 1;
-            foreach (IODObject obj3 in _liObjects.Values)
+            foreach (IODObject odObj in _liObjects.Values)
             {
-                if (obj3.Index >= 0x2000 && obj3.Index <= 0x5FFF)
-                { iniFile.AddEntry(stSectionName, uiIdx.ToString(), EDSHelper.ConvertStringAsHex(obj3.Index, 4)); uiIdx++; }
+                if (odObj.Index >= 0x2000 && odObj.Index <= 0x5FFF)
+                { iniFile.AddEntry(stSectionName, uiIdx.ToString(), EDSHelper.ConvertStringAsHex(odObj.Index, 4)); uiIdx++; }
             }
 
             //object specification
-            foreach (IODObject obj4 in _liObjects.Values)
+            foreach (IODObject odObj in _liObjects.Values)
             {
-                obj4.Export(iniFile);
+                odObj.Export(iniFile);
             }
             #endregion
 
