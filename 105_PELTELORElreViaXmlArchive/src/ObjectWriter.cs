@@ -241,24 +241,24 @@ namespace PELTELOR.ElreVia.XmlArchive
 			writer.WriteEndElement ();
 		}
 
-		private void WriteArrayObject (XmlWriter writer, string name, IList obj, bool topLevel, IArchiveVersionInfo versionInfo, IArchiveReporter reporter)
+		private void WriteArrayObject (XmlWriter writer, string name, IList list, bool topLevel, IArchiveVersionInfo versionInfo, IArchiveReporter reporter)
 		{
-			Array realArray = obj as Array;
+			Array realArray = list as Array;
 			if (realArray != null)
 				this.WriteRealArrayObject (writer, name, realArray, topLevel, versionInfo, reporter);
 			else
-				this.WriteGenericListAsArrayObject (writer, name, obj, topLevel, versionInfo, reporter);
+				this.WriteGenericListAsArrayObject (writer, name, list, topLevel, versionInfo, reporter);
 		}
 														  
-		private void WriteRealArrayObject (XmlWriter writer, string stName, Array obj,
+		private void WriteRealArrayObject (XmlWriter writer, string stName, Array aItems,
 			bool bTopLevel, IArchiveVersionInfo versionInfo, IArchiveReporter reporter)
 		{
 			Debug.Assert (writer != null);
-			Debug.Assert (obj != null);
+			Debug.Assert (aItems != null);
 
 			// The rank is checked before anything is written for this node. Example: an int[2,3]
 			// throws with no Array element started.
-			if (obj.GetType ().GetArrayRank() > 1)
+			if (aItems.GetType ().GetArrayRank() > 1)
 			{
 				throw new MultiDimensionalArraysNotSupportedException ();
 			}
@@ -277,12 +277,12 @@ namespace PELTELOR.ElreVia.XmlArchive
 				writer.WriteAttributeString (NAME, stName);
 			}
 
-			Type type = obj.GetType ().GetElementType ();
+			Type type = aItems.GetType ().GetElementType ();
 			SerializeTypeInfo info = GetTypeInfo (type);
 			writer.WriteAttributeString (TYPE, info.Name);
             // This runs after the Array element and its attributes are written. A rank-1 array can
             // have a non-zero bound when made with Array.CreateInstance.
-            if (obj.GetLowerBound(0) != 0)
+            if (aItems.GetLowerBound(0) != 0)
             {
                 throw new NonZeroLowerBoundNotSupportedException();
             }
@@ -292,15 +292,15 @@ namespace PELTELOR.ElreVia.XmlArchive
 			// machine's byte order.
 			if (this._bCompact && type.IsPrimitive)
 			{
-				byte[] aData = new byte[Buffer.ByteLength (obj)];
-				Buffer.BlockCopy (obj, 0, aData, 0, aData.Length);
+				byte[] aData = new byte[Buffer.ByteLength (aItems)];
+				Buffer.BlockCopy (aItems, 0, aData, 0, aData.Length);
 				writer.WriteBase64 (aData, 0, aData.Length);
 			}
 			else
 			{
-				for (int i = 0; i < obj.Length; ++i)
+				for (int i = 0; i < aItems.Length; ++i)
 				{
-					object o = obj.GetValue (i);
+					object o = aItems.GetValue (i);
 					// Items are written with no name and no owner, so generic collections nested
 					// in an array always take the plain List or Dictionary path.
 					this.Write (writer, null, o, null, false, false, versionInfo, reporter);
@@ -310,11 +310,11 @@ namespace PELTELOR.ElreVia.XmlArchive
 			writer.WriteEndElement ();
 		}
 
-		private void WriteGenericListAsArrayObject(XmlWriter writer, string name, IList obj, bool topLevel, IArchiveVersionInfo versionInfo, IArchiveReporter reporter)
+		private void WriteGenericListAsArrayObject(XmlWriter writer, string name, IList list, bool topLevel, IArchiveVersionInfo versionInfo, IArchiveReporter reporter)
 		{
 			// A real generic list shall be serialized as ARRAY node without an element count attribute.
 			Debug.Assert(writer != null);
-			Debug.Assert(obj != null);
+			Debug.Assert(list != null);
 
 			writer.WriteStartElement(ARRAY);
 
@@ -332,21 +332,21 @@ namespace PELTELOR.ElreVia.XmlArchive
 
 			// The "object.GetType ()" of a class which implements IList<T> interfaces returns the class (e.g. BaseNameCollection),
 			// but not one of the interface type itself, so "GetGenericArguments()[0]" in fact returns a "T".
-			Type type = obj.GetType().GetGenericArguments()[0];
+			Type type = list.GetType().GetGenericArguments()[0];
 			SerializeTypeInfo info = GetTypeInfo(type);
 			writer.WriteAttributeString (TYPE, info.Name);
 
 			if (this._bCompact && type.IsPrimitive)
 			{
 				int size = Buffer.ByteLength(Array.CreateInstance(type, 1));
-				byte[] aData = new byte[obj.Count * size];
+				byte[] aData = new byte[list.Count * size];
 				// BlockCopy needs an Array, not a boxed value, so each item is copied into a
 				// one-element array first. Example: a List<short> of 3 items gives 6 bytes, and
 				// item 2 lands at offset 2 * 2 = 4.
 				Array aValue = Array.CreateInstance(type, 1);
-				for (int i = 0; i < obj.Count; ++i)
+				for (int i = 0; i < list.Count; ++i)
 				{
-					aValue.SetValue(obj[i], 0);
+					aValue.SetValue(list[i], 0);
 					Buffer.BlockCopy(aValue, 0, aData, i * size, size);
 				}
 				writer.WriteBase64 (aData, 0, aData.Length);
@@ -358,9 +358,9 @@ namespace PELTELOR.ElreVia.XmlArchive
 				//   1 2 3
 				// </Array>
 				// Deserialization must handle this
-				for (int i = 0; i < obj.Count; ++i)
+				for (int i = 0; i < list.Count; ++i)
 				{
-					object o = obj[i];
+					object o = list[i];
 					// Items are written with the convert flag set, so collections nested in this
 					// list become ArrayList or Hashtable.
 					this.Write(writer, null, o, null, true, false, versionInfo, reporter);
@@ -370,11 +370,11 @@ namespace PELTELOR.ElreVia.XmlArchive
 			writer.WriteEndElement();
 		}
 
-		private void WriteListObject (XmlWriter writer, string stName, IList obj,
+		private void WriteListObject (XmlWriter writer, string stName, IList list,
 			bool convertToNonGenericCollection, bool bTopLevel, IArchiveVersionInfo versionInfo, IArchiveReporter reporter)
 		{
 			Debug.Assert (writer != null);
-			Debug.Assert (obj != null);
+			Debug.Assert (list != null);
 
 			writer.WriteStartElement (LIST);
 
@@ -391,10 +391,10 @@ namespace PELTELOR.ElreVia.XmlArchive
 			}
 
 			// Write info about the type of the IList object
-			SerializeTypeInfo info = GetTypeInfo (convertToNonGenericCollection ? typeof (ArrayList) : obj.GetType ());
+			SerializeTypeInfo info = GetTypeInfo (convertToNonGenericCollection ? typeof (ArrayList) : list.GetType ());
 			writer.WriteAttributeString (TYPE, info.Name);
 
-			foreach (object o in obj)
+			foreach (object o in list)
 			{
 				this.Write (writer, null, o, null, convertToNonGenericCollection, false, versionInfo, reporter);
 			}
@@ -402,10 +402,10 @@ namespace PELTELOR.ElreVia.XmlArchive
 			writer.WriteEndElement ();
 		}
 
-		private void WriteListObject2(XmlWriter writer, string name, IList obj, bool topLevel, IArchiveVersionInfo versionInfo, IArchiveReporter reporter)
+		private void WriteListObject2(XmlWriter writer, string name, IList list, bool topLevel, IArchiveVersionInfo versionInfo, IArchiveReporter reporter)
 		{
 			Debug.Assert(writer != null);
-			Debug.Assert(obj != null);
+			Debug.Assert(list != null);
 			// List2 carries no Type attribute. Only the items are written.
 			writer.WriteStartElement (LIST2);
 			if (topLevel)
@@ -416,18 +416,18 @@ namespace PELTELOR.ElreVia.XmlArchive
 			{
 				writer.WriteAttributeString (NAME, name);
 			}
-			foreach (object o in obj)
+			foreach (object o in list)
 			{
 				this.Write (writer, null, o, null, false, false, versionInfo, reporter);
 			}
 			writer.WriteEndElement ();
 		}
 
-		private void WriteDictionaryObject (XmlWriter writer, string stName, IDictionary obj,
+		private void WriteDictionaryObject (XmlWriter writer, string stName, IDictionary dictionary,
 			bool convertToNonGenericCollection, bool bTopLevel, IArchiveVersionInfo versionInfo, IArchiveReporter reporter)
 		{
 			Debug.Assert (writer != null);
-			Debug.Assert (obj != null);
+			Debug.Assert (dictionary != null);
 
 			writer.WriteStartElement (DICTIONARY);
 
@@ -439,7 +439,7 @@ namespace PELTELOR.ElreVia.XmlArchive
 			}
 
 			// Write info about the type of the IDictionary object
-			SerializeTypeInfo info = GetTypeInfo (convertToNonGenericCollection ? typeof (Hashtable) : obj.GetType ());
+			SerializeTypeInfo info = GetTypeInfo (convertToNonGenericCollection ? typeof (Hashtable) : dictionary.GetType ());
 			writer.WriteAttributeString (TYPE, info.Name);
 
 			if (stName != null)
@@ -448,7 +448,7 @@ namespace PELTELOR.ElreVia.XmlArchive
 			}
 			// Each pair becomes Entry holding Key and Value, with the key and value each written
 			// as a full object.
-			foreach (DictionaryEntry entry in obj)
+			foreach (DictionaryEntry entry in dictionary)
 			{
 				writer.WriteStartElement (ENTRY);
 
@@ -466,10 +466,10 @@ namespace PELTELOR.ElreVia.XmlArchive
 			writer.WriteEndElement ();
 		}
 
-		private void WriteDictionaryObject2 (XmlWriter writer, string name, IDictionary obj, bool topLevel, IArchiveVersionInfo versionInfo, IArchiveReporter reporter)
+		private void WriteDictionaryObject2 (XmlWriter writer, string name, IDictionary dictionary, bool topLevel, IArchiveVersionInfo versionInfo, IArchiveReporter reporter)
 		{
 			Debug.Assert(writer != null);
-			Debug.Assert(obj != null);
+			Debug.Assert(dictionary != null);
 			writer.WriteStartElement (DICTIONARY2);
 			if (topLevel)
 			{
@@ -481,14 +481,14 @@ namespace PELTELOR.ElreVia.XmlArchive
 			}
 			// The keys are enumerated and each value is looked up by its key. An indexer that
 			// differs from the stored pairs would change what is written.
-			foreach (object objKey in obj.Keys)
+			foreach (object objKey in dictionary.Keys)
 			{
 				writer.WriteStartElement (ENTRY);
 				writer.WriteStartElement (KEY);
 				this.Write (writer, null, objKey, null, false, false, versionInfo, reporter);
 				writer.WriteEndElement ();
 				writer.WriteStartElement (VALUE);
-				this.Write (writer, null, obj[objKey], null, false, false, versionInfo, reporter);
+				this.Write (writer, null, dictionary[objKey], null, false, false, versionInfo, reporter);
 				writer.WriteEndElement ();
 				writer.WriteEndElement ();
 			}
@@ -507,66 +507,66 @@ namespace PELTELOR.ElreVia.XmlArchive
 			writer.WriteString (str);
 		}
 
-		private void WriteIArchivableValue (XmlWriter writer, IArchivable obj, IArchiveVersionInfo versionInfo, IArchiveReporter reporter)
+		private void WriteIArchivableValue (XmlWriter writer, IArchivable archivable, IArchiveVersionInfo versionInfo, IArchiveReporter reporter)
 		{
 			Debug.Assert (writer != null);
-			Debug.Assert (obj != null);
+			Debug.Assert (archivable != null);
 
 			// Notify serializable object
-			IArchivable4 obj4 = obj as IArchivable4;
+			IArchivable4 archivable4 = archivable as IArchivable4;
 			// IArchivable4 is told the version info. Either notification happens before the value
 			// names are read, so the object can prepare the values it reports.
-			if (obj4 != null)
-				obj4.BeforeSerialize (versionInfo);
+			if (archivable4 != null)
+				archivable4.BeforeSerialize (versionInfo);
 			else
-				obj.BeforeSerialize ();
+				archivable.BeforeSerialize ();
 
 			// Write serializable values recursively
 
 			if (versionInfo == null)
 			{
 				// Pre-version code
-				string[] aValueNames = obj.SerializableValueNames;
+				string[] aValueNames = archivable.SerializableValueNames;
 
 				foreach (string stValueName in aValueNames)
 				{
-					object objValue = obj.GetSerializableValue (stValueName);
+					object objValue = archivable.GetSerializableValue (stValueName);
 					// The object is passed as owner, so its direct generic collections can ask it
 					// for their serialization mode.
-					this.Write (writer, stValueName, objValue, obj, false, false, versionInfo, reporter);
+					this.Write (writer, stValueName, objValue, archivable, false, false, versionInfo, reporter);
 				}
 			}
 			else
 			{
-				IArchivable2 objA = obj as IArchivable2;
-				if (objA == null)
-					throw new ObjectNotSerializableException (obj.GetType ());
+				IArchivable2 archivable2 = archivable as IArchivable2;
+				if (archivable2 == null)
+					throw new ObjectNotSerializableException (archivable.GetType ());
 
-				SerializeTypeInfo info = GetTypeInfo (obj.GetType ());
+				SerializeTypeInfo info = GetTypeInfo (archivable.GetType ());
 				if (info == null)
-					throw new ObjectNotSerializableException (obj.GetType ());
+					throw new ObjectNotSerializableException (archivable.GetType ());
 
 				// On the versioned path, the type must carry a StorageVersionAttribute. Its
 				// version ranges must also contain the target version that versionInfo gives for
 				// this object.
 				StorageVersionAttribute attribute = info.StorageVersionAttribute;
 				if (attribute == null)
-					throw new ObjectNotSerializableException (obj.GetType ());
+					throw new ObjectNotSerializableException (archivable.GetType ());
 
-				Version targetVersion = versionInfo.GetTargetVersion (obj);
+				Version targetVersion = versionInfo.GetTargetVersion (archivable);
 				if (targetVersion == null)
-					throw new ObjectNotSerializableException (obj.GetType ());
+					throw new ObjectNotSerializableException (archivable.GetType ());
 
 				if (!attribute.IsVersionInVersionRangeList (targetVersion))
-					throw new ObjectNotSerializableException (obj.GetType ());
+					throw new ObjectNotSerializableException (archivable.GetType ());
 
 				// Which names and values are written depends on the target version. Anything the
 				// object leaves out of this list is not saved.
-				string[] aValueNames = objA.GetSerializableValueNames (versionInfo, reporter);
+				string[] aValueNames = archivable2.GetSerializableValueNames (versionInfo, reporter);
 				foreach (string stValueName in aValueNames)
 				{
-					object objValue = objA.GetSerializableValue (stValueName, versionInfo, reporter);
-					this.Write (writer, stValueName, objValue, obj, false, false, versionInfo, reporter);
+					object objValue = archivable2.GetSerializableValue (stValueName, versionInfo, reporter);
+					this.Write (writer, stValueName, objValue, archivable, false, false, versionInfo, reporter);
 				}
 			}
 		}
