@@ -190,7 +190,7 @@ namespace PELTELOR.ElreVia.RecipeManObject
         public static int GetRecipeManCount(IObject parentObject)
         {
             System.Diagnostics.Debug.Assert(parentObject != null && parentObject.MetaObject != null);
-            int num = 0;
+            int nCount = 0;
             Guid[] subObjectGuids = parentObject.MetaObject.SubObjectGuids;
             for (int i = 0; i < subObjectGuids.Length; i++)
             {
@@ -198,10 +198,10 @@ namespace PELTELOR.ElreVia.RecipeManObject
                 IMetaObjectStub metaObjectStub = SystemInstances.ObjectMgr.GetMetaObjectStub(parentObject.MetaObject.ProjectHandle, objectGuid);
                 if (typeof(IRecipeManObject).IsAssignableFrom(metaObjectStub.ObjectType))
                 {
-                    num++;
+                    nCount++;
                 }
             }
-            return num;
+            return nCount;
         }
 
         public static IDeviceObject GetParentDevice(IRecipeManObject parent)
@@ -342,15 +342,15 @@ namespace PELTELOR.ElreVia.RecipeManObject
                 gdApplication = metaObjectStub.ParentObjectGuid;
             }
             string[] referencedLibraries = loader.GetReferencedLibraries(handle, gdApplication, null, null);
-            bool flag;
-            string text = Common.FindCorrelatingLibIf(loader, stLib, referencedLibraries, out flag);
-            // An exact match needs nothing more. A non-null text with no exact match means another
+            bool bExactMatch;
+            string stCorrelatingLib = Common.FindCorrelatingLibIf(loader, stLib, referencedLibraries, out bExactMatch);
+            // An exact match needs nothing more. A non-null stCorrelatingLib with no exact match means another
             // version is referenced, and that is kept as it is.
-            if (flag)
+            if (bExactMatch)
             {
                 return;
             }
-            if (text == null)
+            if (stCorrelatingLib == null)
             {
                 Common.TryToInsertRecipeManagementLibrary(handle, gdApplication);
             }
@@ -402,17 +402,17 @@ namespace PELTELOR.ElreVia.RecipeManObject
             {
                 throw new ArgumentNullException("stsLibsToLoad");
             }
-            List<string> list = new List<string>();
+            List<string> referencedLibraries = new List<string>();
             // Both project-level and application-level references count, so a library referenced
             // at either level is not loaded a second time.
-            list.AddRange(loader.GetReferencedLibraries(nProjectHandle, Guid.Empty, null, null));
+            referencedLibraries.AddRange(loader.GetReferencedLibraries(nProjectHandle, Guid.Empty, null, null));
             if (gdApplication != Guid.Empty)
             {
-                list.AddRange(loader.GetReferencedLibraries(nProjectHandle, gdApplication, null, null));
+                referencedLibraries.AddRange(loader.GetReferencedLibraries(nProjectHandle, gdApplication, null, null));
             }
             bool bExactMatch;
-            string text = Common.FindCorrelatingLibIf(loader, stDefaultDisplayNameToLoad, list.ToArray(), out bExactMatch);
-            if (text == null)
+            string stCorrelatingLib = Common.FindCorrelatingLibIf(loader, stDefaultDisplayNameToLoad, referencedLibraries.ToArray(), out bExactMatch);
+            if (stCorrelatingLib == null)
             {
                 // From compiler version 34.0.0 the library is added through its placeholder; older
                 // versions load the fixed system library by display name.
@@ -437,22 +437,22 @@ namespace PELTELOR.ElreVia.RecipeManObject
             System.Diagnostics.Debug.Assert(!(stLibtoLoad == null));
             System.Diagnostics.Debug.Assert(!(stsCurrentLibs == null));
             bExactMatch = false;
-            string text;
-            string text2;
-            string text3;
-            if (!loader.ParseDisplayName(stLibtoLoad, out text, out text2, out text3))
+            string stTitle;
+            string stVersion;
+            string stCompany;
+            if (!loader.ParseDisplayName(stLibtoLoad, out stTitle, out stVersion, out stCompany))
             {
                 return null;
             }
-            foreach (string text4 in stsCurrentLibs)
+            foreach (string stCurrentLib in stsCurrentLibs)
             {
-                string text5;
-                string text6;
-                string text7;
-                if (loader.ParseDisplayName(text4, out text5, out text6, out text7) && text7 == text3 && text5 == text)
+                string stCurrentTitle;
+                string stCurrentVersion;
+                string stCurrentCompany;
+                if (loader.ParseDisplayName(stCurrentLib, out stCurrentTitle, out stCurrentVersion, out stCurrentCompany) && stCurrentCompany == stCompany && stCurrentTitle == stTitle)
                 {
-                    bExactMatch = (text6 == text2);
-                    return text4;
+                    bExactMatch = (stCurrentVersion == stVersion);
+                    return stCurrentLib;
                 }
             }
             return null;
