@@ -1075,45 +1075,45 @@ namespace PELTELOR.ElreVia.RecipeManObject
 				}
 			}
 
-			public object Min(object obj1, object obj2)
+			public object Min(object value1, object value2)
 			{
-				System.Diagnostics.Debug.Assert(obj1 != null);
-				System.Diagnostics.Debug.Assert(obj2 != null);
+				System.Diagnostics.Debug.Assert(value1 != null);
+				System.Diagnostics.Debug.Assert(value2 != null);
 
 				switch (_comparisonType)
 				{
 					// Booleans are ordered false < true, so Min is AND and Max is OR.
 					case ComparisonType.Boolean:
 						{
-							bool b1 = (bool)obj1;
-							bool b2 = (bool)obj2;
+							bool b1 = (bool)value1;
+							bool b2 = (bool)value2;
 							return b1 && b2;
 						}
 					case ComparisonType.SignedInteger:
 						{
-							Int64 i1 = Convert.ToInt64(obj1);
-							Int64 i2 = Convert.ToInt64(obj2);
+							Int64 i1 = Convert.ToInt64(value1);
+							Int64 i2 = Convert.ToInt64(value2);
 							return Math.Min(i1, i2);
 						}
 					case ComparisonType.UnsignedInteger:
 						{
 							// Convert.ToUInt64 throws OverflowException on negative input.
 							// LimitValueUsingBoundaries reports that as an invalid limit value.
-							UInt64 i1 = Convert.ToUInt64(obj1);
-							UInt64 i2 = Convert.ToUInt64(obj2);
+							UInt64 i1 = Convert.ToUInt64(value1);
+							UInt64 i2 = Convert.ToUInt64(value2);
 							return Math.Min(i1, i2);
 						}
 					case ComparisonType.Real:
 						{
-							double d1 = Convert.ToDouble(obj1);
-							double d2 = Convert.ToDouble(obj2);
+							double d1 = Convert.ToDouble(value1);
+							double d2 = Convert.ToDouble(value2);
 							return Math.Min(d1, d2);
 						}
 					case ComparisonType.String:
 						{
 							// Uses culture-sensitive string.Compare on the ToString() forms.
-							string s1 = obj1.ToString();
-							string s2 = obj2.ToString();
+							string s1 = value1.ToString();
+							string s2 = value2.ToString();
 							if (string.Compare(s1, s2) < 0)
 							{
 								return s1;
@@ -1127,41 +1127,41 @@ namespace PELTELOR.ElreVia.RecipeManObject
 				}
 			}
 
-			public object Max(object obj1, object obj2)
+			public object Max(object value1, object value2)
 			{
-				System.Diagnostics.Debug.Assert(obj1 != null);
-				System.Diagnostics.Debug.Assert(obj2 != null);
+				System.Diagnostics.Debug.Assert(value1 != null);
+				System.Diagnostics.Debug.Assert(value2 != null);
 
 				switch (_comparisonType)
 				{
 					case ComparisonType.Boolean:
 						{
-							bool b1 = (bool)obj1;
-							bool b2 = (bool)obj2;
+							bool b1 = (bool)value1;
+							bool b2 = (bool)value2;
 							return b1 || b2;
 						}
 					case ComparisonType.SignedInteger:
 						{
-							Int64 i1 = Convert.ToInt64(obj1);
-							Int64 i2 = Convert.ToInt64(obj2);
+							Int64 i1 = Convert.ToInt64(value1);
+							Int64 i2 = Convert.ToInt64(value2);
 							return Math.Max(i1, i2);
 						}
 					case ComparisonType.UnsignedInteger:
 						{
-							UInt64 i1 = Convert.ToUInt64(obj1);
-							UInt64 i2 = Convert.ToUInt64(obj2);
+							UInt64 i1 = Convert.ToUInt64(value1);
+							UInt64 i2 = Convert.ToUInt64(value2);
 							return Math.Max(i1, i2);
 						}
 					case ComparisonType.Real:
 						{
-							double d1 = Convert.ToDouble(obj1);
-							double d2 = Convert.ToDouble(obj2);
+							double d1 = Convert.ToDouble(value1);
+							double d2 = Convert.ToDouble(value2);
 							return Math.Max(d1, d2);
 						}
 					case ComparisonType.String:
 						{
-							string s1 = obj1.ToString();
-							string s2 = obj2.ToString();
+							string s1 = value1.ToString();
+							string s2 = value2.ToString();
 							if (string.Compare(s1, s2) < 0)
 							{
 								return s2;
@@ -1175,41 +1175,41 @@ namespace PELTELOR.ElreVia.RecipeManObject
 				}
 			}
 
-			public bool GE(object obj1, object obj2)
+			public bool GE(object value1, object value2)
 			{
-				System.Diagnostics.Debug.Assert(obj1 != null);
-				System.Diagnostics.Debug.Assert(obj2 != null);
+				System.Diagnostics.Debug.Assert(value1 != null);
+				System.Diagnostics.Debug.Assert(value2 != null);
 
 				switch (_comparisonType)
 				{
 					case ComparisonType.Boolean:
 						{
-							bool b1 = (bool)obj1;
-							bool b2 = (bool)obj2;
+							bool b1 = (bool)value1;
+							bool b2 = (bool)value2;
 							return b1 || !b2;
 						}
 					case ComparisonType.SignedInteger:
 						{
-							Int64 i1 = Convert.ToInt64(obj1);
-							Int64 i2 = Convert.ToInt64(obj2);
+							Int64 i1 = Convert.ToInt64(value1);
+							Int64 i2 = Convert.ToInt64(value2);
 							return i1 >= i2;
 						}
 					case ComparisonType.UnsignedInteger:
 						{
-							UInt64 i1 = Convert.ToUInt64(obj1);
-							UInt64 i2 = Convert.ToUInt64(obj2);
+							UInt64 i1 = Convert.ToUInt64(value1);
+							UInt64 i2 = Convert.ToUInt64(value2);
 							return i1 >= i2;
 						}
 					case ComparisonType.Real:
 						{
-							double d1 = Convert.ToDouble(obj1);
-							double d2 = Convert.ToDouble(obj2);
+							double d1 = Convert.ToDouble(value1);
+							double d2 = Convert.ToDouble(value2);
 							return d1 >= d2;
 						}
 					case ComparisonType.String:
 						{
-							string s1 = obj1.ToString();
-							string s2 = obj2.ToString();
+							string s1 = value1.ToString();
+							string s2 = value2.ToString();
 							if (string.Compare(s1, s2) < 0)
 							{
 								return false;
