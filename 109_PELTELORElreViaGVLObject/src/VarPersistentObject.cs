@@ -195,8 +195,8 @@ namespace PELTELOR.ElreVia.GVLObject
             get
             {
                 // Index 0 exists because this class carries a TypeGuid attribute.
-                var obj = typeof(VarPersistentObject).GetCustomAttributes(typeof(TypeGuidAttribute), false)[0];
-                return ((TypeGuidAttribute)obj).Guid;
+                var attribute = typeof(VarPersistentObject).GetCustomAttributes(typeof(TypeGuidAttribute), false)[0];
+                return ((TypeGuidAttribute)attribute).Guid;
             }
         }
         public string GetPositionText(long nPosition)
@@ -759,10 +759,10 @@ namespace PELTELOR.ElreVia.GVLObject
         /// </summary>
         public SearchableTextBlock[] GetSearchableTextBlocks(long nPosition, int nLength)
         {
-            SearchableTextBlock[] text = null;
+            SearchableTextBlock[] textBlocks = null;
             if (_interface != null && _interface is IFindReplace2)
             {
-                text = (_interface as IFindReplace2).GetSearchableTextBlocks(nPosition, nLength);
+                textBlocks = (_interface as IFindReplace2).GetSearchableTextBlocks(nPosition, nLength);
             }
             else if (_interface != null && _interface is IGenericInterfaceExtensionProvider &&
                 ((IGenericInterfaceExtensionProvider)_interface).IsFunctionAvailable("GetSearchableTextBlocks"))
@@ -829,9 +829,9 @@ namespace PELTELOR.ElreVia.GVLObject
                         listBlocks.Add(textBlock);
                     }
                 }
-                text = listBlocks.ToArray();
+                textBlocks = listBlocks.ToArray();
             }
-            return text;
+            return textBlocks;
         }
         #endregion
 
