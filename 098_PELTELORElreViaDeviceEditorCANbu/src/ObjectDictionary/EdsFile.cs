@@ -768,44 +768,44 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbusDevice.ObjectDictionary
             ComObj = OD.AddStructuredObject(stName, uiIndex, ObjectTypes.RECORD, eOwner);
 
             // Number of Entries
-            IODSimpleObject obj = ComObj.SubObjectList.AddSubObject(0, "Number of Entries", ObjectTypes.VAR, DataTypes.UNSIGNED8, AccessTypes.ACCESS_RO);
+            IODSimpleObject subObject = ComObj.SubObjectList.AddSubObject(0, "Number of Entries", ObjectTypes.VAR, DataTypes.UNSIGNED8, AccessTypes.ACCESS_RO);
             // Example: five entries give "0x5".
-            obj.DefaultValue = "0x" + uiNrOfEntries.ToString("X");
-            obj.ObjectRange = new ObjectLimits("0x2", "0x5");
+            subObject.DefaultValue = "0x" + uiNrOfEntries.ToString("X");
+            subObject.ObjectRange = new ObjectLimits("0x2", "0x5");
 
             // COB-ID
-            obj = ComObj.SubObjectList.AddSubObject(1, "COB-ID", ObjectTypes.VAR, DataTypes.UNSIGNED32, AccessTypes.ACCESS_RW);
+            subObject = ComObj.SubObjectList.AddSubObject(1, "COB-ID", ObjectTypes.VAR, DataTypes.UNSIGNED32, AccessTypes.ACCESS_RW);
 
-            obj.DefaultValue = "0x" + _COBID.uiCOBID.ToString("X");
+            subObject.DefaultValue = "0x" + _COBID.uiCOBID.ToString("X");
             if (_COBID.bIsFormula)
             {
                 // A formula COB-ID is written relative to the node ID, e.g. "$NODEID+0x180".
-                obj.DefaultValue = "$NODEID+" + obj.DefaultValue;
+                subObject.DefaultValue = "$NODEID+" + subObject.DefaultValue;
             }
 
-            obj.ObjectRange = new ObjectLimits("0x1", "0xFFFFFFFF");
+            subObject.ObjectRange = new ObjectLimits("0x1", "0xFFFFFFFF");
 
             // Transmission Type
-            obj = ComObj.SubObjectList.AddSubObject(2, "Transmission Type", ObjectTypes.VAR, DataTypes.UNSIGNED8, AccessTypes.ACCESS_RW);
-            obj.DefaultValue = EDSHelper.ConvertStringAsHex(byTransmissionType, 2);
-            obj.ObjectRange = new ObjectLimits("0x0", "0xFF");
+            subObject = ComObj.SubObjectList.AddSubObject(2, "Transmission Type", ObjectTypes.VAR, DataTypes.UNSIGNED8, AccessTypes.ACCESS_RW);
+            subObject.DefaultValue = EDSHelper.ConvertStringAsHex(byTransmissionType, 2);
+            subObject.ObjectRange = new ObjectLimits("0x0", "0xFF");
 
             if (uiNrOfEntries > 2)
             {
-                obj = ComObj.SubObjectList.AddSubObject(3, "Inhibit Time", ObjectTypes.VAR, DataTypes.UNSIGNED16, AccessTypes.ACCESS_RW);
-                obj.DefaultValue = "0x" + _uiInhibitTime.ToString("X");
+                subObject = ComObj.SubObjectList.AddSubObject(3, "Inhibit Time", ObjectTypes.VAR, DataTypes.UNSIGNED16, AccessTypes.ACCESS_RW);
+                subObject.DefaultValue = "0x" + _uiInhibitTime.ToString("X");
             }
 
             if (uiNrOfEntries > 3)
             {
-                obj = ComObj.SubObjectList.AddSubObject(4, "Reserved", ObjectTypes.VAR, DataTypes.UNSIGNED8, AccessTypes.ACCESS_RW);
-                obj.DefaultValue = "0x0";
+                subObject = ComObj.SubObjectList.AddSubObject(4, "Reserved", ObjectTypes.VAR, DataTypes.UNSIGNED8, AccessTypes.ACCESS_RW);
+                subObject.DefaultValue = "0x0";
             }
 
             if (uiNrOfEntries > 4)
             {
-                obj = ComObj.SubObjectList.AddSubObject(5, "Event Timer", ObjectTypes.VAR, DataTypes.UNSIGNED16, AccessTypes.ACCESS_RW);
-                obj.DefaultValue = "0x" + _uiEventTime.ToString("X");
+                subObject = ComObj.SubObjectList.AddSubObject(5, "Event Timer", ObjectTypes.VAR, DataTypes.UNSIGNED16, AccessTypes.ACCESS_RW);
+                subObject.DefaultValue = "0x" + _uiEventTime.ToString("X");
             }
 
             // Mappings are appended in list order. Each PDOMappingEntry.SaveToOD adds the next
@@ -1106,7 +1106,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbusDevice.ObjectDictionary
         {
             string stName;
 
-            IODSimpleObject obj = null;
+            IODSimpleObject subObject = null;
 
             // Valid mapping indices are 0x1600 to 0x17FF for receive and 0x1A00 to 0x1BFF for
             // transmit. Anything else throws before the dictionary is touched.
@@ -1140,25 +1140,25 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbusDevice.ObjectDictionary
                 // 0x40 entries.
                 mappingObj = OD.AddStructuredObject(stName, uiMappingIndex, ObjectTypes.RECORD, eOwner);
 
-                obj = mappingObj.SubObjectList.AddSubObject(0, "Number of Entries", ObjectTypes.VAR, DataTypes.UNSIGNED8, AccessTypes.ACCESS_CONST);
-                obj.ObjectRange = new ObjectLimits("0x0", "0x40");
+                subObject = mappingObj.SubObjectList.AddSubObject(0, "Number of Entries", ObjectTypes.VAR, DataTypes.UNSIGNED8, AccessTypes.ACCESS_CONST);
+                subObject.ObjectRange = new ObjectLimits("0x0", "0x40");
             }
 
             // Fill in number of entries
-            if (obj == null)
+            if (subObject == null)
             {
-                obj = mappingObj.SubObjectList.GetSubObject(0);
+                subObject = mappingObj.SubObjectList.GetSubObject(0);
             }
             // Count includes subindex 0 but not the entry added next, so it equals the entry count
             // after the add. Example: a new record has Count 1, subindex 0 is set to 1, and the
             // entry goes to subindex 1.
-            obj.DefaultValue = EDSHelper.ConvertStringAsHex((ulong)mappingObj.SubObjectList.Count, 2);
+            subObject.DefaultValue = EDSHelper.ConvertStringAsHex((ulong)mappingObj.SubObjectList.Count, 2);
 
             // The subindex comes from Count, so entries land in call order. This relies on the
             // record holding subindices without gaps.
-            obj = mappingObj.SubObjectList.AddSubObject((uint)mappingObj.SubObjectList.Count, "Mapping Entry", ObjectTypes.VAR, DataTypes.UNSIGNED32, AccessTypes.ACCESS_CONST);
-            obj.DefaultValue = EDSHelper.ConvertStringAsHex((ulong)uiValue, 8);
-            obj.ObjectRange = new ObjectLimits("0x0", "0xFFFFFFFF");
+            subObject = mappingObj.SubObjectList.AddSubObject((uint)mappingObj.SubObjectList.Count, "Mapping Entry", ObjectTypes.VAR, DataTypes.UNSIGNED32, AccessTypes.ACCESS_CONST);
+            subObject.DefaultValue = EDSHelper.ConvertStringAsHex((ulong)uiValue, 8);
+            subObject.ObjectRange = new ObjectLimits("0x0", "0xFFFFFFFF");
 
             return true;
         }
