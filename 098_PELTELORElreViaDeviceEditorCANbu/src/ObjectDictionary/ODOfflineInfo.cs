@@ -98,15 +98,15 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbusDevice.ObjectDictionary
 
         private void AddStructuredObject(IODStructuredObject obj)
         {
-            ObjectOfflineInfo o = new ObjectOfflineInfo();
-            o.uiIndex = obj.Index;
-            o.stParameterName = obj.ParameterName;
-            o.eObjectType = obj.ObjectType;
-            o.eObjectOwner = obj.Owner;
-            o.eObjectFlags = obj.ObjFlags;
+            ObjectOfflineInfo objectInfoToAdd = new ObjectOfflineInfo();
+            objectInfoToAdd.uiIndex = obj.Index;
+            objectInfoToAdd.stParameterName = obj.ParameterName;
+            objectInfoToAdd.eObjectType = obj.ObjectType;
+            objectInfoToAdd.eObjectOwner = obj.Owner;
+            objectInfoToAdd.eObjectFlags = obj.ObjFlags;
 
             // Throws ArgumentException if two structured objects share an index.
-            lObjectOfflineInfo.Add(obj.Index, o);
+            lObjectOfflineInfo.Add(obj.Index, objectInfoToAdd);
         }
 
         private void AddSimpleObject(IODSimpleObject obj)
