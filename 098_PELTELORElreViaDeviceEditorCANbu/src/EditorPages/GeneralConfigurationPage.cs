@@ -187,21 +187,21 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbusDevice.EditorPages
                // An identity number stays disabled when its object is missing from the dictionary.
                // SetProjectChange writes only to objects that exist, so an edit there would have
                // nowhere to go.
-               IdentityObject obj = new IdentityObject(_editor.SlaveParams.OD);
+               IdentityObject identity = new IdentityObject(_editor.SlaveParams.OD);
 
-               _numVendorNumber.Value = obj.uiVendorID;
-               if (obj.VendorObj != null)
+               _numVendorNumber.Value = identity.uiVendorID;
+               if (identity.VendorObj != null)
                   _numVendorNumber.Enabled = _editor.SlaveParams.VendorNumberAccess == AccessRight.ReadWrite;
                else _numVendorNumber.Enabled = false;
 
-               _numProductNumber.Value = obj.uiProductCode;
-               if (obj.ProductObj != null)
+               _numProductNumber.Value = identity.uiProductCode;
+               if (identity.ProductObj != null)
                   _numProductNumber.Enabled = (_editor.SlaveParams.ProductNumberAccess == AccessRight.ReadWrite);
                else
                   _numProductNumber.Enabled = false;
 
-               _numRevisionNumber.Value = obj.uiRevision;
-               if (obj.RevisionObj != null)
+               _numRevisionNumber.Value = identity.uiRevision;
+               if (identity.RevisionObj != null)
                   _numRevisionNumber.Enabled = (_editor.SlaveParams.RevisionNumberAccess == AccessRight.ReadWrite);
                else
                   _numRevisionNumber.Enabled = false;
@@ -320,14 +320,14 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbusDevice.EditorPages
                _editor.SlaveParams.stProductName = _tbProductName.Text;
                _editor.SlaveParams.stVendorName = _tbVendorName.Text;
 
-               IdentityObject obj = new IdentityObject(_editor.SlaveParams.OD);
+               IdentityObject identity = new IdentityObject(_editor.SlaveParams.OD);
                // Identity numbers are stored as decimal strings, so 4660 becomes "4660".
-               if (obj.VendorObj != null)
-                  obj.VendorObj.DefaultValue = _numVendorNumber.Value.ToString();
-               if (obj.ProductObj != null)
-                  obj.ProductObj.DefaultValue = _numProductNumber.Value.ToString();
-               if (obj.RevisionObj != null)
-                  obj.RevisionObj.DefaultValue = _numRevisionNumber.Value.ToString();
+               if (identity.VendorObj != null)
+                  identity.VendorObj.DefaultValue = _numVendorNumber.Value.ToString();
+               if (identity.ProductObj != null)
+                  identity.ProductObj.DefaultValue = _numProductNumber.Value.ToString();
+               if (identity.RevisionObj != null)
+                  identity.RevisionObj.DefaultValue = _numRevisionNumber.Value.ToString();
             }
          }
       }
