@@ -165,15 +165,15 @@ namespace PELTELOR.ElreVia.XmlArchive
             if (typeInfo == null || typeInfo.Type == null)
                 return null;
 
-            Array obj;
+            Array aItems;
 
             // Compact primitive arrays are one Base64 block of raw element bytes. The length is
             // the byte count divided by the element size, e.g. 12 bytes of int give 3 elements.
             if (_bCompact && typeInfo.Type.IsPrimitive)
             {
                 byte[] arrTemp = Convert.FromBase64String(xmlReader.ReadString());
-                obj = Array.CreateInstance(typeInfo.Type, arrTemp.Length / Buffer.ByteLength(Array.CreateInstance(typeInfo.Type, 1)));
-                Buffer.BlockCopy(arrTemp, 0, obj, 0, arrTemp.Length);
+                aItems = Array.CreateInstance(typeInfo.Type, arrTemp.Length / Buffer.ByteLength(Array.CreateInstance(typeInfo.Type, 1)));
+                Buffer.BlockCopy(arrTemp, 0, aItems, 0, arrTemp.Length);
             }
             else
             {
@@ -200,12 +200,12 @@ namespace PELTELOR.ElreVia.XmlArchive
                     }
                 }
 
-                obj = Array.CreateInstance(typeInfo.Type, list.Count);
+                aItems = Array.CreateInstance(typeInfo.Type, list.Count);
                 // Each element must be assignable to the element type, or the copy throws.
-                list.CopyTo(obj, 0);
+                list.CopyTo(aItems, 0);
             }
 
-			return obj;
+			return aItems;
 		}
 
         private object ReadListObject(XmlReader xmlReader, bool bThrowIfTypeIsMissing, out string stName)
@@ -300,7 +300,7 @@ namespace PELTELOR.ElreVia.XmlArchive
             if (typeInfo == null || typeInfo.Type == null)
                 return null;
 
-            System.Collections.IDictionary obj = (System.Collections.IDictionary)Activator.CreateInstance(typeInfo.Type);
+            System.Collections.IDictionary dictionary = (System.Collections.IDictionary)Activator.CreateInstance(typeInfo.Type);
 			using (XmlReader xmlDictionaryReader = xmlReader.ReadSubtree())
 			{
 				xmlDictionaryReader.Read();
@@ -369,11 +369,11 @@ namespace PELTELOR.ElreVia.XmlArchive
 
 
 					// A repeated key overwrites the earlier value.
-					obj[objKey] = objValue;
+					dictionary[objKey] = objValue;
 				}
 			}
 
-            return obj;
+            return dictionary;
 		}
 
 		private object ReadDictionaryObject2(XmlReader xmlReader, IArchivable targetInstance, byte[] targetInstanceNesting, bool throwIfTypeIsMissing, out string name)
