@@ -609,11 +609,11 @@ namespace PELTELOR.ElreVia.AlarmConfigurationObjects
 		/// resets the reference to the name of the added alarm group</summary>
 		private void CreateOrInvalidateTextlist(ObjectAddingEventArgs e)
 		{
-			AlarmGroupObject obj = e.Object as AlarmGroupObject;
-			if(obj != null)
+			AlarmGroupObject alarmGroup = e.Object as AlarmGroupObject;
+			if(alarmGroup != null)
 			{
 				String name = e.Name;
-				NameGuidReference tlRef = obj.TextListReference;
+				NameGuidReference tlRef = alarmGroup.TextListReference;
 				// A group without a reference gets a new text list under the same parent, named
 				// after the group.
 				if(tlRef == null)
@@ -649,7 +649,7 @@ namespace PELTELOR.ElreVia.AlarmConfigurationObjects
 				else
 					tlRef = new NameGuidReference(Guid.Empty, name);
 
-				obj.TextListReference = tlRef;
+				alarmGroup.TextListReference = tlRef;
 			}
 		}
 
