@@ -110,19 +110,19 @@ namespace PELTELOR.ElreVia.GVLObject
 
     private IFileLink GetFileLinkToModify ()
     {
-      IMetaObject obj = GetObjectToModify ();
-      if (obj == null)
+      IMetaObject metaObject = GetObjectToModify ();
+      if (metaObject == null)
         return null;
       // Returns null when there is no object or it carries no FileLink property.
-      return (obj.GetProperty (FileLink.Guid) as FileLink);
+      return (metaObject.GetProperty (FileLink.Guid) as FileLink);
     }
 
     private IFileLink GetFileLinkToRead ()
     {
-      IMetaObject obj = GetObjectToRead ();
-      if (obj == null)
+      IMetaObject metaObject = GetObjectToRead ();
+      if (metaObject == null)
         return null;
-      return (obj.GetProperty (FileLink.Guid) as FileLink);
+      return (metaObject.GetProperty (FileLink.Guid) as FileLink);
     }
 
     private string I18N (string st)
@@ -197,12 +197,12 @@ namespace PELTELOR.ElreVia.GVLObject
       if (_bDuringReload)
         return;
 
-      IMetaObject obj = GetObjectToModify ();
-      if (obj == null)
+      IMetaObject metaObject = GetObjectToModify ();
+      if (metaObject == null)
         return;
 
       string stFile = _textBoxFileName.Text.Trim ();
-      IFileLink fileLink = obj.GetProperty (FileLink.Guid) as IFileLink;
+      IFileLink fileLink = metaObject.GetProperty (FileLink.Guid) as IFileLink;
       if (fileLink == null)
       { //if no fileLink present, create a new one
         if (stFile != String.Empty)//and only if a a file name has been entered
@@ -215,12 +215,12 @@ namespace PELTELOR.ElreVia.GVLObject
             fileLink.Linkage = LinkType.ReadBeforeCompile;
           else
             fileLink.Linkage = LinkType.WriteBeforeCompile;
-          obj.AddProperty (fileLink as IObjectProperty);
+          metaObject.AddProperty (fileLink as IObjectProperty);
         }
       }
       else if (stFile == String.Empty)
       {
-        obj.RemoveProperty (FileLink.Guid);
+        metaObject.RemoveProperty (FileLink.Guid);
       }
       else
       {
