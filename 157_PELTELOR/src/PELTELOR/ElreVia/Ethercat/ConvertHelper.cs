@@ -132,26 +132,26 @@ namespace PELTELOR.ElreVia.Ethercat
 		/// <returns> The number of bytes in the output</returns>
 		public static int FromBinHexString(char[] chars, int offset, int charLength, byte[] buffer)
 		{
-			int num1 = offset;
+			int bufferIndex = offset;
 			// Characters are read from index 0 of chars; offset applies only to buffer. The loop
 			// stops one short of an odd length, and the trailing character is handled below.
 			// Characters are not validated, and anything above '9' is read as an uppercase A-F
 			// letter.
-			for (int num2 = 0; num2 < charLength - 1; num2+=2)
+			for (int charIndex = 0; charIndex < charLength - 1; charIndex+=2)
 			{
-				buffer[num1]= chars[num2] > '9' ? (byte) (chars[num2] - 'A' + 10) : (byte) (chars[num2] - '0');
+				buffer[bufferIndex]= chars[charIndex] > '9' ? (byte) (chars[charIndex] - 'A' + 10) : (byte) (chars[charIndex] - '0');
 				// Example: "3F" gives 3 << 4 = 0x30, then 0x30 + 15 = 0x3F.
-				buffer[num1] <<= 4;
-				buffer[num1] += chars[num2 + 1] > '9' ? (byte) (chars[num2 + 1] - 'A' + 10) : (byte) (chars[num2 + 1] - '0');
-				num1++;
+				buffer[bufferIndex] <<= 4;
+				buffer[bufferIndex] += chars[charIndex + 1] > '9' ? (byte) (chars[charIndex + 1] - 'A' + 10) : (byte) (chars[charIndex + 1] - '0');
+				bufferIndex++;
 			}
 			if (charLength % 2 != 0)
 			{
 				// A lone last digit becomes the high nibble, so "ABC" gives 0xAB, 0xC0.
-				buffer[num1++] = (byte) ((chars[charLength - 1] > '9' ? (byte) (chars[charLength - 1] - 'A' + 10) : (byte) (chars[charLength - 1] - '0')) << 4);
+				buffer[bufferIndex++] = (byte) ((chars[charLength - 1] > '9' ? (byte) (chars[charLength - 1] - 'A' + 10) : (byte) (chars[charLength - 1] - '0')) << 4);
 			}
 			// Returns the count of bytes written, not the end index.
-			return num1 - offset;
+			return bufferIndex - offset;
 		}
 
 		/// <summary>
@@ -191,29 +191,29 @@ namespace PELTELOR.ElreVia.Ethercat
 			{
 				throw new ArgumentOutOfRangeException("index and count must be smaller than the length of the buffer.");
 			}
-			int num = index + count;
-			for (int num2 = index; num2 < num; num2++)
+			int end = index + count;
+			for (int byteIndex = index; byteIndex < end; byteIndex++)
 			{
-				int num3 = buffer[num2];
+				int byteValue = buffer[byteIndex];
 				// High nibble first. 55 is 'A' - 10 and 48 is '0', so 0x3F writes "3F". The output
 				// is uppercase with no separators, which is the form FromBinHexString reads.
-				int num4 = num3 >> 4;
-				int num5 = num3 & 15;
-				if (num4 > 9)
+				int highNibble = byteValue >> 4;
+				int lowNibble = byteValue & 15;
+				if (highNibble > 9)
 				{
-					writer.Write((char)(num4 + 55));
+					writer.Write((char)(highNibble + 55));
 				}
 				else
 				{
-					writer.Write((char)(num4 + 48));
+					writer.Write((char)(highNibble + 48));
 				}
-				if (num5 > 9)
+				if (lowNibble > 9)
 				{
-					writer.Write((char)(num5 + 55));
+					writer.Write((char)(lowNibble + 55));
 				}
 				else
 				{
-					writer.Write((char)(num5 + 48));
+					writer.Write((char)(lowNibble + 48));
 				}
 			}
 		}
@@ -250,9 +250,9 @@ namespace PELTELOR.ElreVia.Ethercat
 				// A conversion failure, or a value Convert.ToByte rejects as above 255, gives null.
 				try
 				{
-					foreach (string temp in address)
+					foreach (string byteText in address)
 					{
-						converterFromIEC.GetInteger(temp, ref value, ref tc);
+						converterFromIEC.GetInteger(byteText, ref value, ref tc);
 						byAddress[index] = Convert.ToByte(value);
 						index++;
 					}
@@ -345,8 +345,7 @@ namespace PELTELOR.ElreVia.Ethercat
 
 			Regex rg = new Regex(stHelpPattern, options);
 
-			string[] line = rg.Split(stLine);
-			return line;
+			return rg.Split(stLine);
 		}
 
 		#endregion Refactoring
