@@ -332,9 +332,9 @@ namespace PELTELOR.ElreVia.CodeTriCore
         {
             if (IsDataRegister(reg))
             {
-                uint num = reg.Num;
+                uint regNumber = reg.Num;
 
-                if (num == TRICORE_REG_D15)
+                if (regNumber == TRICORE_REG_D15)
                 {
                     if (this.bVersionGreaterEqualV3211 == true)
                         return false;
