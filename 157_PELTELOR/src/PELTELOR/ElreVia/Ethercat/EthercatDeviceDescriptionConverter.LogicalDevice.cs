@@ -130,7 +130,7 @@ namespace PELTELOR.ElreVia.Ethercat
             if (dev.sProductCode == null)
                 vt_general.SetDefaultValue("0");
             IBuilderStringRef shProductCode = builder.AddStringRef(ETCConstants.LANG_E, ETCConstants.ETC_PARAMETER_PRODUCTCODESLAVE, ETCConstants.ETC_NAME_PRODUCTCODESLAVE);
-            param_main = generalSection.AddParameter((int)ETCConstants.ETC_PRODUCTCODESLAVE, PREFIX_STD_DWORD, shProductCode, vt_general);
+            param_main = generalSection.AddParameter(ETCConstants.ETC_PRODUCTCODESLAVE, PREFIX_STD_DWORD, shProductCode, vt_general);
             param_main.SetAttributeDownload(true);
             param_main.SetAttributeFunctional(false);
             param_main.AddCustomType("");
@@ -144,7 +144,7 @@ namespace PELTELOR.ElreVia.Ethercat
             int.TryParse(dev.sProductRevisionNo, NumberStyles.HexNumber, null, out revno);
             vt_general.SetDefaultValue(Convert.ToString(revno));
 
-            param_main = generalSection.AddParameter((int)ETCConstants.ETC_REVNUMBEROFSLAVE, PREFIX_STD_DWORD, shRevNumdber, vt_general);
+            param_main = generalSection.AddParameter(ETCConstants.ETC_REVNUMBEROFSLAVE, PREFIX_STD_DWORD, shRevNumdber, vt_general);
             param_main.SetAttributeDownload(true);
             param_main.SetAttributeFunctional(false);
             param_main.AddCustomType("");
@@ -232,7 +232,7 @@ namespace PELTELOR.ElreVia.Ethercat
                                 safetyconfig.ConnectorID = 1;
 
                                 var prmdata = new SafetyConfigParameter();
-                                prmdata.ParamID = (int)ETCConstants.ETC_FSOE_SAFETYPARAM;
+                                prmdata.ParamID = ETCConstants.ETC_FSOE_SAFETYPARAM;
 
                                 var component = new Component();
                                 component.Path = "-";
@@ -263,7 +263,7 @@ namespace PELTELOR.ElreVia.Ethercat
                                 vt.SetDefaultValue(str);
                                 // The parameter ID matches prmdata.ParamID above, which ties this
                                 // parameter to the protocol parameter in the custom type.
-                                var param = parameterSection.AddParameter((int)ETCConstants.ETC_FSOE_SAFETYPARAM, String.Format("std:ARRAY[0..{0}] OF BYTE", safeprm.Length - 1), refstr, vt);
+                                var param = parameterSection.AddParameter(ETCConstants.ETC_FSOE_SAFETYPARAM, String.Format("std:ARRAY[0..{0}] OF BYTE", safeprm.Length - 1), refstr, vt);
                                 param.SetAttributeDownload(true);
                                 param.SetAttributeChannel(ChannelType.None);
                                 param.SetAttributeOnlineAccess(AccessRight.Read);
@@ -275,14 +275,14 @@ namespace PELTELOR.ElreVia.Ethercat
                                 // is not downloaded and is read-only both online and offline.
                                 if (dev.bSupportsSafeCRC)
                                 {
-                                    var vt2 = builder.CreateValueType("std:BOOL");
-                                    vt2.SetDefaultValue("FALSE");
-                                    var name2 = builder.AddStringRef(ETCConstants.LANG_E, "FSoeSafeCRC", "FSoeSafeCRC");
-                                    var param2 = parameterSection.AddParameter((int)ETCConstants.ETC_FSOE_SAVECRCVALUE, "std:BOOL", name2, vt2);
-                                    param2.SetAttributeDownload(false);
-                                    param2.SetAttributeChannel(ChannelType.None);
-                                    param2.SetAttributeOnlineAccess(AccessRight.Read);
-                                    param2.SetAttributeOfflineAccess(AccessRight.Read);
+                                    var crcValueType = builder.CreateValueType("std:BOOL");
+                                    crcValueType.SetDefaultValue("FALSE");
+                                    var crcName = builder.AddStringRef(ETCConstants.LANG_E, "FSoeSafeCRC", "FSoeSafeCRC");
+                                    var crcParameter = parameterSection.AddParameter(ETCConstants.ETC_FSOE_SAVECRCVALUE, "std:BOOL", crcName, crcValueType);
+                                    crcParameter.SetAttributeDownload(false);
+                                    crcParameter.SetAttributeChannel(ChannelType.None);
+                                    crcParameter.SetAttributeOnlineAccess(AccessRight.Read);
+                                    crcParameter.SetAttributeOfflineAccess(AccessRight.Read);
                                 }
 
                             }
