@@ -93,10 +93,10 @@ namespace PELTELOR.ElreVia.Ethercat
                 item.Type = type;
                 item.iConfigIndex = iIndex;
                 string stValue = PDOParams.SubElements[ETCConstants.ETC_PARAMETER_PDO_INDEX].Value;
-                object num = null;
-                TypeClass type2 = default(TypeClass);
-                conv.GetInteger(stValue, ref num, ref type2);
-                ulong uiValue = Convert.ToUInt64(num); 
+                object parsedValue = null;
+                TypeClass typeClass = default(TypeClass);
+                conv.GetInteger(stValue, ref parsedValue, ref typeClass);
+                ulong uiValue = Convert.ToUInt64(parsedValue); 
                 if ((uiValue < 0x0000) || (uiValue > 0xffff))
                 {
                     throw new FormatException();
@@ -159,8 +159,8 @@ namespace PELTELOR.ElreVia.Ethercat
                     words = excludes.Split(stringSeparators, (int)iNumberOfExcludes);
                     foreach (string word in words)
                     {
-                        conv.GetInteger(word, ref num, ref type2);
-                        uiValue = Convert.ToUInt64(num); 
+                        conv.GetInteger(word, ref parsedValue, ref typeClass);
+                        uiValue = Convert.ToUInt64(parsedValue); 
                         if ((uiValue < 0x0000) || (uiValue > 0xffff))
                         {
                             throw new FormatException();
@@ -201,8 +201,8 @@ namespace PELTELOR.ElreVia.Ethercat
                         if (Parameter.SubElements.Contains(ETCConstants.ETC_PARAMETER_ENTRY_INDEX))
                         {
                             stValue = Parameter.SubElements[ETCConstants.ETC_PARAMETER_ENTRY_INDEX].Value;
-                            conv.GetInteger(stValue, ref num, ref type2);
-                            uiValue = Convert.ToUInt64(num); 
+                            conv.GetInteger(stValue, ref parsedValue, ref typeClass);
+                            uiValue = Convert.ToUInt64(parsedValue); 
                             if ((uiValue < 0x0000) || (uiValue > 0xffff))
                             {
                                 throw new FormatException();
@@ -215,8 +215,8 @@ namespace PELTELOR.ElreVia.Ethercat
                             // An empty subindex leaves usSubIndex at 0.
                             if (!string.IsNullOrEmpty(stValue))
                             {
-                                conv.GetInteger(stValue, ref num, ref type2);
-                                uiValue = Convert.ToUInt64(num); 
+                                conv.GetInteger(stValue, ref parsedValue, ref typeClass);
+                                uiValue = Convert.ToUInt64(parsedValue); 
                                 if ((uiValue < 0x0000) || (uiValue > 0xffff))
                                 {
                                     throw new FormatException();
@@ -227,8 +227,8 @@ namespace PELTELOR.ElreVia.Ethercat
                         if (Parameter.SubElements.Contains(ETCConstants.ETC_PARAMETER_ENTRY_SIZE))
                         {
                             stValue = Parameter.SubElements[ETCConstants.ETC_PARAMETER_ENTRY_SIZE].Value;
-                            conv.GetInteger(stValue, ref num, ref type2);
-                            uiValue = Convert.ToUInt64(num); 
+                            conv.GetInteger(stValue, ref parsedValue, ref typeClass);
+                            uiValue = Convert.ToUInt64(parsedValue); 
                             if ((uiValue < 0x0000) || (uiValue > 0xffff))
                             {
                                 throw new FormatException();
