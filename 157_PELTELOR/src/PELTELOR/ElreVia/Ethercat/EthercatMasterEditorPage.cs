@@ -1201,10 +1201,10 @@ namespace PELTELOR.ElreVia.Ethercat
 		private bool CreateWatchParameter(string stFBName, int nIndex)
 		{
 			Guid appGuid = Guid.Empty;
-			IMetaObject obj = _editor.GetHost();
-			if (obj != null)
+			IMetaObject hostObject = _editor.GetHost();
+			if (hostObject != null)
 			{
-				IDeviceObject2 dev = obj.Object as IDeviceObject2;
+				IDeviceObject2 dev = hostObject.Object as IDeviceObject2;
 				if (dev != null)
 				{
 					appGuid = (dev.DriverInfo as IDriverInfo2).IoApplication;
@@ -1483,9 +1483,9 @@ namespace PELTELOR.ElreVia.Ethercat
 			this._bAddressChange = true;
 		}
 
-		private IDeviceObject GetOnlineDevice(IDeviceObject obj)
+		private IDeviceObject GetOnlineDevice(IDeviceObject device)
 		{
-			IObject o = obj;
+			IObject o = device;
 			while (true)
 			{
 				if (o.MetaObject.ParentObjectGuid == Guid.Empty)
@@ -1769,13 +1769,13 @@ namespace PELTELOR.ElreVia.Ethercat
 			}
 			if (!bIsOpen)
 			{
-				IMetaObject obj = null;
+				IMetaObject slaveObject = null;
 				try
 				{
-					obj = SystemInstances.ObjectMgr.GetObjectToModify(nProjectHandle, guidSlave);
-					if (obj != null)
+					slaveObject = SystemInstances.ObjectMgr.GetObjectToModify(nProjectHandle, guidSlave);
+					if (slaveObject != null)
 					{
-						IDeviceObject devObj = (IDeviceObject)obj.Object;
+						IDeviceObject devObj = (IDeviceObject)slaveObject.Object;
 						ETCHelper.UpdateSlaveData(devObj.Connectors[0], (int)numericUpDown1.Value);
 						bOk = true;
 					}
@@ -1785,9 +1785,9 @@ namespace PELTELOR.ElreVia.Ethercat
 				}
 				finally
 				{
-					if ((obj != null) && (obj.IsToModify == true))
+					if ((slaveObject != null) && (slaveObject.IsToModify == true))
 					{
-						SystemInstances.ObjectMgr.SetObject(obj, true, null);
+						SystemInstances.ObjectMgr.SetObject(slaveObject, true, null);
 					}
 				}
 			}
@@ -1795,10 +1795,10 @@ namespace PELTELOR.ElreVia.Ethercat
 			{
 				if (edt != null)
 				{
-					IMetaObject obj = edt.GetObjectToModify();
-					if (obj != null)
+					IMetaObject slaveObject = edt.GetObjectToModify();
+					if (slaveObject != null)
 					{
-						IDeviceObject devObj = (IDeviceObject)obj.Object;
+						IDeviceObject devObj = (IDeviceObject)slaveObject.Object;
 						ETCHelper.UpdateSlaveData(devObj.Connectors[0], (int)numericUpDown1.Value);
 						edt.Save(true);
 						bOk = true;
@@ -1819,8 +1819,8 @@ namespace PELTELOR.ElreVia.Ethercat
 			bool bOk = true;
 			foreach (Guid guid in subguids)
 			{
-				IMetaObject obj = SystemInstances.ObjectMgr.GetObjectToRead(nProjectHandle, guid);
-				if (obj.Object is IDeviceObject && ((obj.Object as IDeviceObject).DeviceIdentification.Type == ETCConstants.SLAVE_TYPE))
+				IMetaObject childObject = SystemInstances.ObjectMgr.GetObjectToRead(nProjectHandle, guid);
+				if (childObject.Object is IDeviceObject && ((childObject.Object as IDeviceObject).DeviceIdentification.Type == ETCConstants.SLAVE_TYPE))
 				{
 					bOk = UpdateOneSlave(guid, nProjectHandle);
 					if (!bOk)
@@ -1828,7 +1828,7 @@ namespace PELTELOR.ElreVia.Ethercat
 						break;
 					}
 
-					bOk = UpdateSlavesRecursive(nProjectHandle, obj.SubObjectGuids);
+					bOk = UpdateSlavesRecursive(nProjectHandle, childObject.SubObjectGuids);
 					if (!bOk)
 					{
 						break;
