@@ -97,11 +97,11 @@ namespace PELTELOR.ElreVia.Ethercat
                     ISVNode[] nodes = SystemInstances.Engine.Projects.PrimaryProject.SelectedSVNodes;
                     // Exactly one node must be selected; with none or several nothing is sent.
                     if (nodes == null || nodes.Length != 1) return;
-                    IMetaObjectStub obj = nodes[0].GetMetaObjectStub();
+                    IMetaObjectStub masterStub = nodes[0].GetMetaObjectStub();
 
-                    if (obj != null)
+                    if (masterStub != null)
                     {
-                        _service.MasterGuid = obj.ObjectGuid;
+                        _service.MasterGuid = masterStub.ObjectGuid;
                         // The slave is addressed by the auto-increment address from the hidden
                         // column, not by its alias. The single selected node is used as the
                         // master.
@@ -192,11 +192,11 @@ namespace PELTELOR.ElreVia.Ethercat
             ISVNode[] nodes = prim.SelectedSVNodes;
             if (nodes == null || nodes.Length == 0) return false;
             // Only the first selected node is checked.
-            IMetaObject obj = SystemInstances.ObjectMgr.GetObjectToRead(nodes[0].ProjectHandle, nodes[0].ObjectGuid);
+            IMetaObject masterObject = SystemInstances.ObjectMgr.GetObjectToRead(nodes[0].ProjectHandle, nodes[0].ObjectGuid);
             IDeviceObject mastdevice;
-            if (obj != null && obj.Object is IDeviceObject)
+            if (masterObject != null && masterObject.Object is IDeviceObject)
             {
-                mastdevice = obj.Object as IDeviceObject;
+                mastdevice = masterObject.Object as IDeviceObject;
                 //zwingend notwendig, diese Scannerfunktionalität nur anzubieten, wenn alle Bedingungen erfüllt sind
                 //ScanAlias = true
                 foreach (IConnector ic in mastdevice.Connectors)
