@@ -176,10 +176,10 @@ namespace PELTELOR.ElreVia.Ethercat
 					XmlSerializer ser = new XmlSerializer(typeof(EtherCATDict));
 					if (ser.CanDeserialize(reader))
 					{
-						Object obj = ser.Deserialize(reader);
-						if (obj is EtherCATDict)
+						Object deserialized = ser.Deserialize(reader);
+						if (deserialized is EtherCATDict)
 						{
-							EtherCATDict etherCATDict = obj as EtherCATDict;
+							EtherCATDict etherCATDict = deserialized as EtherCATDict;
 							if (etherCATDict.Dictionary != null)
 							{
 								ReadDictionary(etherCATDict.Dictionary);
@@ -214,11 +214,11 @@ namespace PELTELOR.ElreVia.Ethercat
 						XmlSerializer ser = new XmlSerializer(typeof(EtherCATInfo));
 						if (ser.CanDeserialize(reader))
 						{
-							Object obj = ser.Deserialize(reader);
-							Type ty = obj.GetType();
-							if (obj is EtherCATInfo)
+							Object deserialized = ser.Deserialize(reader);
+							Type ty = deserialized.GetType();
+							if (deserialized is EtherCATInfo)
 							{
-								_ethercatdevice = (EtherCATInfo)obj;
+								_ethercatdevice = (EtherCATInfo)deserialized;
 							}
 						}
 						// Fallback for files whose root is EtherCATModule. Its Modules element is
@@ -248,11 +248,11 @@ namespace PELTELOR.ElreVia.Ethercat
 							XmlSerializer dummy = new XmlSerializer(typeof(EtherCATInfo));
 							if(ser.CanDeserialize(tempReader))
 							{
-								Object obj = dummy.Deserialize(tempReader);
-								Type ty = obj.GetType();
-								if(obj is EtherCATInfo)
+								Object deserialized = dummy.Deserialize(tempReader);
+								Type ty = deserialized.GetType();
+								if(deserialized is EtherCATInfo)
 								{
-									_ethercatdevice = (EtherCATInfo)obj;
+									_ethercatdevice = (EtherCATInfo)deserialized;
 								}
 							}
 						}
@@ -1431,10 +1431,10 @@ namespace PELTELOR.ElreVia.Ethercat
 														{
 															if(arTemp is ArrayInfoType)
 															{
-																ArrayInfoType array = (ArrayInfoType)arTemp;
-																if (array.Elements != null)
+																ArrayInfoType arrayInfo = (ArrayInfoType)arTemp;
+																if (arrayInfo.Elements != null)
 																{
-																	stFlagss = array.Elements;
+																	stFlagss = arrayInfo.Elements;
 																	stFlagss = ConvertToIEC(stFlagss);
 																	ConvertHelper.ConvertToUInt32(convertFromIEC, stFlagss, out uiArrayCount);
 																}
