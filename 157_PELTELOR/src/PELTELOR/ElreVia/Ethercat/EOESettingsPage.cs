@@ -77,7 +77,7 @@ namespace PELTELOR.ElreVia.Ethercat
                 // loading throws.
                 _bReloadActive = true;
                 PELTELOR.ElreVia.DeviceObject.IConnector currentCon = ConnectorEditorFrame.GetConnector(ConnectorId, false);
-                Core.Objects.IMetaObject obj = ((PELTELOR.ElreVia.Core.Objects.IObject)ConnectorEditorFrame.GetAssociatedDeviceObject(false)).MetaObject;
+                Core.Objects.IMetaObject deviceMetaObject = ((PELTELOR.ElreVia.Core.Objects.IObject)ConnectorEditorFrame.GetAssociatedDeviceObject(false)).MetaObject;
                   
                 string strAddress;
                 IParameter paramAddress;
@@ -94,9 +94,9 @@ namespace PELTELOR.ElreVia.Ethercat
                 }
                 // Without a stored address, one is derived from the object. For example, an auto
                 // address of 5 becomes 1006. The result feeds the default MAC in OnOffControls.
-                if (_iSlaveAddress == 0 && obj != null)
+                if (_iSlaveAddress == 0 && deviceMetaObject != null)
                 {
-                    _iSlaveAddress = ETCHelper.CalculateAutoAddress(obj.ObjectGuid, obj.ProjectHandle) + 1001;
+                    _iSlaveAddress = ETCHelper.CalculateAutoAddress(deviceMetaObject.ObjectGuid, deviceMetaObject.ProjectHandle) + 1001;
                 }
                 IParameter param = null;
                 if (currentCon.HostParameterSet.Contains(ETCConstants.ETC_EOE_ENABLED))
@@ -193,9 +193,9 @@ namespace PELTELOR.ElreVia.Ethercat
                 }
                 // With no stored name, the object name is used, cut to 31 characters to fit the
                 // STRING(31) parameter.
-                if (string.IsNullOrEmpty(_tbDNSName.Text) && obj != null)
+                if (string.IsNullOrEmpty(_tbDNSName.Text) && deviceMetaObject != null)
                 {
-                    string sName = obj.Name;
+                    string sName = deviceMetaObject.Name;
                     if(sName.Length > 31)
                     {
                         sName = sName.Substring(0, 31);
