@@ -764,9 +764,9 @@ namespace PELTELOR.ElreVia.Ethercat.ModularDevice
         /// <summary>
         /// Create a comma separated string from the passed byte array
         /// </summary>
-        /// <param name="array"></param>
+        /// <param name="bytes"></param>
         /// <returns></returns>
-        private string CreateCommaSeparatedString(byte[] array)
+        private string CreateCommaSeparatedString(byte[] bytes)
         {
             StringBuilder sb = new StringBuilder();
             // The separator is emitted before every byte except the first, so an empty array gives
@@ -774,7 +774,7 @@ namespace PELTELOR.ElreVia.Ethercat.ModularDevice
             string comma = string.Empty;
 
             string sep=",";
-            foreach (byte b in array)
+            foreach (byte b in bytes)
             {
                 sb.Append(comma);
                 sb.Append(b);
