@@ -232,8 +232,7 @@ namespace PELTELOR.ElreVia.Ethercat
                 doc.AppendChild(doc.CreateElement("Input"));
                 XmlDocument result = ((IGenericInterfaceExtensionProvider)(device)).CallFunction("GetBusTask", doc);
 
-                Guid guidBusTask = XmlConvert.ToGuid(result.DocumentElement.InnerText);
-                return guidBusTask;
+                return XmlConvert.ToGuid(result.DocumentElement.InnerText);
             }
             else 
                 return Guid.Empty;
