@@ -51,11 +51,10 @@ namespace PELTELOR.ElreVia.Ethercat.ModularDevice
             {
                 // The object is opened for reading only, so the device returned is not locked for
                 // modification.
-                IMetaObject metaObject1 = SystemInstances.ObjectMgr.GetObjectToRead(mos.ProjectHandle, mos.ObjectGuid);
-                if (metaObject1 != null && typeof(IDeviceObject).IsAssignableFrom(metaObject1.Object.GetType()))
+                IMetaObject metaObject = SystemInstances.ObjectMgr.GetObjectToRead(mos.ProjectHandle, mos.ObjectGuid);
+                if (metaObject != null && typeof(IDeviceObject).IsAssignableFrom(metaObject.Object.GetType()))
                 {
-                    IDeviceObject dev = metaObject1.Object as IDeviceObject;
-                    return dev;
+                    return metaObject.Object as IDeviceObject;
                 }
             }
             return null;
