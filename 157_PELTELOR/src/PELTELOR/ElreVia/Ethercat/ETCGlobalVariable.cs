@@ -520,8 +520,7 @@ namespace PELTELOR.ElreVia.Ethercat
 				if (typeof(ITaskObject).IsAssignableFrom(objectStub.ObjectType) &&
 					objectStub.Name.ToUpperInvariant() == stName.ToUpperInvariant())
 				{
-					IMetaObject objectTask = SystemInstances.ObjectMgr.GetObjectToRead(handle, objectStub.ObjectGuid);
-					return objectTask;
+					return SystemInstances.ObjectMgr.GetObjectToRead(handle, objectStub.ObjectGuid);
 				}
 			}
 			return null;
@@ -542,8 +541,7 @@ namespace PELTELOR.ElreVia.Ethercat
 				if (typeof(ITaskObject).IsAssignableFrom(objectStub.ObjectType) &&
 					objectStub.Name.ToUpperInvariant() == stName.ToUpperInvariant())
 				{
-					IMetaObject objectTask = SystemInstances.ObjectMgr.GetObjectToModify(handle, objectStub.ObjectGuid);
-					return objectTask;
+					return SystemInstances.ObjectMgr.GetObjectToModify(handle, objectStub.ObjectGuid);
 				}
 			}
 			return null;
@@ -879,8 +877,7 @@ namespace PELTELOR.ElreVia.Ethercat
 				xmlWriter.WriteEndElement();
 				xmlWriter.WriteEndElement();
 				xmlWriter.Close();
-				string stReturn = sw.ToString();
-				return stReturn;
+				return sw.ToString();
 			}
 			return string.Empty;
 		}
