@@ -934,8 +934,7 @@ namespace PELTELOR.ElreVia.ScriptDriverOnline
 		/// <exception cref="InvalidOperationException">No online connection or cannot get online application instance.</exception>
 		public IScriptOnlineDevice get_online_device()
 		{
-			ScriptOnlineDevice onlineDevice = new ScriptOnlineDevice(Application.OnlineDevice, _executionArgs);
-			return onlineDevice;
+			return new ScriptOnlineDevice(Application.OnlineDevice, _executionArgs);
 		}
 
 		/// <summary>
