@@ -28,8 +28,7 @@ namespace PELTELOR.ElreVia.FdtIntegration
 
 		public string[] CreateBatchArguments(int nIndex, bool bInvokedByContextMenu)
 		{
-			string[] stArray = new string[] { nIndex.ToString() };
-			return stArray;
+			return new string[] { nIndex.ToString() };
 		}
 
 		public string[] Subcommands

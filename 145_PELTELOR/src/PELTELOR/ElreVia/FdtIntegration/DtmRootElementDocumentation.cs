@@ -30,8 +30,7 @@ namespace PELTELOR.ElreVia.FdtIntegration
 
 		public string[] CreateBatchArguments(int nIndex, bool bInvokedByContextMenu)
 		{
-			string[] stArray = new string[] { nIndex.ToString() };
-			return stArray;
+			return new string[] { nIndex.ToString() };
 		}
 
 		/// <summary>
