@@ -134,8 +134,7 @@ namespace PELTELOR.ElreVia.FdtIntegration
                 ResumeLayout();
                 // Returns the wrapped COM object rather than the host control, so the caller talks
                 // to the OCX directly.
-                object oOcx = _activeXHost.GetOcx();
-                return oOcx;
+                return _activeXHost.GetOcx();
             }
             return null;
         }
