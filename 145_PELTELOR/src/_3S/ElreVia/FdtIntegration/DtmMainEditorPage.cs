@@ -982,18 +982,18 @@ namespace PELTELOR.ElreVia.FdtIntegration
             {
                 if (show == true)
                 {
-                    string s = Strings.ParameterTransfer;
+                    string stProgress = Strings.ParameterTransfer;
                     // The driver's message replaces the generic text when it is not blank. For
                     // example, the message "Download" with progress 40 shows "Download: 40%".
                     if (message.Trim() != String.Empty)
                     {
-                        s = message + ": " + progress.ToString() + "%";
+                        stProgress = message + ": " + progress.ToString() + "%";
                     }
                     else
                     {
-                        s = s + ": " + progress.ToString() + "%";
+                        stProgress = stProgress + ": " + progress.ToString() + "%";
                     }
-                    _lbProgress.Text = s;
+                    _lbProgress.Text = stProgress;
                 }
                 else
                 {
@@ -1026,8 +1026,8 @@ namespace PELTELOR.ElreVia.FdtIntegration
                     || _nBusType == 19
                     || _nBusType == 18)
                 {
-                    uint u = Convert.ToUInt32(_tbBusAddress.Text);
-                    if (u > 0 && u < 128)
+                    uint uiBusAddress = Convert.ToUInt32(_tbBusAddress.Text);
+                    if (uiBusAddress > 0 && uiBusAddress < 128)
                     {
                         // The last valid entry is remembered only on the range-checked bus types.
                         _stOldBusAddress = _tbBusAddress.Text;
@@ -1036,8 +1036,8 @@ namespace PELTELOR.ElreVia.FdtIntegration
                 }
                 else if (_nBusType == 33)
                 {
-                    uint u = Convert.ToUInt32(_tbBusAddress.Text);
-                    if (u >= 0 && u < 256)
+                    uint uiBusAddress = Convert.ToUInt32(_tbBusAddress.Text);
+                    if (uiBusAddress >= 0 && uiBusAddress < 256)
                     {
                         _stOldBusAddress = _tbBusAddress.Text;
                         bValid = true;
