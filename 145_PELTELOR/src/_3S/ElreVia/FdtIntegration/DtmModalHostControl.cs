@@ -86,8 +86,8 @@ namespace PELTELOR.ElreVia.FdtIntegration
                 {
                     if (inKey != null)
                     {
-                        object r = inKey.GetValue("RuntimeVersion");
-                        if (r != null)
+                        object oRuntimeVersion = inKey.GetValue("RuntimeVersion");
+                        if (oRuntimeVersion != null)
                         {
                             string stRuntimeVersion = (string)inKey.GetValue("RuntimeVersion");
                             // RuntimeVersion is stored with a leading "v". For example,
