@@ -326,24 +326,24 @@ namespace PELTELOR.ElreVia.DataSourceEditor
 		/// <returns></returns>
 		private int CompareItemsByName(ITreeTableNode node1, ITreeTableNode node2)
 		{
-			DataSourceItemNode node1_ = node1 as DataSourceItemNode;
-			DataSourceItemNode node2_ = node2 as DataSourceItemNode;
+			DataSourceItemNode itemNode1 = node1 as DataSourceItemNode;
+			DataSourceItemNode itemNode2 = node2 as DataSourceItemNode;
 			// Entries that are not DataSourceItemNode sort before real nodes.
-			if (node1_ == null && node2_ == null)
+			if (itemNode1 == null && itemNode2 == null)
 			{
 				return 0;
 			}
-			else if (node1_ != null && node2_ == null)
+			else if (itemNode1 != null && itemNode2 == null)
 			{
 				return 1;
 			}
-			else if (node1_ == null && node2_ != null)
+			else if (itemNode1 == null && itemNode2 != null)
 			{
 				return -1;
 			}
 			else
 			{
-				return string.Compare(node1_.Item.Name, node2_.Item.Name, StringComparison.OrdinalIgnoreCase);
+				return string.Compare(itemNode1.Item.Name, itemNode2.Item.Name, StringComparison.OrdinalIgnoreCase);
 			}
 		}
 
