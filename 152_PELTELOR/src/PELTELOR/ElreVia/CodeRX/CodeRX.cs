@@ -448,28 +448,28 @@ namespace PELTELOR.ElreVia.CodeRX
 		public bool Disassemble(uint uiStartAddress, StringBuilder sb, IRiscBackEnd BackEnd)
 		{
 			sb.Append(";String constant: " + m_st + "\r\n");
-			UInt32 uiFormat = uiStartAddress;
-			string st = string.Empty;
+			UInt32 uiAddress = uiStartAddress;
+			string stHex = string.Empty;
 			int nIndex = 0;
 			// Four bytes per line with an 8-digit hex address; 6 bytes give lines at the start and
 			// start+4, the second holding 2 bytes.
 			for ( int n = 0; n < m_byConstant.Length; n++ )
 			{
-				st += string.Format("{0:X2}", m_byConstant[n]);
+				stHex += string.Format("{0:X2}", m_byConstant[n]);
 				++nIndex;
 				if ( nIndex == 4 )
 				{
-					string s = string.Format("{0:X8}\t{1}\r\n", uiFormat, st);
-					sb.Append(s);
-					st = string.Empty;
-					uiFormat += 4;
+					string stLine = string.Format("{0:X8}\t{1}\r\n", uiAddress, stHex);
+					sb.Append(stLine);
+					stHex = string.Empty;
+					uiAddress += 4;
 					nIndex = 0;
 				}
 			}
-			if ( st.Length > 0 )
+			if ( stHex.Length > 0 )
 			{
-				string s = string.Format("{0:X8}\t{1}\r\n", uiFormat, st);
-				sb.Append(s);
+				string stLine = string.Format("{0:X8}\t{1}\r\n", uiAddress, stHex);
+				sb.Append(stLine);
 			}
 			return true;
 		}
