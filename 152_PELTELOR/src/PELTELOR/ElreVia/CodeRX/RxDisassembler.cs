@@ -102,12 +102,12 @@ namespace PELTELOR.ElreVia.CodeRX
     private static int ReadInt24()
     {
       // BinaryReader always reads little-endian, so the low 16 bits come first.
-      ushort us = _br.ReadUInt16();
-      short s = _br.ReadSByte();
+      ushort usLow = _br.ReadUInt16();
+      short sHigh = _br.ReadSByte();
       // The low 16 bits are read unsigned and only the top byte is signed, so the shift carries
-      // the sign. For example, bytes 00 80 FF give us = 0x8000 and s = -1, so (-1 << 16) | 0x8000
+      // the sign. For example, bytes 00 80 FF give usLow = 0x8000 and sHigh = -1, so (-1 << 16) | 0x8000
       // = -32768.
-      return (s << 16) | us;
+      return (sHigh << 16) | usLow;
     }
 
     /// <summary>
