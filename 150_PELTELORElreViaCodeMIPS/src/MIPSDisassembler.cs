@@ -1272,9 +1272,9 @@ namespace PELTELOR.ElreVia.CodeMIPS
 			
 			// Renaming runs on the finished text rather than on each operand, which is why it also
 			// reaches any prior contents of sb.
-			string a = ReplaceRegisterNames( sb.ToString() );
+			string stRenamed = ReplaceRegisterNames( sb.ToString() );
 			sb.Length = 0;
-			sb.Append(a);
+			sb.Append(stRenamed);
 			
 			return true;
 		}
@@ -1287,23 +1287,23 @@ namespace PELTELOR.ElreVia.CodeMIPS
 		/// </summary>
 		public static string ReplaceRegisterNames(string stInstruction)
 		{
-			string a = stInstruction;
+			string stRenamed = stInstruction;
 			
 			// Each pattern is a prefix of no other register number from 0 to 31, so order does not
 			// matter yet. A one-digit entry such as "$1" would corrupt "$16" and "$17" unless it
 			// is placed after the two-digit entries.
-			a = a.Replace("$0", "$zero");
-			a = a.Replace("$4", "$prm");
-			a = a.Replace("$16", "$gp1");
-			a = a.Replace("$17", "$gp2");
-			a = a.Replace("$25", "$gp");
-			a = a.Replace("$23", "$ip");
+			stRenamed = stRenamed.Replace("$0", "$zero");
+			stRenamed = stRenamed.Replace("$4", "$prm");
+			stRenamed = stRenamed.Replace("$16", "$gp1");
+			stRenamed = stRenamed.Replace("$17", "$gp2");
+			stRenamed = stRenamed.Replace("$25", "$gp");
+			stRenamed = stRenamed.Replace("$23", "$ip");
 			
-			a = a.Replace("$29", "$sp");
-			a = a.Replace("$30", "$fp");
-			a = a.Replace("$31", "$ra");
+			stRenamed = stRenamed.Replace("$29", "$sp");
+			stRenamed = stRenamed.Replace("$30", "$fp");
+			stRenamed = stRenamed.Replace("$31", "$ra");
 			
-			return a;
+			return stRenamed;
 		}
 		
 	}
