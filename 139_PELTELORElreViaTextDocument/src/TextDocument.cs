@@ -224,9 +224,9 @@ namespace PELTELOR.ElreVia.TextDocument
 		{
 			get 
 			{ 
-                int n = this.LineCount;
-                TextLine[] lines = new TextLine[n];
-                for( int i = 0; i < n; ++i)
+                int nLines = this.LineCount;
+                TextLine[] lines = new TextLine[nLines];
+                for( int i = 0; i < nLines; ++i)
                 {
                     lines[i] = new TextLine();
                     lines[i]._nId = this.GetLineId(i);
@@ -535,10 +535,10 @@ namespace PELTELOR.ElreVia.TextDocument
                             return min;
                 }
                 i = (min + max) / 2;
-                int l = GetLineEndOffset(i);
-                if (l == nOffset)
+                int nEndOffset = GetLineEndOffset(i);
+                if (nEndOffset == nOffset)
                     return i + 1;
-                else if (l < nOffset)
+                else if (nEndOffset < nOffset)
                     min = i + 1;
                 else
                     max = i - 1;
