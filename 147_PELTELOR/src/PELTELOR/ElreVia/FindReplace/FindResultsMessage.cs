@@ -101,9 +101,9 @@ namespace PELTELOR.ElreVia.FindReplace
         {
             get 
             {
-                long l;
+                long lPosition;
                 short nOffs;
-                PositionHelper.SplitPosition(_nPosition, out l, out nOffs);
+                PositionHelper.SplitPosition(_nPosition, out lPosition, out nOffs);
                 return nOffs;
             }
         }
