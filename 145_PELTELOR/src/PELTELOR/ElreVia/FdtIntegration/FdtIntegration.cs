@@ -502,10 +502,10 @@ namespace PELTELOR.ElreVia.FdtIntegration
             string stOwn = GetBusAddress(device);
             if (stOwn == null || !used.Contains(stOwn))
                 return stOwn ?? string.Empty;
-            int n = 1;
-            while (used.Contains(n.ToString()))
-                n++;
-            return n.ToString();
+            int nAddress = 1;
+            while (used.Contains(nAddress.ToString()))
+                nAddress++;
+            return nAddress.ToString();
         }
 
         private static string GetBusAddress(IDeviceObject device)
