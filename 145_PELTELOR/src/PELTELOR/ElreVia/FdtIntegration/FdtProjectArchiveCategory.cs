@@ -108,7 +108,7 @@ namespace PELTELOR.ElreVia.FdtIntegration
                 string stBulkDataPath = GetBulkDataPath (asParts[1]);
 
                 string stTemp=string.Empty;
-                Stream s = null;
+                Stream zipStream = null;
 
                 if (stBulkDataPath!=string.Empty)
                 {
@@ -121,17 +121,17 @@ namespace PELTELOR.ElreVia.FdtIntegration
                         //Create the Zip File
                         ZipUtil.ZipDirectory (stBulkDataPath, stTemp, true);
 
-                        s = File.OpenRead (stTemp);
+                        zipStream = File.OpenRead (stTemp);
                         int count;
                         // The buffer is static and shared by save and extract, so these calls must
                         // not overlap across threads.
-                        while ((count = s.Read (s_buffer, 0, s_buffer.Length)) > 0)
+                        while ((count = zipStream.Read (s_buffer, 0, s_buffer.Length)) > 0)
                             stream.Write (s_buffer, 0, count);
                     }
                     finally
                     {
-                        if (s != null)
-                            s.Close ();
+                        if (zipStream != null)
+                            zipStream.Close ();
                         DeleteTempFile (stTemp);
                     }
                 }
