@@ -924,20 +924,20 @@ namespace PELTELOR.ElreVia.FindReplace
         /// </summary>
         private void OnReplaceWithButtonClick(object sender, System.EventArgs e)
         {
-            ContextMenu m = new ContextMenu();
+            ContextMenu ctxMenu = new ContextMenu();
 
-            m.MenuItems.Add(Core.SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "RegExp_Repl0"), new EventHandler(OnRegExpRepl0Clicked));
-            m.MenuItems.Add(Core.SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "RegExp_Repl1"), new EventHandler(OnRegExpRepl1Clicked));
-            m.MenuItems.Add(Core.SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "RegExp_Repl2"), new EventHandler(OnRegExpRepl2Clicked));
-            m.MenuItems.Add(Core.SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "RegExp_Repl3"), new EventHandler(OnRegExpRepl3Clicked));
-            m.MenuItems.Add(Core.SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "RegExp_Repl4"), new EventHandler(OnRegExpRepl4Clicked));
-            m.MenuItems.Add(Core.SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "RegExp_Repl5"), new EventHandler(OnRegExpRepl5Clicked));
-            m.MenuItems.Add(Core.SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "RegExp_Repl6"), new EventHandler(OnRegExpRepl6Clicked));
-            m.MenuItems.Add(Core.SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "RegExp_Repl7"), new EventHandler(OnRegExpRepl7Clicked));
-            m.MenuItems.Add(Core.SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "RegExp_Repl8"), new EventHandler(OnRegExpRepl8Clicked));
-            m.MenuItems.Add(Core.SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "RegExp_Repl9"), new EventHandler(OnRegExpRepl9Clicked));
+            ctxMenu.MenuItems.Add(Core.SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "RegExp_Repl0"), new EventHandler(OnRegExpRepl0Clicked));
+            ctxMenu.MenuItems.Add(Core.SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "RegExp_Repl1"), new EventHandler(OnRegExpRepl1Clicked));
+            ctxMenu.MenuItems.Add(Core.SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "RegExp_Repl2"), new EventHandler(OnRegExpRepl2Clicked));
+            ctxMenu.MenuItems.Add(Core.SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "RegExp_Repl3"), new EventHandler(OnRegExpRepl3Clicked));
+            ctxMenu.MenuItems.Add(Core.SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "RegExp_Repl4"), new EventHandler(OnRegExpRepl4Clicked));
+            ctxMenu.MenuItems.Add(Core.SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "RegExp_Repl5"), new EventHandler(OnRegExpRepl5Clicked));
+            ctxMenu.MenuItems.Add(Core.SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "RegExp_Repl6"), new EventHandler(OnRegExpRepl6Clicked));
+            ctxMenu.MenuItems.Add(Core.SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "RegExp_Repl7"), new EventHandler(OnRegExpRepl7Clicked));
+            ctxMenu.MenuItems.Add(Core.SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "RegExp_Repl8"), new EventHandler(OnRegExpRepl8Clicked));
+            ctxMenu.MenuItems.Add(Core.SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "RegExp_Repl9"), new EventHandler(OnRegExpRepl9Clicked));
 
-            m.Show(this, new Point(_replaceWithButton.Left, _replaceWithButton.Bottom));
+            ctxMenu.Show(this, new Point(_replaceWithButton.Left, _replaceWithButton.Bottom));
         }
 
 
