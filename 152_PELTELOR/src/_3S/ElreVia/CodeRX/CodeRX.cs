@@ -1426,26 +1426,26 @@ namespace PELTELOR.ElreVia.CodeRX
 
 			if (MotorolaByteOrder)
 			{
-				Stream s = m_code.CodeStream;
+				Stream codeStream = m_code.CodeStream;
 
-				BinaryReader reader = new BinaryReader(s);
-				BinaryWriter writer = new BinaryWriter(s);
+				BinaryReader reader = new BinaryReader(codeStream);
+				BinaryWriter writer = new BinaryWriter(codeStream);
 
 				// swap code area
-				s.Position = 0;
+				codeStream.Position = 0;
 				// Only the code area up to nSize is swapped word by word. The string constant
 				// table behind it is left as written.
-				while (s.Position < nSize)
+				while (codeStream.Position < nSize)
 				{
-					long lPos = s.Position;
+					long lPos = codeStream.Position;
 					UInt32 uiDWord = reader.ReadUInt32();
 					uiDWord = BitHelper.Swap(uiDWord);
-					s.Position = lPos;
+					codeStream.Position = lPos;
 
 					writer.Write(uiDWord);
 				}
 				writer.Flush();
-				s.Flush();
+				codeStream.Flush();
 			}
 
 			return m_code;
