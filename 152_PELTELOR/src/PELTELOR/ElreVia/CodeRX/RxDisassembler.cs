@@ -741,7 +741,7 @@ namespace PELTELOR.ElreVia.CodeRX
                   stMov = string.Format("{0}[{1}]", uiDisplacementSrc, stReg13);
                   break;
                 case AdrMode.RegIndirectDisp16: //disp[Ri]
-                  uint uiDisplacementSrc16 = (uint)ReadUInt16();
+                  uint uiDisplacementSrc16 = ReadUInt16();
                   stMov = string.Format("{0}[{1}]", uiDisplacementSrc16, stReg13);
                   break;
               }
