@@ -91,7 +91,7 @@ namespace PELTELOR.ElreVia.CodeMIPS
                 if (m_arLabels[i] == stLabel)
                 {
                     // Every slot with this label is filled. Slots never matched keep 0.
-                    m_arOffsets[i] = (int)((uint)uiOwnAddress + nDistance);
+                    m_arOffsets[i] = (int)(uiOwnAddress + nDistance);
                     bFound = true;
                 }    
             }
