@@ -95,12 +95,12 @@ namespace PELTELOR.ElreVia.ScriptDriverOnline
 				{
 					// The first registered implementation is used and cached statically for all
 					// executors.
-					var ts = ComponentManager.Singleton.PlugInCache.GetTypes(typeof (IScriptDriverProjects).FullName);
-					if (ts.Length == 0)
+					var pluginTypes = ComponentManager.Singleton.PlugInCache.GetTypes(typeof (IScriptDriverProjects).FullName);
+					if (pluginTypes.Length == 0)
 					{
 						throw new InvalidOperationException(Resources.ScriptDriverProjectsPluginIsNotInstalled);
 					}
-					s_Projects = (IScriptDriverProjects) ComponentManager.Singleton.InstanceFactory.CreateInstance(ts[0], null);
+					s_Projects = (IScriptDriverProjects) ComponentManager.Singleton.InstanceFactory.CreateInstance(pluginTypes[0], null);
 				}
 
 				return s_Projects;
