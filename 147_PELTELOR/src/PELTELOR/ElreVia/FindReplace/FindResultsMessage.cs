@@ -194,10 +194,10 @@ namespace PELTELOR.ElreVia.FindReplace
 		{
 			get
 			{
-				string st = SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "FindResultsOccurrences");
+				string stFormat = SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "FindResultsOccurrences");
 				// The format arguments are, in order, total matches, matching objects and objects
 				// searched.
-				return String.Format(st, _nTotalFound, _nMatchingObjects, _nTotalObjectsSearched);
+				return String.Format(stFormat, _nTotalFound, _nMatchingObjects, _nTotalObjectsSearched);
 			}
 		}
 

@@ -80,9 +80,9 @@ namespace PELTELOR.ElreVia.FindReplace
         {
             get 
             { 
-                string st = SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "OccurrenceCouldNotBeReplaced");
+                string stFormat = SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "OccurrenceCouldNotBeReplaced");
                 // A null reason is formatted as an empty string.
-                return string.Format(st, _stReason);
+                return string.Format(stFormat, _stReason);
             }
         }
 
