@@ -52,9 +52,9 @@ namespace PELTELOR.ElreVia.DeviceEditorSoftMotion
             // IDeviceObject.
             if (stub != null && typeof(IDeviceObject).IsAssignableFrom(stub.ObjectType))
             {
-                IMetaObject obj = SystemInstances.ObjectMgr.GetObjectToRead(stub.ProjectHandle, stub.ObjectGuid);
-                Debug.Assert(obj != null);
-                return obj.Object as IDeviceObject;
+                IMetaObject metaObject = SystemInstances.ObjectMgr.GetObjectToRead(stub.ProjectHandle, stub.ObjectGuid);
+                Debug.Assert(metaObject != null);
+                return metaObject.Object as IDeviceObject;
             }
 
             return null;
@@ -72,10 +72,10 @@ namespace PELTELOR.ElreVia.DeviceEditorSoftMotion
             }
             if (stub != null && typeof(IDeviceObject).IsAssignableFrom(stub.ObjectType))
             {
-                IMetaObject obj = null;
-                obj = SystemInstances.ObjectMgr.GetObjectToRead(stub.ProjectHandle, stub.ObjectGuid);
-                Debug.Assert(obj != null);
-                return obj.Object as IDeviceObject;
+                IMetaObject metaObject = null;
+                metaObject = SystemInstances.ObjectMgr.GetObjectToRead(stub.ProjectHandle, stub.ObjectGuid);
+                Debug.Assert(metaObject != null);
+                return metaObject.Object as IDeviceObject;
             }
             return null;
         }
