@@ -36,9 +36,9 @@ namespace PELTELOR.ElreVia.DeviceEditorSoftMotion
                 SystemInstances.LanguageModelMgr.CreateParser(scanner);
                 i = 0;
                 //create correct value (necessary for scanner)
-                string s = "REAL#" + stValue;
+                string stLiteral = "REAL#" + stValue;
                 //Scanner starter with new string
-                scanner.Initialize(s);
+                scanner.Initialize(stLiteral);
                 // The REAL# prefix makes the scanner read the input as a REAL literal.
                 scanner.GetNext(out token);
                 do
