@@ -300,12 +300,12 @@ namespace PELTELOR.ElreVia.DeviceEditorSoftMotion
 			{
 				IConverterFromIEC cnv = SystemInstances.LanguageModelMgr.GetConverterFromIEC();
 				TypeClass tc;
-				object o;
+				object realValue;
 				try
 				{
 					// If the text cannot be converted, StartPosition keeps its previous value.
-					cnv.GetReal(value, out o, out tc);
-					pbLinearDrive.StartPosition =(double) o;
+					cnv.GetReal(value, out realValue, out tc);
+					pbLinearDrive.StartPosition =(double) realValue;
 				}
 				catch { };
 			}
@@ -316,11 +316,11 @@ namespace PELTELOR.ElreVia.DeviceEditorSoftMotion
 			{
 				IConverterFromIEC cnv = SystemInstances.LanguageModelMgr.GetConverterFromIEC();
 				TypeClass tc;
-				object o;
+				object realValue;
 				try
 				{
-					cnv.GetReal(value, out o, out tc);
-					pbLinearDrive.EndPosition =(double) o;
+					cnv.GetReal(value, out realValue, out tc);
+					pbLinearDrive.EndPosition =(double) realValue;
 				}
 				catch { };
 			}
@@ -594,7 +594,7 @@ namespace PELTELOR.ElreVia.DeviceEditorSoftMotion
 		/// <summary>
 		/// Returns true only if the whole write completed; any exception gives false.
 		/// </summary>
-		public static bool WriteValue(string var, Guid gdApp, string stDriveInstPath, object o)
+		public static bool WriteValue(string stVar, Guid gdApp, string stDriveInstPath, object value)
 		{
 			try
 			{
@@ -602,11 +602,11 @@ namespace PELTELOR.ElreVia.DeviceEditorSoftMotion
 				ILanguageModelManager lmm = SystemInstances.LanguageModelMgr;
 				IOnlineManager olmm = SystemInstances.OnlineMgr;
 
-				IVarRef volt = lmm.GetVarReference(gdApp, stDriveInstPath + "." + var);
+				IVarRef volt = lmm.GetVarReference(gdApp, stDriveInstPath + "." + stVar);
 				IOnlineVarRef ovr = olmm.CreateWatch(volt);
 				try
 				{
-					ovr.PreparedValue = o;
+					ovr.PreparedValue = value;
 
 					IOnlineApplication app = SystemInstances.OnlineMgr.GetApplication(gdApp);
 					IOnlineVarRef []ovrs = new IOnlineVarRef[] { ovr };
