@@ -82,8 +82,7 @@ namespace PELTELOR.ElreVia.DeviceEditorSoftMotion
             if (editor.ConnectorEditorFrame == null)
                 return null;
             // Null if the connector does not implement IConnector3.
-            IConnector3 conn = editor.ConnectorEditorFrame.GetConnector(editor.ConnectorId, bToModify) as IConnector3;
-            return conn;
+            return editor.ConnectorEditorFrame.GetConnector(editor.ConnectorId, bToModify) as IConnector3;
         }
     }
 }
