@@ -2391,7 +2391,7 @@ namespace PELTELOR.ElreVia.Code186
 				(short)(sStackOffset+2));
 			CodeMove(SegmentRegister.ES, Register.EDI);
 			CodeLoad(Register.EDI, TypeClass.T_WORD, SegmentRegister.SS, BaseRegister.ESI, IndexRegister.NONE, 
-				(short)sStackOffset);
+				sStackOffset);
 			CodeMove(Register.ESI, Register.EAX);
 			CodeMove(SegmentRegister.DS, Register.ECX);
 
