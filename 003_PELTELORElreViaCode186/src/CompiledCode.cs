@@ -317,15 +317,15 @@ namespace PELTELOR.ElreVia.Code186
             if (m_alCompiledEntries == null)
                 return false;
             int nOffset = 0;
-            bool b = true;
+            bool bAllDisassembled = true;
             for(int i=0; i<m_alCompiledEntries.Count; i++)
             {
                 CompiledCodeEntry cce = m_alCompiledEntries[i] as CompiledCodeEntry;
                 if(!cce.Disassemble(nOffset, ms_DisAssembler, tw))
-                    b = false;
+                    bAllDisassembled = false;
                 nOffset += cce.Length;
             }
-            return b;
+            return bAllDisassembled;
         }
 
         private	CompiledCode.Label FindLabel(string stLabel)
