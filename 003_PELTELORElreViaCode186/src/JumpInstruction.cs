@@ -57,15 +57,15 @@ namespace PELTELOR.ElreVia.Code186
 
         override public bool Disassemble(int nOffset, Code186Disassembler Disassembler, TextWriter tw)
         {
-            bool b = m_Instr1.Disassemble(nOffset, Disassembler, tw);
+            bool bResult = m_Instr1.Disassemble(nOffset, Disassembler, tw);
 
             if (m_Instr2 != null)
             {
                 // Instr2 starts right after Instr1. The return value is that of the last part
                 // disassembled.
-                b = m_Instr2.Disassemble(nOffset + m_Instr1.Length, Disassembler, tw);
+                bResult = m_Instr2.Disassemble(nOffset + m_Instr1.Length, Disassembler, tw);
             }
-            return b;
+            return bResult;
         }
 
 		public Condition GetCondition()
