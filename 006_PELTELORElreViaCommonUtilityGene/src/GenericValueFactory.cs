@@ -98,8 +98,7 @@ namespace PELTELOR.ElreVia.CommonUtility.GenericValue
 			}
 			// The bounds and base type are copied. The value starts at the lower bound, and its
 			// text starts empty.
-			SubrangeValue svup = new SubrangeValue( template.LowerBound, template.UpperBound, template.BaseType );
-			return svup;
+			return new SubrangeValue( template.LowerBound, template.UpperBound, template.BaseType );
 		}
 
 		/// <summary>
