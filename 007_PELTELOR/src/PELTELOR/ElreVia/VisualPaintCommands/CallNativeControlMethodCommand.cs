@@ -44,7 +44,7 @@ namespace PELTELOR.ElreVia.VisualPaintCommands
             m_dwID = rh.ReadDWord();
             m_dwMethodID = rh.ReadDWord();
             ushort length = rh.ReadWord();
-            m_stMethodName = rh.ReadString( (int)length, System.Text.Encoding.Default);
+            m_stMethodName = rh.ReadString( length, System.Text.Encoding.Default);
             m_dwFlags = rh.ReadDWord();
 
             // get parameters
@@ -83,83 +83,83 @@ namespace PELTELOR.ElreVia.VisualPaintCommands
         /// <summary>
         /// Convert parameter value into byte array
         /// </summary>
-        /// <param name="obj">the parameter value</param>
+        /// <param name="result">the parameter value</param>
         /// <returns>the converted byte array</returns>
-        private byte[] GetByteArrayFromResult( object obj)
+        private byte[] GetByteArrayFromResult( object result)
         {
-            byte[] param = null;
+            byte[] bytes = null;
 
             switch( (TypeClass)m_ResultParameter.dwType)
             {
                 case TypeClass.Bool:
                 case TypeClass.Bit:
-                    param = BitConverter.GetBytes((bool)obj);
+                    bytes = BitConverter.GetBytes((bool)result);
                     break;
 
                 case TypeClass.Byte:
                 case TypeClass.USInt:
-                    param = BitConverter.GetBytes((byte)obj);
+                    bytes = BitConverter.GetBytes((byte)result);
                     break;
 
                 case TypeClass.SInt:
-                    param = BitConverter.GetBytes((sbyte)obj);
+                    bytes = BitConverter.GetBytes((sbyte)result);
                     break;
 
                 case TypeClass.Word:
                 case TypeClass.UInt:
-                    param = BitConverter.GetBytes((ushort)obj);
+                    bytes = BitConverter.GetBytes((ushort)result);
                     break;
 
                 case TypeClass.Int:
-                    param = BitConverter.GetBytes((short)obj);
+                    bytes = BitConverter.GetBytes((short)result);
                     break;
 
                 case TypeClass.DInt:
-                    param = BitConverter.GetBytes((int)obj);
+                    bytes = BitConverter.GetBytes((int)result);
                     break;
 
                 case TypeClass.LInt:
-                    param = BitConverter.GetBytes((long)obj);
+                    bytes = BitConverter.GetBytes((long)result);
                     break;
 
                 case TypeClass.DWord:
                 case TypeClass.UDInt:
-                    param = BitConverter.GetBytes((uint)obj);
+                    bytes = BitConverter.GetBytes((uint)result);
                     break;
 
                 case TypeClass.LWord:
                 case TypeClass.ULInt:
-                    param = BitConverter.GetBytes((ulong)obj);
+                    bytes = BitConverter.GetBytes((ulong)result);
                     break;
 
                 case TypeClass.Real:
-                    param = BitConverter.GetBytes((float)obj);
+                    bytes = BitConverter.GetBytes((float)result);
                     break;
 
                 case TypeClass.LReal:
-                    param = BitConverter.GetBytes((double)obj);
+                    bytes = BitConverter.GetBytes((double)result);
                     break;
 
                 case TypeClass.String:
-                    param = new byte[m_ResultParameter.dwSize];
-                    byte[] strBytes = Encoding.Default.GetBytes(obj.ToString());
-                    int strLen = Math.Max(0, Math.Min(strBytes.Length, param.Length - 1));
-                    Array.Copy(strBytes, param, strLen);
-                    if( strLen < param.Length)
-                        param[strLen] = 0;
+                    bytes = new byte[m_ResultParameter.dwSize];
+                    byte[] strBytes = Encoding.Default.GetBytes(result.ToString());
+                    int strLen = Math.Max(0, Math.Min(strBytes.Length, bytes.Length - 1));
+                    Array.Copy(strBytes, bytes, strLen);
+                    if( strLen < bytes.Length)
+                        bytes[strLen] = 0;
                     break;
 
                 case TypeClass.WString:
-                    param = new byte[m_ResultParameter.dwSize];
-                    byte[] wstrBytes = Encoding.Unicode.GetBytes(obj.ToString());
-                    int wstrLen = Math.Max(0, Math.Min(wstrBytes.Length, param.Length - 2)) & ~1;
-                    Array.Copy(wstrBytes, param, wstrLen);
-                    if( wstrLen < param.Length)
-                        param[wstrLen] = 0;
+                    bytes = new byte[m_ResultParameter.dwSize];
+                    byte[] wstrBytes = Encoding.Unicode.GetBytes(result.ToString());
+                    int wstrLen = Math.Max(0, Math.Min(wstrBytes.Length, bytes.Length - 2)) & ~1;
+                    Array.Copy(wstrBytes, bytes, wstrLen);
+                    if( wstrLen < bytes.Length)
+                        bytes[wstrLen] = 0;
                     break;
             }
 
-            return param;
+            return bytes;
         }
 
         /// <summary>
@@ -180,8 +180,8 @@ namespace PELTELOR.ElreVia.VisualPaintCommands
         /// <returns>parameter value</returns>
         private object GetObjectFromTypeClass( ref NativeControlParam param, ReadHelper rh)
         {
-            object          obj = null;
-            string          str = string.Empty;
+            object          value = null;
+            string          stValue = string.Empty;
 
             param.bValid = true;
 
@@ -189,65 +189,65 @@ namespace PELTELOR.ElreVia.VisualPaintCommands
             {
                 case TypeClass.Bool:
                 case TypeClass.Bit:
-                    obj = (rh.ReadByte() != 0);
+                    value = (rh.ReadByte() != 0);
                     break;
 
                 case TypeClass.Byte:
                 case TypeClass.USInt:
-                    obj = rh.ReadByte();
+                    value = rh.ReadByte();
                     break;
 
                 case TypeClass.SInt:
-                    obj = (sbyte) rh.ReadByte();
+                    value = (sbyte) rh.ReadByte();
                     break;
 
                 case TypeClass.Word:
                 case TypeClass.UInt:
-                    obj = rh.ReadWord();
+                    value = rh.ReadWord();
                     break;
 
                 case TypeClass.Int:
-                    obj = (short)rh.ReadWord();
+                    value = (short)rh.ReadWord();
                     break;
 
                 case TypeClass.DInt:
-                    obj = (int)rh.ReadDWord();
+                    value = (int)rh.ReadDWord();
                     break;
 
                 case TypeClass.LInt:
-                    obj = (long)rh.ReadLWord();
+                    value = (long)rh.ReadLWord();
                     break;
 
                 case TypeClass.DWord:
                 case TypeClass.UDInt:
-                    obj = rh.ReadDWord();
+                    value = rh.ReadDWord();
                     break;
 
                 case TypeClass.LWord:
                 case TypeClass.ULInt:
-                    obj = rh.ReadLWord();
+                    value = rh.ReadLWord();
                     break;
 
                 case TypeClass.Real:
-                    obj = rh.ReadReal();
+                    value = rh.ReadReal();
                     break;
 
                 case TypeClass.LReal:
-                    obj = rh.ReadLReal();
+                    value = rh.ReadLReal();
                     break;
 
                 case TypeClass.String:
-                    str = rh.ReadString((int)param.dwSize, Encoding.Default);
-                    while( str.IndexOf( '\0') >= 0)
-                        str = str.Remove( str.IndexOf('\0'));
-                    obj = str;
+                    stValue = rh.ReadString((int)param.dwSize, Encoding.Default);
+                    while( stValue.IndexOf( '\0') >= 0)
+                        stValue = stValue.Remove( stValue.IndexOf('\0'));
+                    value = stValue;
                     break;
 
                 case TypeClass.WString:
-                    str = rh.ReadWString((int)param.dwSize, Encoding.Unicode);
-                    while( str.IndexOf( '\0') >= 0)
-                        str = str.Remove( str.IndexOf('\0'));
-                    obj = str;
+                    stValue = rh.ReadWString((int)param.dwSize, Encoding.Unicode);
+                    while( stValue.IndexOf( '\0') >= 0)
+                        stValue = stValue.Remove( stValue.IndexOf('\0'));
+                    value = stValue;
                     break;
 
                 case TypeClass.Time:
@@ -264,7 +264,7 @@ namespace PELTELOR.ElreVia.VisualPaintCommands
                     break;
             }
 
-            return obj;
+            return value;
         }
 
         /// <summary>
@@ -312,13 +312,13 @@ namespace PELTELOR.ElreVia.VisualPaintCommands
 
                 // search variable - control.variable.setProperty or function - control.function
                 string[] methodList = stMethodName.Split( '.');
-                object var = null;
+                object target = null;
                 while( methodList.Length > 1)
                 {
                     // get property as .net-object
-                    if( var == null)
+                    if( target == null)
                     {
-                        var = clsType.InvokeMember(  methodList[0], 
+                        target = clsType.InvokeMember(  methodList[0], 
                                                     BindingFlags.GetProperty,
                                                     null, 
                                                     ctrl.GetOcx(), 
@@ -327,10 +327,10 @@ namespace PELTELOR.ElreVia.VisualPaintCommands
                     else
                     {
                         // get member as .net-object
-                        var = var.GetType().InvokeMember(   methodList[0], 
+                        target = target.GetType().InvokeMember(   methodList[0], 
                                                             BindingFlags.InvokeMethod,
                                                             null, 
-                                                            var, 
+                                                            target, 
                                                             parameters);
                     }
 
@@ -343,19 +343,19 @@ namespace PELTELOR.ElreVia.VisualPaintCommands
                 bool bInvoked = false;
                 try
                 {
-                    object obj = null;
-                    if( var == null)
+                    object result = null;
+                    if( target == null)
                     {
                         // on control object
-                        obj = clsType.InvokeMember( m_stMethodName, BindingFlags.InvokeMethod, null, ctrl.GetOcx(), parameters );
+                        result = clsType.InvokeMember( m_stMethodName, BindingFlags.InvokeMethod, null, ctrl.GetOcx(), parameters );
                     }
                     else
                     {
                         // on additional object
-                        obj = var.GetType().InvokeMember( methodList[0], BindingFlags.InvokeMethod, null, var, parameters );
+                        result = target.GetType().InvokeMember( methodList[0], BindingFlags.InvokeMethod, null, target, parameters );
                     }
                     bInvoked = true;
-                    SendResult( obj, rend);
+                    SendResult( result, rend);
                 }
                 catch(Exception ex) 
                 {
@@ -376,18 +376,18 @@ namespace PELTELOR.ElreVia.VisualPaintCommands
                         }
 
                         // try invoke property
-                        object obj = null;
-                        if( var == null)
+                        object result = null;
+                        if( target == null)
                         {
                             // on control object
-                            obj = clsType.InvokeMember( methodList[0], flags, null, ctrl.GetOcx(), parameters );
+                            result = clsType.InvokeMember( methodList[0], flags, null, ctrl.GetOcx(), parameters );
                         }
                         else
                         {
                             // on additional object
-                            obj = var.GetType().InvokeMember( methodList[0], flags, null, var, parameters );
+                            result = target.GetType().InvokeMember( methodList[0], flags, null, target, parameters );
                         }
-                        SendResult( obj, rend);
+                        SendResult( result, rend);
                     }
                     catch(Exception ex) 
                     {
