@@ -47,14 +47,14 @@ namespace PELTELOR.ElreVia.VisualPaintCommands
         {
             System.Drawing.Rectangle rOrig = rect;
 
-            byte[] tmp = new byte[System.Text.Encoding.Default.GetByteCount(stBitmapId)];
-            System.Text.Encoding.Default.GetBytes(stBitmapId, 0, stBitmapId.Length, tmp, 0);
+            byte[] bitmapIdBytes = new byte[System.Text.Encoding.Default.GetByteCount(stBitmapId)];
+            System.Text.Encoding.Default.GetBytes(stBitmapId, 0, stBitmapId.Length, bitmapIdBytes, 0);
 
             List<byte> cmd = new List<byte>();
 			WriteDWord(cmd, 19);
 			WriteWord(cmd, 0);										// copy mode
-			WriteWord(cmd, (ushort)tmp.Length);				// bitmap id length
-			cmd.AddRange(tmp);										// bitmap id (ansi)
+			WriteWord(cmd, (ushort)bitmapIdBytes.Length);				// bitmap id length
+			cmd.AddRange(bitmapIdBytes);										// bitmap id (ansi)
 			
 			WriteWord(cmd, (ushort)rOrig.X);
 			WriteWord(cmd, (ushort)rOrig.Y);
