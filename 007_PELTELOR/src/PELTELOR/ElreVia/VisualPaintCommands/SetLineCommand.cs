@@ -108,7 +108,7 @@ namespace PELTELOR.ElreVia.VisualPaintCommands
 		{
 			// Remembers the start position, so the number of bytes consumed so far can be compared
 			// with CommandLen.
-			int tmp = rh.ReadIndex;
+			int iStartIndex = rh.ReadIndex;
 			uint style = rh.ReadDWord();
 			uint color = rh.ReadDWord();
 			ushort thickness = rh.ReadWord();
@@ -117,7 +117,7 @@ namespace PELTELOR.ElreVia.VisualPaintCommands
 
 			// Cap, join and miter fields are read only when CommandLen exceeds the bytes consumed
 			// plus 11. Otherwise cap and join stay 0 and the miter limit stays 1.
-			if((uint)rh.CommandLen > (rh.ReadIndex - tmp) + 11) // is line_ex command
+			if(rh.CommandLen > (rh.ReadIndex - iStartIndex) + 11) // is line_ex command
 			{
 				capStyle = rh.ReadWord();
 				joinStyle = rh.ReadWord();
