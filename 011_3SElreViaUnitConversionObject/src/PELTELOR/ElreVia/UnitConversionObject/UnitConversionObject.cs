@@ -714,8 +714,7 @@ namespace PELTELOR.ElreVia.UnitConversionObject
 			// side feeds _assignmentValues.
 			string strConv = ConvType.GetRevertExpression("rValue", conversion, _metaObject.ProjectHandle, _metaObject.ObjectGuid, out message);
 			IExpression rightside = lmbuilder.ParseExpression(strConv);
-	  	IExpressionStatement assignment = lmbuilder.CreateAssignmentStatement(null, leftside, rightside);
-			return assignment;
+			return lmbuilder.CreateAssignmentStatement(null, leftside, rightside);
 		}
 		/// <summary>
 		/// Pass-through body, Convert := rValue. It is used when a variable or language condition
@@ -725,15 +724,13 @@ namespace PELTELOR.ElreVia.UnitConversionObject
 		{
 			IExpression leftside = lmbuilder.CreateVariableExpression(null, "Convert");
 			IExpression rightside = lmbuilder.CreateVariableExpression(null, "rValue");
-	  	IExpressionStatement assignment = lmbuilder.CreateAssignmentStatement(null, leftside, rightside);
-			return assignment;
+			return lmbuilder.CreateAssignmentStatement(null, leftside, rightside);
 		}
 		private IExpressionStatement ReturnJustValueAsReverse(ILanguageModelBuilder lmbuilder)
 		{
 			IExpression leftside = lmbuilder.CreateVariableExpression(null, "Reverse");
 			IExpression rightside = lmbuilder.CreateVariableExpression(null, "rValue");
-	  	IExpressionStatement assignment = lmbuilder.CreateAssignmentStatement(null, leftside, rightside);
-			return assignment;
+			return lmbuilder.CreateAssignmentStatement(null, leftside, rightside);
 		}
 		
 		private bool CheckIfNewGuidIsNeeded(IUnitConversionBase conversion)
@@ -900,20 +897,20 @@ namespace PELTELOR.ElreVia.UnitConversionObject
 				}
 				else if (conversion.ConversionCondition == ConversionCondition.ConditionByVariable)
 				{
-					string str = conversion.ConditionValue;
-					if (string.IsNullOrEmpty(str) == false)
+					string stCondition = conversion.ConditionValue;
+					if (string.IsNullOrEmpty(stCondition) == false)
 					{
 						//Check if the Setting Value is right
 						//Check Error only if left or right side from "=" is empty
-						int iIndexAssignment = str.IndexOf('=');
+						int iIndexAssignment = stCondition.IndexOf('=');
 						//Remove "=" so " = " can be found
 						if (iIndexAssignment >= 0)
-							str = str.Remove(iIndexAssignment,1);
+							stCondition = stCondition.Remove(iIndexAssignment,1);
 						// Only the first '=' is removed before splitting. "a==b" becomes "a=b" and
 						// splits into "a" and "b", the two-sided form. A single "a=b" becomes
 						// "ab", gives one part and takes the warning path below, as does "a=="
 						// (right part empty).
-						string[] stConditionSplit = str.Split('=');
+						string[] stConditionSplit = stCondition.Split('=');
 						if(stConditionSplit.Length == 2 && (string.IsNullOrEmpty(stConditionSplit[0]) || string.IsNullOrEmpty(stConditionSplit[1])) || stConditionSplit.Length != 2)
 						{
 							// Picks which side of the condition setting the warning points at, 1
@@ -921,10 +918,10 @@ namespace PELTELOR.ElreVia.UnitConversionObject
 							// giving 1. "a==" becomes "a=" with '=' at the last index, giving 2.
 							// Any other shape gives 1.
 							int iErrorPointer = 1;
-							int iIndexCurrentCondition = str.IndexOf('=');
+							int iIndexCurrentCondition = stCondition.IndexOf('=');
 							if(iIndexCurrentCondition == 0)
 								iErrorPointer = 1;
-							else if (iIndexCurrentCondition == str.Length-1)
+							else if (iIndexCurrentCondition == stCondition.Length-1)
 								iErrorPointer = 2;
 							if (bForConversion == true)
 								seqBody.AddStatement(CreateConversion(lmbuilder, conversion, ConvType, out autoErrorText));
@@ -992,13 +989,13 @@ namespace PELTELOR.ElreVia.UnitConversionObject
 				}
 				else if (conversion.ConversionCondition == ConversionCondition.ConditionByLanguage)
 				{
-					string str = conversion.ConditionValue;
-					if (string.IsNullOrEmpty(str) == false && str.Trim(',', ';').Length > 0)
+					string stCondition = conversion.ConditionValue;
+					if (string.IsNullOrEmpty(stCondition) == false && stCondition.Trim(',', ';').Length > 0)
 					{
 						char[] delimiters = { ',', ';' };
 						// Both ',' and ';' separate languages, and empty entries such as those
 						// from "de,,en" are dropped.
-						string[] conditions = str.Split(delimiters, StringSplitOptions.RemoveEmptyEntries);
+						string[] conditions = stCondition.Split(delimiters, StringSplitOptions.RemoveEmptyEntries);
 						string CONDITION = null;
 						foreach (string conditionText in conditions)
 						{
