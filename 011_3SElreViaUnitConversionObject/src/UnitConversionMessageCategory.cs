@@ -28,8 +28,8 @@ namespace PELTELOR.ElreVia.UnitConversionObject
 		{
 			get 
 			{
-				string s = "PELTELOR.ElreVia.UnitConversionObject.Resources.UnitConversion_Editor.ico";
-				return SystemInstances.Engine.ResourceManager.GetIcon(this.GetType(), s); 
+				string resourceName = "PELTELOR.ElreVia.UnitConversionObject.Resources.UnitConversion_Editor.ico";
+				return SystemInstances.Engine.ResourceManager.GetIcon(this.GetType(), resourceName); 
 			}
 		}
 
