@@ -46,8 +46,8 @@ namespace PELTELOR.ElreVia.UnitConversionObject
             get
             {
                 // The string must match the manifest name of the embedded icon in this assembly.
-                string s = "PELTELOR.ElreVia.UnitConversionObject.Resources.UnitConversion_Editor.ico";
-                return SystemInstances.Engine.ResourceManager.GetIcon(this.GetType(), s);
+                string resourceName = "PELTELOR.ElreVia.UnitConversionObject.Resources.UnitConversion_Editor.ico";
+                return SystemInstances.Engine.ResourceManager.GetIcon(this.GetType(), resourceName);
             }
         }
 
@@ -55,8 +55,8 @@ namespace PELTELOR.ElreVia.UnitConversionObject
         {
             get 
             {
-                string s = "PELTELOR.ElreVia.UnitConversionObject.Resources.UnitConversion_EditorLarge.ico";
-                return SystemInstances.Engine.ResourceManager.GetIcon(this.GetType(), s);
+                string resourceName = "PELTELOR.ElreVia.UnitConversionObject.Resources.UnitConversion_EditorLarge.ico";
+                return SystemInstances.Engine.ResourceManager.GetIcon(this.GetType(), resourceName);
             }
         }
 
@@ -80,8 +80,7 @@ namespace PELTELOR.ElreVia.UnitConversionObject
         {
             // The cast throws if the component manager returns something other than a
             // UnitConversionObject for this guid.
-            UnitConversionObject obj = (UnitConversionObject)ComponentManager.Singleton.CreateInstance(Guids.UnitConversionObject);
-            return obj;
+            return (UnitConversionObject)ComponentManager.Singleton.CreateInstance(Guids.UnitConversionObject);
         }
 
         public void ObjectCreated(int nProjectHandle, Guid guidObject)
