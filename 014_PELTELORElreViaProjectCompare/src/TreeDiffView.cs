@@ -252,8 +252,7 @@ namespace PELTELOR.ElreVia.ProjectCompare
             if ((_leftProject != null && _leftProject.ProjectHandle == nProjectHandle) ||
                 (_rightProject != null && _rightProject.ProjectHandle == nProjectHandle))
             {
-                var exception = new ApplicationException(Resources.ActionCannotTakePlace);
-                return exception;
+                return new ApplicationException(Resources.ActionCannotTakePlace);
             }
             return null;
         }
@@ -270,8 +269,7 @@ namespace PELTELOR.ElreVia.ProjectCompare
             if ((_leftProject != null && _leftProject.ProjectHandle == nProjectHandle && _leftObjectGuid == objectGuid) ||
                 (_rightProject != null && _rightProject.ProjectHandle == nProjectHandle && _rightObjectGuid == objectGuid))
             {
-                var exception = new ApplicationException(Resources.ActionCannotTakePlace);
-                return exception;
+                return new ApplicationException(Resources.ActionCannotTakePlace);
             }
             return null;
         }
