@@ -120,12 +120,12 @@ namespace PELTELOR.ElreVia.OptionStorage
         {
             get 
             {
-                ICollection ic = _subKeys.Keys;
-                string[] a = new string[ ic.Count ];
+                ICollection keys = _subKeys.Keys;
+                string[] names = new string[ keys.Count ];
             
-             	ic.CopyTo( a, 0 );
+             	keys.CopyTo( names, 0 );
             
-	            return a;
+	            return names;
             }
         }
 
@@ -133,12 +133,12 @@ namespace PELTELOR.ElreVia.OptionStorage
         {
             get 
             {
-                ICollection ic = _values.Keys;
-                string[] a = new string[ ic.Count ];
+                ICollection keys = _values.Keys;
+                string[] names = new string[ keys.Count ];
             
-             	ic.CopyTo( a, 0 );
+             	keys.CopyTo( names, 0 );
             
-	            return a;
+	            return names;
             }
         }
         
