@@ -231,13 +231,13 @@ namespace PELTELOR.ElreVia.TextEditorBase
 				{
 					int line = int.Parse(arguments[0]) - 1;
 
-					object b = Common.SynEdControl_GetBuffer(focus);
+					object buffer = Common.SynEdControl_GetBuffer(focus);
 
-					Debug.Assert(b != null);
+					Debug.Assert(buffer != null);
 
 					// Move the caret to the start of the line
 					Common.SynEdControl_SetCaretPosition(focus,
-                        Common.Buffer_GetLineStartOffset(b, line));
+                        Common.Buffer_GetLineStartOffset(buffer, line));
 				}
 			}
 			catch (Exception e)
@@ -487,8 +487,8 @@ namespace PELTELOR.ElreVia.TextEditorBase
 
 				// Case changes need a non-empty selection. Both null and "" count as no selection,
 				// so the command is disabled without one.
-				string s = focus != null ? Common.SynEdControl_GetSelectedText(focus) : null;
-				return ((s != null) && (s.Length > 0));
+				string selectedText = focus != null ? Common.SynEdControl_GetSelectedText(focus) : null;
+				return ((selectedText != null) && (selectedText.Length > 0));
 			}
 		}
 
@@ -580,8 +580,8 @@ namespace PELTELOR.ElreVia.TextEditorBase
 			{
 				object focus = Common.FocusedSynEdControl;
 
-				string s = focus != null ? Common.SynEdControl_GetSelectedText(focus) : null;
-				return ((s != null) && (s.Length > 0));
+				string selectedText = focus != null ? Common.SynEdControl_GetSelectedText(focus) : null;
+				return ((selectedText != null) && (selectedText.Length > 0));
 			}
 		}
 
