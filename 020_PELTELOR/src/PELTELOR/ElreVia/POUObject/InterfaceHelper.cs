@@ -407,9 +407,9 @@ namespace PELTELOR.ElreVia.POUObject
 
                     if (implfactory != null)
                     {
-                        IImplementationObject obj = implfactory.Create();
-                        if (obj == null) break;
-                        poNewMethodObject.Implementation = obj;
+                        IImplementationObject implementation = implfactory.Create();
+                        if (implementation == null) break;
+                        poNewMethodObject.Implementation = implementation;
                     }
                     else
                     {
@@ -469,10 +469,10 @@ namespace PELTELOR.ElreVia.POUObject
             {
                 po_get = (IPropertyAccessorObject)ComponentManager.Singleton.CreateInstance(GUID_PROPACCESSOR);
                 po_get.IsGetAccessor = true;
-                IImplementationObject obj = implfactory.Create();
-                if (obj != null)
+                IImplementationObject implementation = implfactory.Create();
+                if (implementation != null)
                 {
-                    po_get.Implementation = obj;
+                    po_get.Implementation = implementation;
                     (po_get.Interface as ITextVarDeclObject).TextDocument.Text = "VAR\r\nEND_VAR\r\n";
                 }
                 else
@@ -486,10 +486,10 @@ namespace PELTELOR.ElreVia.POUObject
             {
                 po_set = (IPropertyAccessorObject)ComponentManager.Singleton.CreateInstance(GUID_PROPACCESSOR);
                 po_set.IsGetAccessor = false;
-                IImplementationObject obj = implfactory.Create();
-                if (obj != null)
+                IImplementationObject implementation = implfactory.Create();
+                if (implementation != null)
                 {
-                    po_set.Implementation = obj;
+                    po_set.Implementation = implementation;
                     (po_set.Interface as ITextVarDeclObject).TextDocument.Text = "VAR\r\nEND_VAR\r\n";
                 }
                 else
@@ -551,8 +551,7 @@ namespace PELTELOR.ElreVia.POUObject
             IPrecompileScope2 prec = (comconMy.CreatePrecompileScope(System.Guid.Empty) as IPrecompileScope2);
             if (prec == null) return null;
 
-            ISignature signFoundBase = prec.FindSignatureGlobal(exp);
-            return signFoundBase;
+            return prec.FindSignatureGlobal(exp);
         }
 
 
