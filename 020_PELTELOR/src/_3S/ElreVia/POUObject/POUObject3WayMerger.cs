@@ -36,8 +36,7 @@ namespace PELTELOR.ElreVia.POUObject
 
         public MergeResult Merge(MergeFlags flags, IObject destinationObject, IObject baseObject, IObject incomingObject)
         {
-            MergeResult result = GENERICEMBEDDEDOBJECTMERGER.Merge(flags, destinationObject, baseObject, incomingObject);
-            return result;
+            return GENERICEMBEDDEDOBJECTMERGER.Merge(flags, destinationObject, baseObject, incomingObject);
         }
 
         /// <summary>
@@ -45,8 +44,7 @@ namespace PELTELOR.ElreVia.POUObject
         /// </summary>
         public MergeResult Merge(MergeFlags flags, IObject destinationObject, IObject baseObject, IObject incomingObject, IObject olderObject)
         {
-            MergeResult result = GENERICEMBEDDEDOBJECTMERGER.Merge(flags, destinationObject, baseObject, incomingObject, olderObject);
-            return result;
+            return GENERICEMBEDDEDOBJECTMERGER.Merge(flags, destinationObject, baseObject, incomingObject, olderObject);
         }
         #endregion
 
