@@ -509,8 +509,8 @@ namespace PELTELOR.ElreVia.SymbolConfigEditor
 				return string.Empty;
 			}
 			listStringsBackwards.Reverse();
-			foreach (string item2 in listStringsBackwards)
-				sb.AppendFormat(".{0}", item2);
+			foreach (string name in listStringsBackwards)
+				sb.AppendFormat(".{0}", name);
 			return sb.ToString();
 		}
 
@@ -547,8 +547,7 @@ namespace PELTELOR.ElreVia.SymbolConfigEditor
 			{
 				return null;
 			}
-			var symbolConfigObject = (ISymbolConfigObject)metaObj.Object;
-			return symbolConfigObject;
+			return (ISymbolConfigObject)metaObj.Object;
 		}
 
         #region Toolbar handling
