@@ -132,8 +132,7 @@ namespace PELTELOR.ElreVia.SymbolConfigEditor
         {
             if (node == null)
                 throw new ArgumentNullException("node");
-            Rectangle bounds = node.GetBounds(nColumnIndex, CellBoundsPortion.Whole);
-            return bounds;
+            return node.GetBounds(nColumnIndex, CellBoundsPortion.Whole);
         }
 
         public int GetPreferredWidth(TreeTableViewNode node,  int nColumnIndex, Graphics g)
@@ -181,8 +180,7 @@ namespace PELTELOR.ElreVia.SymbolConfigEditor
         {
             if (control.Tag != null && control.Tag is SymbolAccessRightsData)
             {
-                SymbolAccessRightsData access = (SymbolAccessRightsData)control.Tag;
-                return access;
+                return control.Tag;
             }
             return null;
         }
