@@ -44,8 +44,7 @@ namespace PELTELOR.ElreVia.SymbolConfigEditor
 
     public static SymbolItem CreateNamespaceItem(SymbolItem parent, string stNamespace)
     {
-      SymbolItem to = new NamespaceSymbolItem(parent, stNamespace);
-      return to;
+      return new NamespaceSymbolItem(parent, stNamespace);
     }
 
     public static SymbolItem CreateSignatureSymbolItem(SymbolItem parent, ISymbolConfigSignature sign, int nProjectHandle)
