@@ -3003,8 +3003,7 @@ namespace PELTELOR.ElreVia.RepTool
 				// Installs all *.devdesc.xml files in the folder and its subfolders. A failure
 				// while listing the files returns 1.
 				string[] devdescFiles = Directory.GetFiles(stFolder, "*.devdesc.xml", SearchOption.AllDirectories);
-				int retVal = InstallDevices(devdescFiles);
-				return retVal;
+				return InstallDevices(devdescFiles);
 			}
 			catch(Exception e)
 			{
