@@ -24,10 +24,10 @@ namespace PELTELOR.ElreVia.DeviceEditorASInterface
 		{
 			address = 0;
 			string st = (stText ?? string.Empty).Trim().ToUpperInvariant();
-			byte flag = 0;
+			byte slaveBit = 0;
 			if (st.EndsWith("B"))
 			{
-				flag = B_SLAVE;
+				slaveBit = B_SLAVE;
 				st = st.Substring(0, st.Length - 1);
 			}
 			else if (st.EndsWith("A"))
@@ -39,7 +39,7 @@ namespace PELTELOR.ElreVia.DeviceEditorASInterface
 			{
 				return false;
 			}
-			address = (byte)(number | flag);
+			address = (byte)(number | slaveBit);
 			return true;
 		}
 	}
