@@ -81,8 +81,7 @@ namespace PELTELOR.ElreVia.DeviceEditorASInterface.Scan
 				IMetaObject metaObject = SystemInstances.ObjectMgr.GetObjectToRead( selectedSVNode.ProjectHandle, selectedSVNode.ObjectGuid );
 				if( metaObject != null )
 				{
-					IDeviceObject2 device = (IDeviceObject2)metaObject.Object;
-					return device;
+					return (IDeviceObject2)metaObject.Object;
 				}
 			}
 			return null;
