@@ -270,8 +270,7 @@ namespace PELTELOR.ElreVia.DeviceEditorASInterface.Scan
         {
             if (existingSlaves.ContainsKey(config.Address))
             {
-                bool isDifferent = !config.IsAsiConfigEqual(existingSlaves[config.Address]);
-                return isDifferent;
+                return !config.IsAsiConfigEqual(existingSlaves[config.Address]);
             }
 
             return true;
@@ -301,8 +300,7 @@ namespace PELTELOR.ElreVia.DeviceEditorASInterface.Scan
         {
             if (existingSlaves.ContainsKey(config.Address))
             {
-                bool isDifferent = !config.IsAsiConfigEqual(existingSlaves[config.Address]);
-                return isDifferent;
+                return !config.IsAsiConfigEqual(existingSlaves[config.Address]);
             }
 
             return false;
@@ -472,8 +470,7 @@ namespace PELTELOR.ElreVia.DeviceEditorASInterface.Scan
                 // catalogue entry fail the filter.
                 if (nodes != null && nodes.Length == 1)
                 {
-                    IMetaObject metaObject = nodes[0].GetObjectToRead();
-                    return metaObject;
+                    return nodes[0].GetObjectToRead();
                 }
             }
             return null;
