@@ -190,8 +190,7 @@ namespace PELTELOR.ElreVia.DeviceEditorASInterface.Util
                bool tmp1 = type.IsInteger;
                if (type != null)
                {
-                  TypeClass tmp = type.Class;
-                  return tmp;
+                  return type.Class;
                }
             }
          }
