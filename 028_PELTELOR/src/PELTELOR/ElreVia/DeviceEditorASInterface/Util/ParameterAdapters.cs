@@ -384,11 +384,10 @@ namespace PELTELOR.ElreVia.DeviceEditorASInterface.Util
    {
       public static byte[] CreateIPfromArrayString(string stValue)
       {
-         byte[] bufferIP = new byte[4];
-         byte[] buffer = bufferIP;
+         byte[] buffer = new byte[4];
 
-         string t = Regex.Replace(stValue, @"\s+", " ");
-         string[] tokens = t.Split(new char[] { '[', ',', ']' }, StringSplitOptions.RemoveEmptyEntries);
+         string stNormalized = Regex.Replace(stValue, @"\s+", " ");
+         string[] tokens = stNormalized.Split(new char[] { '[', ',', ']' }, StringSplitOptions.RemoveEmptyEntries);
          if (tokens.Length == 4)
          {
             for (int i = 0; i < 4; i++)
@@ -406,8 +405,7 @@ namespace PELTELOR.ElreVia.DeviceEditorASInterface.Util
          if(ipBytes != null && ipBytes.Length == 4)
          {
             // Produces "[192, 168, 0, 1]", the form CreateIPfromArrayString reads back.
-            string st = "[" + ipBytes[0] + ", " + ipBytes[1] + ", " + ipBytes[2] + ", " + ipBytes[3] + "]";
-            return st;
+            return "[" + ipBytes[0] + ", " + ipBytes[1] + ", " + ipBytes[2] + ", " + ipBytes[3] + "]";
          }
          return null;
       }
