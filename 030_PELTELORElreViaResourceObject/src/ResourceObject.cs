@@ -244,7 +244,7 @@ namespace PELTELOR.ElreVia.ResourceObject
 			if (project.Library)
 				return System.String.Empty;
 			
-			string text = "VAR_GLOBAL\r\n   {error '" + ResourceObsoleteMessage + "'}\r\n   DUMMY_IN_RESOURCE:INT; (* without this line the error is not shown... *)\r\n  END_VAR";
+			string stInterface = "VAR_GLOBAL\r\n   {error '" + ResourceObsoleteMessage + "'}\r\n   DUMMY_IN_RESOURCE:INT; (* without this line the error is not shown... *)\r\n  END_VAR";
 
 			StringWriter w = new StringWriter();
 			XmlTextWriter writer = new XmlTextWriter(w);
@@ -253,7 +253,7 @@ namespace PELTELOR.ElreVia.ResourceObject
 			writer.WriteStartElement("global-interface");
 			writer.WriteAttributeString("id", XmlConvert.ToString(_metaObject.ObjectGuid));
 			writer.WriteAttributeString("name", _metaObject.Name);
-			writer.WriteElementString("interface", text);
+			writer.WriteElementString("interface", stInterface);
 			writer.WriteEndElement();
 			writer.WriteEndElement();
 			// Closing flushes the XML writer, and the string is read only after that.
