@@ -458,13 +458,13 @@ namespace PELTELOR.ElreVia.TextList
 
         private bool IsMaskedSeparator(string[] tokens, ref int nIndex)
         {
-            string str = tokens[nIndex];
-            int nPos = str.Length;
+            string stToken = tokens[nIndex];
+            int nPos = stToken.Length;
             int nCount = 0;
             // A separator was masked only if the token ends in an odd number of '$'. "a$" ends in
             // one, so the separator after it belongs to the text. "a$$" ends in an escaped '$', so
             // the separator after it is a real field break.
-            while (nPos > 0 && str[nPos - 1] == '$')
+            while (nPos > 0 && stToken[nPos - 1] == '$')
             {
                 nPos--;
                 nCount++;
@@ -486,8 +486,8 @@ namespace PELTELOR.ElreVia.TextList
         /// <returns>next token from tokens[nIndex] (may be empty string) after incrementing nIndex</returns>
         public string GetNextToken(string[] tokens, ref int nIndex, bool bWithSeparator, char cSeparator)
         {
-            string str = (string)tokens[nIndex];
-            if (bWithSeparator && str.Length > 0)
+            string stToken = tokens[nIndex];
+            if (bWithSeparator && stToken.Length > 0)
             {
                 // Rejoins tokens that Split cut at a masked separator and puts the separator back.
                 // With ';', the field x$;y arrives as "x$" and "y", is rebuilt as "x$;y", and
@@ -498,12 +498,12 @@ namespace PELTELOR.ElreVia.TextList
                     if (tokens.Length <= (nIndex + 1))
                         break;
                     ++nIndex;
-                    str += cSeparator;
-                    str += tokens[nIndex];
+                    stToken += cSeparator;
+                    stToken += tokens[nIndex];
                 }
             }
             ++nIndex;
-            return UnmaskIECString(str, bWithSeparator, cSeparator);
+            return UnmaskIECString(stToken, bWithSeparator, cSeparator);
         }
 
 		public void Import(string stText, TextListFileType fileType)
