@@ -108,8 +108,7 @@ namespace PELTELOR.ElreVia.TextList
 		{
 			// Created through ComponentManager by TextListObject.TypeGuid rather than with new.
 			// The registered type must derive from TextListObject for the cast to succeed.
-			TextListObject obj = (TextListObject)ComponentManager.Singleton.CreateInstance(TextListObject.TypeGuid);
-			return obj;
+			return (TextListObject)ComponentManager.Singleton.CreateInstance(TextListObject.TypeGuid);
 		}
 
 		/// <summary>
