@@ -508,8 +508,7 @@ namespace PELTELOR.ElreVia.TextList {
 		/// <returns>An empty string.</returns>
 		public string Save() {
 			// Nothing is serialized here; the result is always an empty string.
-			string textList = string.Empty;
-			return textList;
+			return string.Empty;
 		}
 
 		/// <summary>
