@@ -773,9 +773,9 @@ namespace PELTELOR.ElreVia.TextList
 						if ( !bExport )
 							progress.TaskProgress(progressPrefix, sReadLine.Length);
 
-						string[] array = sReadLine.Split(sep);
+						string[] stColumns = sReadLine.Split(sep);
 						// skip lines of unknown text lists
-						string textListName = array[COLUMNINDEX_TEXTLISTNAME];
+						string textListName = stColumns[COLUMNINDEX_TEXTLISTNAME];
 
 						if(!textListSet.ContainsKey(textListName))
 						{
@@ -798,7 +798,7 @@ namespace PELTELOR.ElreVia.TextList
 						}
 			
 						// Replace masked strings
-						UnmaskTextStrings(array, textList, sep, 1);
+						UnmaskTextStrings(stColumns, textList, sep, 1);
 
 						TextListRow newRow = new TextListRow();
 
@@ -819,7 +819,7 @@ namespace PELTELOR.ElreVia.TextList
 							newID = textList.GetUniqueIDString();
 						}
 
-						newRow.ID = array[COLUMNINDEX_ID];
+						newRow.ID = stColumns[COLUMNINDEX_ID];
 						// A generated ID is used only for global-list rows with an empty ID
 						// column.
 						if(String.IsNullOrEmpty(newRow.ID) && textList is IGlobalTextListObject)
@@ -827,15 +827,15 @@ namespace PELTELOR.ElreVia.TextList
 							newRow.ID = newID;
 						}
 
-						newRow.Default = array[COLUMNINDEX_DEFAULT];
-						Utilities.AddLanguageTexts(newRow, array, fileLanguages, textList.Languages, COLUMNINDEX_LANGUAGES_START);
+						newRow.Default = stColumns[COLUMNINDEX_DEFAULT];
+						Utilities.AddLanguageTexts(newRow, stColumns, fileLanguages, textList.Languages, COLUMNINDEX_LANGUAGES_START);
 						
 						string search;
 						int col;
 
 						// Global lists match file rows by default text (column 1); other lists
 						// match by ID (column 0).
-						GetSearchTextAndColumn(array, isGlobalTextList, out search, out col);
+						GetSearchTextAndColumn(stColumns, isGlobalTextList, out search, out col);
 						
 						if(textList.ContainsText(search, col, out nObjIndex))
 						{
@@ -1016,9 +1016,9 @@ namespace PELTELOR.ElreVia.TextList
 					
 				string sReadLine=streamReader.ReadLine() ?? string.Empty;
 
-				string[] array = sReadLine.Split(sep);
+				string[] stColumns = sReadLine.Split(sep);
 
-				if(array.Length < 2)
+				if(stColumns.Length < 2)
 				{
 					// "defaultalt" and "defaultold" both have 10 characters, so index 10 of the
 					// header is taken as the separator.
@@ -1026,13 +1026,13 @@ namespace PELTELOR.ElreVia.TextList
 					{
 						char c = sReadLine[10];
 						sep[0] = c;
-						array = sReadLine.Split(sep);
+						stColumns = sReadLine.Split(sep);
 					}
 				}
 
 				// A replacement file must have exactly 3 columns: old default text, new default
 				// text, command.
-				if(array.Length != 3)
+				if(stColumns.Length != 3)
 				{
 					string errorInfo = string.Format(Strings.ImportFileNotReplacementFile, stImportFileName);
 					SystemInstances.Engine.MessageService.Error(errorInfo);
@@ -1058,16 +1058,16 @@ namespace PELTELOR.ElreVia.TextList
 						sReadLine=streamReader.ReadLine();
 						while (!String.IsNullOrEmpty(sReadLine))
 						{
-							array = sReadLine.Split(sep);
-							if(array.Length != 3)
+							stColumns = sReadLine.Split(sep);
+							if(stColumns.Length != 3)
 							{
 								sReadLine=streamReader.ReadLine();
 								continue;
 							}
 							
-							string oldtoken = array[COLUMNINDEX_DEFAULT_OLD];
-							string newtoken = array[COLUMNINDEX_DEFAULT_NEW];
-							string command = array[COLUMNINDEX_REPLACEMENT_COMMAND];
+							string oldtoken = stColumns[COLUMNINDEX_DEFAULT_OLD];
+							string newtoken = stColumns[COLUMNINDEX_DEFAULT_NEW];
+							string command = stColumns[COLUMNINDEX_REPLACEMENT_COMMAND];
 
 							// Only rows whose command equals REPLACE exactly, case included,
 							// change the list. Lines with another column count are skipped.
