@@ -450,15 +450,15 @@ namespace PELTELOR.ElreVia.MethodObject
                     if ((node as XmlElement)["PositionIds"] != null)
                     {
                         List<long> positionIds = new List<long>();
-                        foreach (XmlNode node2 in (node as XmlElement)["PositionIds"].ChildNodes)
+                        foreach (XmlNode positionIdNode in (node as XmlElement)["PositionIds"].ChildNodes)
                         {
-                            if (!(node2 is XmlElement) || node2.Name != "PositionId") continue;
-                            long l;
+                            if (!(positionIdNode is XmlElement) || positionIdNode.Name != "PositionId") continue;
+                            long positionId;
                             // Ids that do not parse as long are dropped without error, so the
                             // array can be shorter than the list in the XML.
-                            if (long.TryParse((node2 as XmlElement).InnerText, out l))
+                            if (long.TryParse((positionIdNode as XmlElement).InnerText, out positionId))
                             {
-                                positionIds.Add(l);
+                                positionIds.Add(positionId);
                             }
                         }
                         searchableTextBlock.PositionIds = positionIds.ToArray();
@@ -473,13 +473,13 @@ namespace PELTELOR.ElreVia.MethodObject
                     if ((node as XmlElement)["PositionOffsets"] != null)
                     {
                         List<int> positionOffsets = new List<int>();
-                        foreach (XmlNode node2 in (node as XmlElement)["PositionOffsets"].ChildNodes)
+                        foreach (XmlNode positionOffsetNode in (node as XmlElement)["PositionOffsets"].ChildNodes)
                         {
-                            if (!(node2 is XmlElement) || node2.Name != "PositionOffset") continue;
-                            int i;
-                            if (int.TryParse((node2 as XmlElement).InnerText, out i))
+                            if (!(positionOffsetNode is XmlElement) || positionOffsetNode.Name != "PositionOffset") continue;
+                            int positionOffset;
+                            if (int.TryParse((positionOffsetNode as XmlElement).InnerText, out positionOffset))
                             {
-                                positionOffsets.Add(i);
+                                positionOffsets.Add(positionOffset);
                             }
                         }
                         searchableTextBlock.PositionOffsets = positionOffsets.ToArray();
