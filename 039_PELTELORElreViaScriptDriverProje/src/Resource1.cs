@@ -20,8 +20,7 @@ namespace PELTELOR.ElreVia.ScriptDriverProjects
 		{
 			// Uses CurrentCulture and falls back to the neutral resources. A key found nowhere
 			// yields null, not an exception.
-			String str = STR_Resources.GetString(i_stResourceName, CultureInfo.CurrentCulture);
-			return str;
+			return STR_Resources.GetString(i_stResourceName, CultureInfo.CurrentCulture);
 		}
 
 
