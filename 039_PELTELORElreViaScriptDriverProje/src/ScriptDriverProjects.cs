@@ -44,8 +44,7 @@ namespace PELTELOR.ElreVia.ScriptDriverProjects
             // given. Nothing is kept between calls.
             IExtendedObject<IScriptProject> prj = ScriptDriverProjects.Instance.CreateScriptProject(nProjectHandle);
             IExtendedObject<IScriptObject> obj = ScriptDriverProjects.Instance.CreateScriptObject(prj, objectGuid);
-            ConflictResolve resolve = _python.resolve_conflict(obj);
-            return resolve;
+            return _python.resolve_conflict(obj);
         }
 
         public void ReportAdded(int nProjectHandle, Guid objectGuid)
