@@ -214,8 +214,7 @@ namespace PELTELOR.ElreVia.ScriptDriverProjects
 
 			private Guid[] GetReadableCategoryGuids()
 			{
-				var catIdArray = (Guid[])_scriptProjectInfo.GetReadable().GetValue(PROPERTY_LIBRARYCATEGORYIDS);
-				return catIdArray;
+				return (Guid[])_scriptProjectInfo.GetReadable().GetValue(PROPERTY_LIBRARYCATEGORYIDS);
 			}
 
 			private ILibraryCategory[] GetReadableCategoryList()
