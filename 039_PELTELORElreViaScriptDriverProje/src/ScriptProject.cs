@@ -318,9 +318,7 @@ namespace PELTELOR.ElreVia.ScriptDriverProjects
                     this.ExportToStream(reporter, service, exportObjects, bExportFolderStructure, bPlainText, stream);
 
                     byte[] exportData = stream.ToArray();
-                    string s = Encoding.UTF8.GetString(exportData);
-
-                    return s;
+                    return Encoding.UTF8.GetString(exportData);
                 }
             }
             using (Stream stream = new FileStream(stPath, FileMode.Create, FileAccess.ReadWrite))
@@ -545,10 +543,10 @@ namespace PELTELOR.ElreVia.ScriptDriverProjects
             IObjectManager7 objectMgr7 = SI.ObjectMgr as IObjectManager7;
 
             Core.Components.Profile profile;
-            string s;
-            if (objectMgr7.GetProfile(this.handle, out profile, out s))
+            string stProjectProfileName;
+            if (objectMgr7.GetProfile(this.handle, out profile, out stProjectProfileName))
             {
-                if (s.Equals(stProfileName))
+                if (stProjectProfileName.Equals(stProfileName))
                     return profile;
             }
 
