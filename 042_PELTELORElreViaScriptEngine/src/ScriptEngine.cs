@@ -625,8 +625,7 @@ namespace PELTELOR.ElreVia.ScriptEngine
                 return null;
 
             string stEncodingName = m.Groups[1].Captures[0].Value;
-            Encoding encoding = FindEncoding(stEncodingName);
-            return encoding;
+            return FindEncoding(stEncodingName);
         }
 
         private static Encoding FindEncoding(String stName)
