@@ -306,8 +306,7 @@ namespace PELTELOR.ElreVia.DeviceEditorProfibusSlave
                 IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToRead(e.ProjectHandle, e.ObjectGuid);
                 if (mo != null && typeof(IDeviceObject).IsAssignableFrom(mo.Object.GetType()))
                 {
-                    IDeviceObject doo = mo.Object as IDeviceObject;
-                    return doo;
+                    return mo.Object as IDeviceObject;
                 }
             }
             return null;
