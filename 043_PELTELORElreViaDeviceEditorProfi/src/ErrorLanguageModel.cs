@@ -48,8 +48,7 @@ namespace PELTELOR.ElreVia.DeviceEditorProfibusSlave
             xmlWriter.WriteEndElement();
             xmlWriter.WriteEndElement();
             xmlWriter.Close();
-            string lanModel = strWriter.ToString();
-            return lanModel;
+            return strWriter.ToString();
         }
     }
 }
