@@ -814,8 +814,8 @@ namespace PELTELOR.ElreVia.POUEditor
 			// The result always has an "Output" root. Unknown functions return it empty. For
 			// UndoableReplace it holds "true" or "false", e.g. input nPosition 120, nLength 5,
 			// stReplacement "x" gives "true" once a part accepts the replace.
-			XmlDocument temp = new XmlDocument ();
-			temp.AppendChild (temp.CreateElement ("Output"));
+			XmlDocument output = new XmlDocument ();
+			output.AppendChild (output.CreateElement ("Output"));
 			
 			switch (stFunction)
 			{
@@ -830,13 +830,13 @@ namespace PELTELOR.ElreVia.POUEditor
 					nPosition = long.Parse (functionData.DocumentElement ["nPosition"].InnerText);
 					nLength = int.Parse (functionData.DocumentElement ["nLength"].InnerText);
 					stReplacement = functionData.DocumentElement ["stReplacement"].InnerText;
-					temp.DocumentElement.InnerText = XmlConvert.ToString (UndoableReplace (nPosition, nLength, stReplacement));
+					output.DocumentElement.InnerText = XmlConvert.ToString (UndoableReplace (nPosition, nLength, stReplacement));
 					break;
 				}
 				default:
 					break;
 			}
-			return temp;
+			return output;
 		}
 #endregion
 
