@@ -1256,17 +1256,17 @@ namespace PELTELOR.ElreVia.RepTool
 							if(!bAlreadyExists)
 							{
 								newRef.Add(sb.ToString());
-								string[] arr = new string[newRef.Count];
-								newRef.CopyTo(arr);
-								qualifiedLibs[stTitle] = arr;
+								string[] stDisplayNames = new string[newRef.Count];
+								newRef.CopyTo(stDisplayNames);
+								qualifiedLibs[stTitle] = stDisplayNames;
 							}
 	
 						}
 						else
 						{
-							string[] arr = new string[1];
-							arr[0] = sb.ToString();
-							qualifiedLibs.Add(stTitle, arr);
+							string[] stDisplayNames = new string[1];
+							stDisplayNames[0] = sb.ToString();
+							qualifiedLibs.Add(stTitle, stDisplayNames);
 						}
 					}
 					// A second library with the same display key is listed as ignored; the first
