@@ -125,12 +125,12 @@ namespace PELTELOR.ElreVia.POUEditor {
         /// </summary>
         public Control[] Panes {
             get {
-                List<Control> list = new List<Control>();
+                List<Control> panes = new List<Control>();
                 if (_interfaceDiffViewer != null && _interfaceDiffViewer.Panes != null)
-                    list.AddRange(_interfaceDiffViewer.Panes); 
+                    panes.AddRange(_interfaceDiffViewer.Panes); 
                 if (_implementationDiffViewer != null && _implementationDiffViewer.Panes != null)
-                    list.AddRange(_implementationDiffViewer.Panes);
-                return list.ToArray();
+                    panes.AddRange(_implementationDiffViewer.Panes);
+                return panes.ToArray();
             }
         }
 
