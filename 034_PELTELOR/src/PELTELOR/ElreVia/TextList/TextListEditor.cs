@@ -199,12 +199,12 @@ namespace PELTELOR.ElreVia.TextList
 		{
 			get
 			{
-				List<int> list = new List<int>();
+				List<int> rowIndices = new List<int>();
 				foreach(TreeTableViewNode node in _treeTableView.SelectedNodes)
 				{
-					list.Add(node.Index);
+					rowIndices.Add(node.Index);
 				}
-				return list.ToArray();
+				return rowIndices.ToArray();
 			}
 		}
 		// This method is defined in the IEditor interface. 
