@@ -4897,7 +4897,7 @@ namespace PELTELOR.ElreVia.RepTool
 				{
 					// Header layout: Id, Default, one column per language, then Libraries.
 					// FillTextListItemsImport reads this same layout.
-					string lang = (string) allLanguages[i];
+					string lang = allLanguages[i];
 					stLine = string.Format("{0}\t", lang);
 					sr.Write(stLine);
 				}
