@@ -477,7 +477,7 @@ namespace PELTELOR.ElreVia.TextList
 					if (bChangeText) 
 					{
 						// get information about visualization if we have to change the Text
-						metaObject = (IMetaObject) SystemInstances.ObjectMgr.GetObjectToRead(nProjectHandle, o.ObjectGuid);
+						metaObject = SystemInstances.ObjectMgr.GetObjectToRead(nProjectHandle, o.ObjectGuid);
 
 						if (!ContainsOldText((IVisualObject)metaObject.Object, stOldText))
 							continue;
@@ -585,7 +585,7 @@ namespace PELTELOR.ElreVia.TextList
 						if (bChangeText) 
 						{
 							// get information about visualization if we have to change the Text
-							metaObject = (IMetaObject) SystemInstances.ObjectMgr.GetObjectToRead(nProjectHandle, o.ObjectGuid);
+							metaObject = SystemInstances.ObjectMgr.GetObjectToRead(nProjectHandle, o.ObjectGuid);
 
 							if (!ContainsOldText((IVisualObject)metaObject.Object, stOldText))
 								continue;
@@ -732,7 +732,7 @@ namespace PELTELOR.ElreVia.TextList
 			// matches at index 2. Languages past the existing count are appended.
 			for (int i=0; i<newLanguages.Count; i++)
 			{
-				string stLanguage = (string)newLanguages[i];
+				string stLanguage = newLanguages[i];
 				if (i < textList.Languages.Count)
 				{
 					if (!textList.Languages[i].Equals(stLanguage))
@@ -756,7 +756,7 @@ namespace PELTELOR.ElreVia.TextList
 				bool bLanguageFound = false;
 				for  (int j = 0; j < stLoadedLanguages.Count ; j++)
 				{
-					if (String.Compare((string)stLoadedLanguages[j], stLanguage, StringComparison.OrdinalIgnoreCase) == 0)
+					if (String.Compare(stLoadedLanguages[j], stLanguage, StringComparison.OrdinalIgnoreCase) == 0)
 					{
 						bLanguageFound = true;
 						// The text for loaded language j sits at column j + nStartIndex. With
