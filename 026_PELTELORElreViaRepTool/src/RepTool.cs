@@ -4304,7 +4304,7 @@ namespace PELTELOR.ElreVia.RepTool
 
 				#endregion
 				
-				IUserManagement userMgmt = (IUserManagement)(object)ComponentManager.Singleton.InstanceFactory.GetSystemInstance(typeof (IUserManagement).FullName);
+				IUserManagement userMgmt = (IUserManagement)ComponentManager.Singleton.InstanceFactory.GetSystemInstance(typeof (IUserManagement).FullName);
 
 				string[] aLibs = System.IO.Directory.GetFiles(stLibraryDir, "*.library", System.IO.SearchOption.TopDirectoryOnly);
 
@@ -4428,7 +4428,7 @@ namespace PELTELOR.ElreVia.RepTool
 											}
 											else
 											{
-												tlr.LanguageTexts.Add((string)item._languageTexts[i]);
+												tlr.LanguageTexts.Add(item._languageTexts[i]);
 												bChanged = true;
 											}
 										}
@@ -4817,7 +4817,7 @@ namespace PELTELOR.ElreVia.RepTool
 										{
 											item._bConflicts = true;
 											++nConflicts;
-											item._conflicts.Add((string)item._languageTexts[j] + "|" + (string)tlr.LanguageTexts[j]);
+											item._conflicts.Add(item._languageTexts[j] + "|" + (string)tlr.LanguageTexts[j]);
 										}
 									}
 								}
