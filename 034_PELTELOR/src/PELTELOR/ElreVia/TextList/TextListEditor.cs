@@ -1095,7 +1095,7 @@ namespace PELTELOR.ElreVia.TextList
 										row.Default = newtoken;
 									}
 
-									Utilities.UpdateVisualizations((int)projectHandle, (ITextListObject)globalTL.Object, true, true, oldtoken, newtoken);
+									Utilities.UpdateVisualizations(projectHandle, (ITextListObject)globalTL.Object, true, true, oldtoken, newtoken);
 								}
 							}
                             sReadLine = streamReader.ReadLine();
