@@ -1249,8 +1249,8 @@ namespace PELTELOR.ElreVia.TextList
             // sMetaPos is the char offset inside the cell. The range is cut out and the
             // replacement put at the same offset. A range past the cell end makes String.Remove
             // throw.
-            stText = stText.Remove((int)sMetaPos, nLength);
-            stText = stText.Insert((int)sMetaPos, stReplacement);
+            stText = stText.Remove(sMetaPos, nLength);
+            stText = stText.Insert(sMetaPos, stReplacement);
             switch (pos.Column)
             {
                 case 0:
