@@ -104,11 +104,11 @@ if (ioCode == 0x7 && (id >= 1 && id <= 4) )
                 int bits;
                 // I1 wins over I0 when both are set. The result is multiplied by four, so I1 gives
                 // 16 bits and I0 gives 8.
-                if ((slaveConfig.IdCode2 & 0x02) == (int)Bits.I1)
+                if ((slaveConfig.IdCode2 & (int)Bits.I1) == (int)Bits.I1)
                 {
                     bits = 4;
                 }
-                else if ((slaveConfig.IdCode2 & 0x01) == (int)Bits.I0)
+                else if ((slaveConfig.IdCode2 & (int)Bits.I0) == (int)Bits.I0)
                 {
                     bits = 2;
                 }
@@ -118,7 +118,7 @@ if (ioCode == 0x7 && (id >= 1 && id <= 4) )
                 }
 
                 // if Id2.I3 == 1 input, otherwise output
-                bool is_input = (slaveConfig.IdCode2 & 0x08) == (int)Bits.I3;
+                bool is_input = (slaveConfig.IdCode2 & (int)Bits.I3) == (int)Bits.I3;
                 if (is_input)
                 {
                     inputs = bits * 4;
