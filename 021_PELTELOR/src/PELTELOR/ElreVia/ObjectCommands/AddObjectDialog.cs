@@ -168,16 +168,16 @@ namespace PELTELOR.ElreVia.ObjectCommands
 				{
 					selectedNonFolderSVNode = selectedNodes[0];
 					// Skips folder nodes up to the nearest non-folder ancestor. If every ancestor
-					// is a folder, x ends as null and the selection is treated as having no parent
+					// is a folder, nonFolderNode ends as null and the selection is treated as having no parent
 					// object.
-					ISVNode x = selectedNonFolderSVNode;
+					ISVNode nonFolderNode = selectedNonFolderSVNode;
 					for (
 						;
-						x != null && x.IsFolder;
-						x = x.Parent) {}
-					if (x != null)
+						nonFolderNode != null && nonFolderNode.IsFolder;
+						nonFolderNode = nonFolderNode.Parent) {}
+					if (nonFolderNode != null)
 					{
-						selectedNonFolderMetaObject = SystemInstances.ObjectMgr.GetObjectToRead (x.ProjectHandle, x.ObjectGuid);
+						selectedNonFolderMetaObject = SystemInstances.ObjectMgr.GetObjectToRead (nonFolderNode.ProjectHandle, nonFolderNode.ObjectGuid);
 					}
 				}
 
@@ -214,12 +214,12 @@ namespace PELTELOR.ElreVia.ObjectCommands
 								if (!_bInvokedFromContextMenu)
 								{
 									// find the first parent sv node supporting objects of type 'factory'
-									Guid x = selectedNonFolderMetaObject.ParentObjectGuid;
+									Guid parentGuid = selectedNonFolderMetaObject.ParentObjectGuid;
 									// Guid.Empty is the parent GUID of a top-level object, so the
 									// walk ends there.
-									while (x != Guid.Empty)
+									while (parentGuid != Guid.Empty)
 									{
-										IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToRead(project.Handle, x);
+										IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToRead(project.Handle, parentGuid);
 										Debug.Assert (mo != null);
 
 										if ( CheckObjectRelationships (project.Handle, mo, factory) )
@@ -229,7 +229,7 @@ namespace PELTELOR.ElreVia.ObjectCommands
 											break;
 										}
 			
-										x = mo.ParentObjectGuid;
+										parentGuid = mo.ParentObjectGuid;
 									}
 									// No ancestor accepted, so fall back to creating the object
 									// without a parent. A null node records that on the list item.
@@ -631,9 +631,9 @@ namespace PELTELOR.ElreVia.ObjectCommands
 			{
 				// Same folder-skipping walk as in OnLoad. The result is null at top level or under
 				// folders only.
-				ISVNode x = _parentSVNode;
-				for (; x != null && x.IsFolder; x = x.Parent);
-				return x;
+				ISVNode nonFolderNode = _parentSVNode;
+				for (; nonFolderNode != null && nonFolderNode.IsFolder; nonFolderNode = nonFolderNode.Parent);
+				return nonFolderNode;
 			}
 		}
 	}
