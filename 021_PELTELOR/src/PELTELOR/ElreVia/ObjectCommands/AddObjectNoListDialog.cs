@@ -154,11 +154,11 @@ namespace PELTELOR.ElreVia.ObjectCommands
 		private void DeriveParentObjectGuid()
 		{
 			_selectedNonFolderParentObjectGuid = Guid.Empty;
-			ISVNode x = _selectedSVNode;
-			for (; x != null && x.IsFolder; x = x.Parent);
-			if (x != null)
+			ISVNode nonFolderNode = _selectedSVNode;
+			for (; nonFolderNode != null && nonFolderNode.IsFolder; nonFolderNode = nonFolderNode.Parent);
+			if (nonFolderNode != null)
 			{
-				_selectedNonFolderParentObjectGuid = x.ObjectGuid;
+				_selectedNonFolderParentObjectGuid = nonFolderNode.ObjectGuid;
 			}
 		}
 
