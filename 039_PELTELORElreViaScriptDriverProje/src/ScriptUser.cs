@@ -42,14 +42,14 @@ namespace PELTELOR.ElreVia.ScriptDriverProjects
             {
                 // Authentication is per project; without one, check_password and change_password
                 // throw InvalidOperationException.
-                IUserAuthentication a = Common.UserManagement.GetAuthentication(_parent.Parent.Handle);
+                IUserAuthentication authentication = Common.UserManagement.GetAuthentication(_parent.Parent.Handle);
 
-                if ( a == null )
+                if ( authentication == null )
                 {
                     throw new InvalidOperationException(Resource1.NoUserAuthenticationForProject);
                 }
 
-                return a;
+                return authentication;
             }
         }
 
