@@ -687,8 +687,7 @@ namespace PELTELOR.ElreVia.TextList
 					if (headerColumns.Length < 2 && sHeaderLine.StartsWith("TextList"))
 					{
 						// the character after the first column name is the separator
-						char c = sHeaderLine[8];
-						sep[0] = c;
+						sep[0] = sHeaderLine[8];
 						headerColumns = sHeaderLine.Split(sep);
 					}
 					fileLanguages = new List<string>();
@@ -1024,8 +1023,7 @@ namespace PELTELOR.ElreVia.TextList
 					// header is taken as the separator.
 					if(sReadLine.ToLowerInvariant().StartsWith("defaultalt") || sReadLine.ToLowerInvariant().StartsWith("defaultold"))
 					{
-						char c = sReadLine[10];
-						sep[0] = c;
+						sep[0] = sReadLine[10];
 						stColumns = sReadLine.Split(sep);
 					}
 				}
