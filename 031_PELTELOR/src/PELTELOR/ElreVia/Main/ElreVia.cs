@@ -46,8 +46,8 @@ namespace PELTELOR.ElreVia.Main
         {
             Application.EnableVisualStyles();
             Application.DoEvents();
-            ElreVia ut = new ElreVia();
-            ut.Run(args);
+            ElreVia program = new ElreVia();
+            program.Run(args);
             // Environment.Exit ends the process even if foreground threads are still running, so
             // every path that returns from Run ends with exit code 0.
             Environment.Exit(0);
