@@ -27,7 +27,7 @@ namespace PELTELOR.ElreVia.IPMCLI
     /// Command-line front end. It accepts one action, serializes runs through a named system-wide
     /// mutex and dispatches to one static handler per action.
     /// </summary>
-    class Foo
+    class CommandLineFrontEnd
     {
         /// <summary>
         /// Created only once the command line is valid. It stays null on earlier returns, which the

@@ -1,11 +1,11 @@
 namespace PELTELOR.ElreVia.IPMCLI
 {
-    /// <summary>The program's entry: the work is Foo.InnerMain's, whose result is the exit code.</summary>
+    /// <summary>The program's entry: the work is CommandLineFrontEnd.InnerMain's, whose result is the exit code.</summary>
     class Program
     {
         static int Main(string[] args)
         {
-            return Foo.InnerMain(args);
+            return CommandLineFrontEnd.InnerMain(args);
         }
     }
 }
