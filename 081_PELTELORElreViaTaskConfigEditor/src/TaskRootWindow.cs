@@ -61,69 +61,69 @@ namespace PELTELOR.ElreVia.TaskConfigEditor
         /// </summary>
         public void Show(ITargetTaskInfo4 tti)
         {
-			string s = string.Empty;
-			string m = string.Empty;
-			m = string.Format(SystemInstances.Engine.ResourceManager.GetString(typeof(Resources), "MaxNumOfTasks"), tti.MaxNumOfTasks);
-            s += m;
-            s += "\r\n";
+			string settingsText = string.Empty;
+			string line = string.Empty;
+			line = string.Format(SystemInstances.Engine.ResourceManager.GetString(typeof(Resources), "MaxNumOfTasks"), tti.MaxNumOfTasks);
+            settingsText += line;
+            settingsText += "\r\n";
             // Minimum and maximum cycle times are listed only for targets that support interval
             // tasks.
             if (tti.SupportInterval)
 			{
-				m = string.Format(SystemInstances.Engine.ResourceManager.GetString(typeof(Resources), "MaxNumOfCyclicTasks"), tti.MaxIntervalTasks);
-                s += m;
-                s += "\r\n";
+				line = string.Format(SystemInstances.Engine.ResourceManager.GetString(typeof(Resources), "MaxNumOfCyclicTasks"), tti.MaxIntervalTasks);
+                settingsText += line;
+                settingsText += "\r\n";
 
-				uint dwCycleTimeMin = tti.CycleTimeMin;
+				uint dwCycleTime = tti.CycleTimeMin;
 				// A minimum cycle time of zero produces no line.
-				if (dwCycleTimeMin != 0)
+				if (dwCycleTime != 0)
 				{
-					m = string.Format(SystemInstances.Engine.ResourceManager.GetString(typeof(Resources), "MinCycleTime"), dwCycleTimeMin);
-                    s += m;
-                    s += "\r\n";
+					line = string.Format(SystemInstances.Engine.ResourceManager.GetString(typeof(Resources), "MinCycleTime"), dwCycleTime);
+                    settingsText += line;
+                    settingsText += "\r\n";
 				}
 
-				dwCycleTimeMin = tti.CycleTimeMax;
+				dwCycleTime = tti.CycleTimeMax;
 				// A maximum cycle time equal to int.MaxValue produces no line. The uint value is
 				// compared against that int sentinel.
-				if (dwCycleTimeMin != int.MaxValue)
+				if (dwCycleTime != int.MaxValue)
 				{
-					m = string.Format(SystemInstances.Engine.ResourceManager.GetString(typeof(Resources), "MaxCycleTime"), dwCycleTimeMin);
-                    s += m;
-                    s += "\r\n";
+					line = string.Format(SystemInstances.Engine.ResourceManager.GetString(typeof(Resources), "MaxCycleTime"), dwCycleTime);
+                    settingsText += line;
+                    settingsText += "\r\n";
 				}
 			}
 			if (tti.SupportFreewheeling)
 			{
-				m = string.Format(SystemInstances.Engine.ResourceManager.GetString(typeof(Resources), "MaxNumOfFreewheelingTasks"), tti.MaxFreeTasks);
-                s += m;
-                s += "\r\n";
+				line = string.Format(SystemInstances.Engine.ResourceManager.GetString(typeof(Resources), "MaxNumOfFreewheelingTasks"), tti.MaxFreeTasks);
+                settingsText += line;
+                settingsText += "\r\n";
 			}
 			if (tti.SupportEvent)
 			{
-				m = string.Format(SystemInstances.Engine.ResourceManager.GetString(typeof(Resources), "MaxNumOfEventTasks"), tti.MaxEventTasks);
-                s += m;
-                s += "\r\n";
+				line = string.Format(SystemInstances.Engine.ResourceManager.GetString(typeof(Resources), "MaxNumOfEventTasks"), tti.MaxEventTasks);
+                settingsText += line;
+                settingsText += "\r\n";
 			}
 			if (tti.SupportExternal)
 			{
-				m = string.Format(SystemInstances.Engine.ResourceManager.GetString(typeof(Resources), "MaxNumOfExternalEventTasks"), tti.MaxExternalEvents);
-                s += m;
-                s += "\r\n";
+				line = string.Format(SystemInstances.Engine.ResourceManager.GetString(typeof(Resources), "MaxNumOfExternalEventTasks"), tti.MaxExternalEvents);
+                settingsText += line;
+                settingsText += "\r\n";
 			}
 
 			if (tti.SupportStatus)
 			{
-				m = string.Format(SystemInstances.Engine.ResourceManager.GetString(typeof(Resources), "MaxNumOfStatusTasks"), tti.MaxStatusTasks);	
-                s += m;
-                s += "\r\n";
+				line = string.Format(SystemInstances.Engine.ResourceManager.GetString(typeof(Resources), "MaxNumOfStatusTasks"), tti.MaxStatusTasks);	
+                settingsText += line;
+                settingsText += "\r\n";
 			}
 
 			if (tti.SystemTick != string.Empty)
 			{
-				m = string.Format(SystemInstances.Engine.ResourceManager.GetString(typeof(Resources), "SystemTick"), tti.SystemTick);
-                s += m;
-                s += "\r\n";
+				line = string.Format(SystemInstances.Engine.ResourceManager.GetString(typeof(Resources), "SystemTick"), tti.SystemTick);
+                settingsText += line;
+                settingsText += "\r\n";
 			}
 
 			if (tti.SupportExtendedWatchdog)
@@ -137,21 +137,21 @@ namespace PELTELOR.ElreVia.TaskConfigEditor
 					uint dwWDCycleTimeMax = iTargetTaskInfo7.WatchDogTimeMax;
 					if (dwWDCycleTimeMax != int.MaxValue)
 					{
-						m = string.Format(SystemInstances.Engine.ResourceManager.GetString(typeof(Resources), "MaxWatchDogTime"), dwWDCycleTimeMax);
-                        s += m;
-                        s += "\r\n";
+						line = string.Format(SystemInstances.Engine.ResourceManager.GetString(typeof(Resources), "MaxWatchDogTime"), dwWDCycleTimeMax);
+                        settingsText += line;
+                        settingsText += "\r\n";
 					}
 
-					int dwSensMin = iTargetTaskInfo7.MaxWatchDogSensitivity;
-					if (dwSensMin != int.MaxValue)
+					int nSensitivityMax = iTargetTaskInfo7.MaxWatchDogSensitivity;
+					if (nSensitivityMax != int.MaxValue)
 					{
-						m = string.Format(SystemInstances.Engine.ResourceManager.GetString(typeof(Resources), "MaxWatchDogSensitivity"), dwSensMin);
-                        s += m;
-                        s += "\r\n";
+						line = string.Format(SystemInstances.Engine.ResourceManager.GetString(typeof(Resources), "MaxWatchDogSensitivity"), nSensitivityMax);
+                        settingsText += line;
+                        settingsText += "\r\n";
 					}
 				}
 			}
-            _labelSettings.Text = s;
+            _labelSettings.Text = settingsText;
         }
 
     }
