@@ -216,15 +216,15 @@ namespace PELTELOR.ElreVia.TaskConfigEditor
         {
             // Every plugin type registered for IImplementationObjectFactory is created first; a
             // type whose creation throws is left out without notice.
-            ArrayList arrayList = new ArrayList();
+            ArrayList factories = new ArrayList();
             foreach (Guid guid in
             ComponentManager.Singleton.PlugInCache.GetTypesFast(
                                     typeof(IImplementationObjectFactory).FullName, null))
             {
                 try
                 {
-                    object o = ComponentManager.Singleton.CreateInstance(guid);
-                    arrayList.Add(o);
+                    object factory = ComponentManager.Singleton.CreateInstance(guid);
+                    factories.Add(factory);
                 }
                 catch
                 {
@@ -241,7 +241,7 @@ namespace PELTELOR.ElreVia.TaskConfigEditor
                 // resumes even if filling fails.
                 languages.BeginUpdate();
                 languages.Items.Clear();
-                foreach (IImplementationObjectFactory implObjFactory in arrayList)
+                foreach (IImplementationObjectFactory implObjFactory in factories)
                 {
                     // Factories implementing IImplementationObjectFactory2 are listed only while
                     // IsAvailable is true; plain factories are always listed.
