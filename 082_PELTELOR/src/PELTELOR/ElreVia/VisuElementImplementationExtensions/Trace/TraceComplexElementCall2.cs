@@ -449,8 +449,8 @@ public class TraceComplexElementCall2 : IComplexElementCall, IComplexElementCall
                 _visualElem = visuData.GetVisualElem(visualElementIEC);
                 if(null == _visualElem)
                 {
-                    string s = StringsVisuElementImplementationExtensions.TraceNoVisualElementInstance_Error;
-                    _initParams.VisuMessageManager.AddError(s
+                    string message = StringsVisuElementImplementationExtensions.TraceNoVisualElementInstance_Error;
+                    _initParams.VisuMessageManager.AddError(message
                                                            ,_initParams.SourcePosition);
                 }
                 else
@@ -467,8 +467,8 @@ public class TraceComplexElementCall2 : IComplexElementCall, IComplexElementCall
                     }
                     if(null == packetContainer)
                     {
-                        string s = StringsVisuElementImplementationExtensions.TraceNoITraceMgrPacketContainer_Error;
-                        _initParams.VisuMessageManager.AddError(s
+                        string message = StringsVisuElementImplementationExtensions.TraceNoITraceMgrPacketContainer_Error;
+                        _initParams.VisuMessageManager.AddError(message
                                                                ,_initParams.SourcePosition);
                     }
                     else
@@ -528,21 +528,21 @@ public class TraceComplexElementCall2 : IComplexElementCall, IComplexElementCall
                 }
                 else
                 {
-                    string s = StringsVisuElementImplementationExtensions.TraceNoIGenericSetterProvider_Error;
-                    _initParams.VisuMessageManager.AddError(s, _initParams.SourcePosition);
+                    string message = StringsVisuElementImplementationExtensions.TraceNoIGenericSetterProvider_Error;
+                    _initParams.VisuMessageManager.AddError(message, _initParams.SourcePosition);
                 }
                 Initialize(globalContext);
             }
             else
             {
-                string s = StringsVisuElementImplementationExtensions.TraceNoIVisuFbFPlot_Error;
-                _initParams.VisuMessageManager.AddError(s, _initParams.SourcePosition);
+                string message = StringsVisuElementImplementationExtensions.TraceNoIVisuFbFPlot_Error;
+                _initParams.VisuMessageManager.AddError(message, _initParams.SourcePosition);
             }
         }
         else
         {
-            string s = StringsVisuElementImplementationExtensions.TraceNoIGenericGetterProvider_Error;
-            _initParams.VisuMessageManager.AddError(s, _initParams.SourcePosition);
+            string message = StringsVisuElementImplementationExtensions.TraceNoIGenericGetterProvider_Error;
+            _initParams.VisuMessageManager.AddError(message, _initParams.SourcePosition);
         }
     }
 
