@@ -119,18 +119,18 @@ namespace PELTELOR.ElreVia.VisuElementImplementationExtensions.AlarmTable {
 			sCountLines = 0;
 			// Each CRLF-separated line is wrapped on its own. The line counts add up, and the
 			// reported width is that of the widest line.
-			String[] arrayString = stString.Split(StringMeasurer.LINE_BREAK_CHARACTERS, int.MaxValue, StringSplitOptions.None);
+			String[] inputLines = stString.Split(StringMeasurer.LINE_BREAK_CHARACTERS, int.MaxValue, StringSplitOptions.None);
 
-			for(int i = 0; i < arrayString.Length; i++) {
+			for(int i = 0; i < inputLines.Length; i++) {
 				short lengthOfString = 0;
 				short countLinesOfString = 0;
-				arrayString[i] = MeasureLine(arrayString[i], font, iMaxLength, bInsertLineBreaks, out lengthOfString, out countLinesOfString);
+				inputLines[i] = MeasureLine(inputLines[i], font, iMaxLength, bInsertLineBreaks, out lengthOfString, out countLinesOfString);
 				sCountLines += countLinesOfString;
 				sLength = Math.Max(lengthOfString, sLength);
 			}
 
 			if(bInsertLineBreaks) {
-				result = String.Join(StringMeasurer.LINE_BREAK_CHARACTER, arrayString);
+				result = String.Join(StringMeasurer.LINE_BREAK_CHARACTER, inputLines);
 			}
 
 			return result;
@@ -147,7 +147,7 @@ namespace PELTELOR.ElreVia.VisuElementImplementationExtensions.AlarmTable {
 
 			if(size.Width > iMaxLength) {
 				string[] worte = stString.Split(' ');
-				List<string> list = new List<string>();
+				List<string> lines = new List<string>();
 				string line = String.Empty;
 				int iWidth = 0;
 				int lastWidth = 0;
@@ -158,15 +158,15 @@ namespace PELTELOR.ElreVia.VisuElementImplementationExtensions.AlarmTable {
 						sb.Append(" ");
 					}
 					sb.Append(worte[wort]);
-					string s = sb.ToString();
+					string candidate = sb.ToString();
 					System.Drawing.Size dimension = new System.Drawing.Size(10, 20);
-					size = System.Windows.Forms.TextRenderer.MeasureText(s, font, dimension, System.Windows.Forms.TextFormatFlags.NoPadding);
+					size = System.Windows.Forms.TextRenderer.MeasureText(candidate, font, dimension, System.Windows.Forms.TextFormatFlags.NoPadding);
 					if(size.Width <= iMaxLength || 0 == lastWidth) {
-						line = s;
+						line = candidate;
 						iWidth = size.Width;
 					} else {
 						if(bInsertLineBreaks) {
-							list.Add(line);
+							lines.Add(line);
 						}
 						sCountLines++;
 
@@ -184,11 +184,11 @@ namespace PELTELOR.ElreVia.VisuElementImplementationExtensions.AlarmTable {
 				}
 				// The last partial line is always added and counted, even when line breaks are not
 				// inserted.
-				list.Add(line);
+				lines.Add(line);
 				sCountLines++;
 				sLength = Math.Max(sLength, (short) iWidth);
 				if(bInsertLineBreaks) {
-					result = String.Join(StringMeasurer.LINE_BREAK_CHARACTER, list);
+					result = String.Join(StringMeasurer.LINE_BREAK_CHARACTER, lines);
 				}
 			} else {
 				sLength = (short) size.Width;
