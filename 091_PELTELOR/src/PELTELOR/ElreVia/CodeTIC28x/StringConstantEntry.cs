@@ -69,7 +69,7 @@ namespace PELTELOR.ElreVia.CodeTIC28x
 		{
 			sb.AppendLine(";Begin constant:");
 			sb.AppendLine(";"+_st);
-			string str;
+			string strLine;
 			uint uiAddress = uiInstructionAddress;
 			string strConstant = string.Empty;
 			int nLen = 0;
@@ -81,8 +81,8 @@ namespace PELTELOR.ElreVia.CodeTIC28x
 				nLen++;
 				if (nLen == 4)
 				{
-					str = string.Format("{0:X8}\t{1}\r\n", uiAddress, strConstant);
-					sb.Append(str);
+					strLine = string.Format("{0:X8}\t{1}\r\n", uiAddress, strConstant);
+					sb.Append(strLine);
 					strConstant = string.Empty;
 					uiAddress += 4;
 					nLen = 0;
@@ -90,8 +90,8 @@ namespace PELTELOR.ElreVia.CodeTIC28x
 			}
 			if (strConstant.Length > 0)
 			{
-				str = string.Format("{0:X8}\t{1}\r\n", uiAddress, strConstant);
-				sb.Append(str);
+				strLine = string.Format("{0:X8}\t{1}\r\n", uiAddress, strConstant);
+				sb.Append(strLine);
 			}
 			
 			sb.Append(";End constant");
