@@ -21,16 +21,16 @@ namespace PELTELOR.ElreVia.CodeTIC28x
 			// Decodes one word and appends a single listing line to sb, always, even when the
 			// instruction is unknown. Whether FPU opcodes are decoded at all follows codeGen.FPU;
 			// with it off they come back as "???".
-			string s = Disassemble (uiInstruction, uiInstructionAddress, codeGen.FPU); 
+			string strInstruction = Disassemble (uiInstruction, uiInstructionAddress, codeGen.FPU); 
 			string bpLabel = "  ";
 			if (bBreakpoint) 
 				bpLabel = "BP";
 			// Line layout: 8-digit hex address, "BP" or two spaces, 8-digit hex code, then the
 			// text. For address 0x3F8000 with a breakpoint the line starts "003F8000 BP ".
-			sb.AppendFormat ("{0:X8} {1} {2:X8}:  {3}", uiInstructionAddress, bpLabel, uiInstruction, s);
+			sb.AppendFormat ("{0:X8} {1} {2:X8}:  {3}", uiInstructionAddress, bpLabel, uiInstruction, strInstruction);
 
 			// unknown instruction returns false
-			if (s.IndexOf ('?') >= 0)
+			if (strInstruction.IndexOf ('?') >= 0)
 				return false;
 
 			// Any '?' in the text counts as unknown. That covers both the "???" fallback and the
@@ -71,7 +71,7 @@ namespace PELTELOR.ElreVia.CodeTIC28x
 			byte shiftCount;
 			int targetAddress;
 			uint value;
-			uint flag;
+			uint selector;
 			byte ar;
 			byte arRegister;
 			byte idxRegister;
@@ -111,8 +111,8 @@ namespace PELTELOR.ElreVia.CodeTIC28x
 						value = BitHelper.GetBits (uiInstruction, 0, 22);
 						// The two-bit selector picks LB (1), LC (2) or FFC (3). A value of 0 is
 						// unknown.
-						flag = BitHelper.GetBits ((uint)hw, 6, 2); 
-						switch (flag)
+						selector = BitHelper.GetBits ((uint)hw, 6, 2); 
+						switch (selector)
 						{
 							case 0x01:
 								return String.Format ("{0,-10}#0x{1:X8}", "LB", value); 
