@@ -4070,10 +4070,10 @@ namespace PELTELOR.ElreVia.CodeTIC28x
 		{
 			if (bVersionGreaterEqualV35100 && this.Adapter is PELTELOR.ElreVia.Core.LanguageModel.ICodeAdapter6)
 			{
-                                object o = ((PELTELOR.ElreVia.Core.LanguageModel.ICodeAdapter6)(object)Adapter).GetExpressionProperty(PELTELOR.ElreVia.Core.LanguageModel.ExpressionProperties.IntermediateResult, expr);
-                                if (o != null && o is bool)
+                                object property = ((PELTELOR.ElreVia.Core.LanguageModel.ICodeAdapter6)Adapter).GetExpressionProperty(PELTELOR.ElreVia.Core.LanguageModel.ExpressionProperties.IntermediateResult, expr);
+                                if (property != null && property is bool)
                                 {
-                                        return (bool)o;
+                                        return (bool)property;
                                 }
 			}
 			return false;
