@@ -1599,8 +1599,7 @@ namespace PELTELOR.ElreVia.VisuElementImplementationExtensions
 
 		public IVisualElementIEC GetOwner(IGlobalContext GlobalContext)
         {
-            IVisualElementIEC ret = _visuElemOwner;
-            return ret;
+            return _visuElemOwner;
         }
 
         public bool SetOwner(IVisualElementIEC visuElem, IGlobalContext GlobalContext)
