@@ -45,8 +45,7 @@ namespace PELTELOR.ElreVia.GVLEditor
             if (netVarSettings == null || netVarSettings.ProtocolCount <= 0)
                 return null; // No network settings
 
-            NetVarPropertiesControl ctrl = new NetVarPropertiesControl();
-            return ctrl;
+            return new NetVarPropertiesControl();
         }
 
         /// <summary>
