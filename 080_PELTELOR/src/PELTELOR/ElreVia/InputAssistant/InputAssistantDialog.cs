@@ -2056,8 +2056,7 @@ namespace PELTELOR.ElreVia.InputAssistant
 			get
 			{	
 				TreeTableViewNode viewNode = _textSearchView.SelectedNodes.Count > 0 ? _textSearchView.SelectedNodes[0] : null;
-				TextSearchItemNode modelNode = _textSearchView.GetModelNode(viewNode) as TextSearchItemNode;
-				return modelNode;
+				return _textSearchView.GetModelNode(viewNode) as TextSearchItemNode;
 			}
 		}
 
