@@ -78,7 +78,7 @@ namespace PELTELOR.ElreVia.CodeTIC28x
 			uint addr;
 			byte loadSelector;
 			string opcode1, opcode2;
-			string temp;
+			string condSuffix;
 			string cond;
 			string fpuReg1;
 			string fpuReg2;
@@ -719,12 +719,12 @@ namespace PELTELOR.ElreVia.CodeTIC28x
 							case 0xA:
 								if (byte1 >7)
 									goto done;
-								temp = string.Empty;
+								condSuffix = string.Empty;
 								// A condition nibble of 0xF means unconditional, so no condition
 								// suffix is added.
 								if (byte2lo!=0xF)
-									temp = "," + Common.Cond(byte2lo);
-								return String.Format ("{0,-10}{1},{2}{3}", "MOV32", Common.GetFPUReg(byte1), Common.Loc(byte0, false), temp); 
+									condSuffix = "," + Common.Cond(byte2lo);
+								return String.Format ("{0,-10}{1},{2}{3}", "MOV32", Common.GetFPUReg(byte1), Common.Loc(byte0, false), condSuffix); 
 
 							case 0xC:
 								if ((byte2lo != 0x4)||(byte1hi != 0)||(BitHelper.GetBit (byte1lo, 3)!=0))
@@ -896,10 +896,10 @@ namespace PELTELOR.ElreVia.CodeTIC28x
 								}
 								else
 								{
-									temp = string.Empty;
+									condSuffix = string.Empty;
 									if (byte2lo!=0xF)
-										temp = "," + Common.Cond (byte2lo);
-									return String.Format ("{0,-10}{1},{2}{3}", "MOV32", fpuReg1, fpuReg2, temp);// without condition CND = 0xf
+										condSuffix = "," + Common.Cond (byte2lo);
+									return String.Format ("{0,-10}{1},{2}{3}", "MOV32", fpuReg1, fpuReg2, condSuffix);// without condition CND = 0xf
 								}
 
 							case 0xE:
