@@ -324,7 +324,7 @@ namespace PELTELOR.ElreVia.VisuElementImplementationExtensions.Trend.TrendStorag
 			{
 				IServiceTagEnumerator serviceTagEnumeratorFirstLevel = null;
 				IServiceTagReader serviceTagReaderFirstLevel = null;
-				int i2 = 0;
+				int iVariableIndex = 0;
 				// Tag 7 uses the results of tags 3, 133, 6 and 9, so those must come earlier in
 				// the reply.
 				foreach (IServiceTagReader currentTag in reader)
@@ -349,7 +349,7 @@ namespace PELTELOR.ElreVia.VisuElementImplementationExtensions.Trend.TrendStorag
 						{
 							#region readVariables
 							serviceTagEnumeratorFirstLevel = currentTag.GetEnumerator();
-							i2 = 0;
+							iVariableIndex = 0;
 							while (serviceTagEnumeratorFirstLevel.MoveNext()) 
 							{
 								serviceTagReaderFirstLevel = serviceTagEnumeratorFirstLevel.Current;
@@ -362,10 +362,10 @@ namespace PELTELOR.ElreVia.VisuElementImplementationExtensions.Trend.TrendStorag
 									}
 									case 8:
 									{
-										if (i2 < sTracecontrolsCountVariablesUsed && i2 < variablesDisplay.Length && i2 < bRelevantVariables.Length)
+										if (iVariableIndex < sTracecontrolsCountVariablesUsed && iVariableIndex < variablesDisplay.Length && iVariableIndex < bRelevantVariables.Length)
 										{
 											string stVariable = string.Empty;
-											TraceMgrVariable traceMgrVariable = variablesDisplay[i2] as TraceMgrVariable;
+											TraceMgrVariable traceMgrVariable = variablesDisplay[iVariableIndex] as TraceMgrVariable;
 											if (traceMgrVariable != null)
 											{
 												traceMgrVariable.GraphColor = serviceTagReaderFirstLevel.ReadInt();
@@ -382,10 +382,10 @@ namespace PELTELOR.ElreVia.VisuElementImplementationExtensions.Trend.TrendStorag
 												traceMgrVariable.VariableName = stVariable;
 											}
 											// Prüfen, ob ein Variable angezeigt werden soll
-											bRelevantVariables[i2] = dictClientVar.ContainsKey(stVariable);
+											bRelevantVariables[iVariableIndex] = dictClientVar.ContainsKey(stVariable);
 
 										}
-										i2++;
+										iVariableIndex++;
 										break;
 									}
 									default:
@@ -395,10 +395,10 @@ namespace PELTELOR.ElreVia.VisuElementImplementationExtensions.Trend.TrendStorag
 							}
 							// Variables the reply did not describe are cleared so they get no
 							// plot.
-							while(i2<bRelevantVariables.Length)
+							while(iVariableIndex<bRelevantVariables.Length)
 							{
-								bRelevantVariables[i2] = false;
-								i2++;
+								bRelevantVariables[iVariableIndex] = false;
+								iVariableIndex++;
 							}
 							visuStructElementCallParamTrace5.Set_paxrelevantvariables(bRelevantVariables);
 
@@ -416,17 +416,17 @@ namespace PELTELOR.ElreVia.VisuElementImplementationExtensions.Trend.TrendStorag
 						{
 							#region struktur TracemgrConfigEntry lesen
 							serviceTagEnumeratorFirstLevel = currentTag.GetEnumerator();
-							i2 = 0;
+							iVariableIndex = 0;
 							while (serviceTagEnumeratorFirstLevel.MoveNext()) 
 							{
 								// Entries beyond the announced count are dropped.
-								if (paTraceConfigEntries == null || i2 >= paTraceConfigEntries.Length)
+								if (paTraceConfigEntries == null || iVariableIndex >= paTraceConfigEntries.Length)
 								{
 									break;
 								}
 								// An entry created for a tag other than 5 keeps its defaults and
 								// counts as not relevant.
-								paTraceConfigEntries[i2] = new TrendStructTraceConfigurationEntry();
+								paTraceConfigEntries[iVariableIndex] = new TrendStructTraceConfigurationEntry();
 								serviceTagReaderFirstLevel = serviceTagEnumeratorFirstLevel.Current;
 								switch (serviceTagReaderFirstLevel.TagId) 
 								{
@@ -435,9 +435,9 @@ namespace PELTELOR.ElreVia.VisuElementImplementationExtensions.Trend.TrendStorag
 										byte bOrderedBitsValues = serviceTagReaderFirstLevel.ReadByte();
 										short sVarType = serviceTagReaderFirstLevel.ReadShort();
 										byte bBitSize = serviceTagReaderFirstLevel.ReadByte();
-										paTraceConfigEntries[i2].bRelevantVariable = (0 == bOrderedBitsValues)?false:true;
-										paTraceConfigEntries[i2].iVarType = sVarType;
-										paTraceConfigEntries[i2].iVarSize = bBitSize;
+										paTraceConfigEntries[iVariableIndex].bRelevantVariable = (0 == bOrderedBitsValues)?false:true;
+										paTraceConfigEntries[iVariableIndex].iVarType = sVarType;
+										paTraceConfigEntries[iVariableIndex].iVarSize = bBitSize;
 										break;
 									}
 									default:
@@ -445,7 +445,7 @@ namespace PELTELOR.ElreVia.VisuElementImplementationExtensions.Trend.TrendStorag
 										break;
 									}
 								}
-								i2++;
+								iVariableIndex++;
 							}
 							#endregion struktur TracemgrConfigEntry lesen
 							break;
@@ -512,21 +512,21 @@ namespace PELTELOR.ElreVia.VisuElementImplementationExtensions.Trend.TrendStorag
 									(iAnzahlBitsValues < iCountBitsValues))
 							{
 								bool bAreAllVariablesNULL = AreAllVariablesNULL(pucValidityInfo, iCountBytes, iValidityIndex);
-								for (i2 = 0; i2 < iCountEntries; i2++)
+								for (iVariableIndex = 0; iVariableIndex < iCountEntries; iVariableIndex++)
 								{
 									// An entry with no data, or one not shown, still receives the
 									// null value for this timestamp.
 									float fVal = fNullValue;
 									bool bIsVariableNull=false;
-									if (paTraceConfigEntries[i2].bRelevantVariable)
+									if (paTraceConfigEntries[iVariableIndex].bRelevantVariable)
 									{
 										// Nur von der SPS zurückgelieferten samples verwenden
-										if ((paTraceConfigEntries[i2].iVarSize + 7) / 8 <= currentTag.UnreadContentSize)
+										if ((paTraceConfigEntries[iVariableIndex].iVarSize + 7) / 8 <= currentTag.UnreadContentSize)
 										{
-											fVal = ReadVariableValue(currentTag, paTraceConfigEntries[i2].iVarType);
+											fVal = ReadVariableValue(currentTag, paTraceConfigEntries[iVariableIndex].iVarType);
 										}
 
-										if (bRelevantVariables[i2])	
+										if (bRelevantVariables[iVariableIndex])	
 										{
 											// Wenn alle Variablen NULL sind, dann ist die einzelne Variable auch NULL
 											if (bAreAllVariablesNULL)	
@@ -535,7 +535,7 @@ namespace PELTELOR.ElreVia.VisuElementImplementationExtensions.Trend.TrendStorag
 											}
 											else
 											{
-												bIsVariableNull = IsVariableNull(pucValidityInfo , iCountBytes, iValidityIndex, i2);
+												bIsVariableNull = IsVariableNull(pucValidityInfo , iCountBytes, iValidityIndex, iVariableIndex);
 											}
 										} 
 										else
@@ -544,19 +544,19 @@ namespace PELTELOR.ElreVia.VisuElementImplementationExtensions.Trend.TrendStorag
 										}
 										// Sizes are summed in bits against the total from the
 										// start of tag 7.
-										iAnzahlBitsValues += paTraceConfigEntries[i2].iVarSize;
+										iAnzahlBitsValues += paTraceConfigEntries[iVariableIndex].iVarSize;
 									}
 									// Die anzuzeigenden Samples werden hinzugefügt
 									if(!bIsVariableNull)
 									{
-										((IVisuTracePlotData2)plotDataSource[i2]).AddSample(plitimeStamps[iSample], fVal, _globalContext);
+										((IVisuTracePlotData2)plotDataSource[iVariableIndex]).AddSample(plitimeStamps[iSample], fVal, _globalContext);
 									}
 								}
 								// Alle nicht angezeigten Samples auch hinzufügen, da der bisherige Client auch aus
 								// diesen Daten die anzuzeigenden Daten 
-								for (i2 = Math.Max((int)sTracecontrolsCountVariablesUsed, 0); i2 < iCountAllVariables; i2++)
+								for (iVariableIndex = Math.Max((int)sTracecontrolsCountVariablesUsed, 0); iVariableIndex < iCountAllVariables; iVariableIndex++)
 								{
-									((IVisuTracePlotData2)plotDataSource[i2]).AddSample(plitimeStamps[iSample], fNullValue, _globalContext);
+									((IVisuTracePlotData2)plotDataSource[iVariableIndex]).AddSample(plitimeStamps[iSample], fNullValue, _globalContext);
 								}
 								iSample++;
 								// Moves to the next sample's block, past the length byte and its
