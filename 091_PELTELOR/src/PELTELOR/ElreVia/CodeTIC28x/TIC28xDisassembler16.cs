@@ -1,6 +1,5 @@
 using System;
 using System.Text;
-using System.Text;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Utilities;
 
