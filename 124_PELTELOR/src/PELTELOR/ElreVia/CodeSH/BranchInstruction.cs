@@ -98,16 +98,16 @@ namespace PELTELOR.ElreVia.CodeSH
 		{
 			ConstantTableEntry cte		= null;
 			int				   nLoadCTE = -1;
-			bool			   b		= true;
+			bool			   isFirst		= true;
 			for(int i = 0; i < m_alInstructions.Count; i++)
 			{
 				ISHCompiledCodeEntry icce = m_alInstructions[i] as ISHCompiledCodeEntry;
-				if(b)
+				if(isFirst)
 				{
 					// The breakpoint goes on the first instruction, so the listing marks it at the
 					// start of the sequence.
 					icce.Breakpoint	= Breakpoint;
-					b				= false;
+					isFirst				= false;
 				}
 				if(icce is LoadConstantInstructionEntry)
 				{
