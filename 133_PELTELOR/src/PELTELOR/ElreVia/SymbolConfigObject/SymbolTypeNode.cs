@@ -943,26 +943,26 @@ namespace PELTELOR.ElreVia.SymbolConfigObject
 		{
 			bool error = false;
 			IArrayType arrayType= type as IArrayType;
-			string array = "ARRAY [";
+			string declaration = "ARRAY [";
 			bool first = true;
 			foreach (IArrayDimension dim in arrayType.Dimensions)
 			{
 				if (!first)
-					array += ", ";
+					declaration += ", ";
 				if (dim.LowerBorder == null)
-					array += "null";
+					declaration += "null";
 				else
-					array += dim.LowerBorderInt(ref error, scope);
-				array += "..";
+					declaration += dim.LowerBorderInt(ref error, scope);
+				declaration += "..";
 				if (dim.UpperBorder == null)
-					array += "null";
+					declaration += "null";
 				else
-					array += dim.UpperBorderInt(ref error, scope);
+					declaration += dim.UpperBorderInt(ref error, scope);
 				first = false;
 			}
-			array += "] OF " + type.BaseType;
+			declaration += "] OF " + type.BaseType;
 
-			return array;
+			return declaration;
 		}
 		/// <summary>
 		/// The name is "T_" followed by the type string with every non-alphanumeric character
