@@ -127,9 +127,9 @@ namespace PELTELOR.ElreVia.PlcLogicObject
             }
 
             // Create and insert an application object
-            IApplicationObject obj = (IApplicationObject)ComponentManager.Singleton.CreateInstance(APPLICATIONOBJECT_GUID);
+            IApplicationObject applicationObject = (IApplicationObject)ComponentManager.Singleton.CreateInstance(APPLICATIONOBJECT_GUID);
             // Each inserted application gets a fresh random guid.
-            SystemInstances.ObjectMgr.AddObject(nProjectHandle, guidObject, System.Guid.NewGuid(), obj, GetApplicationNameFromTargetSettings(mo), -1);
+            SystemInstances.ObjectMgr.AddObject(nProjectHandle, guidObject, System.Guid.NewGuid(), applicationObject, GetApplicationNameFromTargetSettings(mo), -1);
         }
 
         /// <summary>
