@@ -312,21 +312,21 @@ namespace PELTELOR.ElreVia.PropertyObject
 				// Text, PositionIds and PositionOffsets. A missing child element becomes null, and
 				// entries that fail to parse are dropped, so the counts can differ from what was
 				// written.
-				foreach (XmlNode node0 in funcOutput.DocumentElement.ChildNodes)
+				foreach (XmlNode blockNode in funcOutput.DocumentElement.ChildNodes)
 				{
-					if (node0 is XmlElement && node0.Name == "SearchableTextBlock")
+					if (blockNode is XmlElement && blockNode.Name == "SearchableTextBlock")
 					{
 						SearchableTextBlock stb = new SearchableTextBlock();
-						stb.Text = (((XmlElement)node0)["Text"] != null ? ((XmlElement)node0)["Text"].InnerText : null);
+						stb.Text = (((XmlElement)blockNode)["Text"] != null ? ((XmlElement)blockNode)["Text"].InnerText : null);
 
-						if (((XmlElement)node0)["PositionIds"] != null)
+						if (((XmlElement)blockNode)["PositionIds"] != null)
 						{
 							List<long> positionIds = new List<long>();
 
-							foreach (XmlNode node1 in ((XmlElement)node0)["PositionIds"].ChildNodes)
+							foreach (XmlNode idNode in ((XmlElement)blockNode)["PositionIds"].ChildNodes)
 							{
 								long positionId;
-								if (node1 is XmlElement && node1.Name == "PositionId" && long.TryParse(((XmlElement)node1).InnerText, out positionId))
+								if (idNode is XmlElement && idNode.Name == "PositionId" && long.TryParse(((XmlElement)idNode).InnerText, out positionId))
 									positionIds.Add(positionId);
 							}
 
@@ -337,14 +337,14 @@ namespace PELTELOR.ElreVia.PropertyObject
 							stb.PositionIds = null;
 						}
 
-						if (((XmlElement)node0)["PositionOffsets"] != null)
+						if (((XmlElement)blockNode)["PositionOffsets"] != null)
 						{
 							List<int> positionOffsets = new List<int>();
 
-							foreach (XmlNode node1 in ((XmlElement)node0)["PositionOffsets"].ChildNodes)
+							foreach (XmlNode offsetNode in ((XmlElement)blockNode)["PositionOffsets"].ChildNodes)
 							{
 								int positionOffset;
-								if (node1 is XmlElement && node1.Name == "PositionOffset" && int.TryParse(((XmlElement)node1).InnerText, out positionOffset))
+								if (offsetNode is XmlElement && offsetNode.Name == "PositionOffset" && int.TryParse(((XmlElement)offsetNode).InnerText, out positionOffset))
 									positionOffsets.Add(positionOffset);
 							}
 
