@@ -140,8 +140,8 @@ namespace PELTELOR.ElreVia.DeviceEditorSercos3
             // failed read or a non-bool value such as the string "false" all count as true.
             get
             {
-                object o = GetCustomizationValue(ISCCSUPPORTED);
-                if (o is bool && !(bool)o)
+                object value = GetCustomizationValue(ISCCSUPPORTED);
+                if (value is bool && !(bool)value)
                     return false;
 
                 return true;
@@ -155,8 +155,8 @@ namespace PELTELOR.ElreVia.DeviceEditorSercos3
             // including a missing key or a string "true", gives false.
             get
             {
-                object o = GetCustomizationValue(SUPPRESSAUTOMATICADDRESS);
-                if (o is bool && (bool)o)
+                object value = GetCustomizationValue(SUPPRESSAUTOMATICADDRESS);
+                if (value is bool && (bool)value)
                     return true;
 
                 return false;
@@ -170,8 +170,8 @@ namespace PELTELOR.ElreVia.DeviceEditorSercos3
             // Defaults to false; only a boxed bool true hides the page.
             get
             {
-                object o = GetCustomizationValue(HIDESLAVEPARAMPAGE);
-                if (o is bool && (bool)o)
+                object value = GetCustomizationValue(HIDESLAVEPARAMPAGE);
+                if (value is bool && (bool)value)
                     return true;
 
                 return false;
@@ -184,8 +184,8 @@ namespace PELTELOR.ElreVia.DeviceEditorSercos3
             // Defaults to false; only a boxed bool true hides the page.
             get
             {
-                object o = GetCustomizationValue(HIDEMODULEPARAMPAGE);
-                if (o is bool && (bool)o)
+                object value = GetCustomizationValue(HIDEMODULEPARAMPAGE);
+                if (value is bool && (bool)value)
                     return true;
 
                 return false;
@@ -198,8 +198,8 @@ namespace PELTELOR.ElreVia.DeviceEditorSercos3
             // Defaults to false; only a boxed bool true hides the labels.
             get
             {
-                object o = GetCustomizationValue(HIDECHECKLABELS);
-                if (o is bool && (bool)o)
+                object value = GetCustomizationValue(HIDECHECKLABELS);
+                if (value is bool && (bool)value)
                     return true;
 
                 return false;
@@ -212,8 +212,8 @@ namespace PELTELOR.ElreVia.DeviceEditorSercos3
             // Defaults to false; only a boxed bool true hides the operation modes.
             get
             {
-                object o = GetCustomizationValue(HIDEDRIVEOPMODE);
-                if (o is bool && (bool)o)
+                object value = GetCustomizationValue(HIDEDRIVEOPMODE);
+                if (value is bool && (bool)value)
                     return true;
 
                 return false;
@@ -226,8 +226,8 @@ namespace PELTELOR.ElreVia.DeviceEditorSercos3
             // Defaults to true; it is switched off only by a boxed bool false.
             get
             {
-                object o = GetCustomizationValue(SUPPORTOPTIONALSLAVES);
-                if ((o is bool) && (!(bool)o))
+                object value = GetCustomizationValue(SUPPORTOPTIONALSLAVES);
+                if ((value is bool) && (!(bool)value))
                     return false;
 
                 return true;
@@ -240,8 +240,8 @@ namespace PELTELOR.ElreVia.DeviceEditorSercos3
             // Defaults to true; it is switched off only by a boxed bool false.
             get
             {
-                object o = GetCustomizationValue(SUPPORTCYCLETIMEFACTOR);
-                if ((o is bool) && (!(bool)o))
+                object value = GetCustomizationValue(SUPPORTCYCLETIMEFACTOR);
+                if ((value is bool) && (!(bool)value))
                     return false;
 
                 return true;
@@ -254,8 +254,8 @@ namespace PELTELOR.ElreVia.DeviceEditorSercos3
             // Defaults to false; only a boxed bool true enables it.
             get
             {
-                object o = GetCustomizationValue(SUPPORTCONFIGURATIONPARAMETER);
-                if ((o is bool) && ((bool)o))
+                object value = GetCustomizationValue(SUPPORTCONFIGURATIONPARAMETER);
+                if ((value is bool) && ((bool)value))
                     return true;
 
                 return false;
@@ -269,8 +269,8 @@ namespace PELTELOR.ElreVia.DeviceEditorSercos3
             // false.
             get
             {
-                object o = GetCustomizationValue(USEADDRESSESNUMERICAL);
-                if (o is bool && (!(bool)o))
+                object value = GetCustomizationValue(USEADDRESSESNUMERICAL);
+                if (value is bool && (!(bool)value))
                     return false;
 
                 return true;
@@ -282,8 +282,8 @@ namespace PELTELOR.ElreVia.DeviceEditorSercos3
         {
             get
             {
-                object o = GetCustomizationValue(SELECTONLYIDNFROMDIRECTORY);
-                if (o is bool && (bool)o)
+                object value = GetCustomizationValue(SELECTONLYIDNFROMDIRECTORY);
+                if (value is bool && (bool)value)
                     return true;
 
                 return false;
@@ -296,8 +296,8 @@ namespace PELTELOR.ElreVia.DeviceEditorSercos3
         {
             get
             {
-                object o = GetCustomizationValue(HIDEERRORCOLUMNS);
-                if (o is bool && (bool)o)
+                object value = GetCustomizationValue(HIDEERRORCOLUMNS);
+                if (value is bool && (bool)value)
                     return true;
 
                 return false;
@@ -312,8 +312,8 @@ namespace PELTELOR.ElreVia.DeviceEditorSercos3
             // Defaults to true; only an explicit boolean false disables it.
             get
             {
-                object o = GetCustomizationValue(SUPPORTDISABLINGFG);
-                return (o is bool && !(bool)o) ? false : true;
+                object value = GetCustomizationValue(SUPPORTDISABLINGFG);
+                return (value is bool && !(bool)value) ? false : true;
             }
         }
 
@@ -322,8 +322,8 @@ namespace PELTELOR.ElreVia.DeviceEditorSercos3
         {
             get
             {
-                object o = GetCustomizationValue(REDUCEDPARAMSFORDRIVE);
-                return (o is bool && (bool)o) ? true : false;
+                object value = GetCustomizationValue(REDUCEDPARAMSFORDRIVE);
+                return (value is bool && (bool)value) ? true : false;
             }
         }
 
@@ -332,8 +332,8 @@ namespace PELTELOR.ElreVia.DeviceEditorSercos3
         {
             get
             {
-                object o = GetCustomizationValue(SKIPSERCOS3LIBRARY);
-                return (o is bool && (bool)o) ? true : false;
+                object value = GetCustomizationValue(SKIPSERCOS3LIBRARY);
+                return (value is bool && (bool)value) ? true : false;
             }
         }
 
@@ -341,8 +341,8 @@ namespace PELTELOR.ElreVia.DeviceEditorSercos3
         {
             get
             {
-                object o = GetCustomizationValue(SKIPINSERTAUTOINDEX);
-                return (o is bool && (bool)o) ? true : false;
+                object value = GetCustomizationValue(SKIPINSERTAUTOINDEX);
+                return (value is bool && (bool)value) ? true : false;
             }
         }
 
@@ -350,8 +350,8 @@ namespace PELTELOR.ElreVia.DeviceEditorSercos3
         {
             get
             {
-                object o = GetCustomizationValue(HIDETOPOLGYADDRESS);
-                return (o is bool && (bool)o) ? true : false;
+                object value = GetCustomizationValue(HIDETOPOLGYADDRESS);
+                return (value is bool && (bool)value) ? true : false;
             }
         }
 
@@ -362,9 +362,9 @@ namespace PELTELOR.ElreVia.DeviceEditorSercos3
             // 0. The number is returned as stored, with no range check.
             get
             {
-                object o = GetCustomizationValue(PARAMDIALOGSWITCH);
-                if (o is int)
-                    return (int)o;
+                object value = GetCustomizationValue(PARAMDIALOGSWITCH);
+                if (value is int)
+                    return (int)value;
 
                 return 0;
             }
@@ -377,8 +377,8 @@ namespace PELTELOR.ElreVia.DeviceEditorSercos3
         {
             get
             {
-                object o = GetCustomizationValue(DOWNLOADEXTENDEDFUNCTIONSGROUP);
-                return (o is bool && !(bool)o) ? false : true;
+                object value = GetCustomizationValue(DOWNLOADEXTENDEDFUNCTIONSGROUP);
+                return (value is bool && !(bool)value) ? false : true;
             }
         }
 
@@ -389,8 +389,8 @@ namespace PELTELOR.ElreVia.DeviceEditorSercos3
         {
             get
             {
-                object o = GetCustomizationValue(USENEWMODULETYPE);
-                return (o is bool && !(bool)o) ? false : true;
+                object value = GetCustomizationValue(USENEWMODULETYPE);
+                return (value is bool && !(bool)value) ? false : true;
             }
         }
 
@@ -402,9 +402,9 @@ namespace PELTELOR.ElreVia.DeviceEditorSercos3
         {
             get
             {
-                object o = GetCustomizationValue(GETEDITORPAGES);
-                if (o is List<string>)
-                    return (List<string>)o;
+                object value = GetCustomizationValue(GETEDITORPAGES);
+                if (value is List<string>)
+                    return (List<string>)value;
 
                 return new List<string>();
             }
