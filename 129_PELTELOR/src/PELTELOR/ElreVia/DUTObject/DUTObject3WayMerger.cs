@@ -37,8 +37,7 @@ namespace PELTELOR.ElreVia.DUTObject
 			PELTELOR.ElreVia.Core.Objects.IObject baseObject,
 			PELTELOR.ElreVia.Core.Objects.IObject incomingObject)
 		{
-			MergeResult res = GENERICEMBEDDEDOBJECTMERGER.Merge(flags, destinationObject, baseObject, incomingObject);
-			return res;
+			return GENERICEMBEDDEDOBJECTMERGER.Merge(flags, destinationObject, baseObject, incomingObject);
 		}
 
 		public MergeResult Merge(PELTELOR.ElreVia.ProjectCompare.MergeFlags flags,
@@ -47,8 +46,7 @@ namespace PELTELOR.ElreVia.DUTObject
 			PELTELOR.ElreVia.Core.Objects.IObject incomingObject,
 			PELTELOR.ElreVia.Core.Objects.IObject olderObject)
 		{
-			MergeResult res = GENERICEMBEDDEDOBJECTMERGER.Merge(flags, destinationObject, baseObject, incomingObject, olderObject);
-			return res;
+			return GENERICEMBEDDEDOBJECTMERGER.Merge(flags, destinationObject, baseObject, incomingObject, olderObject);
 		}
 
 
