@@ -58,8 +58,7 @@ namespace PELTELOR.ElreVia.SymbolConfigObject
                 return base.GetSerializableValue(stValueName, info, reporter);
             if(IsCompatibilitySerialization(stValueName, info))
             { // export as list
-                List<ISymbolConfigVariable> lst = new List<ISymbolConfigVariable>(_variables);
-                return lst;
+                return new List<ISymbolConfigVariable>(_variables);
             }
             return base.GetSerializableValue(stValueName, info, reporter);
         }
