@@ -1241,8 +1241,7 @@ namespace PELTELOR.ElreVia.SymbolConfigObject
 				return null;
 			}
 
-			string stRetVal = stringWriter.ToString();
-			return stRetVal;
+			return stringWriter.ToString();
 			
 		}
 
@@ -1718,8 +1717,7 @@ namespace PELTELOR.ElreVia.SymbolConfigObject
 				{
 					stName = "EMPTY__NODE";
 				}
-				string[] stsNamespace = sModifiedNamespace.Split('.');
-				return stsNamespace;
+				return sModifiedNamespace.Split('.');
 			}
 			sModifiedNamespace = null;
 			return null;
