@@ -1534,9 +1534,9 @@ namespace PELTELOR.ElreVia.SymbolConfigObject
 			int nProjectHandle, Guid lmoGuid, string stPlaceholderName, Guid resolverGuid)
 		{
 			// FindPlaceholder
-			IMetaObject obj = SystemInstances.ObjectMgr.GetObjectToRead(nProjectHandle, lmoGuid);
-			Debug.Assert (obj != null);
-			ILibManObject lmo = obj.Object as ILibManObject;
+			IMetaObject metaObject = SystemInstances.ObjectMgr.GetObjectToRead(nProjectHandle, lmoGuid);
+			Debug.Assert (metaObject != null);
+			ILibManObject lmo = metaObject.Object as ILibManObject;
 			Debug.Assert (lmo != null);
 			ILibManItem[] items = lmo.GetAllLibraries (false);
 			Debug.Assert (items != null);
@@ -1892,9 +1892,9 @@ namespace PELTELOR.ElreVia.SymbolConfigObject
 					IProject project = SystemInstances.Engine.Projects.PrimaryProject;
 					if (project != null)
 					{
-						IMetaObject obj = SystemInstances.ObjectMgr.GetObjectToRead(project.Handle, appObjectGuid);
-						Debug.Assert (obj != null);
-						IOnlineApplicationObject exportable = obj.Object as IOnlineApplicationObject;
+						IMetaObject metaObject = SystemInstances.ObjectMgr.GetObjectToRead(project.Handle, appObjectGuid);
+						Debug.Assert (metaObject != null);
+						IOnlineApplicationObject exportable = metaObject.Object as IOnlineApplicationObject;
 						if (exportable == null)
 						{
 							return Guid.Empty;
@@ -1923,8 +1923,8 @@ namespace PELTELOR.ElreVia.SymbolConfigObject
 				IProject project = SystemInstances.Engine.Projects.PrimaryProject;
 				if (project != null)
 				{
-					IMetaObject obj = SystemInstances.ObjectMgr.GetObjectToRead(project.Handle, guid);
-					IOnlineApplicationObject2 exportable = obj.Object as IOnlineApplicationObject2;
+					IMetaObject metaObject = SystemInstances.ObjectMgr.GetObjectToRead(project.Handle, guid);
+					IOnlineApplicationObject2 exportable = metaObject.Object as IOnlineApplicationObject2;
 					if (exportable == null)
 					{
 						return null;
@@ -2091,16 +2091,16 @@ namespace PELTELOR.ElreVia.SymbolConfigObject
 			Guid gdParent = this._metaObject.ParentObjectGuid;
 			while (gdParent != Guid.Empty)
 			{
-				IMetaObject obj = SystemInstances.ObjectMgr.GetObjectToRead (nProjectHandle, gdParent);
-				if (obj == null)
+				IMetaObject metaObject = SystemInstances.ObjectMgr.GetObjectToRead (nProjectHandle, gdParent);
+				if (metaObject == null)
 				{
 					return null;
 				}
-				if (obj.Object is IDeviceObject)
+				if (metaObject.Object is IDeviceObject)
 				{
-					return obj.Object as IDeviceObject;
+					return metaObject.Object as IDeviceObject;
 				}
-				gdParent = obj.ParentObjectGuid;
+				gdParent = metaObject.ParentObjectGuid;
 			}
 			return null;
 		}
@@ -2137,12 +2137,12 @@ namespace PELTELOR.ElreVia.SymbolConfigObject
                 string stNamePrefix = this.SimpleName;
 				if (this.ParentApplicationGuid != Guid.Empty)
 				{
-					IMetaObject obj = SystemInstances.ObjectMgr.GetObjectToRead(this._metaObject.ProjectHandle,  this._metaObject.ParentObjectGuid);
-					if (obj == null || !(obj.Object is IApplicationObject))
+					IMetaObject metaObject = SystemInstances.ObjectMgr.GetObjectToRead(this._metaObject.ProjectHandle,  this._metaObject.ParentObjectGuid);
+					if (metaObject == null || !(metaObject.Object is IApplicationObject))
 					{
 						return stNamePrefix;
 					}
-					IOnlineApplicationObject2 exportableApp = obj.Object as IOnlineApplicationObject2;
+					IOnlineApplicationObject2 exportableApp = metaObject.Object as IOnlineApplicationObject2;
 					if (exportableApp == null)
 					{
 						return stNamePrefix;
@@ -2853,8 +2853,8 @@ namespace PELTELOR.ElreVia.SymbolConfigObject
                 {
                     if (typeof (IDeviceObject).IsAssignableFrom(stub.ObjectType))
                     {
-                        IMetaObject obj = SystemInstances.ObjectMgr.GetObjectToRead(stub.ProjectHandle, stub.ObjectGuid);
-                        return obj.Object as PELTELOR.ElreVia.DeviceObject.IDeviceObject;
+                        IMetaObject metaObject = SystemInstances.ObjectMgr.GetObjectToRead(stub.ProjectHandle, stub.ObjectGuid);
+                        return metaObject.Object as PELTELOR.ElreVia.DeviceObject.IDeviceObject;
                     }
                     else
                     {
@@ -3028,12 +3028,12 @@ namespace PELTELOR.ElreVia.SymbolConfigObject
             {
                 if (this.ParentApplicationGuid != Guid.Empty)
                 {
-                    IMetaObject obj = SystemInstances.ObjectMgr.GetObjectToRead(this._metaObject.ProjectHandle, this._metaObject.ParentObjectGuid);
-                    if (obj == null)
+                    IMetaObject metaObject = SystemInstances.ObjectMgr.GetObjectToRead(this._metaObject.ProjectHandle, this._metaObject.ParentObjectGuid);
+                    if (metaObject == null)
                     {
                         return null;
                     }
-                    return obj.Object as IOnlineApplicationObject;
+                    return metaObject.Object as IOnlineApplicationObject;
                 }
                 return null;
             }
