@@ -455,8 +455,7 @@ namespace PELTELOR.ElreVia.CrossReferenceView
 			if(bLastSelectedNode)
 				ttvn = _treeTableView.SelectedNodes[nCount-1];
 
-			CrossRefNode crn = _treeTableView.GetModelNode(ttvn) as CrossRefNode;
-			return crn;
+			return _treeTableView.GetModelNode(ttvn) as CrossRefNode;
 		}
 
 		private void OnColumnClick(object sender, ColumnClickEventArgs e)
