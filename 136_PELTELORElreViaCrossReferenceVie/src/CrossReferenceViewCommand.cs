@@ -47,8 +47,7 @@ namespace PELTELOR.ElreVia.CrossReferenceView
         {
             // Always empty, because ExecuteBatch rejects any argument with
             // BatchTooManyArgumentsException.
-            string[] args = new string[0];
-            return args;
+            return new string[0];
         }
         #endregion IBatchCommand
 
