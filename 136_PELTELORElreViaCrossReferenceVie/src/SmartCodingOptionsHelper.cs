@@ -22,8 +22,7 @@ namespace PELTELOR.ElreVia.CrossReferenceView
             get
             {
                 IOptionKey rootKey = ElreVia.Core.SystemInstances.OptionStorage.GetRootKey(OptionRoot.UserOptions);
-                IOptionKey subKey =  rootKey.CreateSubKey(SUB_KEY);
-                return subKey;
+                return rootKey.CreateSubKey(SUB_KEY);
             }
         }
 
