@@ -522,8 +522,7 @@ namespace PELTELOR.ElreVia.DeviceEditorSercos3
                   string s = PrmDataUtil.GetValueAsString(byArrDataImage, this._param.uiOffset / 8, this._param.DataType).Trim();
                   // The maximum length in characters is the field size in bytes; for example, 64
                   // bits allow 8 characters.
-                  LabelCellTreeTableViewCellData lctvcd = new LabelCellTreeTableViewCellData(s, ((int)this._param.uiBitSize/8));
-                  return lctvcd;
+                  return new LabelCellTreeTableViewCellData(s, ((int)this._param.uiBitSize/8));
                }
                else
                {
@@ -560,8 +559,7 @@ namespace PELTELOR.ElreVia.DeviceEditorSercos3
                      // below.
                      if (bValueFound && !bOnlyFixedValues)
                      {  // it's one or more fixed values and a value without a name
-                        FixedChoiceAndValueCellTreeTableViewCellData fcvctvcd = new FixedChoiceAndValueCellTreeTableViewCellData(index, this._param.possibleValueList, lValue);
-                        return fcvctvcd;
+                        return new FixedChoiceAndValueCellTreeTableViewCellData(index, this._param.possibleValueList, lValue);
                      }
 
                      try
@@ -623,8 +621,7 @@ namespace PELTELOR.ElreVia.DeviceEditorSercos3
                         // range editor below handles the value.
                         if (!bValueFound)
                         {
-                           FixedChoiceCellTreeTableViewCellData fctvcd = new FixedChoiceCellTreeTableViewCellData(index, values);
-                           return fctvcd;
+                           return new FixedChoiceCellTreeTableViewCellData(index, values);
                         }
                      }
                      catch
