@@ -519,10 +519,10 @@ namespace PELTELOR.ElreVia.DeviceEditorSercos3
                // String HAS to be first, otherwise the stDatatype of a String will be set to BYTE
                if (this._param.stDatatype == "String")
                {
-                  string s = PrmDataUtil.GetValueAsString(byArrDataImage, this._param.uiOffset / 8, this._param.DataType).Trim();
+                  string stValue = PrmDataUtil.GetValueAsString(byArrDataImage, this._param.uiOffset / 8, this._param.DataType).Trim();
                   // The maximum length in characters is the field size in bytes; for example, 64
                   // bits allow 8 characters.
-                  return new LabelCellTreeTableViewCellData(s, ((int)this._param.uiBitSize/8));
+                  return new LabelCellTreeTableViewCellData(stValue, ((int)this._param.uiBitSize/8));
                }
                else
                {
@@ -664,9 +664,9 @@ namespace PELTELOR.ElreVia.DeviceEditorSercos3
                // String HAS to be first, otherwise the stDatatype of a String will be set to BYTE
                if (this._param.stDatatype == "String")
                {
-                  string s = PrmDataUtil.GetValueAsString(byArrDefault, this._param.uiOffset / 8, this._param.DataType).Trim();
+                  string stDefault = PrmDataUtil.GetValueAsString(byArrDefault, this._param.uiOffset / 8, this._param.DataType).Trim();
                   // The default column gets a plain string, not cell data.
-                  return s;
+                  return stDefault;
                }
                else
                {
