@@ -409,16 +409,16 @@ namespace PELTELOR.ElreVia.CrossReferenceView
 				CrossRefComparer.s_bWithWildcards = bWithWildcards;
 				alCrossRefNodes.Sort(CrossRefComparer.sCompare);
 
-				int n = 0;
+				int nVisibleCount = 0;
 				foreach(CrossRefNode crn in alCrossRefNodes)
 				{
 					if(crn.Visible)
 					{
 						SystemInstances.MessageStorage.AddMessage(_MessageCategory, crn);
-						n++;
+						nVisibleCount++;
 					}
 				}
-				SystemInstances.MessageStorage.AddMessage(_MessageCategory, new CountMessage(n, stIdentifier));
+				SystemInstances.MessageStorage.AddMessage(_MessageCategory, new CountMessage(nVisibleCount, stIdentifier));
 			}
 			finally
 			{
@@ -876,14 +876,14 @@ namespace PELTELOR.ElreVia.CrossReferenceView
 			int iChildCount = _modelView.ChildCount;
 			if(iChildCount <= 0)
 				return;
-			int n =-1;
+			int nIndex =-1;
 			if(nDirection == 0)
 			{
 				CrossRefNode crn = GetSelectedNode(true);
 				if(crn == null)
-					n=0;
+					nIndex=0;
 				else
-					n = _modelView.GetIndex(crn);
+					nIndex = _modelView.GetIndex(crn);
 			}
 			else 
 			{
@@ -898,22 +898,22 @@ namespace PELTELOR.ElreVia.CrossReferenceView
 				}
 
 				if(crn != null)
-					n = _modelView.GetIndex(crn);
+					nIndex = _modelView.GetIndex(crn);
 				if(nDirection < 0)//previous
 				{
 					if(!bNotSelected)
-						n--;
-					if(n < 0)
-						n = iChildCount-1;
+						nIndex--;
+					if(nIndex < 0)
+						nIndex = iChildCount-1;
 				}
 				else   //next
 				{
 					if(!bNotSelected)
-						n++;
-					if(n >= iChildCount)
-						n = 0;
-					if(n < 0)					// No node now selected or activated
-						n = 0;
+						nIndex++;
+					if(nIndex >= iChildCount)
+						nIndex = 0;
+					if(nIndex < 0)					// No node now selected or activated
+						nIndex = 0;
 					
 				}
 			}
@@ -923,7 +923,7 @@ namespace PELTELOR.ElreVia.CrossReferenceView
 				// Multi-select is restored in finally.
 				_treeTableView.MultiSelect = false;	
 				// Assumes the view's root nodes are in the same order as the model's indices.
-				TreeTableViewNode ttvn = _treeTableView.Nodes[n];
+				TreeTableViewNode ttvn = _treeTableView.Nodes[nIndex];
 				ttvn.Selected = true;
 				ttvn.EnsureVisible(0);
 				ShowCrossRefPosition();
@@ -1125,9 +1125,9 @@ namespace PELTELOR.ElreVia.CrossReferenceView
 			if(stName.Trim() == string.Empty)
 				return;
 			ComboBox.ObjectCollection alEntries = _cbName.ComboBox.Items;
-			int n = alEntries.IndexOf(stName);
-			if(n >= 0)
-				alEntries.RemoveAt(n);
+			int nIndex = alEntries.IndexOf(stName);
+			if(nIndex >= 0)
+				alEntries.RemoveAt(nIndex);
 			alEntries.Insert(0, stName);
 			// Most recent first, at most 20 entries. A repeated name moves to the front instead of
 			// being added twice.
@@ -1483,10 +1483,10 @@ namespace PELTELOR.ElreVia.CrossReferenceView
 		/// </summary>
 		string AdaptInputString(string st)
 		{
-			int n = st.LastIndexOf('.');
-			if(n <= 0 || st.StartsWith("%"))
+			int nLastDot = st.LastIndexOf('.');
+			if(nLastDot <= 0 || st.StartsWith("%"))
 				return st;
-			string stEnd = st.Substring(n);
+			string stEnd = st.Substring(nLastDot);
 			stEnd = stEnd.TrimStart(new char[] {'.'});
 			bool bNumber = false;
 			try{
@@ -1497,7 +1497,7 @@ namespace PELTELOR.ElreVia.CrossReferenceView
 			}
 			catch{}
 			if(bNumber)
-				st= st.Remove(n);
+				st= st.Remove(nLastDot);
 			return st;
 		}
 
