@@ -84,9 +84,9 @@ namespace PELTELOR.VisualStylesEditor
             if (stPath == string.Empty)
                 throw new ArgumentException("Filepath must not be empty", "stPath");
 
-            bool ret = _model.Save(stPath);
+            bool bSaved = _model.Save(stPath);
             _path = stPath;
-            return ret;
+            return bSaved;
         }
 
         public void Close()
