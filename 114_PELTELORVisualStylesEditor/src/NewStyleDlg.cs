@@ -152,7 +152,7 @@ namespace PELTELOR.VisualStylesEditor
             {
                 try
                 {
-                    int n = 0;
+                    int nSuffix = 0;
                     string stFile;
                     // The bare base name is tried first, then suffixes 1, 2, ... until no such
                     // file exists in the current location. For example, with the first two names
@@ -161,8 +161,8 @@ namespace PELTELOR.VisualStylesEditor
                     {
                         stFile = string.Format("{0}{1}.visustyle.xml",
                                                System.IO.Path.GetFileNameWithoutExtension(Properties.Resources.Untitled),
-                                               n == 0 ? string.Empty : n.ToString());
-                        ++n;
+                                               nSuffix == 0 ? string.Empty : nSuffix.ToString());
+                        ++nSuffix;
                     } while (File.Exists(System.IO.Path.Combine(_location.Text, stFile)));
                     // Both extensions are stripped, so "Untitled2.visustyle.xml" yields
                     // "Untitled2".
