@@ -91,9 +91,9 @@ namespace PELTELOR.VisualStylesEditor
             Debug.Assert(currentItems != null, "currentItems != null");
 
             List<string> list = new List<string>(currentItems);
-            int n = list.IndexOf(toAdd);
-            if (n != -1)
-                list.RemoveAt(n);
+            int index = list.IndexOf(toAdd);
+            if (index != -1)
+                list.RemoveAt(index);
 
             list.Insert(0, toAdd);
 
