@@ -177,9 +177,9 @@ namespace PELTELOR.ElreVia.DeviceEditorSercos3
 
         public void SwapChildren(int nIndex1, int nIndex2)
         {
-            object o = _children[nIndex1];
+            object child = _children[nIndex1];
             _children[nIndex1] = _children[nIndex2];
-            _children[nIndex2] = o;
+            _children[nIndex2] = child;
         }
 
         public ITreeTableNode Parent
