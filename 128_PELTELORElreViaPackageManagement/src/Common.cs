@@ -30,11 +30,11 @@ namespace PELTELOR.ElreVia.PackageManagementUI
 		{
 			if (lst == null)
 				return null;
-			string s = lst.LocalizedString;
+			string text = lst.LocalizedString;
 			// Empty text is mapped to null so callers need only one check.
-			if (string.IsNullOrEmpty(s))
-				s = null;
-			return s;
+			if (string.IsNullOrEmpty(text))
+				text = null;
+			return text;
 		}
 
 		internal static bool CheckValidPathSpecification(string stPath)
