@@ -117,7 +117,7 @@ namespace PELTELOR.ElreVia.PropertyObject
                 {
                     // {3} is the getter name from GetTypeDefinition, {0} the accessor name, {1}
                     // the return type and {2} the interface's declaration snippet.
-                    string str = string.Format
+                    return string.Format
                         (
                         @"
 				METHOD {3} {0} : {1}
@@ -127,7 +127,6 @@ namespace PELTELOR.ElreVia.PropertyObject
 				",
                         this.GetLanguageModelName(), strType, ((ILanguageModelSnippetProvider)(Interface)).GetDeclarationSnippet(), strGetterName
                         );
-                    return str;
                 }
             }
 
