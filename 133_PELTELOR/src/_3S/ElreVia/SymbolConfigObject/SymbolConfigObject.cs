@@ -1626,10 +1626,10 @@ namespace PELTELOR.ElreVia.SymbolConfigObject
 
 				if (loader is ILibraryLoader6)
 				{
-					ILibraryLoader6 loader4 = (ILibraryLoader6)loader;
+					ILibraryLoader6 loader6 = (ILibraryLoader6)loader;
 					// Resolves the "IecVarAccess" placeholder to stLibrary. The version is parsed
 					// from the returned token, and a null token falls through to the search below.
-					string placeholderToken = loader4.LoadPlaceholderLibrary(
+					string placeholderToken = loader6.LoadPlaceholderLibrary(
 						SymbolConfigObject.IECVARACCES_PLACEHOLDER_LIB_NAME, // "IecVarAccess"
 						stLibrary , nProjectHandle, objectGuid, Guid.Empty, true);
 					if (placeholderToken != null)
@@ -1637,7 +1637,7 @@ namespace PELTELOR.ElreVia.SymbolConfigObject
 						string stName;
 						string stVersion;
 						string stNamespace;
-						loader4.ParseDisplayName(placeholderToken ,out stName, out stVersion, out stNamespace);
+						loader6.ParseDisplayName(placeholderToken ,out stName, out stVersion, out stNamespace);
 						this._libVersion = new Version (stVersion);
 						bLoaded = true;
 
