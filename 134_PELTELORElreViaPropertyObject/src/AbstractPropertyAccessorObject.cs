@@ -568,25 +568,25 @@ namespace PELTELOR.ElreVia.PropertyObject
         /// </summary>
         public SearchableTextBlock[] GetSearchableTextBlocks()
         {
-            IFindReplace fr1 = this.Interface as IFindReplace;
-            IFindReplace fr2 = this.Implementation as IFindReplace;
+            IFindReplace frInterface = this.Interface as IFindReplace;
+            IFindReplace frImplementation = this.Implementation as IFindReplace;
 
             ArrayList arrList = new ArrayList();
-            if (fr1 != null)
+            if (frInterface != null)
             {
-                SearchableTextBlock[] tmp1 = fr1.GetSearchableTextBlocks();
-                if (tmp1 != null)
-                    arrList.AddRange(tmp1);
+                SearchableTextBlock[] interfaceBlocks = frInterface.GetSearchableTextBlocks();
+                if (interfaceBlocks != null)
+                    arrList.AddRange(interfaceBlocks);
             }
-            if (fr2 != null)
+            if (frImplementation != null)
             {
-                SearchableTextBlock[] tmp2 = fr2.GetSearchableTextBlocks();
-                if (tmp2 != null)
-                    arrList.AddRange(tmp2);
+                SearchableTextBlock[] implementationBlocks = frImplementation.GetSearchableTextBlocks();
+                if (implementationBlocks != null)
+                    arrList.AddRange(implementationBlocks);
             }
-            SearchableTextBlock[] tmp = new SearchableTextBlock[arrList.Count];
-            arrList.CopyTo(tmp);
-            return tmp;
+            SearchableTextBlock[] blocks = new SearchableTextBlock[arrList.Count];
+            arrList.CopyTo(blocks);
+            return blocks;
         }
 
         /// <summary>
@@ -612,7 +612,7 @@ namespace PELTELOR.ElreVia.PropertyObject
                 xmlDataIn.DocumentElement["nLength"].InnerText = nLength.ToString();
                 XmlDocument xmlDataOut = ((IGenericInterfaceExtensionProvider)o).CallFunction("GetSearchableTextBlocks", xmlDataIn);
 
-                List<SearchableTextBlock> tmp = new List<SearchableTextBlock>();
+                List<SearchableTextBlock> blocks = new List<SearchableTextBlock>();
                 foreach(XmlNode xmlSearchableText in xmlDataOut.DocumentElement.ChildNodes)
                 {
                     if(xmlSearchableText is XmlElement && xmlSearchableText.Name == "SearchableTextBlock")
@@ -656,10 +656,10 @@ namespace PELTELOR.ElreVia.PropertyObject
                             searchabletext.PositionOffsets = null;
                         }
 
-                        tmp.Add(searchabletext);
+                        blocks.Add(searchabletext);
                     }
                 }
-                sTextBlocks = tmp.ToArray();
+                sTextBlocks = blocks.ToArray();
             }
             return sTextBlocks;
         }
@@ -676,18 +676,18 @@ namespace PELTELOR.ElreVia.PropertyObject
             if (this.Interface != null)
             {
                 // The find/replace engine relies on the fact that _all_ searchable text is returned, i.e. there are no limits.
-                SearchableTextBlock[] tmp1 = GetSearchableTextBlocks(this.Interface, nPosition, nLength);
-                if (tmp1 != null)
-                    arrList.AddRange(tmp1);
+                SearchableTextBlock[] interfaceBlocks = GetSearchableTextBlocks(this.Interface, nPosition, nLength);
+                if (interfaceBlocks != null)
+                    arrList.AddRange(interfaceBlocks);
                 else
                     return null;
             }
 
             if (this.Implementation != null)
             {
-                SearchableTextBlock[]tmp2 = GetSearchableTextBlocks(this.Implementation, nPosition, nLength);
-                if (tmp2 != null)
-                    arrList.AddRange(tmp2);
+                SearchableTextBlock[]implementationBlocks = GetSearchableTextBlocks(this.Implementation, nPosition, nLength);
+                if (implementationBlocks != null)
+                    arrList.AddRange(implementationBlocks);
                 else
                     return null;
             }
@@ -699,17 +699,17 @@ namespace PELTELOR.ElreVia.PropertyObject
         /// </summary>
         public void Replace(long nPosition, int nLength, string stReplacement)
         {
-            IFindReplace fr1 = this.Interface as IFindReplace;
-            IFindReplace fr2 = this.Implementation as IFindReplace;
+            IFindReplace frInterface = this.Interface as IFindReplace;
+            IFindReplace frImplementation = this.Implementation as IFindReplace;
 
-            if (fr1 != null)
+            if (frInterface != null)
             {
-                fr1.Replace(nPosition, nLength, stReplacement);
+                frInterface.Replace(nPosition, nLength, stReplacement);
             }
 
-            if (fr2 != null)
+            if (frImplementation != null)
             {
-                fr2.Replace(nPosition, nLength, stReplacement);
+                frImplementation.Replace(nPosition, nLength, stReplacement);
             }
         }
 
