@@ -411,11 +411,11 @@ namespace PELTELOR.ElreVia.PropertyObject
 				stAccess = "{attribute 'get'}\r\n";
 			if (stSetAccess != string.Empty)
 				stAccess += "{attribute 'set'}\r\n";
-			string stAccess1 = string.Empty;
-			string stPropDecl = GetDeclaration(out stAccess1);
+			string stAttributes = string.Empty;
+			string stPropDecl = GetDeclaration(out stAttributes);
 			stDecl += "{messageguid '" + _metaObject.ObjectGuid + "'}\r\n" +
 					  "{attribute 'property'}\r\n" +
-					  stAccess + stAccess1 + stPropDecl + ";\r\n";
+					  stAccess + stAttributes + stPropDecl + ";\r\n";
 			bool bCheckForCalls;
 			string stWVName = GetWatchVariable(out bCheckForCalls);
 			if (stWVName != null)
@@ -472,11 +472,11 @@ namespace PELTELOR.ElreVia.PropertyObject
 			// new version here. This has to deal with illegal pragmas, so it can't be the same. We need
 			// the pragma separator of the SCON format here
 			IScanner scon = SystemInstances.LanguageModelMgr.CreateScanner(stPouPart, false, false, true, false);
-			IToken token2;
-			while (scon.GetNext(out token2) == TokenType.Pragma)
+			IToken pragmaToken;
+			while (scon.GetNext(out pragmaToken) == TokenType.Pragma)
 			{
 				// get the content of the pragma
-				string sPragma = scon.GetPragma(token2);
+				string sPragma = scon.GetPragma(pragmaToken);
 				IScanner scan = SystemInstances.LanguageModelMgr.CreateScanner(sPragma, false, false, false, false);
 				IToken token;
 				// inside get the first id - it has to be an identifier ( which we can't know for sure until we
@@ -548,8 +548,8 @@ namespace PELTELOR.ElreVia.PropertyObject
 				return stPouPart.Substring(idx);
 			}
 			// if no propertyinterface is given the pou has to be an interface
-			string stBuffer2 = "{error '\"PROPERTY\" expected instead of " + scanner.GetTokenText(token) + "'}\r\n";
-			return stBuffer2 + stPouPart;
+			string stError = "{error '\"PROPERTY\" expected instead of " + scanner.GetTokenText(token) + "'}\r\n";
+			return stError + stPouPart;
 		}
 
 		#endregion
