@@ -118,12 +118,12 @@ namespace PELTELOR.ElreVia.PackageManagerCLI
 				int sep = uninstall.IndexOf(';');
 				if (sep >= 0 && sep + 1 < uninstall.Length)
 				{
-					String g = uninstall.Substring(0, sep);
-					String v = uninstall.Substring(sep + 1);
+					String guidText = uninstall.Substring(0, sep);
+					String versionText = uninstall.Substring(sep + 1);
 					try
 					{
-						packageUninstallGuid = new Guid(g);
-						packageUninstallVersion = new Version(v);
+						packageUninstallGuid = new Guid(guidText);
+						packageUninstallVersion = new Version(versionText);
 						err = false;
 					}
 					catch
@@ -207,15 +207,15 @@ namespace PELTELOR.ElreVia.PackageManagerCLI
 					int sep = part.IndexOf('=');
 					if (sep >= 0 && sep + 1 < part.Length)
 					{
-						String c = part.Substring(0, sep);
-						String d = part.Substring(sep + 1);
+						String idText = part.Substring(0, sep);
+						String directory = part.Substring(sep + 1);
 						try
 						{
 							if (targetDirs == null)
 							{
 								targetDirs = new Dictionary<int, string>();
 							}
-							targetDirs[Int32.Parse(c)] = d;
+							targetDirs[Int32.Parse(idText)] = directory;
 							err = false;
 						}
 						catch
