@@ -82,17 +82,17 @@ namespace PELTELOR.ElreVia.PackageManagementUI
             _listView.DeselectAll();
             for (int i = 0; i < _model.Sentinel.ChildCount; i++)
             {
-                PackageNode p = _model.Sentinel.GetChild(i) as PackageNode;
-                if (p != null && p.PackageId == packageId)
+                PackageNode packageNode = _model.Sentinel.GetChild(i) as PackageNode;
+                if (packageNode != null && packageNode.PackageId == packageId)
                 {
-                    if (p.HasChildren)
+                    if (packageNode.HasChildren)
                     {
-                        for (int j = 0; j < p.ChildCount; j++)
+                        for (int j = 0; j < packageNode.ChildCount; j++)
                         {
-                            PackageVersionNode v = p.GetChild(j) as PackageVersionNode;
-                            if (v != null && v.Version == version)
+                            PackageVersionNode versionNode = packageNode.GetChild(j) as PackageVersionNode;
+                            if (versionNode != null && versionNode.Version == version)
                             {
-                                TreeTableViewNode childNode = _listView.GetViewNode(v) as TreeTableViewNode;
+                                TreeTableViewNode childNode = _listView.GetViewNode(versionNode) as TreeTableViewNode;
                                 if (childNode != null)
                                 {
                                     childNode.Selected = true;
@@ -105,7 +105,7 @@ namespace PELTELOR.ElreVia.PackageManagementUI
                     }
                     // If no child carries the requested version, the package row itself is
                     // selected.
-                    TreeTableViewNode parentNode = (_listView.GetViewNode(p) as TreeTableViewNode);
+                    TreeTableViewNode parentNode = (_listView.GetViewNode(packageNode) as TreeTableViewNode);
                     if (parentNode != null)
                     {
                         parentNode.Selected = true;
@@ -339,13 +339,13 @@ namespace PELTELOR.ElreVia.PackageManagementUI
                 Version version = GetSelectedVersion(true);
                 if(packageId == Guid.Empty || version == null)
                     return;
-                IPackageInstallationContext p = Common.PackageEngine.GetInstalledPackage(packageId, version);
-                if(p == null)
+                IPackageInstallationContext context = Common.PackageEngine.GetInstalledPackage(packageId, version);
+                if(context == null)
                     return;
-                using (DetailsDialog d = new DetailsDialog())
+                using (DetailsDialog dialog = new DetailsDialog())
                 {
-                    d.Initialize(p);
-                    d.ShowDialog(this);
+                    dialog.Initialize(context);
+                    dialog.ShowDialog(this);
                 }
             }
             catch (Exception ex)
@@ -390,9 +390,9 @@ namespace PELTELOR.ElreVia.PackageManagementUI
                     }
                     if(package == null)
                         return;
-                    UninstallationWizardDialog d = new UninstallationWizardDialog();
-                    d.Initialize(new IPackageInstallationContext[] { package });
-                    d.ShowDialog(this);
+                    UninstallationWizardDialog dialog = new UninstallationWizardDialog();
+                    dialog.Initialize(new IPackageInstallationContext[] { package });
+                    dialog.ShowDialog(this);
                 }
                 //Uninstall the whole package
                 else
@@ -412,9 +412,9 @@ namespace PELTELOR.ElreVia.PackageManagementUI
                     try
                     {
                         this.Cursor = System.Windows.Forms.Cursors.WaitCursor;
-                    foreach(Version v in installedVersions)
+                    foreach(Version installedVersion in installedVersions)
                     {
-                        IPackageInstallationContext package = Common.PackageEngine.GetInstalledPackage(packageId, v);
+                        IPackageInstallationContext package = Common.PackageEngine.GetInstalledPackage(packageId, installedVersion);
                         if(package != null)
                         {
                             installedPackages.Add(package);
@@ -425,9 +425,9 @@ namespace PELTELOR.ElreVia.PackageManagementUI
                     {
                         this.Cursor = System.Windows.Forms.Cursors.Default;
                     }
-                    UninstallationWizardDialog d = new UninstallationWizardDialog();
-                    d.Initialize(installedPackages.ToArray());
-                    d.ShowDialog(this);
+                    UninstallationWizardDialog dialog = new UninstallationWizardDialog();
+                    dialog.Initialize(installedPackages.ToArray());
+                    dialog.ShowDialog(this);
                 }
 				
                 // Refilled whatever the wizard's outcome, since the installed set may have
@@ -527,9 +527,9 @@ namespace PELTELOR.ElreVia.PackageManagementUI
                             package = Common.PackageEngine.CreateContext(_currentPackage);
                         }
                         
-                        InstallationWizardDialog d = new InstallationWizardDialog();
-                        d.Initialize(package, _stCurrentPackageLocation);
-                        d.ShowDialog(this);                       
+                        InstallationWizardDialog dialog = new InstallationWizardDialog();
+                        dialog.Initialize(package, _stCurrentPackageLocation);
+                        dialog.ShowDialog(this);                       
                         
                         //After the installation, refill the list with the newest information
                         RefillAndSelect(_currentPackage.Id, _currentPackage.Version);
