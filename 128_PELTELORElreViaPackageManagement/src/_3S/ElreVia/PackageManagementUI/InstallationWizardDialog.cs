@@ -695,8 +695,8 @@ namespace PELTELOR.ElreVia.PackageManagementUI
             TreeTableViewNode selectedNode = this._directoryList.SelectedNodes.Count > 0 ? this._directoryList.SelectedNodes[0] : null;
             DirectoryNode directory = _directoryList.GetModelNode(selectedNode) as DirectoryNode;
             int nDirectoryId = directory != null ? directory.TargetDirectoryId : -1;
-            ITargetDirectoryDefinition d = _context.Package.FindTargetDirectoryDefinition(nDirectoryId);
-            string description = d != null ? d.Description.LocalizedString : null;
+            ITargetDirectoryDefinition definition = _context.Package.FindTargetDirectoryDefinition(nDirectoryId);
+            string description = definition != null ? definition.Description.LocalizedString : null;
             description = description != null ? description : string.Empty;
             _directoryDescriptionLabel.Text = description;
         }
