@@ -564,10 +564,10 @@ namespace PELTELOR.ElreVia.SymbolConfigObject
 		{
 			// Recurses into the base signature first, so base members are added before derived
 			// ones; recursion stops when the scope returns null for the base id.
-			ISignature b = scope[sign.BaseSignatureId];
-			if(b != null)
+			ISignature baseSign = scope[sign.BaseSignatureId];
+			if(baseSign != null)
 			{
-				GetAllVariables(variables, b, scope);
+				GetAllVariables(variables, baseSign, scope);
 			}
 			IVariable[] allVariables = sign.All;
 			foreach (IVariable variable in allVariables)
