@@ -276,16 +276,16 @@ namespace PELTELOR.ElreVia.PropertyObject
             if (Common.CompilerVersionManager.CompilerVersionToUse() >= new Version(3, 4, 4, 0))
             {
                 IScanner scanner = SystemInstances.LanguageModelMgr.CreateScanner(varDecl, false, false, false, false);
-                IToken t;
-                if (scanner.GetNext(out t) == TokenType.Keyword)
+                IToken token;
+                if (scanner.GetNext(out token) == TokenType.Keyword)
                 {
-                    if (scanner.GetOperator(t) == Operator.ST_Public ||
-                        scanner.GetOperator(t) == Operator.ST_Internal ||
-                        scanner.GetOperator(t) == Operator.ST_Protected ||
-                        scanner.GetOperator(t) == Operator.ST_Private)
+                    if (scanner.GetOperator(token) == Operator.ST_Public ||
+                        scanner.GetOperator(token) == Operator.ST_Internal ||
+                        scanner.GetOperator(token) == Operator.ST_Protected ||
+                        scanner.GetOperator(token) == Operator.ST_Private)
                     {
-                        stPrefix = scanner.GetTokenText(t);
-                        varDecl = varDecl.Substring(t.SourceOffset + t.Length);
+                        stPrefix = scanner.GetTokenText(token);
+                        varDecl = varDecl.Substring(token.SourceOffset + token.Length);
                     }
                 }
             }
