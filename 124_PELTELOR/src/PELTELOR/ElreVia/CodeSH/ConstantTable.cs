@@ -321,9 +321,9 @@ namespace PELTELOR.ElreVia.CodeSH
 			if(bNeedsAlignment)	// add dummy entry
 			{
 				// A count of 0 lets a later 16-bit constant recycle this slot.
-				ConstantTableEntry c = new ConstantTableEntry(SHConstantType.SH_16Bit, 0, false, -1, false);
-				c.ReferenceCount = 0;
-				m_alConstantTableEntries.Add(c);
+				ConstantTableEntry cteDummy = new ConstantTableEntry(SHConstantType.SH_16Bit, 0, false, -1, false);
+				cteDummy.ReferenceCount = 0;
+				m_alConstantTableEntries.Add(cteDummy);
 			}
 
 			m_alConstantTableEntries.Add(cteNew);
