@@ -107,13 +107,13 @@ namespace PELTELOR.VisualStylesEditor
                 pwf = new PleaseWaitForm();
                 pwf.Show();
 
-                Thread t = new Thread(InitializeComponentManager);
-                t.Name = "Initialize Component Manager";
-                t.Start();
+                Thread initThread = new Thread(InitializeComponentManager);
+                initThread.Name = "Initialize Component Manager";
+                initThread.Start();
 
                 // The UI thread spins on DoEvents so the wait form paints and animates while the
                 // worker initializes. The loop ends only when the worker thread exits.
-                while (t.IsAlive)
+                while (initThread.IsAlive)
                 {
                     Application.DoEvents();
                 }
