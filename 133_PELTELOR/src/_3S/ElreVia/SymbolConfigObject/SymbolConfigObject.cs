@@ -897,13 +897,13 @@ namespace PELTELOR.ElreVia.SymbolConfigObject
 							catch
 							{
                                 string stMeldung = string.Format(Strings.GetString("SymbolConfig.Error.VarStatWithNamespaceNotSupported"), this.GetModifiedNamespace(sign2), type.Type.ToString());
-								IMessageCategory messageCategory1 = CompilerMessageCategory;
-								if (messageCategory1 == null)
+								IMessageCategory messageCategory = CompilerMessageCategory;
+								if (messageCategory == null)
 								{
-									messageCategory1 = MessageCategory;
+									messageCategory = MessageCategory;
 								}
 								IMessage message = new SymbolconfigurationMessage(stMeldung, Guid.Empty, Severity.Error);
-								SystemInstances.MessageStorage.AddMessage( messageCategory1, message);
+								SystemInstances.MessageStorage.AddMessage( messageCategory, message);
 								// This error aborts the whole language model, not just the
 								// variable.
 								return null;
@@ -1067,13 +1067,13 @@ namespace PELTELOR.ElreVia.SymbolConfigObject
 							{
 								string stMsg = string.Format(Strings.GetString("SymbolConfig.Error.VariableWithSameNamespace"),
 									stNamespace + '.' + insertEntry.Name+ '.' + varAccess.Name);
-								IMessageCategory messageCategory1 = CompilerMessageCategory;
-								if (messageCategory1 == null)
+								IMessageCategory messageCategory = CompilerMessageCategory;
+								if (messageCategory == null)
 								{
-									messageCategory1 = MessageCategory;
+									messageCategory = MessageCategory;
 								}
 								IMessage message = new SymbolconfigurationMessage(stMsg, Guid.Empty, Severity.Error);
-								SystemInstances.MessageStorage.AddMessage( messageCategory1, message);
+								SystemInstances.MessageStorage.AddMessage( messageCategory, message);
 							}
 						}
 						insertNamespaces[varAccess.Name] = varAccess;
