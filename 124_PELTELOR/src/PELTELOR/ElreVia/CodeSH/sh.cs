@@ -3047,12 +3047,12 @@ namespace PELTELOR.ElreVia.CodeSH
 			{
 				case Access.Read:
 				{
-					uint val;
-					val = (uint)0x30093000;
-					BitHelper.SetBits( ref val, 24, 4, RegSrc.Num );
-					BitHelper.SetBits( ref val, 20, 3, (uint)nBitNr );
-					BitHelper.SetBits( ref val, 0, 12, byBitAccess );
-					AppendInstruction( new Instruction32Entry( val ) );
+					uint uiInstruction;
+					uiInstruction = (uint)0x30093000;
+					BitHelper.SetBits( ref uiInstruction, 24, 4, RegSrc.Num );
+					BitHelper.SetBits( ref uiInstruction, 20, 3, (uint)nBitNr );
+					BitHelper.SetBits( ref uiInstruction, 0, 12, byBitAccess );
+					AppendInstruction( new Instruction32Entry( uiInstruction ) );
 
 					// get the result to the wanted destination register
 					CodeMoveT( RegDest );
@@ -3071,12 +3071,12 @@ namespace PELTELOR.ElreVia.CodeSH
 					{
 						case Access.Set:
 						{
-							uint val;
-							val = (uint)0x30091000;
-							BitHelper.SetBits( ref val, 24, 4, RegDest.Num );
-							BitHelper.SetBits( ref val, 20, 3, (uint)nBitNr );
-							BitHelper.SetBits( ref val, 0, 12, byBitAccess );
-							AppendInstruction( new Instruction32Entry( val ) );
+							uint uiInstruction;
+							uiInstruction = (uint)0x30091000;
+							BitHelper.SetBits( ref uiInstruction, 24, 4, RegDest.Num );
+							BitHelper.SetBits( ref uiInstruction, 20, 3, (uint)nBitNr );
+							BitHelper.SetBits( ref uiInstruction, 0, 12, byBitAccess );
+							AppendInstruction( new Instruction32Entry( uiInstruction ) );
 
 							DefineLabel( labelJump );
 							break;
@@ -3084,12 +3084,12 @@ namespace PELTELOR.ElreVia.CodeSH
 
 						case Access.Reset:
 						{
-							uint val;
-							val = (uint)0x30090000;
-							BitHelper.SetBits( ref val, 24, 4, RegDest.Num );
-							BitHelper.SetBits( ref val, 20, 3, (uint)nBitNr );
-							BitHelper.SetBits( ref val, 0, 12, byBitAccess );
-							AppendInstruction( new Instruction32Entry( val ) );
+							uint uiInstruction;
+							uiInstruction = (uint)0x30090000;
+							BitHelper.SetBits( ref uiInstruction, 24, 4, RegDest.Num );
+							BitHelper.SetBits( ref uiInstruction, 20, 3, (uint)nBitNr );
+							BitHelper.SetBits( ref uiInstruction, 0, 12, byBitAccess );
+							AppendInstruction( new Instruction32Entry( uiInstruction ) );
 
 							DefineLabel( labelJump );
 							break;
@@ -3097,23 +3097,23 @@ namespace PELTELOR.ElreVia.CodeSH
 
 						case Access.SetReset:
 						{
-							uint val;
-							val = (uint)0x30091000;
-							BitHelper.SetBits( ref val, 24, 4, RegDest.Num );
-							BitHelper.SetBits( ref val, 20, 3, (uint)nBitNr );
-							BitHelper.SetBits( ref val, 0, 12, byBitAccess );
-							AppendInstruction( new Instruction32Entry( val ) );
+							uint uiInstruction;
+							uiInstruction = (uint)0x30091000;
+							BitHelper.SetBits( ref uiInstruction, 24, 4, RegDest.Num );
+							BitHelper.SetBits( ref uiInstruction, 20, 3, (uint)nBitNr );
+							BitHelper.SetBits( ref uiInstruction, 0, 12, byBitAccess );
+							AppendInstruction( new Instruction32Entry( uiInstruction ) );
 
 							string labelJump2 = Adapter.MakeUniqueLabel( "__SRBackendLabel2__" );
 							CodeJump( labelJump2 );
 
 							DefineLabel( labelJump );
 
-							val = (uint)0x30090000;
-							BitHelper.SetBits( ref val, 24, 4, RegDest.Num );
-							BitHelper.SetBits( ref val, 20, 3, (uint)nBitNr );
-							BitHelper.SetBits( ref val, 0, 12, byBitAccess );
-							AppendInstruction( new Instruction32Entry( val ) );
+							uiInstruction = (uint)0x30090000;
+							BitHelper.SetBits( ref uiInstruction, 24, 4, RegDest.Num );
+							BitHelper.SetBits( ref uiInstruction, 20, 3, (uint)nBitNr );
+							BitHelper.SetBits( ref uiInstruction, 0, 12, byBitAccess );
+							AppendInstruction( new Instruction32Entry( uiInstruction ) );
 
 							DefineLabel( labelJump2 );
 							break;
@@ -4040,9 +4040,9 @@ namespace PELTELOR.ElreVia.CodeSH
 		/// </summary>
 		public ushort MakeInstruction( uint uiOpCode, uint uiImmediate )
 		{
-			uint uiTmp1 = (ushort)( ( uiOpCode << 12 ) & 0xf000 );
-			uint uiTmp2 = uiImmediate & 0xFFF;
-			return  (ushort)( uiTmp1 | uiTmp2 );
+			uint uiOpCodeBits = (ushort)( ( uiOpCode << 12 ) & 0xf000 );
+			uint uiImmediateBits = uiImmediate & 0xFFF;
+			return  (ushort)( uiOpCodeBits | uiImmediateBits );
 		}
 
 		private void AppendConstantTable(bool bWithBranch)
