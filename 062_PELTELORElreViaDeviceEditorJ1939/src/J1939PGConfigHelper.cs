@@ -48,7 +48,7 @@ namespace PELTELOR.ElreVia.DeviceEditorJ1939
             bool bLocalDevice = J1939Helper.IsLocalDevice(deviceObj);
 
             PgList.Clear();
-            object o;
+            object value;
             TypeClass tc;
 
             if (par2 != null)
@@ -82,19 +82,19 @@ namespace PELTELOR.ElreVia.DeviceEditorJ1939
                                 // the source address. All other groups use the plain layout.
                                 if (!_bTxPGs && bLocalDevice)
                                 {
-                                    iecFrom.GetInteger(par.SubElements[J1939Constants.PG_P2PONLINE_PGN].Value, out o, out tc);
-                                    pg.uiPGN = Convert.ToUInt32(o);
-                                    iecFrom.GetInteger(par.SubElements[J1939Constants.PG_P2PONLINE_LENGTH].Value, out o, out tc);
-                                    pg.usLength = Convert.ToUInt16(o);
-                                    iecFrom.GetInteger(par.SubElements[J1939Constants.PG_P2PONLINE_SOURCEADDRESS].Value, out o, out tc);
-                                    pg.SourceAddress = Convert.ToByte(o);
+                                    iecFrom.GetInteger(par.SubElements[J1939Constants.PG_P2PONLINE_PGN].Value, out value, out tc);
+                                    pg.uiPGN = Convert.ToUInt32(value);
+                                    iecFrom.GetInteger(par.SubElements[J1939Constants.PG_P2PONLINE_LENGTH].Value, out value, out tc);
+                                    pg.usLength = Convert.ToUInt16(value);
+                                    iecFrom.GetInteger(par.SubElements[J1939Constants.PG_P2PONLINE_SOURCEADDRESS].Value, out value, out tc);
+                                    pg.SourceAddress = Convert.ToByte(value);
                                 }
                                 else
                                 {
-                                    iecFrom.GetInteger(par.SubElements[J1939Constants.PG_ONLINE_PGN].Value, out o, out tc);
-                                    pg.uiPGN = Convert.ToUInt32(o);
-                                    iecFrom.GetInteger(par.SubElements[J1939Constants.PG_ONLINE_LENGTH].Value, out o, out tc);
-                                    pg.usLength = Convert.ToUInt16(o);
+                                    iecFrom.GetInteger(par.SubElements[J1939Constants.PG_ONLINE_PGN].Value, out value, out tc);
+                                    pg.uiPGN = Convert.ToUInt32(value);
+                                    iecFrom.GetInteger(par.SubElements[J1939Constants.PG_ONLINE_LENGTH].Value, out value, out tc);
+                                    pg.usLength = Convert.ToUInt16(value);
                                 }
                             }
 
@@ -103,14 +103,14 @@ namespace PELTELOR.ElreVia.DeviceEditorJ1939
                                 par = par2.GetParameter(i + 2L);
                                 if (par != null)
                                 {
-                                    iecFrom.GetInteger(par.SubElements[J1939Constants.PG_TRANSMISSION_PRIORITY].Value, out o, out tc);
-                                    pg.byPriority = Convert.ToByte(o);
-                                    iecFrom.GetInteger(par.SubElements[J1939Constants.PG_TRANSMISSION_TRANS_MODE].Value, out o, out tc);
-                                    pg.TxSettings.eMode = (TransmissionMode)Convert.ToByte(o);
-                                    iecFrom.GetInteger(par.SubElements[J1939Constants.PG_TRANSMISSION_CYCLETIMEFACTOR].Value, out o, out tc);
-                                    pg.TxSettings.uiCycleTimeFactor = Convert.ToUInt32(o);
-                                    iecFrom.GetInteger(par.SubElements[J1939Constants.PG_TRANSMISSION_DEST_ADDRESS].Value, out o, out tc);
-                                    pg.TxSettings.byDestination = Convert.ToByte(o);
+                                    iecFrom.GetInteger(par.SubElements[J1939Constants.PG_TRANSMISSION_PRIORITY].Value, out value, out tc);
+                                    pg.byPriority = Convert.ToByte(value);
+                                    iecFrom.GetInteger(par.SubElements[J1939Constants.PG_TRANSMISSION_TRANS_MODE].Value, out value, out tc);
+                                    pg.TxSettings.eMode = (TransmissionMode)Convert.ToByte(value);
+                                    iecFrom.GetInteger(par.SubElements[J1939Constants.PG_TRANSMISSION_CYCLETIMEFACTOR].Value, out value, out tc);
+                                    pg.TxSettings.uiCycleTimeFactor = Convert.ToUInt32(value);
+                                    iecFrom.GetInteger(par.SubElements[J1939Constants.PG_TRANSMISSION_DEST_ADDRESS].Value, out value, out tc);
+                                    pg.TxSettings.byDestination = Convert.ToByte(value);
                                 }
                             }
 
@@ -124,8 +124,8 @@ namespace PELTELOR.ElreVia.DeviceEditorJ1939
                                     ConfigSignal sig = new ConfigSignal();
 
                                     par = par2.GetParameter(j);
-                                    iecFrom.GetInteger(par.SubElements[J1939Constants.SIGNAL_OFFLINE_SPN].Value, out o, out tc);
-                                    sig.uiSPN = Convert.ToUInt32(o);
+                                    iecFrom.GetInteger(par.SubElements[J1939Constants.SIGNAL_OFFLINE_SPN].Value, out value, out tc);
+                                    sig.uiSPN = Convert.ToUInt32(value);
                                     sig.sName = iecFrom.GetDoubleByteString(par.SubElements[J1939Constants.SIGNAL_OFFLINE_SPNNAME].Value);
                                     sig.sDescription = iecFrom.GetDoubleByteString(par.SubElements[J1939Constants.SIGNAL_OFFLINE_DESC].Value);
                                     sig.sUnit = iecFrom.GetDoubleByteString(par.SubElements[J1939Constants.SIGNAL_OFFLINE_UNIT].Value);
@@ -139,14 +139,14 @@ namespace PELTELOR.ElreVia.DeviceEditorJ1939
                                     par = par2.GetParameter(j + 1L);
                                     if (par != null)
                                     {
-                                        iecFrom.GetInteger(par.SubElements[J1939Constants.SIGNAL_ONLINE_BITSIZE].Value, out o, out tc);
-                                        sig.usBitSize = Convert.ToUInt16(o);
+                                        iecFrom.GetInteger(par.SubElements[J1939Constants.SIGNAL_ONLINE_BITSIZE].Value, out value, out tc);
+                                        sig.usBitSize = Convert.ToUInt16(value);
                                         sig.Link = new PGLink();
                                         // The link takes the group's PGN, so the online group data
                                         // above must be read before the signals.
                                         sig.Link.uiPGN = pg.uiPGN;
-                                        iecFrom.GetInteger(par.SubElements[J1939Constants.SIGNAL_ONLINE_BITPOS].Value, out o, out tc);
-                                        sig.Link.usBitPos = Convert.ToUInt16(o);
+                                        iecFrom.GetInteger(par.SubElements[J1939Constants.SIGNAL_ONLINE_BITPOS].Value, out value, out tc);
+                                        sig.Link.usBitPos = Convert.ToUInt16(value);
                                     }
 
                                     par = par2.GetParameter(j + 2L);
@@ -156,8 +156,8 @@ namespace PELTELOR.ElreVia.DeviceEditorJ1939
                                     if (par != null && ((par as IParameter12).ParamType == J1939Constants.TYPE_NAMESPACE + ":" + J1939Constants.SIGNAL_CONVERT64_PARAMS_TYPE))
                                     {
                                         sig.bEnableConversion = par.Download;
-                                        iecFrom.GetInteger(par.SubElements[J1939Constants.SIGNAL_CONVERT_RAWDATATYPE].Value, out o, out tc);
-                                        sig.eDatatype = (J1939Datatype)Convert.ToByte(o);
+                                        iecFrom.GetInteger(par.SubElements[J1939Constants.SIGNAL_CONVERT_RAWDATATYPE].Value, out value, out tc);
+                                        sig.eDatatype = (J1939Datatype)Convert.ToByte(value);
                                         byte by = 0;
                                         byte.TryParse(par.SubElements[J1939Constants.SIGNAL_CONVERT_FLAGS].Value, out by);
                                         // Bits 0 and 1 mark scaling and offset as present; bit 2
@@ -629,22 +629,22 @@ namespace PELTELOR.ElreVia.DeviceEditorJ1939
                                 param = par2.AddParameter(lSignalID + 3L, strRef, emptyStrRef, AccessRight.Read, AccessRight.ReadWrite, iotype, sig.IOChannelDataType, parVarSection) as IParameter12;
                             }
                             // set IO channel unit
-                            string str = string.Empty;
+                            string unit = string.Empty;
                             // The channel shows the signal's unit only when conversion is on.
                             // Otherwise the unit is cleared.
                             if (sig.bEnableConversion)
                             {
-                                str = sig.sUnit;
+                                unit = sig.sUnit;
                             }
-                            if (!str.Equals(param.Unit))
+                            if (!unit.Equals(param.Unit))
                             {
-                                if (string.IsNullOrEmpty(str))
+                                if (string.IsNullOrEmpty(unit))
                                 {
                                     strRef = emptyStrRef;
                                 }
                                 else
                                 {
-                                    strRef = strTab.CreateStringRef("", "", str);
+                                    strRef = strTab.CreateStringRef("", "", unit);
                                 }
                                 param.SetUnit(strRef);
                             }
