@@ -380,10 +380,10 @@ namespace PELTELOR.ElreVia.Breakpoints
 			// Compatible only when both display names are equal ignoring case. Any exception
 			// counts as incompatible.
 			try{
-				string info1 = Common.GetDisplayName(nProjectHandle1);
-				string info2 = Common.GetDisplayName(nProjectHandle2);
+				string displayName1 = Common.GetDisplayName(nProjectHandle1);
+				string displayName2 = Common.GetDisplayName(nProjectHandle2);
 
-				return string.Equals(info1, info2, StringComparison.OrdinalIgnoreCase);
+				return string.Equals(displayName1, displayName2, StringComparison.OrdinalIgnoreCase);
 			}
 			catch {}
 
