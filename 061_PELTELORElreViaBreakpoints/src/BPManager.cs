@@ -406,9 +406,9 @@ namespace PELTELOR.ElreVia.Breakpoints
 				}
 				else
 				{
-					string text = SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "CannotEnableBreakpoint");
+					string format = SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "CannotEnableBreakpoint");
 					string locationinfo = GetLocationText(bp);
-					string warningtext = String.Format(text, locationinfo);
+					string warningtext = String.Format(format, locationinfo);
 					SystemInstances.Engine.MessageService.Warning(warningtext);
 					bp.IsEnabled = false;
 					return false;
@@ -1170,8 +1170,7 @@ namespace PELTELOR.ElreVia.Breakpoints
 				IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToRead(bp.ProjectHandle, bp.ObjectGuid);
 				Debug.Assert(mo != null);
 				string stPositionText = mo.Object.GetPositionText(bp.Position);
-				string stText = String.Format("{0} - {1}", stName, stPositionText);
-				return stText;
+				return String.Format("{0} - {1}", stName, stPositionText);
 			}
 			catch
 			{
