@@ -2256,8 +2256,8 @@ namespace PELTELOR.ElreVia.CodexPIC {
 							case TypeClass.Reference:
 							case TypeClass.Enum: {
 									// Any nonzero value becomes 1.
-									bool b = CodeOperatorConst(Operator.Unequal, TypeClass.DWord, RegSrc, 0, ref RegSrc, false);
-									Assert(b, "");
+									bool bCoded = CodeOperatorConst(Operator.Unequal, TypeClass.DWord, RegSrc, 0, ref RegSrc, false);
+									Assert(bCoded, "");
 									return RegSrc;
 								}
 							default:
@@ -2284,8 +2284,8 @@ namespace PELTELOR.ElreVia.CodexPIC {
 						switch (tcFrom) {
 							case TypeClass.Bool:
 							case TypeClass.Bit: {
-									bool b = CodeOperatorConst(Operator.Unequal, TypeClass.DWord, RegSrc, 0, ref RegSrc, false);
-									Assert(b, "");
+									bool bCoded = CodeOperatorConst(Operator.Unequal, TypeClass.DWord, RegSrc, 0, ref RegSrc, false);
+									Assert(bCoded, "");
 									return RegSrc;
 								}
 							case TypeClass.Byte:
