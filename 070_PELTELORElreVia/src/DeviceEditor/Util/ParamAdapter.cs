@@ -286,10 +286,10 @@ namespace PELTELOR.ElreVia.DeviceEditor.Util
             byte[] ipAddress = new byte[4];
 
             //simplify string:
-            string str = System.Text.RegularExpressions.Regex.Replace(stValue, @"\s+", " ");
+            string stSimplified = System.Text.RegularExpressions.Regex.Replace(stValue, @"\s+", " ");
 
             //split string into parts (sort of workarounding the IEC-Array notation):
-            string[] ipParts = str.Split(new char[] { '[', ',', ']' }, StringSplitOptions.RemoveEmptyEntries);
+            string[] ipParts = stSimplified.Split(new char[] { '[', ',', ']' }, StringSplitOptions.RemoveEmptyEntries);
             if (ipParts.Length == 4)
             {
                 for (int i = 0; i < 4; i++)
@@ -309,8 +309,7 @@ namespace PELTELOR.ElreVia.DeviceEditor.Util
             {
                 // For example, bytes {192, 168, 0, 10} become "[192, 168, 0, 10]", the same
                 // notation createIPfromArrayString reads back.
-                string ipString = "[" + ipBytes[0] + ", " + ipBytes[1] + ", " + ipBytes[2] + ", " + ipBytes[3] + "]";
-                return ipString;
+                return "[" + ipBytes[0] + ", " + ipBytes[1] + ", " + ipBytes[2] + ", " + ipBytes[3] + "]";
             }
             // Null or any length other than four gives null, not an empty array string.
             return null;
@@ -330,13 +329,11 @@ namespace PELTELOR.ElreVia.DeviceEditor.Util
         {
             if (type == typeof(string))
             {
-                string stValue = ParamUtil.createArrayStringFromIP(obj as byte[]);
-                return stValue;
+                return ParamUtil.createArrayStringFromIP(obj as byte[]);
             }
             else
             {
-                byte[] ipAddress = ParamUtil.createIPfromArrayString(obj as string);
-                return ipAddress;
+                return ParamUtil.createIPfromArrayString(obj as string);
             }
         }
 
@@ -353,8 +350,7 @@ namespace PELTELOR.ElreVia.DeviceEditor.Util
             object[] list = obj as object[];
             if (list != null)
             {
-                byte[] byteArray = Array.ConvertAll(list, o => Convert.ToByte(o));
-                return byteArray;
+                return Array.ConvertAll(list, o => Convert.ToByte(o));
             }
             else
                 return null;
