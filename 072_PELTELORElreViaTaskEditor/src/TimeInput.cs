@@ -160,11 +160,9 @@ namespace PELTELOR.ElreVia.TaskEditor
 		private void SelectUnit(string stUnit)
 		{
 			bool bFound = false;
-			object item;
 
-			foreach (object item_loopVariable in _cbUnit.Items)
+			foreach (object item in _cbUnit.Items)
 			{
-				item = item_loopVariable;
 				if (item.Equals(stUnit))
 				{
 					_cbUnit.SelectedItem = item;
