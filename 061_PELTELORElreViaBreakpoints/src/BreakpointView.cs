@@ -130,13 +130,13 @@ namespace PELTELOR.ElreVia.Breakpoints
 						Debug.Assert(stub != null);
 						if (typeof(IApplicationObject).IsAssignableFrom(stub.ObjectType))
 						{
-							ObjectId tmp = new ObjectId(prjHandle, guid);
-							_applicationComboBoxItem.Items.Add(tmp);
+							ObjectId applicationId = new ObjectId(prjHandle, guid);
+							_applicationComboBoxItem.Items.Add(applicationId);
 							// PrimaryProject is non-null here, because prjHandle >= 0 was only
 							// possible with a project.
 							if (guid == SystemInstances.Engine.Projects.PrimaryProject.ActiveApplication)
 							{
-								oid = tmp;
+								oid = applicationId;
 							}
 						}
 					}
@@ -604,18 +604,18 @@ namespace PELTELOR.ElreVia.Breakpoints
 			{
 				// A fresh ObjectId is searched for, so the lookup matches by ObjectId equality,
 				// not by instance.
-				int n = _applicationComboBoxItem.Items.IndexOf(new ObjectId(e.MetaObject.ProjectHandle, e.MetaObject.ObjectGuid));
-				if(n >= 0)
+				int index = _applicationComboBoxItem.Items.IndexOf(new ObjectId(e.MetaObject.ProjectHandle, e.MetaObject.ObjectGuid));
+				if(index >= 0)
 				{
-					bool removeSelectedItem = (n == _applicationComboBoxItem.ComboBox.SelectedIndex);
-					_applicationComboBoxItem.Items.RemoveAt(n);
+					bool removeSelectedItem = (index == _applicationComboBoxItem.ComboBox.SelectedIndex);
+					_applicationComboBoxItem.Items.RemoveAt(index);
 					if(removeSelectedItem)
 					{
 						// The item that moved into the freed index is selected, or the new last
 						// item if the last one was removed. For example, removing index 2 of 3
 						// selects index 1. Removing the only item gives Min(0, -1) = -1, which
 						// leaves no selection.
-						_applicationComboBoxItem.ComboBox.SelectedIndex = System.Math.Min(n, _applicationComboBoxItem.Items.Count - 1);
+						_applicationComboBoxItem.ComboBox.SelectedIndex = System.Math.Min(index, _applicationComboBoxItem.Items.Count - 1);
 					}
 				}
 			}
