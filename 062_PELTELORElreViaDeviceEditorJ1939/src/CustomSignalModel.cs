@@ -243,21 +243,21 @@ namespace PELTELOR.ElreVia.DeviceEditorJ1939
 			{
 				if(columnName == "Scaling")
 				{
-					double tmp = 0;
+					double dScaling = 0;
 					// Parses with the current culture. On failure Signal.dScaling keeps its
 					// previous value and only the message is returned.
-					if (!double.TryParse(_sScaling, out tmp))
+					if (!double.TryParse(_sScaling, out dScaling))
 						return Strings.ErrorNoDoubleValue;
 					else
-						this.Signal.dScaling = tmp;
+						this.Signal.dScaling = dScaling;
 				}
 				else if(columnName == "Offset")
 				{
-					double tmp = 0;
-					if (!double.TryParse(_sOffset, out tmp))
+					double dOffset = 0;
+					if (!double.TryParse(_sOffset, out dOffset))
 						return Strings.ErrorNoDoubleValue;
 					else
-						this.Signal.dOffset = tmp;
+						this.Signal.dOffset = dOffset;
 				}
 				else if (columnName == "Name")
 				{
