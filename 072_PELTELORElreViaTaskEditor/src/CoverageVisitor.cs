@@ -678,12 +678,12 @@ namespace PELTELOR.ElreVia.TaskEditor
 		{
 			// Counts the nodes after this one, not this one. A head with three appended positions
 			// returns 3, which leaves out the placeholder head.
-			Position tmp = this;
+			Position current = this;
 			int i = 0;
-			while (tmp._next != null)
+			while (current._next != null)
 			{
 				i++;
-				tmp = tmp._next;
+				current = current._next;
 			}
 			return i;
 		}
