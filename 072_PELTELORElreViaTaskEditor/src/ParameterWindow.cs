@@ -242,9 +242,9 @@ namespace PELTELOR.ElreVia.TaskEditor
 			else if (config is BoolParamConfig)
 			{
 				type = "BOOL";
-				string[] tmp = { "TRUE",
+				string[] boolChoices = { "TRUE",
 								 "FALSE" };
-				choices = tmp;
+				choices = boolChoices;
 			}
 			else if (config is TextParamConfig)
 			{
