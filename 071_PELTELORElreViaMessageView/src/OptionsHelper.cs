@@ -18,8 +18,7 @@ namespace PELTELOR.ElreVia.MessageView
 				// width".
 				if (OptionKey.HasValue(PROJECT_COLUMN_WIDTH, typeof(int)))
 				{
-					int result = (int)OptionKey[PROJECT_COLUMN_WIDTH];
-					return result;
+					return (int)OptionKey[PROJECT_COLUMN_WIDTH];
 				}
 				return 0;
 			}
@@ -32,8 +31,7 @@ namespace PELTELOR.ElreVia.MessageView
 			{
 				if (OptionKey.HasValue(OBJECT_COLUMN_WIDTH, typeof(int)))
 				{
-					int result = (int)OptionKey[OBJECT_COLUMN_WIDTH];
-					return result;
+					return (int)OptionKey[OBJECT_COLUMN_WIDTH];
 				}
 				return 0;
 			}
@@ -46,8 +44,7 @@ namespace PELTELOR.ElreVia.MessageView
 			{
 				if (OptionKey.HasValue(POSITION_COLUMN_WIDTH, typeof(int)))
 				{
-					int result = (int)OptionKey[POSITION_COLUMN_WIDTH];
-					return result;
+					return (int)OptionKey[POSITION_COLUMN_WIDTH];
 				}
 				return 0;
 			}
