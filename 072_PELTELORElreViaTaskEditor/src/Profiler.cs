@@ -743,13 +743,13 @@ namespace PELTELOR.ElreVia.TaskEditor
 		
 		private int ComputeNotReachedStatements( ProfilingInfoNode node )
 	  	{
-			int ret = 0;
+			int nNotReached = 0;
 			foreach ( ProfilerVarRef pvarRef in _ovr )
 			{
 				if( pvarRef.Node == node )
-					ret += GetNotReachedStatements( pvarRef );
+					nNotReached += GetNotReachedStatements( pvarRef );
 			}
-			return ret;
+			return nNotReached;
 	  	}
 		
 		private int GetNotReachedStatements( ProfilerVarRef pvarRef )
@@ -906,19 +906,19 @@ namespace PELTELOR.ElreVia.TaskEditor
 		
 		public bool IsRunning()
 		{
-			bool ret = false;
+			bool bRunning = false;
 			if ( _ovrControls[ "__PRF_ON" ] != null )
 			{
 				if ( _ovrControls[ "__PRF_ON" ].State == VarRefState.Ok )
 				{
 					try
 					{
-						ret = (bool)_ovrControls[ "__PRF_ON" ].Value;
+						bRunning = (bool)_ovrControls[ "__PRF_ON" ].Value;
 					}
 					catch{}
 				}
 			}
-			return ret;
+			return bRunning;
 		}
 
 		public bool IsOnline()
