@@ -588,12 +588,12 @@ namespace PELTELOR.ElreVia.DeviceEditorJ1939{
                     {
                         minBitsizeInt = 0;
                         // Raw range of an n-bit unsigned value, e.g. 8 bits gives 0..255.
-                        maxBitsizeInt = (decimal)(double)Math.Pow(2, usBitSize) - 1;
+                        maxBitsizeInt = (decimal)Math.Pow(2, usBitSize) - 1;
                     }
                     else if (eDatatype == J1939Datatype.SIGNED)
                     {
                         // Two's-complement range, e.g. 8 bits gives half = 128, so -128..127.
-                        decimal minMaxBitsize = (decimal)(double)Math.Pow(2, usBitSize) / 2;
+                        decimal minMaxBitsize = (decimal)Math.Pow(2, usBitSize) / 2;
                         minBitsizeInt = -1 * minMaxBitsize;
                         maxBitsizeInt = --minMaxBitsize;
                     }
@@ -612,16 +612,16 @@ namespace PELTELOR.ElreVia.DeviceEditorJ1939{
 					//conversion needed to long or ulong, because it doesnt do it automatically
 					if (dOffset > 0)
 					{
-						UInt64 temp = (UInt64)dOffset;
+						UInt64 truncatedOffset = (UInt64)dOffset;
 
-						if (this.dOffset - temp == 0)
+						if (this.dOffset - truncatedOffset == 0)
 							bOffsetInteger = true;
 					}
 					else
 					{
-                        long temp = (long)dOffset;
+                        long truncatedOffset = (long)dOffset;
 
-                        if (this.dOffset - temp == 0)
+                        if (this.dOffset - truncatedOffset == 0)
                             bOffsetInteger = true;
 
                     }
