@@ -200,10 +200,10 @@ namespace PELTELOR.ElreVia.DeviceEditorJ1939
         public static string BuildIecIdentifier(string stBase)
         {
             bool lastCharacterBad = false;
-            StringBuilder str = new StringBuilder();
+            StringBuilder builder = new StringBuilder();
             if ("0123456789".IndexOf(stBase[0]) >= 0)
             {
-                str.Append('_');
+                builder.Append('_');
                 lastCharacterBad = true;
             }
 
@@ -214,27 +214,27 @@ namespace PELTELOR.ElreVia.DeviceEditorJ1939
                     (c >= 'a') && (c <= 'z') ||
                     (c >= 'A') && (c <= 'Z'))
                 {
-                    str.Append(c);
+                    builder.Append(c);
                     lastCharacterBad = false;
                 }
                 else
                 {
                     if (!lastCharacterBad)
                     {
-                        str.Append('_');
+                        builder.Append('_');
                         lastCharacterBad = true;
                     }
                 }
             }
-            string st = str.ToString();
+            string identifier = builder.ToString();
 
-            IScanner scanner = SystemInstances.LanguageModelMgr.CreateScanner(st, false, false, false, false);
+            IScanner scanner = SystemInstances.LanguageModelMgr.CreateScanner(identifier, false, false, false, false);
             IToken token;
             scanner.GetNext(out token);
             if (token.Type != TokenType.Identifier)
-                return st + '_';
+                return identifier + '_';
 
-            return st;
+            return identifier;
         }
 
         /// <summary>
