@@ -1140,11 +1140,11 @@ namespace PELTELOR.ElreVia.Breakpoints
 			if(cc == null)
 				return false;
 
-			IMetaObjectStub o = SystemInstances.ObjectMgr.GetMetaObjectStub(oid.ProjectHandle, oid.ObjectGuid);
-			if(o == null)
+			IMetaObjectStub stub = SystemInstances.ObjectMgr.GetMetaObjectStub(oid.ProjectHandle, oid.ObjectGuid);
+			if(stub == null)
 				return false;
 
-			ISignature scope = cc.GetSignature(o.ObjectGuid);
+			ISignature scope = cc.GetSignature(stub.ObjectGuid);
 			if(scope == null)
 				return false;
 
@@ -1204,11 +1204,11 @@ namespace PELTELOR.ElreVia.Breakpoints
 				if(cc == null)
 					return false;
 
-				IMetaObjectStub o = SystemInstances.ObjectMgr.GetMetaObjectStub(oid.ProjectHandle, oid.ObjectGuid);
-				if(o == null)
+				IMetaObjectStub stub = SystemInstances.ObjectMgr.GetMetaObjectStub(oid.ProjectHandle, oid.ObjectGuid);
+				if(stub == null)
 					return false;
 
-				ISignature scope = cc.GetSignature(o.ObjectGuid);
+				ISignature scope = cc.GetSignature(stub.ObjectGuid);
 				if(scope == null)
 					return false;
 
