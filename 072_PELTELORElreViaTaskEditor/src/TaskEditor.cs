@@ -1080,8 +1080,8 @@ namespace PELTELOR.ElreVia.TaskEditor
         {
             get
             {
-                IOnlineUIServices temp = (IOnlineUIServices)ComponentManager.Singleton.InstanceFactory.GetSystemInstance(typeof(IOnlineUIServices).FullName);
-                return (temp as IOnlineUIServices2);
+                IOnlineUIServices services = (IOnlineUIServices)ComponentManager.Singleton.InstanceFactory.GetSystemInstance(typeof(IOnlineUIServices).FullName);
+                return (services as IOnlineUIServices2);
             }
         }
 
