@@ -44,8 +44,7 @@ namespace PELTELOR.ElreVia.ProjectInfoEditor
 			// The runtime array type is LibraryCategory[], which LibraryCategoriesDialog casts
 			// back to. Because of array covariance, storing any other ILibraryCategory
 			// implementation throws ArrayTypeMismatchException.
-			ILibraryCategory[] arr = new LibraryCategory[size];
-			return arr;
+			return new LibraryCategory[size];
 		}
 
 		public ILibraryCategory CreateLibraryCategory(Guid id, Guid parentCategoryId, string stDefaultName, Hashtable localizedNames, Version version)
