@@ -316,8 +316,7 @@ namespace PELTELOR.ElreVia.ScriptDriverSystem
 				return Guid.Empty;
 			}
 
-			var guid = TypeGuidAttribute.FromType(factory.ObjectType).Guid;
-			return guid;
+			return TypeGuidAttribute.FromType(factory.ObjectType).Guid;
 		}
 
 		public IScriptCommands commands
