@@ -27,8 +27,7 @@ namespace PELTELOR.ElreVia.TransitionObject
 
         public MergeResult Merge(MergeFlags flags, IObject destinationObject, IObject baseObject, IObject incomingObject)
         {
-            MergeResult result = GENERICEMBEDDEDOBJECTMERGER.Merge(flags, destinationObject, baseObject, incomingObject);
-            return result;
+            return GENERICEMBEDDEDOBJECTMERGER.Merge(flags, destinationObject, baseObject, incomingObject);
         }
 
         /// <summary>
@@ -36,8 +35,7 @@ namespace PELTELOR.ElreVia.TransitionObject
         /// </summary>
         public MergeResult Merge(MergeFlags flags, IObject destinationObject, IObject baseObject, IObject incomingObject, IObject olderObject)
         {
-            MergeResult result = GENERICEMBEDDEDOBJECTMERGER.Merge(flags, destinationObject, baseObject, incomingObject, olderObject);
-            return result;
+            return GENERICEMBEDDEDOBJECTMERGER.Merge(flags, destinationObject, baseObject, incomingObject, olderObject);
         }
 
         #endregion
