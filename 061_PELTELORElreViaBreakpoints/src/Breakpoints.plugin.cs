@@ -358,8 +358,7 @@ namespace PELTELOR.ElreVia.Breakpoints
                     // The POU column expects the breakpoint to implement IBP2, because the image
                     // is read from it.
                     Image img = (_bp as IBP2).BPImage;
-                    IconLabelTreeTableViewCellData cellData = new IconLabelTreeTableViewCellData(img, _stPOU);
-                    return cellData;
+                    return new IconLabelTreeTableViewCellData(img, _stPOU);
                 case COLIDX_LOCATION:
                     return _stLocation;
                 case COLIDX_INSTANCEPATH:
