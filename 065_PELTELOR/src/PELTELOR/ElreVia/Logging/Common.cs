@@ -17,8 +17,7 @@ namespace PELTELOR.ElreVia.Logging
 		{
 			get {
 				try {
-					IUserManagement userMgmt = UserManagement;
-					return userMgmt;
+					return UserManagement;
 				} catch {
 					return null;
 				}
