@@ -144,8 +144,7 @@ namespace PELTELOR.ElreVia.DeviceEditor.Util
                     bool bInt = tpDecl.IsInteger;
                     if (tpDecl != null)
                     {
-                        TypeClass tpClass = tpDecl.Class;
-                        return tpClass;
+                        return tpDecl.Class;
                     }
                 }
             }
