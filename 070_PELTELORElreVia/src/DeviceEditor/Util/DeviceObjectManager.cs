@@ -65,8 +65,7 @@ namespace PELTELOR.ElreVia.DeviceEditor.Util
         IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToRead(e.ProjectHandle, e.ObjectGuid);
         if(null != mo && typeof(IDeviceObject).IsAssignableFrom(mo.Object.GetType()))
         {
-          IDeviceObject devobject = mo.Object as IDeviceObject;
-          return devobject;
+          return mo.Object as IDeviceObject;
         }
       }
       return null;
