@@ -216,8 +216,7 @@ namespace PELTELOR.ElreVia.DeviceEditorModbusTCPSlave
                 {
                     // Each element must fit a byte; Convert.ToByte throws for values outside 0 to
                     // 255.
-                    byte[] ba = Array.ConvertAll<object, byte>(addr, (o) => Convert.ToByte(o));
-                    return ba;
+                    return Array.ConvertAll<object, byte>(addr, (o) => Convert.ToByte(o));
                 }
             }
             return new byte[4];
