@@ -680,8 +680,7 @@ namespace PELTELOR.ElreVia.TaskEditor
 				IArchiveReader rArchive = ComponentManager.Singleton.CreateInstance(GUID_BINARYARCHIVEREADER) as IArchiveReader;
 				Debug.Assert(rArchive != null);
 				rArchive.Initialize(stream);
-				INavigatorDragData dragData = rArchive.Load() as INavigatorDragData;
-				return dragData;
+				return rArchive.Load() as INavigatorDragData;
 			}
 		}
 
