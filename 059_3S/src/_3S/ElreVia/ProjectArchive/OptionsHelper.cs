@@ -20,7 +20,7 @@ namespace PELTELOR.ElreVia.ProjectArchive
             {
                 if (OptionKey.HasValue(EXTRACT_PROJECT_LOCATION, typeof(String)))
                 {
-                    return (String)(object)OptionKey[EXTRACT_PROJECT_LOCATION];
+                    return (String)OptionKey[EXTRACT_PROJECT_LOCATION];
                 }
                 return System.Environment.GetFolderPath(Environment.SpecialFolder.Personal);
             }
@@ -35,11 +35,11 @@ namespace PELTELOR.ElreVia.ProjectArchive
             // Reads false when the value is missing or not stored as a Boolean.
             get
             {
-                return OptionKey.HasValue(EXTRACT_TO_ARCHIVE_FOLDER, typeof(Boolean)) && (bool)(object)OptionKey[EXTRACT_TO_ARCHIVE_FOLDER];
+                return OptionKey.HasValue(EXTRACT_TO_ARCHIVE_FOLDER, typeof(Boolean)) && (bool)OptionKey[EXTRACT_TO_ARCHIVE_FOLDER];
             }
             set
             {
-                OptionKey[EXTRACT_TO_ARCHIVE_FOLDER] = (bool)value;
+                OptionKey[EXTRACT_TO_ARCHIVE_FOLDER] = value;
             }
         }
 
