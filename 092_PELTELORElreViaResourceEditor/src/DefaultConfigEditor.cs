@@ -394,9 +394,9 @@ namespace PELTELOR.ElreVia.ResourceEditor
 					// actually, we do not provide access to our gateway description structure. Though, the
 					// values will still be shown. But since we provide no access, we do not need to differ
 					// between de parameter description to read and the value. We simply show the parameter's value.
-					object o = _model.GetGatewayParameter(this);
+					object parameterValue = _model.GetGatewayParameter(this);
 					// A missing value shows as an empty cell rather than "null".
-					return ((o != null) ? o.ToString() : string.Empty);
+					return ((parameterValue != null) ? parameterValue.ToString() : string.Empty);
 				default:
 					throw new ArgumentException("nColumnIndex");
 			}
@@ -425,13 +425,13 @@ namespace PELTELOR.ElreVia.ResourceEditor
 				// stored value unchanged.
 				case COLUMNINDEX_VALUE:
 					// convert value to the gateway parameter type required by the gateway parameter description
-					object o = ConvertToGatewayParameter(value, _gwParamDesc.ParamType);
+					object parameterValue = ConvertToGatewayParameter(value, _gwParamDesc.ParamType);
 					// be sure the gateway parameter fits the parameter description.
 					// throws an exception currently if not.
-					_gwParamDesc.Validate(o);
+					_gwParamDesc.Validate(parameterValue);
 					// set altered gateway parameter.
 					// actually, we do not provide access to our gateway description structure.
-					_model.SetGatewayParameter(this, o);
+					_model.SetGatewayParameter(this, parameterValue);
 					break;
 				default:
 					throw new ArgumentException("", "nColumnIndex");
