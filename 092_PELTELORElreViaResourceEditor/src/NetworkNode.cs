@@ -167,9 +167,9 @@ namespace PELTELOR.ElreVia.ResourceEditor
 		/// </summary>
 		public void SwapChildren(int nIndex1, int nIndex2)
 		{
-			NetworkNode node1 = _children[nIndex1];
+			NetworkNode firstChild = _children[nIndex1];
 			_children[nIndex1] = _children[nIndex2];
-			_children[nIndex2] = node1;
+			_children[nIndex2] = firstChild;
 		}
 
 		public ITreeTableNode GetChild(int nIndex)
