@@ -161,16 +161,16 @@ namespace PELTELOR.ElreVia.PrintEngine
 			foreach (ISVNode node in _navigator.AllSVNodes)
 				map[node.ObjectGuid] = node;
 
-			ISVNode node2;
+			ISVNode foundNode;
 
 			LList<ISVNode> nodes = new LList<ISVNode>();
 			if (objectGuids != null && objectGuids.Length > 0)
 			{
 				foreach (Guid objectGuid in objectGuids)
 				{
-					map.TryGetValue(objectGuid, out node2);
-					if (node2 != null)
-						nodes.Add(node2);
+					map.TryGetValue(objectGuid, out foundNode);
+					if (foundNode != null)
+						nodes.Add(foundNode);
 				}
 			}
 			else
