@@ -108,16 +108,16 @@ namespace PELTELOR.ElreVia.PrintEngine
     private static string GetFileAttributesString(FileInfo fileInfo)
     {
       Debug.Assert(fileInfo != null);
-      string str = string.Empty;
+      string attributes = string.Empty;
       if ((fileInfo.Attributes & FileAttributes.ReadOnly) != 0)
-        str += "R";
+        attributes += "R";
       if ((fileInfo.Attributes & FileAttributes.Hidden) != 0)
-        str += "H";
+        attributes += "H";
       if ((fileInfo.Attributes & FileAttributes.Archive) != 0)
-        str += "A";
+        attributes += "A";
       if ((fileInfo.Attributes & FileAttributes.System) != 0)
-        str += "S";
-      return str;
+        attributes += "S";
+      return attributes;
     }
 
     /// <summary>
@@ -127,9 +127,9 @@ namespace PELTELOR.ElreVia.PrintEngine
     {
       IProject primaryProject = SystemInstances.Engine.Projects.PrimaryProject;
       Profile profile = null;
-      string text = null;
-      if (primaryProject != null && primaryProject.GetProfile(ref profile, ref text) && text != null)
-        return text;
+      string profileName = null;
+      if (primaryProject != null && primaryProject.GetProfile(ref profile, ref profileName) && profileName != null)
+        return profileName;
       return "?";
     }
 
@@ -145,9 +145,9 @@ namespace PELTELOR.ElreVia.PrintEngine
     /// </summary>
     protected void CleanUp()
     {
-      new Thread(new ParameterizedThreadStart((object obj) =>
+      new Thread(new ParameterizedThreadStart((object paths) =>
       {
-        foreach (string path in obj as LList<string>)
+        foreach (string path in paths as LList<string>)
         {
           try
           {
