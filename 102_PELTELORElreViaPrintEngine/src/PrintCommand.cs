@@ -113,8 +113,8 @@ namespace PELTELOR.ElreVia.PrintEngine
 					return;
 				}
 
-				string s = SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "CannotPrintThisEditorView");
-				SystemInstances.Engine.MessageService.Error(s);
+				string message = SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "CannotPrintThisEditorView");
+				SystemInstances.Engine.MessageService.Error(message);
 				return;
 			}
 		}

@@ -108,8 +108,8 @@ namespace PELTELOR.ElreVia.PrintEngine
 			}
 			else
 			{
-				string s = SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "CannotPrintThisEditorView");
-				SystemInstances.Engine.MessageService.Error(s);
+				string message = SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "CannotPrintThisEditorView");
+				SystemInstances.Engine.MessageService.Error(message);
 			}
 		}
 
