@@ -294,10 +294,10 @@ namespace PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmClass
         public override bool CanExecuteStandardCommand(Guid commandGuid)
         {
             // A command the base class accepts is enabled without the checks below.
-            bool b = base.CanExecuteStandardCommand(commandGuid);
-            if (b == true)
+            bool bCanExecute = base.CanExecuteStandardCommand(commandGuid);
+            if (bCanExecute == true)
             {
-                return b;
+                return bCanExecute;
             }
 
             // Delete
@@ -922,11 +922,11 @@ namespace PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmClass
         {
             get
             {
-                IMetaObject o = this.GetObjectToRead();
+                IMetaObject metaObject = this.GetObjectToRead();
                 // This check is a debug assertion only; in a release build a null object fails at
                 // the cast line. The cast also fails if the object is not an alarm class.
-                Debug.Assert(null != o);
-                return (IAlarmClassObject)o.Object;
+                Debug.Assert(null != metaObject);
+                return (IAlarmClassObject)metaObject.Object;
             }
         }
 
@@ -942,10 +942,10 @@ namespace PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmClass
             // is set, so the value can be selected from it; a value of several names comes once.
             Array enumValues = Enum.GetValues(typeof(AcknowledgeMethod));
             List<AcknowledgeMethod> items = new List<AcknowledgeMethod>();
-            foreach (AcknowledgeMethod o in enumValues)
+            foreach (AcknowledgeMethod method in enumValues)
             {
-                if (!items.Contains(o))
-                    items.Add(o);
+                if (!items.Contains(method))
+                    items.Add(method);
             }
             _alarmClassObjectEditorModelListener.SetAcknowledgeMethods(items.ToArray());
 
@@ -1004,10 +1004,10 @@ namespace PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmClass
                 IAlarmClassObject retVal = null;
                 try
                 {
-                    IMetaObject o = this.GetObjectToModify();
-                    if (o != null)
+                    IMetaObject metaObject = this.GetObjectToModify();
+                    if (metaObject != null)
                     {
-                        retVal = (IAlarmClassObject)o.Object;
+                        retVal = (IAlarmClassObject)metaObject.Object;
                     }
                 }
                 catch
