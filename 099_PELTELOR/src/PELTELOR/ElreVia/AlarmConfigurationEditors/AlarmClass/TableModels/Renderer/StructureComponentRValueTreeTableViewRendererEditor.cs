@@ -50,21 +50,21 @@ namespace PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmClass.TableModels.Rend
                     {
                         Brush brush = GetForeColorBrush(node, nColumnIndex);
                         Rectangle rect = node.GetBounds(nColumnIndex, CellBoundsPortion.ContentContainingBounds);
-                        String s = null;
+                        String message = null;
                         if (HasUnsupportedType(node))
                         {
                             // When the type is unsupported, that message wins over the
                             // empty-mandatory message. The cell value itself is not drawn while a
                             // problem exists.
-                            s = GetTruncatedText(Strings.UnsupportedType_Error, rect.Width, view.Font);
+                            message = GetTruncatedText(Strings.UnsupportedType_Error, rect.Width, view.Font);
                         }
                         else if (IsEmptyMandatoryParameter(node))
                         {
-                            s = GetTruncatedText(Strings.PleaseEnterExpressionToAssign_Text, rect.Width, view.Font);
+                            message = GetTruncatedText(Strings.PleaseEnterExpressionToAssign_Text, rect.Width, view.Font);
                         }
-                        if (s != null)
+                        if (message != null)
                         {
-                            g.DrawString(s, view.Font, brush, rect.Left, rect.Top);
+                            g.DrawString(message, view.Font, brush, rect.Left, rect.Top);
                         }
                         brush.Dispose();
                         // The icon is drawn on top of the message, even though the message was
