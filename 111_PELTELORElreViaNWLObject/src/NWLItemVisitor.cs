@@ -127,8 +127,8 @@ namespace PELTELOR.ElreVia.NWLObject
         return;
       }
       DoAction(ibto);
-      var o3 = ibto.Operand as IOperand3;
-      o3.Accept(this);
+      var operand = ibto.Operand as IOperand3;
+      operand.Accept(this);
     }
 
     public virtual void VisitBox(IBoxTreeBox ibtb)
