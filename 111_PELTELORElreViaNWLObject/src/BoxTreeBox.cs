@@ -287,10 +287,10 @@ namespace PELTELOR.ElreVia.NWLObject
 				}
 				else
 				{
-					IScanner s = SystemInstances.LanguageModelMgr.CreateScanner(this.BoxType, false, false, false, false);
-					Debug.Assert(s != null);
+					IScanner scanner = SystemInstances.LanguageModelMgr.CreateScanner(this.BoxType, false, false, false, false);
+					Debug.Assert(scanner != null);
 					IToken dummy;
-					if (s.GetNext(out dummy) == TokenType.EOF)
+					if (scanner.GetNext(out dummy) == TokenType.EOF)
 						return 0;
 					return 2;
 				}
@@ -318,10 +318,10 @@ namespace PELTELOR.ElreVia.NWLObject
 				{
 					if (this.CallType == Operator.Inline)
 						return 0;
-					IScanner s = SystemInstances.LanguageModelMgr.CreateScanner(this.BoxType, false, false, false, false);
-					Debug.Assert(s != null);
+					IScanner scanner = SystemInstances.LanguageModelMgr.CreateScanner(this.BoxType, false, false, false, false);
+					Debug.Assert(scanner != null);
 					IToken dummy;
-					if (s.GetNext(out dummy) == TokenType.EOF)
+					if (scanner.GetNext(out dummy) == TokenType.EOF)
 						return 0;
 					return Int32.MaxValue;
 				}
