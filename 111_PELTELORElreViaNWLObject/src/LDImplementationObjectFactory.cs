@@ -92,14 +92,14 @@ namespace PELTELOR.ElreVia.NWLObject
 					}
 				case 2:
 					{	// box with two operands
-						BoxTreeBox b = new BoxTreeBox();
-						b.BoxType = "???";
-						b.Instance.OperandExpr = "???";
+						BoxTreeBox box = new BoxTreeBox();
+						box.BoxType = "???";
+						box.Instance.OperandExpr = "???";
 						BoxTreeOperand input1 = new BoxTreeOperand();
 						BoxTreeOperand input2 = new BoxTreeOperand();
-						b.AppendInputItem(input1);
-						b.AppendInputItem(input2);
-						nw.AppendTree(b);
+						box.AppendInputItem(input1);
+						box.AppendInputItem(input2);
+						nw.AppendTree(box);
 						break;
 					}
 				default:
