@@ -231,23 +231,23 @@ namespace PELTELOR.ElreVia.NWLObject
             IExpression exprFormalBox = null;
             string strActualBox = string.Empty;
 
-            bool b = false;
+            bool bENwithAssign = false;
             bool bENonly = false;
             if (Common.CompilerVersionManager.CompilerVersionToUse() >= Common.V3_5_2_0)
             {
-                // EN without ENO is allowed in two cases. b covers a box feeding an assign box:
+                // EN without ENO is allowed in two cases. bENwithAssign covers a box feeding an assign box:
                 // its result goes to an implicit variable under an IF. bENonly covers a top-level
                 // box. Comparison operators are excluded because their EN is ANDed into the
                 // comparison instead.
                 if (bEN && !bENO)
                 {
                     if (ibtaTopLevel != null)
-                        b = true;
+                        bENwithAssign = true;
                     else if (bIsTopLevel)
                         bENonly = true;
                     // comparison operator has priority
                     if (Common.IsComparisonOperator(ibtb))
-                        b = bENonly = false;
+                        bENwithAssign = bENonly = false;
                 }
             }
 
@@ -320,7 +320,7 @@ namespace PELTELOR.ElreVia.NWLObject
                     IStatement stmtAssnEn = ((INWLLanguageModelBuilder)_builder).CreateAssignmentStatement(exprEN, exprFormalBox, new Flags(), false);
                     AddStatement(stmtAssnEn);
                 }
-                else if (b || bENonly)
+                else if (bENwithAssign || bENonly)
                 {
                     string strVar = ImplVarList.GetImpliciteEnVariableName(_stActionName, ibtb.Id);
                     SetPosition(ibtb, NWLElementPosition.NoElement);
@@ -474,7 +474,7 @@ namespace PELTELOR.ElreVia.NWLObject
 
 
                     // EN without ENO on a comparison becomes "EN AND comparison". On other
-                    // operators it is an error, unless the b/bENonly guard already handles the EN.
+                    // operators it is an error, unless the bENwithAssign/bENonly guard already handles the EN.
                     if (exprFormalBox != null && !bENO)
                     {
                         // handle wrong EN wiring
@@ -486,7 +486,7 @@ namespace PELTELOR.ElreVia.NWLObject
                             expAnd.Add(exprCallLike);
                             exprCallLike = ((INWLLanguageModelBuilder)_builder).CreateOperatorExpression(Operator.And, expAnd);
                         }
-                        else if (!b && !bENonly)
+                        else if (!bENwithAssign && !bENonly)
                         {
                             SetPosition(ibtb, NWLElementPosition.Wiring);
                             IStatement errStmt = ((INWLLanguageModelBuilder)_builder).CreateErrorStatement(SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "NWLErrEnOnlyForComparison"));
@@ -546,7 +546,7 @@ namespace PELTELOR.ElreVia.NWLObject
                         else
                         {
                             // Without an output target, the result goes to an implicit variable
-                            // keyed on the box id. When b is set, that variable is the value
+                            // keyed on the box id. When bENwithAssign is set, that variable is the value
                             // passed upward.
                             string strVariable = ImplVarList.GetImplicitVariableName(_stActionName, ibtb.Id, 0);
                             IExpression expr = ((INWLLanguageModelBuilder)_builder).CreateVariableExpression(strVariable);
@@ -560,7 +560,7 @@ namespace PELTELOR.ElreVia.NWLObject
 
                             // sure: no FLAG_EDGE on an internal variable
                             assnSt = ((INWLLanguageModelBuilder)_builder).CreateAssignmentStatement(expr, exprCallLike, new Flags(), false);
-                            if (b)
+                            if (bENwithAssign)
                                 exprExtraOutput = expr;
                         }
                     }
@@ -577,12 +577,12 @@ namespace PELTELOR.ElreVia.NWLObject
                                 AddStatement(stmtGRD);
                             }
                         }
-                        else if (b || bENonly)
+                        else if (bENwithAssign || bENonly)
                         {
                             //guard like "IF EN ...;"
                             if (exprAssn != null)
                             {
-                                // _seqEn stays set when b is true, so the assign box processed
+                                // _seqEn stays set when bENwithAssign is true, so the assign box processed
                                 // next appends its assignments inside this same IF (see the assign
                                 // handler, which resets it afterwards).
                                 _seqEn = ((INWLLanguageModelBuilder)_builder).CreateSequenceStatement();
@@ -590,9 +590,9 @@ namespace PELTELOR.ElreVia.NWLObject
                                 IStatement stmtGRD = ((INWLLanguageModelBuilder)_builder).CreateIfStatement(exprAssn, _seqEn);
                                 AddStatement(stmtGRD);
                             }
-                            // Only the b case keeps _seqEn open for the following assign box; the
+                            // Only the bENwithAssign case keeps _seqEn open for the following assign box; the
                             // EN-only case closes it here.
-                            if (!b)
+                            if (!bENwithAssign)
                                 _seqEn = null;
                         }
                         else if (bIsTopLevel)
@@ -622,7 +622,7 @@ namespace PELTELOR.ElreVia.NWLObject
                         // pass command in case EN-only
                         _exprLast = null;
                     }
-                    else if (b)
+                    else if (bENwithAssign)
                     {
                         // the output via extra variable in case single output standard function
                         _exprLast = exprExtraOutput;
@@ -706,7 +706,7 @@ namespace PELTELOR.ElreVia.NWLObject
 
 
                 // error, in case EN-only and no outputs, the statement is missing.
-                if (exprFormalBox != null && !bENO && !b && !bENonly)
+                if (exprFormalBox != null && !bENO && !bENwithAssign && !bENonly)
                 {
                     SetPosition(ibtb, NWLElementPosition.Wiring);
                     IStatement errorStmt = ((INWLLanguageModelBuilder)_builder).CreateErrorStatement(SystemInstances.Engine.ResourceManager.GetString(typeof(Strings), "NWLErrEnOnlyForComparison"));
@@ -979,7 +979,7 @@ namespace PELTELOR.ElreVia.NWLObject
                     _seqEn = ((INWLLanguageModelBuilder)_builder).CreateSequenceStatement();
                     _seqEn.AddStatement(stmtCall);
                     stmtCall = ((INWLLanguageModelBuilder)_builder).CreateIfStatement(exprAssn, _seqEn);
-                    if (!b)
+                    if (!bENwithAssign)
                         _seqEn = null;
                 }
                 // When bEnsureStatement is false, the call exists only inside exprCallLike and is
