@@ -2881,11 +2881,11 @@ namespace PELTELOR.ElreVia.NWLObject
         /// <param name="stContent">The message which should be printed</param>
         private void AddMessage(MessageType msgType, string stPos, string stContent)
         {
-            string str = string.Empty;
+            string prefix = string.Empty;
             
             if (stPos != null)
             {
-                str += stPos;
+                prefix += stPos;
             }
 
             // Critical errors are always recorded; they drop the position and set CriticalError.
@@ -2893,29 +2893,29 @@ namespace PELTELOR.ElreVia.NWLObject
             if (msgType == MessageType.CriticalError)
             {
                 _bCriticalError = true;
-                str = "{ error '";
+                prefix = "{ error '";
                 
-                _messages.Add(str + stContent + "'};\r\n");
+                _messages.Add(prefix + stContent + "'};\r\n");
             }
             else if (_bErrors)
             {
                 switch (msgType)
                 {
                     case MessageType.Error:
-                        str += "{ error '";
+                        prefix += "{ error '";
                         break;
                     case MessageType.Warning:
-                        str += "{ warning '";
+                        prefix += "{ warning '";
                         break;
                     case MessageType.Assertion:
-                        str += "{ assert(";
+                        prefix += "{ assert(";
                         break;
                     default:
-                        str += "{ error '";
+                        prefix += "{ error '";
                         break;
                 }
 
-                _messages.Add(str + stContent + "'};\r\n");
+                _messages.Add(prefix + stContent + "'};\r\n");
             }
         }
 
