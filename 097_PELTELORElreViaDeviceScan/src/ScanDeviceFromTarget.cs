@@ -331,13 +331,13 @@ namespace PELTELOR.ElreVia.DeviceScan
 			if (bFound == true)
 			{
 				// Baum durchlaufen und ermitteln, wie viele Steckplätze dieses Modul belegt:
-				IIoModuleIterator iterator2 = _board.CreateModuleIterator();
+				IIoModuleIterator moduleIterator = _board.CreateModuleIterator();
 				int idepth = 0;
 				do
 				{
-					if (iterator2.Current.IsConnector)
+					if (moduleIterator.Current.IsConnector)
 					{
-						IIoModuleEditorHelper helper = iterator2.Current.CreateEditorHelper();                                                
+						IIoModuleEditorHelper helper = moduleIterator.Current.CreateEditorHelper();                                                
 						// ModuleType festlegen
 						IConnector connector = helper.GetConnector(false);
 
@@ -354,14 +354,14 @@ namespace PELTELOR.ElreVia.DeviceScan
 					}
 					// idepth counts levels below the start. The walk ends when it climbs back to
 					// the start level and no sibling is left.
-					if (iterator2.MoveToFirstChild()) idepth++;
+					if (moduleIterator.MoveToFirstChild()) idepth++;
 					else
 					{
 						// keine Kinder, zum nächsten
-						while (!iterator2.MoveToNextSibling() && idepth > 0)
+						while (!moduleIterator.MoveToNextSibling() && idepth > 0)
 						{
 							// keine Geschwister mehr, zum Vater
-							iterator2.MoveToParent();
+							moduleIterator.MoveToParent();
 							idepth--;
 						}
 					}                    
