@@ -467,9 +467,9 @@ namespace PELTELOR.ElreVia.NWLObject
         {
             // A non-null En from IBoxTreeBox5 decides on its own. The parameter list is consulted
             // only when the interface is missing or En is null.
-            if (ibtb is IBoxTreeBox5 b7 && b7.En != null)
+            if (ibtb is IBoxTreeBox5 box5 && box5.En != null)
             {
-                return b7.En.Value;
+                return box5.En.Value;
             }
 
             // If boxtreebox5 is not implemented used old method
@@ -484,9 +484,9 @@ namespace PELTELOR.ElreVia.NWLObject
         {
             // The same rule as GetEnByPropertyOrParam applies here, using Eno and the first output
             // name "ENO".
-            if (ibtb is IBoxTreeBox5 b7 && b7.Eno != null)
+            if (ibtb is IBoxTreeBox5 box5 && box5.Eno != null)
             {
-                return b7.Eno.Value;
+                return box5.Eno.Value;
             }
 
             // If boxtreebox5 is not implemented used old method
