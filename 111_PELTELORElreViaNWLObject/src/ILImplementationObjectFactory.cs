@@ -68,7 +68,7 @@ namespace PELTELOR.ElreVia.NWLObject
 			INetworkWithIL nw = new Network();
 			nw.ActivateIL(Guid.Empty);
 			IILStatement statement = null;
-			IILStatement statement2 = null;
+			IILStatement storeStatement = null;
 
 			// Unlike the FBD and LD factories, every branch appends at least one line, so a new IL
 			// body always has a statement. 0 and unknown values give one empty line.
@@ -85,18 +85,18 @@ namespace PELTELOR.ElreVia.NWLObject
 						statement.PostFix = "";
 						statement.PreFix = "";
 
-						statement2 = new ILStatement();
-						statement2.Operator = "ST";
-						statement2.Id = -1;
-						statement2.Operand = new Operand();
-						statement2.Operand.OperandExpr = "???";
-						statement2.PostFix = "";
-						statement2.PreFix = "";
+						storeStatement = new ILStatement();
+						storeStatement.Operator = "ST";
+						storeStatement.Id = -1;
+						storeStatement.Operand = new Operand();
+						storeStatement.Operand.OperandExpr = "???";
+						storeStatement.PostFix = "";
+						storeStatement.PreFix = "";
 
 						// Appended in this order so the load comes before the store in the
 						// network.
 						nw.AppendILLine(statement);
-						nw.AppendILLine(statement2);
+						nw.AppendILLine(storeStatement);
 						break;
 					}
 				case 2:
