@@ -178,8 +178,7 @@ namespace PELTELOR.ElreVia.ResourceEditor
 				if (_networkPathTreeTableView.SelectedNodes.Count > 0)
 				{
 					// MultiSelect is off, so the first selected node is the only one.
-					NetworkNode node = (NetworkNode)_networkPathTreeTableView.GetModelNode(_networkPathTreeTableView.SelectedNodes[0]);
-					return node;
+					return (NetworkNode)_networkPathTreeTableView.GetModelNode(_networkPathTreeTableView.SelectedNodes[0]);
 				}
 				return null;
 			}
