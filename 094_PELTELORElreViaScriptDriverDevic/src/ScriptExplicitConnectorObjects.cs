@@ -134,8 +134,7 @@ namespace PELTELOR.ElreVia.ScriptDriverDeviceObject
 				return null;
 			}
 			// The parent is created in the same project as this connector.
-			IExtendedObject<IScriptObject> extendedObject = Common.Projects.CreateScriptObject( project, mos.ParentObjectGuid );
-			return extendedObject;
+			return Common.Projects.CreateScriptObject( project, mos.ParentObjectGuid );
 		}
 
 		void IParameterSetContainer.PerformWithWriteableCopy( Action<IParameterSet> action )
