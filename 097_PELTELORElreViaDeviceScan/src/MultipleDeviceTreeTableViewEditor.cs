@@ -50,8 +50,7 @@ class MultipleDeviceTreeTableViewEditor : ITreeTableViewEditor {
 	{
 		// DeviceScanNode.SetValue casts this to int and ignores it unless it is in range of
 		// DevDescCount.
-		int nSelIndex = ((ComboBox)control).SelectedIndex;
-    return nSelIndex;
+		return ((ComboBox)control).SelectedIndex;
 	}
 
 	public bool OneClickEdit(TreeTableViewNode node, int nColumnIndex)
