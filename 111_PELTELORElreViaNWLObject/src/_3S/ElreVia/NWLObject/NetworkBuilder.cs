@@ -62,8 +62,7 @@ namespace PELTELOR.ElreVia.NWLObject
 		{
 			get
 			{
-                NetworkBuilderStackContent nbc = _stackAttributes.Peek();
-                return nbc;
+                return _stackAttributes.Peek();
 			}
 		}
 
