@@ -464,7 +464,7 @@ namespace PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmGroup
                 if (null != _selectedAlarms && 0 < _selectedAlarms.Length)
                 {
                     List<AlarmTreeTableNode> newSelectedNodes = new List<AlarmTreeTableNode>();
-                    for (int i = 0; i < (int)_selectedAlarms.Length; ++i)
+                    for (int i = 0; i < _selectedAlarms.Length; ++i)
                     {
                         AlarmTreeTableNode node = (AlarmTreeTableNode)_alarmTreeTableModel.Sentinel.GetChild(_selectedAlarms[i]);
                         if (!node.IsEmpty)
