@@ -373,11 +373,11 @@ namespace PELTELOR.ElreVia.DeviceScan
 		/// <summary>
 		/// Liefert anhand der übergebenen Typkonstanten den Wert von String
 		/// </summary>
-		/// <param name="str">Taggedservice</param>
+		/// <param name="tagReader">Taggedservice</param>
 		/// <param name="type">TypeClass</param>
 		/// <param name="item">ScannedDevice</param>
 		/// <returns></returns>
-		private string GetStringFromService(IServiceTagReader str, TypeClass type, long lParameterID, ScannedDevice item)
+		private string GetStringFromService(IServiceTagReader tagReader, TypeClass type, long lParameterID, ScannedDevice item)
 		{
 			string stValueString = string.Empty;
 			bool bReadDefault = true;
@@ -385,7 +385,7 @@ namespace PELTELOR.ElreVia.DeviceScan
 			// string final, and the generic read is skipped.
 			if (_factory != null && item != null &&_factory.GetMatch(item.iDeviceType))
 			{
-				stValueString = _factory.ConvertStringFromParameter(item.iDeviceType, lParameterID, str, ref bReadDefault);
+				stValueString = _factory.ConvertStringFromParameter(item.iDeviceType, lParameterID, tagReader, ref bReadDefault);
 			}
 			if (bReadDefault == false) return stValueString;
 			try
@@ -395,14 +395,14 @@ namespace PELTELOR.ElreVia.DeviceScan
 				switch (type)
 				{
 					case TypeClass.STRING:   // String
-						stValueString = str.ReadString(Encoding.ASCII);
+						stValueString = tagReader.ReadString(Encoding.ASCII);
 						break;
 					case TypeClass.WSTRING:   // String
-						stValueString = str.ReadString(Encoding.Unicode);
+						stValueString = tagReader.ReadString(Encoding.Unicode);
 						break;
 					case TypeClass.BOOL:     // Boolean
 						{
-							byte val = str.ReadByte();
+							byte val = tagReader.ReadByte();
 							// Any nonzero byte reads as TRUE.
 							stValueString = (val > 0) ? "TRUE" : "FALSE";
 							break;
@@ -410,31 +410,31 @@ namespace PELTELOR.ElreVia.DeviceScan
 					case TypeClass.BIT:      // Byte
 					case TypeClass.BYTE:     // UByte
 					case TypeClass.USINT:    // USInt
-						stValueString = str.ReadByte().ToString();
+						stValueString = tagReader.ReadByte().ToString();
 						break;
 					case TypeClass.CHAR:     // Char
-						stValueString = ((char)str.ReadByte()).ToString();
+						stValueString = ((char)tagReader.ReadByte()).ToString();
 						break;
 					case TypeClass.WORD:     // UWord
 					case TypeClass.UINT:     // UInt
-						stValueString = str.ReadUShort().ToString();
+						stValueString = tagReader.ReadUShort().ToString();
 						break;
 					case TypeClass.DWORD:    // UDWord
 					case TypeClass.UDINT:    // UDInt
-						stValueString = str.ReadUInt().ToString();
+						stValueString = tagReader.ReadUInt().ToString();
 						break;
 					case TypeClass.DINT:    // DInt
-						stValueString = str.ReadInt().ToString();
+						stValueString = tagReader.ReadInt().ToString();
 						break;
 					case TypeClass.INT:     // Int
-						stValueString = str.ReadShort().ToString();
+						stValueString = tagReader.ReadShort().ToString();
 						break;
 					case TypeClass.LINT:     // LInt
-						stValueString = str.ReadLong().ToString();
+						stValueString = tagReader.ReadLong().ToString();
 						break;
 					case TypeClass.LWORD:    // ULInt
 					case TypeClass.ULINT:    // ULInt
-						stValueString = str.ReadULong().ToString();
+						stValueString = tagReader.ReadULong().ToString();
 						break;
 				}
 			}
@@ -734,16 +734,16 @@ namespace PELTELOR.ElreVia.DeviceScan
 					else
 					{
 
-						foreach (IServiceTagReader str in reader)
+						foreach (IServiceTagReader tag in reader)
 						{
 							// Fehler nicht zu Ende gescannt?
-							if (str.IsDataTag)
+							if (tag.IsDataTag)
 							{
 								// Tag 1 carries the service result; its value matches
 								// TAG_SERVICE_RESULT.
-								if (str.TagId == 1)
+								if (tag.TagId == 1)
 								{
-									UInt16 errorState = str.ReadUShort();
+									UInt16 errorState = tag.ReadUShort();
 									// Same repeat rule as above. In this branch nothing is kept
 									// across repeats; devices are added to Devices only as list
 									// tags arrive.
@@ -755,29 +755,29 @@ namespace PELTELOR.ElreVia.DeviceScan
 								}
 								// Tag 0xFF7F carries an error code. ShowErrors reports only some
 								// codes.
-								if (str.TagId == 0XFF7F)
+								if (tag.TagId == 0XFF7F)
 								{
-									ShowErrors(str.ReadUShort(), strings.FunctionScan);
+									ShowErrors(tag.ReadUShort(), strings.FunctionScan);
 								}
 							}
-							if (!str.IsDataTag && (str.TagId == TAG_DEVICESCAN_LIST))
+							if (!tag.IsDataTag && (tag.TagId == TAG_DEVICESCAN_LIST))
 							{
 								// einzelne Geräte holen
 								ScannedDevice dev = new ScannedDevice();
-								foreach (IServiceTagReader substr in str)
+								foreach (IServiceTagReader subTag in tag)
 								{
-									if (substr.IsDataTag)
+									if (subTag.IsDataTag)
 									{
-										switch ((uint)substr.TagId)
+										switch ((uint)subTag.TagId)
 										{
 											case TAG_DEVICESCAN_CONNECTOR:
 												{
 													// Connector tag: the first UInt16 is the module
 													// type, the second is skipped. The name is reset so
 													// it comes from a parameter or from the factory.
-													dev.iDeviceType = substr.ReadUShort();
+													dev.iDeviceType = subTag.ReadUShort();
 													dev.DeviceType = string.Empty;
-													substr.ReadUShort();
+													subTag.ReadUShort();
 													break;
 
 												}
@@ -786,11 +786,11 @@ namespace PELTELOR.ElreVia.DeviceScan
 													string stValueString = string.Empty;
 													// Parameter tag: Int32 ID, UInt16 length, UInt16
 													// type, then the value.
-													long lParameterID = substr.ReadInt();
-													ushort wLen = substr.ReadUShort();
-													ushort wType = substr.ReadUShort();
+													long lParameterID = subTag.ReadInt();
+													ushort wLen = subTag.ReadUShort();
+													ushort wType = subTag.ReadUShort();
 													// Typabhängiges Auslesen
-													stValueString = GetStringFromService(substr, (TypeClass)wType, lParameterID, dev);
+													stValueString = GetStringFromService(subTag, (TypeClass)wType, lParameterID, dev);
 													// VendorID, ModuletypID, RevisionNr und German Name stehen in der TAG-Liste
 													try
 													{
@@ -1006,13 +1006,13 @@ namespace PELTELOR.ElreVia.DeviceScan
 							try
 							{
 								// Fehler auch bei Ausgabe oder Nominierung prüfen
-								foreach (IServiceTagReader str in result)
+								foreach (IServiceTagReader tag in result)
 								{
-									if (str.IsDataTag)
+									if (tag.IsDataTag)
 									{
-										if (str.TagId == 0XFF7F)
+										if (tag.TagId == 0XFF7F)
 										{
-											ShowErrors(str.ReadUShort(), bIdentify ? strings.FunctionIdentify : strings.FunctionNominate);
+											ShowErrors(tag.ReadUShort(), bIdentify ? strings.FunctionIdentify : strings.FunctionNominate);
 										}
 									}
 								}
