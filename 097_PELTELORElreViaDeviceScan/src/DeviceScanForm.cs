@@ -373,8 +373,8 @@ namespace PELTELOR.ElreVia.DeviceScan
 		{
 			if (_factory is IDisposable)
 			{
-				IDisposable tmp = _factory as IDisposable;
-				tmp.Dispose();
+				IDisposable disposable = _factory as IDisposable;
+				disposable.Dispose();
 			}
 
             if (scanControl1.OnlineDevice != null)
