@@ -366,7 +366,7 @@ namespace PELTELOR.ElreVia.DeviceScan
 								_btUpload.Visible = true;
 
 							// these parameters will be overwritten by filter stuff
-							List<DeviceScanAdditionalParameters> tmp = deviceWithTreeString.AdditionalParams;
+							List<DeviceScanAdditionalParameters> oldParams = deviceWithTreeString.AdditionalParams;
 
 							// Replaces the list filled above with the factory's list. Value,
 							// length, type and editability are then taken over from the old entry
@@ -379,14 +379,14 @@ namespace PELTELOR.ElreVia.DeviceScan
 								{
 									dsap.factory = _factory;
 
-									foreach (DeviceScanAdditionalParameters dsap2 in tmp)
+									foreach (DeviceScanAdditionalParameters oldParam in oldParams)
 									{
-										if (dsap2.lParameterID == dsap.lParameterID)
+										if (oldParam.lParameterID == dsap.lParameterID)
 										{
-											dsap.stValue = dsap2.stValue;
-											dsap.wLen = dsap2.wLen;
-											dsap.wType = dsap2.wType;
-											dsap.bEditable = dsap2.bEditable;
+											dsap.stValue = oldParam.stValue;
+											dsap.wLen = oldParam.wLen;
+											dsap.wType = oldParam.wType;
+											dsap.bEditable = oldParam.bEditable;
 										}
 									}
 								}
@@ -1037,13 +1037,13 @@ namespace PELTELOR.ElreVia.DeviceScan
 						{
 							dsap.factory = _factory;
 
-							foreach (DeviceScanAdditionalParameters dsap2 in sd.AdditionalParams)
+							foreach (DeviceScanAdditionalParameters scannedParam in sd.AdditionalParams)
 							{
-								if (dsap2.lParameterID == dsap.lParameterID)
+								if (scannedParam.lParameterID == dsap.lParameterID)
 								{
-									dsap.stValue = dsap2.stValue;
-									dsap.wLen = dsap2.wLen;
-									dsap.wType = dsap2.wType;
+									dsap.stValue = scannedParam.stValue;
+									dsap.wLen = scannedParam.wLen;
+									dsap.wType = scannedParam.wType;
 								}
 							}
 						}
