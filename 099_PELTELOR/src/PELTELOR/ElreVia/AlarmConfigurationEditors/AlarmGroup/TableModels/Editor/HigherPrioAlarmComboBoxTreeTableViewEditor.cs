@@ -55,15 +55,15 @@ namespace PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmGroup.TableModels.Edit
             if (stID.Equals(stReferenceID)) //Not allow self configurate
                 return true;
 
-            string temp = null;
+            string stHigherPrioID = null;
             // Each step follows one entry: an alarm's ID maps to the ID it names as higher
             // priority. The walk ends at an alarm that has no entry.
-            while (references.TryGetValue(stID, out temp))
+            while (references.TryGetValue(stID, out stHigherPrioID))
             {
-                if (temp.Equals(stReferenceID))
+                if (stHigherPrioID.Equals(stReferenceID))
                     return true;
                 else
-                    stID = temp;
+                    stID = stHigherPrioID;
             }
             return false;
         }
