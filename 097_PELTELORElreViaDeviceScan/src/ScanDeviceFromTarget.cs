@@ -739,9 +739,8 @@ namespace PELTELOR.ElreVia.DeviceScan
 							// Fehler nicht zu Ende gescannt?
 							if (tag.IsDataTag)
 							{
-								// Tag 1 carries the service result; its value matches
-								// TAG_SERVICE_RESULT.
-								if (tag.TagId == 1)
+								// Tag 1 carries the service result.
+								if (tag.TagId == TAG_SERVICE_RESULT)
 								{
 									UInt16 errorState = tag.ReadUShort();
 									// Same repeat rule as above. In this branch nothing is kept
