@@ -60,14 +60,14 @@ namespace PELTELOR.ElreVia.NWLObject
             {
                 // The new name may differ in length. Replacing "ab" by "abcd" at offset 0 moves
                 // every later character two places to the right.
-                var l = stBefore.Remove(nPositionOffset, nLength);
-                stSourceText = l.Insert(nPositionOffset, stNewName);
+                var stRemoved = stBefore.Remove(nPositionOffset, nLength);
+                stSourceText = stRemoved.Insert(nPositionOffset, stNewName);
                 return true;
             }
             else if (bAllowShift && nPositionOffset > 0 && ChangeTextPossible(stBefore, stExpectedText, (short)(nPositionOffset - 1), nLength))
             {
-                var l = stBefore.Remove(nPositionOffset - 1, nLength);
-                stSourceText = l.Insert(nPositionOffset - 1, stNewName);
+                var stRemoved = stBefore.Remove(nPositionOffset - 1, nLength);
+                stSourceText = stRemoved.Insert(nPositionOffset - 1, stNewName);
                 return true;
             }
             return false;
