@@ -477,9 +477,9 @@ namespace PELTELOR.ElreVia.NWLObject
 			}
 			else
 			{
-				LList<long> l = new LList<long>();
-				l.Add(ibtdm.Id);
-				_branchRefs.Add(ibtdm.VarId, l);
+				LList<long> ids = new LList<long>();
+				ids.Add(ibtdm.Id);
+				_branchRefs.Add(ibtdm.VarId, ids);
 			}
 			if (ibtdm.Input != null) ibtdm.Input.Visit(this);
 		}
