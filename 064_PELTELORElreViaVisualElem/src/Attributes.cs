@@ -14,7 +14,7 @@ namespace PELTELOR.ElreVia.VisualElem
 		/// </summary>
 		public const string VisualElement = "VisualElement";
 		/// <summary>
-		/// Animation passes down the tree, implies ExpressionAllowed and IgnoreOffline, and is
+		/// Animation passes down the tree, implies ExpressionAllowed, and is
 		/// converted to Assigndestination with value Update.
 		/// </summary>
 		public const string Animation = "Animation";
@@ -83,7 +83,7 @@ namespace PELTELOR.ElreVia.VisualElem
 		public const string ExpandFully = "ExpandFully";
 		public const string TriggerStandardInput = "TriggerStandardInput";
 		/// <summary>
-		/// TextIdNode and TooltipIdNode imply ExpressionAllowed True and an empty IgnoreOffline.
+		/// TextIdNode and TooltipIdNode imply an empty IgnoreOffline.
 		/// </summary>
 		public const string TextIdNode = "TextIdNode";
 		public const string TooltipIdNode = "TooltipIdNode";

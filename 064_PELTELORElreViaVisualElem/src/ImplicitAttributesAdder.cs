@@ -18,11 +18,11 @@ namespace PELTELOR.ElreVia.VisualElem
 			htAnimation[Attributes.ExpressionAllowed] = AttributeValues.Boolean.True;
 			s_htToAdd[Attributes.Animation] = htAnimation;
 			
-			// Same table instance as Animation's, so Animation also receives IgnoreOffline; all
-			// three keys share it.
-			htAnimation[Attributes.IgnoreOffline] = string.Empty;
-			s_htToAdd[Attributes.TextIdNode] = htAnimation;
-			s_htToAdd[Attributes.TooltipIdNode] = htAnimation;
+			// Text and tooltip ids share a table of their own.
+			Hashtable htTextId = new Hashtable();
+			htTextId[Attributes.IgnoreOffline] = string.Empty;
+			s_htToAdd[Attributes.TextIdNode] = htTextId;
+			s_htToAdd[Attributes.TooltipIdNode] = htTextId;
 		}
 
 		public ImplicitAttributesAdder()

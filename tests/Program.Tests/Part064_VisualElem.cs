@@ -100,12 +100,13 @@ namespace Program.Tests
             Assert.Equal(500, Calculate("op_Division", 1000, (byte)2));
         }
 
-        /// <summary>The type-node tree (the element's properties) of a function block with the input a of the given type.</summary>
+        /// <summary>The type-node tree (the element's properties) of a function block with the input a of the given type (and
+        /// what follows it: more inputs, with their attribute pragmas).</summary>
         static TypeNode[] Tree(string stType)
         {
             Platform.Start();
             PELTELOR.ElreVia.Core.LanguageModel.IParser3 parser = (PELTELOR.ElreVia.Core.LanguageModel.IParser3)SystemInstances.LanguageModelMgr.CreateParser(
-                SystemInstances.LanguageModelMgr.CreateScanner("FUNCTION_BLOCK FB_Test VAR_INPUT a : " + stType + "; END_VAR"));
+                SystemInstances.LanguageModelMgr.CreateScanner("FUNCTION_BLOCK FB_Test VAR_INPUT a : " + stType + "; END_VAR", false, false, false, true));
             return new TypeTreeGenerator(parser.ParseInterface()).BuildTree();
         }
 
@@ -115,6 +116,18 @@ namespace Program.Tests
             // The upper bound was read from the inner array's bounds: 2 nodes for the 3 indexes.
             Assert.Equal(3, Assert.Single(Tree("ARRAY [1..3] OF ARRAY [1..2] OF INT")).ChildCount);
             Assert.Single(Tree("ARRAY [1..3, 1..2] OF INT"));
+        }
+
+        [Fact]
+        public void ATextIdTakesNoExpressionAndAnAnimationIsNotIgnoredOffline()
+        {
+            // The text id and the animated colour of an element's inputs each get their own implied attributes.
+            TypeNode[] nodes = Tree("INT; {attribute 'TextIdNode'} sTextId : STRING; {attribute 'Animation'} dwColor : DWORD");
+
+            Assert.True(nodes[1].Attributes.HasAttribute("IgnoreOffline"));
+            Assert.False(nodes[1].Attributes.HasAttribute("ExpressionAllowed"));
+            Assert.True(nodes[2].Attributes.HasAttribute("ExpressionAllowed"));
+            Assert.False(nodes[2].Attributes.HasAttribute("IgnoreOffline"));
         }
 
         [Fact]
