@@ -36,7 +36,7 @@ namespace PELTELOR.ElreVia.DataSourceObject
         Credentials,
         AskUser,
         WithoutDeviceLogin,
-        // Part 073 (HMI data source builder) logs in as the administrator or the runtime user.
+        // Part 073 (HMI data source builder) logs in as the runtime user.
         Administrator,
         Runtime,
         Never = WithoutDeviceLogin,

@@ -273,7 +273,7 @@ namespace PELTELOR.ElreVia.VisualObject.HMI
             switch (_hmi.HMI2PlcCommunicationSettings.LoginSettings.LoginType)
             {
                 case HMISourceCommunicationLoginType.Anonymous:
-                    commCred.LoginType = LoginType.Administrator;
+                    commCred.LoginType = LoginType.Anonymous;
                     break;
                 case HMISourceCommunicationLoginType.Default:
                     commCred.LoginType = LoginType.Runtime;
