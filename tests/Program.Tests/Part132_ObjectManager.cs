@@ -2,6 +2,8 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.Serialization;
+using System.Runtime.Serialization.Formatters.Binary;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Objects;
@@ -41,6 +43,16 @@ namespace Program.Tests
             public string GetContentString(ref long nPosition, ref int nLength, bool bWord) { return null; }
             public IEmbeddedObject[] EmbeddedObjects { get { return new IEmbeddedObject[0]; } }
             public IUniqueIdGenerator UniqueIdGenerator { get { return null; } }
+        }
+
+        /// <summary>A serializable object that notes when it is read back.</summary>
+        [Serializable]
+        public class Part132ReadBack
+        {
+            public static bool Read;
+
+            [OnDeserialized]
+            private void OnDeserialized(StreamingContext context) { Read = true; }
         }
 
         private static readonly Guid NamespaceGuid = new Guid("{2E6B9F40-8C1D-4A57-B3E2-6D0F1A9C7B55}");
@@ -206,6 +218,48 @@ namespace Program.Tests
             Part132TestObject obj = Assert.IsType<Part132TestObject>(mo.Object);
             Assert.Equal("some text", obj.Text);
             Assert.Equal(42, obj.Count);
+        }
+
+        [Fact]
+        public void AProfileStoredWithAProjectOrACopyReadsBackAndNoOtherTypeIsReadInItsPlace()
+        {
+            IProject project = SystemInstances.Engine.Projects.CreateProject(_stFolder, "Profiled", ProjectAttributes.Primary);
+            string stPath = project.Path;
+            project.Save();
+            project.Close();
+            IProject reopened = SystemInstances.Engine.Projects.OpenProject(stPath, ProjectAttributes.Primary);
+            Profile profile;
+            string stName;
+            Assert.True(ObjectMgr.GetProfile(reopened.Handle, out profile, out stName));
+            Assert.Equal(ComponentManager.Singleton.ActiveProfile, profile);
+
+            // A copy to a stream (as an export writes it) keeps the profile too.
+            IProjectStructure5 structure = (IProjectStructure5)ObjectMgr.GetProjectStructure(reopened.Handle);
+            IPSObjectStream copy = structure.CreateObjectStream();
+            using (MemoryStream ms = new MemoryStream())
+            {
+                structure.CopyToStream(new IPSNode[0], ms, new Guid("{09F6E846-4A4C-42b7-A18A-FC6B591081D8}"), profile, stName, false, null, null);
+                ms.Position = 0;
+                copy.Read(ms, new Guid("{FC219EFA-AD09-425e-9F61-DD7D291245D0}"));
+            }
+            object[] args = new object[2];
+            copy.GetType().GetMethod("GetProfile").Invoke(copy, args);
+            Assert.Equal(profile, args[0]);
+
+            // Stored bytes of another type in the place of the profile are not read into an object.
+            byte[] other;
+            using (MemoryStream ms = new MemoryStream())
+            {
+                new BinaryFormatter().Serialize(ms, new Part132ReadBack());
+                other = ms.ToArray();
+            }
+            foreach (object stored in new[] { ComponentManager.Singleton.CreateInstance(new Guid("{365D0EF4-DB97-4d9b-86BD-4D9CA2C92EEF}")), copy })
+            {
+                PropertyInfo data = stored.GetType().GetProperties(BindingFlags.Instance | BindingFlags.NonPublic).Single(p => p.PropertyType == typeof(byte[]));
+                try { data.SetValue(stored, other, null); }
+                catch (TargetInvocationException) { }
+                Assert.False(Part132ReadBack.Read, stored.GetType().Name);
+            }
         }
 
         [Fact]

@@ -309,6 +309,7 @@ namespace PELTELOR.ElreVia.ObjectManager
 						using (Utilities.ChunkedMemoryStream ms = new Utilities.ChunkedMemoryStream(value))
 						{
 							System.Runtime.Serialization.Formatters.Binary.BinaryFormatter formatter = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
+							formatter.Binder = new ProfileBinder();
 							_profile = formatter.Deserialize(ms) as Profile;
 						}
 					}
