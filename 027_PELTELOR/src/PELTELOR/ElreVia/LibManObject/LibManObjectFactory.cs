@@ -89,12 +89,12 @@ namespace PELTELOR.ElreVia.LibManObject
 		}
 
 		/// <summary>
-		/// The check always runs against the primary project, whichever project the parent object
-		/// is in.
+		/// The check runs against the project that the parent object is in; without a parent, against
+		/// the primary project.
 		/// </summary>
 		public bool AcceptsParentObject(IObject parentObject)
 		{
-			return Common.AcceptsParentObject(SystemInstances.Engine.Projects.PrimaryProject.Handle, parentObject);
+			return Common.AcceptsParentObject(parentObject != null ? parentObject.MetaObject.ProjectHandle : SystemInstances.Engine.Projects.PrimaryProject.Handle, parentObject);
 		}
 
 		public Type ObjectType
