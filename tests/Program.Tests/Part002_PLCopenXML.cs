@@ -738,6 +738,72 @@ namespace Program.Tests
             Assert.Contains("interval=\"PT8M20S\"", File.ReadAllText(Export(false, _p.Application)));
         }
 
+        /// <summary>A provider of vendor data that gives a POU property the entry "part002/speed" and nothing else.</summary>
+        class PropertyDataProvider : IPLCopenXMLAddDataProvider
+        {
+            class Entry : IData
+            {
+                public string Name { get { return "part002/speed"; } }
+                public HandleUnknown HandleUnknown { get { return HandleUnknown.Discard; } }
+                public XmlDocument Content { get { XmlDocument doc = new XmlDocument(); doc.LoadXml("<Speed unit=\"rpm\"/>"); return doc; } }
+            }
+            public IData[] GetAddDataProperty(PELTELOR.ElreVia.PropertyObject.IPropertyObject property, IPLCopenXMLExportReporter reporter) { return new IData[] { new Entry() }; }
+            public IData[] GetAddDataContentHeader(int nProjectHandle, IPLCopenXMLExportReporter reporter) { return null; }
+            public IData[] GetAddDataProject(int nProjectHandle, IPLCopenXMLExportReporter reporter) { return null; }
+            public IData[] GetAddDataAccessor(PELTELOR.ElreVia.PropertyObject.IPropertyAccessorObject accessor, IPLCopenXMLExportReporter reporter) { return null; }
+            public IData[] GetAddDataAction(PELTELOR.ElreVia.ActionObject.IActionObject action, IPLCopenXMLExportReporter reporter) { return null; }
+            public IData[] GetAddDataConfiguration(PELTELOR.ElreVia.DeviceObject.IDeviceObject device, IPLCopenXMLExportReporter reporter) { return null; }
+            public IData[] GetAddDataDataType(PELTELOR.ElreVia.DUTObject.IDUTObject dut, IPLCopenXMLExportReporter reporter) { return null; }
+            public IData[] GetAddDataInterface(PELTELOR.ElreVia.InterfaceObject.IInterfaceObject itf, IPLCopenXMLExportReporter reporter) { return null; }
+            public IData[] GetAddDataInterface(int nProjectHandle, Guid objectGuid, object varDeclObject, IPLCopenXMLExportReporter reporter) { return null; }
+            public IData[] GetAddDataLibraries(ILibManObject libMan, IPLCopenXMLExportReporter reporter) { return null; }
+            public IData[] GetAddDataPOUMethod(PELTELOR.ElreVia.MethodObject.IPOUMethodObject method, IPLCopenXMLExportReporter reporter) { return null; }
+            public IData[] GetAddDataInterfaceMethod(PELTELOR.ElreVia.MethodObject.IInterfaceMethodObject method, IPLCopenXMLExportReporter reporter) { return null; }
+            public IData[] GetAddDataPOU(IPOUObject pou, IPLCopenXMLExportReporter reporter) { return null; }
+            public IData[] GetAddDataInterfaceProperty(PELTELOR.ElreVia.PropertyObject.IInterfacePropertyObject property, IPLCopenXMLExportReporter reporter) { return null; }
+            public IData[] GetAddDataResource(PELTELOR.ElreVia.ApplicationObject.IApplicationObject application, IPLCopenXMLExportReporter reporter) { return null; }
+            public IData[] GetAddDataTask(ITaskObject task, IPLCopenXMLExportReporter reporter) { return null; }
+            public IData[] GetAddDataTransition(PELTELOR.ElreVia.TransitionObject.ITransitionObject transition, IPLCopenXMLExportReporter reporter) { return null; }
+            public IData[] GetAddDataUnion(PELTELOR.ElreVia.DUTObject.IDUTObject union, IPLCopenXMLExportReporter reporter) { return null; }
+            public IData[] GetAddDataGlobalVars(PELTELOR.ElreVia.GVLObject.IGVLObject gvl, IPLCopenXMLExportReporter reporter) { return null; }
+            public IData[] GetAddDataVarList(object scope, int nProjectHandle, Guid objectGuid, object[] variables, IPLCopenXMLExportReporter reporter) { return null; }
+            public IData[] GetAddDataVariable(int nProjectHandle, Guid objectGuid, object variable, IPLCopenXMLExportReporter reporter) { return null; }
+            public IData[] GetAddDataDerived(int nProjectHandle, Guid objectGuid, object type, IPLCopenXMLExportReporter reporter) { return null; }
+            public IData[] GetAddDataBody(int nProjectHandle, Guid objectGuid, IImplementationObject implementation, IPLCopenXMLExportReporter reporter) { return null; }
+            public IData[] GetAddDataPOUInstance(int nProjectHandle, Guid objectGuid, IPouObject pouInstance, IPLCopenXMLExportReporter reporter) { return null; }
+            public IData[] GetAddDataObjectFBDBody(string stElement, int nProjectHandle, Guid objectGuid, object item, IPLCopenXMLExportReporter reporter) { return null; }
+            public IData[] GetAddDataObjectLDBody(string stElement, int nProjectHandle, Guid objectGuid, object item, IPLCopenXMLExportReporter reporter) { return null; }
+            public IData[] GetAddDataObjectSFCBody(string stElement, int nProjectHandle, Guid objectGuid, object item, IPLCopenXMLExportReporter reporter) { return null; }
+            public IData[] GetAddDataObjectCFCBody(string stElement, int nProjectHandle, Guid objectGuid, object item, IPLCopenXMLExportReporter reporter) { return null; }
+        }
+
+        /// <summary>With a provider of vendor data installed, a property of a function block is exported with the provider's entry.</summary>
+        [Fact]
+        public void APropertyIsExportedWithTheDataOfAnAddDataProvider()
+        {
+            Guid fb = _p.AddPou("FB_Motor", "FUNCTION_BLOCK FB_Motor\nVAR\n\tnSpeed : INT;\nEND_VAR\n");
+            _p.Add(PropertyFactory, fb, "P_Speed", Guid.Empty.ToString(), "PROPERTY P_Speed : INT", LanguageObjectProject.StFactory.ToString());
+            // The test assembly is no plug-in of the profile: its provider joins the list the service made of the plug-ins' ones.
+            List<IPLCopenXMLAddDataProvider> providers = (List<IPLCopenXMLAddDataProvider>)typeof(PLCopenXMLExportService)
+                .GetField("_addDataProviders", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null);
+            PropertyDataProvider provider = new PropertyDataProvider();
+            providers.Add(provider);
+            try
+            {
+                XmlDocument doc = new XmlDocument();
+                doc.Load(Export(false, fb));
+                XmlNamespaceManager ns = new XmlNamespaceManager(doc.NameTable);
+                ns.AddNamespace("p", "http://www.plcopen.org/xml/tc6_0200");
+                XmlElement data = (XmlElement)doc.SelectSingleNode("//p:Property[@name='P_Speed']/p:addData/p:data[@name='part002/speed']", ns);
+                Assert.NotNull(data);
+                Assert.Equal("rpm", ((XmlElement)data.FirstChild).GetAttribute("unit"));
+            }
+            finally
+            {
+                providers.Remove(provider);
+            }
+        }
+
         /// <summary>An output variable whose input is not connected is imported with an empty input, beside the rest of the body.</summary>
         [Fact]
         public void AnOutputVariableWithoutConnectionIsImportedWithAnEmptyInput()

@@ -392,9 +392,9 @@ namespace PELTELOR.ElreVia.PLCopenXML
                         dataTmp = adp.GetAddDataPOU((IPOUObject)obj, reporter);
                         break;
                     case PLCopenXMLObjectType.Property:
-                        if (obj is IPOUMethodObject)
+                        if (obj is IPropertyObject)
                             dataTmp = adp.GetAddDataProperty((IPropertyObject)obj, reporter);
-                        else if (obj is IInterfaceMethodObject)
+                        else if (obj is IInterfacePropertyObject)
                             dataTmp = adp.GetAddDataInterfaceProperty((IInterfacePropertyObject)obj, reporter);
                         break;
                     case PLCopenXMLObjectType.Resource:
