@@ -18,6 +18,7 @@ namespace PELTELOR.ElreVia.CommonUtility.GenericValue
 		/// <summary>
 		/// The reference for the based type
 		/// </summary>
+		[DefaultSerialization("BaseType"),DefaultDuplication,StorageVersion("3.3.0.0")]
 		protected string _stBaseType;
 
 		/// <summary>

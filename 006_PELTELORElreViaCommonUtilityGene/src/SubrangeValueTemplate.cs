@@ -15,10 +15,12 @@ namespace PELTELOR.ElreVia.CommonUtility.GenericValue
 		/// <summary>
 		/// The lower value of the range
 		/// </summary>
+		[DefaultSerialization("Lower"),DefaultDuplication,StorageVersion("3.3.0.0")]
 		protected long _lLower;
 		/// <summary>
 		/// The upper value of the range
 		/// </summary>
+		[DefaultSerialization("Upper"),DefaultDuplication,StorageVersion("3.3.0.0")]
 		protected long _lUpper;
 
 		/// <summary>

@@ -1,6 +1,9 @@
 using System;
+using System.IO;
+using System.Text;
 using PELTELOR.ElreVia.CommonUtility.GenericValue;
 using PELTELOR.ElreVia.Core.Components;
+using PELTELOR.ElreVia.Core.Objects;
 using Xunit;
 
 namespace Program.Tests
@@ -48,6 +51,30 @@ namespace Program.Tests
             Assert.Equal("The value is out of the range.", stMessage);
             Assert.False(value.Validate("18446744073709551616", out stMessage));   // 2^64, too large to read, not 0
             Assert.Equal("The value is out of the range.", stMessage);
+        }
+
+        [Fact]
+        public void SubrangeTemplateSavedAndReadBackKeepsItsBaseTypeAndBounds()
+        {
+            Platform.Start();
+            IGenericValueFactory factory = (IGenericValueFactory)ComponentManager.Singleton.CreateInstance(GenericValueFactory);
+            ISubrangeValueTemplate template = (ISubrangeValueTemplate)factory.CreateTemplate(typeof(ISubrangeValueTemplate));
+            template.BaseType = "INT";
+            template.LowerBound = -5;
+            template.UpperBound = 20;
+            MemoryStream ms = new MemoryStream();
+            BinaryArchiveWriter writer = new BinaryArchiveWriter();
+            writer.Initialize(ms, Encoding.UTF8);
+            writer.Save((IArchivable)template);
+            BinaryArchiveReader reader = new BinaryArchiveReader();
+            reader.Initialize(new MemoryStream(ms.ToArray()));
+            ISubrangeValueTemplate loaded = (ISubrangeValueTemplate)reader.Load();
+
+            Assert.Equal("INT", loaded.BaseType);
+            Assert.Equal(-5, loaded.LowerBound);
+            Assert.Equal(20, loaded.UpperBound);
+            string stMessage;
+            Assert.True(factory.Create(loaded).Validate("-3", out stMessage));
         }
     }
 }
