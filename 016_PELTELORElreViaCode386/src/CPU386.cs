@@ -1754,6 +1754,9 @@ namespace PELTELOR.ElreVia.Code386
                 case Operator.COS:
                     Code((byte)0xD9, (byte)0xFF); // fcos
                     break;
+                case Operator.NEG:
+                    Code((byte)0xD9, (byte)0xE0); // fchs
+                    break;
 
                 // MIN and MAX keep one of the two top values. The conditional jump skips the
                 // 2-byte fxch, and ffree plus fincstp then drop whatever is on top. For MAX, st(0)

@@ -51,7 +51,7 @@ namespace PELTELOR.ElreVia.Code386
 
             TypeClass tcOp1 = TypeClass.bad;
 
-            // From V35000 on, ctype decides the class by default. For negate and the comparisons
+            // From V35000 on, ctype decides the class by default. For TRUNC and the comparisons
             // the first operand's dereferenced type decides instead, so a comparison of REAL
             // values is classified by the values compared rather than by ctype.
             if (bVersionGreaterEqualV35000)
@@ -59,7 +59,7 @@ namespace PELTELOR.ElreVia.Code386
                 tcOp1 = ctype.DeRefType.Class;
                 switch (op.Code)
                 {
-                    case Operator.negate:
+                    case Operator.trunc:
                     case Operator.ceq:
                     case Operator.cne:
                     case Operator.cgt:
@@ -94,7 +94,7 @@ namespace PELTELOR.ElreVia.Code386
 		        // present.
 		        switch (op.Code)
 		        {
-			        case Operator.negate:
+			        case Operator.trunc:
 				    {
                         if(lbLW) stFunctionName = CGConstants.real64_trunc;
                         else stFunctionName = CGConstants.real32_trunc;

@@ -238,6 +238,23 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void NegatedRealIsCodedInlineAndTruncOfARealCallsTheTruncHelper()
+        {
+            // x := -x: fld dword [ebp-8]; fchs; fstp dword [ebp-8], no call of a runtime helper.
+            ICodegenerator cg;
+            CodeAdapter adapter;
+            CompiledPOU pou = Compile(new ExpressionStatement(new AssignmentExpression(X(), new OperatorExpression(Operator.NEG, TypeClass.Real, X()))), false, out cg, out adapter);
+            Assert.Equal(Hex(PROLOG + "D945F8 D9E0 D95DF8" + EPILOG), Code(pou.CompiledCode));
+            string stFunction = null;
+            TypeClass tcWith = TypeClass.bad;
+            OperatorExpression neg = new OperatorExpression(Operator.NEG, TypeClass.Real, X());
+            Assert.False(((ICodegenerator4)cg).NeedsExternalFunctionCall(neg, neg.Type, ref stFunction, ref tcWith));
+            OperatorExpression trunc = new OperatorExpression(Operator.TRUNC, TypeClass.DInt, X());
+            Assert.True(((ICodegenerator4)cg).NeedsExternalFunctionCall(trunc, trunc.Type, ref stFunction, ref tcWith));
+            Assert.Equal(CGConstants.real32_trunc, stFunction);
+        }
+
+        [Fact]
         public void CompiledCodeSavedAndReadBackHoldsBytesAndRelocations()
         {
             ICompiledCode code = Compile(SmallFunction()).CompiledCode;
