@@ -114,6 +114,35 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void UndoOfARemovedStepWhoseNextStepIsGoneMeetsNoError()
+        {
+            using (EditorFrame editor = new EditorFrame())
+            {
+                ((ICommandManager2)SystemInstances.Engine.CommandManager).ExecuteCommand(ReadModuleDecls, Path.Combine(Platform.BinFolder, "Data", "Part009Modules"));
+                editor.P.Add(InterfaceFactory, editor.P.Application, "I_SeqStep", Guid.Empty.ToString(), "INTERFACE I_SeqStep\n");
+                editor.P.AddPou("FB_SeqStep", "FUNCTION_BLOCK FB_SeqStep IMPLEMENTS I_SeqStep\nVAR\nEND_VAR\n");
+                editor.P.AddPou("FB_SeqRoot", "FUNCTION_BLOCK FB_SeqRoot\nVAR\nEND_VAR\n");
+                editor.P.AddPou("FB_Machine", "FUNCTION_BLOCK FB_Machine\nVAR\nEND_VAR\n");
+                ComposerHelper helper = new ComposerHelper();
+                Guid machine = helper.AddToplevelModule("Machine1", ComposerHelper.Repository.Find("Machine"));
+                Guid root = helper.AddSubModuleAtIndex("Seq1", ComposerHelper.Repository.Find("SeqRoot"), 0,
+                    (IModuleSlotObject)editor.P.Read(editor.P.Child(machine, "Sequence")).Object, SystemInstances.ObjectMgr.GetMetaObjectStub(editor.P.Project.Handle, machine));
+                Guid step1 = helper.AddSubModuleAtIndex("Step1", ComposerHelper.Repository.Find("SeqStep"), 0,
+                    (IModuleSlotObject)editor.P.Read(editor.P.Child(root, "Next")).Object, SystemInstances.ObjectMgr.GetMetaObjectStub(editor.P.Project.Handle, root));
+                Guid step2 = helper.AddSubModuleAtIndex("Step2", ComposerHelper.Repository.Find("SeqStep"), 1,
+                    (IModuleSlotObject)editor.P.Read(editor.P.Child(root, "Next")).Object, SystemInstances.ObjectMgr.GetMetaObjectStub(editor.P.Project.Handle, root));
+                ModuleStepEditor sequence = (ModuleStepEditor)((ModuleInstanceEditorView)editor.Open(root)).SelectedEditor;
+
+                // Step1 is removed; Step2, before which its undo puts it back, is removed apart from it.
+                IUndoableAction remove = RemoveModuleAction.GenAction(step1, sequence, false);
+                remove.Redo();
+                SystemInstances.ObjectMgr.RemoveObject(editor.P.Project.Handle, step2);
+                remove.Undo();
+                Assert.False(SystemInstances.ObjectMgr.ExistsObject(editor.P.Project.Handle, step1));
+            }
+        }
+
+        [Fact]
         public void TextFontOfFourPointsGivesAVerticalFontOfItsSize()
         {
             Platform.Start();

@@ -208,13 +208,13 @@ namespace PELTELOR.ElreVia.ComposerSequenceEditor
                     if (n != null)
                     {
                         MSESVH.PasteFromStream(n, stream, sv);
-                    }
 
-                    // Refetched from the tree so a later redo removes the restored node and a
-                    // later undo can restore it again.
-                    node = MSESVH.GetChildByIndex(n.Parent, n.Index - 1);
-                    stream = MSESVH.GetStreamForNode(node, sv);
-                    prePath = MSESVH.GetPathFromNode(MSESVH.GetChildByIndex(node.Parent, node.Index + 1));
+                        // Refetched from the tree so a later redo removes the restored node and a
+                        // later undo can restore it again.
+                        node = MSESVH.GetChildByIndex(n.Parent, n.Index - 1);
+                        stream = MSESVH.GetStreamForNode(node, sv);
+                        prePath = MSESVH.GetPathFromNode(MSESVH.GetChildByIndex(node.Parent, node.Index + 1));
+                    }
                 };
             }
             else
@@ -234,11 +234,11 @@ namespace PELTELOR.ElreVia.ComposerSequenceEditor
                     if (n != null)
                     {
                         MSESVH.PasteFromStream(n, stream, sv);
-                    }
 
-                    node = MSESVH.GetChildByIndex(n, n.Children.Length - 1);
-                    stream = MSESVH.GetStreamForNode(node, sv);
-                    n = node.Parent;
+                        node = MSESVH.GetChildByIndex(n, n.Children.Length - 1);
+                        stream = MSESVH.GetStreamForNode(node, sv);
+                        n = node.Parent;
+                    }
                 };
             }
 
