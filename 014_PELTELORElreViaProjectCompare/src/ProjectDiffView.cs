@@ -690,7 +690,7 @@ namespace PELTELOR.ElreVia.ProjectCompare {
 					bool bIsDeleted = Common.IsDeleted(node.DiffState);
 					bool bAccept = state.HasFlag(AcceptState.Accepted);
 					if ( bIsContentDifferent || bIsAdded || bIsDeleted ) {
-						SetModelNodeAccepted(node, !bAccept, bIsAdded || bIsDeleted, bIsAdded || bIsDeleted, false);
+						SetModelNodeAccepted(node, bAccept, bIsAdded || bIsDeleted, bIsAdded || bIsDeleted, false);
 					}
 				}
 			}
@@ -705,11 +705,11 @@ namespace PELTELOR.ElreVia.ProjectCompare {
 					bool bIsDeleted = Common.IsDeleted(node.DiffState);
 					bool bAccept = state.HasFlag(AcceptState.Accepted);
 					if ( bIsContentDifferent ) {
-						SetModelNodeAccepted(node, !bAccept, false, false, true);
-					} else if ( ( bIsAdded && !bAccept ) || ( bIsDeleted && bAccept ) ) {
-						SetModelNodeAccepted(node, !bAccept, false, true, true);
-					} else if ( ( bIsDeleted && !bAccept ) || ( bIsAdded && bAccept ) ) {
-						SetModelNodeAccepted(node, !bAccept, true, false, true);
+						SetModelNodeAccepted(node, bAccept, false, false, true);
+					} else if ( ( bIsAdded && bAccept ) || ( bIsDeleted && !bAccept ) ) {
+						SetModelNodeAccepted(node, bAccept, false, true, true);
+					} else if ( ( bIsDeleted && bAccept ) || ( bIsAdded && !bAccept ) ) {
+						SetModelNodeAccepted(node, bAccept, true, false, true);
 					}
 				}
 			}

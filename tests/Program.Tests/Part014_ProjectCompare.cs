@@ -433,6 +433,29 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void BlockAndSingleAcceptStateGiveTheSelectedChangeTheStateAsked()
+        {
+            using (EditorFrame f = new EditorFrame())
+            using (new Messages())
+            {
+                Guid pou = f.P.AddPou("Counter", "PROGRAM Counter\nVAR\n\tx : INT;\nEND_VAR");
+                string stOther = OtherFile(f, pou, "x := 2;", "x := 1;", "G.project");
+                ProjectDiffView diff = Compare(f, stOther, false);
+                TreeTableView tree = FindControl<TreeTableView>(diff);
+                tree.ExpandAll();
+                foreach (TreeTableViewNode row in Rows(tree.Nodes))
+                    row.Selected = true;
+
+                diff.SetBlockAcceptState(AcceptState.Accepted);
+                Assert.Equal(AcceptState.Content, diff.CurrentAcceptState & AcceptState.Content);
+                diff.SetSingleAcceptState(AcceptState.Neutral);
+                Assert.Equal(AcceptState.Neutral, diff.CurrentAcceptState & AcceptState.Content);
+                diff.SetSingleAcceptState(AcceptState.Accepted);
+                Assert.Equal(AcceptState.Content, diff.CurrentAcceptState & AcceptState.Content);
+            }
+        }
+
+        [Fact]
         public void ASecondCompareShowsTheTreeExpandedAsTheFirstWasLeft()
         {
             using (EditorFrame f = new EditorFrame())
