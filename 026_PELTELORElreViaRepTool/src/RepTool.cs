@@ -3831,18 +3831,18 @@ namespace PELTELOR.ElreVia.RepTool
 				{
 					logFile.Close();
 				}
-			}
 
-			try
-			{
-				// The temporary repository is removed with bDestroy true, which deletes its folder
-				// as well. A failure only prints a warning.
-				if (tempRepos != null)
-					ManagedLibraryMgr.RemoveRepository(tempRepos, true);
-			}
-			catch (System.Exception)
-			{
-				System.Console.WriteLine("Warning: Deleting temporary library repository \"" + stTempRepos + "\" failed.");
+				try
+				{
+					// The temporary repository is removed with bDestroy true, which deletes its folder
+					// as well, also when an exception leaves the try block. A failure only prints a warning.
+					if (tempRepos != null)
+						ManagedLibraryMgr.RemoveRepository(tempRepos, true);
+				}
+				catch (System.Exception)
+				{
+					System.Console.WriteLine("Warning: Deleting temporary library repository \"" + stTempRepos + "\" failed.");
+				}
 			}
 
 			if(bErrorCheck)

@@ -204,6 +204,15 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void AReducedListOfAMissingListOfLibrariesLeavesNoTemporaryRepositoryInTheOptions()
+        {
+            Platform.Run run = RepTool("--profile=Standard", "--calculateReducedListOfLibraries", "\"" + Path.Combine(_stRoot, "Missing.txt") + "\"",
+                "\"" + _stRoot + "\"", "\"" + Path.Combine(_stRoot, "Placeholder.xml") + "\"", "\"" + Path.Combine(_stRoot, "Reduced.txt") + "\"");
+            Assert.Equal(255, run.ExitCode);
+            Assert.DoesNotContain("Temporary repository", File.ReadAllText(Path.Combine(_stRoot, "config", "ElreVia", "root.opt")));
+        }
+
+        [Fact]
         public void TwoActionsEndWithOne()
         {
             Platform.Run run = RepTool("--profile=Standard", "--installDevice", "--installDevicesRecurs", "\"" + TestDevice("TestPlc") + "\"");
