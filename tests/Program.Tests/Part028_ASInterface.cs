@@ -157,6 +157,27 @@ namespace Program.Tests
             ErrorProvider errors = (ErrorProvider)page.Control.GetType().GetField("errorProvider", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(page.Control);
             Assert.Equal("The value is not in range (1 to 8).", errors.GetError(moduleNumber));
         }
+        /// <summary>A master whose module number range (here 1 to 200) goes beyond 100, with the number 150.</summary>
+        [Fact]
+        public void ModuleNumberAboveAHundredInItsRangeIsShownAsItIsAndNotChanged()
+        {
+            IDeviceRepository repository = (IDeviceRepository)SystemInstances.Get(typeof(IDeviceRepository).FullName);
+            string stOriginal = Path.Combine(Platform.BinFolder, "Data", "Devices", "TestASiMaster.devdesc.xml");
+            string stWide = Path.Combine(_stFolder, "TestASiMaster.devdesc.xml");
+            File.WriteAllText(stWide, File.ReadAllText(stOriginal).Replace("<Max>8</Max>", "<Max>200</Max>"));
+            repository.ImportDevice(stWide, null);
+            try
+            {
+                Guid master = AddMasterWithModuleNumber("150");
+                Assert.Equal(150m, Find<NumericUpDown>(Open(master), "moduleNumberNumericUpDown").Value);
+                // Opening the page changes nothing: the device is not taken for change.
+                Assert.False(SystemInstances.ObjectMgr.IsObjectToModify(_view.GetObjectToRead()));
+            }
+            finally
+            {
+                repository.ImportDevice(stOriginal, null);
+            }
+        }
         /// <summary>The scan's address cell edited (5 to 9, as the address editor gives it) and Change address: the rescan lists the slave at 9.</summary>
         [Fact]
         public void ChangedAddressOfAScannedSlaveIsListedByTheRescan()

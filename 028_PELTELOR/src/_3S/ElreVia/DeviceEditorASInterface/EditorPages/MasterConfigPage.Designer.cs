@@ -47,6 +47,11 @@ namespace PELTELOR.ElreVia.DeviceEditorASInterface.EditorPages
 			this.moduleNumberPanel.Name = "moduleNumberPanel";
 
 			resources.ApplyResources(this.moduleNumberNumericUpDown, "moduleNumberNumericUpDown");
+			this.moduleNumberNumericUpDown.Maximum = new decimal(new int[] {
+			255,
+			0,
+			0,
+			0});
 			this.moduleNumberNumericUpDown.Name = "moduleNumberNumericUpDown";
 			this.moduleNumberNumericUpDown.ValueChanged += new EventHandler(this.moduleNumberNumericUpDown_ValueChanged);
 
