@@ -450,7 +450,7 @@ namespace PELTELOR.ElreVia.PackageManagement
 		[Browsable(false)]
 		public override ItemKind Kind
 		{
-			get { return ItemKind.InterfaceResourceFileItem; }
+			get { return ItemKind.GACResourceFileItem; }
 		}
 
 		/// <summary>
