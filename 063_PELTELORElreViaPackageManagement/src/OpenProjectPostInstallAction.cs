@@ -91,7 +91,7 @@ namespace PELTELOR.ElreVia.PackageManagement
 		[Browsable(false)]
 		public PostInstallActionKind Kind
 		{
-			get { return PostInstallActionKind.Query; }
+			get { return PostInstallActionKind.OpenProject; }
 		}
 
 		public string GetKindText()

@@ -5,6 +5,6 @@ namespace PELTELOR.ElreVia.PackageManagement
 {
 	public enum PostInstallActionKind
 	{
-		Query
+		Query, OpenProject
 	}
 }
