@@ -309,8 +309,8 @@ namespace PELTELOR.ElreVia.TaskEditor
 
 				if (eventargs.Cancel)
 				{
-					SelectUnit(stOldUnit);
 					_stUnit = stOldUnit;
+					SelectUnit(stOldUnit);
 				}
 				else
 				{

@@ -142,5 +142,37 @@ namespace Program.Tests
             Assert.Equal("1", kept.Priority);
             Assert.Equal("PLC_PRG", kept.POUs.Cast<IPouObject>().Single().Name);
         }
+
+        int _asked;
+
+        /// <summary>Refuses a time change as for a read-only task; gives in after a few calls, so that a loop ends.</summary>
+        void RefuseTimeChange(Control sender, object e)
+        {
+            if (++_asked < 5)
+                e.GetType().GetProperty("Cancel").SetValue(e, true, null);
+        }
+
+        [Fact]
+        public void AUnitChangeThatIsRefusedIsTakenBackWithoutAskingAgain()
+        {
+            UserControl window = TaskWindow(_f.Open(AddMainTask()));
+            Type timeInput = TaskEditorFrame.Field<UserControl>(window, "_iecInterval").GetType();
+            using (UserControl time = (UserControl)Activator.CreateInstance(timeInput))
+            {
+                timeInput.GetProperty("SupportMicroseconds").SetValue(time, true, null);
+                timeInput.GetProperty("Time").SetValue(time, "10", null);
+                timeInput.GetProperty("Unit").SetValue(time, "ms", null);
+                System.Reflection.EventInfo changed = timeInput.GetEvent("TimeChangedEvent");
+                changed.AddEventHandler(time, Delegate.CreateDelegate(changed.EventHandlerType, this,
+                    GetType().GetMethod("RefuseTimeChange", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)));
+                ComboBox unit = (ComboBox)timeInput.GetProperty("comboBox").GetValue(time, null);
+
+                unit.SelectedIndex = 1;
+
+                Assert.Equal(1, _asked);
+                Assert.Equal("ms", timeInput.GetProperty("Unit").GetValue(time, null));
+                Assert.Equal("ms", unit.Text);
+            }
+        }
     }
 }
