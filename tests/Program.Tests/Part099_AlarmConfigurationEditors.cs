@@ -251,5 +251,16 @@ namespace Program.Tests
 
             Assert.Contains("No alarm class selected", LanguageModel());
         }
+
+        [Fact]
+        public void GroupsEditorToldOfNoTextListShowsNoTextListError()
+        {
+            OpenAlarmTable();
+
+            // The controller passes null when no text list is configured.
+            ((PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmGroup.AlarmGroupObjectEditorView)_view).SetTextListName(null);
+
+            Assert.Equal("", TextListError());
+        }
     }
 }

@@ -965,10 +965,10 @@ namespace PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmGroup {
             try {
                 string stErrMsg = null;
 
-                // textListAdapter is dereferenced without a check, so it must not be null. An
-                // unavailable adapter leaves the selection unchanged and shows its Name as the
-                // error text.
-                if (textListAdapter.Available) {
+                // A null adapter (no text list) leaves the selection unchanged and clears the
+                // error. An unavailable adapter leaves the selection unchanged and shows its Name
+                // as the error text.
+                if (null != textListAdapter && textListAdapter.Available) {
                     bool bFound = false;
                     int i = 0;
                     while (!bFound && i < this._cmbTextlist.Items.Count) {
@@ -1005,7 +1005,7 @@ namespace PELTELOR.ElreVia.AlarmConfigurationEditors.AlarmGroup {
                     if (bFound) {
                         this._cmbTextlist.SelectedIndex = i;
                     }
-                } else {
+                } else if (null != textListAdapter) {
                     stErrMsg = textListAdapter.Name;
                 }
 
