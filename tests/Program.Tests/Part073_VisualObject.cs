@@ -208,5 +208,16 @@ namespace Program.Tests
             Assert.True(SystemInstances.ObjectMgr.ExistsObject(h, target));
             Assert.Contains("VISU_TASK", _p.Children(taskConfig));
         }
+
+        [Fact]
+        public void TheReferencedVisualizationsOfAVisualizationIncludeItselfPlacedDirectly()
+        {
+            Guid visu = _p.Add(VisualObjectFactory, _p.Application, "Visualization");
+            int h = _p.Project.Handle;
+
+            IVisualObjectId[] referenced = new VisualizationCollector().GetReferencedVisualizations(h, _p.Application, h, visu);
+
+            Assert.Contains(referenced, id => id.VisualObject == visu && id.ProjectHandle == h);
+        }
     }
 }

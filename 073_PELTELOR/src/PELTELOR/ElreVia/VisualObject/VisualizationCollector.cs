@@ -209,8 +209,7 @@ namespace PELTELOR.ElreVia.VisualObject
             List<IVisualObjectId> result = new List<IVisualObjectId>();
             foreach (VisualizationReference vr in this._lReferencs.Keys)
             {
-               if (vr.ReferencedByFrameOnly)
-                  result.Add(vr);
+               result.Add(vr);
             }
             return result.ToArray();
          }
@@ -946,7 +945,6 @@ namespace PELTELOR.ElreVia.VisualObject
          // visualizations.
          this._bIncludeReferences = true;
          this.Initialize(nProjectHandle, gdApplication, nProjectHandleStartVisu, gdStartVisu);
-         // Only entries marked frame-only are returned.
          return this.AllReferencedVisualizations;
       }
       public IVisualObjectId[] GetReferencedVisualizations(int nProjectHandle, Guid gdApplication, int nProjectHandleStartVisu, Guid gdStartVisu, bool bIgnoreLibraries)
