@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Xml;
 using System.Xml.Linq;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Components;
@@ -268,6 +269,26 @@ namespace Program.Tests
 
             Assert.Contains("UserGroups[0].tAutoLogout := T#5H;", stModel);
             Assert.Contains("UserGroups[1].tAutoLogout := T#2D;", stModel);
+        }
+
+        [Fact]
+        public void ALanguageModelWrittenByAConversionIsConvertedAgainWithItsPou()
+        {
+            GeneratedLanguageModelEntriesData entries = new GeneratedLanguageModelEntriesData(true);
+            entries.VisuFbDescription.FbName = "Visu1__vis";
+            ConversionUtility first = new ConversionUtility("<pou id=\"" + Guid.NewGuid() + "\" name=\"Visu1__vis\"><interface>FUNCTION_BLOCK Visu1__vis</interface><body>;</body></pou>");
+            first.Prepare(entries);
+            first.AddEmptyMethod("Visu1__vis", "Paint", "METHOD Paint");
+
+            ConversionUtility second = new ConversionUtility(string.Concat(first.WriteXml(1).Cast<XmlNode>().Select(n => n.OuterXml)));
+            second.Prepare(entries);
+            Assert.True(second.HasMethod("Visu1__vis", "Paint"));
+            second.RemoveMethod("Visu1__vis", "Paint");
+
+            string stLm = string.Concat(second.WriteXml(2).Cast<XmlNode>().Select(n => n.OuterXml));
+            Assert.Single(stLm.Split(new[] { "<language-model" }, StringSplitOptions.None).Skip(1));
+            Assert.Contains("name=\"Visu1__vis\"", stLm);
+            Assert.DoesNotContain("Paint", stLm);
         }
     }
 }

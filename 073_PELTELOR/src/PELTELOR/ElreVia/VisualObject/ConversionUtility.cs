@@ -313,13 +313,15 @@ namespace PELTELOR.ElreVia.VisualObject
 				// Data at the root level is invalid. Line 1, position 1.
 				StringBuilder sb = new StringBuilder();
 				// Wrapping also lets several top-level nodes be parsed as one document. Only "pou"
-				// and "method" elements directly inside the text are parsed; everything else,
-				// including comments, is kept and written back unchanged.
+				// and "method" elements directly inside the text, or inside its <language-model>
+				// root element, are parsed; everything else there, including comments, is kept and
+				// written back unchanged.
 				sb.Append("<a>");
 				sb.Append(stLm);
 				sb.Append("</a>");
 				doc.LoadXml(sb.ToString());
-				System.Xml.XmlNode root = doc["a"];
+				System.Xml.XmlNode root = doc["a"]["language-model"] ?? doc["a"];
+				ParseAttributes(root);
 				ParseChildren(root.ChildNodes);
 			}
 			catch (Exception ex)
