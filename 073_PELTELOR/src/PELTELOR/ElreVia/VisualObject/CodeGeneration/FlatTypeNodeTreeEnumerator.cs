@@ -63,8 +63,7 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGeneration
 		/// <value>The count.</value>
 		public int Count
 		{
-			// Counts the nodes that pass the filter. Reading Count creates and caches the
-			// enumerator, which fixes the filter in use.
+			// Counts the nodes that pass the filter set at the time of reading.
 			get { return ((TypeNodeEnumerator)this.GetEnumerator()).Count; }
 		}
 
@@ -76,11 +75,7 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGeneration
 		/// <returns>The created enumerator.</returns>
 		public IEnumerator GetEnumerator()
 		{
-			// The enumerator is created once and reused. Later calls return it at its current
-			// position without Reset, and a filter set after the first call has no effect.
-			if (_enum != null)
-				return _enum;
-
+			// Each call creates a new enumerator at the start, with the filter set at that time.
 			_enum = CreateEnumerator();
 
 			return _enum;
