@@ -7,7 +7,7 @@ using PELTELOR.ElreVia.Controls.Controls;
 namespace PELTELOR.ElreVia.ToolBox
 {
 	/// <summary>
-	/// Categories are the root nodes and enabled items are their children. Items keep the order
+	/// Categories are the root nodes and items are their children. Items keep the order
 	/// their sources return them in.
 	/// </summary>
 	internal class ToolBoxTreeTableModel : AbstractTreeTableModel
@@ -27,8 +27,7 @@ namespace PELTELOR.ElreVia.ToolBox
 		// Find the node in the model that corresponds to the current item. May return null.
 		internal ToolBoxItemNode FindItemNode(IToolBoxItem value)
 		{
-			// A linear scan using Equals. Items disabled at the last rebuild are not children, so
-			// they are not found.
+			// A linear scan using Equals.
 			for (int i = 0; i < Sentinel.ChildCount; i++)
 			{
 				ITreeTableNode categoryNode = Sentinel.GetChild(i);
@@ -118,10 +117,9 @@ namespace PELTELOR.ElreVia.ToolBox
 					hashCategoryToNodeMap[item.Category] = categoryNode;
 				}
 				ToolBoxItemNode itemNode = new ToolBoxItemNode(this, categoryNode, item);
-				// Every item gets a node, but only items enabled at this moment are inserted into
-				// the tree.
-				if (item.Enabled)
-					categoryNode.AddChild(itemNode);
+				// Every item is inserted into the tree; a disabled one is drawn greyed until it is
+				// enabled.
+				categoryNode.AddChild(itemNode);
 				if (itemNodeToBeSelected == null)
 					itemNodeToBeSelected = itemNode;
 			}
