@@ -496,11 +496,11 @@ namespace PELTELOR.ElreVia.DeviceEditorCANbusDevice.ObjectDictionary
             {
                 if (value)
                 {
-                    uiCOBID &= 0xDFFFFFFF;
+                    uiCOBID |= 0x20000000;
                 }
                 else
                 {
-                    uiCOBID |= 0x20000000;
+                    uiCOBID &= 0xDFFFFFFF;
                 }
             }
         }
