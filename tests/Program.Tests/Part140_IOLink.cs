@@ -355,6 +355,17 @@ namespace Program.Tests
             Assert.Equal(new byte[] { 0, 100 }, Variable(ParameterMenuRow(view, "V_Setpoint")).GetRawValue());
         }
 
+        /// <summary>The parameter menu restricts the read-write Setpoint to read only: its Direction cell shows ro.</summary>
+        [Fact]
+        public void SetpointRestrictedToReadOnlyInTheMenuIsShownReadOnly()
+        {
+            Guid plc, master;
+            DeviceEditorView view = Open(AddSensor(out plc, out master, "<VariableRef variableId=\"V_Setpoint\" accessRightRestriction=\"ro\" />"));
+            ITreeTableNode setpoint = ParameterMenuRow(view, "V_Setpoint");
+
+            Assert.Equal("ro", setpoint.GetValue(ColumnConfig.DIRECTION));
+        }
+
         [Fact]
         public void SetpointOutOfTheDevicesRangeIsRefusedWithTheIOLinkErrorText()
         {

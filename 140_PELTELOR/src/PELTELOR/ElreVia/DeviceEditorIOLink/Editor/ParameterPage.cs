@@ -422,6 +422,7 @@ namespace PELTELOR.ElreVia.DeviceEditorIOLink.Editor {
                 if (recordItemRef.AccessRightRestrictionSpecified) {
                     variableRef.AccessRightRestriction = recordItemRef.AccessRightRestriction;
                 }
+                variableRef.AccessRightRestrictionSpecified = recordItemRef.AccessRightRestrictionSpecified;
                 variableRef.DisplayFormat = recordItemRef.DisplayFormat;
                 variableRef.DigitsAfterComma = recordItemRef.DigitsAfterComma;
                 variableRef.Button = recordItemRef.Button;

@@ -443,6 +443,7 @@ namespace PELTELOR.ElreVia.DeviceEditorIOLink.IODD_101
             ret.UnitCode = source.UnitCode;
             if (source.AccessRightRestrictionSpecified)
                 ret.AccessRightRestriction = copyAccessRight(source.AccessRightRestriction);
+            ret.AccessRightRestrictionSpecified = source.AccessRightRestrictionSpecified;
             // A Button display format maps to Default; the button value is carried separately in
             // Button below.
             ret.DisplayFormat = copyDisplayFormat(source.DisplayFormat, source.DisplayFormatSpecified);
@@ -466,6 +467,7 @@ namespace PELTELOR.ElreVia.DeviceEditorIOLink.IODD_101
             ret.UnitCode = source.UnitCode;
             if (source.AccessRightRestrictionSpecified)
                 ret.AccessRightRestriction = copyAccessRight(source.AccessRightRestriction);
+            ret.AccessRightRestrictionSpecified = source.AccessRightRestrictionSpecified;
             ret.DisplayFormat = copyDisplayFormat(source.DisplayFormat, source.DisplayFormatSpecified);
             if (source.DisplayFormatSpecified && source.DisplayFormat == UIDataItemRefTDisplayFormat.Button)
             {
@@ -731,6 +733,7 @@ namespace PELTELOR.ElreVia.DeviceEditorIOLink.IODD_101
                     _recordItem.BitOffset = recordItem.BitOffset;
                     if (recordItem.AccessRightRestrictionSpecified)
                         _recordItem.AccessRightRestriction = copyAccessRight(recordItem.AccessRightRestriction);
+                    _recordItem.AccessRightRestrictionSpecified = recordItem.AccessRightRestrictionSpecified;
                     if (recordItem.Item is IODD_101.SimpleDatatypeT)
                         _recordItem.Item = copyDatatype(recordItem.Item as IODD_101.SimpleDatatypeT);
                     if (recordItem.Item is DatatypeRefT)

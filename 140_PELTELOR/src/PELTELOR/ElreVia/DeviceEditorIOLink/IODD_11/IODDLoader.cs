@@ -720,6 +720,7 @@ namespace PELTELOR.ElreVia.DeviceEditorIOLink.IODD_11
 			{
 				genericRef.AccessRightRestriction = copyAccessRight(source.AccessRightRestriction);
 			}
+			genericRef.AccessRightRestrictionSpecified = source.AccessRightRestrictionSpecified;
 			genericRef.DisplayFormat = copyDisplayFormat(source.DisplayFormat);
 			genericRef.DigitsAfterComma = getDigitsAfterComma(source.DisplayFormat);
 			if(source.Button != null)
@@ -746,6 +747,7 @@ namespace PELTELOR.ElreVia.DeviceEditorIOLink.IODD_11
 			{
 				genericRef.AccessRightRestriction = copyAccessRight(source.AccessRightRestriction);
 			}
+			genericRef.AccessRightRestrictionSpecified = source.AccessRightRestrictionSpecified;
 			genericRef.DisplayFormat = copyDisplayFormat(source.DisplayFormat);
 			genericRef.DigitsAfterComma = getDigitsAfterComma(source.DisplayFormat);
 			if(source.Button != null)
@@ -992,6 +994,7 @@ namespace PELTELOR.ElreVia.DeviceEditorIOLink.IODD_11
 					genericRecordItem.BitOffset = recordItem.BitOffset;
 					if(recordItem.AccessRightRestrictionSpecified)
 						genericRecordItem.AccessRightRestriction = copyAccessRight(recordItem.AccessRightRestriction);
+					genericRecordItem.AccessRightRestrictionSpecified = recordItem.AccessRightRestrictionSpecified;
 					
 					if(recordItem.Item is SimpleDatatypeT)
 						genericRecordItem.Item = copyDatatype(recordItem.Item as SimpleDatatypeT);
