@@ -508,8 +508,8 @@ namespace PELTELOR.ElreVia.DeviceEditorIOLink.IODD_101
                 if ((this.accessRightRestrictionField != value))
                 {
                     this.accessRightRestrictionField = value;
-                    this.accessRightRestrictionFieldSpecified = true;
                 }
+                this.accessRightRestrictionFieldSpecified = true;
             }
         }
         [System.Xml.Serialization.XmlIgnoreAttribute()]

@@ -366,8 +366,8 @@ namespace PELTELOR.ElreVia.DeviceEditorIOLink.IODD_11 {
             set {
                 if ((this.accessRightRestriction != value)) {
                     this.accessRightRestriction = value;
-                    this.accessRightRestrictionSpecified = true;
                 }
+                this.accessRightRestrictionSpecified = true;
             }
         }
 
