@@ -441,13 +441,13 @@ namespace PELTELOR.ElreVia.SFCEditor
                     switch (diffItem.DiffState)
                     {
                         case DiffState.Deletion:
-                            _nAdditionsCount++;
+                            _nDeletionsCount++;
                             break;
                         case DiffState.Change:
                             _nChangesCount++;
                             break;
                         case DiffState.Addition:
-                            _nDeletionsCount++;
+                            _nAdditionsCount++;
                             break;
                     }
                 }

@@ -545,6 +545,41 @@ namespace Program.Tests
             }
         }
 
+        Guid Chart(string stName, params string[] names)
+        {
+            Guid pou = _ef.P.Add(LanguageObjectProject.PouFactory, _ef.P.Application, stName, Guid.Empty.ToString(), SfcFactory.ToString(), string.Empty, "PROGRAM " + stName + "\nVAR\nEND_VAR\n", "0");
+            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_ef.P.Project.Handle, pou);
+            ISFCSegment segment = ((ISFCImplementationObject)((IPOUObject)mo.Object).Implementation).Root;
+            while (segment.ElementCount > 0)
+                segment.RemoveElement(0);
+            ISFCElementFactory factory = (ISFCElementFactory)ComponentManager.Singleton.CreateInstance(ElementFactory);
+            for (int i = 0; i < names.Length; i++)
+            {
+                ISFCSegmentElement element = i % 2 == 0 ? (ISFCSegmentElement)factory.CreateStep() : factory.CreateTransition();
+                segment.AppendElement(element);
+                element.Name.Value.Value = names[i];
+            }
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+            return pou;
+        }
+
+        [Fact]
+        public void CompareCountsTheStepsOnlyTheRightChartHasAsAdditions()
+        {
+            Guid left = Chart("L", "Start", "x", "Fill");
+            Guid right = Chart("R", "Start", "x", "Fill", "y", "Drain");
+            // The SFC compare view computes its rows and totals with the editor's SFCDiff.
+            Type tDiff = typeof(PELTELOR.ElreVia.SFCEditor.SFCEditor).Assembly.GetType("PELTELOR.ElreVia.SFCEditor.SFCDiff");
+            System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+            object diff = Activator.CreateInstance(tDiff, flags, null, new object[] {
+                ((IPOUObject)_ef.P.Read(left).Object).Implementation, ((IPOUObject)_ef.P.Read(right).Object).Implementation, false, false, false }, null);
+            tDiff.GetMethod("Calculate", flags).Invoke(diff, null);
+            Func<string, int> count = stName => (int)tDiff.GetProperty(stName, flags).GetValue(diff);
+            Assert.Equal(2, count("AdditionsCount"));
+            Assert.Equal(0, count("DeletionsCount"));
+            Assert.Equal(0, count("ChangesCount"));
+        }
+
         [Fact]
         public void EveryOptionPageShows_AndTheSfcEditorPageKeepsTheStepHeight()
         {
