@@ -276,5 +276,20 @@ namespace Program.Tests
             Assert.True(SHDisassembler.DisassembleInstruction(0xF0AD, 0, sb, SH_CPU.SH_4));
             Assert.Equal("FCNVSD\tFPUL, FR0", sb.ToString());
         }
+
+        [Fact]
+        public void GroupZeroWordThatNoOpcodeMatchesListsAsUnknown()
+        {
+            StringBuilder sb = new StringBuilder();
+            foreach (int nWord in new[] { 0x0000, 0x0032, 0x080B })
+            {
+                sb.Clear();
+                Assert.False(SHDisassembler.DisassembleInstruction((ushort)nWord, 0, sb, SH_CPU.SH_3));
+                Assert.Equal("???", sb.ToString());
+            }
+            sb.Clear();
+            Assert.True(SHDisassembler.DisassembleInstruction(0x0123, 0, sb, SH_CPU.SH_3));
+            Assert.Equal("BRAF\tR1", sb.ToString());
+        }
     }
 }

@@ -194,6 +194,15 @@ namespace PELTELOR.ElreVia.CodeSH
 									case 0x6a:		// 0x6a
 										sb.AppendFormat("STS\tFPSCR, R{0:D}", bOpCode1_p);
 										break;
+									// The second switch takes the low nibbles with bit 2 set, so a
+									// word that neither switch decodes is unknown.
+									default:
+										if ((bOpCode3_p & 0x4) == 0)
+										{
+											sb.Append("???");
+											return false;
+										}
+										break;
 							}
 
 							// Rm is in bits 4-7 and Rn in bits 8-11, so the first operand printed
