@@ -364,6 +364,16 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void ConfiguredInputActionsGetTheInputCategoryWhenTheMapNamesNone()
+        {
+            using (new LanguageObjectProject())
+            {
+                IVisualElementRepository5 repository = (IVisualElementRepository5)SystemInstances.Get(typeof(IVisualElementRepository).FullName);
+                Assert.Equal("Input|Simple|Standard", repository.PredefinedCategories.ConfiguredInputActionsCategory);
+            }
+        }
+
+        [Fact]
         public void ALibraryInstalledUnderTheRepToolsGuardWithAProfileInstalledTellsNoError()
         {
             // RepTool --installLib refuses every write while it installs; the library loader's temporary project (read-only,

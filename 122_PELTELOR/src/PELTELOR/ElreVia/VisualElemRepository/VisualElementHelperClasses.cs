@@ -102,7 +102,7 @@ namespace PELTELOR.ElreVia.VisualElemRepository
         {
             get
             {
-                return GetValue("ConfiguredInputActionsCategory", "Columns");
+                return GetValue("ConfiguredInputActionsCategory", "Input|Simple|Standard");
             }
         }
 
