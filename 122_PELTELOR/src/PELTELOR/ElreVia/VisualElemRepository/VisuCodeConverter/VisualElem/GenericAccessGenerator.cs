@@ -49,7 +49,7 @@ namespace PELTELOR.ElreVia.VisualElemRepository.VisuCodeConverter.VisualElem
 							stFirstIf, converterContext.TargetLanguageSpecials.StringEqualsMethod, subsignature.GetAttributeValue("EventSink2").ToLowerInvariant()));
 						sb.Append(indentation.Indent).AppendLine("{");
 						indentation.IncrementIndentation();
-						if(subsignature.AllInputs != null && subsignature.AllInputs.Length > 0)
+						if(subsignature.AllInputs != null)
 						{
 							IDataType dataType = null;
 							StringBuilder sbPars = new StringBuilder();
@@ -68,7 +68,7 @@ namespace PELTELOR.ElreVia.VisualElemRepository.VisuCodeConverter.VisualElem
 									sbPars.Append(string.Format("param{0}, ", nParamNumber));
 								}
 							}
-							// sbPars still ends with ", " at this point; the global context
+							// After a kept input sbPars still ends with ", "; the global context
 							// argument appended here follows that separator in the emitted call.
 							converterContext.Utilities.AddGlobalContextParameter((StringBuilder)sbPars, converterContext, false);
 							sb.Append(indentation.Indent).AppendLine(string.Format("{0}({1});", converterContext.IdentifierGenerator.GetNormalizedIdentifier(subsignature.Name, IdentifierType.Method),sbPars.ToString()));
