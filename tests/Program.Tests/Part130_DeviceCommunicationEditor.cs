@@ -403,6 +403,35 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void ClassicCommunicationPageSortsTheDevicesAsTheUserChose()
+        {
+            Guid plc = AddPlc();
+            PropertyInfo classic = typeof(DeviceCommunicationEditor).Assembly.GetType("PELTELOR.ElreVia.DeviceCommunicationEditor.OptionsHelper").GetProperty("UseClassicComPage", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
+            classic.SetValue(null, true, null);
+            try
+            {
+                CommunicationPage page = Open(plc).ClassicComPage;
+                BindingFlags flags = BindingFlags.Instance | BindingFlags.NonPublic;
+                NetworkModel model = (NetworkModel)typeof(CommunicationPage).GetField("_networkModel", flags).GetValue(page);
+                GatewayNetworkNode gateway = Enumerable.Range(0, model.Sentinel.ChildCount).Select(i => model.Sentinel.GetChild(i)).OfType<GatewayNetworkNode>().Single(node => node.Gateway.GatewayGuid == _gateway.GatewayGuid);
+                model.AddDevice(gateway, "0002", "alpha");
+                model.AddDevice(gateway, "0001", "beta");
+                ComboBox sorting = (ComboBox)typeof(CommunicationPage).GetField("_cbSortingOrder", flags).GetValue(page);
+                Func<string> order = () => string.Join(",", Enumerable.Range(0, gateway.ChildCount).Select(i => ((DeviceNetworkNode)gateway.GetChild(i)).Name));
+
+                // "Name" sorts by the device names, "None" leaves them in the order of their addresses.
+                sorting.SelectedIndex = 1;
+                Assert.Equal("alpha,beta", order());
+                sorting.SelectedIndex = 0;
+                Assert.Equal("beta,alpha", order());
+            }
+            finally
+            {
+                classic.SetValue(null, false, null);
+            }
+        }
+
+        [Fact]
         public void DeviceChosenInTheScanDialogBecomesTheActivePathOfTheSimplePage()
         {
             Guid plc = AddPlc();

@@ -542,10 +542,10 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
             switch (_cbSortingOrder.SelectedIndex)
             {
                 case 1:
-                    comparer = new SystemAddressComparer();
+                    comparer = new NodeNameComparer();
                     break;
                 default:
-                    comparer = new NodeNameComparer();
+                    comparer = new SystemAddressComparer();
                     break;
             }
 
