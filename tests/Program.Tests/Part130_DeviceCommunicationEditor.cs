@@ -3,6 +3,8 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
 using System.Threading;
 using System.Windows.Forms;
 using PELTELOR.ElreVia.Core;
@@ -93,6 +95,29 @@ namespace Program.Tests
         private IDeviceObject Device(Guid guid)
         {
             return (IDeviceObject)SystemInstances.ObjectMgr.GetObjectToRead(_project.Handle, guid).Object;
+        }
+
+        /// <summary>An object of an interface whose calls the handler answers (by method name).</summary>
+        private class Fake : RealProxy
+        {
+            private readonly Func<string, object[], object> _handler;
+
+            private Fake(Type type, Func<string, object[], object> handler) : base(type) { _handler = handler; }
+
+            public static T Of<T>(Func<string, object[], object> handler)
+            {
+                return (T)new Fake(typeof(T), handler).GetTransparentProxy();
+            }
+
+            public override IMessage Invoke(IMessage msg)
+            {
+                IMethodCallMessage call = (IMethodCallMessage)msg;
+                object result = _handler(call.MethodName, call.Args);
+                Type returnType = ((MethodInfo)call.MethodBase).ReturnType;
+                if (result == null && returnType.IsValueType && returnType != typeof(void))
+                    result = Activator.CreateInstance(returnType);
+                return new ReturnMessage(result, call.Args, call.ArgCount, call.LogicalCallContext, call);
+            }
         }
 
         [Fact]
@@ -429,6 +454,19 @@ namespace Program.Tests
             {
                 classic.SetValue(null, false, null);
             }
+        }
+
+        /// <summary>Settings without the newer interface get the classic page (whatever the option), and Pages lists it.</summary>
+        [Fact]
+        public void EditorOfADeviceWithOlderCommunicationSettingsListsTheClassicPage()
+        {
+            DeviceCommunicationEditor opened = Open(AddPlc());
+            ICommunicationSettings settings = Fake.Of<ICommunicationSettings>((m, a) => null);
+            DeviceCommunicationEditor editor = new DeviceCommunicationEditor(Fake.Of<IDeviceObject>((m, a) => m == "get_CommunicationSettings" ? settings : null));
+            editor.DeviceEditorFrame = opened.DeviceEditorFrame;
+
+            Assert.NotNull(editor.ClassicComPage);
+            Assert.Same(editor.ClassicComPage, editor.Pages[0]);
         }
 
         [Fact]

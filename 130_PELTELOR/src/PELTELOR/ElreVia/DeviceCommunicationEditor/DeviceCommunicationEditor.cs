@@ -144,13 +144,13 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
                 // read. Without a device object, only the communication page is listed.
                 if (HasPlc == true)
                 {
-                    if (OptionsHelper.UseClassicComPage)
+                    if (_classicComPage != null)
                         return new IEditorPage[] { _classicComPage, _applicationsPage, _upDownloadPage, _loggerEntries, _PLCoptionsPage, _plcShellPage, _userManagementPage, _rightsManagementPage };
                     else
                         return new IEditorPage[] { _simpleComPage, _applicationsPage, _upDownloadPage, _loggerEntries, _PLCoptionsPage, _plcShellPage, _userManagementPage, _rightsManagementPage };
                 }
 
-                if (OptionsHelper.UseClassicComPage)
+                if (_classicComPage != null)
                     return new IEditorPage[] { _classicComPage };
                 else
                     return new IEditorPage[] { _simpleComPage };
