@@ -291,6 +291,25 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void FilesPageNewHostFolderWhoseNameIsTakenShowsTheErrorAndStaysOpen()
+        {
+            UpDownloadPage page = Open(AddPlc()).UpDownloadPage;
+            HostFSOModel host = (HostFSOModel)typeof(UpDownloadPage).GetField("_modelHost", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(page);
+            host.CurrentFolder = _stFolder;
+            File.WriteAllText(Path.Combine(_stFolder, "taken"), "x");
+
+            using (DirectoryHostForm form = new DirectoryHostForm(host))
+            {
+                form.Show();
+                ((TextBox)typeof(DirectoryHostForm).GetField("_directoryNameTxt", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form)).Text = "taken";
+                ((Button)typeof(DirectoryHostForm).GetField("_DirOK", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form)).PerformClick();
+
+                Assert.Single(_messages.Errors);
+                Assert.True(form.Visible);
+            }
+        }
+
+        [Fact]
         public void PlcShellCommandTheDeviceDoesNotKnowEndsWithAnError()
         {
             Guid plc = AddPlc();

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Windows.Forms;
 
+using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.OnlineHelp;
 
 namespace PELTELOR.ElreVia.DeviceCommunicationEditor
@@ -77,16 +78,23 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 		/// </summary>
 		private void CreateDirectory()
 		{
-			// If the typed name is rooted, Path.Combine returns it alone and the folder is created
-			// outside the current one. A name containing separators creates nested folders.
-			DirectoryInfo newFolder = new DirectoryInfo(Path.Combine(_stCurrentDirectory, _directoryNameTxt.Text));
-			// Does nothing if the folder already exists. On an invalid name or a denied access it
-			// throws before Close, so the form stays open.
-			newFolder.Create();
-			// The folder captured in the constructor is assigned back, whatever the model held in
-			// the meantime.
-			_hostModel.CurrentFolder = _stCurrentDirectory;
-			this.Close();
+			try
+			{
+				// If the typed name is rooted, Path.Combine returns it alone and the folder is created
+				// outside the current one. A name containing separators creates nested folders.
+				DirectoryInfo newFolder = new DirectoryInfo(Path.Combine(_stCurrentDirectory, _directoryNameTxt.Text));
+				// Does nothing if the folder already exists. On an invalid name or a denied access it
+				// throws before Close: the error is shown and the form stays open.
+				newFolder.Create();
+				// The folder captured in the constructor is assigned back, whatever the model held in
+				// the meantime.
+				_hostModel.CurrentFolder = _stCurrentDirectory;
+				this.Close();
+			}
+			catch (Exception e)
+			{
+				SystemInstances.Engine.MessageService.Error(e.Message);
+			}
 		}
 
 		#region Windows Form Designer generated code
