@@ -6,6 +6,7 @@ using System.Reflection;
 using System.Runtime.Remoting.Messaging;
 using System.Runtime.Remoting.Proxies;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Commands;
@@ -307,6 +308,35 @@ namespace Program.Tests
                 Assert.Single(_messages.Errors);
                 Assert.True(form.Visible);
             }
+        }
+
+        [Fact]
+        public void FilesPageListsTheRuntimeFolderThatTheDeviceAnswersLate()
+        {
+            IDirInfo entry = Fake.Of<IDirInfo>((m, a) => m == "get_Name" ? "data.bin" : null);
+            IDirectoryFunctionService service = Fake.Of<IDirectoryFunctionService>((m, a) =>
+            {
+                if (m == "BeginGetDirectoryInfos")
+                {
+                    // The device's answer arrives on a worker thread and takes a moment to read.
+                    Task task = new Task(state => { }, a[1]);
+                    task.ContinueWith(t => ((AsyncCallback)a[0])(t));
+                    task.Start();
+                    return task;
+                }
+                if (m == "EndGetDirectoryInfo")
+                {
+                    Thread.Sleep(500);
+                    return new IDirInfo[] { entry };
+                }
+                return null;
+            });
+            IOnlineDevice3 online = Fake.Of<IOnlineDevice3>((m, a) => m == "CreateDirFunctionService" ? service : null);
+            RuntimeRFSModel model = new RuntimeRFSModel(new PELTELOR.ElreVia.Controls.Controls.TreeTableView());
+
+            IDirInfo[] infos = (IDirInfo[])typeof(RuntimeRFSModel).GetMethod("GetDirectoryEntriesSync", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(model, new object[] { null, online, "" });
+
+            Assert.Equal(new[] { entry }, infos);
         }
 
         [Fact]

@@ -313,15 +313,15 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 		public void GetDirectoryEntriesCallbackSync(IAsyncResult asyncResult) 
 		{
             DirServiceStateInformation stateInfo = asyncResult.AsyncState as DirServiceStateInformation;
-            // Set before the end call so that the wait loop in GetDirectoryEntriesSync ends even
-            // when EndGetDirectoryInfo throws.
-            stateInfo.Infos = new IDirInfo[0];
             try
             {
                 stateInfo.Infos = stateInfo.DirService.EndGetDirectoryInfo(asyncResult);
             }
             catch (Exception e)
             {				
+                // Set when EndGetDirectoryInfo throws, so that the wait loop in
+                // GetDirectoryEntriesSync ends.
+                stateInfo.Infos = new IDirInfo[0];
                 SystemInstances.Engine.MessageService.Error(e.Message); 
             }
             finally
