@@ -108,7 +108,7 @@ namespace PELTELOR.ElreVia.ObjectManager
 			Guid conflictingObjectGuid;
 			GetSVNode().AddObject(objectGuid, obj, stName, nIndex, out conflictingObjectGuid);
 
-			// Returns the node that blocked the add, or null when the add succeeded.
+			// Returns the node of the object actually added.
 			if (conflictingObjectGuid != Guid.Empty)
 				return _projectStructure.FindNode(conflictingObjectGuid, true);
 			else

@@ -113,9 +113,8 @@ namespace PELTELOR.ElreVia.ObjectManager
 		{
 			Guid conflictingObjectGuid;
 			this.GetStructuredView(obj.GetType()).AddObject(objectGuid, obj, stName, null, false, out conflictingObjectGuid);
-			// AddObject reports a conflicting object through conflictingObjectGuid. Its node is
-			// returned; when there is no conflict, the result is null. AddNodeUnchecked differs
-			// only in the flag passed to AddObject.
+			// AddObject reports the guid of the object actually added through conflictingObjectGuid.
+			// Its node is returned. AddNodeUnchecked differs only in the flag passed to AddObject.
 			return conflictingObjectGuid != Guid.Empty ? this.FindNode(conflictingObjectGuid, true) : null;
 		}
 		/// <summary>
