@@ -460,7 +460,11 @@ using PELTELOR.ElreVia.ProjectCompare;
 
 					ITaskObject icompilerTask = (ITaskObject)ComponentManager.Singleton.CreateInstance(guidCompilerTask);
 					if (icompilerTask == null)
+					{
+						foreach (Task tOld in aCopy)
+							_tasks.Add(tOld);
 						return;
+					}
 
 					icompilerTask.KindOf         = t.KindOf;
 					icompilerTask.Priority       = t.Priority;
