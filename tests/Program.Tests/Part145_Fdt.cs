@@ -216,6 +216,21 @@ namespace Program.Tests
             Assert.Contains(FdtMessages(), m => m.Text.Contains("Other.xml"));
         }
 
+        [Fact]
+        public void DtmFoundByTheScanTakesTheLabelTheIntegrationGives()
+        {
+            FdtFoundDtmEventHandler handler = (sender, e) => e.OverrideDisplayLabel = "Sensor DTM";
+            Fdt.DtmFoundDuringCatalogUpdate += handler;
+            using (InstallDtmDialog dialog = new InstallDtmDialog())
+            {
+                typeof(InstallDtmDialog).GetMethod("Initialize", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                    .Invoke(dialog, new object[] { new RuntimeFrame().GetDTMCatalog(DataAccessModeEnum.CurrentState, null), false });
+                Fdt.DtmFoundDuringCatalogUpdate -= handler;
+                TreeTableView list = (TreeTableView)dialog.Controls.Find("_listView", true).Single();
+                Assert.Equal("Sensor DTM", list.Model.Sentinel.GetChild(0).GetValue(3));
+            }
+        }
+
         private class OverwriteYes : IExtractProjectArchiveNotifyHandler
         {
             public PromptOverwriteResult PromptOverwrite(string stItemOrFile, string stAdditionalText) { return PromptOverwriteResult.Yes; }

@@ -73,6 +73,7 @@ namespace PELTELOR.ElreVia.FdtIntegration
                 this.Cursor = Cursors.Default;
             }
             _catalog = catalog;
+            _fdt = FdtHelper.GetFdtIntegration();
             // Handlers are attached before Update starts so that no event raised by the scan is
             // missed.
             _catalog.Events.FoundDtm += OnFoundDtm;
@@ -80,7 +81,6 @@ namespace PELTELOR.ElreVia.FdtIntegration
             _catalog.Events.Progress += OnProgress;
             _catalog.Update();
             _bCreateTempDevdescFiles = bCreateTempDevdescFiles;
-            _fdt = FdtHelper.GetFdtIntegration();
         }
 
         /// <summary>
