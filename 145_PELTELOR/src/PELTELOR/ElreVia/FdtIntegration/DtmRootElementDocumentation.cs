@@ -53,9 +53,9 @@ namespace PELTELOR.ElreVia.FdtIntegration
 					if (DtmInstanceController.LockDtmInstanceForCommand(_objectGuid))
 					{
 						HelpInfo[] infos = _fdt.GetDtmHelpInfos(_nProjectHandle, _objectGuid);
+						_dtmHelpInfos.Clear();
 						if (infos != null)
 						{
-							_dtmHelpInfos.Clear();
 							foreach (HelpInfo info in infos)
 							{
 								if (!bFirstEntry)
