@@ -237,6 +237,15 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void AForcedBitInTheDevicesListIsFoundByTheBitsAddressOfAnySize()
+        {
+            ForceList forces = new ForceList();
+            // The device lists bit 3 of byte 4 at bit address 35, with a size of 1.
+            forces.AddForceItem(new ForceItem(new AbsoluteAddressInfo(1, 35, 255, 1), null, new byte[] { 1 }));
+            Assert.NotNull(forces.GetForceItem(new AbsoluteAddressInfo(1, 4, 3, 1)));
+        }
+
+        [Fact]
         public void RightsLoadedWithOnlyAllowedOrOnlyDeniedEntriesOfAGroupAreKept()
         {
             using (LanguageObjectProject p = new LanguageObjectProject())

@@ -128,15 +128,16 @@ namespace PELTELOR.ElreVia.OnlineManager
 
     /// <summary>
     /// Equality ignores Size, so entries of different sizes at the same area, offset and bit count
-    /// as one key. Any object that is not an AbsoluteAddressInfo is never equal and hashes to 0.
+    /// as one key. Any other object (such as a PropertyAddressInfo key) uses its own Equals and
+    /// GetHashCode.
     /// </summary>
-    class AbsoluteAddressInfoComparer<T> : IEqualityComparer
+    class AbsoluteAddressInfoComparer<T> : IEqualityComparer, IEqualityComparer<object>
     {
         #region IEqualityComparer Members
 
         public bool Equals(object x, object y)
         {
-            bool bEqual = false;
+            bool bEqual = object.Equals(x, y);
             AbsoluteAddressInfo xx = x as AbsoluteAddressInfo;
             AbsoluteAddressInfo yy = y as AbsoluteAddressInfo;
             if (xx != null && yy != null)
@@ -148,7 +149,7 @@ namespace PELTELOR.ElreVia.OnlineManager
 
         public int GetHashCode(object obj)
         {
-            int nHascode = 0;
+            int nHascode = obj == null ? 0 : obj.GetHashCode();
             AbsoluteAddressInfo aai = obj as AbsoluteAddressInfo;
             if (aai != null)
             {
