@@ -291,7 +291,7 @@ namespace PELTELOR.ElreVia.DeviceRepository
 			// deleted so that a batch can save once at the end.
 			DeleteDeviceCache();
 
-			return desc.DeviceIdentification;
+			return desc != null ? desc.DeviceIdentification : null;
 		}
 
 
