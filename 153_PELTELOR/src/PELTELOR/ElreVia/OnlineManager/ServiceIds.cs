@@ -11,7 +11,7 @@ namespace PELTELOR.ElreVia.OnlineManager
 	class CommandGroups
 	{
 		/// <summary>
-		/// Most response groups are the request group plus 128. For example Device 1 has DeviceResp
+		/// Each response group is the request group plus 128. For example Device 1 has DeviceResp
 		/// 129, and TraceManager 15 has TraceManagerResp 143.
 		/// </summary>
 		public const UInt16 Device = 1;
@@ -35,7 +35,7 @@ namespace PELTELOR.ElreVia.OnlineManager
 		public const UInt16 TraceManager = 15;
 		public const UInt16 TraceManagerResp = 143;
 		public const UInt16 PLCShell = 17;
-		public const UInt16 PLCShellResp = 2065;
+		public const UInt16 PLCShellResp = 145;
 		public const UInt16 Monitoring2 = 27;
 		public const UInt16 Monitoring2Resp = 155;
 	}
