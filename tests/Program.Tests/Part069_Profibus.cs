@@ -17,6 +17,7 @@ using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.Core.Views;
 using PELTELOR.ElreVia.DeviceEditor;
 using PELTELOR.ElreVia.DeviceObject;
+using PELTELOR.ElreVia.DeviceScan;
 using PELTELOR.ElreVia.Core.Online;
 using PELTELOR.ElreVia.OnlineManager;
 using PELTELOR.ElreVia.ScriptEngine;
@@ -412,6 +413,30 @@ namespace Program.Tests
         private static IEnumerable<ITreeTableNode> Rows(ITreeTableNode node)
         {
             return Enumerable.Range(0, node.ChildCount).Select(i => node.GetChild(i));
+        }
+
+        [Fact]
+        public void ScanOfAMasterWhoseDialogFailsToOpenShowsTheError()
+        {
+            Guid master = MasterWithSlaves()[0];
+            string stPath = _project.Path;
+            _project.Save();
+            _project.Close();
+            // Opened beside, not as the primary project (which the scan dialog watches): the dialog can't open.
+            _project = SystemInstances.Engine.Projects.OpenProject(stPath);
+            IDeviceObject device = (IDeviceObject)SystemInstances.ObjectMgr.GetObjectToRead(_project.Handle, master).Object;
+            MessageRecorder messages = new MessageRecorder();
+            IMessageService service = SystemInstances.Engine.MessageService;
+            ((IEngine2)SystemInstances.Engine).SetMessageService(messages);
+            try
+            {
+                ((ICustomDeviceScanner)ComponentManager.Singleton.CreateInstance(new Guid("{407B7B8C-9C36-49fe-BCC7-37FF68928481}"))).ScanDevice(device);
+            }
+            finally
+            {
+                ((IEngine2)SystemInstances.Engine).SetMessageService(service);
+            }
+            Assert.StartsWith("Unexpected error: ", Assert.Single(messages.Errors));
         }
 
         [Fact]

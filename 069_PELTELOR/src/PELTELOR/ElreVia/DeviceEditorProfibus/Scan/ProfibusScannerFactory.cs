@@ -67,8 +67,8 @@ namespace PELTELOR.ElreVia.DeviceEditorProfibus.Scan
                     }
                     catch
                     {
-                        SystemInstances.Engine.MessageService.Error(string.Format(Strings.UnexpectedError, ex.Message));
                     }
+                    SystemInstances.Engine.MessageService.Error(string.Format(Strings.UnexpectedError, ex.Message));
                     scanDialog = null;
                 }
                
