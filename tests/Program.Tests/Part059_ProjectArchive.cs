@@ -8,6 +8,7 @@ using System.Text;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Components;
 using PELTELOR.ElreVia.Core.Messages;
+using PELTELOR.ElreVia.Core.Objects;
 using PELTELOR.ElreVia.DeviceObject;
 using PELTELOR.ElreVia.ProjectArchive;
 using PELTELOR.ElreVia.ScriptEngine;
@@ -179,6 +180,25 @@ namespace Program.Tests
             Part059TestCategory.Extracted.Clear();
             Assert.True(service.ExtractArchiveFile(archive, null, items, new Dictionary<string, string>(), null));
             Assert.Equal("text of 50%/half", Part059TestCategory.Extracted["50%/half"]);
+        }
+
+        [Fact]
+        public void CompactArchiveOfThePlcWithTheProjectClosesTheCopyItLoaded()
+        {
+            using (LanguageObjectProject p = new LanguageObjectProject())
+            {
+                List<int> copies = new List<int>(), closedProjects = new List<int>();
+                ProjectLoadedEventHandler loaded = (sender, e) => copies.Add(e.ProjectHandle);
+                ProjectClosedEventHandler closed = (sender, e) => closedProjects.Add(e.ProjectHandle);
+                SystemInstances.ObjectMgr.ProjectLoaded += loaded;
+                SystemInstances.ObjectMgr.ProjectClosed += closed;
+                Guid plc = SystemInstances.ObjectMgr.GetAllObjects(p.Project.Handle, "PLC").Single();
+                Assert.True(new ProjectArchiveService().CreateCompactPlcArchiveFile(p.Project.Handle, plc, new List<Guid>(), true, null, null, new MemoryStream()));
+                SystemInstances.ObjectMgr.ProjectLoaded -= loaded;
+                SystemInstances.ObjectMgr.ProjectClosed -= closed;
+                Assert.Single(copies);
+                Assert.Equal(copies, closedProjects);
+            }
         }
 
         [Fact]

@@ -150,6 +150,7 @@ namespace PELTELOR.ElreVia.ProjectArchive {
                                 ChunkedMemoryStream newDatastream = new ChunkedMemoryStream();
                                 SystemInstances.ObjectMgr.SaveProject(nVolatileProjectHandle, newDatastream, "temp");
                                 newDatastream.Close();
+                                SystemInstances.ObjectMgr.CloseProject(nVolatileProjectHandle);
 
                                 ZipEntry entry = new ZipEntry(MakeValidEntryName(entryName));
                                 zipStream.PutNextEntry(entry);
