@@ -3,6 +3,7 @@ using System.Collections;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using PELTELOR.ElreVia.Core;
@@ -146,6 +147,21 @@ namespace Program.Tests
             _project.Close();
             _project = SystemInstances.Engine.Projects.OpenProject(stPath, ProjectAttributes.Primary);
             Assert.Equal(astPdos, Pdos(slave));
+        }
+
+        [Fact]
+        public void PendingUpdateAskedForADeviceNotYetDirtyLetsItsLaterUpdateRun()
+        {
+            Guid master = Add(Add(Guid.Empty, "4096", "1000 0001", "1.0.0.0", "PLC"), "64", "0000 0157", "1.0.0.0", "EtherCAT_Master");
+            Guid slave = Add(master, _slaveId.Type.ToString(), _slaveId.Id, _slaveId.Version, "Slave1");
+            IDeviceObject device = (IDeviceObject)SystemInstances.ObjectMgr.GetObjectToRead(_project.Handle, slave).Object;
+            Type type = typeof(ETCDevice).Assembly.GetType("PELTELOR.ElreVia.Ethercat.ModularDevice.ModularDeviceManager");
+            object manager = type.GetProperty("Instance", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+            MethodInfo perform = type.GetMethod("PerformPendingUpdate", BindingFlags.Instance | BindingFlags.NonPublic, null, new[] { typeof(IDeviceObject) }, null);
+            Assert.False((bool)perform.Invoke(manager, new object[] { device }));
+            ((System.Collections.Generic.List<Guid>)type.GetField("dirtyDevices", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(manager)).Add(slave);
+            // (the slave is no modular device: its update is done at once)
+            Assert.True((bool)perform.Invoke(manager, new object[] { device }));
         }
 
         [Fact]

@@ -369,12 +369,11 @@ namespace PELTELOR.ElreVia.Ethercat.ModularDevice
 
             if (guid != currentUpdateGuid)
             {
-                currentUpdateGuid = guid;
-
                 // Returns true whenever an update was attempted for a dirty device, even if it did
                 // not succeed.
                 if (dirtyDevices.Contains(guid))
                 {
+                    currentUpdateGuid = guid;
                     try
                     {
                         bool result = UpdateDevice(device);
@@ -407,10 +406,9 @@ namespace PELTELOR.ElreVia.Ethercat.ModularDevice
         {
             if (guid != currentUpdateGuid)
             {
-                currentUpdateGuid = guid;
-
                 if (dirtyDevices.Contains(guid))
                 {
+                    currentUpdateGuid = guid;
                     try
                     {
                         // UpdateObject returns false on any caught error, which leaves the guid
