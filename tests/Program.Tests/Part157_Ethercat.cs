@@ -150,6 +150,13 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void DeviceVersionOfAnUnsetOrShortRevisionTakesTheEightDigitRevision()
+        {
+            Assert.Equal("000000", new ETCDevice().GetDeviceVersionString());
+            Assert.Equal("000002", new ETCDevice { sProductRevisionNo = "10002" }.GetDeviceVersionString());
+        }
+
+        [Fact]
         public void PendingUpdateAskedForADeviceNotYetDirtyLetsItsLaterUpdateRun()
         {
             Guid master = Add(Add(Guid.Empty, "4096", "1000 0001", "1.0.0.0", "PLC"), "64", "0000 0157", "1.0.0.0", "EtherCAT_Master");

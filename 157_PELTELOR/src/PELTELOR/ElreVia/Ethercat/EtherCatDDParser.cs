@@ -396,11 +396,10 @@ namespace PELTELOR.ElreVia.Ethercat
         /// <returns></returns>
         public string GetDeviceVersionString()
         {
-            // Removes the characters at index 2 and 3, so "12345678" becomes "125678". The
-            // revision must be at least 4 characters long, or StringBuilder.Remove throws
-            // ArgumentOutOfRangeException. That includes the default "0".
+            // The revision is padded to eight digits as in GetDeviceIdString, then the characters
+            // at index 2 and 3 are removed, so "12345678" becomes "125678" and "0" "000000".
             StringBuilder deviceVersion = new StringBuilder();
-            deviceVersion.Append(sProductRevisionNo);
+            deviceVersion.Append(sProductRevisionNo.PadLeft(8, '0'));
             deviceVersion.Remove(2, 2);
             return deviceVersion.ToString();
         }
