@@ -199,6 +199,21 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void SignalAppearanceKeepsOkDisabledWhileAnAxisValueIsNoNumber()
+        {
+            // A signal's Appearance dialog with the minimum typed as no number, then as a number again.
+            var axes = new System.Collections.Generic.List<IAxisSettings2> { AxisSettings.CreateDefault(false) };
+            using (Form dialog = new PELTELOR.ElreVia.Trace.VariableAppearanceDialog(axes))
+            {
+                Control min = (Control)Field(Field(dialog, "_avs"), "m_tbMin");
+                min.Text = "x";
+                Assert.False(((Button)Field(dialog, "OK")).Enabled);
+                min.Text = "0";
+                Assert.True(((Button)Field(dialog, "OK")).Enabled);
+            }
+        }
+
+        [Fact]
         public void ExportSymbolicConfigAfterLoadOfACsvWritesAFileThatLoadsBack()
         {
             _f.P.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\nx : INT;\nEND_VAR\n");

@@ -95,6 +95,8 @@ namespace PELTELOR.ElreVia.Trace
             resources.ApplyResources(this._avs, "_avs");
             this._avs.IsTimeAxis = false;
             this._avs.Name = "_avs";
+            this._avs.ErrorCleared += new System.EventHandler(this.OnAxisConfigErrorCleared);
+            this._avs.ErrorSet += new System.EventHandler(this.OnAxisConfigErrorSet);
             // 
             // VariableAppearanceDialog
             // 
