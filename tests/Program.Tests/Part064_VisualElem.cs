@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.IO;
+using System.Reflection;
 using System.Xml;
 using PELTELOR.ElreVia.Core;
 using PELTELOR.ElreVia.Core.Components;
@@ -98,6 +99,33 @@ namespace Program.Tests
             Assert.Equal(1001, Calculate("op_Addition", 1000, (byte)1));
             Assert.Equal(999, Calculate("op_Subtraction", 1000, (byte)1));
             Assert.Equal(500, Calculate("op_Division", 1000, (byte)2));
+        }
+
+        /// <summary>A view (of the given interface) that takes every call and answers none.</summary>
+        class NullView : System.Runtime.Remoting.Proxies.RealProxy
+        {
+            public NullView(Type type) : base(type) { }
+            public override System.Runtime.Remoting.Messaging.IMessage Invoke(System.Runtime.Remoting.Messaging.IMessage msg)
+            {
+                return new System.Runtime.Remoting.Messaging.ReturnMessage(null, null, 0, null, (System.Runtime.Remoting.Messaging.IMethodCallMessage)msg);
+            }
+        }
+
+        [Fact]
+        public void ANegativeTickMarkDistanceOfATraceAxisIsNotStored()
+        {
+            // A trace element's axis with fixed bounds 0..100 and fixed tick spacing; its tick distance is typed as -5.
+            Assembly a = typeof(GenericVisualElem).Assembly;
+            var axis = new PELTELOR.ElreVia.VisualElem.Trace.Objects.AxisSettings { Mode = PELTELOR.ElreVia.TraceObject.EAxisScaleMode.Fixed, MaxVal = 100, TickMarkFixedSpacing = true };
+            object view = new NullView(a.GetType("PELTELOR.ElreVia.VisualElem.Trace.Appearance.Axis.IAxisSettingsControlModelListener")).GetTransparentProxy();
+            using (TaskProject p = new TaskProject())
+            {
+                object controller = Activator.CreateInstance(a.GetType("PELTELOR.ElreVia.VisualElem.Trace.Appearance.Axis.AxisSettingsControlController"), BindingFlags.NonPublic | BindingFlags.Instance, null, new object[] { view, null, null, p.Project.Handle, Guid.Empty, null }, null);
+                controller.GetType().GetMethod("Initialize").Invoke(controller, new[] { axis, Enum.ToObject(a.GetType("PELTELOR.ElreVia.VisualElem.Trace.Objects.EAxis"), 1), new PELTELOR.ElreVia.VisualElem.Trace.Objects.TraceMgrPacket() });
+
+                controller.GetType().GetMethod("TickMarkDistanceChanged").Invoke(controller, new object[] { "-5" });
+            }
+            Assert.Equal(1.0, axis.TickMarkFixedDistance);
         }
 
         /// <summary>The type-node tree (the element's properties) of a function block with the input a of the given type (and

@@ -297,8 +297,8 @@ namespace PELTELOR.ElreVia.VisualElem.Trace.Appearance.Axis
 			double d;
 			CheckTickMarkDistance(out d);
 			// d stays 0 when fixed spacing is off or the mode is auto-scale, so nothing is stored
-			// then. A parsed non-zero distance is stored even if the ratio check failed.
-			if (0.0000000001 < Math.Abs(d))
+			// then. A parsed positive distance is stored even if the ratio check failed.
+			if (0.0000000001 < d)
 			{
 				this._axisSettingsWorkingCopy.TickMarkFixedDistance = d;
 				ValueChanged();
