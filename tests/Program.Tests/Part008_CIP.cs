@@ -147,6 +147,20 @@ namespace Program.Tests
             Assert.Equal(new[] { "16#0a", "16#ff", "16#10" }, new[] { "stMinimum", "stMaximum", "stDefault" }.Select(st => (string)tParam.GetField(st).GetValue(param)));
         }
 
+        /// <summary>An EDS assembly line keeps its size field where it lists no members; member bits that fill no whole byte round up.</summary>
+        [Fact]
+        public void AnAssemblyLineKeepsItsSizeAndRoundsMemberBitsUp()
+        {
+            Type tAssem = System.Reflection.Assembly.LoadFrom(Path.Combine(Platform.BinFolder, "PELTELOR.ElreVia.DeviceEditorCIP.dll")).GetType("PELTELOR.ElreVia.DeviceEditorCIP.CIPAssembly", true);
+            object edsfile = System.Runtime.Serialization.FormatterServices.GetUninitializedObject(tAssem.Assembly.GetType("PELTELOR.ElreVia.DeviceEditorCIP.CIPEDSFile", true));
+            foreach (var c in new[] { new { stLine = "\"In\",\"\",4,0x0000,,", uiSize = 4u }, new { stLine = "\"In\",\"\",,0x0000,,,12,x", uiSize = 2u } })
+            {
+                object assem = Activator.CreateInstance(tAssem);
+                tAssem.GetMethod("ParseAssemblyLine").Invoke(assem, new object[] { "assem100", c.stLine, edsfile });
+                Assert.Equal(c.uiSize, (uint)tAssem.GetField("uiSize").GetValue(assem));
+            }
+        }
+
         /// <summary>Automatic picked, then the page reloaded (as an undo does): the stored fixed IP is shown again.</summary>
         [Fact]
         public void ScannerPageShowsTheStoredFixedIPAgainAfterAReload()

@@ -84,8 +84,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCIP
                         }
                         break;
                     case 2:
-                        // Whenever the line has fields, uiSize is replaced below by the summed
-                        // member bits.
+                        // Member bits that need more bytes than this replace uiSize below.
                         bSizeValid = edsfile.TryParseValue(readString, style, ref uiSize, false);
                         break;
                     case 3:
@@ -140,8 +139,9 @@ namespace PELTELOR.ElreVia.DeviceEditorCIP
             }
             if (stSplitLine.Length > 0)
             {
-                // Integer division drops leftover bits. For example, 12 member bits give uiSize 1.
-                uiSize = uiSumBitSize / 8;
+                // Member bits are rounded up to whole bytes. For example, 12 member bits give
+                // uiSize 2, and a line without members keeps its size field.
+                uiSize = Math.Max(uiSize, (uiSumBitSize + 7) / 8);
 
                 return true;
             }
