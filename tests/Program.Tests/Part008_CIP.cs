@@ -161,6 +161,21 @@ namespace Program.Tests
             }
         }
 
+        /// <summary>A strobed DeviceNet connection's output bit is an output channel, at the first output ID.</summary>
+        [Fact]
+        public void AStrobedConnectionsOutputBitIsAnOutputChannel()
+        {
+            Guid scanner = Add(Add(Guid.Empty, "4096", "1000 0001", "1.0.0.0", "PLC"), "100", "0000 0100", "1.0.0.0", "Scanner");
+            IConnector con = ((IDeviceObject)SystemInstances.ObjectMgr.GetObjectToRead(_project.Handle, scanner).Object).Connectors.Cast<IConnector>().Single(c => c.ConnectorId == 1);
+            System.Reflection.Assembly cip = System.Reflection.Assembly.LoadFrom(Path.Combine(Platform.BinFolder, "PELTELOR.ElreVia.DeviceEditorCIP.dll"));
+            Type tConn = cip.GetType("PELTELOR.ElreVia.DeviceEditorCIP.DeviceNet.DeviceNetConnection", true), tDev = cip.GetType("PELTELOR.ElreVia.DeviceEditorCIP.DeviceNet.DeviceNetDevice", true);
+            object conn = Activator.CreateInstance(tConn);
+            tConn.GetProperty("Type").SetValue(conn, Enum.Parse(tConn.GetNestedType("ConnectionType"), "STROBED"));
+            tConn.GetField("bUseOutputBit").SetValue(conn, true);
+            tDev.GetMethod("CreateConnectionMapping").Invoke(System.Runtime.Serialization.FormatterServices.GetUninitializedObject(tDev), new object[] { con, new System.Collections.ArrayList { conn } });
+            Assert.Equal(ChannelType.Output, con.HostParameterSet.GetParameter(0x10070000).ChannelType);
+        }
+
         /// <summary>Automatic picked, then the page reloaded (as an undo does): the stored fixed IP is shown again.</summary>
         [Fact]
         public void ScannerPageShowsTheStoredFixedIPAgainAfterAReload()

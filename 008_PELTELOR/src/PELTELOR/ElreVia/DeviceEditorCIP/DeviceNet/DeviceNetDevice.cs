@@ -1141,7 +1141,7 @@ namespace PELTELOR.ElreVia.DeviceEditorCIP.DeviceNet
                             if (param == null)
                             {
                                 con.HostParameterSet.AddParameter(plOutputMappingParamID, lName, AccessRight.ReadOnly,
-                                    AccessRight.ReadOnly, ChannelType.Input, "std:" + plbasetype);
+                                    AccessRight.ReadOnly, ChannelType.Output, "std:" + plbasetype);
                             }
                             else if (param.VisibleName != lName)
                             {
