@@ -3524,7 +3524,7 @@ namespace PELTELOR.ElreVia.RepTool
 	                                    string stLibName = libname + ", " + version + " (" + vendor + ")";
 
 	                                    // A RequiredLib that names a placeholder is not added to
-	                                    // the list; only a log line is written.
+	                                    // the list; only a log line is written, where there is a log.
 	                                    if(!placeholderlib.Equals( string.Empty ))
 	                                    {
 	                                        StringBuilder sb = new StringBuilder();
@@ -3538,7 +3538,8 @@ namespace PELTELOR.ElreVia.RepTool
 	                                        sb.Append(stLibName);
 	                                        sb.Append("\". The default resolution is ignored.");
 	                                        
-	                                        logFile.WriteLine(sb.ToString());
+	                                        if(bLogDependencies)
+	                                            logFile.WriteLine(sb.ToString());
 	                                    }
 	                                    else
 	                                    {

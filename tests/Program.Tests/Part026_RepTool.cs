@@ -213,6 +213,17 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void AReducedListWithoutALogReadsADevicesPlaceholderLibrary()
+        {
+            Directory.CreateDirectory(Path.Combine(_stRoot, "Repos", "D"));
+            File.WriteAllText(Path.Combine(_stRoot, "Repos", "D", "device.xml"), "<DeviceDescription><RequiredLib libname=\"L\" vendor=\"V\" version=\"1.0.0.0\" placeholderlib=\"P\"/></DeviceDescription>");
+            File.WriteAllText(Path.Combine(_stRoot, "List.txt"), "");
+            Platform.Run run = RepTool("--profile=Standard", "--calculateReducedListOfLibraries", "\"" + Path.Combine(_stRoot, "List.txt") + "\"", "\"" + _stRoot + "\"", "\"\"", "\"\"",
+                "\"" + Path.Combine(_stRoot, "Reduced.txt") + "\"", "\"" + Path.Combine(_stRoot, "Repos") + "\"", "\"\"");
+            Assert.True(run.ExitCode == 0, run.Output);
+        }
+
+        [Fact]
         public void TwoActionsEndWithOne()
         {
             Platform.Run run = RepTool("--profile=Standard", "--installDevice", "--installDevicesRecurs", "\"" + TestDevice("TestPlc") + "\"");
