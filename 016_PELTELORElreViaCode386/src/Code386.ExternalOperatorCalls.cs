@@ -301,8 +301,8 @@ namespace PELTELOR.ElreVia.Code386
                                 case Operator.bcge:
                                 {
                                     if(bSSE2) return false;
-                                    if(lbLW) stFunctionName = CGConstants.real64_gt;
-                                    else stFunctionName = CGConstants.real32_gt;
+                                    if(lbLW) stFunctionName = CGConstants.real64_ge;
+                                    else stFunctionName = CGConstants.real32_ge;
                                     return true;
                                 }
 
@@ -310,8 +310,8 @@ namespace PELTELOR.ElreVia.Code386
                                 case Operator.bcgt:
                                 {
                                     if(bSSE2) return false;
-                                    if(lbLW) stFunctionName = CGConstants.real64_ge;
-                                    else stFunctionName = CGConstants.real32_ge;
+                                    if(lbLW) stFunctionName = CGConstants.real64_gt;
+                                    else stFunctionName = CGConstants.real32_gt;
                                     return true;
                                 }
 

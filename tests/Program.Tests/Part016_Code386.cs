@@ -255,6 +255,26 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void RealGeAndGtWithoutFpuCallTheirOwnHelpers()
+        {
+            // No FPU and no SSE2: x >= x calls real32_ge, x > x real32_gt.
+            Platform.Start();
+            ICodegenerator4 cg = (ICodegenerator4)ComponentManager.Singleton.CreateInstance(GUID_CODE386);
+            DeviceTargetSettings ts = new DeviceTargetSettings();
+            ts.Set(CGConstants.TRG_FPU, false);
+            cg.Setup(ts);
+            new CodeAdapter(cg, s_signF, s_signG).Compile(new CompiledPOU(s_signF, RIsAPlusOne()), true);
+            string stFunction = null;
+            TypeClass tcWith = TypeClass.bad;
+            foreach (Operator o in new[] { Operator.cge, Operator.cgt })
+            {
+                OperatorExpression cmp = new OperatorExpression(o, TypeClass.Bool, X(), X());
+                Assert.True(cg.NeedsExternalFunctionCall(cmp, cmp.Type, ref stFunction, ref tcWith));
+                Assert.Equal(o == Operator.cge ? CGConstants.real32_ge : CGConstants.real32_gt, stFunction);
+            }
+        }
+
+        [Fact]
         public void CompiledCodeSavedAndReadBackHoldsBytesAndRelocations()
         {
             ICompiledCode code = Compile(SmallFunction()).CompiledCode;
