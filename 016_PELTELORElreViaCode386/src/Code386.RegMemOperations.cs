@@ -123,7 +123,7 @@ namespace PELTELOR.ElreVia.Code386
             //Especially no optimization for FPU operand
             if (Adapter.IsReal(tc) && !m_bFPU)
                 return false;
-            // 64-bit integers sit in EDX:EAX, the low half paired with memory at Offset and the
+            // 64-bit integers sit in ECX:EAX, the low half paired with memory at Offset and the
             // high half with Offset+4.
             bool l_i64 = Adapter.IsLInteger(tc);
 
@@ -178,7 +178,7 @@ namespace PELTELOR.ElreVia.Code386
                                 if (!Adapter.IsSigned(tc))
                                     tc = TypeClass.UDINT;
                                 m_cpu.CodeRegMemOp(op.Code, tc, Register.EAX, location.Area, location.Offset);
-                                m_cpu.CodeRegMemOp(op.Code, tc, Register.EDX, location.Area, location.Offset + 4, OperatorFlags.SubtractWithBorrow);
+                                m_cpu.CodeRegMemOp(op.Code, tc, Register.ECX, location.Area, location.Offset + 4, OperatorFlags.SubtractWithBorrow);
                             }
                             else
                             {
@@ -241,12 +241,12 @@ namespace PELTELOR.ElreVia.Code386
                             if (op.Code == Operator.ADD || op.Code == Operator.ADDFRAC)
                             {
                                 m_cpu.CodeRegMemOp(op.Code, tc, Register.EAX, location.Area, location.Offset);
-                                m_cpu.CodeRegMemOp(op.Code, tc, Register.EDX, location.Area, location.Offset + 4, OperatorFlags.AddWithCarry);
+                                m_cpu.CodeRegMemOp(op.Code, tc, Register.ECX, location.Area, location.Offset + 4, OperatorFlags.AddWithCarry);
                             }
                             else
                             {
                                 m_cpu.CodeRegMemOp(op.Code, tc, Register.EAX, location.Area, location.Offset);
-                                m_cpu.CodeRegMemOp(op.Code, tc, Register.EDX, location.Area, location.Offset + 4);
+                                m_cpu.CodeRegMemOp(op.Code, tc, Register.ECX, location.Area, location.Offset + 4);
                             }
                         }
                         else
@@ -275,10 +275,10 @@ namespace PELTELOR.ElreVia.Code386
                             if (op.Code == Operator.NOTEQUAL || op.Code == Operator.IFNOTEQUAL)
                                 condition = Condition.NE;
                             // SETcc into EAX overwrites the low half, so the low compare must come
-                            // before it; EDX is compared afterwards.
+                            // before it; ECX is compared afterwards.
                             m_cpu.CodeRegMemOp(op.Code, tc, Register.EAX, location.Area, location.Offset);
                             m_cpu.CodeSetcc(condition, Register.EAX);
-                            m_cpu.CodeRegMemOp(op.Code, tc, Register.EDX, location.Area, location.Offset + 4);
+                            m_cpu.CodeRegMemOp(op.Code, tc, Register.ECX, location.Area, location.Offset + 4);
                             m_cpu.CodeSetcc(condition, Register.ECX);
                             // EQUAL needs both halves equal, NOTEQUAL one differing half. Example:
                             // low equal, high different gives 1 AND 0 = 0 for EQUAL and 0 OR 1 = 1
@@ -381,7 +381,7 @@ namespace PELTELOR.ElreVia.Code386
                             // A unique label per compare keeps several 64-bit compares in one body
                             // apart.
                             string label = Adapter.MakeUniqueLabel("__LCompareRMEnd__");
-                            m_cpu.CodeRegMemOp(cmp, tcMax, Register.EDX, location.Area, location.Offset + 4);               //Higher part signed/unsigned
+                            m_cpu.CodeRegMemOp(cmp, tcMax, Register.ECX, location.Area, location.Offset + 4);               //Higher part signed/unsigned
                             // SETcc leaves the flags of the high compare intact, so the following
                             // jump still sees whether the high halves differ; in that case ECX
                             // already holds the final result.

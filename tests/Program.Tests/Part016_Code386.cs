@@ -21,11 +21,12 @@ namespace Program.Tests
     {
         private static readonly Guid GUID_CODE386 = new Guid("{C746DD9C-011F-4ab9-A555-EB14C69F50CF}");
 
-        // a: DINT parameter at [EBP+8], r: DINT local at [EBP-4], x: REAL local at [EBP-8], g: DINT at
-        // 100h of data area 3; G: a function called directly (call relocation to its signature).
+        // a: DINT parameter at [EBP+8], r: DINT local at [EBP-4], x: REAL local at [EBP-8] (l: LINT there), g: DINT
+        // at 100h of data area 3; G: a function called directly (call relocation to its signature).
         private static VariableExpression A() { return new VariableExpression("a", TypeClass.DInt, new DataLocation(0, 8, true)); }
         private static VariableExpression R() { return new VariableExpression("r", TypeClass.DInt, new DataLocation(0, -4, true)); }
         private static VariableExpression X() { return new VariableExpression("x", TypeClass.Real, new DataLocation(0, -8, true)); }
+        private static VariableExpression L() { return new VariableExpression("l", TypeClass.LInt, new DataLocation(0, -8, true)); }
         private static VariableExpression G() { return new VariableExpression("g", TypeClass.DInt, new DataLocation(3, 0x100, false)); }
         private static LiteralExpression DInt(int n) { return new LiteralExpression(TypeClass.DInt, n); }
 
@@ -212,6 +213,17 @@ namespace Program.Tests
             Assert.Equal(Hex(PROLOG +
                 "D945F8 D82D04010000 D95DF8" +   // fld dword [ebp-8]; fsubr dword [104h]; fstp dword [ebp-8]
                 EPILOG), Code(Compile(new ExpressionStatement(new AssignmentExpression(X(), new OperatorExpression(Operator.SUB, TypeClass.Real, gx, X())))).CompiledCode));
+        }
+
+        [Fact]
+        public void LIntAdditionOfAGlobalCarriesIntoTheHighHalfInEcx()
+        {
+            // l := l + gl, gl a LINT at 108h of data area 3: the high halves are added in ECX, where l's is.
+            VariableExpression gl = new VariableExpression("gl", TypeClass.LInt, new DataLocation(3, 0x108, false));
+            Assert.Equal(Hex(PROLOG +
+                "8B45F8 8B4DFC 030508010000 130D0C010000" +  // mov eax,[ebp-8]; mov ecx,[ebp-4]; add eax,[108h]; adc ecx,[10Ch]
+                "8945F8 894DFC" + EPILOG), Code(Compile(new ExpressionStatement(new AssignmentExpression(L(),
+                    new OperatorExpression(Operator.ADD, TypeClass.LInt, L(), gl)))).CompiledCode));
         }
 
         [Fact]
