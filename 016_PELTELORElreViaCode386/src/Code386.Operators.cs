@@ -448,8 +448,8 @@ namespace PELTELOR.ElreVia.Code386
 				int64Conv.m_ulong = value;
 				
 				m_cpu.CodeLoadConstant(int64Conv.m_uint0, byRegDest);
-				// The high half always goes to EDX, whatever byRegDest is.
-				m_cpu.CodeLoadConstant(int64Conv.m_uint1, Register.EDX);
+				// The high half always goes to ECX, whatever byRegDest is.
+				m_cpu.CodeLoadConstant(int64Conv.m_uint1, Register.ECX);
 			}
 			else if (!m_bFPU && tc == TypeClass.Real)
 			{

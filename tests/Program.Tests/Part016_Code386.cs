@@ -227,6 +227,14 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void LIntLiteralLoadsItsHighHalfIntoEcx()
+        {
+            // l := 5: the high half 0 goes to ECX, which the store writes to [ebp-4].
+            Assert.Equal(Hex(PROLOG + "B805000000 33C9 8945F8 894DFC" + EPILOG),   // mov eax,5; xor ecx,ecx; mov [ebp-8],eax; mov [ebp-4],ecx
+                Code(Compile(new ExpressionStatement(new AssignmentExpression(L(), new LiteralExpression(TypeClass.LInt, 5L)))).CompiledCode));
+        }
+
+        [Fact]
         public void SelOfAFalseSelectorGivesItsFirstInput()
         {
             // r := SEL(b, 2, 4), b a BOOL local at [EBP-8]: a TRUE selector jumps to IN1 (4), a FALSE one runs on into IN0 (2)
