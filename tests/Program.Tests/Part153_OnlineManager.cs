@@ -245,6 +245,24 @@ namespace Program.Tests
             Assert.NotNull(forces.GetForceItem(new AbsoluteAddressInfo(1, 4, 3, 1)));
         }
 
+        /// <summary>A string prepared from a literal with dollars ('US$$R $$$$', US$R $$) is written as the literal says.</summary>
+        [Fact]
+        public void AStringPreparedFromALiteralWithDollarsIsWrittenAsTheLiteralSays()
+        {
+            System.Collections.Generic.List<string> texts = new System.Collections.Generic.List<string>();
+            PELTELOR.ElreVia.Core.Messages.MessageEventHandler handler = (category, message) => texts.Add(message.Text);
+            SystemInstances.MessageStorage.MessageAdded += handler;
+            using (LanguageObjectProject p = new LanguageObjectProject())
+            {
+                p.AddPou("PLC_PRG", "PROGRAM PLC_PRG\nVAR\ns : STRING;\nEND_VAR\n");
+                IGateway gateway = Part061_Breakpoints.Login(p, "app.set_prepared_value('PLC_PRG.s', \"'US$$R $$$$'\")\napp.write_prepared_values()\n"
+                    + "print('s=' + app.read_value('PLC_PRG.s'))\napp.logout()\n");
+                ((OnlineManager)_mgr).RemoveGateway(gateway.GatewayGuid);
+            }
+            SystemInstances.MessageStorage.MessageAdded -= handler;
+            Assert.Contains("s='US$$R $$$$'", texts);
+        }
+
         [Fact]
         public void RightsLoadedWithOnlyAllowedOrOnlyDeniedEntriesOfAGroupAreKept()
         {

@@ -344,15 +344,15 @@ namespace PELTELOR.ElreVia.OnlineManager
         {
 			get
 			{
-                // Only STRING and WSTRING values are shown in escaped form. The setter converts
-                // back, so the editor sees escapes while the variable holds control characters.
+                // STRING and WSTRING values are returned as held: their callers show them as IEC
+                // literals, which escape control characters and dollars themselves.
                 if (_var.PreparedValue is string)
                 {
                     if (_var.VarRef != null && _var.VarRef.WatchExpression != null && _var.VarRef.WatchExpression.Type != null)
                     {
                         if (_var.VarRef.WatchExpression.Type.Class == TypeClass.cWString || _var.VarRef.WatchExpression.Type.Class == TypeClass.cString)
                         {
-                            return ConvertEscapeSequenceToIecString(_var.PreparedValue as string, _var.VarRef.WatchExpression.Type.Class == TypeClass.cWString);
+                            return _var.PreparedValue;
                         }
                     }
                 }
@@ -362,15 +362,15 @@ namespace PELTELOR.ElreVia.OnlineManager
             
 			set
 			{
-                // Only strings for STRING or WSTRING expressions are unescaped. Every other value,
-                // and any string without a known type, is stored unchanged.
+                // Every value is stored unchanged: a string for a STRING or WSTRING expression comes
+                // from a literal already unescaped (or from another value) and is not unescaped again.
                 if (value is string)
                 {
                     if (_var.VarRef != null && _var.VarRef.WatchExpression != null && _var.VarRef.WatchExpression.Type != null)
                     {
                         if (_var.VarRef.WatchExpression.Type.Class == TypeClass.cWString || _var.VarRef.WatchExpression.Type.Class == TypeClass.cString)
                         {
-                            _var.PreparedValue = ConvertEscapeSequenceFromIecString(value as string, _var.VarRef.WatchExpression.Type.Class == TypeClass.cWString);
+                            _var.PreparedValue = value;
                         }
                         else
                         {
