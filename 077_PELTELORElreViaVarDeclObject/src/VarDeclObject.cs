@@ -980,8 +980,9 @@ using Utilities               = PELTELOR.ElreVia.Utilities;
 			}
 
 			// For a shared statement only the name and a directly following comma are cut, e.g.
-			// "a" and "," from "a, b : INT;". The returned offset is the statement start, which
-			// lies before the cut and so stays valid.
+			// "a" and "," from "a, b : INT;"; the last name goes with the comma before it, e.g.
+			// "," and "b". The returned offset is the statement start, which lies before the cut
+			// and so stays valid.
 			if (bFirst)
 			{
 				int nNewInsertOffset = nBlockStart;
@@ -996,6 +997,12 @@ using Utilities               = PELTELOR.ElreVia.Utilities;
 				else
 				{
 					nBlockEnd = nBlockStart + tokens[iIdToken].Length;
+					int iComma = iIdToken - 1;
+					while (LanguageModel.TokenType.Operator != tokens[iComma].Type)
+					{
+						iComma--;
+					}
+					nBlockStart = tokens[iComma].SourceOffset;
 				}
 				TextDocument.Remove(nBlockStart, nBlockEnd - nBlockStart);
 

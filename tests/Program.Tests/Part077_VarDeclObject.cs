@@ -152,5 +152,15 @@ namespace Program.Tests
 
             Assert.Equal("FUNCTION_BLOCK FB\nVAR\n\t b : INT;\n\ttotal: DINT;END_VAR\n", decl.TextDocument.Text);
         }
+
+        [Fact]
+        public void RemovingTheLastOfSeveralNamesTakesTheCommaBeforeIt()
+        {
+            ITextVarDeclObject decl = VarDeclObject("PROGRAM P\nVAR\n\ta, b : INT;\nEND_VAR\n");
+
+            Assert.True(((IVarDeclObject2)decl).RemoveDeclaration("b"));
+
+            Assert.Equal("PROGRAM P\nVAR\n\ta : INT;\nEND_VAR\n", decl.TextDocument.Text);
+        }
     }
 }
