@@ -1020,8 +1020,14 @@ using Utilities               = PELTELOR.ElreVia.Utilities;
 
 		public bool ReplaceDeclaration(string stIdentifier, IVarDeclaration declaration)
 		{
-			// Removal comes first. If DeclareInternal throws on a failed check, the old
-			// declaration stays removed.
+			// The new declaration is checked before the old one is removed, so a failed check
+			// leaves the old declaration in place.
+			if (null == declaration)
+			{
+				throw new ArgumentNullException("declaration");
+			}
+			ThrowIfFailed(CheckScope(declaration) ?? CheckName(declaration) ?? CheckType(declaration)
+				?? CheckObject(declaration) ?? CheckInitValue(declaration) ?? CheckAddress(declaration));
 			int nPos = RemoveDeclarationInternal(stIdentifier);
 			if (0 > nPos)
 			{

@@ -162,5 +162,16 @@ namespace Program.Tests
 
             Assert.Equal("PROGRAM P\nVAR\n\ta : INT;\nEND_VAR\n", decl.TextDocument.Text);
         }
+
+        [Fact]
+        public void ARefusedReplacementLeavesTheOldDeclaration()
+        {
+            const string stText = "PROGRAM P\nVAR\n\tx : INT;\nEND_VAR\n";
+            ITextVarDeclObject decl = VarDeclObject(stText);
+
+            Assert.ThrowsAny<ApplicationException>(() => ((IVarDeclObject2)decl).ReplaceDeclaration("x", new Declaration { Name = "1x" }));
+
+            Assert.Equal(stText, decl.TextDocument.Text);
+        }
     }
 }
