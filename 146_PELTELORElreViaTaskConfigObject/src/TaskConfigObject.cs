@@ -901,195 +901,201 @@ using PELTELOR.ElreVia.ProjectCompare;
 				_currentGuid = _metaObject.ObjectGuid;
 			}
 
-			Guid guidApp = mo.ObjectGuid;
-			StringWriter sw = new StringWriter();
-			XmlTextWriter xmlwriter = new XmlTextWriter(sw);
-
-			xmlwriter.WriteStartElement("language-model");
-			xmlwriter.WriteAttributeString("application-id", guidApp.ToString());
-			bool bByteSupport = HasByteSupport();
-
-			string stError;
-			if(!CheckTaskConfig(out stError))
+			try
 			{
-				// Task POUs from an earlier successful pass are removed, so only the error POU
-				// remains.
-				foreach (ITaskObject currentTask in this.Tasks)
+				Guid guidApp = mo.ObjectGuid;
+				StringWriter sw = new StringWriter();
+				XmlTextWriter xmlwriter = new XmlTextWriter(sw);
+
+				xmlwriter.WriteStartElement("language-model");
+				xmlwriter.WriteAttributeString("application-id", guidApp.ToString());
+				bool bByteSupport = HasByteSupport();
+
+				string stError;
+				if(!CheckTaskConfig(out stError))
 				{
-					RemoveFromLanguageModel(_metaObject.ProjectHandle, currentTask.MetaObject.ObjectGuid);
-				}
+					// Task POUs from an earlier successful pass are removed, so only the error POU
+					// remains.
+					foreach (ITaskObject currentTask in this.Tasks)
+					{
+						RemoveFromLanguageModel(_metaObject.ProjectHandle, currentTask.MetaObject.ObjectGuid);
+					}
 
 				
-				xmlwriter.WriteStartElement("pou");
-				xmlwriter.WriteAttributeString("object-id", _metaObject.ObjectGuid.ToString());
-				xmlwriter.WriteAttributeString("id", _errorGuid.ToString());
-
-				// For example, a configuration named "Task Configuration" gives "Task
-				// Configuration__ERROR", then "Task_Configuration__ERROR".
-				string name = _metaObject.Name + "__ERROR";
-				name = name.Replace(' ', '_');
-				xmlwriter.WriteAttributeString("name", LanguageModelContents.GetTaskPOUName(name));
-				xmlwriter.WriteAttributeString("slot", TASKCONFIG_SLOT.ToString());
-				xmlwriter.WriteAttributeString("task-id", _errorGuid.ToString());
-                ICompilerVersionManager cMgr = ComponentManager.Singleton.InstanceFactory.GetSystemInstance(typeof(ICompilerVersionManager).FullName) as ICompilerVersionManager;
-                if (cMgr.CompilerVersionToUse() >= new Version(3, 5, 3, 0))
-                {
-                    xmlwriter.WriteElementString("interface", "{implicit on}FUNCTION CallTask__TaskConfiguration__ERROR: BOOL{implicit off}");
-                }
-                else
-                {
-                    xmlwriter.WriteElementString("interface", LanguageModelContents.CreateTaskPOUInterface(name, HasCycleControl(), bSimplified));
-                }
-				xmlwriter.WriteElementString("body", stError);
-				xmlwriter.WriteEndElement();
-			}
-			else
-			{
-                ICompilerVersionManager compilerVersion = ComponentManager.Singleton.InstanceFactory.GetSystemInstance(typeof(ICompilerVersionManager).FullName) as ICompilerVersionManager;
-				// Drops the error POU of an earlier failed pass.
-				RemoveFromLanguageModel(_metaObject.ProjectHandle, _errorGuid);
-
-				// Create Tasks XML for all languages
-				xmlwriter.WriteStartElement("task-list");
-				xmlwriter.WriteAttributeString("id", _metaObject.ObjectGuid.ToString());
-			
-				xmlwriter.WriteAttributeString("name", LanguageModelContents.GetTaskPOUName(_metaObject.Name));
-
-                foreach (ITaskObject item in this.Tasks)
-				{
-					xmlwriter.WriteStartElement("task");
-					xmlwriter.WriteAttributeString("id", ((ITaskObject)item).MetaObject.ObjectGuid.ToString());
-					xmlwriter.WriteAttributeString("name", item.Name);
-					xmlwriter.WriteEndElement();
-				}
-
-			
-				xmlwriter.WriteEndElement();
-				// end task-list
-	
-			
-				// Create POUS & Task Impementation
-                for (int i = 0; i < this.Tasks.Length; i++)
-                {
-                    ITaskObject Task = (ITaskObject)this.Tasks[i];
 					xmlwriter.WriteStartElement("pou");
 					xmlwriter.WriteAttributeString("object-id", _metaObject.ObjectGuid.ToString());
-					xmlwriter.WriteAttributeString("id", Task.MetaObject.ObjectGuid.ToString());
-					xmlwriter.WriteAttributeString("name", LanguageModelContents.GetTaskPOUName(Task.Name));
+					xmlwriter.WriteAttributeString("id", _errorGuid.ToString());
+
+					// For example, a configuration named "Task Configuration" gives "Task
+					// Configuration__ERROR", then "Task_Configuration__ERROR".
+					string name = _metaObject.Name + "__ERROR";
+					name = name.Replace(' ', '_');
+					xmlwriter.WriteAttributeString("name", LanguageModelContents.GetTaskPOUName(name));
 					xmlwriter.WriteAttributeString("slot", TASKCONFIG_SLOT.ToString());
-					xmlwriter.WriteAttributeString("task-id", Task.MetaObject.ObjectGuid.ToString());
-                    xmlwriter.WriteElementString("interface", LanguageModelContents.CreateTaskPOUInterface(Task.Name, HasCycleControl(), bSimplified));
-                    // The index i is the task's position in Tasks, so it follows name order
-                    // whenever sorting applies.
-                    xmlwriter.WriteElementString("body", this.LanguageModelContents.CreateTaskPOUBody(Task, i, this, HasCycleControl()));
+					xmlwriter.WriteAttributeString("task-id", _errorGuid.ToString());
+	                ICompilerVersionManager cMgr = ComponentManager.Singleton.InstanceFactory.GetSystemInstance(typeof(ICompilerVersionManager).FullName) as ICompilerVersionManager;
+	                if (cMgr.CompilerVersionToUse() >= new Version(3, 5, 3, 0))
+	                {
+	                    xmlwriter.WriteElementString("interface", "{implicit on}FUNCTION CallTask__TaskConfiguration__ERROR: BOOL{implicit off}");
+	                }
+	                else
+	                {
+	                    xmlwriter.WriteElementString("interface", LanguageModelContents.CreateTaskPOUInterface(name, HasCycleControl(), bSimplified));
+	                }
+					xmlwriter.WriteElementString("body", stError);
 					xmlwriter.WriteEndElement();
-	
-					// Extra Event Pou by External Event
-					if(LanguageModelContents.NeedsEventFunction(Task))
-					{
-						xmlwriter.WriteStartElement("pou");
-						xmlwriter.WriteAttributeString("object-id", _metaObject.ObjectGuid.ToString());
-						xmlwriter.WriteAttributeString("id", Task.EventPOUGuid.ToString());
-						xmlwriter.WriteAttributeString("name", LanguageModelContents.EventFunctionName(Task));
-						xmlwriter.WriteElementString("interface", LanguageModelContents.CreateEventFunctionInterface(Task));
-						xmlwriter.WriteElementString("body", LanguageModelContents.CreateEventFunctionBody(Task));
-						xmlwriter.WriteEndElement();
-					}
-				
-				}// POUs				
-	
-				xmlwriter.WriteStartElement("data-type");
-                xmlwriter.WriteAttributeString("object-id", _metaObject.ObjectGuid.ToString());
-				xmlwriter.WriteAttributeString("id", KIND_OF_TASK_ENUM_GUID.ToString());
-				xmlwriter.WriteAttributeString("name", "_Implicit_KindOfTask");
-				xmlwriter.WriteElementString("interface", "{attribute 'hide'}\r\n\t\t\tTYPE _Implicit_KindOfTask: \r\n\t\t\t\t(_implicit_cyclic, _implicit_event, _implicit_external, _implicit_freewheeling);\r\n\t\t\tEND_TYPE\r\n\t\t\t");
-				xmlwriter.WriteEndElement();
-			
-				//JitterDistribution
-				xmlwriter.WriteStartElement("data-type");
-                xmlwriter.WriteAttributeString("object-id", _metaObject.ObjectGuid.ToString());
-                xmlwriter.WriteAttributeString("id", JITTER_DISTRIBUTION_STRUCT_GUID.ToString());
-				xmlwriter.WriteAttributeString("name", "_Implicit_Jitter_Distribution");
-				xmlwriter.WriteElementString("interface", "{attribute 'hide'}\r\n\t\t\tTYPE _Implicit_Jitter_Distribution:\r\n\t\t\tSTRUCT\r\n\t\t\t\twRangeMax: WORD;\r\n\t\t\t\twCountJitterNeg: WORD;\r\n\t\t\t\twCountJitterPos: WORD;\r\n\t\t\tEND_STRUCT\r\n\t\t\tEND_TYPE");
-				xmlwriter.WriteEndElement();
-				
-				//Task
-				xmlwriter.WriteStartElement("data-type");
-                xmlwriter.WriteAttributeString("object-id", _metaObject.ObjectGuid.ToString());
-				xmlwriter.WriteAttributeString("id", TASK_STRUCT_GUID.ToString());
-                xmlwriter.WriteAttributeString("name", "_Implicit_Task_Info");
-				// Without byte support the names are WSTRING pointers and the pad is a WORD,
-				// whatever the compiler version. This is tested before the compiler version, so it
-				// wins over the branches below.
-				if(!bByteSupport)
-				{
-					xmlwriter.WriteElementString("interface", "{attribute 'hide'}\r\n\t\t\tTYPE _Implicit_Task_Info:\r\n\t\t\tSTRUCT \r\n\t\t\t\tdwVersion: DWORD;\r\n\t\t\t\tpszName: POINTER TO WSTRING;\r\n\t\t\t\tnPriority: INT;\r\n\t\t\t\tKindOf: _Implicit_KindOfTask;\r\n\t\t\t\tbWatchdog: BOOL;\r\n\t\t\t\tbProfilingTask: BOOL;\r\n\t\t\t\tdwEventFunctionPointer: DWORD;\t\t\t\t\r\n\t\t\t\tpszExternalEvent: POINTER TO WSTRING;\r\n\t\t\t\tdwTaskEntryFunctionPointer: DWORD;\r\n\t\t\t\tdwWatchdogSensitivity: DWORD;\r\n\t\t\t\tdwInterval: DWORD;\t\t\t\t\r\n\t\t\t\tdwWatchdogTime: DWORD;\t\t\t\t\r\n\t\t\t\tdwLastCycleTime: DWORD;\r\n\t\t\t\tdwAverageCycleTime: DWORD;\r\n\t\t\t\tdwMaxCycleTime: DWORD;\r\n\t\t\t\tdwMinCycleTime: DWORD;\r\n\t\t\t\tdiJitter: DINT;\r\n\t\t\t\tdiJitterMin: DINT;\r\n\t\t\t\tdiJitterMax: DINT;\r\n\t\t\t\tdwCycleCount: DWORD;\r\n\t\t\t\twTaskStatus: WORD;\r\n\t\t\t\twNumOfJitterDistributions: WORD;\r\n\t\t\t\tpJitterDistribution: POINTER TO _Implicit_Jitter_Distribution;\r\n\t\t\t\tbWithinSPSTimeSlicing: BOOL;\r\n\t\t\t\twByteDummy: WORD;\r\n\t\t\t\twDummy: WORD;\r\n\t\t\t\tdwIECCycleCount: DWORD;\r\n\t\t\tEND_STRUCT\r\n\t\t\tEND_TYPE");
-				}
-				else if(compilerVersion != null && compilerVersion.CompilerVersionToUse() >= new Version(3, 5, 0, 0))
-				{
-					xmlwriter.WriteElementString("interface", "{attribute 'hide'}\r\n\t\t\tTYPE _Implicit_Task_Info:\r\n\t\t\tSTRUCT \r\n\t\t\t\tdwVersion: DWORD;\r\n\t\t\t\tpszName: POINTER TO STRING;\r\n\t\t\t\tnPriority: INT;\r\n\t\t\t\tKindOf: _Implicit_KindOfTask;\r\n\t\t\t\tbWatchdog: BOOL;\r\n\t\t\t\tbProfilingTask: BOOL;\r\n\t\t\t\tdwEventFunctionPointer: POINTER TO BYTE;\t\t\t\t\r\n\t\t\t\tpszExternalEvent: POINTER TO STRING;\r\n\t\t\t\tdwTaskEntryFunctionPointer: POINTER TO BYTE;\r\n\t\t\t\tdwWatchdogSensitivity: DWORD;\r\n\t\t\t\tdwInterval: DWORD;\t\t\t\t\r\n\t\t\t\tdwWatchdogTime: DWORD;\t\t\t\t\r\n\t\t\t\tdwLastCycleTime: DWORD;\r\n\t\t\t\tdwAverageCycleTime: DWORD;\r\n\t\t\t\tdwMaxCycleTime: DWORD;\r\n\t\t\t\tdwMinCycleTime: DWORD;\r\n\t\t\t\tdiJitter: DINT;\r\n\t\t\t\tdiJitterMin: DINT;\r\n\t\t\t\tdiJitterMax: DINT;\r\n\t\t\t\tdwCycleCount: DWORD;\r\n\t\t\t\twTaskStatus: WORD;\r\n\t\t\t\twNumOfJitterDistributions: WORD;\r\n\t\t\t\tpJitterDistribution: POINTER TO _Implicit_Jitter_Distribution;\r\n\t\t\t\tbWithinSPSTimeSlicing: BOOL;\r\n\t\t\t\tbyDummy: BYTE;\r\n\t\t\t\twDummy: WORD;\r\n\t\t\t\tdwIECCycleCount: DWORD;\r\n\t\t\tEND_STRUCT\r\n\t\t\tEND_TYPE");
-				}
-				else if(compilerVersion != null && compilerVersion.CompilerVersionToUse() >= new Version(3, 3, 1, 0))
-				{
-					xmlwriter.WriteElementString("interface", "{attribute 'hide'}\r\n\t\t\tTYPE _Implicit_Task_Info:\r\n\t\t\tSTRUCT \r\n\t\t\t\tdwVersion: DWORD;\r\n\t\t\t\tpszName: POINTER TO STRING;\r\n\t\t\t\tnPriority: INT;\r\n\t\t\t\tKindOf: _Implicit_KindOfTask;\r\n\t\t\t\tbWatchdog: BOOL;\r\n\t\t\t\tbProfilingTask: BOOL;\r\n\t\t\t\tdwEventFunctionPointer: DWORD;\t\t\t\t\r\n\t\t\t\tpszExternalEvent: POINTER TO STRING;\r\n\t\t\t\tdwTaskEntryFunctionPointer: DWORD;\r\n\t\t\t\tdwWatchdogSensitivity: DWORD;\r\n\t\t\t\tdwInterval: DWORD;\t\t\t\t\r\n\t\t\t\tdwWatchdogTime: DWORD;\t\t\t\t\r\n\t\t\t\tdwLastCycleTime: DWORD;\r\n\t\t\t\tdwAverageCycleTime: DWORD;\r\n\t\t\t\tdwMaxCycleTime: DWORD;\r\n\t\t\t\tdwMinCycleTime: DWORD;\r\n\t\t\t\tdiJitter: DINT;\r\n\t\t\t\tdiJitterMin: DINT;\r\n\t\t\t\tdiJitterMax: DINT;\r\n\t\t\t\tdwCycleCount: DWORD;\r\n\t\t\t\twTaskStatus: WORD;\r\n\t\t\t\twNumOfJitterDistributions: WORD;\r\n\t\t\t\tpJitterDistribution: POINTER TO _Implicit_Jitter_Distribution;\r\n\t\t\t\tbWithinSPSTimeSlicing: BOOL;\r\n\t\t\t\tbyDummy: BYTE;\r\n\t\t\t\twDummy: WORD;\r\n\t\t\t\tdwIECCycleCount: DWORD;\r\n\t\t\tEND_STRUCT\r\n\t\t\tEND_TYPE");
 				}
 				else
 				{
-					xmlwriter.WriteElementString("interface", "{attribute 'hide'}\r\n\t\t\tTYPE _Implicit_Task_Info:\r\n\t\t\tSTRUCT \r\n\t\t\t\tdwVersion: DWORD;\r\n\t\t\t\tpszName: POINTER TO STRING;\r\n\t\t\t\tnPriority: INT;\r\n\t\t\t\tKindOf: _Implicit_KindOfTask;\r\n\t\t\t\tbWatchdog: BOOL;\r\n\t\t\t\tbProfilingTask: BOOL;\r\n\t\t\t\tdwEventFunctionPointer: DWORD;\t\t\t\t\r\n\t\t\t\tpszExternalEvent: POINTER TO STRING;\r\n\t\t\t\tdwTaskEntryFunctionPointer: DWORD;\r\n\t\t\t\tdwWatchdogSensitivity: DWORD;\r\n\t\t\t\tdwInterval: DWORD;\t\t\t\t\r\n\t\t\t\tdwWatchdogTime: DWORD;\t\t\t\t\r\n\t\t\t\tdwLastCycleTime: DWORD;\r\n\t\t\t\tdwAverageCycleTime: DWORD;\r\n\t\t\t\tdwMaxCycleTime: DWORD;\r\n\t\t\t\tdwMinCycleTime: DWORD;\r\n\t\t\t\tdiJitter: DINT;\r\n\t\t\t\tdiJitterMin: DINT;\r\n\t\t\t\tdiJitterMax: DINT;\r\n\t\t\t\tdwCycleCount: DWORD;\r\n\t\t\t\twTaskStatus: WORD;\r\n\t\t\t\twNumOfJitterDistributions: WORD;\r\n\t\t\t\tpJitterDistribution: POINTER TO _Implicit_Jitter_Distribution;\r\n\t\t\t\tbWithinSPSTimeSlicing: BOOL;\r\n\t\t\tEND_STRUCT\r\n\t\t\tEND_TYPE");
-				}
-				xmlwriter.WriteEndElement();
+	                ICompilerVersionManager compilerVersion = ComponentManager.Singleton.InstanceFactory.GetSystemInstance(typeof(ICompilerVersionManager).FullName) as ICompilerVersionManager;
+					// Drops the error POU of an earlier failed pass.
+					RemoveFromLanguageModel(_metaObject.ProjectHandle, _errorGuid);
+
+					// Create Tasks XML for all languages
+					xmlwriter.WriteStartElement("task-list");
+					xmlwriter.WriteAttributeString("id", _metaObject.ObjectGuid.ToString());
+			
+					xmlwriter.WriteAttributeString("name", LanguageModelContents.GetTaskPOUName(_metaObject.Name));
+
+	                foreach (ITaskObject item in this.Tasks)
+					{
+						xmlwriter.WriteStartElement("task");
+						xmlwriter.WriteAttributeString("id", ((ITaskObject)item).MetaObject.ObjectGuid.ToString());
+						xmlwriter.WriteAttributeString("name", item.Name);
+						xmlwriter.WriteEndElement();
+					}
+
+			
+					xmlwriter.WriteEndElement();
+					// end task-list
+	
+			
+					// Create POUS & Task Impementation
+	                for (int i = 0; i < this.Tasks.Length; i++)
+	                {
+	                    ITaskObject Task = (ITaskObject)this.Tasks[i];
+						xmlwriter.WriteStartElement("pou");
+						xmlwriter.WriteAttributeString("object-id", _metaObject.ObjectGuid.ToString());
+						xmlwriter.WriteAttributeString("id", Task.MetaObject.ObjectGuid.ToString());
+						xmlwriter.WriteAttributeString("name", LanguageModelContents.GetTaskPOUName(Task.Name));
+						xmlwriter.WriteAttributeString("slot", TASKCONFIG_SLOT.ToString());
+						xmlwriter.WriteAttributeString("task-id", Task.MetaObject.ObjectGuid.ToString());
+	                    xmlwriter.WriteElementString("interface", LanguageModelContents.CreateTaskPOUInterface(Task.Name, HasCycleControl(), bSimplified));
+	                    // The index i is the task's position in Tasks, so it follows name order
+	                    // whenever sorting applies.
+	                    xmlwriter.WriteElementString("body", this.LanguageModelContents.CreateTaskPOUBody(Task, i, this, HasCycleControl()));
+						xmlwriter.WriteEndElement();
+	
+						// Extra Event Pou by External Event
+						if(LanguageModelContents.NeedsEventFunction(Task))
+						{
+							xmlwriter.WriteStartElement("pou");
+							xmlwriter.WriteAttributeString("object-id", _metaObject.ObjectGuid.ToString());
+							xmlwriter.WriteAttributeString("id", Task.EventPOUGuid.ToString());
+							xmlwriter.WriteAttributeString("name", LanguageModelContents.EventFunctionName(Task));
+							xmlwriter.WriteElementString("interface", LanguageModelContents.CreateEventFunctionInterface(Task));
+							xmlwriter.WriteElementString("body", LanguageModelContents.CreateEventFunctionBody(Task));
+							xmlwriter.WriteEndElement();
+						}
 				
-				// Task Info Config Struct
-				xmlwriter.WriteStartElement("data-type");
-                xmlwriter.WriteAttributeString("object-id", _metaObject.ObjectGuid.ToString());
-				xmlwriter.WriteAttributeString("id", TASK_CONFIG_INFO_STRUCT_GUID.ToString());
-                xmlwriter.WriteAttributeString("name", "_Implicit_Task_Config_Info");
-				xmlwriter.WriteElementString("interface", LanguageModelContents.CreateTaskConfigInfoStruct(this, bByteSupport));
+					}// POUs				
+	
+					xmlwriter.WriteStartElement("data-type");
+	                xmlwriter.WriteAttributeString("object-id", _metaObject.ObjectGuid.ToString());
+					xmlwriter.WriteAttributeString("id", KIND_OF_TASK_ENUM_GUID.ToString());
+					xmlwriter.WriteAttributeString("name", "_Implicit_KindOfTask");
+					xmlwriter.WriteElementString("interface", "{attribute 'hide'}\r\n\t\t\tTYPE _Implicit_KindOfTask: \r\n\t\t\t\t(_implicit_cyclic, _implicit_event, _implicit_external, _implicit_freewheeling);\r\n\t\t\tEND_TYPE\r\n\t\t\t");
+					xmlwriter.WriteEndElement();
+			
+					//JitterDistribution
+					xmlwriter.WriteStartElement("data-type");
+	                xmlwriter.WriteAttributeString("object-id", _metaObject.ObjectGuid.ToString());
+	                xmlwriter.WriteAttributeString("id", JITTER_DISTRIBUTION_STRUCT_GUID.ToString());
+					xmlwriter.WriteAttributeString("name", "_Implicit_Jitter_Distribution");
+					xmlwriter.WriteElementString("interface", "{attribute 'hide'}\r\n\t\t\tTYPE _Implicit_Jitter_Distribution:\r\n\t\t\tSTRUCT\r\n\t\t\t\twRangeMax: WORD;\r\n\t\t\t\twCountJitterNeg: WORD;\r\n\t\t\t\twCountJitterPos: WORD;\r\n\t\t\tEND_STRUCT\r\n\t\t\tEND_TYPE");
+					xmlwriter.WriteEndElement();
+				
+					//Task
+					xmlwriter.WriteStartElement("data-type");
+	                xmlwriter.WriteAttributeString("object-id", _metaObject.ObjectGuid.ToString());
+					xmlwriter.WriteAttributeString("id", TASK_STRUCT_GUID.ToString());
+	                xmlwriter.WriteAttributeString("name", "_Implicit_Task_Info");
+					// Without byte support the names are WSTRING pointers and the pad is a WORD,
+					// whatever the compiler version. This is tested before the compiler version, so it
+					// wins over the branches below.
+					if(!bByteSupport)
+					{
+						xmlwriter.WriteElementString("interface", "{attribute 'hide'}\r\n\t\t\tTYPE _Implicit_Task_Info:\r\n\t\t\tSTRUCT \r\n\t\t\t\tdwVersion: DWORD;\r\n\t\t\t\tpszName: POINTER TO WSTRING;\r\n\t\t\t\tnPriority: INT;\r\n\t\t\t\tKindOf: _Implicit_KindOfTask;\r\n\t\t\t\tbWatchdog: BOOL;\r\n\t\t\t\tbProfilingTask: BOOL;\r\n\t\t\t\tdwEventFunctionPointer: DWORD;\t\t\t\t\r\n\t\t\t\tpszExternalEvent: POINTER TO WSTRING;\r\n\t\t\t\tdwTaskEntryFunctionPointer: DWORD;\r\n\t\t\t\tdwWatchdogSensitivity: DWORD;\r\n\t\t\t\tdwInterval: DWORD;\t\t\t\t\r\n\t\t\t\tdwWatchdogTime: DWORD;\t\t\t\t\r\n\t\t\t\tdwLastCycleTime: DWORD;\r\n\t\t\t\tdwAverageCycleTime: DWORD;\r\n\t\t\t\tdwMaxCycleTime: DWORD;\r\n\t\t\t\tdwMinCycleTime: DWORD;\r\n\t\t\t\tdiJitter: DINT;\r\n\t\t\t\tdiJitterMin: DINT;\r\n\t\t\t\tdiJitterMax: DINT;\r\n\t\t\t\tdwCycleCount: DWORD;\r\n\t\t\t\twTaskStatus: WORD;\r\n\t\t\t\twNumOfJitterDistributions: WORD;\r\n\t\t\t\tpJitterDistribution: POINTER TO _Implicit_Jitter_Distribution;\r\n\t\t\t\tbWithinSPSTimeSlicing: BOOL;\r\n\t\t\t\twByteDummy: WORD;\r\n\t\t\t\twDummy: WORD;\r\n\t\t\t\tdwIECCycleCount: DWORD;\r\n\t\t\tEND_STRUCT\r\n\t\t\tEND_TYPE");
+					}
+					else if(compilerVersion != null && compilerVersion.CompilerVersionToUse() >= new Version(3, 5, 0, 0))
+					{
+						xmlwriter.WriteElementString("interface", "{attribute 'hide'}\r\n\t\t\tTYPE _Implicit_Task_Info:\r\n\t\t\tSTRUCT \r\n\t\t\t\tdwVersion: DWORD;\r\n\t\t\t\tpszName: POINTER TO STRING;\r\n\t\t\t\tnPriority: INT;\r\n\t\t\t\tKindOf: _Implicit_KindOfTask;\r\n\t\t\t\tbWatchdog: BOOL;\r\n\t\t\t\tbProfilingTask: BOOL;\r\n\t\t\t\tdwEventFunctionPointer: POINTER TO BYTE;\t\t\t\t\r\n\t\t\t\tpszExternalEvent: POINTER TO STRING;\r\n\t\t\t\tdwTaskEntryFunctionPointer: POINTER TO BYTE;\r\n\t\t\t\tdwWatchdogSensitivity: DWORD;\r\n\t\t\t\tdwInterval: DWORD;\t\t\t\t\r\n\t\t\t\tdwWatchdogTime: DWORD;\t\t\t\t\r\n\t\t\t\tdwLastCycleTime: DWORD;\r\n\t\t\t\tdwAverageCycleTime: DWORD;\r\n\t\t\t\tdwMaxCycleTime: DWORD;\r\n\t\t\t\tdwMinCycleTime: DWORD;\r\n\t\t\t\tdiJitter: DINT;\r\n\t\t\t\tdiJitterMin: DINT;\r\n\t\t\t\tdiJitterMax: DINT;\r\n\t\t\t\tdwCycleCount: DWORD;\r\n\t\t\t\twTaskStatus: WORD;\r\n\t\t\t\twNumOfJitterDistributions: WORD;\r\n\t\t\t\tpJitterDistribution: POINTER TO _Implicit_Jitter_Distribution;\r\n\t\t\t\tbWithinSPSTimeSlicing: BOOL;\r\n\t\t\t\tbyDummy: BYTE;\r\n\t\t\t\twDummy: WORD;\r\n\t\t\t\tdwIECCycleCount: DWORD;\r\n\t\t\tEND_STRUCT\r\n\t\t\tEND_TYPE");
+					}
+					else if(compilerVersion != null && compilerVersion.CompilerVersionToUse() >= new Version(3, 3, 1, 0))
+					{
+						xmlwriter.WriteElementString("interface", "{attribute 'hide'}\r\n\t\t\tTYPE _Implicit_Task_Info:\r\n\t\t\tSTRUCT \r\n\t\t\t\tdwVersion: DWORD;\r\n\t\t\t\tpszName: POINTER TO STRING;\r\n\t\t\t\tnPriority: INT;\r\n\t\t\t\tKindOf: _Implicit_KindOfTask;\r\n\t\t\t\tbWatchdog: BOOL;\r\n\t\t\t\tbProfilingTask: BOOL;\r\n\t\t\t\tdwEventFunctionPointer: DWORD;\t\t\t\t\r\n\t\t\t\tpszExternalEvent: POINTER TO STRING;\r\n\t\t\t\tdwTaskEntryFunctionPointer: DWORD;\r\n\t\t\t\tdwWatchdogSensitivity: DWORD;\r\n\t\t\t\tdwInterval: DWORD;\t\t\t\t\r\n\t\t\t\tdwWatchdogTime: DWORD;\t\t\t\t\r\n\t\t\t\tdwLastCycleTime: DWORD;\r\n\t\t\t\tdwAverageCycleTime: DWORD;\r\n\t\t\t\tdwMaxCycleTime: DWORD;\r\n\t\t\t\tdwMinCycleTime: DWORD;\r\n\t\t\t\tdiJitter: DINT;\r\n\t\t\t\tdiJitterMin: DINT;\r\n\t\t\t\tdiJitterMax: DINT;\r\n\t\t\t\tdwCycleCount: DWORD;\r\n\t\t\t\twTaskStatus: WORD;\r\n\t\t\t\twNumOfJitterDistributions: WORD;\r\n\t\t\t\tpJitterDistribution: POINTER TO _Implicit_Jitter_Distribution;\r\n\t\t\t\tbWithinSPSTimeSlicing: BOOL;\r\n\t\t\t\tbyDummy: BYTE;\r\n\t\t\t\twDummy: WORD;\r\n\t\t\t\tdwIECCycleCount: DWORD;\r\n\t\t\tEND_STRUCT\r\n\t\t\tEND_TYPE");
+					}
+					else
+					{
+						xmlwriter.WriteElementString("interface", "{attribute 'hide'}\r\n\t\t\tTYPE _Implicit_Task_Info:\r\n\t\t\tSTRUCT \r\n\t\t\t\tdwVersion: DWORD;\r\n\t\t\t\tpszName: POINTER TO STRING;\r\n\t\t\t\tnPriority: INT;\r\n\t\t\t\tKindOf: _Implicit_KindOfTask;\r\n\t\t\t\tbWatchdog: BOOL;\r\n\t\t\t\tbProfilingTask: BOOL;\r\n\t\t\t\tdwEventFunctionPointer: DWORD;\t\t\t\t\r\n\t\t\t\tpszExternalEvent: POINTER TO STRING;\r\n\t\t\t\tdwTaskEntryFunctionPointer: DWORD;\r\n\t\t\t\tdwWatchdogSensitivity: DWORD;\r\n\t\t\t\tdwInterval: DWORD;\t\t\t\t\r\n\t\t\t\tdwWatchdogTime: DWORD;\t\t\t\t\r\n\t\t\t\tdwLastCycleTime: DWORD;\r\n\t\t\t\tdwAverageCycleTime: DWORD;\r\n\t\t\t\tdwMaxCycleTime: DWORD;\r\n\t\t\t\tdwMinCycleTime: DWORD;\r\n\t\t\t\tdiJitter: DINT;\r\n\t\t\t\tdiJitterMin: DINT;\r\n\t\t\t\tdiJitterMax: DINT;\r\n\t\t\t\tdwCycleCount: DWORD;\r\n\t\t\t\twTaskStatus: WORD;\r\n\t\t\t\twNumOfJitterDistributions: WORD;\r\n\t\t\t\tpJitterDistribution: POINTER TO _Implicit_Jitter_Distribution;\r\n\t\t\t\tbWithinSPSTimeSlicing: BOOL;\r\n\t\t\tEND_STRUCT\r\n\t\t\tEND_TYPE");
+					}
+					xmlwriter.WriteEndElement();
+				
+					// Task Info Config Struct
+					xmlwriter.WriteStartElement("data-type");
+	                xmlwriter.WriteAttributeString("object-id", _metaObject.ObjectGuid.ToString());
+					xmlwriter.WriteAttributeString("id", TASK_CONFIG_INFO_STRUCT_GUID.ToString());
+	                xmlwriter.WriteAttributeString("name", "_Implicit_Task_Config_Info");
+					xmlwriter.WriteElementString("interface", LanguageModelContents.CreateTaskConfigInfoStruct(this, bByteSupport));
+					xmlwriter.WriteEndElement();
+
+					// Global Variables for Tasks
+					xmlwriter.WriteStartElement("global-interface");
+	                xmlwriter.WriteAttributeString("object-id", _metaObject.ObjectGuid.ToString());
+					xmlwriter.WriteAttributeString("id", TASK_GLOBAL_VARS_GUID.ToString());
+					xmlwriter.WriteAttributeString("name", "_Implicit_Task_Config_Variables");
+					xmlwriter.WriteAttributeString("inhibit-online-change", System.Xml.XmlConvert.ToString(true));
+					xmlwriter.WriteElementString("interface", this.LanguageModelContents.CreateTaskConfigVariables(this, ProfilingSupported(), bSimplified, bByteSupport));
+					xmlwriter.WriteEndElement();
+
+					// TaskMgr Setup Program
+					xmlwriter.WriteStartElement("pou");
+	                xmlwriter.WriteAttributeString("object-id", _metaObject.ObjectGuid.ToString());
+	                xmlwriter.WriteAttributeString("id", SETUP_CALL_POU_GUID.ToString());
+	                // Same value as TASKCONFIG_SLOT, written as a literal.
+	                xmlwriter.WriteAttributeString("download_slot", "30000");
+	                xmlwriter.WriteAttributeString("name", "__Setup__Call__POU");
+					xmlwriter.WriteElementString("interface", "{implicit on}\r\n\t\t\tPROGRAM __Setup__Call__POU\r\n\t\t\tVAR\r\n\t\t\tEND_VAR\r\n\t\t\t{implicit off}");
+					xmlwriter.WriteElementString("body", LanguageModelContents.Get_Setup_Call_Body());
+					xmlwriter.WriteEndElement();
+
+					// TaskMgr Setup POU
+					xmlwriter.WriteStartElement("pou");
+	                xmlwriter.WriteAttributeString("object-id", _metaObject.ObjectGuid.ToString());
+					xmlwriter.WriteAttributeString("id", SYS_SETUP_POU_GUID.ToString());
+					xmlwriter.WriteAttributeString("external", System.Xml.XmlConvert.ToString(true));
+					xmlwriter.WriteAttributeString("name", "__sys__setup__tasks");
+					xmlwriter.WriteElementString("interface", LanguageModelContents.GetSysSetupTasksInterface());
+					xmlwriter.WriteEndElement();
+
+	                AddSystemEventsLanguageModel(xmlwriter);
+
+					// Profiling
+					_profilerObject.GenerateCode(xmlwriter);
+				}
+
 				xmlwriter.WriteEndElement();
+				xmlwriter.Flush();
+				xmlwriter.Close();
 
-				// Global Variables for Tasks
-				xmlwriter.WriteStartElement("global-interface");
-                xmlwriter.WriteAttributeString("object-id", _metaObject.ObjectGuid.ToString());
-				xmlwriter.WriteAttributeString("id", TASK_GLOBAL_VARS_GUID.ToString());
-				xmlwriter.WriteAttributeString("name", "_Implicit_Task_Config_Variables");
-				xmlwriter.WriteAttributeString("inhibit-online-change", System.Xml.XmlConvert.ToString(true));
-				xmlwriter.WriteElementString("interface", this.LanguageModelContents.CreateTaskConfigVariables(this, ProfilingSupported(), bSimplified, bByteSupport));
-				xmlwriter.WriteEndElement();
-
-				// TaskMgr Setup Program
-				xmlwriter.WriteStartElement("pou");
-                xmlwriter.WriteAttributeString("object-id", _metaObject.ObjectGuid.ToString());
-                xmlwriter.WriteAttributeString("id", SETUP_CALL_POU_GUID.ToString());
-                // Same value as TASKCONFIG_SLOT, written as a literal.
-                xmlwriter.WriteAttributeString("download_slot", "30000");
-                xmlwriter.WriteAttributeString("name", "__Setup__Call__POU");
-				xmlwriter.WriteElementString("interface", "{implicit on}\r\n\t\t\tPROGRAM __Setup__Call__POU\r\n\t\t\tVAR\r\n\t\t\tEND_VAR\r\n\t\t\t{implicit off}");
-				xmlwriter.WriteElementString("body", LanguageModelContents.Get_Setup_Call_Body());
-				xmlwriter.WriteEndElement();
-
-				// TaskMgr Setup POU
-				xmlwriter.WriteStartElement("pou");
-                xmlwriter.WriteAttributeString("object-id", _metaObject.ObjectGuid.ToString());
-				xmlwriter.WriteAttributeString("id", SYS_SETUP_POU_GUID.ToString());
-				xmlwriter.WriteAttributeString("external", System.Xml.XmlConvert.ToString(true));
-				xmlwriter.WriteAttributeString("name", "__sys__setup__tasks");
-				xmlwriter.WriteElementString("interface", LanguageModelContents.GetSysSetupTasksInterface());
-				xmlwriter.WriteEndElement();
-
-                AddSystemEventsLanguageModel(xmlwriter);
-
-				// Profiling
-				_profilerObject.GenerateCode(xmlwriter);
+				return sw.ToString();
 			}
-
-			xmlwriter.WriteEndElement();
-			xmlwriter.Flush();
-			xmlwriter.Close();
-
-			// Clears the reentry guard so the next request is generated again.
-			_currentGuid = Guid.Empty;
-
-			return sw.ToString();
+			finally
+			{
+				// Clears the reentry guard, also when the generation throws, so the next request is
+				// generated again.
+				_currentGuid = Guid.Empty;
+			}
 		}
 
         public bool CanRename

@@ -129,6 +129,25 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void AGenerationThatThrowsDoesNotKeepTheNextOneFromBeingMade()
+        {
+            Guid config = _p.AddMainTask();
+            Guid task = _p.Child(config, "MainTask");
+            // A task with its watchdog on: here the generation throws on its sensitivity check.
+            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_p.Project.Handle, task);
+            ((ITaskObject)mo.Object).Watchdog.Enabled = true;
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+            Record.Exception(() => _p.Read<ILanguageModelProvider>(config).GetLanguageModel());
+            mo = SystemInstances.ObjectMgr.GetObjectToModify(_p.Project.Handle, task);
+            ((ITaskObject)mo.Object).Watchdog.Enabled = false;
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+
+            XElement model = XElement.Parse(_p.Read<ILanguageModelProvider>(config).GetLanguageModel());
+
+            Assert.Contains("PLC_PRG();", Element(model, "pou", "CallTask__MainTask").Element("body").Value);
+        }
+
+        [Fact]
         public void TaskConfigurationWithMainTaskAndItsCallIsKeptAfterReopening()
         {
             Guid config = _p.AddMainTask();
