@@ -470,7 +470,7 @@ namespace PELTELOR.ElreVia.NWLObject
 				this.CurrentPosition,
 				parsed,
 				null,
-				null,
+				target,
 				inputAssignments,
 				outputAssignmentsFinal);
 		}
