@@ -238,5 +238,14 @@ namespace Program.Tests
 
             Assert.Contains(@"stCmd := '\\server\c$$\tools\notify.exe -m Motor';", ((ILanguageModelProvider)_p.Read<IAlarmClassObject>(error)).GetLanguageModel());
         }
+
+        [Fact]
+        public void TheParametersOfAnExecuteNotifiableWithoutParametersAreEmptyText()
+        {
+            IExecuteNotifiable execute = (IExecuteNotifiable)ComponentManager.Singleton.CreateInstance(new Guid("{084D18AD-0BBB-4941-AC36-893CB95A791E}"));
+            Assert.True(execute.DeriveConfiguration("notify.exe"));
+
+            Assert.Equal("", execute.GetContentString(EditorPosition.TABLE_EXECUTENOTIFIABLE_PARAMETERS));
+        }
     }
 }

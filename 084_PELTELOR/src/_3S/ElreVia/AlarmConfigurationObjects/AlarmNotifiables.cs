@@ -535,7 +535,7 @@ namespace PELTELOR.ElreVia.AlarmConfigurationObjects
                     stValue = _stExecutable;
                     break;
                 case EditorPosition.TABLE_EXECUTENOTIFIABLE_PARAMETERS:
-                    stValue = String.Join(" ", _stParameters);
+                    stValue = String.Join(" ", _stParameters ?? new string[0]);
                     break;
             }
             return stValue;
