@@ -240,12 +240,14 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void TheParametersOfAnExecuteNotifiableWithoutParametersAreEmptyText()
+        public void TheParametersOfAnExecuteNotifiableWithoutParametersAreEmptyTextToReadAndEdit()
         {
             IExecuteNotifiable execute = (IExecuteNotifiable)ComponentManager.Singleton.CreateInstance(new Guid("{084D18AD-0BBB-4941-AC36-893CB95A791E}"));
             Assert.True(execute.DeriveConfiguration("notify.exe"));
 
             Assert.Equal("", execute.GetContentString(EditorPosition.TABLE_EXECUTENOTIFIABLE_PARAMETERS));
+            execute.Replace(EditorPosition.TABLE_EXECUTENOTIFIABLE_PARAMETERS, 0, 0, "-m Motor");
+            Assert.Equal(new[] { "-m", "Motor" }, execute.Parameters);
         }
     }
 }

@@ -558,7 +558,7 @@ namespace PELTELOR.ElreVia.AlarmConfigurationObjects
                     break;
                 case EditorPosition.TABLE_EXECUTENOTIFIABLE_PARAMETERS:
                     // The parameters are edited as one space-joined string.
-                    string stParameters = String.Join(" ", _stParameters);
+                    string stParameters = String.Join(" ", _stParameters ?? new string[0]);
                     AlarmCommon.Replace(ref stParameters, nPositionOffset, nLength, stReplacement);
                     // The edited text is split back at every single space, so a parameter that
                     // contains a space comes back as two.
