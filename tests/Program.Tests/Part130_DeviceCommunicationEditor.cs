@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -235,6 +236,25 @@ namespace Program.Tests
             BindingFlags flags = BindingFlags.Instance | BindingFlags.NonPublic;
             object page = typeof(DeviceCommunicationEditor).GetField("_loggerEntries", flags).GetValue(editor);
             Assert.Equal(new[] { "<Standard logger>" }, ((TD.SandBar.ComboBoxItem)typeof(LoggerPage).GetField("_loggerComboBox", flags).GetValue(page)).Items.Cast<object>().Select(o => o.ToString()));
+        }
+
+        /// <summary>Entries that reach the Log page: a marker of the device's log (severity -1) is not listed, one with error
+        /// id 14 (the log overflowed) is listed as the overflow row.</summary>
+        [Fact]
+        public void LogPageSkipsAMarkerAndListsAnOverflow()
+        {
+            BindingFlags flags = BindingFlags.Instance | BindingFlags.NonPublic;
+            LoggerPage page = (LoggerPage)typeof(DeviceCommunicationEditor).GetField("_loggerEntries", flags).GetValue(Open(AddPlc()));
+            ((TabControl)page.Parent.Parent).SelectedTab = (TabPage)page.Parent;
+            object model = typeof(LoggerPage).GetField("_loggerModel", flags).GetValue(page);
+            Func<uint, ILoggerEntries> marker = id => Fake.Of<ILoggerEntries>((m, a) => m == "GetSeverity" ? (object)(LogSeverity)(-1) : m == "get_ErrorID" ? (object)id : null);
+            PELTELOR.ElreVia.Controls.Controls.ITreeTableNode rows = ((PELTELOR.ElreVia.Controls.Controls.ITreeTableModel)model).Sentinel;
+            int nRows = rows.ChildCount;
+
+            object args = Activator.CreateInstance(model.GetType().Assembly.GetType("PELTELOR.ElreVia.DeviceCommunicationEditor.EntriesAddedEventArgs"), new List<ILoggerEntries> { marker(5), marker(14) });
+            model.GetType().GetMethod("OnLoggerEntryAdded", flags).Invoke(model, new object[] { null, args });
+
+            Assert.Equal(nRows + 1, rows.ChildCount);
         }
 
         /// <summary>Update of a new device's Log page (no address yet), then the device chosen by Scan Network on the simple

@@ -543,7 +543,8 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 
 		/// <summary>
 		/// An entry with severity -1 and ErrorID 14 becomes an overflow row counted as a warning.
-		/// Other severities at or beyond the _showSeverity range are dropped without being counted.
+		/// Other markers (severity -1) and severities at or beyond the _showSeverity range are dropped
+		/// without being counted.
 		/// Only the selected component is counted, but hidden severities are still counted.
 		/// </summary>
 		void AddTreeNodeFiltered(ILoggerEntries entry, bool bInsertOnTop)
@@ -558,7 +559,7 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 				iseverity = (int)LogSeverity.Warning;
 			}
 
-			if (iseverity >= _showSeverity.Length && !ofw)
+			if ((iseverity < 0 || iseverity >= _showSeverity.Length) && !ofw)
 			{
 				return;
 			}
