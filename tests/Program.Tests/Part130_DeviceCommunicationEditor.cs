@@ -311,6 +311,31 @@ namespace Program.Tests
             Assert.Equal(content, File.ReadAllBytes(stBack));
         }
 
+        /// <summary>Download of a host file that the controller's folder already holds asks first; Cancel (the answer of
+        /// the test's messages) leaves the controller's file as it is.</summary>
+        [Fact]
+        public void FilesPageDownloadOfAFileTheControllerFolderHoldsAsksFirst()
+        {
+            string stHostFile = Path.Combine(_stFolder, "data.bin");
+            File.WriteAllText(stHostFile, "x");
+            bool bDownloaded = false;
+            IDirInfo[] folder = { Fake.Of<IDirInfo>((m, a) => m == "get_Name" ? "data.bin" : null) };
+            IProgressCallback cb = SystemInstances.Engine.StartLengthyOperation();
+            using (UpDownloadPage page = new UpDownloadPage())
+            {
+                typeof(UpDownloadPage).GetField("_onlineDevice", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(page, Fake.Of<IOnlineDevice3>((m, a) => { bDownloaded |= m == "CreateFileDownload"; return null; }));
+                try
+                {
+                    Assert.True((bool)typeof(UpDownloadPage).GetMethod("DownloadFileToRT", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(page, new object[] { stHostFile, "plc", folder, cb, true }));
+                }
+                finally
+                {
+                    cb.Finish();
+                }
+            }
+            Assert.False(bDownloaded);
+        }
+
         [Fact]
         public void FilesPageNewHostFolderWhoseNameIsTakenShowsTheErrorAndStaysOpen()
         {

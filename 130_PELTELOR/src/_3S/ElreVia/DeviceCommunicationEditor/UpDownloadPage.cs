@@ -1368,7 +1368,7 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
 							// The overwrite prompt appears only in verbose mode, when a controller
 							// entry has the same file name. Cancel skips this file but still
 							// returns true.
-							if(dirInfoRts.Name == Path.GetFileName(stPathRts).Replace("\\", "/"))
+							if(dirInfoRts.Name == Path.GetFileName(stPathAndFileNameHost).Replace("\\", "/"))
 							{
 								string	stPrompt = String.Format(Strings.Prompt_FileExists, stPathAndFileNameHost);
 								if ( SystemInstances.Engine.MessageService.Prompt( stPrompt, PromptChoice.OkCancel,
