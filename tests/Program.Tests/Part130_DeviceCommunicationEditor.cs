@@ -336,6 +336,21 @@ namespace Program.Tests
             Assert.False(bDownloaded);
         }
 
+        /// <summary>Renaming a folder in the controller's list, on a device whose file service cannot rename, shows why.</summary>
+        [Fact]
+        public void FilesPageFolderRenameTheDeviceCannotDoShowsTheError()
+        {
+            IDirectoryFunctionService service = Fake.Of<IDirectoryFunctionService>((m, a) => null);
+            RuntimeRFSModel model = new RuntimeRFSModel(new PELTELOR.ElreVia.Controls.Controls.TreeTableView());
+            typeof(RuntimeRFSModel).GetField("_online", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(model, Fake.Of<IOnlineDevice3>((m, a) => m == "CreateDirFunctionService" ? service : null));
+            PELTELOR.ElreVia.Controls.Controls.ITreeTableNode folder = (PELTELOR.ElreVia.Controls.Controls.ITreeTableNode)Activator.CreateInstance(
+                typeof(RuntimeRFSModel).Assembly.GetType("PELTELOR.ElreVia.DeviceCommunicationEditor.DirectoryNodeRT"), "old", model);
+
+            folder.SetValue(0, new PELTELOR.ElreVia.Controls.Controls.IconLabelTreeTableViewCellData(null, "new"));
+
+            Assert.Single(_messages.Errors);
+        }
+
         [Fact]
         public void FilesPageNewHostFolderWhoseNameIsTakenShowsTheErrorAndStaysOpen()
         {

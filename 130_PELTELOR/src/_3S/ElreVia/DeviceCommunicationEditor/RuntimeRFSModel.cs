@@ -534,7 +534,7 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
                 // call rename directory function
                 IDirectoryFunctionService2 srvDir = dirStateInfo.DirService as IDirectoryFunctionService2;
                 // Renaming needs IDirectoryFunctionService2. Otherwise the NotSupportedException
-                // goes to the catch below, which releases the connection.
+                // goes to the catch below, which releases the connection and passes it on.
                 if (srvDir == null)
                     throw new NotSupportedException(Strings.ErrRenameNotSupport);
                 // The argument order is the new name first, then the old name.
@@ -563,8 +563,8 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
             }
             catch (Exception)
             {
-                // Releases the connection when an exception occurs. On completion CBRenameDir does
-                // it.
+                // Releases the connection when an exception occurs, then passes the exception on
+                // to the caller, which shows it. On completion CBRenameDir releases it.
                 try
                 {
                     _online.SharedDisconnect(dirStateInfo);
@@ -573,6 +573,7 @@ namespace PELTELOR.ElreVia.DeviceCommunicationEditor
                 {
                 }
                 _bIsInOnlineOperation = false;
+                throw;
             }
 		}
 
