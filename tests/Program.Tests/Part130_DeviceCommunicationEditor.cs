@@ -100,7 +100,7 @@ namespace Program.Tests
         }
 
         /// <summary>An object of an interface whose calls the handler answers (by method name).</summary>
-        private class Fake : RealProxy
+        internal class Fake : RealProxy
         {
             private readonly Func<string, object[], object> _handler;
 

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using PELTELOR.ElreVia.Core;
@@ -11,6 +12,7 @@ using PELTELOR.ElreVia.DeviceObject;
 using PELTELOR.ElreVia.NavigatorControl;
 using PELTELOR.ElreVia.OnlineManager;
 using Xunit;
+using Fake = Program.Tests.Part130_DeviceCommunicationEditor.Fake;
 
 namespace Program.Tests
 {
@@ -234,6 +236,35 @@ namespace Program.Tests
             header[12] = 4;
             reader = new ServiceReaderFactory().Create(new MemoryStream(header.Concat(new byte[] { 1, 16, 0, 0 }).ToArray()), TargetByteOrder.BigEndian);
             Assert.Throws<EndOfBufferException>(() => reader.GetEnumerator().MoveNext());
+        }
+
+        /// <summary>A PLC shell command after one that the device ended with an error starts afresh: its first request says
+        /// that no block of a reply was received yet.</summary>
+        [Fact]
+        public void APlcShellCommandAfterOneThatFailedStartsWithNoBlockReceived()
+        {
+            // The device's every reply: an acknowledge (complex tag 129) holding the reply line "ok" (tag 32), then a tag
+            // that no reply has.
+            byte[] reply = { 0x55, 0xCD, 12, 0, 2, 0, 16, 0, 0, 0, 0, 0, 9, 0, 0, 0, 0x81, 0x01, 4, 32, 2, (byte)'o', (byte)'k', 1, 0 };
+            List<uint> blocks = new List<uint>();
+            IOnlineDevice6 device = Fake.Of<IOnlineDevice6>((m, a) =>
+            {
+                if (m == "CreateService")
+                    return Fake.Of<ITaggedServiceWriter>((mw, aw) => mw != "AddDataTag" ? null : Fake.Of<IDataNodeWriter>((md, ad) =>
+                    {
+                        if ((int)aw[0] == 19 && md == "Write")
+                            blocks.Add((uint)ad[0]);
+                        return null;
+                    }));
+                if (m == "BeginExecuteService")
+                    return Fake.Of<IAsyncResult>((mr, ar) => mr == "get_AsyncState" ? a[2] : mr == "get_CompletedSynchronously" ? (object)true : null);
+                return m == "EndExecuteService" ? new ServiceReaderFactory().Create(new MemoryStream(reply), TargetByteOrder.BigEndian) : null;
+            });
+            IPLCShellServiceHandler shell = (IPLCShellServiceHandler)Activator.CreateInstance(typeof(OnlineManager).Assembly.GetType("PELTELOR.ElreVia.OnlineManager.PLCShellServiceHandler"), device);
+
+            foreach (string stCommand in new[] { "dir", "dir" })
+                Assert.ThrowsAny<Exception>(() => shell.EndExecuteShellCommand(shell.BeginExecuteShellCommand(null, null, stCommand)));
+            Assert.Equal(new uint[] { 0, 0 }, blocks);
         }
 
         [Fact]

@@ -57,9 +57,8 @@ namespace PELTELOR.ElreVia.OnlineManager
 				dataTag.Write(_onlineDevice.SessionId);
 
 				// Set block ID to 0, means starting execution
+				_usBlockId = 0;
 				dataTag = service.AddDataTag(PLCShellTagIds.TagNrReceivedBlocks, ContentAlignment.Align40);
-				// This is the count left by the previous exchange. EndExecuteShellCommand and
-				// CancelCommand reset it to 0, which marks a fresh start.
 				dataTag.Write((UInt32)_usBlockId);
 
 				dataTag = service.AddDataTag(PLCShellTagIds.TagCommand, ContentAlignment.Align42);
