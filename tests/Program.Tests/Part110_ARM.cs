@@ -37,6 +37,8 @@ namespace Program.Tests
         // STMDB SP!, {R4, LR} (PUSH): W set, S clear.
         [InlineData(0xE92D4010u, 0u, "STMDB\tR13!, 0x4010 {R4,R14}")]
         [InlineData(0xEF000011u, 0u, "SWI\t0x00000011")]
+        // MSR CPSR_f, #0xF0000000: immediate 0xF0 rotated right by twice the rotate field 4.
+        [InlineData(0xE328F4F0u, 0u, "MSR\t CPSR_f, #0xF0000000")]
         public void ListsKnownWords(uint uiWord, uint uiAddress, string stExpected)
         {
             bool bDecoded;

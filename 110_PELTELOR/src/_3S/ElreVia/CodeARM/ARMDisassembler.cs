@@ -716,13 +716,12 @@ namespace PELTELOR.ElreVia.CodeARM
         {
             
             byte byBit22 = (byte)BitHelper.GetBits(uiInstruction, 22, 1);
-            byte byShiftAmount = (byte)BitHelper.GetBits(uiInstruction, 8, 4);
+            byte byShiftAmount = (byte)(BitHelper.GetBits(uiInstruction, 8, 4) * 2);
             uint uiBuffer = uiInstruction << 24;
             byte byUnshiftedImmediate = (byte)(uiBuffer >> 24);
             uint uiImmediate = byUnshiftedImmediate;
-            // Same rotate expression as in DataProcessingImmediate, but the 4-bit field is used as
-            // the rotate amount as read. A zero field leaves the immediate unchanged because the
-            // 32-bit left shift is masked to 0.
+            // Same rotate as in DataProcessingImmediate: right by twice the 4-bit field. A zero
+            // field leaves the immediate unchanged because the 32-bit left shift is masked to 0.
             uiImmediate = (uiImmediate >> byShiftAmount) | (uiImmediate << (32 - byShiftAmount));
 
             if (byBit22 == 1)
