@@ -629,11 +629,10 @@ namespace PELTELOR.ElreVia.CodeSH
 							break;
 
 						case 0x9:			// 1001 xxxx xxxx xxxx
-							// The target is the address plus 4 plus twice the displacement,
-							// rounded down to a multiple of 4. Example: at 0x00001002 with 0,
-							// 0x00001006 becomes 0x00001004.
+							// The target is the address plus 4 plus twice the displacement, not
+							// rounded, as word loads need only 2-byte alignment. Example: at
+							// 0x00001002 with 0, the target is 0x00001006.
 							uiAddress_p = (UInt32)((UInt32)uiInstructionAddress+ (bExtOpCode_p * 2) + 4);
-							uiAddress_p &= 0xfffffffc;
 							sb.AppendFormat("MOV.W\t@(0x{0:X2}, PC), R{1:D}  (0x{2:X8})", bExtOpCode_p, bOpCode1_p, uiAddress_p);
 							break;
 
