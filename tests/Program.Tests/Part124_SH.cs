@@ -280,8 +280,8 @@ namespace Program.Tests
         [Fact]
         public void PCRelativeAddressesAlignThePCOnlyForLongwords()
         {
-            // At 0x1002: MOV.W @(0,PC),R1 reads 0x1006; MOV.L takes the PC down to 0x1004.
-            foreach (var t in new[] { Tuple.Create(0x9100, "MOV.W\t@(0x00, PC), R1  (0x00001006)"), Tuple.Create(0xD100, "MOV.L\t@(0x00, PC), R1 (@00001004)") })
+            // At 0x1002: MOV.W @(0,PC),R1 reads 0x1006; MOVA and MOV.L take the PC down to 0x1004.
+            foreach (var t in new[] { Tuple.Create(0x9100, "MOV.W\t@(0x00, PC), R1  (0x00001006)"), Tuple.Create(0xC700, "MOVA\t@(0x00, PC), R0  (@00001004)"), Tuple.Create(0xD100, "MOV.L\t@(0x00, PC), R1 (@00001004)") })
             {
                 StringBuilder sb = new StringBuilder();
                 Assert.True(SHDisassembler.DisassembleInstruction((ushort)t.Item1, 0x1002, sb, SH_CPU.SH_3));

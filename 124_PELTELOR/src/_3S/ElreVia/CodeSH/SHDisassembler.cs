@@ -688,9 +688,9 @@ namespace PELTELOR.ElreVia.CodeSH
 									sb.AppendFormat("MOV.L\t@(0x{0:X2}, GBR), R0", bExtOpCode_p);
 									break;
 								case 0x7:		// xx7x
-									// Example: at 0x00001000 with 0x02, the printed address is
-									// 0x0000100C. No rounding is applied here.
-									uiAddress_p = (UInt32)((UInt32)uiInstructionAddress + (bExtOpCode_p * 4) + 4);
+									// The PC is rounded down to a multiple of 4. Example: at
+									// 0x00001000 or 0x00001002 with 0x02, the address is 0x0000100C.
+									uiAddress_p = (UInt32)(((UInt32)uiInstructionAddress & 0xfffffffc) + (bExtOpCode_p * 4) + 4);
 									sb.AppendFormat("MOVA\t@(0x{0:X2}, PC), R0  (@{1:X8})", bExtOpCode_p, uiAddress_p);
 									break;
 								case 0x8:		// xx8x
