@@ -354,6 +354,15 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void InterfaceVersionFromTwoTwoOnIsTold()
+        {
+            Assert.True(new VersionInfo("2.2").InterfaceVersionInfo);
+            Assert.True(new VersionInfo("3.0").InterfaceVersionInfo);
+            Assert.True(new VersionInfo("4.1").InterfaceVersionInfo);
+            Assert.False(new VersionInfo("2.1").InterfaceVersionInfo);
+        }
+
+        [Fact]
         public void ARewrittenTimeStampFileHoldsOnlyTheNewStamp()
         {
             string stFile = Path.Combine(_stFolder, "timestamp");

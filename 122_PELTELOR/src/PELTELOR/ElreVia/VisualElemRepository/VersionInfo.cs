@@ -105,8 +105,8 @@ namespace PELTELOR.ElreVia.VisualElemRepository
         {
             get 
             {
-                // Both thresholds apply on their own: 2.2 and 3.4 give true, 2.1 gives false.
-                return _iMajorVersion >= 2 && _iMinorVersion >= 2;
+                // Major first, then minor: 2.2, 3.0 and 3.4 give true, 2.1 gives false.
+                return GE(2, 2);
             }
         }
         #endregion
