@@ -37,8 +37,8 @@ namespace Program.Tests
             return element;
         }
 
-        /// <summary>A program P in SFC: Init, x &gt; 5, S1, TRUE, a jump to the label given.</summary>
-        string LanguageModelOfChart(string stJumpLabel)
+        /// <summary>A program P in SFC: Init, x &gt; 5, S1, TRUE, a jump to the label given; the flags given are used.</summary>
+        string LanguageModelOfChart(string stJumpLabel, params Flags[] flags)
         {
             Guid pou = _p.Add(LanguageObjectProject.PouFactory, _p.Application, "P", Guid.Empty.ToString(), SfcFactory.ToString(), string.Empty, "PROGRAM P\nVAR\n\tx : INT;\nEND_VAR\n", "0");
             IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_p.Project.Handle, pou);
@@ -51,6 +51,10 @@ namespace Program.Tests
             root.AppendElement(Named(factory.CreateStep(), "S1"));
             root.AppendElement(Named(factory.CreateTransition(), "TRUE"));
             root.AppendElement(Named(factory.CreateJump(), stJumpLabel));
+            ISFCProperty property = (ISFCProperty)mo.GetProperty(SFCProperty.Guid);
+            property.UseDefaults = flags.Length == 0;
+            foreach (Flags flag in flags)
+                property.GetFlagData(flag).Use = property.GetFlagData(flag).Declare = true;
             SystemInstances.ObjectMgr.SetObject(mo, true, null);
             return ((ILanguageModelProvider)_p.Read(pou).Object).GetLanguageModel();
         }
@@ -193,6 +197,15 @@ namespace Program.Tests
             string stBody = XElement.Parse(((ILanguageModelProvider)_p.Read(pou).Object).GetLanguageModel()).Element("pou").Element("body").Value;
             Assert.DoesNotContain("B1._x", stBody);
             Assert.Equal(2, stBody.Split(new[] { "S2._x := TRUE;" }, StringSplitOptions.None).Length - 1);
+        }
+
+        /// <summary>Init or reset, which activate the initial step, and pause start its time from zero, as they do the other steps'.</summary>
+        [Fact]
+        public void InitResetAndPauseStampTheInitialStepsTime()
+        {
+            string stBody = XElement.Parse(LanguageModelOfChart("Init", Flags.Init, Flags.Reset, Flags.Pause)).Element("pou").Element("body").Value;
+            Assert.Contains("IF SFCInit OR SFCReset THEN\n\tInit._x := Init.x := TRUE;\n\tInit._t := TIME();\n", stBody);
+            Assert.Contains("IF SFCPause THEN\n\tInit._t := TIME();\n\tS1._t := TIME();\n", stBody);
         }
 
         [Fact]

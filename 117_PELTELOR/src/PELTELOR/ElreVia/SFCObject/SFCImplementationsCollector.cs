@@ -585,13 +585,10 @@ namespace PELTELOR.ElreVia.SFCObject
             // assignment sets _x and x together, so no entry or exit action fires on the cycle
             // after init.
             _sbInitFlagCode.AppendFormat("\t{0}._x := {0}.x := {1};\r\n", stName, sfcstep.InitStep?"TRUE":"FALSE");
-            if (! sfcstep.InitStep)
-            {
-                _sbInitFlagCode.AppendFormat("\t{0}._t := TIME();\r\n", stName);
-                // Pause code restamps _t of non-initial steps on every paused cycle. Since t is
-                // TIME() - _t, their time counts from zero again when the pause ends.
-                _sbPauseFlagCode.AppendFormat("\t{0}._t := TIME();\r\n", stName);
-            }
+            _sbInitFlagCode.AppendFormat("\t{0}._t := TIME();\r\n", stName);
+            // Pause code restamps _t of every step on every paused cycle. Since t is
+            // TIME() - _t, their time counts from zero again when the pause ends.
+            _sbPauseFlagCode.AppendFormat("\t{0}._t := TIME();\r\n", stName);
 
             // Entry runs only in the cycle where _x has just been set while x still holds FALSE.
             // Exit is the reverse case, and main runs on every active cycle.
