@@ -954,14 +954,15 @@ namespace PELTELOR.ElreVia.SFCEditor
                                 }
                             }
                             // A deleted macro rejected in favour of the right side is still built
-                            // from its start row. Its id is queued and the macro is removed from
-                            // its parent segment after the walk.
+                            // from its start row and closed by its end row. Its id is queued and
+                            // the macro is removed from its parent segment after the walk.
                             if (sfcElementLeft is SFCTag
                                 && (sfcElementLeft as SFCTag).TagType == SFCTagType.MacroStart)
                             {
                                 liIdsToRemove.Add((sfcElementLeft as SFCTag).Element.Id);
                             }
-                            else sfcElementLeft = null;
+                            else if (!(sfcElementLeft is SFCTag
+                                && (sfcElementLeft as SFCTag).TagType == SFCTagType.MacroEnd)) sfcElementLeft = null;
                         }
                         else sfcElementLeft = sfcElementRight;
                         break;

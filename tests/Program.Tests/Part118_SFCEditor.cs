@@ -580,6 +580,32 @@ namespace Program.Tests
             Assert.Equal(0, count("ChangesCount"));
         }
 
+        /// <summary>Taking the right side of a macro that only the left chart has removes the macro and keeps the elements after it.</summary>
+        [Fact]
+        public void MergingTheRightSideOfAMacroOnlyTheLeftChartHasKeepsTheElementsAfterIt()
+        {
+            Guid left = Chart("L", "Start", "x", "Fill");
+            Guid right = Chart("R", "Start", "x", "Fill");
+            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_ef.P.Project.Handle, left);
+            ISFCElementFactory factory = (ISFCElementFactory)ComponentManager.Singleton.CreateInstance(ElementFactory);
+            ISFCMacro macro = factory.CreateMacro();
+            ((ISFCImplementationObject)((IPOUObject)mo.Object).Implementation).Root.InsertElement(1, macro);
+            macro.GetSegment().AppendElement(factory.CreateStep());
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+            Type tDiff = typeof(PELTELOR.ElreVia.SFCEditor.SFCEditor).Assembly.GetType("PELTELOR.ElreVia.SFCEditor.SFCDiff");
+            System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+            object diff = Activator.CreateInstance(tDiff, flags, null, new object[] {
+                ((IPOUObject)_ef.P.Read(left).Object).Implementation, ((IPOUObject)_ef.P.Read(right).Object).Implementation, false, false, false }, null);
+            tDiff.GetMethod("Calculate", flags).Invoke(diff, null);
+            for (int i = 0; i < (int)tDiff.GetMethod("GetVirtualElementsCount", flags).Invoke(diff, null); i++)
+                tDiff.GetMethod("SetAcceptState", flags).Invoke(diff, new object[] { i, PELTELOR.ElreVia.ProjectCompare.AcceptState.AcceptRight });
+
+            mo = SystemInstances.ObjectMgr.GetObjectToModify(_ef.P.Project.Handle, left);
+            tDiff.GetMethod("ResultingObject", flags).Invoke(diff, new object[] { ((IPOUObject)mo.Object).Implementation });
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+            Assert.Equal(new[] { "Start", "x", "Fill" }, Names(left));
+        }
+
         [Fact]
         public void EveryOptionPageShows_AndTheSfcEditorPageKeepsTheStepHeight()
         {
