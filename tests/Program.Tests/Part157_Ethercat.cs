@@ -156,6 +156,22 @@ namespace Program.Tests
             Assert.Equal("000002", new ETCDevice { sProductRevisionNo = "10002" }.GetDeviceVersionString());
         }
 
+        /// <summary>A clone of a device, and a logical device made from it, keep its timeouts, safety data and EEPROM data.</summary>
+        [Fact]
+        public void ACloneAndALogicalDeviceKeepTheTimeoutsSafetyAndEepromData()
+        {
+            ETCDevice device = new ETCDevice { uiPreOpTimeout = 5000, bIsSafety = true, uiEepromByteSize = 2048, uiEepromConfigData = new byte[] { 1, 2 } };
+            device.liSafetyModuleIds.Add(new PELTELOR.ElreVia.Ethercat.EtherCATInfoClass.ModuleType());
+            foreach (ETCDevice copy in new[] { device.Clone(), new ETCLogicalDevice(device, null) })
+            {
+                Assert.Equal(5000u, copy.uiPreOpTimeout);
+                Assert.True(copy.bIsSafety);
+                Assert.Equal(2048u, copy.uiEepromByteSize);
+                Assert.Equal(new byte[] { 1, 2 }, copy.uiEepromConfigData);
+                Assert.Single(copy.liSafetyModuleIds);
+            }
+        }
+
         [Fact]
         public void PendingUpdateAskedForADeviceNotYetDirtyLetsItsLaterUpdateRun()
         {

@@ -348,7 +348,7 @@ namespace PELTELOR.ElreVia.Ethercat
 		public List<EtherCATInfoDescriptionsModule> liSafetyModule = new List<EtherCATInfoDescriptionsModule>();
 
         /// <summary>
-        /// These flags start false and are set only by code outside this class.
+        /// These flags start false and are set only by code outside this class (a clone copies them).
         /// </summary>
         public bool bIsSafety;
         public bool bUseLrdLwr;
@@ -410,11 +410,9 @@ namespace PELTELOR.ElreVia.Ethercat
 		/// <param name="original">Device to be cloned</param>
 		public ETCDevice(ETCDevice original)
 		{
-			// This copy is shallow. The ArrayLists, lists and info objects are shared by
-			// reference, so changing sm, pdo, mailbox or slot contents through the clone also
-			// changes the original. The timeouts, descriptionModule, the safety lists, bIsSafety,
-			// bUseLrdLwr, bAssignToPDI and the EEPROM fields are not copied and keep their
-			// defaults here.
+			// This copy is shallow. The ArrayLists, lists, arrays and info objects are shared by
+			// reference, so changing sm, pdo, mailbox, slot, safety or EEPROM contents through the
+			// clone also changes the original.
 			sID = original.sID;
 			sVendorName = original.sVendorName;
 			sName = original.sName;
@@ -472,6 +470,20 @@ namespace PELTELOR.ElreVia.Ethercat
 			ethercatInfo = original.ethercatInfo;
 			descriptionDevice = original.descriptionDevice;
             bSupportsSafeCRC = original.bSupportsSafeCRC;
+			descriptionModule = original.descriptionModule;
+			uiPreOpTimeout = original.uiPreOpTimeout;
+			uiSafeOpTimeout = original.uiSafeOpTimeout;
+			uiMailboxTimeout = original.uiMailboxTimeout;
+			uiBackToInitTimeout = original.uiBackToInitTimeout;
+			uiBackToSafeopTimeout = original.uiBackToSafeopTimeout;
+			liSafetyModuleIds = original.liSafetyModuleIds;
+			liSafetyModule = original.liSafetyModule;
+			bIsSafety = original.bIsSafety;
+			bUseLrdLwr = original.bUseLrdLwr;
+			bAssignToPDI = original.bAssignToPDI;
+			uiEepromConfigData = original.uiEepromConfigData;
+			uiEepromBootstrap = original.uiEepromBootstrap;
+			uiEepromByteSize = original.uiEepromByteSize;
 		}
 
 		/// <summary>
