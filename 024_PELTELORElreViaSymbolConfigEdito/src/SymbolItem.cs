@@ -337,6 +337,7 @@ namespace PELTELOR.ElreVia.SymbolConfigEditor
 
       _maxAccess = var.MaximalAccess;
       _stType = var.Type;
+      _varType = var.VariableType;
       Access = var.Access;
     }
 

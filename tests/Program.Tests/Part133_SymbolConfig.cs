@@ -526,6 +526,14 @@ namespace Program.Tests
             Assert.Equal(SymbolAccess.Read, variable.Access);
         }
 
+        /// <summary>The editor's item of an input variable is of the input kind (its icon the input's).</summary>
+        [Fact]
+        public void AnInputVariablesItemIsOfTheInputKind()
+        {
+            SymbolVariable variable = new SymbolVariable("xIn", "BOOL", SymbolAccess.Read, SymbolAccess.ReadWrite, Operator.VarInput);
+            Assert.Equal(Operator.VarInput, ((VariableSymbolItem)SymbolItem.CreateVariableSymbolItem(null, variable)).VariableType);
+        }
+
         [Fact]
         public void RenamingTheGvlRenamesItsEntryInTheSymbolConfiguration()
         {
