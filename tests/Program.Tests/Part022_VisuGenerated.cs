@@ -116,14 +116,19 @@ namespace Program.Tests
                 VisualizationData = data;
             }
 
-            public void Collect(ITypeNodeTree element, int iPosition, out IAssignment[] init, out IUpdateAssignment[] update)
+            public ITypeNodeCollector3 Collector()
             {
-                ITypeNodeCollector2 collector = (ITypeNodeCollector2)ComponentManager.Singleton.CreateInstance(TypeNodeCollector);
+                ITypeNodeCollector3 collector = (ITypeNodeCollector3)ComponentManager.Singleton.CreateInstance(TypeNodeCollector);
                 IDynamicArrayProcessorDelegate arrays = (IDynamicArrayProcessorDelegate)ComponentManager.Singleton.CreateInstance(DynamicArrayProcessor);
                 arrays.Initialize(this);
                 IVisualizationNodeProcessorDelegate frames = (IVisualizationNodeProcessorDelegate)ComponentManager.Singleton.CreateInstance(VisualizationNodeProcessor);
                 collector.Initialize(this, null, null, arrays, frames, null);
-                collector.CollectAssignments(element, iPosition, out init, out update);
+                return collector;
+            }
+
+            public void Collect(ITypeNodeTree element, int iPosition, out IAssignment[] init, out IUpdateAssignment[] update)
+            {
+                Collector().CollectAssignments(element, iPosition, out init, out update);
             }
 
             public int OnlineApplicationProjectHandle { get; private set; }
@@ -198,6 +203,28 @@ namespace Program.Tests
 
             Assert.Equal("GVL.dwLineColor", Assert.Single(update).Value);
             Assert.Contains("GVL.dwLineColor", Assert.Single(generated.Errors));
+        }
+
+        /// <summary>Collected without a cache of the visualization's elements, the text element's text made an attached
+        /// element instance is skipped, not reported as an instance not found.</summary>
+        [Fact]
+        public void WithoutACacheAnAttachedElementInstanceIsSkipped()
+        {
+            Guid visu;
+            IVisualElem text = Visualization("GVL.dwFillColor", out visu)[1];
+            GeneratedVisu generated = new GeneratedVisu(_p, visu);
+            ITypeNodeCollector3 collector = generated.Collector();
+            Type type = collector.GetType().Assembly.GetType("PELTELOR.ElreVia.VisuGenerated.VisualElement.VisualElement");
+            IVisualisationElement element = (IVisualisationElement)Activator.CreateInstance(type, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance, null, new object[] { text }, null);
+            ITypeNode texts = ((ITypeNodeTree)type.GetProperty("DescriptionTree", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(element)).TypeNodes.Single(n => n.Name == "m_StaticTexts");
+            var attributes = (PELTELOR.ElreVia.VisualElem.TypeNodeAttributes)Enumerable.Range(0, texts.ChildCount).Select(texts.GetChild).Single(n => n.Name == "pstText").Attributes;
+            attributes.AddAttribute("AttachedInstanceType", "VisuFbElemSimple");
+            attributes.AddAttribute("AttachedInstanceVariable", "pstText");
+            attributes.AddAttribute("EditorType", "AttachedElementInstance");
+
+            collector.CollectAssignments(element, null, null);
+
+            Assert.Empty(generated.Errors);
         }
 
         [Fact]

@@ -811,8 +811,8 @@ namespace PELTELOR.ElreVia.VisuGenerated.VisualElement.TypeNode
                 // empty value.
                 if(!string.IsNullOrEmpty(ainstancename))
                 { 
-                    // With a null dictionary the node is treated as handled, with no assignment
-                    // and no error. An empty dictionary instead reports the instance as not found.
+                    // With a null dictionary (no cache) the node is treated as handled, with no
+                    // assignment and no error.
                     if (_htAllVisualisationElements != null)
                     {
                         // search for the corresponding visualization instance inside the current visualisation:
@@ -1116,9 +1116,8 @@ namespace PELTELOR.ElreVia.VisuGenerated.VisualElement.TypeNode
         /// <returns>Return the <see cref="IAssignment"/>s and <see cref="IUpdateAssignment"/>s (depending on what the underlying <see cref="TypeNodeCollector"/> is supposed to do) within a bundle.</returns>
         public IAssignmentsBundle CollectAssignments(IVisualisationElement visualisationElement, IVisualisationIEC visualisation, IVisualObject visualObject)
         {
-            // An empty dictionary is passed, not null. Attached element lookups therefore report
-            // the instance as not found rather than being skipped.
-            return CollectAssignments(visualisationElement, visualisation, visualObject, new Dictionary<string, IVisualElementIEC>());
+            // No cache is passed, so attached element instances are skipped rather than looked up.
+            return CollectAssignments(visualisationElement, visualisation, visualObject, null);
         }
 
         /// <summary>
