@@ -4812,7 +4812,7 @@ namespace PELTELOR.ElreVia.RepTool
 									item._libraries.Add(stLibName);
 
 									// check conflicting languages
-									for (int j = 0; j < tlr.LanguageTexts.Count; j++)
+									for (int j = 0; j < tlr.LanguageTexts.Count && j < item._languageTexts.Count; j++)
 									{
 										if (!(item._languageTexts[j]).Equals((string)tlr.LanguageTexts[j]))
 										{

@@ -283,23 +283,26 @@ namespace Program.Tests
             }
         }
 
-        /// <summary>An element library: a library project whose text list (at its root) holds one text in English and German.</summary>
-        private string ElementLibrary(string stFolder)
+        /// <summary>An element library: a library project whose text list (at its root) holds one text in English and German
+        /// (or English only).</summary>
+        private string ElementLibrary(string stFolder, string stName = "ElemTexts", bool bGerman = true)
         {
-            IProject project = SystemInstances.Engine.Projects.CreateProject(stFolder, "ElemTexts.library", ProjectAttributes.Primary);
+            IProject project = SystemInstances.Engine.Projects.CreateProject(stFolder, stName + ".library", ProjectAttributes.Primary);
             IObjectFactory factory = (IObjectFactory)ComponentManager.Singleton.CreateInstance(TextListFactory);
             Guid list = SystemInstances.ObjectMgr.AddObject(project.Handle, Guid.Empty, Guid.NewGuid(), factory.Create(), "ElemTexts", -1);
             factory.ObjectCreated(project.Handle, list);
             IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(project.Handle, list);
             ITextListObject texts = (ITextListObject)mo.Object;
             texts.AddLanguage("en");
-            texts.AddLanguage("de");
+            if (bGerman)
+                texts.AddLanguage("de");
             texts.AddEmptyRow();
             ITextListRow row = texts.GetTextListRowAt(0);
             row.ID = "StartText";
             row.Default = "Start";
             row.LanguageTexts[0] = "Start";
-            row.LanguageTexts[1] = "Beginnen";
+            if (bGerman)
+                row.LanguageTexts[1] = "Beginnen";
             SystemInstances.ObjectMgr.SetObject(mo, true, null);
             string stPath = project.Path;
             project.Save();
@@ -340,6 +343,23 @@ namespace Program.Tests
             run = Run("PELTELOR.ElreVia.RepTool.exe", "--profile=Standard", "--exportImportElementTextLists", stLibraries, "import");
             Assert.True(run.ExitCode == 0, run.Output + run.Error);
             Assert.Equal("Anfangen", GermanText(stLibrary));
+        }
+
+        /// <summary>A text in more languages in a later library than in the first one is exported: the same two libraries
+        /// in two folders, the one in English only once read first and once second.</summary>
+        [Fact]
+        public void RepToolExportsATextInMoreLanguagesInALaterLibrary()
+        {
+            foreach (bool bFirstGerman in new[] { true, false })
+            {
+                string stLibraries = Directory.CreateDirectory(Path.Combine(_stFolder, bFirstGerman.ToString())).FullName;
+                ElementLibrary(stLibraries, "A", bFirstGerman);
+                ElementLibrary(stLibraries, "B", !bFirstGerman);
+
+                Platform.Run run = Run("PELTELOR.ElreVia.RepTool.exe", "--profile=Standard", "--exportImportElementTextLists", stLibraries, "export");
+                Assert.True(run.ExitCode == 0, run.Output + run.Error);
+                Assert.True(File.Exists(Path.Combine(stLibraries, "AllElementTextLists.csv")));
+            }
         }
 
         [Fact]
