@@ -1344,6 +1344,7 @@ namespace PELTELOR.ElreVia.VisualObject.CodeGeneration
 						// Each used leaf is assigned unless it is flagged OptionalAssign.
 						if (!(basicChildTypeNode is IBasicTypeNode2) || !((IBasicTypeNode2)basicChildTypeNode).HasFlag(BasicTypeNodeFlags.OptionalAssign))
 						{
+							expressionProvider.Node = basicChildTypeNode;
 							IExpression exchangeVarNameExpr = LMBuilder.ParseExpression(expressionProvider.Expression, true);
 							IExpression value = LMBuilder.ParseExpression(NodePositionPragma(basicChildTypeNode) + basicChildTypeNode.Value, true);
 							seq.AddStatement(LMBuilder.CreateAssignmentStatement(null, exchangeVarNameExpr, value));
