@@ -351,6 +351,24 @@ namespace Program.Tests
             Assert.Single(_messages.Errors);
         }
 
+        /// <summary>A file of the computer's list whose name is edited in place (a new name, Enter) is renamed.</summary>
+        [Fact]
+        public void FilesPageHostFileRenamedInTheListIsRenamed()
+        {
+            UpDownloadPage page = Open(AddPlc()).UpDownloadPage;
+            BindingFlags flags = BindingFlags.Instance | BindingFlags.NonPublic;
+            File.WriteAllText(Path.Combine(_stFolder, "old.txt"), "x");
+            ((HostFSOModel)typeof(UpDownloadPage).GetField("_modelHost", flags).GetValue(page)).CurrentFolder = _stFolder;
+            PELTELOR.ElreVia.Controls.Controls.TreeTableView view = (PELTELOR.ElreVia.Controls.Controls.TreeTableView)typeof(UpDownloadPage).GetField("_hostTreeTableView", flags).GetValue(page);
+            PELTELOR.ElreVia.Controls.Controls.TreeTableViewNode row = view.Nodes.Single(n => n.CellValues[0].ToString() == "old.txt");
+
+            row.BeginEdit(0);
+            view.Controls.OfType<TextBox>().Single().Text = "new.txt";
+            row.EndEdit(0, false);
+
+            Assert.True(File.Exists(Path.Combine(_stFolder, "new.txt")), string.Join("; ", _messages.Errors));
+        }
+
         [Fact]
         public void FilesPageNewHostFolderWhoseNameIsTakenShowsTheErrorAndStaysOpen()
         {

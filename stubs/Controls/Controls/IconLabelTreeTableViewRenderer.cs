@@ -43,9 +43,23 @@ namespace PELTELOR.ElreVia.Controls.Controls
         }
     }
 
-    /// <summary>Edits the label of an icon cell in a text box.</summary>
+    /// <summary>Edits the label of an icon cell in a text box; the edited value is the cell's data with the new label
+    /// (and the cell's icon).</summary>
     public class IconTextBoxTreeTableViewEditor : TextBoxTreeTableViewEditor
     {
         public static new readonly IconTextBoxTreeTableViewEditor TextBox = new IconTextBoxTreeTableViewEditor();
+
+        public override Control BeginEdit(TreeTableViewNode node, int nColumnIndex, char cImmediate, ref bool bEditComplete)
+        {
+            Control control = base.BeginEdit(node, nColumnIndex, cImmediate, ref bEditComplete);
+            control.Tag = node.CellValues[nColumnIndex] as IconLabelTreeTableViewCellData;
+            return control;
+        }
+
+        public override object AcceptEdit(TreeTableViewNode node, Control control)
+        {
+            IconLabelTreeTableViewCellData data = control.Tag as IconLabelTreeTableViewCellData;
+            return new IconLabelTreeTableViewCellData(data != null ? data.Image : null, control.Text);
+        }
     }
 }
