@@ -1965,6 +1965,35 @@ static void file_delete(const request *rq, reply *rp)
     put_u16_tag(rp, TAG_ERROR, f ? E_OK : E_NO_OBJECT);
 }
 
+/* File 8/15 and 8/18: a file, or a directory with the files below it, is renamed (the old name, then the new
+ * one: tag 1 for a file, tag 11 for a directory); "no object" where there is none or the new name is taken. */
+static void file_rename(const request *rq, reply *rp)
+{
+    char names[2][256] = { "", "" }, rest[256];
+    span s = rq->content, content;
+    uint32_t id;
+    for (int k = 0; k < 2 && next_tag(&s, &id, &content);)
+        if (id == (rq->cmd == 15 ? 1u : 11u))
+            get_string(content, names[k++], sizeof names[0]);
+    const char *from = names[0], *to = names[1];
+    while (*from == '/')
+        from++;
+    while (*to == '/')
+        to++;
+    size_t length = strlen(from);
+    int renamed = 0, taken = !*to || find_file(to);
+    for (int i = 0; i < MAX_FILES && length && !taken; i++)
+    {
+        char *name = s_files[i].name;
+        if (!s_files[i].data || strncmp(name, from, length) || (name[length] && name[length] != '/'))
+            continue;
+        snprintf(rest, sizeof rest, "%s", name + length);
+        snprintf(name, sizeof s_files[i].name, "%s%s", to, rest);
+        renamed = 1;
+    }
+    put_u16_tag(rp, TAG_ERROR, renamed ? E_OK : E_NO_OBJECT);
+}
+
 /* ---- The trace manager (service group 15): packets of traced variables, kept in memory on the device.
  * A packet is created (its name, application, task, rate, buffer size, flags, trigger and condition),
  * gets its variables and is completed; started, each cycle of its running application (the stand-in
@@ -3460,6 +3489,8 @@ static const struct
     { 8, 9, file_cancel },
     { 8, 12, file_dir_info },
     { 8, 14, file_delete },
+    { 8, 15, file_rename },
+    { 8, 18, file_rename },
     { 15, 1, trace_list },
     { 15, 2, trace_create },
     { 15, 3, trace_delete },

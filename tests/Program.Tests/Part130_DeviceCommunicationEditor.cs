@@ -369,6 +369,53 @@ namespace Program.Tests
             Assert.True(File.Exists(Path.Combine(_stFolder, "new.txt")), string.Join("; ", _messages.Errors));
         }
 
+        /// <summary>A controller file, and a folder, whose name is edited in place in the device's list are renamed.</summary>
+        [Fact]
+        public void FilesPageControllerFileAndFolderRenamedInTheListAreRenamed()
+        {
+            Guid plc = AddPlc();
+            IMetaObject mo = SystemInstances.ObjectMgr.GetObjectToModify(_project.Handle, plc);
+            ((IDeviceObject)mo.Object).CommunicationSettings.Gateway = _gateway.GatewayGuid;
+            ((IDeviceObject)mo.Object).CommunicationSettings.Address = _gateway.Driver.CreateDeviceAddress("0001");
+            SystemInstances.ObjectMgr.SetObject(mo, true, null);
+            OnlineDevice device = (OnlineDevice)(SystemInstances.OnlineMgr.GetOnlineDevice(plc) ?? SystemInstances.OnlineMgr.CreateOnlineDevice(plc));
+            string stHostFile = Path.Combine(_stFolder, "a83.txt");
+            File.WriteAllText(stHostFile, "x");
+            UpDownloadPage page = Open(plc).UpDownloadPage;
+            BindingFlags flags = BindingFlags.Instance | BindingFlags.NonPublic;
+            typeof(UpDownloadPage).GetField("_onlineDevice", flags).SetValue(page, device);
+            RuntimeRFSModel model = (RuntimeRFSModel)typeof(UpDownloadPage).GetField("_modelRuntime", flags).GetValue(page);
+            PELTELOR.ElreVia.Controls.Controls.TreeTableView view = (PELTELOR.ElreVia.Controls.Controls.TreeTableView)typeof(UpDownloadPage).GetField("_runtimeTreeTableView", flags).GetValue(page);
+            IProgressCallback cb = SystemInstances.Engine.StartLengthyOperation();
+            device.Connect();
+            try
+            {
+                Assert.True((bool)typeof(UpDownloadPage).GetMethod("DownloadFileToRT", flags).Invoke(page, new object[] { stHostFile, "", null, cb, false }));
+                Assert.True((bool)typeof(UpDownloadPage).GetMethod("DownloadFileToRT", flags).Invoke(page, new object[] { stHostFile, "d", null, cb, false }));
+                foreach (string[] names in new[] { new[] { "a83.txt", "b88.txt" }, new[] { "d", "e" } })
+                {
+                    model.RefillSync(device, "");
+                    PELTELOR.ElreVia.Controls.Controls.TreeTableViewNode row = view.Nodes.Single(n => n.CellValues[0].ToString() == names[0]);
+                    row.BeginEdit(0);
+                    view.Controls.OfType<TextBox>().Single().Text = names[1];
+                    row.EndEdit(0, false);
+                }
+                string[] listed = ((IDirInfo[])typeof(UpDownloadPage).GetMethod("GetDirectoryInfosRT", flags).Invoke(page, new object[] { "", cb })).Select(info => info.Name).ToArray();
+                Assert.Subset(new HashSet<string>(listed), new HashSet<string> { "b88.txt", "e" });
+                Assert.DoesNotContain("a83.txt", listed);
+                Assert.DoesNotContain("d", listed);
+            }
+            finally
+            {
+                IDirectoryFunctionService dirSrv = device.CreateDirFunctionService();
+                foreach (string stFile in new[] { "a83.txt", "b88.txt", "d/a83.txt", "e/a83.txt" })
+                    try { dirSrv.EndDeleteFile(dirSrv.BeginDeleteFile(null, null, stFile)); } catch (Exception) { }
+                cb.Finish();
+                device.Disconnect();
+            }
+            Assert.Empty(_messages.Errors);
+        }
+
         [Fact]
         public void FilesPageNewHostFolderWhoseNameIsTakenShowsTheErrorAndStaysOpen()
         {
